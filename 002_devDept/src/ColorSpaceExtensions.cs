@@ -1,0 +1,122 @@
+/// <summary>
+/// Maps between color space kinds, their families and their names. An unknown kind throws.
+/// </summary>
+internal static class ColorSpaceExtensions
+{
+    public static ColorSpaceFamily ToColorSpaceFamily(this ColorSpaceKind kind)
+    {
+        switch (kind)
+        {
+            case ColorSpaceKind.DeviceGray:
+            case ColorSpaceKind.DeviceRGB:
+            case ColorSpaceKind.DeviceCMYK:
+                return ColorSpaceFamily.Device;
+            case ColorSpaceKind.CalGray:
+            case ColorSpaceKind.CalRGB:
+            case ColorSpaceKind.Lab:
+            case ColorSpaceKind.ICCBased:
+                return ColorSpaceFamily.CieBased;
+            case ColorSpaceKind.Indexed:
+            case ColorSpaceKind.Pattern:
+            case ColorSpaceKind.Separation:
+            case ColorSpaceKind.DeviceN:
+                return ColorSpaceFamily.Special;
+            default:
+                throw new System.ArgumentException(string.Format("Unsupported colorspace: {0}", kind));
+        }
+    }
+
+    /// <summary>
+    /// Compares by string value, not by reference. On failure it returns false and kind is
+    /// DeviceGray, so always check the result.
+    /// </summary>
+    public static bool TryGetColorSpace(this PdfName name, out ColorSpaceKind kind)
+    {
+        kind = ColorSpaceKind.DeviceGray;
+
+        if (name.__n933a3ab7921411d50c2c017c() == PdfName.rwm.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.DeviceGray;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rwo.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.DeviceRGB;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rwl.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.DeviceCMYK;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rtu.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.CalGray;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rtv.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.CalRGB;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.sby.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.Lab;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.sat.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.ICCBased;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.sbh.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.Indexed;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.sfw.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.Pattern;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.shv.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.Separation;
+        }
+        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rwn.__n933a3ab7921411d50c2c017c())
+        {
+            kind = ColorSpaceKind.DeviceN;
+        }
+        else
+        {
+            return false;
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// Inverse of TryGetColorSpace. Both mappings must be kept in step.
+    /// </summary>
+    public static PdfName ToDeviceSpace(this ColorSpaceKind kind)
+    {
+        switch (kind)
+        {
+            case ColorSpaceKind.DeviceGray:
+                return PdfName.rwm;
+            case ColorSpaceKind.DeviceRGB:
+                return PdfName.rwo;
+            case ColorSpaceKind.DeviceCMYK:
+                return PdfName.rwl;
+            case ColorSpaceKind.CalGray:
+                return PdfName.rtu;
+            case ColorSpaceKind.CalRGB:
+                return PdfName.rtv;
+            case ColorSpaceKind.Lab:
+                return PdfName.sby;
+            case ColorSpaceKind.ICCBased:
+                return PdfName.sat;
+            case ColorSpaceKind.Indexed:
+                return PdfName.sbh;
+            case ColorSpaceKind.Pattern:
+                return PdfName.sfw;
+            case ColorSpaceKind.Separation:
+                return PdfName.shv;
+            case ColorSpaceKind.DeviceN:
+                return PdfName.rwn;
+            default:
+                throw new System.ArgumentException(string.Format("Unsupported colorspace: {0}", kind));
+        }
+    }
+}

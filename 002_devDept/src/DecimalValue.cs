@@ -1,0 +1,27 @@
+/// <summary>
+/// Decimal value written under a fixed name. Render applies it as a width.
+/// </summary>
+internal sealed class DecimalValue : IReportExporter
+{
+    public const string Symbol = "i";
+
+    private readonly decimal value;
+
+    public DecimalValue(decimal number)
+    {
+        value = number;
+    }
+
+    public string GetName() => StringTable.Get(-908980154);
+
+    public decimal GetValue() => value;
+
+    public void Render(IDrawingContext context) =>
+        context.SetWidth(GetValue());
+
+    public void WriteTo(System.IO.Stream stream) =>
+        StreamWriterExtensions.WriteNamedDecimal(stream, GetValue(), StringTable.Get(-908980154));
+
+    public override string ToString() =>
+        string.Format(StringTable.Get(-908942817), GetValue(), StringTable.Get(-908980154));
+}

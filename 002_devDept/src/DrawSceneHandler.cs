@@ -1,0 +1,4 @@
+/// <summary>
+/// Callback invoked with the scene drawing parameters.
+/// </summary>
+internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams data);

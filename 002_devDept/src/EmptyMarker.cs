@@ -1,0 +1,9 @@
+/// <summary>
+/// Has no state.
+/// </summary>
+internal sealed class EmptyMarker
+{
+    public EmptyMarker()
+    {
+    }
+}

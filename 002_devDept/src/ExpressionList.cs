@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Text;
+
+/// <summary>
+/// An immutable list of elements, compared element by element.
+/// </summary>
+internal sealed class ExpressionList : IEquatableLookup<System.Collections.Generic.IReadOnlyList<Element2>>, Element2, IEquatable<Element2>
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private readonly IReadOnlyList<Element2> elements;
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private readonly int count;
+
+	public ExpressionList(IReadOnlyList<Element2> items)
+	{
+		if (items == null) throw new ArgumentNullException(StringTable.plg(-909058015));
+
+		var newItems = new List<Element2>(items.Count);
+		for (int i = 0; i < items.Count; ++i)
+		{
+			var item = items[i];
+
+			// An operator token that follows two ArgumentNodes replaces both with one IntegerValue
+			// built from them. For example, [a, b, wrg] becomes [IntegerValue(a, b)]. The check
+			// looks at the input items, not at newItems.
+			if (i >= 2 && item == OperatorToken.wrg && items[i - 1] is ArgumentNode sr1 && items[i - 2] is ArgumentNode sr2)
+			{
+				newItems.RemoveRange(newItems.Count - 2, 2);
+				newItems.Add(new IntegerValue(new CompositeKey(sr2.lrd(), sr1.lrc())));
+			}
+			else
+			{
+				newItems.Add(item);
+			}
+		}
+		elements = newItems;
+		// Count is cached once. This is safe because elements is never reassigned.
+		count = GetItem().Count;
+	}
+
+	public IReadOnlyList<Element2> GetItem()
+	{
+		return elements;
+	}
+
+	public int Count()
+	{
+		return count;
+	}
+
+	[IndexerName("Item")]
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public Element2 this[int index] => GetItem()[index];
+
+	/// <summary>
+	/// Each element is followed by a comma, except the last, and then a space, so the output looks
+	/// like "… a, b ]".
+	/// </summary>
+	public override string ToString()
+	{
+		var sb = new StringBuilder(StringTable.plg(-909058028));
+		for (int i = 0; i < GetItem().Count; ++i)
+		{
+			var item = GetItem()[i];
+			sb.Append(item);
+			if (i < GetItem().Count - 1)
+			{
+				sb.Append(',');
+			}
+			sb.Append(' ');
+		}
+		sb.Append(']');
+		return sb.ToString();
+	}
+
+	/// <summary>
+	/// Two lists are equal when they have the same count and every element is equal in order.
+	/// </summary>
+	public bool Equals(Element2 other)
+	{
+		if (this == other) return true;
+
+		if (!(other is ExpressionList otherList)) return false;
+
+		if (otherList.Count() != Count()) return false;
+
+		for (int i = 0; i < Count(); ++i)
+		{
+			if (!GetItem()[i].Equals(otherList[i])) return false;
+		}
+
+		return true;
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Zero is the only defined mode.
+/// </summary>
+internal enum FilterMode
+{
+    AdaptiveFiltering = 0,
+}

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// The "g" operator sets the fill style from a single decimal and writes it as the value followed
+/// by "g".
+/// </summary>
+internal sealed class GramOperator : IReportExporter
+{
+    public const String Symbol = "g";
+    private readonly decimal value;
+    public GramOperator(decimal a)
+    {
+        value = a;
+    }
+    public String GetName()
+    {
+        return Symbol;
+    }
+    public decimal GetValue()
+    {
+        return value;
+    }
+    public void Render(IDrawingContext a)
+    {
+        a.GetFillStyle().__nf7c5dc69a27b7b59a19cc9d8(GetValue());
+    }
+    public void WriteTo(Stream a)
+    {
+        StreamWriterExtensions.WriteNamedDecimal(a, GetValue(), Symbol);
+    }
+    public override String ToString()
+    {
+        return String.Format("{0} {1}", GetValue(), Symbol);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Enumerates archive items.
+/// </summary>
+internal interface IArkSource
+{
+    IEnumerable<ArchiveItem> GetItems();
+}

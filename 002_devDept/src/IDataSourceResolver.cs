@@ -1,0 +1,7 @@
+/// <summary>
+/// Resolves a document reader from the values.
+/// </summary>
+internal interface IDataSourceResolver
+{
+    IDocumentReader ResolveCatalog(ValueDictionary values);
+}

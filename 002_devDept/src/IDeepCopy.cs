@@ -1,0 +1,7 @@
+/// <summary>
+/// Produces a deep copy of an entity model.
+/// </summary>
+internal interface IDeepCopy
+{
+	IEntityModel Clone(IEntityModel source);
+}

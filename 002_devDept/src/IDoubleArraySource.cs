@@ -1,0 +1,7 @@
+/// <summary>
+/// Returns the array of doubles.
+/// </summary>
+internal interface IDoubleArraySource
+{
+    double[] GetValues();
+}

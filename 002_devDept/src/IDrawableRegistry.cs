@@ -1,0 +1,15 @@
+/// <summary>
+/// Registry of drawable resources looked up by name. TryGetSegment reports whether the name was
+/// found instead of throwing.
+/// </summary>
+internal interface IDrawableRegistry
+{
+	void AddItem(ValueDictionary item);
+	void Clear();
+	IDocumentReader GetVertex(PdfName name);
+	BlobValue GetBlob(PdfName name);
+	ValueDictionary GetCurve(PdfName name);
+	IDocumentReader GetReader(IntegerValue reference);
+	bool TryGetSegment(PdfName name, out abp segment);
+	ValueDictionary GetFace(PdfName name);
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Model with dirty tracking and cloning, plus factory creation.
+/// </summary>
+internal interface IEntityModel : IDeepCopy, IModelFactory
+{
+    bool IsEmpty();
+    GlyphInfo GetInfo();
+    byte[] GetBytes();
+    ushort[] GetShortCodes();
+    EntityRecord[] GetEntityArray();
+    bool IsDirty();
+    IEntityModel Clone();
+}

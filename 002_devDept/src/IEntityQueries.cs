@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Sub-item lookup: all, by values, or filtered by names.
+/// </summary>
+internal interface IEntityQueries
+{
+    IReadOnlyList<IEncryptor> GetSubItems(ValueDictionary values);
+    IReadOnlyList<IEncryptor> GetFilteredSubItems(IReadOnlyList<PdfName> names);
+    IReadOnlyList<IEncryptor> GetAllSubItems();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Transforms a name table using the values and descriptor given.
+/// </summary>
+internal interface IEntityTransformer
+{
+    NameTableBase Transform(ValueDictionary values, Descriptor descriptor, NameTableBase table);
+}

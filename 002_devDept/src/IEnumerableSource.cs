@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The filtered overload narrows the same item set.
+/// </summary>
+internal interface IEnumerableSource<T>
+{
+    IEnumerable<T> GetItems();
+    IEnumerable<T> GetItems(ItemFilter filter);
+}

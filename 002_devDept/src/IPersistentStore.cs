@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Keyed block storage on top of the binary store. It is disposable.
+/// </summary>
+internal interface IPersistentStore : IBinaryStore, IDescriptorHolder, IDisposable
+{
+    NamedValue GetBlock(CompositeKey key);
+    void SetBlock(CompositeKey key, Element2 value);
+}

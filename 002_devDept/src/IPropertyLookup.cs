@@ -1,0 +1,17 @@
+using System;
+
+/// <summary>
+/// Glyph and width lookups by character code. The map overloads translate the code first.
+/// </summary>
+internal interface IPropertyLookup
+{
+    ViewOptions GetViewOptions();
+    bool TryGetCharValue(int code, out GlyphInfo glyph);
+    /// <summary>
+    /// The map returns null when it has no translation for the code.
+    /// </summary>
+    bool TryGetCharValue(int code, Func<int, int?> map, out GlyphInfo glyph);
+    bool TryGetWidth(int code, Func<int, int?> map, out double width);
+    bool TryGetWidth(int code, out double width);
+    int GetLength();
+}

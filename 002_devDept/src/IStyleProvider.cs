@@ -1,0 +1,7 @@
+/// <summary>
+/// Provides the style resources.
+/// </summary>
+internal interface IStyleProvider
+{
+	bws GetResources();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Returns a document reader chosen from the values.
+/// </summary>
+internal interface IWorkspaceSource
+{
+    IDocumentReader GetCatalog(ValueDictionary values);
+}

@@ -1,0 +1,47 @@
+internal sealed class LineSegment
+{
+    /// <summary>
+    /// Both ends are owned instances; constructors copy values in, so callers' points are not
+    /// shared.
+    /// </summary>
+    public Distance Start = new Distance();
+    public Distance End = new Distance();
+
+    public LineSegment()
+    {
+    }
+
+    public LineSegment(Distance start, Distance end)
+    {
+        Start.aabh(start);
+        End.aabh(end);
+    }
+
+    public LineSegment(LineSegment other)
+    {
+        Start.aabh(other.Start);
+        End.aabh(other.End);
+    }
+
+    public double GetLength()
+    {
+        return (End - Start).aaaq();
+    }
+
+    public Distance PointAt(double t)
+    {
+        return (End - Start) * t + Start;
+    }
+
+    /// <summary>
+    /// Direction is normalised first so the dot product is the distance along the segment; the
+    /// result is not clamped to the ends.
+    /// </summary>
+    public Distance Project(Distance point)
+    {
+        Distance direction = End - Start;
+        direction.aaao();
+        double t = (point - Start).aaal(direction);
+        return Start + direction * t;
+    }
+}

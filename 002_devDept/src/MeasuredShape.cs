@@ -1,0 +1,35 @@
+using System.Diagnostics;
+
+internal sealed class MeasuredShape : ResourceBase
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public LineSegment metrics = new LineSegment();
+
+    public MeasuredShape(LineSegment v)
+    {
+        metrics = new LineSegment(v);
+    }
+    #region Interface Impl
+
+    public override LineCap GetReader()
+    {
+        return LineCap.Butt;
+    }
+
+    /// <summary>
+    /// Length and point lookup go straight to the copied segment; the copy keeps later changes to v
+    /// from reaching this shape.
+    /// </summary>
+    public override double GetLength()
+    {
+        double l = metrics.GetLength();
+        return l;
+    }
+
+    public override Distance GetPointAt(double l)
+    {
+        Distance n = new Distance(metrics.PointAt(l));
+        return n;
+    }
+    #endregion
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Reports a name for a validator.
+/// </summary>
+internal delegate void NameChangedHandler(LicenseValidator validator, string name);

@@ -1,0 +1,13 @@
+/// <summary>
+/// Mutable fields with no checks; Parent links states into a chain.
+/// </summary>
+internal sealed class RenderState
+{
+	public int Count;
+	public bool IsLeaf;
+	public bool IsVisited;
+	public RenderState Parent;
+	public Node Start;
+	public Node End;
+	public ListNodeBase Target;
+}

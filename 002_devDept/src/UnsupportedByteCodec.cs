@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// IEncryptor placeholder: the encrypt call always throws NotSupportedException.
+/// </summary>
+internal sealed class UnsupportedByteCodec : IEncryptor
+{
+    private readonly bool ready;
+
+    public UnsupportedByteCodec()
+    {
+    }
+
+    public bool IsReady()
+    {
+        return this.ready;
+    }
+
+    public byte[] __n154928afbe54dcb0b360a42d(IReadOnlyList<byte> data, ValueDictionary values, int count)
+    {
+        throw new NotSupportedException(StringTable.plg(-908916585));
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// IsReady always reports false, and conversion always throws NotSupportedException.
+/// </summary>
+internal sealed class UnsupportedByteConverter : IEncryptor
+{
+  readonly bool isReady;
+
+  public UnsupportedByteConverter() { }
+
+  public bool IsReady()
+  {
+    return isReady;
+  }
+
+  public byte[] __n154928afbe54dcb0b360a42d(IReadOnlyList<byte> rawData, ValueDictionary dictionary, int handle)
+  { throw new NotSupportedException(StringTable.plg(-908916120)); }
+}

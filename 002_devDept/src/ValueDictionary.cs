@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Immutable dictionary keyed by the string form of each name; WithEntry returns a new instance and
+/// leaves this one unchanged.
+/// </summary>
+sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Element2>>, Element2, IEquatable<Element2>
+{
+    readonly IReadOnlyDictionary<string, Element2> entries;
+
+    #region Constructors
+
+    public ValueDictionary(IReadOnlyDictionary<PdfName, Element2> value)
+    {
+        if (value == null)
+        {
+            throw new ArgumentNullException(nameof(value));
+        }
+
+        // Keys are copied into a new string-keyed dictionary, so later changes to the source
+        // dictionary are not seen here.
+        Dictionary<string, Element2> dic = new Dictionary<string, Element2>(value.Count);
+        foreach (KeyValuePair<PdfName, Element2> pair in value)
+        {
+            // The indexer is used instead of Add, so two names with the same string form keep the
+            // last value rather than throwing.
+            dic[pair.Key.GetItem()] = pair.Value;
+        }
+        this.entries = dic;
+    }
+
+    /// <summary>
+    /// Takes the dictionary as given without copying; the caller must not change it afterwards.
+    /// </summary>
+    ValueDictionary(IReadOnlyDictionary<string, Element2> value)
+    {
+        this.entries = value;
+    }
+
+    #endregion
+
+    public IReadOnlyDictionary<string, Element2> GetItem() => entries;
+
+    public bool TryGetValue3(PdfName name, out Element2 value)
+    {
+        if (name == null) throw new ArgumentNullException(nameof(name));
+        return GetItem().TryGetValue(name.GetItem(), out value);
+    }
+
+    public bool TryGetValueAs<T>(PdfName name, out T value) where T : Element2
+    {
+        value = default(T);
+        // Returns false both when the key is missing and when the stored value is not of type T.
+        if (TryGetValue3(name, out Element2 raw) && raw is T typed)
+        {
+            value = typed;
+            return true;
+        }
+        return false;
+    }
+
+    public bool ContainsKey2(PdfName name) => GetItem().ContainsKey(name.GetItem());
+
+    public ValueDictionary With(PdfName name, Element2 value) => this.WithEntry(name.GetItem(), value);
+
+    /// <summary>
+    /// Copies every entry and then sets the name, so an existing key is replaced and the count
+    /// stays the same.
+    /// </summary>
+    public ValueDictionary WithEntry(string name, Element2 value)
+    {
+        var ne = new Dictionary<string, Element2>(this.GetItem().Count + 1);
+        foreach (var pair in this.GetItem())
+        {
+            ne[pair.Key] = pair.Value;
+        }
+        ne[name] = value;
+
+        return new ValueDictionary(ne);
+    }
+
+    public static ValueDictionary FromDictionary(IReadOnlyDictionary<string, Element2> value) => new ValueDictionary(value ?? throw new ArgumentNullException(nameof(value)));
+
+    #region Equals(Element2 other)
+
+    public bool Equals(Element2 other)
+    {
+        if (ReferenceEquals(this, other))
+        {
+            return true;
+        }
+
+        ValueDictionary thatDict = other as ValueDictionary;
+        if (thatDict == null)
+        {
+            return false;
+        }
+
+        // Equal counts plus every key of the other dictionary found here with an equal value means
+        // both hold the same key set.
+        if (this.GetItem().Count != thatDict.GetItem().Count)
+        {
+            return false;
+        }
+
+        foreach (var pair in thatDict.GetItem())
+        {
+            if (!this.GetItem().TryGetValue(pair.Key, out Element2 thisValue)
+                || !thisValue.Equals(pair.Value))
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
+
+    #endregion
+
+    #region override ToString()
+
+    public override string ToString()
+    {
+        return String.Join(",", GetItem().Select(a => $"{a.Key}: {a.Value}"));
+    }
+
+    #endregion
+}

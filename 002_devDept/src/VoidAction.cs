@@ -1,0 +1,4 @@
+/// <summary>
+/// Parameterless callback with no return value.
+/// </summary>
+internal delegate void VoidAction();

@@ -1,0 +1,91 @@
+namespace devDept.Eyeshot {
+    [System.Serializable]
+    public class BlockKeyedCollection : BlockKeyedCollection<Block> {
+        public BlockKeyedCollection() {
+        }
+
+        public BlockKeyedCollection(System.Collections.Generic.IEnumerable<Block> collection) : base(collection) {
+        }
+
+        internal BlockKeyedCollection(System.Collections.Generic.IEnumerable<Block> a, System.StringComparer b) : base(a, b) {
+        }
+
+        internal BlockKeyedCollection(System.StringComparer a) : base(a) {
+        }
+
+        // Summary:
+        //     Removes all blocks and resets the root block name used for assembling.
+        public override sealed void Clear()
+        {
+            ClearCollection(this.Environment != null);
+        }
+
+        // Summary:
+        //     Removes all blocks and resets the root block name used for assembling. Add a
+        //     root block if indicated.
+        // 
+        // Parameters:
+        //   addRootBlock:
+        //     Indicates if a root block should be added or not.
+        public void Clear(bool addRootBlock)
+        {
+            // Once an environment is attached, a root block is always re-added, even when
+            // addRootBlock is false.
+            ClearCollection(this.Environment != null | addRootBlock);
+        }
+
+        internal void ClearCollection(bool a)
+        {
+            // Removes all blocks and resets the root block name used for assembling. Add a
+            // root block if indicated.
+            base.Clear();
+            // The root name is reset before any root block is re-added, so a cleared collection
+            // never keeps the old name.
+            acfj(string.Empty);
+            if (a)
+            {
+                AddRootBlock();
+                Environment?.aenj();
+            }
+        }
+
+        internal override void AssignEnvironment(Environment a)
+        {
+            if (a == null)
+            {
+                // On detach, each block is disposed and its shapes lose the environment before the
+                // collection itself does.
+                foreach (Block item in this.Items)
+                {
+                    item.Dispose();
+                    item.Entities.AssignEnvironment(a);
+                }
+                base.AssignEnvironment(a);
+            }
+            else
+            {
+                // With no blocks yet, attaching creates the root block; a non-empty collection
+                // must already hold a defined root block, otherwise an exception is thrown.
+                if (this.Count == 0)
+                    AddRootBlock();
+                else if (!acfk() || !Contains(RootBlockName)) // RootBlockName is not defined or is not added to the collection
+                    throw new EyeshotException(StringTable.plg(-909061157));
+
+                base.AssignEnvironment(a);
+                foreach (Block item in this.Items)
+                    item.Entities.AssignEnvironment(a);
+
+                Environment.aenj();
+            }
+        }
+
+        internal void AddRootBlock()
+        {
+            Block root = new Block(Block.acem);
+            this.Add(root);
+            // The root name is set only after the block is in the collection, so the name always
+            // refers to a contained block.
+            acfj(Block.acem);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+#region Using directives
+
+using System.Diagnostics;
+using System.Windows.Forms;
+
+#endregion
+
+namespace devDept.Eyeshot
+{
+    public class EnvironmentAccessibleObject : Control.ControlAccessibleObject, Accessibility.IAccessible
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private EnvironmentAccessibilityHelper accessibilityHelper;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private string environmentName;
+
+        public EnvironmentAccessibleObject( Environment environment ) : base( environment )
+        {
+            accessibilityHelper = new EnvironmentAccessibilityHelper(environment);
+            // The name is captured once here, so renaming the control later does not change what
+            // accessibility clients read.
+            environmentName = environment.Name;
+        }
+
+        public override string Value
+        {
+            get { return accessibilityHelper.GetValue(); }
+            set { accessibilityHelper.SetValue(value); }
+        }
+
+        public override string Name
+        {
+            // This falls back to the control's name only when the captured name was null. The
+            // setter writes to the base, but the getter keeps returning the captured name while it
+            // is not null.
+            get { return environmentName ?? base.Name; }
+            set { base.Name = value; }
+        }
+    }
+}

@@ -1,0 +1,989 @@
+#define WINFORMS
+using devDept.Diagnostic;
+using devDept.Eyeshot.Labels;
+using devDept.Geometry;
+using devDept.Graphics;
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+
+#region devDept.Eyeshot
+namespace devDept.Eyeshot
+{
+	/// <summary>
+	/// Defines an abstract class for all the controls where entities get drawn to.
+	/// </summary>
+	public abstract partial class Environment: EnvironmentBase
+	{
+#region Dispose
+		internal override void ReleaseResources()
+		{
+			base.ReleaseResources();
+
+			CancelPendingOperations(true);
+			printDocument.PrintPage -= PrintDocument_PrintPage;
+			GetBackgroundElement().Dispose();
+			RingBuffer.GetInstance().ReleaseObject(this);
+			FreeGraphicsResources(false, true);
+			ClearBlocks(false);
+			ResetInternalState();
+			if (pendingItems != null) pendingItems.Clear();
+			if (LayerCollection != null) LayerCollection.EndUpdate(null, false);
+			if (Materials != null) Materials.Clear();
+			if (temporaryEntities != null) temporaryEntities.Clear();
+			if (temporaryLabels != null) temporaryLabels.Clear();
+			if (imageCache != null) imageCache.FreeResources(false);
+			if (defaultTexture != null) defaultTexture.Dispose();
+
+			for (int i = 0; i < viewports.Count; i++)
+				viewports[i].Dispose();
+
+			#region BackgroundWorker
+
+			if (backgroundWorker.IsBusy)
+			{
+				backgroundWorker.CancelAsync();
+				workerStoppedEvent.WaitOne();
+			}
+
+			backgroundWorker.DoWork -= BackgroundWorker_DoWork;
+			backgroundWorker.ProgressChanged -= BackgroundWorker_ProgressChanged;
+			backgroundWorker.RunWorkerCompleted -= BackgroundWorker_RunWorkerCompleted;
+
+			if (buttonFillBitmap != null) buttonFillBitmap.Dispose();
+			if (cornerUpperLeft != null) cornerUpperLeft.Dispose();
+			if (cornerUpperRight != null) cornerUpperRight.Dispose();
+			if (cornerLowerRight != null) cornerLowerRight.Dispose();
+			if (cornerLowerLeft != null) cornerLowerLeft.Dispose();
+			buttonFillBitmap = null;
+			cornerUpperLeft = null;
+			cornerUpperRight = null;
+			cornerLowerRight = null;
+			cornerLowerLeft = null;
+
+			if (progressBar != null) progressBar.Dispose();
+			progressBar = null;
+			if (cameraChangedTimer != null) cameraChangedTimer.Dispose();
+
+#if WINFORMS
+			DisposeControls();
+#endif
+
+			#endregion
+
+#if WINFORMS
+			DisposeCamera();
+#endif
+
+			if (printerBitmap != null)
+			{
+				printerBitmap.Dispose();
+				printerBitmap = null;
+				ResetAttached3dPrinterBitmapsLabel();
+			}
+
+			FreeCursors();
+		}
+#if WINFORMS
+
+		/// <summary>
+		/// Frees system cursors.
+		/// </summary>
+		protected override void FreeCursors()
+		{
+			if (rotateCursor != null)
+				rotateCursor.Dispose();
+
+			if (panCursor != null)
+				panCursor.Dispose();
+
+			if (zoomCursor != null)
+				zoomCursor.Dispose();
+
+			if (zoomWindowCursor != null)
+				zoomWindowCursor.Dispose();
+
+			if (pickCursor != null)
+				pickCursor.Dispose();
+
+			base.FreeCursors();
+		}
+#endif
+		internal bool IsRenderSuspended() { return renderSuspended; }
+
+		internal void SetRenderSuspended(bool value) { renderSuspended = value; }
+#endregion
+#region OnHandleDestroyed
+#if WINFORMS
+		protected override void OnHandleDestroyed(EventArgs e)
+		{
+			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596729));
+			InvokeSafely(new ReleaseAction(ReleaseRenderContext));
+			ShutdownTimers();
+			base.OnHandleDestroyed(e);
+		}
+
+		private void ShutdownTimers()
+		{
+			trackerStarted = false;
+
+			if (redrawTimer != null)
+			{
+				redrawTimer.Stop();
+				redrawTimer.Tick -= RedrawTimer_Tick;
+				redrawTimer.Dispose();
+				redrawTimer = null;
+			}
+
+			Turbo.QueueWorkItem(ReleaseTurboResources);
+			releaseKernelObjectsPool();
+			multiTouchController?.ReleaseResources();
+		}
+#endif
+		internal virtual void ReleaseRenderContext()
+		{
+			SetRenderSuspended(true);  // Signals that objects are going to be released.
+
+			if (renderContext != null )
+			{
+				redrawTimer?.Stop();
+				// makes the render context object current.
+				renderContext.MakeCurrent();
+
+				GetBackgroundElement().ReleaseShape();
+				navigationSymbol.FreeResources();
+				foreach (ClippingPlaneBase cp in ClippingPlanes)
+					((ClippingPlane)cp).Dispose();
+
+				DisposeBlockEntities(false);
+				if (LayerCollection != null) LayerCollection.FinalizeSymbolResources();
+				if (Materials != null) Materials.FinalizeSymbolResources();
+
+				for (int i = 0; i < viewports.Count; i++)
+					viewports[i].ReleaseKernelResources();
+
+				if (progressBar != null) progressBar.Dispose();
+				if (defaultTexture != null) defaultTexture.FreeResources();
+
+				manipulationGuard.Dispose();
+				environmentEntities.Dispose();
+				for (int i = 0; i < secondaryBuffers.Length; i++)
+					secondaryBuffers[i].Dispose();
+
+				DisposeStandardShaders();
+
+				statusLabel.Dispose();
+				MagnifyingGlass.Dispose();
+
+				ReleaseOverlayResources();
+
+				if (highlightTexture != null)
+				{
+					highlightTexture.Dispose();
+					highlightTexture = null;
+				}
+
+				if (infoMosaic != null)
+				{
+					infoMosaic.Dispose();
+					infoMosaic = null;
+				}
+
+				if (diagnosticMosaic != null)
+				{
+					diagnosticMosaic.Dispose();
+					diagnosticMosaic = null;
+				}
+				if (environmentTexture != null)
+				{
+					environmentTexture.Dispose();
+					environmentTexture = null;
+				}
+				if (labelTexture != null)
+				{
+					labelTexture.Dispose();
+					labelTexture = null;
+				}
+				renderContext.Dispose();
+				renderContext = null;
+			}
+		}
+#endregion
+
+		/// <summary>
+		/// Clears viewport, compiles and updates environment.
+		/// </summary>
+		internal void RefreshViewports()
+		{
+			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596643));
+			CompileUserInterfaceElements();
+
+			if (Entities != null)
+			{
+				Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596561));
+				Entities.InitRegen();
+			}
+
+			if (Materials != null)
+			{
+				Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596482));
+				Materials.Regen(this);
+			}
+
+			for (int i = 0; i < viewports.Count; i++)
+			{
+				Viewport cl = viewports[i];
+				Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596530), cl.GetName());
+				cl.UpdateViewport();
+			}
+
+			if (!renderContext.MultitexturingSupported)
+				ShadowSettings.EnvironmentMapping = false;
+
+			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596967));
+		}
+
+		internal static bool IsContextValid(RenderContextBase rc) { return rc != null && rc.IsValid(); }
+		internal bool IsContextValid() { return IsContextValid(renderContext); }
+
+		public virtual void Clear()
+		{
+			if (pendingItems != null) pendingItems.Clear();
+
+			StopWork();
+
+			// unregister this view from ring buffer updates
+			RingBuffer.GetInstance().ReleaseObject(this);
+
+			FreeGraphicsResources(false, true);
+			ClearBlocks(true);
+
+			LayerCollection.Clear();
+			Materials.Clear();
+
+			TextStyles.Clear();
+			LineTypes.Clear();
+			HatchPatterns.Clear();
+			ClearCharDefs();
+
+			ResetInternalState();
+
+			for (int i = 0; i < layoutViewports.Count; i++)
+				layoutViewports[i].ClearLayerStyles();
+
+			ResetActiveLayer(false);
+
+		}
+
+		private void ClearBlocks(bool freeAll)
+		{
+			DisposeBlockEntities(true);
+
+			if (blockResources != null) blockResources.FreeGraphicsResources(freeAll);
+			ReferencedBlocks.Clear();
+			GetSecondaryBlocks().Clear();
+		}
+
+		private void DisposeBlockEntities(bool skipFinalize)
+		{
+			if (!skipFinalize && blockResources != null) blockResources.FinalizeSymbolResources();
+
+			foreach (Block bl in ReferencedBlocks)
+			{
+				foreach (var entity in bl.Entities)
+				{
+					entity.Dispose();
+				}
+			}
+
+			foreach (Block bl in GetSecondaryBlocks())
+			{
+				foreach (var entity in bl.Entities)
+				{
+					entity.Dispose();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Scales the control for proper display at the current DPI settings.
+		/// </summary>
+		/// <remarks>Call this method before <see cref="EnvironmentBase.Show()">Show</see>.</remarks>
+		public void ScaleForDPI()
+		{
+			Size = UtilityEx.ScaleForDpi(Size, Utility.GetScalingLevel());
+			ScaleUiForDpi();
+		}
+
+		private void ScaleUiForDpi()
+		{
+			Font = UtilityEx.ScaleFontForDpi(Font, false, Utility.GetScalingLevel());
+
+			foreach (var item in viewports)
+			{
+				((Viewport)item).ScaleForDPI();
+			}
+
+			navigationSymbol.Size = UtilityEx.ScaleForDpi(navigationSymbol.Size, Utility.GetScalingLevel());
+			ButtonStyle.Size = UtilityEx.ScaleForDpi(ButtonStyle.Size, Utility.GetScalingLevel());
+			MagnifyingGlass.Size = UtilityEx.ScaleForDpi(MagnifyingGlass.Size, Utility.GetScalingLevel());
+			PickBoxSize = UtilityEx.ScaleForDpi(PickBoxSize, Utility.GetScalingLevel());
+		}
+#if (WINFORMS)
+		/// <summary>
+		/// Fires the HandleCreated event using the default renderer.
+		/// </summary>
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596874));
+			Logger.Instance.Info(InstanceId, StringTable.GetString(-908596920), Renderer);
+			if (ControlData.IsVirtualMachine())
+				Logger.Instance.Info(InstanceId, StringTable.GetString(-908596816));
+			else
+				Logger.Instance.Info(InstanceId, StringTable.GetString(-908596841));
+
+			if (Size.Width == 0 || Size.Height == 0)
+			{
+				var msg = StringTable.GetString(-908596741);
+				Logger.Instance.Error(InstanceId, msg);
+				throw new EyeshotException(msg);
+			}
+
+			if (!IsDesignMode() && !dpiScaled)
+			{
+				ScaleUiForDpi();
+				dpiScaled = true;
+			}
+
+			SetParentHandle(Handle);
+			PrepareToolTip();
+			SetStyle(ControlStyles.ResizeRedraw, true);
+			SetRenderSuspended(false);
+			for (int i = 0; i < viewports.Count; i++)
+				viewports[i].CreateRenderContext(e);
+
+			BuildCornerImages();
+
+			if (!IsErrorInPaint())
+			{
+				defaultCursor = Cursor;     // assigning internal variable instead of property because cursor may be set from user application.
+
+				// Creates render context configured appropriately
+
+				bool rcOk = false;
+				for (int k = 0; k < 2; k++)
+				{
+					if (rcOk)
+						break;
+
+					#region An error occurred and we retry with another renderer
+
+					switch (Renderer)
+					{
+						case rendererType.OpenGL:
+							renderContext = new OglRenderContext(Size, controlData);
+							rcOk = renderContext.Create();
+							if (rcOk)
+								((OglRenderContext)renderContext).OpenglSetup(controlData);
+							else
+								Logger.Instance.Error(InstanceId, StringTable.GetString(-908596788));
+
+							break;
+						case rendererType.Direct3D:
+							try
+							{
+								renderContext = new D3DRenderContextWF(Size, controlData);
+								rcOk = renderContext.Create();
+							}
+							catch(Exception)
+							{
+								selectedRenderer = rendererType.OpenGL; //Falls back to OpenGL
+							}
+							break;
+					}
+					#endregion
+				}
+
+				if (!rcOk)
+				{
+					var error = StringTable.GetString(-908597205);
+					Logger.Instance.Error(InstanceId, error);
+					SetErrorInPaint(error);
+				}
+
+				if (HasVendorInformationString())
+					Logger.Instance.Info(InstanceId, StringTable.GetString(-908597062), RendererVendor, RendererName, RendererVersion);
+				else
+					Logger.Instance.Info(InstanceId, StringTable.GetString(-908597110), RendererName, RendererVersion);
+
+				Logger.Instance.Trace(InstanceId, StringTable.GetString(-908597017));
+				renderContext.InitializePreviousColors();
+				renderContext.InitializeCurrentWireColor();
+
+				Logger.Instance.Trace(InstanceId, StringTable.GetString(-908597055));
+				renderContext.InitializeStates();
+
+				Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595413));
+				renderContext.UpdateActiveLights(activeLights);
+
+				if (!IsDesignMode()) UpdateBackgroundStyle();
+
+				// resource dependent initialization
+				if (rcOk)
+				{
+					ClearCharDefs();
+					InitializeCharDefs();
+
+
+					Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595448));
+					defaultTexture = renderContext.CreateTexture2D();
+					Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595346));
+					using (Bitmap bmp = ImageResources2.GetBitmap18())
+						defaultTexture.Load(renderContext, bmp, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, true, true, true, false);
+					Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595373));
+
+					if (IsDesignMode()) { controlData.ShadersHqrMainSwitch = false; }
+
+					// enabling standard shaders if available
+					if (StandardShaders == null)
+						enableDefaultStandardShaders(false);
+
+					RefreshViewports();
+
+					for (int i = 0; i < viewports.Count; i++)
+					{
+						layoutViewports[i].InitViewCube(GetClientHeight(), renderContext, true);
+						layoutViewports[i].UpdateViewCube();
+					}
+
+					if (this.ProgressBar == null) progressBar = new ProgressBar();
+					progressBar.ParentEnvironment = this;
+
+					PrepareToolTip();
+
+					if (IsDesignMode())
+						ResizeShadowMaps();
+
+					selectionChangedArgs = new SelectionChangedEventArgs(this);
+				}
+			}
+			sceneState = new SceneState();
+			viewState = new ViewState();
+
+			cameraChangedTimer = new System.Timers.Timer(CameraChangedFrequency);
+			cameraChangedTimer.Elapsed += CameraChangedTimer_Elapsed;
+			StartTracker();
+			fpsTimer.Start();
+
+			base.OnHandleCreated(e);   // takes care of calling any events.
+			Logger.Instance.Info(InstanceId, StringTable.GetString(-908595273));
+			ShowWarnings();
+			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595312));
+		}
+
+		private void StartTracker()
+		{
+			if (!IsDesignMode() && !trackerStarted)
+			{
+				CheckQppSubscription();
+				GetQppResolution();
+				try
+				{
+					multiTouchController = new MultiTouchController(this);
+				}
+				catch
+				{
+					multiTouchController = null;
+				}
+				finally
+				{
+					Logger.Instance.Trace(InstanceId, multiTouchController == null ? StringTable.GetString(-908595258) : string.Format(StringTable.GetString(-908595224), multiTouchController.IsMultiTouchReady()));
+				}
+				trackerStarted = true;
+			}
+		}
+#endif
+
+		private void ResizeShadowMaps()
+		{
+			if (renderContext == null || layoutViewports.Count == 0 || !renderContext.HasShadow() || !renderContext.HasMultiTexture())
+				return;
+
+			if (!IsNavigationSymbolVisible())
+				return;
+
+			bool renderedShadows = false;
+			renderContext.ResizeShadowMaps(Size, ShadowSettings.RealisticShadowQuality, ref renderedShadows);
+			if (renderedShadows) enableDefaultStandardShaders(true);
+		}
+
+		internal TextOnly CreateTextLabel(Point3D p, string text, Font f, Color c)
+		{
+			TextOnly lb = new TextOnly(p, text, f, c);
+			lb.Regen(renderContext, 1f);
+			return lb;
+		}
+#if (WINFORMS)
+
+		internal void BuildCornerImages()
+		{
+			if (Renderer != rendererType.OpenGL)
+			{
+				if (buttonStyle == null || buttonStyle.CornerRadius != 0) return;
+			}
+
+			buttonStyle.SetCompiled(false);
+
+			Color openglColor = devDept.Graphics.RenderContextUtility.ConvertColor(buttonStyle.Color);
+			int r = buttonStyle.CornerRadius;
+
+			if (buttonStyle.Visible)
+			{
+				if (buttonFillBitmap != null) buttonFillBitmap.Dispose();
+				buttonFillBitmap = new Bitmap(1,1);
+				buttonFillBitmap.SetPixel(0, 0, openglColor);
+			}
+
+			if (r > 0 && ParentExists())
+			{
+				// image that with parent back color as background and button color (if any) as foreground
+				using (Bitmap bmp = new Bitmap(r * 2, r * 2, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+				{
+					using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+					{
+						g.Clear(Color.Transparent);
+						System.Drawing.Drawing2D.GraphicsPath gfxPath = new System.Drawing.Drawing2D.GraphicsPath();
+						gfxPath.AddRectangle(new Rectangle(0, 0, r * 2, r * 2));
+						gfxPath.AddEllipse(0, 0, (r * 2) - 1, (r * 2) - 1);
+						g.FillPath(new SolidBrush(ParentBackColor()), gfxPath);
+						if (buttonStyle.Visible) g.DrawEllipse(new System.Drawing.Pen(openglColor), 0, 0, (r * 2) - 1, (r * 2) - 1);
+					}
+
+					// quadrant for upper left corner
+					if (cornerUpperLeft != null) cornerUpperLeft.Dispose();
+					cornerUpperLeft = new Bitmap(r, r);
+					using (System.Drawing.Graphics gfxQuadrant = System.Drawing.Graphics.FromImage(cornerUpperLeft))
+						gfxQuadrant.DrawImage(bmp, 0, 0);
+
+					// quadrant for upper right corner
+					if (cornerUpperRight != null) cornerUpperRight.Dispose();
+					cornerUpperRight = new Bitmap(r, r);
+					using (System.Drawing.Graphics gfxQuadrant = System.Drawing.Graphics.FromImage(cornerUpperRight))
+						gfxQuadrant.DrawImage(bmp, -r, 0);
+
+					// quadrant for lower right corner
+					if (cornerLowerRight != null) cornerLowerRight.Dispose();
+					cornerLowerRight = new Bitmap(r, r);
+					using (System.Drawing.Graphics gfxQuadrant = System.Drawing.Graphics.FromImage(cornerLowerRight))
+						gfxQuadrant.DrawImage(bmp, -r, -r);
+
+					// quadrant for lower left corner
+					if (cornerLowerLeft != null) cornerLowerLeft.Dispose();
+					cornerLowerLeft = new Bitmap(r, r);
+					using (System.Drawing.Graphics gfxQuadrant = System.Drawing.Graphics.FromImage(cornerLowerLeft))
+						gfxQuadrant.DrawImage(bmp, 0, -r);
+				}
+			}
+		}
+#endif
+#region InitializeViewports
+
+		public override void InitializeViewports()
+		{
+			viewportCounter = 0;
+
+			if (!suppressLayoutCheck && viewports.Count == 0)
+				viewports.Add(GetDefaultViewport());
+
+			OnViewportsInitialized();
+		}
+
+		protected virtual Viewport GetDefaultViewport()
+		{
+			return new Viewport();
+		}
+
+		internal virtual void OnViewportsInitialized() { }
+#if WINFORMS
+
+		internal virtual viewportLayoutType GetViewportLayout() { return viewportLayout; }
+
+		internal virtual void SetViewportLayout(viewportLayoutType value)
+		{
+			if (settingLayout)
+				return;
+
+			settingLayout = true;
+
+			if (!suppressLayoutCheck && !IsLayoutValid(value))
+				value = GetLayoutForViewportCount();
+
+			bool compileUi = (viewportLayout != value);
+			viewportLayout = value;
+
+			if (GetActiveViewportIndex() >= viewports.Count)
+				SetActiveViewportIndex(0);
+
+			if (IsHandleCreated)
+			{
+				OnViewportsInitialized();
+
+				if (compileUi)
+					CompileUserInterfaceElements();
+				ProgressBar.Resize();
+			}
+
+			if (IsDesignMode() && !suspendDesignUpdate)
+			{
+				UpdateDesignModeScene();
+				Invalidate();
+			}
+
+			settingLayout = false;
+		}
+
+		internal viewportLayoutType GetLayoutForViewportCount()
+		{
+			switch (viewports.Count)
+			{
+				case 1: return viewportLayoutType.SingleViewport;
+				case 2: return viewportLayoutType.TwoViewportsVertical;
+				case 3: return viewportLayoutType.ThreeViewportsWithOneOnLeft;
+				case 4: return viewportLayoutType.FourViewports;
+				default: return viewportLayoutType.Stacked;
+			}
+		}
+
+		internal bool IsLayoutValid() { return IsLayoutValid(GetViewportLayout()); }
+
+		internal bool IsLayoutValid(viewportLayoutType layout)
+		{
+			int viewportsCount = viewports.Count;
+			switch (layout)
+			{
+				case viewportLayoutType.None:
+					if (viewportsCount != 0) return false;
+					break;
+
+				case viewportLayoutType.SingleViewport:
+					if (viewportsCount != 1) return false;
+					break;
+
+				case viewportLayoutType.TwoViewportsVertical:
+				case viewportLayoutType.TwoViewportsHorizontal:
+					if (viewportsCount != 2) return false;
+					break;
+
+				case viewportLayoutType.ThreeViewportsWithOneOnLeft:
+				case viewportLayoutType.ThreeViewportsWithOneOnTop:
+				case viewportLayoutType.ThreeViewportsWithOneOnRight:
+				case viewportLayoutType.ThreeViewportsWithOneOnBottom:
+					if (viewportsCount != 3) return false;
+					break;
+
+				case viewportLayoutType.FourViewports:
+					if (viewportsCount != 4) return false;
+					break;
+			}
+			return true;
+		}
+
+		internal void EnsureLayoutValid()
+		{
+			if (!IsLayoutValid())
+				ApplyDefaultLayout();
+		}
+
+		internal void ApplyDefaultLayout()
+		{
+			SetViewportLayout(GetLayoutForViewportCount());
+		}
+#endif
+		/// <summary>
+		///Is also called user-interface elements.
+		/// </summary>
+		public void CompileUserInterfaceElements()
+		{
+			CompileUserInterfaceElements(null);
+		}
+		/// <summary>
+		///Is also called user-interface elements.
+		/// </summary>
+		public void CompileUserInterfaceElements(Viewport viewport)
+		{
+			if (compilationSuspended)
+			{
+				Logger.Instance.Warn(InstanceId, StringTable.GetString(-908595670));
+				return;
+			}
+
+			if (renderContext == null)
+			{
+				Logger.Instance.Warn(InstanceId, StringTable.GetString(-908595620));
+				return;
+			}
+
+#if WINFORMS
+			if (!IsDesignMode() && !OpenGL.Windows.IsWindow(GetWindowHandle()))
+			{
+				Logger.Instance.Warn(InstanceId, StringTable.GetString(-908595572));
+				return;
+			}
+#endif
+
+			renderContext.MakeCurrent();
+
+			if (viewport == null)
+			{
+				for (int i = 0; i < viewports.Count; i++)
+					viewports[i].CompileNavigationSymbol(defaultTexture);
+			}
+			else
+				viewport.CompileNavigationSymbol(defaultTexture);
+
+			if (GetBackgroundElement().Visible && GetBackgroundElement().Shape.RegenMode != backFaceRegenModeType.Never)
+				GetBackgroundElement().Shape.Regen(renderContext, 1f);
+
+			navigationSymbol.Owner = this;
+			navigationSymbol.ParentViewport = viewport;
+			navigationSymbol.CompileNavigationSymbol(this, defaultTexture);
+
+			CompileEnvironmentEntities(renderContext);
+
+			if (!IsDesignMode() )
+				ResizeShadowMaps();
+
+			CompileWorldMappingMatrix(viewport);
+
+			// image of background to use with environment mapping is recompiled
+			if (environmentTexture != null) environmentTexture.Dispose();
+			environmentTexture = renderContext.CompileEnvironment(ShadowSettings.EnvironmentMappingImage);
+
+			CreateInfoMosaic(renderContext, IsHardwareAccelerated, Font, GetWindowHandle());
+			CreateDiagnosticMosaic(renderContext, Font, GetWindowHandle());
+			if (labelTexture != null) { labelTexture.Dispose(); labelTexture = null; }
+		}
+
+		internal void CreateInfoMosaic(RenderContextBase rc, bool hAccel, Font f, IntPtr h)
+		{
+			Color  c = Color.White;
+			if (infoMosaic != null) infoMosaic.Dispose();
+			int k = 0;
+
+			string strRenderer = string.Empty;
+			strRenderer = StringTable.GetString(-908595913);
+
+			Bitmap[] bmp = new Bitmap[12];
+			if (hAccel)
+			{
+				if (renderContext.IsDirect3D)
+					strRenderer += StringTable.GetString(-908595927) + renderContext.RendererVersion.Major.ToString() + StringTable.GetString(-908859048) + renderContext.RendererVersion.Minor.ToString() + StringTable.GetString(-908919880);
+				else
+					strRenderer += StringTable.GetString(-908595940);
+				strRenderer += StringTable.GetString(-908595951);
+			}
+			else
+				strRenderer += StringTable.GetString(-908595957);
+
+			bmp[k++] = CreateTextBitmap(strRenderer, f, c, Color.Empty, h, RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+			bmp[k++] = CreateTextBitmap(StringTable.GetString(-908595846), f, c, Color.Empty, h, RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+			AddDigitBitmaps(f, c, h, ref k, bmp);
+
+			infoMosaic = new TextureMosaic(rc, 3, 4, bmp);
+
+			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595859));
+
+			for (var i = 0; i < bmp.Length; i++)
+				bmp[i].Dispose();
+		}
+#if (WINFORMS)
+
+		private void AddDigitBitmaps(Font f, Color c, IntPtr h, ref int k, Bitmap[] bmp)
+		{
+			for (int j = 0; j < 10; j++)
+			{
+				bmp[k] = CreateTextBitmap(j.ToString(), f, c, Color.Empty, h, RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+				TrimBitmapLeftAndRight(ref bmp[k], Color.Empty);
+				++k;
+			}
+		}
+
+
+		internal void CreateDiagnosticMosaic(devDept.Graphics.RenderContextBase rc, Font f, IntPtr h)
+		{
+			Color c = Color.White;
+			if (diagnosticMosaic != null) diagnosticMosaic.Dispose();
+			int k = 0;
+			Color transparent = Color.Empty;
+			Bitmap[] bmp = new Bitmap[13];
+
+			string strTraceLevel = EnumExtender.GetDisplayName(Logger.Instance.TraceLevel);
+			if (Logger.Instance.CaptureBackbufferImages && Logger.Instance.TraceLevel == TraceLevelType.Off)
+				strTraceLevel = StringTable.GetString(-908595882);
+
+			bmp[k++] = CreateTextBitmap(string.Format(StringTable.GetString(-908942817), strTraceLevel, Logger.Instance.Id), f, c, transparent, h, RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+			bmp[k++] = CreateTextBitmap(string.Format(StringTable.GetString(-908595897), InstanceId), f, c, transparent, h, RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+			bmp[k++] = CreateTextBitmap(StringTable.GetString(-909064144), f, c, transparent, h, RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+			AddDigitBitmaps(f, c, h, ref k, bmp);
+
+			diagnosticMosaic = new TextureMosaic(rc, 3, 5, bmp);
+
+			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595788));
+
+			for (var i = 0; i < bmp.Length; i++)
+				bmp[i].Dispose();
+		}
+#endif
+		internal virtual void CompileEnvironmentEntities(RenderContextBase rc)
+		{
+			CompileCallbackHelper T = new CompileCallbackHelper();
+			T.renderContext = rc;
+			T.renderContext.Compile(environmentEntities, new DrawEntityCallBack(T.DrawEntity), null);
+		}
+
+		/// <summary>
+		/// Checks if external workspace can be drawn or not.
+		/// </summary>
+		/// <returns></returns>
+		internal bool IsIdleForRedraw()
+		{
+			return !redrawPending && !hasFocus;
+		}
+
+		[Description("Affects the font of the fps string.")]
+		public override Font Font
+		{
+			get { return base.Font; }
+			set
+			{
+				base.Font = value;
+				UpdateDesignModeOnChange(this);
+			}
+		}
+
+		internal static void UpdateDesignModeOnChange(Environment env)
+		{
+			if (env.IsDesignMode())
+			{
+				env.UpdateDesignModeScene();
+				env.Invalidate();
+			}
+		}
+
+		internal bool IsDesignSceneActive()
+		{
+			return designSceneActive;
+		}
+
+		internal void SetDesignSceneActive(bool value)
+		{
+			this.designSceneActive = value;
+			if (this.designSceneActive)
+			{
+				UpdateDesignModeScene();
+				Refresh();
+			}
+		}
+
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden),
+		Browsable(false)]
+		public bool ErrorInPaint { get { return controlData.errorInPaint; } }
+
+		[Description("Occurs when an error happens during the drawing.")]
+		[Category("Environment")]
+		public event ErrorEventHandler ErrorOccurred
+		{
+			add
+			{
+				ErrorEventHandler errorEventHandler1 = this.errorOccurred;
+				ErrorEventHandler errorEventHandler2;
+				do
+				{
+					errorEventHandler2 = errorEventHandler1;
+					ErrorEventHandler errorEventHandler3 = (ErrorEventHandler)Delegate.Combine(errorEventHandler2, value);
+					errorEventHandler1 = Interlocked.CompareExchange<ErrorEventHandler>(ref this.errorOccurred, errorEventHandler3, errorEventHandler2);
+				}
+				while (errorEventHandler1 != errorEventHandler2);
+			}
+			remove
+			{
+				ErrorEventHandler errorEventHandler1 = this.errorOccurred;
+				ErrorEventHandler errorEventHandler2;
+				do
+				{
+					errorEventHandler2 = errorEventHandler1;
+					ErrorEventHandler errorEventHandler3 = (ErrorEventHandler)Delegate.Remove(errorEventHandler2, value);
+					errorEventHandler1 = Interlocked.CompareExchange<ErrorEventHandler>(ref this.errorOccurred, errorEventHandler3, errorEventHandler2);
+				}
+				while (errorEventHandler1 != errorEventHandler2);
+			}
+		}
+
+#if (WINFORMS)
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			if (IsErrorInPaint())
+			{
+				PaintDesignError(e.Graphics);
+				return;
+			}
+
+			if (IsDesignMode())
+			{
+				if (designSceneBitmap == null && renderContext != null)
+				{
+					UpdateDesignModeScene();
+				}
+
+				if (designSceneBitmap != null)
+				{
+					e.Graphics.DrawImage(designSceneBitmap, 0, 0);
+				}
+			}
+			else if (IsDesignSceneActive())
+			{
+				if (designSceneBitmap != null)
+				{
+					e.Graphics.DrawImage(designSceneBitmap, 0, 0);
+				}
+			}
+			else
+			{
+				OnPaint();
+			}
+
+			base.OnPaint(e);
+		}
+
+		/// <param name="g"></param>
+		protected void PaintDesignError(System.Drawing.Graphics g)
+		{
+			string displayMessage = hasRendererError ? rendererErrorMessage : DiagnosticInfo;
+
+			g.FillRectangle(new SolidBrush(Color.LightGray), 0, 0, GetClientWidth(), GetClientHeight());
+
+			using (var largeFont = new Font(StringTable.GetString(-908980383), 14, FontStyle.Bold))
+			{
+				g.FillRectangle(new SolidBrush(Color.FromArgb(200, 0, 0)), 0, 0, GetClientWidth(), 27);
+				using (var brushTitle = new SolidBrush(Color.White))
+				{
+					g.DrawString(StringTable.GetString(-908595820), largeFont, brushTitle, new RectangleF(1, 1, GetClientWidth(), 27));
+				}
+			}
+
+			using (var messageFont = new Font(StringTable.GetString(-908980383), 9))
+			using(var brushMessage = new SolidBrush(Color.Black))
+			{
+				g.DrawString(displayMessage, messageFont, brushMessage, new RectangleF(2, 32, GetClientWidth() - 4, GetClientHeight() - 30), StringFormat.GenericDefault);
+				PaintExceptionIfAny(g);
+			}
+			g.Flush();
+		}
+#endif
+#endregion
+	}
+}
+#endregion

@@ -1,0 +1,95 @@
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+namespace devDept.Eyeshot.Milling
+{
+	public class Geometry2D : GeometryBase
+	{
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private List<ICurve> geo;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		internal Point2D[][] inputCurveVertices;
+		public Geometry2D(ICurve geometry, double deviation = 0, double angleInRadians = 0) : this(new[] {geometry}, deviation, angleInRadians)
+		{
+		}
+
+		public Geometry2D(IList<Entity> entList, double deviation = 0, double angleInRadians = 0)
+		{
+			this.deviation = deviation;
+			angle = angleInRadians;
+			geo = new List<ICurve>(entList.Count);
+
+			foreach (var entity in entList)
+			{
+				var ent = entity as ICurve;
+				if (ent != null)
+					geo.Add(ent);
+			}
+		}
+
+		public Geometry2D(IList<ICurve> geometry, double deviation = 0, double angleInRadians = 0)
+		{
+			this.deviation = deviation;
+			angle = angleInRadians;
+			geo = new List<ICurve>(geometry);
+		}
+
+		internal override void BuildTessellation()
+		{
+			inputCurveVertices = new Point3D[geo.Count][];
+
+			tessObjectList = new List<Entity>();
+
+			boxMin = Point3D.MaxValue;
+			boxMax = Point3D.MinValue;
+
+			for (int i = 0; i < geo.Count; i++)
+			{
+				Entity ent = (Entity)geo[i];
+
+				if (deviation != 0 || angle != 0)
+				{
+					ent = (Entity)((Entity)geo[i]).Clone();
+					ent.Regen(new RegenParams(deviation, angle));
+				}
+
+
+				Entity ent1 = new LinearPath(ent.Vertices);
+				tessObjectList.Add(ent1);
+				if (!pathTransformation.IsIdentity())
+				{
+					ent1 = (Entity)ent1.Clone();
+					ent1.TransformBy(pathTransformation);
+				}
+
+
+				ent1.Regen(0);
+				inputCurveVertices[i] = ent1.Vertices;
+
+				if (ent1.BoxMin.X < boxMin.X)
+					boxMin.X = ent1.BoxMin.X;
+				if (ent1.BoxMin.Y < boxMin.Y)
+					boxMin.Y = ent1.BoxMin.Y;
+				if (ent1.BoxMin.Z < boxMin.Z)
+					boxMin.Z = ent1.BoxMin.Z;
+				if (ent1.BoxMax.X > boxMax.X)
+					boxMax.X = ent1.BoxMax.X;
+				if (ent1.BoxMax.Y > boxMax.Y)
+					boxMax.Y = ent1.BoxMax.Y;
+				if (ent1.BoxMax.Z > boxMax.Z)
+					boxMax.Z = ent1.BoxMax.Z;
+			}
+
+			// No need for this anymore
+			geo = null;
+		}
+		public override string ToString()
+		{
+			return string.Format("Geometry ({0})", inputCurveVertices.Length);
+		}
+	}
+}

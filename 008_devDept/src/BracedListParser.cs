@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+
+internal sealed class BracedListParser : IEntryLookup
+{
+    private readonly bool Parameters;
+
+    public BracedListParser()
+    {
+    }
+
+    public bool Advance
+    {
+        get { return this.Parameters; }
+    }
+
+    public bool TryResolve(byte read, ByteReader reader, out Expression2 value)
+    {
+        value = null;
+        // Only byte 123, '{' in ASCII, starts a list. Any other byte is left for other lookups.
+        if (read != 123)
+        {
+            return false;
+        }
+
+        var stringBuilder = new StringBuilder();
+        // Stops at '}' or at the end of input. Each byte becomes one char with no decoding.
+        while (reader.Read())
+        {
+            if (reader.GetByte() == 125)
+            {
+                break;
+            }
+
+            stringBuilder.Append((char)reader.GetByte());
+        }
+
+        var split = stringBuilder.ToString().Split(
+            new[] { ResourceStrings.GetString(984740881) }, StringSplitOptions.RemoveEmptyEntries);
+        var list = new List<Expression2>();
+        foreach (var token in split)
+        {
+            if (char.IsNumber(token[0]) || token[0] == '-')
+            {
+                // AllowLeadingSign alone rejects a decimal point, so "1.5" or a lone "-" becomes
+                // an identifier.
+                if (decimal.TryParse(token, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var @decimal))
+                {
+                    list.Add(new NumericObject(@decimal));
+                }
+                else
+                {
+                    list.Add(Identifier2.Intern(token));
+                }
+            }
+            else if (token[0] == '/')
+            {
+                // The leading slash is removed before parsing.
+                list.Add(ComponentTypes.Parse(token.Substring(1)));
+            }
+            else if (token[0] == '(' && token[token.Length - 1] == ')')
+            {
+                // The token is stored with its parentheses.
+                list.Add(new StringItem(token, StringItem.ComponentMode.Ignore));
+            }
+            else
+            {
+                list.Add(Identifier2.Intern(token));
+            }
+        }
+
+        value = new ReadOnlyCommandList(list);
+        return true;
+    }
+}

@@ -1,0 +1,5 @@
+using System;
+[AttributeUsage(AttributeTargets.Class)]
+internal sealed class ClassOnlyAttribute : System.Attribute
+{
+}

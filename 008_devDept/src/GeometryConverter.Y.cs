@@ -1,0 +1,228 @@
+internal static class GeometryConverter {
+	/// <summary>
+	/// Converts any WPF Geometry to a GDI+ path. CreateFromGeometry first turns shapes such as
+	/// ellipses or groups into path figures, so only figures and segments need handling here.
+	/// </summary>
+	internal static System.Drawing.Drawing2D.GraphicsPath ToGraphicsPath(this System.Windows.Media.Geometry geometry) {
+		System.Drawing.Drawing2D.GraphicsPath path;
+		System.Windows.Media.PathGeometry pathGeometry = System.Windows.Media.PathGeometry.CreateFromGeometry(geometry);
+		path = new System.Drawing.Drawing2D.GraphicsPath();
+		// Set before any figure is added. EvenOdd maps to Alternate and every other rule maps to
+		// Winding.
+		path.FillMode = ToFillMode(pathGeometry.FillRule);
+		System.Drawing.PointF currentPoint;
+		foreach (System.Windows.Media.PathFigure figure in pathGeometry.Figures) {
+			// Unfilled figures are only traced here; they are still added, so GDI+ fills them like
+			// the others.
+			if (!figure.IsFilled) {
+				Logger.WriteTrace(ResourceStrings.GetString(984668236), new object[0]);
+			}
+			// Each figure begins a new subpath, so its first segment is not joined to the end of
+			// the previous figure.
+			path.StartFigure();
+			currentPoint = PointConverter.ToPointF(figure.StartPoint);
+			foreach (System.Windows.Media.PathSegment segment in figure.Segments) {
+				// WPF segments carry only their end points. The running point is therefore passed
+				// in, and each call returns the start for the next segment.
+				currentPoint = PointConverter.AppendSegment(segment, currentPoint, path);
+			}
+			// Open figures stay open, because CloseFigure would add an edge back to the start
+			// point.
+			if (figure.IsClosed) {
+				path.CloseFigure();
+			}
+		}
+		// The transform is applied once, after all figures. The identity case is skipped because
+		// it would not move any point.
+		if ((object)pathGeometry.Transform != null) {
+			if (!pathGeometry.Transform.Value.IsIdentity) {
+				path.Transform(PointConverter.ToGdiMatrix(pathGeometry.Transform.Value));
+			}
+		}
+		return path;
+	}
+	internal static System.Drawing.Drawing2D.FillMode ToFillMode(this System.Windows.Media.FillRule fillRule) {
+		if (fillRule == System.Windows.Media.FillRule.EvenOdd) {
+			return System.Drawing.Drawing2D.FillMode.Alternate;
+		}
+		return System.Drawing.Drawing2D.FillMode.Winding;
+	}
+}
+internal sealed class RenderHost2 {
+	public readonly ComDocument Session;
+	public readonly ComObjectHandle Buffers;
+	internal RendererCore Renderer;
+	internal HostState State;
+	/// <summary>
+	/// Buffers is built from Session, so Session has to be created first.
+	/// </summary>
+	internal RenderHost2(Session session, PipelineConfig config) {
+		Session = new ComDocument(session, config);
+		Buffers = new ComObjectHandle(session, (Key2)Session);
+		RendererSettings settings = new RendererSettings();
+		settings.Mode = RenderMode.Default;
+		Renderer = new RendererCore(session, settings);
+	}
+	/// <summary>
+	/// State becomes Disposed only after all three Dispose calls return. If one throws, the later
+	/// ones are not run and State keeps its earlier value.
+	/// </summary>
+	internal void Shutdown() {
+		Session.Dispose();
+		Buffers.Dispose();
+		Renderer.Dispose();
+		State = HostState.Disposed;
+	}
+}
+internal sealed class Identifiers {
+	public Identifiers() {
+	}
+	/// <summary>
+	/// Parsed during type initialization, so a malformed string makes the first use of the type
+	/// throw TypeInitializationException.
+	/// </summary>
+	public static readonly System.Guid ClassId = new System.Guid(ResourceStrings.GetString(984717539));
+}
+internal sealed class KernelNative {
+	/// <summary>
+	/// Returns the native thread id, which is not the same as ManagedThreadId.
+	/// </summary>
+	[System.Runtime.InteropServices.DllImport("Kernel32", EntryPoint = "GetCurrentThreadId")] public static extern uint GetCurrentThreadId();
+	public KernelNative() {
+	}
+}
+[System.Runtime.InteropServices.Guid("85C31227-3DE5-4f00-9B3A-F11AC38C18B5")]
+internal sealed partial class Surface : NativeHandleWrapper2 {
+	public Surface(System.IntPtr nativePointer) : base(nativePointer) {
+	}
+	/// <summary>
+	/// Starts with a zero pointer; CreateSurface receives this wrapper and sets its native object.
+	/// </summary>
+	public Surface(DocumentHandle3 document, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra) : base(System.IntPtr.Zero) {
+		document.CreateSurface(width, height, levels, (int)layout, brush, extra, this, System.IntPtr.Zero);
+	}
+	public Surface(DocumentHandle3 document, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ref System.IntPtr sharedHandle) : base(System.IntPtr.Zero) {
+		unsafe {
+			// sharedHandle is pinned so native code can read and write it in place, and the caller
+			// sees the result through ref.
+			fixed (System.IntPtr* sharedHandlePointer = &sharedHandle) {
+				document.CreateSurface(width, height, levels, (int)layout, brush, extra, this, new System.IntPtr((void*)sharedHandlePointer));
+			}
+		}
+	}
+	public static explicit operator Surface(System.IntPtr nativePointer) {
+		if (!(nativePointer == System.IntPtr.Zero)) {
+			return new Surface(nativePointer);
+		}
+		return null;
+	}
+	public static DrawCall CreateDescriptor(DocumentHandle3 document, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra) {
+		DrawCall drawCall;
+		drawCall = default(DrawCall);
+		// drawCall starts zeroed, and GetDescriptor fills Index, Count, Flags and Descriptor
+		// through the refs.
+		NativeBridge.GetDescriptor(document, ref drawCall.Index, ref drawCall.Count, ref drawCall.Flags, (int)layout, ref drawCall.Descriptor, extra);
+		return drawCall;
+	}
+	public static void Blit(Surface target, Surface source, SamplingFilter filter, CopyMode mode, float amount) {
+		// This overload passes no palette.
+		NativeBridge.CopySurface(target, source, null, (int)filter, (int)mode, amount);
+	}
+	public static void Blit(Surface target, Surface source, Color4Bytes[] palette, SamplingFilter filter, CopyMode mode, float amount) {
+		NativeBridge.CopySurface(target, source, palette, (int)filter, (int)mode, amount);
+	}
+	public void SetUserData(ValueFunc callback) {
+		System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc((object)callback);
+		try {
+			NativeBridge.SetCallbackData(this, (NativePointer)NativeCallbacks2.ValueCallback, System.Runtime.InteropServices.GCHandle.ToIntPtr(handle));
+		} finally {
+			handle.Free();
+		}
+	}
+	public void SetCallback(ShaderBinding binding) {
+		NativeBridge.SetBinding(this, binding);
+	}
+	public HandleRange Lock(int level, BufferFlags flags) {
+		NativeSize lockedRect;
+		Lock(level, out lockedRect, System.IntPtr.Zero, flags);
+		return new HandleRange(lockedRect.DataPointer, lockedRect.Pitch);
+	}
+	public HandleRange Lock(int level, BufferFlags flags, out BufferView view) {
+		NativeSize lockedRect;
+		Lock(level, out lockedRect, System.IntPtr.Zero, flags);
+		// The view covers Pitch times the level height in bytes; for example, pitch 1024 and
+		// height 256 give 262144 bytes. It is writable only when flags lacks ReadOnly.
+		view = new BufferView(lockedRect.DataPointer, (long)(lockedRect.Pitch * GetLevelDescription(level).Height), true, (flags & BufferFlags.ReadOnly) == (BufferFlags)0);
+		return new HandleRange(lockedRect.DataPointer, lockedRect.Pitch);
+	}
+	public HandleRange Lock(int level, NativeRect2 rectangle, BufferFlags flags) {
+		NativeSize lockedRect;
+		unsafe {
+			// rectangle is a by-value parameter on the stack, so its address needs no fixed block,
+			// but it is valid only for the duration of this call.
+			Lock(level, out lockedRect, new System.IntPtr((void*)(&rectangle)), flags);
+		}
+		return new HandleRange(lockedRect.DataPointer, lockedRect.Pitch);
+	}
+	public HandleRange Lock(int level, NativeRect2 rectangle, BufferFlags flags, out BufferView view) {
+		NativeSize lockedRect;
+		unsafe {
+			Lock(level, out lockedRect, new System.IntPtr((void*)(&rectangle)), flags);
+		}
+		view = new BufferView(lockedRect.DataPointer, (long)(lockedRect.Pitch * GetLevelDescription(level).Height), true, (flags & BufferFlags.ReadOnly) == (BufferFlags)0);
+		return new HandleRange(lockedRect.DataPointer, lockedRect.Pitch);
+	}
+	public void Unlock() {
+		// Passes no rectangle, matching the Lock overloads that pass none.
+		Unlock(System.IntPtr.Zero);
+	}
+	public void Unlock(NativeRect2 rectangle) {
+		unsafe {
+			Unlock(new System.IntPtr((void*)(&rectangle)));
+		}
+	}
+	public static Surface Open(DocumentHandle3 document, string fileName) {
+		Surface surface;
+		NativeBridge.OpenFile(document, fileName, out surface);
+		return surface;
+	}
+	public static Surface Open(DocumentHandle3 document, string fileName, BufferLayout layout, ExtraData extra) {
+		// Uses -1 for width, height and levels, an Unknown brush, Default filters and color key 0.
+		return Open(document, fileName, -1, -1, -1, layout, Brush2.Unknown, extra, ImageFormat2.Default, ImageFormat2.Default, 0);
+	}
+	public static Surface Open(DocumentHandle3 document, string fileName, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
+		return CreateFromFile(document, fileName, width, height, levels, layout, brush, extra, filter, levelFilter, colorKey, System.IntPtr.Zero, null);
+	}
+	public static Surface OpenFromBytes(DocumentHandle3 document, byte[] data, BufferLayout layout, ExtraData extra) {
+		return OpenFromBytes(document, data, -1, -1, -1, layout, Brush2.Unknown, extra, ImageFormat2.Default, ImageFormat2.Default, 0);
+	}
+	public static Surface OpenFromBytes(DocumentHandle3 document, byte[] data, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
+		return CreateFromBytes(document, data, width, height, levels, layout, brush, extra, filter, levelFilter, colorKey, System.IntPtr.Zero, null);
+	}
+	public static Surface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, BufferLayout layout, ExtraData extra) {
+		// Passes size 0, with the same defaults as Open.
+		return OpenFromStream(document, stream, 0, -1, -1, layout, Brush2.Unknown, extra, ImageFormat2.Default, ImageFormat2.Default, 0);
+	}
+	public static Surface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
+		return OpenFromStream(document, stream, 0, width, height, levels, layout, brush, extra, filter, levelFilter, colorKey);
+	}
+	public static Surface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, int size, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
+		return CreateFromStream(document, stream, size, width, height, levels, layout, brush, extra, filter, levelFilter, colorKey, System.IntPtr.Zero, null);
+	}
+	private static Surface CreateFromPointer(DocumentHandle3 document, System.IntPtr data, int size, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
+		Surface surface;
+		unsafe {
+			// The 32 bits of colorKey are reinterpreted as NativeResult, not converted; for
+			// example, -16777216 arrives as 0xFF000000.
+			NativeBridge.OpenFromMemory(document, data, size, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(NativeResult*)(&colorKey), imageInfo, palette, out surface);
+		}
+		return surface;
+	}
+	private static Surface CreateFromFile(DocumentHandle3 document, string fileName, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
+		Surface surface;
+		unsafe {
+			NativeBridge.OpenFromFile(document, fileName, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(NativeResult*)(&colorKey), imageInfo, palette, out surface);
+		}
+		return surface;
+	}
+}

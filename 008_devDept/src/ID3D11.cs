@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Adds a title and description pair to the level counter contract.
+/// </summary>
+internal interface IDisplayInfo : ILevelCounter
+{
+    string GetTitle();
+
+    void SetTitle(string title);
+
+    string GetDescription();
+
+    void SetDescription(string description);
+}
+
+/// <summary>
+/// Covariant in T, so a provider of a derived type can stand in for one of a base type.
+/// </summary>
+internal interface IValueProvider<out T> : Expression2, IEquatable<Expression2>
+{
+    T GetValue();
+}
+
+internal interface IConverter3
+{
+    IReader Convert(ValueDictionary values);
+}
+
+internal interface IStateBinder
+{
+    void SetState(SourceState state);
+
+    int GetSlot();
+}
+
+internal interface ISequenceConverter
+{
+    IReadOnlyList<ResourceRecord> MapToList(IEnumerable<ResourceSource> sources);
+}
+
+/// <summary>
+/// Combines two colour values into a four-component float vector.
+/// </summary>
+internal delegate FloatVector4 CompareHandler(ColorValue3 first, ColorValue3 second);
+
+/// <summary>
+/// The argument is passed by reference so that handlers can change it in place, and later handlers
+/// see those changes.
+/// </summary>
+internal delegate void RefEventHandler<T>(object sender, ref T e);

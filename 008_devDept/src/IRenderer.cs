@@ -1,0 +1,7 @@
+/// <summary>
+/// Renders a source into a result.
+/// </summary>
+internal interface IRenderer
+{
+	oe Render(afj source);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Returns a RenderResult and takes no arguments.
+/// </summary>
+internal interface IResourceProvider
+{
+	RenderResult Provide();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Maps one result to another.
+/// </summary>
+internal interface ITransformer
+{
+	oe Transform(oe input);
+}

@@ -1,0 +1,61 @@
+using System.Diagnostics;
+
+internal struct MeshBindData
+{
+	/// <summary>
+	/// Enabled is stored as 1 or 0 as a float rather than a bool. When disabled, the arrays are
+	/// ignored and the other fields keep whatever they held before.
+	/// </summary>
+	internal void Initialize(bool enabled, float[] positions, float[] normals, float[] tangents)
+	{
+		this.Enabled = (enabled ? 1f : 0f);
+		if (!enabled)
+		{
+			return;
+		}
+		// Only positions gate the assignment. Normals and tangents are wrapped even when null, and
+		// are skipped when positions are null.
+		if (positions != null)
+		{
+			this.Positions = new ColorValue(positions);
+			this.Normals = new ColorValue(normals);
+			this.Tangents = new ColorValue(tangents);
+		}
+	}
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public ColorValue Normals;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public ColorValue Positions;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public ColorValue Tangents;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public Vector3 XCurve;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public float Enabled;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public Vector3 YCurve;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public float Scale;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public Vector3 ZCurve;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public float Offset;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public float Weight;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public float Bias;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private RenderMode renderMode;
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Wraps a single Handle so it can be passed as its own distinct type.
+/// </summary>
+internal struct ObjectHandle
+{
+	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+	public Handle Reference;
+}

@@ -1,0 +1,5 @@
+using System;
+[AttributeUsage(AttributeTargets.Parameter)]
+internal sealed class ParameterTagAttribute : System.Attribute
+{
+}

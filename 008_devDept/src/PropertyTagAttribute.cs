@@ -1,0 +1,5 @@
+using System;
+[AttributeUsage(AttributeTargets.Property)]
+internal sealed class PropertyTagAttribute : System.Attribute
+{
+}

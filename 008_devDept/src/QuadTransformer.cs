@@ -1,0 +1,42 @@
+internal static class QuadTransformer
+{
+	/// <summary>
+	/// Each corner goes through first, then second, then third; swapping the transforms generally
+	/// gives different corners.
+	/// </summary>
+	public static BoundingBox TransformQuad(Catalog first, Catalog second, Catalog third, BoundingBox quad)
+	{
+		Point2D2 corner1 = quad.sge();
+		Point2D2 corner2 = quad.sgf();
+		Point2D2 corner3 = quad.sgh();
+		Point2D2 corner4 = quad.sgg();
+		double x1 = corner1.aaqg();
+		double y1 = corner1.aaqh();
+		double x2 = corner2.aaqg();
+		double y2 = corner2.aaqh();
+		double x3 = corner3.aaqg();
+		double y3 = corner3.aaqh();
+		double x4 = corner4.aaqg();
+		double y4 = corner4.aaqh();
+		Catalog[] transforms = { first, second, third };
+		foreach (Catalog transform in transforms)
+		{
+			ApplyTransform(transform, ref x1, ref y1);
+			ApplyTransform(transform, ref x2, ref y2);
+			ApplyTransform(transform, ref x3, ref y3);
+			ApplyTransform(transform, ref x4, ref y4);
+		}
+		return new BoundingBox(new Point2D2(x1, y1), new Point2D2(x2, y2), new Point2D2(x3, y3), new Point2D2(x4, y4));
+	}
+
+	private static void ApplyTransform(Catalog transform, ref double x, ref double y)
+	{
+		// Affine map: rnk, rnm, rnl and rnn are the linear part and rno, rnp the shift; with
+		// identity and rno 5, (1,2) becomes (6,2).
+		double newX = transform.rnk * x + transform.rnm * y + transform.rno;
+		double newY = transform.rnl * x + transform.rnn * y + transform.rnp;
+		// newX is held apart so that newY is still computed from the old x.
+		x = newX;
+		y = newY;
+	}
+}

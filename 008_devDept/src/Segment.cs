@@ -1,0 +1,22 @@
+using System.Diagnostics;
+
+/// <summary>
+/// Integer position with start and end brushes and a text handle.
+/// </summary>
+internal struct Segment
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int X;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int Y;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public Brush2 Start;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public Handle Text;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public Brush2 End;
+}

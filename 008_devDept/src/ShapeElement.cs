@@ -1,0 +1,169 @@
+internal sealed class ShapeElement
+{
+    readonly string label;
+    readonly bzt orientation;
+    readonly Point2D2 startPoint;
+    readonly Point2D2 endPoint;
+    readonly double weight;
+    readonly BoundingBox brush;
+    readonly double scale;
+    readonly BlockData font;
+    readonly PaintMode kind;
+    readonly IColorSource primaryFill;
+    readonly IColorSource strokeFill;
+    readonly IColorSource secondaryFill;
+    readonly string text;
+    readonly double angle;
+    readonly int layer;
+
+    /// <summary>
+    /// Only one fill is required for the paint mode given: Stroke requires the stroke color, other
+    /// modes the second color. A missing one is replaced by a default and also becomes the primary
+    /// fill.
+    /// </summary>
+    public ShapeElement(string a, BoundingBox b, Point2D2 c, Point2D2 d, double e, double f, BlockData g, PaintMode i, IColorSource j, IColorSource l, double m, int n, string p = null)
+    {
+        label = a;
+        brush = b;
+        startPoint = c;
+        endPoint = d;
+        weight = e;
+        scale = f;
+        font = g;
+        kind = i;
+        IColorSource q;
+        if (i == PaintMode.Stroke)
+        {
+            IColorSource t = j ?? ConstantFunction.nsp();
+            q = t;
+            strokeFill = t;
+            primaryFill = q;
+            secondaryFill = l;
+        }
+        else
+        {
+            IColorSource w = l ?? ConstantFunction.nsp();
+            q = w;
+            secondaryFill = w;
+            primaryFill = q;
+            strokeFill = j;
+        }
+
+        angle = m;
+        layer = n;
+        text = p;
+        // Computed last because it reads both end points.
+        orientation = ComputeOrientation();
+    }
+
+    public string GetLabel()
+    {
+        return label;
+    }
+
+    public bzt GetOrientation()
+    {
+        return orientation;
+    }
+
+    public Point2D2 GetAnchorPoint()
+    {
+        return GetStartPoint();
+    }
+
+    public Point2D2 GetStartPoint()
+    {
+        return startPoint;
+    }
+
+    public Point2D2 GetEndPoint()
+    {
+        return endPoint;
+    }
+
+    public double GetWeight()
+    {
+        return weight;
+    }
+
+    public BoundingBox GetBrush()
+    {
+        return brush;
+    }
+
+    public double GetScale()
+    {
+        return scale;
+    }
+
+    /// <summary>
+    /// Null when no font is set.
+    /// </summary>
+    public string GetFontName()
+    {
+        return GetFont()?.admz();
+    }
+
+    public BlockData GetFont()
+    {
+        return font;
+    }
+
+    public PaintMode GetKind()
+    {
+        return kind;
+    }
+
+    public IColorSource GetPrimaryFill()
+    {
+        return primaryFill;
+    }
+
+    public IColorSource GetStrokeFill()
+    {
+        return strokeFill;
+    }
+
+    public IColorSource GetSecondaryFill()
+    {
+        return secondaryFill;
+    }
+
+    public string GetText()
+    {
+        return text;
+    }
+
+    public double GetAngle()
+    {
+        return angle;
+    }
+
+    public int GetLayer()
+    {
+        return layer;
+    }
+
+    bzt ComputeOrientation()
+    {
+        // Within 0.0001 on Y counts as horizontal, and within it on X as vertical; anything else
+        // is Unknown. A zero-length line reads as horizontal, Right.
+        if (System.Math.Abs(GetStartPoint().aaqh() - GetEndPoint().aaqh()) < 0.0001)
+        {
+            // horizontal line
+            return GetStartPoint().aaqg() > GetEndPoint().aaqg() ? bzt.Left : bzt.Right;
+        }
+        else if (System.Math.Abs(GetStartPoint().aaqg() - GetEndPoint().aaqg()) < 0.0001)
+        {
+            // vertical line
+            return GetStartPoint().aaqh() > GetEndPoint().aaqh() ? bzt.Up : bzt.Down;
+        }
+
+        return bzt.Unknown;
+    }
+
+    public override string ToString()
+    {
+        return string.Format(ResourceStrings.GetString(984741761), GetLabel(), GetAnchorPoint(), GetFontName(), GetAngle());
+    }
+}

@@ -1,0 +1,31 @@
+using System.Drawing;
+
+sealed class SourceState
+{
+	public MeshBindData[] Meshes;
+	public ColorValue[] Materials;
+	public art Bounds;
+	public Size ViewSize;
+	public bool IsVisible;
+	public bool IsDirty;
+	public TransformData Camera;
+	public ResourceTable Lights;
+	public ShaderStateBlock Shadows;
+	public RenderState Skeleton;
+	public MeshVertex Animations;
+	public ParameterBlock Transform;
+	public RenderHeader Textures;
+	public ColorValue Overlay;
+	public ObjectTransform Selection;
+	public float Scale;
+
+	/// <summary>
+	/// Meshes gets meshCount slots and Materials starts with six. All other fields start at
+	/// defaults.
+	/// </summary>
+	public SourceState(int meshCount)
+	{
+		Meshes = new MeshBindData[meshCount];
+		Materials = new ColorValue[6];
+	}
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Pairs a bounds record with the handle that owns it.
+/// </summary>
+internal struct StateHolder
+{
+	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+	public BoundsRecord Info;
+
+	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+	public Handle Owner;
+}

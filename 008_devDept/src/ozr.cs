@@ -1,0 +1,668 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+
+/// <summary>
+/// Pairs a name with a callback; the name may be null, the callback may not.
+/// </summary>
+internal sealed class NamedHandler
+{
+	private readonly Action<ItemIndex> handler;
+
+	private readonly string name;
+
+	public NamedHandler(string name, Action<ItemIndex> handler)
+	{
+		this.name = name;
+		this.handler = handler ?? throw new ArgumentNullException(ResourceStrings.GetString(984707391));
+	}
+
+	public string GetName()
+	{
+		return name;
+	}
+
+	[DebuggerStepThrough]
+	public void Dispatch(ItemIndex index)
+	{
+		handler(index);
+	}
+
+	/// <summary>Returns the name of this handler.</summary>
+	public override string ToString()
+	{
+		return GetName();
+	}
+}
+/// <summary>A custom exception class for distinguishing such exceptions from others.</summary>
+[Serializable]
+internal sealed class ProcessingException : Exception
+{
+	/// <summary>Initializes a new instance of the <see cref="ProcessingException" /> class.</summary>
+	public ProcessingException()
+	{
+	}
+
+	/// <summary>Initializes a new instance of the <see cref="ProcessingException" /> class with the specified error message.</summary>
+	/// <param name="message">The message that describes the error.</param>
+	public ProcessingException(string message)
+		: base(message)
+	{
+	}
+
+	/// <summary>Initializes a new instance of the <see cref="ProcessingException" /> class with the specified error message and a reference to the inner exception that is the cause of this exception.</summary>
+	/// <param name="message">The message that describes the error.</param>
+	/// <param name="innerException">The exception that is the cause of the current exception. If the <paramref name="innerException" /> parameter is not a null reference (<see langword="null" />), the current exception is raised in a <see langword="catch" /> block that handles the inner exception.</param>
+	public ProcessingException(string message, Exception innerException)
+		: base(message, innerException)
+	{
+	}
+
+	/// <summary>Initializes a new instance of the <see cref="ProcessingException" /> class with serialized data.</summary>
+	/// <param name="info">The object that holds the serialized object data.</param>
+	/// <param name="context">The contextual information about the source or destination.</param>
+	protected ProcessingException(SerializationInfo info, StreamingContext context)
+		: base(info, context)
+	{
+	}
+}
+/// <summary>
+/// Holds a raw byte block. The constructor rejects null data.
+/// </summary>
+internal sealed class RawDataBlock : ExportBase
+{
+	public const string Symbol = "EI";
+
+	private readonly IReadOnlyList<byte> data;
+
+	public RawDataBlock(IReadOnlyList<byte> data)
+	{
+		this.data = data ?? throw new ArgumentNullException(ResourceStrings.GetString(984699240));
+	}
+
+	public IReadOnlyList<byte> GetData()
+	{
+		return data;
+	}
+
+	[SpecialName]
+	public string Name()
+	{
+		return ResourceStrings.GetString(984699165);
+	}
+
+	public void WriteTo(Visitor visitor)
+	{
+		visitor.__n5d99f6b6e67f1d99da2522f3(GetData());
+	}
+
+	/// <summary>
+	/// Writes only the keyword and a trailing byte. The data bytes are written through WriteTo
+	/// instead.
+	/// </summary>
+	public void WriteToStream(Stream target)
+	{
+		StreamWriterExtensions.WriteText(target, ResourceStrings.GetString(984699165), false);
+		StreamWriterExtensions.WriteFalseByte(target);
+	}
+
+	public override string ToString()
+	{
+		return ResourceStrings.GetString(984699165);
+	}
+}
+internal struct StatBuffer
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int Mode;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int Uid;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int Gid;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public long Size;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public long Time;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	internal byte[] buffer;
+
+	/// <summary>
+	/// The four-byte buffer is created on first use and reused afterwards.
+	/// </summary>
+	public byte[] GetBuffer()
+	{
+		return buffer ?? (buffer = new byte[4]);
+	}
+
+	internal void Clear(ref StatHeader header)
+	{
+		header.Reset();
+	}
+
+	internal struct StatHeader
+	{
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public int Code;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public int Status;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public int Length;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public long Offset;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public long Stamp;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public byte Tag;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private byte reserved1;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private byte reserved2;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private byte reserved3;
+
+		internal void Reset()
+		{
+		}
+	}
+}
+/// <summary>A base class for managed COM wrappers.</summary>
+internal class ComObject : ComObjectBase, IUnknownProxy
+{
+	public ComObject(IntPtr pointer)
+		: base(pointer)
+	{
+	}
+
+	public ComObject(object instance)
+	{
+		// GetIUnknownForObject adds a reference, which the wrapper then owns.
+		wtq(Marshal.GetIUnknownForObject(instance));
+	}
+
+	protected ComObject()
+	{
+	}
+
+	/// <summary>
+	/// Throws on a failing HRESULT. GetInterface is the form that does not throw.
+	/// </summary>
+	public virtual void QueryInterface(Guid iid, out IntPtr pointer)
+	{
+		((IUnknownProxy)this).ResolveInterface(ref iid, out pointer).adpg();
+	}
+
+	/// <summary>Queries the interface with the specified identifier and returns its pointer.</summary>
+	/// <param name="iid">The unique identifier of the queried interface.</param>
+	/// <returns>Access to the requested interface.</returns>
+	public virtual IntPtr GetInterface(Guid iid)
+	{
+		// A failed query leaves the pointer zero rather than throwing.
+		IntPtr pointer = IntPtr.Zero;
+		((IUnknownProxy)this).ResolveInterface(ref iid, out pointer);
+		return pointer;
+	}
+
+	/// <summary>Compares two <see cref="ComObject" /> instances using COM rules.</summary>
+	/// <typeparam name="T">A type inheriting from <see cref="ComObject" />.</typeparam>
+	/// <param name="first">The first COM object to compare.</param>
+	/// <param name="second">The second COM object to compare.</param>
+	/// <returns><see langword="true" /> if the COM objects are the same; otherwise, <see langword="false" />.</returns>
+	public static bool SameObject<T>(T first, T second) where T : ComObject
+	{
+		// Reference equality or both null counts as the same. Otherwise the raw pointers are
+		// compared, which matches COM identity only when both hold the same interface.
+		if (object.Equals(first, second))
+		{
+			return true;
+		}
+		if (first == null || second == null)
+		{
+			return false;
+		}
+		return first.wtp() == second.wtp();
+	}
+
+	public static explicit operator ComObject(IntPtr pointer)
+	{
+		if (pointer != IntPtr.Zero)
+		{
+			return new ComObject(pointer);
+		}
+		return null;
+	}
+
+	protected void AttachTo<T>(T target) where T : ComObject
+	{
+		// Queries the target for the interface named by this type's GUID and adopts the resulting
+		// pointer.
+		target.QueryInterface(StringMarshaller.abst(GetType()), out var pointer);
+		wtq(pointer);
+	}
+
+	ResourceOwner IUnknownProxy.ResolveInterface(ref Guid iid, out IntPtr pointer)
+	{
+		return (ResourceOwner)Marshal.QueryInterface(wtp(), ref iid, out pointer);
+	}
+
+	int IUnknownProxy.Retain()
+	{
+		if (wtp() == IntPtr.Zero)
+		{
+			throw new InvalidOperationException(ResourceStrings.GetString(984714544));
+		}
+		return Marshal.AddRef(wtp());
+	}
+
+	int IUnknownProxy.Release()
+	{
+		if (wtp() == IntPtr.Zero)
+		{
+			throw new InvalidOperationException(ResourceStrings.GetString(984714544));
+		}
+		return Marshal.Release(wtp());
+	}
+
+	/// <summary>
+	/// Creation and release are reported to akm only while bot.yzf is set.
+	/// </summary>
+	protected override void OnAcquire()
+	{
+		if (bot.yzf)
+		{
+			akm.pcf(this);
+		}
+	}
+
+	protected override void OnRelease(IntPtr pointer)
+	{
+		if (bot.yzf)
+		{
+			akm.pcd(this);
+		}
+	}
+}
+/// <summary>
+/// A timestamp paired with a non-null target.
+/// </summary>
+internal struct TimestampedValue
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private readonly long timestamp;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private readonly Identifier2 target;
+
+	public TimestampedValue(long timestamp, Identifier2 target)
+	{
+		this.timestamp = timestamp;
+		this.target = target ?? throw new ArgumentNullException(ResourceStrings.GetString(984650194));
+	}
+
+	public long GetTimestamp()
+	{
+		return timestamp;
+	}
+
+	public Identifier2 GetTarget()
+	{
+		return target;
+	}
+
+	/// <summary>Returns a string representation of this value.</summary>
+	/// <returns>The structure's contents, including timestamp and target.</returns>
+	public override string ToString()
+	{
+		return string.Format(ResourceStrings.GetString(984740899), GetTimestamp(), GetTarget());
+	}
+}
+/// <summary>
+/// Drawing settings. Scale, spacing, offset and density default to 1, tolerance to 10.
+/// </summary>
+internal sealed class ProjectSettings : js<ProjectSettings>
+{
+	private acn transform = new acn();
+
+	private decimal scale = decimal.One;
+
+	private EntryGroup canvas;
+
+	private LineCapStyle brush;
+
+	private LineJoin2 stroke;
+
+	private decimal tolerance = new decimal(10);
+
+	private WeightSet gradient = WeightSet.tqr();
+
+	private SignatureProvider format = (SignatureProvider)1;
+
+	private bool visible;
+
+	private decimal spacing = decimal.One;
+
+	private decimal offset = decimal.One;
+
+	private bool locked;
+
+	private Catalog mode = Catalog.rng;
+
+	private IDecimalCalculator effect;
+
+	private IColorSource fill;
+
+	private IColorSource outline;
+
+	private bool hidden;
+
+	private bool selected;
+
+	private decimal opacity;
+
+	private decimal density = decimal.One;
+
+	private decimal rotation;
+
+	public EntryGroup GetCanvas()
+	{
+		return canvas;
+	}
+
+	public void SetCanvas(EntryGroup value)
+	{
+		canvas = value;
+	}
+
+	public acn GetTransform()
+	{
+		return transform;
+	}
+
+	public void SetTransform(acn value)
+	{
+		transform = value;
+	}
+
+	public decimal GetScale()
+	{
+		return scale;
+	}
+
+	public void SetScale(decimal value)
+	{
+		scale = value;
+	}
+
+	public LineCapStyle GetBrush()
+	{
+		return brush;
+	}
+
+	public void SetBrush(LineCapStyle value)
+	{
+		brush = value;
+	}
+
+	public LineJoin2 GetStroke()
+	{
+		return stroke;
+	}
+
+	public void SetStroke(LineJoin2 value)
+	{
+		stroke = value;
+	}
+
+	public decimal GetTolerance()
+	{
+		return tolerance;
+	}
+
+	public void SetTolerance(decimal value)
+	{
+		tolerance = value;
+	}
+
+	public WeightSet GetGradient()
+	{
+		return gradient;
+	}
+
+	public void SetGradient(WeightSet value)
+	{
+		gradient = value;
+	}
+
+	public SignatureProvider GetFormat()
+	{
+		return format;
+	}
+
+	public void SetFormat(SignatureProvider value)
+	{
+		format = value;
+	}
+
+	public bool GetVisible()
+	{
+		return visible;
+	}
+
+	public void SetVisible(bool value)
+	{
+		visible = value;
+	}
+
+	public decimal GetSpacing()
+	{
+		return spacing;
+	}
+
+	public void SetSpacing(decimal value)
+	{
+		spacing = value;
+	}
+
+	public decimal GetOffset()
+	{
+		return offset;
+	}
+
+	public void SetOffset(decimal value)
+	{
+		offset = value;
+	}
+
+	public bool GetLocked()
+	{
+		return locked;
+	}
+
+	public void SetLocked(bool value)
+	{
+		locked = value;
+	}
+
+	public Catalog GetMode()
+	{
+		return mode;
+	}
+
+	public void SetMode(Catalog value)
+	{
+		mode = value;
+	}
+
+	public IDecimalCalculator GetEffect()
+	{
+		return effect;
+	}
+
+	public void SetEffect(IDecimalCalculator value)
+	{
+		effect = value;
+	}
+
+	public IColorSource GetFill()
+	{
+		return fill;
+	}
+
+	public void SetFill(IColorSource value)
+	{
+		fill = value;
+	}
+
+	public IColorSource GetOutline()
+	{
+		return outline;
+	}
+
+	public void SetOutline(IColorSource value)
+	{
+		outline = value;
+	}
+
+	public bool GetHidden()
+	{
+		return hidden;
+	}
+
+	public void SetHidden(bool value)
+	{
+		hidden = value;
+	}
+
+	public bool GetSelected()
+	{
+		return selected;
+	}
+
+	public void SetSelected(bool value)
+	{
+		selected = value;
+	}
+
+	public decimal GetOpacity()
+	{
+		return opacity;
+	}
+
+	public void SetOpacity(decimal value)
+	{
+		opacity = value;
+	}
+
+	public decimal GetDensity()
+	{
+		return density;
+	}
+
+	public void SetDensity(decimal value)
+	{
+		density = value;
+	}
+
+	public decimal GetRotation()
+	{
+		return rotation;
+	}
+
+	public void SetRotation(decimal value)
+	{
+		rotation = value;
+	}
+
+	/// <summary>
+	/// Transform and effect are copied through their own copy method when present. Canvas, fill,
+	/// outline and the other reference values are shared with the original.
+	/// </summary>
+	public ProjectSettings Clone()
+	{
+		ProjectSettings obj = new ProjectSettings();
+		obj.SetTransform(GetTransform()?.__n25d22016bdc69d52ca9b99e0());
+		obj.SetFormat(GetFormat());
+		obj.SetGradient(GetGradient());
+		obj.SetMode(GetMode());
+		obj.SetScale(GetScale());
+		obj.SetStroke(GetStroke());
+		obj.SetHidden(GetHidden());
+		obj.SetBrush(GetBrush());
+		obj.SetTolerance(GetTolerance());
+		obj.SetDensity(GetDensity());
+		obj.SetSpacing(GetSpacing());
+		obj.SetOffset(GetOffset());
+		obj.SetLocked(GetLocked());
+		obj.SetSelected(GetSelected());
+		obj.SetOpacity(GetOpacity());
+		obj.SetRotation(GetRotation());
+		obj.SetVisible(GetVisible());
+		obj.SetFill(GetFill());
+		obj.SetOutline(GetOutline());
+		obj.SetCanvas(GetCanvas());
+		obj.SetEffect(GetEffect()?.__n25d22016bdc69d52ca9b99e0());
+		return obj;
+	}
+}
+/// <summary>
+/// Items and Children are kept side by side; Reset clears both.
+/// </summary>
+internal sealed class TaskList : TreeNode2
+{
+	internal List<TreeNode2> Items = new List<TreeNode2>();
+
+	public TaskList()
+	{
+	}
+
+	public void Reset()
+	{
+		// Each slot is set to null before clearing, so the list keeps no references to the old
+		// nodes.
+		for (int i = 0; i < Items.Count; i++)
+		{
+			Items[i] = null;
+		}
+		Items.Clear();
+		Children.Clear();
+	}
+
+	public TreeNode2 PeekFirst()
+	{
+		if (Children.Count > 0)
+		{
+			return Children[0];
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// When the first child is not the first item, one item is left out of the count. Children must
+	/// be non-empty whenever Items is, or the index throws.
+	/// </summary>
+	public int GetPendingCount()
+	{
+		int num = Items.Count;
+		if (num > 0 && !ReferenceEquals(Children[0], Items[0]))
+		{
+			num--;
+		}
+		return num;
+	}
+}

@@ -1,0 +1,445 @@
+internal sealed class SeriesWrapper : ValueSource
+{
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public LineSegment Series = new LineSegment();
+
+    public SeriesWrapper(LineSegment segment)
+    {
+        Series = new LineSegment(segment);
+    }
+    public override DistributionKind CreateModel()
+    {
+        return default(DistributionKind);
+    }
+    public override double GetScale()
+    {
+        return Series.Length();
+    }
+    public override Vector32 Sample(double u)
+    {
+        return new Vector32(Series.PointAt(u));
+    }
+}
+
+internal sealed class Triangle2 : IIndexedValues
+{
+    internal int[] Dimensions;
+    internal int OrderValue;
+    internal double ToleranceValue;
+
+    public Triangle2(int first, int second, int third)
+    {
+        Dimensions = new int[] { first, second, third };
+    }
+
+    public int Index
+    {
+        get { return 0; }
+        set { }
+    }
+
+    public int Count
+    {
+        get { return OrderValue; }
+        set { OrderValue = value; }
+    }
+
+    public double Tolerance
+    {
+        get { return ToleranceValue; }
+        set { ToleranceValue = value; }
+    }
+
+    public TaggedPlanePoint GetPoint(int i)
+    {
+        return null;
+    }
+
+    public int ComputeOffset(int i)
+    {
+        // i must be 0, 1 or 2, the corners given to the constructor; any other value throws
+        // IndexOutOfRangeException.
+        return Dimensions[i];
+    }
+
+    public IIndexedValues SliceAt(int i)
+    {
+        return null;
+    }
+
+    public int ComputeStride(int i)
+    {
+        return -1;
+    }
+
+    public IElementSource GetView(int i)
+    {
+        return null;
+    }
+}
+
+internal sealed class BandReducer2
+{
+    private Buffer3 buffer;
+    private Dispatcher2 dispatcher;
+    private TriangularMultiplier multiplier;
+    private BandMatrixUpdater updater;
+    private ErrorLog errorLog;
+    private StringMatcher matcher;
+    private VectorMath2 vectorMath;
+
+    public BandReducer2(Buffer3 buffer, Dispatcher2 dispatcher, TriangularMultiplier multiplier, BandMatrixUpdater updater, ErrorLog errorLog, StringMatcher matcher, VectorMath2 vectorMath)
+    {
+        this.buffer = buffer;
+        this.dispatcher = dispatcher;
+        this.multiplier = multiplier;
+        this.updater = updater;
+        this.errorLog = errorLog;
+        this.matcher = matcher;
+        this.vectorMath = vectorMath;
+    }
+    /// <summary>
+    /// Every collaborator receives the same StringMatcher and ErrorLog, and the pipeline parts
+    /// share a single Context.
+    /// </summary>
+    public BandReducer2()
+    {
+        {
+            StringMatcher newMatcher;
+            ErrorLog newErrorLog;
+            Buffer3 newBuffer = new Buffer3();
+            newMatcher = new StringMatcher();
+            Context context = new Context();
+            MagnitudeCalculator magnitude = new MagnitudeCalculator();
+            VectorMath4 vectorMath4 = new VectorMath4();
+            MatrixColumnScaler scaler = new MatrixColumnScaler();
+            newErrorLog = new ErrorLog();
+            VectorMath2 newVectorMath = new VectorMath2();
+            MachineParameters machineParameters = new MachineParameters(context);
+            ArrayReader reader = new ArrayReader(context);
+            LevelEstimator estimator = new LevelEstimator(context);
+            Pipeline pipeline = new Pipeline(context, machineParameters, reader, estimator);
+            Dispatcher2 newDispatcher = new Dispatcher2(new AdapterFactory(newMatcher, pipeline), magnitude, vectorMath4, scaler);
+            TriangularMultiplier newMultiplier = new TriangularMultiplier(newMatcher, newErrorLog);
+            BandMatrixUpdater newUpdater = new BandMatrixUpdater(newMatcher, newErrorLog);
+            buffer = newBuffer;
+            dispatcher = newDispatcher;
+            multiplier = newMultiplier;
+            updater = newUpdater;
+            errorLog = newErrorLog;
+            matcher = newMatcher;
+            vectorMath = newVectorMath;
+        }
+    }
+    public void ReduceBand(string uplo, int order, ref double[] matrix, int matrixOffset, int leadingDim, ref double[] diagonal, int diagonalOffset, ref double[] offDiagonal, int offDiagonalOffset, ref double[] tau, int tauOffset, ref int info)
+    {
+        int index, matrixShift;
+        double reflector;
+        int tauShift;
+        double alpha;
+        int diagonalShift, offDiagonalShift;
+        bool upper = false;
+        index = 0;
+        alpha = 0;
+        reflector = 0;
+        // Elements are addressed 1-based as (row i, column j) at i + j * leadingDim + matrixShift.
+        // With offset 0 and leadingDim 4, (1,1) maps to 1 + 4 - 1 - 4 = 0.
+        matrixShift = -1 - leadingDim + matrixOffset;
+        diagonalShift = -1 + diagonalOffset;
+        offDiagonalShift = -1 + offDiagonalOffset;
+        tauShift = -1 + tauOffset;
+        // A null or empty uplo throws here, before any validation, because Substring(0, 1) needs
+        // at least one character.
+        uplo = uplo.Substring(0, 1);
+        info = 0;
+        upper = matcher.IsSameInitial(uplo, StringResources.GetString(923160912));
+        if (!upper && !matcher.IsSameInitial(uplo, StringResources.GetString(923160904)))
+        {
+            info = -1;
+        }
+        else if (order < 0)
+        {
+            info = -2;
+        }
+        else if (leadingDim < System.Math.Max(1, order))
+        {
+            info = -4;
+        }
+        // info holds the negative code of the first failing check, and the error log receives its
+        // positive value.
+        if (info != 0)
+        {
+            errorLog.xrj(StringResources.GetString(923158824), -info);
+            return;
+        }
+        // Negative order was already rejected, so this only skips order 0.
+        if (order <= 0)
+        {
+            return;
+        }
+        // The upper case walks columns from order - 1 down to 1, so each step only touches the
+        // leading index-by-index block that earlier steps have not finalised.
+        if (upper)
+        {
+            index = order - 1;
+            for (; index >= 1; index += -1)
+            {
+                dispatcher.vgb(index, ref matrix[index + (index + 1) * leadingDim + matrixShift], ref matrix, 1 + (index + 1) * leadingDim + matrixShift, 1, ref reflector);
+                offDiagonal[index + offDiagonalShift] = matrix[index + (index + 1) * leadingDim + matrixShift];
+                if (reflector != 0.0)
+                {
+                    // The vector is read in place from the column, so its leading entry is set to
+                    // 1.0 for the calls below and restored from offDiagonal afterwards.
+                    matrix[index + (index + 1) * leadingDim + matrixShift] = 1.0;
+                    // tau serves as workspace for the first index entries until the reflector is
+                    // stored at line 188. That entry was part of the workspace, so it has to be
+                    // written after the update.
+                    multiplier.MultiplySymmetricBand(uplo, index, reflector, matrix, matrixOffset, leadingDim, matrix, 1 + (index + 1) * leadingDim + matrixShift, 1, 0.0, ref tau, tauOffset, 1);
+                    // alpha = -0.5 * reflector * (workspace · vector) corrects the workspace
+                    // before the symmetric update with scale -1.0.
+                    alpha = -0.5 * reflector * vectorMath.DotProduct(index, tau, tauOffset, 1, matrix, 1 + (index + 1) * leadingDim + matrixShift, 1);
+                    buffer.Apply(index, alpha, matrix, 1 + (index + 1) * leadingDim + matrixShift, 1, ref tau, tauOffset, 1);
+                    updater.AccumulateBandProduct(uplo, index, -1.0, matrix, 1 + (index + 1) * leadingDim + matrixShift, 1, tau, tauOffset, 1, ref matrix, matrixOffset, leadingDim);
+                    matrix[index + (index + 1) * leadingDim + matrixShift] = offDiagonal[index + offDiagonalShift];
+                }
+                // The diagonal is read only after the update, so it holds the reduced value.
+                diagonal[index + 1 + diagonalShift] = matrix[index + 1 + (index + 1) * leadingDim + matrixShift];
+                tau[index + tauShift] = reflector;
+            }
+            // The first diagonal entry is never visited by the loop and is copied last.
+            diagonal[1 + diagonalShift] = matrix[1 + leadingDim + matrixShift];
+            return;
+        }
+        index = 1;
+        for (; index <= order - 1; index++)
+        {
+            // Min(index + 2, order) keeps the start in range on the last step, where the vector
+            // has length 1 and index + 2 would exceed order.
+            dispatcher.vgb(order - index, ref matrix[index + 1 + index * leadingDim + matrixShift], ref matrix, System.Math.Min(index + 2, order) + index * leadingDim + matrixShift, 1, ref reflector);
+            offDiagonal[index + offDiagonalShift] = matrix[index + 1 + index * leadingDim + matrixShift];
+            if (reflector != 0.0)
+            {
+                matrix[index + 1 + index * leadingDim + matrixShift] = 1.0;
+                // The lower case works on the trailing (order - index)-square block starting at
+                // (index + 1, index + 1).
+                multiplier.MultiplySymmetricBand(uplo, order - index, reflector, matrix, index + 1 + (index + 1) * leadingDim + matrixShift, leadingDim, matrix, index + 1 + index * leadingDim + matrixShift, 1, 0.0, ref tau, index + tauShift, 1);
+                alpha = -0.5 * reflector * vectorMath.DotProduct(order - index, tau, index + tauShift, 1, matrix, index + 1 + index * leadingDim + matrixShift, 1);
+                buffer.Apply(order - index, alpha, matrix, index + 1 + index * leadingDim + matrixShift, 1, ref tau, index + tauShift, 1);
+                updater.AccumulateBandProduct(uplo, order - index, -1.0, matrix, index + 1 + index * leadingDim + matrixShift, 1, tau, index + tauShift, 1, ref matrix, index + 1 + (index + 1) * leadingDim + matrixShift, leadingDim);
+                matrix[index + 1 + index * leadingDim + matrixShift] = offDiagonal[index + offDiagonalShift];
+            }
+            diagonal[index + diagonalShift] = matrix[index + index * leadingDim + matrixShift];
+            tau[index + tauShift] = reflector;
+        }
+        // The last diagonal entry is never visited by the lower loop.
+        diagonal[order + diagonalShift] = matrix[order + order * leadingDim + matrixShift];
+    }
+}
+
+internal sealed class GroupReference : Element2
+{
+    internal ReferenceNode4 TargetGroup;
+    private string targetName;
+    private int targetId = -1;
+
+    /// <summary>
+    /// The target is only recorded here. It is looked up later in ResolveReferences, once all
+    /// elements are present in the dictionary.
+    /// </summary>
+    internal GroupReference(CommandNode node, System.Collections.Generic.Dictionary<int, Element2> elements, ref int count, bool resolve) : base(node.Index, node.Name, string.Empty, elements, ref count, resolve)
+    {
+        targetId = node.GetInt(0, 0);
+        targetName = node.GetString(0);
+    }
+
+    internal override void ResolveReferences(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
+    {
+        // If no element carries targetId, TargetGroup keeps its previous value.
+        Element2 found = Element2.Find(targetId, elements);
+        if (found != null)
+        {
+            TargetGroup = found as ReferenceNode4;
+            // Resolution continues into the target group, so nested references resolve together.
+            TargetGroup.ResolveReferences(elements, resolve);
+        }
+    }
+}
+internal sealed class BandSweeper
+{
+    private StringMatcher matcher;
+    private BufferPool2 bufferPool;
+    private GradientCalc gradient;
+    private SplitHelper splitter;
+    private TriangularInverter inverter;
+    private ErrorLog errorLog;
+
+    public BandSweeper(StringMatcher matcher, BufferPool2 bufferPool, GradientCalc gradient, SplitHelper splitter, TriangularInverter inverter, ErrorLog errorLog)
+    {
+        this.matcher = matcher;
+        this.bufferPool = bufferPool;
+        this.gradient = gradient;
+        this.splitter = splitter;
+        this.inverter = inverter;
+        this.errorLog = errorLog;
+    }
+    /// <summary>
+    /// Every collaborator receives the same StringMatcher and ErrorLog instances.
+    /// </summary>
+    public BandSweeper()
+    {
+        {
+            StringMatcher newMatcher = new StringMatcher();
+            ArrayPool arrayPool = new ArrayPool();
+            TimerSource timer = new TimerSource();
+            ErrorLog newErrorLog = new ErrorLog();
+            MatrixColumnScaler scaler = new MatrixColumnScaler();
+            BufferPool2 newBufferPool = new BufferPool2(arrayPool, timer);
+            GradientCalc newGradient = new GradientCalc(newMatcher, newErrorLog);
+            SplitHelper newSplitter = new SplitHelper(newMatcher, newErrorLog);
+            TriangularSolver2 solver = new TriangularSolver2(newMatcher, newErrorLog);
+            TriangularInverter newInverter = new TriangularInverter(newMatcher, scaler, solver, newErrorLog);
+            matcher = newMatcher;
+            bufferPool = newBufferPool;
+            gradient = newGradient;
+            splitter = newSplitter;
+            inverter = newInverter;
+            errorLog = newErrorLog;
+        }
+    }
+    public void ApplyPairSweep(string uplo, string diag, int order, ref double[] matrix, int matrixOffset, int leadingDim, ref int info)
+    {
+        int column, width, blockSize, matrixShift;
+        bool nonUnit = false;
+        bool upper = false;
+        column = 0;
+        width = 0;
+        blockSize = 0;
+        matrixShift = -1 - leadingDim + matrixOffset;
+        uplo = uplo.Substring(0, 1);
+        diag = diag.Substring(0, 1);
+        info = 0;
+        upper = matcher.IsSameInitial(uplo, StringResources.GetString(923160912));
+        nonUnit = matcher.IsSameInitial(diag, StringResources.GetString(923160896));
+        if (!upper && !matcher.IsSameInitial(uplo, StringResources.GetString(923160904)))
+        {
+            info = -1;
+        }
+        else if (!nonUnit && !matcher.IsSameInitial(diag, StringResources.GetString(923160912)))
+        {
+            info = -2;
+        }
+        else if (order < 0)
+        {
+            info = -3;
+        }
+        else if (leadingDim < System.Math.Max(1, order))
+        {
+            info = -5;
+        }
+        if (info != 0)
+        {
+            errorLog.xrj(StringResources.GetString(923158681), -info);
+            return;
+        }
+        if (order == 0)
+        {
+            return;
+        }
+        // With a non-unit diagonal, a zero diagonal entry makes the matrix singular. info is then
+        // left at the 1-based position of the first zero, and nothing is changed.
+        if (nonUnit)
+        {
+            info = 1;
+            while (info <= order)
+            {
+                if (matrix[info + info * leadingDim + matrixShift] == 0.0)
+                    return;
+                info = info + 1;
+            }
+            // All diagonal entries are nonzero, so the scan's counter is reset to success.
+            info = 0;
+        }
+        blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923158681), uplo + diag, order, -1, -1, -1);
+        // With a block size of 1 or less, or one covering the whole matrix, blocking gains
+        // nothing, and the unblocked inversion runs directly.
+        if (blockSize <= 1 || blockSize >= order)
+        {
+            inverter.InvertTriangular(uplo, diag, order, ref matrix, matrixOffset, leadingDim, ref info);
+            return;
+        }
+        if (upper)
+        {
+            // The upper case moves forward in steps of blockSize. With order 10 and block 4, the
+            // columns are 1, 5 and 9, and the widths are 4, 4 and 2.
+            column = 1;
+            while (blockSize >= 0 ? column <= order : column >= order)
+            {
+                width = System.Math.Min(blockSize, order - column + 1);
+                // The column - 1 rows above the block are combined first with the already inverted
+                // leading block (scale 1.0), then with the diagonal block (scale -1.0). The
+                // diagonal block must still be uninverted for the second call, so its inversion
+                // comes last.
+                gradient.mvq(StringResources.GetString(923160654), StringResources.GetString(923160591), StringResources.GetString(923160699), diag, column - 1, width, 1.0, matrix, matrixOffset, leadingDim, ref matrix, 1 + column * leadingDim + matrixShift, leadingDim);
+                splitter.tja(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), diag, column - 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, 1 + column * leadingDim + matrixShift, leadingDim);
+                inverter.InvertTriangular(StringResources.GetString(923160591), diag, width, ref matrix, column + column * leadingDim + matrixShift, leadingDim, ref info);
+                column += blockSize;
+            }
+        }
+        else
+        {
+            // This is the start of the last block. With order 10 and block 4, (9 / 4) * 4 + 1 = 9,
+            // so the columns visited are 9, 5 and 1.
+            column = (order - 1) / blockSize * blockSize + 1;
+            while (-blockSize >= 0 ? column <= 1 : column >= 1)
+            {
+                width = System.Math.Min(blockSize, order - column + 1);
+                // The bottom block has no rows below it, so the off-diagonal update is skipped
+                // there.
+                if (column + width <= order)
+                {
+                    gradient.mvq(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), diag, order - column - width + 1, width, 1.0, matrix, column + width + (column + width) * leadingDim + matrixShift, leadingDim, ref matrix, column + width + column * leadingDim + matrixShift, leadingDim);
+                    splitter.tja(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), diag, order - column - width + 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, column + width + column * leadingDim + matrixShift, leadingDim);
+                }
+                inverter.InvertTriangular(StringResources.GetString(923160643), diag, width, ref matrix, column + column * leadingDim + matrixShift, leadingDim, ref info);
+                column += -blockSize;
+            }
+        }
+    }
+}
+internal sealed class NumberParts
+{
+    public ulong FirstBits;
+    public ulong SecondBits;
+    public int Exponent;
+    public int Precision;
+    public ulong Hash;
+    public char[] Digits;
+
+    public NumberParts()
+    {
+    }
+}
+internal sealed class DbHandle
+{
+    private string handle;
+
+    public DbHandle(string value)
+    {
+        SetHandle(value);
+    }
+
+    public string GetHandle()
+    {
+        return handle;
+    }
+
+    public void SetHandle(string value)
+    {
+        handle = value;
+    }
+
+    public devDept.Serialization.ODA.OdDbHandleSurrogate ToSurrogate()
+    {
+        return new devDept.Serialization.ODA.OdDbHandleSurrogate(this);
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using Acme.Serialization;
+using System.Runtime.Serialization;
+
+namespace Acme.Geometry.ConstraintSolver
+{
+	[Serializable]
+	public class DiameterConstraint : RadiusConstraint
+	{
+		#region Constructors
+
+		protected DiameterConstraint(DiameterConstraint another)
+			: base(another)
+		{
+		}
+
+		internal DiameterConstraint(ConstraintContext p)
+			: base(p)
+		{
+		}
+		/// <summary>
+		/// Binds the constraint to curve c within the given context.
+		/// </summary>
+		internal DiameterConstraint(ConstraintContext p, SketchCurve c)
+			: base(p, c)
+		{
+		}
+
+		protected DiameterConstraint(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+
+		#endregion
+
+		internal override IEnumerable<ConstraintTerm> GetDependencies()
+		{
+			// The residual is 2·radius − target, so the solver drives it to zero; a diameter of 10
+			// gives a radius of 5.
+			yield return GetRadiusVector() * (ConstraintTerm)2d - m_supportingEquation.AsValue();
+		}
+
+		public override SketchItemSurrogate ConvertToSurrogate()
+		{
+			return new DiameterConstraintSurrogate(this);
+		}
+		public override object Clone()
+		{
+			return new DiameterConstraint(this);
+		}
+
+		internal override Constraint CreateConstraint(SketchCurve a, SketchCurve b=null)
+		{
+			var res = new DiameterConstraint(getSolver(), a);
+			// The new constraint takes this one's current target value, so only the curve changes.
+			res.SetValue(m_supportingEquation.doubleValue());
+			return res;
+		}
+	}
+}

@@ -1,0 +1,906 @@
+using System;
+
+internal sealed class ChunkHeader
+{
+	private int version;
+
+	private Identifier sectionInfo;
+
+	private ByteBuffer stream;
+
+	private int payloadLength;
+
+	public ChunkHeader(int chunkVersion, Identifier info, int flags, ByteBuffer source)
+	{
+		// This overload aligns on the chunk version while the packed overload aligns on the
+		// payload length; payload length stays zero here.
+		source.Align(chunkVersion);
+		version = chunkVersion;
+		sectionInfo = info;
+		stream = source;
+	}
+
+	public ChunkHeader(int chunkVersion, Identifier info, int flags, long compression, int method, int length, ByteBuffer source)
+	{
+		source.Align(length);
+		version = chunkVersion;
+		sectionInfo = info;
+		payloadLength = length;
+		stream = source;
+	}
+
+	public Identifier SectionInfo()
+	{
+		return sectionInfo;
+	}
+
+	public int Version()
+	{
+		return version;
+	}
+
+	public int PayloadLength()
+	{
+		return payloadLength;
+	}
+
+	public ByteBuffer Stream()
+	{
+		return stream;
+	}
+
+	public static ChunkHeader Read(ParameterBlock parameters, bool allowCompressed)
+	{
+		ByteBuffer source = parameters.GetSource();
+		if (!parameters.__ncacd59651c126e953aa5a065().fbl() || !allowCompressed)
+		{
+			return new ChunkHeader(source.ReadAlignedInt(), Identifier.Read(parameters), source.ReadAlignedByte(), source);
+		}
+
+		int compression = source.ReadAlignedInt();
+		// The stored length is one more than the packed byte count; a stored zero gives -1 and is
+		// rejected below.
+		int length = source.ReadAlignedInt() - 1;
+		int method = source.ReadAlignedByte();
+		// Only compression and method both equal to 2 are inflated; any other pair falls back to a
+		// plain header read from the current position, after these three fields.
+		if (compression != 2 || method != 2)
+		{
+			return new ChunkHeader(source.ReadAlignedInt(), Identifier.Read(parameters), source.ReadAlignedByte(), source);
+		}
+
+		if (length < 0)
+		{
+			throw new ArgumentException("Invalid compressed chunk length: " + length);
+		}
+
+		byte[] packed = ReadPacked(source, length);
+		byte[] unpacked = Codec.Inflate(packed);
+		ByteBuffer inflated = ByteBuffer.Create(unpacked.Length, source.owner);
+		inflated.WriteBytes(unpacked, 0, unpacked.Length);
+		inflated.Rewind();
+		// The inflated buffer takes the source byte order so aligned reads decode the same way as
+		// the outer stream.
+		inflated.SetByteOrder(source.GetByteOrder());
+		// The header fields are read through a cloned parameter block pointed at the inflated
+		// buffer, so the caller's block keeps its original source.
+		ParameterBlock inner = parameters.Clone();
+		inner.SetSource(inflated);
+		int chunkVersion = inflated.ReadAlignedInt();
+		Identifier info = Identifier.Read(inner);
+		int flags = inflated.ReadAlignedByte();
+		return new ChunkHeader(chunkVersion, info, flags, compression, method, length, inflated);
+	}
+
+	private static byte[] ReadPacked(ByteBuffer source, int length)
+	{
+		const int blockSize = 81920;
+		// Payloads up to one block are read in a single call; larger ones are copied block by
+		// block so only one 81920-byte buffer is reused. For example, 200000 bytes arrive as
+		// 81920, 81920 and 36160.
+		if (length <= blockSize)
+		{
+			byte[] small = new byte[length];
+			source.ReadBytes(small, 0, small.Length);
+			return small;
+		}
+
+		using (System.IO.MemoryStream collected = new System.IO.MemoryStream())
+		{
+			byte[] block = new byte[blockSize];
+			int remaining = length;
+			while (remaining > 0)
+			{
+				int part = Math.Min(remaining, blockSize);
+				source.ReadBytes(block, 0, part);
+				collected.Write(block, 0, part);
+				remaining -= part;
+			}
+
+			return collected.ToArray();
+		}
+	}
+}
+internal sealed class Triangulator
+{
+	public static int TryTriangulate(Geometry2 geometry, PixelGrid cells, PixelGrid neighbors, UIntVector owners, IDoubleVector data, UIntVector targets, bool skipExisting)
+	{
+		uint count = geometry.rij();
+		// An empty target list succeeds before any argument is checked. Negative codes name the
+		// first failed check; both neighbour checks share -3.
+		if (targets.IsEmpty())
+		{
+			return 0;
+		}
+
+		if (geometry.rii() != 3)
+		{
+			return -1;
+		}
+
+		if (cells.GetWidth() != 4)
+		{
+			return -2;
+		}
+
+		if (neighbors.GetWidth() != 4)
+		{
+			return -3;
+		}
+
+		if (cells.GetHeight() != neighbors.GetHeight())
+		{
+			return -3;
+		}
+
+		if (owners.GetLength() != count)
+		{
+			return -4;
+		}
+
+		if (data.__nc6c88428930b8eb226f1ebf7() != count)
+		{
+			return -5;
+		}
+
+		if (!MeshElementUtils.utm(targets, count))
+		{
+			return -6;
+		}
+
+		DimensionTag dimension = new DimensionTag(3u);
+		BoundedWork coordinates = new BoundedWork(data, dimension);
+		Transfer(geometry, cells, neighbors, owners, coordinates, targets, skipExisting);
+		return 0;
+	}
+
+	private static void Transfer(Geometry2 geometry, PixelGrid cells, PixelGrid neighbors, UIntVector owners, BoundedWork values, UIntVector targets, bool skipExisting)
+	{
+		uint count = geometry.rij();
+		SelectionIndex index = new SelectionIndex(geometry, cells, neighbors, owners);
+		Sample sample = new Sample();
+		double[] point = new double[3];
+		double[] weights = new double[3];
+		Criteria criteria = new Criteria(new BoundedRandom(1u), 4u);
+		// uint.MaxValue marks a vertex with no owner and a failed nearest-point search.
+		uint none = uint.MaxValue;
+		index.Query();
+		values.wyx(count);
+		for (uint i = 0u; i < targets.GetLength(); i++)
+		{
+			uint target = targets.GetValueAt(i);
+			// Only vertices with no owner receive values; owned ones keep theirs.
+			if (owners[target] != none)
+			{
+				continue;
+			}
+
+			values.wyz(target, sample);
+			if (skipExisting && sample.wju())
+			{
+				continue;
+			}
+
+			uint cell = none;
+			VectorKernels.CopyThree(geometry.rif(target), geometry, 0u, point);
+			// When no cell contains the point within the 1E-06 tolerance, the value of the nearest
+			// point is copied instead of interpolated.
+			bool found = index.TryPickDefault(point, ref cell, weights, 1E-06, true, criteria);
+			if (found)
+			{
+				found = MeshUtilities.kyp(weights, new TetraElement(cells.RowOffset(cell), cells), sample, values);
+			}
+			else
+			{
+				uint closest = index.FindClosest(point);
+				found = closest != none;
+				if (found)
+				{
+					values.wyz(closest, sample);
+				}
+			}
+
+			// A target whose lookup fails in both ways is left unchanged.
+			if (found)
+			{
+				values.wza(target, sample);
+			}
+		}
+	}
+}
+internal sealed class TriangulationSample
+{
+	public RootKind bounds;
+
+	public double lower;
+
+	public double upper;
+
+	public Vector2 samples = new Vector2(2);
+}
+internal sealed class MeshBuilder : IBodyFactory
+{
+	private IPointGeometry geometry;
+
+	private System.Random random = new System.Random(DateTime.Now.Millisecond);
+
+	private TaggedPlanePoint[] points;
+
+	public bool randomize = true;
+
+	private ContourData contour;
+
+	public IBodyModel Create(System.Collections.Generic.IList<TaggedPlanePoint> input, ConstraintSet constraints)
+	{
+		geometry = constraints.wfl()();
+		contour = new ContourData(constraints);
+		contour.qxz(input);
+		Edge3 leftEdge = default(Edge3);
+		Edge3 rightEdge = default(Edge3);
+		int count = input.Count;
+		points = new TaggedPlanePoint[count];
+		int kept = 0;
+		foreach (TaggedPlanePoint item in input)
+		{
+			points[kept++] = item;
+		}
+
+		gn.ejh(points, 57113);
+		kept = 0;
+		// Points are sorted first, so equal coordinates sit next to each other; each point is
+		// compared only with the last kept one and duplicates are compacted out in place.
+		// Duplicates are marked and counted in the contour but stay out of the triangulated range.
+		for (int i = 1; i < count; ++i)
+		{
+			if (points[kept].X == points[i].X && points[kept].Y == points[i].Y)
+			{
+				if (MessageQueue.IsEnabled())
+				{
+					MessageQueue.GetInstance().MoveEntry(string.Format(StringResources.GetString(923150024), points[i].Id), StringResources.GetString(923149964));
+				}
+
+				points[i].kind = EdgeKind2.Duplicate;
+				contour.qxb++;
+				continue;
+			}
+
+			kept++;
+			points[kept] = points[i];
+		}
+
+		// Converts the index of the last kept point into a count; with input 4 points where one
+		// repeats, kept ends at 2 and becomes 3.
+		kept++;
+		// Shuffling only reorders the first kept points, leaving marked duplicates past the end
+		// untouched.
+		if (randomize)
+		{
+			gn.eji(points, kept, 57113);
+		}
+
+		Triangulate(0, kept - 1, 0, ref leftEdge, ref rightEdge);
+		contour.qxe = CloseHull(ref leftEdge);
+		return contour;
+	}
+
+	private void Merge(ref Edge3 leftOuter, ref Edge3 leftInner, ref Edge3 rightInner, ref Edge3 rightOuter, int direction)
+	{
+		Edge3 leftEdge = default(Edge3);
+		Edge3 rightEdge = default(Edge3);
+		Edge3 newEdge = default(Edge3);
+		Edge3 following = default(Edge3);
+		Edge3 previous = default(Edge3);
+		Edge3 spare = default(Edge3);
+		Edge3 scratch = default(Edge3);
+		Edge3 baseEdge = default(Edge3);
+		TaggedPlanePoint leftPoint = leftInner.xab();
+		TaggedPlanePoint leftNext = leftInner.xac();
+		TaggedPlanePoint rightPoint = rightInner.xaa();
+		TaggedPlanePoint rightNext = rightInner.xac();
+		TaggedPlanePoint outerLeft;
+		TaggedPlanePoint outerLeftNext;
+		TaggedPlanePoint outerRight;
+		TaggedPlanePoint outerRightNext;
+		TaggedPlanePoint candidate;
+		// When points are shuffled, the sorted order that the merge relies on no longer holds, so
+		// the hull endpoints are first walked to their lowest points before the base edge is
+		// chosen.
+		if (randomize && direction == 1)
+		{
+			outerLeft = leftOuter.xaa();
+			outerLeftNext = leftOuter.xac();
+			outerRight = rightOuter.xab();
+			outerRightNext = rightOuter.xac();
+			while (outerLeftNext.Y < outerLeft.Y)
+			{
+				leftOuter.wzs();
+				leftOuter.wzr();
+				outerLeft = outerLeftNext;
+				outerLeftNext = leftOuter.xac();
+			}
+
+			leftInner.wzr(ref scratch);
+			for (candidate = scratch.xac(); candidate.Y > leftPoint.Y; candidate = scratch.xac())
+			{
+				scratch.wzs(ref leftInner);
+				leftNext = leftPoint;
+				leftPoint = candidate;
+				leftInner.wzr(ref scratch);
+			}
+
+			while (rightNext.Y < rightPoint.Y)
+			{
+				rightInner.wzs();
+				rightInner.wzr();
+				rightPoint = rightNext;
+				rightNext = rightInner.xac();
+			}
+
+			rightOuter.wzr(ref scratch);
+			for (candidate = scratch.xac(); candidate.Y > outerRight.Y; candidate = scratch.xac())
+			{
+				scratch.wzs(ref rightOuter);
+				outerRightNext = outerRight;
+				outerRight = candidate;
+				rightOuter.wzr(ref scratch);
+			}
+		}
+
+		// Advances both inner hulls until neither can move without crossing the line between them,
+		// giving the lower common tangent used as the first base edge.
+		bool moved;
+		do
+		{
+			moved = false;
+			if (geometry.TriangleArea(leftPoint, leftNext, rightPoint) > 0.0)
+			{
+				leftInner.wzt();
+				leftInner.wzr();
+				leftPoint = leftNext;
+				leftNext = leftInner.xac();
+				moved = true;
+			}
+
+			if (geometry.TriangleArea(rightNext, rightPoint, leftPoint) > 0.0)
+			{
+				rightInner.wzs();
+				rightInner.wzr();
+				rightPoint = rightNext;
+				rightNext = rightInner.xac();
+				moved = true;
+			}
+		}
+		while (moved);
+		leftInner.wzr(ref leftEdge);
+		rightInner.wzr(ref rightEdge);
+		contour.qyb(ref baseEdge);
+		baseEdge.xai(ref leftInner);
+		baseEdge.wzs();
+		baseEdge.xai(ref rightInner);
+		baseEdge.wzs();
+		baseEdge.xaf(rightPoint);
+		baseEdge.xag(leftPoint);
+		outerLeft = leftOuter.xaa();
+		// If a base endpoint is also the outer hull edge's endpoint, the outer handle is moved
+		// onto the base so it still lies on the merged hull.
+		if (leftPoint == outerLeft)
+		{
+			baseEdge.wzs(ref leftOuter);
+		}
+
+		outerRight = rightOuter.xab();
+		if (rightPoint == outerRight)
+		{
+			baseEdge.wzt(ref rightOuter);
+		}
+
+		TaggedPlanePoint baseLeft = leftPoint;
+		TaggedPlanePoint baseRight = rightPoint;
+		TaggedPlanePoint leftCandidate = leftEdge.xac();
+		TaggedPlanePoint rightCandidate = rightEdge.xac();
+		while (true)
+		{
+			// The merge stops once neither candidate lies above the base edge; the base then is
+			// the upper common tangent and closes the merged hull.
+			bool leftBelow = geometry.TriangleArea(leftCandidate, baseLeft, baseRight) <= 0.0;
+			bool rightBelow = geometry.TriangleArea(rightCandidate, baseLeft, baseRight) <= 0.0;
+			if (leftBelow && rightBelow)
+			{
+				contour.qyb(ref newEdge);
+				newEdge.xaf(baseLeft);
+				newEdge.xag(baseRight);
+				newEdge.xai(ref baseEdge);
+				newEdge.wzs();
+				newEdge.xai(ref rightEdge);
+				newEdge.wzs();
+				newEdge.xai(ref leftEdge);
+				if (randomize && direction == 1)
+				{
+					outerLeft = leftOuter.xaa();
+					outerLeftNext = leftOuter.xac();
+					outerRight = rightOuter.xab();
+					outerRightNext = rightOuter.xac();
+					leftOuter.wzr(ref scratch);
+					for (candidate = scratch.xac(); candidate.X < outerLeft.X; candidate = scratch.xac())
+					{
+						scratch.wzt(ref leftOuter);
+						outerLeftNext = outerLeft;
+						outerLeft = candidate;
+						leftOuter.wzr(ref scratch);
+					}
+
+					while (outerRightNext.X > outerRight.X)
+					{
+						rightOuter.wzt();
+						rightOuter.wzr();
+						outerRight = outerRightNext;
+						outerRightNext = rightOuter.xac();
+					}
+				}
+
+				return;
+			}
+
+			if (!leftBelow)
+			{
+				leftEdge.wzt(ref newEdge);
+				newEdge.wzr();
+				TaggedPlanePoint probe = newEdge.xac();
+				if (probe != null)
+				{
+					// Edges that fail the in-circle test against the base and the next candidate
+					// are removed one by one, so the new triangle is empty of other points.
+					for (bool inside = geometry.__n34434d9fced43e861dbcd56a(baseLeft, baseRight, leftCandidate, probe) > 0.0; inside; inside = (probe != null && geometry.__n34434d9fced43e861dbcd56a(baseLeft, baseRight, leftCandidate, probe) > 0.0))
+					{
+						newEdge.wzs();
+						newEdge.wzr(ref previous);
+						newEdge.wzs();
+						newEdge.wzr(ref following);
+						newEdge.xai(ref previous);
+						leftEdge.xai(ref following);
+						leftEdge.wzs();
+						leftEdge.wzr(ref spare);
+						newEdge.wzt();
+						newEdge.xai(ref spare);
+						leftEdge.xaf(baseLeft);
+						leftEdge.xag(null);
+						leftEdge.xah(probe);
+						newEdge.xaf(null);
+						newEdge.xag(leftCandidate);
+						newEdge.xah(probe);
+						leftCandidate = probe;
+						following.xad(ref newEdge);
+						probe = newEdge.xac();
+					}
+				}
+			}
+
+			if (!rightBelow)
+			{
+				rightEdge.wzs(ref newEdge);
+				newEdge.wzr();
+				TaggedPlanePoint probe = newEdge.xac();
+				if (probe != null)
+				{
+					for (bool inside = geometry.__n34434d9fced43e861dbcd56a(baseLeft, baseRight, rightCandidate, probe) > 0.0; inside; inside = (probe != null && geometry.__n34434d9fced43e861dbcd56a(baseLeft, baseRight, rightCandidate, probe) > 0.0))
+					{
+						newEdge.wzt();
+						newEdge.wzr(ref previous);
+						newEdge.wzt();
+						newEdge.wzr(ref following);
+						newEdge.xai(ref previous);
+						rightEdge.xai(ref following);
+						rightEdge.wzt();
+						rightEdge.wzr(ref spare);
+						newEdge.wzs();
+						newEdge.xai(ref spare);
+						rightEdge.xaf(null);
+						rightEdge.xag(baseRight);
+						rightEdge.xah(probe);
+						newEdge.xaf(rightCandidate);
+						newEdge.xag(null);
+						newEdge.xah(probe);
+						rightCandidate = probe;
+						following.xad(ref newEdge);
+						probe = newEdge.xac();
+					}
+				}
+			}
+
+			// Picks the side whose candidate makes the next triangle: the left candidate wins
+			// unless it is below the base or the right candidate lies inside its circle.
+			if (leftBelow || (!rightBelow && geometry.__n34434d9fced43e861dbcd56a(leftCandidate, baseLeft, baseRight, rightCandidate) > 0.0))
+			{
+				baseEdge.xai(ref rightEdge);
+				rightEdge.wzt(ref baseEdge);
+				baseEdge.xag(baseLeft);
+				baseRight = rightCandidate;
+				baseEdge.wzr(ref rightEdge);
+				rightCandidate = rightEdge.xac();
+			}
+			else
+			{
+				baseEdge.xai(ref leftEdge);
+				leftEdge.wzs(ref baseEdge);
+				baseEdge.xaf(baseRight);
+				baseLeft = leftCandidate;
+				baseEdge.wzr(ref leftEdge);
+				leftCandidate = leftEdge.xac();
+			}
+		}
+	}
+
+	private void Triangulate(int first, int last, int direction, ref Edge3 leftEdge, ref Edge3 rightEdge)
+	{
+		int count = last - first + 1;
+		if (count == 2)
+		{
+			contour.qyb(ref leftEdge);
+			leftEdge.xaf(points[first]);
+			leftEdge.xag(points[first + 1]);
+			contour.qyb(ref rightEdge);
+			rightEdge.xaf(points[first + 1]);
+			rightEdge.xag(points[first]);
+			leftEdge.xai(ref rightEdge);
+			leftEdge.wzt();
+			rightEdge.wzs();
+			leftEdge.xai(ref rightEdge);
+			leftEdge.wzt();
+			rightEdge.wzs();
+			leftEdge.xai(ref rightEdge);
+			rightEdge.wzt(ref leftEdge);
+			return;
+		}
+
+		if (count == 3)
+		{
+			Edge3 edgeA = default(Edge3);
+			Edge3 edgeB = default(Edge3);
+			Edge3 edgeC = default(Edge3);
+			Edge3 edgeD = default(Edge3);
+			contour.qyb(ref edgeA);
+			contour.qyb(ref edgeB);
+			contour.qyb(ref edgeC);
+			contour.qyb(ref edgeD);
+			double area = geometry.TriangleArea(points[first], points[first + 1], points[first + 2]);
+			// Three collinear points get no triangle, only two edge pairs chained through the
+			// middle point.
+			if (area == 0.0)
+			{
+				edgeA.xaf(points[first]);
+				edgeA.xag(points[first + 1]);
+				edgeB.xaf(points[first + 1]);
+				edgeB.xag(points[first]);
+				edgeC.xaf(points[first + 2]);
+				edgeC.xag(points[first + 1]);
+				edgeD.xaf(points[first + 1]);
+				edgeD.xag(points[first + 2]);
+				edgeA.xai(ref edgeB);
+				edgeC.xai(ref edgeD);
+				edgeA.wzs();
+				edgeB.wzt();
+				edgeC.wzs();
+				edgeD.wzt();
+				edgeA.xai(ref edgeD);
+				edgeB.xai(ref edgeC);
+				edgeA.wzs();
+				edgeB.wzt();
+				edgeC.wzs();
+				edgeD.wzt();
+				edgeA.xai(ref edgeB);
+				edgeC.xai(ref edgeD);
+				edgeB.xad(ref leftEdge);
+				edgeC.xad(ref rightEdge);
+				return;
+			}
+
+			edgeA.xaf(points[first]);
+			edgeB.xag(points[first]);
+			edgeD.xaf(points[first]);
+			if (area > 0.0)
+			{
+				edgeA.xag(points[first + 1]);
+				edgeB.xaf(points[first + 1]);
+				edgeC.xag(points[first + 1]);
+				edgeA.xah(points[first + 2]);
+				edgeC.xaf(points[first + 2]);
+				edgeD.xag(points[first + 2]);
+			}
+			else
+			{
+				edgeA.xag(points[first + 2]);
+				edgeB.xaf(points[first + 2]);
+				edgeC.xag(points[first + 2]);
+				edgeA.xah(points[first + 1]);
+				edgeC.xaf(points[first + 1]);
+				edgeD.xag(points[first + 1]);
+			}
+
+			edgeA.xai(ref edgeB);
+			edgeA.wzs();
+			edgeA.xai(ref edgeC);
+			edgeA.wzs();
+			edgeA.xai(ref edgeD);
+			edgeB.wzt();
+			edgeC.wzs();
+			edgeB.xai(ref edgeC);
+			edgeB.wzt();
+			edgeD.wzt();
+			edgeB.xai(ref edgeD);
+			edgeC.wzs();
+			edgeD.wzt();
+			edgeC.xai(ref edgeD);
+			edgeB.xad(ref leftEdge);
+			// For a clockwise triple the right handle is taken from the left one rather than from
+			// edgeC.
+			if (area > 0.0)
+			{
+				edgeC.xad(ref rightEdge);
+			}
+			else
+			{
+				leftEdge.wzs(ref rightEdge);
+			}
+
+			return;
+		}
+
+		// The range splits at half the count, so each recursive call gets at least two points
+		// while count is four or more; ranges of two and three points are built directly. Each
+		// level flips the direction passed to its children.
+		int half = count >> 1;
+		Edge3 leftInner = default(Edge3);
+		Edge3 rightInner = default(Edge3);
+		Triangulate(first, first + half - 1, 1 - direction, ref leftEdge, ref leftInner);
+		Triangulate(first + half, last, 1 - direction, ref rightInner, ref rightEdge);
+		Merge(ref leftEdge, ref leftInner, ref rightInner, ref rightEdge, direction);
+	}
+
+	private int CloseHull(ref Edge3 start)
+	{
+		bool markGroups = !contour.qxm.fvf();
+		Edge3 outer = default(Edge3);
+		Edge3 current = default(Edge3);
+		Edge3 next = default(Edge3);
+		start.wzt(ref outer);
+		outer.wzr();
+		contour.qxo.vwq[0] = outer;
+		start.xad(ref current);
+		int count = 0;
+		// Walks once around the outer hull starting from the given edge and returns the number of
+		// hull edges; hull points in group 0 are moved to group 1 only when group marking is on.
+		do
+		{
+			count++;
+			current.wzs(ref next);
+			current.wzt();
+			current.wzr();
+			if (markGroups && current.wzl.vwp != -1)
+			{
+				TaggedPlanePoint point = current.xaa();
+				if (point.Group == 0)
+				{
+					point.Group = 1;
+				}
+			}
+
+			current.xaj(contour.qxo);
+			next.wzr(ref current);
+			contour.qyk(next.wzl);
+		}
+		while (!current.xae(start));
+		return count;
+	}
+}
+internal sealed class Header : ICurveKeyAccessor
+{
+	private ChannelData key;
+
+	public Gradient parent;
+
+	public ushort flagsA;
+
+	public ushort flagsB;
+
+	public ushort flagsC;
+
+	public uint count;
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public ChannelData GetKey()
+	{
+		return key;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public void SetKey(ChannelData value)
+	{
+		key = value;
+	}
+}
+internal sealed class Key6
+{
+	public long part1;
+
+	public long part2;
+
+	public long part3;
+
+	public long part4;
+
+	public long part5;
+
+	public long part6;
+
+	public static bool operator ==(Key6 left, Key6 right)
+	{
+		if (ReferenceEquals(left, right))
+		{
+			return true;
+		}
+
+		if (left is null || right is null)
+		{
+			return false;
+		}
+
+		// Equality compares all six parts, but the hash code stays the reference hash, so equal
+		// keys may hash differently.
+		if (left.part1 == right.part1 && left.part2 == right.part2 && left.part3 == right.part3 && left.part4 == right.part4 && left.part5 == right.part5)
+		{
+			return left.part6 == right.part6;
+		}
+
+		return false;
+	}
+
+	public static bool operator !=(Key6 left, Key6 right)
+	{
+		return !(left == right);
+	}
+
+	public override bool Equals(object obj)
+	{
+		Key6 other = obj as Key6;
+		if (other is not null)
+		{
+			return this == other;
+		}
+
+		return false;
+	}
+
+	public override string ToString()
+	{
+		return base.ToString();
+	}
+
+	public override int GetHashCode()
+	{
+		return base.GetHashCode();
+	}
+}
+internal sealed class Block2
+{
+	private MeshPayload payload;
+
+	private int modeA;
+
+	private int modeB;
+
+	private int modeC;
+
+	private QuadrupleInt quad;
+
+	public Block2(MeshPayload data, int first, int second, int third, QuadrupleInt extra)
+	{
+		payload = data;
+		modeA = first;
+		modeB = second;
+		modeC = third;
+		quad = extra;
+	}
+
+	public Block2(MeshPayload data, int kind, long offset, QuadrupleInt extra, long length)
+	{
+		payload = data;
+		quad = extra;
+	}
+
+	public int Count()
+	{
+		return payload.ItemCount();
+	}
+
+	public int[] Indices()
+	{
+		return payload.NoIndices();
+	}
+
+	public int[] Offsets()
+	{
+		return payload.Indices();
+	}
+
+	public Block2 Clone()
+	{
+		return new Block2(payload.Clone(), modeA, modeB, modeC, (quad != null) ? quad.Clone() : null);
+	}
+
+	public static Block2 Read(ParameterBlock parameters, bool skipModes)
+	{
+		ByteBuffer source = parameters.GetSource();
+		MeshPayload data = MeshPayload.Read(parameters);
+		// Scale 9 and above uses a kind, offset and length layout; length is read only when kind
+		// is not 1, and the three mode values stay unset.
+		if (parameters.GetScale() >= 9.0)
+		{
+			int kind = source.ReadAlignedShort();
+			if (kind < 0 || kind > 2)
+			{
+				throw new ArgumentException(StringResources.GetString(923153188) + kind);
+			}
+
+			long offset = source.ReadAlignedLongLow();
+			QuadrupleInt extra = QuadrupleInt.ReadFrom(parameters);
+			long length = -1L;
+			if (kind != 1)
+			{
+				length = source.ReadAlignedLongLow();
+			}
+
+			return new Block2(data, kind, offset, extra, length);
+		}
+
+		int first = -1;
+		int second = -1;
+		int third = -1;
+		QuadrupleInt quadruple = null;
+		// Each mode value must be between 0 and 3; when modes are skipped they stay -1 and the
+		// quadruple stays null.
+		if (!skipModes)
+		{
+			first = source.ReadAlignedInt();
+			if (first < 0 || first > 3)
+			{
+				throw new ArgumentException(StringResources.GetString(923152551) + first);
+			}
+
+			second = source.ReadAlignedInt();
+			if (second < 0 || second > 3)
+			{
+				throw new ArgumentException(StringResources.GetString(923152514) + second);
+			}
+
+			third = source.ReadAlignedInt();
+			if (third < 0 || third > 3)
+			{
+				throw new ArgumentException(StringResources.GetString(923152465) + third);
+			}
+
+			quadruple = QuadrupleInt.ReadFrom(parameters);
+		}
+
+		return new Block2(data, first, second, third, quadruple);
+	}
+}

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+
+internal sealed class ChildNode : Element2
+{
+	private List<int> segmentIndices;
+
+	private bool boundFlag;
+
+	internal List<EntityReference> Segments;
+
+	internal ChildNode(int rBuffIndx, string rName, string rSecondaryTag, Dictionary<int, Element2> entities, ref int linenum, bool oldversion)
+		: base(rBuffIndx, rName, rSecondaryTag, entities, ref linenum, oldversion)
+	{
+		segmentIndices = null;
+		Segments = null;
+		boundFlag = false;
+		Coordinates = new double[3] { -1.0, -1.0, -1.0 };
+		ResolveReferences(entities, oldversion);
+	}
+
+	public bool IsClosed()
+	{
+		return boundFlag;
+	}
+
+	internal override void ResolveReferences(Dictionary<int, Element2> entities, bool oldVersion)
+	{
+		Visited = false;
+		switch (Kind)
+		{
+		case ParseState2.SubclassMarker:
+		{
+			string text = Text;
+			string word = string.Empty;
+			int num = -1;
+			int num2 = text.IndexOf(StringResources.GetString(923163388));
+			int num3 = text.IndexOf(StringResources.GetString(923163380));
+			segmentIndices = new List<int>();
+			string rest = text.Substring(num2 + 1, num3 - num2 - 1);
+			while (rest.Length > 0)
+			{
+				StepValueHelper.SplitTopLevelComma(ref rest, ref word);
+				word = word.Trim();
+				word = word.Remove(0, 1);
+				int value = (int.TryParse(word, out num) ? num : (-1));
+				segmentIndices.Add(value);
+			}
+			text = text.Remove(0, num3 + 1);
+			text = text.Remove(0, 1);
+			text = text.Trim();
+			if (text == StringResources.GetString(923167562))
+			{
+				boundFlag = true;
+			}
+			else
+			{
+				boundFlag = false;
+			}
+			Visited = false;
+			Kind = ParseState2.Start;
+			break;
+		}
+		case ParseState2.Start:
+		{
+			Segments = new List<EntityReference>();
+			for (int i = 0; i < segmentIndices.Count; i++)
+			{
+				int key = segmentIndices[i];
+				EntityReference reference = Element2.Find(key, entities) as EntityReference;
+				Segments.Add(reference);
+			}
+			if (segmentIndices.Count > 0)
+			{
+				Visited = true;
+				Kind = ParseState2.Dim;
+			}
+			break;
+		}
+		case ParseState2.Dim:
+			Visited = true;
+			break;
+		}
+	}
+}

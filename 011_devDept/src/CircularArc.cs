@@ -1,0 +1,108 @@
+using System;
+
+	/// <summary>
+	/// Arc length is cached when the arc is constructed; changing the public points afterwards
+	/// leaves arcLength and radius unchanged.
+	/// </summary>
+	internal sealed class CircularArc : IDisposable
+    {
+		private double arcLength;
+
+        private double radius;
+
+        public bool IsClockwise;
+
+		public Vector32 StartPoint = new Vector32();
+
+		public Vector32 EndPoint = new Vector32();
+
+		public Vector32 CenterPoint = new Vector32();
+
+		public CircularArc()
+        {
+        }
+
+		public CircularArc(Vector32 start, Vector32 end, Vector32 center, bool clockwise)
+        {
+			StartPoint.xfd(start);
+			EndPoint.xfd(end);
+			CenterPoint.xfd(center);
+			IsClockwise = clockwise;
+			UpdateLength();
+		}
+
+		public CircularArc(CircularArc arc)
+        {
+			StartPoint.xfd(arc.StartPoint);
+			EndPoint.xfd(arc.EndPoint);
+			CenterPoint.xfd(arc.CenterPoint);
+			IsClockwise = arc.IsClockwise;
+			UpdateLength();
+		}
+
+		public void Dispose()
+        {
+        }
+
+		public double GetArcLength()
+        {
+			return arcLength;
+		}
+
+		/// <summary>
+		/// l is a fraction of the arc length, from 0 to 1. The endpoints are returned exactly as
+		/// copies to avoid rounding drift. For example, l = 0.5 on a length-pi arc of radius 1
+		/// rotates the start vector by pi/2.
+		/// </summary>
+		public Vector32 PointAt(double l)
+        {
+			if (Math.Abs(l) < 1E-14)
+				return new Vector32(StartPoint);
+			if (Math.Abs(l - 1.0) < 1E-14)
+				return new Vector32(EndPoint);
+			double num = l * arcLength;
+			// A counter-clockwise arc negates the angle passed to xeq.
+			if (!IsClockwise)
+				num = -num;
+			Vector32 result = StartPoint - CenterPoint;
+			result.xeq(num / radius);
+			result += CenterPoint;
+			return result;
+		}
+
+		/// <summary>
+		/// Returns a signed angle in (-2pi, 2pi]. Nearly parallel vectors give 0, so a full circle
+		/// with coincident start and end has length 0. The cross term picks whether the short or
+		/// long way is taken for direction c.
+		/// </summary>
+		public double ComputeAngle(Vector32 v1, Vector32 v2, bool c)
+        {
+			int num = c ? 1 : -1;
+			double num2 = v1.xeh(v2);
+			if (num2 > 0.9999999999)
+				return 0.0;
+			if (num2 < -0.9999999999)
+				num2 = Math.PI;
+			else
+            {
+				// Guards Acos against dot products just above 1 caused by rounding.
+				if (num2 > 1.0)
+					num2 = 1.0;
+				num2 = Math.Acos(num2);
+				double num3 = v1.xee * v2.xef - v1.xef * v2.xee;
+				if ((double)num * num3 < 0.0)
+					num2 = Math.PI * 2.0 - num2;
+			}
+			return (double)num * num2;
+		}
+
+		private void UpdateLength()
+        {
+			Vector32 v = (StartPoint - CenterPoint).xeo();
+			Vector32 v2 = (EndPoint - CenterPoint).xeo();
+			radius = v.xem();
+			v.xek();
+			v2.xek();
+			arcLength = Math.Abs(ComputeAngle(v, v2, IsClockwise)) * radius;
+		}
+	}

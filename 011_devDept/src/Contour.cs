@@ -1,0 +1,1209 @@
+using System;
+using System.Text;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+
+/// <summary>
+/// A flat outline stored as a list of vertices, where each vertex also describes the segment that
+/// leaves it: straight when the bulge is zero, an arc when the bulge is nonzero, or a free-form
+/// curve. On a closed outline the last vertex's segment runs back to vertex 0.
+/// </summary>
+internal sealed class Contour : ICloneable
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private bool closed;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private Contour source;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private List<BulgedSegment> vertices = new List<BulgedSegment>();
+
+	public Contour()
+	{
+		SetClosed(a: false);
+		vertices = new List<BulgedSegment>();
+	}
+
+	/// <summary>
+	/// Only the source reference is set here; the vertex list starts empty and the closed flag
+	/// stays false.
+	/// </summary>
+	public Contour(Contour a)
+	{
+		source = a;
+	}
+
+	/// <summary>
+	/// The list is kept as given, not copied, so later changes to it show through here and the
+	/// reverse.
+	/// </summary>
+	public Contour(bool a, List<BulgedSegment> b)
+	{
+		SetClosed(a);
+		vertices = b;
+	}
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public BulgedSegment this[int a]
+	{
+		get
+		{
+			return vertices[a];
+		}
+		set
+		{
+			vertices[a] = value;
+		}
+	}
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public BulgedSegment this[uint a]
+	{
+		get
+		{
+			return vertices[(int)a];
+		}
+		set
+		{
+			vertices[(int)a] = value;
+		}
+	}
+
+	public bool IsClosed()
+	{
+		return closed;
+	}
+
+	public void SetClosed(bool a)
+	{
+		closed = a;
+	}
+
+	public bool IsLoop()
+	{
+		return IsClosed();
+	}
+
+	public void AddVertex(double a, double b, double c, Curve d, bool e, object f, object g)
+	{
+		BulgedSegment segment = new BulgedSegment(a, b, c);
+		segment.SetCurve(d);
+		segment.SetClosed(e);
+		segment.SetStartAnchor(f);
+		segment.SetEndAnchor(g);
+		vertices.Add(segment);
+	}
+
+	public void AddVertex(BulgedSegment a)
+	{
+		AddVertex(a.GetOriginX(), a.GetOriginY(), a.GetBulge(), a.GetCurve(), a.IsClosed(), a.GetStartAnchor(), a.GetEndAnchor());
+	}
+
+	public uint VertexCount()
+	{
+		return (uint)vertices.Count;
+	}
+
+	public BulgedSegment TailVertex()
+	{
+		return vertices[vertices.Count - 1];
+	}
+
+	public BulgedSegment LastVertex()
+	{
+		return vertices[vertices.Count - 1];
+	}
+
+	public void SetLastVertex(BulgedSegment a)
+	{
+		vertices[vertices.Count - 1] = a;
+	}
+
+	public void SetTailVertex(BulgedSegment a)
+	{
+		SetLastVertex(a);
+	}
+
+	/// <summary>
+	/// Returns the live list, so edits to it change this outline.
+	/// </summary>
+	public List<BulgedSegment> Vertices()
+	{
+		return vertices;
+	}
+
+	public List<BulgedSegment> VerticesCopy()
+	{
+		return new List<BulgedSegment>(vertices);
+	}
+
+	public void SetVertices(List<BulgedSegment> a)
+	{
+		vertices = a;
+	}
+
+	/// <summary>
+	/// All ApplySegments overloads walk the segments as (previous, current) index pairs. A closed
+	/// outline starts with the pair (last, 0), so the closing segment is visited first; an open one
+	/// starts with (0, 1) and has no closing segment. The walk stops early if the callback returns
+	/// false.
+	/// </summary>
+	public void ApplySegments(ref double a, Contour b)
+	{
+		if (vertices.Count < 2)
+		{
+			return;
+		}
+		uint num;
+		uint num2;
+		if (IsLoop())
+		{
+			num = 0u;
+			num2 = (uint)(vertices.Count - 1);
+		}
+		else
+		{
+			num = 1u;
+			num2 = 0u;
+		}
+		// Example: with 3 vertices, a loop visits the pairs (2,0), (0,1), (1,2) and an open
+		// outline visits (0,1), (1,2).
+		while ((long)num < vertices.Count && AccumulateLength(num2, num, ref a, b))
+		{
+			num2 = num;
+			num++;
+		}
+	}
+
+	/// <summary>
+	/// This overload has no vertex-count guard. With an empty list and a loop, the start index
+	/// wraps to uint.MaxValue, but the loop never runs because 0 &lt; 0 is false.
+	/// </summary>
+	public void ApplySegments(Contour a, Vector2 b, ref int c)
+	{
+		uint num;
+		uint num2;
+		if (IsLoop())
+		{
+			num = 0u;
+			num2 = (uint)(vertices.Count - 1);
+		}
+		else
+		{
+			num = 1u;
+			num2 = 0u;
+		}
+		while ((long)num < vertices.Count && AccumulateWinding(a, num2, num, b, ref c))
+		{
+			num2 = num;
+			num++;
+		}
+	}
+
+	public void ApplySegments(Contour a, ref double b)
+	{
+		// A lone vertex only encloses area when it carries a closed free-form curve, so anything
+		// else counts as zero area.
+		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != SegmentKind.Curve))
+		{
+			return;
+		}
+		uint num;
+		uint num2;
+		if (IsLoop())
+		{
+			num = 0u;
+			num2 = (uint)(vertices.Count - 1);
+		}
+		else
+		{
+			num = 1u;
+			num2 = 0u;
+		}
+		while ((long)num < vertices.Count && AccumulateArea(num2, num, a, ref b))
+		{
+			num2 = num;
+			num++;
+		}
+	}
+
+	internal void ApplySegments(Contour a, Bounds4 b)
+	{
+		if (vertices.Count < 2) return;
+
+		uint start, end;
+		if (this.IsLoop())
+		{
+			start = 0;
+			end = (uint)this.vertices.Count - 1;
+		}
+		else
+		{
+			start = 1;
+			end = 0;
+		}
+		while (start < this.vertices.Count && ExpandBounds(end, start, a, b))
+		{
+			end = start;
+			start++;
+		}
+
+	}
+
+	public void ApplySegments(Contour a, Vector2 b)
+	{
+		if (vertices.Count < 2)
+		{
+			return;
+		}
+		uint num;
+		uint num2;
+		if (IsLoop())
+		{
+			num = 0u;
+			num2 = (uint)(vertices.Count - 1);
+		}
+		else
+		{
+			num = 1u;
+			num2 = 0u;
+		}
+		while ((long)num < vertices.Count && CrossingMath.TestSegment(num2, num, a, b))
+		{
+			num2 = num;
+			num++;
+		}
+
+	}
+
+	internal void ApplySegments(Contour a, Contour b, BoundaryPath c, List<uint> d, List<uint> e, List<Link2> f, List<Arc2> g, HashSet<uint> h, HashSet<uint> i)
+	{
+		uint num;
+		uint num2;
+		if (IsClosed())
+		{
+			num = 0u;
+			num2 = (uint)(vertices.Count - 1);
+		}
+		else
+		{
+			num = 1u;
+			num2 = 0u;
+		}
+		while ((long)num < vertices.Count && Link2.CollectSegment(a, b, c, d, e, f, g, num2, num, h, i))
+		{
+			num2 = num;
+			num++;
+		}
+
+	}
+
+	public void ApplySegments(Contour a, Contour b, double c)
+	{
+		if (vertices.Count < 2)
+		{
+			return;
+		}
+		uint num;
+		uint num2;
+		if (IsLoop())
+		{
+			num = 0u;
+			num2 = (uint)(vertices.Count - 1);
+		}
+		else
+		{
+			num = 1u;
+			num2 = 0u;
+		}
+		while ((long)num < vertices.Count && SampleOffset(a, b, c, num2, num))
+		{
+			num2 = num;
+			num++;
+		}
+	}
+
+	/// <summary>
+	/// An empty outline gets an inverted box (min +inf, max -inf), so taking a min or max with it
+	/// leaves the other box unchanged.
+	/// </summary>
+	internal static Bounds4 GetBounds(Contour a)
+	{
+		if (a.VertexCount() == 0)
+		{
+			return new Bounds4(double.PositiveInfinity, double.PositiveInfinity, double.NegativeInfinity, double.NegativeInfinity);
+		}
+		Bounds4 b = new Bounds4(a.vertices[0].GetOriginX(), a.vertices[0].GetOriginY(), a.vertices[0].GetOriginX(), a.vertices[0].GetOriginY());
+		a.ApplySegments(a, b);
+		return b;
+	}
+
+	/// <summary>
+	/// Grows d to cover the segment from vertex a to vertex b. The start point is assumed to be in
+	/// d already, so a straight segment only needs its end point.
+	/// </summary>
+	internal static bool ExpandBounds(uint a, uint b, Contour c, Bounds4 d)
+	{
+		BulgedSegment current = c.vertices[(int)a];
+		BulgedSegment next = c.vertices[(int)b];
+		if (current.GetSegmentKind() == SegmentKind.Line)
+		{
+			// The else-if skips the max test when the min already moved. That is only correct
+			// while d already holds a point with this coordinate.
+			if (next.GetOriginX() < d.MinX)
+			{
+				d.MinX = next.GetOriginX();
+			}
+			else if (next.GetOriginX() > d.MaxX)
+			{
+				d.MaxX = next.GetOriginX();
+			}
+			if (next.GetOriginY() < d.MinY)
+			{
+				d.MinY = next.GetOriginY();
+			}
+			else if (next.GetOriginY() > d.MaxY)
+			{
+				d.MaxY = next.GetOriginY();
+			}
+		}
+		else if (current.GetSegmentKind() == SegmentKind.Arc)
+		{
+			// An arc starts from the box around its two endpoints. The extreme points it passes
+			// through (centre ± radius on an axis) are then added, based on the quadrant of each
+			// endpoint and the arc's direction.
+			Bounds4 box = new Bounds4();
+			if (current.GetOriginX() < next.GetOriginX())
+			{
+				box.MinX = current.GetOriginX();
+				box.MaxX = next.GetOriginX();
+			}
+			else
+			{
+				box.MinX = next.GetOriginX();
+				box.MaxX = current.GetOriginX();
+			}
+			if (current.GetOriginY() < next.GetOriginY())
+			{
+				box.MinY = current.GetOriginY();
+				box.MaxY = next.GetOriginY();
+			}
+			else
+			{
+				box.MinY = next.GetOriginY();
+				box.MaxY = current.GetOriginY();
+			}
+			ArcGeometry arc = CurveGeometry.ComputeArcCenter(current, next);
+			Vector2 right = new Vector2(arc.Center.GetX() + arc.Radius, arc.Center.GetY());
+			Vector2 top = new Vector2(arc.Center.GetX(), arc.Center.GetY() + arc.Radius);
+			// When the start point lies straight above or below the centre, whether the arc bulges
+			// left or right depends only on the vertical order and the turning direction.
+			if (AngleMath.AreClose(current.GetOriginX(), arc.Center.GetX()))
+			{
+				if ((current.GetOriginY() > next.GetOriginY()) ^ current.IsClockwise())
+				{
+					box.MinX = arc.Center.GetX() - arc.Radius;
+				}
+				else
+				{
+					box.MaxX = right.GetX();
+				}
+			}
+			else if (AngleMath.AreClose(current.GetOriginY(), arc.Center.GetY()))
+			{
+				if ((current.GetOriginX() > next.GetOriginX()) ^ current.IsCounterClockwise())
+				{
+					box.MinY = arc.Center.GetY() - arc.Radius;
+				}
+				else
+				{
+					box.MaxY = top.GetY();
+				}
+			}
+			else
+			{
+				// Quadrants counted from the centre: 1 and 2 lie above the centre-to-right line,
+				// and 2 and 3 lie left of the centre-to-top line.
+				int num = ClassifyPoint(current.GetOrigin(), arc, right, top);
+				int num2 = ClassifyPoint(next.GetOrigin(), arc, right, top);
+				if (num == 1)
+				{
+					if (num2 == 2)
+					{
+						box.MaxY = top.GetY();
+					}
+					else if (num2 == 3)
+					{
+						if (current.IsClockwise())
+						{
+							box.MaxX = right.GetX();
+							box.MinY = arc.Center.GetY() - arc.Radius;
+						}
+						else
+						{
+							box.MaxY = top.GetY();
+							box.MinX = arc.Center.GetX() - arc.Radius;
+						}
+					}
+					else if (num2 == 4)
+					{
+						box.MaxX = right.GetX();
+					}
+				}
+				else if (num == 2)
+				{
+					if (num2 == 1)
+					{
+						box.MaxY = top.GetY();
+					}
+					else if (num2 == 3)
+					{
+						box.MinX = arc.Center.GetX() - arc.Radius;
+					}
+					else if (num2 == 4)
+					{
+						if (current.IsClockwise())
+						{
+							box.MaxY = top.GetY();
+							box.MaxX = right.GetX();
+						}
+						else
+						{
+							box.MinX = arc.Center.GetX() - arc.Radius;
+							box.MinY = arc.Center.GetY() - arc.Radius;
+						}
+					}
+				}
+				else if (num == 3)
+				{
+					if (num2 == 1)
+					{
+						if (current.IsClockwise())
+						{
+							box.MinX = arc.Center.GetX() - arc.Radius;
+							box.MaxY = top.GetY();
+						}
+						else
+						{
+							box.MinY = arc.Center.GetY() - arc.Radius;
+							box.MaxX = right.GetX();
+						}
+					}
+					else if (num2 == 2)
+					{
+						box.MinX = arc.Center.GetX() - arc.Radius;
+					}
+					else if (num2 == 4)
+					{
+						box.MinY = arc.Center.GetY() - arc.Radius;
+					}
+				}
+				else if (num2 == 1)
+				{
+					box.MaxX = right.GetX();
+				}
+				else if (num2 == 2)
+				{
+					if (current.IsClockwise())
+					{
+						box.MinY = arc.Center.GetY() - arc.Radius;
+						box.MinX = arc.Center.GetX() - arc.Radius;
+					}
+					else
+					{
+						box.MaxX = right.GetX();
+						box.MaxY = top.GetY();
+					}
+				}
+				else if (num2 == 3)
+				{
+					box.MinY = arc.Center.GetY() - arc.Radius;
+				}
+			}
+			d.MinX = Math.Min(d.MinX, box.MinX);
+			d.MinY = Math.Min(d.MinY, box.MinY);
+			d.MaxX = Math.Max(d.MaxX, box.MaxX);
+			d.MaxY = Math.Max(d.MaxY, box.MaxY);
+		}
+		else
+		{
+			// This overwrites d with the curve's own box instead of merging, so bounds collected
+			// from earlier segments are dropped.
+			current.GetFlatCurve().GetTightBBox(out Point3D min, out Point3D max);
+			d.MinX = min.X;
+			d.MinY = min.Y;
+			d.MaxX = max.X;
+			d.MaxY = max.Y;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Returns the quadrant 1..4 of point a around the arc centre. c is the rightmost point on the
+	/// circle and d is the topmost.
+	/// </summary>
+	internal static int ClassifyPoint
+	(
+		Vector2 a,
+		ArcGeometry b,
+		Vector2 c,
+		Vector2 d
+	)
+	{
+		AngleMath.AreClose(a.GetX(), b.Center.GetX());
+		AngleMath.AreClose(a.GetY(), b.Center.GetY());
+		if (PlanarOps.IsLeftOf(b.Center, c, a))
+		{
+			if (PlanarOps.IsLeftOf(b.Center, d, a))
+			{
+				return 2;
+			}
+			return 1;
+		}
+		if (PlanarOps.IsLeftOf(b.Center, d, a))
+		{
+			return 3;
+		}
+		return 4;
+	}
+
+	/// <summary>
+	/// Returns a winding number for the point: nonzero means it is inside. An open outline always
+	/// returns 0.
+	/// </summary>
+	public static int CountCrossings(Contour a, Vector2 b)
+	{
+		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != SegmentKind.Curve))
+		{
+			return 0;
+		}
+		int c = 0;
+		a.ApplySegments(a, b, ref c);
+		return c;
+	}
+
+	public static bool AccumulateWinding
+	(
+		Contour a,
+		uint b,
+		uint c,
+		Vector2 d,
+		ref int e
+	)
+	{
+		BulgedSegment p = a.vertices[(int)b];
+		BulgedSegment p2 = a.vertices[(int)c];
+		if (p.GetSegmentKind() == SegmentKind.Line)
+		{
+			CountLineCrossing(d, p, p2, ref e);
+		}
+		else if (p.GetSegmentKind() == SegmentKind.Arc)
+		{
+			CountSegmentCrossing(p, p2, d, ref e);
+		}
+		else
+		{
+			CountCurveCrossing(p, p2, d, ref e);
+		}
+		return true;
+	}
+
+	private static void CountCurveCrossing
+	(
+		BulgedSegment a,
+		BulgedSegment b,
+		Vector2 c,
+		ref int d
+	)
+	{
+		double maxX = double.MinValue;
+		foreach (Point4D item in a.GetFlatCurve().rawControlPoints)
+		{
+			Point3D euclid = item.Euclid;
+			if (euclid.X > maxX)
+			{
+				maxX = euclid.X;
+			}
+		}
+		if (c.GetX() > maxX)
+		{
+			return;
+		}
+		// The test ray runs right from the point to 10% past the curve's largest control-point X,
+		// so it covers the curve's full reach.
+		double endX = maxX + 0.1 * Math.Abs(maxX);
+		if (endX - c.GetX() < 1E-12)
+		{
+			return;
+		}
+		Line line = new Line(c.GetX(), c.GetY(), endX, c.GetY());
+		Curve curve = a.GetFlatCurve();
+		curve.ControlBoundingBox(out Point3D min, out Point3D max);
+		line.GetNurbsForm().ControlBoundingBox(out Point3D lineMin, out Point3D lineMax);
+		double curveDiagonal = new Size3D(min, max).Diagonal;
+		double lineDiagonal = new Size3D(lineMin, lineMax).Diagonal;
+		double diagonal = Math.Min(curveDiagonal, lineDiagonal);
+		Point3D[] intersections = Utility.IntersectCurves(curve, line.GetNurbsForm(), 1E-08, diagonal, true, 0.0, null);
+		double tolerance = 1E-06;
+		bool atEnd = false;
+		bool atStart = false;
+		Vector3D[] tangents = new Vector3D[intersections.Length];
+		bool[] skipped = new bool[intersections.Length];
+		Point4D[] controlPoints = curve.ControlPoints;
+		int last = controlPoints.Length - 1;
+		bool needsBox = true;
+		Point3D boxMin = null;
+		Point3D boxMax = null;
+		Interval domain = curve.Domain;
+		double domainTolerance = domain.Length * 0.0001;
+		for (int i = 0; i < intersections.Length; i++)
+		{
+			curve.Project(intersections[i], out double u);
+			// Hits that fall farther from the curve than the squared tolerance come from the
+			// solver, not the curve, and are left out.
+			if (Point3D.DistanceSquared(intersections[i], curve.PointAt(u)) > tolerance)
+			{
+				skipped[i] = true;
+				continue;
+			}
+			InterPoint interPoint = (InterPoint)intersections[i];
+			tangents[i] = curve.TangentAt(interPoint.u);
+			if (Math.Abs(interPoint.Y - controlPoints[0].Euclid.Y) < tolerance)
+			{
+				atStart |= Math.Abs(interPoint.u - domain.Low) < domainTolerance;
+			}
+			if (Math.Abs(interPoint.Y - controlPoints[last].Euclid.Y) < tolerance)
+			{
+				atEnd |= Math.Abs(interPoint.u - domain.High) < domainTolerance;
+			}
+			if (interPoint.IsTangent)
+			{
+				if (needsBox)
+				{
+					needsBox = false;
+					curve.GetTightBBox(out boxMin, out boxMax);
+				}
+				// A tangent touch at the curve's top or bottom extreme only grazes the curve, so
+				// it is not counted as a crossing.
+				bool belowMin = boxMin.Y - interPoint.Y >= -1E-08;
+				bool aboveMax = interPoint.Y - boxMax.Y >= -1E-08;
+				if (belowMin | aboveMax)
+				{
+					skipped[i] = true;
+				}
+			}
+		}
+		// When the ray passes through an endpoint of an open curve, counting tangent signs would
+		// be unreliable. The curve is replaced by a gentle arc (bulge 0.2) between its endpoints,
+		// bowed by the sign of the plane normal.
+		if (!curve.IsClosed && (atStart | atEnd))
+		{
+			curve.IsPlanar(0.0001, out Plane plane);
+			bool flipped = plane.AxisZ.Z < 0.0;
+			double squaredTolerance = AngleMath.Epsilon * AngleMath.Epsilon;
+			bool startMatches = Point3D.DistanceSquared(new Point3D(a.GetOrigin().GetX(), a.GetOrigin().GetY()), controlPoints[0].Euclid) < squaredTolerance;
+			bool endMatches = Point3D.DistanceSquared(new Point3D(b.GetOrigin().GetX(), b.GetOrigin().GetY()), controlPoints[last].Euclid) < squaredTolerance;
+			Vector2 start = startMatches ? a.GetOrigin() : new Vector2(controlPoints[0].X, controlPoints[0].Y);
+			Vector2 end = endMatches ? b.GetOrigin() : new Vector2(controlPoints[last].X, controlPoints[last].Y);
+			double bulge = 0.2;
+			BulgedSegment chordStart = new BulgedSegment(start, flipped ? -bulge : bulge);
+			BulgedSegment chordEnd = new BulgedSegment(end, 0.0);
+			CountSegmentCrossing(chordStart, chordEnd, c, ref d);
+			return;
+		}
+		for (int k = 0; k < intersections.Length; k++)
+		{
+			if (!skipped[k])
+			{
+				// Each crossing counts +1 when the curve goes upward at that point and -1 when it
+				// goes downward.
+				if (tangents[k].Y > 0.0)
+				{
+					d++;
+				}
+				else
+				{
+					d--;
+				}
+			}
+		}
+	}
+
+	public static void CountLineCrossing
+	(
+		Vector2 a,
+		BulgedSegment b,
+		BulgedSegment c,
+		ref int d
+	)
+	{
+		// Standard half-open winding test: an upward edge with the point on its left adds 1, and a
+		// downward edge with the point on its right subtracts 1. The half-open rule stops a vertex
+		// lying on the ray from being counted twice.
+		if (b.GetOriginY() <= a.GetY())
+		{
+			if (c.GetOriginY() > a.GetY() && PlanarOps.IsLeftOf(b.GetOrigin(), c.GetOrigin(), a))
+			{
+				d++;
+			}
+		}
+		else if (c.GetOriginY() <= a.GetY() && !PlanarOps.IsLeftOf(b.GetOrigin(), c.GetOrigin(), a))
+		{
+			d--;
+		}
+	}
+
+	public static bool IsPointWithinArc
+	(
+		BulgedSegment a,
+		BulgedSegment b,
+		Vector2 c
+	)
+	{
+		ArcGeometry arc = CurveGeometry.ComputeArcCenter(a, b);
+		return PlanarOps.SquaredDistance(arc.Center, c) < arc.Radius * arc.Radius;
+	}
+
+	/// <summary>
+	/// Winding contribution of an arc. It starts from the chord rule, then fixes the count for
+	/// points that lie between the chord and the arc, using whether the point is inside the circle.
+	/// </summary>
+	public static void CountSegmentCrossing
+	(
+		BulgedSegment a,
+		BulgedSegment b,
+		Vector2 c,
+		ref int d
+	)
+	{
+		bool counterClockwise = a.IsCounterClockwise();
+		bool flag = (!counterClockwise) ? PlanarOps.IsLeftOrOn(a.GetOrigin(), b.GetOrigin(), c) : PlanarOps.IsLeftOf(a.GetOrigin(), b.GetOrigin(), c);
+		if (a.GetOriginY() <= c.GetY())
+		{
+			if (b.GetOriginY() > c.GetY())
+			{
+				if (counterClockwise)
+				{
+					if (flag)
+					{
+						d++;
+					}
+					else if (IsPointWithinArc(a, b, c))
+					{
+						d++;
+					}
+				}
+				else if (flag && !IsPointWithinArc(a, b, c))
+				{
+					d++;
+				}
+			}
+			else if (counterClockwise && !flag)
+			{
+				if (b.GetOriginX() < c.GetX() && c.GetX() < a.GetOriginX() && IsPointWithinArc(a, b, c))
+				{
+					d++;
+				}
+			}
+			else if (!counterClockwise && flag && a.GetOriginX() < c.GetX() && c.GetX() < b.GetOriginX() && IsPointWithinArc(a, b, c))
+			{
+				d--;
+			}
+		}
+		else if (b.GetOriginY() <= c.GetY())
+		{
+			if (counterClockwise)
+			{
+				if (!flag && !IsPointWithinArc(a, b, c))
+				{
+					d--;
+				}
+			}
+			else if (flag)
+			{
+				if (IsPointWithinArc(a, b, c))
+				{
+					d--;
+				}
+			}
+			else
+			{
+				d--;
+			}
+		}
+		else if (counterClockwise && !flag)
+		{
+			if (a.GetOriginX() < c.GetX() && c.GetX() < b.GetOriginX() && IsPointWithinArc(a, b, c))
+			{
+				d++;
+			}
+		}
+		else if (!counterClockwise && flag && b.GetOriginX() < c.GetX() && c.GetX() < a.GetOriginX() && IsPointWithinArc(a, b, c))
+		{
+			d--;
+		}
+	}
+
+	internal static BoundaryPath ToCurveBoundary(Contour a)
+	{
+		return ToCurveBoundaries(new Contour[1] { a }, false)[0];
+	}
+
+	internal static BoundaryPath[] ToCurveBoundaries(IList<Contour> a, bool b)
+	{
+		BoundaryPath[] array = new BoundaryPath[a.Count];
+		int num = 0;
+		int num2 = a.Count - 1;
+		for (int i = num; i <= num2; i++)
+		{
+			Contour contour = a[i];
+			if (b)
+			{
+				contour.SetClosed(a: true);
+			}
+			// An open outline has one box fewer than it has vertices. With 0 vertices,
+			// VertexCount() - 1u wraps around in uint.
+			uint capacity = contour.IsLoop() ? contour.VertexCount() : contour.VertexCount() - 1u;
+			array[i] = new BoundaryPath(capacity);
+			for (uint j = 0u; j < contour.VertexCount() - 1u; j++)
+			{
+				Bounds4 box = CurveGeometry.ComputeBoundingBox(contour.vertices[(int)j], contour.vertices[(int)j + 1]);
+				array[i].AddBounds(box.MinX, box.MinY, box.MaxX, box.MaxY);
+			}
+			if (contour.IsLoop())
+			{
+				Bounds4 box2 = CurveGeometry.ComputeBoundingBox(contour.TailVertex(), contour.vertices[0]);
+				array[i].AddBounds(box2.MinX, box2.MinY, box2.MaxX, box2.MaxY);
+			}
+			array[i].Complete();
+		}
+		return array;
+	}
+
+	/// <summary>
+	/// Signed shoelace area: positive for counterclockwise outlines.
+	/// </summary>
+	public static double Area(Contour a)
+	{
+		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != SegmentKind.Curve))
+		{
+			return 0.0;
+		}
+		double a2 = 0.0;
+		a.ApplySegments(a, ref a2);
+		return a2 / 2.0;
+	}
+
+	public static bool AccumulateArea
+	(
+		uint a,
+		uint b,
+		Contour c,
+		ref double d
+	)
+	{
+		if (c.vertices[(int)a].GetSegmentKind() == SegmentKind.Curve)
+		{
+			// A curve is regenerated and its polyline is added with the shoelace formula. Its
+			// endpoint chord is not added.
+			c.vertices[(int)a].GetFlatCurve().Regen(Utility.RegenTolerance);
+			Vector2[] array = c.vertices[(int)a].GetFlatCurve().Vertices.Select(o => new Vector2(o.X, o.Y)).ToArray();
+			for (int j = 1; j < array.Length; j++)
+			{
+				d += Cross(array[j - 1].GetX(), array[j - 1].GetY(), array[j].GetX(), array[j].GetY());
+			}
+			return true;
+		}
+		// The chord term x_a*y_b - x_b*y_a. An arc then adds twice its circular-segment area
+		// (sector minus triangle). Example: bulge 1 on a chord of 2 gives radius 1 and angle pi,
+		// so the term is pi - 0 = pi, which is doubled area pi/2 after the halving.
+		double num3 = c.vertices[(int)a].GetOriginX() * c.vertices[(int)b].GetOriginY() - c.vertices[(int)a].GetOriginY() * c.vertices[(int)b].GetOriginX();
+		if (!c.vertices[(int)a].IsStraight())
+		{
+			double num4 = Math.Abs(c.vertices[(int)a].GetBulge());
+			double num5 = 4.0 * Math.Atan(num4);
+			double num6 = Vector2.Magnitude(Vector2.Subtract(c.vertices[(int)b].GetOrigin(), c.vertices[(int)a].GetOrigin()));
+			// Radius r = c(b²+1)/(4b), where b is the bulge and c is the chord length.
+			double num7 = num6 * (num4 * num4 + 1.0) / (4.0 * num4);
+			double num8 = num4 * num6 / 2.0;
+			double num9 = num7 - num8;
+			double num10 = num5 * num7 * num7;
+			double num11 = num6 * num9;
+			double num12 = num10 - num11;
+			if (c.vertices[(int)a].IsClockwise())
+			{
+				num12 = 0.0 - num12;
+			}
+			num3 += num12;
+		}
+		d += num3;
+		return true;
+	}
+
+	private static double Cross(double a, double b, double c, double d)
+	{
+		return (a)*(d)-(c)*(b);
+	}
+
+	/// <summary>
+	/// A point that matches the tail within Epsilon replaces the tail's segment data instead of
+	/// adding a duplicate vertex.
+	/// </summary>
+	public static void AppendPoint
+	(
+		Contour a,
+		BulgedSegment b
+	)
+	{
+		double tolerance = AngleMath.Epsilon;
+		if (a.VertexCount() == 0)
+		{
+			a.AddVertex(b);
+		}
+		else if (Vector2.AreEqualWithTolerance(a.TailVertex().GetOrigin(), b.GetOrigin(), tolerance))
+		{
+			a.TailVertex().SetBulge(b.GetBulge());
+			a.TailVertex().SetClosed(b.IsClosed());
+			a.TailVertex().SetStartAnchor(b.GetStartAnchor());
+			a.TailVertex().SetEndAnchor(b.GetEndAnchor());
+		}
+		else
+		{
+			a.AddVertex(b);
+		}
+	}
+
+	public static void Reverse2
+	(
+		Contour a
+	)
+	{
+		if (a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != SegmentKind.Curve))
+		{
+			return;
+		}
+		// Every VerticesCopy() call makes a new list that holds the same segment objects, so the
+		// setters here change the real vertices.
+		for (int i = 0; i < a.VerticesCopy().Count; i++)
+		{
+			if (a.VerticesCopy()[i].IsClosed())
+			{
+				int num = (i + a.VerticesCopy().Count - 1) % a.VerticesCopy().Count;
+				a.VerticesCopy()[i].SetClosed(false);
+				a.VerticesCopy()[i].SetEndAnchor(a.VerticesCopy()[num].GetStartAnchor());
+				do
+				{
+					i = (i + 1) % a.VerticesCopy().Count;
+				}
+				while (a.VerticesCopy()[i].IsClosed() && i != 0);
+				if (i != 0)
+				{
+					a.VerticesCopy()[i].SetClosed(true);
+					continue;
+				}
+				if (a.IsClosed())
+				{
+					a.VerticesCopy()[i].SetClosed(true);
+				}
+				break;
+			}
+		}
+		List<BulgedSegment> list = a.Vertices();
+		ListHelpers.RotateSwap(0, a.VerticesCopy().Count, list);
+		a.SetVertices(list);
+		// After the order is reversed, each segment's data must move to the vertex now at its
+		// start, and its bulge sign flips. The first vertex's data is kept so it can move to the
+		// tail.
+		double firstBulge = a.vertices[0].GetBulge();
+		Curve firstCurve = a.vertices[0].GetCurve();
+		for (uint j = 1u; j < a.VertexCount(); j++)
+		{
+			a.vertices[(int)j - 1].SetBulge(0.0 - a.vertices[(int)j].GetBulge());
+			a.vertices[(int)j - 1].SetCurve(a.vertices[(int)j].GetCurve());
+			if (a.vertices[(int)j - 1].GetCurve() != null)
+			{
+				a.vertices[(int)j - 1].GetCurve().Reverse();
+			}
+		}
+		a.TailVertex().SetBulge(0.0 - firstBulge);
+		a.TailVertex().SetCurve(firstCurve);
+		if (firstCurve != null)
+		{
+			firstCurve.Reverse();
+		}
+		foreach (BulgedSegment item in a.vertices)
+		{
+			object startAnchor = item.GetStartAnchor();
+			item.SetStartAnchor(item.GetEndAnchor());
+			item.SetEndAnchor(startAnchor);
+		}
+	}
+
+	/// <summary>
+	/// Replaces each arc with straight steps whose sagitta is at most |b|. Arcs with a radius below
+	/// b are kept as they are.
+	/// </summary>
+	public static Contour Offset
+	(
+		Contour a,
+		double b
+	)
+	{
+		Contour contour = new Contour();
+		contour.SetClosed(a.IsLoop());
+		a.ApplySegments(a, contour, b);
+		if (!a.IsLoop())
+		{
+			contour.AddVertex(a.TailVertex());
+		}
+		return contour;
+	}
+
+	public static bool SampleOffset
+	(
+		Contour a,
+		Contour b,
+		double c,
+		uint d,
+		uint e
+	)
+	{
+		BulgedSegment p = a.vertices[(int)d];
+		BulgedSegment p2 = a.vertices[(int)e];
+		if (p.IsStraight())
+		{
+			b.AddVertex(p);
+			return true;
+		}
+		ArcGeometry arc = CurveGeometry.ComputeArcCenter(p, p2);
+		if (arc.Radius < c + 1E-08)
+		{
+			b.AddVertex(p);
+			return true;
+		}
+		double num = PlanarOps.DirectionAngle(arc.Center, p.GetOrigin());
+		double b2 = PlanarOps.DirectionAngle(arc.Center, p2.GetOrigin());
+		double num2 = Math.Abs(AngleMath.AngleDifference(num, b2));
+		c = Math.Abs(c);
+		// Step angle where the sagitta equals c: 2·acos(1 - c/r). Example: r = 10 and c = 0.1 give
+		// about 0.283 rad, so a half circle takes 12 steps.
+		double num3 = Math.Abs(2.0 * Math.Acos(1.0 - c / arc.Radius));
+		uint num4 = (uint)Math.Ceiling(num2 / num3);
+		num3 = num2 / (double)num4;
+		if (p.IsClockwise())
+		{
+			num3 = 0.0 - num3;
+		}
+		b.AddVertex(p.GetOriginX(), p.GetOriginY(), 0.0, null, false, null, null);
+		for (uint i = 1u; i < num4; i++)
+		{
+			double num7 = (double)i * num3 + num;
+			b.AddVertex(arc.Radius * Math.Cos(num7) + arc.Center.GetX(), arc.Radius * Math.Sin(num7) + arc.Center.GetY(), 0.0, null, false, null, null);
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Merges consecutive vertices that have the same point, keeping the later bulge. A loop also
+	/// drops a tail that repeats the first point.
+	/// </summary>
+	public static Contour Simplify
+	(
+		Contour a,
+		double b
+	)
+	{
+		Contour contour = new Contour();
+		contour.SetClosed(a.IsLoop());
+		if (a.VertexCount() == 0)
+		{
+			return contour;
+		}
+		contour.Vertices().Capacity = (int)a.VertexCount();
+		contour.AddVertex(a.vertices[0]);
+		uint num = 1u;
+		uint num2 = a.VertexCount() - 1;
+		while (num <= num2)
+		{
+			if (Vector2.AreEqual(contour.TailVertex().GetOrigin(), a.vertices[(int)num].GetOrigin()))
+			{
+				contour.TailVertex().SetBulge(a.vertices[(int)num].GetBulge());
+			}
+			else
+			{
+				contour.AddVertex(a.vertices[(int)num]);
+			}
+			num++;
+		}
+		if (contour.IsLoop() && contour.VertexCount() > 1 && Vector2.AreEqual(contour.TailVertex().GetOrigin(), contour.vertices[0].GetOrigin()))
+		{
+			List<BulgedSegment> list = contour.VerticesCopy();
+			list.RemoveAt(contour.Vertices().Count - 1);
+			contour.SetVertices(list);
+		}
+		return contour;
+	}
+
+	public static double Length(Contour a)
+	{
+		if (a.VertexCount() < 2)
+		{
+			return 0.0;
+		}
+		double num = 0.0;
+		a.ApplySegments(ref num, a);
+		return num;
+	}
+
+	public static bool AccumulateLength
+	(
+		uint a,
+		uint b,
+		ref double c,
+		Contour d
+	)
+	{
+		c += CurveGeometry.ComputeLength(d.vertices[(int)a], d.vertices[(int)b]);
+		return true;
+	}
+
+	public override string ToString()
+	{
+		StringBuilder stringBuilder = new StringBuilder();
+		if (IsClosed())
+		{
+			stringBuilder.AppendLine(StringResources.GetString(923196289));
+		}
+		foreach (BulgedSegment item in VerticesCopy())
+		{
+			stringBuilder.Append(StringResources.GetString(923163388))
+				.Append(item.GetOrigin().GetX())
+				.Append(StringResources.GetString(923167762))
+				.Append(item.GetOrigin().GetY())
+				.Append(StringResources.GetString(923167762))
+				.Append(item.bulge)
+				.AppendLine(StringResources.GetString(923163380));
+		}
+		return stringBuilder.ToString();
+	}
+
+	/// <summary>
+	/// Shallow about the curve: vertices are rebuilt, but Curve objects and anchors are shared.
+	/// </summary>
+	public object Clone()
+	{
+		Contour contour = new Contour();
+		contour.SetClosed(IsClosed());
+		int num = 0;
+		int num2 = vertices.Count - 1;
+		for (int i = num; i <= num2; i++)
+		{
+			contour.AddVertex(vertices[i]);
+		}
+		return contour;
+	}
+}

@@ -1,0 +1,1065 @@
+#pragma warning disable  12,85,108,109,162,164,168,184,219,252,253,414,419,420,429,436,438,458,464,467,472,612,618,626,660,661,693,728,1058,1109,1522,1591,1634,1635,1685,1690,1691,1692,1712,1720,1723,1728
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using MIConvexHull;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Resources;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
+using System.Text.Encodings.Web;
+using System.Runtime.Versioning;
+
+internal sealed class SampleUnpacker<T0> : BlockTransform where T0 : struct
+{
+    protected bool HasRange;
+    protected long MinValue;
+    protected long SignedOffset;
+    protected double ScaleFactor;
+    protected double ScaleBias;
+    protected uint BitsPerSample;
+    protected object SampleMask;
+    protected static string SampleTypeName;
+    public SampleUnpacker(bool hasRange, uint stride, BufferAttribute buffer, long minValue, long signedOffset, double scaleFactor, double scaleBias, ulong limit, string sampleTypeName = "") : base(stride, buffer, SampleUnpacker<T0>.GetTypeSize(sampleTypeName), limit)
+    {
+        HasRange = hasRange;
+        MinValue = minValue;
+        SignedOffset = signedOffset;
+        ScaleFactor = scaleFactor;
+        ScaleBias = scaleBias;
+        SampleUnpacker<T0>.SampleTypeName = sampleTypeName;
+        ArchiveReader reader = buffer.Data.udh();
+        BitsPerSample = reader.FloorLog2(MinValue, SignedOffset);
+        // C# masks a ulong shift count to its low six bits, so 1ul << 64 would equal 1ul << 0 and
+        // the mask would come out as 0; the 64-bit width is therefore special-cased to all ones.
+        // For 5 bits the mask is (1 << 5) - 1 = 31.
+        SampleMask = (BitsPerSample == 64u ? (object)ulong.MaxValue : (object)((1ul << (int)BitsPerSample) - 1ul));
+    }
+    protected static readonly ulong SampleBits = (ulong)System.Runtime.CompilerServices.Unsafe.SizeOf<T0>() * 8ul;
+    /// <summary>
+    ///     Retrieves the size in bytes of the primitive type named by <paramref name="typeName"/>.
+    /// </summary>
+    /// <returns>The size in bytes, or 0 when the type is not recognized.</returns>
+    private static uint GetTypeSize(string typeName)
+    {
+        if (typeName == StringResources.GetString(922957945))
+        {
+            return 1u;
+        }
+        if (typeName == StringResources.GetString(922957933))
+        {
+            return 2u;
+        }
+        if (typeName == StringResources.GetString(922957920))
+        {
+            return 4u;
+        }
+        if (typeName == StringResources.GetString(922957907))
+        {
+            return 8u;
+        }
+        return 0u;
+    }
+    public override ulong TransformBlock(byte[] data, ulong offsetStart, ulong offsetEnd)
+    {
+        // Only as many samples as remain in Source are taken, even when the bit span would hold
+        // more.
+        ulong available = Source.udc() - Source.udj();
+        ulong span = offsetEnd - offsetStart;
+        // Number of whole samples that fit in the bit span, for example 40 bits at 5 bits per
+        // sample gives 8. A zero span or a zero width gives 0 and nothing is unpacked.
+        ulong fitting = (ulong)((span != 0ul && BitsPerSample != 0u) ? (long)(span / BitsPerSample) : 0L);
+        ulong count = System.Math.Min(available, fitting);
+        // Clamps the count so that Total never goes past Limit across repeated calls.
+        if (count > Limit - Total)
+        {
+            count = Limit - Total;
+        }
+        // One slot per packed word of T0. A trailing partial word, or a type name that GetTypeSize
+        // does not recognize, gives a size that does not match the bytes read below.
+        T0[] samples = new T0[data.Length / (long)SampleUnpacker<T0>.GetTypeSize(SampleUnpacker<T0>.SampleTypeName)];
+        int index = 0;
+        using (System.IO.MemoryStream stream = new System.IO.MemoryStream(data))
+        using (System.IO.BinaryReader reader = new System.IO.BinaryReader(stream))
+        {
+            // Reads the whole buffer as little-endian words of T0. Any other element type stops
+            // the loop at once and leaves the array zeroed.
+            while (reader.BaseStream.Position < reader.BaseStream.Length)
+            {
+                object value;
+                if (typeof(T0) == typeof(ushort))
+                {
+                    value = reader.ReadUInt16();
+                }
+                else if (typeof(T0) == typeof(byte))
+                {
+                    value = reader.ReadByte();
+                }
+                else if (typeof(T0) == typeof(uint))
+                {
+                    value = reader.ReadUInt32();
+                }
+                else if (typeof(T0) == typeof(ulong))
+                {
+                    value = reader.ReadUInt64();
+                }
+                else
+                {
+                    break;
+                }
+                samples[index] = (T0)value;
+                index = index + 1;
+            }
+        }
+        int sampleIndex = 0;
+        ulong bitOffset = offsetStart;
+        UnpackSamples(samples, ref sampleIndex, ref bitOffset, ref count);
+        Total = Total + count;
+        // Returns the number of bits consumed, so the caller can advance offsetStart by exactly
+        // count * BitsPerSample.
+        return count * BitsPerSample;
+    }
+    /// <summary>
+    /// Extracts count samples of BitsPerSample bits each, LSB first, starting bitOffset bits into
+    /// samples[index]. Both cursors are passed by ref so that they end just past the last sample.
+    /// Each step assumes BitsPerSample is no larger than the word width of T0.
+    /// </summary>
+    private void UnpackSamples(T0[] samples, ref int index, ref ulong bitOffset, ref ulong count)
+    {
+        {
+            byte byteValue;
+            ushort shortValue;
+            uint intValue;
+            ulong longValue;
+            int i = 0;
+            for (; i < (int)count; i++)
+            {
+                byte byteWord;
+                ushort shortWord;
+                uint intWord;
+                ulong longWord;
+                long byteSample, shortSample, intSample, longSample;
+                if (typeof(T0) == typeof(byte))
+                {
+                    byteWord = (byte)(object)samples[index];
+                    byteValue = 0;
+                    if (bitOffset == 0ul)
+                    {
+                        byteValue = byteWord;
+                    }
+                    else
+                    {
+                        // The sample lies wholly inside the current word, so a right shift brings
+                        // it down to bit 0.
+                        if (bitOffset + BitsPerSample <= SampleUnpacker<T0>.SampleBits)
+                        {
+                            byteValue = (byte)(byteWord >> (int)bitOffset);
+                        }
+                        else
+                        {
+                            // The sample straddles two words. The low part comes from the top of
+                            // this word and the high part from the bottom of the next. This reads
+                            // samples[index + 1], so the packed data must hold that following
+                            // word. With 8-bit words, a 5-bit width and bitOffset 6, the result is
+                            // (next << 2) | (word >> 6), then masked to 5 bits.
+                            byte nextByte = (byte)(object)samples[index + 1];
+                            int byteShift = (int)bitOffset;
+                            int byteRest = (int)(SampleUnpacker<T0>.SampleBits - bitOffset);
+                            byteValue = (byte)((nextByte << byteRest) | (byteWord >> byteShift));
+                        }
+                    }
+                    byteValue = (byte)(byteValue & System.Convert.ToByte(SampleMask));
+                    // Narrow samples are stored as unsigned distances from MinValue, so adding it
+                    // restores the value.
+                    byteSample = MinValue + byteValue;
+                    if (HasRange)
+                    {
+                        // With a range, udn also receives the scale factor and bias. Without one,
+                        // the raw integer is passed on.
+                        Source.udn(byteSample, ScaleFactor, ScaleBias);
+                    }
+                    else
+                    {
+                        Source.udn(byteSample);
+                    }
+                    bitOffset = bitOffset + BitsPerSample;
+                    // When the cursor crosses the word boundary, it moves to the next word and
+                    // keeps the leftover bit position, for example 6 + 5 = 11 becomes 3 in the
+                    // next byte.
+                    if (bitOffset >= 8ul)
+                    {
+                        bitOffset = bitOffset - 8ul;
+                        index = index + 1;
+                    }
+                }
+                else
+                {
+                    if (typeof(T0) == typeof(ushort))
+                    {
+                        shortWord = (ushort)(object)samples[index];
+                        shortValue = 0;
+                        if (bitOffset == 0ul)
+                        {
+                            shortValue = shortWord;
+                        }
+                        else
+                        {
+                            if (bitOffset + BitsPerSample <= SampleUnpacker<T0>.SampleBits)
+                            {
+                                shortValue = (ushort)(shortWord >> (int)bitOffset);
+                            }
+                            else
+                            {
+                                ushort nextShort = (ushort)(object)samples[index + 1];
+                                int shortShift = (int)bitOffset;
+                                int shortRest = (int)(SampleUnpacker<T0>.SampleBits - bitOffset);
+                                shortValue = (ushort)((nextShort << shortRest) | (shortWord >> shortShift));
+                            }
+                        }
+                        shortValue = (ushort)(shortValue & System.Convert.ToUInt16(SampleMask));
+                        shortSample = MinValue + shortValue;
+                        if (HasRange)
+                        {
+                            Source.udn(shortSample, ScaleFactor, ScaleBias);
+                        }
+                        else
+                        {
+                            Source.udn(shortSample);
+                        }
+                        bitOffset = bitOffset + BitsPerSample;
+                        if (bitOffset >= 16ul)
+                        {
+                            bitOffset = bitOffset - 16ul;
+                            index = index + 1;
+                        }
+                    }
+                    else
+                    {
+                        if (typeof(T0) == typeof(uint))
+                        {
+                            intWord = (uint)(object)samples[index];
+                            intValue = 0u;
+                            if (bitOffset == 0ul)
+                            {
+                                intValue = intWord;
+                            }
+                            else
+                            {
+                                if (bitOffset + BitsPerSample <= SampleUnpacker<T0>.SampleBits)
+                                {
+                                    intValue = intWord >> (int)bitOffset;
+                                }
+                                else
+                                {
+                                    uint nextInt = (uint)(object)samples[index + 1];
+                                    int intShift = (int)bitOffset;
+                                    int intRest = (int)(SampleUnpacker<T0>.SampleBits - bitOffset);
+                                    intValue = (uint)((nextInt << intRest) | (intWord >> intShift));
+                                }
+                            }
+                            intValue &= System.Convert.ToUInt32(SampleMask);
+                            intSample = MinValue + intValue;
+                            if (HasRange)
+                            {
+                                Source.udn(intSample, ScaleFactor, ScaleBias);
+                            }
+                            else
+                            {
+                                Source.udn(intSample);
+                            }
+                            bitOffset = bitOffset + BitsPerSample;
+                            if (bitOffset >= 32ul)
+                            {
+                                bitOffset = bitOffset - 32ul;
+                                index = index + 1;
+                            }
+                        }
+                        else
+                        {
+                            if (typeof(T0) == typeof(ulong))
+                            {
+                                longWord = (ulong)(object)samples[index];
+                                longValue = 0ul;
+                                if (bitOffset == 0ul)
+                                {
+                                    longValue = longWord;
+                                }
+                                else
+                                {
+                                    if (bitOffset + BitsPerSample <= SampleUnpacker<T0>.SampleBits)
+                                    {
+                                        longValue = longWord >> (int)bitOffset;
+                                    }
+                                    else
+                                    {
+                                        ulong nextLong = (ulong)(object)samples[index + 1];
+                                        int longShift = (int)bitOffset;
+                                        int longRest = (int)(SampleUnpacker<T0>.SampleBits - bitOffset);
+                                        longValue = (ulong)((nextLong << longRest) | (longWord >> longShift));
+                                    }
+                                }
+                                longValue &= System.Convert.ToUInt64(SampleMask);
+                                // The 64-bit path uses SignedOffset instead of MinValue as the
+                                // base. The cast to long reinterprets the top bit as a sign.
+                                longSample = SignedOffset + (long)longValue;
+                                if (HasRange)
+                                {
+                                    Source.udn(longSample, ScaleFactor, ScaleBias);
+                                }
+                                else
+                                {
+                                    Source.udn(longSample);
+                                }
+                                bitOffset = bitOffset + BitsPerSample;
+                                if (bitOffset >= 64ul)
+                                {
+                                    bitOffset = bitOffset - 64ul;
+                                    index = index + 1;
+                                }
+                            }
+                            else
+                            {
+                                // Only byte, ushort, uint and ulong words are supported.
+                                throw new System.NotSupportedException(StringResources.GetString(922957894) + typeof(T0));
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+}
+internal sealed class SignalRotator
+{
+    private AdapterFactory adapter;
+    public SignalRotator(AdapterFactory adapter)
+    {
+        this.adapter = adapter;
+    }
+    public SignalRotator()
+    {
+        StringMatcher matcher = new StringMatcher();
+        Context context = new Context();
+        MachineParameters machineParameters = new MachineParameters(context);
+        ArrayReader arrayReader = new ArrayReader(context);
+        LevelEstimator levelEstimator = new LevelEstimator(context);
+        Pipeline pipeline = new Pipeline(context, machineParameters, arrayReader, levelEstimator);
+        AdapterFactory factory = new AdapterFactory(matcher, pipeline);
+        adapter = factory;
+    }
+    /// <summary>
+    /// Computes the unit vector of (x, y) and its length, scaling the components to avoid overflow and underflow.
+    /// </summary>
+    /// <param name="x">A <see cref="double" /> value containing the x coordinate of the vector.</param>
+    /// <param name="y">A <see cref="double" /> value containing the y coordinate of the vector.</param>
+    /// <param name="nx">A <see cref="double" /> value containing the x coordinate of the final normalized vector.</param>
+    /// <param name="ny">A <see cref="double" /> value containing the y coordinate of the final normalized vector.</param>
+    /// <param name="length">A <see cref="double" /> value receiving the length of the vector.</param>
+    public void ComputeScaledRotation(double x, double y, ref double nx, ref double ny, ref double length)
+    {
+        double sx, sy;
+        int count = 0;
+        int index = 0;
+        double scale, maxAbs, invScale;
+        double lower = 0d;
+        sx = 0d;
+        sy = 0d;
+        double upper = 0d;
+        scale = 0d;
+        invScale = 0d;
+        maxAbs = 0d;
+        // Compute the exponential scale factor
+        upper = adapter.ljh(StringResources.GetString(923160720));
+        lower = adapter.ljh(StringResources.GetString(923160749));
+        // scale is base^k, with k the truncated half of log_base(upper / lower), so it sits about
+        // halfway between the two limits in magnitude. Multiplying by a power of the base only
+        // moves the exponent.
+        scale = System.Math.Pow(adapter.ljh(StringResources.GetString(923160805)), System.Convert.ToInt32(System.Math.Truncate(System.Math.Log(upper / lower) / System.Math.Log(adapter.ljh(StringResources.GetString(923160805))) / 2d)));
+        invScale = 1 / scale;
+        // When one component is zero, the method returns early with the other component as the
+        // length. That length keeps its sign, and the sign rule at the end of the method is not
+        // applied.
+        if (y == 0d)
+        {
+            // The y component is null
+            nx = 1d;
+            ny = 0d;
+            length = x;
+            return;
+        }
+        else if (x == 0d)
+        {
+            // The x component is null
+            nx = 0d;
+            ny = 1d;
+            length = y;
+            return;
+        }
+        else
+        {
+            // The vector has components on both axis
+            sx = x;
+            sy = y;
+            maxAbs = System.Math.Max(System.Math.Abs(sx), System.Math.Abs(sy));
+            // Large vectors are shrunk repeatedly by scale until both components are below
+            // invScale. This keeps the sum of squares from overflowing. count records how many
+            // times this was done.
+            if (maxAbs >= invScale)
+            {
+                count = 0;
+                do
+                {
+                    count = count + 1;
+                    sx = sx * scale;
+                    sy = sy * scale;
+                    maxAbs = System.Math.Max(System.Math.Abs(sx), System.Math.Abs(sy));
+                } while (!(maxAbs < invScale));
+                length = System.Math.Sqrt(System.Math.Pow(sx, 2d) + System.Math.Pow(sy, 2d));
+                nx = sx / length;
+                ny = sy / length;
+                for (index = 1; index <= count; index++)
+                {
+                    // Compute the length scaled back to the initial units
+                    length = length * invScale;
+                }
+            }
+            else if (maxAbs <= scale)
+            {
+                count = 0;
+                do
+                {
+                    count = count + 1;
+                    sx = sx * invScale;
+                    sy = sy * invScale;
+                    maxAbs = System.Math.Max(System.Math.Abs(sx), System.Math.Abs(sy));
+                } while (!(maxAbs > scale));
+                length = System.Math.Sqrt(System.Math.Pow(sx, 2d) + System.Math.Pow(sy, 2d));
+                nx = sx / length;
+                ny = sy / length;
+                // Applies the inverse factor count times. The direction nx, ny needs no
+                // correction, because scaling does not change it.
+                for (index = 1; index <= count; index++)
+                {
+                    // Compute the length scaled back to the initial units
+                    length = length * scale;
+                }
+            }
+            else
+            {
+                length = System.Math.Sqrt(System.Math.Pow(sx, 2d) + System.Math.Pow(sy, 2d));
+                nx = sx / length;
+                ny = sy / length;
+            }
+        }
+        // If the dominant component is x and the result points the other way,
+        if ((System.Math.Abs(x) > System.Math.Abs(y)) && nx < 0)
+        {
+            // reverse all signs
+            nx = -nx;
+            ny = -ny;
+            length = -length;
+        }
+    }
+}
+internal sealed class IntervalWireLeaf : GfxLeafBase
+{
+    public devDept.Geometry.Point2D Position;
+    public double Weight;
+    public devDept.Geometry.Interval Range;
+    internal IntervalWireLeaf(devDept.Geometry.Point2D position, double weight, double start, double end, devDept.Eyeshot.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf leaf, int index) : base(attributes, leaf, index)
+    {
+        Position = position;
+        Weight = weight;
+        Range = new devDept.Geometry.Interval(start, end);
+    }
+}
+internal sealed class NurbsCurveEntity : Entity2
+{
+    private double[] knots;
+    private int degree;
+    private devDept.Geometry.Point4D[] controlPoints;
+    private int subType;
+    private bool closed;
+    private bool periodic;
+    private int option;
+    private bool rational;
+    private double startParameter;
+    private double endParameter;
+    /// <summary>
+    /// Constructor for Spline
+    /// </summary>
+    public NurbsCurveEntity(int degree, double[] knots, devDept.Geometry.Point4D[] controlPoints, int subType, bool closed, bool periodic, int option, bool rational, bool visible, string layerName, System.Drawing.Color color, bool reserved) : base(StringResources.GetString(923234295), visible, layerName, color)
+    {
+        // The knots are copied, so the caller's array can change afterwards. The control point
+        // array is stored by reference.
+        this.knots = new double[knots.Length];
+        knots.CopyTo(this.knots, 0);
+        this.degree = degree;
+        this.controlPoints = controlPoints;
+        this.subType = subType;
+        this.closed = closed;
+        this.periodic = periodic;
+        this.option = option;
+        this.rational = rational;
+        // The parameter range defaults to the full knot span, from the first knot to the last.
+        startParameter = knots[0];
+        endParameter = knots[knots.Length - 1];
+        isFlagged = 126;
+        label = StringResources.GetString(923180748);
+    }
+    public NurbsCurveEntity(int code, int layer, int colorIndex, int lineWeight, bool visible, bool locked, int groupId) : base(code, layer, colorIndex, lineWeight, visible, locked, groupId)
+    {
+    }
+    /// <summary>
+    /// Returns Spline information.
+    /// </summary>
+    public void GetNurbsData(out int degree, out double[] knots, out devDept.Geometry.Point4D[] controlPoints, out double startParameter, out double endParameter)
+    {
+        degree = this.degree;
+        knots = this.knots;
+        controlPoints = this.controlPoints;
+        startParameter = this.startParameter;
+        endParameter = this.endParameter;
+    }
+    public override void WriteFlagEntry(System.Collections.Generic.Dictionary<string, int> table)
+    {
+        base.WriteFlagEntry(table);
+        // Record layout: last point index, degree, closed, periodic, two zero fields, knots, all
+        // weights, then the Euclidean x, y, z of each point, the start and end parameters, and
+        // three fixed trailing values. ProcessChildren reads the same order.
+        AppendNumber(controlPoints.GetLength(0) - 1, ',');
+        AppendNumber(degree, ',');
+        AppendFlag(closed, ',');
+        AppendFlag(periodic, ',');
+        AppendNumber(0, ',');
+        AppendNumber(0, ',');
+        for (int i = 0; i < knots.Length; i++)
+        {
+            AppendFloat(knots[i], ',');
+        }
+        for (int i = 0; i < controlPoints.Length; i++)
+        {
+            AppendFloat(controlPoints[i].W, ',');
+        }
+        for (int i = 0; i < controlPoints.GetLength(0); i++)
+        {
+            // Points are held in homogeneous form, weight times coordinate, so the record stores
+            // them divided back to Euclidean values.
+            devDept.Geometry.Point3D point = controlPoints[i].Euclid;
+            AppendFloat(point.X, ',');
+            AppendFloat(point.Y, ',');
+            AppendFloat(point.Z, ',');
+        }
+        AppendFloat(startParameter, ',');
+        AppendFloat(endParameter, ',');
+        AppendFloat(0d, ',');
+        AppendFloat(0d, ',');
+        AppendFloat(1d, ';');
+    }
+    public override void ProcessChildren(string record, System.Collections.Generic.List<Entity2> children)
+    {
+        int position;
+        string[] fields = Entity2.SplitFields(record);
+        // The field holds the last point index, hence the + 1.
+        long pointCount = (long)StringCodec.ParseLengthPrefix(fields[1]) + 1L;
+        if (pointCount < 0L || pointCount > fields.Length)
+        {
+            throw new System.IO.InvalidDataException();
+        }
+        controlPoints = new devDept.Geometry.Point4D[pointCount];
+        degree = StringCodec.ParseLengthPrefix(fields[2]);
+        // A degree of -1 means the record carries no curve data. controlPoints is left allocated
+        // but unfilled, and the other fields are left unchanged.
+        if (degree == -1)
+        {
+            return;
+        }
+        // Field count check: 7 header fields, n + degree + 1 knots, n weights plus 3n coordinates,
+        // and 2 parameters. For n = 4 and degree = 3 this needs 7 + 8 + 16 + 2 = 33 fields.
+        if (degree < 0 || 7L + (pointCount + degree + 1L) + 4L * pointCount + 2L > fields.Length)
+        {
+            throw new System.IO.InvalidDataException();
+        }
+        closed = System.Convert.ToBoolean(StringCodec.ParseLengthPrefix(fields[3]));
+        periodic = System.Convert.ToBoolean(StringCodec.ParseLengthPrefix(fields[4]));
+        option = StringCodec.ParseLengthPrefix(fields[5]);
+        rational = System.Convert.ToBoolean(StringCodec.ParseLengthPrefix(fields[6]));
+        knots = new double[controlPoints.GetLength(0) + degree + 1];
+        position = 7;
+        int pointIndex, weightIndex;
+        for (int knotIndex = 0; knotIndex < knots.Length; knotIndex++)
+        {
+            knots[knotIndex] = devDept.Geometry.Utility.DoubleParse(fields[position++]);
+        }
+        // All the weights come before any of the coordinates, so they are read first. The
+        // coordinates below are then multiplied by the weight of their own point.
+        for (weightIndex = 0; weightIndex < controlPoints.GetLength(0); weightIndex++)
+        {
+            controlPoints[weightIndex] = new devDept.Geometry.Point4D();
+            controlPoints[weightIndex].W = devDept.Geometry.Utility.DoubleParse(fields[position++]);
+        }
+        for (pointIndex = 0; pointIndex < controlPoints.GetLength(0); pointIndex++)
+        {
+            double weight = controlPoints[pointIndex].W;
+            controlPoints[pointIndex].X = devDept.Geometry.Utility.DoubleParse(fields[position++]) * weight;
+            controlPoints[pointIndex].Y = devDept.Geometry.Utility.DoubleParse(fields[position++]) * weight;
+            controlPoints[pointIndex].Z = devDept.Geometry.Utility.DoubleParse(fields[position++]) * weight;
+        }
+        startParameter = devDept.Geometry.Utility.DoubleParse(fields[position++]);
+        endParameter = devDept.Geometry.Utility.DoubleParse(fields[position++]);
+    }
+    /// <summary>
+    /// Adjusts spline control points and knots in order to delete multiple knots..
+    /// </summary>
+    public void TrimRedundantKnots(int degree, ref double[] knots, ref devDept.Geometry.Point4D[] points)
+    {
+        int multiplicity = 1;
+        int i, j, k;
+        // Counts the leading run of equal knots, stopping two knots short of the end. For degree 3
+        // and knots 0,0,0,0,0,1,... the multiplicity is 5, so 1 knot and 1 point are dropped from
+        // the front.
+        for (k = 0; k < knots.Length - 2; k++)
+        {
+            if (knots[k] != knots[k + 1])
+            {
+                break;
+            }
+            multiplicity = multiplicity + 1;
+        }
+        int last;
+        if (multiplicity > degree + 1)
+        {
+            int excess = multiplicity - degree - 1;
+            int knotCount = knots.Length - excess;
+            double[] newKnots = new double[knotCount];
+            int pointCount = points.Length - excess;
+            devDept.Geometry.Point4D[] newPoints = new devDept.Geometry.Point4D[pointCount];
+            for (i = 0; i < knotCount; i++)
+            {
+                // The front case shifts both arrays left by excess. The back case below keeps the
+                // prefix and drops the tail.
+                newKnots[i] = knots[i + excess];
+                if (i < pointCount)
+                {
+                    newPoints[i] = points[i + excess];
+                }
+            }
+            knots = newKnots;
+            points = newPoints;
+        }
+        multiplicity = 1;
+        // The trailing run is counted on the knots as they are after any front trimming.
+        for (last = knots.Length - 1; last > 0; last--)
+        {
+            if (knots[last] != knots[last - 1])
+            {
+                break;
+            }
+            multiplicity = multiplicity + 1;
+        }
+        if (multiplicity > degree + 1)
+        {
+            int excess = multiplicity - degree - 1;
+            int knotCount = knots.Length - excess;
+            double[] newKnots = new double[knotCount];
+            int pointCount = points.Length - excess;
+            devDept.Geometry.Point4D[] newPoints = new devDept.Geometry.Point4D[pointCount];
+            for (j = 0; j < knotCount; j++)
+            {
+                newKnots[j] = knots[j];
+                if (j < pointCount)
+                {
+                    newPoints[j] = points[j];
+                }
+            }
+            knots = newKnots;
+            points = newPoints;
+        }
+    }
+    /// <summary>
+    /// Drops any point whose span to the next point is within tolerance. The last point is always
+    /// kept. The method returns true when at least one point was dropped. It needs at least one
+    /// point, because count - 1 sizes an array.
+    /// </summary>
+    public static bool RemoveDuplicatePoints(System.Collections.Generic.IList<devDept.Geometry.Point4D> points, out System.Collections.Generic.List<devDept.Geometry.Point4D> filtered, out System.Collections.Generic.List<double> parameters)
+    {
+        int i, count, j;
+        double totalLength;
+        double[] spanLengths;
+        double tolerance;
+        bool removed = false;
+        count = points.Count;
+        totalLength = 0d;
+        spanLengths = new double[count - 1];
+        //  Collect length of spans
+        for (i = 0; i < count - 1; i++)
+        {
+            spanLengths[i] = points[i].DistanceTo((devDept.Geometry.Point3D)points[i + 1]);
+            totalLength = totalLength + spanLengths[i];
+        }
+        // The tolerance is relative to the total polyline length and floored at 1e-12, so a
+        // degenerate input of all-coincident points still compares against a positive value.
+        tolerance = totalLength * devDept.Geometry.Utility.also;
+        // Compute a local tolerance for the spans
+        if (tolerance < 1e-12)
+        {
+            tolerance = 1e-12;
+        }
+        filtered = new System.Collections.Generic.List<devDept.Geometry.Point4D>(count);
+        parameters = new System.Collections.Generic.List<double>(count);
+        int parameterIndex = 0;
+        // parameters starts with an extra 0 and ends with the last index twice. For 4 points with
+        // none dropped it holds 0,0,1,2,3,3.
+        parameters.Add(0);
+        for (j = 0; j < count - 1; j++)
+        {
+            if (spanLengths[j] > tolerance)
+            {
+                filtered.Add(points[j]);
+                parameters.Add(parameterIndex++);
+            }
+            else
+            {
+                removed = true;
+            }
+        }
+        filtered.Add(points[count - 1]);
+        parameters.Add(filtered.Count - 1);
+        parameters.Add(filtered.Count - 1);
+        return removed;
+    }
+}
+internal class TreeNode2
+{
+    internal TreeNode2 Parent;
+    internal int IndexInParent;
+    internal Owner Owner;
+    internal Transform3D Transform;
+    private bool flagged;
+    internal System.Collections.Generic.List<LongPair> Items = new System.Collections.Generic.List<LongPair>();
+    internal System.Collections.Generic.List<TreeNode2> Children = new System.Collections.Generic.List<TreeNode2>();
+    public TreeNode2()
+    {
+    }
+    /// <summary>
+    /// Returns true when the number of ancestors is even, so the root gives true.
+    /// </summary>
+    private bool GetDepthParity()
+    {
+        bool even = true;
+        for (TreeNode2 node = Parent; node != null; node = node.Parent)
+        {
+            even = !even;
+        }
+        return even;
+    }
+    /// <summary> Retrieve the number of child nodes </summary>
+    public int GetChildCount()
+    {
+        return Children.Count;
+    }
+    /// <summary>Direct retrieval of the contained entities</summary>
+    public System.Collections.Generic.List<LongPair> GetItems()
+    {
+        return Items;
+    }
+    /// <summary>Attach a child node</summary>
+    internal void AddChild(TreeNode2 child)
+    {
+        // IndexInParent must match the child's position in Children. GetNextSibling relies on
+        // this, so children must be added only through this method.
+        int index = Children.Count;
+        Children.Add(child);
+        child.Parent = this;
+        child.IndexInParent = index;
+    }
+    /// <summary>
+    /// A leaf falls through to the next node in depth-first order rather than returning null.
+    /// </summary>
+    public TreeNode2 GetFirstChild()
+    {
+        if (Children.Count > 0)
+        {
+            return Children[0];
+        }
+        return GetNextSibling();
+    }
+    /// <summary>Retrieve the next node for the depth first traversal</summary>
+    /// <remarks>This property traverses the node tree in a depth first order.</remarks>
+    internal TreeNode2 GetNextSibling()
+    {
+        // When a node is the last child, the search climbs to the nearest ancestor that has a
+        // following sibling. It gives null only after the whole tree from the root is exhausted.
+        if (Parent == null)
+        {
+            return null;
+        }
+        if (IndexInParent == (Parent.Children.Count - 1))
+        {
+            return Parent.GetNextSibling();
+        }
+        return Parent.Children[IndexInParent + 1];
+    }
+    /// <summary>Retrieve a list of child nodes</summary>
+    public System.Collections.Generic.List<TreeNode2> GetChildren()
+    {
+        return Children;
+    }
+    /// <summary>Returns the parent node (null if this is the root)</summary>
+    public TreeNode2 GetParent()
+    {
+        return Parent;
+    }
+    public bool HasOddDepth()
+    {
+        return GetDepthParity();
+    }
+    /// <summary>Return True if this node has been marked</summary>
+    public bool IsFlagged()
+    {
+        return flagged;
+    }
+    /// <summary>Mark or unmark this node</summary>
+    public void SetFlag(bool value)
+    {
+        flagged = value;
+    }
+}
+internal sealed class FilterBankProcessor
+{
+    private StringMatcher stringMatcher;
+    private AdapterFactory adapterFactory;
+    private Mapper mapper;
+    private Initializer initializer;
+    private Assembler assembler;
+    private MatrixColumnScaler columnScaler;
+    private Reducer reducer;
+    private Filter filter;
+    private ErrorLog errorLog;
+    public FilterBankProcessor(StringMatcher stringMatcher, AdapterFactory adapterFactory, Mapper mapper, Initializer initializer, Assembler assembler, MatrixColumnScaler columnScaler, Reducer reducer, Filter filter, ErrorLog errorLog)
+    {
+        this.stringMatcher = stringMatcher;
+        this.adapterFactory = adapterFactory;
+        this.mapper = mapper;
+        this.initializer = initializer;
+        this.assembler = assembler;
+        this.columnScaler = columnScaler;
+        this.reducer = reducer;
+        this.filter = filter;
+        this.errorLog = errorLog;
+    }
+    public FilterBankProcessor()
+    {
+        StringMatcher matcher = new StringMatcher();
+        Context context = new Context();
+        ErrorLog log;
+        AdapterFactory factory;
+        Initializer init;
+        SumOfSquaresHelper sumOfSquares = new SumOfSquaresHelper();
+        log = new ErrorLog();
+        MagnitudeCalculator magnitude;
+        Counter counter;
+        SignalRotator rotator;
+        AuxiliaryRoutines auxiliary;
+        Aggregator aggregator;
+        Normalizer normalizer;
+        Buffer2 buffer = new Buffer2();
+        RotationApplier rotationApplier = new RotationApplier();
+        Collector collector = new Collector();
+        BoundsChecker boundsChecker = new BoundsChecker();
+        MatrixColumnScaler scaler = new MatrixColumnScaler();
+        magnitude = new MagnitudeCalculator();
+        counter = new Counter();
+        SymmetricRotationSolver symmetricSolver = new SymmetricRotationSolver();
+        VectorSwapper swapper = new VectorSwapper();
+        MachineParameters machineParameters = new MachineParameters(context);
+        ArrayReader arrayReader = new ArrayReader(context);
+        LevelEstimator levelEstimator = new LevelEstimator(context);
+        Pipeline pipeline = new Pipeline(context, machineParameters, arrayReader, levelEstimator);
+        factory = new AdapterFactory(matcher, pipeline);
+        Mapper newMapper = new Mapper(sumOfSquares, matcher);
+        init = new Initializer(matcher, factory, log);
+        rotator = new SignalRotator(factory);
+        auxiliary = new AuxiliaryRoutines(matcher);
+        Assembler newAssembler = new Assembler(buffer, rotationApplier, rotator, collector, auxiliary, boundsChecker, log, matcher);
+        aggregator = new Aggregator(matcher, sumOfSquares);
+        SolverHelper solverHelper = new SolverHelper(matcher, log);
+        normalizer = new Normalizer(matcher, log);
+        Reducer newReducer = new Reducer(matcher, factory, aggregator, magnitude, counter, symmetricSolver, rotator, init, auxiliary, solverHelper, normalizer, swapper, log);
+        Filter newFilter = new Filter(factory, aggregator, magnitude, counter, init, normalizer, log);
+        stringMatcher = matcher;
+        adapterFactory = factory;
+        mapper = newMapper;
+        initializer = init;
+        assembler = newAssembler;
+        columnScaler = scaler;
+        reducer = newReducer;
+        filter = newFilter;
+        errorLog = log;
+    }
+    /// <summary>
+    /// Banded symmetric eigen solve with Fortran-style 1-based indexing. Each base is offset by -1
+    /// (or by -1 minus the stride for 2-D arrays), so that element (i, j) sits at i + j * stride +
+    /// base. info reports a bad argument as minus its position, and a solver failure as a positive
+    /// value.
+    /// </summary>
+    public void ApplyFilterBank(string job, string mode, int n, int bandwidth, ref double[] matrix, int matrixOffset, int leadingDim, ref double[] result, int resultOffset, ref double[] vectors, int vectorsOffset, int vectorsStride, ref double[] work, int workOffset, ref int info)
+    {
+        double norm;
+        bool wantVectors;
+        int workIndex, scaled;
+        double scaleFactor;
+        int workBase;
+        bool isUpper = false;
+        wantVectors = false;
+        int limit, vectorIndex;
+        double maxNorm, minNorm, smallNum, precision;
+        int matrixBase, resultBase, vectorsBase;
+        int subInfo = 0;
+        limit = 0;
+        workIndex = 0;
+        vectorIndex = 0;
+        scaled = 0;
+        norm = 0;
+        precision = 0;
+        maxNorm = 0;
+        minNorm = 0;
+        scaleFactor = 0;
+        smallNum = 0;
+        matrixBase = -1 - leadingDim + matrixOffset;
+        resultBase = -1 + resultOffset;
+        vectorsBase = -1 - vectorsStride + vectorsOffset;
+        workBase = -1 + workOffset;
+        // Only the first character of job and mode is looked at.
+        job = job.Substring(0, 1);
+        mode = mode.Substring(0, 1);
+        wantVectors = stringMatcher.ulv(job, StringResources.GetString(923160813));
+        isUpper = stringMatcher.ulv(mode, StringResources.GetString(923160904));
+        // Mark solution as valid. In case of failure this is set to a negative value
+        info = 0;
+        // Report anything strange
+        if (!wantVectors && !stringMatcher.ulv(job, StringResources.GetString(923160896)))
+        {
+            info = -1;
+        }
+        else if (!isUpper && !stringMatcher.ulv(mode, StringResources.GetString(923160912)))
+        {
+            info = -2;
+        }
+        else if (n < 0)
+        {
+            info = -3;
+        }
+        else if (bandwidth < 0)
+        {
+            info = -4;
+        }
+        else if (leadingDim < bandwidth + 1)
+        {
+            info = -6;
+        }
+        else if (vectorsStride < 1 || (wantVectors && vectorsStride < n))
+        {
+            info = -9;
+        }
+        if (info != 0)
+        {
+            errorLog.xrj(StringResources.GetString(923158980), -info);
+            return;
+        }
+        // Check for no work to do
+        if (n == 0)
+        {
+            return;
+        }
+        // Check if the solution is trivial
+        if (n == 1)
+        {
+            if (isUpper)
+            {
+                // With n = 1 the single eigenvalue is the diagonal entry. Its row in band storage
+                // depends on which triangle is stored.
+                result[1 + resultBase] = matrix[1 + leadingDim + matrixBase];
+            }
+            else
+            {
+                result[1 + resultBase] = matrix[bandwidth + 1 + leadingDim + matrixBase];
+            }
+            if (wantVectors)
+            {
+                vectors[1 + vectorsStride + vectorsBase] = 1;
+            }
+            return;
+        }
+        double safeMin = adapterFactory.ljh(StringResources.GetString(923160784));
+        precision = adapterFactory.ljh(StringResources.GetString(923159813));
+        // Norm limits of about sqrt(safeMin / eps) and its reciprocal. A matrix outside them is
+        // scaled into range so that the rotations neither overflow nor underflow.
+        smallNum = safeMin / precision;
+        double bigNum = 1 / smallNum;
+        minNorm = System.Math.Sqrt(smallNum);
+        maxNorm = System.Math.Sqrt(bigNum);
+        norm = mapper.otz(StringResources.GetString(923160843), mode, n, bandwidth, matrix, matrixOffset, leadingDim, ref work, workOffset);
+        scaled = 0;
+        // A zero norm is left unscaled, because it would divide by zero.
+        if (norm > 0 && norm < minNorm)
+        {
+            scaled = 1;
+            scaleFactor = minNorm / norm;
+        }
+        else if (norm > maxNorm)
+        {
+            scaled = 1;
+            scaleFactor = maxNorm / norm;
+        }
+        if (scaled == 1)
+        {
+            if (isUpper)
+            {
+                initializer.tru(StringResources.GetString(923160805), bandwidth, bandwidth, 1d, scaleFactor, n, n, ref matrix, matrixOffset, leadingDim, ref info);
+            }
+            else
+            {
+                initializer.tru(StringResources.GetString(923160234), bandwidth, bandwidth, 1d, scaleFactor, n, n, ref matrix, matrixOffset, leadingDim, ref info);
+            }
+        }
+        workIndex = 1;
+        // The workspace holds n entries from workIndex for the off-diagonal, followed by the
+        // scratch area used by the reduction and the solver.
+        vectorIndex = workIndex + n;
+        assembler.psy(job, mode, n, bandwidth, ref matrix, matrixOffset, leadingDim, ref result, resultOffset, ref work, workIndex + workBase, ref vectors, vectorsOffset, vectorsStride, ref work, vectorIndex + workBase, ref subInfo);
+        if (!wantVectors)
+        {
+            filter.yeo(n, ref result, resultOffset, ref work, workIndex + workBase, ref info);
+        }
+        else
+        {
+            reducer.ikg(job, n, ref result, resultOffset, ref work, workIndex + workBase, ref vectors, vectorsOffset, vectorsStride, ref work, vectorIndex + workBase, ref info);
+        }
+        // Undo the scaling applied above
+        if (scaled == 1)
+        {
+            // When the solver fails with info > 0, only the first info - 1 eigenvalues have
+            // converged, and only they are scaled back by 1 / scaleFactor.
+            if (info == 0)
+            {
+                limit = n;
+            }
+            else
+            {
+                limit = info - 1;
+            }
+            columnScaler.ScaleColumns(limit, 1 / scaleFactor, ref result, resultOffset, 1);
+        }
+    }
+}
+#pragma warning restore  12,85,108,109,162,164,168,184,219,252,253,414,419,420,429,436,438,458,464,467,472,612,618,626,660,661,693,728,1058,1109,1522,1591,1634,1635,1685,1690,1691,1692,1712,1720,1723,1728

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+
+/// <summary>
+/// Orders hits by their projected parameter along the curve, using only X and Y. Each comparison
+/// projects both points again, so sorting costs two projections per comparison.
+/// </summary>
+internal sealed class CurveProjectionComparer : IComparer<ParamHit>
+{
+  [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+  private Curve curve;
+
+  public CurveProjectionComparer(Curve curve)
+  {
+    this.curve = curve;
+  }
+
+  public int Compare(ParamHit p1, ParamHit p2)
+  {
+    curve.Project(new Point3D(p1.Point.GetX(), p1.Point.GetY()), out double yVal);
+    curve.Project(new Point3D(p2.Point.GetX(), p2.Point.GetY()), out double yVal2);
+    if (yVal < yVal2)
+      return -1;
+    if (yVal > yVal2)
+      return 1;
+    return 0;
+  }
+}

@@ -1,0 +1,1727 @@
+using devDept.Geometry;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+internal sealed class BlockMatrixSolver
+{
+	private WriterService writer;
+
+	private ReaderService reader;
+
+	private ReflectorSweep sweep;
+
+	private ErrorLog errorLog;
+
+	private BufferPool2 bufferPool;
+
+	public BlockMatrixSolver(WriterService writer, ReaderService reader, ReflectorSweep sweep, ErrorLog errorLog, BufferPool2 bufferPool)
+	{
+		this.writer = writer;
+		this.reader = reader;
+		this.sweep = sweep;
+		this.errorLog = errorLog;
+		this.bufferPool = bufferPool;
+	}
+
+	/// <summary>
+	/// Builds the full dependency graph. One StringMatcher and one ErrorLog are shared by every
+	/// service. The same MatrixMultiplier goes to both the reader and the dispatcher, and the same
+	/// WorkspaceBuffer to both the writer and the dispatcher.
+	/// </summary>
+	public BlockMatrixSolver()
+	{
+		StringMatcher matcher = new StringMatcher();
+		ErrorLog log;
+		WorkspaceBuffer workspace = new WorkspaceBuffer();
+		log = new ErrorLog();
+		Context context = new Context();
+		MatrixMultiplier multiplier;
+		MagnitudeCalculator magnitude = new MagnitudeCalculator();
+		VectorMath4 vectorMath = new VectorMath4();
+		MatrixColumnScaler columnScaler = new MatrixColumnScaler();
+		Buffer3 buffer = new Buffer3();
+		ArrayPool arrayPool = new ArrayPool();
+		TimerSource timerSource = new TimerSource();
+		Builder builder = new Builder(matcher, log);
+		GradientCalc gradient = new GradientCalc(matcher, log);
+		WriterService writerService = new WriterService(matcher, workspace, builder, gradient, log);
+		multiplier = new MatrixMultiplier(matcher, log);
+		TriangularSolver2 triangularSolver = new TriangularSolver2(matcher, log);
+		ReaderService readerService = new ReaderService(multiplier, triangularSolver, log, matcher);
+		MachineParameters machineParameters = new MachineParameters(context);
+		ArrayReader arrayReader = new ArrayReader(context);
+		LevelEstimator levelEstimator = new LevelEstimator(context);
+		Pipeline pipeline = new Pipeline(context, machineParameters, arrayReader, levelEstimator);
+		Dispatcher2 dispatcher2 = new Dispatcher2(new AdapterFactory(matcher, pipeline), magnitude, vectorMath, columnScaler);
+		BandMatrixMultiplier bandMultiplier = new BandMatrixMultiplier(log);
+		Dispatcher dispatcher = new Dispatcher(buffer, workspace, multiplier, bandMultiplier, matcher);
+		ReflectorSweep reflectorSweep = new ReflectorSweep(dispatcher2, dispatcher);
+		BufferPool2 pool = new BufferPool2(arrayPool, timerSource);
+		this.writer = writerService;
+		this.reader = readerService;
+		this.sweep = reflectorSweep;
+		this.errorLog = log;
+		this.bufferPool = pool;
+	}
+
+	/// <summary>
+	/// Processes the rows-by-columns matrix (rows &lt;= columns) in place, in blocks of rows, and
+	/// writes one tau value per row. Indices inside are 1-based. Passing workLength == -1 only
+	/// stores the optimal workspace size in work[workOffset] and returns.
+	/// </summary>
+	public void ComputeBlocks(int rows, int columns, ref double[] matrix, int matrixOffset, int leadingDim, ref double[] tau, int tauOffset, ref double[] work, int workOffset, int workLength, ref int info)
+	{
+		int f2 = 0;
+
+		int num = 0;
+
+		int whileLoopStart = 0;
+
+		int constant = 0;
+
+		int blockSize = 0;
+
+		int minBlockSize = 0;
+
+		int crossover = 0;
+
+		int ldwork = 0;
+
+		int count = 0;
+
+		int next = 0;
+
+		int num2 = 0;
+
+		int tempMax = 0;
+
+		// Folds the 1-based row and column shift into one base, so element (i, j) is at i +
+		// j*leadingDim + num3 = matrixOffset + (i-1) + (j-1)*leadingDim. num4 and num5 do the same
+		// for tau and work.
+		int num3 = -1 - leadingDim + matrixOffset;
+
+		int num4 = -1 + tauOffset;
+
+		int num5 = -1 + workOffset;
+
+		info = 0;
+
+		// workLength == -1 marks a size query. It skips the -7 check and returns once the optimum
+		// is stored.
+		bool flag = workLength == -1;
+
+		// Only the first failing check is kept. info holds the negated argument position: -1 rows,
+		// -2 columns, -4 leadingDim, -7 workLength.
+		if (rows < 0)
+		{
+			info = -1;
+		}
+		else if (columns < rows)
+		{
+			info = -2;
+		}
+		else if (leadingDim < Math.Max(1, rows))
+		{
+			info = -4;
+		}
+
+		if (info == 0)
+		{
+			// Empty or square input uses no blocks, so the optimal workspace is reported as 1.
+			if (rows == 0 || rows == columns)
+			{
+				constant = 1;
+			}
+			else
+			{
+				// Spec 1 asks for the tuned block size. On the branch above blockSize stays 0.
+				blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1);
+
+				// One rows-long column per block row, e.g. rows = 100 and blockSize = 32 give
+				// 3200.
+				constant = rows * blockSize;
+			}
+
+			// Stored before the size check so a size query receives it. It is stored again at the
+			// end because the blocked steps use work as scratch.
+			work[1 + num5] = constant;
+
+			if (workLength < Math.Max(1, rows) && !flag)
+			{
+				info = -7;
+			}
+		}
+
+		if (info != 0)
+		{
+			// Reports the positive argument position. info stays negative for the caller.
+			errorLog.ReportError(StringResources.GetString(923158655), -info);
+
+			return;
+		}
+
+		if (flag)
+		{
+			return;
+		}
+
+		if (rows == 0)
+		{
+			return;
+		}
+
+		// With rows == columns there are no trailing columns to eliminate. Every tau entry is
+		// zeroed and the matrix is left untouched.
+		if (rows == columns)
+		{
+			tempMax = 1;
+
+			for (; tempMax <= columns; tempMax++)
+			{
+				tau[tempMax + num4] = 0.0;
+			}
+
+			return;
+		}
+
+		// Defaults are a minimum block of 2, a crossover of 1 and num2 of rows workspace entries.
+		minBlockSize = 2;
+
+		crossover = 1;
+
+		num2 = rows;
+
+		// Blocking is tried only when the tuned block is at least 2 and smaller than rows. Spec 3
+		// gives the crossover, clamped to at least 0.
+		if (blockSize > 1 && blockSize < rows)
+		{
+			crossover = Math.Max(0, bufferPool.ResolveParameter(3, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1));
+
+			if (crossover < rows)
+			{
+				ldwork = rows;
+
+				num2 = ldwork * blockSize;
+
+				// Too little workspace shrinks the block to what fits, e.g. workLength = 1000 with
+				// ldwork = 100 gives blockSize 10. Spec 2 then sets the smallest block still used,
+				// at least 2.
+				if (workLength < num2)
+				{
+					blockSize = workLength / ldwork;
+
+					minBlockSize = Math.Max(2, bufferPool.ResolveParameter(2, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1));
+				}
+			}
+		}
+
+		// If any of these fails, all rows go through the single unblocked sweep below.
+		if (blockSize >= minBlockSize && blockSize < rows && crossover < rows)
+		{
+			// First column after the leading rows-by-rows part, where the columns - rows trailing
+			// columns start.
+			next = Math.Min(rows + 1, columns);
+
+			// Blocks run from the bottom rows upward, and whatever sits above the last block is
+			// left for the unblocked pass. Example: rows = 100, crossover = 10, blockSize = 32
+			// give num = 64, whileLoopStart = 96 and a first tempMax of 69. Blocks then start at
+			// rows 69, 37 and 5.
+			num = (rows - crossover - 1) / blockSize * blockSize;
+
+			whileLoopStart = Math.Min(rows, num + blockSize);
+
+			tempMax = rows - whileLoopStart + num + 1;
+
+			// The step is -blockSize and blockSize >= 2 here, so only the >= test applies.
+			while (-blockSize >= 0 ? tempMax <= rows - whileLoopStart + 1 : tempMax >= rows - whileLoopStart + 1)
+			{
+				// The bottom block can be short, e.g. with crossover = 0 on 100 rows the first
+				// block starts at 97 and has 4 rows.
+				f2 = Math.Min(rows - tempMax + 1, blockSize);
+
+				// Reduces this block's rows first, because the tau values it writes feed the
+				// factor built next.
+				sweep.Sweep(f2, columns - tempMax + 1, columns - rows, ref matrix, (tempMax + tempMax * leadingDim) + num3, leadingDim, ref tau, tempMax + num4, ref work, workOffset);
+
+				// Rows 1..tempMax-1 above the block must receive this block's transformation
+				// before later iterations reduce them. The top block has no rows above it.
+				if (tempMax > 1)
+				{
+					// The factor goes into work at workOffset with leading dimension ldwork. The
+					// update below reads it there and uses work from position f2 + 1 on as
+					// scratch.
+					reader.FormTriangularFactor(StringResources.GetString(923160085), StringResources.GetString(923160375), columns - rows, f2, matrix, (tempMax + next * leadingDim) + num3, leadingDim, tau, tempMax + num4, ref work, workOffset, ldwork);
+
+					writer.ApplyBlockReflector(StringResources.GetString(923160509), StringResources.GetString(923160699), StringResources.GetString(923160085), StringResources.GetString(923160375), tempMax - 1, columns - tempMax + 1, f2, columns - rows, matrix, (tempMax + next * leadingDim) + num3, leadingDim, work, workOffset, ldwork, ref matrix, 1 + (tempMax * leadingDim) + num3, leadingDim, ref work, f2 + 1 + num5, ldwork);
+				}
+
+				tempMax += -blockSize;
+			}
+
+			// Number of top rows no block covered: 4 in the first example above and 0 with
+			// crossover = 0.
+			count = tempMax + blockSize - 1;
+		}
+		else
+		{
+			count = rows;
+		}
+
+		// The leftover top rows take one unblocked sweep over the full column range. When blocking
+		// was skipped, that is all rows.
+		if (count > 0)
+		{
+			sweep.Sweep(count, columns, columns - rows, ref matrix, matrixOffset, leadingDim, ref tau, tauOffset, ref work, workOffset);
+		}
+
+		// Restores the optimal size, which the blocked steps may have overwritten.
+		work[1 + num5] = constant;
+	}
+}
+
+internal sealed class BufferPool2
+{
+	private ArrayPool arrayPool;
+
+	private TimerSource timerSource;
+
+	public BufferPool2(ArrayPool arrayPool, TimerSource timerSource)
+	{
+		this.arrayPool = arrayPool;
+		this.timerSource = timerSource;
+	}
+
+	public BufferPool2()
+	{
+		ArrayPool pool = new ArrayPool();
+		TimerSource source = new TimerSource();
+		this.arrayPool = pool;
+		this.timerSource = source;
+	}
+
+	/// <summary>
+	/// Returns a tuning integer for a routine name. ComputeBlocks uses spec 1 as block size, spec 2
+	/// as minimum block size and spec 3 as crossover. Specs 4–9 give fixed or size-based values,
+	/// 10–11 come from arrayPool and 12–16 from timerSource. Any other spec gives -1.
+	/// </summary>
+	public int ResolveParameter(int spec, string routineName, string options, int n1, int n2, int n3, int n4)
+	{
+		int i = 0;
+
+		int next = 0;
+
+		int num2 = 0;
+
+		int num6 = 0;
+
+		string text;
+
+		string text2;
+
+		string text3;
+
+		bool flag3;
+
+		bool flag4;
+
+		int num10 = 0;
+
+		string pattern = new string(' ', 1);
+
+		text = new string(' ', 2);
+
+		text2 = new string(' ', 2);
+
+		text3 = new string(' ', 3);
+
+		string pattern2 = new string(' ', 6);
+
+		switch (spec)
+		{
+			default:
+				{
+					i = -1;
+
+					break;
+				}
+			case 1:
+			case 2:
+			case 3:
+				{
+					// Starting at 1 means a name whose first character matches neither family
+					// returns 1.
+					i = 1;
+
+					MathUtil.SetMid(ref pattern2, routineName);
+
+					num6 = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, 1, 1)));
+
+					num10 = Convert.ToInt32('Z');
+
+					if (num10 == 90 || num10 == 122)
+					{
+						// Folding happens only when the first character is a lower-case letter. It
+						// and any lower-case letters in positions 2–6 are then upper-cased. An
+						// upper-case first character leaves positions 2–6 as given.
+						if (num6 >= 97 && num6 <= 122)
+						{
+							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(num6 - 32));
+
+							for (num2 = 2; num2 <= 6; num2++)
+							{
+								num6 = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, num2, num2)));
+
+								if (num6 >= 97 && num6 <= 122)
+								{
+									MathUtil.SetMid(ref pattern2, num2, num2, Convert.ToChar(num6 - 32));
+								}
+							}
+						}
+					}
+					else if (num10 == 233 || num10 == 169)
+					{
+						if ((num6 >= 129 && num6 <= 137) || (num6 >= 145 && num6 <= 153) || (num6 >= 162 && num6 <= 169))
+						{
+							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(num6 + 64));
+
+							for (num2 = 2; num2 <= 6; num2++)
+							{
+								num6 = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, num2, num2)));
+
+								if ((num6 >= 129 && num6 <= 137) || (num6 >= 145 && num6 <= 153) || (num6 >= 162 && num6 <= 169))
+								{
+									MathUtil.SetMid(ref pattern2, num2, num2, Convert.ToChar(num6 + 64));
+								}
+							}
+						}
+					}
+					else if (num10 == 218 || num10 == 250)
+					{
+						if (num6 >= 225 && num6 <= 250)
+						{
+							MathUtil.SetMid(ref pattern2, 1, 1, Convert.ToChar(num6 - 32));
+
+							for (num2 = 2; num2 <= 6; num2++)
+							{
+								num6 = Convert.ToInt32(Convert.ToChar(MathUtil.Mid(pattern2, num2, num2)));
+
+								if (num6 >= 225 && num6 <= 250)
+								{
+									MathUtil.SetMid(ref pattern2, num2, num2, Convert.ToChar(num6 - 32));
+								}
+							}
+						}
+					}
+
+					MathUtil.SetMid(ref pattern, MathUtil.Mid(pattern2, 1, 1));
+
+					// The first character selects one of two name families, flag3 or flag4.
+					// Anything else returns 1.
+					flag3 = pattern == StringResources.GetString(923160720) || pattern == StringResources.GetString(923159460);
+
+					flag4 = pattern == StringResources.GetString(923160612) || pattern == StringResources.GetString(923159370);
+
+					if (!((flag4 | flag3) ? true : false))
+					{
+						return i;
+					}
+
+					// text holds name positions 2–3, text3 positions 4–6 and text2 positions 5–6.
+					// All tables below match on these.
+					MathUtil.SetMid(ref text, MathUtil.Mid(pattern2, 2, 3));
+
+					MathUtil.SetMid(ref text3, MathUtil.Mid(pattern2, 4, 6));
+
+					MathUtil.SetMid(ref text2, MathUtil.Mid(text3, 2, 3));
+
+					// Minimum block size is 2 unless a matched name raises it to 8.
+					if (spec == 2)
+					{
+						next = 2;
+
+						if (text == StringResources.GetString(923158642))
+						{
+							if (text3 == StringResources.GetString(923158623) || text3 == StringResources.GetString(923158613) || text3 == StringResources.GetString(923158603) || text3 == StringResources.GetString(923158593))
+							{
+								if (flag3)
+								{
+									next = 2;
+								}
+								else
+								{
+									next = 2;
+								}
+							}
+							else if (text3 == StringResources.GetString(923158583))
+							{
+								if (flag3)
+								{
+									next = 2;
+								}
+								else
+								{
+									next = 2;
+								}
+							}
+							else if (text3 == StringResources.GetString(923158573))
+							{
+								if (flag3)
+								{
+									next = 2;
+								}
+								else
+								{
+									next = 2;
+								}
+							}
+							else if (text3 == StringResources.GetString(923158563))
+							{
+								if (flag3)
+								{
+									next = 2;
+								}
+								else
+								{
+									next = 2;
+								}
+							}
+						}
+						else if (text == StringResources.GetString(923158544))
+						{
+							if (text3 == StringResources.GetString(923158633))
+							{
+								if (flag3)
+								{
+									next = 8;
+								}
+								else
+								{
+									next = 8;
+								}
+							}
+							else if (flag3 && text3 == StringResources.GetString(923158535))
+							{
+								next = 2;
+							}
+						}
+						else if (flag4 && text == StringResources.GetString(923158515))
+						{
+							if (text3 == StringResources.GetString(923158535))
+							{
+								next = 2;
+							}
+						}
+						else if (flag3 && text == StringResources.GetString(923158506))
+						{
+							if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835))
+							{
+								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								{
+									next = 2;
+								}
+							}
+							else if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160843))
+							{
+								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								{
+									next = 2;
+								}
+							}
+						}
+						else if (flag4 && text == StringResources.GetString(923158434))
+						{
+							if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835))
+							{
+								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								{
+									next = 2;
+								}
+							}
+							else if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160843))
+							{
+								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								{
+									next = 2;
+								}
+							}
+						}
+
+						i = next;
+
+						return i;
+					}
+
+					// Block size is 1 unless a matched name sets 32 or 64.
+					if (spec == 1)
+					{
+						next = 1;
+
+						if (text == StringResources.GetString(923158642))
+						{
+							if (text3 == StringResources.GetString(923158633))
+							{
+								if (flag3)
+								{
+									next = 64;
+								}
+								else
+								{
+									next = 64;
+								}
+							}
+							else if (text3 == StringResources.GetString(923158623) || text3 == StringResources.GetString(923158613) || text3 == StringResources.GetString(923158603) || text3 == StringResources.GetString(923158593))
+							{
+								if (flag3)
+								{
+									next = 32;
+								}
+								else
+								{
+									next = 32;
+								}
+							}
+							else if (text3 == StringResources.GetString(923158583))
+							{
+								if (flag3)
+								{
+									next = 32;
+								}
+								else
+								{
+									next = 32;
+								}
+							}
+							else if (text3 == StringResources.GetString(923158573))
+							{
+								if (flag3)
+								{
+									next = 32;
+								}
+								else
+								{
+									next = 32;
+								}
+							}
+							else if (text3 == StringResources.GetString(923158563))
+							{
+								if (flag3)
+								{
+									next = 64;
+								}
+								else
+								{
+									next = 64;
+								}
+							}
+						}
+						else if (text == StringResources.GetString(923158553))
+						{
+							if (text3 == StringResources.GetString(923158633))
+							{
+								if (flag3)
+								{
+									next = 64;
+								}
+								else
+								{
+									next = 64;
+								}
+							}
+						}
+						else if (text == StringResources.GetString(923158544))
+						{
+							if (text3 == StringResources.GetString(923158633))
+							{
+								if (flag3)
+								{
+									next = 64;
+								}
+								else
+								{
+									next = 64;
+								}
+							}
+							else if (flag3 && text3 == StringResources.GetString(923158535))
+							{
+								next = 32;
+							}
+							else if (flag3 && text3 == StringResources.GetString(923158525))
+							{
+								next = 64;
+							}
+						}
+						else if (flag4 && text == StringResources.GetString(923158515))
+						{
+							if (text3 == StringResources.GetString(923158633))
+							{
+								next = 64;
+							}
+							else if (text3 == StringResources.GetString(923158535))
+							{
+								next = 32;
+							}
+							else if (text3 == StringResources.GetString(923158525))
+							{
+								next = 64;
+							}
+						}
+						else if (flag3 && text == StringResources.GetString(923158506))
+						{
+							if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835))
+							{
+								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								{
+									next = 32;
+								}
+							}
+							else if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160843))
+							{
+								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								{
+									next = 32;
+								}
+							}
+						}
+						else if (flag4 && text == StringResources.GetString(923158434))
+						{
+							if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835))
+							{
+								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								{
+									next = 32;
+								}
+							}
+							else if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160843))
+							{
+								if (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443))
+								{
+									next = 32;
+								}
+							}
+						}
+						else if (text == StringResources.GetString(923158425))
+						{
+							// n4 above 64 selects 32, e.g. n4 = 64 gives 1 and n4 = 65 gives 32.
+							if (text3 == StringResources.GetString(923158633))
+							{
+								if (flag3)
+								{
+									if (n4 <= 64)
+									{
+										next = 1;
+									}
+									else
+									{
+										next = 32;
+									}
+								}
+								else if (n4 <= 64)
+								{
+									next = 1;
+								}
+								else
+								{
+									next = 32;
+								}
+							}
+						}
+						else if (text == StringResources.GetString(923158416))
+						{
+							// Same rule as above, keyed on n2.
+							if (text3 == StringResources.GetString(923158633))
+							{
+								if (flag3)
+								{
+									if (n2 <= 64)
+									{
+										next = 1;
+									}
+									else
+									{
+										next = 32;
+									}
+								}
+								else if (n2 <= 64)
+								{
+									next = 1;
+								}
+								else
+								{
+									next = 32;
+								}
+							}
+						}
+						else if (text == StringResources.GetString(923158452))
+						{
+							if (text3 == StringResources.GetString(923158563))
+							{
+								if (flag3)
+								{
+									next = 64;
+								}
+								else
+								{
+									next = 64;
+								}
+							}
+						}
+						else if (text == StringResources.GetString(923158407))
+						{
+							if (text3 == StringResources.GetString(923158398))
+							{
+								if (flag3)
+								{
+									next = 64;
+								}
+								else
+								{
+									next = 64;
+								}
+							}
+						}
+						else if (flag3 && text == StringResources.GetString(923158388))
+						{
+							if (text3 == StringResources.GetString(923158379))
+							{
+								next = 1;
+							}
+						}
+
+						i = next;
+
+						return i;
+					}
+
+					// Crossover is 0 unless a matched name sets 32 or 128.
+					next = 0;
+
+					if (text == StringResources.GetString(923158642))
+					{
+						if (text3 == StringResources.GetString(923158623) || text3 == StringResources.GetString(923158613) || text3 == StringResources.GetString(923158603) || text3 == StringResources.GetString(923158593))
+						{
+							if (flag3)
+							{
+								next = 128;
+							}
+							else
+							{
+								next = 128;
+							}
+						}
+						else if (text3 == StringResources.GetString(923158583))
+						{
+							if (flag3)
+							{
+								next = 128;
+							}
+							else
+							{
+								next = 128;
+							}
+						}
+						else if (text3 == StringResources.GetString(923158573))
+						{
+							if (flag3)
+							{
+								next = 128;
+							}
+							else
+							{
+								next = 128;
+							}
+						}
+					}
+					else if (text == StringResources.GetString(923158544))
+					{
+						if (flag3 && text3 == StringResources.GetString(923158535))
+						{
+							next = 32;
+						}
+					}
+					else if (flag4 && text == StringResources.GetString(923158515))
+					{
+						if (text3 == StringResources.GetString(923158535))
+						{
+							next = 32;
+						}
+					}
+					else if (flag3 && text == StringResources.GetString(923158506))
+					{
+						if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835) && (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443)))
+						{
+							next = 128;
+						}
+					}
+					else if (flag4 && text == StringResources.GetString(923158434))
+					{
+						if (MathUtil.Mid(text3, 1, 1) == StringResources.GetString(923160835) && (text2 == StringResources.GetString(923158497) || text2 == StringResources.GetString(923158488) || text2 == StringResources.GetString(923158479) || text2 == StringResources.GetString(923158470) || text2 == StringResources.GetString(923158461) || text2 == StringResources.GetString(923158452) || text2 == StringResources.GetString(923158443)))
+						{
+							next = 128;
+						}
+					}
+
+					i = next;
+
+					return i;
+				}
+			case 4:
+				{
+					i = 6;
+
+					break;
+				}
+
+			case 5:
+				{
+					i = 2;
+
+					break;
+				}
+
+			case 6:
+				{
+					// Truncates min(n1, n2) * 1.6, e.g. n1 = 10 and n2 = 25 give 16.
+					i = Convert.ToInt32(Math.Truncate(Convert.ToSingle(Math.Min(n1, n2)) * 1.6));
+
+					break;
+				}
+
+			case 7:
+				{
+					i = 1;
+
+					break;
+				}
+
+			case 8:
+				{
+					i = 50;
+
+					break;
+				}
+
+			case 9:
+				{
+					i = 25;
+
+					break;
+				}
+
+			case 10:
+				{
+					i = 1;
+
+					if (i == 1)
+					{
+						i = arrayPool.ValidateParameters(0, 0.0, 1.0);
+					}
+
+					break;
+				}
+
+			case 11:
+				{
+					i = 1;
+
+					if (i == 1)
+					{
+						i = arrayPool.ValidateParameters(1, 0.0, 1.0);
+					}
+
+					break;
+				}
+
+			case 12:
+			case 13:
+			case 14:
+			case 15:
+			case 16:
+				{
+					// All arguments pass through unchanged, including spec.
+					i = timerSource.ComputeBinCount(spec, routineName, options, n1, n2, n3, n4);
+
+					break;
+				}
+		}
+
+		return i;
+	}
+}
+
+/// <summary>
+/// Plain data holder whose fields are all public and set by callers.
+/// </summary>
+internal sealed class ResultRecord2
+{
+	public SymbolEntry Data;
+
+	public HeaderRecord Owner;
+
+	public uint Version;
+
+	public uint Checksum;
+
+	public string Label;
+}
+
+/// <summary>
+/// Stacked profile in which child i covers the radial band from breakpointsX[i-1] (0 for the first
+/// child) to breakpointsX[i] and is raised by offsets[i]. AddChild keeps the four lists parallel.
+/// </summary>
+internal class LayoutBase : Cutter
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	protected List<double> breakpointsX = new List<double>();
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	protected List<double> breakpointsY = new List<double>();
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	protected List<double> offsets = new List<double>();
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	protected List<Cutter> children = new List<Cutter>();
+
+	public LayoutBase()
+	{
+		this.breakpointsX = new List<double>();
+		this.children = new List<Cutter>();
+		this.radius = 0.0;
+		this.diameter = 0.0;
+	}
+
+	/// <summary>
+	/// Children must be added in increasing limitX and limitY order, because each band's lower edge
+	/// is the previous child's limit. radius follows the largest limitX, e.g. limits 2 then 5 give
+	/// radius 5 and diameter 10.
+	/// </summary>
+	public void AddChild(Cutter child, double limitX, double limitY, double offset)
+	{
+		this.breakpointsX.Add(limitX);
+		this.breakpointsY.Add(limitY);
+		this.children.Add(child);
+		this.offsets.Add(offset);
+
+		if (limitX > this.radius)
+		{
+			this.radius = limitX;
+			this.diameter = 2.0 * limitX;
+		}
+	}
+
+	/// <summary>
+	/// Always returns a new Cylinder, whatever value is.
+	/// </summary>
+	public override Cutter CreateCutter(double value)
+	{
+		return new Cylinder();
+	}
+
+	/// <summary>
+	/// Each child is tested with the hit raised by its offset. A child counts only if its contact
+	/// lies in its own radial band, and the bound is raised with the offset subtracted again.
+	/// Returns true if any child raised it.
+	/// </summary>
+	public override bool IntersectFacet(IncumbentPoint hit, LevelTriangle triangle, Point3D[] vertices)
+	{
+		bool flag = false;
+
+		for (int i = 0; i < this.children.Count; i++)
+		{
+			IncumbentPoint shifted = hit + new Vector32(0.0, 0.0, this.offsets[i]);
+
+			if (this.children[i].IntersectFacet(shifted, triangle, vertices) && this.IsHitInSegment(i, shifted))
+			{
+				TaggedPoint tagged = new TaggedPoint(shifted.Witness);
+
+				if (hit.TryRaiseBound(shifted.Z - this.offsets[i]))
+				{
+					tagged.Tag = FeatureKind.FACET;
+
+					hit.Witness = tagged;
+
+					flag = true;
+				}
+			}
+		}
+
+		return flag;
+	}
+
+	/// <summary>
+	/// Same scheme as IntersectFacet, tagging EDGE.
+	/// </summary>
+	public override bool IntersectEdge(IncumbentPoint hit, LevelTriangle triangle, Point3D[] vertices)
+	{
+		bool flag = false;
+
+		for (int i = 0; i < this.children.Count; i++)
+		{
+			IncumbentPoint shifted = hit + new Vector32(0.0, 0.0, this.offsets[i]);
+
+			if (this.children[i].IntersectEdge(shifted, triangle, vertices) && this.IsHitInSegment(i, shifted))
+			{
+				TaggedPoint tagged = new TaggedPoint(shifted.Witness);
+
+				if (hit.TryRaiseBound(shifted.Z - this.offsets[i]))
+				{
+					tagged.Tag = FeatureKind.EDGE;
+
+					hit.Witness = tagged;
+
+					flag = true;
+				}
+			}
+		}
+
+		return flag;
+	}
+
+	public override string ToString()
+	{
+		return string.Empty;
+	}
+
+	/// <summary>
+	/// Each child traces the segment lifted by its offset into its own fresh Edge2. Its max and min
+	/// points are kept only when their height falls in that child's Y band, and then all kept
+	/// points are merged into bounds. Returns true if at least one point was kept.
+	/// </summary>
+	public override bool TraceRay(SegmentChain segment, Edge2 bounds, LevelTriangle triangle, Point3D[] vertices)
+	{
+		int i = 0;
+
+		bool flag = false;
+
+		List<Tuple<double, TaggedPoint>> list = new List<Tuple<double, TaggedPoint>>();
+
+		for (i = 0; i < children.Count; i++)
+		{
+			Edge2 childBounds = new Edge2();
+
+			SegmentChain shiftedSegment = new SegmentChain(segment);
+
+			shiftedSegment.Start.Z = segment.Start.Z + offsets[i];
+
+			shiftedSegment.End.Z = segment.End.Z + offsets[i];
+
+			if (children[i].TraceRay(shiftedSegment, childBounds, triangle, vertices))
+			{
+				if (IsOnSegment(i, childBounds.maxPoints, segment))
+				{
+					list.Add(new Tuple<double, TaggedPoint>(childBounds.Max, childBounds.maxPoints));
+				}
+
+				if (IsOnSegment(i, childBounds.minPoints, segment))
+				{
+					list.Add(new Tuple<double, TaggedPoint>(childBounds.Min, childBounds.minPoints));
+				}
+			}
+		}
+
+		for (int j = 0; j < list.Count; j++)
+		{
+			bounds.Include(list[j].Item1, list[j].Item2);
+
+			flag = true;
+		}
+
+		return flag;
+	}
+
+	/// <summary>
+	/// from and to are not applied here; the full TraceRay runs.
+	/// </summary>
+	public override bool TraceRayWindow(SegmentChain segment, Edge2 bounds, LevelTriangle triangle, double from, double to, Point3D[] vertices)
+	{
+		return TraceRay(segment, bounds, triangle, vertices);
+	}
+
+	/// <summary>
+	/// The range is not applied here either.
+	/// </summary>
+	public override bool TraceRayRange(SegmentChain segment, Edge2 bounds, LevelTriangle triangle, double from, double to, Point3D[] vertices)
+	{
+		return TraceRay(segment, bounds, triangle, vertices);
+	}
+
+	/// <summary>
+	/// Same filtering as TraceRay, using each child's TraceRayFast.
+	/// </summary>
+	public override bool TraceRayFast(SegmentChain segment, Edge2 bounds, LevelTriangle triangle, Point3D[] vertices)
+	{
+		int i = 0;
+
+		bool flag = false;
+
+		List<Tuple<double, TaggedPoint>> list = new List<Tuple<double, TaggedPoint>>();
+
+		for (i = 0; i < children.Count; i++)
+		{
+			Edge2 childBounds = new Edge2();
+
+			SegmentChain shiftedSegment = new SegmentChain(segment);
+
+			shiftedSegment.Start.Z = segment.Start.Z + offsets[i];
+
+			shiftedSegment.End.Z = segment.End.Z + offsets[i];
+
+			if (children[i].TraceRayFast(shiftedSegment, childBounds, triangle, vertices))
+			{
+				if (IsOnSegment(i, childBounds.maxPoints, segment))
+				{
+					list.Add(new Tuple<double, TaggedPoint>(childBounds.Max, childBounds.maxPoints));
+				}
+
+				if (IsOnSegment(i, childBounds.minPoints, segment))
+				{
+					list.Add(new Tuple<double, TaggedPoint>(childBounds.Min, childBounds.minPoints));
+				}
+			}
+		}
+
+		for (int j = 0; j < list.Count; j++)
+		{
+			bounds.Include(list[j].Item1, list[j].Item2);
+
+			flag = true;
+		}
+
+		return flag;
+	}
+
+	/// <summary>
+	/// Same filtering as TraceRay, using each child's TraceRayNormal.
+	/// </summary>
+	public override bool TraceRayNormal(SegmentChain segment, Edge2 bounds, LevelTriangle triangle, Point3D[] vertices)
+	{
+		int i = 0;
+
+		bool flag = false;
+
+		List<Tuple<double, TaggedPoint>> list = new List<Tuple<double, TaggedPoint>>();
+
+		for (i = 0; i < children.Count; i++)
+		{
+			Edge2 childBounds = new Edge2();
+
+			SegmentChain shiftedSegment = new SegmentChain(segment);
+
+			shiftedSegment.Start.Z = segment.Start.Z + offsets[i];
+
+			shiftedSegment.End.Z = segment.End.Z + offsets[i];
+
+			if (children[i].TraceRayNormal(shiftedSegment, childBounds, triangle, vertices))
+			{
+				if (IsOnSegment(i, childBounds.maxPoints, segment))
+				{
+					list.Add(new Tuple<double, TaggedPoint>(childBounds.Max, childBounds.maxPoints));
+				}
+
+				if (IsOnSegment(i, childBounds.minPoints, segment))
+				{
+					list.Add(new Tuple<double, TaggedPoint>(childBounds.Min, childBounds.minPoints));
+				}
+			}
+		}
+
+		for (int j = 0; j < list.Count; j++)
+		{
+			bounds.Include(list[j].Item1, list[j].Item2);
+
+			flag = true;
+		}
+
+		return flag;
+	}
+
+	/// <summary>
+	/// An x outside every band falls back to child 0. With no children, ValueAt then throws
+	/// ArgumentOutOfRangeException.
+	/// </summary>
+	protected int FindSegmentByX(double x)
+	{
+		for (int i = 0; i < children.Count; i++)
+		{
+			if (IsInRangeX(i, x))
+			{
+				return i;
+			}
+		}
+
+		return 0;
+	}
+
+	/// <summary>
+	/// A y outside every band, e.g. above the top limit, falls back to the last child. With no
+	/// children this is -1 and InverseValueAt throws ArgumentOutOfRangeException.
+	/// </summary>
+	protected int FindSegmentByY(double y)
+	{
+		for (int i = 0; i < children.Count; i++)
+		{
+			if (IsInRangeY(i, y))
+			{
+				return i;
+			}
+		}
+
+		return children.Count - 1;
+	}
+
+	/// <summary>
+	/// Adjacent bands overlap by 2e-6 at each shared breakpoint, and the lookups return the lower
+	/// index there.
+	/// </summary>
+	protected bool IsInRangeX(int index, double x)
+	{
+		double num;
+
+		if (index == 0)
+		{
+			num = -1E-06;
+		}
+		else
+		{
+			num = breakpointsX[index - 1] - 1E-06;
+		}
+
+		double num2 = breakpointsX[index] + 1E-06;
+
+		if (num <= x && x <= num2)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	protected bool IsInRangeY(int index, double y)
+	{
+		double num;
+
+		if (index == 0)
+		{
+			num = -1E-06;
+		}
+		else
+		{
+			num = breakpointsY[index - 1] - 1E-06;
+		}
+
+		double num2 = breakpointsY[index] + 1E-06;
+
+		if (num <= y && y <= num2)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	/// <summary>
+	/// The child's value in its own frame plus its vertical offset.
+	/// </summary>
+	public override double ValueAt(double x)
+	{
+		int num = this.FindSegmentByX(x);
+
+		return this.children[num].ValueAt(x) + this.offsets[num];
+	}
+
+	/// <summary>
+	/// The band is chosen with the stacked height, then the offset is removed before the child
+	/// inverts it.
+	/// </summary>
+	public override double InverseValueAt(double y)
+	{
+		int num = this.FindSegmentByY(y);
+
+		return this.children[num].InverseValueAt(y - this.offsets[num]);
+	}
+
+	/// <summary>
+	/// A contact with no feature tag never counts. The radial distance from hit to witness must
+	/// fall in the band widened by 1e-6 on each side, e.g. breakpoints 2 and 5 let child 1 accept
+	/// 1.999999 to 5.000001.
+	/// </summary>
+	protected bool IsHitInSegment(int index, IncumbentPoint hit)
+	{
+		if (hit.Witness.Tag == FeatureKind.NONE)
+		{
+			return false;
+		}
+
+		double num = hit.DistanceTo(hit.Witness);
+
+		double num2;
+
+		if (index == 0)
+		{
+			num2 = -1E-06;
+		}
+		else
+		{
+			num2 = this.breakpointsX[index - 1] - 1E-06;
+		}
+
+		double num3 = this.breakpointsX[index] + 1E-06;
+
+		if (num < num2)
+		{
+			return false;
+		}
+
+		if (num > num3)
+		{
+			return false;
+		}
+
+		return true;
+	}
+
+	/// <summary>
+	/// Height is measured from the original segment's start and looked up in breakpointsY. The
+	/// point counts only if that band is index.
+	/// </summary>
+	protected bool IsOnSegment(int index, TaggedPoint point, SegmentChain segment)
+	{
+		if (index == this.FindSegmentByY(point.Z - segment.Start.Z))
+		{
+			return true;
+		}
+
+		return false;
+	}
+}
+
+internal class ElementFilter
+{
+	public ElementFilter()
+	{
+	}
+
+	/// <summary>
+	/// Accepts every id; subclasses narrow it by overriding.
+	/// </summary>
+	public virtual bool Accepts(uint id)
+	{
+		return true;
+	}
+}
+
+/// <summary>
+/// Read-only list holding exactly one item. Every mutator throws NotSupportedException, and any
+/// index other than 0 throws IndexOutOfRangeException.
+/// </summary>
+internal sealed class ListEnumerable<T> : IEnumerable, ICollection, IList, IEnumerable<T>, IReadOnlyCollection<T>, IReadOnlyList<T>, ICollection<T>, IList<T>
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private readonly T item;
+
+	public ListEnumerable(T item)
+	{
+		this.item = item;
+	}
+
+	IEnumerator IEnumerable.GetEnumerator()
+	{
+		return new ListEnumerable<T>.SingleItemEnumerator(this.item);
+	}
+
+	int ICollection.Count
+	{
+		get
+		{
+			return 1;
+		}
+	}
+
+	bool ICollection.IsSynchronized
+	{
+		get
+		{
+			return false;
+		}
+	}
+
+	object ICollection.SyncRoot
+	{
+		get
+		{
+			return this;
+		}
+	}
+
+	/// <summary>
+	/// Writes the item only at index, with no check beyond the array's own bounds.
+	/// </summary>
+	void ICollection.CopyTo(Array array, int index)
+	{
+		array.SetValue(this.item, index);
+	}
+
+	object IList.this[int index]
+	{
+		get
+		{
+			if (index != 0)
+			{
+				throw new IndexOutOfRangeException();
+			}
+
+			return this.item;
+		}
+		set
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	bool IList.IsFixedSize
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	bool IList.IsReadOnly
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	int IList.Add(object value)
+	{
+		throw new NotSupportedException();
+	}
+
+	void IList.Clear()
+	{
+		throw new NotSupportedException();
+	}
+
+	/// <summary>
+	/// value is cast to T, so an object of another type throws InvalidCastException rather than
+	/// returning false.
+	/// </summary>
+	bool IList.Contains(object value)
+	{
+		return EqualityComparer<T>.Default.Equals(this.item, (T)value);
+	}
+
+	int IList.IndexOf(object value)
+	{
+		if (!EqualityComparer<T>.Default.Equals(this.item, (T)value))
+		{
+			return -1;
+		}
+
+		return 0;
+	}
+
+	void IList.Insert(int index, object value)
+	{
+		throw new NotSupportedException();
+	}
+
+	void IList.Remove(object value)
+	{
+		throw new NotSupportedException();
+	}
+
+	void IList.RemoveAt(int index)
+	{
+		throw new NotSupportedException();
+	}
+
+	IEnumerator<T> IEnumerable<T>.GetEnumerator()
+	{
+		return new ListEnumerable<T>.SingleItemEnumerator(this.item);
+	}
+
+	int IReadOnlyCollection<T>.Count
+	{
+		get
+		{
+			return 1;
+		}
+	}
+
+	T IReadOnlyList<T>.this[int index]
+	{
+		get
+		{
+			if (index != 0)
+			{
+				throw new IndexOutOfRangeException();
+			}
+
+			return this.item;
+		}
+	}
+
+	int ICollection<T>.Count
+	{
+		get
+		{
+			return 1;
+		}
+	}
+
+	bool ICollection<T>.IsReadOnly
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	void ICollection<T>.Add(T value)
+	{
+		throw new NotSupportedException();
+	}
+
+	void ICollection<T>.Clear()
+	{
+		throw new NotSupportedException();
+	}
+
+	bool ICollection<T>.Contains(T value)
+	{
+		return EqualityComparer<T>.Default.Equals(this.item, value);
+	}
+
+	void ICollection<T>.CopyTo(T[] array, int index)
+	{
+		array[index] = this.item;
+	}
+
+	bool ICollection<T>.Remove(T value)
+	{
+		throw new NotSupportedException();
+	}
+
+	T IList<T>.this[int index]
+	{
+		get
+		{
+			if (index != 0)
+			{
+				throw new IndexOutOfRangeException();
+			}
+
+			return this.item;
+		}
+		set
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	int IList<T>.IndexOf(T value)
+	{
+		if (!EqualityComparer<T>.Default.Equals(this.item, value))
+		{
+			return -1;
+		}
+
+		return 0;
+	}
+
+	void IList<T>.Insert(int index, T value)
+	{
+		throw new NotSupportedException();
+	}
+
+	void IList<T>.RemoveAt(int index)
+	{
+		throw new NotSupportedException();
+	}
+
+	/// <summary>
+	/// Current returns the item even before MoveNext. MoveNext succeeds once and Reset rearms it.
+	/// Each GetEnumerator call creates a new one, so enumerations are independent.
+	/// </summary>
+	private sealed class SingleItemEnumerator : IDisposable, IEnumerator, IEnumerator<T>
+	{
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private readonly T item;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private bool moved;
+
+		public SingleItemEnumerator(T item)
+		{
+			this.item = item;
+		}
+
+		object IEnumerator.Current
+		{
+			get
+			{
+				return this.item;
+			}
+		}
+
+		T IEnumerator<T>.Current
+		{
+			get
+			{
+				return this.item;
+			}
+		}
+
+		bool IEnumerator.MoveNext()
+		{
+			if (!this.moved)
+			{
+				return this.moved = true;
+			}
+
+			return false;
+		}
+
+		void IEnumerator.Reset()
+		{
+			this.moved = false;
+		}
+
+		void IDisposable.Dispose()
+		{
+		}
+	}
+}
+
+internal sealed class StateInitializer
+{
+	public StateInitializer()
+	{
+	}
+
+	/// <summary>
+	/// Reads Text, then Value into index and always returns 0. This is the same field order
+	/// ApplyDefaults writes.
+	/// </summary>
+	public static int ResetState(WriteContext context, FontFile file, FontFile.StringIndex index)
+	{
+		ServiceResolver.ReadTrimmedString(context, ref index.Text, 0);
+		ServiceResolver.ReadUShortTyped(context, ref index.Value, 0);
+		return 0;
+	}
+
+	/// <summary>
+	/// Writes Text, then Value under their resource keys, matching the order ResetState reads them.
+	/// </summary>
+	public static void ApplyDefaults(WriteContext context, FontFile file, FontFile.StringIndex index)
+	{
+		Emitter.WriteString(StringResources.GetString(922938156), index.Text, context, 0);
+
+		Emitter.WriteValue(StringResources.GetString(922960172), index.Value, context, 0);
+	}
+}

@@ -1,0 +1,652 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using devDept.Geometry;
+
+internal sealed partial class PathOptimizer
+{
+    /// <summary>
+    /// Links nodes in enumeration order; with closeLoop the last node points back to the first,
+    /// forming the ring that Cycle walks. An empty sequence with closeLoop throws, because previous
+    /// stays null.
+    /// </summary>
+    private static void LinkNodes(IEnumerable<PathOptimizer.ChainNode> nodes, bool closeLoop)
+    {
+        PathOptimizer.ChainNode previous = null;
+        PathOptimizer.ChainNode first = null;
+        foreach (PathOptimizer.ChainNode node in nodes)
+        {
+            if (first == null)
+                first = node;
+            if (previous != null)
+                previous.SetNext(node);
+            previous = node;
+        }
+        if (!closeLoop)
+            return;
+        previous.SetNext(first);
+    }
+
+    private static T FindMinimum<T, TComparable>(
+      IEnumerable<T> items,
+      Func<T, TComparable> keySelector)
+      where TComparable : IComparable<TComparable>
+    {
+        Func<T, TComparable> func = keySelector;
+        // DefaultIfEmpty makes an empty sequence yield default(T) instead of throwing; that
+        // default then reaches keySelector only if a second element exists, so an empty input
+        // returns default(T).
+        return Enumerable.Aggregate<T>(Enumerable.DefaultIfEmpty<T>(items), (Func<T, T, T>)((T accum, T candidate) =>
+        {
+            if (func(candidate).CompareTo(func(accum)) > 0)
+                return accum;
+            return candidate;
+        }));
+    }
+
+    public static int[] OptimizeOrder<T>(
+      IList<T> points,
+      IList<IndexLine> lines,
+      double minImprovement)
+      where T : Point2D
+    {
+        // Only points that no line references become standalone point items; a point used as a
+        // line endpoint travels with its edge instead. IndexOf returns the first equal point, so
+        // duplicate points share one index.
+        List<PathOptimizer.ChainNode> nodes = points
+            .Where((point, index) => lines.All(line => line.V1 != index && line.V2 != index))
+            .Select(point => new PathOptimizer.ChainNode(new PathOptimizer.PointItem(point, points.IndexOf(point))))
+            .ToList();
+        // Each line becomes one edge item entered at V1 and left at V2; the edge is never flipped,
+        // so its direction stays fixed in the route.
+        nodes.AddRange(lines.Select(line => new PathOptimizer.ChainNode(new PathOptimizer.EdgeItem(points[line.V1], points[line.V2], line.V1, line.V2))));
+        List<PathOptimizer.ChainNode> list = PathOptimizer.NearestNeighborOrder(nodes).ToList();
+        // The route must be a closed ring before Route and Length use it, since Cycle and Length
+        // follow Next until they return to the head.
+        PathOptimizer.LinkNodes(list, true);
+        PathOptimizer.Route route = new PathOptimizer.Route(list);
+        double length = route.Length();
+        // Swap improvement runs only for at most 150 input points; above that the
+        // nearest-neighbour order is returned unchanged, because each pass rebuilds and measures a
+        // full route per node pair.
+        while ((double)points.Count <= 150.0)
+        {
+            double newLength;
+            PathOptimizer.Route candidate = route.TrySwap(length, out newLength);
+            if (candidate == null)
+                break;
+            // Gain as a percentage of the current length; for example 100 down to 98 gives 2,
+            // which stops the loop when minImprovement is 2 or more.
+            double improvement = (length - newLength) / length * 100.0;
+            if (newLength >= length || improvement <= minImprovement)
+                break;
+            route = candidate;
+            length = newLength;
+        }
+        List<int> intList = new List<int>(list.Count);
+        // Output is read from the improved route, not from list; edges contribute both start and
+        // end index, so the array can be longer than the node count.
+        foreach (PathOptimizer.ChainNode node in route.Head().Cycle())
+        {
+            intList.Add(node.Item.Index);
+            if (node.Item is PathOptimizer.EdgeItem edge)
+                intList.Add(edge.EndIndex);
+        }
+        return intList.ToArray();
+    }
+
+    private sealed class ChainNode
+    {
+        public PathOptimizer.RouteItem Item;
+        private PathOptimizer.ChainNode next;
+
+        public ChainNode(PathOptimizer.RouteItem item)
+        {
+            this.Item = item;
+        }
+
+        public PathOptimizer.ChainNode Next()
+        {
+            return this.next;
+        }
+
+        public void SetNext(PathOptimizer.ChainNode node)
+        {
+            this.next = node;
+        }
+
+        public PathOptimizer.ChainNode Clone()
+        {
+            return new PathOptimizer.ChainNode(this.Item);
+        }
+
+        public static double Distance(PathOptimizer.ChainNode a, PathOptimizer.ChainNode b)
+        {
+            return PathOptimizer.RouteItem.Distance(a.Item, b.Item);
+        }
+
+        /// <summary>
+        /// Walks the ring once starting at this node; the ring must be closed, or Next returns null
+        /// and the walk fails.
+        /// </summary>
+        public IEnumerable<PathOptimizer.ChainNode> Cycle()
+        {
+            PathOptimizer.ChainNode current = this;
+            do
+            {
+                yield return current;
+                current = current.Next();
+            }
+            while (current != this);
+        }
+
+        /// <summary>
+        /// Equality compares item references, so clones of one node are equal while GetHashCode is
+        /// not overridden to match.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return this.Item == ((PathOptimizer.ChainNode)obj).Item;
+        }
+
+        public override string ToString()
+        {
+            return this.Item.ToString();
+        }
+    }
+
+    private abstract class RouteItem
+    {
+        public readonly int Index;
+
+        protected RouteItem(int index)
+        {
+            this.Index = index;
+        }
+
+        /// <summary>
+        /// Distance is taken from where a leaves (a point or an edge end) to where b is entered (a
+        /// point or an edge start), so it is not symmetric for edges.
+        /// </summary>
+        public static double Distance(PathOptimizer.RouteItem a, PathOptimizer.RouteItem b)
+        {
+            double num = -1.0;
+            if (a is PathOptimizer.PointItem point1)
+            {
+                switch (b)
+                {
+                    case PathOptimizer.PointItem point2:
+                        num = point1.Point().DistanceTo(point2.Point());
+                        break;
+                    case PathOptimizer.EdgeItem edge:
+                        num = point1.Point().DistanceTo(edge.Start());
+                        break;
+                }
+            }
+            else if (a is PathOptimizer.EdgeItem edge1)
+            {
+                switch (b)
+                {
+                    case PathOptimizer.EdgeItem edge2:
+                        num = edge1.End().DistanceTo(edge2.Start());
+                        break;
+                    case PathOptimizer.PointItem point:
+                        num = edge1.End().DistanceTo(point.Point());
+                        break;
+                }
+            }
+            if (num == -1.0)
+                throw new Exception(StringResources.GetString(922908468));
+            return num;
+        }
+    }
+
+    private sealed class Route
+    {
+        private PathOptimizer.ChainNode head;
+
+        public Route(IEnumerable<PathOptimizer.ChainNode> nodes)
+        {
+            this.SetHead(Enumerable.First<PathOptimizer.ChainNode>(nodes));
+        }
+
+        public PathOptimizer.ChainNode Head()
+        {
+            return this.head;
+        }
+
+        public void SetHead(PathOptimizer.ChainNode node)
+        {
+            this.head = node;
+        }
+
+        /// <summary>
+        /// Each worker tries every later non-adjacent node as a segment end and keeps its own best
+        /// of the swapped and reversed routes; only the overall comparison is locked. Returns this
+        /// with currentLength when no candidate is shorter.
+        /// </summary>
+        public PathOptimizer.Route TrySwap(double currentLength, out double bestLength)
+        {
+            PathOptimizer.Route best = this;
+            double shortest = currentLength;
+            object sync = new object();
+            Parallel.ForEach<PathOptimizer.ChainNode>(this.Nodes(), node =>
+            {
+                // The last node before the head has no later node to pair with.
+                if (node.Next() == this.Head())
+                    return;
+                PathOptimizer.Route candidate = null;
+                double candidateLength = -1.0;
+                for (PathOptimizer.ChainNode other = node.Next().Next(); other != this.Head(); other = other.Next())
+                {
+                    // SwapSegment and Reversed work on cloned nodes, so parallel workers never
+                    // relink the shared ring.
+                    PathOptimizer.Route swapped = this.SwapSegment(node.Item, other.Item);
+                    PathOptimizer.Route reversed = swapped.Reversed();
+                    double swappedLength = swapped.Length();
+                    double reversedLength = reversed.Length();
+                    if (candidate == null || swappedLength < candidateLength)
+                    {
+                        candidateLength = swappedLength;
+                        candidate = swapped;
+                    }
+                    if (reversedLength < candidateLength)
+                    {
+                        candidateLength = reversedLength;
+                        candidate = reversed;
+                    }
+                }
+                lock (sync)
+                {
+                    if (candidate != null && candidateLength < shortest)
+                    {
+                        shortest = candidateLength;
+                        best = candidate;
+                    }
+                }
+            });
+            bestLength = shortest;
+            return best;
+        }
+
+        private PathOptimizer.Route Reversed()
+        {
+            // Reverses the visiting order of a copy; edge items keep their own start and end, so
+            // edge direction is unchanged and only the gaps between items change.
+            IEnumerable<PathOptimizer.ChainNode> nodes = Enumerable.Reverse<PathOptimizer.ChainNode>(this.CloneNodes());
+            PathOptimizer.LinkNodes(nodes, true);
+            return new PathOptimizer.Route(nodes);
+        }
+
+        /// <summary>
+        /// Two-opt move on a cloned ring: the run after first, up to and including second, is
+        /// reversed, so first then leads to second and the old segment start then leads to what
+        /// followed second. Both items must be in the ring, or a null node is dereferenced.
+        /// </summary>
+        private PathOptimizer.Route SwapSegment(PathOptimizer.RouteItem first, PathOptimizer.RouteItem second)
+        {
+            PathOptimizer.ChainNode firstNode = null;
+            PathOptimizer.ChainNode secondNode = null;
+            IList<PathOptimizer.ChainNode> nodes = this.CloneNodes();
+            PathOptimizer.LinkNodes(nodes, true);
+            foreach (PathOptimizer.ChainNode node in nodes)
+            {
+                if (node.Item == first)
+                    firstNode = node;
+                if (node.Item == second)
+                    secondNode = node;
+            }
+            PathOptimizer.ChainNode segmentStart = firstNode.Next();
+            PathOptimizer.ChainNode stopNode = secondNode.Next();
+            // TakeWhile must finish before relinking, as Cycle follows the links being changed;
+            // LinkNodes with false leaves the old segment start for the next step to link.
+            PathOptimizer.LinkNodes(Enumerable.Reverse<PathOptimizer.ChainNode>(segmentStart.Cycle().TakeWhile(node => node != stopNode)), false);
+            segmentStart.SetNext(stopNode);
+            firstNode.SetNext(secondNode);
+            return new PathOptimizer.Route(nodes);
+        }
+
+        private IList<PathOptimizer.ChainNode> CloneNodes()
+        {
+            return this.Nodes().Select(node => node.Clone()).ToList();
+        }
+
+        public double Length()
+        {
+            return this.Nodes().Aggregate(0.0, (sum, node) => sum + PathOptimizer.ChainNode.Distance(node, node.Next()));
+        }
+
+        private IEnumerable<PathOptimizer.ChainNode> Nodes()
+        {
+            return this.Head().Cycle();
+        }
+
+        public override string ToString()
+        {
+            string path = string.Join(StringResources.GetString(922908390), this.Nodes().Select(node => node.ToString()).ToArray());
+            return $"{StringResources.GetString(922908381)}{this.Length()}{StringResources.GetString(922908368)}{path}";
+        }
+    }
+
+    private sealed class EdgeItem : PathOptimizer.RouteItem
+    {
+        public readonly int EndIndex;
+        private Point2D start;
+        private Point2D end;
+
+        public EdgeItem(Point2D startPoint, Point2D endPoint, int startIndex, int endIndex)
+          : base(startIndex)
+        {
+            this.SetStart(startPoint);
+            this.SetEnd(endPoint);
+            this.EndIndex = endIndex;
+        }
+
+        public Point2D Start()
+        {
+            return this.start;
+        }
+
+        private void SetStart(Point2D point)
+        {
+            this.start = point;
+        }
+
+        public Point2D End()
+        {
+            return this.end;
+        }
+
+        private void SetEnd(Point2D point)
+        {
+            this.end = point;
+        }
+
+        public override string ToString()
+        {
+            return $"{StringResources.GetString(923163388)}{this.Index}{StringResources.GetString(922908399)}{this.EndIndex}{StringResources.GetString(923163380)}";
+        }
+    }
+
+    private sealed class PointItem : PathOptimizer.RouteItem
+    {
+        private Point2D point;
+
+        public PointItem(Point2D point, int index)
+          : base(index)
+        {
+            this.SetPoint(point);
+        }
+
+        public Point2D Point()
+        {
+            return this.point;
+        }
+
+        private void SetPoint(Point2D value)
+        {
+            this.point = value;
+        }
+
+        public override string ToString()
+        {
+            return this.Index.ToString();
+        }
+    }
+}
+
+internal sealed class VertexRef
+{
+    protected internal BufferPool Vertex;
+    protected internal uint Id;
+
+    protected internal VertexRef(BufferPool vertex, uint id)
+    {
+        this.Vertex = vertex;
+        this.Id = id;
+    }
+}
+
+internal sealed class SettingsLoader
+{
+}
+
+internal sealed class TriangleVertices
+{
+    private SampleHeader first;
+    private SampleHeader second;
+    private SampleHeader third;
+
+    public TriangleVertices(SampleHeader first, SampleHeader second, SampleHeader third)
+    {
+        this.first = first;
+        this.second = second;
+        this.third = third;
+    }
+
+    public float[] GetFirstCoords()
+    {
+        return new float[2]
+        {
+      this.first.GetGain(),
+      this.first.GetOffset()
+        };
+    }
+
+    public float[] GetSecondCoords()
+    {
+        return new float[2]
+        {
+      this.second.GetGain(),
+      this.second.GetOffset()
+        };
+    }
+
+    public float[] GetThirdCoords()
+    {
+        return new float[2]
+        {
+      this.third.GetGain(),
+      this.third.GetOffset()
+        };
+    }
+
+    /// <summary>
+    /// All three headers must report the same count, otherwise this throws.
+    /// </summary>
+    public int GetCount()
+    {
+        int length = this.first.__nc6fedd0d691b526427c6d4ba();
+        int num1 = this.second.__nc6fedd0d691b526427c6d4ba();
+        int num2 = this.third.__nc6fedd0d691b526427c6d4ba();
+        if (length != num1 || length != num2)
+            throw new ArgumentException(StringResources.GetString(923152398));
+        return length;
+    }
+
+    public static TriangleVertices Create(ParameterBlock block)
+    {
+        return new TriangleVertices(SampleHeader.ReadHeader(block), SampleHeader.ReadHeader(block), SampleHeader.ReadHeader(block));
+    }
+}
+
+internal sealed class DirectionEntity : Element2
+{
+    internal double OriginX;
+    internal double OriginY;
+    internal PlacementEntity Frame;
+    private string label;
+    private int frameId;
+
+    internal DirectionEntity(
+      int id,
+      string name,
+      string token,
+      Dictionary<int, Element2> ents,
+      ref int refIds,
+      bool staticEntity)
+      : base(id, name, token, ents, ref refIds, staticEntity)
+    {
+        this.frameId = -1;
+        this.OriginX = 0.0;
+        this.OriginY = 0.0;
+        this.Frame = (PlacementEntity)null;
+        this.__nb464eeaca81469f30bbeacf5(ents, staticEntity);
+    }
+
+    public DirectionEntity(
+      double[] origin,
+      double radius,
+      double height,
+      double[] xAxis,
+      double[] yAxis)
+    {
+        // Cross product xAxis × yAxis, used as the placement axis; for example x (1,0,0) and y
+        // (0,1,0) give (0,0,1).
+        double[] vector = new double[3]
+        {
+      (xAxis[1] * yAxis[2] - xAxis[2] * yAxis[1]),
+      (xAxis[2] * yAxis[0] - xAxis[0] * yAxis[2]),
+      (xAxis[0] * yAxis[1] - xAxis[1] * yAxis[0])
+        };
+        this.Frame = new PlacementEntity(origin, vector, xAxis);
+        this.OriginX = radius;
+        this.OriginY = height;
+    }
+
+    public string GetLabel()
+    {
+        return this.label;
+    }
+
+    public void SetLabel(string value)
+    {
+        this.label = value;
+    }
+
+    /// <summary>
+    /// Parse runs in stages across calls: Unparsed reads the frame reference and two numbers,
+    /// Parsed resolves the frame from entities, and only a resolved frame sets Visited. A missing
+    /// frame keeps the entity in Parsed.
+    /// </summary>
+    internal override void __nb464eeaca81469f30bbeacf5(
+      Dictionary<int, Element2> entities,
+      bool isStatic)
+    {
+        this.Visited = false;
+        switch (this.Kind)
+        {
+            case ParseState2.Unparsed:
+                string text = this.Text;
+                for (int index = text.IndexOf(StringResources.GetString(923163388)); index > -1; index = text.IndexOf(StringResources.GetString(923163388)))
+                    text = text.Remove(0, 1);
+                for (int index = text.IndexOf(StringResources.GetString(923163380)); index > -1; index = text.IndexOf(StringResources.GetString(923163380)))
+                    text = text.Remove(index, 1);
+                string reference = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref text, ref reference);
+                reference = reference.Trim();
+                // Drops the first character of the reference token before reading the number; a
+                // failed parse leaves frameId at -1, so the frame never resolves.
+                reference = reference.Remove(0, 1);
+                int id;
+                if (int.TryParse(reference, out id))
+                    this.frameId = id;
+                else
+                    this.frameId = -1;
+                string value = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref text, ref value);
+                value = value.Trim();
+                this.OriginX = Utility.DoubleParse(value);
+                StepValueHelper.SplitTopLevelComma(ref text, ref value);
+                value = value.Trim();
+                this.OriginY = Utility.DoubleParse(value);
+                this.Visited = false;
+                this.Kind = ParseState2.Parsed;
+                break;
+            case ParseState2.Parsed:
+                this.Frame = Element2.Find(this.frameId, entities) as PlacementEntity;
+                if (this.Frame != null)
+                {
+                    this.Visited = true;
+                    this.Kind = ParseState2.Resolved;
+                }
+                break;
+            case ParseState2.Resolved:
+                this.Visited = true;
+                break;
+        }
+    }
+
+    internal int WriteEntry(StepExporter writer)
+    {
+        // The frame is written first so that its line number exists for the reference in this
+        // entity.
+        int frameLine = this.Frame.WriteEntity(writer);
+        string line = string.Empty;
+        int startLine = writer.WriteEntity(StringResources.GetString(923145287), ref line);
+        string str = string.Format(StringResources.GetString(923145643), (object)frameLine, (object)StepTranslator.ExtensionMethodsStep.ToStringStep(this.OriginX), (object)StepTranslator.ExtensionMethodsStep.ToStringStep(this.OriginY));
+        line += str;
+        writer.GetWriter().WriteLine(line);
+        return startLine;
+    }
+}
+
+internal static class ListExtensions
+{
+    /// <summary>
+    /// Shrinks by removing the tail, or grows by appending copies of value; for reference types
+    /// every new slot holds the same instance.
+    /// </summary>
+    public static void Resize<T>(this List<T> list, int size, T value)
+    {
+        int count = list.Count;
+        if (size < count)
+        {
+            list.RemoveRange(size, count - size);
+        }
+        else
+        {
+            if (size <= count)
+                return;
+            if (size > list.Capacity)
+                list.Capacity = size;
+            list.AddRange(Enumerable.Repeat<T>(value, size - count));
+        }
+    }
+
+    public static void Resize<T>(this List<T> list, int size) where T : new()
+    {
+        // One new T is shared by all added slots.
+        list.Resize<T>(size, new T());
+    }
+}
+
+internal sealed class FlagState
+{
+    private bool enabled;
+
+    public bool GetEnabled()
+    {
+        return this.enabled;
+    }
+
+    public void SetEnabled(bool value)
+    {
+        this.enabled = value;
+    }
+}
+
+internal sealed class Sketch : LayoutBase
+{
+    public Sketch()
+    {
+    }
+
+    public Sketch(double misuraX, double misuraY)
+    {
+        Cutter cutter = new Cylinder(misuraX, misuraY);
+        this.jcq(cutter, misuraX / 2.0, misuraY, 0.0);
+        this.hky = misuraY;
+    }
+}

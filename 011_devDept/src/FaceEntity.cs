@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using devDept.Geometry;
+
+#nullable disable
+/// <summary>
+/// A face defined by a placement, a scale and an offset. The opening and closing delimiters are
+/// removed from the text before the fields are read.
+/// </summary>
+internal sealed class FaceEntity : Element2
+{
+    public PlacementEntity body;
+    public double scale;
+    public double offset;
+    private string faceLabel;
+    private int bodyId;
+
+    internal FaceEntity(
+      int a,
+      string b,
+      string c,
+      Dictionary<int, Element2> d,
+      ref int e,
+      bool f)
+      : base(a, b, c, d, ref e, f)
+    {
+        this.Tag = (string) null;
+        this.body = (PlacementEntity) null;
+        this.bodyId = -1;
+        this.scale = 0.0;
+        this.offset = 0.0;
+        this.__nb464eeaca81469f30bbeacf5(d, f);
+    }
+
+    internal FaceEntity(double[] a, double[] b, double[] c, double d, double e)
+    {
+        double[] normal = new double[3];
+        // The normal is the cross product of b and c. For example, b=(1,0,0) and c=(0,1,0) give
+        // (0,0,1).
+        normal[0] = b[1] * c[2] - b[2] * c[1];
+        normal[1] = b[2] * c[0] - b[0] * c[2];
+        normal[2] = b[0] * c[1] - b[1] * c[0];
+        this.body = new PlacementEntity(a, normal, b);
+        this.scale = d;
+        this.offset = e;
+    }
+
+    public string GetLabel() => this.faceLabel;
+
+    public void SetLabel(string a) => this.faceLabel = a;
+
+    internal override void __nb464eeaca81469f30bbeacf5(
+      Dictionary<int, Element2> a,
+      bool b)
+    {
+        this.Visited = false;
+        switch (this.Kind)
+        {
+            case ParseState2.beh:
+                string text = this.Text;
+                int num = text.IndexOf(StringResources.GetString(923163388));
+                while (num > -1)
+                {
+                    text = text.Remove(0, 1);
+                    num = text.IndexOf(StringResources.GetString(923163388));
+                }
+                for (num = text.IndexOf(StringResources.GetString(923163380)); num > -1; num = text.IndexOf(StringResources.GetString(923163380)))
+                    text = text.Remove(num, 1);
+                string txa1 = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref text, ref txa1);
+                string str1 = txa1.Trim();
+                string txa2 = str1.Remove(0, 1);
+                int result;
+                if (int.TryParse(txa2, out result))
+                    this.bodyId = result;
+                else
+                    this.bodyId = -1;
+                string txa3 = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref text, ref txa3);
+                string s1 = txa3.Trim();
+                // Scale and offset are the second and third top-level fields, parsed without
+                // checking and unchanged.
+                this.scale = Utility.DoubleParse(s1);
+                StepValueHelper.SplitTopLevelComma(ref text, ref txa3);
+                string s2 = txa3.Trim();
+                this.offset = Utility.DoubleParse(s2);
+                this.Visited = false;
+                this.Kind = ParseState2.bei;
+                break;
+            case ParseState2.bei:
+                this.body = Element2.Find(this.bodyId, a) as PlacementEntity;
+                // The face stays in bei until the placement resolves.
+                if (this.body == null)
+                    break;
+                this.Visited = true;
+                this.Kind = ParseState2.fxy;
+                break;
+            case ParseState2.fxy:
+                this.Visited = true;
+                break;
+        }
+    }
+
+    internal int WriteEntry(StepExporter a)
+    {
+        int num = this.body.WriteEntity(a);
+        string s = string.Empty;
+        int num1 = a.WriteEntity(StringResources.GetString(923144837), ref s);
+        // Scale and offset are formatted with the invariant culture so the decimal separator stays
+        // fixed whatever the locale.
+        string txb = string.Format(StringResources.GetString(923145643), (object) num, (object) this.scale.ToString(StringResources.GetString(923161942), (IFormatProvider) CultureInfo.InvariantCulture.NumberFormat), (object) this.offset.ToString(StringResources.GetString(923161942), (IFormatProvider) CultureInfo.InvariantCulture.NumberFormat));
+        string txa = s + txb;
+        a.GetWriter().WriteLine(txa);
+        return num1;
+    }
+}

@@ -1,0 +1,10 @@
+internal sealed class FeatureRecord
+{
+	public string Key;
+
+	public string Value;
+
+	public FeatureRecord()
+	{
+	}
+}

@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using devDept.Geometry;
+using devDept.Serialization;
+
+/// <summary>
+/// Builds a holder profile from two cones and a fixed 20-unit cylinder, stacked along the axis;
+/// profile thickness is fixed at 30.
+/// </summary>
+internal sealed class CrossSectionBuilder : LayoutBase
+{
+    public CrossSectionBuilder()
+    {
+    }
+
+    public CrossSectionBuilder(double Width, double HeadingLenghth, double LeftOffset, double RightOffset) 
+    {
+        Cutter cutter = new ConeGeometry(Width, HeadingLenghth, 10.0);
+        Cutter cutter2 = new ConeGeometry(LeftOffset, RightOffset, 10.0);
+        Cutter cutter3 = new Cylinder(LeftOffset, 20.0);
+        // Axial length of the first cone, from its half-width and the angle as passed to Math.Tan
+        // in radians; e.g. Width 10 and angle 0.5 give 5 / 0.5463 ≈ 9.15.
+        double num = Width / 2.0 / Math.Tan(HeadingLenghth);
+        // Shift for the second cone, from the first cone's height less the height Width would have
+        // at the RightOffset angle; it is zero when the two angles match.
+        double num3 = -(Width / 2.0 / Math.Tan(RightOffset) - num);
+        // Second cone height at diameter LeftOffset, plus the shift; the cylinder then starts here
+        // and ends 20 units above.
+        double num2 = LeftOffset / 2.0 / Math.Tan(RightOffset) + num3;
+        // The cylinder's last argument takes the second cone's end height, so it stays in line
+        // with that cone.
+        double num4 = num2;
+        AddFeature(cutter, Width / 2.0, num, 0.0);
+        AddFeature(cutter2, LeftOffset / 2.0, num2, num3);
+        AddFeature(cutter3, LeftOffset / 2.0, num2 + 20.0, num4);
+        Thickness = 30.0;
+    }
+}
+
+
+/// <summary>
+/// Mesh triangle that carries an extra integer id, kept through copy and surrogate conversion.
+/// </summary>
+internal sealed class ExtendedIndexTriangle : IndexTriangle
+{
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private readonly int customId;
+
+    public ExtendedIndexTriangle(int customId, int vert1, int vert2, int vert3) : base(vert1, vert2, vert3)
+    {
+        this.customId = customId;
+    }
+
+    /// <summary>
+    /// Copy constructor; the id has to be taken from the source, or copies lose their tag.
+    /// </summary>
+    protected ExtendedIndexTriangle(ExtendedIndexTriangle source) : base(source)
+    {
+        customId = source.GetTriangleId();
+    }
+
+    public int GetTriangleId()
+    {
+        return customId;
+    }
+
+    /// <summary>
+    /// Uses its own surrogate type so that the id is serialized along with the vertex indices.
+    /// </summary>
+    public override IndexLineSurrogate ConvertToSurrogate()
+    {
+        return new FemIndexTriangleExSurrogate(this);
+    }
+}
+
+
+internal sealed class LabelledIntLine : Element2
+{
+    private int pointNodesId;
+
+    private string label;
+
+    /// <summary>
+    /// The fields are reset before parsing because ParseContinuedData fills them from Text in the
+    /// Start state.
+    /// </summary>
+    internal LabelledIntLine(int pointNodesId, string numberInFile, string data, Dictionary<int, Element2> dataContainer, ref int traceLevel, bool skipAxisDefinition) : base(pointNodesId, numberInFile, data, dataContainer, ref traceLevel, skipAxisDefinition)
+    {     
+        this.pointNodesId = -1;
+        label = null;
+       
+        ParseContinuedData(dataContainer, skipAxisDefinition);
+    }
+
+
+    /// <summary>
+    /// Three-step state machine: Start parses Text, Parsed checks the label, Resolved only marks
+    /// the entity visited.
+    /// </summary>
+    internal override void ParseContinuedData(Dictionary<int, Element2> dataContainer, bool skipAxisDefinition)
+    {
+        Visited = false;
+        switch (Kind)
+        {
+            case ParseState2.Start:
+                string remaining = Text;
+                string token = string.Empty;
+                int number = -1;
+                // Each token drops its first character after trimming; tokens are expected to
+                // carry a one-character prefix.
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref token);
+                token = token.Trim();
+                token = token.Remove(0, 1);
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref token);
+                token = token.Trim();
+                token = token.Remove(0, 1);
+                // If TryParse fails, number becomes 0, not -1, and that 0 is what gets stored.
+                int.TryParse(token, out number);
+                pointNodesId = number;
+                StepValueHelper.SplitTopLevelComma(ref remaining, ref token);
+                token = token.Trim();
+                token = token.Remove(0, 1);
+                label = token;
+                Visited = false;
+                Kind = ParseState2.Parsed;
+                return;
+            case ParseState2.Parsed:
+                // A label of null keeps the entity in Parsed, so a later pass checks it again.
+                if (label != null)
+                {
+                    Visited = true;
+                    Kind = ParseState2.Resolved;
+                }
+                return;
+            case ParseState2.Resolved:
+                Visited = true;
+                return;
+        }
+    }
+}
+
+
+internal sealed class ReportTable : Element2
+{
+    internal ReferenceList2 target;
+
+    public List<ModelWrapper> rows;
+
+    private int targetId;
+
+    /// <summary>
+    /// targetId of -1 means no reference yet; it stays -1 when the id token is not a number.
+    /// </summary>
+    internal ReportTable(int key, string numberInFile, string data, Dictionary<int, Element2> dataContainer, ref int traceLevel, bool skipAxisDefinition) : base(key, numberInFile, data, dataContainer, ref traceLevel, skipAxisDefinition)
+    {
+        targetId = -1;
+        target = null;
+        ParseContinuedData(dataContainer, skipAxisDefinition);
+    }
+
+    /// <summary>
+    /// Only this constructor creates rows, so WriteTable needs an instance built this way.
+    /// </summary>
+    public ReportTable()
+    {
+        rows = new List<ModelWrapper>();
+        target = null;
+    }
+
+    internal override void ParseContinuedData(Dictionary<int, Element2> dataContainer, bool skipAxisDefinition)
+    {
+        Visited = false;
+        switch (Kind)
+        {
+            case ParseState2.Start:
+                string text = Text;
+                int index = text.IndexOf(StringResources.GetString(923163388));
+                // Removes one leading character per match until the string no longer contains the
+                // first marker at all.
+                while (index > -1)
+                {
+                    text = text.Remove(0, 1);
+                    index = text.IndexOf(StringResources.GetString(923163388));
+                }
+                index = text.IndexOf(StringResources.GetString(923163380));
+                while (index > -1)
+                {
+                    text = text.Remove(index, 1);
+                    index = text.IndexOf(StringResources.GetString(923163380));
+                }
+                string token = string.Empty;
+                StepValueHelper.SplitTopLevelComma(ref text, ref token);
+                token = token.Trim();
+                token = token.Remove(0, 1);
+                int id;
+                if (int.TryParse(token, out id))
+                {
+                    targetId = id;
+                }
+                else
+                {
+                    targetId = -1;
+                }
+                Visited = false;
+                Kind = ParseState2.Parsed;
+                return;
+            // The target is looked up by id once every entity has been read; it stays Parsed until
+            // a ReferenceList2 with that id exists.
+            case ParseState2.Parsed:
+                target = Element2.Find(targetId, dataContainer) as ReferenceList2;
+                if (target != null)
+                {
+                    Visited = true;
+                    Kind = ParseState2.Resolved;
+                }
+                return;
+            case ParseState2.Resolved:
+                Visited = true;
+                return;
+        }
+    }
+
+    /// <summary>
+    /// Writes one table per sheet, then one sheet entity that points to it; each sheet id is added
+    /// to ids and lastId ends as the last one.
+    /// </summary>
+    internal void WriteSheet(string name, List<int> ids, ref int lastId, StepExporter exporter)
+    {
+        const int sheetCount = 1;
+        List<int> tableIds = new List<int>();
+        StreamWriter writer = exporter.GetWriter();
+        try
+        {
+            for (int i = 0; i < sheetCount; i++)
+            {
+                int tableId = 0;
+                WriteTable(ref tableId, exporter);
+                tableIds.Add(tableId);
+            }
+            foreach (int tableId in tableIds)
+            {
+                string line = string.Empty;
+                int id = exporter.WriteEntity(StringResources.GetString(923166496), ref line);
+                line += string.Format(StringResources.GetString(923166476), name, tableId);
+                writer.WriteLine(line);
+                lastId = id;
+                ids.Add(id);
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Writes the rows first so that their entity ids exist before the table line refers to them.
+    /// </summary>
+    private void WriteTable(ref int id, StepExporter exporter)
+    {
+        List<int> rowIds = new List<int>();
+        int rowId = 0;
+        foreach (ModelWrapper row in rows)
+        {
+            row.WriteElements(ref rowId, exporter);
+            rowIds.Add(rowId);
+        }
+        string line = string.Empty;
+        id = exporter.WriteEntity(StringResources.GetString(923166457), ref line);
+        string references = string.Empty;
+        StepValueHelper.AppendEntityReferences(rowIds, ref references);
+        line += references;
+        line += StringResources.GetString(923167892);
+        exporter.GetWriter().WriteLine(line);
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Start and end indices; no behavior.
+/// </summary>
+internal sealed class IndexRange
+{
+    public uint StartIndex;
+
+    public uint EndIndex;
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Drawing;
+
+/// <summary>
+/// Groups entities and writes their assigned numbers as an index list.
+/// </summary>
+internal sealed class IndexedEntity : Entity2
+{
+	public int[] ElementIndices;
+
+	private Entity2[] entities;
+
+	public IndexedEntity(Entity2[] entities, bool isPhantom, string layerName, Color color, bool visibility)
+		: base(StringResources.GetString(923234295), isPhantom, layerName, color)
+	{
+		this.entities = entities;
+		isFlagged = 102;
+		label = StringResources.GetString(923234250);
+	}
+
+	public IndexedEntity(int quick, int slow, int lod, int vtx, bool lit, bool normals, int id)
+		: base(quick, slow, lod, vtx, lit, normals, id)
+	{
+	}
+
+	public int[] GetElementIndices()
+	{
+		return ElementIndices;
+	}
+
+	public override void ProcessChildren(string data, List<Entity2> list)
+	{
+		// Layout: "tag,count,i1,...,icount;". A count larger than the fields present throws when
+		// reading past the end.
+		string[] array = data.TrimEnd(';').Split(',');
+		int count = StringCodec.ParseLengthPrefix(array[1]);
+		ElementIndices = new int[count];
+		for (int i = 0; i < count; i++)
+		{
+			ElementIndices[i] = StringCodec.ParseLengthPrefix(array[2 + i]);
+			MarkHalfway(ElementIndices[i], list);
+		}
+	}
+
+	public override void WriteFlagEntry(Dictionary<string, int> map)
+	{
+		base.WriteFlagEntry(map);
+		AppendNumber(entities.Length, ',');
+		// An empty index array throws on the last element; at least one index is expected.
+		for (int i = 0; i < ElementIndices.Length - 1; i++)
+		{
+			AppendNumber(ElementIndices[i], ',');
+		}
+		AppendNumber(ElementIndices[ElementIndices.Length - 1], ';');
+	}
+
+	/// <summary>
+	/// Each child's number is taken after its own renumbering and before AssignNumber advances the
+	/// counter.
+	/// </summary>
+	public override void Renumber(ref int number, string name)
+	{
+		base.Renumber(ref number, name);
+		ElementIndices = new int[entities.Length];
+		for (int i = 0; i < entities.Length; i++)
+		{
+			Entity2 entity = entities[i];
+			entity.Renumber(ref number, name);
+			ElementIndices[i] = number;
+			entity.AssignNumber(ref number);
+			entity.SetName(StringResources.GetString(923229361));
+			children.Add(entity);
+		}
+	}
+}

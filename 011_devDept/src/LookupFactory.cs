@@ -1,0 +1,12 @@
+using System;
+
+/// <summary>
+/// Fixes the element type so only the key type needs inferring at the call site.
+/// </summary>
+internal static class LookupFactory<T0>
+{
+    public static LookupTable<T0, TKey> Create<TKey>(Func<T0, TKey> keySelector)
+    {
+        return new LookupTable<T0, TKey>(keySelector);
+    }
+}

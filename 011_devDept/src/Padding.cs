@@ -1,0 +1,17 @@
+#nullable disable
+
+/// <summary>
+/// Public tick fields only; nothing here relates them to each other.
+/// </summary>
+internal sealed class Padding
+{
+    public long StartTicks;
+    public long StopTicks;
+    public long ElapsedTicks;
+    public long LastTicks;
+    public long TotalTicks;
+
+    public Padding()
+    {
+    }
+}

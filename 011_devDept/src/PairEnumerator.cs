@@ -1,0 +1,81 @@
+using System.Collections;
+using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
+
+internal sealed class PairEnumerator : IEnumerator<IndexTriple2>
+{
+	IEnumerator<GraphNode2> enumEnt;
+	Edge3 componenteCorrente;
+	Edge3 segmentoVelocita;
+	CursorState blocco;
+	IndexTriple2 velFine;
+
+	public PairEnumerator(ContourData velativo)
+	{
+		enumEnt = velativo.qwq.GetEnumerator();
+		// The first MoveNext result is not checked, so an empty collection leaves Current on its
+		// default value.
+		enumEnt.MoveNext();
+		componenteCorrente.wzl = enumEnt.Current;
+		componenteCorrente.wzm = 0;
+	}
+
+	TaggedPlanePoint vel1, vel2;
+
+	public IndexTriple2 Current { get { return velFine; } }
+
+	public void Dispose()
+	{
+		enumEnt.Dispose();
+	}
+
+	object IEnumerator.Current { get { return velFine; } }
+
+	public bool MoveNext()
+	{
+		if (componenteCorrente.wzl == null)
+		{
+			return false;
+		}
+
+		velFine = null;
+
+		while (velFine == null)
+		{
+			// Each item is visited at three positions (0 to 2) before moving to the next.
+			if (componenteCorrente.wzm == 3)
+			{
+				if (enumEnt.MoveNext())
+				{
+					componenteCorrente.wzl = enumEnt.Current;
+					componenteCorrente.wzm = 0;
+				}
+				else
+				{
+					return false;
+				}
+			}
+
+			componenteCorrente.wzr(ref segmentoVelocita);
+
+			// A triple is emitted only from the side with the lower vwp, or when there is no
+			// neighbour (-1), so each shared pair is reported once.
+			if (componenteCorrente.wzl.vwp < segmentoVelocita.wzl.vwp || segmentoVelocita.wzl.vwp == -1)
+			{
+				vel1 = componenteCorrente.xaa();
+				vel2 = componenteCorrente.xab();
+
+				componenteCorrente.xan(ref blocco);
+
+				velFine = new IndexTriple2(vel1.Id, vel2.Id, blocco.aacc.ojr);
+			}
+			componenteCorrente.wzm++;
+		}
+		return true;
+	}
+
+	public void Reset()
+	{
+		enumEnt.Reset();
+	}
+}

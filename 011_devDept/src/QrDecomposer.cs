@@ -1,0 +1,118 @@
+using System;
+
+internal sealed class QrDecomposer
+{
+	private MatrixUpdater updater;
+
+	private MatrixColumnScaler columnScaler;
+
+	private ErrorLog errorLog;
+
+	public QrDecomposer(MatrixUpdater dgemmRoutine, MatrixColumnScaler dlarfgRoutine, ErrorLog xerblaRoutine)
+	{
+		updater = dgemmRoutine;
+		columnScaler = dlarfgRoutine;
+		errorLog = xerblaRoutine;
+	}
+
+	public QrDecomposer()
+	{
+		StringMatcher proceduresHandler = new StringMatcher();
+		ErrorLog log = new ErrorLog();
+		MatrixColumnScaler scaler = new MatrixColumnScaler();
+		MatrixMultiplier proceduresInitializer = new MatrixMultiplier(proceduresHandler, log);
+		BandMatrixMultiplier proceduresInitializer2 = new BandMatrixMultiplier(log);
+		MatrixUpdater matrixUpdater = new MatrixUpdater(proceduresInitializer, proceduresInitializer2, proceduresHandler);
+		updater = matrixUpdater;
+		columnScaler = scaler;
+		errorLog = log;
+	}
+
+	/// <summary>
+	/// Builds the explicit M×N matrix Q with orthonormal columns from K reflectors stored in A and
+	/// Tau, in the style of LAPACK dorg2r. Indices are 1-based through num2 and num3.
+	/// </summary>
+	public void ApplyQ(int M, int N, int K, ref double[] A, int IOffA, int JOffA, double[] Tau, int ITau, ref double[] Work, int WorkOffset, ref int Info)
+	{
+		int num = 0;
+		int i = 0;
+		int j = 0;
+		int i2 = 0;
+		// num2 and num3 shift 1-based column-major indices onto the array offsets.
+		int num2 = -1 - JOffA + IOffA;
+		int num3 = -1 + ITau;
+		Info = 0;
+		if (M < 0)
+		{
+			Info = -1;
+		}
+		else if (N < 0 || N > M)
+		{
+			Info = -2;
+		}
+		else if (K < 0 || K > N)
+		{
+			Info = -3;
+		}
+		else if (JOffA < Math.Max(1, M))
+		{
+			Info = -5;
+		}
+
+		if (Info != 0)
+		{
+			errorLog.xrj(StringResources.GetString(923159136), -Info);
+			return;
+		}
+
+		if (N <= 0)
+		{
+			return;
+		}
+
+		// Columns after K start as columns of the identity matrix.
+		j = K + 1;
+		while (j <= N)
+		{
+			i2 = j * JOffA + num2;
+			num = 1;
+			while (num <= M)
+			{
+				A[num + i2] = 0.0;
+				num++;
+			}
+
+			A[j + j * JOffA + num2] = 1.0;
+			j++;
+		}
+
+		// Reflectors are applied from last to first so that each one only touches columns already
+		// formed.
+		i = K;
+		while (i >= 1)
+		{
+			if (i < N)
+			{
+				// Sets the implicit unit diagonal of the reflector vector before it is applied.
+				A[i + i * JOffA + num2] = 1.0;
+				updater.ApplyUpdate(StringResources.GetString(923160654), M - i + 1, N - i, A, i + i * JOffA + num2, 1, Tau[i + num3], ref A, i + (i + 1) * JOffA + num2, JOffA, ref Work, WorkOffset);
+			}
+
+			if (i < M)
+			{
+				columnScaler.ScaleColumns(M - i, 0.0 - Tau[i + num3], ref A, i + 1 + i * JOffA + num2, 1);
+			}
+
+			A[i + i * JOffA + num2] = 1.0 - Tau[i + num3];
+			j = i * JOffA + num2;
+			num = 1;
+			while (num <= i - 1)
+			{
+				A[num + j] = 0.0;
+				num++;
+			}
+
+			i--;
+		}
+	}
+}

@@ -1,0 +1,309 @@
+using System;
+using System.Text;
+
+internal sealed partial class RecordEncoder
+{
+    /// <summary>
+    /// Fills the active PlayerState record in place through refs. Every read consumes inputStream
+    /// in file order, so reordering the reads misaligns every field that follows. outputStream is a
+    /// separate context built from inputStream and is used for handle references.
+    /// </summary>
+    public static int ReadEntity(string specialString, DrawingDocument document, WriteContext inputStream, FontFile handle, ObjectType ent)
+
+    {
+        WriteContext outputStream = new WriteContext(inputStream);
+
+        // initialOutputStream starts as inputStream. The header reader may replace it through the
+        // ref parameter, and the replacement is passed on to the common-header and style-settings
+        // reads.
+        WriteContext initialOutputStream = inputStream;
+        ServiceResolver.ReadEntityHeader(inputStream, document, specialString, ent, outputStream, ref initialOutputStream);
+
+
+        #region Common to Classes and DLines
+        PlayerState dimension = document.Entries.Records.Entries.ActiveState;
+        // When the common header sets the skipping state, the entity is completed right away and
+        // none of the style fields below are read.
+        FeatureFlags.ReadCommonHeader(document, inputStream, outputStream, initialOutputStream, handle, ref dimension.Header);
+        if (FeatureFlags.IsSkipping())
+            return ServiceResolver.CompleteEntity(inputStream, outputStream, inputStream, document, 0);
+        #endregion
+
+        // Files up to Release13 use the older field layout: scale-style values come through
+        // ReadBoundedDouble and vectors through ReadFlagCode, while the else branch uses the
+        // ranged and checked-point readers. The two branches must stay in the same field order as
+        // the file.
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, inputStream))
+        {
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.PosX, 40);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.PosZ, 41);
+            // In the older layout PosZ is read and PosY is derived from it, so PosY = PosZ * PosX.
+            // For example, PosX 2.0 and PosZ 0.5 give PosY 1.0.
+            if (FeatureFlags.DeriveScale)
+                dimension.PosY = dimension.PosZ * dimension.PosX;
+            ServiceResolver.ReadShortCode(ref dimension.Hitbox, inputStream, (int)12);
+            ServiceResolver.ReadFlagCode(ref dimension.Forward, inputStream, 17);
+            ServiceResolver.ReadFlagCode(ref dimension.Up, inputStream, 16);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Speed, 51);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Stamina, 42);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Health, 43);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Mana, 44);
+            ServiceResolver.ReadNamedCode(inputStream, StringResources.GetString(922893993), ref dimension.KeyUp, 71);
+            ServiceResolver.ReadShortCode(ref dimension.Sensor, inputStream, 10);
+            ServiceResolver.ReadShortCode(ref dimension.Spawn, inputStream, 11);
+
+            ServiceResolver.ReadCharValue(inputStream, ref dimension.Mode, (int)71);
+            ServiceResolver.ReadUShortTyped(inputStream, ref dimension.Level, (int)72);
+            ServiceResolver.ReadCharValue(inputStream, ref dimension.Stage, (int)73);
+
+            ServiceResolver.ReadCharValue(inputStream, ref dimension.Associativity, 74);
+            ServiceResolver.ReadCharValue(inputStream, ref dimension.Tier, 76);
+            ServiceResolver.ReadShortCode(ref dimension.Target, inputStream, (int)15);
+            ServiceResolver.ReadNamedCode(inputStream, StringResources.GetString(922893993), ref dimension.Symbol, 71);
+            ServiceResolver.ReadCharValue(inputStream, ref dimension.Glyph, 77);
+            ServiceResolver.ReadUShortTyped(inputStream, ref dimension.Score, 78);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Momentum, 50);
+            ServiceResolver.ReadShortCode(ref dimension.Spawn2, inputStream, (int)13);
+            ServiceResolver.ReadShortCode(ref dimension.Exit, inputStream, (int)14);
+
+        }
+        else
+        {
+            ServiceResolver.ReadRangedDouble(ref dimension.PosX, 40, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.PosY, 0, inputStream);
+            if (FeatureFlags.DeriveScale)
+                dimension.PosZ = dimension.PosX == 0.0 ? 0.0 : dimension.PosY / dimension.PosX;
+            ServiceResolver.ReadShortCode(ref dimension.Hitbox, inputStream, (int)12);
+            ServiceResolver.ReadPoint3DChecked(ref dimension.Forward, 17, inputStream);
+            ServiceResolver.ReadPoint3DChecked(ref dimension.Up, 16, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Speed, 51, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Stamina, 42, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Health, 43, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Mana, 44, inputStream);
+            ServiceResolver.ReadCharUnit(inputStream, ref dimension.KeyUp, 71);
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
+                ServiceResolver.ReadCharValue(inputStream, ref dimension.KeyDown, 281);
+
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
+            {
+                // These defaults are set before the 292 and 282 reads below, so a file that
+                // provides those fields overwrites KeyLeft and KeyRight.
+                if (FeatureFlags.HasSeparatorDefault())
+                {
+                    dimension.KeyLeft = (char)1;
+                    dimension.KeyRight = (char)1;
+                    dimension.Settings.Checksum = 250;
+                }
+                // This range check sits inside a Release2007-or-later block. It therefore reads
+                // Region only when IsBetween also accepts Release2007 or later, in which case
+                // Region is read twice in one pass.
+                if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2004, inputStream))
+                {
+                    ServiceResolver.ReadHandleReference(outputStream, 3, handle, document, ref dimension.Region, 361);
+                }
+                if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
+                {
+                    ServiceResolver.ReadHandleReference(outputStream, 4, handle, document, ref dimension.Bounds, 332);
+                    ServiceResolver.ReadHandleReference(outputStream, 5, handle, document, ref dimension.Area, 348);
+                    // Region is read last of the three handles. The order Bounds, Area, Region
+                    // must match the order in the file.
+                    ServiceResolver.ReadHandleReference(outputStream, 3, handle, document, ref dimension.Region, 361);
+                }
+                ServiceResolver.ReadCharCode(inputStream, ref dimension.KeyLeft, 292);
+                ServiceResolver.ReadCharValue(inputStream, ref dimension.KeyRight, 282);
+                ServiceResolver.ReadRangedDouble(ref dimension.Scale, 141, inputStream);
+                ServiceResolver.ReadRangedDouble(ref dimension.Rotation, 142, inputStream);
+                ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, dimension.Settings, 63);
+            }
+            ServiceResolver.ReadShortCode(ref dimension.Sensor, inputStream, (int)10);
+            ServiceResolver.ReadShortCode(ref dimension.Spawn, inputStream, (int)11);
+            ServiceResolver.ReadCharCode(inputStream, ref dimension.Mode, 0);
+            ServiceResolver.ReadUShortField(inputStream, ref dimension.Level, (int)72);
+            ServiceResolver.ReadCharCode(inputStream, ref dimension.Stage, (int)73);
+            ServiceResolver.ReadCharFlag(inputStream, ref dimension.Associativity, (int)74);
+            ServiceResolver.ReadCharCode(inputStream, ref dimension.Tier, (int)76);
+            ServiceResolver.ReadShortCode(ref dimension.Target, inputStream, (int)15);
+            ServiceResolver.ReadCharCode(inputStream, ref dimension.Symbol, (int)75);
+            ServiceResolver.ReadCharCode(inputStream, ref dimension.Glyph, (int)77);
+            ServiceResolver.ReadUShortField(inputStream, ref dimension.Score, (int)78);
+            // When FormatCode is 26, Momentum and Spawn2 are not read and keep whatever values
+            // they held before. Exit is still read in every case.
+            if (handle.CharMap.FormatCode != 26)
+            {
+                ServiceResolver.ReadRangedDouble(ref dimension.Momentum, 50, inputStream);
+                ServiceResolver.ReadShortCode(ref dimension.Spawn2, inputStream, (int)13);
+            }
+            ServiceResolver.ReadShortCode(ref dimension.Exit, inputStream, (int)14);
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
+            {
+                ServiceResolver.ReadCharCode(inputStream, ref dimension.ZeroFeet, 0);
+                ServiceResolver.ReadCharCode(inputStream, ref dimension.Tint, 71);
+                ServiceResolver.ReadPoint3DChecked(ref dimension.Offset, 110, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref dimension.AngleEnd, 111, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref dimension.CenterLine, 112, inputStream);
+                ServiceResolver.ReadRangedDouble(ref dimension.Elapsed, 146, inputStream);
+                ServiceResolver.ReadUShortField(inputStream, ref dimension.Lives, (int)79);
+
+            }
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
+            {
+                ServiceResolver.ReadUShortField(inputStream, ref dimension.ExtensionStart, (int)60);
+                ServiceResolver.ReadUShortField(inputStream, ref dimension.Credits, (int)61);
+            }
+
+        }
+        // Extended data follows the style fields and comes before the handle references. It is
+        // read for every release, including the older layout.
+        ServiceResolver.ReadExtendedData(inputStream, document);
+
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
+        {
+            // Zone and Extent are read through FeatureFlags.ReadHandleEntry rather than
+            // ServiceResolver.ReadHandleReference, and only for Release2000 or later.
+            FeatureFlags.ReadHandleEntry(outputStream, (int)5, handle, document, ref dimension.Zone, 345);
+            FeatureFlags.ReadHandleEntry(outputStream, (int)5, handle, document, ref dimension.Extent, 346);
+        }
+        return ServiceResolver.CompleteEntity(inputStream, outputStream, inputStream, document, 0);
+    }
+
+    /// <summary>
+    /// Fills the active ShipmentRecord in place. The same rule of reading in strict file order
+    /// applies: the branches are keyed to format release, and the handle block near the end has to
+    /// follow the releases exactly as written.
+    /// </summary>
+    public static int ReadEntityCompact(string specialString,  DrawingDocument document, WriteContext inputStream, FontFile handle, ObjectType ent)
+    {
+        WriteContext outputStream = new WriteContext(inputStream);
+
+        WriteContext initialOutputStream = inputStream;
+        ServiceResolver.ReadEntityHeaderCompact(inputStream, document, specialString, ent, outputStream, ref initialOutputStream);
+
+        #region Common to Classes and DLines
+        ShipmentRecord dimension = document.Entries.Items.Entries.ActiveRecord;
+
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, inputStream))
+        {
+            ServiceResolver.ReadFlagCode(ref dimension.Created, inputStream, 10);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Length, 40);
+            ServiceResolver.ReadBoundedDouble(document, inputStream, ref dimension.Height, 41);
+            // Spacing is read only in the older layout. Newer files leave the existing value
+            // unchanged.
+            ServiceResolver.ReadUShortTyped(inputStream, ref dimension.Spacing, 68);
+        }
+        else
+		{
+            ServiceResolver.ReadPoint3DChecked(ref dimension.Created, 10, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Length, 40, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Height, 41, inputStream);
+        }
+
+        // When skipping, the vector and dimension fields are passed over, but RawColor, Checksum,
+        // Label and Symbol below are still read for Release2000 or later.
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream) && !FeatureFlags.IsSkipping())
+        {
+
+            ServiceResolver.ReadPoint3DChecked(ref dimension.Sent, 17, inputStream);
+            ServiceResolver.ReadPoint3DChecked(ref dimension.Received, 16, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Offset, 51, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Span, 45, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Rate, 42, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Ratio, 43, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Ceiling, 44, inputStream);
+            // FormatCode 26 omits Floor and Secondary, but Primary is read in both branches, so it
+            // stays ahead of Tertiary.
+            if (handle.CharMap.FormatCode != 26)
+            {
+                ServiceResolver.ReadRangedDouble(ref dimension.Floor, 50, inputStream);
+                ServiceResolver.ReadShortCode(ref dimension.Primary, inputStream, (int)12);
+                ServiceResolver.ReadShortCode(ref dimension.Secondary, inputStream, (int)13);
+            }
+            else
+            {
+                ServiceResolver.ReadShortCode(ref dimension.Primary, inputStream, (int)12);
+            }
+
+            ServiceResolver.ReadShortCode(ref dimension.Tertiary, inputStream, (int)14);
+            ServiceResolver.ReadShortCode(ref dimension.Quaternary, inputStream, (int)15);
+            ServiceResolver.ReadUShortField(inputStream, ref dimension.Sequence, (int)72);
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
+                ServiceResolver.ReadUShortField(inputStream, ref dimension.Step, (int)61);
+        }
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
+        {
+            // RawColor has to be read here, before the color references further down, because they
+            // take it as their value.
+            ServiceResolver.ReadUIntValue(inputStream, ref dimension.RawColor, 0);
+            ServiceResolver.ReadUIntValue(inputStream, ref dimension.Checksum, 90);
+
+            ServiceResolver.ReadLabelPoint(inputStream, ref dimension.Label, document, initialOutputStream, 1);
+            ServiceResolver.ReadCharValue(inputStream, ref dimension.Symbol, 281);
+            if (!FeatureFlags.IsSkipping())
+            {
+                ServiceResolver.ReadCharCode(inputStream, ref dimension.ZeroFeet, 74);
+                ServiceResolver.ReadCharCode(inputStream, ref dimension.Suffix, 71);
+                ServiceResolver.ReadPoint3DChecked(ref dimension.Origin, 110, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref dimension.AngleEnd, 111, inputStream);
+                ServiceResolver.ReadPoint3DChecked(ref dimension.CenterLine, 112, inputStream);
+                ServiceResolver.ReadRangedDouble(ref dimension.Cost, 146, inputStream);
+                ServiceResolver.ReadUShortField(inputStream, ref dimension.Hops, (int)79);
+                if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, inputStream))
+                    ServiceResolver.ReadUShortField(inputStream, ref dimension.Legs, (int)170);
+            }
+
+        }
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
+        {
+            ServiceResolver.ReadCharCode(inputStream, ref dimension.Tag, 292);
+            ServiceResolver.ReadCharValue(inputStream, ref dimension.Kind, 282);
+            ServiceResolver.ReadRangedDouble(ref dimension.Minimum, 141, inputStream);
+            ServiceResolver.ReadRangedDouble(ref dimension.Maximum, 142, inputStream);
+            ServiceResolver.ReadStyleSettings(inputStream, initialOutputStream, dimension.History, 63);
+        }
+        ServiceResolver.ReadVersion13Data(inputStream, document);
+        // Parent comes from this read for Release13 through Release14. For Release2000 it comes
+        // from the read further down, after Owner, because in that release it follows Owner in the
+        // handle stream.
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, inputStream))
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Parent, 0);
+        // Release2000 reads Children with mode 5, while Release2004 and later use mode 4. In both
+        // cases Owner follows Children.
+        if (ServiceResolver.IsExactly(FormatVersion.Release2000, inputStream))
+        {
+            ServiceResolver.ReadColorReference(outputStream, ref dimension.Children, (int)dimension.RawColor, 5, handle, document);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Owner, 340);
+
+        }
+
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, inputStream))
+        {
+            ServiceResolver.ReadColorReference(outputStream, ref dimension.Children, (int)dimension.RawColor, 4, handle, document);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Owner, 340);
+        }
+
+        if (ServiceResolver.IsExactly(FormatVersion.Release2000, inputStream))
+        {
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Parent, 0);
+
+        }
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, inputStream))
+        {
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Reviewer, 345);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Approver, 346);
+        }
+
+        // The order Auditor, Carrier2, Agent, Broker is the order in the handle stream for
+        // Release2007 or later.
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, inputStream))
+        {
+            ServiceResolver.ReadHandleReference(outputStream, (int)4, handle, document, ref dimension.Auditor, 332);
+            ServiceResolver.ReadHandleReference(outputStream, (int)5, handle, document, ref dimension.Carrier2, 0);
+            ServiceResolver.ReadHandleReference(outputStream, (int)4, handle, document, ref dimension.Agent, 333);
+            ServiceResolver.ReadHandleReference(outputStream, (int)3, handle, document, ref dimension.Broker, 361);
+        }
+        #endregion 
+
+        // This path completes with initialOutputStream as the third argument. ReadEntity passes
+        // inputStream in that position instead.
+        return ServiceResolver.CompleteEntityCompact(inputStream, outputStream, initialOutputStream, document, 0);
+    }
+}

@@ -1,0 +1,400 @@
+using System;
+
+internal sealed partial class RecordEncoder
+{
+    /// <summary>
+    /// Writes a header object whose subclass marker is followed by the caption from the source's
+    /// label holder. The caption is written with group code 2, and the value returned by EndObject
+    /// is passed back to the caller.
+    /// </summary>
+    public static int WriteHeaderBlock(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    {
+        // The local context is built from the incoming one, and the incoming context is kept as
+        // the parent. Both are handed to BeginObject, so the object is opened relative to the
+        // caller's context.
+        WriteContext local = new WriteContext(context);
+        WriteContext parent = context;
+        Emitter.BeginObject(context, source, recordName, objectType, local, parent);
+        LabelHolder holder = source.Entries.Entity.Entries.LabelHolder;
+        Emitter.WriteSubclassMarker(StringResources.GetString(922935680), context);
+        FeatureFlags.WriteNameField(StringResources.GetString(923145239), holder.Caption, context, 2, 0);
+        // Only when the feature is enabled is a string record read back into holder.Caption by
+        // reference. Anything written after this point would therefore see the updated caption.
+        if (FeatureFlags.IsEnabled())
+        {
+            ServiceResolver.TraceIntPair(0, 70);
+            // The caption field itself is overwritten here, so the value used on line 16 may
+            // differ from what holder.Caption holds afterwards.
+            ServiceResolver.ReadStringRecord(context, ref holder.Caption, 3, parent, source);
+        }
+        return Emitter.EndObject();
+    }
+
+    /// <summary>
+    /// Writes the same opening as WriteHeaderBlock but with its own subclass marker and no fields.
+    /// Begin and end are still paired, so the caller receives an EndObject result.
+    /// </summary>
+    public static int WriteHeaderMinimal(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    {
+        WriteContext local = new WriteContext(context);
+        WriteContext parent = context;
+        Emitter.BeginObject(context, source, recordName, objectType, local, parent);
+        Emitter.WriteSubclassMarker(StringResources.GetString(922935659), context);
+        return Emitter.EndObject();
+    }
+
+    /// <summary>
+    /// Writes the settings table record. The field set and the writers used depend on the target
+    /// version: releases before R13 use the legacy writers, later releases use the current ones.
+    /// When FeatureFlags.IsEnabled() is true, only the record opening, the common table data and
+    /// the end are written.
+    /// </summary>
+    public static int WriteCoreSettings(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    {
+        WriteContext local = new WriteContext();
+        WriteContext parent = context;
+        Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
+        PlayerState state = source.Entries.Records.Entries.PlayerState;
+        // Common table data goes out before any version check, so it is present for every target
+        // version.
+        FeatureFlags.WriteCommonTableData(source, context, local, fontFile, ref state.CommonData);
+        if (!FeatureFlags.IsEnabled())
+        {
+            // Before R13 every field is written through a legacy writer and none of the
+            // later-version fields appear. Several group codes here (71, 75) go through
+            // WriteFormatted with the same format string instead of the plain short writer used in
+            // the other branch.
+            if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
+            {
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935640), state.PosX, 40);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935625), state.PosX, 41);
+                Emitter.WritePoint2D(context, state.Hitbox, StringResources.GetString(922935606), 12);
+                Emitter.WriteLegacyPoint3D(context, state.Forward, StringResources.GetString(922935592), 17);
+                Emitter.WriteLegacyPoint3D(context, state.Up, StringResources.GetString(922935574), 16);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935560), state.Speed, 51);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935543), state.Stamina, 42);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935525), state.Health, 43);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935506), state.Mana, 44);
+                Emitter.WriteFormatted(StringResources.GetString(922935488), state.KeyUp, context, StringResources.GetString(922893993), 71);
+                Emitter.WritePoint2D(context, state.Sensor, StringResources.GetString(922935473), 10);
+                Emitter.WritePoint2D(context, state.Spawn, StringResources.GetString(922935456), 11);
+                Emitter.WriteInt16(StringResources.GetString(922935438), state.Mode, context, 71);
+                Emitter.WriteLegacyBitShort(StringResources.GetString(922935422), state.Level, context, 72);
+                Emitter.WriteInt16(StringResources.GetString(922935404), state.Stage, context, 73);
+                Emitter.WriteInt16(StringResources.GetString(922935389), state.Indicator, context, 74);
+                Emitter.WriteInt16(StringResources.GetString(922935375), state.Tier, context, 76);
+                Emitter.WritePoint2D(context, state.Target, StringResources.GetString(922935360), 15);
+                Emitter.WriteFormatted(StringResources.GetString(922935345), state.Symbol, context, StringResources.GetString(922893993), 75);
+                Emitter.WriteInt16(StringResources.GetString(922935330), state.Glyph, context, 77);
+                Emitter.WriteLegacyBitShort(StringResources.GetString(922935314), state.Score, context, 78);
+                Emitter.WriteLegacyReal(context, StringResources.GetString(922935296), state.Momentum, 50);
+                Emitter.WritePoint2D(context, state.Spawn2, StringResources.GetString(922918898), 13);
+                Emitter.WritePoint2D(context, state.Exit, StringResources.GetString(922918883), 14);
+            }
+            else
+            {
+                Emitter.WriteReal(context, StringResources.GetString(922935640), state.PosX, 40);
+                // PosY carries group code 0, the same code used for fields that are only written
+                // under WriteOptionalFields. It still goes out unconditionally in this branch.
+                Emitter.WriteReal(context, StringResources.GetString(922918868), state.PosY, 0);
+                // PosZ is written only when optional fields are switched on, so a reader must not
+                // depend on it.
+                if (FeatureFlags.WriteOptionalFields)
+                {
+                    Emitter.WriteReal(context, StringResources.GetString(922935625), state.PosZ, 0);
+                }
+                Emitter.WritePoint2D(context, state.Hitbox, StringResources.GetString(922935606), 12);
+                Emitter.WritePoint3D(context, state.Forward, StringResources.GetString(922935592), 17);
+                Emitter.WritePoint3D(context, state.Up, StringResources.GetString(922935574), 16);
+                Emitter.WriteReal(context, StringResources.GetString(922935560), state.Speed, 51);
+                Emitter.WriteReal(context, StringResources.GetString(922935543), state.Stamina, 42);
+                Emitter.WriteReal(context, StringResources.GetString(922935525), state.Health, 43);
+                Emitter.WriteReal(context, StringResources.GetString(922935506), state.Mana, 44);
+                Emitter.WriteShortValue(StringResources.GetString(922935488), state.KeyUp, context, 71);
+                // KeyDown with group code 281 exists only from Release 2000 on.
+                if (ServiceResolver.IsSince(FormatVersion.Release2000, context))
+                {
+                    Emitter.WriteInt16(StringResources.GetString(922918851), state.KeyDown, context, 281);
+                }
+                if (ServiceResolver.IsSince(FormatVersion.Release2007, context))
+                {
+                    // The defaults are assigned to the record before the writes below, so KeyLeft
+                    // (292), KeyRight (282) and the colour checksum go out with these values
+                    // rather than the stored ones.
+                    if (FeatureFlags.NeedsDefaults())
+                    {
+                        state.KeyLeft = Convert.ToChar(1);
+                        state.KeyRight = Convert.ToChar(1);
+                        state.Settings.Checksum = 250;
+                    }
+                    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2004, context))
+                    {
+                        Emitter.WriteHandle(context, state.Region, StringResources.GetString(922918833), 3, 361);
+                    }
+                    // From 2007 on, the handles are written in the order Bounds (332), Area (348),
+                    // then Region (361). Keep this order if fields are added.
+                    if (ServiceResolver.IsSince(FormatVersion.Release2007, context))
+                    {
+                        Emitter.WriteHandle(context, state.Bounds, StringResources.GetString(922918823), 4, 332);
+                        Emitter.WriteHandle(context, state.Area, StringResources.GetString(922938332), 5, 348);
+                        Emitter.WriteHandle(context, state.Region, StringResources.GetString(922918833), 3, 361);
+                    }
+                    Emitter.WriteByte(StringResources.GetString(922918806), state.KeyLeft, context, 292);
+                    Emitter.WriteInt16(StringResources.GetString(922918781), state.KeyRight, context, 282);
+                    Emitter.WriteReal(context, StringResources.GetString(922918752), state.Scale, 141);
+                    Emitter.WriteReal(context, StringResources.GetString(922918735), state.Rotation, 142);
+                    // The colour is written from state.Settings after its checksum may have been
+                    // set to 250 above.
+                    Emitter.WriteColor(context, StringResources.GetString(922942753), state.Settings, 63);
+                }
+                Emitter.WritePoint2D(context, state.Sensor, StringResources.GetString(922935473), 10);
+                Emitter.WritePoint2D(context, state.Spawn, StringResources.GetString(922935456), 11);
+                // Mode goes out as a byte with group code 0 here, whereas the legacy branch writes
+                // it as Int16 with code 71.
+                Emitter.WriteByte(StringResources.GetString(922935438), state.Mode, context, 0);
+                Emitter.WriteBitShort(StringResources.GetString(922935422), state.Level, context, 72);
+                Emitter.WriteByte(StringResources.GetString(922935404), state.Stage, context, 73);
+                Emitter.WriteRawShort(StringResources.GetString(922935389), state.Indicator, context, 74);
+                Emitter.WriteByte(StringResources.GetString(922935375), state.Tier, context, 76);
+                Emitter.WritePoint2D(context, state.Target, StringResources.GetString(922935360), 15);
+                Emitter.WriteByte(StringResources.GetString(922935345), state.Symbol, context, 75);
+                Emitter.WriteByte(StringResources.GetString(922935330), state.Glyph, context, 77);
+                Emitter.WriteBitShort(StringResources.GetString(922935314), state.Score, context, 78);
+                // When the font's char map format is 26, Momentum (50) and Spawn2 (13) are left
+                // out. Exit (14) is still written after them.
+                if (fontFile.CharMap.Format != 26)
+                {
+                    Emitter.WriteReal(context, StringResources.GetString(922935296), state.Momentum, 50);
+                    Emitter.WritePoint2D(context, state.Spawn2, StringResources.GetString(922918898), 13);
+                }
+                Emitter.WritePoint2D(context, state.Exit, StringResources.GetString(922918883), 14);
+                // From Release 2000 on, the visibility flag, the tint, the UCS origin and axis
+                // points (110 to 112), the elapsed value and Lives are appended after Exit.
+                if (ServiceResolver.IsSince(FormatVersion.Release2000, context))
+                {
+                    Emitter.WriteByte(StringResources.GetString(922918720), state.Hidden, context, 0);
+                    Emitter.WriteByte(StringResources.GetString(922918700), state.Tint, context, 65);
+                    Emitter.WritePoint3D(context, state.Offset, StringResources.GetString(922918688), 110);
+                    Emitter.WritePoint3D(context, state.AxisX, StringResources.GetString(922918675), 111);
+                    Emitter.WritePoint3D(context, state.AxisY, StringResources.GetString(922918661), 112);
+                    Emitter.WriteReal(context, StringResources.GetString(922936395), state.Elapsed, 146);
+                    Emitter.WriteBitShort(StringResources.GetString(922936375), state.Lives, context, 79);
+                }
+                // Brightness (60) and Credits (61) go last, and only from 2007 on.
+                if (ServiceResolver.IsSince(FormatVersion.Release2007, context))
+                {
+                    Emitter.WriteBitShort(StringResources.GetString(922918647), state.Brightness, context, 60);
+                    Emitter.WriteBitShort(StringResources.GetString(922918630), state.Credits, context, 61);
+                }
+            }
+            // This check sits outside both branches, so the Zone (345) and Extent (346) handles
+            // follow whichever branch ran. The check uses FeatureFlags.IsAtLeast rather than
+            // ServiceResolver.IsSince.
+            if (FeatureFlags.IsAtLeast(FormatVersion.Release2000, context))
+            {
+                Emitter.WriteHandle(context, state.Zone, StringResources.GetString(922936254), 5, 345);
+                Emitter.WriteHandle(context, state.Extent, StringResources.GetString(922936269), 5, 346);
+            }
+        }
+        return Emitter.EndObject();
+    }
+
+    /// <summary>
+    /// Writes the flags with code 70 first, then the subclass marker, then the name. The flags are
+    /// passed to WriteTextBlock together with the name. This has the same shape as WriteLayerData.
+    /// </summary>
+    public static int WriteViewportData(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    {
+        WriteContext local = new WriteContext();
+        WriteContext parent = context;
+        Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
+        ViewportEntry viewport = source.Entries.Records.Entries.Viewport;
+        Emitter.WriteBitShort(StringResources.GetString(922893196), viewport.Common.Flags, context, 70);
+        Emitter.WriteSubclassMarker(StringResources.GetString(922918613), context);
+        Emitter.WriteTextBlock(viewport.Common.Name, StringResources.GetString(922893140), context, viewport.Common.Flags, 4, 0);
+        return Emitter.EndObject();
+    }
+
+    /// <summary>
+    /// Uses the same layout as WriteViewportData but reads from the layer entry. The shared string
+    /// IDs give both records identical field names.
+    /// </summary>
+    public static int WriteLayerData(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    {
+        WriteContext local = new WriteContext();
+        WriteContext parent = context;
+        Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
+        LayerEntry layer = source.Entries.Records.Entries.Layer;
+        Emitter.WriteBitShort(StringResources.GetString(922893196), layer.Common.Flags, context, 70);
+        Emitter.WriteSubclassMarker(StringResources.GetString(922918613), context);
+        Emitter.WriteTextBlock(layer.Common.Name, StringResources.GetString(922893140), context, layer.Common.Flags, 4, 0);
+        return Emitter.EndObject();
+    }
+
+    /// <summary>
+    /// Here the subclass marker comes before the index flags (70), which is the reverse of the
+    /// viewport and layer records.
+    /// </summary>
+    public static int WriteDimensionStyle(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    {
+        WriteContext local = new WriteContext();
+        WriteContext parent = context;
+        Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
+        Label label = source.Entries.Records.Entries.Label;
+        Emitter.WriteSubclassMarker(StringResources.GetString(922918595), context);
+        Emitter.WriteBitShort(StringResources.GetString(922894074), label.Index, context, 70);
+        Emitter.WriteString(StringResources.GetString(923145239), label.Text, context, 300);
+        Emitter.WriteReal(context, StringResources.GetString(922918579), label.OffsetX, 140);
+        Emitter.WriteReal(context, StringResources.GetString(922918561), label.OffsetY, 141);
+        Emitter.WriteByte(StringResources.GetString(922918541), label.Prefix, context, 290);
+        return Emitter.EndObject();
+    }
+
+    /// <summary>
+    /// Writes the style record. The version check at the top also decides the value of Left, and
+    /// Left in turn controls whether Kind (297) is written further down.
+    /// </summary>
+    public static int WriteTextStyleData(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    {
+        WriteContext local = new WriteContext();
+        WriteContext parent = context;
+        Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
+        TextStyleEntry style = source.Entries.Records.Entries.TextStyle;
+        Emitter.WriteSubclassMarker(StringResources.GetString(922918521), context);
+        // From 2010 on, Left is written with group code 179 and may be forced to 2 first. Before
+        // 2010 it is written with code 0, and only when optional fields are on.
+        if (ServiceResolver.IsSince(FormatVersion.Release2010, context))
+        {
+            if (FeatureFlags.NeedsDefaults())
+            {
+                style.Left = 2;
+            }
+            Emitter.WriteBitShort(StringResources.GetString(922891860), style.Left, context, 179);
+        }
+        else if (FeatureFlags.WriteOptionalFields)
+        {
+            Emitter.WriteBitShort(StringResources.GetString(922891860), style.Left, context, 0);
+        }
+        Emitter.WriteBitShort(StringResources.GetString(922918498), style.Top, context, 170);
+        Emitter.WriteBitShort(StringResources.GetString(922918479), style.Middle, context, 171);
+        Emitter.WriteBitShort(StringResources.GetString(922918459), style.Bottom, context, 172);
+        Emitter.WriteBitLong(StringResources.GetString(922918440), style.Flags, context, 90);
+        Emitter.WriteReal(context, StringResources.GetString(922918423), style.Radius, 40);
+        Emitter.WriteReal(context, StringResources.GetString(922918401), style.Spacing, 41);
+        Emitter.WriteBitShort(StringResources.GetString(922896368), style.Level, context, 173);
+        Emitter.WriteColor(context, StringResources.GetString(922918378), style.Primary, 91);
+        Emitter.WriteHandle(context, style.Head, StringResources.GetString(922918361), 5, 340);
+        FeatureFlags.WriteCountField(StringResources.GetString(922928151), style.Count, context, 92);
+        Emitter.WriteByte(StringResources.GetString(922918345), style.Prefix, context, 290);
+        Emitter.WriteReal(context, StringResources.GetString(922918327), style.Ratio, 42);
+        Emitter.WriteByte(StringResources.GetString(922918309), style.Suffix, context, 291);
+        Emitter.WriteReal(context, StringResources.GetString(922918292), style.Opacity, 43);
+        Emitter.WriteString(StringResources.GetString(922938156), style.Description, context, 3);
+        Emitter.WriteHandle(context, style.Tail, StringResources.GetString(922918273), 5, 341);
+        Emitter.WriteReal(context, StringResources.GetString(922918256), style.Angle, 44);
+        Emitter.WriteString(StringResources.GetString(922918234), style.Caption, context, 300);
+        Emitter.WriteHandle(context, style.Anchor, StringResources.GetString(922935862), 5, 342);
+        Emitter.WriteBitShort(StringResources.GetString(922918215), style.Alignment, context, 174);
+        Emitter.WriteBitShort(StringResources.GetString(922918197), style.Rows, context, 178);
+        Emitter.WriteBitShort(StringResources.GetString(922918178), style.Justification, context, 175);
+        Emitter.WriteBitShort(StringResources.GetString(922918156), style.Margin, context, 176);
+        Emitter.WriteColor(context, StringResources.GetString(922935806), style.Secondary, 93);
+        Emitter.WriteReal(context, StringResources.GetString(922935845), style.Threshold, 45);
+        Emitter.WriteByte(StringResources.GetString(922918134), style.Enabled, context, 292);
+        // Kind depends on the in-memory value of Left, not on the version. With the 2010 default
+        // of 2, it is always written; before 2010 it appears only if the stored Left is 2 or more.
+        if (style.Left >= 2)
+        {
+            Emitter.WriteByte(StringResources.GetString(922918113), style.Kind, context, 297);
+        }
+        Emitter.WriteReal(context, StringResources.GetString(922918090), style.Scale, 46);
+        Emitter.WriteHandle(context, style.Reference, StringResources.GetString(922918072), 5, 343);
+        Emitter.WriteColor(context, StringResources.GetString(922918060), style.Tertiary, 94);
+        // Position carries code 0 and appears only with optional fields, so it sits between codes
+        // 94 and 293 only in that mode.
+        if (FeatureFlags.WriteOptionalFields)
+        {
+            Emitter.WritePoint3D(context, style.Position, StringResources.GetString(922918042), 0);
+        }
+        Emitter.WriteByte(StringResources.GetString(922918024), style.Symbol, context, 293);
+        Emitter.WriteReal(context, StringResources.GetString(922918002), style.Density, 141);
+        Emitter.WriteByte(StringResources.GetString(922917981), style.Separator, context, 294);
+        Emitter.WriteBitShort(StringResources.GetString(922917956), style.Shade, context, 177);
+        Emitter.WriteReal(context, StringResources.GetString(922938009), style.Offset, 142);
+        Emitter.WriteByte(StringResources.GetString(922917933), style.Initial, context, 295);
+        Emitter.WriteByte(StringResources.GetString(922917916), style.Visible, context, 296);
+        Emitter.WriteReal(context, StringResources.GetString(922917896), style.Tolerance, 143);
+        // Steps (271), Repeat (273) and Phase (272) are written in this order, which is not
+        // ascending by group code.
+        if (ServiceResolver.IsSince(FormatVersion.Release2010, context))
+        {
+            Emitter.WriteBitShort(StringResources.GetString(922917879), style.Steps, context, 271);
+            Emitter.WriteBitShort(StringResources.GetString(922917862), style.Repeat, context, 273);
+            Emitter.WriteBitShort(StringResources.GetString(922917845), style.Phase, context, 272);
+        }
+        // Tag with code 298 exists only from 2013 on and is the last field of the record.
+        if (ServiceResolver.IsSince(FormatVersion.Release2013, context))
+        {
+            Emitter.WriteByte(StringResources.GetString(922917825), style.Tag, context, 298);
+        }
+        return Emitter.EndObject();
+    }
+
+    /// <summary>
+    /// Writes a code and a strength, each under the prefix plus a fixed suffix. The index follows
+    /// only when the code equals 1. For example, with code 1 three fields are written; with code 0
+    /// only two are.
+    /// </summary>
+    public static void WritePrefixedValue(WriteContext context, string prefix, Marker2 marker, int codeGroup, int strengthGroup, int indexGroup)
+    {
+        Emitter.WriteInt16(prefix + StringResources.GetString(922917805), marker.Code, context, codeGroup);
+        Emitter.WriteReal(context, prefix + StringResources.GetString(922917793), marker.Strength, strengthGroup);
+        if (marker.Code == 1)
+        {
+            FeatureFlags.WriteIndexField(prefix + StringResources.GetString(922917779), marker.Index, context, indexGroup);
+        }
+    }
+
+    /// <summary>
+    /// Writes pan, gain and kind as Int16 values, then the samples as one array. Each field name is
+    /// the given prefix followed by a fixed suffix.
+    /// </summary>
+    public static void WriteDoubleArrayField(WriteContext context, string prefix, ChannelSettings settings, SourceObject source, int panGroup, int gainGroup, int kindGroup, int samplesGroup)
+    {
+        Emitter.WriteInt16(prefix + StringResources.GetString(922917768), settings.Pan, context, panGroup);
+        Emitter.WriteInt16(prefix + StringResources.GetString(922917750), settings.Gain, context, gainGroup);
+        Emitter.WriteInt16(prefix + StringResources.GetString(922917736), settings.Kind, context, kindGroup);
+        // The doubles are boxed into an object array because WriteValueArray takes objects. A null
+        // Samples stays null rather than becoming an empty array, so WriteValueArray receives
+        // null. The value 16 is passed unchanged for every call.
+        object[] samples = settings.Samples == null
+            ? null
+            : Array.ConvertAll<double, object>(settings.Samples, value => value);
+        Emitter.WriteValueArray(context, samples, prefix + StringResources.GetString(922917715), 16, samplesGroup);
+    }
+
+    /// <summary>
+    /// Writes the volume, then the pan, gain, kind and sample fields, then the channel. What
+    /// follows the channel depends on its value: channel 1 adds the sound string, channel 2 repeats
+    /// the array fields, and any other value adds nothing.
+    /// </summary>
+    public static void WriteNestedRecord(WriteContext context, string prefix, ChannelSettings settings, SourceObject source, int volumeGroup, int channelGroup, int soundGroup, int panGroup, int gainGroup, int kindGroup, int samplesGroup)
+    {
+        Emitter.WriteReal(context, prefix + StringResources.GetString(922917696), settings.Volume, volumeGroup);
+        // The array fields are written here unconditionally, before the channel. For channel 2
+        // they therefore appear twice with the same group codes.
+        WriteDoubleArrayField(context, prefix, settings, source, panGroup, gainGroup, kindGroup, samplesGroup);
+        Emitter.WriteInt16(prefix + StringResources.GetString(922917677), settings.Channel, context, channelGroup);
+        if (settings.Channel == 1)
+        {
+            Emitter.WriteString(prefix + StringResources.GetString(922917663), settings.Sound, context, soundGroup);
+            // The return keeps channel 1 from reaching the channel 2 check. The two cases cannot
+            // both apply in any event, since Channel holds a single value.
+            return;
+        }
+        if (settings.Channel == 2)
+        {
+            WriteDoubleArrayField(context, prefix, settings, source, panGroup, gainGroup, kindGroup, samplesGroup);
+        }
+    }
+}

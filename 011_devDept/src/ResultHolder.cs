@@ -1,0 +1,4 @@
+internal sealed class ResultHolder
+{
+	public Anchor label;
+}

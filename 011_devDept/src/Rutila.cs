@@ -1,0 +1,505 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+internal sealed partial class ChannelTableBuilder
+{
+	public sealed class ResultRecord
+	{
+		public ulong Checksum;
+
+		public long Timestamp;
+
+		public uint Flags;
+	}
+}
+
+internal class ToolpathSequence : Command
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	protected CurveData Source;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	protected double LineWidth;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	protected List<IncumbentPoint>[] Segments;
+
+	public ToolpathSequence()
+	{
+		RenderContext = null;
+		Owner = null;
+		Source = null;
+		LineWidth = 0.0;
+		shapes.Clear();
+		shapes.Add(new ToolpathTask());
+		pathDivisionsLength = 0.1;
+	}
+
+	public override void Dispose()
+	{
+		shapes.Clear();
+		base.Dispose();
+	}
+
+	public void SetSource(CurveData source)
+	{
+		Source = source;
+		shapes[0].ClearItems();
+	}
+
+	public void SetLineWidth(double width)
+	{
+		LineWidth = width;
+	}
+
+	public double GetLineWidth()
+	{
+		return LineWidth;
+	}
+
+	/// <summary>
+	/// Valid only after Recompute. The array is new but the lists are shared.
+	/// </summary>
+	public List<IncumbentPoint>[] GetSegments()
+	{
+		List<IncumbentPoint>[] array = new List<IncumbentPoint>[Segments.Length];
+		for (int i = 0; i < Segments.Length; i++)
+		{
+			array[i] = Segments[i];
+		}
+		return array;
+	}
+
+	public override void Recompute()
+	{
+		RebuildInternal();
+	}
+
+	private void RebuildInternal()
+	{
+		Segments = new List<IncumbentPoint>[Source.Commands.Count];
+		for (int i = 0; i < Source.Commands.Count; i++)
+		{
+			ValueSource curve = Source.Commands[i];
+			CreatePath(curve);
+			shapes[0].Recompute();
+			// The points are copied before the shared shape is cleared for the next curve.
+			Segments[i] = new List<IncumbentPoint>(shapes[0].GetPathPoints());
+			shapes[0].ClearItems();
+		}
+	}
+
+	private void CreatePath(ValueSource curve)
+	{
+		// count is the whole part of length/0.1 + 1, and count+1 points with s from 0 to 1
+		// inclusive are taken. Example: length 0.25 gives 3.5, so count 3 and s = 0, 1/3, 2/3, 1.
+		uint count = (uint)(curve.GetScale() / pathDivisionsLength + 1.0);
+		for (uint i = 0u; i <= count; i++)
+		{
+			double s = (double)i / (double)count;
+			Vector32 vector = curve.Sample(s);
+			IncumbentPoint item = new IncumbentPoint(vector.X, vector.Y, vector.Z);
+			// The sampled Z is replaced, so every point sits at the line-width height.
+			item.Z = LineWidth;
+			shapes[0].AddPoint(item);
+		}
+	}
+}
+
+internal sealed class Interpolator
+{
+	private double scale;
+
+	private double tolerance;
+
+	private Geometry2 gradients = new Geometry2();
+
+	private IDoubleVector offsets = new IDoubleVector();
+
+	private IDoubleVector residuals = new IDoubleVector();
+
+	private IDoubleVector gradientNorms = new IDoubleVector();
+
+	private IDoubleVector inverseNorms = new IDoubleVector();
+
+	private IDoubleVector directions = new IDoubleVector();
+
+	public Interpolator(double tolerance = 0.001)
+	{
+		scale = 0.0;
+		this.tolerance = tolerance;
+	}
+
+	public bool Solve(Geometry2 geometry, List<Triangle4> triangles, ref double[] point, ref double value)
+	{
+		uint count = (uint)triangles.Count;
+		double toleranceSquared = tolerance * tolerance;
+		ProductIntegrator integrator = new ProductIntegrator();
+		double[] direction = new double[3];
+		double[] center = new double[3];
+		double step = 0.0;
+		double norm;
+		double initialNorm = 0.0;
+		uint iteration = 0u;
+		value = double.MinValue;
+		Prepare(geometry, triangles, ref center, ref scale);
+		if (scale <= 0.0)
+		{
+			return false;
+		}
+		// Prepare gives back the variance, and from here on scale holds its inverse.
+		scale = 1.0 / scale;
+		VectorKernels.SubtractAll(center, point);
+		uint previous;
+		// Runs at most count+1 times. It stops early once the squared step length drops to
+		// tolerance² times the squared direction length of the first improving pass.
+		do
+		{
+			ComputeResiduals(point, residuals);
+			bool improved = integrator.EvaluateMaxProduct(gradients, inverseNorms, residuals, scale, direction, ref value);
+			norm = VectorMath.SquaredNorm(direction);
+			if (improved && initialNorm == 0.0)
+			{
+				initialNorm = norm;
+			}
+			step = ComputeMaxStep(residuals, direction, value);
+			LineSearch(integrator, direction, point, ref step);
+			VectorKernels.ScaleAddAll(step, 0u, direction, 0u, point);
+			norm *= step * step;
+			previous = iteration;
+			iteration = previous + 1u;
+		}
+		while (previous < count && toleranceSquared * initialNorm < norm);
+		VectorKernels.CopyWhole(center, point);
+		return value > 0.0;
+	}
+
+	private void Prepare(Geometry2 geometry, List<Triangle4> triangles, ref double[] center, ref double variance)
+	{
+		uint count = Convert.ToUInt32(triangles.Count);
+		Triangle4 triangle = new Triangle4();
+		double[] values = new double[3];
+		gradients.Clear();
+		offsets.Clear();
+		residuals.Clear();
+		gradientNorms.Clear();
+		inverseNorms.Clear();
+		gradients.TryReshapeFast(3u, count, 1u);
+		offsets.Reserve(count, 1u);
+		gradientNorms.Reserve(count, 1u);
+		inverseNorms.Reserve(count, 1u);
+		residuals.Resize(count);
+		directions.Resize(count);
+		ArrayOps.FillArray(center, 0.0);
+		for (uint i = 0u; i < count; i++)
+		{
+			triangle = triangles[Convert.ToInt32(i)];
+			VectorKernels.AccumulateTriple(geometry.ToOffset(triangle.NodeAt(0u)), geometry, 0u, center);
+			VectorKernels.AccumulateTriple(geometry.ToOffset(triangle.NodeAt(1u)), geometry, 0u, center);
+			VectorKernels.AccumulateTriple(geometry.ToOffset(triangle.NodeAt(2u)), geometry, 0u, center);
+		}
+		// center is the mean of all 3*count vertices.
+		VectorMath.Scale(1.0 / (3u * count), center);
+		variance = 0.0;
+		double distance;
+		for (uint i = 0u; i < count; i++)
+		{
+			triangle = triangles[Convert.ToInt32(i)];
+			triangle.AverageValues(geometry, values);
+			distance = VectorKernels.DistSquaredAll(values, center);
+			variance += distance;
+		}
+		variance /= count;
+		for (uint i = 0u; i < count; i++)
+		{
+			triangle = triangles[Convert.ToInt32(i)];
+			triangle.ComputeGradient(geometry, ref values);
+			gradients.TryLoad(values, 1u);
+			double gradientNorm = VectorMath.SquaredNorm(values);
+			gradientNorms.Add(gradientNorm);
+			// A zero gradient keeps 0 as its inverse instead of dividing by zero.
+			if (gradientNorm > 0.0)
+			{
+				gradientNorm = 1.0 / gradientNorm;
+			}
+			inverseNorms.Add(gradientNorm);
+			double offset = VectorKernels.DotDiffTriple(0u, center, geometry.ToOffset(triangle.NodeAt(0u)), geometry, 0u, values);
+			offsets.Add(offset);
+		}
+	}
+
+	private void ComputeResiduals(double[] point, IDoubleVector target)
+	{
+		VectorKernels.CopyVectorAll(offsets, target);
+		ArrayMath.AccumulateUnit(gradients, point, target, 1);
+	}
+
+	private double ComputeMaxStep(IDoubleVector residual, double[] direction, double value)
+	{
+		uint length = residual.GetLength();
+		double step = double.MaxValue;
+		VectorMath.Fill(0.0, directions);
+		ArrayMath.AccumulateUnit(gradients, direction, directions, 1);
+		for (uint i = 0u; i < length; i++)
+		{
+			double rate = directions.GetAt(i);
+			if (rate < 0.0)
+			{
+				double inverse = 1.0 / rate;
+				if (value >= 0.0)
+				{
+					double gradientNorm = gradientNorms.GetAt(i);
+					// A falling residual limits the step so it stays at least sqrt(value*|g|²), or
+					// at least zero when value is negative.
+					step = Math.Min(step, (Math.Sqrt(value * gradientNorm) - residual.GetAt(i)) * inverse);
+				}
+				else
+				{
+					double current = residual.GetAt(i);
+					step = Math.Min(step, -(current * inverse));
+				}
+			}
+		}
+		// With no limiting residual, or a negative limit, the step becomes 0, not unbounded.
+		if (step == double.MaxValue || step < 0.0)
+		{
+			step = 0.0;
+		}
+		return step;
+	}
+
+	private double LineSearch(ProductIntegrator integrator, double[] direction, double[] point, ref double step)
+	{
+		// The tolerance is 5% of the bracket, floored at 1e-12. Example: step 0.4 gives 0.02. The
+		// chosen step comes back through step.
+		double precision = Math.Max(0.05 * step, 1E-12);
+		double result = 0.0;
+		double lower = 0.0;
+		double upper = step;
+		ProductIntegrator.LogLikelihoodTerm term = new ProductIntegrator.LogLikelihoodTerm(gradients, inverseNorms, offsets, residuals, scale, direction, point);
+		Minimizer.FindMinimumSampled(ref lower, ref step, ref upper, term, 6u, ref result);
+		Minimizer.SearchMinimumDefault(ref lower, ref step, ref upper, term, 0.0, precision, ref result);
+		return result;
+	}
+}
+
+internal sealed class TriangularMultiplier
+{
+	private StringMatcher matcher;
+
+	private ErrorLog errorLog;
+
+	public TriangularMultiplier(StringMatcher matcher, ErrorLog errorLog)
+	{
+		this.matcher = matcher;
+		this.errorLog = errorLog;
+	}
+
+	public TriangularMultiplier()
+	{
+		StringMatcher matcher = new StringMatcher();
+		ErrorLog errorLog = new ErrorLog();
+		this.matcher = matcher;
+		this.errorLog = errorLog;
+	}
+
+	public void MultiplySymmetricBand(string uplo, int n, double alpha, double[] a, int offsetA, int lda, double[] x, int offsetX, int incX, double beta, ref double[] y, int offsetY, int incY)
+	{
+		double temp1 = 0.0;
+		double temp2 = 0.0;
+		int i;
+		int j;
+		int ix = 0;
+		int iy = 0;
+		int jx = 0;
+		int jy = 0;
+		int column = 0;
+		int info = 0;
+		int kx = 0;
+		int ky = 0;
+		// With this base, a[i + j*lda + aBase] is element (i,j). Example: lda=4, offsetA=0, i=2,
+		// j=3 gives 2+12-5 = 9 = (i-1)+(j-1)*lda.
+		int aBase = -1 - lda + offsetA;
+		int xBase = -1 + offsetX;
+		int yBase = -1 + offsetY;
+		uplo = uplo.Substring(0, 1);
+		if (!matcher.IsSameInitial(uplo, StringResources.GetString(923160912)) && !matcher.IsSameInitial(uplo, StringResources.GetString(923160904)))
+		{
+			info = 1;
+		}
+		else if (n < 0)
+		{
+			info = 2;
+		}
+		else if (lda < Math.Max(1, n))
+		{
+			info = 5;
+		}
+		else if (incX == 0)
+		{
+			info = 7;
+		}
+		else if (incY == 0)
+		{
+			info = 10;
+		}
+		// info is the 1-based position of the first bad argument, counting without the offset
+		// arguments.
+		if (info != 0)
+		{
+			errorLog.Error(StringResources.GetString(923158863), info);
+			return;
+		}
+		// y is left untouched when there is no work.
+		if (n == 0 || (alpha == 0.0 && beta == 1.0))
+		{
+			return;
+		}
+		if (incX > 0)
+		{
+			kx = 1;
+		}
+		else
+		{
+			// A negative stride walks the vector backwards from its far end. Example: n=3, incX=-2
+			// gives kx=5, then 3, then 1.
+			kx = 1 - (n - 1) * incX;
+		}
+		if (incY > 0)
+		{
+			ky = 1;
+		}
+		else
+		{
+			ky = 1 - (n - 1) * incY;
+		}
+		if (beta != 1.0)
+		{
+			if (incY == 1)
+			{
+				// Zeroing rather than multiplying by 0 keeps NaN or infinity already in y from
+				// surviving.
+				if (beta == 0.0)
+				{
+					for (i = 1; i <= n; i++)
+					{
+						y[i + yBase] = 0.0;
+					}
+				}
+				else
+				{
+					for (i = 1; i <= n; i++)
+					{
+						y[i + yBase] *= beta;
+					}
+				}
+			}
+			else
+			{
+				iy = ky;
+				if (beta == 0.0)
+				{
+					for (i = 1; i <= n; i++)
+					{
+						y[iy + yBase] = 0.0;
+						iy += incY;
+					}
+				}
+				else
+				{
+					for (i = 1; i <= n; i++)
+					{
+						y[iy + yBase] *= beta;
+						iy += incY;
+					}
+				}
+			}
+		}
+		if (alpha == 0.0)
+		{
+			return;
+		}
+		if (matcher.IsSameInitial(uplo, StringResources.GetString(923160912)))
+		{
+			if (incX == 1 && incY == 1)
+			{
+				for (j = 1; j <= n; j++)
+				{
+					temp1 = alpha * x[j + xBase];
+					temp2 = 0.0;
+					column = j * lda + aBase;
+					for (i = 1; i <= j - 1; i++)
+					{
+						y[i + yBase] += temp1 * a[i + column];
+						// temp2 collects row j from the stored column by symmetry, so each
+						// off-diagonal element serves twice.
+						temp2 += a[i + column] * x[i + xBase];
+					}
+					y[j + yBase] += temp1 * a[j + j * lda + aBase] + alpha * temp2;
+				}
+				return;
+			}
+			jx = kx;
+			jy = ky;
+			for (j = 1; j <= n; j++)
+			{
+				temp1 = alpha * x[jx + xBase];
+				temp2 = 0.0;
+				ix = kx;
+				iy = ky;
+				column = j * lda + aBase;
+				for (i = 1; i <= j - 1; i++)
+				{
+					y[iy + yBase] += temp1 * a[i + column];
+					temp2 += a[i + column] * x[ix + xBase];
+					ix += incX;
+					iy += incY;
+				}
+				y[jy + yBase] += temp1 * a[j + j * lda + aBase] + alpha * temp2;
+				jx += incX;
+				jy += incY;
+			}
+			return;
+		}
+		if (incX == 1 && incY == 1)
+		{
+			for (j = 1; j <= n; j++)
+			{
+				temp1 = alpha * x[j + xBase];
+				temp2 = 0.0;
+				y[j + yBase] += temp1 * a[j + j * lda + aBase];
+				column = j * lda + aBase;
+				for (i = j + 1; i <= n; i++)
+				{
+					y[i + yBase] += temp1 * a[i + column];
+					temp2 += a[i + column] * x[i + xBase];
+				}
+				y[j + yBase] += alpha * temp2;
+			}
+			return;
+		}
+		jx = kx;
+		jy = ky;
+		for (j = 1; j <= n; j++)
+		{
+			temp1 = alpha * x[jx + xBase];
+			temp2 = 0.0;
+			y[jy + yBase] += temp1 * a[j + j * lda + aBase];
+			ix = jx;
+			iy = jy;
+			column = j * lda + aBase;
+			// ix and iy start on the diagonal, so they advance before each use.
+			for (i = j + 1; i <= n; i++)
+			{
+				ix += incX;
+				iy += incY;
+				y[iy + yBase] += temp1 * a[i + column];
+				temp2 += a[i + column] * x[ix + xBase];
+			}
+			y[jy + yBase] += alpha * temp2;
+			jx += incX;
+			jy += incY;
+		}
+	}
+}

@@ -1,0 +1,31 @@
+internal sealed class ScratchHelper
+{
+	/// <summary>
+	/// Writes two triangles sharing id and the pair from nup; the pair appears in opposite order in
+	/// each.
+	/// </summary>
+	public void SplitTriangle(TetraElement element, Segment2 segment, uint id, PixelGrid grid)
+	{
+		uint num = element.ntt(segment.NodeAt(0u));
+		uint num2 = element.ntt(segment.NodeAt(1u));
+		uint first = 0u;
+		uint second = 0u;
+		TetraElement.nup(num, num2, ref first, ref second);
+		uint num3 = element.ntr(second);
+		uint num4 = element.ntr(first);
+		grid.MatchesMask(new uint[4]
+		{
+			id,
+			element.ntr(num),
+			num3,
+			num4
+		}, 1u);
+		grid.MatchesMask(new uint[4]
+		{
+			id,
+			element.ntr(num2),
+			num4,
+			num3
+		}, 1u);
+	}
+}

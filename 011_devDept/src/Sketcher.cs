@@ -1,0 +1,437 @@
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using devDept.Graphics;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+#region SplitRegion
+/// <summary>
+/// Node of a binary split of a rectangular parameter domain; a node is a leaf while Left is null,
+/// and children share the parent's edge objects so nodes stay connected across splits.
+/// </summary>
+internal sealed class SplitRegion {
+	public SplitRegion Left;
+	public SplitRegion Right;
+	public Interval FirstInterval;
+	public Interval SecondInterval;
+	public GridEdge BottomEdge;
+	public GridEdge RightEdge;
+	public GridEdge TopEdge;
+	public GridEdge LeftEdge;
+	public AxisKind SplitDirection;
+	public bool? TrimFlag;
+
+	protected SplitRegion(Interval first, Interval second, GridEdge bottom, GridEdge right, GridEdge top, GridEdge left) {
+		if (first.IsDecreasing || second.IsDecreasing)
+			throw new Exception(StringResources.Resolve(922909398));
+		FirstInterval = first;
+		SecondInterval = second;
+		BottomEdge = bottom;
+		RightEdge = right;
+		TopEdge = top;
+		LeftEdge = left;
+	}
+
+	/// <summary>
+	/// Builds the four boundary edges so that corners are shared: right starts at the bottom's end
+	/// node, top ends at the right's start node, and left joins top and bottom, giving one closed
+	/// loop.
+	/// </summary>
+	public SplitRegion(Interval first, Interval second) {
+		if (first.IsDecreasing || second.IsDecreasing)
+			throw new Exception();
+		FirstInterval = first;
+		SecondInterval = second;
+		BottomEdge = new GridEdge(first, second.High, AxisKind.U, null, null);
+		RightEdge = new GridEdge(second, first.High, AxisKind.V, null, BottomEdge.EndNode);
+		TopEdge = new GridEdge(first, second.Low, AxisKind.U, null, RightEdge.StartNode);
+		LeftEdge = new GridEdge(second, first.Low, AxisKind.V, TopEdge.StartNode, BottomEdge.StartNode);
+	}
+
+	public bool IsLeaf() {
+		return Left == null;
+	}
+
+	/// <summary>
+	/// The split value is read back from the left child's upper bound, so this is only valid after
+	/// Split has run.
+	/// </summary>
+	public double GetSplitCoordinate() {
+		return (SplitDirection != AxisKind.U) ? Left.SecondInterval.High : Left.FirstInterval.High;
+	}
+
+	/// <summary>
+	/// Splits at value along the given direction, reusing the outer edges and adding one shared
+	/// middle edge between the children; the parent keeps its edges and becomes an inner node.
+	/// </summary>
+	public void Split(AxisKind direction, double value) {
+		// Splits within 1e-12 of either bound are rejected, so no child gets a zero-width
+		// interval.
+		double eps = 1e-12;
+
+		SplitDirection = direction;
+		if (SplitDirection == AxisKind.U) {
+			if (Math.Abs(value - FirstInterval.Min) <= eps || Math.Abs(FirstInterval.Max - value) <= eps)
+				throw new ArgumentException(StringResources.Resolve(922909352));
+
+			GridEdge bottomLeft, bottomRight;
+			BottomEdge.Split(value, out bottomLeft, out bottomRight);
+
+			GridEdge topLeft, topRight;
+			TopEdge.Split(value, out topLeft, out topRight);
+
+			GridEdge middle;
+			// The middle edge runs from the node created on the top edge to the one created on the
+			// bottom edge, so both children reference the same corner nodes.
+			middle = new GridEdge(LeftEdge.Range, value, AxisKind.V, topLeft.EndNode, bottomLeft.EndNode);
+			Left = new SplitRegion(new Interval(FirstInterval.Low, value), SecondInterval, bottomLeft, middle, topLeft, LeftEdge);
+			Right = new SplitRegion(new Interval(value, FirstInterval.High), SecondInterval, bottomRight, RightEdge, topRight, middle);
+		} else {
+			if (Math.Abs(value - SecondInterval.Min) <= eps || Math.Abs(SecondInterval.Max - value) <= eps)
+				throw new ArgumentException(StringResources.Resolve(922909352));
+
+			GridEdge leftLower, leftUpper;
+			LeftEdge.Split(value, out leftLower, out leftUpper);
+
+			GridEdge rightLower, rightUpper;
+			RightEdge.Split(value, out rightLower, out rightUpper);
+
+			GridEdge middle;
+			middle = new GridEdge(TopEdge.Range, value, AxisKind.U, leftLower.EndNode, rightLower.EndNode);
+			Left = new SplitRegion(FirstInterval, new Interval(SecondInterval.Low, value), middle, rightLower, TopEdge, leftLower);
+			Right = new SplitRegion(FirstInterval, new Interval(value, SecondInterval.High), BottomEdge, rightUpper, middle, leftUpper);
+		}
+		// Children inherit the parent's trim state, which may be null.
+		Left.TrimFlag = TrimFlag;
+		Right.TrimFlag = TrimFlag;
+	}
+
+	void GetLeaves(SplitRegion region, List<SplitRegion> leaves) {
+		if (region.IsLeaf()) {
+			leaves.Add(region);
+			return;
+		}
+
+		GetLeaves(region.Left, leaves);
+		GetLeaves(region.Right, leaves);
+	}
+
+	public SplitRegion[] GetLeaves() {
+		List<SplitRegion> list = new List<SplitRegion>();
+
+		GetLeaves(this, list);
+
+		return list.ToArray();
+	}
+
+	public int CountLeaves() {
+		if (IsLeaf()) return 1;
+		return Left.CountLeaves() + Right.CountLeaves();
+	}
+
+	/// <summary>
+	/// Walks the boundary bottom, right, top, left; the boolean arguments decide which endpoints
+	/// each edge returns, so shared corners are not listed twice.
+	/// </summary>
+	public QuadNode2[] GetBoundarySegments() {
+		List<QuadNode2> list = new List<QuadNode2>();
+		list.AddRange(BottomEdge.GetPoints(false, false));
+		list.AddRange(RightEdge.GetPoints(true, true));
+		list.AddRange(TopEdge.GetPoints(true, true));
+		list.AddRange(LeftEdge.GetPoints(true, false));
+
+		return list.ToArray();
+	}
+
+	static void GetLines(SplitRegion region, List<Line> lines) {
+		if (region.IsLeaf())
+			return;
+
+		// In-order walk: left subtree, then the dividing edge (the left child's right edge for U,
+		// its bottom edge for V), then right subtree.
+		if (region.SplitDirection == AxisKind.U) {
+			GetLines(region.Left, lines);
+			lines.Add(region.Left.RightEdge.ToLine());
+			GetLines(region.Right, lines);
+		} else {
+			GetLines(region.Left, lines);
+			lines.Add(region.Left.BottomEdge.ToLine());
+			GetLines(region.Right, lines);
+		}
+	}
+
+	/// <summary>
+	/// Outer edges bracket the interior lines: left and top first, right and bottom last.
+	/// </summary>
+	public Line[] GetLines() {
+		List<Line> list = new List<Line>();
+		list.Add(LeftEdge.ToLine());
+		list.Add(TopEdge.ToLine());
+		GetLines(this, list);
+		list.Add(RightEdge.ToLine());
+		list.Add(BottomEdge.ToLine());
+
+		return list.ToArray();
+	}
+
+	static void GetEdgeVertices(SplitRegion region, List<GridEdge> edges) {
+		if (region.IsLeaf())
+			return;
+
+		if (region.SplitDirection == AxisKind.U) {
+			GetEdgeVertices(region.Left, edges);
+			edges.AddRange(region.Left.RightEdge.GetSegments());
+			GetEdgeVertices(region.Right, edges);
+		} else {
+			GetEdgeVertices(region.Left, edges);
+			edges.AddRange(region.Left.BottomEdge.GetSegments());
+			GetEdgeVertices(region.Right, edges);
+		}
+	}
+
+	public GridEdge[] GetEdgeVertices() {
+		List<GridEdge> list = new List<GridEdge>();
+		list.AddRange(LeftEdge.GetSegments());
+		list.AddRange(TopEdge.GetSegments());
+		GetEdgeVertices(this, list);
+		list.AddRange(RightEdge.GetSegments());
+		list.AddRange(BottomEdge.GetSegments());
+
+		return list.ToArray();
+	}
+
+	static void GetTrimmedSegments(SplitRegion region, List<QuadNode2> points) {
+		if (region.IsLeaf())
+			return;
+
+		// Each inner node adds the points of its dividing edge without the last one, so the end
+		// node shared with a neighbouring edge is not repeated.
+		QuadNode2[] pts = (region.SplitDirection == AxisKind.V) ? region.Left.BottomEdge.GetPoints(true, false) : region.Left.RightEdge.GetPoints(true, false);
+
+		points.AddRange(pts.Take(pts.Length - 1));
+
+		GetTrimmedSegments(region.Left, points);
+		GetTrimmedSegments(region.Right, points);
+	}
+
+	public QuadNode2[] GetTrimmedSegments() {
+		List<QuadNode2> list = new List<QuadNode2>();
+		list.AddRange(BottomEdge.GetPoints(false, false));
+		list.AddRange(RightEdge.GetPoints(true, true));
+		list.AddRange(TopEdge.GetPoints(true, true));
+		list.AddRange(LeftEdge.GetPoints(true, false));
+		// Drops the final boundary point, which closes the loop back onto the first.
+		list.RemoveAt(list.Count - 1);
+
+		GetTrimmedSegments(this, list);
+
+		return list.ToArray();
+	}
+
+	/// <summary>
+	/// Collects the distinct split coordinates along one direction into a sorted list; a coordinate
+	/// within tolerance of a neighbour is skipped.
+	/// </summary>
+	static void GetParameterSamples(SplitRegion region, AxisKind direction, List<double> samples, double tolerance) {
+		if (region.IsLeaf())
+			return;
+
+		if (region.SplitDirection == direction) {
+			double coordinate = region.GetSplitCoordinate();
+
+			// BinarySearch needs samples sorted; inserting at the complement index keeps that
+			// order.
+			int index = samples.BinarySearch(coordinate);
+
+			if (index < 0) {
+				index = ~index;
+
+				// The lower-neighbour test needs index > 1, so a value near the first entry (the
+				// interval's low bound) can still be inserted.
+				if (!((index > 1) && (Math.Abs(samples[index - 1] - coordinate) < tolerance)) &&
+						!((index < samples.Count - 1) && (Math.Abs(samples[index + 1] - coordinate) < tolerance)))
+					samples.Insert(index, coordinate);
+			}
+		}
+
+		GetParameterSamples(region.Left, direction, samples, tolerance);
+		GetParameterSamples(region.Right, direction, samples, tolerance);
+	}
+
+	/// <summary>
+	/// Returns the interval bounds with every distinct interior split coordinate between them, in
+	/// ascending order.
+	/// </summary>
+	public double[] GetParameterSamples(AxisKind direction) {
+		Interval interval = (direction == AxisKind.U) ? FirstInterval : SecondInterval;
+
+		List<double> samples = new List<double>();
+		samples.Add(interval.Low);
+		GetParameterSamples(this, direction, samples, 1e-12);
+		samples.Add(interval.High);
+		return samples.ToArray();
+	}
+
+}
+#endregion //SplitRegion
+
+#region TriangleMeshBuilder
+/// <summary>
+/// Merges several meshes into one indexed triangle list with shared vertex, normal and optional
+/// texture arrays.
+/// </summary>
+internal sealed class TriangleMeshBuilder
+{
+	private readonly List<ColorItem> items;
+	private readonly float? textureScale;
+
+	public TriangleMeshBuilder(List<ColorItem> items, float? textureScale)
+	{
+		this.items = items;
+		this.textureScale = textureScale;
+	}
+
+	public void Draw(RenderContextBase context, object data)
+	{
+		VBOParamsBase vboParams = BuildVbo();
+		context.DrawIndexedTriangles(vboParams);
+	}
+
+	public VBOParamsBase BuildVbo()
+	{
+		(int[] indices, float[] vertices, float[] normals, float[] textureCoords) = BuildArrays(items.ToArray());
+
+		if (textureCoords != null)
+		{
+			return new VBOParamsTexture
+			{
+				indices = indices,
+				vertices = vertices,
+				normals = normals,
+				TextureCoordinates = textureCoords,
+				primitiveMode = primitiveType.TriangleList
+			};
+		}
+		else
+		{
+			return new VBOParams()
+			{
+				indices = indices,
+				vertices = vertices,
+				normals = normals,
+				primitiveMode = primitiveType.TriangleList,
+			};
+		}
+	}
+
+	(int[] indices, float[] vertices, float[] normals, float[] textureCoords) BuildArrays(ColorItem[] source)
+	{
+		// First pass records each mesh's start offset in the merged arrays; the second pass copies
+		// into those offsets.
+		int count = source.Length;
+
+		int pointCount = 0;
+		int[] pointOffsets = new int[count];
+		int triangleCount = 0;
+		int normalCount = 0;
+		int[] triangleOffsets = new int[count];
+		int[] normalOffsets = new int[count];
+		// -1 means no mesh has texture coordinates, so the texture array stays null and a plain
+		// buffer is built.
+		int textureCount = -1;
+		for (int n = 0; n < count; n++)
+		{
+			FastMesh mesh = source[n].Mesh;
+			pointOffsets[n] = pointCount;
+			triangleOffsets[n] = triangleCount;
+			normalOffsets[n] = normalCount;
+
+			pointCount += mesh.PointArray.Length;
+			triangleCount += mesh.TriangleArray.Length;
+			normalCount += (mesh.NormalArray != null) ? mesh.NormalArray.Length : 0;
+			if (mesh.TextureCoordsArray != null)
+			{
+				if (textureCount == -1)
+					textureCount = 0;
+				textureCount += mesh.TextureCoordsArray.Length;
+			}
+		}
+
+		int[] triangles;
+		float[] allVertices = new float[pointCount];
+		// Normals are sized by the point count; a mesh without normals leaves its slots zero.
+		float[] allNormals = new float[pointCount];
+		int[] allIndices = new int[triangleCount];
+		float[] allTextureCoords = (textureCount != -1) ? new float[textureCount] : null;
+		int textureIndex = 0;
+		for (int v = 0; v < count; v++)
+		{
+			ColorItem item = source[v];
+
+			float[] points = item.Mesh.PointArray;
+			float[] itemNormals = item.Mesh.NormalArray ?? new float[] { };
+
+			int pointLength = points.Length;
+			int pointOffset = pointOffsets[v];
+			int normalLength = itemNormals.Length;
+			int normalOffset = normalOffsets[v];
+			Array.Copy(points, 0, allVertices, pointOffset, pointLength);
+			Array.Copy(itemNormals, 0, allNormals, normalOffset, normalLength);
+
+			if (textureCount != -1 && item.Mesh.TextureCoordsArray != null)
+			{
+				float[] coords = item.Mesh.TextureCoordsArray;
+
+				float scaleU = item.Material.TextureScaleU;
+				float scaleV = item.Material.TextureScaleV;
+				if (textureScale != null)
+				{
+					// A global texture scale divides the per-material scale; a value of 2 halves
+					// both U and V scales.
+					scaleU /= textureScale.Value;
+					scaleV /= textureScale.Value;
+				}
+
+				float[,] transform = Utility.GetTransformationMatrix(scaleU, scaleV, item.Material.TextureOffsetU, item.Material.TextureOffsetV, item.Material.TextureRotationAngle);
+				int c = 0;
+				while (c < coords.Length)
+				{
+					float[] mapped = Matrix.Multiply(transform, new float[] { coords[c++], coords[c++], 1f });
+					allTextureCoords[textureIndex++] = mapped[0];
+					// V is flipped to 1 - v after the transform.
+					allTextureCoords[textureIndex++] = 1 - mapped[1];
+				}
+			}
+
+			triangles = item.Mesh.TriangleArray;
+
+			int triangleLength = triangles.Length;
+			// Points are stored as x,y,z floats, so a float offset of 30 is a vertex offset of 10;
+			// indices are shifted by it.
+			int vertexOffset = pointOffset / 3;
+			int t = 0;
+			while (t < triangleLength)
+			{
+				allIndices[triangleOffsets[v] + t] = triangles[t++] + vertexOffset;
+				allIndices[triangleOffsets[v] + t] = triangles[t++] + vertexOffset;
+				allIndices[triangleOffsets[v] + t] = triangles[t++] + vertexOffset;
+			}
+		}
+
+		return (allIndices, allVertices, allNormals, allTextureCoords);
+	}
+}
+#endregion //TriangleMeshBuilder
+
+#region ElementRecord3
+internal sealed class ElementRecord3 {
+	public HeaderRecord Owner;
+	public Frame2 Descriptor;
+	public ushort Index;
+	public string Label;
+
+	public ElementRecord3() {
+	}
+}
+#endregion //ElementRecord3

@@ -1,0 +1,34 @@
+internal sealed class StateHolder : ResourceBase
+{
+    /// <summary>
+    /// Null until set_Owner runs; set_Owner(null) clears it unchecked.
+    /// </summary>
+    private RenderState owner;
+
+    public ushort Revision;
+
+    public uint Checksum;
+
+    public uint Capacity;
+
+    public uint Generation;
+
+    public CursorNode[] Buckets;
+
+    /// <summary>
+    /// Created per holder, never shared.
+    /// </summary>
+    public EntryTable Table = new EntryTable();
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public RenderState get_Owner()
+    {
+        return owner;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public void set_Owner(RenderState value)
+    {
+        owner = value;
+    }
+}

@@ -1,0 +1,198 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Three integer indices, for example the corners of one triangle.
+/// </summary>
+internal struct IndexTriple3
+{
+	public int FirstIndex;
+	public int SecondIndex;
+	public int ThirdIndex;
+}
+
+internal struct SlotQuintet
+{
+	public int Slot0;
+	public int Slot1;
+	public int Slot2;
+	public int Slot3;
+	public int Slot4;
+}
+
+internal struct UlongPair
+{
+	public ulong FirstId;
+	public ulong SecondId;
+}
+
+/// <summary>
+/// Holds managed strings, so it cannot be copied as a blittable block like the sequential native
+/// structs.
+/// </summary>
+internal struct RecordHeader
+{
+	public uint Version;
+	public string Title;
+	public char MarkerA;
+	public char MarkerB;
+	public char MarkerC;
+	public char MarkerD;
+	public string Description;
+	public string Author;
+	public uint Revision;
+	public char Status;
+}
+
+/// <summary>
+/// Start and end indices bound the sampled span, with Count holding the number of samples in it.
+/// </summary>
+internal struct SampledRange
+{
+	public int StartIndex;
+	public int EndIndex;
+	public double StartValue;
+	public double EndValue;
+	public int Count;
+}
+
+internal struct WeightedValue
+{
+	internal double Weight;
+	internal int Order;
+}
+
+internal struct IntPoint
+{
+	public int Column;
+	public int Row;
+}
+
+/// <summary>
+/// Pairs a surface with the region it is split into; both are references and may be null when
+/// default.
+/// </summary>
+internal struct ReferencePair
+{
+	public SplittableSurface Primary;
+	public SplitRegion Secondary;
+}
+
+internal struct SurfaceBlendData
+{
+	public devDept.Eyeshot.Entities.Surface StartSurface;
+	public devDept.Eyeshot.Entities.Surface EndSurface;
+	public devDept.Geometry.PointTangent[] Points;
+	public double StartParam;
+	public double EndParam;
+	public devDept.Eyeshot.Entities.Surface LeftSurface;
+	public devDept.Eyeshot.Entities.Surface RightSurface;
+	public devDept.Eyeshot.Entities.Curve Guide;
+	public devDept.Eyeshot.Entities.Surface.BlendMode Mode;
+}
+
+internal struct CountTriple
+{
+	public int FirstCount;
+	public int SecondCount;
+	public int ThirdCount;
+}
+
+/// <summary>
+/// Mixes 16-bit and 64-bit fields; without an explicit layout the runtime may pad between them.
+/// </summary>
+internal struct MixedNumericRecord
+{
+	public short Min;
+	public short Max;
+	public ushort Flags;
+	public short Top;
+	public short Bottom;
+	public short Front;
+	public short Back;
+	public long Ticks;
+	public long SizeBytes;
+	public long Offset;
+	public long Timestamp;
+}
+
+internal struct TaggedHandle
+{
+	public short Kind;
+	public Frame2 Key;
+}
+
+internal struct QuadIndex
+{
+	public int Left;
+	public int Top;
+	public int Right;
+	public int Bottom;
+}
+
+/// <summary>
+/// Indices refer into the owner's data; they are meaningful only together with that owner.
+/// </summary>
+internal struct IndexedSelection
+{
+	public IList<int> Indices;
+	public HiddenLineWireData Owner;
+}
+
+internal struct BoundaryRecord
+{
+	public Anchor Origin;
+	public double Tolerance;
+	public Vector33 Primary;
+	public Vector33 Secondary;
+}
+
+internal struct SectionEntry
+{
+	public string Name;
+	public uint Size;
+	public uint Offset;
+	public uint Flags;
+}
+
+/// <summary>
+/// Count fields sit beside their arrays; keep each count equal to its array length when filling the
+/// struct.
+/// </summary>
+internal struct HeaderBlock2
+{
+	public ushort Version;
+	public uint Length;
+	public Frame2 Head;
+	public Frame2 Tail;
+	public uint Flags;
+	public uint Depth;
+	public uint Stride;
+	public CharRecord[] Features;
+	public uint CellCount;
+	public Frame2[] Cells;
+	public uint Index;
+	public Frame2[] Neighbors;
+}
+
+/// <summary>
+/// Capacity and ExtraCount describe Items and Extras; keep them consistent with the arrays.
+/// </summary>
+internal struct FrameTable
+{
+	public uint Start;
+	public uint End;
+	public uint Step;
+	public uint Stride;
+	public Frame2[] Items;
+	public uint Capacity;
+	public uint ExtraCount;
+	public Frame2[] Extras;
+	public string Label;
+}
+
+internal struct ScaledSample
+{
+	public uint Minimum;
+	public uint Maximum;
+	public double Scale;
+}

@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+
+    internal static class SurfaceMeshBuilder
+    {
+		/// <summary>
+		/// Numbers the distinct vertices used by the edges of mesh, starting at
+		/// numVerticesPerTriangle. Each edge is column 0 and column 1 of a row. For example, edges
+		/// (5,7),(7,9) with a start of 10 give 5→10, 7→11, 9→12.
+		/// </summary>
+		public static void BuildVertexMap(PixelGrid mesh, uint numVerticesPerTriangle, Dictionary<uint, uint> vertexMap)
+        {
+            uint count = mesh.GetHeight();
+            uint vIdx = numVerticesPerTriangle;
+
+			vertexMap.Clear();
+
+            for (uint i = 0; i < count; i++)
+            {
+                uint T0 = mesh.ElementIndex(0, i);
+                uint T1 = mesh.ElementIndex(1, i);
+
+                if (!vertexMap.ContainsKey(T0))
+                    vertexMap[T0] = vIdx++;
+                if (!vertexMap.ContainsKey(T1))
+                    vertexMap[T1] = vIdx++;
+            }
+        }
+
+		/// <summary>
+		/// Appends 2·levels triangles per edge, forming a strip of quads between consecutive
+		/// levels. Each level's copies are offset by vertexMap.Count. Returns -199 if outMesh
+		/// cannot grow.
+		/// </summary>
+		public static int WriteTriangles(PixelGrid inMesh, Dictionary<uint, uint> vertexMap, uint levels, int m, PixelGrid outMesh)
+        {
+			uint V1 = outMesh.GetHeight();
+			uint count = inMesh.GetHeight();
+			uint num = (uint)vertexMap.Count;
+			uint num2 = V1;
+			if (!outMesh.ResizeAndFill(Convert.ToUInt32(3), Convert.ToUInt32(V1 + 2U * count * levels), 0U))
+				return -199;
+			for (uint num3 = 0U; num3 < count; num3 += 1U)
+            {
+				uint num4 = inMesh.ElementIndex(0U, num3);
+				uint num5 = inMesh.ElementIndex(1U, num3);
+				uint num6 = vertexMap[num5];
+				uint num7 = vertexMap[num4];
+				uint num8 = 0U;
+				while (num8 < levels)
+                {
+					// m selects the quad diagonal: 0 always uses one split, 2 alternates by the
+					// parity of edge plus level, and any other value uses the other split.
+					bool flag = Convert.ToBoolean((num3 + num8) & 1U);
+					if (m == 0 || (m == 2 && flag))
+                    {
+						outMesh.SetElement(0U, num2, num4);
+						outMesh.SetElement(1U, num2, num5);
+						outMesh.SetElement(2U, num2, num7);
+						outMesh.SetElement(0U, num2 + 1U, num5);
+						outMesh.SetElement(1U, num2 + 1U, num6);
+						outMesh.SetElement(2U, num2 + 1U, num7);
+					}
+                    else
+                    {
+						outMesh.SetElement(0U, num2, num4);
+						outMesh.SetElement(1U, num2, num5);
+						outMesh.SetElement(2U, num2, num6);
+						outMesh.SetElement(0U, num2 + 1U, num4);
+						outMesh.SetElement(1U, num2 + 1U, num6);
+						outMesh.SetElement(2U, num2 + 1U, num7);
+					}
+					// The top of this level becomes the bottom of the next, and the top ids step
+					// up one whole layer.
+					num4 = num7;
+					num5 = num6;
+					num6 += num;
+					num7 += num;
+					num8 += 1U;
+					num2 += 2U;
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Writes each level's copy of every mapped vertex at item.Value + level·count, offset
+		/// along D by the level's fraction. Level k of L uses (k+1)/L unless n1 and n2 are both
+		/// positive, in which case that fraction is reshaped by GrowthFactor.
+		/// </summary>
+		public static int SweepVertices(Dictionary<uint, uint> vertexMap, double[] D, uint levels, double n1, double n2, Geometry2 outMesh)
+        {
+			uint num = outMesh.rij();
+			uint num2 = Convert.ToUInt32(vertexMap.Count);
+			uint num3 = num + levels * num2;
+			// Empty maps and zero levels return success with no change, and the check comes before
+			// any resize.
+			if (vertexMap.Count == 0 || levels == 0U)
+				return 0;
+			if (!outMesh.rip((uint)D.Length, num3, 0.0))
+				return -199;
+			double num4 = 1.0 / (double)levels;
+			for (uint num5 = 0U; num5 < levels; num5 += 1U)
+            {
+				double num6;
+				double num7 = num6 = (double)(num5 + 1U) * num4;
+				if (n1 > 0.0 && n2 > 0.0)
+					num7 = InterpolationMath.GrowthFactor(num6, n1, n2);
+				foreach (KeyValuePair<uint, uint> item in vertexMap)
+                {
+					uint key = item.Key;
+					uint val = item.Value + num5 * num2;
+					uint num8 = outMesh.rif(key);
+					uint pos = outMesh.rif(val);
+					VectorKernels.CopyStrided(num8, outMesh, pos, outMesh, (uint)D.Length);
+					double p = num7;
+					pos = outMesh.rif(val);
+					VectorKernels.AxpyBlock(p, 0U, D, pos, outMesh, (uint)D.Length);
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Like SweepVertices, but each level is placed by a frame built from d scaled by the level
+		/// fraction and applied about origin T1, instead of a plain offset. Storage is always three
+		/// components wide.
+		/// </summary>
+		public static int SweepFrames(Dictionary<uint, uint> vertexMap, double[] T1, double[] d, uint levels, double n1, double n2, Geometry2 outMesh)
+        {
+			uint V1 = outMesh.rij();
+			uint count = Convert.ToUInt32(vertexMap.Count);
+			uint num3 = V1 + levels * count;
+
+			uint V2 = 0U;
+			uint V3 = 0U;
+
+			double[] array = new double[3];
+			double[] array2 = new double[3];
+			double[] array3 = new double[3];
+			Frame a = new Frame();
+
+			if (vertexMap.Count == 0 || levels == 0U)
+				return 0;
+			if (!outMesh.rip(3U, num3, 0.0))
+				return -199;
+			double num4 = 1.0 / (double)levels;
+			for (uint i = 0U; i < levels; i += 1U)
+            {
+				double num5;
+				double val = num5 = (double)(i + 1U) * num4;
+				if (n1 > 0.0 && n2 > 0.0)
+					val = InterpolationMath.GrowthFactor(num5, n1, n2);
+				VectorKernels.ScaleAll(val, d, array2);
+				a.tcm(array2);
+				foreach (KeyValuePair<uint, uint> item in vertexMap)
+                {
+					V2 = item.Key;
+					V3 = item.Value + i * count;
+					VectorKernels.DiffTriple(outMesh.rif(V2), outMesh, 0U, T1, 0U, array);
+					VectorKernels.CopyVectorAll(T1, array3);
+					ArrayMath.AccumulateUnitProduct(a.tcg, array, array3, 1);
+					uint pos = outMesh.rif(Convert.ToUInt32(V3));
+					VectorKernels.CopyThree(0U, array3, pos, outMesh);
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Maps grid cell (i,j) on an m-by-p grid to a node id. Boundary nodes come from the loop
+		/// Ov, walked counter-clockwise from (0,0): the bottom edge is 0..m, the right edge m..m+p,
+		/// the top edge runs back, and the left edge runs down to 2(m+p). Interior nodes are
+		/// numbered row by row from baseIdx. For example, m=p=2 puts interior (1,1) at baseIdx.
+		/// </summary>
+		public static uint GetNodeIndex(uint i, uint j, uint m, uint p, uint baseIdx, UIntVector Ov)
+        {
+			uint result;
+			if (j == 0U)
+				result = Ov[i];
+			else if (i == m)
+				result = Ov[m + j];
+			else if (j == p)
+				result = Ov[2U * m + p - i];
+			else if (i == 0U)
+				result = Ov[2U * (m + p) - j];
+			else
+				result = baseIdx + (i - 1U) * (p - 1U) + j - 1U;
+			return result;
+		}
+
+		/// <summary>
+		/// Transfinite (Coons) blend: the four edge points weighted linearly, minus the bilinear
+		/// corner terms. The result is stored at interior node (i,j), so m and p must be nonzero.
+		/// </summary>
+		public static void AssembleQuad8Vector3(uint i, uint j, uint m, uint p, uint baseIdx, UIntVector Ov, Geometry2 tcp)
+        {
+			double[] array;
+			double num = i / (double)m;
+			double num2 = j / (double)p;
+			uint pos = GetNodeIndex(0U, 0U, m, p, baseIdx, Ov);
+			uint pos2 = GetNodeIndex(m, 0U, m, p, baseIdx, Ov);
+			uint pos3 = GetNodeIndex(m, p, m, p, baseIdx, Ov);
+			uint pos4 = GetNodeIndex(0U, p, m, p, baseIdx, Ov);
+			uint pos5 = GetNodeIndex(i, 0U, m, p, baseIdx, Ov);
+			uint pos6 = GetNodeIndex(m, j, m, p, baseIdx, Ov);
+			uint pos7 = GetNodeIndex(i, p, m, p, baseIdx, Ov);
+			uint pos8 = GetNodeIndex(0U, j, m, p, baseIdx, Ov);
+			uint pos9 = GetNodeIndex(i, j, m, p, baseIdx, Ov);
+			array = new double[3];
+			VectorKernels.AxpyTriple(1.0 - num2, tcp.rif(pos5), tcp, 0U, array);
+			VectorKernels.AxpyTriple(num, tcp.rif(pos6), tcp, 0U, array);
+			VectorKernels.AxpyTriple(num2, tcp.rif(pos7), tcp, 0U, array);
+			VectorKernels.AxpyTriple(1.0 - num, tcp.rif(pos8), tcp, 0U, array);
+			VectorKernels.AxpyTriple(-(1.0 - num) * (1.0 - num2), tcp.rif(pos), tcp, 0U, array);
+			VectorKernels.AxpyTriple(-num * (1.0 - num2), tcp.rif(pos2), tcp, 0U, array);
+			VectorKernels.AxpyTriple(-num * num2, tcp.rif(pos3), tcp, 0U, array);
+			VectorKernels.AxpyTriple(-(1.0 - num) * num2, tcp.rif(pos4), tcp, 0U, array);
+			VectorKernels.CopyThree(0U, array, tcp.rif(pos9), tcp);
+		}
+
+		public static void AssembleQuad8Vector2(uint i, uint j, uint m, uint p, uint baseIdx, UIntVector Ov, Geometry2 surface)
+        {
+			double[] array;
+			double num = i / (double)m;
+			double num2 = j / (double)p;
+			uint pos = GetNodeIndex(0U, 0U, m, p, baseIdx, Ov);
+			uint pos2 = GetNodeIndex(m, 0U, m, p, baseIdx, Ov);
+			uint pos3 = GetNodeIndex(m, p, m, p, baseIdx, Ov);
+			uint pos4 = GetNodeIndex(0U, p, m, p, baseIdx, Ov);
+			uint pos5 = GetNodeIndex(i, 0U, m, p, baseIdx, Ov);
+			uint pos6 = GetNodeIndex(m, j, m, p, baseIdx, Ov);
+			uint pos7 = GetNodeIndex(i, p, m, p, baseIdx, Ov);
+			uint pos8 = GetNodeIndex(0U, j, m, p, baseIdx, Ov);
+			uint pos9 = GetNodeIndex(i, j, m, p, baseIdx, Ov);
+			array = new double[2];
+			VectorKernels.AxpyPair(1.0 - num2, surface.rif(pos5), surface, 0U, array);
+			VectorKernels.AxpyPair(num, surface.rif(pos6), surface, 0U, array);
+			VectorKernels.AxpyPair(num2, surface.rif(pos7), surface, 0U, array);
+			VectorKernels.AxpyPair(1.0 - num, surface.rif(pos8), surface, 0U, array);
+			VectorKernels.AxpyPair(-(1.0 - num) * (1.0 - num2), surface.rif(pos), surface, 0U, array);
+			VectorKernels.AxpyPair(-num * (1.0 - num2), surface.rif(pos2), surface, 0U, array);
+			VectorKernels.AxpyPair(-num * num2, surface.rif(pos3), surface, 0U, array);
+			VectorKernels.AxpyPair(-(1.0 - num) * num2, surface.rif(pos4), surface, 0U, array);
+            VectorKernels.CopyPair(0U, array, surface.rif(pos9), surface);
+		}
+
+		/// <summary>
+		/// Dimensions other than 2 or 3 do nothing.
+		/// </summary>
+		public static void AssembleQuad8Dispatch(uint i, uint j, uint m, uint p, uint baseIdx, UIntVector Ov, Geometry2 pSurface, uint dim)
+        {
+			if (dim == 2U)
+				AssembleQuad8Vector2(i, j, m, p, baseIdx, Ov, pSurface);
+			if (dim == 3U)
+				AssembleQuad8Vector3(i, j, m, p, baseIdx, Ov, pSurface);
+		}
+    }

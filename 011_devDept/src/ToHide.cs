@@ -1,0 +1,1090 @@
+internal sealed class MathUtil
+{
+    /// <summary>
+    /// Length without trailing spaces; only ' ' is dropped, tabs and other whitespace count. Null
+    /// or all spaces give 0, e.g. "ab  " gives 2.
+    /// </summary>
+    public static int TrimmedLength(string text)
+    {
+        if (text == null)
+        {
+            return 0;
+        }
+        int result = text.Length;
+        var padding = ' ';
+        for (int index = text.Length - 1; index > -1; index--)
+        {
+            if (text[index] != padding)
+            {
+                break;
+            }
+            result--;
+        }
+
+        return result;
+    }
+
+    public static int TrimmedLength(FixedWidthString value)
+    {
+        return value.TrimmedLength();
+    }
+
+    /// <summary>
+    /// Null or empty text, or count below 1, gives an empty string; e.g. ("ab", 3) gives "ababab".
+    /// </summary>
+    public static string Repeat(string text, int count)
+    {
+        string result = string.Empty;
+        if (string.IsNullOrEmpty(text) || count < 1)
+        {
+            return result;
+        }
+
+        var stringBuilder = new System.Text.StringBuilder(text.Length * count);
+        for (int i = 0; i < count; i++)
+        {
+            stringBuilder.Append(text);
+        }
+
+        result = stringBuilder.ToString();
+        return result;
+    }
+
+    /// <summary>
+    /// A zero sign counts as positive. Math.Abs throws OverflowException for int.MinValue.
+    /// </summary>
+    public static int CopySign(int magnitude, int sign)
+    {
+        if (sign >= 0)
+        {
+            return System.Math.Abs(magnitude);
+        }
+
+        return -System.Math.Abs(magnitude);
+    }
+
+    /// <summary>
+    /// -0f compares &gt;= 0, so a negative-zero sign gives a positive result, and a NaN sign gives
+    /// a negative one.
+    /// </summary>
+    public static float CopySign(float magnitude, float sign)
+    {
+        if (sign >= 0f)
+        {
+            return System.Math.Abs(magnitude);
+        }
+
+        return -System.Math.Abs(magnitude);
+    }
+
+    public static double CopySign(double magnitude, double sign)
+    {
+        if (sign >= 0.0)
+        {
+            return System.Math.Abs(magnitude);
+        }
+
+        return -System.Math.Abs(magnitude);
+    }
+
+    /// <summary>
+    /// Truncated remainder whose sign follows the dividend: Modulo(-7, 3) is -1, Modulo(7, -3) is
+    /// 1. A zero divisor throws DivideByZeroException.
+    /// </summary>
+    public static int Modulo(int dividend, int divisor)
+    {
+        return dividend - (divisor * (dividend / divisor));
+    }
+
+    /// <summary>
+    /// Same truncated rule, e.g. Remainder(-7.5, 2) is -1.5; a zero divisor yields NaN instead of
+    /// throwing. The quotient is formed in float and only truncated in double.
+    /// </summary>
+    public static float Remainder(float dividend, float divisor)
+    {
+        return dividend - (divisor * System.Convert.ToSingle(System.Math.Truncate((double)(dividend / divisor))));
+    }
+
+    public static double Remainder(double dividend, double divisor)
+    {
+        return dividend - (divisor * System.Math.Truncate(dividend / divisor));
+    }
+
+    /// <summary>
+    /// 1-based like the BASIC functions: 0 means no match. fromEnd picks the last match, e.g.
+    /// "abcb" with "b" gives 4, otherwise 2. Empty characters give 0.
+    /// </summary>
+    public static int FirstIndexOfAny(string text, string characters, bool fromEnd)
+    {
+        int position = -1;
+        if (!fromEnd)
+        {
+            position = text.IndexOfAny(characters.ToCharArray());
+        }
+        else
+        {
+            char[] array = text.ToCharArray();
+            System.Array.Reverse(array);
+            string reversed = new string(array);
+            int reversedPosition = reversed.IndexOfAny(characters.ToCharArray());
+            if (reversedPosition != -1)
+            {
+                // Reversed index 0 is the last character, index text.Length-1.
+                position = text.Length - reversedPosition - 1;
+            }
+        }
+
+        position++;
+        return position;
+    }
+
+    public static int FirstIndexOfAny(string text, string characters)
+    {
+        return FirstIndexOfAny(text, characters, false);
+    }
+
+    public static int FirstIndexOfAny(FixedWidthString text, string characters, bool fromEnd)
+    {
+        return FirstIndexOfAny(text.ToString(), characters, fromEnd);
+    }
+
+    public static int FirstIndexOfAny(FixedWidthString text, string characters)
+    {
+        return FirstIndexOfAny(text.ToString(), characters);
+    }
+
+    /// <summary>
+    /// 1-based, 0 when not found. IndexOf(string) and LastIndexOf(string) compare with the current
+    /// culture.
+    /// </summary>
+    public static int IndexOfText(string text, string search, bool fromEnd)
+    {
+        int position = -1;
+        if (!fromEnd)
+        {
+            position = text.IndexOf(search);
+        }
+        else
+        {
+            position = text.LastIndexOf(search);
+        }
+
+        position++;
+        return position;
+    }
+
+    public static int IndexOfText(string text, string search)
+    {
+        return IndexOfText(text, search, false);
+    }
+
+    public static int IndexOfText(FixedWidthString text, string search, bool fromEnd)
+    {
+        return IndexOfText(text.ToString(), search, fromEnd);
+    }
+
+    public static int IndexOfText(FixedWidthString text, string search)
+    {
+        return IndexOfText(text.ToString(), search, false);
+    }
+
+    public static int IndexOfText(FixedWidthString text, FixedWidthString search, bool fromEnd)
+    {
+        return IndexOfText(text.ToString(), search.ToString(), fromEnd);
+    }
+
+    public static int IndexOfText(FixedWidthString text, FixedWidthString search)
+    {
+        return IndexOfText(text.ToString(), search.ToString());
+    }
+
+    /// <summary>
+    /// Moves leading whitespace to the end while keeping the length: "  ab" becomes "ab  ". Any
+    /// leading whitespace is removed but the padding is always spaces.
+    /// </summary>
+    public static string TrimStartPadRight(string text)
+    {
+        var stringBuilder = new System.Text.StringBuilder(text.Length);
+        stringBuilder.Append(text.TrimStart());
+        string value = new string(' ', text.Length - stringBuilder.Length);
+        stringBuilder.Append(value);
+        return stringBuilder.ToString();
+    }
+
+    /// <summary>
+    /// Mirror of TrimStartPadRight: "ab  " becomes "  ab".
+    /// </summary>
+    public string TrimEndPadLeft(string text)
+    {
+        var stringBuilder = new System.Text.StringBuilder(text.Length);
+        stringBuilder.Append(text.TrimEnd());
+        string value = new string(' ', text.Length - stringBuilder.Length);
+        stringBuilder.Insert(0, value);
+        return stringBuilder.ToString();
+    }
+
+    /// <summary>
+    /// 1-based with an inclusive end, e.g. Mid("abcdef", 2, 4) is "bcd". Bounds outside the text
+    /// throw from Substring.
+    /// </summary>
+    public static string Mid(string text, int start, int end)
+    {
+        start--;
+        end--;
+        int length = end - start + 1;
+        return text.Substring(start, length);
+    }
+
+    public static string Mid(string text, int start)
+    {
+        return Mid(text, start, text.Length);
+    }
+
+    /// <summary>
+    /// Overwrites a copy and assigns it back; the string length never changes.
+    /// </summary>
+    public static void SetMid(ref string text, int start, int end, string replacement)
+    {
+        char[] array = text.ToCharArray();
+        SetMid(array, start, end, replacement.ToCharArray());
+        text = new string(array);
+    }
+
+    public static void SetMid(ref string text, int start, int end, char replacement)
+    {
+        if (start != end)
+        {
+            new System.ArgumentException(StringResources.GetString(923172675));
+        }
+
+        SetMid(ref text, start, end, replacement.ToString());
+    }
+
+    public static void SetMid(ref string text, int start, string replacement)
+    {
+        int end = System.Math.Min(text.Length, replacement.Length);
+        SetMid(ref text, start, end, replacement);
+    }
+
+    public static void SetMid(ref string text, string replacement)
+    {
+        SetMid(ref text, 1, replacement);
+    }
+
+    /// <summary>
+    /// Sized from the 1-based bounds before they are shifted, giving the same slice as the string
+    /// version.
+    /// </summary>
+    public static char[] Mid(char[] text, int start, int end)
+    {
+        char[] array = new char[end - start + 1];
+        start--;
+        end--;
+        for (int i = start; i <= end; i++)
+        {
+            array[i - start] = text[i];
+        }
+
+        return array;
+    }
+
+    public static char[] Mid(char[] text, int start)
+    {
+        return Mid(text, start, text.Length);
+    }
+
+    /// <summary>
+    /// Overwrites in place from the 1-based start through end inclusive, stopping at the end of the
+    /// replacement or of the array, so the length never changes. E.g. "abcdef", 2, 4, "XYZW" gives
+    /// "aXYZef". A start past the array writes nothing.
+    /// </summary>
+    public static void SetMid(char[] text, int start, int end, char[] replacement)
+    {
+        start--;
+        int count = end - start;
+        count = System.Math.Min(count, replacement.Length);
+        count = System.Math.Min(count, text.Length - start);
+        for (int i = 0; i < count; i++)
+        {
+            text[i + start] = replacement[i];
+        }
+    }
+
+    public static void SetMid(char[] text, int start, char[] replacement)
+    {
+        SetMid(text, start, text.Length, replacement);
+    }
+
+    public static void SetMid(FixedWidthString text, int start, int end, FixedWidthString replacement)
+    {
+        SetMid(text.GetChars(), start, end, replacement.GetChars());
+    }
+
+    public static void SetMid(FixedWidthString text, int start, FixedWidthString replacement)
+    {
+        SetMid(text.GetChars(), start, replacement.GetChars());
+    }
+
+    public static void SetMid(FixedWidthString text, FixedWidthString replacement)
+    {
+        SetMid(text.GetChars(), 1, replacement.GetChars());
+    }
+
+    public static void SetMid(FixedWidthString text, int start, int end, string replacement)
+    {
+        SetMid(text.GetChars(), start, end, replacement.ToCharArray());
+    }
+
+    public static void SetMid(FixedWidthString text, int start, string replacement)
+    {
+        SetMid(text.GetChars(), start, replacement.ToCharArray());
+    }
+
+    public static void SetMid(FixedWidthString text, string replacement)
+    {
+        SetMid(text.GetChars(), 1, replacement.ToCharArray());
+    }
+}
+
+internal static class TriangleTopology
+{
+    public static bool HasVertex(this devDept.Geometry.IndexTriangle triangle, int vertex)
+    {
+        return triangle.V1 == vertex || triangle.V2 == vertex || triangle.V3 == vertex;
+    }
+
+    /// <summary>
+    /// If V1 and V2 both match, V3 is returned without being checked.
+    /// </summary>
+    public static int OtherVertex(this devDept.Geometry.IndexTriangle triangle, int first, int second)
+    {
+        if (triangle.V1 != first && triangle.V1 != second)
+        {
+            return triangle.V1;
+        }
+
+        if (triangle.V2 != first && triangle.V2 != second)
+        {
+            return triangle.V2;
+        }
+
+        return triangle.V3;
+    }
+
+    /// <summary>
+    /// Returns the other two in the cyclic order V1, V2, V3 so the pair keeps the winding: removing
+    /// V2 gives (V3, V1). An absent vertex gives (V1, V2).
+    /// </summary>
+    public static (int, int) RemainingVertices(this devDept.Geometry.IndexTriangle triangle, int vertex)
+    {
+        if (triangle.V1 != vertex)
+        {
+            if (triangle.V2 != vertex)
+            {
+                return (triangle.V1, triangle.V2);
+            }
+
+            return (triangle.V3, triangle.V1);
+        }
+
+        return (triangle.V2, triangle.V3);
+    }
+
+    /// <summary>
+    /// Finds the first vertex of triangle that other lacks and returns the two after it in cyclic
+    /// order; for triangles sharing one edge that is the shared edge in triangle's winding. If all
+    /// three are shared the result is (V1, V2).
+    /// </summary>
+    public static (int, int) UnsharedVertices(this devDept.Geometry.IndexTriangle triangle, devDept.Geometry.IndexTriangle other)
+    {
+        if (triangle.V1 != other.V1 && triangle.V1 != other.V2 && triangle.V1 != other.V3)
+        {
+            return (triangle.V2, triangle.V3);
+        }
+
+        if (triangle.V2 != other.V1 && triangle.V2 != other.V2 && triangle.V2 != other.V3)
+        {
+            return (triangle.V3, triangle.V1);
+        }
+
+        return (triangle.V1, triangle.V2);
+    }
+
+    /// <summary>
+    /// Successor in cyclic order: V1 gives V2, V2 gives V3, V3 gives V1; an absent vertex gives V1.
+    /// </summary>
+    public static int AdjacentVertex(this devDept.Geometry.IndexTriangle triangle, int vertex)
+    {
+        if (triangle.V1 != vertex)
+        {
+            if (triangle.V2 != vertex)
+            {
+                return triangle.V1;
+            }
+
+            return triangle.V3;
+        }
+
+        return triangle.V2;
+    }
+
+    /// <summary>
+    /// Predecessor in cyclic order: V1 gives V3, V2 gives V1, V3 gives V2; an absent vertex gives
+    /// V2.
+    /// </summary>
+    public static int OtherAdjacentVertex(this devDept.Geometry.IndexTriangle triangle, int vertex)
+    {
+        if (triangle.V1 != vertex)
+        {
+            if (triangle.V2 != vertex)
+            {
+                return triangle.V2;
+            }
+
+            return triangle.V1;
+        }
+
+        return triangle.V3;
+    }
+
+    /// <summary>
+    /// Every occurrence is replaced, so a triangle already holding newVertex ends up with a
+    /// repeated index.
+    /// </summary>
+    public static void ReplaceVertex(this devDept.Geometry.IndexTriangle triangle, int oldVertex, int newVertex)
+    {
+        if (triangle.V1 == oldVertex)
+        {
+            triangle.V1 = newVertex;
+        }
+
+        if (triangle.V2 == oldVertex)
+        {
+            triangle.V2 = newVertex;
+        }
+
+        if (triangle.V3 == oldVertex)
+        {
+            triangle.V3 = newVertex;
+        }
+    }
+
+    /// <summary>
+    /// Only one end changes, Mum checked first; false when neither end matches.
+    /// </summary>
+    public static bool ReplaceVertex(this devDept.Geometry.SharedEdge edge, int oldVertex, int newVertex)
+    {
+        if (edge.Mum == oldVertex)
+        {
+            edge.Mum = newVertex;
+        }
+        else if (edge.Dad == oldVertex)
+        {
+            edge.Dad = newVertex;
+        }
+        else
+        {
+            return false;
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// Compares indices only; distinct indices at coincident or collinear positions still pass.
+    /// </summary>
+    public static bool IsNonDegenerate(this devDept.Geometry.IndexTriangle triangle)
+    {
+        return triangle.V1 != triangle.V2 && triangle.V1 != triangle.V3 && triangle.V2 != triangle.V3;
+    }
+}
+
+internal sealed class Cell
+{
+    public float Scale;
+    public float Target;
+    public float Current;
+
+    public Cell()
+    {
+        Initialize(0f, 0f);
+    }
+
+    public Cell(float scale = 0f, float value = 0f)
+    {
+        Initialize(scale, value);
+    }
+
+    public void Initialize(float scale, float value)
+    {
+        Scale = scale;
+        Target = Current = value;
+    }
+
+    public void Reset()
+    {
+        Initialize(0f, 0f);
+    }
+
+    public double GetTargetRatio(bool inverted)
+    {
+        return ComputeRatio(Target, inverted);
+    }
+
+    public double GetCurrentRatio(bool inverted)
+    {
+        return ComputeRatio(Current, inverted);
+    }
+
+    public void SyncCurrentToTarget()
+    {
+        Current = Target;
+    }
+
+    /// <summary>
+    /// Inverted with a value above Scale gives Scale/value, otherwise value/Scale: Scale 4, value 8
+    /// gives 0.5 inverted and 2 otherwise. A zero Scale gives infinity or NaN in the dividing
+    /// branch.
+    /// </summary>
+    private double ComputeRatio(double value, bool inverted)
+    {
+        double scale = Scale;
+        if (inverted && value > scale)
+        {
+            value = scale / value;
+        }
+        else
+        {
+            value /= scale;
+        }
+
+        return value;
+    }
+}
+
+internal sealed class BandedFactorizer4
+{
+    private const int WorkSize = 65;
+    private const int MaxBlockSize = 64;
+
+    private PivotFinder pivotFinder;
+    private BufferPool2 bufferPool;
+    private WorkspaceBuffer workspaceBuffer;
+    private BandedCholesky bandedCholesky;
+    private Builder builder;
+    private BandMatrixMultiplier bandMultiplier;
+    private DataCache dataCache;
+    private MatrixColumnScaler columnScaler;
+    private VectorSwapper vectorSwapper;
+    private SplitHelper splitHelper;
+    private ErrorLog errorLog;
+    private double[] upperWork = new double[WorkSize * MaxBlockSize];
+    private double[] lowerWork = new double[WorkSize * MaxBlockSize];
+
+    public BandedFactorizer4(PivotFinder pivotFinder, BufferPool2 bufferPool, WorkspaceBuffer workspaceBuffer, BandedCholesky bandedCholesky, Builder builder, BandMatrixMultiplier bandMultiplier, DataCache dataCache, MatrixColumnScaler columnScaler, VectorSwapper vectorSwapper, SplitHelper splitHelper, ErrorLog errorLog)
+    {
+        this.pivotFinder = pivotFinder;
+        this.bufferPool = bufferPool;
+        this.workspaceBuffer = workspaceBuffer;
+        this.bandedCholesky = bandedCholesky;
+        this.builder = builder;
+        this.bandMultiplier = bandMultiplier;
+        this.dataCache = dataCache;
+        this.columnScaler = columnScaler;
+        this.vectorSwapper = vectorSwapper;
+        this.splitHelper = splitHelper;
+        this.errorLog = errorLog;
+    }
+
+    /// <summary>
+    /// One ErrorLog instance is handed to every helper that takes one and kept as errorLog; the
+    /// multiplier, finder, scaler and swapper are shared with the unblocked routine.
+    /// </summary>
+    public BandedFactorizer4()
+    {
+        var finder = new PivotFinder();
+        var arrayPool = new ArrayPool();
+        var timerSource = new TimerSource();
+        var buffer = new WorkspaceBuffer();
+        var log = new ErrorLog();
+        var scaler = new MatrixColumnScaler();
+        var swapper = new VectorSwapper();
+        var matcher = new StringMatcher();
+        var cache = new DataCache();
+        var pool = new BufferPool2(arrayPool, timerSource);
+        var multiplier = new BandMatrixMultiplier(log);
+        var cholesky = new BandedCholesky(finder, multiplier, scaler, swapper, log);
+        var matrixBuilder = new Builder(matcher, log);
+        var splitter = new SplitHelper(matcher, log);
+        pivotFinder = finder;
+        bufferPool = pool;
+        workspaceBuffer = buffer;
+        bandedCholesky = cholesky;
+        builder = matrixBuilder;
+        bandMultiplier = multiplier;
+        dataCache = cache;
+        columnScaler = scaler;
+        vectorSwapper = swapper;
+        splitHelper = splitter;
+        errorLog = log;
+    }
+
+    /// <summary>
+    /// Blocked LU factorization with partial pivoting of a band matrix with lowerBands sub- and
+    /// upperBands superdiagonals, done in place. The diagonal sits in storage row
+    /// lowerBands+upperBands+1, and the top lowerBands rows of each column take fill-in from row
+    /// interchanges, so leadingDim must be at least 2*lowerBands+upperBands+1. On return pivots
+    /// hold global 1-based row numbers, and info is 0, a negative argument code, or the first
+    /// column whose pivot was exactly zero.
+    /// </summary>
+    public void FactorizeBlocked(int rows, int columns, int lowerBands, int upperBands, ref double[] bandMatrix, int matrixOffset, int leadingDim, ref int[] pivots, int pivotOffset, ref int info)
+    {
+        // These bases make all indexing 1-based and column-major: work element (i, j) is at
+        // (i-1)+(j-1)*WorkSize, band element (i, j) at matrixOffset+(i-1)+(j-1)*leadingDim. E.g.
+        // with leadingDim 7 and offset 0, band element (3, 2) is at index 9.
+        int workBase = -WorkSize - 1;
+        int workStart = 0;
+        int matrixBase = -1 - leadingDim + matrixOffset;
+        int pivotBase = -1 + pivotOffset;
+        int fillBands = upperBands + lowerBands;
+        info = 0;
+        if (rows < 0)
+        {
+            info = -1;
+        }
+        else if (columns < 0)
+        {
+            info = -2;
+        }
+        else if (lowerBands < 0)
+        {
+            info = -3;
+        }
+        else if (upperBands < 0)
+        {
+            info = -4;
+        }
+        else if (leadingDim < lowerBands + fillBands + 1)
+        {
+            info = -6;
+        }
+
+        // Arguments are checked before any write, so with a negative info the matrix and pivots
+        // are left untouched.
+        if (info != 0)
+        {
+            errorLog.ReportInvalidArgument(StringResources.GetString(923160667), -info);
+            return;
+        }
+
+        // An empty matrix has nothing to factor; info stays 0.
+        if (rows == 0 || columns == 0)
+        {
+            return;
+        }
+
+        int blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923160667), StringResources.GetString(923160859), rows, columns, lowerBands, upperBands);
+        // Capped at 64 because upperWork and lowerWork are sized WorkSize by MaxBlockSize.
+        blockSize = System.Math.Min(blockSize, MaxBlockSize);
+        // The blocked path needs blockSize <= lowerBands; otherwise, or for a block size of 1 or
+        // less, the whole job goes to the unblocked FactorBanded.
+        if (blockSize <= 1 || blockSize > lowerBands)
+        {
+            bandedCholesky.FactorBanded(rows, columns, lowerBands, upperBands, ref bandMatrix, matrixOffset, leadingDim, ref pivots, pivotOffset, ref info);
+            return;
+        }
+
+        // Only the strict upper triangle is cleared; upperWork is filled per block on and below
+        // the diagonal only, so the dense solve and multiplies see zeros above it.
+        for (int blockColumn = 1; blockColumn <= blockSize; blockColumn++)
+        {
+            int offset = blockColumn * WorkSize + workBase;
+            for (int index = 1; index <= blockColumn - 1; index++)
+            {
+                upperWork[index + offset] = 0.0;
+            }
+        }
+
+        // Likewise lowerWork keeps zeros below the diagonal; only entries with row <= column are
+        // ever copied in.
+        for (int blockColumn = 1; blockColumn <= blockSize; blockColumn++)
+        {
+            int offset = blockColumn * WorkSize + workBase;
+            for (int index = blockColumn + 1; index <= blockSize; index++)
+            {
+                lowerWork[index + offset] = 0.0;
+            }
+        }
+
+        // Clears the fill-in rows of the leading columns that already lie inside the band, so they
+        // start at zero before any interchange can move data into them.
+        for (int column = upperBands + 2; column <= System.Math.Min(fillBands, columns); column++)
+        {
+            int offset = column * leadingDim + matrixBase;
+            for (int index = fillBands - column + 2; index <= lowerBands; index++)
+            {
+                bandMatrix[index + offset] = 0.0;
+            }
+        }
+
+        int lastColumn = 1;
+        for (int blockStart = 1; blockStart <= System.Math.Min(rows, columns); blockStart += blockSize)
+        {
+            int blockWidth = System.Math.Min(blockSize, System.Math.Min(rows, columns) - blockStart + 1);
+            int rowsBelow = System.Math.Min(lowerBands - blockWidth, rows - blockStart - blockWidth + 1);
+            int extraRows = System.Math.Min(blockWidth, rows - blockStart - lowerBands + 1);
+            int pivotRow;
+            int copyCount;
+
+            for (int column = blockStart; column <= blockStart + blockWidth - 1; column++)
+            {
+                // Column column+fillBands is the first whose fill-in rows this column's
+                // interchange can reach, so they are cleared just before the column is factored.
+                if (column + fillBands <= columns)
+                {
+                    int offset = (column + fillBands) * leadingDim + matrixBase;
+                    for (int index = 1; index <= lowerBands; index++)
+                    {
+                        bandMatrix[index + offset] = 0.0;
+                    }
+                }
+
+                int subRows = System.Math.Min(lowerBands, rows - column);
+                // The search covers the diagonal and up to lowerBands entries below it; pivotRow 1
+                // means the diagonal itself.
+                pivotRow = pivotFinder.FindPivotIndex(subRows + 1, bandMatrix, fillBands + 1 + column * leadingDim + matrixBase, 1);
+                // Kept relative to the block (1 = blockStart) because SwapRows applies the
+                // interchanges to rows 1..blockWidth of the columns to the right; converted to
+                // global rows after that.
+                pivots[column + pivotBase] = pivotRow + column - blockStart;
+                // A zero pivot skips the scaling and update, so there is no division by zero.
+                if (bandMatrix[fillBands + pivotRow + column * leadingDim + matrixBase] != 0.0)
+                {
+                    // lastColumn tracks the rightmost column reached by the factorization so far;
+                    // columns past it take no swaps or updates in this block.
+                    lastColumn = System.Math.Max(lastColumn, System.Math.Min(column + upperBands + pivotRow - 1, columns));
+                    if (pivotRow != 1)
+                    {
+                        // If the pivot row still lies in the band storage of this panel the swap
+                        // spans the whole panel; otherwise the part left of the column lives in
+                        // lowerWork, so the swap is split between lowerWork and the band.
+                        if (pivotRow + column - 1 < blockStart + lowerBands)
+                        {
+                            vectorSwapper.SwapVectors(blockWidth, ref bandMatrix, fillBands + 1 + column - blockStart + blockStart * leadingDim + matrixBase, leadingDim - 1, ref bandMatrix, fillBands + pivotRow + column - blockStart + blockStart * leadingDim + matrixBase, leadingDim - 1);
+                        }
+                        else
+                        {
+                            vectorSwapper.SwapVectors(column - blockStart, ref bandMatrix, fillBands + 1 + column - blockStart + blockStart * leadingDim + matrixBase, leadingDim - 1, ref lowerWork, pivotRow + column - blockStart - lowerBands + WorkSize + workBase, WorkSize);
+                            vectorSwapper.SwapVectors(blockStart + blockWidth - column, ref bandMatrix, fillBands + 1 + column * leadingDim + matrixBase, leadingDim - 1, ref bandMatrix, fillBands + pivotRow + column * leadingDim + matrixBase, leadingDim - 1);
+                        }
+                    }
+
+                    columnScaler.ScaleColumns(subRows, 1.0 / bandMatrix[fillBands + 1 + column * leadingDim + matrixBase], ref bandMatrix, fillBands + 2 + column * leadingDim + matrixBase, 1);
+                    // The rank-one update stops at the end of the panel; columns to the right are
+                    // updated afterwards as a block.
+                    int lastUpdate = System.Math.Min(lastColumn, blockStart + blockWidth - 1);
+                    if (lastUpdate > column)
+                    {
+                        bandMultiplier.AccumulateBandProduct(subRows, lastUpdate - column, -1.0, bandMatrix, fillBands + 2 + column * leadingDim + matrixBase, 1, bandMatrix, fillBands + (column + 1) * leadingDim + matrixBase, leadingDim - 1, ref bandMatrix, fillBands + 1 + (column + 1) * leadingDim + matrixBase, leadingDim - 1);
+                    }
+                }
+                else if (info == 0)
+                {
+                    // Only the first zero pivot is recorded, and factorization carries on with the
+                    // next column.
+                    info = column;
+                }
+
+                // At most extraRows bottom entries, and never more than the column's position in
+                // the panel, go into lowerWork so the block multiplies can treat them as a dense
+                // triangle with stride WorkSize; they are copied back when the block is finished.
+                copyCount = System.Math.Min(column - blockStart + 1, extraRows);
+                if (copyCount > 0)
+                {
+                    workspaceBuffer.CopyVector(copyCount, bandMatrix, fillBands + lowerBands + 1 - column + blockStart + column * leadingDim + matrixBase, 1, ref lowerWork, 1 + (column - blockStart + 1) * WorkSize + workBase, 1);
+                }
+            }
+
+            if (blockStart + blockWidth <= columns)
+            {
+                // middleColumns lie within fillBands of the panel and up to lastColumn;
+                // outerColumns are those further right up to lastColumn, whose panel rows form a
+                // triangle in band storage.
+                int middleColumns = System.Math.Min(lastColumn - blockStart + 1, fillBands) - blockWidth;
+                int outerColumns = System.Math.Max(0, lastColumn - blockStart - fillBands + 1);
+                // Applies the panel's interchanges to the middle columns in one pass, which is why
+                // pivots stayed block-relative until here.
+                dataCache.SwapRows(middleColumns, ref bandMatrix, fillBands + 1 - blockWidth + (blockStart + blockWidth) * leadingDim + matrixBase, leadingDim - 1, 1, blockWidth, pivots, blockStart + pivotBase, 1);
+                for (int index = blockStart; index <= blockStart + blockWidth - 1; index++)
+                {
+                    // From here pivots are global, e.g. a block-relative 3 in a block starting at
+                    // 65 becomes 67.
+                    pivots[index + pivotBase] += blockStart - 1;
+                }
+
+                int shiftBase = blockStart - 1 + blockWidth + middleColumns;
+                // Swapped element by element because column shiftBase+index only stores panel rows
+                // from blockStart+index-1 down, so no single stride covers them.
+                for (int index = 1; index <= outerColumns; index++)
+                {
+                    int column = shiftBase + index;
+                    for (int row = blockStart + index - 1; row <= blockStart + blockWidth - 1; row++)
+                    {
+                        int pivot = pivots[row + pivotBase];
+                        if (pivot != row)
+                        {
+                            double temp = bandMatrix[fillBands + 1 + row - column + column * leadingDim + matrixBase];
+                            bandMatrix[fillBands + 1 + row - column + column * leadingDim + matrixBase] = bandMatrix[fillBands + 1 + pivot - column + column * leadingDim + matrixBase];
+                            bandMatrix[fillBands + 1 + pivot - column + column * leadingDim + matrixBase] = temp;
+                        }
+                    }
+                }
+
+                if (middleColumns > 0)
+                {
+                    // Triangular solve of the middle columns against the panel's factor, then
+                    // matching updates of the rows below the panel (rowsBelow) and of the rows
+                    // held in lowerWork (extraRows).
+                    splitHelper.SolveTriangular(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), blockWidth, middleColumns, 1.0, bandMatrix, fillBands + 1 + blockStart * leadingDim + matrixBase, leadingDim - 1, ref bandMatrix, fillBands + 1 - blockWidth + (blockStart + blockWidth) * leadingDim + matrixBase, leadingDim - 1);
+                    if (rowsBelow > 0)
+                    {
+                        builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), rowsBelow, middleColumns, blockWidth, -1.0, bandMatrix, fillBands + 1 + blockWidth + blockStart * leadingDim + matrixBase, leadingDim - 1, bandMatrix, fillBands + 1 - blockWidth + (blockStart + blockWidth) * leadingDim + matrixBase, leadingDim - 1, 1.0, ref bandMatrix, fillBands + 1 + (blockStart + blockWidth) * leadingDim + matrixBase, leadingDim - 1);
+                    }
+
+                    if (extraRows > 0)
+                    {
+                        builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), extraRows, middleColumns, blockWidth, -1.0, lowerWork, workStart, WorkSize, bandMatrix, fillBands + 1 - blockWidth + (blockStart + blockWidth) * leadingDim + matrixBase, leadingDim - 1, 1.0, ref bandMatrix, fillBands + lowerBands + 1 - blockWidth + (blockStart + blockWidth) * leadingDim + matrixBase, leadingDim - 1);
+                    }
+                }
+
+                if (outerColumns > 0)
+                {
+                    // The triangular top of the outer columns is copied into upperWork as a dense
+                    // block so the same solve and multiplies apply, then written back below.
+                    for (int column = 1; column <= outerColumns; column++)
+                    {
+                        int workOffset = column * WorkSize + workBase;
+                        int offset = (column + blockStart + fillBands - 1) * leadingDim + matrixBase;
+                        for (int row = column; row <= blockWidth; row++)
+                        {
+                            upperWork[row + workOffset] = bandMatrix[row - column + 1 + offset];
+                        }
+                    }
+
+                    splitHelper.SolveTriangular(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), blockWidth, outerColumns, 1.0, bandMatrix, fillBands + 1 + blockStart * leadingDim + matrixBase, leadingDim - 1, ref upperWork, workStart, WorkSize);
+                    if (rowsBelow > 0)
+                    {
+                        builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), rowsBelow, outerColumns, blockWidth, -1.0, bandMatrix, fillBands + 1 + blockWidth + blockStart * leadingDim + matrixBase, leadingDim - 1, upperWork, workStart, WorkSize, 1.0, ref bandMatrix, 1 + blockWidth + (blockStart + fillBands) * leadingDim + matrixBase, leadingDim - 1);
+                    }
+
+                    if (extraRows > 0)
+                    {
+                        builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), extraRows, outerColumns, blockWidth, -1.0, lowerWork, workStart, WorkSize, upperWork, workStart, WorkSize, 1.0, ref bandMatrix, 1 + lowerBands + (blockStart + fillBands) * leadingDim + matrixBase, leadingDim - 1);
+                    }
+
+                    for (int column = 1; column <= outerColumns; column++)
+                    {
+                        int offset = (column + blockStart + fillBands - 1) * leadingDim + matrixBase;
+                        int workOffset = column * WorkSize + workBase;
+                        for (int row = column; row <= blockWidth; row++)
+                        {
+                            bandMatrix[row - column + 1 + offset] = upperWork[row + workOffset];
+                        }
+                    }
+                }
+            }
+            else
+            {
+                // The last panel has no columns to its right, so nothing is swapped there, but
+                // pivots still become global.
+                for (int index = blockStart; index <= blockStart + blockWidth - 1; index++)
+                {
+                    pivots[index + pivotBase] += blockStart - 1;
+                }
+            }
+
+            // Walks the panel backwards, reversing the swaps made left of each column so the
+            // entries held in lowerWork return to triangular form, then copies them back into the
+            // band; reverse order is needed for the swaps to cancel.
+            for (int column = blockStart + blockWidth - 1; column >= blockStart; column--)
+            {
+                // pivotRow 1 again means no interchange for this column.
+                pivotRow = pivots[column + pivotBase] - column + 1;
+                if (pivotRow != 1)
+                {
+                    if (pivotRow + column - 1 < blockStart + lowerBands)
+                    {
+                        vectorSwapper.SwapVectors(column - blockStart, ref bandMatrix, fillBands + 1 + column - blockStart + blockStart * leadingDim + matrixBase, leadingDim - 1, ref bandMatrix, fillBands + pivotRow + column - blockStart + blockStart * leadingDim + matrixBase, leadingDim - 1);
+                    }
+                    else
+                    {
+                        vectorSwapper.SwapVectors(column - blockStart, ref bandMatrix, fillBands + 1 + column - blockStart + blockStart * leadingDim + matrixBase, leadingDim - 1, ref lowerWork, pivotRow + column - blockStart - lowerBands + WorkSize + workBase, WorkSize);
+                    }
+                }
+
+                copyCount = System.Math.Min(extraRows, column - blockStart + 1);
+                if (copyCount > 0)
+                {
+                    workspaceBuffer.CopyVector(copyCount, lowerWork, 1 + (column - blockStart + 1) * WorkSize + workBase, 1, ref bandMatrix, fillBands + lowerBands + 1 - column + blockStart + column * leadingDim + matrixBase, 1);
+                }
+            }
+        }
+    }
+}
+
+internal sealed class IntersectionResult
+{
+    public IntersectionStatus ConfigBlock;
+    public Vector2 FirstPointQueue = new Vector2(2);
+    public Vector2 SecondPointQueue = new Vector2(2);
+    public devDept.Geometry.Point3D[] Points;
+}
+
+internal sealed class ResultWriter
+{
+    /// <summary>
+    /// Merges two sorted runs stored back to back in values: the first at positions 1..firstCount,
+    /// the second at firstCount+1..firstCount+secondCount, counted so position k is
+    /// values[valuesOffset+k-1]. It writes positions, not values, into firstCount+secondCount slots
+    /// of indices. A stride of 1 reads a run from its start, -1 from its end, so a descending run
+    /// can be merged. Ties take the first run. E.g. values {1, 4, 2, 3}, counts 2 and 2, strides 1
+    /// and 1 give {1, 3, 4, 2}.
+    /// </summary>
+    public void MergeSorted(int firstCount, int secondCount, double[] values, int valuesOffset, int firstStride, int secondStride, ref int[] indices, int indicesOffset)
+    {
+        int position = 0;
+        int first = 0;
+        int second = 0;
+        int firstLeft = 0;
+        int secondLeft = 0;
+        int valuesBase = -1 + valuesOffset;
+        int indicesBase = -1 + indicesOffset;
+        firstLeft = firstCount;
+        secondLeft = secondCount;
+        if (firstStride > 0)
+        {
+            first = 1;
+        }
+        else
+        {
+            first = firstCount;
+        }
+
+        if (secondStride > 0)
+        {
+            second = 1 + firstCount;
+        }
+        else
+        {
+            second = firstCount + secondCount;
+        }
+
+        position = 1;
+        while (firstLeft > 0 && secondLeft > 0)
+        {
+            if (values[first + valuesBase] <= values[second + valuesBase])
+            {
+                indices[position + indicesBase] = first;
+                position++;
+                first += firstStride;
+                firstLeft--;
+                continue;
+            }
+
+            indices[position + indicesBase] = second;
+            position++;
+            second += secondStride;
+            secondLeft--;
+        }
+
+        // Once one run is exhausted the rest of the other is appended; with one count zero this
+        // just lists the other run, with both zero nothing is written.
+        if (firstLeft == 0)
+        {
+            for (int count = 1; count <= secondLeft; count++)
+            {
+                indices[position + indicesBase] = second;
+                position++;
+                second += secondStride;
+            }
+
+            return;
+        }
+
+        for (int count = 1; count <= firstLeft; count++)
+        {
+            indices[position + indicesBase] = first;
+            position++;
+            first += firstStride;
+        }
+    }
+}
+
+internal sealed class LineSegment2
+{
+    private devDept.Geometry.Point3D start;
+    private devDept.Geometry.Point3D end;
+
+    public LineSegment2(devDept.Geometry.Point3D start, devDept.Geometry.Point3D end)
+    {
+        SetStart(start);
+        SetEnd(end);
+    }
+
+    public devDept.Geometry.Point3D GetStart()
+    {
+        return start;
+    }
+
+    public void SetStart(devDept.Geometry.Point3D point)
+    {
+        start = point;
+    }
+
+    public devDept.Geometry.Point3D GetEnd()
+    {
+        return end;
+    }
+
+    public void SetEnd(devDept.Geometry.Point3D point)
+    {
+        end = point;
+    }
+}
+
+internal sealed class SearchNode
+{
+    public ulong Hash;
+    public ulong Signature;
+    public long Cost;
+    public ulong Mark;
+    public long MinCost;
+    public long MaxCost;
+    public long Offset;
+    public long Length;
+    public char[] Label;
+    public CharacterMap Data;
+    public CounterSnapshot[] Children;
+    public SearchNode Parent;
+}
+
+internal class IRecord : ICurveKeyAccessor
+{
+    private ChannelData key;
+    public uint Id;
+    public char Code;
+    public Frame2 Left;
+    public Frame2[] Children;
+    public Frame2 Right;
+    public Frame2 Parent;
+
+    public ChannelData GetKey()
+    {
+        return key;
+    }
+
+    public void SetKey(ChannelData value)
+    {
+        key = value;
+    }
+}

@@ -1,0 +1,876 @@
+internal static class AssemblyResolver {
+    private static readonly System.Reflection.Assembly ownAssembly;
+    private static volatile System.Collections.Generic.Dictionary<string, AssemblyResolver.LazyAssembly> assemblyMap;
+    [System.ThreadStatic]
+    private static bool isResolving;
+    static AssemblyResolver() {
+        ownAssembly = typeof(AssemblyResolver).Assembly;
+    }
+    internal static void RegisterResolver() {
+        System.AppDomain.CurrentDomain.ResourceResolve += new System.ResolveEventHandler(OnResourceResolve);
+    }
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static System.Reflection.Assembly OnResourceResolve(object sender, System.ResolveEventArgs args) {
+        if (!object.ReferenceEquals(args.RequestingAssembly, ownAssembly)) {
+            return null;
+        }
+        if (isResolving) {
+            return null;
+        }
+        return Resolve(args.Name);
+    }
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static System.Reflection.Assembly Resolve(string name) {
+        // This is reset in finally, so a failed lookup or load does not leave the thread unable to
+        // resolve later.
+        isResolving = true;
+        try {
+            EnsureMap();
+            AssemblyResolver.LazyAssembly entry;
+            if (!assemblyMap.TryGetValue(name, out entry)) {
+                return null;
+            }
+            return entry.GetAssembly();
+        } finally {
+            isResolving = false;
+        }
+    }
+    /// <summary>
+    /// Double-checked initialisation. assemblyMap is volatile and is published only after it is
+    /// fully built, so readers without the lock never see a partial map.
+    /// </summary>
+    private static void EnsureMap() {
+        if (assemblyMap != null) {
+            return;
+        }
+        lock (ownAssembly) {
+            if (assemblyMap == null) {
+                // Each ':'-separated group holds an assembly name, followed by '|'-separated keys
+                // that resolve to it. All keys in a group share one LazyAssembly, so it is loaded
+                // at most once. A key repeated across groups makes Add throw.
+                string[] groups = StringResources.GetString(923000197).Split(':');
+                System.Collections.Generic.Dictionary<string, AssemblyResolver.LazyAssembly> map = new System.Collections.Generic.Dictionary<string, AssemblyResolver.LazyAssembly>(1, System.StringComparer.Ordinal);
+                foreach (string group in groups) {
+                    string[] parts = group.Split('|');
+                    AssemblyResolver.LazyAssembly entry = new AssemblyResolver.LazyAssembly(parts[0]);
+                    for (int index = 1; index < parts.Length; index++) {
+                        map.Add(parts[index], entry);
+                    }
+                }
+                assemblyMap = map;
+            }
+        }
+    }
+    private sealed class LazyAssembly {
+        private readonly string assemblyName;
+        private volatile System.Reflection.Assembly assembly;
+        internal LazyAssembly(string assemblyName) {
+            this.assemblyName = assemblyName;
+        }
+        /// <summary>
+        /// Loads on first request under a per-instance lock. Later calls return the cached assembly
+        /// without locking.
+        /// </summary>
+        internal System.Reflection.Assembly GetAssembly() {
+            if (assembly == null) {
+                lock (this) {
+                    if (assembly == null) {
+                        assembly = Load(assemblyName);
+                    }
+                }
+            }
+            return assembly;
+        }
+        private static System.Reflection.Assembly Load(string name) {
+            // Embedded copies take precedence. Normal loading is only the fallback.
+            return EmbeddedAssemblies.TryLoad(name) ?? System.Reflection.Assembly.Load(name);
+        }
+    }
+}
+internal sealed class MatrixUpdater {
+    private MatrixMultiplier multiplier;
+    private BandMatrixMultiplier bandMultiplier;
+    private StringMatcher matcher;
+    public MatrixUpdater(MatrixMultiplier multiplier, BandMatrixMultiplier bandMultiplier, StringMatcher matcher) {
+        this.multiplier = multiplier;
+        this.bandMultiplier = bandMultiplier;
+        this.matcher = matcher;
+    }
+    public MatrixUpdater() {
+        StringMatcher stringMatcher = new StringMatcher();
+        ErrorLog errorLog = new ErrorLog();
+        MatrixMultiplier matrixMultiplier = new MatrixMultiplier(stringMatcher, errorLog);
+        BandMatrixMultiplier bandMatrixMultiplier = new BandMatrixMultiplier(errorLog);
+        multiplier = matrixMultiplier;
+        bandMultiplier = bandMatrixMultiplier;
+        matcher = stringMatcher;
+    }
+    /// <summary>
+    /// Applies the reflector H = I - tau * v * v' to the matrix from the side chosen by the first
+    /// character of side. A tau of zero means H is the identity and the matrix is left unchanged.
+    /// work must hold cols (or rows) entries for the intermediate product.
+    /// </summary>
+    public void ApplyUpdate(string side, int rows, int cols, double[] vector, int vectorOffset, int increment, double tau, ref double[] matrix, int matrixOffset, int leadingDim, ref double[] work, int workOffset) {
+        // Only the first character of side is compared, so longer side names are accepted.
+        side = side.Substring(0, 1);
+        if (matcher.IsSame(side, StringResources.GetString(923160904))) {
+            if (tau != 0d) {
+                // Two steps: first the product of the matrix with v is formed into work, then the
+                // rank-one update -tau * v * work' is accumulated into the matrix. This order must
+                // be kept, because work has to be complete before the matrix is changed.
+                multiplier.Multiply(StringResources.GetString(923160564), rows, cols, 1d, matrix, matrixOffset, leadingDim, vector, vectorOffset, increment, 0d, ref work, workOffset, 1);
+                bandMultiplier.AccumulateBandProduct(rows, cols, -tau, vector, vectorOffset, increment, work, workOffset, 1, ref matrix, matrixOffset, leadingDim);
+                return;
+            }
+        } else if (tau != 0d) {
+            multiplier.Multiply(StringResources.GetString(923160699), rows, cols, 1d, matrix, matrixOffset, leadingDim, vector, vectorOffset, increment, 0d, ref work, workOffset, 1);
+            // On this side the operands of the rank-one update are swapped, so the update is work
+            // * v' instead of v * work'.
+            bandMultiplier.AccumulateBandProduct(rows, cols, -tau, work, workOffset, 1, vector, vectorOffset, increment, ref matrix, matrixOffset, leadingDim);
+        }
+    }
+}
+internal sealed class ValueComparer : System.Collections.Generic.IComparer<IncumbentPoint> {
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private IncumbentPoint reference;
+    public ValueComparer(IncumbentPoint reference) {
+        this.reference = reference;
+    }
+    /// <summary>
+    /// Orders points by their value under the reference point, ascending. Equal values compare as
+    /// 0, and a NaN value also compares as 0 with anything.
+    /// </summary>
+    public int Compare(IncumbentPoint x, IncumbentPoint y) {
+        if (reference.GetValue(x) > reference.GetValue(y)) {
+            return 1;
+        }
+        if (reference.GetValue(x) < reference.GetValue(y)) {
+            return -1;
+        }
+        return 0;
+    }
+}
+internal sealed class AlwaysEnabled {
+    public AlwaysEnabled() {
+    }
+    public static bool IsEnabled() {
+        return true;
+    }
+}
+internal sealed class PointOrderComparer : System.Collections.Generic.IComparer<HiddenLinesWire> {
+    public PointOrderComparer() {
+    }
+    /// <summary>
+    /// Sorts by offsetThree first, and by offsetFour only to break ties.
+    /// </summary>
+    public int Compare(HiddenLinesWire x, HiddenLinesWire y) {
+        if (x.offsetThree < y.offsetThree) {
+            return -1;
+        }
+        if (x.offsetThree > y.offsetThree) {
+            return 1;
+        }
+        if (x.offsetFour < y.offsetFour) {
+            return -1;
+        }
+        if (x.offsetFour > y.offsetFour) {
+            return 1;
+        }
+        return 0;
+    }
+}
+internal sealed class Batch {
+    private int count;
+    private long total;
+    private System.Collections.Generic.List<BatchEntry> items;
+    public Batch() {
+        count = 0;
+        total = 0L;
+        items = new System.Collections.Generic.List<BatchEntry>();
+    }
+    public int GetCount() {
+        return count;
+    }
+    public void SetCount(int value) {
+        count = value;
+    }
+    public long GetTotal() {
+        return total;
+    }
+    public void SetTotal(long value) {
+        total = value;
+    }
+    public System.Collections.Generic.List<BatchEntry> GetItems() {
+        return items;
+    }
+}
+internal sealed class AngleEqualityComparer : System.Collections.Generic.IEqualityComparer<devDept.Eyeshot.PointOnCircle> {
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private double radius;
+    public AngleEqualityComparer(double radius) {
+        this.radius = radius;
+    }
+    /// <summary>
+    /// Angles match when they are closer than the angular tolerance divided by the radius, which
+    /// makes this an arc-length test. They also match when they differ by 2π, so 0 and 2π count as
+    /// the same point. A radius of 0 makes the tolerance infinite.
+    /// </summary>
+    public bool Equals(devDept.Eyeshot.PointOnCircle x, devDept.Eyeshot.PointOnCircle y) {
+        double difference = System.Math.Abs(x.Angle - y.Angle);
+        return difference < devDept.Geometry.Utility.AngularTolerance / radius || System.Math.Abs(difference - 6.283185307179586) < 1e-12;
+    }
+    /// <summary>
+    /// A constant hash is needed because the tolerance-based equality is not transitive. Every
+    /// point lands in one bucket, so lookups are linear.
+    /// </summary>
+    public int GetHashCode(devDept.Eyeshot.PointOnCircle point) {
+        return 0;
+    }
+}
+internal sealed class WrappedNode : GraphNode {
+    private IndexedWrapper inner;
+    public WrappedNode(IndexedWrapper inner) {
+        this.inner = inner;
+    }
+    public override int Count() {
+        return inner.GetDimension();
+    }
+    public override int[] GetShape() {
+        return inner.GetShape();
+    }
+    public override int[] GetStrides() {
+        return inner.GetStrides();
+    }
+    /// <summary>
+    /// The clone gets a copy of the wrapped descriptor, but it shares the dependency list and
+    /// mapping dictionary objects with this node, so changes to either show in both. Children are
+    /// cloned recursively and re-parented to the copy.
+    /// </summary>
+    public override GraphNode CloneWith(GraphNode newParent) {
+        WrappedNode copy = new WrappedNode(inner.Clone());
+        copy.SetDependencies(GetDependencies());
+        copy.SetMappings(GetMappings());
+        copy.SetParent(newParent);
+        foreach (GraphNode child in GetChildren()) {
+            copy.AddChild(child.CloneWith(copy));
+        }
+        return copy;
+    }
+    public static WrappedNode Wrap(ParameterBlock source) {
+        return new WrappedNode(IndexedWrapper.FromSource(source));
+    }
+}
+internal sealed class IndexedWrapper {
+    private ArrayDescriptor descriptor;
+    private int index;
+    public IndexedWrapper(ArrayDescriptor descriptor, int index) {
+        this.descriptor = descriptor;
+        this.index = index;
+    }
+    public int GetDimension() {
+        return descriptor.GetDimension();
+    }
+    public int[] GetShape() {
+        return descriptor.GetShape();
+    }
+    public int[] GetStrides() {
+        return descriptor.GetStrides();
+    }
+    public IndexedWrapper Clone() {
+        return new IndexedWrapper(descriptor.Clone(), index);
+    }
+    public static IndexedWrapper FromSource(ParameterBlock source) {
+        return new IndexedWrapper(ArrayDescriptor.Create(source), source.GetSource().GetIndex());
+    }
+}
+internal sealed class SolverNode {
+    internal LongPair first;
+    internal LongPair second;
+    internal LongPair third;
+    internal LongPair fourth;
+    internal double value;
+    internal NodePayload payload;
+    internal NodeTag tag;
+    internal int depth;
+    internal int rank;
+    internal int size;
+    internal int flags;
+    internal SolverNode parent;
+    internal SolverNode left;
+    internal SolverNode right;
+    internal SolverNode previous;
+    internal SolverNode next;
+    internal SolverNode nearest;
+    internal SolverNode sibling;
+    public SolverNode() {
+    }
+}
+internal sealed class ExportTraversalParams : devDept.Eyeshot.TraversalParams {
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private bool busy;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public System.Text.StringBuilder output;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public devDept.Eyeshot.LayerKeyedCollection layers;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public devDept.Eyeshot.MaterialKeyedCollection materials;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public double tolerance;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public double scaleFactor;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public System.Collections.Generic.Dictionary<devDept.Eyeshot.Material, int> materialIndex;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    internal devDept.Eyeshot.GfxAttributesRendered attributes = new devDept.Eyeshot.GfxAttributesRendered();
+    public ExportTraversalParams(System.Text.StringBuilder output, devDept.Geometry.Transformation transformation, devDept.Eyeshot.LayerKeyedCollection layers, devDept.Eyeshot.MaterialKeyedCollection materials, double tolerance, double scaleFactor, devDept.Eyeshot.BlockKeyedCollection blocks, System.Collections.Generic.Dictionary<devDept.Eyeshot.Material, int> materialIndex) : base(blocks, transformation) {
+        this.output = output;
+        this.layers = layers;
+        this.materials = materials;
+        this.tolerance = tolerance;
+        this.scaleFactor = scaleFactor;
+        this.materialIndex = materialIndex;
+    }
+    internal bool IsBusy() {
+        return busy;
+    }
+    internal void SetBusy(bool value) {
+        busy = value;
+    }
+    /// <summary>
+    /// A named material is looked up in the collection. Otherwise the shaded default is used.
+    /// </summary>
+    public devDept.Eyeshot.Material GetMaterial() {
+        if (!string.IsNullOrEmpty(attributes.MaterialName)) {
+            return materials[attributes.MaterialName];
+        }
+        return devDept.Graphics.ControlData.DefaultMaterialShaded;
+    }
+    public System.Drawing.Color GetColor() {
+        if (!string.IsNullOrEmpty(attributes.MaterialName)) {
+            return materials[attributes.MaterialName].Diffuse;
+        }
+        return attributes.Color;
+    }
+}
+internal abstract class GraphNode : ICountable {
+    private GraphNode parent;
+    private System.Collections.Generic.IList<GraphNode> children;
+    private System.Collections.Generic.IList<ICountable> dependencies;
+    private System.Collections.Generic.IDictionary<ICountable, ICountable> mappings;
+    public abstract int Count();
+    public abstract int[] GetShape();
+    public abstract int[] GetStrides();
+    public abstract GraphNode CloneWith(GraphNode newParent);
+    public GraphNode() {
+        children = new System.Collections.Generic.List<GraphNode>();
+        dependencies = new System.Collections.Generic.List<ICountable>();
+        mappings = new System.Collections.Generic.Dictionary<ICountable, ICountable>();
+    }
+    public virtual void SetParent(GraphNode node) {
+        parent = node;
+    }
+    public virtual GraphNode GetParent() {
+        return parent;
+    }
+    public virtual void AddChild(GraphNode child) {
+        children.Add(child);
+    }
+    public virtual System.Collections.Generic.IList<GraphNode> GetChildren() {
+        return children;
+    }
+    public virtual void AddDependency(ICountable dependency) {
+        // Duplicates are ignored, and the check is linear in the list length.
+        if (!dependencies.Contains(dependency)) {
+            dependencies.Add(dependency);
+        }
+    }
+    public virtual System.Collections.Generic.IList<ICountable> GetDependencies() {
+        return dependencies;
+    }
+    public virtual void SetDependencies(System.Collections.Generic.IList<ICountable> list) {
+        dependencies = list;
+    }
+    public virtual void AddMapping(ICountable key, ICountable value) {
+        // The first mapping for a key wins. Later ones are ignored rather than overwriting it.
+        if (!mappings.ContainsKey(key)) {
+            mappings[key] = value;
+        }
+    }
+    public virtual System.Collections.Generic.IDictionary<ICountable, ICountable> GetMappings() {
+        return mappings;
+    }
+    public virtual void SetMappings(System.Collections.Generic.IDictionary<ICountable, ICountable> map) {
+        mappings = map;
+    }
+}
+internal sealed class TriangularSolver {
+    private BandReducer bandReducer;
+    private Assembler2 assembler;
+    private ColumnSolver columnSolver;
+    private ErrorLog errorLog;
+    private BufferPool2 bufferPool;
+    public TriangularSolver(BandReducer bandReducer, Assembler2 assembler, ColumnSolver columnSolver, ErrorLog errorLog, BufferPool2 bufferPool) {
+        this.bandReducer = bandReducer;
+        this.assembler = assembler;
+        this.columnSolver = columnSolver;
+        this.errorLog = errorLog;
+        this.bufferPool = bufferPool;
+    }
+    public TriangularSolver() {
+        StringMatcher matcher = new StringMatcher();
+        ErrorLog log = new ErrorLog();
+        Context context = new Context();
+        MagnitudeCalculator magnitude = new MagnitudeCalculator();
+        VectorMath4 vectorMath = new VectorMath4();
+        MatrixColumnScaler scaler = new MatrixColumnScaler();
+        WorkspaceBuffer workspace = new WorkspaceBuffer();
+        ArrayPool arrayPool = new ArrayPool();
+        TimerSource timer = new TimerSource();
+        MatrixMultiplier multiplier = new MatrixMultiplier(matcher, log);
+        BandMatrixMultiplier bandMultiplier = new BandMatrixMultiplier(log);
+        MatrixUpdater updater = new MatrixUpdater(multiplier, bandMultiplier, matcher);
+        MachineParameters machine = new MachineParameters(context);
+        ArrayReader reader = new ArrayReader(context);
+        LevelEstimator estimator = new LevelEstimator(context);
+        Pipeline pipeline = new Pipeline(context, machine, reader, estimator);
+        Dispatcher2 dispatcher = new Dispatcher2(new AdapterFactory(matcher, pipeline), magnitude, vectorMath, scaler);
+        BandReducer reducer = new BandReducer(updater, dispatcher, log);
+        Builder builder = new Builder(matcher, log);
+        GradientCalc gradient = new GradientCalc(matcher, log);
+        Assembler2 blockAssembler = new Assembler2(matcher, workspace, builder, gradient);
+        TriangularSolver2 triangularSolver = new TriangularSolver2(matcher, log);
+        ColumnSolver solver = new ColumnSolver(multiplier, triangularSolver, matcher);
+        BufferPool2 pool = new BufferPool2(arrayPool, timer);
+        bandReducer = reducer;
+        assembler = blockAssembler;
+        columnSolver = solver;
+        errorLog = log;
+        bufferPool = pool;
+    }
+    /// <summary>
+    /// Blocked factorisation of a rows x cols matrix, reducing one panel of blockSize rows at a
+    /// time and applying its block reflector to the rows below. Pass workLength -1 to only query
+    /// the optimal workspace size, which is returned in work's first element.
+    /// </summary>
+    public void SolveTriangular(int rows, int cols, ref double[] matrix, int matrixOffset, int leadingDim, ref double[] tau, int tauOffset, ref double[] work, int workOffset, int workLength, ref int info) {
+        // Bases are shifted so that one-based indices work: element (i, j) is matrix[i + j *
+        // leadingDim + matrixBase], and tau[k] is tau[k + tauBase].
+        int matrixBase = -1 - leadingDim + matrixOffset;
+        int tauBase = -1 + tauOffset;
+        int workBase = -1 + workOffset;
+        int innerInfo = 0;
+        info = 0;
+        int blockSize = bufferPool.QueryParameter(1, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1);
+        // The optimal size is written before validation so that a workspace query gets it even
+        // though it returns early. For example, rows 100 and blockSize 32 give 3200.
+        work[1 + workBase] = rows * blockSize;
+        bool workspaceQuery = workLength == -1;
+        // Error codes are the negated position of the bad argument: -1 rows, -2 cols, -4
+        // leadingDim, -7 workLength. Only the first failing check is reported.
+        if (rows < 0) {
+            info = -1;
+        } else if (cols < 0) {
+            info = -2;
+        } else if (leadingDim < System.Math.Max(1, rows)) {
+            info = -4;
+        } else if (workLength < System.Math.Max(1, rows) && !workspaceQuery) {
+            info = -7;
+        }
+        if (info != 0) {
+            errorLog.ReportError(StringResources.GetString(923160388), -info);
+            return;
+        }
+        if (workspaceQuery) {
+            return;
+        }
+        int minDim = System.Math.Min(rows, cols);
+        // An empty matrix needs no work, so only the minimal workspace of 1 is reported.
+        if (minDim == 0) {
+            work[1 + workBase] = 1d;
+            return;
+        }
+        int minBlock = 2;
+        int crossover = 0;
+        int optimalWork = rows;
+        int workRows = 0;
+        // Blocking is only worth it when the block is smaller than the smaller dimension. The
+        // crossover is the size below which the trailing part is reduced unblocked.
+        if (blockSize > 1 && blockSize < minDim) {
+            crossover = System.Math.Max(0, bufferPool.QueryParameter(3, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1));
+            if (crossover < minDim) {
+                workRows = rows;
+                optimalWork = workRows * blockSize;
+                // If the workspace is too short for the optimal block, the block shrinks to fit.
+                // For example, workLength 1000 with rows 100 gives blockSize 10. If that falls
+                // below minBlock, the blocked loop is skipped entirely.
+                if (workLength < optimalWork) {
+                    blockSize = workLength / workRows;
+                    minBlock = System.Math.Max(2, bufferPool.QueryParameter(2, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1));
+                }
+            }
+        }
+        int step = 1;
+        // If this condition fails, step stays at 1 and the whole matrix is reduced by the single
+        // unblocked call below.
+        if (blockSize >= minBlock && blockSize < minDim && crossover < minDim) {
+            for (; step <= minDim - crossover; step += blockSize) {
+                // The last panel may be shorter than blockSize. For example, minDim 70 and
+                // blockSize 32 give panels of 32 and 32, with the rest left to the unblocked tail.
+                int currentBlock = System.Math.Min(minDim - step + 1, blockSize);
+                int diagonal = step + step * leadingDim + matrixBase;
+                bandReducer.ReduceBand(currentBlock, cols - step + 1, ref matrix, diagonal, leadingDim, ref tau, step + tauBase, ref work, workOffset, ref innerInfo);
+                // The block reflector is only formed and applied when rows remain below the
+                // current panel.
+                if (step + currentBlock <= rows) {
+                    columnSolver.FormTriangularFactor(StringResources.GetString(923160432), StringResources.GetString(923160375), cols - step + 1, currentBlock, ref matrix, diagonal, leadingDim, tau, step + tauBase, ref work, workOffset, workRows);
+                    assembler.ApplyBlockReflector(StringResources.GetString(923160509), StringResources.GetString(923160699), StringResources.GetString(923160432), StringResources.GetString(923160375), rows - step - currentBlock + 1, cols - step + 1, currentBlock, matrix, diagonal, leadingDim, work, workOffset, workRows, ref matrix, step + currentBlock + step * leadingDim + matrixBase, leadingDim, ref work, currentBlock + 1 + workBase, workRows);
+                }
+            }
+        }
+        // This reduces whatever the blocked loop left, or the whole matrix when blocking was
+        // skipped.
+        if (step <= minDim) {
+            bandReducer.ReduceBand(rows - step + 1, cols - step + 1, ref matrix, step + step * leadingDim + matrixBase, leadingDim, ref tau, step + tauBase, ref work, workOffset, ref innerInfo);
+        }
+        // This reports the workspace size the blocked path actually wanted, not the reduced size
+        // that was used.
+        work[1 + workBase] = optimalWork;
+    }
+}
+internal ref struct Vector3 {
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public double X;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public double Y;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public double Z;
+    public Vector3(double x = 0d, double y = 0d, double z = 0d) {
+        X = x;
+        Y = y;
+        Z = z;
+    }
+    public double LengthSquared() {
+        return X * X + Y * Y + Z * Z;
+    }
+    public double Length() {
+        return System.Math.Sqrt(LengthSquared());
+    }
+    /// <summary>
+    /// Returns the length from before scaling. A zero vector gives NaN components.
+    /// </summary>
+    public double Normalize() {
+        double length = Length();
+        X /= length;
+        Y /= length;
+        Z /= length;
+        return length;
+    }
+    public static Vector3 operator +(scoped in Vector3 left, scoped in Vector3 right) {
+        return new Vector3(left.X + right.X, left.Y + right.Y, left.Z + right.Z);
+    }
+    public static Vector3 operator -(scoped in Vector3 left, scoped in Vector3 right) {
+        return new Vector3(left.X - right.X, left.Y - right.Y, left.Z - right.Z);
+    }
+    /// <summary>
+    /// ^ is the cross product and * between two vectors is the dot product.
+    /// </summary>
+    public static Vector3 operator ^(scoped in Vector3 left, scoped in Vector3 right) {
+        return new Vector3(left.Y * right.Z - left.Z * right.Y, left.Z * right.X - left.X * right.Z, left.X * right.Y - left.Y * right.X);
+    }
+    public static double operator *(scoped in Vector3 left, scoped in Vector3 right) {
+        return left.X * right.X + left.Y * right.Y + left.Z * right.Z;
+    }
+    public static Vector3 operator *(scoped in Vector3 vector, scoped in double factor) {
+        return new Vector3(vector.X * factor, vector.Y * factor, vector.Z * factor);
+    }
+}
+internal sealed class SectionTable {
+    public uint count;
+    public VpElement[] entries;
+    public SectionTable() {
+    }
+}
+internal sealed class ImageHeader : ISurfaceKeyAccessor {
+    private ChunkData handle;
+    public ushort version;
+    public string title;
+    public string subject;
+    public string keywords;
+    public string comment;
+    public uint createdTicks;
+    public uint modifiedTicks;
+    public uint flags;
+    public ushort widthPx;
+    public ushort heightPx;
+    public ushort depth;
+    public ushort xResolution;
+    public ushort yResolution;
+    public ushort colorsUsed;
+    public ushort colorsImportant;
+    public ushort compression;
+    public uint imageSize;
+    public string profileName;
+    public uint profileSize;
+    public RequestContext[] children;
+    public Frame2 extra;
+    public ImageHeader() {
+    }
+    public ChunkData GetHandle() {
+        return handle;
+    }
+    public void SetHandle(ChunkData value) {
+        handle = value;
+    }
+}
+internal sealed class LinkRecord : ISurfaceKeyAccessor {
+    private ChunkData handle;
+    public uint width;
+    public uint height;
+    public BoundsRecord bounds;
+    public LinkRecord() {
+    }
+    public ChunkData GetHandle() {
+        return handle;
+    }
+    public void SetHandle(ChunkData value) {
+        handle = value;
+    }
+}
+internal sealed class CharRecord {
+    public Binding header;
+    public char marker;
+    public Frame2 trailer;
+    public CharRecord() {
+    }
+}
+internal sealed class SolverAdapter {
+    private PathEvaluator evaluator = new PathEvaluator();
+    public SolverAdapter() {
+    }
+    public void SetFlag(bool value) {
+        evaluator.SetFlag(value);
+    }
+    public double Compute(PathSolver solver, uint vertex, uint target, uint unused) {
+        return evaluator.Evaluate(solver.GetPoints(), solver.GetAdjacencyStart(vertex), solver.Adjacency, target, solver.GetValues());
+    }
+}
+internal sealed class WeightNode {
+    private uint used;
+    private uint capacity;
+    private double baseValue;
+    private double rate;
+    private double limit;
+    private double lastValue;
+    private System.Collections.Generic.List<WeightNode.WeightEdge> edges = new System.Collections.Generic.List<WeightNode.WeightEdge>();
+    public WeightNode() {
+        Reset(0u, 0d, 0d);
+    }
+    public WeightNode(uint capacity, double baseValue, double limit) {
+        Reset(capacity, baseValue, limit);
+    }
+    /// <summary>
+    /// The rate spreads limit over capacity. For example, capacity 4 and limit 1 give 0.25 per used
+    /// unit. With capacity 0 the rate is 0, so Evaluate returns only baseValue, or a higher earlier
+    /// value.
+    /// </summary>
+    public void Reset(uint capacity, double baseValue, double limit) {
+        used = 0u;
+        this.capacity = capacity;
+        this.baseValue = lastValue = baseValue;
+        this.limit = limit;
+        if (capacity > 0u) {
+            rate = limit / capacity;
+            return;
+        }
+        rate = 0d;
+    }
+    /// <summary>
+    /// Evaluation: the capped own usage plus weighted child results, scaled by rate, capped at
+    /// limit, and offset by baseValue. The result never drops below the last value returned, so it
+    /// is monotone across calls. For example, used 2, capacity 4, rate 0.25 and no children give
+    /// 0.5 plus baseValue.
+    /// </summary>
+    public double Evaluate() {
+        double total = System.Math.Min(used, capacity);
+        for (int index = 0; index < edges.Count; index++) {
+            total += edges[index].weight * edges[index].child.Evaluate();
+        }
+        total *= rate;
+        total = System.Math.Min(total, limit);
+        total += baseValue;
+        total = System.Math.Max(total, lastValue);
+        lastValue = total;
+        return total;
+    }
+    public void AddUsed(uint amount) {
+        used += amount;
+    }
+    public void SetUsed(uint amount) {
+        used = amount;
+    }
+    public WeightNode GetChild(int index) {
+        return edges[index].child;
+    }
+    public WeightNode AddChild(double weight, uint childCapacity) {
+        WeightNode child = new WeightNode(childCapacity, 0d, 1d);
+        edges.Add(new WeightNode.WeightEdge(child, weight));
+        return child;
+    }
+    public void AddChildren(IDoubleVector weights) {
+        for (uint index = 0u; index < weights.GetLength(); index++) {
+            AddChild(weights.Get(index), 1u);
+        }
+    }
+    public void RemoveChildren(uint count) {
+        // Removes up to count edges from the end. A count larger than the edge count stops when
+        // the list is empty.
+        while (edges.Count > 0 && count-- != 0u) {
+            edges.RemoveAt(edges.Count - 1);
+        }
+    }
+    /// <summary>
+    /// Marks the node complete: usage is full and lastValue is set to the maximum, so later
+    /// evaluations return at least baseValue + limit.
+    /// </summary>
+    public void Clear() {
+        while (edges.Count > 0) {
+            edges.RemoveAt(edges.Count - 1);
+        }
+        used = capacity;
+        lastValue = baseValue + limit;
+    }
+    public void Clear(int index) {
+        GetChild(index).Clear();
+    }
+    private sealed class WeightEdge {
+        public double weight;
+        public WeightNode child = new WeightNode();
+        public WeightEdge(WeightNode child, double weight) {
+            this.child = child;
+            this.weight = weight;
+        }
+    }
+}
+internal class GridVertex : devDept.Geometry.IVertex {
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public bool flagged;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public int index;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public long gridX;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public long gridY;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public devDept.Geometry.Point2D point2D;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public devDept.Geometry.Point3D point3D;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public System.Collections.Generic.LinkedList<devDept.Geometry.Point3D> chain;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public double cost = -1d;
+    public GridVertex(devDept.Geometry.Point2D point) {
+        point2D = point;
+        flagged = false;
+        index = -1;
+    }
+    public GridVertex(int index, devDept.Geometry.Point2D point) {
+        point2D = point;
+        this.index = index;
+        flagged = false;
+    }
+    public GridVertex(int index, devDept.Geometry.Point2D point, long gridX, long gridY) {
+        point2D = point;
+        this.gridX = gridX;
+        this.gridY = gridY;
+        this.index = index;
+        flagged = false;
+    }
+    public GridVertex(int index, long gridX, long gridY, devDept.Geometry.IntegerGrid grid) {
+        double worldX, worldY;
+        grid.ScaleToWorld(gridX, gridY, out worldX, out worldY);
+        this.gridX = gridX;
+        this.gridY = gridY;
+        point2D = new devDept.Geometry.Point2D(worldX, worldY);
+        this.index = index;
+        flagged = false;
+    }
+    /// <summary>
+    /// Snaps the point to an integer grid of divisions cells over the larger extent of size. For
+    /// example, an offset of 2.5 with size.Max 10 and divisions 4 gives grid 1, since 1.0 rounds to
+    /// 1. Rounding uses banker's rounding, so 0.5 goes to 0. The index stays 0, not -1.
+    /// </summary>
+    public GridVertex(devDept.Geometry.Point3D point, devDept.Geometry.Point3D origin, devDept.Geometry.Size2D size, int divisions) {
+        double scaledX = (point.X - origin.X) / size.Max * divisions;
+        gridX = (long)System.Math.Round(scaledX);
+        double scaledY = (point.Y - origin.Y) / size.Max * divisions;
+        gridY = (long)System.Math.Round(scaledY);
+        point2D = point;
+    }
+    /// <summary>
+    /// The inverse of the snapping above: grid cell times the cell size size.Max / divisions,
+    /// measured from the origin.
+    /// </summary>
+    public GridVertex(int gridX, int gridY, devDept.Geometry.Point3D origin, devDept.Geometry.Size2D size, int divisions) {
+        this.gridX = gridX;
+        this.gridY = gridY;
+        point2D = new devDept.Geometry.Point3D(origin.X + gridX * size.Max / divisions, origin.Y + gridY * size.Max / divisions);
+    }
+    public GridVertex(int index, GridVertex other) : this(index, other.point2D) {
+        gridX = other.gridX;
+        gridY = other.gridY;
+        cost = other.cost;
+    }
+    public override string ToString() {
+        return string.Format(StringResources.GetString(922898350), base.ToString(), flagged, index);
+    }
+    public static bool SameGrid(GridVertex first, GridVertex second) {
+        return first.gridX == second.gridX && first.gridY == second.gridY;
+    }
+    /// <summary>
+    /// Euclidean distance in grid cells, not world units.
+    /// </summary>
+    public static double GridDistance(GridVertex first, GridVertex second) {
+        double deltaX = second.gridX - first.gridX;
+        double deltaY = second.gridY - first.gridY;
+        return System.Math.Sqrt(deltaX * deltaX + deltaY * deltaY);
+    }
+    public double[] ToArray() {
+        return point2D.ToArray();
+    }
+}
+internal sealed class SegmentRecord : Entity2 {
+    public devDept.Geometry.Point3D start;
+    public devDept.Geometry.Point3D end;
+    public SegmentRecord(devDept.Geometry.Point3D start, devDept.Geometry.Point3D end, bool isVisible, string layerName, System.Drawing.Color color, bool isLocked) : base(StringResources.GetString(923234295), isVisible, layerName, color) {
+        this.start = start;
+        this.end = end;
+        isFlagged = 110;
+        label = StringResources.GetString(923233399);
+    }
+    public SegmentRecord(int id, int layerIndex, int colorIndex, int styleIndex, bool isVisible, bool isLocked, int version) : base(id, layerIndex, colorIndex, styleIndex, isVisible, isLocked, version) {
+    }
+    public devDept.Geometry.Point3D GetStart() {
+        return start;
+    }
+    public devDept.Geometry.Point3D GetEnd() {
+        return end;
+    }
+    /// <summary>
+    /// Writes the six coordinates after the base fields, separated by commas and ended by ';'.
+    /// ProcessChildren reads them back from fields 1 to 6 in the same order.
+    /// </summary>
+    public override void WriteFlagEntry(System.Collections.Generic.Dictionary<string, int> indices) {
+        base.WriteFlagEntry(indices);
+        AppendFloat(start.X, ',');
+        AppendFloat(start.Y, ',');
+        AppendFloat(start.Z, ',');
+        AppendFloat(end.X, ',');
+        AppendFloat(end.Y, ',');
+        AppendFloat(end.Z, ';');
+    }
+    public override void ProcessChildren(string line, System.Collections.Generic.List<Entity2> entities) {
+        string[] fields = Entity2.SplitFields(line);
+        start = new devDept.Geometry.Point3D(devDept.Geometry.Utility.DoubleParse(fields[1]), devDept.Geometry.Utility.DoubleParse(fields[2]), devDept.Geometry.Utility.DoubleParse(fields[3]));
+        end = new devDept.Geometry.Point3D(devDept.Geometry.Utility.DoubleParse(fields[4]), devDept.Geometry.Utility.DoubleParse(fields[5]), devDept.Geometry.Utility.DoubleParse(fields[6]));
+    }
+}

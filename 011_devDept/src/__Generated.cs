@@ -1,0 +1,724 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+using devDept;
+using devDept.Geometry;
+
+
+internal sealed class TangentSolver {
+    public TangentSolver() {
+    }
+
+    /// <summary>
+    /// Solves one root of the 2x2 secular equation for diagonal d[1] &lt; d[2] and vector z with
+    /// weight rho, writing the shifted root to lambda and its unit eigenvector to delta. Arrays are
+    /// addressed one-based from the given offsets; index 1 asks for the smaller root, any other
+    /// value for the larger.
+    /// </summary>
+    public void SolveTangent(int index, double[] d, int dOffset, double[] z, int zOffset, ref double[] delta, int deltaOffset, double rho, ref double lambda) {
+        int zBase;
+        double b = 0.0;
+        int deltaBase;
+        double tau;
+        double c = 0.0;
+        double del = 0.0;
+        tau = 0.0;
+        double norm = 0.0;
+        // Subtracting one from each offset lets the body keep one-based subscripts, so element 1
+        // is d[dOffset].
+        int dBase = -1 + dOffset;
+        zBase = -1 + zOffset;
+        deltaBase = -1 + deltaOffset;
+        // The gap between the two poles; every branch divides by it or by a value derived from it,
+        // so equal diagonal entries are not handled.
+        del = d[2 + dBase] - d[1 + dBase];
+        if (index == 1) {
+            // The sign of the secular function at the midpoint of the gap tells which pole the
+            // smaller root lies nearer, and the root is then taken as a shift tau from that pole
+            // so it keeps full relative accuracy.
+            if (1.0 + 2.0 * rho * (z[2 + zBase] * z[2 + zBase] - z[1 + zBase] * z[1 + zBase]) / del > 0.0) {
+                b = del + rho * (z[1 + zBase] * z[1 + zBase] + z[2 + zBase] * z[2 + zBase]);
+                c = rho * z[1 + zBase] * z[1 + zBase] * del;
+                // Uses the rationalised form 2c / (b + sqrt(...)) instead of (b - sqrt(...)) / 2
+                // to avoid cancellation when tau is small next to b. The Abs guards against a
+                // slightly negative discriminant from rounding.
+                tau = 2.0 * c / (b + Math.Sqrt(Math.Abs(b * b - 4.0 * c)));
+                lambda = d[1 + dBase] + tau;
+                // Eigenvector components are z[j] / (d[j] - lambda), written relative to the pole
+                // d[1]; for example d = {0, 1}, z = {0.6, 0.8}, rho = 1 gives the components -0.6
+                // / tau and 0.8 / (1 - tau) before normalising.
+                delta[1 + deltaBase] = -z[1 + zBase] / tau;
+                delta[2 + deltaBase] = z[2 + zBase] / (del - tau);
+            }
+            else {
+                b = -del + rho * (z[1 + zBase] * z[1 + zBase] + z[2 + zBase] * z[2 + zBase]);
+                c = rho * z[2 + zBase] * z[2 + zBase] * del;
+                // Picks whichever of the two algebraically equal quadratic formulas adds terms of
+                // the same sign, so neither subtracts nearly equal values.
+                if (b > 0.0) {
+                    tau = -2.0 * c / (b + Math.Sqrt(b * b + 4.0 * c));
+                }
+                else {
+                    tau = (b - Math.Sqrt(b * b + 4.0 * c)) / 2.0;
+                }
+                lambda = d[2 + dBase] + tau;
+                delta[1 + deltaBase] = -z[1 + zBase] / (del + tau);
+                delta[2 + deltaBase] = -z[2 + zBase] / tau;
+            }
+            // Normalising to unit length here means callers receive an orthonormal eigenvector
+            // rather than the raw secular-form components.
+            norm = Math.Sqrt(delta[1 + deltaBase] * delta[1 + deltaBase] + delta[2 + deltaBase] * delta[2 + deltaBase]);
+            delta[1 + deltaBase] /= norm;
+            delta[2 + deltaBase] /= norm;
+        }
+        else {
+            // The larger root is always measured from d[2], so tau is positive here and the two
+            // formulas again differ only in how they avoid cancellation.
+            b = -del + rho * (z[1 + zBase] * z[1 + zBase] + z[2 + zBase] * z[2 + zBase]);
+            c = rho * z[2 + zBase] * z[2 + zBase] * del;
+            if (b > 0.0) {
+                tau = (b + Math.Sqrt(b * b + 4.0 * c)) / 2.0;
+            }
+            else {
+                tau = 2.0 * c / (-b + Math.Sqrt(b * b + 4.0 * c));
+            }
+            lambda = d[2 + dBase] + tau;
+            delta[1 + deltaBase] = -z[1 + zBase] / (del + tau);
+            delta[2 + deltaBase] = -z[2 + zBase] / tau;
+            norm = Math.Sqrt(delta[1 + deltaBase] * delta[1 + deltaBase] + delta[2 + deltaBase] * delta[2 + deltaBase]);
+            delta[1 + deltaBase] /= norm;
+            delta[2 + deltaBase] /= norm;
+        }
+    }
+}
+
+/// <summary>
+/// An index edge of a triangle that also holds links to up to three neighbouring edges and to the
+/// triangle it came from.
+/// </summary>
+internal sealed class TriangleEdge : IndexLine {
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public TriangleEdge NeighborA;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public TriangleEdge NeighborB;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public TriangleEdge NeighborC;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public IndexTriangle Triangle;
+
+    public TriangleEdge(int start, int end, IndexTriangle triangle)
+        : base(start, end) {
+        Triangle = triangle;
+    }
+}
+
+internal sealed class SparseSystem {
+    private IList<IList<int>> groups;
+
+    private IList<int> rowIndices;
+
+    private IList<int> columnIndices;
+
+    private IList<int> nodeIndices;
+
+    private IList<IList<int>> blockGroups;
+
+    private IList<int> blockRows;
+
+    private IList<int> blockColumns;
+
+    private long[] offsets;
+
+    private IList<int> markers;
+
+    private IList<int> levels;
+
+    private SystemHeader header;
+
+    public SparseSystem(IList<IList<int>> groups, IList<int> rowIndices, IList<int> columnIndices, IList<int> nodeIndices, IList<IList<int>> blockGroups, IList<int> blockRows, IList<int> blockColumns, long[] offsets, IList<int> markers, IList<int> levels, long size, SystemHeader header) {
+        this.groups = groups;
+        this.rowIndices = rowIndices;
+        this.columnIndices = columnIndices;
+        this.nodeIndices = nodeIndices;
+        this.blockGroups = blockGroups;
+        this.blockRows = blockRows;
+        this.blockColumns = blockColumns;
+        this.offsets = offsets;
+        this.markers = markers;
+        this.levels = levels;
+        this.header = header;
+    }
+
+    public IList<IList<int>> Assemble() {
+        SystemAssembler assembler = new SystemAssembler();
+        assembler.Load(rowIndices, groups, columnIndices, nodeIndices, blockGroups, blockRows, blockColumns, offsets, markers, levels);
+        return assembler.Build();
+    }
+
+    public SystemHeader GetHeader() {
+        return header;
+    }
+
+    /// <summary>
+    /// Fields are read in a fixed order, namely eight index lists, the row, column and node lists,
+    /// eight more lists, the block lists, offsets, markers, levels, size and header. Reordering any
+    /// read misaligns every field that follows.
+    /// </summary>
+    public static SparseSystem ReadFrom(ParameterBlock block) {
+        int num;
+        int num2;
+        ByteBuffer buffer = block.GetSource();
+        IList<IList<int>> list;
+        list = new List<IList<int>>();
+        for (num = 0; num < 8; num++) {
+            list.Add(IndexReader.ReadMappedIndices(block, ElementKind.Int32));
+        }
+
+        IList<int> rowIndices = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        IList<int> columnIndices = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        // Node indices and markers are stored as bytes, while the other lists are stored as 32-bit
+        // values.
+        IList<int> nodeIndices = IndexReader.ReadMappedIndices(block, ElementKind.Byte);
+        IList<IList<int>> list3;
+        list3 = new List<IList<int>>();
+        for (num2 = 0; num2 < 8; num2++) {
+            list3.Add(IndexReader.ReadMappedIndices(block, ElementKind.Int32));
+        }
+
+        IList<int> blockRows = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        IList<int> blockColumns = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        long[] offsets = buffer.ReadLongArray();
+        IList<int> markers = IndexReader.ReadMappedIndices(block, ElementKind.Byte);
+        IList<int> levels = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        // The size is read only to move the stream past it; the constructor does not keep it.
+        long size = buffer.ReadAlignedUInt();
+        SystemHeader header = SystemHeader.Read(block);
+        return new SparseSystem(list, rowIndices, columnIndices, nodeIndices, list3, blockRows, blockColumns, offsets, markers, levels, size, header);
+    }
+}
+
+internal sealed class PointBuffer {
+    public Point3D[] Points;
+
+    public int PointCount;
+
+    public PointBuffer() {
+        Points = new Point3D[3];
+        PointCount = 0;
+    }
+}
+
+internal static class FileHelper {
+    public static void DeleteFile(string path) {
+        if (File.Exists(path)) {
+            File.SetAttributes(path, FileAttributes.Normal);
+            File.Delete(path);
+        }
+    }
+
+    /// <summary>
+    /// If the file already exists it is replaced through a temporary copy. Otherwise the folder is
+    /// created if needed and the file is written fresh. Either way the file ends up read-only,
+    /// hidden and marked as a system file.
+    /// </summary>
+    public static void WriteFileSafely(string content, string path) {
+        if (File.Exists(path)) {
+            ReplaceFile(content, path);
+            return;
+        }
+
+        string directoryName = Path.GetDirectoryName(path);
+        if (!Directory.Exists(directoryName)) {
+            Directory.CreateDirectory(directoryName);
+        }
+
+        File.WriteAllText(path, content, Encoding.UTF8);
+        ProtectFile(path);
+    }
+
+    private static void ReplaceFile(string content, string path) {
+        // The protective attributes set by an earlier save must be cleared first, because
+        // File.Replace and overwriting fail on a read-only target.
+        File.SetAttributes(path, FileAttributes.Normal);
+        string tempPath = path + StringResources.GetString(922879112);
+        string backupPath = path + StringResources.GetString(922879098);
+        try {
+            File.WriteAllText(tempPath, content);
+            File.Replace(tempPath, path, backupPath);
+        } catch (Exception ex) {
+            // A failure is logged and not rethrown, so callers cannot tell that the old content
+            // was kept.
+            LicenseManager.WriteTrace(StringResources.GetString(922879087), System.Diagnostics.TraceLevel.Error, ex, false);
+        } finally {
+            // Runs even after a failure, so the target is protected again and no temporary or
+            // backup file is left behind.
+            ProtectFile(path);
+            DeleteFile(tempPath);
+            DeleteFile(backupPath);
+        }
+    }
+
+    private static void ProtectFile(string path) {
+        File.SetAttributes(path, FileAttributes.ReadOnly | FileAttributes.Hidden | FileAttributes.System);
+    }
+}
+
+internal class SegmentChain : IDisposable {
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public Vector32 Start = new Vector32();
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public Vector32 End = new Vector32();
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public Vector32 Direction = new Vector32();
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public List<Edge2> Pieces = new List<Edge2>();
+
+    public SegmentChain() {
+        Pieces.Clear();
+    }
+
+    public SegmentChain(Vector32 start, Vector32 end) {
+        Start.CopyFrom(start);
+        End.CopyFrom(end);
+        ComputeDirection();
+    }
+
+    public SegmentChain(SegmentChain other) {
+        Start.CopyFrom(other.Start);
+        End.CopyFrom(other.End);
+        Pieces.AddRange(other.Pieces);
+        Direction = other.Direction;
+    }
+
+    public virtual void Dispose() {
+    }
+
+    /// <summary>
+    /// Adds a parameter interval to the chain. Empty pieces are ignored, and a piece that lies
+    /// inside an existing one is dropped. A piece that touches none of them is added as is, and
+    /// otherwise every piece it touches is merged with it into one covering piece.
+    /// </summary>
+    public void AddPiece(Edge2 piece) {
+        if (piece.IsEmpty()) {
+            return;
+        }
+
+        if (Pieces.Count == 0) {
+            Pieces.Add(piece);
+            return;
+        }
+
+        if (OverlapsAnyPiece(piece)) {
+            return;
+        }
+
+        if (IsContainedInAllPieces(piece)) {
+            Pieces.Add(piece);
+            return;
+        }
+
+        List<int> list = new List<int>();
+        List<Edge2> list2 = new List<Edge2>();
+        int num = -1;
+        List<Edge2>.Enumerator enumerator = Pieces.GetEnumerator();
+        while (enumerator.MoveNext()) {
+            num++;
+            if (!enumerator.Current.IsDisjoint(piece)) {
+                list2.Add(enumerator.Current);
+                list.Add(num);
+            }
+        }
+
+        // Indices are removed from highest to lowest so that each removal does not shift the
+        // indices still waiting to be removed.
+        for (int num2 = list.Count - 1; num2 >= 0; num2--) {
+            Pieces.RemoveAt(list[num2]);
+        }
+
+        list2.Add(piece);
+        // The merged piece starts empty and is widened by each member's start and end together
+        // with their tags, so the result spans the union of the overlapping pieces.
+        Edge2 merged = new Edge2();
+        foreach (Edge2 item in list2) {
+            merged.ExtendEnd(item.EndParameter, item.EndTag);
+            merged.ExtendStart(item.StartParameter, item.StartTag);
+        }
+
+        Pieces.Add(merged);
+    }
+
+    public bool OverlapsAnyPiece(Edge2 piece) {
+        foreach (Edge2 item in Pieces) {
+            if (piece.IsWithin(item)) {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Despite the name, this returns true only when the piece is disjoint from every stored piece.
+    /// </summary>
+    public bool IsContainedInAllPieces(Edge2 piece) {
+        bool result = true;
+        foreach (Edge2 item in Pieces) {
+            if (!piece.IsDisjoint(item)) {
+                result = false;
+            }
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// Projects a point onto the line from Start to End and returns the parameter, where 0 is Start
+    /// and 1 is End. For Start = (0,0,0), End = (2,0,0) and point = (1,5,0) the result is 0.5. A
+    /// chain with Start equal to End divides by zero.
+    /// </summary>
+    public double ParameterOf(Vector32 point) {
+        double dx = End.X - Start.X;
+        double dy = End.Y - Start.Y;
+        double dz = End.Z - Start.Z;
+        double px = point.X - Start.X;
+        double py = point.Y - Start.Y;
+        double pz = point.Z - Start.Z;
+        return (px * dx + py * dy + pz * dz) / (dx * dx + dy * dy + dz * dz);
+    }
+
+    public Vector32 PointAt(double parameter) {
+        double x = Start.X + parameter * (End.X - Start.X);
+        double y = Start.Y + parameter * (End.Y - Start.Y);
+        double z = Start.Z + parameter * (End.Z - Start.Z);
+        return new Vector32(x, y, z);
+    }
+
+    public void CountPieces() {
+        int count = 0;
+        foreach (Edge2 item in Pieces) {
+            count++;
+        }
+    }
+
+    public bool IsEmpty() {
+        return Pieces.Count == 0;
+    }
+
+    public uint GetPieceCount() {
+        return (uint)Pieces.Count;
+    }
+
+    public Vector32 GetPieceStartPoint(int index) {
+        return new Vector32(PointAt(Pieces[index].StartParameter));
+    }
+
+    public Vector32 GetPieceEndPoint(int index) {
+        return new Vector32(PointAt(Pieces[index].EndParameter));
+    }
+
+    /// <summary>
+    /// Chains compare equal by their endpoints only, so two chains with different pieces still
+    /// count as equal.
+    /// </summary>
+    public static bool operator ==(SegmentChain left, SegmentChain right) {
+        if (left.Start == right.Start && left.End == right.End) {
+            return true;
+        }
+
+        return false;
+    }
+
+    public static bool operator !=(SegmentChain left, SegmentChain right) {
+        return !(left == right);
+    }
+
+    protected void ComputeDirection() {
+        Direction.CopyFrom(End - Start);
+        Direction.Normalize();
+    }
+
+    public override string ToString() {
+        return $"{Start}{StringResources.GetString(922908390)}{End}{StringResources.GetString(923199036)}{StringResources.GetString(922952897)}{StringResources.GetString(923145248)}{Pieces.Count}";
+    }
+}
+
+internal sealed class CellSerializer {
+    public CellSerializer() {
+    }
+
+    public static int SerializeCell(WriteContext context, FontFile font, CodePage codePage, FontFile.FontDescriptor descriptor) {
+        // Older char maps below version 26, with a channel below 3, use the short layout without
+        // fixed 16-character buffers. All other records read the channel first and then the
+        // buffered fields.
+        if ((int)font.CharMap.Version < 26 && descriptor.Channel < 3) {
+            if (FeatureFlags.LegacyChannel) {
+                descriptor.Channel = 2u;
+            }
+
+            ServiceResolver.ReadTrimmedString(context, ref descriptor.Name, 0);
+            if (!FlagSwitches.EnableFirstFlags) {
+                ServiceResolver.ReadUInt32Checked(context, ref descriptor.Flags, StringResources.GetString(922893828), 0);
+            }
+
+            ServiceResolver.ReadTrimmedString(context, ref descriptor.Family, 0);
+            ServiceResolver.ReadTrimmedString(context, ref descriptor.Style, 0);
+            ServiceResolver.ReadTrimmedString(context, ref descriptor.Version, 0);
+        } else {
+            ServiceResolver.ReadUInt32Checked(context, ref descriptor.Channel, StringResources.GetString(922893828), 0);
+            ServiceResolver.ReadTrimmedString(context, ref descriptor.Name, 0);
+            if (!FlagSwitches.EnableFirstFlags) {
+                ServiceResolver.ReadUInt32Checked(context, ref descriptor.Flags, StringResources.GetString(922893828), 0);
+            }
+
+            ServiceResolver.ReadCharBuffer(context, codePage, ref descriptor.VersionChars, StringResources.GetString(922891929), 16, 0);
+            ServiceResolver.ReadTrimmedString(context, ref descriptor.Version, 0);
+            ServiceResolver.ReadCharBuffer(context, codePage, ref descriptor.FamilyChars, StringResources.GetString(922891906), 16, 0);
+            ServiceResolver.ReadTrimmedString(context, ref descriptor.Family, 0);
+            // The style buffer and its string are read only when more than 16 bytes remain, so
+            // shorter records leave the style unchanged.
+            if (context.Position + 16 < context.Length) {
+                ServiceResolver.ReadCharBuffer(context, codePage, ref descriptor.StyleChars, StringResources.GetString(922891883), 16, 0);
+                ServiceResolver.ReadTrimmedString(context, ref descriptor.Style, 0);
+            }
+        }
+
+        return 0;
+    }
+
+    /// <summary>
+    /// Emits the fields in the same layout and order that SerializeCell reads, so the two methods
+    /// must change together.
+    /// </summary>
+    public static int DescribeCell(WriteContext context, FontFile font, FontFile.FontDescriptor descriptor) {
+        if ((int)font.CharMap.Version < 26 && descriptor.Channel < 3) {
+            if (FeatureFlags.LegacyChannel) {
+                Emitter.EmitUInt32(StringResources.GetString(922891860), descriptor.Channel, context, 0);
+            }
+
+            Emitter.EmitString(StringResources.GetString(922891840), descriptor.Name, context, 0);
+            if (!FlagSwitches.EnableFirstFlags) {
+                Emitter.EmitUInt32(StringResources.GetString(922891821), descriptor.Flags, context, 0);
+            }
+
+            Emitter.EmitString(StringResources.GetString(922891803), descriptor.Family, context, 0);
+            Emitter.EmitString(StringResources.GetString(922891789), descriptor.Style, context, 0);
+            Emitter.EmitString(StringResources.GetString(922893403), descriptor.Version, context, 0);
+        } else {
+            Emitter.EmitUInt32(StringResources.GetString(922891860), descriptor.Channel, context, 0);
+            Emitter.EmitString(StringResources.GetString(922891840), descriptor.Name, context, 0);
+            if (!FlagSwitches.EnableFirstFlags) {
+                Emitter.EmitUInt32(StringResources.GetString(922891821), descriptor.Flags, context, 0);
+            }
+
+            Emitter.EmitChars(StringResources.GetString(922891929), context, descriptor.VersionChars, 16, 0);
+            Emitter.EmitString(StringResources.GetString(922893403), descriptor.Version, context, 0);
+            Emitter.EmitChars(StringResources.GetString(922891906), context, descriptor.FamilyChars, 16, 0);
+            Emitter.EmitString(StringResources.GetString(922891803), descriptor.Family, context, 0);
+            Emitter.EmitChars(StringResources.GetString(922891883), context, descriptor.StyleChars, 16, 0);
+            Emitter.EmitString(StringResources.GetString(922891789), descriptor.Style, context, 0);
+        }
+
+        return 0;
+    }
+}
+
+internal sealed class BlockSolver {
+    private StringMatcher matcher;
+
+    private BufferPool2 bufferPool;
+
+    private Assembler2 assembler;
+
+    private ColumnSolver columnSolver;
+
+    private PanelSolver panelSolver;
+
+    private ErrorLog errorLog;
+
+    private double[] factorWorkspace = new double[4160];
+
+    public BlockSolver(StringMatcher matcher, BufferPool2 bufferPool, Assembler2 assembler, ColumnSolver columnSolver, PanelSolver panelSolver, ErrorLog errorLog) {
+        this.matcher = matcher;
+        this.bufferPool = bufferPool;
+        this.assembler = assembler;
+        this.columnSolver = columnSolver;
+        this.panelSolver = panelSolver;
+        this.errorLog = errorLog;
+    }
+
+    public BlockSolver() {
+        StringMatcher stringMatcher = new StringMatcher();
+        ArrayPool arrayPool = new ArrayPool();
+        TimerSource timer = new TimerSource();
+        WorkspaceBuffer workspace = new WorkspaceBuffer();
+        ErrorLog log = new ErrorLog();
+        BufferPool2 pool = new BufferPool2(arrayPool, timer);
+        Builder builder = new Builder(stringMatcher, log);
+        GradientCalc gradient = new GradientCalc(stringMatcher, log);
+        Assembler2 blockAssembler = new Assembler2(stringMatcher, workspace, builder, gradient);
+        MatrixMultiplier multiplier = new MatrixMultiplier(stringMatcher, log);
+        TriangularSolver2 triangular = new TriangularSolver2(stringMatcher, log);
+        ColumnSolver solver = new ColumnSolver(multiplier, triangular, stringMatcher);
+        BandMatrixMultiplier band = new BandMatrixMultiplier(log);
+        MatrixUpdater updater = new MatrixUpdater(multiplier, band, stringMatcher);
+        PanelSolver panel = new PanelSolver(stringMatcher, updater, log);
+        matcher = stringMatcher;
+        bufferPool = pool;
+        assembler = blockAssembler;
+        columnSolver = solver;
+        panelSolver = panel;
+        errorLog = log;
+    }
+
+    /// <summary>
+    /// Multiplies C by the orthogonal matrix made from k elementary reflectors stored in A and tau,
+    /// from the left or right and transposed or not. Calling with lwork = -1 only writes the
+    /// optimal workspace size to work[1]. Bad arguments set info to the negative position of the
+    /// first bad one.
+    /// </summary>
+    public void SolveBlocked(string side, string trans, int m, int n, int k, ref double[] a, int aOffset, int lda, double[] tau, int tauOffset, ref double[] c, int cOffset, int ldc, ref double[] work, int workOffset, int lwork, ref int info) {
+        string transT = new string(' ', 1);
+        int i;
+        int i1;
+        int i2;
+        int i3;
+        int ib;
+        int ic = 0;
+        int jc = 0;
+        int mi = 0;
+        int ni = 0;
+        int nb = 0;
+        int nbMin;
+        int nq;
+        int nw;
+        int iws;
+        int ldWork;
+        int lwkOpt = 0;
+        int unblockedInfo = 0;
+        int tOffset = 0;
+        bool left = false;
+        bool noTrans = false;
+        bool query = false;
+        int aBase = -1 - lda + aOffset;
+        int tauBase = -1 + tauOffset;
+        int cBase = -1 - ldc + cOffset;
+        int workBase = -1 + workOffset;
+        side = side.Substring(0, 1);
+        trans = trans.Substring(0, 1);
+        info = 0;
+        left = matcher.IsSame(side, StringResources.GetString(923160904));
+        noTrans = matcher.IsSame(trans, StringResources.GetString(923160896));
+        query = lwork == -1;
+        if (left) {
+            nq = m;
+            nw = n;
+        } else {
+            nq = n;
+            nw = m;
+        }
+        if (!(left || matcher.IsSame(side, StringResources.GetString(923160765)))) { info = -1; }
+        else if (!(noTrans || matcher.IsSame(trans, StringResources.GetString(923160620)))) { info = -2; }
+        else if (m < 0) { info = -3; }
+        else if (n < 0) { info = -4; }
+        else if (k < 0 || k > nq) { info = -5; }
+        else if (lda < Math.Max(1, k)) { info = -7; }
+        else if (ldc < Math.Max(1, m)) { info = -10; }
+        else if (lwork < Math.Max(1, nw) && !query) { info = -12; }
+        if (info == 0) {
+            // The block size is capped at 64 because the triangular factor workspace holds 65
+            // rows, and 4160 is 65 × 64.
+            nb = Math.Min(64, bufferPool.QueryBlockSize(1, StringResources.GetString(923160317), side + trans, m, n, k, -1));
+            lwkOpt = Math.Max(1, nw) * nb;
+            work[1 + workBase] = lwkOpt;
+        }
+        if (info != 0) {
+            errorLog.ReportError(StringResources.GetString(923160317), -info);
+            return;
+        }
+
+        if (query) {
+            return;
+        }
+
+        if (m == 0 || n == 0 || k == 0) {
+            work[1 + workBase] = 1.0;
+            return;
+        }
+
+        nbMin = 2;
+        ldWork = nw;
+        if (nb > 1 && nb < k) {
+            iws = nw * nb;
+            if (lwork < iws) {
+                // With too little workspace, the block is shrunk to whatever fits. If it drops
+                // below the minimum useful size, the code falls back to the unblocked path.
+                nb = lwork / ldWork;
+                nbMin = Math.Max(2, bufferPool.QueryBlockSize(2, StringResources.GetString(923160317), side + trans, m, n, k, -1));
+            }
+        } else {
+            iws = nw;
+        }
+
+        if (nb < nbMin || nb >= k) {
+            panelSolver.ApplyUnblocked(side, trans, m, n, k, ref a, aOffset, lda, tau, tauOffset, ref c, cOffset, ldc, ref work, workOffset, ref unblockedInfo);
+        } else {
+            // Reflectors are applied in forward block order for left with no transpose and for
+            // right with transpose, and in backward order otherwise. For example, k = 130 and nb =
+            // 64 start the backward sweep at block 129.
+            if ((left && noTrans) || (!left && !noTrans)) {
+                i1 = 1;
+                i2 = k;
+                i3 = nb;
+            } else {
+                i1 = (k - 1) / nb * nb + 1;
+                i2 = 1;
+                i3 = -nb;
+            }
+
+            if (left) {
+                ni = n;
+                jc = 1;
+            } else {
+                mi = m;
+                ic = 1;
+            }
+
+            if (noTrans) {
+                MathUtil.AssignString(ref transT, StringResources.GetString(923160620));
+            } else {
+                MathUtil.AssignString(ref transT, StringResources.GetString(923160896));
+            }
+
+            for (i = i1; (i3 >= 0) ? (i <= i2) : (i >= i2); i += i3) {
+                ib = Math.Min(nb, k - i + 1);
+                // Builds the ib × ib triangular factor T for the current block, so the block
+                // reflector can be applied as one matrix product.
+                columnSolver.FormTriangularFactor(StringResources.GetString(923160432), StringResources.GetString(923160375), nq - i + 1, ib, ref a, i + i * lda + aBase, lda, tau, i + tauBase, ref factorWorkspace, tOffset, 65);
+                if (left) {
+                    mi = m - i + 1;
+                    ic = i;
+                } else {
+                    ni = n - i + 1;
+                    jc = i;
+                }
+
+                assembler.ApplyBlockReflector(side, transT, StringResources.GetString(923160432), StringResources.GetString(923160375), mi, ni, ib, a, i + i * lda + aBase, lda, factorWorkspace, tOffset, 65, ref c, ic + jc * ldc + cBase, ldc, ref work, workOffset, ldWork);
+            }
+        }
+
+        work[1 + workBase] = lwkOpt;
+    }
+}
+
+internal sealed class OptionSet {
+    public MaterialDesc Options;
+}

@@ -1,0 +1,952 @@
+using System;
+
+internal sealed class ProjectedEntity : HiddenLineWireData {
+
+	public ProjectedEntity() : base() {
+	}
+
+	public ProjectedEntity(devDept.Eyeshot.Entities.Entity a, System.Collections.Generic.Stack<devDept.Eyeshot.Entities.BlockReference> b) : base(a, b) {
+	}
+
+	internal void SetAllZ(double a) {
+		// The first dimension of ScreenVertices is the vertex count and column 2 is the depth,
+		// which is flattened to a.
+		int b = this.ScreenVertices.GetLength(0);
+
+		for (int c = 0; c < b; c++) {
+			this.ScreenVertices[c, 2] = a;
+		}
+	}
+
+}
+
+internal sealed class BoundsTest {
+
+	public BoundsTest() {
+	}
+
+	public static bool IsWithinBounds(uint a, Geometry2 b, double[] c) {
+		// c holds minimum x, y, z then maximum x, y, z; a is the index of the x coordinate, with y
+		// and z directly after it. Both limits are inclusive.
+		return (b.jif(a) >= c[0]) && (b.jif(a + 1) >= c[1]) && (b.jif(a + 2) >= c[2]) && (b.jif(a) <= c[3]) && (b.jif(a + 1) <= c[4]) && (b.jif(a + 2) <= c[5]);
+	}
+
+}
+
+internal sealed class GlyphRecord {
+
+	public HatchData Style;
+
+	public char StartChar;
+
+	public char EndChar;
+
+	public Point2D3 Origin;
+
+	public Point2D3 Advance;
+
+	public Point2D3 Extent;
+
+	public double Ascent;
+
+	public double Descent;
+
+	public double Width;
+
+	public char Kind;
+
+	public Point2D3 Outline;
+
+	public double Scale;
+
+	public uint Flags;
+
+	public char Left;
+
+	public char Right;
+
+	public uint PointCount;
+
+	public uint DataOffset;
+
+	public double[] Coordinates;
+
+	public RunEntry[] Segments;
+
+	public uint Tag;
+
+	public Point2D3[] Points;
+
+	public Point2D3 Minimum;
+
+	public Point2D3 Maximum;
+
+	public GlyphRecord() {
+	}
+
+}
+
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 1)]
+internal sealed class FileHeader {
+
+	public PageKind Signature = PageKind.Header;
+
+	public byte[] Reserved = new byte[7];
+
+	public ulong FirstOffset;
+
+	public ulong SecondOffset;
+
+	public ulong ThirdOffset;
+
+	public FileHeader() {
+	}
+
+	public void Validate(ulong a) {
+		if (this.Signature != PageKind.Header) {
+			throw new System.Exception();
+		}
+
+		for (int b = 0; b < this.Reserved.Length; b++) {
+			if (this.Reserved[b] != 0) {
+				throw new System.Exception();
+			}
+		}
+
+		// The first offset must be a multiple of 4.
+		if ((this.FirstOffset & (ulong)3) != 0) {
+			throw new System.Exception();
+		}
+
+		// An upper bound of zero turns off the range checks on the offsets.
+		if ((a > (ulong)0) && (this.FirstOffset >= a)) {
+			throw new System.Exception();
+		}
+
+		if ((a > (ulong)0) && (this.ThirdOffset >= a)) {
+			throw new System.Exception();
+		}
+	}
+
+}
+
+internal sealed class ChunkInfo {
+
+	public TextBuffer Origin;
+
+	public Frame2 Bounds;
+
+	public uint StartIndex;
+
+	public uint Length;
+
+	public ChunkInfo() {
+	}
+
+}
+
+internal sealed class UnitsReport {
+
+	public UnitsReport() {
+	}
+
+	public static int WriteEntry(System.Collections.Generic.IList<int> a, System.Collections.Hashtable b, bool c, string d, devDept.Geometry.linearUnitsType e, devDept.Geometry.angularUnitsType f, StepExporter g) {
+		int h = UnitsReport.WriteUnits(e, f, g);
+		string i = string.Empty;
+		string j = string.Empty;
+		StepValueHelper.AppendIntSequence(a, ref j);
+		i = (i + j) + StringResources.GetString(923167762);
+		string k = StringResources.GetString(923148023) + System.Convert.ToString(h);
+		i += k;
+		i += StringResources.GetString(923167892);
+		string l = ((StringResources.GetString(923148015) + d) + StringResources.GetString(923147986));
+		// The same entity text is written twice; when c is set, the second id is mapped back to
+		// the first in b and is returned.
+		int m = g.WriteEntity(l, ref i);
+		i = (i + j) + StringResources.GetString(923167762);
+		k = StringResources.GetString(923148023) + System.Convert.ToString(h);
+		i += k;
+		i += StringResources.GetString(923167892);
+		g.GetWriter().WriteLine(i);
+
+		if (c) {
+			int n = g.WriteEntity(l, ref i);
+			b.Add(n, m);
+			return n;
+		}
+
+		return m;
+	}
+
+	public static int WriteUnitsRecord(int a, devDept.Geometry.linearUnitsType b, devDept.Geometry.angularUnitsType c, StepExporter d) {
+		int e = UnitsReport.WriteUnits(b, c, d);
+		string f = string.Empty;
+		int i = d.WriteEntity(StringResources.GetString(923147977), ref f);
+		string g = StringResources.GetString(923148023) + System.Convert.ToString(a) + StringResources.GetString(923163380);
+		f = (f + g) + StringResources.GetString(923167762);
+		string h = StringResources.GetString(923148023) + System.Convert.ToString(e);
+		f += h;
+		f += StringResources.GetString(923167892);
+		d.GetWriter().WriteLine(f);
+		return i;
+	}
+
+	public static int WriteUnitsRecord(System.Collections.Generic.List<int> a, devDept.Geometry.linearUnitsType b, devDept.Geometry.angularUnitsType c, StepExporter d) {
+		int e = UnitsReport.WriteUnits(b, c, d);
+		string f = string.Empty;
+		string g = string.Empty;
+		StepValueHelper.AppendIntSequence(a, ref g);
+		int i = d.WriteEntity(StringResources.GetString(923147932), ref f);
+		f = (f + g) + StringResources.GetString(923167762);
+		string h = StringResources.GetString(923148023) + System.Convert.ToString(e);
+		f += h;
+		f += StringResources.GetString(923167892);
+		d.GetWriter().WriteLine(f);
+		return i;
+	}
+
+	public static int WriteRecordWithRef(System.Collections.Generic.List<int> a, ref int b, devDept.Geometry.linearUnitsType c, devDept.Geometry.angularUnitsType d, StepExporter e) {
+		b = UnitsReport.WriteUnits(c, d, e);
+		string f = string.Empty;
+		int i = e.WriteEntity(StringResources.GetString(923147888), ref f);
+		string g = string.Empty;
+		StepValueHelper.AppendEntityReferences(a, ref g);
+		f = (f + g) + StringResources.GetString(923167762);
+		string h = StringResources.GetString(923148023) + System.Convert.ToString(b);
+		f += h;
+		f += StringResources.GetString(923167892);
+		e.GetWriter().WriteLine(f);
+		return i;
+	}
+
+	public static int WriteUnits(devDept.Geometry.linearUnitsType a, StepExporter b) {
+		if (b.GetWriter() == null) {
+			return 0;
+		}
+
+		string c;
+		int d;
+		string e;
+		string f;
+		string g;
+		string h;
+		string j = string.Empty;
+		int k = b.WriteEntity(StringResources.GetString(923147840), ref j);
+		b.GetWriter().WriteLine(j);
+		string l = string.Empty;
+		int m = b.WriteEntity(StringResources.GetString(923147780), ref l);
+		b.GetWriter().WriteLine(l);
+		e = string.Empty;
+		int n = b.WriteEntity(StringResources.GetString(923147722), ref e);
+		c = string.Format(StringResources.GetString(923147685), k);
+		e += c;
+		b.GetWriter().WriteLine(e);
+		g = string.Empty;
+		int o = b.WriteEntity(StringResources.GetString(923147633), ref g);
+		c = string.Format(StringResources.GetString(923147603), n, m);
+		g += c;
+		b.GetWriter().WriteLine(g);
+		string p = string.Empty;
+		int q = b.WriteEntity(StringResources.GetString(923147546), ref p);
+		b.GetWriter().WriteLine(p);
+		string r = string.Empty;
+		d = b.WriteEntity(StringResources.GetString(923147483), ref r);
+		b.GetWriter().WriteLine(r);
+		f = string.Empty;
+		int s = b.WriteEntity(StringResources.GetString(923147423), ref f);
+		c = string.Format(StringResources.GetString(923147386), d);
+		f += c;
+		b.GetWriter().WriteLine(f);
+		h = string.Empty;
+		int t = b.WriteEntity(StringResources.GetString(923147310), ref h);
+		c = string.Format(StringResources.GetString(923147229), s, o, q, d);
+		h += c;
+		b.GetWriter().WriteLine(h);
+		return t;
+	}
+
+	public static int WriteUnits(devDept.Geometry.linearUnitsType a, devDept.Geometry.angularUnitsType b, StepExporter c) {
+		// With no writer open nothing is written and 0 stands for no entity id.
+		if (c.GetWriter() == null) {
+			return 0;
+		}
+
+		string d;
+		int e;
+		string f = string.Empty;
+		string g = string.Empty;
+		string v = string.Empty;
+		int i = c.WriteEntity(StringResources.GetString(923147546), ref g);
+		c.GetWriter().WriteLine(g);
+		int j = c.WriteEntity(StringResources.GetString(923147840), ref f);
+		c.GetWriter().WriteLine(f);
+		string k;
+		int l;
+		int m;
+		// Only degrees need a conversion-based plane-angle unit; j is then updated to point to it
+		// and not to the plain radian unit.
+		if (b == devDept.Geometry.angularUnitsType.Degrees) {
+			k = string.Empty;
+			l = c.WriteEntity(StringResources.GetString(923147780), ref k);
+			c.GetWriter().WriteLine(k);
+			string w = string.Empty;
+			m = c.WriteEntity(StringResources.GetString(923147722), ref w);
+			d = string.Format(StringResources.GetString(923147685), j);
+			w += d;
+			c.GetWriter().WriteLine(w);
+			string n = string.Empty;
+			j = c.WriteEntity(StringResources.GetString(923147633), ref n);
+			d = string.Format(StringResources.GetString(923147603), m, l);
+			n += d;
+			c.GetWriter().WriteLine(n);
+		}
+
+		string h = string.Empty;
+		string o;
+		int p;
+		int q;
+
+		switch(a) {
+			case devDept.Geometry.linearUnitsType.Millimeters:
+				e = c.WriteEntity(StringResources.GetString(923147483), ref h);
+				c.GetWriter().WriteLine(h);
+				break;
+			case devDept.Geometry.linearUnitsType.Centimeters:
+				e = c.WriteEntity(StringResources.GetString(923147130), ref h);
+				c.GetWriter().WriteLine(h);
+				break;
+			case devDept.Geometry.linearUnitsType.Meters:
+				e = c.WriteEntity(StringResources.GetString(923147070), ref h);
+				c.GetWriter().WriteLine(h);
+				break;
+			case devDept.Geometry.linearUnitsType.Kilometers:
+				e = c.WriteEntity(StringResources.GetString(923147016), ref h);
+				c.GetWriter().WriteLine(h);
+				break;
+			// Imperial units are written as a conversion from a metric base unit; e ends up with
+			// the id of the converted unit, not the base.
+			case devDept.Geometry.linearUnitsType.Inches:
+				e = c.WriteEntity(StringResources.GetString(923147070), ref h);
+				c.GetWriter().WriteLine(h);
+				o = string.Empty;
+				p = c.WriteEntity(StringResources.GetString(923146957), ref o);
+				c.GetWriter().WriteLine(o);
+				q = c.WriteEntity(StringResources.GetString(923146899), ref v);
+				d = string.Format(StringResources.GetString(923146867), e);
+				v += d;
+				c.GetWriter().WriteLine(v);
+				k = string.Empty;
+				int el = c.WriteEntity(StringResources.GetString(923147633), ref k);
+				d = string.Format(StringResources.GetString(923146815), q, p);
+				k += d;
+				e = el;
+				c.GetWriter().WriteLine(k);
+				break;
+			case devDept.Geometry.linearUnitsType.Feet:
+				e = c.WriteEntity(StringResources.GetString(923147070), ref h);
+				c.GetWriter().WriteLine(h);
+				o = string.Empty;
+				p = c.WriteEntity(StringResources.GetString(923147780), ref o);
+				c.GetWriter().WriteLine(o);
+				q = c.WriteEntity(StringResources.GetString(923146899), ref v);
+				d = string.Format(StringResources.GetString(923146763), e);
+				v += d;
+				c.GetWriter().WriteLine(v);
+				k = string.Empty;
+				int em = c.WriteEntity(StringResources.GetString(923147633), ref k);
+				d = string.Format(StringResources.GetString(923146727), q, p);
+				k += d;
+				e = em;
+				c.GetWriter().WriteLine(k);
+				break;
+			case devDept.Geometry.linearUnitsType.Miles:
+				e = c.WriteEntity(StringResources.GetString(923147070), ref h);
+				c.GetWriter().WriteLine(h);
+				o = string.Empty;
+				p = c.WriteEntity(StringResources.GetString(923147780), ref o);
+				c.GetWriter().WriteLine(o);
+				q = c.WriteEntity(StringResources.GetString(923146899), ref v);
+				d = string.Format(StringResources.GetString(923146675), e);
+				v += d;
+				c.GetWriter().WriteLine(v);
+				k = string.Empty;
+				int en = c.WriteEntity(StringResources.GetString(923147633), ref k);
+				d = string.Format(StringResources.GetString(923146638), q, p);
+				k += d;
+				e = en;
+				c.GetWriter().WriteLine(k);
+				break;
+			// Any other length unit, such as one set by the user, is rejected by throwing.
+			default:
+				throw (new System.Exception(StringResources.GetString(923146585) + a.ToString()));
+		}
+
+		string r = string.Empty;
+		int s = c.WriteEntity(StringResources.GetString(923147423), ref r);
+		d = string.Format(StringResources.GetString(923146549), e);
+		r += d;
+		c.GetWriter().WriteLine(r);
+		String t = string.Empty;
+		int u = c.WriteEntity(StringResources.GetString(923146484), ref t);
+		// The last entity links the conversion-based unit (or a plain length unit), the length
+		// entity, and the two entities written first; it is returned as the unit set's id.
+		d = string.Format(StringResources.GetString(923146404), s, e, i, j);
+		t += d;
+		c.GetWriter().WriteLine(t);
+		return u;
+	}
+
+}
+
+internal sealed class MagnitudeCalculator {
+
+	public MagnitudeCalculator() {
+	}
+
+	/// <summary>
+	/// Scaling by the larger magnitude keeps the squared ratio at most 1, so large inputs don't
+	/// overflow and small ones don't underflow; 3 and 4 give 4·√(1 + 0.5625) = 5.
+	/// </summary>
+	public double Hypot(double a, double b) {
+		double c = 0;
+		double d = 0;
+		double e = 0;
+		double f = 0;
+		double g = System.Math.Abs(a);
+		e = System.Math.Abs(b);
+		d = System.Math.Max(g, e);
+		f = System.Math.Min(g, e);
+
+		// Also covers both inputs being zero, which would otherwise divide 0 by 0.
+		if (f == 0) {
+			c = d;
+		} else {
+			c = d * System.Math.Sqrt(1 + (System.Math.Pow(f / d, 2)));
+		}
+
+		return c;
+	}
+
+}
+
+internal sealed class VersionedHeader : ICountable {
+
+	private int count;
+
+	public VersionedHeader(int a, int b, long c) : base() {
+		this.count = a;
+	}
+
+	public static VersionedHeader Read(ParameterBlock a) {
+		ByteBuffer b = a.GetSource();
+		int e = b.ReadAlignedInt();
+		int c = -1;
+
+		// From scale 9 on, a version short equal to 1 and two padding bytes come before the
+		// trailing unsigned value; older data goes straight to it.
+		if (a.GetScale() >= 9) {
+			c = b.ReadAlignedShort();
+
+			if (c != 1) {
+				throw new System.ArgumentException(StringResources.GetString(923153188) + c.ToString());
+			}
+
+			b.ReadAlignedBytes(2);
+		}
+
+		// Only the first integer is kept as the count; the version and this value are passed to
+		// the constructor but not stored.
+		long d = b.ReadAlignedUInt();
+		return new VersionedHeader(e, c, d);
+	}
+
+	public int Count() {
+		return this.count;
+	}
+
+}
+
+internal sealed class ShapeSymbolConverter {
+
+	public ShapeSymbolConverter() {
+	}
+
+	private static readonly System.Double[] RegularLineDx = new System.Double[] {1, 1, 1, 0.5, 0, -0.5, -1, -1, -1, -1, -1, -0.5, 0, 0.5, 1, 1};
+
+	private static readonly System.Double[] RegularLineDy = new System.Double[] {0, 0.5, 1, 1, 1, 1, 1, 0.5, 0, -0.5, -1, -1, -1, -1, -1, -0.5};
+
+	private static readonly System.Double[] OctantDx = new System.Double[] {1, 1, 0, -1, -1, -1, 0, 1};
+
+	private static readonly System.Double[] OctantDy = new System.Double[] {0, 1, 1, 1, 0, -1, -1, -1};
+
+	public static void Build(devDept.Eyeshot.ShapeSymbol a, devDept.Geometry.Point3D b, double c, double d, out System.Collections.Generic.IEnumerable<devDept.Eyeshot.Entities.Entity> e, out double f, out double g, out devDept.Geometry.Point2D h, out devDept.Geometry.Point2D i) {
+		double j = b.X;
+		double k = b.Y;
+		double l, m;
+		m = j;
+		l = k;
+		devDept.Eyeshot.ShapeSymbolComponentWithParams n;
+		System.Collections.Generic.List<devDept.Eyeshot.Entities.Entity> q;
+		devDept.Geometry.Point2D r, s;
+		bool t = true;
+		bool u = false;
+		i = new devDept.Geometry.Point2D(0, 0);
+		h = new devDept.Geometry.Point2D(0, 0);
+		System.Collections.Generic.Stack<devDept.Geometry.Point3D> v = new System.Collections.Generic.Stack<devDept.Geometry.Point3D>();
+		q = new System.Collections.Generic.List<devDept.Eyeshot.Entities.Entity>();
+		double w;
+		devDept.Geometry.Point3D x;
+		devDept.Geometry.Vector3D y;
+		double z;
+		devDept.Geometry.Vector3D aa;
+		int ab;
+		devDept.Eyeshot.ShapeCommand ac;
+		int ad;
+		double ae;
+		devDept.Geometry.Vector3D af;
+		devDept.Eyeshot.Entities.Arc ag;
+		int ah;
+		devDept.Eyeshot.Entities.Arc ai;
+		devDept.Eyeshot.Entities.LinearPath aj;
+		int ak;
+		System.Byte al;
+		int am;
+		double an;
+		devDept.Eyeshot.ShapeSymbolRegularLine ao;
+		double ap;
+		devDept.Geometry.Vector3D aq;
+		devDept.Eyeshot.Entities.Arc ar;
+		double at;
+		double au;
+		int av;
+		double aw;
+		double ax;
+		double ay;
+		double az;
+		System.Byte ba;
+		devDept.Eyeshot.Entities.Arc bb;
+		foreach (devDept.Eyeshot.ShapeSymbolComponent bd in a.Items) {
+			// A vertical-text-only flag makes the very next component be skipped in full, since
+			// this converter lays out horizontal text only.
+			if (u) {
+				u = false;
+			} else {
+				n = bd as devDept.Eyeshot.ShapeSymbolComponentWithParams;
+				ac = bd.Command;
+
+				switch(ac) {
+					case devDept.Eyeshot.ShapeCommand.ProcessNextCommandOnlyIfVerticalText:
+						u = true;
+						break;
+					case devDept.Eyeshot.ShapeCommand.PenDown:
+						t = true;
+						break;
+					case devDept.Eyeshot.ShapeCommand.PenUp:
+						t = false;
+						break;
+					case devDept.Eyeshot.ShapeCommand.PushCurrentLocationOntoStack:
+						v.Push(new devDept.Geometry.Point3D(j, k));
+						break;
+					case devDept.Eyeshot.ShapeCommand.PopCurrentLocationFromStack:
+						// Pop throws on an empty stack if the shape pops more often than it
+						// pushes.
+						devDept.Geometry.Point3D be = v.Pop();
+						m = be.X;
+						j = m;
+						l = be.Y;
+						k = l;
+						break;
+					case devDept.Eyeshot.ShapeCommand.MultiplyVectorLengths:
+						// c is the running length scale applied to every later displacement; d is
+						// the fixed overall scale.
+						c *= n.Params[0];
+						break;
+					case devDept.Eyeshot.ShapeCommand.DivideVectorLengths:
+						c /= n.Params[0];
+						break;
+					case devDept.Eyeshot.ShapeCommand.XYDisplacement:
+						m = j + (n.Params[0] * c * d);
+						l = k + (n.Params[1] * c * d);
+
+						if (t) {
+							q.Add(new devDept.Eyeshot.Entities.Line(j, k, m, l));
+						}
+
+						j = m;
+						k = l;
+						break;
+					case devDept.Eyeshot.ShapeCommand.MultipleXYDisplacements:
+						ah = n.Params.Length;
+
+						for (ad = 0; ad < ah; ad += 2) {
+							m = j + (n.Params[ad] * c * d);
+							l = k + (n.Params[ad + 1] * c * d);
+
+							if (t) {
+								q.Add(new devDept.Eyeshot.Entities.Line(j, k, m, l));
+							}
+
+							j = m;
+							k = l;
+						}
+
+						break;
+					case devDept.Eyeshot.ShapeCommand.RegularLine:
+						ao = (devDept.Eyeshot.ShapeSymbolRegularLine)bd;
+						// Direction picks one of 16 compass steps counter-clockwise from +X; odd
+						// steps use a 0.5 component, so direction 1 moves (1, 0.5) per unit
+						// length.
+						m = j + (ao.Length * ShapeSymbolConverter.RegularLineDx[ao.Direction] * c * d);
+						l = k + (ao.Length * ShapeSymbolConverter.RegularLineDy[ao.Direction] * c * d);
+
+						if (t) {
+							q.Add(new devDept.Eyeshot.Entities.Line(j, k, m, l));
+						}
+
+						j = m;
+						k = l;
+						break;
+					case devDept.Eyeshot.ShapeCommand.ArcDefinedByXYDisplacementAndBulge:
+						m = j + (n.Params[0] * c * d);
+						l = k + (n.Params[1] * c * d);
+						// The bulge is a signed byte scaled by 127, so 127 puts the mid point half
+						// a chord off the chord (a semicircle) and 0 a straight chord.
+						ae = n.Params[2] / 127d;
+						y = new devDept.Geometry.Vector3D(m - j, l - k);
+						// Chord × Z points to the right of the direction of travel, so a positive
+						// bulge shifts the mid point that way.
+						af = devDept.Geometry.Vector3D.Cross(y, devDept.Geometry.Vector3D.AxisZ);
+
+						if (t) {
+							devDept.Geometry.Point3D bf = new devDept.Geometry.Point3D(j, k);
+							ag = new devDept.Eyeshot.Entities.Arc(bf, bf + (y / 2) + (af * ae / 2), new devDept.Geometry.Point3D(m, l), false);
+							q.Add(ag);
+						}
+
+						j = m;
+						k = l;
+						break;
+					case devDept.Eyeshot.ShapeCommand.MultipleBulgeSpecifiedArcs:
+						ah = n.Params.Length;
+
+						for (ad = 0; ad < ah; ad += 3) {
+							m = j + (n.Params[ad] * c * d);
+							l = k + (n.Params[ad + 1] * c * d);
+							// Unlike the single bulge arc, this bulge is multiplied by c and not
+							// d, so the offset depends on the current length scale.
+							z = n.Params[ad + 2] * c / 127d;
+							aa = new devDept.Geometry.Vector3D(m - j, l - k);
+							aq = devDept.Geometry.Vector3D.Cross(aa, devDept.Geometry.Vector3D.AxisZ);
+
+							if (t) {
+								x = new devDept.Geometry.Point3D(j, k);
+
+								// A bulge of zero gives three collinear points, which the Arc
+								// constructor can reject; a two-segment polyline through the same
+								// points is drawn instead.
+								try {
+									ai = new devDept.Eyeshot.Entities.Arc(x, x + (aa / 2) + (aq * z / 2), new devDept.Geometry.Point3D(m, l), false);
+									q.Add(ai);
+								} catch(System.Exception) {
+									aj = new devDept.Eyeshot.Entities.LinearPath(new devDept.Geometry.Point3D[] {x, x + (aa / 2) + (aq * z / 2), new devDept.Geometry.Point3D(m, l)});
+									q.Add(aj);
+								}
+							}
+
+							j = m;
+							k = l;
+						}
+
+						break;
+					case devDept.Eyeshot.ShapeCommand.OctantArc:
+						int pc = n.Params[1];
+						ak = pc < 0 ? -1 : 1;
+						// Same octant encoding as above: bits 4-6 give the start octant and bits
+						// 0-3 the span, for example 0x23 starts at 90 degrees and sweeps 135.
+						al = (System.Byte)((pc & 112) >> 4);
+						System.Byte pl = (System.Byte)(pc & 15);
+						w = devDept.Geometry.Utility.DegToRad(45 * al);
+						am = pl;
+						an = devDept.Geometry.Utility.DegToRad(45 * am);
+
+						// A span of zero octants stands for a full circle.
+						if (an == 0) {
+							an = 2 * System.Math.PI;
+						}
+
+						at = w + (an * ak);
+						au = n.Params[0] * c * d;
+						ar = new devDept.Eyeshot.Entities.Arc(new devDept.Geometry.Point3D(j - System.Math.Cos(w) * au, k - System.Math.Sin(w) * au, 0), au, w, at);
+
+						if (t) {
+							q.Add(ar);
+						}
+
+						j = ar.EndPoint.X;
+						k = ar.EndPoint.Y;
+						break;
+					case devDept.Eyeshot.ShapeCommand.DrawSubshapeNumberGiven:
+						a.Owner.Shapes.TryGetValue((System.Char)n.Params[0], out devDept.Eyeshot.ShapeSymbol bg);
+
+						if (bg != null) {
+							// The subshape continues from the current pen and writes its end point
+							// back into j and k; its own extents are written into h and i and then
+							// recomputed below.
+							ShapeSymbolConverter.Build(bg, new devDept.Geometry.Point3D(j, k), c, d, out System.Collections.Generic.IEnumerable<devDept.Eyeshot.Entities.Entity> bh, out j, out k, out h, out i);
+							q.AddRange(bh);
+						}
+
+						break;
+					case devDept.Eyeshot.ShapeCommand.FractionalArc:
+						ap = n.Params[0];
+						ax = n.Params[1];
+						ay = n.Params[2];
+						// The radius combines a high byte (Params[2]) and a low byte (Params[3]):
+						// high 1, low 10 gives 266 before scaling.
+						az = (n.Params[3] + (256 * ay)) * c * d;
+						int pt = n.Params[4];
+						ab = pt < 0 ? -1 : 1;
+						ba = (System.Byte)((pt & 112) >> 4);
+						System.Byte px = (System.Byte)(pt & 15);
+						// Bits 4-6 of the flag byte give the start octant and bits 0-3 the octant
+						// count; a negative byte turns the arc clockwise.
+						aw = ab * 45d * ba;
+						av = px;
+
+						// A nonzero end offset means the last octant is only partly swept, so it
+						// is left out of the whole-octant count and added back as a fraction
+						// below.
+						if (ax != 0) {
+							av--;
+						}
+
+						at = aw + (ab * av * 45);
+						// Offsets are in 256ths of an octant: 45 / 256 = 0.17578125 degrees each,
+						// so an offset of 128 adds 22.5 degrees.
+						aw = devDept.Geometry.Utility.DegToRad(ap * 0.17578125 + aw);
+						at = devDept.Geometry.Utility.DegToRad(ax * 0.17578125 + at);
+						// The centre sits one radius back from the pen along the start angle, so
+						// the arc starts at the current pen position.
+						bb = new devDept.Eyeshot.Entities.Arc(new devDept.Geometry.Point3D(j - System.Math.Cos(aw) * az, k - System.Math.Sin(aw) * az, 0), az, aw, at);
+
+						if (t) {
+							q.Add(bb);
+						}
+
+						j = bb.EndPoint.X;
+						k = bb.EndPoint.Y;
+						break;
+					default:
+						throw new System.NotSupportedException();
+				}
+
+			}
+
+		}
+
+		e = q;
+		f = m;
+		g = l;
+
+		// Extents come from each entity's start and end points only, so an arc bulging past its
+		// end points is not fully enclosed.
+		if (q.Count > 0) {
+			r = ((devDept.Eyeshot.Entities.ICurve)q[0]).StartPoint;
+			s = ((devDept.Eyeshot.Entities.ICurve)q[0]).EndPoint;
+			h = new devDept.Geometry.Point2D(System.Math.Min(r.X, s.X), System.Math.Min(r.Y, s.Y));
+			i = new devDept.Geometry.Point2D(System.Math.Max(r.X, s.X), System.Math.Max(r.Y, s.Y));
+
+			for (int bi = 1; bi < q.Count; bi++) {
+				r = ((devDept.Eyeshot.Entities.ICurve)q[bi]).StartPoint;
+				s = ((devDept.Eyeshot.Entities.ICurve)q[bi]).EndPoint;
+
+				if (r.X > i.X) {
+					i.X = r.X;
+				}
+
+				if (r.Y > i.Y) {
+					i.Y = r.Y;
+				}
+
+				if (r.X < h.X) {
+					h.X = r.X;
+				}
+
+				if (r.Y < h.Y) {
+					h.Y = r.Y;
+				}
+
+				if (s.X > i.X) {
+					i.X = s.X;
+				}
+
+				if (s.Y > i.Y) {
+					i.Y = s.Y;
+				}
+
+				if (s.X < h.X) {
+					h.X = s.X;
+				}
+
+				if (s.Y < h.Y) {
+					h.Y = s.Y;
+				}
+
+			}
+
+		} else {
+			// With nothing drawn, the box runs from the origin to the final pen position.
+			h = new devDept.Geometry.Point2D(0, 0);
+			i = new devDept.Geometry.Point2D(j, k);
+		}
+
+	}
+
+}
+
+internal static class MathUtilities {
+
+	/// <summary>
+	/// Cofactor expansion along column 0 of the 3×3 matrix.
+	/// </summary>
+	public static double Determinant3x3(Matrix2 a) {
+		double b = a.uya(1, 1);
+		double c = a.uya(0, 1);
+		double d = a.uya(2, 1);
+		double e = a.uya(2, 2);
+		double f = a.uya(1, 2);
+		double g = a.uya(0, 2);
+		return (((a.uya(0, 0) * ((b * e) - (d * f))) - (a.uya(1, 0) * ((c * e) - (d * g)))) + (a.uya(2, 0) * ((c * f) - (b * g))));
+	}
+
+	public static uint MaxDepth(PixelGrid a) {
+		uint b = 0;
+
+		if (a.HasContiguousRows()) {
+			b = VectorMath.Min(a);
+		} else {
+			MathUtilities.UpdateMaxDepth(a, ref b);
+		}
+
+		return b;
+	}
+
+	public static void UpdateMaxDepth(PixelGrid a, ref uint b) {
+		for (uint c = a.GetBaseOffset(); c < a.GetEndOffset(); c++) {
+			uint d = MathUtilities.MaxDepth(a);
+			b = System.Math.Max(b, d);
+		}
+
+	}
+
+}
+
+internal sealed class TransformedShape : GraphNode {
+
+	private ShapeInfo shape;
+
+	private int version;
+
+	private devDept.Geometry.Transformation transformation;
+
+	public TransformedShape(ShapeInfo a, int b, devDept.Geometry.Transformation c) {
+		this.shape = a;
+		this.version = b;
+		this.transformation = c;
+	}
+
+	public override int Count() {
+		return this.shape.Count();
+	}
+
+	public override int[] GetShape() {
+		return new System.Int32[0];
+	}
+
+	public override int[] GetStrides() {
+		return new System.Int32[0];
+	}
+
+	public devDept.Geometry.Transformation GetTransformation() {
+		return this.transformation;
+	}
+
+	public override GraphNode CloneWith(GraphNode a) {
+		TransformedShape b = new TransformedShape(this.shape.CloneWith(), this.version, (devDept.Geometry.Transformation)this.transformation.Clone());
+		b.SetDependencies(this.GetDependencies());
+		b.__n003764cfeacd6104e9086361(this.__nadde2a13a737439ad35409eb());
+		b.__n660c11a203f6d9dc850feeca(a);
+
+		foreach (GraphNode c in this.__n26a10fe0dceac3296ebf6991()) {
+			b.AddChild(c.CloneWith(b));
+		}
+
+		return b;
+	}
+
+	public static TransformedShape Read(ParameterBlock a, int b) {
+		ByteBuffer h = a.GetSource();
+		int i = h.GetPosition();
+		ShapeInfo j = ShapeInfo.gnf(a);
+		int k = -1;
+
+		// The version short is present only when the scale is at least 9.5; otherwise k stays -1
+		// and is passed on as the version.
+		if (a.GetScale() >= 9.5) {
+			k = h.ReadAlignedShort();
+
+			if (k != 1) {
+				throw new System.ArgumentException(StringResources.GetString(923153188) + k.ToString());
+			}
+		}
+
+		int l = h.ReadAlignedUShort();
+		// Elements whose flag bit is clear keep their identity value, so a flag word of zero
+		// yields the identity transformation.
+		float[] m = new float[] {1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1};
+		// Bytes of the record still unread after the shape info, optional version and flag word,
+		// given that b is the record's total size.
+		int n = b - (h.GetPosition() - i);
+		int o = 0;
+		bool p = false;
+		int q = l;
+
+		// Counts the set bits among the top 16 of the flag word, one per matrix element the record
+		// stores.
+		for (int r = 0; r < m.Length; r++) {
+			if ((q & 32768) != 0) {
+				o++;
+			}
+
+			q <<= 1;
+		}
+
+		// Eight bytes per present element means the record holds doubles; any other remaining size
+		// is read as four-byte floats. For example, with 3 flag bits set and 24 bytes left,
+		// doubles are read.
+		if (n == (8 * o)) {
+			p = true;
+		}
+
+		// Walks the flag bits from bit 15 downward in step with the elements; shifting l left each
+		// time keeps the tested bit at 32768.
+		for (int g = 0; g < m.Length; g++) {
+			if ((l & 32768) != 0) {
+				if (p) {
+					m[g] = (float)h.ReadAlignedDouble();
+				} else {
+					m[g] = h.ReadAlignedFloat();
+				}
+
+			}
+
+			l <<= 1;
+		}
+
+		// Element g of the file array becomes row g%4, column g/4 of the transformation, so the
+		// sixteen values are stored column by column; flag bit 15 maps to element 0.
+		devDept.Geometry.Transformation bd = new devDept.Geometry.Transformation(new System.Double[] {m[0], m[4], m[8], m[12], m[1], m[5], m[9], m[13], m[2], m[6], m[10], m[14], m[3], m[7], m[11], m[15]}, true);
+		return new TransformedShape(j, k, bd);
+	}
+
+}

@@ -1,0 +1,912 @@
+using System;
+using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using devDept.Graphics;
+using System.Runtime.CompilerServices;
+
+internal sealed class SurfaceBoundsCalculator
+{
+    devDept.Geometry.Point3D[] vertices;
+    devDept.Geometry.IndexTriangle[] triangles;
+    devDept.Geometry.IndexLine[][] boundaryLoops;
+    devDept.Eyeshot.Entities.Surface surface;
+
+    public SurfaceBoundsCalculator(devDept.Eyeshot.Entities.Surface source)
+    {
+        surface = source;
+        surface.GetTessellation(out vertices, out triangles, out boundaryLoops);
+    }
+
+    /// <summary>
+    /// Estimates the (u, v) extent spanned by the curves on this surface. If any projection fails,
+    /// it falls back to the full U and V domain lengths.
+    /// </summary>
+    public devDept.Geometry.Size2D ComputeUvSize(devDept.Eyeshot.Entities.ICurve[] curves)
+    {
+        devDept.Geometry.PointUv uv;
+        devDept.Eyeshot.Entities.Curve curve;
+        devDept.Geometry.Interval domain;
+        System.Collections.Generic.List<devDept.Geometry.Point2D> uvPoints;
+        int index;
+        devDept.Eyeshot.Translators.WriteFileParams writeParams;
+        devDept.Geometry.PointUv curveUv;
+        int count = curves.Length;
+        uvPoints = new System.Collections.Generic.List<devDept.Geometry.Point2D>();
+        writeParams = new devDept.Eyeshot.Translators.WriteFileParams(null, null, null, null, null, null, devDept.Serialization.contentType.Type2, devDept.Serialization.serializationType.Binary, devDept.Geometry.linearUnitsType.Meters, false, null, null);
+        devDept.Geometry.Point3D startPoint;
+        devDept.Eyeshot.Entities.Curve nurbs;
+        devDept.Geometry.Point3D firstPoint;
+        // A single curve is measured by its second and second-to-last control points. Several
+        // curves are measured by the first control point of each.
+        if (count == 1)
+        {
+            curve = curves[0].GetNurbsForm();
+            startPoint = curve.controlPoints[1].Euclid;
+            uv = this.ProjectToUv(startPoint, writeParams);
+            if (uv != null)
+                uvPoints.Add(new devDept.Geometry.Point2D(uv.U, uv.V));
+            else
+            {
+                this.OnProjectionFailed(startPoint, curve);
+                domain = this.surface.DomainU;
+                double lengthU = domain.Length;
+                domain = this.surface.DomainV;
+                return new devDept.Geometry.Size2D(lengthU, domain.Length);
+            }
+            var endPoint = curve.controlPoints[curve.LastControlIndex() - 1].Euclid;
+            uv = this.ProjectToUv(endPoint, writeParams);
+            if (uv != null)
+                uvPoints.Add(new devDept.Geometry.Point2D(uv.U, uv.V));
+            else
+            {
+                this.OnProjectionFailed(endPoint, curve);
+                domain = this.surface.DomainU;
+                double lengthU = domain.Length;
+                domain = this.surface.DomainV;
+                return new devDept.Geometry.Size2D(lengthU, domain.Length);
+            }
+        }
+        else
+        {
+            for (index = 0; index < count; index++)
+            {
+                nurbs = curves[index].GetNurbsForm();
+                firstPoint = nurbs.controlPoints[0].Euclid;
+                curveUv = this.ProjectToUv(firstPoint, writeParams);
+                if (curveUv != null)
+                    uvPoints.Add(new devDept.Geometry.Point2D(curveUv.U, curveUv.V));
+                else
+                {
+                    this.OnProjectionFailed(firstPoint, nurbs);
+                    domain = this.surface.DomainU;
+                    double lengthU = domain.Length;
+                    domain = this.surface.DomainV;
+                    return new devDept.Geometry.Size2D(lengthU, domain.Length);
+                }
+            }
+        }
+        devDept.Geometry.Point2D min, max;
+        // The size is the bounding rectangle of the collected (u, v) points.
+        devDept.Geometry.Utility.ComputeBoundingRect(uvPoints, out min, out max);
+        return new devDept.Geometry.Size2D(min, max);
+    }
+
+    /// <summary>
+    /// Returns the surface point and interpolated (u, v) of the tessellation point nearest to the
+    /// given point, or null. Tessellation vertices must be PointUv instances, or the casts throw.
+    /// </summary>
+    private devDept.Geometry.PointUv ProjectToUv(devDept.Geometry.Point3D point, devDept.Eyeshot.Translators.WriteFileParams writeParams)
+    {
+        devDept.Geometry.PointUv uv0, start;
+        System.Collections.Generic.SortedList<double, PointUv> candidates = new System.Collections.Generic.SortedList<double, PointUv>();
+        double param;
+        devDept.Geometry.Plane plane;
+        devDept.Geometry.PointUv result, uv1;
+        devDept.Geometry.PointUv uv2;
+        devDept.Geometry.Point2D p0;
+        devDept.Geometry.Point3D candidate;
+        devDept.Geometry.PointUv end;
+        devDept.Geometry.Point2D p1, p2;
+        double alpha, beta;
+        devDept.Geometry.Point2D projected;
+        devDept.Geometry.Point3D edgePoint;
+        devDept.Geometry.Vector2D dir02, dir01, uvDir02, uvDir01;
+        devDept.Geometry.Segment3D segment;
+        devDept.Geometry.Vector2D uvEdge;
+        // Each triangle is flattened onto its own plane. The barycentric weights found there are
+        // reused to interpolate both the 3D point and (u, v).
+        foreach (var triangle in this.triangles)
+        {
+            uv0 = (devDept.Geometry.PointUv)this.vertices[triangle.V1];
+            uv1 = (devDept.Geometry.PointUv)this.vertices[triangle.V2];
+            uv2 = (devDept.Geometry.PointUv)this.vertices[triangle.V3];
+            plane = new devDept.Geometry.Plane(uv0, uv1, uv2);
+            p0 = plane.Project(uv0);
+            p1 = plane.Project(uv1);
+            p2 = plane.Project(uv2);
+            projected = plane.Project(point);
+            if (IsInsideTriangle(projected.X, projected.Y, p0.X, p0.Y, p1.X, p1.Y, p2.X, p2.Y, out alpha, out beta))
+            {
+                dir02 = new devDept.Geometry.Vector2D(p0, p2);
+                dir01 = new devDept.Geometry.Vector2D(p0, p1);
+                // alpha weights the edge toward the third vertex and beta the edge toward the
+                // second, matching the order of IsInsideTriangle's out values.
+                candidate = plane.PointAt(alpha * dir02.X + beta * dir01.X, alpha * dir02.Y + beta * dir01.Y);
+                var distance = devDept.Geometry.Point3D.DistanceSquared(candidate, point);
+                uvDir02 = new devDept.Geometry.Vector2D(new Point2D(uv0.U, uv0.V), new Point2D(uv2.U, uv2.V));
+                uvDir01 = new devDept.Geometry.Vector2D(new Point2D(uv0.U, uv0.V), new Point2D(uv1.U, uv1.V));
+                var u = uv0.U + alpha * uvDir02.X + beta * uvDir01.X;
+                var v = uv0.V + alpha * uvDir02.Y + beta * uvDir01.Y;
+                // Candidates are keyed by squared distance. An equal distance overwrites the
+                // earlier entry, and Values[0] is always the closest.
+                candidates[distance] = new devDept.Geometry.PointUv(candidate.X, candidate.Y, candidate.Z, u, v);
+            }
+        }
+        {
+            result = null;
+            if (candidates.Count > 0)
+            {
+                result = candidates.Values[0];
+                return result;
+            }
+            // Boundary edges are tried only when no triangle contains the projection, for points
+            // that fall just outside the mesh.
+            foreach (var loop in boundaryLoops)
+            {
+                foreach (var edge in loop)
+                {
+                    start = (devDept.Geometry.PointUv)this.vertices[edge.V1];
+                    end = (devDept.Geometry.PointUv)this.vertices[edge.V2];
+                    segment = new devDept.Geometry.Segment3D(start, end);
+                    param = segment.Project(point);
+                    // Only projections inside the segment (param 0..1) count. Edge endpoints are
+                    // reached solely through this range.
+                    if (param >= 0 && param <= 1)
+                    {
+                        var edgeDistance = devDept.Geometry.Point3D.DistanceSquared(segment.PointAt(param), point);
+                        devDept.Geometry.Vector3D edgeVector = new devDept.Geometry.Vector3D(start, end);
+                        edgePoint = start + edgeVector * param;
+                        uvEdge = new devDept.Geometry.Vector2D(new Point2D(start.U, start.V), new Point2D(end.U, end.V));
+                        var edgeU = start.U + uvEdge.X * param;
+                        var edgeV = start.V + uvEdge.Y * param;
+                        candidates[edgeDistance] = new devDept.Geometry.PointUv(edgePoint.X, edgePoint.Y, edgePoint.Z, edgeU, edgeV);
+                    }
+                }
+            }
+            if (candidates.Count > 0)
+            {
+                result = candidates.Values[0];
+                return result;
+            }
+            // When neither triangles nor edges yield a candidate, the result is null, and the
+            // caller treats null as a failed projection.
+            return result;
+        }
+    }
+
+    /// <summary>
+    /// Solves ap = alpha * ac + beta * ab by the normal equations. For example, a(0,0), b(1,0),
+    /// c(0,1) and p(0.25,0.5) give alpha 0.5 and beta 0.25, which is inside because the sum is
+    /// 0.75.
+    /// </summary>
+    private static bool IsInsideTriangle(double px, double py, double ax, double ay, double bx, double by, double cx, double cy, out double alpha, out double beta)
+    {
+        double[] ac = { cx - ax, cy - ay }, ab = { bx - ax, by - ay }, ap = { px - ax, py - ay };
+        double dotAcAb;
+        double dotAcAc = ac[0] * ac[0] + ac[1] * ac[1], dotAbAb = ab[0] * ab[0] + ab[1] * ab[1];
+        dotAcAb = ac[0] * ab[0] + ac[1] * ab[1];
+        double dotAcAp = ac[0] * ap[0] + ac[1] * ap[1], dotAbAp = ab[0] * ap[0] + ab[1] * ap[1];
+        double inverse;
+        double determinant = dotAcAc * dotAbAb - dotAcAb * dotAcAb; //determinant
+        inverse = 1 / determinant;
+        alpha = (dotAbAb * dotAcAp - dotAcAb * dotAbAp) * inverse;
+        beta = (dotAcAc * dotAbAp - dotAcAb * dotAcAp) * inverse;
+        // ZeroTolerance lets points on or slightly beyond an edge count as inside, so shared edges
+        // are not missed between neighbouring triangles.
+        return alpha > -devDept.Geometry.Utility.ZeroTolerance && beta > -devDept.Geometry.Utility.ZeroTolerance && alpha + beta < 1 + devDept.Geometry.Utility.ZeroTolerance;
+    }
+
+    private void OnProjectionFailed(devDept.Geometry.Point3D point, Curve curve)
+    {
+    }
+}
+
+/// <summary>
+/// Applies a sequence of elementary reflectors to a matrix from the left or right, optionally
+/// transposed. Arrays are addressed 1-based with column-major strides: element (i, j) sits at i + j
+/// * stride + base.
+/// </summary>
+internal sealed class DenseSolver
+{
+    private StringMatcher stringMatcher;
+    private MatrixUpdater matrixUpdater;
+    private ErrorLog errorLog;
+
+    public DenseSolver(StringMatcher matcher, MatrixUpdater updater, ErrorLog log)
+    {
+        stringMatcher = matcher; matrixUpdater = updater; errorLog = log;
+    }
+
+    public DenseSolver()
+    {
+        StringMatcher matcher = new StringMatcher();
+        ErrorLog log = new ErrorLog();
+        MatrixMultiplier multiplier = new MatrixMultiplier(matcher, log);
+        BandMatrixMultiplier bandMultiplier = new BandMatrixMultiplier(log);
+        MatrixUpdater updater = new MatrixUpdater(multiplier, bandMultiplier, matcher);
+        this.stringMatcher = matcher; this.matrixUpdater = updater; this.errorLog = log;
+    }
+
+    public void Compute(String side, String transpose, int rows, int cols, int count, ref double[] reflectors, int reflectorsOffset, int reflectorsStride, double[] tau, int tauOffset, ref double[] matrix, int matrixOffset, int matrixStride, ref double[] work, int workOffset, ref int info)
+    {
+        int index;
+        bool isLeft = false;
+        int order;
+        bool isNoTranspose = false;
+        index = 0;
+        int last, step, reflectorsBase;
+        int first = 0;
+        last = 0;
+        step = 0;
+        int updateRows = 0;
+        int updateCols = 0;
+        order = 0;
+        double saved = 0;
+        // With base = offset - 1 - stride, element (1, 1) lands at the offset. For example, offset
+        // 0 and stride 5 give 1 + 5 - 6 = 0.
+        reflectorsBase = -1 - reflectorsStride + reflectorsOffset;
+        int tauBase = -1 + tauOffset;
+        // Only the first character of each option string is compared, so an empty string throws
+        // here, before any validation runs.
+        side = side.Substring(0, 1);
+        transpose = transpose.Substring(0, 1);
+        info = 0;
+        isLeft = stringMatcher.Matches(side, StringResources.GetString(923160904));
+        isNoTranspose = stringMatcher.Matches(transpose, StringResources.GetString(923160896));
+        if (isLeft)
+        {
+            order = rows;
+        }
+        else
+        {
+            order = cols;
+        }
+        // The checks run in argument order and the first failure wins. The negative code is the
+        // position of the offending argument, and it is reported as a positive number.
+        if (!isLeft && !stringMatcher.Matches(side, StringResources.GetString(923160765)))
+        {
+            info = -1;
+        }
+        else
+         if (!isNoTranspose && !stringMatcher.Matches(transpose, StringResources.GetString(923160620)))
+        {
+            info = -2;
+        }
+        else
+         if (rows < 0)
+        {
+            info = -3;
+        }
+        else
+         if (cols < 0)
+        {
+            info = -4;
+        }
+        else
+         if (count < 0 || count > order)
+        {
+            info = -5;
+        }
+        else
+         if (reflectorsStride < Math.Max(1, order))
+        {
+            info = -7;
+        }
+        else
+         if (matrixStride < Math.Max(1, rows))
+        {
+            info = -10;
+        }
+        if (info != 0)
+        {
+            errorLog.ReportError(StringResources.GetString(923159084), -info);
+            return;
+        }
+        // Degenerate sizes return only after the arguments have been validated, so bad strides are
+        // still reported for empty inputs.
+        if (rows == 0 || cols == 0 || count == 0)
+        {
+            return;
+        }
+        // Left with no transpose, or right with transpose, applies the reflectors first to last.
+        // The other two combinations must run last to first, otherwise the product comes out in
+        // the wrong order.
+        if (isLeft & isNoTranspose || !isLeft && !isNoTranspose)
+        {
+            first = 1;
+            last = count;
+            step = 1;
+        }
+        else
+        {
+            first = count;
+            last = 1;
+            step = -1;
+        }
+        if (isLeft)
+        {
+            updateCols = cols;
+        }
+        else
+        {
+            updateRows = rows;
+        }
+        index = first;
+        while (step >= 0 ? index <= last : index >= last)
+        {
+            // Reflector index affects only the leading rows - count + index rows (left) or columns
+            // (right). For example, rows 10, count 3 and index 1 touch 8 rows.
+            if (isLeft)
+            {
+                updateRows = rows - count + index;
+            }
+            else
+            {
+                updateCols = cols - count + index;
+            }
+            // The reflector's leading entry is stored implicitly. The diagonal slot is set to 1
+            // for the update and then restored, so the caller's array comes back unchanged.
+            saved = reflectors[(order - count + index) + index * reflectorsStride + reflectorsBase];
+            reflectors[(order - count + index) + index * reflectorsStride + reflectorsBase] = 1;
+            matrixUpdater.ApplyUpdate(side, updateRows, updateCols, reflectors, 1 + index * reflectorsStride + reflectorsBase, 1, tau[index + tauBase], ref matrix, matrixOffset, matrixStride, ref work, workOffset);
+            reflectors[(order - count + index) + index * reflectorsStride + reflectorsBase] = saved;
+            index += step;
+        }
+    }
+}
+
+/// <summary>
+/// Swaps two adjacent diagonal blocks, each of size 1 or 2, of a quasi-triangular matrix starting
+/// at row start. The same orthogonal transform updates the vectors when asked.
+/// </summary>
+internal sealed class BlockRotationSolver
+{
+    private AdapterFactory adapterFactory;
+    private NormCalculator normCalculator;
+    private LayoutConverter layoutConverter;
+    private ColumnIndex columnIndex;
+    private Dispatcher2 dispatcher;
+    private Applier applier;
+    private SignalRotator signalRotator;
+    private InterpolationSolver interpolationSolver;
+    private BoundsChecker boundsChecker;
+
+    public BlockRotationSolver(AdapterFactory factory, NormCalculator norm, LayoutConverter converter, ColumnIndex index, Dispatcher2 dispatch, Applier apply, SignalRotator rotator, InterpolationSolver solver, BoundsChecker checker)
+    {
+        adapterFactory = factory;
+        normCalculator = norm;
+        layoutConverter = converter;
+        columnIndex = index;
+        dispatcher = dispatch;
+        applier = apply;
+        signalRotator = rotator;
+        interpolationSolver = solver;
+        boundsChecker = checker;
+    }
+
+    public BlockRotationSolver()
+    {
+        StringMatcher matcher = new StringMatcher();
+        Context context = new Context();
+        AdapterFactory factory;
+        MagnitudeCalculator magnitude;
+        ErrorLog log;
+        SumOfSquaresHelper sumOfSquares = new SumOfSquaresHelper();
+        magnitude = new MagnitudeCalculator();
+        VectorMath4 vectorMath = new VectorMath4();
+        MatrixColumnScaler columnScaler = new MatrixColumnScaler();
+        log = new ErrorLog();
+        PivotFinder pivotFinder = new PivotFinder();
+        WorkspaceBuffer workspace = new WorkspaceBuffer();
+        VectorSwapper swapper = new VectorSwapper();
+        BoundsChecker checker = new BoundsChecker();
+        MachineParameters machineParameters = new MachineParameters(context);
+        ArrayReader arrayReader = new ArrayReader(context);
+        LevelEstimator levelEstimator = new LevelEstimator(context);
+        Pipeline pipeline = new Pipeline(context, machineParameters, arrayReader, levelEstimator);
+        factory = new AdapterFactory(matcher, pipeline);
+        NormCalculator norm = new NormCalculator(sumOfSquares, matcher);
+        LayoutConverter converter = new LayoutConverter(matcher);
+        ColumnIndex index = new ColumnIndex(factory, magnitude);
+        Dispatcher2 dispatch = new Dispatcher2(factory, magnitude, vectorMath, columnScaler);
+        MatrixMultiplier multiplier = new MatrixMultiplier(matcher, log);
+        BandMatrixMultiplier bandMultiplier = new BandMatrixMultiplier(log);
+        Applier apply = new Applier(matcher, multiplier, bandMultiplier);
+        SignalRotator rotator = new SignalRotator(factory);
+        InterpolationSolver solver = new InterpolationSolver(pivotFinder, factory, workspace, swapper);
+        this.adapterFactory = factory; this.normCalculator = norm; this.layoutConverter = converter; this.columnIndex = index;
+        this.dispatcher = dispatch; this.applier = apply; this.signalRotator = rotator; this.interpolationSolver = solver; this.boundsChecker = checker;
+    }
+
+    private double[] block = new double[16];
+    private double[] reflector = new double[3];
+    private double[] firstReflector = new double[3];
+    private double[] secondReflector = new double[3];
+    private double[] solution = new double[4];
+
+    public void RotatePanel(bool wantVectors, int order, ref double[] matrix, int matrixOffset, int matrixStride, ref double[] vectors, int vectorsOffset, int vectorsStride, int start, int size1, int size2, ref double[] work, int workOffset, ref int info)
+    {
+        int matrixBase, third, second, blockBase, fourth, reflectorOffset, reflectorBase;
+        double tau;
+        int vectorsBase;
+        double cosine, sine;
+        int blockOffset, firstReflectorBase, solutionBase;
+        double t11, firstTau;
+        int secondReflectorBase, blockSize;
+        double secondTau;
+        int firstReflectorOffset, secondReflectorOffset;
+        double scale, threshold, eps, t22, t33, temp;
+        int caseIndex;
+        double blockNorm, smallNum;
+        int solutionOffset;
+        int solveInfo = 0;
+        second = 0;
+        third = 0;
+        fourth = 0;
+        caseIndex = 0;
+        blockSize = 0;
+        cosine = 0;
+        blockNorm = 0;
+        eps = 0;
+        scale = 0;
+        smallNum = 0;
+        sine = 0;
+        t11 = 0;
+        t22 = 0;
+        t33 = 0;
+        tau = 0;
+        firstTau = 0;
+        secondTau = 0;
+        temp = 0;
+        threshold = 0;
+        double eig1Im = 0;
+        double eig2Im = 0;
+        double eig1Re = 0;
+        double eig2Re = 0;
+        double residual = 0;
+        blockOffset = 0;
+        // The scratch block is 4x4 with stride 4, so block (i, j) is i + 4j - 5 and (1, 1) is 0.
+        // The solution uses stride 2 with base -3, so (1, 1) is also 0.
+        blockBase = -5;
+        reflectorOffset = 0;
+        reflectorBase = -1;
+        firstReflectorOffset = 0;
+        firstReflectorBase = -1;
+        secondReflectorOffset = 0;
+        secondReflectorBase = -1;
+        solutionOffset = 0;
+        solutionBase = -3;
+        // The matrix and vectors use the same 1-based column-major addressing, with base offset -
+        // 1 - stride.
+        matrixBase = -1 - matrixStride + matrixOffset;
+        vectorsBase = -1 - vectorsStride + vectorsOffset;
+        info = 0;
+        if (order == 0 || size1 == 0 || size2 == 0)
+        {
+            return;
+        }
+        // A swap that would run past the matrix returns with info still 0, leaving the matrix
+        // untouched.
+        if (start + size1 > order)
+        {
+            return;
+        }
+        second = start + 1;
+        third = start + 2;
+        fourth = start + 3;
+        // Two 1x1 blocks are exchanged by a single plane rotation. The diagonal values are written
+        // back swapped, so round-off from the rotation never reaches them.
+        if (size1 == 1 & size2 == 1)
+        {
+            t11 = matrix[(start + start * matrixStride + matrixBase)];
+            t22 = matrix[(second + second * matrixStride + matrixBase)];
+            signalRotator.ComputeScaledRotation(matrix[(start + second * matrixStride + matrixBase)], t22 - t11, ref cosine, ref sine, ref temp);
+            // The rows to the right of the pair exist only when third <= order.
+            if (third <= order)
+            {
+                boundsChecker.ApplyRotation(order - start - 1, ref matrix, start + third * matrixStride + matrixBase, matrixStride, ref matrix, second + third * matrixStride + matrixBase, matrixStride, cosine, sine);
+            }
+            boundsChecker.ApplyRotation(start - 1, ref matrix, 1 + start * matrixStride + matrixBase, 1, ref matrix, 1 + second * matrixStride + matrixBase, 1, cosine, sine);
+            matrix[(start + start * matrixStride + matrixBase)] = t22;
+            matrix[(second + second * matrixStride + matrixBase)] = t11;
+            if (wantVectors)
+            {
+                boundsChecker.ApplyRotation(order, ref vectors, 1 + start * vectorsStride + vectorsBase, 1, ref vectors, 1 + second * vectorsStride + vectorsBase, 1, cosine, sine);
+            }
+            return;
+        }
+        blockSize = size1 + size2;
+        // The block is swapped on a copy first. The matrix itself is modified only after the copy
+        // passes the stability test, so an info = 1 return leaves it unchanged.
+        layoutConverter.Copy(StringResources.GetString(923160291), blockSize, blockSize, matrix, (start + start * matrixStride + matrixBase), matrixStride, ref block, blockOffset, 4);
+        blockNorm = normCalculator.ComputeNorm(StringResources.GetString(923159611), blockSize, blockSize, block, blockOffset, 4, ref work, workOffset);
+        eps = adapterFactory.GetMachineParameter(StringResources.GetString(923160888));
+        smallNum = adapterFactory.GetMachineParameter(StringResources.GetString(923160720)) / eps;
+        // The rejection threshold has a floor of smallNum, so a block with a near-zero norm still
+        // gets a usable tolerance.
+        threshold = Math.Max(10 * eps * blockNorm, smallNum);
+        interpolationSolver.SolveInterpolation(false, false, -1, size1, size2, block, blockOffset, 4, block, (size1 + 1 + (size1 + 1) * 4 + blockBase), 4, block, (1 + (size1 + 1) * 4 + blockBase), 4, ref scale, ref solution, solutionOffset, 2, ref residual, ref solveInfo);
+        // 2 * size1 + size2 - 3 gives 1 for sizes (1,2), 2 for (2,1) and 3 for (2,2). The (1,1)
+        // case has already returned, so the final else handles (1,2).
+        caseIndex = size1 + size1 + size2 - 3;
+        if (caseIndex == 2)
+        {
+            reflector[(1 + reflectorBase)] = -solution[(3 + solutionBase)];
+            reflector[(2 + reflectorBase)] = -solution[(4 + solutionBase)];
+            // The reflector is built from the negated solution column with scale as its last
+            // entry. After generation its leading entry is forced to 1, the implicit-unit
+            // convention the applier expects.
+            reflector[(3 + reflectorBase)] = scale;
+            dispatcher.GenerateReflector(3, ref reflector[(1 + reflectorBase)], ref reflector, 2 + reflectorBase, 1, ref tau);
+            reflector[(1 + reflectorBase)] = 1;
+            // t33 is read before the matrix changes. It is the value the swapped 1x1 block must
+            // equal, and it is written to the top-left afterwards.
+            t33 = matrix[(third + third * matrixStride + matrixBase)];
+            applier.ApplyReflector(StringResources.GetString(923160904), 3, 3, reflector, reflectorOffset, tau, ref block, blockOffset, 4, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160765), 3, 3, reflector, reflectorOffset, tau, ref block, blockOffset, 4, ref work, workOffset);
+            // If the transformed copy leaves subdiagonal fill or a diagonal mismatch above the
+            // threshold, the swap is refused with info = 1.
+            if (Math.Max(Math.Abs(block[(6 + blockBase)]), Math.Max(Math.Abs(block[(7 + blockBase)]), Math.Abs(block[(5 + blockBase)] - t33))) > threshold)
+            {
+                info = 1;
+                return;
+            }
+            applier.ApplyReflector(StringResources.GetString(923160765), third, 3, reflector, reflectorOffset, tau, ref matrix, 1 + start * matrixStride + matrixBase, matrixStride, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160904), 3, order - start, reflector, reflectorOffset, tau, ref matrix, start + second * matrixStride + matrixBase, matrixStride, ref work, workOffset);
+            matrix[(start + start * matrixStride + matrixBase)] = t33;
+            // These entries are zero in exact arithmetic. They are set explicitly so that
+            // round-off does not break the block structure.
+            matrix[(second + start * matrixStride + matrixBase)] = 0;
+            matrix[(third + start * matrixStride + matrixBase)] = 0;
+            if (wantVectors)
+            {
+                applier.ApplyReflector(StringResources.GetString(923160765), order, 3, reflector, reflectorOffset, tau, ref vectors, 1 + start * vectorsStride + vectorsBase, vectorsStride, ref work, workOffset);
+            }
+        }
+        else if (caseIndex == 3)
+        {
+            firstReflector[(1 + firstReflectorBase)] = -solution[(3 + solutionBase)];
+            firstReflector[(2 + firstReflectorBase)] = -solution[(4 + solutionBase)];
+            firstReflector[(3 + firstReflectorBase)] = scale;
+            dispatcher.GenerateReflector(3, ref firstReflector[(1 + firstReflectorBase)], ref firstReflector, 2 + firstReflectorBase, 1, ref firstTau);
+            firstReflector[(1 + firstReflectorBase)] = 1;
+            // The second reflector is formed from the first solution column after the first
+            // reflector has been applied to it. That is why its entries depend on firstTau.
+            temp = -firstTau * (solution[(5 + solutionBase)] + firstReflector[(2 + firstReflectorBase)] * solution[(6 + solutionBase)]);
+            secondReflector[(1 + secondReflectorBase)] = -temp * firstReflector[(2 + firstReflectorBase)] - solution[(6 + solutionBase)];
+            secondReflector[(2 + secondReflectorBase)] = -temp * firstReflector[(3 + firstReflectorBase)];
+            secondReflector[(3 + secondReflectorBase)] = scale;
+            dispatcher.GenerateReflector(3, ref secondReflector[(1 + secondReflectorBase)], ref secondReflector, 2 + secondReflectorBase, 1, ref secondTau);
+            secondReflector[(1 + secondReflectorBase)] = 1;
+            applier.ApplyReflector(StringResources.GetString(923160904), 3, 4, firstReflector, firstReflectorOffset, firstTau, ref block, blockOffset, 4, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160765), 4, 3, firstReflector, firstReflectorOffset, firstTau, ref block, blockOffset, 4, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160904), 3, 4, secondReflector, secondReflectorOffset, secondTau, ref block, (6 + blockBase), 4, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160765), 4, 3, secondReflector, secondReflectorOffset, secondTau, ref block, (9 + blockBase), 4, ref work, workOffset);
+            // The four entries checked form the lower-left 2x2 of the swapped copy. All of them
+            // must be negligible for the swap to be accepted.
+            if (Math.Max(Math.Abs(block[(7 + blockBase)]), Math.Max(Math.Abs(block[(11 + blockBase)]), Math.Max(Math.Abs(block[(8 + blockBase)]), Math.Abs(block[(12 + blockBase)])))) > threshold)
+            {
+                info = 1;
+                return;
+            }
+            applier.ApplyReflector(StringResources.GetString(923160904), 3, order - start + 1, firstReflector, firstReflectorOffset, firstTau, ref matrix, start + start * matrixStride + matrixBase, matrixStride, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160765), fourth, 3, firstReflector, firstReflectorOffset, firstTau, ref matrix, 1 + start * matrixStride + matrixBase, matrixStride, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160904), 3, order - start + 1, secondReflector, secondReflectorOffset, secondTau, ref matrix, second + start * matrixStride + matrixBase, matrixStride, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160765), fourth, 3, secondReflector, secondReflectorOffset, secondTau, ref matrix, 1 + second * matrixStride + matrixBase, matrixStride, ref work, workOffset);
+            matrix[(third + start * matrixStride + matrixBase)] = 0;
+            matrix[(third + second * matrixStride + matrixBase)] = 0;
+            matrix[(fourth + start * matrixStride + matrixBase)] = 0;
+            matrix[(fourth + second * matrixStride + matrixBase)] = 0;
+            if (wantVectors)
+            {
+                applier.ApplyReflector(StringResources.GetString(923160765), order, 3, firstReflector, firstReflectorOffset, firstTau, ref vectors, 1 + start * vectorsStride + vectorsBase, vectorsStride, ref work, workOffset);
+                applier.ApplyReflector(StringResources.GetString(923160765), order, 3, secondReflector, secondReflectorOffset, secondTau, ref vectors, 1 + second * vectorsStride + vectorsBase, vectorsStride, ref work, workOffset);
+            }
+        }
+        else
+        {
+            reflector[(1 + reflectorBase)] = scale;
+            reflector[(2 + reflectorBase)] = solution[(3 + solutionBase)];
+            reflector[(3 + reflectorBase)] = solution[(5 + solutionBase)];
+            // Here the pivot is the last entry. The reflector is generated backwards and its third
+            // entry, not its first, is set to 1.
+            dispatcher.GenerateReflector(3, ref reflector[3 + reflectorBase], ref reflector, reflectorOffset, 1, ref tau);
+            reflector[(3 + reflectorBase)] = 1;
+            // t11 is kept so the 1x1 block can be placed at the bottom-right after the swap.
+            t11 = matrix[(start + start * matrixStride + matrixBase)];
+            applier.ApplyReflector(StringResources.GetString(923160904), 3, 3, reflector, reflectorOffset, tau, ref block, blockOffset, 4, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160765), 3, 3, reflector, reflectorOffset, tau, ref block, blockOffset, 4, ref work, workOffset);
+            if (Math.Max(Math.Abs(block[(7 + blockBase)]), Math.Max(Math.Abs(block[(11 + blockBase)]), Math.Abs(block[(15 + blockBase)] - t11))) > threshold)
+            {
+                info = 1;
+                return;
+            }
+            applier.ApplyReflector(StringResources.GetString(923160904), 3, order - start + 1, reflector, reflectorOffset, tau, ref matrix, start + start * matrixStride + matrixBase, matrixStride, ref work, workOffset);
+            applier.ApplyReflector(StringResources.GetString(923160765), second, 3, reflector, reflectorOffset, tau, ref matrix, 1 + start * matrixStride + matrixBase, matrixStride, ref work, workOffset);
+            matrix[(third + start * matrixStride + matrixBase)] = 0;
+            matrix[(third + second * matrixStride + matrixBase)] = 0;
+            matrix[(third + third * matrixStride + matrixBase)] = t11;
+            if (wantVectors)
+            {
+                applier.ApplyReflector(StringResources.GetString(923160765), order, 3, reflector, reflectorOffset, tau, ref vectors, 1 + start * vectorsStride + vectorsBase, vectorsStride, ref work, workOffset);
+            }
+        }
+        // Each 2x2 block is reduced back to standard form after the swap. The resulting rotation
+        // must also be applied to the neighbouring rows, columns and vectors.
+        if (size2 == 2)
+        {
+            columnIndex.Standardize(ref matrix[(start + start * matrixStride + matrixBase)], ref matrix[(start + second * matrixStride + matrixBase)], ref matrix[(second + start * matrixStride + matrixBase)], ref matrix[(second + second * matrixStride + matrixBase)], ref eig1Re, ref eig1Im, ref eig2Re, ref eig2Im, ref cosine, ref sine);
+            boundsChecker.ApplyRotation(order - start - 1, ref matrix, start + (start + 2) * matrixStride + matrixBase, matrixStride, ref matrix, second + (start + 2) * matrixStride + matrixBase, matrixStride, cosine, sine);
+            boundsChecker.ApplyRotation(start - 1, ref matrix, 1 + start * matrixStride + matrixBase, 1, ref matrix, 1 + second * matrixStride + matrixBase, 1, cosine, sine);
+            if (wantVectors)
+            {
+                boundsChecker.ApplyRotation(order, ref vectors, 1 + start * vectorsStride + vectorsBase, 1, ref vectors, 1 + second * vectorsStride + vectorsBase, 1, cosine, sine);
+            }
+        }
+        if (size1 == 2)
+        {
+            // After the swap, the block that was first (size1) starts at start + size2.
+            third = start + size2;
+            fourth = third + 1;
+            columnIndex.Standardize(ref matrix[(third + third * matrixStride + matrixBase)], ref matrix[(third + fourth * matrixStride + matrixBase)], ref matrix[(fourth + third * matrixStride + matrixBase)], ref matrix[(fourth + fourth * matrixStride + matrixBase)], ref eig1Re, ref eig1Im, ref eig2Re, ref eig2Im, ref cosine, ref sine);
+            // There are trailing columns to rotate only when the moved block is not the last one.
+            if (third + 2 <= order)
+            {
+                boundsChecker.ApplyRotation(order - third - 1, ref matrix, third + (third + 2) * matrixStride + matrixBase, matrixStride, ref matrix, fourth + (third + 2) * matrixStride + matrixBase, matrixStride, cosine, sine);
+            }
+            boundsChecker.ApplyRotation(third - 1, ref matrix, 1 + third * matrixStride + matrixBase, 1, ref matrix, 1 + fourth * matrixStride + matrixBase, 1, cosine, sine);
+            if (wantVectors)
+            {
+                boundsChecker.ApplyRotation(order, ref vectors, 1 + third * vectorsStride + vectorsBase, 1, ref vectors, 1 + fourth * vectorsStride + vectorsBase, 1, cosine, sine);
+            }
+        }
+    }
+}
+
+class SelectionIndex
+{
+    private readonly Geometry2 geometry;
+    private readonly PixelGrid primaryGrid;
+    private readonly PixelGrid secondaryGrid;
+    private readonly UIntVector indices;
+    private BloomFilterSet filterSet;
+    private readonly ValidVertexFilter validFilter;
+    private readonly TetraElement element = new TetraElement();
+
+    protected SelectionIndex() { }
+
+    public SelectionIndex(Geometry2 geometry, PixelGrid primaryGrid, PixelGrid secondaryGrid, UIntVector indices)
+    {
+        this.geometry = geometry;
+        this.primaryGrid = primaryGrid;
+        this.secondaryGrid = secondaryGrid;
+        this.indices = indices;
+        filterSet = new BloomFilterSet(geometry, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
+        validFilter = new ValidVertexFilter(indices);
+    }
+
+    public virtual Geometry2 GetDatabase() { return geometry; }
+    public PixelGrid GetPrimaryStore() { return primaryGrid; }
+    public PixelGrid GetSecondaryStore() { return secondaryGrid; }
+    public UIntVector GetIndexStore() { return indices; }
+    public virtual bool IsIndexed() { return primaryGrid.IsEmpty(); }
+    public uint GetCount() { return filterSet.GetCount2(); }
+    public virtual bool ContainsItem(uint item) { return filterSet.ContainsItem(item); }
+    public virtual void ResetMarks() { filterSet.ResetMarks(); }
+    public virtual void ClearMarks() { filterSet.ClearMarks(); }
+
+    /// <summary>
+    /// Marks are reset first, so the count covers only this query's range over items.
+    /// </summary>
+    public uint Query(double[] min, double[] max, UIntVector items)
+    {
+        ResetMarks();
+        filterSet.Query(min, max);
+        return CountMarked(items.GetBaseOffset(), items.GetEndOffset(), items);
+    }
+
+    public virtual uint Query(double[] min, double[] max)
+    {
+        var items = new UIntVector();
+        if (!primaryGrid.IsEmpty())
+        {
+            uint index;
+            List<bool> flags;
+            // The flag list has one slot per node index up to the grid's maximum, so every visited
+            // index can be flagged.
+            var capacity = (uint)(TetraElement.GetNodeCount() * primaryGrid.GetHeight());
+            uint flagCount = MeshUtilities2.GetMaxIndex(primaryGrid) + 1;
+            flags = new List<bool>();
+            for (index = 0; index < flagCount; index++)
+            {
+                flags.Add(false);
+            }
+            // If the reservation fails, no items can be collected and the query reports 0.
+            if (!items.Reserve(capacity, 1))
+            {
+                return 0;
+            }
+            FlagNotifier notifier = new FlagNotifier(items, flags);
+            MeshHelpers.VisitNodeIndices(primaryGrid, notifier, element);
+        }
+        return Query(min, max, items);
+    }
+
+    public virtual uint Query()
+    {
+        var items = new UIntVector();
+        // Without mesh nodes the query box is the unit cube. Otherwise it is replaced by the
+        // bounds of the visited nodes.
+        double[] min = new double[3];
+        ArrayOps.Fill(min, 0);
+        double[] max = new double[3];
+        ArrayOps.Fill(max, 1);
+        if (!primaryGrid.IsEmpty())
+        {
+            List<bool> flags;
+            int index;
+            var capacity = Convert.ToUInt32(TetraElement.GetNodeCount()) * primaryGrid.GetHeight();
+            flags = new List<bool>(Convert.ToInt32(MeshUtilities2.GetMaxIndex(primaryGrid) + 1));
+            for (index = 0; index < flags.Capacity; index++)
+            {
+                flags.Add(false);
+            }
+            if (!items.Reserve(capacity, 1))
+            {
+                return 0;
+            }
+            FlagNotifier notifier = new FlagNotifier(items, flags);
+            MeshHelpers.VisitNodeIndices(primaryGrid, notifier, element);
+            MeshHelpers.ComputeBounds(geometry, items.GetBaseOffset(), items.GetEndOffset(), items, min, max);
+        }
+
+        return Query(min, max, items);
+    }
+
+    public bool IsMarked(uint item) { return filterSet.TryAdd(item); }
+
+    /// <summary>
+    /// Counts over the half-open range first to last.
+    /// </summary>
+    public uint CountMarked(uint first, uint last, UIntVector items)
+    {
+        uint count = 0;
+
+        for (; first != last; ++first)
+        {
+            if (IsMarked(items.GetValueAt(first)))
+            {
+                count++;
+            }
+        }
+        return count;
+    }
+
+    public void MarkItem(uint item) { filterSet.TryRemove(item); }
+
+    public void MarkRange(uint first, uint last, UIntVector items)
+    {
+        for (; first != last; ++first)
+        {
+            MarkItem(items.GetValueAt(first));
+        }
+    }
+
+    public bool IsVisible(uint item) { return filterSet.Lookup(item); }
+
+    public uint FindNearest(double[] point) { return filterSet.FindNearest(point, validFilter); }
+
+    public uint FindClosest(double[] point)
+    {
+        double distance = double.MaxValue;
+        return filterSet.NearestNeighbor(point, ref distance, validFilter);
+    }
+
+    public uint FindClosestWith(double[] point, ElementFilter filter)
+    {
+        var distance = double.MaxValue;
+        return filterSet.NearestNeighbor(point, ref distance, new MeshUtilities.CombinedFilter(StringResources.GetString(922883807), validFilter, filter));
+    }
+
+    public virtual uint CollectInRange(double[] min, double[] max, uint limit, UIntVector result) { return filterSet.SearchRange(min, max, limit, result, validFilter); }
+
+    /// <summary>
+    /// A node of uint.MaxValue means "none". The search then starts from the nearest indexed
+    /// element, and on failure the node is reset to that value.
+    /// </summary>
+    public bool TryPick(double[] point, ref uint node, double tolerance, bool searchNeighbors, Criteria criteria, ElementFilter filter)
+    {
+        int status;
+        uint nearest;
+        if (node == uint.MaxValue)
+        {
+            nearest = FindNearest(point);
+            if (nearest == uint.MaxValue)
+            {
+                return false;
+            }
+            node = indices.GetValueAt(nearest);
+        }
+        if (node == uint.MaxValue)
+        {
+            return false;
+        }
+        status = PathSearch.RunSearchLoop(geometry, primaryGrid, secondaryGrid, point, ref node, tolerance, element, criteria);
+        // A hit rejected by the filter counts as a miss, so the neighbour search can still run.
+        if (status == 1 && !filter.Accepts(node))
+        {
+            status = 0;
+            node = uint.MaxValue;
+        }
+        if (searchNeighbors && status == 0)
+        {
+            var neighbors = new UIntVector();
+            uint position;
+            var visited = new UIntVector();
+            var seen = new UIntHashSet();
+            var found = false;
+            // Neighbours are gathered around the closest valid element, and each one is tried
+            // until the first accepted hit.
+            nearest = FindClosest(point);
+            if (nearest == uint.MaxValue)
+            {
+                return false;
+            }
+            PathSearch.CollectNeighbors(nearest, indices.GetValueAt(nearest), primaryGrid, secondaryGrid, neighbors, ref found, visited, seen);
+            for (position = neighbors.GetBaseOffset(); position != neighbors.GetEndOffset() && status == 0; ++position)
+            {
+                node = neighbors.GetValueAt(position);
+                status = PathSearch.RunSearchLoop(geometry, primaryGrid, secondaryGrid, point, ref node, tolerance, element, criteria);
+                if (status == 1 && !filter.Accepts(node))
+                {
+                    status = 0;
+                }
+            }
+        }
+        if (status != 1)
+        {
+            node = uint.MaxValue;
+        }
+        return status == 1;
+    }
+
+    public bool TryPick(double[] point, ref uint node, double[] projection, double tolerance, bool searchNeighbors, Criteria criteria, ElementFilter filter)
+    {
+        var picked = TryPick(point, ref node, tolerance, searchNeighbors, criteria, filter);
+        if (picked)
+        {
+            // The projection is written only on a successful pick and is left untouched otherwise.
+            TetraElement.ProjectPoint(geometry, primaryGrid.RowOffset(node), primaryGrid, point, projection);
+        }
+        return picked;
+    }
+
+    public bool TryPickDefault(double[] point, ref uint node, double[] projection, double tolerance, bool searchNeighbors, Criteria criteria) { return TryPick(point, ref node, projection, tolerance, searchNeighbors, criteria, new ElementFilter()); }
+    public bool TryPickDefault(double[] point, ref uint node, double tolerance, bool searchNeighbors, Criteria criteria) { return TryPick(point, ref node, tolerance, searchNeighbors, criteria, new ElementFilter()); }
+
+    public uint PickNearest(double[] point, double tolerance, bool searchNeighbors, Criteria criteria)
+    {
+        var node = uint.MaxValue;
+        if (!TryPick(point, ref node, tolerance, searchNeighbors, criteria, new ElementFilter()))
+        {
+            node = uint.MaxValue;
+        }
+        return node;
+    }
+
+    /// <summary>
+    /// True when the path search returns -1 from this node's row.
+    /// </summary>
+    public bool HasIntersection(double[] point, uint node, double tolerance) { return PathSearch.FindNextCandidate(geometry, point, primaryGrid.RowOffset(node), primaryGrid, tolerance, element, 0) == -1; }
+}

@@ -1,0 +1,578 @@
+using devDept.Geometry;
+using devDept.Geometry.ConstraintSolver;
+using devDept.Graphics;
+using devDept.Serialization;
+using System;
+using System.Collections.Generic;
+
+internal sealed class Finalizer
+{
+    private StringMatcher stringMatcher;
+    private BufferPool2 bufferPool;
+    private Assembler2 assembler;
+    private ColumnSolver columnSolver;
+    private Balancer balancer;
+    private ErrorLog errorLog;
+    /// <summary>
+    /// Holds the triangular block factor for one panel with leading dimension 65 and up to 64
+    /// columns (65 * 64 = 4160), which is why blockSize is capped at 64 below.
+    /// </summary>
+    private double[] blockReflector = new double[4160];
+
+    public Finalizer(StringMatcher matcher, BufferPool2 pool, Assembler2 panelAssembler, ColumnSolver solver, Balancer unblockedBalancer, ErrorLog log)
+    {
+        this.stringMatcher = matcher;
+        this.bufferPool = pool;
+        this.assembler = panelAssembler;
+        this.columnSolver = solver;
+        this.balancer = unblockedBalancer;
+        this.errorLog = log;
+    }
+
+    /// <summary>
+    /// Builds the full helper graph, sharing one StringMatcher and one ErrorLog across all helpers.
+    /// </summary>
+    public Finalizer()
+    {
+        StringMatcher matcher = new StringMatcher();
+        ArrayPool arrayPool = new ArrayPool();
+        TimerSource timer = new TimerSource();
+        WorkspaceBuffer workspace = new WorkspaceBuffer();
+        ErrorLog log = new ErrorLog();
+        BufferPool2 pool = new BufferPool2(arrayPool, timer);
+        Builder builder = new Builder(matcher, log);
+        GradientCalc gradient = new GradientCalc(matcher, log);
+        Assembler2 panelAssembler = new Assembler2(matcher, workspace, builder, gradient);
+        MatrixMultiplier multiplier = new MatrixMultiplier(matcher, log);
+        TriangularSolver2 triangularSolver = new TriangularSolver2(matcher, log);
+        ColumnSolver solver = new ColumnSolver(multiplier, triangularSolver, matcher);
+        BandMatrixMultiplier bandMultiplier = new BandMatrixMultiplier(log);
+        MatrixUpdater updater = new MatrixUpdater(multiplier, bandMultiplier, matcher);
+        Balancer unblockedBalancer = new Balancer(matcher, updater, log);
+        this.stringMatcher = matcher;
+        this.bufferPool = pool;
+        this.assembler = panelAssembler;
+        this.columnSolver = solver;
+        this.balancer = unblockedBalancer;
+        this.errorLog = log;
+    }
+
+    /// <summary>
+    /// Applies reflectorCount reflectors stored in A and tau to C from the left or right, in blocks
+    /// where possible. A negative info identifies the failing argument check and is reported as a
+    /// positive number.
+    /// </summary>
+    public void ApplyFilter(string side, string trans, int rows, int cols, int reflectorCount, ref double[] matrixA, int aOffset, int lda, double[] tau, int tauOffset, ref double[] matrixC, int cOffset, int ldc, ref double[] work, int workOffset, int workLength, ref int info)
+    {
+        int index;
+        int blockSize;
+        bool left = false;
+        int workColumns;
+        int reflectorOrder;
+        bool noTranspose;
+        int loopEnd;
+        int loopStep;
+        bool query = false;
+        noTranspose = false;
+        index = 0;
+        int loopStart = 0;
+        loopEnd = 0;
+        loopStep = 0;
+        int currentBlock = 0;
+        int rowStart = 0;
+
+        int requiredWork;
+        int colStart;
+        int ldWork;
+        int optimalWork;
+        int rowCount;
+
+        int minBlockSize;
+        int colCount;
+        int workBase;
+        int tOffset;
+        int aBase;
+        int tauBase;
+        int cBase;
+
+        int innerInfo = 0;
+
+        requiredWork = 0;
+        colStart = 0;
+        ldWork = 0;
+        optimalWork = 0;
+        rowCount = 0;
+        blockSize = 0;
+        minBlockSize = 0;
+        colCount = 0;
+        reflectorOrder = 0;
+        workColumns = 0;
+        tOffset = 0;
+        // These bases turn 1-based (row, column) pairs into flat indices: element (i, j) of A sits
+        // at i + j * lda + aBase, so (1, 1) maps to aOffset.
+        aBase = -1 - lda + aOffset;
+        tauBase = -1 + tauOffset;
+        cBase = -1 - ldc + cOffset;
+        workBase = -1 + workOffset;
+        // Only the first character of side and trans is compared; an empty string makes Substring
+        // throw.
+        side = side.Substring(0, 1);
+        trans = trans.Substring(0, 1);
+        info = 0;
+        left = this.stringMatcher.IsSameInitial(side, StringResources.GetString(923160904));
+        noTranspose = this.stringMatcher.IsSameInitial(trans, StringResources.GetString(923160896));
+        query = workLength == -1;
+        if (left)
+        {
+            // reflectorOrder is the dimension the reflectors act on; lda must be at least this.
+            reflectorOrder = rows;
+            workColumns = cols;
+        }
+        else
+        {
+            reflectorOrder = cols;
+            workColumns = rows;
+        }
+        if (!left && !this.stringMatcher.IsSameInitial(side, StringResources.GetString(923160765)))
+        {
+            info = -1;
+        }
+        else if (!noTranspose && !this.stringMatcher.IsSameInitial(trans, StringResources.GetString(923160620)))
+        {
+            info = -2;
+        }
+        else if (rows < 0)
+        {
+            info = -3;
+        }
+        else if (cols < 0)
+        {
+            info = -4;
+        }
+        else if (reflectorCount < 0 || reflectorCount > reflectorOrder)
+        {
+            info = -5;
+        }
+        else if (lda < Math.Max(1, reflectorOrder))
+        {
+            info = -7;
+        }
+        else if (ldc < Math.Max(1, rows))
+        {
+            info = -10;
+        }
+        else if (workLength < Math.Max(1, workColumns) && !query)
+        {
+            info = -12;
+        }
+        if (info == 0)
+        {
+            blockSize = Math.Min(64, this.bufferPool.ResolveParameter(1, StringResources.GetString(923160348), side + trans, rows, cols, reflectorCount, -1));
+            optimalWork = Math.Max(1, workColumns) * blockSize;
+            // The optimal workspace size is written before the query check, so a call with
+            // workLength -1 still receives it in work[workOffset].
+            work[1 + workBase] = (double)optimalWork;
+        }
+        if (info != 0)
+        {
+            this.errorLog.ReportInvalidArgument(StringResources.GetString(923160348), -info);
+            return;
+        }
+        if (query)
+        {
+            return;
+        }
+
+        if (rows == 0 || cols == 0 || reflectorCount == 0)
+        {
+            // An empty product needs no workspace, so the reported size is 1 rather than the
+            // optimal size.
+            work[1 + workBase] = 1d;
+            return;
+        }
+        minBlockSize = 2;
+        ldWork = workColumns;
+        if (blockSize > 1 && blockSize < reflectorCount)
+        {
+            requiredWork = workColumns * blockSize;
+            if (workLength < requiredWork)
+            {
+                // With a short workspace the block size shrinks to the number of full columns that
+                // fit; if that falls below minBlockSize, the unblocked path is used instead.
+                blockSize = workLength / ldWork;
+                minBlockSize = Math.Max(2, this.bufferPool.ResolveParameter(2, StringResources.GetString(923160348), side + trans, rows, cols, reflectorCount, -1));
+            }
+        }
+        else
+        {
+            requiredWork = workColumns;
+        }
+        if (blockSize < minBlockSize || blockSize >= reflectorCount)
+        {
+            this.balancer.ApplyHouseholder(side, trans, rows, cols, reflectorCount, ref matrixA, aOffset, lda, tau, tauOffset, ref matrixC, cOffset, ldc, ref work, workOffset, ref innerInfo);
+        }
+        else
+        {
+            // Forward order for left-transpose and right-no-transpose, backward otherwise; the
+            // blocks must be applied in the order of the reflector product, so swapping the
+            // branches changes the result.
+            if ((left && !noTranspose) || ((!left) & noTranspose))
+            {
+                loopStart = 1;
+                loopEnd = reflectorCount;
+                loopStep = blockSize;
+            }
+            else
+            {
+                // Backward order starts at the first column of the last block: reflectorCount 10
+                // and blockSize 4 give starts 9, 5, 1.
+                loopStart = ((reflectorCount - 1) / blockSize) * blockSize + 1;
+                loopEnd = 1;
+                loopStep = -blockSize;
+            }
+            if (left)
+            {
+                colCount = cols;
+                colStart = 1;
+            }
+            else
+            {
+                rowCount = rows;
+                rowStart = 1;
+            }
+            for (index = loopStart; loopStep >= 0 ? index <= loopEnd : index >= loopEnd; index += loopStep)
+            {
+                {
+                    // The last block may be narrower: with reflectorCount 10, blockSize 4 and
+                    // index 9, it holds 2 reflectors.
+                    currentBlock = Math.Min(blockSize, reflectorCount - index + 1);
+                    this.columnSolver.SolveTriangular(StringResources.GetString(923160432), StringResources.GetString(923160418), reflectorOrder - index + 1, currentBlock, ref matrixA, index + index * lda + aBase, lda, tau, index + tauBase, ref this.blockReflector, tOffset, 65);
+                    if (left)
+                    {
+                        // Block starting at index touches only rows (left) or columns (right)
+                        // index onward of C.
+                        rowCount = rows - index + 1;
+                        rowStart = index;
+                    }
+                    else
+                    {
+                        colCount = cols - index + 1;
+                        colStart = index;
+                    }
+                    this.assembler.ApplyPanelUpdate(side, trans, StringResources.GetString(923160432), StringResources.GetString(923160418), rowCount, colCount, currentBlock, matrixA, index + index * lda + aBase, lda, this.blockReflector, tOffset, 65, ref matrixC, rowStart + colStart * ldc + cBase, ldc, ref work, workOffset, ldWork);
+                }
+            }
+        }
+        work[1 + workBase] = (double)optimalWork;
+    }
+}
+internal sealed class SnapshotRecord
+{
+    public uint Stamp;
+    public Contour Coordinates = new Contour();
+
+    public SnapshotRecord()
+    {
+    }
+
+    public SnapshotRecord(uint stamp, Contour coordinates)
+    {
+        this.Stamp = stamp;
+        // Builds a new Contour, so the record does not hold the caller's instance.
+        this.Coordinates = new Contour(coordinates.IsClosed(), coordinates.VerticesCopy());
+    }
+}
+internal sealed class ConfigEntry
+{
+    public LinkRecord Source;
+    public string Label;
+    public Frame2 Descriptor;
+
+    public ConfigEntry()
+    {
+    }
+}
+
+internal sealed class ParseNode : Element2
+{
+    private int referenceIndex;
+
+    internal ParseNode(int id, string name, string text, System.Collections.Generic.Dictionary<int, Element2> elements, ref int position, bool strict) : base(id, name, text, elements, ref position, strict)
+    {
+        this.referenceIndex = -1;
+        this.ResolveState(elements, strict);
+    }
+
+    /// <summary>
+    /// Counts non-overlapping matches: "aa" in "aaaa" gives 2. An empty pattern gives 0.
+    /// </summary>
+    public static int CountOccurrences(string text, string pattern)
+    {
+        int count = 0;
+        if (pattern.Length > 0 && text.Contains(pattern))
+        {
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text.Substring(i).Length >= pattern.Length && text.Substring(i, pattern.Length).Equals(pattern))
+                {
+                    count++;
+                    // Skips past the match so overlapping occurrences are not counted.
+                    i = (i + pattern.Length) - 1;
+                }
+            }
+        }
+        return count;
+    }
+
+    internal override void ResolveState(System.Collections.Generic.Dictionary<int, Element2> elements, bool strict)
+    {
+        this.Visited = false;
+        var state = this.Kind;
+        switch (state)
+        {
+        case ParseState2.Pending:
+            string remaining = this.Text;
+            string field = string.Empty;
+            int value = -1;
+            StepValueHelper.SplitTopLevelComma(ref remaining, ref field);
+            field = field.Trim();
+            // Each field loses its first character after trimming; an empty field makes Remove
+            // throw.
+            field = field.Remove(0, 1);
+            StepValueHelper.SplitTopLevelComma(ref remaining, ref field);
+            field = field.Trim();
+            field = field.Remove(0, 1);
+            StepValueHelper.SplitTopLevelComma(ref remaining, ref field);
+            field = field.Trim();
+            field = field.Remove(0, 1);
+            // Only the third top-level field is kept. TryParse sets value to 0 on failure, so
+            // referenceIndex becomes 0, not -1.
+            int.TryParse(field, out value);
+            this.referenceIndex = value;
+            this.Visited = false;
+            this.Kind = ParseState2.Resolved;
+            return;
+        case ParseState2.Resolved:
+            break;
+        // Only Revisit leaves Visited true; every other state clears it at the top.
+        case ParseState2.Revisit:
+            this.Visited = true;
+            break;
+        }
+    }
+}
+internal sealed class OffsetCone : LayoutBase
+{
+    public OffsetCone()
+    {
+    }
+
+    public OffsetCone(double profileDiameter, double coneDiameter, double angle)
+    {
+        double offsetX, coneTop, sag, coneBase;
+
+        Cutter profile = new CircularProfile(profileDiameter, 1.0d);
+        Cutter cone = new ConeGeometry(coneDiameter, angle, 10.0d);
+        Cutter cylinder = new Cylinder(coneDiameter, 20.0d);
+        double halfProfile = profileDiameter / 2.0d;
+        double halfCone = coneDiameter / 2.0d;
+        // Tangent point of the profile circle against a cone of half-angle angle (radians). For
+        // profileDiameter 10 and angle pi/4: offsetX 3.536, sag 1.464, coneBase -2.071; with
+        // coneDiameter 20, coneTop is 7.929.
+        offsetX = halfProfile * Math.Cos(angle);
+        sag = halfProfile - Math.Sqrt(halfProfile * halfProfile - offsetX * offsetX);
+        // An angle of zero makes Math.Tan zero and the heights infinite.
+        coneBase = -(offsetX / Math.Tan(angle) - sag);
+        coneTop = halfCone / Math.Tan(angle) + coneBase;
+        // The cylinder starts where the cone ends, so the three cutters stack without a gap.
+        double cylinderBase = coneTop;
+        this.AddChild(profile, offsetX, sag, 0.0d);
+        this.AddChild(cone, coneDiameter / 2.0d, coneTop, coneBase);
+        this.AddChild(cylinder, coneDiameter / 2.0d, coneTop + 20.0d, cylinderBase);
+        this.Margin = 30.0;
+    }
+}
+internal static class CurveEvaluator
+{
+    public static ExpVector ToExpVector(this SketchCurve curve, Scalar t)
+    {
+        return curve.ToExpVectorInFrame(t, curve.GetAxesType());
+    }
+
+    public static ExpVector ToExpVectorInFrame(this SketchCurve curve, Scalar t, IVectorSet frame)
+    {
+        if (curve.GetAxesType() != null)
+        {
+            ExpVector tangent = curve.TangentAt(t);
+            if (tangent == null) return null;
+            // With axes set, the result is the tangent crossed with Z, a direction perpendicular
+            // to the tangent in the XY plane; a null tangent yields null.
+            ExpVector direction = ExpVector.Cross(tangent, (ExpVector)Vector3D.AxisZ);
+            if (frame == curve.GetAxesType())
+                return direction;
+            return TransformationFactory.ChangeCsDirectionCopy(frame, direction, curve.GetAxesType());
+        }
+
+        // The expression is built against a fresh parameter and t is substituted afterwards, so
+        // t's own dependencies do not get mixed into the reparameterised terms.
+        Param zero = new Param(StringResources.GetString(922895066), true);
+        ExpVector point = curve.PointAt(zero);
+
+        ExpVector flat = new ExpVector(point.x.ReParam(zero).ReParam(zero), point.y.ReParam(zero).ReParam(zero), point.z.ReParam(zero).ReParam(zero));
+        flat.x.ModifyValues(zero, t);
+        flat.y.ModifyValues(zero, t);
+        flat.z.ModifyValues(zero, t);
+
+        // A null frame returns the expression without a coordinate change.
+        if (frame == null) return flat;
+        return TransformationFactory.ChangeCsName(frame, flat);
+    }
+
+    public static bool HasEndpoints(this SketchCurve curve)
+    {
+        return curve.GetInverseLookup() != null && curve.GetEvaluation() != null;
+    }
+
+    public static bool IsSameCurve(this SketchCurve s, SketchCurve o)
+    {
+        if (s == null) return o == null;
+        if (o == null) return s == null;
+        // Distinct instances count as the same curve when their runtime type and ObjectId both
+        // match.
+        return ReferenceEquals(s, o) || s.GetType() == o.GetType() && s.ObjectId == o.ObjectId;
+    }
+
+    public static ExpVector FirstVector(this SketchCurve curve, IVectorSet frame)
+    {
+        using (IEnumerator<ExpVector> newPointEnum = curve.EnumerateVectors(frame).GetEnumerator())
+        {
+            newPointEnum.MoveNext();
+            return newPointEnum.Current;
+        }
+    }
+
+    public static ExpVector EndVectorInFrame(this SketchCurve curve, IVectorSet frame)
+    {
+        var evaluation = curve.GetEvaluation();
+
+        return evaluation != null ? TransformationFactory.ChangeCsCopy(frame, evaluation, curve.GetAxesType()) : null;
+    }
+
+    /// <summary>
+    /// Lazy: frames are compared by reference, and when they match the curve's own tuples are
+    /// yielded without a change of coordinates.
+    /// </summary>
+    public static IEnumerable<ExpVector> EnumerateVectors(this SketchCurve curve, IVectorSet frame)
+    {
+        if (frame == curve.GetAxesType())
+        {
+            foreach (ExpVector expVector in curve.YieldCurveNTuple())
+            {
+                yield return expVector;
+            }
+        }
+        else
+        {
+            foreach (ExpVector expVector1 in curve.YieldCurveNTuple())
+            {
+                yield return TransformationFactory.ChangeCsCopy(frame, expVector1, curve.GetAxesType());
+            }
+        }
+    }
+
+    public static ExpVector GetPointInFrame(this SketchCurve curve, Scalar t, IVectorSet frame)
+    {
+        if (frame == curve.GetAxesType())
+            return curve.PointAt(t);
+
+        return TransformationFactory.ChangeCsCopy(frame, curve.PointAt(t), curve.GetAxesType());
+    }
+
+    public static ExpVector GetTangentInFrame(this SketchCurve curve, Scalar t, IVectorSet frame)
+    {
+        if (frame == curve.GetAxesType())
+            return curve.TangentAt(t);
+
+        return TransformationFactory.ChangeCsDirectionCopy(frame, curve.TangentAt(t), curve.GetAxesType());
+    }
+    public static ExpVector OffsetPoint(this SketchCurve curve, Scalar t, Scalar distance, IVectorSet frame)
+    {
+        // Same frame as the curve skips both coordinate changes; the offset runs along the unit
+        // vector from ToExpVector.
+        if (frame == curve.GetAxesType())
+            return curve.PointAt(t) + curve.ToExpVector(t).Normalize() * distance;
+        return curve.GetPointInFrame(t, frame) + curve.ToExpVectorInFrame(t, frame).Normalize() * distance;
+    }
+
+    /// <summary>
+    /// Second tuple minus first, both moved into frame first.
+    /// </summary>
+    public static ExpVector GetSegmentVector(this SketchCurve curve, IVectorSet frame)
+    {
+        using var newPointEnum = curve.YieldCurveNTuple().GetEnumerator();
+        newPointEnum.MoveNext();
+        var firstPoint = TransformationFactory.ChangeCsCopy(frame, newPointEnum.Current, curve.GetAxesType());
+        newPointEnum.MoveNext();
+        var lastPoint = TransformationFactory.ChangeCsCopy(frame, newPointEnum.Current, curve.GetAxesType());
+        return (lastPoint - firstPoint);
+    }
+
+    public static ExpVector VectorAtIndex(this SketchCurve curve, int vertNumber, IVectorSet frame)
+    {
+        using var newPointEnum = curve.YieldCurveNTuple().GetEnumerator();
+        var res = -1;
+
+        // vertNumber is zero-based: for 2, MoveNext runs three times and Current is the third
+        // tuple.
+        while (res < vertNumber && newPointEnum.MoveNext())
+            res++;
+
+        return TransformationFactory.ChangeCsCopy(frame, newPointEnum.Current, curve.GetAxesType());
+    }
+
+    public static Vector3D PositionAtIndex(this SketchCurve curve, int vertNumber, IVectorSet frame)
+    {
+        using var newPointEnum = curve.YieldCurveNTuple().GetEnumerator();
+        var res = -1;
+
+        while (res < vertNumber && newPointEnum.MoveNext())
+            res++;
+
+        return TransformationFactory.ChangeCsCopy(frame, newPointEnum.Current.ToVector3D(), curve.GetAxesType());
+    }
+
+    public static ExpVector FirstVectorInFrame(this SketchCurve curve, IVectorSet frame)
+    {
+        using var fte = curve.YieldCurveNTuple().GetEnumerator();
+        fte.MoveNext();
+        return TransformationFactory.ChangeCsCopy(frame, fte.Current, curve.GetAxesType());
+    }
+    public static ExpVector SecondVectorInFrame(this SketchCurve curve, IVectorSet frame)
+    {
+        using var fte = curve.YieldCurveNTuple().GetEnumerator();
+        fte.MoveNext();
+        fte.MoveNext();
+        return TransformationFactory.ChangeCsCopy(frame, fte.Current, curve.GetAxesType());
+    }
+
+    public static ExpVector AdvanceAlongTangent(this SketchCurve curve, Scalar t, Scalar distance)
+    {
+        return curve.PointAt(t) + curve.ToExpVector(t).Normalize() * distance;
+    }
+
+    /// <summary>
+    /// Same substitution as ToExpVectorInFrame: evaluate at a fresh parameter, then put t in its
+    /// place.
+    /// </summary>
+    public static ExpVector AdvanceWithFreshParam(this SketchCurve curve, Scalar t, Scalar distance)
+    {
+        var zero = new Param(StringResources.GetString(922895066), true);
+        ExpVector advanced = curve.AdvanceAlongTangent(zero, distance);
+        ExpVector flat = new ExpVector(advanced.x.ReParam(zero), advanced.y.ReParam(zero), advanced.z.ReParam(zero));
+        flat.x.ModifyValues(zero, t);
+        flat.y.ModifyValues(zero, t);
+        flat.z.ModifyValues(zero, t);
+        return flat;
+    }
+
+}

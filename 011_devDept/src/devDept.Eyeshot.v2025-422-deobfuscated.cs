@@ -1,0 +1,1388 @@
+using System;
+using System.IO;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Runtime.CompilerServices;
+
+internal static class StringResources
+{
+    private static short _fixedKeyLength;
+    private static int _state;
+    private static int _flags;
+    private static int _seed;
+    private static ConcurrentDictionary<int, string> _cache;
+    private static ResourceStreamReader _reader;
+    private static byte[] _sharedKey;
+    private static byte[] _publicKeyToken;
+    private static int _initialSeed;
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    static StringResources()
+    {
+        int seedA = 1697501058;
+        int seedB = -179738857 ^ seedA;
+        _cache = new ConcurrentDictionary<int, string>();
+        _initialSeed += -~-~~-~-(-~~(-1952187076 - seedA - seedB));
+        _flags |= 16;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    internal static string GetString(int id)
+    {
+        string value;
+        // The lock-free cache read comes first. A miss falls through to Resolve, which takes the
+        // lock on the same dictionary.
+        if (_cache.TryGetValue(id, out value))
+        {
+            return value;
+        }
+        return Resolve(id, true);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string Resolve(int id, bool cacheResult)
+    {
+        int seedA = -73944889;
+        int seedB = seedA ^ 1423037613;
+        int part;
+        int runningKey = 0;
+        string text = null;
+        byte[] key = null;
+        byte[] data = null;
+        byte[] token = null;
+        int length = 0;
+        int headerFlags = 0;
+        int state = 0;
+        int expectedState = 0;
+        int marker = 0;
+        bool checkCache = false;
+        bool retry;
+        do
+        {
+            // After a redirect, the new id may already be cached, which avoids reading the stream
+            // again.
+            if (checkCache && _cache.TryGetValue(id, out text))
+            {
+                return text;
+            }
+            retry = false;
+            bool lockTaken = false;
+            try
+            {
+                Monitor.Enter(_cache, ref lockTaken);
+                if (_reader == null)
+                {
+                    Assembly assembly = Assembly.GetExecutingAssembly();
+                    _state |= seedA + 1429896529 + seedB;
+                    StringBuilder nameBuilder = new StringBuilder();
+                    part = -584941449 - seedA - seedB;
+                    nameBuilder.Append((char)(byte)(part >> 16)).Append((char)(byte)(part >> 24)).Append((char)(byte)part)
+                        .Append((char)(byte)(part >> 8));
+                    part = -69640900 + seedA ^ seedB;
+                    nameBuilder.Append((char)(byte)part).Append((char)(byte)(part >> 8)).Append((char)(byte)(part >> 16))
+                        .Append((char)(byte)(part >> 24));
+                    part = (seedA ^ 1052029475) + seedB;
+                    nameBuilder.Append((char)(byte)(part >> 16)).Append((char)(byte)(part >> 8)).Append((char)(byte)(part >> 24))
+                        .Append((char)(byte)part);
+                    part = -1428259675 - seedA - seedB;
+                    nameBuilder.Append((char)(byte)part).Append((char)(byte)(part >> 8));
+                    Stream resourceStream = assembly.GetManifestResourceStream(nameBuilder.ToString());
+                    _reader = new ResourceStreamReader(resourceStream);
+                    short keyLength = (short)(_reader.ReadInt16() ^ (short)~-(-~~-~-~-~(seedA + 1428307153 ^ seedB)));
+                    if (keyLength == 0)
+                    {
+                        _fixedKeyLength = (short)(_reader.ReadInt16() ^ (short)(-~~-(-~~-~-~((seedA ^ 1422986912) - seedB))));
+                    }
+                    else
+                    {
+                        _sharedKey = _reader.ReadBytes(keyLength);
+                    }
+                    AssemblyName assemblyName = GetAssemblyName(assembly);
+                    _publicKeyToken = GetPublicKeyToken(assemblyName);
+                    runningKey = _initialSeed;
+                    _initialSeed = 0;
+                    runningKey ^= -1969081095 - seedA ^ seedB;
+                    runningKey ^= -1878362708 + seedA + seedB;
+                    int mixed = 1861201962 - seedA ^ seedB ^ runningKey;
+                    int shift = (seedA ^ 1423037464) - seedB;
+                    SequenceFactory.TransformedSequence sequence = new SequenceFactory.TransformedSequence(1280396379 - seedA | seedB);
+                    sequence.Seed = mixed;
+                    ICurrentItem<int> enumerator = ((IIterable<int>)sequence).GetEnumerator();
+                    try
+                    {
+                        while (enumerator.IsActive())
+                        {
+                            int item = enumerator.GetCurrent();
+                            mixed ^= item - shift;
+                            shift -= mixed + 3 >> 8;
+                        }
+                    }
+                    finally
+                    {
+                        if (enumerator != null)
+                        {
+                            enumerator.Dispose();
+                        }
+                    }
+                    int adjustment = (seedA + -1280391088 - seedB) * mixed % (-1434920370 - seedA ^ seedB);
+                    runningKey ^= seedA + 1429001217 + seedB + -~-~-~~-~-~((1423037439 ^ seedA) - seedB);
+                    runningKey ^= -~~-(-~-~~(seedA + 1987786895 ^ seedB));
+                    runningKey += adjustment;
+                    _seed = runningKey;
+                    _state = _state & -1159850845 - seedA - seedB ^ (seedA ^ -1423046947) + seedB;
+                    if ((_flags & ~-(-~~-~-~(-1428286178 - seedA - seedB))) == 0)
+                    {
+                        _state = seedA + -1280368887 ^ seedB;
+                    }
+                }
+                else
+                {
+                    runningKey = _seed;
+                }
+                if (_state == (seedA ^ -1423050857) + seedB)
+                {
+                    char[] failure = new char[3]
+                    {
+                        (char)(-1280396437 + seedA ^ seedB),
+                        '0',
+                        (char)(-1428286071 - seedA - seedB)
+                    };
+                    text = new string(failure);
+                    return text;
+                }
+                int position = id ^ -1745708584 + seedA + seedB ^ runningKey;
+                position ^= -2060431791 - seedA ^ seedB;
+                _reader.GetStream().Position = (long)position;
+                if (_sharedKey != null)
+                {
+                    key = _sharedKey;
+                }
+                else
+                {
+                    short keyLength;
+                    if (_fixedKeyLength == -1)
+                    {
+                        keyLength = (short)(_reader.ReadInt16() ^ (-1423040283 ^ seedA) + seedB ^ position);
+                    }
+                    else
+                    {
+                        keyLength = _fixedKeyLength;
+                    }
+                    if (keyLength == 0)
+                    {
+                        key = null;
+                    }
+                    else
+                    {
+                        key = _reader.ReadBytes(keyLength);
+                        for (int keyIndex = 0; keyIndex != key.Length; keyIndex++)
+                        {
+                            key[keyIndex] ^= (byte)(_seed >> ((3 & keyIndex) << 3));
+                        }
+                    }
+                }
+                int header = _reader.ReadInt32() ^ position ^ -~-~-~~-~(295259833 + seedA ^ seedB) ^ runningKey;
+                if (header == (seedA ^ -1423037613 | seedB))
+                {
+                    byte[] redirect = _reader.ReadBytes(4);
+                    id = seedA + 288888762 - seedB ^ runningKey;
+                    id = (redirect[2] | redirect[3] << 16 | redirect[0] << 8 | redirect[1] << 24) ^ -id;
+                    checkCache = true;
+                    retry = true;
+                }
+                else
+                {
+                    state = _state;
+                    expectedState = (-1421503269 ^ seedA) + seedB;
+                    marker = state - 12;
+                    headerFlags = header;
+                    length = header & (-1524503858 + seedA ^ seedB);
+                    data = _reader.ReadBytes(length);
+                    token = _publicKeyToken;
+                }
+            }
+            finally
+            {
+                if (lockTaken)
+                {
+                    Monitor.Exit(_cache);
+                }
+            }
+        }
+        while (retry);
+        bool asciiEncoded = (headerFlags & -1940829091 - seedA + seedB) != 0;
+        bool compressed = (headerFlags & (867087267 + seedA ^ seedB)) != 0;
+        bool skipCache = (headerFlags & -891415247 - seedA - seedB) != 0;
+        byte keyByte = key[1];
+        int dataLength = data.Length;
+        byte previous = (byte)(11 + dataLength ^ 7 + keyByte);
+        uint generator = (key[0] | (uint)key[2] << 8) + ((uint)previous << 3);
+        ushort pad = 0;
+        int index = 0;
+        while (index < dataLength)
+        {
+            if ((1 & index) == 0)
+            {
+                generator = generator * (uint)(seedA ^ 1423087440 ^ seedB) + (uint)(seedA + -1277865370 - seedB);
+                pad = (ushort)(generator >> 16);
+            }
+            byte padByte = (byte)pad;
+            pad >>= 8;
+            byte current = data[index];
+            data[index] = (byte)(keyByte ^ current ^ 3 + previous ^ padByte);
+            index++;
+            previous = current;
+        }
+        if ((token != null) != !(state == expectedState))
+        {
+            for (int tokenIndex = 0; tokenIndex < length; tokenIndex++)
+            {
+                byte tokenByte = token[7 & tokenIndex];
+                tokenByte = (byte)((tokenByte << 3) | (tokenByte >> 5));
+                data[tokenIndex] = (byte)(data[tokenIndex] ^ tokenByte);
+            }
+        }
+        byte[] decoded;
+        int decodedLength;
+        if (!compressed)
+        {
+            decoded = data;
+            decodedLength = length;
+        }
+        else
+        {
+            decodedLength = data[2] | (data[0] << 16) | (data[3] << 8) | (data[1] << 24);
+            decoded = new byte[decodedLength];
+            Decompress(data, 4, decoded);
+        }
+        if (asciiEncoded && marker == expectedState - 12)
+        {
+            char[] chars = new char[decodedLength];
+            for (int charIndex = 0; charIndex < decodedLength; charIndex++)
+            {
+                chars[charIndex] = (char)decoded[charIndex];
+            }
+            text = new string(chars);
+        }
+        else
+        {
+            char[] chars = new char[decodedLength / 2];
+            int byteIndex = 0;
+            int charIndex = 0;
+            while (byteIndex < decodedLength)
+            {
+                chars[charIndex++] = (char)(decoded[byteIndex] | (decoded[byteIndex + 1] << 8));
+                byteIndex += 2;
+            }
+            text = new string(chars);
+        }
+        marker += (1423037650 ^ seedA ^ seedB) + (3 & marker) << 5;
+        if (marker != expectedState - 12 + (-1428286032 - seedA - seedB + (expectedState - 12 & 3) << 5))
+        {
+            int fallback = length + id ^ (seedA ^ -1420798263) + seedB ^ marker & (-1280397152 + seedA ^ seedB);
+            StringBuilder formatBuilder = new StringBuilder();
+            part = -1428286071 - seedA - seedB;
+            formatBuilder.Append((char)(byte)part);
+            text = fallback.ToString(formatBuilder.ToString());
+        }
+        if (!skipCache & cacheResult)
+        {
+            text = string.Intern(text);
+            _cache[id] = text;
+            // When the cache reaches this size the resource stream and keys are released. Any
+            // later miss reopens them, because _reader is reset to null.
+            if (_cache.Count == (1423044006 ^ seedA ^ seedB))
+            {
+                bool releaseTaken = false;
+                ConcurrentDictionary<int, string> cache = _cache;
+                try
+                {
+                    Monitor.Enter(cache, ref releaseTaken);
+                    if (_reader != null)
+                    {
+                        _reader.Close();
+                        _reader = null;
+                        _sharedKey = null;
+                        _publicKeyToken = null;
+                    }
+                }
+                finally
+                {
+                    if (releaseTaken)
+                    {
+                        Monitor.Exit(cache);
+                    }
+                }
+            }
+        }
+        return text;
+    }
+
+    private static AssemblyName GetAssemblyName(Assembly assembly)
+    {
+        try
+        {
+            return assembly.GetName();
+        }
+        catch
+        {
+            return new AssemblyName(assembly.FullName);
+        }
+    }
+
+    private static byte[] GetPublicKeyToken(AssemblyName assemblyName)
+    {
+        byte[] array = assemblyName.GetPublicKeyToken();
+        if (array != null && array.Length == 0)
+        {
+            array = null;
+        }
+        return array;
+    }
+
+    /// <summary>
+    /// Back-reference decoder. Each control byte gives 8 flags, low bit first. A set flag means a
+    /// 2-byte pair: length is the top 6 bits plus 3, and distance is the low 10 bits. A distance
+    /// pointing before the output start ends decoding early, leaving the rest zero.
+    /// </summary>
+    private static void Decompress(byte[] input, int inputPosition, byte[] output)
+    {
+        int source;
+        int outputPosition = 0;
+        int bit = 128;
+        int control = 0;
+        int outputLength = output.Length;
+        while (outputPosition < outputLength)
+        {
+            if ((bit = bit << 1) == 256)
+            {
+                bit = 1;
+                control = input[inputPosition++];
+            }
+            if ((control & bit) != 0)
+            {
+                int count = (input[inputPosition] >> 2) + 3;
+                int distance = ((input[inputPosition] << 8) | input[inputPosition + 1]) & 0x3FF;
+                inputPosition += 2;
+                source = outputPosition - distance;
+                if (source < 0)
+                {
+                    return;
+                }
+                // The copy may overlap its own output, which repeats the recent bytes. It stops at
+                // the output length even if count remains.
+                while ((count = count - 1) >= 0)
+                {
+                    if (outputPosition < outputLength)
+                    {
+                        output[outputPosition++] = output[source++];
+                        continue;
+                    }
+                    break;
+                }
+            }
+            else
+            {
+                output[outputPosition++] = input[inputPosition++];
+            }
+        }
+    }
+
+    private sealed class ResourceStreamReader
+    {
+        private Stream _stream;
+        private byte[] _buffer;
+
+        public ResourceStreamReader(Stream stream)
+        {
+            _stream = stream;
+            _buffer = new byte[4];
+        }
+
+        public Stream GetStream()
+        {
+            return _stream;
+        }
+
+        public short ReadInt16()
+        {
+            FillBuffer(2);
+            return (short)(_buffer[0] | (_buffer[1] << 8));
+        }
+
+        public int ReadInt32()
+        {
+            FillBuffer(4);
+            return _buffer[0] | (_buffer[1] << 8) | (_buffer[2] << 16) | (_buffer[3] << 24);
+        }
+
+        private static void ThrowEndOfStream()
+        {
+            throw new EndOfStreamException();
+        }
+
+        /// <summary>
+        /// Loops because Stream.Read may return fewer bytes than asked. A zero read means end of
+        /// stream and throws.
+        /// </summary>
+        private void FillBuffer(int count)
+        {
+            int offset = 0;
+            int read = 0;
+            if (count == 1)
+            {
+                read = _stream.ReadByte();
+                if (read == -1)
+                {
+                    ThrowEndOfStream();
+                }
+                _buffer[0] = (byte)read;
+                return;
+            }
+            do
+            {
+                read = _stream.Read(_buffer, offset, count - offset);
+                if (read == 0)
+                {
+                    ThrowEndOfStream();
+                }
+                offset += read;
+            }
+            while (offset < count);
+        }
+
+        /// <summary>
+        /// Clears the field before closing so that a second Close does nothing.
+        /// </summary>
+        public void Close()
+        {
+            Stream stream = _stream;
+            _stream = null;
+            stream?.Close();
+            _buffer = null;
+        }
+
+        /// <summary>
+        /// A short stream is not an error here; the returned array is trimmed to the bytes actually
+        /// read.
+        /// </summary>
+        public byte[] ReadBytes(int count)
+        {
+            if (count < 0)
+            {
+                throw new ArgumentOutOfRangeException();
+            }
+            byte[] array = new byte[count];
+            int offset = 0;
+            do
+            {
+                int read = _stream.Read(array, offset, count);
+                if (read == 0)
+                {
+                    break;
+                }
+                offset += read;
+                count -= read;
+            }
+            while (count > 0);
+            if (offset != array.Length)
+            {
+                byte[] array2 = new byte[offset];
+                Buffer.BlockCopy(array, 0, array2, 0, offset);
+                array = array2;
+            }
+            return array;
+        }
+    }
+}
+
+internal sealed class IndexedTermBinding : Element2
+{
+    internal AxisPlacement _binding;
+
+    internal Element2 _target;
+
+    private int _targetId;
+
+    private int _bindingId;
+
+    internal IndexedTermBinding(int id, string type, string text, Dictionary<int, Element2> references, ref int position, bool deferred)
+        : base(id, type, text, references, ref position, deferred)
+    {
+        _binding = null;
+        _target = null;
+        _bindingId = -1;
+        _targetId = -1;
+        ResolveReferences(references, deferred);
+    }
+
+    public IndexedTermBinding(GeometryEntry entry, AxisPlacement placement)
+    {
+        _target = entry.Target;
+        _binding = placement;
+    }
+
+    /// <summary>
+    /// Two-pass resolution. The first call parses the target and binding ids from the record text.
+    /// Later calls look them up and reach Complete only once both exist, so a forward reference
+    /// stays unresolved until another pass.
+    /// </summary>
+    internal override void ResolveReferences(Dictionary<int, Element2> references, bool deferred)
+    {
+        Visited = false;
+        switch (Kind)
+        {
+            case ParseState2.Start:
+                {
+                    string text = Text;
+                    int index = text.IndexOf(StringResources.GetString(923163388));
+                    while (index > -1)
+                    {
+                        text = text.Remove(0, 1);
+                        index = text.IndexOf(StringResources.GetString(923163388));
+                    }
+                    index = text.IndexOf(StringResources.GetString(923163380));
+                    while (index > -1)
+                    {
+                        text = text.Remove(index, 1);
+                        index = text.IndexOf(StringResources.GetString(923163380));
+                    }
+                    string text2 = string.Empty;
+                    StepValueHelper.SplitTopLevelComma(ref text, ref text2);
+                    text2 = text2.Trim();
+                    // Drops the leading reference sigil before parsing the number. An unparsable
+                    // id becomes -1, which Find will not match.
+                    text2 = text2.Remove(0, 1);
+                    if (!int.TryParse(text2, out var result))
+                    {
+                        _targetId = -1;
+                    }
+                    else
+                    {
+                        _targetId = result;
+                    }
+                    StepValueHelper.SplitTopLevelComma(ref text, ref text2);
+                    text2 = text2.Trim();
+                    text2 = text2.Remove(0, 1);
+                    if (!int.TryParse(text2, out result))
+                    {
+                        _bindingId = -1;
+                    }
+                    else
+                    {
+                        _bindingId = result;
+                    }
+                    Visited = false;
+                    Kind = ParseState2.ReadEntities;
+                    break;
+                }
+            case ParseState2.ReadEntities:
+                {
+                    _target = Element2.Find(_targetId, references);
+                    _binding = Element2.Find(_bindingId, references) as AxisPlacement;
+                    if (_target != null && _binding != null)
+                    {
+                        Visited = true;
+                        Kind = ParseState2.Complete;
+                    }
+                    break;
+                }
+            case ParseState2.Complete:
+                Visited = true;
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Writes the target first so its entity id can be referenced, then the placement, then this
+    /// record pointing at both. A target of an unlisted type keeps id -1.
+    /// </summary>
+    internal int ResolveAndReport(StepExporter exporter)
+    {
+        int targetId = -1;
+        if (_target is SpectralSeries)
+        {
+            targetId = (_target as SpectralSeries).WriteEntry(exporter);
+        }
+        else if (_target is CurveRecord)
+        {
+            targetId = (_target as CurveRecord).WriteRecord(exporter);
+        }
+        else if (_target is EntityLoop)
+        {
+            targetId = (_target as EntityLoop).WriteEntry(exporter);
+        }
+        else if (_target is DimensionRecord)
+        {
+            targetId = (_target as DimensionRecord).Report(exporter);
+        }
+        else if (_target is FunctionCell)
+        {
+            targetId = (_target as FunctionCell).WriteCell(exporter, false);
+        }
+        else if (_target is DirectionEntity)
+        {
+            targetId = (_target as DirectionEntity).WriteEntry(exporter);
+        }
+        else if (_target is GeometryRecord)
+        {
+            targetId = (_target as GeometryRecord).WriteRecord(exporter);
+        }
+        else if (_target is FaceEntity)
+        {
+            targetId = (_target as FaceEntity).WriteEntry(exporter);
+        }
+        else if (_target is ArrayCell)
+        {
+            targetId = (_target as ArrayCell).Write(exporter);
+        }
+        int bindingId = _binding.WriteEntity(exporter);
+        string ext = string.Empty;
+        int entityId = exporter.WriteEntity(StringResources.GetString(923142318), ref ext);
+        string value = string.Format(StringResources.GetString(923142289), targetId, bindingId);
+        ext += value;
+        exporter.GetWriter().WriteLine(ext);
+        return entityId;
+    }
+}
+internal sealed class LinearSystemSolver
+{
+    private StringMatcher _matcher;
+
+    private PivotFinder _pivotFinder;
+
+    private AbsoluteSumCalculator _absoluteSum;
+
+    private VectorMath2 _vectorMath;
+
+    private AdapterFactory _machine;
+
+    private Buffer3 _scaledAdder;
+
+    private MatrixColumnScaler _scaler;
+
+    private MixerSource _triangularSolver;
+
+    private ErrorLog _errorLog;
+
+    public LinearSystemSolver(StringMatcher matcher, PivotFinder pivotFinder, AbsoluteSumCalculator absoluteSum, VectorMath2 vectorMath, AdapterFactory machine, Buffer3 scaledAdder, MatrixColumnScaler scaler, MixerSource triangularSolver, ErrorLog errorLog)
+    {
+        _matcher = matcher;
+        _pivotFinder = pivotFinder;
+        _absoluteSum = absoluteSum;
+        _vectorMath = vectorMath;
+        _machine = machine;
+        _scaledAdder = scaledAdder;
+        _scaler = scaler;
+        _triangularSolver = triangularSolver;
+        _errorLog = errorLog;
+    }
+
+    public LinearSystemSolver()
+    {
+        StringMatcher matcher = new StringMatcher();
+        ErrorLog errorLog;
+        PivotFinder pivotFinder = new PivotFinder();
+        AbsoluteSumCalculator absoluteSum = new AbsoluteSumCalculator();
+        VectorMath2 vectorMath = new VectorMath2();
+        Context context = new Context();
+        Buffer3 scaledAdder = new Buffer3();
+        MatrixColumnScaler scaler = new MatrixColumnScaler();
+        errorLog = new ErrorLog();
+        MachineParameters parameters = new MachineParameters(context);
+        ArrayReader reader = new ArrayReader(context);
+        LevelEstimator estimator = new LevelEstimator(context);
+        Pipeline pipeline = new Pipeline(context, parameters, reader, estimator);
+        AdapterFactory machine = new AdapterFactory(matcher, pipeline);
+        MixerSource triangularSolver = new MixerSource(matcher, errorLog);
+        _matcher = matcher;
+        _pivotFinder = pivotFinder;
+        _absoluteSum = absoluteSum;
+        _vectorMath = vectorMath;
+        _machine = machine;
+        _scaledAdder = scaledAdder;
+        _scaler = scaler;
+        _triangularSolver = triangularSolver;
+        _errorLog = errorLog;
+    }
+
+    /// <summary>
+    /// Solves op(A)*x = scale*b for triangular A, with scale ≤ 1 chosen so no intermediate value
+    /// overflows. Indices are 1-based through the *Shift offsets, so element (i,j) of A sits at a[i
+    /// + j*lda + aShift]. info &lt; 0 names the bad argument position. n = 0 returns at once with
+    /// scale left as given.
+    /// </summary>
+    public void SolveScaled(string uplo, string trans, string diag, string normin, int n, double[] a, int aOffset, int lda, ref double[] x, int xOffset, ref double scale, ref double[] cnorm, int cnormOffset, ref int info)
+    {
+        bool upper;
+        bool notran;
+        bool nounit;
+        int j;
+        int i;
+        int jfirst = 0;
+        int jlast = 0;
+        int jinc = 0;
+        int imax;
+        int columnBase;
+        double smlnum;
+        double bignum;
+        double tscal;
+        double tmax;
+        double xmax;
+        double xbnd;
+        double grow = 0.0;
+        double tjj;
+        double tjjs = 0.0;
+        double xj;
+        double rec;
+        double uscal;
+        double sumj;
+        // The shifts turn 1-based (row, column) and vector indices into positions within the flat
+        // arrays at the given offsets.
+        int aShift = -1 - lda + aOffset;
+        int xShift = -1 + xOffset;
+        int cnormShift = -1 + cnormOffset;
+        // Only the first character of each option string is compared.
+        uplo = uplo.Substring(0, 1);
+        trans = trans.Substring(0, 1);
+        diag = diag.Substring(0, 1);
+        normin = normin.Substring(0, 1);
+        info = 0;
+        upper = _matcher.Matches(uplo, StringResources.GetString(923160912));
+        notran = _matcher.Matches(trans, StringResources.GetString(923160896));
+        nounit = _matcher.Matches(diag, StringResources.GetString(923160896));
+        if (!upper && !_matcher.Matches(uplo, StringResources.GetString(923160904)))
+        {
+            info = -1;
+        }
+        else if (!notran && !_matcher.Matches(trans, StringResources.GetString(923160620)) && !_matcher.Matches(trans, StringResources.GetString(923160612)))
+        {
+            info = -2;
+        }
+        else if (!nounit && !_matcher.Matches(diag, StringResources.GetString(923160912)))
+        {
+            info = -3;
+        }
+        else if (!_matcher.Matches(normin, StringResources.GetString(923159170)) && !_matcher.Matches(normin, StringResources.GetString(923160896)))
+        {
+            info = -4;
+        }
+        else if (n < 0)
+        {
+            info = -5;
+        }
+        else if (lda < System.Math.Max(1, n))
+        {
+            info = -7;
+        }
+        if (info != 0)
+        {
+            _errorLog.Report(StringResources.GetString(923159162), -info);
+            return;
+        }
+        if (n == 0)
+        {
+            return;
+        }
+        // smlnum is a safe minimum divided by precision, and bignum is its reciprocal. These are
+        // the thresholds for every overflow test below.
+        smlnum = _machine.GetMachineValue(StringResources.GetString(923160784)) / _machine.GetMachineValue(StringResources.GetString(923159813));
+        bignum = 1.0 / smlnum;
+        scale = 1.0;
+        if (_matcher.Matches(normin, StringResources.GetString(923160896)))
+        {
+            if (upper)
+            {
+                for (j = 1; j <= n; j++)
+                {
+                    cnorm[j + cnormShift] = _absoluteSum.ComputeAbsoluteSum(j - 1, a, 1 + j * lda + aShift, 1);
+                }
+            }
+            else
+            {
+                // In the lower case, column j's norm covers rows j+1..n, so the last column has
+                // nothing below the diagonal and its norm is 0.
+                for (j = 1; j <= n - 1; j++)
+                {
+                    cnorm[j + cnormShift] = _absoluteSum.ComputeAbsoluteSum(n - j, a, j + 1 + j * lda + aShift, 1);
+                }
+                cnorm[n + cnormShift] = 0.0;
+            }
+        }
+        imax = _pivotFinder.FindPivotIndex(n, cnorm, cnormOffset, 1);
+        tmax = cnorm[imax + cnormShift];
+        if (tmax <= bignum)
+        {
+            tscal = 1.0;
+        }
+        else
+        {
+            // Column norms beyond bignum would overflow in the growth estimate. A and cnorm are
+            // treated as scaled by tscal, which is undone at the end on cnorm and folded into
+            // scale.
+            tscal = 1.0 / (smlnum * tmax);
+            _scaler.ScaleColumns(n, tscal, ref cnorm, cnormOffset, 1);
+        }
+        j = _pivotFinder.FindPivotIndex(n, x, xOffset, 1);
+        xmax = System.Math.Abs(x[j + xShift]);
+        xbnd = xmax;
+        bool boundReached = false;
+        if (notran)
+        {
+            // Without transpose, an upper triangle is solved from the last row upward and a lower
+            // one from the first down. The transposed case reverses this.
+            if (upper)
+            {
+                jfirst = n;
+                jlast = 1;
+                jinc = -1;
+            }
+            else
+            {
+                jfirst = 1;
+                jlast = n;
+                jinc = 1;
+            }
+            if (tscal != 1.0)
+            {
+                grow = 0.0;
+            }
+            else if (nounit)
+            {
+                // Growth bound for the non-unit case. Each step multiplies by
+                // |A(j,j)|/(|A(j,j)|+cnorm(j)). A bound that falls to smlnum or below stops the
+                // estimate and forces the careful path.
+                grow = 1.0 / System.Math.Max(xbnd, smlnum);
+                xbnd = grow;
+                j = jfirst;
+                while (jinc >= 0 ? j <= jlast : j >= jlast)
+                {
+                    if (grow <= smlnum)
+                    {
+                        boundReached = true;
+                        break;
+                    }
+                    tjj = System.Math.Abs(a[j + j * lda + aShift]);
+                    xbnd = System.Math.Min(xbnd, System.Math.Min(1.0, tjj) * grow);
+                    if (tjj + cnorm[j + cnormShift] >= smlnum)
+                    {
+                        grow *= tjj / (tjj + cnorm[j + cnormShift]);
+                    }
+                    else
+                    {
+                        grow = 0.0;
+                    }
+                    j += jinc;
+                }
+                if (!boundReached)
+                {
+                    grow = xbnd;
+                }
+            }
+            else
+            {
+                // For a unit diagonal only the off-diagonal sums grow x, so each step divides the
+                // bound by 1+cnorm(j).
+                grow = System.Math.Min(1.0, 1.0 / System.Math.Max(xbnd, smlnum));
+                j = jfirst;
+                while (jinc >= 0 ? j <= jlast : j >= jlast)
+                {
+                    if (grow <= smlnum)
+                    {
+                        break;
+                    }
+                    grow *= 1.0 / (1.0 + cnorm[j + cnormShift]);
+                    j += jinc;
+                }
+            }
+        }
+        else
+        {
+            if (upper)
+            {
+                jfirst = 1;
+                jlast = n;
+                jinc = 1;
+            }
+            else
+            {
+                jfirst = n;
+                jlast = 1;
+                jinc = -1;
+            }
+            if (tscal != 1.0)
+            {
+                grow = 0.0;
+            }
+            else if (nounit)
+            {
+                grow = 1.0 / System.Math.Max(xbnd, smlnum);
+                xbnd = grow;
+                j = jfirst;
+                while (jinc >= 0 ? j <= jlast : j >= jlast)
+                {
+                    if (grow <= smlnum)
+                    {
+                        boundReached = true;
+                        break;
+                    }
+                    xj = 1.0 + cnorm[j + cnormShift];
+                    grow = System.Math.Min(grow, xbnd / xj);
+                    tjj = System.Math.Abs(a[j + j * lda + aShift]);
+                    if (xj > tjj)
+                    {
+                        xbnd *= tjj / xj;
+                    }
+                    j += jinc;
+                }
+                if (!boundReached)
+                {
+                    grow = System.Math.Min(grow, xbnd);
+                }
+            }
+            else
+            {
+                grow = System.Math.Min(1.0, 1.0 / System.Math.Max(xbnd, smlnum));
+                j = jfirst;
+                while (jinc >= 0 ? j <= jlast : j >= jlast)
+                {
+                    if (grow <= smlnum)
+                    {
+                        break;
+                    }
+                    xj = 1.0 + cnorm[j + cnormShift];
+                    grow /= xj;
+                    j += jinc;
+                }
+            }
+        }
+        // Fast path: the estimated growth bound shows the plain triangular solve cannot overflow,
+        // so no per-step scaling is needed and scale stays 1.
+        if (grow * tscal > smlnum)
+        {
+            _triangularSolver.SolveTriangular(uplo, trans, diag, n, a, aOffset, lda, ref x, xOffset, 1);
+        }
+        else
+        {
+            if (xmax > bignum)
+            {
+                scale = bignum / xmax;
+                _scaler.ScaleColumns(n, scale, ref x, xOffset, 1);
+                xmax = bignum;
+            }
+            if (notran)
+            {
+                j = jfirst;
+                while (jinc >= 0 ? j <= jlast : j >= jlast)
+                {
+                    xj = System.Math.Abs(x[j + xShift]);
+                    bool skipDivision = false;
+                    if (nounit)
+                    {
+                        tjjs = a[j + j * lda + aShift] * tscal;
+                    }
+                    else
+                    {
+                        tjjs = tscal;
+                        skipDivision = tscal == 1.0;
+                    }
+                    if (!skipDivision)
+                    {
+                        tjj = System.Math.Abs(tjjs);
+                        if (tjj > smlnum)
+                        {
+                            if (tjj < 1.0 && xj > tjj * bignum)
+                            {
+                                rec = 1.0 / xj;
+                                _scaler.ScaleColumns(n, rec, ref x, xOffset, 1);
+                                scale = rec * scale;
+                                xmax *= rec;
+                            }
+                            x[j + xShift] /= tjjs;
+                            xj = System.Math.Abs(x[j + xShift]);
+                        }
+                        else if (tjj > 0.0)
+                        {
+                            if (xj > tjj * bignum)
+                            {
+                                // Rescaling so that x(j)/tjj lands at about bignum. The extra
+                                // division by cnorm(j) > 1 leaves room for the later column update
+                                // that multiplies by x(j).
+                                rec = tjj * bignum / xj;
+                                if (cnorm[j + cnormShift] > 1.0)
+                                {
+                                    rec /= cnorm[j + cnormShift];
+                                }
+                                _scaler.ScaleColumns(n, rec, ref x, xOffset, 1);
+                                scale = rec * scale;
+                                xmax *= rec;
+                            }
+                            x[j + xShift] /= tjjs;
+                            xj = System.Math.Abs(x[j + xShift]);
+                        }
+                        else
+                        {
+                            // A zero diagonal makes the system singular. x becomes a null vector
+                            // (x(j)=1, others 0) and scale is 0, so the caller sees A*x = 0*b.
+                            for (i = 1; i <= n; i++)
+                            {
+                                x[i + xShift] = 0.0;
+                            }
+                            x[j + xShift] = 1.0;
+                            xj = 1.0;
+                            scale = 0.0;
+                            xmax = 0.0;
+                        }
+                    }
+                    if (xj > 1.0)
+                    {
+                        rec = 1.0 / xj;
+                        // Guards the coming column update. Adding |x(j)|*cnorm(j) to a vector
+                        // whose largest entry is xmax must stay below bignum, so x is halved again
+                        // past the 1/xj factor when it would not.
+                        if (cnorm[j + cnormShift] > (bignum - xmax) * rec)
+                        {
+                            rec *= 0.5;
+                            _scaler.ScaleColumns(n, rec, ref x, xOffset, 1);
+                            scale = rec * scale;
+                        }
+                    }
+                    else if (xj * cnorm[j + cnormShift] > bignum - xmax)
+                    {
+                        _scaler.ScaleColumns(n, 0.5, ref x, xOffset, 1);
+                        scale = 0.5 * scale;
+                    }
+                    if (upper)
+                    {
+                        if (j > 1)
+                        {
+                            // Column update x(1:j-1) -= x(j)*A(1:j-1,j), after which xmax is taken
+                            // afresh over the rows still to be solved.
+                            _scaledAdder.AddScaled(j - 1, -x[j + xShift] * tscal, a, 1 + j * lda + aShift, 1, ref x, xOffset, 1);
+                            i = _pivotFinder.FindPivotIndex(j - 1, x, xOffset, 1);
+                            xmax = System.Math.Abs(x[i + xShift]);
+                        }
+                    }
+                    else if (j < n)
+                    {
+                        _scaledAdder.AddScaled(n - j, -x[j + xShift] * tscal, a, j + 1 + j * lda + aShift, 1, ref x, j + 1 + xShift, 1);
+                        i = j + _pivotFinder.FindPivotIndex(n - j, x, j + 1 + xShift, 1);
+                        xmax = System.Math.Abs(x[i + xShift]);
+                    }
+                    j += jinc;
+                }
+            }
+            else
+            {
+                j = jfirst;
+                while (jinc >= 0 ? j <= jlast : j >= jlast)
+                {
+                    xj = System.Math.Abs(x[j + xShift]);
+                    uscal = tscal;
+                    rec = 1.0 / System.Math.Max(xmax, 1.0);
+                    // Before the dot product, the growth bound |x(j)| + cnorm(j)*max(xmax,1) must
+                    // fit under bignum. If it does not, x is scaled down, and by the diagonal too
+                    // when |tjjs| > 1.
+                    if (cnorm[j + cnormShift] > (bignum - xj) * rec)
+                    {
+                        rec *= 0.5;
+                        if (nounit)
+                        {
+                            tjjs = a[j + j * lda + aShift] * tscal;
+                        }
+                        else
+                        {
+                            tjjs = tscal;
+                        }
+                        tjj = System.Math.Abs(tjjs);
+                        if (tjj > 1.0)
+                        {
+                            rec = System.Math.Min(1.0, rec * tjj);
+                            uscal /= tjjs;
+                        }
+                        if (rec < 1.0)
+                        {
+                            _scaler.ScaleColumns(n, rec, ref x, xOffset, 1);
+                            scale = rec * scale;
+                            xmax *= rec;
+                        }
+                    }
+                    sumj = 0.0;
+                    if (uscal == 1.0)
+                    {
+                        if (upper)
+                        {
+                            sumj = _vectorMath.DotProduct(j - 1, a, 1 + j * lda + aShift, 1, x, xOffset, 1);
+                        }
+                        else if (j < n)
+                        {
+                            sumj = _vectorMath.DotProduct(n - j, a, j + 1 + j * lda + aShift, 1, x, j + 1 + xShift, 1);
+                        }
+                    }
+                    else if (upper)
+                    {
+                        columnBase = j * lda + aShift;
+                        for (i = 1; i <= j - 1; i++)
+                        {
+                            sumj += a[i + columnBase] * uscal * x[i + xShift];
+                        }
+                    }
+                    else if (j < n)
+                    {
+                        columnBase = j * lda + aShift;
+                        for (i = j + 1; i <= n; i++)
+                        {
+                            sumj += a[i + columnBase] * uscal * x[i + xShift];
+                        }
+                    }
+                    if (uscal == tscal)
+                    {
+                        x[j + xShift] -= sumj;
+                        xj = System.Math.Abs(x[j + xShift]);
+                        bool skipDivision = false;
+                        if (nounit)
+                        {
+                            tjjs = a[j + j * lda + aShift] * tscal;
+                        }
+                        else
+                        {
+                            tjjs = tscal;
+                            skipDivision = tscal == 1.0;
+                        }
+                        if (!skipDivision)
+                        {
+                            tjj = System.Math.Abs(tjjs);
+                            if (tjj > smlnum)
+                            {
+                                if (tjj < 1.0 && xj > tjj * bignum)
+                                {
+                                    rec = 1.0 / xj;
+                                    _scaler.ScaleColumns(n, rec, ref x, xOffset, 1);
+                                    scale = rec * scale;
+                                    // Rescaling happens before the divide: when the diagonal is
+                                    // below 1 and |x(j)| exceeds tjj*bignum, the quotient would
+                                    // overflow. Example: tjj = 0.5 and xj = 0.6*bignum; scaling x
+                                    // by 1/xj first keeps the quotient near 2.
+                                    xmax *= rec;
+                                }
+                                x[j + xShift] /= tjjs;
+                            }
+                            else if (tjj > 0.0)
+                            {
+                                if (xj > tjj * bignum)
+                                {
+                                    rec = tjj * bignum / xj;
+                                    _scaler.ScaleColumns(n, rec, ref x, xOffset, 1);
+                                    scale = rec * scale;
+                                    xmax *= rec;
+                                }
+                                x[j + xShift] /= tjjs;
+                            }
+                            else
+                            {
+                                for (i = 1; i <= n; i++)
+                                {
+                                    x[i + xShift] = 0.0;
+                                }
+                                x[j + xShift] = 1.0;
+                                scale = 0.0;
+                                xmax = 0.0;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // This branch runs only when uscal was divided by tjjs above. sumj already
+                        // carries the 1/tjjs factor, so only x(j) still needs the division here.
+                        x[j + xShift] = x[j + xShift] / tjjs - sumj;
+                    }
+                    xmax = System.Math.Max(xmax, System.Math.Abs(x[j + xShift]));
+                    j += jinc;
+                }
+            }
+            // Removes the tscal factor that was applied to the diagonal and off-diagonal terms
+            // during the careful loop.
+            scale = scale / tscal;
+        }
+        // Restores cnorm to its unscaled values so a caller reusing the norms (normin other than
+        // the compute flag) gets the true column sums.
+        if (tscal != 1.0)
+        {
+            _scaler.ScaleColumns(n, 1.0 / tscal, ref cnorm, cnormOffset, 1);
+        }
+    }
+}
+
+internal sealed class RecordParser : Entity2
+{
+    public RecordParser(int id, int parentId, int kind, int count, bool firstFlag, bool secondFlag, int level)
+        : base(id, parentId, kind, count, firstFlag, secondFlag, level)
+    {
+        label = StringResources.GetString(923233050);
+    }
+
+    public override void ProcessChildren(string line, List<Entity2> children)
+    {
+        // Field 1 and field 2 are parsed only for validation; their values are not kept. Fields
+        // 3..8 hold up to six child references, and an empty field or a zero reference means no
+        // child. The checked block makes overflow in this loop throw.
+        string[] fields = Entity2.SplitFields(line);
+        StringCodec.ParseLengthPrefix(fields[1]);
+        devDept.Geometry.Utility.DoubleParse(fields[2]);
+        checked
+        {
+            for (int index = 0; index < 6; index++)
+            {
+                string text = fields[index + 3];
+                if (!string.IsNullOrEmpty(text))
+                {
+                    int reference = StringCodec.ParseLengthPrefix(text);
+                    if (reference != 0)
+                    {
+                        MarkHalfway(reference, children);
+                    }
+                }
+            }
+        }
+    }
+}
+internal class UnimplementedValueProvider : ElementBase
+{
+    public UnimplementedValueProvider()
+    {
+    }
+}
+internal sealed class AdaptiveSubdivisionSampler : Command
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    protected double _tolerance;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    protected double _curvatureLimit;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    protected CurveData _curve;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    protected double _offset;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    protected List<IncumbentPoint> _points = new List<IncumbentPoint>();
+
+    public AdaptiveSubdivisionSampler()
+    {
+        Input = null;
+        Output = null;
+        _curve = null;
+        _offset = 0.0;
+        Children.Clear();
+        Children.Add(new RegionEntityScanner());
+        MaxSegmentLength = 0.1;
+        _tolerance = 0.01;
+        _curvatureLimit = 0.999;
+    }
+
+    public override void Dispose()
+    {
+        Children.Clear();
+        base.Dispose();
+    }
+
+    public override void Recompute()
+    {
+        SampleCurve();
+    }
+
+    public void SetTolerance(double tolerance)
+    {
+        _tolerance = tolerance;
+    }
+
+    public void SetCurvatureLimit(double limit)
+    {
+        _curvatureLimit = limit;
+    }
+
+    public void SetOffset(double offset)
+    {
+        _offset = offset;
+    }
+
+    public double GetOffset()
+    {
+        return _offset;
+    }
+
+    public void SetCurve(CurveData curve)
+    {
+        _curve = curve;
+        Children[0].Reset();
+    }
+
+    /// <summary>
+    /// Returns a copy so callers cannot change the sampler's list.
+    /// </summary>
+    public List<IncumbentPoint> GetPoints()
+    {
+        return new List<IncumbentPoint>(_points);
+    }
+
+    /// <summary>
+    /// Recursively bisects [start,end] until the chord is no longer than MaxSegmentLength and is
+    /// either flat or no longer than _tolerance. Only end points are appended, so the caller must
+    /// add the segment's start point first. The points come out in parameter order because the left
+    /// half recurses before the right.
+    /// </summary>
+    protected void Subdivide(ValueSource source, double start, double end, IncumbentPoint startPoint, IncumbentPoint endPoint)
+    {
+        double mid = start + (end - start) / 2.0;
+        IncumbentPoint midPoint = new IncumbentPoint(source.Sample(mid));
+        Children[0].ScanRegion(midPoint);
+        double length = ((Vector32)endPoint - (Vector32)startPoint).Length();
+        // A chord shorter than _tolerance ends the recursion even on a sharp bend, which bounds
+        // the depth on cusps.
+        if (length > MaxSegmentLength || (!IsFlat(startPoint, midPoint, endPoint) && length > _tolerance))
+        {
+            Subdivide(source, start, mid, new IncumbentPoint(startPoint), new IncumbentPoint(midPoint));
+            Subdivide(source, mid, end, new IncumbentPoint(midPoint), new IncumbentPoint(endPoint));
+        }
+        else
+        {
+            _points.Add(endPoint);
+        }
+    }
+
+    /// <summary>
+    /// Flat means the two half-chords point almost the same way. With _curvatureLimit 0.999, the
+    /// turn must be under about 2.6 degrees. Coincident points normalize to an undefined direction.
+    /// </summary>
+    protected bool IsFlat(IncumbentPoint first, IncumbentPoint middle, IncumbentPoint last)
+    {
+        IncumbentPoint p = new IncumbentPoint((Vector32)middle - (Vector32)first);
+        IncumbentPoint p2 = new IncumbentPoint((Vector32)last - (Vector32)middle);
+        p.Normalize();
+        p2.Normalize();
+        return p.Dot(p2) > _curvatureLimit;
+    }
+
+    /// <summary>
+    /// Each segment is sampled over its own parameter range 0..1. When segments join end to start,
+    /// the shared point appears twice in _points.
+    /// </summary>
+    protected void SampleCurve()
+    {
+        _points.Clear();
+        foreach (ValueSource segment in _curve.Segments)
+        {
+            IncumbentPoint point3D = new IncumbentPoint(segment.Sample(0.0));
+            IncumbentPoint point3D2 = new IncumbentPoint(segment.Sample(1.0));
+            Children[0].ScanRegion(point3D);
+            Children[0].ScanRegion(point3D2);
+            _points.Add(point3D);
+            Subdivide(segment, 0.0, 1.0, new IncumbentPoint(point3D), new IncumbentPoint(point3D2));
+        }
+    }
+}

@@ -1,0 +1,1308 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading.Tasks;
+using devDept;
+using devDept.Diagnostic;
+using devDept.Eyeshot;
+using devDept.Geometry;
+using devDept.Serialization;
+using LicenseManager = devDept.LicenseManager;
+
+internal static class RuntimeHelper
+{
+    internal static object CachedObject;
+    internal static MethodInfo CachedMethodOne;
+    internal static MethodInfo CachedMethodTwo;
+    private static MethodInfo cachedMethodThree;
+    internal static MethodInfo CachedMethodFour;
+
+    private readonly static bool isWindows = OperatingSystem.IsWindows();
+
+    private readonly static bool isBrowser = OperatingSystem.IsBrowser();
+
+    private static bool? cachedCheck;
+
+    internal static bool? CachedCheckResult;
+
+    internal static bool IsWindows()
+    {
+        return RuntimeHelper.isWindows;
+    }
+
+    internal static bool IsBrowser()
+    {
+        return RuntimeHelper.isBrowser;
+    }
+
+    private static MethodInfo GetMethod(int index)
+    {
+        return (MethodInfo)ResourceHelper.dje_zCA775533HXNMQ3KT5Y8548LERCGH7RD8HK7BR8W2BDB3FCT2GEF38XYKN28A_ejd().anju(ResourceHelper.GetResourceStream(), "F2Gc/a2Z)P", new object[]
+        {
+            index
+        });
+    }
+
+    internal static double[] GetDoubleArray()
+    {
+        return (double[])ResourceHelper.dje_zCA775533HXNMQ3KT5Y8548LERCGH7RD8HK7BR8W2BDB3FCT2GEF38XYKN28A_ejd().anju(ResourceHelper.GetResourceStream(), "ikiOIa2Z)K", null);
+    }
+
+    internal static bool ValidateWithOutput(bool value, out bool output)
+    {
+        object[] arguments = new object[]
+        {
+            value,
+            null
+        };
+        CacheSlots cacheSlots = ResourceHelper.dje_zCA775533HXNMQ3KT5Y8548LERCGH7RD8HK7BR8W2BDB3FCT2GEF38XYKN28A_ejd();
+        Stream stream = ResourceHelper.GetResourceStream();
+        bool result;
+        try
+        {
+            result = (bool)cacheSlots.anju(stream, "%`6&ta2Z)M", arguments);
+        }
+        finally
+        {
+            // Reading the out value in finally means output is assigned even if the call throws,
+            // as the language requires for an out parameter before the method exits.
+            output = (bool)arguments[1];
+        }
+        return result;
+    }
+
+    internal static bool[] GetBoolArray()
+    {
+        return (bool[])ResourceHelper.dje_zCA775533HXNMQ3KT5Y8548LERCGH7RD8HK7BR8W2BDB3FCT2GEF38XYKN28A_ejd().anju(ResourceHelper.GetResourceStream(), "YJS,ka2Z)X", null);
+    }
+
+    internal static bool GetBool()
+    {
+        return (bool)ResourceHelper.dje_zCA775533HXNMQ3KT5Y8548LERCGH7RD8HK7BR8W2BDB3FCT2GEF38XYKN28A_ejd().anju(ResourceHelper.GetResourceStream(), "o>8>Za2Z*q", null);
+    }
+
+    /// <summary>
+    /// Throws NotAvailableException when the edition check fails; whether it is also logged depends
+    /// on a separate flag.
+    /// </summary>
+    internal static void RequireLicense(byte edition, object product)
+    {
+        bool notLicensed = !RuntimeHelper.IsLicensed(edition);
+        if (notLicensed)
+        {
+            NotAvailableException ex = new NotAvailableException();
+            bool logError = (bool)ResourceHelper.dje_zCA775533HXNMQ3KT5Y8548LERCGH7RD8HK7BR8W2BDB3FCT2GEF38XYKN28A_ejd().anju(ResourceHelper.GetResourceStream(), "Bu7^%a2Z*h", null);
+            if (logError)
+            {
+                Logger.Instance.Error(string.Format("{0}\nProduct: '{1}' - Product Edition: '{2}'", new object[]
+                {
+                    ex.Message,
+                    product.GetType().Name,
+                    LicenseManager.ProductEdition
+                }), null, new object[0]);
+            }
+            throw ex;
+        }
+    }
+
+    private static bool IsLicensed(byte edition)
+    {
+        // A Pro edition with a non-empty logger stack always counts as licensed, whatever edition
+        // is required.
+        bool proWithStack = LicenseManager.ProductEdition == licenseType.Pro && !Logger.Instance.stack.IsEmpty;
+        bool result;
+        if (proWithStack)
+        {
+            result = true;
+        }
+        else
+        {
+            licenseType required = (licenseType)edition;
+            // A required value of 0, or a current edition of 0 or 1, always passes. Otherwise the
+            // current edition must be at least the required one. Example: a requirement of 4 fails
+            // for edition 3.
+            bool insufficient = (byte)required != 0 && (byte)LicenseManager.ProductEdition > 1 && (byte)LicenseManager.ProductEdition < (byte)required;
+            if (insufficient)
+            {
+                result = false;
+            }
+            else
+            {
+                result = true;
+            }
+        }
+        return result;
+    }
+
+    internal static bool HasStandardLicense()
+    {
+        return RuntimeHelper.IsLicensed(3);
+    }
+
+    internal static bool HasAdvancedLicense()
+    {
+        return RuntimeHelper.IsLicensed(4);
+    }
+
+    internal sealed class ParameterCountFilter
+    {
+        public int ParameterCount;
+
+        internal bool MatchesParameterCount(MethodInfo method)
+        {
+            return method.GetParameters().Length == this.ParameterCount;
+        }
+    }
+
+    [Serializable]
+    internal sealed class AmbientValueFilter
+    {
+        public readonly static AmbientValueFilter Instance = new AmbientValueFilter();
+
+        public static Func<MethodInfo, bool> Predicate;
+
+        internal bool HasAmbientValue(MethodInfo method)
+        {
+            return method.GetCustomAttributes(typeof(AmbientValueAttribute), false).Length != 0;
+        }
+    }
+}
+
+internal class ParallelGridBuilder : Command
+{
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    protected double ZLevel;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    protected List<List<Vector32>> Segments = new List<List<Vector32>>();
+
+    public ParallelGridBuilder()
+    {
+        this.muf.Clear();
+        this.muf.Add(new apt());
+        this.muf.Add(new apt());
+        this.muf[0].__n45ab100b90522f851493e056();
+        this.muf[1].__n1c1bf93aed49c97785ab149a();
+        this.mue = 1u;
+    }
+
+    public override void Dispose()
+    {
+        this.muf.Clear();
+        base.Dispose();
+    }
+
+    public void SetZLevel(double zLevel)
+    {
+        this.ZLevel = zLevel;
+    }
+
+    public override void Recompute()
+    {
+        // Grid lines must be queued before the helpers recompute, because they work on what
+        // AddGridLines supplies.
+        this.AddGridLines();
+        // The two helpers run concurrently; each index touches only its own helper.
+        Parallel.For(0, 2, delegate (int index)
+        {
+            this.muf[index].Recompute();
+        });
+        this.BuildLines(this.muf[0].__nd6832c5e54773a82491db019(), this.muf[1].__nd6832c5e54773a82491db019());
+    }
+
+    public void ProcessPoints(Point3D[] points)
+    {
+        this.AddGridLines();
+        ((apt)this.muf[0]).pvr(points);
+        ((apt)this.muf[1]).pvr(points);
+        this.BuildLines(this.muf[0].__nd6832c5e54773a82491db019(), this.muf[1].__nd6832c5e54773a82491db019());
+    }
+
+    public virtual void RecomputeStitched()
+    {
+        this.AddGridLines();
+        this.muf[0].Recompute();
+        this.muf[1].Recompute();
+        this.BuildLinesAlternate(this.muf[0].__nd6832c5e54773a82491db019(), this.muf[1].__nd6832c5e54773a82491db019());
+    }
+
+    public List<List<Vector32>> GetSegments()
+    {
+        // Returns a shallow copy: the outer list is new, but the inner point lists are shared.
+        return new List<List<Vector32>>(this.Segments);
+    }
+
+    public override void Finish()
+    {
+        this.muf[0].Finish();
+        this.muf[1].Finish();
+    }
+
+    protected void BuildLines(IList<SegmentChain> first, IList<SegmentChain> second)
+    {
+        CrossingResolver resolver = new CrossingResolver();
+        foreach (SegmentChain value in first)
+        {
+            resolver.wtt(value);
+        }
+        foreach (SegmentChain value2 in second)
+        {
+            resolver.wtt(value2);
+        }
+        resolver.ResolveIntersections();
+        resolver.wtu();
+        this.Segments = new List<List<Vector32>>(resolver.wtv());
+    }
+
+    protected void BuildLinesAlternate(IList<SegmentChain> first, IList<SegmentChain> second)
+    {
+        EdgeStitcher stitcher = new EdgeStitcher();
+        foreach (SegmentChain value in first)
+        {
+            stitcher.wtt(value);
+        }
+        foreach (SegmentChain value2 in second)
+        {
+            stitcher.wtt(value2);
+        }
+        stitcher.Optimize();
+        stitcher.wtu();
+        this.Segments = new List<List<Vector32>>(stitcher.wtv());
+    }
+
+    protected void AddGridLines()
+    {
+        // The margin widens the scene bounds on every side so that grid lines fully cross the
+        // outer geometry.
+        double margin = this.mua.hlb();
+        double minX = this.mub.hsj.pzb.xee - margin;
+        double maxX = this.mub.hsj.pza.xee + margin;
+        double minY = this.mub.hsj.pzb.xef - margin;
+        double maxY = this.mub.hsj.pza.xef + margin;
+        // Truncation means the grid never has more intervals than the nominal spacing allows.
+        // GenerateSteps then stretches the step so the last line lands on the max bound.
+        int stepsX = (int)((maxX - minX) / this.mtx);
+        int stepsY = (int)((maxY - minY) / this.mtx);
+        List<double> xValues = this.GenerateSteps(minX, maxX, stepsX);
+        // Horizontal lines go to the first helper and vertical lines to the second, and the two
+        // builders later merge both sets. Keep this pairing aligned with the index order in
+        // Recompute.
+        foreach (double y in this.GenerateSteps(minY, maxY, stepsY))
+        {
+            Vector32 start = new Vector32(minX, y, this.ZLevel);
+            Vector32 end = new Vector32(maxX, y, this.ZLevel);
+            SegmentChain value = new SegmentChain(start, end);
+            this.muf[0].__na64eb183f78d8910ea39ccfe(value);
+        }
+        foreach (double x in xValues)
+        {
+            Vector32 start2 = new Vector32(x, minY, this.ZLevel);
+            Vector32 end2 = new Vector32(x, maxY, this.ZLevel);
+            SegmentChain value2 = new SegmentChain(start2, end2);
+            this.muf[1].__na64eb183f78d8910ea39ccfe(value2);
+        }
+    }
+
+    protected List<double> GenerateSteps(double start, double end, int count)
+    {
+        List<double> list = new List<double>();
+        // Returns count+1 values, from start up to end by accumulation. A count of 0 divides by
+        // zero, and the step becomes infinite or NaN.
+        double step = (end - start) / (double)count;
+        double value = start;
+        // The last value reaches end only up to accumulated rounding, because values are summed
+        // rather than computed as start + i*step.
+        for (int i = 0; i < count + 1; i++)
+        {
+            list.Add(value);
+            value += step;
+        }
+        return new List<double>(list);
+    }
+
+    protected List<double> GenerateSteps(double start, double end, int count, double step)
+    {
+        List<double> list = new List<double>();
+        double value = start;
+        for (int i = 0; i < count + 1; i++)
+        {
+            list.Add(value);
+            value += step;
+        }
+        return new List<double>(list);
+    }
+
+    internal int ComputeStepCount(double length, out double step)
+    {
+        // A zero length gives a count of 0, and the following division then yields NaN for step.
+        double ratio = length / this.mtx;
+        int upper = (int)Math.Ceiling(ratio);
+        int lower = (int)Math.Truncate(ratio);
+        // Rounds up unless the fractional part is below a tolerance scaled by length, which
+        // absorbs floating error. Example: length 10, spacing 2.5 gives ratio 4 and a count of 4,
+        // not 5.
+        int count = ratio - (double)lower < length * 1E-06 ? lower : upper;
+        // The step is re-fitted so that count steps span the length exactly. It is at most the
+        // nominal spacing whenever the count is rounded up.
+        step = length / (double)count;
+        return count;
+    }
+}
+
+internal sealed class IndexLineWithId : IndexLine
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly int lineId;
+    public IndexLineWithId(int id, int first, int second) : base(first, second)
+    {
+        this.lineId = id;
+    }
+    public int GetLineId()
+    {
+        return this.lineId;
+    }
+    public override IndexLineSurrogate ConvertToSurrogate()
+    {
+        return new FemIndexLineExSurrogate(this);
+    }
+}
+
+internal sealed class CellContext : ShapeSelector
+{
+    internal CellContext(CommandNode commandNode, Dictionary<int, Element2> elements, ref int id, bool selectVertexes) : base(commandNode, elements, ref id, selectVertexes)
+    {
+    }
+}
+
+internal sealed class RangeBounds3
+{
+    public double Minimum;
+
+    public double Maximum;
+
+    public RangeBounds3()
+    {
+    }
+
+    public void SetRange(double minimum, double maximum)
+    {
+        this.Minimum = minimum;
+        this.Maximum = maximum;
+    }
+}
+
+internal static class MeshOperations2
+{
+    internal static int ValidateAndCut(Geometry2 vertices, PixelGrid elements, PixelGrid neighbors, UIntVector nodeElements, PixelGrid facets, UIntVector fixedNodes, bool cutPositive, bool cutNegative, Cm2ElementType elementType)
+    {
+        uint elementCount = elements.GetHeight();
+        uint vertexCount = vertices.rij();
+        bool isEmpty = elements.IsEmpty() || facets.IsEmpty();
+        int result;
+        if (isEmpty)
+        {
+            result = 0;
+        }
+        else
+        {
+            bool nothingToDo = !cutPositive && !cutNegative;
+            if (nothingToDo)
+            {
+                result = 0;
+            }
+            else
+            {
+                bool wrongDimension = vertices.rii() != 3U;
+                if (wrongDimension)
+                {
+                    result = -1;
+                }
+                else
+                {
+                    bool invalidElements = !MeshElementUtils.utm(elements, elementType, vertexCount);
+                    if (invalidElements)
+                    {
+                        result = -2;
+                    }
+                    else
+                    {
+                        bool sizeMismatch = elements.GetHeight() != neighbors.GetHeight();
+                        if (sizeMismatch)
+                        {
+                            result = -3;
+                        }
+                        else
+                        {
+                            bool invalidNeighbors = !MeshElementUtils.utm(neighbors, elementCount);
+                            if (invalidNeighbors)
+                            {
+                                result = -3;
+                            }
+                            else
+                            {
+                                bool invalidNodeElements = !MeshElementUtils.utm(elements, nodeElements.GetLength());
+                                if (invalidNodeElements)
+                                {
+                                    result = -4;
+                                }
+                                else
+                                {
+                                    HashSet<Triangle4> facetSet = new HashSet<Triangle4>(new Triangle4.TriangleComparer(8));
+                                    bool invalidFacets = !MeshElementUtils.utm(facets, Cm2ElementType.CM2_FACET3, vertexCount);
+                                    if (invalidFacets)
+                                    {
+                                        result = -5;
+                                    }
+                                    else
+                                    {
+                                        MeshHelpers.ReadSolidRecords(facets, 0U, facetSet, new Triangle4());
+                                        result = MeshOperations2.SplitAlongFacets(vertices, elements, neighbors, nodeElements, facets, facetSet, fixedNodes, cutPositive, cutNegative);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        return result;
+    }
+
+    private static int SplitAlongFacets(Geometry2 vertices, PixelGrid elements, PixelGrid neighbors, UIntVector nodeElements, PixelGrid facets, HashSet<Triangle4> facetSet, UIntVector fixedNodes, bool cutPositive, bool cutNegative)
+    {
+        uint elementCount = elements.GetHeight();
+        uint facetCount = facets.GetHeight();
+        uint vertexCount = vertices.rij();
+        uint newVertexCount = vertexCount;
+        HashSet<uint> nodes = new HashSet<uint>();
+        UIntHashSet visited = new UIntHashSet();
+        bool isEmpty = elementCount == 0U || facetCount == 0U;
+        if (isEmpty)
+        {
+            return 0;
+        }
+        bool nothingToDo = !cutPositive && !cutNegative;
+        if (nothingToDo)
+        {
+            return 0;
+        }
+        MeshHelpers.CollectNodeIndices(facets, nodes, new Triangle4());
+        // Fixed nodes are passed with the facet node set to kyo; whatever it changes there decides
+        // which facet nodes will be split.
+        MeshUtilities.kyo(fixedNodes, nodes);
+        if (cutPositive)
+        {
+            // One new vertex is reserved per facet node for each requested side. Example: 10 nodes
+            // with both sides set reserve 20 extra vertices.
+            newVertexCount += Convert.ToUInt32(nodes.Count);
+        }
+        if (cutNegative)
+        {
+            newVertexCount += Convert.ToUInt32(nodes.Count);
+        }
+        bool resizeFailed = !vertices.rio(3U, newVertexCount, 1U);
+        int result;
+        if (resizeFailed)
+        {
+            result = -199;
+        }
+        else
+        {
+            PixelGrid newElements = new PixelGrid();
+            bool copyFailed = !newElements.AssignAndResize(elements);
+            if (copyFailed)
+            {
+                result = -199;
+            }
+            else
+            {
+                int status = 0;
+                // The negative side runs only if the positive side returned 0. Both sides share
+                // the same node set, and SplitSide removes nodes from it as it handles them.
+                if (cutPositive)
+                {
+                    status = MeshOperations2.SplitSide(vertices, elements, neighbors, nodeElements, facets, facetSet, 1, nodes, newElements, visited);
+                }
+                bool positiveDone = status == 0;
+                if (positiveDone)
+                {
+                    if (cutNegative)
+                    {
+                        status = MeshOperations2.SplitSide(vertices, elements, neighbors, nodeElements, facets, facetSet, -1, nodes, newElements, visited);
+                    }
+                }
+                bool failed = status < 0;
+                if (failed)
+                {
+                    status = -4;
+                }
+                // On failure the vertex array is cut back to its original size and elements are
+                // left unchanged. The returned count of added vertices is then 0.
+                bool rollBack = status < 0;
+                if (rollBack)
+                {
+                    vertices.rip(3U, vertexCount);
+                }
+                else
+                {
+                    // The copy is committed only after every side succeeds, so a failed split
+                    // never leaves a partial connectivity.
+                    elements.AssignFrom(newElements);
+                }
+                result = (int)(vertices.rij() - vertexCount);
+            }
+        }
+        return result;
+    }
+
+    private static int SplitSide(Geometry2 vertices, PixelGrid elements, PixelGrid neighbors, UIntVector nodeElements, PixelGrid facets, HashSet<Triangle4> facetSet, int side, HashSet<uint> nodes, PixelGrid newElements, UIntHashSet visited)
+    {
+        uint elementCount = elements.GetHeight();
+        uint facetCount = facets.GetHeight();
+        UIntVector sideElements = new UIntVector();
+        UIntVector stack = new UIntVector();
+        // This aliases the caller's set rather than copying it, so removals here stay visible to
+        // the next side.
+        HashSet<uint> remaining = nodes;
+        HashSet<uint> seen = new HashSet<uint>();
+        uint facetNodeCount = 0U;
+        Triangle4 facet = new Triangle4();
+        facetNodeCount = Convert.ToUInt32(Triangle4.TriangleSizes.NBR_BOUNDARIES);
+        bool found = false;
+        int status = 0;
+        for (uint facetIndex = 0U; facetIndex < facetCount && status == 0; facetIndex += 1U)
+        {
+            facet = new Triangle4(facets.RowOffset(facetIndex), facets);
+            bool reversed = side == -1;
+            if (reversed)
+            {
+                // Swapping the facet's first and last node flips its orientation, so the same
+                // facets pick the elements on the opposite side.
+                facet.SwapFirstLast();
+            }
+            for (uint i = 0U; i < facetNodeCount && status == 0; i += 1U)
+            {
+                uint node = facet.NodeAt(i);
+                bool pending = remaining.Contains(node);
+                if (pending)
+                {
+                    remaining.Remove(node);
+                    uint element = nodeElements[node];
+                    // An element index taken from nodeElements that falls outside the mesh aborts
+                    // the side with -1.
+                    bool outOfRange = element >= elementCount;
+                    if (outOfRange)
+                    {
+                        status = -1;
+                    }
+                    else
+                    {
+                        uint offset = elements.RowOffset(element);
+                        // The value 9999 from ntt means the node was not found in the element, so
+                        // a stale node-to-element link aborts the side.
+                        bool hasNode = TetraElement.ntt(node, offset, elements) != 9999U;
+                        if (hasNode)
+                        {
+                            sideElements.Clear();
+                            PathSearch.CollectNeighbors(node, element, elements, neighbors, sideElements, ref found, stack, visited);
+                            MeshOperations2.CollectSideElements(elements, neighbors, facetSet, facet, node, sideElements, stack, seen);
+                            MeshOperations2.DuplicateNode(vertices, newElements, sideElements, node);
+                        }
+                        else
+                        {
+                            status = -1;
+                        }
+                    }
+                }
+            }
+        }
+        return status;
+    }
+
+    private static void CollectSideElements(PixelGrid elements, PixelGrid neighbors, HashSet<Triangle4> facetSet, Triangle4 facet, uint node, UIntVector sideElements, UIntVector stack, HashSet<uint> seen)
+    {
+        uint offset = 0U;
+        Triangle4 face = new Triangle4();
+        uint faceCount = Convert.ToUInt32(TetraElement.TetraTopology.NBR_BOUNDARIES);
+        uint none = uint.MaxValue;
+        uint start = none;
+        uint position = sideElements.GetBaseOffset();
+        while (position != sideElements.GetEndOffset())
+        {
+            // The scan stops at the first element that has a face matching the facet's
+            // orientation; that element seeds the flood fill.
+            bool startFound = start != none;
+            if (startFound)
+            {
+                break;
+            }
+            uint element = sideElements.GetValueAt(position);
+            offset = elements.RowOffset(element);
+            TetraElement.ntw(node, offset, elements);
+            for (uint i = 0U; i < faceCount; i += 1U)
+            {
+                bool startFoundInner = start != none;
+                if (startFoundInner)
+                {
+                    break;
+                }
+                ArrayHelpers.FillUintArray(face.ipc(), none);
+                TetraElement.ntx(i, offset, elements, 0U, face.ipc());
+                bool sameFace = Triangle4.TriangleOrientation.CompareOrientation(face.ipc(), facet.ipc()) == 1;
+                if (sameFace)
+                {
+                    start = element;
+                }
+            }
+            position += 1U;
+        }
+        sideElements.Clear();
+        // If no element matches the oriented facet, sideElements stays empty and no element is
+        // renumbered.
+        bool noStart = start == none;
+        if (!noStart)
+        {
+            stack.Clear();
+            stack.__n607235384b93e35e0e296f46(start);
+            seen.Clear();
+            // Seeding seen with the none marker keeps boundary faces, whose neighbor is
+            // uint.MaxValue, from ever being pushed.
+            seen.Add(none);
+            seen.Add(start);
+            while (!stack.IsEmpty())
+            {
+                uint element = stack.Last();
+                stack.RemoveLast();
+                offset = elements.RowOffset(element);
+                TetraElement.ntw(node, offset, elements);
+                sideElements.__n607235384b93e35e0e296f46(element);
+                for (uint i = 0U; i < faceCount; i += 1U)
+                {
+                    uint neighbor = neighbors.ElementIndex(i, element);
+                    bool added = seen.Add(neighbor);
+                    if (added)
+                    {
+                        uint neighborOffset = elements.RowOffset(neighbor);
+                        bool containsNode = TetraElement.ntw(node, neighborOffset, elements);
+                        if (containsNode)
+                        {
+                            ArrayHelpers.FillUintArray(face.ipc(), none);
+                            TetraElement.ntx(i, offset, elements, 0U, face.ipc());
+                            // The flood fill stops at faces in the facet set, so only elements on
+                            // one side of the cut are collected.
+                            bool onFacet = facetSet.Contains(face);
+                            if (!onFacet)
+                            {
+                                stack.__n607235384b93e35e0e296f46(neighbor);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    private static void DuplicateNode(Geometry2 vertices, PixelGrid newElements, UIntVector sideElements, uint node)
+    {
+        // The new vertex takes the next index and copies the original node's coordinates.
+        uint newVertex = vertices.rij();
+        double[] coordinates = ArrayOps.zzd(vertices.rif(node), vertices, 3U);
+        ArrayMath.TrySetVector(coordinates, vertices);
+        uint position = sideElements.GetBaseOffset();
+        while (position != sideElements.GetEndOffset())
+        {
+            uint offset = newElements.RowOffset(sideElements.GetValueAt(position));
+            uint local = TetraElement.ntt(node, offset, newElements);
+            TetraElement.nui(offset);
+            // Every collected element now points at the duplicate instead of the shared node,
+            // which opens the cut on this side.
+            newElements.SetAt(offset + local, newVertex);
+            position += 1U;
+        }
+    }
+
+    internal static int Tetrahedralize(Geometry2 vertices, PixelGrid elements, uint nodesPerEdge, uint nodesPerTriangle, uint nodesInTetra, PixelGrid triangles, PixelGrid edges, WorkUnit reportProgress, BackgroundWorker bw, DoWorkEventArgs e, string s)
+    {
+        PixelGrid quads = new PixelGrid();
+        return MeshOperations2.TetrahedralizeWithConstraints(vertices, elements, nodesPerEdge, 0U, nodesPerTriangle, 0U, 0U, 0U, nodesInTetra, quads, triangles, edges, reportProgress, bw, e, s);
+    }
+
+    internal static int TetrahedralizeWithConstraints(Geometry2 vertices, PixelGrid elements, uint nodesPerEdge, uint nodesPerQuad, uint nodesPerTriangle, uint nodesInHexa, uint nodesInWedge, uint nodesInPyramid, uint nodesInTetra, PixelGrid quads, PixelGrid triangles, PixelGrid edges, WorkUnit reportProgress, BackgroundWorker bw, DoWorkEventArgs e, string s)
+    {
+        uint elementCount = elements.GetHeight();
+        uint vertexCount = vertices.rij();
+        uint dimension = vertices.rii();
+        bool isEmpty = elementCount == 0U;
+        int result;
+        if (isEmpty)
+        {
+            result = 0;
+        }
+        else
+        {
+            bool nothingToDo = nodesPerEdge + nodesPerQuad + nodesPerTriangle + nodesInHexa + nodesInWedge + nodesInPyramid + nodesInTetra == 0U;
+            if (nothingToDo)
+            {
+                result = 0;
+            }
+            else
+            {
+                bool wrongDimension = vertices.rii() != 3U;
+                if (wrongDimension)
+                {
+                    result = -1;
+                }
+                else
+                {
+                    bool invalidElements = !MeshElementUtils.utm(elements, Cm2ElementType.CM2_TETRA4, vertexCount);
+                    if (invalidElements)
+                    {
+                        result = -5;
+                    }
+                    else
+                    {
+                        // Per-entity interior node counts are limited to shapes this routine
+                        // accepts. Quad and hexa counts must be perfect squares and cubes, for
+                        // example 9 and 27.
+                        bool invalidTriangleNodes = nodesPerTriangle != 0U && nodesPerTriangle != 1U && nodesPerTriangle != 3U;
+                        if (invalidTriangleNodes)
+                        {
+                            result = -7;
+                        }
+                        else
+                        {
+                            uint quadSide = Convert.ToUInt32(global::System.Math.Sqrt(nodesPerQuad));
+                            bool notSquare = quadSide * quadSide != nodesPerQuad;
+                            if (notSquare)
+                            {
+                                result = -8;
+                            }
+                            else
+                            {
+                                // Rounding the floating cube root lets exact cubes pass; the cube
+                                // check then rejects everything else.
+                                uint hexaSide = Convert.ToUInt32(global::System.Math.Pow(nodesInHexa, 0.3333333333333333333));
+                                bool notCube = hexaSide * hexaSide * hexaSide != nodesInHexa;
+                                if (notCube)
+                                {
+                                    result = -9;
+                                }
+                                else
+                                {
+                                    bool invalidWedgeNodes = nodesInWedge != 0U && nodesInWedge != 1U;
+                                    if (invalidWedgeNodes)
+                                    {
+                                        result = -10;
+                                    }
+                                    else
+                                    {
+                                        bool invalidTetraNodes = nodesInTetra != 0U && nodesInTetra != 1U && nodesInTetra != 4U;
+                                        if (invalidTetraNodes)
+                                        {
+                                            result = -12;
+                                        }
+                                        else
+                                        {
+                                            bool hasQuads = !quads.IsEmpty();
+                                            if (hasQuads)
+                                            {
+                                                // Width is the 4 corners plus nodes on 4 edges plus
+                                                // interior nodes. Example: 1 node per edge and 1
+                                                // interior gives 9.
+                                                bool wrongQuadWidth = quads.GetWidth() != 4U + 4U * nodesPerEdge + nodesPerQuad;
+                                                if (wrongQuadWidth)
+                                                {
+                                                    result = -7;
+                                                    return result;
+                                                }
+                                                bool invalidQuads = !MeshElementUtils.utm(quads, vertexCount);
+                                                if (invalidQuads)
+                                                {
+                                                    result = -7;
+                                                    return result;
+                                                }
+                                            }
+                                            bool hasTriangles = !triangles.IsEmpty();
+                                            if (hasTriangles)
+                                            {
+                                                bool wrongTriangleWidth = triangles.GetWidth() != 3U + 3U * nodesPerEdge + nodesPerTriangle;
+                                                if (wrongTriangleWidth)
+                                                {
+                                                    result = -8;
+                                                    return result;
+                                                }
+                                                bool invalidTriangles = !MeshElementUtils.utm(triangles, vertexCount);
+                                                if (invalidTriangles)
+                                                {
+                                                    result = -8;
+                                                    return result;
+                                                }
+                                            }
+                                            bool hasEdges = !edges.IsEmpty();
+                                            if (hasEdges)
+                                            {
+                                                bool wrongEdgeWidth = edges.GetWidth() != 2U + nodesPerEdge;
+                                                if (wrongEdgeWidth)
+                                                {
+                                                    result = -9;
+                                                    return result;
+                                                }
+                                                bool invalidEdges = !MeshElementUtils.utm(edges, vertexCount);
+                                                if (invalidEdges)
+                                                {
+                                                    result = -9;
+                                                    return result;
+                                                }
+                                            }
+                                            uint edgeCount = Convert.ToUInt32(Segment2.SegmentCounts.NBR_EDGES);
+                                            uint edgeNodeCount = Convert.ToUInt32(Segment2.SegmentCounts.NBR_NODES);
+                                            uint triangleEdgeCount = Convert.ToUInt32(Triangle4.TriangleSizes.NBR_BOUNDARIES);
+                                            uint triangleNodeCount = Convert.ToUInt32(Triangle4.TriangleSizes.NBR_BOUNDARIES);
+                                            bci.EdgeMap edgeMap = new bci.EdgeMap((int)(edgeCount * edgeNodeCount + triangleEdgeCount * triangleNodeCount));
+                                            bool edgesFailed = !bci.LoadEdgeValuesWithProgress(edges, nodesPerEdge, edgeMap, new Segment2(), edgeCount, edgeNodeCount, reportProgress, bw, e, s, 0, 20);
+                                            if (edgesFailed)
+                                            {
+                                                result = -10;
+                                            }
+                                            else
+                                            {
+                                                bool trianglesFailed = !bci.LoadEdgeValuesWithProgress(triangles, nodesPerEdge, edgeMap, new Triangle4(), triangleEdgeCount, triangleNodeCount, reportProgress, bw, e, s, 20, 40);
+                                                if (trianglesFailed)
+                                                {
+                                                    result = -10;
+                                                }
+                                                else
+                                                {
+                                                    bool facetsFailed = !MeshOperations2.LoadFacetMap(triangles, nodesPerEdge, new Dictionary<Triangle4, uint>(new Triangle4.TriangleComparer(8)), new Triangle4(), reportProgress, bw, e, s, 40, 50);
+                                                    if (facetsFailed)
+                                                    {
+                                                        result = -10;
+                                                    }
+                                                    else
+                                                    {
+                                                        // nextVertex grows as new edge nodes are numbered;
+                                                        // vertices are resized to fit it plus the interior
+                                                        // tetra nodes.
+                                                        uint nextVertex = vertexCount;
+                                                        bool registerEdges = nodesPerEdge > 0U;
+                                                        if (registerEdges)
+                                                        {
+                                                            bool registerFailed = !bci.RegisterEdgeIndicesWithProgress(elements, nodesPerEdge, ref nextVertex, ref edgeMap, new TetraElement(), reportProgress, bw, e, s, 50, 100);
+                                                            if (registerFailed)
+                                                            {
+                                                                result = -10;
+                                                                return result;
+                                                            }
+                                                        }
+                                                        reportProgress?.UpdateProgress(100, 100, s, bw, false, Array.Empty<string>());
+                                                        // Element width becomes 4 corners, 6 edges times
+                                                        // nodesPerEdge, 4 faces times nodesPerTriangle, and
+                                                        // interior nodes. With 1 per edge only, that is 10.
+                                                        bool resizeFailed = !elements.Resize(4U + 6U * nodesPerEdge + 4U * nodesPerTriangle + nodesInTetra, elementCount) || !vertices.rip(dimension, nextVertex + nodesInTetra * elementCount, 0.0);
+                                                        if (resizeFailed)
+                                                        {
+                                                            // When resizing fails, elements go back to a width
+                                                            // of 8 and vertices back to the original count
+                                                            // before -199 is returned.
+                                                            elements.Resize(8U, elementCount);
+                                                            vertices.rip(dimension, vertexCount);
+                                                            result = -199;
+                                                        }
+                                                        else
+                                                        {
+                                                            MeshOperations2.InterpolateEdgeNodes(vertices, nodesPerEdge, vertexCount, edgeMap);
+                                                            MeshOperations2.WriteEdgeNodes(edgeMap, nodesPerEdge, elements);
+                                                            result = 0;
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        return result;
+    }
+
+    private static void WriteEdgeNodes(bci.EdgeMap edgeMap, uint nodesPerEdge, PixelGrid elements)
+    {
+        uint edgeCount = Convert.ToUInt32(TetraElement.TetraTopology.NBR_EDGES);
+        uint cornerCount = Convert.ToUInt32(TetraElement.TetraTopology.NBR_BOUNDARIES);
+        uint elementCount = elements.GetHeight();
+        Segment2 edge = new Segment2();
+        uint element = 0U;
+        while (element < elementCount)
+        {
+            uint offset = elements.RowOffset(element);
+            uint edgeIndex = 0U;
+            while (edgeIndex < edgeCount)
+            {
+                TetraElement.ntu(edgeIndex, offset, elements, 0U, edge.ipc());
+                // Edge nodes are stored after the 4 corners, in edge order and nodesPerEdge wide.
+                MeshOperations2.WriteEdgeNode(edge, edgeMap, nodesPerEdge, offset + cornerCount + edgeIndex * nodesPerEdge, elements);
+                edgeIndex += 1U;
+            }
+            element += 1U;
+        }
+    }
+
+    private static void WriteEdgeNode(Segment2 edge, bci.EdgeMap edgeMap, uint nodesPerEdge, uint position, PixelGrid elements)
+    {
+        uint? value = edgeMap.TryGetEdgeValue(edge);
+        // Value is read without a check, so every tetra edge must already be in the map or this
+        // throws.
+        ArrayFiller.iwo(position, position + nodesPerEdge, elements, value.Value);
+        bool reversed = nodesPerEdge > 1U && Segment2.SegmentMatcher.MatchSegments(edge, edge) == -1;
+        if (reversed)
+        {
+            ArrayFiller.ivz(elements.GetBaseOffset(), elements.GetBaseOffset() + nodesPerEdge, elements);
+        }
+    }
+
+    private static void InterpolateEdgeNodes(Geometry2 vertices, uint nodesPerEdge, uint firstNewVertex, bci.EdgeMap edgeMap)
+    {
+        bool noEdgeNodes = nodesPerEdge == 0U;
+        if (!noEdgeNodes)
+        {
+            uint dimension = vertices.rii();
+            double step = 1.0 / (double)(nodesPerEdge + 1U);
+            Segment2 edge = new Segment2();
+            IDoubleVector direction = new IDoubleVector(dimension);
+            Geometry2.BlockCursor cursor = new Geometry2.BlockCursor();
+            uint vertex = 0U;
+            for (int i = 0; i < edgeMap.EdgeKeys.Count; i++)
+            {
+                edge = edgeMap.EdgeKeys[i];
+                vertex = edgeMap.EdgeValues[i];
+                // Only edges whose first node index is new are filled, so nodes that came from the
+                // input keep their coordinates.
+                bool isNew = vertex >= firstNewVertex;
+                if (isNew)
+                {
+                    uint first = edge.NodeAt(0U);
+                    uint second = edge.NodeAt(1U);
+                    VectorKernels.DiffAll(vertices.rie(second), vertices.rie(first), direction);
+                    cursor = vertices.rie(vertex);
+                    for (uint j = 0U; j < nodesPerEdge; j += 1U)
+                    {
+                        VectorKernels.CopyVectorAll(vertices.rie(first), cursor);
+                        // Node j sits at fraction (j+1)/(n+1) along the edge. Example: with 3
+                        // nodes per edge they fall at 0.25, 0.5 and 0.75.
+                        VectorKernels.ScaleAddAll((double)(j + 1U) * step, direction.jhy(), direction, cursor.rjd(), cursor);
+                        vertex += 1U;
+                        cursor.rjk();
+                    }
+                }
+            }
+        }
+    }
+
+    private static bool LoadFacetMap(PixelGrid triangles, uint nodesPerEdge, Dictionary<Triangle4, uint> facetMap, Triangle4 facet, WorkUnit reportProgress, BackgroundWorker bw, DoWorkEventArgs e, string s, int progressStart, int progressEnd)
+    {
+        uint cornerCount = Convert.ToUInt32(Triangle4.TriangleSizes.NBR_BOUNDARIES);
+        uint edgeCount = Convert.ToUInt32(Triangle4.TriangleSizes.NBR_BOUNDARIES);
+        uint triangleCount = triangles.GetHeight();
+        bool result;
+        for (uint i = 0U; i < triangleCount; i += 1U)
+        {
+            uint offset = triangles.RowOffset(i);
+            facet = new Triangle4();
+            VectorKernels.CopyStrided(offset, triangles, 0U, facet.ipc(), cornerCount);
+            uint stored;
+            // Rows too short to hold the extra entry get a fixed marker value instead of a read
+            // past the end.
+            bool hasValue = offset + cornerCount + edgeCount * nodesPerEdge < triangles.GetLength();
+            if (hasValue)
+            {
+                stored = triangles.GetValueAt(offset + cornerCount + edgeCount * nodesPerEdge);
+            }
+            else
+            {
+                stored = 3452816845U;
+            }
+            uint value = stored;
+            facetMap[facet] = value;
+            // With a single triangle the divisor is 0, and the progress fraction becomes NaN or
+            // infinite before the int cast.
+            bool cancelled = reportProgress != null && !reportProgress.UpdateProgressAndCheckCancelled(progressStart + (int)((double)i / (double)(triangleCount - 1U) * (double)(progressEnd - progressStart)), 100, s, bw, e, false, Array.Empty<string>());
+            if (cancelled)
+            {
+                result = false;
+                return result;
+            }
+        }
+        result = true;
+        return result;
+    }
+}
+
+internal sealed class DecompositionDriver
+{
+
+    private MatrixUpdater updater;
+
+    private Dispatcher2 dispatcher;
+
+    private ErrorLog errorLog;
+
+    public DecompositionDriver(MatrixUpdater updater, Dispatcher2 dispatcher, ErrorLog errorLog)
+    {
+        this.updater = updater;
+        this.dispatcher = dispatcher;
+        this.errorLog = errorLog;
+    }
+
+    /// <summary>
+    /// Builds the full collaborator graph itself. Matcher, log and context are shared so the
+    /// updater and dispatcher report to the same error log.
+    /// </summary>
+    public DecompositionDriver()
+    {
+        StringMatcher matcher = new StringMatcher();
+        ErrorLog log = new ErrorLog();
+        Context context = new Context();
+        MagnitudeCalculator magnitude = new MagnitudeCalculator();
+        VectorMath4 vectorMath = new VectorMath4();
+        MatrixColumnScaler columnScaler = new MatrixColumnScaler();
+        MatrixMultiplier multiplier = new MatrixMultiplier(matcher, log);
+        BandMatrixMultiplier bandMultiplier = new BandMatrixMultiplier(log);
+        MatrixUpdater matrixUpdater = new MatrixUpdater(multiplier, bandMultiplier, matcher);
+        MachineParameters machineParameters = new MachineParameters(context);
+        ArrayReader arrayReader = new ArrayReader(context);
+        LevelEstimator levelEstimator = new LevelEstimator(context);
+        Pipeline pipeline = new Pipeline(context, machineParameters, arrayReader, levelEstimator);
+        Dispatcher2 dispatcher2 = new Dispatcher2(new AdapterFactory(matcher, pipeline), magnitude, vectorMath, columnScaler);
+        this.updater = matrixUpdater;
+        this.dispatcher = dispatcher2;
+        this.errorLog = log;
+    }
+
+    /// <summary>
+    /// Unblocked QR step that factors the rows by columns matrix in place using Householder
+    /// reflectors. info is 0 on success or the negative position of the first invalid argument.
+    /// </summary>
+    public void FactorizeBand(int rows, int columns, ref double[] matrix, int matrixOffset, int leadingDimension, ref double[] tau, int tauOffset, ref double[] work, int workOffset, ref int info)
+    {
+        int k = 0;
+        int count = 0;
+        double diagonal = 0.0;
+        // Offsets turn 1-based column-major indexing into 0-based array positions. Element (i, j)
+        // sits at i + j*leadingDimension + matrixBase.
+        int matrixBase = -1 - leadingDimension + matrixOffset;
+        int tauBase = -1 + tauOffset;
+        info = 0;
+        bool negativeRows = rows < 0;
+        if (negativeRows)
+        {
+            info = -1;
+        }
+        else
+        {
+            bool negativeColumns = columns < 0;
+            if (negativeColumns)
+            {
+                info = -2;
+            }
+            else
+            {
+                bool badLeadingDimension = leadingDimension < Math.Max(1, rows);
+                if (badLeadingDimension)
+                {
+                    info = -4;
+                }
+            }
+        }
+        bool failed = info != 0;
+        if (failed)
+        {
+            // The error is reported with the positive position of the bad argument: 1 for rows, 2
+            // for columns, 4 for the leading dimension.
+            this.errorLog.xrj("Xerbla1", -info);
+        }
+        else
+        {
+            // min(rows, columns) reflectors are produced. When either dimension is zero, none are
+            // made and the matrix is left untouched.
+            count = Math.Min(rows, columns);
+            k = 1;
+            while (k <= count)
+            {
+                // Builds the reflector that zeroes column k below the diagonal. Its scalar goes to
+                // tau[k] and the vector overwrites the subdiagonal part of the column. Math.Min
+                // keeps the start index in range when k equals rows.
+                this.dispatcher.vgb(rows - k + 1, ref matrix[k + k * leadingDimension + matrixBase], ref matrix, Math.Min(k + 1, rows) + k * leadingDimension + matrixBase, 1, ref tau[k + tauBase]);
+                // The last column has no trailing block to update, so only its reflector is
+                // formed.
+                bool hasTrailing = k < columns;
+                if (hasTrailing)
+                {
+                    diagonal = matrix[k + k * leadingDimension + matrixBase];
+                    // The Householder vector's leading element is implicitly 1. The diagonal is
+                    // overwritten with 1 for the update and then restored, because the factored R
+                    // value lives in that slot.
+                    matrix[k + k * leadingDimension + matrixBase] = 1.0;
+                    this.updater.ApplyUpdate("?latrs", rows - k + 1, columns - k, matrix, k + k * leadingDimension + matrixBase, 1, tau[k + tauBase], ref matrix, k + (k + 1) * leadingDimension + matrixBase, leadingDimension, ref work, workOffset);
+                    matrix[k + k * leadingDimension + matrixBase] = diagonal;
+                }
+                k++;
+            }
+        }
+    }
+}
+
+/// <summary>
+/// Buffers incoming bytes and feeds them, bit by bit and one block at a time, to TransformBlock.
+/// The buffer always starts on a block boundary after each trim.
+/// </summary>
+internal abstract class BlockTransform : ColumnSource
+{
+    protected ulong Total;
+
+    protected ulong Limit;
+
+    protected TypedDataWriter Source;
+
+    protected byte[] buffer;
+
+    protected ulong processedBits;
+
+    protected ulong bufferedBytes;
+
+    protected uint BlockSize;
+
+    protected uint BlockBits;
+
+    protected uint BlockBytes;
+
+    /// <summary>
+    /// Receives bytes starting on a block boundary and returns how many bits it consumed, starting
+    /// from bitOffset. The count must not exceed bitCount minus bitOffset.
+    /// </summary>
+    public abstract ulong TransformBlock(byte[] data, ulong bitOffset, ulong bitCount);
+
+    protected BlockTransform(uint elementClass, BufferAttribute attribute, uint blockSize, ulong limit) : base(elementClass)
+    {
+        this.Limit = limit;
+        this.Source = attribute.GetBuffer();
+        this.buffer = new byte[1024];
+        this.BlockSize = blockSize;
+        // BlockBits and BlockBytes describe the same block in bits and bytes; all trimming in this
+        // class relies on BlockBits being 8 times BlockBytes.
+        this.BlockBits = 8 * blockSize;
+        this.BlockBytes = blockSize;
+    }
+
+    public override ulong GetProcessedLength()
+    {
+        return this.Total;
+    }
+
+    public override ulong Process(byte[] data, ulong length)
+    {
+        ulong remaining = length;
+        ulong consumed = 0UL;
+        int sourceOffset = 0;
+        do
+        {
+            // The buffer has a fixed 1024 bytes, so one call may need several rounds of fill,
+            // transform and trim.
+            ulong free = (ulong)(this.buffer.Length - (int)this.bufferedBytes);
+            ulong count = Math.Min(remaining, free);
+            // A null data array still runs one transform pass over bytes already buffered, which
+            // lets pending bits be drained without new input.
+            if (count > 0UL && data != null)
+            {
+                Buffer.BlockCopy(data, sourceOffset, this.buffer, (int)this.bufferedBytes, (int)count);
+                this.bufferedBytes += count;
+                remaining -= count;
+                sourceOffset += (int)count;
+            }
+            // processedBits is kept below one block by TrimBuffer, so this is normally 0 and the
+            // view starts at the buffer head.
+            ulong blocks = this.processedBits / this.BlockBits;
+            ulong blockStartBits = blocks * this.BlockBits;
+            ulong availableBits = this.bufferedBytes * 8UL;
+            int start = (int)(blocks * this.BlockBytes);
+            int size = this.buffer.Length - start;
+            Span<byte> bytes = new Span<byte>(this.buffer, start, size);
+            ulong bitOffset = this.processedBits - blockStartBits;
+            // Counts bits from the block start, not from processedBits, because the view handed to
+            // TransformBlock begins at that block boundary.
+            ulong bitCount = availableBits - blockStartBits;
+            // ToArray copies the span, so the transform works on a snapshot and cannot write back
+            // into the buffer.
+            consumed = this.TransformBlock(bytes.ToArray(), bitOffset, bitCount);
+            // A transform may never report more bits than are buffered past the current position.
+            // Otherwise processedBits would run ahead of bufferedBytes and the trim would compute
+            // a negative remainder.
+            bool overrun = consumed > availableBits - this.processedBits;
+            if (overrun)
+            {
+                throw new Exception("SHOULD NOT HAPPEN, bitLength exceeds the buffered bits");
+            }
+            this.processedBits += consumed;
+            this.TrimBuffer();
+        }
+        while (remaining > 0UL && consumed > 0UL);
+        // Returns how many input bytes were accepted into the buffer, which can be less than
+        // length when the buffer fills and no bits are consumed.
+        return length - remaining;
+    }
+
+    protected void TrimBuffer()
+    {
+        // Byte offset of the first block not yet fully consumed; bytes before it are dropped.
+        // Example: BlockSize 4 (32 bits), processedBits 70 gives 2 whole blocks, so offset 8.
+        int offset = (int)((int)(this.processedBits / this.BlockBits) * (long)this.BlockBytes);
+        ulong remaining = this.bufferedBytes - (ulong)offset;
+        bool hasRemaining = remaining > 0UL;
+        if (hasRemaining)
+        {
+            Buffer.BlockCopy(this.buffer, offset, this.buffer, 0, (int)remaining);
+        }
+        this.bufferedBytes = remaining;
+        // After the shift the buffer starts on a block boundary, so only the bit position inside
+        // the current block is kept. With BlockBits 32, 70 becomes 6.
+        this.processedBits %= this.BlockBits;
+    }
+
+    public override void Dump(int indent = 0, TextWriter writer = null)
+    {
+        // Writes to writer without a null check, so callers must pass a writer despite the default
+        // value.
+        writer.WriteLine(string.Format("{0}eClass:{1,8} ", BlockTransform.Indent(indent), this.ueh));
+        writer.WriteLine(string.Format("{0}uRelativeAddress:{1,16} ", BlockTransform.Indent(indent), this.Total));
+        writer.WriteLine(string.Format("{0}nStreamSize:{1,16} ", BlockTransform.Indent(indent), this.Limit));
+        writer.WriteLine(string.Format("{0}nBitOffset:{1,17} ", BlockTransform.Indent(indent), this.processedBits));
+        writer.WriteLine(string.Format("{0}nBitAvail:{1,18} ", BlockTransform.Indent(indent), this.bufferedBytes));
+        writer.WriteLine(string.Format("{0}nBitValid:{1,18} ", BlockTransform.Indent(indent), this.BlockSize));
+        writer.WriteLine(string.Format("{0}nBitValidSffset:{1,11} ", BlockTransform.Indent(indent), this.BlockBits));
+        writer.WriteLine(string.Format("{0}nBitValidAlien4B12Bit0:{1,5} ", BlockTransform.Indent(indent), this.BlockBytes));
+        writer.WriteLine(BlockTransform.Indent(indent) + "}");
+    }
+
+    public static string Indent(int count)
+    {
+        return new string(' ', count);
+    }
+}
+
+internal sealed class LinkedNode2
+{
+    internal long Value;
+
+    internal SolverNode First;
+
+    internal SolverNode Second;
+
+    internal LinkedNode2 Next;
+}

@@ -1,0 +1,1326 @@
+internal sealed class MatrixData
+{
+    private global::System.Collections.Generic.IList<double> values;
+    public MatrixData(int header, int componentCount, int bits, global::System.Collections.Generic.IList<global::System.Collections.Generic.IList<int>> highParts, global::System.Collections.Generic.IList<global::System.Collections.Generic.IList<int>> lowParts, global::System.Collections.Generic.IList<global::System.Collections.Generic.IList<int>> quantized, SegmentEndpoints endpoints, global::System.Collections.Generic.IList<double> data)
+    {
+        values = data;
+    }
+    public global::System.Collections.Generic.IList<double> GetValues()
+    {
+        return values;
+    }
+
+    /// <summary>
+    /// Decodes two coordinate components from block. bits == 0 means 32-bit patterns split into
+    /// high and low lists. bits &gt; 0 means values quantized to that many bits, dequantized with
+    /// the endpoints read first.
+    /// </summary>
+    public static MatrixData Read(ParameterBlock block)
+    {
+        int bits;
+        global::System.Collections.Generic.IList<double> result;
+        int pairIndex, valueIndex, quantizedIndex;
+        ByteBuffer buffer = block.GetSource();
+        int componentCount;
+        global::System.Collections.Generic.IList<global::System.Collections.Generic.IList<int>> quantized;
+        SegmentEndpoints endpoints;
+        global::System.Collections.Generic.IList<global::System.Collections.Generic.IList<int>> combined;
+        int component;
+        global::System.Collections.Generic.IList<int> highPart;
+        int quantizedComponent;
+        global::System.Collections.Generic.IList<global::System.Collections.Generic.IList<int>> highParts, lowParts;
+        global::System.Collections.Generic.IList<int> lowPart, merged, firstMerged;
+        global::System.Collections.Generic.IList<double> firstValues;
+        int header = buffer.ReadAlignedInt();
+        componentCount = buffer.ReadAlignedByte();
+        bits = buffer.ReadAlignedByte();
+        highParts = new global::System.Collections.Generic.List<global::System.Collections.Generic.IList<int>>();
+        lowParts = new global::System.Collections.Generic.List<global::System.Collections.Generic.IList<int>>();
+        combined = new global::System.Collections.Generic.List<global::System.Collections.Generic.IList<int>>();
+        quantized = new global::System.Collections.Generic.List<global::System.Collections.Generic.IList<int>>();
+        endpoints = null;
+        result = new global::System.Collections.Generic.List<double>();
+        switch (bits)
+        {
+            case 0:
+            for (component = 0; component < componentCount; component++)
+            {
+                highPart = IndexReader.ReadMappedIndices(block, (ElementKind)8);
+                lowPart = IndexReader.ReadMappedIndices(block, (ElementKind)8);
+                merged = new global::System.Collections.Generic.List<int>();
+                for (pairIndex = 0; pairIndex < highPart.Count; pairIndex++)
+                {
+                    // lowPart fills bits 0..22 and highPart starts at bit 23. The parts are ORed,
+                    // so a lowPart wider than 23 bits would spill into highPart's bits. Example:
+                    // 127 << 23 | 0 = 0x3F800000, the IEEE 754 single-precision pattern of 1.0.
+                    merged.Add(highPart[pairIndex] << 23 | lowPart[pairIndex]);
+                }
+                highParts.Add(highPart);
+                lowParts.Add(lowPart);
+                combined.Add(merged);
+            }
+            // Only the first two components are kept, interleaved as first, second, first, second,
+            // and so on. componentCount must be at least 2, and each second list must be at least
+            // as long as the first. Further components are still read so the block position moves
+            // past them.
+            firstMerged = combined[0];
+            global::System.Collections.Generic.IList<int> secondMerged = combined[1];
+            for (valueIndex = 0; valueIndex < firstMerged.Count; valueIndex++)
+            {
+                result.Add(Codec.ReinterpretFloat(firstMerged[valueIndex]));
+                result.Add(Codec.ReinterpretFloat(secondMerged[valueIndex]));
+            }
+            break;
+            case > 0:
+            // The block is read as a sequential stream, so endpoints must come before the
+            // quantized lists.
+            endpoints = SegmentEndpoints.CreateFromSource(block, componentCount);
+            for (quantizedComponent = 0; quantizedComponent < componentCount; quantizedComponent++)
+            {
+                quantized.Add(IndexReader.ReadMaskedIndices(block, (ElementKind)0));
+            }
+            firstValues = Codec.Dequantize(quantized[0], endpoints.GetFirstCoords(), bits);
+            global::System.Collections.Generic.IList<double> secondValues = Codec.Dequantize(quantized[1], endpoints.GetSecondCoords(), bits);
+            for (quantizedIndex = 0; quantizedIndex < firstValues.Count; quantizedIndex++)
+            {
+                result.Add(firstValues[quantizedIndex]);
+                result.Add(secondValues[quantizedIndex]);
+            }
+            // Reads and discards a trailing field so the buffer ends up positioned after this
+            // record.
+            buffer.ReadAlignedUInt();
+            break;
+            default:
+            // Any other bits value is rejected, with the value included in the message.
+            throw new global::System.ArgumentException(StringResources.GetString(923153380) + bits.ToString());
+        }
+        return new MatrixData(header, componentCount, bits, highParts, lowParts, quantized, endpoints, result);
+    }
+}
+
+internal static class StringUtil
+{
+    private static string tokenSource;
+    private static int tokenPosition;
+    public static string ReplaceCharAt(string text, int index, char replacement)
+    {
+        // Valid for 0 <= index < text.Length. Example: ("abc", 1, 'X') gives "aXc"; index 0 or
+        // text.Length - 1 uses an empty prefix or suffix.
+        return string.Concat((global::System.ReadOnlySpan<char>)((index > 0) ? text.Substring(0, index) : string.Empty), new global::System.ReadOnlySpan<char>(in replacement), (global::System.ReadOnlySpan<char>)((index < text.Length - 1) ? text.Substring(index + 1) : string.Empty));
+    }
+    public static bool IsNumericChar(char value)
+    {
+        // char.IsDigit accepts any Unicode decimal digit, not only '0'..'9'. The resource string
+        // lists further accepted characters.
+        if (char.IsDigit(value))
+        {
+            return true;
+        }
+        if (StringResources.GetString(923156361).IndexOf(value) > -1)
+        {
+            return true;
+        }
+        return false;
+    }
+    /// <summary>
+    /// The result starts with the marker itself; a missing marker gives null, not an empty string.
+    /// </summary>
+    public static string SubstringFromChar(string text, char marker)
+    {
+        int position = text.IndexOf(marker);
+        if (position > -1)
+        {
+            return text.Substring(position);
+        }
+        return null;
+    }
+    public static string SubstringFromLastChar(string text, char marker)
+    {
+        int position = text.LastIndexOf(marker);
+        if (position > -1)
+        {
+            return text.Substring(position);
+        }
+        return null;
+    }
+
+    public static string SubstringFromString(string text, string marker)
+    {
+        // string.IndexOf(string) compares using the current culture, unlike the char overloads
+        // above.
+        int position = text.IndexOf(marker);
+        if (position > -1)
+        {
+            return text.Substring(position);
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// A stateful tokenizer: non-null text starts over, and null continues the last string. The
+    /// state is static, so only one tokenization can be in progress across all callers. Example:
+    /// ",a,,b" with "," yields "a", then "b", then null.
+    /// </summary>
+    public static string NextToken(string text, string delimiters)
+    {
+        if (text != null)
+        {
+            tokenSource = text;
+            // Set to -1 so the increment below lands on index 0.
+            tokenPosition = -1;
+        }
+        if (tokenSource == null)
+        {
+            return null;
+        }
+        // Once at the end, every further call returns null until new text is passed.
+        if (tokenPosition == tokenSource.Length)
+        {
+            return null;
+        }
+        // Steps over the delimiter that ended the previous token.
+        tokenPosition++;
+        while (tokenPosition < tokenSource.Length && delimiters.IndexOf(tokenSource[tokenPosition]) > -1)
+        {
+            tokenPosition++;
+        }
+        if (tokenPosition == tokenSource.Length)
+        {
+            return null;
+        }
+        int tokenStart = tokenPosition;
+        do
+        {
+            tokenPosition++;
+        }
+        while (tokenPosition < tokenSource.Length && delimiters.IndexOf(tokenSource[tokenPosition]) == -1);
+        return tokenSource.Substring(tokenStart, tokenPosition - tokenStart);
+    }
+}
+
+/// <summary>
+/// A pool of fixed-size records of itemSize doubles. Removed slots go on freeList and are flagged
+/// in freeFlags. Add reuses the most recently freed slot below the record count before growing.
+/// </summary>
+internal sealed class Context2 : Geometry2
+{
+    private uint itemSize;
+    private global::System.Collections.Generic.List<bool> freeFlags = new global::System.Collections.Generic.List<bool>();
+    private UIntVector freeList = new UIntVector();
+    public Context2(uint size)
+    {
+        itemSize = size;
+    }
+    public void InitFrom(Geometry2 source, uint size)
+    {
+        itemSize = size;
+        // source is typed Geometry2, so only the base data is copied. The free list and flags stay
+        // as they were, and only the flag capacity is raised.
+        CopyFrom(source);
+        EnsureFlagCapacity(source.GetUsedElements());
+    }
+    public uint GetItemSize()
+    {
+        return itemSize;
+    }
+    public uint GetCapacity()
+    {
+        return base.GetLength();
+    }
+    public uint GetFreeCount()
+    {
+        return GetColumns() - GetFreeListHead();
+    }
+    public uint GetFreeListHead()
+    {
+        return ArrayFiller.iwl(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList, StringResources.GetString(923171969), GetColumns());
+    }
+    public bool Reserve(uint count)
+    {
+        return Reserve2(itemSize, count);
+    }
+    public bool Reserve2(uint size, uint count)
+    {
+        EnsureFlagCapacity(count);
+        return TryReshapeFast(size, count, 1u);
+    }
+    public override void Clear()
+    {
+        base.Clear();
+        // Free indices would refer to records that no longer exist after a clear.
+        ClearFreeList();
+    }
+
+    public override void Reset()
+    {
+        base.Reset();
+        ClearFreeList();
+    }
+
+    public void CopyFrom(Context2 source)
+    {
+        base.CopyFrom(source);
+        CopyFreeList(source);
+    }
+
+    public void CopyFromIfDifferent(Context2 source)
+    {
+        // Self-copy is skipped because CopyFreeList clears freeList before appending the source's
+        // list, which would empty it when source is this.
+        if ((object)source == (object)this)
+        {
+            return;
+        }
+        ReshapeFrom(source);
+        CopyFreeList(source);
+    }
+    public bool IsAllocated(uint index)
+    {
+        return index < GetColumns() && !IsFreed(index);
+    }
+    public bool TryStore(uint index, double[] item)
+    {
+        uint count = GetColumns();
+        bool stored = true;
+        // Only index == count appends; a smaller index overwrites that record in place.
+        if (index == count)
+        {
+            if (index >= GetUsedElements())
+            {
+                // Appending past reserved space first reserves max(8, 2 * count) records, so a run
+                // of appends grows geometrically: 0 -> 8, 8 -> 16, 16 -> 32.
+                TryReshapeFast(itemSize, global::System.Math.Max(8u, 2u * count), 1u);
+            }
+            stored = Reshape(itemSize, count + 1u);
+        }
+        if (stored)
+        {
+            VectorKernels.CopyStrided(0u, item, ToOffset(index), (Geometry2)this, itemSize);
+        }
+        return stored;
+    }
+
+    public uint Add(double[] item)
+    {
+        uint index = TakeFreeSlot();
+        if (!TryStore(index, item))
+        {
+            // UInt32.MaxValue signals that storage could not grow.
+            index = global::System.UInt32.MaxValue;
+        }
+        return index;
+    }
+    public void Remove(uint index)
+    {
+        // Only flags the slot; the record's data and the record count stay unchanged until
+        // Defragment. Each call pushes the index again, so free a slot only once.
+        MarkFreed(index);
+    }
+    public UIntVector ExportCompacted()
+    {
+        UIntVector result = new UIntVector(GetColumns() + freeList.GetLength());
+        uint position = result.GetBaseOffset() + GetColumns();
+        ArrayFiller.iwo(result, 0u, position);
+        ArrayFiller.ivv(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList, position, result.GetLength(), result);
+        ArrayFiller.iwn(position, freeList.GetLength(), result);
+        position = ArrayFiller.ivw(result.GetBaseOffset(), position, result, position, position + freeList.GetLength(), result);
+        result.Resize(position - result.GetBaseOffset());
+        return result;
+    }
+    public UIntVector CloneFreeList()
+    {
+        UIntVector result = new UIntVector();
+        result.TryCopyFrom(freeList);
+        return result;
+    }
+
+    public uint Defragment(UIntVector mapping)
+    {
+        uint target, source;
+        uint count = GetColumns();
+        uint freePosition, mapPosition;
+        uint freeCount = GetFreeListHead();
+        uint start = GetStartIndex();
+        mapping.Clear();
+        // Every old index starts unmapped (MaxValue); only surviving records get a new index.
+        mapping.ResizeFill(count, global::System.UInt32.MaxValue);
+        // This method treats GetFreeListHead as the number of freed slots. With none freed,
+        // records keep their places and the full count is returned.
+        if (freeCount == 0u)
+        {
+            ArrayFiller.iwo(mapping, 0u, mapping.GetLength());
+            return count;
+        }
+        // Every slot is freed, so the pool empties and every mapping stays MaxValue.
+        if (freeCount == count)
+        {
+            Clear();
+            return 0u;
+        }
+        // The walk below expects freeList in ascending order with each index once. The MaxValue
+        // sentinel keeps freePosition from running past the end, since every source index compares
+        // below it.
+        ArrayFiller.iwn(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList);
+        freeList.Add(global::System.UInt32.MaxValue);
+        freePosition = freeList.GetBaseOffset();
+        mapPosition = mapping.GetBaseOffset();
+        source = target = 0u;
+        // Example: 5 records with 1 and 3 freed give mapping [0, Max, 1, Max, 2] and return 3.
+        // Record 2 moves to slot 1 and record 4 to slot 2.
+        while (source < count)
+        {
+            if (source < freeList.GetValueAt(freePosition))
+            {
+                // target never exceeds source, so each move copies downward onto a slot that was
+                // already read or freed.
+                if (target < source)
+                {
+                    VectorKernels.CopyStrided(start + itemSize * source, (Geometry2)this, start + itemSize * target, (Geometry2)this, itemSize);
+                }
+                uint newIndex = target;
+                mapping.SetAt(mapPosition, newIndex);
+                target++;
+            }
+            else
+            {
+                freePosition++;
+            }
+            source++;
+            mapPosition++;
+        }
+        // No holes remain after compaction, so the free state is dropped.
+        Reshape(itemSize, target);
+        ClearFreeList();
+        return target;
+    }
+    private bool IsFreed(uint index)
+    {
+        // Slots past the end of the flag list were never freed.
+        if ((long)(ulong)index >= freeFlags.Count)
+        {
+            return false;
+        }
+        return freeFlags[global::System.Convert.ToInt32(index)];
+    }
+
+    private void MarkFreed(uint index)
+    {
+        freeList.Add(index);
+        if ((long)(ulong)index >= freeFlags.Count)
+        {
+            // Extends freeFlags with false up to index so the flag for index can be set.
+            for (int removeIndex = freeFlags.Count - 1; removeIndex >= (long)(ulong)(index + 1u); removeIndex--)
+            {
+                freeFlags.RemoveAt(removeIndex);
+            }
+            for (int insertIndex = freeFlags.Count; insertIndex < (long)(ulong)(index + 1u); insertIndex++)
+            {
+                freeFlags.Insert(insertIndex, false);
+            }
+        }
+        freeFlags[global::System.Convert.ToInt32(index)] = true;
+    }
+    private uint TakeFreeSlot()
+    {
+        uint count = GetColumns();
+        uint slot = count;
+        // Pops the newest freed index and drops entries at or past count. If none qualify, slot
+        // stays count and the record is appended.
+        while (!freeList.IsEmpty() && slot >= count)
+        {
+            slot = freeList.Last();
+            freeList.RemoveLast();
+        }
+        if ((long)(ulong)slot < freeFlags.Count)
+        {
+            freeFlags[global::System.Convert.ToInt32(slot)] = false;
+        }
+        return slot;
+    }
+    private void ClearFreeList()
+    {
+        freeList.Clear();
+        freeFlags.Clear();
+    }
+
+    private void CopyFreeList(Context2 source)
+    {
+        freeList.Clear();
+        freeList.Append(source.freeList, true);
+        // freeFlags gets its own copy, so later frees in either pool do not show in the other.
+        freeFlags = new global::System.Collections.Generic.List<bool>((global::System.Collections.Generic.IEnumerable<bool>)source.freeFlags);
+    }
+
+    private void EnsureFlagCapacity(uint count)
+    {
+        // Raises capacity only. Count stays the same, and capacity never shrinks here.
+        if ((long)(ulong)count > freeFlags.Capacity)
+        {
+            freeFlags.Capacity = global::System.Convert.ToInt32(count);
+        }
+    }
+}
+
+/// <summary>
+/// A binary tree node for a heap keyed by an int. rank is stored for the caller and is not read by
+/// the node itself.
+/// </summary>
+internal sealed class PriorityItem
+{
+    private int key;
+    private PriorityItem left;
+    private PriorityItem right;
+    private TransformState items;
+    private int rank;
+    public PriorityItem()
+    {
+        items = new TransformState();
+        key = 0;
+        rank = 0;
+    }
+    public bool IsLessThan(PriorityItem other)
+    {
+        // The comparison is strict, so equal keys are not less.
+        if (key < other.GetKey())
+        {
+            return true;
+        }
+        return false;
+    }
+
+    public int GetKey()
+    {
+        return key;
+    }
+
+    public void SetKey(int value)
+    {
+        key = value;
+    }
+    public void SetLeft(PriorityItem item)
+    {
+        left = item;
+    }
+    public PriorityItem GetLeft()
+    {
+        return left;
+    }
+    public void SetRight(PriorityItem item)
+    {
+        right = item;
+    }
+    public PriorityItem GetRight()
+    {
+        return right;
+    }
+    public bool IsLeaf()
+    {
+        return left == null && right == null;
+    }
+    public TransformState GetItems()
+    {
+        return items;
+    }
+
+    public void SetRank(int value)
+    {
+        rank = value;
+    }
+
+    public int GetRank()
+    {
+        return rank;
+    }
+}
+
+internal sealed class ShellContext : ProductMeasure
+{
+    private ProductMeasure measure;
+    private DampingModel damping;
+    /// <summary>
+    /// The base and the measure field each get their own ProductMeasure built from the same table
+    /// and scaling; they are separate objects.
+    /// </summary>
+    public ShellContext(RatioTable table, PowerLawScaling scaling, DampingModel dampingModel) : base(new ProductMeasure(table, scaling), dampingModel)
+    {
+        measure = new ProductMeasure(table, scaling);
+        damping = dampingModel;
+    }
+}
+
+internal sealed class ChildGroup : Entity2
+{
+    private global::System.Collections.Generic.List<int> indices;
+    private string groupLabel;
+    private Entity2[][] childSets;
+    private bool[] numberEach;
+    private bool[] pairwise;
+    private int groupId;
+    /// <summary>
+    /// children, numbered and paired are parallel by set index, so numbered and paired need at
+    /// least as many entries as children.
+    /// </summary>
+    public ChildGroup(string groupName, int id, Entity2[][] children, bool[] numbered, bool[] paired, string layer) : base(StringResources.GetString(923233180), false, layer, global::System.Drawing.Color.Empty)
+    {
+        isFlagged = 308;
+        label = StringResources.GetString(923233165);
+        groupLabel = groupName;
+        childSets = children;
+        numberEach = numbered;
+        pairwise = paired;
+        groupId = id;
+    }
+    public ChildGroup(int first, int second, int third, int fourth, bool fifth, bool sixth, int seventh) : base(first, second, third, fourth, fifth, sixth, seventh)
+    {
+    }
+    public global::System.Collections.Generic.IList<int> GetIndices()
+    {
+        return indices;
+    }
+    public string GetLabel()
+    {
+        return groupLabel;
+    }
+
+    public override void __n83022956a07afa6ffae197dd(ref int number, string prefix)
+    {
+        Entity2[] set;
+        int setIndex, pairIndex, childIndex;
+        Entity2 child, second;
+        int previous;
+        Entity2 first;
+        int setCount = childSets.Length;
+        indices = new global::System.Collections.Generic.List<int>(setCount);
+        for (setIndex = 0; setIndex < setCount; setIndex++)
+        {
+            previous = 0;
+            int dimension = 0;
+            global::System.Collections.Generic.List<int> groupNumbers = new global::System.Collections.Generic.List<int>();
+            set = childSets[setIndex];
+            if (set != null)
+            {
+                // numberEach takes precedence when both flags are set.
+                if (numberEach[setIndex])
+                {
+                    for (childIndex = 0; childIndex < set.Length; childIndex++)
+                    {
+                        child = set[childIndex];
+                        // Nested content is numbered before the child itself. indices gets the
+                        // counter value at the moment the child's own number is assigned.
+                        child.__n83022956a07afa6ffae197dd(ref number, prefix);
+                        child.SetName(StringResources.GetString(923229361));
+                        indices.Add(number);
+                        children.Add(child);
+                        child.AssignNumber(ref number);
+                    }
+                }
+                else if (pairwise[setIndex])
+                {
+                    // In pairwise sets the length must be even, and every second element must be a
+                    // CompoundNode or the cast throws. The first element gets no nested numbering.
+                    // The counter value before its assignment becomes pow of the second, and only
+                    // the second's number enters indices.
+                    for (pairIndex = 0; pairIndex < set.Length; pairIndex += 2)
+                    {
+                        first = set[pairIndex];
+                        first.SetName(StringResources.GetString(923229361));
+                        children.Add(first);
+                        int firstNumber = number;
+                        first.AssignNumber(ref number);
+                        second = set[pairIndex + 1];
+                        second.__n83022956a07afa6ffae197dd(ref number, prefix);
+                        second.SetName(StringResources.GetString(923229361));
+                        children.Add(second);
+                        indices.Add(number);
+                        CompoundNode node = (CompoundNode)second;
+                        node.pow = firstNumber;
+                        node.AssignNumber(ref number);
+                    }
+                }
+                else
+                {
+                    foreach (Entity2 item in set)
+                    {
+                        item.__n83022956a07afa6ffae197dd(ref number, prefix);
+                        item.SetName(StringResources.GetString(923229361));
+                        children.Add(item);
+                        // The set size decides what is recorded. Size 2 links a CompoundNode to
+                        // the number assigned just before it (0 for the first item). Sizes above 2
+                        // collect IndexedGroup numbers and pass them, with the last group's
+                        // dimension, to each IndexListElement. Size 1 records its only item.
+                        if (set.Length == 2 && item is CompoundNode)
+                        {
+                            indices.Add(number);
+                            ((CompoundNode)item).pow = previous;
+                        }
+                        else if (set.Length > 2)
+                        {
+                            if (item is IndexedGroup)
+                            {
+                                IndexedGroup group = (IndexedGroup)item;
+                                group.Dimension = previous;
+                                dimension = group.Dimension;
+                                groupNumbers.Add(number);
+                            }
+                            else if (item is IndexListElement)
+                            {
+                                indices.Add(number);
+                                IndexListElement element = (IndexListElement)item;
+                                element.dimension = dimension;
+                                // Each element receives the groups seen so far in this set, not
+                                // later ones.
+                                element.values = groupNumbers.ToArray();
+                            }
+                        }
+                        else if (set.Length == 1)
+                        {
+                            indices.Add(number);
+                        }
+                        // previous is the counter value this item is about to receive.
+                        previous = number;
+                        item.AssignNumber(ref number);
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// The numbering pass must run first, since it creates indices. Writes groupId, groupLabel, the
+    /// count and each index, with ';' closing the last field. Example: indices [5, 9] gives
+    /// ...,2,5,9; and an empty list gives ...,0;.
+    /// </summary>
+    public override void WriteFlagEntry(global::System.Collections.Generic.Dictionary<string, int> entries)
+    {
+        base.WriteFlagEntry(entries);
+        AppendNumber(groupId, ',');
+        AppendText(groupLabel, ',');
+        int count = indices.Count;
+        if (count == 0)
+        {
+            AppendNumber(count, ';');
+            return;
+        }
+        AppendNumber(count, ',');
+        for (int index = 0; index < count - 1; index++)
+        {
+            AppendNumber(indices[index], ',');
+        }
+        AppendNumber(indices[count - 1], ';');
+    }
+    public override void ProcessChildren(string text, global::System.Collections.Generic.List<Entity2> entities)
+    {
+        // parts[0] is skipped and parts[1] must exist, so text needs at least one comma.
+        string[] parts = text.TrimEnd(';').Split(',', global::System.StringSplitOptions.None);
+        int partCount = parts.Length;
+        indices = new global::System.Collections.Generic.List<int>(partCount);
+        string name = string.Empty;
+        StringCodec.ParseLengthPrefix(parts[1]);
+        for (int partIndex = 2; partIndex < partCount; partIndex++)
+        {
+            int value;
+            if (int.TryParse(parts[partIndex], out value))
+            {
+                // Zeros are dropped, so a written count of 0 leaves indices empty and nothing is
+                // removed below. A label made only of digits parses as a number and is lost from
+                // the name.
+                if (value != 0)
+                {
+                    indices.Add(value);
+                }
+            }
+            else if (string.IsNullOrEmpty(name))
+            {
+                name = parts[partIndex];
+            }
+            else
+            {
+                // Fields that do not parse as integers are joined again, so a label split at its
+                // commas is rebuilt.
+                name = name + StringResources.GetString(923167762) + parts[partIndex];
+            }
+        }
+        groupLabel = StringCodec.StripBeforeMarker(name);
+        if (string.IsNullOrEmpty(groupLabel))
+        {
+            // An empty label falls back to the depth, formatted with the invariant culture.
+            groupLabel = GetDepth().ToString((global::System.IFormatProvider)global::System.Globalization.CultureInfo.InvariantCulture);
+        }
+        if (indices.Count > 0)
+        {
+            // The first integer is dropped; only the ones after it are treated as child numbers to
+            // select.
+            indices.RemoveAt(0);
+            foreach (int childNumber in indices)
+            {
+                SelectHalfway(childNumber, entities);
+            }
+        }
+    }
+}
+
+internal sealed class DataBlock2
+{
+    public string PrimaryName;
+    public string SecondaryName;
+    public global::System.Collections.Generic.List<string> Tags;
+    public string Description;
+    public string Comment;
+    public string Author;
+    public string Source;
+    public string Category;
+    public string Version;
+    public string Notes;
+    public Tuning FirstBounds;
+    public Tuning SecondBounds;
+    public SolverSettings Curve;
+    public Key6 Shape;
+    public BoundsTracker Surface;
+    public SixValueHolder Texture;
+    public Coordinate Light;
+    public Extent6 Sound;
+    public OwnerHolder Material;
+    public Layout2 Effect;
+    public long Timestamp;
+    /// <summary>
+    /// Minima start at float.MaxValue, so any real coordinate compares smaller and replaces them.
+    /// </summary>
+    public float MinX = 3.4028235e+38f;
+    public float MinY = 3.4028235e+38f;
+    public float MinZ = 3.4028235e+38f;
+    public DataBlock2()
+    {
+    }
+}
+
+internal sealed class Reducer
+{
+    private StringMatcher stringMatcher;
+    private AdapterFactory adapterFactory;
+    private Aggregator aggregator;
+    private MagnitudeCalculator magnitude;
+    private Counter counter;
+    private SymmetricRotationSolver rotationSolver;
+    private SignalRotator signalRotator;
+    private Initializer initializer;
+    private AuxiliaryRoutines auxiliary;
+    private SolverHelper helper;
+    private Normalizer normalizer;
+    private VectorSwapper swapper;
+    private ErrorLog errorLog;
+
+    public Reducer(StringMatcher stringMatcher, AdapterFactory adapterFactory, Aggregator aggregator, MagnitudeCalculator magnitude, Counter counter, SymmetricRotationSolver rotationSolver, SignalRotator signalRotator, Initializer initializer, AuxiliaryRoutines auxiliary, SolverHelper helper, Normalizer normalizer, VectorSwapper swapper, ErrorLog errorLog)
+    {
+        this.stringMatcher = stringMatcher;
+        this.adapterFactory = adapterFactory;
+        this.aggregator = aggregator;
+        this.magnitude = magnitude;
+        this.counter = counter;
+        this.rotationSolver = rotationSolver;
+        this.signalRotator = signalRotator;
+        this.initializer = initializer;
+        this.auxiliary = auxiliary;
+        this.helper = helper;
+        this.normalizer = normalizer;
+        this.swapper = swapper;
+        this.errorLog = errorLog;
+    }
+
+    public Reducer()
+    {
+        // One Context, StringMatcher and ErrorLog are shared by all helpers. Errors from
+        // Initializer, SolverHelper and Normalizer therefore land in the same log this class
+        // reports to.
+        StringMatcher matcher = new StringMatcher();
+        Context context = new Context();
+        ErrorLog log;
+        AdapterFactory factory;
+        SumOfSquaresHelper squares = new SumOfSquaresHelper();
+        MagnitudeCalculator magnitudeCalculator = new MagnitudeCalculator();
+        Counter pairCounter = new Counter();
+        SymmetricRotationSolver solver = new SymmetricRotationSolver();
+        log = new ErrorLog();
+        VectorSwapper vectorSwapper = new VectorSwapper();
+        MachineParameters machine = new MachineParameters(context);
+        ArrayReader reader = new ArrayReader(context);
+        LevelEstimator estimator = new LevelEstimator(context);
+        Pipeline pipeline = new Pipeline(context, machine, reader, estimator);
+        factory = new AdapterFactory(matcher, pipeline);
+        Aggregator normAggregator = new Aggregator(matcher, squares);
+        SignalRotator rotator = new SignalRotator(factory);
+        Initializer scaler = new Initializer(matcher, factory, log);
+        AuxiliaryRoutines routines = new AuxiliaryRoutines(matcher);
+        SolverHelper solverHelper = new SolverHelper(matcher, log);
+        Normalizer sorter = new Normalizer(matcher, log);
+        stringMatcher = matcher;
+        adapterFactory = factory;
+        aggregator = normAggregator;
+        magnitude = magnitudeCalculator;
+        counter = pairCounter;
+        rotationSolver = solver;
+        signalRotator = rotator;
+        initializer = scaler;
+        auxiliary = routines;
+        helper = solverHelper;
+        normalizer = sorter;
+        swapper = vectorSwapper;
+        errorLog = log;
+    }
+
+    /// <summary>
+    /// Computes eigenvalues, and optionally eigenvectors, of a symmetric tridiagonal matrix by
+    /// implicit shifted iteration. On return diagonal holds the eigenvalues and offDiagonal is
+    /// overwritten.
+    /// </summary>
+    public void ComputeSymmetricEigen(string job, int order, ref double[] diagonal, int diagonalOffset, ref double[] offDiagonal, int offDiagonalOffset, ref double[] vectors, int vectorsOffset, int leadingDimension, ref double[] work, int workOffset, ref int info)
+    {
+        int low = 0, high = 0, savedLow = 0, savedHigh = 0;
+        int start = 0, split = 0, lastOffIndex = 0, lastIndex = 0;
+        int iterations = 0, maxIterations = 0, scaleMode = 0;
+        int index = 0, count = 0, mode = 0;
+        double norm = 0d, test = 0d, pivot = 0d, g = 0d, radius = 0d;
+        double cosine = 0d, sine = 0d, f = 0d, bValue = 0d;
+        double root1 = 0d, root2 = 0d;
+        double eps = 0d, eps2 = 0d, tiny = 0d, safeMax = 0d, safeMin = 0d;
+        bool converged = false;
+        // The bases shift every array to 1-based indexing. diagonal[i + dBase] is element i for i
+        // in 1..order, and offDiagonal[i + eBase] couples elements i and i + 1.
+        int dBase = -1 + diagonalOffset;
+        int eBase = -1 + offDiagonalOffset;
+        // vectors is column-major with leading dimension leadingDimension. vectors[r + c *
+        // leadingDimension + zBase] is entry (r, c), 1-based, so (1, 1) lands on vectorsOffset.
+        int zBase = -1 - leadingDimension + vectorsOffset;
+        int workBase = -1 + workOffset;
+        // job must be non-empty; only its first character selects the mode.
+        job = job.Substring(0, 1);
+        info = 0;
+        if (stringMatcher.IsSameInitial(job, StringResources.GetString(923160896)))
+        {
+            mode = 0;
+        }
+        else if (stringMatcher.IsSameInitial(job, StringResources.GetString(923160813)))
+        {
+            mode = 1;
+        }
+        else if (stringMatcher.IsSameInitial(job, StringResources.GetString(923160880)))
+        {
+            mode = 2;
+        }
+        else
+        {
+            mode = -1;
+        }
+        if (mode < 0)
+        {
+            info = -1;
+        }
+        else if (order < 0)
+        {
+            info = -2;
+        }
+        else if (leadingDimension < 1 || mode > 0 && leadingDimension < global::System.Math.Max(1, order))
+        {
+            info = -6;
+        }
+        // A negative info names the failing argument check. The log receives it as a positive
+        // number, and nothing is computed.
+        if (info != 0)
+        {
+            errorLog.xrj(StringResources.GetString(923158928), -info);
+            return;
+        }
+        if (order == 0)
+        {
+            return;
+        }
+        // A 1x1 matrix is its own eigenvalue; in mode 2 the single vector entry is set to 1.
+        if (order == 1)
+        {
+            if (mode == 2)
+            {
+                vectors[1 + leadingDimension + zBase] = 1d;
+            }
+            return;
+        }
+        eps = adapterFactory.GetParameter(StringResources.GetString(923160749));
+        eps2 = global::System.Math.Pow(eps, 2d);
+        tiny = adapterFactory.GetParameter(StringResources.GetString(923160720));
+        // Example: with tiny = 1e-300 and eps = 1e-16, safeMax is about 3.3e149 and safeMin is
+        // 1e-150 / 1e-32 = 1e-118.
+        safeMax = global::System.Math.Sqrt(1d / tiny) / 3d;
+        safeMin = global::System.Math.Sqrt(tiny) / eps2;
+        // Mode 2 resets vectors through FillBand before any rotation is applied. Mode 1
+        // accumulates rotations onto whatever the caller passed in.
+        if (mode == 2)
+        {
+            auxiliary.FillBand(StringResources.GetString(923160291), order, order, 0d, 1d, ref vectors, vectorsOffset, leadingDimension);
+        }
+        // The iteration budget is shared by all blocks and never reset, so 30 steps per row is a
+        // total, not a per-block limit. When it runs out, the outer loop stops with converged
+        // still false.
+        maxIterations = order * 30;
+        iterations = 0;
+        start = 1;
+        lastOffIndex = order - 1;
+        while (true)
+        {
+            if (start > order)
+            {
+                converged = true;
+                break;
+            }
+            if (start > 1)
+            {
+                offDiagonal[start - 1 + eBase] = 0d;
+            }
+            for (split = start; split <= lastOffIndex; split++)
+            {
+                test = global::System.Math.Abs(offDiagonal[split + eBase]);
+                if (test == 0d)
+                {
+                    break;
+                }
+                // An off-diagonal entry no larger than eps times the geometric mean of its two
+                // neighbours is cut to zero. This splits the matrix into independent blocks.
+                if (test <= global::System.Math.Sqrt(global::System.Math.Abs(diagonal[split + dBase])) * global::System.Math.Sqrt(global::System.Math.Abs(diagonal[split + 1 + dBase])) * eps)
+                {
+                    offDiagonal[split + eBase] = 0d;
+                    break;
+                }
+            }
+            // No negligible entry was found, so the block runs to the last row.
+            if (split > lastOffIndex)
+            {
+                split = order;
+            }
+            low = start;
+            // low and high are moved, and possibly swapped, while the block is reduced. The
+            // rescale after reduction must therefore use these saved bounds.
+            savedLow = low;
+            high = split;
+            savedHigh = high;
+            start = split + 1;
+            // A 1x1 block is already an eigenvalue.
+            if (high == low)
+            {
+                continue;
+            }
+            norm = aggregator.ComputeNorm(StringResources.GetString(923160880), high - low + 1, diagonal, low + dBase, offDiagonal, low + eBase);
+            scaleMode = 0;
+            // An all-zero block is already diagonal.
+            if (norm == 0d)
+            {
+                continue;
+            }
+            // Scaling the block into [safeMin, safeMax] keeps the squares and products below from
+            // overflowing or underflowing. The same factor is undone once the block is finished,
+            // using norm and the saved bounds.
+            if (norm > safeMax)
+            {
+                scaleMode = 1;
+                initializer.tru(StringResources.GetString(923160835), 0, 0, norm, safeMax, high - low + 1, 1, ref diagonal, low + dBase, order, ref info);
+                initializer.tru(StringResources.GetString(923160835), 0, 0, norm, safeMax, high - low, 1, ref offDiagonal, low + eBase, order, ref info);
+            }
+            else if (norm < safeMin)
+            {
+                scaleMode = 2;
+                initializer.tru(StringResources.GetString(923160835), 0, 0, norm, safeMin, high - low + 1, 1, ref diagonal, low + dBase, order, ref info);
+                initializer.tru(StringResources.GetString(923160835), 0, 0, norm, safeMin, high - low, 1, ref offDiagonal, low + eBase, order, ref info);
+            }
+            // Iteration starts at the block end whose diagonal entry is smaller in magnitude.
+            // Swapping low and high sends the block to the second branch, which walks indices
+            // downward.
+            if (global::System.Math.Abs(diagonal[high + dBase]) < global::System.Math.Abs(diagonal[low + dBase]))
+            {
+                high = savedLow;
+                low = savedHigh;
+            }
+            if (high > low)
+            {
+                while (true)
+                {
+                    split = high;
+                    if (low != high)
+                    {
+                        int lowEnd = high - 1;
+                        for (split = low; split <= lowEnd; split++)
+                        {
+                            test = global::System.Math.Pow(global::System.Math.Abs(offDiagonal[split + eBase]), 2d);
+                            // This is the squared form of the negligibility test, which avoids a
+                            // square root. Adding tiny lets an entry beside zero diagonal entries
+                            // still count as negligible; otherwise it would have to be exactly
+                            // zero.
+                            if (test <= eps2 * global::System.Math.Abs(diagonal[split + dBase]) * global::System.Math.Abs(diagonal[split + 1 + dBase]) + tiny)
+                            {
+                                break;
+                            }
+                        }
+                        if (split > lowEnd)
+                        {
+                            split = high;
+                        }
+                    }
+                    if (split < high)
+                    {
+                        offDiagonal[split + eBase] = 0d;
+                    }
+                    pivot = diagonal[low + dBase];
+                    // split == low means d(low) has converged. It is written back and the active
+                    // range shrinks by one.
+                    if (split != low)
+                    {
+                        if (split == low + 1)
+                        {
+                            // A 2x2 block is solved in closed form, giving both eigenvalues at
+                            // once plus the rotation for the vectors when they are wanted.
+                            if (mode > 0)
+                            {
+                                rotationSolver.ComputeGivensRotation(diagonal[low + dBase], offDiagonal[low + eBase], diagonal[low + 1 + dBase], ref root1, ref root2, ref cosine, ref sine);
+                                work[low + workBase] = cosine;
+                                // Cosines go to work[1..order-1] and sines to the second half,
+                                // offset by order - 1. When vectors are wanted, work needs 2 *
+                                // (order - 1) entries from workOffset; mode 0 never touches work.
+                                work[order - 1 + low + workBase] = sine;
+                                helper.tqn(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160805), order, 2, work, low + workBase, work, order - 1 + low + workBase, ref vectors, 1 + low * leadingDimension + zBase, leadingDimension);
+                            }
+                            else
+                            {
+                                counter.SolveEigenPair(diagonal[low + dBase], offDiagonal[low + eBase], diagonal[low + 1 + dBase], ref root1, ref root2);
+                            }
+                            diagonal[low + dBase] = root1;
+                            diagonal[low + 1 + dBase] = root2;
+                            offDiagonal[low + eBase] = 0d;
+                            low += 2;
+                            if (low > high)
+                            {
+                                break;
+                            }
+                        }
+                        else
+                        {
+                            // The budget check comes before the step. Breaking here still runs the
+                            // rescale below before the outer loop exits.
+                            if (iterations == maxIterations)
+                            {
+                                break;
+                            }
+                            iterations++;
+                            // One implicit shifted step, with the shift taken from the 2x2 at the
+                            // low end. offDiagonal at low is nonzero here because it failed the
+                            // negligibility test.
+                            g = (diagonal[low + 1 + dBase] - pivot) / (2d * offDiagonal[low + eBase]);
+                            radius = magnitude.Hypot(g, 1d);
+                            // Adding radius with the sign of g keeps the denominator away from
+                            // cancellation.
+                            g = diagonal[split + dBase] - pivot + offDiagonal[low + eBase] / (g + MathUtil.CopySign(radius, g));
+                            sine = 1d;
+                            cosine = 1d;
+                            pivot = 0d;
+                            for (index = split - 1; index >= low; index--)
+                            {
+                                f = sine * offDiagonal[index + eBase];
+                                bValue = cosine * offDiagonal[index + eBase];
+                                signalRotator.ComputeScaledRotation(g, f, ref cosine, ref sine, ref radius);
+                                // The first rotation starts at the split point, whose off-diagonal
+                                // entry is already negligible, so there is no earlier entry to
+                                // overwrite.
+                                if (index != split - 1)
+                                {
+                                    offDiagonal[index + 1 + eBase] = radius;
+                                }
+                                g = diagonal[index + 1 + dBase] - pivot;
+                                radius = (diagonal[index + dBase] - g) * sine + 2d * cosine * bValue;
+                                pivot = sine * radius;
+                                diagonal[index + 1 + dBase] = g + pivot;
+                                g = cosine * radius - bValue;
+                                if (mode > 0)
+                                {
+                                    work[index + workBase] = cosine;
+                                    // This direction stores the sine negated, while the reverse
+                                    // direction stores it as is. The sign and the string passed to
+                                    // the vector update belong together and must change as a pair.
+                                    work[order - 1 + index + workBase] = -sine;
+                                }
+                            }
+                            if (mode > 0)
+                            {
+                                count = split - low + 1;
+                                helper.tqn(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160805), order, count, work, low + workBase, work, order - 1 + low + workBase, ref vectors, 1 + low * leadingDimension + zBase, leadingDimension);
+                            }
+                            diagonal[low + dBase] -= pivot;
+                            offDiagonal[low + eBase] = g;
+                        }
+                    }
+                    else
+                    {
+                        diagonal[low + dBase] = pivot;
+                        low++;
+                        if (low > high)
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+            else
+            {
+                while (true)
+                {
+                    split = high;
+                    if (low != high)
+                    {
+                        int highEnd = high + 1;
+                        for (split = low; split >= highEnd; split--)
+                        {
+                            test = global::System.Math.Pow(global::System.Math.Abs(offDiagonal[split - 1 + eBase]), 2d);
+                            if (test <= eps2 * global::System.Math.Abs(diagonal[split + dBase]) * global::System.Math.Abs(diagonal[split - 1 + dBase]) + tiny)
+                            {
+                                break;
+                            }
+                        }
+                        if (split < highEnd)
+                        {
+                            split = high;
+                        }
+                    }
+                    if (split > high)
+                    {
+                        offDiagonal[split - 1 + eBase] = 0d;
+                    }
+                    pivot = diagonal[low + dBase];
+                    if (split != low)
+                    {
+                        if (split == low - 1)
+                        {
+                            if (mode > 0)
+                            {
+                                rotationSolver.ComputeGivensRotation(diagonal[low - 1 + dBase], offDiagonal[low - 1 + eBase], diagonal[low + dBase], ref root1, ref root2, ref cosine, ref sine);
+                                work[split + workBase] = cosine;
+                                work[order - 1 + split + workBase] = sine;
+                                helper.tqn(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160757), order, 2, work, split + workBase, work, order - 1 + split + workBase, ref vectors, 1 + (low - 1) * leadingDimension + zBase, leadingDimension);
+                            }
+                            else
+                            {
+                                counter.SolveEigenPair(diagonal[low - 1 + dBase], offDiagonal[low - 1 + eBase], diagonal[low + dBase], ref root1, ref root2);
+                            }
+                            diagonal[low - 1 + dBase] = root1;
+                            diagonal[low + dBase] = root2;
+                            offDiagonal[low - 1 + eBase] = 0d;
+                            low -= 2;
+                            if (low < high)
+                            {
+                                break;
+                            }
+                        }
+                        else
+                        {
+                            if (iterations == maxIterations)
+                            {
+                                break;
+                            }
+                            iterations++;
+                            g = (diagonal[low - 1 + dBase] - pivot) / (2d * offDiagonal[low - 1 + eBase]);
+                            radius = magnitude.Hypot(g, 1d);
+                            g = diagonal[split + dBase] - pivot + offDiagonal[low - 1 + eBase] / (g + MathUtil.CopySign(radius, g));
+                            sine = 1d;
+                            cosine = 1d;
+                            pivot = 0d;
+                            lastIndex = low - 1;
+                            for (index = split; index <= lastIndex; index++)
+                            {
+                                f = sine * offDiagonal[index + eBase];
+                                bValue = cosine * offDiagonal[index + eBase];
+                                signalRotator.ComputeScaledRotation(g, f, ref cosine, ref sine, ref radius);
+                                if (index != split)
+                                {
+                                    offDiagonal[index - 1 + eBase] = radius;
+                                }
+                                g = diagonal[index + dBase] - pivot;
+                                radius = (diagonal[index + 1 + dBase] - g) * sine + 2d * cosine * bValue;
+                                pivot = sine * radius;
+                                diagonal[index + dBase] = g + pivot;
+                                g = cosine * radius - bValue;
+                                if (mode > 0)
+                                {
+                                    work[index + workBase] = cosine;
+                                    work[order - 1 + index + workBase] = sine;
+                                }
+                            }
+                            if (mode > 0)
+                            {
+                                count = low - split + 1;
+                                helper.tqn(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160757), order, count, work, split + workBase, work, order - 1 + split + workBase, ref vectors, 1 + split * leadingDimension + zBase, leadingDimension);
+                            }
+                            diagonal[low + dBase] -= pivot;
+                            offDiagonal[lastIndex + eBase] = g;
+                        }
+                    }
+                    else
+                    {
+                        diagonal[low + dBase] = pivot;
+                        low--;
+                        if (low < high)
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+            if (scaleMode == 1)
+            {
+                initializer.tru(StringResources.GetString(923160835), 0, 0, safeMax, norm, savedHigh - savedLow + 1, 1, ref diagonal, savedLow + dBase, order, ref info);
+                initializer.tru(StringResources.GetString(923160835), 0, 0, safeMax, norm, savedHigh - savedLow, 1, ref offDiagonal, savedLow + eBase, order, ref info);
+            }
+            else if (scaleMode == 2)
+            {
+                initializer.tru(StringResources.GetString(923160835), 0, 0, safeMin, norm, savedHigh - savedLow + 1, 1, ref diagonal, savedLow + dBase, order, ref info);
+                initializer.tru(StringResources.GetString(923160835), 0, 0, safeMin, norm, savedHigh - savedLow, 1, ref offDiagonal, savedLow + eBase, order, ref info);
+            }
+            if (iterations >= maxIterations)
+            {
+                break;
+            }
+        }
+        // On failure, info counts off-diagonal entries that are still nonzero, added to whatever
+        // the scaling calls left in it. diagonal then holds partly reduced, unsorted values.
+        if (!converged)
+        {
+            for (index = 1; index <= order - 1; index++)
+            {
+                if (offDiagonal[index + eBase] != 0d)
+                {
+                    info = info + 1;
+                }
+            }
+            return;
+        }
+        if (mode == 0)
+        {
+            normalizer.SortInPlace(StringResources.GetString(923160880), order, ref diagonal, diagonalOffset, ref info);
+            return;
+        }
+        // This selection sort puts values in ascending order. Each position swaps at most once, so
+        // at most order - 1 vector columns are exchanged, and every eigenvalue stays beside its
+        // vector.
+        for (int outer = 2; outer <= order; outer++)
+        {
+            index = outer - 1;
+            int minIndex = index;
+            pivot = diagonal[index + dBase];
+            for (int inner = outer; inner <= order; inner++)
+            {
+                if (diagonal[inner + dBase] < pivot)
+                {
+                    minIndex = inner;
+                    pivot = diagonal[inner + dBase];
+                }
+            }
+            if (minIndex != index)
+            {
+                diagonal[minIndex + dBase] = diagonal[index + dBase];
+                diagonal[index + dBase] = pivot;
+                swapper.SwapVectors(order, ref vectors, 1 + index * leadingDimension + zBase, 1, ref vectors, 1 + minIndex * leadingDimension + zBase, 1);
+            }
+        }
+    }
+}

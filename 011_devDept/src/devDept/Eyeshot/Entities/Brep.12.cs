@@ -1,0 +1,902 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot.Entities
+{
+    public partial class Brep : Entity, IFace, System.ICloneable, ISelectableSubItems, IFaceSelectable
+    {
+        /// <summary>
+        /// Intersects every boundary face of this solid with the given surface, or with a planar
+        /// patch built from cutPlane when surface is null. Returns the 3D intersection curves
+        /// joined into chains. Matching trimming curves are returned for this solid's faces
+        /// (firstTrims) and for the target surface (secondTrims). Both out arrays start empty and
+        /// are filled only when their counts agree after merging.
+        /// </summary>
+        private ICurve[] IntersectWithSurface(Surface surface, Plane cutPlane, bool edgesOnly, out ICurve[] firstTrims, out ICurve[] secondTrims)
+        {
+            var data = new IntersectionState();
+            data.Owner = this;
+
+            ICurve[] w = new TrimCurve[0];
+            secondTrims = w;
+            firstTrims = w;
+
+            Rebuild(0d, true);
+
+            Point3D pmin, pmax;
+            if (localMin != null)
+            {
+                pmin = localMin;
+                pmax = localMax;
+            }
+            else GetBoundingBox(out pmin, out pmax, true);
+
+            if (surface == null)
+            {
+                data.TargetSurface = Surface.CreatePlanarSurface(cutPlane, pmin, pmax);
+            }
+            else
+            {
+                data.TargetSurface = surface;
+            }
+
+            var size = new Size3D(pmin, pmax);
+
+            MarkCoincidentPlanarFaces(data.TargetSurface, ref cutPlane);
+            MarkSurfaceCoincidences(data.TargetSurface, cutPlane);
+            var s2 = (Surface)data.TargetSurface.Clone();
+            var reparam = default(Surface.ReparamState);
+            Surface.Reparametrize(s2, out reparam.UInterval, out reparam.VInterval, out reparam.ReparametrizedSurface);
+            s2 = reparam.ReparametrizedSurface;
+            s2.ControlBoundingBox(out data.BoxMin, out data.BoxMax);
+
+            var plane = cutPlane == null ? null : (Plane)cutPlane.Clone();
+
+            // All later work runs in a frame shifted so this solid's box minimum sits at the
+            // origin. For example, a box from (100,200,0) to (110,210,5) is handled as (0,0,0) to
+            // (10,10,5). Every curve and owner surface produced in that frame must be shifted back
+            // by the same offset before it is returned.
+            data.Offset = new Vector3D(pmin.X, pmin.Y, pmin.Z);
+
+            if (plane != (Plane)null)
+            {
+                // The plane, the target surface copy and the patches must all be moved by the same
+                // offset. Otherwise the intersections would be computed between objects in
+                // different frames.
+                plane.TransformBy(new Translation(-1d * data.Offset));
+            }
+            Surface.TranslateSurface(s2, -1d * data.Offset);
+            data.TargetSurface = s2;
+            data.Patches = BuildParametricSurfaces(data.Offset, true, true);
+            ComputeConvexHull();
+            data.TargetSurface.ComputeConvexHull();
+
+            // The early exit needs both tests to fail: the padded box test and the convex hull
+            // test. Touching boxes alone still lead into the full search.
+            if (!Utility.DoOverlapOrTouch(pmin, pmax, data.BoxMin, data.BoxMax, size.Diagonal) && !Utility.DoOverlapOrTouch(ConvexHull, data.TargetSurface.ConvexHull))
+            {
+                return new ICurve[0];
+            }
+
+            // The control box is taken again here because the target surface has been translated
+            // since the box at line 51 was computed.
+            data.TargetSurface.ControlBoundingBox(out data.BoxMin, out data.BoxMax);
+            var hashSet = new HashSet<Tuple<int, int>>();
+            var list = new List<ICurve>();
+            var list2 = new List<TrimCurve>();
+            var list3 = new List<TrimCurve>();
+            for (int i = 0; i < data.Patches.GetLength(0); i++)
+            {
+                for (int j = 0; j < data.Patches[i].GetLength(0); j++)
+                {
+                    for (int k = 0; k < data.Patches[i][j].Length; k++)
+                    {
+                        Surface surface2 = data.Patches[i][j][k].ReparametrizedSurface;
+                        Face face = ((i == 0) ? faceArray[j] : abho[i - 1][j]);
+                        if (surface2.geo == null)
+                        {
+                            surface2.BuildAnalyticSurface();
+                        }
+
+                        surface2.geo.ControlBoundingBox(out var boxMin, out var boxMax);
+
+                        Surface surface4;
+                        // Each face gets its own planar patch, sized to that face's control box,
+                        // so the plane patch always covers the face it is cut against.
+                        if (surface == null && plane != (Plane)null)
+                        {
+                            surface4 = Surface.CreatePlanarSurface(plane, boxMin, boxMax);
+                        }
+                        else
+                        {
+                            surface4 = data.TargetSurface;
+                        }
+
+                        // True means no planar shortcut produced a result yet. A false return from
+                        // IntersectPlanar marks the face as handled, and its curves are taken
+                        // directly.
+                        var nullable = true;
+                        // Faces that lie on the target surface are added to the skip set, so the
+                        // edge-based search in BuildTrimCurves does not trace them again.
+                        if (face.CoincidentFaces != null)
+                        {
+                            hashSet.Add(Tuple.Create(j, -1));
+                            continue;
+                        }
+
+                        // In edges-only mode, faces are never intersected directly. Only the edge
+                        // crossings found later in BuildTrimCurves contribute.
+                        if (edgesOnly)
+                        {
+                            continue;
+                        }
+
+                        ICurve[] array = new ICurve[0];
+                        ICurve[] array2 = new ICurve[0];
+                        surface4.ControlBoundingBox(out var boxMin2, out var boxMax2);
+                        // The tolerance scales with the overlap of the two control boxes. For
+                        // example, an overlap diagonal of 10 gives a tolerance of 10 times
+                        // BoxToleranceFactor.
+                        double tolerance = Utility.IntersectionBox(boxMin, boxMax, boxMin2, boxMax2, out var _, out var _).Diagonal * Utility.BoxToleranceFactor;
+                        if (surface4 is PlanarSurface)
+                        {
+                            nullable = Surface.IntersectPlanar(surface2, surface4, plane, invertTrimmingCurves: false, tolerance, out array, out array2);
+                        }
+                        else if (surface2 is PlanarSurface)
+                        {
+                            // The roles are swapped so the planar side is always passed second.
+                            // invertTrimmingCurves and the swapped outputs keep array on the face
+                            // and array2 on the target.
+                            nullable = Surface.IntersectPlanar(surface4, surface2, ((PlanarSurface)surface2).Plane, invertTrimmingCurves: true, tolerance, out array2, out array);
+                        }
+
+                        PlanarSurface transformX = null;
+                        PlanarSurface transformY = null;
+                        bool transformedX = false;
+                        bool transformedY = false;
+                        Transformation transformationX = null;
+                        Transformation transformationY = null;
+                        if (nullable)
+                        {
+                            // A tabulated surface with a planar profile is intersected through
+                            // that profile in a transformed frame. The transformation is kept so
+                            // the trims can be mapped back afterwards.
+                            transformedX = surface2 is TabulatedSurface && surface2.TryGetPlanarProfile(out transformX, out transformationX);
+                            transformedY = data.TargetSurface is TabulatedSurface && data.TargetSurface.TryGetPlanarProfile(out transformY, out transformationY);
+                            if (transformedX & transformedY)
+                            {
+                                nullable = Surface.IntersectPlanar(transformY, transformX, transformX.Plane, invertTrimmingCurves: true, tolerance, out array2, out array);
+                            }
+                            else if (transformedX)
+                            {
+                                nullable = Surface.IntersectPlanar(data.TargetSurface, transformX, transformX.Plane, invertTrimmingCurves: true, tolerance, out array2, out array);
+                            }
+                            else if (transformedY)
+                            {
+                                nullable = Surface.IntersectPlanar(surface2, transformY, transformY.Plane, invertTrimmingCurves: false, tolerance, out array, out array2);
+                            }
+                        }
+
+                        if (nullable)
+                        {
+                            continue;
+                        }
+
+                        // A face that gave a direct result is recorded in the skip set, so its
+                        // edges are not traced again as initial points.
+                        hashSet.Add(Tuple.Create(j, -1));
+                        if (array.Length == 0)
+                        {
+                            continue;
+                        }
+
+                        for (int l2 = 0; l2 < array.Length; l2++)
+                        {
+                            TrimCurve trimCurve = (TrimCurve)array[l2];
+                            TrimCurve trimCurve2 = (TrimCurve)array2[l2];
+                            ICurve curve = trimCurve.Edge;
+                            if (trimCurve != null && trimCurve2 != null)
+                            {
+                                if (transformationX != null)
+                                {
+                                    transformationX.Invert();
+                                    trimCurve.TransformBy(transformationX);
+                                }
+
+                                trimCurve.OwnerSurface = surface2;
+                                if (transformationY != null)
+                                {
+                                    transformationY.Invert();
+                                    trimCurve2.TransformBy(transformationY);
+                                }
+
+                                trimCurve2.OwnerSurface = data.TargetSurface;
+                                // The key records the patch that owns this trim: face j, loop k,
+                                // and the curve's position in the result as the shell slot.
+                                trimCurve.Key = new FaceKey
+                                {
+                                    FaceIndex = j,
+                                    LoopIndex = k,
+                                    ShellIndex = l2
+                                };
+                                // Both trims carry the same pair of initial points. Each point
+                                // holds the 3D location plus the (u,v) on the face and the (s,t)
+                                // on the target, so either side can be matched to the other later.
+                                trimCurve.StartInitialPoint = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
+                                trimCurve.EndInitialPoint = new InitialPoint(curve.EndPoint.X, curve.EndPoint.Y, curve.EndPoint.Z, trimCurve.EndPoint.X, trimCurve.EndPoint.Y, trimCurve2.EndPoint.X, trimCurve2.EndPoint.Y);
+                                trimCurve2.StartInitialPoint = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
+                                trimCurve2.EndInitialPoint = new InitialPoint(curve.EndPoint.X, curve.EndPoint.Y, curve.EndPoint.Z, trimCurve.EndPoint.X, trimCurve.EndPoint.Y, trimCurve2.EndPoint.X, trimCurve2.EndPoint.Y);
+                                LinkTrimCurves(surface2, j, -1, trimCurve, trimCurve2);
+                                list.Add(curve);
+                                list2.Add(trimCurve);
+                                list3.Add(trimCurve2);
+                            }
+                        }
+                    }
+                }
+            }
+
+            var list4 = new List<ICurve>();
+            data.Curves = new List<ICurve>();
+            var list5 = new List<ICurve>();
+            var list6 = new List<Tuple<FaceKey, FaceKey>>();
+            // Finds where the solid's edges cross the target surface and groups those crossings by
+            // face. Coincident edge curves are also collected into list4, data.Curves and list5,
+            // and faces in hashSet are left out.
+            BuildTrimCurves(data.TargetSurface, null, -1, data.Patches, data.Offset, out var dictionary, onlyInvalidNotMatching: true, isSelfIntersection: false, hashSet, -1, -1, reparam.AnalyticSurface, reparam.OriginalSurface, list4, data.Curves, list5, list6, null);
+            data.InitialPoints = dictionary.ToArray();
+            int num3 = data.InitialPoints.Length;
+            // Nothing was found on any face and no edge crossing was found, so there is nothing to
+            // chain.
+            if (num3 == 0 && list.Count == 0)
+            {
+                return new ICurve[0];
+            }
+
+            data.IntersectionCurves = new List<ICurve>[num3];
+            data.TrimCurves1 = new List<ICurve>[num3];
+            data.TrimCurves2 = new List<ICurve>[num3];
+            if (num3 != 0)
+            {
+                for (int m2 = 0; m2 < data.InitialPoints.Length; m2++)
+                {
+                    KeyValuePair<FaceKey, List<Point3D>> keyValuePair = data.InitialPoints[m2];
+                    List<Point3D> value = keyValuePair.Value;
+                    FaceKey key = keyValuePair.Key;
+                    Surface s3 = data.Patches[key.ShellIndex][key.FaceIndex][key.LoopIndex].ReparametrizedSurface;
+                    s3.ControlBoundingBox(out var boxMin3, out var boxMax3);
+                    data.IntersectionCurves[m2] = new List<ICurve>();
+                    data.TrimCurves1[m2] = new List<ICurve>();
+                    data.TrimCurves2[m2] = new List<ICurve>();
+                    double diagonal = Utility.IntersectionBox(boxMin3, boxMax3, data.BoxMin, data.BoxMax, out var _, out var _).Diagonal;
+                    Face face2 = ((key.ShellIndex == 0) ? faceArray[key.FaceIndex] : Inners[key.ShellIndex - 1][key.FaceIndex]);
+                    Plane plane2 = null;
+                    // The planarity test runs at most once per face. HasBooleanPlane is set even
+                    // when the face is not planar, which caches a negative result as a null
+                    // BooleanPlane.
+                    if (face2.HasBooleanPlane)
+                    {
+                        plane2 = face2.BooleanPlane;
+                    }
+                    else
+                    {
+                        if (s3.IsPlanar(diagonal * Utility.RelativeTolerance, out plane2))
+                        {
+                            face2.BooleanPlane = plane2;
+                        }
+
+                        face2.HasBooleanPlane = true;
+                    }
+
+                    // Refines and merges crossings closer than mergeTolerance. Faces left with no
+                    // points are skipped, and their list stays as refined.
+                    Surface.RefineInitialPoints(s3, data.TargetSurface, plane2, mergeTolerance, value, diagonal);
+                    if (value.Count > 0)
+                    {
+                        List<Point3D> list7 = new List<Point3D>();
+                        ResolveInitialPoints(value, s3, data.TargetSurface, diagonal, data.Offset, null, list7);
+                        data.InitialPoints[m2] = new KeyValuePair<FaceKey, List<Point3D>>(keyValuePair.Key, list7);
+                    }
+                }
+
+                // The regen mode is forced for the duration of the parallel tracing and restored
+                // afterwards. If ProcessEdgeGroup throws, the mode is not restored.
+                regenType regenMode = RegenMode;
+                RegenMode = regenType.RegenAndCompile;
+                // Each face group writes only to its own index m2 of IntersectionCurves,
+                // TrimCurves1 and TrimCurves2. This is why those arrays are sized and filled
+                // before the parallel loop starts.
+                Parallel.For(0, num3, new Action<int, ParallelLoopState>(data.ProcessEdgeGroup));
+                RegenMode = regenMode;
+            }
+
+            var list8 = new List<ICurve>();
+            var list9 = new List<ICurve>();
+            var list10 = new List<ICurve>();
+            // Moves the directly computed and edge-coincident results back from the shifted frame
+            // into model coordinates.
+            var transformation = new Translation(data.Offset);
+            for (int n2 = 0; n2 < list2.Count; n2++)
+            {
+                ((Entity)list2[n2].Edge).TransformBy(transformation);
+                ((Entity)list3[n2].Edge).TransformBy(transformation);
+                list2[n2].OwnerSurface.TransformBy(transformation);
+                list3[n2].OwnerSurface.TransformBy(transformation);
+            }
+
+            list8.AddRange(list);
+            list9.AddRange(list2);
+            list10.AddRange(list3);
+            for (int num4 = 0; num4 < list4.Count; num4++)
+            {
+                ((Entity)list4[num4]).TransformBy(transformation);
+                ((Entity)((TrimCurve)data.Curves[num4]).Edge).TransformBy(transformation);
+                ((Entity)((TrimCurve)list5[num4]).Edge).TransformBy(transformation);
+            }
+
+            list8.AddRange(list4);
+            list9.AddRange(data.Curves);
+            list10.AddRange(list5);
+            for (int n3 = 0; n3 < data.IntersectionCurves.Length; n3++)
+            {
+                if (data.IntersectionCurves[n3] == null)
+                {
+                    continue;
+                }
+
+                for (int n4 = 0; n4 < data.IntersectionCurves[n3].Count; n4++)
+                {
+                    list8.Add(data.IntersectionCurves[n3][n4]);
+                    // Traced curves get their trims only when the group produced trims. The trims
+                    // are indexed in parallel with the curves, so the two lists must stay the same
+                    // length.
+                    if (data.TrimCurves1[n3] != null && data.TrimCurves1[n3].Count > 0)
+                    {
+                        TrimCurve trimCurve3 = (TrimCurve)data.TrimCurves1[n3][n4];
+                        TrimCurve trimCurve4 = (TrimCurve)data.TrimCurves2[n3][n4];
+                        ((Entity)trimCurve3.Edge).TransformBy(transformation);
+                        ((Entity)trimCurve4.Edge).TransformBy(transformation);
+                        trimCurve3.OwnerSurface.TransformBy(transformation);
+                        trimCurve4.OwnerSurface.TransformBy(transformation);
+                        list9.Add(trimCurve3);
+                        list10.Add(trimCurve4);
+                    }
+                }
+            }
+            if (list8.Count <= 0)
+            {
+                return new ICurve[0];
+            }
+
+            // Merging can join curves together. When the trim lists no longer match in count, the
+            // trims are dropped and firstTrims and secondTrims stay empty.
+            MergeCurveLoops(ref list8, ref list9, ref list10, mergeTolerance);
+            if (list9.Count == list10.Count)
+            {
+                firstTrims = list9.ToArray();
+                secondTrims = list10.ToArray();
+            }
+
+            List<List<ICurve>> list11 = Utility.GroupConnectedCurves(list8, mergeTolerance, false, false);
+            ICurve[] array3 = new ICurve[list11.Count];
+            for (int n5 = 0; n5 < list11.Count; n5++)
+            {
+                List<ICurve> list12 = list11[n5];
+                // A group with a single curve is returned as it is. Larger groups are flattened
+                // into a composite curve.
+                if (list12.Count == 1)
+                {
+                    array3[n5] = list12[0];
+                    continue;
+                }
+
+                List<ICurve> list13 = new List<ICurve>();
+                foreach (ICurve item in list12)
+                {
+                    foreach (ICurve individualCurve in item.GetIndividualCurves())
+                    {
+                        list13.Add(individualCurve);
+                    }
+                }
+
+                array3[n5] = new CompositeCurve(list13, false);
+            }
+
+            return array3;
+        }
+
+        /// <summary>
+        /// Compares the curve's start tangent with the cross product of the two surface normals at
+        /// its start point. The crossing counts as inward when their dot product is below
+        /// RelativeTolerance, which also includes a perpendicular tangent. A null curve gives
+        /// false.
+        /// </summary>
+        private static bool IsInwardCrossing(ICurve curve, Surface iss, Surface jss, double tol)
+        {
+            bool result = false;
+            if (curve != null)
+            {
+                iss.PointInversion(curve.StartPoint, tol, out var uOut, out var vOut);
+                jss.PointInversion(curve.StartPoint, tol, out var uOut2, out var vOut2);
+                Vector3D vector3D = iss.NormalAt(uOut, vOut);
+                Vector3D v = jss.NormalAt(uOut2, vOut2);
+                Vector3D vector3D2 = Vector3D.Cross(vector3D, v);
+                vector3D2.Normalize();
+                curve.StartTangent.Normalize();
+                result = Vector3D.Dot(vector3D2, curve.StartTangent) < Utility.RelativeTolerance;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Traces each initial point along one parameter direction and snaps it onto both surfaces.
+        /// The traced points are then sorted into pointsSorted by geometric position relative to
+        /// sum.
+        /// </summary>
+        private void ResolveInitialPoints(List<Point3D> points, Surface surf, Surface tsurface, double approxCrvLen, Vector3D sum, bool? direction, List<Point3D> pointsSorted)
+        {
+            List<Point3D> list = new List<Point3D>();
+            for (int i = 0; i < points.Count; i++)
+            {
+                InitialPoint initialPoint = (InitialPoint)points[i];
+                bool flag = true;
+                if (initialPoint.edgeIndex > -1)
+                {
+                    Edge edge = Edges[initialPoint.edgeIndex];
+                    // flag is true for points with no edge, and for points on an edge whose two
+                    // parents are the same face, such as a seam.
+                    flag = edge.Parents.Length > 1 && edge.Parents[0] == edge.Parents[1];
+                }
+
+                // An explicit direction overrides the direction stored on each point. The stored
+                // value is used negated.
+                bool flag2 = (direction.HasValue ? direction.Value : (!initialPoint.isoDirOfTrim));
+                // Only a point's first visit classifies it. Later visits are treated as on the
+                // boundary.
+                if (!initialPoint.completed)
+                {
+                    bool onBoundary = flag2
+                        ? Surface.ClassifyAlongU(initialPoint, surf, tsurface, approxCrvLen) == PointClassification.OnBoundary
+                        : Surface.ClassifyAlongV(initialPoint, surf, tsurface, approxCrvLen) == PointClassification.OnBoundary;
+                    Surface.TraceInitialPoint(initialPoint, surf, tsurface, list, approxCrvLen, flag2, onBoundary, flag);
+                    initialPoint.completed = true;
+                }
+                else
+                {
+                    Surface.TraceInitialPoint(initialPoint, surf, tsurface, list, approxCrvLen, flag2, true, flag);
+                }
+
+                Surface.SnapInitialPoint(initialPoint, surf, isPoint1: true, approxCrvLen);
+                Surface.SnapInitialPoint(initialPoint, tsurface, isPoint1: false, approxCrvLen);
+            }
+
+            Surface.SortInitialPoints(surf, tsurface, approxCrvLen, list, sum, orderByGeometryPos: true, ref pointsSorted);
+        }
+
+        /// <summary>
+        /// Finds the matching, not yet completed point on the face across the same edge. It copies
+        /// this point's parameters and derivatives onto that match, so the crossing is traced only
+        /// once. Edges with fewer than two parents are ignored.
+        /// </summary>
+        private void PropagateInitialPoint(InitialPoint point, Point3D location, Surface surface, Dictionary<FaceKey, List<Point3D>> pointsByFace, bool onFirstSurface, int faceIndex)
+        {
+            if (Edges[point.edgeIndex].Parents.Length < 2)
+            {
+                return;
+            }
+
+            Edge edge = Edges[point.edgeIndex];
+            int otherFace = faceIndex == edge.Parents[0] ? edge.Parents[1] : edge.Parents[0];
+
+            Point3D boxMin, boxMax;
+            if (point.ownerSurface != null)
+            {
+                point.ownerSurface.ControlBoundingBox(out boxMin, out boxMax);
+            }
+            else
+            {
+                surface.ControlBoundingBox(out boxMin, out boxMax);
+            }
+
+            // Points count as the same when closer than the owner box diagonal times
+            // RelativeTolerance.
+            double tolerance = new Size3D(boxMin, boxMax).Diagonal * Utility.RelativeTolerance;
+
+            bool found = false;
+            InitialPoint match = null;
+            foreach (KeyValuePair<FaceKey, List<Point3D>> pair in pointsByFace)
+            {
+                if (pair.Key.FaceIndex != otherFace)
+                {
+                    continue;
+                }
+
+                foreach (InitialPoint candidate in pair.Value)
+                {
+                    if (candidate.edgeIndex == point.edgeIndex && candidate.DistanceTo(location) < tolerance && !candidate.completed)
+                    {
+                        match = candidate;
+                        found = true;
+                        break;
+                    }
+                }
+            }
+
+            if (!found)
+            {
+                return;
+            }
+
+            Surface owner = match.startPointCurveOwner;
+            owner.Project(point, out double u, out double v);
+            match.completed = true;
+            Vector3D[,] ownerDerivatives = owner.Evaluate(u, v, 1);
+            Vector3D ownerDu = ownerDerivatives[1, 0];
+            Vector3D ownerDv = ownerDerivatives[0, 1];
+
+            // The side the point lies on decides which parameter pair is taken from it: (u,v) on
+            // the first surface, or (s,t) on the second. The other pair comes from projecting onto
+            // the match's owner.
+            if (onFirstSurface)
+            {
+                Vector3D[,] derivatives = surface.Evaluate(point.u, point.v, 1);
+                Surface.SetInitialPointDerivatives(match, point.u, point.v, u, v, null, 1d, point, derivatives[1, 0], derivatives[0, 1], ownerDu, ownerDv);
+                return;
+            }
+
+            Vector3D[,] derivatives2 = surface.Evaluate(point.s, point.t, 1);
+            Surface.SetInitialPointDerivatives(match, u, v, point.s, point.t, null, 1d, point, ownerDu, ownerDv, derivatives2[1, 0], derivatives2[0, 1]);
+        }
+
+        /// <summary>
+        /// For every edge of this solid, finds where the edge crosses surface and records the hits
+        /// in pointsByFace, keyed by face and loop. Edges that lie on the surface go into curves,
+        /// trims1 and trims2 instead. faceIndex of -1 means the target is not a face of other.
+        /// </summary>
+        private void BuildTrimCurves(Surface surface, Brep other, int faceIndex, Surface.ReparamState[][][] patches, Vector3D offset, out Dictionary<FaceKey, List<Point3D>> pointsByFace, bool onlyInvalidNotMatching, bool isSelfIntersection, HashSet<Tuple<int, int>> skipPairs, int firstIndex, int secondIndex, AnalyticSurf analyticSurface, Surface originalSurface, List<ICurve> curves, List<ICurve> trims1, List<ICurve> trims2, List<Tuple<FaceKey, FaceKey>> keyPairs, HashSet<Tuple<FaceKey, FaceKey>> visitedPairs)
+        {
+            pointsByFace = new Dictionary<FaceKey, List<Point3D>>();
+            bool coincidenceCheck = false;
+            Plane plane = null;
+            if (surface.geo == null)
+            {
+                surface.BuildAnalyticSurface();
+            }
+
+            Point3D boxMin, boxMax;
+            // The analytic box is cached on the surface geometry after the first call.
+            if (surface.geo.BoxMin != null)
+            {
+                boxMin = surface.geo.BoxMin;
+                boxMax = surface.geo.BoxMax;
+            }
+            else
+            {
+                surface.geo.ControlBoundingBox(out boxMin, out boxMax);
+                surface.geo.localMin = boxMin;
+                surface.geo.localMax = boxMax;
+            }
+
+            double diagonal = new Size3D(boxMin, boxMax).Diagonal;
+            double planarTolerance = diagonal * Utility.RelativeTolerance;
+            if (faceIndex > -1)
+            {
+                Face face = other.Faces[faceIndex];
+                if (face.HasBooleanPlane && face.BooleanPlane != null)
+                {
+                    // The cached plane is stored in model coordinates. It is shifted by -offset
+                    // here, and by +offset when it is stored, to match the working frame.
+                    plane = (Plane)face.BooleanPlane.Clone();
+                    plane.Translate(-1d * offset);
+                }
+                else if (!face.HasBooleanPlane)
+                {
+                    if (surface.IsPlanar(planarTolerance, out plane))
+                    {
+                        face.BooleanPlane = (Plane)plane.Clone();
+                        face.BooleanPlane.Translate(offset);
+                    }
+
+                    face.HasBooleanPlane = true;
+                }
+
+                if (face.CoincidentFaces != null)
+                {
+                    coincidenceCheck = true;
+                }
+            }
+            else if (surface.IsPlanar(planarTolerance, out plane))
+            {
+                coincidenceCheck = true;
+            }
+
+            var intersector = new SurfaceIntersector();
+            for (int edgeIndex = 0; edgeIndex < Edges.Length; edgeIndex++)
+            {
+                Edge edge = Edges[edgeIndex];
+                if (edge.Parents == null || edge.Kind == EdgeKind.Degenerate)
+                {
+                    continue;
+                }
+
+                int skippedSide = -1;
+                if (skipPairs != null)
+                {
+                    // The pair order depends on onlyInvalidNotMatching, so it must match the order
+                    // used when the skip set was built.
+                    Tuple<int, int> pair0 = onlyInvalidNotMatching ? Tuple.Create(edge.Parents[0], faceIndex) : Tuple.Create(faceIndex, edge.Parents[0]);
+                    bool skip0 = skipPairs.Contains(pair0);
+                    bool skip1 = false;
+                    if (edge.Parents.Length == 2)
+                    {
+                        Tuple<int, int> pair1 = onlyInvalidNotMatching ? Tuple.Create(edge.Parents[1], faceIndex) : Tuple.Create(faceIndex, edge.Parents[1]);
+                        skip1 = skipPairs.Contains(pair1);
+                    }
+
+                    // For self-intersection, one skipped parent drops the edge. Otherwise the edge
+                    // is dropped only when both sides are skipped, and the surviving side is
+                    // traced alone.
+                    if (isSelfIntersection)
+                    {
+                        if (skip0 | skip1)
+                        {
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        if (skip0 & skip1)
+                        {
+                            continue;
+                        }
+
+                        skippedSide = skip0 ? 0 : skip1 ? 1 : -1;
+                    }
+                }
+
+                bool coincidentParent = false;
+                for (int p = 0; p < edge.Parents.Length; p++)
+                {
+                    coincidentParent |= Faces[edge.Parents[p]].CoincidentFaces != null;
+                }
+
+                if (coincidenceCheck)
+                {
+                    bool notCoincident = true;
+                    for (int p = 0; p < edge.Parents.Length; p++)
+                    {
+                        List<int> coincident = Faces[edge.Parents[p]].CoincidentFaces;
+                        if (coincident != null)
+                        {
+                            for (int n = 0; n < coincident.Count; n++)
+                            {
+                                notCoincident &= coincident[n] != faceIndex;
+                            }
+                        }
+                    }
+
+                    if (!notCoincident)
+                    {
+                        continue;
+                    }
+                }
+
+                ICurve edgeCurve;
+                // The edge is cloned only when the offset is non-zero, so the stored edge curve is
+                // never moved into the working frame.
+                if (offset.IsZero)
+                {
+                    edgeCurve = edge.Curve;
+                }
+                else
+                {
+                    edgeCurve = (ICurve)edge.Curve.Clone();
+                    Transformation translation = Transformation.CreateTranslation(-1d * offset);
+                    ((Entity)edgeCurve).TransformBy(translation);
+                    if (((Entity)edge.Curve).Vertices != null)
+                    {
+                        ((Entity)edgeCurve).Vertices = Utility.DeepCopy(((Entity)edge.Curve).Vertices);
+                        foreach (Point3D vertex in ((Entity)edgeCurve).Vertices)
+                        {
+                            vertex.TransformBy(translation);
+                        }
+                    }
+                }
+
+                // A missing reparametrized patch is built on demand and written back, so later
+                // edges reuse it.
+                Surface[] firstSurfaces = new Surface[patches[edge.ShellIndex][edge.Parents[0]].Length];
+                for (int z = 0; z < firstSurfaces.Length; z++)
+                {
+                    Surface.ReparamState patch = patches[edge.ShellIndex][edge.Parents[0]][z];
+                    if (patch.ReparametrizedSurface == null)
+                    {
+                        Surface.Reparametrize(patch.OriginalSurface, out patch.UInterval, out patch.VInterval, out patch.ReparametrizedSurface);
+                        patches[edge.ShellIndex][edge.Parents[0]][z] = patch;
+                    }
+
+                    firstSurfaces[z] = patch.ReparametrizedSurface;
+                }
+
+                Surface[] secondSurfaces = new Surface[0];
+                if (edge.Parents.Length > 1)
+                {
+                    secondSurfaces = new Surface[patches[edge.ShellIndex][edge.Parents[1]].Length];
+                    for (int z = 0; z < secondSurfaces.Length; z++)
+                    {
+                        Surface.ReparamState patch = patches[edge.ShellIndex][edge.Parents[1]][z];
+                        if (patch.ReparametrizedSurface == null)
+                        {
+                            Surface.Reparametrize(patch.OriginalSurface, out patch.UInterval, out patch.VInterval, out patch.ReparametrizedSurface);
+                            patches[edge.ShellIndex][edge.Parents[1]][z] = patch;
+                        }
+
+                        secondSurfaces[z] = patch.ReparametrizedSurface;
+                    }
+                }
+
+                bool selfLoop = edge.Parents.Length <= 1 || edge.Parents[0] == edge.Parents[1];
+                int firstLoop = 0;
+                int secondLoop = 0;
+                int firstSide = 0;
+                int secondSide = 1;
+                FindSurfaceForTrim(firstSurfaces, out Surface firstSurface, edgeIndex, false, ref firstLoop, out TrimCurve firstTrim);
+                FindSurfaceForTrim(secondSurfaces, out Surface secondSurface, edgeIndex, selfLoop, ref secondLoop, out TrimCurve secondTrim);
+                // When the first side is missing or skipped, the second side takes its place. When
+                // both are unusable, the edge is skipped.
+                if (firstSurface == null || skippedSide == 0)
+                {
+                    if (secondSurface == null || skippedSide == 1)
+                    {
+                        continue;
+                    }
+
+                    firstSurface = secondSurface;
+                    firstLoop = secondLoop;
+                    firstTrim = secondTrim;
+                    firstSide = 1;
+                    secondSurface = null;
+                    secondLoop = -1;
+                    secondTrim = null;
+                    secondSide = 0;
+                }
+
+                firstSurface.ControlBoundingBox(out _, out _);
+                edgeCurve.GetApproximatedBoundingBox(out Point3D curveMin, out Point3D curveMax);
+                bool overlap = Utility.DoOverlapOrTouchWithIntersectionBox(curveMin, curveMax, boxMin, boxMax, out Size3D overlapSize);
+                Point3D[] points = new Point3D[0];
+                if (overlap)
+                {
+                    double curveDiagonal = new Size3D(curveMin, curveMax).Diagonal;
+                    // An overlap box with a diagonal no larger than mergeTolerance is too thin to
+                    // scale from, so the curve's own diagonal is used instead.
+                    double intersectionTolerance = overlapSize.Diagonal > mergeTolerance ? overlapSize.Diagonal : curveDiagonal;
+                    surface.geo.ComputeConvexHull();
+                    if (!Utility.DoOverlapOrTouch(Edge.TessellateToMesh(edgeCurve, curveDiagonal), surface.geo.ConvexHull) || IsCircleOnAxisSurface(surface, edgeCurve, intersectionTolerance * mergeTolerance))
+                    {
+                        continue;
+                    }
+
+                    double curveTolerance = mergeTolerance / 10d;
+                    // An edge lying on the surface is added as a whole curve, and then not
+                    // intersected pointwise.
+                    if (curves != null && surface.IsCurveOnSurface(edgeCurve, curveTolerance, 5) && AddIntersectionCurvePairs(surface, faceIndex, patches, onlyInvalidNotMatching, firstIndex, secondIndex, curves, trims1, trims2, keyPairs, visitedPairs, edgeCurve, edge, edgeIndex, curveTolerance, skipPairs))
+                    {
+                        continue;
+                    }
+
+                    if (firstTrim == null)
+                    {
+                        firstTrim = edgeCurve.GetNurbsForm().GetTrimCurve();
+                        firstTrim.Edge = edgeCurve;
+                    }
+
+                    if (secondTrim == null)
+                    {
+                        secondTrim = edgeCurve.GetNurbsForm().GetTrimCurve();
+                        secondTrim.Edge = edgeCurve;
+                    }
+
+                    ICurve trimEdge = firstTrim != null ? firstTrim.Edge : edgeCurve;
+                    points = intersector.IntersectCurveWithSurface(trimEdge, surface, plane, intersectionTolerance, firstTrim, firstSurface, analyticSurface, originalSurface, offset);
+                    if (coincidenceCheck | coincidentParent)
+                    {
+                        for (int w = 0; w < points.Length; w++)
+                        {
+                            InitialPoint point = (InitialPoint)points[w];
+                            InitialPoint translated = (InitialPoint)point.Clone();
+                            translated.TransformBy(new Translation(offset));
+                            Vertex start = (Vertex)Vertices[edge.StartPointIndex];
+                            Vertex end = (Vertex)Vertices[edge.EndPointIndex];
+                            // Vertex matching uses a much wider tolerance: a million times the
+                            // intersection tolerance.
+                            double vertexTolerance = intersectionTolerance * 1e+06;
+                            // A hit at an edge's vertex is on the face boundary when another edge
+                            // through that vertex touches the face.
+                            if (Point3D.AreEqual(translated, start, vertexTolerance))
+                            {
+                                for (int cp = 0; cp < start.Parents.Length; cp++)
+                                {
+                                    if (start.Parents[cp] != edgeIndex && EdgeTouchesFace(faceIndex, Edges[start.Parents[cp]]))
+                                    {
+                                        point.onFaceBoundary = true;
+                                        break;
+                                    }
+                                }
+                            }
+
+                            if (Point3D.AreEqual(translated, end, vertexTolerance))
+                            {
+                                for (int cs = 0; cs < end.Parents.Length; cs++)
+                                {
+                                    if (end.Parents[cs] != edgeIndex && EdgeTouchesFace(faceIndex, Edges[end.Parents[cs]]))
+                                    {
+                                        point.onFaceBoundary = true;
+                                        break;
+                                    }
+                                }
+                            }
+
+                            // On coincident faces, a hit is also on the boundary when it lies on a
+                            // loop edge of the other face that touches one of this edge's parents.
+                            if (coincidentParent && faceIndex != -1 && !point.onFaceBoundary)
+                            {
+                                Face otherFace = other.Faces[faceIndex];
+                                for (int loop = 0; loop < otherFace.Loops.Length; loop++)
+                                {
+                                    for (int seg = 0; seg < otherFace.Loops[loop].Segments.Length; seg++)
+                                    {
+                                        Edge loopEdge = other.Edges[otherFace.Loops[loop].Segments[seg].CurveIndex];
+                                        ICurve loopCurve = loopEdge.Curve;
+                                        loopCurve.ClosestPointTo(translated, out double param);
+                                        Point3D closest = loopCurve.PointAt(param);
+                                        if (Point3D.AreEqual(translated, closest, vertexTolerance))
+                                        {
+                                            for (int p = 0; p < edge.Parents.Length; p++)
+                                            {
+                                                if (other.EdgeTouchesFace(edge.Parents[p], loopEdge))
+                                                {
+                                                    point.onFaceBoundary = true;
+                                                    break;
+                                                }
+                                            }
+
+                                            if (point.onFaceBoundary)
+                                            {
+                                                break;
+                                            }
+                                        }
+                                    }
+
+                                    if (point.onFaceBoundary)
+                                    {
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // Only edges whose box overlaps the surface add points, except when the target is
+                // not a face. In that case every edge is registered, even with no hits.
+                if (faceIndex == -1 || overlap)
+                {
+                    if (skippedSide != firstSide)
+                    {
+                        AddEdgePoints(pointsByFace, points, edge, firstSide, firstLoop, edgeIndex, firstTrim, firstSurface, onlyInvalidNotMatching);
+                    }
+
+                    if (secondSurface != null && skippedSide != secondSide)
+                    {
+                        AddEdgePoints(pointsByFace, points, edge, secondSide, secondLoop, edgeIndex, secondTrim, secondSurface, onlyInvalidNotMatching);
+                    }
+                }
+            }
+        }
+    }
+}

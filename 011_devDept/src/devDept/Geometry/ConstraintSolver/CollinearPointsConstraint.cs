@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace devDept.Geometry.ConstraintSolver
+{
+    [Serializable]
+    public class CollinearPointsConstraint : HVConstraint
+    {
+        internal CollinearPointsConstraint(ConstraintContext manager)
+            : base(manager)
+        {
+        }
+
+        internal CollinearPointsConstraint(ConstraintContext manager, SketchCurve curve1, SketchCurve curve2, SketchCurve curve3)
+            : base(manager)
+        {
+            // The order of these calls sets the indices that EvaluateAt uses, so curve3 is read
+            // back as index 2, the end point.
+            AddAffectedCurve(curve1);
+            AddAffectedCurve(curve2);
+            AddAffectedCurve(curve3);
+        }
+
+        protected CollinearPointsConstraint(CollinearPointsConstraint another)
+            : base(another)
+        {
+        }
+
+        protected CollinearPointsConstraint(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        internal ExpVector GetEndPointVector()
+        {
+            // Index 2 is the third affected curve, evaluated against the sketch model's auxiliary
+            // data.
+            return EvaluateAt(2, GetSketchModel().AuxiliaryData);
+        }
+
+        internal override IEnumerable<ConstraintTerm> GetResiduals()
+        {
+            // All three points are mapped into the same local plane so the residual compares 2D
+            // coordinates.
+            ExpVector start0 = TransformationFactory.SetupVector(GetLocalPlane(), GetStartPoint());
+            ExpVector mid0 = TransformationFactory.SetupVector(GetLocalPlane(), GetMidPoint());
+            ExpVector end0 = TransformationFactory.SetupVector(GetLocalPlane(), GetEndPointVector());
+            // This reduces to 2*mid - start - end. For example, start (0,0), mid (2,1) and end
+            // (4,2) give (0,0).
+            yield return ConstraintTerm.Create(mid0.x - start0.x, mid0.y - start0.y) - ConstraintTerm.Create(end0.x - mid0.x, end0.y - mid0.y);
+        }
+
+        internal override ExpVector EvaluateAt(int i, ComputationContext context)
+        {
+            // This expects the affected curve at index i to be a SketchPoint.
+            return CurveEvaluator.Evaluate(GetAffectedCurve<SketchPoint>(i), context);
+        }
+
+        #region ICloneable Members
+
+        public override object Clone()
+        {
+            return new CollinearPointsConstraint(this);
+        }
+
+        #endregion
+
+        #region ISurrogable Members
+
+        public override Serialization.SketchItemSurrogate ConvertToSurrogate()
+        {
+            return new Serialization.CollinearPointsConstraintSurrogate(this);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace devDept.Geometry.ConstraintSolver
+{
+    [Serializable]
+    public class CoincidentConstraint : Constraint
+    {
+        protected CoincidentConstraint(CoincidentConstraint another) : base(another) {}
+
+        internal CoincidentConstraint(ConstraintContext a) : base(a) { }
+        /// <summary>
+        /// The curve order fixes which point becomes FirstPoint and which becomes SecondPoint.
+        /// </summary>
+        internal CoincidentConstraint(ConstraintContext a, SketchCurve b, SketchCurve c) : base(a)
+        {
+            base.AddCurve(b);
+            base.AddCurve(c);
+        }
+
+        #region "Serialization"
+        protected CoincidentConstraint(SerializationInfo info, StreamingContext context) : base(info, context) {}
+        #endregion
+
+        public SketchPoint FirstPoint
+        {
+            // Slot 0 is cast to SketchPoint, so a curve of another type in that slot makes this
+            // getter throw InvalidCastException.
+            get { return (SketchPoint)GetCurve(0); }
+            set { SetCurve(0, value); }
+        }
+        public SketchPoint SecondPoint
+        {
+            get { return (SketchPoint)GetCurve(1); }
+            set { SetCurve(1, value); }
+        }
+        internal override IEnumerable<ConstraintTerm> EnumerateResiduals() 
+        {
+            ExpVector vectorP = CurveEvaluator.GetPoint(FirstPoint, 0, GetContext().AuxiliaryData);
+            ExpVector vectorA = CurveEvaluator.GetPoint(SecondPoint, 0, GetContext().AuxiliaryData);
+
+            yield return vectorP.x - vectorA.x;
+            yield return vectorP.y - vectorA.y;
+            // The z difference is only yielded when the context reports changes; otherwise only x
+            // and y are driven to zero.
+            if (GetContext().HasChanges)
+                yield return vectorP.z - vectorA.z;
+        }
+        /// <summary>
+        /// Any argument that is not FirstPoint, including null, gets FirstPoint back. The
+        /// comparison is by reference equality unless SketchCurve overloads ==.
+        /// </summary>
+        internal SketchCurve GetOtherPoint(SketchCurve a)
+        {
+            if(FirstPoint == a)
+                return SecondPoint;
+            else
+                return FirstPoint;
+        }
+
+
+        #region "Importer / Exporter"
+        public override Serialization.SketchItemSurrogate ConvertToSurrogate()
+        {
+            return new Serialization.CoincidentConstraintSurrogate(this);
+        }
+        #endregion
+        #region ICloneable Members
+
+        public override Object Clone()
+        {
+            return new CoincidentConstraint(this);
+        }
+
+        #endregion
+    }
+
+    [Serializable]
+    public class CollinearConstraint : Constraint
+    {
+        protected CollinearConstraint(CollinearConstraint another) : base(another) {}
+
+        internal CollinearConstraint(ConstraintContext a) : base(a) { }
+        internal CollinearConstraint(ConstraintContext a, SketchCurve b, SketchCurve c)
+            : base(a)
+        {
+            base.AddCurve(b);
+            base.AddCurve(c);
+        }
+
+        #region "Serialization"
+        protected CollinearConstraint(SerializationInfo info, StreamingContext context) : base(info, context) {}
+        #endregion
+
+        internal override IEnumerable<ConstraintTerm> EnumerateResiduals() 
+        {
+             // The curves are read as SketchLine; index 0 and index 1 are the two lines in the
+             // order they were added.
+             SketchCurve a = GetCurveAs<SketchLine>(0);
+             SketchCurve b = GetCurveAs<SketchLine>(1);
+
+             ExpVector a1 = CurveEvaluator.GetPoint(a, 0, GetContext().AuxiliaryData) - CurveEvaluator.GetPoint(a, 1, GetContext().AuxiliaryData);
+             ExpVector b1 = CurveEvaluator.GetPoint(b, 0, GetContext().AuxiliaryData) - CurveEvaluator.GetPoint(b, 1, GetContext().AuxiliaryData);
+
+             ExpVector s = CurveEvaluator.GetPoint(a, 1, GetContext().AuxiliaryData) - CurveEvaluator.GetPoint(b, 1, GetContext().AuxiliaryData);
+
+             // Zero when the two direction vectors are parallel: the z part of a1 x b1 is
+             // a1.x*b1.y - a1.y*b1.x, for example (2,0) and (4,0) give 0.
+             yield return ExpVector.Cross(a1, b1).z;
+             // Zero when the vector from the second line's end point to the first line's end point
+             // is parallel to the second line, which puts both lines on one infinite line.
+             // Parallelism alone would leave them offset.
+             yield return ExpVector.Cross(b1, s).z;
+        } 
+
+        #region "Importer / Exporter"
+        public override Serialization.SketchItemSurrogate ConvertToSurrogate()
+        {
+            return new Serialization.CollinearConstraintSurrogate(this);
+        }
+        #endregion
+
+        internal override Constraint CreateConstraint(SketchCurve sketchCurve, SketchCurve sketchCurve_2)
+        {
+            return new CollinearConstraint(GetContext(), sketchCurve, sketchCurve_2);
+        }
+
+
+        #region ICloneable Members
+
+        public override Object Clone()
+        {
+            return new CollinearConstraint(this);
+        }
+
+        #endregion
+    }
+}

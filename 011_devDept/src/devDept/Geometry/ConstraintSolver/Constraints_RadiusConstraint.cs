@@ -1,0 +1,132 @@
+#nullable enable
+
+using devDept.Geometry.ConstraintSolver;
+using devDept.Serialization;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+
+namespace devDept.Geometry.ConstraintSolver
+{
+	#region RadiusConstraint
+
+	/// <summary>
+	/// Represents constraint about radius of an arc or circle
+	/// </summary>
+	/// <since>2023.2</since>
+	[System.Serializable]
+	public class RadiusConstraint : ValueConstraint
+	{
+		/// <summary>
+		/// Copy constructor
+		/// </summary>
+		protected RadiusConstraint(RadiusConstraint another) : base(another)
+		{}
+
+
+		/// <summary>
+		/// Creates a constraint with no curve; curve 0 must be added before the radius is read.
+		/// </summary>
+		internal RadiusConstraint(ConstraintContext s) : base(s)
+		{
+		}
+
+		internal RadiusConstraint(ConstraintContext s, SketchCurve cr) : base(s)
+		{
+			// The curve must be added before Init, since the radius term is read from curve 0.
+			AddCurve<SketchCurve>(cr);
+			Init();
+		}
+
+		/// <summary>
+		/// Used for serialization
+		/// </summary>
+		protected RadiusConstraint(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
+        internal ConstraintTerm GetRadiusVector()
+	    {
+            return GetCurve(0).GetRadiusTerm();
+	    }
+
+	    private ExpVector ExpV()
+	    {
+		    return CurveEvaluator.From(GetCurve(0), null);
+	    }
+
+        internal override System.Collections.Generic.IEnumerable<ConstraintTerm> GetDependencies()
+        {
+            // Residual is zero when the curve's radius term equals the constraint value, so the
+            // solver drives the radius to the stored value.
+            yield return GetRadiusVector() - _Value.GetValue();
+        }
+
+        private protected override Transformation CreateTransformation()
+        {
+            // Places the annotation at the constant part of the curve expression, then applies the
+            // transform built from the context's auxiliary data.
+            return TransformationFactory.Create(GetContext().AuxiliaryData) * new Translation(CurveEvaluator.From(GetCurve(0), GetContext().AuxiliaryData).ConstPart());
+        }
+
+
+		/// <summary>
+		/// Converts the constraint to its serialization surrogate.
+		/// </summary>
+		/// <since>8.9</since>
+		public override devDept.Serialization.SketchItemSurrogate ConvertToSurrogate()
+		{
+			return new RadiusConstraintSurrogate(this);
+		}
+
+		/// <summary>
+		/// Returns a copy of the constraint.
+		/// </summary>
+		/// <returns></returns>
+		/// <since>7.4</since>
+		public override object Clone()
+		{
+			return new RadiusConstraint(this);
+		}
+
+		internal override Constraint CreateConstraint(SketchCurve a, SketchCurve? b = null)
+		{
+			var result = new RadiusConstraint(GetContext(), a);
+			// Copies the current value, so the new constraint on curve a keeps this constraint's
+			// radius instead of taking a fresh one.
+			result.SetValue(_Value.GetCurrentValue());
+			return result;
+		}
+	}
+
+	#endregion
+
+	#region RevolvedConstraintData
+
+	internal class RevolvedConstraintData : PlanarConstraintData
+	{
+		public devDept.Eyeshot.Entities.Curve Generatrix;
+
+		public RevolvedConstraintData(Geometry.ConstraintSolver.RevolvedSurf rev, bool sense, Stack<Eyeshot.Entities.BlockReference> parents) :
+			base(new PlanarSurf(rev.Plane), sense, parents)
+		{
+			// The profile curve is saved in NURBS form; only the revolved surface's plane goes to
+			// the base data.
+			Generatrix = rev.Generatrix.GetNurbsForm();
+		}
+
+#nullable restore
+		protected internal RevolvedConstraintData(RevolvedConstraintDataSurrogate surrogate) : base(surrogate)
+		{
+			Generatrix = surrogate.Generatrix;
+		}
+#nullable disable
+
+		public override devDept.Serialization.ConstraintDataSurrogate ConvertToSurrogate()
+		{
+			return new RevolvedConstraintDataSurrogate(this);
+		}
+
+	}
+
+	#endregion
+
+}

@@ -1,0 +1,13 @@
+namespace devDept.Geometry.ConstraintSolver
+{
+	/// <exclude />
+	public enum solveFailureType
+	{
+		/// <exclude />
+		Success,
+		/// <exclude />
+		DidntConverge,
+		/// <exclude />
+		Redundant
+	}
+}

@@ -1,0 +1,13 @@
+namespace devDept.Geometry
+{
+	/// <summary>
+	/// 
+	/// </summary>
+	public interface IVertex
+	{
+		/// <summary>
+		/// 
+		/// </summary>
+		double[] ToArray();
+	}
+}

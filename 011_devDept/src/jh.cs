@@ -1,0 +1,1084 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using devDept.Geometry;
+
+internal sealed class BandSolver3
+{
+    private SolverHost solverHost;
+
+    private SolverDriver2 solverDriver;
+
+    private Workspace workspace;
+
+    private ErrorLog errorLog;
+
+    public BandSolver3(SolverHost a, SolverDriver2 b, Workspace c, ErrorLog d)
+    {
+        solverHost = a;
+        solverDriver = b;
+        workspace = c;
+        errorLog = d;
+    }
+
+    public BandSolver3()
+    {
+        ResultWriter resultWriter = new ResultWriter();
+        StringMatcher matcher = new StringMatcher();
+        Context context = new Context();
+        ErrorLog log = new ErrorLog();
+        MagnitudeCalculator magnitude = new MagnitudeCalculator();
+        WorkspaceBuffer buffer = new WorkspaceBuffer();
+        BoundsChecker boundsChecker = new BoundsChecker();
+        VectorMath4 vectorMath = new VectorMath4();
+        EigenPairSolver eigenPairSolver = new EigenPairSolver();
+        BlasRoutines blas = new BlasRoutines();
+        RandomFactory randomFactory = new RandomFactory();
+        LimitSet limits = new LimitSet();
+        ArrayPool arrayPool = new ArrayPool();
+        TimerSource timer = new TimerSource();
+        MatrixColumnScaler columnScaler = new MatrixColumnScaler();
+        VectorSwapper swapper = new VectorSwapper();
+        Workspace newWorkspace = new Workspace();
+        MachineParameters machineParameters = new MachineParameters(context);
+        ArrayReader arrayReader = new ArrayReader(context);
+        LevelEstimator levelEstimator = new LevelEstimator(context);
+        Pipeline pipeline = new Pipeline(context, machineParameters, arrayReader, levelEstimator);
+        AdapterFactory adapterFactory = new AdapterFactory(matcher, pipeline);
+        Initializer initializer = new Initializer(matcher, adapterFactory, log);
+        LayoutConverter layoutConverter = new LayoutConverter(matcher);
+        AuxiliaryRoutines auxiliary = new AuxiliaryRoutines(matcher);
+        Stepper stepper = new Stepper(adapterFactory, magnitude, buffer, layoutConverter, resultWriter, auxiliary, boundsChecker, log);
+        Builder builder = new Builder(matcher, log);
+        Driver driver = new Driver(new ChannelSource(adapterFactory), eigenPairSolver, adapterFactory);
+        Refiner refiner = new Refiner(context, vectorMath, buffer, builder, layoutConverter, initializer, driver, log);
+        SolverHost host = new SolverHost(resultWriter, initializer, stepper, refiner, log);
+        SignalRotator rotator = new SignalRotator(adapterFactory);
+        SplineCoefficientCalculator splineCalculator = new SplineCoefficientCalculator(adapterFactory);
+        Evaluator2 evaluator = new Evaluator2(randomFactory, splineCalculator, limits, adapterFactory);
+        Normalizer normalizer = new Normalizer(matcher, log);
+        BufferPool2 bufferPool = new BufferPool2(arrayPool, timer);
+        Processor processor = new Processor(evaluator, normalizer, log, adapterFactory, bufferPool);
+        EigenSolver eigenSolver = new EigenSolver(buffer, blas, initializer, processor, normalizer, log, adapterFactory);
+        SolverHelper helper = new SolverHelper(matcher, log);
+        Adapter adapter = new Adapter(adapterFactory);
+        SolverDriver2 driver2 = new SolverDriver2(new SolverCore(matcher, adapterFactory, rotator, blas, eigenSolver, helper, adapter, boundsChecker, columnScaler, swapper, log), rotator, helper, swapper, log, matcher);
+        solverHost = host;
+        solverDriver = driver2;
+        workspace = newWorkspace;
+        errorLog = log;
+    }
+
+    public void SolveBand(int n, int sqre, ref double[] d, int dOffset, ref double[] e, int eOffset, ref double[] u, int uOffset, int ldu, ref double[] vt, int vtOffset, int ldvt, int smlsiz, ref int[] iwork, int iworkOffset, ref double[] work, int workOffset, ref int info)
+    {
+        // The shifts turn the 1-based indices used below into real array positions: element k of d
+        // lives at d[k + dShift] = d[dOffset + k - 1].
+        int dShift = -1 + dOffset;
+        int eShift = -1 + eOffset;
+        // Matrix shifts also subtract one leading dimension, so entry (r, c) of u lives at u[r + c
+        // * ldu + uShift], column-major with 1-based r and c.
+        int uShift = -1 - ldu + uOffset;
+        int vtShift = -1 - ldvt + vtOffset;
+        int iworkShift = -1 + iworkOffset;
+        int levelCount = 0;
+        int nodeCount = 0;
+        // Negative info names the bad argument by position; it is reported as a positive number
+        // and the solve stops before touching any array.
+        info = 0;
+        if (n < 0)
+        {
+            info = -1;
+        }
+        else if (sqre < 0 || sqre > 1)
+        {
+            info = -2;
+        }
+
+        // m is the column count of the bidiagonal: n when sqre is 0 (square), n + 1 when sqre is 1
+        // (one extra column).
+        int m = n + sqre;
+        if (ldu < n)
+        {
+            info = -6;
+        }
+        else if (ldvt < m)
+        {
+            info = -8;
+        }
+        else if (smlsiz < 3)
+        {
+            info = -9;
+        }
+
+        if (info != 0)
+        {
+            errorLog.xrj(StringResources.GetString(923159349), -info);
+            return;
+        }
+
+        // Problems no larger than smlsiz skip the tree and go straight to the direct solver on the
+        // whole matrix.
+        if (n <= smlsiz)
+        {
+            solverDriver.SolveTridiagonalEigen(StringResources.GetString(923160912), sqre, n, m, n, 0, ref d, dOffset, ref e, eOffset, ref vt, vtOffset, ldvt, ref u, uOffset, ldu, ref u, uOffset, ldu, ref work, workOffset, ref info);
+            return;
+        }
+
+        // iwork is split into four 1-based regions of n entries each, back to back: node centres,
+        // left sizes, right sizes, then the merge permutation; anything from iwk on is scratch for
+        // the merges. With n = 10 the regions start at 1, 11, 21, 31 and scratch at 41.
+        int inode = 1;
+        int ndiml = inode + n;
+        int ndimr = ndiml + n;
+        int idxq = ndimr + n;
+        int iwk = idxq + n;
+        // Fills the node tree and sets levelCount and nodeCount; the leaves are the last half of
+        // the nodes, so with 7 nodes the leaves are 4 through 7.
+        workspace.aadu(n, ref levelCount, ref nodeCount, ref iwork, inode + iworkShift, ref iwork, ndiml + iworkShift, ref iwork, ndimr + iworkShift, smlsiz);
+        int firstLeaf = (nodeCount + 1) / 2;
+        int ncc = 0;
+        int i;
+        for (i = firstLeaf; i <= nodeCount; i++)
+        {
+            int index = i - 1;
+            int center = iwork[inode + index + iworkShift];
+            int leftSize = iwork[ndiml + index + iworkShift];
+            int leftColumns = leftSize + 1;
+            int rightSize = iwork[ndimr + index + iworkShift];
+            int rightColumns = rightSize + 1;
+            int leftFirst = center - leftSize;
+            int rightFirst = center + 1;
+            // Every left subproblem carries one extra column (subSqre 1), because its right end is
+            // coupled to the centre row that joins it to its sibling.
+            int subSqre = 1;
+            solverDriver.SolveTridiagonalEigen(StringResources.GetString(923160912), subSqre, leftSize, leftColumns, leftSize, ncc, ref d, leftFirst + dShift, ref e, leftFirst + eShift, ref vt, leftFirst + leftFirst * ldvt + vtShift, ldvt, ref u, leftFirst + leftFirst * ldu + uShift, ldu, ref u, leftFirst + leftFirst * ldu + uShift, ldu, ref work, workOffset, ref info);
+            if (info != 0)
+            {
+                return;
+            }
+
+            // Each solved leaf gets an identity permutation in the idxq region, so the merge sees
+            // already-sorted singular values on each side.
+            int start = idxq + leftFirst - 2;
+            for (int j = 1; j <= leftSize; j++)
+            {
+                iwork[start + j + iworkShift] = j;
+            }
+
+            // Only the rightmost leaf inherits the caller's sqre; every other right block still
+            // has a neighbour to its right and so keeps the extra column.
+            if (i == nodeCount)
+            {
+                subSqre = sqre;
+            }
+            else
+            {
+                subSqre = 1;
+            }
+
+            rightColumns = rightSize + subSqre;
+            solverDriver.SolveTridiagonalEigen(StringResources.GetString(923160912), subSqre, rightSize, rightColumns, rightSize, ncc, ref d, rightFirst + dShift, ref e, rightFirst + eShift, ref vt, rightFirst + rightFirst * ldvt + vtShift, ldvt, ref u, rightFirst + rightFirst * ldu + uShift, ldu, ref u, rightFirst + rightFirst * ldu + uShift, ldu, ref work, workOffset, ref info);
+            if (info != 0)
+            {
+                return;
+            }
+
+            start = idxq + center;
+            for (int j = 1; j <= rightSize; j++)
+            {
+                iwork[start + j - 1 + iworkShift] = j;
+            }
+        }
+
+        // Merges run bottom-up, from the deepest level to the root, so both children of a node are
+        // solved before the node itself is merged.
+        for (int level = levelCount; level >= 1; level += -1)
+        {
+            int first;
+            int last;
+            if (level == 1)
+            {
+                first = 1;
+                last = 1;
+            }
+            else
+            {
+                // Level L holds nodes 2^(L-1) to 2^L - 1 in 1-based heap order; level 3 is nodes 4
+                // to 7, and level 1 is just the root.
+                first = (int)Math.Pow(2d, level - 1);
+                last = 2 * first - 1;
+            }
+
+            for (i = first; i <= last; i++)
+            {
+                int index = i - 1;
+                int center = iwork[inode + index + iworkShift];
+                int leftSize = iwork[ndiml + index + iworkShift];
+                int rightSize = iwork[ndimr + index + iworkShift];
+                int leftFirst = center - leftSize;
+                int subSqre;
+                // Merges pass sqre 0 only when the whole problem is square and the node is the
+                // last one on its level; all others keep the extra column.
+                if (sqre == 0 && i == last)
+                {
+                    subSqre = sqre;
+                }
+                else
+                {
+                    subSqre = 1;
+                }
+
+                int permutation = idxq + leftFirst - 1;
+                // alpha and beta are the diagonal and off-diagonal entries at the centre row that
+                // couple the two children, read before the merge overwrites d and e.
+                double alpha = d[center + dShift];
+                double beta = e[center + eShift];
+                solverHost.SolveSystem(leftSize, rightSize, subSqre, ref d, leftFirst + dShift, ref alpha, ref beta, ref u, leftFirst + leftFirst * ldu + uShift, ldu, ref vt, leftFirst + leftFirst * ldvt + vtShift, ldvt, ref iwork, permutation + iworkShift, ref iwork, iwk + iworkShift, ref work, workOffset, ref info);
+                if (info != 0)
+                {
+                    return;
+                }
+            }
+        }
+    }
+}
+
+internal class ItemWrapper
+{
+    public ArchiveNode Inner;
+
+    public ItemWrapper()
+    {
+    }
+
+    public ItemWrapper(ArchiveNode a)
+    {
+        Inner = a;
+    }
+
+    public ValueKind GetHandle()
+    {
+        return Inner.GetKind();
+    }
+
+    public ArchiveNode GetInner()
+    {
+        return Inner;
+    }
+
+    public string GetName()
+    {
+        return Inner.GetChildName();
+    }
+}
+
+internal sealed class VectorRecord
+{
+    private int size;
+
+    private long offset;
+
+    private int[] values;
+
+    public VectorRecord(int a, long b, int[] c)
+    {
+        size = a;
+        offset = b;
+        values = c;
+    }
+
+    public int GetSize()
+    {
+        return size;
+    }
+
+    public int[] GetValues()
+    {
+        return values;
+    }
+
+    public VectorRecord Clone()
+    {
+        return new VectorRecord(size, offset, Codec.Copy(values));
+    }
+
+    /// <summary>
+    /// Layout: an int count, a short version when the scale is 9 or more (only version 1 accepted),
+    /// an unsigned position, an int length, then length ints. A negative length is rejected before
+    /// any reads of items.
+    /// </summary>
+    public static VectorRecord Read(ParameterBlock a)
+    {
+        ByteBuffer buffer = a.GetSource();
+        int count = buffer.ReadAlignedInt();
+        int version = -1;
+        if (a.GetScale() >= 9d)
+        {
+            version = buffer.ReadAlignedShort();
+            if (version != 1)
+            {
+                throw new ArgumentException(StringResources.GetString(923153188) + version);
+            }
+        }
+
+        long position = buffer.ReadAlignedUInt();
+        int length = buffer.ReadAlignedInt();
+        if (length < 0)
+        {
+            throw new ArgumentOutOfRangeException(nameof(a));
+        }
+
+        List<int> items = new List<int>();
+        for (int i = 0; i < length; i++)
+        {
+            items.Add(buffer.ReadAlignedInt());
+        }
+
+        int[] array = items.ToArray();
+        return new VectorRecord(count, position, array);
+    }
+}
+
+internal sealed class ScaledSurface
+{
+    public devDept.Eyeshot.Entities.Surface Surface;
+
+    public double ScaleU;
+
+    public double ScaleV;
+
+    public ScaledSurface(devDept.Eyeshot.Entities.Surface a, double b, double c)
+    {
+        Surface = a;
+        ScaleU = b;
+        ScaleV = c;
+    }
+
+    /// <summary>
+    /// The parameter domains are stretched by the scale factors; PointAt divides them out again, so
+    /// a scaled (u, v) maps back onto the original surface. A zero scale gives infinite or NaN
+    /// parameters.
+    /// </summary>
+    public Interval GetDomainU()
+    {
+        return new Interval(Surface.DomainU.Low * ScaleU, Surface.DomainU.High * ScaleU);
+    }
+
+    public Interval GetDomainV()
+    {
+        return new Interval(Surface.DomainV.Low * ScaleV, Surface.DomainV.High * ScaleV);
+    }
+
+    public Point3D PointAt(double u, double v)
+    {
+        return Surface.PointAt(u / ScaleU, v / ScaleV);
+    }
+
+    public Point3D PointAt(Point2D a)
+    {
+        return PointAt(a.X, a.Y);
+    }
+
+    public bool TryProject(Point3D point, double tolerance, out Point2D result)
+    {
+        return Surface.aewu(point, tolerance, out result);
+    }
+
+    public bool IsValid()
+    {
+        return Surface.aeww();
+    }
+
+    /// <summary>
+    /// The starting guess is mapped into unscaled parameters and the result back into scaled ones,
+    /// even when no point is found.
+    /// </summary>
+    public bool ProjectScaled(Point3D point, double tolerance, bool flag, Point2D guess, out Point2D result)
+    {
+        bool found = Surface.Project(point, tolerance, flag, new Point2D(guess.X / ScaleU, guess.Y / ScaleV), out result);
+        result.X *= ScaleU;
+        result.Y *= ScaleV;
+        return found;
+    }
+
+    /// <summary>
+    /// The inverse of the parameter stretch, mapping scaled (u, v) to the surface's own parameters;
+    /// w is left at 1.
+    /// </summary>
+    public Transformation GetScaling()
+    {
+        return new Scaling(1.0 / ScaleU, 1.0 / ScaleV, 1.0);
+    }
+}
+
+internal sealed class CommandLine
+{
+    public CommandLine()
+    {
+    }
+
+    private static int defaultLevel = 1;
+
+    public static int PrintBanner()
+    {
+        System.Console.WriteLine(StringResources.GetString(922963430), (object)StringResources.GetString(922963356));
+        return 1;
+    }
+
+    public static int PrintVersion()
+    {
+        System.Console.WriteLine(StringResources.GetString(922963342), (object)DefaultSettings.DefaultLabel01);
+        return 1;
+    }
+
+    public static int PrintUsage()
+    {
+        System.Console.Write(StringResources.GetString(922963322));
+        System.Console.Write(StringResources.GetString(922963266));
+        if (DefaultSettings.DefaultSetting13 == 1)
+        {
+            System.Console.Write(StringResources.GetString(922963193));
+            System.Console.Write(StringResources.GetString(922963148));
+            System.Console.Write(StringResources.GetString(922963097));
+            System.Console.Write(StringResources.GetString(922963063));
+            System.Console.Write(StringResources.GetString(922963017));
+            System.Console.Write(StringResources.GetString(922962981));
+            System.Console.Write(StringResources.GetString(922962913));
+            System.Console.Write(StringResources.GetString(922962862));
+            System.Console.Write(StringResources.GetString(922962793));
+            System.Console.Write(StringResources.GetString(922962757));
+            System.Console.Write(StringResources.GetString(922962697));
+            System.Console.Write(StringResources.GetString(922962635));
+        }
+        else
+        {
+            System.Console.Write(StringResources.GetString(922962564));
+            System.Console.Write(StringResources.GetString(922962533));
+            System.Console.Write(StringResources.GetString(922962496));
+            System.Console.Write(StringResources.GetString(922962459));
+            System.Console.Write(StringResources.GetString(922962410));
+            System.Console.Write(StringResources.GetString(922962371));
+            System.Console.Write(StringResources.GetString(922962300));
+            System.Console.Write(StringResources.GetString(922962264));
+            System.Console.Write(StringResources.GetString(922962192));
+            System.Console.Write(StringResources.GetString(922962172));
+            System.Console.Write(StringResources.GetString(922962126));
+            System.Console.Write(StringResources.GetString(922962078));
+        }
+
+        return 0;
+    }
+
+    /// <summary>
+    /// args[0] is the output path and args[1] the input path; with no readable input the file
+    /// stream is never opened.
+    /// </summary>
+    public static int Convert(int argCount, string[] args)
+    {
+        string inputPath = string.Empty;
+        string versionName = string.Empty;
+        string outputPath = string.Empty;
+        WriteContext context = new WriteContext();
+        FormatVersion defaultVersion = FormatVersion.Release2000;
+        int argIndex = 1;
+        aay.abd options = default(aay.abd);
+        new aay();
+        if (options.kgq < argCount)
+        {
+            inputPath = args[argIndex].ToString();
+            if (versionName != string.Empty && versionName != null && DefaultSettings.DefaultSetting24 == 1)
+            {
+                if (inputPath.Contains(StringResources.GetString(922961930)) || inputPath.Contains(StringResources.GetString(922961918)))
+                {
+                    versionName = StringResources.GetString(922930527);
+                }
+                else if (inputPath.Contains(StringResources.GetString(922961906)) || inputPath.Contains(StringResources.GetString(922961894)))
+                {
+                    versionName = StringResources.GetString(922961882);
+                }
+                else if (inputPath.Contains(StringResources.GetString(922961871)) || inputPath.Contains(StringResources.GetString(922961860)))
+                {
+                    versionName = StringResources.GetString(922961849);
+                }
+            }
+        }
+
+        // The font starts at the default level; its char map version is then clamped to the
+        // default format unless it lies in the range 21 to 24.
+        FontFile font = new FontFile();
+        font.Height = defaultLevel;
+        if (inputPath != string.Empty && inputPath != null)
+        {
+            context.vwk = File.OpenRead(inputPath);
+            context.vwf = context.vwk.Length;
+        }
+
+        if (DefaultSettings.DefaultSetting24 == 0)
+        {
+            if ((versionName != string.Empty && versionName != null && versionName.CompareTo(StringResources.GetString(922930527)) > 0) || (inputPath != string.Empty && inputPath != null && inputPath.CompareTo(StringResources.GetString(922961930)) > 0))
+            {
+                ArgumentDecoder.yax(context, font);
+            }
+            else if (!((versionName != string.Empty && versionName != null && versionName.CompareTo(StringResources.GetString(922961882)) > 0) || (inputPath != string.Empty && inputPath != null && versionName.CompareTo(StringResources.GetString(922961882)) > 0))
+                && !((versionName != string.Empty && versionName != null && versionName.CompareTo(StringResources.GetString(922961849)) > 0) || (inputPath != string.Empty && inputPath != null && inputPath.CompareTo(StringResources.GetString(922961871)) > 0))
+                && inputPath != string.Empty && inputPath != null)
+            {
+                context.vwk.Close();
+            }
+
+            FormatVersion version;
+            // Versions below 21 or at 25 and above fall back to the default format; the chosen
+            // value is written both to the char map and to the write context.
+            if ((int)font.CharMap.dje_zGBEFT5XBRRTX6UQ_ejd < 21 || (int)font.CharMap.dje_zGBEFT5XBRRTX6UQ_ejd >= 25)
+            {
+                font.CharMap.dje_zSSJR9MXT_ejd = version = defaultVersion;
+                context.vwl = version;
+            }
+            else
+            {
+                font.CharMap.dje_zSSJR9MXT_ejd = version = font.CharMap.dje_zGBEFT5XBRRTX6UQ_ejd;
+                context.vwl = version;
+            }
+
+            outputPath = args[0].ToString();
+            ObjectFactory.nbi(outputPath, font);
+        }
+
+        return 0;
+    }
+}
+
+internal sealed class SurfaceFitter
+{
+    public SurfaceFitter()
+    {
+    }
+
+    /// <summary>
+    /// Searches along a line through the triangle's centre for the point that minimises the fitted
+    /// term, and writes that point into c (three values).
+    /// </summary>
+    public void Fit(Geometry2 a, Triangle4 b, double[] c, double d, double e)
+    {
+        double low = 0.0;
+        double mid = 0.0;
+        double high = 0.0;
+        double minimum = 0.0;
+        SurfaceFitter.ParametricCurve curve = new SurfaceFitter.ParametricCurve(a, b);
+        Triangle4.ComputeCotangents(a, 0u, b.ipc(), ref low, ref mid, ref high);
+        double smallest = MeshUtilities2.Min3(low, mid, high);
+        double largest = MeshUtilities2.Max3(low, mid, high);
+        // The bracket runs from sqrt(2/3 * smallest cotangent) to sqrt(largest); with cotangents
+        // 0.6 and 2.0 it spans about 0.632 to 1.414.
+        low = Math.Sqrt(0.6666666666666666 * smallest);
+        high = Math.Sqrt(largest);
+        // A coarse search by handle runs first, with up to 10 steps, to bracket the minimum;
+        // Brent's method then refines it to a tolerance scaled by the bracket width.
+        Minimizer.FindMinimumByHandle(ref low, ref minimum, ref high, curve, 10u, ref d);
+        Minimizer.FindMinimumBrent(ref low, ref minimum, ref high, curve, -e, e * (high - low), ref d);
+        curve.Evaluate(minimum, 0u, c);
+    }
+
+    internal sealed class ParametricCurve : ProductIntegrator.LogLikelihoodTerm
+    {
+        private Matrix2 vertices = new Matrix2(3u, 3u);
+
+        private double[] origin = new double[3];
+
+        private double[] direction = new double[3];
+
+        private Triangle4 triangle = new Triangle4();
+
+        /// <summary>
+        /// Copies the three triangle vertices into a local 3x3 matrix, so later evaluations never
+        /// read the source geometry again.
+        /// </summary>
+        public ParametricCurve(Geometry2 a, Triangle4 b)
+        {
+            for (uint num = 0u; num < 3u; num++)
+            {
+                VectorKernels.CopyThree(a.rif(b.NodeAt(num)), a, vertices.uxz(num), vertices);
+            }
+
+            triangle = new Triangle4(0u, 1u, 2u);
+            triangle.AverageValues(vertices, origin);
+            triangle.ComputeUnitGradient(vertices, ref direction);
+            // The local triangle's orientation is flipped after the centre and gradient direction
+            // have been taken from it; only later evaluations see the flipped order.
+            triangle.SwapFirstLast();
+        }
+
+        public void Evaluate(double a, uint __, double[] c)
+        {
+            for (uint num = 0u; num < 3u; num++)
+            {
+                // Point on the line origin + a * direction; a = 0 is the triangle's centroid.
+                c[num] = origin[num] + a * direction[num];
+            }
+        }
+
+        public override double Evaluate(double a)
+        {
+            double[] array = new double[3];
+            Evaluate(a, 0u, array);
+            return TetraElement.__n6557424cd8b74f629c45ed5a(vertices, 0u, triangle.ipc(), 0u, array);
+        }
+    }
+}
+
+internal sealed class RangeBounds2
+{
+    public uint LowerIndex;
+
+    public uint UpperIndex;
+
+    public uint LowerStep;
+
+    public uint UpperStep;
+
+    public ShaderBundle Kind;
+
+    public RangeBounds2()
+    {
+    }
+}
+
+internal sealed class ValidVertexFilter : ElementFilter
+{
+    private readonly UIntVector vector;
+
+    public ValidVertexFilter(UIntVector a)
+    {
+        vector = a;
+    }
+
+    public bool IsVertexValid(uint a)
+    {
+        // An index is valid when it is inside the vector and its entry is not uint.MaxValue, which
+        // marks a removed vertex; any index past the end is rejected.
+        return a < vector.GetLength() && vector.GetValueAt(a) != uint.MaxValue;
+    }
+
+    public override bool Accepts(uint a)
+    {
+        return IsVertexValid(a);
+    }
+}
+
+internal sealed class IndexedBlock
+{
+    private Identifier payload;
+
+    private ElementKind2 kind;
+
+    /// <summary>
+    /// The third value read is not stored; only the node count picks the element kind.
+    /// </summary>
+    public IndexedBlock(Identifier a, int b, int c)
+    {
+        payload = a;
+        kind = ElementKind2.FromNodeCount(b);
+    }
+
+    public Identifier GetPayload()
+    {
+        return payload;
+    }
+
+    public ElementKind2 GetElementKind()
+    {
+        return kind;
+    }
+
+    /// <summary>
+    /// Reads the identifier first, then two aligned ints: the node count and one further value.
+    /// </summary>
+    public static IndexedBlock Read(ParameterBlock a)
+    {
+        ByteBuffer buffer = a.GetSource();
+        return new IndexedBlock(Identifier.Read(a), buffer.ReadAlignedInt(), buffer.ReadAlignedInt());
+    }
+}
+
+internal sealed class Codec
+{
+    public Codec()
+    {
+    }
+
+    private static string[][] entries = new string[46][]
+    {
+        new string[2]
+        {
+            StringResources.GetString(923151901),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151901),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151901),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151901),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151868),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151868),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151868),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151868),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151859),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151859),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151859),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151859),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151849),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151849),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151849),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923151849),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152812),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152812),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152812),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152812),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152802),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152802),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152802),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152802),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152792),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152792),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152792),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152792),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152782),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152782),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152782),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152782),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152822),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152822),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152822),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152822),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152822),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152822),
+            StringResources.GetString(923151839)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152822),
+            StringResources.GetString(923151831)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152832),
+            StringResources.GetString(923159821)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152832),
+            StringResources.GetString(923151892)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152832),
+            StringResources.GetString(923151884)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152832),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152832),
+            StringResources.GetString(923151876)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152832),
+            StringResources.GetString(923151839)
+        },
+        new string[2]
+        {
+            StringResources.GetString(923152832),
+            StringResources.GetString(923151831)
+        }
+    };
+
+    public static short ToByteAsShort(sbyte a)
+    {
+        // Masking with 0xFF reads the signed byte as unsigned: -1 gives 255.
+        return (short)(a & 0xFF);
+    }
+
+    public static long ToUnsignedLong(int a)
+    {
+        // The mask widens to unsigned 32 bits, so -1 becomes 4294967295 instead of sign-extending.
+        return a & 0xFFFFFFFFu;
+    }
+
+    public static int[] Copy(int[] a)
+    {
+        int[] array = new int[a.Length];
+        Array.Copy(a, 0, array, 0, a.Length);
+        return array;
+    }
+
+    public static float[] Copy(float[] a)
+    {
+        float[] array = new float[a.Length];
+        Array.Copy(a, 0, array, 0, a.Length);
+        return array;
+    }
+
+    /// <summary>
+    /// Each row is copied separately, so the result shares no inner arrays with the input.
+    /// </summary>
+    public static float[][] Copy(float[][] a)
+    {
+        float[][] array = new float[a.Length][];
+        for (int i = 0; i < a.Length; i++)
+        {
+            array[i] = Copy(a[i]);
+        }
+
+        return array;
+    }
+
+    /// <summary>
+    /// The first two bytes are skipped as a zlib header before raw deflate data; any failure is
+    /// rethrown as InvalidOperationException with only the message kept.
+    /// </summary>
+    public static byte[] Inflate(byte[] a)
+    {
+        try
+        {
+            MemoryStream memoryStream = new MemoryStream();
+            using (MemoryStream memoryStream2 = new MemoryStream(a))
+            {
+                memoryStream2.ReadByte();
+                memoryStream2.ReadByte();
+                using (DeflateStream deflateStream = new DeflateStream(memoryStream2, CompressionMode.Decompress))
+                {
+                    deflateStream.CopyTo(memoryStream);
+                }
+            }
+
+            return memoryStream.ToArray();
+        }
+        catch (Exception ex)
+        {
+            throw new InvalidOperationException(ex.Message);
+        }
+    }
+
+    /// <summary>
+    /// Codes start at 1: code k reads row k - 1, so 0 or anything above 46 throws.
+    /// </summary>
+    public static string GetLabel(int a)
+    {
+        return entries[a - 1][0];
+    }
+
+    /// <summary>
+    /// The value text is parsed with the invariant culture, so the result never depends on the
+    /// machine's locale.
+    /// </summary>
+    public static int GetValue(int a)
+    {
+        return int.Parse(entries[a - 1][1], NumberStyles.Integer, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// Maps integer codes back onto the [b[0], b[1]] range with 2^c steps (capped at 2^32 - 1 for c
+    /// of 32 or more). With min 0, max 1 and c = 8, code 128 gives (128 - 0.5) / 256 = 0.498. If
+    /// min equals max the scale is infinite and every result is min.
+    /// </summary>
+    public static IList<double> Dequantize(IList<int> a, float[] b, int c)
+    {
+        float min = b[0];
+        float max = b[1];
+        long range = 0xFFFFFFFFL;
+        if (c < 32)
+        {
+            range = 1L << c;
+        }
+
+        double scale = (double)range / (double)(max - min);
+        IList<double> list = new List<double>();
+        for (int i = 0; i < a.Count; i++)
+        {
+            list.Add((a[i] - 0.5) / scale + min);
+        }
+
+        return list;
+    }
+
+    /// <summary>
+    /// Reinterprets the int's bits as an IEEE single float, not a numeric cast: 0x3F800000 gives
+    /// 1.0.
+    /// </summary>
+    public static double ReinterpretFloat(int a)
+    {
+        return BitConverter.ToSingle(BitConverter.GetBytes(a), 0);
+    }
+
+    public static long[] ToLongArray(IList<int> a)
+    {
+        long[] array = new long[a.Count];
+        for (int i = 0; i < array.Length; i++)
+        {
+            array[i] = a[i];
+        }
+
+        return array;
+    }
+
+    public static int[] ToIntArray(IList<int> a)
+    {
+        int[] array = new int[a.Count];
+        for (int i = 0; i < array.Length; i++)
+        {
+            array[i] = a[i];
+        }
+
+        return array;
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Runtime.Serialization;
+using devDept.Graphics;
+using devDept.Geometry;
+using devDept.Eyeshot.Entities;
+using devDept.Serialization;
+
+namespace devDept.Eyeshot.Translators
+{
+    /// <summary>
+    /// Linear path carrying IFC data: GUID, parent, identification and material maps, property sets
+    /// keyed by set name, axes, openings and two transforms.
+    /// </summary>
+    [Serializable]
+    public class IfcLinearPath : LinearPath, IIfcEntity
+    {
+        #region Constructors
+
+        public IfcLinearPath(LinearPath another) : base(another)
+        {
+            // Only the three dictionaries are created here. GUID, Parent, Axes, Openings and both
+            // transforms stay null until assigned.
+            Init();
+        }
+
+        public IfcLinearPath(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext ctxt)
+            : base(info, ctxt)
+        {
+            // Each key must equal the one written in GetObjectData. A missing key makes GetString
+            // or GetValue throw SerializationException.
+            GUID = info.GetString(aa.bbz(42274308));
+            Parent = info.GetString(aa.bbz(42274425));
+            Identification = (Dictionary<string, string>)info.GetValue(aa.bbz(42050460), typeof(Dictionary<string, string>));
+            Materials = (Dictionary<string, double>)info.GetValue(aa.bbz(42293864), typeof(Dictionary<string, double>));
+            Properties = (Dictionary<string, Dictionary<string, object>>)info.GetValue(aa.bbz(42009103), typeof(Dictionary<string, Dictionary<string, object>>));
+            Axes = (List<ICurve>)info.GetValue(aa.bbz(42274412), typeof(List<ICurve>));
+            Openings = (List<IfcMesh>)info.GetValue(aa.bbz(42274401), typeof(List<IfcMesh>));
+            GlobalTransformation = (Transformation)info.GetValue(aa.bbz(42274390), typeof(Transformation));
+            LocalTransformation = (Transformation)info.GetValue(aa.bbz(42274747), typeof(Transformation));
+        }
+
+        /// <summary>
+        /// Shallow copy: the dictionaries and lists are shared with the source, so editing them
+        /// through a clone also changes the original.
+        /// </summary>
+        protected IfcLinearPath(IfcLinearPath another): base(another)
+        {
+            GUID = another.GUID;
+            Parent = another.Parent;
+            Identification = another.Identification;
+            Materials = another.Materials;
+            Properties = another.Properties;
+            Axes = another.Axes;
+            Openings = another.Openings;
+            GlobalTransformation = another.GlobalTransformation;
+            LocalTransformation = another.LocalTransformation;
+        }
+
+        #endregion
+
+        #region Properties
+
+        public string GUID { get; set; }
+        public string Parent { get; set; }
+
+        private void Init()
+        {
+            Identification = new Dictionary<string, string>();
+            Materials = new Dictionary<string, double>();
+            Properties = new Dictionary<string, Dictionary<string, object>>();
+        }
+
+        public Dictionary<string, string> Identification { get; set; }
+        public Dictionary<string, double> Materials { get; set; }
+
+        public Transformation LocalTransformation { get; set; }
+        public Transformation GlobalTransformation { get; set; }
+        public Dictionary<string, Dictionary<string, object>> Properties { get; set; }
+
+        public List<ICurve> Axes { get; set; }
+        public List<IfcMesh> Openings { get; set; }
+        #endregion
+        
+        #region Methods
+
+        public override EntitySurrogate ConvertToSurrogate()
+        {
+            return new IfcLinearPathSurrogate(this);
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext ctxt)
+        {
+            base.GetObjectData(info, ctxt);
+            info.AddValue(aa.bbz(42274308), GUID);
+            info.AddValue(aa.bbz(42274425), Parent);
+            info.AddValue(aa.bbz(42050460), Identification);
+            info.AddValue(aa.bbz(42293864), Materials);
+            info.AddValue(aa.bbz(42009103), Properties);
+            info.AddValue(aa.bbz(42274412), Axes);
+            info.AddValue(aa.bbz(42274401), Openings);
+            info.AddValue(aa.bbz(42274390), GlobalTransformation);
+            info.AddValue(aa.bbz(42274747), LocalTransformation);
+        }
+
+
+        public override object Clone()
+        {
+            return new IfcLinearPath(this);
+        }
+
+        /// <summary>
+        /// Identification, Materials and Properties must be non-null, because all three are
+        /// enumerated below.
+        /// </summary>
+        public override string Dump()
+        {
+            var str = base.Dump();
+            str += aa.bbz(42274717);
+            str += aa.bbz(42274798);
+            str += aa.bbz(42274769) + GUID + aa.bbz(42062469);
+
+            foreach (var key in Identification.Keys)
+            {
+                string value;
+                // TryGetValue always succeeds here because the key comes from the same dictionary.
+                Identification.TryGetValue(key, out value);
+                str += aa.bbz(42067831) + key + aa.bbz(42065280) + value + aa.bbz(42062469);
+                
+            }
+            str += aa.bbz(42274759);
+            foreach (var key in Materials.Keys)
+            {
+                double value;
+                Materials.TryGetValue(key, out value);
+                // The double is concatenated through ToString, so its decimal separator follows
+                // the current thread culture.
+                str += aa.bbz(42067831) + key + aa.bbz(42065280) + value + aa.bbz(42062469);
+
+            }
+            
+            // Each property set writes its name on its own line, followed by its entries. Null
+            // values print as empty text.
+            foreach (var property in Properties)
+            {
+                str += aa.bbz(42062469) + property.Key + aa.bbz(42062469);
+                foreach (var entry in property.Value)
+                {
+                    var value = entry.Value != null ? entry.Value.ToString() : string.Empty;
+                    str += aa.bbz(42067831) + entry.Key + aa.bbz(42065280) + value + aa.bbz(42062469);
+                }
+            }
+
+            return str;
+                
+        }
+
+        #endregion
+
+    }
+}

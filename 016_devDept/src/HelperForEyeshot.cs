@@ -1,0 +1,105 @@
+using System;
+using System.Drawing;
+using devDept;
+using ThemeColor = System.Windows.Media.Color;
+
+internal sealed class WorkPlane
+{
+	private string origin, axisX, axisY;
+
+	public string Origin { get { return origin; } set { origin = value; } }
+
+	public string AxisX { get { return axisX; } set { axisX = value; } }
+
+	public string AxisY { get { return axisY; } set { axisY = value; } }
+}
+
+internal sealed class BrushColorConverter
+{
+	/// <summary>
+	/// A null brush gives Color.Empty instead of throwing; the WPF ARGB bytes are copied to the
+	/// System.Drawing color unchanged.
+	/// </summary>
+	internal static Color ConvertSolidBrush(System.Windows.Media.SolidColorBrush solidColorBrush)
+	{
+		if (solidColorBrush == null) return Color.Empty;
+
+		ThemeColor color = solidColorBrush.Color;
+		int alpha = (int)color.A;
+		int red = (int)color.R;
+		int green = (int)color.G;
+		int blue = (int)color.B;
+		return Color.FromArgb(alpha, red, green, blue);
+	}
+
+	internal static Color ConvertBrush(System.Windows.Media.Brush brush)
+	{
+		// Only solid brushes can be reduced to one color; any other non-null brush type throws.
+		if (brush is System.Windows.Media.SolidColorBrush)
+			return ConvertSolidBrush((System.Windows.Media.SolidColorBrush)brush);
+
+		// Reached only for null or non-solid brushes, since a solid brush has already returned.
+		if (brush == null) return Color.Empty;
+		throw new GraphicsException(ResourceStrings.GetString(-536001));
+	}
+}
+
+#region classes for helper functions
+/// <summary>
+/// Provides an event args/custom container for wndProc
+/// </summary>
+internal sealed class WindowMessageEventArgs : EventArgs
+{
+	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+	IntPtr hWnd;
+	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+	int msg;
+	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+	IntPtr wParam;
+	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+	IntPtr lParam;
+
+	/// <summary>
+	/// The values are set only here because the setters are private, so the message data cannot
+	/// change once the event is raised.
+	/// </summary>
+	public WindowMessageEventArgs(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+	{
+		SetWindowHandle(hWnd);
+		SetMessageId(msg);
+		SetWordParam(wParam);
+		SetLongParam(lParam);
+	}
+
+	public IntPtr GetWindowHandle() { return hWnd; }
+
+	private void SetWindowHandle(IntPtr value) { hWnd = value; }
+
+	public int GetMessageId() { return msg; }
+
+	private void SetMessageId(int value) { msg = value; }
+
+	public IntPtr GetWordParam() { return wParam; }
+
+	private void SetWordParam(IntPtr value) { wParam = value; }
+
+	public IntPtr GetLongParam() { return lParam; }
+
+	private void SetLongParam(IntPtr value) { lParam = value; }
+}
+
+internal abstract class LayerProperties
+{
+	private string lighting, visible, defaultVisible;
+
+	protected LayerProperties()
+	{
+	}
+
+	public string Lighting { get { return lighting; } set { lighting = value; } }
+
+	public string Visible { get { return visible; } set { visible = value; } }
+
+	public string DefaultVisible { get { return defaultVisible; } set { defaultVisible = value; } }
+}
+#endregion

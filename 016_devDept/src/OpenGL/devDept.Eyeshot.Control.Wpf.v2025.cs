@@ -1,0 +1,317 @@
+internal interface IDataSource { int GetLength(); byte[] GetData(); long GetOffset(); }
+
+/// <summary>
+/// Block transform contract. GetOutputSize and GetUpdateOutputSize let callers size the output
+/// array before a Process or Finalize call, and the output must be at least that long from
+/// outputOffset onward. Reset returns the transform to its state after SetState so it can be
+/// reused.
+/// </summary>
+internal interface ICipherTransform { string GetName(); void SetState(bool forEncryption, dm parameters); int GetBlockSize(); int GetOutputSize(int length); int GetUpdateOutputSize(int length); byte[] TransformData(byte[] input); byte[] TransformRange(byte[] input, int offset, int length); int ProcessBlock(byte[] input, byte[] output, int outputOffset); int ProcessBlockRange(byte[] input, int offset, int length, byte[] output, int outputOffset); byte[] GetState(); byte[] FinalizeData(byte[] input); byte[] FinalizeRange(byte[] input, int offset, int length); int ComputeLength(byte[] output, int outputOffset); int ProcessBlockTo(byte[] input, byte[] output, int outputOffset); int ProcessBlockRangeTo(byte[] input, int offset, int length, byte[] output, int outputOffset); void Reset(); }
+
+/// <summary>
+/// Output must have room starting at outputOffset for the encrypted result. The random generator
+/// supplies any fresh per-call material.
+/// </summary>
+internal interface IEncryptionParameters { int GetKeySize(); int GetIvSize(); int EncryptWithRandom(byte[] input, int inputOffset, int length, byte[] output, int outputOffset, System.Security.Cryptography.RandomNumberGenerator random); }
+
+internal interface ITextCodec { void Flush(); string GetName(); int GetByteCount(byte[] buffer, int offset); int GetTotalByteCount(byte[] buffer); }
+
+/// <summary>
+/// Disposable because it may hold unmanaged storage. Clone returns a separate buffer that must be
+/// disposed on its own.
+/// </summary>
+internal interface IByteBuffer : System.IDisposable { int GetPosition(); void ReadByte(int index, out byte value); void WriteByte(int index, ref byte value); void Truncate(); IByteBuffer Clone(); }
+
+internal interface IResultHandler { string GetTitle(); void SetOwner(bool enabled, dm parameters); int GetBlockSize(); bool IsEnabled(); int CopyBlock(byte[] input, int inputOffset, byte[] output, int outputOffset); void Activate(); }
+
+internal delegate void CompletionHandler();
+
+/// <summary>
+/// ApplyState and ApplyFlag change device-context state that persists across draws until set again.
+/// </summary>
+internal interface IInputLayoutBinder { void BindResource(SharpDX.Direct3D11.DeviceContext context, ShaderParameters2 parameters); void BindBuffer(SharpDX.Direct3D11.DeviceContext context, FrameData frame); SharpDX.Direct3D11.InputLayout GetInputLayout(); void SetInputLayout(SharpDX.Direct3D11.InputLayout layout); void ApplyState(SharpDX.Direct3D11.DeviceContext context, bool enabled); void ApplyFlag(SharpDX.Direct3D11.DeviceContext context, bool enabled); }
+
+internal interface IItemCollection<T> : IItemProvider { IItemEnumerator<T> GetEnumerator(); }
+
+internal delegate void DrawSceneHandler(devDept.Eyeshot.DrawSceneParams parameters);
+
+internal interface IRenderItem { void Attach(ShaderParameters2 parameters); int GetIndex(); }
+
+internal interface IItemProvider { IItemCursor GetRenderer(); }
+
+/// <summary>
+/// COM vtable binding as above: the order of SetPoint, SetMatrix and SetPlacement must match the
+/// native interface slots.
+/// </summary>
+[System.Runtime.InteropServices.ComImport]
+[System.Runtime.InteropServices.Guid("4f62c8da-9c53-4b22-93df-927a862bbb03")]
+[System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+internal interface IComMatrixSetter : System.IDisposable { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] void SetPoint([System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y); [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] void SetMatrix([System.Runtime.InteropServices.In] float m11, [System.Runtime.InteropServices.In] float m12, [System.Runtime.InteropServices.In] float m13, [System.Runtime.InteropServices.In] float m21, [System.Runtime.InteropServices.In] float m22, [System.Runtime.InteropServices.In] float m23, [System.Runtime.InteropServices.In] float m31, [System.Runtime.InteropServices.In] float m32, [System.Runtime.InteropServices.In] float m33, [System.Runtime.InteropServices.In] float m41, [System.Runtime.InteropServices.In] float m42, [System.Runtime.InteropServices.In] float m43); [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] void SetPlacement([System.Runtime.InteropServices.In] float first, [System.Runtime.InteropServices.In] float second, [System.Runtime.InteropServices.In] float third, [System.Runtime.InteropServices.In] float fourth, [System.Runtime.InteropServices.In] float fifth, [System.Runtime.InteropServices.In] float sixth, [System.Runtime.InteropServices.In] float seventh); }
+
+/// <summary>
+/// Imported COM interface that derives from IUnknown, so calls go through the vtable by slot
+/// position. The declaration order of members, including each property's get and set, must follow
+/// the native interface exactly. Inserting, removing or reordering a member silently calls the
+/// wrong native method.
+/// </summary>
+[System.Runtime.InteropServices.ComImport]
+[System.Runtime.InteropServices.Guid("A22AC519-8300-48a0-BEF4-F1BE8737DBA4")]
+[System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+internal interface IManipulationProcessor : System.Runtime.InteropServices.ComTypes.IConnectionPointContainer {
+    gm SupportedManipulations {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        set;
+    }
+
+    float PivotPointX {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        set;
+    }
+
+    float PivotPointY {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        set;
+    }
+
+    float PivotRadius {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        set;
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    void CompleteManipulation();
+
+    /// <summary>
+    /// The same manipulatorId must be passed for the down, every move, and the up of one contact. A
+    /// contact that never receives its up keeps the manipulation open.
+    /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    void ProcessDown([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y);
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    void ProcessMove([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y);
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    void ProcessUp([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y);
+
+    /// <summary>
+    /// The timed variants take the event time so velocities reflect the real spacing of input
+    /// rather than the moment of the call.
+    /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    void ProcessDownWithTime([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y, [System.Runtime.InteropServices.In] int timestamp);
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    void ProcessMoveWithTime([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y, [System.Runtime.InteropServices.In] int timestamp);
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    void ProcessUpWithTime([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y, [System.Runtime.InteropServices.In] int timestamp);
+
+    /// <summary>
+    /// Velocities describe the most recent input and are only meaningful after at least one move.
+    /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    float GetVelocityX();
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    float GetVelocityY();
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    float GetExpansionVelocity();
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+    float GetAngularVelocity();
+
+    float MinimumScaleRotateRadius {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        set;
+    }
+}
+
+internal interface IDisposalHook { void Release(); }
+
+/// <summary>
+/// Redeclares Current with the element type. IItemCursor.Current still returns object, so a caller
+/// holding the base interface receives value types boxed.
+/// </summary>
+internal interface IItemEnumerator<T> : IItemCursor, IDisposalHook { [System.Runtime.CompilerServices.SpecialName] new T Current(); }
+
+internal interface IItemCursor { bool MoveNext(); object Current(); void Reset(); }
+
+internal interface IRenderTarget { void Attach(FrameData frame); int GetIndex(); }
+
+namespace OpenGL {
+    public struct CharSize { public long cx; public long cy; }
+    /// <summary>
+    /// Field order mirrors the native glyph-metrics record, because the struct is filled by native
+    /// code in declaration order.
+    /// </summary>
+    [System.Serializable]
+    public struct GlyphMetricsFloat { public float gmfBlackBoxX; public float gmfBlackBoxY; public POINTFLOAT gmfptGlyphOrigin; public float gmfCellIncX; public float gmfCellIncY; }
+    [System.Serializable]
+    public struct POINTFLOAT { public float x; public float y; }
+    /// <summary>
+    /// Values match the Win32 pixel-format constants for RGBA and colour-index modes, so they can
+    /// be passed straight through.
+    /// </summary>
+    public enum pixelTypes { TYPE_RGBA = 0, TYPE_COLORINDEX = 1 }
+}
+
+namespace OpenGL.Delegates {
+    /// <summary>
+    /// Each delegate describes a native entry point resolved at run time. Parameter sizes must
+    /// match the native types exactly, or arguments land in the wrong slots on the stack and in
+    /// registers.
+    /// </summary>
+    public delegate void glActiveTexture(int texid);
+    /// <summary>
+    /// Marked non-CLS-compliant because uint appears in a public signature. It is used for GL
+    /// object names, which are unsigned natively.
+    /// </summary>
+    [System.CLSCompliant(false)]
+    public delegate void glAttachObjectARB(uint programObj, int shaderObj);
+    [System.CLSCompliant(false)]
+    public delegate void glAttachShader(uint program, uint shader);
+    public delegate void glBeginQueryARB(int target, int id);
+    [System.CLSCompliant(false)]
+    public delegate void glBindAttribLocationARB(uint programObj, int index, string name);
+    public delegate void glBindBufferARB(int target, int buffer);
+    [System.CLSCompliant(false)]
+    public delegate void glBindFramebufferEXT(int target, uint framebuffer);
+    public delegate void glBindProgramARB(int target, int program);
+    [System.CLSCompliant(false)]
+    public delegate void glBindRenderbufferEXT(int target, uint renderbuffer);
+    public delegate void glBlendColor(float red, float green, float blue, float alhpa);
+    public delegate void glBlendEquation(int mode);
+    public delegate void glBlendFuncSeparate(int srcRGB, int dstRGB, int srcAlpha, int dstAlpha);
+    /// <summary>
+    /// data is a raw pointer. The memory behind it must stay valid and pinned until the call
+    /// returns, and size counts bytes, not elements.
+    /// </summary>
+    public delegate void glBufferData(int target, int size, nint data, int usage);
+    public delegate void glBufferSubData(int target, int offset, int size, nint data);
+    public delegate int glCheckFramebufferStatusEXT(int target);
+    public delegate void glClientActiveTexture(int texid);
+    [System.CLSCompliant(false)]
+    public delegate void glCompileShader(uint shader);
+    [System.CLSCompliant(false)]
+    public delegate bool glCompileShaderARB(uint shaderobj);
+    public delegate void glCompressedTexImage2DARB(int target, int level, int internalformat, int width, int height, int border, int imagesize, nint data);
+    [System.CLSCompliant(false)]
+    public delegate uint glCreateProgram();
+    public delegate int glCreateProgramObjectARB();
+    [System.CLSCompliant(false)]
+    public delegate uint glCreateShader(int shaderType);
+    public delegate int glCreateShaderObjectARB(int shaderType);
+    /// <summary>
+    /// The array must hold at least n elements. This applies to every Gen and Delete delegate that
+    /// takes a count and an array.
+    /// </summary>
+    public delegate void glDeleteBuffersARB(int n, int[] buffers);
+    [System.CLSCompliant(false)]
+    public delegate void glDeleteFramebuffersEXT(int n, uint[] framebuffers);
+    public delegate void glDeleteObjectARB(int obj);
+    [System.CLSCompliant(false)]
+    public delegate void glDeleteProgram(uint program);
+    public delegate void glDeleteProgramsARB(int size, int[] programs);
+    public delegate void glDeleteQueriesARB(int n, int[] queries);
+    [System.CLSCompliant(false)]
+    public delegate void glDeleteRenderbuffersEXT(int n, uint[] renderbuffers);
+    [System.CLSCompliant(false)]
+    public delegate void glDeleteShader(uint shader);
+    public delegate void glDetachObjectARB(int container, int attached);
+    [System.CLSCompliant(false)]
+    public delegate void glDetachShader(uint program, uint shader);
+    public delegate void glDisableVertexAttribArrayARB(int index);
+    public delegate void glEnableVertexAttribArrayARB(int index);
+    public delegate void glEndQueryARB(int target);
+    public delegate void glFogCoordPointerEXT(int type, int stride, nint pointer);
+    public delegate void glFogCoorddEXT(double coord);
+    public delegate void glFogCoorddvEXT(double[] coord);
+    public delegate void glFogCoordfEXT(float coord);
+    public delegate void glFogCoordfvEXT(float[] coord);
+    [System.CLSCompliant(false)]
+    public delegate void glFramebufferRenderbufferEXT(int target, int attachment, int renderbuffertarget, uint renderbuffer);
+    [System.CLSCompliant(false)]
+    public delegate void glFramebufferTexture1DEXT(int target, int attachment, int textarget, uint texture, int level);
+    [System.CLSCompliant(false)]
+    public delegate void glFramebufferTexture2DEXT(int target, int attachment, int textarget, uint texture, int level);
+    [System.CLSCompliant(false)]
+    public delegate void glFramebufferTexture3DEXT(int target, int attachment, int textarget, uint texture, int level, int zoffset);
+    public delegate void glGenBuffersARB(int n, int[] buffers);
+    [System.CLSCompliant(false)]
+    public delegate void glGenFramebuffersEXT(int n, uint[] framebuffers);
+    public delegate void glGenProgramsARB(int size, int[] programs);
+    public delegate void glGenQueriesARB(int n, int[] queries);
+    [System.CLSCompliant(false)]
+    public delegate void glGenRenderbuffersEXT(int n, uint[] renderbuffers);
+    public delegate void glGenerateMipmapEXT(int target);
+    [System.CLSCompliant(false)]
+    public delegate void glGetAttachedObjectsARB(uint programObj, int maxCount, ref int count, int[] objects);
+    [System.CLSCompliant(false)]
+    public delegate int glGetAttribLocationARB(uint programObj, string name);
+    public delegate void glGetBufferParameterivARB(int target, int pname, int[] iparams);
+    /// <summary>
+    /// Receives pointers written by the driver. The array must have room for every value the query
+    /// returns.
+    /// </summary>
+    public delegate void glGetBufferPointervARB(int target, int pname, nint[] iparams);
+    public delegate void glGetBufferSubDataARB(int target, int offset, int size, nint data);
+    public delegate void glGetCompressedTexImageARB(int target, int lod, nint img);
+    public delegate void glGetFramebufferAttachmentParameterivEXT(int target, int attachment, int pname, int[] paramlist);
+    public delegate int glGetHandleARB(int pname);
+    /// <summary>
+    /// The StringBuilder is marshalled as a native character buffer. Its capacity must be at least
+    /// maxLength, or the driver can write past the end of the buffer.
+    /// </summary>
+    [System.CLSCompliant(false)]
+    public delegate void glGetInfoLogARB(uint shader, int maxLength, ref int length, System.Text.StringBuilder infoLog);
+    public delegate void glGetObjectParameterfvARB(int obj, int pname, float[] fparams);
+    public delegate void glGetObjectParameterivARB(int obj, int pname, int[] iparams);
+    public delegate void glGetProgramEnvParameterfvARB(int target, int index, float[] fparams);
+    /// <summary>
+    /// infoLog is caller-allocated native memory of at least maxLength bytes. The caller owns it
+    /// and must free it.
+    /// </summary>
+    [System.CLSCompliant(false)]
+    public delegate void glGetProgramInfoLog(uint program, int maxLength, ref int length, nint infoLog);
+    public delegate void glGetProgramLocalParameterfvARB(int target, int index, float[] fparams);
+    [System.CLSCompliant(false)]
+    public delegate void glGetProgramiv(uint program, int pname, ref int parameters);
+    public delegate void glGetProgramivARB(int target, int pname, int[] iparams);
+    public delegate void glGetQueryObjectivARB(int target, int pname, int[] iparams);
+    [System.CLSCompliant(false)]
+    public delegate void glGetQueryObjectuivARB(int target, int pname, uint[] iparams);
+}
+
+internal struct IntRange { [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public int Start; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public int End; }
+
+/// <summary>
+/// Constant-buffer image copied to the shader as it lies in memory, so its field order must match
+/// the shader's declaration. Direct3D 11 packs constants into 16-byte registers. Center (8) plus
+/// Radius (4) plus Angle (4) fill exactly the first register, so each matrix then starts on a
+/// register boundary. The four matrices take 4 × 64 = 256 bytes and the three colours 3 × 16 = 48,
+/// for 16 + 256 + 48 = 320 bytes in all, a multiple of 16 as constant-buffer sizes must be. Moving
+/// Radius or Angle after a matrix would leave a gap and misalign everything that follows.
+/// </summary>
+internal struct ShaderConstants { [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 Center; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Radius; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Angle; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Matrix WorldMatrix; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Matrix ViewMatrix; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Matrix ProjectionMatrix; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Matrix TransformMatrix; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 AmbientColor; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 DiffuseColor; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 SpecularColor; }
+
+/// <summary>
+/// Layout for one vertex as the input layout reads it. The byte offsets follow declaration order,
+/// so reordering or retyping a field shifts every attribute after it. Position, Normal and Color
+/// are 3 × 16 = 48 bytes, the four texture coordinates are 4 × 8 = 32, and the five weights are 5 ×
+/// 4 = 20. That gives 100 bytes; the three padding floats add 12 to make a stride of 112, a
+/// multiple of 16. A field added or removed without adjusting the padding changes the stride.
+/// </summary>
+internal struct VertexData { [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Position; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Normal; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 TexCoord0; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 TexCoord1; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 TexCoord2; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 TexCoord3; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Color; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Weight0; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Weight1; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Weight2; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Weight3; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Weight4; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private float padding0; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private float padding1; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private float padding2; }
+
+/// <summary>
+/// Three four-float colours, 3 × 16 = 48 bytes, each on its own 16-byte register when uploaded as
+/// shader constants.
+/// </summary>
+internal struct ColorTriplet { [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Color4 Ambient; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Color4 Diffuse; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Color4 Specular; }

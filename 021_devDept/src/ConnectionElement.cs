@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+///   Group entity that marks its members when linked
+/// </summary>
+internal sealed class ConnectionElement : EntityBase
+{
+    public ConnectionElement(int directoryIndex, int parameterIndex, int parameterLines, int structure, bool blanked, bool subordinate, int form)
+        : base(directoryIndex, parameterIndex, parameterLines, structure, blanked, subordinate, form)
+    {
+        TypeNumber = 402;
+        TypeName = StringResolver.Lookup(965893832);
+    }
+
+    public override void LinkElements(string parameters, List<EntityBase> entities)
+    {
+        // A trailing ';' is cut before splitting. The second field holds the count, and it is
+        // clamped to the fields that actually follow.
+        string[] fields = parameters.TrimEnd(new char[] { ';' }).Split(new char[] { ',' });
+        if (FormNumber == 15 && fields.Length > 1)
+        {
+            int count = StringUtility.ParseCount(fields[1]);
+            count = Math.Max(0, Math.Min(count, fields.Length - 2));
+            int[] pointers = new int[count];
+            for (int i = 0; i < count; i++)
+            {
+                pointers[i] = StringUtility.ParseCount(fields[2 + i]);
+                // A pointer is halved to get the entity position; one out of range is skipped.
+                int entityIndex = pointers[i] / 2;
+                if (entityIndex >= 0 && entityIndex < entities.Count)
+                    entities[entityIndex].SetDependent(true);
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+
+internal class ItemNode
+{
+    protected ItemNode[] children;
+
+    public ItemNode()
+    {
+    }
+
+    internal ItemNode FindByPath(List<int> indexi)
+    {
+        ItemNode currNode = this;
+
+        for (int i = 0; i < indexi.Count; i++)
+        {
+            // Each index must be in range at its level; an empty list returns this node.
+            currNode = currNode.children[indexi[i]];
+        }
+
+        return currNode;
+    }
+
+    internal ItemNode FindByPath(LinkedList<int> indexi)
+    {
+        LinkedListNode<int> current = indexi.First;
+
+        if (current != null)
+        {
+            // Same walk as the list overload; an empty linked list returns this node.
+            ItemNode node = children[current.Value];
+            while (current.Next != null)
+            {
+                current = current.Next;
+                node = node.children[current.Value];
+            }
+
+            return node;
+        }
+        else
+        {
+            return this;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Diagnostics;
+
+internal sealed class NumericAdapter : ModelBase
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public Calculator calculator = new Calculator();
+
+	public NumericAdapter(Calculator source)
+	{
+		// Replaces the calculator from the field initializer with one constructed from source.
+		calculator = new Calculator(source);
+	}
+
+	public override Transform2 GetTransform()
+	{
+		// The mapping is always linear.
+		return Transform2.Linear;
+	}
+
+	public override double GetTolerance()
+	{
+		double tolerance = calculator.GetTolerance();
+		return tolerance;
+	}
+
+	public override Vector3 CreateMatrix(double value)
+	{
+		Vector3 result = new Vector3(calculator.Evaluate(value));
+		return result;
+	}
+}

@@ -1,0 +1,474 @@
+internal sealed class ItemShape : Element2 {
+	internal double X;
+	internal double Y;
+	internal double Z;
+	internal ItemShape( ConfigRecord _model, System.Collections.Hashtable drawingParams ) : base( _model.ffa, _model.fez, string.Empty, drawingParams ) {
+		// The position is taken from row 0 of the record, with columns 0, 1 and 2 giving X, Y and
+		// Z.
+		lpu = _model.ffo( 0 );
+		X = _model.ffq( 0, 0 );
+		Y = _model.ffq( 0, 1 );
+		Z = _model.ffq( 0, 2 );
+	}
+}
+internal sealed class PointSet : ProfileBase {
+	public System.Collections.Generic.List<LabelInfo> Points = default( System.Collections.Generic.List<LabelInfo> );
+	public PointSet( string text, double width, double textHeight, double[,] plane, bool isVisible, string layer, System.Drawing.Color color ) : base( plane, isVisible, layer, color ) {
+		// StringSplitOptions.None keeps empty lines, so a blank line still produces its own label.
+		string[] array = text.Split( new string[]{ System.Environment.NewLine }, System.StringSplitOptions.None );
+		this.Points = new System.Collections.Generic.List<LabelInfo>();
+		for( int i = 0; i < array.Length; i++ ) {
+			string text2 = array[ i ];
+			this.Points.Add( new LabelInfo( text2, width, textHeight ) );
+		}
+		this.fdd = 212;
+		this.fde = StringResolver.Lookup( 966132267 );
+	}
+	public PointSet( int code, int textCount, int linesPerText, int septetsPerText, bool hasZValues, bool hasPlane, int n32 ) : base( code, textCount, linesPerText, septetsPerText, hasZValues, hasPlane, n32 ) {
+	}
+	public override void __naa05eddb6fd2209db336fa15( System.Collections.Generic.Dictionary<string, int> dictionary ) {
+		base.__naa05eddb6fd2209db336fa15( dictionary );
+		int count = this.Points.Count;
+		this.fer( count, ',' );
+		for( int i = 0; i < count; i++ ) {
+			LabelInfo _text = this.Points[ i ];
+			// The field order here must match the 12-field layout that Load indexes. Text goes
+			// last, after its length.
+			this.fer( _text.text.Length, ',' );
+			this.fet( _text.width, ',' );
+			this.fet( _text.height, ',' );
+			this.fer( _text.lineCount, ',' );
+			this.fet( _text.angle, ',' );
+			this.fet( _text.offset, ',' );
+			this.fer( _text.horizontalAlign, ',' );
+			this.fer( _text.verticalAlign, ',' );
+			this.fet( _text.origin.X, ',' );
+			this.fet( _text.origin.Y, ',' );
+			this.fet( _text.origin.Z, ',' );
+			// Only the final label's text is terminated with ';'. Every other field ends with ','.
+			// A reader relies on the ';' to find the end of the record.
+			if( i == count - 1 ) {
+				this.feu( _text.text, ';' );
+			} else {
+				this.feu( _text.text, ',' );
+			}
+		}
+	}
+	public override void Load( string line, System.Collections.Generic.List<EntityBase> mirroredEntities ) {
+		string[] array = EntityBase.few( line );
+		// Index 1 holds the label count written first by the serializer. It also sets the list
+		// capacity.
+		int num = StringUtility.ParseCount( array[ 1 ] );
+		this.Points = new System.Collections.Generic.List<LabelInfo>( num );
+		try {
+			for( int i = 0; i < num; i++ ) {
+				// Each label takes 12 consecutive fields starting at index 2, in the order the
+				// writer emits them. For label i=1 the fields run from index 14 to 25, with the
+				// text at 13 + 12 = 25.
+				string s = array[ 5 + i * 12 ];
+				string s2 = array[ 6 + i * 12 ];
+				string s3 = array[ 7 + i * 12 ];
+				string s4 = array[ 8 + i * 12 ];
+				// The five optional fields may be empty and then fall back to 0. The other seven
+				// fields are parsed without that guard.
+				string s5 = array[ 9 + i * 12 ];
+				LabelInfo item = new LabelInfo {
+					textLength = StringUtility.ParseCount( array[ 2 + i * 12 ] ),
+					width = devDept.Geometry.Utility.DoubleParse( array[ 3 + i * 12 ] ),
+					height = devDept.Geometry.Utility.DoubleParse( array[ 4 + i * 12 ] ),
+					lineCount = ( string.IsNullOrEmpty( s ) ? 0 : StringUtility.ParseCount( s ) ),
+					angle = ( string.IsNullOrEmpty( s2 ) ? 0.0 : devDept.Geometry.Utility.DoubleParse( s2 ) ),
+					offset = ( string.IsNullOrEmpty( s3 ) ? 0.0 : devDept.Geometry.Utility.DoubleParse( s3 ) ),
+					horizontalAlign = ( string.IsNullOrEmpty( s4 ) ? 0 : StringUtility.ParseCount( s4 ) ),
+					verticalAlign = ( string.IsNullOrEmpty( s5 ) ? 0 : StringUtility.ParseCount( s5 ) ),
+					origin = new devDept.Geometry.Point3D( devDept.Geometry.Utility.DoubleParse( array[ 10 + i * 12 ] ), devDept.Geometry.Utility.DoubleParse( array[ 11 + i * 12 ] ), devDept.Geometry.Utility.DoubleParse( array[ 12 + i * 12 ] ) ),
+					text = array[ 13 + i * 12 ]
+				};
+				this.Points.Add( item );
+			}
+		} catch( System.Exception ) {
+		}
+	}
+	public override void WriteTo( System.IO.TextWriter fileStr, ref int nLines ) {
+		int num = 0;
+		if( this.flh != null ) {
+			if( this.fdk ) {
+				num = this.fdh[ 1 ].fdx();
+			} else {
+				num = this.fdh[ 0 ].fdx();
+			}
+		}
+		this.feo( fileStr, this.fdf, 0, 0, 0, num, 0, nLines, 0, 0 );
+		// The caller's line counter is advanced by two for this entity.
+		nLines += 2;
+	}
+}
+internal sealed class ConfirmDialog : ImagePanel {
+	[System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
+	private DropShadowLabel titleLabel;
+	[System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
+	private DropShadowLabel messageLabel;
+	[System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
+	private DropShadowLabel footerLabel;
+	[System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
+	private IconBox warningIcon;
+	[System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
+	private DropShadowLabel warningLabel;
+	public ConfirmDialog(ProductLicense2 model) : base((LicenseItem)model) {
+		this.InitializeComponent();
+	}
+	private void InitializeComponent() {
+		this.titleLabel = new DropShadowLabel();
+		this.messageLabel = new DropShadowLabel();
+		this.footerLabel = new DropShadowLabel();
+		this.warningLabel = new DropShadowLabel();
+		this.warningIcon = new IconBox();
+		this.contentPanel.SuspendLayout();
+		((System.ComponentModel.ISupportInitialize)(this.warningIcon)).BeginInit();
+		this.SuspendLayout();
+		this.sidebar.Location = new System.Drawing.Point( 0, 0 );
+		this.sidebar.Size = new System.Drawing.Size( 170, 421 );
+		this.contentPanel.Controls.Add( this.warningIcon );
+		this.contentPanel.Controls.Add( this.warningLabel );
+		this.contentPanel.Controls.Add( this.footerLabel );
+		this.contentPanel.Controls.Add( this.messageLabel );
+		this.contentPanel.Controls.Add( this.titleLabel );
+		this.contentPanel.Location = new System.Drawing.Point( 170, 0 );
+		this.contentPanel.Size = new System.Drawing.Size( 514, 421 );
+		this.titleLabel.Location = new System.Drawing.Point( 14, 16 );
+		this.titleLabel.Name = StringResolver.Lookup( 966132369 );
+		this.titleLabel.Size = new System.Drawing.Size( 482, 34 );
+		this.titleLabel.TabIndex = 0;
+		this.titleLabel.Text = StringResolver.Lookup( 966144281 );
+		this.titleLabel.wyq = new string[]{ StringResolver.Lookup( 966132294 ), StringResolver.Lookup( 966132267 ) };
+		this.messageLabel.Location = new System.Drawing.Point( 16, 50 );
+		this.messageLabel.Name = StringResolver.Lookup( 966140099 );
+		this.messageLabel.Size = new System.Drawing.Size( 482, 117 );
+		this.messageLabel.TabIndex = 0;
+		this.messageLabel.wyr = LabelTextMode.Multiline;
+		this.footerLabel.Location = new System.Drawing.Point( 16, 357 );
+		this.footerLabel.Name = StringResolver.Lookup( 966144227 );
+		this.footerLabel.Size = new System.Drawing.Size( 482, 48 );
+		this.footerLabel.TabIndex = 13;
+		this.footerLabel.Text = StringResolver.Lookup( 966144242 );
+		this.footerLabel.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
+		this.warningLabel.Location = new System.Drawing.Point( 38, 168 );
+		this.warningLabel.Name = StringResolver.Lookup( 966144215 );
+		this.warningLabel.Size = new System.Drawing.Size( 460, 40 );
+		this.warningLabel.TabIndex = 14;
+		this.warningLabel.Text = StringResolver.Lookup( 966144187 );
+		this.warningLabel.Visible = false;
+		this.warningIcon.BackColor = System.Drawing.Color.Transparent;
+		this.warningIcon.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
+		this.warningIcon.Location = new System.Drawing.Point( 16, 168 );
+		this.warningIcon.Name = StringResolver.Lookup( 966144158 );
+		this.warningIcon.wym = false;
+		this.warningIcon.Size = new System.Drawing.Size( 16, 16 );
+		this.warningIcon.TabIndex = 15;
+		this.warningIcon.TabStop = false;
+		this.warningIcon.Visible = false;
+		this.AutoScaleDimensions = new System.Drawing.SizeF( 96f, 96f );
+		this.Name = StringResolver.Lookup( 966144102 );
+		this.contentPanel.ResumeLayout( false );
+		((System.ComponentModel.ISupportInitialize)(this.warningIcon)).EndInit();
+		this.ResumeLayout( false );
+	}
+	protected internal override void OnLoadRequested(LicenseValidator2 caller) {
+		base.OnLoadRequested( caller );
+		ProductLicense2 license = this.GetModel() as ProductLicense2;
+		if( license.GetServerAddress() != null ) {
+			LargeIcon = CompatibilityHelper.LoadImage( license.GetServerAddress(), caller );
+		}
+		// The warning icon and label stay hidden unless the license reports at least one feature.
+		if( license.GetFeatures().Count > 0 ) {
+			this.warningIcon.Visible = true;
+			this.warningIcon.Image = ImageResources.LoadImage17();
+			this.warningLabel.Visible = true;
+		}
+	}
+	protected void Dismiss() {
+		this.Navigate( StringResolver.Lookup( 966141184 ), (ResultCallback)null );
+	}
+	protected internal override void OnNotSupported() {
+		this.messageLabel.Text = Translator.Translate( StringResolver.Lookup( 966144078 ), new object[]{ this.GetSession().lih().GetProductInfo().fmq() } );
+		// This button is registered as the session's cancel button, and clicking it reports
+		// Failure.
+		System.Windows.Forms.Button button = this.CreateButton( StringResolver.Lookup( 966140851 ), 30 );
+		button.Click += new System.EventHandler( this.OnCancelClick );
+		this.Session.CancelButton = button;
+		// The accept button asks a Yes/No question first and only switches to the deactivation
+		// form on Yes.
+		button = this.CreateButton( StringResolver.Lookup( 966144042 ) );
+		button.Click += new System.EventHandler( delegate(object sender, System.EventArgs e)
+		{
+			if( this.ShowMessage( Translator.Translate( StringResolver.Lookup( 966144029 ), new object[]{ this.GetSession().lih().GetProductInfo().fmq() } ), StringResolver.Lookup( 966139769 ), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation ) == System.Windows.Forms.DialogResult.Yes ) {
+				this.SwitchTo( new DeactivationForm( this.GetModel() as ProductLicense2 ), new ResultCallback( this.OnSwitchResult ), true );
+			}
+		} );
+		this.Session.AcceptButton = button;
+		this.CreateLabel( StringResolver.Lookup( 966144063 ), StringResolver.Lookup( 966140020 ), ImageResources.LoadImage12() ).Click += new System.EventHandler( this.OnLinkClick );
+		this.AddHelpLabel();
+	}
+	private void OnSwitchResult( ResultCode result ) {
+		this.SetAction( result );
+	}
+	private void OnCancelClick( object sender, System.EventArgs e ) {
+		this.SetAction( ResultCode.Failure );
+	}
+	private void OnLinkClick( object sender, System.EventArgs e ) {
+		this.Dismiss();
+	}
+	protected internal override void RefreshTheme() {
+		base.RefreshTheme();
+		this.titleLabel.Font = this.GetSession().lio();
+	}
+	protected override void OpenHelp() {
+		this.Navigate( StringResolver.Lookup( 966145023 ), (ResultCallback)null );
+	}
+}
+internal sealed class Segment {
+	public Vector3 Start = new Vector3();
+	public Vector3 End = new Vector3();
+	public Segment() {
+	}
+	public Segment( Vector3 start, Vector3 end ) {
+		this.Start.CopyFrom( start );
+		this.End.CopyFrom( end );
+	}
+	public Segment( Segment segment ) {
+		this.Start.CopyFrom( segment.Start );
+		this.End.CopyFrom( segment.End );
+	}
+	public double Length() {
+		// Length is measured with Length2D, while Project uses the full vector difference.
+		double num = ( this.End - this.Start ).Length2D();
+		return num;
+	}
+	/// <summary>
+	/// t=0 gives Start and t=1 gives End. Values outside [0,1] extrapolate along the line.
+	/// </summary>
+	public Vector3 PointAt( double t ) {
+		Vector3 result = ( this.End - this.Start ) * t + this.Start;
+		return result;
+	}
+	/// <summary>
+	/// The returned point is on the infinite line through the segment and is not clamped to the
+	/// ends.
+	/// </summary>
+	public Vector3 Project( Vector3 p ) {
+		Vector3 vector = this.End - this.Start;
+		vector.Normalize();
+		double t = ( p - this.Start ).Dot( vector );
+		Vector3 result = this.Start + vector * t;
+		return result;
+	}
+}
+internal sealed class IntegerArray : EntityBase {
+	public int Count;
+	public int[] Values;
+	private int reserved;
+	public IntegerArray( int mirrOption, int[] entities, bool isVisible, string layer, System.Drawing.Color color ) : base( StringResolver.Lookup( 966157161 ), isVisible, layer, color ) {
+		this.Count = mirrOption;
+		this.Values = entities;
+		this.fdd = 143;
+		this.fde = StringResolver.Lookup( 965886528 );
+	}
+	public IntegerArray( int code, int textCount, int linesPerText, int septetsPerText, bool hasZValues, bool hasPlane, int n32 ) : base( code, textCount, linesPerText, septetsPerText, hasZValues, hasPlane, n32 ) {
+	}
+	public override void __naa05eddb6fd2209db336fa15( System.Collections.Generic.Dictionary<string, int> dictionary ) {
+		base.__naa05eddb6fd2209db336fa15( dictionary );
+		// A leading 0 is written first, and Load reads it back into reserved at index 1. Count
+		// follows, then the number of values, then the values.
+		this.fer( 0, ',' );
+		this.fer( this.Count, ',' );
+		int num = this.Values.Length;
+		this.fer( num, ',' );
+		for( int i = 0; i < num; i++ ) {
+			if( i == num - 1 ) {
+				this.fer( this.Values[ i ], ';' );
+			} else {
+				this.fer( this.Values[ i ], ',' );
+			}
+		}
+	}
+	public override void Load( string line, System.Collections.Generic.List<EntityBase> mirroredEntities ) {
+		string[] array = EntityBase.few( line );
+		this.reserved = StringUtility.ParseCount( array[ 1 ] );
+		this.Count = StringUtility.ParseCount( array[ 2 ] );
+		base.fdv( this.Count, mirroredEntities );
+		// The number of values comes from index 3, and the values themselves start at index 4.
+		this.Values = new int[ StringUtility.ParseCount( array[ 3 ] ) ];
+		if( this.Values.Length != 0 ) {
+			for( int i = 0; i < this.Values.Length; i++ ) {
+				this.Values[ i ] = StringUtility.ParseCount( array[ 4 + i ] );
+				base.fdv( this.Values[ i ], mirroredEntities );
+			}
+		}
+	}
+}
+internal sealed class ReadResult {
+	public ReadResult( int x, int y ) {
+	}
+	public static ReadResult Read( EntitySnapshot reader ) {
+		ByteBuffer buffer = reader.GetSource();
+		int num = buffer.ReadUShortCount();
+		// Only counts 1 and 2 are accepted. Any other value throws, with the value appended to the
+		// message.
+		if( num != 1 && num != 2 ) {
+			throw new System.ArgumentException( StringResolver.Lookup( 966225575 ) + num );
+		}
+		int x = buffer.ReadCount();
+		return new ReadResult( num, x );
+	}
+}
+internal sealed class SingleValue {
+	public SingleValue( int x ) {
+	}
+	public static SingleValue Read( EntitySnapshot reader ) {
+		return new SingleValue( reader.GetSource().ReadUShortCount() );
+	}
+}
+internal sealed class TrapezoidProfile : TriangleHitTester {
+	[System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
+	protected double Offset;
+	[System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
+	protected double Radius2;
+	public TrapezoidProfile() {
+	}
+	/// <summary>
+	/// With chain 10 and height 2, this gives Tolerance2 = 5, Offset = 3 and Span = 5 + 0.25 =
+	/// 5.25.
+	/// </summary>
+	public TrapezoidProfile( double chain, double height, double bottomChainsHeight ) {
+		this.MinBound = chain;
+		this.Tolerance2 = chain / 2.0;
+		this.Offset = chain / 2.0 - height;
+		this.Radius2 = height;
+		this.Radius3 = bottomChainsHeight;
+		this.Slope = this.Offset;
+		this.Intercept = this.Radius2;
+		this.Clearance = this.Radius2;
+		this.Span = this.Tolerance2 + this.Tolerance2 / 20.0;
+	}
+	public override TriangleHitTester CreateVariant( double add ) {
+		// The chain grows by 2*add, so the half-width grows by add, and the height also grows by
+		// add. Offset = chain/2 - height therefore stays unchanged. For example, chain 10 and
+		// height 2 give Offset 3; with add=1, chain 12 and height 3 still give Offset 3.
+		TriangleHitTester result = new TrapezoidProfile( this.MinBound + 2.0 * add, this.Radius2 + add, this.Radius3 + add );
+		return result;
+	}
+	public override string ToString() {
+		string result = 
+			StringResolver.Lookup( 965905364 ) + this.MinBound.ToString() + 
+			StringResolver.Lookup( 965905336 ) + this.Offset.ToString() + 
+			StringResolver.Lookup( 965905332 ) + this.Radius2.ToString() + 
+			StringResolver.Lookup( 965905400 ) + this.Radius3.ToString() + StringResolver.Lookup( 966134232 );
+		return result;
+	}
+	protected override bool CheckShaft( SegmentSet tangentPoint, Boundary screenLine, Vector3 p1, Vector3 p2 ) {
+		Vector3 vector = p2 - p1;
+		bool result = false;
+		SilhouetteFinder finder = default( SilhouetteFinder );
+		double num = new Vector3( vector ).Length2D();
+		// Both guards are needed because the later steps divide by the plan length (num) and by
+		// vector.Z.
+		if( NumericHelpers.IsNearZero( num ) )
+		{
+			return false;
+		}
+		if( NumericHelpers.IsNearZero( p2.Z - p1.Z ) )
+		{
+			return false;
+		}
+		// This is the parameter along p1→p2 at which the segment reaches Radius2 above the tangent
+		// segment's start height.
+		double num2 = ( tangentPoint.Start.Z + this.Radius2 - p1.Z ) / vector.Z;
+		Vector3 basePoint = p1 + num2 * vector;
+		Vector3 direction = new Vector3( vector );
+		direction.Z = 0.0;
+		direction.Normalize2D();
+		Vector3 normal = direction.Perpendicular();
+		double num3 = System.Math.Atan( vector.Z / num );
+		// The radius is stretched by 1/|sin| of the segment's elevation angle. A shallower segment
+		// gives a longer cross-section.
+		double num4 = System.Math.Abs( this.Radius2 / System.Math.Sin( num3 ) );
+		double num5 = this.Radius2;
+		finder = new SilhouetteFinder( basePoint, num4, num5, this.Offset, direction, normal );
+		if( finder.ClipSegment( tangentPoint ) )
+		{
+			Vector3 tangentPoint2 = finder.GetCurrentPosition();
+			Vector3 tangentPoint3 = finder.GetAlternatePosition();
+			ColoredPoint3D _LeftLineData = new ColoredPoint3D( tangentPoint2.ProjectOntoLine( p1, vector ) );
+			ColoredPoint3D _rightLineData = new ColoredPoint3D( tangentPoint3.ProjectOntoLine( p1, vector ) );
+			_LeftLineData.Style = ContactKind.EDGE_POS;
+			_rightLineData.Style = ContactKind.EDGE_POS;
+			// Surface points are lowered by Clearance before being mapped to parameters on the
+			// tangent segment.
+			Vector3 p3 = finder.GetCurrentSurfacePoint() - new Vector3( 0.0, 0.0, this.Clearance );
+			Vector3 p4 = finder.GetAlternateSurfacePoint() - new Vector3( 0.0, 0.0, this.Clearance );
+			double minimumDistanceTS_ = tangentPoint.ComputeParameter( p3 );
+			double minimumDistanceTS_2 = tangentPoint.ComputeParameter( p4 );
+			// Both sides are tested even if the first already hits, so screenLine receives both
+			// contacts.
+			if( screenLine.ifa( minimumDistanceTS_, _LeftLineData, p1, vector, true ) )
+			{
+				result = true;
+			}
+			if( screenLine.ifa( minimumDistanceTS_2, _rightLineData, p1, vector, true ) )
+			{
+				result = true;
+			}
+		}
+		return result;
+	}
+	protected override System.Tuple<double, double> ComputeClipRange( Vector3 p1, Vector3 p2 )
+	{
+		System.Tuple<double, double> result;
+		// When the segment is level, the range comes directly from the profile height at p1.Y.
+		if( NumericHelpers.IsNearZero( p1.Z - p2.Z ) )
+		{
+			result = new System.Tuple<double, double>( 0.0, p1.Z - this.__nadf9e755660f8a936dd52479( p1.Y ) );
+		}
+		else
+		{
+			Vector3 vector = p2 - p1;
+			double r = this.Radius2;
+			double num = System.Math.Atan( vector.Z / vector.X );
+			double height = System.Math.Abs( this.Radius2 / System.Math.Sin( num ) );
+			Vector3 origin = new Vector3( 0.0, p1.Y, 0.0 );
+			BracketSolver solver = new BracketSolver( origin, height, r, this.Offset );
+			solver.Solve();
+			solver.UpdateBracket( p1, vector );
+			Vector3 internalTangent = solver.GetBracketPosition();
+			Vector3 projected = internalTangent.ProjectOntoLine( p1, vector );
+			result = new System.Tuple<double, double>( projected.X, solver.GetOriginX() - this.Radius2 );
+		}
+		return result;
+	}
+	/// <summary>
+	/// Height of the profile at lateral distance y. It is 0 on the flat part (y &lt;= Offset),
+	/// follows a circular arc of radius Radius2 up to Tolerance2, and returns -1 beyond that as an
+	/// outside marker. For example, with Offset 3 and Radius2 2, y=4 gives 2 - sqrt(3) ≈ 0.268, and
+	/// y=5 gives 2.
+	/// </summary>
+	public override double __nadf9e755660f8a936dd52479( double y ) {
+		double result;
+		if( y <= this.Offset ) {
+			result = 0.0;
+		} else if( y <= this.Tolerance2 ) {
+			result = this.Radius2 - System.Math.Sqrt( NumericHelpers.Square( this.Radius2 ) - NumericHelpers.Square( y - this.Offset ) );
+		} else {
+			result = -1.0;
+		}
+		return result;
+	}
+	/// <summary>
+	/// Inverse of the height function: it gives the half-width at height x. x=0 gives Offset, and
+	/// any x &gt;= Radius2 gives the full Tolerance2. For example, with Offset 3 and Radius2 2, x=1
+	/// gives 3 + sqrt(3) ≈ 4.732.
+	/// </summary>
+	public override double GetEdgeHalfWidth( double x ) {
+		double num = ( x >= this.Radius2 ) ? this.Tolerance2 : ( this.Offset + System.Math.Sqrt( NumericHelpers.Square( this.Radius2 ) - NumericHelpers.Square( this.Radius2 - x ) ) );
+		return num;
+	}
+}

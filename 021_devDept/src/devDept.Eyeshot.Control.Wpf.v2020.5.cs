@@ -1,0 +1,1036 @@
+#pragma warning disable 618
+#pragma warning disable 168
+#pragma warning disable 1591
+/// <summary>
+/// Serializable so it can cross app domains; the message, key, details and severity go into the
+/// stream, but the arguments and request do not.
+/// </summary>
+[global::System.Serializable]
+internal sealed class LocalizedException : global::System.Exception, global::System.Runtime.Serialization.ISerializable
+{
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private string details;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private string message;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private readonly object[] arguments;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private readonly string messageKey;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private readonly global::ZaltaVex.Licensing.v5.ErrorSeverity severity = global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private readonly global::System.Collections.Specialized.NameValueCollection argumentValues = new global::System.Collections.Specialized.NameValueCollection();
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private readonly global::ActivationRequest request = new global::ActivationRequest();
+    public LocalizedException()
+    {
+    }
+    private static readonly global::Localizer defaultLocalizer = new global::Localizer(global::StringResolver.Lookup(966161918));
+    /// <summary>
+    /// The message starts out equal to the key. LocalizeMessage swaps it for localized text and
+    /// relies on that equality to tell whether localization has happened yet.
+    /// </summary>
+    public LocalizedException(string messageKey, global::System.Exception innerException, global::ZaltaVex.Licensing.v5.ErrorSeverity severity, params object[] arguments) : base((string)null, innerException)
+    {
+        this.message = messageKey;
+        this.messageKey = messageKey;
+        this.arguments = arguments;
+        this.severity = severity;
+        this.LocalizeMessage();
+    }
+
+    public LocalizedException(string messageKey, global::System.Exception innerException, params object[] arguments) : this(messageKey, innerException, global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal, arguments)
+    {
+    }
+
+    public LocalizedException(string messageKey, global::System.Exception innerException) : this(messageKey, innerException, global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal, new object[0])
+    {
+    }
+
+    public LocalizedException(string messageKey, params object[] arguments) : this(messageKey, (global::System.Exception)null, global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal, arguments)
+    {
+    }
+
+    public LocalizedException(string messageKey) : this(messageKey, (global::System.Exception)null, global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal, new object[0])
+    {
+    }
+
+    /// <summary>
+    /// Restores the already localized message, so a deserialized instance does not need its
+    /// arguments to show text.
+    /// </summary>
+    protected LocalizedException(global::System.Runtime.Serialization.SerializationInfo info, global::System.Runtime.Serialization.StreamingContext context) : base(info, context)
+    {
+        if (info != null)
+        {
+            this.message = info.GetString(global::StringResolver.Lookup(966145766));
+            this.messageKey = info.GetString(global::StringResolver.Lookup(966172332));
+            this.details = info.GetString(global::StringResolver.Lookup(966172346));
+            this.severity = (global::ZaltaVex.Licensing.v5.ErrorSeverity)info.GetValue(global::StringResolver.Lookup(966172288), typeof(global::ZaltaVex.Licensing.v5.ErrorSeverity));
+        }
+    }
+
+    [global::System.Security.SecurityCritical]
+    [global::System.Security.Permissions.SecurityPermissionAttribute(global::System.Security.Permissions.SecurityAction.LinkDemand, Flags = global::System.Security.Permissions.SecurityPermissionFlag.SerializationFormatter)]
+    public override void GetObjectData(global::System.Runtime.Serialization.SerializationInfo info, global::System.Runtime.Serialization.StreamingContext context)
+    {
+        if (info == null)
+        {
+            return;
+        }
+        // Localizes before writing, so the stream holds the resolved message and details rather
+        // than the raw key.
+        this.LocalizeMessage();
+        base.GetObjectData(info, context);
+        info.AddValue(global::StringResolver.Lookup(966145766), (object)this.message);
+        info.AddValue(global::StringResolver.Lookup(966172332), (object)this.messageKey);
+        info.AddValue(global::StringResolver.Lookup(966172346), (object)this.details);
+        info.AddValue(global::StringResolver.Lookup(966172288), (object)this.severity);
+    }
+
+    public override string Message
+    {
+        get
+        {
+            return this.message;
+        }
+    }
+
+    public string GetMessageKey()
+    {
+        return this.messageKey;
+    }
+
+    public global::ZaltaVex.Licensing.v5.ErrorSeverity GetSeverity()
+    {
+        return this.severity;
+    }
+
+    public string GetDetails()
+    {
+        return this.details;
+    }
+
+    public void SetDetails(string value)
+    {
+        this.details = value;
+    }
+
+    public global::ActivationRequest GetRequest()
+    {
+        return this.request;
+    }
+
+    /// <summary>
+    /// Details are looked up only while they are still null, under the message key plus a suffix. A
+    /// result that is empty or just echoes the key counts as "no details" and leaves them null.
+    /// </summary>
+    private void LocalizeMessage()
+    {
+        string text = null;
+        global::Localizer localizer = this.GetLocalizer();
+        if (this.details == null)
+        {
+            string detailsKey = this.messageKey + global::StringResolver.Lookup(966172319);
+            text = localizer.Localize(detailsKey, true, this.arguments);
+            if (text == null || text.Length == 0 || text == detailsKey)
+            {
+                this.details = null;
+            }
+            else
+            {
+                this.details = text;
+            }
+        }
+        // Runs only while the message is still the raw key, so later calls keep an already
+        // localized message. If the assembly's own localizer only echoes the key, the shared
+        // default localizer is tried next.
+        if (this.message == this.messageKey)
+        {
+            text = localizer.Localize(this.messageKey, true, this.arguments);
+            if (text != null && text.Length >= 0 && text != this.messageKey)
+            {
+                this.message = text;
+            }
+            else
+            {
+                text = global::LocalizedException.defaultLocalizer.Localize(this.messageKey, true, this.arguments);
+                if (text != null && text.Length >= 0)
+                {
+                    this.message = text;
+                }
+            }
+        }
+        // Records each argument under a name ending in its index (0, 1, 2, ...). A null argument
+        // is stored as a null value.
+        if (this.arguments != null)
+        {
+            for (int index = 0; index < this.arguments.Length; index++)
+            {
+                this.argumentValues.Add(global::StringResolver.Lookup(966172270) + index.ToString(), this.arguments[index] == null ? null : this.arguments[index].ToString());
+            }
+        }
+    }
+
+    /// <summary>
+    /// Exceptions from the library's own assembly always use the default localizer. Other
+    /// assemblies look for a resource named after the full assembly name, then after the name with
+    /// its last dotted part removed, and fall back to the default.
+    /// </summary>
+    private global::Localizer GetLocalizer()
+    {
+        if (this.GetType().Assembly == typeof(global::DocumentItem).Assembly)
+        {
+            return global::LocalizedException.defaultLocalizer;
+        }
+        global::System.Reflection.Assembly assembly = this.GetType().Assembly;
+        string assemblyName = assembly.GetName().Name;
+        global::Localizer localizer = this.FindLocalizer(assembly, assemblyName);
+        if (localizer != null)
+        {
+            return localizer;
+        }
+        localizer = this.FindLocalizer(assembly, assemblyName.Substring(0, assemblyName.LastIndexOf('.')));
+        return localizer ?? global::LocalizedException.defaultLocalizer;
+    }
+
+    private global::Localizer FindLocalizer(global::System.Reflection.Assembly assembly, string baseName)
+    {
+        // A resource matches when its manifest name ends with either the bare base name or the
+        // base name plus the suffix.
+        string resourceName = baseName + global::StringResolver.Lookup(966172280);
+        foreach (string name in global::ManifestResourceLister.cos(assembly))
+        {
+            if (name.EndsWith(baseName) || name.EndsWith(resourceName))
+            {
+                return new global::Localizer(baseName);
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Localizes first so that an exception serialized before localization still prints translated
+    /// text. The activation request is appended only when it holds entries.
+    /// </summary>
+    public override string ToString()
+    {
+        this.LocalizeMessage();
+        string text = global::LocalizedException.FormatException((global::System.Exception)this);
+        if (this.request.Count > 0)
+        {
+            return string.Format(global::StringResolver.Lookup(966172233), (object)text, (object)this.request);
+        }
+        return text;
+    }
+
+    public static string FormatException(global::System.Exception exception)
+    {
+        return global::LocalizedException.FormatException(exception, false);
+    }
+
+    /// <summary>
+    /// Returns empty for null. An inner exception is formatted recursively without file info and
+    /// framed by separator strings. The stack trace is added only when the runtime has one, which
+    /// is not the case for an exception that was never thrown.
+    /// </summary>
+    public static string FormatException(global::System.Exception exception, bool withFileInfo)
+    {
+        if (exception == null)
+        {
+            return string.Empty;
+        }
+        global::System.Text.StringBuilder builder = new global::System.Text.StringBuilder();
+        string typeName = exception.GetType().Name;
+        if (exception.Message == null || exception.Message.Length <= 0)
+        {
+            builder.Append(typeName);
+        }
+        else
+        {
+            builder.AppendFormat((global::System.IFormatProvider)global::System.Globalization.CultureInfo.InvariantCulture, global::StringResolver.Lookup(966172254), new object[]{ typeName, exception.Message });
+        }
+        global::LocalizedException localized = exception as global::LocalizedException;
+        if (localized != null && localized.GetDetails() != null)
+        {
+            builder.Append(global::System.Environment.NewLine);
+            builder.Append('\t');
+            builder.Append(localized.GetDetails());
+        }
+        if (exception.InnerException != null)
+        {
+            builder.Append(global::StringResolver.Lookup(966172205));
+            builder.Append(global::LocalizedException.FormatException(exception.InnerException));
+            builder.Append(global::System.Environment.NewLine);
+            builder.Append(global::StringResolver.Lookup(966172218));
+            builder.Append(global::System.Environment.NewLine);
+        }
+        if (exception.StackTrace != null)
+        {
+            builder.Append(global::System.Environment.NewLine);
+            builder.Append(global::LocalizedException.FormatStackTrace(exception, withFileInfo));
+        }
+        return builder.ToString();
+    }
+
+    public static string FormatStackTrace(global::System.Exception exception)
+    {
+        return global::LocalizedException.FormatStackTrace(exception, false);
+    }
+
+    public static string FormatStackTrace(global::System.Exception exception, bool withFileInfo)
+    {
+        if (exception == null)
+        {
+            return string.Empty;
+        }
+        // Without file info the runtime's own trace text is returned unchanged, and it is null for
+        // an exception that was never thrown.
+        if (!withFileInfo)
+        {
+            return exception.StackTrace;
+        }
+        return global::LocalizedException.FormatStackTrace(new global::System.Diagnostics.StackTrace(exception, true), exception.Message);
+    }
+
+    internal static string FormatStackTrace(global::System.Diagnostics.StackTrace trace, string message)
+    {
+        string fileFormat = global::StringResolver.Lookup(966172175);
+        string newLine = global::System.Environment.NewLine;
+        global::System.Text.StringBuilder builder = new global::System.Text.StringBuilder(255);
+        // Frames are joined with newlines and no newline follows the last one.
+        for (int frameIndex = 0; frameIndex < trace.FrameCount; frameIndex++)
+        {
+            global::System.Diagnostics.StackFrame frame = trace.GetFrame(frameIndex);
+            builder.Append(global::StringResolver.Lookup(966171112));
+            // An IL offset of -1 means the frame has no position, so no file, line or column can
+            // be read for it.
+            if (frame.GetILOffset() != -1)
+            {
+                string fileName = null;
+                // Reading file names can throw SecurityException under partial trust. When it
+                // does, the file part is left out and the frame is still printed.
+                try
+                {
+                    fileName = frame.GetFileName();
+                }
+                catch (global::System.Security.SecurityException)
+                {
+                }
+                if (fileName != null)
+                {
+                    // The column is shifted by one, so a runtime column of 1 prints as 0.
+                    builder.AppendFormat((global::System.IFormatProvider)global::System.Globalization.CultureInfo.InvariantCulture, fileFormat, new object[]{ fileName, frame.GetFileLineNumber(), frame.GetFileColumnNumber() - 1, message });
+                }
+            }
+            global::System.Reflection.MethodBase method = frame.GetMethod();
+            global::System.Type declaringType = method.DeclaringType;
+            if (declaringType != (global::System.Type)null)
+            {
+                string namespaceName = declaringType.Namespace;
+                if (namespaceName != null)
+                {
+                    builder.Append(namespaceName);
+                    if (builder != null)
+                    {
+                        builder.Append('.');
+                    }
+                }
+                builder.Append(declaringType.Name);
+                builder.Append('.');
+            }
+            builder.Append(method.Name);
+            builder.Append('(');
+            global::System.Reflection.ParameterInfo[] parameters = method.GetParameters();
+            for (int paramIndex = 0; paramIndex < parameters.Length; paramIndex++)
+            {
+                // A placeholder type name is kept when the parameter type cannot be resolved.
+                string parameterTypeName = global::StringResolver.Lookup(966171107);
+                if (parameters[paramIndex].ParameterType != (global::System.Type)null)
+                {
+                    parameterTypeName = parameters[paramIndex].ParameterType.Name;
+                }
+                builder.Append((paramIndex != 0 ? global::StringResolver.Lookup(966134271) : string.Empty) + parameterTypeName + global::StringResolver.Lookup(966152686) + parameters[paramIndex].Name);
+            }
+            builder.Append(')');
+            if (frameIndex != trace.FrameCount - 1)
+            {
+                builder.Append(newLine);
+            }
+        }
+        return builder.ToString();
+    }
+}
+/// <summary>
+/// A parsed element that registers itself by id in a shared table, which later lookups resolve
+/// against.
+/// </summary>
+internal class Element2
+{
+    internal string valueUnit = string.Empty;
+    public string label;
+    internal global::ParseState state;
+    public int id;
+    protected string typeName;
+    public string prefix;
+    protected string text;
+    protected bool resolved;
+    protected global::System.Collections.Hashtable elements;
+    private global::CompositeEntry context;
+    public global::NodeGroup group;
+    internal static int nextId;
+    public double[] values;
+    internal bool hasValues;
+    internal Element2()
+    {
+    }
+
+    static Element2()
+    {
+    }
+
+    /// <summary>
+    /// Text starting with either of two markers has its first value split off into the prefix, and
+    /// the rest is kept as the text. Otherwise the untrimmed text is kept and the prefix is empty.
+    /// </summary>
+    internal Element2(int id, string typeName, string text, global::System.Collections.Hashtable elements)
+    {
+        this.state = (global::ParseState)0;
+        this.id = id;
+        this.typeName = typeName;
+        string trimmed = text.Trim();
+        if (trimmed.IndexOf(global::StringResolver.Lookup(966135370)) == 0 || trimmed.IndexOf(global::StringResolver.Lookup(966184104)) == 0)
+        {
+            string extracted = string.Empty;
+            global::ValueTextHelper.ExtractNextValue(ref trimmed, ref extracted);
+            this.prefix = extracted;
+            this.text = trimmed;
+        }
+        else
+        {
+            this.text = text;
+            this.prefix = string.Empty;
+        }
+        this.resolved = false;
+        this.elements = null;
+        // An id of -1 asks for an automatic id taken from the static counter, which is decremented
+        // first and is not thread-safe.
+        if (this.id == -1)
+        {
+            this.id = global::Element2.nextId = global::Element2.nextId - 1;
+        }
+        // If the id is already taken, the first element registered under it stays in the table,
+        // and this instance is not reachable by id.
+        if (!elements.Contains((object)this.id))
+        {
+            elements.Add((object)this.id, (object)this);
+        }
+        this.elements = elements;
+    }
+
+    public bool TryGetId(ref int result)
+    {
+        if (this.id != -1)
+        {
+            result = this.id;
+            return true;
+        }
+        return false;
+    }
+
+    internal virtual void ResolveState()
+    {
+        this.resolved = false;
+    }
+
+    protected internal Element2 FindElement(int elementId, global::System.Collections.Hashtable table)
+    {
+        Element2 found = null;
+        // Negative ids are never looked up, so elements with automatic ids cannot be found through
+        // this method.
+        if (elementId < 0)
+        {
+            return found;
+        }
+        found = table[(object)elementId] as Element2;
+        return found;
+    }
+
+    internal void Configure(global::ConfigRecord record)
+    {
+    }
+
+    internal virtual void AddChild(global::Element2 child)
+    {
+    }
+
+    internal virtual void SetContext(global::CompositeEntry context)
+    {
+        this.context = context;
+    }
+
+    internal virtual void Traverse(global::NodeGroup group)
+    {
+        this.group = group;
+    }
+
+    /// <summary>
+    /// Copies exactly the first three values, so the input array must have at least three entries.
+    /// </summary>
+    internal virtual void ApplyValues(double[] values, string unit)
+    {
+        this.hasValues = true;
+        this.values = new double[3];
+        this.values[0] = values[0];
+        this.values[1] = values[1];
+        this.values[2] = values[2];
+        this.valueUnit = unit;
+    }
+
+    /// <summary>
+    /// The caller supplies an array of at least three entries. ApplyValues must have run first, or
+    /// values is null.
+    /// </summary>
+    public void GetValues(ref double[] result, ref string unit)
+    {
+        result[0] = this.values[0];
+        result[1] = this.values[1];
+        result[2] = this.values[2];
+        unit = this.valueUnit;
+    }
+
+    /// <summary>
+    /// Collapses a knot vector into (value, multiplicity) pairs. The last knot is compared with the
+    /// first one, so the list is treated as cyclic. For example, [0,0,1,1] gives (0,2) and (1,2).
+    /// An empty list adds nothing, and a list of all equal knots adds nothing either, because the
+    /// run never ends.
+    /// </summary>
+    internal void CollectKnots(global::System.Collections.Generic.List<double> knots, ref global::System.Collections.Generic.List<global::KnotEntry> entries)
+    {
+        int count = knots.Count;
+        int multiplicity = 0;
+        for (int index = 0; index < count; index++)
+        {
+            double current = knots[index];
+            double next;
+            if (index == count - 1)
+            {
+                next = knots[0];
+            }
+            else
+            {
+                next = knots[index + 1];
+            }
+            if (current == next)
+            {
+                multiplicity++;
+            }
+            else
+            {
+                multiplicity++;
+                global::KnotEntry entry;
+                entry = new global::KnotEntry();
+                entry.lkq = current;
+                entry.lkr = multiplicity;
+                entries.Add(entry);
+                multiplicity = 0;
+            }
+        }
+    }
+}
+internal sealed class WizardForm : global::ImagePanel
+{
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::IconBox logoBox;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::DropShadowLabel productLabel;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::ActionButton extensionButton;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::DropShadowLabel versionLabel;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::DropShadowLabel companyLabel;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::dje_zYQ2FAX9MWWA5SUC2NRTUET6XU5ZQ_ejd limitsPanel;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::DropShadowLabel noticeLabel;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::System.Windows.Forms.Timer countdownTimer;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private int secondsRemaining;
+    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
+    private global::System.Windows.Forms.Button continueButton;
+    public WizardForm(global::LicenseEntry entry) : base((global::LicenseItem)entry)
+    {
+        this.InitializeComponent();
+    }
+
+    [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
+    public WizardForm() : base((global::LicenseItem)null)
+    {
+    }
+
+    /// <summary>
+    /// The timer is created lazily in OnNotSupported, so it may still be null here.
+    /// </summary>
+    protected override void Dispose(bool disposing)
+    {
+        if (this.countdownTimer != null)
+        {
+            this.countdownTimer.Dispose();
+        }
+        base.Dispose(disposing);
+    }
+
+    private void InitializeComponent()
+    {
+        this.logoBox = new global::IconBox();
+        this.productLabel = new global::DropShadowLabel();
+        this.extensionButton = new global::ActionButton();
+        this.companyLabel = new global::DropShadowLabel();
+        this.versionLabel = new global::DropShadowLabel();
+        this.limitsPanel = new global::dje_zYQ2FAX9MWWA5SUC2NRTUET6XU5ZQ_ejd();
+        this.noticeLabel = new global::DropShadowLabel();
+        this.sidebar.SuspendLayout();
+        this.contentPanel.SuspendLayout();
+        ((global::System.ComponentModel.ISupportInitialize)this.logoBox).BeginInit();
+        this.SuspendLayout();
+        this.sidebar.Controls.Add((global::System.Windows.Forms.Control)this.limitsPanel);
+        this.sidebar.Controls.Add((global::System.Windows.Forms.Control)this.extensionButton);
+        this.sidebar.Location = new global::System.Drawing.Point(0, 0);
+        this.sidebar.Size = new global::System.Drawing.Size(170, 421);
+        this.sidebar.Controls.SetChildIndex((global::System.Windows.Forms.Control)this.extensionButton, 0);
+        this.sidebar.Controls.SetChildIndex((global::System.Windows.Forms.Control)this.limitsPanel, 0);
+        this.contentPanel.Controls.Add((global::System.Windows.Forms.Control)this.noticeLabel);
+        this.contentPanel.Controls.Add((global::System.Windows.Forms.Control)this.versionLabel);
+        this.contentPanel.Controls.Add((global::System.Windows.Forms.Control)this.companyLabel);
+        this.contentPanel.Controls.Add((global::System.Windows.Forms.Control)this.productLabel);
+        this.contentPanel.Controls.Add((global::System.Windows.Forms.Control)this.logoBox);
+        this.contentPanel.Location = new global::System.Drawing.Point(170, 0);
+        this.contentPanel.Size = new global::System.Drawing.Size(514, 421);
+        this.logoBox.BackColor = global::System.Drawing.Color.Transparent;
+        this.logoBox.BackgroundImageLayout = global::System.Windows.Forms.ImageLayout.None;
+        this.logoBox.Dock = global::System.Windows.Forms.DockStyle.Fill;
+        this.logoBox.Location = new global::System.Drawing.Point(0, 0);
+        this.logoBox.Name = global::StringResolver.Lookup(966179101);
+        this.logoBox.wym = false;
+        this.logoBox.Size = new global::System.Drawing.Size(514, 421);
+        this.logoBox.SizeMode = global::System.Windows.Forms.PictureBoxSizeMode.Zoom;
+        this.logoBox.TabIndex = 0;
+        this.logoBox.TabStop = false;
+        this.productLabel.AutoEllipsis = true;
+        this.productLabel.Location = new global::System.Drawing.Point(40, 48);
+        this.productLabel.Name = global::StringResolver.Lookup(966179055);
+        this.productLabel.Size = new global::System.Drawing.Size(452, 87);
+        this.productLabel.TabIndex = 1;
+        this.productLabel.Text = global::StringResolver.Lookup(966179059);
+        this.productLabel.TextAlign = global::System.Drawing.ContentAlignment.BottomLeft;
+        this.productLabel.wyr = (global::dje_z3JWTDAS5KKAG9ZSGFV4PD7TVSU9Q_ejd)3;
+        this.extensionButton.Anchor = global::System.Windows.Forms.AnchorStyles.Bottom | global::System.Windows.Forms.AnchorStyles.Left;
+        this.extensionButton.Location = new global::System.Drawing.Point(20, 364);
+        this.extensionButton.Name = global::StringResolver.Lookup(966140278);
+        this.extensionButton.xbk = false;
+        this.extensionButton.Size = new global::System.Drawing.Size(130, 23);
+        this.extensionButton.TabIndex = 3;
+        this.extensionButton.Text = global::StringResolver.Lookup(966140228);
+        this.extensionButton.UseVisualStyleBackColor = false;
+        this.extensionButton.Click += new global::System.EventHandler(this.extensionButton_Click);
+        this.companyLabel.Location = new global::System.Drawing.Point(107, 135);
+        this.companyLabel.Name = global::StringResolver.Lookup(966179015);
+        this.companyLabel.Size = new global::System.Drawing.Size(184, 39);
+        this.companyLabel.TabIndex = 3;
+        this.companyLabel.Text = global::StringResolver.Lookup(966178987);
+        this.companyLabel.TextAlign = global::System.Drawing.ContentAlignment.BottomLeft;
+        this.companyLabel.wyr = (global::dje_z3JWTDAS5KKAG9ZSGFV4PD7TVSU9Q_ejd)2;
+        this.versionLabel.Location = new global::System.Drawing.Point(107, 174);
+        this.versionLabel.Name = global::StringResolver.Lookup(966179001);
+        this.versionLabel.Size = new global::System.Drawing.Size(184, 23);
+        this.versionLabel.TabIndex = 4;
+        this.limitsPanel.Anchor = global::System.Windows.Forms.AnchorStyles.Top | global::System.Windows.Forms.AnchorStyles.Bottom | global::System.Windows.Forms.AnchorStyles.Left;
+        this.limitsPanel.BackColor = global::System.Drawing.Color.Transparent;
+        this.limitsPanel.BackgroundImageLayout = global::System.Windows.Forms.ImageLayout.None;
+        this.limitsPanel.Location = new global::System.Drawing.Point(20, 141);
+        this.limitsPanel.Name = global::StringResolver.Lookup(966140259);
+        this.limitsPanel.Size = new global::System.Drawing.Size(130, 217);
+        this.limitsPanel.TabIndex = 4;
+        this.noticeLabel.Location = new global::System.Drawing.Point(19, 321);
+        this.noticeLabel.Name = global::StringResolver.Lookup(966178957);
+        this.noticeLabel.Size = new global::System.Drawing.Size(482, 84);
+        this.noticeLabel.TabIndex = 4;
+        this.noticeLabel.Text = global::StringResolver.Lookup(966178961);
+        this.noticeLabel.TextAlign = global::System.Drawing.ContentAlignment.BottomLeft;
+        this.AutoScaleDimensions = new global::System.Drawing.SizeF(96f, 96f);
+        this.Name = global::StringResolver.Lookup(966178940);
+        this.sidebar.ResumeLayout(false);
+        this.contentPanel.ResumeLayout(false);
+        ((global::System.ComponentModel.ISupportInitialize)this.logoBox).EndInit();
+        this.ResumeLayout(false);
+    }
+
+    /// <summary>
+    /// When a logo image loads, it replaces the product, company, version and notice text.
+    /// Otherwise the text labels are filled from the product info and the logo is hidden.
+    /// </summary>
+    protected internal override void OnLoadRequested(global::LicenseValidator2 validator)
+    {
+        base.OnLoadRequested(validator);
+        global::LicenseEntry entry = this.GetModel() as global::LicenseEntry;
+        if (entry.GetWebsite() != null)
+        {
+            this.LargeIcon = global::CompatibilityHelper.LoadImage(entry.GetWebsite(), validator);
+        }
+        if (entry.GetEdition() != null)
+        {
+            this.logoBox.Image = this.GetSession().ljt(global::CompatibilityHelper.LoadImage(entry.GetEdition(), validator), this.logoBox.Image);
+        }
+        if (this.logoBox.Image == null)
+        {
+            this.logoBox.Visible = false;
+            this.productLabel.Text = validator.GetProductInfo().fmq();
+            if (validator.GetProductInfo().fmc() != null)
+            {
+                this.companyLabel.Text = validator.GetProductInfo().fmc();
+            }
+            else
+            {
+                this.companyLabel.Visible = false;
+            }
+            this.versionLabel.Text = string.Format(global::StringResolver.Lookup(966172254), (object)global::Translator.Translate(global::StringResolver.Lookup(966178893), new object[0]), (object)validator.GetProductInfo().fms());
+        }
+        else
+        {
+            this.productLabel.Visible = false;
+            this.companyLabel.Visible = false;
+            this.versionLabel.Visible = false;
+            this.noticeLabel.Visible = false;
+        }
+    }
+
+    /// <summary>
+    /// Stops the countdown when the page is removed, so ticks do not keep updating a detached page.
+    /// </summary>
+    protected override void OnParentChanged(global::System.EventArgs e)
+    {
+        base.OnParentChanged(e);
+        if (this.Parent == null && this.countdownTimer != null)
+        {
+            this.countdownTimer.Stop();
+        }
+    }
+
+    /// <summary>
+    /// Builds the buttons and the limits list each time the page is shown; the limits panel is
+    /// cleared first so rows are not duplicated.
+    /// </summary>
+    protected internal override void OnNotSupported()
+    {
+        global::System.Windows.Forms.ProgressBar progressBar;
+        global::DropShadowLabel limitLabel;
+        global::LicenseEntry entry;
+        global::System.Windows.Forms.Button button = this.CreateButton(global::StringResolver.Lookup(966140851), 30);
+        button.Click += new global::System.EventHandler(this.cancelButton_Click);
+        this.Session.CancelButton = (global::System.Windows.Forms.IButtonControl)button;
+        this.continueButton = this.CreateButton(global::StringResolver.Lookup(966178910));
+        this.continueButton.Click += new global::System.EventHandler(this.continueButton_Click);
+        this.Session.AcceptButton = (global::System.Windows.Forms.IButtonControl)this.continueButton;
+        entry = this.GetModel() as global::LicenseEntry;
+        // The activate button appears only for a shared entry whose host chain has an
+        // ActivationHost.
+        if (entry.GetShared() && entry.__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ActivationHost), true) != null)
+        {
+            button = this.CreateButton(global::StringResolver.Lookup(966162436));
+            button.Click += new global::System.EventHandler(this.activateButton_Click);
+        }
+        int top;
+        global::LicenseItem[] items;
+        object storedSeconds;
+        if (!entry.IsValidFor(this.Session.lih()))
+        {
+            this.continueButton.Enabled = false;
+        }
+        else if (entry.GetTrialDays() > 0)
+        {
+            // The countdown is stored in the session's custom data and reloaded from there, so
+            // reopening the page resumes where it stopped instead of restarting. The trial-day
+            // count is used only as the starting value.
+            storedSeconds = this.Session.lih().GetCustomData()[(object)global::StringResolver.Lookup(966178860)];
+            if (storedSeconds == null)
+            {
+                storedSeconds = entry.GetTrialDays();
+            }
+            if (this.countdownTimer == null)
+            {
+                this.countdownTimer = new global::System.Windows.Forms.Timer();
+                this.countdownTimer.Tick += new global::System.EventHandler(this.countdownTimer_Tick);
+            }
+            this.countdownTimer.Interval = 1000;
+            this.secondsRemaining = (int)storedSeconds;
+            this.countdownTimer.Start();
+            // Continue stays disabled until the countdown reaches zero; the tick handler then
+            // enables it, provided the entry is still valid.
+            this.continueButton.Enabled = false;
+            this.SetHeaderShown(false);
+        }
+        if (entry.GetProductName() != null)
+        {
+            button = this.CreateButton(global::StringResolver.Lookup(966148412));
+            button.Click += new global::System.EventHandler(this.detailsButton_Click);
+        }
+        if (entry.GetLicenseKey() != null || entry.GetCompanyName() != null)
+        {
+            button = this.CreateButton(global::StringResolver.Lookup(966178877));
+            button.Click += new global::System.EventHandler(this.infoButton_Click);
+        }
+        bool anyEnabled = false;
+        top = 0;
+        this.limitsPanel.Controls.Clear();
+        items = this.GetModel().vrl().wmk();
+        if (items != null)
+        {
+            global::FlagHolder holder;
+            foreach (global::LicenseItem item in items)
+            {
+                holder = (global::FlagHolder)(object)item;
+                int high;
+                int low, remaining;
+                holder.__neab79f48c3241b41b902cdea(this.Session.lih(), out low, out high, out remaining);
+                string message = holder.GetMessage(this.Session.lih());
+                if (message != null)
+                {
+                    limitLabel = new global::DropShadowLabel();
+                    limitLabel.Width = this.limitsPanel.Width;
+                    limitLabel.Top = top;
+                    // Fewer than four items get taller rows (43 instead of 30, scaled by the DPI
+                    // height factor). Each row sits 4 pixels below the previous one.
+                    if (items.Length < 4)
+                    {
+                        limitLabel.Height = global::System.Convert.ToInt32((float)43 * global::ScaleHelper.ScalingLevel.Height);
+                        limitLabel.wyr = (global::dje_z3JWTDAS5KKAG9ZSGFV4PD7TVSU9Q_ejd)2;
+                    }
+                    else
+                    {
+                        limitLabel.Height = global::System.Convert.ToInt32((float)30 * global::ScaleHelper.ScalingLevel.Height);
+                    }
+                    limitLabel.TextAlign = global::System.Drawing.ContentAlignment.BottomLeft;
+                    limitLabel.Text = message;
+                    limitLabel.BackColor = global::System.Drawing.Color.Transparent;
+                    this.limitsPanel.Controls.Add((global::System.Windows.Forms.Control)limitLabel);
+                    top = limitLabel.Bottom + 4;
+                    limitLabel.BringToFront();
+                }
+                // A bar is drawn only when a limit is set (high > 0) and a remaining count is
+                // known. For example, low 0, high 30 and remaining 10 give Maximum 30 and Value
+                // 20. ProgressBar throws if Value exceeds Maximum, so remaining must not fall
+                // below low.
+                if (remaining >= 0 && high > 0)
+                {
+                    progressBar = new global::System.Windows.Forms.ProgressBar();
+                    progressBar.Width = this.limitsPanel.Width;
+                    progressBar.Top = top;
+                    if (items.Length < 4)
+                    {
+                        progressBar.Height = 24;
+                    }
+                    else
+                    {
+                        progressBar.Height = 16;
+                    }
+                    progressBar.Minimum = 0;
+                    progressBar.Maximum = high - low;
+                    progressBar.Value = global::System.Math.Max(high - remaining, low);
+                    progressBar.Step = 1;
+                    progressBar.Style = global::System.Windows.Forms.ProgressBarStyle.Continuous;
+                    this.limitsPanel.Controls.Add((global::System.Windows.Forms.Control)progressBar);
+                    top = progressBar.Bottom + 4;
+                    progressBar.BringToFront();
+                }
+                anyEnabled |= holder.IsEnabled;
+            }
+        }
+        // The extension button is shown only when at least one limit is enabled and the entry is
+        // not offline.
+        this.extensionButton.Visible = anyEnabled && !entry.GetOffline();
+        this.continueButton.Focus();
+    }
+
+    protected void ShowExtension()
+    {
+        // Requests items with the flag set and does nothing when none are returned.
+        global::LicenseItem[] items = this.GetModel().vrl().wmk(true);
+        if (items == null || items.Length == 0)
+        {
+            return;
+        }
+        this.Navigate(global::StringResolver.Lookup(966141204), new global::ResultCallback(this.OnExtensionResult));
+    }
+    private void OnExtensionResult(global::ResultCode result)
+    {
+        if (result == global::ResultCode.Success)
+        {
+            // A successful extension re-checks validity, because the extended limits may now allow
+            // continuing.
+            this.continueButton.Enabled = ((global::LicenseEntry)(object)this.GetModel()).IsValidFor(this.Session.lih());
+            return;
+        }
+    }
+
+    protected void ShowLicenseInfo()
+    {
+        global::LicenseEntry entry = this.GetModel() as global::LicenseEntry;
+        // The info page needs a license key, a company resource, or both; with only the company it
+        // shows the resolved resource URI as the text.
+        if (entry.GetLicenseKey() == null && entry.GetCompanyName() == null)
+        {
+            return;
+        }
+        if (entry.GetLicenseKey() == null)
+        {
+            this.SwitchTo((global::ThemedUserControl)new global::MessageForm(global::CompatibilityHelper.BuildResourceUri(entry.GetCompanyName(), this.Session.lih()).ToString(), null), (global::ResultCallback)null);
+            return;
+        }
+        this.SwitchTo((global::ThemedUserControl)new global::MessageForm(entry.GetLicenseKey(), global::CompatibilityHelper.BuildResourceUri(entry.GetCompanyName(), this.Session.lih())), (global::ResultCallback)null);
+    }
+
+    protected void ContinueTrial()
+    {
+        // Continuing is refused silently while the entry is invalid for the session.
+        if (((global::LicenseEntry)(object)this.GetModel()).IsValidFor(this.Session.lih()))
+        {
+            this.SetAction(global::ResultCode.Success);
+        }
+    }
+
+    protected void StartActivation()
+    {
+        global::ActivationHost host = this.GetModel().__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ActivationHost), true) as global::ActivationHost;
+        if (host != null)
+        {
+            // The activation host replaces this page, so returning from it does not come back
+            // here. Only Success and Retry are passed on; any other result leaves the action
+            // unset.
+            this.ReplaceCurrent = true;
+            this.Navigate((global::ILicenseHost)host, (string)null, new global::ResultCallback((global::ResultCode result) =>
+            {
+                if (result != global::ResultCode.Success)
+                {
+                    if (result == global::ResultCode.Retry)
+                    {
+                        this.SetAction(global::ResultCode.Retry);
+                        return;
+                    }
+                }
+                else
+                {
+                    this.SetAction(global::ResultCode.Success);
+                }
+            }), true);
+        }
+    }
+
+    private void detailsButton_Click(object sender, global::System.EventArgs e)
+    {
+        this.ShowDetails();
+    }
+
+    private void infoButton_Click(object sender, global::System.EventArgs e)
+    {
+        this.ShowLicenseInfo();
+    }
+
+    private void continueButton_Click(object sender, global::System.EventArgs e)
+    {
+        this.ContinueTrial();
+    }
+
+    private void countdownTimer_Tick(object sender, global::System.EventArgs e)
+    {
+        // The new value is written back on every tick, so the saved count is always current if the
+        // page closes mid-countdown.
+        this.secondsRemaining--;
+        this.Session.lih().GetCustomData()[(object)global::StringResolver.Lookup(966178860)] = (object)this.secondsRemaining;
+        if (this.secondsRemaining > 0)
+        {
+            this.continueButton.Text = string.Format(global::StringResolver.Lookup(966140744), (object)global::Translator.Translate(global::StringResolver.Lookup(966163455), new object[0]), (object)this.secondsRemaining);
+        }
+        else
+        {
+            this.countdownTimer.Stop();
+            this.continueButton.Enabled = ((global::LicenseEntry)(object)this.GetModel()).IsValidFor(this.Session.lih());
+            this.continueButton.Text = global::Translator.Translate(global::StringResolver.Lookup(966163455), new object[0]);
+            this.SetHeaderShown(true);
+        }
+    }
+
+    private void cancelButton_Click(object sender, global::System.EventArgs e)
+    {
+        this.SetAction(global::ResultCode.Failure);
+    }
+
+    private void extensionButton_Click(object sender, global::System.EventArgs e)
+    {
+        this.ShowExtension();
+    }
+
+    private void activateButton_Click(object sender, global::System.EventArgs e)
+    {
+        this.StartActivation();
+    }
+
+    protected internal override void RefreshTheme()
+    {
+        base.RefreshTheme();
+        // Runs after the base theme is applied, so the notice keeps the theme's color at half
+        // alpha (128).
+        this.noticeLabel.ForeColor = global::System.Drawing.Color.FromArgb(128, this.noticeLabel.ForeColor);
+    }
+
+    protected internal override void __nc18276fbaeed6b7702fe501f(object sender, global::System.Windows.Forms.KeyEventArgs e)
+    {
+        // F6 acts as a shortcut for the extension button, even while that button is hidden.
+        if (e.KeyCode == global::System.Windows.Forms.Keys.F6)
+        {
+            e.Handled = true;
+            this.extensionButton_Click((object)this.extensionButton, global::System.EventArgs.Empty);
+        }
+        base.__nc18276fbaeed6b7702fe501f(sender, e);
+    }
+}
+internal sealed class PlateGeometry : global::SegmentChain
+{
+    public PlateGeometry()
+    {
+    }
+
+    /// <summary>
+    /// Angles are in radians. With sphereDiameter 20, coneDiameter 20 and coneAngle π/3, the values
+    /// are r=10, capRadius=5, capHeight≈1.34, coneStart≈-1.55 and coneEnd≈4.23. The arc then runs
+    /// from coneEnd to coneEnd+20.
+    /// </summary>
+    public PlateGeometry(double sphereDiameter, double coneDiameter, double coneAngle)
+    {
+        double sphereRadius;
+        double capRadius;
+        double coneEnd;
+        double capHeight;
+        double coneStart;
+        global::TriangleHitTester sphere = new global::SphericalProfile(sphereDiameter, 1.0d);
+        global::TriangleHitTester cone = new global::ConeSurface(coneDiameter, coneAngle, 10.0d);
+        global::TriangleHitTester arc = new global::CircularArcProfile(coneDiameter, 20.0d);
+        sphereRadius = sphereDiameter / 2.0d;
+        double coneRadius = coneDiameter / 2.0d;
+        capRadius = sphereRadius * global::System.Math.Cos(coneAngle);
+        // Height of the spherical cap cut at capRadius: r - sqrt(r² - capRadius²).
+        capHeight = sphereRadius - global::System.Math.Sqrt(global::NumericHelpers.Square(sphereRadius) - global::NumericHelpers.Square(capRadius));
+        // Shifts the cone start so that its apex line meets the sphere at the cap edge.
+        coneStart = -(capRadius / global::System.Math.Tan(coneAngle) - capHeight);
+        coneEnd = coneRadius / global::System.Math.Tan(coneAngle) + coneStart;
+        double arcStart = coneEnd;
+        this.AddChild(sphere, capRadius, capHeight, 0.0d);
+        this.AddChild(cone, coneDiameter / 2.0d, coneEnd, coneStart);
+        this.AddChild(arc, coneDiameter / 2.0d, coneEnd + 20.0d, arcStart);
+        this.Radius3 = 30.0d;
+    }
+}
+#pragma warning restore 1591
+#pragma warning restore 168
+#pragma warning restore 618

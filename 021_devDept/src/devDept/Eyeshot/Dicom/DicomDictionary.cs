@@ -1,0 +1,7 @@
+namespace devDept.Eyeshot.Dicom
+{
+    public partial class DicomDictionary
+    {
+        public DicomDictionary() {}
+    }
+}

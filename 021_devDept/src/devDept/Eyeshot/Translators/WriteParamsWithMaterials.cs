@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
+using devDept.Eyeshot.Translators;
+using devDept.Geometry;
+using System.Diagnostics;
+
+namespace devDept.Eyeshot.Translators
+{
+	public class WriteParamsWithMaterials : WriteParamsWithUnits
+	{
+        public WriteParamsWithMaterials(Environment env, bool selectedOnly = false) : this(layers: env.Layers, blocks: env.Blocks, materials: env.Materials2, units: env.GetLinearUnits(), selectedOnly: selectedOnly)
+        { }
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        MaterialKeyedCollection __materials = new MaterialKeyedCollection();
+
+		public WriteParamsWithMaterials(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null, MaterialKeyedCollection materials = null, linearUnitsType units = linearUnitsType.Millimeters, bool selectedOnly = false) : base(entities, layers, blocks, units, selectedOnly)
+		{
+            if (materials != null)
+                Materials = materials;
+        }
+
+        public MaterialKeyedCollection Materials
+        {
+            get { return __materials; }
+            set { __materials = value; }
+        }
+
+
+    }		//Class
+}		//Namespace

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+
+
+internal static class ActionRegistry
+{
+    public static readonly byte DefaultPriority = 12;
+
+    public static readonly byte? OptionalPriority = 6;
+
+    private static readonly bool layerSupport = true;
+
+    private static readonly bool groupSupport = true;
+
+    private static readonly Command command = new Command(StringTable.GetString(873876826), ExecuteCommand);
+
+    /// <summary>
+    /// Always true, because the field is readonly and initialised to true.
+    /// </summary>
+    public static bool HasLayerSupport()
+    {
+        return layerSupport;
+    }
+
+    public static bool HasGroupSupport()
+    {
+        return groupSupport;
+    }
+
+    public static Command GetCommand()
+    {
+        return command;
+    }
+
+    /// <summary>
+    /// The first three values read are discarded. The fourth and fifth are used as indices into the
+    /// EncodingRegistry name list, so both must be in range.
+    /// </summary>
+    public static void ExecuteCommand(Canvas canvas)
+    {
+        canvas.xwl().xus();
+        canvas.xwl().xus();
+        canvas.xwl().xus();
+        int firstIndex = (int)canvas.xwl().xus();
+        int secondIndex = (int)canvas.xwl().xus();
+        string firstName = EncodingRegistry.GetInstance().ntn()[firstIndex];
+        string secondName = EncodingRegistry.GetInstance().ntn()[secondIndex];
+        IReadOnlyList<VectorPath> paths = canvas.xwp(firstName);
+        // The result for the second name is not used; only the paths for the first name are passed
+        // on.
+        canvas.xwp(secondName);
+        canvas.xwq(paths);
+        canvas.xwl().xuv();
+    }
+}

@@ -1,0 +1,26 @@
+[System.AttributeUsage(System.AttributeTargets.Assembly, AllowMultiple = true)]
+internal sealed class AssemblyMetadataAttribute : System.Attribute
+{
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private string value;
+
+    public AssemblyMetadataAttribute([BindingAttribute2] string value)
+    {
+        this.Value = value;
+    }
+
+    [BindingAttribute2]
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    public string Value
+    {
+        get
+        {
+            return this.value;
+        }
+
+        private set
+        {
+            this.value = value;
+        }
+    }
+}

@@ -1,0 +1,127 @@
+internal sealed class ByteCombinationWriter : IRenderPass<PdfNumber>
+{
+    public ByteCombinationWriter()
+    {
+    }
+
+    public void Visit(PdfNumber value, IItemSource source, ResultBuilder builder)
+    {
+        for (int rangeIndex = 0; rangeIndex < value.ksk(); rangeIndex++)
+        {
+            if (!source.TryGetItem<Bound>(out Bound start))
+            {
+                throw new ImageFormatException(string.Format(StringTable.lha(873967886), source.GetItem()));
+            }
+
+            if (!source.TryGetItem<Bound>(out Bound end))
+            {
+                throw new ImageFormatException(string.Format(StringTable.lha(873967965), source.GetItem()));
+            }
+
+            if (!source.HasItem())
+            {
+                throw new ImageFormatException(StringTable.lha(873968017));
+            }
+
+            System.Collections.Generic.List<byte> destination = null;
+            PdfArray destinations = null;
+            PdfObject item = source.GetItem();
+            if (item is PdfArray array)
+            {
+                destinations = array;
+            }
+            else if (item is Bound bound)
+            {
+                destination = System.Linq.Enumerable.ToList(bound.aakw());
+            }
+            else if (item is PdfNumber)
+            {
+                throw new System.NotImplementedException(StringTable.lha(873968082));
+            }
+            else
+            {
+                throw new System.InvalidOperationException();
+            }
+
+            bool done = false;
+            var current = new System.Collections.Generic.List<byte>(start.aakw());
+            System.Collections.Generic.IReadOnlyList<byte> last = end.aakw();
+
+            if (current.Count == 0 || (destinations == null && destination.Count == 0))
+            {
+                continue;
+            }
+
+            if (destinations != null)
+            {
+                int index = 0;
+                var entries = destinations.__n35b49398c8deed77254ffb79();
+                while (!done && index < entries.Count)
+                {
+                    if (Compare(current, last) >= 0)
+                    {
+                        done = true;
+                    }
+
+                    PdfObject entry = entries[index];
+                    if (entry is InternedString name)
+                    {
+                        builder.AddName(current, name.__n35b49398c8deed77254ffb79());
+                    }
+                    else if (entry is Bound entryBound)
+                    {
+                        builder.AddName(current, entryBound.aakw());
+                    }
+
+                    Increment(current, current.Count - 1);
+                    index++;
+                }
+
+                continue;
+            }
+
+            while (!done)
+            {
+                if (Compare(current, last) >= 0)
+                {
+                    done = true;
+                }
+
+                builder.AddName(current, destination);
+                Increment(current, current.Count - 1);
+                Increment(destination, destination.Count - 1);
+            }
+        }
+    }
+
+    private static void Increment(System.Collections.Generic.IList<byte> bytes, int position)
+    {
+        if (position > 0 && (bytes[position] & 255) == 255)
+        {
+            bytes[position] = 0;
+            Increment(bytes, position - 1);
+            return;
+        }
+
+        bytes[position] = (byte)(bytes[position] + 1);
+    }
+
+    private static int Compare(System.Collections.Generic.IReadOnlyList<byte> left, System.Collections.Generic.IReadOnlyList<byte> right)
+    {
+        int length = System.Math.Min(left.Count, right.Count);
+        for (int i = 0; i < length; i++)
+        {
+            if (left[i] != right[i])
+            {
+                if ((left[i] & 255) < (right[i] & 255))
+                {
+                    return -1;
+                }
+
+                return 1;
+            }
+        }
+
+        return 0;
+    }
+}

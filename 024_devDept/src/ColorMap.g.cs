@@ -1,0 +1,1097 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+#pragma warning disable CS1591
+
+sealed class ExportJob : ICursorFactory
+{
+	readonly IBlobCompiler compiler;
+	readonly IItemProvider provider;
+	readonly Canvas2 canvas;
+
+	public ExportJob(IBlobCompiler compiler,
+		IItemProvider provider, Canvas2 canvas)
+	{
+		this.compiler = compiler;
+		this.provider = provider;
+		this.canvas = canvas;
+	}
+}
+sealed partial class RecordFactory
+{
+	readonly IItemProvider provider;
+
+	readonly IBlobCompiler compiler;
+
+	public RecordFactory(IBlobCompiler compiler, IItemProvider provider)
+	{
+		this.compiler = compiler; this.provider = provider;
+	}
+	public IMetadataReader Create(
+		PropertyMap dictionary)
+	{
+		InternedString type =
+			ItemLookupExtensions.FindKey(dictionary,
+			InternedString.nqa);
+
+		if (!InternedString.nfb.nrv
+			(type)) { throw new ImageFormatException(
+				string.Format(StringTable.lha(873968274),
+			type)); }
+
+		RenderSettings settings;
+		InternedString subtype;
+		IReadOnlyDictionary<int, double> widths =
+			ReadWidths(dictionary);
+		GlyphRenderer verticalMetrics;
+		ILookupResolver resolver;
+		InternedString baseName;
+		TaggedText encoding;
+		double? defaultWidth;
+		defaultWidth = null;
+		BigEndianShortTable cidMap;
+		PdfNumber number;
+		if (ByteSequenceMerger.irt<PdfNumber>(dictionary,
+			InternedString.nde, compiler, out number))
+		{
+
+			defaultWidth =
+				number.ksm();
+		}
+		verticalMetrics = ReadVerticalMetrics(dictionary);
+		settings = null;
+		PropertyMap descriptor;
+		if (TryGetDescriptor(dictionary, out descriptor))
+		{
+			settings = ColorSpace.ptk(descriptor, compiler);
+		}
+		resolver = CreateResolver(settings);
+		baseName = ItemLookupExtensions.FindKey(dictionary, InternedString.myi);
+		encoding = ReadEncoding(dictionary);
+		subtype = ItemLookupExtensions.FindKey(dictionary, InternedString.nou);
+
+		if (InternedString.mzy.nrv(subtype))
+		{
+			return new BitmapElement(resolver,
+				type,
+				subtype,
+				baseName,
+				encoding,
+				settings,
+				verticalMetrics,
+				widths,
+				defaultWidth
+				);
+		}
+		if (InternedString.naa.nrv(subtype))
+		{
+			cidMap = ReadCidMap(dictionary);
+			return new ScaledGlyphSource(type,
+				subtype,
+				baseName,
+				encoding,
+				settings,
+				resolver,
+				verticalMetrics,
+				widths,
+				defaultWidth,
+				cidMap
+				);
+		}
+		return null;
+	}
+
+	static GlyphRenderer ReadVerticalMetrics(
+		PropertyMap dictionary)
+	{
+		Dictionary<int, double> widths = new();
+		Dictionary<int, GlyphOutline> outlines = new();
+		DoublePair defaults;
+
+		if (dictionary.TryGet(InternedString.ndf, out PdfObject defaultEntry) &&
+			defaultEntry is PdfArray defaultArray)
+		{
+			double x = ((PdfNumber)defaultArray.__n35b49398c8deed77254ffb79()[0]).ksm();
+			double y = ((PdfNumber)defaultArray.__n35b49398c8deed77254ffb79()[1]).ksm();
+			defaults = new DoublePair(x, y);
+		}
+		else
+		{
+			defaults = DoublePair.Default;
+		}
+
+		if (dictionary.TryGet(InternedString.nrc, out PdfObject widthsEntry) &&
+			widthsEntry is PdfArray entries)
+		{
+			for (int entry = 0; entry < entries.__n35b49398c8deed77254ffb79().Count; entry++)
+			{
+				PdfNumber first = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[entry];
+				PdfObject next = entries.__n35b49398c8deed77254ffb79()[++entry];
+				if (next is PdfArray group)
+				{
+					for (int item = 0; item < group.__n35b49398c8deed77254ffb79().Count; item++)
+					{
+						int code = first.ksk() + item / 3;
+						PdfNumber width = (PdfNumber)group.__n35b49398c8deed77254ffb79()[item];
+						PdfNumber originX = (PdfNumber)group.__n35b49398c8deed77254ffb79()[++item];
+						PdfNumber originY = (PdfNumber)group.__n35b49398c8deed77254ffb79()[++item];
+						widths[code] = width.ksm();
+						outlines[code] = new GlyphOutline(originX.ksm(), originY.ksm());
+					}
+				}
+				else
+				{
+					int firstCode = first.ksk();
+					int lastCode = ((PdfNumber)next).ksk();
+					PdfNumber width = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[++entry];
+					PdfNumber originX = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[++entry];
+					PdfNumber originY = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[++entry];
+					for (int code = firstCode; code <= lastCode; code++)
+					{
+						widths[code] = width.ksm();
+						outlines[code] = new GlyphOutline(originX.ksm(), originY.ksm());
+					}
+				}
+			}
+		}
+		return new GlyphRenderer(defaults, widths, outlines);
+	}
+
+
+	BigEndianShortTable ReadCidMap(
+	PropertyMap dictionary)
+	{
+		PdfObject entry;
+		if (
+		!dictionary.TryGet(InternedString.nac, out entry))
+		{
+			return new BigEndianShortTable();
+		}
+		InternedString name;
+		if (Finder.vjv
+			<InternedString>(
+			entry, compiler,
+			out name))
+		{
+			return new BigEndianShortTable();
+		}
+
+		CachedValue stream;
+		if (!
+		Finder.vjv
+		<CachedValue>(
+		entry, compiler,
+			out stream))
+		{
+			throw new
+				ParseException(
+				 string.Format(StringTable.lha(873969627),
+			 dictionary));
+		}
+		return new BigEndianShortTable
+			(ByteSequenceMerger.irv(stream, provider, compiler));
+	}
+
+	string ReadText(PropertyMap dictionary, InternedString key)
+	{
+		PdfObject value;
+		if (!dictionary.TryGet(key, out value))
+		{
+			return string.Empty;
+		}
+
+		if (value is EncodedText text)
+		{
+			return text.__n35b49398c8deed77254ffb79();
+		}
+		if (value is Bound bound)
+		{
+			return bound.__n35b49398c8deed77254ffb79();
+		}
+		if (value is KeyWrapper reference)
+		{
+			if (Finder.vjv(
+			reference, compiler, out EncodedText resolvedText))
+			{
+				return resolvedText.__n35b49398c8deed77254ffb79();
+			}
+			if (Finder.vjv(
+			reference, compiler, out Bound resolvedBound))
+			{
+				return resolvedBound.__n35b49398c8deed77254ffb79();
+			}
+			throw new
+				ParseException(
+				string.Format(StringTable.lha(873968640),
+				key, dictionary));
+		}
+		return string.Empty;
+	}
+}
+sealed class MediaInfo
+{
+	private PageKey?
+		level;
+	readonly string
+		name;
+	readonly string
+		author;
+	readonly string
+		description;
+	public MediaInfo(PageKey? level,
+		string name, string author, string description)
+	{
+		SetLevel(level);
+		this.name = name;
+		this.author = author;
+		this.description = description;
+	}
+	public PageKey? GetLevel()
+	{
+		return level;
+	}
+	public void
+		SetLevel(PageKey? value)
+	{
+		level = value;
+	}
+
+	[AllowNull]
+	public string Name =>
+		name;
+
+
+	[AllowNull] public string
+		Author =>
+		author;
+
+	[AllowNull] public string
+		Description =>
+		description;
+
+	public override string
+		ToString()
+	{
+		string
+		result = string.Empty;
+
+		if (GetLevel()
+			.HasValue)
+		{
+			result += string.Format(StringTable.lha(873907180),
+			GetLevel());
+		}
+
+		result =
+			AppendPart(
+				 Name,
+				StringTable.lha(873907139), result);
+
+		result =
+			AppendPart(Author,
+			StringTable.lha(873906230), result);
+
+		result =
+			AppendPart(Description,
+			StringTable.lha(873906219), result);
+		return
+		result;
+	}
+
+	internal static string AppendPart
+	(string
+		 value,
+		string label, string text)
+	{
+		if (
+					value == null)
+			return
+				text;
+
+		if (text.Length > 0)
+		{
+			text +=
+			StringTable.lha(873906206);
+		}
+
+		text =
+			text + label +
+			StringTable.lha(873906182) +
+			value + StringTable.lha(873896049);
+		return text;
+	}
+
+}
+struct SlotEntry
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	GpuBuffer
+		item;
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	int
+		index;
+
+	public SlotEntry(
+		GpuBuffer item,
+		int index)
+	{
+		this.item
+			= item;
+		this.index = index;
+	}
+
+	public GpuBuffer GetItem()
+	{
+		return item;
+	}
+
+
+	public void SetItem(
+		GpuBuffer value)
+	{
+		item = value;
+	}
+
+	public int GetIndex() { return index; }
+
+	public void SetIndex(int value)
+	{ index = value; }
+}
+[AttributeUsage(
+	AttributeTargets.Parameter |
+	AttributeTargets.Field |
+	AttributeTargets.Property)]
+sealed class BindingAttribute : Attribute
+{
+	[DebuggerBrowsable(
+		DebuggerBrowsableState.Never)]
+	string key;
+	public BindingAttribute() { }
+
+	public BindingAttribute([BindingAttribute2] string key)
+	{
+		Key = key;
+	}
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	[AllowNull]
+	public string Key
+	{
+		get { return
+		key; }
+		private set { key = value; }
+	}
+}
+sealed class ObjectRef
+{
+	private readonly TextEncodingKind document;
+	private readonly ushort number;private readonly ushort generation;private readonly ushort flags;
+	private readonly string label;
+
+	public ObjectRef(TextEncodingKind document, ushort number,
+		ushort generation, ushort flags, string label)
+	{
+		this.document = document;
+		this.number
+			= number;
+		this.generation= generation;
+
+		this.flags = flags;
+
+		this.label = label ??
+			throw new ArgumentNullException(
+				StringTable.lha(873877520));
+	}
+	public TextEncodingKind GetDocument()
+	{
+		return document;
+	}
+	public ushort GetNumber()
+	{
+		return number;
+	}
+	public ushort GetGeneration()
+	{
+		return generation;
+	}
+	public ushort GetFlags()
+	{
+		return flags;
+	}
+
+	public string GetLabel()
+	{
+		return label;
+	}
+	public override string ToString()
+	{
+		return string.Format(StringTable.lha(873877535),
+			GetDocument(),
+			GetFlags(),
+			 GetLabel());
+	}
+}
+sealed class PageLayout
+{
+	internal readonly ResourceTable resources; internal readonly IBlobCompiler context;
+	readonly Lazy<string> text;
+	readonly PropertyMap parameters;
+	readonly int pageNumber;
+	readonly Brush2 mediaBox;
+	readonly Document2 document;
+	readonly ContentResult page;
+	readonly PageRotation orientation;
+	readonly double scaleX;
+	readonly double scaleY;
+	readonly Matrix2D matrix;
+	readonly PageExtras extras;
+
+	internal PageLayout(
+		int pageNumber, PropertyMap parameters,
+		Document2 document, Brush2 mediaBox, PageRotation orientation, ContentResult page,
+		ResourceTable resources,
+		IBlobCompiler context)
+	{
+		if ( pageNumber <= 0)
+			throw new ArgumentOutOfRangeException(
+				StringTable.lha(873907619),
+			StringTable.lha(873907630));
+
+		this.parameters =
+			parameters ??
+			throw new ArgumentNullException(
+				StringTable.lha(873907701));
+
+		this.pageNumber =
+			pageNumber;
+		this.document = document;
+		this.mediaBox = mediaBox;
+		this.orientation =
+			orientation;
+		this.page =
+			page;
+		text = new Lazy<string>(
+			() => BuildText(GetPage()));
+
+		RotatedRectangle? bounds =
+			GeometryHelpers.pys(
+			document.jmz(),
+			mediaBox.abht());
+
+		RotatedRectangle box =
+		bounds ??
+			mediaBox.abht();
+
+		scaleX = orientation.jta() ?
+			box.Height() :
+			box.Width();
+
+		scaleY =
+			orientation.jta() ?
+			box.Width() :
+			box.Height();
+
+		matrix =
+			MatrixFactory.uul(box);
+
+		extras = new PageExtras(this,
+			resources);
+
+		this.resources = resources;
+		this.context =
+			context ??
+			throw new ArgumentNullException(
+				StringTable.lha(873907680));
+	}
+
+	public PropertyMap GetParameters()
+	{
+		return parameters;
+	}
+	public int GetPageNumber()
+	{
+		return pageNumber;
+	}
+	public Brush2 GetMediaBox()
+	{
+		return mediaBox;
+	}
+	public Document2 GetDocument()
+	{
+		return document;
+	}
+	internal ContentResult GetPage()
+	{
+		return
+			page;
+	}
+	public PageRotation GetOrientation()
+	{
+		return
+		orientation;
+	}
+	public IReadOnlyList<LineAnnotation> GetTextRuns()
+	{
+		return GetPage()?.abkx() ?? new LineAnnotation[0];
+	}
+	public string GetText()
+	{
+		return text.Value;
+	}
+	public double GetScaleX()
+	{
+		return scaleX;
+	}
+	public double GetScaleY()
+	{
+		return scaleY;
+	}
+	public Matrix2D GetMatrix()
+	{
+		return matrix;
+	}
+	public int GetCount()
+	{
+		return GetPage().
+			abkz();
+	}
+	public IReadOnlyList<
+		IBlobSerializer>
+		GetAnnotations()
+	{
+		return
+			GetPage()
+			.abkw();
+	}
+
+	[BindingAttribute2] public PageExtras
+		Extras =>
+		extras;
+
+	static string
+		BuildText(ContentResult content)
+	{
+		if (
+		content
+				?.
+			abkx() == null) {
+			return string.Empty;
+		}
+
+		System.Text.StringBuilder builder =
+			new();
+
+		for (int i = 0; i <
+			content.abkx().Count;
+				i++)
+		{
+			builder
+				.Append(content.abkx()[i].
+				GetLabel()
+				);
+		}
+		return builder.ToString();
+	}
+	public IEnumerable<
+		DataItem>
+		GetWords()
+	{
+		return GetWords(
+			BlockGrouper.GetInstance());
+	}
+
+	public IEnumerable<
+		DataItem>
+		GetWords(
+			IRecordMapper mapper)
+	{
+		return
+		(mapper ??
+		 BlockGrouper.GetInstance()).
+			MapRecords(
+				GetTextRuns());
+	}
+	public IReadOnlyList<
+		EntityGroup>
+		GetLines()
+	{
+
+		return LineBuilder.zyh(this,
+			context,
+			resources);
+	}
+	public IEnumerable<
+		IResourceSource>
+		GetFields()
+	{
+		return
+		GetPage().abla();
+	}
+	public IReadOnlyList<
+		OutlineNode>
+		GetBookmarks()
+	{
+		return GetPage().ablb();
+	}
+	public sealed class PageExtras
+	{
+		readonly PageLayout owner;
+		readonly ResourceTable resources;
+		internal PageExtras(
+			PageLayout owner,
+			ResourceTable resources)
+		{
+			this.owner =
+				owner;
+			this.resources =
+				resources;
+		}
+		public IReadOnlyList<
+			StyleRunList>
+			GetForms()
+		{
+			return owner.GetPage()?.
+			abky() ??new List<StyleRunList>();
+		}
+		public IEnumerable<
+			MemberDescriptor>
+			GetImages()
+		{
+			return resources.pke();
+		}
+		public IReadOnlyDictionary<
+			string, IReadOnlyList<
+			Link>>
+			GetLinkGroups()
+		{
+			List<
+				Link>
+				links =new();
+			CollectLinks(
+				owner.
+				GetPage()?.
+				ablb(),
+				ref links);
+			return
+			links.GroupBy(
+				(link) =>
+				 link.vuq()).
+				ToDictionary(
+				(group) => group.Key,
+				group =>
+				(IReadOnlyList<Link>)group.ToList());
+		}
+		void CollectLinks(
+			IReadOnlyList<
+				OutlineNode>
+				nodes,
+			ref List<
+				Link>
+				links)
+		{
+			if (nodes == null || nodes.Count == 0)
+			{
+				return;
+			}
+			foreach (
+				var node in
+					nodes)
+			{
+				if (
+				node.ActionName() ==
+					StringTable.lha(873907642))
+				{
+					links.Add(
+						new Link(node,
+							owner.
+							context));
+				}
+				else if (
+				node.Children()?.Count >0)
+				{
+					CollectLinks(
+						node.Children(),
+						ref links);
+				}
+			}
+		}
+	}
+}
+sealed class DecimalArrayObject : IBlobSerializer
+{
+	public const string Symbol = "d";
+
+	private readonly ArrayData data;
+
+	public DecimalArrayObject(decimal[] values, int count)
+	{
+		data = new ArrayData(count, values);
+	}
+
+	[global::System.Runtime.CompilerServices.SpecialName]
+	public string GetText()
+	{
+		return StringTable.lha(873858778);
+	}
+
+	public ArrayData GetArray()
+	{
+		return data;
+	}
+
+	public void SaveTo(IDrawingContext context)
+	{
+		context.ApplyFilter(GetArray());
+	}
+
+	public void LoadFrom(Stream stream)
+	{
+		StreamEncoder.abgw(stream, StringTable.lha(873884751), false);
+		for (int i = 0; i < GetArray().ajgi.Count; i++)
+		{
+			StreamEncoder.abha(stream, GetArray().ajgi[i]);
+			if (i < GetArray().ajgi.Count - 1)
+			{
+				StreamEncoder.abgy(stream);
+			}
+		}
+		StreamEncoder.abgw(stream, StringTable.lha(873884855), false);
+		StreamEncoder.abgy(stream);
+		StreamEncoder.abha(stream, (decimal)GetArray().urd());
+		StreamEncoder.abgy(stream);
+		StreamEncoder.abgw(stream, StringTable.lha(873858778), false);
+		StreamEncoder.abgz(stream);
+	}
+
+	public override string ToString()
+	{
+		return string.Format(StringTable.lha(873906380),
+			GetArray().ajgi,
+			GetArray().urd(),
+			StringTable.lha(873858778));
+	}
+}
+struct ColorValue2
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+readonly byte
+		red;
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	readonly byte
+		green;
+	[DebuggerBrowsable(
+		DebuggerBrowsableState.Never)]
+	readonly byte
+		blue;
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	readonly byte
+		alpha;
+	public ColorValue2(byte red,
+	byte green,
+	byte blue,
+	byte alpha)
+	{this.red = red;
+		this.green = green;
+		this.blue
+		= blue;
+		this.alpha = alpha;
+	}
+	public readonly byte GetRed() { return red; }
+
+	public readonly byte GetGreen()
+	{
+		return
+		green;
+	}
+	public readonly byte GetBlue() {
+		return
+			blue;
+	}
+	public readonly byte GetAlpha()
+	{
+		return alpha;
+	}
+
+	public override
+		string ToString()
+	{
+		return
+			string.Format(StringTable.lha(873872532),
+				GetRed(),
+				GetGreen(),
+				GetBlue(),
+				GetAlpha()
+				);
+	}
+}
+[Guid("9eb576dd-9f77-4d86-81aa-8bab5fe490e2")]
+sealed class WrappedHandle :
+	NativeObjectHandle2
+{
+	public WrappedHandle(NativeSession
+		session,
+		HandleInfo
+		info)
+		:
+		base(IntPtr.Zero)
+	{
+		session.
+muz(
+				info,
+				this);
+	}
+
+	public WrappedHandle(nint handle)
+		: base(handle)
+	{
+	}
+
+	public static explicit operator WrappedHandle(
+		nint ptr)
+	{
+		if (ptr == IntPtr.Zero)
+		{
+			return null;
+		}
+
+		return new WrappedHandle(ptr);
+	}
+}
+[Guid(
+"035f3ab4-482e-4e50-b41f-8a7f8bd8960b")]
+partial class NativeComHandle : NativeText
+{
+	public NativeComHandle(
+		nint handle)
+		: base(handle)
+	{
+	}
+
+
+	public static explicit operator NativeComHandle(
+		nint ptr)
+	{
+		if (ptr ==
+		 IntPtr.Zero)
+		{
+			return null;
+		}
+		return new NativeComHandle(ptr);
+	}
+
+	public nint GetHandle3()
+	{
+		GetHandleCore(
+			out nint result);
+		return result;
+	}
+	public int GetFlags()
+	{
+		GetFlagsCore(
+			out int result);
+		return result;
+	}
+	public void SetFlags(
+		int
+		value)
+	{
+		SetFlagsCore(
+			value);
+	}
+}
+struct LayoutData
+{
+	[DebuggerBrowsable(
+		DebuggerBrowsableState.Never)]
+	public int
+	Type;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public
+		nint
+		Data;
+	[DebuggerBrowsable(
+		DebuggerBrowsableState.Never)]
+	public
+		int
+		Size;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public nint
+		Extra;
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int
+		Flags;
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public
+		int
+		Count;
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public
+		NativeHandleBase3
+		Owner;
+	internal void ReadFrom(
+		ref LayoutData.LayoutDataNative native)
+	{
+	}
+
+	internal void
+		WriteTo(
+		ref LayoutData.LayoutDataNative native)
+	{
+		native.Type =
+			Type;
+
+		native.Data =
+			Data;
+
+		native.Size =
+			Size;
+
+		native.Extra
+			= Extra;
+
+		native.Flags =
+			Flags;
+
+		native.Count =
+			Count;
+
+		native.Owner =
+			NativeObject.
+			GetCallbackHandle<NativeHandleBase3>(Owner);
+	}
+
+	[StructLayout(
+		LayoutKind.Sequential,
+		CharSet = CharSet.Unicode)]
+	internal struct LayoutDataNative
+	{
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public int Type;
+		[DebuggerBrowsable(
+			DebuggerBrowsableState.Never)]
+		public
+			nint
+			Data;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public
+			int
+			Size;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public nint
+			Extra;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public int
+			Flags;
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		public int
+			Count;
+
+		[DebuggerBrowsable(
+			DebuggerBrowsableState.Never)]
+		public
+			nint
+			Owner;
+	}
+}
+sealed class OperandList
+{
+	private readonly System.Collections.Generic.List<object> items =
+		new();
+
+	public OperandList()
+	{
+	}
+
+	public void AddString(
+	string value)
+	{
+		items.Add(
+			value
+		);
+	}
+
+	public void AddInteger(
+		int value)
+	{ items.Add(
+			value); }
+
+	public void AddReal(
+	double value)
+	{ items.Add(
+			value); }
+
+	public void AddBoolean(
+	bool
+		value)
+	{items.Add(
+	value); }
+
+	public void AddList(
+		OperandList value)
+	{
+		items.Add(
+			value);
+	}
+
+	public void Execute(
+		ExecutionContext context)
+	{
+		foreach (var item in items)
+		{
+			if (item is string
+				name)
+			{
+				IRequestHandler handler =
+				context.
+				hjf().wzt(
+					name);
+
+				if (handler !=
+					null)
+				{
+					handler.
+					Handle(
+					context);
+				}
+				else
+				{
+					throw new InvalidOperationException(
+					StringTable.lha(873889383) +
+							name);
+				}
+			}
+			else
+			{
+				context.
+				hjc().Push(
+				item);
+			}
+		}
+
+		while (context.
+			hjc().Any()
+			&& context.
+			hjc().Peek() is
+			OperandList)
+		{
+			(
+			(
+				OperandList)context.
+				hjc().Pop()).
+			Execute(
+			context);
+		}
+	}
+}
+
+#pragma warning restore CS1591

@@ -1,0 +1,22 @@
+using devDept.Eyeshot;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+
+/// <summary>
+/// Orders entities with the base rules, after working out transparency from layers and materials
+/// for each one.
+/// </summary>
+internal sealed class DepthTransparencySorter : EntityComparer
+{
+    public DepthTransparencySorter(Point3D viewPoint, LayerKeyedCollection layerCollection, MaterialKeyedCollection materialCollection)
+        : base(viewPoint, layerCollection, materialCollection)
+    {
+    }
+
+    public override int Compare(Entity first, Entity second)
+    {
+        bool firstTransparent = devDept.Eyeshot.Control.Workspace.IsEntityTransparent(first, null, layers, materials, null);
+        bool secondTransparent = devDept.Eyeshot.Control.Workspace.IsEntityTransparent(second, null, layers, materials, null);
+        return CompareEntities(first, second, firstTransparent, secondTransparent);
+    }
+}

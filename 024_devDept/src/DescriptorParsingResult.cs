@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+
+
+internal sealed class ChartDataSource
+{
+
+	public ChartDataSource(ColorValue2 source, IReadOnlyDictionary<string, QueryContext> series)
+	{
+		this.source = source;
+		this.seriesByName = (series ?? throw new ArgumentNullException(StringTable.lha(873872553)));
+		// Keeps only the first entry in enumeration order; an empty dictionary leaves the first
+		// series null.
+		foreach (KeyValuePair<string, QueryContext> keyValuePair in series)
+		{
+			this.firstSeries = keyValuePair.Value;
+			return;
+		}
+	}
+
+
+	public ColorValue2 GetSource()
+	{
+		return this.source;
+	}
+
+
+	public IReadOnlyDictionary<string, QueryContext> GetSeriesByName()
+	{
+		return this.seriesByName;
+	}
+
+
+	public QueryContext GetFirstSeries()
+	{
+		return this.firstSeries;
+	}
+
+
+	public TransformMatrix GetFirstValue()
+	{
+		foreach (KeyValuePair<string, QueryContext> keyValuePair in this.GetSeriesByName())
+		{
+			return keyValuePair.Value.GetDefaultUnit();
+		}
+		// Falls back to a fixed value when there are no series.
+		return TransformMatrix.ivp;
+	}
+
+
+	public RotatedRectangle? GetBoundsFor(string key)
+	{
+		// Throws if there are no series, since the first series is then null.
+		return this.GetFirstSeries().FindLocation(key);
+	}
+
+
+	public string GetLabelText(int index)
+	{
+		QueryContext context = this.GetFirstSeries();
+		if (context.GetResolver() != null)
+		{
+			return context.GetResolver().__ncf05a6e5a2463782874416af(index);
+		}
+		// Without a resolver, every index gets the same fixed text.
+		return StringTable.lha(873862266);
+	}
+
+
+
+	private readonly ColorValue2 source;
+
+
+	private readonly IReadOnlyDictionary<string, QueryContext> seriesByName;
+
+
+	private readonly QueryContext firstSeries;
+}
+
+
+
+
+[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
+internal sealed class NoteAttribute : Attribute
+{
+
+	public NoteAttribute([BindingAttribute2] string note)
+	{
+		this.Note = note;
+	}
+
+
+	[BindingAttribute2]
+	public string Note { get; private set; }
+}
+
+
+
+
+internal sealed class ColorTransform
+{
+
+	public ColorTransform(System.ValueTuple<double, double, double> whitePoint, ColorSpace3 colorSpace)
+	{
+		this.colorSpace = colorSpace;
+		// Each primary's chromaticity (x, y) gives the column (x/y, 1, (1-x-y)/y). The columns are
+		// scaled so that together they sum to the reference white. For example, x=0.64 and y=0.33
+		// give the column (1.939, 1, 0.091) before scaling.
+		this.projector = new ColorProjector(whitePoint, colorSpace.ajhe, (ColorProjector.ProjectionMode)1);
+		double firstX = colorSpace.ajhf.Item1;
+		double firstY = colorSpace.ajhf.Item2;
+		double secondX = colorSpace.ajhh.Item1;
+		double secondY = colorSpace.ajhh.Item2;
+		double thirdX = colorSpace.ajhg.Item1;
+		double thirdY = colorSpace.ajhg.Item2;
+		double firstRatio = firstX / firstY;
+		int firstUnit = 1;
+		double firstRest = (1.0 - firstX - firstY) / firstY;
+		double secondRatio = secondX / secondY;
+		int secondUnit = 1;
+		double secondRest = (1.0 - secondX - secondY) / secondY;
+		double thirdRatio = thirdX / thirdY;
+		int thirdUnit = 1;
+		double thirdRest = (1.0 - thirdX - thirdY) / thirdY;
+		System.ValueTuple<double, double, double> scales = new Matrix3x32(firstRatio, secondRatio, thirdRatio, firstUnit, secondUnit, thirdUnit, firstRest, secondRest, thirdRest).Inverse().Transform(colorSpace.ajhe);
+		double firstScale = scales.Item1;
+		double secondScale = scales.Item2;
+		double thirdScale = scales.Item3;
+		Matrix3x32 mapping = new Matrix3x32(firstScale * firstRatio, secondScale * secondRatio, thirdScale * thirdRatio, firstScale * firstUnit, secondScale * secondUnit, thirdScale * thirdUnit, firstScale * firstRest, secondScale * secondRest, thirdScale * thirdRest);
+		// The inverse maps projected values back to linear components of this color space.
+		this.inverseMatrix = mapping.Inverse();
+	}
+
+
+	public Func<System.ValueTuple<double, double, double>, System.ValueTuple<double, double, double>> DecodeFunction
+	{
+		get
+		{
+			return this.decodeFunction;
+		}
+		set
+		{
+			this.decodeFunction = value;
+		}
+	}
+
+
+	public Func<System.ValueTuple<double, double, double>, System.ValueTuple<double, double, double>> EncodeFunction
+	{
+		get
+		{
+			return this.encodeFunction;
+		}
+		set
+		{
+			this.encodeFunction = value;
+		}
+	}
+
+
+	public Matrix3x32 GetBaseMatrix()
+	{
+		return this.baseMatrix;
+	}
+
+
+	public void SetBaseMatrix(Matrix3x32 matrix)
+	{
+		this.baseMatrix = matrix;
+	}
+
+
+	public Matrix3x32 GetWorkingMatrix()
+	{
+		return this.workingMatrix;
+	}
+
+
+	public void SetWorkingMatrix(Matrix3x32 matrix)
+	{
+		this.workingMatrix = matrix;
+	}
+
+
+	public System.ValueTuple<double, double, double> Convert(System.ValueTuple<double, double, double> color)
+	{
+		// The order is user transforms, projection to the reference white, inverse matrix, the
+		// space's transfer curve, and then clamping to 0..1.
+		System.ValueTuple<double, double, double> transformed = this.ApplyTransforms(color);
+		System.ValueTuple<double, double, double> projected = this.projector.wxy(transformed);
+		System.ValueTuple<double, double, double> linear = this.inverseMatrix.Transform(projected);
+		double first = this.colorSpace.xbd().Invoke(linear.Item1);
+		double second = this.colorSpace.xbd().Invoke(linear.Item2);
+		double third = this.colorSpace.xbd().Invoke(linear.Item3);
+		return new System.ValueTuple<double, double, double>(ColorTransform.Clamp(first), ColorTransform.Clamp(second), ColorTransform.Clamp(third));
+	}
+
+
+	private System.ValueTuple<double, double, double> ApplyTransforms(System.ValueTuple<double, double, double> color)
+	{
+		// The decode function, base matrix, encode function and working matrix run in that order;
+		// all default to identity.
+		System.ValueTuple<double, double, double> decoded = this.DecodeFunction(color);
+		System.ValueTuple<double, double, double> based = this.GetBaseMatrix().Transform(decoded);
+		System.ValueTuple<double, double, double> encoded = this.EncodeFunction(based);
+		return this.GetWorkingMatrix().Transform(encoded);
+	}
+
+
+	private static double Clamp(double v)
+	{
+		if (v < 0.0)
+		{
+			return 0.0;
+		}
+		if (v > 1.0)
+		{
+			return 1.0;
+		}
+		return v;
+	}
+
+
+
+	private Func<System.ValueTuple<double, double, double>, System.ValueTuple<double, double, double>> decodeFunction = (System.ValueTuple<double, double, double> z) => z;
+
+
+	private Func<System.ValueTuple<double, double, double>, System.ValueTuple<double, double, double>> encodeFunction = delegate(System.ValueTuple<double, double, double> z)
+	{
+		return z;
+	};
+
+
+	private Matrix3x32 baseMatrix = Matrix3x32.Identity;
+
+
+	private Matrix3x32 workingMatrix = Matrix3x32.Identity;
+
+
+
+	private readonly ColorSpace3 colorSpace;
+
+
+
+	private readonly ColorProjector projector;
+
+
+
+	private readonly Matrix3x32 inverseMatrix;
+}

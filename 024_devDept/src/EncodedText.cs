@@ -1,0 +1,62 @@
+using System;
+using System.Text;
+
+internal sealed partial class EncodedText : IValueHolder<string>, PdfObject, IEquatable<PdfObject>
+{
+    #region Fields
+    [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private readonly string text;
+    [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private readonly TextEncoding encoding;
+    #endregion
+    public EncodedText(string text, TextEncoding encoding = default)
+    {
+        this.text = text ?? throw new ArgumentNullException(StringTable.lha(873973762));
+        this.encoding = encoding;
+    }
+    #region Properties
+    public string MaybeInvalidBase64 => text;
+    #endregion
+    #region Methods
+    public TextEncoding GetByteOrder()
+    {
+        return encoding;
+    }
+    public byte[] GetBytes()
+    {
+        // Only UTF-16 big-endian output carries a byte order mark; little-endian Unicode is
+        // written bare.
+        switch (GetByteOrder())
+        {
+            case TextEncoding.Unicode:
+                return Encoding.Unicode.GetBytes(MaybeInvalidBase64);
+            case TextEncoding.Utf16BigEndian:
+                byte[] array = Encoding.BigEndianUnicode.GetBytes(MaybeInvalidBase64);
+                byte[] array2 = new byte[array.Length + 2];
+                // FE FF is the UTF-16 big-endian byte order mark, placed before the text bytes, so
+                // an empty string still yields two bytes.
+                array2[0] = 0xfe;
+                array2[1] = 0xff;
+                Array.Copy(array, 0, array2, 2, array.Length);
+                return array2;
+            default:
+                return ByteEncoder.sxl(MaybeInvalidBase64);
+        }
+    }
+    public bool Equals(PdfObject other)
+    {
+        if (ReferenceEquals(this, other))
+        {
+            return true;
+        }
+
+        // Two texts are equal only when both the encoding and the characters match, so the same
+        // string under different encodings stays distinct.
+        return other is EncodedText b && GetByteOrder().Equals(b.GetByteOrder()) && MaybeInvalidBase64.Equals(b.MaybeInvalidBase64);
+    }
+    public override string ToString()
+    {
+        return StringTable.lha(873896057) + MaybeInvalidBase64 + StringTable.lha(873896033);
+    }
+    #endregion
+}

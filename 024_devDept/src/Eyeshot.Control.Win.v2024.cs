@@ -1,0 +1,739 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using OpenGL;
+using devDept.Graphics;
+using devDept.Eyeshot;
+using System.IO;
+using devDept.Eyeshot.Control;
+#nullable enable
+#pragma warning disable 0618
+#pragma warning disable 1587
+
+/// <summary>
+/// Single shared instance. The private constructor prevents others, so reference equality
+/// identifies this command.
+/// </summary>
+internal sealed class LabelValue : IBlobSerializer
+{
+    public const string Symbol = "ET";
+    private LabelValue() { }
+    public static readonly LabelValue Instance = new LabelValue();
+
+    public string GetText() => StringTable.lha(873882428);
+
+    /// <summary>
+    /// Applies the same matrix through two separate state calls, in this order.
+    /// </summary>
+    public void SaveTo(IDrawingContext context)
+    {
+        context.GetCurrentState().ipo(TransformMatrix.ivp);
+        context.GetCurrentState().ipq(TransformMatrix.ivp);
+    }
+
+    /// <summary>
+    /// Writes the command text, then the terminator written by abgz.
+    /// </summary>
+    public void LoadFrom(Stream stream)
+    {
+        StreamEncoder.abgw(stream, StringTable.lha(873882428), false);
+        StreamEncoder.abgz(stream);
+    }
+    public override string ToString() => StringTable.lha(873882428);
+}
+
+/// <summary>
+/// Single shared instance, like LabelValue.
+/// </summary>
+internal sealed class FlagValue : IBlobSerializer
+{
+    public const string Symbol = "b*";
+    private FlagValue() { }
+    public static readonly FlagValue Instance = new FlagValue();
+
+    public string GetText() => StringTable.lha(873885174);
+    public void SaveTo(IDrawingContext context) { context.DrawImageScaled((FontDescriptor)1, true); }
+
+    public void LoadFrom(Stream stream)
+    {
+        StreamEncoder.abgw(stream, StringTable.lha(873885174), false);
+        StreamEncoder.abgz(stream);
+    }
+    public override string ToString() => StringTable.lha(873885174);
+}
+
+/// <summary>
+/// A named set of annotations tied to an owning rectangle. Only the note can change after
+/// construction.
+/// </summary>
+internal sealed class EntityGroup
+{
+    private readonly RotatedRectangle owner;
+    private readonly string name;
+    private readonly IReadOnlyList<LineAnnotation> members;
+    private string note = string.Empty;
+    private readonly MemberDescriptor options;
+
+    public EntityGroup(RotatedRectangle owner, IReadOnlyList<LineAnnotation> members, string? name, string? note, MemberDescriptor options)
+    {
+        this.owner = owner;
+        this.name = name ?? string.Empty;
+        this.members = members ?? throw new ArgumentNullException(StringTable.lha(873908060));
+        // Goes through SetNote so construction and later edits share one path.
+        SetNote(note ?? string.Empty);
+        this.options = options ?? throw new ArgumentNullException(StringTable.lha(873908043));
+    }
+
+    public RotatedRectangle GetOwner() => this.owner;
+    public string GetName() => name;
+    public IReadOnlyList<LineAnnotation> GetMembers() => members;
+    public string GetNote() => note;
+    public void SetNote(string value) => note = value;
+    public MemberDescriptor GetOptions() => this.options;
+
+    public override string ToString() => StringTable.lha(873908150) + GetName() + StringTable.lha(873908131) + GetNote() + StringTable.lha(873896033);
+}
+
+internal class EnvironmentMapShader : BoolConverter
+{
+    public EnvironmentMapShader(ShaderParameters parameters) : base(parameters) { }
+    public EnvironmentMapShader() { }
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private static string VertexAttributes = StringTable.lha(873640326);
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private static string VertexOutputs = StringTable.lha(873641694);
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private static string FragmentInputs = StringTable.lha(873641008);
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private static string FragmentBody = StringTable.lha(873641061);
+
+    protected override void ComposeStrings(
+        realisticShadowQualityType realisticShadowQuality,
+        BackgroundSettings backgroundSettings,
+        LightSettings[] lightSettings
+    )
+    {
+        // The base composes vertexCode and fragmentCode first. The injection below edits those
+        // strings, and jns runs after so it sees the injected code.
+        base.ComposeStrings(realisticShadowQuality, backgroundSettings, lightSettings);
+
+        InjectEnvironmentCode(ref vertexCode, ref fragmentCode);
+
+        jns(realisticShadowQuality);
+    }
+
+    /// <summary>
+    /// Each call inserts one fragment at a marker in the source. The vertex outputs and the
+    /// fragment body use the same marker key, once in each shader.
+    /// </summary>
+    internal static void InjectEnvironmentCode(ref string vertexShader, ref string fragmentShader)
+    {
+        BoolConverter.jnt(ref vertexShader, StringTable.lha(873641259), VertexAttributes);
+        BoolConverter.jnt(ref vertexShader, StringTable.lha(873641244), VertexOutputs);
+        BoolConverter.jnt(ref fragmentShader, StringTable.lha(873641338), FragmentInputs);
+        BoolConverter.jnt(ref fragmentShader, StringTable.lha(873641244), FragmentBody);
+    }
+
+    public override void SetParameters(object parameters)
+    {
+        base.SetParameters(parameters);
+        ApplyEnvironmentUniforms(this, parameters, programObj);
+    }
+
+    /// <summary>
+    /// The parameters argument must be a ShaderParameters. Any other type makes the cast throw
+    /// InvalidCastException.
+    /// </summary>
+    internal static void ApplyEnvironmentUniforms(GLShader shader, object parameters, uint program)
+    {
+        // Sets the named integer uniform to 1 on the given program. The program has to be current
+        // for this uniform call to apply to it.
+        gl.Uniform1i(GLShader.GetUniformLocation(program, StringTable.lha(873641306)), 1);
+        shader.ahth();
+
+        // Forces the intensity to zero when mapping is off, so a value left over from an earlier
+        // draw does not carry into this one.
+        if (!((ShaderParameters)parameters).EnvironmentMapping)
+            shader.SetEnvironmentIntensity(0f);
+    }
+
+    /// <summary>
+    /// Caches the last value sent so repeated calls with the same intensity issue no GL call. Code
+    /// that changes the uniform directly must also update lastEnvironmentIntensity, or later calls
+    /// may be skipped.
+    /// </summary>
+    public override void SetEnvironmentIntensity(float value)
+    {
+        if (lastEnvironmentIntensity != value)
+        {
+            lastEnvironmentIntensity = value;
+            gl.Uniform1f(ahsz, value);
+        }
+    }
+}
+
+internal struct IntegerPair : IEquatable<IntegerPair>
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public int X;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public int Y;
+
+    public IntegerPair(int x, int y)
+    {
+        X = x;
+        Y = y;
+    }
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public static readonly IntegerPair Zero = new IntegerPair(0, 0);
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public static readonly IntegerPair Default = Zero;
+
+    public bool Equals(IntegerPair other) => other.X == X && other.Y == Y;
+
+    public override bool Equals(object? obj)
+    {
+        // Boxed values of other types, and null, compare unequal.
+        if (obj is not IntegerPair) { return false; }
+
+        return Equals((IntegerPair) obj);
+    }
+
+    /// <summary>
+    /// unchecked lets X * 397 wrap instead of throwing under checked builds. For example, (1, 2)
+    /// hashes to 397 ^ 2 = 399. Values equal under Equals always hash the same.
+    /// </summary>
+    public override int GetHashCode()
+    {
+        unchecked
+        {
+            return (X * 397) ^ Y;
+        }
+    }
+
+    public static bool operator ==(IntegerPair left, IntegerPair right) => left.Equals(right);
+    public static bool operator !=(IntegerPair left, IntegerPair right) => !left.Equals(right);
+    public override string ToString() => string.Format(StringTable.lha(873910696), X, Y);
+}
+
+internal class BinaryRecord : azu
+{
+    private readonly short shortOne;
+    private readonly short shortTwo;
+    private readonly ushort ushortOne;
+    private readonly ushort ushortTwo;
+    private readonly ushort ushortThree;
+
+    public BinaryRecord(
+        FourCcChunk chunk,
+        ushort field1,
+        short field2,
+        ushort field3,
+        ushort field4,
+        ushort field5,
+        short field6,
+        short field7,
+        short field8,
+        short field9,
+        short field10,
+        short field11,
+        short field12,
+        short field13,
+        short field14,
+        short field15,
+        short field16,
+        IReadOnlyList<byte> field17,
+        IReadOnlyList<uint> field18,
+        string field19,
+        ushort field20,
+        ushort field21,
+        ushort field22,
+        short field23,
+        short field24,
+        short field25,
+        ushort field26,
+        ushort field27,
+        uint field28,
+        uint field29,
+        short shortOne,
+        short shortTwo,
+        ushort ushortOne,
+        ushort ushortTwo,
+        ushort ushortThree
+    )
+        : base(chunk, field1, field2, field3, field4, field5, field6, field7, field8, field9, field10, field11, field12, field13, field14, field15, field16, field17, field18, field19, field20, field21, field22, field23, field24, field25, field26, field27, field28, field29)
+    {
+        this.shortOne = shortOne;
+        this.shortTwo = shortTwo;
+        this.ushortOne = ushortOne;
+        this.ushortTwo = ushortTwo;
+        this.ushortThree = ushortThree;
+    }
+
+    public short GetShortOne() => shortOne;
+    public short GetShortTwo() => shortTwo;
+    public ushort GetUshortOne() => ushortOne;
+    public ushort GetUshortTwo() => ushortTwo;
+    public ushort GetUshortThree() => ushortThree;
+
+    /// <summary>
+    /// The base fields go first, then two shorts and three ushorts in exactly this order. A reader
+    /// must consume them in the same sequence.
+    /// </summary>
+    public override void WriteTo(Stream stream)
+    {
+        base.WriteTo(stream);
+
+        BinaryHelper.lcv(stream, GetShortOne());
+        BinaryHelper.lcv(stream, GetShortTwo());
+        BinaryHelper.lcu(stream, GetUshortOne());
+        BinaryHelper.lcu(stream, GetUshortTwo());
+        BinaryHelper.lcu(stream, GetUshortThree());
+    }
+}
+
+[AttributeUsage(AttributeTargets.Method)]
+internal sealed class MethodMarkerAttribute2 : Attribute
+{
+    public MethodMarkerAttribute2() { }
+}
+
+internal sealed class ProximityGrouper : IItemSequenceMapper
+{
+    public enum DetectionStrategiesType
+    {
+        Any = 0,
+        Vertical = 1,
+        Horizontal = 2
+    }
+
+    private enum GraphLocationRelativePosition
+    {
+        None = 0,
+        Before = 1,
+        Meets = 2,
+        Overlaps = 3,
+        Starts = 4,
+        During = 5,
+        Finishes = 6,
+        After = 7,
+        MetBy = 8,
+        OverlappedBy = 9,
+        StartedBy = 10,
+        Contains = 11,
+        FinishedBy = 12,
+        Same = 13
+    }
+
+    private readonly bool includeSelf;
+    private readonly DetectionStrategiesType mode;
+    private readonly double threshold;
+    private Func<ItemRecord, ItemRecord, double, bool> predicate;
+
+    /// <summary>
+    /// When includeSelf is true, each predicate also passes for pairs where a has the lower average
+    /// layer. Items that do not lead spatially can still come first that way. The default threshold
+    /// is 5 units.
+    /// </summary>
+    public ProximityGrouper(double threshold = 5d, DetectionStrategiesType mode = DetectionStrategiesType.Horizontal, bool includeSelf = true)
+    {
+        this.threshold = threshold;
+        this.mode = mode;
+        this.includeSelf = includeSelf;
+        switch (GetMode())
+        {
+            case DetectionStrategiesType.Horizontal:
+                if (GetIncludeSelf())
+                    predicate = (d, e, f) => IsBeforeHorizontally(d, e, f) || HasLowerAverageLayer(d, e);
+                else
+                    predicate = IsBeforeHorizontally;
+                break;
+            case DetectionStrategiesType.Vertical:
+                if (GetIncludeSelf())
+                    predicate = (d, e, f) => IsBeforeVertically(d, e, f) || HasLowerAverageLayer(d, e);
+                else
+                    predicate = IsBeforeVertically;
+                break;
+            default:
+                if (GetIncludeSelf())
+                    predicate = (d, e, f) => IsBeforeOnEitherAxis(d, e, f) || HasLowerAverageLayer(d, e);
+                else
+                    predicate = IsBeforeOnEitherAxis;
+                break;
+        }
+    }
+
+    private static readonly ProximityGrouper DefaultInstance = new ProximityGrouper(5d, DetectionStrategiesType.Horizontal, true);
+    public static ProximityGrouper GetDefault() => DefaultInstance;
+    public bool GetIncludeSelf() => includeSelf;
+    public DetectionStrategiesType GetMode() => mode;
+    public double GetThreshold() => threshold;
+
+    /// <summary>
+    /// Orders items greedily. Each round takes the remaining item whose list holds the most others,
+    /// yields it, then removes its index from every other list, so the counts shrink as items
+    /// leave. Ties go to the first entry the dictionary enumerates. Each index is yielded exactly
+    /// once, and an empty list yields nothing. As an iterator, nothing runs until the first
+    /// MoveNext.
+    /// </summary>
+    public IEnumerable<ItemRecord> MapItems(IReadOnlyList<ItemRecord> m)
+    {
+        int max, j = 0;
+        Dictionary<int, List<int>> sortDictionary = GetSortDictionary(m, GetThreshold());
+
+        while (sortDictionary.Count > 0)
+        {
+            var countWithMaxListItems = sortDictionary.Max(r => r.Value.Count);
+            var lowestNumberedItemWithMaxListItems = sortDictionary
+                .FirstOrDefault(item => item.Value.Count == countWithMaxListItems);
+
+            sortDictionary.Remove(lowestNumberedItemWithMaxListItems.Key);
+            max = lowestNumberedItemWithMaxListItems.Key;
+            // Without this removal the counts would stay fixed and the order would depend only on
+            // the first pass.
+            foreach (var item in sortDictionary)
+                item.Value.Remove(max);
+
+            var record = m[max];
+            // Stamps the record with its output position. The first yielded record gets 0, the
+            // next 1, and so on.
+            record.yhm(j++);
+            yield return record;
+        }
+    }
+
+    /// <summary>
+    /// Maps each item index to the indices of the items for which the ordering predicate holds.
+    /// </summary>
+    private Dictionary<int, List<int>> GetSortDictionary(IReadOnlyList<ItemRecord> locations, double threshold)
+    {
+        Dictionary<int, List<int>> dictionary = new Dictionary<int, List<int>>();
+        for (int j = 0; j < locations.Count; j++)
+            dictionary.Add(j, new List<int>());
+
+        // Runs the predicate n*(n-1) times. For example, 100 items cost 9,900 calls, each doing
+        // several bound lookups. Self pairs are skipped, so no list ever contains its own key.
+        for (int i = 0; i < locations.Count; i++)
+        {
+            ItemRecord a = locations[i];
+            for (int j = 0; j < locations.Count; j++)
+            {
+                if (i != j)
+                {
+                    ItemRecord b = locations[j];
+                    if (predicate(a, b, threshold)) dictionary[i].Add(j);
+                }
+            }
+        }
+        return dictionary;
+    }
+
+    /// <summary>
+    /// Compares the mean layer of all annotations under each item. LINQ Average throws
+    /// InvalidOperationException on an empty sequence, so each item needs at least one annotation
+    /// whenever this tiebreak is reached.
+    /// </summary>
+    private static bool HasLowerAverageLayer(ItemRecord a, ItemRecord b)
+    {
+        double val1 = a.yhe().SelectMany(group => group.svy()).SelectMany(item => item.abiz()).Select(annotation => annotation.GetLayer()).Average();
+        double val2 = b.yhe().SelectMany(group => group.svy()).SelectMany(item => item.abiz()).Select(annotation => annotation.GetLayer()).Average();
+
+        return val1 < val2;
+    }
+
+    /// <summary>
+    /// Holds if either axis reports Before, Meets or Overlaps. The result can be true for both (a,
+    /// b) and (b, a).
+    /// </summary>
+    private static bool IsBeforeOnEitherAxis(ItemRecord a, ItemRecord b, double absoluteDelta)
+    {
+        GraphLocationRelativePosition x = GetXRelativePosition(a, b, absoluteDelta);
+        GraphLocationRelativePosition y = GetYRelativePosition(a, b, absoluteDelta);
+        return x == GraphLocationRelativePosition.Before || y == GraphLocationRelativePosition.Before ||
+               x == GraphLocationRelativePosition.Meets || y == GraphLocationRelativePosition.Meets ||
+               x == GraphLocationRelativePosition.Overlaps || y == GraphLocationRelativePosition.Overlaps;
+    }
+
+    /// <summary>
+    /// The X relation is primary and the Y relation secondary.
+    /// </summary>
+    private static bool IsBeforeHorizontally(ItemRecord a, ItemRecord b, double absoluteDelta)
+    {
+        GraphLocationRelativePosition first = GetXRelativePosition(a, b, absoluteDelta);
+        GraphLocationRelativePosition second = GetYRelativePosition(a, b, absoluteDelta);
+        return IsBeforeOnAxes(first, second);
+    }
+
+    /// <summary>
+    /// Same rule as the horizontal check with the axes swapped: Y is primary and X secondary.
+    /// </summary>
+    private static bool IsBeforeVertically(ItemRecord a, ItemRecord b, double absoluteDelta)
+    {
+        GraphLocationRelativePosition first = GetYRelativePosition(a, b, absoluteDelta);
+        GraphLocationRelativePosition second = GetXRelativePosition(a, b, absoluteDelta);
+        return IsBeforeOnAxes(first, second);
+    }
+
+    /// <summary>
+    /// Returns true when the primary axis says Before or Meets. Otherwise it needs the secondary
+    /// axis to lead (Before, Meets or Overlaps) while the primary relation is one of the listed
+    /// ones. For example, primary During with secondary Before gives true, but primary After with
+    /// secondary Before gives false. None is not listed, so it never counts on the primary axis.
+    /// </summary>
+    private static bool IsBeforeOnAxes(GraphLocationRelativePosition first, GraphLocationRelativePosition second)
+    {
+        if (first == GraphLocationRelativePosition.Before || first == GraphLocationRelativePosition.Meets)
+            return true;
+
+        bool secondLeads = second == GraphLocationRelativePosition.Before ||
+                           second == GraphLocationRelativePosition.Meets ||
+                           second == GraphLocationRelativePosition.Overlaps;
+
+        if (first == GraphLocationRelativePosition.Overlaps && secondLeads)
+            return true;
+
+        return secondLeads &&
+               (first == GraphLocationRelativePosition.Before ||
+                first == GraphLocationRelativePosition.Meets ||
+                first == GraphLocationRelativePosition.Overlaps ||
+                first == GraphLocationRelativePosition.Starts ||
+                first == GraphLocationRelativePosition.FinishedBy ||
+                first == GraphLocationRelativePosition.Same ||
+                first == GraphLocationRelativePosition.During ||
+                first == GraphLocationRelativePosition.Contains ||
+                first == GraphLocationRelativePosition.Finishes ||
+                first == GraphLocationRelativePosition.StartedBy ||
+                first == GraphLocationRelativePosition.OverlappedBy);
+    }
+
+    /// <summary>
+    /// absoluteDelta widens every boundary comparison. With a delta of 5, an item ending at x = 96
+    /// is still compared as if it touches one starting at x = 100. The first matching test decides
+    /// the result, so the order of these tests matters.
+    /// </summary>
+    private static GraphLocationRelativePosition GetXRelativePosition(
+        ItemRecord a,
+        ItemRecord b,
+        double absoluteDelta
+    )
+    {
+        // This test and the next one are exact complements, so one of them always returns here.
+        if (a.yhd().MaxX() < b.yhd().MinX() - absoluteDelta) return GraphLocationRelativePosition.Before;
+        if (a.yhd().MaxX() >= b.yhd().MinX() - absoluteDelta) return GraphLocationRelativePosition.After;
+        if ((b.yhd().MinX() - absoluteDelta <= a.yhd().MaxX()) &&
+            (a.yhd().MaxX() <= b.yhd().MinX() + absoluteDelta))
+            return GraphLocationRelativePosition.Meets;
+        if ((b.yhd().MinX() - absoluteDelta > a.yhd().MaxX()) &&
+            (a.yhd().MaxX() > b.yhd().MinX() + absoluteDelta))
+            return GraphLocationRelativePosition.MetBy;
+        if ((a.yhd().MinX() < b.yhd().MinX() - absoluteDelta) &&
+            (b.yhd().MinX() + absoluteDelta < a.yhd().MaxX()) &&
+            (a.yhd().MaxX() < b.yhd().MaxX() - absoluteDelta))
+            return GraphLocationRelativePosition.Overlaps;
+        if ((a.yhd().MinX() >= b.yhd().MinX() - absoluteDelta) &&
+            (b.yhd().MinX() + absoluteDelta >= a.yhd().MaxX()) &&
+            (a.yhd().MaxX() >= b.yhd().MaxX() - absoluteDelta))
+            return GraphLocationRelativePosition.OverlappedBy;
+        if ((b.yhd().MinX() - absoluteDelta <= a.yhd().MinX()) &&
+            (a.yhd().MinX() <= b.yhd().MinX() + absoluteDelta) &&
+            (a.yhd().MaxX() < b.yhd().MaxX() - absoluteDelta))
+            return GraphLocationRelativePosition.Starts;
+        if ((b.yhd().MinX() - absoluteDelta > a.yhd().MinX()) &&
+            (a.yhd().MinX() > b.yhd().MinX() + absoluteDelta) &&
+            (a.yhd().MaxX() >= b.yhd().MaxX() - absoluteDelta))
+            return GraphLocationRelativePosition.StartedBy;
+        if ((a.yhd().MinX() > b.yhd().MinX() + absoluteDelta) &&
+            (a.yhd().MaxX() < b.yhd().MaxX() - absoluteDelta))
+            return GraphLocationRelativePosition.During;
+        if ((a.yhd().MinX() <= b.yhd().MinX() + absoluteDelta) &&
+            (a.yhd().MaxX() >= b.yhd().MaxX() - absoluteDelta))
+            return GraphLocationRelativePosition.Contains;
+        if ((a.yhd().MinX() > b.yhd().MinX() + absoluteDelta) &&
+            (b.yhd().MaxX() - absoluteDelta <= a.yhd().MaxX()) &&
+            (a.yhd().MaxX() <= b.yhd().MaxX() + absoluteDelta))
+            return GraphLocationRelativePosition.Finishes;
+        if ((a.yhd().MinX() <= b.yhd().MinX() + absoluteDelta) &&
+            (b.yhd().MaxX() - absoluteDelta > a.yhd().MaxX()) &&
+            (a.yhd().MaxX() > b.yhd().MaxX() + absoluteDelta))
+            return GraphLocationRelativePosition.FinishedBy;
+        if ((b.yhd().MinX() - absoluteDelta <= a.yhd().MinX()) &&
+            (a.yhd().MinX() <= b.yhd().MinX() + absoluteDelta) &&
+            (b.yhd().MaxX() - absoluteDelta <= a.yhd().MaxX()) &&
+            (a.yhd().MaxX() <= b.yhd().MaxX() + absoluteDelta))
+            return GraphLocationRelativePosition.Same;
+
+        return GraphLocationRelativePosition.None;
+    }
+
+    /// <summary>
+    /// Mirrors the X classification, but the relation names sit on the opposite branches. Keep the
+    /// two methods in step when changing either.
+    /// </summary>
+    private static GraphLocationRelativePosition GetYRelativePosition(
+        ItemRecord a,
+        ItemRecord b,
+        double absoluteDelta
+    )
+    {
+        if (a.yhd().MaxY() < b.yhd().MinY() - absoluteDelta) return GraphLocationRelativePosition.After;
+        if (a.yhd().MaxY() >= b.yhd().MinY() - absoluteDelta) return GraphLocationRelativePosition.Before;
+        if ((b.yhd().MinY() - absoluteDelta <= a.yhd().MaxY()) &&
+            (a.yhd().MaxY() <= b.yhd().MinY() + absoluteDelta))
+            return GraphLocationRelativePosition.MetBy;
+        if ((b.yhd().MinY() - absoluteDelta > a.yhd().MaxY()) &&
+            (a.yhd().MaxY() > b.yhd().MinY() + absoluteDelta))
+            return GraphLocationRelativePosition.Meets;
+        if ((a.yhd().MinY() < b.yhd().MinY() - absoluteDelta) &&
+            (b.yhd().MinY() + absoluteDelta < a.yhd().MaxY()) &&
+            (a.yhd().MaxY() < b.yhd().MaxY() - absoluteDelta))
+            return GraphLocationRelativePosition.OverlappedBy;
+        if ((a.yhd().MinY() >= b.yhd().MinY() - absoluteDelta) &&
+            (b.yhd().MinY() + absoluteDelta >= a.yhd().MaxY()) &&
+            (a.yhd().MaxY() >= b.yhd().MaxY() - absoluteDelta))
+            return GraphLocationRelativePosition.Overlaps;
+        if ((b.yhd().MinY() - absoluteDelta <= a.yhd().MinY()) &&
+            (a.yhd().MinY() <= b.yhd().MinY() + absoluteDelta) &&
+            (a.yhd().MaxY() < b.yhd().MaxY() - absoluteDelta))
+            return GraphLocationRelativePosition.StartedBy;
+        if ((b.yhd().MinY() - absoluteDelta > a.yhd().MinY()) &&
+            (a.yhd().MinY() > b.yhd().MinY() + absoluteDelta) &&
+            (a.yhd().MaxY() >= b.yhd().MaxY() - absoluteDelta))
+            return GraphLocationRelativePosition.Starts;
+        if ((a.yhd().MinY() > b.yhd().MinY() + absoluteDelta) &&
+            (a.yhd().MaxY() < b.yhd().MaxY() - absoluteDelta))
+            return GraphLocationRelativePosition.Contains;
+        if ((a.yhd().MinY() <= b.yhd().MinY() + absoluteDelta) &&
+            (a.yhd().MaxY() >= b.yhd().MaxY() - absoluteDelta))
+            return GraphLocationRelativePosition.During;
+        if ((a.yhd().MinY() > b.yhd().MinY() + absoluteDelta) &&
+            (b.yhd().MaxY() - absoluteDelta <= a.yhd().MaxY()) &&
+            (a.yhd().MaxY() <= b.yhd().MaxY() + absoluteDelta))
+            return GraphLocationRelativePosition.FinishedBy;
+        if ((a.yhd().MinY() <= b.yhd().MinY() + absoluteDelta) &&
+            (b.yhd().MaxY() - absoluteDelta > a.yhd().MaxY()) &&
+            (a.yhd().MaxY() > b.yhd().MaxY() + absoluteDelta))
+            return GraphLocationRelativePosition.Finishes;
+        if ((b.yhd().MinY() - absoluteDelta <= a.yhd().MinY()) &&
+            (a.yhd().MinY() <= b.yhd().MinY() + absoluteDelta) &&
+            (b.yhd().MaxY() - absoluteDelta <= a.yhd().MaxY()) &&
+            (a.yhd().MaxY() <= b.yhd().MaxY() + absoluteDelta))
+            return GraphLocationRelativePosition.Same;
+
+        return GraphLocationRelativePosition.None;
+    }
+}
+
+internal sealed class DecimalValue : IBlobSerializer
+{
+    public const string Symbol = "Ts";
+    private readonly decimal value;
+    public DecimalValue(decimal value) { this.value = value; }
+    public string GetText() => StringTable.lha(873881725);
+    public decimal GetValue() => value;
+    /// <summary>
+    /// The decimal is converted to double for the context, so digits beyond double precision are
+    /// lost.
+    /// </summary>
+    public void SaveTo(IDrawingContext context) { context.Rotate((double) GetValue()); }
+
+    /// <summary>
+    /// Writes the value followed by its command text.
+    /// </summary>
+    public void LoadFrom(Stream stream)
+    {
+        StreamEncoder.abhb(stream, GetValue(), StringTable.lha(873881725));
+    }
+
+    public override string ToString() => string.Format(StringTable.lha(873896162), GetValue(), StringTable.lha(873881725));
+}
+
+internal sealed class CheckboxItem : NamedItemBase
+{
+    private readonly ChoiceValue source;
+    private readonly InternedString layout;
+    private readonly bool defaultChecked;
+
+    public CheckboxItem(
+        PropertyMap properties,
+        string name,
+        ChoiceValue source,
+        MediaInfo media,
+        InternedString layout,
+        bool defaultChecked,
+        int? pageIndex,
+        RotatedRectangle? bounds
+    ) : base(properties, name, (uint)source, FormFieldKind.Checkbox, media, pageIndex, bounds)
+    {
+        this.source = source;
+        this.layout = layout;
+        this.defaultChecked = defaultChecked;
+    }
+
+    public ChoiceValue GetSource() => source;
+    public InternedString GetLayout() => layout;
+    public bool IsDefaultChecked() => defaultChecked;
+}
+
+internal sealed class DecimalAmount : IBlobSerializer
+{
+    public const string Symbol = "G";
+    private readonly decimal amount;
+
+    public DecimalAmount(decimal amount) { this.amount = amount; }
+
+    public string GetText() => StringTable.lha(873913532);
+    public decimal GetAmount() => amount;
+    public void SaveTo(IDrawingContext context) { context.__ne6ba878e92080abeb2e8c1e4().sta().__n71ce751c7f409bfe2fc8baaa(GetAmount()); }
+
+    /// <summary>
+    /// Writes the amount followed by its command text.
+    /// </summary>
+    public void LoadFrom(Stream stream)
+    {
+        StreamEncoder.abhb(stream, GetAmount(), StringTable.lha(873913532));
+    }
+
+    public override string ToString() => string.Format(StringTable.lha(873896162), GetAmount(), StringTable.lha(873913532));
+}
+
+internal abstract class PatternBase : IPointSource
+{
+    private readonly FillStyle primary;
+    private readonly PropertyMap left;
+    private readonly PropertyMap right;
+    private readonly TransformMatrix mode;
+    /// <summary>
+    /// Every pattern reports the Pattern color space.
+    /// </summary>
+    private readonly ColorSpaceKind colorSpace = ColorSpaceKind.Pattern;
+
+    protected internal PatternBase(FillStyle primary, PropertyMap left, PropertyMap right, TransformMatrix mode)
+    {
+        this.primary = primary;
+        this.left = left;
+        this.right = right;
+        this.mode = mode;
+    }
+
+    public FillStyle GetPrimary() => primary;
+    public PropertyMap GetLeft() => left;
+    public PropertyMap GetRight() => right;
+    public TransformMatrix GetMode() => mode;
+
+    public ColorSpaceKind __nc684e01f93dbfe97ba56c562() => colorSpace;
+
+    /// <summary>
+    /// A pattern has no coordinate triple, so this always throws.
+    /// </summary>
+    public (double, double, double) GetCoordinates() =>
+        throw new InvalidOperationException(StringTable.lha(873886864));
+
+    public override string ToString() => string.Format(StringTable.lha(873886950), GetPrimary());
+}

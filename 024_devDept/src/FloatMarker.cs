@@ -1,0 +1,39 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// Singleton drawing-stream operator for the fill command.
+/// </summary>
+internal sealed class FloatMarker : IBlobSerializer
+{
+    public const string Symbol = "f";
+
+    private FloatMarker() { }
+
+    public static readonly FloatMarker Instance = new FloatMarker();
+
+    [SpecialName]
+    public string GetText()
+    {
+        return afn.lha(873858762);
+    }
+
+    public void SaveTo(IDrawingContext context)
+    {
+        context.DrawImage((FontDescriptor)2, false);
+    }
+
+    /// <summary>
+    /// Writes the operator name and then the operator terminator, in that order.
+    /// </summary>
+    public void LoadFrom(Stream stream)
+    {
+        StreamEncoder.abgw(stream, afn.lha(873858762), false);
+        StreamEncoder.abgz(stream);
+    }
+
+    public override string ToString()
+    {
+        return afn.lha(873858762);
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+internal static class ItemExtensions
+{
+	/// <summary>
+	/// The index must lie within the list, and the item there must be a PdfNumber; otherwise a
+	/// ParseException is thrown.
+	/// </summary>
+	public static PdfNumber GetItemAt(this PdfArray array, int index)
+	{
+		if (array == null)
+		{
+			throw new ArgumentNullException(StringTable.Get(873973870));
+		}
+		if (index < 0 || index >= array.GetItems().Count)
+		{
+			throw new ArgumentOutOfRangeException(string.Format(StringTable.Get(873973845), index, array));
+		}
+		PdfNumber number = (object)array.GetItems()[index] as PdfNumber;
+		if (number != null)
+		{
+			return number;
+		}
+		throw new ParseException(string.Format(StringTable.Get(873973905), index, array));
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Diagnostics;
+
+/// <summary>
+/// Wraps a PageKey as a PdfObject; two wrappers are equal when their keys are equal.
+/// </summary>
+internal sealed class KeyWrapper : IValueHolder<PageKey>, PdfObject, IEquatable<PdfObject>
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private readonly PageKey value;
+    public KeyWrapper(PageKey key)
+    {
+        value = key;
+    }
+
+    #region Public methods
+
+    public PageKey __n35b49398c8deed77254ffb79() => value;
+
+    #endregion
+
+    #region Methods
+
+    public bool Equals(PdfObject other)
+    {
+        if (ReferenceEquals(this, other))
+        {
+            return true;
+        }
+
+        // A non-wrapper or null compares unequal.
+        if (!(other is KeyWrapper wrapper))
+        {
+            return false;
+        }
+
+        return __n35b49398c8deed77254ffb79().Equals(wrapper.__n35b49398c8deed77254ffb79());
+    }
+
+    public override string ToString()
+    {
+        return $"MATRIX({__n35b49398c8deed77254ffb79()})";
+    }
+
+    #endregion
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+
+internal sealed class ListBoxControl : NamedItemBase
+{
+    private readonly cdv style;
+
+    private readonly IReadOnlyList<TagInfo2> entries;
+    private readonly IReadOnlyList<string> labels;
+    private readonly IReadOnlyList<int> selections;
+    private readonly int maxItems;
+    /// <summary>
+    /// Entries and labels are required; selections may be null, and a missing maxItems becomes
+    /// zero.
+    /// </summary>
+    public ListBoxControl(PropertyMap properties, string name, cdv style, MediaInfo media, IReadOnlyList<TagInfo2> entries, IReadOnlyList<string> labels, IReadOnlyList<int> selections, int? maxItems, int? displayOrder, RotatedRectangle? bounds) :
+        base(properties, name, (uint) style, FormFieldKind.ListBox, media, displayOrder, bounds) {
+        this.style = style;
+
+        if (entries == null) {
+            throw new ArgumentNullException(StringTable.lha(873906191));
+        }
+
+        if (labels == null) {
+            throw new ArgumentNullException(StringTable.lha(873906298));
+        }
+
+        this.entries = entries;
+        this.labels = labels;
+        this.selections = selections;
+        this.maxItems = maxItems.GetValueOrDefault();
+    }
+
+    public cdv GetStyle()
+    {
+        return this.style;
+    }
+
+    [BindingAttribute2]
+    public IReadOnlyList<TagInfo2> Entries
+    {
+        get { return this.entries; }
+    }
+
+    [BindingAttribute2]
+    public IReadOnlyList<string> Labels
+    {
+        get { return this.labels; }
+    }
+
+    [AllowNull]
+    public IReadOnlyList<int> Selections {
+        get {
+            return this.selections;
+        }
+    }
+
+    public int GetMaxItems() {
+        return this.maxItems;
+    }
+
+    /// <summary>
+    /// True only when the style equals cdv.MultiSelect.
+    /// </summary>
+    public bool IsCompactStyle() {
+        return this.GetStyle().Equals(cdv.MultiSelect);
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+
+/// <summary>
+/// ILogWriter that discards every message and exception passed to it.
+/// </summary>
+internal sealed class NullLogger : ILogWriter
+{
+    public NullLogger()
+    {
+    }
+
+    public void LogWarning(string log)
+    {
+    }
+
+    public void LogWarning(string log, Exception ex)
+    {
+    }
+
+    public void LogDebug(string log)
+    {
+    }
+
+    public void __ncc3529c71fbaf853e7ecad34(string log)
+    {
+    }
+
+    public void __ncc3529c71fbaf853e7ecad34(string log, Exception ex)
+    {
+    }
+}

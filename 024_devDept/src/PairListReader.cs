@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.IO.Compression;
+
+internal sealed class PairListReader : IRenderPass<PdfNumber>
+{
+    public PairListReader()
+    {
+    }
+
+    /// <summary>
+    /// Reads up to ksk() pairs of bounds; a matching end marker stops early.
+    /// </summary>
+    public void Visit(PdfNumber repair, IItemSource backup, ResultBuilder restore)
+    {
+        List<CodeEntry> points = new List<CodeEntry>(repair.ksk());
+
+        for (int i = 0; i < repair.ksk(); i++)
+        {
+            // The item stream running out before the count is reached is an error, not an early
+            // stop.
+            if (!backup.HasItem())
+                throw new InvalidOperationException(StringTable.lha(873969137));
+
+            // Skips the marker check when the item is not an EndMarker, so a Bound falls through
+            // to the x read.
+            EndMarker tokenType = backup.GetItem() as EndMarker;
+            if (tokenType != null && tokenType.__n35b49398c8deed77254ffb79() == StringTable.lha(873969092))
+                break;
+
+            Bound xExpr = backup.GetItem() as Bound;
+            if (xExpr == null)
+                throw new InvalidOperationException(StringTable.lha(873966140) + backup.GetItem());
+
+            Bound yExpr;
+            if (!backup.HasItem())
+                throw new InvalidOperationException(StringTable.lha(873966140) + backup.GetItem());
+            yExpr = backup.GetItem() as Bound;
+            if (yExpr == null)
+                throw new InvalidOperationException(StringTable.lha(873966140) + backup.GetItem());
+
+            // Each entry pairs the values from two consecutive bounds, x first, then y.
+            points.Add(new CodeEntry(xExpr.aakw(), yExpr.aakw()));
+        }
+
+        // Receives the list even when an end marker came first and it is empty.
+        restore.SetLayers(points);
+    }
+}

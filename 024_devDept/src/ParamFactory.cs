@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+
+internal static class ParamFactory
+{
+    /// <summary>
+    /// Never returns null; any case not matched below yields a new, empty PropertyMap. A negative
+    /// index throws even when it would be ignored.
+    /// </summary>
+    public static PropertyMap FindElement(PropertyMap map, int index)
+    {
+        if (map == null)
+        {
+            throw new ArgumentNullException(StringTable.GetString(873864763));
+        }
+        if (index < 0)
+        {
+            throw new ArgumentOutOfRangeException(StringTable.GetString(873864742), StringTable.GetString(873864749));
+        }
+        PdfObject kind = ItemLookupExtensions.FindItem(map, InternedString.nel, InternedString.nec);
+        PdfObject value = ItemLookupExtensions.FindItem(map, InternedString.nbp, InternedString.ncy);
+        // When kind is a name, the single dictionary is returned and index is ignored.
+        if (kind is InternedString)
+        {
+            PropertyMap dictionary = value as PropertyMap;
+            if (dictionary != null)
+            {
+                return dictionary;
+            }
+        }
+        else if (kind is PdfArray)
+        {
+            PdfArray array = value as PdfArray;
+            // An index at or past the end, or an element that is not a dictionary, falls through
+            // to the empty map.
+            if (array != null && index < array.__n35b49398c8deed77254ffb79().Count)
+            {
+                PropertyMap element = array.__n35b49398c8deed77254ffb79()[index] as PropertyMap;
+                if (element != null)
+                {
+                    return element;
+                }
+            }
+        }
+        return new PropertyMap(new Dictionary<InternedString, PdfObject>());
+    }
+}

@@ -1,0 +1,33 @@
+internal static class ParameterResolvers {
+  /// <summary>
+  /// Returns the count only when the key is present and holds a number; a missing key or a
+  /// non-number value throws.
+  /// </summary>
+  public static int ResolveFirstCount( PropertyMap map ) {
+    if ( map.TryGet( InternedString.nen, out PdfObject value ) && value is PdfNumber number ) {
+      return number.ksk();
+    }
+
+    throw new ImageFormatException( string.Format( StringTable.lha( 873971348 ), ( object ) map ) );
+  }
+
+  public static int ResolveSecondCount( PropertyMap map ) {
+    if ( map.TryGet( InternedString.nht, out PdfObject value ) && value is PdfNumber number ) {
+      return number.ksk();
+    }
+
+    throw new ImageFormatException( string.Format( StringTable.lha( 873971348 ), ( object ) map ) );
+  }
+
+  /// <summary>
+  /// The related map must resolve through the compiler or a format exception is thrown before any
+  /// color-space work.
+  /// </summary>
+  public static RenderSettings ResolveRelated( IBlobCompiler compiler, PropertyMap map ) {
+    if ( !ByteSequenceMerger.irt<PropertyMap>( map, InternedString.nfd, compiler, out PropertyMap related ) ) {
+      throw new ImageFormatException( string.Format( StringTable.lha( 873971527 ), ( object ) map ) );
+    }
+
+    return ColorSpace.ptk( related, compiler );
+  }
+}

@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Diagnostics.CodeAnalysis;
+
+/// <summary>
+/// Bundles the settings, value range, resource source, cache and code table needed for curve
+/// queries. It only holds references and does not copy them.
+/// </summary>
+internal class QueryContext
+{
+	readonly Layer2 options;
+	readonly Bounds range;
+	readonly IResourceLookup2 source;
+	readonly Either<FontGlyphCache, CurveCache> lookup;
+	readonly CodeTableBase resolver;
+
+	internal QueryContext(Layer2 c, Bounds x, IResourceLookup2 a, Either<FontGlyphCache, CurveCache> m, CodeTableBase r)
+	{
+		options = c;
+		range = x;
+		source = a;
+		lookup = m;
+		resolver = r;
+	}
+
+	internal Layer2 GetOptions() => options;
+
+	internal Bounds GetRange() => range;
+
+	internal IResourceLookup2 GetSource() => source;
+
+	internal Either<FontGlyphCache, CurveCache> GetLookup() => lookup;
+
+	public CodeTableBase GetResolver() => resolver;
+
+	#region [class] Convenience methods
+
+	public TransformMatrix GetDefaultUnit() => GetOptions().CoreUnits();
+
+	public string GetName() => GetOptions()?.Identifier();
+
+	/// <summary>
+	/// Returns zero when no options are set, so callers never have to handle a null tolerance.
+	/// </summary>
+	public decimal GetScale() => GetOptions()?.ParameterTolerance() ?? decimal.Zero;
+
+	/// <summary>
+	/// Bounds of the curve for a tag within the start and end range. The glyph-cache variant is not
+	/// supported and throws. Returns null when the second cache is absent.
+	/// </summary>
+	public RotatedRectangle? FindLocation(string tag)
+	{
+		var start = GetStartBound(tag);
+		var end = GetEndBound(tag);
+
+		if (GetLookup().TryGetFirst(out var _))
+		{
+			throw new NotImplementedException(StringTable.Get(873872491));
+		}
+		if (!GetLookup().TryGetSecond(out var model))
+		{
+			return null;
+		}
+
+		var edge = model.GetCurve(tag, (double)start, (double)end);
+		var point = VectorPath.GetBounds(edge.GetSeries());
+
+		// When the series has no bounds, this falls back to a rectangle at the origin using the
+		// curve threshold as width (0 if null) and the frame height.
+		if (point.HasValue)
+		{
+			return point;
+		}
+
+		var frame = GetOptions().Frame();
+		double x = 0, y = 0;
+		var lenghtAsDouble = edge.GetThreshold();
+
+		return new RotatedRectangle(x, y, lenghtAsDouble ?? 0, frame.Height());
+	}
+
+	/// <summary>
+	/// Same lookup as FindMatches, but a missing cache gives false instead of null.
+	/// </summary>
+	public bool TryFindMatches(string tag, out IReadOnlyList<VectorPath> data)
+	{
+		var start = GetStartBound(tag);
+		var end = GetEndBound(tag);
+
+		if (GetLookup().TryGetFirst(out var _))
+		{
+			throw new NotImplementedException(StringTable.Get(873872491));
+		}
+		if (!GetLookup().TryGetSecond(out var model))
+		{
+			data = null;
+			return false;
+		}
+
+		data = model.GetCurve(tag, (double)start, (double)end).GetSeries();
+		return true;
+	}
+
+	public IReadOnlyList<VectorPath> FindMatches(string tag)
+	{
+		var start = GetStartBound(tag);
+		var end = GetEndBound(tag);
+
+		if (GetLookup().TryGetFirst(out var _))
+		{
+			throw new NotImplementedException(StringTable.Get(873872491));
+		}
+		if (!GetLookup().TryGetSecond(out var model))
+		{
+			return null;
+		}
+
+		return model.GetCurve(tag, (double)start, (double)end).GetSeries();
+	}
+
+	/// <summary>
+	/// Subclasses may narrow the range per tag. The base class uses the whole range for every tag.
+	/// </summary>
+	protected virtual decimal GetStartBound(string tag) => GetRange().Minimum();
+
+	protected virtual decimal GetEndBound(string tag) => GetRange().Maximum();
+	#endregion
+}
+
+internal struct PointD
+{
+	public double X;
+	public double Y;
+
+	public PointD(double x, double y)
+	{
+		this.X = x;
+		this.Y = y;
+	}
+
+	public PointD(PointD c) : this(c.X, c.Y)
+	{
+	}
+
+	public PointD(IntPoint v) : this((double)v.X, (double)v.Y)
+	{
+	}
+}
+
+[System.AttributeUsage(System.AttributeTargets.Parameter)]
+internal sealed class LabelAttribute3 : System.Attribute
+{
+	public LabelAttribute3() : this(null)
+	{
+	}
+
+	// This is a positional argument
+	public LabelAttribute3([BindingAttribute2] [LabelAttribute3] string text)
+	{
+		this.Text = text;
+	}
+
+	[AllowNull]
+	public string Text { get; private set; }
+}
+
+internal struct FixedBuffer
+{
+	internal byte[] Bytes;
+
+	/// <summary>
+	/// Allocated lazily on first access, so a default struct stays empty until it is read. Because
+	/// this is a struct, copies made before that first call each allocate their own array.
+	/// </summary>
+	public byte[] GetBytes() => Bytes ?? (Bytes = new byte[16]);
+
+	void SetBytes(byte[] b) => Bytes = b;
+
+	internal void CopyFrom(ref FixedBufferLayout a)
+	{
+	}
+
+	/// <summary>
+	/// Sixteen single-byte fields laid out in order, matching the 16-byte size of the buffer above.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+	internal struct FixedBufferLayout
+	{
+		public byte Byte0;
+		public byte Byte1;
+		public byte Byte2;
+		public byte Byte3;
+		public byte Byte4;
+		public byte Byte5;
+		public byte Byte6;
+		public byte Byte7;
+		public byte Byte8;
+		public byte Byte9;
+		public byte Byte10;
+		public byte Byte11;
+		public byte Byte12;
+		public byte Byte13;
+		public byte Byte14;
+		public byte Byte15;
+	}
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// Immutable map. With and Without build a new map and never alter this one.
+/// </summary>
+internal sealed class PropertyMap : 
+  IValueHolder<IReadOnlyDictionary<string, PdfObject>>,
+  PdfObject,
+  IEquatable<PdfObject>,
+  IEquatable<PropertyMap>
+{
+  [DebuggerBrowsable (DebuggerBrowsableState.Never)]
+  private readonly IReadOnlyDictionary<string, PdfObject> entries;
+
+  /// <summary>
+  /// Copies into a fresh dictionary, so later changes to source do not show here. If two keys
+  /// convert to the same string, the later one in enumeration wins.
+  /// </summary>
+  public PropertyMap (IReadOnlyDictionary<InternedString, PdfObject> source)
+  {
+    if (source == null)
+      throw new ArgumentNullException (StringTable.lha (873967015));
+    Dictionary<string, PdfObject> dictionary = new Dictionary<string, PdfObject> (source.Count);
+    foreach (KeyValuePair<InternedString, PdfObject> keyValuePair in (IEnumerable<KeyValuePair<InternedString, PdfObject>>) source)
+      dictionary[keyValuePair.Key.__n35b49398c8deed77254ffb79()] = keyValuePair.Value;
+    this.entries = (IReadOnlyDictionary<string, PdfObject>) dictionary;
+  }
+
+  /// <summary>
+  /// Stores the dictionary without copying. Only With, Without and FromDictionary call it.
+  /// </summary>
+  private PropertyMap (IReadOnlyDictionary<string, PdfObject> values) => this.entries = values;
+
+  [SpecialName]
+  public IReadOnlyDictionary<string, PdfObject> __n35b49398c8deed77254ffb79() => this.entries;
+
+  public bool TryGet (InternedString key, out PdfObject value)
+  {
+    if (key == null)
+      throw new ArgumentNullException (StringTable.lha (873966994));
+    return this.__n35b49398c8deed77254ffb79().TryGetValue (key.__n35b49398c8deed77254ffb79(), out value);
+  }
+
+  /// <summary>
+  /// Returns false with value set to default both when the key is absent and when the stored object
+  /// is not a T.
+  /// </summary>
+  public bool TryGetAs<T> (InternedString key, out T value) where T : PdfObject
+  {
+    value = default (T);
+    PdfObject found;
+    T obj;
+    if (this.TryGet (key, out found) && (object) found is T)
+      obj = (T) (object) found;
+    else
+      return false;
+    value = obj;
+    return true;
+  }
+
+  public bool ContainsKey2 (InternedString key) => this.__n35b49398c8deed77254ffb79().ContainsKey (key.__n35b49398c8deed77254ffb79());
+
+  public PropertyMap With (InternedString key, PdfObject value) => this.With (key.__n35b49398c8deed77254ffb79(), value);
+
+  /// <summary>
+  /// Capacity is Count + 1 to fit a new key. If the key already exists, its value is replaced and
+  /// the count stays the same.
+  /// </summary>
+  public PropertyMap With (string key, PdfObject value)
+  {
+    if (key == null)
+      throw new ArgumentNullException (StringTable.lha (873967001));
+    if (value == null)
+      throw new ArgumentNullException (StringTable.lha (873966980));
+    Dictionary<string, PdfObject> dictionary = new Dictionary<string, PdfObject> (this.__n35b49398c8deed77254ffb79().Count + 1);
+    foreach (KeyValuePair<string, PdfObject> keyValuePair in (IEnumerable<KeyValuePair<string, PdfObject>>) this.__n35b49398c8deed77254ffb79())
+      dictionary[keyValuePair.Key] = keyValuePair.Value;
+    dictionary[key] = value;
+    return new PropertyMap ((IReadOnlyDictionary<string, PdfObject>) dictionary);
+  }
+
+  public PropertyMap Without (InternedString key) => this.Without (key.__n35b49398c8deed77254ffb79());
+
+  /// <summary>
+  /// If the key is absent, the result holds the same entries as this map. Capacity is Count - 1
+  /// only when the key exists, e.g. 5 entries with the key present gives capacity 4.
+  /// </summary>
+  public PropertyMap Without (string key)
+  {
+    PropertyMap.KeyFilter keyFilter = new PropertyMap.KeyFilter ();
+    keyFilter.Key = key;
+    if (keyFilter.Key == null)
+      throw new ArgumentNullException (StringTable.lha (873967091));
+    Dictionary<string, PdfObject> dictionary = new Dictionary<string, PdfObject> (this.__n35b49398c8deed77254ffb79().ContainsKey (keyFilter.Key) ? this.__n35b49398c8deed77254ffb79().Count - 1 : this.__n35b49398c8deed77254ffb79().Count);
+    using (IEnumerator<KeyValuePair<string, PdfObject>> enumerator = System.Linq.Enumerable.Where<KeyValuePair<string, PdfObject>> ((IEnumerable<KeyValuePair<string, PdfObject>>) this.__n35b49398c8deed77254ffb79(), keyFilter.Filter ?? (keyFilter.Filter = new Func<KeyValuePair<string, PdfObject>, bool> (keyFilter.IsNotKey))).GetEnumerator ())
+    {
+      while (enumerator.MoveNext ())
+      {
+        KeyValuePair<string, PdfObject> current = enumerator.Current;
+        dictionary[current.Key] = current.Value;
+      }
+    }
+    return new PropertyMap ((IReadOnlyDictionary<string, PdfObject>) dictionary);
+  }
+
+  /// <summary>
+  /// Wraps the caller's dictionary without copying, so later changes the caller makes through
+  /// another reference will show through this map.
+  /// </summary>
+  public static PropertyMap FromDictionary (IReadOnlyDictionary<string, PdfObject> values) => new PropertyMap (values ?? throw new ArgumentNullException (StringTable.lha (873967102)));
+
+  public bool Equals (PdfObject other) => this.Equals (other as PropertyMap);
+
+  /// <summary>
+  /// The comparison ignores order. It checks the counts first, then looks up every key of other
+  /// here and compares the values with Equals. Same instance returns true at once.
+  /// </summary>
+  public bool Equals (PropertyMap other)
+  {
+    if (other == null)
+      return false;
+    if (this == other)
+      return true;
+    if (this.__n35b49398c8deed77254ffb79().Count != other.__n35b49398c8deed77254ffb79().Count)
+      return false;
+    foreach (KeyValuePair<string, PdfObject> keyValuePair in (IEnumerable<KeyValuePair<string, PdfObject>>) other.__n35b49398c8deed77254ffb79())
+    {
+      PdfObject value;
+      if (!this.__n35b49398c8deed77254ffb79().TryGetValue (keyValuePair.Key, out value) || !value.Equals (keyValuePair.Value))
+        return false;
+    }
+    return true;
+  }
+
+  /// <summary>
+  /// Pairs appear in the dictionary's enumeration order.
+  /// </summary>
+  public override string ToString () => string.Join (StringTable.lha (873895944), System.Linq.Enumerable.Select<KeyValuePair<string, PdfObject>, string> ((IEnumerable<KeyValuePair<string, PdfObject>>) this.__n35b49398c8deed77254ffb79(), PropertyMap.PairFormatter.CachedFormat ?? (PropertyMap.PairFormatter.CachedFormat = new Func<KeyValuePair<string, PdfObject>, string> (PropertyMap.PairFormatter.Instance.FormatPair))));
+
+  [Serializable]
+  private sealed class PairFormatter
+  {
+    public static Func<KeyValuePair<string, PdfObject>, string> CachedFormat;
+    public static readonly PropertyMap.PairFormatter Instance = new PropertyMap.PairFormatter ();
+
+    public PairFormatter ()
+    {
+    }
+
+    internal string FormatPair (KeyValuePair<string, PdfObject> pair) => string.Format (StringTable.lha (873967030), (object) pair.Key, (object) pair.Value);
+  }
+
+  private sealed class KeyFilter
+  {
+    public string Key;
+    public Func<KeyValuePair<string, PdfObject>, bool> Filter;
+
+    public KeyFilter ()
+    {
+    }
+
+    /// <summary>
+    /// Ordinal string comparison against the key being removed.
+    /// </summary>
+    internal bool IsNotKey (KeyValuePair<string, PdfObject> pair) => !pair.Key.Equals (this.Key);
+  }
+}

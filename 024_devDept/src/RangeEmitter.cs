@@ -1,0 +1,34 @@
+internal sealed class RangeEmitter : IRenderPass<PdfNumber>
+{
+	public void Visit(PdfNumber count, IItemSource source, ResultBuilder builder)
+	{
+		// The count is re-read on every pass; each entry takes a start bound, an end bound and a
+		// number, in that order.
+		for (int index = 0; index < count.IntValue(); index++)
+		{
+			Bound startBound;
+			if (!source.TryGetItem<Bound>(out startBound))
+			{
+				throw new ImageFormatException(StringTable.Get(873968877));
+			}
+
+			Bound endBound;
+			if (!source.TryGetItem<Bound>(out endBound))
+			{
+				throw new ImageFormatException(StringTable.Get(873968920));
+			}
+
+			PdfNumber value;
+			if (!source.TryGetItem<PdfNumber>(out value))
+			{
+				throw new ImageFormatException(StringTable.Get(873968962));
+			}
+
+			int start = Bound.ToInt32(startBound);
+			int end = Bound.ToInt32(endBound);
+			// Range ends and value are passed as read, without checking that start is at most end.
+			CodeGroup group = new CodeGroup(start, end, value.IntValue());
+			builder.AddItem(group);
+		}
+	}
+}

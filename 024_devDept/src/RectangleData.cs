@@ -1,0 +1,76 @@
+using System.IO;
+
+/// <summary>
+/// Immutable rectangle record stored under the symbol "re"; values stay decimal until drawing.
+/// </summary>
+internal sealed class RectangleData : IBlobSerializer
+{
+    public const string Symbol = "re";
+
+    private readonly decimal left;
+    private readonly decimal top;
+    private readonly decimal right;
+    private readonly decimal bottom;
+
+    public RectangleData(decimal left, decimal top, decimal right, decimal bottom)
+    {
+        this.left = left;
+        this.top = top;
+        this.right = right;
+        this.bottom = bottom;
+    }
+
+    public string GetText
+    {
+        get { return StringTable.lha(873885065); }
+    }
+
+    public decimal Left()
+    {
+        return left;
+    }
+
+    public decimal Top()
+    {
+        return top;
+    }
+
+    public decimal Right()
+    {
+        return right;
+    }
+
+    public decimal Bottom()
+    {
+        return bottom;
+    }
+
+    public void SaveTo(IDrawingContext context)
+    {
+        // Narrows each decimal to double for the drawing context.
+        context.ArcTo((double)Left(), (double)Top(), (double)Right(), (double)Bottom());
+    }
+
+    /// <summary>
+    /// Writes left, top, right and bottom separated in that order, then the operator text and a
+    /// terminator.
+    /// </summary>
+    public void LoadFrom(Stream stream)
+    {
+        StreamEncoder.abha(stream, Left());
+        StreamEncoder.abgy(stream);
+        StreamEncoder.abha(stream, Top());
+        StreamEncoder.abgy(stream);
+        StreamEncoder.abha(stream, Right());
+        StreamEncoder.abgy(stream);
+        StreamEncoder.abha(stream, Bottom());
+        StreamEncoder.abgy(stream);
+        StreamEncoder.abgw(stream, StringTable.lha(873885065), false);
+        StreamEncoder.abgz(stream);
+    }
+
+    public override string ToString()
+    {
+        return string.Format(StringTable.lha(873885075), new object[] { Left(), Top(), Right(), Bottom(), StringTable.lha(873885065) });
+    }
+}

@@ -1,0 +1,562 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
+
+/// <summary>
+/// Builds outline nodes from nested begin/end scopes; a closed inner scope is attached as a child
+/// of its parent, and only closing the outermost scope returns a node.
+/// </summary>
+internal sealed class NestedBuilderStack
+{
+
+	public bool HasScope()
+	{
+		return this.current != null;
+	}
+
+
+	public void BeginScope(InternedString name, PropertyMap properties)
+	{
+		// The index advances only when a new top-level scope opens, so all nested frames share
+		// their root's index; the first root gets 0.
+		if (this.frames.Count == 0)
+		{
+			this.frameIndex++;
+		}
+		this.current = new NestedBuilderStack.ScopeFrame(this.frameIndex, name, properties);
+		this.frames.Push(this.current);
+	}
+
+
+	/// <summary>
+	/// Returns null for inner scopes, since their node has already been added to the enclosing
+	/// frame's children.
+	/// </summary>
+	public OutlineNode EndScope(IBlobCompiler compiler)
+	{
+		OutlineNode node = this.frames.Pop().Build(compiler);
+		if (this.frames.Count > 0)
+		{
+			this.current = this.frames.Peek();
+			this.current.GetChildren().Add(node);
+			return null;
+		}
+		this.current = null;
+		return node;
+	}
+
+
+	/// <summary>
+	/// Builds a snapshot of the innermost open scope without closing it; throws if no scope is
+	/// open.
+	/// </summary>
+	public OutlineNode PeekScope(IBlobCompiler compiler)
+	{
+		return this.frames.Peek().Build(compiler);
+	}
+
+
+	public void AddShape(LineAnnotation shape)
+	{
+		// Content arriving outside any scope is dropped silently.
+		NestedBuilderStack.ScopeFrame frame = this.current;
+		if (frame == null)
+		{
+			return;
+		}
+		frame.AddShape(shape);
+	}
+
+
+	public void AddAnnotation(StyleRunList annotation)
+	{
+		NestedBuilderStack.ScopeFrame frame = this.current;
+		if (frame == null)
+		{
+			return;
+		}
+		frame.AddAnnotation(annotation);
+	}
+
+
+	public void AddModifier(IResourceSource modifier)
+	{
+		NestedBuilderStack.ScopeFrame frame = this.current;
+		if (frame == null)
+		{
+			return;
+		}
+		frame.AddModifier(modifier);
+	}
+
+
+	public void AddComputedModifier(InputEvent inputEvent, IBlobCompiler compiler, IItemProvider provider, IModelRepository repository)
+	{
+		if (this.current != null)
+		{
+			// Events whose value is not the default are skipped before any modifier is built.
+			if (inputEvent.xsn() != default)
+			{
+				return;
+			}
+			PackedData modifier = SequenceFactory.yqy(inputEvent, compiler, provider, repository);
+			NestedBuilderStack.ScopeFrame frame = this.current;
+			if (frame == null)
+			{
+				return;
+			}
+			frame.AddModifier(modifier);
+		}
+	}
+
+
+
+	private readonly Stack<NestedBuilderStack.ScopeFrame> frames = new Stack<NestedBuilderStack.ScopeFrame>();
+
+
+	private int frameIndex = -1;
+
+
+	private NestedBuilderStack.ScopeFrame current;
+
+
+	private sealed class ScopeFrame
+	{
+
+		public ScopeFrame(int frameIndex, InternedString name, PropertyMap properties)
+		{
+			this.frameIndex = frameIndex;
+			this.name = name;
+			// A null property map is replaced by an empty one so lookups never need a null check.
+			this.properties = (properties ?? new PropertyMap(new Dictionary<InternedString, PdfObject>()));
+		}
+
+
+		public List<OutlineNode> GetChildren()
+		{
+			return this.children;
+		}
+
+
+		public void AddShape(LineAnnotation shape)
+		{
+			this.shapes.Add(shape);
+		}
+
+
+		public void AddModifier(IResourceSource modifier)
+		{
+			this.modifiers.Add(modifier);
+		}
+
+
+		public void AddAnnotation(StyleRunList annotation)
+		{
+			this.annotations.Add(annotation);
+		}
+
+
+		public OutlineNode Build(IBlobCompiler compiler)
+		{
+			// An index of -1 means the properties held no numeric index.
+			int index = -1;
+			if (ByteSequenceMerger.irt<PdfNumber>(this.properties, InternedString.njb, compiler, out PdfNumber indexValue))
+			{
+				index = indexValue.ksk();
+			}
+			string firstText = this.GetText(InternedString.nhr, compiler);
+			string secondText = this.GetText(InternedString.mxa, compiler);
+			string thirdText = this.GetText(InternedString.mxl, compiler);
+			string fourthText = this.GetText(InternedString.ndg, compiler);
+			// Only scopes with this one name become page elements with kind, extra texts, bounds
+			// and references; every other name becomes a plain outline node.
+			if (this.name != InternedString.mxu)
+			{
+				return new OutlineNode(index, this.name, this.properties, firstText, secondText, thirdText, fourthText, false, this.GetChildren(), this.shapes, this.annotations, this.modifiers, this.frameIndex);
+			}
+			PageElement.ElementKind kind = PageElement.ElementKind.Unknown;
+			if (ByteSequenceMerger.irt<IValueHolder<string>>(this.properties, InternedString.nqa, compiler, out IValueHolder<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.__n35b49398c8deed77254ffb79(), true, out PageElement.ElementKind parsedKind))
+			{
+				kind = parsedKind;
+			}
+			string fifthText = this.GetText(InternedString.nou, compiler);
+			string sixthText = this.GetText(InternedString.nka, compiler);
+			RotatedRectangle? bounds = null;
+			if (ByteSequenceMerger.irt<PdfArray>(this.properties, InternedString.myk, compiler, out PdfArray boundsArray))
+			{
+				PdfNumber first = null;
+				PdfNumber second = null;
+				PdfNumber third = null;
+				PdfNumber fourth = null;
+				// A four-number array is used as is; with six numbers the first two are skipped
+				// and the last four used. Any other length, or a non-number entry, leaves the
+				// bounds null.
+				if (boundsArray.hbe() == 4)
+				{
+					first = (boundsArray[0] as PdfNumber);
+					second = (boundsArray[1] as PdfNumber);
+					third = (boundsArray[2] as PdfNumber);
+					fourth = (boundsArray[3] as PdfNumber);
+				}
+				else if (boundsArray.hbe() == 6)
+				{
+					first = (boundsArray[2] as PdfNumber);
+					second = (boundsArray[3] as PdfNumber);
+					third = (boundsArray[4] as PdfNumber);
+					fourth = (boundsArray[5] as PdfNumber);
+				}
+				if (first != null && second != null && third != null && fourth != null)
+				{
+					bounds = new RotatedRectangle?(new RotatedRectangle(first.ksm(), second.ksm(), third.ksm(), fourth.ksm()));
+				}
+			}
+			List<InternedString> references = new List<InternedString>();
+			if (this.properties.TryGetAs<PdfArray>(InternedString.myb, out PdfArray referenceArray))
+			{
+				foreach (PdfObject item in referenceArray.__n35b49398c8deed77254ffb79())
+				{
+					// Non-name entries in the reference array are skipped.
+					if (item is InternedString reference)
+					{
+						references.Add(reference);
+					}
+				}
+			}
+			return new PageElement(index, this.name, this.properties, firstText, secondText, thirdText, fourthText, kind, fifthText, sixthText, bounds, references, this.GetChildren(), this.shapes, this.annotations, this.modifiers, this.frameIndex);
+		}
+
+
+		private string GetText(InternedString key, IBlobCompiler compiler)
+		{
+			string result = null;
+			// Returns null when the key is absent or not a string value.
+			if (ByteSequenceMerger.irt<IValueHolder<string>>(this.properties, key, compiler, out IValueHolder<string> value))
+			{
+				result = value.__n35b49398c8deed77254ffb79();
+			}
+			return result;
+		}
+
+
+		private readonly int frameIndex;
+
+
+		private readonly InternedString name;
+
+
+		private readonly PropertyMap properties;
+
+
+		private readonly List<LineAnnotation> shapes = new List<LineAnnotation>();
+
+
+		private readonly List<StyleRunList> annotations = new List<StyleRunList>();
+
+
+		private readonly List<IResourceSource> modifiers = new List<IResourceSource>();
+
+
+		private readonly List<OutlineNode> children = new List<OutlineNode>();
+	}
+}
+
+
+
+
+internal sealed class ReservedMarker
+{
+}
+
+
+
+
+/// <summary>
+/// Immutable point; the offset methods return new values rather than changing this one.
+/// </summary>
+internal struct DoublePoint
+{
+
+	[DebuggerStepThrough]
+	public DoublePoint(decimal _Width, decimal _Height) : this((double)_Width, (double)_Height)
+	{
+	}
+
+
+	[DebuggerStepThrough]
+	public DoublePoint(int _Width, int _Height) : this((double)_Width, (double)_Height)
+	{
+	}
+
+
+	[DebuggerStepThrough]
+	public DoublePoint(double _Width, double _Height)
+	{
+		this.x = _Width;
+		this.y = _Height;
+	}
+
+
+	public static DoublePoint GetZero()
+	{
+		return DoublePoint.zero;
+	}
+
+
+	public readonly double GetX()
+	{
+		return this.x;
+	}
+
+
+	public readonly double GetY()
+	{
+		return this.y;
+	}
+
+
+	public DoublePoint OffsetX(double amount)
+	{
+		return new DoublePoint(this.GetX() + amount, this.GetY());
+	}
+
+
+	public DoublePoint OffsetY(double amount)
+	{
+		return new DoublePoint(this.GetX(), this.GetY() + amount);
+	}
+
+
+	public DoublePoint Offset(double __widthAdjustment, double __heightAdjustment)
+	{
+		return new DoublePoint(this.GetX() + __widthAdjustment, this.GetY() + __heightAdjustment);
+	}
+
+
+	public override bool Equals(object value)
+	{
+		if (value is DoublePoint)
+		{
+			DoublePoint other = (DoublePoint)value;
+			// Exact floating-point comparison, so values that differ only by rounding are not
+			// equal.
+			return other.GetX() == this.GetX() && other.GetY() == this.GetY();
+		}
+		return false;
+	}
+
+
+	public override int GetHashCode()
+	{
+		return (this.GetX(), this.GetY()).GetHashCode();
+	}
+
+
+	public override string ToString()
+	{
+		return string.Concat(new string[]
+		{
+			StringTable.lha(873921943),
+			this.GetX().ToString(CultureInfo.InvariantCulture),
+			StringTable.lha(873921949),
+			this.GetY().ToString(CultureInfo.InvariantCulture),
+			StringTable.lha(873896033)
+		});
+	}
+
+
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private readonly double x;
+
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private readonly double y;
+
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private static readonly DoublePoint zero = new DoublePoint(decimal.Zero, decimal.Zero);
+}
+
+
+
+
+internal struct IntRectangle2
+{
+
+	public IntRectangle2(int left, int top, int right, int bottom)
+	{
+		this.Left = left;
+		this.Top = top;
+		this.Right = right;
+		this.Bottom = bottom;
+	}
+
+
+	public IntRectangle2(Rectangle bounds) : this(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom)
+	{
+	}
+
+
+	public int GetLeft()
+	{
+		return this.Left;
+	}
+
+
+
+	/// <summary>
+	/// Moving the left edge shifts the right edge by the same amount, keeping the width; setting
+	/// left from 10 to 4 with right 30 gives right 24.
+	/// </summary>
+	public void SetLeft(int value)
+	{
+		this.Right -= this.Left - value;
+		this.Left = value;
+	}
+
+
+	public int GetTop()
+	{
+		return this.Top;
+	}
+
+
+
+	/// <summary>
+	/// Moving the top keeps the height, just as moving the left keeps the width.
+	/// </summary>
+	public void SetTop(int value)
+	{
+		this.Bottom -= this.Top - value;
+		this.Top = value;
+	}
+
+
+	public int GetHeight()
+	{
+		return this.Bottom - this.Top;
+	}
+
+
+
+	/// <summary>
+	/// Height and width setters move only the bottom or right edge.
+	/// </summary>
+	public void SetHeight(int value)
+	{
+		this.Bottom = value + this.Top;
+	}
+
+
+	public int GetWidth()
+	{
+		return this.Right - this.Left;
+	}
+
+
+
+	public void SetWidth(int value)
+	{
+		this.Right = value + this.Left;
+	}
+
+
+	public Point GetLocation()
+	{
+		return new Point(this.Left, this.Top);
+	}
+
+
+
+	public void SetLocation(Point value)
+	{
+		this.SetLeft(value.X);
+		this.SetTop(value.Y);
+	}
+
+
+	public Size GetSize()
+	{
+		return new Size(this.GetWidth(), this.GetHeight());
+	}
+
+
+
+	public void SetSize(Size value)
+	{
+		this.SetWidth(value.Width);
+		this.SetHeight(value.Height);
+	}
+
+
+	public override string ToString()
+	{
+		return string.Format(CultureInfo.CurrentCulture, StringTable.lha(873817894), new object[]
+		{
+			this.Left,
+			this.Top,
+			this.Right,
+			this.Bottom
+		});
+	}
+
+	public static implicit operator Rectangle(IntRectangle2 r)
+	{
+		return new Rectangle(r.Left, r.Top, r.GetWidth(), r.GetHeight());
+	}
+
+	public static bool operator ==(IntRectangle2 left, IntRectangle2 right)
+	{
+		return left.IsEqualTo(right);
+	}
+
+	public static bool operator !=(IntRectangle2 left, IntRectangle2 right)
+	{
+		return !left.IsEqualTo(right);
+	}
+
+	public bool IsEqualTo(IntRectangle2 value)
+	{
+		return value.Left == this.Left && value.Top == this.Top && value.Right == this.Right && value.Bottom == this.Bottom;
+	}
+
+	public override bool Equals(object obj)
+	{
+		if (obj is IntRectangle2)
+		{
+			return this.IsEqualTo((IntRectangle2)obj);
+		}
+		// A Rectangle is also accepted and compared edge by edge.
+		return obj is Rectangle && this.IsEqualTo(new IntRectangle2((Rectangle)obj));
+	}
+
+	public override int GetHashCode()
+	{
+		// Hashes through the Rectangle form so equal rectangles of either type hash alike.
+		return ((Rectangle)this).GetHashCode();
+	}
+
+	public static implicit operator IntRectangle2(Rectangle r)
+	{
+		return new IntRectangle2(r);
+	}
+
+
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int Left;
+
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int Top;
+
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int Right;
+
+
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public int Bottom;
+}

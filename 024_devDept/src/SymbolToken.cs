@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// Stateless, so the single Instance is shared and the constructor is private.
+/// </summary>
+internal sealed class SymbolToken : IBlobSerializer
+{
+	public const string Symbol = "Q";
+
+	private SymbolToken()
+	{
+	}
+
+	public static readonly SymbolToken Instance = new SymbolToken();
+
+	public string GetText()
+	{
+		return StringTable.GetString(873858578);
+	}
+
+	public void SaveTo(IDrawingContext context)
+	{
+		// Saving is allowed only when the context depth is above one. At depth one or less it
+		// throws.
+		if (context.GetDepth() > 1)
+		{
+			context.Save();
+			return;
+		}
+
+		throw new InvalidOperationException(StringTable.GetString(873882271));
+	}
+
+	public void LoadFrom(Stream stream)
+	{
+		StreamEncoder.abgw(stream, StringTable.GetString(873858578), false);
+		StreamEncoder.abgz(stream);
+	}
+
+	public override string ToString()
+	{
+		return StringTable.GetString(873858578);
+	}
+}

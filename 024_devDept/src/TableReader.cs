@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+
+internal sealed class TableReader : Canvas2
+{
+    private readonly IBlobCompiler _compiler;
+
+    public TableReader(IBlobCompiler compiler)
+    {
+        _compiler = compiler;
+    }
+
+    /// <summary>
+    /// Parses an array of numbers followed by names. A number sets the current code, and each name
+    /// after it takes the next consecutive code.
+    /// </summary>
+    private static IReadOnlyList<(int, string)> ParseDifferences(PdfArray array)
+    {
+        List<(int, string)> result = new List<(int, string)>();
+        if (array.hbe() == 0)
+        {
+            return result;
+        }
+
+        // A name before any number is recorded with code -1.
+        int code = -1;
+        foreach (PdfObject item in array.__n35b49398c8deed77254ffb79())
+        {
+            PdfNumber number = item as PdfNumber;
+            if (number != null)
+            {
+                code = number.ksk();
+            }
+            else
+            {
+                InternedString name = item as InternedString;
+                if ((object)name != null)
+                {
+                    result.Add((code, name.__n35b49398c8deed77254ffb79()));
+                    code++;
+                }
+                else
+                {
+                    // Any entry that is neither a number nor a name makes the whole array invalid.
+                    throw new ImageFormatException(string.Format(StringTable.lha(873971266), array));
+                }
+            }
+        }
+        return result;
+    }
+
+    private static bool TryGetEncoding(RenderSettings settings, InternedString name, out CodeTableBase table)
+    {
+        table = null;
+        // Flag 4 picks the registry instance, but TryCreate below always overwrites table.
+        if (settings != null && (settings.GetFlags() & (NodeFlags)4) == (NodeFlags)4)
+        {
+            table = EncodingRegistry.GetInstance();
+        }
+        if (!CodeTableBase.TryCreate(name, out table))
+        {
+            return false;
+        }
+        return true;
+    }
+}

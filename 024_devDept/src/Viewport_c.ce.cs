@@ -1,0 +1,9 @@
+/// <summary>
+/// Has no members; constructing it has no effect.
+/// </summary>
+internal sealed class UnusedMarkerTwo
+{
+    public UnusedMarkerTwo()
+    {
+    }
+}

@@ -1,0 +1,23 @@
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+
+
+/// <summary>
+/// Sequential layout with Pack = 4 fixes field order and padding. Reordering or adding fields
+/// changes the native layout.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Pack = 4)]
+internal struct WeightedPoint
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public Vector3 Point;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public float Weight;
+
+    public WeightedPoint(Vector3 point, float weight)
+    {
+        Point = point;
+        Weight = weight;
+    }
+}

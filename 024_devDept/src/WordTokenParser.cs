@@ -1,0 +1,82 @@
+using System.Text;
+
+/// <summary>
+/// Reads a bare word up to whitespace, a delimiter or the end of the stream, then maps a few
+/// reserved words to fixed values.
+/// </summary>
+internal sealed class WordTokenParser : IValueReader
+{
+    #region Private fields
+
+    private readonly StringBuilder buffer = new StringBuilder();
+
+    #endregion
+
+    #region Private fields
+
+    private readonly bool isAtEnd = true;
+
+    #endregion
+
+    #region Methods
+
+    public bool IsAtEnd() => isAtEnd;
+
+    public bool TryReadValue(byte first, IByteStream2 stream, out PdfObject value)
+    {
+        value = null;
+
+        if (CharClass.kln(first))
+        {
+            return false;
+        }
+
+        // The shared buffer is cleared after each read, so one instance must not read from two
+        // threads at once.
+        var text = buffer;
+        text.Append((char)first);
+        while (stream.CanRead())
+        {
+            // The delimiters end the word and are not appended.
+            if (CharClass.kln(stream.__ncee020841f94074bb3f619b1()) ||
+                stream.__ncee020841f94074bb3f619b1() == '<' ||
+                stream.__ncee020841f94074bb3f619b1() == '[' ||
+                stream.__ncee020841f94074bb3f619b1() == '/' ||
+                stream.__ncee020841f94074bb3f619b1() == ']' ||
+                stream.__ncee020841f94074bb3f619b1() == '>' ||
+                stream.__ncee020841f94074bb3f619b1() == '(' ||
+                stream.__ncee020841f94074bb3f619b1() == ')')
+            {
+                break;
+            }
+
+            text.Append((char)stream.__ncee020841f94074bb3f619b1());
+        }
+
+        var word = text.ToString();
+        text.Clear();
+        switch (word)
+        {
+            case "pi":
+                value = DefaultValueFactory.kzw();
+                break;
+
+            case "nan":
+                value = DefaultValueFactory.kzx();
+                break;
+
+            case "epsilon":
+                value = NoneValue.GetInstance();
+                break;
+
+            default:
+                // Every other word, unknown ones included, is passed on here, so a word that
+                // starts correctly is always accepted.
+                value = EndMarker.aacp(word);
+                break;
+        }
+
+        return true;
+    }
+    #endregion
+}

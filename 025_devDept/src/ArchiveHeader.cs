@@ -1,0 +1,20 @@
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Fields stay in declared order, so reordering them changes the layout.
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+internal sealed class ArchiveHeader
+{
+    public uint HeaderCount;
+
+    public HeaderEntry[] Headers;
+
+    public uint RecordCount;
+
+    public PackedHeader[] Records;
+
+    public uint Flags;
+
+    public string Title;
+}

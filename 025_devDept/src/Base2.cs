@@ -1,0 +1,9 @@
+/// <summary>
+/// Nothing in this interface ties count, maximum and index to each other.
+/// </summary>
+internal interface Base2
+{
+  int GetCount();
+  int GetMaximum();
+  int GetIndex();
+}

@@ -1,0 +1,25 @@
+/// <summary>
+/// Unlike ParserState this is a class, so the owner set here is shared by every reference to the
+/// instance.
+/// </summary>
+internal sealed class CodeRange : BindableBase
+{
+    private OwnerRef owner;
+    public ushort Value;
+    public char Parity;
+    public char Negative;
+
+    public CodeRange()
+    {
+    }
+
+    public OwnerRef GetOwner()
+    {
+        return owner;
+    }
+
+    public void SetOwner(OwnerRef value)
+    {
+        owner = value;
+    }
+}

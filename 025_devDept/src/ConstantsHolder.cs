@@ -1,0 +1,7 @@
+internal sealed partial class ConstantsHolder {
+    /// <summary>
+    /// Private constructor blocks instances; sealed also prevents subclassing.
+    /// </summary>
+    private ConstantsHolder() {
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Carries a single ValidationContext reference.
+/// </summary>
+internal sealed class ContextHolder
+{
+	public ValidationContext Context;
+}

@@ -1,0 +1,23 @@
+/// <summary>
+/// Event-style handler that receives the change data in a ChangedEventArgs.
+/// </summary>
+internal delegate void StatusChangedHandler(object sender, ChangedEventArgs e);
+
+internal delegate void RenderCallback(devDept.Graphics.RenderContextBase context, devDept.Graphics.VBOParams parameters);
+
+internal delegate void EntityDrawCallback(devDept.Eyeshot.DrawParams data, devDept.Eyeshot.Entities.Entity entity, bool selected, devDept.Eyeshot.GfxAttributesWire attributes);
+
+/// <summary>
+/// firstValidation lets the callback distinguish the first validation from later ones.
+/// </summary>
+internal delegate bool ValidateCallback(ILicensed licensed, LicenseSession session, bool firstValidation);
+
+internal delegate bool FilterPredicate(ActivationLicense license, LicenseSession session);
+
+internal delegate void ProgressChangedHandler(object sender, ResultEventArgs e);
+
+/// <summary>
+/// Returns the ZaltaVex ValidationResult defined below, where Retry and Canceled are distinct from
+/// Invalid.
+/// </summary>
+internal delegate ZaltaVex.Licensing.v5.ValidationResult ValidationCallback(LicenseSession session, bool firstValidation, object[] customParams);

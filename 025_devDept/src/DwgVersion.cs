@@ -1,0 +1,37 @@
+/// <summary>
+/// Values rise in declaration order, so later entries compare greater; R_INVALID is 0, the default.
+/// </summary>
+internal enum DwgVersion
+{
+  R_INVALID = 0,
+  R_1_1 = 1,
+  R_1_2 = 2,
+  R_1_3 = 3,
+  R_1_4 = 4,
+  R_1_402b = 5,
+  R_2_0 = 6,
+  R_2_1 = 7,
+  R_2_21 = 8,
+  R_2_22 = 9,
+  R_2_4 = 10,
+  R_2_5 = 11,
+  R_2_6 = 12,
+  R_9 = 13,
+  R_9c1 = 14,
+  R_10 = 15,
+  R_10c1 = 16,
+  R_10c2 = 17,
+  R_11 = 18,
+  R_12 = 19,
+  R_12c1 = 20,
+  R_13 = 21,
+  R_13c3 = 22,
+  R_14 = 23,
+  R_2000 = 24,
+  R_2004 = 25,
+  R_2007 = 26,
+  R_2010 = 27,
+  R_2013 = 28,
+  R_2018 = 29,
+  R_AFTER = 30,
+}

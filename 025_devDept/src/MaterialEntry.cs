@@ -1,0 +1,8 @@
+internal sealed class MaterialEntry
+{
+	public SessionBinding Material;
+
+	public char Symbol;
+
+	public BlockInfo Tint;
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// A plain record that groups a header, a payload, flag bits and a label.
+/// </summary>
+internal sealed class Packet
+{
+	public ArcData Header;
+
+	public BlockInfo Payload;
+
+	public ushort Flags;
+
+	public string Label;
+}

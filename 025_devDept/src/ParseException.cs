@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Exception type that carries only a message.
+/// </summary>
+internal sealed class ParseException : Exception
+{
+	public ParseException(string message) : base(message)
+	{
+	}
+}

@@ -1,0 +1,17 @@
+#pragma warning disable 0169, 1591
+/// <summary>
+/// Mutable 2D point. Both coordinates are 0 until SetPosition is called.
+/// </summary>
+internal sealed class Point2D2
+{
+	public double X;
+	public double Y;
+	public Point2D2()
+	{
+	}
+	public void SetPosition(double x, double y)
+	{
+		this.X = x;
+		this.Y = y;
+	}
+}

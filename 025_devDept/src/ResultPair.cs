@@ -1,0 +1,6 @@
+internal sealed class ResultPair
+{
+  public uk First;
+
+  public oo Second;
+}

@@ -1,0 +1,6 @@
+internal sealed class SegmentSet
+{
+	public uint Count;
+
+	public SegmentEntry[] Items;
+}

@@ -1,0 +1,6 @@
+internal sealed class UtilityHolder
+{
+  private UtilityHolder()
+  {
+  }
+}

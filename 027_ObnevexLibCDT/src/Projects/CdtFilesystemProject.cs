@@ -1,0 +1,36 @@
+using System.IO;
+
+namespace Obnevex.LibCDT.Projects;
+
+/// <summary>
+/// Resolves every path against the root folder given to the constructor.
+/// </summary>
+public class CdtFilesystemProject : ICdtProjectFilesystem
+{
+    public CdtFilesystemProject(string path)
+    {
+        _path = path;
+    }
+
+    public string[] GetFiles(string pathFromRoot)
+    {
+        // Returns full paths including the root, unlike the zip variant which returns archive
+        // entry names.
+        return Directory.GetFiles(Path.Combine(_path, pathFromRoot));
+    }
+
+    public Stream OpenRead(string pathFromRoot)
+    {
+        return File.OpenRead(Path.Combine(_path, pathFromRoot));
+    }
+
+    /// <summary>
+    /// Tests only for a folder, so a file path gives false.
+    /// </summary>
+    public bool HasPath(string pathFromRoot)
+    {
+        return Directory.Exists(Path.Combine(_path, pathFromRoot));
+    }
+
+    private readonly string _path;
+}

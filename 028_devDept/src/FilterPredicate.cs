@@ -1,0 +1,4 @@
+/// <summary>
+/// Decides whether a document passes a filter within a given page context.
+/// </summary>
+internal delegate bool FilterPredicate(IPageContext context, Document document);

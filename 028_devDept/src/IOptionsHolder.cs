@@ -1,0 +1,7 @@
+/// <summary>
+/// Supplies the scale options.
+/// </summary>
+internal interface IOptionsHolder
+{
+    ScaleOptions GetOptions();
+}

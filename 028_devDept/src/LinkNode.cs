@@ -1,0 +1,6 @@
+internal sealed class LinkNode
+{
+	internal long offset;
+
+	internal LinkNode next;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Each call to Create yields a ResolvedValue.
+/// </summary>
+internal interface IFactory
+{
+    ResolvedValue Create();
+}
