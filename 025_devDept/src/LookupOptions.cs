@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// State flags of the string lookup.
+/// </summary>
+[Flags]
+internal enum LookupOptions
+{
+    Enabled = 1
+}
