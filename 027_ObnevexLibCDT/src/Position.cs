@@ -30,9 +30,9 @@ public struct Position
     public Position AddX(double x) => new(X + x, Y, Z);
     public Position AddY(double y) => new(X, Y + y, Z);
 
-    //Same, but uses dimension for simpler notation.
-    public Position AddX(Dimension d) => AddX(d.Width.Millimeters);
-    public Position AddY(Dimension d) => AddY(d.Length.Millimeters);
+    //Same, but uses dimension for simpler notation: Length runs along X and Width along Y, as in +.
+    public Position AddX(Dimension d) => AddX(d.Length.Millimeters);
+    public Position AddY(Dimension d) => AddY(d.Width.Millimeters);
 
 
     /// <summary>

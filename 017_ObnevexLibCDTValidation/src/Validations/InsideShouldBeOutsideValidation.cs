@@ -8,7 +8,7 @@ public class InsideShouldBeOutsideValidation : IValidation, IResolvableValidatio
 {
     public Task<ValidationResult> Validate(CDTFile cdtFile)
     {
-        if (!cdtFile.AllComponents.OfType<BoardLayer>().Any(x => x.Face == BoardLayerFace.Inside))
+        if (!cdtFile.AllComponents.OfType<BoardLayer>().Any(x => x.Face == BoardLayerFace.Inner))
         {
             return Task.FromResult(ValidationResult.Pass);
         }
@@ -22,16 +22,16 @@ public class InsideShouldBeOutsideValidation : IValidation, IResolvableValidatio
     /// </summary>
     public Task<ResolutionResult> Resolve(CDTFile cDTFile)
     {
-        if (cDTFile.AllComponents.OfType<BoardLayer>().Any(x => x.Face == BoardLayerFace.Outside))
+        if (cDTFile.AllComponents.OfType<BoardLayer>().Any(x => x.Face == BoardLayerFace.Outer))
         {
             return Task.FromResult(ResolutionResult.Failure);
         }
 
         // Flips every inside layer to outside; with no inside layers this still reports Success.
         foreach (var layer in cDTFile.AllComponents.OfType<BoardLayer>()
-                     .Where(x => x.Face == BoardLayerFace.Inside))
+                     .Where(x => x.Face == BoardLayerFace.Inner))
         {
-            layer.Face = BoardLayerFace.Outside;
+            layer.Face = BoardLayerFace.Outer;
         }
 
         return Task.FromResult(ResolutionResult.Success);

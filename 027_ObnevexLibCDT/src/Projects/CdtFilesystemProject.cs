@@ -14,9 +14,9 @@ public class CdtFilesystemProject : ICdtProjectFilesystem
 
     public string[] GetFiles(string pathFromRoot)
     {
-        // Returns full paths including the root, unlike the zip variant which returns archive
-        // entry names.
-        return Directory.GetFiles(Path.Combine(_path, pathFromRoot));
+        // Returns paths from the root, as the zip variant returns archive entry names, so each can
+        // be opened again through OpenRead.
+        return Directory.GetFiles(Path.Combine(_path, pathFromRoot)).Select(x => Path.GetRelativePath(_path, x)).ToArray();
     }
 
     public Stream OpenRead(string pathFromRoot)
