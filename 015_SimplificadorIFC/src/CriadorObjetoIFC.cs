@@ -11,7 +11,7 @@ using Xbim.Presentation;
 /// </summary>
 public class CriadorObjetoIFC
 {
-    public ObjetoIFC GeraEntidadeIFC (IIfcProduct ifcProduct, IIfcProductDefinitidorviRia definicaoFormato, WpfMeshGeometry3D geometryMesh)
+    public ObjetoIFC GeraEntidadeIFC (IIfcProduct ifcProduct, IIfcProductDefinitionShape definicaoFormato, WpfMeshGeometry3D geometryMesh)
     {
         ObjetoIFC objetoIFC = new ObjetoIFC();
 

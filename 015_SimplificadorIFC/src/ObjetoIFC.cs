@@ -12,7 +12,7 @@ using Xbim.Common.Step21;
 public class ObjetoIFC
 {
     public IIfcProduct produtoIfc;
-    public IIfcProductDefinitidorviRia definicaoFormato;
+    public IIfcProductDefinitionShape definicaoFormato;
     public int[] numeroNosTriangulos { get; set; }
     public List<double[]> pontos = new List<double[]>();
     public List<double[]> normal = new List<double[]>();

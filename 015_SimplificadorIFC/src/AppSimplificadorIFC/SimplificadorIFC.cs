@@ -16,6 +16,7 @@ using System.IO;
 using System.Configuration;
 using System.Threading.Tasks;
 using System.Windows.Media.Media3D;
+using SimplificadorIFC;
 
 namespace AppSimplificadorIFC
 {
@@ -192,7 +193,7 @@ namespace AppSimplificadorIFC
         private ObjetoIFC GeraObjetoIFCParaConverter(IPersistEntity modelEntity, WpfMeshGeometry3D geometryMesh, CriadorObjetoIFC criadorObjetoIFC)
         {
             IIfcProduct produtoIfc = modelEntity as IIfcProduct;
-            IIfcProductDefinitidorviRia definicaoFormato = produtoIfc.Representation as IIfcProductDefinitidorviRia;
+            IIfcProductDefinitionShape definicaoFormato = produtoIfc.Representation as IIfcProductDefinitionShape;
             return criadorObjetoIFC.GeraEntidadeIFC(produtoIfc, definicaoFormato, geometryMesh);
         }
 

@@ -8,6 +8,7 @@ using Xbim.Ifc2x3.GeometryResource;
 using Xbim.Ifc2x3.RepresentationResource;
 using Xbim.Ifc2x3.TopologyResource;
 using Xbim.Ifc4.Interfaces;
+using AppSimplificadorIFC;
 
 namespace SimplificadorIFC
 {
@@ -96,7 +97,7 @@ namespace SimplificadorIFC
         /// Unlike the triangle converter, this does not replace the representations on the shape
         /// definition. The caller gets the new representation only.
         /// </summary>
-        private IIfcRepresentation MudaParaBrep(IfcStore model, IIfcProductDefinitidorviRia ifcProductDefinitidorviRia,
+        private IIfcRepresentation MudaParaBrep(IfcStore model, IIfcProductDefinitionShape ifcProductDefinitidorviRia,
             IIfcFacetedBrep facetedBrep)
         {
             IIfcRepresentation representation = ConstruaShapeRepresentation(model);

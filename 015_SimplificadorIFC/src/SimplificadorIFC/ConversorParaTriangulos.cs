@@ -6,6 +6,7 @@ using Xbim.Ifc4.GeometricModelResource;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.MeasureResource;
 using Xbim.Ifc4.RepresentationResource;
+using AppSimplificadorIFC;
 
 namespace SimplificadorIFC
 {
@@ -68,7 +69,7 @@ namespace SimplificadorIFC
         }
 
         private IfcRepresentation MudaParaMalhasTriangularizadas(IfcStore model,
-            IIfcProductDefinitidorviRia ifcProductDefinitidorviRia,
+            IIfcProductDefinitionShape ifcProductDefinitidorviRia,
             IfcTriangulatedFaceSet ifcTriangulatedFaceSet)
         {
             IfcRepresentation representation = model.Instances.New<IfcShapeRepresentation>();

@@ -18,7 +18,7 @@ namespace SimplificadorIFC
         /// </summary>
         public bool ProdutoPossuiGeometriaNaoConhecida(IIfcProduct ifcProduct)
         {
-            if (ifcProduct.Representation is IIfcProductDefinitidorviRia definicaoFormato)
+            if (ifcProduct.Representation is IIfcProductDefinitionShape definicaoFormato)
             {
                 if (DefinicaoPossuiRepresentacaoNaoConhecida(definicaoFormato))
                 {
@@ -33,7 +33,7 @@ namespace SimplificadorIFC
 
         #region Métodos Privados
 
-        private bool DefinicaoPossuiRepresentacaoNaoConhecida(IIfcProductDefinitidorviRia definicaoFormato)
+        private bool DefinicaoPossuiRepresentacaoNaoConhecida(IIfcProductDefinitionShape definicaoFormato)
         {
             bool geometriaNaoConhecida = false;
 

@@ -53,7 +53,7 @@ namespace SimplificadorIFC_VelroTor
 
             if (arquivoASerAbertoDirectory != null && caminhoIfcGeradoDirectory != null)
             {
-                var simplificador = new SimplificadorIFC();
+                var simplificador = new AppSimplificadorIFC.SimplificadorIFC();
                 try
                 {
                     simplificador.SimplificarIFC(arquivoASerAbertoDirectory, caminhoIfcGeradoDirectory, accumulaLocalPlacements, simplificaTudo);
