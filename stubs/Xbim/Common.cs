@@ -18,8 +18,6 @@ namespace Xbim.Common
     public interface IModel
     {
         IEntityCollection Instances { get; }
-        IModelFactors ModelFactors { get; }
-        Step21.XbimSchemaVersion SchemaVersion { get; }
     }
 
     public interface IEntityCollection : IEnumerable<IPersistEntity>
@@ -301,7 +299,6 @@ namespace Xbim.Common.Exceptions
     public class XbimException : Exception
     {
         public XbimException(string message) : base(message) { }
-        public XbimException(string message, Exception inner) : base(message, inner) { }
     }
 }
 
@@ -431,16 +428,11 @@ namespace Xbim.Common.Geometry
         public static XbimMatrix3D Identity => new XbimMatrix3D(new XbimVector3D(0, 0, 0));
     }
 
-    public interface IGeometryStore
-    {
-        bool IsEmpty { get; }
-    }
-
     /// <summary>
     /// Triangles of each product, in world coordinates, as built by the model context; every three
     /// points make one triangle.
     /// </summary>
-    public class XbimGeometryStore : IGeometryStore
+    public class XbimGeometryStore
     {
         public Dictionary<int, List<XbimVector3D>> Triangles { get; } = new Dictionary<int, List<XbimVector3D>>();
 

@@ -24,11 +24,10 @@ namespace Xbim.Ifc
         private readonly string header;
         private Transaction current;
 
-        private IfcStore(StepFile file, XbimEditorCredentials editorDetails)
+        private IfcStore(StepFile file)
         {
             header = file.Header;
             SchemaVersion = file.SchemaVersion;
-            EditorDetails = editorDetails;
             instances = new EntityCollection(this);
             var byLabel = new Dictionary<int, PersistEntity>();
             foreach (var record in file.Records)
@@ -81,14 +80,14 @@ namespace Xbim.Ifc
         }
 
         /// <summary>
-        /// Opens a STEP file. The whole model is kept in memory whatever the size threshold.
+        /// Opens a STEP file. The whole model is kept in memory whatever the size threshold, and the
+        /// saved file keeps the header as read, so the editor details are not written.
         /// </summary>
         public static IfcStore Open(string path, XbimEditorCredentials editorDetails = null, double? ifcDatabaseSizeThreshold = null)
         {
-            return new IfcStore(StepFile.Read(path), editorDetails);
+            return new IfcStore(StepFile.Read(path));
         }
 
-        public XbimEditorCredentials EditorDetails { get; }
         public XbimSchemaVersion SchemaVersion { get; }
         public IEntityCollection Instances => instances;
         public IModelFactors ModelFactors { get; }
