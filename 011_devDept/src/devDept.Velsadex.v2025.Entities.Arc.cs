@@ -3,7 +3,7 @@
 /// arrays and references start as null, numbers as zero and chars as '\0' until the pass fills them
 /// in.
 /// </summary>
-internal sealed class DecodeState
+internal sealed partial class DecodeState
 {
     /// <summary>
     /// This is unsigned, so it can never be negative. Any comparison against it is done as an
