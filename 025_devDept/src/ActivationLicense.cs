@@ -897,7 +897,7 @@ internal sealed class ActivationLicense : License
                if( session.GetLicenseSettings().ForceSerialSearch() || keyStore.GetKey() == null || keyStore.IsTransient() )
                   {
                   serial = null;
-                  serials = session.GetLicenseSettings().GetSerialNumbers();
+                  serials = session.GetLicenseSettings().GetEntries();
                   if( serials != null )
                      {
                      foreach( string candidate in serials )
