@@ -28,5 +28,11 @@ namespace devDept
         {
             edition = checker.GetLicenseType();
         }
+
+        static partial void ReadDaysRemaining(ref int days)
+        {
+            if (checker.expiryDate.HasValue)
+                days = (checker.expiryDate.Value.Date - DateTime.Today).Days;
+        }
     }
 }

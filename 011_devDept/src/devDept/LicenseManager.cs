@@ -32,6 +32,19 @@ namespace devDept
         }
 
         /// <summary>
+        /// Whole days until the validated licence expires; 0 while there is none.
+        /// </summary>
+        public static int DaysRemaining
+        {
+            get
+            {
+                int days = 0;
+                ReadDaysRemaining(ref days);
+                return days;
+            }
+        }
+
+        /// <summary>
         /// Whether the code runs in a designer or at run time, as the framework reports it.
         /// </summary>
         public static LicenseUsageMode UsageMode => System.ComponentModel.LicenseManager.UsageMode;
@@ -59,5 +72,7 @@ namespace devDept
         static partial void RequestLicense(Type type, string serialNumber);
 
         static partial void ReadEdition(ref licenseType edition);
+
+        static partial void ReadDaysRemaining(ref int days);
     }
 }
