@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+
+namespace devDept.Geometry
+{
+	/// <summary>
+	/// A line given by the indices of its two vertices in a vertex array.
+	/// </summary>
+	[Serializable]
+	public class IndexLine : ICloneable, IIndexObject
+	{
+		/// <summary>Index of the start vertex.</summary>
+		public int V1 { get; set; }
+
+		/// <summary>Index of the end vertex.</summary>
+		public int V2 { get; set; }
+
+		/// <summary>Creates a line with both indices at zero.</summary>
+		public IndexLine()
+		{
+		}
+
+		/// <summary>Creates a line from two vertex indices.</summary>
+		public IndexLine(int v1, int v2)
+		{
+			V1 = v1;
+			V2 = v2;
+		}
+
+		/// <summary>True when the mappings would make both ends the same vertex.</summary>
+		public virtual bool WouldContainDuplicates(IReadOnlyList<int> mappings)
+		{
+			return mappings[V1] == mappings[V2];
+		}
+
+		/// <summary>Maps the vertex indices through the given table.</summary>
+		public virtual void Reindex(IReadOnlyList<int> mappings)
+		{
+			V1 = mappings[V1];
+			V2 = mappings[V2];
+		}
+
+		/// <summary>Returns a copy of this line.</summary>
+		public virtual object Clone()
+		{
+			return MemberwiseClone();
+		}
+
+		/// <summary>The two indices.</summary>
+		public override string ToString()
+		{
+			return V1 + ", " + V2;
+		}
+	}
+}
