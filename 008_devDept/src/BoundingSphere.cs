@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using RawGeometry;
 
 /// <summary>
 /// Sequential layout with 4-byte packing keeps Center followed by Radius in memory.

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using RawGeometry;
 
 /// <summary>
 /// A pair of doubles; Default is (800, -1000).

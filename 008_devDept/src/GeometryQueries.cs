@@ -1,4 +1,5 @@
 using System;
+using RawGeometry;
 
 /// <summary>
 /// Distance, closest-point, intersection and containment tests for rays, planes, axis-aligned

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using RawGeometry;
 
 /// <summary>
 /// Exposes one font face through a character map, caching per-code metrics after the first lookup.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using RawGeometry;
 
 /// <summary>
 /// Read access to a document's tables, weights, items and entries by index or key.

@@ -1,3 +1,5 @@
+using RawGeometry;
+
 /// <summary>
 /// Looks up a Vector2D either by position or by key.
 /// </summary>

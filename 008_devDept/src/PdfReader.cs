@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using RawGeometry;
 
 /// <summary>
 /// Collects page and document settings and turns them into one ItemRecord. Fields left unset keep

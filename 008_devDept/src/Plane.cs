@@ -4,6 +4,8 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
+namespace RawGeometry;
+
 /// <summary>
 /// Four packed floats (normal x, y, z, then distance), in the same order as ToArray and the
 /// indexer. Points p on the plane satisfy n·p + d = 0.

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using RawGeometry;
 
 [Guid("94d99bdb-f1f8-4ab0-b236-7da0170edab1")]
 internal sealed partial class NativeObject5 : NativeView

@@ -1,5 +1,7 @@
 using System;
 
+namespace RawGeometry;
+
 /// <summary>
 /// Immutable 2D vector; every operation returns a new value.
 /// </summary>

@@ -1,3 +1,5 @@
+using RawGeometry;
+
 /// <summary>
 /// Sequential layout with Pack = 4 keeps Min before Max in declaration order with 4-byte alignment.
 /// Reordering or adding fields changes the memory layout.

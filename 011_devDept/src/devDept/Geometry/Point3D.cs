@@ -80,6 +80,9 @@ namespace devDept.Geometry
 			}
 		}
 
+		/// <summary>An empty array of points.</summary>
+		public static readonly Point3D[] ZeroArray = new Point3D[0];
+
 		/// <summary>A new point at (0, 0, 0).</summary>
 		public static Point3D Origin => new Point3D(0, 0, 0);
 

@@ -270,6 +270,16 @@ namespace devDept.Geometry
 			return Math.Abs(ColumnLength(1) - x) <= 1e-9 * Math.Max(1, x) && Math.Abs(ColumnLength(2) - x) <= 1e-9 * Math.Max(1, x);
 		}
 
+		/// <summary>True when the plane's X and Y axes are scaled by the same factor within 1e-9; factor is then that scale.</summary>
+		public bool IsScaleFactorUniformForPlanar(Plane plane, ref double factor)
+		{
+			double sx = (this * plane.AxisX).Length, sy = (this * plane.AxisY).Length;
+			if (Math.Abs(sx - sy) > 1e-9 * Math.Max(1, sx))
+				return false;
+			factor = sx;
+			return true;
+		}
+
 		/// <summary>The transformation to apply to normals: the inverse transpose of the linear part.</summary>
 		public Transformation GetTransformationForNormals()
 		{
@@ -467,6 +477,14 @@ namespace devDept.Geometry
 		public static Vector3D operator *(Transformation t, Vector3D v)
 		{
 			Vector3D result = new Vector3D(v);
+			result.TransformBy(t);
+			return result;
+		}
+
+		/// <summary>The transformed copy of a 2D point taken as (X, Y, 0).</summary>
+		public static Point2D operator *(Transformation t, Point2D p)
+		{
+			Point2D result = (Point2D)p.Clone();
 			result.TransformBy(t);
 			return result;
 		}
