@@ -1,0 +1,107 @@
+using System;
+using devDept.Geometry;
+using Xunit;
+
+namespace Library.Tests
+{
+	public class GeometryTests
+	{
+		private static void AssertPoint(double x, double y, double z, Point3D p)
+		{
+			Assert.True(Point3D.AreEqual(new Point3D(x, y, z), p, 1e-12), "got " + p);
+		}
+
+		[Fact]
+		public void VectorAndPointArithmetic()
+		{
+			AssertPoint(0, 0, 1, Vector3D.Cross(Vector3D.AxisX, Vector3D.AxisY));
+			Assert.Equal(32, Vector3D.Dot(new Vector3D(1, 2, 3), new Vector3D(4, 5, 6)));
+
+			Vector3D v = new Vector3D(new Point3D(1, 1, 1), new Point3D(4, 5, 1));
+			Assert.Equal(5, v.Length);
+			Assert.True(v.Normalize());
+			AssertPoint(0.6, 0.8, 0, v);
+			Assert.False(new Vector3D().Normalize());
+
+			Assert.Equal(Math.PI / 2, Vector3D.AngleBetween(Vector3D.AxisX, new Vector3D(0, 3, 0)), 12);
+			Assert.True(Vector3D.AreParallel(Vector3D.AxisZ, Vector3D.AxisMinusZ));
+			Assert.False(Vector3D.AreCoincident(Vector3D.AxisZ, Vector3D.AxisMinusZ));
+			Assert.True(Vector3D.AreOpposite(Vector3D.AxisZ, new Vector3D(0, 0, -7)));
+
+			// Point + vector stays a point; vector - vector stays a vector.
+			Point3D p = new Point3D(1, 2, 3) + 2 * Vector3D.AxisX;
+			AssertPoint(3, 2, 3, p);
+			Assert.IsType<Vector3D>(Vector3D.AxisX - Vector3D.AxisY);
+			Assert.Equal(5, Point3D.Distance(Point3D.Origin, new Point3D(0, 3, 4)));
+		}
+
+		[Fact]
+		public void TransformationCompositionAndInverse()
+		{
+			// The right operand acts first: rotate (1,0,0) to (0,1,0), then move by (10,0,0).
+			Transformation t = new Translation(10, 0, 0) * new Rotation(Math.PI / 2, Vector3D.AxisZ);
+			AssertPoint(10, 1, 0, t * new Point3D(1, 0, 0));
+			// Vectors are rotated but not moved.
+			AssertPoint(0, 1, 0, t * Vector3D.AxisX);
+
+			Transformation inverse = (Transformation)t.Clone();
+			inverse.Invert();
+			AssertPoint(1, 0, 0, inverse * new Point3D(10, 1, 0));
+			Assert.True((t * inverse).IsIdentity());
+
+			// A rotation about an axis through a point keeps that point fixed.
+			Point3D center = new Point3D(2, 3, 4);
+			AssertPoint(2, 3, 4, new Rotation(0.7, new Vector3D(1, 1, 0), center) * center);
+
+			Assert.True(new Mirror(Plane.XY).IsReversed());
+			Transformation scaling = new Scaling(2, 2, 3);
+			Assert.True(scaling.IsScaled);
+			Assert.False(scaling.IsScaleFactorUniform());
+		}
+
+		[Fact]
+		public void PlaneToPlaneRotationMapsFrames()
+		{
+			Plane from = new Plane(new Point3D(1, 2, 3), Vector3D.AxisY, Vector3D.AxisZ);
+			Transformation t = new Transformation();
+			t.Rotation(from, Plane.XY);
+			// The from plane's origin goes to the world origin and its X axis (world Y) to world X.
+			AssertPoint(0, 0, 0, t * from.Origin);
+			AssertPoint(1, 0, 0, t * (from.Origin + from.AxisX));
+			Point2D local = from.Project(new Point3D(1, 5, 7));
+			Assert.Equal(3, local.X, 12);
+			Assert.Equal(4, local.Y, 12);
+			AssertPoint(1, 5, 7, from.PointAt(local));
+		}
+
+		[Fact]
+		public void SegmentAndPlaneIntersections()
+		{
+			Plane plane = new Plane(new Point3D(0, 0, 2), Vector3D.AxisZ);
+			Segment3D segment = new Segment3D(new Point3D(1, 1, 0), new Point3D(1, 1, 4));
+			Assert.True(segment.IntersectWith(plane, false, out Point3D hit));
+			AssertPoint(1, 1, 2, hit);
+			Assert.False(new Segment3D(new Point3D(0, 0, 0), new Point3D(0, 0, 1)).IntersectWith(plane, false, out _));
+
+			Assert.Equal(planeIntersectionType.UniqueLine, Plane.Intersection(Plane.XY, Plane.YZ, out Segment3D line));
+			Assert.True(Vector3D.AreParallel(line.Direction, Vector3D.AxisY));
+			Assert.Equal(0, line.P0.X, 12);
+			Assert.Equal(0, line.P0.Z, 12);
+			Assert.Equal(planeIntersectionType.Disjoint, Plane.Intersection(Plane.XY, plane, out _));
+
+			// Skew lines: the closest points lie on each line.
+			Assert.True(Segment3D.Intersection(new Segment3D(0, 0, 0, 2, 0, 0), new Segment3D(1, -1, 1, 1, 1, 1), false, out Point3D p1, out Point3D p2));
+			AssertPoint(1, 0, 0, p1);
+			AssertPoint(1, 0, 1, p2);
+
+			Segment2D a = new Segment2D(0, 0, 2, 0);
+			Assert.Equal(segmentIntersectionType.Cross, Segment2D.Intersection(a, new Segment2D(1, -1, 1, 1), out Point2D cross, out _, 1e-9));
+			Assert.Equal(1, cross.X, 12);
+			Assert.Equal(segmentIntersectionType.Touch, Segment2D.Intersection(a, new Segment2D(1, 0, 1, 1), out _, out _, 1e-9));
+			Assert.Equal(segmentIntersectionType.OverlapInSegment, Segment2D.Intersection(a, new Segment2D(1, 0, 3, 0), out Point2D start, out Point2D end, 1e-9));
+			Assert.Equal(1, start.X, 12);
+			Assert.Equal(2, end.X, 12);
+			Assert.Equal(segmentIntersectionType.Disjoint, Segment2D.Intersection(a, new Segment2D(3, -1, 3, 1), out _, out _, 1e-9));
+		}
+	}
+}
