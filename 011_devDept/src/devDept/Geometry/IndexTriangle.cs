@@ -31,6 +31,12 @@ namespace devDept.Geometry
 			V3 = v3;
 		}
 
+		/// <summary>The three indices.</summary>
+		public int[] ToArray()
+		{
+			return new int[] { V1, V2, V3 };
+		}
+
 		/// <summary>Replaces every occurrence of a vertex index with another.</summary>
 		public void ReplaceVertexIndex(int oldIndex, int newIndex)
 		{

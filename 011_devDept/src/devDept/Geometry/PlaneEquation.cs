@@ -57,6 +57,12 @@ namespace devDept.Geometry
 			return new double[] { X, Y, Z, D };
 		}
 
+		/// <summary>The normal (X, Y, Z).</summary>
+		public static explicit operator Vector3D(PlaneEquation equation)
+		{
+			return new Vector3D(equation.X, equation.Y, equation.Z);
+		}
+
 		/// <summary>Returns a copy of this equation.</summary>
 		public object Clone()
 		{

@@ -110,11 +110,11 @@ namespace devDept.Geometry
 			return c != 0 ? c : Y.CompareTo(other.Y);
 		}
 
-		/// <summary>True when obj is a point with the same coordinates.</summary>
+		/// <summary>True when obj is a 2D point (not a 3D one) with the same coordinates.</summary>
 		public override bool Equals(object obj)
 		{
 			Point2D p = obj as Point2D;
-			return p != null && p.X == X && p.Y == Y;
+			return p != null && !(p is Point3D) && p.X == X && p.Y == Y;
 		}
 
 		/// <summary>Hash of the coordinates.</summary>
@@ -130,12 +130,6 @@ namespace devDept.Geometry
 		public override string ToString()
 		{
 			return X.ToString(CultureInfo.InvariantCulture) + ", " + Y.ToString(CultureInfo.InvariantCulture);
-		}
-
-		/// <summary>The point (X, Y) of a 3D point.</summary>
-		public static explicit operator Point2D(Point3D p)
-		{
-			return new Point2D(p.X, p.Y);
 		}
 
 		/// <summary>Sum of coordinates.</summary>

@@ -4,17 +4,11 @@ using System.Globalization;
 namespace devDept.Geometry
 {
 	/// <summary>
-	/// A point in 3D space.
+	/// A point in 3D space: a <see cref="Point2D"/> with a Z coordinate.
 	/// </summary>
 	[Serializable]
-	public class Point3D : ICloneable, IComparable<Point3D>, IComparable
+	public class Point3D : Point2D, IComparable<Point3D>, IComparable
 	{
-		/// <summary>X coordinate.</summary>
-		public double X;
-
-		/// <summary>Y coordinate.</summary>
-		public double Y;
-
 		/// <summary>Z coordinate.</summary>
 		public double Z;
 
@@ -24,17 +18,13 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>Creates a point on the XY plane.</summary>
-		public Point3D(double x, double y)
+		public Point3D(double x, double y) : base(x, y)
 		{
-			X = x;
-			Y = y;
 		}
 
 		/// <summary>Creates a point from its coordinates.</summary>
-		public Point3D(double x, double y, double z)
+		public Point3D(double x, double y, double z) : base(x, y)
 		{
-			X = x;
-			Y = y;
 			Z = z;
 		}
 
@@ -48,10 +38,8 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>Copy constructor.</summary>
-		public Point3D(Point3D another)
+		public Point3D(Point3D another) : base(another.X, another.Y)
 		{
-			X = another.X;
-			Y = another.Y;
 			Z = another.Z;
 		}
 
@@ -84,16 +72,16 @@ namespace devDept.Geometry
 		public static readonly Point3D[] ZeroArray = new Point3D[0];
 
 		/// <summary>A new point at (0, 0, 0).</summary>
-		public static Point3D Origin => new Point3D(0, 0, 0);
+		public static new Point3D Origin => new Point3D(0, 0, 0);
 
 		/// <summary>A new point with all coordinates at double.MinValue.</summary>
-		public static Point3D MinValue => new Point3D(double.MinValue, double.MinValue, double.MinValue);
+		public static new Point3D MinValue => new Point3D(double.MinValue, double.MinValue, double.MinValue);
 
 		/// <summary>A new point with all coordinates at double.MaxValue.</summary>
-		public static Point3D MaxValue => new Point3D(double.MaxValue, double.MaxValue, double.MaxValue);
+		public static new Point3D MaxValue => new Point3D(double.MaxValue, double.MaxValue, double.MaxValue);
 
 		/// <summary>The position vector of this point.</summary>
-		public Vector3D AsVector => new Vector3D(X, Y, Z);
+		public new Vector3D AsVector => new Vector3D(X, Y, Z);
 
 		/// <summary>Sets all coordinates to zero.</summary>
 		public void Zero()
@@ -102,7 +90,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>The coordinates as an array of three values.</summary>
-		public double[] ToArray()
+		public new double[] ToArray()
 		{
 			return new double[] { X, Y, Z };
 		}
@@ -145,7 +133,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>Transforms this point in place.</summary>
-		public virtual void TransformBy(Transformation transformation)
+		public override void TransformBy(Transformation transformation)
 		{
 			double[,] m = transformation.Matrix;
 			double x = m[0, 0] * X + m[0, 1] * Y + m[0, 2] * Z + m[0, 3];
@@ -175,7 +163,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>Returns a copy of this point.</summary>
-		public virtual object Clone()
+		public override object Clone()
 		{
 			return new Point3D(X, Y, Z);
 		}

@@ -83,6 +83,36 @@ namespace devDept.Geometry
 			return base.GetHashCode() * 397 ^ W.GetHashCode();
 		}
 
+		/// <summary>Sum of the homogeneous coordinates.</summary>
+		public static Point4D operator +(Point4D p1, Point4D p2)
+		{
+			return new Point4D(p1.X + p2.X, p1.Y + p2.Y, p1.Z + p2.Z, p1.W + p2.W);
+		}
+
+		/// <summary>Difference of the homogeneous coordinates.</summary>
+		public static Point4D operator -(Point4D p1, Point4D p2)
+		{
+			return new Point4D(p1.X - p2.X, p1.Y - p2.Y, p1.Z - p2.Z, p1.W - p2.W);
+		}
+
+		/// <summary>Homogeneous coordinates scaled by a factor.</summary>
+		public static Point4D operator *(double factor, Point4D p)
+		{
+			return new Point4D(factor * p.X, factor * p.Y, factor * p.Z, factor * p.W);
+		}
+
+		/// <summary>Homogeneous coordinates scaled by a factor.</summary>
+		public static Point4D operator *(Point4D p, double factor)
+		{
+			return new Point4D(factor * p.X, factor * p.Y, factor * p.Z, factor * p.W);
+		}
+
+		/// <summary>Homogeneous coordinates divided by a value.</summary>
+		public static Point4D operator /(Point4D p, double value)
+		{
+			return new Point4D(p.X / value, p.Y / value, p.Z / value, p.W / value);
+		}
+
 		/// <summary>Coordinates and weight separated by commas.</summary>
 		public override string ToString()
 		{

@@ -137,6 +137,12 @@ namespace devDept.Geometry
 			return Vector3D.Cross(d, new Vector3D(s1.P0, s2.P0)).Length / len <= tol && Vector3D.Cross(d, new Vector3D(s1.P0, s2.P1)).Length / len <= tol;
 		}
 
+		/// <summary>The vector P1 - P0.</summary>
+		public static explicit operator Vector3D(Segment3D segment)
+		{
+			return segment.Direction;
+		}
+
 		/// <summary>Returns a copy of this segment.</summary>
 		public object Clone()
 		{

@@ -164,6 +164,12 @@ namespace devDept.Geometry
 			return Math.Abs(v1.X / l1 - v2.X / l2) <= tolerance && Math.Abs(v1.Y / l1 - v2.Y / l2) <= tolerance;
 		}
 
+		/// <summary>The (X, Y) part of a 3D vector.</summary>
+		public static implicit operator Vector2D(Vector3D v)
+		{
+			return new Vector2D(v.X, v.Y);
+		}
+
 		/// <summary>Vector sum.</summary>
 		public static Vector2D operator +(Vector2D v1, Vector2D v2)
 		{

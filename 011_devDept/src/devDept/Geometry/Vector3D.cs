@@ -213,6 +213,12 @@ namespace devDept.Geometry
 			return Math.Abs(v1.X / l1 - v2.X / l2) <= tolerance && Math.Abs(v1.Y / l1 - v2.Y / l2) <= tolerance && Math.Abs(v1.Z / l1 - v2.Z / l2) <= tolerance;
 		}
 
+		/// <summary>Dot product.</summary>
+		public static double operator *(Vector3D v1, Vector3D v2)
+		{
+			return Dot(v1, v2);
+		}
+
 		/// <summary>Vector sum.</summary>
 		public static Vector3D operator +(Vector3D v1, Vector3D v2)
 		{
