@@ -103,5 +103,19 @@ namespace Library.Tests
 			Assert.Equal(2, end.X, 12);
 			Assert.Equal(segmentIntersectionType.Disjoint, Segment2D.Intersection(a, new Segment2D(3, -1, 3, 1), out _, out _, 1e-9));
 		}
+
+		[Fact]
+		public void PolygonOrientationContainmentAndUnits()
+		{
+			Point2D[] ccw = { new Point2D(0, 0), new Point2D(4, 0), new Point2D(4, 4), new Point2D(0, 4) };
+			Assert.False(Utility.IsOrientedClockwise(ccw));
+			Array.Reverse(ccw);
+			Assert.True(Utility.IsOrientedClockwise(ccw));
+			Assert.True(Utility.PointInPolygon(new Point2D(1, 3), ccw));
+			Assert.False(Utility.PointInPolygon(new Point2D(5, 1), ccw));
+
+			Assert.Equal(25.4, Utility.GetLinearUnitsConversionFactor(linearUnitsType.Inches, linearUnitsType.Millimeters), 12);
+			Assert.Equal(1.0 / 12, Utility.GetLinearUnitsConversionFactor(linearUnitsType.Inches, linearUnitsType.Feet), 12);
+		}
 	}
 }
