@@ -9,6 +9,19 @@ namespace devDept.Geometry
 	/// </summary>
 	public partial class Utility
 	{
+		/// <summary>Coordinate axis to probe along.</summary>
+		public enum ProbeMode
+		{
+			/// <summary>No axis.</summary>
+			Undefined,
+			/// <summary>X axis.</summary>
+			X,
+			/// <summary>Y axis.</summary>
+			Y,
+			/// <summary>Z axis.</summary>
+			Z
+		}
+
 		/// <summary>Parses a number written with the invariant culture.</summary>
 		public static double DoubleParse(string s)
 		{
@@ -39,6 +52,12 @@ namespace devDept.Geometry
 			if (Math.Abs(a - b) <= tolerance)
 				return 0;
 			return a < b ? -1 : 1;
+		}
+
+		/// <summary>-1, 0 or 1 as a is less than, equal to or greater than b, exactly.</summary>
+		public static int CompareWithoutTolerance(double a, double b)
+		{
+			return a < b ? -1 : a > b ? 1 : 0;
 		}
 
 		/// <summary>Degrees to radians.</summary>
@@ -134,6 +153,19 @@ namespace devDept.Geometry
 			for (int i = 0, j = n - 1; i < n; j = i++)
 				area += (polygon[i].X - polygon[j].X) * (polygon[i].Y + polygon[j].Y);
 			return area > 0;
+		}
+
+		/// <summary>
+		/// Intersection of the lines p0 + alf0 t0 and p2 + alf2 t2 (the closest point on the first
+		/// line when they are skew). Returns 0, or 1 when the lines are parallel.
+		/// </summary>
+		public static int Intersect3DLines(Point3D p0, Vector3D t0, Point3D p2, Vector3D t2, out double alf0, out double alf2, out Point3D p1)
+		{
+			alf0 = alf2 = 0;
+			p1 = null;
+			if (!Segment3D.Intersection(new Segment3D(p0, p0 + t0), new Segment3D(p2, p2 + t2), true, out p1, out Point3D _, out alf0, out alf2))
+				return 1;
+			return 0;
 		}
 
 		/// <summary>Metres per unit of each linear unit, in the order of <see cref="linearUnitsType"/> (1 for Unitless).</summary>
