@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 
 namespace devDept.Geometry
@@ -166,6 +167,81 @@ namespace devDept.Geometry
 			if (!Segment3D.Intersection(new Segment3D(p0, p0 + t0), new Segment3D(p2, p2 + t2), true, out p1, out Point3D _, out alf0, out alf2))
 				return 1;
 			return 0;
+		}
+
+		/// <summary>Parses an IGES number, whose exponent may be written with D.</summary>
+		public static double DoubleParseIges(string s)
+		{
+			return DoubleParse(s.Trim().Replace('D', 'E').Replace('d', 'e'));
+		}
+
+		/// <summary>True when the ranges [a0, a1] and [b0, b1] (ends in any order) overlap or are within tolerance of touching.</summary>
+		public static bool DoOverlapOrTouch(double a0, double a1, double b0, double b1, double tolerance)
+		{
+			return Math.Max(a0, a1) >= Math.Min(b0, b1) - tolerance && Math.Max(b0, b1) >= Math.Min(a0, a1) - tolerance;
+		}
+
+		/// <summary>Grows min and max (in place) to include a point.</summary>
+		public static void UpdateMinMaxQuick(Point3D p, Point3D min, Point3D max)
+		{
+			if (p.X < min.X) min.X = p.X;
+			if (p.X > max.X) max.X = p.X;
+			if (p.Y < min.Y) min.Y = p.Y;
+			if (p.Y > max.Y) max.Y = p.Y;
+			if (p.Z < min.Z) min.Z = p.Z;
+			if (p.Z > max.Z) max.Z = p.Z;
+		}
+
+		/// <summary>The axis aligned box of the points (both corners at double.MaxValue and MinValue when there are none).</summary>
+		public static void ComputeBoundingBox(IList<Point3D> points, out Point3D min, out Point3D max)
+		{
+			min = Point3D.MaxValue;
+			max = Point3D.MinValue;
+			foreach (Point3D p in points)
+				if (p != null)
+					UpdateMinMaxQuick(p, min, max);
+		}
+
+		/// <summary>The eight corners of a box: the min face (Z = min.Z) counterclockwise from min, then the max face.</summary>
+		public static Point3D[] GetBoundingBoxCorners(Point3D min, Point3D max)
+		{
+			return new Point3D[]
+			{
+				new Point3D(min.X, min.Y, min.Z), new Point3D(max.X, min.Y, min.Z), new Point3D(max.X, max.Y, min.Z), new Point3D(min.X, max.Y, min.Z),
+				new Point3D(min.X, min.Y, max.Z), new Point3D(max.X, min.Y, max.Z), new Point3D(max.X, max.Y, max.Z), new Point3D(min.X, max.Y, max.Z)
+			};
+		}
+
+		/// <summary>The common box of two boxes and its size (negative extents where they do not overlap).</summary>
+		public static Size3D IntersectionBox(Point3D min1, Point3D max1, Point3D min2, Point3D max2, out Point3D min, out Point3D max)
+		{
+			min = new Point3D(Math.Max(min1.X, min2.X), Math.Max(min1.Y, min2.Y), Math.Max(min1.Z, min2.Z));
+			max = new Point3D(Math.Min(max1.X, max2.X), Math.Min(max1.Y, max2.Y), Math.Min(max1.Z, max2.Z));
+			return new Size3D(min, max);
+		}
+
+		/// <summary>The colour as red, green, blue and alpha from 0 to 1.</summary>
+		public static float[] ColorToFloatArray(Color color)
+		{
+			return new float[] { color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f };
+		}
+
+		/// <summary>The points without those equal (within the tolerance, in X, Y and Z for 3D points) to the one before.</summary>
+		public static T[] RemoveDuplicates<T>(IList<T> points, double tolerance = 0) where T : Point2D
+		{
+			List<T> result = new List<T>(points.Count);
+			foreach (T p in points)
+			{
+				if (result.Count > 0)
+				{
+					T last = result[result.Count - 1];
+					bool same = last is Point3D a && p is Point3D b ? Point3D.AreEqual(a, b, tolerance) : Point2D.AreEqual(last, p, tolerance);
+					if (same)
+						continue;
+				}
+				result.Add(p);
+			}
+			return result.ToArray();
 		}
 
 		/// <summary>Metres per unit of each linear unit, in the order of <see cref="linearUnitsType"/> (1 for Unitless).</summary>
