@@ -382,7 +382,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// Copies the shared attributes (not the geometry) of another entity.
         /// </summary>
-        protected void CopyAttributes(Entity another)
+        protected internal void CopyAttributes(Entity another)
         {
             LayerName = another.LayerName;
             Color = another.Color;
