@@ -188,7 +188,7 @@ namespace devDept.Eyeshot
 		/// Process the view creation for each view.
 		/// Method invoked as a result of calling the ViewBuilder.DoWork()
 		/// </summary>
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			setViewsBlocks(new Dictionary<View, Block>());
 			totalViews = 0;

@@ -112,7 +112,7 @@ namespace devDept.Eyeshot.Triangulation
 			brRange.X = brRange.Y = maxRange;
 		}
 
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			this.resultMesh = Triangulate(worker, doWorkEventArgs);
 		}
