@@ -30,14 +30,14 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// Constructor requiring the curves, already in order.
         /// </summary>
-        public CompositeCurve(params ICurve[] curves) : this((IList<ICurve>)curves, false)
+        public CompositeCurve(params ICurve[] curves) : this((IEnumerable<ICurve>)curves, false)
         {
         }
 
         /// <summary>
         /// Constructor requiring the list of curves, already in order.
         /// </summary>
-        public CompositeCurve(IList<ICurve> curves) : this(curves, false)
+        public CompositeCurve(IEnumerable<ICurve> curves) : this(curves, false)
         {
         }
 
@@ -45,7 +45,7 @@ namespace devDept.Eyeshot.Entities
         /// Constructor requiring the list of curves. With sortAndOrient set, the curves are put
         /// in chain order and reversed where needed so that each starts at the previous end.
         /// </summary>
-        public CompositeCurve(IList<ICurve> curves, bool sortAndOrient) : this()
+        public CompositeCurve(IEnumerable<ICurve> curves, bool sortAndOrient) : this()
         {
             curveList = sortAndOrient ? SortAndOrient(curves) : new List<ICurve>(curves);
             UpdateBoundingBox();
@@ -67,7 +67,7 @@ namespace devDept.Eyeshot.Entities
         /// front of its start) any curve that touches it, reversed if needed. Curves that touch
         /// nothing are left at the end in their order.
         /// </summary>
-        private static List<ICurve> SortAndOrient(IList<ICurve> curves)
+        private static List<ICurve> SortAndOrient(IEnumerable<ICurve> curves)
         {
             List<ICurve> left = new List<ICurve>(curves);
             List<ICurve> chain = new List<ICurve>();

@@ -1,0 +1,130 @@
+using System;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot.Entities
+{
+    /// <summary>
+    /// A single line of text lying in a plane, placed by its insertion point and alignment.
+    /// </summary>
+    [Serializable]
+    public class Text : Entity
+    {
+        /// <summary>
+        /// Which point of the text box the insertion point stands for.
+        /// </summary>
+        public enum alignmentType
+        {
+            /// <summary>Top left corner.</summary>
+            TopLeft,
+            /// <summary>Middle of the top side.</summary>
+            TopCenter,
+            /// <summary>Top right corner.</summary>
+            TopRight,
+            /// <summary>Middle of the left side.</summary>
+            MiddleLeft,
+            /// <summary>Centre of the box.</summary>
+            MiddleCenter,
+            /// <summary>Middle of the right side.</summary>
+            MiddleRight,
+            /// <summary>Bottom left corner.</summary>
+            BottomLeft,
+            /// <summary>Middle of the bottom side.</summary>
+            BottomCenter,
+            /// <summary>Bottom right corner.</summary>
+            BottomRight
+        }
+
+        private Plane plane;
+
+        /// <summary>
+        /// Constructor requiring plane, insertion point, text, height, alignment and style name.
+        /// </summary>
+        public Text(Plane plane, Point3D insertionPoint, string textString, double height, alignmentType alignment, string styleName)
+        {
+            this.plane = new Plane(insertionPoint, plane.AxisX, plane.AxisY);
+            vertices = new Point3D[] { new Point3D(insertionPoint) };
+            TextString = textString;
+            Height = height;
+            Alignment = alignment;
+            StyleName = styleName;
+            UpdateBoundingBox();
+        }
+
+        /// <summary>
+        /// Constructor requiring plane, insertion point, text, height and alignment.
+        /// </summary>
+        public Text(Plane plane, Point3D insertionPoint, string textString, double height, alignmentType alignment) : this(plane, insertionPoint, textString, height, alignment, string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Constructor requiring plane, insertion point, text and height; the text starts at the
+        /// insertion point.
+        /// </summary>
+        public Text(Plane plane, Point3D insertionPoint, string textString, double height) : this(plane, insertionPoint, textString, height, alignmentType.BottomLeft)
+        {
+        }
+
+        /// <summary>
+        /// Constructor requiring plane, text, height and alignment; the insertion point is the
+        /// plane origin.
+        /// </summary>
+        public Text(Plane plane, string textString, double height, alignmentType alignment) : this(plane, plane.Origin, textString, height, alignment)
+        {
+        }
+
+        /// <summary>
+        /// Copy constructor.
+        /// </summary>
+        public Text(Text another) : base(another)
+        {
+            plane = (Plane)another.plane.Clone();
+            TextString = another.TextString;
+            Height = another.Height;
+            Alignment = another.Alignment;
+            StyleName = another.StyleName;
+        }
+
+        /// <summary>The text shown.</summary>
+        public string TextString { get; set; }
+
+        /// <summary>The height of the characters.</summary>
+        public double Height { get; set; }
+
+        /// <summary>Which point of the text box the insertion point stands for.</summary>
+        public alignmentType Alignment { get; set; }
+
+        /// <summary>Name of the text style; empty for the default one.</summary>
+        public string StyleName { get; set; }
+
+        /// <summary>The plane the text lies in; its origin is the insertion point.</summary>
+        public Plane Plane
+        {
+            get { return plane; }
+        }
+
+        /// <summary>The point the text is placed by.</summary>
+        public Point3D InsertionPoint
+        {
+            get { return vertices[0]; }
+        }
+
+        /// <summary>
+        /// Moves plane and insertion point; the height follows the scale of the plane Y axis.
+        /// </summary>
+        public override void TransformBy(Transformation xform)
+        {
+            Point3D top = plane.PointAt(0, Height);
+            top.TransformBy(xform);
+            plane.TransformBy(xform);
+            base.TransformBy(xform);
+            Height = Point3D.Distance(vertices[0], top);
+        }
+
+        /// <inheritdoc/>
+        public override object Clone()
+        {
+            return new Text(this);
+        }
+    }
+}
