@@ -21,6 +21,13 @@ namespace devDept.Eyeshot.Entities
         private Plane plane;
 
         /// <summary>
+        /// Default constructor: no contour yet, on the XY plane.
+        /// </summary>
+        public Region() : this(new ICurve[0], Plane.XY, false)
+        {
+        }
+
+        /// <summary>
         /// Constructor requiring the contours, outer boundary first; the plane is the one they
         /// lie in.
         /// </summary>

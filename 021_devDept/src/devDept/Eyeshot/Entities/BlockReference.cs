@@ -57,7 +57,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         private static Transformation Place(Point3D insertionPoint, double rotationInRadians)
         {
-            return new Translation(insertionPoint.X, insertionPoint.Y, insertionPoint.Z) * new Rotation(rotationInRadians, Vector3D.AxisZ);
+            return new Translation(insertionPoint.X, insertionPoint.Y, insertionPoint.Z) * new devDept.Geometry.Rotation(rotationInRadians, Vector3D.AxisZ);
         }
 
         /// <summary>

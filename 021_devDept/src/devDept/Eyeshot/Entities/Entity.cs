@@ -327,7 +327,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public void Rotate(double angleInRadians, Vector3D axis)
         {
-            TransformBy(new Rotation(angleInRadians, axis));
+            TransformBy(new devDept.Geometry.Rotation(angleInRadians, axis));
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public void Rotate(double angleInRadians, Vector3D axis, Point3D center)
         {
-            TransformBy(new Rotation(angleInRadians, axis, center));
+            TransformBy(new devDept.Geometry.Rotation(angleInRadians, axis, center));
         }
 
         /// <summary>

@@ -1,0 +1,75 @@
+using System;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using Xunit;
+
+namespace Library.Tests
+{
+	public class EntityTests
+	{
+		private static void AssertPoint(double x, double y, double z, Point3D p)
+		{
+			Assert.True(Point3D.AreEqual(new Point3D(x, y, z), p, 1e-9), "got " + p);
+		}
+
+#pragma warning disable CS0618 // EllipticalRegion is kept obsolete by the library itself.
+		[Fact]
+		public void BoundingBoxFollowsTransformsAndClonesStayApart()
+		{
+			// An ellipse 8 x 2 centred at (1, 1, 0), as a region.
+			Region region = new EllipticalRegion(1, 1, 4, 1);
+			AssertPoint(-3, 0, 0, region.BoxMin);
+			AssertPoint(5, 2, 0, region.BoxMax);
+			Assert.True(region.IsPointInside(new Point3D(4.5, 1, 0)));
+			Assert.False(region.IsPointInside(new Point3D(4.5, 1.9, 0)));
+
+			Region copy = (Region)region.Clone();
+
+			// A quarter turn about Z swaps the extents; then a move up.
+			region.Rotate(Math.PI / 2, Vector3D.AxisZ, new Point3D(1, 1, 0));
+			region.Translate(0, 0, 3);
+			AssertPoint(0, -3, 3, region.BoxMin);
+			AssertPoint(2, 5, 3, region.BoxMax);
+			Assert.True(region.IsPointInside(new Point3D(1, 4.5, 3)));
+			Assert.Equal(regenType.RegenAndCompile, region.RegenMode);
+
+			// Scaling about a fixed point scales the radii too.
+			region.Scale(new Point3D(1, 1, 3), 2);
+			AssertPoint(-1, -7, 3, region.BoxMin);
+			AssertPoint(3, 9, 3, region.BoxMax);
+
+			// The clone kept its own contours.
+			AssertPoint(-3, 0, 0, copy.BoxMin);
+			AssertPoint(5, 2, 0, copy.BoxMax);
+		}
+#pragma warning restore CS0618
+
+		[Fact]
+		public void CurvesChainAndTrimThroughTheirDomains()
+		{
+			// A slot outline: two segments joined by two half circles, given out of order and
+			// one of them reversed.
+			Line bottom = new Line(0, 0, 4, 0);
+			Arc right = new Arc(new Point3D(4, 1, 0), 1, -Math.PI / 2, Math.PI / 2);
+			Line top = new Line(0, 2, 4, 2);
+			Arc left = new Arc(new Point3D(0, 1, 0), 1, Math.PI / 2, 3 * Math.PI / 2);
+			CompositeCurve slot = new CompositeCurve(new ICurve[] { bottom, top, right, left }, true);
+
+			Assert.True(slot.IsClosed);
+			Assert.Equal(8 + 2 * Math.PI, slot.Length(), 9);
+			AssertPoint(-1, 0, 0, slot.BoxMin);
+			AssertPoint(5, 2, 0, slot.BoxMax);
+
+			// The arc reached from the end of the bottom segment, halfway round.
+			AssertPoint(5, 1, 0, slot.PointAt(4 + Math.PI / 2));
+			slot.ClosestPointTo(new Point3D(2, 3, 0), out double t);
+			AssertPoint(2, 2, 0, slot.PointAt(t));
+
+			// Trimming an arc keeps the part before the parameter and shrinks its box.
+			Assert.True(right.TrimAt(0, false));
+			AssertPoint(5, 1, 0, right.EndPoint);
+			AssertPoint(4, 0, 0, right.BoxMin);
+			Assert.False(right.TrimAt(1, false));
+		}
+	}
+}
