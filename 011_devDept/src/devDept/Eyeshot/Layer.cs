@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
+using devDept.Graphics;
 using devDept.Serialization;
 
 namespace devDept.Eyeshot
@@ -13,7 +14,7 @@ namespace devDept.Eyeshot
 	/// are, ignoring case.
 	/// </summary>
 	[Serializable]
-	public class Layer : ISerializable, ICloneable
+	public class Layer : IKeyedCollectionItem<Layer>, ISerializable, ICloneable
 	{
 		/// <summary>
 		/// Set when the layer changes in a way that the flattened tree of the workspace must be rebuilt.
@@ -93,6 +94,11 @@ namespace devDept.Eyeshot
 		/// Gets or sets the material of the entities whose material is by layer; null or empty for none.
 		/// </summary>
 		public string MaterialName { get; set; }
+
+		public string GetKey()
+		{
+			return Name;
+		}
 
 		public virtual object Clone()
 		{

@@ -15,7 +15,7 @@ namespace devDept.Eyeshot
     /// </summary>
     [Serializable]
     [System.ComponentModel.TypeConverter(typeof(MaterialConverter))]
-    public class Material : ICloneable
+    public class Material : IKeyedCollectionItem<Material>, ICloneable
     {
         /// <summary>
         /// Plain white material, used where an entity names no material.
@@ -161,6 +161,11 @@ namespace devDept.Eyeshot
         /// Gets or sets the thickness of plane stress elements.
         /// </summary>
         public double ElementThickness { get; set; }
+
+        public string GetKey()
+        {
+            return Name;
+        }
 
         /// <summary>
         /// Tells whether the material lets what is behind show through.

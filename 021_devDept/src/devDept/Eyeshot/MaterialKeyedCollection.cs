@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using devDept.Graphics;
+
+namespace devDept.Eyeshot
+{
+	/// <summary>
+	/// The materials of a model, reached by index or by name (ignoring case).
+	/// </summary>
+	[Serializable]
+	public class MaterialKeyedCollection : EyeshotKeyedCollection<Material>
+	{
+		public MaterialKeyedCollection() : base(StringComparer.OrdinalIgnoreCase)
+		{
+		}
+
+		public MaterialKeyedCollection(IEnumerable<Material> collection) : base(collection, StringComparer.OrdinalIgnoreCase)
+		{
+		}
+
+		protected override string GetKeyForItem(Material item)
+		{
+			return item.Name;
+		}
+
+		/// <summary>
+		/// Makes the textures of every material in <paramref name="renderContext"/>.
+		/// </summary>
+		internal void InitializeGraphicsResources(RenderContextBase renderContext)
+		{
+			foreach (Material material in Items)
+				material.SetTexture(renderContext);
+		}
+	}
+}
