@@ -110,6 +110,63 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Name of the root block, the one that holds the entities of the model; empty while none is set.
+        /// </summary>
+        private string rootBlockName = string.Empty;
+
+        /// <summary>
+        /// Gets the name of the root block; empty while none is set.
+        /// </summary>
+        public string RootBlockName
+        {
+            get { return rootBlockName; }
+        }
+
+        /// <summary>
+        /// Gets the root block; null while none is set or it is not in the collection.
+        /// </summary>
+        public T RootBlock
+        {
+            get { return HasRootBlock() ? this[rootBlockName] : null; }
+        }
+
+        /// <summary>
+        /// Makes the block named <paramref name="name"/>, which must be in the collection, the root block.
+        /// </summary>
+        /// <exception cref="ArgumentException"><paramref name="name" /> is not in the collection.</exception>
+        public void SetRootBlock(string name)
+        {
+            if (name == null || !Contains(name))
+                throw new ArgumentException("The root block must be in the collection.", nameof(name));
+
+            acfj(name);
+        }
+
+        /// <summary>
+        /// Tells whether a root block is set and is in the collection.
+        /// </summary>
+        public bool HasRootBlock()
+        {
+            return acfk() && Contains(rootBlockName);
+        }
+
+        /// <summary>
+        /// Sets the root block name with no check.
+        /// </summary>
+        internal void acfj(string name)
+        {
+            rootBlockName = name ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Tells whether a root block name is set.
+        /// </summary>
+        internal bool acfk()
+        {
+            return !string.IsNullOrEmpty(rootBlockName);
+        }
+
+        /// <summary>
         /// Block names share a namespace with the sets returned by TempBlocks and ExternalBlocks; a
         /// match in either throws. With no environment nothing is checked.
         /// </summary>
@@ -334,7 +391,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Removes all elements from the BlockKeyedCollection.
         /// </summary>
-        public void Clear()
+        public virtual void Clear()
         {
             // The render context is made current first, presumably so that disposing items runs
             // against it; this is skipped when the context is not valid.

@@ -107,6 +107,23 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Adds <paramref name="item"/>, or puts it in place of the item with the same key.
+		/// </summary>
+		/// <returns>The index of the added item; -1 when an item was replaced.</returns>
+		public new int Add(T item)
+		{
+			string key = GetKeyForItem(item);
+			if (key != null && Contains(key))
+			{
+				SetItem(IndexOf(this[key]), item);
+				return -1;
+			}
+
+			base.Add(item);
+			return Count - 1;
+		}
+
+		/// <summary>
 		/// Adds the items in order.
 		/// </summary>
 		public void AddRange(IEnumerable<T> collection)

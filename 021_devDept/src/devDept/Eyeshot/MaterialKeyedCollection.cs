@@ -24,10 +24,15 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
-		/// Makes the textures of every material in <paramref name="renderContext"/>.
+		/// Makes the textures of every material in the drawing context of the document; does
+		/// nothing while the collection belongs to no document.
 		/// </summary>
-		internal void InitializeGraphicsResources(RenderContextBase renderContext)
+		internal void InitializeGraphicsResources()
 		{
+			RenderContextBase renderContext = Document?.RenderContext;
+			if (renderContext == null)
+				return;
+
 			foreach (Material material in Items)
 				material.SetTexture(renderContext);
 		}
