@@ -391,7 +391,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Removes all elements from the BlockKeyedCollection.
         /// </summary>
-        public virtual void Clear()
+        public new virtual void Clear()
         {
             // The render context is made current first, presumably so that disposing items runs
             // against it; this is skipped when the context is not valid.
