@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.Serialization;
 using System.Text;
@@ -186,6 +187,57 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Tells if the entity stands for an area (a closed polygon, with or without holes)
+        /// rather than a wire or a point.
+        /// </summary>
+        public bool IsPolygonal()
+        {
+            return entityNature == entityNatureType.Polygon || entityNature == entityNatureType.RichPolygon;
+        }
+
+        /// <summary>
+        /// Tells if the entity is shown where it is reached through the given block references:
+        /// it and each of them must be visible.
+        /// </summary>
+        public bool GetVisibility(Stack<BlockReference> parents)
+        {
+            if (!Visible)
+                return false;
+
+            if (parents != null)
+            {
+                foreach (BlockReference parent in parents)
+                {
+                    if (!parent.Visible)
+                        return false;
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Tells if the entity can be picked where it is reached through the given block
+        /// references: it and each of them must be selectable.
+        /// </summary>
+        public bool GetSelectability(Stack<BlockReference> parents)
+        {
+            if (!Selectable)
+                return false;
+
+            if (parents != null)
+            {
+                foreach (BlockReference parent in parents)
+                {
+                    if (!parent.Selectable)
+                        return false;
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
         /// Tells if the entity uses sub-item (face, edge, vertex) selection rather than whole
         /// entity selection.
         /// </summary>
@@ -239,7 +291,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// Computes the axis-aligned box of the non-null points of a list; false if there are none.
         /// </summary>
-        internal static bool ComputeBoundingBox(System.Collections.Generic.IList<Point3D> points, out Point3D min, out Point3D max)
+        internal static bool ComputeBoundingBox(IList<Point3D> points, out Point3D min, out Point3D max)
         {
             min = max = null;
             if (points == null)
