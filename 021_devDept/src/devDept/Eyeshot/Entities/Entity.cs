@@ -13,7 +13,7 @@ namespace devDept.Eyeshot.Entities
     /// visibility, selection and user data) and the axis-aligned bounding box of the geometry.
     /// </summary>
     [Serializable]
-    public abstract class Entity : ICloneable, ISerializable, IDisposable
+    public abstract partial class Entity : ICloneable, ISerializable, IDisposable
     {
         /// <summary>
         /// The points that describe the entity; derived classes fill and read them directly.

@@ -1,0 +1,138 @@
+using devDept.Geometry;
+using devDept.Graphics;
+
+namespace devDept.Eyeshot.Entities
+{
+    /// <summary>
+    /// The drawing side of an entity: its graphics data and the hooks the scene calls to
+    /// regenerate, compile and draw it. Entities draw their compiled graphics data; the variants
+    /// (selected, wireframe, flat, hidden lines) draw it the same way unless a derived class
+    /// draws them differently, and the extra layers (edges, normals, isocurves, selected
+    /// vertices) are drawn only by entities that have them.
+    /// </summary>
+    public abstract partial class Entity
+    {
+        /// <summary>
+        /// The compiled graphics of the entity, made on the first compile.
+        /// </summary>
+        internal EntityGraphicsData drawData;
+
+        /// <summary>
+        /// Makes the graphics data the entity compiles into, once.
+        /// </summary>
+        protected virtual void InitGraphicsData(RenderContextBase renderContext)
+        {
+            if (drawData == null)
+                drawData = renderContext.CreateEntityGraphicsData(this);
+        }
+
+        /// <summary>
+        /// Rebuilds what the entity draws from its definition: here the bounding box. Compilation
+        /// is still needed afterwards.
+        /// </summary>
+        public virtual void Regen(RegenParams data)
+        {
+            UpdateBoundingBox();
+            RegenMode = regenType.CompileOnly;
+        }
+
+        /// <summary>
+        /// Prepares the graphics data on the render context; nothing is left to do afterwards.
+        /// </summary>
+        public virtual void Compile(CompileParams data)
+        {
+            InitGraphicsData(data.RenderContext);
+            RegenMode = regenType.NotNeeded;
+        }
+
+        /// <summary>
+        /// A quick box estimate: the bounding box when it is up to date, else the vertices.
+        /// </summary>
+        public virtual Point3D[] EstimateBoundingBox(BlockKeyedCollection blocks, LayerKeyedCollection layers)
+        {
+            if (RegenMode != regenType.RegenAndCompile || vertices == null)
+                return new Point3D[] { BoxMin, BoxMax };
+
+            return vertices;
+        }
+
+        /// <summary>Draws the compiled graphics data.</summary>
+        protected internal virtual void Draw(DrawParams data)
+        {
+            data.RenderContext.Draw(drawData);
+        }
+
+        /// <summary>Draws the entity when selected.</summary>
+        protected internal virtual void DrawSelected(DrawParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the entity in wireframe display mode.</summary>
+        protected internal virtual void DrawWireframe(DrawParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the entity in flat display mode.</summary>
+        protected internal virtual void DrawFlat(DrawParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the entity in hidden lines display mode.</summary>
+        protected internal virtual void DrawHiddenLines(DrawParams data)
+        {
+            DrawWireframe(data);
+        }
+
+        /// <summary>Draws the entity in hidden lines display mode while the view moves.</summary>
+        protected internal virtual void DrawHiddenLinesFast(DrawParams data)
+        {
+            DrawHiddenLines(data);
+        }
+
+        /// <summary>Draws the edges, for entities that have them.</summary>
+        protected internal virtual void DrawEdges(DrawParams data)
+        {
+        }
+
+        /// <summary>Draws the normals, for entities that have them.</summary>
+        protected internal virtual void DrawNormals(DrawParams data)
+        {
+        }
+
+        /// <summary>Draws the isoparametric curves, for entities that have them.</summary>
+        protected internal virtual void DrawIsocurves(DrawParams data)
+        {
+        }
+
+        /// <summary>Draws the selected vertices, for entities whose vertices can be selected.</summary>
+        protected internal virtual void DrawSelectedVertices(DrawParams data)
+        {
+        }
+
+        /// <summary>Lets an entity change the shader settings before it is drawn.</summary>
+        protected internal virtual void SetShader(DrawParams data)
+        {
+        }
+
+        /// <summary>Draws the entity in rendered display mode.</summary>
+        protected internal virtual void Render(RenderParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the entity into the shadow map.</summary>
+        protected internal virtual void DrawForShadow(RenderParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the entity in hidden lines display mode with its material.</summary>
+        protected internal virtual void DrawHiddenLinesMaterial(RenderParams data)
+        {
+            DrawHiddenLines(data);
+        }
+    }
+}
