@@ -1,0 +1,518 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using devDept.Eyeshot;
+using devDept.Geometry;
+
+namespace devDept.Graphics
+{
+	/// <summary>
+	/// A drawing context: the device a viewport draws on. The concrete contexts (Direct3D, OpenGL)
+	/// carry out the frame, state, matrix, light, material, shader, texture and primitive
+	/// operations; this base keeps what does not depend on the device (the active lights, the
+	/// current colors and material, the shadow map splits, the capabilities found at creation).
+	/// </summary>
+	public abstract class RenderContextBase : IDisposable
+	{
+		/// <summary>
+		/// Lights set by <see cref="UpdateActiveLights(LightSettings[])"/>; shaders and fixed-function
+		/// lighting read them.
+		/// </summary>
+		private LightSettings[] activeLights = new LightSettings[0];
+
+		/// <summary>
+		/// Depths of the boundaries of the shadow map splits, from the near plane to the far one.
+		/// </summary>
+		private float[] shadowMapSplitDepths = new float[0];
+
+		/// <summary>
+		/// Positions of the shadow map splits in the shadow atlas.
+		/// </summary>
+		private float[] shadowMapSplitPositions = new float[0];
+
+		#region Capabilities
+
+		/// <summary>
+		/// Gets whether this is a Direct3D context (depth in [0, 1], row-major upload), as opposed to OpenGL.
+		/// </summary>
+		public abstract bool IsDirect3D { get; }
+
+		/// <summary>
+		/// Gets whether programmable shaders are available.
+		/// </summary>
+		public bool ShadersSupported { get; protected set; }
+
+		public bool MultitexturingSupported { get; protected set; }
+
+		public bool ReflectionsSupported { get; protected set; }
+
+		public bool SupportShadows { get; protected set; }
+
+		public bool TextureNonPowerOfTwo { get; protected set; }
+
+		public string RendererName { get; protected set; }
+
+		public string RendererVersion { get; protected set; }
+
+		public string VendorName { get; protected set; }
+
+		/// <summary>
+		/// Gets or sets whether the control that owns the context is minimized (nothing is drawn then).
+		/// </summary>
+		public bool IsControlMinimized { get; set; }
+
+		/// <summary>
+		/// Gets or sets whether compiling the graphics data of some entity failed.
+		/// </summary>
+		public bool GraphicsDataWithError { get; set; }
+
+		/// <summary>
+		/// Gets whether the context draws depth only, for shadow maps and depth captures.
+		/// </summary>
+		public bool IsDrawingForDepth { get; protected set; }
+
+		public abstract bool HasStencil();
+
+		public abstract bool HasMultiTexture();
+
+		public abstract int MaxTextureSize();
+
+		public abstract bool IsValid();
+
+		#endregion
+
+		#region Life cycle and frames
+
+		/// <summary>
+		/// Creates the device resources.
+		/// </summary>
+		public abstract void Create();
+
+		/// <summary>
+		/// Makes this context the current one of the calling thread.
+		/// </summary>
+		public abstract void MakeCurrent();
+
+		public abstract IntPtr DeviceContext();
+
+		public abstract IntPtr RenderingContext();
+
+		public abstract void BeginDraw();
+
+		public abstract void EndDraw(bool swapBuffer);
+
+		/// <summary>
+		/// Ends the frame and shows it.
+		/// </summary>
+		public void EndDraw()
+		{
+			EndDraw(true);
+		}
+
+		public abstract void BeginDrawForSelection();
+
+		public abstract void EndDrawForSelection();
+
+		public virtual void BeginDrawForDepth()
+		{
+			IsDrawingForDepth = true;
+		}
+
+		public virtual void EndDrawForDepth()
+		{
+			IsDrawingForDepth = false;
+		}
+
+		public abstract void SwapBuffers();
+
+		public abstract void Resize(Size size);
+
+		public abstract void ReadSurface(Size controlSize, bool backBuffer, bool antialiasing);
+
+		public abstract void PaintBackBuffer(Size size, Camera camera, bool antialiasing);
+
+		public abstract bool InitProgDrawCompositing();
+
+		protected abstract void ClearBuffers();
+
+		protected internal abstract void ResetRenderTarget();
+
+		protected abstract void InitResourceBuffers(Size size);
+
+		public abstract void ClearColor(Color color);
+
+		public abstract void ClearDepthStencil(bool depth, bool stencil, int stencilValue);
+
+		public abstract void SetViewport(int[] viewport, float minDepth, float maxDepth);
+
+		public abstract void InitializeStates();
+
+		public abstract Color GetPixel(int x, int y);
+
+		public abstract void Dispose();
+
+		#endregion
+
+		#region States
+
+		public abstract void SetState(blendStateType state);
+
+		public abstract void SetState(blendStateType state, bool force);
+
+		public abstract void SetState(depthStencilStateType state);
+
+		public abstract void SetState(depthStencilStateType state, bool force);
+
+		public abstract void SetState(rasterizerStateType state);
+
+		public abstract void SetState(rasterizerStateType state, bool force);
+
+		public abstract void SetRasterizerState(rasterizerPolygonDrawingType polygonDrawing, rasterizerCullFaceType cullFace);
+
+		public abstract void PushBlendState();
+
+		public abstract void PopBlendState();
+
+		public abstract void PushDepthStencilState();
+
+		public abstract void PopDepthStencilState();
+
+		public abstract void PushRasterizerState();
+
+		public abstract void PopRasterizerState();
+
+		/// <summary>
+		/// While locked, blend state changes are ignored.
+		/// </summary>
+		public abstract void LockBlendState(bool locked);
+
+		public abstract void SetColorMask(colorMaskFlags mask);
+
+		public abstract void EnableXOR(bool enable);
+
+		public abstract void EnableXORForTexture(bool enable, ShaderParameters shaderParams);
+
+		public abstract void EnableMultisample(bool enable);
+
+		public abstract void EnableLineStipple(bool enable);
+
+		public abstract void SetLineStipple(int factor, short pattern, Camera camera);
+
+		public abstract void EnableThickLines();
+
+		public abstract void EnableThickPoints();
+
+		public abstract void SetLineSize(float size, bool force, bool polygonLineMode);
+
+		public abstract void SetPointSize(float size, bool force, bool polygonLineMode);
+
+		public abstract void SetupPolygonOffset(bool enable);
+
+		public abstract void NormalizeNormals(bool enable);
+
+		public abstract bool FrontFaceCW { set; }
+
+		#endregion
+
+		#region Matrices
+
+		public abstract void SetMatrices(double[] projection, double[] modelView);
+
+		public abstract void PushModelView();
+
+		public abstract void PopModelView();
+
+		public abstract void PushProjection();
+
+		public abstract void PopProjection();
+
+		/// <summary>
+		/// Saves both the projection and the model view matrices.
+		/// </summary>
+		public void PushMatrices()
+		{
+			PushProjection();
+			PushModelView();
+		}
+
+		/// <summary>
+		/// Restores both matrices saved by <see cref="PushMatrices"/>.
+		/// </summary>
+		public void PopMatrices()
+		{
+			PopModelView();
+			PopProjection();
+		}
+
+		public abstract void MultMatrixModelView(Transformation transformation);
+
+		/// <summary>
+		/// Multiplies the model view matrix by a translation.
+		/// </summary>
+		public void TranslateMatrixModelView(double x, double y, double z)
+		{
+			MultMatrixModelView(new Translation(x, y, z));
+		}
+
+		public abstract double[] ComputePickMatrix(RectangleF zoomRect, Size size, int[] viewport);
+
+		public abstract void SetRasterPos(float x, float y);
+
+		#endregion
+
+		#region Lights and materials
+
+		/// <summary>
+		/// Gets the lights set by <see cref="UpdateActiveLights(LightSettings[])"/>.
+		/// </summary>
+		public LightSettings[] ActiveLights
+		{
+			get { return activeLights; }
+		}
+
+		/// <summary>
+		/// Sets the lights of the scene.
+		/// </summary>
+		public void UpdateActiveLights(LightSettings[] lights)
+		{
+			activeLights = lights ?? new LightSettings[0];
+		}
+
+		public abstract void SetLighting(bool enable);
+
+		public abstract void SetLightStatus(int index, bool active);
+
+		public abstract void SetLightPosition(int index, lightType type, float[] position, float[] direction);
+
+		public abstract void SetSceneAmbient(float[] ambient);
+
+		public abstract void ProcessLightAttributes(bool stationary, bool planarReflections);
+
+		/// <summary>
+		/// Gets or sets the material used where an entity names none.
+		/// </summary>
+		public Material DefaultMaterial { get; set; }
+
+		/// <summary>
+		/// Gets the material last set by <see cref="SetMaterial"/>.
+		/// </summary>
+		public Material CurrentMaterial { get; private set; }
+
+		/// <summary>
+		/// Gets the color last set by <see cref="SetColorWireframe(Color, bool)"/>.
+		/// </summary>
+		public Color CurrentWireColor { get; private set; }
+
+		public abstract colorMaterialType ColorMaterialMode { set; }
+
+		/// <summary>
+		/// Sets the material of the next primitives, with <paramref name="color"/> as its diffuse
+		/// color when <paramref name="useColor"/> is true.
+		/// </summary>
+		public void SetMaterial(Material material, Color color, bool useColor)
+		{
+			CurrentMaterial = material;
+			Color diffuse = useColor ? color : material.Diffuse;
+			SetMaterialFrontAmbientAndDiffuse(diffuse, false);
+		}
+
+		/// <summary>
+		/// Sets the color of the next lines and points.
+		/// </summary>
+		public void SetColorWireframe(Color color, bool force)
+		{
+			if (!force && color == CurrentWireColor)
+				return;
+
+			CurrentWireColor = color;
+			ApplyColorWireframe(color);
+		}
+
+		public void SetColorWireframe(Color color)
+		{
+			SetColorWireframe(color, false);
+		}
+
+		/// <summary>
+		/// Forgets the current wire color, so the next <see cref="SetColorWireframe(Color, bool)"/> is always applied.
+		/// </summary>
+		public void InitializeCurrentWireColor()
+		{
+			CurrentWireColor = Color.Empty;
+		}
+
+		protected abstract void ApplyColorWireframe(Color color);
+
+		public abstract void SetMaterialFrontAmbientAndDiffuse(Color color, bool force);
+
+		public abstract void SetMaterialBackAmbient(Color color, bool force);
+
+		public abstract void SetMaterialBackDiffuse(Color color, bool force);
+
+		public abstract void InitializePreviousColors();
+
+		#endregion
+
+		#region Shaders
+
+		public abstract object CurrentShader { get; }
+
+		public abstract void SetShader(shaderType type, ShaderParameters shaderParams, bool force);
+
+		public void SetShader(shaderType type, ShaderParameters shaderParams)
+		{
+			SetShader(type, shaderParams, false);
+		}
+
+		public abstract void PushShader();
+
+		public abstract void PopShader();
+
+		/// <summary>
+		/// While locked, shader changes are ignored.
+		/// </summary>
+		public abstract void LockShaders(bool locked);
+
+		public abstract void GetShaderAndEnable(ShaderParameters shaderParams);
+
+		public abstract void UpdateConstantBufferPerFrame(ShaderParameters shaderParams);
+
+		public abstract void UpdateConstantBufferPerObject();
+
+		public abstract void BeginDrawMulticolorWithAmbientAndDiffuse(ShaderParameters shaderParams);
+
+		public abstract void EndDrawMulticolorWithAmbientAndDiffuse(ShaderParameters shaderParams);
+
+		#endregion
+
+		#region Textures
+
+		public abstract TextureBase CreateTexture2D();
+
+		public abstract TextureBase CreateTexture2D(Image image, textureFilteringFunctionType minFilter, textureFilteringFunctionType magFilter, bool mipmaps, bool repeat, bool premultiply, bool flipY);
+
+		/// <summary>
+		/// Makes a texture with linear filtering and mipmaps.
+		/// </summary>
+		public TextureBase CreateTexture2D(Bitmap bitmap)
+		{
+			return CreateTexture2D(bitmap, textureFilteringFunctionType.LinearMipmapLinear, textureFilteringFunctionType.Linear, true, true, true, true);
+		}
+
+		public abstract void SetActiveTexture(textureUnitType unit);
+
+		public abstract void CloseTexture(bool forceOff);
+
+		public abstract void SetTextureLength(float length);
+
+		public abstract void DrawQuadWithTextures(TextureBase texture, float[] texCoords, byte alpha, RectangleF rectangle, float depth, bool flipY);
+
+		public void DrawQuadWithTextures(TextureBase texture, float[] texCoords, byte alpha, RectangleF rectangle)
+		{
+			DrawQuadWithTextures(texture, texCoords, alpha, rectangle, 0f, false);
+		}
+
+		#endregion
+
+		#region Shadows
+
+		/// <summary>
+		/// Gets the number of splits of the shadow map (cascades).
+		/// </summary>
+		public int NumberOfSplits
+		{
+			get { return shadowMapSplitPositions.Length; }
+		}
+
+		/// <summary>
+		/// Sets the split boundaries: <paramref name="depths"/> has one more item than <paramref name="positions"/>.
+		/// </summary>
+		protected void SetShadowMapSplits(float[] depths, float[] positions)
+		{
+			shadowMapSplitDepths = depths;
+			shadowMapSplitPositions = positions;
+		}
+
+		/// <summary>
+		/// Gets the depth of boundary <paramref name="index"/>, from 0 (near) to <see cref="NumberOfSplits"/> (far).
+		/// </summary>
+		public float GetShadowMapSplitDepth(int index)
+		{
+			return shadowMapSplitDepths[index];
+		}
+
+		public float GetShadowMapSplitPosition(int index)
+		{
+			return shadowMapSplitPositions[index];
+		}
+
+		public abstract void EnableShadowMap(int split);
+
+		public abstract void DisableShadowMap();
+
+		public abstract void ClearShadowMaps();
+
+		#endregion
+
+		#region Clipping planes
+
+		public abstract void ProcessClippingPlanes(ClippingPlaneBase[] planes, bool enable);
+
+		public abstract void ProcessClippingPlanesVisibility(ClippingPlaneBase[] planes, bool enable);
+
+		public abstract void DisableClipPlanes();
+
+		#endregion
+
+		#region Primitives
+
+		public abstract void DrawLines(float[] vertices);
+
+		public abstract void DrawLines(Point3D[] vertices);
+
+		public abstract void DrawLineStrip(Point3D[] vertices);
+
+		public abstract void DrawLineStrip(Point2D[] vertices);
+
+		public abstract void DrawLineLoop(Point3D[] vertices);
+
+		public abstract void DrawLines2D(float[] vertices);
+
+		public abstract void DrawPoints(Point3D[] vertices);
+
+		public abstract void DrawTriangles2D(float[] vertices);
+
+		public abstract void DrawTrianglesFan2D(float[] vertices);
+
+		public abstract void DrawQuads2D(float[] vertices);
+
+		public abstract void DrawQuad(RectangleF rectangle);
+
+		public abstract void DrawIndexLines(IndexLine[] lines, Point3D[] vertices);
+
+		public abstract void DrawSmoothTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals);
+
+		public abstract void DrawPlainTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals);
+
+		public abstract void DrawIndexedTriangles(VBOParamsBase vboParams);
+
+		/// <summary>
+		/// Draws the primitives buffered since the last call.
+		/// </summary>
+		public abstract void DrawCurrentBuffer();
+
+		public abstract void EndDrawBufferedLines();
+
+		#endregion
+
+		#region Selection
+
+		/// <summary>
+		/// Gets the indices of the entities drawn in <paramref name="selectionBox"/> of a selection
+		/// image, where each entity was drawn with its index as color.
+		/// </summary>
+		public abstract int[] GetEntityIndicesFromBmp(Rectangle selectionBox, bool firstOnly, byte[] rgbValues, int bpp, int stride);
+
+		#endregion
+	}
+}
