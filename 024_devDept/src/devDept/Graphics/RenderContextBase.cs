@@ -141,7 +141,7 @@ namespace devDept.Graphics
 
 		public abstract void ClearColor(Color color);
 
-		public abstract void ClearDepthStencil(bool depth, bool stencil, int stencilValue);
+		public abstract void ClearDepthStencil(bool depth, bool stencil = false, int stencilValue = 0);
 
 		public abstract void SetViewport(int[] viewport, float minDepth, float maxDepth);
 
@@ -196,15 +196,15 @@ namespace devDept.Graphics
 
 		public abstract void EnableLineStipple(bool enable);
 
-		public abstract void SetLineStipple(int factor, short pattern, Camera camera);
+		public abstract void SetLineStipple(int factor, int pattern, Camera camera);
 
 		public abstract void EnableThickLines();
 
 		public abstract void EnableThickPoints();
 
-		public abstract void SetLineSize(float size, bool force, bool polygonLineMode);
+		public abstract void SetLineSize(float size, bool force = false, bool polygonLineMode = false);
 
-		public abstract void SetPointSize(float size, bool force, bool polygonLineMode);
+		public abstract void SetPointSize(float size, bool force = false, bool polygonLineMode = false);
 
 		public abstract void SetupPolygonOffset(bool enable);
 
