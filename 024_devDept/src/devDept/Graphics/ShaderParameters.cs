@@ -36,13 +36,13 @@ namespace devDept.Graphics
 			this.renderContext = renderContext;
 		}
 
-		public ShaderParameters(RenderContextBase renderContext, ViewFrame viewFrame, Camera camera, shadowType shadowMode, realisticShadowQualityType shadowQuality,
+		public ShaderParameters(RenderContextBase renderContext, int[] viewFrame, Camera camera, shadowType shadowMode, realisticShadowQualityType shadowQuality,
 			BackgroundSettings background, BackfaceSettings backface, bool environmentMapping, Transformation currentTransformation)
 			: this(renderContext, viewFrame, camera, shadowMode, shadowQuality, background, backface, environmentMapping, 1, RectangleF.Empty, currentTransformation)
 		{
 		}
 
-		public ShaderParameters(RenderContextBase renderContext, ViewFrame viewFrame, Camera camera, shadowType shadowMode, realisticShadowQualityType shadowQuality,
+		public ShaderParameters(RenderContextBase renderContext, int[] viewFrame, Camera camera, shadowType shadowMode, realisticShadowQualityType shadowQuality,
 			BackgroundSettings background, BackfaceSettings backface, bool environmentMapping, float drawScale, RectangleF zoomRect, Transformation currentTransformation)
 			: this(renderContext)
 		{
@@ -63,7 +63,7 @@ namespace devDept.Graphics
 			get { return renderContext; }
 		}
 
-		public ViewFrame ViewFrame { get; set; }
+		public int[] ViewFrame { get; set; }
 
 		public Camera Camera { get; set; }
 
