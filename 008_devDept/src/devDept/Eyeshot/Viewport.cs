@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Drawing;
+using devDept.Eyeshot.Control;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// One view of the workspace: a rectangle of the control with its own camera, display mode,
+    /// background, navigation settings and on-screen items (toolbars, icons, labels, legends, grids).
+    /// Screen points are in pixels of the control, y down; the viewport maps them to and from the
+    /// world through its camera.
+    /// </summary>
+    public class Viewport
+    {
+        public Viewport()
+        {
+            Camera = new Camera();
+            DisplayMode = displayType.Shaded;
+            InitialView = viewType.Trimetric;
+            ToolBars = new ObservableCollection<ToolBar>();
+            Legends = new ObservableCollection<Legend>();
+            Grids = new ObservableCollection<Grid>();
+            OriginSymbols = new ObservableCollection<OriginSymbol>();
+        }
+
+        public Camera Camera { get; set; }
+
+        /// <summary>
+        /// Gets or sets the top left corner of the viewport in the control.
+        /// </summary>
+        public Point Location { get; set; }
+
+        public Size Size { get; set; }
+
+        public displayType DisplayMode { get; set; }
+
+        /// <summary>
+        /// Gets or sets the view the viewport starts with and goes back to.
+        /// </summary>
+        public viewType InitialView { get; set; }
+
+        public BackgroundSettings Background { get; set; }
+
+        public RotateSettings Rotate { get; set; }
+
+        public ZoomSettings Zoom { get; set; }
+
+        public PanSettings Pan { get; set; }
+
+        public NavigationSettings Navigation { get; set; }
+
+        public ViewCubeIcon ViewCubeIcon { get; set; }
+
+        public CoordinateSystemIcon CoordinateSystemIcon { get; set; }
+
+        public OriginSymbol OriginSymbol { get; set; }
+
+        public ObservableCollection<OriginSymbol> OriginSymbols { get; set; }
+
+        public ObservableCollection<ToolBar> ToolBars { get; set; }
+
+        public ObservableCollection<Legend> Legends { get; set; }
+
+        public ObservableCollection<Grid> Grids { get; set; }
+
+        public LabelList Labels { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether labels that overlap others are hidden.
+        /// </summary>
+        public bool AutoHideLabels { get; set; }
+
+        public bool ShowVertices { get; set; }
+
+        public bool ShowVertexIndices { get; set; }
+
+        /// <summary>
+        /// Gets the viewport rectangle as { x, y, width, height }.
+        /// </summary>
+        public int[] GetViewFrame()
+        {
+            return new int[] { Location.X, Location.Y, Size.Width, Size.Height };
+        }
+
+        /// <summary>
+        /// Tells whether the control point <paramref name="screenPoint"/> falls in the viewport.
+        /// </summary>
+        public bool Contains(Point screenPoint)
+        {
+            return new Rectangle(Location, Size).Contains(screenPoint);
+        }
+
+        /// <summary>
+        /// Converts a point of the control to a point of the viewport.
+        /// </summary>
+        public Point ScreenToViewport(Point screenPoint)
+        {
+            return new Point(screenPoint.X - Location.X, screenPoint.Y - Location.Y);
+        }
+
+        /// <summary>
+        /// Converts a point of the viewport to a point of the control.
+        /// </summary>
+        public Point ViewportToScreen(Point viewportPoint)
+        {
+            return new Point(viewportPoint.X + Location.X, viewportPoint.Y + Location.Y);
+        }
+
+        /// <summary>
+        /// Saves the camera, to be put back by <see cref="RestoreView"/>.
+        /// </summary>
+        public void SaveView(out Camera savedView)
+        {
+            savedView = (Camera)Camera.Clone();
+        }
+
+        public void RestoreView(Camera savedView)
+        {
+            Camera = (Camera)savedView.Clone();
+        }
+
+        /// <summary>
+        /// Projects a world point on the viewport: X and Y in pixels from its bottom left corner, Z
+        /// the depth from 0 (near plane) to 1 (far plane).
+        /// </summary>
+        public Point3D WorldToScreen(double x, double y, double z)
+        {
+            double[] m = GetModelViewProjection();
+            double cx = m[0] * x + m[4] * y + m[8] * z + m[12];
+            double cy = m[1] * x + m[5] * y + m[9] * z + m[13];
+            double cz = m[2] * x + m[6] * y + m[10] * z + m[14];
+            double cw = m[3] * x + m[7] * y + m[11] * z + m[15];
+
+            return new Point3D((cx / cw + 1) / 2 * Size.Width, (cy / cw + 1) / 2 * Size.Height, (cz / cw + 1) / 2);
+        }
+
+        public Point3D WorldToScreen(Point3D worldPoint)
+        {
+            return WorldToScreen(worldPoint.X, worldPoint.Y, worldPoint.Z);
+        }
+
+        public Point3D[] WorldToScreen(IList<Point3D> worldPoints)
+        {
+            Point3D[] result = new Point3D[worldPoints.Count];
+            for (int i = 0; i < result.Length; i++)
+                result[i] = WorldToScreen(worldPoints[i]);
+            return result;
+        }
+
+        /// <summary>
+        /// Intersects the line of sight through the control point <paramref name="screenPoint"/> with
+        /// <paramref name="plane"/>; false when they are parallel.
+        /// </summary>
+        public bool ScreenToPlane(Point screenPoint, PlaneEquation plane, out Point3D intersection)
+        {
+            Point p = ScreenToViewport(screenPoint);
+            double ndcX = 2.0 * p.X / Size.Width - 1;
+            double ndcY = 1 - 2.0 * p.Y / Size.Height;
+
+            double[] inverse = Invert(GetModelViewProjection());
+            Point3D near = Unproject(inverse, ndcX, ndcY, -1);
+            Point3D far = Unproject(inverse, ndcX, ndcY, 1);
+
+            double dx = far.X - near.X, dy = far.Y - near.Y, dz = far.Z - near.Z;
+            double denominator = plane.X * dx + plane.Y * dy + plane.Z * dz;
+
+            if (Math.Abs(denominator) < 1e-12)
+            {
+                intersection = null;
+                return false;
+            }
+
+            double t = -plane.ValueAt(near) / denominator;
+            intersection = new Point3D(near.X + t * dx, near.Y + t * dy, near.Z + t * dz);
+            return true;
+        }
+
+        /// <summary>
+        /// Intersects the lines of sight through <paramref name="screenPoints"/> with
+        /// <paramref name="plane"/>, leaving out the points whose line is parallel to it.
+        /// </summary>
+        public IList<Point3D> ScreenToPlane(IList<Point> screenPoints, PlaneEquation plane)
+        {
+            List<Point3D> result = new List<Point3D>(screenPoints.Count);
+            foreach (Point screenPoint in screenPoints)
+            {
+                if (ScreenToPlane(screenPoint, plane, out Point3D intersection))
+                    result.Add(intersection);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Gets the projection of the camera for the size of the viewport (column-major, depth in [-1, 1]).
+        /// </summary>
+        private double[] GetProjection()
+        {
+            double aspect = Size.Height > 0 ? (double)Size.Width / Size.Height : 1;
+            double near = Camera.Near, far = Camera.Far;
+            double[] m = new double[16];
+
+            if (Camera.ProjectionMode == projectionType.Perspective)
+            {
+                double halfWidth = near * Math.Tan(Camera.HorizontalAngleOfView * Math.PI / 360);
+                double halfHeight = halfWidth / aspect;
+                m[0] = near / halfWidth;
+                m[5] = near / halfHeight;
+                m[10] = -(far + near) / (far - near);
+                m[11] = -1;
+                m[14] = -2 * far * near / (far - near);
+            }
+            else
+            {
+                // The zoom factor scales the view: at 1 the viewport spans the camera distance.
+                double halfWidth = Camera.Distance / (2 * Camera.ZoomFactor);
+                double halfHeight = halfWidth / aspect;
+                m[0] = 1 / halfWidth;
+                m[5] = 1 / halfHeight;
+                m[10] = -2 / (far - near);
+                m[14] = -(far + near) / (far - near);
+                m[15] = 1;
+            }
+
+            return m;
+        }
+
+        private double[] GetModelViewProjection()
+        {
+            Camera.UpdateMatrices();
+            Camera.ProjectionMatrix = GetProjection();
+            return Camera.GetModelViewProjectionMatrix(false);
+        }
+
+        private static Point3D Unproject(double[] inverse, double x, double y, double z)
+        {
+            double rx = inverse[0] * x + inverse[4] * y + inverse[8] * z + inverse[12];
+            double ry = inverse[1] * x + inverse[5] * y + inverse[9] * z + inverse[13];
+            double rz = inverse[2] * x + inverse[6] * y + inverse[10] * z + inverse[14];
+            double rw = inverse[3] * x + inverse[7] * y + inverse[11] * z + inverse[15];
+            return new Point3D(rx / rw, ry / rw, rz / rw);
+        }
+
+        /// <summary>
+        /// Inverts a 4x4 matrix by Gauss-Jordan elimination with partial pivoting.
+        /// </summary>
+        private static double[] Invert(double[] m)
+        {
+            double[,] a = new double[4, 8];
+            for (int r = 0; r < 4; r++)
+            {
+                for (int c = 0; c < 4; c++)
+                    a[r, c] = m[c * 4 + r];
+                a[r, 4 + r] = 1;
+            }
+
+            for (int col = 0; col < 4; col++)
+            {
+                int pivot = col;
+                for (int r = col + 1; r < 4; r++)
+                    if (Math.Abs(a[r, col]) > Math.Abs(a[pivot, col]))
+                        pivot = r;
+
+                for (int c = 0; c < 8; c++)
+                {
+                    double tmp = a[col, c];
+                    a[col, c] = a[pivot, c];
+                    a[pivot, c] = tmp;
+                }
+
+                double d = a[col, col];
+                for (int c = 0; c < 8; c++)
+                    a[col, c] /= d;
+
+                for (int r = 0; r < 4; r++)
+                {
+                    if (r == col)
+                        continue;
+                    double f = a[r, col];
+                    for (int c = 0; c < 8; c++)
+                        a[r, c] -= f * a[col, c];
+                }
+            }
+
+            double[] result = new double[16];
+            for (int r = 0; r < 4; r++)
+                for (int c = 0; c < 4; c++)
+                    result[c * 4 + r] = a[r, 4 + c];
+            return result;
+        }
+    }
+}
