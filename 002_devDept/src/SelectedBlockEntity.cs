@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Environment;
+using static devDept.Eyeshot.Environment;
 using devDept.Geometry;
 using devDept.Graphics;
 using System.Linq;

@@ -1,5 +1,5 @@
 using System;
-using devDept.Eyeshot.Environment;
+using static devDept.Eyeshot.Environment;
 
 /// <summary>
 /// Line record holding two 3D points in Values as X1,Y1,Z1,X2,Y2,Z2; Values must have at least six

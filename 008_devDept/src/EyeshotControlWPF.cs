@@ -548,7 +548,7 @@ internal struct NativeHandleRef
 
 	public NativeHandle3 Owner;
 }
-internal delegate void DrawSceneHandler(devDept.Eyeshot.DrawSceneParams parameters);
+internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
 internal struct TripleOffset
 {
 	public int X;

@@ -475,7 +475,7 @@ internal sealed class IntervalWireLeaf : GfxLeafBase
     public devDept.Geometry.Point2D Position;
     public double Weight;
     public devDept.Geometry.Interval Range;
-    internal IntervalWireLeaf(devDept.Geometry.Point2D position, double weight, double start, double end, devDept.Eyeshot.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf leaf, int index) : base(attributes, leaf, index)
+    internal IntervalWireLeaf(devDept.Geometry.Point2D position, double weight, double start, double end, devDept.Eyeshot.Environment.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf leaf, int index) : base(attributes, leaf, index)
     {
         Position = position;
         Weight = weight;

@@ -7,4 +7,4 @@ internal delegate void VboRenderCallback(devDept.Graphics.RenderContextBase rend
 /// The selected flag and wire attributes are passed per call, so one callback serves both selected
 /// and unselected drawing.
 /// </summary>
-internal delegate void EntityDrawCallback(devDept.Eyeshot.DrawParams drawParams, devDept.Eyeshot.Entities.Entity entity, bool selected, devDept.Eyeshot.GfxAttributesWire attributes);
+internal delegate void EntityDrawCallback(devDept.Eyeshot.DrawParams drawParams, devDept.Eyeshot.Entities.Entity entity, bool selected, devDept.Eyeshot.Environment.GfxAttributesWire attributes);

@@ -1,4 +1,5 @@
 using devDept.Eyeshot;
+using static devDept.Eyeshot.Environment;
 
 /// <summary>
 /// Holds the wire attributes, nesting level and assembly leaf of a drawable leaf; the level can

@@ -26,7 +26,7 @@ internal sealed class HiddenLinesWire : OutputSegment
 	/// Each wire built by this constructor takes the next value of a static counter, which is not
 	/// synchronised. Copies made from a source wire keep that wire's id.
 	/// </summary>
-	public HiddenLinesWire(double[] vertices, devDept.Eyeshot.HiddenLinesViewSettings.lineType lineType, devDept.Eyeshot.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf leaf, int offsetOne, int offsetTwo, int offsetThree, int offsetFour, int groupIndex, bool flag, bool showHiddenEdges = false, bool showSilhouette = false)
+	public HiddenLinesWire(double[] vertices, devDept.Eyeshot.HiddenLinesViewSettings.lineType lineType, devDept.Eyeshot.Environment.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf leaf, int offsetOne, int offsetTwo, int offsetThree, int offsetFour, int groupIndex, bool flag, bool showHiddenEdges = false, bool showSilhouette = false)
 		: this(vertices, nextId++, lineType, attributes, leaf, offsetOne, offsetTwo, offsetThree, offsetFour, groupIndex, flag, false, showHiddenEdges, showSilhouette)
 	{
 	}
@@ -36,7 +36,7 @@ internal sealed class HiddenLinesWire : OutputSegment
 	{
 	}
 
-	private HiddenLinesWire(double[] vertices, int id, devDept.Eyeshot.HiddenLinesViewSettings.lineType lineType, devDept.Eyeshot.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf leaf, int offsetOne, int offsetTwo, int offsetThree, int offsetFour, int groupIndex, bool flag, bool showBackEdges, bool showHiddenEdges, bool showSilhouette)
+	private HiddenLinesWire(double[] vertices, int id, devDept.Eyeshot.HiddenLinesViewSettings.lineType lineType, devDept.Eyeshot.Environment.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf leaf, int offsetOne, int offsetTwo, int offsetThree, int offsetFour, int groupIndex, bool flag, bool showBackEdges, bool showHiddenEdges, bool showSilhouette)
 		: base(vertices, attributes, id, leaf, groupIndex, flag)
 	{
 		this.offsetOne = offsetOne;

@@ -1,4 +1,5 @@
 using devDept.Eyeshot;
+using static devDept.Eyeshot.Environment;
 
 /// <summary>
 /// A curve segment holding six coefficients as two triples, plus two scales. scaleA travels with

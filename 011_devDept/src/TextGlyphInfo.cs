@@ -1,4 +1,5 @@
 using devDept.Eyeshot;
+using static devDept.Eyeshot.Environment;
 
 /// <summary>
 /// Corner points, style, owner and text of one text line.

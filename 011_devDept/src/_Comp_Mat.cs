@@ -967,9 +967,9 @@ internal sealed class TransformedBundle
     private readonly List<OutputSegment> segments;
     private readonly byte[] payload;
     private devDept.Eyeshot.AssemblyLeaf owner;
-    private readonly devDept.Eyeshot.GfxAttributesWire attributes;
+    private readonly devDept.Eyeshot.Environment.GfxAttributesWire attributes;
 
-    public TransformedBundle(double[,] matrix, List<OutputSegment> segments, devDept.Eyeshot.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf owner, byte[] payload)
+    public TransformedBundle(double[,] matrix, List<OutputSegment> segments, devDept.Eyeshot.Environment.GfxAttributesWire attributes, devDept.Eyeshot.AssemblyLeaf owner, byte[] payload)
     {
         // Keeps the first three columns of a matrix with at least 4 rows and 3 columns, row by
         // row, in 12 elements.
@@ -1040,7 +1040,7 @@ internal sealed class TransformedBundle
         owner = value;
     }
 
-    public devDept.Eyeshot.GfxAttributesWire Attributes()
+    public devDept.Eyeshot.Environment.GfxAttributesWire Attributes()
     {
         return attributes;
     }

@@ -1,6 +1,6 @@
 using System;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Environment;
+using static devDept.Eyeshot.Environment;
 using devDept.Geometry;
 
 internal class CoefficientSet : EnvironmentElement {

@@ -1,5 +1,5 @@
 using devDept.Eyeshot;
-using devDept.Eyeshot.Environment;
+using static devDept.Eyeshot.Environment;
 using System;
 using System.Collections;
 using System.Collections.Generic;

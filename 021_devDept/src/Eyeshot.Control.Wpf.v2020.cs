@@ -9,7 +9,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using devDept.Eyeshot.Dicom;
-using devDept.Eyeshot.Environment;
+using static devDept.Eyeshot.Environment;
 
 #endregion
 

@@ -1,4 +1,5 @@
 using devDept.Eyeshot;
+using static devDept.Eyeshot.Environment;
 
 /// <summary>
 /// Callback invoked with the Eyeshot draw-scene parameters.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot
 {

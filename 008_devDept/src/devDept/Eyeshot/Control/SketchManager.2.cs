@@ -13,6 +13,7 @@ using devDept.Graphics;
 using DIMA = devDept.Eyeshot.Entities.Dimension;
 using PT = devDept.Eyeshot.Entities.Point;
 using SketchEllipticalArc = devDept.Geometry.ConstraintSolver.Entities.SketchEllipticalArc;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control {
 	/// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using devDept.Graphics;
 using devDept.Eyeshot.Entities;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -7,6 +7,7 @@ using devDept.Geometry;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Diagnostic;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

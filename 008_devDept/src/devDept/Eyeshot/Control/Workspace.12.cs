@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using devDept.Graphics;
 using BlockReference = devDept.Eyeshot.Entities.BlockReference;
+using static devDept.Eyeshot.Environment;
 
 #endregion
 

@@ -7,6 +7,7 @@ using devDept.Geometry;
 
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
+using static devDept.Eyeshot.Environment;
 
 #endregion
 

@@ -18,6 +18,7 @@ using System.Linq;
 using Vertex = devDept.Eyeshot.Entities.Vertex;
 using System.Reflection.Emit;
 using System.Windows.Controls;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -7,6 +7,7 @@ using devDept.Graphics;
 using Attribute = devDept.Eyeshot.Entities.Attribute;
 using BlockReference = devDept.Eyeshot.Entities.BlockReference;
 using Color = System.Drawing.Color;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control {
 	/// <summary>

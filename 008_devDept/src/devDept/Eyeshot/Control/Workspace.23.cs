@@ -10,6 +10,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using Label = devDept.Eyeshot.Control.Labels.Label;
 using RoutedEventArgs = System.Windows.RoutedEventArgs;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

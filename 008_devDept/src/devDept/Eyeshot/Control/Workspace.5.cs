@@ -18,6 +18,7 @@ using GeometryDrawing = System.Windows.Media.GeometryDrawing;
 using GeometryGroup = System.Windows.Media.GeometryGroup;
 using PathGeometry = System.Windows.Media.PathGeometry;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

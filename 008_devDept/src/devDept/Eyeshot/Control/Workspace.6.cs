@@ -18,6 +18,7 @@ using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;
 using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
 using MouseButtons = System.Windows.Forms.MouseButtons;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

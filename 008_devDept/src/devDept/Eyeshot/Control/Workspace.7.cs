@@ -12,6 +12,7 @@ using MouseButtons = System.Windows.Forms.MouseButtons;
 using Keyboard = System.Windows.Input.Keyboard;
 using System.Windows;
 using System.Windows.Input;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -15,6 +15,7 @@ using System.Security.Permissions;
 #if (NET40 || NET45 || NET462 || NET471 || NET48)
 #endif
 using System.Windows.Controls;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -12,6 +12,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Control.Mouse3D;
 using devDept.Eyeshot.Control.MultiTouch;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

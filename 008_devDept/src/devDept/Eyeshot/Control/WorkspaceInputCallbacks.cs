@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using devDept.Graphics;
+using static devDept.Eyeshot.Environment;
 // Mouse event callbacks
 #pragma warning disable CS1591
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -15,6 +15,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using static devDept.Eyeshot.Environment;
 namespace devDept.Eyeshot.Control
 {
     public abstract partial class Workspace

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Entities
 {

@@ -19,6 +19,7 @@ using System.Diagnostics.Metrics;
 using System.Text;
 using System.Reflection.Emit;
 using System.Linq;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Entities
 {

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
+using static devDept.Eyeshot.Environment;
 namespace devDept.Eyeshot.Entities
 {
 	/// <summary>

@@ -85,7 +85,7 @@ namespace devDept.Eyeshot.Entities {
             }
         }
 
-        protected internal override void DrawForSelection(devDept.Eyeshot.DrawForSelectionParams data) {
+        protected internal override void DrawForSelection(devDept.Eyeshot.Environment.DrawForSelectionParams data) {
             DrawWireAndCurvature(data);
         }
 

@@ -9,6 +9,7 @@ using SharpDX.Direct3D11;
 using devDept.Graphics;
 using SharpDX.Direct3D;
 using SharpDX.Mathematics.Interop;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

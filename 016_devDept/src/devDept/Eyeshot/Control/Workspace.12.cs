@@ -15,6 +15,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using devDept.Serialization;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

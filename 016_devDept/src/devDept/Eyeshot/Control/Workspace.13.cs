@@ -12,6 +12,7 @@ using Point = System.Drawing.Point;
 
 #if (NETFRAMEWORK || NETCOREAPP)
 using MouseButtonStateZPR = System.Windows.Input.MouseButtonState;
+using static devDept.Eyeshot.Environment;
 #endif
 
 namespace devDept.Eyeshot.Control

@@ -5,6 +5,7 @@ using devDept.Diagnostic;
 using devDept.Eyeshot;
 using devDept.Geometry;
 using devDept.Graphics;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

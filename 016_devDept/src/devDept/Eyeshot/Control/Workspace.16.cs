@@ -19,6 +19,7 @@ using Vector3D = devDept.Geometry.Vector3D;
 using devDept.Graphics;
 using devDept.Eyeshot.Translators;
 using devDept.Eyeshot.Entities;
+using static devDept.Eyeshot.Environment;
 
 
 namespace devDept.Eyeshot.Control

@@ -6,6 +6,7 @@ using devDept.Graphics;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Eyeshot.Rendering;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using devDept.Eyeshot.Entities;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -9,6 +9,7 @@ using devDept.Diagnostic;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

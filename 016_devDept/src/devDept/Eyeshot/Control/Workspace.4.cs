@@ -15,6 +15,7 @@ using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Serialization;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control {
 

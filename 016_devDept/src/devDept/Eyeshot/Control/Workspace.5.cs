@@ -4,6 +4,7 @@ using devDept.Graphics;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -5,7 +5,7 @@ namespace devDept.Eyeshot.Control {
         /// directions. All three share the unlit NoLights shader and the depth state with depth
         /// test and write set here, so later passes are depth-tested against the vertices.
         /// </summary>
-        internal virtual void DrawScene4(devDept.Eyeshot.DrawSceneParams myParams) {
+        internal virtual void DrawScene4(devDept.Eyeshot.Environment.DrawSceneParams myParams) {
             Viewport viewport = ((Viewport)(myParams.Viewport));
             bool simplify = myParams.Simplify;
             // Lighting and shader are reset first because the previous scene pass may have left
@@ -29,7 +29,7 @@ namespace devDept.Eyeshot.Control {
                 thumbnailSource.SetLineSize(1f, false, false);
                 thumbnailSource.SetColorWireframe(frameColor, false);
                 devDept.Eyeshot.DrawParams dpPri = new devDept.Eyeshot.DrawParams(viewport, myParams.Blocks, null) { LineWeightFactor = 1f, SelectionLineWeightScaleFactor = 1f, Attributes = new devDept.Eyeshot.GfxAttributes(frameColor), ParentSelected = false, SelectionStatus = myParams.SelectionStatus, PlanarReflections = false };
-                devDept.Eyeshot.DrawEntitiesParams decParams = new devDept.Eyeshot.DrawEntitiesParams(this, myParams.Entities, dpPri, false);
+                devDept.Eyeshot.Environment.DrawEntitiesParams decParams = new devDept.Eyeshot.Environment.DrawEntitiesParams(this, myParams.Entities, dpPri, false);
                 // During progressive drawing, every batch except the last is redirected to the
                 // Main compositing buffer. RestoreBuffers must follow each BindTarget, or later
                 // passes render into the wrong target.
@@ -54,7 +54,7 @@ namespace devDept.Eyeshot.Control {
                     gfxAttributes = new devDept.Eyeshot.GfxAttributesColor(Document.DefaultColor, Layers);
                 }
                 devDept.Eyeshot.DrawParams dpPri = new devDept.Eyeshot.DrawParams(viewport, myParams.Blocks, myParams.ShaderParams) { LineWeightFactor = 1f, Attributes = gfxAttributes, ParentSelected = false, SelectionStatus = myParams.SelectionStatus, PlanarReflections = false };
-                devDept.Eyeshot.DrawEntitiesParams decParams = new devDept.Eyeshot.DrawEntitiesParams(this, myParams.Entities, dpPri, simplify);
+                devDept.Eyeshot.Environment.DrawEntitiesParams decParams = new devDept.Eyeshot.Environment.DrawEntitiesParams(this, myParams.Entities, dpPri, simplify);
                 thumbnailSource.SetShader(devDept.Graphics.shaderType.NoLights, null, false);
                 // This flag stays true only while curve-direction entities are drawn, including
                 // the halo pass below. It must be reset on the way out so ordinary drawing is not
@@ -96,14 +96,14 @@ namespace devDept.Eyeshot.Control {
         /// them with the selection colour for the given status, and then again into the halo target
         /// when compositing is available.
         /// </summary>
-        private void DrawSelectionVertices(devDept.Eyeshot.DrawSceneParams myParams, bool hasSelectionForVertices, devDept.Eyeshot.selectionStatusType selectionStatus) {
+        private void DrawSelectionVertices(devDept.Eyeshot.Environment.DrawSceneParams myParams, bool hasSelectionForVertices, devDept.Eyeshot.selectionStatusType selectionStatus) {
             ApplyPointState((Viewport)myParams.Viewport);
             System.Drawing.Color contrastColor = ActiveViewport().Background.GetContrastColor();
             devDept.Eyeshot.GfxAttributes gfxAttributes = new devDept.Eyeshot.GfxAttributes(contrastColor);
             // Without a vertex selection the status is forced to None. DrawVertices then takes the
             // unselected path instead of DrawSelectedEntityVertices.
             devDept.Eyeshot.DrawParams dpPri = new devDept.Eyeshot.DrawParams(myParams.Viewport, myParams.Blocks, null) { LineWeightFactor = 1f, SelectionLineWeightScaleFactor = 1f, Attributes = gfxAttributes, ParentSelected = false, SelectionStatus = hasSelectionForVertices ? selectionStatus : devDept.Eyeshot.selectionStatusType.None, PlanarReflections = false };
-            devDept.Eyeshot.DrawEntitiesParams decParams = new devDept.Eyeshot.DrawEntitiesParams(this, myParams.Entities, dpPri, false);
+            devDept.Eyeshot.Environment.DrawEntitiesParams decParams = new devDept.Eyeshot.Environment.DrawEntitiesParams(this, myParams.Entities, dpPri, false);
             decParams.DrawParams.ColorMode = devDept.Eyeshot.colorType.Normal;
             // Dynamic status uses Selection.ColorDynamic. Any other status uses Selection.Color.
             decParams.DrawParams.InsideSelectionColor = decParams.DrawParams.SelectionColor = selectionStatus == devDept.Eyeshot.selectionStatusType.Dynamic ? Selection.ColorDynamic : Selection.Color;
@@ -156,7 +156,7 @@ namespace devDept.Eyeshot.Control {
         /// pass are skipped. The attributes are cloned once so that PrepareEntityDrawing can
         /// restore each entity's attributes from the same starting values.
         /// </summary>
-        private void DrawEntities(devDept.Eyeshot.DrawEntitiesParams myParams) {
+        private void DrawEntities(devDept.Eyeshot.Environment.DrawEntitiesParams myParams) {
             devDept.Eyeshot.DrawParams dp = myParams.DrawParams;
             devDept.Eyeshot.Entities.Entity ent;
             thumbnailSource.SetLighting(false);
@@ -219,7 +219,7 @@ namespace devDept.Eyeshot.Control {
         /// Previous colours are reset first, so the first colour set in this frame is not skipped
         /// as unchanged.
         /// </summary>
-        private void PrepareShaders(devDept.Eyeshot.DrawSceneParams myParams, DisplayModeSettings rsBasedOnDisplayMode, bool reverseCull) {
+        private void PrepareShaders(devDept.Eyeshot.Environment.DrawSceneParams myParams, DisplayModeSettings rsBasedOnDisplayMode, bool reverseCull) {
             thumbnailSource.InitializePreviousColors();
             SetRasterizerState(rsBasedOnDisplayMode, reverseCull);
             // With shaders the per-frame constant buffer is updated. Without shaders the texture
@@ -268,7 +268,7 @@ namespace devDept.Eyeshot.Control {
         protected void PostRemoveJitteringForFastZPR(devDept.Graphics.RenderContextBase renderContext) {
             renderContext.PopModelView();
         }
-        protected void PreRemoveJitteringForFastZPR(devDept.Eyeshot.DrawSceneParams myParams, bool removeSceneTransformation = false) {
+        protected void PreRemoveJitteringForFastZPR(devDept.Eyeshot.Environment.DrawSceneParams myParams, bool removeSceneTransformation = false) {
             myParams.RenderContext.PushModelView();
             if (removeSceneTransformation) {
                 myParams.Viewport.Camera.RemoveSceneTransformation();
@@ -293,7 +293,7 @@ namespace devDept.Eyeshot.Control {
                     return Shaded;
             }
         }
-        protected virtual void DrawVertices(devDept.Eyeshot.DrawEntitiesParams myParams) {
+        protected virtual void DrawVertices(devDept.Eyeshot.Environment.DrawEntitiesParams myParams) {
             devDept.Eyeshot.Entities.Entity ent;
             // When any selection status is set, only selected vertices are drawn, by
             // DrawSelectedEntityVertices.
@@ -326,7 +326,7 @@ namespace devDept.Eyeshot.Control {
                 }
             }
         }
-        private void DrawSelectedEntityVertices(devDept.Eyeshot.DrawEntitiesParams myParams) {
+        private void DrawSelectedEntityVertices(devDept.Eyeshot.Environment.DrawEntitiesParams myParams) {
             devDept.Eyeshot.Entities.Entity ent;
             devDept.Eyeshot.GfxAttributes gfxAttributes0 = ((devDept.Eyeshot.GfxAttributes)myParams.DrawParams.Attributes.Clone()); bool newForceGray;
             System.Collections.Generic.Stack<devDept.Eyeshot.Entities.BlockReference> brStack = GetBlockReferenceStack(myParams.DrawParams);
@@ -355,7 +355,7 @@ namespace devDept.Eyeshot.Control {
         /// Block references first recurse into their block's entities with this same method, then
         /// draw their own normals as well.
         /// </summary>
-        private void DrawNormals2(devDept.Eyeshot.DrawEntitiesParams myParams) {
+        private void DrawNormals2(devDept.Eyeshot.Environment.DrawEntitiesParams myParams) {
             System.Collections.Generic.Stack<devDept.Eyeshot.Entities.BlockReference> brStack = GetBlockReferenceStack(myParams.DrawParams);
             for (int i = 0; i < myParams.entList.Count; i++)
             {
@@ -371,31 +371,31 @@ namespace devDept.Eyeshot.Control {
             }
         }
         private bool IsFaceBasedEntity(devDept.Eyeshot.Entities.Entity ent) => ent.entityNature == devDept.Eyeshot.Entities.entityNatureType.Polygon || ent.entityNature == devDept.Eyeshot.Entities.entityNatureType.Surface || ent.entityNature == devDept.Eyeshot.Entities.entityNatureType.Solid;
-        internal static void DrawForSelectionEntity(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DrawForSelectionEntity(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ((devDept.Eyeshot.Entities.IEntityInternal)ent).DrawForSelection(myParams);
         }
-        internal static void DispatchSelectionFaces(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DispatchSelectionFaces(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ent.DrawForSelectionFaces(myParams);
         }
-        internal static void DispatchSelectionEdges(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DispatchSelectionEdges(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ent.DrawForSelectionEdges(myParams);
         }
-        internal static void DispatchSelectionVertices(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DispatchSelectionVertices(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ent.DrawForSelectionVertices(myParams);
         }
-        internal static void DispatchSelectionSubCurves(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DispatchSelectionSubCurves(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ent.DrawForSelectionSubCurves(myParams);
         }
-        internal static void DispatchSelectionSubContours(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DispatchSelectionSubContours(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ent.DrawForSelectionSubContours(myParams);
         }
-        internal static void DispatchSelectionSketchPoints(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DispatchSelectionSketchPoints(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ent.DrawForSelectionSketchPoints(myParams);
         }
-        internal static void DispatchSelectionSketchCurves(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DispatchSelectionSketchCurves(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ent.DrawForSelectionSketchCurves(myParams);
         }
-        internal static void DispatchSelectionWireframe(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.DrawForSelectionParams myParams) {
+        internal static void DispatchSelectionWireframe(devDept.Eyeshot.Entities.Entity ent, devDept.Eyeshot.Environment.DrawForSelectionParams myParams) {
             ent.DrawForSelectionWireframe(myParams);
         }
         /// <summary>
@@ -403,9 +403,9 @@ namespace devDept.Eyeshot.Control {
         /// off and transparencyFound is set so that a later transparency pass draws them. With
         /// separate buffers, entities for which IsGrayMinFr is true are drawn here anyway.
         /// </summary>
-        private void DrawWireSelection(devDept.Eyeshot.DrawEntitiesParams myParams) {
+        private void DrawWireSelection(devDept.Eyeshot.Environment.DrawEntitiesParams myParams) {
             devDept.Eyeshot.Entities.Entity ent;
-            devDept.Eyeshot.GfxAttributesWire gfxAttributes0 = ((devDept.Eyeshot.GfxAttributesWire)myParams.DrawParams.Attributes.Clone());
+            devDept.Eyeshot.Environment.GfxAttributesWire gfxAttributes0 = ((devDept.Eyeshot.Environment.GfxAttributesWire)myParams.DrawParams.Attributes.Clone());
             int limit = myParams.entList.Count;
             bool parentSelected = false;
             System.Collections.Generic.Stack<devDept.Eyeshot.Entities.BlockReference> brStack = GetBlockReferenceStack(myParams.DrawParams);
@@ -433,9 +433,9 @@ namespace devDept.Eyeshot.Control {
         /// Opaque flat pass. ShouldDrawFlatEntity is called with the transparency check enabled, so
         /// transparent entities are deferred and only flagged here.
         /// </summary>
-        private void DrawFlatEntities(devDept.Eyeshot.DrawEntitiesParams myParams) {
+        private void DrawFlatEntities(devDept.Eyeshot.Environment.DrawEntitiesParams myParams) {
             devDept.Eyeshot.Entities.Entity ent;
-            devDept.Eyeshot.GfxAttributesWire gfxAttributes0 = ((devDept.Eyeshot.GfxAttributesWire)myParams.DrawParams.Attributes.Clone());
+            devDept.Eyeshot.Environment.GfxAttributesWire gfxAttributes0 = ((devDept.Eyeshot.Environment.GfxAttributesWire)myParams.DrawParams.Attributes.Clone());
             int limit = myParams.entList.Count;
             bool parentSelected = false;
             System.Collections.Generic.Stack<devDept.Eyeshot.Entities.BlockReference> brStack = GetBlockReferenceStack(myParams.DrawParams);
@@ -467,7 +467,7 @@ namespace devDept.Eyeshot.Control {
         /// Sets the texture length only when the entity uses the material texture length and its
         /// resolved material has a texture. In every other case the length is zero.
         /// </summary>
-        private void ApplyTextureLength(devDept.Eyeshot.DrawEntitiesParams myParams, devDept.Eyeshot.Entities.Entity ent) {
+        private void ApplyTextureLength(devDept.Eyeshot.Environment.DrawEntitiesParams myParams, devDept.Eyeshot.Entities.Entity ent) {
             if (ent.UseMaterialTextureLength) {
                 devDept.Eyeshot.Material mat = null;
                 // The attribute material name is passed as the fallback material. An empty name
@@ -494,9 +494,9 @@ namespace devDept.Eyeshot.Control {
         /// disabled, ShouldDrawFlatEntity accepts only transparent entities, and the callback draws
         /// each one.
         /// </summary>
-        private void DrawFastTransparency(devDept.Eyeshot.DrawEntitiesParams myParams) {
+        private void DrawFastTransparency(devDept.Eyeshot.Environment.DrawEntitiesParams myParams) {
             devDept.Eyeshot.Entities.Entity ent;
-            devDept.Eyeshot.GfxAttributesWire gfxAttributes0 = ((devDept.Eyeshot.GfxAttributesWire)myParams.DrawParams.Attributes.Clone());
+            devDept.Eyeshot.Environment.GfxAttributesWire gfxAttributes0 = ((devDept.Eyeshot.Environment.GfxAttributesWire)myParams.DrawParams.Attributes.Clone());
             int limit = myParams.entList.Count;
             bool parentSelected = false;
             System.Collections.Generic.Stack<devDept.Eyeshot.Entities.BlockReference> brStack = GetBlockReferenceStack(myParams.DrawParams);
@@ -504,13 +504,13 @@ namespace devDept.Eyeshot.Control {
                 ent = myParams.entList[i];
                 if (ent.IsVisibleAndInFrustum(brStack, Layers, AttributeReferenceVisibilityMode) && SetWireframeAttributes(myParams, gfxAttributes0, ref ent, ref parentSelected, DrawFastTransparency) && ShouldDrawFlatEntity(myParams, parentSelected, ent, false) && !IsFrozenEntity(ent, myParams) && !IsSketchEntityExcluded(ent, myParams) && !ShouldDrawHalo(parentSelected, myParams) && !IsSkippedInZBufferPass(ent, myParams)) {
                     ApplyTextureLength(myParams, ent);
-                    myParams.drawFastTransparencyEntityCallBack.Invoke(myParams.DrawParams, ent, ((devDept.Eyeshot.GfxAttributesWire)myParams.DrawParams.Attributes));
+                    myParams.drawFastTransparencyEntityCallBack.Invoke(myParams.DrawParams, ent, ((devDept.Eyeshot.Environment.GfxAttributesWire)myParams.DrawParams.Attributes));
                 }
             }
             RenderContext.SetTextureLength(0f);
             EndBufferedLines();
         }
-        internal virtual void ProcessEntityDrawing(devDept.Eyeshot.DrawEntitiesParams myParams, devDept.Eyeshot.Entities.Entity ent, ref bool parentSelected) {
+        internal virtual void ProcessEntityDrawing(devDept.Eyeshot.Environment.DrawEntitiesParams myParams, devDept.Eyeshot.Entities.Entity ent, ref bool parentSelected) {
         }
         /// <summary>
         /// None and unknown halo modes both use the no-halo selection colour for front and back.
@@ -541,7 +541,7 @@ namespace devDept.Eyeshot.Control {
         /// disableTransparencyCheck true (opaque pass), transparent entities are flagged and
         /// rejected. With it false (transparent pass), opaque ones are rejected.
         /// </summary>
-        private bool ShouldDrawFlatEntity(devDept.Eyeshot.DrawEntitiesParams myParams, bool parentSelected, devDept.Eyeshot.Entities.Entity ent, bool disableTransparencyCheck) {
+        private bool ShouldDrawFlatEntity(devDept.Eyeshot.Environment.DrawEntitiesParams myParams, bool parentSelected, devDept.Eyeshot.Entities.Entity ent, bool disableTransparencyCheck) {
             bool transparency;
             System.Drawing.Color color = myParams.DrawParams.Attributes.GetColor(myParams.DrawParams.ForceGray, this, ent, false, myParams.shouldUseSeparateBuffers);
             string material = myParams.DrawParams.Attributes.MaterialName;
@@ -694,7 +694,7 @@ namespace devDept.Eyeshot.Control {
                     break;
             }
         }
-        private void DrawEntity(devDept.Eyeshot.DrawParams dp, devDept.Eyeshot.Entities.Entity ent, bool parentSelected, devDept.Eyeshot.GfxAttributesWire gfxAttributes0) {
+        private void DrawEntity(devDept.Eyeshot.DrawParams dp, devDept.Eyeshot.Entities.Entity ent, bool parentSelected, devDept.Eyeshot.Environment.GfxAttributesWire gfxAttributes0) {
             if (parentSelected) {
                 ((devDept.Eyeshot.Entities.IEntityInternal)ent).DrawSelected(dp);
             }

@@ -4,6 +4,7 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control {
 	public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager {

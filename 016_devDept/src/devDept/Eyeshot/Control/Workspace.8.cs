@@ -9,6 +9,7 @@ using devDept.Eyeshot.Translators;
 using System.Collections;
 using System.Windows.Forms;
 using Point = System.Drawing.Point;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

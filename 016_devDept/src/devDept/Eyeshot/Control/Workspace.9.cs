@@ -14,6 +14,7 @@ using devDept.Graphics;
 using devDept.Eyeshot.Entities;
 using System.Runtime.CompilerServices;
 using devDept.Eyeshot.Control;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -3,6 +3,7 @@ using devDept.Eyeshot.Entities;
 using System.Drawing;
 using devDept.Graphics;
 using devDept.Serialization;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WinForms = System.Windows.Forms;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

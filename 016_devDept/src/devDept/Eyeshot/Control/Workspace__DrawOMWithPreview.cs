@@ -1,3 +1,4 @@
+using static devDept.Eyeshot.Environment;
 namespace devDept.Eyeshot.Control
 {
     public abstract partial class Workspace

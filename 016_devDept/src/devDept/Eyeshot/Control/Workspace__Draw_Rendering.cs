@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -1,4 +1,5 @@
 using devDept.Geometry;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -4,6 +4,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
 using Point = devDept.Eyeshot.Entities.Point;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

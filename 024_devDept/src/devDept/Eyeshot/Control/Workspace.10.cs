@@ -11,6 +11,7 @@ using Point = devDept.Eyeshot.Entities.Point;
 using Point2D = devDept.Geometry.Point2D;
 using Point3D = devDept.Geometry.Point3D;
 using Rectangle = System.Drawing.Rectangle;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -7,6 +7,7 @@ using System.Drawing.Imaging;
 using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Eyeshot.Entities;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

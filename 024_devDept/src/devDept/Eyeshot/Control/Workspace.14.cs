@@ -9,6 +9,7 @@ using devDept.Eyeshot.Entities;
 using System.Drawing;
 using devDept.Graphics;
 using System.Drawing.Imaging;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

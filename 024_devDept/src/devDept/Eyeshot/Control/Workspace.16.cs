@@ -13,6 +13,7 @@ using Rectangle = System.Drawing.Rectangle;
 using EntityCollection = System.Collections.Generic.List<devDept.Eyeshot.Entities.Entity>;
 using System.Diagnostics.CodeAnalysis;
 using devDept.Graphics;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

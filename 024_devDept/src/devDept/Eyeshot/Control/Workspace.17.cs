@@ -12,6 +12,7 @@ using System.Drawing.Design;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -13,6 +13,7 @@ using devDept.Eyeshot;
 using devDept.Diagnostic;
 using System.Diagnostics;
 using devDept.Graphics;
+using static devDept.Eyeshot.Environment;
 
 
 namespace devDept.Eyeshot.Control

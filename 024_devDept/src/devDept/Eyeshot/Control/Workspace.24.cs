@@ -10,6 +10,7 @@ using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using devDept.Graphics;
 using Attribute = devDept.Eyeshot.Entities.Attribute;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

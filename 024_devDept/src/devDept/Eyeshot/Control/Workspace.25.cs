@@ -12,6 +12,7 @@ using vxX = devDept.Eyeshot.Translators;
 using gr = devDept.Graphics;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Labels;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -15,6 +15,7 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using static devDept.Eyeshot.Environment;
 #pragma warning disable CA1416
 namespace devDept.Eyeshot.Control;
 

@@ -15,6 +15,7 @@ using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Serialization;
 using Mouse3D = devDept.Eyeshot.Control.Mouse3D;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

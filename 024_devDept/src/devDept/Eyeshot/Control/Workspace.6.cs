@@ -18,6 +18,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Drawing.Drawing2D;
 using devDept.Text;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

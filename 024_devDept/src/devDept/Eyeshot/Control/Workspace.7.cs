@@ -14,6 +14,7 @@ using devDept.Collections.Generic;
 using System.Linq;
 using devDept.Eyeshot.Controls.Utils;
 using devDept.Threading.Tasks;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -4,6 +4,7 @@ using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Eyeshot.Entities;
 using Color = System.Drawing.Color;
+using static devDept.Eyeshot.Environment;
 
 
 namespace devDept.Eyeshot.Control

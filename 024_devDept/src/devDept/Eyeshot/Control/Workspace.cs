@@ -9,6 +9,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Graphics;
 using System.Drawing;
 using System.Diagnostics;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

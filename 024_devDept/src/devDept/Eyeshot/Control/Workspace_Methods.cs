@@ -10,6 +10,7 @@ using devDept.Eyeshot.Translators;
 using System.Collections;
 using System.Linq;
 using System.Drawing.Drawing2D;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

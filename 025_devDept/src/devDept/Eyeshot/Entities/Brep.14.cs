@@ -4,6 +4,7 @@ using System.Drawing;
 using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Eyeshot.Translators;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Entities {
 	public partial class Brep : Entity, IFace, ICloneable, ISelectableSubItems, IFaceSelectable {
