@@ -611,14 +611,14 @@ internal sealed class RenderParams2 : TraversalParams
   public MaterialKeyedCollection materials;
 
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  private devDept.Graphics.Material defaultMaterial;
+  private devDept.Eyeshot.Material defaultMaterial;
 
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public double scaleX;
 
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public double scaleY;
-  public RenderParams2(StringBuilder nameBuilder, devDept.Geometry.Transformation transformation, LayerKeyedCollection layers, MaterialKeyedCollection materials, devDept.Graphics.Material defaultMaterial, double scaleX, double scaleY, BlockKeyedCollection blocks) : base(transformation, blocks)
+  public RenderParams2(StringBuilder nameBuilder, devDept.Geometry.Transformation transformation, LayerKeyedCollection layers, MaterialKeyedCollection materials, devDept.Eyeshot.Material defaultMaterial, double scaleX, double scaleY, BlockKeyedCollection blocks) : base(transformation, blocks)
   {
     this.nameBuilder = nameBuilder;
     this.layers = layers;
@@ -639,7 +639,7 @@ internal sealed class RenderParams2 : TraversalParams
   /// A non-empty material name has to exist in the collection, because the indexer is used without
   /// checking first. An empty or null name falls back to the default material.
   /// </summary>
-  public devDept.Graphics.Material ResolveMaterial()
+  public devDept.Eyeshot.Material ResolveMaterial()
   {
     if (!string.IsNullOrEmpty(this.graphicsAttributes.MaterialName))
     {

@@ -905,7 +905,7 @@ namespace devDept.Eyeshot
 			}
 		}
 
-		private void SetShadedColors(devDept.Graphics.ShaderParameters shParams, DrawParams p, entityNatureType entityNature, System.Drawing.Color color, devDept.Graphics.Material material, bool selected, System.Drawing.Color selectionColor, bool resizeSelected)
+		private void SetShadedColors(devDept.Graphics.ShaderParameters shParams, DrawParams p, entityNatureType entityNature, System.Drawing.Color color, devDept.Eyeshot.Material material, bool selected, System.Drawing.Color selectionColor, bool resizeSelected)
 		{
 			SetCameraSelectionMode(p.Viewport.Camera, selected);
 
@@ -1006,7 +1006,7 @@ namespace devDept.Eyeshot
 			}
 		}
 
-		private void ApplyTexturedColor(devDept.Graphics.ShaderParameters shParams, DrawParams p, entityNatureType entityNature, System.Drawing.Color color, devDept.Graphics.Material material, bool selected, System.Drawing.Color selectionColor, bool resizeSelected)
+		private void ApplyTexturedColor(devDept.Graphics.ShaderParameters shParams, DrawParams p, entityNatureType entityNature, System.Drawing.Color color, devDept.Eyeshot.Material material, bool selected, System.Drawing.Color selectionColor, bool resizeSelected)
 		{
 			SetCameraSelectionMode(p.Viewport.Camera, selected);
 
@@ -1038,7 +1038,7 @@ namespace devDept.Eyeshot
 			else
 				p.RenderContext.SetMaterialFrontAmbient(material.Diffuse, false);
 		}
-		private void ApplyTexturedMulticolor(devDept.Graphics.ShaderParameters shParams, DrawParams p, entityNatureType entityNature, System.Drawing.Color color, devDept.Graphics.Material material, bool selected, System.Drawing.Color selectionColor, bool resizeSelected)
+		private void ApplyTexturedMulticolor(devDept.Graphics.ShaderParameters shParams, DrawParams p, entityNatureType entityNature, System.Drawing.Color color, devDept.Eyeshot.Material material, bool selected, System.Drawing.Color selectionColor, bool resizeSelected)
 		{
 			SetCameraSelectionMode(p.Viewport.Camera, selected);
 

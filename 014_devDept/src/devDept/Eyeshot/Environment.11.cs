@@ -138,7 +138,7 @@ namespace devDept.Eyeshot
 			}
 		}
 
-		internal static Color ResolveEntityMaterialColor(devDept.Eyeshot.Entities.Entity entity, devDept.Eyeshot.Entities.Entity parent, LayerKeyedCollection layers, devDept.Graphics.Material material)
+		internal static Color ResolveEntityMaterialColor(devDept.Eyeshot.Entities.Entity entity, devDept.Eyeshot.Entities.Entity parent, LayerKeyedCollection layers, devDept.Eyeshot.Material material)
 		{
 			// The collection holds only the given material, and only when the entity names one;
 			// every name looked up by the other overload must then resolve to this material.

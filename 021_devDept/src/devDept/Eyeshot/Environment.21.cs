@@ -193,11 +193,11 @@ namespace devDept.Eyeshot
                 return new GfxAttributesColor(this);
             }
 
-            protected devDept.Graphics.Material GetMaterial(MaterialKeyedCollection materials, string materialName, Color color, devDept.Graphics.Material defaultMaterial, bool forceGray, Environment env, Entity entity)
+            protected devDept.Eyeshot.Material GetMaterial(MaterialKeyedCollection materials, string materialName, Color color, devDept.Eyeshot.Material defaultMaterial, bool forceGray, Environment env, Entity entity)
             {
                 // A null or empty name, or a name missing from the collection, falls back to the
                 // supplied default material, whose Diffuse is then set to the given colour.
-                if (string.IsNullOrEmpty(materialName) || !materials.TryGetValue(materialName, out devDept.Graphics.Material material))
+                if (string.IsNullOrEmpty(materialName) || !materials.TryGetValue(materialName, out devDept.Eyeshot.Material material))
                 {
                     material = defaultMaterial;
                     material.Diffuse = color;

@@ -856,7 +856,7 @@ namespace devDept.Eyeshot
 
 		internal delegate void DrawEntityWithFlagCallback(DrawParams data, Entity entity, bool flag, GfxAttributesWire attributes);
 
-		internal delegate void DrawEntityShaderCallback(devDept.Graphics.ShaderParameters shaderParams, DrawParams data, entityNatureType nature, System.Drawing.Color color, devDept.Graphics.Material material, bool firstFlag, System.Drawing.Color otherColor, bool secondFlag);
+		internal delegate void DrawEntityShaderCallback(devDept.Graphics.ShaderParameters shaderParams, DrawParams data, entityNatureType nature, System.Drawing.Color color, devDept.Eyeshot.Material material, bool firstFlag, System.Drawing.Color otherColor, bool secondFlag);
 
 		public delegate void BoundingBoxChangedHandler(object sender);
 

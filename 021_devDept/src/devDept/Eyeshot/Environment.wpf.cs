@@ -23,7 +23,7 @@ using System.Xml.Serialization;
 using System.Xml.XPath;
 using Color=System.Drawing.Color;
 using ColorBlend=System.Drawing.Drawing2D.ColorBlend;
-using Material=devDept.Graphics.Material;
+using Material=devDept.Eyeshot.Material;
 using PixelFormat=System.Drawing.Imaging.PixelFormat;
 using Point=System.Drawing.Point;
 using Quaternion=devDept.Geometry.Quaternion;

@@ -10,7 +10,7 @@ using System.ComponentModel;
 using incrementalConsole = devDept.Diagnostic.Logger;
 using System.Diagnostics;
 
-using Material = devDept.Graphics.Material;
+using Material = devDept.Eyeshot.Material;
 using Layer = devDept.Eyeshot.Layer;
 using Teigha.Core;
 using Teigha.TD;

@@ -745,7 +745,7 @@ namespace devDept.Eyeshot.Entities
 						{
 							if (colors.Contains(color) == false)
 							{
-								new devDept.Graphics.Material("", color).WriteObj(ErrorMessages.cyu(1541974189) + index + ErrorMessages.cyu(1541976738) + color.Name, mtlWriter, null);
+								new devDept.Eyeshot.Material("", color).WriteObj(ErrorMessages.cyu(1541974189) + index + ErrorMessages.cyu(1541976738) + color.Name, mtlWriter, null);
 								colors.Add(color);
 							}
 							objWriter.WriteLine(ErrorMessages.cyu(1541974367) + index + ErrorMessages.cyu(1541976738) + color.Name);
@@ -784,7 +784,7 @@ namespace devDept.Eyeshot.Entities
 						{
 							if (smoothColors.Contains(color) == false)
 							{
-								new devDept.Graphics.Material("", color).WriteObj(ErrorMessages.cyu(1541974189) + index + ErrorMessages.cyu(1541976738) + color.Name, mtlWriter, null);
+								new devDept.Eyeshot.Material("", color).WriteObj(ErrorMessages.cyu(1541974189) + index + ErrorMessages.cyu(1541976738) + color.Name, mtlWriter, null);
 								smoothColors.Add(color);
 							}
 							objWriter.WriteLine(ErrorMessages.cyu(1541974367) + index + ErrorMessages.cyu(1541976738) + color.Name);

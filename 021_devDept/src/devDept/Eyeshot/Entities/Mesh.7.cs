@@ -106,7 +106,7 @@ namespace devDept.Eyeshot.Entities
                         {
                             if (!writtenColors.Contains(color))
                             {
-                                new devDept.Graphics.Material(string.Empty, color).WriteObj(StringResolver.Lookup(965874025) + materialIndex + StringResolver.Lookup(965881819) + color.Name, mtlWriter, null);
+                                new devDept.Eyeshot.Material(string.Empty, color).WriteObj(StringResolver.Lookup(965874025) + materialIndex + StringResolver.Lookup(965881819) + color.Name, mtlWriter, null);
                                 writtenColors.Add(color);
                             }
                             objWriter.WriteLine(StringResolver.Lookup(965874023) + materialIndex + StringResolver.Lookup(965881819) + color.Name);
@@ -140,7 +140,7 @@ namespace devDept.Eyeshot.Entities
                         {
                             if (!writtenColors.Contains(color))
                             {
-                                new devDept.Graphics.Material(string.Empty, color).WriteObj(StringResolver.Lookup(965874025) + materialIndex + StringResolver.Lookup(965881819) + color.Name, mtlWriter, null);
+                                new devDept.Eyeshot.Material(string.Empty, color).WriteObj(StringResolver.Lookup(965874025) + materialIndex + StringResolver.Lookup(965881819) + color.Name, mtlWriter, null);
                                 writtenColors.Add(color);
                             }
                             objWriter.WriteLine(StringResolver.Lookup(965874023) + materialIndex + StringResolver.Lookup(965881819) + color.Name);
@@ -286,7 +286,7 @@ namespace devDept.Eyeshot.Entities
         /// Mass is volume scaled by the material density; convertedDensity reports that density in
         /// the requested units.
         /// </summary>
-        public double GetMass(devDept.Graphics.Material material, linearUnitsType linearUnits, massUnitsType massUnits, out double convertedDensity)
+        public double GetMass(devDept.Eyeshot.Material material, linearUnitsType linearUnits, massUnitsType massUnits, out double convertedDensity)
         {
             Point3D centroid;
             return UtilityEx.ScaleByMaterialDensity(material, MaterialName, massUnits, linearUnits, GetVolume(out centroid), out convertedDensity);
