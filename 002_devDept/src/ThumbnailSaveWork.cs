@@ -9,7 +9,7 @@ using System.IO;
 /// Background job that rewrites a saved file with the same content and a new thumbnail in its
 /// header.
 /// </summary>
-internal sealed class ThumbnailSaveWork : devDept.Eyeshot.WorkUnit, IDisposable
+internal sealed class ThumbnailSaveWork : devDept.WorkUnit, IDisposable
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private readonly string fileName;

@@ -106,7 +106,7 @@ internal sealed class PlanarShadowRenderer : devDept.Graphics.PlanarShadowBase
             d.aplg.SetLighting(false);
             p.SetColorWireframe(System.Drawing.Color.Black, false);
             p.SetShader(devDept.Graphics.shaderType.DefaultWithoutLighting, null, false);
-            devDept.Eyeshot.Control.Viewport i = d.GetActiveViewport();
+            devDept.Eyeshot.Viewport i = d.GetActiveViewport();
             devDept.Eyeshot.RenderParams r = new devDept.Eyeshot.RenderParams(i, d.GetMergedBlocks(), null);
             // With no current transformation an identity is used, so the shader parameters always
             // receive a matrix.

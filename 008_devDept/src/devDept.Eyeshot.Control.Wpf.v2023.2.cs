@@ -755,7 +755,7 @@ internal sealed class WorkspaceController : global::System.IDisposable {
 			// one existing viewport and throws on an empty list.
 			var viewport = target.Viewports[0];
 			while (target.Viewports.Count < num) {
-				global::devDept.Eyeshot.Control.Viewport viewport2 = new global::devDept.Eyeshot.Control.Viewport();
+				global::devDept.Eyeshot.Viewport viewport2 = new global::devDept.Eyeshot.Viewport();
 				// The icons are cloned, not shared, so toggling one viewport's icon does not
 				// affect the others. Null icons stay unset on the new viewport.
 				if (viewport.ViewCubeIcon != null) {

@@ -649,7 +649,7 @@ internal sealed class QuadTreeWorkItem
     private devDept.Eyeshot.QuadEntityDataNode secondaryNode;
     private int level;
     private bool isEnabled;
-    private devDept.Eyeshot.WorkUnit workUnit;
+    private devDept.WorkUnit workUnit;
     private BackgroundWorker worker;
     private DoWorkEventArgs workArgs;
     private bool isCompleted;
@@ -662,7 +662,7 @@ internal sealed class QuadTreeWorkItem
     {
     }
 
-    internal QuadTreeWorkItem(devDept.Geometry.OrientedBoundingRect primaryBounds, devDept.Eyeshot.QuadEntityDataNode primaryNode, devDept.Geometry.OrientedBoundingRect secondaryBounds, devDept.Eyeshot.QuadEntityDataNode secondaryNode, int level = 0, bool isEnabled = true, devDept.Eyeshot.WorkUnit workUnit = null, BackgroundWorker worker = null, DoWorkEventArgs workArgs = null)
+    internal QuadTreeWorkItem(devDept.Geometry.OrientedBoundingRect primaryBounds, devDept.Eyeshot.QuadEntityDataNode primaryNode, devDept.Geometry.OrientedBoundingRect secondaryBounds, devDept.Eyeshot.QuadEntityDataNode secondaryNode, int level = 0, bool isEnabled = true, devDept.WorkUnit workUnit = null, BackgroundWorker worker = null, DoWorkEventArgs workArgs = null)
     {
         SetPrimaryBounds(primaryBounds);
         SetSecondaryBounds(secondaryBounds);
@@ -737,12 +737,12 @@ internal sealed class QuadTreeWorkItem
         isEnabled = value;
     }
 
-    internal devDept.Eyeshot.WorkUnit GetWorkUnit()
+    internal devDept.WorkUnit GetWorkUnit()
     {
         return workUnit;
     }
 
-    internal void SetWorkUnit(devDept.Eyeshot.WorkUnit value)
+    internal void SetWorkUnit(devDept.WorkUnit value)
     {
         workUnit = value;
     }

@@ -579,7 +579,7 @@ internal sealed partial class BspRenderer
 	/// The traversal order depends on the camera location and view normal read here, so the tree
 	/// built once can be drawn again from any viewpoint without rebuilding.
 	/// </summary>
-	internal void Render(devDept.Eyeshot.Control.Viewport a, BspNode b, FrontFacingTest c, IEnvironment d, Color e, BackfaceSettings f)
+	internal void Render(devDept.Eyeshot.Viewport a, BspNode b, FrontFacingTest c, IEnvironment d, Color e, BackfaceSettings f)
 	{
 		backfaceSettings = f;
 		Point3D location = a.Camera.Location;

@@ -265,7 +265,7 @@ namespace devDept.Eyeshot {
         internal BoundingBoxSettings BoundingBox;
         private ButtonSettings buttonSettings;
         private bool isButtonHovered;
-        internal devDept.Graphics.LightSettings[] Lights;
+        internal devDept.Eyeshot.LightSettings[] Lights;
         /// <summary>
         /// Until assigned, Color fields hold Color.Empty, which has alpha 0 and is not the same as
         /// black.

@@ -10,7 +10,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
-using Viewport = devDept.Eyeshot.Control.Viewport;
+using Viewport = devDept.Eyeshot.Viewport;
 
 namespace devDept.Eyeshot.Control
 {

@@ -9,7 +9,7 @@ using System.Xml;
 using System.Xml.Linq;
 using devDept.Geometry;
 using devDept.Eyeshot.Translators.XML;
-using Layer = devDept.Eyeshot.Entities.Layer;
+using Layer = devDept.Eyeshot.Layer;
 
 namespace devDept.Eyeshot.Translators
 {
