@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using devDept.Eyeshot.Converters;
 using devDept.Eyeshot.Fem;
 using devDept.Geometry;
 using devDept.Graphics;
@@ -14,7 +13,6 @@ namespace devDept.Eyeshot
     /// mechanical properties used by the finite element analysis.
     /// </summary>
     [Serializable]
-    [System.ComponentModel.TypeConverter(typeof(MaterialConverter))]
     public class Material : IKeyedCollectionItem<Material>, ICloneable
     {
         /// <summary>

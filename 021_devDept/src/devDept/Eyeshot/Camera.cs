@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using devDept.Eyeshot.Converters;
 using devDept.Geometry;
 using devDept.Graphics;
 
@@ -12,7 +10,6 @@ namespace devDept.Eyeshot
 	/// orthographic projection. Matrices are 4x4, column-major.
 	/// </summary>
 	[Serializable]
-	[TypeConverter(typeof(CameraConverter))]
 	public class Camera : ICloneable
 	{
 		/// <summary>

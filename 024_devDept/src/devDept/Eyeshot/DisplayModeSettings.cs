@@ -1,7 +1,5 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
-using devDept.Eyeshot.Control.Converters;
 using devDept.Graphics;
 
 namespace devDept.Eyeshot
@@ -10,7 +8,6 @@ namespace devDept.Eyeshot
 	/// How a display mode (wireframe, flat, shaded, rendered) draws edges, silhouettes and internal wires.
 	/// </summary>
 	[Serializable]
-	[TypeConverter(typeof(DisplayModeSettingsConverter))]
 	public class DisplayModeSettings
 	{
 		public DisplayModeSettings() : this(true, edgeColorMethodType.SingleColor, Color.Black, 1f, 2f, silhouettesDrawingType.Never, false)
