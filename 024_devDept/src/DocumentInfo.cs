@@ -1,3 +1,5 @@
+using System.Diagnostics.CodeAnalysis;
+
 sealed class DocumentInfo
 {
     private readonly int version;

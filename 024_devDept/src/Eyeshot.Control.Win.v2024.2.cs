@@ -1,3 +1,5 @@
+using System.Diagnostics.CodeAnalysis;
+
 class ActiveSweep {
     internal TreeNode EventQueue;
     internal TreeNode ActiveEvents;

@@ -1,3 +1,5 @@
+using System.Diagnostics.CodeAnalysis;
+
 /// <summary>
 /// Reads tokens, positions, numbers and references from text.
 /// </summary>
