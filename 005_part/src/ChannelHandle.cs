@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class ChannelHandle : HandleBase<ChannelInfo>
+internal sealed class ChannelHandle : HandleBase<ChannelInfo>
 {
     public ChannelHandle(nint handle)
       : base(handle)

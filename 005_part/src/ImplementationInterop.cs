@@ -5,13 +5,13 @@ using System.Security;
 #region Implementation classes
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class NativeEntry : NativeWrapper<EntryData>
+public sealed class EntryWrapper : HandleBase<EntryData>
 {
     /// <summary>
     /// The constructor wraps whatever handle it is given, including an empty one. Use the explicit
     /// cast when the handle may be empty.
     /// </summary>
-    public NativeEntry(IntPtr a) : base(a)
+    public EntryWrapper(IntPtr a) : base(a)
     {
 
     }
@@ -19,43 +19,43 @@ public sealed class NativeEntry : NativeWrapper<EntryData>
     /// Casting an empty handle yields null rather than a wrapper, so callers can test the result
     /// against null instead of checking the handle first.
     /// </summary>
-    public static explicit operator NativeEntry(IntPtr a)
+    public static explicit operator EntryWrapper(IntPtr a)
     {
-        return (a == IntPtr.Zero) ? null : new NativeEntry(a);
+        return (a == IntPtr.Zero) ? null : new EntryWrapper(a);
     }
 }
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class NativeSurface : NativeWrapper<SurfaceData>
+internal sealed class SurfaceDataWrapper : HandleBase<SurfaceData>
 {
-    public NativeSurface(IntPtr a) : base(a)
+    public SurfaceDataWrapper(IntPtr a) : base(a)
     {
 
     }
     /// <summary>
     /// As with the other wrappers, an empty handle casts to null.
     /// </summary>
-    public static explicit operator NativeSurface(IntPtr a)
+    public static explicit operator SurfaceDataWrapper(IntPtr a)
     {
-        return (a == IntPtr.Zero) ? null : new NativeSurface(a);
+        return (a == IntPtr.Zero) ? null : new SurfaceDataWrapper(a);
     }
 }
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class NativeBuffer : NativeWrapper<BufferData>
+public sealed class BufferDataWrapper : HandleBase<BufferData>
 {
-    public NativeBuffer(IntPtr a) : base(a)
+    public BufferDataWrapper(IntPtr a) : base(a)
     {
 
     }
-    public static explicit operator NativeBuffer(IntPtr a)
+    public static explicit operator BufferDataWrapper(IntPtr a)
     {
-        return (a == IntPtr.Zero) ? null : new NativeBuffer(a);
+        return (a == IntPtr.Zero) ? null : new BufferDataWrapper(a);
     }
 }
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class NativeShader : NativeWrapper<ShaderData>
+public sealed class NativeShader : HandleBase<ShaderData>
 {
     public NativeShader(IntPtr a) : base(a)
     {
@@ -68,15 +68,15 @@ public sealed class NativeShader : NativeWrapper<ShaderData>
 }
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class NativeTexture : NativeWrapper<TextureData>
+internal sealed class TextureDataWrapper : HandleBase<TextureData>
 {
-    public NativeTexture(IntPtr a) : base(a)
+    public TextureDataWrapper(IntPtr a) : base(a)
     {
 
     }
-    public static explicit operator NativeTexture(IntPtr a)
+    public static explicit operator TextureDataWrapper(IntPtr a)
     {
-        return (a == IntPtr.Zero) ? null : new NativeTexture(a);
+        return (a == IntPtr.Zero) ? null : new TextureDataWrapper(a);
     }
 }
 

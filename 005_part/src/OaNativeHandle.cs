@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class OaNativeHandle : NativeHandle<NativeResourceOne>
+public sealed class OaNativeHandle : HandleBase<NativeResourceOne>
 {
 	public OaNativeHandle(IntPtr handle) : base(handle)
 	{

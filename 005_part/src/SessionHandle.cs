@@ -2,19 +2,19 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class SessionHandle : HandleBase<SessionInfo>
+internal sealed class SessionInfoHandle : HandleBase<SessionInfo>
 {
-    public SessionHandle(nint handle)
+    public SessionInfoHandle(nint handle)
       : base(handle)
     {
     }
 
-    public static explicit operator SessionHandle(IntPtr handle)
+    public static explicit operator SessionInfoHandle(IntPtr handle)
     {
       // A zero pointer converts to null rather than a handle wrapping zero.
       if (!(handle == System.IntPtr.Zero))
       {
-        return new SessionHandle(handle);
+        return new SessionInfoHandle(handle);
       }
       return null;
     }

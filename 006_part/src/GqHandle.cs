@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// A zero pointer converts to null rather than to a wrapper, so callers must check the result.
 /// </summary>
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class GqHandle : ComObjectBase<GqElement>
+internal sealed class GqHandle : HandleBase<GqElement>
 {
     public GqHandle(IntPtr ptr) : base(ptr)
     {

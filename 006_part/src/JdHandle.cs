@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class JdHandle : ComObjectBase<JdElement>
+internal sealed class JdHandle : HandleBase<JdElement>
 {
     public JdHandle(IntPtr ptr) : base(ptr)
     {

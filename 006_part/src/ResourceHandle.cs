@@ -2,16 +2,16 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class ResourceHandle : HandleBase<DataBlock>
+internal sealed class DataBlockHandle : HandleBase<DataBlock>
 {
-    public ResourceHandle(IntPtr a)
+    public DataBlockHandle(IntPtr a)
         : base(a)
     {
     }
     
-    public static explicit operator ResourceHandle(IntPtr a)
+    public static explicit operator DataBlockHandle(IntPtr a)
     {
         // Returns null for a zero pointer so no wrapper ever holds IntPtr.Zero.
-        return a != IntPtr.Zero ? new ResourceHandle(a) : null;
+        return a != IntPtr.Zero ? new DataBlockHandle(a) : null;
     }
 }

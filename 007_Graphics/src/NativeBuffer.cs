@@ -5,19 +5,19 @@ using System.Runtime.InteropServices;
 /// Sealed buffer wrapper; casting a zero pointer gives null.
 /// </summary>
 [Guid("C0BFA96C-E089-44FB-8EAF-26F8796190DA")]
-public sealed class NativeBuffer : NativeWrapper<BufferTypeInfo>
+public sealed class BufferWrapper : HandleBase<BufferTypeInfo>
 {
     // Constructors.
-    public NativeBuffer(IntPtr handle)
+    public BufferWrapper(IntPtr handle)
         : base(handle)
     {
     }
 
     // Conversions.
 
-    public static explicit operator NativeBuffer(IntPtr handle)
+    public static explicit operator BufferWrapper(IntPtr handle)
     {
         if (handle == IntPtr.Zero) return null;
-        return new NativeBuffer(handle);
+        return new BufferWrapper(handle);
     }
 }

@@ -5,19 +5,19 @@ using System.Runtime.InteropServices;
 /// Sealed context wrapper; casting a zero pointer gives null.
 /// </summary>
 [Guid("C0BFA96C-E089-44FB-8EAF-26F8796190DA")]
-public sealed class NativeContext : NativeWrapper<ContextTypeInfo>
+public sealed class ContextWrapper : HandleBase<ContextTypeInfo>
 {
     // Constructors.
-    public NativeContext(IntPtr handle)
+    public ContextWrapper(IntPtr handle)
         : base(handle)
     {
     }
 
     // Conversions.
 
-    public static explicit operator NativeContext(IntPtr handle)
+    public static explicit operator ContextWrapper(IntPtr handle)
     {
         if (handle == IntPtr.Zero) return null;
-        return new NativeContext(handle);
+        return new ContextWrapper(handle);
     }
 }

@@ -5,19 +5,19 @@ using System.Runtime.InteropServices;
 /// Sealed descriptor wrapper; casting a zero pointer gives null.
 /// </summary>
 [Guid("C0BFA96C-E089-44FB-8EAF-26F8796190DA")]
-public sealed class NativeDescriptor : NativeWrapper<DescriptorTypeInfo>
+public sealed class DescriptorWrapper : HandleBase<DescriptorTypeInfo>
 {
     // Constructors.
-    public NativeDescriptor(IntPtr handle)
+    public DescriptorWrapper(IntPtr handle)
         : base(handle)
     {
     }
 
     // Conversions.
 
-    public static explicit operator NativeDescriptor(IntPtr handle)
+    public static explicit operator DescriptorWrapper(IntPtr handle)
     {
         if (handle == IntPtr.Zero) return null;
-        return new NativeDescriptor(handle);
+        return new DescriptorWrapper(handle);
     }
 }

@@ -5,19 +5,19 @@ using System.Runtime.InteropServices;
 /// Sealed resource wrapper; casting a zero pointer gives null.
 /// </summary>
 [Guid("C0BFA96C-E089-44FB-8EAF-26F8796190DA")]
-public sealed class NativeResource : NativeWrapper<ResourceTypeInfo>
+public sealed class ResourceTypeWrapper : HandleBase<ResourceTypeInfo>
 {
     // Constructors.
-    public NativeResource(IntPtr handle)
+    public ResourceTypeWrapper(IntPtr handle)
         : base(handle)
     {
     }
 
     // Conversions.
 
-    public static explicit operator NativeResource(IntPtr handle)
+    public static explicit operator ResourceTypeWrapper(IntPtr handle)
     {
         if (handle == IntPtr.Zero) return null;
-        return new NativeResource(handle);
+        return new ResourceTypeWrapper(handle);
     }
 }

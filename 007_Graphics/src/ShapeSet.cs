@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// pointer.
 /// </summary>
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-public sealed class ShapeSet : NativeWrapper<IShapeSet>
+public sealed class ShapeSet : HandleBase<IShapeSet>
 {
     #region Constructors
 

@@ -3,13 +3,13 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class ChannelHandle : NativeObject<Timeline>
+internal sealed class TimelineHandle : HandleBase<Timeline>
 {
-    public ChannelHandle(IntPtr pUnknwn) : base(pUnknwn) { }
+    public TimelineHandle(IntPtr pUnknwn) : base(pUnknwn) { }
 
-    public static explicit operator ChannelHandle(IntPtr ptr)
+    public static explicit operator TimelineHandle(IntPtr ptr)
     {
         // A zero pointer converts to null instead of a wrapper around no native object.
-        return ptr == IntPtr.Zero ? null : new ChannelHandle(ptr);
+        return ptr == IntPtr.Zero ? null : new TimelineHandle(ptr);
     }
 }

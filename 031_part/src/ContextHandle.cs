@@ -3,13 +3,13 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class ContextHandle : NativeObject<Archive>
+internal sealed class ArchiveHandle : HandleBase<Archive>
 {
-    public ContextHandle(IntPtr pUnknwn) : base(pUnknwn) { }
+    public ArchiveHandle(IntPtr pUnknwn) : base(pUnknwn) { }
 
-    public static explicit operator ContextHandle(IntPtr ptr)
+    public static explicit operator ArchiveHandle(IntPtr ptr)
     {
         // A zero pointer converts to null instead of a wrapper around no native object.
-        return ptr == IntPtr.Zero ? null : new ContextHandle(ptr);
+        return ptr == IntPtr.Zero ? null : new ArchiveHandle(ptr);
     }
 }

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class ProviderHandle : NativeObject<Attachment>
+internal sealed class ProviderHandle : HandleBase<Attachment>
 {
     /// <summary>
     /// Creates a new instance of the ProviderHandle class with the specified interop pointer.

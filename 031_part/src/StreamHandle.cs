@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class StreamHandle : NativeObject<Journal>
+internal sealed class StreamHandle : HandleBase<Journal>
 {
     public StreamHandle(IntPtr pUnknwn) : base(pUnknwn) { }
 

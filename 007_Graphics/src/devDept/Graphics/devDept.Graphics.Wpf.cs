@@ -7,8 +7,8 @@ namespace devDept.Graphics {
     
     
     [System.Runtime.InteropServices.GuidAttribute("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-    public sealed class ComObject : NativeWrapper<IComInterface> {
-        public ComObject(System.IntPtr handle) : 
+    public sealed class ComInterfaceHandle : HandleBase<IComInterface> {
+        public ComInterfaceHandle(System.IntPtr handle) : 
                 base(handle) {
         }
         
@@ -16,9 +16,9 @@ namespace devDept.Graphics {
         /// A zero pointer converts to null, so callers test the result for null instead of getting
         /// a wrapper around an empty handle.
         /// </summary>
-        public static explicit operator ComObject(System.IntPtr handle) {
+        public static explicit operator ComInterfaceHandle(System.IntPtr handle) {
             if ((handle != System.IntPtr.Zero)) {
-                return new ComObject(handle);
+                return new ComInterfaceHandle(handle);
             }
             else {
                 return null;

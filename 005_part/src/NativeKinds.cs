@@ -1,0 +1,7 @@
+// Kinds of native object that this part's wrappers name in HandleBase<T>; the wrappers use them
+// only as type arguments, so they carry no members.
+public sealed class NativeResourceOne { }
+public sealed class NativeResourceTwo { }
+public sealed class EntryData { }
+public sealed class BufferData { }
+public sealed class ShaderData { }
