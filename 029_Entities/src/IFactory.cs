@@ -1,7 +1,7 @@
 /// <summary>
 /// Each call to Create yields a ResolvedValue.
 /// </summary>
-internal interface IFactory
+internal interface IValueFactory
 {
     ResolvedValue Create();
 }
