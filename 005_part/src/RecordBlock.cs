@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-public struct RecordBlock {
+public struct BorderStyleTable {
 	public BorderStyle First;
 	public BorderStyle Second;
 	internal BorderStyle[] Slots;
@@ -8,7 +8,7 @@ public struct RecordBlock {
 		// Allocated on first call; struct copies made before then each allocate separate arrays.
 		return Slots ?? (Slots = new BorderStyle[1025]);
 	}
-	internal void ProcessFields(ref RecordBlock.RecordFields fields) {
+	internal void ProcessFields(ref BorderStyleTable.RecordFields fields) {
 		fields.Reset();
 	}
 	internal struct RecordFields {

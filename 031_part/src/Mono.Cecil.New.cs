@@ -672,7 +672,7 @@ internal struct ContextDescriptor
     public SurfaceFormat Owner;
 
     [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    public IntPair Adapter;
+    public IntValuePair Adapter;
 
     [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
     public MappingMode Mapping;
