@@ -6,6 +6,7 @@ using SharpGLTF.Geometry;
 using SharpGLTF.Geometry.VertexTypes;
 using SharpGLTF.Materials;
 using SharpGLTF.Schema2;
+using Mesh = devDept.Eyeshot.Entities.Mesh;
 
 
 /// <summary>
