@@ -37,7 +37,7 @@ namespace Xbim.Ifc4.Interfaces
 
     public interface IIfcAxis2Placement : IPersistEntity { }
 
-    public interface IIfcAxis2Placement3D : IIfcAxis2Placement
+    public interface IIfcAxis2Placement3D : IIfcAxis2Placement, IIfcPlacement
     {
         IIfcCartesianPoint Location { get; }
         IIfcDirection Axis { get; }
