@@ -124,6 +124,14 @@ namespace devDept.Eyeshot.Entities
             get { return true; }
         }
 
+        /// <summary>
+        /// True when the radius is zero.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return radius == 0; }
+        }
+
         /// <inheritdoc/>
         public Point3D StartPoint
         {

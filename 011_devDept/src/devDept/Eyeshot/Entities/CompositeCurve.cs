@@ -170,6 +170,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// True when every curve of the chain is a point.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return curveList.TrueForAll(c => c.IsPoint); }
+        }
+
+        /// <summary>
         /// The index of the curve holding the parameter and that curve's own parameter.
         /// </summary>
         private int Locate(double t, out double local)

@@ -113,6 +113,14 @@ namespace devDept.Eyeshot.Entities
             get { return true; }
         }
 
+        /// <summary>
+        /// True when both radii are zero.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return radiusX == 0 && radiusY == 0; }
+        }
+
         /// <inheritdoc/>
         public Point3D StartPoint
         {

@@ -27,6 +27,9 @@ namespace devDept.Eyeshot.Entities
         /// <summary>True when the end point comes back to the start point.</summary>
         bool IsClosed { get; }
 
+        /// <summary>True when the curve has shrunk to a single point.</summary>
+        bool IsPoint { get; }
+
         /// <summary>Index of the edge this curve stands for in a solid, -1 when it stands for none.</summary>
         int EdgeIndex { get; set; }
 

@@ -112,6 +112,14 @@ namespace devDept.Eyeshot.Entities
             get { return false; }
         }
 
+        /// <summary>
+        /// True when both ends are the same point.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return Length() == 0; }
+        }
+
         private Vector3D UnitDirection()
         {
             Vector3D dir = Direction;

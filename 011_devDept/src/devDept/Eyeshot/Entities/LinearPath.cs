@@ -115,6 +115,14 @@ namespace devDept.Eyeshot.Entities
             get { return vertices.Length > 2 && Point3D.AreEqual(vertices[0], vertices[vertices.Length - 1]); }
         }
 
+        /// <summary>
+        /// True when every vertex is the first one.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return Length() == 0; }
+        }
+
         private Vector3D SegmentDirection(int i)
         {
             Vector3D dir = new Vector3D(vertices[i], vertices[i + 1]);

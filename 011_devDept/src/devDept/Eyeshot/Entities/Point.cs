@@ -4,10 +4,11 @@ using devDept.Geometry;
 namespace devDept.Eyeshot.Entities
 {
     /// <summary>
-    /// A single point of the scene, drawn as a dot of the given size.
+    /// A single point of the scene, drawn as a dot of the given size. It also stands for a curve
+    /// shrunk to a point (a contour's degenerate end), whose domain is [0, 0].
     /// </summary>
     [Serializable]
-    public class Point : Entity
+    public class Point : Entity, ICurve
     {
         /// <summary>
         /// Constructor requiring the position. The point is used as it is, not copied.
@@ -15,6 +16,7 @@ namespace devDept.Eyeshot.Entities
         public Point(Point3D position) : base(entityNatureType.Point)
         {
             vertices = new Point3D[] { position };
+            EdgeIndex = -1;
             UpdateBoundingBox();
         }
 
@@ -39,6 +41,7 @@ namespace devDept.Eyeshot.Entities
         public Point(Point another) : base(another)
         {
             Size = another.Size;
+            EdgeIndex = another.EdgeIndex;
         }
 
         /// <summary>
@@ -54,6 +57,123 @@ namespace devDept.Eyeshot.Entities
         /// Size of the dot in pixels; 0 draws it at the size the scene sets for points.
         /// </summary>
         public float Size { get; set; }
+
+        #region ICurve
+
+        /// <inheritdoc/>
+        public int EdgeIndex { get; set; }
+
+        /// <summary>The position.</summary>
+        public Point3D StartPoint
+        {
+            get { return vertices[0]; }
+        }
+
+        /// <summary>The position.</summary>
+        public Point3D EndPoint
+        {
+            get { return vertices[0]; }
+        }
+
+        /// <summary>A point has no direction: the zero vector.</summary>
+        public Vector3D StartTangent
+        {
+            get { return new Vector3D(); }
+        }
+
+        /// <summary>A point has no direction: the zero vector.</summary>
+        public Vector3D EndTangent
+        {
+            get { return new Vector3D(); }
+        }
+
+        /// <summary>The one-value domain [0, 0].</summary>
+        public Interval Domain
+        {
+            get { return new Interval(0, 0); }
+        }
+
+        /// <summary>A point is not a closed curve.</summary>
+        public bool IsClosed
+        {
+            get { return false; }
+        }
+
+        /// <summary>Always true.</summary>
+        public bool IsPoint
+        {
+            get { return true; }
+        }
+
+        /// <summary>Zero.</summary>
+        public double Length()
+        {
+            return 0;
+        }
+
+        /// <summary>The position, whatever the parameter.</summary>
+        public Point3D PointAt(double t)
+        {
+            return new Point3D(vertices[0]);
+        }
+
+        /// <summary>The zero vector.</summary>
+        public Vector3D TangentAt(double t)
+        {
+            return new Vector3D();
+        }
+
+        /// <summary>Nothing to reverse.</summary>
+        public void Reverse()
+        {
+        }
+
+        /// <summary>The only parameter, 0.</summary>
+        public void ClosestPointTo(Point3D point, out double t)
+        {
+            t = 0;
+        }
+
+        /// <summary>The only parameter, 0; true when the point is the position itself.</summary>
+        public bool Project(Point3D point, out double t)
+        {
+            t = 0;
+            return Point3D.AreEqual(point, vertices[0]);
+        }
+
+        /// <summary>A point has no part to take.</summary>
+        public bool SubCurve(double t0, double t1, out ICurve sub)
+        {
+            sub = null;
+            return false;
+        }
+
+        /// <summary>A point can't be trimmed.</summary>
+        public bool TrimAt(double t, bool flipSide)
+        {
+            return false;
+        }
+
+        /// <summary>The plane through the point parallel to XY.</summary>
+        public bool IsPlanar(double tol, out Plane plane)
+        {
+            plane = new Plane(vertices[0], Vector3D.AxisX, Vector3D.AxisY);
+            return true;
+        }
+
+        /// <inheritdoc/>
+        public bool IsInPlane(Plane plane, double tol)
+        {
+            return Math.Abs(plane.DistanceTo(vertices[0])) <= tol;
+        }
+
+        /// <inheritdoc/>
+        public ICurve[] GetIndividualCurves()
+        {
+            return new ICurve[] { this };
+        }
+
+        #endregion
 
         /// <inheritdoc/>
         public override object Clone()
