@@ -70,6 +70,19 @@ namespace Library.Tests
 			AssertPoint(5, 1, 0, right.EndPoint);
 			AssertPoint(4, 0, 0, right.BoxMin);
 			Assert.False(right.TrimAt(1, false));
+
+			// A polyline split where a point falls square to its second segment.
+			LinearPath path = new LinearPath(new Point3D(0, 0, 0), new Point3D(2, 0, 0), new Point3D(2, 2, 0));
+			Assert.True(path.SplitBy(new Point3D(3, 1, 0), out ICurve lower, out ICurve upper));
+			Assert.Equal(3, lower.Length(), 12);
+			AssertPoint(2, 1, 0, upper.StartPoint);
+			Assert.False(path.SplitBy(new Point3D(-1, 0, 0), out lower, out upper));
+
+			// Straight within the tolerance only when the sagitta is.
+			Arc flat = new Arc(Point3D.Origin, 100, Math.PI / 2 - 0.01, Math.PI / 2 + 0.01);
+			Assert.True(flat.IsLinear(0.01, out Segment3D chord));
+			Assert.False(flat.IsLinear(0.001, out chord));
+			Assert.False(slot.IsLinear(0.01, out chord));
 		}
 	}
 }

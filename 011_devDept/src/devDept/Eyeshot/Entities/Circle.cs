@@ -282,6 +282,31 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// An arc is linear when it strays from its chord by no more than tol; a full circle
+        /// never is.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(StartPoint, EndPoint);
+            double sweep = Domain.Length;
+            if (IsClosed || line.IsPoint)
+                return false;
+
+            // Farthest distance from the chord: the sagitta, or more than the radius past a half turn.
+            double deviation = sweep <= Math.PI ? radius * (1 - Math.Cos(sweep / 2)) : radius;
+            return deviation <= tol;
+        }
+
+        /// <inheritdoc/>
         public ICurve[] GetIndividualCurves()
         {
             return new ICurve[] { this };

@@ -369,6 +369,42 @@ namespace devDept.Eyeshot.Entities
             return true;
         }
 
+        /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// Linear when every curve of the chain is, and lies within tol of the segment from the
+        /// chain start to its end.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(StartPoint, EndPoint);
+            if (line.IsPoint)
+                return false;
+
+            foreach (ICurve c in curveList)
+            {
+                if (c.IsPoint)
+                    continue;
+
+                if (!c.IsLinear(tol, out Segment3D part))
+                    return false;
+
+                foreach (Point3D p in new[] { part.P0, part.P1 })
+                {
+                    if (Point3D.Distance(p, line.PointAt(line.ClosestPointTo(p))) > tol)
+                        return false;
+                }
+            }
+            return true;
+        }
+
         /// <summary>
         /// The simple curves of the chain, nested composites opened up.
         /// </summary>

@@ -301,6 +301,35 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// An elliptical arc is linear when no point of it, sampled along the domain, strays from
+        /// the chord by more than tol; a full ellipse never is.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(StartPoint, EndPoint);
+            if (IsClosed || line.IsPoint)
+                return false;
+
+            Interval d = Domain;
+            for (int i = 1; i < Steps; i++)
+            {
+                Point3D p = PointAt(d.ParameterAt((double)i / Steps));
+                if (Point3D.Distance(p, line.PointAt(line.ClosestPointTo(p))) > tol)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <inheritdoc/>
         public ICurve[] GetIndividualCurves()
         {
             return new ICurve[] { this };

@@ -69,6 +69,18 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Tells if every point of the curve is within tol of the plane.</summary>
         bool IsInPlane(Plane plane, double tol);
 
+        /// <summary>
+        /// Tells if the curve is a straight segment within tol and gives the segment from its
+        /// start to its end.
+        /// </summary>
+        bool IsLinear(double tol, out Segment3D line);
+
+        /// <summary>
+        /// Splits the curve at the point of it closest to the given point. Returns false when
+        /// that point is an end, so that one side would be empty.
+        /// </summary>
+        bool SplitBy(Point3D point, out ICurve lower, out ICurve upper);
+
         /// <summary>The simple curves this curve is made of (itself for a simple curve).</summary>
         ICurve[] GetIndividualCurves();
     }

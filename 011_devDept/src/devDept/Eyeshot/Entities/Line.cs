@@ -238,6 +238,24 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// A segment is linear, unless both ends are one point.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(vertices[0], vertices[1]);
+            return !IsPoint;
+        }
+
+        /// <inheritdoc/>
         public ICurve[] GetIndividualCurves()
         {
             return new ICurve[] { this };

@@ -290,6 +290,32 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// Linear when every vertex lies within tol of the segment from the first to the last.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(StartPoint, EndPoint);
+            if (line.IsPoint)
+                return false;
+
+            foreach (Point3D p in vertices)
+            {
+                if (Point3D.Distance(p, line.PointAt(line.ClosestPointTo(p))) > tol)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <inheritdoc/>
         public ICurve[] GetIndividualCurves()
         {
             return new ICurve[] { this };

@@ -167,6 +167,20 @@ namespace devDept.Eyeshot.Entities
             return Math.Abs(plane.DistanceTo(vertices[0])) <= tol;
         }
 
+        /// <summary>A point is no segment.</summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(vertices[0], vertices[0]);
+            return false;
+        }
+
+        /// <summary>A point can't be split.</summary>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            lower = upper = null;
+            return false;
+        }
+
         /// <inheritdoc/>
         public ICurve[] GetIndividualCurves()
         {
