@@ -271,6 +271,8 @@ namespace devDept.Eyeshot
 		public virtual object Clone()
 		{
 			Camera copy = (Camera)MemberwiseClone();
+			copy.Target = (Point3D)Target.Clone();
+			copy.Rotation = (Quaternion)Rotation.Clone();
 			copy.ModelViewMatrix = ModelViewMatrix == null ? null : (double[])ModelViewMatrix.Clone();
 			copy.ProjectionMatrix = ProjectionMatrix == null ? null : (double[])ProjectionMatrix.Clone();
 			return copy;

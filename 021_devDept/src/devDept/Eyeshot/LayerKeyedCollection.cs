@@ -33,6 +33,27 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Tells whether the default layer (the first) is visible; true when there is no layer.
+		/// </summary>
+		internal bool SelectedLayerStaysOn()
+		{
+			return Count == 0 || this[0].Visible;
+		}
+
+		/// <summary>
+		/// Makes sure the layer of <paramref name="entity"/> is in the collection: an entity with no
+		/// layer goes on the default one, and a layer named by the entity but missing is added,
+		/// visible as given by <paramref name="visible"/>.
+		/// </summary>
+		internal void SelectLayerAccordingToEntityLayerName(Entity entity, bool visible)
+		{
+			if (string.IsNullOrEmpty(entity.LayerName))
+				entity.LayerName = GetDefaultLayerName();
+			else if (!Contains(entity.LayerName))
+				Add(new Layer(entity.LayerName, System.Drawing.Color.Black, visible));
+		}
+
+		/// <summary>
 		/// Puts <paramref name="entity"/> on the default layer when its layer is not in the collection.
 		/// </summary>
 		internal void CheckAndFixDefaultLayerName(Entity entity)

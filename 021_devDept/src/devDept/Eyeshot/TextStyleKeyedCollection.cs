@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
 
 namespace devDept.Eyeshot
 {
@@ -20,6 +21,16 @@ namespace devDept.Eyeshot
 		protected override string GetKeyForItem(TextStyle item)
 		{
 			return item.Name;
+		}
+
+		/// <summary>
+		/// Gives a text whose style is not in the collection the first style; other entities are left as they are.
+		/// </summary>
+		internal void SelectTextStyleAccordingToEntityTextStyleName(Entity entity)
+		{
+			Text text = entity as Text;
+			if (text != null && Count > 0 && (string.IsNullOrEmpty(text.StyleName) || !Contains(text.StyleName)))
+				text.StyleName = this[0].Name;
 		}
 
 		/// <summary>
