@@ -36,7 +36,7 @@ namespace devDept.Eyeshot
             Parents = parents ?? new Stack<BlockReference>();
             LineWeightFactor = 1;
             SelectionLineWeightScaleFactor = 1;
-            Transformation = new Identity();
+            Transformation = Transformation.CreateIdentity();
         }
 
         /// <summary>

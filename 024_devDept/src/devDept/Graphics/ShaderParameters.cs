@@ -28,7 +28,7 @@ namespace devDept.Graphics
 			LightWithShadow = -1;
 			TextureOverExposure = 1;
 			ShadowTextureScale = new float[] { 1, 1 };
-			BlockRefTransform = new Identity();
+			BlockRefTransform = Transformation.CreateIdentity();
 		}
 
 		public ShaderParameters(RenderContextBase renderContext) : this()
