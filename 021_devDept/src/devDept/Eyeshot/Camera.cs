@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using devDept.Eyeshot.Converters;
 using devDept.Geometry;
 using devDept.Graphics;
 
@@ -12,7 +10,6 @@ namespace devDept.Eyeshot
 	/// orthographic projection. Matrices are 4x4, column-major.
 	/// </summary>
 	[Serializable]
-	[TypeConverter(typeof(CameraConverter))]
 	public class Camera : ICloneable
 	{
 		/// <summary>
@@ -274,6 +271,8 @@ namespace devDept.Eyeshot
 		public virtual object Clone()
 		{
 			Camera copy = (Camera)MemberwiseClone();
+			copy.Target = (Point3D)Target.Clone();
+			copy.Rotation = (Quaternion)Rotation.Clone();
 			copy.ModelViewMatrix = ModelViewMatrix == null ? null : (double[])ModelViewMatrix.Clone();
 			copy.ProjectionMatrix = ProjectionMatrix == null ? null : (double[])ProjectionMatrix.Clone();
 			return copy;
