@@ -267,6 +267,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Size of the bounding box along the axes; null while there is no box.
+        /// </summary>
+        public Size3D BoxSize
+        {
+            get { return boxMin == null || boxMax == null ? null : new Size3D(boxMin, boxMax); }
+        }
+
+        /// <summary>
         /// Recomputes the bounding box from the entity vertices. Leaves the box unchanged when
         /// the entity has no vertices.
         /// </summary>
