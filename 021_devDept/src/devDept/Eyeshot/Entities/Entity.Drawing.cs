@@ -1,11 +1,10 @@
-using devDept.Geometry;
 using devDept.Graphics;
 
 namespace devDept.Eyeshot.Entities
 {
     /// <summary>
     /// The drawing side of an entity: its graphics data and the hooks the scene calls to
-    /// regenerate, compile and draw it. Entities draw their compiled graphics data; the variants
+    /// compile and draw it. Entities draw their compiled graphics data; the variants
     /// (selected, wireframe, flat, hidden lines) draw it the same way unless a derived class
     /// draws them differently, and the extra layers (edges, normals, isocurves, selected
     /// vertices) are drawn only by entities that have them.
@@ -27,33 +26,12 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
-        /// Rebuilds what the entity draws from its definition: here the bounding box. Compilation
-        /// is still needed afterwards.
-        /// </summary>
-        public virtual void Regen(RegenParams data)
-        {
-            UpdateBoundingBox();
-            RegenMode = regenType.CompileOnly;
-        }
-
-        /// <summary>
         /// Prepares the graphics data on the render context; nothing is left to do afterwards.
         /// </summary>
         public virtual void Compile(CompileParams data)
         {
             InitGraphicsData(data.RenderContext);
             RegenMode = regenType.NotNeeded;
-        }
-
-        /// <summary>
-        /// A quick box estimate: the bounding box when it is up to date, else the vertices.
-        /// </summary>
-        public virtual Point3D[] EstimateBoundingBox(BlockKeyedCollection blocks, LayerKeyedCollection layers)
-        {
-            if (RegenMode != regenType.RegenAndCompile || vertices == null)
-                return new Point3D[] { BoxMin, BoxMax };
-
-            return vertices;
         }
 
         /// <summary>Draws the compiled graphics data.</summary>
