@@ -71,6 +71,12 @@ namespace Library.Tests
 			AssertPoint(4, 0, 0, right.BoxMin);
 			Assert.False(right.TrimAt(1, false));
 
+			// Mirrored about the plane x = 4, the trimmed arc keeps its ends in order.
+			right.TransformBy(new Mirror(new Plane(new Point3D(4, 0, 0), Vector3D.AxisY, Vector3D.AxisZ)));
+			AssertPoint(4, 0, 0, right.StartPoint);
+			AssertPoint(3, 1, 0, right.EndPoint);
+			AssertPoint(3, 0, 0, right.BoxMin);
+
 			// A polyline split where a point falls square to its second segment.
 			LinearPath path = new LinearPath(new Point3D(0, 0, 0), new Point3D(2, 0, 0), new Point3D(2, 2, 0));
 			Assert.True(path.SplitBy(new Point3D(3, 1, 0), out ICurve lower, out ICurve upper));

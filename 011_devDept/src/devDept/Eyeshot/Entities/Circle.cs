@@ -313,12 +313,19 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
-        /// Transforms plane and centre; the radius follows the scale of the plane X axis.
+        /// Transforms plane and centre; the radius follows the scale of the plane X axis. Under a
+        /// reflection the plane keeps the transformed Y axis (its normal turns over), so every
+        /// parameter still gives the image of its old point.
         /// </summary>
         public override void TransformBy(Transformation xform)
         {
             Point3D end = plane.PointAt(radius, 0);
             plane.TransformBy(xform);
+            if (xform.HasReflection)
+            {
+                plane.AxisY = -plane.AxisY;
+                plane.AxisZ = -plane.AxisZ;
+            }
             end.TransformBy(xform);
             radius = Point3D.Distance(plane.Origin, end);
             base.TransformBy(xform);

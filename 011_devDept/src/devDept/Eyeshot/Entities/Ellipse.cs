@@ -336,13 +336,20 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
-        /// Transforms the plane; the radii follow the scale of the plane axes.
+        /// Transforms the plane; the radii follow the scale of the plane axes. Under a reflection
+        /// the plane keeps the transformed Y axis (its normal turns over), so every parameter
+        /// still gives the image of its old point.
         /// </summary>
         public override void TransformBy(Transformation xform)
         {
             Point3D onX = plane.PointAt(radiusX, 0);
             Point3D onY = plane.PointAt(0, radiusY);
             plane.TransformBy(xform);
+            if (xform.HasReflection)
+            {
+                plane.AxisY = -plane.AxisY;
+                plane.AxisZ = -plane.AxisZ;
+            }
             onX.TransformBy(xform);
             onY.TransformBy(xform);
             radiusX = Point3D.Distance(plane.Origin, onX);
