@@ -120,7 +120,6 @@ namespace devDept.Eyeshot.Entities
         public override void TransformBy(Transformation xform)
         {
             plane.TransformBy(xform);
-            plane.Origin = xform * vertices[0];
             base.TransformBy(xform);
         }
 
