@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using devDept.Geometry;
 using Xunit;
 
@@ -116,6 +117,19 @@ namespace Library.Tests
 
 			Assert.Equal(25.4, Utility.GetLinearUnitsConversionFactor(linearUnitsType.Inches, linearUnitsType.Millimeters), 12);
 			Assert.Equal(1.0 / 12, Utility.GetLinearUnitsConversionFactor(linearUnitsType.Inches, linearUnitsType.Feet), 12);
+		}
+
+		[Fact]
+		public void MeshEdgesAreSharedOnce()
+		{
+			// Two triangles of a square share the diagonal 0-2.
+			IndexTriangle[] triangles = { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) };
+			Assert.Equal(5, Utility.GetEdgesWithoutDuplicates(triangles, 4, out var edges));
+			SharedEdge diagonal = edges[0].First(e => e.V2 == 2);
+			Assert.Equal(0, diagonal.Mum);
+			Assert.Equal(1, diagonal.Dad);
+			Assert.Equal(-1, edges[2].First(e => e.V2 == 3).Dad);
+			Assert.Equal(5, Utility.GetEdgesWithoutDuplicates(triangles, 4).Length);
 		}
 	}
 }

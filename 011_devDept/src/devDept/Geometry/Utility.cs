@@ -244,6 +244,52 @@ namespace devDept.Geometry
 			return result.ToArray();
 		}
 
+		/// <summary>
+		/// The distinct edges of the triangles, listed by their smaller vertex index: each edge keeps
+		/// its larger vertex (V2) and the first two triangles that use it (Mum, Dad). Returns the edge count.
+		/// </summary>
+		public static int GetEdgesWithoutDuplicates(IList<IndexTriangle> triangles, int vertexCount, out LinkedList<SharedEdge>[] edges)
+		{
+			edges = new LinkedList<SharedEdge>[vertexCount];
+			for (int i = 0; i < vertexCount; i++)
+				edges[i] = new LinkedList<SharedEdge>();
+			int count = 0;
+			for (int i = 0; i < triangles.Count; i++)
+			{
+				IndexTriangle t = triangles[i];
+				count += AddSharedEdge(edges, t.V1, t.V2, i) + AddSharedEdge(edges, t.V2, t.V3, i) + AddSharedEdge(edges, t.V3, t.V1, i);
+			}
+			return count;
+		}
+
+		/// <summary>The distinct edges of the triangles, each from its smaller to its larger vertex index.</summary>
+		public static IndexLine[] GetEdgesWithoutDuplicates(IList<IndexTriangle> triangles, int vertexCount)
+		{
+			IndexLine[] result = new IndexLine[GetEdgesWithoutDuplicates(triangles, vertexCount, out LinkedList<SharedEdge>[] edges)];
+			int k = 0;
+			for (int i = 0; i < edges.Length; i++)
+				foreach (SharedEdge e in edges[i])
+					result[k++] = new IndexLine(i, e.V2);
+			return result;
+		}
+
+		/// <summary>Records triangle t on the edge (a, b); returns 1 when the edge is new.</summary>
+		private static int AddSharedEdge(LinkedList<SharedEdge>[] edges, int a, int b, int t)
+		{
+			int min = Math.Min(a, b), max = Math.Max(a, b);
+			foreach (SharedEdge e in edges[min])
+			{
+				if (e.V2 == max)
+				{
+					if (e.Dad == -1 && e.Mum != t)
+						e.Dad = t;
+					return 0;
+				}
+			}
+			edges[min].AddLast(new SharedEdge { V2 = max, Mum = t });
+			return 1;
+		}
+
 		/// <summary>Metres per unit of each linear unit, in the order of <see cref="linearUnitsType"/> (1 for Unitless).</summary>
 		private static readonly double[] MetersPerUnit =
 		{
