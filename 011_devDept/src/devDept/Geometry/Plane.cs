@@ -78,6 +78,20 @@ namespace devDept.Geometry
 		/// <summary>The equation n·p + d = 0 of the plane.</summary>
 		public PlaneEquation Equation => new PlaneEquation(AxisZ.X, AxisZ.Y, AxisZ.Z, -(AxisZ.X * Origin.X + AxisZ.Y * Origin.Y + AxisZ.Z * Origin.Z));
 
+		/// <summary>Makes this the plane through three points (see the three point constructor); false, leaving it unchanged, when they are collinear.</summary>
+		public bool CreateFromPoints(Point3D p1, Point3D p2, Point3D p3)
+		{
+			Vector3D x = new Vector3D(p1, p2);
+			if (Vector3D.Cross(x, new Vector3D(p1, p3)).Length <= 1e-12 * Math.Max(1, x.LengthSquared))
+				return false;
+			Plane p = new Plane(p1, p2, p3);
+			Origin = p.Origin;
+			AxisX = p.AxisX;
+			AxisY = p.AxisY;
+			AxisZ = p.AxisZ;
+			return true;
+		}
+
 		/// <summary>True when the axes are unit length and not zero.</summary>
 		public bool IsValid()
 		{

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 
 namespace devDept.Geometry
 {
@@ -149,6 +150,26 @@ namespace devDept.Geometry
 			X = x;
 			Y = y;
 			Z = z;
+		}
+
+		/// <summary>True when no coordinate is NaN or infinite.</summary>
+		public bool IsValid()
+		{
+			return !double.IsNaN(X) && !double.IsInfinity(X) && !double.IsNaN(Y) && !double.IsInfinity(Y) && !double.IsNaN(Z) && !double.IsInfinity(Z);
+		}
+
+		/// <summary>True when the point lies in the box between min and max, faces included.</summary>
+		public bool IsInside(Point3D min, Point3D max)
+		{
+			return X >= min.X && X <= max.X && Y >= min.Y && Y <= max.Y && Z >= min.Z && Z <= max.Z;
+		}
+
+		/// <summary>Writes X, Y and Z as single precision numbers.</summary>
+		public void WriteAsFloat(BinaryWriter writer)
+		{
+			writer.Write((float)X);
+			writer.Write((float)Y);
+			writer.Write((float)Z);
 		}
 
 		/// <summary>The closest point to this one on the infinite line through the segment.</summary>
