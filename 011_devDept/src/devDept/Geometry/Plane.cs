@@ -51,6 +51,16 @@ namespace devDept.Geometry
 			Transformation.AutocadOCS(AxisZ, out AxisX, out AxisY);
 		}
 
+		/// <summary>Creates the plane through the origin with the given normal.</summary>
+		public Plane(Vector3D normal) : this(Point3D.Origin, normal)
+		{
+		}
+
+		/// <summary>Creates the plane a x + b y + c z + d = 0 from the coefficients { a, b, c, d }.</summary>
+		public Plane(double[] equation) : this(new PlaneEquation(equation[0], equation[1], equation[2], equation[3]))
+		{
+		}
+
 		/// <summary>Creates a plane from its equation.</summary>
 		public Plane(PlaneEquation equation)
 			: this(new Point3D(equation.X, equation.Y, equation.Z) * (-equation.D / (equation.X * equation.X + equation.Y * equation.Y + equation.Z * equation.Z)), new Vector3D(equation.X, equation.Y, equation.Z))

@@ -27,7 +27,14 @@ namespace devDept.Geometry
 			Y = y;
 		}
 
-		/// <summary>Copy constructor.</summary>
+		/// <summary>Creates a point from the first two values of an array.</summary>
+		public Point2D(double[] coords)
+		{
+			X = coords[0];
+			Y = coords[1];
+		}
+
+		/// <summary>Copy constructor (of the X and Y of a 3D point too).</summary>
 		public Point2D(Point2D another)
 		{
 			X = another.X;
