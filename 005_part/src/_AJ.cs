@@ -182,10 +182,13 @@ internal struct NamedImage
 public ResourceOwner Image;
 public ResourceHandle Label;
 }
+namespace RawGeometry
+{
 internal struct Size2D
 {
 public int Width;
 public int Height;
+}
 }
 internal struct PipelineDescription
 {

@@ -15,6 +15,8 @@ internal interface ICipherTransform
     void Reset();
 }
 
+namespace RawGeometry
+{
 internal struct Size2D
 {
     [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -22,6 +24,7 @@ internal struct Size2D
 
     [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
     public int Height;
+}
 }
 
 /// <summary>
