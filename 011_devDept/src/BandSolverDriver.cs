@@ -120,7 +120,7 @@ internal sealed class BandSolverDriver
 
 		if (info != 0)
 		{
-			errorLog.Report(StringResources.GetString(923159985), -info);
+			errorLog.xrj(StringResources.GetString(923159985), -info);
 			return;
 		}
 

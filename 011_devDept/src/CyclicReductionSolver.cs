@@ -123,7 +123,7 @@ internal sealed class CyclicReductionSolver
         // fails.
         if (info != 0)
         {
-            errorLog.doError(StringResources.GetString(923159486), -info);
+            errorLog.xrj(StringResources.GetString(923159486), -info);
             return;
         }
 

@@ -157,7 +157,7 @@ internal sealed class BlockMatrixSolver
 		if (info != 0)
 		{
 			// Reports the positive argument position. info stays negative for the caller.
-			errorLog.ReportError(StringResources.GetString(923158655), -info);
+			errorLog.xrj(StringResources.GetString(923158655), -info);
 
 			return;
 		}

@@ -189,7 +189,7 @@ internal sealed class FinishStep
 		}
 		if (info != 0)
 		{
-			errorLog.ReportError(StringResources.GetString(923160213), -info);
+			errorLog.xrj(StringResources.GetString(923160213), -info);
 			return;
 		}
 		if (workspaceQuery)

@@ -673,7 +673,7 @@ internal sealed class BandedFactorizer4
         // are left untouched.
         if (info != 0)
         {
-            errorLog.ReportInvalidArgument(StringResources.GetString(923160667), -info);
+            errorLog.xrj(StringResources.GetString(923160667), -info);
             return;
         }
 

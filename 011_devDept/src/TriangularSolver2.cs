@@ -71,7 +71,7 @@ internal sealed class TriangularSolver2
 		}
 		if (errors != 0)
 		{
-			errorLog.Report("polynom:  doubleSquareParameterCheck", errors);
+			errorLog.xrj("polynom:  doubleSquareParameterCheck", errors);
 		}
 		else
 		{

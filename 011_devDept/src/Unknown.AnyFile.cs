@@ -477,7 +477,7 @@ internal sealed class TriangularSolver {
             info = -7;
         }
         if (info != 0) {
-            errorLog.ReportError(StringResources.GetString(923160388), -info);
+            errorLog.xrj(StringResources.GetString(923160388), -info);
             return;
         }
         if (workspaceQuery) {

@@ -641,7 +641,7 @@ internal sealed class BlockSolver {
             work[1 + workBase] = lwkOpt;
         }
         if (info != 0) {
-            errorLog.ReportError(StringResources.GetString(923160317), -info);
+            errorLog.xrj(StringResources.GetString(923160317), -info);
             return;
         }
 

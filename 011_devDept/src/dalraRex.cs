@@ -310,7 +310,7 @@ internal sealed class DenseSolver
         }
         if (info != 0)
         {
-            errorLog.ReportError(StringResources.GetString(923159084), -info);
+            errorLog.xrj(StringResources.GetString(923159084), -info);
             return;
         }
         // Degenerate sizes return only after the arguments have been validated, so bad strides are

@@ -780,7 +780,7 @@ internal sealed class LinearSystemSolver
         }
         if (info != 0)
         {
-            _errorLog.Report(StringResources.GetString(923159162), -info);
+            _errorLog.xrj(StringResources.GetString(923159162), -info);
             return;
         }
         if (n == 0)

@@ -109,7 +109,7 @@ internal sealed class SylvesterSolver
         // positive number.
         if (info < 0)
         {
-            this.errorLog.Report(StringResources.GetString(923160497), -info);
+            this.errorLog.xrj(StringResources.GetString(923160497), -info);
             return;
         }
         if (isQuery)

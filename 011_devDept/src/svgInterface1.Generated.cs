@@ -509,7 +509,7 @@ internal sealed class BandSolver
 
       if (oInfo != 0)
       {
-         this.errorLog.Report(StringResources.GetString(923160484), -oInfo);
+         this.errorLog.xrj(StringResources.GetString(923160484), -oInfo);
          return;
       }
 
