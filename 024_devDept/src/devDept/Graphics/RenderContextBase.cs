@@ -79,6 +79,19 @@ namespace devDept.Graphics
 
 		public abstract bool IsValid();
 
+		public abstract bool HasShadow();
+
+		public abstract bool HasDeviceContext();
+
+		public abstract bool DepthForPostProcessingAvailable();
+
+		public abstract bool NeedsToCaptureDepth();
+
+		/// <summary>
+		/// Gets the text of a device error code.
+		/// </summary>
+		public abstract string GetErrorString(int errorCode);
+
 		#endregion
 
 		#region Life cycle and frames
@@ -130,6 +143,10 @@ namespace devDept.Graphics
 		public abstract void ReadSurface(Size controlSize, bool backBuffer, bool antialiasing);
 
 		public abstract void PaintBackBuffer(Size size, Camera camera, bool antialiasing);
+
+		public abstract void ResizeSurfacesForCapture(Size size, bool antialiasing);
+
+		public abstract void UpdateAntialiasing();
 
 		public abstract bool InitProgDrawCompositing();
 
@@ -202,6 +219,16 @@ namespace devDept.Graphics
 
 		public abstract void EnableThickPoints();
 
+		public abstract void EnableThickLinesInPolygonLineMode();
+
+		public abstract void EnableThickPointsInPolygonLineMode();
+
+		public abstract void EnableStencilCompare();
+
+		public abstract void PrepareStencilForDrawing();
+
+		public abstract void SetupPolygonOffsetForShadow(bool shadowing, bool secondPass);
+
 		public abstract void SetLineSize(float size, bool force = false, bool polygonLineMode = false);
 
 		public abstract void SetPointSize(float size, bool force = false, bool polygonLineMode = false);
@@ -217,6 +244,10 @@ namespace devDept.Graphics
 		#region Matrices
 
 		public abstract void SetMatrices(double[] projection, double[] modelView);
+
+		public abstract void SetProjectionMatrix(double[] projection);
+
+		public abstract void SetModelViewMatrix(double[] modelView);
 
 		public abstract void PushModelView();
 
@@ -349,7 +380,17 @@ namespace devDept.Graphics
 
 		public abstract void SetMaterialBackDiffuse(Color color, bool force);
 
+		public abstract void SetMaterialFrontAmbient(Color color, bool force);
+
+		public abstract void SetMaterialFrontDiffuse(Color color, bool force);
+
 		public abstract void InitializePreviousColors();
+
+		/// <summary>
+		/// Forgets the current colors before drawing hidden lines, with one color for all of them
+		/// when <paramref name="singleColor"/> is true.
+		/// </summary>
+		public abstract void InitializePreviousColorsHiddenLines(bool singleColor);
 
 		#endregion
 
@@ -383,6 +424,11 @@ namespace devDept.Graphics
 
 		public abstract void EndDrawMulticolorWithAmbientAndDiffuse(ShaderParameters shaderParams);
 
+		/// <summary>
+		/// Gets the shader that also reads the alpha map, in place of <paramref name="type"/>.
+		/// </summary>
+		public abstract shaderType ResolveAlphaMapShader(shaderType type);
+
 		#endregion
 
 		#region Textures
@@ -404,6 +450,10 @@ namespace devDept.Graphics
 		public abstract void CloseTexture(bool forceOff);
 
 		public abstract void SetTextureLength(float length);
+
+		public abstract void SetTexture1DWrapMode(bool repeat);
+
+		public abstract void ResetTextureEnvMode();
 
 		public abstract void DrawQuadWithTextures(TextureBase texture, float[] texCoords, byte alpha, RectangleF rectangle, float depth, bool flipY);
 
@@ -447,6 +497,8 @@ namespace devDept.Graphics
 		}
 
 		public abstract void EnableShadowMap(int split);
+
+		public abstract void EnableShadowMapForSplitNoShaders(int split);
 
 		public abstract void DisableShadowMap();
 
@@ -494,6 +546,39 @@ namespace devDept.Graphics
 
 		public abstract void DrawPlainTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals);
 
+		public abstract void DrawPlainTrianglesNoColors(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals);
+
+		public abstract void DrawColorPlainTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals);
+
+		public abstract void DrawColorSmoothTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals);
+
+		public abstract void DrawMulticolorPlainTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals, int alpha = 255);
+
+		public abstract void DrawMulticolorSmoothTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals, int alpha = 255);
+
+		public abstract void DrawRichPlainTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals, PointF[] textureCoords);
+
+		public abstract void DrawRichSmoothTriangles(IndexTriangle[] triangles, Point3D[] vertices, Vector3D[] normals, PointF[] textureCoords);
+
+		public abstract void DrawTrianglesFan(Point3D[] vertices, Vector3D normal);
+
+		public abstract void DrawTrianglesPlanar(Point3D[] vertices, IndexTriangle[] triangles, Vector3D normal);
+
+		public abstract void DrawTrianglesPartialWithMaterialColor(Point3D[] vertices, Vector3D[] normals, bool end);
+
+		public abstract void DrawTrianglesPartialWithTexture(Point3D[] vertices, Vector3D[] normals, PointF[] textureCoords, bool end);
+
+		/// <summary>
+		/// Draws lines moved towards the viewer by <paramref name="offset"/>, so they show over the faces they lie on.
+		/// </summary>
+		public abstract void DrawLinesWithDisplacement(Point3D[] vertices, double offset, bool strip);
+
+		public abstract void DrawIndexLinesWithDisplacement(IndexLine[] lines, Point3D[] vertices, double offset, bool strip);
+
+		public abstract void DrawLine(Point2D start, Point2D end);
+
+		public abstract void DrawTriangles2D(Point2D[] vertices);
+
 		public abstract void DrawIndexedTriangles(VBOParamsBase vboParams);
 
 		/// <summary>
@@ -512,6 +597,12 @@ namespace devDept.Graphics
 		/// image, where each entity was drawn with its index as color.
 		/// </summary>
 		public abstract int[] GetEntityIndicesFromBmp(Rectangle selectionBox, bool firstOnly, byte[] rgbValues, int bpp, int stride);
+
+		/// <summary>
+		/// Gets the color an entity index is drawn with in a selection image, the one
+		/// <see cref="GetEntityIndicesFromBmp"/> reads back.
+		/// </summary>
+		public abstract void GetRGBForSelection(int index, out byte red, out byte green, out byte blue);
 
 		#endregion
 	}
