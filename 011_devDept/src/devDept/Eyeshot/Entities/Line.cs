@@ -15,7 +15,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Line(Point3D start, Point3D end) : base(entityNatureType.Wire)
         {
-            vertices = new Point3D[] { start, end };
+            _vertices = new Point3D[] { start, end };
             EdgeIndex = -1;
             UpdateBoundingBox();
         }
@@ -54,8 +54,8 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Point3D StartPoint
         {
-            get { return vertices[0]; }
-            set { vertices[0] = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
+            get { return _vertices[0]; }
+            set { _vertices[0] = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
 
         /// <summary>
@@ -63,8 +63,8 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Point3D EndPoint
         {
-            get { return vertices[1]; }
-            set { vertices[1] = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
+            get { return _vertices[1]; }
+            set { _vertices[1] = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Point3D MidPoint
         {
-            get { return new Point3D((vertices[0].X + vertices[1].X) / 2, (vertices[0].Y + vertices[1].Y) / 2, (vertices[0].Z + vertices[1].Z) / 2); }
+            get { return new Point3D((_vertices[0].X + _vertices[1].X) / 2, (_vertices[0].Y + _vertices[1].Y) / 2, (_vertices[0].Z + _vertices[1].Z) / 2); }
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Vector3D Direction
         {
-            get { return new Vector3D(vertices[1].X - vertices[0].X, vertices[1].Y - vertices[0].Y, vertices[1].Z - vertices[0].Z); }
+            get { return new Vector3D(_vertices[1].X - _vertices[0].X, _vertices[1].Y - _vertices[0].Y, _vertices[1].Z - _vertices[0].Z); }
         }
 
         /// <inheritdoc/>
@@ -130,7 +130,7 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public double Length()
         {
-            return Point3D.Distance(vertices[0], vertices[1]);
+            return Point3D.Distance(_vertices[0], _vertices[1]);
         }
 
         /// <inheritdoc/>
@@ -138,7 +138,7 @@ namespace devDept.Eyeshot.Entities
         {
             double len = Length();
             double f = len > 0 ? t / len : 0;
-            Point3D s = vertices[0], e = vertices[1];
+            Point3D s = _vertices[0], e = _vertices[1];
             return new Point3D(s.X + (e.X - s.X) * f, s.Y + (e.Y - s.Y) * f, s.Z + (e.Z - s.Z) * f);
         }
 
@@ -151,9 +151,9 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public void Reverse()
         {
-            Point3D tmp = vertices[0];
-            vertices[0] = vertices[1];
-            vertices[1] = tmp;
+            Point3D tmp = _vertices[0];
+            _vertices[0] = _vertices[1];
+            _vertices[1] = tmp;
             RegenMode = regenType.RegenAndCompile;
         }
 
@@ -180,7 +180,7 @@ namespace devDept.Eyeshot.Entities
                 return false;
             }
 
-            Point3D s = vertices[0];
+            Point3D s = _vertices[0];
             Vector3D dir = Direction;
             t = ((point.X - s.X) * dir.X + (point.Y - s.Y) * dir.Y + (point.Z - s.Z) * dir.Z) / len;
             return t >= 0 && t <= len;
@@ -207,9 +207,9 @@ namespace devDept.Eyeshot.Entities
 
             Point3D p = PointAt(t);
             if (flipSide)
-                vertices[0] = p;
+                _vertices[0] = p;
             else
-                vertices[1] = p;
+                _vertices[1] = p;
 
             UpdateBoundingBox();
             RegenMode = regenType.RegenAndCompile;
@@ -227,14 +227,14 @@ namespace devDept.Eyeshot.Entities
             Vector3D normal = Vector3D.Cross(dir, other);
             normal.Normalize();
             Vector3D yAxis = Vector3D.Cross(normal, dir);
-            plane = new Plane(vertices[0], dir, yAxis);
+            plane = new Plane(_vertices[0], dir, yAxis);
             return true;
         }
 
         /// <inheritdoc/>
         public bool IsInPlane(Plane plane, double tol)
         {
-            return Math.Abs(plane.DistanceTo(vertices[0])) <= tol && Math.Abs(plane.DistanceTo(vertices[1])) <= tol;
+            return Math.Abs(plane.DistanceTo(_vertices[0])) <= tol && Math.Abs(plane.DistanceTo(_vertices[1])) <= tol;
         }
 
         /// <inheritdoc/>
@@ -251,7 +251,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public bool IsLinear(double tol, out Segment3D line)
         {
-            line = new Segment3D(vertices[0], vertices[1]);
+            line = new Segment3D(_vertices[0], _vertices[1]);
             return !IsPoint;
         }
 
@@ -270,7 +270,7 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public override string ToString()
         {
-            return "Line " + vertices[0] + " - " + vertices[1];
+            return "Line " + _vertices[0] + " - " + _vertices[1];
         }
     }
 }

@@ -16,7 +16,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public LinearPath(params Point3D[] points) : base(entityNatureType.Wire)
         {
-            vertices = points;
+            _vertices = points;
             EdgeIndex = -1;
             UpdateBoundingBox();
         }
@@ -70,8 +70,8 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public override Point3D[] Vertices
         {
-            get { return vertices; }
-            set { vertices = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
+            get { return _vertices; }
+            set { _vertices = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
 
         /// <inheritdoc/>
@@ -80,13 +80,13 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public Point3D StartPoint
         {
-            get { return vertices[0]; }
+            get { return _vertices[0]; }
         }
 
         /// <inheritdoc/>
         public Point3D EndPoint
         {
-            get { return vertices[vertices.Length - 1]; }
+            get { return _vertices[_vertices.Length - 1]; }
         }
 
         /// <inheritdoc/>
@@ -98,7 +98,7 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public Vector3D EndTangent
         {
-            get { return SegmentDirection(vertices.Length - 2); }
+            get { return SegmentDirection(_vertices.Length - 2); }
         }
 
         /// <inheritdoc/>
@@ -112,7 +112,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public bool IsClosed
         {
-            get { return vertices.Length > 2 && Point3D.AreEqual(vertices[0], vertices[vertices.Length - 1]); }
+            get { return _vertices.Length > 2 && Point3D.AreEqual(_vertices[0], _vertices[_vertices.Length - 1]); }
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace devDept.Eyeshot.Entities
 
         private Vector3D SegmentDirection(int i)
         {
-            Vector3D dir = new Vector3D(vertices[i], vertices[i + 1]);
+            Vector3D dir = new Vector3D(_vertices[i], _vertices[i + 1]);
             dir.Normalize();
             return dir;
         }
@@ -135,10 +135,10 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         private int Locate(ref double t)
         {
-            int last = vertices.Length - 2;
+            int last = _vertices.Length - 2;
             for (int i = 0; i < last; i++)
             {
-                double len = Point3D.Distance(vertices[i], vertices[i + 1]);
+                double len = Point3D.Distance(_vertices[i], _vertices[i + 1]);
                 if (t <= len)
                     return i;
                 t -= len;
@@ -150,8 +150,8 @@ namespace devDept.Eyeshot.Entities
         public double Length()
         {
             double len = 0;
-            for (int i = 0; i < vertices.Length - 1; i++)
-                len += Point3D.Distance(vertices[i], vertices[i + 1]);
+            for (int i = 0; i < _vertices.Length - 1; i++)
+                len += Point3D.Distance(_vertices[i], _vertices[i + 1]);
             return len;
         }
 
@@ -159,9 +159,9 @@ namespace devDept.Eyeshot.Entities
         public Point3D PointAt(double t)
         {
             int i = Locate(ref t);
-            double len = Point3D.Distance(vertices[i], vertices[i + 1]);
+            double len = Point3D.Distance(_vertices[i], _vertices[i + 1]);
             double f = len > 0 ? t / len : 0;
-            Point3D a = vertices[i], b = vertices[i + 1];
+            Point3D a = _vertices[i], b = _vertices[i + 1];
             return new Point3D(a.X + (b.X - a.X) * f, a.Y + (b.Y - a.Y) * f, a.Z + (b.Z - a.Z) * f);
         }
 
@@ -174,7 +174,7 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public void Reverse()
         {
-            Array.Reverse(vertices);
+            Array.Reverse(_vertices);
             RegenMode = regenType.RegenAndCompile;
         }
 
@@ -183,9 +183,9 @@ namespace devDept.Eyeshot.Entities
         {
             t = 0;
             double best = double.MaxValue, start = 0;
-            for (int i = 0; i < vertices.Length - 1; i++)
+            for (int i = 0; i < _vertices.Length - 1; i++)
             {
-                Segment3D seg = new Segment3D(vertices[i], vertices[i + 1]);
+                Segment3D seg = new Segment3D(_vertices[i], _vertices[i + 1]);
                 double len = seg.Length;
                 double u = len > 0 ? Math.Max(0, Math.Min(1, seg.Project(point))) : 0;
                 double dist = Point3D.DistanceSquared(point, seg.PointAt(u));
@@ -207,7 +207,7 @@ namespace devDept.Eyeshot.Entities
             ClosestPointTo(point, out t);
             double rest = t;
             int i = Locate(ref rest);
-            Segment3D seg = new Segment3D(vertices[i], vertices[i + 1]);
+            Segment3D seg = new Segment3D(_vertices[i], _vertices[i + 1]);
             double u = seg.Project(point);
             return u >= 0 && u <= 1;
         }
@@ -221,11 +221,11 @@ namespace devDept.Eyeshot.Entities
 
             List<Point3D> points = new List<Point3D> { PointAt(t0) };
             double run = 0;
-            for (int i = 1; i < vertices.Length; i++)
+            for (int i = 1; i < _vertices.Length; i++)
             {
-                run += Point3D.Distance(vertices[i - 1], vertices[i]);
+                run += Point3D.Distance(_vertices[i - 1], _vertices[i]);
                 if (run > t0 && run < t1)
-                    points.Add((Point3D)vertices[i].Clone());
+                    points.Add((Point3D)_vertices[i].Clone());
             }
             points.Add(PointAt(t1));
 
@@ -244,7 +244,7 @@ namespace devDept.Eyeshot.Entities
 
             ICurve sub;
             SubCurve(flipSide ? t : 0, flipSide ? len : t, out sub);
-            vertices = ((LinearPath)sub).vertices;
+            _vertices = ((LinearPath)sub)._vertices;
             UpdateBoundingBox();
             RegenMode = regenType.RegenAndCompile;
             return true;
@@ -257,11 +257,11 @@ namespace devDept.Eyeshot.Entities
         public bool IsPlanar(double tol, out Plane plane)
         {
             plane = null;
-            Point3D first = vertices[0];
+            Point3D first = _vertices[0];
             Vector3D xAxis = null;
-            for (int i = 1; i < vertices.Length && plane == null; i++)
+            for (int i = 1; i < _vertices.Length && plane == null; i++)
             {
-                Vector3D v = new Vector3D(first, vertices[i]);
+                Vector3D v = new Vector3D(first, _vertices[i]);
                 if (v.Length <= tol)
                     continue;
 
@@ -281,7 +281,7 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public bool IsInPlane(Plane plane, double tol)
         {
-            foreach (Point3D p in vertices)
+            foreach (Point3D p in _vertices)
             {
                 if (Math.Abs(plane.DistanceTo(p)) > tol)
                     return false;
@@ -307,7 +307,7 @@ namespace devDept.Eyeshot.Entities
             if (line.IsPoint)
                 return false;
 
-            foreach (Point3D p in vertices)
+            foreach (Point3D p in _vertices)
             {
                 if (Point3D.Distance(p, line.PointAt(line.ClosestPointTo(p))) > tol)
                     return false;
@@ -326,10 +326,10 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Line[] ConvertToLines()
         {
-            Line[] lines = new Line[vertices.Length - 1];
+            Line[] lines = new Line[_vertices.Length - 1];
             for (int i = 0; i < lines.Length; i++)
             {
-                lines[i] = new Line((Point3D)vertices[i].Clone(), (Point3D)vertices[i + 1].Clone());
+                lines[i] = new Line((Point3D)_vertices[i].Clone(), (Point3D)_vertices[i + 1].Clone());
                 lines[i].CopyAttributes(this);
             }
             return lines;

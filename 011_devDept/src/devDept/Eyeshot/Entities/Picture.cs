@@ -50,7 +50,7 @@ namespace devDept.Eyeshot.Entities
 
         private void SetCorners(double width, double height)
         {
-            vertices = new Point3D[] { plane.PointAt(0, 0), plane.PointAt(width, 0), plane.PointAt(width, height), plane.PointAt(0, height) };
+            _vertices = new Point3D[] { plane.PointAt(0, 0), plane.PointAt(width, 0), plane.PointAt(width, height), plane.PointAt(0, height) };
             UpdateBoundingBox();
         }
 
@@ -63,13 +63,13 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Size along the plane X axis.</summary>
         public double Width
         {
-            get { return Point3D.Distance(vertices[0], vertices[1]); }
+            get { return Point3D.Distance(_vertices[0], _vertices[1]); }
         }
 
         /// <summary>Size along the plane Y axis.</summary>
         public double Height
         {
-            get { return Point3D.Distance(vertices[0], vertices[3]); }
+            get { return Point3D.Distance(_vertices[0], _vertices[3]); }
         }
 
         /// <summary>The image shown.</summary>

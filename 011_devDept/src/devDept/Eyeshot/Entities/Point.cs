@@ -15,7 +15,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Point(Point3D position) : base(entityNatureType.Point)
         {
-            vertices = new Point3D[] { position };
+            _vertices = new Point3D[] { position };
             EdgeIndex = -1;
             UpdateBoundingBox();
         }
@@ -49,8 +49,8 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Point3D Position
         {
-            get { return vertices[0]; }
-            set { vertices[0] = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
+            get { return _vertices[0]; }
+            set { _vertices[0] = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
 
         /// <summary>
@@ -66,13 +66,13 @@ namespace devDept.Eyeshot.Entities
         /// <summary>The position.</summary>
         public Point3D StartPoint
         {
-            get { return vertices[0]; }
+            get { return _vertices[0]; }
         }
 
         /// <summary>The position.</summary>
         public Point3D EndPoint
         {
-            get { return vertices[0]; }
+            get { return _vertices[0]; }
         }
 
         /// <summary>A point has no direction: the zero vector.</summary>
@@ -114,7 +114,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>The position, whatever the parameter.</summary>
         public Point3D PointAt(double t)
         {
-            return new Point3D(vertices[0]);
+            return new Point3D(_vertices[0]);
         }
 
         /// <summary>The zero vector.</summary>
@@ -138,7 +138,7 @@ namespace devDept.Eyeshot.Entities
         public bool Project(Point3D point, out double t)
         {
             t = 0;
-            return Point3D.AreEqual(point, vertices[0]);
+            return Point3D.AreEqual(point, _vertices[0]);
         }
 
         /// <summary>A point has no part to take.</summary>
@@ -157,20 +157,20 @@ namespace devDept.Eyeshot.Entities
         /// <summary>The plane through the point parallel to XY.</summary>
         public bool IsPlanar(double tol, out Plane plane)
         {
-            plane = new Plane(vertices[0], Vector3D.AxisX, Vector3D.AxisY);
+            plane = new Plane(_vertices[0], Vector3D.AxisX, Vector3D.AxisY);
             return true;
         }
 
         /// <inheritdoc/>
         public bool IsInPlane(Plane plane, double tol)
         {
-            return Math.Abs(plane.DistanceTo(vertices[0])) <= tol;
+            return Math.Abs(plane.DistanceTo(_vertices[0])) <= tol;
         }
 
         /// <summary>A point is no segment.</summary>
         public bool IsLinear(double tol, out Segment3D line)
         {
-            line = new Segment3D(vertices[0], vertices[0]);
+            line = new Segment3D(_vertices[0], _vertices[0]);
             return false;
         }
 

@@ -42,7 +42,7 @@ namespace devDept.Eyeshot.Entities
         public Text(Plane plane, Point3D insertionPoint, string textString, double height, alignmentType alignment, string styleName)
         {
             this.plane = new Plane(insertionPoint, plane.AxisX, plane.AxisY);
-            vertices = new Point3D[] { new Point3D(insertionPoint) };
+            _vertices = new Point3D[] { new Point3D(insertionPoint) };
             TextString = textString;
             Height = height;
             Alignment = alignment;
@@ -106,7 +106,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>The point the text is placed by.</summary>
         public Point3D InsertionPoint
         {
-            get { return vertices[0]; }
+            get { return _vertices[0]; }
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace devDept.Eyeshot.Entities
             top.TransformBy(xform);
             plane.TransformBy(xform);
             base.TransformBy(xform);
-            Height = Point3D.Distance(vertices[0], top);
+            Height = Point3D.Distance(_vertices[0], top);
         }
 
         /// <inheritdoc/>

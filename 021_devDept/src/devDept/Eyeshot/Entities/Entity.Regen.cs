@@ -22,10 +22,10 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public virtual Point3D[] EstimateBoundingBox(BlockKeyedCollection blocks, LayerKeyedCollection layers)
         {
-            if (RegenMode != regenType.RegenAndCompile || vertices == null)
+            if (RegenMode != regenType.RegenAndCompile || _vertices == null)
                 return new Point3D[] { BoxMin, BoxMax };
 
-            return vertices;
+            return _vertices;
         }
     }
 }

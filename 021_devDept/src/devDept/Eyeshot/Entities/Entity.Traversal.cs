@@ -33,11 +33,11 @@ namespace devDept.Eyeshot.Entities
                 return ComputeBoundingBox(out boxMin, out boxMax);
 
             Point3D[] points;
-            if (vertices != null)
+            if (_vertices != null)
             {
-                points = new Point3D[vertices.Length];
+                points = new Point3D[_vertices.Length];
                 for (int i = 0; i < points.Length; i++)
-                    points[i] = vertices[i] == null ? null : xform * vertices[i];
+                    points[i] = _vertices[i] == null ? null : xform * _vertices[i];
             }
             else if (ComputeBoundingBox(out Point3D min, out Point3D max))
             {

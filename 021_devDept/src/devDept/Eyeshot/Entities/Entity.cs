@@ -18,7 +18,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// The points that describe the entity; derived classes fill and read them directly.
         /// </summary>
-        protected internal Point3D[] vertices;
+        protected internal Point3D[] _vertices;
 
         /// <summary>
         /// What kind of geometry the entity currently stands for (a wire, a polygon, ...).
@@ -62,11 +62,11 @@ namespace devDept.Eyeshot.Entities
         {
             CopyAttributes(another);
 
-            if (another.vertices != null)
+            if (another._vertices != null)
             {
-                vertices = new Point3D[another.vertices.Length];
-                for (int i = 0; i < vertices.Length; i++)
-                    vertices[i] = another.vertices[i] == null ? null : (Point3D)another.vertices[i].Clone();
+                _vertices = new Point3D[another._vertices.Length];
+                for (int i = 0; i < _vertices.Length; i++)
+                    _vertices[i] = another._vertices[i] == null ? null : (Point3D)another._vertices[i].Clone();
             }
 
             entityNature = another.entityNature;
@@ -91,7 +91,7 @@ namespace devDept.Eyeshot.Entities
             MaterialName = info.GetString("MaterialName");
             Visible = info.GetBoolean("Visible");
             GroupIndex = info.GetInt32("GroupIndex");
-            vertices = (Point3D[])info.GetValue("Vertices", typeof(Point3D[]));
+            _vertices = (Point3D[])info.GetValue("Vertices", typeof(Point3D[]));
             entityNature = (entityNatureType)info.GetByte("EntityNature");
         }
 
@@ -182,8 +182,8 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public virtual Point3D[] Vertices
         {
-            get { return vertices; }
-            set { vertices = value; }
+            get { return _vertices; }
+            set { _vertices = value; }
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         protected virtual bool ComputeBoundingBox(out Point3D min, out Point3D max)
         {
-            return ComputeBoundingBox(vertices, out min, out max);
+            return ComputeBoundingBox(_vertices, out min, out max);
         }
 
         /// <summary>
@@ -338,9 +338,9 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public virtual void TransformBy(Transformation xform)
         {
-            if (vertices != null)
+            if (_vertices != null)
             {
-                foreach (Point3D p in vertices)
+                foreach (Point3D p in _vertices)
                     p?.TransformBy(xform);
             }
 
@@ -469,10 +469,10 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public virtual bool IsValid()
         {
-            if (vertices == null)
+            if (_vertices == null)
                 return true;
 
-            foreach (Point3D p in vertices)
+            foreach (Point3D p in _vertices)
             {
                 if (p == null || double.IsNaN(p.X) || double.IsNaN(p.Y) || double.IsNaN(p.Z) || double.IsInfinity(p.X) || double.IsInfinity(p.Y) || double.IsInfinity(p.Z))
                     return false;
@@ -490,8 +490,8 @@ namespace devDept.Eyeshot.Entities
             sb.AppendLine("Type: " + GetType().Name);
             sb.AppendLine("Layer: " + LayerName);
             sb.AppendLine("Color: " + Color + " (" + ColorMethod + ")");
-            if (vertices != null)
-                sb.AppendLine("Vertices: " + vertices.Length);
+            if (_vertices != null)
+                sb.AppendLine("Vertices: " + _vertices.Length);
             if (boxMin != null && boxMax != null)
                 sb.AppendLine("Bounding box: " + boxMin + " - " + boxMax);
             return sb.ToString();
@@ -520,7 +520,7 @@ namespace devDept.Eyeshot.Entities
             info.AddValue("MaterialName", MaterialName);
             info.AddValue("Visible", Visible);
             info.AddValue("GroupIndex", GroupIndex);
-            info.AddValue("Vertices", vertices, typeof(Point3D[]));
+            info.AddValue("Vertices", _vertices, typeof(Point3D[]));
             info.AddValue("EntityNature", (byte)entityNature);
         }
 
