@@ -583,16 +583,16 @@ internal sealed class CollisionChecker
         // Any result other than Outside counts as an intersection, including containment of one
         // triangle in the other.
         var polygonToPolygon = p1.IsPolygonInside(p2, p1.Size.Diagonal);
-        if (polygonToPolygon != polygonStatusType.Outside)
+        if (polygonToPolygon != polygonStatusType.Out)
             return true;
         // A vertex lying on the other triangle's boundary is a touch. It is reported with planar
         // set, so callers can ignore it when touching is disabled.
-        if (p1.IsPointInside(secondPoints[0], p1.Size.Diagonal) == pointStatusType.Boundary
-            || p1.IsPointInside(secondPoints[1], p1.Size.Diagonal) == pointStatusType.Boundary
-            || p1.IsPointInside(secondPoints[2], p1.Size.Diagonal) == pointStatusType.Boundary
-            || p2.IsPointInside(firstPoints[0], p1.Size.Diagonal) == pointStatusType.Boundary
-            || p2.IsPointInside(firstPoints[1], p1.Size.Diagonal) == pointStatusType.Boundary
-            || p2.IsPointInside(firstPoints[2], p1.Size.Diagonal) == pointStatusType.Boundary)
+        if (p1.IsPointInside(secondPoints[0], p1.Size.Diagonal) == pointStatusType.Onto
+            || p1.IsPointInside(secondPoints[1], p1.Size.Diagonal) == pointStatusType.Onto
+            || p1.IsPointInside(secondPoints[2], p1.Size.Diagonal) == pointStatusType.Onto
+            || p2.IsPointInside(firstPoints[0], p1.Size.Diagonal) == pointStatusType.Onto
+            || p2.IsPointInside(firstPoints[1], p1.Size.Diagonal) == pointStatusType.Onto
+            || p2.IsPointInside(firstPoints[2], p1.Size.Diagonal) == pointStatusType.Onto)
         {
             planar = true;
             return true;
@@ -611,7 +611,7 @@ internal sealed class CollisionChecker
         var p2e = p1.IsPointInside(secondPoints[1], p1.Size.Diagonal);
         // The segment meets the triangle only at an endpoint on its boundary, so this counts as a
         // touch, not a crossing.
-        if (p2s == pointStatusType.Boundary || p2e == pointStatusType.Boundary)
+        if (p2s == pointStatusType.Onto || p2e == pointStatusType.Onto)
         {
             planar = true;
             return true;

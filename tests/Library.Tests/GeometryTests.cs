@@ -106,7 +106,7 @@ namespace Library.Tests
 		}
 
 		[Fact]
-		public void PolygonOrientationContainmentAndUnits()
+		public void PolygonRulesAndUnits()
 		{
 			Point2D[] ccw = { new Point2D(0, 0), new Point2D(4, 0), new Point2D(4, 4), new Point2D(0, 4) };
 			Assert.False(Utility.IsOrientedClockwise(ccw));
@@ -114,6 +114,13 @@ namespace Library.Tests
 			Assert.True(Utility.IsOrientedClockwise(ccw));
 			Assert.True(Utility.PointInPolygon(new Point2D(1, 3), ccw));
 			Assert.False(Utility.PointInPolygon(new Point2D(5, 1), ccw));
+
+			Polygon2D square = new Polygon2D(ccw);
+			Assert.Equal(pointStatusType.Onto, square.IsPointInside(new Point2D(4, 2), square.Size.Diagonal));
+			Polygon2D inner = new Polygon2D(new[] { new Point2D(1, 1), new Point2D(2, 1), new Point2D(2, 2) });
+			Assert.Equal(polygonStatusType.In, square.IsPolygonInside(inner, square.Size.Diagonal));
+			Polygon2D crossing = new Polygon2D(new[] { new Point2D(3, 1), new Point2D(6, 1), new Point2D(6, 2) });
+			Assert.Equal(polygonStatusType.Over, square.IsPolygonInside(crossing, square.Size.Diagonal));
 
 			Assert.Equal(25.4, Utility.GetLinearUnitsConversionFactor(linearUnitsType.Inches, linearUnitsType.Millimeters), 12);
 			Assert.Equal(1.0 / 12, Utility.GetLinearUnitsConversionFactor(linearUnitsType.Inches, linearUnitsType.Feet), 12);
