@@ -14,7 +14,7 @@ namespace devDept.Geometry
 		private const double BoundaryTolerance = 1e-9;
 
 		/// <summary>The vertices.</summary>
-		public List<Point2D> Points;
+		public Point2D[] Points;
 
 		/// <summary>Lower corner of the bounding rectangle, set by <see cref="UpdateBoundingRect"/>.</summary>
 		public Point2D Min;
@@ -22,16 +22,17 @@ namespace devDept.Geometry
 		/// <summary>Upper corner of the bounding rectangle, set by <see cref="UpdateBoundingRect"/>.</summary>
 		public Point2D Max;
 
-		/// <summary>Creates an empty polygon with room for the given number of vertices.</summary>
-		public Polygon2D(int capacity)
+		/// <summary>Creates a polygon of the given number of vertices, all null until set.</summary>
+		public Polygon2D(int count)
 		{
-			Points = new List<Point2D>(capacity);
+			Points = new Point2D[count];
 		}
 
 		/// <summary>Creates a polygon from its vertices (the list is copied, the points are not).</summary>
 		public Polygon2D(IList<Point2D> points)
 		{
-			Points = new List<Point2D>(points);
+			Points = new Point2D[points.Count];
+			points.CopyTo(Points, 0);
 			UpdateBoundingRect();
 		}
 
@@ -43,12 +44,12 @@ namespace devDept.Geometry
 		{
 			Min = Point2D.MaxValue;
 			Max = Point2D.MinValue;
-			Utility.UpdateMinMax(null, Points, Points.Count, Min, Max);
+			Utility.UpdateMinMax(null, Points, Points.Length, Min, Max);
 		}
 
-		private IEnumerable<Segment2D> Edges()
+		internal IEnumerable<Segment2D> Edges()
 		{
-			for (int i = 0, j = Points.Count - 1; i < Points.Count; j = i++)
+			for (int i = 0, j = Points.Length - 1; i < Points.Length; j = i++)
 				yield return new Segment2D(Points[j], Points[i]);
 		}
 

@@ -146,8 +146,18 @@ namespace devDept.Geometry
 			return inside;
 		}
 
+		/// <summary>True when the point lies inside the region bounded by the polygons (even-odd rule over all of them, so holes count).</summary>
+		public static bool PointInPolygon(Point2D point, IList<Polygon2D> polygons)
+		{
+			bool inside = false;
+			foreach (Polygon2D polygon in polygons)
+				if (PointInPolygon(point, polygon.Points))
+					inside = !inside;
+			return inside;
+		}
+
 		/// <summary>True when the polygon (in XY) runs clockwise, by the sign of its area.</summary>
-		public static bool IsOrientedClockwise(IList<Point2D> polygon)
+		public static bool IsOrientedClockwise<T>(IList<T> polygon) where T : Point2D
 		{
 			double area = 0;
 			int n = polygon.Count;

@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+
+namespace devDept.Geometry
+{
+	/// <summary>
+	/// A 2D region bounded by polygons: the outer contour first, then the holes.
+	/// </summary>
+	[Serializable]
+	public class PolyRegion2D
+	{
+		/// <summary>The contours.</summary>
+		public List<Polygon2D> ContourList;
+
+		/// <summary>Creates a region from its contours.</summary>
+		public PolyRegion2D(IList<Polygon2D> contours)
+		{
+			ContourList = new List<Polygon2D>(contours);
+		}
+
+		/// <summary>
+		/// How the box between min and max lies against the region: Over when a contour edge
+		/// crosses the box or a contour lies inside it, On when they only touch (within the
+		/// tolerance), else In or Out by the box centre.
+		/// </summary>
+		public polygonStatusType IsBoxInside(Point2D min, Point2D max, double tolerance)
+		{
+			Polygon2D box = new Polygon2D(new Point2D[] { new Point2D(min.X, min.Y), new Point2D(max.X, min.Y), new Point2D(max.X, max.Y), new Point2D(min.X, max.Y) });
+			bool touch = false;
+			foreach (Polygon2D contour in ContourList)
+			{
+				foreach (Segment2D a in box.Edges())
+					foreach (Segment2D b in contour.Edges())
+					{
+						segmentIntersectionType type = Segment2D.Intersection(a, b, out Point2D _, out Point2D _, tolerance);
+						if (type == segmentIntersectionType.Cross || type == segmentIntersectionType.OverlapInSegment)
+							return polygonStatusType.Over;
+						if (type != segmentIntersectionType.Disjoint)
+							touch = true;
+					}
+				foreach (Point2D p in contour.Points)
+					if (p.X > min.X && p.X < max.X && p.Y > min.Y && p.Y < max.Y)
+						return polygonStatusType.Over;
+			}
+			if (touch)
+				return polygonStatusType.On;
+			return Utility.PointInPolygon(Point2D.MidPoint(min, max), ContourList) ? polygonStatusType.In : polygonStatusType.Out;
+		}
+	}
+}
