@@ -24,7 +24,7 @@ namespace devDept.Eyeshot
 		bool UseShaders { get; }
 		bool IsHardwareAccelerated { get; }
 		bool IsOpenRootLevel { get; }
-		SelectedItem GetItemUnderMouseCursor(Point mousePos, bool selectableOnly = true);
+		SelectedItem GetItemUnderMouseCursor(System.Drawing.Point mousePos, bool selectableOnly = true);
 
 		BackfaceSettings Backface { get; }
 		BlockKeyedCollection HiddenBlocks { get; }
