@@ -141,9 +141,7 @@ namespace devDept.Eyeshot
 			info.AddValue("BasePoint", BasePoint);
 			info.AddValue("Description", Description);
 			info.AddValue("Units", Units);
-			Entity[] entities = new Entity[Entities.Count];
-			Entities.CopyTo(entities, 0);
-			info.AddValue("Entities", entities);
+			info.AddValue("Entities", System.Linq.Enumerable.ToArray(Entities));
 		}
 
 		/// <summary>
