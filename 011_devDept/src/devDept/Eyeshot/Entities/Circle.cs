@@ -124,6 +124,14 @@ namespace devDept.Eyeshot.Entities
             get { return true; }
         }
 
+        /// <summary>
+        /// True when the radius is zero.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return radius == 0; }
+        }
+
         /// <inheritdoc/>
         public Point3D StartPoint
         {
@@ -274,18 +282,50 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// An arc is linear when it strays from its chord by no more than tol; a full circle
+        /// never is.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(StartPoint, EndPoint);
+            double sweep = Domain.Length;
+            if (IsClosed || line.IsPoint)
+                return false;
+
+            // Farthest distance from the chord: the sagitta, or more than the radius past a half turn.
+            double deviation = sweep <= Math.PI ? radius * (1 - Math.Cos(sweep / 2)) : radius;
+            return deviation <= tol;
+        }
+
+        /// <inheritdoc/>
         public ICurve[] GetIndividualCurves()
         {
             return new ICurve[] { this };
         }
 
         /// <summary>
-        /// Transforms plane and centre; the radius follows the scale of the plane X axis.
+        /// Transforms plane and centre; the radius follows the scale of the plane X axis. Under a
+        /// reflection the plane keeps the transformed Y axis (its normal turns over), so every
+        /// parameter still gives the image of its old point.
         /// </summary>
         public override void TransformBy(Transformation xform)
         {
             Point3D end = plane.PointAt(radius, 0);
             plane.TransformBy(xform);
+            if (xform.HasReflection)
+            {
+                plane.AxisY = -plane.AxisY;
+                plane.AxisZ = -plane.AxisZ;
+            }
             end.TransformBy(xform);
             radius = Point3D.Distance(plane.Origin, end);
             base.TransformBy(xform);
