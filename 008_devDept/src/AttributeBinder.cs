@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RawGeometry;
 
 /// <summary>
 /// Resolves the render pass and its drawable, viewport and visibility from a component's stored

@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 
+namespace RawGeometry;
+
 /// <summary>
 /// Holds only 0, 90, 180 or 270. default(Rotation) holds 0, which is valid.
 /// </summary>
