@@ -113,6 +113,14 @@ namespace devDept.Eyeshot.Entities
             get { return true; }
         }
 
+        /// <summary>
+        /// True when both radii are zero.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return radiusX == 0 && radiusY == 0; }
+        }
+
         /// <inheritdoc/>
         public Point3D StartPoint
         {
@@ -293,19 +301,55 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// An elliptical arc is linear when no point of it, sampled along the domain, strays from
+        /// the chord by more than tol; a full ellipse never is.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(StartPoint, EndPoint);
+            if (IsClosed || line.IsPoint)
+                return false;
+
+            Interval d = Domain;
+            for (int i = 1; i < Steps; i++)
+            {
+                Point3D p = PointAt(d.ParameterAt((double)i / Steps));
+                if (Point3D.Distance(p, line.PointAt(line.ClosestPointTo(p))) > tol)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <inheritdoc/>
         public ICurve[] GetIndividualCurves()
         {
             return new ICurve[] { this };
         }
 
         /// <summary>
-        /// Transforms the plane; the radii follow the scale of the plane axes.
+        /// Transforms the plane; the radii follow the scale of the plane axes. Under a reflection
+        /// the plane keeps the transformed Y axis (its normal turns over), so every parameter
+        /// still gives the image of its old point.
         /// </summary>
         public override void TransformBy(Transformation xform)
         {
             Point3D onX = plane.PointAt(radiusX, 0);
             Point3D onY = plane.PointAt(0, radiusY);
             plane.TransformBy(xform);
+            if (xform.HasReflection)
+            {
+                plane.AxisY = -plane.AxisY;
+                plane.AxisZ = -plane.AxisZ;
+            }
             onX.TransformBy(xform);
             onY.TransformBy(xform);
             radiusX = Point3D.Distance(plane.Origin, onX);
