@@ -1,3 +1,5 @@
+using SharpDX.D3DCompiler;
+using SharpDX.Direct3D11;
 using devDept.Graphics;
 using System;
 

@@ -8,7 +8,7 @@ namespace Teigha
     /// Base of every stand-in type. Properties keep what is set on them; methods are toolkit work and
     /// throw <see cref="NotSupportedException"/>, since the toolkit itself is not present.
     /// </summary>
-    public class StandIn
+    public class StandIn : IDisposable
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
@@ -25,6 +25,10 @@ namespace Teigha
         protected void Set(string name, object value)
         {
             values[name] = value;
+        }
+
+        public void Dispose()
+        {
         }
 
         public static NotSupportedException Missing(string member)
