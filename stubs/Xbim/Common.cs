@@ -13,6 +13,7 @@ namespace Xbim.Common
     {
         int EntityLabel { get; }
         IModel Model { get; }
+        Metadata.ExpressType ExpressType { get; }
     }
 
     public interface IModel
@@ -82,6 +83,9 @@ namespace Xbim.Common
 
         public int EntityLabel { get; internal set; }
         public IModel Model { get; internal set; }
+
+        /// <summary>The schema type: the class's name where the reader made a typed instance, else the STEP name.</summary>
+        public Metadata.ExpressType ExpressType => new Metadata.ExpressType(GetType() != typeof(PersistEntity) ? GetType().Name : ExpressName);
 
         /// <summary>Number of attributes a new instance of this type writes.</summary>
         protected virtual int AttributeCount => 0;

@@ -35,7 +35,7 @@ namespace Xbim.Ifc4.Interfaces
         IIfcAxis2Placement RelativePlacement { get; }
     }
 
-    public interface IIfcAxis2Placement : IPersistEntity { }
+    public interface IIfcAxis2Placement : IIfcPlacement { }
 
     public interface IIfcAxis2Placement3D : IIfcAxis2Placement, IIfcPlacement
     {

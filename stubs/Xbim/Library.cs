@@ -32,6 +32,19 @@ namespace Xbim.Ifc4.Interfaces
     }
 }
 
+namespace Xbim.Common.Metadata
+{
+    public class ExpressType
+    {
+        public ExpressType(string expressName)
+        {
+            ExpressName = expressName;
+        }
+
+        public string ExpressName { get; }
+    }
+}
+
 namespace Xbim.Ifc4.GeometryResource
 {
     /// <summary>The axes of a placement: X, Y and (in 3D) Z, in that order.</summary>
