@@ -38,7 +38,15 @@ namespace Xbim.Ifc
                 ifc4[type.Name.ToUpperInvariant()] = type;
             }
             // Subtypes that read the same attributes as a type above.
-            ifc4["IFCOPENINGSTANDARDCASE"] = typeof(Ifc4.ProductExtension.IfcOpeningElement);
+            foreach (var type in new[]
+            {
+                typeof(Ifc4.ProductExtension.IfcOpeningStandardCase), typeof(Ifc4.ProductExtension.IfcSystem),
+                typeof(Ifc4.ProductExtension.IfcRelContainedInSpatialStructure), typeof(Ifc4.ProductExtension.IfcRelServicesBuildings),
+                typeof(Ifc4.GeometricConstraintResource.IfcGridPlacement),
+            })
+            {
+                ifc4[type.Name.ToUpperInvariant()] = type;
+            }
             ifc4["IFCGEOMETRICREPRESENTATIONSUBCONTEXT"] = typeof(Ifc4.RepresentationResource.IfcGeometricRepresentationContext);
             ifc4["IFCPRESENTATIONLAYERWITHSTYLE"] = typeof(Ifc4.PresentationOrganizationResource.IfcPresentationLayerAssignment);
             foreach (var name in new[]
@@ -50,9 +58,17 @@ namespace Xbim.Ifc
             {
                 ifc4["IFC" + name] = typeof(Ifc4.ProductExtension.IfcElement);
             }
-            foreach (var name in new[] { "SITE", "BUILDING", "BUILDINGSTOREY", "SPACE", "ANNOTATION", "GRID", "PROXY" })
+            foreach (var name in new[] { "ANNOTATION", "GRID", "PROXY" })
             {
                 ifc4["IFC" + name] = typeof(Ifc4.Kernel.IfcProduct);
+            }
+            foreach (var name in new[] { "SITE", "BUILDING", "BUILDINGSTOREY", "SPACE" })
+            {
+                ifc4["IFC" + name] = typeof(Ifc4.ProductExtension.IfcSpatialElement);
+            }
+            foreach (var name in new[] { "DISTRIBUTIONSYSTEM", "BUILDINGSYSTEM" })
+            {
+                ifc4["IFC" + name] = typeof(Ifc4.ProductExtension.IfcSystem);
             }
             foreach (var type in new[]
             {

@@ -19,6 +19,8 @@ namespace Xbim.Ifc4.MeasureResource
         public static implicit operator IfcLabel(string value) => new IfcLabel(value);
         public static implicit operator string(IfcLabel label) => label.value;
         public override string ToString() => value;
+        public override bool Equals(object obj) => obj is IfcLabel label ? label.value == value : obj is string text && text == value;
+        public override int GetHashCode() => value?.GetHashCode() ?? 0;
     }
 }
 

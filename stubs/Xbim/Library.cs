@@ -2,8 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
+using Xbim.Common;
 using Xbim.Common.Geometry;
+using Xbim.Common.Step21;
+using Xbim.Ifc4.Interfaces;
+using Xbim.Ifc4.MeasureResource;
 
 namespace Xbim.Ifc4.Interfaces
 {
@@ -30,6 +35,153 @@ namespace Xbim.Ifc4.Interfaces
     public interface IIfcSpatialElement : IIfcProduct
     {
     }
+
+    public interface IIfcOpeningStandardCase : IIfcOpeningElement
+    {
+    }
+
+    public interface IIfcGridPlacement : IIfcObjectPlacement
+    {
+    }
+
+    public interface IIfcSystem : IIfcObjectDefinition
+    {
+    }
+
+    public interface IIfcRelContainedInSpatialStructure : IPersistEntity
+    {
+        IItemSet<IIfcProduct> RelatedElements { get; }
+        IIfcSpatialElement RelatingStructure { get; }
+    }
+
+    public interface IIfcRelServicesBuildings : IPersistEntity
+    {
+        IIfcSystem RelatingSystem { get; }
+        IItemSet<IIfcSpatialElement> RelatedBuildings { get; }
+    }
+
+    public enum IfcOpeningElementTypeEnum
+    {
+        OPENING,
+        RECESS,
+        USERDEFINED,
+        NOTDEFINED
+    }
+
+    /// <summary>
+    /// Attributes the library's IFC reader reads beyond part 015's: direct ones from the entity's
+    /// values in IFC4 schema order, inverse ones by searching the model for the entities that refer
+    /// to it.
+    /// </summary>
+    public static class IfcEntityAttributes
+    {
+        static object Raw(IPersistEntity entity, int index)
+        {
+            object[] values = (entity as PersistEntity)?.Values;
+            return values != null && index < values.Length ? values[index] : null;
+        }
+
+        static IfcLabel? Label(IPersistEntity entity, int index)
+        {
+            object value = Raw(entity, index);
+            string text = value as string ?? (value as StepTypedValue)?.Value as string;
+            return text == null ? (IfcLabel?)null : new IfcLabel(text);
+        }
+
+        static List<T> ReferringTo<T>(IPersistEntity entity, Func<T, bool> refers) where T : IPersistEntity
+        {
+            return entity.Model == null ? new List<T>() : entity.Model.Instances.OfType<T>().Where(refers).ToList();
+        }
+
+        static bool Holds(object list, IPersistEntity entity)
+        {
+            return list is StepList items && items.Items.Contains(entity);
+        }
+
+        extension(IIfcObjectDefinition definition)
+        {
+            public string GlobalId => Raw(definition, 0) as string;
+            public IfcLabel? Name => Label(definition, 2);
+            public IEnumerable<IIfcRelAggregates> IsDecomposedBy => ReferringTo<IIfcRelAggregates>(definition, r => Raw(r, 4) == definition);
+        }
+
+        extension(IIfcProduct product)
+        {
+            public IfcLabel? ObjectType => Label(product, 4);
+        }
+
+        extension(IIfcElement element)
+        {
+            public IEnumerable<IIfcRelVoidsElement> HasOpenings => ReferringTo<IIfcRelVoidsElement>(element, r => r.RelatingBuildingElement == element);
+            public IEnumerable<IIfcRelFillsElement> FillsVoids => ReferringTo<IIfcRelFillsElement>(element, r => Raw(r, 5) == element);
+        }
+
+        extension(IIfcOpeningElement opening)
+        {
+            public IfcOpeningElementTypeEnum? PredefinedType =>
+                Raw(opening, 8) is StepEnum value && Enum.TryParse(value.Name, out IfcOpeningElementTypeEnum type) ? type : (IfcOpeningElementTypeEnum?)null;
+        }
+
+        extension(IIfcRelFillsElement fills)
+        {
+            public IIfcOpeningElement RelatingOpeningElement => Raw(fills, 4) as IIfcOpeningElement;
+        }
+
+        extension(IIfcSpatialElement spatial)
+        {
+            public IEnumerable<IIfcRelContainedInSpatialStructure> ContainsElements => ReferringTo<IIfcRelContainedInSpatialStructure>(spatial, r => r.RelatingStructure == spatial);
+            public IEnumerable<IIfcRelServicesBuildings> ServicedBySystems => ReferringTo<IIfcRelServicesBuildings>(spatial, r => Holds(Raw(r, 5), spatial));
+        }
+
+        extension(IIfcExtrudedAreaSolid solid)
+        {
+            public IIfcAxis2Placement3D Position => Raw(solid, 1) as IIfcAxis2Placement3D;
+            public IIfcDirection ExtrudedDirection => Raw(solid, 2) as IIfcDirection;
+            public double Depth => Raw(solid, 3) is IConvertible depth ? depth.ToDouble(CultureInfo.InvariantCulture) : 0.0;
+        }
+
+        extension(IIfcRepresentationItem item)
+        {
+            public IEnumerable<IIfcPresentationLayerAssignment> LayerAssignment => ReferringTo<IIfcPresentationLayerAssignment>(item, l => l.AssignedItems.Contains(item));
+        }
+
+        extension(IIfcRepresentation representation)
+        {
+            public IEnumerable<IIfcPresentationLayerAssignment> LayerAssignments => ReferringTo<IIfcPresentationLayerAssignment>(representation, l => l.AssignedItems.Contains(representation));
+        }
+
+        extension(IIfcRepresentationMap map)
+        {
+            public IIfcAxis2Placement MappingOrigin => Raw(map, 0) as IIfcAxis2Placement;
+        }
+    }
+}
+
+namespace Xbim.Ifc4.ProductExtension
+{
+    public class IfcOpeningStandardCase : IfcOpeningElement, IIfcOpeningStandardCase { }
+
+    /// <summary>Site, building, storey or space.</summary>
+    public class IfcSpatialElement : Kernel.IfcProduct, IIfcSpatialElement { }
+
+    public class IfcSystem : PersistEntity, IIfcSystem { }
+
+    public class IfcRelContainedInSpatialStructure : PersistEntity, IIfcRelContainedInSpatialStructure
+    {
+        public IItemSet<IIfcProduct> RelatedElements => GetSet<IIfcProduct>(4);
+        public IIfcSpatialElement RelatingStructure => Get<IIfcSpatialElement>(5);
+    }
+
+    public class IfcRelServicesBuildings : PersistEntity, IIfcRelServicesBuildings
+    {
+        public IIfcSystem RelatingSystem => Get<IIfcSystem>(4);
+        public IItemSet<IIfcSpatialElement> RelatedBuildings => GetSet<IIfcSpatialElement>(5);
+    }
+}
+
+namespace Xbim.Ifc4.GeometricConstraintResource
+{
+    public class IfcGridPlacement : PersistEntity, IIfcGridPlacement { }
 }
 
 namespace Xbim.Common.Metadata
