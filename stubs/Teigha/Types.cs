@@ -184,10 +184,6 @@ namespace Teigha.Core
     {
         public OdDbHandle(params object[] args) : base(args) { }
     }
-    public class OdDbHandleSurrogate : StandIn
-    {
-        public OdDbHandleSurrogate(params object[] args) : base(args) { }
-    }
     public class OdGeCircArc2d : Teigha.Core.OdGeCurve2d
     {
         public OdGeCircArc2d(params object[] args) : base(args) { }
@@ -410,10 +406,6 @@ namespace Teigha.Core
     {
         public OdGePoint3dArray(params object[] args) { }
         public static dynamic Repeat(params object[] args) { throw StandIn.Missing("OdGePoint3dArray.Repeat"); }
-    }
-    public class OdGePoint3dSurrogate : StandIn
-    {
-        public OdGePoint3dSurrogate(params object[] args) : base(args) { }
     }
     public class OdGeScale3d : StandIn
     {
