@@ -84,6 +84,16 @@ namespace Library.Tests
 			AssertPoint(1, 1, 2, hit);
 			Assert.False(new Segment3D(new Point3D(0, 0, 0), new Point3D(0, 0, 1)).IntersectWith(plane, false, out _));
 
+			// Segment against a triangle: barycentric weights of the second and third vertex.
+			Point3D a0 = new Point3D(0, 0, 2), a1 = new Point3D(4, 0, 2), a2 = new Point3D(0, 4, 2);
+			Assert.True(segment.IntersectWith(a0, a1, a2, false, out Point3D onTriangle, out double u, out double v));
+			AssertPoint(1, 1, 2, onTriangle);
+			Assert.Equal(0.25, u, 12);
+			Assert.Equal(0.25, v, 12);
+			Segment3D shortOne = new Segment3D(new Point3D(1, 1, 0), new Point3D(1, 1, 1));
+			Assert.False(shortOne.IntersectWith(a0, a1, a2, false, out _, out _, out _));
+			Assert.True(shortOne.IntersectWith(a0, a1, a2, true, out _, out _, out _));
+
 			Assert.Equal(planeIntersectionType.UniqueLine, Plane.Intersection(Plane.XY, Plane.YZ, out Segment3D line));
 			Assert.True(Vector3D.AreParallel(line.Direction, Vector3D.AxisY));
 			Assert.Equal(0, line.P0.X, 12);

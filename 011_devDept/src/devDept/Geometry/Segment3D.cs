@@ -90,6 +90,34 @@ namespace devDept.Geometry
 			return IntersectWith(plane, false, out intersection);
 		}
 
+		/// <summary>
+		/// Intersection with the triangle p1 p2 p3, from P0 on: up to P1, or beyond it when extend
+		/// is true. u and v are the barycentric weights of p2 and p3 at the hit.
+		/// </summary>
+		public bool IntersectWith(Point3D p1, Point3D p2, Point3D p3, bool extend, out Point3D intersection, out double u, out double v)
+		{
+			intersection = null;
+			u = v = 0;
+			Vector3D dir = Direction, e1 = new Vector3D(p1, p2), e2 = new Vector3D(p1, p3);
+			Vector3D h = Vector3D.Cross(dir, e2);
+			double a = Vector3D.Dot(e1, h);
+			if (Math.Abs(a) <= 1e-14 * dir.Length * e1.Length * e2.Length)
+				return false;
+			Vector3D r = new Vector3D(p1, P0);
+			u = Vector3D.Dot(r, h) / a;
+			if (u < 0 || u > 1)
+				return false;
+			Vector3D q = Vector3D.Cross(r, e1);
+			v = Vector3D.Dot(dir, q) / a;
+			if (v < 0 || u + v > 1)
+				return false;
+			double t = Vector3D.Dot(e2, q) / a;
+			if (t < 0 || (!extend && t > 1))
+				return false;
+			intersection = PointAt(t);
+			return true;
+		}
+
 		/// <summary>Transforms both ends in place.</summary>
 		public void TransformBy(Transformation transformation)
 		{

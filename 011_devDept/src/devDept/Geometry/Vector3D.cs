@@ -41,6 +41,16 @@ namespace devDept.Geometry
 		{
 		}
 
+		/// <summary>Creates the unit normal of the triangle p1 p2 p3 ((p2 - p1) x (p3 - p1), normalised).</summary>
+		public Vector3D(Point3D p1, Point3D p2, Point3D p3)
+		{
+			Vector3D n = Cross(new Vector3D(p1, p2), new Vector3D(p1, p3));
+			n.Normalize();
+			X = n.X;
+			Y = n.Y;
+			Z = n.Z;
+		}
+
 		/// <summary>A new unit vector along X.</summary>
 		public static Vector3D AxisX => new Vector3D(1, 0, 0);
 
