@@ -34,6 +34,11 @@ namespace Library.Tests
 			AssertPoint(3, 2, 3, p);
 			Assert.IsType<Vector3D>(Vector3D.AxisX - Vector3D.AxisY);
 			Assert.Equal(5, Point3D.Distance(Point3D.Origin, new Point3D(0, 3, 4)));
+
+			// Points compare by value (callers skip triangles with coincident corners by ==).
+			Assert.True(new Point3D(1, 2, 3) == new Point3D(1, 2, 3));
+			Assert.True(new Point3D(1, 2, 3) != new Point3D(1, 2, 4));
+			Assert.False(new Point3D(1, 2, 3) == null);
 		}
 
 		[Fact]

@@ -121,7 +121,7 @@ namespace devDept.Geometry
 		public override bool Equals(object obj)
 		{
 			Point2D p = obj as Point2D;
-			return p != null && !(p is Point3D) && p.X == X && p.Y == Y;
+			return !(p is null) && !(p is Point3D) && p.X == X && p.Y == Y;
 		}
 
 		/// <summary>Hash of the coordinates.</summary>
@@ -137,6 +137,18 @@ namespace devDept.Geometry
 		public override string ToString()
 		{
 			return X.ToString(CultureInfo.InvariantCulture) + ", " + Y.ToString(CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>True when both are null or have the same coordinates.</summary>
+		public static bool operator ==(Point2D p1, Point2D p2)
+		{
+			return ReferenceEquals(p1, p2) || (!ReferenceEquals(p1, null) && p1.Equals(p2));
+		}
+
+		/// <summary>True unless both are null or have the same coordinates.</summary>
+		public static bool operator !=(Point2D p1, Point2D p2)
+		{
+			return !(p1 == p2);
 		}
 
 		/// <summary>Sum of coordinates.</summary>

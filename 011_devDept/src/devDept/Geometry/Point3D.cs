@@ -208,7 +208,7 @@ namespace devDept.Geometry
 		public override bool Equals(object obj)
 		{
 			Point3D p = obj as Point3D;
-			return p != null && p.X == X && p.Y == Y && p.Z == Z;
+			return !(p is null) && p.X == X && p.Y == Y && p.Z == Z;
 		}
 
 		/// <summary>Hash of the coordinates.</summary>
@@ -226,6 +226,18 @@ namespace devDept.Geometry
 		public override string ToString()
 		{
 			return X.ToString(CultureInfo.InvariantCulture) + ", " + Y.ToString(CultureInfo.InvariantCulture) + ", " + Z.ToString(CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>True when both are null or have the same coordinates.</summary>
+		public static bool operator ==(Point3D p1, Point3D p2)
+		{
+			return ReferenceEquals(p1, p2) || (!ReferenceEquals(p1, null) && p1.Equals(p2));
+		}
+
+		/// <summary>True unless both are null or have the same coordinates.</summary>
+		public static bool operator !=(Point3D p1, Point3D p2)
+		{
+			return !(p1 == p2);
 		}
 
 		/// <summary>Sum of coordinates.</summary>

@@ -124,7 +124,7 @@ namespace devDept.Geometry
 				if (p.X > max.X) max.X = p.X;
 				if (p.Y < min.Y) min.Y = p.Y;
 				if (p.Y > max.Y) max.Y = p.Y;
-				if (min3 != null && p is Point3D q)
+				if (!(min3 is null) && p is Point3D q)
 				{
 					if (q.Z < min3.Z) min3.Z = q.Z;
 					if (q.Z > max3.Z) max3.Z = q.Z;
@@ -208,7 +208,7 @@ namespace devDept.Geometry
 			min = Point3D.MaxValue;
 			max = Point3D.MinValue;
 			foreach (Point3D p in points)
-				if (p != null)
+				if (!(p is null))
 					UpdateMinMaxQuick(p, min, max);
 		}
 
