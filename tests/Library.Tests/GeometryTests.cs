@@ -125,6 +125,7 @@ namespace Library.Tests
 		{
 			Point2D[] ccw = { new Point2D(0, 0), new Point2D(4, 0), new Point2D(4, 4), new Point2D(0, 4) };
 			Assert.False(Utility.IsOrientedClockwise(ccw));
+			Assert.Equal(16, Utility.PolygonArea(ccw));
 			Array.Reverse(ccw);
 			Assert.True(Utility.IsOrientedClockwise(ccw));
 			Assert.True(Utility.PointInPolygon(new Point2D(1, 3), ccw));

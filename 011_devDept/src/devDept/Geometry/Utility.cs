@@ -23,6 +23,9 @@ namespace devDept.Geometry
 			Z
 		}
 
+		/// <summary>The square root of 2.</summary>
+		public static readonly double Sqrt2 = Math.Sqrt(2);
+
 		/// <summary>Parses a number written with the invariant culture.</summary>
 		public static double DoubleParse(string s)
 		{
@@ -298,6 +301,102 @@ namespace devDept.Geometry
 			}
 			edges[min].AddLast(new SharedEdge { V2 = max, Mum = t });
 			return 1;
+		}
+
+		/// <summary>The edge (min, max) in lists made by <see cref="GetEdgesWithoutDuplicates(IList{IndexTriangle}, int, out LinkedList{SharedEdge}[])"/>, or null.</summary>
+		public static SharedEdge GetEdge(int min, int max, LinkedList<SharedEdge>[] edges)
+		{
+			foreach (SharedEdge e in edges[min])
+				if (e.V2 == max)
+					return e;
+			return null;
+		}
+
+		/// <summary>The smaller and the larger of two values.</summary>
+		public static void GetMinMax<T>(T a, T b, out T min, out T max) where T : IComparable<T>
+		{
+			if (a.CompareTo(b) <= 0)
+			{
+				min = a;
+				max = b;
+			}
+			else
+			{
+				min = b;
+				max = a;
+			}
+		}
+
+		/// <summary>Signed area of the polygon in XY (positive when counterclockwise; the closing edge is implied).</summary>
+		public static double PolygonArea<T>(IList<T> polygon) where T : Point2D
+		{
+			double area = 0;
+			for (int i = 0, j = polygon.Count - 1; i < polygon.Count; j = i++)
+				area += polygon[j].X * polygon[i].Y - polygon[i].X * polygon[j].Y;
+			return area / 2;
+		}
+
+		/// <summary>The rectangle around the points.</summary>
+		public static void ComputeBoundingRect<T>(IList<T> points, out Point2D min, out Point2D max) where T : Point2D
+		{
+			min = Point2D.MaxValue;
+			max = Point2D.MinValue;
+			foreach (T p in points)
+			{
+				if (p.X < min.X) min.X = p.X;
+				if (p.X > max.X) max.X = p.X;
+				if (p.Y < min.Y) min.Y = p.Y;
+				if (p.Y > max.Y) max.Y = p.Y;
+			}
+		}
+
+		/// <summary>The box around the eight corners of a box transformed (copied when the transformation is null).</summary>
+		public static void GetBoundingBoxTransformed(Transformation transformation, Point3D min, Point3D max, out Point3D newMin, out Point3D newMax)
+		{
+			Point3D[] corners = GetBoundingBoxCorners(min, max);
+			newMin = Point3D.MaxValue;
+			newMax = Point3D.MinValue;
+			foreach (Point3D c in corners)
+				UpdateMinMaxQuick(transformation == null ? c : transformation * c, newMin, newMax);
+		}
+
+		/// <summary>True when the arrays have the same length and their elements differ by no more than the tolerance.</summary>
+		public static bool AreArraysEqualElementWise(double[] a, double[] b, double tolerance)
+		{
+			if (a.Length != b.Length)
+				return false;
+			for (int i = 0; i < a.Length; i++)
+				if (Math.Abs(a[i] - b[i]) > tolerance)
+					return false;
+			return true;
+		}
+
+		/// <summary>A copy of the stack with its items in the same order.</summary>
+		public static Stack<T> CloneStack<T>(Stack<T> stack)
+		{
+			T[] items = stack.ToArray();
+			Array.Reverse(items);
+			return new Stack<T>(items);
+		}
+
+		/// <summary>Transforms normals in place by the inverse transpose of the linear part, and makes them unit length.</summary>
+		public static void TransformNormals(Transformation transformation, IList<Vector3D> normals)
+		{
+			Transformation forNormals = transformation.GetTransformationForNormals();
+			foreach (Vector3D n in normals)
+			{
+				n.TransformBy(forNormals);
+				n.Normalize();
+			}
+		}
+
+		/// <summary>The unit normal at p, interpolated linearly from n1 at p1 to n2 at p2 by the position of p along p1 p2.</summary>
+		public static Vector3D NormalInterpolation(Point3D p1, Vector3D n1, Point3D p2, Vector3D n2, Point3D p)
+		{
+			double t = new Segment3D(p1, p2).ClosestPointTo(p);
+			Vector3D n = (1 - t) * n1 + t * n2;
+			n.Normalize();
+			return n;
 		}
 
 		/// <summary>Metres per unit of each linear unit, in the order of <see cref="linearUnitsType"/> (1 for Unitless).</summary>
