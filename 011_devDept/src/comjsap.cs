@@ -391,7 +391,7 @@ internal sealed class DrawingFileReader:LoaderBase {
                                           Units=devDept.Geometry.linearUnitsType.Microinches;
                             break;
                         default:
-                            Units=devDept.Geometry.linearUnitsType.NotSupported;
+                            Units=devDept.Geometry.linearUnitsType.Undefined;
                             break;
                     }
                               if (fields.Count>21) {

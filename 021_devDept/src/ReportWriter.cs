@@ -89,7 +89,7 @@ internal sealed class ReportWriter : ProgressReporter
                 unitCode = 8;
                 unitName = "Kilometers";
                 break;
-            case linearUnitsType.Micron:
+            case linearUnitsType.Microns:
                 unitCode = 9;
                 unitName = "Micron";
                 break;

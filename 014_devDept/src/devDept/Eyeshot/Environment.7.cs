@@ -1455,8 +1455,8 @@ namespace devDept.Eyeshot
 		{
 			var val = ( linearUnitsType )value;
 
-			// Unspecified is coerced to Unitless, so GetUnits never returns Unspecified.
-			if( val == linearUnitsType.Unspecified )
+			// Undefined is coerced to Unitless, so GetUnits never returns Undefined.
+			if( val == linearUnitsType.Undefined )
 				return linearUnitsType.Unitless; // DWG/DXF default
 
 			return val;

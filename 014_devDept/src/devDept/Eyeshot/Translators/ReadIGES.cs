@@ -536,7 +536,7 @@ namespace devDept.Eyeshot.Translators
                         Units = linearUnitsType.Microinches;
                         break;
                     default:
-                        Units = linearUnitsType.Unsupported;
+                        Units = linearUnitsType.Undefined;
                         break;
                 }
             }

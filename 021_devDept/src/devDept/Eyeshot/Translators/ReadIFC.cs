@@ -469,7 +469,7 @@ namespace devDept.Eyeshot.Translators
 										Units = linearUnitsType.Meters;
 										continue;
 									case IfcSIPrefix.DECA:
-										Units = linearUnitsType.Dekameters;
+										Units = linearUnitsType.Decameters;
 										continue;
 									case IfcSIPrefix.HECTO:
 										Units = linearUnitsType.Hectometers;
