@@ -1789,7 +1789,7 @@ internal sealed partial class ContourBooleanOps
     }
 
     /// <summary>
-    /// Span parameters always come out as d &lt;= e, or, on a closed curve, e past Domain.Max. For
+    /// Span parameters always come out as d &lt;= e, or, on a closed curve, e past Domain.High. For
     /// example d = 0.8 and e = 0.2 on a closed curve with domain max 1 gives e = 1.2. A start
     /// sitting on the domain end is moved back to the start of the domain.
     /// </summary>
@@ -1808,14 +1808,14 @@ internal sealed partial class ContourBooleanOps
             c.Project(a.Position3D, out e);
         }
 
-        if (d >= c.Domain.Max - Utility.also)
+        if (d >= c.Domain.High - Utility.also)
         {
-            d -= c.Domain.Max;
+            d -= c.Domain.High;
         }
 
         if (c.IsClosed && e < d)
         {
-            e += c.Domain.Max;
+            e += c.Domain.High;
         }
         else if (e < d)
         {

@@ -772,8 +772,8 @@ internal static class RegionBoolean
 		// original arc.
 		if (arc.AngleInRadians > Math.PI)
 		{
-			arc.SubCurve(arc.Domain.Min, arc.Domain.Mid, out var firstHalf);
-			arc.SubCurve(arc.Domain.Mid, arc.Domain.Max, out var secondHalf);
+			arc.SubCurve(arc.Domain.Low, arc.Domain.Mid, out var firstHalf);
+			arc.SubCurve(arc.Domain.Mid, arc.Domain.High, out var secondHalf);
 			Contour first = ConvertCurveToLoop((Arc)firstHalf, null);
 			Contour second = ConvertCurveToLoop((Arc)secondHalf, null);
 			Contour contour = new Contour();

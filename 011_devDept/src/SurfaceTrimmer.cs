@@ -2859,18 +2859,18 @@ internal sealed class SurfaceTrimmer
 			if (topBSCoord.Count % 2 == 1)//add virtual ends if odd - only the odd one
 			{
 				if (topBSCoord[0].IsTangentSample)
-					topBSCoord.Add(new TrimSample(surface.DomainU.Min, topBSCoord[0].Y));
+					topBSCoord.Add(new TrimSample(surface.DomainU.Low, topBSCoord[0].Y));
 				else
-					topBSCoord.Add(new TrimSample(surface.DomainU.Max, topBSCoord[0].Y));
+					topBSCoord.Add(new TrimSample(surface.DomainU.High, topBSCoord[0].Y));
 			}
 
 			//add virtual top and/or bottom EndCoord
 			if (topBECoord.Count % 2 == 1)
 			{
 				if (topBECoord.Last().IsTangentSample)
-					topBECoord.Add(new TrimSample(surface.DomainU.Max, topBECoord[0].Y));
+					topBECoord.Add(new TrimSample(surface.DomainU.High, topBECoord[0].Y));
 				else
-					topBECoord.Add(new TrimSample(surface.DomainU.Min, topBECoord[0].Y));
+					topBECoord.Add(new TrimSample(surface.DomainU.Low, topBECoord[0].Y));
 			}
 		}
 		else// not closed in v direction
@@ -2879,18 +2879,18 @@ internal sealed class SurfaceTrimmer
 			if (topBSCoord.Count % 2 == 1)//add virtual ends if odd - only the odd one
 			{
 				if (topBSCoord[0].IsTangentSample)
-					topBSCoord.Add(new TrimSample(topBSCoord[0].X, surface.DomainV.Max));
+					topBSCoord.Add(new TrimSample(topBSCoord[0].X, surface.DomainV.High));
 				else
-					topBSCoord.Add(new TrimSample(topBSCoord[0].X, surface.DomainV.Min));
+					topBSCoord.Add(new TrimSample(topBSCoord[0].X, surface.DomainV.Low));
 			}
 
 			//add virtual left and/or right EndCoord
 			if (topBECoord.Count % 2 == 1)
 			{
 				if (topBECoord.Last().IsTangentSample)
-					topBECoord.Add(new TrimSample(topBECoord[0].X, surface.DomainV.Min));
+					topBECoord.Add(new TrimSample(topBECoord[0].X, surface.DomainV.Low));
 				else
-					topBECoord.Add(new TrimSample(topBECoord[0].X, surface.DomainV.Max));
+					topBECoord.Add(new TrimSample(topBECoord[0].X, surface.DomainV.High));
 			}
 		}
 	}

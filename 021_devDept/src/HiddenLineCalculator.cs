@@ -2529,14 +2529,14 @@ internal sealed class HiddenLineCalculator
         {
             if (closed)
             {
-                if (Math.Abs(domain.Max - high) < 1e-09)
-                    return t >= low - 1e-09 && t <= high + 1e-09 || Math.Abs(domain.Min - t) < 1e-09;
-                if (Math.Abs(domain.Min - low) < 1e-09)
-                    return t >= low - 1e-09 && t <= high + 1e-09 || Math.Abs(domain.Max - t) < 1e-09;
+                if (Math.Abs(domain.High - high) < 1e-09)
+                    return t >= low - 1e-09 && t <= high + 1e-09 || Math.Abs(domain.Low - t) < 1e-09;
+                if (Math.Abs(domain.Low - low) < 1e-09)
+                    return t >= low - 1e-09 && t <= high + 1e-09 || Math.Abs(domain.High - t) < 1e-09;
             }
             return t >= low - 1e-09 && t <= high + 1e-09;
         }
-        return t >= low - 1e-09 && t <= domain.Max + 1e-09 || t >= domain.Min - 1e-09 && t <= high + 1e-09;
+        return t >= low - 1e-09 && t <= domain.High + 1e-09 || t >= domain.Low - 1e-09 && t <= high + 1e-09;
     }
 
     /// <summary>
@@ -2555,11 +2555,11 @@ internal sealed class HiddenLineCalculator
             curve.Project(end.WorldPoint, out low);
             curve.Project(start.WorldPoint, out high);
         }
-        if (low >= curve.Domain.Max - 1e-09)
-            low = low - curve.Domain.Max;
+        if (low >= curve.Domain.High - 1e-09)
+            low = low - curve.Domain.High;
         if (curve.IsClosed && high < low)
         {
-            high = high + curve.Domain.Max;
+            high = high + curve.Domain.High;
             return;
         }
         if (high < low)

@@ -1119,9 +1119,9 @@ internal static class RegionOperations
         {
             Interval domain = arc.Domain;
             ICurve firstHalf;
-            arc.SubCurve(domain.Min, domain.Mid, out firstHalf);
+            arc.SubCurve(domain.Low, domain.Mid, out firstHalf);
             ICurve secondHalf;
-            arc.SubCurve(domain.Mid, domain.Max, out secondHalf);
+            arc.SubCurve(domain.Mid, domain.High, out secondHalf);
 
             Contour firstLoop = ToContourLoop((Arc)firstHalf, null);
             Contour secondLoop = ToContourLoop((Arc)secondHalf, null);

@@ -477,7 +477,7 @@ namespace devDept.Eyeshot.Entities
 				if (i == breakPoints.Length - 1)
 				{
 					// add 1/2 half length of last domain for last point
-					double greatestDiagonalLength = Domain.Max - breakPoints[i];
+					double greatestDiagonalLength = Domain.High - breakPoints[i];
 					// A zero-length last interval adds no midpoint.
 					if (Math.Abs(greatestDiagonalLength) > 1e-12)
 						mid = breakPoints[i] + greatestDiagonalLength / 2.0;
@@ -504,7 +504,7 @@ namespace devDept.Eyeshot.Entities
 			double epsAt = 0.01;
 
 			// calculate initial u
-			double firstDomainLowerBound = Domain.Min;
+			double firstDomainLowerBound = Domain.Low;
 			double initialU = addBreakPoints[0];
 			// skipIndex is 1 when the first breakpoint is not at the domain start, because an
 			// extra leading piece then shifts which pieces are second halves.

@@ -396,7 +396,7 @@ namespace devDept.Eyeshot.Entities
             axis.Normalize();
             double[] cosT = new double[sidesPlusOne];
             double[] sinT = new double[sidesPlusOne];
-            double a = interval.Min;
+            double a = interval.Low;
             
             // Step between rings; sidesPlusOne may equal sides for a closed turn, in which case
             // the last angle before 2*pi is the final ring.
@@ -411,7 +411,7 @@ namespace devDept.Eyeshot.Entities
             Segment3D axisLine = new Segment3D(center, center + axis);
             // For the final mesh starting at angle zero, ring 0 is left as the original profile
             // points, so the existing triangles that reference them stay valid.
-            int horIndex = isFinalMesh && interval.Min == 0.0 ? 1 : 0;
+            int horIndex = isFinalMesh && interval.Low == 0.0 ? 1 : 0;
             Vector3D v;
             double R;
             Vector3D vHorizz = new Vector3D();
