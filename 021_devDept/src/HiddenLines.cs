@@ -484,7 +484,7 @@ internal sealed class QuadTreeNode : ItemNode {
 		Point2D intersection, overlapEnd;
 		segmentIntersectionType type = Segment2D.Intersection(first, second, out intersection, out overlapEnd, tolerance);
 
-		if (type == segmentIntersectionType.Touch || type == segmentIntersectionType.Overlap || type == segmentIntersectionType.Intersect) {
+		if (type == segmentIntersectionType.Touch || type == segmentIntersectionType.OverlapInSegment || type == segmentIntersectionType.Cross) {
 			InterpolateSegmentPoint(first, intersection, segments[firstIndex].coefficients, ref firstPoint);
 			InterpolateSegmentPoint(second, intersection, segments[secondIndex].coefficients, ref secondPoint);
 

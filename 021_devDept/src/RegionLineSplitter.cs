@@ -75,7 +75,7 @@ internal sealed class RegionLineSplitter
 		{
 			Segment2D lineSegment = new Segment2D(line.StartPoint, line.EndPoint);
 			currSegm = new Segment2D(curve.StartPoint, curve.EndPoint);
-			if (Segment2D.Intersection(lineSegment, currSegm, out ptInt1, out ptInt2, offset) == segmentIntersectionType.Overlapping)
+			if (Segment2D.Intersection(lineSegment, currSegm, out ptInt1, out ptInt2, offset) == segmentIntersectionType.OverlapInSegment)
 			{
 				return new[] { new Point3D(ptInt1.X, ptInt1.Y), new Point3D(ptInt2.X, ptInt2.Y) };
 			}

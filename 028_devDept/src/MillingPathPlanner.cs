@@ -373,7 +373,7 @@ internal sealed class MillingPathPlanner
         foreach (LinearPath l in lp)
         {
             var poly = new Polygon2D(l.Vertices);
-            if (poly.IntersectWith(seg)) return true;
+            if (poly.Intersect(seg)) return true;
         }
 
         return false;
