@@ -1003,7 +1003,7 @@ Interval domain;
                     }
                     bool opposite; 
 Segment3D segment;
-                    if (facePlane != null && Plane.Intersection(plane, facePlane, out segment) == planeIntersectionType.Coincident)
+                    if (facePlane != null && Plane.Intersection(plane, facePlane, out segment) == planeIntersectionType.Coincide)
                     {
                         opposite = Vector3D.AreOpposite(plane.AxisZ, facePlane.AxisZ);
                         if (brep.Faces[faceIndex].coplanarFacesIndices == null)
