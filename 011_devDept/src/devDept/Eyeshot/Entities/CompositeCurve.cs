@@ -170,6 +170,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// True when every curve of the chain is a point.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return curveList.TrueForAll(c => c.IsPoint); }
+        }
+
+        /// <summary>
         /// The index of the curve holding the parameter and that curve's own parameter.
         /// </summary>
         private int Locate(double t, out double local)
@@ -357,6 +365,42 @@ namespace devDept.Eyeshot.Entities
             {
                 if (!c.IsInPlane(plane, tol))
                     return false;
+            }
+            return true;
+        }
+
+        /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// Linear when every curve of the chain is, and lies within tol of the segment from the
+        /// chain start to its end.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(StartPoint, EndPoint);
+            if (line.IsPoint)
+                return false;
+
+            foreach (ICurve c in curveList)
+            {
+                if (c.IsPoint)
+                    continue;
+
+                if (!c.IsLinear(tol, out Segment3D part))
+                    return false;
+
+                foreach (Point3D p in new[] { part.P0, part.P1 })
+                {
+                    if (Point3D.Distance(p, line.PointAt(line.ClosestPointTo(p))) > tol)
+                        return false;
+                }
             }
             return true;
         }

@@ -27,6 +27,9 @@ namespace devDept.Eyeshot.Entities
         /// <summary>True when the end point comes back to the start point.</summary>
         bool IsClosed { get; }
 
+        /// <summary>True when the curve has shrunk to a single point.</summary>
+        bool IsPoint { get; }
+
         /// <summary>Index of the edge this curve stands for in a solid, -1 when it stands for none.</summary>
         int EdgeIndex { get; set; }
 
@@ -65,6 +68,18 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>Tells if every point of the curve is within tol of the plane.</summary>
         bool IsInPlane(Plane plane, double tol);
+
+        /// <summary>
+        /// Tells if the curve is a straight segment within tol and gives the segment from its
+        /// start to its end.
+        /// </summary>
+        bool IsLinear(double tol, out Segment3D line);
+
+        /// <summary>
+        /// Splits the curve at the point of it closest to the given point. Returns false when
+        /// that point is an end, so that one side would be empty.
+        /// </summary>
+        bool SplitBy(Point3D point, out ICurve lower, out ICurve upper);
 
         /// <summary>The simple curves this curve is made of (itself for a simple curve).</summary>
         ICurve[] GetIndividualCurves();

@@ -115,6 +115,14 @@ namespace devDept.Eyeshot.Entities
             get { return vertices.Length > 2 && Point3D.AreEqual(vertices[0], vertices[vertices.Length - 1]); }
         }
 
+        /// <summary>
+        /// True when every vertex is the first one.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return Length() == 0; }
+        }
+
         private Vector3D SegmentDirection(int i)
         {
             Vector3D dir = new Vector3D(vertices[i], vertices[i + 1]);
@@ -276,6 +284,32 @@ namespace devDept.Eyeshot.Entities
             foreach (Point3D p in vertices)
             {
                 if (Math.Abs(plane.DistanceTo(p)) > tol)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// Linear when every vertex lies within tol of the segment from the first to the last.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(StartPoint, EndPoint);
+            if (line.IsPoint)
+                return false;
+
+            foreach (Point3D p in vertices)
+            {
+                if (Point3D.Distance(p, line.PointAt(line.ClosestPointTo(p))) > tol)
                     return false;
             }
             return true;
