@@ -1,0 +1,11 @@
+using System;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// Arguments of the VisibleChanged event of INotifyVisibleChanged.
+    /// </summary>
+    public class VisibleChangedEventArgs : EventArgs
+    {
+    }
+}
