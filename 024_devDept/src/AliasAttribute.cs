@@ -11,7 +11,7 @@ internal sealed class AliasAttribute : Attribute
 	{
 	}
 
-	public AliasAttribute([BindingAttribute2] string key)
+	public AliasAttribute([NonLocalized] string key)
 	{
 		Key = key;
 	}

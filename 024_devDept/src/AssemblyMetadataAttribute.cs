@@ -4,12 +4,12 @@ internal sealed class AssemblyMetadataAttribute : System.Attribute
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private string value;
 
-    public AssemblyMetadataAttribute([BindingAttribute2] string value)
+    public AssemblyMetadataAttribute([NonLocalized] string value)
     {
         this.Value = value;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     public string Value
     {

@@ -6,18 +6,18 @@ using System;
 [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
 internal sealed class AssemblyTagAttribute : Attribute
 {
-    public AssemblyTagAttribute([BindingAttribute2] string primaryName)
+    public AssemblyTagAttribute([NonLocalized] string primaryName)
     {
         PrimaryName = primaryName;
     }
 
-    public AssemblyTagAttribute([BindingAttribute2] string primaryName, string secondaryName)
+    public AssemblyTagAttribute([NonLocalized] string primaryName, string secondaryName)
     {
         PrimaryName = primaryName;
         SecondaryName = secondaryName;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public string PrimaryName { get; private set; }
 
     [AllowNull]

@@ -16,7 +16,7 @@ static class BlobFactory
     public static byte[] DecodeBytes(byte[] readBytes)
     {
         using var fromStream = new System.IO.MemoryStream(readBytes);
-        var replacementFontMatch = new PropertyMap(new System.Collections.Generic.Dictionary<InternedString, PdfObject>());
+        var replacementFontMatch = new PropertyMap(new System.Collections.Generic.Dictionary<InternedString, Expression2>());
         var type1Operator = new ZlibFilter();
         var decoded = type1Operator.Deflate(fromStream, replacementFontMatch, 0);
         return decoded;
@@ -33,7 +33,7 @@ static class BlobFactory
     public static CachedValue CreateBlob(byte[] eexecBytes)
     {
         byte[] csBytes = DecodeBytes(eexecBytes);
-        var dictValues = new System.Collections.Generic.Dictionary<InternedString, PdfObject>();
+        var dictValues = new System.Collections.Generic.Dictionary<InternedString, Expression2>();
         dictValues.Add(InternedString.Length1, new PdfNumber(csBytes.Length));
         dictValues.Add(InternedString.Length2, new PdfNumber(eexecBytes.Length));
         dictValues.Add(InternedString.Filter, new PdfArray(new InternedString[] { InternedString.FlateDecode }));

@@ -25,7 +25,7 @@ internal sealed class ByteCombinationWriter : IRenderPass<PdfNumber>
 
             System.Collections.Generic.List<byte> destination = null;
             PdfArray destinations = null;
-            PdfObject item = source.GetItem();
+            Expression2 item = source.GetItem();
             if (item is PdfArray array)
             {
                 destinations = array;
@@ -63,7 +63,7 @@ internal sealed class ByteCombinationWriter : IRenderPass<PdfNumber>
                         done = true;
                     }
 
-                    PdfObject entry = entries[index];
+                    Expression2 entry = entries[index];
                     if (entry is InternedString name)
                     {
                         builder.AddName(current, name.__n35b49398c8deed77254ffb79());

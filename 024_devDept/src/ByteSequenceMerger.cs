@@ -7,10 +7,10 @@ internal static class ByteSequenceMerger
     /// An entry of type T is returned directly. A KeyWrapper entry is resolved through the compiler
     /// instead. Any other entry yields false with value left at its default.
     /// </summary>
-    internal static bool TryGetAs<T>(this PropertyMap map, InternedString key, IBlobCompiler compiler, out T value) where T : PdfObject
+    internal static bool TryGetAs<T>(this PropertyMap map, InternedString key, IBlobCompiler compiler, out T value) where T : Expression2
     {
         value = default(T);
-        if (map.TryGet(key, out PdfObject entry) && entry is T result)
+        if (map.TryGet(key, out Expression2 entry) && entry is T result)
         {
             value = result;
             return true;

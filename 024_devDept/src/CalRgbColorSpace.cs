@@ -9,7 +9,7 @@ internal sealed class CalRgbColorSpace : BindingResult
     private readonly System.Collections.Generic.IReadOnlyList<double> matrix;
 
     public CalRgbColorSpace(
-        [BindingAttribute2] System.Collections.Generic.IReadOnlyList<double> whitePoint,
+        [NonLocalized] System.Collections.Generic.IReadOnlyList<double> whitePoint,
         [AllowNull] System.Collections.Generic.IReadOnlyList<double> blackPoint,
         [AllowNull] System.Collections.Generic.IReadOnlyList<double> gamma,
         [AllowNull] System.Collections.Generic.IReadOnlyList<double> matrix)

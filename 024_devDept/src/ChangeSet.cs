@@ -31,7 +31,7 @@ internal sealed class ChangeSet
 		this.offsets = copy;
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyDictionary<PageKey, long> Offsets
 	{
 		get
@@ -45,7 +45,7 @@ internal sealed class ChangeSet
 		return source;
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public DocumentInfo Target
 	{
 		get
@@ -54,7 +54,7 @@ internal sealed class ChangeSet
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyList<ChangeSet.Extent> Entries
 	{
 		get

@@ -112,7 +112,7 @@ sealed partial class RecordFactory
 		Dictionary<int, GlyphOutline> outlines = new();
 		DoublePair defaults;
 
-		if (dictionary.TryGet(InternedString.ndf, out PdfObject defaultEntry) &&
+		if (dictionary.TryGet(InternedString.ndf, out Expression2 defaultEntry) &&
 			defaultEntry is PdfArray defaultArray)
 		{
 			double x = ((PdfNumber)defaultArray.__n35b49398c8deed77254ffb79()[0]).ksm();
@@ -124,13 +124,13 @@ sealed partial class RecordFactory
 			defaults = DoublePair.Default;
 		}
 
-		if (dictionary.TryGet(InternedString.nrc, out PdfObject widthsEntry) &&
+		if (dictionary.TryGet(InternedString.nrc, out Expression2 widthsEntry) &&
 			widthsEntry is PdfArray entries)
 		{
 			for (int entry = 0; entry < entries.__n35b49398c8deed77254ffb79().Count; entry++)
 			{
 				PdfNumber first = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[entry];
-				PdfObject next = entries.__n35b49398c8deed77254ffb79()[++entry];
+				Expression2 next = entries.__n35b49398c8deed77254ffb79()[++entry];
 				if (next is PdfArray group)
 				{
 					for (int item = 0; item < group.__n35b49398c8deed77254ffb79().Count; item++)
@@ -165,7 +165,7 @@ sealed partial class RecordFactory
 	BigEndianShortTable ReadCidMap(
 	PropertyMap dictionary)
 	{
-		PdfObject entry;
+		Expression2 entry;
 		if (
 		!dictionary.TryGet(InternedString.nac, out entry))
 		{
@@ -198,7 +198,7 @@ sealed partial class RecordFactory
 
 	string ReadText(PropertyMap dictionary, InternedString key)
 	{
-		PdfObject value;
+		Expression2 value;
 		if (!dictionary.TryGet(key, out value))
 		{
 			return string.Empty;
@@ -372,7 +372,7 @@ sealed class BindingAttribute : Attribute
 	string key;
 	public BindingAttribute() { }
 
-	public BindingAttribute([BindingAttribute2] string key)
+	public BindingAttribute([NonLocalized] string key)
 	{
 		Key = key;
 	}
@@ -568,7 +568,7 @@ sealed class PageLayout
 			.abkw();
 	}
 
-	[BindingAttribute2] public PageExtras
+	[NonLocalized] public PageExtras
 		Extras =>
 		extras;
 

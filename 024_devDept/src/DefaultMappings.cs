@@ -5,17 +5,17 @@ internal static class DefaultMappings
 	/// <summary>
 	/// Entries overwrite existing keys of the same name.
 	/// </summary>
-	public static void Populate(Dictionary<InternedString, PdfObject> dictionaries)
+	public static void Populate(Dictionary<InternedString, Expression2> dictionaries)
 	{
 		PropertyMap baseMap = CreateBaseMap();
 		dictionaries[InternedString.noo] = baseMap;
-		PropertyMap valueMap = new PropertyMap(new Dictionary<InternedString, PdfObject> { { InternedString.niu, DefaultValueFactory.kzw() } });
+		PropertyMap valueMap = new PropertyMap(new Dictionary<InternedString, Expression2> { { InternedString.niu, DefaultValueFactory.kzw() } });
 		dictionaries[InternedString.niv] = valueMap;
 	}
 
 	private static PropertyMap CreateBaseMap()
 	{
 		// The base map refers to its own key name as its value.
-		return new PropertyMap(new Dictionary<InternedString, PdfObject> { { InternedString.nqa, InternedString.noo } });
+		return new PropertyMap(new Dictionary<InternedString, Expression2> { { InternedString.nqa, InternedString.noo } });
 	}
 }

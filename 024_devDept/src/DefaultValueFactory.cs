@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 
 /// <summary>Represents a boolean.</summary>
-internal sealed class DefaultValueFactory : IValueHolder<bool>, PdfObject, IEquatable<PdfObject>
+internal sealed class DefaultValueFactory : IValueHolder<bool>, Expression2, IEquatable<Expression2>
 {
 	/// <summary>Gets the <see langword="true" /> value.</summary>
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -43,7 +43,7 @@ internal sealed class DefaultValueFactory : IValueHolder<bool>, PdfObject, IEqua
 	/// <summary>Determines whether the specified value object is equal to this instance.</summary>
 	/// <returns>A Boolean value indicating whether the specified value object is equal to this instance.</returns>
 	/// <param name="other">A value object.</param>
-	public bool Equals(PdfObject other)
+	public bool Equals(Expression2 other)
 	{
 		// Reference equality is checked first, which covers the shared instances.
 		if ((object)this == (object)other)

@@ -84,13 +84,13 @@ internal sealed class ChartDataSource
 internal sealed class NoteAttribute : Attribute
 {
 
-	public NoteAttribute([BindingAttribute2] string note)
+	public NoteAttribute([NonLocalized] string note)
 	{
 		this.Note = note;
 	}
 
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public string Note { get; private set; }
 }
 

@@ -18,7 +18,7 @@ internal static class DestinationParser
         // dictionary is absent.
         if (ByteSequenceMerger.TryGet<PropertyMap>(root, InternedString.Dests, catalog, out dests))
         {
-            foreach (KeyValuePair<string, PdfObject> entry in dests.GetValue())
+            foreach (KeyValuePair<string, Expression2> entry in dests.GetValue())
             {
                 Destination destination;
                 if (TryGetDestination(entry.Value, catalog, resolver, log, false, out destination))
@@ -50,7 +50,7 @@ internal static class DestinationParser
         return new ResourceResolver(destinations, resolver);
     }
 
-    private static bool TryGetDestination(PdfObject value, IBlobCompiler catalog, IDestinationResolver resolver, ILogWriter log, bool rejectNamed, out Destination destination)
+    private static bool TryGetDestination(Expression2 value, IBlobCompiler catalog, IDestinationResolver resolver, ILogWriter log, bool rejectNamed, out Destination destination)
     {
         destination = null;
         PdfArray array;
@@ -84,7 +84,7 @@ internal static class DestinationParser
         }
 
         int pageNumber;
-        PdfObject first = array[0];
+        Expression2 first = array[0];
         // A reference as the first element names a page object, and the page number comes from the
         // resolver.
         var key = first as KeyWrapper;

@@ -27,7 +27,7 @@ internal sealed class DictionaryParser2 : IValueReader
         return isAtEnd;
     }
 
-    public bool TryReadValue(byte firstByte, IByteStream2 stream, out PdfObject? result)
+    public bool TryReadValue(byte firstByte, IByteStream2 stream, out Expression2? result)
     {
         long num = stream.GetLength();
 
@@ -50,7 +50,7 @@ internal sealed class DictionaryParser2 : IValueReader
         return ReadDictionary(firstByte, stream, true, out result);
     }
 
-    private bool ReadDictionary(byte firstByte, IByteStream2 stream, bool stopWhenComplete, [NotNullWhen(true)] out PdfObject? rssResult)
+    private bool ReadDictionary(byte firstByte, IByteStream2 stream, bool stopWhenComplete, [NotNullWhen(true)] out Expression2? rssResult)
     {
         rssResult = null;
 
@@ -80,7 +80,7 @@ internal sealed class DictionaryParser2 : IValueReader
         }
 
         ObjectTokenizer tokenizer = new ObjectTokenizer(stream, ReadMode.Dictionary, null);
-        var list = new List<PdfObject>();
+        var list = new List<Expression2>();
         while (tokenizer.MoveNext())
         {
             if (!(tokenizer.GetCurrent() is PdfKeyword))
@@ -91,11 +91,11 @@ internal sealed class DictionaryParser2 : IValueReader
                 // items. Each check rebuilds the dictionary from the whole list.
                 if (stopWhenComplete && list.Count >= requiredKeys!.Count * 2)
                 {
-                    Dictionary<InternedString, PdfObject> dictionary = BuildDictionary(list);
+                    Dictionary<InternedString, Expression2> dictionary = BuildDictionary(list);
                     bool flag2 = true;
                     foreach (InternedString key in requiredKeys!)
                     {
-                        if (!dictionary.TryGetValue(key, out PdfObject? value) || value == null)
+                        if (!dictionary.TryGetValue(key, out Expression2? value) || value == null)
                         {
                             flag2 = false;
                             break;
@@ -104,15 +104,15 @@ internal sealed class DictionaryParser2 : IValueReader
 
                     if (flag2)
                     {
-                        rssResult = new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)dictionary);
+                        rssResult = new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)dictionary);
                         return true;
                     }
                 }
             }
         }
 
-        Dictionary<InternedString, PdfObject> dictionary2 = BuildDictionary(list);
-        rssResult = new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)dictionary2);
+        Dictionary<InternedString, Expression2> dictionary2 = BuildDictionary(list);
+        rssResult = new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)dictionary2);
         return true;
     }
 
@@ -121,13 +121,13 @@ internal sealed class DictionaryParser2 : IValueReader
     /// thrown. A number, number, Reference marker run becomes one reference value keyed by (number,
     /// generation), and its two extra items are skipped. If a key repeats, the last value wins.
     /// </summary>
-    private static Dictionary<InternedString, PdfObject> BuildDictionary(List<PdfObject> items)
+    private static Dictionary<InternedString, Expression2> BuildDictionary(List<Expression2> items)
     {
-        var dictionary = new Dictionary<InternedString, PdfObject>();
+        var dictionary = new Dictionary<InternedString, Expression2>();
         InternedString key = null;
         for (int i = 0; i < items.Count; i++)
         {
-            PdfObject item = items[i];
+            Expression2 item = items[i];
             if (key == null)
             {
                 if (item is InternedString name)
@@ -165,7 +165,7 @@ internal sealed class DictionaryParser2 : IValueReader
     }
 
     [return: MaybeNull]
-    private static PdfObject PeekNext(IReadOnlyList<PdfObject> items, int i)
+    private static Expression2 PeekNext(IReadOnlyList<Expression2> items, int i)
     {
         // Returns null when i is the last index or past it, so callers can look ahead without
         // bounds checks.

@@ -5,7 +5,7 @@ sealed class DocumentInfo
     private readonly PageKey extent;
     private readonly PageKey? optionalExtent;
     private readonly System.Collections.Generic.IReadOnlyList<IValueHolder<string>> entries;
-    private readonly PdfObject payload;
+    private readonly Expression2 payload;
 
     internal DocumentInfo(PropertyMap fontMatrix)
     {
@@ -32,7 +32,7 @@ sealed class DocumentInfo
             var result = new System.Collections.Generic.List<IValueHolder<string>>(fontBBox.GetValue().Count);
             // Only text and bound entries are kept; any other kind of entry is silently dropped. A
             // missing array gives an empty list, never null.
-            foreach (PdfObject boundingBoxEntry in fontBBox.GetValue())
+            foreach (Expression2 boundingBoxEntry in fontBBox.GetValue())
             {
                 if (boundingBoxEntry is EncodedText text)
                 {
@@ -51,7 +51,7 @@ sealed class DocumentInfo
         }
         // Payload stays null when the key is absent. ReadSubroutines in DocumentLoader treats that
         // as having no subroutines.
-        if (fontMatrix.TryGet(InternedString.Payload, out PdfObject supplementEntry))
+        if (fontMatrix.TryGet(InternedString.Payload, out Expression2 supplementEntry))
         {
             payload = supplementEntry;
         }
@@ -83,7 +83,7 @@ sealed class DocumentInfo
     }
 
     [AllowNullAttribute]
-    public PdfObject Payload
+    public Expression2 Payload
     {
         get
         {

@@ -134,7 +134,7 @@ internal sealed class EncodedRecord
         firstKey = Container().TryGetAs<InternedString>(InternedString.noj, out foundFirst) ? foundFirst : InternedString.ngn;
         InternedString foundSecond;
         secondKey = Container().TryGetAs<InternedString>(InternedString.nok, out foundSecond) ? foundSecond : InternedString.ngn;
-        PdfObject value;
+        Expression2 value;
         // A key that is present but absent from the attribute map is an error and throws instead
         // of returning false.
         if (firstKey != InternedString.ngn && !attributes.TryGet(firstKey, out value))

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-internal sealed partial class EncodedText : IValueHolder<string>, PdfObject, IEquatable<PdfObject>
+internal sealed partial class EncodedText : IValueHolder<string>, Expression2, IEquatable<Expression2>
 {
     #region Fields
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -43,7 +43,7 @@ internal sealed partial class EncodedText : IValueHolder<string>, PdfObject, IEq
                 return ByteEncoder.sxl(MaybeInvalidBase64);
         }
     }
-    public bool Equals(PdfObject other)
+    public bool Equals(Expression2 other)
     {
         if (ReferenceEquals(this, other))
         {

@@ -7,11 +7,11 @@ internal static class EvaluationHelper
     /// <summary>
     /// Overwrites any existing entries under both keys. The report is wrapped before it is stored.
     /// </summary>
-    public static void RecordEvaluation(Dictionary<InternedString, PdfObject> entries, Func<PdfObject, KeyWrapper> wrap, PdfDocument.DocumentInfo info, ChannelLayout layout, decimal version)
+    public static void RecordEvaluation(Dictionary<InternedString, Expression2> entries, Func<Expression2, KeyWrapper> wrap, PdfDocument.DocumentInfo info, ChannelLayout layout, decimal version)
     {
-        entries[InternedString.nky] = (PdfObject)DocumentFactory.CreateDocument(wrap);
+        entries[InternedString.nky] = (Expression2)DocumentFactory.CreateDocument(wrap);
         CachedValue report = XmlReportBuilder.CreateXmlReport(info, version, layout);
-        KeyWrapper wrapper = wrap((PdfObject)report);
-        entries[InternedString.njf] = (PdfObject)wrapper;
+        KeyWrapper wrapper = wrap((Expression2)report);
+        entries[InternedString.njf] = (Expression2)wrapper;
     }
 }

@@ -945,12 +945,12 @@ sealed class IccBasedColorSpace : BindingResult {
     internal override int Precision() {
         return ChannelCount();
     }
-    [BindingAttribute2] public BindingResult Alternate {
+    [NonLocalized] public BindingResult Alternate {
         get {
             return alternate;
         }
     }
-    [BindingAttribute2] public System.Collections.Generic.IReadOnlyList<double> Ranges {
+    [NonLocalized] public System.Collections.Generic.IReadOnlyList<double> Ranges {
         get {
             return ranges;
         }

@@ -79,7 +79,7 @@ sealed class FontMetricsReader : ITextScanner
             fontName = InternedString.Create(StringTable.GetString(873972498));
         }
 
-        var fontMatch = new PropertyMap(new System.Collections.Generic.Dictionary<InternedString, PdfObject>{{InternedString.Type, InternedString.Font},
+        var fontMatch = new PropertyMap(new System.Collections.Generic.Dictionary<InternedString, Expression2>{{InternedString.Type, InternedString.Font},
         {InternedString.Subtype, InternedString.Type1},
         {InternedString.BaseFont, InternedString.Create(this.metrics.GetFontName())},
         {InternedString.Encoding, fontName}});

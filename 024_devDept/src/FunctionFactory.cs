@@ -50,7 +50,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 	/// operand is left for the caller. For example, with operands [3 2] 0 and lastIsIndex true,
 	/// only the array is read here and the trailing 0 is read separately.
 	/// </summary>
-	static decimal[] ReadParameterList(IReadOnlyList<PdfObject> expressions, bool lastIsIndex)
+	static decimal[] ReadParameterList(IReadOnlyList<Expression2> expressions, bool lastIsIndex)
 	{
 		// The list comes from a shared pool and must go back on every exit path. Each return first
 		// copies it with ToArray, because after Return another caller may reuse and clear it.
@@ -98,7 +98,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 	/// Throws rather than defaulting, so a malformed operand stops the operator instead of drawing
 	/// with a zero.
 	/// </summary>
-	static int ReadIntegerValue(PdfObject expression)
+	static int ReadIntegerValue(Expression2 expression)
 	{
 		if (expression is not PdfNumber scalar)
 			throw new InvalidOperationException($"expected number, got {expression}");
@@ -106,7 +106,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		return scalar.ValueAsInt();
 	}
 
-	static decimal ReadDecimalValue(PdfObject expression)
+	static decimal ReadDecimalValue(Expression2 expression)
 	{
 		if (expression is not PdfNumber scalar)
 			throw new InvalidOperationException($"expected number, got {expression}");
@@ -123,7 +123,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 	/// string-table name) arrive with no operands. Callers must treat null as "skip". Other
 	/// operators index their arguments directly and throw on a short list.
 	/// </summary>
-	public IBlobSerializer RenderAnnotations(EndMarker call, IReadOnlyList<PdfObject> arguments)
+	public IBlobSerializer RenderAnnotations(EndMarker call, IReadOnlyList<Expression2> arguments)
 	{
 		var name = call.Value();
 

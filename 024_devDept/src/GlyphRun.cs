@@ -13,7 +13,7 @@ internal sealed class GlyphRun : IDisposable
 	private readonly Lazy<Result> _result;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	[BindingAttribute2]
+	[NonLocalized]
 	private readonly DecimalSource _decimalSource;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -24,7 +24,7 @@ internal sealed class GlyphRun : IDisposable
 	private readonly EncodedRecord _record;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	[BindingAttribute2]
+	[NonLocalized]
 	private readonly IBlobCompiler _compiler;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -37,7 +37,7 @@ internal sealed class GlyphRun : IDisposable
 	private readonly Policy _policy;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	[BindingAttribute2]
+	[NonLocalized]
 	private readonly IDestinationResolver _destinationResolver;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -76,14 +76,14 @@ internal sealed class GlyphRun : IDisposable
 	}
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	[BindingAttribute2]
+	[NonLocalized]
 	public Mapping Mapper
 	{
 		get { return _mapping; }
 	}
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	[BindingAttribute2]
+	[NonLocalized]
 	public Builder Builder
 	{
 		get { return _builder; }

@@ -64,7 +64,7 @@ internal static class FunctionParser
     /// Builds an evaluator from a function object given as a stream or a dictionary. Domain is
     /// required. Types 0 and 4 also need the stream form.
     /// </summary>
-    public static Brush3 BuildNode(PdfObject source, IBlobCompiler compiler, IItemProvider provider)
+    public static Brush3 BuildNode(Expression2 source, IBlobCompiler compiler, IItemProvider provider)
         {
         PropertyMap dictionary;
         CachedValue stream = null;
@@ -204,7 +204,7 @@ internal static class FunctionParser
         List<Brush3> functions = new List<Brush3>();
         if (ByteSequenceMerger.TryGetAs<PdfArray>(dictionary, InternedString.Functions, compiler, out PdfArray functionArray))
             {
-            foreach (PdfObject item in functionArray.GetValue())
+            foreach (Expression2 item in functionArray.GetValue())
                 {
                 if (Finder.TryResolve<CachedValue>(item, compiler, out CachedValue itemStream))
                     {
@@ -281,7 +281,7 @@ internal sealed class NodeGraph
             }
         }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public PropertyMap Source =>
         source;
 
@@ -301,7 +301,7 @@ internal sealed class NodeGraph
         terminalIndex = index;
         }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public IReadOnlyList<NodeGraph> Children {
         get =>
             children;
@@ -398,7 +398,7 @@ internal sealed class CharBuffer
 
 internal static class ResolverHelpers
     {
-    public static IReadOnlyDictionary<string, TResult> BuildDictionary<TResult>(PropertyMap node, IBlobCompiler compiler, Func<PdfObject, TResult> selector) where TResult : class
+    public static IReadOnlyDictionary<string, TResult> BuildDictionary<TResult>(PropertyMap node, IBlobCompiler compiler, Func<Expression2, TResult> selector) where TResult : class
         {
         Dictionary<string, TResult> result = new Dictionary<string, TResult>();
         FillDictionary<TResult>(node, compiler, selector, result);
@@ -410,7 +410,7 @@ internal static class ResolverHelpers
     /// its value, and a null from the selector drops the entry. A repeated key keeps the last value
     /// seen. Kids are walked depth first after this node's own Names.
     /// </summary>
-    public static void FillDictionary<TResult>(PropertyMap node, IBlobCompiler compiler, Func<PdfObject, TResult> selector, Dictionary<string, TResult> result) where TResult : class
+    public static void FillDictionary<TResult>(PropertyMap node, IBlobCompiler compiler, Func<Expression2, TResult> selector, Dictionary<string, TResult> result) where TResult : class
         {
         if (ByteSequenceMerger.TryGetAs<PdfArray>(node, InternedString.Names, compiler, out PdfArray names))
             {
@@ -420,7 +420,7 @@ internal static class ResolverHelpers
                 IValueHolder<string> key = names[i] as IValueHolder<string>;
                 if (key != null)
                     {
-                    PdfObject value = names[i + 1];
+                    Expression2 value = names[i + 1];
                     TResult item = selector(value);
                     if (item != null)
                         {
@@ -432,7 +432,7 @@ internal static class ResolverHelpers
 
         if (ByteSequenceMerger.TryGetAs<PdfArray>(node, InternedString.Kids, compiler, out PdfArray kids))
             {
-            foreach (PdfObject kid in kids.GetValue())
+            foreach (Expression2 kid in kids.GetValue())
                 {
                 // Kids that do not resolve to a dictionary are ignored.
                 if (Finder.TryResolve<PropertyMap>(kid, compiler, out PropertyMap child))

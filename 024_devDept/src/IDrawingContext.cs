@@ -26,7 +26,7 @@ internal interface IDrawingContext
 
     void Load(IByteStream2 stream);
 
-    void DrawRuns(IReadOnlyList<PdfObject> runs);
+    void DrawRuns(IReadOnlyList<Expression2> runs);
 
     void FillGlyph(InternedString name);
 
@@ -71,7 +71,7 @@ internal interface IDrawingContext
 
     void StrokePath();
 
-    void SetResources(IReadOnlyDictionary<InternedString, PdfObject> resources);
+    void SetResources(IReadOnlyDictionary<InternedString, Expression2> resources);
 
     void DrawBytes(IReadOnlyList<byte> bytes);
 

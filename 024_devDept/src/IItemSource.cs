@@ -5,10 +5,10 @@ internal interface IItemSource
 {
     bool HasItem();
 
-    PdfObject GetItem();
+    Expression2 GetItem();
 
     /// <summary>
     /// Returns false when there is no item or it is not of type T.
     /// </summary>
-    bool TryGetItem<T>(out T item) where T : class, PdfObject;
+    bool TryGetItem<T>(out T item) where T : class, Expression2;
 }

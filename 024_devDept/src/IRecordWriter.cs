@@ -5,7 +5,7 @@ using System.IO;
 /// </summary>
 internal interface IRecordWriter
 {
-    void WriteHeader(PdfObject header, Stream stream);
+    void WriteHeader(Expression2 header, Stream stream);
 
     void WriteEntry(long position, int generation, byte[] data, Stream stream);
 

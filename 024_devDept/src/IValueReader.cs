@@ -9,5 +9,5 @@ internal interface IValueReader
     /// Returns false when the marker does not start a value this reader handles; value is then not
     /// meaningful.
     /// </summary>
-    bool TryReadValue(byte marker, IByteStream2 stream, out PdfObject value);
+    bool TryReadValue(byte marker, IByteStream2 stream, out Expression2 value);
 }

@@ -9,7 +9,7 @@ using System.Diagnostics;
 /// so instances with the same text behave as the same key even when they are different objects. The
 /// class is sealed, so the exact-type casts in the equality members cover every possible instance.
 /// </summary>
-internal sealed class InternedString : IValueHolder<string>, PdfObject, System.IEquatable<PdfObject>
+internal sealed class InternedString : IValueHolder<string>, Expression2, System.IEquatable<Expression2>
 {
     /// <summary>
     /// Hidden from debugger variable windows, like every field here. With several hundred static
@@ -1738,7 +1738,7 @@ internal sealed class InternedString : IValueHolder<string>, PdfObject, System.I
     }
 
     /// <summary>
-    /// Text comparison shared by Equals, Equals(PdfObject) and ==. It is ordinal and
+    /// Text comparison shared by Equals, Equals(Expression2) and ==. It is ordinal and
     /// case-sensitive. Because the class is sealed, a.EqualsKey(b) and b.EqualsKey(a) always give
     /// the same result.
     /// </summary>
@@ -1750,10 +1750,10 @@ internal sealed class InternedString : IValueHolder<string>, PdfObject, System.I
     }
 
     /// <summary>
-    /// Any other PdfObject implementation is never equal. Only an InternedString with the same text
+    /// Any other Expression2 implementation is never equal. Only an InternedString with the same text
     /// matches, which keeps this in line with Equals(object) and GetHashCode.
     /// </summary>
-    public bool Equals(PdfObject other)
+    public bool Equals(Expression2 other)
     {
         return EqualsKey(other as InternedString);
     }

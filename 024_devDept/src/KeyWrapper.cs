@@ -2,9 +2,9 @@ using System;
 using System.Diagnostics;
 
 /// <summary>
-/// Wraps a PageKey as a PdfObject; two wrappers are equal when their keys are equal.
+/// Wraps a PageKey as a Expression2; two wrappers are equal when their keys are equal.
 /// </summary>
-internal sealed class KeyWrapper : IValueHolder<PageKey>, PdfObject, IEquatable<PdfObject>
+internal sealed class KeyWrapper : IValueHolder<PageKey>, Expression2, IEquatable<Expression2>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly PageKey value;
@@ -21,7 +21,7 @@ internal sealed class KeyWrapper : IValueHolder<PageKey>, PdfObject, IEquatable<
 
     #region Methods
 
-    public bool Equals(PdfObject other)
+    public bool Equals(Expression2 other)
     {
         if (ReferenceEquals(this, other))
         {

@@ -23,7 +23,7 @@ internal sealed class LabColorSpace : BindingResult
     /// <param name="n">A vector of three values [Xn, Yn, Zn] giving the tristimulus value of the white point of the color space.</param>
     /// <param name="domain">A vector of parameter values of the color space [u, v, w]. If null, [0, 0, 0] is used.</param>
     /// <param name="range">A vector of four numbers [astart, aend, bstart, bend] defining the range of a and b components of the color space. If null, [-100 100 -100 100] is used.</param>
-    public LabColorSpace([BindingAttribute2] IReadOnlyList<double> n, [AllowNull] IReadOnlyList<double> domain, [AllowNull] IReadOnlyList<double> range) : base(ColorSpaceKind.Lab)
+    public LabColorSpace([NonLocalized] IReadOnlyList<double> n, [AllowNull] IReadOnlyList<double> domain, [AllowNull] IReadOnlyList<double> range) : base(ColorSpaceKind.Lab)
     {
         // n
         mn = (n?.Select(e => e).ToArray()) ?? throw new ArgumentNullException(nameof(n));

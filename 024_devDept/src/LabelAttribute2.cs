@@ -6,11 +6,11 @@ using System;
 [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter)]
 internal sealed class LabelAttribute2 : Attribute
 {
-    public LabelAttribute2([BindingAttribute2] string label)
+    public LabelAttribute2([NonLocalized] string label)
     {
         Label = label;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public string Label { get; private set; }
 }

@@ -26,7 +26,7 @@ internal sealed class LabelAttribute4 : Attribute
     {
     }
 
-    public LabelAttribute4([BindingAttribute2] string label)
+    public LabelAttribute4([NonLocalized] string label)
     {
         this.Label = label;
     }

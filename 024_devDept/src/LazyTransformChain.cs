@@ -93,7 +93,7 @@ internal sealed class LazyTransformChain : IResourceSource
 	{
 		return visible;
 	}
-	[BindingAttribute2]
+	[NonLocalized]
 	public PropertyMap Context => context;
 	[System.Runtime.CompilerServices.SpecialName]
 	public SamplerState __n29dece38145dac10d5c7ce64()

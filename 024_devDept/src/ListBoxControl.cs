@@ -36,13 +36,13 @@ internal sealed class ListBoxControl : NamedItemBase
         return this.style;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public IReadOnlyList<TagInfo2> Entries
     {
         get { return this.entries; }
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public IReadOnlyList<string> Labels
     {
         get { return this.labels; }

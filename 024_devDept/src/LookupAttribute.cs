@@ -7,12 +7,12 @@ using System.Diagnostics;
 [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter, AllowMultiple = true)]
 internal sealed class LookupAttribute : Attribute
 {
-	public LookupAttribute([BindingAttribute2] string key)
+	public LookupAttribute([NonLocalized] string key)
 	{
 		Key = key;
 	}
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	[BindingAttribute2]
+	[NonLocalized]
 	public string Key { get; private set; }
 }

@@ -44,7 +44,7 @@ internal sealed class MemberDescriptor
 	}
 
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public PropertyMap Kind {
 		get {
 			return kind;

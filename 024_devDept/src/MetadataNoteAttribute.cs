@@ -6,11 +6,11 @@ using System;
 [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
 internal sealed class MetadataNoteAttribute : Attribute
 {
-    public MetadataNoteAttribute([BindingAttribute2] string note)
+    public MetadataNoteAttribute([NonLocalized] string note)
     {
         Note = note;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public string Note { get; private set; }
 }

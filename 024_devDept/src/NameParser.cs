@@ -21,7 +21,7 @@ internal sealed class NameParser : IValueReader
         return _isEnabled;
     }
 
-    public bool TryReadValue(byte b, IByteStream2 reader, out PdfObject value)
+    public bool TryReadValue(byte b, IByteStream2 reader, out Expression2 value)
     {
         value = null;
         // 47 is '/'. Any other lead byte is not a name, so the reader leaves value null and

@@ -24,11 +24,11 @@ internal abstract class NamedItemBase
         this.unit = unit;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public PropertyMap Source {
         get { return source; } }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public string Label {
         get { return label; } }
 
@@ -42,7 +42,7 @@ internal abstract class NamedItemBase
         return flags;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public MediaInfo Options {
         get { return options; } }
 

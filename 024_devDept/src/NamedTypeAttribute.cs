@@ -6,15 +6,15 @@ using System;
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 internal sealed class NamedTypeAttribute : Attribute
 {
-    public NamedTypeAttribute([BindingAttribute2] string name, [BindingAttribute2] Type targetType)
+    public NamedTypeAttribute([NonLocalized] string name, [NonLocalized] Type targetType)
     {
         Name = name;
         TargetType = targetType;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public string Name { get; private set; }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public Type TargetType { get; private set; }
 }

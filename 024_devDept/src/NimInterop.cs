@@ -8,9 +8,9 @@ static class DictionaryExtensions
     /// Look for a NimDictionary: create it if it does not exist and replace it with one that
     /// is indexed properly.
     /// </summary>
-    public static Dictionary<string, PdfObject> GetOrAddSubtable(this Dictionary<InternedString, PdfObject> dict, InternedString key)
+    public static Dictionary<string, Expression2> GetOrAddSubtable(this Dictionary<InternedString, Expression2> dict, InternedString key)
     {
-        PdfObject v;
+        Expression2 v;
         // Three cases: an existing mutable table is returned as is, an existing read-only view is
         // copied and replaced, and a missing key gets a new empty table.
         if (dict.TryGetValue(key, out v))
@@ -19,20 +19,20 @@ static class DictionaryExtensions
             if (map == null)
                 throw new ApplicationException("NimDictionary holds an incorrect internal type" + v.GetType());
             // Returning the entries object itself lets callers edit the stored table in place.
-            var dd = map.GetEntries() as Dictionary<string, PdfObject>;
+            var dd = map.GetEntries() as Dictionary<string, Expression2>;
             if (dd != null)
                 return dd;
 
             // The entries are not a Dictionary, so they are copied; storing the copy under the key
             // makes later edits through the returned dictionary land in the stored table.
             dd = map.GetEntries().ToDictionary(g => g.Key, g => g.Value);
-            dict[key] = (PdfObject)PropertyMap.FromDictionary(dd);
+            dict[key] = (Expression2)PropertyMap.FromDictionary(dd);
             return dd;
         }
         else
         {
-            var d = new Dictionary<string, PdfObject>();
-            dict[key] = (PdfObject)PropertyMap.FromDictionary(d);
+            var d = new Dictionary<string, Expression2>();
+            dict[key] = (Expression2)PropertyMap.FromDictionary(d);
             return d;
         }
     }
@@ -41,27 +41,27 @@ static class DictionaryExtensions
     /// Look for a NimDictionary: create it if it does not exist and replace it with one that
     /// is indexed properly.
     /// </summary>
-    public static Dictionary<string, PdfObject> GetOrAddSubtable(this Dictionary<string, PdfObject> dict, string key)
+    public static Dictionary<string, Expression2> GetOrAddSubtable(this Dictionary<string, Expression2> dict, string key)
     {
-        PdfObject v;
+        Expression2 v;
         // Same logic as the overload keyed by InternedString, applied to plain string keys.
         if (dict.TryGetValue(key, out v))
         {
             var map = v as PropertyMap;
             if (map == null)
                 throw new ApplicationException("NimDictionary holds an incorrect internal type" + v.GetType());
-            var dd = map.GetEntries() as Dictionary<string, PdfObject>;
+            var dd = map.GetEntries() as Dictionary<string, Expression2>;
             if (dd != null)
                 return dd;
 
             dd = map.GetEntries().ToDictionary(g => g.Key, g => g.Value);
-            dict[key] = (PdfObject)PropertyMap.FromDictionary(dd);
+            dict[key] = (Expression2)PropertyMap.FromDictionary(dd);
             return dd;
         }
         else
         {
-            var d = new Dictionary<string, PdfObject>();
-            dict[key] = (PdfObject)PropertyMap.FromDictionary(d);
+            var d = new Dictionary<string, Expression2>();
+            dict[key] = (Expression2)PropertyMap.FromDictionary(d);
             return d;
         }
     }

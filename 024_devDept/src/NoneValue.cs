@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Singleton null-like value; every instance equals every other and hashes to 0.
 /// </summary>
-internal sealed class NoneValue : IValueHolder<object>, PdfObject, IEquatable<PdfObject>
+internal sealed class NoneValue : IValueHolder<object>, Expression2, IEquatable<Expression2>
 {
     private static readonly NoneValue instance = new NoneValue();
 
@@ -36,7 +36,7 @@ internal sealed class NoneValue : IValueHolder<object>, PdfObject, IEquatable<Pd
         return object.Equals(GetValue(), other.GetValue());
     }
 
-    public bool Equals(PdfObject other)
+    public bool Equals(Expression2 other)
     {
         return other is NoneValue;
     }

@@ -7,7 +7,7 @@ using System.Diagnostics;
 [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
 internal sealed class NoteAttribute2 : Attribute
 {
-    public NoteAttribute2([BindingAttribute2] string text)
+    public NoteAttribute2([NonLocalized] string text)
     {
         // The private setter keeps the note fixed after construction.
         this.Text = text;
@@ -17,6 +17,6 @@ internal sealed class NoteAttribute2 : Attribute
     /// Gets the text of the note.
     /// </summary>
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    [BindingAttribute2]
+    [NonLocalized]
     public string Text { get; private set; }
 }

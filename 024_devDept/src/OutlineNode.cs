@@ -48,7 +48,7 @@ internal class OutlineNode
         this.target = target;
         this.label = label;
         // A missing attribute map is replaced by an empty one, so Attributes() never returns null.
-        this.attributes = attributes ?? new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)new Dictionary<InternedString, PdfObject>());
+        this.attributes = attributes ?? new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)new Dictionary<InternedString, Expression2>());
         this.isOpen = isOpen;
         // The four lists are required; pass empty lists, not null, for an entry with no children,
         // annotations, marks or links.

@@ -121,7 +121,7 @@ internal sealed class PackedData : IResourceSource
         return isVisible;
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public PropertyMap Descriptor => descriptor;
 
     [System.Runtime.CompilerServices.SpecialName]

@@ -20,8 +20,8 @@ internal static class ParamFactory
         {
             throw new ArgumentOutOfRangeException(StringTable.GetString(873864742), StringTable.GetString(873864749));
         }
-        PdfObject kind = ItemLookupExtensions.FindItem(map, InternedString.nel, InternedString.nec);
-        PdfObject value = ItemLookupExtensions.FindItem(map, InternedString.nbp, InternedString.ncy);
+        Expression2 kind = ItemLookupExtensions.FindItem(map, InternedString.nel, InternedString.nec);
+        Expression2 value = ItemLookupExtensions.FindItem(map, InternedString.nbp, InternedString.ncy);
         // When kind is a name, the single dictionary is returned and index is ignored.
         if (kind is InternedString)
         {
@@ -45,6 +45,6 @@ internal static class ParamFactory
                 }
             }
         }
-        return new PropertyMap(new Dictionary<InternedString, PdfObject>());
+        return new PropertyMap(new Dictionary<InternedString, Expression2>());
     }
 }

@@ -4,7 +4,7 @@ internal static class ParameterResolvers {
   /// non-number value throws.
   /// </summary>
   public static int ResolveFirstCount( PropertyMap map ) {
-    if ( map.TryGet( InternedString.nen, out PdfObject value ) && value is PdfNumber number ) {
+    if ( map.TryGet( InternedString.nen, out Expression2 value ) && value is PdfNumber number ) {
       return number.ksk();
     }
 
@@ -12,7 +12,7 @@ internal static class ParameterResolvers {
   }
 
   public static int ResolveSecondCount( PropertyMap map ) {
-    if ( map.TryGet( InternedString.nht, out PdfObject value ) && value is PdfNumber number ) {
+    if ( map.TryGet( InternedString.nht, out Expression2 value ) && value is PdfNumber number ) {
       return number.ksk();
     }
 

@@ -156,7 +156,7 @@ internal sealed class LabelAttribute3 : System.Attribute
 	}
 
 	// This is a positional argument
-	public LabelAttribute3([BindingAttribute2] [LabelAttribute3] string text)
+	public LabelAttribute3([NonLocalized] [LabelAttribute3] string text)
 	{
 		this.Text = text;
 	}

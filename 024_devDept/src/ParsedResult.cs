@@ -10,9 +10,9 @@ internal struct ParsedResult
     private readonly InternedString _primary;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private readonly PdfObject _secondary;
+    private readonly Expression2 _secondary;
 
-    public ParsedResult(InternedString primary, PdfObject secondary)
+    public ParsedResult(InternedString primary, Expression2 secondary)
     {
         _primary = primary;
         _secondary = secondary;
@@ -31,7 +31,7 @@ internal struct ParsedResult
         return _primary;
     }
 
-    public readonly PdfObject Secondary()
+    public readonly Expression2 Secondary()
     {
         return _secondary;
     }

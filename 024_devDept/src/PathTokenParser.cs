@@ -17,7 +17,7 @@ internal sealed class PathTokenParser : IValueReader
 
     public bool IsAtEnd() => isAtEnd;
 
-    public bool TryReadValue(byte first, IByteStream2 stream, out PdfObject value)
+    public bool TryReadValue(byte first, IByteStream2 stream, out Expression2 value)
     {
         value = null;
 

@@ -241,7 +241,7 @@ internal sealed class PdfDocument : IDisposable
         return AddPage(bounds.Width(), bounds.Height());
     }
 
-    internal PdfObject WriteResource(IBlobCompiler compiler, PdfObject value)
+    internal Expression2 WriteResource(IBlobCompiler compiler, Expression2 value)
     {
         Dictionary<PageKey, KeyWrapper> resourceMap;
         if (!resourceMaps.TryGetValue(compiler, out resourceMap))
@@ -304,14 +304,14 @@ internal sealed class PdfDocument : IDisposable
         PageLayout layout = source.GetPageLayout(pageNumber);
         List<PdfPage.ImportedContent> contents = new List<PdfPage.ImportedContent>();
 
-        PdfObject contentsValue;
+        Expression2 contentsValue;
         if (layer.GetContent().TryGet(InternedString.Contents, out contentsValue))
         {
             bool wasReadable = writer.IsReadable();
             writer.SetWritable(false);
             if (contentsValue is PdfArray contentArray)
             {
-                foreach (PdfObject item in contentArray.GetValue())
+                foreach (Expression2 item in contentArray.GetValue())
                 {
                     if (item is KeyWrapper itemReference)
                     {
@@ -326,33 +326,33 @@ internal sealed class PdfDocument : IDisposable
             writer.SetWritable(wasReadable);
         }
 
-        Dictionary<InternedString, PdfObject> entries = new Dictionary<InternedString, PdfObject>();
+        Dictionary<InternedString, Expression2> entries = new Dictionary<InternedString, Expression2>();
         List<(PropertyMap, ResourceHolder2)> linkOverrides = new List<(PropertyMap, ResourceHolder2)>();
-        Dictionary<InternedString, PdfObject> resources = new Dictionary<InternedString, PdfObject>();
+        Dictionary<InternedString, Expression2> resources = new Dictionary<InternedString, Expression2>();
 
         // Ancestors are walked in list order and their MediaBox, CropBox and Rotate replace
         // earlier values. The page's own entries below override all of them.
         foreach (PropertyMap parent in layer.GetChildren())
         {
-            if (parent.TryGet(InternedString.Resources, out PdfObject inheritedResources))
+            if (parent.TryGet(InternedString.Resources, out Expression2 inheritedResources))
             {
                 MergeResources(inheritedResources, resources, compiler, resourceMap);
             }
-            if (parent.TryGet(InternedString.MediaBox, out PdfObject mediaBox))
+            if (parent.TryGet(InternedString.MediaBox, out Expression2 mediaBox))
             {
                 entries[InternedString.MediaBox] = DictionaryExtensions.ImportObject(writer, mediaBox, compiler, resourceMap, null);
             }
-            if (parent.TryGet(InternedString.CropBox, out PdfObject cropBox))
+            if (parent.TryGet(InternedString.CropBox, out Expression2 cropBox))
             {
                 entries[InternedString.CropBox] = DictionaryExtensions.ImportObject(writer, cropBox, compiler, resourceMap, null);
             }
-            if (parent.TryGet(InternedString.Rotate, out PdfObject rotate))
+            if (parent.TryGet(InternedString.Rotate, out Expression2 rotate))
             {
                 entries[InternedString.Rotate] = DictionaryExtensions.ImportObject(writer, rotate, compiler, resourceMap, null);
             }
         }
 
-        foreach (KeyValuePair<string, PdfObject> entry in layer.GetContent().GetValue())
+        foreach (KeyValuePair<string, Expression2> entry in layer.GetContent().GetValue())
         {
             // Contents was imported above, and Parent and Type are set again when the document is
             // written, so copying them here would create duplicates.
@@ -367,7 +367,7 @@ internal sealed class PdfDocument : IDisposable
             }
             else if (entry.Key == (string)InternedString.Annots)
             {
-                PdfObject annotations = entry.Value;
+                Expression2 annotations = entry.Value;
                 if (entry.Value is KeyWrapper annotationsReference)
                 {
                     ResourceHandle handle = compiler.CreateResource(annotationsReference.GetValue());
@@ -379,15 +379,15 @@ internal sealed class PdfDocument : IDisposable
                 }
                 if (annotations is PdfArray annotationArray)
                 {
-                    List<PdfObject> imported = new List<PdfObject>();
-                    foreach (PdfObject item in annotationArray.GetValue())
+                    List<Expression2> imported = new List<Expression2>();
+                    foreach (Expression2 item in annotationArray.GetValue())
                     {
                         PropertyMap annotation = ResolveMap(item, compiler);
                         if (annotation == null)
                         {
                             continue;
                         }
-                        if (annotation.TryGet(InternedString.Subtype, out PdfObject subtype)
+                        if (annotation.TryGet(InternedString.Subtype, out Expression2 subtype)
                             && subtype is InternedString subtypeName && subtypeName == InternedString.Link)
                         {
                             // With no handler, Link annotations are dropped rather than copied,
@@ -428,7 +428,7 @@ internal sealed class PdfDocument : IDisposable
             }
         }
 
-        entries[InternedString.Resources] = new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)resources);
+        entries[InternedString.Resources] = new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)resources);
         // Imported pages always take the next number after the current count. Unlike the
         // size-based AddPage, they do not fill gaps.
         PdfPage page = new PdfPage(pages.Count + 1, this, contents, entries, linkOverrides);
@@ -453,10 +453,10 @@ internal sealed class PdfDocument : IDisposable
         int nodeCount = (int)Math.Ceiling(decimal.Divide(Pages().Count, 25m));
         List<KeyWrapper> nodeReferences = new List<KeyWrapper>();
         List<List<KeyWrapper>> nodeKids = new List<List<KeyWrapper>>();
-        List<Dictionary<InternedString, PdfObject>> nodes = new List<Dictionary<InternedString, PdfObject>>();
+        List<Dictionary<InternedString, Expression2>> nodes = new List<Dictionary<InternedString, Expression2>>();
         for (int i = 0; i < nodeCount; i++)
         {
-            nodes.Add(new Dictionary<InternedString, PdfObject> { { InternedString.Type, InternedString.Pages } });
+            nodes.Add(new Dictionary<InternedString, Expression2> { { InternedString.Type, InternedString.Pages } });
             nodeKids.Add(new List<KeyWrapper>());
             nodeReferences.Add(writer.CreateItem());
         }
@@ -467,7 +467,7 @@ internal sealed class PdfDocument : IDisposable
         Dictionary<int, KeyWrapper> pageReferences = pages.ToDictionary(pair => pair.Key, pair => writer.CreateItem());
         foreach (KeyValuePair<int, PdfPage> pair in pages)
         {
-            Dictionary<InternedString, PdfObject> entries = pair.Value.Entries;
+            Dictionary<InternedString, Expression2> entries = pair.Value.Entries;
             entries[InternedString.Type] = InternedString.Page;
             // nodeIndex only grows once a leaf reaches 25 kids. The number of leaves was sized
             // from Pages().Count, so the index never runs past the last leaf.
@@ -501,7 +501,7 @@ internal sealed class PdfDocument : IDisposable
             }
             else
             {
-                List<PdfObject> streams = new List<PdfObject>();
+                List<Expression2> streams = new List<Expression2>();
                 foreach (PdfPage.PageContent content in visible)
                 {
                     streams.Add(content.Write(writer));
@@ -514,8 +514,8 @@ internal sealed class PdfDocument : IDisposable
             // back during import, so each appears only once.
             if (pair.Value.LinkOverrides != null && pair.Value.LinkOverrides.Count > 0)
             {
-                List<PdfObject> annotations = new List<PdfObject>();
-                if (entries.TryGetValue(InternedString.Annots, out PdfObject existing))
+                List<Expression2> annotations = new List<Expression2>();
+                if (entries.TryGetValue(InternedString.Annots, out Expression2 existing))
                 {
                     // This cast assumes Annots on an imported page is always a direct array.
                     // AddPage only ever stores a PdfArray there.
@@ -528,7 +528,7 @@ internal sealed class PdfDocument : IDisposable
                 entries[InternedString.Annots] = new PdfArray(annotations);
             }
 
-            nodeKids[nodeIndex].Add(writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)entries), pageReferences[pair.Key]));
+            nodeKids[nodeIndex].Add(writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)entries), pageReferences[pair.Key]));
             if (nodeKids[nodeIndex].Count >= 25)
             {
                 nodeIndex++;
@@ -547,15 +547,15 @@ internal sealed class PdfDocument : IDisposable
             nodes[i][countKey] = nodeReferences[i];
         }
 
-        Dictionary<InternedString, PdfObject> catalog = new Dictionary<InternedString, PdfObject> { { InternedString.Type, InternedString.Catalog } };
+        Dictionary<InternedString, Expression2> catalog = new Dictionary<InternedString, Expression2> { { InternedString.Type, InternedString.Catalog } };
         // A single leaf becomes the catalog's Pages root directly. It gets no Parent entry and
         // needs no intermediate tree.
         if (nodes.Count == 1)
         {
-            Dictionary<InternedString, PdfObject> rootNode = nodes[0];
+            Dictionary<InternedString, Expression2> rootNode = nodes[0];
             KeyWrapper rootNodeReference = rootNode[countKey] as KeyWrapper;
             rootNode.Remove(countKey);
-            catalog[InternedString.Pages] = writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)rootNode), rootNodeReference);
+            catalog[InternedString.Pages] = writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)rootNode), rootNodeReference);
         }
         else
         {
@@ -566,14 +566,14 @@ internal sealed class PdfDocument : IDisposable
         if (GetOutlines() != null && GetOutlines().GetSequences().Count > 0)
         {
             KeyWrapper[] items = WriteOutlineItems(GetOutlines().GetSequences(), pageReferences, null);
-            Dictionary<InternedString, PdfObject> outlineRoot = new Dictionary<InternedString, PdfObject>
+            Dictionary<InternedString, Expression2> outlineRoot = new Dictionary<InternedString, Expression2>
             {
                 { InternedString.Type, InternedString.Outlines },
                 { InternedString.Count, new PdfNumber((decimal)GetOutlines().GetSequences().Count) },
                 { InternedString.First, items[0] },
                 { InternedString.Last, items[items.Length - 1] }
             };
-            catalog[InternedString.Outlines] = writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)outlineRoot));
+            catalog[InternedString.Outlines] = writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)outlineRoot));
         }
 
         // Archival metadata is written for any conformance other than the default. The extra
@@ -591,17 +591,17 @@ internal sealed class PdfDocument : IDisposable
             }
         }
 
-        PropertyMap root = new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)catalog);
+        PropertyMap root = new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)catalog);
         KeyWrapper rootReference = writer.WriteObject(root);
         KeyWrapper infoReference = null;
         // The Info dictionary is written only when resource sharing is on and at least one field
         // is set. Producer has a default value, so it usually counts as set.
         if (GetShareResources())
         {
-            Dictionary<InternedString, PdfObject> infoEntries = GetInfo().BuildInfoDictionary();
+            Dictionary<InternedString, Expression2> infoEntries = GetInfo().BuildInfoDictionary();
             if (infoEntries.Count > 0)
             {
-                PropertyMap infoMap = new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)infoEntries);
+                PropertyMap infoMap = new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)infoEntries);
                 infoReference = writer.WriteObject(infoMap);
             }
         }
@@ -662,7 +662,7 @@ internal sealed class PdfDocument : IDisposable
         {
             OutlineItem item = items[i];
             KeyWrapper itemReference = references[i];
-            Dictionary<InternedString, PdfObject> entries = new Dictionary<InternedString, PdfObject>
+            Dictionary<InternedString, Expression2> entries = new Dictionary<InternedString, Expression2>
             {
                 { InternedString.Title, new EncodedText(item.GetTitle(), default(EncodedText.TextEncoding)) },
                 { InternedString.Count, new PdfNumber((decimal)item.GetChildren().Count) }
@@ -692,7 +692,7 @@ internal sealed class PdfDocument : IDisposable
             }
             else if (item is LinkOutlineItem linkItem)
             {
-                entries[InternedString.Action] = new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)new Dictionary<InternedString, PdfObject>
+                entries[InternedString.Action] = new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)new Dictionary<InternedString, Expression2>
                 {
                     [InternedString.S] = InternedString.URI,
                     [InternedString.URI] = new EncodedText(linkItem.GetUri(), default(EncodedText.TextEncoding))
@@ -705,7 +705,7 @@ internal sealed class PdfDocument : IDisposable
                 throw new NotSupportedException(item.GetType().Name + StringTable.Get(873972961));
             }
 
-            writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)entries), itemReference);
+            writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)entries), itemReference);
         }
         return references;
     }
@@ -724,7 +724,7 @@ internal sealed class PdfDocument : IDisposable
         switch (destination.GetFitMode())
         {
             case FitMode.XyzCoordinates:
-                return new PdfArray(new PdfObject[]
+                return new PdfArray(new Expression2[]
                 {
                     pageReference,
                     InternedString.XYZ,
@@ -732,23 +732,23 @@ internal sealed class PdfDocument : IDisposable
                     new PdfNumber(destination.GetParameters().GetY1().GetValueOrDefault())
                 });
             case FitMode.FitPage:
-                return new PdfArray(new PdfObject[] { pageReference, InternedString.Fit });
+                return new PdfArray(new Expression2[] { pageReference, InternedString.Fit });
             case FitMode.FitHorizontally:
-                return new PdfArray(new PdfObject[]
+                return new PdfArray(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitH,
                     new PdfNumber(destination.GetParameters().GetY1().GetValueOrDefault())
                 });
             case FitMode.FitVertically:
-                return new PdfArray(new PdfObject[]
+                return new PdfArray(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitV,
                     new PdfNumber(destination.GetParameters().GetX1().GetValueOrDefault())
                 });
             case FitMode.FitRectangle:
-                return new PdfArray(new PdfObject[]
+                return new PdfArray(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitR,
@@ -758,16 +758,16 @@ internal sealed class PdfDocument : IDisposable
                     new PdfNumber(destination.GetParameters().GetY2().GetValueOrDefault())
                 });
             case FitMode.FitBoundingBox:
-                return new PdfArray(new PdfObject[] { pageReference, InternedString.FitB });
+                return new PdfArray(new Expression2[] { pageReference, InternedString.FitB });
             case FitMode.FitBoundingBoxHorizontally:
-                return new PdfArray(new PdfObject[]
+                return new PdfArray(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitBH,
                     new PdfNumber(destination.GetParameters().GetX1().GetValueOrDefault())
                 });
             case FitMode.FitBoundingBoxVertically:
-                return new PdfArray(new PdfObject[]
+                return new PdfArray(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitBV,
@@ -784,8 +784,8 @@ internal sealed class PdfDocument : IDisposable
     /// </summary>
     private static PropertyMap ReplaceAction(PropertyMap annotation, ResourceHolder2 action, Dictionary<int, KeyWrapper> pageReferences)
     {
-        Dictionary<InternedString, PdfObject> entries = new Dictionary<InternedString, PdfObject>();
-        foreach (KeyValuePair<string, PdfObject> entry in annotation.GetValue())
+        Dictionary<InternedString, Expression2> entries = new Dictionary<InternedString, Expression2>();
+        foreach (KeyValuePair<string, Expression2> entry in annotation.GetValue())
         {
             InternedString key = InternedString.Get(entry.Key);
             if (!(key == InternedString.Action) && !(key == InternedString.Dest))
@@ -794,14 +794,14 @@ internal sealed class PdfDocument : IDisposable
             }
         }
         entries[InternedString.Action] = ToActionMap(action, pageReferences);
-        return new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)entries);
+        return new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)entries);
     }
 
     private static PropertyMap ToActionMap(ResourceHolder2 action, Dictionary<int, KeyWrapper> pageReferences)
     {
         if (action is UriLink uriLink)
         {
-            return new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)new Dictionary<InternedString, PdfObject>
+            return new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)new Dictionary<InternedString, Expression2>
             {
                 [InternedString.S] = InternedString.URI,
                 [InternedString.URI] = new EncodedText(uriLink.GetUri(), default(EncodedText.TextEncoding))
@@ -809,7 +809,7 @@ internal sealed class PdfDocument : IDisposable
         }
         if (action is SpaceGlyph goTo)
         {
-            return new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)new Dictionary<InternedString, PdfObject>
+            return new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)new Dictionary<InternedString, Expression2>
             {
                 [InternedString.S] = InternedString.GoTo,
                 [InternedString.D] = ToDestinationArray(goTo.GetDestination(), pageReferences)
@@ -817,7 +817,7 @@ internal sealed class PdfDocument : IDisposable
         }
         if (action is LigatureGlyph embeddedGoTo)
         {
-            return new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)new Dictionary<InternedString, PdfObject>
+            return new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)new Dictionary<InternedString, Expression2>
             {
                 [InternedString.S] = InternedString.GoToE,
                 [InternedString.F] = new EncodedText(embeddedGoTo.GetFileName(), default(EncodedText.TextEncoding)),
@@ -826,7 +826,7 @@ internal sealed class PdfDocument : IDisposable
         }
         if (action is KerningGlyph remoteGoTo)
         {
-            return new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)new Dictionary<InternedString, PdfObject>
+            return new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)new Dictionary<InternedString, Expression2>
             {
                 [InternedString.S] = InternedString.GoToR,
                 [InternedString.F] = new EncodedText(remoteGoTo.GetFileName(), default(EncodedText.TextEncoding)),
@@ -854,14 +854,14 @@ internal sealed class PdfDocument : IDisposable
     /// sides has its inner entries flattened into target itself. Otherwise the later value replaces
     /// the earlier one.
     /// </summary>
-    private void MergeResources(PdfObject value, Dictionary<InternedString, PdfObject> target, IBlobCompiler compiler, Dictionary<PageKey, KeyWrapper> resourceMap)
+    private void MergeResources(Expression2 value, Dictionary<InternedString, Expression2> target, IBlobCompiler compiler, Dictionary<PageKey, KeyWrapper> resourceMap)
     {
         PropertyMap map = ResolveMap(value, compiler);
         if (map == null)
         {
             return;
         }
-        foreach (KeyValuePair<string, PdfObject> entry in map.GetValue())
+        foreach (KeyValuePair<string, Expression2> entry in map.GetValue())
         {
             InternedString key = InternedString.Get(entry.Key);
             if (!target.ContainsKey(key))
@@ -901,7 +901,7 @@ internal sealed class PdfDocument : IDisposable
                 }
                 else
                 {
-                    foreach (KeyValuePair<string, PdfObject> inner in nested.GetValue())
+                    foreach (KeyValuePair<string, Expression2> inner in nested.GetValue())
                     {
                         // The inner keys are written at the top level of target, not inside
                         // target[key].
@@ -915,7 +915,7 @@ internal sealed class PdfDocument : IDisposable
     /// <summary>
     /// Returns null when the value is neither a dictionary nor a reference to one.
     /// </summary>
-    private static PropertyMap ResolveMap(PdfObject value, IBlobCompiler compiler)
+    private static PropertyMap ResolveMap(Expression2 value, IBlobCompiler compiler)
     {
         PropertyMap map = null;
         if (value is KeyWrapper reference)
@@ -929,7 +929,7 @@ internal sealed class PdfDocument : IDisposable
         return map;
     }
 
-    private (int, KeyWrapper) BuildPageTree(List<Dictionary<InternedString, PdfObject>> nodes, KeyWrapper parent, InternedString countKey)
+    private (int, KeyWrapper) BuildPageTree(List<Dictionary<InternedString, Expression2>> nodes, KeyWrapper parent, InternedString countKey)
     {
         int total = 0;
         KeyWrapper nodeReference = writer.CreateItem();
@@ -947,7 +947,7 @@ internal sealed class PdfDocument : IDisposable
             int groupCount = (int)Math.Ceiling(decimal.Divide(nodes.Count, groupSize));
             for (int i = 0; i < groupCount; i++)
             {
-                List<Dictionary<InternedString, PdfObject>> group = nodes.Skip(i * groupSize).Take(groupSize).ToList();
+                List<Dictionary<InternedString, Expression2>> group = nodes.Skip(i * groupSize).Take(groupSize).ToList();
                 (int count, KeyWrapper childReference) = BuildPageTree(group, nodeReference, countKey);
                 total += count;
                 kids.Add(childReference);
@@ -955,7 +955,7 @@ internal sealed class PdfDocument : IDisposable
         }
         else
         {
-            foreach (Dictionary<InternedString, PdfObject> node in nodes)
+            foreach (Dictionary<InternedString, Expression2> node in nodes)
             {
                 node[InternedString.Parent] = nodeReference;
                 // The leaf's pre-created reference is carried under countKey only until the leaf
@@ -966,11 +966,11 @@ internal sealed class PdfDocument : IDisposable
                 // Each leaf's Count is its own page count, so the sum at every level equals the
                 // number of pages below that node.
                 total += (node[InternedString.Count] as PdfNumber).ToInt32();
-                kids.Add(writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)node), reference));
+                kids.Add(writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)node), reference));
             }
         }
 
-        Dictionary<InternedString, PdfObject> entries = new Dictionary<InternedString, PdfObject>
+        Dictionary<InternedString, Expression2> entries = new Dictionary<InternedString, Expression2>
         {
             { InternedString.Type, InternedString.Pages },
             { InternedString.Kids, new PdfArray(kids) },
@@ -981,7 +981,7 @@ internal sealed class PdfDocument : IDisposable
             entries[InternedString.Parent] = parent;
         }
         // The returned total lets the caller add up counts without reading back written nodes.
-        return (total, writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>)entries), nodeReference));
+        return (total, writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)entries), nodeReference));
     }
 
     public sealed class DocumentInfo
@@ -1078,9 +1078,9 @@ internal sealed class PdfDocument : IDisposable
         /// <summary>
         /// Only non-null fields are written. An empty string is still written.
         /// </summary>
-        internal Dictionary<InternedString, PdfObject> BuildInfoDictionary()
+        internal Dictionary<InternedString, Expression2> BuildInfoDictionary()
         {
-            Dictionary<InternedString, PdfObject> entries = new Dictionary<InternedString, PdfObject>();
+            Dictionary<InternedString, Expression2> entries = new Dictionary<InternedString, Expression2>();
             if (GetTitle() != null)
             {
                 entries[InternedString.Title] = new EncodedText(GetTitle(), default(EncodedText.TextEncoding));
@@ -1129,7 +1129,7 @@ internal sealed class PdfDocument : IDisposable
             entryWriter = writer ?? throw new ArgumentNullException(StringTable.Get(873971929));
         }
 
-        [BindingAttribute2]
+        [NonLocalized]
         public ObjectHandle Handle
         {
             get
@@ -1138,7 +1138,7 @@ internal sealed class PdfDocument : IDisposable
             }
         }
 
-        [BindingAttribute2]
+        [NonLocalized]
         public ITextScanner Writer
         {
             get

@@ -16,7 +16,7 @@ internal sealed class PercentTokenParser : IValueReader
 
     public bool IsAtEnd() => isAtEnd;
 
-    public bool TryReadValue(byte first, IByteStream2 stream, out PdfObject value)
+    public bool TryReadValue(byte first, IByteStream2 stream, out Expression2 value)
     {
         value = null;
 

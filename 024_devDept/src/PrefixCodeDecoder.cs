@@ -77,7 +77,7 @@ internal sealed class PrefixCodeDecoder
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyDictionary<int, string> Names
 	{
 		get
@@ -86,7 +86,7 @@ internal sealed class PrefixCodeDecoder
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyList<CodeEntry> Entries
 	{
 		get
@@ -95,7 +95,7 @@ internal sealed class PrefixCodeDecoder
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyList<CodeGroup> Groups
 	{
 		get
@@ -104,7 +104,7 @@ internal sealed class PrefixCodeDecoder
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyDictionary<int, SegmentInfo> ByKey
 	{
 		get

@@ -8,37 +8,37 @@ using System.Runtime.CompilerServices;
 /// Immutable map. With and Without build a new map and never alter this one.
 /// </summary>
 internal sealed class PropertyMap : 
-  IValueHolder<IReadOnlyDictionary<string, PdfObject>>,
-  PdfObject,
-  IEquatable<PdfObject>,
+  IValueHolder<IReadOnlyDictionary<string, Expression2>>,
+  Expression2,
+  IEquatable<Expression2>,
   IEquatable<PropertyMap>
 {
   [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-  private readonly IReadOnlyDictionary<string, PdfObject> entries;
+  private readonly IReadOnlyDictionary<string, Expression2> entries;
 
   /// <summary>
   /// Copies into a fresh dictionary, so later changes to source do not show here. If two keys
   /// convert to the same string, the later one in enumeration wins.
   /// </summary>
-  public PropertyMap (IReadOnlyDictionary<InternedString, PdfObject> source)
+  public PropertyMap (IReadOnlyDictionary<InternedString, Expression2> source)
   {
     if (source == null)
       throw new ArgumentNullException (StringTable.lha (873967015));
-    Dictionary<string, PdfObject> dictionary = new Dictionary<string, PdfObject> (source.Count);
-    foreach (KeyValuePair<InternedString, PdfObject> keyValuePair in (IEnumerable<KeyValuePair<InternedString, PdfObject>>) source)
+    Dictionary<string, Expression2> dictionary = new Dictionary<string, Expression2> (source.Count);
+    foreach (KeyValuePair<InternedString, Expression2> keyValuePair in (IEnumerable<KeyValuePair<InternedString, Expression2>>) source)
       dictionary[keyValuePair.Key.__n35b49398c8deed77254ffb79()] = keyValuePair.Value;
-    this.entries = (IReadOnlyDictionary<string, PdfObject>) dictionary;
+    this.entries = (IReadOnlyDictionary<string, Expression2>) dictionary;
   }
 
   /// <summary>
   /// Stores the dictionary without copying. Only With, Without and FromDictionary call it.
   /// </summary>
-  private PropertyMap (IReadOnlyDictionary<string, PdfObject> values) => this.entries = values;
+  private PropertyMap (IReadOnlyDictionary<string, Expression2> values) => this.entries = values;
 
   [SpecialName]
-  public IReadOnlyDictionary<string, PdfObject> __n35b49398c8deed77254ffb79() => this.entries;
+  public IReadOnlyDictionary<string, Expression2> __n35b49398c8deed77254ffb79() => this.entries;
 
-  public bool TryGet (InternedString key, out PdfObject value)
+  public bool TryGet (InternedString key, out Expression2 value)
   {
     if (key == null)
       throw new ArgumentNullException (StringTable.lha (873966994));
@@ -49,10 +49,10 @@ internal sealed class PropertyMap :
   /// Returns false with value set to default both when the key is absent and when the stored object
   /// is not a T.
   /// </summary>
-  public bool TryGetAs<T> (InternedString key, out T value) where T : PdfObject
+  public bool TryGetAs<T> (InternedString key, out T value) where T : Expression2
   {
     value = default (T);
-    PdfObject found;
+    Expression2 found;
     T obj;
     if (this.TryGet (key, out found) && (object) found is T)
       obj = (T) (object) found;
@@ -64,23 +64,23 @@ internal sealed class PropertyMap :
 
   public bool ContainsKey2 (InternedString key) => this.__n35b49398c8deed77254ffb79().ContainsKey (key.__n35b49398c8deed77254ffb79());
 
-  public PropertyMap With (InternedString key, PdfObject value) => this.With (key.__n35b49398c8deed77254ffb79(), value);
+  public PropertyMap With (InternedString key, Expression2 value) => this.With (key.__n35b49398c8deed77254ffb79(), value);
 
   /// <summary>
   /// Capacity is Count + 1 to fit a new key. If the key already exists, its value is replaced and
   /// the count stays the same.
   /// </summary>
-  public PropertyMap With (string key, PdfObject value)
+  public PropertyMap With (string key, Expression2 value)
   {
     if (key == null)
       throw new ArgumentNullException (StringTable.lha (873967001));
     if (value == null)
       throw new ArgumentNullException (StringTable.lha (873966980));
-    Dictionary<string, PdfObject> dictionary = new Dictionary<string, PdfObject> (this.__n35b49398c8deed77254ffb79().Count + 1);
-    foreach (KeyValuePair<string, PdfObject> keyValuePair in (IEnumerable<KeyValuePair<string, PdfObject>>) this.__n35b49398c8deed77254ffb79())
+    Dictionary<string, Expression2> dictionary = new Dictionary<string, Expression2> (this.__n35b49398c8deed77254ffb79().Count + 1);
+    foreach (KeyValuePair<string, Expression2> keyValuePair in (IEnumerable<KeyValuePair<string, Expression2>>) this.__n35b49398c8deed77254ffb79())
       dictionary[keyValuePair.Key] = keyValuePair.Value;
     dictionary[key] = value;
-    return new PropertyMap ((IReadOnlyDictionary<string, PdfObject>) dictionary);
+    return new PropertyMap ((IReadOnlyDictionary<string, Expression2>) dictionary);
   }
 
   public PropertyMap Without (InternedString key) => this.Without (key.__n35b49398c8deed77254ffb79());
@@ -95,25 +95,25 @@ internal sealed class PropertyMap :
     keyFilter.Key = key;
     if (keyFilter.Key == null)
       throw new ArgumentNullException (StringTable.lha (873967091));
-    Dictionary<string, PdfObject> dictionary = new Dictionary<string, PdfObject> (this.__n35b49398c8deed77254ffb79().ContainsKey (keyFilter.Key) ? this.__n35b49398c8deed77254ffb79().Count - 1 : this.__n35b49398c8deed77254ffb79().Count);
-    using (IEnumerator<KeyValuePair<string, PdfObject>> enumerator = System.Linq.Enumerable.Where<KeyValuePair<string, PdfObject>> ((IEnumerable<KeyValuePair<string, PdfObject>>) this.__n35b49398c8deed77254ffb79(), keyFilter.Filter ?? (keyFilter.Filter = new Func<KeyValuePair<string, PdfObject>, bool> (keyFilter.IsNotKey))).GetEnumerator ())
+    Dictionary<string, Expression2> dictionary = new Dictionary<string, Expression2> (this.__n35b49398c8deed77254ffb79().ContainsKey (keyFilter.Key) ? this.__n35b49398c8deed77254ffb79().Count - 1 : this.__n35b49398c8deed77254ffb79().Count);
+    using (IEnumerator<KeyValuePair<string, Expression2>> enumerator = System.Linq.Enumerable.Where<KeyValuePair<string, Expression2>> ((IEnumerable<KeyValuePair<string, Expression2>>) this.__n35b49398c8deed77254ffb79(), keyFilter.Filter ?? (keyFilter.Filter = new Func<KeyValuePair<string, Expression2>, bool> (keyFilter.IsNotKey))).GetEnumerator ())
     {
       while (enumerator.MoveNext ())
       {
-        KeyValuePair<string, PdfObject> current = enumerator.Current;
+        KeyValuePair<string, Expression2> current = enumerator.Current;
         dictionary[current.Key] = current.Value;
       }
     }
-    return new PropertyMap ((IReadOnlyDictionary<string, PdfObject>) dictionary);
+    return new PropertyMap ((IReadOnlyDictionary<string, Expression2>) dictionary);
   }
 
   /// <summary>
   /// Wraps the caller's dictionary without copying, so later changes the caller makes through
   /// another reference will show through this map.
   /// </summary>
-  public static PropertyMap FromDictionary (IReadOnlyDictionary<string, PdfObject> values) => new PropertyMap (values ?? throw new ArgumentNullException (StringTable.lha (873967102)));
+  public static PropertyMap FromDictionary (IReadOnlyDictionary<string, Expression2> values) => new PropertyMap (values ?? throw new ArgumentNullException (StringTable.lha (873967102)));
 
-  public bool Equals (PdfObject other) => this.Equals (other as PropertyMap);
+  public bool Equals (Expression2 other) => this.Equals (other as PropertyMap);
 
   /// <summary>
   /// The comparison ignores order. It checks the counts first, then looks up every key of other
@@ -127,9 +127,9 @@ internal sealed class PropertyMap :
       return true;
     if (this.__n35b49398c8deed77254ffb79().Count != other.__n35b49398c8deed77254ffb79().Count)
       return false;
-    foreach (KeyValuePair<string, PdfObject> keyValuePair in (IEnumerable<KeyValuePair<string, PdfObject>>) other.__n35b49398c8deed77254ffb79())
+    foreach (KeyValuePair<string, Expression2> keyValuePair in (IEnumerable<KeyValuePair<string, Expression2>>) other.__n35b49398c8deed77254ffb79())
     {
-      PdfObject value;
+      Expression2 value;
       if (!this.__n35b49398c8deed77254ffb79().TryGetValue (keyValuePair.Key, out value) || !value.Equals (keyValuePair.Value))
         return false;
     }
@@ -139,25 +139,25 @@ internal sealed class PropertyMap :
   /// <summary>
   /// Pairs appear in the dictionary's enumeration order.
   /// </summary>
-  public override string ToString () => string.Join (StringTable.lha (873895944), System.Linq.Enumerable.Select<KeyValuePair<string, PdfObject>, string> ((IEnumerable<KeyValuePair<string, PdfObject>>) this.__n35b49398c8deed77254ffb79(), PropertyMap.PairFormatter.CachedFormat ?? (PropertyMap.PairFormatter.CachedFormat = new Func<KeyValuePair<string, PdfObject>, string> (PropertyMap.PairFormatter.Instance.FormatPair))));
+  public override string ToString () => string.Join (StringTable.lha (873895944), System.Linq.Enumerable.Select<KeyValuePair<string, Expression2>, string> ((IEnumerable<KeyValuePair<string, Expression2>>) this.__n35b49398c8deed77254ffb79(), PropertyMap.PairFormatter.CachedFormat ?? (PropertyMap.PairFormatter.CachedFormat = new Func<KeyValuePair<string, Expression2>, string> (PropertyMap.PairFormatter.Instance.FormatPair))));
 
   [Serializable]
   private sealed class PairFormatter
   {
-    public static Func<KeyValuePair<string, PdfObject>, string> CachedFormat;
+    public static Func<KeyValuePair<string, Expression2>, string> CachedFormat;
     public static readonly PropertyMap.PairFormatter Instance = new PropertyMap.PairFormatter ();
 
     public PairFormatter ()
     {
     }
 
-    internal string FormatPair (KeyValuePair<string, PdfObject> pair) => string.Format (StringTable.lha (873967030), (object) pair.Key, (object) pair.Value);
+    internal string FormatPair (KeyValuePair<string, Expression2> pair) => string.Format (StringTable.lha (873967030), (object) pair.Key, (object) pair.Value);
   }
 
   private sealed class KeyFilter
   {
     public string Key;
-    public Func<KeyValuePair<string, PdfObject>, bool> Filter;
+    public Func<KeyValuePair<string, Expression2>, bool> Filter;
 
     public KeyFilter ()
     {
@@ -166,6 +166,6 @@ internal sealed class PropertyMap :
     /// <summary>
     /// Ordinal string comparison against the key being removed.
     /// </summary>
-    internal bool IsNotKey (KeyValuePair<string, PdfObject> pair) => !pair.Key.Equals (this.Key);
+    internal bool IsNotKey (KeyValuePair<string, Expression2> pair) => !pair.Key.Equals (this.Key);
   }
 }

@@ -30,7 +30,7 @@ internal sealed class QuadFormatReader : ICursorFactory
     /// </summary>
     private static RotatedRectangle ReadRectangle(PropertyMap map)
     {
-        PdfObject value;
+        Expression2 value;
         if (!map.TryGet(InternedString.nfc, out value))
         {
             throw new ImageFormatException(string.Format(StringTable.lha(873967780), map));

@@ -8,7 +8,7 @@ internal static class ReferenceResolver
     /// </summary>
     private static bool TryResolveArray(PropertyMap map, IModelRepository repository, IBlobCompiler compiler, out PdfArray array)
     {
-        PdfObject value = ItemLookupExtensions.FindItem(map, InternedString.nas, InternedString.nbh);
+        Expression2 value = ItemLookupExtensions.FindItem(map, InternedString.nas, InternedString.nbh);
         PdfArray resolved;
         InternedString reference;
         // A direct array wins. The repository is consulted only when the item is not an array but

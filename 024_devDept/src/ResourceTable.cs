@@ -50,7 +50,7 @@ internal sealed partial class ResourceTable
     private string GetText(InternedString a, PropertyMap b)
     {
         string result = null;
-        if (b.TryGet(a, out PdfObject pdfObject))
+        if (b.TryGet(a, out Expression2 pdfObject))
         {
             if (pdfObject is EncodedText encodedText)
             {
@@ -82,7 +82,7 @@ internal sealed partial class ResourceTable
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private System.Collections.Generic.Dictionary<PageKey, MemberDescriptor> membersByPage;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private System.Collections.Generic.IEnumerator<PdfObject> objectEnumerator;
+        private System.Collections.Generic.IEnumerator<Expression2> objectEnumerator;
 
         /// <summary>
         /// Records the creating thread so that GetEnumerator hands out this same object only on

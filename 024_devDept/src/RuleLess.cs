@@ -55,18 +55,18 @@ sealed class DecimalRange : IBlobSerializer
 
 static class ItemLookupExtensions {
 	[AllowNull]
-	public static PdfObject FindItem(this PropertyMap a, InternedString p)
+	public static Expression2 FindItem(this PropertyMap a, InternedString p)
 	{
-		PdfObject sh;
+		Expression2 sh;
 		if(a.TryGet(p,out sh))
 			return sh;
 		return null;
 	}
 
 	[AllowNull]
-	public static PdfObject FindItem(this PropertyMap a,InternedString p1,InternedString p2)
+	public static Expression2 FindItem(this PropertyMap a,InternedString p1,InternedString p2)
 	{
-		PdfObject sh;
+		Expression2 sh;
 		if(a.TryGet(p1,out sh))
 			return sh;
 		if(a.TryGet(p2,out sh))
@@ -108,11 +108,11 @@ static class ItemLookupExtensions {
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975303));
 		return a.FindItem(p) as InternedString;
 	}
-	public static bool TryGetItem<T>(this PropertyMap model, InternedString p1,IBlobCompiler p2,out T item) where T : PdfObject
+	public static bool TryGetItem<T>(this PropertyMap model, InternedString p1,IBlobCompiler p2,out T item) where T : Expression2
 	{
 		item=null;
 		// Succeeds only if the key exists and Finder.vjv turns its value into a T.
-		if(model.TryGet(p1,out PdfObject d) && Finder.vjv<T>(d, p2, out T typedValue)) {
+		if(model.TryGet(p1,out Expression2 d) && Finder.vjv<T>(d, p2, out T typedValue)) {
 			item=typedValue;
 			return true;
 		}

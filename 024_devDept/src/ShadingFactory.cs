@@ -7,7 +7,7 @@ using System.Linq;
 /// </summary>
 internal static class ShadingFactory
 {
-    public static ColorTransformBase CreateShading(PdfObject source, IBlobCompiler compiler, IModelRepository repository, IItemProvider provider)
+    public static ColorTransformBase CreateShading(Expression2 source, IBlobCompiler compiler, IModelRepository repository, IItemProvider provider)
     {
         PropertyMap dictionary = null;
         BindingResult colorSpace;
@@ -115,7 +115,7 @@ internal static class ShadingFactory
     /// Function may be a single function or an array of functions. Either form yields an array, so
     /// callers always index the result the same way. A single function becomes a one-element array.
     /// </summary>
-    private static Brush3[] ParseFunctions(PdfObject source, IBlobCompiler compiler, IItemProvider provider)
+    private static Brush3[] ParseFunctions(Expression2 source, IBlobCompiler compiler, IItemProvider provider)
     {
         // If the value resolves to an array, each element is parsed as its own function, in order.
         // An empty array gives an empty result, not an exception.

@@ -4,7 +4,7 @@ using System.Diagnostics;
 /// <summary>
 /// Every instance is the one shared object, so any two tokens compare equal by type alone.
 /// </summary>
-internal sealed class SingletonToken : PdfObject, IEquatable<PdfObject>
+internal sealed class SingletonToken : Expression2, IEquatable<Expression2>
 {
     private SingletonToken() { }
 
@@ -19,7 +19,7 @@ internal sealed class SingletonToken : PdfObject, IEquatable<PdfObject>
         return instance;
     }
 
-    public bool Equals(PdfObject other)
+    public bool Equals(Expression2 other)
     {
         // The reference check is a shortcut; the type test below already makes the answer true for
         // the single instance.

@@ -130,7 +130,7 @@ internal sealed class NestedBuilderStack
 			this.frameIndex = frameIndex;
 			this.name = name;
 			// A null property map is replaced by an empty one so lookups never need a null check.
-			this.properties = (properties ?? new PropertyMap(new Dictionary<InternedString, PdfObject>()));
+			this.properties = (properties ?? new PropertyMap(new Dictionary<InternedString, Expression2>()));
 		}
 
 
@@ -215,7 +215,7 @@ internal sealed class NestedBuilderStack
 			List<InternedString> references = new List<InternedString>();
 			if (this.properties.TryGetAs<PdfArray>(InternedString.myb, out PdfArray referenceArray))
 			{
-				foreach (PdfObject item in referenceArray.__n35b49398c8deed77254ffb79())
+				foreach (Expression2 item in referenceArray.__n35b49398c8deed77254ffb79())
 				{
 					// Non-name entries in the reference array are skipped.
 					if (item is InternedString reference)

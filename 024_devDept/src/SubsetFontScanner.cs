@@ -51,7 +51,7 @@ internal sealed class SubsetFontScanner : ITextScanner
 	{
 		bno usedCharacters = new bno(glyphCodes.Keys.ToList());
 		CachedValue fontFile = BlobFactory.CreateBlob(PackageSerializer.Serialize(fontBytes.ToArray(), usedCharacters));
-		KeyWrapper fontFileReference = context.__nbe7971179e183db403eab336((PdfObject)fontFile);
+		KeyWrapper fontFileReference = context.__nbe7971179e183db403eab336((Expression2)fontFile);
 		InternedString baseFont = InternedString.nru(fontData.aahm().juh().vku());
 		PostTable postTable = fontData.aahm().jui();
 		brg horizontalHeader = fontData.aahm().jud();
@@ -59,7 +59,7 @@ internal sealed class SubsetFontScanner : ITextScanner
 		// Converts font units to the 1000-unit glyph space; 2048 units per em gives a scale of
 		// about 0.488.
 		decimal scale = 1000m / (decimal)fontData.aahm().jub().eyq();
-		Dictionary<InternedString, PdfObject> descriptor = new Dictionary<InternedString, PdfObject>
+		Dictionary<InternedString, Expression2> descriptor = new Dictionary<InternedString, Expression2>
 		{
 			{ InternedString.nqa, InternedString.nfd },
 			{ InternedString.nfj, baseFont },
@@ -103,8 +103,8 @@ internal sealed class SubsetFontScanner : ITextScanner
 		// The unicode map lets extracted text map the custom codes back to the original
 		// characters.
 		CachedValue toUnicode = BlobFactory.CreateBlob(PayloadWriter.SerializeCharMap(glyphCodes));
-		KeyWrapper toUnicodeReference = context.__nbe7971179e183db403eab336((PdfObject)toUnicode);
-		PropertyMap font = new PropertyMap(new Dictionary<InternedString, PdfObject>
+		KeyWrapper toUnicodeReference = context.__nbe7971179e183db403eab336((Expression2)toUnicode);
+		PropertyMap font = new PropertyMap(new Dictionary<InternedString, Expression2>
 		{
 			{ InternedString.nqa, InternedString.nfb },
 			{ InternedString.nou, InternedString.npw },

@@ -23,7 +23,7 @@ internal sealed class TableReader : Canvas2
 
         // A name before any number is recorded with code -1.
         int code = -1;
-        foreach (PdfObject item in array.__n35b49398c8deed77254ffb79())
+        foreach (Expression2 item in array.__n35b49398c8deed77254ffb79())
         {
             PdfNumber number = item as PdfNumber;
             if (number != null)

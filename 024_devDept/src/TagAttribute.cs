@@ -10,12 +10,12 @@ internal sealed class TagAttribute : Attribute
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string tag;
     
-    public TagAttribute([BindingAttribute2]string value)
+    public TagAttribute([NonLocalized]string value)
     {
         Tag = value;
     }
 
-    [DebuggerBrowsable(DebuggerBrowsableState.Never), BindingAttribute2]
+    [DebuggerBrowsable(DebuggerBrowsableState.Never), NonLocalized]
     public string Tag
     {
         get => tag;

@@ -16,19 +16,19 @@ internal sealed class TagAttribute2 : Attribute
     /// <summary>
     /// The single-argument form leaves IsEnabled false.
     /// </summary>
-    public TagAttribute2([BindingAttribute2] string text)
+    public TagAttribute2([NonLocalized] string text)
         : this(text, false)
     {
     }
 
-    public TagAttribute2([BindingAttribute2] string text, bool isEnabled)
+    public TagAttribute2([NonLocalized] string text, bool isEnabled)
     {
         Label = text;
         SetEnabled(isEnabled);
     }
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    [BindingAttribute2]
+    [NonLocalized]
     public string Label
     {
         get

@@ -7,13 +7,13 @@ using System.Collections.Generic;
 internal sealed class LabelAttribute : Attribute
 {
 
-	public LabelAttribute([BindingAttribute2] string label)
+	public LabelAttribute([NonLocalized] string label)
 	{
 		this.Label = label;
 	}
 
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public string Label { get; private set; }
 }
 

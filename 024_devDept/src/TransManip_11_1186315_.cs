@@ -14,7 +14,7 @@ internal sealed class ComponentTriple
 		{
 			throw new ArgumentNullException(StringTable.lha(873955989));
 		}
-		PdfObject value;
+		Expression2 value;
 		PdfArray components = null;
 		if (properties.TryGet(InternedString.nrb, out value))
 		{

@@ -27,7 +27,7 @@ internal sealed class TransferItem : IBlobSerializer
         return StringTable.GetString(873881625);
     }
 
-    [BindingAttribute2]
+    [NonLocalized]
     public InternedString Source
     {
         get

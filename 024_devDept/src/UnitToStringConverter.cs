@@ -455,7 +455,7 @@ internal static class PayloadWriter
 			StreamEncoder.abgz(memStream);
 			encoder.__nbe7971179e183db403eab336(InternedString.nae, memStream);
 			var dataDef = new PropertyMap(
-				new Dictionary<InternedString, PdfObject>
+				new Dictionary<InternedString, Expression2>
 				{
 					{InternedString.nmt, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.cad)},
 					{InternedString.nks, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.cad)},

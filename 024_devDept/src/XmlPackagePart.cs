@@ -11,7 +11,7 @@ internal sealed class XmlPackagePart
 
 	private readonly CachedValue item;
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public CachedValue Item => item;
 
 	internal XmlPackagePart(CachedValue value, IItemProvider provider, IBlobCompiler blobCompiler)

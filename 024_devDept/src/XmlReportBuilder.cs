@@ -71,19 +71,19 @@ internal static class XmlReportBuilder
         // The Length entry must be the UTF-8 byte count, not the character count. For example, a
         // title holding "é" counts as one character but two bytes.
         byte[] bytes = Encoding.UTF8.GetBytes(packet);
-        return new CachedValue(new PropertyMap((IReadOnlyDictionary<InternedString, PdfObject>) new Dictionary<InternedString, PdfObject>()
+        return new CachedValue(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>) new Dictionary<InternedString, Expression2>()
         {
           {
             InternedString.Type,
-            (PdfObject) InternedString.Metadata
+            (Expression2) InternedString.Metadata
           },
           {
             InternedString.Subtype,
-            (PdfObject) InternedString.Xml
+            (Expression2) InternedString.Xml
           },
           {
             InternedString.Length,
-            (PdfObject) new PdfNumber((Decimal) bytes.Length)
+            (Expression2) new PdfNumber((Decimal) bytes.Length)
           }
         }), bytes);
     }

@@ -278,7 +278,7 @@ internal interface IByteStream : IStreamBuffer, IHandleProvider, IDisposableChai
 /// T is covariant, so a holder of a derived type can be used where a holder of its base type is
 /// expected.
 /// </summary>
-internal interface IValueHolder<out T> : PdfObject, System.IEquatable<PdfObject>
+internal interface IValueHolder<out T> : Expression2, System.IEquatable<Expression2>
 {
     T GetValue();
 }

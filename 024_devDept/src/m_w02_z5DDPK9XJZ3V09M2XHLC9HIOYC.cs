@@ -372,8 +372,8 @@ internal interface IDataBuffer : IDisposable
   bool IsReadable();
   void SetWritable(bool writable);
   Stream OpenStream();
-  KeyWrapper Wrap(PdfObject item);
-  KeyWrapper Wrap(PdfObject item, KeyWrapper key);
+  KeyWrapper Wrap(Expression2 item);
+  KeyWrapper Wrap(Expression2 item, KeyWrapper key);
   KeyWrapper CreateItem();
   void SetLimit(decimal limit);
   void Connect(KeyWrapper source, KeyWrapper target);
@@ -412,7 +412,7 @@ internal enum TextEncodingKind
 internal interface IBlobCompiler : IBaseCommon, IItemSource, IDisposable
 {
   ResourceHandle CreateResource(PageKey key);
-  void Bind(PageKey key, PdfObject item);
+  void Bind(PageKey key, Expression2 item);
 }
 
 internal enum TokenKind

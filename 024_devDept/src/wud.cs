@@ -327,7 +327,7 @@ internal struct LayoutBounds
 
 internal interface ITransformer
 {
-	PdfObject Transform(PageKey key, PdfObject source);
+	Expression2 Transform(PageKey key, Expression2 source);
 }
 
 internal interface IItemProvider : IItemProvider2
@@ -597,7 +597,7 @@ internal enum FormFieldKind
 internal interface IAnnotationRenderer
 {
 	[AllowNull]
-	IBlobSerializer RenderAnnotations(EndMarker marker, IReadOnlyList<PdfObject> annotations);
+	IBlobSerializer RenderAnnotations(EndMarker marker, IReadOnlyList<Expression2> annotations);
 }
 
 /// <summary>

@@ -1,0 +1,7 @@
+/// <summary>
+/// Any object read from a PDF file: a number, name, string, array, dictionary, stream or
+/// reference. Values expose their content through IValueHolder or IValueProvider.
+/// </summary>
+internal interface Expression2
+{
+}
