@@ -15,14 +15,6 @@ internal interface IDisplayInfo : ILevelCounter
     void SetDescription(string description);
 }
 
-/// <summary>
-/// Covariant in T, so a provider of a derived type can stand in for one of a base type.
-/// </summary>
-internal interface IValueProvider<out T> : Expression2, IEquatable<Expression2>
-{
-    T GetValue();
-}
-
 internal interface IConverter3
 {
     IReader Convert(ValueDictionary values);

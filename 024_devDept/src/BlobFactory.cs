@@ -34,9 +34,9 @@ static class BlobFactory
     {
         byte[] csBytes = DecodeBytes(eexecBytes);
         var dictValues = new System.Collections.Generic.Dictionary<InternedString, Expression2>();
-        dictValues.Add(InternedString.Length1, new PdfNumber(csBytes.Length));
-        dictValues.Add(InternedString.Length2, new PdfNumber(eexecBytes.Length));
-        dictValues.Add(InternedString.Filter, new PdfArray(new InternedString[] { InternedString.FlateDecode }));
+        dictValues.Add(InternedString.Length1, new NumericObject(csBytes.Length));
+        dictValues.Add(InternedString.Length2, new NumericObject(eexecBytes.Length));
+        dictValues.Add(InternedString.Filter, new ReadOnlyCommandList(new InternedString[] { InternedString.FlateDecode }));
         var dict = new PropertyMap(dictValues);
         return new CachedValue(dict, csBytes);
     }

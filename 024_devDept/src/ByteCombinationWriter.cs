@@ -1,12 +1,12 @@
-internal sealed class ByteCombinationWriter : IRenderPass<PdfNumber>
+internal sealed class ByteCombinationWriter : IRenderPass<NumericObject>
 {
     public ByteCombinationWriter()
     {
     }
 
-    public void Visit(PdfNumber value, IItemSource source, ResultBuilder builder)
+    public void Visit(NumericObject value, IItemSource source, ResultBuilder builder)
     {
-        for (int rangeIndex = 0; rangeIndex < value.ksk(); rangeIndex++)
+        for (int rangeIndex = 0; rangeIndex < value.ToInt(); rangeIndex++)
         {
             if (!source.TryGetItem<Bound>(out Bound start))
             {
@@ -24,9 +24,9 @@ internal sealed class ByteCombinationWriter : IRenderPass<PdfNumber>
             }
 
             System.Collections.Generic.List<byte> destination = null;
-            PdfArray destinations = null;
+            ReadOnlyCommandList destinations = null;
             Expression2 item = source.GetItem();
-            if (item is PdfArray array)
+            if (item is ReadOnlyCommandList array)
             {
                 destinations = array;
             }
@@ -34,7 +34,7 @@ internal sealed class ByteCombinationWriter : IRenderPass<PdfNumber>
             {
                 destination = System.Linq.Enumerable.ToList(bound.aakw());
             }
-            else if (item is PdfNumber)
+            else if (item is NumericObject)
             {
                 throw new System.NotImplementedException(StringTable.lha(873968082));
             }
@@ -55,7 +55,7 @@ internal sealed class ByteCombinationWriter : IRenderPass<PdfNumber>
             if (destinations != null)
             {
                 int index = 0;
-                var entries = destinations.__n35b49398c8deed77254ffb79();
+                var entries = destinations.GetValue();
                 while (!done && index < entries.Count)
                 {
                     if (Compare(current, last) >= 0)
@@ -66,7 +66,7 @@ internal sealed class ByteCombinationWriter : IRenderPass<PdfNumber>
                     Expression2 entry = entries[index];
                     if (entry is InternedString name)
                     {
-                        builder.AddName(current, name.__n35b49398c8deed77254ffb79());
+                        builder.AddName(current, name.GetValue());
                     }
                     else if (entry is Bound entryBound)
                     {

@@ -26,7 +26,7 @@ internal static class ByteSequenceMerger
     public static IReadOnlyList<byte> ReconstructRows(this CachedValue source, IItemProvider2 provider)
     {
         IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.yud());
-        IReadOnlyList<byte> bytes = source.__n35b49398c8deed77254ffb79();
+        IReadOnlyList<byte> bytes = source.GetValue();
         for (int i = 0; i < transforms.Count; i++)
         {
             bytes = transforms[i].Transform(bytes, source.yud(), i);
@@ -37,7 +37,7 @@ internal static class ByteSequenceMerger
     internal static IReadOnlyList<byte> ReconstructRows(this CachedValue source, IItemProvider provider, IBlobCompiler compiler)
     {
         IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.yud(), compiler);
-        IReadOnlyList<byte> bytes = source.__n35b49398c8deed77254ffb79();
+        IReadOnlyList<byte> bytes = source.GetValue();
         for (int i = 0; i < transforms.Count; i++)
         {
             bytes = transforms[i].Transform(bytes, source.yud(), i);

@@ -54,13 +54,13 @@ sealed partial class RecordFactory
 		double? defaultWidth;
 		defaultWidth = null;
 		BigEndianShortTable cidMap;
-		PdfNumber number;
-		if (ByteSequenceMerger.irt<PdfNumber>(dictionary,
+		NumericObject number;
+		if (ByteSequenceMerger.irt<NumericObject>(dictionary,
 			InternedString.nde, compiler, out number))
 		{
 
 			defaultWidth =
-				number.ksm();
+				number.ToDouble();
 		}
 		verticalMetrics = ReadVerticalMetrics(dictionary);
 		settings = null;
@@ -113,10 +113,10 @@ sealed partial class RecordFactory
 		DoublePair defaults;
 
 		if (dictionary.TryGet(InternedString.ndf, out Expression2 defaultEntry) &&
-			defaultEntry is PdfArray defaultArray)
+			defaultEntry is ReadOnlyCommandList defaultArray)
 		{
-			double x = ((PdfNumber)defaultArray.__n35b49398c8deed77254ffb79()[0]).ksm();
-			double y = ((PdfNumber)defaultArray.__n35b49398c8deed77254ffb79()[1]).ksm();
+			double x = ((NumericObject)defaultArray.GetValue()[0]).ToDouble();
+			double y = ((NumericObject)defaultArray.GetValue()[1]).ToDouble();
 			defaults = new DoublePair(x, y);
 		}
 		else
@@ -125,35 +125,35 @@ sealed partial class RecordFactory
 		}
 
 		if (dictionary.TryGet(InternedString.nrc, out Expression2 widthsEntry) &&
-			widthsEntry is PdfArray entries)
+			widthsEntry is ReadOnlyCommandList entries)
 		{
-			for (int entry = 0; entry < entries.__n35b49398c8deed77254ffb79().Count; entry++)
+			for (int entry = 0; entry < entries.GetValue().Count; entry++)
 			{
-				PdfNumber first = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[entry];
-				Expression2 next = entries.__n35b49398c8deed77254ffb79()[++entry];
-				if (next is PdfArray group)
+				NumericObject first = (NumericObject)entries.GetValue()[entry];
+				Expression2 next = entries.GetValue()[++entry];
+				if (next is ReadOnlyCommandList group)
 				{
-					for (int item = 0; item < group.__n35b49398c8deed77254ffb79().Count; item++)
+					for (int item = 0; item < group.GetValue().Count; item++)
 					{
-						int code = first.ksk() + item / 3;
-						PdfNumber width = (PdfNumber)group.__n35b49398c8deed77254ffb79()[item];
-						PdfNumber originX = (PdfNumber)group.__n35b49398c8deed77254ffb79()[++item];
-						PdfNumber originY = (PdfNumber)group.__n35b49398c8deed77254ffb79()[++item];
-						widths[code] = width.ksm();
-						outlines[code] = new GlyphOutline(originX.ksm(), originY.ksm());
+						int code = first.ToInt() + item / 3;
+						NumericObject width = (NumericObject)group.GetValue()[item];
+						NumericObject originX = (NumericObject)group.GetValue()[++item];
+						NumericObject originY = (NumericObject)group.GetValue()[++item];
+						widths[code] = width.ToDouble();
+						outlines[code] = new GlyphOutline(originX.ToDouble(), originY.ToDouble());
 					}
 				}
 				else
 				{
-					int firstCode = first.ksk();
-					int lastCode = ((PdfNumber)next).ksk();
-					PdfNumber width = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[++entry];
-					PdfNumber originX = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[++entry];
-					PdfNumber originY = (PdfNumber)entries.__n35b49398c8deed77254ffb79()[++entry];
+					int firstCode = first.ToInt();
+					int lastCode = ((NumericObject)next).ToInt();
+					NumericObject width = (NumericObject)entries.GetValue()[++entry];
+					NumericObject originX = (NumericObject)entries.GetValue()[++entry];
+					NumericObject originY = (NumericObject)entries.GetValue()[++entry];
 					for (int code = firstCode; code <= lastCode; code++)
 					{
-						widths[code] = width.ksm();
-						outlines[code] = new GlyphOutline(originX.ksm(), originY.ksm());
+						widths[code] = width.ToDouble();
+						outlines[code] = new GlyphOutline(originX.ToDouble(), originY.ToDouble());
 					}
 				}
 			}
@@ -206,23 +206,23 @@ sealed partial class RecordFactory
 
 		if (value is EncodedText text)
 		{
-			return text.__n35b49398c8deed77254ffb79();
+			return text.GetValue();
 		}
 		if (value is Bound bound)
 		{
-			return bound.__n35b49398c8deed77254ffb79();
+			return bound.GetValue();
 		}
 		if (value is KeyWrapper reference)
 		{
 			if (Finder.vjv(
 			reference, compiler, out EncodedText resolvedText))
 			{
-				return resolvedText.__n35b49398c8deed77254ffb79();
+				return resolvedText.GetValue();
 			}
 			if (Finder.vjv(
 			reference, compiler, out Bound resolvedBound))
 			{
-				return resolvedBound.__n35b49398c8deed77254ffb79();
+				return resolvedBound.GetValue();
 			}
 			throw new
 				ParseException(

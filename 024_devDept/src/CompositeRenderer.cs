@@ -35,13 +35,13 @@ internal sealed class CompositeRenderer : ICursorFactory
     [Serializable]
     private sealed class ValueSelector
     {
-        public static Func<PdfNumber, double> Selector;
+        public static Func<NumericObject, double> Selector;
 
         public static readonly ValueSelector Instance = new ValueSelector();
 
-        internal double SelectValue(PdfNumber number)
+        internal double SelectValue(NumericObject number)
         {
-            return number.ksm();
+            return number.ToDouble();
         }
     }
 }

@@ -35,7 +35,7 @@ internal sealed class DefaultValueFactory : IValueHolder<bool>, Expression2, IEq
 		return falseValue;
 	}
 
-	public bool __n35b49398c8deed77254ffb79()
+	public bool GetValue()
 	{
 		return value;
 	}
@@ -55,7 +55,7 @@ internal sealed class DefaultValueFactory : IValueHolder<bool>, Expression2, IEq
 		{
 			return false;
 		}
-		return otherValue.__n35b49398c8deed77254ffb79() == __n35b49398c8deed77254ffb79();
+		return otherValue.GetValue() == GetValue();
 	}
 
 	/// <summary>Gets the hash code to use to identify the value.</summary>
@@ -63,13 +63,13 @@ internal sealed class DefaultValueFactory : IValueHolder<bool>, Expression2, IEq
 	public override int GetHashCode()
 	{
 		// The hash follows the stored flag so it agrees with Equals.
-		return __n35b49398c8deed77254ffb79().GetHashCode();
+		return GetValue().GetHashCode();
 	}
 
 	/// <summary>Returns a string that represents the value.</summary>
 	/// <returns>A string that represents the value.</returns>
 	public override string ToString()
 	{
-		return __n35b49398c8deed77254ffb79().ToString();
+		return GetValue().ToString();
 	}
 }

@@ -53,17 +53,17 @@ internal static class DestinationParser
     private static bool TryGetDestination(Expression2 value, IBlobCompiler catalog, IDestinationResolver resolver, ILogWriter log, bool rejectNamed, out Destination destination)
     {
         destination = null;
-        PdfArray array;
+        ReadOnlyCommandList array;
         // A destination is either a bare array or a dictionary holding the array under D, and the
         // bare array is tried first.
-        if (Finder.TryFind<PdfArray>(value, catalog, out array) && TryParseDestination(array, resolver, log, rejectNamed, out destination))
+        if (Finder.TryFind<ReadOnlyCommandList>(value, catalog, out array) && TryParseDestination(array, resolver, log, rejectNamed, out destination))
         {
             return true;
         }
 
         PropertyMap map;
         if (Finder.TryFind<PropertyMap>(value, catalog, out map)
-            && ByteSequenceMerger.TryGet<PdfArray>(map, InternedString.D, catalog, out array)
+            && ByteSequenceMerger.TryGet<ReadOnlyCommandList>(map, InternedString.D, catalog, out array)
             && TryParseDestination(array, resolver, log, rejectNamed, out destination))
         {
             return true;
@@ -75,7 +75,7 @@ internal static class DestinationParser
     /// <summary>
     /// Parses an explicit destination array into a page number, a fit mode and its arguments.
     /// </summary>
-    internal static bool TryParseDestination(PdfArray array, IDestinationResolver resolver, ILogWriter log, bool rejectNamed, out Destination destination)
+    internal static bool TryParseDestination(ReadOnlyCommandList array, IDestinationResolver resolver, ILogWriter log, bool rejectNamed, out Destination destination)
     {
         destination = null;
         if (array == null || array.Count() == 0)
@@ -108,12 +108,12 @@ internal static class DestinationParser
         }
         else
         {
-            var number = first as PdfNumber;
+            var number = first as NumericObject;
             if (number != null)
             {
                 // A plain number is read as a zero-based page index and converted to a one-based
                 // number, so 0 becomes page 1.
-                pageNumber = number.IntValue() + 1;
+                pageNumber = number.ToInt() + 1;
             }
             else
             {
@@ -210,7 +210,7 @@ internal static class DestinationParser
                 return null;
             }
 
-            var value = array[index] as PdfNumber;
+            var value = array[index] as NumericObject;
             if (value != null)
             {
                 return value.GetValue();

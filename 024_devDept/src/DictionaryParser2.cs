@@ -139,7 +139,7 @@ internal sealed class DictionaryParser2 : IValueReader
                 throw new ParseException(StringTable.GetString(873966564) + item);
             }
 
-            if (item is PdfNumber number && PeekNext(items, i) is PdfNumber generation)
+            if (item is NumericObject number && PeekNext(items, i) is NumericObject generation)
             {
                 if (PeekNext(items, i + 1) == EndMarker.Reference)
                 {

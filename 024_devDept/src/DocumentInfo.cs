@@ -27,7 +27,7 @@ sealed class DocumentInfo
             optionalExtent = origin.GetValue();
         }
 
-        if (fontMatrix.TryGetAs(InternedString.Entries, out PdfArray fontBBox))
+        if (fontMatrix.TryGetAs(InternedString.Entries, out ReadOnlyCommandList fontBBox))
         {
             var result = new System.Collections.Generic.List<IValueHolder<string>>(fontBBox.GetValue().Count);
             // Only text and bound entries are kept; any other kind of entry is silently dropped. A

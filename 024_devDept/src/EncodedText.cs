@@ -16,6 +16,7 @@ internal sealed partial class EncodedText : IValueHolder<string>, Expression2, I
     }
     #region Properties
     public string MaybeInvalidBase64 => text;
+    public string GetValue() => text;
     #endregion
     #region Methods
     public TextEncoding GetByteOrder()

@@ -1092,9 +1092,9 @@ sealed class StyleResolver {
         } else {
             throw new ReadException(string.Format(StringTable.GetString(873915444), variantName, entry));
         }
-        PdfNumber number;
+        NumericObject number;
         // A missing nia number gives value 0.
-        int value = entry.TryGetAs<PdfNumber>(InternedString.nia, out number) ? number.ksk() : 0;
+        int value = entry.TryGetAs<NumericObject>(InternedString.nia, out number) ? number.ToInt() : 0;
         return new PageStyle(kind, variant, value);
     }
 }

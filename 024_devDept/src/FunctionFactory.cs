@@ -62,13 +62,13 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		{
 			var expression = expressions[i];
 
-			if (expression is PdfArray list)
+			if (expression is ReadOnlyCommandList list)
 			{
 				for (int j = 0; j < list.Count(); j++)
 				{
 					// A non-numeric array element ends the read early and returns only the numbers
 					// collected so far. It does not throw.
-					if (list[j] is not PdfNumber numericExpr)
+					if (list[j] is not NumericObject numericExpr)
 					{
 						var copy = args.ToArray();
 						argumentListPool.Return(args);
@@ -78,7 +78,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 				}
 			}
 
-			if (expression is not PdfNumber numErr)
+			if (expression is not NumericObject numErr)
 			{
 				var copy = args.ToArray();
 				argumentListPool.Return(args);
@@ -100,7 +100,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 	/// </summary>
 	static int ReadIntegerValue(Expression2 expression)
 	{
-		if (expression is not PdfNumber scalar)
+		if (expression is not NumericObject scalar)
 			throw new InvalidOperationException($"expected number, got {expression}");
 
 		return scalar.ValueAsInt();
@@ -108,7 +108,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 
 	static decimal ReadDecimalValue(Expression2 expression)
 	{
-		if (expression is not PdfNumber scalar)
+		if (expression is not NumericObject scalar)
 			throw new InvalidOperationException($"expected number, got {expression}");
 
 		return scalar.Value();
@@ -306,7 +306,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 				throw new InvalidOperationException(StringTable.Get(873883575));
 			// A single array operand is unpacked into its elements. Otherwise all operands are
 			// taken as the text items.
-			if (arguments.Count == 1 && arguments[0] is PdfArray items)
+			if (arguments.Count == 1 && arguments[0] is ReadOnlyCommandList items)
 				return new TextArray(items.Value());
 			return new TextArray(arguments.ToArray());
 		}
@@ -330,18 +330,18 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 			// numbers or the cast throws. With no operands, Count - 1 indexes -1 and throws before
 			// the numeric check is reached.
 			if (arguments[arguments.Count - 1] is InternedString fillPattern)
-				return new ColorValues(arguments.Take(arguments.Count - 1).Select(item => ((PdfNumber)item).Value()).ToList(), fillPattern);
-			if (arguments.All(item => item is PdfNumber))
-				return new ColorValues(arguments.Select(item => ((PdfNumber)item).Value()).ToList());
+				return new ColorValues(arguments.Take(arguments.Count - 1).Select(item => ((NumericObject)item).Value()).ToList(), fillPattern);
+			if (arguments.All(item => item is NumericObject))
+				return new ColorValues(arguments.Select(item => ((NumericObject)item).Value()).ToList());
 			var joined = string.Join(StringTable.Get(873895944), arguments.Select(item => item.ToString()));
 			throw new ParseException(StringTable.Get(873883220) + joined + StringTable.Get(873884855));
 		}
 		if (name == StringTable.Get(873882140))
 		{
 			if (arguments[arguments.Count - 1] is InternedString strokePattern)
-				return new StrokeColorValues(arguments.Take(arguments.Count - 1).Select(item => ((PdfNumber)item).Value()).ToList(), strokePattern);
-			if (arguments.All(item => item is PdfNumber))
-				return new StrokeColorValues(arguments.Select(item => ((PdfNumber)item).Value()).ToList());
+				return new StrokeColorValues(arguments.Take(arguments.Count - 1).Select(item => ((NumericObject)item).Value()).ToList(), strokePattern);
+			if (arguments.All(item => item is NumericObject))
+				return new StrokeColorValues(arguments.Select(item => ((NumericObject)item).Value()).ToList());
 			var joined = string.Join(StringTable.Get(873895944), arguments.Select(item => item.ToString()));
 			throw new ParseException(StringTable.Get(873883268) + joined + StringTable.Get(873884855));
 		}
@@ -378,7 +378,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 
 			if (p.ParameterType == typeof(decimal))
 			{
-				if (arguments[idx] is not PdfNumber numericExpressionScalar)
+				if (arguments[idx] is not NumericObject numericExpressionScalar)
 					throw new InvalidOperationException(
 						$"error reading .json document, expecting decimal-based class for {ctor.FullName}, got {arguments[idx]}");
 				else
@@ -388,7 +388,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 			}
 			else if (p.ParameterType == typeof(int))
 			{
-				if (arguments[idx] is not PdfNumber numErr)
+				if (arguments[idx] is not NumericObject numErr)
 					throw new InvalidOperationException(
 						$"error reading .json document, expecting decimal-based class for {ctor.FullName}, got {arguments[idx]}");
 				else
@@ -399,11 +399,11 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 			else if (p.ParameterType == typeof(decimal[]))
 			{
 				//handle the list format, if exists
-				if (arguments[idx] is PdfArray el)
+				if (arguments[idx] is ReadOnlyCommandList el)
 				{
 					// Non-numeric array elements are dropped silently here, unlike the scalar
 					// branches, which throw.
-					args.Add(el.Value().OfType<PdfNumber>().Select(number => number.Value()).ToArray());
+					args.Add(el.Value().OfType<NumericObject>().Select(number => number.Value()).ToArray());
 					++idx;
 				}
 				else //handle a long list of comma separated items.
@@ -415,7 +415,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 					// produce an empty array.
 					while (idx < arguments.Count)
 					{
-						if (arguments[idx] is not PdfNumber numErr)
+						if (arguments[idx] is not NumericObject numErr)
 							break;
 						list.Add(numErr.Value());
 						++idx;

@@ -40,27 +40,27 @@ internal static class GlyphLookup
 
         // The first match wins. Gray, RGB, CMYK and Indexed also accept a second spelling from the
         // string table; the other kinds match only their interned name.
-        if (name.__n35b49398c8deed77254ffb79() == InternedString.ncb.__n35b49398c8deed77254ffb79() || name.__n35b49398c8deed77254ffb79() == StringTable.GetString(873913532))
+        if (name.GetValue() == InternedString.ncb.GetValue() || name.GetValue() == StringTable.GetString(873913532))
             kind = ColorSpaceKind.DeviceGray;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.ncd.__n35b49398c8deed77254ffb79() || name.__n35b49398c8deed77254ffb79() == StringTable.GetString(873887493))
+        else if (name.GetValue() == InternedString.ncd.GetValue() || name.GetValue() == StringTable.GetString(873887493))
             kind = ColorSpaceKind.DeviceRGB;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.nca.__n35b49398c8deed77254ffb79() || name.__n35b49398c8deed77254ffb79() == StringTable.GetString(873887603))
+        else if (name.GetValue() == InternedString.nca.GetValue() || name.GetValue() == StringTable.GetString(873887603))
             kind = ColorSpaceKind.DeviceCMYK;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.mzj.__n35b49398c8deed77254ffb79())
+        else if (name.GetValue() == InternedString.mzj.GetValue())
             kind = ColorSpaceKind.CalGray;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.mzk.__n35b49398c8deed77254ffb79())
+        else if (name.GetValue() == InternedString.mzk.GetValue())
             kind = ColorSpaceKind.CalRGB;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.nhq.__n35b49398c8deed77254ffb79())
+        else if (name.GetValue() == InternedString.nhq.GetValue())
             kind = ColorSpaceKind.Lab;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.ngk.__n35b49398c8deed77254ffb79())
+        else if (name.GetValue() == InternedString.ngk.GetValue())
             kind = ColorSpaceKind.ICCBased;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.ngy.__n35b49398c8deed77254ffb79() || name.__n35b49398c8deed77254ffb79() == StringTable.GetString(873913508))
+        else if (name.GetValue() == InternedString.ngy.GetValue() || name.GetValue() == StringTable.GetString(873913508))
             kind = ColorSpaceKind.Indexed;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.nlm.__n35b49398c8deed77254ffb79())
+        else if (name.GetValue() == InternedString.nlm.GetValue())
             kind = ColorSpaceKind.Pattern;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.nnl.__n35b49398c8deed77254ffb79())
+        else if (name.GetValue() == InternedString.nnl.GetValue())
             kind = ColorSpaceKind.Separation;
-        else if (name.__n35b49398c8deed77254ffb79() == InternedString.ncc.__n35b49398c8deed77254ffb79())
+        else if (name.GetValue() == InternedString.ncc.GetValue())
             kind = ColorSpaceKind.DeviceN;
         else
             return false;

@@ -41,9 +41,9 @@ internal sealed class GlyphSource : IDataCursor {
         matrix = transform;
         this.key = key;
         // The spec is built from the settings when they yield one, else created from the key.
-        FormatSpec spec = settings?.BuildSpec(key?.__n35b49398c8deed77254ffb79());
+        FormatSpec spec = settings?.BuildSpec(key?.GetValue());
         if (spec == null) {
-            spec = FormatSpec.Create(key?.__n35b49398c8deed77254ffb79());
+            spec = FormatSpec.Create(key?.GetValue());
         }
 
         format = spec;

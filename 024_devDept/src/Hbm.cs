@@ -88,15 +88,15 @@ internal static class FunctionParser
             throw new System.ArgumentException(StringTable.GetString(873975664));
             }
 
-        if (!ByteSequenceMerger.TryGetAs<PdfArray>(dictionary, InternedString.Domain, compiler, out PdfArray domain))
+        if (!ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(dictionary, InternedString.Domain, compiler, out ReadOnlyCommandList domain))
             {
             throw new System.ArgumentNullException((string) InternedString.Domain);
             }
 
         // Range is optional at this level. The sampled and script builders reject a null range
         // themselves.
-        ByteSequenceMerger.TryGetAs<PdfArray>(dictionary, InternedString.Range, compiler, out PdfArray range);
-        functionType = (dictionary.GetValue()[(string) InternedString.FunctionType] as PdfNumber).IntValue();
+        ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(dictionary, InternedString.Range, compiler, out ReadOnlyCommandList range);
+        functionType = (dictionary.GetValue()[(string) InternedString.FunctionType] as NumericObject).ToInt();
         // Types 0, 2, 3 and 4 are handled. Any other value throws an IOException with the type
         // number appended.
         switch (functionType)
@@ -125,84 +125,84 @@ internal static class FunctionParser
     /// <summary>
     /// Size and BitsPerSample are required. Order defaults to 1 when absent.
     /// </summary>
-    private static LinearScale BuildSampled(CachedValue stream, PdfArray domain, PdfArray range, IBlobCompiler compiler)
+    private static LinearScale BuildSampled(CachedValue stream, ReadOnlyCommandList domain, ReadOnlyCommandList range, IBlobCompiler compiler)
         {
         if (range == null)
             {
             throw new System.ArgumentException(StringTable.GetString(873975691));
             }
 
-        if (!ByteSequenceMerger.TryGetAs<PdfArray>(stream.GetDictionary(), InternedString.Size, compiler, out PdfArray size))
+        if (!ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Size, compiler, out ReadOnlyCommandList size))
             {
             throw new System.ArgumentNullException((string) InternedString.Size);
             }
 
-        if (!ByteSequenceMerger.TryGetAs<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerSample, compiler, out PdfNumber bitsPerSample))
+        if (!ByteSequenceMerger.TryGetAs<NumericObject>(stream.GetDictionary(), InternedString.BitsPerSample, compiler, out NumericObject bitsPerSample))
             {
             throw new System.ArgumentNullException((string) InternedString.BitsPerSample);
             }
 
         int order = 1;
-        if (ByteSequenceMerger.TryGetAs<PdfNumber>(stream.GetDictionary(), InternedString.Order, compiler, out PdfNumber orderNumber))
+        if (ByteSequenceMerger.TryGetAs<NumericObject>(stream.GetDictionary(), InternedString.Order, compiler, out NumericObject orderNumber))
             {
-            order = orderNumber.IntValue();
+            order = orderNumber.ToInt();
             }
 
         // Encode defaults to one [0, size-1] pair per input dimension. Size [5 3] gives Encode [0
         // 4 0 2].
-        if (!ByteSequenceMerger.TryGetAs<PdfArray>(stream.GetDictionary(), InternedString.Encode, compiler, out PdfArray encode) || encode == null)
+        if (!ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Encode, compiler, out ReadOnlyCommandList encode) || encode == null)
             {
-            List<PdfNumber> values = new List<PdfNumber>();
+            List<NumericObject> values = new List<NumericObject>();
             int count = size.Count();
             for (int i = 0; i < count; i++)
                 {
-                values.Add(new PdfNumber(decimal.Zero));
-                values.Add(new PdfNumber((decimal) ((size[i] as PdfNumber).IntValue() - 1L)));
+                values.Add(new NumericObject(decimal.Zero));
+                values.Add(new NumericObject((decimal) ((size[i] as NumericObject).ToInt() - 1L)));
                 }
-            encode = new PdfArray(values);
+            encode = new ReadOnlyCommandList(values);
             }
 
         // A missing Decode falls back to Range, which was checked non-null above.
-        if (!ByteSequenceMerger.TryGetAs<PdfArray>(stream.GetDictionary(), InternedString.Decode, compiler, out PdfArray decode) || decode == null)
+        if (!ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out ReadOnlyCommandList decode) || decode == null)
             {
             decode = range;
             }
 
-        return new LinearScale(stream, domain, range, size, bitsPerSample.IntValue(), order, encode, decode);
+        return new LinearScale(stream, domain, range, size, bitsPerSample.ToInt(), order, encode, decode);
         }
 
     /// <summary>
     /// A missing or empty C0 becomes [0], and a missing or empty C1 becomes [1]. The exponent N is
     /// required.
     /// </summary>
-    private static RangeScale BuildExponential(PropertyMap dictionary, PdfArray domain, PdfArray range, IBlobCompiler compiler)
+    private static RangeScale BuildExponential(PropertyMap dictionary, ReadOnlyCommandList domain, ReadOnlyCommandList range, IBlobCompiler compiler)
         {
-        if (!ByteSequenceMerger.TryGetAs<PdfArray>(dictionary, InternedString.C0, compiler, out PdfArray c0) || c0.Count() == 0)
+        if (!ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(dictionary, InternedString.C0, compiler, out ReadOnlyCommandList c0) || c0.Count() == 0)
             {
-            c0 = new PdfArray(new List<PdfNumber>() { new PdfNumber(decimal.Zero) });
+            c0 = new ReadOnlyCommandList(new List<NumericObject>() { new NumericObject(decimal.Zero) });
             }
 
-        if (!ByteSequenceMerger.TryGetAs<PdfArray>(dictionary, InternedString.C1, compiler, out PdfArray c1) || c1.Count() == 0)
+        if (!ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(dictionary, InternedString.C1, compiler, out ReadOnlyCommandList c1) || c1.Count() == 0)
             {
-            c1 = new PdfArray(new List<PdfNumber>() { new PdfNumber(decimal.One) });
+            c1 = new ReadOnlyCommandList(new List<NumericObject>() { new NumericObject(decimal.One) });
             }
 
-        if (!ByteSequenceMerger.TryGetAs<PdfNumber>(dictionary, InternedString.N, compiler, out PdfNumber exponent))
+        if (!ByteSequenceMerger.TryGetAs<NumericObject>(dictionary, InternedString.N, compiler, out NumericObject exponent))
             {
             throw new System.ArgumentNullException((string) InternedString.N);
             }
 
-        return new RangeScale(dictionary, domain, range, c0, c1, exponent.DoubleValue());
+        return new RangeScale(dictionary, domain, range, c0, c1, exponent.ToDouble());
         }
 
     /// <summary>
     /// Functions, Bounds and Encode are all required. Each entry of Functions is built recursively,
     /// and an entry that is neither a stream nor a dictionary throws.
     /// </summary>
-    private static GroupNode BuildStitching(PropertyMap dictionary, PdfArray domain, PdfArray range, IBlobCompiler compiler, IItemProvider provider)
+    private static GroupNode BuildStitching(PropertyMap dictionary, ReadOnlyCommandList domain, ReadOnlyCommandList range, IBlobCompiler compiler, IItemProvider provider)
         {
         List<Brush3> functions = new List<Brush3>();
-        if (ByteSequenceMerger.TryGetAs<PdfArray>(dictionary, InternedString.Functions, compiler, out PdfArray functionArray))
+        if (ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(dictionary, InternedString.Functions, compiler, out ReadOnlyCommandList functionArray))
             {
             foreach (Expression2 item in functionArray.GetValue())
                 {
@@ -225,12 +225,12 @@ internal static class FunctionParser
             throw new System.ArgumentNullException((string) InternedString.Functions);
             }
 
-        if (!ByteSequenceMerger.TryGetAs<PdfArray>(dictionary, InternedString.Bounds, compiler, out PdfArray bounds))
+        if (!ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(dictionary, InternedString.Bounds, compiler, out ReadOnlyCommandList bounds))
             {
             throw new System.ArgumentNullException((string) InternedString.Bounds);
             }
 
-        if (!ByteSequenceMerger.TryGetAs<PdfArray>(dictionary, InternedString.Encode, compiler, out PdfArray encode))
+        if (!ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(dictionary, InternedString.Encode, compiler, out ReadOnlyCommandList encode))
             {
             throw new System.ArgumentNullException((string) InternedString.Encode);
             }
@@ -241,7 +241,7 @@ internal static class FunctionParser
     /// <summary>
     /// Only Range is checked here; the stream is handed over as is.
     /// </summary>
-    private static TerminalNode BuildPostScript(CachedValue stream, PdfArray domain, PdfArray range, IBlobCompiler compiler)
+    private static TerminalNode BuildPostScript(CachedValue stream, ReadOnlyCommandList domain, ReadOnlyCommandList range, IBlobCompiler compiler)
         {
         if (range == null)
             {
@@ -412,7 +412,7 @@ internal static class ResolverHelpers
     /// </summary>
     public static void FillDictionary<TResult>(PropertyMap node, IBlobCompiler compiler, Func<Expression2, TResult> selector, Dictionary<string, TResult> result) where TResult : class
         {
-        if (ByteSequenceMerger.TryGetAs<PdfArray>(node, InternedString.Names, compiler, out PdfArray names))
+        if (ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(node, InternedString.Names, compiler, out ReadOnlyCommandList names))
             {
             // Example: [(a) 1 (b) 2] yields a -> 1 and b -> 2.
             for (int i = 0; i < names.Count(); i += 2)
@@ -430,7 +430,7 @@ internal static class ResolverHelpers
                 }
             }
 
-        if (ByteSequenceMerger.TryGetAs<PdfArray>(node, InternedString.Kids, compiler, out PdfArray kids))
+        if (ByteSequenceMerger.TryGetAs<ReadOnlyCommandList>(node, InternedString.Kids, compiler, out ReadOnlyCommandList kids))
             {
             foreach (Expression2 kid in kids.GetValue())
                 {

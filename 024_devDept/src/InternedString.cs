@@ -1695,6 +1695,8 @@ internal sealed class InternedString : IValueHolder<string>, Expression2, System
         get { return text; }
     }
 
+    public string GetValue() => Value;
+
     /// <summary>
     /// Returns the registered instance for the given text, creating and registering one when none
     /// exists. The text is matched exactly and ordinally. "Width" and "width" give two different

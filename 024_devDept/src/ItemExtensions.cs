@@ -3,10 +3,10 @@ using System;
 internal static class ItemExtensions
 {
 	/// <summary>
-	/// The index must lie within the list, and the item there must be a PdfNumber; otherwise a
+	/// The index must lie within the list, and the item there must be a NumericObject; otherwise a
 	/// ParseException is thrown.
 	/// </summary>
-	public static PdfNumber GetItemAt(this PdfArray array, int index)
+	public static NumericObject GetItemAt(this ReadOnlyCommandList array, int index)
 	{
 		if (array == null)
 		{
@@ -16,7 +16,7 @@ internal static class ItemExtensions
 		{
 			throw new ArgumentOutOfRangeException(string.Format(StringTable.Get(873973845), index, array));
 		}
-		PdfNumber number = (object)array.GetItems()[index] as PdfNumber;
+		NumericObject number = (object)array.GetItems()[index] as NumericObject;
 		if (number != null)
 		{
 			return number;

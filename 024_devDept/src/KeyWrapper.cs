@@ -15,7 +15,7 @@ internal sealed class KeyWrapper : IValueHolder<PageKey>, Expression2, IEquatabl
 
     #region Public methods
 
-    public PageKey __n35b49398c8deed77254ffb79() => value;
+    public PageKey GetValue() => value;
 
     #endregion
 
@@ -34,12 +34,12 @@ internal sealed class KeyWrapper : IValueHolder<PageKey>, Expression2, IEquatabl
             return false;
         }
 
-        return __n35b49398c8deed77254ffb79().Equals(wrapper.__n35b49398c8deed77254ffb79());
+        return GetValue().Equals(wrapper.GetValue());
     }
 
     public override string ToString()
     {
-        return $"MATRIX({__n35b49398c8deed77254ffb79()})";
+        return $"MATRIX({GetValue()})";
     }
 
     #endregion

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 
-internal sealed class PairListReader : IRenderPass<PdfNumber>
+internal sealed class PairListReader : IRenderPass<NumericObject>
 {
     public PairListReader()
     {
@@ -11,11 +11,11 @@ internal sealed class PairListReader : IRenderPass<PdfNumber>
     /// <summary>
     /// Reads up to ksk() pairs of bounds; a matching end marker stops early.
     /// </summary>
-    public void Visit(PdfNumber repair, IItemSource backup, ResultBuilder restore)
+    public void Visit(NumericObject repair, IItemSource backup, ResultBuilder restore)
     {
-        List<CodeEntry> points = new List<CodeEntry>(repair.ksk());
+        List<CodeEntry> points = new List<CodeEntry>(repair.ToInt());
 
-        for (int i = 0; i < repair.ksk(); i++)
+        for (int i = 0; i < repair.ToInt(); i++)
         {
             // The item stream running out before the count is reached is an error, not an early
             // stop.
@@ -25,7 +25,7 @@ internal sealed class PairListReader : IRenderPass<PdfNumber>
             // Skips the marker check when the item is not an EndMarker, so a Bound falls through
             // to the x read.
             EndMarker tokenType = backup.GetItem() as EndMarker;
-            if (tokenType != null && tokenType.__n35b49398c8deed77254ffb79() == StringTable.lha(873969092))
+            if (tokenType != null && tokenType.GetValue() == StringTable.lha(873969092))
                 break;
 
             Bound xExpr = backup.GetItem() as Bound;

@@ -31,14 +31,14 @@ internal static class ParamFactory
                 return dictionary;
             }
         }
-        else if (kind is PdfArray)
+        else if (kind is ReadOnlyCommandList)
         {
-            PdfArray array = value as PdfArray;
+            ReadOnlyCommandList array = value as ReadOnlyCommandList;
             // An index at or past the end, or an element that is not a dictionary, falls through
             // to the empty map.
-            if (array != null && index < array.__n35b49398c8deed77254ffb79().Count)
+            if (array != null && index < array.GetValue().Count)
             {
-                PropertyMap element = array.__n35b49398c8deed77254ffb79()[index] as PropertyMap;
+                PropertyMap element = array.GetValue()[index] as PropertyMap;
                 if (element != null)
                 {
                     return element;

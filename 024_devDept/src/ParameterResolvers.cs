@@ -4,16 +4,16 @@ internal static class ParameterResolvers {
   /// non-number value throws.
   /// </summary>
   public static int ResolveFirstCount( PropertyMap map ) {
-    if ( map.TryGet( InternedString.nen, out Expression2 value ) && value is PdfNumber number ) {
-      return number.ksk();
+    if ( map.TryGet( InternedString.nen, out Expression2 value ) && value is NumericObject number ) {
+      return number.ToInt();
     }
 
     throw new ImageFormatException( string.Format( StringTable.lha( 873971348 ), ( object ) map ) );
   }
 
   public static int ResolveSecondCount( PropertyMap map ) {
-    if ( map.TryGet( InternedString.nht, out Expression2 value ) && value is PdfNumber number ) {
-      return number.ksk();
+    if ( map.TryGet( InternedString.nht, out Expression2 value ) && value is NumericObject number ) {
+      return number.ToInt();
     }
 
     throw new ImageFormatException( string.Format( StringTable.lha( 873971348 ), ( object ) map ) );

@@ -19,7 +19,7 @@ internal sealed class PdfDocument : IDisposable
     private readonly ConditionalWeakTable<IBlobCompiler, Dictionary<PageKey, KeyWrapper>> resourceMaps = new ConditionalWeakTable<IBlobCompiler, Dictionary<PageKey, KeyWrapper>>();
     private readonly ConditionalWeakTable<GlyphRun, Dictionary<int, PageLayer>> pageLayers = new ConditionalWeakTable<GlyphRun, Dictionary<int, PageLayer>>();
 
-    private static readonly PdfArray procSetArray = new PdfArray(new List<InternedString>
+    private static readonly ReadOnlyCommandList procSetArray = new ReadOnlyCommandList(new List<InternedString>
     {
         InternedString.Get(StringTable.Get(873971908)),
         InternedString.Text,
@@ -309,7 +309,7 @@ internal sealed class PdfDocument : IDisposable
         {
             bool wasReadable = writer.IsReadable();
             writer.SetWritable(false);
-            if (contentsValue is PdfArray contentArray)
+            if (contentsValue is ReadOnlyCommandList contentArray)
             {
                 foreach (Expression2 item in contentArray.GetValue())
                 {
@@ -377,7 +377,7 @@ internal sealed class PdfDocument : IDisposable
                     }
                     annotations = handle.GetValue();
                 }
-                if (annotations is PdfArray annotationArray)
+                if (annotations is ReadOnlyCommandList annotationArray)
                 {
                     List<Expression2> imported = new List<Expression2>();
                     foreach (Expression2 item in annotationArray.GetValue())
@@ -419,7 +419,7 @@ internal sealed class PdfDocument : IDisposable
                         }
                         imported.Add(DictionaryExtensions.ImportObject(writer, annotation, compiler, resourceMap, null));
                     }
-                    entries[InternedString.Annots] = new PdfArray(imported);
+                    entries[InternedString.Annots] = new ReadOnlyCommandList(imported);
                 }
             }
             else
@@ -481,7 +481,7 @@ internal sealed class PdfDocument : IDisposable
             }
             if (pair.Value.Rotation.HasValue)
             {
-                entries[InternedString.Rotate] = new PdfNumber((decimal)pair.Value.Rotation.Value);
+                entries[InternedString.Rotate] = new NumericObject((decimal)pair.Value.Rotation.Value);
             }
 
             // Writability is switched off only while content streams are written and restored
@@ -506,7 +506,7 @@ internal sealed class PdfDocument : IDisposable
                 {
                     streams.Add(content.Write(writer));
                 }
-                entries[InternedString.Contents] = new PdfArray(streams);
+                entries[InternedString.Contents] = new ReadOnlyCommandList(streams);
             }
             writer.SetWritable(wasReadable);
 
@@ -518,14 +518,14 @@ internal sealed class PdfDocument : IDisposable
                 if (entries.TryGetValue(InternedString.Annots, out Expression2 existing))
                 {
                     // This cast assumes Annots on an imported page is always a direct array.
-                    // AddPage only ever stores a PdfArray there.
-                    annotations.AddRange(((PdfArray)existing).GetValue());
+                    // AddPage only ever stores a ReadOnlyCommandList there.
+                    annotations.AddRange(((ReadOnlyCommandList)existing).GetValue());
                 }
                 foreach ((PropertyMap annotation, ResourceHolder2 action) in pair.Value.LinkOverrides)
                 {
                     annotations.Add(ReplaceAction(annotation, action, pageReferences));
                 }
-                entries[InternedString.Annots] = new PdfArray(annotations);
+                entries[InternedString.Annots] = new ReadOnlyCommandList(annotations);
             }
 
             nodeKids[nodeIndex].Add(writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)entries), pageReferences[pair.Key]));
@@ -540,8 +540,8 @@ internal sealed class PdfDocument : IDisposable
         InternedString countKey = InternedString.Get(StringTable.Get(873972917));
         for (int i = 0; i < nodes.Count; i++)
         {
-            nodes[i][InternedString.Kids] = new PdfArray(nodeKids[i]);
-            nodes[i][InternedString.Count] = new PdfNumber((decimal)nodeKids[i].Count);
+            nodes[i][InternedString.Kids] = new ReadOnlyCommandList(nodeKids[i]);
+            nodes[i][InternedString.Count] = new NumericObject((decimal)nodeKids[i].Count);
             // This stores the reference created at the start, so page Parent entries written
             // earlier point to the same object as the node written later.
             nodes[i][countKey] = nodeReferences[i];
@@ -569,7 +569,7 @@ internal sealed class PdfDocument : IDisposable
             Dictionary<InternedString, Expression2> outlineRoot = new Dictionary<InternedString, Expression2>
             {
                 { InternedString.Type, InternedString.Outlines },
-                { InternedString.Count, new PdfNumber((decimal)GetOutlines().GetSequences().Count) },
+                { InternedString.Count, new NumericObject((decimal)GetOutlines().GetSequences().Count) },
                 { InternedString.First, items[0] },
                 { InternedString.Last, items[items.Length - 1] }
             };
@@ -636,14 +636,14 @@ internal sealed class PdfDocument : IDisposable
     /// This writes corners in the order third then second, giving the lower-left and upper-right
     /// pair.
     /// </summary>
-    private static PdfArray ToRectangleArray(RotatedRectangle box)
+    private static ReadOnlyCommandList ToRectangleArray(RotatedRectangle box)
     {
-        return new PdfArray(new PdfNumber[]
+        return new ReadOnlyCommandList(new NumericObject[]
         {
-            new PdfNumber((decimal)box.ThirdCorner().GetX()),
-            new PdfNumber((decimal)box.ThirdCorner().GetY()),
-            new PdfNumber((decimal)box.SecondCorner().GetX()),
-            new PdfNumber((decimal)box.SecondCorner().GetY())
+            new NumericObject((decimal)box.ThirdCorner().GetX()),
+            new NumericObject((decimal)box.ThirdCorner().GetY()),
+            new NumericObject((decimal)box.SecondCorner().GetX()),
+            new NumericObject((decimal)box.SecondCorner().GetY())
         });
     }
 
@@ -665,7 +665,7 @@ internal sealed class PdfDocument : IDisposable
             Dictionary<InternedString, Expression2> entries = new Dictionary<InternedString, Expression2>
             {
                 { InternedString.Title, new EncodedText(item.GetTitle(), default(EncodedText.TextEncoding)) },
-                { InternedString.Count, new PdfNumber((decimal)item.GetChildren().Count) }
+                { InternedString.Count, new NumericObject((decimal)item.GetChildren().Count) }
             };
             if (parent != null)
             {
@@ -714,7 +714,7 @@ internal sealed class PdfDocument : IDisposable
     /// Missing coordinates are written as 0. A destination page number that does not exist in this
     /// document throws.
     /// </summary>
-    private static PdfArray ToDestinationArray(Destination destination, Dictionary<int, KeyWrapper> pageReferences)
+    private static ReadOnlyCommandList ToDestinationArray(Destination destination, Dictionary<int, KeyWrapper> pageReferences)
     {
         KeyWrapper pageReference;
         if (!pageReferences.TryGetValue(destination.GetPageNumber(), out pageReference))
@@ -724,54 +724,54 @@ internal sealed class PdfDocument : IDisposable
         switch (destination.GetFitMode())
         {
             case FitMode.XyzCoordinates:
-                return new PdfArray(new Expression2[]
+                return new ReadOnlyCommandList(new Expression2[]
                 {
                     pageReference,
                     InternedString.XYZ,
-                    new PdfNumber(destination.GetParameters().GetX1().GetValueOrDefault()),
-                    new PdfNumber(destination.GetParameters().GetY1().GetValueOrDefault())
+                    new NumericObject(destination.GetParameters().GetX1().GetValueOrDefault()),
+                    new NumericObject(destination.GetParameters().GetY1().GetValueOrDefault())
                 });
             case FitMode.FitPage:
-                return new PdfArray(new Expression2[] { pageReference, InternedString.Fit });
+                return new ReadOnlyCommandList(new Expression2[] { pageReference, InternedString.Fit });
             case FitMode.FitHorizontally:
-                return new PdfArray(new Expression2[]
+                return new ReadOnlyCommandList(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitH,
-                    new PdfNumber(destination.GetParameters().GetY1().GetValueOrDefault())
+                    new NumericObject(destination.GetParameters().GetY1().GetValueOrDefault())
                 });
             case FitMode.FitVertically:
-                return new PdfArray(new Expression2[]
+                return new ReadOnlyCommandList(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitV,
-                    new PdfNumber(destination.GetParameters().GetX1().GetValueOrDefault())
+                    new NumericObject(destination.GetParameters().GetX1().GetValueOrDefault())
                 });
             case FitMode.FitRectangle:
-                return new PdfArray(new Expression2[]
+                return new ReadOnlyCommandList(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitR,
-                    new PdfNumber(destination.GetParameters().GetX1().GetValueOrDefault()),
-                    new PdfNumber(destination.GetParameters().GetY1().GetValueOrDefault()),
-                    new PdfNumber(destination.GetParameters().GetX2().GetValueOrDefault()),
-                    new PdfNumber(destination.GetParameters().GetY2().GetValueOrDefault())
+                    new NumericObject(destination.GetParameters().GetX1().GetValueOrDefault()),
+                    new NumericObject(destination.GetParameters().GetY1().GetValueOrDefault()),
+                    new NumericObject(destination.GetParameters().GetX2().GetValueOrDefault()),
+                    new NumericObject(destination.GetParameters().GetY2().GetValueOrDefault())
                 });
             case FitMode.FitBoundingBox:
-                return new PdfArray(new Expression2[] { pageReference, InternedString.FitB });
+                return new ReadOnlyCommandList(new Expression2[] { pageReference, InternedString.FitB });
             case FitMode.FitBoundingBoxHorizontally:
-                return new PdfArray(new Expression2[]
+                return new ReadOnlyCommandList(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitBH,
-                    new PdfNumber(destination.GetParameters().GetX1().GetValueOrDefault())
+                    new NumericObject(destination.GetParameters().GetX1().GetValueOrDefault())
                 });
             case FitMode.FitBoundingBoxVertically:
-                return new PdfArray(new Expression2[]
+                return new ReadOnlyCommandList(new Expression2[]
                 {
                     pageReference,
                     InternedString.FitBV,
-                    new PdfNumber(destination.GetParameters().GetX1().GetValueOrDefault())
+                    new NumericObject(destination.GetParameters().GetX1().GetValueOrDefault())
                 });
             default:
                 throw new NotSupportedException(string.Format(StringTable.Get(873973043), destination.GetFitMode()));
@@ -965,7 +965,7 @@ internal sealed class PdfDocument : IDisposable
                 node.Remove(countKey);
                 // Each leaf's Count is its own page count, so the sum at every level equals the
                 // number of pages below that node.
-                total += (node[InternedString.Count] as PdfNumber).ToInt32();
+                total += (node[InternedString.Count] as NumericObject).ToInt32();
                 kids.Add(writer.WriteObject(new PropertyMap((IReadOnlyDictionary<InternedString, Expression2>)node), reference));
             }
         }
@@ -973,8 +973,8 @@ internal sealed class PdfDocument : IDisposable
         Dictionary<InternedString, Expression2> entries = new Dictionary<InternedString, Expression2>
         {
             { InternedString.Type, InternedString.Pages },
-            { InternedString.Kids, new PdfArray(kids) },
-            { InternedString.Count, new PdfNumber((decimal)total) }
+            { InternedString.Kids, new ReadOnlyCommandList(kids) },
+            { InternedString.Count, new NumericObject((decimal)total) }
         };
         if (parent != null)
         {

@@ -20,15 +20,15 @@ internal static class PdfStartXrefReader
 		reader.SetPosition(offset);
 		// After the keyword there must be an end-marker item with the expected text, otherwise the
 		// offset is reported as invalid.
-		if (!((IItemSource)reader).TryGetItem<EndMarker>(out var tag) || tag.__n35b49398c8deed77254ffb79() != StringTable.lha(873958087))
+		if (!((IItemSource)reader).TryGetItem<EndMarker>(out var tag) || tag.GetValue() != StringTable.lha(873958087))
 		{
 			throw new InvalidOperationException(string.Format(StringTable.lha(873958199), new object[] { offset, reader.GetItem() }));
 		}
-		PdfNumber number = null;
+		NumericObject number = null;
 		// Keyword items before the number are skipped; any other item type is a parse error.
 		while (reader.HasItem())
 		{
-			PdfNumber candidate = reader.GetItem() as PdfNumber;
+			NumericObject candidate = reader.GetItem() as NumericObject;
 			if (candidate != null)
 			{
 				number = candidate;

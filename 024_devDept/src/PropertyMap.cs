@@ -26,7 +26,7 @@ internal sealed class PropertyMap :
       throw new ArgumentNullException (StringTable.lha (873967015));
     Dictionary<string, Expression2> dictionary = new Dictionary<string, Expression2> (source.Count);
     foreach (KeyValuePair<InternedString, Expression2> keyValuePair in (IEnumerable<KeyValuePair<InternedString, Expression2>>) source)
-      dictionary[keyValuePair.Key.__n35b49398c8deed77254ffb79()] = keyValuePair.Value;
+      dictionary[keyValuePair.Key.GetValue()] = keyValuePair.Value;
     this.entries = (IReadOnlyDictionary<string, Expression2>) dictionary;
   }
 
@@ -36,13 +36,13 @@ internal sealed class PropertyMap :
   private PropertyMap (IReadOnlyDictionary<string, Expression2> values) => this.entries = values;
 
   [SpecialName]
-  public IReadOnlyDictionary<string, Expression2> __n35b49398c8deed77254ffb79() => this.entries;
+  public IReadOnlyDictionary<string, Expression2> GetValue() => this.entries;
 
   public bool TryGet (InternedString key, out Expression2 value)
   {
     if (key == null)
       throw new ArgumentNullException (StringTable.lha (873966994));
-    return this.__n35b49398c8deed77254ffb79().TryGetValue (key.__n35b49398c8deed77254ffb79(), out value);
+    return this.GetValue().TryGetValue (key.GetValue(), out value);
   }
 
   /// <summary>
@@ -62,9 +62,9 @@ internal sealed class PropertyMap :
     return true;
   }
 
-  public bool ContainsKey2 (InternedString key) => this.__n35b49398c8deed77254ffb79().ContainsKey (key.__n35b49398c8deed77254ffb79());
+  public bool ContainsKey2 (InternedString key) => this.GetValue().ContainsKey (key.GetValue());
 
-  public PropertyMap With (InternedString key, Expression2 value) => this.With (key.__n35b49398c8deed77254ffb79(), value);
+  public PropertyMap With (InternedString key, Expression2 value) => this.With (key.GetValue(), value);
 
   /// <summary>
   /// Capacity is Count + 1 to fit a new key. If the key already exists, its value is replaced and
@@ -76,14 +76,14 @@ internal sealed class PropertyMap :
       throw new ArgumentNullException (StringTable.lha (873967001));
     if (value == null)
       throw new ArgumentNullException (StringTable.lha (873966980));
-    Dictionary<string, Expression2> dictionary = new Dictionary<string, Expression2> (this.__n35b49398c8deed77254ffb79().Count + 1);
-    foreach (KeyValuePair<string, Expression2> keyValuePair in (IEnumerable<KeyValuePair<string, Expression2>>) this.__n35b49398c8deed77254ffb79())
+    Dictionary<string, Expression2> dictionary = new Dictionary<string, Expression2> (this.GetValue().Count + 1);
+    foreach (KeyValuePair<string, Expression2> keyValuePair in (IEnumerable<KeyValuePair<string, Expression2>>) this.GetValue())
       dictionary[keyValuePair.Key] = keyValuePair.Value;
     dictionary[key] = value;
     return new PropertyMap ((IReadOnlyDictionary<string, Expression2>) dictionary);
   }
 
-  public PropertyMap Without (InternedString key) => this.Without (key.__n35b49398c8deed77254ffb79());
+  public PropertyMap Without (InternedString key) => this.Without (key.GetValue());
 
   /// <summary>
   /// If the key is absent, the result holds the same entries as this map. Capacity is Count - 1
@@ -95,8 +95,8 @@ internal sealed class PropertyMap :
     keyFilter.Key = key;
     if (keyFilter.Key == null)
       throw new ArgumentNullException (StringTable.lha (873967091));
-    Dictionary<string, Expression2> dictionary = new Dictionary<string, Expression2> (this.__n35b49398c8deed77254ffb79().ContainsKey (keyFilter.Key) ? this.__n35b49398c8deed77254ffb79().Count - 1 : this.__n35b49398c8deed77254ffb79().Count);
-    using (IEnumerator<KeyValuePair<string, Expression2>> enumerator = System.Linq.Enumerable.Where<KeyValuePair<string, Expression2>> ((IEnumerable<KeyValuePair<string, Expression2>>) this.__n35b49398c8deed77254ffb79(), keyFilter.Filter ?? (keyFilter.Filter = new Func<KeyValuePair<string, Expression2>, bool> (keyFilter.IsNotKey))).GetEnumerator ())
+    Dictionary<string, Expression2> dictionary = new Dictionary<string, Expression2> (this.GetValue().ContainsKey (keyFilter.Key) ? this.GetValue().Count - 1 : this.GetValue().Count);
+    using (IEnumerator<KeyValuePair<string, Expression2>> enumerator = System.Linq.Enumerable.Where<KeyValuePair<string, Expression2>> ((IEnumerable<KeyValuePair<string, Expression2>>) this.GetValue(), keyFilter.Filter ?? (keyFilter.Filter = new Func<KeyValuePair<string, Expression2>, bool> (keyFilter.IsNotKey))).GetEnumerator ())
     {
       while (enumerator.MoveNext ())
       {
@@ -125,12 +125,12 @@ internal sealed class PropertyMap :
       return false;
     if (this == other)
       return true;
-    if (this.__n35b49398c8deed77254ffb79().Count != other.__n35b49398c8deed77254ffb79().Count)
+    if (this.GetValue().Count != other.GetValue().Count)
       return false;
-    foreach (KeyValuePair<string, Expression2> keyValuePair in (IEnumerable<KeyValuePair<string, Expression2>>) other.__n35b49398c8deed77254ffb79())
+    foreach (KeyValuePair<string, Expression2> keyValuePair in (IEnumerable<KeyValuePair<string, Expression2>>) other.GetValue())
     {
       Expression2 value;
-      if (!this.__n35b49398c8deed77254ffb79().TryGetValue (keyValuePair.Key, out value) || !value.Equals (keyValuePair.Value))
+      if (!this.GetValue().TryGetValue (keyValuePair.Key, out value) || !value.Equals (keyValuePair.Value))
         return false;
     }
     return true;
@@ -139,7 +139,7 @@ internal sealed class PropertyMap :
   /// <summary>
   /// Pairs appear in the dictionary's enumeration order.
   /// </summary>
-  public override string ToString () => string.Join (StringTable.lha (873895944), System.Linq.Enumerable.Select<KeyValuePair<string, Expression2>, string> ((IEnumerable<KeyValuePair<string, Expression2>>) this.__n35b49398c8deed77254ffb79(), PropertyMap.PairFormatter.CachedFormat ?? (PropertyMap.PairFormatter.CachedFormat = new Func<KeyValuePair<string, Expression2>, string> (PropertyMap.PairFormatter.Instance.FormatPair))));
+  public override string ToString () => string.Join (StringTable.lha (873895944), System.Linq.Enumerable.Select<KeyValuePair<string, Expression2>, string> ((IEnumerable<KeyValuePair<string, Expression2>>) this.GetValue(), PropertyMap.PairFormatter.CachedFormat ?? (PropertyMap.PairFormatter.CachedFormat = new Func<KeyValuePair<string, Expression2>, string> (PropertyMap.PairFormatter.Instance.FormatPair))));
 
   [Serializable]
   private sealed class PairFormatter

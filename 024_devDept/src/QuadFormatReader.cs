@@ -36,16 +36,16 @@ internal sealed class QuadFormatReader : ICursorFactory
             throw new ImageFormatException(string.Format(StringTable.lha(873967780), map));
         }
 
-        PdfArray array = value as PdfArray;
+        ReadOnlyCommandList array = value as ReadOnlyCommandList;
         if (array != null)
         {
             // Expects at least four numeric items. Shorter arrays depend on how GetItemAt handles
             // an out-of-range index.
             return new RotatedRectangle(
-                ItemExtensions.GetItemAt(array, 0).ksm(),
-                ItemExtensions.GetItemAt(array, 1).ksm(),
-                ItemExtensions.GetItemAt(array, 2).ksm(),
-                ItemExtensions.GetItemAt(array, 3).ksm());
+                ItemExtensions.GetItemAt(array, 0).ToDouble(),
+                ItemExtensions.GetItemAt(array, 1).ToDouble(),
+                ItemExtensions.GetItemAt(array, 2).ToDouble(),
+                ItemExtensions.GetItemAt(array, 3).ToDouble());
         }
         return new RotatedRectangle(0, 0, 0, 0);
     }

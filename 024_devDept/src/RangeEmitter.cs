@@ -1,10 +1,10 @@
-internal sealed class RangeEmitter : IRenderPass<PdfNumber>
+internal sealed class RangeEmitter : IRenderPass<NumericObject>
 {
-	public void Visit(PdfNumber count, IItemSource source, ResultBuilder builder)
+	public void Visit(NumericObject count, IItemSource source, ResultBuilder builder)
 	{
 		// The count is re-read on every pass; each entry takes a start bound, an end bound and a
 		// number, in that order.
-		for (int index = 0; index < count.IntValue(); index++)
+		for (int index = 0; index < count.ToInt(); index++)
 		{
 			Bound startBound;
 			if (!source.TryGetItem<Bound>(out startBound))
@@ -18,8 +18,8 @@ internal sealed class RangeEmitter : IRenderPass<PdfNumber>
 				throw new ImageFormatException(StringTable.Get(873968920));
 			}
 
-			PdfNumber value;
-			if (!source.TryGetItem<PdfNumber>(out value))
+			NumericObject value;
+			if (!source.TryGetItem<NumericObject>(out value))
 			{
 				throw new ImageFormatException(StringTable.Get(873968962));
 			}
@@ -27,7 +27,7 @@ internal sealed class RangeEmitter : IRenderPass<PdfNumber>
 			int start = Bound.ToInt32(startBound);
 			int end = Bound.ToInt32(endBound);
 			// Range ends and value are passed as read, without checking that start is at most end.
-			CodeGroup group = new CodeGroup(start, end, value.IntValue());
+			CodeGroup group = new CodeGroup(start, end, value.ToInt());
 			builder.AddItem(group);
 		}
 	}

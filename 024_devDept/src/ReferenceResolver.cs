@@ -6,16 +6,16 @@ internal static class ReferenceResolver
     /// Succeeds when the item is an array, or is a name whose repository entry has an array as
     /// Secondary().
     /// </summary>
-    private static bool TryResolveArray(PropertyMap map, IModelRepository repository, IBlobCompiler compiler, out PdfArray array)
+    private static bool TryResolveArray(PropertyMap map, IModelRepository repository, IBlobCompiler compiler, out ReadOnlyCommandList array)
     {
         Expression2 value = ItemLookupExtensions.FindItem(map, InternedString.nas, InternedString.nbh);
-        PdfArray resolved;
+        ReadOnlyCommandList resolved;
         InternedString reference;
         // A direct array wins. The repository is consulted only when the item is not an array but
         // is an InternedString.
-        if (!Finder.vjv<PdfArray>(value, compiler, out resolved) && Finder.vjv<InternedString>(value, compiler, out reference) && repository.TryGetOptions(reference, out ParsedResult result))
+        if (!Finder.vjv<ReadOnlyCommandList>(value, compiler, out resolved) && Finder.vjv<InternedString>(value, compiler, out reference) && repository.TryGetOptions(reference, out ParsedResult result))
         {
-            resolved = (result.Secondary() as PdfArray);
+            resolved = (result.Secondary() as ReadOnlyCommandList);
         }
         array = resolved;
         return array != null;

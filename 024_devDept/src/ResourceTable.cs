@@ -165,13 +165,13 @@ internal sealed partial class ResourceTable
     [System.Serializable]
     private sealed class DecimalConversionCache
     {
-        public static System.Func<PdfNumber, decimal> ToDecimalFunc;
+        public static System.Func<NumericObject, decimal> ToDecimalFunc;
         public static readonly ResourceTable.DecimalConversionCache Instance = new ResourceTable.DecimalConversionCache();
         public DecimalConversionCache()
         {
         }
 
-        internal decimal ToDecimal(PdfNumber a)
+        internal decimal ToDecimal(NumericObject a)
         {
             return a.GetValue();
         }

@@ -78,28 +78,28 @@ static class ItemLookupExtensions {
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873974171));
 		// Throws a ParseException if the key is missing or is not a number; a wrong type counts as
 		// missing.
-		return (a.FindItem(p) as PdfNumber ?? throw new ParseException(string.Format(StringTable.lha(873974150),p,a))).ksk();
+		return (a.FindItem(p) as NumericObject ?? throw new ParseException(string.Format(StringTable.lha(873974150),p,a))).ToInt();
 	}
 	public static int GetIntOrDefault(this PropertyMap a, InternedString p, int otherwise)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975355));
 		// Falls back to otherwise when the key is absent or the value is not a number.
-		return (a.FindItem(p) as PdfNumber)?.ksk() ?? otherwise;
+		return (a.FindItem(p) as NumericObject)?.ToInt() ?? otherwise;
 	}
 	public static int GetIntOrDefault(this PropertyMap a, InternedString p1, InternedString p2, int otherwise)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975334));
-		return (a.FindItem(p1, p2) as PdfNumber)?.ksk() ?? otherwise;
+		return (a.FindItem(p1, p2) as NumericObject)?.ToInt() ?? otherwise;
 	}
 	public static long? GetNullableLong(this PropertyMap a, InternedString p)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975341));
-		return (a.FindItem(p) as PdfNumber)?.ksl();
+		return (a.FindItem(p) as NumericObject)?.ksl();
 	}
 	public static bool GetBool(this PropertyMap a, InternedString p, bool otherwise)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975320));
-		return (a.FindItem(p) as DefaultValueFactory)?.__n35b49398c8deed77254ffb79() ?? otherwise;
+		return (a.FindItem(p) as DefaultValueFactory)?.GetValue() ?? otherwise;
 	}
 
 	[AllowNull]
@@ -123,11 +123,11 @@ static class ItemLookupExtensions {
 		s = null;
 		// Encoded text is tried first, then Bound; the first match wins.
 		if(a.TryGetItem(p1,p2,out EncodedText atom)) {
-			s=atom.__n35b49398c8deed77254ffb79();
+			s=atom.GetValue();
 			return true;
 		}
 		if(a.TryGetItem(p1,p2,out Bound atom2)) {
-			s=atom2.__n35b49398c8deed77254ffb79();
+			s=atom2.GetValue();
 			return true;
 		}
 		return false;

@@ -67,7 +67,7 @@ internal sealed class ScaledGlyphSource : IMetadataReader {
     public FormatSpec GetLayout() {
         // The resolver's kind comes first, then a spec built by the metadata, then one created
         // from the tertiary name.
-        return resolver?.GetKind() ?? GetMetadata()?.BuildSpec(GetTertiaryBuffer()?.__n35b49398c8deed77254ffb79()) ?? FormatSpec.Create(GetTertiaryBuffer()?.__n35b49398c8deed77254ffb79());
+        return resolver?.GetKind() ?? GetMetadata()?.BuildSpec(GetTertiaryBuffer()?.GetValue()) ?? FormatSpec.Create(GetTertiaryBuffer()?.GetValue());
     }
 
     /// <summary>

@@ -29,7 +29,7 @@ internal static class ShadingFactory
             dictionary = map;
         }
         // ShadingType is required. A missing value throws before any other key is read.
-        if (ByteSequenceMerger.TryGet<PdfNumber>(dictionary, InternedString.ShadingType, compiler, out var shadingTypeValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(dictionary, InternedString.ShadingType, compiler, out var shadingTypeValue))
         {
             // Mesh and patch types (4 and above) read their vertex data from the stream, so a
             // dictionary-only source is rejected here instead of failing later on a null stream.
@@ -55,7 +55,7 @@ internal static class ShadingFactory
         {
             colorSpace = repository.Bind(colorSpaceName, dictionary);
         }
-        else if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.ColorSpace, compiler, out var colorSpaceArray))
+        else if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.ColorSpace, compiler, out var colorSpaceArray))
         {
             // An empty ColorSpace array fails on the index with IndexOutOfRangeException, not the
             // ArgumentNullException thrown for a non-name first element.
@@ -74,14 +74,14 @@ internal static class ShadingFactory
         }
 
         background = null;
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Background, compiler, out var backgroundArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Background, compiler, out var backgroundArray))
         {
             // OfType drops any non-number entries, so the resulting array can be shorter than the
             // PDF array. Example: [0 /X 1] gives {0, 1}.
-            background = backgroundArray.GetValue().OfType<PdfNumber>().Select(x => x.ToDouble()).ToArray();
+            background = backgroundArray.GetValue().OfType<NumericObject>().Select(x => x.ToDouble()).ToArray();
         }
         bbox = null;
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.BBox, compiler, out var bboxArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.BBox, compiler, out var bboxArray))
         {
             bbox = ItemExtensions.ToRectangle(bboxArray, compiler);
         }
@@ -119,7 +119,7 @@ internal static class ShadingFactory
     {
         // If the value resolves to an array, each element is parsed as its own function, in order.
         // An empty array gives an empty result, not an exception.
-        if (Finder.TryResolve<PdfArray>(source, compiler, out PdfArray array))
+        if (Finder.TryResolve<ReadOnlyCommandList>(source, compiler, out ReadOnlyCommandList array))
         {
             var r = new Brush3[array.Count()];
             for (int i = 0; i < array.Count(); i++)
@@ -142,9 +142,9 @@ internal static class ShadingFactory
     private static FunctionSourceCommand CreateFunctionBased(PropertyMap dictionary, BindingResult colorSpace, double[] background, RotatedRectangle? bbox, bool antiAlias, IBlobCompiler compiler, IItemProvider provider)
     {
         double[] domain = null;
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Domain, compiler, out var domainArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Domain, compiler, out var domainArray))
         {
-            domain = domainArray.GetValue().OfType<PdfNumber>().Select(x => x.ToDouble()).ToArray();
+            domain = domainArray.GetValue().OfType<NumericObject>().Select(x => x.ToDouble()).ToArray();
         }
         else
         {
@@ -153,11 +153,11 @@ internal static class ShadingFactory
         }
 
         TransformMatrix matrix;
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Coords, compiler, out var matrixArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Coords, compiler, out var matrixArray))
         {
             // The matrix values come from the array entry read above, as decimals. Non-number
             // entries are dropped before FromArray sees them.
-            matrix = TransformMatrix.FromArray(matrixArray.GetValue().OfType<PdfNumber>().Select(x => x.GetValue()).ToArray());
+            matrix = TransformMatrix.FromArray(matrixArray.GetValue().OfType<NumericObject>().Select(x => x.GetValue()).ToArray());
         }
         else
         {
@@ -187,9 +187,9 @@ internal static class ShadingFactory
         bool[] extend;
         // The Coords values are stored in the local named domain, and that local is the first
         // array passed to the constructor.
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Coords, compiler, out var coordsArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Coords, compiler, out var coordsArray))
         {
-            domain = coordsArray.GetValue().OfType<PdfNumber>().Select(x => x.ToDouble()).ToArray();
+            domain = coordsArray.GetValue().OfType<NumericObject>().Select(x => x.ToDouble()).ToArray();
         }
         else
         {
@@ -199,9 +199,9 @@ internal static class ShadingFactory
         m_Coords = null;
         // The Domain values are stored in the local named m_Coords, and that local is the second
         // array passed to the constructor.
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Domain, compiler, out var domainArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Domain, compiler, out var domainArray))
         {
-            m_Coords = domainArray.GetValue().OfType<PdfNumber>().Select(x => x.ToDouble()).ToArray();
+            m_Coords = domainArray.GetValue().OfType<NumericObject>().Select(x => x.ToDouble()).ToArray();
         }
         else
         {
@@ -216,7 +216,7 @@ internal static class ShadingFactory
         var functions = ParseFunctions(dictionary.GetValue()[(string)InternedString.Function], compiler, provider);
         // Without Extend, neither end is extended: {false, false}.
         extend = new bool[2];
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Extend, compiler, out var extendArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Extend, compiler, out var extendArray))
         {
             // When present, the length follows the count of boolean entries in the array, so a
             // malformed Extend can give fewer or more than two flags.
@@ -236,10 +236,10 @@ internal static class ShadingFactory
         double[] m_Coords;
         double[] domain = null;
         bool[] extend;
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Coords, compiler, out var coordsArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Coords, compiler, out var coordsArray))
         {
             // As in the axial case, the Coords values travel in the local named domain.
-            domain = coordsArray.GetValue().OfType<PdfNumber>().Select(x => x.ToDouble()).ToArray();
+            domain = coordsArray.GetValue().OfType<NumericObject>().Select(x => x.ToDouble()).ToArray();
         }
         else
         {
@@ -247,10 +247,10 @@ internal static class ShadingFactory
         }
 
         m_Coords = null;
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Domain, compiler, out var domainArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Domain, compiler, out var domainArray))
         {
             // Domain values travel in the local named m_Coords and are passed second.
-            m_Coords = domainArray.GetValue().OfType<PdfNumber>().Select(x => x.ToDouble()).ToArray();
+            m_Coords = domainArray.GetValue().OfType<NumericObject>().Select(x => x.ToDouble()).ToArray();
         }
         else
         {
@@ -265,7 +265,7 @@ internal static class ShadingFactory
         // The default is no extension at either end; a present Extend replaces this with its
         // boolean entries only.
         extend = new bool[2];
-        if (ByteSequenceMerger.TryGet<PdfArray>(dictionary, InternedString.Extend, compiler, out var extendArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(dictionary, InternedString.Extend, compiler, out var extendArray))
         {
             extend = extendArray.GetValue().OfType<DefaultValueFactory>().Select(x => x.GetValue()).ToArray();
         }
@@ -285,7 +285,7 @@ internal static class ShadingFactory
         int cbBitsPerComponent;
         int cbBitsPerFlag;
         double[] decode;
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerCoordinate, compiler, out var bitsPerCoordinateValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerCoordinate, compiler, out var bitsPerCoordinateValue))
         {
             // The bit widths are taken as given. No range check happens here, so zero or negative
             // values pass through to the shading.
@@ -296,7 +296,7 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, Document.FreeFormGouraud));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
         {
             cbBitsPerComponent = bitsPerComponentValue.ToInt();
         }
@@ -305,7 +305,7 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, Document.FreeFormGouraud));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
         {
             cbBitsPerFlag = bitsPerFlagValue.ToInt();
         }
@@ -314,11 +314,11 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, Document.FreeFormGouraud));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfArray>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
         {
             // Non-number entries are dropped, so Decode may reach the shading with fewer values
             // than the stream layout needs.
-            decode = decodeArray.GetValue().OfType<PdfNumber>().Select(x => x.ToDouble()).ToArray();
+            decode = decodeArray.GetValue().OfType<NumericObject>().Select(x => x.ToDouble()).ToArray();
         }
         else
         {
@@ -348,7 +348,7 @@ internal static class ShadingFactory
         int cbBitsPerComponent;
         int cbBitsPerFlag;
         double[] decode;
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerCoordinate, compiler, out var bitsPerCoordinateValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerCoordinate, compiler, out var bitsPerCoordinateValue))
         {
             cbBitsPerCoordinate = bitsPerCoordinateValue.ToInt();
         }
@@ -357,7 +357,7 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, Document.LatticeFormGouraud));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
         {
             cbBitsPerComponent = bitsPerComponentValue.ToInt();
         }
@@ -367,7 +367,7 @@ internal static class ShadingFactory
         }
 
         // The VerticesPerRow value is held in cbBitsPerFlag and passed in that constructor slot.
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.VerticesPerRow, compiler, out var verticesPerRowValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.VerticesPerRow, compiler, out var verticesPerRowValue))
         {
             cbBitsPerFlag = verticesPerRowValue.ToInt();
         }
@@ -376,9 +376,9 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.VerticesPerRow, Document.LatticeFormGouraud));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfArray>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
         {
-            decode = decodeArray.GetValue().OfType<PdfNumber>().Select(u => u.ToDouble()).ToArray();
+            decode = decodeArray.GetValue().OfType<NumericObject>().Select(u => u.ToDouble()).ToArray();
         }
         else
         {
@@ -406,7 +406,7 @@ internal static class ShadingFactory
         int cbBitsPerComponent;
         int cbBitsPerFlag;
         double[] decode;
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerCoordinate, compiler, out var bitsPerCoordinateValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerCoordinate, compiler, out var bitsPerCoordinateValue))
         {
             cbBitsPerCoordinate = bitsPerCoordinateValue.ToInt();
         }
@@ -415,7 +415,7 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, Document.CoonsPatch));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
         {
             cbBitsPerComponent = bitsPerComponentValue.ToInt();
         }
@@ -424,7 +424,7 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, Document.CoonsPatch));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
         {
             cbBitsPerFlag = bitsPerFlagValue.ToInt();
         }
@@ -433,9 +433,9 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, Document.CoonsPatch));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfArray>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
         {
-            decode = decodeArray.GetValue().OfType<PdfNumber>().Select(x => x.ToDouble()).ToArray();
+            decode = decodeArray.GetValue().OfType<NumericObject>().Select(x => x.ToDouble()).ToArray();
         }
         else
         {
@@ -463,7 +463,7 @@ internal static class ShadingFactory
         int cbBitsPerComponent;
         int cbBitsPerFlag;
         double[] decode;
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerCoordinate, compiler, out var bitsPerCoordinateValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerCoordinate, compiler, out var bitsPerCoordinateValue))
         {
             cbBitsPerCoordinate = bitsPerCoordinateValue.ToInt();
         }
@@ -472,7 +472,7 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, Document.TensorProductPatch));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
         {
             cbBitsPerComponent = bitsPerComponentValue.ToInt();
         }
@@ -481,7 +481,7 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, Document.TensorProductPatch));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfNumber>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
+        if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
         {
             cbBitsPerFlag = bitsPerFlagValue.ToInt();
         }
@@ -490,9 +490,9 @@ internal static class ShadingFactory
             throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, Document.TensorProductPatch));
         }
 
-        if (ByteSequenceMerger.TryGet<PdfArray>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
+        if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
         {
-            decode = decodeArray.GetValue().OfType<PdfNumber>().Select(u => u.ToDouble()).ToArray();
+            decode = decodeArray.GetValue().OfType<NumericObject>().Select(u => u.ToDouble()).ToArray();
         }
         else
         {

@@ -162,9 +162,9 @@ internal sealed class NestedBuilderStack
 		{
 			// An index of -1 means the properties held no numeric index.
 			int index = -1;
-			if (ByteSequenceMerger.irt<PdfNumber>(this.properties, InternedString.njb, compiler, out PdfNumber indexValue))
+			if (ByteSequenceMerger.irt<NumericObject>(this.properties, InternedString.njb, compiler, out NumericObject indexValue))
 			{
-				index = indexValue.ksk();
+				index = indexValue.ToInt();
 			}
 			string firstText = this.GetText(InternedString.nhr, compiler);
 			string secondText = this.GetText(InternedString.mxa, compiler);
@@ -177,45 +177,45 @@ internal sealed class NestedBuilderStack
 				return new OutlineNode(index, this.name, this.properties, firstText, secondText, thirdText, fourthText, false, this.GetChildren(), this.shapes, this.annotations, this.modifiers, this.frameIndex);
 			}
 			PageElement.ElementKind kind = PageElement.ElementKind.Unknown;
-			if (ByteSequenceMerger.irt<IValueHolder<string>>(this.properties, InternedString.nqa, compiler, out IValueHolder<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.__n35b49398c8deed77254ffb79(), true, out PageElement.ElementKind parsedKind))
+			if (ByteSequenceMerger.irt<IValueHolder<string>>(this.properties, InternedString.nqa, compiler, out IValueHolder<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.GetValue(), true, out PageElement.ElementKind parsedKind))
 			{
 				kind = parsedKind;
 			}
 			string fifthText = this.GetText(InternedString.nou, compiler);
 			string sixthText = this.GetText(InternedString.nka, compiler);
 			RotatedRectangle? bounds = null;
-			if (ByteSequenceMerger.irt<PdfArray>(this.properties, InternedString.myk, compiler, out PdfArray boundsArray))
+			if (ByteSequenceMerger.irt<ReadOnlyCommandList>(this.properties, InternedString.myk, compiler, out ReadOnlyCommandList boundsArray))
 			{
-				PdfNumber first = null;
-				PdfNumber second = null;
-				PdfNumber third = null;
-				PdfNumber fourth = null;
+				NumericObject first = null;
+				NumericObject second = null;
+				NumericObject third = null;
+				NumericObject fourth = null;
 				// A four-number array is used as is; with six numbers the first two are skipped
 				// and the last four used. Any other length, or a non-number entry, leaves the
 				// bounds null.
 				if (boundsArray.hbe() == 4)
 				{
-					first = (boundsArray[0] as PdfNumber);
-					second = (boundsArray[1] as PdfNumber);
-					third = (boundsArray[2] as PdfNumber);
-					fourth = (boundsArray[3] as PdfNumber);
+					first = (boundsArray[0] as NumericObject);
+					second = (boundsArray[1] as NumericObject);
+					third = (boundsArray[2] as NumericObject);
+					fourth = (boundsArray[3] as NumericObject);
 				}
 				else if (boundsArray.hbe() == 6)
 				{
-					first = (boundsArray[2] as PdfNumber);
-					second = (boundsArray[3] as PdfNumber);
-					third = (boundsArray[4] as PdfNumber);
-					fourth = (boundsArray[5] as PdfNumber);
+					first = (boundsArray[2] as NumericObject);
+					second = (boundsArray[3] as NumericObject);
+					third = (boundsArray[4] as NumericObject);
+					fourth = (boundsArray[5] as NumericObject);
 				}
 				if (first != null && second != null && third != null && fourth != null)
 				{
-					bounds = new RotatedRectangle?(new RotatedRectangle(first.ksm(), second.ksm(), third.ksm(), fourth.ksm()));
+					bounds = new RotatedRectangle?(new RotatedRectangle(first.ToDouble(), second.ToDouble(), third.ToDouble(), fourth.ToDouble()));
 				}
 			}
 			List<InternedString> references = new List<InternedString>();
-			if (this.properties.TryGetAs<PdfArray>(InternedString.myb, out PdfArray referenceArray))
+			if (this.properties.TryGetAs<ReadOnlyCommandList>(InternedString.myb, out ReadOnlyCommandList referenceArray))
 			{
-				foreach (Expression2 item in referenceArray.__n35b49398c8deed77254ffb79())
+				foreach (Expression2 item in referenceArray.GetValue())
 				{
 					// Non-name entries in the reference array are skipped.
 					if (item is InternedString reference)
@@ -234,7 +234,7 @@ internal sealed class NestedBuilderStack
 			// Returns null when the key is absent or not a string value.
 			if (ByteSequenceMerger.irt<IValueHolder<string>>(this.properties, key, compiler, out IValueHolder<string> value))
 			{
-				result = value.__n35b49398c8deed77254ffb79();
+				result = value.GetValue();
 			}
 			return result;
 		}

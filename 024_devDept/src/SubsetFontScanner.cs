@@ -63,13 +63,13 @@ internal sealed class SubsetFontScanner : ITextScanner
 		{
 			{ InternedString.nqa, InternedString.nfd },
 			{ InternedString.nfj, baseFont },
-			{ InternedString.ney, new PdfNumber(4m) },
+			{ InternedString.ney, new NumericObject(4m) },
 			{ InternedString.nfc, CreateBoundingBoxArray(boundingBox, scale) },
-			{ InternedString.nhg, new PdfNumber((decimal)postTable.GetItalicAngle()) },
-			{ InternedString.mxw, new PdfNumber(decimal.Round((decimal)horizontalHeader.xha() * scale, 2)) },
-			{ InternedString.nbw, new PdfNumber(decimal.Round((decimal)horizontalHeader.xhb() * scale, 2)) },
-			{ InternedString.mzm, new PdfNumber(90m) },
-			{ InternedString.noi, new PdfNumber(90m) },
+			{ InternedString.nhg, new NumericObject((decimal)postTable.GetItalicAngle()) },
+			{ InternedString.mxw, new NumericObject(decimal.Round((decimal)horizontalHeader.xha() * scale, 2)) },
+			{ InternedString.nbw, new NumericObject(decimal.Round((decimal)horizontalHeader.xhb() * scale, 2)) },
+			{ InternedString.mzm, new NumericObject(90m) },
+			{ InternedString.noi, new NumericObject(90m) },
 			{ InternedString.nfg, fontFileReference }
 		};
 		FontHeaderRecord header = fontData.aahm().jul();
@@ -80,13 +80,13 @@ internal sealed class SubsetFontScanner : ITextScanner
 		BinaryRecord record = header as BinaryRecord;
 		if (record != null)
 		{
-			descriptor[InternedString.mzm] = new PdfNumber((decimal)record.GetShortTwo());
-			descriptor[InternedString.nrk] = new PdfNumber((decimal)record.GetShortOne());
+			descriptor[InternedString.mzm] = new NumericObject((decimal)record.GetShortTwo());
+			descriptor[InternedString.nrk] = new NumericObject((decimal)record.GetShortOne());
 		}
 		// This value is 13 percent of the scaled box width, overwriting the default 90 set above.
-		descriptor[InternedString.noi] = new PdfNumber((decimal)boundingBox.Width() * scale * 0.13m);
+		descriptor[InternedString.noi] = new NumericObject((decimal)boundingBox.Width() * scale * 0.13m);
 		int lastCode = 0;
-		List<PdfNumber> widths = new List<PdfNumber> { PdfNumber.krk };
+		List<NumericObject> widths = new List<NumericObject> { NumericObject.krk };
 		// Widths are appended in dictionary order, which matches code order only because codes are
 		// assigned in sequence and never removed.
 		foreach (KeyValuePair<char, byte> pair in glyphCodes)
@@ -97,7 +97,7 @@ internal sealed class SubsetFontScanner : ITextScanner
 			}
 			int glyphIndex = fontData.aaho().__nbd61df6b9f43e82b2289279f(pair.Key);
 			decimal width = decimal.Round((decimal)fontData.aahm().jue().oaj(glyphIndex) * scale, 2);
-			widths.Add(new PdfNumber(width));
+			widths.Add(new NumericObject(width));
 		}
 		KeyWrapper descriptorReference = context.__nbe7971179e183db403eab336(new PropertyMap(descriptor));
 		// The unicode map lets extracted text map the custom codes back to the original
@@ -110,9 +110,9 @@ internal sealed class SubsetFontScanner : ITextScanner
 			{ InternedString.nou, InternedString.npw },
 			{ InternedString.myi, baseFont },
 			{ InternedString.nfd, descriptorReference },
-			{ InternedString.nen, new PdfNumber(0m) },
-			{ InternedString.nht, new PdfNumber((decimal)lastCode) },
-			{ InternedString.nrh, new PdfArray(widths) },
+			{ InternedString.nen, new NumericObject(0m) },
+			{ InternedString.nht, new NumericObject((decimal)lastCode) },
+			{ InternedString.nrh, new ReadOnlyCommandList(widths) },
 			{ InternedString.npn, toUnicodeReference }
 		});
 		// A given state is passed through so the font is written under that existing reference.
@@ -128,14 +128,14 @@ internal sealed class SubsetFontScanner : ITextScanner
 		return fontData.aahn();
 	}
 
-	private static PdfArray CreateBoundingBoxArray(RotatedRectangle box, decimal scale)
+	private static ReadOnlyCommandList CreateBoundingBoxArray(RotatedRectangle box, decimal scale)
 	{
-		return new PdfArray((IReadOnlyList<PdfNumber>)new PdfNumber[4]
+		return new ReadOnlyCommandList((IReadOnlyList<NumericObject>)new NumericObject[4]
 		{
-			new PdfNumber(decimal.Round((decimal)box.MinX() * scale, 2)),
-			new PdfNumber(decimal.Round((decimal)box.MaxY() * scale, 2)),
-			new PdfNumber(decimal.Round((decimal)box.MaxX() * scale, 2)),
-			new PdfNumber(decimal.Round((decimal)box.MinY() * scale, 2))
+			new NumericObject(decimal.Round((decimal)box.MinX() * scale, 2)),
+			new NumericObject(decimal.Round((decimal)box.MaxY() * scale, 2)),
+			new NumericObject(decimal.Round((decimal)box.MaxX() * scale, 2)),
+			new NumericObject(decimal.Round((decimal)box.MinY() * scale, 2))
 		});
 	}
 

@@ -13,7 +13,7 @@ internal sealed class TableReader : Canvas2
     /// Parses an array of numbers followed by names. A number sets the current code, and each name
     /// after it takes the next consecutive code.
     /// </summary>
-    private static IReadOnlyList<(int, string)> ParseDifferences(PdfArray array)
+    private static IReadOnlyList<(int, string)> ParseDifferences(ReadOnlyCommandList array)
     {
         List<(int, string)> result = new List<(int, string)>();
         if (array.hbe() == 0)
@@ -23,19 +23,19 @@ internal sealed class TableReader : Canvas2
 
         // A name before any number is recorded with code -1.
         int code = -1;
-        foreach (Expression2 item in array.__n35b49398c8deed77254ffb79())
+        foreach (Expression2 item in array.GetValue())
         {
-            PdfNumber number = item as PdfNumber;
+            NumericObject number = item as NumericObject;
             if (number != null)
             {
-                code = number.ksk();
+                code = number.ToInt();
             }
             else
             {
                 InternedString name = item as InternedString;
                 if ((object)name != null)
                 {
-                    result.Add((code, name.__n35b49398c8deed77254ffb79()));
+                    result.Add((code, name.GetValue()));
                     code++;
                 }
                 else

@@ -15,23 +15,23 @@ internal sealed class ComponentTriple
 			throw new ArgumentNullException(StringTable.lha(873955989));
 		}
 		Expression2 value;
-		PdfArray components = null;
+		ReadOnlyCommandList components = null;
 		if (properties.TryGet(InternedString.nrb, out value))
 		{
-			components = value as PdfArray;
+			components = value as ReadOnlyCommandList;
 		}
 		if (components == null)
 		{
 			throw new ParseException(string.Format(StringTable.lha(873955968), value));
 		}
-		if (components.__n35b49398c8deed77254ffb79().Count < 3)
+		if (components.GetValue().Count < 3)
 		{
 			throw new ParseException(string.Format(StringTable.lha(873956039), components));
 		}
 		// Only the first three entries are read; any extra entries are ignored.
-		this.first = ItemExtensions.GetItemAt(components, 0).ksk();
-		this.second = ItemExtensions.GetItemAt(components, 1).ksk();
-		this.third = ItemExtensions.GetItemAt(components, 2).ksk();
+		this.first = ItemExtensions.GetItemAt(components, 0).ToInt();
+		this.second = ItemExtensions.GetItemAt(components, 1).ToInt();
+		this.third = ItemExtensions.GetItemAt(components, 2).ToInt();
 		// The sum is computed once here because the components are readonly.
 		this.sum = this.FirstComponent() + this.SecondComponent() + this.ThirdComponent();
 	}

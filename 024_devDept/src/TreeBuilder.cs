@@ -47,7 +47,7 @@ internal sealed partial class TreeBuilder
 
             // Without the first entry, an element counts as empty only when the array entry is
             // absent too.
-            if (!ByteSequenceMerger.irt(properties, InternedString.nho, compiler, out PdfArray _))
+            if (!ByteSequenceMerger.irt(properties, InternedString.nho, compiler, out ReadOnlyCommandList _))
             {
                 isEmpty = true;
             }
@@ -74,10 +74,10 @@ internal sealed partial class TreeBuilder
                 throw new ParseException($"Geometry element ({properties}) has a missing parent transformation");
             }
 
-            var parentKey = parent.__n35b49398c8deed77254ffb79();
+            var parentKey = parent.GetValue();
             if (!parentKey.Equals(expectedParent))
             {
-                throw new ParseException($"Geometry element ({properties}) has incorrect parent transformation ({parent.__n35b49398c8deed77254ffb79()}, but should be {expectedParent})");
+                throw new ParseException($"Geometry element ({properties}) has incorrect parent transformation ({parent.GetValue()}, but should be {expectedParent})");
             }
         }
 

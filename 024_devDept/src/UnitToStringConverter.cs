@@ -459,7 +459,7 @@ internal static class PayloadWriter
 				{
 					{InternedString.nmt, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.cad)},
 					{InternedString.nks, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.cad)},
-					{InternedString.nov, new PdfNumber(decimal.Zero)}
+					{InternedString.nov, new NumericObject(decimal.Zero)}
 				});
 
 			encoder.__nbe7971179e183db403eab336(dataDef, memStream);

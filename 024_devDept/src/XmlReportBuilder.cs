@@ -83,7 +83,7 @@ internal static class XmlReportBuilder
           },
           {
             InternedString.Length,
-            (Expression2) new PdfNumber((Decimal) bytes.Length)
+            (Expression2) new NumericObject((Decimal) bytes.Length)
           }
         }), bytes);
     }

@@ -191,7 +191,7 @@ internal sealed class ResourceResolver
 		return destinations.TryGetValue(name, out destination);
 	}
 
-	internal bool TryResolve(PdfArray array, ILogWriter log, bool strict, out Destination destination)
+	internal bool TryResolve(ReadOnlyCommandList array, ILogWriter log, bool strict, out Destination destination)
 	{
 		return DestinationParser.TryParseDestination(array, resolver, log, strict, out destination);
 	}

@@ -275,15 +275,6 @@ internal interface IByteStream : IStreamBuffer, IHandleProvider, IDisposableChai
 }
 
 /// <summary>
-/// T is covariant, so a holder of a derived type can be used where a holder of its base type is
-/// expected.
-/// </summary>
-internal interface IValueHolder<out T> : Expression2, System.IEquatable<Expression2>
-{
-    T GetValue();
-}
-
-/// <summary>
 /// A parameterless callback with no result.
 /// </summary>
 internal delegate void WorkHandler();
