@@ -8,7 +8,7 @@ using System.Collections.Concurrent;
 /// reference. The set is not closed at runtime: FromString turns any non-null text into a kind and
 /// registers it.
 /// </summary>
-internal sealed class ComponentTypes : IValueHolder<string>, Expression2, IEquatable<Expression2>
+internal sealed class ComponentTypes : IValueProvider<string>, Expression2, IEquatable<Expression2>
 {
 	/// <summary>
 	/// Hidden from debugger variable windows. It holds the same text that GetValue returns.

@@ -70,7 +70,7 @@ internal sealed partial class NativeCollection3 : ComObject
     }
 }
 
-internal sealed class Resolution : IValueHolder<Expression2>, Expression2, IEquatable<Expression2>
+internal sealed class Resolution : IValueProvider<Expression2>, Expression2, IEquatable<Expression2>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly long offset;

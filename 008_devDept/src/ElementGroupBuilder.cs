@@ -148,10 +148,10 @@ internal sealed class ElementGroupBuilder
             }
 
             TypedElement.ElementKind elementKind = TypedElement.ElementKind.Unknown;
-            IValueHolder<string> kindValue;
+            IValueProvider<string> kindValue;
             TypedElement.ElementKind parsedKind;
             // The kind text is parsed ignoring case; unrecognised text leaves Unknown.
-            if (LookupExtensions.TryGetTable<IValueHolder<string>>(properties, ComponentTypes.tmj, kind, out kindValue)
+            if (LookupExtensions.TryGetTable<IValueProvider<string>>(properties, ComponentTypes.tmj, kind, out kindValue)
                 && Enum.TryParse<TypedElement.ElementKind>(kindValue.GetValue(), true, out parsedKind))
             {
                 elementKind = parsedKind;
@@ -211,8 +211,8 @@ internal sealed class ElementGroupBuilder
         private string GetText(ComponentTypes key, ComponentKind kind)
         {
             string text = null;
-            IValueHolder<string> value;
-            if (LookupExtensions.TryGetTable<IValueHolder<string>>(properties, key, kind, out value))
+            IValueProvider<string> value;
+            if (LookupExtensions.TryGetTable<IValueProvider<string>>(properties, key, kind, out value))
             {
                 text = value.GetValue();
             }

@@ -7,7 +7,7 @@ internal sealed class HeaderInfo
     private readonly long? sizeBytes;
     private readonly NodeKey primary;
     private readonly NodeKey? secondary;
-    private readonly IReadOnlyList<IValueHolder<string>> items;
+    private readonly IReadOnlyList<IValueProvider<string>> items;
     private readonly Expression2 tag;
 
     /// <summary>
@@ -44,20 +44,20 @@ internal sealed class HeaderInfo
         {
             // Only StringItem and TextItem expressions are kept; all others are silently skipped,
             // so the count can be lower than the source's.
-            List<IValueHolder<string>> list = new List<IValueHolder<string>>(commands.GetValue().Count);
+            List<IValueProvider<string>> list = new List<IValueProvider<string>>(commands.GetValue().Count);
             foreach (Expression2 expression in commands.GetValue())
             {
                 StringItem stringItem = expression as StringItem;
                 if (stringItem != null)
                 {
-                    list.Add((IValueHolder<string>)stringItem);
+                    list.Add((IValueProvider<string>)stringItem);
                 }
                 else
                 {
                     TextItem textItem = expression as TextItem;
                     if (textItem != null)
                     {
-                        list.Add((IValueHolder<string>)textItem);
+                        list.Add((IValueProvider<string>)textItem);
                     }
                 }
             }
@@ -66,7 +66,7 @@ internal sealed class HeaderInfo
         else
         {
             // No items entry gives an empty list, never null.
-            items = EmptyCollections<IValueHolder<string>>.Empty();
+            items = EmptyCollections<IValueProvider<string>>.Empty();
         }
 
         Expression2 tagEntry;
@@ -97,7 +97,7 @@ internal sealed class HeaderInfo
         return secondary;
     }
 
-    public IReadOnlyList<IValueHolder<string>> Items()
+    public IReadOnlyList<IValueProvider<string>> Items()
     {
         return items;
     }

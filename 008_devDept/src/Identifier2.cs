@@ -6,7 +6,7 @@ using System.Diagnostics;
 /// Holds an identifier string. Equal texts share a single string instance through a process-wide
 /// table guarded by syncRoot.
 /// </summary>
-internal sealed class Identifier2 : IValueHolder<string>, Expression2, IEquatable<Expression2>
+internal sealed class Identifier2 : IValueProvider<string>, Expression2, IEquatable<Expression2>
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private static readonly object syncRoot = new();

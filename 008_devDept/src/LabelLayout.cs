@@ -15,12 +15,12 @@ internal static class LabelLayout
 		{
 			ValueDictionary action;
 			ComponentTypes actionType;
-			IValueHolder<string> uri;
+			IValueProvider<string> uri;
 			if (annotation.GetLayout() != AnnotationKind.Link
 				|| !LookupExtensions.TryGetTable<ValueDictionary>(annotation.Source, ComponentTypes.Action, kind, out action)
 				|| !LookupExtensions.TryGetTable<ComponentTypes>(action, ComponentTypes.ActionType, kind, out actionType)
 				|| actionType != ComponentTypes.Uri
-				|| !LookupExtensions.TryGetTable<IValueHolder<string>>(action, ComponentTypes.Uri, kind, out uri))
+				|| !LookupExtensions.TryGetTable<IValueProvider<string>>(action, ComponentTypes.Uri, kind, out uri))
 			{
 				continue;
 			}

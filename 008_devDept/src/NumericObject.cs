@@ -7,7 +7,7 @@ using System.Globalization;
 /// Immutable wrapper around a decimal. Equality and hashing go by value, so two separate instances
 /// holding 5 match each other and the shared Five.
 /// </summary>
-internal sealed class NumericObject : IValueHolder<Decimal>, Expression2, IEquatable<Expression2>
+internal sealed class NumericObject : IValueProvider<Decimal>, Expression2, IEquatable<Expression2>
 {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   private readonly Decimal value;

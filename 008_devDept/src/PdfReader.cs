@@ -774,7 +774,7 @@ internal sealed class PageRenderState : IDocumentReader
 /// The constructor is private, so only the two shared instances exist. Reference equality is
 /// checked first, and the value comparison covers any other BooleanValue.
 /// </summary>
-internal sealed class BooleanValue : IValueHolder<bool>, Expression2, IEquatable<Expression2>
+internal sealed class BooleanValue : IValueProvider<bool>, Expression2, IEquatable<Expression2>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly bool value;

@@ -44,7 +44,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 		// ID, which changes every derived key.
 		if (trailer.Items() != null && trailer.Items().Count == 2)
 		{
-			IValueHolder<string> firstId = trailer.Items()[0];
+			IValueProvider<string> firstId = trailer.Items()[0];
 			var textId = firstId as TextItem;
 			if (textId != null)
 			{

@@ -1,4 +1,4 @@
-internal sealed class ReadOnlyCommandList : IValueHolder<System.Collections.Generic.IReadOnlyList<Expression2>>, Expression2, System.IEquatable<Expression2>
+internal sealed class ReadOnlyCommandList : IValueProvider<System.Collections.Generic.IReadOnlyList<Expression2>>, Expression2, System.IEquatable<Expression2>
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private readonly System.Collections.Generic.IReadOnlyList<Expression2> items;

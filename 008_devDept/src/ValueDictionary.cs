@@ -6,7 +6,7 @@ using System.Linq;
 /// An immutable map keyed by string; the With and Without methods return new instances and leave
 /// this one unchanged.
 /// </summary>
-internal sealed class ValueDictionary : IValueHolder<IReadOnlyDictionary<string, Expression2>>, Expression2, System.IEquatable<ValueDictionary>, IEquatable<Expression2>
+internal sealed class ValueDictionary : IValueProvider<IReadOnlyDictionary<string, Expression2>>, Expression2, System.IEquatable<ValueDictionary>, IEquatable<Expression2>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly IReadOnlyDictionary<string, Expression2> entries;

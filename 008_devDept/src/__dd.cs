@@ -490,7 +490,7 @@ internal sealed class RenderOptions2
     }
 }
 
-internal sealed partial class StringItem : IValueHolder<string>, Expression2, System.IEquatable<Expression2>
+internal sealed partial class StringItem : IValueProvider<string>, Expression2, System.IEquatable<Expression2>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly string value;
@@ -559,7 +559,7 @@ internal sealed partial class StringItem : IValueHolder<string>, Expression2, Sy
     }
 }
 
-internal sealed class FontCollection : IValueHolder<NodeKey>, Expression2, System.IEquatable<Expression2>
+internal sealed class FontCollection : IValueProvider<NodeKey>, Expression2, System.IEquatable<Expression2>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly NodeKey value;

@@ -25,22 +25,22 @@ internal static class ByteSequenceMerger
     /// </summary>
     public static IReadOnlyList<byte> ReconstructRows(this CachedValue source, IItemProvider2 provider)
     {
-        IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.yud());
+        IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.GetDictionary());
         IReadOnlyList<byte> bytes = source.GetValue();
         for (int i = 0; i < transforms.Count; i++)
         {
-            bytes = transforms[i].Transform(bytes, source.yud(), i);
+            bytes = transforms[i].Transform(bytes, source.GetDictionary(), i);
         }
         return bytes;
     }
 
     internal static IReadOnlyList<byte> ReconstructRows(this CachedValue source, IItemProvider provider, IBlobCompiler compiler)
     {
-        IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.yud(), compiler);
+        IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.GetDictionary(), compiler);
         IReadOnlyList<byte> bytes = source.GetValue();
         for (int i = 0; i < transforms.Count; i++)
         {
-            bytes = transforms[i].Transform(bytes, source.yud(), i);
+            bytes = transforms[i].Transform(bytes, source.GetDictionary(), i);
         }
         return bytes;
     }

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 
 /// <summary>Represents a boolean.</summary>
-internal sealed class DefaultValueFactory : IValueHolder<bool>, Expression2, IEquatable<Expression2>
+internal sealed class DefaultValueFactory : IValueProvider<bool>, Expression2, IEquatable<Expression2>
 {
 	/// <summary>Gets the <see langword="true" /> value.</summary>
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]

@@ -4,7 +4,7 @@ sealed class DocumentInfo
     private readonly long? length;
     private readonly PageKey extent;
     private readonly PageKey? optionalExtent;
-    private readonly System.Collections.Generic.IReadOnlyList<IValueHolder<string>> entries;
+    private readonly System.Collections.Generic.IReadOnlyList<IValueProvider<string>> entries;
     private readonly Expression2 payload;
 
     internal DocumentInfo(PropertyMap fontMatrix)
@@ -29,7 +29,7 @@ sealed class DocumentInfo
 
         if (fontMatrix.TryGetAs(InternedString.Entries, out ReadOnlyCommandList fontBBox))
         {
-            var result = new System.Collections.Generic.List<IValueHolder<string>>(fontBBox.GetValue().Count);
+            var result = new System.Collections.Generic.List<IValueProvider<string>>(fontBBox.GetValue().Count);
             // Only text and bound entries are kept; any other kind of entry is silently dropped. A
             // missing array gives an empty list, never null.
             foreach (Expression2 boundingBoxEntry in fontBBox.GetValue())
@@ -47,7 +47,7 @@ sealed class DocumentInfo
         }
         else
         {
-            entries = EmptyArray<IValueHolder<string>>.Get();
+            entries = EmptyArray<IValueProvider<string>>.Get();
         }
         // Payload stays null when the key is absent. ReadSubroutines in DocumentLoader treats that
         // as having no subroutines.
@@ -77,7 +77,7 @@ sealed class DocumentInfo
         return optionalExtent;
     }
 
-    public System.Collections.Generic.IReadOnlyList<IValueHolder<string>> GetEntries()
+    public System.Collections.Generic.IReadOnlyList<IValueProvider<string>> GetEntries()
     {
         return entries;
     }

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-internal sealed partial class EncodedText : IValueHolder<string>, Expression2, IEquatable<Expression2>
+internal sealed partial class EncodedText : IValueProvider<string>, Expression2, IEquatable<Expression2>
 {
     #region Fields
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]

@@ -417,7 +417,7 @@ internal static class ResolverHelpers
             // Example: [(a) 1 (b) 2] yields a -> 1 and b -> 2.
             for (int i = 0; i < names.Count(); i += 2)
                 {
-                IValueHolder<string> key = names[i] as IValueHolder<string>;
+                IValueProvider<string> key = names[i] as IValueProvider<string>;
                 if (key != null)
                     {
                     Expression2 value = names[i + 1];

@@ -9,7 +9,7 @@ using System.Diagnostics;
 /// so instances with the same text behave as the same key even when they are different objects. The
 /// class is sealed, so the exact-type casts in the equality members cover every possible instance.
 /// </summary>
-internal sealed class InternedString : IValueHolder<string>, Expression2, System.IEquatable<Expression2>
+internal sealed class InternedString : IValueProvider<string>, Expression2, System.IEquatable<Expression2>
 {
     /// <summary>
     /// Hidden from debugger variable windows, like every field here. With several hundred static

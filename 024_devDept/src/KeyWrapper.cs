@@ -4,7 +4,7 @@ using System.Diagnostics;
 /// <summary>
 /// Wraps a PageKey as a Expression2; two wrappers are equal when their keys are equal.
 /// </summary>
-internal sealed class KeyWrapper : IValueHolder<PageKey>, Expression2, IEquatable<Expression2>
+internal sealed class KeyWrapper : IValueProvider<PageKey>, Expression2, IEquatable<Expression2>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly PageKey value;

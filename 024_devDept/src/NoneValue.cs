@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Singleton null-like value; every instance equals every other and hashes to 0.
 /// </summary>
-internal sealed class NoneValue : IValueHolder<object>, Expression2, IEquatable<Expression2>
+internal sealed class NoneValue : IValueProvider<object>, Expression2, IEquatable<Expression2>
 {
     private static readonly NoneValue instance = new NoneValue();
 

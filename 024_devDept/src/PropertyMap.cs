@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 /// Immutable map. With and Without build a new map and never alter this one.
 /// </summary>
 internal sealed class PropertyMap : 
-  IValueHolder<IReadOnlyDictionary<string, Expression2>>,
+  IValueProvider<IReadOnlyDictionary<string, Expression2>>,
   Expression2,
   IEquatable<Expression2>,
   IEquatable<PropertyMap>

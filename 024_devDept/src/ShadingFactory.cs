@@ -22,7 +22,7 @@ internal static class ShadingFactory
             dictionary = cached.GetDictionary();
             // The stream data is read here for every stream-backed source, including types 1 to 3,
             // which never use it.
-            stream = new CachedValue(cached.GetDictionary(), ByteSequenceMerger.GetStreamData(cached, provider, compiler));
+            stream = new CachedValue(cached.GetDictionary(), ByteSequenceMerger.ReconstructRows(cached, provider, compiler));
         }
         else if ((object)source is PropertyMap map)
         {

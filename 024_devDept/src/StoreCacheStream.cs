@@ -177,7 +177,7 @@ internal sealed class NestedBuilderStack
 				return new OutlineNode(index, this.name, this.properties, firstText, secondText, thirdText, fourthText, false, this.GetChildren(), this.shapes, this.annotations, this.modifiers, this.frameIndex);
 			}
 			PageElement.ElementKind kind = PageElement.ElementKind.Unknown;
-			if (ByteSequenceMerger.irt<IValueHolder<string>>(this.properties, InternedString.nqa, compiler, out IValueHolder<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.GetValue(), true, out PageElement.ElementKind parsedKind))
+			if (ByteSequenceMerger.irt<IValueProvider<string>>(this.properties, InternedString.nqa, compiler, out IValueProvider<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.GetValue(), true, out PageElement.ElementKind parsedKind))
 			{
 				kind = parsedKind;
 			}
@@ -232,7 +232,7 @@ internal sealed class NestedBuilderStack
 		{
 			string result = null;
 			// Returns null when the key is absent or not a string value.
-			if (ByteSequenceMerger.irt<IValueHolder<string>>(this.properties, key, compiler, out IValueHolder<string> value))
+			if (ByteSequenceMerger.irt<IValueProvider<string>>(this.properties, key, compiler, out IValueProvider<string> value))
 			{
 				result = value.GetValue();
 			}
