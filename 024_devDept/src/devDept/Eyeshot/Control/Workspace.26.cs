@@ -714,23 +714,23 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 
 		public static BspRenderer.FrontFacingTest CachedHighlightB;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntity;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntity;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntityAlt;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntityAlt;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntityBounds;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntityBounds;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntityOutline;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntityOutline;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntityFill;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntityFill;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntityEdges;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntityEdges;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntityVertices;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntityVertices;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntityFaces;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntityFaces;
 
-		public static WorkspaceDrawForSelectionEntityDelegate DrawSelectedEntityLabels;
+		public static DrawForSelectionEntityDelegate DrawSelectedEntityLabels;
 	}
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
