@@ -6,7 +6,7 @@ static partial class DocumentLoader
     /// Reads the whole file into memory before parsing, so later reads never touch the file again.
     /// A missing path fails up front with the path appended to the message.
     /// </summary>
-    public static GlyphRun? LoadFromFile(string filePath, AppSettings options)
+    public static GlyphRun? LoadFromFile(string filePath, ParsingSettings options)
     {
         if (!System.IO.File.Exists(filePath))
             throw new System.InvalidOperationException(StringTable.GetString(873955677) + filePath);
@@ -14,7 +14,7 @@ static partial class DocumentLoader
         return LoadFromBytes(fileData, options);
     }
 
-    public static GlyphRun? LoadFromBytes(byte[] fileData, AppSettings options)
+    public static GlyphRun? LoadFromBytes(byte[] fileData, ParsingSettings options)
     {
         return Load(new ByteArrayStream(fileData), options);
     }
@@ -23,7 +23,7 @@ static partial class DocumentLoader
     /// The stream is read from its current position. It is wrapped without taking ownership, so the
     /// caller must keep it open for the whole load.
     /// </summary>
-    internal static GlyphRun? LoadFromStream(System.IO.Stream stream, AppSettings options)
+    internal static GlyphRun? LoadFromStream(System.IO.Stream stream, ParsingSettings options)
     {
         var initialPosition = stream.Position;
         var file = new StreamByteSource(stream, false);
@@ -41,7 +41,7 @@ static partial class DocumentLoader
         }
     }
 
-    private static GlyphRun? Load(IByteStream2 file, AppSettings options)
+    private static GlyphRun? Load(IByteStream2 file, ParsingSettings options)
     {
         // With no options, strict mode is on and hidden names are left out.
         var strict = options?.GetEnabled() ?? true;

@@ -109,17 +109,17 @@ internal sealed class GlyphRun : IDisposable
 		return _record != null;
 	}
 
-	public static GlyphRun Open(byte[] data, AppSettings settings)
+	public static GlyphRun Open(byte[] data, ParsingSettings settings)
 	{
 		return DocumentLoader.LoadFromBytes(data, settings);
 	}
 
-	public static GlyphRun Open(string path, AppSettings settings)
+	public static GlyphRun Open(string path, ParsingSettings settings)
 	{
 		return DocumentLoader.LoadFromFile(path, settings);
 	}
 
-	public static GlyphRun Open(Stream stream, AppSettings settings)
+	public static GlyphRun Open(Stream stream, ParsingSettings settings)
 	{
 		return DocumentLoader.LoadFromStream(stream, settings);
 	}

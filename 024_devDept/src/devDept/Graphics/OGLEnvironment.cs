@@ -19,7 +19,7 @@ namespace devDept.Graphics
 		public OGLEnvironment(RenderContextBase renderContext, Image environmentImage) : this()
 		{
 			LoadBitmap(environmentImage, false);
-			this.Load(renderContext, textureFilteringFunctionType.linear, textureFilteringFunctionType.linear);
+			this.Load(renderContext, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear);
 			EnableEnvMapTextureCoordinates(renderContext);
 		}
 
@@ -125,14 +125,14 @@ namespace devDept.Graphics
 			return this.Bitmap == null;
 		}
 
-		public override void Load(RenderContextBase renderContext, byte[] bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
+		public override void Load(RenderContextBase renderContext, byte[] bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
 		{
 			base.Load(renderContext, bitmap, minFunc, magFunc, anisotropicFiltering, repeatX, repeatY, checkPowerOfTwo, enlargeIfSizeNotSupported);
 			// The base load generates a new texture name, so the unit 1 setup is repeated for it.
 			EnableEnvMapTextureCoordinates(renderContext);
 		}
 
-		public override void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
+		public override void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
 		{
 			base.Load(renderContext, bitmap, minFunc, magFunc, anisotropicFiltering, repeatX, repeatY, checkPowerOfTwo, enlargeIfSizeNotSupported);
 			EnableEnvMapTextureCoordinates(renderContext);

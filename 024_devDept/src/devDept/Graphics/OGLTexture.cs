@@ -33,7 +33,7 @@ namespace devDept.Graphics
 		}
 
 		[CLSCompliant(false)]
-		public OGLTexture(RenderContextBase context, uint width, uint height, bool depthTexture, textureFilteringFunctionType minFilterFunc = textureFilteringFunctionType.nearest, textureFilteringFunctionType magFilterFunc = textureFilteringFunctionType.linear) : this()
+		public OGLTexture(RenderContextBase context, uint width, uint height, bool depthTexture, textureFilteringFunctionType minFilterFunc = textureFilteringFunctionType.Nearest, textureFilteringFunctionType magFilterFunc = textureFilteringFunctionType.Linear) : this()
 		{
 			// Depth textures use DEPTH_COMPONENT for both the internal and pixel format, while
 			// color textures store RGBA bytes as RGBA8. IntPtr.Zero allocates storage without
@@ -46,7 +46,7 @@ namespace devDept.Graphics
 		/// stencil bits per texel.
 		/// </summary>
 		[CLSCompliant(false)]
-		internal OGLTexture(RenderContextBase context, uint width, uint height, bool depthTexture, bool stencil, textureFilteringFunctionType minFilterFunc = textureFilteringFunctionType.nearest, textureFilteringFunctionType magFilterFunc = textureFilteringFunctionType.linear) : this(context, width, height, minFilterFunc, magFilterFunc, false, false, (depthTexture ? (stencil ? gl.DEPTH_STENCIL : gl.DEPTH_COMPONENT) : gl.RGBA8), (depthTexture ? (stencil ? gl.DEPTH_STENCIL : gl.DEPTH_COMPONENT) : gl.RGBA), (depthTexture ? (stencil ? gl.UNSIGNED_INT_24_8 : gl.UNSIGNED_BYTE) : gl.UNSIGNED_BYTE), IntPtr.Zero)
+		internal OGLTexture(RenderContextBase context, uint width, uint height, bool depthTexture, bool stencil, textureFilteringFunctionType minFilterFunc = textureFilteringFunctionType.Nearest, textureFilteringFunctionType magFilterFunc = textureFilteringFunctionType.Linear) : this(context, width, height, minFilterFunc, magFilterFunc, false, false, (depthTexture ? (stencil ? gl.DEPTH_STENCIL : gl.DEPTH_COMPONENT) : gl.RGBA8), (depthTexture ? (stencil ? gl.DEPTH_STENCIL : gl.DEPTH_COMPONENT) : gl.RGBA), (depthTexture ? (stencil ? gl.UNSIGNED_INT_24_8 : gl.UNSIGNED_BYTE) : gl.UNSIGNED_BYTE), IntPtr.Zero)
 		{
 		}
 
@@ -58,7 +58,7 @@ namespace devDept.Graphics
 
 		#region Methods
 
-		public override void Load(RenderContextBase renderContext, byte[] bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
+		public override void Load(RenderContextBase renderContext, byte[] bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
 		{
 			// A null bitmap leaves the texture unchanged.
 			if (bitmap == null)
@@ -73,7 +73,7 @@ namespace devDept.Graphics
 			}
 		}
 
-		public override void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
+		public override void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
 		{
 			if (bitmap == null)
 				return;
@@ -98,18 +98,18 @@ namespace devDept.Graphics
 			{
 				// After this block both filters are linear or nearest, so the non-mipmap branch
 				// below is always taken.
-				if (minFunc == textureFilteringFunctionType.linearMipMapLinear || minFunc == textureFilteringFunctionType.linearMipMapNearest)
-					minFunc = textureFilteringFunctionType.linear;
+				if (minFunc == textureFilteringFunctionType.LinearMipmapLinear || minFunc == textureFilteringFunctionType.LinearMipmapNearest)
+					minFunc = textureFilteringFunctionType.Linear;
 				else
-					minFunc = textureFilteringFunctionType.nearest;
+					minFunc = textureFilteringFunctionType.Nearest;
 
-				if (magFunc == textureFilteringFunctionType.linearMipMapLinear || magFunc == textureFilteringFunctionType.linearMipMapNearest)
-					magFunc = textureFilteringFunctionType.linear;
+				if (magFunc == textureFilteringFunctionType.LinearMipmapLinear || magFunc == textureFilteringFunctionType.LinearMipmapNearest)
+					magFunc = textureFilteringFunctionType.Linear;
 				else
-					magFunc = textureFilteringFunctionType.nearest;
+					magFunc = textureFilteringFunctionType.Nearest;
 			}
 
-			if ((minFunc == textureFilteringFunctionType.nearest || minFunc == textureFilteringFunctionType.linear) && (magFunc == textureFilteringFunctionType.nearest || magFunc == textureFilteringFunctionType.linear))
+			if ((minFunc == textureFilteringFunctionType.Nearest || minFunc == textureFilteringFunctionType.Linear) && (magFunc == textureFilteringFunctionType.Nearest || magFunc == textureFilteringFunctionType.Linear))
 			{
 				MipMapping = false;
 

@@ -5,9 +5,9 @@ using System.Resources;
 /// The shared instance comes from the static constructor with enabled off, while instances built
 /// directly default to enabled on.
 /// </summary>
-internal sealed class AppSettings
+internal sealed class ParsingSettings
 {
-    static readonly AppSettings instance;
+    static readonly ParsingSettings instance;
 
     bool dirty;
     bool enabled = true;
@@ -23,20 +23,20 @@ internal sealed class AppSettings
 
     List<string> entries = new List<string>();
 
-    public AppSettings()
+    public ParsingSettings()
     {
     }
 
-    static AppSettings()
+    static ParsingSettings()
     {
-        AppSettings tileCacheOptions = new AppSettings();
+        ParsingSettings tileCacheOptions = new ParsingSettings();
         tileCacheOptions.SetEnabled(false);
         instance = tileCacheOptions;
     }
 
-    public static AppSettings GetInstance()
+    public static ParsingSettings GetInstance()
     {
-        return AppSettings.instance;
+        return ParsingSettings.instance;
     }
 
     public bool GetDirty()
