@@ -1,6 +1,6 @@
 class ActiveSweep {
-    internal TreeNode EventQueue;
-    internal TreeNode ActiveEvents;
+    internal SweepEventNode EventQueue;
+    internal SweepEventNode ActiveEvents;
     internal ListNode YCoordinates;
     internal System.Collections.Generic.List<Polygon> Polygons;
     internal OptionGroup EdgeHead;
@@ -120,7 +120,7 @@ class ActiveSweep {
     }
     void ClearEventQueue() {
         while (EventQueue != null) {
-            TreeNode next = EventQueue.Parent;
+            SweepEventNode next = EventQueue.Parent;
             EventQueue = null;
             EventQueue = next;
         }
@@ -226,7 +226,7 @@ class ActiveSweep {
                 } else {
                     edge = result.right;
                 }
-                TreeNode node = new TreeNode();
+                SweepEventNode node = new SweepEventNode();
                 node.Parent = null;
                 node.Offset = edge.origin.ipv;
                 node.Start = null;
@@ -342,7 +342,7 @@ class ActiveSweep {
         OptionGroup firstEdge = edges[0];
         OptionGroup edge = firstEdge;
         OptionGroup loopStop = firstEdge;
-        TreeNode node;
+        SweepEventNode node;
         // Walks the ring, removing zero-length edges and, for closed paths, collinear middle
         // vertices. loopStop is reset after each removal, so the walk ends only after a full pass
         // with no removal.
@@ -425,7 +425,7 @@ class ActiveSweep {
                 return false;
             }
             edge.right.index = -2;
-            node = new TreeNode();
+            node = new SweepEventNode();
             node.Parent = null;
             node.Offset = edge.origin.ipv;
             node.Start = null;
@@ -462,7 +462,7 @@ class ActiveSweep {
             if (firstMinimum == null) {
                 firstMinimum = edge;
             }
-            node = new TreeNode();
+            node = new SweepEventNode();
             node.Parent = null;
             node.Offset = edge.origin.ipv;
             bool leftForward;
@@ -564,14 +564,14 @@ class ActiveSweep {
             edge.weight = -3.4E+38;
         }
     }
-    void InsertEvent(TreeNode node) {
+    void InsertEvent(SweepEventNode node) {
         if (EventQueue == null) {
             EventQueue = node;
         } else if (node.Offset >= EventQueue.Offset) {
             node.Parent = EventQueue;
             EventQueue = node;
         } else {
-            TreeNode current = EventQueue;
+            SweepEventNode current = EventQueue;
             while (current.Parent != null && node.Offset < current.Parent.Offset) {
                 current = current.Parent;
             }
@@ -579,7 +579,7 @@ class ActiveSweep {
             current.Parent = node;
         }
     }
-    internal bool TryDequeueEvent(long y, out TreeNode node) {
+    internal bool TryDequeueEvent(long y, out SweepEventNode node) {
         node = ActiveEvents;
         if (ActiveEvents != null) {
             // Pops the head only when it lies exactly on scanline y. Events further along wait for
@@ -607,7 +607,7 @@ class ActiveSweep {
             return;
         }
         YCoordinates = null;
-        for (TreeNode node = EventQueue; node != null; node = node.Parent) {
+        for (SweepEventNode node = EventQueue; node != null; node = node.Parent) {
             AddYCoordinate(node.Offset);
             OptionGroup edge = node.Start;
             if (edge != null) {

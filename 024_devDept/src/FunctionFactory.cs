@@ -153,7 +153,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 			case "K":
 				return new DecimalQuad(ReadDecimalValue(arguments[0]), ReadDecimalValue(arguments[1]), ReadDecimalValue(arguments[2]), ReadDecimalValue(arguments[3]));
 			case "M":
-				return new LengthValue(ReadDecimalValue(arguments[0]));
+				return new OffsetYOperation(ReadDecimalValue(arguments[0]));
 			case "Q":
 				return RestoreStateOperator.Instance;
 			case "S":
@@ -201,7 +201,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 			case "y":
 				if (arguments.Count == 0)
 					return null;
-				return new DecimalBounds(ReadDecimalValue(arguments[0]), ReadDecimalValue(arguments[1]), ReadDecimalValue(arguments[2]), ReadDecimalValue(arguments[3]));
+				return new EndPointCurveOperation(ReadDecimalValue(arguments[0]), ReadDecimalValue(arguments[1]), ReadDecimalValue(arguments[2]), ReadDecimalValue(arguments[3]));
 		}
 
 		// Names from here on are compared with string-table values one after another. Order only

@@ -71,8 +71,8 @@ partial class DocumentHandle: NativeObject2 {
 		return streamType;
 	}
 
-	public Matrix3x3 ReadPart() {
-		Matrix3x3 c;
+	public IntMatrix3x3 ReadPart() {
+		IntMatrix3x3 c;
 		qud(out c);
 		return c;
 	}

@@ -1,12 +1,12 @@
 /// <summary>
 /// Holds one decimal that is applied as a vertical offset when drawn.
 /// </summary>
-sealed class LengthValue : IBlobSerializer
+sealed class OffsetYOperation : IBlobSerializer
 {
     public const string Symbol = "M";
     private readonly decimal value;
 
-    public LengthValue(decimal valueToMove)
+    public OffsetYOperation(decimal valueToMove)
     {
         value = valueToMove;
     }

@@ -1,4 +1,4 @@
-internal sealed class TreeNode
+internal sealed class SweepEventNode
 {
     /// <summary>
     /// Bare field holder with no checks; reference fields stay null until assigned.
@@ -6,5 +6,5 @@ internal sealed class TreeNode
     public long Offset;
     public OptionGroup Start;
     public OptionGroup End;
-    public TreeNode Parent;
+    public SweepEventNode Parent;
 }

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// elements are integers, not floats.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct Matrix3x3
+internal struct IntMatrix3x3
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public int M11;

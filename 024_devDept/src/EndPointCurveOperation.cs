@@ -3,7 +3,7 @@ using System.IO;
 /// <summary>
 /// Holds four decimal values and writes them as one curve operator, named by Symbol.
 /// </summary>
-internal sealed class DecimalBounds : IBlobSerializer
+internal sealed class EndPointCurveOperation : IBlobSerializer
 {
     public const string Symbol = "y";
 
@@ -15,7 +15,7 @@ internal sealed class DecimalBounds : IBlobSerializer
 
     private readonly decimal extentY;
 
-    public DecimalBounds(decimal originX, decimal originY, decimal extentX, decimal extentY)
+    public EndPointCurveOperation(decimal originX, decimal originY, decimal extentX, decimal extentY)
     {
         this.originX = originX;
         this.originY = originY;
