@@ -35,7 +35,6 @@ namespace devDept.Eyeshot.Control
         protected WorkspaceBase()
         {
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.Opaque | ControlStyles.Selectable, true);
-            SetStyle(ControlStyles.OptimizedDoubleBuffer, false);
         }
 
         #region Abstract
@@ -125,11 +124,11 @@ namespace devDept.Eyeshot.Control
         }
 
         /// <summary>
-        /// Releases the render context; the derived control releases its own resources first.
+        /// Releases the resources of the control. The base holds none of its own: the render
+        /// context and the cursors are released by the derived control.
         /// </summary>
         internal virtual void ReleaseWorkspaceResources()
         {
-            FreeCursors();
         }
 
         /// <summary>
@@ -151,14 +150,6 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         public virtual void EndInit()
         {
-        }
-
-        /// <inheritdoc />
-        protected override void OnPaintBackground(PaintEventArgs pevent)
-        {
-            // With a render context the whole client area is drawn by OnPaint.
-            if (renderContext == null || HasPendingRepaint())
-                base.OnPaintBackground(pevent);
         }
 
         /// <inheritdoc />
