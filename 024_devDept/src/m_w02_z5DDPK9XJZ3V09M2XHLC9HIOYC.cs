@@ -170,15 +170,6 @@ internal struct RenderState
   public BufferLock Format;
 }
 
-internal enum BlendOperation
-{
-  Add = 1,
-  Subtract = 2,
-  ReverseSubtract = 3,
-  Minimum = 4,
-  Maximum = 5,
-}
-
 /// <summary>
 /// This redeclares GetCurrent with a typed result and hides the object-returning member of
 /// IObjectState, so calls through the base interface still return object.

@@ -288,24 +288,6 @@ internal struct PaintRegion
 	public Alignment Alignment;
 }
 
-/// <summary>
-/// Flag values are single bits, so channels combine with bitwise OR. All equals 0xF, the union of
-/// the four bits; a value of 0 means no channel.
-/// </summary>
-[global::System.Flags]
-internal enum ColorChannels : byte
-{
-	Red = 1,
-	Green = 2,
-	Blue = 4,
-	Alpha = 8,
-	/// <summary>
-	/// Stays equal to Red | Green | Blue | Alpha; a new channel bit would need to be added here as
-	/// well.
-	/// </summary>
-	All = 0xF
-}
-
 [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
 internal struct LayoutBounds
 {
@@ -513,17 +495,6 @@ internal enum LineCap
 	ProjectingSquare
 }
 
-/// <summary>
-/// Implicit values Miter 0, Round 1, Bevel 2. The order carries the meaning wherever the numeric
-/// value is emitted.
-/// </summary>
-internal enum LineJoin
-{
-	Miter,
-	Round,
-	Bevel
-}
-
 internal interface IVersionedSource
 {
 	EncodingKind GetEncoding();
@@ -531,15 +502,6 @@ internal interface IVersionedSource
 	ushort GetVersion();
 
 	int Lookup(int key);
-}
-
-/// <summary>
-/// Byte-sized, with explicit values 0 and 1; other byte values are representable but unnamed.
-/// </summary>
-internal enum InterlaceMethod : byte
-{
-	None = 0,
-	Adam7 = 1
 }
 
 [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
@@ -570,24 +532,6 @@ internal interface ILabelled : IIntValueHolder
 	string GetCaption();
 
 	void SetCaption(string caption);
-}
-
-/// <summary>
-/// Members have implicit ordinals from PushButton 0 to Unknown 9. Inserting a member before Unknown
-/// renumbers every member that follows it.
-/// </summary>
-internal enum FormFieldKind
-{
-	PushButton,
-	Checkboxes,
-	Checkbox,
-	RadioButtons,
-	RadioButton,
-	Text,
-	ComboBox,
-	ListBox,
-	Signature,
-	Unknown
 }
 
 /// <summary>

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Drawing.Imaging;
 using System.IO;
 using System.IO.Compression;

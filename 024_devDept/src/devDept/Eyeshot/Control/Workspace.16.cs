@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Drawing.Design;
 using System.Linq;
 using System.Threading;

@@ -8,6 +8,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Graphics;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Diagnostics;
 using static devDept.Eyeshot.Environment;
 
