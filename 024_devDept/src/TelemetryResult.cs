@@ -3,19 +3,6 @@ using System.Collections.Generic;
 
 
 
-[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
-internal sealed class LabelAttribute : Attribute
-{
-
-	public LabelAttribute([NonLocalized] string label)
-	{
-		this.Label = label;
-	}
-
-
-	[NonLocalized]
-	public string Label { get; private set; }
-}
 
 
 

@@ -316,11 +316,6 @@ internal sealed class StringTable2 : IResourceLookup2
 	}
 }
 
-[AttributeUsage(AttributeTargets.Parameter)]
-internal sealed class ParameterMarkerAttribute : Attribute
-{
-}
-
 internal sealed class FormatSpec
 {
 	private readonly string label;
