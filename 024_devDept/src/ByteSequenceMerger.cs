@@ -7,10 +7,10 @@ internal static class ByteSequenceMerger
     /// An entry of type T is returned directly. A KeyWrapper entry is resolved through the compiler
     /// instead. Any other entry yields false with value left at its default.
     /// </summary>
-    internal static bool TryGetAs<T>(this PropertyMap map, InternedString key, IBlobCompiler compiler, out T value) where T : PdfObject
+    internal static bool TryGetAs<T>(this PropertyMap map, InternedString key, IBlobCompiler compiler, out T value) where T : Expression2
     {
         value = default(T);
-        if (map.TryGet(key, out PdfObject entry) && entry is T result)
+        if (map.TryGet(key, out Expression2 entry) && entry is T result)
         {
             value = result;
             return true;
@@ -25,22 +25,22 @@ internal static class ByteSequenceMerger
     /// </summary>
     public static IReadOnlyList<byte> ReconstructRows(this CachedValue source, IItemProvider2 provider)
     {
-        IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.yud());
-        IReadOnlyList<byte> bytes = source.__n35b49398c8deed77254ffb79();
+        IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.GetDictionary());
+        IReadOnlyList<byte> bytes = source.GetValue();
         for (int i = 0; i < transforms.Count; i++)
         {
-            bytes = transforms[i].Transform(bytes, source.yud(), i);
+            bytes = transforms[i].Transform(bytes, source.GetDictionary(), i);
         }
         return bytes;
     }
 
     internal static IReadOnlyList<byte> ReconstructRows(this CachedValue source, IItemProvider provider, IBlobCompiler compiler)
     {
-        IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.yud(), compiler);
-        IReadOnlyList<byte> bytes = source.__n35b49398c8deed77254ffb79();
+        IReadOnlyList<IDataTransform> transforms = provider.GetItems(source.GetDictionary(), compiler);
+        IReadOnlyList<byte> bytes = source.GetValue();
         for (int i = 0; i < transforms.Count; i++)
         {
-            bytes = transforms[i].Transform(bytes, source.yud(), i);
+            bytes = transforms[i].Transform(bytes, source.GetDictionary(), i);
         }
         return bytes;
     }

@@ -1,8 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 
 class ActiveSweep {
-    internal TreeNode EventQueue;
-    internal TreeNode ActiveEvents;
+    internal SweepEventNode EventQueue;
+    internal SweepEventNode ActiveEvents;
     internal ListNode YCoordinates;
     internal System.Collections.Generic.List<Polygon> Polygons;
     internal OptionGroup EdgeHead;
@@ -122,7 +122,7 @@ class ActiveSweep {
     }
     void ClearEventQueue() {
         while (EventQueue != null) {
-            TreeNode next = EventQueue.Parent;
+            SweepEventNode next = EventQueue.Parent;
             EventQueue = null;
             EventQueue = next;
         }
@@ -228,7 +228,7 @@ class ActiveSweep {
                 } else {
                     edge = result.right;
                 }
-                TreeNode node = new TreeNode();
+                SweepEventNode node = new SweepEventNode();
                 node.Parent = null;
                 node.Offset = edge.origin.ipv;
                 node.Start = null;
@@ -344,7 +344,7 @@ class ActiveSweep {
         OptionGroup firstEdge = edges[0];
         OptionGroup edge = firstEdge;
         OptionGroup loopStop = firstEdge;
-        TreeNode node;
+        SweepEventNode node;
         // Walks the ring, removing zero-length edges and, for closed paths, collinear middle
         // vertices. loopStop is reset after each removal, so the walk ends only after a full pass
         // with no removal.
@@ -427,7 +427,7 @@ class ActiveSweep {
                 return false;
             }
             edge.right.index = -2;
-            node = new TreeNode();
+            node = new SweepEventNode();
             node.Parent = null;
             node.Offset = edge.origin.ipv;
             node.Start = null;
@@ -464,7 +464,7 @@ class ActiveSweep {
             if (firstMinimum == null) {
                 firstMinimum = edge;
             }
-            node = new TreeNode();
+            node = new SweepEventNode();
             node.Parent = null;
             node.Offset = edge.origin.ipv;
             bool leftForward;
@@ -566,14 +566,14 @@ class ActiveSweep {
             edge.weight = -3.4E+38;
         }
     }
-    void InsertEvent(TreeNode node) {
+    void InsertEvent(SweepEventNode node) {
         if (EventQueue == null) {
             EventQueue = node;
         } else if (node.Offset >= EventQueue.Offset) {
             node.Parent = EventQueue;
             EventQueue = node;
         } else {
-            TreeNode current = EventQueue;
+            SweepEventNode current = EventQueue;
             while (current.Parent != null && node.Offset < current.Parent.Offset) {
                 current = current.Parent;
             }
@@ -581,7 +581,7 @@ class ActiveSweep {
             current.Parent = node;
         }
     }
-    internal bool TryDequeueEvent(long y, out TreeNode node) {
+    internal bool TryDequeueEvent(long y, out SweepEventNode node) {
         node = ActiveEvents;
         if (ActiveEvents != null) {
             // Pops the head only when it lies exactly on scanline y. Events further along wait for
@@ -609,7 +609,7 @@ class ActiveSweep {
             return;
         }
         YCoordinates = null;
-        for (TreeNode node = EventQueue; node != null; node = node.Parent) {
+        for (SweepEventNode node = EventQueue; node != null; node = node.Parent) {
             AddYCoordinate(node.Offset);
             OptionGroup edge = node.Start;
             if (edge != null) {
@@ -947,12 +947,12 @@ sealed class IccBasedColorSpace : BindingResult {
     internal override int Precision() {
         return ChannelCount();
     }
-    [BindingAttribute2] public BindingResult Alternate {
+    [NonLocalized] public BindingResult Alternate {
         get {
             return alternate;
         }
     }
-    [BindingAttribute2] public System.Collections.Generic.IReadOnlyList<double> Ranges {
+    [NonLocalized] public System.Collections.Generic.IReadOnlyList<double> Ranges {
         get {
             return ranges;
         }
@@ -1094,9 +1094,9 @@ sealed class StyleResolver {
         } else {
             throw new ReadException(string.Format(StringTable.GetString(873915444), variantName, entry));
         }
-        PdfNumber number;
+        NumericObject number;
         // A missing nia number gives value 0.
-        int value = entry.TryGetAs<PdfNumber>(InternedString.nia, out number) ? number.ksk() : 0;
+        int value = entry.TryGetAs<NumericObject>(InternedString.nia, out number) ? number.ToInt() : 0;
         return new PageStyle(kind, variant, value);
     }
 }

@@ -56,18 +56,18 @@ sealed class DecimalRange : IBlobSerializer
 
 static class ItemLookupExtensions {
 	[AllowNull]
-	public static PdfObject FindItem(this PropertyMap a, InternedString p)
+	public static Expression2 FindItem(this PropertyMap a, InternedString p)
 	{
-		PdfObject sh;
+		Expression2 sh;
 		if(a.TryGet(p,out sh))
 			return sh;
 		return null;
 	}
 
 	[AllowNull]
-	public static PdfObject FindItem(this PropertyMap a,InternedString p1,InternedString p2)
+	public static Expression2 FindItem(this PropertyMap a,InternedString p1,InternedString p2)
 	{
-		PdfObject sh;
+		Expression2 sh;
 		if(a.TryGet(p1,out sh))
 			return sh;
 		if(a.TryGet(p2,out sh))
@@ -79,28 +79,28 @@ static class ItemLookupExtensions {
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873974171));
 		// Throws a ParseException if the key is missing or is not a number; a wrong type counts as
 		// missing.
-		return (a.FindItem(p) as PdfNumber ?? throw new ParseException(string.Format(StringTable.lha(873974150),p,a))).ksk();
+		return (a.FindItem(p) as NumericObject ?? throw new ParseException(string.Format(StringTable.lha(873974150),p,a))).ToInt();
 	}
 	public static int GetIntOrDefault(this PropertyMap a, InternedString p, int otherwise)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975355));
 		// Falls back to otherwise when the key is absent or the value is not a number.
-		return (a.FindItem(p) as PdfNumber)?.ksk() ?? otherwise;
+		return (a.FindItem(p) as NumericObject)?.ToInt() ?? otherwise;
 	}
 	public static int GetIntOrDefault(this PropertyMap a, InternedString p1, InternedString p2, int otherwise)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975334));
-		return (a.FindItem(p1, p2) as PdfNumber)?.ksk() ?? otherwise;
+		return (a.FindItem(p1, p2) as NumericObject)?.ToInt() ?? otherwise;
 	}
 	public static long? GetNullableLong(this PropertyMap a, InternedString p)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975341));
-		return (a.FindItem(p) as PdfNumber)?.ksl();
+		return (a.FindItem(p) as NumericObject)?.ksl();
 	}
 	public static bool GetBool(this PropertyMap a, InternedString p, bool otherwise)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975320));
-		return (a.FindItem(p) as DefaultValueFactory)?.__n35b49398c8deed77254ffb79() ?? otherwise;
+		return (a.FindItem(p) as DefaultValueFactory)?.GetValue() ?? otherwise;
 	}
 
 	[AllowNull]
@@ -109,11 +109,11 @@ static class ItemLookupExtensions {
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975303));
 		return a.FindItem(p) as InternedString;
 	}
-	public static bool TryGetItem<T>(this PropertyMap model, InternedString p1,IBlobCompiler p2,out T item) where T : PdfObject
+	public static bool TryGetItem<T>(this PropertyMap model, InternedString p1,IBlobCompiler p2,out T item) where T : Expression2
 	{
 		item=null;
 		// Succeeds only if the key exists and Finder.vjv turns its value into a T.
-		if(model.TryGet(p1,out PdfObject d) && Finder.vjv<T>(d, p2, out T typedValue)) {
+		if(model.TryGet(p1,out Expression2 d) && Finder.vjv<T>(d, p2, out T typedValue)) {
 			item=typedValue;
 			return true;
 		}
@@ -124,11 +124,11 @@ static class ItemLookupExtensions {
 		s = null;
 		// Encoded text is tried first, then Bound; the first match wins.
 		if(a.TryGetItem(p1,p2,out EncodedText atom)) {
-			s=atom.__n35b49398c8deed77254ffb79();
+			s=atom.GetValue();
 			return true;
 		}
 		if(a.TryGetItem(p1,p2,out Bound atom2)) {
-			s=atom2.__n35b49398c8deed77254ffb79();
+			s=atom2.GetValue();
 			return true;
 		}
 		return false;

@@ -3,19 +3,6 @@ using System.Collections.Generic;
 
 
 
-[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
-internal sealed class LabelAttribute : Attribute
-{
-
-	public LabelAttribute([BindingAttribute2] string label)
-	{
-		this.Label = label;
-	}
-
-
-	[BindingAttribute2]
-	public string Label { get; private set; }
-}
 
 
 

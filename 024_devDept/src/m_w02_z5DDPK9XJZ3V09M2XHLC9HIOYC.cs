@@ -170,15 +170,6 @@ internal struct RenderState
   public BufferLock Format;
 }
 
-internal enum BlendOperation
-{
-  Add = 1,
-  Subtract = 2,
-  ReverseSubtract = 3,
-  Minimum = 4,
-  Maximum = 5,
-}
-
 /// <summary>
 /// This redeclares GetCurrent with a typed result and hides the object-returning member of
 /// IObjectState, so calls through the base interface still return object.
@@ -372,8 +363,8 @@ internal interface IDataBuffer : IDisposable
   bool IsReadable();
   void SetWritable(bool writable);
   Stream OpenStream();
-  KeyWrapper Wrap(PdfObject item);
-  KeyWrapper Wrap(PdfObject item, KeyWrapper key);
+  KeyWrapper Wrap(Expression2 item);
+  KeyWrapper Wrap(Expression2 item, KeyWrapper key);
   KeyWrapper CreateItem();
   void SetLimit(decimal limit);
   void Connect(KeyWrapper source, KeyWrapper target);
@@ -412,7 +403,7 @@ internal enum TextEncodingKind
 internal interface IBlobCompiler : IBaseCommon, IItemSource, IDisposable
 {
   ResourceHandle CreateResource(PageKey key);
-  void Bind(PageKey key, PdfObject item);
+  void Bind(PageKey key, Expression2 item);
 }
 
 internal enum TokenKind

@@ -289,24 +289,6 @@ internal struct PaintRegion
 	public Alignment Alignment;
 }
 
-/// <summary>
-/// Flag values are single bits, so channels combine with bitwise OR. All equals 0xF, the union of
-/// the four bits; a value of 0 means no channel.
-/// </summary>
-[global::System.Flags]
-internal enum ColorChannels : byte
-{
-	Red = 1,
-	Green = 2,
-	Blue = 4,
-	Alpha = 8,
-	/// <summary>
-	/// Stays equal to Red | Green | Blue | Alpha; a new channel bit would need to be added here as
-	/// well.
-	/// </summary>
-	All = 0xF
-}
-
 [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
 internal struct LayoutBounds
 {
@@ -328,7 +310,7 @@ internal struct LayoutBounds
 
 internal interface ITransformer
 {
-	PdfObject Transform(PageKey key, PdfObject source);
+	Expression2 Transform(PageKey key, Expression2 source);
 }
 
 internal interface IItemProvider : IItemProvider2
@@ -514,17 +496,6 @@ internal enum LineCap
 	ProjectingSquare
 }
 
-/// <summary>
-/// Implicit values Miter 0, Round 1, Bevel 2. The order carries the meaning wherever the numeric
-/// value is emitted.
-/// </summary>
-internal enum LineJoin
-{
-	Miter,
-	Round,
-	Bevel
-}
-
 internal interface IVersionedSource
 {
 	EncodingKind GetEncoding();
@@ -532,15 +503,6 @@ internal interface IVersionedSource
 	ushort GetVersion();
 
 	int Lookup(int key);
-}
-
-/// <summary>
-/// Byte-sized, with explicit values 0 and 1; other byte values are representable but unnamed.
-/// </summary>
-internal enum InterlaceMethod : byte
-{
-	None = 0,
-	Adam7 = 1
 }
 
 [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
@@ -574,31 +536,13 @@ internal interface ILabelled : IIntValueHolder
 }
 
 /// <summary>
-/// Members have implicit ordinals from PushButton 0 to Unknown 9. Inserting a member before Unknown
-/// renumbers every member that follows it.
-/// </summary>
-internal enum FormFieldKind
-{
-	PushButton,
-	Checkboxes,
-	Checkbox,
-	RadioButtons,
-	RadioButton,
-	Text,
-	ComboBox,
-	ListBox,
-	Signature,
-	Unknown
-}
-
-/// <summary>
 /// The AllowNull attribute is placed on this method, so a null result is part of its declared
 /// contract.
 /// </summary>
 internal interface IAnnotationRenderer
 {
 	[AllowNull]
-	IBlobSerializer RenderAnnotations(EndMarker marker, IReadOnlyList<PdfObject> annotations);
+	IBlobSerializer RenderAnnotations(EndMarker marker, IReadOnlyList<Expression2> annotations);
 }
 
 /// <summary>
