@@ -184,7 +184,7 @@ internal sealed class BandReducer2
             index = order - 1;
             for (; index >= 1; index += -1)
             {
-                dispatcher.vgb(index, ref matrix[index + (index + 1) * leadingDim + matrixShift], ref matrix, 1 + (index + 1) * leadingDim + matrixShift, 1, ref reflector);
+                dispatcher.GenerateReflector(index, ref matrix[index + (index + 1) * leadingDim + matrixShift], ref matrix, 1 + (index + 1) * leadingDim + matrixShift, 1, ref reflector);
                 offDiagonal[index + offDiagonalShift] = matrix[index + (index + 1) * leadingDim + matrixShift];
                 if (reflector != 0.0)
                 {
@@ -215,7 +215,7 @@ internal sealed class BandReducer2
         {
             // Min(index + 2, order) keeps the start in range on the last step, where the vector
             // has length 1 and index + 2 would exceed order.
-            dispatcher.vgb(order - index, ref matrix[index + 1 + index * leadingDim + matrixShift], ref matrix, System.Math.Min(index + 2, order) + index * leadingDim + matrixShift, 1, ref reflector);
+            dispatcher.GenerateReflector(order - index, ref matrix[index + 1 + index * leadingDim + matrixShift], ref matrix, System.Math.Min(index + 2, order) + index * leadingDim + matrixShift, 1, ref reflector);
             offDiagonal[index + offDiagonalShift] = matrix[index + 1 + index * leadingDim + matrixShift];
             if (reflector != 0.0)
             {

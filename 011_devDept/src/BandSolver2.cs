@@ -297,7 +297,7 @@ internal sealed class BandSolver2
                 {
                     // Matrices under 49 are copied into a 49x49 scratch buffer. This gives the
                     // block solver the minimum size it needs.
-                    layoutConverter.ixb(StringResources.GetString(923160851), order, order, matrix, matrixOffset, leadingDim, ref localMatrix, localOffset, 49);
+                    layoutConverter.Copy(StringResources.GetString(923160851), order, order, matrix, matrixOffset, leadingDim, ref localMatrix, localOffset, 49);
                     // Zeroing the subdiagonal entry under the copy keeps the padded part
                     // decoupled, so it adds no coupling to the real eigenvalues.
                     localMatrix[order + 1 + order * 49 + localBase] = 0d;
@@ -307,7 +307,7 @@ internal sealed class BandSolver2
                     // failure left a partial state.
                     if (wantSchur || info != 0)
                     {
-                        layoutConverter.ixb(StringResources.GetString(923160851), order, order, localMatrix, localOffset, 49, ref matrix, matrixOffset, leadingDim);
+                        layoutConverter.Copy(StringResources.GetString(923160851), order, order, localMatrix, localOffset, 49, ref matrix, matrixOffset, leadingDim);
                     }
                 }
             }

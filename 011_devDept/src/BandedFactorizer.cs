@@ -85,7 +85,7 @@ internal sealed class BandedFactorizer
 		{
 			return;
 		}
-		safeMin = adapter.ljh(StringResources.Resolve(923160720));
+		safeMin = adapter.GetParameter(StringResources.Resolve(923160720));
 		for (j = 1; j <= Math.Min(m, n); j++)
 		{
 			// The pivot search is relative to row j, so j - 1 is added to make it an absolute row.

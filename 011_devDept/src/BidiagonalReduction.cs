@@ -73,7 +73,7 @@ internal sealed class BidiagonalReduction {
 		if (rows >= cols) {
 			i = 1;
 			for (; i <= cols; i++) {
-				dispatcher.vgb(rows - i + 1, ref matrix[i + i * lda + ia], ref matrix, System.Math.Min(i + 1, rows) + i * lda + ia, 1, ref tauQ[i + iq]);
+				dispatcher.GenerateReflector(rows - i + 1, ref matrix[i + i * lda + ia], ref matrix, System.Math.Min(i + 1, rows) + i * lda + ia, 1, ref tauQ[i + iq]);
 				diag[i + id] = matrix[i + i * lda + ia];
 				matrix[i + i * lda + ia] = 1d;
 				if (i < cols) {
@@ -81,7 +81,7 @@ internal sealed class BidiagonalReduction {
 				}
 				matrix[i + i * lda + ia] = diag[i + id];
 				if (i < cols) {
-					dispatcher.vgb(cols - i, ref matrix[i + (i + 1) * lda + ia], ref matrix, i + System.Math.Min(i + 2, cols) * lda + ia, lda, ref tauP[i + ip]);
+					dispatcher.GenerateReflector(cols - i, ref matrix[i + (i + 1) * lda + ia], ref matrix, i + System.Math.Min(i + 2, cols) * lda + ia, lda, ref tauP[i + ip]);
 					offDiag[i + ie] = matrix[i + (i + 1) * lda + ia];
 					matrix[i + (i + 1) * lda + ia] = 1d;
 					updater.ApplyUpdate(StringResources.GetString(923160509), rows - i, cols - i, matrix, i + (i + 1) * lda + ia, lda, tauP[i + ip], ref matrix, i + 1 + (i + 1) * lda + ia, lda, ref work, workOffset);
@@ -93,7 +93,7 @@ internal sealed class BidiagonalReduction {
 		} else {
 			i = 1;
 			for (; i <= rows; i++) {
-				dispatcher.vgb(cols - i + 1, ref matrix[i + i * lda + ia], ref matrix, i + System.Math.Min(i + 1, cols) * lda + ia, lda, ref tauP[i + ip]);
+				dispatcher.GenerateReflector(cols - i + 1, ref matrix[i + i * lda + ia], ref matrix, i + System.Math.Min(i + 1, cols) * lda + ia, lda, ref tauP[i + ip]);
 				diag[i + id] = matrix[i + i * lda + ia];
 				matrix[i + i * lda + ia] = 1d;
 				if (i < rows) {
@@ -101,7 +101,7 @@ internal sealed class BidiagonalReduction {
 				}
 				matrix[i + i * lda + ia] = diag[i + id];
 				if (i < rows) {
-					dispatcher.vgb(rows - i, ref matrix[i + 1 + i * lda + ia], ref matrix, System.Math.Min(i + 2, rows) + i * lda + ia, 1, ref tauQ[i + iq]);
+					dispatcher.GenerateReflector(rows - i, ref matrix[i + 1 + i * lda + ia], ref matrix, System.Math.Min(i + 2, rows) + i * lda + ia, 1, ref tauQ[i + iq]);
 					offDiag[i + ie] = matrix[i + 1 + i * lda + ia];
 					matrix[i + 1 + i * lda + ia] = 1d;
 					updater.ApplyUpdate(StringResources.GetString(923160654), rows - i, cols - i, matrix, i + 1 + i * lda + ia, 1, tauQ[i + iq], ref matrix, i + 1 + (i + 1) * lda + ia, lda, ref work, workOffset);

@@ -1,4 +1,4 @@
-internal sealed class BlockEncoder
+internal sealed partial class BlockEncoder
 {
 	public static int UnusedCounter;
 	public BlockEncoder()

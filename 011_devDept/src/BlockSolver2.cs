@@ -312,7 +312,7 @@ internal sealed class BlockSolver2
                         {
                             ks = kbot - ns + 1;
                             kt = n - ns + 1;
-                            this.layout.CopyMatrix(StringResources.GetString(923160851), ns, ns, h, ks + ks * ldh + hBase, ldh, ref h, kt + ldh + hBase, ldh);
+                            this.layout.Copy(StringResources.GetString(923160851), ns, ns, h, ks + ks * ldh + hBase, ldh, ref h, kt + ldh + hBase, ldh);
                             if (ns > nmin)
                                 this.factorPlanner.SolveSchur(false, false, ns, 1, ns, ref h, kt + ldh + hBase, ldh, ref wr, ks + wrBase, ref wi, ks + wiBase, 1, 1, ref this.scratch, zdumOffset, 1, ref work, workOffset, lwork, ref inf);
                             else

@@ -237,7 +237,7 @@ internal sealed class CholeskySolver
         if (scaled == 1) {
             // Info is passed through here, so a failure while scaling is reported in the caller's
             // Info.
-            initializer.ScaleMatrix(Uplo, 0, 0, 1.0, sigma, N, N, ref A, OffsetA, LDA, ref Info);
+            initializer.Scale(Uplo, 0, 0, 1.0, sigma, N, N, ref A, OffsetA, LDA, ref Info);
         }
         // The Work layout is E at 1, Tau at N + 1, then scratch. With vectors, an N-by-N block at
         // indexWork precedes the second scratch area. For N = 3 this is 1, 4, 7 and 16.
@@ -259,7 +259,7 @@ internal sealed class CholeskySolver
             // then maps them back using Tau, and CopyMatrix overwrites A with the result.
             analyzer.Transform(StringResources.GetString(923160880), N, ref W, OffsetW, ref Work, indexE + cwork, ref Work, indexWork + cwork, N, ref Work, indexWork2 + cwork, lWork2Left, ref IWork, OffsetIWork, LIWork, ref Info);
             matrixSolver.ComputeTransform(StringResources.GetString(923160904), Uplo, StringResources.GetString(923160896), N, N, ref A, OffsetA, LDA, Work, indexTau + cwork, ref Work, indexWork + cwork, N, ref Work, indexWork2 + cwork, lWork2Left, ref innerInfo);
-            layout.CopyMatrix(StringResources.GetString(923160851), N, N, Work, indexWork + cwork, N, ref A, OffsetA, LDA);
+            layout.Copy(StringResources.GetString(923160851), N, N, Work, indexWork + cwork, N, ref A, OffsetA, LDA);
             lWorkOpt = (int)Math.Max((double)lWorkOpt, 1 + 6 * N + 2.0 * Math.Pow(N, 2.0));
         }
         if (scaled == 1) {

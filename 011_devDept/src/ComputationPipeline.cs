@@ -122,7 +122,7 @@ internal sealed class ComputationPipeline {
 					scale = System.Math.Abs(values[index + valuesBase]);
 			}
 			// Scales the values by 1 over scale, matched by the reverse scaling after solving.
-			this.initializer.tru(StringResources.GetString(923160835), 0, 0, scale, 1.0, size, 1, ref values, valuesOffset, size, ref info);
+			this.initializer.Scale(StringResources.GetString(923160835), 0, 0, scale, 1.0, size, 1, ref values, valuesOffset, size, ref info);
 
 			tolerance = tolerance / scale;
 			threshold = threshold / scale;
@@ -138,7 +138,7 @@ internal sealed class ComputationPipeline {
 				this.workspace.uwq(rank, work, diagonalStart + workBase, 1, ref jacobian, 1 + 2 * leadingDimension + jacobianBase, 1);
 			}
 
-			this.initializer.tru(StringResources.GetString(923160835), 0, 0, 1.0, scale, size, 1, ref values, valuesOffset, size, ref info);
+			this.initializer.Scale(StringResources.GetString(923160835), 0, 0, 1.0, scale, size, 1, ref values, valuesOffset, size, ref info);
 
 			rankCount = rank;
 			// Deficiency is size minus the rank the solver reports.

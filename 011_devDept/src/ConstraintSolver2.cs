@@ -125,7 +125,7 @@ internal sealed class ConstraintSolver2
             reciprocalCondition = 0.0;
             // Threshold for the scale test below: if scaling drops under maxValue times this, the
             // estimate stops with reciprocalCondition left at 0.
-            smallNumber = this.adapterFactory.ljh("EPSILONET") * Convert.ToDouble(Math.Max(1, size));
+            smallNumber = this.adapterFactory.GetParameter("EPSILONET") * Convert.ToDouble(Math.Max(1, size));
             matrixNorm = this.fineStep.psp(normType, mode, diag, size, size, matrix, matrixOffset, leadingDimension, ref work, workOffset);
             // A zero norm leaves reciprocalCondition at 0.
             if (matrixNorm > 0.0)

@@ -378,12 +378,12 @@ internal sealed class SignalRotator
         invScale = 0d;
         maxAbs = 0d;
         // Compute the exponential scale factor
-        upper = adapter.ljh(StringResources.GetString(923160720));
-        lower = adapter.ljh(StringResources.GetString(923160749));
+        upper = adapter.GetParameter(StringResources.GetString(923160720));
+        lower = adapter.GetParameter(StringResources.GetString(923160749));
         // scale is base^k, with k the truncated half of log_base(upper / lower), so it sits about
         // halfway between the two limits in magnitude. Multiplying by a power of the base only
         // moves the exponent.
-        scale = System.Math.Pow(adapter.ljh(StringResources.GetString(923160805)), System.Convert.ToInt32(System.Math.Truncate(System.Math.Log(upper / lower) / System.Math.Log(adapter.ljh(StringResources.GetString(923160805))) / 2d)));
+        scale = System.Math.Pow(adapter.GetParameter(StringResources.GetString(923160805)), System.Convert.ToInt32(System.Math.Truncate(System.Math.Log(upper / lower) / System.Math.Log(adapter.GetParameter(StringResources.GetString(923160805))) / 2d)));
         invScale = 1 / scale;
         // When one component is zero, the method returns early with the other component as the
         // length. That length keeps its sign, and the sign rule at the end of the method is not
@@ -1000,8 +1000,8 @@ internal sealed class FilterBankProcessor
             }
             return;
         }
-        double safeMin = adapterFactory.ljh(StringResources.GetString(923160784));
-        precision = adapterFactory.ljh(StringResources.GetString(923159813));
+        double safeMin = adapterFactory.GetParameter(StringResources.GetString(923160784));
+        precision = adapterFactory.GetParameter(StringResources.GetString(923159813));
         // Norm limits of about sqrt(safeMin / eps) and its reciprocal. A matrix outside them is
         // scaled into range so that the rotations neither overflow nor underflow.
         smallNum = safeMin / precision;
@@ -1025,11 +1025,11 @@ internal sealed class FilterBankProcessor
         {
             if (isUpper)
             {
-                initializer.tru(StringResources.GetString(923160805), bandwidth, bandwidth, 1d, scaleFactor, n, n, ref matrix, matrixOffset, leadingDim, ref info);
+                initializer.Scale(StringResources.GetString(923160805), bandwidth, bandwidth, 1d, scaleFactor, n, n, ref matrix, matrixOffset, leadingDim, ref info);
             }
             else
             {
-                initializer.tru(StringResources.GetString(923160234), bandwidth, bandwidth, 1d, scaleFactor, n, n, ref matrix, matrixOffset, leadingDim, ref info);
+                initializer.Scale(StringResources.GetString(923160234), bandwidth, bandwidth, 1d, scaleFactor, n, n, ref matrix, matrixOffset, leadingDim, ref info);
             }
         }
         workIndex = 1;

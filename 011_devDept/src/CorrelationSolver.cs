@@ -209,12 +209,12 @@ internal sealed class CorrelationSolver
 		// a zero solution.
 		if (anrm > 0d && anrm < smlnum)
 		{
-			initializer.ScaleMatrix(StringResources.GetString(923160835), 0, 0, anrm, smlnum, rows, cols, ref a, offsetA, lda, ref info);
+			initializer.Scale(StringResources.GetString(923160835), 0, 0, anrm, smlnum, rows, cols, ref a, offsetA, lda, ref info);
 			iascl = 1;
 		}
 		else if (anrm > bignum)
 		{
-			initializer.ScaleMatrix(StringResources.GetString(923160835), 0, 0, anrm, bignum, rows, cols, ref a, offsetA, lda, ref info);
+			initializer.Scale(StringResources.GetString(923160835), 0, 0, anrm, bignum, rows, cols, ref a, offsetA, lda, ref info);
 			iascl = 2;
 		}
 		else if (anrm == 0d)
@@ -228,12 +228,12 @@ internal sealed class CorrelationSolver
 		ibscl = 0;
 		if (bnrm > 0d && bnrm < smlnum)
 		{
-			initializer.ScaleMatrix(StringResources.GetString(923160835), 0, 0, bnrm, smlnum, rows, nrhs, ref b, offsetB, ldb, ref info);
+			initializer.Scale(StringResources.GetString(923160835), 0, 0, bnrm, smlnum, rows, nrhs, ref b, offsetB, ldb, ref info);
 			ibscl = 1;
 		}
 		else if (bnrm > bignum)
 		{
-			initializer.ScaleMatrix(StringResources.GetString(923160835), 0, 0, bnrm, bignum, rows, nrhs, ref b, offsetB, ldb, ref info);
+			initializer.Scale(StringResources.GetString(923160835), 0, 0, bnrm, bignum, rows, nrhs, ref b, offsetB, ldb, ref info);
 			ibscl = 2;
 		}
 		factorizer.ComputeBandedFactor(rows, cols, ref a, offsetA, lda, ref jpvt, offsetJpvt, ref work, 1 + workOffset, ref work, mn + 1 + workOffset, lwork - mn, ref info);
@@ -311,21 +311,21 @@ internal sealed class CorrelationSolver
 			// triangle of A, then the B scaling on X.
 			if (iascl == 1)
 			{
-				initializer.ScaleMatrix(StringResources.GetString(923160835), 0, 0, anrm, smlnum, cols, nrhs, ref b, offsetB, ldb, ref info);
-				initializer.ScaleMatrix(StringResources.GetString(923160912), 0, 0, smlnum, anrm, rank, rank, ref a, offsetA, lda, ref info);
+				initializer.Scale(StringResources.GetString(923160835), 0, 0, anrm, smlnum, cols, nrhs, ref b, offsetB, ldb, ref info);
+				initializer.Scale(StringResources.GetString(923160912), 0, 0, smlnum, anrm, rank, rank, ref a, offsetA, lda, ref info);
 			}
 			else if (iascl == 2)
 			{
-				initializer.ScaleMatrix(StringResources.GetString(923160835), 0, 0, anrm, bignum, cols, nrhs, ref b, offsetB, ldb, ref info);
-				initializer.ScaleMatrix(StringResources.GetString(923160912), 0, 0, bignum, anrm, rank, rank, ref a, offsetA, lda, ref info);
+				initializer.Scale(StringResources.GetString(923160835), 0, 0, anrm, bignum, cols, nrhs, ref b, offsetB, ldb, ref info);
+				initializer.Scale(StringResources.GetString(923160912), 0, 0, bignum, anrm, rank, rank, ref a, offsetA, lda, ref info);
 			}
 			if (ibscl == 1)
 			{
-				initializer.ScaleMatrix(StringResources.GetString(923160835), 0, 0, smlnum, bnrm, cols, nrhs, ref b, offsetB, ldb, ref info);
+				initializer.Scale(StringResources.GetString(923160835), 0, 0, smlnum, bnrm, cols, nrhs, ref b, offsetB, ldb, ref info);
 			}
 			else if (ibscl == 2)
 			{
-				initializer.ScaleMatrix(StringResources.GetString(923160835), 0, 0, bignum, bnrm, cols, nrhs, ref b, offsetB, ldb, ref info);
+				initializer.Scale(StringResources.GetString(923160835), 0, 0, bignum, bnrm, cols, nrhs, ref b, offsetB, ldb, ref info);
 			}
 		}
 		work[1 + workOffset] = lwkopt;

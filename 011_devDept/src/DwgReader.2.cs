@@ -1,6 +1,6 @@
 using System;
 
-internal sealed class DwgReader {
+internal sealed partial class DwgReader {
   /// <summary>
   /// Maps a class name to its canonical spelling by dispatching on length, then on one character,
   /// before the full string compare. Unknown names and null come back unchanged; an empty name

@@ -160,8 +160,8 @@ internal sealed class EigenSolver
 		{
 			maxValue = Math.Max(maxValue, diagonal[i + diagonalShift]);
 		}
-		Double epsilon = adapters.ljh(StringResources.GetString(923159813));
-		safeMin = adapters.ljh(StringResources.GetString(923160784));
+		Double epsilon = adapters.GetParameter(StringResources.GetString(923159813));
+		safeMin = adapters.GetParameter(StringResources.GetString(923160784));
 		// Scaling to about sqrt(eps / safeMin) keeps the squared values below clear of underflow
 		// and overflow.
 		scale = Math.Sqrt(epsilon / safeMin);
@@ -169,7 +169,7 @@ internal sealed class EigenSolver
 		workspace.uwq(count, diagonal, diagonalOffset, 1, ref work, 1 + workShift, 2);
 		workspace.uwq(count - 1, offDiagonal, offDiagonalOffset, 1, ref work, 2 + workShift, 2);
 
-		initializer.tru(StringResources.GetString(923160835), 0, 0, maxValue, scale, 2 * count - 1, 1, ref work, workOffset,
+		initializer.Scale(StringResources.GetString(923160835), 0, 0, maxValue, scale, 2 * count - 1, 1, ref work, workOffset,
 			2 * count - 1, ref status);
 
 		i = 1;
@@ -191,7 +191,7 @@ internal sealed class EigenSolver
 				diagonal[i + diagonalShift] = Math.Sqrt(work[i + workShift]);
 			}
 			// Undoes the earlier scaling, mapping scale back to maxValue.
-			initializer.tru(StringResources.GetString(923160835), 0, 0, scale,
+			initializer.Scale(StringResources.GetString(923160835), 0, 0, scale,
 				maxValue, count, 1, ref diagonal, diagonalOffset, count, ref status);
 		}
 	} //SolveEigenProblem

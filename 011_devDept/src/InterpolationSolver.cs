@@ -135,8 +135,8 @@ internal sealed class InterpolationSolver
 		{
 			return;
 		}
-		double eps = this.factory.Query(StringResources.GetString(923160888));
-		double smallNum = this.factory.Query(StringResources.GetString(923160720)) / eps;
+		double eps = this.factory.GetParameter(StringResources.GetString(923160888));
+		double smallNum = this.factory.GetParameter(StringResources.GetString(923160720)) / eps;
 		double signValue = sign;
 		// caseIndex is 2*rows + columns - 2. It gives 1 for 1x1, 2 for rows=1/columns=2, 3 for
 		// rows=2/columns=1, and 4 for 2x2.

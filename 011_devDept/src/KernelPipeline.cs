@@ -322,7 +322,7 @@ sealed class KernelPipeline
                 {
                     // Scales the matrix in place from norm to targetNorm; the eigenvalues are
                     // scaled back at the end.
-                    initializer.tru(StringResources.GetString(923160835), 0, 0, norm, targetNorm, order, order, ref matrix, matrixOffset, matrixStride, ref status);
+                    initializer.Scale(StringResources.GetString(923160835), 0, 0, norm, targetNorm, order, order, ref matrix, matrixOffset, matrixStride, ref status);
                 }
                 // Work layout: entries 1..order hold balancing data, order+1..2*order the tau
                 // values, and the rest is scratch. For example, order 5 gives 1-5, 6-10, and
@@ -335,7 +335,7 @@ sealed class KernelPipeline
                 if (wantLeft)
                 {
                     MathUtil.SetMid(ref side, StringResources.GetString(923160904));
-                    layoutConverter.ixb(StringResources.GetString(923160904), order, order, matrix, matrixOffset, matrixStride, ref leftVectors, leftOffset, leftStride);
+                    layoutConverter.Copy(StringResources.GetString(923160904), order, order, matrix, matrixOffset, matrixStride, ref leftVectors, leftOffset, leftStride);
                     bandedSolver.FactorizeBlock(order, low, high, ref leftVectors, leftOffset, leftStride, work, tauIndex + workBase, ref work, workIndex + workBase, workLength - workIndex + 1, ref status);
                     // Nothing below reads the tau values after FactorizeBlock, so scratch restarts
                     // at tauIndex.
@@ -346,13 +346,13 @@ sealed class KernelPipeline
                     if (wantRight)
                     {
                         MathUtil.SetMid(ref side, StringResources.GetString(923160805));
-                        layoutConverter.ixb(StringResources.GetString(923160757), order, order, leftVectors, leftOffset, leftStride, ref rightVectors, rightOffset, rightStride);
+                        layoutConverter.Copy(StringResources.GetString(923160757), order, order, leftVectors, leftOffset, leftStride, ref rightVectors, rightOffset, rightStride);
                     }
                 }
                 else if (wantRight)
                 {
                     MathUtil.SetMid(ref side, StringResources.GetString(923160765));
-                    layoutConverter.ixb(StringResources.GetString(923160904), order, order, matrix, matrixOffset, matrixStride, ref rightVectors, rightOffset, rightStride);
+                    layoutConverter.Copy(StringResources.GetString(923160904), order, order, matrix, matrixOffset, matrixStride, ref rightVectors, rightOffset, rightStride);
                     bandedSolver.FactorizeBlock(order, low, high, ref rightVectors, rightOffset, rightStride, work, tauIndex + workBase, ref work, workIndex + workBase, workLength - workIndex + 1, ref status);
                     workIndex = tauIndex;
                     bandSystemSolver.SolveBandedSystem(StringResources.GetString(923160720), StringResources.GetString(923160813), order, low, high, ref matrix, matrixOffset, matrixStride, ref realParts, realOffset, ref imagParts, imagOffset, ref rightVectors, rightOffset, rightStride, ref work, workIndex + workBase, workLength - workIndex + 1, ref info);
@@ -438,12 +438,12 @@ sealed class KernelPipeline
                 // eigenvalue step wrote them.
                 if (scaled)
                 {
-                    initializer.tru(StringResources.GetString(923160835), 0, 0, targetNorm, norm, order - info, 1, ref realParts, info + 1 + realBase, System.Math.Max(order - info, 1), ref status);
-                    initializer.tru(StringResources.GetString(923160835), 0, 0, targetNorm, norm, order - info, 1, ref imagParts, info + 1 + imagBase, System.Math.Max(order - info, 1), ref status);
+                    initializer.Scale(StringResources.GetString(923160835), 0, 0, targetNorm, norm, order - info, 1, ref realParts, info + 1 + realBase, System.Math.Max(order - info, 1), ref status);
+                    initializer.Scale(StringResources.GetString(923160835), 0, 0, targetNorm, norm, order - info, 1, ref imagParts, info + 1 + imagBase, System.Math.Max(order - info, 1), ref status);
                     if (info > 0)
                     {
-                        initializer.tru(StringResources.GetString(923160835), 0, 0, targetNorm, norm, low - 1, 1, ref realParts, realOffset, order, ref status);
-                        initializer.tru(StringResources.GetString(923160835), 0, 0, targetNorm, norm, low - 1, 1, ref imagParts, imagOffset, order, ref status);
+                        initializer.Scale(StringResources.GetString(923160835), 0, 0, targetNorm, norm, low - 1, 1, ref realParts, realOffset, order, ref status);
+                        initializer.Scale(StringResources.GetString(923160835), 0, 0, targetNorm, norm, low - 1, 1, ref imagParts, imagOffset, order, ref status);
                     }
                 }
             }

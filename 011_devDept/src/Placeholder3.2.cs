@@ -1,4 +1,4 @@
-internal sealed class Placeholder3
+internal sealed partial class Placeholder3
 {
     /// <summary>
     /// Emits the header settings for one drawing in a fixed order, each one gated by the target

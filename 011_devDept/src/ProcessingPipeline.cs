@@ -162,8 +162,8 @@ internal sealed class ProcessingPipeline
 		}
 		normA = normCalculator.ComputeNorm(StringResources.GetString(923159821), m, n, a, offsetA, lda, ref work, offsetWork);
 		normB = normCalculator.ComputeNorm(StringResources.GetString(923159821), p, n, b, offsetB, ldb, ref work, offsetWork);
-		ulp = adapterFactory.GetMachineParameter(StringResources.GetString(923159813));
-		safeMin = adapterFactory.GetMachineParameter(StringResources.GetString(923159797));
+		ulp = adapterFactory.GetParameter(StringResources.GetString(923159813));
+		safeMin = adapterFactory.GetParameter(StringResources.GetString(923159797));
 		// Each tolerance scales with the larger dimension, the matrix norm (floored at safeMin)
 		// and ulp.
 		tolA = Math.Max(m, n) * Math.Max(normA, safeMin) * ulp;

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Numerics;
 
-internal sealed class RecordEncoder {
+internal sealed partial class RecordEncoder {
     public static int WriteMainRecord(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         // A copy of the context is taken before BeginRecord and handed to it alongside the live

@@ -3,7 +3,7 @@
 /// reading, printing and writing the light. Each method returns 0 when it finishes and -1 when a
 /// texture is too large.
 /// </summary>
-internal sealed class RecordEncoder
+internal sealed partial class RecordEncoder
 {
     /// <summary>
     /// Prints a texture record as its text, width, height and then its pixel bytes. The pixel bytes

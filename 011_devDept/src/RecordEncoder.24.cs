@@ -1,6 +1,6 @@
 using System;
 
-internal sealed class RecordEncoder {
+internal sealed partial class RecordEncoder {
     /// <summary>
     /// Writes one light object. The common data goes first, then the subclass marker, then the
     /// fields in file order with their group codes.

@@ -1,4 +1,4 @@
-internal sealed class RecordEncoder
+internal sealed partial class RecordEncoder
 {
 
     public static int WriteRecord3(string name, DrawingDocument document, WriteContext context, FontFile fontFile, ObjectType objectType)

@@ -1,4 +1,4 @@
-internal sealed class RecordEncoder
+internal sealed partial class RecordEncoder
 {
 	public static int WriteSectionProperties(string name, DocumentData document, WriteContext context, FontFile font, ObjectType objectType)
 	{

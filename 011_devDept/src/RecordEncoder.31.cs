@@ -5,7 +5,7 @@ using System;
 /// opening step, then writes fields whose presence and group codes depend on the target release,
 /// then runs the diagnostic report and the closing merge.
 /// </summary>
-internal sealed class RecordEncoder
+internal sealed partial class RecordEncoder
 {
     /// <summary>
     /// Writes the layout block for the current table entry. The marker decides whether the linked

@@ -1,4 +1,4 @@
-internal sealed class RecordEncoder
+internal sealed partial class RecordEncoder
 {
 	/// <summary>
 	/// Fills the record from the context in a fixed field order, with each read tagged by its group

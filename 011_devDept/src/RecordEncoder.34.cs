@@ -1,4 +1,4 @@
-internal sealed class RecordEncoder
+internal sealed partial class RecordEncoder
 {
 	/// <summary>
 	/// Reads one header record from a; b supplies the reference read and c the text reads. Returns

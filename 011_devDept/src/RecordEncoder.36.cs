@@ -1,4 +1,4 @@
-internal sealed class RecordEncoder
+internal sealed partial class RecordEncoder
 {
 	/// <summary>
 	/// Writes the header fields that the format release and flags call for and returns a bit mask

@@ -1,4 +1,4 @@
-internal sealed class RecordEncoder {
+internal sealed partial class RecordEncoder {
 	public static int WritePictureParams(string file, DocumentModel model, WriteContext context, FontFile assembly, ObjectType type) {
 		WriteContext buf = new WriteContext(context);
 		WriteContext fileBuf = context;

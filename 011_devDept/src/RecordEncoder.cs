@@ -3,7 +3,7 @@
 /// order the format release lays them out, and returns the status from EndRecord (64 for a rejected
 /// count). Field order inside each reader must match the stream, so steps cannot be reordered.
 /// </summary>
-internal sealed class RecordEncoder{
+internal sealed partial class RecordEncoder{
 public RecordEncoder(){
 }
 public static int EncodeBlockA(string name,RecordStream stream,WriteContext context,FontFile file,ObjectType objectType)

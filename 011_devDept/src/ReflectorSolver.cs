@@ -77,7 +77,7 @@ internal sealed class ReflectorSolver
             {
                 // Builds the reflector below the subdiagonal. Min(num3+2, a) keeps the start row
                 // inside the matrix for the last column.
-                this.dispatcher.vgb(c - num3, ref d[num3 + 1 + num3 * f + num1], ref d, System.Math.Min(num3 + 2, a) + num3 * f + num1, 1, ref g[num3 + num2]);
+                this.dispatcher.GenerateReflector(c - num3, ref d[num3 + 1 + num3 * f + num1], ref d, System.Math.Min(num3 + 2, a) + num3 * f + num1, 1, ref g[num3 + num2]);
                 num = d[num3 + 1 + num3 * f + num1];
                 // The subdiagonal is set to 1 temporarily so it serves as the reflector head, and
                 // restored after both updates.

@@ -122,7 +122,7 @@ internal sealed class ResultProcessor
 			int num12 = num10 - 1;
 			int num13 = num11 - 1;
 			double num14 = normMath.ComputeNorm(numberOfHarmonicOrders, Y, incsecondoutputdim, 1);
-			initializer.tru(StringResources.GetString(923160835), 0, 0, num14, 1.0, numberOfHarmonicOrders, 1, ref Y, incsecondoutputdim, numberOfHarmonicOrders, ref errorCode);
+			initializer.Scale(StringResources.GetString(923160835), 0, 0, num14, 1.0, numberOfHarmonicOrders, 1, ref Y, incsecondoutputdim, numberOfHarmonicOrders, ref errorCode);
 			num14 *= num14;
 			auxiliary.FillBand(StringResources.GetString(923160851), numberOfHarmonicOrders, 1, 1.0, 1.0, ref boxVarLens, num11 + num8, numberOfHarmonicOrders);
 			int num15 = inDim + num6;

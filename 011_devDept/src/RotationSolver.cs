@@ -34,7 +34,7 @@ internal sealed class RotationSolver
     public void ComputeRotation(int mode, int count, double[] first, int firstStart, double alpha, double[] second, int secondStart, double beta, ref double sigma, ref double cs, ref double sn)
     {
         // eps is the threshold for treating one value as negligible next to another.
-        double eps = factory.ljh(StringResources.GetString(923160827));
+        double eps = factory.GetParameter(StringResources.GetString(923160827));
         double dot = vectorMath.DotProduct(count, first, firstStart, 1, second, secondStart, 1);
         double absDot = Math.Abs(dot);
         double absBeta = Math.Abs(beta);

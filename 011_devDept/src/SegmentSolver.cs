@@ -320,7 +320,7 @@ internal sealed class SegmentSolver
 				workspace.CopyVector(size, q, 1 + j * ldq + qBase, 1, ref work, size * i + 1 + workBase, 1);
 			}
 			workspace.CopyVector(size, work, workOffset, 1, ref diagonal, diagonalOffset, 1);
-			layoutConverter.ixb(StringResources.Resolve(923160851), size, size, work, size + 1 + workBase, size, ref q, qOffset, ldq);
+			layoutConverter.Copy(StringResources.Resolve(923160851), size, size, work, size + 1 + workBase, size, ref q, qOffset, ldq);
 			return;
 		}
 		for (int i = 1; i <= size; i++)

@@ -326,7 +326,7 @@ internal sealed class SignalAnalyzer
             // as it is.
             if (norm != 0.0d)
             {
-                epsilon = adapterFactory.GetMachineConstant(StringResources.GetString(923160827));
+                epsilon = adapterFactory.GetParameter(StringResources.GetString(923160827));
                 start = 1;
                 while (true)
                 {
@@ -367,8 +367,8 @@ internal sealed class SignalAnalyzer
                             // the diagonal is scaled back afterwards. The off-diagonal is not
                             // restored.
                             norm = aggregator.ComputeNorm(StringResources.GetString(923160843), blockSize, diagonal, start + diagonalBase, offDiagonal, start + offDiagonalBase);
-                            initializer.Rescale(StringResources.GetString(923160835), 0, 0, norm, 1.0d, blockSize, 1, ref diagonal, start + diagonalBase, blockSize, ref info);
-                            initializer.Rescale(StringResources.GetString(923160835), 0, 0, norm, 1.0d, blockSize - 1, 1, ref offDiagonal, start + offDiagonalBase, blockSize - 1, ref info);
+                            initializer.Scale(StringResources.GetString(923160835), 0, 0, norm, 1.0d, blockSize, 1, ref diagonal, start + diagonalBase, blockSize, ref info);
+                            initializer.Scale(StringResources.GetString(923160835), 0, 0, norm, 1.0d, blockSize - 1, 1, ref offDiagonal, start + offDiagonalBase, blockSize - 1, ref info);
                             if (mode == 1)
                             {
                                 rowStart = 1;
@@ -388,7 +388,7 @@ internal sealed class SignalAnalyzer
                                 break;
                             }
 
-                            initializer.Rescale(StringResources.GetString(923160835), 0, 0, 1.0d, norm, blockSize, 1, ref diagonal, start + diagonalBase, blockSize, ref info);
+                            initializer.Scale(StringResources.GetString(923160835), 0, 0, 1.0d, norm, blockSize, 1, ref diagonal, start + diagonalBase, blockSize, ref info);
                         }
                         else
                         {
@@ -397,7 +397,7 @@ internal sealed class SignalAnalyzer
                                 // Mode 1 solves the small block into work and then multiplies the
                                 // existing vector columns by that block's vectors.
                                 reducer.Reduce(StringResources.GetString(923160880), blockSize, ref diagonal, start + diagonalBase, ref offDiagonal, start + offDiagonalBase, ref work, workOffset, blockSize, ref work, blockSize * blockSize + 1 + workBase, ref info);
-                                layoutConverter.CopyMatrix(StringResources.GetString(923160851), size, blockSize, vectors, 1 + start * leadingDim + vectorsBase, leadingDim, ref work, storeOffset + workBase, size);
+                                layoutConverter.Copy(StringResources.GetString(923160851), size, blockSize, vectors, 1 + start * leadingDim + vectorsBase, leadingDim, ref work, storeOffset + workBase, size);
                                 builder.Multiply(StringResources.GetString(923160896), StringResources.GetString(923160896), size, blockSize, blockSize, 1.0d, work, storeOffset + workBase, size, work, workOffset, blockSize, 0.0d, ref vectors, 1 + start * leadingDim + vectorsBase, leadingDim);
                             }
                             else if (mode == 2)

@@ -208,7 +208,7 @@ internal sealed class Solver
 			// them with zeros.
 			if (rowsB > 1)
 			{
-				layoutConverter.ixb(StringResources.GetString(923160643), (rowsB - 1), cols, matB, (2 + ldb + bShift), ldb, ref matV, (2 + ldv + vShift), ldv);
+				layoutConverter.Copy(StringResources.GetString(923160643), (rowsB - 1), cols, matB, (2 + ldb + bShift), ldb, ref matV, (2 + ldv + vShift), ldv);
 			}
 	
 			qrDecomposer.ApplyQ(rowsB, rowsB, Math.Min(rowsB, cols), ref matV, vOffset, ldv, tau, tauOffset, ref work, workOffset, ref info);
@@ -289,7 +289,7 @@ internal sealed class Solver
 			// is zeroed.
 			if (rowsA > 1)
 			{
-				layoutConverter.ixb(StringResources.GetString(923160643), rowsA - 1, cols - rankL, matA, 2 + lda + aShift, lda, ref matU, (2 + ldu) + uShift, ldu);
+				layoutConverter.Copy(StringResources.GetString(923160643), rowsA - 1, cols - rankL, matA, 2 + lda + aShift, lda, ref matU, (2 + ldu) + uShift, ldu);
 			}
 			qrDecomposer.ApplyQ(rowsA, rowsA, Math.Min(rowsA, cols - rankL), ref matU, uOffset, ldu, tau, tauOffset, ref work, workOffset, ref info);
 		}

@@ -152,7 +152,7 @@ internal sealed class SolverHost
             index = index + 1;
         }
         // Divides values by scale; a zero scale (all inputs and bounds zero) is not guarded here.
-        initializer.tru(StringResources.GetString(923160835), 0, 0, scale, 1.0, size, 1, ref values, valuesOffset, size, ref info);
+        initializer.Scale(StringResources.GetString(923160835), 0, 0, scale, 1.0, size, 1, ref values, valuesOffset, size, ref info);
         // Bounds are scaled by the same factor so they stay consistent with the rescaled values.
         lowerBound = lowerBound / scale;
         upperBound = upperBound / scale;
@@ -166,7 +166,7 @@ internal sealed class SolverHost
             return;
         }
         // Multiplies by scale, the inverse of the earlier division, restoring the caller's units.
-        initializer.tru(StringResources.GetString(923160835), 0, 0, 1.0, scale, size, 1, ref values, valuesOffset, size, ref info);
+        initializer.Scale(StringResources.GetString(923160835), 0, 0, 1.0, scale, size, 1, ref values, valuesOffset, size, ref info);
         // The result splits into rank leading entries and size minus rank trailing ones.
         firstCount = rank;
         secondCount = size - rank;

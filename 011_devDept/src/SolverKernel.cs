@@ -91,7 +91,7 @@ internal sealed class SolverKernel
         int num8 = System.Math.Min(a, b + c);
         // The threshold is the square root of a machine parameter from the adapter. A downdated
         // norm ratio below it is treated as inaccurate.
-        double num9 = System.Math.Sqrt(this.adapterFactory.ljh(StringResources.GetString(923160827)));
+        double num9 = System.Math.Sqrt(this.adapterFactory.GetParameter(StringResources.GetString(923160827)));
         double num10;
         while (true)
         {
@@ -117,9 +117,9 @@ internal sealed class SolverKernel
                 if (index2 > 1)
                     this.multiplier.Multiply(StringResources.GetString(923160699), a - index11 + 1, index2 - 1, -1.0, f, index11 + h + num1, h, s, index2 + u + num7, u, 1.0, ref f, index11 + index2 * h + num1, 1);
                 if (index11 < a)
-                    this.dispatcher.vgb(a - index11 + 1, ref f[index11 + index2 * h + num1], ref f, index11 + 1 + index2 * h + num1, 1, ref k[index2 + num3]);
+                    this.dispatcher.GenerateReflector(a - index11 + 1, ref f[index11 + index2 * h + num1], ref f, index11 + 1 + index2 * h + num1, 1, ref k[index2 + num3]);
                 else
-                    this.dispatcher.vgb(1, ref f[index11 + index2 * h + num1], ref f, index11 + index2 * h + num1, 1, ref k[index2 + num3]);
+                    this.dispatcher.GenerateReflector(1, ref f[index11 + index2 * h + num1], ref f, index11 + index2 * h + num1, 1, ref k[index2 + num3]);
                 // The diagonal is saved and set to 1 so the column acts as the reflector vector
                 // during the products, then restored afterwards.
                 double num11 = f[index11 + index2 * h + num1];

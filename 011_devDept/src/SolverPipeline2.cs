@@ -229,11 +229,11 @@ internal sealed class SolverPipeline2
             // Lower and upper band storage need different matrix kinds for scaling.
             if (lower)
             {
-                initializer.ScaleMatrix(StringResources.GetString(923160805), bandwidth, bandwidth, 1.0, sigma, order, order, ref band, bandOffset, bandStride, ref info);
+                initializer.Scale(StringResources.GetString(923160805), bandwidth, bandwidth, 1.0, sigma, order, order, ref band, bandOffset, bandStride, ref info);
             }
             else
             {
-                initializer.ScaleMatrix(StringResources.GetString(923160234), bandwidth, bandwidth, 1.0, sigma, order, order, ref band, bandOffset, bandStride, ref info);
+                initializer.Scale(StringResources.GetString(923160234), bandwidth, bandwidth, 1.0, sigma, order, order, ref band, bandOffset, bandStride, ref info);
             }
         }
         // Work layout, 1-based: off-diagonal at 1 (order entries), transform at 1 + order (order *
@@ -255,7 +255,7 @@ internal sealed class SolverPipeline2
             // The product of vectors from the reduction and the eigenvectors in the transform area
             // goes to scratch, because vectors is also an input; then it is copied back.
             builder.MultiplyMatrices(StringResources.GetString(923160896), StringResources.GetString(923160896), order, order, order, 1.0, vectors, vectorsOffset, vectorsStride, work, vectorWork + workBase, order, 0.0, ref work, extraWork + workBase, order);
-            layoutConverter.CopyMatrix(StringResources.GetString(923160851), order, order, work, extraWork + workBase, order, ref vectors, vectorsOffset, vectorsStride);
+            layoutConverter.Copy(StringResources.GetString(923160851), order, order, work, extraWork + workBase, order, ref vectors, vectorsOffset, vectorsStride);
         }
         if (scaled == 1)
         {

@@ -40,7 +40,7 @@ internal sealed class SplineCoefficientCalculator
         {
             // safeMin bounds the ratios; if either would underflow or overflow the quotient is
             // formed in a different order.
-            safeMin = this.adapterFactory.ljh("EPSILONET");
+            safeMin = this.adapterFactory.GetParameter("EPSILONET");
             // pingPong picks which of the interleaved halves of z is read and which is written.
             j4 = ((4 * first) + pingPong) - 3;
             eMin = z[(j4 + 4) + index];

@@ -349,10 +349,10 @@ internal sealed class Stepper {
         if (n > k) {
             workspace.CopyVector(n - k, dsigma, k + 1 + dsigmaOff, 1, ref d, k + 1 + dOff, 1);
             
-            layout.ixb(StringResources.GetString(923160851), n, n - k, u2, 1 + (k + 1) * ldu2 + u2Off, ldu2,
+            layout.Copy(StringResources.GetString(923160851), n, n - k, u2, 1 + (k + 1) * ldu2 + u2Off, ldu2,
                     ref u, 1 + (k + 1) * ldu + uOff, ldu);
             
-            layout.ixb(StringResources.GetString(923160851), n - k, m, vt2, k + 1 + ldvt2 + vt2Off, ldvt2,
+            layout.Copy(StringResources.GetString(923160851), n - k, m, vt2, k + 1 + ldvt2 + vt2Off, ldvt2,
                     ref vt, k + 1 + ldvt + vtOff, ldvt);
         }
         

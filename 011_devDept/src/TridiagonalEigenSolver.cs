@@ -172,7 +172,7 @@ internal sealed class TridiagonalEigenSolver
 				dlamda[j + dlamdaShift] = d[i + dShift];
 				iq2 += n;
 			}
-			layoutConverter.ixb(StringResources.GetString(923160851), n, n, q2, q2Offset, n, ref q, qOffset, ldq);
+			layoutConverter.Copy(StringResources.GetString(923160851), n, n, q2, q2Offset, n, ref q, qOffset, ldq);
 			workspaceBuffer.CopyVector(n, dlamda, dlamdaOffset, 1, ref d, dOffset, 1);
 			return;
 		}
@@ -337,7 +337,7 @@ internal sealed class TridiagonalEigenSolver
 			i++;
 		}
 		// Deflated vectors go back into q after column k, and their eigenvalues into d[k+1..n].
-		layoutConverter.ixb(StringResources.GetString(923160851), n, columnCounts[4 + countShift], q2, iq1 + q2Shift, n, ref q, 1 + (k + 1) * ldq + qShift, ldq);
+		layoutConverter.Copy(StringResources.GetString(923160851), n, columnCounts[4 + countShift], q2, iq1 + q2Shift, n, ref q, 1 + (k + 1) * ldq + qShift, ldq);
 		workspaceBuffer.CopyVector(n - k, z, k + 1 + zShift, 1, ref d, k + 1 + dShift, 1);
 		// coltyp is reused to return the four group counts.
 		for (j = 1; j <= 4; j++)

@@ -531,8 +531,8 @@ internal sealed class BlockRotationSolver
         // passes the stability test, so an info = 1 return leaves it unchanged.
         layoutConverter.Copy(StringResources.GetString(923160291), blockSize, blockSize, matrix, (start + start * matrixStride + matrixBase), matrixStride, ref block, blockOffset, 4);
         blockNorm = normCalculator.ComputeNorm(StringResources.GetString(923159611), blockSize, blockSize, block, blockOffset, 4, ref work, workOffset);
-        eps = adapterFactory.GetMachineParameter(StringResources.GetString(923160888));
-        smallNum = adapterFactory.GetMachineParameter(StringResources.GetString(923160720)) / eps;
+        eps = adapterFactory.GetParameter(StringResources.GetString(923160888));
+        smallNum = adapterFactory.GetParameter(StringResources.GetString(923160720)) / eps;
         // The rejection threshold has a floor of smallNum, so a block with a near-zero norm still
         // gets a usable tolerance.
         threshold = Math.Max(10 * eps * blockNorm, smallNum);

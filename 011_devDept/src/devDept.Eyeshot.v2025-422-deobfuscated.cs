@@ -789,7 +789,7 @@ internal sealed class LinearSystemSolver
         }
         // smlnum is a safe minimum divided by precision, and bignum is its reciprocal. These are
         // the thresholds for every overflow test below.
-        smlnum = _machine.GetMachineValue(StringResources.GetString(923160784)) / _machine.GetMachineValue(StringResources.GetString(923159813));
+        smlnum = _machine.GetParameter(StringResources.GetString(923160784)) / _machine.GetParameter(StringResources.GetString(923159813));
         bignum = 1.0 / smlnum;
         scale = 1.0;
         if (_matcher.Matches(normin, StringResources.GetString(923160896)))

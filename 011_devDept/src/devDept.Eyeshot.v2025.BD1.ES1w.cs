@@ -1139,7 +1139,7 @@ internal sealed class DecompositionDriver
                 // Builds the reflector that zeroes column k below the diagonal. Its scalar goes to
                 // tau[k] and the vector overwrites the subdiagonal part of the column. Math.Min
                 // keeps the start index in range when k equals rows.
-                this.dispatcher.vgb(rows - k + 1, ref matrix[k + k * leadingDimension + matrixBase], ref matrix, Math.Min(k + 1, rows) + k * leadingDimension + matrixBase, 1, ref tau[k + tauBase]);
+                this.dispatcher.GenerateReflector(rows - k + 1, ref matrix[k + k * leadingDimension + matrixBase], ref matrix, Math.Min(k + 1, rows) + k * leadingDimension + matrixBase, 1, ref tau[k + tauBase]);
                 // The last column has no trailing block to update, so only its reflector is
                 // formed.
                 bool hasTrailing = k < columns;

@@ -1018,14 +1018,14 @@ internal sealed class Reducer
             if (norm > safeMax)
             {
                 scaleMode = 1;
-                initializer.tru(StringResources.GetString(923160835), 0, 0, norm, safeMax, high - low + 1, 1, ref diagonal, low + dBase, order, ref info);
-                initializer.tru(StringResources.GetString(923160835), 0, 0, norm, safeMax, high - low, 1, ref offDiagonal, low + eBase, order, ref info);
+                initializer.Scale(StringResources.GetString(923160835), 0, 0, norm, safeMax, high - low + 1, 1, ref diagonal, low + dBase, order, ref info);
+                initializer.Scale(StringResources.GetString(923160835), 0, 0, norm, safeMax, high - low, 1, ref offDiagonal, low + eBase, order, ref info);
             }
             else if (norm < safeMin)
             {
                 scaleMode = 2;
-                initializer.tru(StringResources.GetString(923160835), 0, 0, norm, safeMin, high - low + 1, 1, ref diagonal, low + dBase, order, ref info);
-                initializer.tru(StringResources.GetString(923160835), 0, 0, norm, safeMin, high - low, 1, ref offDiagonal, low + eBase, order, ref info);
+                initializer.Scale(StringResources.GetString(923160835), 0, 0, norm, safeMin, high - low + 1, 1, ref diagonal, low + dBase, order, ref info);
+                initializer.Scale(StringResources.GetString(923160835), 0, 0, norm, safeMin, high - low, 1, ref offDiagonal, low + eBase, order, ref info);
             }
             // Iteration starts at the block end whose diagonal entry is smaller in magnitude.
             // Swapping low and high sends the block to the second branch, which walks indices
@@ -1268,13 +1268,13 @@ internal sealed class Reducer
             }
             if (scaleMode == 1)
             {
-                initializer.tru(StringResources.GetString(923160835), 0, 0, safeMax, norm, savedHigh - savedLow + 1, 1, ref diagonal, savedLow + dBase, order, ref info);
-                initializer.tru(StringResources.GetString(923160835), 0, 0, safeMax, norm, savedHigh - savedLow, 1, ref offDiagonal, savedLow + eBase, order, ref info);
+                initializer.Scale(StringResources.GetString(923160835), 0, 0, safeMax, norm, savedHigh - savedLow + 1, 1, ref diagonal, savedLow + dBase, order, ref info);
+                initializer.Scale(StringResources.GetString(923160835), 0, 0, safeMax, norm, savedHigh - savedLow, 1, ref offDiagonal, savedLow + eBase, order, ref info);
             }
             else if (scaleMode == 2)
             {
-                initializer.tru(StringResources.GetString(923160835), 0, 0, safeMin, norm, savedHigh - savedLow + 1, 1, ref diagonal, savedLow + dBase, order, ref info);
-                initializer.tru(StringResources.GetString(923160835), 0, 0, safeMin, norm, savedHigh - savedLow, 1, ref offDiagonal, savedLow + eBase, order, ref info);
+                initializer.Scale(StringResources.GetString(923160835), 0, 0, safeMin, norm, savedHigh - savedLow + 1, 1, ref diagonal, savedLow + dBase, order, ref info);
+                initializer.Scale(StringResources.GetString(923160835), 0, 0, safeMin, norm, savedHigh - savedLow, 1, ref offDiagonal, savedLow + eBase, order, ref info);
             }
             if (iterations >= maxIterations)
             {

@@ -220,13 +220,13 @@ internal sealed class LeastSquaresBackSolver
 					// follows it.
 					double norm = vectorMath.ComputeNorm(k, work, workOffset, 1);
 					multiplier.Multiply(StringResources.GetString(923160620), k, nrhs, 1.0, bx, bxOffset, ldbx, work, workOffset, 1, 0.0, ref b, j + ldb + bShift, ldb);
-					initializer.tru(StringResources.GetString(923160835), 0, 0, norm, 1.0, 1, nrhs, ref b, j + ldb + bShift, ldb, ref info);
+					initializer.Scale(StringResources.GetString(923160835), 0, 0, norm, 1.0, 1, nrhs, ref b, j + ldb + bShift, ldb, ref info);
 				}
 			}
 			// Rows k+1..n are deflated and copied across unchanged.
 			if (k < Math.Max(m, n))
 			{
-				layoutConverter.ixb(StringResources.GetString(923160851), n - k, nrhs, bx, k + 1 + ldbx + bxShift, ldbx, ref b, k + 1 + ldb + bShift, ldb);
+				layoutConverter.Copy(StringResources.GetString(923160851), n - k, nrhs, bx, k + 1 + ldbx + bxShift, ldbx, ref b, k + 1 + ldb + bShift, ldb);
 			}
 		}
 		else
@@ -284,7 +284,7 @@ internal sealed class LeastSquaresBackSolver
 			}
 			if (k < Math.Max(m, n))
 			{
-				layoutConverter.ixb(StringResources.GetString(923160851), n - k, nrhs, b, k + 1 + ldb + bShift, ldb, ref bx, k + 1 + ldbx + bxShift, ldbx);
+				layoutConverter.Copy(StringResources.GetString(923160851), n - k, nrhs, b, k + 1 + ldb + bShift, ldb, ref bx, k + 1 + ldbx + bxShift, ldbx);
 			}
 			// Rows go back through the inverse permutation: row 1 to nlp1, row i to perm[i].
 			workspace.CopyVector(nrhs, bx, 1 + ldbx + bxShift, ldbx, ref b, nlp1 + ldb + bShift, ldb);
