@@ -380,7 +380,7 @@ internal sealed class BandSweeper
                 // diagonal block must still be uninverted for the second call, so its inversion
                 // comes last.
                 gradient.mvq(StringResources.GetString(923160654), StringResources.GetString(923160591), StringResources.GetString(923160699), diag, column - 1, width, 1.0, matrix, matrixOffset, leadingDim, ref matrix, 1 + column * leadingDim + matrixShift, leadingDim);
-                splitter.tja(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), diag, column - 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, 1 + column * leadingDim + matrixShift, leadingDim);
+                splitter.SolveTriangular(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), diag, column - 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, 1 + column * leadingDim + matrixShift, leadingDim);
                 inverter.InvertTriangular(StringResources.GetString(923160591), diag, width, ref matrix, column + column * leadingDim + matrixShift, leadingDim, ref info);
                 column += blockSize;
             }
@@ -398,7 +398,7 @@ internal sealed class BandSweeper
                 if (column + width <= order)
                 {
                     gradient.mvq(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), diag, order - column - width + 1, width, 1.0, matrix, column + width + (column + width) * leadingDim + matrixShift, leadingDim, ref matrix, column + width + column * leadingDim + matrixShift, leadingDim);
-                    splitter.tja(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), diag, order - column - width + 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, column + width + column * leadingDim + matrixShift, leadingDim);
+                    splitter.SolveTriangular(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), diag, order - column - width + 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, column + width + column * leadingDim + matrixShift, leadingDim);
                 }
                 inverter.InvertTriangular(StringResources.GetString(923160643), diag, width, ref matrix, column + column * leadingDim + matrixShift, leadingDim, ref info);
                 column += -blockSize;

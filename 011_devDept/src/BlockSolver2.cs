@@ -291,7 +291,7 @@ internal sealed class BlockSolver2
                             bb = ss;
                             cc = -0.4375 * ss;
                             dd = aa;
-                            this.columnIndex.StandardizeBlock(ref aa, ref bb, ref cc, ref dd, ref wr[row - 1 + wrBase], ref wi[row - 1 + wiBase], ref wr[row + wrBase], ref wi[row + wiBase], ref cs, ref sn);
+                            this.columnIndex.Standardize(ref aa, ref bb, ref cc, ref dd, ref wr[row - 1 + wrBase], ref wi[row - 1 + wiBase], ref wr[row + wrBase], ref wi[row + wiBase], ref cs, ref sn);
                         }
                         // If the shifts reach ktop, the last pair is set to two copies of the
                         // bottom diagonal entry.
@@ -327,7 +327,7 @@ internal sealed class BlockSolver2
                                 cc = h[kbot + (kbot - 1) * ldh + hBase];
                                 bb = h[kbot - 1 + kbot * ldh + hBase];
                                 dd = h[kbot + kbot * ldh + hBase];
-                                this.columnIndex.StandardizeBlock(ref aa, ref bb, ref cc, ref dd, ref wr[kbot - 1 + wrBase], ref wi[kbot - 1 + wiBase], ref wr[kbot + wrBase], ref wi[kbot + wiBase], ref cs, ref sn);
+                                this.columnIndex.Standardize(ref aa, ref bb, ref cc, ref dd, ref wr[kbot - 1 + wrBase], ref wi[kbot - 1 + wiBase], ref wr[kbot + wrBase], ref wi[kbot + wiBase], ref cs, ref sn);
                                 ks = kbot - 1;
                             }
                         }

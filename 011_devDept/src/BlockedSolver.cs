@@ -151,7 +151,7 @@ internal sealed class BlockedSolver
 				while ((-blockSize >= 0) ? (blockStart <= minDimension - blockedCount + 1) : (blockStart >= minDimension - blockedCount + 1))
 				{
 					blockWidth = Math.Min(minDimension - blockStart + 1, blockSize);
-					core.xyw(blockWidth, columns - minDimension + blockStart + blockWidth - 1, ref matrix, rows - minDimension + blockStart + leadingDimension + matrixShift, leadingDimension, ref tau, blockStart + tauShift, ref work, workOffset, ref innerInfo);
+					core.Factor(blockWidth, columns - minDimension + blockStart + blockWidth - 1, ref matrix, rows - minDimension + blockStart + leadingDimension + matrixShift, leadingDimension, ref tau, blockStart + tauShift, ref work, workOffset, ref innerInfo);
 					// The trailing update applies only when rows remain above the current block.
 					if (rows - minDimension + blockStart > 1)
 					{
@@ -172,7 +172,7 @@ internal sealed class BlockedSolver
 			}
 			if (remainingRows > 0 && remainingColumns > 0)
 			{
-				core.xyw(remainingRows, remainingColumns, ref matrix, matrixOffset, leadingDimension, ref tau, tauOffset, ref work, workOffset, ref innerInfo);
+				core.Factor(remainingRows, remainingColumns, ref matrix, matrixOffset, leadingDimension, ref tau, tauOffset, ref work, workOffset, ref innerInfo);
 			}
 			// Reports the workspace size actually used, which replaces the optimal value written
 			// earlier.

@@ -120,13 +120,13 @@ internal sealed class BlockedSolver3
 
                 // Columns left of the panel get rows start..start+width-1 with the now-global
                 // pivots.
-                dataCache.tnv(start - 1, ref matrix, matrixOffset, leadingDimension, start, start + width - 1, pivots, pivotOffset, 1);
+                dataCache.SwapRows(start - 1, ref matrix, matrixOffset, leadingDimension, start, start + width - 1, pivots, pivotOffset, 1);
                 if (start + width <= columns)
                 {
                     // The columns right of the panel are handled next, before tja and the product
                     // below read them.
-                    dataCache.tnv(columns - start - width + 1, ref matrix, 1 + (start + width) * leadingDimension + offset, leadingDimension, start, start + width - 1, pivots, pivotOffset, 1);
-                    splitHelper.tja(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), width, columns - start - width + 1, 1.0, matrix, start + start * leadingDimension + offset, leadingDimension, ref matrix, start + (start + width) * leadingDimension + offset, leadingDimension);
+                    dataCache.SwapRows(columns - start - width + 1, ref matrix, 1 + (start + width) * leadingDimension + offset, leadingDimension, start, start + width - 1, pivots, pivotOffset, 1);
+                    splitHelper.SolveTriangular(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), width, columns - start - width + 1, 1.0, matrix, start + start * leadingDimension + offset, leadingDimension, ref matrix, start + (start + width) * leadingDimension + offset, leadingDimension);
                     if (start + width <= rows)
                     {
                         // The trailing block is updated as itself minus the product of the panel

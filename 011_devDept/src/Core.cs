@@ -1008,7 +1008,7 @@ internal sealed class FilterBankProcessor
         double bigNum = 1 / smallNum;
         minNorm = System.Math.Sqrt(smallNum);
         maxNorm = System.Math.Sqrt(bigNum);
-        norm = mapper.otz(StringResources.GetString(923160843), mode, n, bandwidth, matrix, matrixOffset, leadingDim, ref work, workOffset);
+        norm = mapper.ComputeNorm(StringResources.GetString(923160843), mode, n, bandwidth, matrix, matrixOffset, leadingDim, ref work, workOffset);
         scaled = 0;
         // A zero norm is left unscaled, because it would divide by zero.
         if (norm > 0 && norm < minNorm)

@@ -74,15 +74,15 @@
             // Row interchanges go first and forward here, then the two triangular solves.
             if (noTranspose)
             {
-                dataCache.tnv(rhsCount, ref rhs, rhsOffset, rhsLeadingDim, 1, n, pivots, pivotsOffset, 1);
-                splitHelper.tja(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), n, rhsCount, 1d, matrix, matrixOffset, matrixLeadingDim, ref rhs, rhsOffset, rhsLeadingDim);
-                splitHelper.tja(StringResources.GetString(923160654), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160579), n, rhsCount, 1d, matrix, matrixOffset, matrixLeadingDim, ref rhs, rhsOffset, rhsLeadingDim);
+                dataCache.SwapRows(rhsCount, ref rhs, rhsOffset, rhsLeadingDim, 1, n, pivots, pivotsOffset, 1);
+                splitHelper.SolveTriangular(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), n, rhsCount, 1d, matrix, matrixOffset, matrixLeadingDim, ref rhs, rhsOffset, rhsLeadingDim);
+                splitHelper.SolveTriangular(StringResources.GetString(923160654), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160579), n, rhsCount, 1d, matrix, matrixOffset, matrixLeadingDim, ref rhs, rhsOffset, rhsLeadingDim);
                 return;
             }
             // Here the two solves run in the opposite order, and the interchanges are undone
             // afterwards in reverse (-1).
-            splitHelper.tja(StringResources.GetString(923160654), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160579), n, rhsCount, 1d, matrix, matrixOffset, matrixLeadingDim, ref rhs, rhsOffset, rhsLeadingDim);
-            splitHelper.tja(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), n, rhsCount, 1d, matrix, matrixOffset, matrixLeadingDim, ref rhs, rhsOffset, rhsLeadingDim);
-            dataCache.tnv(rhsCount, ref rhs, rhsOffset, rhsLeadingDim, 1, n, pivots, pivotsOffset, -1);
+            splitHelper.SolveTriangular(StringResources.GetString(923160654), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160579), n, rhsCount, 1d, matrix, matrixOffset, matrixLeadingDim, ref rhs, rhsOffset, rhsLeadingDim);
+            splitHelper.SolveTriangular(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), n, rhsCount, 1d, matrix, matrixOffset, matrixLeadingDim, ref rhs, rhsOffset, rhsLeadingDim);
+            dataCache.SwapRows(rhsCount, ref rhs, rhsOffset, rhsLeadingDim, 1, n, pivots, pivotsOffset, -1);
         }
     }

@@ -238,7 +238,7 @@ internal sealed class Solver
 	
 		if (rowsB >= rankL && cols != rankL)
 		{
-			blockSolverCore.xyw(rankL, cols, ref matB, bOffset, ldb, ref tau, tauOffset, ref work, workOffset, ref info);
+			blockSolverCore.Factor(rankL, cols, ref matB, bOffset, ldb, ref tau, tauOffset, ref work, workOffset, ref info);
 	
 			triangularSolverDriver.SolveTriangularSystem(StringResources.GetString(923160509), StringResources.GetString(923160564), rowsA, cols, rankL, ref matB, bOffset, ldb, tau, tauOffset, ref matA, aOffset, lda, ref work, workOffset, ref info);
 	
@@ -315,7 +315,7 @@ internal sealed class Solver
 	
 		if (cols - rankL > rankK)
 		{
-			blockSolverCore.xyw(rankK, cols - rankL, ref matA, aOffset, lda, ref tau, tauOffset, ref work, workOffset, ref info);
+			blockSolverCore.Factor(rankK, cols - rankL, ref matA, aOffset, lda, ref tau, tauOffset, ref work, workOffset, ref info);
 			if (wantQ)
 			{
 				triangularSolverDriver.SolveTriangularSystem(StringResources.GetString(923160509), StringResources.GetString(923160564), cols, cols - rankL, rankK, ref matA, aOffset, lda, tau, tauOffset, ref matQ, qOffset, ldq, ref work, workOffset, ref info);

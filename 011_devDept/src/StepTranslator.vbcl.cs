@@ -171,7 +171,7 @@ internal sealed class BandedFactorizer3
                 {
                     matrixBuilder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), n, num, n - nb - num + 1, -1.0, d, 1 + (nb + num) * tau + num7, tau, qraux, nb + num + num9, num5, 1.0, ref d, 1 + nb * tau + num7, tau);
                 }
-                splitHelper.tja(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), n, num, 1.0, qraux, nb + num9, num5, ref d, 1 + nb * tau + num7, tau);
+                splitHelper.SolveTriangular(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), n, num, 1.0, qraux, nb + num9, num5, ref d, 1 + nb * tau + num7, tau);
                 nb += -num11;
             }
         }

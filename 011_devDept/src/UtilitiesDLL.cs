@@ -784,7 +784,7 @@ internal sealed class SchedulePlanner
                 cc = t[i + (i - 1) * ldt + tOff];
                 bb = t[i - 1 + i * ldt + tOff];
                 dd = t[i + i * ldt + tOff];
-                columnIndex.StandardizeBlock(ref aa, ref bb, ref cc, ref dd, ref sr[kwTop + i - 2 + srOff], ref si[kwTop + i - 2 + siOff], ref sr[kwTop + i - 1 + srOff], ref si[kwTop + i - 1 + siOff], ref cosine, ref sine);
+                columnIndex.Standardize(ref aa, ref bb, ref cc, ref dd, ref sr[kwTop + i - 2 + srOff], ref si[kwTop + i - 2 + siOff], ref sr[kwTop + i - 1 + srOff], ref si[kwTop + i - 1 + siOff], ref cosine, ref sine);
                 i -= 2;
             }
         }
