@@ -252,7 +252,7 @@ internal sealed class GroupReference : Element2
         targetName = node.GetString(0);
     }
 
-    internal override void ResolveReferences(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
     {
         // If no element carries targetId, TargetGroup keeps its previous value.
         Element2 found = Element2.Find(targetId, elements);
@@ -260,7 +260,7 @@ internal sealed class GroupReference : Element2
         {
             TargetGroup = found as ReferenceNode4;
             // Resolution continues into the target group, so nested references resolve together.
-            TargetGroup.ResolveReferences(elements, resolve);
+            TargetGroup.Reset(elements, resolve);
         }
     }
 }

@@ -32,7 +32,7 @@ internal sealed class ArrayCell : Element2 {
         this.isAligned = false;
         this.isMultiPoint = false;
         this.pointIds = new System.Collections.Generic.List<int>();
-        this.__nb464eeaca81469f30bbeacf5(elements, resolve);
+        this.Reset(elements, resolve);
     }
 
     /// <summary>
@@ -73,10 +73,10 @@ internal sealed class ArrayCell : Element2 {
     /// Visited is cleared first and set again only once a target is known. A caller can therefore
     /// tell from it whether another pass is needed.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve) {
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve) {
         this.Visited = false;
         switch (this.Kind) {
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
                 string rest = this.Text, token, part;
                 int pos, refId;
                 string tail;

@@ -32,14 +32,14 @@ internal sealed class Attribute2 : Element2
 		Objects = null;
 		RootObject = null;
 
-		__nb464eeaca81469f30bbeacf5(elements, flag);
+		Reset(elements, flag);
 	}
 
 	/// <summary>
 	/// Initial reads Indices and RootIndex from Text, Parsed looks them up in elements, and
 	/// Resolved only sets Visited. Each call advances at most one state.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int, Element2> elements, bool flag) {
+	internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool flag) {
 		Visited = false;
 
 		Element2 element;
@@ -50,7 +50,7 @@ internal sealed class Attribute2 : Element2
 		ParseState2 state = Kind;
 
 		switch (state) {
-			case ParseState2.Initial :
+			case ParseState2.Unparsed :
 				text = Text;
 
 				start = text.IndexOf(StringResources.GetString(923163388));

@@ -18,7 +18,7 @@ using StepTranslator;
         {
             directionId = -1;
             pointId = -1;
-            __nb464eeaca81469f30bbeacf5(elements, stepDebug);
+            Reset(elements, stepDebug);
         }
 
 		internal AxisPlacement(double[] T1, double[] k)
@@ -27,13 +27,13 @@ using StepTranslator;
             Direction = new Vector3Record(k);
         }
 
-		internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool stepDebug)
+		internal override void Reset(Dictionary<int, Element2> elements, bool stepDebug)
         {
             Visited = false;
 
             switch (Kind)
             {
-                case ParseState2.nc:
+                case ParseState2.Unparsed:
                     string fullDesc = Text;
 
                     // Strips characters from the front until no opening bracket remains, which
@@ -76,9 +76,9 @@ using StepTranslator;
                         directionId = val;
 
                     Visited = false;
-                    Kind = ParseState2.n_d;
+                    Kind = ParseState2.Parsed;
                     break;
-                case ParseState2.n_d:
+                case ParseState2.Parsed:
                     Point = Element2.Find(pointId, elements) as CartesianPointData;
                     Direction = Element2.Find(directionId, elements) as Vector3Record;
 
@@ -90,10 +90,10 @@ using StepTranslator;
                     if (Point != null && Direction != null)
                     {
                         Visited = true;
-                        Kind = ParseState2.f;
+                        Kind = ParseState2.Resolved;
                     }
                     break;
-                case ParseState2.f:
+                case ParseState2.Resolved:
                     Visited = true;
                     break;
                 default:
@@ -103,11 +103,11 @@ using StepTranslator;
 
         internal int WriteEntity(StepExporter owriter)
         {
-            double[] PosOnCur = Point.pta();
+            double[] PosOnCur = Point.GetPoint();
             double[] vD = Direction.components;
             // The point and direction are written first because the axis line references their
             // ids.
-            int num = CartesianPointData.ptc(PosOnCur, owriter);
+            int num = CartesianPointData.Write(PosOnCur, owriter);
             int num2 = 0;
             WriteDirection(vD, ref num2, owriter);
 

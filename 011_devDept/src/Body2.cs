@@ -18,14 +18,14 @@ internal sealed class Body2 : Element2
         ShapeNode = null;
         ModelNode = null;
         ThemeNode = null;
-        ResolveReferences(db, s);
+        Reset(db, s);
     }
 
     /// <summary>
     /// Each call advances by Kind: Pending parses the id and moves to Parsed, Parsed links the
     /// referenced element, Done only sets Visited, other states return.
     /// </summary>
-    internal override void ResolveReferences(Dictionary<int, Element2> db, bool s)
+    internal override void Reset(Dictionary<int, Element2> db, bool s)
     {
         Visited = false;
         string value;
@@ -36,7 +36,7 @@ internal sealed class Body2 : Element2
         {
             default:
                 return;
-            case ParseState2.Pending:
+            case ParseState2.Unparsed:
                 text = Text;
                 value = string.Empty;
                 int first = -1;
@@ -84,7 +84,7 @@ internal sealed class Body2 : Element2
                     return;
                 }
                 break;
-            case ParseState2.Done:
+            case ParseState2.Resolved:
                 Visited = true;
                 break;
         }

@@ -12,7 +12,7 @@ internal sealed class BoundaryProvider : Element2
         : base(id, typeName, entityType, referIdsList, ref resRelCount, bSetUp)
     {
         Indices = null;
-        ResolveReferences(referIdsList, bSetUp);
+        Reset(referIdsList, bSetUp);
     }
 
     /// <summary>
@@ -31,7 +31,7 @@ internal sealed class BoundaryProvider : Element2
     /// Each call advances at most one state. Initial parses the indices, Parsed looks up the
     /// elements, and Resolved only marks the element visited.
     /// </summary>
-    internal override void ResolveReferences(Dictionary<int, Element2> referIdsList, bool bSetUp)
+    internal override void Reset(Dictionary<int, Element2> referIdsList, bool bSetUp)
     {
         Visited = false;
         string subEntityStr;
@@ -42,7 +42,7 @@ internal sealed class BoundaryProvider : Element2
         ParseState2 state = Kind;
 
         switch (state) {
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
                 rawEntityStr = Text;
                 pos1 = rawEntityStr.IndexOf(StringResources.GetString(923163388));
                 int pos2End = rawEntityStr.IndexOf(StringResources.GetString(923163380));

@@ -15,7 +15,7 @@ internal sealed class ChildNode : Element2
 		Segments = null;
 		boundFlag = false;
 		Coordinates = new double[3] { -1.0, -1.0, -1.0 };
-		ResolveReferences(entities, oldversion);
+		Reset(entities, oldversion);
 	}
 
 	public bool IsClosed()
@@ -23,12 +23,12 @@ internal sealed class ChildNode : Element2
 		return boundFlag;
 	}
 
-	internal override void ResolveReferences(Dictionary<int, Element2> entities, bool oldVersion)
+	internal override void Reset(Dictionary<int, Element2> entities, bool oldVersion)
 	{
 		Visited = false;
 		switch (Kind)
 		{
-		case ParseState2.SubclassMarker:
+		case ParseState2.Unparsed:
 		{
 			string text = Text;
 			string word = string.Empty;
@@ -57,10 +57,10 @@ internal sealed class ChildNode : Element2
 				boundFlag = false;
 			}
 			Visited = false;
-			Kind = ParseState2.Start;
+			Kind = ParseState2.Parsed;
 			break;
 		}
-		case ParseState2.Start:
+		case ParseState2.Parsed:
 		{
 			Segments = new List<EntityReference>();
 			for (int i = 0; i < segmentIndices.Count; i++)
@@ -72,11 +72,11 @@ internal sealed class ChildNode : Element2
 			if (segmentIndices.Count > 0)
 			{
 				Visited = true;
-				Kind = ParseState2.Dim;
+				Kind = ParseState2.Resolved;
 			}
 			break;
 		}
-		case ParseState2.Dim:
+		case ParseState2.Resolved:
 			Visited = true;
 			break;
 		}

@@ -10,7 +10,7 @@ internal sealed class ChildNodeGroup : Element2
 		: base(id, name, text, elements, ref position, resolve)
 	{
 		childIds = null;
-		__nb464eeaca81469f30bbeacf5(elements, resolve);
+		Reset(elements, resolve);
 	}
 
 	public ChildNodeGroup(List<Element2> children)
@@ -31,7 +31,7 @@ internal sealed class ChildNodeGroup : Element2
 	/// Parsing happens in stages: Unparsed reads the id list between the delimiters, Parsed turns
 	/// the ids into elements, and Resolved only marks the node as visited.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool resolve)
+	internal override void Reset(Dictionary<int, Element2> elements, bool resolve)
 	{
 		Visited = false;
 

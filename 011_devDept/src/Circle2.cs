@@ -17,7 +17,7 @@ internal sealed class Circle2 : Element2
 		// -1 marks a reference that has not been parsed or did not parse as an integer.
 		headerId = -1;
 		originId = -1;
-		__nb464eeaca81469f30bbeacf5(hashParent, readmode);
+		Reset(hashParent, readmode);
 	}
 
 	internal Circle2(double[] vectNorm, double[] vectPtIns)
@@ -34,7 +34,7 @@ internal sealed class Circle2 : Element2
 	/// looks them up in hashParent, and state 2 is done. Visited is true only once both are found,
 	/// so callers repeat the call until it is.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> hashParent, bool readmode)
+	internal override void Reset(Dictionary<int, Element2> hashParent, bool readmode)
 	{
 		Visited = false;
 		ParseState2 state = Kind;
@@ -128,7 +128,7 @@ internal sealed class Circle2 : Element2
 	internal int WriteRecord(StepExporter exporter)
 	{
 		string buffer;
-		int buffer2 = CartesianPointData.ptd(Header.pta(), exporter);
+		int buffer2 = CartesianPointData.ptd(Header.GetPoint(), exporter);
 		int buffer3 = 0;
 		double[] array = new double[3];
 		if (Origin != null)

@@ -23,7 +23,7 @@ internal sealed class CompositeStepEntity : Element2
         Coordinates[0] = -1;
         Coordinates[1] = -1;
         Coordinates[2] = -1;
-        Parse(entities, resolve);
+        Reset(entities, resolve);
     }
 
     public bool IsReversed()
@@ -48,7 +48,7 @@ internal sealed class CompositeStepEntity : Element2
         return shapes.Count;
     }
 
-    internal override void Parse(Dictionary<int, Element2> entities, bool resolve)
+    internal override void Reset(Dictionary<int, Element2> entities, bool resolve)
     {
         Visited = false;
 
@@ -57,7 +57,7 @@ internal sealed class CompositeStepEntity : Element2
             default:
                 return;
 
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
             {
                 string text = Text;
                 int open = text.IndexOf(StringResources.GetString(923163388));

@@ -17,10 +17,10 @@ internal sealed class ConnectedEntry : Element2
     {
         parentId = -1;
         linkIds = null;
-        Process(listE, verbose);
+        Reset(listE, verbose);
     }
 
-    internal override void Process(Dictionary<int, Element2> listE, bool verbose)
+    internal override void Reset(Dictionary<int, Element2> listE, bool verbose)
     {
         Visited = false;
         switch (Kind)

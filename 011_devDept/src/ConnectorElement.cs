@@ -21,7 +21,7 @@ internal sealed class ConnectorElement : Element2
 	/// A coordinate match takes precedence over an array match, and the first index is tried before
 	/// the second. When neither index resolves, Label and Coordinates keep their earlier values.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool option)
+	internal override void Reset(Dictionary<int, Element2> elements, bool option)
 	{
 		CoordinateElement firstCoordinate = Element2.Find(firstIndex, elements) as CoordinateElement;
 		CoordinateElement secondCoordinate = Element2.Find(secondIndex, elements) as CoordinateElement;

@@ -9,7 +9,7 @@ internal sealed class Constraint2 : Element2
     internal Constraint2(int id, string layerName, string transformationsXML, Dictionary<int, Element2> transformationsDictionary, ref int transformationMatrixId, bool hidden)
         : base(id, layerName, transformationsXML, transformationsDictionary, ref transformationMatrixId, hidden)
     {
-        __nb464eeaca81469f30bbeacf5(transformationsDictionary, hidden);
+        Reset(transformationsDictionary, hidden);
     }
 
     public int[] GetIndices()
@@ -25,13 +25,13 @@ internal sealed class Constraint2 : Element2
     /// <summary>
     /// Parses only once: Visited blocks a second run.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool hidden)
+    internal override void Reset(Dictionary<int, Element2> elements, bool hidden)
     {
         if (!Visited)
         {
             indices = ParseIndices(elements);
             Visited = true;
-            Kind = ParseState2.ConvertedIndices;
+            Kind = ParseState2.Resolved;
         }
     }
 

@@ -14,7 +14,7 @@ using System.Collections.Generic;
                                 ref int val, bool stepDebug) : base(id, desc, type, elements, ref val, stepDebug)
         {
             memberIds = null;
-            __nb464eeaca81469f30bbeacf5(elements, stepDebug);
+            Reset(elements, stepDebug);
         }
 
 		public void ReadValues(ref double[] col, ref string layer)
@@ -34,13 +34,13 @@ using System.Collections.Generic;
 			return memberIds;
 		}
 
-        internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool stepDebug)
+        internal override void Reset(Dictionary<int, Element2> elements, bool stepDebug)
         {
             Visited = false;
 
             switch (Kind)
             {
-                case ParseState2.nc:
+                case ParseState2.Unparsed:
                     string fulDesc = Text;
 
                     int intSt = fulDesc.IndexOf(StringResources.GetString(923163388));
@@ -72,9 +72,9 @@ using System.Collections.Generic;
                     }
                      
                     Visited = false;
-                    Kind = ParseState2.n_d;
+                    Kind = ParseState2.Parsed;
                     break;
-                case ParseState2.n_d:
+                case ParseState2.Parsed:
 
                      // References that do not resolve to ReferenceList2 are skipped, unlike in the
                      // loop record, so Groups can be shorter than memberIds.
@@ -92,10 +92,10 @@ using System.Collections.Generic;
                      if (Groups.Count > 0)
                      {
                          Visited = true;
-                         Kind = ParseState2.f;
+                         Kind = ParseState2.Resolved;
                      }  
                     break;
-                case ParseState2.f:
+                case ParseState2.Resolved:
                     Visited = true;
                     break;
                 default:

@@ -59,7 +59,7 @@ internal sealed partial class CurveRecord : Element2
         this.weights = null;
         this.isAlternateForm = false;
         this.isReferenceForm = false;
-        this.Process(elements, useAlternateMarkers);
+        this.Reset(elements, useAlternateMarkers);
     }
 
     internal StateKind GetStateKind()
@@ -138,7 +138,7 @@ internal sealed partial class CurveRecord : Element2
     /// Two-pass resolution: the first call splits the text into indices and numbers, a later call
     /// looks those indices up in the element table once every record exists.
     /// </summary>
-    internal override void Process(Dictionary<int, Element2> elements, bool useAlternateMarkers)
+    internal override void Reset(Dictionary<int, Element2> elements, bool useAlternateMarkers)
     {
         this.Visited = false;
         switch (this.Kind)

@@ -518,7 +518,7 @@ internal sealed class IndexedSection : Element2
     {
         this.indices = null;
         // The constructor runs one resolution step right away, using the current Kind.
-        this.ResolveReferences(d, IsNewA2010SummaryInfoAtom);
+        this.Reset(d, IsNewA2010SummaryInfoAtom);
     }
 
     internal void GetSections(ref System.Collections.Generic.List<Element2> container)
@@ -528,12 +528,12 @@ internal sealed class IndexedSection : Element2
         container = this.Sections;
     }
 
-    internal override void ResolveReferences(System.Collections.Generic.Dictionary<int, Element2> l, bool cIsNewA2010SummaryInfoAtom)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> l, bool cIsNewA2010SummaryInfoAtom)
     {
         this.Visited = false;
         switch (this.Kind)
         {
-            case ParseState2.Raw:
+            case ParseState2.Unparsed:
                 var chParse = this.Text;
                 // The list of references lies between these two markers; if either is missing,
                 // IndexOf returns -1 and Substring receives bad bounds.

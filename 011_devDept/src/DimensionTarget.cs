@@ -17,7 +17,7 @@ internal sealed class DimensionTarget : ContainerNode
         referenceId = rawEntityStr.GetInt(0, 0);
     }
 
-    internal override void ResolveReferences(Dictionary<int, Element2> referIdsList, bool bSetUp)
+    internal override void Reset(Dictionary<int, Element2> referIdsList, bool bSetUp)
     {
         // Target stays null when the id is not found or the element is not a DefaultScaleElement.
         Element2 referObj = Element2.Find(referenceId, referIdsList);

@@ -20,7 +20,7 @@ internal sealed class DirectionStepEntity : Element2
         directionId = -1;
         Magnitude = 0;
         Direction = null;
-        Parse(entities, resolve);
+        Reset(entities, resolve);
     }
 
     internal DirectionStepEntity(ref double magnitude, ref double[] components)
@@ -29,7 +29,7 @@ internal sealed class DirectionStepEntity : Element2
         Direction = new Vector3Record(components);
     }
 
-    internal override void Parse(Dictionary<int, Element2> entities, bool resolve)
+    internal override void Reset(Dictionary<int, Element2> entities, bool resolve)
     {
         Visited = false;
 
@@ -38,7 +38,7 @@ internal sealed class DirectionStepEntity : Element2
             default:
                 return;
 
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
             {
                 string text = Text;
                 string token = string.Empty;

@@ -492,7 +492,7 @@ internal sealed class DirectionEntity : Element2
         this.OriginX = 0.0;
         this.OriginY = 0.0;
         this.Frame = (PlacementEntity)null;
-        this.__nb464eeaca81469f30bbeacf5(ents, staticEntity);
+        this.Reset(ents, staticEntity);
     }
 
     public DirectionEntity(
@@ -530,7 +530,7 @@ internal sealed class DirectionEntity : Element2
     /// Parsed resolves the frame from entities, and only a resolved frame sets Visited. A missing
     /// frame keeps the entity in Parsed.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(
+    internal override void Reset(
       Dictionary<int, Element2> entities,
       bool isStatic)
     {

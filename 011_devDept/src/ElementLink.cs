@@ -24,17 +24,17 @@ internal sealed class ElementLink : Element2
     {
         this.ownerRef = (PairedLink) null;
         this.targetRef = (PlacementEntity) null;
-        this.__nb464eeaca81469f30bbeacf5(d, f);
+        this.Reset(d, f);
     }
 
-    internal override void __nb464eeaca81469f30bbeacf5(
+    internal override void Reset(
       Dictionary<int, Element2> a,
       bool b)
     {
         this.Visited = false;
         switch (this.Kind)
         {
-            case ParseState2.beh:
+            case ParseState2.Unparsed:
                 string text = this.Text;
                 int num1 = text.IndexOf('(');
                 while (num1 > -1)
@@ -65,14 +65,14 @@ internal sealed class ElementLink : Element2
                 else
                     this.targetId = -1;
                 this.Visited = false;
-                this.Kind = ParseState2.bei;
+                this.Kind = ParseState2.Parsed;
                 break;
             // The type casts yield null on a mismatch, and this state never moves on to fxy.
-            case ParseState2.bei:
+            case ParseState2.Parsed:
                 this.ownerRef = Element2.Find(this.ownerId, a) as PairedLink;
                 this.targetRef = Element2.Find(this.targetId, a) as PlacementEntity;
                 break;
-            case ParseState2.fxy:
+            case ParseState2.Resolved:
                 this.Visited = true;
                 break;
         }

@@ -24,19 +24,19 @@ internal sealed class ElementShape : Element2
         : base(id, type, text, elements, ref count, flag)
     {
         isFlagged = false;
-        ResolveReferences(elements, flag);
+        Reset(elements, flag);
     }
 
     /// <summary>
     /// Parsing and lookup happen on separate calls: Initial only fills the ids, and the next call
     /// with Kind Parsed does the lookup.
     /// </summary>
-    internal override void ResolveReferences(Dictionary<int, Element2> elements, bool flag)
+    internal override void Reset(Dictionary<int, Element2> elements, bool flag)
     {
         Visited = false;
         switch (Kind)
         {
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
                 {
                     string str = Text;
                     // Characters are dropped from the front until the first marker is gone,

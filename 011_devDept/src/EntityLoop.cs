@@ -26,7 +26,7 @@ using System.Collections.Generic;
             pointIds = null;
             points = null;
             isClosed = false;
-            __nb464eeaca81469f30bbeacf5(elements, stepDebug);
+            Reset(elements, stepDebug);
         }
         public EntityLoop(int orientation, List<CartesianPointData> points)
         {
@@ -51,13 +51,13 @@ using System.Collections.Generic;
         /// Visited is set only when the record reaches the final state; callers can re-run this
         /// method until it does.
         /// </summary>
-        internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool stepDebug)
+        internal override void Reset(Dictionary<int, Element2> elements, bool stepDebug)
         {
             Visited = false;
 
             switch (Kind)
             {
-                case ParseState2.nc:
+                case ParseState2.Unparsed:
                     string fulDesc = Text;
                     string orientation = string.Empty;
 
@@ -114,9 +114,9 @@ using System.Collections.Generic;
                         isClosed = false;
 
                     Visited = false;
-                    Kind = ParseState2.n_d;
+                    Kind = ParseState2.Parsed;
                     break;
-                case ParseState2.n_d:
+                case ParseState2.Parsed:
                     points = new List<CartesianPointData>();
 
                     // Unresolved ids add null entries rather than being skipped, so points always
@@ -133,10 +133,10 @@ using System.Collections.Generic;
                     if (points.Count > 0)
                     {
                         Visited = true;
-                        Kind = ParseState2.f;
+                        Kind = ParseState2.Resolved;
                     }
                     break;
-                case ParseState2.f:
+                case ParseState2.Resolved:
                     Visited = true;
                     break;
                 default:

@@ -9,18 +9,18 @@ internal sealed class EntityReferenceStep : Element2
 	{
 		index = -1;
 		TargetEntry = null;
-		__nb464eeaca81469f30bbeacf5(dic, indexOnly);
+		Reset(dic, indexOnly);
 		return;
 	}
 
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> dic, bool indexOnly)
+	internal override void Reset(Dictionary<int, Element2> dic, bool indexOnly)
 	{
 		Visited = false;
 		
 		switch (this.Kind)
 		{
 
-			case ParseState2.FirstDataLine:
+			case ParseState2.Unparsed:
 				
 				// The text is split on top-level commas twice. Each time the first character is
 				// dropped, and the second item is read as the referenced entity number.
@@ -37,10 +37,10 @@ internal sealed class EntityReferenceStep : Element2
 				int.TryParse(item0, out num);
 				index = num;
 				Visited = false;
-				Kind = ParseState2.RequestNextEntity;
+				Kind = ParseState2.Parsed;
 				
 				break;
-			case ParseState2.RequestNextEntity:
+			case ParseState2.Parsed:
 
 				// The state stays RequestNextEntity until the target exists in the dictionary as a
 				// ReferenceResolver. This lets entities that appear later in the file be resolved
@@ -49,11 +49,11 @@ internal sealed class EntityReferenceStep : Element2
 				if (TargetEntry != null)
 				{
 					Visited = true;
-					Kind = ParseState2.Completed;
+					Kind = ParseState2.Resolved;
 				}
 				
 				break;
-			case ParseState2.Completed:
+			case ParseState2.Resolved:
 
 				Visited = true;
 

@@ -17,7 +17,7 @@ internal sealed class FaceBodyItem : Element2
 		ParentId = -1;
 		Children = null;
 		Parent = null;
-		__nb464eeaca81469f30bbeacf5(elements, strict);
+		Reset(elements, strict);
 	}
 
 	/// <summary>
@@ -25,7 +25,7 @@ internal sealed class FaceBodyItem : Element2
 	/// the ids up in elements, and Resolved only sets Visited. An item stays Parsed, rebuilding
 	/// Children on the next call, unless it has children and Parent is set.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool strict)
+	internal override void Reset(Dictionary<int, Element2> elements, bool strict)
 	{
 		Visited = false;
 		string text;

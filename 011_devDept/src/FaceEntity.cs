@@ -30,7 +30,7 @@ internal sealed class FaceEntity : Element2
         this.bodyId = -1;
         this.scale = 0.0;
         this.offset = 0.0;
-        this.__nb464eeaca81469f30bbeacf5(d, f);
+        this.Reset(d, f);
     }
 
     internal FaceEntity(double[] a, double[] b, double[] c, double d, double e)
@@ -50,14 +50,14 @@ internal sealed class FaceEntity : Element2
 
     public void SetLabel(string a) => this.faceLabel = a;
 
-    internal override void __nb464eeaca81469f30bbeacf5(
+    internal override void Reset(
       Dictionary<int, Element2> a,
       bool b)
     {
         this.Visited = false;
         switch (this.Kind)
         {
-            case ParseState2.beh:
+            case ParseState2.Unparsed:
                 string text = this.Text;
                 int num = text.IndexOf(StringResources.GetString(923163388));
                 while (num > -1)
@@ -86,17 +86,17 @@ internal sealed class FaceEntity : Element2
                 string s2 = txa3.Trim();
                 this.offset = Utility.DoubleParse(s2);
                 this.Visited = false;
-                this.Kind = ParseState2.bei;
+                this.Kind = ParseState2.Parsed;
                 break;
-            case ParseState2.bei:
+            case ParseState2.Parsed:
                 this.body = Element2.Find(this.bodyId, a) as PlacementEntity;
                 // The face stays in bei until the placement resolves.
                 if (this.body == null)
                     break;
                 this.Visited = true;
-                this.Kind = ParseState2.fxy;
+                this.Kind = ParseState2.Resolved;
                 break;
-            case ParseState2.fxy:
+            case ParseState2.Resolved:
                 this.Visited = true;
                 break;
         }

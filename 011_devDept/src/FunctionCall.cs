@@ -24,7 +24,7 @@ internal sealed class FunctionCall : Element2
 		target = null;
 		argumentIndices = null;
 		arguments = null;
-		ResolveReferences(elements, resolve);
+		Reset(elements, resolve);
 	}
 
 	/// <summary>
@@ -45,7 +45,7 @@ internal sealed class FunctionCall : Element2
 	/// Works in stages, one per call: Unparsed text becomes numeric indices, then Parsed indices
 	/// are looked up, and Resolved only sets Visited.
 	/// </summary>
-	internal override void ResolveReferences(Dictionary<int, Element2> elements, bool resolve)
+	internal override void Reset(Dictionary<int, Element2> elements, bool resolve)
 	{
 		Visited = false;
 		switch (Kind)

@@ -25,7 +25,7 @@ internal sealed class FunctionCell : Element2
 	{
 		leftIndex = -1;
 		rightIndex = -1;
-		ResolveReferences(elements, flag);
+		Reset(elements, flag);
 	}
 
 	public FunctionCell(double[] start, double[] end)
@@ -45,12 +45,12 @@ internal sealed class FunctionCell : Element2
 	/// only sets Visited. Visited becomes true only once both references are found with the
 	/// expected types.
 	/// </summary>
-	internal override void ResolveReferences(Dictionary<int, Element2> elements, bool flag)
+	internal override void Reset(Dictionary<int, Element2> elements, bool flag)
 	{
 		Visited = false;
 		switch (Kind)
 		{
-		case ParseState2.Initial:
+		case ParseState2.Unparsed:
 		{
 			string str = Text;
 			// Characters are dropped from the front until the first marker is gone, so the text up
@@ -140,7 +140,7 @@ internal sealed class FunctionCell : Element2
 			double[] array = new double[3];
 			ComputeDirection(startPoint, endPoint, ref array);
 			DirectionStepEntity.nkk(array, ref intValue, exporter);
-			int num = CartesianPointData.ptc(startPoint, exporter);
+			int num = CartesianPointData.Write(startPoint, exporter);
 			text = string.Empty;
 			result = exporter.WriteEntity(StringResources.GetString(923144817), ref text);
 			string str = string.Format(StringResources.GetString(923165189), num, intValue);

@@ -91,7 +91,7 @@ internal sealed class LabelledIntLine : Element2
         this.pointNodesId = -1;
         label = null;
        
-        ParseContinuedData(dataContainer, skipAxisDefinition);
+        Reset(dataContainer, skipAxisDefinition);
     }
 
 
@@ -99,12 +99,12 @@ internal sealed class LabelledIntLine : Element2
     /// Three-step state machine: Start parses Text, Parsed checks the label, Resolved only marks
     /// the entity visited.
     /// </summary>
-    internal override void ParseContinuedData(Dictionary<int, Element2> dataContainer, bool skipAxisDefinition)
+    internal override void Reset(Dictionary<int, Element2> dataContainer, bool skipAxisDefinition)
     {
         Visited = false;
         switch (Kind)
         {
-            case ParseState2.Start:
+            case ParseState2.Unparsed:
                 string remaining = Text;
                 string token = string.Empty;
                 int number = -1;
@@ -157,7 +157,7 @@ internal sealed class ReportTable : Element2
     {
         targetId = -1;
         target = null;
-        ParseContinuedData(dataContainer, skipAxisDefinition);
+        Reset(dataContainer, skipAxisDefinition);
     }
 
     /// <summary>
@@ -169,12 +169,12 @@ internal sealed class ReportTable : Element2
         target = null;
     }
 
-    internal override void ParseContinuedData(Dictionary<int, Element2> dataContainer, bool skipAxisDefinition)
+    internal override void Reset(Dictionary<int, Element2> dataContainer, bool skipAxisDefinition)
     {
         Visited = false;
         switch (Kind)
         {
-            case ParseState2.Start:
+            case ParseState2.Unparsed:
                 string text = Text;
                 int index = text.IndexOf(StringResources.GetString(923163388));
                 // Removes one leading character per match until the string no longer contains the

@@ -371,7 +371,7 @@ internal class StepTessellation : Element2
     internal StepTessellation(int id, string type, string text, Dictionary<int, Element2> elements, ref int index, bool resolve)
         : base(id, type, text, elements, ref index, resolve)
     {
-        __nb464eeaca81469f30bbeacf5(elements, resolve);
+        Reset(elements, resolve);
     }
 
     public MeshEntity[] GetControlPoints()
@@ -384,7 +384,7 @@ internal class StepTessellation : Element2
         controlPoints = points;
     }
 
-    internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool resolve)
+    internal override void Reset(Dictionary<int, Element2> elements, bool resolve)
     {
         // Visited makes resolution run once, which matters because reading the group advances
         // Text.

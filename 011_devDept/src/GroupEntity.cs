@@ -21,10 +21,10 @@ internal sealed class GroupEntity : Element2
 		Owner = null;
 		Members = new System.Collections.Generic.List<LoopRef>();
 		memberIds = null;
-		__nb464eeaca81469f30bbeacf5(entities, resolve);
+		Reset(entities, resolve);
 	}
 
-	internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int, Element2> entities, bool resolve)
+	internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> entities, bool resolve)
 	{
 		Visited = false;
 		switch (Kind)

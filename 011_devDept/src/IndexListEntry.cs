@@ -10,7 +10,7 @@ internal sealed class IndexListEntry : Element2
     internal IndexListEntry(int id, string name, string text, System.Collections.Generic.Dictionary<int, Element2> elements, ref int counter, bool flag) : base(id, name, text, elements, ref counter, flag)
     {
         indices = null;
-        this.__nb464eeaca81469f30bbeacf5(elements, flag);
+        this.Reset(elements, flag);
     }
     public IndexListEntry(System.Collections.Generic.List<CartesianPointData> points)
     {
@@ -32,7 +32,7 @@ internal sealed class IndexListEntry : Element2
     /// Each call moves the entity forward by at most one stage. Visited is true only once the
     /// points are resolved.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int, Element2> elements, bool flag)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool flag)
     {
         Visited = false;
         string token;
@@ -119,7 +119,7 @@ internal sealed class IndexListEntry : Element2
         foreach (CartesianPointData point in items)
         {
             reference = 0;
-            reference = CartesianPointData.ptc(point.pta(), exporter);
+            reference = CartesianPointData.ptc(point.GetPoint(), exporter);
             references.Add(reference);
         }
 

@@ -16,7 +16,7 @@ internal sealed class IndexPairRecord : Element2
         this.firstItem = null;
         this.secondItem = null;
         this.SetName(string.Empty);
-        this.Process(elements, useAlternateMarkers);
+        this.Reset(elements, useAlternateMarkers);
     }
 
     public string GetName()
@@ -33,7 +33,7 @@ internal sealed class IndexPairRecord : Element2
     /// First pass reads two optional values and two references; the second pass resolves them and
     /// succeeds only when both are found and of the right type.
     /// </summary>
-    internal override void Process(Dictionary<int, Element2> elements, bool useAlternateMarkers)
+    internal override void Reset(Dictionary<int, Element2> elements, bool useAlternateMarkers)
     {
         this.Visited = false;
         switch (this.Kind)

@@ -21,7 +21,7 @@ internal sealed class IndexedGroupRecord : Element2
 	#region Parsing
 	internal IndexedGroupRecord(int entityIndex, string entityLayerName, string entityName, Dictionary<int, Element2> lookUpTable, ref int lookUpTableIndex, bool readUserData) : base(entityIndex, entityLayerName, entityName, lookUpTable, ref lookUpTableIndex, readUserData)
 	{
-		Initialize(lookUpTable, readUserData);
+		Reset(lookUpTable, readUserData);
 	}
 
 	public IndexedGroupRecord(int rowIndex, int columnIndex, List<List<CartesianPointData>> itemGroups)
@@ -66,13 +66,13 @@ internal sealed class IndexedGroupRecord : Element2
 	/// <summary>
 	/// The first pass parses the text into indices and the second turns them into point objects.
 	/// </summary>
-	internal override void Initialize(Dictionary<int, Element2> _lookUpTable, bool _readUserData)
+	internal override void Reset(Dictionary<int, Element2> _lookUpTable, bool _readUserData)
 	{
 		Visited = false;
 
 		switch (Kind)
 		{
-			case ParseState2.ReadingParameters: // input of the parameters
+			case ParseState2.Unparsed: // input of the parameters
 				{
 					int val_out;
 					string val_in;
@@ -143,11 +143,11 @@ internal sealed class IndexedGroupRecord : Element2
 					someFaceOnLayerDrawDiscontinuityEdges = val_in == StringResources.GetString(923167562);
 
 					Visited = false;
-					Kind = ParseState2.ResolvingReferences;
+					Kind = ParseState2.Parsed;
 				}
 				break;
 
-			case ParseState2.ResolvingReferences: // setting of the references
+			case ParseState2.Parsed: // setting of the references
 				{
 					faces = new List<List<CartesianPointData>>();
 					foreach (List<int> indicesFace in indicesFaces)
@@ -167,12 +167,12 @@ internal sealed class IndexedGroupRecord : Element2
 					if (faces.Count > 0)
 					{
 						Visited = true;
-						Kind = ParseState2.Completed;
+						Kind = ParseState2.Resolved;
 					}
 				}
 				break;
 
-			case ParseState2.Completed:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 		}

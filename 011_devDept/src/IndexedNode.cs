@@ -18,12 +18,12 @@ internal sealed class IndexedNode : Element2
     : base(id, name, text, elements, ref counter, flag)
     {
         referenceIds = null;
-        __nb464eeaca81469f30bbeacf5(elements, flag);
+        Reset(elements, flag);
     }
 
     // Methods
 
-    internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool flag)
+    internal override void Reset(Dictionary<int, Element2> elements, bool flag)
     {
         Visited = false;
         string item;

@@ -11,14 +11,14 @@ internal sealed class IndexedReference : Element2
 		// -1 marks the secondary reference as not yet parsed.
 		this.secondaryId = -1;
 		this.SecondaryLink = null;
-		this.ResolveLinks(elements, flag);
+		this.Reset(elements, flag);
 	}
 
 	/// <summary>
 	/// Steps through Unparsed, Parsed, Resolved, one step per call; parsing alone does not link, so
 	/// a further call is needed to resolve.
 	/// </summary>
-	internal override void ResolveLinks(Dictionary<int, Element2> elements, bool flag)
+	internal override void Reset(Dictionary<int, Element2> elements, bool flag)
 	{
 		this.Visited = false;
 		switch (this.Kind)

@@ -26,7 +26,7 @@ internal sealed class ItemGroup : Element2
         this.isMarked = false;
         // Parsing starts immediately, so the constructor leaves the element in the resolve state,
         // or in whatever state the base set.
-        this.__nb464eeaca81469f30bbeacf5(d, f);
+        this.Reset(d, f);
     }
 
     public ItemGroup(IList<EntityReference> a, bool b)
@@ -67,14 +67,14 @@ internal sealed class ItemGroup : Element2
         return entry;
     }
 
-    internal override void __nb464eeaca81469f30bbeacf5(
+    internal override void Reset(
       Dictionary<int, Element2> a,
       bool b)
     {
         this.Visited = false;
         switch (this.Kind)
         {
-            case ParseState2.beh:
+            case ParseState2.Unparsed:
                 string text1 = this.Text;
                 int startIndex1 = text1.IndexOf(StringResources.GetString(923163388));
                 int num1 = text1.IndexOf(StringResources.GetString(923163380));
@@ -101,11 +101,11 @@ internal sealed class ItemGroup : Element2
                 string str3 = txa1.Trim();
                 this.isMarked = str3 == StringResources.GetString(923167562);
                 this.Visited = false;
-                this.Kind = ParseState2.bei;
+                this.Kind = ParseState2.Parsed;
                 break;
             // A missing or mismatched id adds a null reference instead of being skipped. The group
             // is marked resolved whenever it holds at least one entry, even if that entry is null.
-            case ParseState2.bei:
+            case ParseState2.Parsed:
                 this.items = (IList<EntityReference>) new List<EntityReference>();
                 for (int index = 0; index < this.itemIds.Count; ++index)
                 {
@@ -116,9 +116,9 @@ internal sealed class ItemGroup : Element2
                 if (this.items.Count <= 0)
                     break;
                 this.Visited = true;
-                this.Kind = ParseState2.fxy;
+                this.Kind = ParseState2.Resolved;
                 break;
-            case ParseState2.fxy:
+            case ParseState2.Resolved:
                 this.Visited = true;
                 break;
         }

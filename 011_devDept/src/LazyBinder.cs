@@ -15,7 +15,7 @@ internal sealed class LazyBinder : ContainerNode
 		targetId = node.GetInt(0, 0);
 	}
 
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool flag)
+	internal override void Reset(Dictionary<int, Element2> elements, bool flag)
 	{
 		// Resolution waits until all elements are loaded; a missing id or an element of another
 		// type leaves target unchanged.

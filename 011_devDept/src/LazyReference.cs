@@ -23,7 +23,7 @@ internal sealed class LazyReference : Element2
 		this.Target = null;
 		this.TargetIndices = null;
 		this.Targets = null;
-		__nb464eeaca81469f30bbeacf5(standByEntities, nullSafe);
+		Reset(standByEntities, nullSafe);
 	}
 
 	/// <summary>
@@ -44,7 +44,7 @@ internal sealed class LazyReference : Element2
 	/// Each call moves Kind forward by at most one step: Unparsed to Parsed to Resolved. Visited is
 	/// cleared on entry and is set again only by the Parsed and Resolved steps.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> standByEntities, bool nullSafe)
+	internal override void Reset(Dictionary<int, Element2> standByEntities, bool nullSafe)
 	{
 		this.Visited = false;
 		switch (this.Kind)

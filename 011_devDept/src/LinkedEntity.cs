@@ -31,10 +31,10 @@ internal sealed class LinkedEntity : Element2
 		OwnerId = -1;
 		Children = null;
 		Owner = null;
-		__nb464eeaca81469f30bbeacf5(idMap, het);
+		Reset(idMap, het);
 	}
 
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> idMap, bool flag)
+	internal override void Reset(Dictionary<int, Element2> idMap, bool flag)
 	{
 		Visited = false;
 		switch (Kind)

@@ -16,16 +16,16 @@ internal sealed class LinkedReferenceElement : Element2
         this.relatedId = -1;
         this.reference = null;
 
-        __nb464eeaca81469f30bbeacf5(instanceDock, bNoStrictStringMatch);
+        Reset(instanceDock, bNoStrictStringMatch);
     }
 
-    internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int, Element2> instanceDock, bool bNoStrictStringMatch)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> instanceDock, bool bNoStrictStringMatch)
     {
         this.Visited = false;
 
         switch (this.Kind)
         {
-            case ParseState2.ST_FREE:
+            case ParseState2.Unparsed:
 
                 String line = this.Text;
 
@@ -44,30 +44,30 @@ internal sealed class LinkedReferenceElement : Element2
                 this.relatedId = retObj;
 
                 this.Visited = false;
-                this.Kind = ParseState2.ST_OBJECT;
+                this.Kind = ParseState2.Parsed;
 
                 break;
 
-            case ParseState2.ST_OBJECT:
+            case ParseState2.Parsed:
 
                 this.link = Element2.Find(this.objectId, instanceDock) as SingleLink;
                 if (this.link != null)
                 {
                     this.Visited = true;
-                    this.Kind = ParseState2.ST_READY;
+                    this.Kind = ParseState2.Resolved;
                 }
 
                 this.reference = Element2.Find(this.relatedId, instanceDock) as IndexedReference;
                 if (this.reference != null)
                 {
                     this.Visited = true;
-                    this.Kind = ParseState2.ST_READY;
+                    this.Kind = ParseState2.Resolved;
                     break;
                 }
 
                 break;
 
-            case ParseState2.ST_READY:
+            case ParseState2.Resolved:
 
                 this.Visited = true;
                 break;

@@ -21,7 +21,7 @@ internal sealed class LinkedSegmentItem : Element2
 		this.startId = -1;
 		this.StartTarget = null;
 		this.EndTarget = null;
-		this.__nb464eeaca81469f30bbeacf5(elements, resolve);
+		this.Reset(elements, resolve);
 	}
 
 	/// <summary>
@@ -29,7 +29,7 @@ internal sealed class LinkedSegmentItem : Element2
 	/// item whose targets cannot both be found stays Parsed with Visited false, so a later call can
 	/// retry once more elements exist.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool resolve)
+	internal override void Reset(Dictionary<int, Element2> elements, bool resolve)
 	{
 		this.Visited = false;
 		ParseState2 state = this.Kind;

@@ -23,14 +23,14 @@ internal sealed class ListReference : Element2
 		ChildBlocks = null;
 		Children = null;
 		Parent = null;
-		__nb464eeaca81469f30bbeacf5(elements, option);
+		Reset(elements, option);
 	}
 	/// <summary>
 	/// Each call advances one state: Unparsed parses the text into indices, Parsed resolves them
 	/// against elements, and Resolved only marks the element visited. Resolution is retried until
 	/// children and parent are both found.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool option)
+	internal override void Reset(Dictionary<int, Element2> elements, bool option)
 	{
 		base.Visited = false;
 		switch (base.Kind)

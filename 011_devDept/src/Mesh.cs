@@ -286,7 +286,7 @@ internal sealed class WeightedGroupRecord : Element2
 
 	internal WeightedGroupRecord(int entityIndex, string entityLayerName, string entityName, Dictionary<int, Element2> lookUpTable, ref int lookUpTableIndex, bool readUserData) : base(entityIndex, entityLayerName, entityName, lookUpTable, ref lookUpTableIndex, readUserData)
 	{
-		Initialize(lookUpTable, readUserData);
+		Reset(lookUpTable, readUserData);
 	}
 
 	/// <summary>
@@ -406,7 +406,7 @@ internal sealed class WeightedGroupRecord : Element2
 	/// Runs in two passes: the first parses the text and the second resolves point references
 	/// through the lookup table.
 	/// </summary>
-	internal override void Initialize(Dictionary<int, Element2> _lookUpTable, bool _readUserData)
+	internal override void Reset(Dictionary<int, Element2> _lookUpTable, bool _readUserData)
 	{
 		Visited = false;
 
@@ -422,7 +422,7 @@ internal sealed class WeightedGroupRecord : Element2
 		int index2_1;
 		switch (Kind)
 		{
-			case ParseState2.ReadingParameters: // input of the parameters
+			case ParseState2.Unparsed: // input of the parameters
 				data = Text;
 				val_in = string.Empty;
 				StepValueHelper.SplitTopLevelComma(ref data, ref val_in);
@@ -579,10 +579,10 @@ internal sealed class WeightedGroupRecord : Element2
 				userData = val_in;
 
 				Visited = false;
-				Kind = ParseState2.ResolvingReferences;
+				Kind = ParseState2.Parsed;
 				break;
 
-			case ParseState2.ResolvingReferences: // setting of the references
+			case ParseState2.Parsed: // setting of the references
 
 				faces = new List<List<CartesianPointData>>();
 				foreach (List<int> indicesFace in indicesFaces)
@@ -603,11 +603,11 @@ internal sealed class WeightedGroupRecord : Element2
 				if (faces.Count > 0)
 				{
 					Visited = true;
-					Kind = ParseState2.Completed;
+					Kind = ParseState2.Resolved;
 				}
 				break;
 
-			case ParseState2.Completed:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 		}

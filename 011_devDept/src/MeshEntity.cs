@@ -12,7 +12,7 @@ internal sealed class MeshEntity : Element2
 {
 	internal MeshEntity(int id, string name, string text, Dictionary<int, Element2> elements, ref int counter, bool flag) : base(id, name, text, elements, ref counter, flag)
 	{
-		this.ResolveLinks(elements, flag);
+		this.Reset(elements, flag);
 	}
 
 	public Point3D[] GetVertices()
@@ -38,7 +38,7 @@ internal sealed class MeshEntity : Element2
 	/// <summary>
 	/// Runs only once; Visited guards against parsing Text a second time, since parsing uses it up.
 	/// </summary>
-	internal override void ResolveLinks(Dictionary<int, Element2> elements, bool flag)
+	internal override void Reset(Dictionary<int, Element2> elements, bool flag)
 	{
 		if (this.Visited)
 		{

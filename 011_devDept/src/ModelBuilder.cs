@@ -1154,7 +1154,7 @@ internal sealed class ModelBuilder : Element2
                         // Consecutive points make the edges, and the last point wraps back to
                         // points[0]. Three points give edges 0-1, 1-2 and 2-0.
                         CartesianPointData end = (j < points.Length - 1) ? points[j + 1] : points[0];
-                        GeometryEntry edge = new GeometryEntry(new FunctionCell(start.pta(), end.pta()));
+                        GeometryEntry edge = new GeometryEntry(new FunctionCell(start.GetPoint(), end.GetPoint()));
                         edge.SetStartData(new HomogeneousPoint(start));
                         edge.SetEndData(new HomogeneousPoint(end));
                         GeometryEntry current = edge;
@@ -1191,18 +1191,18 @@ internal sealed class ModelBuilder : Element2
         // An existing edge matches when both end points agree within 1e-12 on each axis, in either
         // direction, so two loops that share a boundary reuse one edge record. The search scans
         // every edge already in this writer's vertex map, so cost grows with the edge count.
-        GeometryEntry found = writer.GetVertexMap().Values.OfType<GeometryEntry>().FirstOrDefault(candidate => (Math.Abs(candidate.GetStartData().GetCoordinates()[0] - start.pta()[0]) < 1e-12 &&
-        Math.Abs(candidate.GetStartData().GetCoordinates()[1] - start.pta()[1]) < 1e-12 &&
-        Math.Abs(candidate.GetStartData().GetCoordinates()[2] - start.pta()[2]) < 1e-12 &&
-        Math.Abs(candidate.GetEndData().GetCoordinates()[0] - end.pta()[0]) < 1e-12 &&
-        Math.Abs(candidate.GetEndData().GetCoordinates()[1] - end.pta()[1]) < 1e-12 &&
-        Math.Abs(candidate.GetEndData().GetCoordinates()[2] - end.pta()[2]) < 1e-12) ||
-        (Math.Abs(candidate.GetEndData().GetCoordinates()[0] - start.pta()[0]) < 1e-12 &&
-        Math.Abs(candidate.GetEndData().GetCoordinates()[1] - start.pta()[1]) < 1e-12 &&
-        Math.Abs(candidate.GetEndData().GetCoordinates()[2] - start.pta()[2]) < 1e-12 &&
-        Math.Abs(candidate.GetStartData().GetCoordinates()[0] - end.pta()[0]) < 1e-12 &&
-        Math.Abs(candidate.GetStartData().GetCoordinates()[1] - end.pta()[1]) < 1e-12 &&
-        Math.Abs(candidate.GetStartData().GetCoordinates()[2] - end.pta()[2]) < 1e-12));
+        GeometryEntry found = writer.GetVertexMap().Values.OfType<GeometryEntry>().FirstOrDefault(candidate => (Math.Abs(candidate.GetStartData().GetCoordinates()[0] - start.GetPoint()[0]) < 1e-12 &&
+        Math.Abs(candidate.GetStartData().GetCoordinates()[1] - start.GetPoint()[1]) < 1e-12 &&
+        Math.Abs(candidate.GetStartData().GetCoordinates()[2] - start.GetPoint()[2]) < 1e-12 &&
+        Math.Abs(candidate.GetEndData().GetCoordinates()[0] - end.GetPoint()[0]) < 1e-12 &&
+        Math.Abs(candidate.GetEndData().GetCoordinates()[1] - end.GetPoint()[1]) < 1e-12 &&
+        Math.Abs(candidate.GetEndData().GetCoordinates()[2] - end.GetPoint()[2]) < 1e-12) ||
+        (Math.Abs(candidate.GetEndData().GetCoordinates()[0] - start.GetPoint()[0]) < 1e-12 &&
+        Math.Abs(candidate.GetEndData().GetCoordinates()[1] - start.GetPoint()[1]) < 1e-12 &&
+        Math.Abs(candidate.GetEndData().GetCoordinates()[2] - start.GetPoint()[2]) < 1e-12 &&
+        Math.Abs(candidate.GetStartData().GetCoordinates()[0] - end.GetPoint()[0]) < 1e-12 &&
+        Math.Abs(candidate.GetStartData().GetCoordinates()[1] - end.GetPoint()[1]) < 1e-12 &&
+        Math.Abs(candidate.GetStartData().GetCoordinates()[2] - end.GetPoint()[2]) < 1e-12));
         GeometryEntry edge;
         if (found == null)
         {
@@ -1210,17 +1210,17 @@ internal sealed class ModelBuilder : Element2
             // every writer, so source indices stay unique across the whole export and not just
             // within one body.
             edge = new GeometryEntry();
-            edge.Target = new FunctionCell(start.pta(), end.pta());
+            edge.Target = new FunctionCell(start.GetPoint(), end.GetPoint());
             edge.SetKind(EdgeKind3.Line);
             edge.SetSourceIndex(edgeIndex++);
             edge.Indices = new List<int>();
             // position is 1-based here: the edge ending at loop[position] starts at loop[position
             // - 1]. For a 4-point loop, positions 1, 2 and 3 give edges 0-1, 1-2 and 2-3.
-            edge.SetStartData(new HomogeneousPoint(start.pta()[0], start.pta()[1], start.pta()[2], 1, loop[position - 1].Id));
+            edge.SetStartData(new HomogeneousPoint(start.GetPoint()[0], start.GetPoint()[1], start.GetPoint()[2], 1, loop[position - 1].Id));
             edge.Indices.Add(edge.GetStartData().GetPointIndex());
             // The closing call passes position == loop.Length, which wraps the end point to
             // loop[0]. For a 4-point loop, position 4 gives the edge 3-0.
-            edge.SetEndData(new HomogeneousPoint(end.pta()[0], end.pta()[1], end.pta()[2], 1, loop[(position > loop.Length - 1) ? 0 : position].Id));
+            edge.SetEndData(new HomogeneousPoint(end.GetPoint()[0], end.GetPoint()[1], end.GetPoint()[2], 1, loop[(position > loop.Length - 1) ? 0 : position].Id));
             edge.Indices.Add(edge.GetEndData().GetPointIndex());
 
             writer.GetVertexMap().Add(edge.GetSourceIndex(), edge);
@@ -1246,12 +1246,12 @@ internal sealed class ModelBuilder : Element2
             edge = found;
             // The flag is false only when the stored edge runs exactly opposite (its start is this
             // end and its end is this start). Every other match counts as the same direction.
-            sameDirection = !(Math.Abs(found.GetStartData().GetCoordinates()[0] - end.pta()[0]) < 1e-12 &&
-            Math.Abs(found.GetStartData().GetCoordinates()[1] - end.pta()[1]) < 1e-12 &&
-            Math.Abs(found.GetStartData().GetCoordinates()[2] - end.pta()[2]) < 1e-12 &&
-            Math.Abs(found.GetEndData().GetCoordinates()[0] - start.pta()[0]) < 1e-12 &&
-            Math.Abs(found.GetEndData().GetCoordinates()[1] - start.pta()[1]) < 1e-12 &&
-            Math.Abs(found.GetEndData().GetCoordinates()[2] - start.pta()[2]) < 1e-12);
+            sameDirection = !(Math.Abs(found.GetStartData().GetCoordinates()[0] - end.GetPoint()[0]) < 1e-12 &&
+            Math.Abs(found.GetStartData().GetCoordinates()[1] - end.GetPoint()[1]) < 1e-12 &&
+            Math.Abs(found.GetStartData().GetCoordinates()[2] - end.GetPoint()[2]) < 1e-12 &&
+            Math.Abs(found.GetEndData().GetCoordinates()[0] - start.GetPoint()[0]) < 1e-12 &&
+            Math.Abs(found.GetEndData().GetCoordinates()[1] - start.GetPoint()[1]) < 1e-12 &&
+            Math.Abs(found.GetEndData().GetCoordinates()[2] - start.GetPoint()[2]) < 1e-12);
         }
 
         // Reused edges are still listed for this wrapper, so a shared edge shows up in every face
@@ -1320,7 +1320,7 @@ internal sealed class ModelBuilder : Element2
                         // The point is copied and searched in the shared list, so equal points
                         // from other loops of the same table fold into one entry. The match
                         // depends on how CartesianPointData defines equality.
-                        CartesianPointData copy = new CartesianPointData(point.pta());
+                        CartesianPointData copy = new CartesianPointData(point.GetPoint());
                         int pointIndex = points.IndexOf(copy);
                         if (pointIndex == -1)
                         {

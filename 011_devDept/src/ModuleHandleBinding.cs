@@ -20,7 +20,7 @@ internal sealed class ModuleHandleBinding : DefaultScaleElement
     /// Resolves the stored parent index once all elements exist; the parent stays unset when no
     /// element matches or it is not a ContainerNode.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool flag)
+    internal override void Reset(Dictionary<int, Element2> elements, bool flag)
     {
         Element2 element = Element2.Find(parentIndex, elements);
         if (element != null)

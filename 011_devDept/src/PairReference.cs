@@ -24,17 +24,17 @@ internal sealed class PairReference : Element2
         this.firstId = -1;
         this.secondId = -1;
         this.firstTarget = (ReferenceResolver) null;
-        this.__nb464eeaca81469f30bbeacf5(d, f);
+        this.Reset(d, f);
     }
 
-    internal override void __nb464eeaca81469f30bbeacf5(
+    internal override void Reset(
       Dictionary<int, Element2> a,
       bool b)
     {
         this.Visited = false;
         switch (this.Kind)
         {
-            case ParseState2.beh:
+            case ParseState2.Unparsed:
                 string text1 = this.Text;
                 string txa1 = string.Empty;
                 int result = -1;
@@ -72,9 +72,9 @@ internal sealed class PairReference : Element2
                 int.TryParse(txa4, out result);
                 this.secondId = result;
                 this.Visited = false;
-                this.Kind = ParseState2.bei;
+                this.Kind = ParseState2.Parsed;
                 break;
-            case ParseState2.bei:
+            case ParseState2.Parsed:
                 this.firstTarget = Element2.Find(this.firstId, a) as ReferenceResolver;
                 this.secondTarget = Element2.Find(this.secondId, a);
                 // Moves to fxy only when both targets resolve with the right types; otherwise the
@@ -82,9 +82,9 @@ internal sealed class PairReference : Element2
                 if (this.firstTarget == null || this.secondTarget == null)
                     break;
                 this.Visited = true;
-                this.Kind = ParseState2.fxy;
+                this.Kind = ParseState2.Resolved;
                 break;
-            case ParseState2.fxy:
+            case ParseState2.Resolved:
                 this.Visited = true;
                 break;
         }

@@ -32,10 +32,10 @@ internal sealed class PairedEntity : Element2
 		Curve = null;
 		Surface = null;
 		Shell = null;
-		__nb464eeaca81469f30bbeacf5(idMap, het);
+		Reset(idMap, het);
 	}
 
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> idMap, bool flag)
+	internal override void Reset(Dictionary<int, Element2> idMap, bool flag)
 	{
 		Visited = false;
 		switch (Kind)

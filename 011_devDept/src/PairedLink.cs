@@ -17,14 +17,14 @@ internal sealed class PairedLink : Element2
 		firstReference = null;
 		secondReference = null;
 
-		Process(extractedInstances, isFake);
+		Reset(extractedInstances, isFake);
 	}
 
 	/// <summary>
 	/// Called repeatedly; each call advances Kind by at most one stage, so the first call parses
 	/// text and a later call resolves ids.
 	/// </summary>
-	internal override void Process(System.Collections.Generic.Dictionary<int, Element2> extractedInstances, bool isFake)
+	internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> extractedInstances, bool isFake)
 	{
 		Visited = false;
 		
@@ -82,7 +82,7 @@ internal sealed class PairedLink : Element2
 				secondReference = Find(secondId, extractedInstances) as Attribute2;
 				
 				break;
-			case ParseState2.Linked:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 		} // switch

@@ -26,7 +26,7 @@ internal sealed class PairedReference : Element2
 		FirstReference = null;
 		SecondReference = null;
 
-		__nb464eeaca81469f30bbeacf5(idToAssemblyDictionary, connectionsAlreadyConnected);
+		Reset(idToAssemblyDictionary, connectionsAlreadyConnected);
 	}
 
 	#endregion
@@ -56,7 +56,7 @@ internal sealed class PairedReference : Element2
 	}
 
 	// Resolves IDs into Nodes
-	internal override void __nb464eeaca81469f30bbeacf5(
+	internal override void Reset(
 		Dictionary<int, Element2> idToAssemblyDictionary, bool connectionsAlreadyConnected)
 	{
 		Visited = false;
@@ -117,13 +117,13 @@ internal sealed class PairedReference : Element2
 				if (FirstReference != null && SecondReference != null)
 				{
 					Visited = true;
-					Kind = ParseState2.Connected;
+					Kind = ParseState2.Resolved;
 				}
 				break;
 			#endregion
 
 			#region Connected
-			case ParseState2.Connected:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 			#endregion

@@ -17,7 +17,7 @@ internal sealed class ParsedCurveElement : Element2
 		FirstValue = 0d;
 		SecondValue = 0d;
 		Reference = null;
-		Process(elements, flag);
+		Reset(elements, flag);
 	}
 
 	internal ParsedCurveElement(PlacementEntity reference, double firstValue, double secondValue)
@@ -31,7 +31,7 @@ internal sealed class ParsedCurveElement : Element2
 	/// Staged: Unparsed reads text into an id and two values; Parsed resolves the reference;
 	/// Resolved just marks visited. Visited stays false until the reference resolves.
 	/// </summary>
-	internal override void Process(Dictionary<int, Element2> elements, bool flag)
+	internal override void Reset(Dictionary<int, Element2> elements, bool flag)
 	{
 		Visited = false;
 		string text;

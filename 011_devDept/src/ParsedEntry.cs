@@ -36,14 +36,14 @@ sealed class ParsedEntry :
         Flag = false;
         Target = null;
         enabled = isEnabled;
-        Process(elements, strict);
+        Reset(elements, strict);
     }
 
     /// <summary>
     /// State machine: the first pass parses the text, the next resolves the target, and ready
     /// entries only mark themselves visited.
     /// </summary>
-    internal override void Process(System.Collections.Generic.Dictionary<int, Element2>
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2>
         elements,
         bool strict)
     {
@@ -53,7 +53,7 @@ sealed class ParsedEntry :
         {
             default:
                 return;
-            case ParseState2.toBeProcessed:
+            case ParseState2.Unparsed:
                 string remaining = Text;
                 string token = string.Empty;
                 StepValueHelper.SplitTopLevelComma(ref remaining, ref token);
@@ -80,21 +80,21 @@ sealed class ParsedEntry :
                 }
 
                 Visited = false;
-                Kind = ParseState2.hasBeenProcessed;
+                Kind = ParseState2.Parsed;
                 return;
-            case ParseState2.hasBeenProcessed:
+            case ParseState2.Parsed:
                 Target = Element2.Find(referenceId, elements);
                 // If the target is not found yet, the state stays unchanged so a later pass can
                 // retry.
                 if (Target != null)
                 {
                     Visited = true;
-                    Kind = ParseState2.isReady_forApply;
+                    Kind = ParseState2.Resolved;
                     return;
                 }
 
                 break;
-            case ParseState2.isReady_forApply:
+            case ParseState2.Resolved:
                 Visited = true;
                 break;
         }

@@ -54,7 +54,7 @@ internal sealed class PatchData : Element2
         is_unweighted = false;
         // Parsing is staged. This call only reads the text; linking to the points happens on a
         // later Parse call, once the referenced elements exist.
-        Parse(elements, alternateMarkers);
+        Reset(elements, alternateMarkers);
     }
 
     /// <summary>
@@ -143,7 +143,7 @@ internal sealed class PatchData : Element2
         return is_unweighted;
     }
 
-    internal override void Parse(Dictionary<int, Element2> elements, bool alternateMarkers)
+    internal override void Reset(Dictionary<int, Element2> elements, bool alternateMarkers)
     {
         // A state machine: Initial reads the text, Linking resolves point ids into objects, and
         // Complete only marks the entity as visited. Visited is true only after the links have
@@ -151,13 +151,13 @@ internal sealed class PatchData : Element2
         Visited = false;
         switch (Kind)
         {
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
                 ParseText(alternateMarkers);
                 Visited = false;
-                Kind = ParseState2.Linking;
+                Kind = ParseState2.Parsed;
                 return;
 
-            case ParseState2.Linking:
+            case ParseState2.Parsed:
                 control_points = new List<List<CartesianPointData>>();
                 foreach (List<int> row_ids in control_point_ids)
                 {
@@ -173,11 +173,11 @@ internal sealed class PatchData : Element2
                 if (control_points.Count > 0)
                 {
                     Visited = true;
-                    Kind = ParseState2.Complete;
+                    Kind = ParseState2.Resolved;
                 }
                 return;
 
-            case ParseState2.Complete:
+            case ParseState2.Resolved:
                 Visited = true;
                 return;
 

@@ -13,7 +13,7 @@ internal sealed class PercentCell : Element2
         placementId = -1;
         offsetValue = 0.0;
         geometry = null;
-        __nb464eeaca81469f30bbeacf5(diEntities, exactFloat);
+        Reset(diEntities, exactFloat);
     }
 
     internal PercentCell(PlacementEntity placement, double value)
@@ -33,7 +33,7 @@ internal sealed class PercentCell : Element2
     /// placement. If the lookup fails, Kind stays Parsed and Visited stays false, so a later call
     /// can try again.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int, Element2> diEntities, bool exactFloat)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> diEntities, bool exactFloat)
     {
         Visited = false;
         string text;

@@ -24,7 +24,7 @@ internal sealed class PlacementEntity : Element2
 		locationId = -1;
 		axisId = -1;
 		refDirectionId = -1;
-		__nb464eeaca81469f30bbeacf5(entities, resolve);
+		Reset(entities, resolve);
 	}
 
 	/// <summary>
@@ -45,7 +45,7 @@ internal sealed class PlacementEntity : Element2
 	/// Each call moves the entity on by at most one state. Parsing only records the ids. Linking
 	/// happens on a later call, once the referenced entities are in the dictionary.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> entities, bool resolve)
+	internal override void Reset(Dictionary<int, Element2> entities, bool resolve)
 	{
 		Visited = false;
 		switch (Kind)
@@ -141,9 +141,9 @@ internal sealed class PlacementEntity : Element2
 	/// </summary>
 	internal int WriteEntity(StepExporter exporter)
 	{
-		double[] point = Location.pta();
+		double[] point = Location.GetPoint();
 		double[] axis = Axis.components;
-		int locationRef = CartesianPointData.ptc(point, exporter);
+		int locationRef = CartesianPointData.Write(point, exporter);
 		int axisRef = 0;
 		WriteDirection(axis, ref axisRef, exporter);
 		int refDirectionRef = 0;

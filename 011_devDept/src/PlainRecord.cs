@@ -7,6 +7,6 @@ internal sealed class PlainRecord : StepTessellation
     /// </summary>
     internal PlainRecord(int id, string kindName, string text, Dictionary<int, Element2> elements, ref int position, bool useAlternateMarkers) : base(id, kindName, text, elements, ref position, useAlternateMarkers)
     {
-        this.Process(elements, useAlternateMarkers);
+        this.Reset(elements, useAlternateMarkers);
     }
 }

@@ -22,7 +22,7 @@ internal sealed class PointLoad : Element2
         this.evaluator = null;
         // Runs only the first parse step here, which reads the indices. Lookup happens on a later
         // call.
-        this.ResolveReferences(datiRecuperati, limitaConteggioRifSconosciuti);
+        this.Reset(datiRecuperati, limitaConteggioRifSconosciuti);
     }
 
     /// <summary>
@@ -38,14 +38,14 @@ internal sealed class PointLoad : Element2
     /// A state machine: Riferimenti reads the two indices, VerificaOggettiCodificati looks them up,
     /// and Conclusa marks the record done. Visited is true only once both lookups have succeeded.
     /// </summary>
-    internal override void ResolveReferences(Dictionary<int, Element2> datiRecuperati, bool askRefUnknown)
+    internal override void Reset(Dictionary<int, Element2> datiRecuperati, bool askRefUnknown)
     {
         string str;
         string str2;
         this.Visited = false;
         switch (this.Kind)
         {
-            case ParseState2.Riferimenti:
+            case ParseState2.Unparsed:
                 str = this.Text;
                 str2 = string.Empty;
                 StepValueHelper.SplitTopLevelComma(ref str, ref str2);
@@ -59,22 +59,22 @@ internal sealed class PointLoad : Element2
                 str2 = str2.Remove(0, 1);
                 int.TryParse(str2, out this.secondReference);
                 this.Visited = false;
-                this.Kind = ParseState2.VerificaOggettiCodificati;
+                this.Kind = ParseState2.Parsed;
                 return;
 
-            case ParseState2.VerificaOggettiCodificati:
+            case ParseState2.Parsed:
                 this.target = Element2.Find(this.firstReference, datiRecuperati);
                 this.evaluator = Element2.Find(this.secondReference, datiRecuperati) as DirectionStepEntity;
                 if ((this.target != null) && (this.evaluator != null))
                 {
                     this.Visited = true;
-                    this.Kind = ParseState2.Conclusa;
+                    this.Kind = ParseState2.Resolved;
                     return;
                 }
                 // If either lookup fails, the state stays the same so a later call retries.
                 break;
 
-            case ParseState2.Conclusa:
+            case ParseState2.Resolved:
                 this.Visited = true;
                 break;
         }

@@ -32,9 +32,9 @@ internal sealed class ReferenceGroup : Element2
         this.Wires = new List<IndexedSection>();
         // The first call runs with Kind Initial and only parses ids; lookups need a later call
         // with the full entity table.
-        this.Process(entities, resolve);
+        this.Reset(entities, resolve);
     }
-    internal override void Process(Dictionary<int, Element2> entities, bool resolve)
+    internal override void Reset(Dictionary<int, Element2> entities, bool resolve)
     {
         this.Visited = false;
         int index;
@@ -47,7 +47,7 @@ internal sealed class ReferenceGroup : Element2
         ParseState2 state = this.Kind;
         switch (state)
         {
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
                 text = this.Text;
                 openIndex = text.IndexOf(StringResources.GetString(923163388));
                 closeIndex = text.IndexOf(StringResources.GetString(923163380));

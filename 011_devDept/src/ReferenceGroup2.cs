@@ -25,17 +25,17 @@ internal sealed class ReferenceGroup2 : Element2
 		this.ReferenceIndex = -1;
 		this.Members = null;
 		this.ReferenceTarget = null;
-		this.Parse(elements, resolve);
+		this.Reset(elements, resolve);
 	}
 
-	internal override void Parse(Dictionary<int, Element2> elements, bool resolve)
+	internal override void Reset(Dictionary<int, Element2> elements, bool resolve)
 	{
 		this.Visited = false;
 		switch (this.Kind)
 		{
 			default:
 				return;
-			case ParseState2.Initial:
+			case ParseState2.Unparsed:
 				{
 					string text = this.Text;
 					int open = text.IndexOf(StringResources.GetString(923163388));
@@ -93,11 +93,11 @@ internal sealed class ReferenceGroup2 : Element2
 				if (this.Members.Count > 0 && this.ReferenceTarget != null)
 				{
 					this.Visited = true;
-					this.Kind = ParseState2.Linked;
+					this.Kind = ParseState2.Resolved;
 					return;
 				}
 				break;
-			case ParseState2.Linked:
+			case ParseState2.Resolved:
 				this.Visited = true;
 				break;
 		}

@@ -8,10 +8,10 @@ internal sealed class ReferenceHolder2 : Element2
 	
 	internal ReferenceHolder2(int instanceNumber, string name, string internalName, System.Collections.Generic.Dictionary<int, Element2> extractedInstances, ref int extractedInstancesCount, bool isFake) : base(instanceNumber, name, internalName, extractedInstances, ref extractedInstancesCount, isFake)
 	{
-		Process(extractedInstances, isFake);
+		Reset(extractedInstances, isFake);
 	}
 
-	internal override void Process(System.Collections.Generic.Dictionary<int, Element2> extractedInstances, bool isFake)
+	internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> extractedInstances, bool isFake)
 	{
 		Visited = false;
 		switch (Kind)
@@ -53,10 +53,10 @@ internal sealed class ReferenceHolder2 : Element2
 				if (Target != null)
 				{
 					Visited = true;
-					Kind = ParseState2.Linked;
+					Kind = ParseState2.Resolved;
 				}					
 				break;
-			case ParseState2.Linked:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 		} // switch			

@@ -19,7 +19,7 @@ internal sealed class ReferenceLink : Element2
     /// Resolves the index once loaded curves are available. curveRef stays null when the index is
     /// not found or the element is not a SourceNode.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> loadedCurves, bool dummy)
+    internal override void Reset(Dictionary<int, Element2> loadedCurves, bool dummy)
     {
         Element2 cvRef = Element2.Find(curveIndex, loadedCurves);
         if (cvRef != null)

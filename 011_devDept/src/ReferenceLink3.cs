@@ -33,7 +33,7 @@ internal sealed class ReferenceLink3 : Element2
 			};
         // The first pass runs at construction, so the object leaves here at least in the Parsed
         // state when the text is well formed.
-        Process(entities, strict);
+        Reset(entities, strict);
     }
 
     public bool IsClosed()
@@ -45,7 +45,7 @@ internal sealed class ReferenceLink3 : Element2
     /// Each call moves Kind forward at most one step, from Unparsed to Parsed to Resolved. Callers
     /// repeat the call until Visited is true.
     /// </summary>
-    internal override void Process(Dictionary<int, Element2> entities, bool strict)
+    internal override void Reset(Dictionary<int, Element2> entities, bool strict)
     {
         Visited = false;
         switch (Kind)

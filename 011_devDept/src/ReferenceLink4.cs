@@ -26,7 +26,7 @@ internal sealed class ReferenceLink4 : Element2
     /// Priority order is first as coordinate, second as coordinate, first as node, then second as
     /// node. If none of them resolves, the fields stay unchanged.
     /// </summary>
-    internal override void ResolveReferences(Dictionary<int, Element2> datiRecuperati, bool askRefUnknown)
+    internal override void Reset(Dictionary<int, Element2> datiRecuperati, bool askRefUnknown)
     {
         CoordinateElement first = Element2.Find(this.firstReference, datiRecuperati) as CoordinateElement;
         CoordinateElement second = Element2.Find(this.secondReference, datiRecuperati) as CoordinateElement;

@@ -17,7 +17,7 @@ internal sealed class ReferenceLink5 : Element2
 		targetId = node.GetInt(0, 0);
 	}
 
-	internal override void ResolveReferences(Dictionary<int, Element2> elements, bool flag)
+	internal override void Reset(Dictionary<int, Element2> elements, bool flag)
 	{
 		// The first matching type wins and its own references are resolved too; a target of none
 		// of these types leaves all three links null.

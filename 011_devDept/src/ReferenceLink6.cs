@@ -17,7 +17,7 @@ internal sealed class ReferenceLink6 : Element2
     /// An id not found leaves both fields as they were. The element is tried as each type
     /// independently, and every match resolves its own references in turn.
     /// </summary>
-    internal override void ResolveReferences(Dictionary<int, Element2> e, bool s)
+    internal override void Reset(Dictionary<int, Element2> e, bool s)
     {
         Element2 element = Element2.Find(this.referenceId, e);
         if (element != null)
@@ -25,12 +25,12 @@ internal sealed class ReferenceLink6 : Element2
             this.Primary = element as ReferenceNode2;
             if (this.Primary != null)
             {
-                this.Primary.ResolveReferences(e, s);
+                this.Primary.Reset(e, s);
             }
             this.Secondary = element as ReferenceEntry;
             if (this.Secondary != null)
             {
-                this.Secondary.ResolveReferences(e, s);
+                this.Secondary.Reset(e, s);
             }
         }
     }

@@ -16,7 +16,7 @@ internal sealed class ReferenceList2 : Element2
 	{
 		entityIndex = null;
 		this.isLinked = nonStitchedPolyline;
-		__nb464eeaca81469f30bbeacf5(dictionary, dxfVersion2010OrMore);
+		Reset(dictionary, dxfVersion2010OrMore);
 	}
 
 	public List<int> GetIds()
@@ -48,7 +48,7 @@ internal sealed class ReferenceList2 : Element2
 		}
 	}
 
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> dictionary, bool dxfVersion2010OrMore)
+	internal override void Reset(Dictionary<int, Element2> dictionary, bool dxfVersion2010OrMore)
 	{
 		Visited = false;
 		string culpa;
@@ -56,7 +56,7 @@ internal sealed class ReferenceList2 : Element2
 
 		switch (Kind)
 		{
-			case ParseState2.EntitiesSection_BoundaryPath:
+			case ParseState2.Unparsed:
 				Attributess = Text;
 				// The ids are taken from the text between the two delimiters; each token is
 				// trimmed and its leading character removed before it is parsed.
@@ -95,7 +95,7 @@ internal sealed class ReferenceList2 : Element2
 				// the dictionary.
 				Kind++;
 				break;
-			case ParseState2.Entities_EdgesList:
+			case ParseState2.Parsed:
 				// curve
 				entries = new List<CompositeStepEntity>();
 
@@ -131,10 +131,10 @@ internal sealed class ReferenceList2 : Element2
 				if (entries.Count > 0 || links.Count > 0)
 				{
 					Visited = true;
-					Kind = ParseState2.Item_NumberOfCurveSegments;
+					Kind = ParseState2.Resolved;
 				}
 				break;
-			case ParseState2.Item_NumberOfCurveSegments:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 		}

@@ -22,7 +22,7 @@ internal sealed class ReferenceNode : Element2
 		Coordinates[0] = -1.0;
 		Coordinates[1] = -1.0;
 		Coordinates[2] = -1.0;
-		ResolveReferences(elements, hasVar);
+		Reset(elements, hasVar);
 	}
 
 	public bool IsFlagged()
@@ -35,7 +35,7 @@ internal sealed class ReferenceNode : Element2
 	/// sets Visited. Reaching Resolved needs at least one child and a found parent, otherwise it
 	/// stays Parsed and retries later.
 	/// </summary>
-	internal override void ResolveReferences(Dictionary<int, Element2> elements, bool hasVar)
+	internal override void Reset(Dictionary<int, Element2> elements, bool hasVar)
 	{
 		Visited = false;
 		switch (Kind)

@@ -12,14 +12,14 @@ internal sealed class ReferenceResolver : Element2
 	{
 		targetId = -1;
 		Target = null;
-		__nb464eeaca81469f30bbeacf5(elements, flag);
+		Reset(elements, flag);
 	}
 
 	/// <summary>
 	/// Steps through Unparsed, then Parsed, then Resolved; Visited is true only once the target has
 	/// been found.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool flag)
+	internal override void Reset(Dictionary<int, Element2> elements, bool flag)
 	{
 		Visited = false;
 		switch (Kind)

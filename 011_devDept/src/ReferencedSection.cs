@@ -19,7 +19,7 @@ internal sealed class ReferencedSection : DefaultScaleElement
 	/// Links Parent only when the referenced element exists and is a ContainerNode. Otherwise
 	/// Parent is left unchanged.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool flag)
+	internal override void Reset(Dictionary<int, Element2> elements, bool flag)
 	{
 		Element2 element = Element2.Find(referenceId, elements);
 		if (element != null)

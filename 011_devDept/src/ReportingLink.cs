@@ -14,7 +14,7 @@ internal sealed class ReportingLink : Element2
 
 	internal ReportingLink(int instanceNumber, string name, string internalName, Dictionary<int, Element2> extractedInstances, ref int extractedInstancesCount, bool isFake) : base(instanceNumber, name, internalName, extractedInstances, ref extractedInstancesCount, isFake)
 	{
-		Process(extractedInstances, isFake);
+		Reset(extractedInstances, isFake);
 	}
 
 	/// <summary>
@@ -26,7 +26,7 @@ internal sealed class ReportingLink : Element2
 		lookup = item;
 	}
 
-	internal override void Process(Dictionary<int, Element2> extractedInstances, bool isFake)
+	internal override void Reset(Dictionary<int, Element2> extractedInstances, bool isFake)
 	{
 		Visited = false;
 		switch (Kind)
@@ -68,10 +68,10 @@ internal sealed class ReportingLink : Element2
 				if (entity != null && lookup != null)
 				{
 					Visited = true;
-					Kind = ParseState2.Linked;
+					Kind = ParseState2.Resolved;
 				}
 				break;
-			case ParseState2.Linked:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 		}

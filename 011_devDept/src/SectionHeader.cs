@@ -95,7 +95,7 @@ internal sealed class GeometryRecord : Element2
         Segment = null;
         segmentId = -1;
         Weight = 0.0;
-        Process(elements, resolve);
+        Reset(elements, resolve);
     }
 
     /// <summary>
@@ -122,13 +122,13 @@ internal sealed class GeometryRecord : Element2
         label = value;
     }
 
-    internal override void Process(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
     {
         Visited = false;
 
         switch (Kind)
         {
-            case ParseState2.Raw:
+            case ParseState2.Unparsed:
                 // Parse from the string
 
                 string strRawData = Text;
@@ -186,7 +186,7 @@ internal sealed class GeometryRecord : Element2
                 if (this.Segment != null)
                 {
                     Visited = true;
-                    Kind = ParseState2.Linked;
+                    Kind = ParseState2.Resolved;
                     return;
                 }
                 else
@@ -194,7 +194,7 @@ internal sealed class GeometryRecord : Element2
                     return;
                 }
 
-            case ParseState2.Linked:
+            case ParseState2.Resolved:
 
                 this.Visited = true;
 
@@ -980,7 +980,7 @@ internal sealed class ReferenceEntry : Element2
         Coordinates = new double[3];
     }
 
-    internal override void Process(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
     {
         // The same id is looked up as both types. A coordinate element takes priority and supplies
         // the label and position.
@@ -1030,7 +1030,7 @@ internal sealed class SpectralSeries : Element2
         values = null;
         children = null;
 
-        Process(elements, resolve);
+        Reset(elements, resolve);
     }
 
     public string GetLabel()
@@ -1077,13 +1077,13 @@ internal sealed class SpectralSeries : Element2
         return ordinal;
     }
 
-    internal override void Process(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
     {
         Visited = false;
 
         switch (Kind)
         {
-            case ParseState2.Raw:
+            case ParseState2.Unparsed:
                 // Parse from the string
 
                 string strRawData = Text;
@@ -1198,13 +1198,13 @@ internal sealed class SpectralSeries : Element2
                 if (children.Count > 0)
                 {
                     Visited = true;
-                    Kind = ParseState2.Linked;
+                    Kind = ParseState2.Resolved;
                     return;
                 }
 
                 break;
 
-            case ParseState2.Linked:
+            case ParseState2.Resolved:
                 Visited = true;
                 break;
         }

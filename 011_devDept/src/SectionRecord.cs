@@ -21,7 +21,7 @@ internal sealed class SectionRecord : Element2
         this.IsPrimary = false;
         this.Target = null;
 
-        Fix(elements, resolve);
+        Reset(elements, resolve);
     }
 
     public SectionRecord(int parentId, int layerNumber, bool isPrimary)
@@ -31,7 +31,7 @@ internal sealed class SectionRecord : Element2
         this.IsPrimary = isPrimary;
     }
 
-    internal override void Fix(Dictionary<int, Element2> elements, bool resolve)
+    internal override void Reset(Dictionary<int, Element2> elements, bool resolve)
     {
         // Visited is true only once the record is resolved.
         this.Visited = false;
@@ -83,10 +83,10 @@ internal sealed class SectionRecord : Element2
                     }
 
                     this.Visited = false;
-                    base.Kind = ParseState2.Linked;
+                    base.Kind = ParseState2.Parsed;
                     break;
                 }
-            case ParseState2.Linked:
+            case ParseState2.Parsed:
                 // When there is no matching shape, the record stays Linked, so a later Fix can try
                 // again.
                 this.Target = Element2.Find(this.LayerNumber, elements) as ElementShape;

@@ -14,7 +14,7 @@ internal sealed class SectionReference : Element2
 		: base(id, name, body, markXElements, ref pos, isUriNode)
 	{
 		referenceId = -1;
-		__nb464eeaca81469f30bbeacf5(markXElements, isUriNode);
+		Reset(markXElements, isUriNode);
 	}
 
 	public SectionReference(double[] PointsArray, double[] CurvesArray)
@@ -32,7 +32,7 @@ internal sealed class SectionReference : Element2
 	/// referenced id, the next state resolves it, and the final state is done. Visited becomes true
 	/// only once the reference is resolved.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elementsDictionary, bool isUriNode)
+	internal override void Reset(Dictionary<int, Element2> elementsDictionary, bool isUriNode)
 	{
 		Visited = false;
 		switch (Kind)
@@ -72,20 +72,20 @@ internal sealed class SectionReference : Element2
 			}
 
 			Visited = false;
-			Kind = ParseState2.assemblyIncrementalLookup;
+			Kind = ParseState2.Parsed;
 			break;
 		}
-		case ParseState2.assemblyIncrementalLookup:
+		case ParseState2.Parsed:
 			Table = Element2.Find(referenceId, elementsDictionary) as PlacementEntity;
 			// If the lookup fails, the state stays the same so that a later pass can try again.
 			if (Table != null)
 			{
 				Visited = true;
-				Kind = ParseState2.assemblyOrPartOrInterfaceNameRead;
+				Kind = ParseState2.Resolved;
 			}
 
 			break;
-		case ParseState2.assemblyOrPartOrInterfaceNameRead:
+		case ParseState2.Resolved:
 			Visited = true;
 			break;
 		}

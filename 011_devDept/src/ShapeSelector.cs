@@ -27,7 +27,7 @@ internal class ShapeSelector : Element2
 		defAlpha[2] = -1f;
 	}
 
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> idToAssemblyDictionary, bool connectionsAlreadyConnected)
+	internal override void Reset(Dictionary<int, Element2> idToAssemblyDictionary, bool connectionsAlreadyConnected)
 	{
 		Element2 i = Element2.Find(firstLine, idToAssemblyDictionary);
 		if (i != null)
@@ -86,7 +86,7 @@ internal class ShapeSelector : Element2
 		Dictionary<int, Element2> dictionaryPerson)
 	{
 		aug vvc = allNodes[0];
-		vvc.__nb464eeaca81469f30bbeacf5(dictionaryPerson, astronomer);
+		vvc.Reset(dictionaryPerson, astronomer);
 
 		CoordinateElement generalKan = null;
 		ArrayNode infinitySymbol = null;

@@ -12,10 +12,10 @@ internal sealed class SingleLink : Element2
 	{
 		target = null;
 
-		Process(extractedInstances, isFake);
+		Reset(extractedInstances, isFake);
 	}
 
-	internal override void Process(System.Collections.Generic.Dictionary<int, Element2> extractedInstances, bool isFake)
+	internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> extractedInstances, bool isFake)
 	{
 		Visited = false;
 		
@@ -51,10 +51,10 @@ internal sealed class SingleLink : Element2
 				if (target != null)
 				{
 					Visited = true;
-					Kind = ParseState2.Linked;
+					Kind = ParseState2.Resolved;
 				}
 				break;
-			case ParseState2.Linked:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 		} // switch

@@ -28,7 +28,7 @@ internal sealed class DimensionRecord : Element2
 		this.referenceId = -1;
 		this.Scale = 0.0;
 		this.Plane = null;
-		this.Process(d, f);
+		this.Reset(d, f);
 	}
 
 	/// <summary>
@@ -57,7 +57,7 @@ internal sealed class DimensionRecord : Element2
 	/// Each call advances the state by at most one step. Visited is true only once the record is
 	/// linked, so callers can repeat the call until the referenced record has been found.
 	/// </summary>
-	internal override void Process(Dictionary<int, Element2> a, bool b)
+	internal override void Reset(Dictionary<int, Element2> a, bool b)
 	{
 		this.Visited = false;
 		ParseState2 state = this.Kind;
@@ -131,11 +131,11 @@ internal sealed class DimensionRecord : Element2
 				if (this.Plane != null || this.Circle != null)
 				{
 					this.Visited = true;
-					this.Kind = ParseState2.Linked;
+					this.Kind = ParseState2.Resolved;
 					return;
 				}
 				break;
-			case ParseState2.Linked:
+			case ParseState2.Resolved:
 				this.Visited = true;
 				return;
 			default:

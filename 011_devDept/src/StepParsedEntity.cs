@@ -12,7 +12,7 @@ internal sealed class StepParsedEntity : Element2
 		referenceId = -1;
 		Tolerance = 0d;
 		Resolved = null;
-		Parse(entities, flag);
+		Reset(entities, flag);
 	}
 
 	internal StepParsedEntity(PlacementEntity placement, double tolerance)
@@ -26,14 +26,14 @@ internal sealed class StepParsedEntity : Element2
 	/// Linked once the target exists; an unresolved reference leaves the state Parsed so a later
 	/// pass can retry.
 	/// </summary>
-	internal override void Parse(Dictionary<int, Element2> entities, bool flag)
+	internal override void Reset(Dictionary<int, Element2> entities, bool flag)
 	{
 		Visited = false;
 		switch (Kind)
 		{
 			default:
 				return;
-			case ParseState2.Initial:
+			case ParseState2.Unparsed:
 			{
 				string text = Text;
 				int index = text.IndexOf(StringResources.Resolve(923163388));
@@ -74,11 +74,11 @@ internal sealed class StepParsedEntity : Element2
 				if (Resolved != null)
 				{
 					Visited = true;
-					Kind = ParseState2.Linked;
+					Kind = ParseState2.Resolved;
 					return;
 				}
 				break;
-			case ParseState2.Linked:
+			case ParseState2.Resolved:
 				Visited = true;
 				break;
 		}

@@ -18,7 +18,7 @@ internal sealed class SubModel : Element2
         this.Coordinates[0] = -1.0;
         this.Coordinates[1] = -1.0;
         this.Coordinates[2] = -1.0;
-        this.ResolveLinks(elements, flag);
+        this.Reset(elements, flag);
     }
     public SubModel(ModelWrapper wrapper, double factor)
     {
@@ -29,11 +29,11 @@ internal sealed class SubModel : Element2
     /// Advances one state per call: Pending parses the text, Parsed looks up the source, Resolved
     /// only marks it visited. A failed lookup leaves the state Parsed, so a later pass can retry.
     /// </summary>
-    internal override void ResolveLinks(Dictionary<int, Element2> elements, bool flag)
+    internal override void Reset(Dictionary<int, Element2> elements, bool flag)
     {
         this.Visited = false;
         ParseState2 state = this.Kind;
-        if (state == ParseState2.Pending)
+        if (state == ParseState2.Unparsed)
         {
             string text = this.Text;
             string empty = string.Empty;

@@ -10,19 +10,19 @@ internal sealed class TargetReference : Element2
     {
         targetId = -1;
         linkedTarget = null;
-        ResolveLinks(entities, alternate);
+        Reset(entities, alternate);
     }
 
     /// <summary>
     /// Two-phase resolution. The first pass parses the target id, and later passes look it up until
     /// a matching list element exists.
     /// </summary>
-    internal override void ResolveLinks(Dictionary<int, Element2> entities, bool alternate)
+    internal override void Reset(Dictionary<int, Element2> entities, bool alternate)
     {
         Visited = false;
         switch (Kind)
         {
-            case ParseState2.Parsing:
+            case ParseState2.Unparsed:
                 string text = Text;
                 int index = text.IndexOf(StringResources.GetString(923163388));
                 // Each match removes the first character, not the matched text, so the leading
@@ -50,9 +50,9 @@ internal sealed class TargetReference : Element2
                 else
                     targetId = -1;
                 Visited = false;
-                Kind = ParseState2.Resolving;
+                Kind = ParseState2.Parsed;
                 break;
-            case ParseState2.Resolving:
+            case ParseState2.Parsed:
                 // Stays in the resolving state while the id is missing or refers to another
                 // element type.
                 linkedTarget = Element2.Find(targetId, entities) as ReferenceList2;

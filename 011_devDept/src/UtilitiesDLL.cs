@@ -20,7 +20,7 @@ internal sealed class BeamElement : Element2
         OffsetX = 0.0;
         OffsetY = 0.0;
         Reference = null;
-        Load(_entities, _flag);
+        Reset(_entities, _flag);
     }
     /// <summary>
     /// Initializes a new instance of the <see cref="BeamElement"/> class.
@@ -35,12 +35,12 @@ internal sealed class BeamElement : Element2
         OffsetY = _offsetY;
     }
     /// <inheritdoc />
-    internal override void Load(Dictionary<int, Element2> _entities, bool _flag)
+    internal override void Reset(Dictionary<int, Element2> _entities, bool _flag)
     {
         Visited = false;
         switch (Kind)
         {
-            case ParseState2.ExpectingEntity:
+            case ParseState2.Unparsed:
                 {
                     string __l_sen;
                     __l_sen = Text;
@@ -89,18 +89,18 @@ internal sealed class BeamElement : Element2
                     __p2q__ = __p2q__.Trim();
                     OffsetY = Utility.DoubleParse(__p2q__);
                     Visited = false;
-                    Kind = ParseState2.NeedingPostProcess;
+                    Kind = ParseState2.Parsed;
                 }
                 break;
-            case ParseState2.NeedingPostProcess:
+            case ParseState2.Parsed:
                 Reference = Find(referenceId, _entities) as PlacementEntity;
                 if (Reference != null)
                 {
                     Visited = true;
-                    Kind = ParseState2.Loaded;
+                    Kind = ParseState2.Resolved;
                 }
                 break;
-            case ParseState2.Loaded:
+            case ParseState2.Resolved:
                 Visited = true;
                 break;
         }

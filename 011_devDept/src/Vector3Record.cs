@@ -9,7 +9,7 @@ internal sealed class Vector3Record : Element2
     internal Vector3Record(int id, string name, string text, Dictionary<int, Element2> elements, ref int position, bool useAlternateMarkers) : base(id, name, text, elements, ref position, useAlternateMarkers)
     {
         this.components = new double[3];
-        this.Process(elements, useAlternateMarkers);
+        this.Reset(elements, useAlternateMarkers);
     }
 
     internal Vector3Record(double[] components)
@@ -20,7 +20,7 @@ internal sealed class Vector3Record : Element2
     /// <summary>
     /// Only unparsed records are read; any other state returns without touching the values.
     /// </summary>
-    internal override void Process(Dictionary<int, Element2> elements, bool useAlternateMarkers)
+    internal override void Reset(Dictionary<int, Element2> elements, bool useAlternateMarkers)
     {
         this.Visited = false;
         switch (this.Kind)

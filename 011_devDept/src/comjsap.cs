@@ -236,7 +236,7 @@ internal sealed class SourceNode:DefaultScaleElement {
     /// Runs after all elements exist. Parent is set only when the index resolves, and becomes null
     /// if the element found is not a ContainerNode.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int,Element2> elements,bool flag) {
+    internal override void Reset(System.Collections.Generic.Dictionary<int,Element2> elements,bool flag) {
         Element2 element=Element2.Find(parentIndex,elements);
         if (element!=null) {
             Parent=element as ContainerNode;
@@ -668,7 +668,7 @@ internal sealed class ElementGroup:Element2 {
     /// Only two or three indices are resolved; other counts leave members empty. An index that
     /// fails to resolve or is not a ContainerNode adds a null member.
     /// </summary>
-    internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int,Element2> elements,bool flag) {
+    internal override void Reset(System.Collections.Generic.Dictionary<int,Element2> elements,bool flag) {
         if (indices!=null && indices.Count==3) {
             first=Element2.Find(indices[0],elements) as ContainerNode;
             second=Element2.Find(indices[1],elements) as ContainerNode;

@@ -330,7 +330,7 @@ internal sealed class ParseNode : Element2
         var state = this.Kind;
         switch (state)
         {
-        case ParseState2.Pending:
+        case ParseState2.Unparsed:
             string remaining = this.Text;
             string field = string.Empty;
             int value = -1;
@@ -355,7 +355,7 @@ internal sealed class ParseNode : Element2
         case ParseState2.Resolved:
             break;
         // Only Revisit leaves Visited true; every other state clears it at the top.
-        case ParseState2.Revisit:
+        case ParseState2.Resolved:
             this.Visited = true;
             break;
         }

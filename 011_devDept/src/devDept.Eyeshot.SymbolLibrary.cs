@@ -20,7 +20,7 @@ sealed class PointListLoader : Element2
 			utf8
 		)
 	{
-		__nb464eeaca81469f30bbeacf5(readBlocks, utf8);
+		Reset(readBlocks, utf8);
 	}
 
 	/// <summary>
@@ -39,7 +39,7 @@ sealed class PointListLoader : Element2
 	{
 		points = value;
 	}
-	internal override void __nb464eeaca81469f30bbeacf5(System.Collections.Generic.Dictionary<int, Element2> readBlocks, bool utf8)
+	internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> readBlocks, bool utf8)
 	{
 		// Parsing runs once; Visited keeps later calls from consuming Text again.
 		if (!Visited)

@@ -516,7 +516,7 @@ internal sealed class IndexedTermBinding : Element2
         _target = null;
         _bindingId = -1;
         _targetId = -1;
-        ResolveReferences(references, deferred);
+        Reset(references, deferred);
     }
 
     public IndexedTermBinding(GeometryEntry entry, AxisPlacement placement)
@@ -530,12 +530,12 @@ internal sealed class IndexedTermBinding : Element2
     /// Later calls look them up and reach Complete only once both exist, so a forward reference
     /// stays unresolved until another pass.
     /// </summary>
-    internal override void ResolveReferences(Dictionary<int, Element2> references, bool deferred)
+    internal override void Reset(Dictionary<int, Element2> references, bool deferred)
     {
         Visited = false;
         switch (Kind)
         {
-            case ParseState2.Start:
+            case ParseState2.Unparsed:
                 {
                     string text = Text;
                     int index = text.IndexOf(StringResources.GetString(923163388));
@@ -576,21 +576,21 @@ internal sealed class IndexedTermBinding : Element2
                         _bindingId = result;
                     }
                     Visited = false;
-                    Kind = ParseState2.ReadEntities;
+                    Kind = ParseState2.Parsed;
                     break;
                 }
-            case ParseState2.ReadEntities:
+            case ParseState2.Parsed:
                 {
                     _target = Element2.Find(_targetId, references);
                     _binding = Element2.Find(_bindingId, references) as AxisPlacement;
                     if (_target != null && _binding != null)
                     {
                         Visited = true;
-                        Kind = ParseState2.Complete;
+                        Kind = ParseState2.Resolved;
                     }
                     break;
                 }
-            case ParseState2.Complete:
+            case ParseState2.Resolved:
                 Visited = true;
                 break;
         }

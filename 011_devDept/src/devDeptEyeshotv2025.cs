@@ -504,18 +504,18 @@ internal sealed class ParsedEntry2 : Element2 {
         index = -1;
         isFlagged = false;
         linkedItem = null;
-        Update(entries, strict);
+        Reset(entries, strict);
     }
     /// <summary>
     /// Steps through Initial, Parsed and Resolved: first parsing the text, then looking up the
     /// linked entry. Visited is true only once the link is found.
     /// </summary>
-    internal override void Update(Dictionary<int, Element2> entries, bool strict) {
+    internal override void Reset(Dictionary<int, Element2> entries, bool strict) {
         Visited = false;
         switch (Kind) {
         default:
             return;
-        case ParseState2.Initial:
+        case ParseState2.Unparsed:
             string remaining = Text;
             string token = string.Empty;
             StepValueHelper.SplitTopLevelComma(ref remaining, ref token);

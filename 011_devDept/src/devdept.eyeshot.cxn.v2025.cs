@@ -11,7 +11,7 @@ internal sealed class EntityReference : Element2
     /// <summary>
     /// Runs the first resolution step right away, so a new reference leaves in the Parsed state.
     /// </summary>
-    public EntityReference(int id, string keyword, string text, System.Collections.Generic.Dictionary<System.Int32, Element2> elements, ref System.Int32 position, bool strict) : base(id, keyword, text, elements, ref position, strict) { this.ResolveLinks(elements, strict); }
+    public EntityReference(int id, string keyword, string text, System.Collections.Generic.Dictionary<System.Int32, Element2> elements, ref System.Int32 position, bool strict) : base(id, keyword, text, elements, ref position, strict) { this.Reset(elements, strict); }
 
     public EntityReference(Element2 target) { Target = target; }
 
@@ -19,10 +19,10 @@ internal sealed class EntityReference : Element2
     /// A small state machine: the first call splits the text into fields, later calls look up the
     /// target, and once it is found it stays Resolved.
     /// </summary>
-    internal override void ResolveLinks(System.Collections.Generic.Dictionary<System.Int32, Element2> elements, bool strict) {
+    internal override void Reset(System.Collections.Generic.Dictionary<System.Int32, Element2> elements, bool strict) {
         Visited = false;
         switch (Kind) {
-            case ParseState2.Initial: {
+            case ParseState2.Unparsed: {
                     System.String rest = Text;
                     System.String field = System.String.Empty;
                     StepValueHelper.SplitTopLevelComma(ref rest, ref field);

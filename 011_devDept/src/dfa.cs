@@ -420,14 +420,14 @@ internal sealed class LoopRef : Element2 {
         this.targetId = -1;
         this.Target = null;
         this.isFlagged = false;
-        this.__nb464eeaca81469f30bbeacf5(elements, resolve);
+        this.Reset(elements, resolve);
     }
 
-    internal override void __nb464eeaca81469f30bbeacf5(
+    internal override void Reset(
             System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve) {
         this.Visited = false;
         switch (this.Kind) {
-            case ParseState2.Initial: {
+            case ParseState2.Unparsed: {
                 string text = this.Text;
                 int pos = text.IndexOf(StringResources.GetString(923163388));
                 // Characters are dropped from the front until the resource string no longer

@@ -656,7 +656,7 @@ internal sealed class ReferenceLink2 : Element2
 
       switch (this.Kind)
       {
-         case ParseState2.Parse:
+         case ParseState2.Unparsed:
             System.String line = this.Text;
             System.String row = System.String.Empty;
             System.Int32 parsedInt32 = -1;
@@ -677,10 +677,10 @@ internal sealed class ReferenceLink2 : Element2
             this.targetSectionId = parsedInt32;
 
             this.Visited = false;
-            this.Kind = ParseState2.ExecuteAfterParse;
+            this.Kind = ParseState2.Parsed;
             break;
 
-         case ParseState2.ExecuteAfterParse:
+         case ParseState2.Parsed:
             System.Object curve3d_object = Element2.Find(this.targetObjectId, ipDictionaryObjs);
             System.Object topology_object = Element2.Find(this.targetSectionId, ipDictionaryObjs);
 
@@ -690,11 +690,11 @@ internal sealed class ReferenceLink2 : Element2
             if (this.targetObject != null && this.targetSection != null)
             {
                this.Visited = true;
-               this.Kind = ParseState2.ExecuteAfterAssignmentOfData;
+               this.Kind = ParseState2.Resolved;
             }
             break;
 
-         case ParseState2.ExecuteAfterAssignmentOfData:
+         case ParseState2.Resolved:
             this.Visited = true;
             break;
       }

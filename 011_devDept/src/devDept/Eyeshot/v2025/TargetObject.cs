@@ -29,7 +29,7 @@ internal sealed class TargetObject : Element2
 		// -1 means the text held no paired reference.
 		pairedId = -1;
 		SetPaired(null);
-		__nb464eeaca81469f30bbeacf5(elements, strict);
+		Reset(elements, strict);
 	}
 
 	/// <summary>
@@ -75,7 +75,7 @@ internal sealed class TargetObject : Element2
 	/// Unparsed text is parsed into ids; a Parsed record resolves those ids; a Resolved record is
 	/// only marked visited. Resolving does not move Kind to Resolved.
 	/// </summary>
-	internal override void __nb464eeaca81469f30bbeacf5(Dictionary<int, Element2> elements, bool strict)
+	internal override void Reset(Dictionary<int, Element2> elements, bool strict)
 	{
 		base.Visited = false;
 		switch (base.Kind)
