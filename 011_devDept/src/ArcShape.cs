@@ -46,9 +46,9 @@ internal sealed class ArcShape : GridEntity
 	/// <summary>
 	/// Writes z first, then the center and the absolute start and end points in x and y.
 	/// </summary>
-	public override void CollectReferences(Dictionary<string, int> references)
+	public override void WriteFlagEntry(Dictionary<string, int> references)
 	{
-		base.CollectReferences(references);
+		base.WriteFlagEntry(references);
 		AppendFloat(centerZ, ',');
 		AppendFloat(centerX, ',');
 		AppendFloat(centerY, ',');
@@ -61,7 +61,7 @@ internal sealed class ArcShape : GridEntity
 	/// <summary>
 	/// Field order matches what CollectReferences writes, with field 0 skipped.
 	/// </summary>
-	public override void ReadFields(string line, List<Entity2> entities)
+	public override void ProcessChildren(string line, List<Entity2> entities)
 	{
 		string[] array = Entity2.SplitFields(line);
 		centerZ = Utility.DoubleParse(array[1]);
@@ -73,7 +73,7 @@ internal sealed class ArcShape : GridEntity
 		endY = Utility.DoubleParse(array[7]);
 	}
 
-	public override void WriteBody(TextWriter writer, ref int recordIndex)
+	public override void WriteSection(TextWriter writer, ref int recordIndex)
 	{
 		// With copies the second child is referenced, otherwise the first.
 		int number = 0;

@@ -29,8 +29,8 @@ internal sealed class BrepEntityRecord : Entity2 {
 
 	#region Methods
 
-	public override void writeObject(ref int index, string stringForUString) {
-		base.writeObject(ref index, stringForUString);
+	public override void Prepare(ref int index, string stringForUString) {
+		base.Prepare(ref index, stringForUString);
 
 		// Captured before AssignNumber, so this is the value index had when the table was
 		// numbered; the composite's coordinates refer to it.
@@ -43,7 +43,7 @@ internal sealed class BrepEntityRecord : Entity2 {
 		// The table must be numbered before this call, because the composite stores the table's
 		// index.
 		UverticesArrays.SetAllCoordinates(UmodelsTableIndex);
-		UverticesArrays.writeObject(ref index, stringForUString);
+		UverticesArrays.Prepare(ref index, stringForUString);
 
 		int UverticesArraysIndex = index;
 
@@ -76,7 +76,7 @@ internal sealed class BrepEntityRecord : Entity2 {
 			FaceEntity2 face = polylineArray[nVertex];
 			face.Level = UverticesArraysIndex;
 			reversedFlags[nVertex] = face.Reversed;
-			face.writeObject(ref index, suffix);
+			face.Prepare(ref index, suffix);
 			faceIndexes[nVertex] = index;
 			face.AssignNumber(ref index);
 			face.SetName(StringResources.GetString(923229361));

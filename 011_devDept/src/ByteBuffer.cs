@@ -7,6 +7,16 @@ using System.Text;
 /// read and write moves the same position.
 /// </summary>
 internal sealed class ByteBuffer {
+    internal enum ByteOrder {
+        LittleEndian,
+        BigEndian
+    }
+
+    internal enum BufferMode {
+        Read,
+        Write
+    }
+
     /// <summary>
     /// Read mode reports capacity as the length; write mode reports the stream length.
     /// </summary>
@@ -160,8 +170,8 @@ internal sealed class ByteBuffer {
     /// </summary>
     public ByteBuffer.ByteOrder GetByteOrder() {
         if (BitConverter.IsLittleEndian)
-            return ByteBuffer.ByteOrder.DEVICE_BYTE;
-        return ByteBuffer.ByteOrder.NETWORK_BYTE;
+            return ByteBuffer.ByteOrder.LittleEndian;
+        return ByteBuffer.ByteOrder.BigEndian;
     }
 
     public void SetByteOrder (ByteBuffer.ByteOrder order) {

@@ -73,17 +73,17 @@ internal sealed class CompoundNode : Entity2
 	/// Order matters: each item is numbered before its ChildElement, which refers to it by the
 	/// number taken before AssignNumber.
 	/// </summary>
-	public override void NumberChildren(ref int number, string fileName)
+	public override void Prepare(ref int number, string fileName)
 	{
-		base.NumberChildren(ref number, fileName);
+		base.Prepare(ref number, fileName);
 		Entity2 item = items[0];
-		item.NumberChildren(ref number, fileName);
+		item.Prepare(ref number, fileName);
 		int itemNumber = number;
 		item.AssignNumber(ref number);
 		item.SetName(StringResources.GetString(923229361));
 		children.Add(item);
 		Entity2 child = new ChildElement(itemId, 0, itemNumber, fileName);
-		child.NumberChildren(ref number, fileName);
+		child.Prepare(ref number, fileName);
 		// offset2 records the first ChildElement's number, the one for items[0].
 		offset2 = number;
 		child.AssignNumber(ref number);
@@ -92,13 +92,13 @@ internal sealed class CompoundNode : Entity2
 		for (int i = 1; i < items.Length; i++)
 		{
 			Entity2 next = items[i];
-			next.NumberChildren(ref number, fileName);
+			next.Prepare(ref number, fileName);
 			int nextNumber = number;
 			next.AssignNumber(ref number);
 			next.SetName(StringResources.GetString(923229361));
 			children.Add(next);
 			Entity2 nextChild = new ChildElement(itemId, 0, nextNumber, fileName);
-			nextChild.NumberChildren(ref number, fileName);
+			nextChild.Prepare(ref number, fileName);
 			// Slot i-1 holds the number of the ChildElement for items[i].
 			childIndices[i - 1] = number;
 			nextChild.AssignNumber(ref number);

@@ -53,11 +53,11 @@ internal sealed class DimensionAnnotation : Entity2
 		SweepAngle = devDept.Geometry.Utility.DoubleParse(values[4]);
 	}
 
-	public override void Flatten(ref int entityIndex, string str)
+	public override void Prepare(ref int entityIndex, string str)
 	{
-		base.Flatten(ref entityIndex, str);
+		base.Prepare(ref entityIndex, str);
 
-		backgroundPreview.Flatten(ref entityIndex, str);
+		backgroundPreview.Prepare(ref entityIndex, str);
 		// Each index is taken after the child is flattened and before it gets a number, so it
 		// points at the number that child receives.
 		FirstIndex = entityIndex;
@@ -65,7 +65,7 @@ internal sealed class DimensionAnnotation : Entity2
 		backgroundPreview.SetName(StringResources.GetString(923229361));
 		children.Add(backgroundPreview);
 
-		signPreview.Flatten(ref entityIndex, str);
+		signPreview.Prepare(ref entityIndex, str);
 		SecondIndex = entityIndex;
 		signPreview.AssignNumber(ref entityIndex);
 		signPreview.SetName(StringResources.GetString(923229361));

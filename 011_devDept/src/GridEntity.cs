@@ -24,11 +24,11 @@ internal class GridEntity : Entity2
 
 	#region WriteIFC
 
-	public override void __n83022956a07afa6ffae197dd(ref int IFCstart, string sameMaterialRef)
+	public override void Prepare(ref int IFCstart, string sameMaterialRef)
 	{
 		// The base numbering runs first, so the child takes the next number after the parent's.
 		// With no grid, no child is added.
-		base.__n83022956a07afa6ffae197dd(ref IFCstart, sameMaterialRef);
+		base.Prepare(ref IFCstart, sameMaterialRef);
 
 		if (Values != null)
 		{

@@ -647,9 +647,9 @@ internal sealed class IndexedGroup : Entity2
 	/// next feeder; WriteFlagEntry depends on this order. Both arrays are indexed by the prev
 	/// count.
 	/// </summary>
-	public override void AddNextFeederIds(ref int id, string name)
+	public override void Prepare(ref int id, string name)
 	{
-		base.AddNextFeederIds(ref id, name);
+		base.Prepare(ref id, name);
 		for (int i = 0; i < _prevFeeders.Length; i++)
 		{
 			Entity2 prev = _prevFeeders[i];

@@ -58,14 +58,14 @@ internal sealed class IndexedEntity : Entity2
 	/// Each child's number is taken after its own renumbering and before AssignNumber advances the
 	/// counter.
 	/// </summary>
-	public override void Renumber(ref int number, string name)
+	public override void Prepare(ref int number, string name)
 	{
-		base.Renumber(ref number, name);
+		base.Prepare(ref number, name);
 		ElementIndices = new int[entities.Length];
 		for (int i = 0; i < entities.Length; i++)
 		{
 			Entity2 entity = entities[i];
-			entity.Renumber(ref number, name);
+			entity.Prepare(ref number, name);
 			ElementIndices[i] = number;
 			entity.AssignNumber(ref number);
 			entity.SetName(StringResources.GetString(923229361));

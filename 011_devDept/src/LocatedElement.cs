@@ -74,10 +74,10 @@ internal sealed class LocatedElement : Entity2
     /// The linked entity is numbered first, and Level takes the running number before AssignNumber
     /// receives it by reference.
     /// </summary>
-    public override void __n83022956a07afa6ffae197dd(ref int number, string text)
+    public override void Prepare(ref int number, string text)
     {
-        base.__n83022956a07afa6ffae197dd(ref number, text);
-        linkedEntity.__n83022956a07afa6ffae197dd(ref number, text);
+        base.Prepare(ref number, text);
+        linkedEntity.Prepare(ref number, text);
 
         Level = number;
         linkedEntity.AssignNumber(ref number);

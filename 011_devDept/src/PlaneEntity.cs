@@ -62,13 +62,13 @@ internal sealed class PlaneEntity : Entity2
     /// the polygon's own numbering call and before the polygon is assigned its number, linking
     /// plane and polygon.
     /// </summary>
-    public override void __n83022956a07afa6ffae197dd(ref int a, string b)
+    public override void Prepare(ref int a, string b)
     {
         if (this.definingPoints == null)
             return;
-        base.__n83022956a07afa6ffae197dd(ref a, b);
+        base.Prepare(ref a, b);
         Entity2 polygon = new PolygonEntity(this.definingPoints, true, false, StringResources.GetString(923200425), Color.Black);
-        polygon.__n83022956a07afa6ffae197dd(ref a, b);
+        polygon.Prepare(ref a, b);
         this.layerIndex = a;
         polygon.AssignNumber(ref a);
         polygon.SetName(StringResources.GetString(923229361));

@@ -31,7 +31,7 @@ internal sealed class PlaneSectionNode : Entity2
 	/// the number that child was given. The order of the children is origin point, then Z axis,
 	/// then X axis.
 	/// </summary>
-	public override void BuildChildren(ref int fid, string randomID)
+	public override void Prepare(ref int fid, string randomID)
 	{
 		Entity2 point = new PointEntity(this.plane.Origin, false, randomID, Color.Black);
 		this.originIndex = fid;

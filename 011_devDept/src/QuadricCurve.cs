@@ -81,7 +81,7 @@ sealed partial class QuadricCurve : GridEntity
     /// <summary>
     /// Field 0 is skipped; fields 1 to 11 are needed, so fewer than 12 fields throws.
     /// </summary>
-    public override void ParseData(string buffer, List<Entity2> astNodes)
+    public override void ProcessChildren(string buffer, List<Entity2> astNodes)
     {
         string[] item = Entity2.SplitFields(buffer);
 
@@ -98,9 +98,9 @@ sealed partial class QuadricCurve : GridEntity
         paramV = global::devDept.Geometry.Utility.DoubleParse(item[11]);
     }
 
-    public override void WriteFields(Dictionary<string, int> table)
+    public override void WriteFlagEntry(Dictionary<string, int> table)
     {
-        base.WriteFields(table);
+        base.WriteFlagEntry(table);
         AppendFloat(coefA, ',');
         AppendFloat(coefB, ',');
         AppendFloat(coefC, ',');
@@ -155,7 +155,7 @@ sealed partial class QuadricCurve : GridEntity
         return bodyType;
     }
 
-    public override void WriteEntry(global::System.IO.TextWriter tw, ref int entitySequenceNumber)
+    public override void WriteSection(global::System.IO.TextWriter tw, ref int entitySequenceNumber)
     {
         int flags = 0;
         if (linkedBodyNodes != null)

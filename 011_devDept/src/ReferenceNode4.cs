@@ -18,7 +18,7 @@ internal sealed class ReferenceNode4 : Element2
         this.targetIndex = command.GetInt(0, 0);
     }
 
-    internal override void Link(
+    internal override void Reset(
       Dictionary<int, Element2> elements,
       bool flag)
     {

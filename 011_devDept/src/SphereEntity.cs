@@ -33,7 +33,7 @@ internal sealed class SphereEntity: Entity2
 	/// Each index is read before AssignNumber advances nextId, so it is the number that child gets;
 	/// WriteFlagEntry relies on these three.
 	/// </summary>
-	public override void CreateChildren(ref int nextId, string name)
+	public override void Prepare(ref int nextId, string name)
 	{
 		Entity2 origin = new PointEntity(plane.Origin, name);
 		originIndex = nextId;

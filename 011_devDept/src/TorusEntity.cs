@@ -26,7 +26,7 @@ internal class TorusEntity : Entity2
     {
     }
 
-    public override void __n83022956a07afa6ffae197dd(ref int glob_index, string aColor)
+    public override void Prepare(ref int glob_index, string aColor)
     {
         Entity2 ent;
         ent = new PointEntity(plane.Origin, aColor);

@@ -40,23 +40,23 @@ internal sealed class TransformedSection : GridEntity
 	{
 	}
 
-	public override void Expand(ref int number, string name)
+	public override void Prepare(ref int number, string name)
 	{
 		AddCopy(ref number);
 		double factor;
 		// The child section takes the transform and reports the scale factor that is written out.
 		atu section = new atu(transform, name).rfz(out factor);
 		scale = factor;
-		section.Expand(ref number, name);
+		section.Prepare(ref number, name);
 		// extent records the numbering reached after the child's own expansion.
 		extent = number;
 		section.AssignNumber(ref number);
 		children.Add(section);
 	}
 
-	public override void CollectReferences(Dictionary<string, int> references)
+	public override void WriteFlagEntry(Dictionary<string, int> references)
 	{
-		base.CollectReferences(references);
+		base.WriteFlagEntry(references);
 		// The reference name must be a key in references, or lookup throws.
 		AppendNumber(references[referenceName], ',');
 		AppendFloat(0.0, ',');
@@ -65,7 +65,7 @@ internal sealed class TransformedSection : GridEntity
 		AppendFloat(scale, ';');
 	}
 
-	public override void ReadFields(string line, List<Entity2> entities)
+	public override void ProcessChildren(string line, List<Entity2> entities)
 	{
 		string[] array = Entity2.SplitFields(line);
 		kind = StringCodec.ParseLengthPrefix(array[1]);
@@ -76,7 +76,7 @@ internal sealed class TransformedSection : GridEntity
 		scale = ((array.Length > 5) ? Utility.DoubleParse(array[5]) : 1.0);
 	}
 
-	public override void WriteBody(TextWriter writer, ref int recordIndex)
+	public override void WriteSection(TextWriter writer, ref int recordIndex)
 	{
 		int number = 0;
 		if (xdz != null)

@@ -582,7 +582,7 @@ internal sealed class ChildGroup : Entity2
         return groupLabel;
     }
 
-    public override void __n83022956a07afa6ffae197dd(ref int number, string prefix)
+    public override void Prepare(ref int number, string prefix)
     {
         Entity2[] set;
         int setIndex, pairIndex, childIndex;
@@ -607,7 +607,7 @@ internal sealed class ChildGroup : Entity2
                         child = set[childIndex];
                         // Nested content is numbered before the child itself. indices gets the
                         // counter value at the moment the child's own number is assigned.
-                        child.__n83022956a07afa6ffae197dd(ref number, prefix);
+                        child.Prepare(ref number, prefix);
                         child.SetName(StringResources.GetString(923229361));
                         indices.Add(number);
                         children.Add(child);
@@ -628,7 +628,7 @@ internal sealed class ChildGroup : Entity2
                         int firstNumber = number;
                         first.AssignNumber(ref number);
                         second = set[pairIndex + 1];
-                        second.__n83022956a07afa6ffae197dd(ref number, prefix);
+                        second.Prepare(ref number, prefix);
                         second.SetName(StringResources.GetString(923229361));
                         children.Add(second);
                         indices.Add(number);
@@ -641,7 +641,7 @@ internal sealed class ChildGroup : Entity2
                 {
                     foreach (Entity2 item in set)
                     {
-                        item.__n83022956a07afa6ffae197dd(ref number, prefix);
+                        item.Prepare(ref number, prefix);
                         item.SetName(StringResources.GetString(923229361));
                         children.Add(item);
                         // The set size decides what is recorded. Size 2 links a CompoundNode to

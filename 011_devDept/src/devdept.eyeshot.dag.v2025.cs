@@ -29,10 +29,10 @@ internal sealed class CompositeEntity : Entity2
     /// <summary>
     /// Items and parts are matched by index, so Items must be at least as long as parts.
     /// </summary>
-    public override void NumberEntities(ref int number, string layer) {
+    public override void Prepare(ref int number, string layer) {
         for (int i = 0; i < parts.Length; i++) {
             Entity2 part = parts[i];
-            part.NumberEntities(ref number, layer);
+            part.Prepare(ref number, layer);
             // Slot0 stores the number reached after the part's children were numbered, just before
             // the part itself takes a number.
             Items[i].Slot0 = number;

@@ -302,10 +302,10 @@ internal sealed class FaceEntity2 : Entity2
         : base(startVertex, childrenIndex, childrenCount, 0, true, false, endVertex)
     { }
 
-    public override void AssignIds(ref int num, string directory)
+    public override void Prepare(ref int num, string directory)
     {
-        base.AssignIds(ref num, directory);
-        this.line.AssignIds(ref num, directory);
+        base.Prepare(ref num, directory);
+        this.line.Prepare(ref num, directory);
         // RootId records the counter before the line is numbered, and ChildIndices does the same
         // for each loop.
         this.RootId = num;

@@ -484,7 +484,7 @@ namespace devDept.Eyeshot.Entities
             // CreateEntities returns a single record, so index 0 is the whole Brep.
             Entity2 aiBrep = CreateEntities()[0];
 
-            aiBrep.__n83022956a07afa6ffae197dd(ref entityHandle, LayerName);
+            aiBrep.Prepare(ref entityHandle, LayerName);
 
             aiBrep.AssignNumber(ref entityHandle);
 

@@ -1159,7 +1159,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			foreach ( Entity2 ifcRepresentationItem in CreateExportItems() )
 			{
-				ifcRepresentationItem.__n83022956a07afa6ffae197dd( ref counter, LayerName );
+				ifcRepresentationItem.Prepare( ref counter, LayerName );
 				ifcRepresentationItem.AssignNumber( ref counter );
 
 				ifcRepresentationItem.CollectInto( items );

@@ -193,7 +193,7 @@ namespace devDept.Eyeshot.Entities {
         internal override void __n1dfac15bed0ca3ee737ef352(System.Collections.Generic.IList<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, ref int number) {
             // Only the first record is numbered and collected.
             Entity2 record = CreateEntityRecords()[0];
-            record.__n83022956a07afa6ffae197dd(ref number, LayerName);
+            record.Prepare(ref number, LayerName);
             record.AssignNumber(ref number);
             record.CollectInto(entities);
         }

@@ -17,7 +17,7 @@ internal sealed class ColorGroup : yr
 	/// Each call adds a new child carrying the group's color, and number comes back advanced by
 	/// AssignNumber.
 	/// </summary>
-	public override void __n83022956a07afa6ffae197dd(ref int number, string name)
+	public override void Prepare(ref int number, string name)
 	{
 		ColorElement colorElement = new ColorElement(base.Color, name);
 		int num = number;
