@@ -87,7 +87,7 @@ internal sealed class AdaptiveSlicer : ParallelGridBuilder
 		BuildLines(UpperSegments, LowerSegments);
 	}
 
-	public override void RecomputeAlternate()
+	public override void RecomputeStitched()
 	{
 		RunSubdivision(null);
 		BuildLinesAlternate(UpperSegments, LowerSegments);

@@ -83,7 +83,7 @@ internal sealed class BloomFilterSet : SelectionIndex
         return points.Reserve((1u << Convert.ToInt32(item_count)) + part);
     }
 
-    public override uint Build()
+    public override uint Query()
     {
         double[] min = new double[item_count];
         ArrayOps.FillArray(min, 0.0);
@@ -96,7 +96,7 @@ internal sealed class BloomFilterSet : SelectionIndex
     /// <summary>
     /// Scales the box so cell coordinates span 0..2^31 - 1. Always returns 0.
     /// </summary>
-    public override uint Build(double[] arg_min, double[] arg_max)
+    public override uint Query(double[] arg_min, double[] arg_max)
     {
         uint x;
 

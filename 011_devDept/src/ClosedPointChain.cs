@@ -32,7 +32,7 @@ internal sealed class ClosedPointChain : ToolpathBase
 	{
 	}
 
-	public override bool IsValid(Point3D[] pointCoords)
+	public override bool IntersectsPath(Point3D[] pointCoords)
 	{
 		// IsValid is always false unless the instance was built with restrict1 true.
 		if(!restrict1Ref)

@@ -16,7 +16,7 @@ internal sealed class CrossingResolver : OptimizationPass
 	/// Splits horizontal pieces at every crossing with vertical chains, building paired half-edges
 	/// linked both ways.
 	/// </summary>
-	public override void ResolveIntersections()
+	public override void Initialize()
 	{
 		PortLists start, end;
 		SegmentPair forward, backward;

@@ -59,7 +59,7 @@ internal sealed class DimensionAdapter : AnalysisKernelBase
         return ComputeLogRatio(a, b, u, ref d);
     }
 
-    public override double ComputeLogRatio(Geometry2 nodeIds, BoundedWork nodesMap, uint a, uint b)
+    public override double Evaluate(Geometry2 nodeIds, BoundedWork nodesMap, uint a, uint b)
     {
         Sample j = new Sample();
         Sample k = new Sample();
@@ -80,7 +80,7 @@ internal sealed class DimensionAdapter : AnalysisKernelBase
     /// Same as the overload above, but the caller supplies the first sample, so only node b is read
     /// from the map.
     /// </summary>
-    public override double ComputeLogRatio(Geometry2 nodeIds, BoundedWork nodesMap, uint a, uint b, Sample c)
+    public override double Evaluate(Geometry2 nodeIds, BoundedWork nodesMap, uint a, uint b, Sample c)
     {
         Sample k = new Sample();
         double[] values = new double[dimension];

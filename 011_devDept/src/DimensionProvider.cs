@@ -48,7 +48,7 @@ internal sealed class DimensionProvider : AnalysisKernelBase
         return ComputeRelativeDifference(a, b, c, 0);
     }
 
-    public override double ComputeRelativeDifference(Geometry2 a, BoundedWork b, uint c, uint d)
+    public override double Evaluate(Geometry2 a, BoundedWork b, uint c, uint d)
     {
         Sample j = new Sample();
         Sample k = new Sample();

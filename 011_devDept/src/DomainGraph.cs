@@ -1116,7 +1116,7 @@ class DomainGraph
         for (node = 0u; node < nodeCount; node++)
         {
             score = this.Scores.GetValueAt(position);
-            if (filter.ContainsNode(node) && score != System.Double.MinValue)
+            if (filter.Accepts(node) && score != System.Double.MinValue)
             {
                 if (score < range.Item1)
                     range = new System.Tuple<double, double>(score, range.Item2);
@@ -2104,7 +2104,7 @@ class DomainGraph
         {
             if (this.TryGetNode(node, ref offset))
             {
-                if (view.ContainsNode(node))
+                if (view.Accepts(node))
                 {
                     stored = this.Scores.GetValueAt(node);
                     double quality = this.Evaluator.Evaluate(this.Points, this.Values, new TetraElement(offset, this.Adjacency));
@@ -2265,7 +2265,7 @@ class DomainGraph
         {
             return this.tags.GetValueAt(node) == Convert.ToInt32(tag);
         }
-        public override bool ContainsNode(uint node)
+        public override bool Accepts(uint node)
         {
             return this.IsValidTag(node);
         }

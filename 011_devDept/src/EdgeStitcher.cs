@@ -13,7 +13,7 @@ internal sealed class EdgeStitcher : OptimizationPass
 		base.Dispose();
 	}
 
-	public override void Optimize()
+	public override void Initialize()
 	{
 		// The forward pass has to run first; the reverse pass skips pairs it already recorded and
 		// puts its crossings in sorted position.

@@ -247,7 +247,7 @@ internal class ElementSetTracker : ComponentBase {
 		return this.secondarySet;
 	}
 
-	public override uint AddAll(PixelGrid grid, bool orient = true) {
+	public override uint Extend(PixelGrid grid, bool orient = true) {
 		return this.AddRange(grid, orient);
 	}
 

@@ -37,7 +37,7 @@ internal sealed class FieldAccumulator
             this.cells.SetItem(index, new Cell(0.0f, 0.0f));
         for (uint row = 0; row < height; ++row)
         {
-            if (tags.ContainsNode(row))
+            if (tags.Accepts(row))
             {
                 for (uint boundary = 0; boundary < boundaryCount; ++boundary)
                 {

@@ -52,7 +52,7 @@ internal sealed class TriangleEdgeOptimizer
 		// and also counts as a border for its neighbors.
 		for (uint cell = 0u; cell < count; cell++)
 		{
-			excluded[(int)cell] = !tags.ContainsNode(cell);
+			excluded[(int)cell] = !tags.Accepts(cell);
 		}
 		currentCell = -1;
 		pending.Clear();

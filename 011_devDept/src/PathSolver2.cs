@@ -66,7 +66,7 @@ internal sealed class PathSolver2
         bool found = tree.TryPickDefault(point, ref cell, weights, tolerance, false, criteria);
         // A second, filtered pick runs only when the first cell is not in the constraint set. If
         // the weights already fall outside the cell, the search is abandoned.
-        if (found && !constraints.ContainsNode(cell))
+        if (found && !constraints.Accepts(cell))
         {
             if (TetraElement.ClassifyWeights(weights, -tolerance) >= 0)
             {

@@ -58,7 +58,7 @@ internal sealed class PocketToolPath : ToolpathBase
         return true;
     }
 
-    public override bool __nbc36801dc4ab2a6fdc486437(Point3D[] points)
+    public override bool IntersectsPath(Point3D[] points)
     {
         return false;
     }

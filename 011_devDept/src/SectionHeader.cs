@@ -822,7 +822,7 @@ internal sealed class BoundedSearcher : SearchBase
 
         skipFace = uint.MaxValue;
 
-        if (!tags.ContainsNode(cell))
+        if (!tags.Accepts(cell))
             cell = uint.MaxValue;
 
         // Walks from tetrahedron to tetrahedron along the segment from current toward qInit. Each
@@ -913,7 +913,7 @@ internal sealed class BoundedSearcher : SearchBase
 
                 cell = nextCell;
 
-                if (!tags.ContainsNode(cell))
+                if (!tags.Accepts(cell))
                 {
                     cell = uint.MaxValue;
                 }

@@ -71,7 +71,7 @@ internal sealed class TorusSurface : PathProjector
 	/// normalised. For example, t=0.5 gives (0.5, 0.5), which normalises to 45°. The result is the
 	/// distance of the offset point along the ray direction.
 	/// </summary>
-	public override double ComputeSignedDistance(double parameter)
+	public override double Evaluate(double parameter)
 	{
 		double t = parameter;
 		while (t > 4d)

@@ -300,7 +300,7 @@ internal sealed class ParseNode : Element2
     internal ParseNode(int id, string name, string text, System.Collections.Generic.Dictionary<int, Element2> elements, ref int position, bool strict) : base(id, name, text, elements, ref position, strict)
     {
         this.referenceIndex = -1;
-        this.ResolveState(elements, strict);
+        this.Reset(elements, strict);
     }
 
     /// <summary>
@@ -324,7 +324,7 @@ internal sealed class ParseNode : Element2
         return count;
     }
 
-    internal override void ResolveState(System.Collections.Generic.Dictionary<int, Element2> elements, bool strict)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool strict)
     {
         this.Visited = false;
         var state = this.Kind;

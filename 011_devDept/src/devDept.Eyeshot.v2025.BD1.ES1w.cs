@@ -247,15 +247,15 @@ internal class ParallelGridBuilder : Command
         CrossingResolver resolver = new CrossingResolver();
         foreach (SegmentChain value in first)
         {
-            resolver.wtt(value);
+            resolver.AddConstraint(value);
         }
         foreach (SegmentChain value2 in second)
         {
-            resolver.wtt(value2);
+            resolver.AddConstraint(value2);
         }
-        resolver.ResolveIntersections();
-        resolver.wtu();
-        this.Segments = new List<List<Vector32>>(resolver.wtv());
+        resolver.Initialize();
+        resolver.FindComponents();
+        this.Segments = new List<List<Vector32>>(resolver.GetComponentPoints());
     }
 
     protected void BuildLinesAlternate(IList<SegmentChain> first, IList<SegmentChain> second)
@@ -263,15 +263,15 @@ internal class ParallelGridBuilder : Command
         EdgeStitcher stitcher = new EdgeStitcher();
         foreach (SegmentChain value in first)
         {
-            stitcher.wtt(value);
+            stitcher.AddConstraint(value);
         }
         foreach (SegmentChain value2 in second)
         {
-            stitcher.wtt(value2);
+            stitcher.AddConstraint(value2);
         }
-        stitcher.Optimize();
-        stitcher.wtu();
-        this.Segments = new List<List<Vector32>>(stitcher.wtv());
+        stitcher.Initialize();
+        stitcher.FindComponents();
+        this.Segments = new List<List<Vector32>>(stitcher.GetComponentPoints());
     }
 
     protected void AddGridLines()
@@ -1206,7 +1206,7 @@ internal abstract class BlockTransform : ColumnSource
         return this.Total;
     }
 
-    public override ulong Process(byte[] data, ulong length)
+    public override ulong ReadBlock(byte[] data, ulong length)
     {
         ulong remaining = length;
         ulong consumed = 0UL;
@@ -1275,7 +1275,7 @@ internal abstract class BlockTransform : ColumnSource
         this.processedBits %= this.BlockBits;
     }
 
-    public override void Dump(int indent = 0, TextWriter writer = null)
+    public override void WriteDiagnostics(int indent = 0, TextWriter writer = null)
     {
         // Writes to writer without a null check, so callers must pass a writer despite the default
         // value.

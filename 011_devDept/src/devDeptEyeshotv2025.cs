@@ -152,7 +152,7 @@ internal sealed class EdgeSegment : AxisIntersector {
     /// <summary>
     /// Accepts a value from TryIntersect up to tolerance beyond either end of the segment.
     /// </summary>
-    public override bool TryGetValueInRange(double x0, double y0, double x1, double y1, double tolerance, out double value) {
+    public override bool TryIntersect(double x0, double y0, double x1, double y1, double tolerance, out double value) {
         return base.TryIntersect(x0, y0, x1, y1, tolerance, out value) && (value >= GetLowerBound() - tolerance && value <= GetUpperBound() + tolerance);
     }
 }

@@ -638,7 +638,7 @@ internal sealed class ReferenceLink2 : Element2
 
       this.Text = iContent;
 
-      this.ProcessState(ipDictionaryObjects,
+      this.Reset(ipDictionaryObjects,
          iIsFromXdr);
    }
 
@@ -647,7 +647,7 @@ internal sealed class ReferenceLink2 : Element2
    /// looks up both objects in the dictionary, and only advances once both resolve to the expected
    /// types, so it can be retried until they do.
    /// </summary>
-   internal override void ProcessState(
+   internal override void Reset(
       System.Collections.Generic.Dictionary<System.Int32,
       Element2> ipDictionaryObjs,
       System.Boolean iIsFromXdr)
