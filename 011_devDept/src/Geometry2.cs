@@ -174,7 +174,7 @@ internal class Geometry2 : IDoubleVector
 	}
 	#endregion
 	#region Sizing and copying
-	public override uint GetSize()
+	public override uint GetLength()
 	{
 		return rows * columns;
 	}

@@ -129,10 +129,10 @@ internal sealed class Pipeline
             power = (double)context.Add((double)one, (double)small);
             // Probes the underflow exponent starting from +1, -1 and ±power; how the four results
             // agree tells plain underflow from gradual underflow.
-            arrayReader.ivl(ref positiveMin, (double)one, (int)radix);
-            arrayReader.ivl(ref negativeMin, (double)(-one), (int)radix);
-            arrayReader.ivl(ref positiveMinScaled, (double)power, (int)radix);
-            arrayReader.ivl(ref negativeMinScaled, (double)(-power), (int)radix);
+            arrayReader.FindMinExponent(ref positiveMin, (double)one, (int)radix);
+            arrayReader.FindMinExponent(ref negativeMin, (double)(-one), (int)radix);
+            arrayReader.FindMinExponent(ref positiveMinScaled, (double)power, (int)radix);
+            arrayReader.FindMinExponent(ref negativeMinScaled, (double)(-power), (int)radix);
             ieee = false;
             if (positiveMin == negativeMin && positiveMinScaled == negativeMinScaled)
             {

@@ -5,7 +5,7 @@ using System;
 /// </summary>
 internal class UIntVector
 {
-	private bjo storage = new bjo();
+	private UIntArray storage = new UIntArray();
 
 	private uint length;
 
@@ -30,37 +30,37 @@ internal class UIntVector
 
 	public UIntVector()
 	{
-		storage = new bjo();
+		storage = new UIntArray();
 		length = 0u;
 		offset = 0u;
 	}
 
 	public UIntVector(uint count)
 	{
-		storage = new bjo(count);
+		storage = new UIntArray(count);
 		length = count;
 		offset = 0u;
 		// If storage could not get the requested room, the length is clamped to what it holds.
-		if (storage.aaim() < count)
+		if (storage.Capacity() < count)
 		{
-			length = storage.aaim();
+			length = storage.Capacity();
 		}
 	}
 
 	public UIntVector(uint count, uint value)
 	{
-		storage = new bjo(count, value);
+		storage = new UIntArray(count, value);
 		length = count;
 		offset = 0u;
-		if (storage.aaim() < count)
+		if (storage.Capacity() < count)
 		{
-			length = storage.aaim();
+			length = storage.Capacity();
 		}
 	}
 
 	public void SetAt(uint index, uint value)
 	{
-		storage.aaii(index + offset, value);
+		storage.SetAt(index + offset, value);
 	}
 
 	public uint GetOffset()
@@ -95,7 +95,7 @@ internal class UIntVector
 	{
 		for (uint index = 0u; index < GetLength(); index++)
 		{
-			storage.aaio(index, value);
+			storage.TryAppend(index, value);
 		}
 		return value;
 	}
@@ -183,7 +183,7 @@ internal class UIntVector
 
 	public uint GetCapacity()
 	{
-		return storage.aail();
+		return storage.Length();
 	}
 
 	/// <summary>
@@ -191,7 +191,7 @@ internal class UIntVector
 	/// </summary>
 	public virtual bool Append(uint value)
 	{
-		bool added = storage.aaio(offset + length, value);
+		bool added = storage.TryAppend(offset + length, value);
 		if (added)
 		{
 			length++;
@@ -201,7 +201,7 @@ internal class UIntVector
 
 	public bool Append(uint first, uint second)
 	{
-		bool added = storage.aaio(offset + length, first, second);
+		bool added = storage.TryAppend(offset + length, first, second);
 		if (added)
 		{
 			length += 2u;
@@ -211,7 +211,7 @@ internal class UIntVector
 
 	public bool Append(uint first, uint second, uint third)
 	{
-		bool added = storage.aaio(offset + length, first, second, third);
+		bool added = storage.TryAppend(offset + length, first, second, third);
 		if (added)
 		{
 			length += 3u;
@@ -221,7 +221,7 @@ internal class UIntVector
 
 	public bool Append(uint first, uint second, uint third, uint fourth)
 	{
-		bool added = storage.aaio(offset + length, first, second, third, fourth);
+		bool added = storage.TryAppend(offset + length, first, second, third, fourth);
 		if (added)
 		{
 			length += 4u;
@@ -278,7 +278,7 @@ internal class UIntVector
 	{
 		if (count > GetCapacity())
 		{
-			storage.aain(offset + count, offset + length, growth);
+			storage.EnsureCapacity(offset + count, offset + length, growth);
 		}
 		return GetCapacity() >= count;
 	}
@@ -339,15 +339,15 @@ internal class UIntVector
 
 	public void ShiftValues(uint start, uint count)
 	{
-		storage.aaiq(start, count);
+		storage.SortRange(start, count);
 	}
 
 	public void ShiftValuesWith(uint start, uint count, IDoubleVector values)
 	{
-		storage.vgc(start, count, values);
+		storage.SortRangeByKeys(start, count, values);
 	}
 
-	protected bjo GetStorage()
+	protected UIntArray GetStorage()
 	{
 		return storage;
 	}
