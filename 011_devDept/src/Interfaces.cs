@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Three separate counts; an implementation defines how Total, Used and Count relate.
