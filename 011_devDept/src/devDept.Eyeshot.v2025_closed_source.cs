@@ -31,12 +31,12 @@ internal sealed class LayoutBlock : ICurveKeyAccessor
   }
 }
 
-internal sealed class BufferRecord
+internal sealed class BufferRecord2
 {
   public short Tag;
   public int Length;
   public uint Checksum;
-  public BufferRecord.BufferPair Buffers;
+  public BufferRecord2.BufferPair Buffers;
 
   public struct BufferPair
   {
