@@ -53,7 +53,7 @@ internal sealed partial class BlockEncoder
         Log2.LogWriter3.Write(StringResources.GetString(922968874), style.Size, code);
         // Color and the flagged font fields exist only from R_2010 on; older versions stop after
         // the size.
-        if (context.vwl >= FormatVersion.R_2010)
+        if (context.vwl >= FormatVersion.Release2010)
         {
             // The color is logged under code + 358 (code + 420 - 62); e.g. base 62 gives 420.
             Log2.LogWriter3.Write(StringResources.GetString(922968837), style.Color, code + 420 - 62);
@@ -96,14 +96,14 @@ internal sealed partial class BlockEncoder
         {
             // Layer records get the symbol-table subclass marker, the name entries and the version
             // tag only from R_2000 on; for older versions nothing is written.
-            if (context.vwl >= FormatVersion.R_2000)
+            if (context.vwl >= FormatVersion.Release2000)
             {
                 WriteRecord(output, record.Entries.dje_zZ8LMQRF9_ejd.dje_zA4G538L2WHTL9W27XSLN4_ejd, "AcDbSymbolTableRecord", 4, 330);
                 EmitNameEntries(record, output, 4);
                 EmitVersionTag(record, output, 3);
             }
         }
-        else if (record.dje_zC66NCAB398UJQYUW2DPAD_ejd == 0 && context.vwl >= FormatVersion.R_2000)
+        else if (record.dje_zC66NCAB398UJQYUW2DPAD_ejd == 0 && context.vwl >= FormatVersion.Release2000)
         {
             dxf_result = ExecuteEntry(context, output, record);
         }
@@ -156,7 +156,7 @@ internal sealed partial class BlockEncoder
         // the caller's context is left unchanged. An exception thrown inside the call skips the
         // restore.
         var destwl = context.vwl;
-        if (context.vwl < FormatVersion.R_2010)
+        if (context.vwl < FormatVersion.Release2010)
         {
             context.vwl = FormatVersion.Release2004;
         }
@@ -209,7 +209,7 @@ internal sealed partial class BlockEncoder
     public static void WriteEntityCommonPairVersioned(WriteContext context, WriteContext target, TextStyle2 style, int code)
     {
         var destwl = context.vwl;
-        if (context.vwl < FormatVersion.R_2010)
+        if (context.vwl < FormatVersion.Release2010)
         {
             context.vwl = FormatVersion.Release2004;
         }
@@ -382,7 +382,7 @@ internal sealed partial class BlockEncoder
         {
             // From R_2010 on, a missing link is only flagged; between R_2000 and R_2010 one is
             // created with naq kind 3.
-            if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.R_2010)
+            if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2010)
             {
                 if (isEntity)
                 {
@@ -393,11 +393,11 @@ internal sealed partial class BlockEncoder
                     record.Entries.dje_zZ8LMQRF9_ejd.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd = '\u0001';
                 }
             }
-            else if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.R_2000 && !isEntity)
+            else if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000 && !isEntity)
             {
                 record.Entries.dje_zZ8LMQRF9_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd = ObjectFactory.naq(owner, 3L, 0uL, record);
             }
-            else if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.R_2000 & isEntity)
+            else if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000 & isEntity)
             {
                 record.Entries.dje_z9253YRCD_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd = ObjectFactory.naq(owner, 3L, 0uL, record);
             }
@@ -406,12 +406,12 @@ internal sealed partial class BlockEncoder
         {
             ChannelData data = record.Entries.dje_z9253YRCD_ejd;
             // Within R_2000 to R_2002, entities whose value is below 3 get their flag set to 1.
-            if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.R_2000 && owner.CharMap.dje_zSSJR9MXT_ejd <= FormatVersion.R_2002 && data.dje_zREU9672DZ69M5DLEDL4RR_ejd < 3)
+            if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000 && owner.CharMap.dje_zSSJR9MXT_ejd <= FormatVersion.Release2000 && data.dje_zREU9672DZ69M5DLEDL4RR_ejd < 3)
             {
                 data.dje_zFM3KX3W8TX245KUH666RQ_ejd = '\u0001';
             }
             // Records of length 5 or 6 get no link handling here.
-            if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.R_2000 && owner.CharMap.dje_zSSJR9MXT_ejd <= FormatVersion.Release2004 && record.Length != 6 && record.Length != 5)
+            if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000 && owner.CharMap.dje_zSSJR9MXT_ejd <= FormatVersion.Release2004 && record.Length != 6 && record.Length != 5)
             {
                 dje_zLARSYF9AL5VDK85GZRDVV_ejd previous = FindPreviousSibling(record);
                 data.dje_zWQGQ37MXFEY9GSQ_ejd = null;

@@ -154,7 +154,7 @@ internal sealed partial class DwgReader
 			errors |= 1;
 		}
 		PrimitiveReader.rmk(context, CodeTables.GetKeyBytes(CodeTables.KeyIndex.HeaderEnd));
-		if (file.CharMap.dje_zWLRBMA6XE3PMFGA_ejd == 6 && file.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.R_24)
+		if (file.CharMap.dje_zWLRBMA6XE3PMFGA_ejd == 6 && file.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000)
 		{
 			file.dje_zZUTEP8YK9D2BHCBTTFKCZ_ejd = new FontFile.MetricsHeader();
 			long metricsEnd = (long)file.CharMap.dje_zYF7NGZR6_ejd[5].Handle + (long)file.CharMap.dje_zYF7NGZR6_ejd[5].Flags;

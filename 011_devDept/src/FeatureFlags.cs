@@ -251,12 +251,12 @@ internal sealed class FeatureFlags
 	{
 		// The two version tests are independent, so one source can both copy its buffer bounds and
 		// run the three header calls.
-		if (ServiceResolver.qrl(FormatVersion.Release20072, source))
+		if (ServiceResolver.qrl(FormatVersion.Release2007, source))
 		{
 			target.BufferEnd = source.BufferEnd;
 			target.FirstChar = source.FirstChar;
 		}
-		if (ServiceResolver.qro(FormatVersion.Release132, source))
+		if (ServiceResolver.qro(FormatVersion.Release13, source))
 		{
 			ServiceResolver.qsm(target, 4, font, obj, ref frame, 0);
 			ServiceResolver.qsn(4, obj, target, font);
@@ -271,7 +271,7 @@ internal sealed class FeatureFlags
 	/// </summary>
 	public static void ReadEntityData(dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, WriteContext reader, WriteContext handleReader, WriteContext stringReader, FontFile font, ref ExtendedItem item)
 	{
-		if (ServiceResolver.qrl(FormatVersion.Release132, reader))
+		if (ServiceResolver.qrl(FormatVersion.Release13, reader))
 		{
 			// Layers read Code16 as a typed ushort. Other objects read it through a generic read
 			// and narrow it to ushort.
@@ -289,7 +289,7 @@ internal sealed class FeatureFlags
 		else
 		{
 			ServiceResolver.qrv(reader, ref item.Note, obj, stringReader, 0);
-			if (ServiceResolver.qrp(FormatVersion.Release20042, reader))
+			if (ServiceResolver.qrp(FormatVersion.Release2004, reader))
 			{
 				ServiceResolver.ReadCharCode(reader, ref item.Kind, 0);
 				ServiceResolver.ReadUShortField(reader, ref item.Code16b, 0);
@@ -322,7 +322,7 @@ internal sealed class FeatureFlags
 	/// </summary>
 	public static void WriteEntityData(dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, WriteContext writer, WriteContext handleWriter, FontFile font, ref ExtendedItem item)
 	{
-		if (ServiceResolver.qrl(FormatVersion.Release132, writer))
+		if (ServiceResolver.qrl(FormatVersion.Release13, writer))
 		{
 			if (obj.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_LAYER)
 			{
@@ -338,7 +338,7 @@ internal sealed class FeatureFlags
 		else
 		{
 			Emitter.mnr(StringResources.GetString(923145239), item.Note, writer, 2);
-			if (ServiceResolver.qrp(FormatVersion.Release20042, writer))
+			if (ServiceResolver.qrp(FormatVersion.Release2004, writer))
 			{
 				Emitter.mok(StringResources.GetString(922894063), item.Kind, writer, 0);
 				Emitter.mog(StringResources.GetString(922894045), item.Code16b, writer, 0);
@@ -367,7 +367,7 @@ internal sealed class FeatureFlags
 	/// </summary>
 	public static void WriteEntityDataText(dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, WriteContext writer, WriteContext handleWriter, FontFile font, ref ExtendedItem item)
 	{
-		if (ServiceResolver.qrl(FormatVersion.Release132, writer))
+		if (ServiceResolver.qrl(FormatVersion.Release13, writer))
 		{
 			if (obj.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_LAYER)
 			{
@@ -383,7 +383,7 @@ internal sealed class FeatureFlags
 		else
 		{
 			BlockEncoder.WriteStringTo(writer, item.Note, null, 2);
-			if (ServiceResolver.qrp(FormatVersion.Release20042, writer))
+			if (ServiceResolver.qrp(FormatVersion.Release2004, writer))
 			{
 				BlockEncoder.WriteCharAlt(writer, item.Kind, StringResources.GetString(923160805), 0);
 				BlockEncoder.WriteUInt16Alt(writer, item.Code16b, StringResources.GetString(922894110), 0);
@@ -445,7 +445,7 @@ internal sealed class FeatureFlags
 
 	public static void ReadStringValue(ref string text, int length, WriteContext reader, int code)
 	{
-		if (ServiceResolver.qro(FormatVersion.Release132, reader))
+		if (ServiceResolver.qro(FormatVersion.Release13, reader))
 		{
 			text = null;
 		}
@@ -682,7 +682,7 @@ internal sealed class FeatureFlags
 		FormatVersion version = writer.LeftTree;
 		if ((int)writer.LeftTree < 25)
 		{
-			writer.LeftTree = FormatVersion.Release20042;
+			writer.LeftTree = FormatVersion.Release2004;
 		}
 		Emitter.mmx(writer, key, style, code);
 		writer.LeftTree = version;
@@ -958,7 +958,7 @@ internal sealed class FeatureFlags
 		// mmx.
 		if ((int)writer.LeftTree < 25)
 		{
-			writer.LeftTree = FormatVersion.Release20042;
+			writer.LeftTree = FormatVersion.Release2004;
 		}
 		Emitter.mrm(writer, key, style, code);
 		writer.LeftTree = version;

@@ -339,7 +339,7 @@ internal sealed partial class RecordEncoder
         Emitter.saveStringToBw(StringResources.GetString(922911116), context);
         // Releases before 9 write Start and End as ints. Later releases write them as bang bytes
         // under the same tags 13 and 14.
-        if (ServiceResolver.isVersionBefore(FormatVersion.Release9, context))
+        if (ServiceResolver.isVersionBefore(FormatVersion.R_9, context))
         {
             Emitter.saveIntToBw(context, segment.Start, StringResources.GetString(922911089), 13);
             Emitter.saveIntToBw(context, segment.End, StringResources.GetString(922911073), 14);
@@ -357,7 +357,7 @@ internal sealed partial class RecordEncoder
         // Before Release12, curvature comes before length and length carries tag 52. From
         // Release12 on, length comes first with tag 0 and curvature keeps tag 50. Swapping these
         // would break readers of either layout.
-        if (ServiceResolver.isVersionBefore(FormatVersion.Release12, context))
+        if (ServiceResolver.isVersionBefore(FormatVersion.R_12, context))
         {
             Emitter.saveDoubleDwg(context, StringResources.GetString(922911044), segment.Curvature, 50);
             Emitter.saveDoubleDwg(context, StringResources.GetString(922938246), segment.Length, 52);

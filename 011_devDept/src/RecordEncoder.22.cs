@@ -111,7 +111,7 @@ internal sealed partial class RecordEncoder
             }
             // Position, mode, the two angles, intensity and range exist only from Release10 up to,
             // but not including, Release13.
-            if (ServiceResolver.IsAtLeast(FormatVersion.Release10, context))
+            if (ServiceResolver.IsAtLeast(FormatVersion.R_10, context))
             {
                 ServiceResolver.ReadPoint3D(ref light.Position, context, 12);
                 ServiceResolver.ReadNamedChar(context, StringResources.GetString(922893993), ref light.Mode, 0);
@@ -263,7 +263,7 @@ internal sealed partial class RecordEncoder
             {
                 Emitter.PrintChar(StringResources.GetString(922922913), light.Group, context, 0);
             }
-            if (ServiceResolver.IsAtLeast(FormatVersion.Release10, context))
+            if (ServiceResolver.IsAtLeast(FormatVersion.R_10, context))
             {
                 Emitter.PrintPoint(context, light.Position, StringResources.GetString(922935592), 12);
                 Emitter.PrintObject(StringResources.GetString(922935488), (object)light.Mode, context, StringResources.GetString(922893993), 0);
@@ -388,7 +388,7 @@ internal sealed partial class RecordEncoder
             {
                 BlockEncoder.WriteChar(context, light.Group, StringResources.GetString(922894083), 0);
             }
-            if (CodeTables.IsAtOrAbove(FormatVersion.Release10, context))
+            if (CodeTables.IsAtOrAbove(FormatVersion.R_10, context))
             {
                 BlockEncoder.DumpTripleWithCount(context, light.Position, 12);
                 BlockEncoder.WriteObjectCore(context, (object)light.Mode, StringResources.GetString(922893993), 0);

@@ -37,7 +37,7 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteSubclassMarker(StringResources.GetString(922919313), context);
         // Older formats use raw and bit encodings. Direction and elevation are written only when
         // header bits 1 and 2 are set.
-        if (ServiceResolver.IsUpTo(FormatVersion.Release132, context)) {
+        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, trajectory.Origin, StringResources.GetString(923214571), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(922924627), trajectory.Duration, 40);
             if (FeatureFlags.MaskFlagsA(record.Entries.Header, 1) != 0) {
@@ -73,7 +73,7 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteSubclassMarker(StringResources.GetString(922926729), context);
         // In older formats, the optional fields are gated by header flag bits instead of a flag
         // byte.
-        if (ServiceResolver.IsUpTo(FormatVersion.Release132, context)) {
+        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, glyph.Outline, StringResources.GetString(922926886), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(923149020), glyph.Midline, 40);
             Emitter.WriteText(StringResources.GetString(922922517), glyph.Name, context, 1);
@@ -91,7 +91,7 @@ internal sealed partial class RecordEncoder {
             if (FeatureFlags.MaskFlagsA(record.Entries.Header, 256) != 0) Emitter.WriteOptional(StringResources.GetString(922926653), glyph.Flags, context, StringResources.GetString(922894083), 73);
         }
         // In this version range every field is written unconditionally, in an order of its own.
-        if (ServiceResolver.IsBetween(FormatVersion.Release132, FormatVersion.Release142, context)) {
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context)) {
             Emitter.WriteRawDouble(context, StringResources.GetString(922938951), glyph.Advance, 30);
             Emitter.WriteRawPoint(context, glyph.Outline, StringResources.GetString(922926886), 10);
             Emitter.WriteRawPoint(context, glyph.Pen, StringResources.GetString(922926714), 11);
@@ -107,7 +107,7 @@ internal sealed partial class RecordEncoder {
             Emitter.WriteShort(StringResources.GetString(922926653), glyph.Flags, context, 73);
         }
         // From this format on, one flag byte decides which of the following fields appear.
-        if (FeatureFlags.HasEntityFlag(FormatVersion.Release20002, context)) {
+        if (FeatureFlags.HasEntityFlag(FormatVersion.Release2000, context)) {
             // The flag byte goes before the fields it governs. Each set bit leaves out one field,
             // so the bits must match what is written below. For example, a byte of 5 (bits 1 and
             // 4) leaves out Advance and Descender, and every other field is still written.
@@ -128,7 +128,7 @@ internal sealed partial class RecordEncoder {
             if ((letter & 64) == 0) Emitter.WriteShort(StringResources.GetString(922926675), glyph.Weight, context, 72);
             if ((letter & 128) == 0) Emitter.WriteShort(StringResources.GetString(922926653), glyph.Flags, context, 74);
         }
-        if (ServiceResolver.IsFrom(FormatVersion.Release132, context)) {
+        if (ServiceResolver.IsFrom(FormatVersion.Release13, context)) {
             // In legacy mode the hash is cleared first, so the handle below is written with a null
             // value.
             if (FeatureFlags.IsVersionLegacy()) glyph.Hash = null;
@@ -150,12 +150,12 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteSubclassMarker(StringResources.GetString(922922765), context);
         // With this option, the marker goes out early, and only when it is nonzero.
         if (FlagSwitches.OptionOne && layout.Marker != 0) Emitter.WriteBool(StringResources.GetString(922926856), layout.Marker, context, 66);
-        if (ServiceResolver.IsUpTo(FormatVersion.Release132, context)) {
+        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, layout.Anchor, StringResources.GetString(922926886), 10);
         } else Emitter.WritePoint(context, layout.Anchor, StringResources.GetString(922926886), 10);
         // In this range the scale is written whole, with no symbol.
-        if (ServiceResolver.IsBetween(FormatVersion.Release132, FormatVersion.Release142, context)) Emitter.WriteScale(context, layout.Factors, StringResources.GetString(922938009), 41);
-        if (ServiceResolver.IsFrom(FormatVersion.Release20002, context)) {
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context)) Emitter.WriteScale(context, layout.Factors, StringResources.GetString(922938009), 41);
+        if (ServiceResolver.IsFrom(FormatVersion.Release2000, context)) {
             if (FeatureFlags.StrictMode) {
                 Emitter.WriteBitPair(StringResources.GetString(922926873), layout.Symbol, context, 0);
                 Emitter.WriteScale(context, layout.Factors, StringResources.GetString(922938009), 41);
@@ -215,7 +215,7 @@ internal sealed partial class RecordEncoder {
             }
         }
         // Older formats end with Scale only. Newer ones add the offset and the marker.
-        if (ServiceResolver.IsUpTo(FormatVersion.Release132, context)) {
+        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteBitDouble(context, StringResources.GetString(922937997), layout.Scale, 50);
         } else {
             Emitter.WriteRawDouble(context, StringResources.GetString(922937997), layout.Scale, 50);
@@ -223,17 +223,17 @@ internal sealed partial class RecordEncoder {
             Emitter.WriteBool(StringResources.GetString(922926856), layout.Marker, context, 0);
         }
         // This count is written only from Release20042 on and only when the marker is set.
-        if (ServiceResolver.IsFrom(FormatVersion.Release20042, context) && layout.Marker != 0) Emitter.WriteLong(StringResources.GetString(922937778), layout.ChildCount, context, 0);
+        if (ServiceResolver.IsFrom(FormatVersion.Release2004, context) && layout.Marker != 0) Emitter.WriteLong(StringResources.GetString(922937778), layout.ChildCount, context, 0);
         Emitter.WriteHandle(handleContext, layout.Left, StringResources.GetString(922936310), 5, 0);
         // Right and Top are written only in this version range and only with the marker set. Later
         // versions carry the children as a list instead.
-        if (ServiceResolver.IsBetween(FormatVersion.Release132, FormatVersion.Release20002, context) && layout.Marker != 0) {
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, context) && layout.Marker != 0) {
             Emitter.WriteHandle(handleContext, layout.Right, StringResources.GetString(922926780), 4, 0);
             Emitter.WriteHandle(handleContext, layout.Top, StringResources.GetString(922926761), 4, 0);
         }
         // The list length comes from ChildCount, which was written above under the same version
         // and marker test. The count and the list must agree.
-        if (FeatureFlags.HasEntityFlag(FormatVersion.Release20042, context) && layout.Marker != 0) Emitter.WriteHandleList(layout.Children, StringResources.GetString(922926743), context, (int)layout.ChildCount, 4, 0);
+        if (FeatureFlags.HasEntityFlag(FormatVersion.Release2004, context) && layout.Marker != 0) Emitter.WriteHandleList(layout.Children, StringResources.GetString(922926743), context, (int)layout.ChildCount, 4, 0);
         // Bottom depends only on the marker, so it is written in every version whenever Marker is
         // nonzero.
         if (layout.Marker != 0) Emitter.WriteHandle(handleContext, layout.Bottom, StringResources.GetString(922913064), 3, 0);
@@ -250,7 +250,7 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
         OffsetData offset = record.Entries.Header.Payload.OffsetData;
         Emitter.WriteSubclassMarker(StringResources.GetString(922919313), context);
-        if (ServiceResolver.IsUpTo(FormatVersion.Release132, context)) {
+        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, offset.Origin, StringResources.GetString(923214571), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(922924627), offset.OffsetX, 40);
             Emitter.WriteBitDouble(context, StringResources.GetString(922937908), offset.ScaleX, 50);

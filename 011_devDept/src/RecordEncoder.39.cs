@@ -176,7 +176,7 @@ internal sealed partial class RecordEncoder {
         WriteEntityHeader ( context, active, obj, segment.Extent );
         // Release 9 and earlier store the segment endpoints as two-value pairs; later releases use
         // full triples.
-        if ( CodeTables.IsAtOrBelow ( FormatVersion.Release9, context ) ) {
+        if ( CodeTables.IsAtOrBelow ( FormatVersion.R_9, context ) ) {
             BlockEncoder.WriteHeaderPair( context, segment.Start, 13 );
             BlockEncoder.WriteHeaderPair( context, segment.End, 14 );
         }
@@ -187,7 +187,7 @@ internal sealed partial class RecordEncoder {
         BlockEncoder.WriteTriple( context, segment.Extent.Normal, 0 );
         // Release 12 and earlier write Curvature (50) before Length (52); later releases write
         // Length first, with no group code, and then Curvature.
-        if ( CodeTables.IsAtOrBelow ( FormatVersion.Release12, context ) ) {
+        if ( CodeTables.IsAtOrBelow ( FormatVersion.R_12, context ) ) {
             BlockEncoder.WriteRealValue( context, segment.Curvature, StringResources.GetString( 922894092 ), 50 );
             BlockEncoder.WriteRealValue( context, segment.Length, StringResources.GetString( 922894092 ), 52 );
         }

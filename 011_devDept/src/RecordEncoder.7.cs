@@ -299,7 +299,7 @@ internal sealed partial class RecordEncoder {
         Segment5 obj = record.Entries.Item.Entries.SegmentRecord;
         WriteCommonData(context, objectContext, record, obj.Extent);
         _ = FeatureFlags.IsJsonMode;
-        if (ServiceResolver.IsUpToVersion(FormatVersion.Release9, context))
+        if (ServiceResolver.IsUpToVersion(FormatVersion.R_9, context))
         {
             ServiceResolver.ReadPoint3DRaw(ref obj.Start, context, 13);
             ServiceResolver.ReadPoint3DRaw(ref obj.End, context, 14);
@@ -310,7 +310,7 @@ internal sealed partial class RecordEncoder {
             ServiceResolver.ReadPoint3DChecked(ref obj.End, 14, context);
         }
         ServiceResolver.ReadPoint3DChecked(ref obj.Extent.Normal, 0, context);
-        if (ServiceResolver.IsUpToVersion(FormatVersion.Release12, context))
+        if (ServiceResolver.IsUpToVersion(FormatVersion.R_12, context))
         {
             ServiceResolver.ReadDoubleWrapper(ref obj.Curvature, 50, context);
             ServiceResolver.ReadDoubleWrapper(ref obj.Length, 52, context);
