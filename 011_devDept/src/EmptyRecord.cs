@@ -1,6 +1,6 @@
 /// <summary>
 /// Has no members of its own; it carries only what RecordBase defines.
 /// </summary>
-internal sealed class EmptyRecord : RecordBase
+internal sealed partial class EmptyRecord : RecordBase
 {
 }

@@ -16,9 +16,9 @@ internal sealed class HashTableHelpers
 	/// Capacity is at least 15 and doubles until it exceeds capacity*100/75. A request of 15 gives
 	/// limit 20 and 30 slots; 100 gives 200.
 	/// </summary>
-	public static void Initialize(ref dje_zSYTEAP8AUXPEFUBH73MJ6PP6WMJX5M8XUX_ejd table, uint capacity)
+	public static void Initialize(ref ChunkHashTable table, uint capacity)
 	{
-		table = new dje_zSYTEAP8AUXPEFUBH73MJ6PP6WMJX5M8XUX_ejd();
+		table = new ChunkHashTable();
 		if (capacity < 15)
 		{
 			capacity = 15u;
@@ -35,7 +35,7 @@ internal sealed class HashTableHelpers
 	/// Linear probing with wraparound. FirstId 0 marks an empty slot, so key 0 is never found. One
 	/// full cycle without a match returns EmptyKey.
 	/// </summary>
-	public static ulong Lookup(ref dje_zSYTEAP8AUXPEFUBH73MJ6PP6WMJX5M8XUX_ejd table, ulong key)
+	public static ulong Lookup(ref ChunkHashTable table, ulong key)
 	{
 		ulong slot = MixHash(key) % table.Offset;
 		ulong start = slot;
@@ -70,7 +70,7 @@ internal sealed class HashTableHelpers
 	/// True once Length exceeds 75% of Offset. Initialize uses 75 directly, so LoadFactorPercent
 	/// affects only this test.
 	/// </summary>
-	public static bool NeedsGrow(ref dje_zSYTEAP8AUXPEFUBH73MJ6PP6WMJX5M8XUX_ejd table)
+	public static bool NeedsGrow(ref ChunkHashTable table)
 	{
 		return (long)(ulong)(table.Length * 100) / (long)LoadFactorPercent > (long)(ulong)table.Offset;
 	}
@@ -78,9 +78,9 @@ internal sealed class HashTableHelpers
 	/// <summary>
 	/// Doubles the slot count and reinserts every occupied slot. Length is rebuilt by Insert.
 	/// </summary>
-	public static void Grow(ref dje_zSYTEAP8AUXPEFUBH73MJ6PP6WMJX5M8XUX_ejd table)
+	public static void Grow(ref ChunkHashTable table)
 	{
-		dje_zSYTEAP8AUXPEFUBH73MJ6PP6WMJX5M8XUX_ejd previous = table;
+		ChunkHashTable previous = table;
 		uint capacity = table.Offset * 2;
 		table.Chunks = new UlongPair[capacity];
 		if (table.Chunks.Length == 0)
@@ -105,7 +105,7 @@ internal sealed class HashTableHelpers
 	/// Key 0 is ignored because 0 marks empty slots. An existing key gets its value replaced
 	/// without changing Length. Growth is checked only after probing wraps back to the start slot.
 	/// </summary>
-	public static void Insert(ref dje_zSYTEAP8AUXPEFUBH73MJ6PP6WMJX5M8XUX_ejd table, ulong key, ulong value)
+	public static void Insert(ref ChunkHashTable table, ulong key, ulong value)
 	{
 		ulong slot = MixHash(key) % table.Offset;
 		ulong start = slot;

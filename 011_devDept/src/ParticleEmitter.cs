@@ -190,7 +190,7 @@ internal sealed class ColorPalette {
     }
 }
 
-internal sealed class RenderState : ISurfaceKeyAccessor {
+internal sealed class RenderStateRecord : ISurfaceKeyAccessor {
     private ChunkData handle;
     public uint Blend;
     public uint DepthMode;
@@ -209,7 +209,7 @@ internal sealed class RenderState : ISurfaceKeyAccessor {
     }
 }
 
-internal sealed class ChunkTable {
+internal sealed class ChunkHashTable {
     public UlongPair[] Chunks;
     public uint Offset;
     public uint Length;

@@ -29,7 +29,7 @@ internal struct UlongPair
 /// Holds managed strings, so it cannot be copied as a blittable block like the sequential native
 /// structs.
 /// </summary>
-internal struct RecordHeader
+internal struct DocumentHeaderRecord
 {
 	public uint Version;
 	public string Title;

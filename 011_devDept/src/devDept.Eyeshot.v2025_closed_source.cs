@@ -129,7 +129,7 @@ internal sealed class Transform
 /// This is a struct that holds references, so a copy shares the Samples array and Matrix instance
 /// with the original. Only the handle and the scalar fields are copied separately.
 /// </summary>
-internal struct SampleHeader : ISurfaceKeyAccessor
+internal struct SampleHeader2 : ISurfaceKeyAccessor
 {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   private ChunkData handle;

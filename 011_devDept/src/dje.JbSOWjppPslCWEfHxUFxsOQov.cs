@@ -1,7 +1,7 @@
 /// <summary>
 /// Adds no members; it exists as a RecordBase with nothing of its own.
 /// </summary>
-internal sealed class EmptyRecord : RecordBase
+internal sealed partial class EmptyRecord : RecordBase
 {
 	public EmptyRecord()
 	{
