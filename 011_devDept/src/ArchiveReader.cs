@@ -104,7 +104,7 @@ sealed class ArchiveReader
         if (CharComparer.CompareCharsLimited(hdr.Ident, StringResources.GetString(922955973).ToCharArray(), 8) != 0) { throw new Exception(); }
         if (hdr.Major > 1) { throw new Exception(); }
         if (hdr.Major == 1 && hdr.Minor > 0) { throw new Exception(); }
-        if (hdr.Size != midi.GetLength(PagedFile.AddressSpace.Eof)) { throw new Exception(); }
+        if (hdr.Size != midi.GetLength(PagedFile.AddressSpace.Physical)) { throw new Exception(); }
         if (hdr.Major != 0 && hdr.Free != 1024UL) { throw new Exception(); }
     }
 

@@ -94,7 +94,7 @@ internal sealed class BufferPool
 				oldestUse = candidate.LastUse;
 			}
 		}
-		LoadSlot(oldest, key, PagedFile.AddressSpace.Begin);
+		LoadSlot(oldest, key, PagedFile.AddressSpace.Logical);
 		data = Slots[oldest].Data;
 		VertexRef handle = new VertexRef(this, (uint)oldest);
 		OpenCount++;
@@ -124,7 +124,7 @@ internal sealed class BufferPool
 		{
 			Source.FileHandle = new FileStream(Source.FilePath, FileMode.Open, FileAccess.Read);
 		}
-		Source.SeekTo(key, PagedFile.AddressSpace.Begin);
+		Source.SeekTo(key, PagedFile.AddressSpace.Logical);
 		byte[] buffer = new byte[4];
 		Source.ReadBytes(ref buffer, 4L, 0L);
 		using (MemoryStream memoryStream = new MemoryStream(buffer))
@@ -147,7 +147,7 @@ internal sealed class BufferPool
 			Source.FileHandle = new FileStream(Source.FilePath, FileMode.Open, FileAccess.Read);
 		}
 		slot.Data = new byte[checkpoint.Length + 1];
-		Source.SeekTo(key, PagedFile.AddressSpace.Begin);
+		Source.SeekTo(key, PagedFile.AddressSpace.Logical);
 		Source.ReadBytes(ref slot.Data, checkpoint.Length + 1, 0L);
 		// Only formats 0, 1 and 2 are accepted; any other format throws after the data has been
 		// read.

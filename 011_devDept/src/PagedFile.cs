@@ -3,6 +3,24 @@ using System.IO;
 
 internal sealed partial class PagedFile
 {
+	/// <summary>
+	/// Logical offsets count data bytes only; physical offsets count every byte of the file,
+	/// including the 4-byte CRC trailer that ends each 1024-byte page.
+	/// </summary>
+	internal enum AddressSpace
+	{
+		Logical,
+		Physical
+	}
+
+	/// <summary>
+	/// Only OC_READ_ONLY (0) opens the file.
+	/// </summary>
+	internal enum OpenMode
+	{
+		OC_READ_ONLY
+	}
+
 	public string FilePath;
 
 	private int checkPercent = 100;
@@ -42,7 +60,7 @@ internal sealed partial class PagedFile
 		}
 		else
 		{
-			physicalLength = SeekBuffer(0L, ReadKind.krd);
+			physicalLength = SeekBuffer(0L, ReadKind.ModeTwo);
 		}
 
 		logicalLength = LogicalOffset(physicalLength);
@@ -161,7 +179,7 @@ internal sealed partial class PagedFile
 			rhsTree.Major = binaryReader.ReadUInt32();
 			rhsTree.Minor = binaryReader.ReadUInt32();
 			rhsTree.Size = binaryReader.ReadUInt64();
-			rhsTree.dje_zVEALEQ3EKY47PN2_ejd = binaryReader.ReadUInt64();
+			rhsTree.RootAddress = binaryReader.ReadUInt64();
 			rhsTree.Used = binaryReader.ReadUInt64();
 			rhsTree.Free = binaryReader.ReadUInt64();
 			input.Close();
@@ -200,7 +218,7 @@ internal sealed partial class PagedFile
 	public void TouchPage(ulong pageOrBlock_Addr, AddressSpace pibFlag, FileStream binary_writer)
 	{
 		long virtualAddress = ((pibFlag != AddressSpace.Physical) ? ((long)PhysicalOffset(pageOrBlock_Addr)) : ((long)pageOrBlock_Addr));
-		SeekBuffer(virtualAddress, ReadKind.kre);
+		SeekBuffer(virtualAddress, ReadKind.ModeNone);
 	}
 
 	public void SplitOffset(ref ulong page, ref long offset, AddressSpace flag)

@@ -27,22 +27,22 @@ internal sealed class SeekableBuffer
 
     public bool Seek(ulong off, int whence)
     {
-        if (whence == ReadKind.Current /* cur */)
+        if (whence == ReadKind.ModeOne /* cur */)
         {
             idx += off;
         }
-        else if (whence == ReadKind.Begin /* set */)
+        else if (whence == ReadKind.ModeNone /* set */)
         {
             idx = off;
         }
-        else if (whence == ReadKind.End /* end */)
+        else if (whence == ReadKind.ModeTwo /* end */)
         {
             // End seeks count backwards from max.
             idx = max - off;
         }
 
         // Any Current seek ends by moving to max and returning false, whatever off was.
-        if (whence == ReadKind.Current)
+        if (whence == ReadKind.ModeOne)
         {
             idx = max;
             return false;

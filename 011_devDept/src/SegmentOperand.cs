@@ -68,7 +68,7 @@ internal sealed class SegmentOperand : ArchiveNode
 		ArchiveReader reader = Archive;
 		// The data starts after a header of PackedHeader.Alignment bytes, so that is added to the
 		// segment offset.
-		reader.Handle.SeekTo(offset + PackedHeader.Alignment + (ulong)position, PagedFile.AddressSpace.Absolute);
+		reader.Handle.SeekTo(offset + PackedHeader.Alignment + (ulong)position, PagedFile.AddressSpace.Physical);
 		reader.Handle.ReadBytes(ref buffer, count, 0L);
 	}
 }

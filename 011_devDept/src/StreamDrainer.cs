@@ -57,7 +57,7 @@ internal sealed class StreamDrainer
 		long toRead = System.Math.Min(requested, available);
 		// Seeking before every read keeps the range correct even if the file was moved elsewhere
 		// in between.
-		file.SeekTo(position, PagedFile.AddressSpace.Begin);
+		file.SeekTo(position, PagedFile.AddressSpace.Logical);
 		file.ReadBytes(ref buffer, toRead, 0L);
 		position += (ulong)toRead;
 		return toRead;
