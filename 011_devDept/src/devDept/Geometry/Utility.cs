@@ -1,0 +1,309 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+
+namespace devDept.Geometry
+{
+	/// <summary>
+	/// Number parsing, comparisons with tolerance, angle conversion and small list helpers.
+	/// </summary>
+	public partial class Utility
+	{
+		/// <summary>Coordinate axis to probe along.</summary>
+		public enum ProbeMode
+		{
+			/// <summary>No axis.</summary>
+			Undefined,
+			/// <summary>X axis.</summary>
+			X,
+			/// <summary>Y axis.</summary>
+			Y,
+			/// <summary>Z axis.</summary>
+			Z
+		}
+
+		/// <summary>Parses a number written with the invariant culture.</summary>
+		public static double DoubleParse(string s)
+		{
+			return double.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Parses a number written with the invariant culture; false when it is not one.</summary>
+		public static bool DoubleTryParse(string s, out double value)
+		{
+			return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+		}
+
+		/// <summary>Parses a single precision number written with the invariant culture.</summary>
+		public static float FloatParse(string s)
+		{
+			return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>True when the two values differ by no more than the tolerance.</summary>
+		public static bool AreEqual(double a, double b, double tolerance = 1e-12)
+		{
+			return Math.Abs(a - b) <= tolerance;
+		}
+
+		/// <summary>0 when the values differ by no more than the tolerance, else -1 when a &lt; b and 1 when a &gt; b.</summary>
+		public static int Compare(double tolerance, double a, double b)
+		{
+			if (Math.Abs(a - b) <= tolerance)
+				return 0;
+			return a < b ? -1 : 1;
+		}
+
+		/// <summary>-1, 0 or 1 as a is less than, equal to or greater than b, exactly.</summary>
+		public static int CompareWithoutTolerance(double a, double b)
+		{
+			return a < b ? -1 : a > b ? 1 : 0;
+		}
+
+		/// <summary>Degrees to radians.</summary>
+		public static double DegToRad(double degrees)
+		{
+			return degrees * Math.PI / 180;
+		}
+
+		/// <summary>Radians to degrees.</summary>
+		public static double RadToDeg(double radians)
+		{
+			return radians * 180 / Math.PI;
+		}
+
+		/// <summary>The value limited to [min, max].</summary>
+		public static double Clamp(double value, double min, double max)
+		{
+			return value < min ? min : value > max ? max : value;
+		}
+
+		/// <summary>Limits a value to [min, max] in place.</summary>
+		public static void LimitRange<T>(T min, ref T value, T max) where T : IComparable<T>
+		{
+			if (value.CompareTo(min) < 0)
+				value = min;
+			else if (value.CompareTo(max) > 0)
+				value = max;
+		}
+
+		/// <summary>Exchanges two values.</summary>
+		public static void Swap<T>(ref T a, ref T b)
+		{
+			T t = a;
+			a = b;
+			b = t;
+		}
+
+		/// <summary>The next node, or the first one after the last.</summary>
+		public static LinkedListNode<T> CircularNext<T>(LinkedListNode<T> node)
+		{
+			return node.Next ?? node.List.First;
+		}
+
+		/// <summary>The previous node, or the last one before the first.</summary>
+		public static LinkedListNode<T> CircularPrevious<T>(LinkedListNode<T> node)
+		{
+			return node.Previous ?? node.List.Last;
+		}
+
+		/// <summary>
+		/// Grows min and max (in place) to include the first count points, transformed first
+		/// when a transformation is given. Z is used when the points and the bounds are 3D.
+		/// </summary>
+		public static void UpdateMinMax<T>(Transformation transformation, IList<T> points, int count, T min, T max) where T : Point2D
+		{
+			Point3D min3 = min as Point3D, max3 = max as Point3D;
+			for (int i = 0; i < count; i++)
+			{
+				Point2D p = points[i];
+				if (transformation != null)
+					p = p is Point3D p3 ? transformation * p3 : transformation * p;
+				if (p.X < min.X) min.X = p.X;
+				if (p.X > max.X) max.X = p.X;
+				if (p.Y < min.Y) min.Y = p.Y;
+				if (p.Y > max.Y) max.Y = p.Y;
+				if (min3 != null && p is Point3D q)
+				{
+					if (q.Z < min3.Z) min3.Z = q.Z;
+					if (q.Z > max3.Z) max3.Z = q.Z;
+				}
+			}
+		}
+
+		/// <summary>True when the point lies inside the polygon (even-odd rule; the closing edge is implied).</summary>
+		public static bool PointInPolygon(Point2D point, IList<Point2D> polygon)
+		{
+			bool inside = false;
+			int n = polygon.Count;
+			for (int i = 0, j = n - 1; i < n; j = i++)
+			{
+				Point2D a = polygon[i], b = polygon[j];
+				if ((a.Y > point.Y) != (b.Y > point.Y) && point.X < (b.X - a.X) * (point.Y - a.Y) / (b.Y - a.Y) + a.X)
+					inside = !inside;
+			}
+			return inside;
+		}
+
+		/// <summary>True when the polygon (in XY) runs clockwise, by the sign of its area.</summary>
+		public static bool IsOrientedClockwise(IList<Point2D> polygon)
+		{
+			double area = 0;
+			int n = polygon.Count;
+			for (int i = 0, j = n - 1; i < n; j = i++)
+				area += (polygon[i].X - polygon[j].X) * (polygon[i].Y + polygon[j].Y);
+			return area > 0;
+		}
+
+		/// <summary>
+		/// Intersection of the lines p0 + alf0 t0 and p2 + alf2 t2 (the closest point on the first
+		/// line when they are skew). Returns 0, or 1 when the lines are parallel.
+		/// </summary>
+		public static int Intersect3DLines(Point3D p0, Vector3D t0, Point3D p2, Vector3D t2, out double alf0, out double alf2, out Point3D p1)
+		{
+			alf0 = alf2 = 0;
+			p1 = null;
+			if (!Segment3D.Intersection(new Segment3D(p0, p0 + t0), new Segment3D(p2, p2 + t2), true, out p1, out Point3D _, out alf0, out alf2))
+				return 1;
+			return 0;
+		}
+
+		/// <summary>Parses an IGES number, whose exponent may be written with D.</summary>
+		public static double DoubleParseIges(string s)
+		{
+			return DoubleParse(s.Trim().Replace('D', 'E').Replace('d', 'e'));
+		}
+
+		/// <summary>True when the ranges [a0, a1] and [b0, b1] (ends in any order) overlap or are within tolerance of touching.</summary>
+		public static bool DoOverlapOrTouch(double a0, double a1, double b0, double b1, double tolerance)
+		{
+			return Math.Max(a0, a1) >= Math.Min(b0, b1) - tolerance && Math.Max(b0, b1) >= Math.Min(a0, a1) - tolerance;
+		}
+
+		/// <summary>Grows min and max (in place) to include a point.</summary>
+		public static void UpdateMinMaxQuick(Point3D p, Point3D min, Point3D max)
+		{
+			if (p.X < min.X) min.X = p.X;
+			if (p.X > max.X) max.X = p.X;
+			if (p.Y < min.Y) min.Y = p.Y;
+			if (p.Y > max.Y) max.Y = p.Y;
+			if (p.Z < min.Z) min.Z = p.Z;
+			if (p.Z > max.Z) max.Z = p.Z;
+		}
+
+		/// <summary>The axis aligned box of the points (both corners at double.MaxValue and MinValue when there are none).</summary>
+		public static void ComputeBoundingBox(IList<Point3D> points, out Point3D min, out Point3D max)
+		{
+			min = Point3D.MaxValue;
+			max = Point3D.MinValue;
+			foreach (Point3D p in points)
+				if (p != null)
+					UpdateMinMaxQuick(p, min, max);
+		}
+
+		/// <summary>The eight corners of a box: the min face (Z = min.Z) counterclockwise from min, then the max face.</summary>
+		public static Point3D[] GetBoundingBoxCorners(Point3D min, Point3D max)
+		{
+			return new Point3D[]
+			{
+				new Point3D(min.X, min.Y, min.Z), new Point3D(max.X, min.Y, min.Z), new Point3D(max.X, max.Y, min.Z), new Point3D(min.X, max.Y, min.Z),
+				new Point3D(min.X, min.Y, max.Z), new Point3D(max.X, min.Y, max.Z), new Point3D(max.X, max.Y, max.Z), new Point3D(min.X, max.Y, max.Z)
+			};
+		}
+
+		/// <summary>The common box of two boxes and its size (negative extents where they do not overlap).</summary>
+		public static Size3D IntersectionBox(Point3D min1, Point3D max1, Point3D min2, Point3D max2, out Point3D min, out Point3D max)
+		{
+			min = new Point3D(Math.Max(min1.X, min2.X), Math.Max(min1.Y, min2.Y), Math.Max(min1.Z, min2.Z));
+			max = new Point3D(Math.Min(max1.X, max2.X), Math.Min(max1.Y, max2.Y), Math.Min(max1.Z, max2.Z));
+			return new Size3D(min, max);
+		}
+
+		/// <summary>The colour as red, green, blue and alpha from 0 to 1.</summary>
+		public static float[] ColorToFloatArray(Color color)
+		{
+			return new float[] { color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f };
+		}
+
+		/// <summary>The points without those equal (within the tolerance, in X, Y and Z for 3D points) to the one before.</summary>
+		public static T[] RemoveDuplicates<T>(IList<T> points, double tolerance = 0) where T : Point2D
+		{
+			List<T> result = new List<T>(points.Count);
+			foreach (T p in points)
+			{
+				if (result.Count > 0)
+				{
+					T last = result[result.Count - 1];
+					bool same = last is Point3D a && p is Point3D b ? Point3D.AreEqual(a, b, tolerance) : Point2D.AreEqual(last, p, tolerance);
+					if (same)
+						continue;
+				}
+				result.Add(p);
+			}
+			return result.ToArray();
+		}
+
+		/// <summary>
+		/// The distinct edges of the triangles, listed by their smaller vertex index: each edge keeps
+		/// its larger vertex (V2) and the first two triangles that use it (Mum, Dad). Returns the edge count.
+		/// </summary>
+		public static int GetEdgesWithoutDuplicates(IList<IndexTriangle> triangles, int vertexCount, out LinkedList<SharedEdge>[] edges)
+		{
+			edges = new LinkedList<SharedEdge>[vertexCount];
+			for (int i = 0; i < vertexCount; i++)
+				edges[i] = new LinkedList<SharedEdge>();
+			int count = 0;
+			for (int i = 0; i < triangles.Count; i++)
+			{
+				IndexTriangle t = triangles[i];
+				count += AddSharedEdge(edges, t.V1, t.V2, i) + AddSharedEdge(edges, t.V2, t.V3, i) + AddSharedEdge(edges, t.V3, t.V1, i);
+			}
+			return count;
+		}
+
+		/// <summary>The distinct edges of the triangles, each from its smaller to its larger vertex index.</summary>
+		public static IndexLine[] GetEdgesWithoutDuplicates(IList<IndexTriangle> triangles, int vertexCount)
+		{
+			IndexLine[] result = new IndexLine[GetEdgesWithoutDuplicates(triangles, vertexCount, out LinkedList<SharedEdge>[] edges)];
+			int k = 0;
+			for (int i = 0; i < edges.Length; i++)
+				foreach (SharedEdge e in edges[i])
+					result[k++] = new IndexLine(i, e.V2);
+			return result;
+		}
+
+		/// <summary>Records triangle t on the edge (a, b); returns 1 when the edge is new.</summary>
+		private static int AddSharedEdge(LinkedList<SharedEdge>[] edges, int a, int b, int t)
+		{
+			int min = Math.Min(a, b), max = Math.Max(a, b);
+			foreach (SharedEdge e in edges[min])
+			{
+				if (e.V2 == max)
+				{
+					if (e.Dad == -1 && e.Mum != t)
+						e.Dad = t;
+					return 0;
+				}
+			}
+			edges[min].AddLast(new SharedEdge { V2 = max, Mum = t });
+			return 1;
+		}
+
+		/// <summary>Metres per unit of each linear unit, in the order of <see cref="linearUnitsType"/> (1 for Unitless).</summary>
+		private static readonly double[] MetersPerUnit =
+		{
+			1, 0.0254, 0.3048, 1609.344, 0.001, 0.01, 1, 1000, 0.0254e-6, 0.0254e-3, 0.9144,
+			1e-10, 1e-9, 1e-6, 0.1, 10, 100, 1e9, 149597870700, 9460730472580800, 3.0856775814913673e16,
+			1200.0 / 3937, 1
+		};
+
+		/// <summary>The factor that converts a length in the first units to the second.</summary>
+		public static double GetLinearUnitsConversionFactor(linearUnitsType from, linearUnitsType to)
+		{
+			if (from == to || from == linearUnitsType.Unitless || to == linearUnitsType.Unitless || from == linearUnitsType.Undefined || to == linearUnitsType.Undefined)
+				return 1;
+			return MetersPerUnit[(int)from] / MetersPerUnit[(int)to];
+		}
+	}
+}
