@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
+
+namespace devDept.Eyeshot
+{
+	/// <summary>
+	/// The layers of a model, reached by index or by name (ignoring case). The first layer is the
+	/// default one, given to entities whose layer is missing.
+	/// </summary>
+	[Serializable]
+	public class LayerKeyedCollection : EyeshotKeyedCollection<Layer>
+	{
+		public LayerKeyedCollection() : base(StringComparer.OrdinalIgnoreCase)
+		{
+		}
+
+		public LayerKeyedCollection(IEnumerable<Layer> collection) : base(collection, StringComparer.OrdinalIgnoreCase)
+		{
+		}
+
+		protected override string GetKeyForItem(Layer item)
+		{
+			return item.Name;
+		}
+
+		/// <summary>
+		/// Gets the name of the default layer, the first one; empty when there is no layer.
+		/// </summary>
+		public string GetDefaultLayerName()
+		{
+			return Count > 0 ? this[0].Name : string.Empty;
+		}
+
+		/// <summary>
+		/// Tells whether the default layer (the first) is visible; true when there is no layer.
+		/// </summary>
+		internal bool SelectedLayerStaysOn()
+		{
+			return Count == 0 || this[0].Visible;
+		}
+
+		/// <summary>
+		/// Makes sure the layer of <paramref name="entity"/> is in the collection: an entity with no
+		/// layer goes on the default one, and a layer named by the entity but missing is added,
+		/// visible as given by <paramref name="visible"/>.
+		/// </summary>
+		internal void SelectLayerAccordingToEntityLayerName(Entity entity, bool visible)
+		{
+			if (string.IsNullOrEmpty(entity.LayerName))
+				entity.LayerName = GetDefaultLayerName();
+			else if (!Contains(entity.LayerName))
+				Add(new Layer(entity.LayerName, System.Drawing.Color.Black, visible));
+		}
+
+		/// <summary>
+		/// Puts <paramref name="entity"/> on the default layer when its layer is not in the collection.
+		/// </summary>
+		internal void CheckAndFixDefaultLayerName(Entity entity)
+		{
+			if (string.IsNullOrEmpty(entity.LayerName) || !Contains(entity.LayerName))
+				entity.LayerName = GetDefaultLayerName();
+		}
+	}
+}
