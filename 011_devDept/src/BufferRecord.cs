@@ -16,7 +16,7 @@ internal sealed class BufferRecord
 	public uint Offset;
 	public uint Length;
 	public char[] Buffer;
-	public CharacterMap Owner;
+	public Frame2 Owner;
 	public TextBlockData[] Children;
 	public BufferRecord()
 	{

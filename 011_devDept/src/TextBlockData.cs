@@ -41,7 +41,7 @@ internal struct TextBlockData
 	/// <summary>
 	/// H
 	/// </summary>
-	public CharacterMap Font;
+	public Frame2 Font;
 	/// <summary>
 	/// Marshalled as an inline array of exactly 8 chars; a managed array of another length will not
 	/// match the native size.

@@ -1063,7 +1063,7 @@ internal sealed class SearchNode
     public long Offset;
     public long Length;
     public char[] Label;
-    public CharacterMap Data;
+    public Frame2 Data;
     public CounterSnapshot[] Children;
     public SearchNode Parent;
 }

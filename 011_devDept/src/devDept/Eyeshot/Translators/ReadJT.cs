@@ -93,7 +93,7 @@ namespace devDept.Eyeshot.Translators {
                 }
                 // References name their target block, which may be added later in the loop.
                 foreach (var entry in group.Entries()) {
-                    block.Entities.Add(new BlockReference(entry.GetTransform(), entry.GetName()));
+                    block.Entities.Add(new BlockReference(entry.GetTransformation(), entry.GetName()));
                 }
             }
         }
