@@ -8,7 +8,7 @@ using System.Linq;
 /// A two-node element: the node ids live in Nodes, and the static helpers take an offset into a
 /// shared node array so that they can also work on packed arrays.
 /// </summary>
-internal sealed class Segment2 : tq
+internal sealed class Segment2 : ElementBase
 {
 	public enum SegmentCounts
 	{
@@ -67,7 +67,7 @@ internal sealed class Segment2 : tq
 		this.Nodes = ArrayHelpers.ReadUintArray(offset, source, 2u);
 	}
 
-	public override uint __n5968f3caec69f550a2d55a08()
+	public override uint GetVertexCount()
 	{
 		return Convert.ToUInt32(Segment2.SegmentCounts.NBR_NODES);
 	}

@@ -56,7 +56,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
 
     /// <summary>Returns the amount of boundaries.</summary>
     /// <returns>Amount of boundaries.</returns>
-    public override uint __n5968f3caec69f550a2d55a08()
+    public override uint GetVertexCount()
     {
         return Convert.ToUInt32(TriangleSizes.NBR_BOUNDARIES);
     }
