@@ -23,7 +23,7 @@ internal sealed class PathSearch
 		{
 			uint offset = elements.RowOffset(current);
 			uint sideCount = new TetraElement().nuj(offset);
-			uint start = criteria.lvx();
+			uint start = criteria.GetStart();
 			// Criteria may hand out a start larger than the side count; folding it keeps the side
 			// scan inside this element.
 			if (start >= sideCount)

@@ -141,7 +141,7 @@ internal class PathSolver : DomainGraph
 		// instance.
 		Random.Seed2(1);
 
-		Sampler.lvw(Random);
+		Sampler.SetRandom(Random);
 
 		Potential.__ncc8df53a1b150b0b968bba83();
 
