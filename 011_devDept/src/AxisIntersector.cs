@@ -29,7 +29,7 @@ internal class AxisIntersector
     {
         intersection = -1;
 
-        if (Axis == AxisKind.Horizontal)
+        if (Axis == AxisKind.U)
         {
             // Swapping X and Y lets one vertical-line routine serve horizontal lines too.
             Utility.Swap(ref x0, ref y0);
@@ -58,7 +58,7 @@ internal class AxisIntersector
 
     public Point2D ToPoint(double value)
     {
-        if (Axis != AxisKind.Horizontal)
+        if (Axis != AxisKind.U)
             return new Point2D(Coordinate, value);
 
         return new Point2D(value, Coordinate);

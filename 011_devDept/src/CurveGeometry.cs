@@ -82,7 +82,7 @@ internal sealed class CurveGeometry
       {
         // Each part gets bulge tan(sweep/4). Example: splitting a semicircle at its midpoint gives
         // two quarter arcs with bulge tan(π/8) ≈ 0.414.
-        Vector2 center = ComputeArcCenter(segment, next).xxz;
+        Vector2 center = ComputeArcCenter(segment, next).Center;
         double pointAngle = PlanarOps.DirectionAngle(center, point);
         double firstBulge = Math.Tan(AngleMath.AngleDelta(PlanarOps.DirectionAngle(center, segment.GetOrigin()), pointAngle) / 4.0);
         double endAngle = PlanarOps.DirectionAngle(center, next.GetOrigin());
@@ -178,7 +178,7 @@ internal sealed class CurveGeometry
     ArcGeometry arc = ComputeArcCenter(start, end);
     // The radius vector turned 90°, so its length equals the radius. Example: centre (0,0), point
     // (1,0), counterclockwise gives (0,1).
-    return start.IsCounterClockwise() ? new Vector2(-(point.GetY() - arc.xxz.GetY()), point.GetX() - arc.xxz.GetX()) : new Vector2(point.GetY() - arc.xxz.GetY(), -(point.GetX() - arc.xxz.GetX()));
+    return start.IsCounterClockwise() ? new Vector2(-(point.GetY() - arc.Center.GetY()), point.GetX() - arc.Center.GetX()) : new Vector2(point.GetY() - arc.Center.GetY(), -(point.GetX() - arc.Center.GetX()));
   }
 
   /// <summary>
@@ -200,15 +200,15 @@ internal sealed class CurveGeometry
       return PlanarOps.ProjectOntoSegment(start.GetOrigin(), end.GetOrigin(), point);
     ArcGeometry arc = ComputeArcCenter(start, end);
     // Every point of the arc is equally near the centre, so the start is returned.
-    if (Vector2.AreEqual(point, arc.xxz))
+    if (Vector2.AreEqual(point, arc.Center))
       return start.GetOrigin();
     // The radial projection lands on the arc only inside its angular wedge. Otherwise the nearest
     // endpoint wins, and a tie goes to the end.
-    if (PlanarOps.IsInsideWedge(arc.xxz, start.GetOrigin(), end.GetOrigin(), start.GetBulge(), point))
+    if (PlanarOps.IsInsideWedge(arc.Center, start.GetOrigin(), end.GetOrigin(), start.GetBulge(), point))
     {
-      Vector2 direction = Vector2.Subtract(point, arc.xxz);
+      Vector2 direction = Vector2.Subtract(point, arc.Center);
       Vector2.Normalize(direction);
-      return Vector2.Add(Vector2.Scale(direction, arc.xxy), arc.xxz);
+      return Vector2.Add(Vector2.Scale(direction, arc.Radius), arc.Center);
     }
     return PlanarOps.SquaredDistance(start.GetOrigin(), point) < PlanarOps.SquaredDistance(end.GetOrigin(), point) ? start.GetOrigin() : end.GetOrigin();
   }
@@ -334,10 +334,10 @@ internal sealed class CurveGeometry
     if (start.GetSegmentKind() == 0)
       return Math.Sqrt(PlanarOps.SquaredDistance(start.GetOrigin(), end.GetOrigin()));
     ArcGeometry arc = ComputeArcCenter(start, end);
-    double startAngle = PlanarOps.DirectionAngle(arc.xxz, start.GetOrigin());
-    double endAngle = PlanarOps.DirectionAngle(arc.xxz, end.GetOrigin());
+    double startAngle = PlanarOps.DirectionAngle(arc.Center, start.GetOrigin());
+    double endAngle = PlanarOps.DirectionAngle(arc.Center, end.GetOrigin());
     // Length is radius × |sweep|. Example: a semicircle of radius 1 gives π.
-    return Math.Abs(arc.xxy * AngleMath.AngleDelta(startAngle, endAngle));
+    return Math.Abs(arc.Radius * AngleMath.AngleDelta(startAngle, endAngle));
   }
 
   /// <summary>Returns the segment's middle point.</summary>
@@ -357,12 +357,12 @@ internal sealed class CurveGeometry
     if (start.GetSegmentKind() == 0)
       return PlanarOps.Midpoint(start.GetOrigin(), end.GetOrigin());
     ArcGeometry arc = ComputeArcCenter(start, end);
-    double startAngle = PlanarOps.DirectionAngle(arc.xxz, start.GetOrigin());
-    double endAngle = PlanarOps.DirectionAngle(arc.xxz, end.GetOrigin());
+    double startAngle = PlanarOps.DirectionAngle(arc.Center, start.GetOrigin());
+    double endAngle = PlanarOps.DirectionAngle(arc.Center, end.GetOrigin());
     // Steps half the sweep from the start in the arc's winding direction.
     double halfSpan = Math.Abs(AngleMath.AngleDelta(startAngle, endAngle) / 2.0);
     double midAngle = start.IsCounterClockwise() ? startAngle + halfSpan : startAngle - halfSpan;
-    return PlanarOps.PolarOffset(arc.xxy, arc.xxz, midAngle);
+    return PlanarOps.PolarOffset(arc.Radius, arc.Center, midAngle);
   }
 
   /// <summary>
@@ -418,7 +418,7 @@ internal sealed class CurveGeometry
     {
       ArcGeometry firstArc = ComputeArcCenter(first, firstEnd);
       ArcGeometry secondArc = ComputeArcCenter(second, secondEnd);
-      SolverState state = QuadraticSolver.IntersectCircles(firstArc.xxy, firstArc.xxz, secondArc.xxy, secondArc.xxz);
+      SolverState state = QuadraticSolver.IntersectCircles(firstArc.Radius, firstArc.Center, secondArc.Radius, secondArc.Center);
       switch (state.Model)
       {
         case Config.None:
@@ -463,7 +463,7 @@ internal sealed class CurveGeometry
         case Config.Coincident:
           // Both arcs lie on the same circle. The second span is re-expressed in the first's
           // direction, and sameDirection says whether its start is still second's origin.
-          Tuple<double, double> firstAngles = ComputeAngles(first.GetOrigin(), firstArc.xxz, first.GetBulge());
+          Tuple<double, double> firstAngles = ComputeAngles(first.GetOrigin(), firstArc.Center, first.GetBulge());
           bool @out;
           Tuple<double, double> secondAngles = ComputeAngleSpan(first, second, secondEnd, secondArc, out @out);
           double firstEndAngle = firstAngles.Item1 + firstAngles.Item2;
@@ -733,7 +733,7 @@ internal sealed class CurveGeometry
   internal static Arc BuildArc(BulgedSegment start, BulgedSegment end)
   {
     // The plane passes through the centre and both ends.
-    Point3D center = RegionBoolean.ToPoint3D(ComputeArcCenter(start, end).xxz);
+    Point3D center = RegionBoolean.ToPoint3D(ComputeArcCenter(start, end).Center);
     Point3D point1 = RegionBoolean.ToPoint3D(start);
     Point3D point2 = RegionBoolean.ToPoint3D(end);
     Plane plane = new Plane(center, point1, point2);
@@ -780,7 +780,7 @@ internal sealed class CurveGeometry
     ArcGeometry secondArc)
   {
     // The point counts only if it lies within the angular wedge of both arcs.
-    return PlanarOps.IsInsideWedge(firstArc.xxz, firstStart.GetOrigin(), firstEnd.GetOrigin(), firstStart.GetBulge(), point) && PlanarOps.IsInsideWedge(secondArc.xxz, secondStart.GetOrigin(), secondEnd.GetOrigin(), secondStart.GetBulge(), point);
+    return PlanarOps.IsInsideWedge(firstArc.Center, firstStart.GetOrigin(), firstEnd.GetOrigin(), firstStart.GetBulge(), point) && PlanarOps.IsInsideWedge(secondArc.Center, secondStart.GetOrigin(), secondEnd.GetOrigin(), secondStart.GetBulge(), point);
   }
 
   internal static Tuple<double, double> ComputeAngleSpan(
@@ -793,12 +793,12 @@ internal sealed class CurveGeometry
     if (first.IsClockwise() == secondStart.IsClockwise())
     {
       sameDirection = true;
-      return ComputeAngles(secondStart.GetOrigin(), secondArc.xxz, secondStart.GetBulge());
+      return ComputeAngles(secondStart.GetOrigin(), secondArc.Center, secondStart.GetBulge());
     }
     sameDirection = false;
     // For opposite windings, the second arc is traversed from its end with the bulge negated, so
     // both spans run the same way.
-    return ComputeAngles(secondEnd.GetOrigin(), secondArc.xxz, -secondStart.GetBulge());
+    return ComputeAngles(secondEnd.GetOrigin(), secondArc.Center, -secondStart.GetBulge());
   }
 
   internal static void IntersectLines(
@@ -811,9 +811,9 @@ internal sealed class CurveGeometry
     ArcGeometry arc = ComputeArcCenter(arcStart, arcEnd);
     // Radius and centre are rounded to 12 decimals before solving, so the roots belong to the
     // rounded circle.
-    arc.xxy = Math.Round(arc.xxy, 12);
-    arc.xxz = new Vector2(Math.Round(arc.xxz.GetX(), 12), Math.Round(arc.xxz.GetY(), 12));
-    LineCircleResult roots = LineCircleSolver.IntersectLineCircle(lineStart, lineEnd, arc.xxy, arc.xxz);
+    arc.Radius = Math.Round(arc.Radius, 12);
+    arc.Center = new Vector2(Math.Round(arc.Center.GetX(), 12), Math.Round(arc.Center.GetY(), 12));
+    LineCircleResult roots = LineCircleSolver.IntersectLineCircle(lineStart, lineEnd, arc.Radius, arc.Center);
     // Index is the number of line-circle roots, and Offset and Weight are their line parameters.
     if (roots.Index == 0)
     {
@@ -871,6 +871,6 @@ internal sealed class CurveGeometry
     if (parameter + 1E-08 < 0.0 || parameter > 1.00000001)
       return Tuple.Create<bool, Vector2>(false, new Vector2(2));
     Vector2 point = PlanarOps.Interpolate(lineStart, lineEnd, parameter);
-    return Tuple.Create<bool, Vector2>(PlanarOps.IsInsideWedge(arc.xxz, arcStart.GetOrigin(), arcEnd.GetOrigin(), arcStart.GetBulge(), point), point);
+    return Tuple.Create<bool, Vector2>(PlanarOps.IsInsideWedge(arc.Center, arcStart.GetOrigin(), arcEnd.GetOrigin(), arcStart.GetBulge(), point), point);
   }
 }

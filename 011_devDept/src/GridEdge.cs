@@ -16,9 +16,9 @@ internal sealed class GridEdge
 		this.Coordinate = coordinate;
 		// A horizontal edge puts Span on x and a vertical edge puts it on y. Supplied endpoints
 		// are reused rather than created again.
-		this.StartEndpoint = (start ?? ((this.Orientation == AxisKind.Horizontal) ? new QuadNode2(this.Span.Low, this.Coordinate) : new QuadNode2(this.Coordinate, this.Span.Low)));
-		this.EndEndpoint = (end ?? ((this.Orientation == AxisKind.Horizontal) ? new QuadNode2(this.Span.High, this.Coordinate) : new QuadNode2(this.Coordinate, this.Span.High)));
-		if (orientation == AxisKind.Horizontal)
+		this.StartEndpoint = (start ?? ((this.Orientation == AxisKind.U) ? new QuadNode2(this.Span.Low, this.Coordinate) : new QuadNode2(this.Coordinate, this.Span.Low)));
+		this.EndEndpoint = (end ?? ((this.Orientation == AxisKind.U) ? new QuadNode2(this.Span.High, this.Coordinate) : new QuadNode2(this.Coordinate, this.Span.High)));
+		if (orientation == AxisKind.U)
 		{
 			this.StartEndpoint.SouthEast = this.EndEndpoint;
 			this.EndEndpoint.req = this.StartEndpoint;
@@ -114,7 +114,7 @@ internal sealed class GridEdge
 
 	public Line ToLine()
 	{
-		if (this.Orientation != AxisKind.Horizontal)
+		if (this.Orientation != AxisKind.U)
 		{
 			return new Line(this.Coordinate, this.Span.Low, this.Coordinate, this.Span.High);
 		}

@@ -787,7 +787,7 @@ internal static class RegionBoolean
 			}
 			return contour;
 		}
-		Vector2 center = new ArcGeometry(arc.Radius, ToVector2(arc.Center.AsVector)).xxz;
+		Vector2 center = new ArcGeometry(arc.Radius, ToVector2(arc.Center.AsVector)).Center;
 		double endAngle = PlanarOps.DirectionAngle(center, ToVector2(arc.EndPoint.AsVector));
 		double sweep = AngleMath.gvi(PlanarOps.DirectionAngle(center, ToVector2(arc.StartPoint.AsVector)), endAngle);
 		// The bulge is tan(sweep/4). For example, a quarter arc gives tan(π/8) ≈ 0.414. Values
@@ -1134,7 +1134,7 @@ internal static class RegionBoolean
 		if (!segment.IsStraight())
 		{
 			ArcGeometry arcGeometry = CurveGeometry.ComputeArcCenter(segment, next);
-			center = ToPoint3D(arcGeometry.xxz);
+			center = ToPoint3D(arcGeometry.Center);
 			if (current is Arc arc)
 			{
 				// An arc continues the previous one only when the centers match within
@@ -1142,8 +1142,8 @@ internal static class RegionBoolean
 				// the bulge sign agrees.
 				extend = Math.Abs(Point3D.DistanceSquared(arc.Center, center)) < Utility.also;
 			}
-			extend = extend && current is Arc && ((Math.Abs(previousRadius - arcGeometry.xxy) < 1E-08 || (object)current.acqq()?.Item1 == segment.GetStartAnchor()) ? (Math.Sign(segment.GetBulge()) == Math.Sign(previousBulge)) : false);
-			previousRadius = arcGeometry.xxy;
+			extend = extend && current is Arc && ((Math.Abs(previousRadius - arcGeometry.Radius) < 1E-08 || (object)current.acqq()?.Item1 == segment.GetStartAnchor()) ? (Math.Sign(segment.GetBulge()) == Math.Sign(previousBulge)) : false);
+			previousRadius = arcGeometry.Radius;
 		}
 		else
 		{
@@ -1235,7 +1235,7 @@ internal static class RegionBoolean
 
 	internal static Arc CreateArcFromPoints(ArcGeometry arcGeometry, Point3D start, Point3D end, BulgedSegment segment)
 	{
-		Point3D center = ToPoint3D(arcGeometry.xxz);
+		Point3D center = ToPoint3D(arcGeometry.Center);
 		Plane plane = new Plane(center, start, end);
 		if (!plane.IsValid(null))
 		{

@@ -132,9 +132,9 @@ internal sealed class EdgeSegment : AxisIntersector {
     /// The offset comes from the first point only. The second point's perpendicular coordinate is
     /// ignored.
     /// </summary>
-    public EdgeSegment(devDept.Geometry.Point2D first, devDept.Geometry.Point2D second, AxisKind axis) : base(axis == AxisKind.Horizontal ? first.Y : first.X, axis) {
-        double start = axis == AxisKind.Horizontal ? first.X : first.Y;
-        double end = axis == AxisKind.Horizontal ? second.X : second.Y;
+    public EdgeSegment(devDept.Geometry.Point2D first, devDept.Geometry.Point2D second, AxisKind axis) : base(axis == AxisKind.U ? first.Y : first.X, axis) {
+        double start = axis == AxisKind.U ? first.X : first.Y;
+        double end = axis == AxisKind.U ? second.X : second.Y;
         if (start > end) {
             devDept.Geometry.Utility.Swap<double>(ref start, ref end);
         }
