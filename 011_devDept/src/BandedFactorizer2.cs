@@ -291,7 +291,7 @@ internal sealed class BandedFactorizer2
             // skipped, go to tailSolver in one call.
             if (col <= minDim)
             {
-                tailSolver.ufo(rows, cols - col + 1, col - 1, ref matrix, 1 + col * leadingDim + matrixBase, leadingDim, ref pivots, col + pivotsBase, ref tau, col + tauBase, ref work, col + workBase, ref work, cols + col + workBase, ref work, 2 * cols + 1 + workBase);
+                tailSolver.FactorWithPivoting(rows, cols - col + 1, col - 1, ref matrix, 1 + col * leadingDim + matrixBase, leadingDim, ref pivots, col + pivotsBase, ref tau, col + tauBase, ref work, col + workBase, ref work, cols + col + workBase, ref work, 2 * cols + 1 + workBase);
             }
         }
 
