@@ -126,7 +126,7 @@ internal sealed class ConstraintSolver2
             // Threshold for the scale test below: if scaling drops under maxValue times this, the
             // estimate stops with reciprocalCondition left at 0.
             smallNumber = this.adapterFactory.GetParameter("EPSILONET") * Convert.ToDouble(Math.Max(1, size));
-            matrixNorm = this.fineStep.psp(normType, mode, diag, size, size, matrix, matrixOffset, leadingDimension, ref work, workOffset);
+            matrixNorm = this.fineStep.ComputeNorm(normType, mode, diag, size, size, matrix, matrixOffset, leadingDimension, ref work, workOffset);
             // A zero norm leaves reciprocalCondition at 0.
             if (matrixNorm > 0.0)
             {
