@@ -253,7 +253,7 @@ internal sealed class CholeskySolver
         lWorkOpt = 2 * N + (int)Work[indexWork + cwork];
         if (!wantVectors) {
             // Without vectors, only W is filled and A is left in its reduced form.
-            filter.Apply(N, ref W, OffsetW, ref Work, indexE + cwork, ref Info);
+            filter.ComputeEigenvalues(N, ref W, OffsetW, ref Work, indexE + cwork, ref Info);
         } else {
             // The tridiagonal eigenvectors go into the N-by-N block at indexWork. ComputeTransform
             // then maps them back using Tau, and CopyMatrix overwrites A with the result.

@@ -1039,7 +1039,7 @@ internal sealed class FilterBankProcessor
         assembler.psy(job, mode, n, bandwidth, ref matrix, matrixOffset, leadingDim, ref result, resultOffset, ref work, workIndex + workBase, ref vectors, vectorsOffset, vectorsStride, ref work, vectorIndex + workBase, ref subInfo);
         if (!wantVectors)
         {
-            filter.yeo(n, ref result, resultOffset, ref work, workIndex + workBase, ref info);
+            filter.ComputeEigenvalues(n, ref result, resultOffset, ref work, workIndex + workBase, ref info);
         }
         else
         {

@@ -295,7 +295,7 @@ internal sealed class SignalAnalyzer
 
         if (mode == 0)
         {
-            filter.SolveValues(size, ref diagonal, diagonalOffset, ref offDiagonal, offDiagonalOffset, ref info);
+            filter.ComputeEigenvalues(size, ref diagonal, diagonalOffset, ref offDiagonal, offDiagonalOffset, ref info);
         }
         else if (size <= smallSize)
         {
@@ -406,7 +406,7 @@ internal sealed class SignalAnalyzer
                             }
                             else
                             {
-                                filter.SolveValues(blockSize, ref diagonal, start + diagonalBase, ref offDiagonal, start + offDiagonalBase, ref info);
+                                filter.ComputeEigenvalues(blockSize, ref diagonal, start + diagonalBase, ref offDiagonal, start + offDiagonalBase, ref info);
                             }
 
                             if (info != 0)
@@ -428,7 +428,7 @@ internal sealed class SignalAnalyzer
                 {
                     if (mode == 0)
                     {
-                        normalizer.Sort(StringResources.GetString(923160880), size, ref diagonal, diagonalOffset, ref info);
+                        normalizer.SortInPlace(StringResources.GetString(923160880), size, ref diagonal, diagonalOffset, ref info);
                     }
                     else
                     {
