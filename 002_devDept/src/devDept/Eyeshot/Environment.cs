@@ -42,9 +42,9 @@ namespace devDept.Eyeshot {
         internal List<devDept.Eyeshot.Entities.Entity> PendingEntities;
 
         private MultiTouchSettings multiTouchSettings;
-        private devDept.Eyeshot.MultiTouch.MultiTouchEventHandler multiTouchDownHandler;
-        private devDept.Eyeshot.MultiTouch.MultiTouchEventHandler multiTouchMoveHandler;
-        private devDept.Eyeshot.MultiTouch.MultiTouchEventHandler multiTouchUpHandler;
+        private devDept.Eyeshot.Control.MultiTouch.MultiTouchEventHandler multiTouchDownHandler;
+        private devDept.Eyeshot.Control.MultiTouch.MultiTouchEventHandler multiTouchMoveHandler;
+        private devDept.Eyeshot.Control.MultiTouch.MultiTouchEventHandler multiTouchUpHandler;
         private System.Windows.Forms.MouseEventHandler mouseDownHandler;
         private System.Windows.Forms.MouseEventHandler mouseUpHandler;
 

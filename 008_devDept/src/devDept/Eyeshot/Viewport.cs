@@ -13,7 +13,7 @@ namespace devDept.Eyeshot
     /// Screen points are in pixels of the control, y down; the viewport maps them to and from the
     /// world through its camera.
     /// </summary>
-    public class Viewport
+    public class Viewport : IViewport
     {
         public Viewport()
         {

@@ -445,7 +445,7 @@ namespace devDept.Graphics
 			return CreateTexture2D(bitmap, textureFilteringFunctionType.LinearMipmapLinear, textureFilteringFunctionType.Linear, true, true, true, true);
 		}
 
-		public abstract void SetActiveTexture(textureUnitType unit);
+		public abstract void SetActiveTexture(TextureBase.textureUnitType unit);
 
 		public abstract void CloseTexture(bool forceOff);
 

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
+using static devDept.Eyeshot.Environment;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// Drawing parameters of a selection pass: whether leaf items or internal items are picked,
+    /// and the map from false-color ids to the items drawn with them.
+    /// </summary>
+    public class GfxDrawForSelectionParams : DrawParams
+    {
+        public GfxDrawForSelectionParams(Stack<BlockReference> parents) : base(parents)
+        {
+        }
+
+        public bool LeafSelection { get; set; }
+
+        public bool InternalSelection { get; set; }
+
+        /// <summary>Items drawn for leaf selection by their false-color id; null otherwise.</summary>
+        public Dictionary<int, SelectedItem> IdItemsMap { get; set; }
+    }
+}

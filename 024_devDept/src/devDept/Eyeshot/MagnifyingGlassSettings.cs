@@ -1,0 +1,32 @@
+using System.Drawing;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// The magnifying glass: its size in pixels, the magnification, whether line weights are
+    /// magnified too and its offset from the mouse.
+    /// </summary>
+    public class MagnifyingGlassSettings
+    {
+        public MagnifyingGlassSettings()
+            : this(new Size(200, 200), 2, false, new Point(0, 0))
+        {
+        }
+
+        public MagnifyingGlassSettings(Size size, double factor, bool scaleLineWeight, Point offset)
+        {
+            Size = size;
+            Factor = factor;
+            ScaleLineWeight = scaleLineWeight;
+            Offset = offset;
+        }
+
+        public Size Size { get; set; }
+
+        public double Factor { get; set; }
+
+        public bool ScaleLineWeight { get; set; }
+
+        public Point Offset { get; set; }
+    }
+}

@@ -1,0 +1,34 @@
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// The 3D mouse: whether it is used, how fast it moves the view, whether the horizon is kept
+    /// level, whether only the dominant axis is followed and whether the rotation center follows
+    /// the model.
+    /// </summary>
+    public class Mouse3DSettings
+    {
+        public Mouse3DSettings()
+            : this(true, 1, false, false, true)
+        {
+        }
+
+        public Mouse3DSettings(bool enabled, double speedFactor, bool lockHorizon, bool singleAxisFilter, bool autoCenterOfRotation)
+        {
+            Enabled = enabled;
+            SpeedFactor = speedFactor;
+            LockHorizon = lockHorizon;
+            SingleAxisFilter = singleAxisFilter;
+            AutoCenterOfRotation = autoCenterOfRotation;
+        }
+
+        public bool Enabled { get; set; }
+
+        public double SpeedFactor { get; set; }
+
+        public bool LockHorizon { get; set; }
+
+        public bool SingleAxisFilter { get; set; }
+
+        public bool AutoCenterOfRotation { get; set; }
+    }
+}

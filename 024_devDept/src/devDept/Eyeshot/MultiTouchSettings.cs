@@ -1,0 +1,34 @@
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// Touch input: whether it is on, and which gestures zoom, pan and rotate the view.
+    /// </summary>
+    public class MultiTouchSettings
+    {
+        public MultiTouchSettings()
+            : this(true)
+        {
+        }
+
+        public MultiTouchSettings(bool enabled)
+            : this(enabled, true, true, true)
+        {
+        }
+
+        public MultiTouchSettings(bool enabled, bool zoom, bool pan, bool rotate)
+        {
+            Enabled = enabled;
+            Zoom = zoom;
+            Pan = pan;
+            Rotate = rotate;
+        }
+
+        public bool Enabled { get; set; }
+
+        public bool Zoom { get; set; }
+
+        public bool Pan { get; set; }
+
+        public bool Rotate { get; set; }
+    }
+}

@@ -1,0 +1,39 @@
+using devDept.Graphics;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// What an entity regenerates its graphics with: the chordal deviation and angular tolerance
+    /// of its tessellation, and the environment whose render context builds the buffers.
+    /// </summary>
+    public class RegenParams
+    {
+        public RegenParams(double deviation)
+            : this(deviation, (Environment)null)
+        {
+        }
+
+        public RegenParams(double deviation, double angle)
+            : this(deviation, (Environment)null)
+        {
+            Angle = angle;
+        }
+
+        public RegenParams(double deviation, Environment environment)
+        {
+            Deviation = deviation;
+            Environment = environment;
+            Angle = System.Math.PI / 6;
+        }
+
+        /// <summary>Largest distance of the tessellation from the true geometry.</summary>
+        public double Deviation { get; set; }
+
+        /// <summary>Largest angle between neighbouring tessellation facets, in radians.</summary>
+        public double Angle { get; set; }
+
+        public Environment Environment { get; set; }
+
+        public RenderContextBase RenderContext { get; set; }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Drawing;
+using devDept.Geometry;
+using devDept.Graphics;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// What a test of entities against a selection polygon drawn on screen carries: the polygon and
+    /// its segments in screen coordinates, their bounds, and the projection of the entity's space.
+    /// </summary>
+    public class ScreenPolygonParams
+    {
+        public ScreenPolygonParams(IList<Point2D> screenPolygon, IList<Segment2D> screenSegments, Point2D min, Point2D max, double[] modelViewProj, int[] viewFrame, Environment environment)
+        {
+            ScreenPolygon = screenPolygon;
+            ScreenSegments = screenSegments;
+            Min = min;
+            Max = max;
+            ModelViewProj = modelViewProj;
+            ViewFrame = viewFrame;
+            Environment = environment;
+        }
+
+        public IList<Point2D> ScreenPolygon { get; set; }
+
+        public IList<Segment2D> ScreenSegments { get; set; }
+
+        public Point2D Min { get; set; }
+
+        public Point2D Max { get; set; }
+
+        public double[] ModelViewProj { get; set; }
+
+        public int[] ViewFrame { get; set; }
+
+        public Environment Environment { get; set; }
+
+        public Transformation Transformation { get; set; }
+
+        public RenderContextBase RenderContext { get; set; }
+
+        public IsSmallParams SmallParams { get; set; }
+
+        public bool ForceSkipLeafAdd { get; set; }
+
+        public bool Selected { get; set; }
+    }
+}

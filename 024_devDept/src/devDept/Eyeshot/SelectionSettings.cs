@@ -1,0 +1,42 @@
+using System.Drawing;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// How selected entities are shown: the color of the selection, the color of the dynamic
+    /// (hover) selection and the factor their lines are thickened by.
+    /// </summary>
+    public class SelectionSettings : ISelectionSettings
+    {
+        public SelectionSettings()
+        {
+            Color = GetDefaultColor();
+            ColorDynamic = GetDefaultColorDynamic();
+            LineWeightScaleFactor = GetDefaultLineWeightScaleFactor();
+        }
+
+        /// <summary>Color of selected entities.</summary>
+        public Color Color { get; set; }
+
+        /// <summary>Color of the entity under the mouse in dynamic selection.</summary>
+        public Color ColorDynamic { get; set; }
+
+        /// <summary>Factor the line weight of selected entities is multiplied by.</summary>
+        public float LineWeightScaleFactor { get; set; }
+
+        public static Color GetDefaultColor()
+        {
+            return Color.Yellow;
+        }
+
+        public static Color GetDefaultColorDynamic()
+        {
+            return Color.DeepSkyBlue;
+        }
+
+        public static float GetDefaultLineWeightScaleFactor()
+        {
+            return 1.5f;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System.Drawing;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// The time line bar of a machining simulation: the colors of its thumb, of the thumb under
+    /// the mouse, of the bar, of collisions and of rapid moves, and its scale and thickness.
+    /// </summary>
+    public class SimulationTimeLine
+    {
+        public SimulationTimeLine()
+            : this(Color.White, Color.LightSkyBlue, Color.Gray, Color.Red, Color.Orange, 1, true, 1)
+        {
+        }
+
+        public SimulationTimeLine(Color thumbColor, Color hoveringColor, Color color, Color collisionColor, Color rapidColor, double drawScale, bool visible, double thicknessFactor)
+        {
+            ThumbColor = thumbColor;
+            HoveringColor = hoveringColor;
+            Color = color;
+            CollisionColor = collisionColor;
+            RapidColor = rapidColor;
+            DrawScale = drawScale;
+            Visible = visible;
+            ThicknessFactor = thicknessFactor;
+        }
+
+        public Color ThumbColor { get; set; }
+
+        public Color HoveringColor { get; set; }
+
+        public Color Color { get; set; }
+
+        public Color CollisionColor { get; set; }
+
+        public Color RapidColor { get; set; }
+
+        public double DrawScale { get; set; }
+
+        public bool Visible { get; set; }
+
+        public double ThicknessFactor { get; set; }
+    }
+}

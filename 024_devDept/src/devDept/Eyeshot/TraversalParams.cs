@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using devDept.Geometry;
+using devDept.Graphics;
+using devDept.Eyeshot.Entities;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// What a walk through entities and nested block references carries: the accumulated
+    /// transformation (pushed on entering a reference, popped on leaving it), the blocks to look
+    /// references up in and the references passed through.
+    /// </summary>
+    public class TraversalParams
+    {
+        private readonly Stack<Transformation> transformations = new Stack<Transformation>();
+
+        public TraversalParams(Transformation transformation, BlockKeyedCollection blocks)
+        {
+            Transformation = transformation;
+            Blocks = blocks;
+            Parents = new Stack<BlockReference>();
+        }
+
+        /// <summary>Transformation from the current entity's space to the world; null for none.</summary>
+        public Transformation Transformation { get; set; }
+
+        public BlockKeyedCollection Blocks { get; set; }
+
+        /// <summary>Block references entered, the innermost on top.</summary>
+        public Stack<BlockReference> Parents { get; set; }
+
+        public RenderContextBase RenderContext { get; set; }
+
+        /// <summary>Enters a space: the transformation becomes the current one times the given one.</summary>
+        public void PushTransformation(Transformation transformation)
+        {
+            transformations.Push(Transformation);
+            if (Transformation == null)
+                Transformation = transformation;
+            else if (transformation != null)
+                Transformation = Transformation * transformation;
+        }
+
+        /// <summary>Leaves the space entered by the matching <see cref="PushTransformation"/>.</summary>
+        public void PopTransformation()
+        {
+            Transformation = transformations.Pop();
+        }
+    }
+}

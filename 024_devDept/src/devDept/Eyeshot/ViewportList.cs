@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// The viewports of a workspace, in layout order.
+    /// </summary>
+    public class ViewportList : List<Viewport>
+    {
+        public ViewportList(object owner)
+        {
+            Owner = owner;
+        }
+
+        /// <summary>The control the viewports belong to.</summary>
+        public object Owner { get; }
+    }
+}
