@@ -14,7 +14,12 @@ namespace devDept.Eyeshot
         }
 
         public RegenParams(double deviation, double angle)
-            : this(deviation, (Environment)null)
+            : this(deviation, angle, null)
+        {
+        }
+
+        public RegenParams(double deviation, double angle, Environment environment)
+            : this(deviation, environment)
         {
             Angle = angle;
         }
