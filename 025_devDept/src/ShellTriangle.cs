@@ -11,7 +11,7 @@ internal class ShellTriangle : IndexTriangle
 	public Vector3D2 Normal = new Vector3D2();
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public la Range = new la();
+	public ExtentTracker Range = new ExtentTracker();
 
 	public ShellTriangle()
 	{
