@@ -49,4 +49,7 @@ internal struct CachedGeometryState : BindableBase
     {
         handle = value;
     }
+
+    OwnerRef BindableBase.GetRootNode() { return GetHandle(); }
+    void BindableBase.SetRootNode(OwnerRef value) { SetHandle(value); }
 }

@@ -25,4 +25,7 @@ internal sealed class ChannelInfo : BindableBase
 	{
 		m_settings = value;
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return GetSettings(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetSettings(value); }
 }

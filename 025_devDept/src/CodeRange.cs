@@ -22,4 +22,7 @@ internal sealed class CodeRange : BindableBase
     {
         owner = value;
     }
+
+    OwnerRef BindableBase.GetRootNode() { return GetOwner(); }
+    void BindableBase.SetRootNode(OwnerRef value) { SetOwner(value); }
 }

@@ -12,6 +12,9 @@ internal sealed class ConfigRecord :
         set { this.owner = value; }
     }
 
+    OwnerRef BindableBase.GetRootNode() { return Owner; }
+    void BindableBase.SetRootNode(OwnerRef value) { Owner = value; }
+
     #endregion
 
     #region public fields

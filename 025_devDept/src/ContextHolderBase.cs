@@ -16,4 +16,6 @@ internal abstract class ContextHolderBase : EntityBase
     {
         return Config;
     }
+
+    BindableBase EntityBase.GetOwner() { return GetConfig(); }
 }

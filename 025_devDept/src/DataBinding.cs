@@ -19,4 +19,7 @@ internal sealed class DataBinding : BindableBase
 	{
 		target = value;
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return GetTarget(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetTarget(value); }
 }

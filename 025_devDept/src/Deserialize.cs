@@ -514,6 +514,9 @@ internal sealed class MarkerData : BindableBase
 	public uint Serial;
 
 	public OwnerRef Owner { get; set; }
+
+	OwnerRef BindableBase.GetRootNode() { return Owner; }
+	void BindableBase.SetRootNode(OwnerRef value) { Owner = value; }
 }
 
 internal sealed class DimensionData : IHandlerSlot

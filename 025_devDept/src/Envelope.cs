@@ -27,4 +27,7 @@ internal sealed class Envelope : BindableBase
 	{
 		handler = value;
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return GetHandler(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetHandler(value); }
 }

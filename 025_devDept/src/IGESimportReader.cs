@@ -615,6 +615,9 @@ struct DrawingRecord2 : BindableBase
 	{
 		owner = value;
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return GetState(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetState(value); }
 }
 
 /// <summary>

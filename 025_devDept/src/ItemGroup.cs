@@ -28,4 +28,7 @@ internal sealed class ItemGroup : BindableBase
 			host = value;
 		}
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return Host; }
+	void BindableBase.SetRootNode(OwnerRef value) { Host = value; }
 }

@@ -43,4 +43,7 @@ internal sealed class LicenseEntry : BindableBase
 			_owner = value;
 		}
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return Owner; }
+	void BindableBase.SetRootNode(OwnerRef value) { Owner = value; }
 }

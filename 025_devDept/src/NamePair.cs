@@ -627,6 +627,9 @@ internal struct ShortRefHandle : BindableBase
     {
         this.handle = value;
     }
+
+    OwnerRef BindableBase.GetRootNode() { return GetHandle(); }
+    void BindableBase.SetRootNode(OwnerRef value) { SetHandle(value); }
 }
 
 internal sealed class ComputeServices

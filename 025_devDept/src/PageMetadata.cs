@@ -13,4 +13,7 @@ sealed class PageMetadata : BindableBase {
         get => container;
         set => container = value;
     }
+
+    OwnerRef BindableBase.GetRootNode() { return Container; }
+    void BindableBase.SetRootNode(OwnerRef value) { Container = value; }
 }

@@ -70,4 +70,7 @@ internal struct ParserState : BindableBase
     {
         owner = value;
     }
+
+    OwnerRef BindableBase.GetRootNode() { return GetOwner(); }
+    void BindableBase.SetRootNode(OwnerRef value) { SetOwner(value); }
 }

@@ -18,6 +18,9 @@ internal sealed class RecordHeader : BindableBase
 		this.owner = value;
 	}
 
+	OwnerRef BindableBase.GetRootNode() { return GetOwner(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetOwner(value); }
+
 	private OwnerRef owner;
 
 	public ushort MajorVersion;

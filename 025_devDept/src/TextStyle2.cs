@@ -78,4 +78,7 @@ internal struct TextStyle2 : BindableBase
 	{
 		owner = value;
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return GetParent(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetParent(value); }
 }

@@ -21,6 +21,9 @@ internal struct TokenSpan : BindableBase
 		this.owner = value;
 	}
 
+	OwnerRef BindableBase.GetRootNode() { return GetOwner(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetOwner(value); }
+
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private OwnerRef owner;
 

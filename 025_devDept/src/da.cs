@@ -271,6 +271,9 @@ internal sealed class SessionBinding : BindableBase {
     public void SetSession(OwnerRef value) {
         session = value;
     }
+
+    OwnerRef BindableBase.GetRootNode() { return GetSession(); }
+    void BindableBase.SetRootNode(OwnerRef value) { SetSession(value); }
 }
 internal static class InvariantNumberExtensions {
     private static System.Globalization.NumberFormatInfo numberFormat;

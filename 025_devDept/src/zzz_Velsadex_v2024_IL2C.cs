@@ -1019,6 +1019,9 @@ internal sealed class SampleRecord : BindableBase
 	{
 		owner = value;
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return GetOwner(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetOwner(value); }
 }
 
 internal sealed class SlotTable
@@ -1332,6 +1335,9 @@ internal sealed class ResultRecord : BindableBase
 	{
 		owner = value;
 	}
+
+	OwnerRef BindableBase.GetRootNode() { return GetOwner(); }
+	void BindableBase.SetRootNode(OwnerRef value) { SetOwner(value); }
 }
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
