@@ -399,7 +399,7 @@ internal sealed class SpatialQueryOperation : SceneNode
     /// <summary>
     /// With no point there is no region to search, so this overload does nothing.
     /// </summary>
-    public override void ComputePointerLine()
+    public override void Update()
     {
     }
 

@@ -35,7 +35,7 @@ internal sealed class CurveApproximator : SceneNode
 		base.Dispose();
 	}
 
-	public override void Execute()
+	public override void Update()
 	{
 		Evaluate();
 	}

@@ -23,7 +23,7 @@ internal sealed class DataUriStreamReader : IWebLink
     /// <summary>
     /// Accepts every non-null address.
     /// </summary>
-    public bool __ne79eade6c952c81c18f66440(Uri uri)
+    public bool Accepts(Uri uri)
     {
         CallerGuard.ThrowIfNull(uri, StringLookup.GetString(1159784421));
         return true;

@@ -12,7 +12,7 @@ internal sealed class NodeProxy : GraphNode
 		return _source.GetCount();
 	}
 
-	public override int[] GetOffsets()
+	public override int[] GetIndices()
 	{
 		return _source.GetOffsets();
 	}

@@ -24,4 +24,7 @@ internal sealed class RecordEntry : IHandlerSlot
 			annotation = value;
 		}
 	}
+
+	Annotation IHandlerSlot.GetHandler() { return GetHandler; }
+	void IHandlerSlot.SetHandler(Annotation handler) { GetHandler = handler; }
 }

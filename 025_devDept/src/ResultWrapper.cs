@@ -30,7 +30,7 @@ internal sealed class ResultWrapper : GraphNode
     /// gets the keys of the source.
     /// </summary>
     /// <returns>the keys.</returns>
-    public override int[] __ndac96722166370daa9619ed0()
+    public override int[] GetIndices()
     {
         return this.source.__ndac96722166370daa9619ed0();
     }
@@ -49,7 +49,7 @@ internal sealed class ResultWrapper : GraphNode
     /// </summary>
     /// <param name="recursion">the parent for the clone.</param>
     /// <returns>the clone.</returns>
-    public override GraphNode __ncbe8ecc29c1b9824c8ce0beb(GraphNode recursion)
+    public override GraphNode Clone(GraphNode recursion)
     {
         // The wrapped node is cloned first, then dependencies, mappings and the given parent are
         // set on the clone before any child is added.
@@ -63,7 +63,7 @@ internal sealed class ResultWrapper : GraphNode
         {
             // Each child is cloned with the new wrapper as its parent, so the copied subtree
             // points at the clone and not at this node.
-            clone.AddChild(resource.__ncbe8ecc29c1b9824c8ce0beb(clone));
+            clone.AddChild(resource.Clone(clone));
         }
 
         return clone;

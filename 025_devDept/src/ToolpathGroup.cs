@@ -65,7 +65,7 @@ internal class ToolpathGroup : SceneNode
 		isOffsetY = false;
 	}
 
-	public override void ValidateAlternate()
+	public override void Refresh()
 	{
 		isOffsetX = false;
 		isOffsetY = true;

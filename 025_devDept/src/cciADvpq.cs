@@ -952,7 +952,7 @@ internal abstract class GraphNode : ICounter
 
 	public abstract int[] GetRanges();
 
-	public abstract GraphNode CreateFrom(GraphNode node);
+	public abstract GraphNode Clone(GraphNode node);
 
 	public GraphNode()
 	{
@@ -1068,7 +1068,7 @@ internal sealed class ResourceUriHandler : IWebLink
 		return true;
 	}
 
-	public bool CanOpen(Uri uri)
+	public bool Accepts(Uri uri)
 	{
 		if (uri == null)
 		{
