@@ -112,6 +112,14 @@ namespace devDept.Eyeshot.Entities
             get { return false; }
         }
 
+        /// <summary>
+        /// True when both ends are the same point.
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return Length() == 0; }
+        }
+
         private Vector3D UnitDirection()
         {
             Vector3D dir = Direction;
@@ -227,6 +235,24 @@ namespace devDept.Eyeshot.Entities
         public bool IsInPlane(Plane plane, double tol)
         {
             return Math.Abs(plane.DistanceTo(vertices[0])) <= tol && Math.Abs(plane.DistanceTo(vertices[1])) <= tol;
+        }
+
+        /// <inheritdoc/>
+        public bool SplitBy(Point3D point, out ICurve lower, out ICurve upper)
+        {
+            ClosestPointTo(point, out double t);
+            Interval d = Domain;
+            upper = null;
+            return SubCurve(d.t0, t, out lower) & SubCurve(t, d.t1, out upper);
+        }
+
+        /// <summary>
+        /// A segment is linear, unless both ends are one point.
+        /// </summary>
+        public bool IsLinear(double tol, out Segment3D line)
+        {
+            line = new Segment3D(vertices[0], vertices[1]);
+            return !IsPoint;
         }
 
         /// <inheritdoc/>

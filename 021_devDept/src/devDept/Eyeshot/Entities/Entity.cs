@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.Serialization;
 using System.Text;
@@ -12,7 +13,7 @@ namespace devDept.Eyeshot.Entities
     /// visibility, selection and user data) and the axis-aligned bounding box of the geometry.
     /// </summary>
     [Serializable]
-    public abstract class Entity : ICloneable, ISerializable, IDisposable
+    public abstract partial class Entity : ICloneable, ISerializable, IDisposable
     {
         /// <summary>
         /// The points that describe the entity; derived classes fill and read them directly.
@@ -186,6 +187,57 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Tells if the entity stands for an area (a closed polygon, with or without holes)
+        /// rather than a wire or a point.
+        /// </summary>
+        public bool IsPolygonal()
+        {
+            return entityNature == entityNatureType.Polygon || entityNature == entityNatureType.RichPolygon;
+        }
+
+        /// <summary>
+        /// Tells if the entity is shown where it is reached through the given block references:
+        /// it and each of them must be visible.
+        /// </summary>
+        public bool GetVisibility(Stack<BlockReference> parents)
+        {
+            if (!Visible)
+                return false;
+
+            if (parents != null)
+            {
+                foreach (BlockReference parent in parents)
+                {
+                    if (!parent.Visible)
+                        return false;
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Tells if the entity can be picked where it is reached through the given block
+        /// references: it and each of them must be selectable.
+        /// </summary>
+        public bool GetSelectability(Stack<BlockReference> parents)
+        {
+            if (!Selectable)
+                return false;
+
+            if (parents != null)
+            {
+                foreach (BlockReference parent in parents)
+                {
+                    if (!parent.Selectable)
+                        return false;
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
         /// Tells if the entity uses sub-item (face, edge, vertex) selection rather than whole
         /// entity selection.
         /// </summary>
@@ -215,6 +267,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Size of the bounding box along the axes; null while there is no box.
+        /// </summary>
+        public Size3D BoxSize
+        {
+            get { return boxMin == null || boxMax == null ? null : new Size3D(boxMin, boxMax); }
+        }
+
+        /// <summary>
         /// Recomputes the bounding box from the entity vertices. Leaves the box unchanged when
         /// the entity has no vertices.
         /// </summary>
@@ -239,7 +299,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// Computes the axis-aligned box of the non-null points of a list; false if there are none.
         /// </summary>
-        internal static bool ComputeBoundingBox(System.Collections.Generic.IList<Point3D> points, out Point3D min, out Point3D max)
+        internal static bool ComputeBoundingBox(IList<Point3D> points, out Point3D min, out Point3D max)
         {
             min = max = null;
             if (points == null)
