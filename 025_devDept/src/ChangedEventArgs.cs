@@ -32,3 +32,49 @@ internal sealed class ChangedEventArgs<T> : EventArgs
 		NewValue = value;
 	}
 }
+
+/// <summary>
+/// Event data of a changed property of a licence component: the property name, the component it
+/// was raised on, and for collection changes the element and the action. Each component that
+/// passes the event on to its own listeners pushes itself on the source stack, so the stack holds
+/// the path from the changed component up.
+/// </summary>
+internal sealed class ChangedEventArgs : EventArgs
+{
+	private readonly string propertyName;
+	private readonly object element;
+	private readonly System.ComponentModel.CollectionChangeAction action;
+	private readonly System.Collections.Generic.Stack<object> sourceStack = new System.Collections.Generic.Stack<object>();
+
+	public ChangedEventArgs(string propertyName, object source)
+	{
+		this.propertyName = propertyName;
+		sourceStack.Push(source);
+	}
+
+	public ChangedEventArgs(string propertyName, object source, object element, System.ComponentModel.CollectionChangeAction action) : this(propertyName, source)
+	{
+		this.element = element;
+		this.action = action;
+	}
+
+	public string GetPropertyName()
+	{
+		return propertyName;
+	}
+
+	public object GetElement()
+	{
+		return element;
+	}
+
+	public System.ComponentModel.CollectionChangeAction GetChangeAction()
+	{
+		return action;
+	}
+
+	public System.Collections.Generic.Stack<object> GetSourceStack()
+	{
+		return sourceStack;
+	}
+}
