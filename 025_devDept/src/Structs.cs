@@ -85,7 +85,7 @@ internal struct DwgObjectHeader
 /// Row and Column default to 0, which is itself a valid index pair, so an unset value cannot be
 /// told apart from cell (0, 0).
 /// </summary>
-internal struct IndexPair
+internal struct RowColumnPair
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public int Row;
