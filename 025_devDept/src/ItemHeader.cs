@@ -1,0 +1,6 @@
+/// <summary>
+/// The body of a ModelHeader; the header only holds it.
+/// </summary>
+internal sealed class ItemHeader
+{
+}
