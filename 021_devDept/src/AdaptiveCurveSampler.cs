@@ -74,7 +74,7 @@ internal sealed class AdaptiveCurveSampler : SceneNode
 		double midParam = startParam + (endParam - startParam) / 2d;
 		TrackedPoint mid = new TrackedPoint(curve.CreateMatrix(midParam));
 		Children[0].ProcessItem(mid);
-		double length = ((Vector3)end - (Vector3)start).Length2D();
+		double length = ((Coord3)end - (Coord3)start).Length2D();
 		// && binds tighter than ||. A chord longer than Scale is always split. A shorter chord is
 		// split only while it bends and is still longer than MinTolerance. With the defaults, a
 		// chord of 0.25 is split, and a bent chord of 0.05 is split too.
@@ -96,8 +96,8 @@ internal sealed class AdaptiveCurveSampler : SceneNode
 
 	protected bool IsCollinear(TrackedPoint first, TrackedPoint middle, TrackedPoint last)
 	{
-		TrackedPoint firstDirection = new TrackedPoint((Vector3)middle - (Vector3)first);
-		TrackedPoint secondDirection = new TrackedPoint((Vector3)last - (Vector3)middle);
+		TrackedPoint firstDirection = new TrackedPoint((Coord3)middle - (Coord3)first);
+		TrackedPoint secondDirection = new TrackedPoint((Coord3)last - (Coord3)middle);
 		firstDirection.Normalize();
 		secondDirection.Normalize();
 		// The dot product of unit directions is the cosine of the turn. With a limit of 0.999, a

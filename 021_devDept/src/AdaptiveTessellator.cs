@@ -73,7 +73,7 @@ internal sealed class AdaptiveTessellator : GridSegments
         MinY = Context.Bounds.Min.Y - 2 * SpatialIndex.GetTolerance();
         MaxY = Context.Bounds.Max.Y + 2 * SpatialIndex.GetTolerance();
 
-        Segment tempbb = new Segment(new Vector3(MinX, MinY, spacing), new Vector3(MaxX, MaxY, spacing));
+        Segment tempbb = new Segment(new Coord3(MinX, MinY, spacing), new Coord3(MaxX, MaxY, spacing));
         ModelBase surface = new CurveSource(tempbb);
 
         // The two directions run on separate tasks. Each task writes only its own list and its own
@@ -84,10 +84,10 @@ internal sealed class AdaptiveTessellator : GridSegments
 
             SegmentSet vSlice0;
             SegmentSet vSlice1;
-            Vector3 startPoint1 = new Vector3(MinX, surface.CreateMatrix(0).Y, spacing);
-            Vector3 endPoint1 = new Vector3(MaxX, surface.CreateMatrix(0).Y, spacing);
-            Vector3 startPoint2 = new Vector3(MinX, surface.CreateMatrix(1).Y, spacing);
-            Vector3 endPoint2 = new Vector3(MaxX, surface.CreateMatrix(1).Y, spacing);
+            Coord3 startPoint1 = new Coord3(MinX, surface.CreateMatrix(0).Y, spacing);
+            Coord3 endPoint1 = new Coord3(MaxX, surface.CreateMatrix(0).Y, spacing);
+            Coord3 startPoint2 = new Coord3(MinX, surface.CreateMatrix(1).Y, spacing);
+            Coord3 endPoint2 = new Coord3(MaxX, surface.CreateMatrix(1).Y, spacing);
 
             vSlice0 = new SegmentSet(startPoint1, endPoint1);
             vSlice1 = new SegmentSet(startPoint2, endPoint2);
@@ -105,10 +105,10 @@ internal sealed class AdaptiveTessellator : GridSegments
 
             SegmentSet uSlice0;
             SegmentSet uSlice1;
-            Vector3 startPoint1 = new Vector3(surface.CreateMatrix(0).X, MinY, spacing);
-            Vector3 endPoint1 = new Vector3(surface.CreateMatrix(0).X, MaxY, spacing);
-            Vector3 startPoint2 = new Vector3(surface.CreateMatrix(1).X, MinY, spacing);
-            Vector3 endPoint2 = new Vector3(surface.CreateMatrix(1).X, MaxY, spacing);
+            Coord3 startPoint1 = new Coord3(surface.CreateMatrix(0).X, MinY, spacing);
+            Coord3 endPoint1 = new Coord3(surface.CreateMatrix(0).X, MaxY, spacing);
+            Coord3 startPoint2 = new Coord3(surface.CreateMatrix(1).X, MinY, spacing);
+            Coord3 endPoint2 = new Coord3(surface.CreateMatrix(1).X, MaxY, spacing);
 
             uSlice0 = new SegmentSet(startPoint1, endPoint1);
             uSlice1 = new SegmentSet(startPoint2, endPoint2);
@@ -130,8 +130,8 @@ internal sealed class AdaptiveTessellator : GridSegments
         SegmentSet vMidSlice;
         double error;
 
-        Vector3 starPoint = new Vector3(MinX, surface.CreateMatrix(vMid).Y, spacing);
-        Vector3 endPoint = new Vector3(MaxX, surface.CreateMatrix(vMid).Y, spacing);
+        Coord3 starPoint = new Coord3(MinX, surface.CreateMatrix(vMid).Y, spacing);
+        Coord3 endPoint = new Coord3(MaxX, surface.CreateMatrix(vMid).Y, spacing);
         vMidSlice = new SegmentSet(starPoint, endPoint);
 
         // Every midpoint slice goes to the writer, even when the interval is later accepted
@@ -173,8 +173,8 @@ internal sealed class AdaptiveTessellator : GridSegments
         SegmentSet uMidSlice;
         double error;
 
-        Vector3 starPoint = new Vector3(surface.CreateMatrix(uMid).X, MinY, spacing);
-        Vector3 endPoint = new Vector3(surface.CreateMatrix(uMid).X, MaxY, spacing);
+        Coord3 starPoint = new Coord3(surface.CreateMatrix(uMid).X, MinY, spacing);
+        Coord3 endPoint = new Coord3(surface.CreateMatrix(uMid).X, MaxY, spacing);
         uMidSlice = new SegmentSet(starPoint, endPoint);
 
         Children[1].ProcessItem(uMidSlice);
@@ -235,10 +235,10 @@ internal sealed class AdaptiveTessellator : GridSegments
     /// Returns true when the turn at the middle point is smaller than the angle whose cosine is
     /// FlatnessLimit. With the default of 0.999 this is about 2.6 degrees.
     /// </summary>
-    protected bool IsFlatAt(Vector3 minPoint, Vector3 midPoint, Vector3 maxPoint)
+    protected bool IsFlatAt(Coord3 minPoint, Coord3 midPoint, Coord3 maxPoint)
     {
-        Vector3 vec1 = midPoint - minPoint;
-        Vector3 vec2 = maxPoint - midPoint;
+        Coord3 vec1 = midPoint - minPoint;
+        Coord3 vec2 = maxPoint - midPoint;
 
         vec1.Normalize();
         vec2.Normalize();

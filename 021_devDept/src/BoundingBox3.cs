@@ -11,14 +11,14 @@ internal sealed class BoundingBox3 : IDisposable
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private bool initialized;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Vector3 Max = new Vector3();
+    public Coord3 Max = new Coord3();
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Vector3 Min = new Vector3();
+    public Coord3 Min = new Coord3();
 
     public BoundingBox3()
     {
-        this.Min = new Vector3(0.0, 0.0, 0.0);
-        this.Max = new Vector3(0.0, 0.0, 0.0);
+        this.Min = new Coord3(0.0, 0.0, 0.0);
+        this.Max = new Coord3(0.0, 0.0, 0.0);
         this.initialized = false;
     }
 
@@ -28,8 +28,8 @@ internal sealed class BoundingBox3 : IDisposable
     /// </summary>
     public BoundingBox3(double a, double b, double c, double d, double e, double f)
     {
-        this.Min = new Vector3(a, c, e);
-        this.Max = new Vector3(b, d, f);
+        this.Min = new Coord3(a, c, e);
+        this.Max = new Coord3(b, d, f);
         this.initialized = true;
     }
 
@@ -67,7 +67,7 @@ internal sealed class BoundingBox3 : IDisposable
     /// <summary>
     /// Bounds are inclusive, so a point lying exactly on a face counts as inside.
     /// </summary>
-    public bool Contains(Vector3 a) =>
+    public bool Contains(Coord3 a) =>
         !((a.X > this.Max.X) || (a.X < this.Min.X) || (a.Y > this.Max.Y) || (a.Y < this.Min.Y) || (a.Z > this.Max.Z) || (a.Z < this.Min.Z));
 
     /// <summary>
@@ -85,7 +85,7 @@ internal sealed class BoundingBox3 : IDisposable
         this.initialized = false;
     }
 
-    public void Extend(Vector3 a)
+    public void Extend(Coord3 a)
     {
         if (this.initialized)
         {

@@ -12,41 +12,41 @@ internal class BracketSolver
     protected GridPoint2 current = new GridPoint2();
     protected GridPoint2 alternate = new GridPoint2();
     protected GridPoint2 bracket = new GridPoint2();
-    protected Vector3 origin = new Vector3();
-    protected Vector3 anchor = new Vector3();
+    protected Coord3 origin = new Coord3();
+    protected Coord3 anchor = new Coord3();
 
     public BracketSolver()
     {
     }
 
-    public BracketSolver(Vector3 origin, double radiusA, double radiusB, double offset)
+    public BracketSolver(Coord3 origin, double radiusA, double radiusB, double offset)
     {
         this.origin.CopyFrom(origin);
         RadiusA = radiusA;
         RadiusB = radiusB;
         Ratio = RadiusA / RadiusB;
         Offset = offset;
-        anchor = new Vector3(0, 0, 0);
+        anchor = new Coord3(0, 0, 0);
     }
 
-    public virtual Vector3 PositionAt(GridPoint2 point)
+    public virtual Coord3 PositionAt(GridPoint2 point)
     {
-        Vector3 position = new Vector3(origin);
+        Coord3 position = new Coord3(origin);
         position.X += RadiusA * point.X;
         position.Y += RadiusB * point.Y;
         return position;
     }
 
-    public virtual Vector3 SurfacePointAt(GridPoint2 point)
+    public virtual Coord3 SurfacePointAt(GridPoint2 point)
     {
         return PositionAt(point) + Offset * NormalAt(point);
     }
 
-    public virtual Vector3 NormalAt(GridPoint2 point)
+    public virtual Coord3 NormalAt(GridPoint2 point)
     {
         // The normal of x²/a² + y²/b² uses swapped radii on unit-circle coordinates, and is
         // normalized in the plane.
-        Vector3 normal = new Vector3(RadiusB * point.X, RadiusA * point.Y, 0);
+        Coord3 normal = new Coord3(RadiusB * point.X, RadiusA * point.Y, 0);
         normal.Normalize2D();
         return normal;
     }
@@ -130,9 +130,9 @@ internal class BracketSolver
         return EvaluateResidual(point);
     }
 
-    public Vector3 FindBoundary(Vector3 start, Vector3 direction, int which)
+    public Coord3 FindBoundary(Coord3 start, Coord3 direction, int which)
     {
-        Vector3 surfacePoint = which == 1 ? GetCurrentSurfacePoint() : GetAlternateSurfacePoint();
+        Coord3 surfacePoint = which == 1 ? GetCurrentSurfacePoint() : GetAlternateSurfacePoint();
         double shift = -surfacePoint.X;
         // Finds where the line crosses x = origin.X minus the surface point X; a direction with no
         // X part divides by zero.
@@ -140,10 +140,10 @@ internal class BracketSolver
         return start + t * direction;
     }
 
-    public void UpdateBracket(Vector3 start, Vector3 direction)
+    public void UpdateBracket(Coord3 start, Coord3 direction)
     {
-        Vector3 first = FindBoundary(start, direction, 1);
-        Vector3 second = FindBoundary(start, direction, 2);
+        Coord3 first = FindBoundary(start, direction, 1);
+        Coord3 second = FindBoundary(start, direction, 2);
         // The solution whose boundary point lies higher is kept, and the origin moves to that
         // point.
         if (first.Z >= second.Z)
@@ -158,29 +158,29 @@ internal class BracketSolver
         }
     }
 
-    public Vector3 GetBracketPosition()
+    public Coord3 GetBracketPosition()
     {
-        return new Vector3(PositionAt(bracket));
+        return new Coord3(PositionAt(bracket));
     }
 
-    public Vector3 GetCurrentPosition()
+    public Coord3 GetCurrentPosition()
     {
-        return new Vector3(PositionAt(current));
+        return new Coord3(PositionAt(current));
     }
 
-    public Vector3 GetAlternatePosition()
+    public Coord3 GetAlternatePosition()
     {
-        return new Vector3(PositionAt(alternate));
+        return new Coord3(PositionAt(alternate));
     }
 
-    public Vector3 GetCurrentSurfacePoint()
+    public Coord3 GetCurrentSurfacePoint()
     {
-        return new Vector3(SurfacePointAt(current));
+        return new Coord3(SurfacePointAt(current));
     }
 
-    public Vector3 GetAlternateSurfacePoint()
+    public Coord3 GetAlternateSurfacePoint()
     {
-        return new Vector3(SurfacePointAt(alternate));
+        return new Coord3(SurfacePointAt(alternate));
     }
 
     public void SetRadiusA(double value)
@@ -193,7 +193,7 @@ internal class BracketSolver
         RadiusB = value;
     }
 
-    public void SetOrigin(Vector3 value)
+    public void SetOrigin(Coord3 value)
     {
         origin.CopyFrom(value);
     }

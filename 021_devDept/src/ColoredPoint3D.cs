@@ -1,37 +1,37 @@
 /// <summary>
 /// A point with a contact style, which defaults to NONE.
 /// </summary>
-internal sealed class ColoredPoint3D : Vector3
+internal sealed class ColoredPoint3D : Coord3
 {
-    public ContactKind Style;
+    public TopologyKind Style;
 
     public ColoredPoint3D()
     {
-        Style = ContactKind.NONE;
+        Style = TopologyKind.NONE;
     }
 
     public ColoredPoint3D(double x, double y, double z)
         : base(x, y, z)
     {
-        Style = ContactKind.NONE;
+        Style = TopologyKind.NONE;
     }
 
-    public ColoredPoint3D(double x, double y, double z, ContactKind style)
+    public ColoredPoint3D(double x, double y, double z, TopologyKind style)
         : base(x, y, z)
     {
         Style = style;
     }
 
-    public ColoredPoint3D(Vector3 point, ContactKind style)
+    public ColoredPoint3D(Coord3 point, TopologyKind style)
         : base(point)
     {
         Style = style;
     }
 
-    public ColoredPoint3D(Vector3 point)
+    public ColoredPoint3D(Coord3 point)
         : base(point)
     {
-        Style = ContactKind.NONE;
+        Style = TopologyKind.NONE;
     }
 
     public ColoredPoint3D(ColoredPoint3D other)

@@ -36,7 +36,7 @@ internal sealed class ConeSurface : TriangleHitTester
 
     public override bool ComputeFacetHit(TrackedPoint p, Triangle2 s)
     {
-        Vector3 np = s.GetAbsoluteNormal();
+        Coord3 np = s.GetAbsoluteNormal();
         ColoredPoint3D ip, ip2;
         bool result = false;
         // A vertical face (normal with no Z part) is skipped, because the plane equation below
@@ -49,7 +49,7 @@ internal sealed class ConeSurface : TriangleHitTester
         if (NumericHelpers.IsNearZero(np.X) && NumericHelpers.IsNearZero(np.Y))
         {
             // horizontal face: only the tip can touch it
-            ip = new ColoredPoint3D(p.X, p.Y, s.Vertices[0].Z, ContactKind.FACET_TIP);
+            ip = new ColoredPoint3D(p.X, p.Y, s.Vertices[0].Z, TopologyKind.FACET_TIP);
             return p.TryUpdateFromCandidate(ip.Z, ip, s);
         }
 
@@ -64,12 +64,12 @@ internal sealed class ConeSurface : TriangleHitTester
         ip.Z = 1 / C * (-D - A * ip.X - B * ip.Y);
 
         double ip_z = ip.Z - Radius3;
-        ip.Style = ContactKind.FACET_CYL;
+        ip.Style = TopologyKind.FACET_CYL;
         ip2 = new ColoredPoint3D(p.X, p.Y, 0);
         ip2.Z = 1 / C * (-D - A * ip2.X - B * ip2.Y);
 
         double ip2_z = ip2.Z;
-        ip2.Style = ContactKind.FACET_TIP;
+        ip2.Style = TopologyKind.FACET_TIP;
 
         // The tip candidate is tried first; because of the short-circuit ||, the rim candidate is
         // only tried when the tip gives no update.
@@ -85,12 +85,12 @@ internal sealed class ConeSurface : TriangleHitTester
         return toString;
     }
 
-    protected override Tuple<double, double> ComputeClipRange(Vector3 A, Vector3 B)
+    protected override Tuple<double, double> ComputeClipRange(Coord3 A, Coord3 B)
     {
         double Xf;
         double Yf = A.Y;
         double k;
-        Vector3 AB = B - A;
+        Coord3 AB = B - A;
         // A segment with no X extent gives an infinite or NaN slope here.
         k = AB.Z / AB.X;
         // Requires |A.Y| <= Tolerance2; otherwise the square root is NaN.
@@ -110,7 +110,7 @@ internal sealed class ConeSurface : TriangleHitTester
             Xf = Math.Sign(k) * C;
         }
 
-        Vector3 V = new Vector3(Xf, Yf, 0);
+        Coord3 V = new Coord3(Xf, Yf, 0);
 
         V.AdjustZAlong(A, AB);
         double Zf;
@@ -146,11 +146,11 @@ internal sealed class ConeSurface : TriangleHitTester
         return GotAnIntsec;
     }
 
-    protected override bool CheckShaft(SegmentSet r, Boundary x, Vector3 HelpPtP, Vector3 HelpPtK)
+    protected override bool CheckShaft(SegmentSet r, Boundary x, Coord3 HelpPtP, Coord3 HelpPtK)
     {
-        Vector3 PtP;
+        Coord3 PtP;
         double lambdaP;
-        Vector3 PtK;
+        Coord3 PtK;
         bool gotAnIntsec = false;
         // A segment between the helper points with no Z change makes both ratios below divide by
         // zero, so no hit is reported.
@@ -196,7 +196,7 @@ internal sealed class ConeSurface : TriangleHitTester
                     {
                         xp = d2 * dy / NumericHelpers.Square(d);
                         yp = -(d2 * dx) / NumericHelpers.Square(d);
-                        Vector3 Pt = new Vector3(xp + PtP.X, yp + PtP.Y);
+                        Coord3 Pt = new Coord3(xp + PtP.X, yp + PtP.Y);
 
                         e = r.ComputeParameter(Pt);
                         if (TestConeBase(e, HelpPtP, HelpPtK, r, x))
@@ -210,13 +210,13 @@ internal sealed class ConeSurface : TriangleHitTester
                         double sign = dy < 0 ? -1 : 1;
                         xp = (d2 * dy + sign * dx * Math.Sqrt(lrt)) / NumericHelpers.Square(d);
                         yp = (-d2 * dx + Math.Abs(dy) * Math.Sqrt(lrt)) / NumericHelpers.Square(d);
-                        Vector3 DXT = new Vector3(xp + PtP.X, yp + PtP.Y);
+                        Coord3 DXT = new Coord3(xp + PtP.X, yp + PtP.Y);
 
                         a = r.ComputeParameter(DXT);
 
                         xp = (d2 * dy - sign * dx * Math.Sqrt(lrt)) / NumericHelpers.Square(d);
                         yp = (-d2 * dx - Math.Abs(dy) * Math.Sqrt(lrt)) / NumericHelpers.Square(d);
-                        Vector3 SXT = new Vector3(xp + PtP.X, yp + PtP.Y);
+                        Coord3 SXT = new Coord3(xp + PtP.X, yp + PtP.Y);
                         b = r.ComputeParameter(SXT);
                         if (TestConeBase(a, HelpPtP, HelpPtK, r, x))
                         {
@@ -236,11 +236,11 @@ internal sealed class ConeSurface : TriangleHitTester
         // around the midpoint of PtP and PtK.
         if (lambdaP > Tolerance2)
         {
-            Vector3 M = 0.5 * (PtP + PtK);
+            Coord3 M = 0.5 * (PtP + PtK);
             M.Z = r.Start.Z;
             double a = lambdaP / 2;
 
-            Vector3 Pr = M - PtP;
+            Coord3 Pr = M - PtP;
             Pr.Z = 0;
             double z = Pr.Length2D();
 
@@ -259,13 +259,13 @@ internal sealed class ConeSurface : TriangleHitTester
                 // Distance from PtP along Pr to the chord between the crossing points, by the
                 // standard two-circle intersection formula.
                 double s = (-NumericHelpers.Square(a) + NumericHelpers.Square(Tolerance2) + NumericHelpers.Square(z)) / (2 * z);
-                Vector3 KktRzutHor = PtP + s / z * Pr;
+                Coord3 KktRzutHor = PtP + s / z * Pr;
 
                 double b = Math.Sqrt(NumericHelpers.Square(Tolerance2) - NumericHelpers.Square(s));
 
-                Vector3 Dzior = new Vector3(-Pr.Y * (b / z), Pr.X * (b / z));
-                Vector3 what1 = KktRzutHor + Dzior;
-                Vector3 what2 = KktRzutHor - Dzior;
+                Coord3 Dzior = new Coord3(-Pr.Y * (b / z), Pr.X * (b / z));
+                Coord3 what1 = KktRzutHor + Dzior;
+                Coord3 what2 = KktRzutHor - Dzior;
 
                 c1 = TestConeEdge(what1, PtK, PtP, HelpPtP, HelpPtK, r, x);
                 if (c1)
@@ -284,30 +284,30 @@ internal sealed class ConeSurface : TriangleHitTester
         return gotAnIntsec;
     }
 
-    protected bool TestConeBase(double parameter, Vector3 ZcoordPoint, Vector3 helppkp, SegmentSet segment, Boundary boundary)
+    protected bool TestConeBase(double parameter, Coord3 ZcoordPoint, Coord3 helppkp, SegmentSet segment, Boundary boundary)
     {
-        Vector3 gamma = helppkp - ZcoordPoint;
+        Coord3 gamma = helppkp - ZcoordPoint;
         // Lifts the base contact to the cone-top height along the helper line.
         double d1 = (segment.Start.Z + Clearance - ZcoordPoint.Z) / (helppkp.Z - ZcoordPoint.Z);
         ColoredPoint3D lambda = new ColoredPoint3D(ZcoordPoint + d1 * gamma);
-        lambda.Style = ContactKind.EDGE_CONE_BASE;
+        lambda.Style = TopologyKind.EDGE_CONE_BASE;
         bool iTest = boundary.ifa(parameter, lambda, ZcoordPoint, gamma, true);
         return iTest;
     }
 
     protected bool TestConeEdge(
-        Vector3 what1,
-        Vector3 helppkp,
-        Vector3 PtP,
-        Vector3 ZcoordPoint,
-        Vector3 HelpPoint,
+        Coord3 what1,
+        Coord3 helppkp,
+        Coord3 PtP,
+        Coord3 ZcoordPoint,
+        Coord3 HelpPoint,
         SegmentSet segment,
         Boundary boundary)
     {
         double s;
         ColoredPoint3D lambda;
         double GAMMA;
-        Vector3 gamma;
+        Coord3 gamma;
 
         GAMMA = 0;
         s = 0;
@@ -324,7 +324,7 @@ internal sealed class ConeSurface : TriangleHitTester
             lambda = new ColoredPoint3D(PtP + s * (helppkp - PtP));
 
             lambda.AdjustZAlong(ZcoordPoint, gamma);
-            lambda.Style = ContactKind.EDGE_CONE;
+            lambda.Style = TopologyKind.EDGE_CONE;
             return boundary.ifa(GAMMA, lambda, ZcoordPoint, gamma, true);
         }
         return false;

@@ -354,7 +354,7 @@ internal sealed class NetworkRequirement : LicenseItem, ILicensable
 
     protected override bool WriteXml(System.Xml.XmlWriter writer, SerializationContext context)
     {
-        if (context == SerializationContext.bd)
+        if (context == SerializationContext.Signing)
         {
             vsi(DocumentItem.wfw);
         }

@@ -103,13 +103,13 @@ internal abstract class GraphBase : IDisposable
         }
     }
 
-    public List<List<Vector3>> GetComponentValues()
+    public List<List<Coord3>> GetComponentValues()
     {
-        List<List<Vector3>> verticesListY5 = new List<List<Vector3>>();
+        List<List<Coord3>> verticesListY5 = new List<List<Coord3>>();
 
         foreach (List<LinkLists> lv in components)
         {
-            List<Vector3> internalVerticesListY5 = new List<Vector3>();
+            List<Coord3> internalVerticesListY5 = new List<Coord3>();
 
             foreach (LinkLists v in lv)
             {
@@ -118,21 +118,21 @@ internal abstract class GraphBase : IDisposable
             verticesListY5.Add(internalVerticesListY5);
         }
 
-        List<List<Vector3>> result = new List<List<Vector3>>(verticesListY5);
+        List<List<Coord3>> result = new List<List<Coord3>>(verticesListY5);
         return result;
     }
 
-    public List<List<Vector3>> GetEdgeValuePairs()
+    public List<List<Coord3>> GetEdgeValuePairs()
     {
-        List<List<Vector3>> verticesListY5;
-        List<Vector3> internalVerticesListY5;
+        List<List<Coord3>> verticesListY5;
+        List<Coord3> internalVerticesListY5;
 
-        verticesListY5 = new List<List<Vector3>>();
+        verticesListY5 = new List<List<Coord3>>();
         LinkLists v1;
         LinkLists v2;
         foreach (EndpointPair2 coed in graph.GetAllEdges())
         {
-            internalVerticesListY5 = new List<Vector3>();
+            internalVerticesListY5 = new List<Coord3>();
 
             v1 = graph.GetEdgeHead(coed);
             v2 = graph.GetEdgeTail(coed);
@@ -142,7 +142,7 @@ internal abstract class GraphBase : IDisposable
             verticesListY5.Add(internalVerticesListY5);
         }
 
-        List<List<Vector3>> result = verticesListY5;
+        List<List<Coord3>> result = verticesListY5;
 
         return result;
     }

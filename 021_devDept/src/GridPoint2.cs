@@ -55,7 +55,7 @@ internal sealed class GridPoint2
         while (a > (double)4) { a -= (double)4; }
         while (a < (double)0) { a += (double)4; }
 
-        Vector3 h = new Vector3((a < (double)2 ? ((double)1 - a) : (a - (double)3)), (a < (double)3 ? ((a > (double)1) ? ((double)2 - a) : a) : (a - (double)4)));
+        Coord3 h = new Coord3((a < (double)2 ? ((double)1 - a) : (a - (double)3)), (a < (double)3 ? ((a > (double)1) ? ((double)2 - a) : a) : (a - (double)4)));
         h.Normalize2D();
         X = h.X;
         Y = h.Y;

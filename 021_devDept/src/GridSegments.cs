@@ -17,7 +17,7 @@ internal class GridSegments : SceneNode {
     protected double                            spacing;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    protected List<List<Vector3>>               segments            = new List<List<Vector3>>();
+    protected List<List<Coord3>>               segments            = new List<List<Coord3>>();
 
     #endregion
 
@@ -66,10 +66,10 @@ internal class GridSegments : SceneNode {
         BuildSegmentsB(Children[0].GetEntities(), Children[1].GetEntities());
     }
 
-    public List<List<Vector3>> GetSegments() {
+    public List<List<Coord3>> GetSegments() {
         // Returns a copy of the outer list so callers cannot replace entries in the stored list;
         // the inner lists are shared.
-        var result = new List<List<Vector3>>(segments);
+        var result = new List<List<Coord3>>(segments);
         return result;
     }
 
@@ -86,7 +86,7 @@ internal class GridSegments : SceneNode {
 
         builder.Build();
         builder.CollectComponents();
-        segments = new List<List<Vector3>>(builder.GetComponentValues());
+        segments = new List<List<Coord3>>(builder.GetComponentValues());
     }
 
     protected void BuildSegmentsB(IList<SegmentSet> horizontal, IList<SegmentSet> vertical) {
@@ -97,7 +97,7 @@ internal class GridSegments : SceneNode {
 
         builder.Build();
         builder.CollectComponents();
-        segments = new List<List<Vector3>>(builder.GetComponentValues());
+        segments = new List<List<Coord3>>(builder.GetComponentValues());
     }
 
     protected void BuildGrid() {
@@ -114,15 +114,15 @@ internal class GridSegments : SceneNode {
         List<double> ys = ComputeSteps(minY, maxY, rows);
         foreach (double y in ys) {
             // Every grid line is placed at height spacing on the Z axis.
-            var start = new Vector3(minX, y, spacing);
-            var end = new Vector3(maxX, y, spacing);
+            var start = new Coord3(minX, y, spacing);
+            var end = new Coord3(maxX, y, spacing);
             var segment = new SegmentSet(start, end);
             Children[0].Apply(segment);
         }
 
         foreach (double x in xs) {
-            var start = new Vector3(x, minY, spacing);
-            var end = new Vector3(x, maxY, spacing);
+            var start = new Coord3(x, minY, spacing);
+            var end = new Coord3(x, maxY, spacing);
             var segment = new SegmentSet(start, end);
             Children[1].Apply(segment);
         }

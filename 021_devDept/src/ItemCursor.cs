@@ -10,21 +10,21 @@ internal sealed class ItemCursor
     public int id;
     public List<Boundary>.Enumerator firstRange;
     public List<Boundary>.Enumerator secondRange;
-    public Vector3 context = new Vector3();
+    public Coord3 context = new Coord3();
 
     public ItemCursor()
     {
         AssignId();
     }
 
-    public ItemCursor(Vector3 context, VertexState owner)
+    public ItemCursor(Coord3 context, VertexState owner)
     {
         this.context.CopyFrom(context);
         this.owner = owner;
         AssignId();
     }
 
-    public ItemCursor(Vector3 context, VertexState owner, List<Boundary>.Enumerator firstRange, List<Boundary>.Enumerator secondRange)
+    public ItemCursor(Coord3 context, VertexState owner, List<Boundary>.Enumerator firstRange, List<Boundary>.Enumerator secondRange)
     {
         this.firstRange = firstRange;
         this.secondRange = secondRange;

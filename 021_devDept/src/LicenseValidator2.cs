@@ -1839,7 +1839,7 @@ internal sealed class LicenseValidator2 : System.ComponentModel.LicenseContext, 
                     ((IDisposable)algorithm)?.Dispose();
                 }
 
-                item.WriteXml(writer, SerializationContext.Signature, key);
+                item.WriteXml(writer, SerializationContext.Signing, key);
             }
             finally
             {

@@ -536,7 +536,7 @@ internal abstract class ModelBase : IDisposable
 {
     public abstract Transform2 GetTransform();
 	public abstract double GetTolerance();
-	public abstract Vector3 CreateMatrix(double depth);
+	public abstract Coord3 CreateMatrix(double depth);
 
 	protected ModelBase()
 	{

@@ -23,9 +23,9 @@ internal sealed class NumericAdapter : ModelBase
 		return tolerance;
 	}
 
-	public override Vector3 CreateMatrix(double value)
+	public override Coord3 CreateMatrix(double value)
 	{
-		Vector3 result = new Vector3(calculator.Evaluate(value));
+		Coord3 result = new Coord3(calculator.Evaluate(value));
 		return result;
 	}
 }

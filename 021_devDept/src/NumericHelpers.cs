@@ -156,7 +156,7 @@ internal static class NumericHelpers
 	/// Solves the system of equations, p1 + u*(p2-p1)= p3 + v*(p4-p3), as appears in an intersection problem.
 	/// Returns the boolean success, which of course is false if the matrix (p2.X - p1.X, p3.X-p4.X; p2.Y-p1.Y, p3.Y-p4.Y) is singular.
 	/// </summary>
-	public static Boolean IntersectSegments(Vector3 p1, Vector3 p2, ref Double u, Vector3 p3, Vector3 p4, ref Double v)
+	public static Boolean IntersectSegments(Coord3 p1, Coord3 p2, ref Double u, Coord3 p3, Coord3 p4, ref Double v)
 	{
 		Double dx1 = p2.X - p1.X;
 		Double dy1 = p2.Y - p1.Y;

@@ -57,7 +57,7 @@ internal class SegmentChain : TriangleHitTester {
 		TrackedPoint temporaryPoint;
 		bool check = false;
 		for (ii = 0; ii < Children.Count; ii++) {
-			temporaryPoint = point + (Vector3)new TrackedPoint(0, 0, Offsets[ii]);
+			temporaryPoint = point + (Coord3)new TrackedPoint(0, 0, Offsets[ii]);
 			if (Children[ii].ComputeFacetHit(temporaryPoint, triangle)) {
 				if (IsOnFacet(ii, temporaryPoint)) {
 					ColoredPoint3D newPoint = new ColoredPoint3D(temporaryPoint.normal);
@@ -65,7 +65,7 @@ internal class SegmentChain : TriangleHitTester {
 					// height replaces the stored contact and style, so the highest child hit is
 					// the one kept.
 					if (point.TryRaiseMax(temporaryPoint.Z - Offsets[ii])) {
-						newPoint.Style = ContactKind.FACET;
+						newPoint.Style = TopologyKind.FACET;
 						point.normal = newPoint;
 						check = true;
 					}
@@ -80,12 +80,12 @@ internal class SegmentChain : TriangleHitTester {
 		TrackedPoint temporaryPoint;
 		bool check = false;
 		for (ii = 0; ii < Children.Count; ii++) {
-			temporaryPoint = point + new Vector3(0, 0, Offsets[ii]);
+			temporaryPoint = point + new Coord3(0, 0, Offsets[ii]);
 			if (Children[ii].EdgeHitTest(temporaryPoint, triangle)) {
 				if (IsOnFacet(ii, temporaryPoint)) {
 					ColoredPoint3D newPoint = new ColoredPoint3D(temporaryPoint.normal);
 					if (point.TryRaiseMax(temporaryPoint.Z - Offsets[ii])) {
-						newPoint.Style = ContactKind.EDGE;
+						newPoint.Style = TopologyKind.EDGE;
 						point.normal = newPoint;
 						check = true;
 					}
@@ -285,7 +285,7 @@ internal class SegmentChain : TriangleHitTester {
 	protected bool IsOnFacet(int index, TrackedPoint point) {
 		bool check;
 		double value, valueMin, valueMax;
-		if (point.normal.Style == ContactKind.NONE) {
+		if (point.normal.Style == TopologyKind.NONE) {
 			check = false;
 		} else {
 			value = point.DistanceTo(point.normal);

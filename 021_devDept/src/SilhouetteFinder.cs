@@ -6,16 +6,16 @@ using System;
 /// </summary>
 internal sealed class SilhouetteFinder : BracketSolver
 {
-    private Vector3 uAxis = new Vector3();
-    private Vector3 vAxis = new Vector3();
-    private Vector3 lineNormal = new Vector3();
+    private Coord3 uAxis = new Coord3();
+    private Coord3 vAxis = new Coord3();
+    private Coord3 lineNormal = new Coord3();
 
     public SilhouetteFinder()
     {
 
     }
 
-    public SilhouetteFinder(Vector3 center, double radiusA, double radiusB, double offset, Vector3 uDirection, Vector3 vDirection)
+    public SilhouetteFinder(Coord3 center, double radiusA, double radiusB, double offset, Coord3 uDirection, Coord3 vDirection)
     {
         origin.CopyFrom(center);
         RadiusA = radiusA;
@@ -27,26 +27,26 @@ internal sealed class SilhouetteFinder : BracketSolver
         vAxis.CopyFrom(vDirection);
     }
 
-    public override Vector3 NormalAt(GridPoint2 a)
+    public override Coord3 NormalAt(GridPoint2 a)
     {
         // The radii are swapped relative to PositionAt. This gives the ellipse normal: for
         // x=a·cosθ and y=b·sinθ the normal is along (b·cosθ, a·sinθ).
-        Vector3 temp = a.X * RadiusB * uAxis + a.Y * RadiusA * vAxis;
+        Coord3 temp = a.X * RadiusB * uAxis + a.Y * RadiusA * vAxis;
         temp.Normalize();
-        Vector3 nrm = temp;
+        Coord3 nrm = temp;
         return nrm;
     }
 
-    public override Vector3 PositionAt(GridPoint2 a)
+    public override Coord3 PositionAt(GridPoint2 a)
     {
-        Vector3 pt = origin + RadiusA * a.X * uAxis + RadiusB * a.Y * vAxis;
+        Coord3 pt = origin + RadiusA * a.X * uAxis + RadiusB * a.Y * vAxis;
 
         return pt;
     }
 
-    public Vector3 EvaluatePoint(GridPoint2 a)
+    public Coord3 EvaluatePoint(GridPoint2 a)
     {
-        Vector3 pt = PositionAt(a) + Offset * NormalAt(a);
+        Coord3 pt = PositionAt(a) + Offset * NormalAt(a);
         return pt;
     }
 
@@ -54,8 +54,8 @@ internal sealed class SilhouetteFinder : BracketSolver
     {
         GridPoint2 temp = new GridPoint2();
         temp.SetPhase(a);
-        Vector3 b = EvaluatePoint(temp);
-        Vector3 ex = anchor - b;
+        Coord3 b = EvaluatePoint(temp);
+        Coord3 ex = anchor - b;
         // This is the signed distance of the offset point from the line, along the line's
         // perpendicular. It is zero on the line.
         double ret = ex.Dot(lineNormal);

@@ -57,21 +57,21 @@ internal sealed class SphericalProfile : TriangleHitTester
     /// Returns the x position of the contact point and the height of the tool tip over the segment
     /// a to b at height a.Y.
     /// </summary>
-    protected override Tuple<double, double> ComputeClipRange(Vector3 a, Vector3 b)
+    protected override Tuple<double, double> ComputeClipRange(Coord3 a, Coord3 b)
     {
-        Vector3 c, d, e;
+        Coord3 c, d, e;
         // g is the half chord of the sphere at height a.Y. It needs |a.Y| <= Tolerance2, or Sqrt
         // gives NaN.
         double g = Math.Sqrt(NumericHelpers.Square(Tolerance2) - NumericHelpers.Square(a.Y));
 
         d = b - a;
-        c = new Vector3(d.Z, -d.X, 0);
+        c = new Coord3(d.Z, -d.X, 0);
         c.Normalize2D();
         // Flips the normal so it points toward positive Y, so the contact is always taken on the
         // same side.
         if (c.Y < 0) { c = -1 * c; }
 
-        e = new Vector3(-g * c.X, a.Y, 0);
+        e = new Coord3(-g * c.X, a.Y, 0);
         e.AdjustZAlong(a, d);
 
         double q = e.Z + g * c.Y - Tolerance2;
@@ -84,20 +84,20 @@ internal sealed class SphericalProfile : TriangleHitTester
     /// Intersects the offset segment with the swept shaft as a quadratic in the segment parameter.
     /// Every root that lies inside is emitted as an edge contact.
     /// </summary>
-    protected override bool CheckShaft(SegmentSet a, Boundary c, Vector3 d, Vector3 e)
+    protected override bool CheckShaft(SegmentSet a, Boundary c, Coord3 d, Coord3 e)
     {
         bool hit = false;
 
-        Vector3 v = e - d;
+        Coord3 v = e - d;
         // A path with no length in XY has no shaft to hit, so this returns no contact.
         if (NumericHelpers.IsNearZero(v.Length2D()))
         {
             return hit;
         }
-        Vector3 q = a.Start + new Vector3(0, 0, Tolerance2);
-        Vector3 w = q - d;
-        Vector3 p = w.Cross(v);
-        Vector3 r = (a.End + new Vector3(0, 0, Tolerance2) - q).Cross(v);
+        Coord3 q = a.Start + new Coord3(0, 0, Tolerance2);
+        Coord3 w = q - d;
+        Coord3 p = w.Cross(v);
+        Coord3 r = (a.End + new Coord3(0, 0, Tolerance2) - q).Cross(v);
 
         double t = v.Dot(v);
         double u = r.Dot(r);
@@ -127,11 +127,11 @@ internal sealed class SphericalProfile : TriangleHitTester
     /// Adds Tolerance2 to Z so the point sits at the sphere centre, then projects it onto the path
     /// line. The last argument says whether the point lies on or above the path.
     /// </summary>
-    protected bool EmitHit(double a, Vector3 b, Vector3 c, SegmentSet d, Boundary e)
+    protected bool EmitHit(double a, Coord3 b, Coord3 c, SegmentSet d, Boundary e)
     {
-        Vector3 f = d.PointAt(a) + new Vector3(0, 0, Tolerance2);
+        Coord3 f = d.PointAt(a) + new Coord3(0, 0, Tolerance2);
         ColoredPoint3D g = new ColoredPoint3D(f.ProjectOntoLine(b, c));
-        g.Style = ContactKind.EDGE_BALL;
+        g.Style = TopologyKind.EDGE_BALL;
 
         bool h = e.ifa(a, g, b, c, f.Z - g.Z >= (double)0);
         return h;

@@ -90,9 +90,9 @@ internal sealed class StlReader : IDisposable
                     {
                         if (vertexCount == 3)
                         {
-                            Vector3 first = new Vector3(vertices[0, 0], vertices[0, 1], vertices[0, 2]);
-                            Vector3 second = new Vector3(vertices[1, 0], vertices[1, 1], vertices[1, 2]);
-                            Vector3 third = new Vector3(vertices[2, 0], vertices[2, 1], vertices[2, 2]);
+                            Coord3 first = new Coord3(vertices[0, 0], vertices[0, 1], vertices[0, 2]);
+                            Coord3 second = new Coord3(vertices[1, 0], vertices[1, 1], vertices[1, 2]);
+                            Coord3 third = new Coord3(vertices[2, 0], vertices[2, 1], vertices[2, 2]);
 
                             entities.Add(new Triangle2(first, second, third));
                         }

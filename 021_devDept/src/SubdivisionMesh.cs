@@ -42,13 +42,13 @@ internal sealed class SubdivisionMesh : SceneNode, IDisposable
         LinkLists corner0 = topology.NewHandle();
         // The corners go counter-clockwise from (+s,+s), so the inner face loop e01→e12→e23→e30
         // runs counter-clockwise.
-        topology[corner0].Position = new Vector3(Scale5, Scale5, 0);
+        topology[corner0].Position = new Coord3(Scale5, Scale5, 0);
         LinkLists corner1 = topology.NewHandle();
-        topology[corner1].Position = new Vector3(-Scale5, Scale5, 0);
+        topology[corner1].Position = new Coord3(-Scale5, Scale5, 0);
         LinkLists corner2 = topology.NewHandle();
-        topology[corner2].Position = new Vector3(-Scale5, -Scale5, 0);
+        topology[corner2].Position = new Coord3(-Scale5, -Scale5, 0);
         LinkLists corner3 = topology.NewHandle();
-        topology[corner3].Position = new Vector3(Scale5, -Scale5, 0);
+        topology[corner3].Position = new Coord3(Scale5, -Scale5, 0);
 
         // AddVertex creates face records here. The outer one stands for the unbounded side.
         int outer = topology.AddVertex();
@@ -116,7 +116,7 @@ internal sealed class SubdivisionMesh : SceneNode, IDisposable
         {
             LinkLists head = topology.GetEdgeHead(edge);
             LinkLists tail = topology.GetEdgeTail(edge);
-            Vector3 midpoint = 0.5 * (topology[head].Position + topology[tail].Position);
+            Coord3 midpoint = 0.5 * (topology[head].Position + topology[tail].Position);
             // Each corner adds a quarter of its position, which gives the average of a four-sided
             // face. The edges are collected before splitting, so new edges are not visited.
             topology[center].Position += 0.25 * topology[head].Position;
@@ -131,9 +131,9 @@ internal sealed class SubdivisionMesh : SceneNode, IDisposable
         Smoothness = value;
     }
 
-    public List<Vector3> GetVertices()
+    public List<Coord3> GetVertices()
     {
-        List<Vector3> vertices = new List<Vector3>();
+        List<Coord3> vertices = new List<Coord3>();
         foreach (LinkLists handle in topology.GetAllHandles())
         {
             vertices.Add(topology[handle].Position);
@@ -141,12 +141,12 @@ internal sealed class SubdivisionMesh : SceneNode, IDisposable
         return vertices;
     }
 
-    public List<List<Vector3>> GetEdgePoints()
+    public List<List<Coord3>> GetEdgePoints()
     {
-        List<List<Vector3>> edgePoints = new List<List<Vector3>>();
+        List<List<Coord3>> edgePoints = new List<List<Coord3>>();
         foreach (EndpointPair2 edge in topology.GetAllEdges())
         {
-            List<Vector3> points = new List<Vector3>();
+            List<Coord3> points = new List<Coord3>();
             LinkLists head = topology.GetEdgeHead(edge);
             LinkLists tail = topology.GetEdgeTail(edge);
             points.Add(topology[head].Position);

@@ -7,16 +7,16 @@ internal sealed class SweepSampler : IDisposable {
  protected double StepSize;
 
  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
- protected Vector3 Direction = new Vector3();
+ protected Coord3 Direction = new Coord3();
 
  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
- protected Vector3 Origin = new Vector3();
+ protected Coord3 Origin = new Coord3();
 
  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
- protected List<Vector3> Vertices = new List<Vector3>();
+ protected List<Coord3> Vertices = new List<Coord3>();
 
  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
- protected List<Vector3> Samples = new List<Vector3>();
+ protected List<Coord3> Samples = new List<Coord3>();
 
  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
  protected BoundingBox3 Bounds = new BoundingBox3();
@@ -33,17 +33,17 @@ internal sealed class SweepSampler : IDisposable {
   StepSize = value;
  }
 
- public void SetDirection(Vector3 value) {
+ public void SetDirection(Coord3 value) {
   Direction.CopyFrom(value);
  }
 
- public void SetOrigin(Vector3 value) {
+ public void SetOrigin(Coord3 value) {
   Origin.CopyFrom(value);
  }
 
  public void Sample() {
   double offset;
-  Vector3 perpendicular = Direction.Perpendicular();
+  Coord3 perpendicular = Direction.Perpendicular();
   perpendicular.Normalize2D();
   // The bounds are projected onto the unit normal of Direction, so the samples span the full width
   // of the point set across the direction.
@@ -63,9 +63,9 @@ internal sealed class SweepSampler : IDisposable {
   }
  }
 
- public List<Vector3> GetSamples() {
-  List<Vector3> result = new List<Vector3>();
-  foreach(Vector3 sample in Samples) {
+ public List<Coord3> GetSamples() {
+  List<Coord3> result = new List<Coord3>();
+  foreach(Coord3 sample in Samples) {
    result.Add(sample);
   }
   return result;
@@ -74,7 +74,7 @@ internal sealed class SweepSampler : IDisposable {
  /// <summary>
  /// Each vertex extends Bounds, which sets the range Sample covers.
  /// </summary>
- public void AddVertex(Vector3 vertex) {
+ public void AddVertex(Coord3 vertex) {
   Vertices.Add(vertex);
   Bounds.Extend(vertex);
  }

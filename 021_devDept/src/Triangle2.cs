@@ -3,20 +3,20 @@ using System.Collections.Generic;
 internal class Triangle2
 {
     public bool IsEnabled;
-    public Vector3[] Vertices;
-    public Vector3 Normal;
+    public Coord3[] Vertices;
+    public Coord3 Normal;
     public BoundingBox3 Owner;
 
     // Intersects the triangle with the horizontal plane at the given height.
-    public bool ComputeSlice(ref Vector3 start, ref Vector3 end, double z)
+    public bool ComputeSlice(ref Coord3 start, ref Coord3 end, double z)
     {
         // The slice is only tried strictly inside the triangle's cached Z range, so a plane
         // touching only a vertex at Min.Z or Max.Z yields no segment.
         if (z <= Owner.Min.Z || z >= Owner.Max.Z)
             return false;
 
-        List<Vector3> below = new List<Vector3>();
-        List<Vector3> above = new List<Vector3>();
+        List<Coord3> below = new List<Coord3>();
+        List<Coord3> above = new List<Coord3>();
 
         for (int i = 0; i < 3; i++)
         {
@@ -73,20 +73,20 @@ internal class Triangle2
         RegisterWithOwner();
     }
 
-    public Vector3 GetAbsoluteNormal()
+    public Coord3 GetAbsoluteNormal()
     {
         // Flips the normal so its Z component is never negative, making upward and downward facing
         // copies compare equal.
-        return new Vector3(Normal.Z < 0d ? -1d * Normal : Normal);
+        return new Coord3(Normal.Z < 0d ? -1d * Normal : Normal);
     }
 
     protected void ComputeNormal()
     {
-        Vector3 firstEdge = Vertices[0] - Vertices[1];
-        Vector3 secondEdge = Vertices[0] - Vertices[2];
-        Vector3 normal = firstEdge.Cross(secondEdge);
+        Coord3 firstEdge = Vertices[0] - Vertices[1];
+        Coord3 secondEdge = Vertices[0] - Vertices[2];
+        Coord3 normal = firstEdge.Cross(secondEdge);
         normal.Normalize();
-        Normal = new Vector3(normal.X, normal.Y, normal.Z);
+        Normal = new Coord3(normal.X, normal.Y, normal.Z);
     }
 
     protected void RegisterWithOwner()

@@ -36,7 +36,7 @@ internal class TriangleHitTester : IDisposable {
     /// Rejects the triangle when the point, widened by Tolerance2 on each side, misses the owner's
     /// XY box. The code reads ejy as the box maximum and ejz as the box minimum. Z is never tested.
     /// </summary>
-    public bool TouchesBounds(Vector3 point, Triangle2 triangle) {
+    public bool TouchesBounds(Coord3 point, Triangle2 triangle) {
         if (triangle.Owner.ejy.X < point.X - Tolerance2) {
             return false;
         }
@@ -52,7 +52,7 @@ internal class TriangleHitTester : IDisposable {
     /// Same XY box test as above, but with explicit corners. A box exactly Tolerance2 away still
     /// counts as touching, since the final comparison is inclusive.
     /// </summary>
-    public bool TouchesBounds(Vector3 point, Vector3 min, Vector3 max) {
+    public bool TouchesBounds(Coord3 point, Coord3 min, Coord3 max) {
         if (max.X < point.X - Tolerance2) {
             return false;
         }
@@ -68,7 +68,7 @@ internal class TriangleHitTester : IDisposable {
     /// Plain XY overlap test between a box and a rectangle, with no tolerance. Edges that only
     /// touch count as overlapping.
     /// </summary>
-    public bool TouchesBounds(Vector3 min, Vector3 max, double minX, double maxX, double minY, double maxY) {
+    public bool TouchesBounds(Coord3 min, Coord3 max, double minX, double maxX, double minY, double maxY) {
         if (max.X < minX) {
             return false;
         }
@@ -89,10 +89,10 @@ internal class TriangleHitTester : IDisposable {
         var hit = false;
         var e = triangle.Vertices.GetEnumerator();
         while (e.MoveNext()) {
-            var vertex = (Vector3)e.Current;
+            var vertex = (Coord3)e.Current;
             var distance = point.DistanceTo(vertex);
             if (distance <= Tolerance2) {
-                var candidate = new ColoredPoint3D(vertex, ContactKind.VERTEX);
+                var candidate = new ColoredPoint3D(vertex, TopologyKind.VERTEX);
                 if (point.TryRaiseMax(vertex.Z - GetHeightOffset(distance), candidate)) {
                     hit = true;
                 }
@@ -105,12 +105,12 @@ internal class TriangleHitTester : IDisposable {
     /// divides by normal.Z. The edge and vertex tests cover those faces instead.
     /// </summary>
     public virtual bool ComputeFacetHit(TrackedPoint point, Triangle2 triangle) {
-        Vector3 normal;
+        Coord3 normal;
         if (!NumericHelpers.IsNearZero((normal = triangle.GetAbsoluteNormal()).Z)) {
             // A horizontal face touches at its own height straight under the point, so no
             // tool-centre offset is needed.
             if (NumericHelpers.IsNearZero(normal.X) && NumericHelpers.IsNearZero(normal.Y)) {
-                var item = new ColoredPoint3D(point.X, point.Y, triangle.Vertices[0].Z, ContactKind.FACET);
+                var item = new ColoredPoint3D(point.X, point.Y, triangle.Vertices[0].Z, TopologyKind.FACET);
                 return point.TryUpdateFromCandidate(item.Z, item, triangle);
             }
             // Plane form is n·p + offset = 0. The centre offset is Slope along the normal's
@@ -118,12 +118,12 @@ internal class TriangleHitTester : IDisposable {
             // the shifted XY. Example: normal (0,0.6,0.8), vertex Z=0 at origin, contact Y=1 gives
             // Z = -(0.6*1)/0.8 = -0.75.
             var offset = -normal.Dot(triangle.Vertices[0]);
-            var direction = new Vector3(normal.X, normal.Y, 0.0);
+            var direction = new Coord3(normal.X, normal.Y, 0.0);
             direction.Normalize2D();
-            var center = new Vector3(Slope * direction + Intercept * normal);
-            var contact = new ColoredPoint3D((Vector3)point - center);
+            var center = new Coord3(Slope * direction + Intercept * normal);
+            var contact = new ColoredPoint3D((Coord3)point - center);
             contact.Z = 1.0 / normal.Z * (0.0 - offset - normal.X * contact.X - normal.Y * contact.Y);
-            contact.Style = ContactKind.FACET;
+            contact.Style = TopologyKind.FACET;
             // The candidate height adds back the centre's Z and subtracts Clearance, which turns
             // the contact into a tool reference height.
             var height = contact.Z + center.Z - Clearance;
@@ -230,7 +230,7 @@ internal class TriangleHitTester : IDisposable {
         var drawn = false;
         var e = triangle.Vertices.GetEnumerator();
         while (e.MoveNext()) {
-            if (DrawVertex(segments, boundary, (Vector3)e.Current, ContactKind.VERTEX)) {
+            if (DrawVertex(segments, boundary, (Coord3)e.Current, TopologyKind.VERTEX)) {
                 drawn = true;
             }
         }
@@ -241,8 +241,8 @@ internal class TriangleHitTester : IDisposable {
         var vertices = triangle.Vertices;
         var e = vertices.GetEnumerator();
         while (e.MoveNext()) {
-            var vertex = (Vector3)e.Current;
-            if (vertex.Y >= minY && vertex.Y <= maxY && DrawVertex(segments, boundary, vertex, ContactKind.VERTEX)) {
+            var vertex = (Coord3)e.Current;
+            if (vertex.Y >= minY && vertex.Y <= maxY && DrawVertex(segments, boundary, vertex, TopologyKind.VERTEX)) {
                 drawn = true;
             }
         }
@@ -252,8 +252,8 @@ internal class TriangleHitTester : IDisposable {
         var drawn = false;
         var e = triangle.Vertices.GetEnumerator();
         while (e.MoveNext()) {
-            var vertex = (Vector3)e.Current;
-            if (vertex.X >= minX && vertex.X <= maxX && DrawVertex(segments, boundary, vertex, ContactKind.VERTEX)) {
+            var vertex = (Coord3)e.Current;
+            if (vertex.X >= minX && vertex.X <= maxX && DrawVertex(segments, boundary, vertex, TopologyKind.VERTEX)) {
                 drawn = true;
             }
         }
@@ -264,7 +264,7 @@ internal class TriangleHitTester : IDisposable {
     /// height gives the entry and exit along the path through the foot point. Example: halfWidth 5
     /// and distance 3 give reach 4, so entry and exit sit 4 units either side.
     /// </summary>
-    protected bool DrawVertex(SegmentSet segments, Boundary boundary, Vector3 vertex, ContactKind kind) {
+    protected bool DrawVertex(SegmentSet segments, Boundary boundary, Coord3 vertex, TopologyKind kind) {
         var drawn = false;
         if (vertex.Z >= segments.Start.Z && vertex.Z <= segments.Start.Z + GetRadius()) {
             var foot = vertex.ClosestPointOn2DLine(segments.Start, segments.End - segments.Start);
@@ -301,7 +301,7 @@ internal class TriangleHitTester : IDisposable {
             return drawn;
         }
         normal.Normalize();
-        var direction = new Vector3(normal);
+        var direction = new Coord3(normal);
         direction.Z = 0.0;
         direction.Normalize2D();
         var edge1 = triangle.Vertices[1] - triangle.Vertices[0];
@@ -319,7 +319,7 @@ internal class TriangleHitTester : IDisposable {
                 return drawn;
             }
             var contact = new ColoredPoint3D(triangle.Vertices[0] + u * edge1 + v * edge2);
-            contact.Style = ContactKind.FACET;
+            contact.Style = TopologyKind.FACET;
             // A plane solution outside the triangle does not count as contact.
             if (!contact.IsInsideTriangle(triangle)) {
                 return drawn;
@@ -335,7 +335,7 @@ internal class TriangleHitTester : IDisposable {
                 return drawn;
             }
             var contact = new ColoredPoint3D(triangle.Vertices[0] + u * edge1 + v * edge2);
-            contact.Style = ContactKind.FACET;
+            contact.Style = TopologyKind.FACET;
             if (!contact.IsInsideTriangle(triangle)) {
                 return drawn;
             }
@@ -365,7 +365,7 @@ internal class TriangleHitTester : IDisposable {
     /// skips both shaft checks. Otherwise the shaft edge test needs the edge top at or above start
     /// Z + Clearance, and CheckShaft needs the edge bottom below it.
     /// </summary>
-    protected bool DrawEdge(SegmentSet segments, Boundary boundary, Vector3 from, Vector3 to) {
+    protected bool DrawEdge(SegmentSet segments, Boundary boundary, Coord3 from, Coord3 to) {
         var drawn = false;
         var start = segments.Start;
         var top = Math.Max(from.Z, to.Z);
@@ -388,7 +388,7 @@ internal class TriangleHitTester : IDisposable {
     /// width at its height. Where the offset edge meets the path gives the entry, and mirroring
     /// about the original crossing gives the exit: exit = p + (p - entry).
     /// </summary>
-    protected bool DrawEdgeHorizontal(SegmentSet segments, Boundary boundary, Vector3 from, Vector3 to) {
+    protected bool DrawEdgeHorizontal(SegmentSet segments, Boundary boundary, Coord3 from, Coord3 to) {
         var drawn = false;
         var height = from.Z - segments.Start.Z;
         if (height > 0.0 && NumericHelpers.IsNearZero(to.Z - from.Z)) {
@@ -400,7 +400,7 @@ internal class TriangleHitTester : IDisposable {
                 var crossing = from + edgeParameter * edge;
                 var offsetEdgeParameter = 0.0;
                 var offsetPathParameter = 0.0;
-                var flat = new Vector3(edge);
+                var flat = new Coord3(edge);
                 flat.Z = 0.0;
                 flat.Normalize2D();
                 var side = flat.Perpendicular();
@@ -409,10 +409,10 @@ internal class TriangleHitTester : IDisposable {
                 if (NumericHelpers.IntersectSegments(offsetStart, offsetEnd, ref offsetEdgeParameter, segments.Start, segments.End, ref offsetPathParameter)) {
                     var entry = offsetPathParameter;
                     var exit = pathParameter + (pathParameter - offsetPathParameter);
-                    if (EmitPoint(entry, offsetEdgeParameter, crossing, from, edge, segments, boundary, segments.Start.Z, ContactKind.EDGE_HORIZ)) {
+                    if (EmitPoint(entry, offsetEdgeParameter, crossing, from, edge, segments, boundary, segments.Start.Z, TopologyKind.EDGE_HORIZ)) {
                         drawn = true;
                     }
-                    if (EmitPoint(exit, 0.0 - offsetEdgeParameter, crossing, from, edge, segments, boundary, segments.Start.Z, ContactKind.EDGE_HORIZ)) {
+                    if (EmitPoint(exit, 0.0 - offsetEdgeParameter, crossing, from, edge, segments, boundary, segments.Start.Z, TopologyKind.EDGE_HORIZ)) {
                         drawn = true;
                     }
                 }
@@ -424,14 +424,14 @@ internal class TriangleHitTester : IDisposable {
     /// Same mirror construction as the horizontal case, but with a fixed offset of Tolerance2 and a
     /// floor of start Z + Clearance.
     /// </summary>
-    protected bool DrawShaftEdge(SegmentSet segments, Boundary boundary, Vector3 from, Vector3 to) {
+    protected bool DrawShaftEdge(SegmentSet segments, Boundary boundary, Coord3 from, Coord3 to) {
         var drawn = false;
         var edgeParameter = 0.0;
         var pathParameter = 0.0;
         if (NumericHelpers.IntersectSegments(from, to, ref edgeParameter, segments.Start, segments.End, ref pathParameter)) {
             var edge = to - from;
             var crossing = from + edgeParameter * edge;
-            var flat = new Vector3(edge);
+            var flat = new Coord3(edge);
             flat.Z = 0.0;
             flat.Normalize2D();
             var side = flat.Perpendicular();
@@ -442,24 +442,24 @@ internal class TriangleHitTester : IDisposable {
             if (NumericHelpers.IntersectSegments(offsetStart, offsetEnd, ref offsetEdgeParameter, segments.Start, segments.End, ref offsetPathParameter)) {
                 var entry = offsetPathParameter;
                 var exit = pathParameter + (pathParameter - offsetPathParameter);
-                if (EmitPoint(entry, offsetEdgeParameter, crossing, from, edge, segments, boundary, segments.Start.Z + Clearance, ContactKind.EDGE_SHAFT)) {
+                if (EmitPoint(entry, offsetEdgeParameter, crossing, from, edge, segments, boundary, segments.Start.Z + Clearance, TopologyKind.EDGE_SHAFT)) {
                     drawn = true;
                 }
-                if (EmitPoint(exit, 0.0 - offsetEdgeParameter, crossing, from, edge, segments, boundary, segments.Start.Z + Clearance, ContactKind.EDGE_SHAFT)) {
+                if (EmitPoint(exit, 0.0 - offsetEdgeParameter, crossing, from, edge, segments, boundary, segments.Start.Z + Clearance, TopologyKind.EDGE_SHAFT)) {
                     drawn = true;
                 }
             }
         }
         return drawn;
     }
-    protected virtual bool CheckShaft(SegmentSet segments, Boundary boundary, Vector3 from, Vector3 to) {
+    protected virtual bool CheckShaft(SegmentSet segments, Boundary boundary, Coord3 from, Coord3 to) {
         return false;
     }
     /// <summary>
     /// The point lies along the edge from the crossing. The final flag tells ifa whether that point
     /// is at or above the given floor.
     /// </summary>
-    protected bool EmitPoint(double parameter, double offset, Vector3 crossing, Vector3 origin, Vector3 edge, SegmentSet segments, Boundary boundary, double floor, ContactKind kind) {
+    protected bool EmitPoint(double parameter, double offset, Coord3 crossing, Coord3 origin, Coord3 edge, SegmentSet segments, Boundary boundary, double floor, TopologyKind kind) {
         var item = new ColoredPoint3D(crossing + offset * edge);
         item.Style = kind;
         return boundary.ifa(parameter, item, origin, edge, item.Z >= floor);
@@ -469,15 +469,15 @@ internal class TriangleHitTester : IDisposable {
     /// distance, and z keeps the endpoint heights. ComputeClipRange returns the position along the
     /// edge (Item1) and the candidate height (Item2).
     /// </summary>
-    protected bool ClipEdge(TrackedPoint point, Vector3 start, Vector3 end, double distance) {
+    protected bool ClipEdge(TrackedPoint point, Coord3 start, Coord3 end, double distance) {
         var edge = end - start;
-        var direction = new Vector3(edge.X, edge.Y, 0.0);
+        var direction = new Coord3(edge.X, edge.Y, 0.0);
         direction.Normalize2D();
         var foot = point.ClosestPointOn2DLine(start, edge);
-        var near = new Vector3((start - foot).Dot(direction), distance, start.Z);
-        var far = new Vector3((end - foot).Dot(direction), distance, end.Z);
+        var near = new Coord3((start - foot).Dot(direction), distance, start.Z);
+        var far = new Coord3((end - foot).Dot(direction), distance, end.Z);
         var range = ComputeClipRange(near, far);
-        var item = new ColoredPoint3D(foot + range.Item1 * direction, ContactKind.EDGE);
+        var item = new ColoredPoint3D(foot + range.Item1 * direction, TopologyKind.EDGE);
         item.AdjustZAlong(start, edge);
         return point.TryUpdateFromPair(range.Item2, item, start, edge);
     }
@@ -485,7 +485,7 @@ internal class TriangleHitTester : IDisposable {
     /// The base version returns (0,0) and GetHeightOffset and GetEdgeHalfWidth return -1, so
     /// results are only meaningful in variants that override them.
     /// </summary>
-    protected virtual Tuple<double, double> ComputeClipRange(Vector3 near, Vector3 far) {
+    protected virtual Tuple<double, double> ComputeClipRange(Coord3 near, Coord3 far) {
         return new Tuple<double, double>(0.0, 0.0);
     }
     public virtual double GetHeightOffset(double distance) {

@@ -227,11 +227,11 @@ internal sealed class ConfirmDialog : ImagePanel {
 	}
 }
 internal sealed class Segment {
-	public Vector3 Start = new Vector3();
-	public Vector3 End = new Vector3();
+	public Coord3 Start = new Coord3();
+	public Coord3 End = new Coord3();
 	public Segment() {
 	}
-	public Segment( Vector3 start, Vector3 end ) {
+	public Segment( Coord3 start, Coord3 end ) {
 		this.Start.CopyFrom( start );
 		this.End.CopyFrom( end );
 	}
@@ -247,19 +247,19 @@ internal sealed class Segment {
 	/// <summary>
 	/// t=0 gives Start and t=1 gives End. Values outside [0,1] extrapolate along the line.
 	/// </summary>
-	public Vector3 PointAt( double t ) {
-		Vector3 result = ( this.End - this.Start ) * t + this.Start;
+	public Coord3 PointAt( double t ) {
+		Coord3 result = ( this.End - this.Start ) * t + this.Start;
 		return result;
 	}
 	/// <summary>
 	/// The returned point is on the infinite line through the segment and is not clamped to the
 	/// ends.
 	/// </summary>
-	public Vector3 Project( Vector3 p ) {
-		Vector3 vector = this.End - this.Start;
+	public Coord3 Project( Coord3 p ) {
+		Coord3 vector = this.End - this.Start;
 		vector.Normalize();
 		double t = ( p - this.Start ).Dot( vector );
-		Vector3 result = this.Start + vector * t;
+		Coord3 result = this.Start + vector * t;
 		return result;
 	}
 }
@@ -365,11 +365,11 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 			StringResolver.Lookup( 965905400 ) + this.Radius3.ToString() + StringResolver.Lookup( 966134232 );
 		return result;
 	}
-	protected override bool CheckShaft( SegmentSet tangentPoint, Boundary screenLine, Vector3 p1, Vector3 p2 ) {
-		Vector3 vector = p2 - p1;
+	protected override bool CheckShaft( SegmentSet tangentPoint, Boundary screenLine, Coord3 p1, Coord3 p2 ) {
+		Coord3 vector = p2 - p1;
 		bool result = false;
 		SilhouetteFinder finder = default( SilhouetteFinder );
-		double num = new Vector3( vector ).Length2D();
+		double num = new Coord3( vector ).Length2D();
 		// Both guards are needed because the later steps divide by the plan length (num) and by
 		// vector.Z.
 		if( NumericHelpers.IsNearZero( num ) )
@@ -383,11 +383,11 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		// This is the parameter along p1→p2 at which the segment reaches Radius2 above the tangent
 		// segment's start height.
 		double num2 = ( tangentPoint.Start.Z + this.Radius2 - p1.Z ) / vector.Z;
-		Vector3 basePoint = p1 + num2 * vector;
-		Vector3 direction = new Vector3( vector );
+		Coord3 basePoint = p1 + num2 * vector;
+		Coord3 direction = new Coord3( vector );
 		direction.Z = 0.0;
 		direction.Normalize2D();
-		Vector3 normal = direction.Perpendicular();
+		Coord3 normal = direction.Perpendicular();
 		double num3 = System.Math.Atan( vector.Z / num );
 		// The radius is stretched by 1/|sin| of the segment's elevation angle. A shallower segment
 		// gives a longer cross-section.
@@ -396,16 +396,16 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		finder = new SilhouetteFinder( basePoint, num4, num5, this.Offset, direction, normal );
 		if( finder.ClipSegment( tangentPoint ) )
 		{
-			Vector3 tangentPoint2 = finder.GetCurrentPosition();
-			Vector3 tangentPoint3 = finder.GetAlternatePosition();
+			Coord3 tangentPoint2 = finder.GetCurrentPosition();
+			Coord3 tangentPoint3 = finder.GetAlternatePosition();
 			ColoredPoint3D _LeftLineData = new ColoredPoint3D( tangentPoint2.ProjectOntoLine( p1, vector ) );
 			ColoredPoint3D _rightLineData = new ColoredPoint3D( tangentPoint3.ProjectOntoLine( p1, vector ) );
-			_LeftLineData.Style = ContactKind.EDGE_POS;
-			_rightLineData.Style = ContactKind.EDGE_POS;
+			_LeftLineData.Style = TopologyKind.EDGE_POS;
+			_rightLineData.Style = TopologyKind.EDGE_POS;
 			// Surface points are lowered by Clearance before being mapped to parameters on the
 			// tangent segment.
-			Vector3 p3 = finder.GetCurrentSurfacePoint() - new Vector3( 0.0, 0.0, this.Clearance );
-			Vector3 p4 = finder.GetAlternateSurfacePoint() - new Vector3( 0.0, 0.0, this.Clearance );
+			Coord3 p3 = finder.GetCurrentSurfacePoint() - new Coord3( 0.0, 0.0, this.Clearance );
+			Coord3 p4 = finder.GetAlternateSurfacePoint() - new Coord3( 0.0, 0.0, this.Clearance );
 			double minimumDistanceTS_ = tangentPoint.ComputeParameter( p3 );
 			double minimumDistanceTS_2 = tangentPoint.ComputeParameter( p4 );
 			// Both sides are tested even if the first already hits, so screenLine receives both
@@ -421,7 +421,7 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		}
 		return result;
 	}
-	protected override System.Tuple<double, double> ComputeClipRange( Vector3 p1, Vector3 p2 )
+	protected override System.Tuple<double, double> ComputeClipRange( Coord3 p1, Coord3 p2 )
 	{
 		System.Tuple<double, double> result;
 		// When the segment is level, the range comes directly from the profile height at p1.Y.
@@ -431,16 +431,16 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		}
 		else
 		{
-			Vector3 vector = p2 - p1;
+			Coord3 vector = p2 - p1;
 			double r = this.Radius2;
 			double num = System.Math.Atan( vector.Z / vector.X );
 			double height = System.Math.Abs( this.Radius2 / System.Math.Sin( num ) );
-			Vector3 origin = new Vector3( 0.0, p1.Y, 0.0 );
+			Coord3 origin = new Coord3( 0.0, p1.Y, 0.0 );
 			BracketSolver solver = new BracketSolver( origin, height, r, this.Offset );
 			solver.Solve();
 			solver.UpdateBracket( p1, vector );
-			Vector3 internalTangent = solver.GetBracketPosition();
-			Vector3 projected = internalTangent.ProjectOntoLine( p1, vector );
+			Coord3 internalTangent = solver.GetBracketPosition();
+			Coord3 projected = internalTangent.ProjectOntoLine( p1, vector );
 			result = new System.Tuple<double, double>( projected.X, solver.GetOriginX() - this.Radius2 );
 		}
 		return result;

@@ -838,23 +838,23 @@ internal sealed class CircularArcProfile : TriangleHitTester
     public override bool DrawVertices(SegmentSet segments, Boundary boundary, Triangle2 triangle)
     {
         bool drawn = false;
-        foreach (Vector3 vertex in triangle.Vertices)
+        foreach (Coord3 vertex in triangle.Vertices)
         {
-            if (DrawVertex(segments, boundary, vertex, ContactKind.VERTEX))
+            if (DrawVertex(segments, boundary, vertex, TopologyKind.VERTEX))
                 drawn = true;
         }
 
-        Vector3 first = new Vector3();
-        Vector3 second = new Vector3();
+        Coord3 first = new Coord3();
+        Coord3 second = new Coord3();
         // Besides the corner vertices, the triangle's intersections with the tool plane are tested
         // as cylinder-side contacts. Their Z is forced onto that plane.
         if (triangle.ComputeSlice(ref first, ref second, segments.Start.Z))
         {
             first.Z = segments.Start.Z;
             second.Z = segments.Start.Z;
-            if (DrawVertex(segments, boundary, first, ContactKind.VERTEX_CYL))
+            if (DrawVertex(segments, boundary, first, TopologyKind.VERTEX_CYL))
                 drawn = true;
-            if (DrawVertex(segments, boundary, second, ContactKind.VERTEX_CYL))
+            if (DrawVertex(segments, boundary, second, TopologyKind.VERTEX_CYL))
                 drawn = true;
         }
         return drawn;
@@ -863,26 +863,26 @@ internal sealed class CircularArcProfile : TriangleHitTester
     public override bool DrawVerticesInYRange(SegmentSet segments, Boundary boundary, Triangle2 triangle, double minY, double maxY)
     {
         bool drawn = false;
-        foreach (Vector3 vertex in triangle.Vertices)
+        foreach (Coord3 vertex in triangle.Vertices)
         {
             // The range filter applies only to the corner vertices. The slice points below are
             // tested without it.
             if (vertex.Y >= minY && vertex.Y <= maxY)
             {
-                if (DrawVertex(segments, boundary, vertex, ContactKind.VERTEX))
+                if (DrawVertex(segments, boundary, vertex, TopologyKind.VERTEX))
                     drawn = true;
             }
         }
 
-        Vector3 first = new Vector3();
-        Vector3 second = new Vector3();
+        Coord3 first = new Coord3();
+        Coord3 second = new Coord3();
         if (triangle.ComputeSlice(ref first, ref second, segments.Start.Z))
         {
             first.Z = segments.Start.Z;
             second.Z = segments.Start.Z;
-            if (DrawVertex(segments, boundary, first, ContactKind.VERTEX_CYL))
+            if (DrawVertex(segments, boundary, first, TopologyKind.VERTEX_CYL))
                 drawn = true;
-            if (DrawVertex(segments, boundary, second, ContactKind.VERTEX_CYL))
+            if (DrawVertex(segments, boundary, second, TopologyKind.VERTEX_CYL))
                 drawn = true;
         }
         return drawn;
@@ -891,26 +891,26 @@ internal sealed class CircularArcProfile : TriangleHitTester
     public override bool DrawVerticesInXRange(SegmentSet segments, Boundary boundary, Triangle2 triangle, double minX, double maxX)
     {
         bool drawn = false;
-        foreach (Vector3 vertex in triangle.Vertices)
+        foreach (Coord3 vertex in triangle.Vertices)
         {
             // Same as the Y variant: only the corners are filtered, and the slice points are
             // always tested.
             if (vertex.X >= minX && vertex.X <= maxX)
             {
-                if (DrawVertex(segments, boundary, vertex, ContactKind.VERTEX))
+                if (DrawVertex(segments, boundary, vertex, TopologyKind.VERTEX))
                     drawn = true;
             }
         }
 
-        Vector3 first = new Vector3();
-        Vector3 second = new Vector3();
+        Coord3 first = new Coord3();
+        Coord3 second = new Coord3();
         if (triangle.ComputeSlice(ref first, ref second, segments.Start.Z))
         {
             first.Z = segments.Start.Z;
             second.Z = segments.Start.Z;
-            if (DrawVertex(segments, boundary, first, ContactKind.VERTEX_CYL))
+            if (DrawVertex(segments, boundary, first, TopologyKind.VERTEX_CYL))
                 drawn = true;
-            if (DrawVertex(segments, boundary, second, ContactKind.VERTEX_CYL))
+            if (DrawVertex(segments, boundary, second, TopologyKind.VERTEX_CYL))
                 drawn = true;
         }
         return drawn;
@@ -920,14 +920,14 @@ internal sealed class CircularArcProfile : TriangleHitTester
     /// Returns the X and Z where the edge meets the cylinder outline at start.Y, taking the higher
     /// of the two sides.
     /// </summary>
-    protected override Tuple<double, double> ComputeClipRange(Vector3 start, Vector3 end)
+    protected override Tuple<double, double> ComputeClipRange(Coord3 start, Coord3 end)
     {
         // Half chord x = sqrt(r² - y²). For r 5 and y 3 this gives x 4. It needs |start.Y| ≤
         // Tolerance2, or Math.Sqrt returns NaN.
         double x = Math.Sqrt(NumericHelpers.Square(Tolerance2) - NumericHelpers.Square(start.Y));
-        Vector3 right = new Vector3(x, start.Y, 0d);
-        Vector3 left = new Vector3(-x, start.Y, 0d);
-        Vector3 direction = end - start;
+        Coord3 right = new Coord3(x, start.Y, 0d);
+        Coord3 left = new Coord3(-x, start.Y, 0d);
+        Coord3 direction = end - start;
         right.AdjustZAlong(start, direction);
         left.AdjustZAlong(start, direction);
 

@@ -76,7 +76,7 @@ internal sealed class SeriesBase : SceneNode {
         d = (uint)((a.GetTolerance() / Scale) + 1d);
         for (b = 0; b <= d; b++) {
             TrackedPoint c;
-            Vector3 e;
+            Coord3 e;
             double f;
             // Parameter runs from 0 to 1 inclusive because the loop bound uses <=; the endpoint at
             // b == d gives exactly 1.

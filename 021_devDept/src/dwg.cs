@@ -174,9 +174,9 @@ internal sealed class CurveSource : ModelBase
         return length;
     }
 
-    public override Vector3 CreateMatrix(double x)
+    public override Coord3 CreateMatrix(double x)
     {
-        Vector3 point = new Vector3(this.Parameters.PointAt(x));
+        Coord3 point = new Coord3(this.Parameters.PointAt(x));
         return point;
     }
 }

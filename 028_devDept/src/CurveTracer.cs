@@ -34,7 +34,7 @@ internal class CurveTracer
 
     public virtual Coord3 MapPoint(beg parameter)
     {
-        Coord3 result = new Coord3(this.Origin.rdb + this.ScaleX * parameter.rhs, this.Origin.rdc + this.ScaleY * parameter.rht, this.Origin.rdd);
+        Coord3 result = new Coord3(this.Origin.X + this.ScaleX * parameter.rhs, this.Origin.Y + this.ScaleY * parameter.rht, this.Origin.Z);
         return result;
     }
 
@@ -53,7 +53,7 @@ internal class CurveTracer
             num2 /= length;
         }
         // No Z is passed, so the offset point does not carry Origin's Z.
-        Coord3 result = new Coord3(this.Origin.rdb + this.ScaleX * parameter.rhs + this.NormalOffset * num, this.Origin.rdc + this.ScaleY * parameter.rht + this.NormalOffset * num2);
+        Coord3 result = new Coord3(this.Origin.X + this.ScaleX * parameter.rhs + this.NormalOffset * num, this.Origin.Y + this.ScaleY * parameter.rht + this.NormalOffset * num2);
         return result;
     }
 
@@ -139,7 +139,7 @@ internal class CurveTracer
     public double EvaluateY(beg parameter)
     {
         Coord3 point = this.MapOffsetPoint(parameter);
-        double y = point.rdc;
+        double y = point.Y;
         return y;
     }
 
@@ -153,10 +153,10 @@ internal class CurveTracer
     {
         // Any solution value other than 1 selects the candidate point.
         Coord3 normal = ((solution == 1) ? this.NormalCurrent() : this.NormalCandidate());
-        double num = -normal.rdb;
+        double num = -normal.X;
         // Solves only the X equation of the ray, so a direction with zero X gives an infinite or
         // NaN parameter.
-        double num2 = (this.Origin.rdb + num - start.rdb) / direction.rdb;
+        double num2 = (this.Origin.X + num - start.X) / direction.X;
         Coord3 result = start + num2 * direction;
         return result;
     }
@@ -166,7 +166,7 @@ internal class CurveTracer
         Coord3 first = this.Intersect(start, direction, 1);
         Coord3 second = this.Intersect(start, direction, 2);
         // Keeps the intersection with the larger Z; ties go to the current solution.
-        if (first.rdd >= second.rdd)
+        if (first.Z >= second.Z)
         {
             this.SelectedPoint.rhw(this.CurrentPoint);
             this.Origin.rea(first);
@@ -233,7 +233,7 @@ internal class CurveTracer
 
     public double GetZ()
     {
-        double z = this.Origin.rdd;
+        double z = this.Origin.Z;
         return z;
     }
 }

@@ -139,9 +139,9 @@ internal sealed class SegmentConnector : SolverBase2 {
 					var start = new Coord3(nodes.Current.zuz(edges.Current.jwf));
 					// The edge's own end points are added as plain vertices so that later bounding
 					// lookups find neighbours on both sides of every crossing.
-					CreateVertex(start, edges.Current, start.rdb);
+					CreateVertex(start, edges.Current, start.X);
 					var end = new Coord3(nodes.Current.zuz(edges.Current.jwe));
-					CreateVertex(end, edges.Current, end.rdb);
+					CreateVertex(end, edges.Current, end.X);
 					TryLinkNodes(nodes.Current, others.Current, edges, otherEdges, LinkKind.Coincident);
 					// The enumerator is stored by value, so it keeps pointing at this crossing
 					// segment after others moves on.
@@ -193,17 +193,17 @@ internal sealed class SegmentConnector : SolverBase2 {
 
 				if (position < vhd.Count) {
 					var start = new Coord3(nodes.Current.zuz(edges.Current.jwf));
-					CreateVertex(start, edges.Current, start.rdc);
+					CreateVertex(start, edges.Current, start.Y);
 					var end = new Coord3(nodes.Current.zuz(edges.Current.jwe));
-					CreateVertex(end, edges.Current, end.rdc);
+					CreateVertex(end, edges.Current, end.Y);
 					var linked = TryLinkNodes(others.Current, nodes.Current, otherEdges, edges, LinkKind.Coincident);
 					if (linked) {
 						var index = 0;
 						while (index < otherEdges.Current.jwh.Count) {
 							var entry = otherEdges.Current.jwh[index];
-							// Inserts keep jwh ordered by the crossing's rdb coordinate, which the
+							// Inserts keep jwh ordered by the crossing's X coordinate, which the
 							// gap pass relies on when it compares neighbouring entries.
-							if (entry.Current.zur.rdb > nodes.Current.zur.rdb) break;
+							if (entry.Current.zur.X > nodes.Current.zur.X) break;
 							index += 1;
 						}
 
@@ -211,7 +211,7 @@ internal sealed class SegmentConnector : SolverBase2 {
 						index = 0;
 						while (index < edges.Current.jwh.Count) {
 							var entry = edges.Current.jwh[index];
-							if (entry.Current.zur.rdc > others.Current.zur.rdc) break;
+							if (entry.Current.zur.Y > others.Current.zur.Y) break;
 							index += 1;
 						}
 
@@ -239,7 +239,7 @@ internal sealed class SegmentConnector : SolverBase2 {
 						var slot = 0;
 						while (slot < otherEdges.Current.jwh.Count) {
 							var entry = otherEdges.Current.jwh[slot];
-							if (entry.Current.zur.rdb > nodes.Current.zur.rdb) break;
+							if (entry.Current.zur.X > nodes.Current.zur.X) break;
 							slot += 1;
 						}
 
@@ -247,7 +247,7 @@ internal sealed class SegmentConnector : SolverBase2 {
 						slot = 0;
 						while (slot < edges.Current.jwh.Count) {
 							var entry = edges.Current.jwh[slot];
-							if (entry.Current.zur.rdc > lastEntry.Current.zur.rdc) break;
+							if (entry.Current.zur.Y > lastEntry.Current.zur.Y) break;
 							slot += 1;
 						}
 
@@ -258,12 +258,12 @@ internal sealed class SegmentConnector : SolverBase2 {
 		}
 	}
 	protected bool IsOverlapX(Node3 other, ref System.Collections.Generic.List<Edge2>.Enumerator match, Edge2 edge, Node3 node) {
-		// True when other's fixed rdb falls within the edge's rdb span and one of other's edges
-		// spans node's rdc; match is then set to that edge.
-		if (other.zur.rdb >= node.zuz(edge.jwf).rdb && other.zur.rdb <= node.zuz(edge.jwe).rdb) {
+		// True when other's fixed X falls within the edge's X span and one of other's edges
+		// spans node's Y; match is then set to that edge.
+		if (other.zur.X >= node.zuz(edge.jwf).X && other.zur.X <= node.zuz(edge.jwe).X) {
 			var candidates = other.zuu.GetEnumerator();
 			while (candidates.MoveNext()) {
-				if (other.zuz(candidates.Current.jwf).rdc <= node.zur.rdc && other.zuz(candidates.Current.jwe).rdc >= node.zur.rdc) {
+				if (other.zuz(candidates.Current.jwf).Y <= node.zur.Y && other.zuz(candidates.Current.jwe).Y >= node.zur.Y) {
 					match = candidates;
 					return true;
 				}
@@ -273,10 +273,10 @@ internal sealed class SegmentConnector : SolverBase2 {
 		} else return false;
 	}
 	protected bool IsOverlapY(Node3 other, ref System.Collections.Generic.List<Edge2>.Enumerator match, Edge2 edge, Node3 node) {
-		if (other.zur.rdc >= node.zuz(edge.jwf).rdc && other.zur.rdc <= node.zuz(edge.jwe).rdc) {
+		if (other.zur.Y >= node.zuz(edge.jwf).Y && other.zur.Y <= node.zuz(edge.jwe).Y) {
 			var candidates = other.zuu.GetEnumerator();
 			while (candidates.MoveNext()) {
-				if (other.zuz(candidates.Current.jwf).rdb <= node.zur.rdb && other.zuz(candidates.Current.jwe).rdb >= node.zur.rdb) {
+				if (other.zuz(candidates.Current.jwf).X <= node.zur.X && other.zuz(candidates.Current.jwe).X >= node.zur.X) {
 					match = candidates;
 					return true;
 				}
@@ -329,17 +329,17 @@ internal sealed class SegmentConnector : SolverBase2 {
 			if (entry.Current == node) return false;
 		}
 
-		// The crossing point takes rdb from other and rdc and rdd from node.
-		var point = new Coord3(other.zur.rdb, node.zur.rdc, node.zur.rdd);
+		// The crossing point takes X from other and Y and Z from node.
+		var point = new Coord3(other.zur.X, node.zur.Y, node.zur.Z);
 		var vertex = vhb.tfv();
 		vhb[vertex].xfp = point;
 		vhb[vertex].xfo = kind;
 		vhb[vertex].xfs = edge;
 		vhb[vertex].xft = otherEdge;
-		// Each edge stores the vertex with its own parameter, rdb for one and rdc for the other,
+		// Each edge stores the vertex with its own parameter, X for one and Y for the other,
 		// which FindBoundingPoints compares.
-		edge.Current.jwi.Add(Tuple.Create(vertex, point.rdb));
-		otherEdge.Current.jwi.Add(Tuple.Create(vertex, point.rdc));
+		edge.Current.jwi.Add(Tuple.Create(vertex, point.X));
+		otherEdge.Current.jwi.Add(Tuple.Create(vertex, point.Y));
 		return true;
 	}
 	protected void BuildLinkGraph() {
@@ -349,8 +349,8 @@ internal sealed class SegmentConnector : SolverBase2 {
 				var corners = new List<PointId>();
 				var incoming = new List<Link2>();
 				var outgoing = new List<Link2>();
-				var first = FindBoundingPoints(Tuple.Create(vertex, vhb[vertex].xfp.rdb), vhb[vertex].xfs.Current, false);
-				var second = FindBoundingPoints(Tuple.Create(vertex, vhb[vertex].xfp.rdc), vhb[vertex].xft.Current, false);
+				var first = FindBoundingPoints(Tuple.Create(vertex, vhb[vertex].xfp.X), vhb[vertex].xfs.Current, false);
+				var second = FindBoundingPoints(Tuple.Create(vertex, vhb[vertex].xfp.Y), vhb[vertex].xft.Current, false);
 				corners.Add(first.Item2);
 				// The order, one side then across then the other side, sets the cyclic order of
 				// the half-edges around the crossing.

@@ -27,7 +27,7 @@ internal sealed class TypedPoint : Coord3 {
   /// Copies the three coordinates and the kind field by field; both points stay independent
   /// afterward.
   /// </summary>
-  public TypedPoint(TypedPoint other) : base(other.rdb, other.rdc, other.rdd) {
+  public TypedPoint(TypedPoint other) : base(other.X, other.Y, other.Z) {
     Kind = other.Kind;
   }
 
@@ -35,16 +35,16 @@ internal sealed class TypedPoint : Coord3 {
   /// Overwrites this instance in place and returns it, so calls can be chained without allocating.
   /// </summary>
   public TypedPoint CopyFrom(TypedPoint other) {
-    rdb = other.rdb;
-    rdc = other.rdc;
-    rdd = other.rdd;
+    X = other.X;
+    Y = other.Y;
+    Z = other.Z;
     Kind = other.Kind;
     TypedPoint result = this;
     return result;
   }
 
   public override string ToString() {
-    string text = StringResolver.GetString(-436320819) + rdb.ToString() + StringResolver.GetString(-436497321) + rdc.ToString() + StringResolver.GetString(-436497321) + rdd.ToString() + StringResolver.GetString(-436320777) + Kind.ToString() + StringResolver.GetString(-436497338);
+    string text = StringResolver.GetString(-436320819) + X.ToString() + StringResolver.GetString(-436497321) + Y.ToString() + StringResolver.GetString(-436497321) + Z.ToString() + StringResolver.GetString(-436320777) + Kind.ToString() + StringResolver.GetString(-436497338);
     return text;
   }
 }
@@ -152,14 +152,14 @@ internal sealed class SurfaceSegmenter : aji {
     ScaleOptions options = new ScaleOptions();
     context.tolerance = zyg.zic();
     if (mbx) {
-      context.origin.rdb = 0d;
-      context.origin.rdc = context.segment.zur.rdc;
-      context.origin.rdd = context.segment.zur.rdd;
-      devDept.Geometry.Interval span = new devDept.Geometry.Interval(context.origin.rdc - context.tolerance, context.origin.rdc + context.tolerance);
+      context.origin.X = 0d;
+      context.origin.Y = context.segment.zur.Y;
+      context.origin.Z = context.segment.zur.Z;
+      devDept.Geometry.Interval span = new devDept.Geometry.Interval(context.origin.Y - context.tolerance, context.origin.Y + context.tolerance);
       options.hlo = span.Low;
       options.hlq = span.High;
       if (bounds != null) {
-        devDept.Geometry.Interval boundsSpan = new devDept.Geometry.Interval(bounds.ybm.rdc, bounds.ybl.rdc);
+        devDept.Geometry.Interval boundsSpan = new devDept.Geometry.Interval(bounds.ybm.Y, bounds.ybl.Y);
         devDept.Geometry.Interval overlap = devDept.Geometry.Interval.Intersection(span, boundsSpan);
         // A band that misses the bounds completely yields nothing, and count is left unchanged.
         if (overlap.Length == 0d) {
@@ -170,14 +170,14 @@ internal sealed class SurfaceSegmenter : aji {
       }
     }
     else if (mby) {
-      context.origin.rdb = context.segment.zur.rdb;
-      context.origin.rdc = 0d;
-      context.origin.rdd = context.segment.zur.rdd;
-      devDept.Geometry.Interval span = new devDept.Geometry.Interval(context.origin.rdb - context.tolerance, context.origin.rdb + context.tolerance);
+      context.origin.X = context.segment.zur.X;
+      context.origin.Y = 0d;
+      context.origin.Z = context.segment.zur.Z;
+      devDept.Geometry.Interval span = new devDept.Geometry.Interval(context.origin.X - context.tolerance, context.origin.X + context.tolerance);
       options.hlo = span.Low;
       options.hlq = span.High;
       if (bounds != null) {
-        devDept.Geometry.Interval boundsSpan = new devDept.Geometry.Interval(bounds.ybm.rdb, bounds.ybl.rdb);
+        devDept.Geometry.Interval boundsSpan = new devDept.Geometry.Interval(bounds.ybm.X, bounds.ybl.X);
         devDept.Geometry.Interval overlap = devDept.Geometry.Interval.Intersection(span, boundsSpan);
         if (overlap.Length == 0d) {
           return;
@@ -186,9 +186,9 @@ internal sealed class SurfaceSegmenter : aji {
         options.hlq = overlap.High;
       }
     }
-    options.hlp = context.origin.rdd;
+    options.hlp = context.origin.Z;
     // If height is zero or less, the fixed extent from zyg.zid replaces height plus margin.
-    options.hlr = context.origin.rdd + (height > 0d ? height + context.margin : zyg.zid());
+    options.hlr = context.origin.Z + (height > 0d ? height + context.margin : zyg.zid());
     System.Collections.Generic.IEnumerable<ru> candidates;
     if (mbx) {
       candidates = geometry.akby(options);
@@ -213,33 +213,33 @@ internal sealed class SurfaceSegmenter : aji {
   private bool IsOutside(Node3 node, Edge2 edge) {
     if (mbx) {
       Coord3 start = node.zuz(edge.jwf);
-      if (start.rdb < node.zur.rdb) {
+      if (start.X < node.zur.X) {
         edge.jwf = 0d;
       }
-      if (start.rdb >= node.zus.rdb) {
+      if (start.X >= node.zus.X) {
         return true;
       }
       Coord3 end = node.zuz(edge.jwe);
-      if (end.rdb > node.zus.rdb) {
+      if (end.X > node.zus.X) {
         edge.jwe = 1d;
       }
-      if (end.rdb <= node.zur.rdb) {
+      if (end.X <= node.zur.X) {
         return true;
       }
     }
     else {
       Coord3 start = node.zuz(edge.jwf);
-      if (start.rdc < node.zur.rdc) {
+      if (start.Y < node.zur.Y) {
         edge.jwf = 0d;
       }
-      if (start.rdc >= node.zus.rdc) {
+      if (start.Y >= node.zus.Y) {
         return true;
       }
       Coord3 end = node.zuz(edge.jwe);
-      if (end.rdc > node.zus.rdc) {
+      if (end.Y > node.zus.Y) {
         edge.jwe = 1d;
       }
-      if (end.rdc <= node.zur.rdc) {
+      if (end.Y <= node.zur.Y) {
         return true;
       }
     }
@@ -266,31 +266,31 @@ internal sealed class SurfaceSegmenter : aji {
 
     internal void ProcessItem(ru item) {
       if (owner.mbx) {
-        double low = item.hiv.nok.ybm.rdb - tolerance;
-        double high = item.hiv.nok.ybl.rdb + tolerance;
+        double low = item.hiv.nok.ybm.X - tolerance;
+        double high = item.hiv.nok.ybl.X + tolerance;
         // Triangles whose extent, widened by the tolerance, misses the node span are skipped
         // before any slicing.
-        if (low > segment.zus.rdb || high < segment.zur.rdb) {
+        if (low > segment.zus.X || high < segment.zur.X) {
           return;
         }
-        Edge2 probe = new Edge2(segment.zuy(new Coord3(low, segment.zur.rdc)), segment.zuy(new Coord3(high, segment.zur.rdc)));
+        Edge2 probe = new Edge2(segment.zuy(new Coord3(low, segment.zur.Y)), segment.zuy(new Coord3(high, segment.zur.Y)));
         if (segment.zuw(probe)) {
           return;
         }
       }
       else {
-        double low = item.hiv.nok.ybm.rdc - tolerance;
-        double high = item.hiv.nok.ybl.rdc + tolerance;
-        if (low > segment.zus.rdc || high < segment.zur.rdc) {
+        double low = item.hiv.nok.ybm.Y - tolerance;
+        double high = item.hiv.nok.ybl.Y + tolerance;
+        if (low > segment.zus.Y || high < segment.zur.Y) {
           return;
         }
-        Edge2 probe = new Edge2(segment.zuy(new Coord3(segment.zur.rdb, low)), segment.zuy(new Coord3(segment.zur.rdb, high)));
+        Edge2 probe = new Edge2(segment.zuy(new Coord3(segment.zur.X, low)), segment.zuy(new Coord3(segment.zur.X, high)));
         if (segment.zuw(probe)) {
           return;
         }
       }
       // Triangles whose top lies at the origin height, within a tenth of the margin, are skipped.
-      if (devDept.Eyeshot.Milling.Machining.AreEqualZ(item.hiv.nok.ybl.rdd, origin.rdd, margin / 10d)) {
+      if (devDept.Eyeshot.Milling.Machining.AreEqualZ(item.hiv.nok.ybl.Z, origin.Z, margin / 10d)) {
         return;
       }
       // outputs is a plain List shared across parallel calls, so this check and the Add can race
@@ -338,9 +338,9 @@ internal sealed class SurfaceSegmenter : aji {
       if (owner.zyg is bpl) {
         Coord3 first = new Coord3();
         Coord3 second = new Coord3();
-        if (item.hiv.nom(ref first, ref second, segment.zur.rdd, owner.geometry.akbr)) {
-          first.rdd = segment.zur.rdd;
-          second.rdd = segment.zur.rdd;
+        if (item.hiv.nom(ref first, ref second, segment.zur.Z, owner.geometry.akbr)) {
+          first.Z = segment.zur.Z;
+          second.Z = segment.zur.Z;
           owner.zyg.zik(segment, edge, first, TopologyKind.VERTEX_CYL);
           owner.zyg.zik(segment, edge, second, TopologyKind.VERTEX_CYL);
         }

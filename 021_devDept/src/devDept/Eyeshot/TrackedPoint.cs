@@ -2,7 +2,7 @@ using devDept.Geometry;
 
 namespace devDept.Eyeshot
 {
-	internal sealed class TrackedPoint : Vector3
+	internal sealed class TrackedPoint : Coord3
 	{
 		public ColoredPoint3D normal;
 
@@ -26,7 +26,7 @@ namespace devDept.Eyeshot
 			this.normal = new ColoredPoint3D(other.normal);
 		}
 
-		public TrackedPoint(Vector3 vector) : base(vector.X, vector.Y, vector.Z)
+		public TrackedPoint(Coord3 vector) : base(vector.X, vector.Y, vector.Z)
 		{
 			this.normal = new ColoredPoint3D();
 		}
@@ -35,7 +35,7 @@ namespace devDept.Eyeshot
 		/// The candidate counts only if it projects onto the segment; after that the same
 		/// strict-maximum rule applies.
 		/// </summary>
-		public bool TryUpdateFromPair(double value, ColoredPoint3D candidate, Vector3 start, Vector3 end)
+		public bool TryUpdateFromPair(double value, ColoredPoint3D candidate, Coord3 start, Coord3 end)
 		{
 			bool inside = candidate.IsProjectedOnSegment(start, end);
 			return (!inside ? false : this.TryRaiseMax(value, candidate));
@@ -99,7 +99,7 @@ namespace devDept.Eyeshot
 			return this;
 		}
 
-		public static TrackedPoint operator +(TrackedPoint point, Vector3 vector)
+		public static TrackedPoint operator +(TrackedPoint point, Coord3 vector)
 		{
 			// The sum has a default normal; the operand's normal is not carried over.
 			TrackedPoint sum = new TrackedPoint(point.X + vector.X, point.Y + vector.Y, point.Z + vector.Z);

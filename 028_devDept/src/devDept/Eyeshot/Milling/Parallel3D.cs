@@ -739,7 +739,7 @@ namespace devDept.Eyeshot.Milling
 					// With ContactOnly, points without contact split the contour into runs and are
 					// dropped; the pattern contact, contact, none, contact yields runs of 2 and 1
 					// points.
-					if (point.Contact.Kind != ContactKind.None)
+					if (point.Contact.Kind != TopologyKind.NONE)
 						run.Add(point);
 					else if (run.Count > 0)
 					{

@@ -6,7 +6,7 @@ using System.Linq;
 /// Mutable 3D vector with public fields. Methods such as Normalize, Rotate and ApplyMatrix change
 /// this instance in place, while the operators always return new instances.
 /// </summary>
-internal class Vector3
+internal class Coord3
 {
     public double X;
     public double Y;
@@ -14,14 +14,14 @@ internal class Vector3
 	
     #region 构造函数
 
-    public Vector3()
+    public Coord3()
     {
         X = 0;
         Y = 0;
         Z = 0;
     }
 
-    public Vector3(double a, double b, double c)
+    public Coord3(double a, double b, double c)
     {
         X = a;
         Y = b;
@@ -33,14 +33,14 @@ internal class Vector3
     /// </summary>
     /// <param name="a"></param>
     /// <param name="b"></param>
-    public Vector3(double a, double b)
+    public Coord3(double a, double b)
     {
         X = a;
         Y = b;
         Z = 0;
     }
 
-    public Vector3(Vector3 a)
+    public Coord3(Coord3 a)
     {
         X = a.X;
         Y = a.Y;
@@ -54,7 +54,7 @@ internal class Vector3
     /// </summary>
     /// <param name="a"></param>
     /// <returns></returns>
-    public double Dot(Vector3 a)
+    public double Dot(Coord3 a)
     {
         double b = X * a.X + Y * a.Y + Z * a.Z;
 
@@ -66,7 +66,7 @@ internal class Vector3
     /// </summary>
     /// <param name="a"></param>
     /// <returns></returns>
-    public Vector3 Cross(Vector3 a)
+    public Coord3 Cross(Coord3 a)
     {
         double x1 = Y * a.Z - Z * a.Y;
 
@@ -74,7 +74,7 @@ internal class Vector3
 
         double x3 = X * a.Y - Y * a.X;
 
-        Vector3 v = new Vector3(x1, x2, x3);
+        Coord3 v = new Coord3(x1, x2, x3);
 
         return v;
     }
@@ -113,7 +113,7 @@ internal class Vector3
     /// </summary>
     /// <param name="a"></param>
     /// <returns></returns>
-    public double DistanceTo(Vector3 a)
+    public double DistanceTo(Coord3 a)
     {
         // Only X and Y count, so (0,0,0) to (3,4,9) gives 5.
         double x = (this - a).Length2D();
@@ -152,10 +152,10 @@ internal class Vector3
     /// 逆时针旋转向量90度后的向量
     /// </summary>
     /// <returns></returns>
-    public Vector3 Perpendicular()
+    public Coord3 Perpendicular()
     {
         // Z is kept as is. Only the XY part turns, so (1,0,5) becomes (0,1,5).
-        Vector3 a = new Vector3(-Y, X, Z);
+        Coord3 a = new Coord3(-Y, X, Z);
 
         return a;
     }
@@ -165,7 +165,7 @@ internal class Vector3
     /// </summary>
     /// <param name="a"></param>
     /// <param name="b"></param>
-    public void AdjustZAlong(Vector3 a, Vector3 b)
+    public void AdjustZAlong(Coord3 a, Coord3 b)
     {
         // t is taken from whichever direction component of b has the larger magnitude, so the
         // division uses the bigger of the two. Example: with a=(0,0,0), b=(2,1,4) and this.X=1,
@@ -259,14 +259,14 @@ internal class Vector3
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public double DistanceToLine(Vector3 a, Vector3 b)
+    public double DistanceToLine(Coord3 a, Coord3 b)
     {
         // v1 is the unit normal of the direction from a to b in XY. The distance is the absolute
         // projection of a-this onto it, so Z is ignored.
-        Vector3 v1 = new Vector3(b.Y - a.Y, -(b.X - a.X));
+        Coord3 v1 = new Coord3(b.Y - a.Y, -(b.X - a.X));
         v1.Normalize2D();
 
-        Vector3 v2 = new Vector3(a.X - this.X, a.Y - this.Y);
+        Coord3 v2 = new Coord3(a.X - this.X, a.Y - this.Y);
         double d = Math.Abs(v1.Dot(v2));
         return d;
     }
@@ -277,15 +277,15 @@ internal class Vector3
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public Vector3 ProjectOntoLine(Vector3 a, Vector3 b)
+    public Coord3 ProjectOntoLine(Coord3 a, Coord3 b)
     {
         // b is a direction, not a second point. t is the parameter along it, and t=0 returns a.
         double t = (this - a).Dot(b) / b.Dot(b);
-        Vector3 v = a + t * b;
+        Coord3 v = a + t * b;
         return v;
     }
 
-    public Vector3 ClosestPointOn2DLine(Vector3 a, Vector3 b)
+    public Coord3 ClosestPointOn2DLine(Coord3 a, Coord3 b)
     {
         double s1x = a.X;
         double s1y = a.Y;
@@ -294,14 +294,14 @@ internal class Vector3
         // A near-zero XY direction has no line to project onto, so the origin is returned.
         if (NumericHelpers.IsNearZero(s2x) && NumericHelpers.IsNearZero(s2y))
         {
-            return new Vector3();
+            return new Coord3();
         }
         {
             // b is a direction here as well. The result always has Z = 0.
             double t = (((X - s1x) * s2x) + ((Y - s1y) * s2y)) / ((s2x * s2x) + (s2y * s2y));
             double px = s1x + t * s2x;
             double py = s1y + t * s2y;
-            return new Vector3(px, py, 0);
+            return new Coord3(px, py, 0);
         }
     }
 
@@ -311,13 +311,13 @@ internal class Vector3
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public bool IsLeftOfEdge(Vector3 a, Vector3 b)
+    public bool IsLeftOfEdge(Coord3 a, Coord3 b)
     {
         // The dot is positive for points to the right of the direction from a to b in standard
         // axes. Example: a=(0,0), b=(1,0) and this=(0,-1) give 1, which returns true.
-        Vector3 v1 = new Vector3(b.Y - a.Y, -(b.X - a.X));
+        Coord3 v1 = new Coord3(b.Y - a.Y, -(b.X - a.X));
 
-        Vector3 v2 = new Vector3(this.X - a.X, this.Y - a.Y);
+        Coord3 v2 = new Coord3(this.X - a.X, this.Y - a.Y);
         double dot = v1.Dot(v2);
         // Points on the line or within 1e-14 of it return false.
         if (dot > 1e-14)
@@ -344,9 +344,9 @@ internal class Vector3
             return false;
         }
 
-        Vector3 v0 = e.Vertices[2] - e.Vertices[0];
-        Vector3 v1 = e.Vertices[1] - e.Vertices[0];
-        Vector3 v2 = this - e.Vertices[0];
+        Coord3 v0 = e.Vertices[2] - e.Vertices[0];
+        Coord3 v1 = e.Vertices[1] - e.Vertices[0];
+        Coord3 v2 = this - e.Vertices[0];
 
         double d00 = v0.Dot(v0);
         double d01 = v0.Dot(v1);
@@ -370,9 +370,9 @@ internal class Vector3
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public bool IsProjectedOnSegment(Vector3 a, Vector3 b)
+    public bool IsProjectedOnSegment(Coord3 a, Coord3 b)
     {
-        Vector3 v1 = this - a;
+        Coord3 v1 = this - a;
 
         // b is the segment direction. c is the projection parameter, and both ends, 0 and 1, count
         // as on the segment.
@@ -436,7 +436,7 @@ internal class Vector3
         }
     }
 
-    public Vector3 CopyFrom(Vector3 a)
+    public Coord3 CopyFrom(Coord3 a)
     {
         // == compares values, so an equal-valued source also returns early without copying.
         if (this == a)
@@ -460,9 +460,9 @@ internal class Vector3
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public static Vector3 operator +(Vector3 a, Vector3 b)
+    public static Coord3 operator +(Coord3 a, Coord3 b)
     {
-        Vector3 c = new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+        Coord3 c = new Coord3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 
         return c;
     }
@@ -473,9 +473,9 @@ internal class Vector3
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public static Vector3 operator -(Vector3 a, Vector3 b)
+    public static Coord3 operator -(Coord3 a, Coord3 b)
     {
-        Vector3 c = new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+        Coord3 c = new Coord3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
 
         return c;
     }
@@ -486,22 +486,22 @@ internal class Vector3
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public static Vector3 operator *(Vector3 a, double b)
+    public static Coord3 operator *(Coord3 a, double b)
     {
-        Vector3 c = new Vector3(a.X * b, a.Y * b, a.Z * b);
+        Coord3 c = new Coord3(a.X * b, a.Y * b, a.Z * b);
 
         return c;
     }
 
 
-    public static Vector3 operator *(double a, Vector3 b)
+    public static Coord3 operator *(double a, Coord3 b)
     {
-        Vector3 c = new Vector3(b.X * a, b.Y * a, b.Z * a);
+        Coord3 c = new Coord3(b.X * a, b.Y * a, b.Z * a);
 
         return c;
     }
 
-    public static bool operator ==(Vector3 a, Vector3 b)
+    public static bool operator ==(Coord3 a, Coord3 b)
     {
         // Two nulls are equal and one null is unequal. Otherwise the components are compared
         // exactly, with no tolerance.
@@ -528,13 +528,13 @@ internal class Vector3
     /// <param name="a"></param>
     /// <param name="b"></param>
     /// <returns></returns>
-    public bool IsSameAs(Vector3 a, Vector3 b)
+    public bool IsSameAs(Coord3 a, Coord3 b)
     {
         // The instance itself is not used. Only the two arguments are compared.
         return a == b || (a.X == b.X && a.Y == b.Y && a.Z == b.Z);
     }
 
-    public static bool operator !=(Vector3 a, Vector3 b)
+    public static bool operator !=(Coord3 a, Coord3 b)
     {
         bool equalsMa;
         equalsMa = !(a == b);
