@@ -50,7 +50,7 @@ internal sealed class SilhouetteFinder : BracketSolver
         return pt;
     }
 
-    public override double Residual(double a)
+    public override double EvaluateResidual(double a)
     {
         GridPoint2 temp = new GridPoint2();
         temp.SetPhase(a);
