@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 
 /// <summary>Represents a boolean.</summary>
-internal sealed class DefaultValueFactory : IValueHolder<bool>, PdfObject, IEquatable<PdfObject>
+internal sealed class DefaultValueFactory : IValueHolder<bool>, Expression2, IEquatable<Expression2>
 {
 	/// <summary>Gets the <see langword="true" /> value.</summary>
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -35,7 +35,7 @@ internal sealed class DefaultValueFactory : IValueHolder<bool>, PdfObject, IEqua
 		return falseValue;
 	}
 
-	public bool __n35b49398c8deed77254ffb79()
+	public bool GetValue()
 	{
 		return value;
 	}
@@ -43,7 +43,7 @@ internal sealed class DefaultValueFactory : IValueHolder<bool>, PdfObject, IEqua
 	/// <summary>Determines whether the specified value object is equal to this instance.</summary>
 	/// <returns>A Boolean value indicating whether the specified value object is equal to this instance.</returns>
 	/// <param name="other">A value object.</param>
-	public bool Equals(PdfObject other)
+	public bool Equals(Expression2 other)
 	{
 		// Reference equality is checked first, which covers the shared instances.
 		if ((object)this == (object)other)
@@ -55,7 +55,7 @@ internal sealed class DefaultValueFactory : IValueHolder<bool>, PdfObject, IEqua
 		{
 			return false;
 		}
-		return otherValue.__n35b49398c8deed77254ffb79() == __n35b49398c8deed77254ffb79();
+		return otherValue.GetValue() == GetValue();
 	}
 
 	/// <summary>Gets the hash code to use to identify the value.</summary>
@@ -63,13 +63,13 @@ internal sealed class DefaultValueFactory : IValueHolder<bool>, PdfObject, IEqua
 	public override int GetHashCode()
 	{
 		// The hash follows the stored flag so it agrees with Equals.
-		return __n35b49398c8deed77254ffb79().GetHashCode();
+		return GetValue().GetHashCode();
 	}
 
 	/// <summary>Returns a string that represents the value.</summary>
 	/// <returns>A string that represents the value.</returns>
 	public override string ToString()
 	{
-		return __n35b49398c8deed77254ffb79().ToString();
+		return GetValue().ToString();
 	}
 }

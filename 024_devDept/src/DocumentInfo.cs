@@ -7,7 +7,7 @@ sealed class DocumentInfo
     private readonly PageKey extent;
     private readonly PageKey? optionalExtent;
     private readonly System.Collections.Generic.IReadOnlyList<IValueHolder<string>> entries;
-    private readonly PdfObject payload;
+    private readonly Expression2 payload;
 
     internal DocumentInfo(PropertyMap fontMatrix)
     {
@@ -29,12 +29,12 @@ sealed class DocumentInfo
             optionalExtent = origin.GetValue();
         }
 
-        if (fontMatrix.TryGetAs(InternedString.Entries, out PdfArray fontBBox))
+        if (fontMatrix.TryGetAs(InternedString.Entries, out ReadOnlyCommandList fontBBox))
         {
             var result = new System.Collections.Generic.List<IValueHolder<string>>(fontBBox.GetValue().Count);
             // Only text and bound entries are kept; any other kind of entry is silently dropped. A
             // missing array gives an empty list, never null.
-            foreach (PdfObject boundingBoxEntry in fontBBox.GetValue())
+            foreach (Expression2 boundingBoxEntry in fontBBox.GetValue())
             {
                 if (boundingBoxEntry is EncodedText text)
                 {
@@ -53,7 +53,7 @@ sealed class DocumentInfo
         }
         // Payload stays null when the key is absent. ReadSubroutines in DocumentLoader treats that
         // as having no subroutines.
-        if (fontMatrix.TryGet(InternedString.Payload, out PdfObject supplementEntry))
+        if (fontMatrix.TryGet(InternedString.Payload, out Expression2 supplementEntry))
         {
             payload = supplementEntry;
         }
@@ -85,7 +85,7 @@ sealed class DocumentInfo
     }
 
     [AllowNullAttribute]
-    public PdfObject Payload
+    public Expression2 Payload
     {
         get
         {

@@ -947,12 +947,12 @@ sealed class IccBasedColorSpace : BindingResult {
     internal override int Precision() {
         return ChannelCount();
     }
-    [BindingAttribute2] public BindingResult Alternate {
+    [NonLocalized] public BindingResult Alternate {
         get {
             return alternate;
         }
     }
-    [BindingAttribute2] public System.Collections.Generic.IReadOnlyList<double> Ranges {
+    [NonLocalized] public System.Collections.Generic.IReadOnlyList<double> Ranges {
         get {
             return ranges;
         }
@@ -1094,9 +1094,9 @@ sealed class StyleResolver {
         } else {
             throw new ReadException(string.Format(StringTable.GetString(873915444), variantName, entry));
         }
-        PdfNumber number;
+        NumericObject number;
         // A missing nia number gives value 0.
-        int value = entry.TryGetAs<PdfNumber>(InternedString.nia, out number) ? number.ksk() : 0;
+        int value = entry.TryGetAs<NumericObject>(InternedString.nia, out number) ? number.ToInt() : 0;
         return new PageStyle(kind, variant, value);
     }
 }

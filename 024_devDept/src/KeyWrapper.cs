@@ -2,9 +2,9 @@ using System;
 using System.Diagnostics;
 
 /// <summary>
-/// Wraps a PageKey as a PdfObject; two wrappers are equal when their keys are equal.
+/// Wraps a PageKey as a Expression2; two wrappers are equal when their keys are equal.
 /// </summary>
-internal sealed class KeyWrapper : IValueHolder<PageKey>, PdfObject, IEquatable<PdfObject>
+internal sealed class KeyWrapper : IValueHolder<PageKey>, Expression2, IEquatable<Expression2>
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly PageKey value;
@@ -15,13 +15,13 @@ internal sealed class KeyWrapper : IValueHolder<PageKey>, PdfObject, IEquatable<
 
     #region Public methods
 
-    public PageKey __n35b49398c8deed77254ffb79() => value;
+    public PageKey GetValue() => value;
 
     #endregion
 
     #region Methods
 
-    public bool Equals(PdfObject other)
+    public bool Equals(Expression2 other)
     {
         if (ReferenceEquals(this, other))
         {
@@ -34,12 +34,12 @@ internal sealed class KeyWrapper : IValueHolder<PageKey>, PdfObject, IEquatable<
             return false;
         }
 
-        return __n35b49398c8deed77254ffb79().Equals(wrapper.__n35b49398c8deed77254ffb79());
+        return GetValue().Equals(wrapper.GetValue());
     }
 
     public override string ToString()
     {
-        return $"MATRIX({__n35b49398c8deed77254ffb79()})";
+        return $"MATRIX({GetValue()})";
     }
 
     #endregion

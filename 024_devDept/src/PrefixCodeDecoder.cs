@@ -78,7 +78,7 @@ internal sealed class PrefixCodeDecoder
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyDictionary<int, string> Names
 	{
 		get
@@ -87,7 +87,7 @@ internal sealed class PrefixCodeDecoder
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyList<CodeEntry> Entries
 	{
 		get
@@ -96,7 +96,7 @@ internal sealed class PrefixCodeDecoder
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyList<CodeGroup> Groups
 	{
 		get
@@ -105,7 +105,7 @@ internal sealed class PrefixCodeDecoder
 		}
 	}
 
-	[BindingAttribute2]
+	[NonLocalized]
 	public IReadOnlyDictionary<int, SegmentInfo> ByKey
 	{
 		get
