@@ -184,7 +184,7 @@ internal sealed class BandReducer2
             index = order - 1;
             for (; index >= 1; index += -1)
             {
-                dispatcher.vgb(index, ref matrix[index + (index + 1) * leadingDim + matrixShift], ref matrix, 1 + (index + 1) * leadingDim + matrixShift, 1, ref reflector);
+                dispatcher.GenerateReflector(index, ref matrix[index + (index + 1) * leadingDim + matrixShift], ref matrix, 1 + (index + 1) * leadingDim + matrixShift, 1, ref reflector);
                 offDiagonal[index + offDiagonalShift] = matrix[index + (index + 1) * leadingDim + matrixShift];
                 if (reflector != 0.0)
                 {
@@ -215,7 +215,7 @@ internal sealed class BandReducer2
         {
             // Min(index + 2, order) keeps the start in range on the last step, where the vector
             // has length 1 and index + 2 would exceed order.
-            dispatcher.vgb(order - index, ref matrix[index + 1 + index * leadingDim + matrixShift], ref matrix, System.Math.Min(index + 2, order) + index * leadingDim + matrixShift, 1, ref reflector);
+            dispatcher.GenerateReflector(order - index, ref matrix[index + 1 + index * leadingDim + matrixShift], ref matrix, System.Math.Min(index + 2, order) + index * leadingDim + matrixShift, 1, ref reflector);
             offDiagonal[index + offDiagonalShift] = matrix[index + 1 + index * leadingDim + matrixShift];
             if (reflector != 0.0)
             {
@@ -252,7 +252,7 @@ internal sealed class GroupReference : Element2
         targetName = node.GetString(0);
     }
 
-    internal override void ResolveReferences(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
+    internal override void Reset(System.Collections.Generic.Dictionary<int, Element2> elements, bool resolve)
     {
         // If no element carries targetId, TargetGroup keeps its previous value.
         Element2 found = Element2.Find(targetId, elements);
@@ -260,7 +260,7 @@ internal sealed class GroupReference : Element2
         {
             TargetGroup = found as ReferenceNode4;
             // Resolution continues into the target group, so nested references resolve together.
-            TargetGroup.ResolveReferences(elements, resolve);
+            TargetGroup.Reset(elements, resolve);
         }
     }
 }
@@ -380,7 +380,7 @@ internal sealed class BandSweeper
                 // diagonal block must still be uninverted for the second call, so its inversion
                 // comes last.
                 gradient.mvq(StringResources.GetString(923160654), StringResources.GetString(923160591), StringResources.GetString(923160699), diag, column - 1, width, 1.0, matrix, matrixOffset, leadingDim, ref matrix, 1 + column * leadingDim + matrixShift, leadingDim);
-                splitter.tja(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), diag, column - 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, 1 + column * leadingDim + matrixShift, leadingDim);
+                splitter.SolveTriangular(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), diag, column - 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, 1 + column * leadingDim + matrixShift, leadingDim);
                 inverter.InvertTriangular(StringResources.GetString(923160591), diag, width, ref matrix, column + column * leadingDim + matrixShift, leadingDim, ref info);
                 column += blockSize;
             }
@@ -398,7 +398,7 @@ internal sealed class BandSweeper
                 if (column + width <= order)
                 {
                     gradient.mvq(StringResources.GetString(923160654), StringResources.GetString(923160643), StringResources.GetString(923160699), diag, order - column - width + 1, width, 1.0, matrix, column + width + (column + width) * leadingDim + matrixShift, leadingDim, ref matrix, column + width + column * leadingDim + matrixShift, leadingDim);
-                    splitter.tja(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), diag, order - column - width + 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, column + width + column * leadingDim + matrixShift, leadingDim);
+                    splitter.SolveTriangular(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), diag, order - column - width + 1, width, -1.0, matrix, column + column * leadingDim + matrixShift, leadingDim, ref matrix, column + width + column * leadingDim + matrixShift, leadingDim);
                 }
                 inverter.InvertTriangular(StringResources.GetString(923160643), diag, width, ref matrix, column + column * leadingDim + matrixShift, leadingDim, ref info);
                 column += -blockSize;

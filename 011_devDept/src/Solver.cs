@@ -208,7 +208,7 @@ internal sealed class Solver
 			// them with zeros.
 			if (rowsB > 1)
 			{
-				layoutConverter.ixb(StringResources.GetString(923160643), (rowsB - 1), cols, matB, (2 + ldb + bShift), ldb, ref matV, (2 + ldv + vShift), ldv);
+				layoutConverter.Copy(StringResources.GetString(923160643), (rowsB - 1), cols, matB, (2 + ldb + bShift), ldb, ref matV, (2 + ldv + vShift), ldv);
 			}
 	
 			qrDecomposer.ApplyQ(rowsB, rowsB, Math.Min(rowsB, cols), ref matV, vOffset, ldv, tau, tauOffset, ref work, workOffset, ref info);
@@ -238,7 +238,7 @@ internal sealed class Solver
 	
 		if (rowsB >= rankL && cols != rankL)
 		{
-			blockSolverCore.xyw(rankL, cols, ref matB, bOffset, ldb, ref tau, tauOffset, ref work, workOffset, ref info);
+			blockSolverCore.Factor(rankL, cols, ref matB, bOffset, ldb, ref tau, tauOffset, ref work, workOffset, ref info);
 	
 			triangularSolverDriver.SolveTriangularSystem(StringResources.GetString(923160509), StringResources.GetString(923160564), rowsA, cols, rankL, ref matB, bOffset, ldb, tau, tauOffset, ref matA, aOffset, lda, ref work, workOffset, ref info);
 	
@@ -289,7 +289,7 @@ internal sealed class Solver
 			// is zeroed.
 			if (rowsA > 1)
 			{
-				layoutConverter.ixb(StringResources.GetString(923160643), rowsA - 1, cols - rankL, matA, 2 + lda + aShift, lda, ref matU, (2 + ldu) + uShift, ldu);
+				layoutConverter.Copy(StringResources.GetString(923160643), rowsA - 1, cols - rankL, matA, 2 + lda + aShift, lda, ref matU, (2 + ldu) + uShift, ldu);
 			}
 			qrDecomposer.ApplyQ(rowsA, rowsA, Math.Min(rowsA, cols - rankL), ref matU, uOffset, ldu, tau, tauOffset, ref work, workOffset, ref info);
 		}
@@ -315,7 +315,7 @@ internal sealed class Solver
 	
 		if (cols - rankL > rankK)
 		{
-			blockSolverCore.xyw(rankK, cols - rankL, ref matA, aOffset, lda, ref tau, tauOffset, ref work, workOffset, ref info);
+			blockSolverCore.Factor(rankK, cols - rankL, ref matA, aOffset, lda, ref tau, tauOffset, ref work, workOffset, ref info);
 			if (wantQ)
 			{
 				triangularSolverDriver.SolveTriangularSystem(StringResources.GetString(923160509), StringResources.GetString(923160564), cols, cols - rankL, rankK, ref matA, aOffset, lda, tau, tauOffset, ref matQ, qOffset, ldq, ref work, workOffset, ref info);

@@ -132,9 +132,9 @@ internal sealed class EdgeSegment : AxisIntersector {
     /// The offset comes from the first point only. The second point's perpendicular coordinate is
     /// ignored.
     /// </summary>
-    public EdgeSegment(devDept.Geometry.Point2D first, devDept.Geometry.Point2D second, AxisKind axis) : base(axis == AxisKind.Horizontal ? first.Y : first.X, axis) {
-        double start = axis == AxisKind.Horizontal ? first.X : first.Y;
-        double end = axis == AxisKind.Horizontal ? second.X : second.Y;
+    public EdgeSegment(devDept.Geometry.Point2D first, devDept.Geometry.Point2D second, AxisKind axis) : base(axis == AxisKind.U ? first.Y : first.X, axis) {
+        double start = axis == AxisKind.U ? first.X : first.Y;
+        double end = axis == AxisKind.U ? second.X : second.Y;
         if (start > end) {
             devDept.Geometry.Utility.Swap<double>(ref start, ref end);
         }
@@ -152,7 +152,7 @@ internal sealed class EdgeSegment : AxisIntersector {
     /// <summary>
     /// Accepts a value from TryIntersect up to tolerance beyond either end of the segment.
     /// </summary>
-    public override bool TryGetValueInRange(double x0, double y0, double x1, double y1, double tolerance, out double value) {
+    public override bool TryIntersect(double x0, double y0, double x1, double y1, double tolerance, out double value) {
         return base.TryIntersect(x0, y0, x1, y1, tolerance, out value) && (value >= GetLowerBound() - tolerance && value <= GetUpperBound() + tolerance);
     }
 }
@@ -504,18 +504,18 @@ internal sealed class ParsedEntry2 : Element2 {
         index = -1;
         isFlagged = false;
         linkedItem = null;
-        Update(entries, strict);
+        Reset(entries, strict);
     }
     /// <summary>
     /// Steps through Initial, Parsed and Resolved: first parsing the text, then looking up the
     /// linked entry. Visited is true only once the link is found.
     /// </summary>
-    internal override void Update(Dictionary<int, Element2> entries, bool strict) {
+    internal override void Reset(Dictionary<int, Element2> entries, bool strict) {
         Visited = false;
         switch (Kind) {
         default:
             return;
-        case ParseState2.Initial:
+        case ParseState2.Unparsed:
             string remaining = Text;
             string token = string.Empty;
             StepValueHelper.SplitTopLevelComma(ref remaining, ref token);
