@@ -65,7 +65,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		while (!object.ReferenceEquals(Interlocked.CompareExchange(ref this.changed, (ItemChangedHandler)Delegate.Remove(snapshot, handler), snapshot), snapshot));
 	}
 
-	private void OnChanged(PropertyChangedArgs args)
+	private void OnChanged(ChangedEventArgs args)
 	{
 		if (changed != null)
 		{
@@ -85,7 +85,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		if (this.graceDays != value)
 		{
 			this.graceDays = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950021), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950021), this));
 		}
 	}
 
@@ -109,7 +109,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		if (this.graceOverride != value)
 		{
 			this.graceOverride = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950037), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950037), this));
 		}
 	}
 
@@ -125,7 +125,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		if (this.floating != value)
 		{
 			this.floating = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950067), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950067), this));
 		}
 	}
 
@@ -156,7 +156,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		if (this.blocked != value)
 		{
 			this.blocked = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950478), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950478), this));
 		}
 	}
 
@@ -195,7 +195,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 			}
 
 			this.key = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950514), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950514), this));
 			this.SetKeyOverride(null);
 		}
 	}
@@ -217,7 +217,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 			}
 
 			this.keyOverride = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908947550), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908947550), this));
 		}
 	}
 
@@ -240,7 +240,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		if (this.cachedKey != value)
 		{
 			this.cachedKey = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950527), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950527), this));
 		}
 	}
 
@@ -261,7 +261,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 			}
 
 			this.boundTo = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908947535), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908947535), this));
 		}
 	}
 
@@ -277,7 +277,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		if (this.instanceId != value)
 		{
 			this.instanceId = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950418), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950418), this));
 		}
 	}
 
@@ -293,7 +293,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		if (this.activatedAt != value)
 		{
 			this.activatedAt = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950441), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950441), this));
 		}
 	}
 
@@ -314,7 +314,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		if (this.displayName != value)
 		{
 			this.displayName = value;
-			this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950352), this));
+			this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950352), this));
 		}
 	}
 
@@ -572,7 +572,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 				if (hash != this.cachedKey)
 				{
 					this.cachedKey = hash;
-					this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950527), this));
+					this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950527), this));
 				}
 			}
 		}
@@ -850,7 +850,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		this.wasActivated = true;
 
 		this.GetStore().StoreEntryKeys(validator, this);
-		this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908937176), this));
+		this.OnChanged(new ChangedEventArgs(StringTable.Get(-908937176), this));
 
 		return true;
 	}
@@ -924,7 +924,7 @@ internal sealed class ActivationProfile : IChangeNotifier
 		this.instanceId = other.instanceId;
 		this.wasActivated = true;
 
-		this.OnChanged(new PropertyChangedArgs(StringTable.Get(-908950514), this));
+		this.OnChanged(new ChangedEventArgs(StringTable.Get(-908950514), this));
 	}
 
 	public override string ToString()

@@ -17,20 +17,20 @@ internal sealed class BlockArrayRow : CachedNode
 		FirstItem = null;
 		SecondItem = null;
 		Body = name;
-		ToEntity();
+		Resolve();
 	}
 
 	/// <summary>
 	/// A small state machine: Parse reads the two ids from Body, Search resolves them in the
 	/// registry, and Inserted just reports active.
 	/// </summary>
-	internal override void ToEntity()
+	internal override void Resolve()
 	{
 		IsActive = false;
 
 		switch (Kind)
 		{
-			case ParseState2.Parse:
+			case ParseState2.Unparsed:
 
 				string s = Body;
 				string s1 = string.Empty;
@@ -52,11 +52,11 @@ internal sealed class BlockArrayRow : CachedNode
 
 				IsActive = false;
 				// Parsing only advances to Search; a later call is needed to resolve the ids.
-				Kind = ParseState2.Search;
+				Kind = ParseState2.Parsed;
 
 				break;
 
-			case ParseState2.Search:
+			case ParseState2.Parsed:
 
 				FirstItem = FindById(startReferenceId, Registry) as ParsedBlockNode;
 				SecondItem = FindById(endReferenceId, Registry) as Footer;
@@ -66,12 +66,12 @@ internal sealed class BlockArrayRow : CachedNode
 				if (FirstItem != null && SecondItem != null)
 				{
 					IsActive = true;
-					Kind = ParseState2.Inserted;
+					Kind = ParseState2.Resolved;
 				}
 
 				break;
 
-			case ParseState2.Inserted:
+			case ParseState2.Resolved:
 
 				IsActive = true;
 				break;

@@ -18,7 +18,7 @@ internal sealed class BranchEntry : CachedNode
 		Coordinates[0]= -1;
 		Coordinates[1]= -1;
 		Coordinates[2]= -1;
-		Refresh();
+		Resolve();
 	}
 
 	public bool IsReversed()
@@ -31,7 +31,7 @@ internal sealed class BranchEntry : CachedNode
 	/// Registry, and Resolved only re-marks the node active. The node stays Parsed, and inactive,
 	/// until at least one child and the fallback are found.
 	/// </summary>
-	internal override void Refresh()
+	internal override void Resolve()
 	{
 		IsActive= false;
 		string field, text;

@@ -102,7 +102,7 @@ internal class CachedNode
     #endregion
 
     #region Reader region
-    internal virtual void Deactivate()
+    internal virtual void Resolve()
     {
         IsActive = false;
     }

@@ -15,7 +15,7 @@ internal sealed class CallExpression : CachedNode
 
 	internal CallExpression(int num, String txt, System.Collections.Hashtable objs) : base(num, StringTable.plg(-908883104), txt, objs)
 	{
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 
 	/// <summary>
@@ -32,12 +32,12 @@ internal sealed class CallExpression : CachedNode
 		}
 	}
 
-	internal override void __nfb88195a4e3bb0cced3551ef()
+	internal override void Resolve()
 	{
 		IsActive = false;
 		switch(Kind)
 		{
-			case ParseState2.prk:
+			case ParseState2.Unparsed:
 				{
 					String value = Body, ending = String.Empty;
 
@@ -72,11 +72,11 @@ internal sealed class CallExpression : CachedNode
 					}
 
 					IsActive = false;
-					Kind = ParseState2.prl;
+					Kind = ParseState2.Parsed;
 				}
 				break;
 
-			case ParseState2.prl:
+			case ParseState2.Parsed:
 				{
 					// FindById results are added without a null check, so Children can hold nulls.
 					Operand = FindById(Index, Registry);
@@ -92,11 +92,11 @@ internal sealed class CallExpression : CachedNode
 					if (ChildIndices.Count <= 0 || Operand == null) break;
 
 					IsActive = true;
-					Kind = ParseState2.prm;
+					Kind = ParseState2.Resolved;
 				}
 				break;
 
-			case ParseState2.prm:
+			case ParseState2.Resolved:
 				IsActive = true;
 				break;
 		}

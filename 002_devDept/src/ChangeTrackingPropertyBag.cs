@@ -42,7 +42,7 @@ internal abstract class ChangeTrackingPropertyBag : IChangeNotifier, IXmlPersist
         } while (b != c);
     }
 
-	void OnChanged(PropertyChangedArgs a)
+	void OnChanged(ChangedEventArgs a)
 	{
 		// While a batch is open, notices are dropped rather than queued; EndUpdate sends one
 		// Refresh notice instead.
@@ -95,7 +95,7 @@ internal abstract class ChangeTrackingPropertyBag : IChangeNotifier, IXmlPersist
             entries[a] = b;
         }
         // Every change, including removal, is reported as Add.
-        OnChanged(new PropertyChangedArgs(null, this, a, CollectionChangeAction.Add));
+        OnChanged(new ChangedEventArgs(null, this, a, CollectionChangeAction.Add));
     }
 
     public void Clear2()
@@ -147,6 +147,6 @@ internal abstract class ChangeTrackingPropertyBag : IChangeNotifier, IXmlPersist
         if (a < 0)
             throw new InvalidOperationException(ResourceFormatter.vmg(StringTable.plg(-908947074), Array.Empty<object>()));
         if (a == 0)
-            OnChanged(new PropertyChangedArgs(null, this, StringTable.plg(-908947097), CollectionChangeAction.Refresh));
+            OnChanged(new ChangedEventArgs(null, this, StringTable.plg(-908947097), CollectionChangeAction.Refresh));
     }
 }

@@ -40,7 +40,7 @@ internal sealed class CharNode : CachedNode
 	internal CharNode(int uniqueId, string name, string layerName, System.Collections.Hashtable data)
 		: base(uniqueId, name, layerName, data)
 	{
-        __nfb88195a4e3bb0cced3551ef();
+        Resolve();
 	}
 
 	internal CharNode(int cols, int rows, List<double> xCoord, List<double> yCoord, List<List<CoordinateSet>> picsList)
@@ -148,13 +148,13 @@ internal sealed class CharNode : CachedNode
 	/// into items, and Resolved only reactivates. IsActive is cleared first, so it is true only
 	/// after a successful resolve.
 	/// </summary>
-	internal override void __nfb88195a4e3bb0cced3551ef()
+	internal override void Resolve()
 	{
 		IsActive = false;
 
 		switch (Kind)
 		{
-			case ParseState2.Initial:
+			case ParseState2.Unparsed:
 				string s = Body;
 				string temp = string.Empty;
 

@@ -22,7 +22,7 @@ internal sealed class CharacterMapTable : IKeyedItem, IStreamLoader
         return "TOC";
     }
 
-    public FourCcTag Tag => this.mTag;
+    public FourCcTag GetTag() => this.mTag;
 
     public UInt16 GetLanguageId()
     {

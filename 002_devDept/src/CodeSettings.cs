@@ -40,7 +40,7 @@ if(items.Count>8)
 {
 throw new LicensingException(StringTable.GetString(-908971612));
 }
-OnItemChanged(new PropertyChangedArgs(StringTable.GetString(-908971634), this, e.GetValue(), e.GetAction()));
+OnItemChanged(new ChangedEventArgs(StringTable.GetString(-908971634), this, e.GetValue(), e.GetAction()));
 });
 }
 #endregion
@@ -59,11 +59,11 @@ private void OnItemChanged(string propertyName)
 {
 if(changed!=null)
 {
-PropertyChangedArgs e=new PropertyChangedArgs(propertyName, this);
+ChangedEventArgs e=new ChangedEventArgs(propertyName, this);
 changed(this, e);
 }
 }
-private void OnItemChanged(PropertyChangedArgs e)
+private void OnItemChanged(ChangedEventArgs e)
 {
 if(changed!=null)
 {

@@ -27,9 +27,9 @@ internal sealed class ConnectionSink : IManipulationSink, IDisposable
 		connectionPoint.Advise(this, out cookie);
 	}
 
-	public void __nacafdad915af7ac900985a25(float A_0, float A_1)
+	public void SetOrigin(float A_0, float A_1)
 	{
-		target.__nacafdad915af7ac900985a25(A_0, A_1);
+		target.SetOrigin(A_0, A_1);
 	}
 
 	public void SetTransform(float A_0, float A_1, float A_2, float A_3, float A_4, float A_5, float A_6, float A_7, float A_8, float A_9, float A_10, float A_11)

@@ -206,16 +206,16 @@ internal sealed class DimensionConstraint : CachedNode
         IsActive = false;
         switch (Kind)
         {
-            case ParseState2.Parse:
+            case ParseState2.Unparsed:
                 ParseBody();
                 IsActive = false;
-                Kind = ParseState2.Link;
+                Kind = ParseState2.Parsed;
                 return;
 
             // Point ids are resolved only for parametric constraints, or when both reference ids
             // are positive. An id missing from the registry adds a null entry rather than being
             // skipped.
-            case ParseState2.Link:
+            case ParseState2.Parsed:
                 parameter = FindById(parameterId, Registry);
                 if (isParametric || (minRefId > 0d && maxRefId > 0d))
                 {
@@ -228,12 +228,12 @@ internal sealed class DimensionConstraint : CachedNode
                 if (parameter != null)
                 {
                     IsActive = true;
-                    Kind = ParseState2.Done;
+                    Kind = ParseState2.Resolved;
                     return;
                 }
                 break;
 
-            case ParseState2.Done:
+            case ParseState2.Resolved:
                 IsActive = true;
                 break;
 

@@ -2,7 +2,7 @@ using System.Collections;
 
 /// <summary>
 /// Moves from Pending to Parsed to Resolved, at most one step per call to
-/// __nfb88195a4e3bb0cced3551ef. IsActive is true only once Resolved.
+/// Resolve. IsActive is true only once Resolved.
 /// </summary>
 internal sealed class EncodingEntry : CachedNode
 {
@@ -18,7 +18,7 @@ internal sealed class EncodingEntry : CachedNode
     IsSymbolic = false;
     glyph = null;
 
-    __nfb88195a4e3bb0cced3551ef();
+    Resolve();
   }
 
   public EncodingEntry(int type, int entryLength, bool symbolic)
@@ -28,7 +28,7 @@ internal sealed class EncodingEntry : CachedNode
     this.IsSymbolic = symbolic;
   }
 
-  internal override void __nfb88195a4e3bb0cced3551ef()
+  internal override void Resolve()
   {
     IsActive = false;
 
@@ -37,7 +37,7 @@ internal sealed class EncodingEntry : CachedNode
       default:
         return;
 
-      case ParseState2.Pending:
+      case ParseState2.Unparsed:
         string t = Body;
         int idx = t.IndexOf(StringTable.plg(-908939393));
         // Drops characters from the front until the first marker no longer occurs anywhere in the

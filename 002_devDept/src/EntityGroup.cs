@@ -11,7 +11,7 @@ internal sealed class EntityGroup : CachedNode
 		memberIds = null;
 		Members = null;
 		clockwise = false;
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 
 	public EntityGroup(List<Member> Members, bool clockWise)
@@ -55,12 +55,12 @@ internal sealed class EntityGroup : CachedNode
 	/// <summary>
 	/// Evaluate the filled object. Breaks the Deserialization process in pieces.
 	/// </summary>
-	internal override void __nfb88195a4e3bb0cced3551ef()
+	internal override void Resolve()
 	{
 		this.IsActive = false;
 		ParseState2 block = this.Kind;
 
-		if (block == ParseState2.BLOCK_0)
+		if (block == ParseState2.Unparsed)
 		{
 			string body = this.Body;
 			int start = body.IndexOf("Pak");
@@ -105,11 +105,11 @@ internal sealed class EntityGroup : CachedNode
 				this.clockwise = false;
 			}
 			this.IsActive = false;
-			this.Kind = ParseState2.BLOCK_1;
+			this.Kind = ParseState2.Parsed;
 			return;
 		}
 
-		if (block == ParseState2.BLOCK_1)
+		if (block == ParseState2.Parsed)
 		{
 			this.Members = new List<Member>();
 			for (int i = 0; i < this.memberIds.Count; i++)
@@ -122,14 +122,14 @@ internal sealed class EntityGroup : CachedNode
 			if (this.Members.Count > 0)
 			{
 				this.IsActive = true;
-				this.Kind = ParseState2.BLOCK_2;
+				this.Kind = ParseState2.Resolved;
 				return;
 			}
 			return;
 		}
 		else
 		{
-			if (block != ParseState2.BLOCK_2)
+			if (block != ParseState2.Resolved)
 			{
 				return;
 			}

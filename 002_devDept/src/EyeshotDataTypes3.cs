@@ -78,7 +78,7 @@ internal sealed class IpAddressRange : IChangeNotifier
 		while ((object)current != expected);
 	}
 
-	private void OnChanged(PropertyChangedArgs args)
+	private void OnChanged(ChangedEventArgs args)
 	{
 		if (changedHandler != null)
 		{
@@ -106,7 +106,7 @@ internal sealed class IpAddressRange : IChangeNotifier
 		if ((object)startAddress != address)
 		{
 			startAddress = address;
-			OnChanged(new PropertyChangedArgs(StringTable.Get(-908919983), this));
+			OnChanged(new ChangedEventArgs(StringTable.Get(-908919983), this));
 		}
 	}
 
@@ -129,7 +129,7 @@ internal sealed class IpAddressRange : IChangeNotifier
 		if ((object)endAddress != address)
 		{
 			endAddress = address;
-			OnChanged(new PropertyChangedArgs(StringTable.Get(-908919995), this));
+			OnChanged(new ChangedEventArgs(StringTable.Get(-908919995), this));
 		}
 	}
 

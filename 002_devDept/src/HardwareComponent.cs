@@ -38,7 +38,7 @@ internal sealed class HardwareComponent : IChangeNotifier, ICloneable
 		while (handler != snapshot);
 	}
 
-	void OnChanged(PropertyChangedArgs e)
+	void OnChanged(ChangedEventArgs e)
 	{
 		if (changedHandler != null)
 			changedHandler(this, e);
@@ -86,7 +86,7 @@ internal sealed class HardwareComponent : IChangeNotifier, ICloneable
 			if (name != value)
 			{
 				name = value;
-				OnChanged(new PropertyChangedArgs(StringTable.plg(-908945506), this));
+				OnChanged(new ChangedEventArgs(StringTable.plg(-908945506), this));
 			}
 		}
 	}
@@ -103,7 +103,7 @@ internal sealed class HardwareComponent : IChangeNotifier, ICloneable
 			if (level != value)
 			{
 				level = value;
-				OnChanged(new PropertyChangedArgs(StringTable.plg(-908931225), this));
+				OnChanged(new ChangedEventArgs(StringTable.plg(-908931225), this));
 			}
 		}
 	}
@@ -122,7 +122,7 @@ internal sealed class HardwareComponent : IChangeNotifier, ICloneable
 			if (minLevel != value)
 			{
 				minLevel = value;
-				OnChanged(new PropertyChangedArgs(StringTable.plg(-908931244), this));
+				OnChanged(new ChangedEventArgs(StringTable.plg(-908931244), this));
 			}
 		}
 	}
@@ -152,7 +152,7 @@ internal sealed class HardwareComponent : IChangeNotifier, ICloneable
 			if (parent != value)
 			{
 				parent = value;
-				OnChanged(new PropertyChangedArgs(StringTable.plg(-908931161), this));
+				OnChanged(new ChangedEventArgs(StringTable.plg(-908931161), this));
 			}
 		}
 	}

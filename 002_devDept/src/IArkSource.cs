@@ -5,5 +5,5 @@ using System.Collections.Generic;
 /// </summary>
 internal interface IArkSource
 {
-    IEnumerable<ArchiveItem> GetItems();
+    IEnumerable<SuffixedName> GetItems();
 }

@@ -15,14 +15,14 @@ internal sealed class IndexedReference : CachedNode
     {
         secondId = -1;
         Source = null;
-        __nfb88195a4e3bb0cced3551ef();
+        Resolve();
     }
 
     /// <summary>
     /// Each call moves one step: Unparsed reads the IDs, Parsed looks them up, Resolved just marks
     /// active.
     /// </summary>
-    internal override void __nfb88195a4e3bb0cced3551ef()
+    internal override void Resolve()
     {
         IsActive = false;
         ParseState2 kind = Kind;

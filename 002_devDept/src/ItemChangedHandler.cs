@@ -1,4 +1,4 @@
 /// <summary>
 /// Change notification delegate carrying a property-changed argument.
 /// </summary>
-internal delegate void ItemChangedHandler(object sender, PropertyChangedArgs e);
+internal delegate void ItemChangedHandler(object sender, ChangedEventArgs e);

@@ -16,7 +16,7 @@ internal sealed class ItemSet : CachedNode {
 	/// </summary>
 	internal ItemSet (int a, string b, string c, Hashtable d) : base(a, b, c, d) {
 		Indices = null;
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 	
 	public ItemSet (List<CoordinateSet> items) {
@@ -34,12 +34,12 @@ internal sealed class ItemSet : CachedNode {
 		description = value;
 	}
 	
-	internal override void __nfb88195a4e3bb0cced3551ef () {
+	internal override void Resolve() {
 		IsActive = false;
 		string token;
 		int i, value, index;
 		switch (Kind) {
-		case ParseState2.Pending:
+		case ParseState2.Unparsed:
 			string body = Body;
 			int open = body.IndexOf(StringTable.plg(-908939393));
 			int close = body.IndexOf(StringTable.plg(-908939401));

@@ -31,7 +31,7 @@ internal sealed class LabeledPoint : CachedNode
 		// -1 in all three coordinates means no values have been set. HasValues tells which case
 		// applies.
 		Coordinates2 = new double[3] { -1, -1, -1 };
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 
 	public bool IsFlagged()
@@ -39,14 +39,14 @@ internal sealed class LabeledPoint : CachedNode
 		return flagged;
 	}
 
-	internal override void __nfb88195a4e3bb0cced3551ef()
+	internal override void Resolve()
 	{
 		IsActive = false;
 		String value, ending;
 		int i, pnc, ea1;
 		switch(Kind)
 		{
-			case ParseState2.prk:
+			case ParseState2.Unparsed:
 				{
 					value = Body;
 					ending = string.Empty;
@@ -98,11 +98,11 @@ internal sealed class LabeledPoint : CachedNode
 					}
 
 					IsActive = false;
-					Kind = ParseState2.prl;
+					Kind = ParseState2.Parsed;
 				}
 				break;
 
-			case ParseState2.prl:
+			case ParseState2.Parsed:
 				{
 					Components = new List<Component>();
 					for (i = 0; i < childIndices.Count; i++)
@@ -117,12 +117,12 @@ internal sealed class LabeledPoint : CachedNode
 					if (childIndices.Count > 0 && Reference != null)
 					{
 						IsActive = true;
-						Kind = ParseState2.prm;
+						Kind = ParseState2.Resolved;
 					}
 					break;
 				}
 
-			case ParseState2.prm:
+			case ParseState2.Resolved:
 				IsActive = true;
 				break;
 		}

@@ -82,7 +82,7 @@ internal abstract class LicenseComponent : IDisposable, IChangeNotifier, ICompar
     {
         if (changed != null)
         {
-            PropertyChangedArgs n = new PropertyChangedArgs(propertyName, this, e.GetValue(), e.GetAction());
+            ChangedEventArgs n = new ChangedEventArgs(propertyName, this, e.GetValue(), e.GetAction());
             changed(this, n);
         }
         // Only additions or removals of change-notifying items reach the license, and only when
@@ -96,11 +96,11 @@ internal abstract class LicenseComponent : IDisposable, IChangeNotifier, ICompar
     {
         if (changed != null)
         {
-            PropertyChangedArgs e = new PropertyChangedArgs(propertyName, this);
+            ChangedEventArgs e = new ChangedEventArgs(propertyName, this);
             changed(this, e);
         }
     }
-    protected void OnChanged(PropertyChangedArgs e)
+    protected void OnChanged(ChangedEventArgs e)
     {
         if (changed != null)
         {
@@ -256,7 +256,7 @@ internal abstract class LicenseComponent : IDisposable, IChangeNotifier, ICompar
         }
         return children;
     }
-    private void OnChildItemChanged(object sender, PropertyChangedArgs e)
+    private void OnChildItemChanged(object sender, ChangedEventArgs e)
     {
         OnChanged(e);
     }

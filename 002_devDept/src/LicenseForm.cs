@@ -243,9 +243,9 @@ internal sealed class LicenseForm : Form
 	#endregion  
 
 
-	#region OnThemeItemChanged(object, PropertyChangedArgs)
+	#region OnThemeItemChanged(object, ChangedEventArgs)
 
-	private void OnThemeItemChanged(object a, PropertyChangedArgs b)
+	private void OnThemeItemChanged(object a, ChangedEventArgs b)
 	{
 		// Theme changes are debounced. Each change restarts a 100 ms one-shot timer, so a burst of
 		// edits causes a single ApplyTheme. The timer fires on a pool thread, and ApplyTheme

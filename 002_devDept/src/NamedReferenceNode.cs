@@ -14,14 +14,14 @@ internal sealed class NamedReferenceNode : CachedNode
     /// Resolves the target id against the registry. If the id is not found, Target4 stays unset. A
     /// match that is not a Reference would leave Target4 null and throw on the next call.
     /// </summary>
-    internal override void __nfb88195a4e3bb0cced3551ef()
+    internal override void Resolve()
     {
         CachedNode target = this.FindById(this.targetId, this.Registry);
 
         if (target != null)
         {
             this.Target4 = target as Reference;
-            this.Target4.__nfb88195a4e3bb0cced3551ef();
+            this.Target4.Resolve();
         }
     }
 }

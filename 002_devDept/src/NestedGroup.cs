@@ -58,7 +58,7 @@ sealed class NestedGroup : CachedNode
 
         switch (this.Kind)
         {
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
                 string detected = this.Body;
                 int index = detected.IndexOf(value: "[");
                 int lastIndex = detected.IndexOf(value: "]");
@@ -91,9 +91,9 @@ sealed class NestedGroup : CachedNode
                 }
 
                 this.IsActive = false;
-                this.Kind = ParseState2.Indexed;
+                this.Kind = ParseState2.Parsed;
                 break;
-            case ParseState2.Indexed:
+            case ParseState2.Parsed:
                 this.children = new List<CachedNode>();
 
                 for (int j = 0; j < this.indices.Count; j++)

@@ -92,7 +92,7 @@ internal sealed class NurbsCurve2 : CachedNode
 		Weights = null;
 		isAlternate = false;
 		isReference = false;
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 
 	internal CurveKind GetKind()
@@ -165,7 +165,7 @@ internal sealed class NurbsCurve2 : CachedNode
 		}
 	}
 
-	internal override void __nfb88195a4e3bb0cced3551ef()
+	internal override void Resolve()
 	{
 		int position;
 		int open;

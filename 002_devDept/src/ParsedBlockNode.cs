@@ -31,7 +31,7 @@ internal sealed class ParsedBlockNode : CachedNode
         this.ValueNodes = new List<ParsedEntry2>();
         this.RunNodes = new List<Header>();
         this.StyleNodes = new List<StyleNode>();
-        this.PostProcess();
+        this.Resolve();
     }
 
     /// <summary>
@@ -60,12 +60,12 @@ internal sealed class ParsedBlockNode : CachedNode
     /// Each call handles the current Kind; StyleDefinition moves it to EndOfDefinition, so a second
     /// call resolves the ids.
     /// </summary>
-    internal override void PostProcess()
+    internal override void Resolve()
     {
         this.IsActive = false;
         switch (this.Kind)
         {
-            case ParseState2.StyleDefinition:
+            case ParseState2.Unparsed:
                 var dataString = this.Body;
                 var startIndex = dataString.IndexOf("\"");
                 var numStart = dataString.IndexOf("\",");
@@ -151,9 +151,9 @@ internal sealed class ParsedBlockNode : CachedNode
                 }
 
                 this.IsActive = false;
-                this.Kind = ParseState2.EndOfDefinition;
+                this.Kind = ParseState2.Parsed;
                 break;
-            case ParseState2.EndOfDefinition:
+            case ParseState2.Parsed:
                 //Populate child collection.
                 if (this.Indices.Count > 0)
                 {
@@ -193,7 +193,7 @@ internal sealed class ParsedBlockNode : CachedNode
                 this.RootBlock = (FindById(this.mParagraph, this.Registry) as BlockNode);
 
                 break;
-            case ParseState2.Completed:
+            case ParseState2.Resolved:
                 // Only the Completed state marks the node active.
                 this.IsActive = true;
                 break;

@@ -18,7 +18,7 @@ internal sealed class ParsedEntry : CachedNode
 		contextId = -1;
 		Target6 = null;
 		Context = null;
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 
 	public ParsedEntry(BodyItem A_0, SlotEntry A_1)
@@ -32,7 +32,7 @@ internal sealed class ParsedEntry : CachedNode
 	/// them up, and Resolved is final. It stays Parsed until both the target and a SlotEntry
 	/// context are found.
 	/// </summary>
-	internal sealed override void __nfb88195a4e3bb0cced3551ef()
+	internal sealed override void Resolve()
 	{
 		IsActive = false;
 		switch (Kind)

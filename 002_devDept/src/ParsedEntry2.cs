@@ -13,21 +13,21 @@ internal sealed class ParsedEntry2 : CachedNode
     {
         referenceId = -1;
         target = null;
-        Evaluate();
+        Resolve();
     }
 
     /// <summary>
     /// Moves the entry through Pending, then Parsed, then Resolved. Each call advances at most one
     /// step, so resolving needs repeated calls.
     /// </summary>
-    internal override void Evaluate()
+    internal override void Resolve()
     {
         IsActive = false;
         switch (Kind)
         {
             default:
                 return;
-            case ParseState2.Pending:
+            case ParseState2.Unparsed:
                 string text = Body;
                 int index = text.IndexOf(LeadingToken);
                 while (index > -1)

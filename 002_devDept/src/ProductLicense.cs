@@ -229,8 +229,8 @@ internal sealed class ProductLicense : License, ISerializable, IChangeNotifier
 	{
 		if (changed != null)
 		{
-			PropertyChangedArgs args = new PropertyChangedArgs(name, this, value, action);
-			args.GetSenders().Push(sender);
+			ChangedEventArgs args = new ChangedEventArgs(name, this, value, action);
+			args.GetSourceStack().Push(sender);
 			RaiseChanged(args);
 		}
 	}
@@ -239,12 +239,12 @@ internal sealed class ProductLicense : License, ISerializable, IChangeNotifier
 	{
 		if (changed != null)
 		{
-			PropertyChangedArgs e = new PropertyChangedArgs(name, this);
+			ChangedEventArgs e = new ChangedEventArgs(name, this);
 			RaiseChanged(e);
 		}
 	}
 
-	private void RaiseChanged(PropertyChangedArgs args)
+	private void RaiseChanged(ChangedEventArgs args)
 	{
 		// This is set while encrypted content is loaded, so reading it back neither dirties the
 		// record nor notifies listeners.
@@ -332,9 +332,9 @@ internal sealed class ProductLicense : License, ISerializable, IChangeNotifier
 		((IChangeNotifier)keyInfo).Subscribe(OnKeyInfoChanged);
 	}
 
-	private void OnKeyInfoChanged(object sender, PropertyChangedArgs args)
+	private void OnKeyInfoChanged(object sender, ChangedEventArgs args)
 	{
-		args.GetSenders().Push(sender);
+		args.GetSourceStack().Push(sender);
 		RaiseChanged(args);
 	}
 
@@ -343,9 +343,9 @@ internal sealed class ProductLicense : License, ISerializable, IChangeNotifier
 		RaiseChanged(sender, StringTable.Get(-908930708), args.GetValue(), args.GetAction());
 	}
 
-	private void OnChildChanged(object sender, PropertyChangedArgs args)
+	private void OnChildChanged(object sender, ChangedEventArgs args)
 	{
-		args.GetSenders().Push(sender);
+		args.GetSourceStack().Push(sender);
 		RaiseChanged(args);
 	}
 

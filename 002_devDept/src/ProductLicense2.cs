@@ -25,7 +25,7 @@ internal sealed class ProductLicense2 : LicenseComponent {
 		((IChangeNotifier) storage).Subscribe(new ItemChangedHandler(OnStorageChanged));
 	}
 
-	private void OnStorageChanged(object sender, PropertyChangedArgs e) {
+	private void OnStorageChanged(object sender, ChangedEventArgs e) {
 		OnPropertyChanged(e);
 	}
 

@@ -35,7 +35,7 @@ internal sealed class ProfileModel : CachedNode
         IsActive = false;
         switch (Kind)
         {
-            case ParseState2.Pending:
+            case ParseState2.Unparsed:
                 string comparison = Body;
 
                 int idx = comparison.IndexOf(Strings.GeneralMapping_COMMA1);

@@ -24,7 +24,7 @@ internal sealed class ProfilePlacement : CachedNode {
 		frameIndex=-1;
 		OffsetU=0;
 		OffsetV=0;
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 	
 	/// <summary>
@@ -56,13 +56,13 @@ internal sealed class ProfilePlacement : CachedNode {
 	/// and Resolved only re-marks the record active. IsActive is true only once the frame has been
 	/// found.
 	/// </summary>
-	internal override void __nfb88195a4e3bb0cced3551ef (){
+	internal override void Resolve(){
 		IsActive=false;
 		string txt;
 		int i;
 		string strNum,strAux;
 		switch(Kind) {
-		case ParseState2.Pending:
+		case ParseState2.Unparsed:
 		txt = Body;
 		i = txt.IndexOf(StringTable.plg(-908939393));
 		// Drops leading characters one at a time until the token no longer occurs anywhere.

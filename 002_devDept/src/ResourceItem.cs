@@ -73,7 +73,7 @@ internal sealed class ResourceItem : IChangeNotifier
 		Changed -= handler;
 	}
 
-	private void OnChanged(PropertyChangedArgs e)
+	private void OnChanged(ChangedEventArgs e)
 	{
 		if (Changed != null)
 			Changed(this, e);
@@ -102,7 +102,7 @@ internal sealed class ResourceItem : IChangeNotifier
 		if (this.name != name)
 		{
 			this.name = name;
-			OnChanged(new PropertyChangedArgs(StringTable.plg(-908950352), this));
+			OnChanged(new ChangedEventArgs(StringTable.plg(-908950352), this));
 		}
 	}
 
@@ -170,7 +170,7 @@ internal sealed class ResourceItem : IChangeNotifier
 			this.storedText = null;
 			url = null;
 			filename = null;
-			OnChanged(new PropertyChangedArgs(StringTable.plg(-908919093), this));
+			OnChanged(new ChangedEventArgs(StringTable.plg(-908919093), this));
 		}
 	}
 
@@ -197,7 +197,7 @@ internal sealed class ResourceItem : IChangeNotifier
 		if (this.isText != isText)
 		{
 			this.isText = isText;
-			OnChanged(new PropertyChangedArgs(StringTable.plg(-908919490), this));
+			OnChanged(new ChangedEventArgs(StringTable.plg(-908919490), this));
 		}
 	}
 
@@ -239,7 +239,7 @@ internal sealed class ResourceItem : IChangeNotifier
 			this.text = text;
 			url = null;
 			filename = null;
-			OnChanged(new PropertyChangedArgs(StringTable.plg(-908919093), this));
+			OnChanged(new ChangedEventArgs(StringTable.plg(-908919093), this));
 		}
 	}
 
@@ -266,7 +266,7 @@ internal sealed class ResourceItem : IChangeNotifier
 		if (this.filename != filename)
 		{
 			this.filename = filename;
-			OnChanged(new PropertyChangedArgs(StringTable.plg(-908919501), this));
+			OnChanged(new ChangedEventArgs(StringTable.plg(-908919501), this));
 		}
 	}
 
@@ -290,7 +290,7 @@ internal sealed class ResourceItem : IChangeNotifier
 		{
 			ClipboardHelper.vzw(url, true);
 			this.url = url;
-			OnChanged(new PropertyChangedArgs(StringTable.plg(-908939409), this));
+			OnChanged(new ChangedEventArgs(StringTable.plg(-908939409), this));
 		}
 	}
 

@@ -26,7 +26,7 @@ internal sealed class SectionEntry : CachedNode
 		string field;
 		switch (state)
 		{
-		case ParseState2.Pending:
+		case ParseState2.Unparsed:
 			remaining = Body;
 			field = string.Empty;
 			ArgumentText.SplitFirstField(ref remaining, ref field);

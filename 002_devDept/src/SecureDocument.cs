@@ -138,7 +138,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		lock (this) { changed -= handler; }
 	}
 
-	private void OnChanged(PropertyChangedArgs e)
+	private void OnChanged(ChangedEventArgs e)
 	{
 		if (changed != null)
 			changed (this, e);
@@ -148,8 +148,8 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	{
 		if (changed != null)
 		{
-			var nc = new PropertyChangedArgs (propertyName, this, item, action);
-			nc.GetSenders ().Push (sender);
+			var nc = new ChangedEventArgs (propertyName, this, item, action);
+			nc.GetSourceStack ().Push (sender);
 			changed (this, nc);
 		}
 	}
@@ -158,8 +158,8 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	{
 		if (changed != null)
 		{
-			var nc = new PropertyChangedArgs (propertyName, this);
-			nc.GetSenders ().Push (this);
+			var nc = new ChangedEventArgs (propertyName, this);
+			nc.GetSourceStack ().Push (this);
 			changed (this, nc);
 		}
 	}
@@ -189,9 +189,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 			notifier.Unsubscribe (itemChangedHandler);
 	}
 
-	private void OnItemChanged(object sender, PropertyChangedArgs e)
+	private void OnItemChanged(object sender, ChangedEventArgs e)
 	{
-		e.GetSenders ().Push (sender);
+		e.GetSourceStack ().Push (sender);
 		OnChanged (e);
 	}
 
@@ -359,9 +359,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		credential.Subscribe (new ItemChangedHandler (OnCredentialChanged));
 	}
 
-	private void OnCredentialChanged(object sender, PropertyChangedArgs e)
+	private void OnCredentialChanged(object sender, ChangedEventArgs e)
 	{
-		e.GetSenders ().Push (sender);
+		e.GetSourceStack ().Push (sender);
 		if (e.GetPropertyName () == null)
 		{
 			e.SetPropertyName (StringTable.Get (-908920366));
@@ -392,9 +392,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		}
 	}
 
-	private void OnPayloadChanged(object sender, PropertyChangedArgs e)
+	private void OnPayloadChanged(object sender, ChangedEventArgs e)
 	{
-		e.GetSenders ().Push (sender);
+		e.GetSourceStack ().Push (sender);
 		OnChanged (e);
 	}
 

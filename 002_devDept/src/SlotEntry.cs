@@ -22,14 +22,14 @@ internal sealed class SlotEntry : CachedNode {
         primaryId = -1;
         PrimaryTarget = null;
         SecondaryTarget = null;
-        Process();
+        Resolve();
     }
 
     /// <summary>
     /// Advances one step per call: Pending parses the ids, Parsed looks up the targets, and
     /// Resolved only marks the entry active. A call that parses does not also resolve.
     /// </summary>
-    internal override void Process() {
+    internal override void Resolve() {
         IsActive = false;
         string body;
         string field;
@@ -38,7 +38,7 @@ internal sealed class SlotEntry : CachedNode {
         int closeIndex;
         int number;
         switch (Kind) {
-            case ParseState2.Pending:
+            case ParseState2.Unparsed:
                 body = Body;
                 openIndex = body.IndexOf(StringTable.Get(-908939393));
                 closeIndex = body.IndexOf(StringTable.Get(-908939401));

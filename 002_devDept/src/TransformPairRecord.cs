@@ -37,7 +37,7 @@ internal sealed class TransformPairRecord : CachedNode
         {
             default:
                 return;
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
                 string list = this.Body;
                 int num = list.IndexOf(StringTable.Get(-908939393));
                 while (num > -1)

@@ -36,7 +36,7 @@ internal sealed class TransformRecord : CachedNode
         {
             default:
                 return;
-            case ParseState2.Initial:
+            case ParseState2.Unparsed:
                 string list = this.Body;
                 int num = list.IndexOf(StringTable.Get(-908939393));
                 while (num > -1)

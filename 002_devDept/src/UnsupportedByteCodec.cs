@@ -17,7 +17,7 @@ internal sealed class UnsupportedByteCodec : IEncryptor
         return this.ready;
     }
 
-    public byte[] __n154928afbe54dcb0b360a42d(IReadOnlyList<byte> data, ValueDictionary values, int count)
+    public byte[] Encrypt(IReadOnlyList<byte> data, ValueDictionary values, int count)
     {
         throw new NotSupportedException(StringTable.plg(-908916585));
     }

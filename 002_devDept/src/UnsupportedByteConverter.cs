@@ -15,6 +15,6 @@ internal sealed class UnsupportedByteConverter : IEncryptor
     return isReady;
   }
 
-  public byte[] __n154928afbe54dcb0b360a42d(IReadOnlyList<byte> rawData, ValueDictionary dictionary, int handle)
+  public byte[] Encrypt(IReadOnlyList<byte> rawData, ValueDictionary dictionary, int handle)
   { throw new NotSupportedException(StringTable.plg(-908916120)); }
 }

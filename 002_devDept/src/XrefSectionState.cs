@@ -32,14 +32,14 @@ internal sealed class XrefSectionState : CachedNode
         this.Table = null;
         this.ResourceDict = null;
         this.Outline = null;
-        this.__nfb88195a4e3bb0cced3551ef();
+        this.Resolve();
     }
 
     /// <summary>
     /// Each call advances at most one stage, so reaching Resolved from Unparsed takes at least two
     /// calls.
     /// </summary>
-    internal override void __nfb88195a4e3bb0cced3551ef()
+    internal override void Resolve()
     {
         this.IsActive = false;
         switch (this.Kind)

@@ -530,7 +530,7 @@ sealed class MatrixRecord : CachedNode
 		positionId = -1;
 		rotationId = -1;
 
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 	
 	internal MatrixRecord(double[] matrix, double[] position, double[] rotation)
@@ -542,13 +542,13 @@ sealed class MatrixRecord : CachedNode
 			Rotation = new Offset3(rotation);
 	}
 	
-	internal override void __nfb88195a4e3bb0cced3551ef()
+	internal override void Resolve()
 	{
 		IsActive = false;
 		
 		switch (Kind)
 		{
-			case ParseState2.Raw:
+			case ParseState2.Unparsed:
 				string field;
 				string text = Body;
 
@@ -927,10 +927,10 @@ sealed class CompositeNode : CachedNode
 		Children = null;
 		Parent = null;
 
-		__nfb88195a4e3bb0cced3551ef();
+		Resolve();
 	}
 	
-	internal override void __nfb88195a4e3bb0cced3551ef()
+	internal override void Resolve()
 	{
 		IsActive = false;
 		
@@ -943,7 +943,7 @@ sealed class CompositeNode : CachedNode
 
 		switch (Kind)
 		{
-			case ParseState2.Raw:
+			case ParseState2.Unparsed:
 				text = Body;
 
 				start = text.IndexOf(StringTable.plg(-908939393));

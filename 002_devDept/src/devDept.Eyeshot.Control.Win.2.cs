@@ -214,7 +214,7 @@ internal sealed class SystemFontLocator : IArkSource
     /// Fonts are yielded lazily from two folders under the Windows directory, primary first; a
     /// missing folder is skipped and files the parser rejects are left out.
     /// </summary>
-    public IEnumerable<ark> GetItems()
+    public IEnumerable<SuffixedName> GetItems()
     {
         string windowsFolder = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
         string primaryFolder = Path.Combine(windowsFolder, StringTable.plg(-908898964));
@@ -222,8 +222,8 @@ internal sealed class SystemFontLocator : IArkSource
         {
             foreach (string file in Directory.GetFiles(primaryFolder))
             {
-                ark font;
-                if (ark.nrg(file, out font))
+                SuffixedName font;
+                if (SuffixedName.TryParse(file, out font))
                     yield return font;
             }
         }
@@ -232,8 +232,8 @@ internal sealed class SystemFontLocator : IArkSource
         {
             foreach (string file in Directory.GetFiles(secondaryFolder))
             {
-                ark font;
-                if (ark.nrg(file, out font))
+                SuffixedName font;
+                if (SuffixedName.TryParse(file, out font))
                     yield return font;
             }
         }

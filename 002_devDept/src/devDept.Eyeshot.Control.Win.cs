@@ -51,7 +51,7 @@ internal sealed class OperatingSystemInfo : IChangeNotifier {
 
 	private void OnChanged ( String propertyName ) {
 		if (this.changed != null) {
-			this.changed(this, new PropertyChangedArgs(propertyName, (Object)this));
+			this.changed(this, new ChangedEventArgs(propertyName, (Object)this));
 		}
 	}
 

@@ -21,7 +21,7 @@ internal class FlagSetting : FeatureBase
         ((IChangeNotifier)this).Subscribe(new ItemChangedHandler(this.OnPropertyChanged));
     }
 
-    private void OnPropertyChanged(object sender, PropertyChangedArgs e)
+    private void OnPropertyChanged(object sender, ChangedEventArgs e)
     {
         // Any property change may alter the flags, so the cached summary is dropped and rebuilt on
         // the next Summary call.

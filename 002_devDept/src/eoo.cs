@@ -50,7 +50,7 @@ internal sealed class SampleProbe : CachedNode
 
         switch (state)
         {
-            case ParseState2.Pending: // Get DEPENDENCIES
+            case ParseState2.Unparsed: // Get DEPENDENCIES
                 {
                     string script = this.Body;
                     string words = string.Empty;
@@ -85,11 +85,11 @@ internal sealed class SampleProbe : CachedNode
                     if (this.Source != null)
                     {
                         this.IsActive = true;
-                        this.Kind = ParseState2.Ready;
+                        this.Kind = ParseState2.Resolved;
                     }
                 }
                 break;
-            case ParseState2.Ready: // Ready
+            case ParseState2.Resolved: // Ready
                 this.IsActive = true;
                 break;
             default:
@@ -178,7 +178,7 @@ internal sealed class VectorPairReport : CachedNode
 
         switch (state)
         {
-            case ParseState2.Pending: // Get DEPENDENCIES
+            case ParseState2.Unparsed: // Get DEPENDENCIES
                 {
                     string script = this.Body;
                     // Strips every '$' by always removing the first character, not the '$' itself.
@@ -236,11 +236,11 @@ internal sealed class VectorPairReport : CachedNode
                     if (this.Points != null & this.Vectors != null)
                     {
                         this.IsActive = true;
-                        this.Kind = ParseState2.Ready;
+                        this.Kind = ParseState2.Resolved;
                     }
                 }
                 break;
-            case ParseState2.Ready: // Ready
+            case ParseState2.Resolved: // Ready
                 this.IsActive = true;
                 break;
             default:

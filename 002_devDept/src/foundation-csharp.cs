@@ -91,7 +91,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
     /// Notifications raised while BeginUpdate is active are dropped, not queued. EndUpdate raises a
     /// single Refresh notification instead.
     /// </summary>
-    private void Raise_Changed(PropertyChangedArgs args)
+    private void Raise_Changed(ChangedEventArgs args)
     {
         if (_ChangedEvent != null && _LockChangeEvent == 0) _ChangedEvent(this, args);
     }
@@ -100,23 +100,23 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
     /// Pushes the map that raised the event onto the args' sender stack and renames the property,
     /// so listeners of this style can tell which map changed and along what path.
     /// </summary>
-    private void DelegatorIcons(object sender, PropertyChangedArgs args)
+    private void DelegatorIcons(object sender, ChangedEventArgs args)
     {
-        args.GetSenderStack().Push(sender);
+        args.GetSourceStack().Push(sender);
         args.SetPropertyName(StringTable.GetString(-908933706));
         Raise_Changed(args);
     }
 
-    private void DelegatorColors(object sender, PropertyChangedArgs args)
+    private void DelegatorColors(object sender, ChangedEventArgs args)
     {
-        args.GetSenderStack().Push(sender);
+        args.GetSourceStack().Push(sender);
         args.SetPropertyName(StringTable.GetString(-908947436));
         Raise_Changed(args);
     }
 
-    private void DelegatorLabels(object sender, PropertyChangedArgs args)
+    private void DelegatorLabels(object sender, ChangedEventArgs args)
     {
-        args.GetSenderStack().Push(sender);
+        args.GetSourceStack().Push(sender);
         args.SetPropertyName(StringTable.GetString(-908919916));
         Raise_Changed(args);
     }
@@ -144,7 +144,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
         if (_IconURL == @string || _IsReadOnly) return;
         _IconURL = @string;
         _Icon = null;
-        Raise_Changed(new PropertyChangedArgs(StringTable.GetString(-908983779), this));
+        Raise_Changed(new ChangedEventArgs(StringTable.GetString(-908983779), this));
     }
 
     /// <summary>
@@ -189,7 +189,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
 
     private void DelegatorSubStyle(object x, EventArgs y)
     {
-        Raise_Changed(new PropertyChangedArgs(StringTable.GetString(-908983804), this));
+        Raise_Changed(new ChangedEventArgs(StringTable.GetString(-908983804), this));
     }
 
     public IconMap GetIconMap()
@@ -213,7 +213,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
         if (i < 0)
             throw new InvalidOperationException(ResourceFormatter.Format(StringTable.GetString(-908947074),
                 Array.Empty<object>()));
-        if (i == 0) Raise_Changed(new PropertyChangedArgs(StringTable.GetString(-908919202), this,
+        if (i == 0) Raise_Changed(new ChangedEventArgs(StringTable.GetString(-908919202), this,
             StringTable.GetString(-908947097), CollectionChangeAction.Refresh));
     }
 

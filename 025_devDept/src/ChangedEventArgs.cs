@@ -41,7 +41,7 @@ internal sealed class ChangedEventArgs<T> : EventArgs
 /// </summary>
 internal sealed class ChangedEventArgs : EventArgs
 {
-	private readonly string propertyName;
+	private string propertyName;
 	private readonly object element;
 	private readonly System.ComponentModel.CollectionChangeAction action;
 	private readonly System.Collections.Generic.Stack<object> sourceStack = new System.Collections.Generic.Stack<object>();
@@ -61,6 +61,12 @@ internal sealed class ChangedEventArgs : EventArgs
 	public string GetPropertyName()
 	{
 		return propertyName;
+	}
+
+	/// <summary>Renames the change as a component passes it on under its own property.</summary>
+	public void SetPropertyName(string value)
+	{
+		propertyName = value;
 	}
 
 	public object GetElement()

@@ -72,7 +72,7 @@ namespace devDept.Eyeshot.Milling {
             {
                 default:
                     return;
-                case ParseState2.Pending:
+                case ParseState2.Unparsed:
                     {
                         string body = Body;
                         string field = string.Empty;
