@@ -5,7 +5,7 @@
 internal interface IBlockTransform
 {
 	string GetAlgorithmName();
-	void Setup(bool forEncryption, bg parameters);
+	void Setup(bool forEncryption, CipherOptions parameters);
 	int GetBlockSize();
 	bool CanReuse();
 	int TransformBlock(byte[] input, int inputOffset, byte[] output, int outputOffset);

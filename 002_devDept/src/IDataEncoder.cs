@@ -5,7 +5,7 @@
 internal interface IDataEncoder
 {
 	string GetAlgorithmName();
-	void Initialize(bool forEncryption, bg parameters);
+	void Initialize(bool forEncryption, CipherOptions parameters);
 	int GetBlockSize();
 	int GetOutputSize(int x);
 	int GetInputSize(int x);

@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IStyleProvider
 {
-	bws GetResources();
+	BoundsRect GetResources();
 }

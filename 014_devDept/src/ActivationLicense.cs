@@ -5,7 +5,7 @@ using System.Xml;
 /// <summary>
 /// License item whose status text comes from the validation context on each Validate call.
 /// </summary>
-internal sealed class ActivationLicense : LicenseItem
+internal sealed class ActivationLicenseItem : LicenseItem
 {
     public sealed class DataService
     {
@@ -21,7 +21,7 @@ internal sealed class ActivationLicense : LicenseItem
 
     private string licenseType;
 
-    public ActivationLicense()
+    public ActivationLicenseItem()
     {
     }
 

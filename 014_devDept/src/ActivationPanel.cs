@@ -1,7 +1,7 @@
 using System;
 using ZaltaVex.Licensing.v5;
 
-internal sealed class ActivationPanel : BasePanel
+internal sealed class ActivationProgressPanel : BasePanel
 {
     private LicenseValidator activationResult;
     private System.Windows.Forms.Timer progressTimer;
@@ -20,7 +20,7 @@ internal sealed class ActivationPanel : BasePanel
     /// Shows the progress of a product's activation.
     /// </summary>
     /// <param name="product">The product to activate.</param>
-    public ActivationPanel(LicenseActivation product) : base(product)
+    public ActivationProgressPanel(LicenseActivation product) : base(product)
     {
         InitializeComponent();
 

@@ -77,17 +77,17 @@ namespace devDept.Eyeshot
             switch (viewport.GetBackground().ColorTheme)
             {
                 case colorThemeType.Light:
-                    DrawImage(g, ImageResources.GetBitmap01(), x, y, width, height);
+                    DrawImage(g, BitmapResources.GetBitmap01(), x, y, width, height);
                     break;
                 case colorThemeType.Dark:
-                    DrawImage(g, ImageResources.GetBitmap02(), x, y, width, height);
+                    DrawImage(g, BitmapResources.GetBitmap02(), x, y, width, height);
                     break;
                 default:
                     {
                         if (isDark)
-                            DrawImage(g, ImageResources.GetBitmap01(), x, y, width, height);
+                            DrawImage(g, BitmapResources.GetBitmap01(), x, y, width, height);
                         else
-                            DrawImage(g, ImageResources.GetBitmap02(), x, y, width, height);
+                            DrawImage(g, BitmapResources.GetBitmap02(), x, y, width, height);
                     }
                     break;
             }

@@ -381,7 +381,7 @@ namespace devDept.Eyeshot
 
 		private void CreateRotateTexture()
 		{
-			overlayTexture = renderContext.CreateTexture2D(ImageResources.GetBitmap03(), textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, false, true, true);
+			overlayTexture = renderContext.CreateTexture2D(BitmapResources.GetBitmap03(), textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, false, true, true);
 		}
 
 		private void DrawFpsCounter(DrawSceneParams sceneParams)

@@ -1225,7 +1225,7 @@ namespace devDept.Eyeshot
                     BackgroundTexture = renderContext.CreateTexture2D();
                     Diagnostic.Logger.Instance.Trace(InstanceId, "CreateTexture");
 
-                    using (Bitmap bmp = ImageResources.GetBitmap12())
+                    using (Bitmap bmp = BitmapResources.GetBitmap12())
                         BackgroundTexture.Load(renderContext, bmp, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, true, true, true, false);
 
                     Diagnostic.Logger.Instance.Trace(InstanceId, "LoadTexture");

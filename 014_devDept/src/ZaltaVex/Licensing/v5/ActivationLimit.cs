@@ -1541,7 +1541,7 @@ namespace ZaltaVex.Licensing.v5
                         return new DeactivationPanel(this);
                     case "Activation":
                     case null:
-                        return new ActivationPanel(this);
+                        return new ActivationProgressPanel(this);
                 }
             return base.GetLimitInitializer(name, context);
         }

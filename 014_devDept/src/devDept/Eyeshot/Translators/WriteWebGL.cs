@@ -163,7 +163,7 @@ namespace devDept.Eyeshot.Translators
         {
             string universalHtmlTemplate = htmlTemplate;
             if (string.IsNullOrEmpty(universalHtmlTemplate))
-                universalHtmlTemplate = ImageResources.GetStringResource02(); // use default template
+                universalHtmlTemplate = BitmapResources.GetStringResource02(); // use default template
             else 
                 try {
                     universalHtmlTemplate = File.ReadAllText(universalHtmlTemplate);
@@ -243,7 +243,7 @@ namespace devDept.Eyeshot.Translators
                 }
                 UpdateProgressTo100(ComposingText, worker);
             }
-            string htmlTextToEmbed = universalHtmlTemplate.Replace("AS_pathAssetAbsRef", ImageResources.GetStringResource01())
+            string htmlTextToEmbed = universalHtmlTemplate.Replace("AS_pathAssetAbsRef", BitmapResources.GetStringResource01())
                                                           .Replace("AS_bodyOfJs", bodyBuilder.ToString());
             if (htmlBodyColor.HasValue) {
                 if (!htmlBodyColor.Value.IsEmpty) {
