@@ -181,7 +181,7 @@ internal sealed class DeferredPayload : IInfoReader
 			int index;
 			for (index = 0; index < Transforms.Count; index++)
 			{
-				data = Transforms[index].Apply(data, Context, index);
+				data = Transforms[index].Decode(data, Context, index);
 			}
 
 			return data;

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Encryptor that must report IsReady before Encrypt is called.
+/// Stream filter that must report IsReady before Decode is called.
 /// </summary>
 internal interface IEncryptor
 {
 	bool IsReady();
-	byte[] Encrypt(IReadOnlyList<byte> bytes, ValueDictionary context, int offset);
+	byte[] Decode(IReadOnlyList<byte> bytes, ValueDictionary context, int offset);
 }

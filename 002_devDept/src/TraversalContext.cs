@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using Environment = devDept.Eyeshot.Environment;
+using Point = System.Drawing.Point;
 
 /// <summary>
 /// Contains data needed for blocks traversal.

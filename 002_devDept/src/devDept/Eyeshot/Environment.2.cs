@@ -341,11 +341,11 @@ namespace devDept.Eyeshot
 		{
 			get
 			{
-				return aele;
+				return hiddenLines;
 			}
 			set
 			{
-				aele = value;
+				hiddenLines = value;
 				
 				// Interface elements are only recompiled once a render context exists.
 				if (renderContext != null)

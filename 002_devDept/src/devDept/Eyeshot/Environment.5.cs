@@ -5,6 +5,7 @@ using System.Drawing;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using Point = System.Drawing.Point;
 
 namespace devDept.Eyeshot
 {

@@ -14,6 +14,7 @@ using devDept.Eyeshot.Translators;
 using devDept.Eyeshot.Labels;
 using System.Xml.Linq;
 using System.Xml.XPath;
+using Point = System.Drawing.Point;
 
 namespace devDept.Eyeshot
 {

@@ -23,6 +23,7 @@ using devDept.Serialization;
 using devDept.Eyeshot.Translators.XML;
 using System.Runtime.Remoting.Messaging;
 using devDept.Geometry;
+using Point = System.Drawing.Point;
 
 namespace devDept.Eyeshot
 {

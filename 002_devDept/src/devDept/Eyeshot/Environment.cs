@@ -295,7 +295,7 @@ namespace devDept.Eyeshot {
         private int maxHatchPatternLines;
         private Camera.perspectiveFitType isInFrustumMode;
         private Color frameColor;
-        internal HiddenLinesSettings HiddenLines;
+        private HiddenLinesSettings hiddenLines;
         internal bool isProcessingAction;
         private ProgressBar progressBar;
         private SimulationTimeLine simulationTimeLine;
@@ -348,10 +348,6 @@ namespace devDept.Eyeshot {
 
         private Environment.ViewChangedEventHandler viewChangedHandler;
         private Environment.SelectionChangedEventHandler selectionChangedHandler;
-
-        bool isViewDirty;
-
-        bool isSelectionDirty;
 
         private int orbitAngle;
 

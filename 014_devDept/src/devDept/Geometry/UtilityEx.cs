@@ -13,6 +13,7 @@ using devDept.Graphics;
 using Environment = devDept.Eyeshot.Environment;
 using Point3D = devDept.Geometry.Point3D;
 using Vector3D = devDept.Geometry.Vector3D;
+using Point = System.Drawing.Point;
 
 namespace devDept.Geometry
 {
