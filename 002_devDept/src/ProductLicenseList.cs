@@ -37,8 +37,8 @@ internal sealed class ProductLicenseList : ItemListBase
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public ProductLicense this[int index]
 	{
-		get { return amdj()[index] as ProductLicense; }
-		set { amdj()[index] = value; }
+		get { return GetInnerList()[index] as ProductLicense; }
+		set { GetInnerList()[index] = value; }
 	}
 
 	/// <summary>
@@ -77,9 +77,9 @@ internal sealed class ProductLicenseList : ItemListBase
 	/// Every license passed through here is tied to this list's owner. Values that are not licenses
 	/// are left unchanged.
 	/// </summary>
-	protected override void CopyInto(CollectionChangedArgs e)
+	protected override void OnItemChanged(CollectionChangedArgs e)
 	{
-		base.CopyInto(e);
+		base.OnItemChanged(e);
 
 		ProductLicense license = e.GetValue() as ProductLicense;
 		if (license != null)
@@ -88,7 +88,7 @@ internal sealed class ProductLicenseList : ItemListBase
 
 	public int Add2(ProductLicense license)
 	{
-		return amdj().Add(license);
+		return GetInnerList().Add(license);
 	}
 
 	public void AddRange(ProductLicense[] licenses)
@@ -111,12 +111,12 @@ internal sealed class ProductLicenseList : ItemListBase
 
 	public void Insert2(int index, ProductLicense license)
 	{
-		amdj().Insert(index, license);
+		GetInnerList().Insert(index, license);
 	}
 
 	public void Remove2(ProductLicense license)
 	{
-		amdj().Remove(license);
+		GetInnerList().Remove(license);
 	}
 
 	public void RemoveByName(string id)
@@ -128,12 +128,12 @@ internal sealed class ProductLicenseList : ItemListBase
 
 	public void CopyTo4(ProductLicense[] array, int index)
 	{
-		amdj().CopyTo(array, index);
+		GetInnerList().CopyTo(array, index);
 	}
 
 	public int IndexOf2(ProductLicense license)
 	{
-		return amdj().IndexOf(license);
+		return GetInnerList().IndexOf(license);
 	}
 
 	/// <summary>
@@ -153,7 +153,7 @@ internal sealed class ProductLicenseList : ItemListBase
 
 	public bool Contains2(ProductLicense license)
 	{
-		return amdj().Contains(license);
+		return GetInnerList().Contains(license);
 	}
 
 	/// <summary>

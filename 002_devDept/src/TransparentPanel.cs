@@ -153,11 +153,11 @@ internal sealed class DelimitedStringList : ItemListBase
 	{
 		get
 		{
-			return amdj()[index] as string;
+			return GetInnerList()[index] as string;
 		}
 		set
 		{
-			amdj()[index]=value;
+			GetInnerList()[index]=value;
 		}
 	}
 	public bool GetValidateItems()
@@ -172,16 +172,16 @@ internal sealed class DelimitedStringList : ItemListBase
 	/// When validation is on, each incoming value is checked before the base class applies the
 	/// change.
 	/// </summary>
-	protected override void __n12ba180ac2fd53ad0ecab555(CollectionChangedArgs args)
+	protected override void OnItemChanged(CollectionChangedArgs args)
 	{
 		string text=args.GetValue() as string;
 		if( GetValidateItems() )
 			ClipboardHelper.vzw(text, true);
-		base.__n12ba180ac2fd53ad0ecab555(args);
+		base.OnItemChanged(args);
 	}
 	public int AddItem(string item)
 	{
-		return amdj().Add(item);
+		return GetInnerList().Add(item);
 	}
 	public void AddRange(string[] items)
 	{
@@ -215,23 +215,23 @@ internal sealed class DelimitedStringList : ItemListBase
 	}
 	public void InsertItem(int index, string item)
 	{
-		amdj().Insert(index, item);
+		GetInnerList().Insert(index, item);
 	}
 	public void RemoveItem(string item)
 	{
-		amdj().Remove(item);
+		GetInnerList().Remove(item);
 	}
 	public void CopyTo2(string[] array, int index)
 	{
-		amdj().CopyTo(array, index);
+		GetInnerList().CopyTo(array, index);
 	}
 	public int IndexOfItem(string item)
 	{
-		return amdj().IndexOf(item);
+		return GetInnerList().IndexOf(item);
 	}
 	public bool ContainsItem(string item)
 	{
-		return amdj().Contains(item);
+		return GetInnerList().Contains(item);
 	}
 	/// <summary>
 	/// Returns null rather than an empty string for an empty list, so a round trip through
@@ -291,11 +291,11 @@ internal sealed class NamedItemCollection : ItemListBase
 	{
 		get
 		{
-			return amdj()[index] as dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd;
+			return GetInnerList()[index] as dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd;
 		}
 		set
 		{
-			amdj()[index]=value;
+			GetInnerList()[index]=value;
 		}
 	}
 	[IndexerName("Item")]
@@ -315,7 +315,7 @@ internal sealed class NamedItemCollection : ItemListBase
 	}
 	public int AddItem(dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd item)
 	{
-		return amdj().Add(item);
+		return GetInnerList().Add(item);
 	}
 	public void AddRange(dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd[] items)
 	{
@@ -333,22 +333,22 @@ internal sealed class NamedItemCollection : ItemListBase
 	}
 	public void InsertItem(int index, dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd item)
 	{
-		amdj().Insert(index, item);
+		GetInnerList().Insert(index, item);
 	}
 	public void RemoveItem(dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd item)
 	{
-		amdj().Remove(item);
+		GetInnerList().Remove(item);
 	}
 	public void CopyTo3(dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd[] array, int index)
 	{
-		amdj().CopyTo(array, index);
+		GetInnerList().CopyTo(array, index);
 	}
 	public int IndexOfItem(dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd item)
 	{
-		return amdj().IndexOf(item);
+		return GetInnerList().IndexOf(item);
 	}
 	public bool ContainsItem(dje_zDEPARBTK23EG2TK5J3XPXKVCUA9A_ejd item)
 	{
-		return amdj().Contains(item);
+		return GetInnerList().Contains(item);
 	}
 }

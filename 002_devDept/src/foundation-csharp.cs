@@ -354,8 +354,8 @@ internal class StringList : ItemListBase
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     public string this[int i]
     {
-        get { return BaseCollection()[i] as string; }
-        set { BaseCollection()[i] = value; }
+        get { return GetInnerList()[i] as string; }
+        set { GetInnerList()[i] = value; }
     }
 
     public bool GetIgnoreCase()
@@ -370,7 +370,7 @@ internal class StringList : ItemListBase
 
     public int AddString(string o)
     {
-        return BaseCollection().Add(o);
+        return GetInnerList().Add(o);
     }
 
     public void AddRange(string[] array)
@@ -387,17 +387,17 @@ internal class StringList : ItemListBase
 
     public void InsertAt(int index, string value)
     {
-        BaseCollection().Insert(index, value);
+        GetInnerList().Insert(index, value);
     }
 
     public void RemoveString(string value)
     {
-        BaseCollection().Remove(value);
+        GetInnerList().Remove(value);
     }
 
     public void CopyStringsTo(string[] array, int index)
     {
-        BaseCollection().CopyTo(array, index);
+        GetInnerList().CopyTo(array, index);
     }
 
     /// <summary>
@@ -406,10 +406,10 @@ internal class StringList : ItemListBase
     /// </summary>
     public int IndexOfString(string value)
     {
-        int i = BaseCollection().IndexOf(value);
+        int i = GetInnerList().IndexOf(value);
         if (_IgnoreCase || i >= 0) return i;
         for (i = 0; i < Count; i++)
-            if (string.Compare(BaseCollection()[i] as string, value, true) == 0)
+            if (string.Compare(GetInnerList()[i] as string, value, true) == 0)
                 return i;
         return -1;
     }
@@ -509,13 +509,13 @@ internal sealed class ItemList : ItemListBase
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     public OperatingSystemInfo this[int i]
     {
-        get { return BaseCollection()[i] as OperatingSystemInfo; }
-        set { BaseCollection()[i] = value; }
+        get { return GetInnerList()[i] as OperatingSystemInfo; }
+        set { GetInnerList()[i] = value; }
     }
 
     public int AddItem(OperatingSystemInfo o)
     {
-        return BaseCollection().Add(o);
+        return GetInnerList().Add(o);
     }
 
     public void AddRange(OperatingSystemInfo[] array)
@@ -532,26 +532,26 @@ internal sealed class ItemList : ItemListBase
 
     public void InsertItem(int index, OperatingSystemInfo value)
     {
-        BaseCollection().Insert(index, value);
+        GetInnerList().Insert(index, value);
     }
 
     public void RemoveItem(OperatingSystemInfo value)
     {
-        BaseCollection().Remove(value);
+        GetInnerList().Remove(value);
     }
 
     public void CopyItemsTo(OperatingSystemInfo[] array, int index)
     {
-        BaseCollection().CopyTo(array, index);
+        GetInnerList().CopyTo(array, index);
     }
 
     public int IndexOfItem(OperatingSystemInfo value)
     {
-        return BaseCollection().IndexOf(value);
+        return GetInnerList().IndexOf(value);
     }
 
     public bool ContainsItem(OperatingSystemInfo value)
     {
-        return BaseCollection().Contains(value);
+        return GetInnerList().Contains(value);
     }
 }
