@@ -2,9 +2,9 @@ using System;
 
 internal static class KeySelectorFactory
 {
-    public static KeyIndex<TSource, TKey> KeyBy<TSource, TKey>(Func<TSource, TKey> keySelector)
+    public static KeyedComparer<TSource, TKey> KeyBy<TSource, TKey>(Func<TSource, TKey> keySelector)
     {
-        KeyIndex<TSource, TKey> q = new KeyIndex<TSource, TKey>(keySelector);
+        KeyedComparer<TSource, TKey> q = new KeyedComparer<TSource, TKey>(keySelector);
 
         return q;
     }
@@ -12,9 +12,9 @@ internal static class KeySelectorFactory
     /// <summary>
     /// The source argument is ignored; it only lets the compiler infer TSource.
     /// </summary>
-    public static KeyIndex<TSource, TKey> KeyBy<TSource, TKey>(TSource source, Func<TSource, TKey> keySelector)
+    public static KeyedComparer<TSource, TKey> KeyBy<TSource, TKey>(TSource source, Func<TSource, TKey> keySelector)
     {
-        KeyIndex<TSource, TKey> q = new KeyIndex<TSource, TKey>(keySelector);
+        KeyedComparer<TSource, TKey> q = new KeyedComparer<TSource, TKey>(keySelector);
 
         return q;
     }
