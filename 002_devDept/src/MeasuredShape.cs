@@ -11,9 +11,9 @@ internal sealed class MeasuredShape : ResourceBase
     }
     #region Interface Impl
 
-    public override LineCap GetReader()
+    public override LineCap2 GetReader()
     {
-        return LineCap.Butt;
+        return LineCap2.Butt;
     }
 
     /// <summary>

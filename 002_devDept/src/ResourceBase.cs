@@ -3,11 +3,11 @@
 /// </summary>
 internal abstract class ResourceBase : System.IDisposable
 {
-    public abstract LineCap GetReader();
+    public abstract LineCap2 GetReader();
 
     public abstract double GetLength();
 
-    public abstract Distance __n60d633a06166573faa73bdde(double value);
+    public abstract Distance GetPointAt(double value);
 
     protected ResourceBase()
     {
