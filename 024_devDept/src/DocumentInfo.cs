@@ -6,8 +6,8 @@ sealed class DocumentInfo
     private readonly long? length;
     private readonly PageKey extent;
     private readonly PageKey? optionalExtent;
-    private readonly System.Collections.Generic.IReadOnlyList<IValueHolder<string>> entries;
-    private readonly PdfObject payload;
+    private readonly System.Collections.Generic.IReadOnlyList<IValueProvider<string>> entries;
+    private readonly Expression2 payload;
 
     internal DocumentInfo(PropertyMap fontMatrix)
     {
@@ -29,12 +29,12 @@ sealed class DocumentInfo
             optionalExtent = origin.GetValue();
         }
 
-        if (fontMatrix.TryGetAs(InternedString.Entries, out PdfArray fontBBox))
+        if (fontMatrix.TryGetAs(InternedString.Entries, out ReadOnlyCommandList fontBBox))
         {
-            var result = new System.Collections.Generic.List<IValueHolder<string>>(fontBBox.GetValue().Count);
+            var result = new System.Collections.Generic.List<IValueProvider<string>>(fontBBox.GetValue().Count);
             // Only text and bound entries are kept; any other kind of entry is silently dropped. A
             // missing array gives an empty list, never null.
-            foreach (PdfObject boundingBoxEntry in fontBBox.GetValue())
+            foreach (Expression2 boundingBoxEntry in fontBBox.GetValue())
             {
                 if (boundingBoxEntry is EncodedText text)
                 {
@@ -49,11 +49,11 @@ sealed class DocumentInfo
         }
         else
         {
-            entries = EmptyArray<IValueHolder<string>>.Get();
+            entries = EmptyArray<IValueProvider<string>>.Get();
         }
         // Payload stays null when the key is absent. ReadSubroutines in DocumentLoader treats that
         // as having no subroutines.
-        if (fontMatrix.TryGet(InternedString.Payload, out PdfObject supplementEntry))
+        if (fontMatrix.TryGet(InternedString.Payload, out Expression2 supplementEntry))
         {
             payload = supplementEntry;
         }
@@ -79,13 +79,13 @@ sealed class DocumentInfo
         return optionalExtent;
     }
 
-    public System.Collections.Generic.IReadOnlyList<IValueHolder<string>> GetEntries()
+    public System.Collections.Generic.IReadOnlyList<IValueProvider<string>> GetEntries()
     {
         return entries;
     }
 
     [AllowNullAttribute]
-    public PdfObject Payload
+    public Expression2 Payload
     {
         get
         {

@@ -20,8 +20,8 @@ internal static class ParamFactory
         {
             throw new ArgumentOutOfRangeException(StringTable.GetString(873864742), StringTable.GetString(873864749));
         }
-        PdfObject kind = ItemLookupExtensions.FindItem(map, InternedString.nel, InternedString.nec);
-        PdfObject value = ItemLookupExtensions.FindItem(map, InternedString.nbp, InternedString.ncy);
+        Expression2 kind = ItemLookupExtensions.FindItem(map, InternedString.nel, InternedString.nec);
+        Expression2 value = ItemLookupExtensions.FindItem(map, InternedString.nbp, InternedString.ncy);
         // When kind is a name, the single dictionary is returned and index is ignored.
         if (kind is InternedString)
         {
@@ -31,20 +31,20 @@ internal static class ParamFactory
                 return dictionary;
             }
         }
-        else if (kind is PdfArray)
+        else if (kind is ReadOnlyCommandList)
         {
-            PdfArray array = value as PdfArray;
+            ReadOnlyCommandList array = value as ReadOnlyCommandList;
             // An index at or past the end, or an element that is not a dictionary, falls through
             // to the empty map.
-            if (array != null && index < array.__n35b49398c8deed77254ffb79().Count)
+            if (array != null && index < array.GetValue().Count)
             {
-                PropertyMap element = array.__n35b49398c8deed77254ffb79()[index] as PropertyMap;
+                PropertyMap element = array.GetValue()[index] as PropertyMap;
                 if (element != null)
                 {
                     return element;
                 }
             }
         }
-        return new PropertyMap(new Dictionary<InternedString, PdfObject>());
+        return new PropertyMap(new Dictionary<InternedString, Expression2>());
     }
 }
