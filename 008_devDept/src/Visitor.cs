@@ -1,0 +1,144 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// What a content stream operation acts on when it runs: the current path, the graphics and text
+/// state, and the marked content and inline data of the page being read.
+/// </summary>
+internal interface Visitor
+{
+    /// <summary>The graphics state in force.</summary>
+    VisitorGraphicsState GetGraphicsState();
+
+    /// <summary>The graphics state in force, for setting the stroking colour.</summary>
+    VisitorGraphicsState __n6c673d9c0db3005ca71a90aa();
+
+    /// <summary>The text state in force.</summary>
+    VisitorTextState GetTextState();
+
+    /// <summary>The text state in force, for starting a text object.</summary>
+    VisitorTextState __nfc2acb2286f0484818dd77b1();
+
+    /// <summary>The settings the page is read with.</summary>
+    VisitorSettings GetSettings();
+
+    void SetFlatness(decimal flatness);
+
+    void SetFont(ComponentTypes font, double size);
+
+    void SetLeading(double leading);
+
+    void SetTextMode(bool value);
+
+    /// <summary>Starts a new subpath at the point.</summary>
+    void MoveTo(double x, double y);
+
+    /// <summary>Appends a cubic curve with its two control points and end point.</summary>
+    void __n7ae2498fc15176d88700836f(double x1, double y1, double x2, double y2, double x, double y);
+
+    /// <summary>Closes the current subpath.</summary>
+    void __n02af93911062cd57aefc2da7();
+
+    /// <summary>Fills the path by the rule; the flag tells whether it is closed first.</summary>
+    void Visit(PathKind rule, bool close);
+
+    /// <summary>Fills and strokes the path by the rule; the flag tells whether it is closed first.</summary>
+    void __n13664c03ef0a7bb862047bb6(PathKind rule, bool close);
+
+    void Visit(ComponentTypes name);
+
+    void Visit(LineJoin2 join);
+
+    void __n13b70bbd7fd2f8bffa0c6af1(PaintMode mode);
+
+    void __n27040ec905b4561060aecdb6(bool value);
+
+    void __n9c8dbf15576cec1fc262a6e8(double value);
+
+    void Write(double value);
+
+    void VisitDecimalLiteral(decimal value);
+
+    void VisitValues(double x, double y, double z, double w);
+
+    void VisitArray(double[] values);
+
+    /// <summary>Starts marked content with its tag and, where given, its property list.</summary>
+    void VisitMarkedContent(ComponentTypes tag, ComponentTypes propertyName, ValueDictionary properties);
+
+    void __nb397e6b684803574ec82a168(ComponentTypes tag, ComponentTypes propertyName, ValueDictionary properties);
+
+    void VisitPointerMarker();
+
+    void VisitSimpleMarker();
+
+    /// <summary>Shows the text the bytes encode.</summary>
+    void __n4a7f275c6f7da4078c1f4b76(ByteSequenceReader bytes);
+
+    /// <summary>Takes the data of an inline image.</summary>
+    void __n5d99f6b6e67f1d99da2522f3(IReadOnlyList<byte> data);
+
+    /// <summary>The current point, when there is one.</summary>
+    Point2D2? __n37f2caf3283b20815039bda0();
+
+    void __n630ef6aaaa347af730a4e9a7(Point2D2 point);
+}
+
+/// <summary>
+/// The graphics state an operation reads or changes.
+/// </summary>
+internal interface VisitorGraphicsState
+{
+    /// <summary>The non-stroking colour.</summary>
+    VisitorColor GetFillColor();
+
+    /// <summary>The stroking colour.</summary>
+    VisitorColor otq();
+}
+
+/// <summary>
+/// One colour of the graphics state.
+/// </summary>
+internal interface VisitorColor
+{
+    void SetRgb(decimal red, decimal green, decimal blue);
+
+    void SetColorSpace(ComponentTypes space, ValueDictionary resources);
+
+    void __ndcaefd9d9b6c729d75bca867(decimal cyan, decimal magenta, decimal yellow, decimal black);
+
+    void __ne8b5214601cfc98610952b9c(decimal cyan, decimal magenta, decimal yellow, decimal black);
+}
+
+/// <summary>
+/// The text and line matrices of the text object being written.
+/// </summary>
+internal interface VisitorTextState
+{
+    Catalog GetLineMatrix();
+
+    void SetLineMatrix(Catalog matrix);
+
+    void SetTextMatrix(Catalog matrix);
+
+    /// <summary>Sets the text matrix.</summary>
+    void zkv(Catalog matrix);
+
+    /// <summary>Sets the line matrix.</summary>
+    void zkx(Catalog matrix);
+}
+
+/// <summary>
+/// The settings a page is read with.
+/// </summary>
+internal interface VisitorSettings
+{
+    VisitorPhysics GetPhysics();
+}
+
+/// <summary>
+/// The settings of the physical simulation a page's operations drive.
+/// </summary>
+internal interface VisitorPhysics
+{
+    void SetGravity(decimal amount);
+}
