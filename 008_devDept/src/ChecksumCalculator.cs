@@ -19,7 +19,7 @@ static class ChecksumCalculator
 			throw new ArgumentException(string.Format(ResourceStrings.GetString(984710568), record));
 		}
 
-		reader.__nd9c77b4e71b964c749dccddc(0L);
+		reader.Seek(0L);
 
 		return ComputeChecksumBytes(ReadSectionBytes(reader, record));
 	}
@@ -30,14 +30,14 @@ static class ChecksumCalculator
 	/// </summary>
 	public static uint ComputeChecksumAt(ByteReader reader, GlyphTableRecord record)
 	{
-		reader.__nd9c77b4e71b964c749dccddc(record.sll());
+		reader.Seek(record.sll());
 
 		if (HasChecksumAdjustment(record))
 		{
 			byte[] array = new byte[(int)record.slm()];
 
 			// A short read would leave trailing zeros in the buffer, so it is treated as an error.
-			if (reader.__na95195beaae7aa89be3a5856(array, null) != record.slm())
+			if (reader.ReadInto(array, null) != record.slm())
 				throw new InvalidOperationException();
 
 			// Bytes 8 to 11 hold the adjustment field. They are zeroed so that field does not
@@ -102,7 +102,7 @@ static class ChecksumCalculator
 	{
 		word = 0;
 
-		if (reader.__n576a631556cfa12bf0209923() >= endPosition)
+		if (reader.GetPosition() >= endPosition)
 			return false;
 
 		var first = ReadByteOrZero();
@@ -117,23 +117,23 @@ static class ChecksumCalculator
 		// Returns zero at the end position or the end of the stream, which pads the final word.
 		byte ReadByteOrZero()
 		{
-			if (reader.__n576a631556cfa12bf0209923() == endPosition || !reader.__n3f42ecfc3a24a7eebc0100bf())
+			if (reader.GetPosition() == endPosition || !reader.Advance())
 			{
 				return 0;
 			}
 
-			return reader.__ne3e9f8be262b810e4f675d29();
+			return reader.GetCurrentByte();
 		}
 	}
 
 	static IEnumerable<byte> ReadSectionBytes(ByteReader reader, GlyphTableRecord record)
 	{
-		while (reader.__n3f42ecfc3a24a7eebc0100bf())
+		while (reader.Advance())
 		{
-			if (reader.__n576a631556cfa12bf0209923() > (long)(ulong)(record.sll() + 8u) && reader.__n576a631556cfa12bf0209923() <= (long)(ulong)(record.sll() + 8u + 4u))
+			if (reader.GetPosition() > (long)(ulong)(record.sll() + 8u) && reader.GetPosition() <= (long)(ulong)(record.sll() + 8u + 4u))
 				continue;
 
-			yield return reader.__ne3e9f8be262b810e4f675d29();
+			yield return reader.GetCurrentByte();
 		}
 	}
 }

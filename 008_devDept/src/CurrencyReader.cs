@@ -13,7 +13,7 @@ internal static class CurrencyReader
 
         // Kept so the source can be moved back to this point when the byte scan supplies the
         // result.
-        long initialPosition = source.__nb5ac5eeed4fcf89a2d222f1b();
+        long initialPosition = source.GetTicks();
 
         int countAttempts = 0;
 
@@ -23,7 +23,7 @@ internal static class CurrencyReader
         {
             // Reading gives up after 30 items that are not text tokens, or when the source check
             // fails, and falls back to scanning raw bytes.
-            if (countAttempts == 30 || !source.__n3f42ecfc3a24a7eebc0100bf())
+            if (countAttempts == 30 || !source.IsSuccess())
             {
                 if (!TryScanHeader(initialPosition, reader, out result))
                 {
@@ -34,7 +34,7 @@ internal static class CurrencyReader
                 return result;
             }
 
-            token = source.__nadfef027efcb829938d01bb6() as TextToken;
+            token = source.GetExpression() as TextToken;
             countAttempts++;
         }
         while (token == null);
@@ -66,8 +66,8 @@ internal static class CurrencyReader
 
         // One or two characters of line ending are subtracted, along with the token length, to get
         // the token's start position.
-        int lineEndLength = source.__nb5ac5eeed4fcf89a2d222f1b() == source.GetOffsetTicks() ? 1 : 2;
-        long position = source.__nb5ac5eeed4fcf89a2d222f1b() - token.__n0ce858176c10591027e40dcc().Length - lineEndLength;
+        int lineEndLength = source.GetTicks() == source.GetOffsetTicks() ? 1 : 2;
+        long position = source.GetTicks() - token.__n0ce858176c10591027e40dcc().Length - lineEndLength;
         source.SetTicks(0L);
         return new Allowance(value, token.__n0ce858176c10591027e40dcc(), position);
     }
@@ -75,7 +75,7 @@ internal static class CurrencyReader
     private static bool TryScanHeader(long initialPosition, ByteReader reader, out Allowance result)
     {
         result = null;
-        reader.__nd9c77b4e71b964c749dccddc(initialPosition);
+        reader.Seek(initialPosition);
 
         // Reads 64-byte windows, each overlapping the previous one by 8, so a match split across a
         // boundary still lands whole in one window. Example: reads start at initialPosition, then
@@ -86,7 +86,7 @@ internal static class CurrencyReader
 
         do
         {
-            bytesRead = reader.__na95195beaae7aa89be3a5856(header, 64);
+            bytesRead = reader.ReadInto(header, 64);
 
             string headerString = StringBytes.vrb(header);
 
@@ -114,13 +114,13 @@ internal static class CurrencyReader
                     position + idx);
 
                 // On success the reader is moved back to where the scan began.
-                reader.__nd9c77b4e71b964c749dccddc(initialPosition);
+                reader.Seek(initialPosition);
                 return true;
             }
 
             // Step back 8 bytes so that a partially read match is not missed
             position += bytesRead - 8;
-            reader.__nd9c77b4e71b964c749dccddc(position);
+            reader.Seek(position);
         }
         while (bytesRead == 64);
 

@@ -62,21 +62,21 @@ internal static class FeasibilityChecker
       return false;
     long number = key.fxm();
     long generation = key.fxn();
-    long originalPosition = reader.__n576a631556cfa12bf0209923();
+    long originalPosition = reader.GetPosition();
     string expected = ValueConversions.FormatRange(number, generation);
     try
     {
-      if (offset >= reader.__n0ab2ad11a942f7aa7889d9fc())
+      if (offset >= reader.GetLength())
       {
-        reader.__nd9c77b4e71b964c749dccddc(originalPosition);
+        reader.Seek(originalPosition);
         return false;
       }
-      reader.__nd9c77b4e71b964c749dccddc(offset);
-      if (TokenReader.IsWhitespace(reader.__ne3e9f8be262b810e4f675d29()))
-        reader.__n3f42ecfc3a24a7eebc0100bf();
+      reader.Seek(offset);
+      if (TokenReader.IsWhitespace(reader.GetCurrentByte()))
+        reader.Advance();
       if (TokenReader.MatchesAhead(reader, expected))
       {
-        reader.__nd9c77b4e71b964c749dccddc(originalPosition);
+        reader.Seek(originalPosition);
         return true;
       }
     }
@@ -87,7 +87,7 @@ internal static class FeasibilityChecker
     {
       // The reader position is always restored here, and any exception while probing counts as an
       // invalid offset.
-      reader.__nd9c77b4e71b964c749dccddc(originalPosition);
+      reader.Seek(originalPosition);
     }
     return false;
   }

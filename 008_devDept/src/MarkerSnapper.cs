@@ -37,7 +37,7 @@ internal sealed class MarkerSnapper
 		}
 		source.SetTicks(offset);
 		source.IsSuccess();
-		if (source.__nadfef027efcb829938d01bb6() == Identifier2.aidu)
+		if (source.GetExpression() == Identifier2.aidu)
 		{
 			return offset;
 		}
@@ -125,24 +125,24 @@ internal sealed class MarkerSnapper
 			return;
 		}
 		keywordOffsets = new List<long>();
-		long start = reader.__n576a631556cfa12bf0209923();
+		long start = reader.GetPosition();
 		// The scan starts at minimumOffset (6), and the reader's position is restored at the end.
-		reader.SetTicks(minimumOffset);
-		while (reader.IsSuccess() && !reader.__ne07c29436b334cc660bb29a2())
+		reader.Seek(minimumOffset);
+		while (reader.Advance() && !reader.IsAtEnd())
 		{
 			if (TokenReader.MatchesAhead(reader, ResourceStrings.GetString(984655334)))
 			{
-				long position = reader.__n576a631556cfa12bf0209923();
+				long position = reader.GetPosition();
 				// A match is recorded only when the byte before it is whitespace.
-				reader.SetTicks(position - 1);
-				if (TokenReader.IsWhitespace(reader.__ne3e9f8be262b810e4f675d29()))
+				reader.Seek(position - 1);
+				if (TokenReader.IsWhitespace(reader.GetCurrentByte()))
 				{
 					keywordOffsets.Add(position);
 				}
-				reader.SetTicks(position + 4);
+				reader.Seek(position + 4);
 			}
 		}
-		reader.SetTicks(start);
+		reader.Seek(start);
 	}
 
 	private void CollectHeaderOffsets(ByteReader reader)
@@ -152,17 +152,17 @@ internal sealed class MarkerSnapper
 			return;
 		}
 		headerOffsets = new List<long>();
-		long start = reader.__n576a631556cfa12bf0209923();
-		reader.SetTicks(minimumOffset);
+		long start = reader.GetPosition();
+		reader.Seek(minimumOffset);
 		string marker = ResourceStrings.GetString(984661370);
-		while (reader.IsSuccess() && !reader.__ne07c29436b334cc660bb29a2())
+		while (reader.Advance() && !reader.IsAtEnd())
 		{
 			if (!TokenReader.MatchesAhead(reader, ResourceStrings.GetString(984655334)))
 			{
 				continue;
 			}
 			long found = -1L;
-			long keywordPosition = reader.__n576a631556cfa12bf0209923();
+			long keywordPosition = reader.GetPosition();
 			bool done = false;
 			// Looks back in 39 windows of 10 bytes, nearest first. Together they cover every byte
 			// from 390 to 1 before the keyword.
@@ -178,7 +178,7 @@ internal sealed class MarkerSnapper
 				{
 					continue;
 				}
-				reader.SetTicks(candidate);
+				reader.Seek(candidate);
 				for (int attempt = 0; attempt < 10; attempt++)
 				{
 					if (TokenReader.MatchesAhead(reader, marker))
@@ -186,27 +186,27 @@ internal sealed class MarkerSnapper
 						// Needs a digit right before the marker, a space before that, and at least
 						// one more digit further back. The backward scan stops at minimumOffset.
 						long position = candidate - 1;
-						reader.SetTicks(position);
-						byte? previous = reader.__n8234758bf3e5e3ee0e5c8f34();
+						reader.Seek(position);
+						byte? previous = reader.PeekNext();
 						if (previous.HasValue && TokenReader.IsDigit(previous.Value))
 						{
 							position--;
-							reader.SetTicks(position);
-							if (TokenReader.IsSpace(reader.__ne3e9f8be262b810e4f675d29()))
+							reader.Seek(position);
+							if (TokenReader.IsSpace(reader.GetCurrentByte()))
 							{
 								int digits = 0;
 								position--;
-								reader.SetTicks(position);
-								while (position > minimumOffset && TokenReader.IsDigit(reader.__ne3e9f8be262b810e4f675d29()))
+								reader.Seek(position);
+								while (position > minimumOffset && TokenReader.IsDigit(reader.GetCurrentByte()))
 								{
 									position--;
-									reader.SetTicks(position);
+									reader.Seek(position);
 									digits++;
 								}
 								if (digits > 0)
 								{
-									reader.IsSuccess();
-									found = reader.__n576a631556cfa12bf0209923();
+									reader.Advance();
+									found = reader.GetPosition();
 								}
 							}
 						}
@@ -216,7 +216,7 @@ internal sealed class MarkerSnapper
 						break;
 					}
 					candidate++;
-					reader.IsSuccess();
+					reader.Advance();
 				}
 			}
 			if (found > -1)
@@ -224,9 +224,9 @@ internal sealed class MarkerSnapper
 				headerOffsets.Add(found);
 			}
 			// Resumes 5 bytes past the keyword, one more than the keyword-only scan skips.
-			reader.SetTicks(keywordPosition + 5);
+			reader.Seek(keywordPosition + 5);
 		}
-		reader.SetTicks(start);
+		reader.Seek(start);
 	}
 
 	private static long FindClosest(List<long> offsets, long target)
@@ -273,7 +273,7 @@ internal sealed class MarkerSnapper
 				source.IsSuccess();
 				// Any token other than KnownIdentifier17 here rewinds the source to offset and
 				// rejects it.
-				if (source.__nadfef027efcb829938d01bb6() != Identifier2.KnownIdentifier17)
+				if (source.GetExpression() != Identifier2.KnownIdentifier17)
 				{
 					source.SetTicks(offset);
 					return false;
@@ -296,7 +296,7 @@ internal sealed class MarkerSnapper
 		}
 		else
 		{
-			log.__n34f0d28fe476fe6d0a6f71f4(string.Format(ResourceStrings.GetString(984661487), source.__nadfef027efcb829938d01bb6()));
+			log.__n34f0d28fe476fe6d0a6f71f4(string.Format(ResourceStrings.GetString(984661487), source.GetExpression()));
 		}
 		return false;
 	}

@@ -214,21 +214,21 @@ internal static class PathStreamParser
     private static string ReadToken(ByteReader reader, StringBuilder buffer)
     {
         buffer.Clear();
-        if (reader.__ne07c29436b334cc660bb29a2())
+        if (reader.IsAtEnd())
         {
             return ResourceStrings.GetString(984687608);
         }
         // Skips leading whitespace; the first non-whitespace byte becomes the first character of
         // the token.
-        while (TokenReader.IsWhitespace(reader.__ne3e9f8be262b810e4f675d29()) && reader.__n3f42ecfc3a24a7eebc0100bf())
+        while (TokenReader.IsWhitespace(reader.GetCurrentByte()) && reader.Advance())
         {
         }
         // Each byte is widened straight to a char, so only single-byte text survives this reader
         // unchanged.
-        buffer.Append((char)reader.__ne3e9f8be262b810e4f675d29());
-        while (reader.__n3f42ecfc3a24a7eebc0100bf() && !TokenReader.IsWhitespace(reader.__ne3e9f8be262b810e4f675d29()))
+        buffer.Append((char)reader.GetCurrentByte());
+        while (reader.Advance() && !TokenReader.IsWhitespace(reader.GetCurrentByte()))
         {
-            buffer.Append((char)reader.__ne3e9f8be262b810e4f675d29());
+            buffer.Append((char)reader.GetCurrentByte());
         }
         return buffer.ToString();
     }
@@ -240,13 +240,13 @@ internal static class PathStreamParser
     private static string ReadString(ByteReader reader, StringBuilder buffer)
     {
         buffer.Clear();
-        while (TokenReader.IsWhitespace(reader.__ne3e9f8be262b810e4f675d29()) && reader.__n3f42ecfc3a24a7eebc0100bf())
+        while (TokenReader.IsWhitespace(reader.GetCurrentByte()) && reader.Advance())
         {
         }
-        buffer.Append((char)reader.__ne3e9f8be262b810e4f675d29());
-        while (reader.__n3f42ecfc3a24a7eebc0100bf() && !TokenReader.IsTerminator(reader.__ne3e9f8be262b810e4f675d29()))
+        buffer.Append((char)reader.GetCurrentByte());
+        while (reader.Advance() && !TokenReader.IsTerminator(reader.GetCurrentByte()))
         {
-            buffer.Append((char)reader.__ne3e9f8be262b810e4f675d29());
+            buffer.Append((char)reader.GetCurrentByte());
         }
         return buffer.ToString();
     }

@@ -58,9 +58,9 @@ internal sealed class PostScriptTokenizer
         do
         {
             skipped = false;
-            while (_reader.__n3f42ecfc3a24a7eebc0100bf())
+            while (_reader.Advance())
             {
-                byte value = _reader.__ne3e9f8be262b810e4f675d29();
+                byte value = _reader.GetCurrentByte();
                 char c = (char)value;
                 switch (c)
                 {
@@ -86,16 +86,16 @@ internal sealed class PostScriptTokenizer
                     case '<':
                         // Only the double-bracket form is consumed as a dictionary marker; a
                         // single bracket is returned as a name.
-                        if (_reader.__n8234758bf3e5e3ee0e5c8f34() == '<')
+                        if (_reader.PeekNext() == '<')
                         {
-                            _reader.__n3f42ecfc3a24a7eebc0100bf();
+                            _reader.Advance();
                             return new PostScriptToken(ResourceStrings.GetString(984697741), PostScriptToken.TokenKind.StartDict);
                         }
                         return new PostScriptToken(c, PostScriptToken.TokenKind.Name);
                     case '>':
-                        if (_reader.__n8234758bf3e5e3ee0e5c8f34() == '>')
+                        if (_reader.PeekNext() == '>')
                         {
-                            _reader.__n3f42ecfc3a24a7eebc0100bf();
+                            _reader.Advance();
                             return new PostScriptToken(ResourceStrings.GetString(984697732), PostScriptToken.TokenKind.EndDict);
                         }
                         return new PostScriptToken(c, PostScriptToken.TokenKind.Name);
@@ -115,7 +115,7 @@ internal sealed class PostScriptTokenizer
 
                             string name = ReadName(c);
                             if (name == null)
-                                throw new InvalidOperationException(string.Format(ResourceStrings.GetString(984697791), _reader.__n576a631556cfa12bf0209923()));
+                                throw new InvalidOperationException(string.Format(ResourceStrings.GetString(984697791), _reader.GetPosition()));
 
                             if (name.Equals(ResourceStrings.GetString(984708325), StringComparison.OrdinalIgnoreCase) || name.Equals(ResourceStrings.GetString(984708252)))
                             {
@@ -124,7 +124,7 @@ internal sealed class PostScriptTokenizer
                                 if (_previousToken.yin() == PostScriptToken.TokenKind.Integer && _previousToken.yip() >= 0)
                                     return ReadCharstring(_previousToken.yip());
 
-                                throw new InvalidOperationException(string.Format(ResourceStrings.GetString(984697974), name, _reader.__n576a631556cfa12bf0209923()));
+                                throw new InvalidOperationException(string.Format(ResourceStrings.GetString(984697974), name, _reader.GetPosition()));
                             }
 
                             return new PostScriptToken(name, PostScriptToken.TokenKind.Name);
@@ -145,9 +145,9 @@ internal sealed class PostScriptTokenizer
     private PostScriptToken ReadString()
     {
         _stringBuilder.Clear();
-        while (_reader.__n3f42ecfc3a24a7eebc0100bf())
+        while (_reader.Advance())
         {
-            char c = (char)_reader.__ne3e9f8be262b810e4f675d29();
+            char c = (char)_reader.GetCurrentByte();
             switch (c)
             {
                 case '(':
@@ -216,7 +216,7 @@ internal sealed class PostScriptTokenizer
     private bool TryReadNumber(char c, out PostScriptToken token)
     {
         token = null;
-        long start = _reader.__n576a631556cfa12bf0209923();
+        long start = _reader.GetPosition();
         StringBuilder digits = new StringBuilder();
         StringBuilder radix = null;
         bool hasDigits = false;
@@ -253,11 +253,11 @@ internal sealed class PostScriptTokenizer
             // unread.
             if (digits.Length == 0 || !hasDigits)
             {
-                _reader.__nd9c77b4e71b964c749dccddc(start);
+                _reader.Seek(start);
                 return false;
             }
 
-            _reader.__nd9c77b4e71b964c749dccddc(_reader.__n576a631556cfa12bf0209923() - 1L);
+            _reader.Seek(_reader.GetPosition() - 1L);
             token = new PostScriptToken(digits.ToString(), PostScriptToken.TokenKind.Integer);
             return true;
         }
@@ -266,7 +266,7 @@ internal sealed class PostScriptTokenizer
         // the start and the text is read as a name.
         if (!char.IsDigit(c))
         {
-            _reader.__nd9c77b4e71b964c749dccddc(start);
+            _reader.Seek(start);
             return false;
         }
 
@@ -290,7 +290,7 @@ internal sealed class PostScriptTokenizer
 
             if (!char.IsDigit(c))
             {
-                _reader.__nd9c77b4e71b964c749dccddc(start);
+                _reader.Seek(start);
                 return false;
             }
 
@@ -301,7 +301,7 @@ internal sealed class PostScriptTokenizer
             }
         }
 
-        _reader.__nd9c77b4e71b964c749dccddc(_reader.__n576a631556cfa12bf0209923() - 1L);
+        _reader.Seek(_reader.GetPosition() - 1L);
 
         if (radix != null)
         {
@@ -328,7 +328,7 @@ internal sealed class PostScriptTokenizer
         do
         {
             // The next byte is peeked so delimiters stay unread for the next token.
-            byte? next = _reader.__n8234758bf3e5e3ee0e5c8f34();
+            byte? next = _reader.PeekNext();
             if (!next.HasValue)
                 break;
 
@@ -337,7 +337,7 @@ internal sealed class PostScriptTokenizer
                 break;
 
             _nameBuilder.Append(c);
-        } while (_reader.__n3f42ecfc3a24a7eebc0100bf());
+        } while (_reader.Advance());
 
         string name = _nameBuilder.ToString();
         // An empty name returns null so the caller can report an unexpected character.
@@ -347,9 +347,9 @@ internal sealed class PostScriptTokenizer
     private string ReadComment()
     {
         _commentBuilder.Clear();
-        while (_reader.__n3f42ecfc3a24a7eebc0100bf())
+        while (_reader.Advance())
         {
-            char c = (char)_reader.__ne3e9f8be262b810e4f675d29();
+            char c = (char)_reader.GetCurrentByte();
             if (TokenReader.IsTerminator(c))
                 break;
 
@@ -362,15 +362,15 @@ internal sealed class PostScriptTokenizer
     private BinaryToken ReadCharstring(int length)
     {
         // Skips the single separator byte after the keyword before reading the binary data.
-        _reader.__n3f42ecfc3a24a7eebc0100bf();
+        _reader.Advance();
         List<byte> data = new List<byte>();
         for (int i = 0; i < length; i++)
         {
             // Running out of data before the declared length throws rather than returning a short
             // charstring.
-            if (!_reader.__n3f42ecfc3a24a7eebc0100bf())
+            if (!_reader.Advance())
                 throw new EndOfStreamException();
-            data.Add(_reader.__ne3e9f8be262b810e4f675d29());
+            data.Add(_reader.GetCurrentByte());
         }
 
         return new BinaryToken(PostScriptToken.TokenKind.Charstring, data.ToArray());
@@ -378,13 +378,13 @@ internal sealed class PostScriptTokenizer
 
     private char ReadEscapedChar()
     {
-        _reader.__n3f42ecfc3a24a7eebc0100bf();
-        return (char)_reader.__ne3e9f8be262b810e4f675d29();
+        _reader.Advance();
+        return (char)_reader.GetCurrentByte();
     }
 
     private char ReadNumberChar()
     {
-        _reader.__n3f42ecfc3a24a7eebc0100bf();
-        return (char)_reader.__ne3e9f8be262b810e4f675d29();
+        _reader.Advance();
+        return (char)_reader.GetCurrentByte();
     }
 }

@@ -20,23 +20,23 @@ internal sealed class ShapeSegmentParser : IMessageHandler<NumericObject>
                 throw new System.InvalidOperationException(ResourceStrings.GetString(984652208));
             }
 
-            Identifier2 f = b.__nadfef027efcb829938d01bb6() as Identifier2;
+            Identifier2 f = b.GetExpression() as Identifier2;
             if (f != null && f.GetValue() == ResourceStrings.GetString(984652413))
             {
                 break;
             }
 
-            TextItem g = b.__nadfef027efcb829938d01bb6() as TextItem;
+            TextItem g = b.GetExpression() as TextItem;
             if (g == null)
             {
-                throw new System.InvalidOperationException(ResourceStrings.GetString(984652389) + b.__nadfef027efcb829938d01bb6());
+                throw new System.InvalidOperationException(ResourceStrings.GetString(984652389) + b.GetExpression());
             }
 
             TextItem i;
             // The second item of each pair must also be text, or the parse fails.
-            if (!b.IsSuccess() || (i = b.__nadfef027efcb829938d01bb6() as TextItem) == null)
+            if (!b.IsSuccess() || (i = b.GetExpression() as TextItem) == null)
             {
-                throw new System.InvalidOperationException(ResourceStrings.GetString(984652389) + b.__nadfef027efcb829938d01bb6());
+                throw new System.InvalidOperationException(ResourceStrings.GetString(984652389) + b.GetExpression());
             }
 
             d.Add(new bre(g.xvu(), i.xvu()));

@@ -45,15 +45,15 @@ internal static class TokenReader
             throw new System.ArgumentNullException("memory");
         }
         // Throws when already at the end rather than returning an empty token.
-        if (a.__ne07c29436b334cc660bb29a2())
+        if (a.IsAtEnd())
         {
             throw new System.InvalidOperationException("Not ReadableSequentialAccessStructure.Already at EOF.");
         }
         System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(11);
         byte b = 0;
-        while (a.__n3f42ecfc3a24a7eebc0100bf())
+        while (a.Advance())
         {
-            b = a.__ne3e9f8be262b810e4f675d29();
+            b = a.GetCurrentByte();
             if (TokenReader.IsTerminator(b))
             {
                 break;
@@ -61,9 +61,9 @@ internal static class TokenReader
             stringBuilder.Append((char)b);
         }
         // A CR followed by LF is treated as one line ending, so the LF is consumed too.
-        if (TokenReader.IsCarriageReturn(b) && TokenReader.IsLineFeed(a.__n8234758bf3e5e3ee0e5c8f34()))
+        if (TokenReader.IsCarriageReturn(b) && TokenReader.IsLineFeed(a.PeekNext()))
         {
-            a.__n3f42ecfc3a24a7eebc0100bf();
+            a.Advance();
         }
         return stringBuilder.ToString();
     }
@@ -74,30 +74,30 @@ internal static class TokenReader
     /// </summary>
     public static void SkipWhitespaceAndComments(ByteReader a)
     {
-        a.__n3f42ecfc3a24a7eebc0100bf();
-        byte b = a.__ne3e9f8be262b810e4f675d29();
+        a.Advance();
+        byte b = a.GetCurrentByte();
         while (TokenReader.IsWhitespace(b) || b == 37)
         {
             if (b == 37)
             {
-                a.__n3f42ecfc3a24a7eebc0100bf();
-                b = a.__ne3e9f8be262b810e4f675d29();
+                a.Advance();
+                b = a.GetCurrentByte();
                 while (!TokenReader.IsTerminator(b))
                 {
-                    a.__n3f42ecfc3a24a7eebc0100bf();
-                    b = a.__ne3e9f8be262b810e4f675d29();
+                    a.Advance();
+                    b = a.GetCurrentByte();
                 }
             }
             else
             {
-                a.__n3f42ecfc3a24a7eebc0100bf();
-                b = a.__ne3e9f8be262b810e4f675d29();
+                a.Advance();
+                b = a.GetCurrentByte();
             }
         }
         // At end of input there is nothing to step back over.
-        if (!a.__ne07c29436b334cc660bb29a2())
+        if (!a.IsAtEnd())
         {
-            a.__nd9c77b4e71b964c749dccddc(a.__n576a631556cfa12bf0209923() - 1L);
+            a.Seek(a.GetPosition() - 1L);
         }
     }
 
@@ -144,17 +144,17 @@ internal static class TokenReader
     public static System.Boolean MatchesAhead(ByteReader a, System.String b)
     {
         System.Boolean flag = true;
-        System.Int64 position = a.__n576a631556cfa12bf0209923();
+        System.Int64 position = a.GetPosition();
         foreach (System.Char c in b)
         {
-            if (a.__ne3e9f8be262b810e4f675d29() != c)
+            if (a.GetCurrentByte() != c)
             {
                 flag = false;
                 break;
             }
-            a.__n3f42ecfc3a24a7eebc0100bf();
+            a.Advance();
         }
-        a.__nd9c77b4e71b964c749dccddc(position);
+        a.Seek(position);
         return flag;
     }
 
@@ -172,8 +172,8 @@ internal static class TokenReader
         catch (System.FormatException ex)
         {
             // Rewinds to the start of the bad number so the reported offset points at it.
-            a.__nd9c77b4e71b964c749dccddc(a.__n576a631556cfa12bf0209923() - StringBytes.vra(stringBuilder.ToString()).Length);
-            throw new System.InvalidOperationException(System.String.Format("String '{1}' does not represent a valid signed integer at offset {0}.", a.__n576a631556cfa12bf0209923(), stringBuilder), ex);
+            a.Seek(a.GetPosition() - StringBytes.vra(stringBuilder.ToString()).Length);
+            throw new System.InvalidOperationException(System.String.Format("String '{1}' does not represent a valid signed integer at offset {0}.", a.GetPosition(), stringBuilder), ex);
         }
     }
 
@@ -207,8 +207,8 @@ internal static class TokenReader
         }
         catch (System.Exception ex)
         {
-            a.__nd9c77b4e71b964c749dccddc(a.__n576a631556cfa12bf0209923() - StringBytes.vra(stringBuilder.ToString()).Length);
-            throw new ReaderException(System.String.Format("Cannot decode embedded CMAP file stream. Failed to decode unsigned integer. At offset: {0}", a.__n576a631556cfa12bf0209923()), ex);
+            a.Seek(a.GetPosition() - StringBytes.vra(stringBuilder.ToString()).Length);
+            throw new ReaderException(System.String.Format("Cannot decode embedded CMAP file stream. Failed to decode unsigned integer. At offset: {0}", a.GetPosition()), ex);
         }
     }
 
@@ -266,9 +266,9 @@ internal static class TokenReader
     private static System.Text.StringBuilder ReadNumberChars(ByteReader a)
     {
         System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-        while (a.__n3f42ecfc3a24a7eebc0100bf())
+        while (a.Advance())
         {
-            byte b = a.__ne3e9f8be262b810e4f675d29();
+            byte b = a.GetCurrentByte();
             if (b == 32 || b == 10 || b == 13 || b == 60 || b == 91 || b == 40 || b == 0)
             {
                 break;
@@ -277,12 +277,12 @@ internal static class TokenReader
             // Throws once the text exceeds the Int64 length, before parsing.
             if (stringBuilder.Length > TokenReader.MaxNumberLength)
             {
-                throw new System.InvalidOperationException(System.String.Format("Number too long StringBuilder: {0} offset: {1}.", stringBuilder, a.__n576a631556cfa12bf0209923()));
+                throw new System.InvalidOperationException(System.String.Format("Number too long StringBuilder: {0} offset: {1}.", stringBuilder, a.GetPosition()));
             }
         }
-        if (!a.__ne07c29436b334cc660bb29a2())
+        if (!a.IsAtEnd())
         {
-            a.__nd9c77b4e71b964c749dccddc(a.__n576a631556cfa12bf0209923() - 1L);
+            a.Seek(a.GetPosition() - 1L);
         }
         return stringBuilder;
     }
