@@ -63,7 +63,7 @@ internal sealed class BracedListParser : IEntryLookup
             else if (token[0] == '(' && token[token.Length - 1] == ')')
             {
                 // The token is stored with its parentheses.
-                list.Add(new StringItem(token, StringItem.ComponentMode.Ignore));
+                list.Add(new StringItem(token, StringItem.EncodingHint.Default));
             }
             else
             {

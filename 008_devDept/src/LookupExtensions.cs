@@ -28,7 +28,7 @@ internal static class LookupExtensions
         // i is passed to each decoder.
         for (var i = 0; i < decoders.Count; i++)
         {
-            bytes = decoders[i].__n9ea836964ec4e9271adfabc0(bytes, value.GetDictionary(), i);
+            bytes = decoders[i].Decode(bytes, value.GetDictionary(), i);
         }
         return bytes;
     }
@@ -39,7 +39,7 @@ internal static class LookupExtensions
         IReadOnlyList<byte> bytes = value.GetValue();
         for (var i = 0; i < decoders.Count; i++)
         {
-            bytes = decoders[i].__n9ea836964ec4e9271adfabc0(bytes, value.GetDictionary(), i);
+            bytes = decoders[i].Decode(bytes, value.GetDictionary(), i);
         }
         return bytes;
     }

@@ -362,7 +362,7 @@ internal sealed class ZlibCodec : IDecoder
     {
     }
 
-    public bool UsesZlibHeader()
+    public bool IsEnabled()
     {
         return this.usesZlibHeader;
     }

@@ -17,7 +17,7 @@ internal sealed class PackBitsDecoder : IDecoder
         return enabled;
     }
 
-    public byte[] __n9ea836964ec4e9271adfabc0(IReadOnlyList<byte> data, ValueDictionary parameters, int expectedLength)
+    public byte[] Decode(IReadOnlyList<byte> data, ValueDictionary parameters, int expectedLength)
     {
         using (var memoryStream = new MemoryStream())
         using (var binaryWriter = new BinaryWriter(memoryStream))

@@ -421,16 +421,16 @@ internal sealed class PdfSecurityHandler : IConverter2
 		{
 			if (bytes[0] == 254 && bytes[1] == 255)
 			{
-				return new StringItem(Encoding.BigEndianUnicode.GetString(bytes).Substring(1), StringItem.StringEncoding.Utf16BigEndian);
+				return new StringItem(Encoding.BigEndianUnicode.GetString(bytes).Substring(1), StringItem.EncodingHint.BigEndianUnicode);
 			}
 
 			if (bytes[0] == 255 && bytes[1] == 254)
 			{
-				return new StringItem(Encoding.Unicode.GetString(bytes).Substring(1), StringItem.StringEncoding.Utf16LittleEndian);
+				return new StringItem(Encoding.Unicode.GetString(bytes).Substring(1), StringItem.EncodingHint.Unicode);
 			}
 		}
 
-		return new StringItem(StringBytes.FromBytes(bytes), StringItem.StringEncoding.Default);
+		return new StringItem(StringBytes.FromBytes(bytes), StringItem.EncodingHint.Default);
 	}
 
 	private byte[] DecryptBytes(byte[] data, NodeKey key)

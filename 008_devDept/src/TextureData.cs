@@ -54,7 +54,7 @@ internal sealed class TextureData : aue
 		bool flag = true;
 		foreach (IDecoder decoder in decoders)
 		{
-			if (!decoder.__n771dcfd5374a716b6e4741b4())
+			if (!decoder.IsEnabled())
 			{
 				flag = false;
 				break;
@@ -69,7 +69,7 @@ internal sealed class TextureData : aue
 			{
 				// Decoders run in list order, each receiving the previous output and its own
 				// position in the list.
-				bytes = decoders[i].__n9ea836964ec4e9271adfabc0(bytes, parameters, i);
+				bytes = decoders[i].Decode(bytes, parameters, i);
 			}
 			return bytes;
 		}

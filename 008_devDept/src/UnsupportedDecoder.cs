@@ -17,12 +17,12 @@ internal sealed class UnsupportedDecoder : IDecoder
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public System.Boolean GetIsEnabled()
+    public System.Boolean IsEnabled()
     {
         return isEnabled;
     }
 
-    public byte[] __n9ea836964ec4e9271adfabc0(System.Collections.Generic.IReadOnlyList<byte> a, ValueDictionary b, System.Int32 c)
+    public byte[] Decode(System.Collections.Generic.IReadOnlyList<byte> a, ValueDictionary b, System.Int32 c)
     {
         throw new System.NotSupportedException("Cannot encode serial Fourier transform structure. Format is write-only.");
     }

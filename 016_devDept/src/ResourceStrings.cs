@@ -111,7 +111,7 @@ internal static partial class ResourceStrings
                     int num8 = 0;
                     int num9 = 0;
                     int num10 = 0;
-                    IItemEnumerator<int> enumerator = null;
+                    System.Collections.Generic.IEnumerator<int> enumerator = null;
                     int num12 = 0;
                     num8 = num7;
                     int num13 = 0;
@@ -125,12 +125,12 @@ internal static partial class ResourceStrings
                     seeds.cbf = num12;
                     // The sequence is enumerated in full, and every item changes num13. Skipping
                     // or reordering items would give a different seed.
-                    enumerator = ((IItemCollection<int>)seeds).GetEnumerator();
+                    enumerator = ((System.Collections.Generic.IEnumerable<int>)seeds).GetEnumerator();
                     try
                     {
                         while (enumerator.MoveNext())
                         {
-                            num10 = enumerator.Current();
+                            num10 = enumerator.Current;
                             num13 ^= num10 - num14;
                             num14 -= num13 + 3 >> 8;
                         }
@@ -140,7 +140,7 @@ internal static partial class ResourceStrings
                         // The enumerator is released even if MoveNext throws.
                         if (enumerator != null)
                         {
-                            enumerator.__nd0415247d769cd14add0b6c2();
+                            enumerator.Dispose();
                         }
                     }
                     num9 = num13;
