@@ -856,7 +856,7 @@ internal sealed class IntStringMap : FontMap
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override string Kind()
+    public override string GetTitle()
     {
         return ResourceStrings.GetString(984680079);
     }

@@ -17,7 +17,7 @@ internal sealed class DescribedFontMap : FontMap
         if (fontEncodingItems == null)
             throw new ArgumentNullException(nameof(fontEncodingItems));
 
-        name = ResourceStrings.GetString(984680266) + fontSource.GetName;
+        name = ResourceStrings.GetString(984680266) + fontSource.GetTitle();
         foreach (var fontEncodingItem in fontEncodingItems)
         {
             // The given items are added first, and source entries are only added for codes those
@@ -33,5 +33,5 @@ internal sealed class DescribedFontMap : FontMap
         }
     }
 
-    public override String GetName => name;
+    public override String GetTitle() => name;
 }

@@ -248,7 +248,7 @@ internal class ErrorCodeTable : FontMap {
     }
 
     [SpecialName]
-    public override string Title()
+    public override string GetTitle()
     {
         return "---------------";
     }

@@ -221,13 +221,13 @@ internal sealed class KeyCodeNameMap : FontMap
 	/// </summary>
 	private KeyCodeNameMap()
 	{
-		// Rows are added in array order. If a code were listed twice, how AddEntry resolves it
+		// Rows are added in array order. If a code were listed twice, how gtf resolves it
 		// would decide which name wins.
 		foreach ((int, string) entry in Entries)
 		{
 			int code = entry.Item1;
 			string name = entry.Item2;
-			this.AddEntry(code, name);
+			this.gtf(code, name);
 		}
 	}
 
@@ -239,7 +239,7 @@ internal sealed class KeyCodeNameMap : FontMap
 		return instance;
 	}
 
-	public override string Describe()
+	public override string GetTitle()
 	{
 		return ResourceStrings.GetString(984682589);
 	}
