@@ -55,7 +55,7 @@ internal abstract class ManagedResource<T> : CallbackBase where T : class, IDisp
         name = value;
     }
 
-    protected override void Dispose4(bool disposing)
+    protected override void Dispose(bool disposing)
     {
         // The resource is not touched on the finalizer path, and clearing it makes a repeated
         // dispose do nothing.

@@ -75,7 +75,7 @@ internal sealed partial class NativeCollection : NativeComObject2
             owner.OnChanged();
         }
 
-        protected override void Dispose2(bool a)
+        protected override void Dispose(bool a)
         {
             if (a)
             {

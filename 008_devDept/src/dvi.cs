@@ -481,7 +481,7 @@ internal sealed class NativeResourceTracker : CallbackBase
     /// ReleaseAll runs before the list is dropped, so nothing tracked is left unreleased.
     /// Afterwards TrackedCount reports 0.
     /// </summary>
-    protected override void Dispose3(bool disposing)
+    protected override void Dispose(bool disposing)
     {
         ReleaseAll();
         resources = null;
