@@ -21,7 +21,7 @@ internal sealed class ArrayObjectParser : IEntryLookup {
         // true.
         while (!IsArrayEnd(reader, last) && tokenizer.IsSuccess()) {
             last = tokenizer.GetCurrent();
-            if (!(tokenizer.GetCurrent() is TextToken)) {
+            if (!(tokenizer.GetCurrent() is Identifier2)) {
                 items.Add(tokenizer.GetCurrent());
             }
         }
@@ -29,7 +29,7 @@ internal sealed class ArrayObjectParser : IEntryLookup {
         return true;
     }
     private static bool IsArrayEnd(ByteReader reader, Expression2 last) {
-        if (reader.PeekByte() == 93 && !(last is ReadOnlyCommandList)) {
+        if (reader.PeekNext() == 93 && !(last is ReadOnlyCommandList)) {
             return true;
         }
         return false;

@@ -53,7 +53,7 @@ internal sealed class AssemblyMarker
 				{
 					ComponentTypes component = previous as ComponentTypes;
 					Symbol document;
-					if (component != null && this.TryLoadEmbeddedDocument(component.__n0ce858176c10591027e40dcc(), out document))
+					if (component != null && this.TryLoadEmbeddedDocument(component.GetValue(), out document))
 					{
 						builder.onz(document);
 					}

@@ -11,9 +11,9 @@ internal sealed class BracedListParser : IEntryLookup
     {
     }
 
-    public bool Advance
+    public bool Advance()
     {
-        get { return this.Parameters; }
+        return this.Parameters;
     }
 
     public bool TryResolve(byte read, ByteReader reader, out Expression2 value)
@@ -27,14 +27,14 @@ internal sealed class BracedListParser : IEntryLookup
 
         var stringBuilder = new StringBuilder();
         // Stops at '}' or at the end of input. Each byte becomes one char with no decoding.
-        while (reader.Read())
+        while (reader.Advance())
         {
-            if (reader.GetByte() == 125)
+            if (reader.GetCurrentByte() == 125)
             {
                 break;
             }
 
-            stringBuilder.Append((char)reader.GetByte());
+            stringBuilder.Append((char)reader.GetCurrentByte());
         }
 
         var split = stringBuilder.ToString().Split(

@@ -162,7 +162,7 @@ internal sealed class CommandStreamParser : IItemSource
 				else
 				{
 					// Text tokens are never kept as operands.
-					if (jsonToken is TextToken)
+					if (jsonToken is Identifier2)
 					{
 						continue;
 					}

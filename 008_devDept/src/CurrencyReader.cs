@@ -18,7 +18,7 @@ internal static class CurrencyReader
         int countAttempts = 0;
 
         Allowance result;
-        TextToken token;
+        Identifier2 token;
         do
         {
             // Reading gives up after 30 items that are not text tokens, or when the source check
@@ -34,7 +34,7 @@ internal static class CurrencyReader
                 return result;
             }
 
-            token = source.GetExpression() as TextToken;
+            token = source.GetExpression() as Identifier2;
             countAttempts++;
         }
         while (token == null);
@@ -42,12 +42,12 @@ internal static class CurrencyReader
         return ParseToken(token, source, lenient, log);
     }
 
-    private static Allowance ParseToken(TextToken token, IClockSource source, bool lenient, ILogSink log)
+    private static Allowance ParseToken(Identifier2 token, IClockSource source, bool lenient, ILogSink log)
     {
         // The token text must start with one of two prefixes, compared case-insensitively.
         // Otherwise the lenient flag decides between a default value and an exception.
-        if (token.__n0ce858176c10591027e40dcc().IndexOf(ResourceStrings.GetString(984660560), StringComparison.OrdinalIgnoreCase) != 0 &&
-            token.__n0ce858176c10591027e40dcc().IndexOf(ResourceStrings.GetString(984660551), StringComparison.OrdinalIgnoreCase) != 0)
+        if (token.GetValue().IndexOf(ResourceStrings.GetString(984660560), StringComparison.OrdinalIgnoreCase) != 0 &&
+            token.GetValue().IndexOf(ResourceStrings.GetString(984660551), StringComparison.OrdinalIgnoreCase) != 0)
         {
             return CreateFallback(token, lenient, log);
         }
@@ -56,7 +56,7 @@ internal static class CurrencyReader
         // The first four characters are skipped. The rest must be an invariant-culture number;
         // sign, decimal point and group separators are allowed.
         if (!decimal.TryParse(
-                token.__n0ce858176c10591027e40dcc().Substring(4),
+                token.GetValue().Substring(4),
                 NumberStyles.Number,
                 CultureInfo.InvariantCulture,
                 out value))
@@ -67,9 +67,9 @@ internal static class CurrencyReader
         // One or two characters of line ending are subtracted, along with the token length, to get
         // the token's start position.
         int lineEndLength = source.GetTicks() == source.GetOffsetTicks() ? 1 : 2;
-        long position = source.GetTicks() - token.__n0ce858176c10591027e40dcc().Length - lineEndLength;
+        long position = source.GetTicks() - token.GetValue().Length - lineEndLength;
         source.SetTicks(0L);
-        return new Allowance(value, token.__n0ce858176c10591027e40dcc(), position);
+        return new Allowance(value, token.GetValue(), position);
     }
 
     private static bool TryScanHeader(long initialPosition, ByteReader reader, out Allowance result)
@@ -127,17 +127,17 @@ internal static class CurrencyReader
         return false;
     }
 
-    private static Allowance CreateFallback(TextToken token, bool lenient, ILogSink log)
+    private static Allowance CreateFallback(Identifier2 token, bool lenient, ILogSink log)
     {
         // Lenient mode logs the token and returns a fixed default with position zero instead of
         // throwing.
         if (lenient)
         {
-            log.__n7499f23e1a1eaabee4abf53e(ResourceStrings.GetString(984660578) + token.__n0ce858176c10591027e40dcc() + ResourceStrings.GetString(984722594));
+            log.__n7499f23e1a1eaabee4abf53e(ResourceStrings.GetString(984660578) + token.GetValue() + ResourceStrings.GetString(984722594));
 
             return new Allowance(1.4m, ResourceStrings.GetString(984660725), 0L);
         }
 
-        throw new ReaderException(ResourceStrings.GetString(984660715) + token.__n0ce858176c10591027e40dcc() + ResourceStrings.GetString(984722594));
+        throw new ReaderException(ResourceStrings.GetString(984660715) + token.GetValue() + ResourceStrings.GetString(984722594));
     }
 }

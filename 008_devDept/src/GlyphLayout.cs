@@ -77,7 +77,7 @@ internal sealed class GlyphLayout : IReader
     {
         // Every code is exactly one byte long.
         length = 1;
-        return reader.ReadByte();
+        return reader.GetCurrentByte();
     }
 
     /// <summary>

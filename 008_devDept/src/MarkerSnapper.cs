@@ -31,7 +31,7 @@ internal sealed class MarkerSnapper
 			return offset;
 		}
 		// An offset at or past GetOffsetTicks is relocated without reading at it.
-		if (offset >= reader.GetOffsetTicks())
+		if (offset >= reader.GetLength())
 		{
 			return Relocate(offset, source, reader);
 		}

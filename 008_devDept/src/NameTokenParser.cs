@@ -24,9 +24,9 @@ internal sealed class NameTokenParser : IEntryLookup
         }
 
         StringBuilder name = new StringBuilder();
-        while (reader.MoveNext())
+        while (reader.Advance())
         {
-            byte current = reader.Current();
+            byte current = reader.GetCurrentByte();
             if (TokenReader.IsWhitespace(current) || current == '{' || current == '<' || current == '/' || current == '[' || current == '(')
             {
                 break;

@@ -41,7 +41,7 @@ internal sealed class RangeSampler : IReader {
     /// </summary>
     public int ReadIndex(ByteReader reader, out int count) {
         count = 1;
-        return reader.ReadByte();
+        return reader.GetCurrentByte();
     }
     /// <summary>
     /// When the text cache has entries, it alone decides and may return false. Otherwise the font

@@ -74,7 +74,7 @@ internal static class PathDataParser
                         tokens.Clear();
                     }
                 }
-                else if (!(current is TextToken))
+                else if (!(current is Identifier2))
                 {
                     var @operator = current as Identifier2;
                     bool isExec = @operator != null && (@operator.GetValue() == ResourceStrings.GetString(984692551) || @operator.GetValue() == ResourceStrings.GetString(984692503));
