@@ -11,9 +11,9 @@ internal sealed class BracedListParser : IEntryLookup
     {
     }
 
-    public bool Advance
+    public bool Advance()
     {
-        get { return this.Parameters; }
+        return this.Parameters;
     }
 
     public bool TryResolve(byte read, ByteReader reader, out Expression2 value)
@@ -27,14 +27,14 @@ internal sealed class BracedListParser : IEntryLookup
 
         var stringBuilder = new StringBuilder();
         // Stops at '}' or at the end of input. Each byte becomes one char with no decoding.
-        while (reader.Read())
+        while (reader.Advance())
         {
-            if (reader.GetByte() == 125)
+            if (reader.GetCurrentByte() == 125)
             {
                 break;
             }
 
-            stringBuilder.Append((char)reader.GetByte());
+            stringBuilder.Append((char)reader.GetCurrentByte());
         }
 
         var split = stringBuilder.ToString().Split(
@@ -63,7 +63,7 @@ internal sealed class BracedListParser : IEntryLookup
             else if (token[0] == '(' && token[token.Length - 1] == ')')
             {
                 // The token is stored with its parentheses.
-                list.Add(new StringItem(token, StringItem.ComponentMode.Ignore));
+                list.Add(new StringItem(token, StringItem.EncodingHint.Default));
             }
             else
             {
