@@ -131,7 +131,27 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// A periodic 2D area including holes. It's a polygon where the <i>n</i> segmented loop is given as the perimeter and the following <i>m</i> segmented loops as internal holes.
 		/// </summary>
-		RichPolygon
+		RichPolygon,
+		/// <summary>
+		/// A curve entity.
+		/// </summary>
+		Curve,
+		/// <summary>
+		/// A surface entity.
+		/// </summary>
+		Surface,
+		/// <summary>
+		/// A mesh entity.
+		/// </summary>
+		Mesh,
+		/// <summary>
+		/// A solid entity.
+		/// </summary>
+		Solid,
+		/// <summary>
+		/// An entity given by explicit vertices and faces.
+		/// </summary>
+		Explicit
 	}
 
 	/// <exclude />
