@@ -106,7 +106,7 @@ internal sealed class LengthPrefixedDecoder : SizedCodecBase {    public LengthP
     /// and the whole record is transformed again. The 4-byte length field is dropped from the
     /// result, so exactly i bytes are returned.
     /// </summary>
-    public byte[] ReadDecrypted(ByteStream a, IStreamReader b) {        byte[] c = new byte[4];        ReadFully(a, c, 0, new int?(c.Length));        int i = SizedCodecBase.ReadLength(Transform(c, false), 0);        int h = SizedCodecBase.GetPaddedLength(i);                byte[] d, e;        int f = h - 4;        d = new byte[h];        ReadFully(a, d, 4, new int?(f));        System.Buffer.BlockCopy(c, 0, d, 0, 4);            byte[] g = Transform(d, false);            e = new byte[i];            System.Buffer.BlockCopy(g, 4, e, 0, i);                return e;    }
+    public byte[] ReadDecrypted(ByteStream a, IBufferStreamReader b) {        byte[] c = new byte[4];        ReadFully(a, c, 0, new int?(c.Length));        int i = SizedCodecBase.ReadLength(Transform(c, false), 0);        int h = SizedCodecBase.GetPaddedLength(i);                byte[] d, e;        int f = h - 4;        d = new byte[h];        ReadFully(a, d, 4, new int?(f));        System.Buffer.BlockCopy(c, 0, d, 0, 4);            byte[] g = Transform(d, false);            e = new byte[i];            System.Buffer.BlockCopy(g, 4, e, 0, i);                return e;    }
     /// <summary>
     /// Same record layout as ReadDecrypted: a 4-byte length, then the payload starting at offset 4.
     /// </summary>

@@ -46,7 +46,7 @@ internal interface IStreamFlusher
     int ReadBlock(byte[] buffer);
 }
 
-internal interface IStreamReader
+internal interface IBufferStreamReader
 {
     int GetPosition();
     byte[] GetBuffer();

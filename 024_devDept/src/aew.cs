@@ -452,6 +452,8 @@ internal static partial class StringTable {
 		}
 		return LoadString(id, true);
 	}
+	// The same lookup under the name 014's copy of this table gave it; its callers use that name.
+	internal static string Lookup(int id) => GetString(id);
 	[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private static string LoadString(int id, bool cacheResult) {
 		int seedA = -636359927;
