@@ -50,4 +50,11 @@ internal static class StreamWriterExtensions
         WriteText(a, c, false);
         WriteFalseByte(a);
     }
+
+    // The same three writes under the names 002's copy of this class gave them; its callers use those names.
+    public static void WriteSeparator(this System.IO.Stream a) => WriteTrueByte(a);
+
+    public static void WriteTerminator(this System.IO.Stream a) => WriteFalseByte(a);
+
+    public static void WriteNamedDecimal(this System.IO.Stream a, decimal b, string c) => WriteDecimalNamed(a, b, c);
 }
