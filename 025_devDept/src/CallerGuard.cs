@@ -179,6 +179,16 @@ internal sealed class CallerGuard
         return IsCallerFromAssembly(Assembly.GetCallingAssembly());
     }
 
+    // The same checks under the names 021's copy of this class gave them; its callers use those names.
+    // Frames of this class are skipped by the stack walk, so these add no frame to what is tested.
+    public static void RequireGreaterOrEqual(Int32 Value, Int32 LowerBound, String ParameterName) => ThrowIfLessThan(Value, LowerBound, ParameterName);
+
+    public static Boolean CallerIsAssignableTo(Type PermittedCaller) => IsCallerOfType(PermittedCaller);
+
+    public static Boolean CallerIsAssignable() => IsCallerSubtype();
+
+    public static Boolean CallerInCallingAssembly() => IsCallerFromAssembly(Assembly.GetCallingAssembly());
+
     // This method returns the Caller of the function who called this method
     // That is, if A calls B and B calls GetCallingMethod(), A will be returned.
     private static MethodBase GetCallerOfCallersCaller(StackTrace ComponentStackTrace, out MethodBase CalleeFrame)
