@@ -6,7 +6,7 @@ using devDept.Eyeshot.Entities.Solid;
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed class GeometryHelpers : devDept.Geometry.Utility
+internal sealed class Utility3D : devDept.Geometry.Utility
 {
 	public static Transformation AlignToPoint(Transformation tr, Point3D center)
 	{

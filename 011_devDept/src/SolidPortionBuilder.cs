@@ -236,7 +236,7 @@ internal sealed class SolidPortionBuilder
 	    {
 	        // For a single row, the only seam is the first and last vertex coinciding. The ring is
 	        // closed by pointing the last edge back to vertex 0.
-	        if (GeometryHelpers.AreEqualWithin(portion._vertices[0], portion._vertices[columns - 1], tolerance))
+	        if (Utility3D.AreEqualWithin(portion._vertices[0], portion._vertices[columns - 1], tolerance))
 	        {
 	            portion.Edges[columns - 1].EndVertex = 0;
 	            last = columns - 1;
@@ -270,7 +270,7 @@ internal sealed class SolidPortionBuilder
 	    {
 	        for (index = 0; index < columns; index++)
 	        {
-	            if (!GeometryHelpers.AreEqualWithin(portion._vertices[index], portion._vertices[(rows - 1) * columns + index], tolerance))
+	            if (!Utility3D.AreEqualWithin(portion._vertices[index], portion._vertices[(rows - 1) * columns + index], tolerance))
 	            {
 	                rowSeamOpen = 1;
 	                break;
@@ -278,7 +278,7 @@ internal sealed class SolidPortionBuilder
 	        }
 	        for (index = 0; index < rows; index++)
 	        {
-	            if (!GeometryHelpers.AreEqualWithin(portion._vertices[index * columns], portion._vertices[(index + 1) * columns - 1], tolerance))
+	            if (!Utility3D.AreEqualWithin(portion._vertices[index * columns], portion._vertices[(index + 1) * columns - 1], tolerance))
 	            {
 	                columnSeamOpen = 1;
 	                break;
