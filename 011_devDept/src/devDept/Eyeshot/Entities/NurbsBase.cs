@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot.Entities
+{
+	/// <summary>
+	/// Base of the NURBS entities: degree, knot vector and weighted control points, and the
+	/// B-spline and Bezier helpers they share.
+	/// </summary>
+	[Serializable]
+	public abstract class NurbsBase : Entity
+	{
+		protected internal int degree;
+		protected internal double[] knotVector;
+		protected internal Point4D[] controlPoints;
+
+		protected NurbsBase(entityNatureType nature) : base(nature)
+		{
+		}
+
+		protected NurbsBase(NurbsBase another) : base(another)
+		{
+			degree = another.degree;
+			knotVector = (double[])another.knotVector?.Clone();
+			if (another.controlPoints != null)
+			{
+				controlPoints = new Point4D[another.controlPoints.Length];
+				for (int i = 0; i < controlPoints.Length; i++)
+					controlPoints[i] = (Point4D)another.controlPoints[i].Clone();
+			}
+		}
+
+		protected NurbsBase(SerializationInfo info, StreamingContext context) : base(info, context)
+		{
+		}
+
+		/// <summary>
+		/// Clamped uniform knot vector for count control points: degree + 1 zeros, the inner knots
+		/// evenly spaced, degree + 1 ones (count + degree + 1 knots in all).
+		/// </summary>
+		public static double[] UniformKnotVector(int degree, int count)
+		{
+			double[] knots = new double[count + degree + 1];
+			int spans = count - degree;
+			for (int i = 0; i < knots.Length; i++)
+			{
+				if (i <= degree)
+					knots[i] = 0;
+				else if (i >= count)
+					knots[i] = 1;
+				else
+					knots[i] = (double)(i - degree) / spans;
+			}
+			return knots;
+		}
+
+		/// <summary>
+		/// The binomial coefficient n over k.
+		/// </summary>
+		public static double Binomial(int n, int k)
+		{
+			if (k < 0 || k > n)
+				return 0;
+
+			double result = 1;
+			for (int i = 1; i <= k; i++)
+				result = result * (n - k + i) / i;
+			return result;
+		}
+
+		/// <summary>
+		/// The Bernstein polynomial B(i, n) at u.
+		/// </summary>
+		public static double Bernstain(int i, int n, double u)
+		{
+			if (i < 0 || i > n)
+				return 0;
+
+			return Binomial(n, i) * Math.Pow(u, i) * Math.Pow(1 - u, n - i);
+		}
+
+		/// <summary>
+		/// The derivative of the Bernstein polynomial B(i, n) at u.
+		/// </summary>
+		public static double BernstainDer(int i, int n, double u)
+		{
+			return n * (Bernstain(i - 1, n - 1, u) - Bernstain(i, n - 1, u));
+		}
+
+		/// <summary>
+		/// Parameters of the points q in [0, 1] proportional to the chord length up to each point;
+		/// returns the total chord length.
+		/// </summary>
+		public static double ChordLengthParametrization<T>(IList<T> q, out double[] u) where T : Point3D
+		{
+			u = new double[q.Count];
+			double total = 0;
+			for (int i = 1; i < q.Count; i++)
+			{
+				total += Point3D.Distance(q[i - 1], q[i]);
+				u[i] = total;
+			}
+
+			if (q.Count > 0)
+				u[q.Count - 1] = 1;
+			for (int i = 1; i < q.Count - 1; i++)
+				u[i] = total > 0 ? u[i] / total : (double)i / (q.Count - 1);
+			return total;
+		}
+	}
+}
