@@ -1,0 +1,41 @@
+using devDept.Geometry;
+
+namespace devDept.Eyeshot.Entities
+{
+	/// <summary>
+	/// A point where the intersection of two surfaces starts or ends: its 3D position, its
+	/// parameters (u, v) on the first surface and (s, t) on the second, and the edge it lies on, if any.
+	/// </summary>
+	public class InitialPoint : Point3D
+	{
+		public double u, v, s, t;
+
+		/// <summary>
+		/// Index of the edge the point lies on; -1 for none.
+		/// </summary>
+		public int EdgeIndex = -1;
+
+		/// <summary>
+		/// Whether an intersection branch has already been traced from this point.
+		/// </summary>
+		public bool Processed;
+
+		/// <summary>
+		/// Whether the point lies on an edge between tangent faces.
+		/// </summary>
+		public bool OnTangentEdge;
+
+		public InitialPoint(double x, double y, double z, double u, double v, double s, double t) : base(x, y, z)
+		{
+			this.u = u;
+			this.v = v;
+			this.s = s;
+			this.t = t;
+		}
+
+		public override object Clone()
+		{
+			return MemberwiseClone();
+		}
+	}
+}
