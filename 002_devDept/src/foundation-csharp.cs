@@ -91,7 +91,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
     /// Notifications raised while BeginUpdate is active are dropped, not queued. EndUpdate raises a
     /// single Refresh notification instead.
     /// </summary>
-    private void Raise_Changed(PropertyChangedArgs args)
+    private void Raise_Changed(ChangedEventArgs args)
     {
         if (_ChangedEvent != null && _LockChangeEvent == 0) _ChangedEvent(this, args);
     }
@@ -100,23 +100,23 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
     /// Pushes the map that raised the event onto the args' sender stack and renames the property,
     /// so listeners of this style can tell which map changed and along what path.
     /// </summary>
-    private void DelegatorIcons(object sender, PropertyChangedArgs args)
+    private void DelegatorIcons(object sender, ChangedEventArgs args)
     {
-        args.GetSenderStack().Push(sender);
+        args.GetSourceStack().Push(sender);
         args.SetPropertyName(StringTable.GetString(-908933706));
         Raise_Changed(args);
     }
 
-    private void DelegatorColors(object sender, PropertyChangedArgs args)
+    private void DelegatorColors(object sender, ChangedEventArgs args)
     {
-        args.GetSenderStack().Push(sender);
+        args.GetSourceStack().Push(sender);
         args.SetPropertyName(StringTable.GetString(-908947436));
         Raise_Changed(args);
     }
 
-    private void DelegatorLabels(object sender, PropertyChangedArgs args)
+    private void DelegatorLabels(object sender, ChangedEventArgs args)
     {
-        args.GetSenderStack().Push(sender);
+        args.GetSourceStack().Push(sender);
         args.SetPropertyName(StringTable.GetString(-908919916));
         Raise_Changed(args);
     }
@@ -144,7 +144,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
         if (_IconURL == @string || _IsReadOnly) return;
         _IconURL = @string;
         _Icon = null;
-        Raise_Changed(new PropertyChangedArgs(StringTable.GetString(-908983779), this));
+        Raise_Changed(new ChangedEventArgs(StringTable.GetString(-908983779), this));
     }
 
     /// <summary>
@@ -189,7 +189,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
 
     private void DelegatorSubStyle(object x, EventArgs y)
     {
-        Raise_Changed(new PropertyChangedArgs(StringTable.GetString(-908983804), this));
+        Raise_Changed(new ChangedEventArgs(StringTable.GetString(-908983804), this));
     }
 
     public IconMap GetIconMap()
@@ -213,7 +213,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
         if (i < 0)
             throw new InvalidOperationException(ResourceFormatter.Format(StringTable.GetString(-908947074),
                 Array.Empty<object>()));
-        if (i == 0) Raise_Changed(new PropertyChangedArgs(StringTable.GetString(-908919202), this,
+        if (i == 0) Raise_Changed(new ChangedEventArgs(StringTable.GetString(-908919202), this,
             StringTable.GetString(-908947097), CollectionChangeAction.Refresh));
     }
 
@@ -354,8 +354,8 @@ internal class StringList : ItemListBase
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     public string this[int i]
     {
-        get { return BaseCollection()[i] as string; }
-        set { BaseCollection()[i] = value; }
+        get { return GetInnerList()[i] as string; }
+        set { GetInnerList()[i] = value; }
     }
 
     public bool GetIgnoreCase()
@@ -370,7 +370,7 @@ internal class StringList : ItemListBase
 
     public int AddString(string o)
     {
-        return BaseCollection().Add(o);
+        return GetInnerList().Add(o);
     }
 
     public void AddRange(string[] array)
@@ -387,17 +387,17 @@ internal class StringList : ItemListBase
 
     public void InsertAt(int index, string value)
     {
-        BaseCollection().Insert(index, value);
+        GetInnerList().Insert(index, value);
     }
 
     public void RemoveString(string value)
     {
-        BaseCollection().Remove(value);
+        GetInnerList().Remove(value);
     }
 
     public void CopyStringsTo(string[] array, int index)
     {
-        BaseCollection().CopyTo(array, index);
+        GetInnerList().CopyTo(array, index);
     }
 
     /// <summary>
@@ -406,10 +406,10 @@ internal class StringList : ItemListBase
     /// </summary>
     public int IndexOfString(string value)
     {
-        int i = BaseCollection().IndexOf(value);
+        int i = GetInnerList().IndexOf(value);
         if (_IgnoreCase || i >= 0) return i;
         for (i = 0; i < Count; i++)
-            if (string.Compare(BaseCollection()[i] as string, value, true) == 0)
+            if (string.Compare(GetInnerList()[i] as string, value, true) == 0)
                 return i;
         return -1;
     }
@@ -509,13 +509,13 @@ internal sealed class ItemList : ItemListBase
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     public OperatingSystemInfo this[int i]
     {
-        get { return BaseCollection()[i] as OperatingSystemInfo; }
-        set { BaseCollection()[i] = value; }
+        get { return GetInnerList()[i] as OperatingSystemInfo; }
+        set { GetInnerList()[i] = value; }
     }
 
     public int AddItem(OperatingSystemInfo o)
     {
-        return BaseCollection().Add(o);
+        return GetInnerList().Add(o);
     }
 
     public void AddRange(OperatingSystemInfo[] array)
@@ -532,26 +532,26 @@ internal sealed class ItemList : ItemListBase
 
     public void InsertItem(int index, OperatingSystemInfo value)
     {
-        BaseCollection().Insert(index, value);
+        GetInnerList().Insert(index, value);
     }
 
     public void RemoveItem(OperatingSystemInfo value)
     {
-        BaseCollection().Remove(value);
+        GetInnerList().Remove(value);
     }
 
     public void CopyItemsTo(OperatingSystemInfo[] array, int index)
     {
-        BaseCollection().CopyTo(array, index);
+        GetInnerList().CopyTo(array, index);
     }
 
     public int IndexOfItem(OperatingSystemInfo value)
     {
-        return BaseCollection().IndexOf(value);
+        return GetInnerList().IndexOf(value);
     }
 
     public bool ContainsItem(OperatingSystemInfo value)
     {
-        return BaseCollection().Contains(value);
+        return GetInnerList().Contains(value);
     }
 }
