@@ -70,7 +70,9 @@ namespace devDept.Serialization
 		/// </summary>
 		protected T DeserializeWithLengthPrefix<T>(Stream stream, out long bytesRead, out bool haveObject, int fieldNumber)
 		{
-			object item = model.DeserializeWithLengthPrefix(stream, null, typeof(T), PrefixStyle.Base128, fieldNumber, null, out bytesRead, out haveObject, null);
+			object item = model.DeserializeWithLengthPrefix(stream, null, typeof(T), PrefixStyle.Base128, fieldNumber, null, out bytesRead);
+			// Even an empty item takes its prefix bytes, so nothing read means no item.
+			haveObject = bytesRead > 0;
 			return haveObject ? (T)item : default(T);
 		}
 
