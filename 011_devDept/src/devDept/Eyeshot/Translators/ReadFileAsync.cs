@@ -90,7 +90,7 @@ namespace devDept.Eyeshot.Translators
 		/// <summary>
 		/// Closes the stream when it was opened from the file path.
 		/// </summary>
-		protected void CloseStream()
+		protected internal virtual void CloseStream()
 		{
 			if (ownsStream && stream != null)
 			{
