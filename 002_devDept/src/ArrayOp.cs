@@ -6,9 +6,9 @@ internal sealed class ArrayOp : IReportExporter
 {
 	public const string Symbol = "TJ";
 
-	private readonly IReadOnlyList<Element2> m_Operands;
+	private readonly IReadOnlyList<Expression2> m_Operands;
 
-	public ArrayOp(IReadOnlyList<Element2> operands)
+	public ArrayOp(IReadOnlyList<Expression2> operands)
 	{
 		if (operands == null)
 		{
@@ -36,7 +36,7 @@ internal sealed class ArrayOp : IReportExporter
 		return Symbol;
 	}
 
-	public IReadOnlyList<Element2> GetComponents()
+	public IReadOnlyList<Expression2> GetComponents()
 	{
 		return m_Operands;
 	}

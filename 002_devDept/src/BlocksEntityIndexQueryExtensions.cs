@@ -11,7 +11,7 @@ internal static class BlocksEntityIndexQueryExtensions
 			return null;
 		}
 
-		if (!values.TryGetValue3(key, out Element2 obj))
+		if (!values.TryGetValue3(key, out Expression2 obj))
 		{
 			return null;
 		}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Key that compares byte sequences by content: same length and the same byte at every position.
 /// </summary>
-internal sealed class ByteSequenceKey : IEquatableLookup<IReadOnlyList<byte>>, Element2, System.IEquatable<Element2>
+internal sealed class ByteSequenceKey : IEquatableLookup<IReadOnlyList<byte>>, Expression2, System.IEquatable<Expression2>
 {
     private readonly IReadOnlyList<byte> bytes;
 
@@ -14,7 +14,7 @@ internal sealed class ByteSequenceKey : IEquatableLookup<IReadOnlyList<byte>>, E
 
     public IReadOnlyList<byte> GetItem() => bytes;
 
-    public bool Equals(Element2 other)
+    public bool Equals(Expression2 other)
     {
         // Reference equality short-circuits before the element-by-element comparison.
         if (this == other)

@@ -29,7 +29,7 @@ internal static class CharMapSerializer
             ValueSerializer.WriteValue(PdfName.rup, stream);
             ValueSerializer.WriteValue(
                 new ValueDictionary(
-                    new Dictionary<PdfName, Element2>
+                    new Dictionary<PdfName, Expression2>
                     {
                         { PdfName.shd, new ITextArgument(StringTable.plg(-909076896), ITextArgument.StringEncoding.Literal) },
                         { PdfName.sfc, new ITextArgument(StringTable.plg(-909065351), ITextArgument.StringEncoding.Literal) },

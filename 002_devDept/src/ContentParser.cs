@@ -25,11 +25,11 @@ internal sealed class ContentParser
     {
         ContentStreamParser parser = new ContentStreamParser(reader, ParseMode.Default);
         ByteSink sink = new ByteSink();
-        Element2 previous = null;
+        Expression2 previous = null;
 
         while (parser.IsValid())
         {
-            Element2 current = parser.GetHolder();
+            Expression2 current = parser.GetHolder();
 
             if (current is OperatorToken token)
             {

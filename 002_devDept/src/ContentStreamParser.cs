@@ -13,7 +13,7 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 
 	private long tokenStart;
 
-	private Element2 holder;
+	private Expression2 holder;
 
 	private bool resumePending;
 
@@ -57,12 +57,12 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 		tokenStart = position;
 	}
 
-	public Element2 GetHolder()
+	public Expression2 GetHolder()
 	{
 		return holder;
 	}
 
-	private void SetHolder(Element2 value)
+	private void SetHolder(Expression2 value)
 	{
 		holder = value;
 	}
@@ -77,7 +77,7 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 		return reader.GetLength();
 	}
 
-	public bool TryGetHolder<T>(out T result) where T : class, Element2
+	public bool TryGetHolder<T>(out T result) where T : class, Expression2
 	{
 		result = null;
 		if (!IsValid()) {
@@ -192,7 +192,7 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 			}
 			// The first byte of the token has already been consumed, hence the minus one.
 			SetTokenStart(reader.GetPosition() - 1L);
-			Element2 element;
+			Expression2 element;
 			if (handler == null || !handler.TryGetEntry(current, reader, out element)) {
 				skipping = true;
 				resumePending = false;

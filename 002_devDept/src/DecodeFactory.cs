@@ -18,8 +18,8 @@ internal static class DecodeFactory
             throw new System.ArgumentOutOfRangeException(StringTable.plg(-908916452), StringTable.plg(-908916457));
         }
 
-        Element2? filter = FindEither(dictionary, PdfName.ryw, PdfName.ryn);
-        Element2? parameters = FindEither(dictionary, PdfName.rwa, PdfName.rxj);
+        Expression2? filter = FindEither(dictionary, PdfName.ryw, PdfName.ryn);
+        Expression2? parameters = FindEither(dictionary, PdfName.rwa, PdfName.rxj);
         // A single filter name pairs with a single parameter dictionary, and index is ignored. A
         // filter array pairs by position with a parameter array.
         if ((object?)filter is PdfName)
@@ -49,15 +49,15 @@ internal static class DecodeFactory
             }
         }
 
-        return new ValueDictionary(new System.Collections.Generic.Dictionary<PdfName, Element2>());
+        return new ValueDictionary(new System.Collections.Generic.Dictionary<PdfName, Expression2>());
     }
 
     /// <summary>
     /// The first key wins when both keys are present.
     /// </summary>
-    private static Element2? FindEither(ValueDictionary dictionary, PdfName first, PdfName second)
+    private static Expression2? FindEither(ValueDictionary dictionary, PdfName first, PdfName second)
     {
-        Element2 found;
+        Expression2 found;
         if (dictionary.TryGetValue3(first, out found))
         {
             return found;

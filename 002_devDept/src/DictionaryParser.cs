@@ -27,7 +27,7 @@ sealed class DictionaryParser : IVisibilityTester
 
     #region Instance Methods
 
-    public bool TryGetEntry(byte lookahead, IStreamReader input, out Element2 value)
+    public bool TryGetEntry(byte lookahead, IStreamReader input, out Expression2 value)
     {
         value = null;
 
@@ -51,7 +51,7 @@ sealed class DictionaryParser : IVisibilityTester
 
         ContentStreamParser parser = new ContentStreamParser(input, ParseMode.Dictionary);
 
-        List<Element2> entries = new List<Element2>();
+        List<Expression2> entries = new List<Expression2>();
         while (parser.IsValid())
         {
             // String tokens are skipped and never become keys or values.
@@ -69,15 +69,15 @@ sealed class DictionaryParser : IVisibilityTester
     /// <summary>
     /// Entries alternate key then value. A key that is not a name throws ItemException.
     /// </summary>
-    private static Dictionary<PdfName, Element2> BuildDictionary(List<Element2> entries)
+    private static Dictionary<PdfName, Expression2> BuildDictionary(List<Expression2> entries)
     {
-        Dictionary<PdfName, Element2> result = new Dictionary<PdfName, Element2>();
+        Dictionary<PdfName, Expression2> result = new Dictionary<PdfName, Expression2>();
 
         PdfName key = null;
 
         for (int i = 0; i < entries.Count; i++)
         {
-            Element2 token = entries[i];
+            Expression2 token = entries[i];
 
             if (key == null) // we expect a identifier token
             {
@@ -125,7 +125,7 @@ sealed class DictionaryParser : IVisibilityTester
     /// <summary>
     /// Returns the token after index, or null when index is the last position.
     /// </summary>
-    private static Element2 PeekNext(IReadOnlyList<Element2> tokens, int index)
+    private static Expression2 PeekNext(IReadOnlyList<Expression2> tokens, int index)
     {
         if (tokens.Count - 1 < (index + 1))
         {

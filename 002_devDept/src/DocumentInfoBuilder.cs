@@ -46,7 +46,7 @@ internal static class DocumentInfoBuilder
   /// </summary>
   private static decimal ReadNumber(ValueDictionary values, PdfName key)
   {
-    Element2 value;
+    Expression2 value;
     if (values.TryGetValue3(key, out value))
     {
       ArgumentNode number = value as ArgumentNode;
@@ -66,7 +66,7 @@ internal static class DocumentInfoBuilder
 
   private static string ReadFamily(ValueDictionary values)
   {
-    Element2 value;
+    Expression2 value;
     if (values.TryGetValue3(PdfName.rzo, out value))
     {
       ITextArgument text = value as ITextArgument;
@@ -78,7 +78,7 @@ internal static class DocumentInfoBuilder
 
   private static buk ReadStretch(ValueDictionary values)
   {
-    Element2 value;
+    Expression2 value;
     if (values.TryGetValue3(PdfName.rzu, out value))
     {
       PdfName name = value as PdfName;
@@ -99,7 +99,7 @@ internal static class DocumentInfoBuilder
 
   private static GlyphInfo ReadBox(ValueDictionary values, IPersistentStore store)
   {
-    Element2 value;
+    Expression2 value;
     if (values.TryGetValue3(PdfName.rzm, out value))
     {
       ExpressionList list = value as ExpressionList;
@@ -117,7 +117,7 @@ internal static class DocumentInfoBuilder
 
   private static string ReadCharSet(ValueDictionary values)
   {
-    Element2 value;
+    Expression2 value;
     if (values.TryGetValue3(PdfName.ruh, out value))
     {
       PdfName name = value as PdfName;
@@ -131,7 +131,7 @@ internal static class DocumentInfoBuilder
   [DebugHidden]
   private static wy ReadFontFile(ValueDictionary values)
   {
-    Element2 value;
+    Expression2 value;
     // Keys are checked in a fixed order and the first present key wins. If that key has the wrong
     // type, the method throws instead of trying the next key.
     if (values.TryGetValue3(PdfName.rzp, out value))

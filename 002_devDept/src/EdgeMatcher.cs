@@ -317,7 +317,7 @@ internal sealed class EdgeMatcher
                 if (!store.TryGetHolder(out dictionary))
                     store.SetPosition(offset);
 
-                Element2 type;
+                Expression2 type;
                 if (dictionary.TryGetValue3(PdfName.Type, out type) && PdfName.XRef.Equals(type))
                 {
                     return true;

@@ -19,7 +19,7 @@ internal sealed class EnclosedTokenReader : IVisibilityTester
     /// Returns false without consuming input unless the first byte is '&lt;'; any non-hex,
     /// non-skipped byte makes it return false with input already consumed.
     /// </summary>
-    public bool TryGetEntry(byte value, IStreamReader reader, out Element2 entry)
+    public bool TryGetEntry(byte value, IStreamReader reader, out Expression2 entry)
     {
         entry = null;
         if (value != '<')

@@ -77,7 +77,7 @@ static class ExpressionBuilder
 
 			// In lenient mode a branch with no children list becomes an empty branch instead of
 			// failing.
-			kids = new ExpressionList(EmptyArray<Element2>.Get());
+			kids = new ExpressionList(EmptyArray<Expression2>.Get());
 		}
 
 		children = new List<PatternNode>();
@@ -85,7 +85,7 @@ static class ExpressionBuilder
 		// its subtree is done, the same node reached from two separate branches is allowed, and
 		// only a true loop throws.
 		ancestors.Add(key);
-		foreach (Element2 item in kids.GetItem())
+		foreach (Expression2 item in kids.GetItem())
 		{
 			reference = item as IntegerValue;
 			if (reference == null)

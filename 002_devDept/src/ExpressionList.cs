@@ -7,18 +7,18 @@ using System.Text;
 /// <summary>
 /// An immutable list of elements, compared element by element.
 /// </summary>
-internal sealed class ExpressionList : IEquatableLookup<System.Collections.Generic.IReadOnlyList<Element2>>, Element2, IEquatable<Element2>
+internal sealed class ExpressionList : IEquatableLookup<System.Collections.Generic.IReadOnlyList<Expression2>>, Expression2, IEquatable<Expression2>
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private readonly IReadOnlyList<Element2> elements;
+	private readonly IReadOnlyList<Expression2> elements;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private readonly int count;
 
-	public ExpressionList(IReadOnlyList<Element2> items)
+	public ExpressionList(IReadOnlyList<Expression2> items)
 	{
 		if (items == null) throw new ArgumentNullException(StringTable.plg(-909058015));
 
-		var newItems = new List<Element2>(items.Count);
+		var newItems = new List<Expression2>(items.Count);
 		for (int i = 0; i < items.Count; ++i)
 		{
 			var item = items[i];
@@ -41,7 +41,7 @@ internal sealed class ExpressionList : IEquatableLookup<System.Collections.Gener
 		count = GetItem().Count;
 	}
 
-	public IReadOnlyList<Element2> GetItem()
+	public IReadOnlyList<Expression2> GetItem()
 	{
 		return elements;
 	}
@@ -53,7 +53,7 @@ internal sealed class ExpressionList : IEquatableLookup<System.Collections.Gener
 
 	[IndexerName("Item")]
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Element2 this[int index] => GetItem()[index];
+	public Expression2 this[int index] => GetItem()[index];
 
 	/// <summary>
 	/// Each element is followed by a comma, except the last, and then a space, so the output looks
@@ -79,7 +79,7 @@ internal sealed class ExpressionList : IEquatableLookup<System.Collections.Gener
 	/// <summary>
 	/// Two lists are equal when they have the same count and every element is equal in order.
 	/// </summary>
-	public bool Equals(Element2 other)
+	public bool Equals(Expression2 other)
 	{
 		if (this == other) return true;
 

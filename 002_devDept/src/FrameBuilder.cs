@@ -37,7 +37,7 @@ internal sealed class FrameBuilder : ISelectionBuilder
     private static Material ReadMaterial(ValueDictionary values)
     {
         Material material = Material.Default;
-        Element2 element;
+        Expression2 element;
         if (values.TryGetValue3(PdfName.Material, out element))
         {
             ArgumentNode node = (object)element as ArgumentNode;
@@ -53,7 +53,7 @@ internal sealed class FrameBuilder : ISelectionBuilder
     /// </summary>
     private ValueHolder ReadCropBox(ValueDictionary values, PendingRequestState state, PaperSize2 pageSize)
     {
-        Element2 element;
+        Expression2 element;
         ExpressionList list;
         ValueHolder result;
         if (values.TryGetValue3(PdfName.CropBox, out element) && ObjectResolver.TryResolve<ExpressionList>(element, store, out list))
@@ -80,7 +80,7 @@ internal sealed class FrameBuilder : ISelectionBuilder
     /// </summary>
     private PaperSize2 ReadPageSize(int index, ValueDictionary values, PendingRequestState state)
     {
-        Element2 element;
+        Expression2 element;
         ExpressionList list;
         PaperSize2 result;
         if (values.TryGetValue3(PdfName.MediaBox, out element) && ObjectResolver.TryResolve<ExpressionList>(element, store, out list))

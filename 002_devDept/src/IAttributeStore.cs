@@ -6,8 +6,8 @@ using System;
 internal interface IAttributeStore : IDisposable
 {
 	System.IO.Stream GetStream();
-	IntegerValue GetItem(Element2 key);
-	IntegerValue GetItem(Element2 key, IntegerValue defaultValue);
+	IntegerValue GetItem(Expression2 key);
+	IntegerValue GetItem(Expression2 key, IntegerValue defaultValue);
 	IntegerValue GetCurrent();
 	void SetTolerance(decimal tolerance);
 	void Replace(IntegerValue left, IntegerValue right);

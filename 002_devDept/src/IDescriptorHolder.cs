@@ -1,9 +1,9 @@
 /// <summary>
-/// The generic getter is limited to reference types implementing Element2.
+/// The generic getter is limited to reference types implementing Expression2.
 /// </summary>
 internal interface IDescriptorHolder
 {
     bool IsValid();
-    Element2 GetHolder();
-    bool TryGetHolder<T>(out T holder) where T : class, Element2;
+    Expression2 GetHolder();
+    bool TryGetHolder<T>(out T holder) where T : class, Expression2;
 }

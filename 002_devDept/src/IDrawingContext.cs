@@ -21,7 +21,7 @@ internal interface IDrawingContext
 	/// Paths follow the sequence BeginPath, then MoveTo/LineTo/CurveTo, then ClosePath or
 	/// CloseFigure, then Stroke or Fill.
 	/// </summary>
-	void DrawLines(IReadOnlyList<Element2> items);
+	void DrawLines(IReadOnlyList<Expression2> items);
 	void MoveTo(PdfName name);
 	void ClosePath();
 	/// <summary>
@@ -47,7 +47,7 @@ internal interface IDrawingContext
 	void CloseFigure();
 	void SetOrigin(PdfName name);
 	void Clear();
-	void ApplyProperties(IReadOnlyDictionary<PdfName, Element2> properties);
+	void ApplyProperties(IReadOnlyDictionary<PdfName, Expression2> properties);
 	void WriteBytes(IReadOnlyList<byte> bytes);
 	void SetColor(BooleanFormat format);
 	void SetWidth(decimal width);

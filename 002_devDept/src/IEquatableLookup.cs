@@ -1,9 +1,9 @@
 using System;
 
 /// <summary>
-/// Covariant in T. Equality is defined over Element2.
+/// Covariant in T. Equality is defined over Expression2.
 /// </summary>
-internal interface IEquatableLookup<out T> : Element2, IEquatable<Element2>
+internal interface IEquatableLookup<out T> : Expression2, IEquatable<Expression2>
 {
     T GetItem();
 }

@@ -6,5 +6,5 @@ using System;
 internal interface IPersistentStore : IBinaryStore, IDescriptorHolder, IDisposable
 {
     NamedValue GetBlock(CompositeKey key);
-    void SetBlock(CompositeKey key, Element2 value);
+    void SetBlock(CompositeKey key, Expression2 value);
 }

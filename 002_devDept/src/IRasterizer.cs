@@ -6,5 +6,5 @@ using System.Collections.Generic;
 internal interface IRasterizer
 {
 	[DebugHidden]
-	IReportExporter Rasterize(OperatorToken token, IReadOnlyList<Element2> args);
+	IReportExporter Rasterize(OperatorToken token, IReadOnlyList<Expression2> args);
 }

@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IValueMapper
 {
-    Element2 Map(CompositeKey key, Element2 value);
+    Expression2 Map(CompositeKey key, Expression2 value);
 }

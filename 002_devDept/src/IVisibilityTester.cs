@@ -4,5 +4,5 @@
 internal interface IVisibilityTester
 {
     bool CanEdit();
-    bool TryGetEntry(byte kind, IStreamReader reader, out Element2 entry);
+    bool TryGetEntry(byte kind, IStreamReader reader, out Expression2 entry);
 }

@@ -33,7 +33,7 @@ internal sealed class InlineParserType : IEntityHandler<ArgumentNode>
 
 			List<byte> secondIndex = null;
 
-			Element2 child = r.GetHolder();
+			Expression2 child = r.GetHolder();
 
 			ExpressionList block = child as ExpressionList;
 			// A target that is not a list must be a single byte string, whose bytes are
@@ -76,7 +76,7 @@ internal sealed class InlineParserType : IEntityHandler<ArgumentNode>
 						output = true;
 					}
 
-					Element2 item = block.GetItem()[index];
+					Expression2 item = block.GetItem()[index];
 
 					if (item is PdfName name)
 					{

@@ -692,7 +692,7 @@ sealed class IntArrayNode : ElementBase2
 		}
 	}
 }
-sealed class StringToken : IEquatableLookup<string>, Element2, System.IEquatable<Element2>
+sealed class StringToken : IEquatableLookup<string>, Expression2, System.IEquatable<Expression2>
 {
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	private readonly string text;
@@ -710,7 +710,7 @@ sealed class StringToken : IEquatableLookup<string>, Element2, System.IEquatable
 	{
 		return GetItem();
 	}
-	public bool Equals(Element2 other)
+	public bool Equals(Expression2 other)
 	{
 		if ((object)this == (object)other)
 		{
@@ -744,7 +744,7 @@ sealed class PairCollector : IEntityTransformer
 		// Names that come before any argument node get position -1; each name after that takes the
 		// next position.
 		int position = -1;
-		foreach (Element2 element in list.GetItem())
+		foreach (Expression2 element in list.GetItem())
 		{
 			ArgumentNode argument = element as ArgumentNode;
 			if (argument != null)

@@ -10,7 +10,7 @@ sealed class LicenseData
     /// </summary>
     internal LicenseData(ValueDictionary a, string b, string c, string d, string e, string f, string g, string h, string i)
     {
-        store = a ?? new ValueDictionary(new Dictionary<PdfName, Element2>());
+        store = a ?? new ValueDictionary(new Dictionary<PdfName, Expression2>());
         productName = b;
         customerName = c;
         customerEmail = d;

@@ -8,19 +8,19 @@ internal static class MapPopulator {
     /// Writes the Default and Options entries, replacing any values already stored under those
     /// keys.
     /// </summary>
-    public static void RegisterDefaults(Dictionary<PdfName, Element2> map) {
+    public static void RegisterDefaults(Dictionary<PdfName, Expression2> map) {
         ValueDictionary defaultEntry = CreateDefaultEntry();
-        map[PdfName.Default] = (Element2) defaultEntry;
+        map[PdfName.Default] = (Expression2) defaultEntry;
 
-        ValueDictionary options = new ValueDictionary(new Dictionary<PdfName, Element2> {
+        ValueDictionary options = new ValueDictionary(new Dictionary<PdfName, Expression2> {
             { PdfName.Enabled, BooleanValue.GetTrue() }
         });
 
-        map[PdfName.Options] = (Element2) options;
+        map[PdfName.Options] = (Expression2) options;
     }
 
     private static ValueDictionary CreateDefaultEntry() {
-        ValueDictionary entry = new ValueDictionary(new Dictionary<PdfName, Element2> {
+        ValueDictionary entry = new ValueDictionary(new Dictionary<PdfName, Expression2> {
             { PdfName.Type, PdfName.Default }
         });
         return entry;

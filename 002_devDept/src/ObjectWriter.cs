@@ -39,7 +39,7 @@ internal class ObjectWriter : IAttributeStore, IDisposable
     /// <summary>
     /// The header is written lazily before the first object, so offsets point past it.
     /// </summary>
-    public virtual IntegerValue GetItem(Element2 element)
+    public virtual IntegerValue GetItem(Expression2 element)
     {
         if (!IsHeaderWritten())
         {
@@ -57,7 +57,7 @@ internal class ObjectWriter : IAttributeStore, IDisposable
     /// Writes under a caller-supplied id. The nextId counter is not advanced, so a later GetCurrent
     /// may hand out the same number.
     /// </summary>
-    public virtual IntegerValue GetItem(Element2 element, IntegerValue id)
+    public virtual IntegerValue GetItem(Expression2 element, IntegerValue id)
     {
         if (!IsHeaderWritten())
         {

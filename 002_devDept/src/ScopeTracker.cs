@@ -98,7 +98,7 @@ internal sealed class ScopeTracker
         {
             index = scopeIndex;
             elementType = type;
-            properties = values ?? new ValueDictionary(new Dictionary<PdfName, Element2>());
+            properties = values ?? new ValueDictionary(new Dictionary<PdfName, Expression2>());
         }
 
         public List<LicensedNode> GetChildren() => children;
@@ -197,7 +197,7 @@ internal sealed class ScopeTracker
             List<PdfName> attributes = new List<PdfName>();
             if (properties.TryGetValueAs(PdfName.Attributes, out ExpressionList attributeList))
             {
-                foreach (Element2 item in attributeList.GetItem())
+                foreach (Expression2 item in attributeList.GetItem())
                 {
                     if (item is PdfName name)
                     {

@@ -42,11 +42,11 @@ internal sealed class ScriptFactory : IRasterizer {
     /// and returns what it has gathered, so a malformed operand shortens the result instead of
     /// throwing.
     /// </summary>
-    private static decimal[] ReadDecimals(System.Collections.Generic.IReadOnlyList<Element2> operands, bool skipLast) {
+    private static decimal[] ReadDecimals(System.Collections.Generic.IReadOnlyList<Expression2> operands, bool skipLast) {
         System.Collections.Generic.List<decimal> values = ScriptFactory.pool.fnb();
         int index = 0;
         while (index < operands.Count - (skipLast ? 1 : 0)) {
-            Element2 operand = operands[index];
+            Expression2 operand = operands[index];
             if (operand is ExpressionList list) {
                 // A non-number inside an array ends the whole read, not just this array.
                 for (int i = 0; i < list.Count(); i++) {
@@ -78,14 +78,14 @@ internal sealed class ScriptFactory : IRasterizer {
     /// Both converters throw with the offending operand in the message instead of returning a
     /// default, so a wrong operand type is reported, not drawn as zero.
     /// </summary>
-    private static int ToInt(Element2 operand) {
+    private static int ToInt(Expression2 operand) {
         if (!(operand is ArgumentNode node)) {
             throw new System.InvalidOperationException(string.Format(StringTable.plg(-909073023), operand));
         } else {
             return node.lrc();
         }
     }
-    private static decimal ToDecimal(Element2 operand) {
+    private static decimal ToDecimal(Expression2 operand) {
         if (!(operand is ArgumentNode node)) {
             throw new System.InvalidOperationException(string.Format(StringTable.plg(-909073023), operand));
         } else {
@@ -97,7 +97,7 @@ internal sealed class ScriptFactory : IRasterizer {
     /// ArgumentOutOfRangeException, and a wrong type in a (PdfName) cast as InvalidCastException.
     /// Only ToInt and ToDecimal give a descriptive message.
     /// </summary>
-    public IReportExporter Rasterize(OperatorToken token, System.Collections.Generic.IReadOnlyList<Element2> operands) {
+    public IReportExporter Rasterize(OperatorToken token, System.Collections.Generic.IReadOnlyList<Expression2> operands) {
         switch (token.GetItem()) {
         case string op when op == StringTable.plg(-909073727): {
             return EmptyOperand.hnj;
@@ -220,7 +220,7 @@ internal sealed class ScriptFactory : IRasterizer {
             if (operands[1] is PdfName other) {
                 return new BeginMarkedContent(name, other);
             }
-            string text = string.Join(StringTable.plg(-908939506), System.Linq.Enumerable.Select<Element2,string>(operands, (item) => item.ToString()));
+            string text = string.Join(StringTable.plg(-908939506), System.Linq.Enumerable.Select<Expression2,string>(operands, (item) => item.ToString()));
             throw new ItemException(StringTable.plg(-909073346) + text + StringTable.plg(-909074001));
         }
         case string op when op == StringTable.plg(-909074314): {
@@ -234,7 +234,7 @@ internal sealed class ScriptFactory : IRasterizer {
             if (operands[1] is PdfName other) {
                 return new AddressRefPairOp(name, other);
             }
-            string text = string.Join(StringTable.plg(-908939506), System.Linq.Enumerable.Select<Element2,string>(operands, (item) => item.ToString()));
+            string text = string.Join(StringTable.plg(-908939506), System.Linq.Enumerable.Select<Expression2,string>(operands, (item) => item.ToString()));
             throw new ItemException(StringTable.plg(-909073294) + text + StringTable.plg(-909074001));
         }
         case string op when op == StringTable.plg(-909074336): {
@@ -296,12 +296,12 @@ internal sealed class ScriptFactory : IRasterizer {
             // Those are cast without a check, so a non-number there throws InvalidCastException.
             // An empty operand list also throws here, because index -1 is read.
             if (operands[operands.Count - 1] is PdfName name) {
-                return new DecimalVectorOp(System.Linq.Enumerable.Take<Element2>(operands, operands.Count - 1).Select((item) => ((ArgumentNode) item).GetItem()).ToList(), name);
+                return new DecimalVectorOp(System.Linq.Enumerable.Take<Expression2>(operands, operands.Count - 1).Select((item) => ((ArgumentNode) item).GetItem()).ToList(), name);
             }
-            else if (System.Linq.Enumerable.All<Element2>(operands, (item) => item is ArgumentNode)) {
-                return new DecimalVectorOp(System.Linq.Enumerable.Select<Element2,decimal>(operands, ToDecimal).ToList());
+            else if (System.Linq.Enumerable.All<Expression2>(operands, (item) => item is ArgumentNode)) {
+                return new DecimalVectorOp(System.Linq.Enumerable.Select<Expression2,decimal>(operands, ToDecimal).ToList());
             }
-            string text = string.Join(StringTable.plg(-908939506), System.Linq.Enumerable.Select<Element2,string>(operands, (item) => item.ToString()));
+            string text = string.Join(StringTable.plg(-908939506), System.Linq.Enumerable.Select<Expression2,string>(operands, (item) => item.ToString()));
             throw new ItemException(StringTable.plg(-909067411) + text + StringTable.plg(-909074001));
         }
         case string op when op == StringTable.plg(-908914420): {
@@ -321,12 +321,12 @@ internal sealed class ScriptFactory : IRasterizer {
         }
         case string op when op == StringTable.plg(-909072519): {
             if (operands[operands.Count - 1] is PdfName name) {
-                return new DecimalVectorOpB(System.Linq.Enumerable.Take<Element2>(operands, operands.Count - 1).Select((item) => ((ArgumentNode) item).GetItem()).ToList(), name);
+                return new DecimalVectorOpB(System.Linq.Enumerable.Take<Expression2>(operands, operands.Count - 1).Select((item) => ((ArgumentNode) item).GetItem()).ToList(), name);
             }
-            else if (System.Linq.Enumerable.All<Element2>(operands, (item) => item is ArgumentNode)) {
-                return new DecimalVectorOpB(System.Linq.Enumerable.Select<Element2,decimal>(operands, ToDecimal).ToList());
+            else if (System.Linq.Enumerable.All<Expression2>(operands, (item) => item is ArgumentNode)) {
+                return new DecimalVectorOpB(System.Linq.Enumerable.Select<Expression2,decimal>(operands, ToDecimal).ToList());
             }
-            string text = string.Join(StringTable.plg(-908939506), System.Linq.Enumerable.Select<Element2,string>(operands, (item) => item.ToString()));
+            string text = string.Join(StringTable.plg(-908939506), System.Linq.Enumerable.Select<Expression2,string>(operands, (item) => item.ToString()));
             throw new ItemException(StringTable.plg(-909067363) + text + StringTable.plg(-909074001));
         }
         case string op when op == StringTable.plg(-908914084): {

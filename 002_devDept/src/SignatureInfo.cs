@@ -10,7 +10,7 @@ internal sealed class SignatureInfo
     private readonly string name;
     private readonly string alias;
     private readonly System.Collections.Generic.IReadOnlyList<string> arguments;
-    private readonly System.Collections.Generic.IReadOnlyDictionary<string, Element2> properties;
+    private readonly System.Collections.Generic.IReadOnlyDictionary<string, Expression2> properties;
     private readonly LicensedNode source;
     internal SignatureInfo(LicensedNode node, IPersistentStore store)
     {
@@ -63,7 +63,7 @@ internal sealed class SignatureInfo
                 // Every array element must be a name or a text value. Any other element type
                 // throws.
                 List<string> collected = new List<string>();
-                foreach (Element2 element in argumentList.GetItem())
+                foreach (Expression2 element in argumentList.GetItem())
                 {
                     PdfName? elementName = element as PdfName;
                     if (elementName != null)
@@ -153,7 +153,7 @@ internal sealed class SignatureInfo
         return arguments;
     }
 
-    public System.Collections.Generic.IReadOnlyDictionary<string, Element2> GetProperties()
+    public System.Collections.Generic.IReadOnlyDictionary<string, Expression2> GetProperties()
     {
         return properties;
     }

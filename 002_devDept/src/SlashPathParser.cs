@@ -13,7 +13,7 @@ sealed class SlashPathParser : IVisibilityTester
     /// <summary>
     /// Handles only input starting with '/'; any other byte returns false.
     /// </summary>
-    public bool TryGetEntry(byte a, IStreamReader b, out Element2 c)
+    public bool TryGetEntry(byte a, IStreamReader b, out Expression2 c)
     {
         c = null;
 

@@ -5,7 +5,7 @@ using System.Diagnostics;
 /// Singleton with no payload. All instances are equal and the hash is a constant 0, which matches
 /// that equality.
 /// </summary>
-internal sealed class UnitValue : IEquatableLookup<object>, Element2, IEquatable<Element2>
+internal sealed class UnitValue : IEquatableLookup<object>, Expression2, IEquatable<Expression2>
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private readonly object value;
@@ -37,7 +37,7 @@ internal sealed class UnitValue : IEquatableLookup<object>, Element2, IEquatable
 		return object.Equals(GetItem(), other.GetItem());
 	}
 
-	public bool Equals(Element2 other)
+	public bool Equals(Expression2 other)
 	{
 		return other is UnitValue;
 	}

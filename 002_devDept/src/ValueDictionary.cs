@@ -6,13 +6,13 @@ using System.Linq;
 /// Immutable dictionary keyed by the string form of each name; WithEntry returns a new instance and
 /// leaves this one unchanged.
 /// </summary>
-sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Element2>>, Element2, IEquatable<Element2>
+sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Expression2>>, Expression2, IEquatable<Expression2>
 {
-    readonly IReadOnlyDictionary<string, Element2> entries;
+    readonly IReadOnlyDictionary<string, Expression2> entries;
 
     #region Constructors
 
-    public ValueDictionary(IReadOnlyDictionary<PdfName, Element2> value)
+    public ValueDictionary(IReadOnlyDictionary<PdfName, Expression2> value)
     {
         if (value == null)
         {
@@ -21,8 +21,8 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Elem
 
         // Keys are copied into a new string-keyed dictionary, so later changes to the source
         // dictionary are not seen here.
-        Dictionary<string, Element2> dic = new Dictionary<string, Element2>(value.Count);
-        foreach (KeyValuePair<PdfName, Element2> pair in value)
+        Dictionary<string, Expression2> dic = new Dictionary<string, Expression2>(value.Count);
+        foreach (KeyValuePair<PdfName, Expression2> pair in value)
         {
             // The indexer is used instead of Add, so two names with the same string form keep the
             // last value rather than throwing.
@@ -34,26 +34,26 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Elem
     /// <summary>
     /// Takes the dictionary as given without copying; the caller must not change it afterwards.
     /// </summary>
-    ValueDictionary(IReadOnlyDictionary<string, Element2> value)
+    ValueDictionary(IReadOnlyDictionary<string, Expression2> value)
     {
         this.entries = value;
     }
 
     #endregion
 
-    public IReadOnlyDictionary<string, Element2> GetItem() => entries;
+    public IReadOnlyDictionary<string, Expression2> GetItem() => entries;
 
-    public bool TryGetValue3(PdfName name, out Element2 value)
+    public bool TryGetValue3(PdfName name, out Expression2 value)
     {
         if (name == null) throw new ArgumentNullException(nameof(name));
         return GetItem().TryGetValue(name.GetItem(), out value);
     }
 
-    public bool TryGetValueAs<T>(PdfName name, out T value) where T : Element2
+    public bool TryGetValueAs<T>(PdfName name, out T value) where T : Expression2
     {
         value = default(T);
         // Returns false both when the key is missing and when the stored value is not of type T.
-        if (TryGetValue3(name, out Element2 raw) && raw is T typed)
+        if (TryGetValue3(name, out Expression2 raw) && raw is T typed)
         {
             value = typed;
             return true;
@@ -63,15 +63,15 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Elem
 
     public bool ContainsKey2(PdfName name) => GetItem().ContainsKey(name.GetItem());
 
-    public ValueDictionary With(PdfName name, Element2 value) => this.WithEntry(name.GetItem(), value);
+    public ValueDictionary With(PdfName name, Expression2 value) => this.WithEntry(name.GetItem(), value);
 
     /// <summary>
     /// Copies every entry and then sets the name, so an existing key is replaced and the count
     /// stays the same.
     /// </summary>
-    public ValueDictionary WithEntry(string name, Element2 value)
+    public ValueDictionary WithEntry(string name, Expression2 value)
     {
-        var ne = new Dictionary<string, Element2>(this.GetItem().Count + 1);
+        var ne = new Dictionary<string, Expression2>(this.GetItem().Count + 1);
         foreach (var pair in this.GetItem())
         {
             ne[pair.Key] = pair.Value;
@@ -81,11 +81,11 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Elem
         return new ValueDictionary(ne);
     }
 
-    public static ValueDictionary FromDictionary(IReadOnlyDictionary<string, Element2> value) => new ValueDictionary(value ?? throw new ArgumentNullException(nameof(value)));
+    public static ValueDictionary FromDictionary(IReadOnlyDictionary<string, Expression2> value) => new ValueDictionary(value ?? throw new ArgumentNullException(nameof(value)));
 
-    #region Equals(Element2 other)
+    #region Equals(Expression2 other)
 
-    public bool Equals(Element2 other)
+    public bool Equals(Expression2 other)
     {
         if (ReferenceEquals(this, other))
         {
@@ -107,7 +107,7 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Elem
 
         foreach (var pair in thatDict.GetItem())
         {
-            if (!this.GetItem().TryGetValue(pair.Key, out Element2 thisValue)
+            if (!this.GetItem().TryGetValue(pair.Key, out Expression2 thisValue)
                 || !thisValue.Equals(pair.Value))
             {
                 return false;

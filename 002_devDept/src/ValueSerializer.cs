@@ -85,7 +85,7 @@ internal sealed class ValueSerializer
 	/// Dispatches on the runtime type of the value. Order matters only where one type derives from
 	/// another. A value matching none of the cases, including null, writes nothing at all.
 	/// </summary>
-	public static void WriteValue(Element2 value, System.IO.Stream stream)
+	public static void WriteValue(Expression2 value, System.IO.Stream stream)
 	{
 		ExpressionList list = value as ExpressionList;
 		if (list != null)
@@ -231,18 +231,18 @@ internal sealed class ValueSerializer
 		WriteLineEnd(stream);
 		// The identifier array holds two freshly generated GUID strings, so each call produces a
 		// different file identity.
-		Element2[] identifiers = new Element2[2];
-		Element2[] firstTarget = identifiers;
+		Expression2[] identifiers = new Expression2[2];
+		Expression2[] firstTarget = identifiers;
 		int firstIndex = 0;
 		System.Guid guid = System.Guid.NewGuid();
 		firstTarget[firstIndex] = new ByteStringValue(guid.ToString(StringTable.Get(-908950506)).ToCharArray());
-		Element2[] secondTarget = identifiers;
+		Expression2[] secondTarget = identifiers;
 		int secondIndex = 1;
 		guid = System.Guid.NewGuid();
 		secondTarget[secondIndex] = new ByteStringValue(guid.ToString(StringTable.Get(-908950506)).ToCharArray());
 		ExpressionList identifierList = new ExpressionList(identifiers);
 		// The size value is entries plus one, counting the free entry 0.
-		System.Collections.Generic.Dictionary<PdfName, Element2> trailer = new System.Collections.Generic.Dictionary<PdfName, Element2>()
+		System.Collections.Generic.Dictionary<PdfName, Expression2> trailer = new System.Collections.Generic.Dictionary<PdfName, Expression2>()
 		{
 			{ PdfName.Size, new ArgumentNode((decimal)(offsets.Count + 1)) },
 			{ PdfName.Root, new IntegerValue(root) },
@@ -322,7 +322,7 @@ internal sealed class ValueSerializer
 	{
 		stream.Write(dictionaryStart, 0, dictionaryStart.Length);
 		// Keys are written through the escaping name writer, so any key string is accepted.
-		foreach (System.Collections.Generic.KeyValuePair<string, Element2> entry in dictionary.GetItem())
+		foreach (System.Collections.Generic.KeyValuePair<string, Expression2> entry in dictionary.GetItem())
 		{
 			WriteName(entry.Key, stream);
 			WriteValue(entry.Value, stream);

@@ -482,7 +482,7 @@ internal static class BlockParser
 		global::GlyphBuildState state = new global::GlyphBuildState();
 		state.SetPosition(position);
 		state.SetResolver(default(global::GlyphSource));
-		System.Collections.Generic.List<global::Element2> elements;
+		System.Collections.Generic.List<global::Expression2> elements;
 		if ((store.GetPosition() != position)) {
 			store.SetPosition(position);
 		}
@@ -513,7 +513,7 @@ internal static class BlockParser
 			store.WriteValue((global::System.Byte)13, delimiters);
 			store.WriteValue((global::System.Byte)10, delimiters);
 			global::System.Boolean pending = false;
-			elements = new System.Collections.Generic.List<global::Element2>();
+			elements = new System.Collections.Generic.List<global::Expression2>();
 			global::System.Int32 index = 0;
 			// Tokens gather per line and a line is processed when its line break arrives. String
 			// tokens are ignored. The first token that is neither an argument nor one of the two
@@ -552,14 +552,14 @@ internal static class BlockParser
 	private sealed class ItemFormatter
 	{
 
-		public static global::System.Func<global::Element2, global::System.String> describer;
+		public static global::System.Func<global::Expression2, global::System.String> describer;
 
 		public static readonly global::BlockParser.ItemFormatter Instance = new global::BlockParser.ItemFormatter();
 
 		public ItemFormatter() {
 		}
 
-		internal global::System.String FormatItem(global::Element2 item) {
+		internal global::System.String FormatItem(global::Expression2 item) {
 			return item.ToString();
 		}
 	}
@@ -568,10 +568,10 @@ internal static class BlockParser
 	private struct ItemHolder
 	{
 		[global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-		public global::System.Collections.Generic.List<global::Element2> Items;
+		public global::System.Collections.Generic.List<global::Expression2> Items;
 	}
 
-	private static global::System.Int32 ProcessEntry(System.Collections.Generic.List<global::Element2> items, global::GlyphBuildState state, System.Boolean lenient, System.Int32 index, ref global::SubsectionRange range) {
+	private static global::System.Int32 ProcessEntry(System.Collections.Generic.List<global::Expression2> items, global::GlyphBuildState state, System.Boolean lenient, System.Int32 index, ref global::SubsectionRange range) {
 		global::BlockParser.ItemHolder holder;
 		holder.Items = items;
 		global::ArgumentNode firstArgument;
@@ -658,7 +658,7 @@ internal static class BlockParser
 
 	private static global::System.String DescribeItems(ref global::BlockParser.ItemHolder holder) {
 		// The formatter delegate is created on first use and then reused from the static field.
-		return global::StringTable.GetString(-909078769) + string.Join(global::StringTable.GetString(-908939506), System.Linq.Enumerable.Select<global::Element2, global::System.String>(holder.Items, global::BlockParser.ItemFormatter.describer ?? (global::BlockParser.ItemFormatter.describer = new global::System.Func<global::Element2, global::System.String>(global::BlockParser.ItemFormatter.Instance.FormatItem)))) + global::StringTable.GetString(-909074001);
+		return global::StringTable.GetString(-909078769) + string.Join(global::StringTable.GetString(-908939506), System.Linq.Enumerable.Select<global::Expression2, global::System.String>(holder.Items, global::BlockParser.ItemFormatter.describer ?? (global::BlockParser.ItemFormatter.describer = new global::System.Func<global::Expression2, global::System.String>(global::BlockParser.ItemFormatter.Instance.FormatItem)))) + global::StringTable.GetString(-909074001);
 	}
 }
 

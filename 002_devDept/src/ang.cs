@@ -16,7 +16,7 @@ internal sealed class LiteralStringParser : IVisibilityTester
     /// Parses a bracketed literal after the opening byte 40 ('('). Nested unescaped brackets are
     /// balanced and kept; the closing bracket at depth zero ends the string and is not appended.
     /// </summary>
-    public bool TryGetEntry(byte t, IStreamReader r, out Element2 v)
+    public bool TryGetEntry(byte t, IStreamReader r, out Expression2 v)
     {
         v = null;
 

@@ -610,7 +610,7 @@ internal sealed class ExtentSet
 			throw new ArgumentNullException(StringTable.plg(-909080925));
 		}
 
-		Element2 stencilSizeAttr;
+		Expression2 stencilSizeAttr;
 		ExpressionList stencilSizeList;
 		if (!vcgJoinStencil.TryGetValue3(PdfName.slk, out stencilSizeAttr) || (stencilSizeList = stencilSizeAttr as ExpressionList) == null)
 		{

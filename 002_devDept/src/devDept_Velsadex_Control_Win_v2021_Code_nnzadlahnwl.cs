@@ -495,7 +495,7 @@ internal static class ColorSpaceFactory
                 ColorSpaceKind familyKind;
                 if (familyName == (PdfName) null || !ColorSpaceNames.TryGetKind(familyName, registry, out familyKind) || familyKind != ColorSpaceKind.Indexed)
                     return UnresolvedColorSpace.Instance;
-                Element2 baseEntry = entries[1];
+                Expression2 baseEntry = entries[1];
                 ColorSpace baseSpace;
                 PdfName baseName;
                 ColorSpaceKind baseKind;
@@ -512,11 +512,11 @@ internal static class ColorSpaceFactory
                     ColorSpaceKind baseArrayKind;
                     if (ObjectResolver.TryResolve<ExpressionList>(baseEntry, store, out baseEntries) && baseEntries.Count() > 0 && baseEntries[0] is PdfName && ColorSpaceNames.TryGetKind(baseEntries[0] as PdfName, registry, out baseArrayKind))
                     {
-                        ValueDictionary baseResources = new ValueDictionary((IReadOnlyDictionary<PdfName, Element2>) new Dictionary<PdfName, Element2>()
+                        ValueDictionary baseResources = new ValueDictionary((IReadOnlyDictionary<PdfName, Expression2>) new Dictionary<PdfName, Expression2>()
                         {
                             {
                                 PdfName.ColorSpace,
-                                (Element2) baseEntries
+                                (Expression2) baseEntries
                             }
                         });
                         baseSpace = ColorSpaceFactory.ResolveColorSpace(new ColorSpaceKind?(baseArrayKind), baseResources, store, registry, source, true);
@@ -532,7 +532,7 @@ internal static class ColorSpaceFactory
                 if (!ObjectResolver.TryResolve<ArgumentNode>(entries[2], store, out highNode))
                     return UnresolvedColorSpace.Instance;
                 int highValue = highNode.GetInt();
-                Element2 lookupEntry = entries[3];
+                Expression2 lookupEntry = entries[3];
                 IReadOnlyList<byte> bytes;
                 ByteStringValue lookupString;
                 // Lookup data may be an inline byte string or a stream blob read through the
@@ -578,11 +578,11 @@ internal static class ColorSpaceFactory
                     ColorSpaceKind alternateArrayKind;
                     if (ObjectResolver.TryResolve<ExpressionList>(separationEntries[2], store, out alternateEntries) && alternateEntries.Count() > 0 && alternateEntries[0] is PdfName && ColorSpaceNames.TryGetKind(alternateEntries[0] as PdfName, registry, out alternateArrayKind))
                     {
-                        ValueDictionary alternateResources = new ValueDictionary((IReadOnlyDictionary<PdfName, Element2>) new Dictionary<PdfName, Element2>()
+                        ValueDictionary alternateResources = new ValueDictionary((IReadOnlyDictionary<PdfName, Expression2>) new Dictionary<PdfName, Expression2>()
                         {
                             {
                                 PdfName.ColorSpace,
-                                (Element2) alternateEntries
+                                (Expression2) alternateEntries
                             }
                         });
                         alternateSpace = ColorSpaceFactory.ResolveColorSpace(new ColorSpaceKind?(alternateArrayKind), alternateResources, store, registry, source, true);
@@ -590,7 +590,7 @@ internal static class ColorSpaceFactory
                     else
                         return UnresolvedColorSpace.Instance;
                 }
-                Element2 tintEntry = separationEntries[3];
+                Expression2 tintEntry = separationEntries[3];
                 Either<ValueDictionary, BlobValue> tintTransform;
                 ValueDictionary tintDictionary;
                 // The tint transform may be a dictionary or a stream blob. Any other form leaves

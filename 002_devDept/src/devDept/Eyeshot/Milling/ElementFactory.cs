@@ -65,7 +65,7 @@ namespace devDept.Eyeshot.Milling {
             Dictionary<int, double> advances = new Dictionary<int, double>();
             Dictionary<int, Vector2D2> positions = new Dictionary<int, Vector2D2>();
             VerticalDefaults defaults = VerticalDefaults.Default;
-            Element2 defaultsEntry;
+            Expression2 defaultsEntry;
             if (dictionary.TryGetValue3(PdfName.DW2, out defaultsEntry))
             {
                 ExpressionList pair = defaultsEntry as ExpressionList;
@@ -77,7 +77,7 @@ namespace devDept.Eyeshot.Milling {
                 }
             }
 
-            Element2 metricsEntry;
+            Expression2 metricsEntry;
             if (dictionary.TryGetValue3(PdfName.W2, out metricsEntry))
             {
                 ExpressionList list = metricsEntry as ExpressionList;
@@ -86,7 +86,7 @@ namespace devDept.Eyeshot.Milling {
                     for (int i = 0; i < list.GetItem().Count; i++)
                     {
                         ArgumentNode first = (ArgumentNode)list.GetItem()[i];
-                        Element2 next = list.GetItem()[i = i + 1];
+                        Expression2 next = list.GetItem()[i = i + 1];
                         ExpressionList group = next as ExpressionList;
                         if (group != null)
                         {
@@ -123,7 +123,7 @@ namespace devDept.Eyeshot.Milling {
 
         private CidToGidMap ReadGlyphMap(ValueDictionary dictionary)
         {
-            Element2 entry;
+            Expression2 entry;
             if (!dictionary.TryGetValue3(PdfName.CIDToGIDMap, out entry))
             {
                 return new CidToGidMap();
@@ -143,7 +143,7 @@ namespace devDept.Eyeshot.Milling {
 
         private string ReadText(ValueDictionary dictionary, PdfName key)
         {
-            Element2 entry;
+            Expression2 entry;
             if (!dictionary.TryGetValue3(key, out entry))
             {
                 return string.Empty;
