@@ -261,7 +261,7 @@ namespace devDept.Eyeshot.Translators
         void DoWritingToFile( BackgroundWorker worker, DoWorkEventArgs e)
         {           
             string template = htmlTemplate;
-            if (string.IsNullOrEmpty(template)) template = StringResources.GetSecondString();
+            if (string.IsNullOrEmpty(template)) template = WebGLResources.GetSecondString();
             else
             {
                 try
@@ -361,7 +361,7 @@ namespace devDept.Eyeshot.Translators
 
             UpdateProgressTo100(ComposingText, worker);
             
-            string outFile = template.Replace(StringLookup.GetString(1159915227), StringResources.GetFirstString()).Replace(StringLookup.GetString(1159915257), entStr.ToString());
+            string outFile = template.Replace(StringLookup.GetString(1159915227), WebGLResources.GetFirstString()).Replace(StringLookup.GetString(1159915257), entStr.ToString());
             
             if (pageBackgroundColor != null)
             {
