@@ -207,15 +207,15 @@
     }
 
     /// <summary>
-    /// Handle is a struct, so copies share nothing: SetKey on a copy, or on an element read out of
+    /// SettingsHandle is a struct, so copies share nothing: SetKey on a copy, or on an element read out of
     /// a collection by value, leaves the original's key unchanged.
     /// </summary>
-    internal struct Handle: ICurveKeyAccessor
+    internal struct SettingsHandle: ICurveKeyAccessor
     {
 
       /// <summary>
-      /// The key is hidden from the debugger, so it will not show up when a Handle is expanded, and
-      /// a Handle nested in ChannelData.Slots.Settings is not expanded there either.
+      /// The key is hidden from the debugger, so it will not show up when a SettingsHandle is expanded, and
+      /// a SettingsHandle nested in ChannelData.Slots.Settings is not expanded there either.
       /// </summary>
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       private  ChannelData key;
@@ -224,7 +224,7 @@
       public  Frame2 Owner;
 
       /// <summary>
-      /// GetKey is marked readonly so it can be called on a readonly Handle without the compiler
+      /// GetKey is marked readonly so it can be called on a readonly SettingsHandle without the compiler
       /// making a defensive copy first.
       /// </summary>
       public readonly  ChannelData GetKey()
@@ -243,7 +243,7 @@
     }
 
     /// <summary>
-    /// ChannelData refers back to Trajectory and Handle through Slots, and both of those hold a
+    /// ChannelData refers back to Trajectory and SettingsHandle through Slots, and both of those hold a
     /// ChannelData key, so the object graph can form cycles; any code that walks it must guard
     /// against revisiting.
     /// </summary>
@@ -404,11 +404,11 @@
         public  BoundedRecord Extents;
 
         /// <summary>
-        /// Settings here is the Handle struct stored inline, not a reference, so it always exists;
+        /// Settings here is the SettingsHandle struct stored inline, not a reference, so it always exists;
         /// only its key and Owner can be unset.
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public  Handle Settings;
+        public  SettingsHandle Settings;
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         public  LayoutNode Profiles;
