@@ -1,11 +1,12 @@
 using System;
+using devDept.Geometry.ConstraintSolver;
 
 internal static class VectorMath3
 {
     public static devDept.Geometry.ConstraintSolver.ExpVector RotateVector(devDept.Geometry.ConstraintSolver.ExpVector vector, Scalar radians)
     {
-        Scalar val = Scalar.vea(radians);
-        Scalar val2 = Scalar.vdz(radians);
+        Scalar val = Scalar.Cos(radians);
+        Scalar val2 = Scalar.Sin(radians);
         return new devDept.Geometry.ConstraintSolver.ExpVector(val * vector.x - val2 * vector.y, val2 * vector.x + val * vector.y, vector.z);
     }
 
@@ -15,14 +16,14 @@ internal static class VectorMath3
         Scalar val2 = v.x * u.y - v.y * u.x;
         if (u205Clockwise)
         {
-            return 3.141592653589793 - Scalar.veh(val2, -val);
+            return 3.141592653589793 - Scalar.Atan2(val2, -val);
         }
-        return Scalar.veh(val2, val);
+        return Scalar.Atan2(val2, val);
     }
 
     public static Scalar UnsignedAngle(devDept.Geometry.ConstraintSolver.ExpVector v, devDept.Geometry.ConstraintSolver.ExpVector u)
     {
-        return Scalar.veh(devDept.Geometry.ConstraintSolver.ExpVector.akyb(v, u).akye(), devDept.Geometry.ConstraintSolver.ExpVector.akya(v, u));
+        return Scalar.Atan2(devDept.Geometry.ConstraintSolver.ExpVector.Cross(v, u).Magnitude(), devDept.Geometry.ConstraintSolver.ExpVector.Dot(v, u));
     }
 
     /// <summary>
@@ -55,8 +56,8 @@ internal static class VectorMath3
         if (vector)
         {
             devDept.Geometry.ConstraintSolver.ExpVector exp = Q1 - Q2;
-            return devDept.Geometry.ConstraintSolver.ExpVector.akyb(exp, Q1 - P).akye() / exp.akye();
+            return devDept.Geometry.ConstraintSolver.ExpVector.Cross(exp, Q1 - P).Magnitude() / exp.Magnitude();
         }
-        return Scalar.vef((Q1.y - Q2.y) * P.x + (Q2.x - Q1.x) * P.y + Q1.x * Q2.y - Q2.x * Q1.y) / Scalar.ved(Scalar.vee(Q2.x - Q1.x) + Scalar.vee(Q2.y - Q1.y));
+        return Scalar.Abs((Q1.y - Q2.y) * P.x + (Q2.x - Q1.x) * P.y + Q1.x * Q2.y - Q2.x * Q1.y) / Scalar.Sqrt(Scalar.Sqr(Q2.x - Q1.x) + Scalar.Sqr(Q2.y - Q1.y));
     }
     }

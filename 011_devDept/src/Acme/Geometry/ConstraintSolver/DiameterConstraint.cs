@@ -34,11 +34,11 @@ namespace Acme.Geometry.ConstraintSolver
 
 		#endregion
 
-		internal override IEnumerable<ConstraintTerm> GetDependencies()
+		internal override IEnumerable<Scalar> GetDependencies()
 		{
 			// The residual is 2·radius − target, so the solver drives it to zero; a diameter of 10
 			// gives a radius of 5.
-			yield return GetRadiusVector() * (ConstraintTerm)2d - m_supportingEquation.AsValue();
+			yield return GetRadiusVector() * (Scalar)2d - m_supportingEquation.AsValue();
 		}
 
 		public override SketchItemSurrogate ConvertToSurrogate()

@@ -35,7 +35,7 @@ namespace devDept.Geometry.ConstraintSolver
             get { return (SketchPoint)GetCurve(1); }
             set { SetCurve(1, value); }
         }
-        internal override IEnumerable<ConstraintTerm> EnumerateResiduals() 
+        internal override IEnumerable<Scalar> EnumerateResiduals() 
         {
             ExpVector vectorP = CurveEvaluator.GetPoint(FirstPoint, 0, GetContext().AuxiliaryData);
             ExpVector vectorA = CurveEvaluator.GetPoint(SecondPoint, 0, GetContext().AuxiliaryData);
@@ -93,7 +93,7 @@ namespace devDept.Geometry.ConstraintSolver
         protected CollinearConstraint(SerializationInfo info, StreamingContext context) : base(info, context) {}
         #endregion
 
-        internal override IEnumerable<ConstraintTerm> EnumerateResiduals() 
+        internal override IEnumerable<Scalar> EnumerateResiduals() 
         {
              // The curves are read as SketchLine; index 0 and index 1 are the two lines in the
              // order they were added.

@@ -43,7 +43,7 @@ namespace devDept.Geometry.ConstraintSolver
 		/// </summary>
 		protected RadiusConstraint(SerializationInfo info, StreamingContext context) : base(info, context) { }
 
-        internal ConstraintTerm GetRadiusVector()
+        internal Scalar GetRadiusVector()
 	    {
             return GetCurve(0).GetRadiusTerm();
 	    }
@@ -53,7 +53,7 @@ namespace devDept.Geometry.ConstraintSolver
 		    return CurveEvaluator.From(GetCurve(0), null);
 	    }
 
-        internal override System.Collections.Generic.IEnumerable<ConstraintTerm> GetDependencies()
+        internal override System.Collections.Generic.IEnumerable<Scalar> GetDependencies()
         {
             // Residual is zero when the curve's radius term equals the constraint value, so the
             // solver drives the radius to the stored value.

@@ -70,9 +70,9 @@ namespace devDept.Geometry.ConstraintSolver
 			measures[1] = value;
 		}
 
-		internal override IEnumerable<ConstraintTerm> GetResidualTerms()
+		internal override IEnumerable<Scalar> GetResidualTerms()
 		{
-			ConstraintTerm[] array = new ConstraintTerm[2];
+			Scalar[] array = new Scalar[2];
 			for (int i = 0; i < 2; i++)
 			{
 				SketchCurve sketchCurve = akvc(i);
@@ -88,13 +88,13 @@ namespace devDept.Geometry.ConstraintSolver
 						break;
 					case MeasureKind.Diameter:
 						// Diameter is built as twice the radius term, so radius 3 yields 6.
-						array[i] = sketchCurve.__ne9ad0d1b981601a2f72c7402() * (ConstraintTerm)2.0;
+						array[i] = sketchCurve.__ne9ad0d1b981601a2f72c7402() * (Scalar)2.0;
 						break;
 				}
 			}
 			// Residual is first measure minus second times the ratio term; with ratio 1, lengths 5
 			// and 5 give 0, so the solver drives this toward zero.
-			var item = array[0] - array[1] * (ConstraintTerm)almt;
+			var item = array[0] - array[1] * (Scalar)almt;
 			yield return item;
 		}
 

@@ -94,7 +94,7 @@ namespace devDept.Geometry.ConstraintSolver {
             // Basis parameters follow the radii and are solved along with them.
             foreach(var p in basis.Params) yield return p;
         }
-        internal override IEnumerable<ConstraintTerm> EnumerateBasisValues() {
+        internal override IEnumerable<Scalar> EnumerateBasisValues() {
             foreach(var v in basis.Values) yield return v;
         }
         public SketchPoint Center => center;
@@ -128,19 +128,19 @@ namespace devDept.Geometry.ConstraintSolver {
             basis.Parse(node.Attributes[StringTable.GetString(922894410)].Value);
         }
 
-        internal override ExpVector EvaluateAt(ConstraintTerm parameter) {
+        internal override ExpVector EvaluateAt(Scalar parameter) {
             // One full turn per unit parameter: q = 0.25 gives an angle of π/2.
-            ConstraintTerm angle = parameter * 2d * Math.PI;
+            Scalar angle = parameter * 2d * Math.PI;
             // The origin is re-bound to the center's current X and Y before every evaluation, so
             // points follow the center even when the basis was cloned or loaded separately.
             basis.SetOrigin(center.X, center.Y);
-            return basis.Value(new ExpVector(ConstraintTerm.Sin(angle) * ConstraintTerm.Sqrt(radiusX), ConstraintTerm.Cos(angle) * ConstraintTerm.Sqrt(radiusY), 0));
+            return basis.Value(new ExpVector(Scalar.Sin(angle) * Scalar.Sqrt(radiusX), Scalar.Cos(angle) * Scalar.Sqrt(radiusY), 0));
         }
         /// <summary>
         /// A closed curve has no start or end, so these return null.
         /// </summary>
-        internal override ConstraintTerm GetStartParameter() => null;
-        internal override ConstraintTerm GetEndParameter() => null;
+        internal override Scalar GetStartParameter() => null;
+        internal override Scalar GetEndParameter() => null;
         internal override ExpVector GetStartPoint() => null;
         public override object Clone() => new SketchEllipse(this);
 
