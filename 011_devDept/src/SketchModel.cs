@@ -200,7 +200,7 @@ internal sealed class SketchModel : SketchBase
 		id = value;
 	}
 
-	internal override SketchBase GetParentSketch()
+	internal override SketchBase GetSketchBase()
 	{
 		return null;
 	}
@@ -343,7 +343,7 @@ internal sealed class SketchModel : SketchBase
 		}
 	}
 
-	internal override ISketchBase FindItem(Id itemId)
+	internal override ISketchBase FindById(Id itemId)
 	{
 		SketchCurve curve = FindCurve(itemId);
 		if (curve != null)

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Acme.Serialization;
+using devDept.Serialization;
 using System.Runtime.Serialization;
 
-namespace Acme.Geometry.ConstraintSolver
+namespace devDept.Geometry.ConstraintSolver
 {
 	[Serializable]
 	public class DiameterConstraint : RadiusConstraint
