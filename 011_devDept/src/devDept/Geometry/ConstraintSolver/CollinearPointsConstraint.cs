@@ -43,9 +43,9 @@ namespace devDept.Geometry.ConstraintSolver
         {
             // All three points are mapped into the same local plane so the residual compares 2D
             // coordinates.
-            ExpVector start0 = TransformationFactory.SetupVector(GetLocalPlane(), GetStartPoint());
-            ExpVector mid0 = TransformationFactory.SetupVector(GetLocalPlane(), GetMidPoint());
-            ExpVector end0 = TransformationFactory.SetupVector(GetLocalPlane(), GetEndPointVector());
+            ExpVector start0 = TransformationFactory.ChangeCsName(GetLocalPlane(), GetStartPoint());
+            ExpVector mid0 = TransformationFactory.ChangeCsName(GetLocalPlane(), GetMidPoint());
+            ExpVector end0 = TransformationFactory.ChangeCsName(GetLocalPlane(), GetEndPointVector());
             // Zero when start->mid and mid->end point the same way. For example, start (0,0),
             // mid (2,1) and end (4,2) give 0.
             yield return Scalar.Atan2(mid0.y - start0.y, mid0.x - start0.x) - Scalar.Atan2(end0.y - mid0.y, end0.x - mid0.x);

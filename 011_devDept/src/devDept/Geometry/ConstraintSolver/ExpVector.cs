@@ -44,6 +44,8 @@ namespace devDept.Geometry.ConstraintSolver
 
         public Scalar Magnitude() { return Scalar.Sqrt(x * x + y * y + z * z); }
 
+        public ExpVector Normalize() { return this / Magnitude(); }
+
         public IEnumerable<Scalar> EnumerateValues()
         {
             yield return x;

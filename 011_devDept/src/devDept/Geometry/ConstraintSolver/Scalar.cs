@@ -156,6 +156,28 @@ namespace devDept.Geometry.ConstraintSolver
             b?.ReplaceParam(from, to);
         }
 
+        /// <summary>A copy of this expression that later substitutions of p (ModifyValues) can change freely.</summary>
+        public Scalar ReParam(Param p)
+        {
+            return (Scalar)Clone();
+        }
+
+        /// <summary>Puts the expression value in place of every leaf of p (in place).</summary>
+        public void ModifyValues(Param p, Scalar value)
+        {
+            if (op == Op.Param && ReferenceEquals(param, p))
+            {
+                op = value.op;
+                this.value = value.value;
+                param = value.param;
+                a = value.a;
+                b = value.b;
+                return;
+            }
+            a?.ModifyValues(p, value);
+            b?.ModifyValues(p, value);
+        }
+
         public double GetValue() { return Evaluate(); }
 
         public object Clone()
