@@ -15,14 +15,14 @@ namespace devDept.Geometry.ConstraintSolver
 		{
 		}
 
-		internal DiameterConstraint(ConstraintContext p)
+		internal DiameterConstraint(SketchModel p)
 			: base(p)
 		{
 		}
 		/// <summary>
 		/// Binds the constraint to curve c within the given context.
 		/// </summary>
-		internal DiameterConstraint(ConstraintContext p, SketchCurve c)
+		internal DiameterConstraint(SketchModel p, SketchCurve c)
 			: base(p, c)
 		{
 		}

@@ -19,13 +19,13 @@ namespace devDept.Geometry.ConstraintSolver
 			SetSecondMeasure(another.GetSecondMeasure());
 		}
 
-		internal EqualConstraint(ConstraintContext context)
+		internal EqualConstraint(SketchModel context)
 			: base(context)
 		{
 			almv = true;
 		}
 
-		internal EqualConstraint(ConstraintContext context, SketchCurve sketchCurve1, SketchCurve sketchCurve2)
+		internal EqualConstraint(SketchModel context, SketchCurve sketchCurve1, SketchCurve sketchCurve2)
 			: base(context)
 		{
 			akva(sketchCurve1);
