@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Acme.Serialization;
+using devDept.Serialization;
 using System.Runtime.Serialization;
 
-namespace Acme.Geometry.ConstraintSolver
+namespace devDept.Geometry.ConstraintSolver
 {
 	[Serializable]
 	public class DiameterConstraint : RadiusConstraint
@@ -15,14 +15,14 @@ namespace Acme.Geometry.ConstraintSolver
 		{
 		}
 
-		internal DiameterConstraint(ConstraintContext p)
+		internal DiameterConstraint(SketchModel p)
 			: base(p)
 		{
 		}
 		/// <summary>
 		/// Binds the constraint to curve c within the given context.
 		/// </summary>
-		internal DiameterConstraint(ConstraintContext p, SketchCurve c)
+		internal DiameterConstraint(SketchModel p, SketchCurve c)
 			: base(p, c)
 		{
 		}
@@ -34,11 +34,11 @@ namespace Acme.Geometry.ConstraintSolver
 
 		#endregion
 
-		internal override IEnumerable<ConstraintTerm> GetDependencies()
+		internal override IEnumerable<Scalar> GetDependencies()
 		{
 			// The residual is 2·radius − target, so the solver drives it to zero; a diameter of 10
 			// gives a radius of 5.
-			yield return GetRadiusVector() * (ConstraintTerm)2d - m_supportingEquation.AsValue();
+			yield return GetRadiusVector() * (Scalar)2d - m_supportingEquation.AsValue();
 		}
 
 		public override SketchItemSurrogate ConvertToSurrogate()

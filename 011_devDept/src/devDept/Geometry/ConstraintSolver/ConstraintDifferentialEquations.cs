@@ -9,11 +9,11 @@ namespace devDept.Geometry.ConstraintSolver
     {
         protected CoincidentConstraint(CoincidentConstraint another) : base(another) {}
 
-        internal CoincidentConstraint(ConstraintContext a) : base(a) { }
+        internal CoincidentConstraint(SketchModel a) : base(a) { }
         /// <summary>
         /// The curve order fixes which point becomes FirstPoint and which becomes SecondPoint.
         /// </summary>
-        internal CoincidentConstraint(ConstraintContext a, SketchCurve b, SketchCurve c) : base(a)
+        internal CoincidentConstraint(SketchModel a, SketchCurve b, SketchCurve c) : base(a)
         {
             base.AddCurve(b);
             base.AddCurve(c);
@@ -35,7 +35,7 @@ namespace devDept.Geometry.ConstraintSolver
             get { return (SketchPoint)GetCurve(1); }
             set { SetCurve(1, value); }
         }
-        internal override IEnumerable<ConstraintTerm> EnumerateResiduals() 
+        internal override IEnumerable<Scalar> EnumerateResiduals() 
         {
             ExpVector vectorP = CurveEvaluator.GetPoint(FirstPoint, 0, GetContext().AuxiliaryData);
             ExpVector vectorA = CurveEvaluator.GetPoint(SecondPoint, 0, GetContext().AuxiliaryData);
@@ -81,8 +81,8 @@ namespace devDept.Geometry.ConstraintSolver
     {
         protected CollinearConstraint(CollinearConstraint another) : base(another) {}
 
-        internal CollinearConstraint(ConstraintContext a) : base(a) { }
-        internal CollinearConstraint(ConstraintContext a, SketchCurve b, SketchCurve c)
+        internal CollinearConstraint(SketchModel a) : base(a) { }
+        internal CollinearConstraint(SketchModel a, SketchCurve b, SketchCurve c)
             : base(a)
         {
             base.AddCurve(b);
@@ -93,7 +93,7 @@ namespace devDept.Geometry.ConstraintSolver
         protected CollinearConstraint(SerializationInfo info, StreamingContext context) : base(info, context) {}
         #endregion
 
-        internal override IEnumerable<ConstraintTerm> EnumerateResiduals() 
+        internal override IEnumerable<Scalar> EnumerateResiduals() 
         {
              // The curves are read as SketchLine; index 0 and index 1 are the two lines in the
              // order they were added.
