@@ -540,7 +540,7 @@ namespace devDept.Eyeshot.Entities
 		/// Setting the vertices clears the normals and edges and infers the nature again, because
 		/// old indices and normals may no longer match.
 		/// </summary>
-		public virtual Point3D[] Vertices
+		public override Point3D[] Vertices
 		{
 			get
 			{
