@@ -223,7 +223,7 @@ internal sealed class ConfigLoader
 		else if (type == StringTable.Get(-908882090))
 			node = new NestedGroup(id, type, args, items);
 		else if (type == StringTable.Get(-908882110))
-			node = new EntityGroup(id, type, args, items);
+			node = new ConstraintGroup(id, type, args, items);
 		else if (type == StringTable.Get(-908882008))
 		{
 			node = new CompositeNode(id, type, args, items);

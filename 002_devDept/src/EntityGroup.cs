@@ -1,12 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 
-internal sealed class EntityGroup : CachedNode
+internal sealed class ConstraintGroup : CachedNode
 {
 	private List<int> memberIds;
 	private bool clockwise;
 	public List<Member> Members;
-	internal EntityGroup(int id, string label, string text, Hashtable registry) : base(id, label, text, registry)
+	internal ConstraintGroup(int id, string label, string text, Hashtable registry) : base(id, label, text, registry)
 	{
 		memberIds = null;
 		Members = null;
@@ -14,7 +14,7 @@ internal sealed class EntityGroup : CachedNode
 		Resolve();
 	}
 
-	public EntityGroup(List<Member> Members, bool clockWise)
+	public ConstraintGroup(List<Member> Members, bool clockWise)
 	{
 		this.Members = Members;
 		clockwise = clockWise;

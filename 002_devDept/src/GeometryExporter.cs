@@ -413,7 +413,7 @@ internal sealed class GeometryExporter : ExporterBase
 				{
 					z = cShort.Write();
 				}
-				else if (cNode is EntityGroup cGroup)
+				else if (cNode is ConstraintGroup cGroup)
 				{
 					List<ConstraintContext> constraints = new List<ConstraintContext>();
 					cGroup.AppendTo(ref constraints);
@@ -423,7 +423,7 @@ internal sealed class GeometryExporter : ExporterBase
 					// last call.
 					foreach (List<ConstraintContext> cConstraints in constraintGroups)
 					{
-						z = EntityGroup.LogSegments(cConstraints);
+						z = ConstraintGroup.LogSegments(cConstraints);
 					}
 				}
 				else if (cNode is ParsedEntry cEntry)

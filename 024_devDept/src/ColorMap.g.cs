@@ -616,7 +616,7 @@ sealed class PageLayout
 				GetTextRuns());
 	}
 	public IReadOnlyList<
-		EntityGroup>
+		AnnotationGroup>
 		GetLines()
 	{
 

@@ -67,7 +67,7 @@ internal sealed class FlagValue : IBlobSerializer
 /// A named set of annotations tied to an owning rectangle. Only the note can change after
 /// construction.
 /// </summary>
-internal sealed class EntityGroup
+internal sealed class AnnotationGroup
 {
     private readonly RotatedRectangle owner;
     private readonly string name;
@@ -75,7 +75,7 @@ internal sealed class EntityGroup
     private string note = string.Empty;
     private readonly MemberDescriptor options;
 
-    public EntityGroup(RotatedRectangle owner, IReadOnlyList<LineAnnotation> members, string? name, string? note, MemberDescriptor options)
+    public AnnotationGroup(RotatedRectangle owner, IReadOnlyList<LineAnnotation> members, string? name, string? note, MemberDescriptor options)
     {
         this.owner = owner;
         this.name = name ?? string.Empty;
