@@ -1,4 +1,4 @@
-internal sealed class LineSegment
+internal sealed class DistanceSegment
 {
     /// <summary>
     /// Both ends are owned instances; constructors copy values in, so callers' points are not
@@ -7,17 +7,17 @@ internal sealed class LineSegment
     public Distance Start = new Distance();
     public Distance End = new Distance();
 
-    public LineSegment()
+    public DistanceSegment()
     {
     }
 
-    public LineSegment(Distance start, Distance end)
+    public DistanceSegment(Distance start, Distance end)
     {
         Start.aabh(start);
         End.aabh(end);
     }
 
-    public LineSegment(LineSegment other)
+    public DistanceSegment(DistanceSegment other)
     {
         Start.aabh(other.Start);
         End.aabh(other.End);

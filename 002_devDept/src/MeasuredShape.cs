@@ -3,11 +3,11 @@ using System.Diagnostics;
 internal sealed class MeasuredShape : ResourceBase
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public LineSegment metrics = new LineSegment();
+    public DistanceSegment metrics = new DistanceSegment();
 
-    public MeasuredShape(LineSegment v)
+    public MeasuredShape(DistanceSegment v)
     {
-        metrics = new LineSegment(v);
+        metrics = new DistanceSegment(v);
     }
     #region Interface Impl
 

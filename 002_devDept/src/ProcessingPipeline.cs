@@ -22,7 +22,7 @@ internal sealed class ProcessingPipeline : IDisposable
 	{
 	}
 
-	public void Add(LineSegment segment)
+	public void Add(DistanceSegment segment)
 	{
 		Steps.Add(new MeasuredShape(segment));
 	}

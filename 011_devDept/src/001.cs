@@ -1,11 +1,11 @@
 internal sealed class SeriesWrapper : ValueSource
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    public LineSegment Series = new LineSegment();
+    public PointSegment Series = new PointSegment();
 
-    public SeriesWrapper(LineSegment segment)
+    public SeriesWrapper(PointSegment segment)
     {
-        Series = new LineSegment(segment);
+        Series = new PointSegment(segment);
     }
     public override DistributionKind CreateModel()
     {

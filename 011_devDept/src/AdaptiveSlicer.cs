@@ -110,7 +110,7 @@ internal sealed class AdaptiveSlicer : ParallelGridBuilder
 		MinY = entity.Box.Min.Y - 2 * TimeSource.Epsilon();
 		MaxY = entity.Box.Max.Y + 2 * TimeSource.Epsilon();
 		
-		LineSegment boundingBox = new LineSegment(new Vector32(MinX, MinY, ZLevel), new Vector32(MaxX, MaxY, ZLevel));
+		PointSegment boundingBox = new PointSegment(new Vector32(MinX, MinY, ZLevel), new Vector32(MaxX, MaxY, ZLevel));
 		ValueSource surface = new SegmentSource(boundingBox);
 		
 		// The two tasks write to separate lists and separate curve samplers, so they share only

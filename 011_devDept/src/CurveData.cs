@@ -22,7 +22,7 @@ internal sealed class CurveData : IDisposable
     {
     }
 
-    public void AddAjbItem(LineSegment segment)
+    public void AddAjbItem(PointSegment segment)
     {
         Commands.Add(new SeriesWrapper(segment));
     }

@@ -1,16 +1,16 @@
-internal sealed class LineSegment
+internal sealed class PointSegment
 {
     public Vector32 start = new Vector32();
     public Vector32 end = new Vector32();
-    public LineSegment()
+    public PointSegment()
     {
     }
-    public LineSegment(Vector32 startPoint, Vector32 endPoint)
+    public PointSegment(Vector32 startPoint, Vector32 endPoint)
     {
         start.xfd(startPoint);
         end.xfd(endPoint);
     }
-    public LineSegment(LineSegment other)
+    public PointSegment(PointSegment other)
     {
         start.xfd(other.start);
         end.xfd(other.end);

@@ -154,13 +154,13 @@ internal sealed class FileHeader2
 	}
 }
 
-internal sealed class LineSegment : ICurveKeyAccessor
+internal sealed class KeyedLineSegment : ICurveKeyAccessor
 {
 	private ChannelData key;
 	public Vector33 Start;
 	public Vector33 End;
 
-	public LineSegment()
+	public KeyedLineSegment()
 	{
 	}
 
