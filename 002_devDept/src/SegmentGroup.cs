@@ -2,12 +2,12 @@
 /// Groups segment entries under a level and a timestamp. GetEntries returns the live list, so
 /// callers add to it directly.
 /// </summary>
-internal sealed class SegmentGroup
+internal sealed class SegmentEntryGroup
 {
     private int level;
     private long timestamp;
     private System.Collections.Generic.List<SegmentEntry> entries;
-    public SegmentGroup()
+    public SegmentEntryGroup()
     {
         level = 0;
         timestamp = 0;

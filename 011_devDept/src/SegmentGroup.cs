@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-internal sealed class SegmentGroup
+internal sealed class PointGroup
 {
 	private string name;
 
 	private List<HomogeneousPoint> items;
 
-	internal SegmentGroup()
+	internal PointGroup()
 	{
 		this.items = new List<HomogeneousPoint>();
 	}
@@ -31,7 +31,7 @@ internal sealed class SegmentGroup
 	/// One group is built per IndexedSection that has a non-empty section list, collecting only its
 	/// CartesianPointData entries. The group takes its name from the section Tag.
 	/// </summary>
-	internal static void BuildGroups(Dictionary<int, Element2> elements, ref List<SegmentGroup> groups)
+	internal static void BuildGroups(Dictionary<int, Element2> elements, ref List<PointGroup> groups)
 	{
 		foreach (KeyValuePair<int, Element2> entry in elements)
 		{
@@ -44,7 +44,7 @@ internal sealed class SegmentGroup
 					List<Element2> sections = section.Sections;
 					if (sections.Count > 0)
 					{
-						SegmentGroup group = new SegmentGroup();
+						PointGroup group = new PointGroup();
 						foreach (Element2 element in sections)
 						{
 							if (element is CartesianPointData)

@@ -16,7 +16,7 @@ internal sealed class StepExporter : LoaderBase
 
 	private StreamWriter writer;
 	private List<ModelBuilder> modelBuilders;
-	private List<SegmentGroup> segmentGroups;
+	private List<PointGroup> segmentGroups;
 	private List<List<GeometryEntry>> geometryGroups;
 	private List<ModelWrapper> modelWrappers;
 	private List<Element2> elements;
@@ -88,7 +88,7 @@ internal sealed class StepExporter : LoaderBase
 		this.modelWrappers = value;
 	}
 
-	private void SetSegmentGroups(List<SegmentGroup> value)
+	private void SetSegmentGroups(List<PointGroup> value)
 	{
 		this.segmentGroups = value;
 	}
@@ -292,7 +292,7 @@ internal sealed class StepExporter : LoaderBase
 			return;
 		}
 
-		foreach (SegmentGroup group in segmentGroups)
+		foreach (PointGroup group in segmentGroups)
 		{
 			group.WriteSummary(this);
 		}
