@@ -409,7 +409,7 @@ internal struct RenderState : IStateBinder
 	}
 }
 
-internal struct TextRecord
+internal struct NativeTextRecord
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public string Text;
@@ -426,12 +426,12 @@ internal struct TextRecord
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public IntPtr Extra2;
 
-	internal void FreeNative(ref TextRecord.NativeTextBlock block)
+	internal void FreeNative(ref NativeTextRecord.NativeTextBlock block)
 	{
 		block.FreeTextPointer();
 	}
 
-	internal void ReadFromNative(ref TextRecord.NativeTextBlock block)
+	internal void ReadFromNative(ref NativeTextRecord.NativeTextBlock block)
 	{
 		// A zero pointer reads back as null rather than an empty string, so null survives a
 		// write-then-read round trip.
@@ -446,7 +446,7 @@ internal struct TextRecord
 	/// The string written here is a new native copy whenever Text is not null. The block then owns
 	/// it and must be released through FreeNative once the native side is done with it.
 	/// </summary>
-	internal void WriteToNative(ref TextRecord.NativeTextBlock block)
+	internal void WriteToNative(ref NativeTextRecord.NativeTextBlock block)
 	{
 		block.TextPointer = ((Text == null) ? IntPtr.Zero : StringMarshaller.abtb(Text));
 		block.Kind = Kind;
@@ -456,7 +456,7 @@ internal struct TextRecord
 	}
 
 	/// <summary>
-	/// Mirrors TextRecord field for field with the string held as a raw pointer. Field order must
+	/// Mirrors NativeTextRecord field for field with the string held as a raw pointer. Field order must
 	/// match the outer struct and the native layout.
 	/// </summary>
 	internal struct NativeTextBlock

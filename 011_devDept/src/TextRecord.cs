@@ -2,7 +2,7 @@
 /// Value record for a text entry; the handle it was read with travels with every copy of the
 /// struct.
 /// </summary>
-internal struct TextRecord : ISurfaceKeyAccessor
+internal struct SurfaceTextRecord : ISurfaceKeyAccessor
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private ChunkData handle;
