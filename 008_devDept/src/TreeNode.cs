@@ -1,10 +1,10 @@
 /// <summary>
 /// Holds a level, a payload and two children.
 /// </summary>
-internal sealed class TreeNode
+internal sealed class PairTreeNode
 {
     public int level;
     public LongPair payload;
-    public TreeNode left;
-    public TreeNode right;
+    public PairTreeNode left;
+    public PairTreeNode right;
 }
