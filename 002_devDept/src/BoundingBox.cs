@@ -1,7 +1,7 @@
 #pragma warning disable 0162, 1522, 612, 618, 660, 661, 1591, 169
 using System.Diagnostics;
 
-internal struct BoundingBox {
+internal struct LongBoundingBox {
 	
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public long MinX;
@@ -15,7 +15,7 @@ internal struct BoundingBox {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public long MaxY;
 	
-	public BoundingBox (long minX, long minY, long maxX, long maxY) {
+	public LongBoundingBox (long minX, long minY, long maxX, long maxY) {
 		MinX = minX;
 		MinY = minY;
 		MaxX = maxX;
@@ -26,7 +26,7 @@ internal struct BoundingBox {
 	/// Copies all four bounds. Because this is a struct, the new box is independent of the
 	/// original.
 	/// </summary>
-	public BoundingBox (BoundingBox other) {
+	public LongBoundingBox (LongBoundingBox other) {
 		MinX = other.MinX;
 		MinY = other.MinY;
 		MaxX = other.MaxX;
