@@ -2,12 +2,12 @@ using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
-internal sealed partial class ByteBuffer : IByteReader, IDisposable
+internal sealed partial class ByteListReader : IByteReader, IDisposable
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>();
 
-    public ByteBuffer()
+    public ByteListReader()
     {
     }
 
@@ -27,7 +27,7 @@ internal sealed partial class ByteBuffer : IByteReader, IDisposable
     /// </summary>
     public IByteReader Clone()
     {
-        return new ByteBuffer();
+        return new ByteListReader();
     }
 
     public void Dispose()
