@@ -14,6 +14,29 @@ namespace devDept.Eyeshot.Entities
 	{
         public partial class Face : ISerializable, ICloneable
         {
+            /// <summary>
+            /// How a face lies with respect to another face or solid.
+            /// </summary>
+            public enum FaceRelation
+            {
+                None,
+                Same,
+                Opposite,
+                Coincident,
+                CoincidentOpposite,
+                Overlap,
+                In,
+                Outside,
+                Adjacent,
+                InvertedAdjacent,
+                Equal,
+                NoMatch,
+                OppositeInside,
+                SameInside,
+                SameOverlap,
+                Removed
+            }
+
             public Mesh ConvertToMesh(Mesh.natureType meshNature = Mesh.natureType.Smooth, Entity parent = null, bool skipEdges = false, float texLength = 1, Color? parentColor = null)
             {
                 if (this.Tessellation == null)

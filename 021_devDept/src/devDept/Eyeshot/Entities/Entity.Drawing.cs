@@ -112,5 +112,40 @@ namespace devDept.Eyeshot.Entities
         {
             DrawHiddenLines(data);
         }
+
+        /// <summary>Draws the silhouettes, for entities that have them.</summary>
+        protected internal virtual void DrawSilhouettes(DrawSilhouettesParams data)
+        {
+        }
+
+        /// <summary>Lets an entity set the line weight of its silhouettes; the base keeps the current one.</summary>
+        protected internal virtual void SetLineWeightForSilhouettes(DrawSilhouettesParams data)
+        {
+        }
+
+        /// <summary>Lets an entity set the line weight of its edges; the base keeps the current one.</summary>
+        protected internal virtual void SetLineWeightForEdges(DrawParams data)
+        {
+        }
+
+        /// <summary>Draws the direction, for entities that have one.</summary>
+        protected internal virtual void DrawDirection(DrawParams data)
+        {
+        }
+
+        /// <summary>Draws the control points, for entities that have them.</summary>
+        internal virtual void DrawControlPoints(RenderContextBase renderContext)
+        {
+        }
+
+        /// <summary>Draws the control polygon, for entities that have one.</summary>
+        internal virtual void DrawControlPolygon(RenderContextBase renderContext)
+        {
+        }
+
+        /// <summary>Computes the offset along the camera axes the entity needs; none in the base.</summary>
+        protected internal virtual void ComputeOffsetOnCameraAxes(OffsetOnCameraAxesParams data)
+        {
+        }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using devDept.Geometry;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -52,6 +54,135 @@ namespace devDept.Eyeshot.Entities
             }
 
             return ComputeBoundingBox(points, out boxMin, out boxMax);
+        }
+
+        /// <summary>
+        /// The points the bounding box is computed from: the vertices, or the corners of the
+        /// entity's own box when it has none. Returns false when there is nothing to bound.
+        /// </summary>
+        internal virtual bool CalculateBoundingBox(TraversalParams data, out Point2D[] points, out bool boundingBoxOnly, out int vertexStride, bool force = false)
+        {
+            vertexStride = 1;
+            boundingBoxOnly = _vertices == null;
+            if (_vertices != null)
+                points = _vertices;
+            else if (ComputeBoundingBox(out Point3D min, out Point3D max))
+                points = new Point3D[] { min, max };
+            else
+                points = Point3D.ZeroArray;
+
+            return points.Length > 0;
+        }
+
+        /// <summary>
+        /// The coordinates of the vertices, three floats each, placed by the traversal transformation.
+        /// </summary>
+        protected internal virtual bool GetAllVertices(TraversalParams data, out IList<float> verticesCoords)
+        {
+            List<float> coords = new List<float>();
+            if (_vertices != null)
+            {
+                Transformation xform = data?.Transformation;
+                foreach (Point3D v in _vertices)
+                {
+                    Point3D p = xform == null ? v : xform * v;
+                    coords.Add((float)p.X);
+                    coords.Add((float)p.Y);
+                    coords.Add((float)p.Z);
+                }
+            }
+
+            verticesCoords = coords;
+            return coords.Count > 0;
+        }
+
+        /// <summary>Whether the entity is inside or crosses the selection frustum: its vertices crossing its edges or triangles.</summary>
+        protected internal virtual bool InsideOrCrossingFrustum(FrustumParams data)
+        {
+            return EvaluateIntersectEdges(data) || EvaluateIntersectTriangles(data);
+        }
+
+        /// <summary>Whether the entity is inside or crosses the selection polygon on screen.</summary>
+        protected internal virtual bool InsideOrCrossingScreenPolygon(ScreenPolygonParams data)
+        {
+            return IntersectEdgeOrIsolineScreenPolygon(data) || ThroughTriangleScreenPolygon(data);
+        }
+
+        /// <summary>Whether the selection frustum passes through a triangle of the entity; the base has none.</summary>
+        protected internal virtual bool ThroughTriangle(FrustumParams data)
+        {
+            return false;
+        }
+
+        /// <summary>Whether the selection polygon covers a triangle of the entity; the base has none.</summary>
+        protected internal virtual bool ThroughTriangleScreenPolygon(ScreenPolygonParams data)
+        {
+            return false;
+        }
+
+        /// <summary>Whether an edge or isocurve of the entity crosses the selection frustum; the base has none.</summary>
+        internal virtual bool IntersectEdgeOrIsoline(FrustumParams data)
+        {
+            return false;
+        }
+
+        /// <summary>Whether an edge or isocurve of the entity crosses the selection polygon; the base has none.</summary>
+        internal virtual bool IntersectEdgeOrIsolineScreenPolygon(ScreenPolygonParams data)
+        {
+            return false;
+        }
+
+        /// <summary>Tests the edges against the selection frustum.</summary>
+        protected virtual bool EvaluateIntersectEdges(FrustumParams data)
+        {
+            return IntersectEdgeOrIsoline(data);
+        }
+
+        /// <summary>Tests the triangles against the selection frustum.</summary>
+        protected virtual bool EvaluateIntersectTriangles(FrustumParams data)
+        {
+            return ThroughTriangle(data);
+        }
+
+        /// <summary>Whether every vertex lies in the selection frustum.</summary>
+        protected internal virtual bool AllVerticesInFrustum(FrustumParams data)
+        {
+            return _vertices != null && UtilityEx.AllVerticesInFrustum(data, _vertices, _vertices.Length);
+        }
+
+        /// <summary>Whether every vertex lies in the selection polygon on screen.</summary>
+        protected internal virtual bool AllVerticesInScreenPolygon(ScreenPolygonParams data)
+        {
+            return _vertices != null && UtilityEx.AllVerticesInScreenPolygon(data, _vertices, _vertices.Length);
+        }
+
+        /// <summary>Whether the entity, reached through the given block references, is selected; the base looks at the entity as a whole.</summary>
+        internal virtual bool IsSelected(Stack<BlockReference> parents, selectionStatusType status)
+        {
+            return Selected;
+        }
+
+        /// <summary>Clears the selection of the faces; the base has no faces.</summary>
+        internal virtual void ClearSelectionFaces(selectionStatusType status)
+        {
+        }
+
+        /// <summary>Clears the selection of the faces reached through the given block references; returns the items cleared, none in the base.</summary>
+        internal virtual List<SelectedSubItem> ClearSelectionFaces(Stack<BlockReference> parents, selectionStatusType status)
+        {
+            return new List<SelectedSubItem>();
+        }
+
+        /// <summary>The selection info of the selected sub items; none in the base.</summary>
+        internal virtual List<SelectionInfoSubItems> GetSelectionInfoItems()
+        {
+            return new List<SelectionInfoSubItems>();
+        }
+
+        /// <summary>The selection info of the selected faces; none in the base.</summary>
+        internal virtual List<SelectionInfoSubItems> GetFacesSelectionInfoList()
+        {
+            return new List<SelectionInfoSubItems>();
         }
     }
 }

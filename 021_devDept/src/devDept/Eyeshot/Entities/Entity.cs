@@ -482,6 +482,74 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Tells whether the entity geometry can be used; the base has nothing to write to the log.
+        /// </summary>
+        public virtual bool IsValid(StringBuilder log = null)
+        {
+            return IsValid();
+        }
+
+        /// <summary>
+        /// A copy of the entity together with its tessellation; the base copy is a plain clone.
+        /// </summary>
+        public virtual object CloneWithTessellation()
+        {
+            return Clone();
+        }
+
+        /// <summary>
+        /// The box of the points that control the entity shape: here the bounding box.
+        /// </summary>
+        public virtual void ControlBoundingBox(out Point3D min, out Point3D max)
+        {
+            ComputeBoundingBox(out min, out max);
+        }
+
+        /// <summary>Drops curves the entity keeps cached; the base keeps none.</summary>
+        private protected virtual void ClearCachedCurves()
+        {
+        }
+
+        /// <summary>Copies the shared attributes of another entity.</summary>
+        private protected virtual void CopyFromEntity(Entity entity)
+        {
+            LayerName = entity.LayerName;
+            Color = entity.Color;
+            ColorMethod = entity.ColorMethod;
+            LineWeight = entity.LineWeight;
+            LineWeightMethod = entity.LineWeightMethod;
+            LineTypeName = entity.LineTypeName;
+            LineTypeMethod = entity.LineTypeMethod;
+            LineTypeScale = entity.LineTypeScale;
+            MaterialName = entity.MaterialName;
+            Visible = entity.Visible;
+            GroupIndex = entity.GroupIndex;
+        }
+
+        /// <summary>Called after the entity has been assigned from another one; nothing to do in the base.</summary>
+        private protected virtual void OnAssigned(Entity entity)
+        {
+        }
+
+        /// <summary>The number of sub items (faces, edges) that can be selected one by one; none in the base.</summary>
+        internal virtual int GetSubItemCount()
+        {
+            return 0;
+        }
+
+        /// <summary>The number of faces; none in the base.</summary>
+        internal virtual int GetFaceCount()
+        {
+            return 0;
+        }
+
+        /// <summary>Whether texture coordinates follow the material texture length; not in the base.</summary>
+        internal virtual bool UseMaterialTextureLength
+        {
+            get { return false; }
+        }
+
+        /// <summary>
         /// A readable description of the entity: its type, attributes and bounding box.
         /// </summary>
         public virtual string Dump()
