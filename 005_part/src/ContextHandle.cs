@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class ContextInfoHandle : HandleBase<ContextInfo>
+internal sealed class ContextInfoHandle : HandleBase<NativeContextInfo>
 {
     public ContextInfoHandle(nint handle)
       : base(handle)

@@ -26,7 +26,7 @@ public sealed class EntryWrapper : HandleBase<EntryData>
 }
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class SurfaceDataWrapper : HandleBase<SurfaceData>
+internal sealed class SurfaceDataWrapper : HandleBase<NativeSurfaceData>
 {
     public SurfaceDataWrapper(IntPtr a) : base(a)
     {
@@ -68,7 +68,7 @@ public sealed class NativeShader : HandleBase<ShaderData>
 }
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class TextureDataWrapper : HandleBase<TextureData>
+internal sealed class TextureDataWrapper : HandleBase<NativeTextureData>
 {
     public TextureDataWrapper(IntPtr a) : base(a)
     {

@@ -5,3 +5,7 @@ public sealed class NativeResourceTwo { }
 public sealed class EntryData { }
 public sealed class BufferData { }
 public sealed class ShaderData { }
+public sealed class NativeContextInfo { }
+public sealed class NativeSessionInfo { }
+public sealed class NativeSurfaceData { }
+public sealed class NativeTextureData { }

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class SessionInfoHandle : HandleBase<SessionInfo>
+internal sealed class SessionInfoHandle : HandleBase<NativeSessionInfo>
 {
     public SessionInfoHandle(nint handle)
       : base(handle)

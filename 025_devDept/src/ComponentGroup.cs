@@ -19,7 +19,7 @@ internal sealed class ComponentGroup : LicenseComponent2
   
   public ComponentGroup()
   {
-    entries.AddChangeHandler(new ChangeEventHandler(OnEntriesChanged));
+    entries.AddChangedHandler(new ChangeEventHandler(OnEntriesChanged));
   }
 
   [SpecialName]
@@ -29,7 +29,7 @@ internal sealed class ComponentGroup : LicenseComponent2
   }
 
   [SpecialName]
-  public override string GetDisplayName()
+  public override string GetDefaultName()
   {
     return StringLookup.GetString(1159789413);
   }
@@ -130,7 +130,7 @@ internal sealed class ComponentGroup : LicenseComponent2
     {
       return false;
     }
-    if (entries.ContainsEntry(b.GetSelectedFeatures()))
+    if (entries.Contains(b.GetSelectedFeatures()))
     {
       return true;
     }
@@ -146,7 +146,7 @@ internal sealed class ComponentGroup : LicenseComponent2
     {
       foreach (string text in array)
       {
-        if (!entries.ContainsEntry(text.Trim()))
+        if (!entries.Contains(text.Trim()))
         {
           return false;
         }
@@ -155,7 +155,7 @@ internal sealed class ComponentGroup : LicenseComponent2
     }
     foreach (string text2 in array)
     {
-      if (entries.ContainsEntry(text2.Trim()))
+      if (entries.Contains(text2.Trim()))
       {
         return true;
       }

@@ -29,7 +29,7 @@ internal sealed class ProtectedType : LicenseComponent2
 		return names;
 	}
 
-	public override string GetTitle()
+	public override string GetDefaultName()
 	{
 		return StringLookup.GetString(1159789393);
 	}
@@ -113,7 +113,7 @@ internal sealed class ProtectedType : LicenseComponent2
 		if (enabled)
 			writer.WriteAttributeString(StringLookup.GetString(1159776340), StringLookup.GetString(1159758045));
 
-		names.Write(writer, StringLookup.GetString(1159776296), StringLookup.GetString(1159784015), StringLookup.GetString(1159767779));
+		names.WriteEntries(writer, StringLookup.GetString(1159776296), StringLookup.GetString(1159784015), StringLookup.GetString(1159767779));
 		return true;
 	}
 
@@ -144,7 +144,7 @@ internal sealed class ProtectedType : LicenseComponent2
 				string name = reader.Name;
 				if (name == StringLookup.GetString(1159776296))
 				{
-					names.ReadSpecificContent(reader, StringLookup.GetString(1159776296), StringLookup.GetString(1159784015), StringLookup.GetString(1159767779), false);
+					names.ReadEntries(reader, StringLookup.GetString(1159776296), StringLookup.GetString(1159784015), StringLookup.GetString(1159767779), false);
 				}
 				else if (name == StringLookup.GetString(1159765095))
 				{
@@ -221,7 +221,7 @@ internal sealed class ProtectedType : LicenseComponent2
 	/// translated into the identifier of every new component whose source carries that name. Names
 	/// with no match are dropped, and a name matched by several pairs is added once per match.
 	/// </summary>
-	protected override void RemapReferences(IDictionary<LicenseComponent2, LicenseComponent2> map)
+	protected override void UpdateReferences(IDictionary<LicenseComponent2, LicenseComponent2> map)
 	{
 		LicenseComponent2 source = map[this];
 		names.Clear();

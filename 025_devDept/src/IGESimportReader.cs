@@ -150,7 +150,7 @@ sealed class ProductFilter : LicenseComponent2
 		return Formatter.Format(StringLookup.GetString(1159787167));
 	}
 
-	public override string GetComponentName()
+	public override string GetDefaultName()
 	{
 		return StringLookup.GetString(1159789389);
 	}

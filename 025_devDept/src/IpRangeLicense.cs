@@ -51,7 +51,7 @@ internal sealed class IpRangeLicense : LicenseComponent2
 
 	public override string GetProductCode() { return Formatter.Format(StringLookup.GetString(1159784572), Array.Empty<object>()); }
 
-	public override string GetFriendlyNameKey() { return StringLookup.GetString(1159784583); }
+	public override string GetDefaultName() { return StringLookup.GetString(1159784583); }
 
 	public override ValidationResult Validate(LicenseSession c)
 	{

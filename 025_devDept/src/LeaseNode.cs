@@ -31,7 +31,7 @@ internal sealed class LeaseNode : LicenseComponent2
 
 	public override string GetProductCode() { return Formatter.FormatMessage(StringLookup.GetString(1159729084), Array.Empty<object>()); }
 
-	public override string GetElementName() { return StringLookup.GetString(1159789717); }
+	public override string GetDefaultName() { return StringLookup.GetString(1159789717); }
 
 	public string GetKey() 
 	{

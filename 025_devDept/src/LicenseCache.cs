@@ -771,7 +771,7 @@ internal sealed class LicenseCache : LicenseProvider
             TypeResolver.GetAssemblyId(context.GetTargetInstance().GetType().Assembly) : null;
         // A license with no trusted-assembly entries, or with the listed marker entry, is cached
         // for the whole target assembly. Otherwise it is cached only for the exact target type.
-        if (result.GetTrustedAssemblies().ContainsEntry(StringLookup.GetString(1159767720)) ||
+        if (result.GetTrustedAssemblies().Contains(StringLookup.GetString(1159767720)) ||
             result.GetTrustedAssemblies().Count == 0)
         {
             keyName = className + TypeResolver.GetAssemblyId(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
@@ -1048,7 +1048,7 @@ internal sealed class LicenseCache : LicenseProvider
                 if (String.Compare(s, dir, true, CultureInfo.InvariantCulture) == 0)
                     return;
             }
-            locations.AddEntry(dir);
+            locations.Add(dir);
         }
         catch { }
     }
@@ -1083,7 +1083,7 @@ internal sealed class LicenseCache : LicenseProvider
                         foreach (string iFileName in file.GetFileNames(filepattern))
                         {
                             string abspath = Path.Combine(folder, iFileName);
-                            if (files.ContainsEntry(abspath))
+                            if (files.Contains(abspath))
                                 files.RemoveEntry(abspath);
                             // Isolated-storage copies are inserted at the front with a prefix, so
                             // they are tried before disk files. Any plain disk entry with the same
@@ -1141,9 +1141,9 @@ internal sealed class LicenseCache : LicenseProvider
             context.LogMessage(StringLookup.GetString(1159734357), new object[] { licenseList.Owner.Location });
             // Each document location is processed at most once per session. This stops loops when
             // an update path points back to a document that is already loaded.
-            if (loadedDocuments.ContainsEntry(licenseList.Owner.Location))
+            if (loadedDocuments.Contains(licenseList.Owner.Location))
                 return null;
-            loadedDocuments.AddEntry(licenseList.Owner.Location);
+            loadedDocuments.Add(licenseList.Owner.Location);
             context.Track(licenseList.GetOwner());
 
             String licenseFile = licenseList.GetOwner().GetUpdatePath();
@@ -1175,9 +1175,9 @@ internal sealed class LicenseCache : LicenseProvider
                         if (primaryDocument != null)
                         {
                             licenseList = primaryDocument.GetLicenseList();
-                            if (loadedDocuments.ContainsEntry(licenseList.Owner.Location))
+                            if (loadedDocuments.Contains(licenseList.Owner.Location))
                                 return null;
-                            loadedDocuments.AddEntry(licenseList.Owner.Location);
+                            loadedDocuments.Add(licenseList.Owner.Location);
                         }
                     }
                     else

@@ -37,7 +37,7 @@ internal sealed class LicenseInformation : IEventSource
 	{
 		this.owner = owner;
 		parent = owner as ActivationLicense;
-		values.aqbj(new ChangeEventHandler(OnValuesChanged));
+		values.AddChangedHandler(new ChangeEventHandler(OnValuesChanged));
 	}
 
 	void IEventSource.AddHandler(StatusChangedHandler handler)
@@ -387,7 +387,7 @@ internal sealed class LicenseInformation : IEventSource
 			{
 				break;
 			}
-			values.apxb(attribute);
+			values.Add(attribute);
 		}
 		attribute = reader.GetAttribute(StringLookup.GetString(1159733722));
 		if (attribute != null)

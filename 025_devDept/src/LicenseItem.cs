@@ -203,7 +203,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	}
 
 	[SpecialName]
-	public override string GetDisplayName()
+	public override string GetDefaultName()
 	{
 		return StringLookup.GetString(1159760406);
 	}

@@ -29,7 +29,7 @@ internal sealed class LicenseStatusCheck : LicenseComponent2
         return Formatter.Format(StringLookup.GetString(1159728380), Array.Empty<object>());
     }
 
-    public override string GetName()
+    public override string GetDefaultName()
     {
         return StringLookup.GetString(1159727899);
     }

@@ -157,7 +157,7 @@ internal sealed class LicenseValidator : AttributedElement
         return Formatter.Format("Conversation", Array.Empty<object>());
     }
 
-    public override string GetNamespaceUri()
+    public override string GetDefaultName()
     {
         return "http://schemas.zaltavex.com/licensing/claims/2011";
     }

@@ -59,7 +59,7 @@ internal sealed class LicenseVersionRange : LicenseComponent2
 
 	public override string GetProductCode() => Formatter.yli(StringLookup.GetString(1159728177));
 
-	public override string GetTypeName() => StringLookup.GetString(1159789739);
+	public override string GetDefaultName() => StringLookup.GetString(1159789739);
 
 	/// <summary>
 	/// The bounds are swapped when given in reverse order, so either order defines the same

@@ -119,7 +119,7 @@ abstract class LicensedXmlElement : LicenseComponent2
 				string b=a.Name;
 				if(b==StringLookup.GetString(1159786301))
 				{
-					if(!entries.ReadSpecificContent(a,null,StringLookup.GetString(1159786301),StringLookup.GetString(1159763770),false))
+					if(!entries.ReadEntries(a,null,StringLookup.GetString(1159786301),StringLookup.GetString(1159763770),false))
 					{
 						return false;
 					}
@@ -151,7 +151,7 @@ abstract class LicensedXmlElement : LicenseComponent2
 		{
 			a.WriteAttributeString(StringLookup.GetString(1159786267),StringLookup.GetString(1159765748));
 		}
-		entries.WriteItems(a,null,StringLookup.GetString(1159786301),StringLookup.GetString(1159763770));
+		entries.WriteEntries(a,null,StringLookup.GetString(1159786301),StringLookup.GetString(1159763770));
 		return true;
 	}
 	protected internal override void Clear2()

@@ -1094,7 +1094,7 @@ internal sealed class LicenseFeature2 : LicenseComponent2
         this.NotifyPropertyChanged(StringLookup.GetString(1159762887));
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public override string __n669c57afebd18e046164fbbe()
+    public override string GetDefaultName()
     {
         return StringLookup.GetString(1159784294);
     }

@@ -55,7 +55,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
             NotifyItemChanged(sender, StringLookup.GetString(1159777440), args);
         }));
         subLicenses = new EntryCollection2();
-        subLicenses.AddChangeHandler(new ChangeEventHandler(OnSubLicensesChanged));
+        subLicenses.AddChangedHandler(new ChangeEventHandler(OnSubLicensesChanged));
         modes.AddChangeHandler(new ChangeEventHandler(OnModesChanged));
     }
 
@@ -278,7 +278,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         return Formatter.Format(StringLookup.GetString(1159777139), Array.Empty<object>());
     }
 
-    public override string GetElementName()
+    public override string GetDefaultName()
     {
         return StringLookup.GetString(1159789382);
     }
@@ -386,7 +386,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         if (!base.WriteSpecificContent(writer, options))
             return false;
         if (subLicenses.Count > 0)
-            subLicenses.WriteTo(writer, null, StringLookup.GetString(1159776940), StringLookup.GetString(1159776931));
+            subLicenses.WriteEntries(writer, null, StringLookup.GetString(1159776940), StringLookup.GetString(1159776931));
         foreach (NamedItem item in requirements)
         {
             writer.WriteStartElement(StringLookup.GetString(1159776951));
@@ -491,7 +491,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                 }
                 else if (elementName == StringLookup.GetString(1159776940))
                 {
-                    subLicenses.ReadSpecificContent(reader, null, StringLookup.GetString(1159776940), StringLookup.GetString(1159776931), false);
+                    subLicenses.ReadEntries(reader, null, StringLookup.GetString(1159776940), StringLookup.GetString(1159776931), false);
                 }
                 else if (elementName == StringLookup.GetString(1159765095))
                 {

@@ -70,7 +70,7 @@ internal sealed class SemaphoreLicenseValidator : LicenseComponent2
 		return Formatter.yli(StringLookup.GetString(1159763686));
 	}
 
-	public override string __n669c57afebd18e046164fbbe()
+	public override string GetDefaultName()
 	{
 		return StringLookup.GetString(1159763202);
 	}

@@ -10,13 +10,13 @@ internal sealed class VersionNode : LicensedXmlElement
   }
 
   [SpecialName]
-  public override string GetProductName()
+  public override string GetProductCode()
   {
     return Formatter.FormatMessage(StringLookup.GetString(1159776414), Array.Empty<object>());
   }
 
   [SpecialName]
-  public override string __n669c57afebd18e046164fbbe()
+  public override string GetDefaultName()
   {
     return StringLookup.GetString(1159789681);
   }

@@ -1235,7 +1235,7 @@ internal sealed class LicenseOptions : AttributedElement
 	}
 
 	[SpecialName]
-	public override string __n669c57afebd18e046164fbbe()
+	public override string GetDefaultName()
 	{
 		return StringLookup.GetString(1159789351);
 	}

@@ -747,7 +747,7 @@ internal sealed class LicenseCollection : LicenseComponent2 {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override string GetTypeName() {
+    public override string GetDefaultName() {
         return StringLookup.GetString(1159789703);
     }
 

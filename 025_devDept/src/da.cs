@@ -572,7 +572,7 @@ internal sealed class LicenseRule : AttributedElement {
         return Formatter.yli(StringLookup.GetString(1159762901));
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public override string __n669c57afebd18e046164fbbe() {
+    public override string GetDefaultName() {
         return StringLookup.GetString(1159762938);
     }
     [System.Runtime.CompilerServices.SpecialName]

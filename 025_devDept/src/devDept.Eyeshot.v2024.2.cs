@@ -23,7 +23,7 @@ internal sealed class ItemNode : LicenseComponent2 {
     }
     
     [System.Runtime.CompilerServices.SpecialName()]
-    public override string GetOperatorText() {
+    public override string GetDefaultName() {
         return StringLookup.GetString(1159789364);
     }
     

@@ -34,7 +34,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override string __n669c57afebd18e046164fbbe()
+    public override string GetDefaultName()
     {
         return StringLookup.GetString(1159789453);
     }
@@ -485,7 +485,7 @@ internal class FeatureSet : LicenseFeatureBase
     void OnStatusChanged(object sender, ChangedEventArgs e)
     {
         // The cached enabled-name string is dropped on any status change. It is rebuilt lazily in
-        // __ncfe72f273fee7249004d771a.
+        // GetDescription.
         m_enabledNames = null;
     }
 
@@ -504,7 +504,7 @@ internal class FeatureSet : LicenseFeatureBase
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override string __n669c57afebd18e046164fbbe()
+    public override string GetDefaultName()
     {
         return StringLookup.GetString(1159784855);
     }
@@ -538,7 +538,7 @@ internal class FeatureSet : LicenseFeatureBase
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override string __ncfe72f273fee7249004d771a()
+    public override string GetDescription()
     {
         if (m_enabledNames == null)
             m_enabledNames = m_flagTable.apoi(GetFlagBits(), StringLookup.GetString(1159784884), StringLookup.GetString(1159784869));

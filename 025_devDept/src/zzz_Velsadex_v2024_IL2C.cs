@@ -767,7 +767,7 @@ internal sealed class TypeFilterSettings : FeatureSet
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public override string __n669c57afebd18e046164fbbe()
+	public override string GetDefaultName()
 	{
 		return StringLookup.GetString(1159789679);
 	}

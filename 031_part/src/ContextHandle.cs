@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class ArchiveHandle : HandleBase<Archive>
+internal sealed class ArchiveHandle : HandleBase<NativeArchive>
 {
     public ArchiveHandle(IntPtr pUnknwn) : base(pUnknwn) { }
 

@@ -3,3 +3,5 @@
 internal sealed class Attachment { }
 internal sealed class Journal { }
 internal sealed class Timeline { }
+internal sealed class NativeArchive { }
+internal sealed class NativeDocument { }

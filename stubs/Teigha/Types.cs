@@ -182,7 +182,10 @@ namespace Teigha.Core
     }
     public class OdDbHandle : StandIn
     {
-        public OdDbHandle(params object[] args) : base(args) { }
+        readonly ulong value;
+        public OdDbHandle(params object[] args) : base(args) { value = args.Length > 0 ? System.Convert.ToUInt64(args[0]) : 0; }
+        // The handle's text is its value in hexadecimal.
+        public override string ToString() { return value.ToString("X"); }
     }
     public class OdGeCircArc2d : Teigha.Core.OdGeCurve2d
     {
