@@ -21,10 +21,10 @@ internal sealed class ActivationLicenseCollection : ContainerBase {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public ActivationLicense this[int a] {
         get {
-            return aqbr()[a] as ActivationLicense;
+            return AsList()[a] as ActivationLicense;
         }
         set {
-            aqbr()[a] = value;
+            AsList()[a] = value;
         }
     }
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -56,8 +56,8 @@ internal sealed class ActivationLicenseCollection : ContainerBase {
     /// Each element copied in is linked to this collection's owner, which is null when the
     /// parameterless constructor was used.
     /// </summary>
-    protected override void OnCopy(CollectionChangeArgs a) {
-        base.OnCopy(a);
+    protected override void OnAdded(CollectionChangeArgs a) {
+        base.OnAdded(a);
 
         ActivationLicense d = a.GetElement() as ActivationLicense;
 
@@ -66,7 +66,7 @@ internal sealed class ActivationLicenseCollection : ContainerBase {
     }
     public int AddItem (ActivationLicense value)
     {
-        return aqbr().Add(value);
+        return AsList().Add(value);
     }
     public void AddRange (ActivationLicense[] valueArray)
     {
@@ -89,12 +89,12 @@ internal sealed class ActivationLicenseCollection : ContainerBase {
 
     public void InsertItem (int index, ActivationLicense value)
     {
-        aqbr().Insert(index, value);
+        AsList().Insert(index, value);
     }
 
     public void RemoveItem (ActivationLicense value)
     {
-        aqbr().Remove(value);
+        AsList().Remove(value);
     }
 
     /// <summary>
@@ -109,12 +109,12 @@ internal sealed class ActivationLicenseCollection : ContainerBase {
 
     public void CopyItemsTo (ActivationLicense[] array, int index)
     {
-        aqbr().CopyTo(array, index);
+        AsList().CopyTo(array, index);
     }
 
     public int IndexOfItem(ActivationLicense value)
     {
-        return aqbr().IndexOf(value);
+        return AsList().IndexOf(value);
     }
 
     /// <summary>
@@ -132,7 +132,7 @@ internal sealed class ActivationLicenseCollection : ContainerBase {
 
     public bool ContainsItem (ActivationLicense value)
     {
-        return aqbr().Contains(value);
+        return AsList().Contains(value);
     }
 
     /// <summary>

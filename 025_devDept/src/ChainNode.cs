@@ -4,14 +4,14 @@ using System.Collections.Generic;
 /// Record that links a source record to an ordered list of child records; resolution goes through
 /// the ParseState stages Unparsed, Parsed and Resolved, one stage per ClearDirty call.
 /// </summary>
-internal sealed class ChainNode : ParsedRecord
+internal sealed class ChainRecord : ParsedRecord
 {
   internal int Ordinal;
   internal ParsedRecord Source;
   internal List<int> ChildIndices;
   internal List<ParsedRecord> Children;
 
-  internal ChainNode(int id, string expression, Dictionary<int, ParsedRecord> records, ref int position, bool force)
+  internal ChainRecord(int id, string expression, Dictionary<int, ParsedRecord> records, ref int position, bool force)
     : base(id, StringLookup.GetString(1159742809), expression, records, ref position, force)
   {
     // Minus one and nulls mark the record as not yet parsed; ClearDirty fills these in over later
@@ -27,7 +27,7 @@ internal sealed class ChainNode : ParsedRecord
   /// Builds an already linked node from an edge's record and a copy of the child list, so later
   /// changes to the caller's list do not affect this node.
   /// </summary>
-  public ChainNode(Edge2 edge, List<ParsedRecord> children)
+  public ChainRecord(Edge2 edge, List<ParsedRecord> children)
   {
     this.Source = edge.mpn;
     this.Children = new List<ParsedRecord>();

@@ -23,11 +23,11 @@ internal sealed class EntryCollection : ContainerBase
    {
       get
       {
-         return aqbr()[index] as DataEntry;
+         return AsList()[index] as DataEntry;
       }
       set
       {
-         aqbr()[index] = value;
+         AsList()[index] = value;
       }
    }
    #endregion
@@ -44,7 +44,7 @@ internal sealed class EntryCollection : ContainerBase
       if (index == -1)
          return null;
 
-      DataEntry data = (DataEntry)aqbr()[index];
+      DataEntry data = (DataEntry)AsList()[index];
       return data.aphd();
    }
 
@@ -62,7 +62,7 @@ internal sealed class EntryCollection : ContainerBase
          return;
       }
 
-      DataEntry data = (DataEntry)aqbr()[index];
+      DataEntry data = (DataEntry)AsList()[index];
       data.aphe(p);
    }
 
@@ -73,7 +73,7 @@ internal sealed class EntryCollection : ContainerBase
    {
       // No name check here: adding directly can create two entries with the same name, and
       // IndexOfName will then only ever find the first.
-      return aqbr().Add(group);
+      return AsList().Add(group);
    }
 
    /// <summary>
@@ -102,7 +102,7 @@ internal sealed class EntryCollection : ContainerBase
    public DataEntry Add2(string name, byte[] p)
    {
       DataEntry data = new DataEntry(name, p);
-      aqbr().Add(data);
+      AsList().Add(data);
 
       return data;
    }
@@ -141,7 +141,7 @@ internal sealed class EntryCollection : ContainerBase
    /// </summary>
    public void Insert2(int index, DataEntry value)
    {
-      aqbr().Insert(index, value);
+      AsList().Insert(index, value);
    }
 
    /// <summary>
@@ -149,7 +149,7 @@ internal sealed class EntryCollection : ContainerBase
    /// </summary>
    public void Remove2(DataEntry group)
    {
-      aqbr().Remove(group);
+      AsList().Remove(group);
    }
 
    /// <summary>
@@ -157,7 +157,7 @@ internal sealed class EntryCollection : ContainerBase
    /// </summary>
    public void CopyTo2(DataEntry[] array, int index)
    {
-      aqbr().CopyTo(array, index);
+      AsList().CopyTo(array, index);
    }
 
    /// <summary>
@@ -165,7 +165,7 @@ internal sealed class EntryCollection : ContainerBase
    /// </summary>
    public int IndexOf2(DataEntry group)
    {
-      return aqbr().IndexOf(group);
+      return AsList().IndexOf(group);
    }
 
    /// <summary>
@@ -189,7 +189,7 @@ internal sealed class EntryCollection : ContainerBase
    /// </summary>
    public bool Contains2(DataEntry group)
    {
-      return aqbr().Contains(group);
+      return AsList().Contains(group);
    }
 
    /// <summary>

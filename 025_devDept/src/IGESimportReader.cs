@@ -445,11 +445,11 @@ sealed class ReferenceSelector : ParsedRecord
 /// A node in a tree linked upward through parent; data is allocated with each record so its fields
 /// are usable without a null check.
 /// </summary>
-sealed class NodeRecord
+sealed class TreeNodeRecord
 {
 	public Int16 depth;
 	public NodeData data = new NodeData();
-	public NodeRecord parent;
+	public TreeNodeRecord parent;
 
 	public sealed class NodeData
 	{

@@ -6,7 +6,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-internal interface IStreamWriter : IValidator
+internal interface IDataSourceFile : IValidator
 {
     DataSource2 OpenReader(string path);
     void Write(DataSource2 source, string path);
@@ -207,7 +207,7 @@ internal interface IGeometryOps
     NodeBase FindCenter(NodeBase first, NodeBase second, NodeBase third, ref double u, ref double v, double tolerance);
 }
 
-internal interface INameProvider
+internal interface IHardwareNameProvider
 {
     /// <summary>
     /// Several names may come back for a single kind.

@@ -63,12 +63,12 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
 
     // Comparer delegates for 2D space.
 
-    private static readonly System.Collections.Generic.IComparer<IResultProvider> xComparer = LookupFactory<IResultProvider>.CreateLookup<double>(d => d.GetResult().abgt);
+    private static readonly System.Collections.Generic.IComparer<IResultProvider> xComparer = LookupFactory<IResultProvider>.CreateLookup<double>(d => d.GetResult().MinX);
     /// <summary>
-    /// Sort keys for splitting and bulk loading: x uses GetResult().abgt and y uses
-    /// GetResult().abgu.
+    /// Sort keys for splitting and bulk loading: x uses GetResult().MinX and y uses
+    /// GetResult().MinY.
     /// </summary>
-    private static readonly System.Collections.Generic.IComparer<IResultProvider> yComparer = LookupFactory<IResultProvider>.CreateLookup<double>(d => d.GetResult().abgu);
+    private static readonly System.Collections.Generic.IComparer<IResultProvider> yComparer = LookupFactory<IResultProvider>.CreateLookup<double>(d => d.GetResult().MinY);
 
     /// <summary>
     /// # of data bounding boxes added to R-Tree.
@@ -231,7 +231,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     private System.Collections.Generic.List<Stack<IResultProvider>> FindPaths(Envelope2 envelope)
     {
         // If the root envelope misses the query, the whole tree is skipped.
-        if (!root.GetResult().abhj(envelope))
+        if (!root.GetResult().Intersects(envelope))
             return new System.Collections.Generic.List<Stack<IResultProvider>>();
 
         var stacks = new System.Collections.Generic.List<Stack<IResultProvider>>();
@@ -251,7 +251,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
             // state.
             foreach (IResultProvider boundingBoxItem in ((Node)path.Peek()).GetEntries())
             {
-                if (boundingBoxItem.GetResult().abhj(envelope))
+                if (boundingBoxItem.GetResult().Intersects(envelope))
                 {
                     // A Stack enumerates from the top down, and the constructor pushes in
                     // enumeration order. Reverse keeps the same node on top; without it the copy
@@ -290,8 +290,8 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
             if (node.IsLeaf() || result.Count == depth)
                 break;
 
-            // Picks the child with the smallest abhc() of abhh(envelope). Ties go to the smaller
-            // child abhc(), and then to the earlier entry, because OrderBy is stable.
+            // Picks the child with the smallest GetArea() of Union(envelope). Ties go to the smaller
+            // child GetArea(), and then to the earlier entry, because OrderBy is stable.
             node = System.Linq.Enumerable.Select(
                 System.Linq.Enumerable.ThenBy(
                     System.Linq.Enumerable.OrderBy(
@@ -300,10 +300,10 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
                         select new
                         {
                             // Primary sort key computed from the child's envelope and the given one.
-                            distance = child.GetResult().abhh(envelope).abhc(),
+                            distance = child.GetResult().Union(envelope).GetArea(),
 
                             // If the distances are equal, choose narrower one, which Area is smaller.
-                            area = child.GetResult().abhc(),
+                            area = child.GetResult().GetArea(),
 
                             node = child as Node
                         },
@@ -405,19 +405,19 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     private double ComputeRunningCost(System.Collections.Generic.List<IResultProvider> entries)
     {
         // The first minChildren entries always stay together. Example: 10 entries with minChildren
-        // 4 give one base term plus k = 4 and 5, so three abhd() terms.
-        Envelope2 extent = Envelope2.abhl();
+        // 4 give one base term plus k = 4 and 5, so three GetMargin() terms.
+        Envelope2 extent = Envelope2.Empty();
 
         int k = 0;
         for (; k < minChildren; k++)
-            extent.abhe(entries[k].GetResult());
+            extent.Extend(entries[k].GetResult());
 
-        double result = extent.abhd();
+        double result = extent.GetMargin();
 
         for (; k < entries.Count - minChildren; k++)
         {
-            extent.abhe(entries[k].GetResult());
-            result += extent.abhd();
+            extent.Extend(entries[k].GetResult());
+            result += extent.GetMargin();
         }
 
         return result;
@@ -431,7 +431,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     {
         // Candidate indexes run from minChildren to Count - 1, so the left part always holds at
         // least minChildren entries. Example: 10 entries with minChildren 4 give i = 4..9. The
-        // order is by abhc() of left.abhg(right), then by the sum of both abhc() values, and ties
+        // order is by GetArea() of left.Intersection(right), then by the sum of both GetArea() values, and ties
         // keep the lowest index.
         return (from k in
 
@@ -443,8 +443,8 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
                     select new
                     {
                         index = i,
-                        area = left.abhg(right).abhc(),
-                        circumference = left.abhc() + right.abhc()
+                        area = left.Intersection(right).GetArea(),
+                        circumference = left.GetArea() + right.GetArea()
                     }
 
                 orderby k.area, k.circumference
@@ -531,15 +531,15 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     }
 
     /// <summary>
-    /// Starts from Envelope2.abhl() and widens it with each entry through abhe. With no entries the
-    /// result is abhl() unchanged.
+    /// Starts from Envelope2.Empty() and widens it with each entry through Extend. With no entries the
+    /// result is Empty() unchanged.
     /// </summary>
     private static Envelope2 ComputeEnvelope(System.Collections.Generic.IEnumerable<IResultProvider> entries)
     {
-        Envelope2 result = Envelope2.abhl();
+        Envelope2 result = Envelope2.Empty();
 
         foreach (IResultProvider d in entries)
-            result.abhe(d.GetResult());
+            result.Extend(d.GetResult());
 
         return result;
     }
@@ -599,7 +599,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
             GetEntries().Add(entry);
             // This only widens the envelope. After an entry is removed, RecomputeEnvelope is
             // needed to shrink it.
-            GetResult().abhe(entry.GetResult());
+            GetResult().Extend(entry.GetResult());
         }
 
         /// <summary>

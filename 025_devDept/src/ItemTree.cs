@@ -190,7 +190,7 @@ internal sealed class ItemTree : ContainerBase
 	/// <summary>
 	/// Keeps the parent and the owning collection of added and removed items up to date.
 	/// </summary>
-	protected override void OnItemChanged(CollectionChangeArgs args)
+	protected override void OnChanged(CollectionChangeArgs args)
 	{
 		LicenseComponent2 item = args.GetElement() as LicenseComponent2;
 		if (args.GetChangeAction() == CollectionChangeAction.Add)
@@ -209,7 +209,7 @@ internal sealed class ItemTree : ContainerBase
 		{
 			item.detachedChildren = null;
 		}
-		base.OnItemChanged(args);
+		base.OnChanged(args);
 	}
 
 	#endregion

@@ -536,7 +536,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	}
 
 	[SpecialName]
-	public override string GetCurrentStage()
+	public override string GetSubtitle()
 	{
 		return this._currentStage ?? StringLookup.GetString(1159760802);
 	}

@@ -34,7 +34,7 @@ internal sealed class LicenseStatusCheck : LicenseComponent2
         return StringLookup.GetString(1159727899);
     }
 
-    public override string GetState()
+    public override string GetSubtitle()
     {
         // Before Validate has run, the state reads as the first feature string, the same value set
         // when the status is unknown.

@@ -1,6 +1,6 @@
 internal sealed class MaterialEntry
 {
-	public SessionBinding Material;
+	public MaterialSessionBinding Material;
 
 	public char Symbol;
 

@@ -1,12 +1,3 @@
-internal sealed class NamePair
-{
-    public string PrimaryText;
-    public string SecondaryText;
-    public NamePair()
-    {
-    }
-}
-
 internal sealed class SilhouetteFaceData : devGarrevex.Eyeshot.SilhoWireData
 {
 

@@ -30,12 +30,12 @@ internal sealed class VersionNode : LicensedXmlElement
     return session.ReportError(StringLookup.GetString(1159776446), this, null, ErrorSeverity.Low, Array.Empty<object>());
   }
 
-  public override ValidationStatus GetStatus(LicenseSession session)
+  public override ValidationStatus GetValidationOutcome(LicenseSession session)
   {
     if (this.IsLicensed(session))
     {
       return ValidationStatus.Valid;
     }
-    return base.GetStatus(session);
+    return base.GetValidationOutcome(session);
   }
 }

@@ -89,7 +89,7 @@ public void SetResult(LicenseComponent2 value) {
 	result = value;
 }
 }
-internal sealed class DocumentFileHandler : IStreamWriter, IValidator, IDocumentLoader {
+internal sealed class DocumentFileHandler : IDataSourceFile, IValidator, IDocumentLoader {
 public DocumentFileHandler() {
 }
 public bool IsValid(string filename) {

@@ -316,15 +316,15 @@ internal sealed class TextHelper
 
 	public static void InitializeLongState(ref CounterBlock block, long value)
 	{
-		block.Counter01 = value;
-		block.Counter02 = value;
-		block.Counter03 = value;
-		block.Counter04 = value;
-		block.Counter05 = value;
-		block.Counter06 = value;
-		block.Counter07 = value;
-		block.Counter08 = value;
-		block.Counter09 = value;
+		block.Counter1 = value;
+		block.Counter2 = value;
+		block.Counter3 = value;
+		block.Counter4 = value;
+		block.Counter5 = value;
+		block.Counter6 = value;
+		block.Counter7 = value;
+		block.Counter8 = value;
+		block.Counter9 = value;
 		block.Counter10 = value;
 		block.Counter11 = value;
 		block.Counter12 = value;

@@ -258,10 +258,10 @@ internal sealed class ShapeAssembler {
         faces.Clear();
     }
 }
-internal sealed class SessionBinding : BindableBase {
+internal sealed class MaterialSessionBinding : BindableBase {
     private OwnerRef session;
     public aaz Adapter;
-    public SessionBinding() {
+    public MaterialSessionBinding() {
     }
     [System.Runtime.CompilerServices.SpecialName]
     public OwnerRef GetSession() {

@@ -432,7 +432,7 @@ internal sealed class UsageLimitCollection : ContainerBase
 
     [System.Runtime.CompilerServices.IndexerName("Item")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public LicenseEntry2 this[int index] { get { return aqbr()[index] as LicenseEntry2; } set { aqbr()[index] = value; } }
+    public LicenseEntry2 this[int index] { get { return AsList()[index] as LicenseEntry2; } set { AsList()[index] = value; } }
 
     protected override void OnCollectionChanged(CollectionChangeArgs e)
     {
@@ -453,12 +453,12 @@ internal sealed class UsageLimitCollection : ContainerBase
         base.OnCollectionChanged(e);
     }
 
-    public void AddLicenseEntry(LicenseEntry2 item) { aqbr().Add(item); }
-    public void InsertLicenseEntry(int index, LicenseEntry2 item) { aqbr().Insert(index, item); }
-    public void RemoveLicenseEntry(LicenseEntry2 item) { aqbr().Remove(item); }
-    public void CopyLicenseEntriesTo(LicenseEntry2[] array, int index) { aqbr().CopyTo(array, index); }
-    public int IndexOfLicenseEntry(LicenseEntry2 item) { return aqbr().IndexOf(item); }
-    public bool ContainsLicenseEntry(LicenseEntry2 item) { return aqbr().Contains(item); }
+    public void AddLicenseEntry(LicenseEntry2 item) { AsList().Add(item); }
+    public void InsertLicenseEntry(int index, LicenseEntry2 item) { AsList().Insert(index, item); }
+    public void RemoveLicenseEntry(LicenseEntry2 item) { AsList().Remove(item); }
+    public void CopyLicenseEntriesTo(LicenseEntry2[] array, int index) { AsList().CopyTo(array, index); }
+    public int IndexOfLicenseEntry(LicenseEntry2 item) { return AsList().IndexOf(item); }
+    public bool ContainsLicenseEntry(LicenseEntry2 item) { return AsList().Contains(item); }
 }
 
 [Serializable()]
