@@ -4,7 +4,7 @@ internal interface IEnumerableSource<T>
 {
   IEnumerable<T> GetAll();
   /// <summary>
-  /// The filtered view takes an Envelope2, as returned by IResultProvider.GetResult.
+  /// The filtered view takes a ParameterRange, as returned by IResultProvider.GetResult.
   /// </summary>
-  IEnumerable<T> GetFiltered(Envelope2 envelope);
+  IEnumerable<T> GetFiltered(ParameterRange envelope);
 }

@@ -1,7 +1,7 @@
 internal interface IResultProvider
 {
   /// <summary>
-  /// Returns an Envelope2, the same type IEnumerableSource.GetFiltered accepts.
+  /// Returns a ParameterRange, the same type IEnumerableSource.GetFiltered accepts.
   /// </summary>
-  Envelope2 GetResult();
+  ParameterRange GetResult();
 }

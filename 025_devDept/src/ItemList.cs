@@ -63,12 +63,12 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
 
     // Comparer delegates for 2D space.
 
-    private static readonly System.Collections.Generic.IComparer<IResultProvider> xComparer = LookupFactory<IResultProvider>.CreateLookup<double>(d => d.GetResult().MinX);
+    private static readonly System.Collections.Generic.IComparer<IResultProvider> xComparer = new KeyedComparer<IResultProvider, double>(d => d.GetResult().MinX);
     /// <summary>
     /// Sort keys for splitting and bulk loading: x uses GetResult().MinX and y uses
     /// GetResult().MinY.
     /// </summary>
-    private static readonly System.Collections.Generic.IComparer<IResultProvider> yComparer = LookupFactory<IResultProvider>.CreateLookup<double>(d => d.GetResult().MinY);
+    private static readonly System.Collections.Generic.IComparer<IResultProvider> yComparer = new KeyedComparer<IResultProvider, double>(d => d.GetResult().MinY);
 
     /// <summary>
     /// # of data bounding boxes added to R-Tree.
@@ -107,7 +107,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     /// rectangle passed to the method.
     /// </summary>
     /// <param name="envelope">BoundingBox to search for</param>
-    public System.Collections.Generic.IEnumerable<T> GetFiltered(Envelope2 envelope)
+    public System.Collections.Generic.IEnumerable<T> GetFiltered(ParameterRange envelope)
     {
         // Each path holds the matched data item on top and the root at the bottom.
         return FindPaths(envelope).Select(c => (T)c.Peek()).ToList();
@@ -228,7 +228,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     /// <summary>
     /// Get a stack of paths to the nodes where the data given by a parameter presence in R-Tree node.
     /// </summary>
-    private System.Collections.Generic.List<Stack<IResultProvider>> FindPaths(Envelope2 envelope)
+    private System.Collections.Generic.List<Stack<IResultProvider>> FindPaths(ParameterRange envelope)
     {
         // If the root envelope misses the query, the whole tree is skipped.
         if (!root.GetResult().Intersects(envelope))
@@ -276,7 +276,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     /// <summary>
     /// Get nodes by depth from root.
     /// </summary>
-    private System.Collections.Generic.List<Node> ChooseNodes(Envelope2 envelope, int depth)
+    private System.Collections.Generic.List<Node> ChooseNodes(ParameterRange envelope, int depth)
     {
         var result = new System.Collections.Generic.List<Node>();
         Node node = root;
@@ -290,8 +290,8 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
             if (node.IsLeaf() || result.Count == depth)
                 break;
 
-            // Picks the child with the smallest GetArea() of Union(envelope). Ties go to the smaller
-            // child GetArea(), and then to the earlier entry, because OrderBy is stable.
+            // Picks the child with the smallest Area() of Union(envelope). Ties go to the smaller
+            // child Area(), and then to the earlier entry, because OrderBy is stable.
             node = System.Linq.Enumerable.Select(
                 System.Linq.Enumerable.ThenBy(
                     System.Linq.Enumerable.OrderBy(
@@ -300,10 +300,10 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
                         select new
                         {
                             // Primary sort key computed from the child's envelope and the given one.
-                            distance = child.GetResult().Union(envelope).GetArea(),
+                            distance = child.GetResult().Union(envelope).Area(),
 
                             // If the distances are equal, choose narrower one, which Area is smaller.
-                            area = child.GetResult().GetArea(),
+                            area = child.GetResult().Area(),
 
                             node = child as Node
                         },
@@ -323,7 +323,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     /// </summary>
     private void Insert(IResultProvider item, int level)
     {
-        Envelope2 boundBoundingBox = item.GetResult();
+        ParameterRange boundBoundingBox = item.GetResult();
         System.Collections.Generic.List<Node> selectedNodes = ChooseNodes(boundBoundingBox, level);
 
         // After the decrement, level is the index in selectedNodes of the node that just received
@@ -405,19 +405,19 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     private double ComputeRunningCost(System.Collections.Generic.List<IResultProvider> entries)
     {
         // The first minChildren entries always stay together. Example: 10 entries with minChildren
-        // 4 give one base term plus k = 4 and 5, so three GetMargin() terms.
-        Envelope2 extent = Envelope2.Empty();
+        // 4 give one base term plus k = 4 and 5, so three Margin() terms.
+        ParameterRange extent = ParameterRange.Empty();
 
         int k = 0;
         for (; k < minChildren; k++)
-            extent.Extend(entries[k].GetResult());
+            extent.Expand(entries[k].GetResult());
 
-        double result = extent.GetMargin();
+        double result = extent.Margin();
 
         for (; k < entries.Count - minChildren; k++)
         {
-            extent.Extend(entries[k].GetResult());
-            result += extent.GetMargin();
+            extent.Expand(entries[k].GetResult());
+            result += extent.Margin();
         }
 
         return result;
@@ -431,7 +431,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     {
         // Candidate indexes run from minChildren to Count - 1, so the left part always holds at
         // least minChildren entries. Example: 10 entries with minChildren 4 give i = 4..9. The
-        // order is by GetArea() of left.Intersection(right), then by the sum of both GetArea() values, and ties
+        // order is by Area() of left.Intersection(right), then by the sum of both Area() values, and ties
         // keep the lowest index.
         return (from k in
 
@@ -443,8 +443,8 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
                     select new
                     {
                         index = i,
-                        area = left.Intersection(right).GetArea(),
-                        circumference = left.GetArea() + right.GetArea()
+                        area = left.Intersection(right).Area(),
+                        circumference = left.Area() + right.Area()
                     }
 
                 orderby k.area, k.circumference
@@ -531,15 +531,15 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
     }
 
     /// <summary>
-    /// Starts from Envelope2.Empty() and widens it with each entry through Extend. With no entries the
+    /// Starts from ParameterRange.Empty() and widens it with each entry through Expand. With no entries the
     /// result is Empty() unchanged.
     /// </summary>
-    private static Envelope2 ComputeEnvelope(System.Collections.Generic.IEnumerable<IResultProvider> entries)
+    private static ParameterRange ComputeEnvelope(System.Collections.Generic.IEnumerable<IResultProvider> entries)
     {
-        Envelope2 result = Envelope2.Empty();
+        ParameterRange result = ParameterRange.Empty();
 
         foreach (IResultProvider d in entries)
-            result.Extend(d.GetResult());
+            result.Expand(d.GetResult());
 
         return result;
     }
@@ -579,7 +579,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
         /// <summary>
         /// BoundingBox enclosing all child nodes
         /// </summary>
-        private Envelope2 envelope;
+        private ParameterRange envelope;
 
         /// <summary>Initializes class instance.</summary>
         public Node(System.Collections.Generic.List<IResultProvider> entries, int level)
@@ -599,7 +599,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
             GetEntries().Add(entry);
             // This only widens the envelope. After an entry is removed, RecomputeEnvelope is
             // needed to shrink it.
-            GetResult().Extend(entry.GetResult());
+            GetResult().Expand(entry.GetResult());
         }
 
         /// <summary>
@@ -653,7 +653,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
         /// <summary>
         /// Returns bounding volume.
         /// </summary>
-        public Envelope2 GetResult()
+        public ParameterRange GetResult()
         {
             return envelope;
         }
@@ -661,7 +661,7 @@ internal sealed class ItemList<T> : IEditableCollection<T>, IEnumerableSource<T>
         /// <summary>
         /// Sets bounding volume.
         /// </summary>
-        public void SetEnvelope(Envelope2 value)
+        public void SetEnvelope(ParameterRange value)
         {
             envelope = value;
         }
