@@ -36,14 +36,14 @@ internal sealed class BeamAssembler
                 // work is filled first from result and matrix; then result gets -factor times the
                 // band product. The two branches pass work and matrix to AddScaledBand in opposite
                 // order.
-                pipeline.Multiply(StringLookup.GetString(1159773984), rows, columns, 1d, result, resultOffset, resultStride, matrix, matrixOffset, matrixStride, 0d, ref work, workOffset, 1);
+                pipeline.MultiplyMatrixVector(StringLookup.GetString(1159773984), rows, columns, 1d, result, resultOffset, resultStride, matrix, matrixOffset, matrixStride, 0d, ref work, workOffset, 1);
                 bandUpdater.AddScaledBand(rows, columns, -factor, matrix, matrixOffset, matrixStride, work, workOffset, 1, ref result, resultOffset, resultStride);
                 return;
             }
         }
         else if (factor != 0d)
         {
-            pipeline.Multiply(StringLookup.GetString(1159766185), rows, columns, 1d, result, resultOffset, resultStride, matrix, matrixOffset, matrixStride, 0d, ref work, workOffset, 1);
+            pipeline.MultiplyMatrixVector(StringLookup.GetString(1159766185), rows, columns, 1d, result, resultOffset, resultStride, matrix, matrixOffset, matrixStride, 0d, ref work, workOffset, 1);
             bandUpdater.AddScaledBand(rows, columns, -factor, work, workOffset, 1, matrix, matrixOffset, matrixStride, ref result, resultOffset, resultStride);
         }
     }

@@ -101,7 +101,7 @@ internal sealed class QrUpdateSolver
 
             // Apply the previous reflectors to column k
             if (k > 1)
-                pipeline.MultiplyVector(StringLookup.GetString(1159766185), m - rk + 1, k - 1, -1d, matrix, rk + lda + aBase, lda, factors, k + ldf + fBase, ldf, 1d, ref matrix, rk + k * lda + aBase, 1);
+                pipeline.MultiplyMatrixVector(StringLookup.GetString(1159766185), m - rk + 1, k - 1, -1d, matrix, rk + lda + aBase, lda, factors, k + ldf + fBase, ldf, 1d, ref matrix, rk + k * lda + aBase, 1);
 
             // Generate the elementary reflector for column k
             if (rk < m)
@@ -116,7 +116,7 @@ internal sealed class QrUpdateSolver
 
             // Compute the k-th column of the factors
             if (k < n)
-                pipeline.MultiplyVector(StringLookup.GetString(1159773984), m - rk + 1, n - k, tau[k + tauBase], matrix, rk + (k + 1) * lda + aBase, lda, matrix, rk + k * lda + aBase, 1, 0d, ref factors, k + 1 + k * ldf + fBase, 1);
+                pipeline.MultiplyMatrixVector(StringLookup.GetString(1159773984), m - rk + 1, n - k, tau[k + tauBase], matrix, rk + (k + 1) * lda + aBase, lda, matrix, rk + k * lda + aBase, 1, 0d, ref factors, k + 1 + k * ldf + fBase, 1);
 
             // The first k entries of this factor column are cleared before the correction is
             // added.
@@ -125,13 +125,13 @@ internal sealed class QrUpdateSolver
 
             if (k > 1)
             {
-                pipeline.MultiplyVector(StringLookup.GetString(1159773984), m - rk + 1, k - 1, -tau[k + tauBase], matrix, rk + lda + aBase, lda, matrix, rk + k * lda + aBase, 1, 0d, ref auxv, 1 + auxvBase, 1);
-                pipeline.MultiplyVector(StringLookup.GetString(1159766185), n, k - 1, 1d, factors, 1 + ldf + fBase, ldf, auxv, 1 + auxvBase, 1, 1d, ref factors, 1 + k * ldf + fBase, 1);
+                pipeline.MultiplyMatrixVector(StringLookup.GetString(1159773984), m - rk + 1, k - 1, -tau[k + tauBase], matrix, rk + lda + aBase, lda, matrix, rk + k * lda + aBase, 1, 0d, ref auxv, 1 + auxvBase, 1);
+                pipeline.MultiplyMatrixVector(StringLookup.GetString(1159766185), n, k - 1, 1d, factors, 1 + ldf + fBase, ldf, auxv, 1 + auxvBase, 1, 1d, ref factors, 1 + k * ldf + fBase, 1);
             }
 
             // Update the current row of the matrix
             if (k < n)
-                pipeline.MultiplyVector(StringLookup.GetString(1159766185), n - k, k, -1d, factors, k + 1 + ldf + fBase, ldf, matrix, rk + lda + aBase, lda, 1d, ref matrix, rk + (k + 1) * lda + aBase, lda);
+                pipeline.MultiplyMatrixVector(StringLookup.GetString(1159766185), n - k, k, -1d, factors, k + 1 + ldf + fBase, ldf, matrix, rk + lda + aBase, lda, 1d, ref matrix, rk + (k + 1) * lda + aBase, lda);
 
             // Update the partial column norms
             if (rk < lastRank)

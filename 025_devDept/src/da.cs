@@ -97,8 +97,8 @@ internal sealed class BandSolver {
                 // The earlier reflectors are applied to column i through X and Y. They are not yet
                 // applied to the full matrix, so the column must be brought up to date before its
                 // reflector is generated.
-                pipeline.mlc(noTrans, rows - i + 1, i - 1, -1d, matrix, i + lda + aBase, lda, workY, i + ldy + yBase, ldy, 1d, ref matrix, i + i * lda + aBase, 1);
-                pipeline.mlc(noTrans, rows - i + 1, i - 1, -1d, workX, i + ldx + xBase, ldx, matrix, 1 + i * lda + aBase, 1, 1d, ref matrix, i + i * lda + aBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, rows - i + 1, i - 1, -1d, matrix, i + lda + aBase, lda, workY, i + ldy + yBase, ldy, 1d, ref matrix, i + i * lda + aBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, rows - i + 1, i - 1, -1d, workX, i + ldx + xBase, ldx, matrix, 1 + i * lda + aBase, 1, 1d, ref matrix, i + i * lda + aBase, 1);
                 // This builds the reflector that clears column i below the diagonal. The diagonal
                 // element then holds the new beta, and the scale goes into tauQ[i].
                 solver.ryi(rows - i + 1, ref matrix[i + i * lda + aBase], ref matrix, Math.Min(i + 1, rows) + i * lda + aBase, 1, ref tauQ[i + qBase]);
@@ -110,16 +110,16 @@ internal sealed class BandSolver {
                     matrix[i + i * lda + aBase] = 1d;
                     // Column i of Y is built from A' v, with corrections from the earlier X and Y
                     // columns, and is then scaled by tauQ. Later rows of the block depend on it.
-                    pipeline.mlc(trans, rows - i + 1, cols - i, 1d, matrix, i + (i + 1) * lda + aBase, lda, matrix, i + i * lda + aBase, 1, 0d, ref workY, i + 1 + i * ldy + yBase, 1);
-                    pipeline.mlc(trans, rows - i + 1, i - 1, 1d, matrix, i + lda + aBase, lda, matrix, i + i * lda + aBase, 1, 0d, ref workY, 1 + i * ldy + yBase, 1);
-                    pipeline.mlc(noTrans, cols - i, i - 1, -1d, workY, i + 1 + ldy + yBase, ldy, workY, 1 + i * ldy + yBase, 1, 1d, ref workY, i + 1 + i * ldy + yBase, 1);
-                    pipeline.mlc(trans, rows - i + 1, i - 1, 1d, workX, i + ldx + xBase, ldx, matrix, i + i * lda + aBase, 1, 0d, ref workY, 1 + i * ldy + yBase, 1);
-                    pipeline.mlc(trans, i - 1, cols - i, -1d, matrix, 1 + (i + 1) * lda + aBase, lda, workY, 1 + i * ldy + yBase, 1, 1d, ref workY, i + 1 + i * ldy + yBase, 1);
+                    pipeline.MultiplyMatrixVector(trans, rows - i + 1, cols - i, 1d, matrix, i + (i + 1) * lda + aBase, lda, matrix, i + i * lda + aBase, 1, 0d, ref workY, i + 1 + i * ldy + yBase, 1);
+                    pipeline.MultiplyMatrixVector(trans, rows - i + 1, i - 1, 1d, matrix, i + lda + aBase, lda, matrix, i + i * lda + aBase, 1, 0d, ref workY, 1 + i * ldy + yBase, 1);
+                    pipeline.MultiplyMatrixVector(noTrans, cols - i, i - 1, -1d, workY, i + 1 + ldy + yBase, ldy, workY, 1 + i * ldy + yBase, 1, 1d, ref workY, i + 1 + i * ldy + yBase, 1);
+                    pipeline.MultiplyMatrixVector(trans, rows - i + 1, i - 1, 1d, workX, i + ldx + xBase, ldx, matrix, i + i * lda + aBase, 1, 0d, ref workY, 1 + i * ldy + yBase, 1);
+                    pipeline.MultiplyMatrixVector(trans, i - 1, cols - i, -1d, matrix, 1 + (i + 1) * lda + aBase, lda, workY, 1 + i * ldy + yBase, 1, 1d, ref workY, i + 1 + i * ldy + yBase, 1);
                     scaler.ScaleValues(cols - i, tauQ[i + qBase], ref workY, i + 1 + i * ldy + yBase, 1);
                     // Row i must be updated with the column reflectors, including the one just
                     // built, before its row reflector can be generated.
-                    pipeline.mlc(noTrans, cols - i, i, -1d, workY, i + 1 + ldy + yBase, ldy, matrix, i + lda + aBase, lda, 1d, ref matrix, i + (i + 1) * lda + aBase, lda);
-                    pipeline.mlc(trans, i - 1, cols - i, -1d, matrix, 1 + (i + 1) * lda + aBase, lda, workX, i + ldx + xBase, ldx, 1d, ref matrix, i + (i + 1) * lda + aBase, lda);
+                    pipeline.MultiplyMatrixVector(noTrans, cols - i, i, -1d, workY, i + 1 + ldy + yBase, ldy, matrix, i + lda + aBase, lda, 1d, ref matrix, i + (i + 1) * lda + aBase, lda);
+                    pipeline.MultiplyMatrixVector(trans, i - 1, cols - i, -1d, matrix, 1 + (i + 1) * lda + aBase, lda, workX, i + ldx + xBase, ldx, 1d, ref matrix, i + (i + 1) * lda + aBase, lda);
                     // When i + 2 exceeds cols, Math.Min keeps the start index inside the row. Only
                     // one element is left in that case, so the reflector is trivial.
                     solver.ryi(cols - i, ref matrix[i + (i + 1) * lda + aBase], ref matrix, i + Math.Min(i + 2, cols) * lda + aBase, lda, ref tauP[i + pBase]);
@@ -129,11 +129,11 @@ internal sealed class BandSolver {
                     matrix[i + (i + 1) * lda + aBase] = 1d;
                     // Column i of X is built from the row reflector in the same way as Y. It
                     // depends on the Y column just computed, so this order must hold.
-                    pipeline.mlc(noTrans, rows - i, cols - i, 1d, matrix, i + 1 + (i + 1) * lda + aBase, lda, matrix, i + (i + 1) * lda + aBase, lda, 0d, ref workX, i + 1 + i * ldx + xBase, 1);
-                    pipeline.mlc(trans, cols - i, i, 1d, workY, i + 1 + ldy + yBase, ldy, matrix, i + (i + 1) * lda + aBase, lda, 0d, ref workX, 1 + i * ldx + xBase, 1);
-                    pipeline.mlc(noTrans, rows - i, i, -1d, matrix, i + 1 + lda + aBase, lda, workX, 1 + i * ldx + xBase, 1, 1d, ref workX, i + 1 + i * ldx + xBase, 1);
-                    pipeline.mlc(noTrans, i - 1, cols - i, 1d, matrix, 1 + (i + 1) * lda + aBase, lda, matrix, i + (i + 1) * lda + aBase, lda, 0d, ref workX, 1 + i * ldx + xBase, 1);
-                    pipeline.mlc(noTrans, rows - i, i - 1, -1d, workX, i + 1 + ldx + xBase, ldx, workX, 1 + i * ldx + xBase, 1, 1d, ref workX, i + 1 + i * ldx + xBase, 1);
+                    pipeline.MultiplyMatrixVector(noTrans, rows - i, cols - i, 1d, matrix, i + 1 + (i + 1) * lda + aBase, lda, matrix, i + (i + 1) * lda + aBase, lda, 0d, ref workX, i + 1 + i * ldx + xBase, 1);
+                    pipeline.MultiplyMatrixVector(trans, cols - i, i, 1d, workY, i + 1 + ldy + yBase, ldy, matrix, i + (i + 1) * lda + aBase, lda, 0d, ref workX, 1 + i * ldx + xBase, 1);
+                    pipeline.MultiplyMatrixVector(noTrans, rows - i, i, -1d, matrix, i + 1 + lda + aBase, lda, workX, 1 + i * ldx + xBase, 1, 1d, ref workX, i + 1 + i * ldx + xBase, 1);
+                    pipeline.MultiplyMatrixVector(noTrans, i - 1, cols - i, 1d, matrix, 1 + (i + 1) * lda + aBase, lda, matrix, i + (i + 1) * lda + aBase, lda, 0d, ref workX, 1 + i * ldx + xBase, 1);
+                    pipeline.MultiplyMatrixVector(noTrans, rows - i, i - 1, -1d, workX, i + 1 + ldx + xBase, ldx, workX, 1 + i * ldx + xBase, 1, 1d, ref workX, i + 1 + i * ldx + xBase, 1);
                     scaler.ScaleValues(rows - i, tauP[i + pBase], ref workX, i + 1 + i * ldx + xBase, 1);
                 }
             }
@@ -143,32 +143,32 @@ internal sealed class BandSolver {
         // In the wide case a row reflector comes first, then a column reflector that starts one
         // row below the diagonal. The roles of tauP and tauQ are swapped in order to match.
         for (int i = 1; i <= blockSize; i++) {
-            pipeline.mlc(noTrans, cols - i + 1, i - 1, -1d, workY, i + ldy + yBase, ldy, matrix, i + lda + aBase, lda, 1d, ref matrix, i + i * lda + aBase, lda);
-            pipeline.mlc(trans, i - 1, cols - i + 1, -1d, matrix, 1 + i * lda + aBase, lda, workX, i + ldx + xBase, ldx, 1d, ref matrix, i + i * lda + aBase, lda);
+            pipeline.MultiplyMatrixVector(noTrans, cols - i + 1, i - 1, -1d, workY, i + ldy + yBase, ldy, matrix, i + lda + aBase, lda, 1d, ref matrix, i + i * lda + aBase, lda);
+            pipeline.MultiplyMatrixVector(trans, i - 1, cols - i + 1, -1d, matrix, 1 + i * lda + aBase, lda, workX, i + ldx + xBase, ldx, 1d, ref matrix, i + i * lda + aBase, lda);
             solver.ryi(cols - i + 1, ref matrix[i + i * lda + aBase], ref matrix, i + Math.Min(i + 1, cols) * lda + aBase, lda, ref tauP[i + pBase]);
             diagonal[i + dBase] = matrix[i + i * lda + aBase];
             // On the last row there is no subdiagonal left to clear. Only the diagonal and tauP
             // are produced for it.
             if (i < rows) {
                 matrix[i + i * lda + aBase] = 1d;
-                pipeline.mlc(noTrans, rows - i, cols - i + 1, 1d, matrix, i + 1 + i * lda + aBase, lda, matrix, i + i * lda + aBase, lda, 0d, ref workX, i + 1 + i * ldx + xBase, 1);
-                pipeline.mlc(trans, cols - i + 1, i - 1, 1d, workY, i + ldy + yBase, ldy, matrix, i + i * lda + aBase, lda, 0d, ref workX, 1 + i * ldx + xBase, 1);
-                pipeline.mlc(noTrans, rows - i, i - 1, -1d, matrix, i + 1 + lda + aBase, lda, workX, 1 + i * ldx + xBase, 1, 1d, ref workX, i + 1 + i * ldx + xBase, 1);
-                pipeline.mlc(noTrans, i - 1, cols - i + 1, 1d, matrix, 1 + i * lda + aBase, lda, matrix, i + i * lda + aBase, lda, 0d, ref workX, 1 + i * ldx + xBase, 1);
-                pipeline.mlc(noTrans, rows - i, i - 1, -1d, workX, i + 1 + ldx + xBase, ldx, workX, 1 + i * ldx + xBase, 1, 1d, ref workX, i + 1 + i * ldx + xBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, rows - i, cols - i + 1, 1d, matrix, i + 1 + i * lda + aBase, lda, matrix, i + i * lda + aBase, lda, 0d, ref workX, i + 1 + i * ldx + xBase, 1);
+                pipeline.MultiplyMatrixVector(trans, cols - i + 1, i - 1, 1d, workY, i + ldy + yBase, ldy, matrix, i + i * lda + aBase, lda, 0d, ref workX, 1 + i * ldx + xBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, rows - i, i - 1, -1d, matrix, i + 1 + lda + aBase, lda, workX, 1 + i * ldx + xBase, 1, 1d, ref workX, i + 1 + i * ldx + xBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, i - 1, cols - i + 1, 1d, matrix, 1 + i * lda + aBase, lda, matrix, i + i * lda + aBase, lda, 0d, ref workX, 1 + i * ldx + xBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, rows - i, i - 1, -1d, workX, i + 1 + ldx + xBase, ldx, workX, 1 + i * ldx + xBase, 1, 1d, ref workX, i + 1 + i * ldx + xBase, 1);
                 scaler.ScaleValues(rows - i, tauP[i + pBase], ref workX, i + 1 + i * ldx + xBase, 1);
-                pipeline.mlc(noTrans, rows - i, i - 1, -1d, matrix, i + 1 + lda + aBase, lda, workY, i + ldy + yBase, ldy, 1d, ref matrix, i + 1 + i * lda + aBase, 1);
-                pipeline.mlc(noTrans, rows - i, i, -1d, workX, i + 1 + ldx + xBase, ldx, matrix, 1 + i * lda + aBase, 1, 1d, ref matrix, i + 1 + i * lda + aBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, rows - i, i - 1, -1d, matrix, i + 1 + lda + aBase, lda, workY, i + ldy + yBase, ldy, 1d, ref matrix, i + 1 + i * lda + aBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, rows - i, i, -1d, workX, i + 1 + ldx + xBase, ldx, matrix, 1 + i * lda + aBase, 1, 1d, ref matrix, i + 1 + i * lda + aBase, 1);
                 // This reflector clears column i below row i + 1, so its beta belongs in
                 // offDiagonal rather than diagonal.
                 solver.ryi(rows - i, ref matrix[i + 1 + i * lda + aBase], ref matrix, Math.Min(i + 2, rows) + i * lda + aBase, 1, ref tauQ[i + qBase]);
                 offDiagonal[i + eBase] = matrix[i + 1 + i * lda + aBase];
                 matrix[i + 1 + i * lda + aBase] = 1d;
-                pipeline.mlc(trans, rows - i, cols - i, 1d, matrix, i + 1 + (i + 1) * lda + aBase, lda, matrix, i + 1 + i * lda + aBase, 1, 0d, ref workY, i + 1 + i * ldy + yBase, 1);
-                pipeline.mlc(trans, rows - i, i - 1, 1d, matrix, i + 1 + lda + aBase, lda, matrix, i + 1 + i * lda + aBase, 1, 0d, ref workY, 1 + i * ldy + yBase, 1);
-                pipeline.mlc(noTrans, cols - i, i - 1, -1d, workY, i + 1 + ldy + yBase, ldy, workY, 1 + i * ldy + yBase, 1, 1d, ref workY, i + 1 + i * ldy + yBase, 1);
-                pipeline.mlc(trans, rows - i, i, 1d, workX, i + 1 + ldx + xBase, ldx, matrix, i + 1 + i * lda + aBase, 1, 0d, ref workY, 1 + i * ldy + yBase, 1);
-                pipeline.mlc(trans, i, cols - i, -1d, matrix, 1 + (i + 1) * lda + aBase, lda, workY, 1 + i * ldy + yBase, 1, 1d, ref workY, i + 1 + i * ldy + yBase, 1);
+                pipeline.MultiplyMatrixVector(trans, rows - i, cols - i, 1d, matrix, i + 1 + (i + 1) * lda + aBase, lda, matrix, i + 1 + i * lda + aBase, 1, 0d, ref workY, i + 1 + i * ldy + yBase, 1);
+                pipeline.MultiplyMatrixVector(trans, rows - i, i - 1, 1d, matrix, i + 1 + lda + aBase, lda, matrix, i + 1 + i * lda + aBase, 1, 0d, ref workY, 1 + i * ldy + yBase, 1);
+                pipeline.MultiplyMatrixVector(noTrans, cols - i, i - 1, -1d, workY, i + 1 + ldy + yBase, ldy, workY, 1 + i * ldy + yBase, 1, 1d, ref workY, i + 1 + i * ldy + yBase, 1);
+                pipeline.MultiplyMatrixVector(trans, rows - i, i, 1d, workX, i + 1 + ldx + xBase, ldx, matrix, i + 1 + i * lda + aBase, 1, 0d, ref workY, 1 + i * ldy + yBase, 1);
+                pipeline.MultiplyMatrixVector(trans, i, cols - i, -1d, matrix, 1 + (i + 1) * lda + aBase, lda, workY, 1 + i * ldy + yBase, 1, 1d, ref workY, i + 1 + i * ldy + yBase, 1);
                 scaler.ScaleValues(cols - i, tauQ[i + qBase], ref workY, i + 1 + i * ldy + yBase, 1);
             }
         }
