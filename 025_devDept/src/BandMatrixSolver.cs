@@ -27,7 +27,7 @@ internal sealed class BandMatrixSolver
 		cel cel = new cel();
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		SettingsStore settings = new SettingsStore();
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		MeshBuffer meshBuffer = new MeshBuffer();
 		cdg cdg = new cdg();
 		rr rr = new rr();

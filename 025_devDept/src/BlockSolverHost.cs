@@ -28,7 +28,7 @@ sealed class BlockSolverHost {
 		BufferSet buffers = new BufferSet();
 		IntegerScaler scaler = new IntegerScaler();
 		ArrayScaler arrayScaler = new ArrayScaler();
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		SequenceBuilder sequence = new SequenceBuilder();
 		ColumnCopier copier = new ColumnCopier();

@@ -2,7 +2,7 @@ using System;
 
 internal sealed class ComputeEngine
 {
-	private ScratchBuffer scratch;
+	private WorkspaceBuffer scratch;
 
 	private EigenBisector bisector;
 
@@ -18,7 +18,7 @@ internal sealed class ComputeEngine
 
 	private IntegerScaler scaler;
 
-	public ComputeEngine(ScratchBuffer scratch, EigenBisector bisector, Evaluator3 evaluator, TriangularFiller filler, ErrorSink errors, WorkspaceAllocator allocator, SettingsStore settings, IntegerScaler scaler)
+	public ComputeEngine(WorkspaceBuffer scratch, EigenBisector bisector, Evaluator3 evaluator, TriangularFiller filler, ErrorSink errors, WorkspaceAllocator allocator, SettingsStore settings, IntegerScaler scaler)
 	{
 		this.scratch = scratch;
 		this.bisector = bisector;
@@ -32,7 +32,7 @@ internal sealed class ComputeEngine
 
 	public ComputeEngine()
 	{
-		ScratchBuffer scratchBuffer = new ScratchBuffer();
+		WorkspaceBuffer scratchBuffer = new WorkspaceBuffer();
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		SettingsStore settingsStore = new SettingsStore();
 		ErrorSink errorSink = new ErrorSink();

@@ -24,7 +24,7 @@ internal sealed class Decomposer
 	public Decomposer()
 	{
 		FirstLetterComparer comparer = new FirstLetterComparer();
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		ErrorSink errorSink = new ErrorSink();
 		ArrayScaler scaler = new ArrayScaler();
 		FloatingPointProbe probe = new FloatingPointProbe();

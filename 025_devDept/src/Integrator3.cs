@@ -1,13 +1,13 @@
 using System;
 internal sealed class Integrator3
 {
-	private ScratchBuffer scratchBuffer;
+	private WorkspaceBuffer scratchBuffer;
 	private Reducer reducer;
 	private RotationApplier rotationApplier;
 	private ErrorSink errorSink;
 	private Evaluator2 evaluator;
 	private BufferSet bufferSet;
-	public Integrator3(ScratchBuffer scratchBuffer, Reducer reducer, RotationApplier rotationApplier, ErrorSink errorSink, Evaluator2 evaluator, BufferSet bufferSet)
+	public Integrator3(WorkspaceBuffer scratchBuffer, Reducer reducer, RotationApplier rotationApplier, ErrorSink errorSink, Evaluator2 evaluator, BufferSet bufferSet)
 	{
 		this.scratchBuffer = scratchBuffer;
 		this.reducer = reducer;
@@ -18,7 +18,7 @@ internal sealed class Integrator3
 	}
 	public Integrator3()
 	{
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		Reducer reduce = new Reducer();
 		RotationApplier rotation = new RotationApplier();
 		ErrorSink sink = new ErrorSink();
@@ -320,7 +320,7 @@ internal sealed class Integrator3
 			}
 			// Deflated values go back to the tail of values. The count is zero when nothing
 			// deflated.
-			scratchBuffer.qcc(size - deflatedSize, sortedValues, deflatedSize + 1 + sortedBase, 1, ref values, deflatedSize + 1 + valuesBase, 1);
+			scratchBuffer.CopyVector(size - deflatedSize, sortedValues, deflatedSize + 1 + sortedBase, 1, ref values, deflatedSize + 1 + valuesBase, 1);
 			sortedValues[1 + sortedBase] = 0.0;
 			// sortedValues[2] keeps a magnitude of at least halfTolerance, so it never sits at
 			// zero.
@@ -357,9 +357,9 @@ internal sealed class Integrator3
 				weights[1 + weightsBase] = firstWeight;
 			}
 			// Only kept weights are copied back, while both rows are copied in full.
-			scratchBuffer.qcc(deflatedSize - 1, weightsWork, 2 + weightsWorkBase, 1, ref weights, 2 + weightsBase, 1);
-			scratchBuffer.qcc(size - 1, firstRowWork, 2 + firstRowWorkBase, 1, ref firstRow, 2 + firstRowBase, 1);
-			scratchBuffer.qcc(size - 1, lastRowWork, 2 + lastRowWorkBase, 1, ref lastRow, 2 + lastRowBase, 1);
+			scratchBuffer.CopyVector(deflatedSize - 1, weightsWork, 2 + weightsWorkBase, 1, ref weights, 2 + weightsBase, 1);
+			scratchBuffer.CopyVector(size - 1, firstRowWork, 2 + firstRowWorkBase, 1, ref firstRow, 2 + firstRowBase, 1);
+			scratchBuffer.CopyVector(size - 1, lastRowWork, 2 + lastRowWorkBase, 1, ref lastRow, 2 + lastRowBase, 1);
 		}
 	}
 }

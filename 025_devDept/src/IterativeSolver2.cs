@@ -33,7 +33,7 @@ internal sealed class IterativeSolver2
 		SettingsStore settings = new SettingsStore();
 		ScaledNormCalculator normCalculator = new ScaledNormCalculator();
 		ProblemData problemData = new ProblemData();
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		WorkspaceAllocator allocator = new WorkspaceAllocator();
 		StridedAxpy axpy = new StridedAxpy();
 		ArrayScaler scaler = new ArrayScaler();

@@ -682,7 +682,7 @@ internal sealed class ComputeServices
         SettingsStore settings = new SettingsStore();
         ScaledNormCalculator normCalculator = new ScaledNormCalculator();
         ErrorSink errorSink = new ErrorSink();
-        ScratchBuffer scratch = new ScratchBuffer();
+        WorkspaceBuffer scratch = new WorkspaceBuffer();
         FactorizationHelper factorization = new FactorizationHelper();
         cdg rotations = new cdg();
         aid vectorOps = new aid();

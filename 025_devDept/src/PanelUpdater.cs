@@ -29,7 +29,7 @@ internal sealed class PanelUpdater
 		HypotHelper hypot = new HypotHelper();
 		NormHelper norms = new NormHelper();
 		ArrayScaler scaler = new ArrayScaler();
-		ScratchBuffer buffer = new ScratchBuffer();
+		WorkspaceBuffer buffer = new WorkspaceBuffer();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		CharMatcher matcher = new CharMatcher();
 		Pipeline pipeline = new Pipeline(comparer, sink);

@@ -18,7 +18,7 @@ internal sealed class SeriesApplier
 		PrecisionHelper precision = new PrecisionHelper();
 		ArrayScaler scaler = new ArrayScaler();
 		StridedAxpy axpy = new StridedAxpy();
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		EdgeTable edges = new EdgeTable(settings);
 		SeriesSolver series = new SeriesSolver(settings);
 		VertexTable vertices = new VertexTable(settings);

@@ -9,7 +9,7 @@ internal sealed class SolverPipeline
 
     private SettingsStore settings;
     private IntegerScaler scaler;
-    private ScratchBuffer scratch;
+    private WorkspaceBuffer scratch;
     private MatrixMultiplier multiplier;
     private Multiplier blockCopier;
     private EigenBisector bisector;
@@ -20,7 +20,7 @@ internal sealed class SolverPipeline
 
     #region constructors
 
-    public SolverPipeline(SettingsStore settings, IntegerScaler scaler, ScratchBuffer scratch, MatrixMultiplier multiplier, Multiplier blockCopier, EigenBisector bisector, Evaluator3 evaluator, ErrorSink errors)
+    public SolverPipeline(SettingsStore settings, IntegerScaler scaler, WorkspaceBuffer scratch, MatrixMultiplier multiplier, Multiplier blockCopier, EigenBisector bisector, Evaluator3 evaluator, ErrorSink errors)
     {
         this.settings = settings;
         this.scaler = scaler;
@@ -36,7 +36,7 @@ internal sealed class SolverPipeline
     {
         SettingsStore settings = new SettingsStore();
         IntegerScaler scaler = new IntegerScaler();
-        ScratchBuffer scratch = new ScratchBuffer();
+        WorkspaceBuffer scratch = new WorkspaceBuffer();
         FirstLetterComparer comparer = new FirstLetterComparer();
         ErrorSink errors = new ErrorSink();
         Settings3 options = new Settings3();
@@ -122,10 +122,10 @@ internal sealed class SolverPipeline
         if (k == 1)
         {
             d[1 + dBase] = Math.Abs(z[1 + zBase]);
-            this.scratch.Copy(m, vt2, 1 + ldvt2 + vt2Base, ldvt2, ref vt, 1 + ldvt + vtBase, ldvt);
+            this.scratch.CopyVector(m, vt2, 1 + ldvt2 + vt2Base, ldvt2, ref vt, 1 + ldvt + vtBase, ldvt);
             if (z[1 + zBase] > 0d)
             {
-                this.scratch.Copy(n, u2, 1 + ldu2 + u2Base, 1, ref u, 1 + ldu + uBase, 1);
+                this.scratch.CopyVector(n, u2, 1 + ldu2 + u2Base, 1, ref u, 1 + ldu + uBase, 1);
                 return;
             }
             for (int i = 1; i <= n; i++)
@@ -138,7 +138,7 @@ internal sealed class SolverPipeline
 
         // The original z is kept in the first column of q before scaling, because it later
         // supplies the sign of the recomputed z.
-        this.scratch.Copy(k, z, zOffset, 1, ref q, qOffset, 1);
+        this.scratch.CopyVector(k, z, zOffset, 1, ref q, qOffset, 1);
         double rho = this.scaler.Norm(k, z, zOffset, 1);
         this.bisector.Scale(StringLookup.GetString(1159766033), 0, 0, rho, 1d, k, 1, ref z, zOffset, k, ref info);
         // The square is taken only after Scale has used the unsquared norm.
@@ -220,7 +220,7 @@ internal sealed class SolverPipeline
                 this.blockCopier.CopyMatrix(StringLookup.GetString(1159766119), nl, k, u2, u2Offset, ldu2, ref u, uOffset, ldu);
             }
             // Row nl + 1 of the result is the first row of q.
-            this.scratch.Copy(k, q, 1 + ldq + qBase, ldq, ref u, nlp1 + ldu + uBase, ldu);
+            this.scratch.CopyVector(k, q, 1 + ldq + qBase, ldq, ref u, nlp1 + ldu + uBase, ldu);
             ktemp = 2 + ctot[1 + ctotBase];
             ctemp = ctot[2 + ctotBase] + ctot[3 + ctotBase];
             this.multiplier.Multiply(StringLookup.GetString(1159766508), StringLookup.GetString(1159766508), nr, k, ctemp, 1d, u2, nlp2 + ktemp * ldu2 + u2Base, ldu2, q, ktemp + ldq + qBase, ldq, 0d, ref u, nlp2 + ldu + uBase, ldu);

@@ -2,7 +2,7 @@ using System;
 
 internal sealed class SpectralSolver
 {
-	private ScratchBuffer scratch;
+	private WorkspaceBuffer scratch;
 
 	private MatrixMultiplier multiplier;
 
@@ -12,7 +12,7 @@ internal sealed class SpectralSolver
 
 	private ErrorSink errorSink;
 
-	public SpectralSolver(ScratchBuffer scratchBuffer, MatrixMultiplier matrixMultiplier, SubproblemSolver solver, TreeBuilder builder, ErrorSink sink)
+	public SpectralSolver(WorkspaceBuffer scratchBuffer, MatrixMultiplier matrixMultiplier, SubproblemSolver solver, TreeBuilder builder, ErrorSink sink)
 	{
 		scratch = scratchBuffer;
 		multiplier = matrixMultiplier;
@@ -23,7 +23,7 @@ internal sealed class SpectralSolver
 
 	public SpectralSolver()
 	{
-		ScratchBuffer buffer = new ScratchBuffer();
+		WorkspaceBuffer buffer = new WorkspaceBuffer();
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		ErrorSink sink = new ErrorSink();
 		SettingsStore settings = new SettingsStore();
@@ -144,7 +144,7 @@ internal sealed class SpectralSolver
 			for (int node = 1; node <= nodeCount; node++)
 			{
 				int center = iwork[inodeStart + node - 1 + iworkShift];
-				scratch.CopyRows(rhsCount, b, center + ldb + bShift, ldb, ref bx, center + ldbx + bxShift, ldbx);
+				scratch.CopyVector(rhsCount, b, center + ldb + bShift, ldb, ref bx, center + ldbx + bxShift, ldbx);
 			}
 			// position starts one past the last node index and is decremented before use. Nodes
 			// are therefore visited in reverse storage order, and k, c, s and givptr have to be

@@ -4,14 +4,14 @@ internal sealed class SplineSolverContext
 {
 	SettingsStore _settings;
 	NormCalculator _normCalculator;
-	ScratchBuffer _scratchBuffer;
+	WorkspaceBuffer _scratchBuffer;
 	MatrixMultiplier _multiplier;
 	MatrixCopier _matrixCopier;
 	RootFinder _rootFinder;
 	TriangularFiller _filler;
 	ErrorSink _errorSink;
 
-	public SplineSolverContext(SettingsStore settings, NormCalculator normCalculator, ScratchBuffer scratchBuffer, MatrixMultiplier multiplier, MatrixCopier matrixCopier, RootFinder rootFinder, TriangularFiller filler, ErrorSink errorSink)
+	public SplineSolverContext(SettingsStore settings, NormCalculator normCalculator, WorkspaceBuffer scratchBuffer, MatrixMultiplier multiplier, MatrixCopier matrixCopier, RootFinder rootFinder, TriangularFiller filler, ErrorSink errorSink)
 	{
 		_settings = settings;
 		_normCalculator = normCalculator;
@@ -27,7 +27,7 @@ internal sealed class SplineSolverContext
 	{
 		SettingsStore settings = new SettingsStore();
 		NormCalculator normCalculator = new NormCalculator();
-		ScratchBuffer scratchBuffer = new ScratchBuffer();
+		WorkspaceBuffer scratchBuffer = new WorkspaceBuffer();
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		ErrorSink errorSink = new ErrorSink();
 		ToleranceSettings tolerances = new ToleranceSettings();
@@ -110,8 +110,8 @@ internal sealed class SplineSolverContext
 			{
 				// The old weights are saved to scratch for their signs, then the first row of
 				// vectors is loaded into weights.
-				_scratchBuffer.Copy(count, weights, weightsOffset, 1, ref scratch, scratchOffset, 1);
-				_scratchBuffer.Copy(count, vectors, vectorsOffset, leading + 1, ref weights, weightsOffset, 1);
+				_scratchBuffer.CopyVector(count, weights, weightsOffset, 1, ref scratch, scratchOffset, 1);
+				_scratchBuffer.CopyVector(count, vectors, vectorsOffset, leading + 1, ref weights, weightsOffset, 1);
 
 				for (int col = 1; col <= count; col++)
 				{

@@ -29,7 +29,7 @@ internal sealed class TransformKernelHost
 	{
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		ErrorSink errorSink;
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		errorSink = new ErrorSink();
 		SettingsStore store = new SettingsStore();
 		Pipeline pipeline;

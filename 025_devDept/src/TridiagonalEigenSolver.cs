@@ -9,7 +9,7 @@ internal sealed class TridiagonalEigenSolver
     private FactorizationHelper factorizationHelper;
     private Evaluator2 evaluator;
     private BufferSet bufferSet;
-    private ScratchBuffer scratchBuffer;
+    private WorkspaceBuffer scratchBuffer;
     private Multiplier multiplier;
     private Reducer reducer;
     private RotationApplier rotationApplier;
@@ -19,7 +19,7 @@ internal sealed class TridiagonalEigenSolver
     private int[] typeCounts = new int[4];
     private int[] typeStarts = new int[4];
 
-    public TridiagonalEigenSolver(FactorizationHelper factorizationHelper, Evaluator2 evaluator, BufferSet bufferSet, ScratchBuffer scratchBuffer, Multiplier multiplier, Reducer reducer, RotationApplier rotationApplier, ArrayScaler arrayScaler, ErrorSink errorSink)
+    public TridiagonalEigenSolver(FactorizationHelper factorizationHelper, Evaluator2 evaluator, BufferSet bufferSet, WorkspaceBuffer scratchBuffer, Multiplier multiplier, Reducer reducer, RotationApplier rotationApplier, ArrayScaler arrayScaler, ErrorSink errorSink)
     {
         this.factorizationHelper = factorizationHelper;
         this.evaluator = evaluator;
@@ -42,7 +42,7 @@ internal sealed class TridiagonalEigenSolver
         FirstLetterComparer comparer = new FirstLetterComparer();
         SettingsStore store = new SettingsStore();
         BufferSet buffers = new BufferSet();
-        ScratchBuffer scratch = new ScratchBuffer();
+        WorkspaceBuffer scratch = new WorkspaceBuffer();
         Reducer reducerInstance = new Reducer();
         RotationApplier rotation = new RotationApplier();
         ArrayScaler scaler = new ArrayScaler();
@@ -164,14 +164,14 @@ internal sealed class TridiagonalEigenSolver
             for (j = 1; j <= n; j++)
             {
                 i = index[j + indexBase];
-                scratchBuffer.qcc(n, q, 1 + i * ldq + qBase, 1, ref q2, iq2 + q2Base, 1);
+                scratchBuffer.CopyVector(n, q, 1 + i * ldq + qBase, 1, ref q2, iq2 + q2Base, 1);
                 dLambda[j + dLambdaBase] = d[i + dBase];
                 iq2 += n;
             }
             // q2 holds n packed columns with leading dimension n. They go back into q with leading
             // dimension ldq.
             multiplier.advv(StringLookup.GetString(1159766017), n, n, q2, q2Offset, n, ref q, qOffset, ldq);
-            scratchBuffer.qcc(n, dLambda, dLambdaOffset, 1, ref d, dOffset, 1);
+            scratchBuffer.CopyVector(n, dLambda, dLambdaOffset, 1, ref d, dOffset, 1);
             return;
         }
 
@@ -322,7 +322,7 @@ internal sealed class TridiagonalEigenSolver
         for (j = 1; j <= typeCounts[0]; j++)
         {
             int js = index[i + indexBase];
-            scratchBuffer.qcc(n1, q, 1 + js * ldq + qBase, 1, ref q2, iq1 + q2Base, 1);
+            scratchBuffer.CopyVector(n1, q, 1 + js * ldq + qBase, 1, ref q2, iq1 + q2Base, 1);
             // z is reused to hold d values in grouped order; the kept z weights were already saved
             // in w.
             z[i + zBase] = d[js + dBase];
@@ -332,8 +332,8 @@ internal sealed class TridiagonalEigenSolver
         for (j = 1; j <= typeCounts[1]; j++)
         {
             int js = index[i + indexBase];
-            scratchBuffer.qcc(n1, q, 1 + js * ldq + qBase, 1, ref q2, iq1 + q2Base, 1);
-            scratchBuffer.qcc(n2, q, n1 + 1 + js * ldq + qBase, 1, ref q2, iq2 + q2Base, 1);
+            scratchBuffer.CopyVector(n1, q, 1 + js * ldq + qBase, 1, ref q2, iq1 + q2Base, 1);
+            scratchBuffer.CopyVector(n2, q, n1 + 1 + js * ldq + qBase, 1, ref q2, iq2 + q2Base, 1);
             z[i + zBase] = d[js + dBase];
             i++;
             iq1 += n1;
@@ -342,7 +342,7 @@ internal sealed class TridiagonalEigenSolver
         for (j = 1; j <= typeCounts[2]; j++)
         {
             int js = index[i + indexBase];
-            scratchBuffer.qcc(n2, q, n1 + 1 + js * ldq + qBase, 1, ref q2, iq2 + q2Base, 1);
+            scratchBuffer.CopyVector(n2, q, n1 + 1 + js * ldq + qBase, 1, ref q2, iq2 + q2Base, 1);
             z[i + zBase] = d[js + dBase];
             i++;
             iq2 += n2;
@@ -352,7 +352,7 @@ internal sealed class TridiagonalEigenSolver
         for (j = 1; j <= typeCounts[3]; j++)
         {
             int js = index[i + indexBase];
-            scratchBuffer.qcc(n, q, 1 + js * ldq + qBase, 1, ref q2, iq2 + q2Base, 1);
+            scratchBuffer.CopyVector(n, q, 1 + js * ldq + qBase, 1, ref q2, iq2 + q2Base, 1);
             iq2 += n;
             z[i + zBase] = d[js + dBase];
             i++;
@@ -360,7 +360,7 @@ internal sealed class TridiagonalEigenSolver
 
         // Move the deflated eigenvectors and eigenvalues back into place.
         multiplier.advv(StringLookup.GetString(1159766017), n, typeCounts[3], q2, iq1 + q2Base, n, ref q, 1 + (k + 1) * ldq + qBase, ldq);
-        scratchBuffer.qcc(n - k, z, k + 1 + zBase, 1, ref d, k + 1 + dBase, 1);
+        scratchBuffer.CopyVector(n - k, z, k + 1 + zBase, 1, ref d, k + 1 + dBase, 1);
 
         for (j = 1; j <= 4; j++)
         {

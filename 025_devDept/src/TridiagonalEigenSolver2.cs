@@ -1,12 +1,12 @@
 sealed class TridiagonalEigenSolver2 {
-	ScratchBuffer scratchBuffer;
+	WorkspaceBuffer scratchBuffer;
 	GivensRotator givensRotator;
 	EigenBisector eigenBisector;
 	VectorRefiner vectorRefiner;
 	ZeroNormHandler zeroNormHandler;
 	ErrorSink errorSink;
 	Evaluator2 evaluator;
-	public TridiagonalEigenSolver2(ScratchBuffer scratch, GivensRotator rotator, EigenBisector bisector, VectorRefiner refiner, ZeroNormHandler zeroNorm, ErrorSink errors, Evaluator2 eval) {
+	public TridiagonalEigenSolver2(WorkspaceBuffer scratch, GivensRotator rotator, EigenBisector bisector, VectorRefiner refiner, ZeroNormHandler zeroNorm, ErrorSink errors, Evaluator2 eval) {
 		scratchBuffer = scratch;
 		givensRotator = rotator;
 		eigenBisector = bisector;
@@ -16,7 +16,7 @@ sealed class TridiagonalEigenSolver2 {
 		evaluator = eval;
 	}
 	public TridiagonalEigenSolver2() {
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		GivensRotator rotator = new GivensRotator();
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		SettingsStore settings = new SettingsStore();
@@ -103,8 +103,8 @@ sealed class TridiagonalEigenSolver2 {
 		// so that the squares stay within range.
 		scaleLimit = System.Math.Sqrt(epsilon / safeMinimum);
 		// Interleaves the entries with stride 2, so for n = 3 work[1..5] holds d1, e1, d2, e2, d3.
-		scratchBuffer.qcc(n, diagonal, diagonalOffset, 1, ref work, 1 + workBase, 2);
-		scratchBuffer.qcc(n - 1, offDiagonal, offDiagonalOffset, 1, ref work, 2 + workBase, 2);
+		scratchBuffer.CopyVector(n, diagonal, diagonalOffset, 1, ref work, 1 + workBase, 2);
+		scratchBuffer.CopyVector(n - 1, offDiagonal, offDiagonalOffset, 1, ref work, 2 + workBase, 2);
 		eigenBisector.oww(StringLookup.GetString(1159766033), 0, 0, maxValue, scaleLimit, 2 * n - 1, 1, ref work, workOffset, 2 * n - 1, ref status);
 		for (i = 1; i <= 2 * n - 1; i++) {
 			work[i + workBase] = System.Math.Pow(work[i + workBase], 2d);

@@ -406,7 +406,7 @@ internal sealed class BlockUpdater
 {
 	private FirstLetterComparer comparer;
 
-	private ScratchBuffer scratch;
+	private WorkspaceBuffer scratch;
 
 	private MatrixMultiplier multiplier;
 
@@ -414,7 +414,7 @@ internal sealed class BlockUpdater
 
 	private ErrorSink errors;
 
-	public BlockUpdater(FirstLetterComparer comparer, ScratchBuffer scratch, MatrixMultiplier multiplier, TriangularKernel triangular, ErrorSink errors)
+	public BlockUpdater(FirstLetterComparer comparer, WorkspaceBuffer scratch, MatrixMultiplier multiplier, TriangularKernel triangular, ErrorSink errors)
 	{
 		this.comparer = comparer;
 		this.scratch = scratch;
@@ -426,7 +426,7 @@ internal sealed class BlockUpdater
 	public BlockUpdater()
 	{
 		FirstLetterComparer comparer = new FirstLetterComparer();
-		ScratchBuffer scratch = new ScratchBuffer();
+		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		ErrorSink errors = new ErrorSink();
 		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errors);
 		TriangularKernel triangular = new TriangularKernel(comparer, errors);
@@ -498,7 +498,7 @@ internal sealed class BlockUpdater
 			// stay in this order.
 			while (col <= count)
 			{
-				this.scratch.qcc(cols, target, col + targetStride + targetShift, targetStride, ref work, 1 + col * workStride + workShift, 1);
+				this.scratch.CopyVector(cols, target, col + targetStride + targetShift, targetStride, ref work, 1 + col * workStride + workShift, 1);
 				col++;
 			}
 			if (tail > 0)
@@ -530,7 +530,7 @@ internal sealed class BlockUpdater
 			col = 1;
 			while (col <= count)
 			{
-				this.scratch.qcc(rows, target, 1 + col * targetStride + targetShift, 1, ref work, 1 + col * workStride + workShift, 1);
+				this.scratch.CopyVector(rows, target, 1 + col * targetStride + targetShift, 1, ref work, 1 + col * workStride + workShift, 1);
 				col++;
 			}
 			if (tail > 0)
