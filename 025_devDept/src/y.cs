@@ -434,7 +434,7 @@ internal sealed class UsageLimitCollection : ContainerBase
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public LicenseEntry2 this[int index] { get { return AsList()[index] as LicenseEntry2; } set { AsList()[index] = value; } }
 
-    protected override void OnCollectionChanged(CollectionChangeArgs e)
+    protected override void OnChanging(CollectionChangeArgs e)
     {
         LicenseEntry2 l = e.GetElement() as LicenseEntry2;
 
@@ -450,7 +450,7 @@ internal sealed class UsageLimitCollection : ContainerBase
         else if (e.GetChangeAction() == CollectionChangeAction.Remove)
             l.dje_zDRSJ3UC9_ejd = null;
 
-        base.OnCollectionChanged(e);
+        base.OnChanging(e);
     }
 
     public void AddLicenseEntry(LicenseEntry2 item) { AsList().Add(item); }
