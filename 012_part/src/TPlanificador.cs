@@ -1,4 +1,5 @@
 using devDept.Eyeshot;
+using devDept.Eyeshot.Control;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using System.Collections.Generic;
@@ -9,8 +10,8 @@ public class TPlanificador
     Design modelo;
     public TPlanificador()
     {
-        devDept.LicenseManager.Unlock(typeof(devDept.Eyeshot.Workspace), "EYESHOT-LICENSE-KEY-1");
-        devDept.LicenseManager.Unlock(typeof(devDept.Eyeshot.Workspace), "EYESHOT-LICENSE-KEY-2");
+        devDept.LicenseManager.Unlock(typeof(devDept.Eyeshot.Control.Workspace), "EYESHOT-LICENSE-KEY-1");
+        devDept.LicenseManager.Unlock(typeof(devDept.Eyeshot.Control.Workspace), "EYESHOT-LICENSE-KEY-2");
         CriaModelo();
     }
 

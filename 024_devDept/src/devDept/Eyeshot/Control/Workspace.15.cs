@@ -21,6 +21,7 @@ using devDept.Serialization;
 
 namespace devDept.Eyeshot.Control
 {
+	using Cursor = System.Windows.Forms.Cursor;
 	/// <summary>
 	/// Base class to handling Workspaces.
 	/// </summary>

@@ -18,6 +18,7 @@ using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {
+	using Cursor = System.Windows.Forms.Cursor;
 	public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager
 	{
 		#region Methods

@@ -2,7 +2,7 @@ using devDept.Diagnostic;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Control.Mouse3D;
 using devDept.Geometry;
-using devDept.Geometry.Utility;
+using static devDept.Geometry.Utility;
 using devDept.Graphics;
 using System;
 using System.Collections.Generic;

@@ -213,7 +213,7 @@ namespace devDept.Eyeshot.Control
                         
                         GfxRenderer.SetColorWireframe(Color.White);
                         
-                        DrawForSelectionParams drawForSelectionParams = new DrawForSelectionParams(vp, blocks, sp)
+                        GfxDrawForSelectionParams drawForSelectionParams = new GfxDrawForSelectionParams(vp, blocks, sp)
                         {
                             LineWeightFactor = 0f,
                             Attributes = new GfxAttributesWire(Layers),
@@ -399,7 +399,7 @@ namespace devDept.Eyeshot.Control
                             // Scoped selection applies only when a block is being edited (the
                             // stack is non-empty), surfaces are rendered, and this is not an
                             // internal G-buffer pass.
-                            if (((DrawForSelectionParams)myParams.DrawParams).InternalSelection == false && BlockReferenceStack != null && BlockReferenceStack.Count != 0 && renderSurfaces)
+                            if (((GfxDrawForSelectionParams)myParams.DrawParams).InternalSelection == false && BlockReferenceStack != null && BlockReferenceStack.Count != 0 && renderSurfaces)
                             {
                                 GfxRenderer.SetColorWireframe(Color.White);
 
@@ -415,7 +415,7 @@ namespace devDept.Eyeshot.Control
                         // This restore must run after DrawForSelection, so the draw sees the
                         // unlocked state and the caller sees the original.
                         Layers[0].Locked = layerLocked;
-                        idItemsMap = ((DrawForSelectionParams)myParams.DrawParams).IdItemsMap;
+                        idItemsMap = ((GfxDrawForSelectionParams)myParams.DrawParams).IdItemsMap;
 
                         GfxRenderer.LockShaders(false);
                     
@@ -524,7 +524,7 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         /// <param name="data">Contains information about the items that should be drawn.</param>
         /// <param name="item">The <see cref="ISelectableItem"/> to pick.</param>
-        public void SetColorDrawForSelectionAndUpdateIdItemsMap<T>(DrawForSelectionParams data, ISelectableItem item, int partIndex = -1, int shellIndex = -1)
+        public void SetColorDrawForSelectionAndUpdateIdItemsMap<T>(GfxDrawForSelectionParams data, ISelectableItem item, int partIndex = -1, int shellIndex = -1)
            where T : SelectedItem, new()
         {
             // The colour is set before the map entry is added, so the id and the drawn pixels
@@ -571,7 +571,7 @@ namespace devDept.Eyeshot.Control
         {
             GfxAttributesWire defaultAttributes = (GfxAttributesWire)myParams.DrawParams.Attributes.Clone();
 
-            DrawForSelectionParams drawParams = (DrawForSelectionParams)myParams.DrawParams;
+            GfxDrawForSelectionParams drawParams = (GfxDrawForSelectionParams)myParams.DrawParams;
             
             Stack<BlockReference> parentsStack = GetSelectionParents(drawParams);
 
@@ -624,7 +624,7 @@ namespace devDept.Eyeshot.Control
             EndBufferedLines();
         }
 
-        private Stack<BlockReference> GetSelectionParents(DrawForSelectionParams drawParams)
+        private Stack<BlockReference> GetSelectionParents(GfxDrawForSelectionParams drawParams)
         {
             // Leaf selection judges selectability against the full nesting chain. Otherwise the
             // workspace's current parents are used.

@@ -56,7 +56,7 @@ namespace devDept.Eyeshot.Control
                 }
             }
 
-            DrawForSelectionParams wp = (DrawForSelectionParams)myParams.DrawParams;
+            GfxDrawForSelectionParams wp = (GfxDrawForSelectionParams)myParams.DrawParams;
             // Inside a block-reference scope, an entity only gets its own pick colour if it is in
             // scope. In non-leaf mode it must also sit at the current scope depth (Parents.Count
             // equal to BlockReferenceStack.Count); in leaf mode it must not be a block reference.

@@ -18,6 +18,8 @@ using System.Windows.Forms;
 using static devDept.Eyeshot.Environment;
 #pragma warning disable CA1416
 namespace devDept.Eyeshot.Control;
+using Cursor = System.Windows.Forms.Cursor;
+using PaperSize = System.Drawing.Printing.PaperSize;
 
 public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager
 {
@@ -734,13 +736,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 	}
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private ToolStripMenuItem PanMenuItem;
-
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private ToolStripMenuItem Mouse3DMenuItem;
-
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private ToolStripMenuItem AutoCenterMenuItem;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private ToolStripMenuItem CenterNeverShowMenuItem;
@@ -755,16 +751,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 	private ToolStripMenuItem LockHorizonMenuItem;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private Document document;
-
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	internal CpcState2 CpcState;
-
-	public Mouse3DSettings Mouse3D { get; set; }
-
-	public Document Document => document;
-
-	public int PickBoxSize { get; set; }
+	private Document afum;
 
 	private SelectedItem[] GetSelectedItems(int[] indices, Dictionary<int, SelectedItem> items)
 	{
@@ -830,7 +817,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		// Labels are copied before the document. They come from this workspace's active viewport
 		// only.
 		CopyLabelsTo(destination);
-		document.CopyTo(destination.document, replaceRootBlock, keepTessellation);
+		afum.CopyTo(destination.afum, replaceRootBlock, keepTessellation);
 	}
 
 	private protected void CopyLabelsTo(Workspace destination)
@@ -853,7 +840,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		// Open blocks are closed, keeping the root, before purging, so nothing being edited refers
 		// to blocks the purge removes.
 		ResetOpenBlocks(keepRootBlock: true);
-		document.Purge();
+		afum.Purge();
 	}
 
 	[Category("Workspace - Printing")]

@@ -9,15 +9,11 @@ using devDept.Eyeshot.Entities;
 using devDept.Graphics;
 using devDept.Serialization;
 using devDept.Eyeshot.Translators;
-using devDept.NativeInterface;
-using devDept.Eyeshot.Shaders;
-using devDept.Eyeshot.Headless;
 using System.Runtime.InteropServices.ComTypes;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Linq;
 using System.Drawing.Drawing2D;
-using devDept.Text;
 using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control

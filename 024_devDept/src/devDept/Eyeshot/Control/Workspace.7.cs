@@ -2,18 +2,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
-using devDept.Graphics.ThreeD;
 using System.Drawing.Design;
 using devDept.Serialization;
 using PlaneEquation = devDept.Geometry.PlaneEquation;
 using devDept.Graphics;
 using System.Collections;
-using devDept.Geometry.SurfaceCases;
 using System.Diagnostics;
-using devDept.Collections.Generic;
 using System.Linq;
-using devDept.Eyeshot.Controls.Utils;
-using devDept.Threading.Tasks;
 using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control

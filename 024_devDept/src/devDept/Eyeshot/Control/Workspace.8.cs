@@ -308,47 +308,47 @@ namespace devDept.Eyeshot.Control
 		    return ent.entityNature == entityNatureType.Mesh || ent.entityNature == entityNatureType.Surface || ent.entityNature == entityNatureType.ReferenceMesh;
 	    }
 
-	    internal static void DrawSelectionPass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionPass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelection(drawForSelectionParams);
 	    }
 
-	    internal static void DrawSelectionFacesPass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionFacesPass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelectionFaces(drawForSelectionParams);
 	    }
 
-	    internal static void DrawSelectionEdgesPass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionEdgesPass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelectionEdges(drawForSelectionParams);
 	    }
 
-	    internal static void DrawSelectionVerticesPass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionVerticesPass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelectionVertices(drawForSelectionParams);
 	    }
 
-	    internal static void DrawSelectionSubCurvesPass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionSubCurvesPass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelectionSubCurves(drawForSelectionParams);
 	    }
 
-	    internal static void DrawSelectionSubContoursPass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionSubContoursPass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelectionSubContours(drawForSelectionParams);
 	    }
 
-	    internal static void DrawSelectionSketchPointsPass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionSketchPointsPass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelectionSketchPoints(drawForSelectionParams);
 	    }
 
-	    internal static void DrawSelectionSketchCurvesPass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionSketchCurvesPass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelectionSketchCurves(drawForSelectionParams);
 	    }
 
-	    internal static void DrawSelectionWireframePass(Entity entity, DrawForSelectionParams drawForSelectionParams)
+	    internal static void DrawSelectionWireframePass(Entity entity, GfxDrawForSelectionParams drawForSelectionParams)
 	    {
 		    entity.DrawForSelectionWireframe(drawForSelectionParams);
 	    }

@@ -8,7 +8,6 @@ using devDept.Diagnostic;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
-using Point = devDept.Geometry.Point;
 #endregion
 
 namespace devDept.Eyeshot.Control
@@ -55,7 +54,7 @@ namespace devDept.Eyeshot.Control
 		}
 
 		/// <inheritdoc />
-		protected private void DrawErrorPanel(Graphics graphics)
+		protected private void DrawErrorPanel(System.Drawing.Graphics graphics)
 		{
 			string systemText;
 			string commercialText;

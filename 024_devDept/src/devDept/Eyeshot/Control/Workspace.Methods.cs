@@ -11,7 +11,6 @@ using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Labels;
 using devDept.Geometry;
 using devDept.Graphics;
-using Point = devDept.Geometry.Point;
 using Timer = System.Timers.Timer;
 using System.Linq;
 #endregion

@@ -153,7 +153,7 @@ namespace devDept.Eyeshot.Control
         }
 
         /// <inheritdoc />
-        protected override void WndProc(ref Message m)
+        protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             if (ForwardMessage(m.Msg, m.LParam))
                 return;

@@ -7,3 +7,20 @@ namespace devDept.Eyeshot.Control
     /// </summary>
     internal delegate void WorkspaceDrawCallback(DrawEntitiesParams data);
 }
+
+namespace devDept.Eyeshot.Control
+{
+    /// <summary>
+    /// A selection drawing pass the workspace hands to block references to draw their content
+    /// in false colors.
+    /// </summary>
+    public delegate void WorkspaceDrawForSelectionCallback(DrawEntitiesParams data);
+}
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// Tells whether an entity lies in the screen region or frustum the data describes.
+    /// </summary>
+    public delegate bool IsInScreenDelegate(Entities.Entity entity, object data);
+}

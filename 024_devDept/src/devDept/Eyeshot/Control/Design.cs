@@ -1,0 +1,34 @@
+using devDept.Eyeshot.Entities;
+
+namespace devDept.Eyeshot.Control
+{
+    /// <summary>
+    /// The workspace for modelling in 3D: a <see cref="Workspace"/> that also edits sketches.
+    /// </summary>
+    public class Design : Workspace
+    {
+        public Design()
+        {
+            SketchManager = new SketchManager(this);
+        }
+
+        /// <summary>
+        /// Draws and edits the sketch being worked on.
+        /// </summary>
+        public SketchManager SketchManager { get; }
+
+        /// <summary>
+        /// The sketch being edited; null when none is.
+        /// </summary>
+        public SketchEntity CurrentSketch => ((ISketchManager)SketchManager).SketchEntity;
+
+        /// <summary>
+        /// Asks the licence manager for a licence of this workspace type under the serial number
+        /// the application unlocked with; the licence runtime throws when there is none.
+        /// </summary>
+        private protected override void ValidateRenderState()
+        {
+            devDept.LicenseManager.Unlock(typeof(Design), null);
+        }
+    }
+}
