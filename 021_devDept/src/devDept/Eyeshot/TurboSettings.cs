@@ -3,7 +3,7 @@ using System.Diagnostics;
 
 namespace devDept.Eyeshot
 {
-    public class TurboSettings
+    public class TurboSettings : ITurboSettings
     {
         #region Fields
 

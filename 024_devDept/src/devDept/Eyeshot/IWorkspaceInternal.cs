@@ -46,6 +46,7 @@ namespace devDept.Eyeshot
 		bool IsCloserVertex(Point3D pickP, double curMin, double newMin);
 		bool IsIsolated(IIsolateParams isolateParams, Entity entity);
 		bool IsSelectableForIsolation(IIsolateParams isolateParams, Entity entity);
+		bool IsRenderingContextValid();
 		bool IsRenderingContextValid(RenderContextBase renderContext);
 		bool IsRightToLeft();
 		bool IsSelected<T>(bool fromMask, T entityOrBlock, Entity parent);
@@ -84,7 +85,7 @@ namespace devDept.Eyeshot
 		void ResetNeededConvexHull();
 		void UpdateLayerNameForInternalElements(string layerName);
 
-		void FireSelectionChanged(SelectionChangedEventArgs e);
+		void FireSelectionChanged(Control.SelectionChangedEventArgs e);
 		void RaiseCameraMoveBegin(int viewportLayoutIndex);
 		void RaiseOnViewChanged(IViewport viewport, viewType view);
 

@@ -441,6 +441,34 @@ namespace devDept.Eyeshot.Control
 			return ComputeNonCurrentEntityColor(entity, entColor, isExploded, forceGray);
 		}
 
+		/// <summary>
+		/// The settings of the simplified drawing of complex scenes.
+		/// </summary>
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public TurboSettings Turbo { get; set; } = new TurboSettings();
+
+		ITurboSettings IWorkspace.Turbo => Turbo;
+
+		/// <summary>
+		/// The fast geometry of the block references being edited is built again on the next draw.
+		/// </summary>
+		void IWorkspaceInternal.ClearFrozenEntitiesTurboRepresentation()
+		{
+			foreach (var currentBlock in OpenBlockStack)
+			{
+				foreach (var currentBlockRefData in currentBlock.CurrentBlockReferencesData)
+				{
+					currentBlockRefData.InvalidateFastGeometry();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Only a Design has a sketch manager. Other workspaces report null.
+		/// </summary>
+		ISketchManager IWorkspaceInternal.SketchManager => (this as Design)?.SketchManager;
+
 		bool IWorkspaceInternal.IsRenderingContextValid()
 		{
 			return HasValidContext();

@@ -1,4 +1,3 @@
-using Eyeshot.Resources;
 using devDept.Geometry;
 using devDept.Graphics;
 using System;

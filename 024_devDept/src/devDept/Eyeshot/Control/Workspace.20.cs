@@ -12,6 +12,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using devDept.Serialization;
 using Point = System.Drawing.Point;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using devDept.Eyeshot.Entities;
 using Region = devDept.Eyeshot.Entities.Region;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using devDept.Eyeshot.Control.Labels;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {

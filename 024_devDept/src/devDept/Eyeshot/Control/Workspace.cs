@@ -277,7 +277,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private DoWorkEventHandler doWorkHandler;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private ProgressChangedEventHandler BackgroundProgress;
+		private System.ComponentModel.ProgressChangedEventHandler BackgroundProgress;
 		/// <summary>
 		/// Used when the translator's LoadAsync and SaveAsync methods are used.
 		/// </summary>
