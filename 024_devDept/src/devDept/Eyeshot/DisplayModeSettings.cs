@@ -8,7 +8,7 @@ namespace devDept.Eyeshot
 	/// How a display mode (wireframe, flat, shaded, rendered) draws edges, silhouettes and internal wires.
 	/// </summary>
 	[Serializable]
-	public class DisplayModeSettings
+	public class DisplayModeSettings : IDisplayModeSettings
 	{
 		public DisplayModeSettings() : this(true, edgeColorMethodType.SingleColor, Color.Black, 1f, 2f, silhouettesDrawingType.Never, false)
 		{

@@ -7,7 +7,7 @@ namespace devDept.Eyeshot
     /// Settings of the rendered display mode: those of the shaded mode, plus environment mapping,
     /// planar reflections and the quality of realistic shadows.
     /// </summary>
-    public class DisplayModeSettingsRendered : DisplayModeSettingsShaded
+    public class DisplayModeSettingsRendered : DisplayModeSettingsShaded, IDisplayModeSettingsRendered
     {
         public DisplayModeSettingsRendered()
         {

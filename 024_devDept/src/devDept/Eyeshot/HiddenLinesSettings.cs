@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// Settings of the hidden-lines display mode: lighting and coloring of faces, thickness and
     /// color of silhouettes, edges and wires, and how hidden lines are dashed.
     /// </summary>
-    public class HiddenLinesSettings
+    public class HiddenLinesSettings : IHiddenLinesSettings
     {
         public HiddenLinesSettings()
             : this(false, hiddenLinesColorMethodType.SingleColor, true, edgeColorMethodType.SingleColor, 2f, 1f, 1f, 1f, false, silhouettesDrawingType.LastFrame, false,

@@ -410,7 +410,7 @@ namespace devDept.Eyeshot.Control
             RenderContext.PopBlendState();
         }
 
-        internal bool IsViewportOrSelf(IUserInterfaceElementBase element, object activeElement)
+        internal bool IsViewportOrSelf(IUserInterfaceElement element, object activeElement)
 	    {
 	        // True for no element, for any viewport, or for the element that is currently active.
 	        return element == null || element is Viewport || activeElement == element;

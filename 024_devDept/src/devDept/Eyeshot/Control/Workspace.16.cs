@@ -379,7 +379,7 @@ namespace devDept.Eyeshot.Control
 			if (Viewports.Count == 0)
 				return;
 
-			afto = mouseInputType.Standard;
+			_mouseInputType = mouseInputType.Standard;
 			ToolAction = ActionMode;
 
 			ahje.gyb(e.Button);

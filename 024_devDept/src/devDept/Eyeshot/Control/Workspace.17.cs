@@ -761,7 +761,7 @@ namespace devDept.Eyeshot.Control
                 {
                     GetActiveViewport().afrx(true);
                 }
-                else if (afto == mouseInputType.Space)
+                else if (_mouseInputType == mouseInputType.Space)
                 {
                     return;
                 }

@@ -1,0 +1,27 @@
+namespace devDept.Eyeshot
+{
+    /// <summary>The display mode settings a workspace hands to the library's drawing code.</summary>
+    internal interface IDisplayModeSettings
+    {
+    }
+
+    /// <summary>The settings of the rendered display mode, as the library's drawing code sees them.</summary>
+    internal interface IDisplayModeSettingsRendered : IDisplayModeSettings
+    {
+    }
+
+    /// <summary>The hidden lines settings, as the library's drawing code sees them.</summary>
+    internal interface IHiddenLinesSettings
+    {
+    }
+
+    /// <summary>The bounding box settings, as the library's drawing code sees them.</summary>
+    internal interface IBoundingBoxSettings
+    {
+    }
+
+    /// <summary>The object manipulator of a workspace, as the library sees it.</summary>
+    internal interface IObjectManipulator
+    {
+    }
+}
