@@ -299,5 +299,12 @@ namespace devDept.Eyeshot
 		{
 			return new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
 		}
+
+		/// <summary>
+		/// Camera state a workspace shares among the cameras of its viewports.
+		/// </summary>
+		internal sealed class CameraSharedData
+		{
+		}
 	}
 }

@@ -15,6 +15,11 @@ namespace devDept.Graphics
 	public abstract class RenderContextBase : IDisposable
 	{
 		/// <summary>
+		/// Draws a scene from the state it is given, into whatever target the render context has bound.
+		/// </summary>
+		public delegate void drawSceneFuncDelegate(object state);
+
+		/// <summary>
 		/// Lights set by <see cref="UpdateActiveLights(LightSettings[])"/>; shaders and fixed-function
 		/// lighting read them.
 		/// </summary>

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot
+{
+	/// <summary>
+	/// The entities of a block (the model's entities are those of the root block), with the
+	/// bounding box around them.
+	/// </summary>
+	[Serializable]
+	public partial class EntityList : EyeshotDisposableCollection<Entity>
+	{
+		public EntityList()
+		{
+		}
+
+		/// <summary>
+		/// Minimum corner of the box around the entities; null until <see cref="UpdateBoundingBox"/>
+		/// found an entity with a box.
+		/// </summary>
+		public Point3D BoxMin { get; private set; }
+
+		/// <summary>
+		/// Maximum corner of the box around the entities; null until <see cref="UpdateBoundingBox"/>
+		/// found an entity with a box.
+		/// </summary>
+		public Point3D BoxMax { get; private set; }
+
+		/// <summary>
+		/// Size of the box around the entities; null while there is no box.
+		/// </summary>
+		public Size3D BoxSize => BoxMin == null || BoxMax == null ? null : new Size3D(BoxMin, BoxMax);
+
+		/// <summary>
+		/// Recomputes the box of every entity, then the box around them all. Entities without a
+		/// box are left out; with none left the box is null.
+		/// </summary>
+		public void UpdateBoundingBox()
+		{
+			Point3D min = null, max = null;
+			foreach (Entity ent in baseList)
+			{
+				ent.UpdateBoundingBox();
+				if (ent.BoxMin == null || ent.BoxMax == null)
+					continue;
+
+				if (min == null)
+				{
+					min = (Point3D)ent.BoxMin.Clone();
+					max = (Point3D)ent.BoxMax.Clone();
+					continue;
+				}
+
+				min.X = Math.Min(min.X, ent.BoxMin.X);
+				min.Y = Math.Min(min.Y, ent.BoxMin.Y);
+				min.Z = Math.Min(min.Z, ent.BoxMin.Z);
+				max.X = Math.Max(max.X, ent.BoxMax.X);
+				max.Y = Math.Max(max.Y, ent.BoxMax.Y);
+				max.Z = Math.Max(max.Z, ent.BoxMax.Z);
+			}
+
+			BoxMin = min;
+			BoxMax = max;
+		}
+
+		/// <summary>
+		/// Removes the entity at <paramref name="index"/> and frees its graphics resources, in the
+		/// workspace's render context when the list belongs to one that has it (so do the other
+		/// removals below; Clear keeps the entities whole).
+		/// </summary>
+		public override void RemoveAt(int index)
+		{
+			Entity ent = baseList[index];
+			MakeWorkspaceContextCurrent();
+			ent.Dispose();
+			baseList.RemoveAt(index);
+		}
+
+		/// <summary>
+		/// Removes <paramref name="count"/> entities from <paramref name="index"/> and frees their
+		/// graphics resources.
+		/// </summary>
+		public override void RemoveRange(int index, int count)
+		{
+			MakeWorkspaceContextCurrent();
+			for (int i = index + count - 1; i >= index; i--)
+				baseList[i].Dispose();
+
+			baseList.RemoveRange(index, count);
+		}
+
+		/// <summary>
+		/// Removes the entities that match and frees their graphics resources.
+		/// </summary>
+		public override int RemoveAll(Predicate<Entity> match)
+		{
+			MakeWorkspaceContextCurrent();
+			foreach (Entity ent in baseList.FindAll(match))
+				ent.Dispose();
+
+			return baseList.RemoveAll(match);
+		}
+
+		private void MakeWorkspaceContextCurrent()
+		{
+			IWorkspaceInternal workspace = aiko();
+			if (workspace != null && workspace.RenderContext != null)
+				workspace.RenderContext.MakeCurrent();
+		}
+
+		/// <summary>
+		/// Removes the entity at <paramref name="index"/>; the caller keeps it and its graphics
+		/// resources.
+		/// </summary>
+		internal void RemoveAtNoDispose(int index)
+		{
+			baseList.RemoveAt(index);
+		}
+	}
+}
