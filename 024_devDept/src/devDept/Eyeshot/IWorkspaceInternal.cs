@@ -6,6 +6,7 @@ using System.Text;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using devDept.Serialization;
 using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot

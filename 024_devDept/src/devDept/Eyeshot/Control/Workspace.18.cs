@@ -33,7 +33,7 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         internal BoundingBoxSettings GetBoundingBoxSettings()
         {
-            return boundingBox;
+            return boundingBoxSettings;
         }
 
         /// <summary>
@@ -43,9 +43,9 @@ namespace devDept.Eyeshot.Control
         {
             // The previous settings are disposed before being replaced. The new value must not be
             // null, since its parent is set right after.
-            boundingBox?.Dispose();
-            boundingBox = a;
-            boundingBox.ParentWorkspace = this;
+            boundingBoxSettings?.Dispose();
+            boundingBoxSettings = a;
+            boundingBoxSettings.ParentWorkspace = this;
             UpdateScene();
         }
         

@@ -36,8 +36,8 @@ namespace devDept.Eyeshot.Control
 		private ShaderParameters BuildReflectionParams(DrawSceneParams drawSceneParams)
         {
             // solid bounding box transformed
-            Point3D boxMin = boundingBox.Min;
-            Point3D boxMax = boundingBox.Max;
+            Point3D boxMin = boundingBoxSettings.Min;
+            Point3D boxMax = boundingBoxSettings.Max;
             Utility.GetBoundingBoxTransformed(null, boxMin, boxMax, out boxMin, out boxMax);
             // Distance from the reflection plane to the transformed box maximum. The shader uses
             // it to size the reflected scene.
