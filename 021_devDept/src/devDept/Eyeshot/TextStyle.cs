@@ -11,6 +11,11 @@ namespace devDept.Eyeshot
 	[Serializable]
 	public class TextStyle : ICloneable, ISerializable
 	{
+		/// <summary>
+		/// Name of the style a new model's texts use.
+		/// </summary>
+		public const string DefaultTextStyleName = "Default";
+
 		/// <param name="fontFamily">Name of the font family.</param>
 		/// <param name="fileName">Path of the font file; an SHX shape file makes an SHX style.</param>
 		/// <param name="style">Style of the characters.</param>

@@ -42,6 +42,11 @@ namespace devDept.Eyeshot
 			BlockKeyedCollection newBlocks = new BlockKeyedCollection();
 			newBlocks.AddRootBlock();
 			Blocks = newBlocks;
+
+			Layers.SetDocument(this);
+			TextStyles.SetDocument(this);
+			LineTypes.SetDocument(this);
+			HatchPatterns.SetDocument(this);
 		}
 
 		/// <summary>
@@ -71,6 +76,31 @@ namespace devDept.Eyeshot
 		/// Gets the model's own entities, those of the root block.
 		/// </summary>
 		public EntityList Entities => RootBlock.Entities;
+
+		/// <summary>
+		/// Gets the layers of the entities.
+		/// </summary>
+		public LayerKeyedCollection Layers { get; } = new LayerKeyedCollection();
+
+		/// <summary>
+		/// Gets the styles of the texts.
+		/// </summary>
+		public TextStyleKeyedCollection TextStyles { get; } = new TextStyleKeyedCollection();
+
+		/// <summary>
+		/// Gets the line types (dash patterns) of the entities.
+		/// </summary>
+		public LineTypeKeyedCollection LineTypes { get; } = new LineTypeKeyedCollection();
+
+		/// <summary>
+		/// Gets the hatch patterns of the hatches.
+		/// </summary>
+		public HatchPatternKeyedCollection HatchPatterns { get; } = new HatchPatternKeyedCollection();
+
+		/// <summary>
+		/// Gets or sets the factor every line type's dashes are scaled by.
+		/// </summary>
+		public double LineTypeScale { get; set; } = 1;
 
 		/// <summary>
 		/// Gets or sets the color of entities whose color comes from nowhere else.

@@ -9,6 +9,7 @@ namespace devDept.Eyeshot.Control
     {
         public Design()
         {
+            SetDocument2(new DesignDocument());
             SketchManager = new SketchManager(this);
         }
 
