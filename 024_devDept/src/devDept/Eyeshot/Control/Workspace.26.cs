@@ -451,14 +451,14 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 			return pair.Key;
 		}
 
-		internal bool IsCrossingFrustum(Entity entity, FrustumParams frustum)
+		internal bool IsCrossingFrustum(Entity entity, object frustum)
 		{
-			return entity.IsCrossing(frustum);
+			return entity.IsCrossing((FrustumParams)frustum);
 		}
 
-		internal bool AllVerticesInFrustum(Entity entity, FrustumParams frustum)
+		internal bool AllVerticesInFrustum(Entity entity, object frustum)
 		{
-			return entity.AllVerticesInFrustum(frustum);
+			return entity.AllVerticesInFrustum((FrustumParams)frustum);
 		}
 
 		internal bool IsCursorProperty(PropertyInfo property)
