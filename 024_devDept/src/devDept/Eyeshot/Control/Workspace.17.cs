@@ -918,7 +918,7 @@ namespace devDept.Eyeshot.Control
         }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		[NotifyParentProperty(true)]
-		internal ViewportList Viewports
+		public ViewportList Viewports
 		{
 			get { return agar; }
 			set { agar = value; agar.aftn(this); }
@@ -953,6 +953,11 @@ namespace devDept.Eyeshot.Control
 		{
 			return Viewports[agas];
 		}
+		/// <summary>
+		/// Gets the viewport the user works in.
+		/// </summary>
+		[Browsable(false)]
+		public Viewport ActiveViewport => GetActiveViewport();
 		internal void SetViewportsForDesignTime(DesignTimeFuncHandler handler)
 		{
             if (agat == null) { AddViewportsDesignTimeHandler(handler); }
