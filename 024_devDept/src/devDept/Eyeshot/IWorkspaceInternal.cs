@@ -6,6 +6,7 @@ using System.Text;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using devDept.Serialization;
 using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot
@@ -46,6 +47,7 @@ namespace devDept.Eyeshot
 		bool IsCloserVertex(Point3D pickP, double curMin, double newMin);
 		bool IsIsolated(IIsolateParams isolateParams, Entity entity);
 		bool IsSelectableForIsolation(IIsolateParams isolateParams, Entity entity);
+		bool IsRenderingContextValid();
 		bool IsRenderingContextValid(RenderContextBase renderContext);
 		bool IsRightToLeft();
 		bool IsSelected<T>(bool fromMask, T entityOrBlock, Entity parent);
@@ -84,7 +86,7 @@ namespace devDept.Eyeshot
 		void ResetNeededConvexHull();
 		void UpdateLayerNameForInternalElements(string layerName);
 
-		void FireSelectionChanged(SelectionChangedEventArgs e);
+		void FireSelectionChanged(Control.SelectionChangedEventArgs e);
 		void RaiseCameraMoveBegin(int viewportLayoutIndex);
 		void RaiseOnViewChanged(IViewport viewport, viewType view);
 

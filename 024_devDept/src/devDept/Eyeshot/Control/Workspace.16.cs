@@ -18,6 +18,7 @@ using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control
 {
+	using Cursor = System.Windows.Forms.Cursor;
 	public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager
 	{
 		#region Methods
@@ -378,7 +379,7 @@ namespace devDept.Eyeshot.Control
 			if (Viewports.Count == 0)
 				return;
 
-			afto = mouseInputType.Standard;
+			_mouseInputType = mouseInputType.Standard;
 			ToolAction = ActionMode;
 
 			ahje.gyb(e.Button);
