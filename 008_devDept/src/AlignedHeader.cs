@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
@@ -20,5 +21,5 @@ internal struct AlignedHeader
 	public double Time;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Label;
+	public RawBool Label;
 }

@@ -18,7 +18,7 @@ internal struct AsyncStateMachine {
 		// The proxy is reset before it is initialised, so nothing from a previous run is left
 		// over.
 		Proxy = default(ProxyWrapper);
-		Proxy.Initialize(ref awaiter.Data);
+		Proxy.Load(ref awaiter.Data);
 		State = awaiter.State;
 	}
 
@@ -30,7 +30,7 @@ internal struct AsyncStateMachine {
 		public int State;
 
 		internal void GetResult() {
-			Data.Complete();
+			Data.Release();
 		}
 	}
 }

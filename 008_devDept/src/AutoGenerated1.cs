@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -199,7 +200,7 @@ internal sealed partial class NativeSurface2 : NativeComBase
 
     public static NativeSurface2 CreateShape(DocumentHandle3 document, int width, int height, Brush2 brush, Pen2 pen, int style, bool closed)
     {
-        return document.fnc(width, height, brush, pen, style, (Handle)closed, IntPtr.Zero);
+        return document.fnc(width, height, brush, pen, style, (RawBool)closed, IntPtr.Zero);
     }
 
     /// <summary>
@@ -210,20 +211,20 @@ internal sealed partial class NativeSurface2 : NativeComBase
     {
         fixed (IntPtr* resultPointer = &result)
         {
-            return document.fnc(width, height, brush, pen, style, (Handle)closed, (IntPtr)resultPointer);
+            return document.fnc(width, height, brush, pen, style, (RawBool)closed, (IntPtr)resultPointer);
         }
     }
 
     public static NativeSurface2 CreateTextShape(TextFactory factory, int width, int height, Brush2 brush, Pen2 pen, int style, bool closed, BufferLayout layout)
     {
-        return factory.jsx(width, height, brush, pen, style, (Handle)closed, IntPtr.Zero, (int)layout);
+        return factory.jsx(width, height, brush, pen, style, (RawBool)closed, IntPtr.Zero, (int)layout);
     }
 
     public static unsafe NativeSurface2 CreateTextShape(TextFactory factory, int width, int height, Brush2 brush, Pen2 pen, int style, bool closed, BufferLayout layout, ref IntPtr result)
     {
         fixed (IntPtr* resultPointer = &result)
         {
-            return factory.jsx(width, height, brush, pen, style, (Handle)closed, (IntPtr)resultPointer, (int)layout);
+            return factory.jsx(width, height, brush, pen, style, (RawBool)closed, (IntPtr)resultPointer, (int)layout);
         }
     }
 
@@ -255,27 +256,27 @@ internal sealed partial class NativeSurface2 : NativeComBase
 
     public static NativeSurface2 CreateEdge(DocumentHandle3 document, int width, int height, Brush2 brush, Pen2 pen, int style, bool closed)
     {
-        return document.fnb(width, height, brush, pen, style, (Handle)closed, IntPtr.Zero);
+        return document.fnb(width, height, brush, pen, style, (RawBool)closed, IntPtr.Zero);
     }
 
     public static unsafe NativeSurface2 CreateEdge(DocumentHandle3 document, int width, int height, Brush2 brush, Pen2 pen, int style, bool closed, ref IntPtr result)
     {
         fixed (IntPtr* resultPointer = &result)
         {
-            return document.fnb(width, height, brush, pen, style, (Handle)closed, (IntPtr)resultPointer);
+            return document.fnb(width, height, brush, pen, style, (RawBool)closed, (IntPtr)resultPointer);
         }
     }
 
     public static NativeSurface2 CreatePoint(TextFactory factory, int width, int height, Brush2 brush, Pen2 pen, int style, bool closed, BufferLayout layout)
     {
-        return factory.jsv(width, height, brush, pen, style, (Handle)closed, IntPtr.Zero, (int)layout);
+        return factory.jsv(width, height, brush, pen, style, (RawBool)closed, IntPtr.Zero, (int)layout);
     }
 
     public static unsafe NativeSurface2 CreatePoint(TextFactory factory, int width, int height, Brush2 brush, Pen2 pen, int style, bool closed, BufferLayout layout, ref IntPtr result)
     {
         fixed (IntPtr* resultPointer = &result)
         {
-            return factory.jsv(width, height, brush, pen, style, (Handle)closed, (IntPtr)resultPointer, (int)layout);
+            return factory.jsv(width, height, brush, pen, style, (RawBool)closed, (IntPtr)resultPointer, (int)layout);
         }
     }
 

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -59,12 +60,12 @@ internal partial class AutomationHost : ComObject
 		return result == (ResourceOwner)0;
 	}
 
-	public bool TryInsert(int id, ContextHandle2 context, Brush2 source, BufferLayout layout, DataBlock block, Brush2 target)
+	public bool TryInsert(int id, ContextHandle2 context, Brush2 source, BufferLayout layout, ResourceType block, Brush2 target)
 	{
 		return this.InsertCore(id, context, source, (int)layout, block, target) == 0;
 	}
 
-	public bool TryInsert(int id, ContextHandle2 context, Brush2 source, BufferLayout layout, DataBlock block, Brush2 target, out ResourceOwner result)
+	public bool TryInsert(int id, ContextHandle2 context, Brush2 source, BufferLayout layout, ResourceType block, Brush2 target, out ResourceOwner result)
 	{
 		result = this.InsertCore(id, context, source, (int)layout, block, target);
 		return result == (ResourceOwner)0;
@@ -85,28 +86,28 @@ internal partial class AutomationHost : ComObject
 	{
 		int count;
 		// The count is discarded in this overload.
-		return this.ReadCore(id, context, source, (Handle)flag, pen, out count) == 0;
+		return this.ReadCore(id, context, source, (RawBool)flag, pen, out count) == 0;
 	}
 
 	public bool TryRead(int id, ContextHandle2 context, Brush2 source, bool flag, Pen2 pen, out int count)
 	{
-		return this.ReadCore(id, context, source, (Handle)flag, pen, out count) == 0;
+		return this.ReadCore(id, context, source, (RawBool)flag, pen, out count) == 0;
 	}
 
 	public bool TryRead(int id, ContextHandle2 context, Brush2 source, bool flag, Pen2 pen, out int count, out ResourceOwner result)
 	{
-		result = this.ReadCore(id, context, source, (Handle)flag, pen, out count);
+		result = this.ReadCore(id, context, source, (RawBool)flag, pen, out count);
 		return result == (ResourceOwner)0;
 	}
 
 	public bool TrySet(int id, ContextHandle2 context, Brush2 source, Brush2 target, bool flag)
 	{
-		return this.SetCore(id, context, source, target, (Handle)flag) == 0;
+		return this.SetCore(id, context, source, target, (RawBool)flag) == 0;
 	}
 
 	public bool TrySet(int id, ContextHandle2 context, Brush2 source, Brush2 target, bool flag, out ResourceOwner result)
 	{
-		result = this.SetCore(id, context, source, target, (Handle)flag);
+		result = this.SetCore(id, context, source, target, (RawBool)flag);
 		return result == (ResourceOwner)0;
 	}
 

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Diagnostics;
 
@@ -32,10 +33,10 @@ internal struct BackBufferSettings
     public IntPtr WindowHandle;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle Windowed;
+    public RawBool Windowed;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle EnableDepthStencil;
+    public RawBool EnableDepthStencil;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public Brush2 DepthStencilFormat;
@@ -65,8 +66,8 @@ internal struct BackBufferSettings
         MultiSample = multiSample;
         WindowHandle = windowHandle;
         // The boolean arguments are stored as Handle values.
-        Windowed = (Handle)windowed;
-        EnableDepthStencil = (Handle)enableDepthStencil;
+        Windowed = (RawBool)windowed;
+        EnableDepthStencil = (RawBool)enableDepthStencil;
         DepthStencilFormat = depthStencilFormat;
         PresentFlags = presentFlags;
         FullScreenRefresh = fullScreenRefresh;
@@ -86,8 +87,8 @@ internal struct BackBufferSettings
         Usage = Pen2.None;
         MultiSample = MultisampleType.NonMaskable;
         WindowHandle = IntPtr.Zero;
-        Windowed = (Handle)true;
-        EnableDepthStencil = (Handle)true;
+        Windowed = (RawBool)true;
+        EnableDepthStencil = (RawBool)true;
         DepthStencilFormat = Brush2.D24X8;
         PresentFlags = PresentOptions.None;
         PresentInterval = PresentIntervalMode.Immediate;

@@ -8,6 +8,21 @@ internal abstract class CallbackBase : IDisposable
 {
     private bool disposed;
 
+    private object proxy;
+
+    /// <summary>
+    /// The proxy registered for this callback, or null before one is made.
+    /// </summary>
+    public object GetProxy()
+    {
+        return proxy;
+    }
+
+    public void SetProxy(object value)
+    {
+        proxy = value;
+    }
+
     /// <summary>
     /// Releases the resources; a second call does nothing.
     /// </summary>

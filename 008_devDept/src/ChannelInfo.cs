@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 /// <summary>
 /// Slot and Rank are ints on either side of a handle, so padding depends on the Handle size.
 /// </summary>
@@ -10,7 +11,7 @@ internal struct ChannelInfo
 	public int Slot;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle Owner;
+	public RawBool Owner;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public int Rank;

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
@@ -32,7 +33,7 @@ internal sealed partial class ComBufferWrapper : ComObject {
 	}
 
 	public void SetValue(DocumentHandle3 document, NativeAnsiString name, bool value) {
-		SetBoolNative(document, name, (Handle)value);
+		SetBoolNative(document, name, (RawBool)value);
 	}
 
 	public void SetValue(DocumentHandle3 document, NativeAnsiString name, Single value) {

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
@@ -58,6 +59,6 @@ internal partial class ComEventWrapper : NativeHandleBase {
 	}
 
 	public void SetEnabled(bool enabled) {
-		SetEnabledNative((Handle)enabled, null);
+		SetEnabledNative((RawBool)enabled, null);
 	}
 }

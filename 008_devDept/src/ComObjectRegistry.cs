@@ -27,7 +27,7 @@ sealed class ComObjectRegistry : CallbackBase
 
 	public unsafe void Register(IComCallback callback)
 	{
-		callback.__nf72cf87a65515be8cbd44573(this);
+		callback.SetProxy(this);
 
 		var callbackType = callback.GetType();
 		List<Type> types;

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Runtime.InteropServices;
 
@@ -17,7 +18,7 @@ internal sealed partial class ComResourceWrapper : ComObject
 
 	}
 
-	public Handle Resolve()
+	public RawBool Resolve()
 	{
 		return abnf();
 	}

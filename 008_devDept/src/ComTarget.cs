@@ -1,12 +1,13 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 
 internal struct ComTarget
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle FirstFlag;
+	public RawBool FirstFlag;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle SecondFlag;
+	public RawBool SecondFlag;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	internal GraphicsState[] Items;
@@ -14,12 +15,12 @@ internal struct ComTarget
 	public static ComTarget CreateDefault()
 	{
 		// Both flags start false, and every one of the eight entries gets the same values below.
-		ComTarget description = new ComTarget { FirstFlag = (Handle)false, SecondFlag = (Handle)false };
+		ComTarget description = new ComTarget { FirstFlag = (RawBool)false, SecondFlag = (RawBool)false };
 		GraphicsState[] items = description.GetOrCreateItems();
 		for (int i = 0; i < items.Length; i++)
 		{
-			items[i].FillColour = (Handle)false;
-			items[i].StrokeColour = (Handle)false;
+			items[i].FillColour = (RawBool)false;
+			items[i].StrokeColour = (RawBool)false;
 			items[i].FillPaint = BlendOption.One;
 			items[i].StrokePaint = BlendOption.Zero;
 			items[i].Dash = BlendOperation.Add;
@@ -63,10 +64,10 @@ internal struct ComTarget
 	internal struct StateSnapshot
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public Handle Enabled;
+		public RawBool Enabled;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public Handle Visible;
+		public RawBool Visible;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		public GraphicsState Primary;

@@ -9,7 +9,7 @@ internal struct ContextState
 	public Brush2 Session;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public DataBlock Cursor;
+	public ResourceType Cursor;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public BufferLayout Transaction;

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -29,10 +30,10 @@ internal struct ResourceUnion
 internal struct Extent22
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle Minimum;
+    public RawBool Minimum;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle Maximum;
+    public RawBool Maximum;
 }
 
 internal struct ResourceHandle2
@@ -323,7 +324,7 @@ internal struct PipelineStageBindings
     public Brush2 Samplers;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public DataBlock ShaderSource;
+    public ResourceType ShaderSource;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public BufferLayout BufferLayout;
@@ -347,16 +348,16 @@ internal struct PipelineStageBindings
 internal struct CornerRadii
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle TopLeft;
+    public RawBool TopLeft;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle TopRight;
+    public RawBool TopRight;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle BottomLeft;
+    public RawBool BottomLeft;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle BottomRight;
+    public RawBool BottomRight;
 }
 
 /// <summary>

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;
@@ -317,13 +318,13 @@ internal partial class DocumentHandle3 : ComObject
     {
         // The flag can only be read by exchanging it. true is written to obtain the old value,
         // which is then written back, so the flag is briefly true between the two calls.
-        bool result = (bool)ExchangeStateFlag((Handle)true);
-        ExchangeStateFlag((Handle)result);
+        bool result = (bool)ExchangeStateFlag((RawBool)true);
+        ExchangeStateFlag((RawBool)result);
         return result;
     }
     public void SetBoolState(bool value)
     {
-        ExchangeStateFlag((Handle)value);
+        ExchangeStateFlag((RawBool)value);
     }
     public void BindRange(NativeSurface2 src, NativeSurface2 dst)
     {
@@ -359,7 +360,7 @@ internal partial class DocumentHandle3 : ComObject
     {
         return FetchMaxCount();
     }
-    public void SetStateFlag(Handle flag)
+    public void SetStateFlag(RawBool flag)
     {
         StoreStateFlag(flag);
     }
@@ -419,11 +420,11 @@ internal partial class DocumentHandle3 : ComObject
     {
         StoreScissorBox(param);
     }
-    public Handle GetStateFlag()
+    public RawBool GetStateFlag()
     {
         return FetchStateFlagValue();
     }
-    public void SetStateFlagValue(Handle param)
+    public void SetStateFlagValue(RawBool param)
     {
         StoreStateFlagValue(param);
     }

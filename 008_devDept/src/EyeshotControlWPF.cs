@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +10,7 @@ internal struct FrameState
 
 	public Brush2 Primary;
 
-	public Handle Secondary;
+	public RawBool Secondary;
 
 	public Brush2 Tertiary;
 }
@@ -131,13 +132,13 @@ internal struct OffsetTable
 }
 internal struct LinkedEntry2
 {
-	public Handle Handle;
+	public RawBool Handle;
 
 	public int Index;
 }
 internal struct ValueHolder3
 {
-	public Handle Handle;
+	public RawBool Handle;
 }
 internal struct ViewportRect
 {
@@ -185,7 +186,7 @@ internal struct DrawState
 
 	public int DataSize;
 
-	public Handle Handle;
+	public RawBool Handle;
 
 	public TripleOffset Extent;
 }
@@ -283,21 +284,21 @@ internal enum DistortionMode : byte
 }
 internal struct ResourceRefs
 {
-	public Handle Primary;
+	public RawBool Primary;
 
-	public Handle Secondary;
+	public RawBool Secondary;
 
-	public Handle Tertiary;
+	public RawBool Tertiary;
 
 	public MapRef Map;
 
 	public ViewInfo Reference;
 
-	public Handle Source;
+	public RawBool Source;
 
-	public Handle Target;
+	public RawBool Target;
 
-	public Handle Extra;
+	public RawBool Extra;
 }
 internal struct GlyphMetrics2
 {

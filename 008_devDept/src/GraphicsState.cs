@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 
 /// <summary>
@@ -6,10 +7,10 @@ using System.Diagnostics;
 internal struct GraphicsState
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle FillColour;
+	public RawBool FillColour;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle StrokeColour;
+	public RawBool StrokeColour;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public BlendOption FillPaint;

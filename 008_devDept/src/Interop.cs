@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Runtime.InteropServices;
 
@@ -51,7 +52,7 @@ internal sealed partial class NativeRenderObject : ComObject
         return QueryBuffer();
     }
 
-    public Handle GetSurface()
+    public RawBool GetSurface()
     {
         return QuerySurface();
     }

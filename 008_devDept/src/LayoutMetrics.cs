@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 
 /// <summary>
@@ -6,7 +7,7 @@ using System.Diagnostics;
 internal struct LayoutMetrics
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Name;
+	public RawBool Name;
 
 	/// <summary>
 	/// Left, Top, Right and Bottom are the box edges; Width and Height are stored separately from

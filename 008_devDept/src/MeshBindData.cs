@@ -57,5 +57,5 @@ internal struct MeshBindData
 	public float Bias;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private RenderMode renderMode;
+	private SharpDX.Vector2 renderMode;
 }

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Runtime.InteropServices;
 
@@ -62,22 +63,22 @@ internal sealed partial class NativeBufferView : ComObject
 		this.WriteFloatValue(value);
 	}
 
-	public Handle GetColor()
+	public RawBool GetColor()
 	{
 		return this.ReadColor();
 	}
 
-	public void SetColor(Handle value)
+	public void SetColor(RawBool value)
 	{
 		this.WriteColor(value);
 	}
 
-	public Handle GetState()
+	public RawBool GetState()
 	{
 		return this.ReadState();
 	}
 
-	public void SetState(Handle value)
+	public void SetState(RawBool value)
 	{
 		this.WriteState(value);
 	}

@@ -32,7 +32,7 @@ internal partial class NativeComBase : ComObject {
         return QueryLength();
     }
 
-    public DataBlock GetInfo() {
+    public ResourceType GetInfo() {
         return QueryInfo();
     }
 

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Runtime.InteropServices;
 
@@ -15,7 +16,7 @@ internal sealed partial class NativeContextHandle : ComObject
 
 	public NativeContextHandle(DocumentHandle3 document, int valueA, int valueB, NativeWindowType windowType, int valueC, bool option, NativeByteFlagA flagA, NativeByteFlagB flagB, NativeByteFlagC flagC, NativeByteFlagD flagD, string text)
 	{
-		NativeBridge.InitializeContextWithOptions(document, valueA, valueB, (int)windowType, valueC, (Handle)option, (byte)flagA, (byte)flagB, (byte)flagC, (byte)flagD, text, this);
+		NativeBridge.InitializeContextWithOptions(document, valueA, valueB, (int)windowType, valueC, (RawBool)option, (byte)flagA, (byte)flagB, (byte)flagC, (byte)flagD, text, this);
 	}
 
 	public NativeContextHandle(IntPtr pointer)

@@ -72,17 +72,17 @@ internal partial class NativeDrawHandle : ComObject
     }
 
     /// <summary>
-    /// A rectangle for which xme returns true is passed as a null pointer. Otherwise the address of
+    /// A rectangle that IsEmpty is passed as a null pointer. Otherwise the address of
     /// the local copy is passed, which stays valid only during this call.
     /// </summary>
     public unsafe void DrawRegionWithHandle ( NativeFlags2 flags, NativeRect2 source, NativeRect2 target, IntPtr handle )
     {
         IntPtr sourcePtr = IntPtr.Zero;
-        if ( !source.xme ( ) )
+        if ( !source.IsEmpty )
             sourcePtr = new IntPtr ( &source );
 
         IntPtr targetPtr = IntPtr.Zero;
-        if ( !target.xme ( ) )
+        if ( !target.IsEmpty )
             targetPtr = new IntPtr ( &target );
 
         lvh ( sourcePtr, targetPtr, handle, IntPtr.Zero, (int)flags );
@@ -91,11 +91,11 @@ internal partial class NativeDrawHandle : ComObject
     public unsafe void DrawRegionWithHandles ( NativeFlags2 flags, NativeRect2 source, NativeRect2 target, IntPtr handle, IntPtr secondHandle )
     {
         IntPtr sourcePtr = IntPtr.Zero;
-        if ( !source.xme ( ) )
+        if ( !source.IsEmpty )
             sourcePtr = new IntPtr ( &source );
 
         IntPtr targetPtr = IntPtr.Zero;
-        if ( !target.xme ( ) )
+        if ( !target.IsEmpty )
             targetPtr = new IntPtr ( &target );
 
         lvh ( sourcePtr, targetPtr, handle, secondHandle, (int)flags );

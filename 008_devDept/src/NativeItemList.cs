@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -87,7 +88,7 @@ internal partial class NativeItemList : ComItemList
         return null;
     }
 
-    public Handle GetNativeTable()
+    public RawBool GetNativeTable()
     {
         return QueryTable();
     }

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 
 [System.Runtime.InteropServices.Guid("790a45f7-0d42-4876-983a-0a55cfe6f4aa")]
@@ -64,7 +65,7 @@ internal partial class NativeObject3 : ComEventWrapper
 		return result;
 	}
 
-	public Handle GetDescription()
+	public RawBool GetDescription()
 	{
 		return this.ReadDescription();
 	}

@@ -18,7 +18,7 @@ internal struct NativeSetting
     internal void ReadFromNative(ref NativeSettingData value)
     {
       this.Value = new ProxyWrapper();
-      this.Value.InterpretFrom(ref value.Value);
+      this.Value.Load(ref value.Value);
       this.Size = value.Size;
       this.Identifier = value.Identifier;
     }

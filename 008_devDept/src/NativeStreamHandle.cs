@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 [System.Runtime.InteropServices.Guid("6543dbb6-1b48-42f5-ab82-e97ec74326f6")]
 internal sealed partial class NativeStreamHandle : ComObject {
     /// <summary>
@@ -42,10 +43,10 @@ internal sealed partial class NativeStreamHandle : ComObject {
     public int GetState() {
         return GetStateNative();
     }
-    public Handle GetOwner() {
+    public RawBool GetOwner() {
         return GetOwnerNative();
     }
-    public void SetOwner(Handle owner) {
+    public void SetOwner(RawBool owner) {
         SetOwnerNative(owner);
     }
 }

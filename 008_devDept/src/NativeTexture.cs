@@ -9,7 +9,7 @@ internal sealed partial class NativeTexture : NativeHandleWrapper2
 	/// A zero pointer is passed as the initial data, and this instance is handed over for fmy to
 	/// fill.
 	/// </summary>
-	public NativeTexture(DocumentHandle3 document, int width, int height, BufferLayout layout, Brush2 brush, ExtraData extra = ExtraData.tjo)
+	public NativeTexture(DocumentHandle3 document, int width, int height, BufferLayout layout, Brush2 brush, ExtraData extra = ExtraData.Managed)
 		: base(IntPtr.Zero)
 	{
 		document.fmy(width, height, (int)layout, brush, extra, this, IntPtr.Zero);
@@ -78,7 +78,7 @@ internal sealed partial class NativeTexture : NativeHandleWrapper2
 		zhh(resource, subresource, out outputData, IntPtr.Zero, flags);
 		// The view length is vpr times zhq(subresource).lhl: vpr 256 with lhl 4 gives 1024. The
 		// last argument is true only when the wtm flag is clear.
-		view = new BufferView(outputData.vps, (long)(outputData.vpr * zhq(subresource).lhl), initData: true, (flags & BufferFlags.wtm) == 0);
+		view = new BufferView(outputData.vps, (long)(outputData.vpr * zhq(subresource).lhl), canRead: true, (flags & BufferFlags.ReadOnly) == 0);
 		return new HandleRange(outputData.vps, outputData.vpr);
 	}
 
@@ -95,7 +95,7 @@ internal sealed partial class NativeTexture : NativeHandleWrapper2
 	{
 		NativeSize outputData;
 		zhh(resource, subresource, out outputData, new IntPtr((void*)(&region)), flags);
-		view = new BufferView(outputData.vps, (long)(outputData.vpr * zhq(subresource).lhl), initData: true, (flags & BufferFlags.wtm) == 0);
+		view = new BufferView(outputData.vps, (long)(outputData.vpr * zhq(subresource).lhl), canRead: true, (flags & BufferFlags.ReadOnly) == 0);
 		return new HandleRange(outputData.vps, outputData.vpr);
 	}
 

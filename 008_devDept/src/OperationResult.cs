@@ -14,7 +14,7 @@ internal partial struct OperationResult
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public Brush2 Index;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public DataBlock Section;
+    public ResourceType Section;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public MethodDescriptor Entries;
 
@@ -44,7 +44,7 @@ internal partial struct OperationResult
         {
             // A BufferView is read in place, taking the bytes from its current position to its
             // end. Moving to the end then marks them consumed.
-            result = NativeBridge.mfj(view.xww(), (int)(view.Length - view.Position));
+            result = NativeBridge.mfj(view.GetPointer(), (int)(view.Length - view.Position));
             view.Position = view.Length;
         }
         else

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 /// <summary>
 /// Explicit union with Pack = 8: Scale, Ratio, Weight and Payload all start at offset 28 and
 /// overwrite each other.
@@ -46,5 +47,5 @@ internal struct OverlayUnion
 
 	[System.Runtime.InteropServices.FieldOffset(28)]
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle Payload;
+	public RawBool Payload;
 }

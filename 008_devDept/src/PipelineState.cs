@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 /// <summary>
 /// Sequential layout mixing handles, ints and floats; padding between them depends on the Handle
 /// size, so field order matters.
@@ -11,7 +12,7 @@ internal struct PipelineState
 	public BlendInfo Blend;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle Output;
+	public RawBool Output;
 
 	/// <summary>
 	/// Plain int bitmask whose bit meanings are not defined in this struct.
@@ -26,16 +27,16 @@ internal struct PipelineState
 	public float Top;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle Sampler;
+	public RawBool Sampler;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle Texture;
+	public RawBool Texture;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle Buffer;
+	public RawBool Buffer;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle View;
+	public RawBool View;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public int Sample;

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 
 /// <summary>
@@ -7,7 +8,7 @@ using System.Diagnostics;
 internal struct PresentParameters
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle Windowed;
+    public RawBool Windowed;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public BlendOption Width;
@@ -32,7 +33,7 @@ internal struct PresentParameters
 
     public PresentParameters(bool windowed, BlendOption width, BlendOption height, BlendOperation format, BlendOption refreshRate, BlendOption interval, BlendOperation multisample, ColorChannels flags)
     {
-        Windowed = (Handle)windowed;
+        Windowed = (RawBool)windowed;
         Width = width;
         Height = height;
         Format = format;

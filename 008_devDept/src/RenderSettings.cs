@@ -1,9 +1,10 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 
 internal struct RenderSettings
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle IsVisible;
+    public RawBool IsVisible;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public ckv Mode;
@@ -12,7 +13,7 @@ internal struct RenderSettings
     public TailRef TailStyle;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle IsLocked;
+    public RawBool IsLocked;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public byte Opacity;
@@ -32,10 +33,10 @@ internal struct RenderSettings
     public static RenderSettings CreateDefault()
     {
         var a = new RenderSettings();
-        a.IsVisible = Handle.True;
+        a.IsVisible = true;
         a.Mode = ckv.Normal;
         a.TailStyle = TailRef.Default;
-        a.IsLocked = Handle.False;
+        a.IsLocked = false;
         a.Opacity = 255;
         a.Transparency = 255;
         // Front and back styles get the same solid style with single links, because a struct made

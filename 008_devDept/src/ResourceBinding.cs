@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 /// <summary>
 /// Three-field binding record; its size and order depend on the LayerInfo, SlotRef and Handle
 /// types.
@@ -11,5 +12,5 @@ internal struct ResourceBinding
 	public SlotRef Slot;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle Resource;
+	public RawBool Resource;
 }

@@ -31,7 +31,7 @@ internal struct ResourceBinding2
 		// The descriptor is reset before it is filled. The three pointers are copied as bare
 		// IntPtr values.
 		this.descriptor = default(ProxyWrapper);
-		this.descriptor.xkz(ref other.entry);
+		this.descriptor.Load(ref other.entry);
 		this.primaryHandle = other.primaryPointer;
 		this.secondaryHandle = other.secondaryPointer;
 		this.tertiaryHandle = other.tertiaryPointer;
@@ -56,7 +56,7 @@ internal struct ResourceBinding2
 		/// </summary>
 		internal void ReleaseInner()
 		{
-			this.entry.xlf();
+			this.entry.Release();
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 [System.Runtime.InteropServices.Guid("420d5b32-b90c-4da4-bef0-359f6a24a83a")]
 internal partial class ResourceBundle : ComInterfaceBase {
     /// <summary>
@@ -18,7 +19,7 @@ internal partial class ResourceBundle : ComInterfaceBase {
         }
         return null;
     }
-    public Handle GetComObject() {
+    public RawBool GetComObject() {
         return GetComObjectNative();
     }
 }

@@ -21,9 +21,9 @@ internal struct ResourceSlot2
 
 	internal void LoadFrom(ref ResourceSlot2.Record other)
 	{
-		// The descriptor is reset to its default before xkz fills it from the record's entry.
+		// The descriptor is reset to its default before Load fills it from the record's entry.
 		this.descriptor = default(ProxyWrapper);
-		this.descriptor.xkz(ref other.entry);
+		this.descriptor.Load(ref other.entry);
 		this.count = other.size;
 	}
 
@@ -37,7 +37,7 @@ internal struct ResourceSlot2
 
 		internal void ReleaseInner()
 		{
-			this.entry.xlf();
+			this.entry.Release();
 		}
 	}
 }

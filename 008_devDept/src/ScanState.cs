@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System.Runtime.CompilerServices;
 
 /// <summary>
@@ -9,9 +10,9 @@ internal struct ScanState
 
     public ScanOrigin Origin;
 
-    public Handle Start;
+    public RawBool Start;
 
-    public Handle End;
+    public RawBool End;
 
     internal void Finish(ref Snapshot snapshot)
     {
@@ -22,7 +23,7 @@ internal struct ScanState
     {
         // The header starts from its default value before the snapshot data is read into it.
         Header = default(ProxyWrapper);
-        Header.xkz(ref snapshot.HeaderData);
+        Header.Load(ref snapshot.HeaderData);
         Origin = snapshot.Origin;
         Start = snapshot.Start;
         End = snapshot.End;
@@ -34,13 +35,13 @@ internal struct ScanState
 
         public ScanOrigin Origin;
 
-        public Handle Start;
+        public RawBool Start;
 
-        public Handle End;
+        public RawBool End;
 
         internal void Complete()
         {
-            HeaderData.xlf();
+            HeaderData.Release();
         }
     }
 }

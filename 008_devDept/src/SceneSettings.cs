@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 
 /// <summary>
@@ -20,7 +21,7 @@ struct SceneSettings
 	public int Count;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 
-	public Handle Mode;
+	public RawBool Mode;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 
 	public NativeByteFlagA Format;
@@ -86,7 +87,7 @@ struct SceneSettings
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		public int Count;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		public Handle Mode;
+		public RawBool Mode;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		public NativeByteFlagA Format;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 
 /// <summary>
@@ -15,7 +16,7 @@ internal struct Segment
 	public Brush2 Start;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Text;
+	public RawBool Text;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public Brush2 End;

@@ -7,7 +7,7 @@ internal struct ShaderBundle
 	public Brush2 Meta;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public DataBlock Data;
+	public ResourceType Data;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public BufferLayout Table;

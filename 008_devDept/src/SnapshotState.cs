@@ -25,7 +25,7 @@ internal struct SnapshotState
         // A new wrapper is made on every load, so any earlier handle on this instance is replaced,
         // not reused.
         this.handle = new ProxyWrapper();
-        this.handle.xkz(ref a.data);
+        this.handle.Load(ref a.data);
         this.id = a.id;
     }
 
@@ -39,7 +39,7 @@ internal struct SnapshotState
 
         internal void Restore()
         {
-            this.data.xlf();
+            this.data.Release();
         }
     }
 }

@@ -1,8 +1,9 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 
 internal struct SpectrumData {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle Position;
+    public RawBool Position;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public float Minimum;
@@ -34,7 +35,7 @@ internal struct SpectrumData {
 
     internal struct SpectrumFrame {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Handle Position;
+        public RawBool Position;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public float Minimum;

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 /// <summary>
 /// Pairs a bounds record with the handle that owns it.
 /// </summary>
@@ -7,5 +8,5 @@ internal struct StateHolder
 	public BoundsRecord Info;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Handle Owner;
+	public RawBool Owner;
 }

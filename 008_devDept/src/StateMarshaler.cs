@@ -19,7 +19,7 @@ internal struct StateMarshaler
     internal void Capture(ref NativeState state)
     {
         Wrapped = default(ProxyWrapper);
-        Wrapped.xkz(ref state.Header);
+        Wrapped.Load(ref state.Header);
         Handle = state.Handle;
         Data = state.Data;
         Length = state.Length;
@@ -34,7 +34,7 @@ internal struct StateMarshaler
 
         internal void Finish()
         {
-            Header.xlf();
+            Header.Release();
         }
     }
 }

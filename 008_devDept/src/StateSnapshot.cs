@@ -28,7 +28,7 @@ internal struct StateSnapshot
     internal void Restore(ref SnapshotRecord record)
     {
         Handle = default(ProxyWrapper);
-        Handle.CopyFrom(ref record.Handle);
+        Handle.Load(ref record.Handle);
         Status = record.Status;
     }
 

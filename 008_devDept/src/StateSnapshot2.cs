@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System;
 using System.Diagnostics;
 
@@ -13,7 +14,7 @@ internal struct StateSnapshot2
     public IntPtr Handle;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Handle Target;
+    public RawBool Target;
 
     /// <summary>
     /// Restore releases the block data instead of copying it back.
@@ -47,7 +48,7 @@ internal struct StateSnapshot2
         public IntPtr Handle;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public Handle Target;
+        public RawBool Target;
 
         internal void Apply()
         {

@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 using System.Diagnostics;
 
 /// <summary>
@@ -7,50 +8,50 @@ using System.Diagnostics;
 internal struct StyleSheet
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Primary;
+	public RawBool Primary;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Secondary;
+	public RawBool Secondary;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Tertiary;
+	public RawBool Tertiary;
 
 	/// <summary>
 	/// Accent, background, foreground and border follow the three base handles.
 	/// </summary>
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Accent;
+	public RawBool Accent;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Background;
+	public RawBool Background;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Foreground;
+	public RawBool Foreground;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Border;
+	public RawBool Border;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Highlight;
+	public RawBool Highlight;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Shadow;
+	public RawBool Shadow;
 
 	/// <summary>
 	/// Hover through Focused are the per-state handles.
 	/// </summary>
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Hover;
+	public RawBool Hover;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Pressed;
+	public RawBool Pressed;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Disabled;
+	public RawBool Disabled;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Selected;
+	public RawBool Selected;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Handle Focused;
+	public RawBool Focused;
 }

@@ -366,10 +366,10 @@ internal sealed class AssemblyKeyValueAttribute : Attribute
 internal struct RenderState : IStateBinder
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public RenderMode FirstVector;
+	public SharpDX.Vector2 FirstVector;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public RenderMode SecondVector;
+	public SharpDX.Vector2 SecondVector;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public ColorValue FirstSlot;

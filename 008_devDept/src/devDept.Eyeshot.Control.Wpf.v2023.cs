@@ -1,3 +1,4 @@
+using SharpDX.Mathematics.Interop;
 #pragma warning disable 1591
 
 using devDept;
@@ -104,13 +105,13 @@ internal struct ManagedRecord {
     public int Int26;
     
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-    public Handle Handle1;
+    public RawBool Handle1;
     
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-    public Handle Handle2;
+    public RawBool Handle2;
     
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-    public Handle Handle3;
+    public RawBool Handle3;
     
     /// <summary>
     /// Frees only the two text pointers in the record passed in; nothing on this instance is used
@@ -308,13 +309,13 @@ internal struct ManagedRecord {
         public int Int26;
         
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public Handle Handle1;
+        public RawBool Handle1;
         
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public Handle Handle2;
+        public RawBool Handle2;
         
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public Handle Handle3;
+        public RawBool Handle3;
         
         /// <summary>
         /// Both pointers go to FreeHGlobal, so any memory placed in Text01 or Text02 must come from
