@@ -421,7 +421,7 @@ internal sealed partial class NativeSurface2 : NativeComBase
 
     public static BufferView LoadResource(NativeSurface2 surface, MethodDescriptor method)
     {
-        NativeBuffer buffer;
+        SharpDX.Direct3D.Blob buffer;
         NativeBridge.mij(out buffer, method, surface, null, IntPtr.Zero);
         return new BufferView(buffer);
     }
@@ -433,7 +433,7 @@ internal sealed partial class NativeSurface2 : NativeComBase
 
     public static unsafe BufferView LoadResource(NativeSurface2 surface, MethodDescriptor method, NativeRect2 rect, Color4Bytes[] colors)
     {
-        NativeBuffer buffer;
+        SharpDX.Direct3D.Blob buffer;
         NativeBridge.mij(
                out buffer, 
                method, 

@@ -1,13 +1,11 @@
 using System;
 
 /// <summary>
-/// A stream over native memory (a locked or mapped resource, or a native buffer it keeps alive
-/// until disposed); GetPointer gives the address at the current position.
+/// A stream over native memory (a locked or mapped resource, or a blob it keeps alive until
+/// disposed); GetPointer gives the address at the current position.
 /// </summary>
 internal class BufferView : SharpDX.DataStream
 {
-	private NativeBuffer buffer;
-
 	public BufferView(IntPtr userBuffer, long sizeInBytes, bool canRead, bool canWrite)
 		: base(userBuffer, sizeInBytes, canRead, canWrite)
 	{
@@ -18,24 +16,13 @@ internal class BufferView : SharpDX.DataStream
 	{
 	}
 
-	public BufferView(NativeBuffer buffer)
-		: base(buffer.GetHandle(), (long)buffer.GetLength(), true, true)
+	public BufferView(SharpDX.Direct3D.Blob buffer)
+		: base(buffer)
 	{
-		this.buffer = buffer;
 	}
 
 	public IntPtr GetPointer()
 	{
 		return PositionPointer;
-	}
-
-	protected override void Dispose(bool disposing)
-	{
-		base.Dispose(disposing);
-		if (disposing && buffer != null)
-		{
-			buffer.Dispose();
-			buffer = null;
-		}
 	}
 }

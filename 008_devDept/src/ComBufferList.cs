@@ -11,7 +11,7 @@ internal sealed partial class ComBufferList : ComObject
     /// <summary>
     /// The document fills in this object through the native call.
     /// </summary>
-    public ComBufferList(DocumentHandle3 document, NativeBuffer[] buffers)
+    public ComBufferList(DocumentHandle3 document, SharpDX.Direct3D.Blob[] buffers)
     {
         document.CreateBufferList(buffers, this);
     }
@@ -32,7 +32,7 @@ internal sealed partial class ComBufferList : ComObject
     /// First call with a null array gets the count, second call fills the array; a count of 0
     /// returns null, not an empty array.
     /// </summary>
-    public NativeBuffer[] GetBufferArray()
+    public SharpDX.Direct3D.Blob[] GetBufferArray()
     {
         var count = 0;
         this.GetBuffersCore(null, ref count);
@@ -40,7 +40,7 @@ internal sealed partial class ComBufferList : ComObject
         {
             return null;
         }
-        var buffers = new NativeBuffer[count];
+        var buffers = new SharpDX.Direct3D.Blob[count];
         this.GetBuffersCore(buffers, ref count);
         return buffers;
     }

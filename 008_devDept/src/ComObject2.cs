@@ -34,7 +34,7 @@ internal sealed partial class ComObject2 : ComObject
 	public ResultObject GetResult()
 	{
 		ResultObject result;
-		NativeBuffer errors;
+		SharpDX.Direct3D.Blob errors;
 		ResourceOwner status = GetResult(out result, out errors);
 		// On failure the native error text is preferred when present. Otherwise the exception
 		// carries only the status.
@@ -70,9 +70,9 @@ internal sealed partial class ComObject2 : ComObject
 		return new ComObject2(nativePointer);
 	}
 
-	public NativeBuffer GetData()
+	public SharpDX.Direct3D.Blob GetData()
 	{
-		NativeBuffer data;
+		SharpDX.Direct3D.Blob data;
 		ReadData(out data);
 		return data;
 	}

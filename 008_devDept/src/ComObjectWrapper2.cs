@@ -53,7 +53,7 @@ internal sealed partial class ComObjectWrapper2 : ComObject
         }
         int size = 0;
         lip(IntPtr.Zero, ref size);
-        NativeBuffer buffer;
+        SharpDX.Direct3D.Blob buffer;
         NativeBridge.lzf(size, out buffer);
         lip(buffer.nfo(), ref size);
         document = new DocumentHandle(buffer);

@@ -547,7 +547,7 @@ internal struct NativeHandleRef
 {
 	public IntPtr Handle;
 
-	public NativeHandle3 Owner;
+	public SharpDX.PointerSize Owner;
 }
 internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
 internal struct TripleOffset

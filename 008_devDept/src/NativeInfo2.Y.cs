@@ -13,11 +13,11 @@ internal struct NativeInfo2 {
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public int Length;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public NativeHandle3 Source;
+	public SharpDX.PointerSize Source;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public NativeHandle3 Target;
+	public SharpDX.PointerSize Target;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public NativeHandle3 Parent;
+	public SharpDX.PointerSize Parent;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public long Timestamp;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -317,11 +317,11 @@ internal struct NativeInfo2 {
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		public int Length;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		public NativeHandle3 Source;
+		public SharpDX.PointerSize Source;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		public NativeHandle3 Target;
+		public SharpDX.PointerSize Target;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		public NativeHandle3 Parent;
+		public SharpDX.PointerSize Parent;
 		/// <summary>
 		/// With Pack 4, this long is aligned to 4 bytes, not 8.
 		/// </summary>

@@ -154,7 +154,7 @@ internal sealed partial class NativeObject2 : ComObject
 
     public static BufferView Evaluate(NativeObject2 target, MethodDescriptor method)
     {
-        NativeBuffer buffer;
+        SharpDX.Direct3D.Blob buffer;
         NativeBridge.EvaluateNative(out buffer, method, target, null, System.IntPtr.Zero);
         return new BufferView(buffer);
     }
@@ -166,7 +166,7 @@ internal sealed partial class NativeObject2 : ComObject
 
     public static unsafe BufferView EvaluateFull(NativeObject2 target, MethodDescriptor method, ViewportRect viewport, Color4Bytes[] colors)
     {
-        NativeBuffer buffer;
+        SharpDX.Direct3D.Blob buffer;
         NativeBridge.EvaluateNative(out buffer, method, target, colors, new System.IntPtr((void*)(&viewport)));
         return new BufferView(buffer);
     }

@@ -29,9 +29,9 @@ internal sealed partial class NativePointerWrapper : ComObject
         return result;
     }
 
-    public NativeHandle3 GetSecondaryResult()
+    public SharpDX.PointerSize GetSecondaryResult()
     {
-        NativeHandle3 result;
+        SharpDX.PointerSize result;
         QuerySecondaryResult(out result);
         return result;
     }

@@ -313,8 +313,8 @@ internal sealed partial class ShaderProgram2 : NativeBuffer2
 		// errors starts as null and is declared outside the try, so the catch can tell whether the
 		// native call filled it before throwing. Only then is the native message turned into a
 		// ShaderCompilationException.
-		NativeBuffer errors = null;
-		NativeBuffer result;
+		SharpDX.Direct3D.Blob errors = null;
+		SharpDX.Direct3D.Blob result;
 		try
 		{
 			Compile((int)flags, out result, out errors);
@@ -342,8 +342,8 @@ internal sealed partial class ShaderProgram2 : NativeBuffer2
 
 	public DocumentHandle Translate(NativeAnsiString target, string entryPoint, ShaderFlags flags, out ComBufferWrapper wrapper)
 	{
-		NativeBuffer errors = null;
-		NativeBuffer result;
+		SharpDX.Direct3D.Blob errors = null;
+		SharpDX.Direct3D.Blob result;
 		try
 		{
 			Translate(target, entryPoint, (int)flags, out result, out errors, out wrapper);
@@ -395,7 +395,7 @@ internal sealed partial class ShaderProgram2 : NativeBuffer2
 
 	private static void Initialize(IntPtr source, int length, ShaderMacro[] defines, IncludeHandler include, ShaderFlags flags, ShaderProgram2 program)
 	{
-		NativeBuffer errors = null;
+		SharpDX.Direct3D.Blob errors = null;
 		try
 		{
 			NativeBridge.CompileFromMemory(source, length, defines, IncludeMarshaller.GetPointer(include), (int)flags, program, out errors);

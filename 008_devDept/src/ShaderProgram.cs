@@ -86,7 +86,7 @@ internal sealed partial class ShaderProgram : NativeBuffer2
 	public static ShaderProgram CompileSource(DocumentHandle3 document, string source, ShaderMacro[] macros, IncludeHandler include, string entryPoint, CompileFlags flags, ShaderLog log)
 	{
 		ShaderProgram result = null;
-		NativeBuffer errors = null;
+		SharpDX.Direct3D.Blob errors = null;
 		IntPtr intPtr = Marshal.StringToHGlobalAnsi(source);
 		try
 		{

@@ -859,7 +859,7 @@ internal abstract class RangeSourceBase
     private readonly ByteSequenceValue profile;
     private readonly ReadOnlyCommandList primary;
     private readonly ReadOnlyCommandList secondary;
-    public abstract cds Build();
+    public abstract FunctionKind Build();
     public abstract double[] Apply(double[] values);
     private int secondaryCount = -1;
     private int primaryCount = -1;
