@@ -197,7 +197,7 @@ internal static class FontSubsetter
         for (int i = 0; i < indices.Length && i < mappings.Length; i++)
             indices[i] = mappings[i].GetIndex();
 
-        return new CMapTable(font.GetLayoutData().adch().msn(), entry.GetRecord(), new CMapRange[] { new CMapRange(EncodingFormat.ByteEncoding, 0, 0, indices) });
+        return new CMapTable(font.GetLayoutData().adch().msn(), entry.GetRecord(), new CMapRange[] { new CMapRange(EncodingFormat.Macintosh, 0, 0, indices) });
     }
 
     private static MetricsEntry BuildMetricsTable(TableEntry entry, GlyphProgram glyphs)

@@ -34,15 +34,15 @@ internal sealed class GlyphLookup
             {
                 // Each marker keeps only the first record that matches, so later duplicates are
                 // ignored.
-                if (this.GetStartMarker() == null && record.GetSource() == EncodingFormat.Position && record.GetFlags() == 0)
+                if (this.GetStartMarker() == null && record.GetSource() == EncodingFormat.Windows && record.GetFlags() == 0)
                 {
                     this.startMarker = record;
                 }
-                else if (this.GetEndMarker() == null && record.GetSource() == EncodingFormat.Position && record.GetFlags() == 1)
+                else if (this.GetEndMarker() == null && record.GetSource() == EncodingFormat.Windows && record.GetFlags() == 1)
                 {
                     this.endMarker = record;
                 }
-                else if (this.GetSizeMarker() == null && record.GetSource() == EncodingFormat.Color && record.GetFlags() == 0)
+                else if (this.GetSizeMarker() == null && record.GetSource() == EncodingFormat.Macintosh && record.GetFlags() == 0)
                 {
                     this.sizeMarker = record;
                 }
