@@ -259,14 +259,14 @@ internal abstract class ApplyBase<T0, T1>
 		return string.Format(ResourceStrings.GetString(984679818), value);
 	}
 
-	protected static BoundingBox ReadBoundingBox(List<CharStringOperand> list)
+	protected static PdfRectangle ReadBoundingBox(List<CharStringOperand> list)
 	{
 		// Exactly four operands are required. Any other count yields the default box.
 		if (list.Count != 4)
 		{
-			return default(BoundingBox);
+			return default(PdfRectangle);
 		}
-		return new BoundingBox((double)list[0].GetNumericValue(), (double)list[1].GetNumericValue(), (double)list[2].GetNumericValue(), (double)list[3].GetNumericValue());
+		return new PdfRectangle((double)list[0].GetNumericValue(), (double)list[1].GetNumericValue(), (double)list[2].GetNumericValue(), (double)list[3].GetNumericValue());
 	}
 
 	protected static decimal[] ReadDecimals(List<CharStringOperand> list)

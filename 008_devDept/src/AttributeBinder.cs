@@ -93,7 +93,7 @@ internal sealed class AttributeBinder : SessionBase
                 result = Viewport2.Invalid;
                 return result;
             }
-            result = new Viewport2(new BoundingBox?(ArrayReader.Read(commands, kind)));
+            result = new Viewport2(new PdfRectangle?(ArrayReader.Read(commands, kind)));
         }
         else
         {

@@ -1019,7 +1019,7 @@ internal sealed class PushButtonItem : DescriptorBase
         CommandTarget command, 
         LabelInfo label, 
         int? index, 
-        BoundingBox? bounds) : base(document,
+        PdfRectangle? bounds) : base(document,
                        name,
                        (uint)command,
                        FormFieldKind.PushButton,

@@ -9,10 +9,10 @@ internal sealed class Binding
     private readonly ViewBounds2 second;
     private readonly ViewBounds2 third;
     private readonly ViewBounds2 fourth;
-    private readonly BoundingBox owner;
+    private readonly PdfRectangle owner;
     private readonly QualifiedName context;
 
-    public Binding(int index, string name, ViewBounds2 first, ViewBounds2 second, ViewBounds2 third, ViewBounds2 fourth, BoundingBox owner, QualifiedName context)
+    public Binding(int index, string name, ViewBounds2 first, ViewBounds2 second, ViewBounds2 third, ViewBounds2 fourth, PdfRectangle owner, QualifiedName context)
     {
         this.index = index;
         this.name = name;
@@ -54,7 +54,7 @@ internal sealed class Binding
         return fourth;
     }
 
-    public BoundingBox GetOwner()
+    public PdfRectangle GetOwner()
     {
         return owner;
     }

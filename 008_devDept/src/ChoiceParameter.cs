@@ -15,7 +15,7 @@ internal sealed class ChoiceParameter : DescriptorBase
 	/// choices and labels must not be null, or ArgumentNullException is thrown. indices may be
 	/// null. The base receives flags cast to uint.
 	/// </summary>
-	public ChoiceParameter(ValueDictionary values, string name, FieldFlags flags, LabelInfo label, IReadOnlyList<ChoiceOption> choices, IReadOnlyList<string> labels, IReadOnlyList<int> indices, int? order, BoundingBox? bounds)
+	public ChoiceParameter(ValueDictionary values, string name, FieldFlags flags, LabelInfo label, IReadOnlyList<ChoiceOption> choices, IReadOnlyList<string> labels, IReadOnlyList<int> indices, int? order, PdfRectangle? bounds)
 		: base(values, name, (uint)flags, FormFieldKind.ComboBox, label, order, bounds)
 	{
 		kind = flags;

@@ -5,10 +5,10 @@ using System.Linq;
 using System.Threading.Tasks;
 
 internal static class ClusterBuilder {
-    private static readonly Tuple<Category2, Func<BoundingBox, double>>[] RequiredDetails = {
-        Tuple.Create(Category2.Front, (Func<BoundingBox, double>) (bb => Math.Round(bb.Front, 0))),
-        Tuple.Create(Category2.Back, (Func<BoundingBox, double>) (bb => Math.Round(bb.Front + bb.Depth / 2, 0))),
-        Tuple.Create(Category2.Side, (Func<BoundingBox, double>) (bb => Math.Round(bb.Back, 0)))
+    private static readonly Tuple<Category2, Func<PdfRectangle, double>>[] RequiredDetails = {
+        Tuple.Create(Category2.Front, (Func<PdfRectangle, double>) (bb => Math.Round(bb.Front, 0))),
+        Tuple.Create(Category2.Back, (Func<PdfRectangle, double>) (bb => Math.Round(bb.Front + bb.Depth / 2, 0))),
+        Tuple.Create(Category2.Side, (Func<PdfRectangle, double>) (bb => Math.Round(bb.Back, 0)))
     };
     public static IReadOnlyDictionary<Category2, List<LineSegment>> ClusterByCategory(IEnumerable<ResourceSource> entities, int minimumSectionObjects, int maxDegree) {
         if (minimumSectionObjects < 0) {
@@ -24,7 +24,7 @@ internal static class ClusterBuilder {
         return results.ToDictionary(g => g.Key, g => g.Value);
     }
 
-    private static List<LineSegment> GetSections(IEnumerable<ResourceSource> entities, Func<BoundingBox, double> getter, int minimumSectionObjects) {
+    private static List<LineSegment> GetSections(IEnumerable<ResourceSource> entities, Func<PdfRectangle, double> getter, int minimumSectionObjects) {
         // Objects are bucketed by the rounded coordinate for this view, and buckets below the
         // minimum are discarded before any splitting.
         var groupings = entities.GroupBy(e => getter(e.BoundingBox)).Where(g => g.Count() >= minimumSectionObjects).ToDictionary(g => g.Key, g => g.ToList());

@@ -2,7 +2,7 @@ using devDept.Geometry.ConstraintSolver;
 
 internal abstract class CompositeMapping
 {
-    protected internal CompositeMapping(ShadingType domain, bool inverted, ValueDictionary context, ChannelMapperBase kind, System.Nullable<BoundingBox> limit, double[] coefficients)
+    protected internal CompositeMapping(ShadingType domain, bool inverted, ValueDictionary context, ChannelMapperBase kind, System.Nullable<PdfRectangle> limit, double[] coefficients)
     {
         this.inverted = inverted;
         this.context = context;
@@ -28,7 +28,7 @@ internal abstract class CompositeMapping
         return coefficients;
     }
 
-    public System.Nullable<BoundingBox> GetLimit()
+    public System.Nullable<PdfRectangle> GetLimit()
     {
         return limit;
     }
@@ -111,7 +111,7 @@ internal abstract class CompositeMapping
 
     private readonly double[] coefficients;
 
-    private readonly System.Nullable<BoundingBox> limit;
+    private readonly System.Nullable<PdfRectangle> limit;
 
     private readonly bool inverted;
 

@@ -192,7 +192,7 @@ internal static class ContourOperations
         }
     }
 
-    internal static IEnumerable<LongPair> EnumerateBoxCorners(this BoundingBox box)
+    internal static IEnumerable<LongPair> EnumerateBoxCorners(this PdfRectangle box)
     {
         yield return ToScaledPoint(box.GetBottomLeft());
         yield return ToScaledPoint(box.GetBottomRight());

@@ -16,7 +16,7 @@ internal sealed class CoonsPatchShading : CompositeMapping
         bool antiAlias,
         ByteSequenceValue stream,
         ChannelMapperBase colorSpace,
-        BoundingBox? bounds,
+        PdfRectangle? bounds,
         double[] background,
         int rowCount,
         int columnCount,

@@ -123,7 +123,7 @@ internal sealed class PageXmlExporter : ReportBase
     /// The four points are written in this order as the polygon, so changing the order changes the
     /// outline.
     /// </summary>
-    private string FormatPoints(BoundingBox box, double width, double height)
+    private string FormatPoints(PdfRectangle box, double width, double height)
     {
         return this.FormatPoints(
                 new Point2D2[]
@@ -139,7 +139,7 @@ internal sealed class PageXmlExporter : ReportBase
 
     private
     UglyToad.PdfPig.DocumentLayoutAnalysis.Export.PAGE.PageXmlDocument.PageXmlCoords
-    ToCoords(BoundingBox box, double width, double height)
+    ToCoords(PdfRectangle box, double width, double height)
     {
         return new
                 UglyToad.PdfPig.DocumentLayoutAnalysis.Export.PAGE.

@@ -18,9 +18,9 @@ internal abstract class DescriptorBase
 
     private readonly int? firstIndex;
 
-    private readonly BoundingBox? rangeOverride;
+    private readonly PdfRectangle? rangeOverride;
 
-    protected DescriptorBase(ValueDictionary source, string name, uint flags, FormFieldKind kind, LabelInfo options, int? firstIndex, BoundingBox? rangeOverride)
+    protected DescriptorBase(ValueDictionary source, string name, uint flags, FormFieldKind kind, LabelInfo options, int? firstIndex, PdfRectangle? rangeOverride)
     {
         this.source = source ?? throw new ArgumentNullException(ResourceStrings.GetString(984740789));
         this.name = name ?? throw new ArgumentNullException(ResourceStrings.GetString(984740782));
@@ -61,7 +61,7 @@ internal abstract class DescriptorBase
         return firstIndex;
     }
 
-    public BoundingBox? GetRangeOverride()
+    public PdfRectangle? GetRangeOverride()
     {
         return rangeOverride;
     }

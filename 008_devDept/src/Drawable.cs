@@ -1,16 +1,16 @@
 /// <summary>
-/// Immutable holder of a single BoundingBox.
+/// Immutable holder of a single PdfRectangle.
 /// </summary>
 internal sealed class Drawable
 {
-    private readonly BoundingBox value;
+    private readonly PdfRectangle value;
 
-    public Drawable(BoundingBox value)
+    public Drawable(PdfRectangle value)
     {
         this.value = value;
     }
 
-    public BoundingBox GetValue()
+    public PdfRectangle GetValue()
     {
         return value;
     }

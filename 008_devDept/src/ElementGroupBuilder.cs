@@ -160,7 +160,7 @@ internal sealed class ElementGroupBuilder
             string fifth = GetText(ComponentTypes.tld, kind);
             string sixth = GetText(ComponentTypes.tgk, kind);
 
-            BoundingBox? bounds = null;
+            PdfRectangle? bounds = null;
             ReadOnlyCommandList box;
             if (LookupExtensions.TryGetTable<ReadOnlyCommandList>(properties, ComponentTypes.sut, kind, out box))
             {
@@ -186,7 +186,7 @@ internal sealed class ElementGroupBuilder
                 }
                 if (left != null && bottom != null && right != null && top != null)
                 {
-                    bounds = new BoundingBox(left.ohb(), bottom.ohb(), right.ohb(), top.ohb());
+                    bounds = new PdfRectangle(left.ohb(), bottom.ohb(), right.ohb(), top.ohb());
                 }
             }
 

@@ -43,7 +43,7 @@ internal sealed class EntryCollection
 		return Catalog.Default;
 	}
 
-	public BoundingBox? FindOffset(string name)
+	public PdfRectangle? FindOffset(string name)
 	{
 		// Only the first entry is searched, never the others.
 		return GetFirstEntry().QueryPoint(name);

@@ -125,7 +125,7 @@ internal sealed class EntryGroup : List<ContentElement>
         return copy;
     }
 
-    public BoundingBox? ComputeBounds()
+    public PdfRectangle? ComputeBounds()
     {
         return ContentElement.GetBounds(this);
     }

@@ -12,7 +12,7 @@ internal sealed class FontFaceInfo {
 	internal readonly string FamilyName;
 	private readonly ValueDictionary source;
 	private readonly LayoutInfo layout;
-	private readonly BoundingBox metadata;
+	private readonly PdfRectangle metadata;
 	private readonly string primaryName;
 	private readonly string secondaryName;
 	private readonly string fullName;
@@ -22,7 +22,7 @@ internal sealed class FontFaceInfo {
 	private readonly ContextHolder range;
 	private readonly FontFaceInfo parent;
 
-	public FontFaceInfo(ValueDictionary source, LayoutInfo layout, BoundingBox metadata, string primaryName, string secondaryName, string fullName, CacheKey cacheKey, FontOptions options, IReadOnlyList<FaceRecord> faces, ContextHolder range, LookupTable primaryLookup, LookupTable secondaryLookup, LookupTable tertiaryLookup, string familyName, FontFaceInfo parent) {
+	public FontFaceInfo(ValueDictionary source, LayoutInfo layout, PdfRectangle metadata, string primaryName, string secondaryName, string fullName, CacheKey cacheKey, FontOptions options, IReadOnlyList<FaceRecord> faces, ContextHolder range, LookupTable primaryLookup, LookupTable secondaryLookup, LookupTable tertiaryLookup, string familyName, FontFaceInfo parent) {
 		this.source = source ?? throw new ArgumentNullException(ResourceStrings.GetString(984741214));
 		this.layout = layout;
 		this.metadata = metadata;
@@ -51,7 +51,7 @@ internal sealed class FontFaceInfo {
 		return layout;
 	}
 
-	public BoundingBox GetMetadata() {
+	public PdfRectangle GetMetadata() {
 		return metadata;
 	}
 

@@ -13,7 +13,7 @@ internal sealed class FrameBuilder
     private double thirdY;
     private string name;
     private ViewBounds2 fourth;
-    private BoundingBox owner;
+    private PdfRectangle owner;
     private QualifiedName context;
 
     public int GetIndex()
@@ -106,12 +106,12 @@ internal sealed class FrameBuilder
         fourth = value;
     }
 
-    public BoundingBox GetOwner()
+    public PdfRectangle GetOwner()
     {
         return owner;
     }
 
-    public void SetOwner(BoundingBox value)
+    public void SetOwner(PdfRectangle value)
     {
         owner = value;
     }

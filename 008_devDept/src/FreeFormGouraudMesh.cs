@@ -17,7 +17,7 @@ internal sealed class FreeFormGouraudMesh : CompositeMapping
 	private readonly Double[] coordinates;
 	private readonly RangeSourceBase[] functions;
 
-	public FreeFormGouraudMesh(Boolean insideSelection, ByteSequenceValue dictionarySource, ChannelMapperBase channelMapper, BoundingBox? boundingBox, Double[] decode, Int32 rows, Int32 columns, Int32 components, Double[] points, RangeSourceBase[] rangeSources)
+	public FreeFormGouraudMesh(Boolean insideSelection, ByteSequenceValue dictionarySource, ChannelMapperBase channelMapper, PdfRectangle? boundingBox, Double[] decode, Int32 rows, Int32 columns, Int32 components, Double[] points, RangeSourceBase[] rangeSources)
 		: base(ShadingType.FreeFormGouraud, insideSelection, dictionarySource.GetDictionary(), channelMapper, boundingBox, decode)
 	{
 		rowCount = rows;

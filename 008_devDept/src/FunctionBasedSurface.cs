@@ -8,7 +8,7 @@ internal sealed class FunctionBasedSurface : bcj
     private readonly Catalog transform;
     private readonly RangeSourceBase[] sections;
 
-    public FunctionBasedSurface(bool a, ValueDictionary b, ChannelMapperBase c, BoundingBox? d, double[] e, double[] f, Catalog g, RangeSourceBase[] i) : base(ShadingType.FunctionBased, a, b, c, d, e)
+    public FunctionBasedSurface(bool a, ValueDictionary b, ChannelMapperBase c, PdfRectangle? d, double[] e, double[] f, Catalog g, RangeSourceBase[] i) : base(ShadingType.FunctionBased, a, b, c, d, e)
     {
         this.coefficients = f;
         this.transform = g;

@@ -112,17 +112,17 @@ internal sealed class GlyphLayout : IReader
 
     public WeightedItem ReadEntry(int code)
     {
-        BoundingBox bounds = GetBounds(code);
+        PdfRectangle bounds = GetBounds(code);
         bounds = _matrix.Transform(bounds);
         return new WeightedItem(bounds, bounds.GetWidth());
     }
 
-    private BoundingBox GetBounds(int code)
+    private PdfRectangle GetBounds(int code)
     {
         string glyphName = _fontMap.GetName(code);
         Binding binding;
         if (!_item.Lookup().TryGetValue(glyphName, out binding))
-            return new BoundingBox((short)0, (short)0, (short)250, (short)0);
+            return new PdfRectangle((short)0, (short)0, (short)250, (short)0);
 
         double width = binding.GetFirst().GetWidth();
         double height = binding.GetFirst().GetHeight();
@@ -141,7 +141,7 @@ internal sealed class GlyphLayout : IReader
                 height = binding.GetOwner().GetHeight();
         }
 
-        return new BoundingBox(0d, 0d, width, height);
+        return new PdfRectangle(0d, 0d, width, height);
     }
 
     public Catalog ReadTable()

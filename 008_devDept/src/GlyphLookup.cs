@@ -90,7 +90,7 @@ internal sealed class GlyphLookup
         return fontCount;
     }
 
-    public bool TryGetAdvance(int code, out BoundingBox resultingBounds)
+    public bool TryGetAdvance(int code, out PdfRectangle resultingBounds)
     {
         return this.TryGetAdvance(code, null, out resultingBounds);
     }
@@ -98,9 +98,9 @@ internal sealed class GlyphLookup
     /// <summary>
     /// An index map result overrides the layout index; a null result falls back to the index.
     /// </summary>
-    public bool TryGetAdvance(int code, Func<int, int?> indexMap, out BoundingBox resultingBounds)
+    public bool TryGetAdvance(int code, Func<int, int?> indexMap, out PdfRectangle resultingBounds)
     {
-        resultingBounds = default(BoundingBox);
+        resultingBounds = default(PdfRectangle);
         int index;
         if (!this.TryResolveIndex(code, indexMap, out index) || this.GetLayoutData().GetGlyphTable() == null)
         {
@@ -116,7 +116,7 @@ internal sealed class GlyphLookup
         // width 0 and stored width 250 gives the box (0, 0, 250, 0).
         if (extent.Equals(0.0) && this.TryGetStoredWidth(index, out width))
         {
-            resultingBounds = new BoundingBox(0.0, 0.0, width, 0.0);
+            resultingBounds = new PdfRectangle(0.0, 0.0, width, 0.0);
         }
         return true;
     }

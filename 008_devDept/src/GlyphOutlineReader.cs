@@ -20,7 +20,7 @@ internal sealed class GlyphOutlineReader : GlyphReaderBase
 
     public BlockData GetOutputInfo() => OutputInfo;
 
-    public bool TryGetPoint(int code, out BoundingBox point)
+    public bool TryGetPoint(int code, out PdfRectangle point)
     {
         return TryGetPoint(code, null, out point);
     }
@@ -29,7 +29,7 @@ internal sealed class GlyphOutlineReader : GlyphReaderBase
     /// mapCode may be null, and the overloads without it pass null. The results come from the
     /// lookup unchanged.
     /// </summary>
-    public bool TryGetPoint(int code, Func<int, int?> mapCode, out BoundingBox point)
+    public bool TryGetPoint(int code, Func<int, int?> mapCode, out PdfRectangle point)
     {
         return Lookup.TryGetAdvance(code, mapCode, out point);
     }

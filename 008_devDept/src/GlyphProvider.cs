@@ -118,7 +118,7 @@ internal sealed class GlyphProvider : IReader, IIndexedLookup
             return cached;
 
         Catalog table = this.ReadTable();
-        BoundingBox bounds = this.GetLayout(code);
+        PdfRectangle bounds = this.GetLayout(code);
         bounds = table.TransformBounds(bounds);
         int glyphId = this.CharMap.GetGlyphId(code);
         double width = this.Face.GetWeightB(glyphId);
@@ -128,7 +128,7 @@ internal sealed class GlyphProvider : IReader, IIndexedLookup
         return entry;
     }
 
-    public BoundingBox GetLayout(int code)
+    public PdfRectangle GetLayout(int code)
     {
         int glyphId = this.CharMap.GetGlyphId(code);
         return this.Face.GetItem(glyphId);

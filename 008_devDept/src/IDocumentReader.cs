@@ -27,7 +27,7 @@ internal interface IDocumentReader
 
 	double GetWeightB(int index);
 
-	BoundingBox GetItem(int index);
+	PdfRectangle GetItem(int index);
 
 	Vector2D GetEntry(int index);
 

@@ -130,7 +130,7 @@ internal sealed class IndentedDumpWriter : ReportBase
 		// nested under it as an area. Otherwise the area itself is numbered as an area.
 		if (convertChildren)
 		{
-			BoundingBox? areaBounds = area.ComputeBounds();
+			PdfRectangle? areaBounds = area.ComputeBounds();
 			// An area without bounds writes nothing and leaves the counters unchanged.
 			if (areaBounds.HasValue)
 			{
@@ -138,7 +138,7 @@ internal sealed class IndentedDumpWriter : ReportBase
 				text += this.Indent(level) + ResourceStrings.GetString(984735172) + elementCount + ResourceStrings.GetString(984735132) + recordCount + ResourceStrings.GetString(984735124) + this.FormatBounds(areaBounds.Value, height) + ResourceStrings.GetString(984735108);
 				foreach (ContentElement item in area)
 				{
-					BoundingBox? itemBounds = item.xny();
+					PdfRectangle? itemBounds = item.xny();
 					if (itemBounds.HasValue)
 					{
 						areaCount++;
@@ -150,7 +150,7 @@ internal sealed class IndentedDumpWriter : ReportBase
 		}
 		else
 		{
-			BoundingBox? areaBounds = area.ComputeBounds();
+			PdfRectangle? areaBounds = area.ComputeBounds();
 			if (areaBounds.HasValue)
 			{
 				areaCount++;
@@ -162,7 +162,7 @@ internal sealed class IndentedDumpWriter : ReportBase
 	private string Describe(PdfImage image, double height, int level)
 	{
 		imageCount++;
-		BoundingBox imageBounds = image.__nc5b8c643236b0d7e53c73792();
+		PdfRectangle imageBounds = image.__nc5b8c643236b0d7e53c73792();
 		return this.Indent(level) + ResourceStrings.GetString(984735298) + elementCount + ResourceStrings.GetString(984735132) + imageCount + ResourceStrings.GetString(984735124) + this.FormatBounds(imageBounds, height) + ResourceStrings.GetString(984735305);
 	}
 	private string DescribeRecord(ResourceRecord record, double height, int level)
@@ -211,7 +211,7 @@ internal sealed class IndentedDumpWriter : ReportBase
 	/// The second and fourth values are measured down from height, then scaled, rounded and clamped
 	/// at 0. For example, height 100, value 30 and scale 2 give 140; negative results print as 0.
 	/// </summary>
-	private string FormatBounds(BoundingBox rectangle, double height)
+	private string FormatBounds(PdfRectangle rectangle, double height)
 	{
 		int x = (int)(Math.Round(rectangle.sgn() * scale));
 		int y = (int)(Math.Round((height - rectangle.sgo()) * scale));

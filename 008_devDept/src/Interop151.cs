@@ -355,16 +355,16 @@ internal sealed class LabelAttribute4 : Attribute
 
 internal sealed class WeightedItem
 {
-    private readonly BoundingBox item;
+    private readonly PdfRectangle item;
     private readonly double weight;
 
-    internal WeightedItem(BoundingBox item, double weight)
+    internal WeightedItem(PdfRectangle item, double weight)
     {
         this.item = item;
         this.weight = weight;
     }
 
-    public BoundingBox GetItem()
+    public PdfRectangle GetItem()
     {
         return item;
     }

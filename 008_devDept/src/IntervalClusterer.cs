@@ -82,7 +82,7 @@ internal sealed class IntervalClusterer : ISequenceConverter
         int count = sorted.Length;
         for (i = 1; i < count; i++)
         {
-            BoundingBox box = ks.gfz(sorted[i].aaos());
+            PdfRectangle box = ks.gfz(sorted[i].aaos());
             // An overlapping box only stretches the range when it starts inside it and ends past
             // it; a box wholly inside changes nothing.
             if (range.Contains(box.sgn()) || range.Contains(box.sgp()))
@@ -168,7 +168,7 @@ internal sealed class IntervalClusterer : ISequenceConverter
         int count = sorted.Length;
         for (i = 1; i < count; i++)
         {
-            BoundingBox box = ks.gfz(sorted[i].aaos());
+            PdfRectangle box = ks.gfz(sorted[i].aaos());
             if (range.Contains(box.sgq()) || range.Contains(box.sgo()))
             {
                 if (box.sgq() >= range.GetLower() && box.sgq() <= range.GetUpper() && box.sgo() > range.GetUpper())

@@ -13,7 +13,7 @@ internal sealed class ItemRecord
     private readonly string label;
     private readonly string title;
     private readonly string notes;
-    private readonly BoundingBox unit;
+    private readonly PdfRectangle unit;
     private readonly string source;
     private readonly string target;
     private readonly string owner;
@@ -36,7 +36,7 @@ internal sealed class ItemRecord
     private readonly decimal ceiling;
     private readonly IReadOnlyDictionary<string, Binding> lookup;
 
-    public ItemRecord(decimal total, IReadOnlyList<string> tags, int kind, string code, string label, string title, string notes, BoundingBox unit, string source, string target, string owner, int startIndex, int endIndex, string region, int rank, bool isActive, ViewBounds2 window, bool isVisible, decimal minimum, decimal maximum, decimal tolerance, decimal scale, decimal offset, decimal step, decimal margin, DisplayMode mode, decimal baseline, decimal ceiling, IReadOnlyDictionary<string, Binding> lookup)
+    public ItemRecord(decimal total, IReadOnlyList<string> tags, int kind, string code, string label, string title, string notes, PdfRectangle unit, string source, string target, string owner, int startIndex, int endIndex, string region, int rank, bool isActive, ViewBounds2 window, bool isVisible, decimal minimum, decimal maximum, decimal tolerance, decimal scale, decimal offset, decimal step, decimal margin, DisplayMode mode, decimal baseline, decimal ceiling, IReadOnlyDictionary<string, Binding> lookup)
     {
         this.total = total;
         this.tags = tags;
@@ -85,7 +85,7 @@ internal sealed class ItemRecord
 
     public string Notes() => notes;
 
-    public BoundingBox Unit() => unit;
+    public PdfRectangle Unit() => unit;
 
     public string Source() => source;
 

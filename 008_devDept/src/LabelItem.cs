@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 internal sealed class LabelItem
 {
-    private readonly BoundingBox owner;
+    private readonly PdfRectangle owner;
     private readonly string name;
     private readonly IReadOnlyList<ShapeElement> items;
     /// <summary>
@@ -13,7 +13,7 @@ internal sealed class LabelItem
     private string value;
     private readonly FontFaceInfo handler;
 
-    public LabelItem(BoundingBox owner, IReadOnlyList<ShapeElement> items, string name, string value, FontFaceInfo handler)
+    public LabelItem(PdfRectangle owner, IReadOnlyList<ShapeElement> items, string name, string value, FontFaceInfo handler)
     {
         this.owner = owner;
         // A null name becomes empty, while null items or a null handler throw.
@@ -25,7 +25,7 @@ internal sealed class LabelItem
         this.handler = handler ?? throw new ArgumentNullException(ResourceStrings.GetString(984741828));
     }
 
-    public BoundingBox GetOwner()
+    public PdfRectangle GetOwner()
     {
         return owner;
     }

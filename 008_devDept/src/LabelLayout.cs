@@ -28,11 +28,11 @@ internal static class LabelLayout
 			// The box is widened by half a unit on every side so elements whose anchor sits
 			// exactly on the border still count. Example: min (10,20), max (50,30) becomes
 			// (9.5,19.5) to (50.5,30.5).
-			BoundingBox rect = annotation.GetMetadata();
+			PdfRectangle rect = annotation.GetMetadata();
 			Point2D2 corner = rect.GetMin();
 			Point2D2 lower = corner.Offset(-0.5, -0.5);
 			corner = rect.GetMax();
-			var searchArea = new BoundingBox(lower, corner.Offset(0.5, 0.5));
+			var searchArea = new PdfRectangle(lower, corner.Offset(0.5, 0.5));
 
 			var elementsInArea = new List<ShapeElement>();
 			foreach (ShapeElement element in page.GetElements())

@@ -47,9 +47,9 @@ internal struct LineSegment
     /// Axis-aligned box that works whichever endpoint is smaller, for example (5,1)-(2,4) gives min
     /// (2,1) and max (5,4).
     /// </summary>
-    public BoundingBox GetBounds()
+    public PdfRectangle GetBounds()
     {
-        return new BoundingBox(Math.Min(Start().GetX(), End().GetX()), Math.Min(Start().GetY(), End().GetY()), Math.Max(Start().GetX(), End().GetX()), Math.Max(Start().GetY(), End().GetY()));
+        return new PdfRectangle(Math.Min(Start().GetX(), End().GetX()), Math.Min(Start().GetY(), End().GetY()), Math.Max(Start().GetX(), End().GetX()), Math.Max(Start().GetY(), End().GetY()));
     }
 
     public override bool Equals(object obj)

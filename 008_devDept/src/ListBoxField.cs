@@ -16,7 +16,7 @@ internal sealed class ListBoxField : DescriptorBase
     /// Options and values are required, but indices may be null; a missing selected index becomes
     /// 0.
     /// </summary>
-    public ListBoxField(ValueDictionary dictionary, string name, FieldFlags flags, LabelInfo label, IReadOnlyList<ChoiceOption> options, IReadOnlyList<string> values, IReadOnlyList<int> indices, int? selectedIndex, int? pageIndex, BoundingBox? bounds)
+    public ListBoxField(ValueDictionary dictionary, string name, FieldFlags flags, LabelInfo label, IReadOnlyList<ChoiceOption> options, IReadOnlyList<string> values, IReadOnlyList<int> indices, int? selectedIndex, int? pageIndex, PdfRectangle? bounds)
         : base(dictionary, name, (uint)flags, FormFieldKind.ListBox, label, pageIndex, bounds)
     {
         _flags = flags;

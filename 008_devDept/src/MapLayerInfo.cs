@@ -10,11 +10,11 @@ internal sealed class MapLayerInfo
 	private readonly string _name;
 	private readonly IReadOnlyDictionary<int, string> _unicodeNames;
 	private readonly Catalog _transform;
-	private readonly BoundingBox _bounds;
+	private readonly PdfRectangle _bounds;
 	private readonly LayerMetrics _metrics;
 	private readonly RequestKey _resources;
 
-	internal MapLayerInfo(string name, IReadOnlyDictionary<int, string> unicodeNames, ReadOnlyCommandList matrix, BoundingBox bounds, LayerMetrics metrics, RequestKey resources)
+	internal MapLayerInfo(string name, IReadOnlyDictionary<int, string> unicodeNames, ReadOnlyCommandList matrix, PdfRectangle bounds, LayerMetrics metrics, RequestKey resources)
 	{
 		_name = name;
 		_unicodeNames = unicodeNames;
@@ -41,7 +41,7 @@ internal sealed class MapLayerInfo
 		return _transform;
 	}
 
-	public BoundingBox GetBounds()
+	public PdfRectangle GetBounds()
 	{
 		return _bounds;
 	}
@@ -56,7 +56,7 @@ internal sealed class MapLayerInfo
 		return _resources;
 	}
 
-	public BoundingBox? GetBoundsFor(string name)
+	public PdfRectangle? GetBoundsFor(string name)
 	{
 		return ContentElement.ComputeBounds(GetEntries(name));
 	}

@@ -10,7 +10,7 @@ internal sealed class OrientedBounds
     public readonly string Separator;
     private readonly string text;
     private readonly bzt orientation;
-    private readonly BoundingBox quad;
+    private readonly PdfRectangle quad;
     private readonly IReadOnlyList<ResourceSource> items;
 
     public OrientedBounds(IReadOnlyList<ResourceSource> a, string separator = " ")
@@ -65,7 +65,7 @@ internal sealed class OrientedBounds
         return orientation;
     }
 
-    public BoundingBox GetQuad()
+    public PdfRectangle GetQuad()
     {
         return quad;
     }
@@ -79,7 +79,7 @@ internal sealed class OrientedBounds
     /// Left-to-right text: min x and min y of each start corner, max of start x plus width, and max
     /// y of the other corner give an axis-aligned box.
     /// </summary>
-    private BoundingBox ComputeHorizontalBounds(IReadOnlyList<ResourceSource> a)
+    private PdfRectangle ComputeHorizontalBounds(IReadOnlyList<ResourceSource> a)
     {
         double e = double.MaxValue, g = double.MinValue, i = double.MaxValue, j = double.MinValue;
         for (int c = 0; c < a.Count; c++)
@@ -114,14 +114,14 @@ internal sealed class OrientedBounds
                 j = r.aaqh();
             }
         }
-        return new BoundingBox(e, i, g, j);
+        return new PdfRectangle(e, i, g, j);
     }
 
     /// <summary>
     /// Right-to-left mirror of the horizontal case: the extreme values swap roles and the width is
     /// subtracted from the start x.
     /// </summary>
-    private BoundingBox ComputeReversedHorizontalBounds(IReadOnlyList<ResourceSource> a)
+    private PdfRectangle ComputeReversedHorizontalBounds(IReadOnlyList<ResourceSource> a)
     {
         double c = double.MinValue, e = double.MinValue, g = double.MaxValue, i = double.MaxValue;
         for (int j = 0; j < a.Count; j++)
@@ -156,14 +156,14 @@ internal sealed class OrientedBounds
                 i = r.aaqh();
             }
         }
-        return new BoundingBox(c, e, g, i);
+        return new PdfRectangle(c, e, g, i);
     }
 
     /// <summary>
     /// Vertical text: the extent along x comes from the start corner plus the height measure, and
     /// the corners are listed starting at the far x edge.
     /// </summary>
-    private BoundingBox ComputeVerticalBounds(IReadOnlyList<ResourceSource> a)
+    private PdfRectangle ComputeVerticalBounds(IReadOnlyList<ResourceSource> a)
     {
         double d = double.MaxValue, f = double.MaxValue, h = double.MinValue, j = double.MinValue;
         for (int c = 0; c < a.Count; c++)
@@ -198,7 +198,7 @@ internal sealed class OrientedBounds
                 j = r.aaqh();
             }
         }
-        return new BoundingBox(new Point2D2(h, j), new Point2D2(h, f),
+        return new PdfRectangle(new Point2D2(h, j), new Point2D2(h, f),
             new Point2D2(d, j), new Point2D2(d, f));
     }
 
@@ -206,7 +206,7 @@ internal sealed class OrientedBounds
     /// Reversed vertical text: the height measure is subtracted from the start x, so c is the
     /// smallest x reached.
     /// </summary>
-    private BoundingBox ComputeReversedVerticalBounds(IReadOnlyList<ResourceSource> a)
+    private PdfRectangle ComputeReversedVerticalBounds(IReadOnlyList<ResourceSource> a)
     {
         double c = double.MaxValue, e = double.MinValue, g = double.MaxValue, i = double.MinValue;
         for (int j = 0; j < a.Count; j++)
@@ -241,7 +241,7 @@ internal sealed class OrientedBounds
                 i = r.aaqh();
             }
         }
-        return new BoundingBox(new Point2D2(c, g), new Point2D2(c, i),
+        return new PdfRectangle(new Point2D2(c, g), new Point2D2(c, i),
             new Point2D2(e, g), new Point2D2(e, i));
     }
 
@@ -249,7 +249,7 @@ internal sealed class OrientedBounds
     /// Mixed orientations: finds the principal direction of the corner points by least squares,
     /// builds an aligned box in that frame and rotates it back.
     /// </summary>
-    private static BoundingBox ComputeFittedBounds(IReadOnlyList<ResourceSource> a)
+    private static PdfRectangle ComputeFittedBounds(IReadOnlyList<ResourceSource> a)
     {
         var points = (from j in a from p in new[] { j.aaos().sgh(), j.aaos().sgg() }
             select p).ToList();
@@ -281,7 +281,7 @@ internal sealed class OrientedBounds
         var rotated = (from j in a from p in new[] { j.aaos().sgh(), j.aaos().sgg(), j.aaos().sge(), j.aaos().sgf() }
             select p).Distinct().Select(p => rotation.rnu(p));
 
-        var rotatedExt = new BoundingBox(
+        var rotatedExt = new PdfRectangle(
             rotated.Min(cp => cp.aaqg()),
             rotated.Min(cp => cp.aaqh()),
             rotated.Max(cp => cp.aaqg()),
@@ -294,9 +294,9 @@ internal sealed class OrientedBounds
         // Cyclic reorderings of the same four corners; the one whose direction is closest to the
         // direction from the first item's start to the last item's end is chosen, so the quad
         // follows reading order.
-        var rotatedOffset = new BoundingBox(r.sgh(), r.sge(), r.sgg(), r.sgf());
-        var altRotatedOffset = new BoundingBox(r.sgg(), r.sgh(), r.sgf(), r.sge());
-        var altRotatedOffset2 = new BoundingBox(r.sgf(), r.sgg(), r.sge(), r.sgh());
+        var rotatedOffset = new PdfRectangle(r.sgh(), r.sge(), r.sgg(), r.sgf());
+        var altRotatedOffset = new PdfRectangle(r.sgg(), r.sgh(), r.sgf(), r.sge());
+        var altRotatedOffset2 = new PdfRectangle(r.sgf(), r.sgg(), r.sge(), r.sgh());
 
         var first = a[0];
         var last = a[a.Count - 1];

@@ -33,7 +33,7 @@ static class PaperSizes
 		{ new PageDimensions( 522,  756), PaperKind.Executive }
 	};
 
-	public static PaperKind GetPaperSize(this BoundingBox size)
+	public static PaperKind GetPaperSize(this PdfRectangle size)
 	{
 		PaperKind result;
 		// Tries the size as given, then swapped, so landscape pages match a portrait key. For
@@ -46,14 +46,14 @@ static class PaperSizes
 		return result;
 	}
 
-	public static bool TryGetPageSize(this PaperKind paperKind, out BoundingBox size)
+	public static bool TryGetPageSize(this PaperKind paperKind, out PdfRectangle size)
 	{
-		size = default(BoundingBox);
+		size = default(PdfRectangle);
 		// When a kind has several keys, whichever the dictionary yields first is used. A kind with
 		// no key, such as Custom, leaves size at its default and returns false.
 		var result = ComponentMap.FirstOrDefault((s) => s.Value == paperKind);
 		if (result.Key.GetWidth() > 0)
-			size = new BoundingBox(0, 0, result.Key.GetWidth(), result.Key.GetHeight());
+			size = new PdfRectangle(0, 0, result.Key.GetWidth(), result.Key.GetHeight());
 
 		return result.Key.GetWidth() > 0;
 	}

@@ -338,7 +338,7 @@ internal static class PathStreamParser
             }
             else if (key == "B")
             {
-                builder.zpa(new BoundingBox(double.Parse(fields[1], CultureInfo.InvariantCulture), double.Parse(fields[2], CultureInfo.InvariantCulture), double.Parse(fields[3], CultureInfo.InvariantCulture), double.Parse(fields[4], CultureInfo.InvariantCulture)));
+                builder.zpa(new PdfRectangle(double.Parse(fields[1], CultureInfo.InvariantCulture), double.Parse(fields[2], CultureInfo.InvariantCulture), double.Parse(fields[3], CultureInfo.InvariantCulture), double.Parse(fields[4], CultureInfo.InvariantCulture)));
             }
             else if (key == "L")
             {

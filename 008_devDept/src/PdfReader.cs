@@ -19,7 +19,7 @@ internal sealed class PageBuilder
     private string keywords;
     private decimal scale;
     private bool locked;
-    private BoundingBox mediaBox;
+    private PdfRectangle mediaBox;
     private decimal offsetX;
     private decimal offsetY;
     private string creator;
@@ -80,12 +80,12 @@ internal sealed class PageBuilder
 
     public void SetLocked(bool value) => locked = value;
 
-    public BoundingBox GetMediaBox() => mediaBox;
+    public PdfRectangle GetMediaBox() => mediaBox;
 
     /// <summary>
     /// Kept private so the box can only be set from four coordinates through the public overload.
     /// </summary>
-    private void SetMediaBox(BoundingBox value) => mediaBox = value;
+    private void SetMediaBox(PdfRectangle value) => mediaBox = value;
 
     public decimal GetOffsetX() => offsetX;
 
@@ -168,7 +168,7 @@ internal sealed class PageBuilder
 
     public void SetMediaBox(double left, double bottom, double right, double top)
     {
-        SetMediaBox(new BoundingBox(left, bottom, right, top));
+        SetMediaBox(new PdfRectangle(left, bottom, right, top));
     }
 
     public void SetPageSize(double width, double height)
@@ -572,7 +572,7 @@ internal struct SampleDescription
 
 internal sealed class SignatureAnnotation : DescriptorBase
 {
-    public SignatureAnnotation(ValueDictionary dictionary, string name, uint flags, LabelInfo label, int? page, BoundingBox? bounds)
+    public SignatureAnnotation(ValueDictionary dictionary, string name, uint flags, LabelInfo label, int? page, PdfRectangle? bounds)
         : base(dictionary, name, flags, FormFieldKind.Signature, label, page, bounds)
     {
     }
@@ -706,7 +706,7 @@ internal sealed class PageRenderState : IDocumentReader
         return (double)(GetResolvedNode()?.GetDefaultWidth() ?? 1000m);
     }
 
-    public BoundingBox GetItem(int code)
+    public PdfRectangle GetItem(int code)
     {
         if (glyphReader == null)
         {
@@ -714,7 +714,7 @@ internal sealed class PageRenderState : IDocumentReader
             return GetResolvedNode().GetBoundingBox();
         }
 
-        BoundingBox bounds;
+        PdfRectangle bounds;
 
         if (glyphReader.TryGetBounds(code, indexMap.Lookup, out bounds))
         {

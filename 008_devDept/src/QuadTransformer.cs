@@ -4,7 +4,7 @@ internal static class QuadTransformer
 	/// Each corner goes through first, then second, then third; swapping the transforms generally
 	/// gives different corners.
 	/// </summary>
-	public static BoundingBox TransformQuad(Catalog first, Catalog second, Catalog third, BoundingBox quad)
+	public static PdfRectangle TransformQuad(Catalog first, Catalog second, Catalog third, PdfRectangle quad)
 	{
 		Point2D2 corner1 = quad.sge();
 		Point2D2 corner2 = quad.sgf();
@@ -26,7 +26,7 @@ internal static class QuadTransformer
 			ApplyTransform(transform, ref x3, ref y3);
 			ApplyTransform(transform, ref x4, ref y4);
 		}
-		return new BoundingBox(new Point2D2(x1, y1), new Point2D2(x2, y2), new Point2D2(x3, y3), new Point2D2(x4, y4));
+		return new PdfRectangle(new Point2D2(x1, y1), new Point2D2(x2, y2), new Point2D2(x3, y3), new Point2D2(x4, y4));
 	}
 
 	private static void ApplyTransform(Catalog transform, ref double x, ref double y)

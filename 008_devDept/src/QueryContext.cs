@@ -162,12 +162,12 @@ internal sealed class QueryContext
 		this.scale = value;
 	}
 
-	public BoundingBox GetMargins()
+	public PdfRectangle GetMargins()
 	{
 		return this.margins;
 	}
 
-	public void SetMargins(BoundingBox value)
+	public void SetMargins(PdfRectangle value)
 	{
 		this.margins = value;
 	}
@@ -338,7 +338,7 @@ internal sealed class QueryContext
 	/// </summary>
 	private Catalog matrix = Catalog.rnx(1.0 / 1000.0, 0.0, 0.0, 1.0 / 1000.0, 0.0, 0.0);
 
-	private BoundingBox margins = new BoundingBox(0, 0, 0, 0);
+	private PdfRectangle margins = new PdfRectangle(0, 0, 0, 0);
 
 	/// <summary>
 	/// Start, end and selected default to -1, not 0 like count, so a fresh instance differs from

@@ -3,7 +3,7 @@
 /// firstIndex, so widths[0] belongs to firstIndex.
 /// </summary>
 internal sealed class RangeSampler : IReader {
-    private readonly BoundingBox bounds;
+    private readonly PdfRectangle bounds;
     private readonly Catalog catalog;
     private readonly FontMap fontMap;
     private readonly int firstIndex;
@@ -19,7 +19,7 @@ internal sealed class RangeSampler : IReader {
         return flag;
     }
     private readonly BlockData block;
-    public RangeSampler(ComponentTypes types, BoundingBox bounds, Catalog catalog, FontMap fontMap, int firstIndex, int lastIndex, double[] widths, Symbol symbol) {
+    public RangeSampler(ComponentTypes types, PdfRectangle bounds, Catalog catalog, FontMap fontMap, int firstIndex, int lastIndex, double[] widths, Symbol symbol) {
 		this.types=types;
         this.bounds = bounds;
         this.catalog = catalog;
@@ -56,7 +56,7 @@ internal sealed class RangeSampler : IReader {
         return true;
     }
     public WeightedItem ReadEntry(int index) {
-        BoundingBox box = GetBounds(index);
+        PdfRectangle box = GetBounds(index);
         box = catalog.Transform(box);
 		{ 
             // GetBounds has already rejected indices outside the range, so this lookup uses the
@@ -65,13 +65,13 @@ internal sealed class RangeSampler : IReader {
             return new WeightedItem(box, weight);
         }
     }
-    private BoundingBox GetBounds(int index) {
+    private PdfRectangle GetBounds(int index) {
         // Example: with firstIndex 32 and lastIndex 126, index 40 reads widths[8] and index 127
         // throws.
         if (index < firstIndex || index > lastIndex) {
             throw new DateRangeException(string.Format(ResourceStrings.GetString(984652743), (object)index));
         }
-        return new BoundingBox(0.0, 0.0, widths[index - firstIndex], bounds.GetHeight());
+        return new PdfRectangle(0.0, 0.0, widths[index - firstIndex], bounds.GetHeight());
     }
     public Catalog ReadTable() {
         return catalog;

@@ -50,7 +50,7 @@ internal sealed class ReportBuilder : ReportBase {
         string fontFamily = ParseSpecification(element.GetFontName(), out modifier, out weight);
 
         string offset = string.Empty;
-        BoundingBox bounds = element.GetBrush();
+        PdfRectangle bounds = element.GetBrush();
         // The offset clause is only added when the box has a non-zero offset, and its sign is
         // inverted in the output.
         if (bounds.GetOffset() != 0d)

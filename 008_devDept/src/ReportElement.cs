@@ -43,8 +43,8 @@ internal sealed class ReportElement
       // The drawing bounds are clipped to the viewport; when the two do not overlap the full
       // metrics bounds are used instead, so the extents are never taken from an empty
       // intersection.
-      System.Nullable<BoundingBox> nullable = BoundsHelper.Intersect(theme.GetBounds(), metrics.GetBounds());
-      BoundingBox bounds = nullable.HasValue ? nullable.GetValueOrDefault() : metrics.GetBounds();
+      System.Nullable<PdfRectangle> nullable = BoundsHelper.Intersect(theme.GetBounds(), metrics.GetBounds());
+      PdfRectangle bounds = nullable.HasValue ? nullable.GetValueOrDefault() : metrics.GetBounds();
       // A vertical orientation swaps the roles: height becomes the primary extent and width the
       // secondary, so a 200 by 50 box gives 50 and 200 when vertical.
       this.primaryExtent = orientation.IsVertical() ? bounds.GetHeight() : bounds.GetWidth();

@@ -5,7 +5,7 @@ internal sealed class ShapeElement
     readonly Point2D2 startPoint;
     readonly Point2D2 endPoint;
     readonly double weight;
-    readonly BoundingBox brush;
+    readonly PdfRectangle brush;
     readonly double scale;
     readonly BlockData font;
     readonly PaintMode kind;
@@ -21,7 +21,7 @@ internal sealed class ShapeElement
     /// modes the second color. A missing one is replaced by a default and also becomes the primary
     /// fill.
     /// </summary>
-    public ShapeElement(string a, BoundingBox b, Point2D2 c, Point2D2 d, double e, double f, BlockData g, PaintMode i, IColorSource j, IColorSource l, double m, int n, string p = null)
+    public ShapeElement(string a, PdfRectangle b, Point2D2 c, Point2D2 d, double e, double f, BlockData g, PaintMode i, IColorSource j, IColorSource l, double m, int n, string p = null)
     {
         label = a;
         brush = b;
@@ -86,7 +86,7 @@ internal sealed class ShapeElement
         return weight;
     }
 
-    public BoundingBox GetBrush()
+    public PdfRectangle GetBrush()
     {
         return brush;
     }

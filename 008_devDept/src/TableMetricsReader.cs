@@ -22,7 +22,7 @@ internal sealed class TableMetricsReader : IConverter3
         return ComponentTypes.tmn;
     }
 
-    private static BoundingBox ReadBoundingBox(ValueDictionary dictionary)
+    private static PdfRectangle ReadBoundingBox(ValueDictionary dictionary)
     {
         Expression2 entry;
         // A missing box entry throws, but an entry that is not a list gives an all-zero box.
@@ -35,8 +35,8 @@ internal sealed class TableMetricsReader : IConverter3
         if (list != null)
         {
             // Expects four list elements, read in order.
-            return new BoundingBox(ArrayReader.skz(list, 0).ohb(), ArrayReader.skz(list, 1).ohb(), ArrayReader.skz(list, 2).ohb(), ArrayReader.skz(list, 3).ohb());
+            return new PdfRectangle(ArrayReader.skz(list, 0).ohb(), ArrayReader.skz(list, 1).ohb(), ArrayReader.skz(list, 2).ohb(), ArrayReader.skz(list, 3).ohb());
         }
-        return new BoundingBox((short)0, (short)0, (short)0, (short)0);
+        return new PdfRectangle((short)0, (short)0, (short)0, (short)0);
     }
 }

@@ -9,7 +9,7 @@ internal sealed class TensorPatchData : BSplinePatchData
     private readonly RangeSourceBase[] pointsDataPreSplit;
 
     public TensorPatchData(
-        bool selfIntersect, ByteSequenceValue controlPointsData, ChannelMapperBase attributes, Nullable<BoundingBox> transformation, double[] knots,
+        bool selfIntersect, ByteSequenceValue controlPointsData, ChannelMapperBase attributes, Nullable<PdfRectangle> transformation, double[] knots,
         int uknotsSize, int vknotsSize, int weightsSize, double[] weights, RangeSourceBase[] pointsDataPreSplit)
         : base(ShadingType.TensorProductPatch, selfIntersect, controlPointsData.GetDictionary(), attributes, transformation, knots)
     {

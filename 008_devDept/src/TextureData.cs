@@ -10,7 +10,7 @@ internal sealed class TextureData : aue
 {
 	private readonly Lazy<IReadOnlyList<byte>> decodedData;
 
-	private readonly BoundingBox size;
+	private readonly PdfRectangle size;
 
 	private readonly int bitDepth;
 
@@ -37,7 +37,7 @@ internal sealed class TextureData : aue
 	[Preserve]
 	public ValueDictionary DecodeParameters => decodeParameters;
 
-	internal TextureData(BoundingBox imageSize, int depth, int rowStride, int sampleBits, bool isInterlaced, SignatureProvider repeat, bool alpha, IReadOnlyList<decimal> chroma, IReadOnlyList<byte> data, IReadOnlyList<IDecoder> decoders, ValueDictionary parameters, ChannelMapperBase mapper)
+	internal TextureData(PdfRectangle imageSize, int depth, int rowStride, int sampleBits, bool isInterlaced, SignatureProvider repeat, bool alpha, IReadOnlyList<decimal> chroma, IReadOnlyList<byte> data, IReadOnlyList<IDecoder> decoders, ValueDictionary parameters, ChannelMapperBase mapper)
 	{
 		size = imageSize;
 		bitDepth = depth;
@@ -75,7 +75,7 @@ internal sealed class TextureData : aue
 		}
 	}
 
-	public BoundingBox GetSize()
+	public PdfRectangle GetSize()
 	{
 		return size;
 	}

@@ -56,7 +56,7 @@ internal class TileQuery {
     /// Returns null when no resolver is registered. When the resolved elements give no bounds, it
     /// falls back to a box at x = 0, y = 0 with the context's extent.
     /// </summary>
-    public BoundingBox? QueryPoint(string key) {
+    public PdfRectangle? QueryPoint(string key) {
         // Both bounds are read before the pending-key check, so an override of ReadLowerBound or
         // ReadUpperBound still runs even when the query then throws.
         decimal lower = ReadLowerBound(key);
@@ -68,19 +68,19 @@ internal class TileQuery {
         }
         CoordinateResolver resolver;
         if (!GetResolvers().TryGetResolver(out resolver))
-            return new BoundingBox?();
+            return new PdfRectangle?();
         // The decimal bounds are narrowed to double here, so values beyond double precision are
         // rounded.
         QueryResult result = resolver.Resolve(key, (double)lower, (double)upper);
-        BoundingBox? bounds = ContentElement.ComputeBounds(result.GetElements());
+        PdfRectangle? bounds = ContentElement.ComputeBounds(result.GetElements());
         if (bounds.HasValue)
             return bounds;
-        BoundingBox contextBounds = GetContext().GetBounds();
+        PdfRectangle contextBounds = GetContext().GetBounds();
         double x = 0.0;
         double y = 0.0;
         double? baseHeight = result.GetBaseHeight();
         // A missing base height becomes 0.0 through GetValueOrDefault.
-        return new BoundingBox?(new BoundingBox(x, y, baseHeight.GetValueOrDefault(), contextBounds.GetExtent()));
+        return new PdfRectangle?(new PdfRectangle(x, y, baseHeight.GetValueOrDefault(), contextBounds.GetExtent()));
     }
 
     /// <summary>

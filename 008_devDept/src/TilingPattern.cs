@@ -10,7 +10,7 @@ internal sealed class TilingPattern : BindingBase, IEquatable<TilingPattern>
     private readonly ByteSequenceValue Geometry;
     private readonly ColourMode ColorSpace;
     private readonly DistortionMode FunctionSet;
-    private readonly BoundingBox Bounds;
+    private readonly PdfRectangle Bounds;
     private readonly double TileWidth;
     private readonly double TileHeight;
     private readonly ValueDictionary TransformData;
@@ -22,7 +22,7 @@ internal sealed class TilingPattern : BindingBase, IEquatable<TilingPattern>
         ByteSequenceValue geometry,
         ColourMode colorSpace,
         DistortionMode functionSet,
-        BoundingBox bounds,
+        PdfRectangle bounds,
         double tileWidth,
         double tileHeight,
         ValueDictionary transformData,
@@ -45,7 +45,7 @@ internal sealed class TilingPattern : BindingBase, IEquatable<TilingPattern>
 
     public DistortionMode GetFunctionSet() => FunctionSet;
 
-    public BoundingBox GetBounds() => Bounds;
+    public PdfRectangle GetBounds() => Bounds;
 
     public double GetTileWidth() => TileWidth;
 

@@ -319,7 +319,7 @@ internal sealed partial class PathSegmentSplitter : ISegmentSplitter
 			/// </summary>
 			internal double ComputeDistance(ShapeElement p, ShapeElement g)
 			{
-				BoundingBox box = p.GetBrush();
+				PdfRectangle box = p.GetBrush();
 				double firstSize = System.Math.Abs(box.GetSize());
 				box = g.GetBrush();
 				// Sizes and weights enter as absolute values but angles do not, so a negative

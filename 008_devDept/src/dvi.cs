@@ -197,7 +197,7 @@ internal sealed class ProfileResolver : cvo
     {
         return source.jnm();
     }
-    public System.Nullable<BoundingBox> FindValue(string key)
+    public System.Nullable<PdfRectangle> FindValue(string key)
     {
         return source.jnn(key);
     }
@@ -206,17 +206,17 @@ internal sealed class ProfileResolver : cvo
     /// handler. When there is a handler but no point for the key, the method still returns true and
     /// gives the default box.
     /// </summary>
-    public bool TryGetRegion(int index, out BoundingBox region)
+    public bool TryGetRegion(int index, out PdfRectangle region)
     {
-        region = new BoundingBox((short)0, (short)0, (short)500, (short)0);
+        region = new PdfRectangle((short)0, (short)0, (short)500, (short)0);
         TileQuery query = GetQuery();
         if (query.GetHandler() == null)
         {
             return false;
         }
         string key = FormatKey(index);
-        System.Nullable<BoundingBox> point = query.QueryPoint(key);
-        region = point.HasValue ? point.GetValueOrDefault() : new BoundingBox((short)0, (short)0, (short)500, (short)0);
+        System.Nullable<PdfRectangle> point = query.QueryPoint(key);
+        region = point.HasValue ? point.GetValueOrDefault() : new PdfRectangle((short)0, (short)0, (short)500, (short)0);
         return true;
     }
     public int DefaultLimit()
@@ -273,7 +273,7 @@ internal sealed class AxialSurface : bcj
     private readonly double[] weights;
     private readonly RangeSourceBase[] sources;
     private readonly bool[] flags;
-    public AxialSurface(bool antiAlias, ValueDictionary dictionary, ChannelMapperBase mapper, System.Nullable<BoundingBox> bounds, double[] domain, double[] coordinates, double[] weights, RangeSourceBase[] sources, bool[] flags) 
+    public AxialSurface(bool antiAlias, ValueDictionary dictionary, ChannelMapperBase mapper, System.Nullable<PdfRectangle> bounds, double[] domain, double[] coordinates, double[] weights, RangeSourceBase[] sources, bool[] flags) 
         : base(ShadingType.Axial, antiAlias, dictionary, mapper, bounds, domain)
     {
         this.coordinates = coordinates;
@@ -659,7 +659,7 @@ internal sealed partial class FontHeaderTable : INamedNode
     private readonly ushort unitsPerEm;
     private readonly System.DateTime created;
     private readonly System.DateTime modified;
-    private readonly BoundingBox bounds;
+    private readonly PdfRectangle bounds;
     private readonly FontHeaderTable.czf macStyle;
     private readonly ushort lowestRecPpem;
     private readonly FontHeaderTable.cze indexToLocFormat;
@@ -676,7 +676,7 @@ internal sealed partial class FontHeaderTable : INamedNode
         this.unitsPerEm = unitsPerEm;
         this.created = created;
         this.modified = modified;
-        bounds = new BoundingBox(xMin, yMin, xMax, yMax);
+        bounds = new PdfRectangle(xMin, yMin, xMax, yMax);
         this.macStyle = (FontHeaderTable.czf)macStyle;
         this.lowestRecPpem = lowestRecPpem;
         this.indexToLocFormat = (FontHeaderTable.cze)indexToLocFormat;
@@ -725,7 +725,7 @@ internal sealed partial class FontHeaderTable : INamedNode
     {
         return modified;
     }
-    public BoundingBox Bounds()
+    public PdfRectangle Bounds()
     {
         return bounds;
     }
