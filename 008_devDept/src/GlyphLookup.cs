@@ -34,15 +34,15 @@ internal sealed class GlyphLookup
             {
                 // Each marker keeps only the first record that matches, so later duplicates are
                 // ignored.
-                if (this.GetStartMarker() == null && record.GetSource() == EncodingFormat.Position && record.GetFlags() == 0)
+                if (this.GetStartMarker() == null && record.GetSource() == EncodingFormat.Windows && record.GetFlags() == 0)
                 {
                     this.startMarker = record;
                 }
-                else if (this.GetEndMarker() == null && record.GetSource() == EncodingFormat.Position && record.GetFlags() == 1)
+                else if (this.GetEndMarker() == null && record.GetSource() == EncodingFormat.Windows && record.GetFlags() == 1)
                 {
                     this.endMarker = record;
                 }
-                else if (this.GetSizeMarker() == null && record.GetSource() == EncodingFormat.Color && record.GetFlags() == 0)
+                else if (this.GetSizeMarker() == null && record.GetSource() == EncodingFormat.Macintosh && record.GetFlags() == 0)
                 {
                     this.sizeMarker = record;
                 }
@@ -90,7 +90,7 @@ internal sealed class GlyphLookup
         return fontCount;
     }
 
-    public bool TryGetAdvance(int code, out BoundingBox resultingBounds)
+    public bool TryGetAdvance(int code, out PdfRectangle resultingBounds)
     {
         return this.TryGetAdvance(code, null, out resultingBounds);
     }
@@ -98,9 +98,9 @@ internal sealed class GlyphLookup
     /// <summary>
     /// An index map result overrides the layout index; a null result falls back to the index.
     /// </summary>
-    public bool TryGetAdvance(int code, Func<int, int?> indexMap, out BoundingBox resultingBounds)
+    public bool TryGetAdvance(int code, Func<int, int?> indexMap, out PdfRectangle resultingBounds)
     {
-        resultingBounds = default(BoundingBox);
+        resultingBounds = default(PdfRectangle);
         int index;
         if (!this.TryResolveIndex(code, indexMap, out index) || this.GetLayoutData().GetGlyphTable() == null)
         {
@@ -116,7 +116,7 @@ internal sealed class GlyphLookup
         // width 0 and stored width 250 gives the box (0, 0, 250, 0).
         if (extent.Equals(0.0) && this.TryGetStoredWidth(index, out width))
         {
-            resultingBounds = new BoundingBox(0.0, 0.0, width, 0.0);
+            resultingBounds = new PdfRectangle(0.0, 0.0, width, 0.0);
         }
         return true;
     }
