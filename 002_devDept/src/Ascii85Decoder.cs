@@ -7,7 +7,7 @@ using System.IO;
 /// </summary>
 internal sealed class Ascii85Decoder : IEncryptor
 {
-    public byte[] Decode(IReadOnlyList<byte> data, ValueDictionary parameters, int length)
+    public byte[] Decode(IReadOnlyList<byte> data, PdfDictionary parameters, int length)
     {
         byte[] group = new byte[5];
         int count = 0;

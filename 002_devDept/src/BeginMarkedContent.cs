@@ -12,7 +12,7 @@ internal sealed class BeginMarkedContent : IReportExporter
 
 	private readonly PdfName propertiesName;
 
-	private readonly ValueDictionary properties;
+	private readonly PdfDictionary properties;
 
 	public BeginMarkedContent(PdfName tag, PdfName properties)
 	{
@@ -20,7 +20,7 @@ internal sealed class BeginMarkedContent : IReportExporter
 		this.propertiesName = properties;
 	}
 
-	public BeginMarkedContent(PdfName tag, ValueDictionary properties)
+	public BeginMarkedContent(PdfName tag, PdfDictionary properties)
 	{
 		this.tag = tag;
 		this.properties = properties;
@@ -42,7 +42,7 @@ internal sealed class BeginMarkedContent : IReportExporter
 	///     Accesses the properties dictionary.
 	/// </devdoc>
 	[DebugHidden]
-	public ValueDictionary PropertyList {
+	public PdfDictionary PropertyList {
 		get	{ return this.properties; }
 	}
 

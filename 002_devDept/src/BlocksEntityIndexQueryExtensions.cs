@@ -4,7 +4,7 @@ internal static class BlocksEntityIndexQueryExtensions
 	/// Returns null for a null dictionary, a missing key, or a value that is neither text nor a
 	/// byte string.
 	/// </summary>
-	private static string GetId(ValueDictionary values, PdfName key)
+	private static string GetId(PdfDictionary values, PdfName key)
 	{
 		if (values == null)
 		{

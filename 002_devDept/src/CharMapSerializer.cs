@@ -28,7 +28,7 @@ internal static class CharMapSerializer
             // land in the stream in one block.
             ValueSerializer.WriteValue(PdfName.rup, stream);
             ValueSerializer.WriteValue(
-                new ValueDictionary(
+                new PdfDictionary(
                     new Dictionary<PdfName, Expression2>
                     {
                         { PdfName.shd, new ITextArgument(StringTable.plg(-909076896), ITextArgument.StringEncoding.Literal) },

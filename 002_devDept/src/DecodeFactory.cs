@@ -6,7 +6,7 @@ internal static class DecodeFactory
     /// Returns the decode parameters for the filter at the given index. When no matching parameter
     /// dictionary exists, an empty dictionary is returned instead of null.
     /// </summary>
-    public static ValueDictionary? SelectItem(ValueDictionary? dictionary, int index)
+    public static PdfDictionary? SelectItem(PdfDictionary? dictionary, int index)
     {
         if (dictionary == null)
         {
@@ -24,7 +24,7 @@ internal static class DecodeFactory
         // filter array pairs by position with a parameter array.
         if ((object?)filter is PdfName)
         {
-            ValueDictionary? single = (object?)parameters as ValueDictionary;
+            PdfDictionary? single = (object?)parameters as PdfDictionary;
             if (single != null)
             {
                 return single;
@@ -40,7 +40,7 @@ internal static class DecodeFactory
                 // dictionary rather than throwing.
                 if (list != null && index < list.GetItem().Count)
                 {
-                    ValueDictionary? item = list.GetItem()[index] as ValueDictionary;
+                    PdfDictionary? item = list.GetItem()[index] as PdfDictionary;
                     if (item != null)
                     {
                         return item;
@@ -49,13 +49,13 @@ internal static class DecodeFactory
             }
         }
 
-        return new ValueDictionary(new System.Collections.Generic.Dictionary<PdfName, Expression2>());
+        return new PdfDictionary(new System.Collections.Generic.Dictionary<PdfName, Expression2>());
     }
 
     /// <summary>
     /// The first key wins when both keys are present.
     /// </summary>
-    private static Expression2? FindEither(ValueDictionary dictionary, PdfName first, PdfName second)
+    private static Expression2? FindEither(PdfDictionary dictionary, PdfName first, PdfName second)
     {
         Expression2 found;
         if (dictionary.TryGetValue3(first, out found))

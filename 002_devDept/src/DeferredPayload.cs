@@ -30,7 +30,7 @@ internal sealed class DeferredPayload : IInfoReader
 
 	private readonly ColorSpace colorSpace;
 
-	internal DeferredPayload(GlyphInfo glyphInfo, int width, int height, int offset, bool isMask, LicenseState state, bool isValid, System.Nullable<ColorSpaceKind> colorSpaceKind, System.Collections.Generic.IReadOnlyList<decimal> amounts, System.Collections.Generic.IReadOnlyList<byte> baseBytes, System.Collections.Generic.IReadOnlyList<IEncryptor> transforms, ValueDictionary context, ColorSpace colorSpace)
+	internal DeferredPayload(GlyphInfo glyphInfo, int width, int height, int offset, bool isMask, LicenseState state, bool isValid, System.Nullable<ColorSpaceKind> colorSpaceKind, System.Collections.Generic.IReadOnlyList<decimal> amounts, System.Collections.Generic.IReadOnlyList<byte> baseBytes, System.Collections.Generic.IReadOnlyList<IEncryptor> transforms, PdfDictionary context, ColorSpace colorSpace)
 	{
 		PayloadBuilder builder = new PayloadBuilder();
 		builder.BaseBytes = baseBytes;
@@ -167,7 +167,7 @@ internal sealed class DeferredPayload : IInfoReader
 
 		public System.Collections.Generic.IReadOnlyList<IEncryptor> Transforms;
 
-		public ValueDictionary Context;
+		public PdfDictionary Context;
 
 		public PayloadBuilder()
         {

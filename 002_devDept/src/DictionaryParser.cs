@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Parses a dictionary from a token stream into a ValueDictionary.
+/// Parses a dictionary from a token stream into a PdfDictionary.
 /// </summary>
 sealed class DictionaryParser : IVisibilityTester
 {
@@ -61,7 +61,7 @@ sealed class DictionaryParser : IVisibilityTester
 
         var dic = BuildDictionary(entries);
 
-        value = new ValueDictionary(dic);
+        value = new PdfDictionary(dic);
 
         return true;
     }

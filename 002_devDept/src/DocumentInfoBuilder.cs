@@ -5,7 +5,7 @@ using System;
 /// </summary>
 internal static class DocumentInfoBuilder
 {
-  public static Descriptor Build(ValueDictionary obj, IPersistentStore store)
+  public static Descriptor Build(PdfDictionary obj, IPersistentStore store)
   {
     if (obj == null)
       throw new ArgumentNullException(StringTable.plg(-909054160));
@@ -44,7 +44,7 @@ internal static class DocumentInfoBuilder
   /// <summary>
   /// An absent or non-numeric entry reads as zero.
   /// </summary>
-  private static decimal ReadNumber(ValueDictionary values, PdfName key)
+  private static decimal ReadNumber(PdfDictionary values, PdfName key)
   {
     Expression2 value;
     if (values.TryGetValue3(key, out value))
@@ -56,7 +56,7 @@ internal static class DocumentInfoBuilder
     return decimal.Zero;
   }
 
-  private static PdfName ReadName(ValueDictionary values, IPersistentStore store)
+  private static PdfName ReadName(PdfDictionary values, IPersistentStore store)
   {
     PdfName value;
     if (!ByteWriter.fmt<PdfName>(values, PdfName.rzt, store, out value))
@@ -64,7 +64,7 @@ internal static class DocumentInfoBuilder
     return value;
   }
 
-  private static string ReadFamily(ValueDictionary values)
+  private static string ReadFamily(PdfDictionary values)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.rzo, out value))
@@ -76,7 +76,7 @@ internal static class DocumentInfoBuilder
     return string.Empty;
   }
 
-  private static buk ReadStretch(ValueDictionary values)
+  private static buk ReadStretch(PdfDictionary values)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.rzu, out value))
@@ -88,7 +88,7 @@ internal static class DocumentInfoBuilder
     return buk.Normal;
   }
 
-  private static FlagBits ReadFlags(ValueDictionary values)
+  private static FlagBits ReadFlags(PdfDictionary values)
   {
     int value = ParameterReader.mrr(values, PdfName.rzi, -1);
     // A missing entry and an explicit -1 both become 0, meaning no flags.
@@ -97,7 +97,7 @@ internal static class DocumentInfoBuilder
     return (FlagBits)value;
   }
 
-  private static GlyphInfo ReadBox(ValueDictionary values, IPersistentStore store)
+  private static GlyphInfo ReadBox(PdfDictionary values, IPersistentStore store)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.rzm, out value))
@@ -115,7 +115,7 @@ internal static class DocumentInfoBuilder
     return new GlyphInfo((short)0, (short)0, (short)0, (short)0);
   }
 
-  private static string ReadCharSet(ValueDictionary values)
+  private static string ReadCharSet(PdfDictionary values)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.ruh, out value))
@@ -129,7 +129,7 @@ internal static class DocumentInfoBuilder
   }
 
   [DebugHidden]
-  private static wy ReadFontFile(ValueDictionary values)
+  private static wy ReadFontFile(PdfDictionary values)
   {
     Expression2 value;
     // Keys are checked in a fixed order and the first present key wins. If that key has the wrong

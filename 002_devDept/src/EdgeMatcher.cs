@@ -313,7 +313,7 @@ internal sealed class EdgeMatcher
                     return false;
                 }
 
-                ValueDictionary dictionary;
+                PdfDictionary dictionary;
                 if (!store.TryGetHolder(out dictionary))
                     store.SetPosition(offset);
 

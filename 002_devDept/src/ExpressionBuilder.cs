@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 static class ExpressionBuilder
 {
-	private static PatternNode BuildNode(CompositeKey key, ValueDictionary block, CompositeKey parentKey, Boolean isRoot, IPersistentStore store, Boolean lenient, ref Int32 index)
+	private static PatternNode BuildNode(CompositeKey key, PdfDictionary block, CompositeKey parentKey, Boolean isRoot, IPersistentStore store, Boolean lenient, ref Int32 index)
 	{
 		return BuildNode(key, block, parentKey, isRoot, store, lenient, ref index, new HashSet<CompositeKey>());
 	}
@@ -12,7 +12,7 @@ static class ExpressionBuilder
 	/// Builds the page tree depth first. Leaves are numbered in visit order through the shared
 	/// index, so with index 0 on entry the first leaf gets 1.
 	/// </summary>
-	private static PatternNode BuildNode(CompositeKey key, ValueDictionary block, CompositeKey parentKey, Boolean isRoot, IPersistentStore store, Boolean lenient, ref Int32 index, HashSet<CompositeKey> ancestors)
+	private static PatternNode BuildNode(CompositeKey key, PdfDictionary block, CompositeKey parentKey, Boolean isRoot, IPersistentStore store, Boolean lenient, ref Int32 index, HashSet<CompositeKey> ancestors)
 	{
 		Boolean isLeaf = false;
 		IntegerValue reference;
@@ -22,7 +22,7 @@ static class ExpressionBuilder
 		ExpressionList kids;
 		PatternNode child;
 		CompositeKey actualParent;
-		ValueDictionary childBlock;
+		PdfDictionary childBlock;
 		if (!ByteWriter.TryGet<PdfName>(block, PdfName.TypeKey, store, out type))
 		{
 			// In lenient mode a node with no type is a leaf unless it has a children entry.
@@ -98,7 +98,7 @@ static class ExpressionBuilder
 				throw new ItemException(string.Format("Circular reference in node tree: {0}", reference));
 			}
 
-			if (!ObjectResolver.TryResolve<ValueDictionary>(reference, store, out childBlock))
+			if (!ObjectResolver.TryResolve<PdfDictionary>(reference, store, out childBlock))
 			{
 				throw new ItemException(string.Format(StringTable.Get(-909069258), reference));
 			}

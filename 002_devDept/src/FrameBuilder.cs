@@ -34,7 +34,7 @@ internal sealed class FrameBuilder : ISelectionBuilder
     /// <summary>
     /// Falls back to the default material when the entry is missing or not an argument node.
     /// </summary>
-    private static Material ReadMaterial(ValueDictionary values)
+    private static Material ReadMaterial(PdfDictionary values)
     {
         Material material = Material.Default;
         Expression2 element;
@@ -51,7 +51,7 @@ internal sealed class FrameBuilder : ISelectionBuilder
     /// A crop box must have exactly four numbers; with a different count the whole page size is
     /// used and a warning logged.
     /// </summary>
-    private ValueHolder ReadCropBox(ValueDictionary values, PendingRequestState state, PaperSize2 pageSize)
+    private ValueHolder ReadCropBox(PdfDictionary values, PendingRequestState state, PaperSize2 pageSize)
     {
         Expression2 element;
         ExpressionList list;
@@ -78,7 +78,7 @@ internal sealed class FrameBuilder : ISelectionBuilder
     /// A media box with a count other than four, or no media box and no session size, falls back to
     /// Letter with a warning.
     /// </summary>
-    private PaperSize2 ReadPageSize(int index, ValueDictionary values, PendingRequestState state)
+    private PaperSize2 ReadPageSize(int index, PdfDictionary values, PendingRequestState state)
     {
         Expression2 element;
         ExpressionList list;

@@ -4,7 +4,7 @@ internal sealed class GlyphBuildState
 {
     private long _position;
     private long _length;
-    private ValueDictionary _context;
+    private PdfDictionary _context;
     private GlyphSource _resolver;
     private readonly Dictionary<CompositeKey, long> _entries = new Dictionary<CompositeKey, long>();
 
@@ -24,11 +24,11 @@ internal sealed class GlyphBuildState
         _length = length;
     }
 
-    public ValueDictionary GetContext() {
+    public PdfDictionary GetContext() {
         return _context;
     }
 
-    public void SetContext(ValueDictionary context) {
+    public void SetContext(PdfDictionary context) {
         _context = context;
     }
 

@@ -459,11 +459,11 @@ internal sealed class ImportSettings : IInfoReader
     private readonly IReadOnlyList<decimal> amounts;
     private readonly bool isValid;
     private readonly bool isComplete;
-    private readonly ValueDictionary metadata;
+    private readonly PdfDictionary metadata;
     private readonly IReadOnlyList<byte> bytes;
     private readonly ColorSpace colorSpace;
 
-    internal ImportSettings(GlyphInfo glyphInfo, int width, int height, int offset, Nullable<ColorSpaceKind> expiry, bool flag, bool alternateFlag, LicenseState licenseState, bool isValid, IReadOnlyList<decimal> amounts, ValueDictionary linkedFontInfo, IReadOnlyList<byte> fontInUse, Lazy<IReadOnlyList<byte>> lazyBytes, ColorSpace colorSpace)
+    internal ImportSettings(GlyphInfo glyphInfo, int width, int height, int offset, Nullable<ColorSpaceKind> expiry, bool flag, bool alternateFlag, LicenseState licenseState, bool isValid, IReadOnlyList<decimal> amounts, PdfDictionary linkedFontInfo, IReadOnlyList<byte> fontInUse, Lazy<IReadOnlyList<byte>> lazyBytes, ColorSpace colorSpace)
     {
         this.glyphInfo = glyphInfo;
         this.width = width;
@@ -537,7 +537,7 @@ internal sealed class ImportSettings : IInfoReader
     }
 
     [NonLocalized]
-    public ValueDictionary Metadata => this.metadata;
+    public PdfDictionary Metadata => this.metadata;
 
     public IReadOnlyList<byte> GetBytes()
     {

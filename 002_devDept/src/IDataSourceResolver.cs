@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IDataSourceResolver
 {
-    IDocumentReader ResolveCatalog(ValueDictionary values);
+    IDocumentReader ResolveCatalog(PdfDictionary values);
 }

@@ -4,12 +4,12 @@
 /// </summary>
 internal interface IDrawableRegistry
 {
-	void AddItem(ValueDictionary item);
+	void AddItem(PdfDictionary item);
 	void Clear();
 	IDocumentReader GetVertex(PdfName name);
 	BlobValue GetBlob(PdfName name);
-	ValueDictionary GetCurve(PdfName name);
+	PdfDictionary GetCurve(PdfName name);
 	IDocumentReader GetReader(IntegerValue reference);
 	bool TryGetSegment(PdfName name, out abp segment);
-	ValueDictionary GetFace(PdfName name);
+	PdfDictionary GetFace(PdfName name);
 }

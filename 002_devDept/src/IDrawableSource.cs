@@ -5,5 +5,5 @@ using System.Collections.Generic;
 /// </summary>
 internal interface IDrawableSource : IEntityQueries
 {
-    IReadOnlyList<IEncryptor> GetChildren(ValueDictionary values, IPersistentStore store);
+    IReadOnlyList<IEncryptor> GetChildren(PdfDictionary values, IPersistentStore store);
 }

@@ -43,7 +43,7 @@ internal interface IDrawingContext
 	void AddRectangle(double p0, double p1, double p2, double p3);
 	void Stroke();
 	void Fill();
-	void DrawArc(PdfName first, PdfName second, ValueDictionary values);
+	void DrawArc(PdfName first, PdfName second, PdfDictionary values);
 	void CloseFigure();
 	void SetOrigin(PdfName name);
 	void Clear();

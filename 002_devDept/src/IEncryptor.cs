@@ -6,5 +6,5 @@ using System.Collections.Generic;
 internal interface IEncryptor
 {
 	bool IsReady();
-	byte[] Decode(IReadOnlyList<byte> bytes, ValueDictionary context, int offset);
+	byte[] Decode(IReadOnlyList<byte> bytes, PdfDictionary context, int offset);
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// </summary>
 internal interface IEntityQueries
 {
-    IReadOnlyList<IEncryptor> GetSubItems(ValueDictionary values);
+    IReadOnlyList<IEncryptor> GetSubItems(PdfDictionary values);
     IReadOnlyList<IEncryptor> GetFilteredSubItems(IReadOnlyList<PdfName> names);
     IReadOnlyList<IEncryptor> GetAllSubItems();
 }

@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IEntityTransformer
 {
-    NameTableBase Transform(ValueDictionary values, Descriptor descriptor, NameTableBase table);
+    NameTableBase Transform(PdfDictionary values, Descriptor descriptor, NameTableBase table);
 }

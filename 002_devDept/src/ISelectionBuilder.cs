@@ -3,5 +3,5 @@
 /// </summary>
 internal interface ISelectionBuilder
 {
-    ModelContext Build(int index, ValueDictionary values, PendingRequestState state, bool force);
+    ModelContext Build(int index, PdfDictionary values, PendingRequestState state, bool force);
 }

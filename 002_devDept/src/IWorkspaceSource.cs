@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IWorkspaceSource
 {
-    IDocumentReader GetCatalog(ValueDictionary values);
+    IDocumentReader GetCatalog(PdfDictionary values);
 }

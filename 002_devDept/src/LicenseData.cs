@@ -8,9 +8,9 @@ sealed class LicenseData
     /// Every string may be null; a null store becomes an empty dictionary, so GetStore never
     /// returns null.
     /// </summary>
-    internal LicenseData(ValueDictionary a, string b, string c, string d, string e, string f, string g, string h, string i)
+    internal LicenseData(PdfDictionary a, string b, string c, string d, string e, string f, string g, string h, string i)
     {
-        store = a ?? new ValueDictionary(new Dictionary<PdfName, Expression2>());
+        store = a ?? new PdfDictionary(new Dictionary<PdfName, Expression2>());
         productName = b;
         customerName = c;
         customerEmail = d;
@@ -34,7 +34,7 @@ sealed class LicenseData
     }
 
     readonly string text;
-    readonly ValueDictionary store;
+    readonly PdfDictionary store;
     readonly string productName;
     readonly string customerName;
     readonly string customerEmail;
@@ -54,7 +54,7 @@ sealed class LicenseData
         return empty;
     }
 
-    public ValueDictionary GetStore() => store;
+    public PdfDictionary GetStore() => store;
 
     [DebugHidden]
     public string ProductName => productName;

@@ -9,18 +9,18 @@ internal static class MapPopulator {
     /// keys.
     /// </summary>
     public static void RegisterDefaults(Dictionary<PdfName, Expression2> map) {
-        ValueDictionary defaultEntry = CreateDefaultEntry();
+        PdfDictionary defaultEntry = CreateDefaultEntry();
         map[PdfName.Default] = (Expression2) defaultEntry;
 
-        ValueDictionary options = new ValueDictionary(new Dictionary<PdfName, Expression2> {
+        PdfDictionary options = new PdfDictionary(new Dictionary<PdfName, Expression2> {
             { PdfName.Enabled, BooleanValue.GetTrue() }
         });
 
         map[PdfName.Options] = (Expression2) options;
     }
 
-    private static ValueDictionary CreateDefaultEntry() {
-        ValueDictionary entry = new ValueDictionary(new Dictionary<PdfName, Expression2> {
+    private static PdfDictionary CreateDefaultEntry() {
+        PdfDictionary entry = new PdfDictionary(new Dictionary<PdfName, Expression2> {
             { PdfName.Type, PdfName.Default }
         });
         return entry;

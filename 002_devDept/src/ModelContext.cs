@@ -12,7 +12,7 @@ internal sealed class ModelContext
     private readonly ta tables;
     internal readonly IPersistentStore Options;
     private readonly Lazy<string> text;
-    private readonly ValueDictionary document;
+    private readonly PdfDictionary document;
     private readonly int index;
     private readonly ValueHolder layout;
     private readonly PaperSize2 geometry;
@@ -23,7 +23,7 @@ internal sealed class ModelContext
     private readonly PaperSize bounds;
     private readonly ModelAccessor accessor;
 
-    internal ModelContext(int index, ValueDictionary document, PaperSize2 geometry, ValueHolder layout, ceg settings, sl body, ta tables, IPersistentStore options)
+    internal ModelContext(int index, PdfDictionary document, PaperSize2 geometry, ValueHolder layout, ceg settings, sl body, ta tables, IPersistentStore options)
     {
         if (index <= 0)
         {
@@ -48,7 +48,7 @@ internal sealed class ModelContext
         Options = options ?? throw new ArgumentNullException(StringTable.plg(-908907882));
     }
 
-    public ValueDictionary GetDocument()
+    public PdfDictionary GetDocument()
     {
         return document;
     }

@@ -6,11 +6,11 @@ using System.Collections.Generic;
 /// </summary>
 internal sealed class NodeIndex {
 	private readonly IReadOnlyDictionary<int, PatternNode> m_HandleMap;
-	private readonly ValueDictionary m_FirstSource;
-	private readonly ValueDictionary m_SecondSource;
+	private readonly PdfDictionary m_FirstSource;
+	private readonly PdfDictionary m_SecondSource;
 	private readonly PatternNode m_Root;
 
-	internal NodeIndex(ValueDictionary firstSource, ValueDictionary secondSource, PatternNode root) {
+	internal NodeIndex(PdfDictionary firstSource, PdfDictionary secondSource, PatternNode root) {
 		m_FirstSource = firstSource ?? throw new ArgumentNullException(StringTable.Get(-908863779));
 		m_SecondSource = secondSource ?? throw new ArgumentNullException(StringTable.Get(-908863792));
 		m_Root = root ?? throw new ArgumentNullException(StringTable.Get(-908863797));
@@ -26,12 +26,12 @@ internal sealed class NodeIndex {
 	}
 
 	[NonLocalized]
-	public ValueDictionary FirstSource {
+	public PdfDictionary FirstSource {
 		get { return m_FirstSource; }
 	}
 
 	[NonLocalized]
-	public ValueDictionary SecondSource {
+	public PdfDictionary SecondSource {
 		get { return m_SecondSource; }
 	}
 

@@ -22,7 +22,7 @@ internal sealed class PageSheet : LicensedNode
 
     private IReadOnlyList<PdfName> features;
 
-    internal PageSheet(int handle, PdfName type, ValueDictionary values, string path, string linetypeName, string layerName, string colorName,
+    internal PageSheet(int handle, PdfName type, PdfDictionary values, string path, string linetypeName, string layerName, string colorName,
             PageKind kind, string name, string description, GlyphInfo? mode,
         IReadOnlyList<PdfName> features, IReadOnlyList<LicensedNode> nodes, IReadOnlyList<Annotation2> annotations,
         IReadOnlyList<FilterableList> lists, IReadOnlyList<IInfoReader> readers, int ownerHandle) :

@@ -9,7 +9,7 @@ sealed class PatternNode
 {
     #region Fields
 
-    readonly ValueDictionary pattern;
+    readonly PdfDictionary pattern;
     readonly CompositeKey span;
     readonly bool isVariadic;
     readonly int? repeatCount;
@@ -18,9 +18,9 @@ sealed class PatternNode
 
     #endregion
 
-    #region internal PatternNode(ValueDictionary @object, CompositeKey pos, bool isEnum, int? suppress, IReadOnlyList<PatternNode> methodCall)
+    #region internal PatternNode(PdfDictionary @object, CompositeKey pos, bool isEnum, int? suppress, IReadOnlyList<PatternNode> methodCall)
 
-    internal PatternNode(ValueDictionary @object, CompositeKey pos, bool isEnum, int? suppress, IReadOnlyList<PatternNode> methodCall)
+    internal PatternNode(PdfDictionary @object, CompositeKey pos, bool isEnum, int? suppress, IReadOnlyList<PatternNode> methodCall)
     {
         this.pattern = @object ?? throw new ArgumentNullException(nameof(@object));
         this.span = pos;
@@ -49,10 +49,10 @@ sealed class PatternNode
 
     #endregion
 
-    #region public ValueDictionary Pattern { get; }
+    #region public PdfDictionary Pattern { get; }
 
     [NonLocalized]
-    public ValueDictionary Pattern => this.pattern;
+    public PdfDictionary Pattern => this.pattern;
 
     #endregion
 

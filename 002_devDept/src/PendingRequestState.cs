@@ -10,7 +10,7 @@ internal sealed class PendingRequestState
 
     private int retryCount;
 
-    private readonly Queue<ValueDictionary> pendingRequests = new Queue<ValueDictionary>();
+    private readonly Queue<PdfDictionary> pendingRequests = new Queue<PdfDictionary>();
 
     public PendingRequestState()
     {
@@ -47,7 +47,7 @@ internal sealed class PendingRequestState
     /// <summary>
     /// Returns the live queue, so callers enqueue and dequeue on it directly.
     /// </summary>
-    public Queue<ValueDictionary> GetPendingRequests()
+    public Queue<PdfDictionary> GetPendingRequests()
     {
         return pendingRequests;
     }

@@ -14,7 +14,7 @@ internal sealed class ScopeTracker
     private int scopeIndex = -1;
 
     public bool HasCurrent() => current != null;
-    public void Begin(PdfName type, ValueDictionary properties)
+    public void Begin(PdfName type, PdfDictionary properties)
     {
         // The index advances only when a new top-level scope opens, so nested scopes share their
         // root's index.
@@ -82,7 +82,7 @@ internal sealed class ScopeTracker
         private readonly int index;
         private readonly PdfName elementType;
 
-        private readonly ValueDictionary properties;
+        private readonly PdfDictionary properties;
 
         private readonly List<Annotation2> lines =
             new System.Collections.Generic.List<Annotation2>();
@@ -94,11 +94,11 @@ internal sealed class ScopeTracker
         private readonly System.Collections.Generic.List<LicensedNode> children =
             new System.Collections.Generic.List<LicensedNode>();
 
-        public Scope(int scopeIndex, PdfName type, ValueDictionary values)
+        public Scope(int scopeIndex, PdfName type, PdfDictionary values)
         {
             index = scopeIndex;
             elementType = type;
-            properties = values ?? new ValueDictionary(new Dictionary<PdfName, Expression2>());
+            properties = values ?? new PdfDictionary(new Dictionary<PdfName, Expression2>());
         }
 
         public List<LicensedNode> GetChildren() => children;

@@ -214,7 +214,7 @@ internal sealed class ScriptFactory : IRasterizer {
             // The second operand may be an inline property dictionary or a name. Anything else,
             // including a missing one, reports every operand in the exception. A missing one first
             // throws ArgumentOutOfRangeException when the index is read.
-            if (operands[1] is ValueDictionary dictionary) {
+            if (operands[1] is PdfDictionary dictionary) {
                 return new BeginMarkedContent(name, dictionary);
             }
             if (operands[1] is PdfName other) {
@@ -228,7 +228,7 @@ internal sealed class ScriptFactory : IRasterizer {
         }
         case string op when op == StringTable.plg(-909074321): {
             PdfName name = (PdfName) operands[0];
-            if (operands[1] is ValueDictionary dictionary) {
+            if (operands[1] is PdfDictionary dictionary) {
                 return new AddressRefPairOp(name, dictionary);
             }
             if (operands[1] is PdfName other) {

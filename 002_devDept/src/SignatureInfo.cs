@@ -92,10 +92,10 @@ internal sealed class SignatureInfo
                 arguments = new string[1] { StringTable.plg(-908907981) };
             }
 
-            ValueDictionary? propertyValues;
+            PdfDictionary? propertyValues;
             // Properties are set only when a dictionary is present. Otherwise they stay null, and
             // GetProperties returns null.
-            if (ByteWriter.fmt<ValueDictionary>(node.lpr(), PdfName.skw, store, out propertyValues))
+            if (ByteWriter.fmt<PdfDictionary>(node.lpr(), PdfName.skw, store, out propertyValues))
             {
                 this.properties = propertyValues.GetItem();
                 return;
@@ -105,8 +105,8 @@ internal sealed class SignatureInfo
         {
             // For this kind, the presence of any of these keys throws. With none of them present,
             // the entry keeps only its name, and alias, arguments and properties stay null.
-            ValueDictionary? dictionaryValue;
-            if (ByteWriter.fmt<ValueDictionary>(node.lpr(), PdfName.seo, store, out dictionaryValue))
+            PdfDictionary? dictionaryValue;
+            if (ByteWriter.fmt<PdfDictionary>(node.lpr(), PdfName.seo, store, out dictionaryValue))
             {
                 throw new System.NotImplementedException(string.Format(StringTable.plg(-908868990), PdfName.seo));
             }

@@ -2,7 +2,7 @@ using System;
 
 internal sealed class StyleResolver
 {
-    readonly ValueDictionary _styles;
+    readonly PdfDictionary _styles;
     readonly EmptyDescriptor _primary;
     readonly EmptyDescriptor _secondary;
 
@@ -10,7 +10,7 @@ internal sealed class StyleResolver
     /// Both start and end styles are resolved in the constructor, so a bad dictionary throws here
     /// rather than on first use.
     /// </summary>
-    public StyleResolver(ValueDictionary l, PdfName c, PdfName e)
+    public StyleResolver(PdfDictionary l, PdfName c, PdfName e)
     {
         if (c == null) throw new ArgumentNullException("Line start");
         if (e == null) throw new ArgumentNullException("Line end");
@@ -42,15 +42,15 @@ internal sealed class StyleResolver
     /// when present, must be LineStyle or Style. A missing Cap defaults to Butt and a missing Join
     /// to Miter; other values throw. A missing Width gives 0.
     /// </summary>
-    private static EmptyDescriptor Resolve(ValueDictionary p, PdfName z)
+    private static EmptyDescriptor Resolve(PdfDictionary p, PdfName z)
     {
         if (z == PdfName.None)
         {
             return EmptyDescriptor.GetEmpty();
         }
 
-        ValueDictionary style;
-        if (!p.TryGetValueAs<ValueDictionary>(z, out style))
+        PdfDictionary style;
+        if (!p.TryGetValueAs<PdfDictionary>(z, out style))
         {
             throw new PdfFormatException(string.Format("No Ls property for '{0}' and no defualt [{1}]", z, style));
         }

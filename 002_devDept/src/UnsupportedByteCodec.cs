@@ -17,7 +17,7 @@ internal sealed class UnsupportedByteCodec : IEncryptor
         return this.ready;
     }
 
-    public byte[] Decode(IReadOnlyList<byte> data, ValueDictionary values, int count)
+    public byte[] Decode(IReadOnlyList<byte> data, PdfDictionary values, int count)
     {
         throw new NotSupportedException(StringTable.plg(-908916585));
     }

@@ -15,6 +15,6 @@ internal sealed class UnsupportedByteConverter : IEncryptor
     return isReady;
   }
 
-  public byte[] Decode(IReadOnlyList<byte> rawData, ValueDictionary dictionary, int handle)
+  public byte[] Decode(IReadOnlyList<byte> rawData, PdfDictionary dictionary, int handle)
   { throw new NotSupportedException(StringTable.plg(-908916120)); }
 }

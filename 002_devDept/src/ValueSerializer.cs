@@ -108,7 +108,7 @@ internal sealed class ValueSerializer
 			return;
 		}
 
-		ValueDictionary dictionary = value as ValueDictionary;
+		PdfDictionary dictionary = value as PdfDictionary;
 		if (dictionary != null)
 		{
 			WriteDictionary(dictionary, stream);
@@ -253,7 +253,7 @@ internal sealed class ValueSerializer
 			trailer[PdfName.Info] = new IntegerValue(info.Value);
 		}
 
-		WriteDictionary(new ValueDictionary(trailer), stream);
+		WriteDictionary(new PdfDictionary(trailer), stream);
 		WriteLineEnd(stream);
 		stream.Write(startXrefBytes, 0, startXrefBytes.Length);
 		WriteLineEnd(stream);
@@ -318,7 +318,7 @@ internal sealed class ValueSerializer
 		WriteLineEnd(stream);
 	}
 
-	private static void WriteDictionary(ValueDictionary dictionary, System.IO.Stream stream)
+	private static void WriteDictionary(PdfDictionary dictionary, System.IO.Stream stream)
 	{
 		stream.Write(dictionaryStart, 0, dictionaryStart.Length);
 		// Keys are written through the escaping name writer, so any key string is accepted.

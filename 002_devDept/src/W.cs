@@ -625,13 +625,13 @@ internal static class BlockParser
 		return index;
 	}
 
-	private static global::ValueDictionary ReadDictionary(global::IBinaryStore store, System.Boolean lenient) {
+	private static global::PdfDictionary ReadDictionary(global::IBinaryStore store, System.Boolean lenient) {
 		global::OperatorToken op = store.GetHolder() as global::OperatorToken;
 		// The dictionary must follow this operator directly. Only in lenient mode are later tokens
 		// scanned for it; otherwise a missing dictionary throws.
 		if (((op != null) && (op.GetItem() == global::StringTable.GetString(-909080435)))) {
-			global::ValueDictionary dictionary;
-			if (!((global::IDescriptorHolder)store).TryGetHolder<global::ValueDictionary>(out dictionary)) {
+			global::PdfDictionary dictionary;
+			if (!((global::IDescriptorHolder)store).TryGetHolder<global::PdfDictionary>(out dictionary)) {
 				throw new global::ItemException(string.Format(global::StringTable.GetString(-909080445), store.GetHolder()));
 			}
 			return dictionary;
@@ -648,8 +648,8 @@ internal static class BlockParser
 					}
 				}
 			}
-			global::ValueDictionary result;
-			if ((found && ((global::IDescriptorHolder)store).TryGetHolder<global::ValueDictionary>(out result))) {
+			global::PdfDictionary result;
+			if ((found && ((global::IDescriptorHolder)store).TryGetHolder<global::PdfDictionary>(out result))) {
 				return result;
 			}
 		}

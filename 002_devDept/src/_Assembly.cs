@@ -316,9 +316,9 @@ sealed class LzwDecoder : IEncryptor
 		return ready;
 	}
 	
-	public byte[] Decode(System.Collections.Generic.IReadOnlyList<byte> data, ValueDictionary parameters, int index)
+	public byte[] Decode(System.Collections.Generic.IReadOnlyList<byte> data, PdfDictionary parameters, int index)
 	{
-		ValueDictionary decodeParameters = DecodeFactory.smf(parameters, index);
+		PdfDictionary decodeParameters = DecodeFactory.smf(parameters, index);
 		int predictor = ParameterReader.mrr(decodeParameters, PdfName.sgf, -1);
 		int earlyChange = ParameterReader.mrr(decodeParameters, PdfName.rxs, 1);
 		byte[] decoded;

@@ -273,7 +273,7 @@ internal sealed class JumpChainResolver
 				}
 				offsetArg0 = nextRef;
 
-				ValueDictionary data = objAtom.vbw();
+				PdfDictionary data = objAtom.vbw();
 				CharStringResult previously = null;
 				// An optional linked record. Its location is realigned, and data and objAtom are
 				// rebuilt so the stored record carries the corrected location.
@@ -603,7 +603,7 @@ internal sealed class ExtentSet
 	/// Needs the slk entry to be an ExpressionList with at least 3 items. Only the first three are
 	/// read; any extra items are ignored.
 	/// </summary>
-	public ExtentSet(ValueDictionary vcgJoinStencil)
+	public ExtentSet(PdfDictionary vcgJoinStencil)
 	{
 		if (vcgJoinStencil == null)
 		{

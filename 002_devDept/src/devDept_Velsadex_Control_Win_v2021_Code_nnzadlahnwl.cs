@@ -460,7 +460,7 @@ internal static class ColorSpaceFactory
     /// UnresolvedColorSpace.Instance instead of throwing. `nested` is true only on recursive calls
     /// for a base or alternate space.
     /// </summary>
-    public static ColorSpace ResolveColorSpace(ColorSpaceKind? kind, ValueDictionary resources, IPersistentStore store, IDrawableRegistry registry, IDrawableSource source, bool nested)
+    public static ColorSpace ResolveColorSpace(ColorSpaceKind? kind, PdfDictionary resources, IPersistentStore store, IDrawableRegistry registry, IDrawableSource source, bool nested)
     {
         if (!kind.HasValue)
             return UnresolvedColorSpace.Instance;
@@ -512,7 +512,7 @@ internal static class ColorSpaceFactory
                     ColorSpaceKind baseArrayKind;
                     if (ObjectResolver.TryResolve<ExpressionList>(baseEntry, store, out baseEntries) && baseEntries.Count() > 0 && baseEntries[0] is PdfName && ColorSpaceNames.TryGetKind(baseEntries[0] as PdfName, registry, out baseArrayKind))
                     {
-                        ValueDictionary baseResources = new ValueDictionary((IReadOnlyDictionary<PdfName, Expression2>) new Dictionary<PdfName, Expression2>()
+                        PdfDictionary baseResources = new PdfDictionary((IReadOnlyDictionary<PdfName, Expression2>) new Dictionary<PdfName, Expression2>()
                         {
                             {
                                 PdfName.ColorSpace,
@@ -578,7 +578,7 @@ internal static class ColorSpaceFactory
                     ColorSpaceKind alternateArrayKind;
                     if (ObjectResolver.TryResolve<ExpressionList>(separationEntries[2], store, out alternateEntries) && alternateEntries.Count() > 0 && alternateEntries[0] is PdfName && ColorSpaceNames.TryGetKind(alternateEntries[0] as PdfName, registry, out alternateArrayKind))
                     {
-                        ValueDictionary alternateResources = new ValueDictionary((IReadOnlyDictionary<PdfName, Expression2>) new Dictionary<PdfName, Expression2>()
+                        PdfDictionary alternateResources = new PdfDictionary((IReadOnlyDictionary<PdfName, Expression2>) new Dictionary<PdfName, Expression2>()
                         {
                             {
                                 PdfName.ColorSpace,
@@ -591,20 +591,20 @@ internal static class ColorSpaceFactory
                         return UnresolvedColorSpace.Instance;
                 }
                 Expression2 tintEntry = separationEntries[3];
-                Either<ValueDictionary, BlobValue> tintTransform;
-                ValueDictionary tintDictionary;
+                Either<PdfDictionary, BlobValue> tintTransform;
+                PdfDictionary tintDictionary;
                 // The tint transform may be a dictionary or a stream blob. Any other form leaves
                 // the separation unresolved.
-                if (ObjectResolver.TryResolve<ValueDictionary>(tintEntry, store, out tintDictionary))
+                if (ObjectResolver.TryResolve<PdfDictionary>(tintEntry, store, out tintDictionary))
                 {
-                    tintTransform = Either<ValueDictionary, BlobValue>.FromFirst(tintDictionary);
+                    tintTransform = Either<PdfDictionary, BlobValue>.FromFirst(tintDictionary);
                 }
                 else
                 {
                     BlobValue tintBlob;
                     if (!ObjectResolver.TryResolve<BlobValue>(tintEntry, store, out tintBlob))
                         return UnresolvedColorSpace.Instance;
-                    tintTransform = Either<ValueDictionary, BlobValue>.FromSecond(tintBlob);
+                    tintTransform = Either<PdfDictionary, BlobValue>.FromSecond(tintBlob);
                 }
                 return new SeparationColorSpace(colorantName, alternateSpace, tintTransform);
             case ColorSpaceKind.DeviceN:

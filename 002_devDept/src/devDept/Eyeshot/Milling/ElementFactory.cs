@@ -19,7 +19,7 @@ namespace devDept.Eyeshot.Milling {
             this.source = source;
         }
 
-        public IModelInfo Create(ValueDictionary dictionary)
+        public IModelInfo Create(PdfDictionary dictionary)
         {
             PdfName type = ParameterReader.ReadName(dictionary, PdfName.Type);
             if (!PdfName.Font.Matches(type))
@@ -37,7 +37,7 @@ namespace devDept.Eyeshot.Milling {
 
             VerticalMetrics verticalMetrics = ReadVerticalMetrics(dictionary);
             Descriptor descriptor = null;
-            ValueDictionary descriptorDictionary;
+            PdfDictionary descriptorDictionary;
             if (this.TryGetDescriptor(dictionary, out descriptorDictionary))
             {
                 descriptor = DescriptorParser.Parse(descriptorDictionary, this.store);
@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Milling {
             return null;
         }
 
-        private static VerticalMetrics ReadVerticalMetrics(ValueDictionary dictionary)
+        private static VerticalMetrics ReadVerticalMetrics(PdfDictionary dictionary)
         {
             Dictionary<int, double> advances = new Dictionary<int, double>();
             Dictionary<int, Vector2D2> positions = new Dictionary<int, Vector2D2>();
@@ -121,7 +121,7 @@ namespace devDept.Eyeshot.Milling {
             return metrics;
         }
 
-        private CidToGidMap ReadGlyphMap(ValueDictionary dictionary)
+        private CidToGidMap ReadGlyphMap(PdfDictionary dictionary)
         {
             Expression2 entry;
             if (!dictionary.TryGetValue3(PdfName.CIDToGIDMap, out entry))
@@ -141,7 +141,7 @@ namespace devDept.Eyeshot.Milling {
             return map;
         }
 
-        private string ReadText(ValueDictionary dictionary, PdfName key)
+        private string ReadText(PdfDictionary dictionary, PdfName key)
         {
             Expression2 entry;
             if (!dictionary.TryGetValue3(key, out entry))

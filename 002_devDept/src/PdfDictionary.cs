@@ -6,13 +6,13 @@ using System.Linq;
 /// Immutable dictionary keyed by the string form of each name; WithEntry returns a new instance and
 /// leaves this one unchanged.
 /// </summary>
-sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Expression2>>, Expression2, IEquatable<Expression2>
+sealed class PdfDictionary : IEquatableLookup<IReadOnlyDictionary<string, Expression2>>, Expression2, IEquatable<Expression2>
 {
     readonly IReadOnlyDictionary<string, Expression2> entries;
 
     #region Constructors
 
-    public ValueDictionary(IReadOnlyDictionary<PdfName, Expression2> value)
+    public PdfDictionary(IReadOnlyDictionary<PdfName, Expression2> value)
     {
         if (value == null)
         {
@@ -34,7 +34,7 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Expr
     /// <summary>
     /// Takes the dictionary as given without copying; the caller must not change it afterwards.
     /// </summary>
-    ValueDictionary(IReadOnlyDictionary<string, Expression2> value)
+    PdfDictionary(IReadOnlyDictionary<string, Expression2> value)
     {
         this.entries = value;
     }
@@ -63,13 +63,13 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Expr
 
     public bool ContainsKey2(PdfName name) => GetItem().ContainsKey(name.GetItem());
 
-    public ValueDictionary With(PdfName name, Expression2 value) => this.WithEntry(name.GetItem(), value);
+    public PdfDictionary With(PdfName name, Expression2 value) => this.WithEntry(name.GetItem(), value);
 
     /// <summary>
     /// Copies every entry and then sets the name, so an existing key is replaced and the count
     /// stays the same.
     /// </summary>
-    public ValueDictionary WithEntry(string name, Expression2 value)
+    public PdfDictionary WithEntry(string name, Expression2 value)
     {
         var ne = new Dictionary<string, Expression2>(this.GetItem().Count + 1);
         foreach (var pair in this.GetItem())
@@ -78,10 +78,10 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Expr
         }
         ne[name] = value;
 
-        return new ValueDictionary(ne);
+        return new PdfDictionary(ne);
     }
 
-    public static ValueDictionary FromDictionary(IReadOnlyDictionary<string, Expression2> value) => new ValueDictionary(value ?? throw new ArgumentNullException(nameof(value)));
+    public static PdfDictionary FromDictionary(IReadOnlyDictionary<string, Expression2> value) => new PdfDictionary(value ?? throw new ArgumentNullException(nameof(value)));
 
     #region Equals(Expression2 other)
 
@@ -92,7 +92,7 @@ sealed class ValueDictionary : IEquatableLookup<IReadOnlyDictionary<string, Expr
             return true;
         }
 
-        ValueDictionary thatDict = other as ValueDictionary;
+        PdfDictionary thatDict = other as PdfDictionary;
         if (thatDict == null)
         {
             return false;
