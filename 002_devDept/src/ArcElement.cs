@@ -20,8 +20,8 @@ internal sealed class ArcElement : ElementBase2
         SweepAngle = 2 * Math.PI;
         this.axis = axis;
         this.target = target;
-        Weight = 120;
-        Kind = StringTable.GetString(-908591763);
+        EntityType = 120;
+        EntityLabel = StringTable.GetString(-908591763);
     }
 
     public ArcElement(double startAngle, double sweepAngle, Vector3D direction, Point3D origin, ElementBase2 target, bool visible, string name, Color color)
@@ -31,8 +31,8 @@ internal sealed class ArcElement : ElementBase2
         SweepAngle = sweepAngle;
         axis = new SegmentEntity(origin, origin + direction, false, StringTable.GetString(-908978081), Color.Black, false);
         this.target = target;
-        Weight = 120;
-        Kind = StringTable.GetString(-908591763);
+        EntityType = 120;
+        EntityLabel = StringTable.GetString(-908591763);
     }
 
     public ArcElement(int index, int parent, int layer, int color, bool visible, bool locked, int flags)
@@ -40,9 +40,9 @@ internal sealed class ArcElement : ElementBase2
     {
     }
 
-    public override void ParseChildren(string text, List<ElementBase2> elements)
+    public override void ReadParameters(string text, List<ElementBase2> elements)
     {
-        string[] fields = ElementBase2.Split(text);
+        string[] fields = ElementBase2.SplitFields(text);
         StartIndex = SerialHelper.ParseLeadingInt(fields[1]);
         Link(StartIndex, elements);
         EndIndex = SerialHelper.ParseLeadingInt(fields[2]);
@@ -71,15 +71,15 @@ internal sealed class ArcElement : ElementBase2
     }
 
     /// <summary>
-    /// Field order must match ParseChildren: start index, end index, start angle, sweep. The last
+    /// Field order must match ReadParameters: start index, end index, start angle, sweep. The last
     /// field ends with ';'.
     /// </summary>
-    public override void Serialize(Dictionary<string, int> indices)
+    public override void WriteParameters(Dictionary<string, int> indices)
     {
-        base.Serialize(indices);
-        AppendInt(StartIndex, ',');
-        AppendInt(EndIndex, ',');
-        AppendDouble(StartAngle, ',');
-        AppendDouble(SweepAngle, ';');
+        base.WriteParameters(indices);
+        WriteValue(StartIndex, ',');
+        WriteValue(EndIndex, ',');
+        WriteValue(StartAngle, ',');
+        WriteValue(SweepAngle, ';');
     }
 }

@@ -19,7 +19,7 @@ internal sealed class BezierPatchEntity : ElementBase2
 	{
 		// Fixed entity code and name for this entity kind.
 		EntityType = 112;
-		EntityName = "DYNBASE";
+		EntityLabel = "DYNBASE";
 	}
 
 	public BezierPatchEntity(int featureType, int segmentCount, int subPathIndex, int dxfProcessingFlags, bool generateBitmap, bool generateOutline, int drawDispatcherFlags)
@@ -28,7 +28,7 @@ internal sealed class BezierPatchEntity : ElementBase2
 	}
 
 	/// <summary>
-	/// Hands out the internal arrays themselves, and they are null unless ParseTokens read type 3.
+	/// Hands out the internal arrays themselves, and they are null unless ReadParameters read type 3.
 	/// </summary>
 	public void GetData(out int bits4, out double[] widths, out Vector3D[][] worldSpaceCoordinates)
 	{
@@ -37,7 +37,7 @@ internal sealed class BezierPatchEntity : ElementBase2
 		worldSpaceCoordinates = m_points;
 	}
 
-	public override void ParseTokens(string string1, List<ElementBase2> paths)
+	public override void ReadParameters(string string1, List<ElementBase2> paths)
 	{
 		string[] array = ElementBase2.SplitFields(string1);
 		m_type = SerialHelper.ParseLeadingInt(array[1]);

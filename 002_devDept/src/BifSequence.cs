@@ -6,14 +6,14 @@ using System.Collections.Generic;
 internal sealed class BifSequence
 {
     internal BifSequence(
-        IReadOnlyList<NodeBase
+        IReadOnlyList<BookmarkNode
         > items)
     {
         this.items =
             items;
     }
 
-    public IReadOnlyList<NodeBase
+    public IReadOnlyList<BookmarkNode
         >
         GetItems()
     {
@@ -21,7 +21,7 @@ internal sealed class BifSequence
             items;
     }
 
-    public IEnumerable<NodeBase
+    public IEnumerable<BookmarkNode
         >
         Flatten()
     {
@@ -40,16 +40,16 @@ internal sealed class BifSequence
     /// Yields the node before its children, at each level; recursion depth grows with tree depth
     /// and a cycle would never end.
     /// </summary>
-    private static IEnumerable<NodeBase
+    private static IEnumerable<BookmarkNode
         >
-        SelfAndDescendants(NodeBase
+        SelfAndDescendants(BookmarkNode
                 node)
     {
         yield
             return
                 node;
         foreach (var child in
-                 node.tdn())
+                 node.GetChildren())
         {
             foreach (var descendant in
                      SelfAndDescendants(child))
@@ -61,7 +61,7 @@ internal sealed class BifSequence
         }
     }
 
-    private readonly IReadOnlyList<NodeBase
+    private readonly IReadOnlyList<BookmarkNode
             >
         items;
 }

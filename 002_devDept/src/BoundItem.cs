@@ -1,15 +1,15 @@
 /// <summary>
-/// Immutable triple that ties an index and its nq source to the DecimalBounds that owns it.
+/// Immutable triple that ties an index and its fit mode to the DecimalBounds that owns it.
 /// </summary>
 internal sealed class BoundItem
 {
     private readonly int index;
 
-    private readonly nq source;
+    private readonly FitMode source;
 
     private readonly DecimalBounds owner;
 
-    public BoundItem(int index, nq source, DecimalBounds owner)
+    public BoundItem(int index, FitMode source, DecimalBounds owner)
     {
         this.index = index;
         this.source = source;
@@ -21,7 +21,7 @@ internal sealed class BoundItem
         return this.index;
     }
 
-    public nq GetSource()
+    public FitMode GetSource()
     {
         return this.source;
     }

@@ -22,8 +22,8 @@ internal sealed class ColoredNode : ElementBase2
         this.code = c1;
         left_connection = 0;
         right_connection = 0;
-        EndComponentType = 118;
-        EndComponentMaterialName = StringTable.Get(-908591424);
+        EntityType = 118;
+        EntityLabel = StringTable.Get(-908591424);
     }
 
     public ColoredNode (Int32 columnIndex, Int32 rowIndex, int c1, int c2
@@ -33,9 +33,9 @@ internal sealed class ColoredNode : ElementBase2
         // Do Nothing
     }
 
-    public override void WriteSettings(Dictionary<string, int> xmap)
+    public override void WriteParameters(Dictionary<string, int> xmap)
     {
-        base.WriteSettings(xmap);
+        base.WriteParameters(xmap);
         WriteValue(this.ColumnIndex, ',');
         WriteValue(this.RowIndex, ',');
         WriteValue(this.left_connection, ',');
@@ -47,15 +47,15 @@ internal sealed class ColoredNode : ElementBase2
     /// Expects at least five fields; field 0 is not read here. Connections are read as plain
     /// numbers and not resolved as references.
     /// </summary>
-    public override void ReadSettings(string line, List<ElementBase2> components)
+    public override void ReadParameters(string line, List<ElementBase2> components)
     {
-        string[] words = ElementBase2.Words(line);
+        string[] words = ElementBase2.SplitFields(line);
         this.ColumnIndex = SerialHelper.ParseLeadingInt(words[1]);
-        ResolveReference(this.ColumnIndex, components);
+        Link(this.ColumnIndex, components);
         this.RowIndex = SerialHelper.ParseLeadingInt(words[2]);
-        ResolveReference(this.RowIndex, components);
+        Link(this.RowIndex, components);
         this.left_connection = SerialHelper.ParseLeadingInt(words[3]);
         this.right_connection = SerialHelper.ParseLeadingInt(words[4]);
         return;
-    } // End ReadSettings
+    } // End ReadParameters
 }

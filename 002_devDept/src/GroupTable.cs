@@ -18,8 +18,8 @@ internal sealed class GroupTable : ElementBase2
        base(StringTable.GetString(-908591550), hasBorder, name, color)
     {
         this.polylists = facetPolygons;
-        this.typeCode = 186;
-        this.typeName = StringTable.GetString(-908670876);
+        this.EntityType = 186;
+        this.EntityLabel = StringTable.GetString(-908670876);
         this.facetItems = facetItems;
         this.splittedFacets = splittedFacets;
     }
@@ -29,20 +29,20 @@ internal sealed class GroupTable : ElementBase2
     /// facet group offset from where the triangle items were positioned. The order sets the
     /// offsets, so it must match the reader.
     /// </summary>
-    public override void WriteBody(ref int pos, String id)
+    public override void Resolve(ref int pos, String id)
     {
-        base.WriteBody(ref pos, id);
+        base.Resolve(ref pos, id);
         int buffersStartPos = pos;
         polylists.WritePosition(ref pos);
         polylists.Write(StringTable.GetString(-908592854));
-        buffers.Add(polylists);
+        Children.Add(polylists);
 
         facetItems.SetBaseOffset(buffersStartPos);
         facetItems.WriteBody(ref pos, id);
         int itemsStartPos = pos;
         facetItems.WritePosition(ref pos);
         facetItems.Write(StringTable.GetString(-908592854));
-        buffers.Add(facetItems);
+        Children.Add(facetItems);
 
         // One id and flag per facet group; every written group is flagged true.
         Ids = new int[splittedFacets.Length];
@@ -73,13 +73,13 @@ internal sealed class GroupTable : ElementBase2
             positions[i] = pos;
             item.WritePosition(ref pos);
             item.Write(StringTable.GetString(-908592854));
-            buffers.Add(item);
+            Children.Add(item);
         }
         Polylines polyline = new Polylines(positions, inverted, elementName);
         int coords = pos;
         polyline.WritePosition(ref pos);
         polyline.Write(StringTable.GetString(-908592854));
-        buffers.Add(polyline);
+        Children.Add(polyline);
 
         return coords;
     }
@@ -88,30 +88,30 @@ internal sealed class GroupTable : ElementBase2
     /// Layout is first id, first flag, count of the remaining groups, then their id and flag pairs,
     /// ending with ';'. Ids must hold at least one entry.
     /// </summary>
-    public override void AppendValues(Dictionary<String, int> shaders)
+    public override void WriteParameters(Dictionary<String, int> shaders)
     {
-        base.AppendValues(shaders);
+        base.WriteParameters(shaders);
 
-        AppendValue(Ids[0], ',');
-        AppendValue(Convert.ToByte(Flags[0]), ',');
-        // Count excludes the first group; with 3 ids it is 2, and ParseValues rebuilds 3.
-        AppendValue(Ids.Length - 1, ',');
+        WriteValue(Ids[0], ',');
+        WriteValue(Convert.ToByte(Flags[0]), ',');
+        // Count excludes the first group; with 3 ids it is 2, and ReadParameters rebuilds 3.
+        WriteValue(Ids.Length - 1, ',');
         int len = Ids.Length;
         // The last pair is written after the loop so it can carry ';'. With a single id, that pair
         // repeats the first one while the count stays 0.
         for (int i = 1; i < len - 1; i++)
         {
-            AppendValue(Ids[i], ',');
-            AppendValue(Convert.ToByte(Flags[i]), ',');
+            WriteValue(Ids[i], ',');
+            WriteValue(Convert.ToByte(Flags[i]), ',');
         }
-        AppendValue(Ids[len - 1], ',');
-        AppendValue(Convert.ToByte(Flags[len - 1]), ';');
+        WriteValue(Ids[len - 1], ',');
+        WriteValue(Convert.ToByte(Flags[len - 1]), ';');
     }
 
-    public override void ParseValues(String text, List<ElementBase2> d)
+    public override void ReadParameters(String text, List<ElementBase2> d)
     {
         int cnt, count, i;
-        String[] text0 = ElementBase2.GetFeatures(text);
+        String[] text0 = ElementBase2.SplitFields(text);
         i = SerialHelper.ParseLeadingInt(text0[1]);
         bool y = SerialHelper.ParseLeadingInt(text0[2]) == 1;
         count = SerialHelper.ParseLeadingInt(text0[3]);

@@ -22,7 +22,7 @@ internal sealed class ParameterTagAttribute : Attribute {
 /// Node with a required, non-null name. A null name fails at construction rather than at
 /// formatting.
 /// </summary>
-internal sealed class LabeledNode : NodeBase {
+internal sealed class LabeledNode : BookmarkNode {
 	
 	private readonly string name;
 	
@@ -30,7 +30,7 @@ internal sealed class LabeledNode : NodeBase {
 		string parameterName,
 		int order,
 		string name,
-		IReadOnlyList<NodeBase> children
+		IReadOnlyList<BookmarkNode> children
 	) : base (
 		parameterName,
 		order,
@@ -43,7 +43,7 @@ internal sealed class LabeledNode : NodeBase {
 	
 	public override string ToString () 
 	=>
-		string.Format (StringTable.plg (-909068397), GetLabel (), tdp (), tdm ());
+		string.Format (StringTable.plg (-909068397), GetLabel (), GetLevel (), GetName ());
 }
 
 internal sealed class Quantity : IReportExporter {

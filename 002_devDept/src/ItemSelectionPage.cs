@@ -646,48 +646,48 @@ sealed class IntArrayNode : ElementBase2
 	{
 		this.width = width;
 		this.values = values;
-		qas = 143;
-		qat = StringTable.plg(-908592888);
+		EntityType = 143;
+		EntityLabel = StringTable.plg(-908592888);
 	}
 	public IntArrayNode(int first, int second, int third, int fourth, bool firstFlag, bool secondFlag, int last) : base(first, second, third, fourth, firstFlag, secondFlag, last)
 	{
 	}
-	public override void WriteProperties(System.Collections.Generic.Dictionary<string, int> table)
+	public override void WriteParameters(System.Collections.Generic.Dictionary<string, int> table)
 	{
-		base.WriteProperties(table);
-		qcg(0, ',');
-		qcg(width, ',');
+		base.WriteParameters(table);
+		WriteValue(0, ',');
+		WriteValue(width, ',');
 		int count = values.Length;
-		qcg(count, ',');
+		WriteValue(count, ',');
 		for (int i = 0; i < count; i++)
 		{
 			// The last value ends with ';' and the rest with ','; an empty array writes only the
 			// count.
 			if (i == count - 1)
 			{
-				qcg(values[i], ';');
+				WriteValue(values[i], ';');
 			}
 			else
 			{
-				qcg(values[i], ',');
+				WriteValue(values[i], ',');
 			}
 		}
 	}
-	public override void ReadProperties(string text, System.Collections.Generic.List<ElementBase2> elements)
+	public override void ReadParameters(string text, System.Collections.Generic.List<ElementBase2> elements)
 	{
-		string[] parts = ElementBase2.qck(text);
+		string[] parts = ElementBase2.SplitFields(text);
 		// parts[0] is skipped; the values start at parts[4], after the reserved, width and count
 		// fields, and a count larger than the fields that follow throws.
 		reserved = SerialHelper.ParseLeadingInt(parts[1]);
 		width = SerialHelper.ParseLeadingInt(parts[2]);
-		qbk(width, elements);
+		Link(width, elements);
 		values = new int[SerialHelper.ParseLeadingInt(parts[3])];
 		if (values.Length != 0)
 		{
 			for (int i = 0; i < values.Length; i++)
 			{
 				values[i] = SerialHelper.ParseLeadingInt(parts[4 + i]);
-				qbk(values[i], elements);
+				Link(values[i], elements);
 			}
 		}
 	}

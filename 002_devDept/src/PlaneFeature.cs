@@ -35,9 +35,9 @@ internal sealed class PlaneFeature : ElementBase2
 		coefficientD = -planeEquation.D;
 		Origin = location;
 		Thickness = size;
-		qas = 108;
-		qat = StringTable.plg(-909103352);
-		qay = 0;
+		EntityType = 108;
+		EntityLabel = StringTable.plg(-909103352);
+		FormNumber = 0;
 	}
 
 	/// <summary>
@@ -54,9 +54,9 @@ internal sealed class PlaneFeature : ElementBase2
 		coefficientD = -plane2.Equation.D;
 		Origin = plane2.Origin;
 		definingPoints = plane;
-		qas = 108;
-		qat = StringTable.plg(-909103352);
-		qay = 0;
+		EntityType = 108;
+		EntityLabel = StringTable.plg(-909103352);
+		FormNumber = 0;
 	}
 
 	public PlaneFeature(int pos_offset, int entityDataLength, int colorMethod, int color, bool layer, bool invisible, int bytesPerCoordinate)
@@ -68,17 +68,17 @@ internal sealed class PlaneFeature : ElementBase2
 	/// Only planes built from points emit anything; MarkerIndex records the id reached after
 	/// building the outline.
 	/// </summary>
-	public override void Build(ref int id, string blockName)
+	public override void Resolve(ref int id, string blockName)
 	{
 		if (definingPoints != null)
 		{
-			base.Build(ref id, blockName);
+			base.Resolve(ref id, blockName);
 			ElementBase2 outline = new bxf(definingPoints, true, false, StringTable.plg(-908978081), Color.Black);
-			outline.Build(ref id, blockName);
+			outline.Resolve(ref id, blockName);
 			MarkerIndex = id;
-			outline.qca(ref id);
-			outline.qbi(StringTable.plg(-908592854));
-			qaw.Add(outline);
+			outline.Assign(ref id);
+			outline.SetGroup(StringTable.plg(-908592854));
+			Children.Add(outline);
 		}
 	}
 
@@ -90,27 +90,27 @@ internal sealed class PlaneFeature : ElementBase2
 		d = coefficientD;
 	}
 
-	public override void Serialize(Dictionary<string, int> handleMap)
+	public override void WriteParameters(Dictionary<string, int> handleMap)
 	{
-		base.Serialize(handleMap);
-		qch(coefficientA, ',');
-		qch(coefficientB, ',');
-		qch(coefficientC, ',');
-		qch(coefficientD, ',');
-		qcg(MarkerIndex, ',');
-		qch(Origin.X, ',');
-		qch(Origin.Y, ',');
-		qch(Origin.Z, ',');
-		qch(Thickness, ';');
+		base.WriteParameters(handleMap);
+		WriteValue(coefficientA, ',');
+		WriteValue(coefficientB, ',');
+		WriteValue(coefficientC, ',');
+		WriteValue(coefficientD, ',');
+		WriteValue(MarkerIndex, ',');
+		WriteValue(Origin.X, ',');
+		WriteValue(Origin.Y, ',');
+		WriteValue(Origin.Z, ',');
+		WriteValue(Thickness, ';');
 	}
 
 	/// <summary>
 	/// Field 0 is skipped; fields 1-4 are the coefficients. Records with five or fewer fields stop
 	/// there; longer ones are read by index 5-9 and need all of them.
 	/// </summary>
-	public override void Parse(string data, List<ElementBase2> subEntities)
+	public override void ReadParameters(string data, List<ElementBase2> subEntities)
 	{
-		string[] array = ElementBase2.qck(data);
+		string[] array = ElementBase2.SplitFields(data);
 		coefficientA = Utility.DoubleParse(array[1]);
 		coefficientB = Utility.DoubleParse(array[2]);
 		coefficientC = Utility.DoubleParse(array[3]);

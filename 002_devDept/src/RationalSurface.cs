@@ -87,9 +87,9 @@ internal sealed class RationalSurface : ElementBase2
         points = controlPoints;
     }
 
-    public override void WriteFields(System.Collections.Generic.Dictionary<string, int> map)
+    public override void WriteParameters(System.Collections.Generic.Dictionary<string, int> map)
     {
-        base.WriteFields(map);
+        base.WriteParameters(map);
         // Upper indices are written, so a 4x3 grid gives 3 and 2. The knot count per direction is
         // count + degree + 1.
         WriteValue(controlPoints.GetLength(0) - 1, ',');
@@ -104,12 +104,12 @@ internal sealed class RationalSurface : ElementBase2
         int index;
         for (index = 0; index < uKnots.Length; index++)
         {
-            WriteReal(uKnots[index], ',');
+            WriteValue(uKnots[index], ',');
         }
 
         for (index = 0; index < vKnots.Length; index++)
         {
-            WriteReal(vKnots[index], ',');
+            WriteValue(vKnots[index], ',');
         }
 
         int row, column;
@@ -118,7 +118,7 @@ internal sealed class RationalSurface : ElementBase2
         {
             for (row = 0; row < controlPoints.GetLength(0); row++)
             {
-                WriteReal(controlPoints[row, column].W, ',');
+                WriteValue(controlPoints[row, column].W, ',');
             }
         }
 
@@ -127,23 +127,23 @@ internal sealed class RationalSurface : ElementBase2
             for (row = 0; row < controlPoints.GetLength(0); row++)
             {
                 devDept.Geometry.Point3D point = controlPoints[row, column].Euclid;
-                // Coordinates are written as Euclid, meaning divided by the weight. ReadFields
+                // Coordinates are written as Euclid, meaning divided by the weight. ReadParameters
                 // multiplies them back.
-                WriteReal(point.X, ',');
-                WriteReal(point.Y, ',');
-                WriteReal(point.Z, ',');
+                WriteValue(point.X, ',');
+                WriteValue(point.Y, ',');
+                WriteValue(point.Z, ',');
             }
         }
 
-        WriteReal(uStart, ',');
-        WriteReal(uEnd, ',');
-        WriteReal(vStart, ',');
-        WriteReal(vEnd, ';');
+        WriteValue(uStart, ',');
+        WriteValue(uEnd, ',');
+        WriteValue(vStart, ',');
+        WriteValue(vEnd, ';');
     }
 
-    public override void ReadFields(string data, System.Collections.Generic.List<ElementBase2> entities)
+    public override void ReadParameters(string data, System.Collections.Generic.List<ElementBase2> entities)
     {
-        string[] fields = ElementBase2.SplitParameters(data);
+        string[] fields = ElementBase2.SplitFields(data);
         if (fields.Length < 10)
         {
             throw new System.FormatException();

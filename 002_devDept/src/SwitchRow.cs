@@ -4,16 +4,16 @@ internal sealed class SwitchRow : ElementBase2
 {
 	public SwitchRow(int a, int b, int c, int d, bool e, bool f, int g) : base(a, b, c, d, e, f, g)
 	{
-		Code = 402;
-		Label = StringTable.Get(-908591449);
+		EntityType = 402;
+		EntityLabel = StringTable.Get(-908591449);
 	}
 
-	public override void MarkSwitches(string text, List<ElementBase2> elements)
+	public override void ReadParameters(string text, List<ElementBase2> elements)
 	{
 		// Drops any trailing ';' and splits on ','. Field 1 is the count, and the next count
 		// fields are indices.
 		string[] parts = text.TrimEnd(new char[] { ';' }).Split(new char[] { ',' });
-		if (Variant == 15)
+		if (FormNumber == 15)
 		{
 			int count = SerialHelper.ParseLeadingInt(parts[1]);
 			int[] indices = new int[count];

@@ -7,12 +7,12 @@ using devDept.Geometry;
 /// A named node at a given position that caches the index of its required source item at
 /// construction.
 /// </summary>
-internal sealed class IndexedEntry : NodeBase
+internal sealed class IndexedEntry : BookmarkNode
 {
 	private readonly int index;
 	private readonly BoundItem source;
 
-	public IndexedEntry(string name, int position, BoundItem source, IReadOnlyList<NodeBase> children)
+	public IndexedEntry(string name, int position, BoundItem source, IReadOnlyList<BookmarkNode> children)
 		: base(name, position, children)
 	{
 		// Source must not be null; its index is read once here and not refreshed later.
@@ -46,12 +46,12 @@ internal sealed class SegmentEntity : ElementBase2
 	{
 		Start = start;
 		End = end;
-		typeCode = 110;
-		typeName = StringTable.Get(-909053325);
+		EntityType = 110;
+		EntityLabel = StringTable.Get(-909053325);
 	}
 
 	/// <summary>
-	/// Leaves Start and End at their defaults until ReadData fills them.
+	/// Leaves Start and End at their defaults until ReadParameters fills them.
 	/// </summary>
 	public SegmentEntity(int id, int layer, int style, int color, bool visible, bool selected, int flags)
 		: base(id, layer, style, color, visible, selected, flags)
@@ -71,9 +71,9 @@ internal sealed class SegmentEntity : ElementBase2
 	/// <summary>
 	/// Writes the six coordinates start then end, comma-separated and ending with ';'.
 	/// </summary>
-	public override void WriteData(Dictionary<string, int> table)
+	public override void WriteParameters(Dictionary<string, int> table)
 	{
-		base.WriteData(table);
+		base.WriteParameters(table);
 		WriteValue(Start.X, ',');
 		WriteValue(Start.Y, ',');
 		WriteValue(Start.Z, ',');
@@ -86,7 +86,7 @@ internal sealed class SegmentEntity : ElementBase2
 	/// Field 0 is not used here; fields 1 to 6 are start and end X, Y, Z, so fewer than seven
 	/// fields throw.
 	/// </summary>
-	public override void ReadData(string text, List<ElementBase2> elements)
+	public override void ReadParameters(string text, List<ElementBase2> elements)
 	{
 		string[] fields = ElementBase2.SplitFields(text);
 		Start = new Point3D(devDept.Geometry.Utility.DoubleParse(fields[1]), devDept.Geometry.Utility.DoubleParse(fields[2]), devDept.Geometry.Utility.DoubleParse(fields[3]));
