@@ -43,8 +43,8 @@ internal struct AffineTransform
     /// </summary>
     public Point2 TransformVector(Point2 a)
     {
-        double x = a.gqz() * this.m11 + a.gra() * this.m21;
-        double y = a.gqz() * this.m12 + a.gra() * this.m22;
+        double x = a.X * this.m11 + a.Y * this.m21;
+        double y = a.X * this.m12 + a.Y * this.m22;
         return new Point2(x, y);
     }
 
@@ -53,7 +53,7 @@ internal struct AffineTransform
     /// </summary>
     public Point2 TransformPoint(Point2 a)
     {
-        return new Point2(a.gqz() + this.offsetX, a.gra() + this.offsetY);
+        return new Point2(a.X + this.offsetX, a.Y + this.offsetY);
     }
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]

@@ -20,8 +20,8 @@ internal sealed class BtSymbolFormat : IReportExporter
 
     public void Render(IDrawingContext context)
     {
-        context.GetTextStyle().uqv(Matrix.net);
-        context.GetTextStyle().uqx(Matrix.net);
+        context.GetTextStyle().uqv(PdfMatrix.Identity);
+        context.GetTextStyle().uqx(PdfMatrix.Identity);
     }
 
     /// <summary>

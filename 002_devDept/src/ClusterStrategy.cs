@@ -67,7 +67,7 @@ internal sealed class ClusterStrategy : IRecordResolver
 			IEnumerable<double> scores = items.Select((Annotation2 qrVal) =>
 			{
 				double num = Math.Round(qrVal.hit(), 3);
-				double val = Math.Round(qrVal.hiu().uxr(), 3);
+				double val = Math.Round(qrVal.hiu().Width, 3);
 				return Math.Max(num, val);
 			});
 			double median = Statistics.fxq(scores);
@@ -84,7 +84,7 @@ internal sealed class ClusterStrategy : IRecordResolver
 		/// </summary>
 		private Func<IEnumerable<Annotation2>, double> secondaryScorer = (IEnumerable<Annotation2> items) =>
 		{
-			IEnumerable<double> scores = items.Select((Annotation2 d) => Math.Round(d.hiu().uxs(), 3));
+			IEnumerable<double> scores = items.Select((Annotation2 d) => Math.Round(d.hiu().Height, 3));
 			double median = Statistics.fxq(scores);
 			if (double.IsNaN(median) || median == 0.0)
 			{
@@ -180,7 +180,7 @@ internal sealed class ClusterStrategy : IRecordResolver
 	{
 		// Rows must be sorted by span start so that each row can only extend or close the current
 		// span.
-		SourceRow[] array = group.flc().OrderBy((SourceRow k) => BoundsCalculator.tzz(k.ztk()).uxv()).ToArray();
+		SourceRow[] array = group.flc().OrderBy((SourceRow k) => BoundsCalculator.tzz(k.ztk()).Left).ToArray();
 		if (array.Length == 0)
 		{
 			return new GroupNode2((GroupNode2[])null);
@@ -188,39 +188,39 @@ internal sealed class ClusterStrategy : IRecordResolver
 		group = new ItemGroup(array);
 		// A single row, or a group whose extent (uxr) fits within the tolerance, is a leaf and is
 		// not split further.
-		if (group.__n61896c439746c3cc6552ada3() <= 1 || group.svr().uxr() <= tolerance)
+		if (group.__n61896c439746c3cc6552ada3() <= 1 || group.svr().Width <= tolerance)
 		{
 			return group;
 		}
 		double val = primaryScorer(array.SelectMany((SourceRow x) => x.ztm()));
 		List<ValueRange> list = new List<ValueRange>();
-		GlyphInfo tuple = BoundsCalculator.tzz(array[0].ztk());
-		ValueRange item = new ValueRange(tuple.uxv(), tuple.uxx());
+		PdfRectangle tuple = BoundsCalculator.tzz(array[0].ztk());
+		ValueRange item = new ValueRange(tuple.Left, tuple.Right);
 		int num = array.Length;
 		for (int num2 = 1; num2 < num; num2++)
 		{
-			GlyphInfo tuple2 = BoundsCalculator.tzz(array[num2].ztk());
+			PdfRectangle tuple2 = BoundsCalculator.tzz(array[num2].ztk());
 			// Overlapping rows only ever push the end outward. A row that starts before the span
 			// and ends inside it leaves the span unchanged.
-			if (item.Contains(tuple2.uxv()) || item.Contains(tuple2.uxx()))
+			if (item.Contains(tuple2.Left) || item.Contains(tuple2.Right))
 			{
-				if (tuple2.uxv() >= item.GetStart() && tuple2.uxv() <= item.GetEnd() && tuple2.uxx() > item.GetEnd())
+				if (tuple2.Left >= item.GetStart() && tuple2.Left <= item.GetEnd() && tuple2.Right > item.GetEnd())
 				{
-					item.SetEnd(tuple2.uxx());
+					item.SetEnd(tuple2.Right);
 				}
 			}
-			else if (tuple2.uxv() - item.GetEnd() <= val)
+			else if (tuple2.Left - item.GetEnd() <= val)
 			{
-				item.SetEnd(tuple2.uxx());
+				item.SetEnd(tuple2.Right);
 			}
 			else if (item.GetEnd() - item.GetStart() < tolerance)
 			{
-				item.SetEnd(tuple2.uxx());
+				item.SetEnd(tuple2.Right);
 			}
 			else if (num2 != num - 1)
 			{
 				list.Add(item);
-				item = new ValueRange(tuple2.uxv(), tuple2.uxx());
+				item = new ValueRange(tuple2.Left, tuple2.Right);
 			}
 			if (num2 == num - 1)
 			{
@@ -229,7 +229,7 @@ internal sealed class ClusterStrategy : IRecordResolver
 		}
 		// Rows are reassigned by full containment. A row that sticks out of every span lands in
 		// none and is handled as a leftover below.
-		IEnumerable<IEnumerable<SourceRow>> source = list.Select((ValueRange span) => group.flc().Where((SourceRow a) => BoundsCalculator.tzz(a.ztk()).uxv() >= span.GetStart() && BoundsCalculator.tzz(a.ztk()).uxx() <= span.GetEnd()));
+		IEnumerable<IEnumerable<SourceRow>> source = list.Select((ValueRange span) => group.flc().Where((SourceRow a) => BoundsCalculator.tzz(a.ztk()).Left >= span.GetStart() && BoundsCalculator.tzz(a.ztk()).Right <= span.GetEnd()));
 		List<GroupNode2> list2 = source.Where((IEnumerable<SourceRow> w) => w.Any()).Select((IEnumerable<SourceRow> w) => new ItemGroup(w)).Select((ItemGroup w) => ClusterSecondary(w, tolerance, primaryScorer, secondaryScorer, depth))
 			.ToList();
 		// Leftover non-blank rows each become their own singleton group, so no row is lost from
@@ -245,7 +245,7 @@ internal sealed class ClusterStrategy : IRecordResolver
 
 	private GroupNode2 ClusterSecondary(ItemGroup group, double tolerance, Func<IEnumerable<Annotation2>, double> primaryScorer, Func<IEnumerable<Annotation2>, double> secondaryScorer, int depth)
 	{
-		SourceRow[] array = group.flc().OrderBy((SourceRow u) => BoundsCalculator.tzz(u.ztk()).uxy()).ToArray();
+		SourceRow[] array = group.flc().OrderBy((SourceRow u) => BoundsCalculator.tzz(u.ztk()).Bottom).ToArray();
 		if (array.Length == 0)
 		{
 			return new GroupNode2((GroupNode2[])null);
@@ -257,27 +257,27 @@ internal sealed class ClusterStrategy : IRecordResolver
 		}
 		double val = secondaryScorer(array.SelectMany((SourceRow a) => a.ztm()));
 		List<ValueRange> list = new List<ValueRange>();
-		GlyphInfo tuple = BoundsCalculator.tzz(array[0].ztk());
-		ValueRange item = new ValueRange(tuple.uxy(), tuple.uxw());
+		PdfRectangle tuple = BoundsCalculator.tzz(array[0].ztk());
+		ValueRange item = new ValueRange(tuple.Bottom, tuple.Top);
 		int num = array.Length;
 		for (int num4 = 1; num4 < num; num4++)
 		{
-			GlyphInfo tuple2 = BoundsCalculator.tzz(array[num4].ztk());
-			if (item.Contains(tuple2.uxy()) || item.Contains(tuple2.uxw()))
+			PdfRectangle tuple2 = BoundsCalculator.tzz(array[num4].ztk());
+			if (item.Contains(tuple2.Bottom) || item.Contains(tuple2.Top))
 			{
-				if (tuple2.uxy() >= item.GetStart() && tuple2.uxy() <= item.GetEnd() && tuple2.uxw() > item.GetEnd())
+				if (tuple2.Bottom >= item.GetStart() && tuple2.Bottom <= item.GetEnd() && tuple2.Top > item.GetEnd())
 				{
-					item.SetEnd(tuple2.uxw());
+					item.SetEnd(tuple2.Top);
 				}
 			}
-			else if (tuple2.uxy() - item.GetEnd() <= val)
+			else if (tuple2.Bottom - item.GetEnd() <= val)
 			{
-				item.SetEnd(tuple2.uxw());
+				item.SetEnd(tuple2.Top);
 			}
 			else if (num4 != num - 1)
 			{
 				list.Add(item);
-				item = new ValueRange(tuple2.uxy(), tuple2.uxw());
+				item = new ValueRange(tuple2.Bottom, tuple2.Top);
 			}
 			if (num4 == num - 1)
 			{
@@ -294,7 +294,7 @@ internal sealed class ClusterStrategy : IRecordResolver
 			}
 			depth++;
 		}
-		IEnumerable<IEnumerable<SourceRow>> source = list.Select((ValueRange u) => group.flc().Where((SourceRow a) => BoundsCalculator.tzz(a.ztk()).uxy() >= u.GetStart() && BoundsCalculator.tzz(a.ztk()).uxw() <= u.GetEnd()));
+		IEnumerable<IEnumerable<SourceRow>> source = list.Select((ValueRange u) => group.flc().Where((SourceRow a) => BoundsCalculator.tzz(a.ztk()).Bottom >= u.GetStart() && BoundsCalculator.tzz(a.ztk()).Top <= u.GetEnd()));
 		List<GroupNode2> list2 = source.Where((IEnumerable<SourceRow> w) => w.Any()).Select((IEnumerable<SourceRow> w) => new ItemGroup(w)).Select((ItemGroup w) => ClusterPrimary(w, tolerance, primaryScorer, secondaryScorer, depth))
 			.ToList();
 		List<SourceRow> list3 = group.flc().Except(source.SelectMany((IEnumerable<SourceRow> x) => x)).Where((SourceRow b) => !string.IsNullOrWhiteSpace(b.zti()))

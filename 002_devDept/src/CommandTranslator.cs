@@ -78,7 +78,7 @@ internal sealed class CommandTranslator : ajy<SolverOptions, SolverOptions>
 						// Only four or six numbers are accepted; any other count throws.
 						if (array.Length == 4)
 						{
-							options.SetTolerance(Matrix.nfm(array));
+							options.SetTolerance(PdfMatrix.FromArray(array));
 						}
 						else
 						{
@@ -86,7 +86,7 @@ internal sealed class CommandTranslator : ajy<SolverOptions, SolverOptions>
 							{
 								throw new InvalidOperationException(string.Format(StringTable.plg(-908893600), (object)array));
 							}
-							options.SetTolerance(Matrix.nfm(array));
+							options.SetTolerance(PdfMatrix.FromArray(array));
 						}
 						break;
 					}

@@ -11,7 +11,7 @@ internal sealed class CompositeBounds
     public readonly String Separator;
     private readonly String joinedText;
     private readonly Alignment commonAlignment;
-    private readonly GlyphInfo bounds;
+    private readonly PdfRectangle bounds;
     private readonly IReadOnlyList<Element3> items;
     private int cursor;
     public CompositeBounds(IReadOnlyList<Element3> a, String b = "\n")
@@ -73,7 +73,7 @@ internal sealed class CompositeBounds
     {
         return commonAlignment;
     }
-    public GlyphInfo GetBounds()
+    public PdfRectangle GetBounds()
     {
         return bounds;
     }
@@ -90,229 +90,229 @@ internal sealed class CompositeBounds
         cursor = a;
     }
     /// <summary>
-    /// Left: the minimum of uxp's X and Y, the maximum of uxp X plus uxr, and the maximum of uxm's
+    /// Left: the minimum of BottomLeft's X and Y, the maximum of BottomLeft X plus Width, and the maximum of TopLeft's
     /// Y. For example, lines starting at x=0 and x=2 with widths 10 and 5 give a right edge of 10.
     /// </summary>
-    private GlyphInfo ComputeLeftBounds(IReadOnlyList<Element3> a)
+    private PdfRectangle ComputeLeftBounds(IReadOnlyList<Element3> a)
     {
         double c, d = double.MaxValue, e = double.MinValue, f = double.MaxValue, g = double.MinValue, j;
         Element3 b;
-        GlyphInfo h;
+        PdfRectangle h;
         Point2 i;
         int k;
         for (k = 0; k < a.Count; k = k + 1)
         {
             b = a[k];
             h = b.gnw();
-            i = h.uxp();
-            if (i.gqz() < d)
+            i = h.BottomLeft;
+            if (i.X < d)
             {
                 h = b.gnw();
-                i = h.uxp();
-                d = i.gqz();
+                i = h.BottomLeft;
+                d = i.X;
             }
             h = b.gnw();
-            i = h.uxp();
-            if (i.gra() < f)
+            i = h.BottomLeft;
+            if (i.Y < f)
             {
                 h = b.gnw();
-                i = h.uxp();
-                f = i.gra();
+                i = h.BottomLeft;
+                f = i.Y;
             }
             h = b.gnw();
-            i = h.uxp();
-            c = i.gqz();
+            i = h.BottomLeft;
+            c = i.X;
             h = b.gnw();
-            j = c + h.uxr();
+            j = c + h.Width;
             if (j > e)
                 e = j;
             h = b.gnw();
-            i = h.uxm();
-            if (i.gra() > g)
+            i = h.TopLeft;
+            if (i.Y > g)
             {
                 h = b.gnw();
-                i = h.uxm();
-                g = i.gra();
+                i = h.TopLeft;
+                g = i.Y;
             }
         }
-        return new GlyphInfo(d, f, e, g);
+        return new PdfRectangle(d, f, e, g);
     }
     /// <summary>
-    /// Right is the mirror of Left. X is measured from uxp minus uxr, and the extremes are swapped.
+    /// Right is the mirror of Left. X is measured from BottomLeft minus Width, and the extremes are swapped.
     /// </summary>
-    private GlyphInfo ComputeRightBounds(IReadOnlyList<Element3> a)
+    private PdfRectangle ComputeRightBounds(IReadOnlyList<Element3> a)
     {
         double c, d = double.MinValue, e = double.MinValue, f = double.MaxValue, g = double.MaxValue, j;
         Element3 b;
-        GlyphInfo h;
+        PdfRectangle h;
         Point2 i;
         int k;
         for (k = 0; k < a.Count; k = k + 1)
         {
             b = a[k];
             h = b.gnw();
-            i = h.uxp();
-            if (i.gqz() > d)
+            i = h.BottomLeft;
+            if (i.X > d)
             {
                 h = b.gnw();
-                i = h.uxp();
-                d = i.gqz();
+                i = h.BottomLeft;
+                d = i.X;
             }
             h = b.gnw();
-            i = h.uxp();
-            if (i.gra() > e)
+            i = h.BottomLeft;
+            if (i.Y > e)
             {
                 h = b.gnw();
-                i = h.uxp();
-                e = i.gra();
+                i = h.BottomLeft;
+                e = i.Y;
             }
             h = b.gnw();
-            i = h.uxp();
-            c = i.gqz();
+            i = h.BottomLeft;
+            c = i.X;
             h = b.gnw();
-            j = c - h.uxr();
+            j = c - h.Width;
             if (j < f)
                 f = j;
             h = b.gnw();
-            i = h.uxn();
-            if (i.gra() < g)
+            i = h.TopRight;
+            if (i.Y < g)
             {
                 h = b.gnw();
-                i = h.uxn();
-                g = i.gra();
+                i = h.TopRight;
+                g = i.Y;
             }
         }
-        return new GlyphInfo(d, e, f, g);
+        return new PdfRectangle(d, e, f, g);
     }
     /// <summary>
-    /// Down: width is added with uxs along X, the Y range comes from uxp and uxo, and the four
+    /// Down: width is added with Height along X, the Y range comes from BottomLeft and BottomRight, and the four
     /// corners are built explicitly.
     /// </summary>
-    private GlyphInfo ComputeDownBounds(IReadOnlyList<Element3> a)
+    private PdfRectangle ComputeDownBounds(IReadOnlyList<Element3> a)
     {
         double c, d = double.MaxValue, e = double.MaxValue, f = double.MinValue, g = double.MinValue, j;
         Element3 b;
-        GlyphInfo h;
+        PdfRectangle h;
         Point2 i;
         int k;
         for (k = 0; k < a.Count; k = k + 1)
         {
             b = a[k];
             h = b.gnw();
-            i = h.uxp();
-            if (i.gqz() < d)
+            i = h.BottomLeft;
+            if (i.X < d)
             {
                 h = b.gnw();
-                i = h.uxp();
-                d = i.gqz();
+                i = h.BottomLeft;
+                d = i.X;
             }
             h = b.gnw();
-            i = h.uxo();
-            if (i.gra() < e)
+            i = h.BottomRight;
+            if (i.Y < e)
             {
                 h = b.gnw();
-                i = h.uxo();
-                e = i.gra();
+                i = h.BottomRight;
+                e = i.Y;
             }
             h = b.gnw();
-            i = h.uxp();
-            c = i.gqz();
+            i = h.BottomLeft;
+            c = i.X;
             h = b.gnw();
-            j = c + h.uxs();
+            j = c + h.Height;
             if (j > f)
                 f = j;
             h = b.gnw();
-            i = h.uxp();
-            if (i.gra() > g)
+            i = h.BottomLeft;
+            if (i.Y > g)
             {
                 h = b.gnw();
-                i = h.uxp();
-                g = i.gra();
+                i = h.BottomLeft;
+                g = i.Y;
             }
         }
-        return new GlyphInfo(new Point2(f, g), new Point2(f, e), new Point2(d, g), new Point2(d, e));
+        return new PdfRectangle(new Point2(f, g), new Point2(f, e), new Point2(d, g), new Point2(d, e));
     }
     /// <summary>
-    /// Up mirrors Down, subtracting uxs from uxp's X.
+    /// Up mirrors Down, subtracting Height from BottomLeft's X.
     /// </summary>
-    private GlyphInfo ComputeUpBounds(IReadOnlyList<Element3> a)
+    private PdfRectangle ComputeUpBounds(IReadOnlyList<Element3> a)
     {
         double c, d = double.MaxValue, e = double.MinValue, f = double.MaxValue, g = double.MinValue, j;
         Element3 b;
-        GlyphInfo h;
+        PdfRectangle h;
         Point2 i;
         int k;
         for (k = 0; k < a.Count; k = k + 1)
         {
             b = a[k];
             h = b.gnw();
-            i = h.uxp();
-            if (i.gqz() > e)
+            i = h.BottomLeft;
+            if (i.X > e)
             {
                 h = b.gnw();
-                i = h.uxp();
-                e = i.gqz();
+                i = h.BottomLeft;
+                e = i.X;
             }
             h = b.gnw();
-            i = h.uxp();
-            if (i.gra() < f)
+            i = h.BottomLeft;
+            if (i.Y < f)
             {
                 h = b.gnw();
-                i = h.uxp();
-                f = i.gra();
+                i = h.BottomLeft;
+                f = i.Y;
             }
             h = b.gnw();
-            i = h.uxp();
-            c = i.gqz();
+            i = h.BottomLeft;
+            c = i.X;
             h = b.gnw();
-            j = c - h.uxs();
+            j = c - h.Height;
             if (j < d)
                 d = j;
             h = b.gnw();
-            i = h.uxo();
-            if (i.gra() > g)
+            i = h.BottomRight;
+            if (i.Y > g)
             {
                 h = b.gnw();
-                i = h.uxo();
-                g = i.gra();
+                i = h.BottomRight;
+                g = i.Y;
             }
         }
-        return new GlyphInfo(new Point2(d, f), new Point2(d, g), new Point2(e, f), new Point2(e, g));
+        return new PdfRectangle(new Point2(d, f), new Point2(d, g), new Point2(e, f), new Point2(e, g));
     }
     /// <summary>
     /// Computes a box around every corner of every line, then tries its four corner rotations. It
-    /// keeps the rotation whose uxt angle is closest to the direction of the last line's uxp to uxo
+    /// keeps the rotation whose Rotation angle is closest to the direction of the last line's BottomLeft to BottomRight
     /// edge.
     /// </summary>
-    private GlyphInfo ComputeMixedBounds(IReadOnlyList<Element3> a)
+    private PdfRectangle ComputeMixedBounds(IReadOnlyList<Element3> a)
     {
         double b, d;
-        var f = a.SelectMany(g => new[] { g.gnw().uxp(), g.gnw().uxo(), g.gnw().uxm(), g.gnw().uxn() });
-        GlyphInfo e = BoundsCalculator.tzt(f);
+        var f = a.SelectMany(g => new[] { g.gnw().BottomLeft, g.gnw().BottomRight, g.gnw().TopLeft, g.gnw().TopRight });
+        PdfRectangle e = BoundsCalculator.tzt(f);
         Element3 h;
         double j, k;
-        GlyphInfo c, i = new GlyphInfo(e.uxp(), e.uxm(), e.uxo(), e.uxn()), l = new GlyphInfo(e.uxo(), e.uxp(), e.uxn(), e.uxm()), m = new GlyphInfo(e.uxn(), e.uxo(), e.uxm(), e.uxp());
+        PdfRectangle c, i = new PdfRectangle(e.BottomLeft, e.TopLeft, e.BottomRight, e.TopRight), l = new PdfRectangle(e.BottomRight, e.BottomLeft, e.TopRight, e.TopLeft), m = new PdfRectangle(e.TopRight, e.BottomRight, e.TopLeft, e.BottomLeft);
         h = a[a.Count - 1];
         c = h.gnw();
-        Point2 aa = c.uxp();
+        Point2 aa = c.BottomLeft;
         c = h.gnw();
-        j = MathUtil.vys(MathUtil.vyp(aa, c.uxo()));
+        j = MathUtil.vys(MathUtil.vyp(aa, c.BottomRight));
         // vys is applied to the difference before the absolute value, so the comparisons use the
         // reduced difference.
-        b = Math.Abs(MathUtil.vys(e.uxt() - j));
-        k = Math.Abs(MathUtil.vys(i.uxt() - j));
+        b = Math.Abs(MathUtil.vys(e.Rotation - j));
+        k = Math.Abs(MathUtil.vys(i.Rotation - j));
         if (k < b)
         {
             b = k;
             e = i;
         }
-        d = Math.Abs(MathUtil.vys(l.uxt() - j));
+        d = Math.Abs(MathUtil.vys(l.Rotation - j));
         if (d < b)
         {
             b = d;
             e = l;
         }
-        if (Math.Abs(MathUtil.vys(m.uxt() - j)) < b) e = m;
+        if (Math.Abs(MathUtil.vys(m.Rotation - j)) < b) e = m;
         return e;
     }
     public void MoveCursor(int a)

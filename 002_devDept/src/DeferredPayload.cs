@@ -6,7 +6,7 @@ internal sealed class DeferredPayload : IInfoReader
 {
 	private readonly System.Lazy<System.Collections.Generic.IReadOnlyList<byte>> payload;
 
-	private readonly GlyphInfo glyphInfo;
+	private readonly PdfRectangle glyphInfo;
 
 	private readonly int width;
 
@@ -30,7 +30,7 @@ internal sealed class DeferredPayload : IInfoReader
 
 	private readonly ColorSpace colorSpace;
 
-	internal DeferredPayload(GlyphInfo glyphInfo, int width, int height, int offset, bool isMask, LicenseState state, bool isValid, System.Nullable<ColorSpaceKind> colorSpaceKind, System.Collections.Generic.IReadOnlyList<decimal> amounts, System.Collections.Generic.IReadOnlyList<byte> baseBytes, System.Collections.Generic.IReadOnlyList<IEncryptor> transforms, PdfDictionary context, ColorSpace colorSpace)
+	internal DeferredPayload(PdfRectangle glyphInfo, int width, int height, int offset, bool isMask, LicenseState state, bool isValid, System.Nullable<ColorSpaceKind> colorSpaceKind, System.Collections.Generic.IReadOnlyList<decimal> amounts, System.Collections.Generic.IReadOnlyList<byte> baseBytes, System.Collections.Generic.IReadOnlyList<IEncryptor> transforms, PdfDictionary context, ColorSpace colorSpace)
 	{
 		PayloadBuilder builder = new PayloadBuilder();
 		builder.BaseBytes = baseBytes;
@@ -65,7 +65,7 @@ internal sealed class DeferredPayload : IInfoReader
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	public GlyphInfo GetGlyphInfo()
+	public PdfRectangle GetGlyphInfo()
 	{
 		return glyphInfo;
 	}

@@ -14,7 +14,7 @@ internal static class DocumentInfoBuilder
     string family = ReadFamily(obj);
     buk stretch = ReadStretch(obj);
     FlagBits flags = ReadFlags(obj);
-    GlyphInfo box = ReadBox(obj, store);
+    PdfRectangle box = ReadBox(obj, store);
     string charSet = ReadCharSet(obj);
     // The font file is read before the descriptor is built, so a wrongly typed entry aborts Build.
     wy fontFile = ReadFontFile(obj);
@@ -97,7 +97,7 @@ internal static class DocumentInfoBuilder
     return (FlagBits)value;
   }
 
-  private static GlyphInfo ReadBox(PdfDictionary values, IPersistentStore store)
+  private static PdfRectangle ReadBox(PdfDictionary values, IPersistentStore store)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.rzm, out value))
@@ -108,11 +108,11 @@ internal static class DocumentInfoBuilder
         // The box needs exactly four entries. Any other count gives an all-zero box, the same as
         // when it is missing.
         if (list.GetItem().Count != 4)
-          return new GlyphInfo((short)0, (short)0, (short)0, (short)0);
+          return new PdfRectangle((short)0, (short)0, (short)0, (short)0);
         return ListExtensions.tuo(list, store);
       }
     }
-    return new GlyphInfo((short)0, (short)0, (short)0, (short)0);
+    return new PdfRectangle((short)0, (short)0, (short)0, (short)0);
   }
 
   private static string ReadCharSet(PdfDictionary values)

@@ -99,14 +99,14 @@ internal sealed class FontFile
 		return entryCount;
 	}
 
-	public bool TryGetMetrics(int code, out GlyphInfo metrics)
+	public bool TryGetMetrics(int code, out PdfRectangle metrics)
 	{
 		return TryGetMetrics(code, null, out metrics);
 	}
 
-	public bool TryGetMetrics(int code, Func<int, int?> mapper, out GlyphInfo metrics)
+	public bool TryGetMetrics(int code, Func<int, int?> mapper, out PdfRectangle metrics)
 	{
-		metrics = default(GlyphInfo);
+		metrics = default(PdfRectangle);
 		if (!TryResolveGlyph(code, mapper, out var glyph) || GetSource().oxc() == null)
 		{
 			return false;
@@ -115,13 +115,13 @@ internal sealed class FontFile
 		{
 			return false;
 		}
-		double width = metrics.uxr();
+		double width = metrics.Width;
 		// A zero width from the metrics table is replaced by the width table's advance, with every
 		// other field set to 0. If that lookup fails, the zero-width metrics are kept and true is
 		// still returned.
 		if (width.Equals(0.0) && TryGetGlyphWidth(glyph, out var advance))
 		{
-			metrics = new GlyphInfo(0.0, 0.0, advance, 0.0);
+			metrics = new PdfRectangle(0.0, 0.0, advance, 0.0);
 		}
 		return true;
 	}
@@ -380,7 +380,7 @@ internal sealed class NoteAttribute : Attribute
 }
 internal sealed class PathData : IEntityModel, IDeepCopy, IModelFactory
 {
-	private readonly GlyphInfo metrics;
+	private readonly PdfRectangle metrics;
 
 	private readonly byte[] bytes;
 
@@ -390,7 +390,7 @@ internal sealed class PathData : IEntityModel, IDeepCopy, IModelFactory
 
 	private readonly bool isDefault;
 
-	public PathData(bool isDefault, byte[] bytes, ushort[] shortCodes, PathPoint[] points, GlyphInfo metrics)
+	public PathData(bool isDefault, byte[] bytes, ushort[] shortCodes, PathPoint[] points, PdfRectangle metrics)
 	{
 		this.isDefault = isDefault;
 		this.bytes = bytes;
@@ -400,7 +400,7 @@ internal sealed class PathData : IEntityModel, IDeepCopy, IModelFactory
 	}
 
 	[SpecialName]
-	public GlyphInfo GetMetrics()
+	public PdfRectangle GetMetrics()
 	{
 		return metrics;
 	}
@@ -436,7 +436,7 @@ internal sealed class PathData : IEntityModel, IDeepCopy, IModelFactory
 		return GetEntityArray().Length == 0;
 	}
 
-	public static IEntityModel CreateEmpty(GlyphInfo metrics)
+	public static IEntityModel CreateEmpty(PdfRectangle metrics)
 	{
 		return new PathData(isDefault: true, new byte[0], new ushort[0], new PathPoint[0], metrics);
 	}
@@ -508,7 +508,7 @@ internal sealed class PathData : IEntityModel, IDeepCopy, IModelFactory
 			position = transform.TransformPoint(position);
 			// The short casts drop the fraction toward zero. Values outside the short range do not
 			// keep their magnitude.
-			result[index] = new PathPoint((short)position.gqz(), (short)position.gra(), point.xgq());
+			result[index] = new PathPoint((short)position.X, (short)position.Y, point.xgq());
 		}
 		// Only the points are new. Bytes and codes are shared with this instance, and the default
 		// flag is carried over.
@@ -518,6 +518,6 @@ internal sealed class PathData : IEntityModel, IDeepCopy, IModelFactory
 	public override string ToString()
 	{
 		string value = (IsDefault() ? StringTable.plg(-908913988) : StringTable.plg(-908915615));
-		return string.Format(StringTable.plg(-908898986), value, GetMetrics().uxr(), GetMetrics().uxs(), GetEntityArray().Length);
+		return string.Format(StringTable.plg(-908898986), value, GetMetrics().Width, GetMetrics().Height, GetEntityArray().Length);
 	}
 }

@@ -211,7 +211,7 @@ internal sealed class FilterableList : List<jb>
 		return copy;
 	}
 
-	public GlyphInfo? GetEnvelope()
+	public PdfRectangle? GetEnvelope()
 	{
 		if (base.Count == 0)
 		{
@@ -219,17 +219,17 @@ internal sealed class FilterableList : List<jb>
 		}
 		// Items that give no bounds are skipped, so a list of only such items returns null just
 		// like an empty list.
-		List<GlyphInfo> list = Enumerable.ToList(Enumerable.Select(Enumerable.Where(Enumerable.Select(this, (jb item) => item.fip()), (GlyphInfo? bounds) => bounds.HasValue), (GlyphInfo? bounds) => bounds.Value));
+		List<PdfRectangle> list = Enumerable.ToList(Enumerable.Select(Enumerable.Where(Enumerable.Select(this, (jb item) => item.fip()), (PdfRectangle? bounds) => bounds.HasValue), (PdfRectangle? bounds) => bounds.Value));
 		if (list.Count == 0)
 		{
 			return null;
 		}
 		// Minima and maxima are taken per axis across all boxes: boxes (0,0)-(2,1) and
 		// (1,-1)-(3,0) give (0,-1)-(3,1).
-		double minX = Enumerable.Min(list, (GlyphInfo glyph) => glyph.uxv());
-		double minY = Enumerable.Min(list, (GlyphInfo glyph) => glyph.uxy());
-		double maxX = Enumerable.Max(list, (GlyphInfo glyph) => glyph.uxx());
-		double maxY = Enumerable.Max(list, (GlyphInfo glyph) => glyph.uxw());
-		return new GlyphInfo(minX, minY, maxX, maxY);
+		double minX = Enumerable.Min(list, (PdfRectangle glyph) => glyph.Left);
+		double minY = Enumerable.Min(list, (PdfRectangle glyph) => glyph.Bottom);
+		double maxX = Enumerable.Max(list, (PdfRectangle glyph) => glyph.Right);
+		double maxY = Enumerable.Max(list, (PdfRectangle glyph) => glyph.Top);
+		return new PdfRectangle(minX, minY, maxX, maxY);
 	}
 }

@@ -30,7 +30,7 @@ internal sealed class FontMeasurer : IDocumentReader
     /// <summary>
     /// 1/1000 scale: glyph-space units per text unit when the font has no head table.
     /// </summary>
-    private static readonly Matrix DefaultMatrix = Matrix.Create(0.001, 0, 0, 0.001, 0, 0);
+    private static readonly PdfMatrix DefaultMatrix = PdfMatrix.Create(0.001, 0, 0, 0.001, 0, 0);
 
     public PdfName GetHeader()
     {
@@ -92,16 +92,16 @@ internal sealed class FontMeasurer : IDocumentReader
     public BuildResult GetItem(int code)
     {
         double width = 0;
-        GlyphInfo glyph;
+        PdfRectangle glyph;
         FontMetrics metrics;
-        Matrix context = GetContext();
+        PdfMatrix context = GetContext();
 
         if (fontFile != null && fontFile.TryGetGlyph(code, out glyph))
         {
             glyph = context.Transform(glyph);
             if (widths?.TryGetValue2(code, out width) != true)
             {
-                width = glyph.GetWidth();
+                width = glyph.Width;
             }
             else
             {
@@ -113,7 +113,7 @@ internal sealed class FontMeasurer : IDocumentReader
         string name = names.NameOf(code);
         if (!definition.GetMetrics().TryGetValue(name, out metrics))
         {
-            return new BuildResult(default(GlyphInfo), 0);
+            return new BuildResult(default(PdfRectangle), 0);
         }
 
         if (widths?.TryGetValue2(code, out width) != true)
@@ -133,12 +133,12 @@ internal sealed class FontMeasurer : IDocumentReader
     /// Scales by the font's units per em when a head table exists. For example, 2048 units gives
     /// 1/2048 per unit. Without one, 1/1000 is used.
     /// </summary>
-    public Matrix GetContext()
+    public PdfMatrix GetContext()
     {
         if (fontFile?.GetTables().GetHead() != null)
         {
             double unitsPerEm = fontFile.GetUnitsPerEm();
-            return Matrix.Create(1 / unitsPerEm, 0, 0, 1 / unitsPerEm, 0, 0);
+            return PdfMatrix.Create(1 / unitsPerEm, 0, 0, 1 / unitsPerEm, 0, 0);
         }
         return DefaultMatrix;
     }

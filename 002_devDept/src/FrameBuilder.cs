@@ -91,7 +91,7 @@ internal sealed class FrameBuilder : ISelectionBuilder
                 result = PaperSize2.Letter;
                 return result;
             }
-            result = new PaperSize2(new GlyphInfo?(ListExtensions.ToBox(list, store)));
+            result = new PaperSize2(new PdfRectangle?(ListExtensions.ToBox(list, store)));
         }
         else
         {

@@ -131,13 +131,13 @@ internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
             return brush;
         }
 
-        Matrix color = GetContext();
-        GlyphInfo rgb = GetFontGlyph(type);
-        rgb = color.nfi(rgb);
+        PdfMatrix color = GetContext();
+        PdfRectangle rgb = GetFontGlyph(type);
+        rgb = color.Transform(rgb);
 
         int aciValue = charMap.mjo(type);
         double el = metrics.GetHeightAt(aciValue);
-        double n = color.nfj(el);
+        double n = color.ScaleLength(el);
         brush = new BuildResult(rgb, n);
         cache[type] = brush;
         return brush;
@@ -147,13 +147,13 @@ internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
     /// Gets the glyph for a code.
     /// </summary>
     /// <param name="type">The code.</param>
-    public GlyphInfo GetFontGlyph(int type)
+    public PdfRectangle GetFontGlyph(int type)
     {
         int cci = charMap.mjo(type);
         return metrics.GetRecordAt(cci);
     }
 
-    public Matrix GetContext()
+    public PdfMatrix GetContext()
     {
         return metrics.GetContextRef();
     }

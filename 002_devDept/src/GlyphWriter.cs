@@ -448,7 +448,7 @@ internal sealed class ImportSettings : IInfoReader
 {
     [DebugHidden]
     private readonly Lazy<IReadOnlyList<byte>> lazyBytes;
-    private readonly GlyphInfo glyphInfo;
+    private readonly PdfRectangle glyphInfo;
     private readonly int width;
     private readonly int height;
     private readonly Nullable<ColorSpaceKind> expiry;
@@ -463,7 +463,7 @@ internal sealed class ImportSettings : IInfoReader
     private readonly IReadOnlyList<byte> bytes;
     private readonly ColorSpace colorSpace;
 
-    internal ImportSettings(GlyphInfo glyphInfo, int width, int height, int offset, Nullable<ColorSpaceKind> expiry, bool flag, bool alternateFlag, LicenseState licenseState, bool isValid, IReadOnlyList<decimal> amounts, PdfDictionary linkedFontInfo, IReadOnlyList<byte> fontInUse, Lazy<IReadOnlyList<byte>> lazyBytes, ColorSpace colorSpace)
+    internal ImportSettings(PdfRectangle glyphInfo, int width, int height, int offset, Nullable<ColorSpaceKind> expiry, bool flag, bool alternateFlag, LicenseState licenseState, bool isValid, IReadOnlyList<decimal> amounts, PdfDictionary linkedFontInfo, IReadOnlyList<byte> fontInUse, Lazy<IReadOnlyList<byte>> lazyBytes, ColorSpace colorSpace)
     {
         this.glyphInfo = glyphInfo;
         this.width = width;
@@ -481,7 +481,7 @@ internal sealed class ImportSettings : IInfoReader
         this.lazyBytes = lazyBytes;
     }
 
-    public GlyphInfo GetGlyphInfo()
+    public PdfRectangle GetGlyphInfo()
     {
         return this.glyphInfo;
     }

@@ -13,5 +13,5 @@ internal interface IDocumentReader
     int TryGetIndex(IStreamReader reader, out int index);
     bool TryGetName(int index, out string name);
     BuildResult GetItem(int index);
-    Matrix GetContext();
+    PdfMatrix GetContext();
 }

@@ -4,7 +4,7 @@
 internal interface IEntityModel : IDeepCopy, IModelFactory
 {
     bool IsEmpty();
-    GlyphInfo GetInfo();
+    PdfRectangle GetInfo();
     byte[] GetBytes();
     ushort[] GetShortCodes();
     EntityRecord[] GetEntityArray();

@@ -6,7 +6,7 @@
 /// than throwing.
 /// </summary>
 internal interface IInfoReader {
-    GlyphInfo GetGlyph();
+    PdfRectangle GetGlyph();
     int GetWidth();
     int GetHeight();
     global::ColorSpaceKind? GetExpiry();

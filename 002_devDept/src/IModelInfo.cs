@@ -8,12 +8,12 @@ internal interface IModelInfo
     PdfName GetFooter();
     PageSettings GetSettings();
     ViewOptions GetViewOptions();
-    Matrix GetContextRef();
+    PdfMatrix GetContextRef();
     ModelKind GetKind();
     Descriptor GetDescriptor();
     double GetWidthAt(int index);
     double GetHeightAt(int index);
-    GlyphInfo GetRecordAt(int index);
+    PdfRectangle GetRecordAt(int index);
     Vector2D2 GetColumnAt(int index);
     Vector2D2 GetRowAt(int index);
 }

@@ -6,11 +6,11 @@ using System;
 internal interface IPropertyLookup
 {
     ViewOptions GetViewOptions();
-    bool TryGetCharValue(int code, out GlyphInfo glyph);
+    bool TryGetCharValue(int code, out PdfRectangle glyph);
     /// <summary>
     /// The map returns null when it has no translation for the code.
     /// </summary>
-    bool TryGetCharValue(int code, Func<int, int?> map, out GlyphInfo glyph);
+    bool TryGetCharValue(int code, Func<int, int?> map, out PdfRectangle glyph);
     bool TryGetWidth(int code, Func<int, int?> map, out double width);
     bool TryGetWidth(int code, out double width);
     int GetLength();

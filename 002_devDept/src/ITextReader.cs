@@ -5,9 +5,9 @@ internal interface ITextReader
 {
     bool IsAtEnd();
     string ReadToken();
-    bool TryGetCharValue(char c, out GlyphInfo glyph);
+    bool TryGetCharValue(char c, out PdfRectangle glyph);
     bool TryReadNumber(char c, out double number);
-    Matrix GetContext();
+    PdfMatrix GetContext();
     /// <summary>
     /// The value parameter carries DebugHidden, so it stays out of debugger views.
     /// </summary>

@@ -14,7 +14,7 @@ internal sealed class ListBoxControl : FormFieldBase
 
     private readonly int columns;
 
-    public ListBoxControl(PdfDictionary dictionary, string name, FieldFlags flags, ValueInfo value, System.Collections.Generic.IReadOnlyList<OptionItem> items, System.Collections.Generic.IReadOnlyList<string> labels, System.Collections.Generic.IReadOnlyList<int> data, int? columnCount, int? page, GlyphInfo? glyph) : base(dictionary, name, (uint)flags, FormFieldKind.ListBox, value, page, glyph)
+    public ListBoxControl(PdfDictionary dictionary, string name, FieldFlags flags, ValueInfo value, System.Collections.Generic.IReadOnlyList<OptionItem> items, System.Collections.Generic.IReadOnlyList<string> labels, System.Collections.Generic.IReadOnlyList<int> data, int? columnCount, int? page, PdfRectangle? glyph) : base(dictionary, name, (uint)flags, FormFieldKind.ListBox, value, page, glyph)
     {
         style = flags;
         this.items = items ?? throw new System.ArgumentNullException(StringTable.GetString(-908863507));

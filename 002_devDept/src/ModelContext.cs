@@ -40,8 +40,8 @@ internal sealed class ModelContext
         text = new Lazy<string>(ComputeText);
         // Scales and bounds are taken once from the paper size at construction and never
         // refreshed.
-        scaleX = geometry.GetSize().uxr();
-        scaleY = geometry.GetSize().uxs();
+        scaleX = geometry.GetSize().Width;
+        scaleY = geometry.GetSize().Height;
         bounds = yf.iza(geometry.GetSize());
         accessor = new ModelAccessor(this, tables);
         this.tables = tables;

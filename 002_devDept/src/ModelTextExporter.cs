@@ -171,7 +171,7 @@ internal sealed class ModelTextExporter : ou
 
         if (addReference)
         {
-            GlyphInfo? topBoundingBox = entries.GetEnvelope();
+            PdfRectangle? topBoundingBox = entries.GetEnvelope();
             if (topBoundingBox.HasValue)
             {
                 // Lists and composites share boundsCounter, so they draw their ids from one
@@ -185,7 +185,7 @@ internal sealed class ModelTextExporter : ou
                 foreach (jb region in entries)
                 {
                     // Items without a bounding box are skipped and use up no item id.
-                    GlyphInfo? boundingBox = region.fip();
+                    PdfRectangle? boundingBox = region.fip();
                     if (boundingBox.HasValue)
                     {
                         itemCounter += 1;
@@ -201,7 +201,7 @@ internal sealed class ModelTextExporter : ou
         }
         else
         {
-            GlyphInfo? boundingBox = entries.GetEnvelope();
+            PdfRectangle? boundingBox = entries.GetEnvelope();
             if (boundingBox.HasValue)
             {
                 itemCounter += 1;
@@ -219,7 +219,7 @@ internal sealed class ModelTextExporter : ou
     {
         infoCounter += 1;
 
-        GlyphInfo boundingBox = item.__nd84efed1c3c4ca91bef0cb2d();
+        PdfRectangle boundingBox = item.__nd84efed1c3c4ca91bef0cb2d();
 
         string list = Indent(level) + StringTable.plg(-908904154) + modelCounter;
         list += StringTable.plg(-908859048) + infoCounter;
@@ -318,17 +318,17 @@ internal sealed class ModelTextExporter : ou
     /// The first and third values are scaled directly. The second and fourth are measured down from
     /// units, which flips that axis.
     /// </summary>
-    private string WriteBounds(GlyphInfo boundingBox, double units)
+    private string WriteBounds(PdfRectangle boundingBox, double units)
     {
         string list;
         int scaledValue;
 
-        scaledValue = (int)Math.Round(boundingBox.uxv() * scale);
+        scaledValue = (int)Math.Round(boundingBox.Left * scale);
         // Example at scale 1 with units 792: a value of 100 gives 692, and a value of 800 gives
         // -8.
-        int privateIntX = (int)Math.Round((units - boundingBox.uxw()) * scale);
-        int scaledMaxX = (int)Math.Round(boundingBox.uxx() * scale);
-        int privateMaxX = (int)Math.Round((units - boundingBox.uxy()) * scale);
+        int privateIntX = (int)Math.Round((units - boundingBox.Top) * scale);
+        int scaledMaxX = (int)Math.Round(boundingBox.Right * scale);
+        int privateMaxX = (int)Math.Round((units - boundingBox.Bottom) * scale);
 
         // Negative results are written as 0; there is no upper clamp.
         list = StringTable.plg(-908904433) + (scaledValue > 0 ? scaledValue : 0);

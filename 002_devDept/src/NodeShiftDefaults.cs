@@ -43,13 +43,13 @@ internal static class NodeShiftDefaults
         double shift = context.iys().yqi();
         Point2 point = context.iyq();
         // Example: point y 10 and shift 2.5 give y 12.5.
-        double y = point.gra() + shift;
+        double y = point.Y + shift;
         jb target = context.iyo();
         point = context.iyq();
-        target.fik(point.gqz(), y);
+        target.fik(point.X, y);
         OperationContext operation = context;
         point = context.iyq();
-        operation.iyr(new Point2(point.gqz(), y));
+        operation.iyr(new Point2(point.X, y));
         // Runs after both updates, once the shift has been applied.
         context.iys().yql();
     }

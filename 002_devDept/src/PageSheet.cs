@@ -18,12 +18,12 @@ internal sealed class PageSheet : LicensedNode
     private readonly string name;
     private readonly string description;
 
-    private readonly GlyphInfo? mode;
+    private readonly PdfRectangle? mode;
 
     private IReadOnlyList<PdfName> features;
 
     internal PageSheet(int handle, PdfName type, PdfDictionary values, string path, string linetypeName, string layerName, string colorName,
-            PageKind kind, string name, string description, GlyphInfo? mode,
+            PageKind kind, string name, string description, PdfRectangle? mode,
         IReadOnlyList<PdfName> features, IReadOnlyList<LicensedNode> nodes, IReadOnlyList<Annotation2> annotations,
         IReadOnlyList<FilterableList> lists, IReadOnlyList<IInfoReader> readers, int ownerHandle) :
         base(handle, type, values, path, linetypeName, layerName, colorName, true, nodes, annotations, lists, readers, ownerHandle)
@@ -53,7 +53,7 @@ internal sealed class PageSheet : LicensedNode
         return this.description;
     }
 
-    public GlyphInfo? GetMode()
+    public PdfRectangle? GetMode()
     {
         return this.mode;
     }

@@ -33,17 +33,17 @@ internal sealed class ProfileResolver
     /// <summary>
     /// Returns the first section's matrix, or the identity matrix when there are no sections.
     /// </summary>
-    public Matrix GetFirstMeasure()
+    public PdfMatrix GetFirstMeasure()
     {
         foreach (Section section in GetProfiles().Values)
         {
             return section.GetMatrix();
         }
 
-        return Matrix.Identity;
+        return PdfMatrix.Identity;
     }
 
-    public GlyphInfo? FindOffset(string key) => GetFirstProfile().FindGlyph(key);
+    public PdfRectangle? FindOffset(string key) => GetFirstProfile().FindGlyph(key);
 
     /// <summary>
     /// Falls back to a fixed string when the first section has no name table.

@@ -4,62 +4,62 @@ static class QuadTransform
     /// Maps the four corners of d through a, then b, then c; affine maps do not commute, so the
     /// order matters.
     /// </summary>
-    public static GlyphInfo TransformQuad(Matrix a, Matrix b, Matrix c, GlyphInfo d)
+    public static PdfRectangle TransformQuad(PdfMatrix a, PdfMatrix b, PdfMatrix c, PdfRectangle d)
     {
-        var e = d.uxm();
-        var f = d.uxn();
-        var g = d.uxp();
-        var h = d.uxo();
+        var e = d.TopLeft;
+        var f = d.TopRight;
+        var g = d.BottomLeft;
+        var h = d.BottomRight;
 
         double eX, eY;
-        double fX = e.gqz(), fY = e.gra();
-        double gX = f.gqz(), gY = f.gra();
-        double hX = g.gqz(), hY = g.gra();
-        double iX = h.gqz(), iY = h.gra();
+        double fX = e.X, fY = e.Y;
+        double gX = f.X, gY = f.Y;
+        double hX = g.X, hY = g.Y;
+        double iX = h.X, iY = h.Y;
 
-        // x' = ney*x + nfa*y + nfc, y' = nez*x + nfb*y + nfd. With ney=nfb=2, nfc=1 and the rest
+        // x' = A*x + C*y + E, y' = B*x + D*y + F. With A=D=2, E=1 and the rest
         // 0, (3,4) becomes (7,8).
-        eX = a.ney * fX + a.nfa * fY + a.nfc;
-        eY = a.nez * fX + a.nfb * fY + a.nfd;
+        eX = a.A * fX + a.C * fY + a.E;
+        eY = a.B * fX + a.D * fY + a.F;
         // The temporaries make y' use the old x, not the new one.
         fX = eX; fY = eY;
-        eX = a.ney * gX + a.nfa * gY + a.nfc;
-        eY = a.nez * gX + a.nfb * gY + a.nfd;
+        eX = a.A * gX + a.C * gY + a.E;
+        eY = a.B * gX + a.D * gY + a.F;
         gX = eX; gY = eY;
-        eX = a.ney * hX + a.nfa * hY + a.nfc;
-        eY = a.nez * hX + a.nfb * hY + a.nfd;
+        eX = a.A * hX + a.C * hY + a.E;
+        eY = a.B * hX + a.D * hY + a.F;
         hX = eX; hY = eY;
-        eX = a.ney * iX + a.nfa * iY + a.nfc;
-        eY = a.nez * iX + a.nfb * iY + a.nfd;
+        eX = a.A * iX + a.C * iY + a.E;
+        eY = a.B * iX + a.D * iY + a.F;
         iX = eX; iY = eY;
 
-        eX = b.ney * fX + b.nfa * fY + b.nfc;
-        eY = b.nez * fX + b.nfb * fY + b.nfd;
+        eX = b.A * fX + b.C * fY + b.E;
+        eY = b.B * fX + b.D * fY + b.F;
         fX = eX; fY = eY;
-        eX = b.ney * gX + b.nfa * gY + b.nfc;
-        eY = b.nez * gX + b.nfb * gY + b.nfd;
+        eX = b.A * gX + b.C * gY + b.E;
+        eY = b.B * gX + b.D * gY + b.F;
         gX = eX; gY = eY;
-        eX = b.ney * hX + b.nfa * hY + b.nfc;
-        eY = b.nez * hX + b.nfb * hY + b.nfd;
+        eX = b.A * hX + b.C * hY + b.E;
+        eY = b.B * hX + b.D * hY + b.F;
         hX = eX; hY = eY;
-        eX = b.ney * iX + b.nfa * iY + b.nfc;
-        eY = b.nez * iX + b.nfb * iY + b.nfd;
+        eX = b.A * iX + b.C * iY + b.E;
+        eY = b.B * iX + b.D * iY + b.F;
         iX = eX; iY = eY;
 
-        eX = c.ney * fX + c.nfa * fY + c.nfc;
-        eY = c.nez * fX + c.nfb * fY + c.nfd;
+        eX = c.A * fX + c.C * fY + c.E;
+        eY = c.B * fX + c.D * fY + c.F;
         fX = eX; fY = eY;
-        eX = c.ney * gX + c.nfa * gY + c.nfc;
-        eY = c.nez * gX + c.nfb * gY + c.nfd;
+        eX = c.A * gX + c.C * gY + c.E;
+        eY = c.B * gX + c.D * gY + c.F;
         gX = eX; gY = eY;
-        eX = c.ney * hX + c.nfa * hY + c.nfc;
-        eY = c.nez * hX + c.nfb * hY + c.nfd;
+        eX = c.A * hX + c.C * hY + c.E;
+        eY = c.B * hX + c.D * hY + c.F;
         hX = eX; hY = eY;
-        eX = c.ney * iX + c.nfa * iY + c.nfc;
-        eY = c.nez * iX + c.nfb * iY + c.nfd;
+        eX = c.A * iX + c.C * iY + c.E;
+        eY = c.B * iX + c.D * iY + c.F;
         iX = eX; iY = eY;
 
-        // The third corner came from uxp and the fourth from uxo.
-        return new GlyphInfo(new Point2(fX, fY), new Point2(gX, gY), new Point2(hX, hY), new Point2(iX, iY));
+        // The third corner came from BottomLeft and the fourth from BottomRight.
+        return new PdfRectangle(new Point2(fX, fY), new Point2(gX, gY), new Point2(hX, hY), new Point2(iX, iY));
     }
 }

@@ -158,7 +158,7 @@ internal sealed class ScopeTracker
             string summary = GetString(PdfName.Summary, store);
             string scope = GetString(PdfName.Scope, store);
 
-            GlyphInfo? box = null;
+            PdfRectangle? box = null;
             if (ByteWriter.TryResolve(properties, PdfName.BBox, store, out ExpressionList values))
             {
                 ArgumentNode left = null;
@@ -185,7 +185,7 @@ internal sealed class ScopeTracker
 
                 if (left != null && bottom != null && right != null && top != null)
                 {
-                    box = new GlyphInfo(
+                    box = new PdfRectangle(
                         left.ToDouble(),
                         bottom.ToDouble(),
                         right.ToDouble(),

@@ -27,7 +27,7 @@ class Section
 
     public NameTableBase GetNameTable() => nameTable;
 
-    public Matrix GetCanvasTransform() => GetCanvas().GetTolerance();
+    public PdfMatrix GetCanvasTransform() => GetCanvas().GetTolerance();
 
     public string GetCanvasName() => GetCanvas()?.GetSource();
 
@@ -39,7 +39,7 @@ class Section
     /// <summary>
     /// Throws when the map holds a ResourceKey and returns null when it holds no CharStringFont.
     /// </summary>
-    public GlyphInfo? ComputeBounds(string a)
+    public PdfRectangle? ComputeBounds(string a)
     {
         // Both scales are read before the map check, so overrides run even on the throwing path.
         var c = GetHorizontalScale(a);
@@ -61,7 +61,7 @@ class Section
             var n = 0.0;
             var i = b.GetTolerance();
             // The fallback has zero m and n, and a missing tolerance becomes 0.
-            return new GlyphInfo(m, n, i.GetValueOrDefault(), h.uxs());
+            return new PdfRectangle(m, n, i.GetValueOrDefault(), h.Height);
         }
     }
 

@@ -32,8 +32,8 @@ static class ShapeRenderer
         var l = a.iys().yqi();
         var m = a.iys().yqi();
 
-        b = a.iyq().gqz() + h;
-        c = a.iyq().gra();
+        b = a.iyq().X + h;
+        c = a.iyq().Y;
         d = b + i;
         e = c + l;
         // The last x repeats the second, so the final two points share x.

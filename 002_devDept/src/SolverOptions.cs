@@ -31,8 +31,8 @@ internal sealed class SolverOptions
     /// <summary>
     /// Default tolerance is 0.001 on both diagonal terms with no offset terms.
     /// </summary>
-    private Matrix tolerance = Matrix.nfl(0.001, 0d, 0d, 0.001, 0d, 0d);
-    private GlyphInfo offset = new GlyphInfo((short)0, (short)0, (short)0, (short)0);
+    private PdfMatrix tolerance = PdfMatrix.Create(0.001, 0d, 0d, 0.001, 0d, 0d);
+    private PdfRectangle offset = new PdfRectangle((short)0, (short)0, (short)0, (short)0);
     /// <summary>
     /// -1 marks an index as not yet chosen; valid indices start at 0.
     /// </summary>
@@ -163,12 +163,12 @@ internal sealed class SolverOptions
         kind = value;
     }
 
-    public Matrix GetTolerance()
+    public PdfMatrix GetTolerance()
     {
         return tolerance;
     }
 
-    public void SetTolerance(Matrix value)
+    public void SetTolerance(PdfMatrix value)
     {
         tolerance = value;
     }
@@ -193,12 +193,12 @@ internal sealed class SolverOptions
         deviation = value;
     }
 
-    public GlyphInfo GetOffset()
+    public PdfRectangle GetOffset()
     {
         return offset;
     }
 
-    public void SetOffset(GlyphInfo value)
+    public void SetOffset(PdfRectangle value)
     {
         offset = value;
     }

@@ -39,7 +39,7 @@ internal sealed class TextMatrix : IReportExporter
 	/// </summary>
 	public void Render(IDrawingContext context)
 	{
-		Matrix matrix = Matrix.nfm(GetElements());
+		PdfMatrix matrix = PdfMatrix.FromArray(GetElements());
 		context.GetTextStyle().uqv(matrix);
 		context.GetTextStyle().uqx(matrix);
 	}

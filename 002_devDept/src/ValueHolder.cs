@@ -2,16 +2,16 @@ using System.Collections.Concurrent;
 using System.Windows.Forms;
 
 /// <summary>
-/// Wraps one GlyphInfo. ToString forwards to the wrapped glyph.
+/// Wraps one PdfRectangle. ToString forwards to the wrapped glyph.
 /// </summary>
 internal sealed class ValueHolder {
-    private readonly GlyphInfo value;
+    private readonly PdfRectangle value;
 
-    public ValueHolder(GlyphInfo glyph) {
+    public ValueHolder(PdfRectangle glyph) {
         value = glyph;
     }
 
-    public GlyphInfo GetValue() {
+    public PdfRectangle GetValue() {
         return value;
     }
 

@@ -58,7 +58,7 @@ internal sealed partial class PairBuilder : IRowConverter
         {
             // The pairing distance is 0.2 times the largest of both annotations' absolute uxr and
             // hit values and their hjb values. Example: a largest value of 5 gives 1.0.
-            double distance = Math.Max(Math.Max(Math.Max(Math.Max(Math.Max(Math.Abs(first.hiu().uxr()), Math.Abs(second.hiu().uxr())), Math.Abs(first.hit())), Math.Abs(second.hit())), first.hjb()), second.hjb()) * 0.2;
+            double distance = Math.Max(Math.Max(Math.Max(Math.Max(Math.Max(Math.Abs(first.hiu().Width), Math.Abs(second.hiu().Width)), Math.Abs(first.hit())), Math.Abs(second.hit())), first.hjb()), second.hjb()) * 0.2;
             if (first.hip() == Alignment.alg || second.hip() == Alignment.alg)
             {
                 // The distance doubles when either annotation has alignment alg, so 5 would give

@@ -269,7 +269,7 @@ internal sealed class CheckboxField : bgs
     private readonly PdfName options;
     private readonly bool isChecked;
 
-    public CheckboxField(PdfDictionary values, string name, bah checkedValue, ValueInfo valueInfo, PdfName options, bool isChecked, int? index, GlyphInfo? glyph)
+    public CheckboxField(PdfDictionary values, string name, bah checkedValue, ValueInfo valueInfo, PdfName options, bool isChecked, int? index, PdfRectangle? glyph)
         : base(values, name, (uint)checkedValue, FormFieldKind.Checkbox, valueInfo, index, glyph)
     {
         this.checkedValue = checkedValue;

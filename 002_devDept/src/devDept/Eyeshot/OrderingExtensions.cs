@@ -40,17 +40,17 @@ namespace devDept.Eyeshot
 			switch (alignment)
 			{
 				case Alignment.zew:
-					return rows.OrderBy(r => r.ztk().uxp().gqz()).ToList();
+					return rows.OrderBy(r => r.ztk().BottomLeft.X).ToList();
 				case Alignment.zex:
-					return rows.OrderByDescending(r => r.ztk().uxp().gqz()).ToList();
+					return rows.OrderByDescending(r => r.ztk().BottomLeft.X).ToList();
 				case Alignment.zey:
-					return rows.OrderByDescending(r => r.ztk().uxp().gra()).ToList();
+					return rows.OrderByDescending(r => r.ztk().BottomLeft.Y).ToList();
 				case Alignment.zez:
-					return rows.OrderBy(r => r.ztk().uxp().gra()).ToList();
+					return rows.OrderBy(r => r.ztk().BottomLeft.Y).ToList();
 			}
 
 			//check the angle between the x axis and the average between the points
-			double average = rows.Average(r => r.ztk().uxt());
+			double average = rows.Average(r => r.ztk().Rotation);
 
 			// Rejects a NaN average, such as one produced by a NaN angle.
 			if (double.IsNaN(average))
@@ -63,22 +63,22 @@ namespace devDept.Eyeshot
 			if (0 < average && average <= 90)
 			{
 				//sort points by x and then y
-				return rows.OrderBy(r => r.ztk().uxp().gqz()).ThenBy(r => r.ztk().uxp().gra()).ToList();
+				return rows.OrderBy(r => r.ztk().BottomLeft.X).ThenBy(r => r.ztk().BottomLeft.Y).ToList();
 			}
 			else if (90 < average && average <= 180)
 			{
 				//sort points by x and then y
-				return rows.OrderByDescending(r => r.ztk().uxp().gqz()).ThenBy(r => r.ztk().uxp().gra()).ToList();
+				return rows.OrderByDescending(r => r.ztk().BottomLeft.X).ThenBy(r => r.ztk().BottomLeft.Y).ToList();
 			}
 			else if (-180 < average && average <= -90)
 			{
 				//sort points by x and then y
-				return rows.OrderByDescending(r => r.ztk().uxp().gqz()).ThenByDescending(r => r.ztk().uxp().gra()).ToList();
+				return rows.OrderByDescending(r => r.ztk().BottomLeft.X).ThenByDescending(r => r.ztk().BottomLeft.Y).ToList();
 			}
 			else if (-90 < average && average <= 0)
 			{
 				//sort points by x and then y
-				return rows.OrderBy(r => r.ztk().uxp().gqz()).ThenByDescending(r => r.ztk().uxp().gra()).ToList();
+				return rows.OrderBy(r => r.ztk().BottomLeft.X).ThenByDescending(r => r.ztk().BottomLeft.Y).ToList();
 			}
 			else
 			{
@@ -115,17 +115,17 @@ namespace devDept.Eyeshot
             switch (alignment)
             {
                 case Alignment.zew:
-                    return elements.OrderByDescending(m => m.gnw().uxp().gra()).ToList();
+                    return elements.OrderByDescending(m => m.gnw().BottomLeft.Y).ToList();
                 case Alignment.zex:
-                    return elements.OrderBy(m => m.gnw().uxp().gra()).ToList();
+                    return elements.OrderBy(m => m.gnw().BottomLeft.Y).ToList();
                 case Alignment.zey:
-                    return elements.OrderByDescending(m => m.gnw().uxp().gqz()).ToList();
+                    return elements.OrderByDescending(m => m.gnw().BottomLeft.X).ToList();
                 case Alignment.zez:
-                    return elements.OrderBy(m => m.gnw().uxp().gqz()).ToList();
+                    return elements.OrderBy(m => m.gnw().BottomLeft.X).ToList();
             }
 
             //check the angle between the x axis and the average between the points
-            double average = elements.Average(m => m.gnw().uxt());
+            double average = elements.Average(m => m.gnw().Rotation);
             if (double.IsNaN(average))
             {
                 throw new NotFiniteNumberException(StringTable.plg(-908905844), average);
@@ -133,21 +133,21 @@ namespace devDept.Eyeshot
 
             if (0 < average && average <= 90)
             {
-                return elements.OrderByDescending(m => m.gnw().uxp().gra()).ThenBy(m => m.gnw().uxp().gqz()).ToList();
+                return elements.OrderByDescending(m => m.gnw().BottomLeft.Y).ThenBy(m => m.gnw().BottomLeft.X).ToList();
             }
             else if (90 < average && average <= 180)
             {
                 //sort points by x and then y
-                return elements.OrderBy(m => m.gnw().uxp().gqz()).ThenBy(m => m.gnw().uxp().gra()).ToList();
+                return elements.OrderBy(m => m.gnw().BottomLeft.X).ThenBy(m => m.gnw().BottomLeft.Y).ToList();
             }
             else if (-180 < average && average <= -90)
             {
-                return elements.OrderBy(m => m.gnw().uxp().gra()).ThenByDescending(m => m.gnw().uxp().gqz()).ToList();
+                return elements.OrderBy(m => m.gnw().BottomLeft.Y).ThenByDescending(m => m.gnw().BottomLeft.X).ToList();
             }
             else if (-90 < average && average <= 0)
             {
                 //sort points by x and then y
-                return elements.OrderByDescending(m => m.gnw().uxp().gqz()).ThenByDescending(m => m.gnw().uxp().gra()).ToList();
+                return elements.OrderByDescending(m => m.gnw().BottomLeft.X).ThenByDescending(m => m.gnw().BottomLeft.Y).ToList();
             }
             else
             {
