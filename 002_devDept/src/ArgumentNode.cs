@@ -15,25 +15,16 @@ internal sealed class ArgumentNode : IEquatableLookup<decimal>, Expression2, IEq
 
     public decimal GetItem() => value;
 
-    public int lrc() => (int)value;
+    public int GetInt() => (int)value;
 
-    public long lrd() => (long)value;
-
-    public int GetInt() => lrc();
-
-    public int ToInt32() => lrc();
+    public long GetLong() => (long)value;
 
     public double GetDouble() => (double)value;
 
     /// <summary>
-    /// The object number when this number opens an indirect reference (n g R).
+    /// True when the number has a fractional part, so it must be written as a real.
     /// </summary>
-    public long GetObjectNumber() => lrd();
-
-    /// <summary>
-    /// The generation number when this number is the second of an indirect reference (n g R).
-    /// </summary>
-    public int GetGeneration() => lrc();
+    public bool IsDecimal() => value != decimal.Truncate(value);
 
     public bool Equals(Expression2 other) => other is ArgumentNode number && number.GetItem() == GetItem();
 

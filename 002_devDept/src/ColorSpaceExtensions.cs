@@ -34,47 +34,47 @@ internal static class ColorSpaceExtensions
     {
         kind = ColorSpaceKind.DeviceGray;
 
-        if (name.__n933a3ab7921411d50c2c017c() == PdfName.rwm.__n933a3ab7921411d50c2c017c())
+        if (name.GetItem() == PdfName.rwm.GetItem())
         {
             kind = ColorSpaceKind.DeviceGray;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rwo.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.rwo.GetItem())
         {
             kind = ColorSpaceKind.DeviceRGB;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rwl.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.rwl.GetItem())
         {
             kind = ColorSpaceKind.DeviceCMYK;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rtu.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.rtu.GetItem())
         {
             kind = ColorSpaceKind.CalGray;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rtv.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.rtv.GetItem())
         {
             kind = ColorSpaceKind.CalRGB;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.sby.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.sby.GetItem())
         {
             kind = ColorSpaceKind.Lab;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.sat.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.sat.GetItem())
         {
             kind = ColorSpaceKind.ICCBased;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.sbh.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.sbh.GetItem())
         {
             kind = ColorSpaceKind.Indexed;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.sfw.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.sfw.GetItem())
         {
             kind = ColorSpaceKind.Pattern;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.shv.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.shv.GetItem())
         {
             kind = ColorSpaceKind.Separation;
         }
-        else if (name.__n933a3ab7921411d50c2c017c() == PdfName.rwn.__n933a3ab7921411d50c2c017c())
+        else if (name.GetItem() == PdfName.rwn.GetItem())
         {
             kind = ColorSpaceKind.DeviceN;
         }

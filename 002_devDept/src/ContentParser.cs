@@ -33,12 +33,12 @@ internal sealed class ContentParser
 
             if (current is OperatorToken token)
             {
-                switch (token.__n933a3ab7921411d50c2c017c())
+                switch (token.GetItem())
                 {
                     case "/Rg":
                         // Loads a named embedded resource and parses it recursively. Both a wrong
                         // operand type and a missing resource end in this throw.
-                        if (previous is PdfName resourceName && this.TryLoadEmbeddedResource(resourceName.__n933a3ab7921411d50c2c017c(), out Content content))
+                        if (previous is PdfName resourceName && this.TryLoadEmbeddedResource(resourceName.GetItem(), out Content content))
                         {
                             sink.jum(content);
                         }

@@ -99,7 +99,7 @@ sealed class DictionaryParser : IVisibilityTester
                 {
                     if (PeekNext(entries, i + 1) == OperatorToken.Reference)
                     {
-                        result[key] = new IntegerValue(new CompositeKey(valueToken.GetObjectNumber(), nextToken.GetGeneration()));
+                        result[key] = new PdfReference(new CompositeKey(valueToken.GetLong(), nextToken.GetInt()));
 
                         i += 2;
                     }

@@ -51,7 +51,7 @@ internal static class DocumentInfoBuilder
     {
       ArgumentNode number = value as ArgumentNode;
       if (number != null)
-        return number.__n933a3ab7921411d50c2c017c();
+        return number.GetItem();
     }
     return decimal.Zero;
   }
@@ -71,7 +71,7 @@ internal static class DocumentInfoBuilder
     {
       ITextArgument text = value as ITextArgument;
       if (text != null)
-        return text.__n933a3ab7921411d50c2c017c();
+        return text.GetItem();
     }
     return string.Empty;
   }
@@ -122,7 +122,7 @@ internal static class DocumentInfoBuilder
     {
       PdfName name = value as PdfName;
       if (name != null)
-        return name.__n933a3ab7921411d50c2c017c();
+        return name.GetItem();
     }
     // An absent character set gives null, unlike family, which falls back to an empty string.
     return null;
@@ -136,21 +136,21 @@ internal static class DocumentInfoBuilder
     // type, the method throws instead of trying the next key.
     if (values.TryGetValue3(PdfName.rzp, out value))
     {
-      IntegerValue type1 = value as IntegerValue;
+      PdfReference type1 = value as PdfReference;
       if (type1 == null)
         throw new NotSupportedException(StringTable.plg(-909054165));
       return new wy(type1, wy.wz.Type1);
     }
     if (values.TryGetValue3(PdfName.rzq, out value))
     {
-      IntegerValue trueType = value as IntegerValue;
+      PdfReference trueType = value as PdfReference;
       if (trueType == null)
         throw new NotSupportedException(StringTable.plg(-909054107));
       return new wy(trueType, wy.wz.TrueType);
     }
     if (values.TryGetValue3(PdfName.rzr, out value))
     {
-      IntegerValue subtype = value as IntegerValue;
+      PdfReference subtype = value as PdfReference;
       if (subtype == null)
         throw new NotSupportedException(StringTable.plg(-909054048));
       return new wy(subtype, wy.wz.FromSubtype);

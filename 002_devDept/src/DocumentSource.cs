@@ -9,12 +9,12 @@ internal sealed class DocumentSource
 
 	private readonly IPersistentStore persistentStore;
 
-	private readonly BlobValue source;
+	private readonly PdfStream source;
 
 	[NonLocalized]
-	public BlobValue Source => source;
+	public PdfStream Source => source;
 
-	internal DocumentSource(BlobValue A_0, IDrawableSource A_1, IPersistentStore A_2)
+	internal DocumentSource(PdfStream A_0, IDrawableSource A_1, IPersistentStore A_2)
 	{
 		// drawableSource and source are required; persistentStore may be null.
 		drawableSource = A_1 ?? throw new ArgumentNullException(StringTable.plg(-908906985));

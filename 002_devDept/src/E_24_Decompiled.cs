@@ -318,12 +318,12 @@ internal sealed class SeparationColorSpace : ColorSpace
 
 	private readonly ColorSpace body;
 
-	private readonly Either<PdfDictionary, BlobValue> items;
+	private readonly Either<PdfDictionary, PdfStream> items;
 
 	/// <summary>
 	/// The arguments are stored as given, with no null checks.
 	/// </summary>
-	public SeparationColorSpace(PdfName header, ColorSpace body, Either<PdfDictionary, BlobValue> items)
+	public SeparationColorSpace(PdfName header, ColorSpace body, Either<PdfDictionary, PdfStream> items)
 		: base(ColorSpaceKind.Separation)
 	{
 		this.header = header;
@@ -341,7 +341,7 @@ internal sealed class SeparationColorSpace : ColorSpace
 		return body;
 	}
 
-	public Either<PdfDictionary, BlobValue> GetItems()
+	public Either<PdfDictionary, PdfStream> GetItems()
 	{
 		return items;
 	}

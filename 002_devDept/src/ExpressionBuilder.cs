@@ -15,10 +15,10 @@ static class ExpressionBuilder
 	private static PatternNode BuildNode(CompositeKey key, PdfDictionary block, CompositeKey parentKey, Boolean isRoot, IPersistentStore store, Boolean lenient, ref Int32 index, HashSet<CompositeKey> ancestors)
 	{
 		Boolean isLeaf = false;
-		IntegerValue reference;
+		PdfReference reference;
 		List<PatternNode> children;
 		PdfName type;
-		IntegerValue parentReference;
+		PdfReference parentReference;
 		ExpressionList kids;
 		PatternNode child;
 		CompositeKey actualParent;
@@ -50,7 +50,7 @@ static class ExpressionBuilder
 		// parent.
 		if (!lenient && !isRoot)
 		{
-			if (!ByteWriter.TryGet<IntegerValue>(block, PdfName.ParentKey, store, out parentReference))
+			if (!ByteWriter.TryGet<PdfReference>(block, PdfName.ParentKey, store, out parentReference))
 			{
 				throw new ItemException(string.Format(StringTable.Get(-909068566), block));
 			}
@@ -87,7 +87,7 @@ static class ExpressionBuilder
 		ancestors.Add(key);
 		foreach (Expression2 item in kids.GetItem())
 		{
-			reference = item as IntegerValue;
+			reference = item as PdfReference;
 			if (reference == null)
 			{
 				throw new ItemException(string.Format(StringTable.Get(-909068926), item));

@@ -37,7 +37,7 @@ internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
         this.useJis = useJis;
         // If the database call returns null or its aalj returns null, ViewOptions.aali is used
         // with the same argument taken from the font.
-        viewOptions = objectDatabase.__n1cde54ab640ef270becef579()?.aalj(GetHeader().__n933a3ab7921411d50c2c017c()) ?? ViewOptions.aali(GetHeader().__n933a3ab7921411d50c2c017c());
+        viewOptions = objectDatabase.__n1cde54ab640ef270becef579()?.aalj(GetHeader().GetItem()) ?? ViewOptions.aali(GetHeader().GetItem());
     }
 
     /// <summary>

@@ -6,9 +6,9 @@ using System;
 internal interface IAttributeStore : IDisposable
 {
 	System.IO.Stream GetStream();
-	IntegerValue GetItem(Expression2 key);
-	IntegerValue GetItem(Expression2 key, IntegerValue defaultValue);
-	IntegerValue GetCurrent();
+	PdfReference GetItem(Expression2 key);
+	PdfReference GetItem(Expression2 key, PdfReference defaultValue);
+	PdfReference GetCurrent();
 	void SetTolerance(decimal tolerance);
-	void Replace(IntegerValue left, IntegerValue right);
+	void Replace(PdfReference left, PdfReference right);
 }

@@ -7,9 +7,9 @@ internal interface IDrawableRegistry
 	void AddItem(PdfDictionary item);
 	void Clear();
 	IDocumentReader GetVertex(PdfName name);
-	BlobValue GetBlob(PdfName name);
+	PdfStream GetBlob(PdfName name);
 	PdfDictionary GetCurve(PdfName name);
-	IDocumentReader GetReader(IntegerValue reference);
+	IDocumentReader GetReader(PdfReference reference);
 	bool TryGetSegment(PdfName name, out abp segment);
 	PdfDictionary GetFace(PdfName name);
 }

@@ -5,6 +5,6 @@ using System;
 /// </summary>
 internal interface IPersistentStore : IBinaryStore, IDescriptorHolder, IDisposable
 {
-    NamedValue GetBlock(CompositeKey key);
+    PdfObject GetBlock(CompositeKey key);
     void SetBlock(CompositeKey key, Expression2 value);
 }

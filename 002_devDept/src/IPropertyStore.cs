@@ -5,6 +5,6 @@ internal interface IPropertyStore
 {
     bool TryGetLong(CompositeKey key, out long value);
     void SetLong(CompositeKey key, long value);
-    bool TryGetObject(CompositeKey key, out NamedValue value);
-    void SetObject(NamedValue value, bool overwrite);
+    bool TryGetObject(CompositeKey key, out PdfObject value);
+    void SetObject(PdfObject value, bool overwrite);
 }

@@ -11,6 +11,6 @@ internal interface ITextReader
     /// <summary>
     /// The value parameter carries DebugHidden, so it stays out of debugger views.
     /// </summary>
-    IntegerValue Transform(IAttributeStore attributes, [DebugHidden] IntegerValue value);
+    PdfReference Transform(IAttributeStore attributes, [DebugHidden] PdfReference value);
     byte GetCharClass(char c);
 }

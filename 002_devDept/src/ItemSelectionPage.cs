@@ -749,7 +749,7 @@ sealed class PairCollector : IEntityTransformer
 			ArgumentNode argument = element as ArgumentNode;
 			if (argument != null)
 			{
-				position = argument.lrc();
+				position = argument.GetInt();
 			}
 			else
 			{

@@ -39,17 +39,17 @@ internal class ObjectWriter : IAttributeStore, IDisposable
     /// <summary>
     /// The header is written lazily before the first object, so offsets point past it.
     /// </summary>
-    public virtual IntegerValue GetItem(Expression2 element)
+    public virtual PdfReference GetItem(Expression2 element)
     {
         if (!IsHeaderWritten())
         {
             SetTolerance(DefaultVersion);
         }
 
-        IntegerValue id = GetCurrent();
+        PdfReference id = GetCurrent();
         // Dictionary.Add throws if the same id is written twice.
         offsets.Add(id.GetItem(), GetStream().Position);
-        ValueSerializer.WriteValue(new NamedValue(GetStream().Position, id.GetItem(), element), GetStream());
+        ValueSerializer.WriteValue(new PdfObject(GetStream().Position, id.GetItem(), element), GetStream());
         return id;
     }
 
@@ -57,7 +57,7 @@ internal class ObjectWriter : IAttributeStore, IDisposable
     /// Writes under a caller-supplied id. The nextId counter is not advanced, so a later GetCurrent
     /// may hand out the same number.
     /// </summary>
-    public virtual IntegerValue GetItem(Expression2 element, IntegerValue id)
+    public virtual PdfReference GetItem(Expression2 element, PdfReference id)
     {
         if (!IsHeaderWritten())
         {
@@ -65,18 +65,18 @@ internal class ObjectWriter : IAttributeStore, IDisposable
         }
 
         offsets.Add(id.GetItem(), GetStream().Position);
-        ValueSerializer.WriteValue(new NamedValue(GetStream().Position, id.GetItem(), element), GetStream());
+        ValueSerializer.WriteValue(new PdfObject(GetStream().Position, id.GetItem(), element), GetStream());
         return id;
     }
 
     /// <summary>
     /// Ids start at 1 and always carry 0 as their second part.
     /// </summary>
-    public IntegerValue GetCurrent()
+    public PdfReference GetCurrent()
     {
         int id = GetNextId();
         SetNextId(id + 1);
-        return new IntegerValue(new CompositeKey(id, 0));
+        return new PdfReference(new CompositeKey(id, 0));
     }
 
     /// <summary>
@@ -101,7 +101,7 @@ internal class ObjectWriter : IAttributeStore, IDisposable
     /// Writes the closing part of the document from the recorded offsets. The root id is required,
     /// and the info id is optional.
     /// </summary>
-    public void Replace(IntegerValue root, IntegerValue info = null)
+    public void Replace(PdfReference root, PdfReference info = null)
     {
         ValueSerializer.WriteDocument(offsets, root.GetItem(), GetStream(), info?.GetItem());
     }

@@ -33,7 +33,7 @@ internal sealed class ResolverContext
   /// <summary>
   /// A missing block is an error here, not a null result; the exception message includes the key.
   /// </summary>
-  public NamedValue Resolve(CompositeKey key)
+  public PdfObject Resolve(CompositeKey key)
   {
     return GetResolver().GetBlock(key) ?? throw new InvalidOperationException(string.Format(StringTable.plg(-908864810), key));
   }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// An immutable named byte payload with its owning BlobValue; the label is the only field allowed
+/// An immutable named byte payload with its owning PdfStream; the label is the only field allowed
 /// to be null.
 /// </summary>
 internal sealed class ResourceEntry
@@ -13,9 +13,9 @@ internal sealed class ResourceEntry
 
 	private readonly IReadOnlyList<byte> data;
 
-	private readonly BlobValue owner;
+	private readonly PdfStream owner;
 
-	internal ResourceEntry(string titleBlockName, string dwgName, IReadOnlyList<byte> data, BlobValue dwgType)
+	internal ResourceEntry(string titleBlockName, string dwgName, IReadOnlyList<byte> data, PdfStream dwgType)
 	{
 		name = titleBlockName ?? throw new ArgumentNullException("titleBlockName");
 		label = dwgName;
@@ -38,7 +38,7 @@ internal sealed class ResourceEntry
 		return data;
 	}
 
-	public BlobValue GetOwner()
+	public PdfStream GetOwner()
 	{
 		return owner;
 	}

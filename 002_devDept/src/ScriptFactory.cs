@@ -82,7 +82,7 @@ internal sealed class ScriptFactory : IRasterizer {
         if (!(operand is ArgumentNode node)) {
             throw new System.InvalidOperationException(string.Format(StringTable.plg(-909073023), operand));
         } else {
-            return node.lrc();
+            return node.GetInt();
         }
     }
     private static decimal ToDecimal(Expression2 operand) {
@@ -419,7 +419,7 @@ internal sealed class ScriptFactory : IRasterizer {
                             }
                             else if (parameter.ParameterType == typeof(int)) {
                                 if (operands[index] is ArgumentNode intArg) {
-                                    args.Add(intArg.lrc());
+                                    args.Add(intArg.GetInt());
                                 }
                                 else {
                                     throw new System.InvalidOperationException(string.Format(StringTable.plg(-909067960), type.FullName, operands[index]));

@@ -19,11 +19,11 @@ internal sealed class SignatureInfo
         // first.
         if (ByteWriter.fmt<PdfName>(node.lpr(), PdfName.skj, store, out PdfName nameValue))
         {
-            name = nameValue.__n933a3ab7921411d50c2c017c();
+            name = nameValue.GetItem();
         }
         else if (ByteWriter.fmt<ITextArgument>(node.lpr(), PdfName.skj, store, out ITextArgument nameText))
         {
-            name = nameText.__n933a3ab7921411d50c2c017c();
+            name = nameText.GetItem();
         }
         else
         {
@@ -38,11 +38,11 @@ internal sealed class SignatureInfo
             // For this kind, the alias is required.
             if (ByteWriter.fmt<PdfName>(node.lpr(), PdfName.sdx, store, out aliasValue))
             {
-                alias = aliasValue.__n933a3ab7921411d50c2c017c();
+                alias = aliasValue.GetItem();
             }
             else if (ByteWriter.fmt<ITextArgument>(node.lpr(), PdfName.sdx, store, out ITextArgument aliasText))
             {
-                alias = aliasText.__n933a3ab7921411d50c2c017c();
+                alias = aliasText.GetItem();
             }
             else
             {
@@ -52,11 +52,11 @@ internal sealed class SignatureInfo
             PdfName? argumentValue;
             if (ByteWriter.fmt<PdfName>(node.lpr(), PdfName.sbl, store, out argumentValue))
             {
-                arguments = new string[1] { argumentValue.__n933a3ab7921411d50c2c017c() };
+                arguments = new string[1] { argumentValue.GetItem() };
             }
             else if (ByteWriter.fmt<ITextArgument>(node.lpr(), PdfName.sbl, store, out ITextArgument argumentText))
             {
-                arguments = new string[1] { argumentText.__n933a3ab7921411d50c2c017c() };
+                arguments = new string[1] { argumentText.GetItem() };
             }
             else if (ByteWriter.fmt<ExpressionList>(node.lpr(), PdfName.sbl, store, out ExpressionList? argumentList))
             {
@@ -68,14 +68,14 @@ internal sealed class SignatureInfo
                     PdfName? elementName = element as PdfName;
                     if (elementName != null)
                     {
-                        collected.Add(elementName.__n933a3ab7921411d50c2c017c());
+                        collected.Add(elementName.GetItem());
                     }
                     else
                     {
                         ITextArgument? elementText = element as ITextArgument;
                         if (elementText != null)
                         {
-                            collected.Add(elementText.__n933a3ab7921411d50c2c017c());
+                            collected.Add(elementText.GetItem());
                         }
                         else
                         {

@@ -57,7 +57,7 @@ internal static class StartXrefReader
             throw new ItemException(string.Format(StringTable.plg(-909079141), offset));
         }
 
-        return node.lrd();
+        return node.GetLong();
     }
 
     /// <summary>

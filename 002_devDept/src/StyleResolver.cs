@@ -102,7 +102,7 @@ internal sealed class StyleResolver
         }
 
         ArgumentNode width;
-        int d3 = style.TryGetValueAs<ArgumentNode>(PdfName.Width, out width) ? width.ToInt32() : 0;
+        int d3 = style.TryGetValueAs<ArgumentNode>(PdfName.Width, out width) ? width.GetInt() : 0;
 
         return new EmptyDescriptor(capStyle, joinStyle, d3);
     }

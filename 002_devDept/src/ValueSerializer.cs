@@ -122,7 +122,7 @@ internal sealed class ValueSerializer
 			return;
 		}
 
-		IntegerValue integer = value as IntegerValue;
+		PdfReference integer = value as PdfReference;
 		if (integer != null)
 		{
 			WriteInteger(integer, stream);
@@ -151,14 +151,14 @@ internal sealed class ValueSerializer
 			}
 			else
 			{
-				NamedValue named = value as NamedValue;
+				PdfObject named = value as PdfObject;
 				if (named != null)
 				{
 					WriteBlock(named, stream);
 				}
 				else
 				{
-					BlobValue blob = value as BlobValue;
+					PdfStream blob = value as PdfStream;
 					if (blob != null)
 					{
 						WriteBlob(blob, stream);
@@ -245,12 +245,12 @@ internal sealed class ValueSerializer
 		System.Collections.Generic.Dictionary<PdfName, Expression2> trailer = new System.Collections.Generic.Dictionary<PdfName, Expression2>()
 		{
 			{ PdfName.Size, new ArgumentNode((decimal)(offsets.Count + 1)) },
-			{ PdfName.Root, new IntegerValue(root) },
+			{ PdfName.Root, new PdfReference(root) },
 			{ PdfName.Id, identifierList }
 		};
 		if (info.HasValue)
 		{
-			trailer[PdfName.Info] = new IntegerValue(info.Value);
+			trailer[PdfName.Info] = new PdfReference(info.Value);
 		}
 
 		WriteDictionary(new PdfDictionary(trailer), stream);
@@ -334,7 +334,7 @@ internal sealed class ValueSerializer
 	/// <summary>
 	/// Writes an indirect reference as number, generation and the reference marker.
 	/// </summary>
-	private static void WriteInteger(IntegerValue value, System.IO.Stream stream)
+	private static void WriteInteger(PdfReference value, System.IO.Stream stream)
 	{
 		WriteInt64(value.GetItem().GetPrimaryValue(), stream);
 		WriteSpace(stream);
@@ -384,7 +384,7 @@ internal sealed class ValueSerializer
 		// separator does not change with the locale.
 		if (!argument.IsDecimal())
 		{
-			WriteInt32(argument.GetIntegerValue(), stream);
+			WriteInt32(argument.GetInt(), stream);
 		}
 		else
 		{
@@ -396,7 +396,7 @@ internal sealed class ValueSerializer
 		WriteSpace(stream);
 	}
 
-	private static void WriteBlock(NamedValue named, System.IO.Stream stream)
+	private static void WriteBlock(PdfObject named, System.IO.Stream stream)
 	{
 		WriteInt64(named.GetKey().GetPrimaryValue(), stream);
 		WriteSpace(stream);
@@ -410,7 +410,7 @@ internal sealed class ValueSerializer
 		WriteLineEnd(stream);
 	}
 
-	private static void WriteBlob(BlobValue blob, System.IO.Stream stream)
+	private static void WriteBlob(PdfStream blob, System.IO.Stream stream)
 	{
 		WriteDictionary(blob.GetDictionary(), stream);
 		WriteLineEnd(stream);

@@ -255,7 +255,7 @@ internal sealed class JumpChainResolver
 			attachedBuffer.SetPosition(offsetArg0);
 			attachedBuffer.__n2fd0d8001a7f10a7b54e4b53();
 			OperatorToken objTag = attachedBuffer.__n3fb26c9a953871d99a3cc56c() as OperatorToken;
-			if (objTag != null && objTag.__n933a3ab7921411d50c2c017c() == StringTable.plg(-909079720))
+			if (objTag != null && objTag.GetItem() == StringTable.plg(-909079720))
 			{
 				// counter is reset on every recognised record, so only consecutive misses count
 				// toward the limit.
@@ -280,7 +280,7 @@ internal sealed class JumpChainResolver
 				if (data.ContainsKey2(PdfName.slx))
 				{
 					logger.LogInfo(StringTable.plg(-909079644));
-					int materialLocation = ((ArgumentNode)data.GetItem()[(string)PdfName.slx]).lrc();
+					int materialLocation = ((ArgumentNode)data.GetItem()[(string)PdfName.slx]).GetInt();
 					long correctedMaterialLoc = this.edgeMatcher.Align(materialLocation, attachedBuffer, fileReader, suppressErrors);
 					if (correctedMaterialLoc > -1 && correctedMaterialLoc != materialLocation)
 					{
@@ -414,11 +414,11 @@ internal sealed class JumpChainResolver
 		recordReader.__n2fd0d8001a7f10a7b54e4b53();
 		// A tag of another type makes this cast throw InvalidCastException, which the caller's
 		// catch of InvalidOperationException does not handle. A null tag returns false.
-		NamedValue bcocoTag = (NamedValue)recordReader.__n3fb26c9a953871d99a3cc56c();
-		BlobValue matAtom;
-        if (bcocoTag == null || (matAtom = bcocoTag.__n933a3ab7921411d50c2c017c() as BlobValue) == null)
+		PdfObject bcocoTag = (PdfObject)recordReader.__n3fb26c9a953871d99a3cc56c();
+		PdfStream matAtom;
+        if (bcocoTag == null || (matAtom = bcocoTag.GetItem() as PdfStream) == null)
 		{
-			logger.LogWarning(string.Format(StringTable.plg(-909080153), bcocoTag?.__n933a3ab7921411d50c2c017c()));
+			logger.LogWarning(string.Format(StringTable.plg(-909080153), bcocoTag?.GetItem()));
 			return false;
 		}
 		materialRecord = this.segmentFactory.laj(offset, matAtom);
@@ -620,9 +620,9 @@ internal sealed class ExtentSet
 		{
 			throw new ItemException(string.Format(StringTable.plg(-909080879), stencilSizeList));
 		}
-		this.first = ListExtensions.GetItemChecked(stencilSizeList, 0).lrc();
-		this.second = ListExtensions.GetItemChecked(stencilSizeList, 1).lrc();
-		this.third = ListExtensions.GetItemChecked(stencilSizeList, 2).lrc();
+		this.first = ListExtensions.GetItemChecked(stencilSizeList, 0).GetInt();
+		this.second = ListExtensions.GetItemChecked(stencilSizeList, 1).GetInt();
+		this.third = ListExtensions.GetItemChecked(stencilSizeList, 2).GetInt();
 		// The total is the sum of the three extents. For example, [2, 3, 4] gives 9.
 		this.total = GetFirstExtent() + GetSecondExtent() + GetThirdExtent();
 	}

@@ -140,8 +140,8 @@ internal sealed class DocumentReader : IDisposable
             throw new ObjectDisposedException(StringTable.plg(-909075858));
         // info is cleared first so that it is null whenever false is returned.
         info = null;
-        BlobValue blob;
-        if (!ByteWriter.fmt<BlobValue>(this.Content.amkv.FirstSource, PdfName.sdn, this.store, out blob))
+        PdfStream blob;
+        if (!ByteWriter.fmt<PdfStream>(this.Content.amkv.FirstSource, PdfName.sdn, this.store, out blob))
             return false;
         info = new DocumentSource(blob, this.drawableSource, this.store);
         return true;

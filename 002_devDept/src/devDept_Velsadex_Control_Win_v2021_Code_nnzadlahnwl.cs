@@ -543,8 +543,8 @@ internal static class ColorSpaceFactory
                 }
                 else
                 {
-                    BlobValue lookupBlob;
-                    if (!ObjectResolver.TryResolve<BlobValue>(lookupEntry, store, out lookupBlob))
+                    PdfStream lookupBlob;
+                    if (!ObjectResolver.TryResolve<PdfStream>(lookupEntry, store, out lookupBlob))
                         return UnresolvedColorSpace.Instance;
                     bytes = ByteWriter.ReadBytes(lookupBlob, source, store);
                 }
@@ -591,20 +591,20 @@ internal static class ColorSpaceFactory
                         return UnresolvedColorSpace.Instance;
                 }
                 Expression2 tintEntry = separationEntries[3];
-                Either<PdfDictionary, BlobValue> tintTransform;
+                Either<PdfDictionary, PdfStream> tintTransform;
                 PdfDictionary tintDictionary;
                 // The tint transform may be a dictionary or a stream blob. Any other form leaves
                 // the separation unresolved.
                 if (ObjectResolver.TryResolve<PdfDictionary>(tintEntry, store, out tintDictionary))
                 {
-                    tintTransform = Either<PdfDictionary, BlobValue>.FromFirst(tintDictionary);
+                    tintTransform = Either<PdfDictionary, PdfStream>.FromFirst(tintDictionary);
                 }
                 else
                 {
-                    BlobValue tintBlob;
-                    if (!ObjectResolver.TryResolve<BlobValue>(tintEntry, store, out tintBlob))
+                    PdfStream tintBlob;
+                    if (!ObjectResolver.TryResolve<PdfStream>(tintEntry, store, out tintBlob))
                         return UnresolvedColorSpace.Instance;
-                    tintTransform = Either<PdfDictionary, BlobValue>.FromSecond(tintBlob);
+                    tintTransform = Either<PdfDictionary, PdfStream>.FromSecond(tintBlob);
                 }
                 return new SeparationColorSpace(colorantName, alternateSpace, tintTransform);
             case ColorSpaceKind.DeviceN:

@@ -133,8 +133,8 @@ namespace devDept.Eyeshot.Milling {
             if (ObjectResolver.TryResolve<PdfName>(entry, store, out name))
                 return new CidToGidMap();
 
-            BlobValue stream;
-            if (!ObjectResolver.TryResolve<BlobValue>(entry, store, out stream))
+            PdfStream stream;
+            if (!ObjectResolver.TryResolve<PdfStream>(entry, store, out stream))
                 throw new ItemException(string.Format(StringTable.Get(-909055346), dictionary));
 
             CidToGidMap map = new CidToGidMap(ByteWriter.Decode(stream, source, store));
@@ -161,7 +161,7 @@ namespace devDept.Eyeshot.Milling {
                 return bytes.GetItem();
             }
 
-            IntegerValue reference = entry as IntegerValue;
+            PdfReference reference = entry as PdfReference;
             if (reference != null)
             {
                 ITextArgument resolvedText;
