@@ -104,7 +104,7 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 		// asked to resume and the reader cannot read.
 		while (resumePending && !reader.CanRead() || reader.CanSeek()) {
 			resumePending = false;
-			byte current = reader.__n210207afe230eba3cece3737();
+			byte current = reader.ReadByte();
 			char symbol = (char) current;
 			IVisibilityTester handler = null;
 			foreach (ValueTuple<byte, IVisibilityTester> entry in handlers) {
@@ -116,7 +116,7 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 			if (handler == null) {
 				// Whitespace ends a skip, so a token that could not be read is dropped up to the
 				// next whitespace.
-				if (CharUtil.uwt(current)) {
+				if (CharUtil.IsWhitespace(current)) {
 					skipping = false;
 					continue;
 				}
@@ -244,14 +244,14 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 	{
 		List<byte> result = new List<byte>();
 		reader.Seek(position);
-		if (!reader.CanSeek() || reader.__n210207afe230eba3cece3737() != 69) {
-			throw new ItemException(string.Format(StringTable.plg(-909054544), position) + string.Format(StringTable.plg(-909054494), reader.__n210207afe230eba3cece3737()));
+		if (!reader.CanSeek() || reader.ReadByte() != 69) {
+			throw new ItemException(string.Format(StringTable.plg(-909054544), position) + string.Format(StringTable.plg(-909054494), reader.ReadByte()));
 		}
-		result.Add(reader.__n210207afe230eba3cece3737());
-		if (!reader.CanSeek() || reader.__n210207afe230eba3cece3737() != 73) {
-			throw new ItemException(string.Format(StringTable.plg(-909054544), position) + string.Format(StringTable.plg(-909054925), reader.__n210207afe230eba3cece3737()));
+		result.Add(reader.ReadByte());
+		if (!reader.CanSeek() || reader.ReadByte() != 73) {
+			throw new ItemException(string.Format(StringTable.plg(-909054544), position) + string.Format(StringTable.plg(-909054925), reader.ReadByte()));
 		}
-		result.Add(reader.__n210207afe230eba3cece3737());
+		result.Add(reader.ReadByte());
 		result.AddRange(ReadImageData(position));
 		reader.CanSeek();
 		return result;
@@ -260,7 +260,7 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 	private IReadOnlyList<byte> ReadInlineImageData()
 	{
 		// One whitespace byte has to follow the operator before the data starts.
-		if (!CharUtil.uwt(reader.__n210207afe230eba3cece3737())) {
+		if (!CharUtil.IsWhitespace(reader.ReadByte())) {
 			throw new ItemException(string.Format(StringTable.plg(-909054871), reader.GetPosition()));
 		}
 		long start = reader.GetPosition() - 2L;
@@ -277,7 +277,7 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 		List<byte> data = new List<byte>();
 		byte previous = 0;
 		while (reader.CanSeek()) {
-			if (reader.__n210207afe230eba3cece3737() == 73 && previous == 69) {
+			if (reader.ReadByte() == 73 && previous == 69) {
 				byte[] buffer = new byte[6];
 				long position = reader.GetPosition();
 				// If fewer than six bytes are left, isEnd stays true, so an "EI" close to the end
@@ -288,7 +288,7 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 					bool hasWhitespace = false;
 					for (int i = 0; i < buffer.Length; i++) {
 						byte value = buffer[i];
-						if (CharUtil.uwt(value)) {
+						if (CharUtil.IsWhitespace(value)) {
 							hasWhitespace = true;
 						}
 						else {
@@ -314,8 +314,8 @@ internal sealed class ContentStreamParser : IBinaryStore, IDescriptorHolder
 					return data;
 				}
 			}
-			data.Add(reader.__n210207afe230eba3cece3737());
-			previous = reader.__n210207afe230eba3cece3737();
+			data.Add(reader.ReadByte());
+			previous = reader.ReadByte();
 		}
 		// The stream ran out before an end marker was found.
 		throw new ItemException(string.Format(StringTable.plg(-909054826), start));

@@ -44,7 +44,7 @@ sealed class DictionaryParser : IVisibilityTester
                 hasSemicolon = true;
                 break;
             }
-            else if (!CharUtil.IsWhiteSpace(input.Peek()))
+            else if (!CharUtil.IsWhitespace(input.Peek()))
                 break;
 
         if (!hasSemicolon) return false;

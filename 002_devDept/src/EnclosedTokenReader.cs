@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Reads a hex string of the form &lt;...&gt;, skipping characters that CharUtil.uwt accepts.
+/// Reads a hex string of the form &lt;...&gt;, skipping characters that CharUtil.IsWhitespace accepts.
 /// </summary>
 internal sealed class EnclosedTokenReader : IVisibilityTester
 {
@@ -30,8 +30,8 @@ internal sealed class EnclosedTokenReader : IVisibilityTester
         var chars = new List<char>();
         while (reader.CanSeek())
         {
-            byte current = reader.__n210207afe230eba3cece3737();
-            if (!CharUtil.uwt(current))
+            byte current = reader.ReadByte();
+            if (!CharUtil.IsWhitespace(current))
             {
                 if (current == '>')
                 {

@@ -24,9 +24,9 @@ internal sealed class ExpressionList : IEquatableLookup<System.Collections.Gener
 			var item = items[i];
 
 			// An operator token that follows two ArgumentNodes replaces both with one PdfReference
-			// built from them. For example, [a, b, wrg] becomes [PdfReference(a, b)]. The check
+			// built from them. For example, [a, b, R] becomes [PdfReference(a, b)]. The check
 			// looks at the input items, not at newItems.
-			if (i >= 2 && item == OperatorToken.wrg && items[i - 1] is ArgumentNode sr1 && items[i - 2] is ArgumentNode sr2)
+			if (i >= 2 && item == OperatorToken.Reference && items[i - 1] is ArgumentNode sr1 && items[i - 2] is ArgumentNode sr2)
 			{
 				newItems.RemoveRange(newItems.Count - 2, 2);
 				newItems.Add(new PdfReference(new CompositeKey(sr2.GetLong(), sr1.GetInt())));

@@ -22,11 +22,11 @@ sealed class SlashPathParser : IVisibilityTester
 
         var d = new StringBuilder();
 
-        // Stops at end of input, at bytes CharUtil.uwt accepts, or at '{', '<', '/', '[' or '('.
+        // Stops at end of input, at bytes CharUtil.IsWhitespace accepts, or at '{', '<', '/', '[' or '('.
         while (b.CanSeek())
         {
-            var e = b.__n210207afe230eba3cece3737();
-            if (CharUtil.uwt(e) || e == 0x7B || e == 0x3C || e == 0x2F || e == 0x5B || e == 0x28)
+            var e = b.ReadByte();
+            if (CharUtil.IsWhitespace(e) || e == 0x7B || e == 0x3C || e == 0x2F || e == 0x5B || e == 0x28)
                 break;
 
             // Each byte is cast straight to a char, so every byte maps to U+0000 to U+00FF.

@@ -79,7 +79,7 @@ internal static class StartXrefReader
             reader.Seek(start);
             while (reader.CanSeek())
             {
-                if (reader.__n210207afe230eba3cece3737() != StartXrefReader.StartXrefMarker[matched])
+                if (reader.ReadByte() != StartXrefReader.StartXrefMarker[matched])
                 {
                     matched = 0;
                 }

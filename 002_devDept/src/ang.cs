@@ -113,7 +113,7 @@ internal sealed class LiteralStringParser : IVisibilityTester
                     if (lastWasBs)
                     {
                         // white space after an escaped line break is skipped
-                        if (CharUtil.IsWhiteSpace(ch))
+                        if (CharUtil.IsWhitespace(ch))
                         {
                             continue;
                         }

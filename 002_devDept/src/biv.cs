@@ -434,17 +434,17 @@ internal sealed class JumpChainResolver
 		correctedOffset = offset;
 		fileReader.Seek(offset - 1);
 
-		byte prev = fileReader.__n210207afe230eba3cece3737();
+		byte prev = fileReader.ReadByte();
 
 		while (fileReader.CanSeek())
 		{
 			byte curr = prev;
-			prev = fileReader.__n210207afe230eba3cece3737();
+			prev = fileReader.ReadByte();
 			// curr is the byte read just before prev. A hit needs byte 120 to follow a byte
-			// accepted by uwt, and then the expected text.
-			if (prev == 120 && CharUtil.uwt(curr))
+			// accepted by IsWhitespace, and then the expected text.
+			if (prev == 120 && CharUtil.IsWhitespace(curr))
 			{
-				if (CharUtil.uwx(fileReader, StringTable.plg(-909079720)))
+				if (CharUtil.MatchToken(fileReader, StringTable.plg(-909079720)))
 				{
 					correctedOffset = fileReader.GetPosition();
 					return true;
@@ -470,7 +470,7 @@ internal sealed class JumpChainResolver
 			{
 				byte prevInWindow = window[i - 1];
 				byte currInWindow = window[i];
-				bool lookForwardOneByte = currInWindow == 120 && CharUtil.uwt(prevInWindow);
+				bool lookForwardOneByte = currInWindow == 120 && CharUtil.IsWhitespace(prevInWindow);
 				if ((prevInWindow == 120 && currInWindow == 114) || lookForwardOneByte)
 				{
 					// window[i] lies at backwardsOffset + i. For the (120, 114) pair the candidate
@@ -478,7 +478,7 @@ internal sealed class JumpChainResolver
 					// example, backwardsOffset 96 with i = 3 gives 99 or 100.
 					long possibleAt = backwardsOffset + i + (lookForwardOneByte ? 1 : 0);
 					fileReader.Seek(possibleAt);
-					if (CharUtil.uwx(fileReader, StringTable.plg(-909079720)))
+					if (CharUtil.MatchToken(fileReader, StringTable.plg(-909079720)))
 					{
 						correctedOffset = possibleAt;
 						return true;
