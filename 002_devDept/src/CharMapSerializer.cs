@@ -31,8 +31,8 @@ internal static class CharMapSerializer
                 new PdfDictionary(
                     new Dictionary<PdfName, Expression2>
                     {
-                        { PdfName.shd, new ITextArgument(StringTable.plg(-909076896), ITextArgument.StringEncoding.Literal) },
-                        { PdfName.sfc, new ITextArgument(StringTable.plg(-909065351), ITextArgument.StringEncoding.Literal) },
+                        { PdfName.shd, new ITextArgument(StringTable.plg(-909076896), ITextArgument.StringEncoding.Default) },
+                        { PdfName.sfc, new ITextArgument(StringTable.plg(-909065351), ITextArgument.StringEncoding.Default) },
                         { PdfName.sje, new ArgumentNode(decimal.Zero) }
                     }),
                 stream);

@@ -33,6 +33,6 @@ internal sealed class DocumentSource
 	/// </summary>
 	public XDocument ParseDocument()
 	{
-		return XDocument.Parse(ByteEncoder.ipk(GetBytes().ToArray()));
+		return XDocument.Parse(ByteEncoder.GetString(GetBytes().ToArray()));
 	}
 }

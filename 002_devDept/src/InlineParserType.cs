@@ -14,7 +14,7 @@ internal sealed class InlineParserType : IEntityHandler<ArgumentNode>
 	/// </summary>
 	public void QueryIndexFromReader(ArgumentNode obj, IDescriptorHolder r, ByteSink data)
 	{
-		for (int i = 0; i < obj.GetCount(); i++)
+		for (int i = 0; i < obj.GetInt(); i++)
 		{
 			if (!r.TryGetHolder(out ByteStringValue firstIndexReference))
 			{

@@ -33,7 +33,7 @@ internal sealed class LookupTable : ErrorCodeTable2
 			(int, string) entry = array[i];
 			// Each code is converted through CodeLookup before being added, so keys are not the
 			// raw numbers.
-			Add(CodeLookup.huu(entry.Item1), entry.Item2);
+			Add(CodeLookup.ToKey(entry.Item1), entry.Item2);
 		}
 	}
 

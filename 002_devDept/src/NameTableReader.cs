@@ -43,7 +43,7 @@ sealed class NameTableReader : IResultFactory<akd>
     {
         try
         {
-            Encoding encoding = ByteEncoder.ipi;
+            Encoding encoding = ByteEncoder.Encoding;
 
             switch (record.GetPlatform())
             {

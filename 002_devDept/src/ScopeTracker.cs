@@ -128,7 +128,7 @@ internal sealed class ScopeTracker
 
             if (ByteWriter.TryResolve(properties, PdfName.StructParent, store, out ArgumentNode parentNode))
             {
-                structParent = parentNode.ToInt32();
+                structParent = parentNode.GetInt();
             }
 
             string title = GetString(PdfName.Title, store);

@@ -274,7 +274,7 @@ internal sealed class ScriptFactory : IRasterizer {
                 return new Literal(text.GetItem());
             }
             if (operands[0] is ByteStringValue bytes) {
-                return new Literal(bytes.tcx().ToArray());
+                return new Literal(bytes.GetBytes().ToArray());
             }
             // A null operand is reported by a fixed placeholder, since it has no type name.
             throw new System.InvalidOperationException(StringTable.plg(-909073204) + (operands[0]?.GetType().Name ?? StringTable.plg(-909067398)));
@@ -355,7 +355,7 @@ internal sealed class ScriptFactory : IRasterizer {
                 return new ByteArrayOpB(text.GetItem());
             }
             if (operands[0] is ByteStringValue bytes) {
-                return new ByteArrayOpB(bytes.tcx().ToArray());
+                return new ByteArrayOpB(bytes.GetBytes().ToArray());
             }
             throw new System.InvalidOperationException(StringTable.plg(-909067764) + (operands[0]?.GetType().Name ?? StringTable.plg(-909067398)));
         }

@@ -1,12 +1,12 @@
 internal sealed class SegmentReader : IEntityHandler<ArgumentNode>
 {
     /// <summary>
-    /// Reads node.ToInt32() triples (start, end, count) and adds one IndexMapping per triple. A
+    /// Reads node.GetInt() triples (start, end, count) and adds one IndexMapping per triple. A
     /// missing element throws a DecodeException, and mappings added before it stay in the sink.
     /// </summary>
     public void Handle(ArgumentNode node, IDescriptorHolder holder, ByteSink sink)
     {
-        for (int i = 0; i < node.ToInt32(); i++)
+        for (int i = 0; i < node.GetInt(); i++)
         {
             if (!holder.TryGetHolder(out ByteStringValue first))
             {
@@ -25,7 +25,7 @@ internal sealed class SegmentReader : IEntityHandler<ArgumentNode>
 
             int start = ByteStringValue.ToInteger(first);
             int end = ByteStringValue.ToInteger(second);
-            IndexMapping mapping = new IndexMapping(start, end, count.ToInt32());
+            IndexMapping mapping = new IndexMapping(start, end, count.GetInt());
             sink.Add(mapping);
         }
     }

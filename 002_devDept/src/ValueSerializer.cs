@@ -426,7 +426,7 @@ internal sealed class ValueSerializer
 	{
 		// Only standard-encoded text is escaped or promoted. Text that is already Unicode is
 		// written unchanged.
-		if (text.GetEncoding() == ITextArgument.StringEncoding.Standard)
+		if (text.GetEncoding() == ITextArgument.StringEncoding.Default)
 		{
 			bool needsUnicode = false;
 			for (int index = 0; index < text.GetItem().Length; index++)

@@ -291,7 +291,7 @@ sealed class ErrorCodeTable : NameTableBase
 	private ErrorCodeTable() : base()
 	{
 		for (int i = 0; i < entries.Length; i++)
-			Add(CodeLookup.huu(entries[i].Item1), entries[i].Item2);
+			Add(CodeLookup.ToKey(entries[i].Item1), entries[i].Item2);
 	}
 	
 	[System.Runtime.CompilerServices.SpecialName]

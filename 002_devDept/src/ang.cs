@@ -150,14 +150,14 @@ internal sealed class LiteralStringParser : IVisibilityTester
         {
             if (sb[0] == 0xFE && sb[1] == 0xFF) //0xFEFF sequence means it is in BIG ENDIAN
             {
-                var buffer = ByteEncoder.ToBytes(sb.ToString());
+                var buffer = ByteEncoder.GetBytes(sb.ToString());
                 str = System.Text.Encoding.BigEndianUnicode.GetString(buffer);
                 str = str.Substring(1);//  to remove FEFF
                 enc = ITextArgument.StringEncoding.BigEndianUnicode;
             }
             else if (sb[0] == 0xFF && sb[1] == 0xFE) //0xFFFE sequence means it is in LITTLE ENDIAN
             {
-                var buffer = ByteEncoder.ToBytes(sb.ToString());
+                var buffer = ByteEncoder.GetBytes(sb.ToString());
                 str = System.Text.Encoding.Unicode.GetString(buffer);
                 str = str.Substring(1);//  to remove FFFE
                 enc = ITextArgument.StringEncoding.Unicode;

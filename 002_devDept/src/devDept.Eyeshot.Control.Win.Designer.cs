@@ -224,6 +224,6 @@ internal class ErrorCodeTable2 : NameTableBase
     protected ErrorCodeTable2()
     {
         foreach ((int code, string name) in ErrorCodeTable2.entries)
-            this.Add(CodeLookup.huu(code), name);
+            this.Add(CodeLookup.ToKey(code), name);
     }
 }
