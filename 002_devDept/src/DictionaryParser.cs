@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Parses a dictionary from a token stream into a ValueDictionary.
+/// Parses a dictionary from a token stream into a PdfDictionary.
 /// </summary>
 sealed class DictionaryParser : IVisibilityTester
 {
@@ -44,7 +44,7 @@ sealed class DictionaryParser : IVisibilityTester
                 hasSemicolon = true;
                 break;
             }
-            else if (!CharUtil.IsWhiteSpace(input.Peek()))
+            else if (!CharUtil.IsWhitespace(input.Peek()))
                 break;
 
         if (!hasSemicolon) return false;
@@ -61,7 +61,7 @@ sealed class DictionaryParser : IVisibilityTester
 
         var dic = BuildDictionary(entries);
 
-        value = new ValueDictionary(dic);
+        value = new PdfDictionary(dic);
 
         return true;
     }
@@ -99,7 +99,7 @@ sealed class DictionaryParser : IVisibilityTester
                 {
                     if (PeekNext(entries, i + 1) == OperatorToken.Reference)
                     {
-                        result[key] = new IntegerValue(new CompositeKey(valueToken.GetObjectNumber(), nextToken.GetGeneration()));
+                        result[key] = new PdfReference(new CompositeKey(valueToken.GetLong(), nextToken.GetInt()));
 
                         i += 2;
                     }

@@ -5,7 +5,7 @@ using System;
 /// </summary>
 internal static class DocumentInfoBuilder
 {
-  public static Descriptor Build(ValueDictionary obj, IPersistentStore store)
+  public static Descriptor Build(PdfDictionary obj, IPersistentStore store)
   {
     if (obj == null)
       throw new ArgumentNullException(StringTable.plg(-909054160));
@@ -14,7 +14,7 @@ internal static class DocumentInfoBuilder
     string family = ReadFamily(obj);
     buk stretch = ReadStretch(obj);
     FlagBits flags = ReadFlags(obj);
-    GlyphInfo box = ReadBox(obj, store);
+    PdfRectangle box = ReadBox(obj, store);
     string charSet = ReadCharSet(obj);
     // The font file is read before the descriptor is built, so a wrongly typed entry aborts Build.
     wy fontFile = ReadFontFile(obj);
@@ -44,19 +44,19 @@ internal static class DocumentInfoBuilder
   /// <summary>
   /// An absent or non-numeric entry reads as zero.
   /// </summary>
-  private static decimal ReadNumber(ValueDictionary values, PdfName key)
+  private static decimal ReadNumber(PdfDictionary values, PdfName key)
   {
     Expression2 value;
     if (values.TryGetValue3(key, out value))
     {
       ArgumentNode number = value as ArgumentNode;
       if (number != null)
-        return number.__n933a3ab7921411d50c2c017c();
+        return number.GetItem();
     }
     return decimal.Zero;
   }
 
-  private static PdfName ReadName(ValueDictionary values, IPersistentStore store)
+  private static PdfName ReadName(PdfDictionary values, IPersistentStore store)
   {
     PdfName value;
     if (!ByteWriter.fmt<PdfName>(values, PdfName.rzt, store, out value))
@@ -64,19 +64,19 @@ internal static class DocumentInfoBuilder
     return value;
   }
 
-  private static string ReadFamily(ValueDictionary values)
+  private static string ReadFamily(PdfDictionary values)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.rzo, out value))
     {
       ITextArgument text = value as ITextArgument;
       if (text != null)
-        return text.__n933a3ab7921411d50c2c017c();
+        return text.GetItem();
     }
     return string.Empty;
   }
 
-  private static buk ReadStretch(ValueDictionary values)
+  private static buk ReadStretch(PdfDictionary values)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.rzu, out value))
@@ -88,7 +88,7 @@ internal static class DocumentInfoBuilder
     return buk.Normal;
   }
 
-  private static FlagBits ReadFlags(ValueDictionary values)
+  private static FlagBits ReadFlags(PdfDictionary values)
   {
     int value = ParameterReader.mrr(values, PdfName.rzi, -1);
     // A missing entry and an explicit -1 both become 0, meaning no flags.
@@ -97,7 +97,7 @@ internal static class DocumentInfoBuilder
     return (FlagBits)value;
   }
 
-  private static GlyphInfo ReadBox(ValueDictionary values, IPersistentStore store)
+  private static PdfRectangle ReadBox(PdfDictionary values, IPersistentStore store)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.rzm, out value))
@@ -108,49 +108,49 @@ internal static class DocumentInfoBuilder
         // The box needs exactly four entries. Any other count gives an all-zero box, the same as
         // when it is missing.
         if (list.GetItem().Count != 4)
-          return new GlyphInfo((short)0, (short)0, (short)0, (short)0);
+          return new PdfRectangle((short)0, (short)0, (short)0, (short)0);
         return ListExtensions.tuo(list, store);
       }
     }
-    return new GlyphInfo((short)0, (short)0, (short)0, (short)0);
+    return new PdfRectangle((short)0, (short)0, (short)0, (short)0);
   }
 
-  private static string ReadCharSet(ValueDictionary values)
+  private static string ReadCharSet(PdfDictionary values)
   {
     Expression2 value;
     if (values.TryGetValue3(PdfName.ruh, out value))
     {
       PdfName name = value as PdfName;
       if (name != null)
-        return name.__n933a3ab7921411d50c2c017c();
+        return name.GetItem();
     }
     // An absent character set gives null, unlike family, which falls back to an empty string.
     return null;
   }
 
   [DebugHidden]
-  private static wy ReadFontFile(ValueDictionary values)
+  private static wy ReadFontFile(PdfDictionary values)
   {
     Expression2 value;
     // Keys are checked in a fixed order and the first present key wins. If that key has the wrong
     // type, the method throws instead of trying the next key.
     if (values.TryGetValue3(PdfName.rzp, out value))
     {
-      IntegerValue type1 = value as IntegerValue;
+      PdfReference type1 = value as PdfReference;
       if (type1 == null)
         throw new NotSupportedException(StringTable.plg(-909054165));
       return new wy(type1, wy.wz.Type1);
     }
     if (values.TryGetValue3(PdfName.rzq, out value))
     {
-      IntegerValue trueType = value as IntegerValue;
+      PdfReference trueType = value as PdfReference;
       if (trueType == null)
         throw new NotSupportedException(StringTable.plg(-909054107));
       return new wy(trueType, wy.wz.TrueType);
     }
     if (values.TryGetValue3(PdfName.rzr, out value))
     {
-      IntegerValue subtype = value as IntegerValue;
+      PdfReference subtype = value as PdfReference;
       if (subtype == null)
         throw new NotSupportedException(StringTable.plg(-909054048));
       return new wy(subtype, wy.wz.FromSubtype);

@@ -37,7 +37,7 @@ internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
         this.useJis = useJis;
         // If the database call returns null or its aalj returns null, ViewOptions.aali is used
         // with the same argument taken from the font.
-        viewOptions = objectDatabase.__n1cde54ab640ef270becef579()?.aalj(GetHeader().__n933a3ab7921411d50c2c017c()) ?? ViewOptions.aali(GetHeader().__n933a3ab7921411d50c2c017c());
+        viewOptions = objectDatabase.__n1cde54ab640ef270becef579()?.aalj(GetHeader().GetItem()) ?? ViewOptions.aali(GetHeader().GetItem());
     }
 
     /// <summary>
@@ -131,13 +131,13 @@ internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
             return brush;
         }
 
-        Matrix color = GetContext();
-        GlyphInfo rgb = GetFontGlyph(type);
-        rgb = color.nfi(rgb);
+        PdfMatrix color = GetContext();
+        PdfRectangle rgb = GetFontGlyph(type);
+        rgb = color.Transform(rgb);
 
         int aciValue = charMap.mjo(type);
         double el = metrics.GetHeightAt(aciValue);
-        double n = color.nfj(el);
+        double n = color.ScaleLength(el);
         brush = new BuildResult(rgb, n);
         cache[type] = brush;
         return brush;
@@ -147,13 +147,13 @@ internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
     /// Gets the glyph for a code.
     /// </summary>
     /// <param name="type">The code.</param>
-    public GlyphInfo GetFontGlyph(int type)
+    public PdfRectangle GetFontGlyph(int type)
     {
         int cci = charMap.mjo(type);
         return metrics.GetRecordAt(cci);
     }
 
-    public Matrix GetContext()
+    public PdfMatrix GetContext()
     {
         return metrics.GetContextRef();
     }

@@ -5,12 +5,12 @@ internal interface ITextReader
 {
     bool IsAtEnd();
     string ReadToken();
-    bool TryGetCharValue(char c, out GlyphInfo glyph);
+    bool TryGetCharValue(char c, out PdfRectangle glyph);
     bool TryReadNumber(char c, out double number);
-    Matrix GetContext();
+    PdfMatrix GetContext();
     /// <summary>
     /// The value parameter carries DebugHidden, so it stays out of debugger views.
     /// </summary>
-    IntegerValue Transform(IAttributeStore attributes, [DebugHidden] IntegerValue value);
+    PdfReference Transform(IAttributeStore attributes, [DebugHidden] PdfReference value);
     byte GetCharClass(char c);
 }

@@ -12,7 +12,7 @@ internal sealed class ModelContext
     private readonly ta tables;
     internal readonly IPersistentStore Options;
     private readonly Lazy<string> text;
-    private readonly ValueDictionary document;
+    private readonly PdfDictionary document;
     private readonly int index;
     private readonly ValueHolder layout;
     private readonly PaperSize2 geometry;
@@ -23,7 +23,7 @@ internal sealed class ModelContext
     private readonly PaperSize bounds;
     private readonly ModelAccessor accessor;
 
-    internal ModelContext(int index, ValueDictionary document, PaperSize2 geometry, ValueHolder layout, ceg settings, sl body, ta tables, IPersistentStore options)
+    internal ModelContext(int index, PdfDictionary document, PaperSize2 geometry, ValueHolder layout, ceg settings, sl body, ta tables, IPersistentStore options)
     {
         if (index <= 0)
         {
@@ -40,15 +40,15 @@ internal sealed class ModelContext
         text = new Lazy<string>(ComputeText);
         // Scales and bounds are taken once from the paper size at construction and never
         // refreshed.
-        scaleX = geometry.GetSize().uxr();
-        scaleY = geometry.GetSize().uxs();
+        scaleX = geometry.GetSize().Width;
+        scaleY = geometry.GetSize().Height;
         bounds = yf.iza(geometry.GetSize());
         accessor = new ModelAccessor(this, tables);
         this.tables = tables;
         Options = options ?? throw new ArgumentNullException(StringTable.plg(-908907882));
     }
 
-    public ValueDictionary GetDocument()
+    public PdfDictionary GetDocument()
     {
         return document;
     }

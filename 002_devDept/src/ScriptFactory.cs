@@ -82,7 +82,7 @@ internal sealed class ScriptFactory : IRasterizer {
         if (!(operand is ArgumentNode node)) {
             throw new System.InvalidOperationException(string.Format(StringTable.plg(-909073023), operand));
         } else {
-            return node.lrc();
+            return node.GetInt();
         }
     }
     private static decimal ToDecimal(Expression2 operand) {
@@ -214,7 +214,7 @@ internal sealed class ScriptFactory : IRasterizer {
             // The second operand may be an inline property dictionary or a name. Anything else,
             // including a missing one, reports every operand in the exception. A missing one first
             // throws ArgumentOutOfRangeException when the index is read.
-            if (operands[1] is ValueDictionary dictionary) {
+            if (operands[1] is PdfDictionary dictionary) {
                 return new BeginMarkedContent(name, dictionary);
             }
             if (operands[1] is PdfName other) {
@@ -228,7 +228,7 @@ internal sealed class ScriptFactory : IRasterizer {
         }
         case string op when op == StringTable.plg(-909074321): {
             PdfName name = (PdfName) operands[0];
-            if (operands[1] is ValueDictionary dictionary) {
+            if (operands[1] is PdfDictionary dictionary) {
                 return new AddressRefPairOp(name, dictionary);
             }
             if (operands[1] is PdfName other) {
@@ -274,7 +274,7 @@ internal sealed class ScriptFactory : IRasterizer {
                 return new Literal(text.GetItem());
             }
             if (operands[0] is ByteStringValue bytes) {
-                return new Literal(bytes.tcx().ToArray());
+                return new Literal(bytes.GetBytes().ToArray());
             }
             // A null operand is reported by a fixed placeholder, since it has no type name.
             throw new System.InvalidOperationException(StringTable.plg(-909073204) + (operands[0]?.GetType().Name ?? StringTable.plg(-909067398)));
@@ -355,7 +355,7 @@ internal sealed class ScriptFactory : IRasterizer {
                 return new ByteArrayOpB(text.GetItem());
             }
             if (operands[0] is ByteStringValue bytes) {
-                return new ByteArrayOpB(bytes.tcx().ToArray());
+                return new ByteArrayOpB(bytes.GetBytes().ToArray());
             }
             throw new System.InvalidOperationException(StringTable.plg(-909067764) + (operands[0]?.GetType().Name ?? StringTable.plg(-909067398)));
         }
@@ -419,7 +419,7 @@ internal sealed class ScriptFactory : IRasterizer {
                             }
                             else if (parameter.ParameterType == typeof(int)) {
                                 if (operands[index] is ArgumentNode intArg) {
-                                    args.Add(intArg.lrc());
+                                    args.Add(intArg.GetInt());
                                 }
                                 else {
                                     throw new System.InvalidOperationException(string.Format(StringTable.plg(-909067960), type.FullName, operands[index]));

@@ -19,11 +19,11 @@ internal sealed class SignatureInfo
         // first.
         if (ByteWriter.fmt<PdfName>(node.lpr(), PdfName.skj, store, out PdfName nameValue))
         {
-            name = nameValue.__n933a3ab7921411d50c2c017c();
+            name = nameValue.GetItem();
         }
         else if (ByteWriter.fmt<ITextArgument>(node.lpr(), PdfName.skj, store, out ITextArgument nameText))
         {
-            name = nameText.__n933a3ab7921411d50c2c017c();
+            name = nameText.GetItem();
         }
         else
         {
@@ -38,11 +38,11 @@ internal sealed class SignatureInfo
             // For this kind, the alias is required.
             if (ByteWriter.fmt<PdfName>(node.lpr(), PdfName.sdx, store, out aliasValue))
             {
-                alias = aliasValue.__n933a3ab7921411d50c2c017c();
+                alias = aliasValue.GetItem();
             }
             else if (ByteWriter.fmt<ITextArgument>(node.lpr(), PdfName.sdx, store, out ITextArgument aliasText))
             {
-                alias = aliasText.__n933a3ab7921411d50c2c017c();
+                alias = aliasText.GetItem();
             }
             else
             {
@@ -52,11 +52,11 @@ internal sealed class SignatureInfo
             PdfName? argumentValue;
             if (ByteWriter.fmt<PdfName>(node.lpr(), PdfName.sbl, store, out argumentValue))
             {
-                arguments = new string[1] { argumentValue.__n933a3ab7921411d50c2c017c() };
+                arguments = new string[1] { argumentValue.GetItem() };
             }
             else if (ByteWriter.fmt<ITextArgument>(node.lpr(), PdfName.sbl, store, out ITextArgument argumentText))
             {
-                arguments = new string[1] { argumentText.__n933a3ab7921411d50c2c017c() };
+                arguments = new string[1] { argumentText.GetItem() };
             }
             else if (ByteWriter.fmt<ExpressionList>(node.lpr(), PdfName.sbl, store, out ExpressionList? argumentList))
             {
@@ -68,14 +68,14 @@ internal sealed class SignatureInfo
                     PdfName? elementName = element as PdfName;
                     if (elementName != null)
                     {
-                        collected.Add(elementName.__n933a3ab7921411d50c2c017c());
+                        collected.Add(elementName.GetItem());
                     }
                     else
                     {
                         ITextArgument? elementText = element as ITextArgument;
                         if (elementText != null)
                         {
-                            collected.Add(elementText.__n933a3ab7921411d50c2c017c());
+                            collected.Add(elementText.GetItem());
                         }
                         else
                         {
@@ -92,10 +92,10 @@ internal sealed class SignatureInfo
                 arguments = new string[1] { StringTable.plg(-908907981) };
             }
 
-            ValueDictionary? propertyValues;
+            PdfDictionary? propertyValues;
             // Properties are set only when a dictionary is present. Otherwise they stay null, and
             // GetProperties returns null.
-            if (ByteWriter.fmt<ValueDictionary>(node.lpr(), PdfName.skw, store, out propertyValues))
+            if (ByteWriter.fmt<PdfDictionary>(node.lpr(), PdfName.skw, store, out propertyValues))
             {
                 this.properties = propertyValues.GetItem();
                 return;
@@ -105,8 +105,8 @@ internal sealed class SignatureInfo
         {
             // For this kind, the presence of any of these keys throws. With none of them present,
             // the entry keeps only its name, and alias, arguments and properties stay null.
-            ValueDictionary? dictionaryValue;
-            if (ByteWriter.fmt<ValueDictionary>(node.lpr(), PdfName.seo, store, out dictionaryValue))
+            PdfDictionary? dictionaryValue;
+            if (ByteWriter.fmt<PdfDictionary>(node.lpr(), PdfName.seo, store, out dictionaryValue))
             {
                 throw new System.NotImplementedException(string.Format(StringTable.plg(-908868990), PdfName.seo));
             }

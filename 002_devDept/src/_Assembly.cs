@@ -291,7 +291,7 @@ sealed class ErrorCodeTable : NameTableBase
 	private ErrorCodeTable() : base()
 	{
 		for (int i = 0; i < entries.Length; i++)
-			Add(CodeLookup.huu(entries[i].Item1), entries[i].Item2);
+			Add(CodeLookup.ToKey(entries[i].Item1), entries[i].Item2);
 	}
 	
 	[System.Runtime.CompilerServices.SpecialName]
@@ -316,9 +316,9 @@ sealed class LzwDecoder : IEncryptor
 		return ready;
 	}
 	
-	public byte[] Decode(System.Collections.Generic.IReadOnlyList<byte> data, ValueDictionary parameters, int index)
+	public byte[] Decode(System.Collections.Generic.IReadOnlyList<byte> data, PdfDictionary parameters, int index)
 	{
-		ValueDictionary decodeParameters = DecodeFactory.smf(parameters, index);
+		PdfDictionary decodeParameters = DecodeFactory.smf(parameters, index);
 		int predictor = ParameterReader.mrr(decodeParameters, PdfName.sgf, -1);
 		int earlyChange = ParameterReader.mrr(decodeParameters, PdfName.rxs, 1);
 		byte[] decoded;

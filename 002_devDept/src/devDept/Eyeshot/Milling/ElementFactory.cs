@@ -19,7 +19,7 @@ namespace devDept.Eyeshot.Milling {
             this.source = source;
         }
 
-        public IModelInfo Create(ValueDictionary dictionary)
+        public IModelInfo Create(PdfDictionary dictionary)
         {
             PdfName type = ParameterReader.ReadName(dictionary, PdfName.Type);
             if (!PdfName.Font.Matches(type))
@@ -37,7 +37,7 @@ namespace devDept.Eyeshot.Milling {
 
             VerticalMetrics verticalMetrics = ReadVerticalMetrics(dictionary);
             Descriptor descriptor = null;
-            ValueDictionary descriptorDictionary;
+            PdfDictionary descriptorDictionary;
             if (this.TryGetDescriptor(dictionary, out descriptorDictionary))
             {
                 descriptor = DescriptorParser.Parse(descriptorDictionary, this.store);
@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Milling {
             return null;
         }
 
-        private static VerticalMetrics ReadVerticalMetrics(ValueDictionary dictionary)
+        private static VerticalMetrics ReadVerticalMetrics(PdfDictionary dictionary)
         {
             Dictionary<int, double> advances = new Dictionary<int, double>();
             Dictionary<int, Vector2D2> positions = new Dictionary<int, Vector2D2>();
@@ -121,7 +121,7 @@ namespace devDept.Eyeshot.Milling {
             return metrics;
         }
 
-        private CidToGidMap ReadGlyphMap(ValueDictionary dictionary)
+        private CidToGidMap ReadGlyphMap(PdfDictionary dictionary)
         {
             Expression2 entry;
             if (!dictionary.TryGetValue3(PdfName.CIDToGIDMap, out entry))
@@ -133,15 +133,15 @@ namespace devDept.Eyeshot.Milling {
             if (ObjectResolver.TryResolve<PdfName>(entry, store, out name))
                 return new CidToGidMap();
 
-            BlobValue stream;
-            if (!ObjectResolver.TryResolve<BlobValue>(entry, store, out stream))
+            PdfStream stream;
+            if (!ObjectResolver.TryResolve<PdfStream>(entry, store, out stream))
                 throw new ItemException(string.Format(StringTable.Get(-909055346), dictionary));
 
             CidToGidMap map = new CidToGidMap(ByteWriter.Decode(stream, source, store));
             return map;
         }
 
-        private string ReadText(ValueDictionary dictionary, PdfName key)
+        private string ReadText(PdfDictionary dictionary, PdfName key)
         {
             Expression2 entry;
             if (!dictionary.TryGetValue3(key, out entry))
@@ -161,7 +161,7 @@ namespace devDept.Eyeshot.Milling {
                 return bytes.GetItem();
             }
 
-            IntegerValue reference = entry as IntegerValue;
+            PdfReference reference = entry as PdfReference;
             if (reference != null)
             {
                 ITextArgument resolvedText;
