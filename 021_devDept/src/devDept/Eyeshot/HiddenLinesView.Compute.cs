@@ -274,7 +274,10 @@ namespace devDept.Eyeshot
 				double ny = (b.Z - a.Z) * (c.X - a.X) - (b.X - a.X) * (c.Z - a.Z);
 				double nz = (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
 				proj.TowardViewer(a.X, a.Y, a.Z, out double dx, out double dy, out double dz);
-				int side = nx * dx + ny * dy + nz * dz >= 0 ? 0 : 1;
+				// 0: faces the viewer; 1: faces away or is seen edge-on (its outline is where a
+				// facing triangle ends).
+				double facing = (nx * dx + ny * dy + nz * dz) / Math.Max(Math.Sqrt(nx * nx + ny * ny + nz * nz), double.Epsilon);
+				int side = facing > 1e-9 ? 0 : 1;
 
 				CountFacing(edgeFacing, n, tri.V1, tri.V2, side);
 				CountFacing(edgeFacing, n, tri.V2, tri.V3, side);
@@ -353,6 +356,10 @@ namespace devDept.Eyeshot
 		{
 			proj.Project(s.P0, out double u0, out double v0, out double w0);
 			proj.Project(s.P1, out double u1, out double v1, out double w1);
+
+			// A segment seen end-on draws nothing.
+			if (Math.Abs(u1 - u0) + Math.Abs(v1 - v0) <= tolerance)
+				return;
 
 			List<int> candidates = grid.Query(Math.Min(u0, u1), Math.Max(u0, u1), Math.Min(v0, v1), Math.Max(v0, v1));
 
