@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.HiddenLinesView;
+using static devDept.Eyeshot.HiddenLinesView;
 using devDept.Geometry;
 
 internal sealed class HiddenLineCalculator

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using devDept.Eyeshot.HiddenLinesView;
+using static devDept.Eyeshot.HiddenLinesView;
 using devDept.Geometry;
 
 /// <summary>

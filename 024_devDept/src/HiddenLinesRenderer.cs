@@ -5,7 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
-using devDept.Eyeshot.HiddenLinesView;
+using static devDept.Eyeshot.HiddenLinesView;
 using devDept.Geometry;
 
 internal sealed class HiddenLinesRenderer

@@ -487,6 +487,40 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Sorts faces between the two sides of a split of a screen box: <paramref name="first"/>
+		/// gets the faces whose screen box overlaps the box [minX, maxX] x [minY, maxY],
+		/// <paramref name="second"/> those that reach past its maximum x or y, into the next part.
+		/// A face that does both goes to both. The face box comes from its outer loop, whose
+		/// vertex indices address the rows of <paramref name="screenVertices"/> (x, y, depth).
+		/// </summary>
+		internal static void SplitIndices(double minX, double maxX, double minY, double maxY, SpatialRows[] faces, double[,] screenVertices, IList<int> indices, out List<int> first, out List<int> second)
+		{
+			first = new List<int>();
+			second = new List<int>();
+			if (indices == null)
+				return;
+
+			foreach (int index in indices)
+			{
+				double fMinX = double.MaxValue, fMaxX = double.MinValue, fMinY = double.MaxValue, fMaxY = double.MinValue;
+				foreach (int v in faces[index].Rows[0])
+				{
+					double x = screenVertices[v, 0], y = screenVertices[v, 1];
+					if (x < fMinX) fMinX = x;
+					if (x > fMaxX) fMaxX = x;
+					if (y < fMinY) fMinY = y;
+					if (y > fMaxY) fMaxY = y;
+				}
+
+				if (fMaxX >= minX && fMinX <= maxX && fMaxY >= minY && fMinY <= maxY)
+					first.Add(index);
+
+				if (fMaxX > maxX || fMaxY > maxY)
+					second.Add(index);
+			}
+		}
+
+		/// <summary>
 		/// Uniform grid over the projected triangles, to find those that may cover a screen box.
 		/// </summary>
 		private sealed class OccluderGrid
