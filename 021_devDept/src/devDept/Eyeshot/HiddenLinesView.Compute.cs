@@ -231,7 +231,7 @@ namespace devDept.Eyeshot
 				Yx = y.X, Yy = y.Y, Yz = y.Z,
 				Zx = z.X, Zy = z.Y, Zz = z.Z,
 				Distance = camera.Distance,
-				Perspective = camera.ProjectionMode == devDept.Graphics.projectionType.Perspective
+				Perspective = camera.ProjectionMode == projectionType.Perspective
 			};
 			// View coordinates are measured from the world origin, so that in a plan view they read
 			// as the world x and y.
