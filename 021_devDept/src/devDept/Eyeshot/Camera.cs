@@ -86,6 +86,14 @@ namespace devDept.Eyeshot
 		public double Distance { get; set; }
 
 		/// <summary>
+		/// Moves the camera and its target by the given world amounts; the view direction stays.
+		/// </summary>
+		public void Move(double dx, double dy, double dz)
+		{
+			Target = new Point3D(Target.X + dx, Target.Y + dy, Target.Z + dz);
+		}
+
+		/// <summary>
 		/// Gets or sets the rotation from world axes to camera axes.
 		/// </summary>
 		public Quaternion Rotation { get; set; }
