@@ -387,7 +387,8 @@ namespace devDept.Eyeshot
 				if (t1 - t0 < 1e-9)
 					continue;
 
-				bool isVisible = IsVisible(s, proj, grid, candidates, (t0 + t1) * 0.5, w0, w1, tolerance);
+				double tm = (t0 + t1) * 0.5;
+				bool isVisible = IsVisible(s, proj, grid, u0 + (u1 - u0) * tm, v0 + (v1 - v0) * tm, tm, w0, w1, tolerance);
 				if (first)
 				{
 					runStart = t0;
@@ -438,7 +439,7 @@ namespace devDept.Eyeshot
 		/// Tells whether the point at screen parameter t of the segment is seen: no triangle lies
 		/// between it and the viewer.
 		/// </summary>
-		private static bool IsVisible(Segment s, Projector proj, OccluderGrid grid, List<int> candidates, double t, double w0, double w1, double tolerance)
+		private static bool IsVisible(Segment s, Projector proj, OccluderGrid grid, double u, double v, double t, double w0, double w1, double tolerance)
 		{
 			// Screen parameter to segment parameter: in perspective 1/depth runs linearly on screen.
 			double param = t;
@@ -450,9 +451,16 @@ namespace devDept.Eyeshot
 			double pz = s.P0.Z + (s.P1.Z - s.P0.Z) * param;
 			proj.TowardViewer(px, py, pz, out double dx, out double dy, out double dz);
 
-			foreach (int index in candidates)
+			List<int> cell = grid.CellAt(u, v);
+			if (cell == null)
+				return true;
+
+			foreach (int index in cell)
 			{
 				Occluder o = grid.Occluders[index];
+				if (u < o.MinU || u > o.MaxU || v < o.MinV || v > o.MaxV)
+					continue;
+
 				double hit = RayTriangle(px, py, pz, dx, dy, dz, o.A, o.B, o.C);
 				if (hit > tolerance)
 					return false;
@@ -573,6 +581,16 @@ namespace devDept.Eyeshot
 			private int Clamp(int i)
 			{
 				return i < 0 ? 0 : i >= size ? size - 1 : i;
+			}
+
+			/// <summary>Triangles listed in the cell that holds the screen point, or null.</summary>
+			public List<int> CellAt(double u, double v)
+			{
+				if (Occluders.Count == 0)
+					return null;
+
+				GetRange(u, u, v, v, out int i, out _, out int j, out _);
+				return cells[j * size + i];
 			}
 
 			/// <summary>Triangles whose projected box overlaps the given box.</summary>
