@@ -134,7 +134,7 @@ internal sealed class AuthenticationPage : PageBase
         submitButton.Cursor = System.Windows.Forms.Cursors.Hand;
         submitButton.Location = new System.Drawing.Point(16, 204);
         submitButton.Name = StringTable.GetString(-908949515);
-        submitButton.ShowBorder = false;
+        submitButton.DrawBorder = false;
         submitButton.Size = new System.Drawing.Size(482, 36);
         submitButton.TabIndex = 0;
         submitButton.Text = StringTable.GetString(-908949533);
@@ -149,7 +149,7 @@ internal sealed class AuthenticationPage : PageBase
         alternateButton.Cursor = System.Windows.Forms.Cursors.Hand;
         alternateButton.Location = new System.Drawing.Point(16, 256);
         alternateButton.Name = StringTable.GetString(-908949564);
-        alternateButton.ShowBorder = false;
+        alternateButton.DrawBorder = false;
         alternateButton.Size = new System.Drawing.Size(482, 36);
         alternateButton.TabIndex = 1;
         alternateButton.Text = StringTable.GetString(-908949972);

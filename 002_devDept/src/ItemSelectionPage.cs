@@ -142,7 +142,7 @@ sealed class ItemSelectionPage : PageBase
 		// 
 		copyButton.Location = new System.Drawing.Point(20, 179);
 		copyButton.Name = StringTable.plg(-908936459);
-		copyButton.amve = false;
+		copyButton.IsPrimary = false;
 		copyButton.Size = new System.Drawing.Size(130, 25);
 		copyButton.TabIndex = 3;
 		copyButton.Text = StringTable.plg(-908936484);
@@ -166,7 +166,7 @@ sealed class ItemSelectionPage : PageBase
 		// 
 		linkButton.Location = new System.Drawing.Point(20, 148);
 		linkButton.Name = StringTable.plg(-908926919);
-		linkButton.amve = false;
+		linkButton.IsPrimary = false;
 		linkButton.Size = new System.Drawing.Size(130, 25);
 		linkButton.TabIndex = 4;
 		linkButton.UseVisualStyleBackColor = true;

@@ -92,7 +92,7 @@ internal sealed class PromptPanel : PageBase {
 		this.nextRightButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
 		this.nextRightButton.Location = new System.Drawing.Point(20, 364);
 		this.nextRightButton.Name = "nextRightButton";
-		this.nextRightButton.Overlay = false;
+		this.nextRightButton.IsPrimary = false;
 		this.nextRightButton.Size = new System.Drawing.Size(130, 23);
 		this.nextRightButton.TabIndex = 3;
 		this.nextRightButton.Text = "Close";

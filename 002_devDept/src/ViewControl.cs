@@ -491,7 +491,7 @@ internal class ViewControl : UserControl
 
             if (cntrl is ActionButton)
             {
-                (cntrl as ActionButton).ButtonPalette = Context.GetTheme().GetSubStyle();
+                (cntrl as ActionButton).SubStyle = Context.GetTheme().GetSubStyle();
             }
             else if (cntrl is Panel)
             {

@@ -452,7 +452,7 @@ internal sealed class WizardForm : global::ImagePanel
         this.extensionButton.Anchor = global::System.Windows.Forms.AnchorStyles.Bottom | global::System.Windows.Forms.AnchorStyles.Left;
         this.extensionButton.Location = new global::System.Drawing.Point(20, 364);
         this.extensionButton.Name = global::StringResolver.Lookup(966140278);
-        this.extensionButton.xbk = false;
+        this.extensionButton.IsPrimary = false;
         this.extensionButton.Size = new global::System.Drawing.Size(130, 23);
         this.extensionButton.TabIndex = 3;
         this.extensionButton.Text = global::StringResolver.Lookup(966140228);

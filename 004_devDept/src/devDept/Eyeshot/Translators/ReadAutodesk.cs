@@ -223,7 +223,7 @@ namespace devDept.Eyeshot.Translators
         /// </summary>
         public Point3D Max { get { return maxBound; } }
 
-        protected override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+        public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
 			Entity[] tempEntities;
 			linearUnitsType fileUnits;

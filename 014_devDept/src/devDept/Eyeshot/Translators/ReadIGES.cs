@@ -86,7 +86,7 @@ namespace devDept.Eyeshot.Translators
         /// For internal use only. Background operations.
         /// </summary>
         /// <exclude />
-        protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+        public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
             AssertFilePathIsSet();
 

@@ -101,7 +101,7 @@ namespace devDept.Eyeshot.Translators
 		public bool FillClassifications { get; set; }
 
 
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			LicenseService.GetInstance().Check(LicenseService.GetProductCode(), "", null);
 			DoWorkOld(worker, doWorkEventArgs);

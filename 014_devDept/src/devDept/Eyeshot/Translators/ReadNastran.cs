@@ -34,7 +34,7 @@ namespace devDept.Eyeshot.Translators
 
         #region Methods
 
-        protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+        public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
             DoWork1(worker, doWorkEventArgs);
         }

@@ -38,7 +38,7 @@ namespace devDept.Eyeshot.Translators
         /// <summary>If true, tries to convert spline surfaces and circular ellipses to simpler native geometry.</summary>
         public bool Simplify { get { return simplify; } set { simplify = value; } }
 
-        protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+        public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
             Licensing.GetManager().Check(Licensing.GetProduct(), "JPXUDKnP59", null);
 

@@ -51,7 +51,7 @@ namespace devDept.Eyeshot.Translators
 
 		#region Methods
 
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			EmbeddedResources.GetSharedSource().dji(EmbeddedResources.GetResourceStream(), "", null);
 			OpenStream(Stream, worker, doWorkEventArgs);

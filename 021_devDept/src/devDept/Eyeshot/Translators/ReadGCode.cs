@@ -28,7 +28,7 @@ namespace devDept.Eyeshot.Translators
 				return supportedLinearUnitsType.Millimeters;
 			}
 		}
-		protected internal override void DoWork(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs doWorkEventArgs)
 		{
 			EmbeddedResources.GetSharedSource().dji(EmbeddedResources.GetResourceStream(), "", null);
 			ReadToolpaths(worker, doWorkEventArgs);

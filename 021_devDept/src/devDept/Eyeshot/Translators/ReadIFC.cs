@@ -86,7 +86,7 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <see cref="ReadFileAsync.DoWork(BackgroundWorker, DoWorkEventArgs)"/>
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			Program.initializeSpatialReferenceSystems();
 			parseStream_(worker, doWorkEventArgs);

@@ -194,7 +194,7 @@ namespace devDept.Eyeshot.Translators
             base.AddToSceneAsSingleObject(environment, blockName, layerIndex, color);
         }
         
-        protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+        public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
             CreateLayerIfNotExistent(0, "", null);
             Import(worker, doWorkEventArgs);

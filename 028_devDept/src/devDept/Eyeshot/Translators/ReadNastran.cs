@@ -27,7 +27,7 @@ namespace devDept.Eyeshot.Translators
 			}
 		}
 
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			DoWork_(worker,doWorkEventArgs);
 		}
