@@ -15,7 +15,7 @@ using Triangle = devDept.Eyeshot.Entities.Triangle;
 using Attribute = devDept.Eyeshot.Entities.Attribute;
 using Xline = devDept.Eyeshot.Translators.Xline;
 using HatchRegion = devDept.Eyeshot.Translators.HatchRegion;
-using WriteContext = devDept.Eyeshot.Translators.WriteDatabase.WriteContext;
+using DbWriteContext = devDept.Eyeshot.Translators.WriteDatabase.WriteContext;
 
 internal sealed partial class EntityExporter
 {
@@ -29,7 +29,7 @@ internal sealed partial class EntityExporter
     /// returns at once, so an entity is written at most once, and a type matching no test is
     /// skipped without error.
     /// </summary>
-    internal static void WriteEntity(Entity e, WriteContext data, BackgroundWorker worker, DoWorkEventArgs e1)
+    internal static void WriteEntity(Entity e, DbWriteContext data, BackgroundWorker worker, DoWorkEventArgs e1)
     {
         // Entities whose layer is not in the model's layer collection are dropped without writing
         // anything.
@@ -223,7 +223,7 @@ internal sealed partial class EntityExporter
     /// writing, so the array saved beforehand is put back afterwards and the solid keeps its own
     /// vertices.
     /// </summary>
-    public static void WriteSolid(Solid e, WriteContext data)
+    public static void WriteSolid(Solid e, DbWriteContext data)
     {
         for (int i = 0; i < e.Portions.Count; i++)
         {
@@ -237,7 +237,7 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WritePoint(Point e, WriteContext data)
+    public static void WritePoint(Point e, DbWriteContext data)
     {
         using (OdDbPoint dwgPoint = OdDbPoint.createObject())
         {
@@ -273,7 +273,7 @@ internal sealed partial class EntityExporter
     {
         return new OdGePlane(ToOdPoint3d(e.Origin), ToOdVector3d(e.AxisX), ToOdVector3d(e.AxisY));
     }
-    public static void WriteLine(Line e, WriteContext data)
+    public static void WriteLine(Line e, DbWriteContext data)
     {
         using (OdDbLine dwgLine = OdDbLine.createObject())
         {
@@ -284,7 +284,7 @@ internal sealed partial class EntityExporter
             EntityConversions.WriteEntityAttributes(e, dwgLine, data);
         }
     }
-    public static void WriteXline(Xline e, WriteContext data)
+    public static void WriteXline(Xline e, DbWriteContext data)
     {
         using (OdDbXline dwgLine = OdDbXline.createObject())
         {
@@ -300,7 +300,7 @@ internal sealed partial class EntityExporter
     /// Arcs spanning more than 359.999999 degrees are written as full circles, which avoids a
     /// degenerate arc whose start and end angles coincide.
     /// </summary>
-    public static void WriteArc(Arc e, WriteContext data)
+    public static void WriteArc(Arc e, DbWriteContext data)
     {
         if (e.AngleInDegrees > 359.999999)
         {
@@ -325,7 +325,7 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WriteCircle(Circle e, WriteContext data)
+    public static void WriteCircle(Circle e, DbWriteContext data)
     {
         using (OdDbCircle dwgCircle = OdDbCircle.createObject())
         {
@@ -343,7 +343,7 @@ internal sealed partial class EntityExporter
     /// The DWG ellipse needs a start angle in [0, 2π] and a span of no more than 2π. For example, a
     /// start of -0.5 and an end of 1.0 become 5.783 and 7.283, which keeps the span at 1.5.
     /// </summary>
-    public static void WriteEllipticalArc(EllipticalArc e, WriteContext data)
+    public static void WriteEllipticalArc(EllipticalArc e, DbWriteContext data)
     {
         OdGeVector3d major; double ratio; double shift;
         GetEllipseAxes(e, out major, out ratio, out shift);
@@ -389,7 +389,7 @@ internal sealed partial class EntityExporter
                 dwgEllipse.Dispose();
         }
     }
-    public static void WriteEllipse(Ellipse e, WriteContext data)
+    public static void WriteEllipse(Ellipse e, DbWriteContext data)
     {
         OdGeVector3d major; double ratio; double shift;
         GetEllipseAxes(e, out major, out ratio, out shift);
@@ -431,7 +431,7 @@ internal sealed partial class EntityExporter
     /// The dimension is appended and given its attributes first. Its points are then set in the
     /// dimension plane's own XY coordinates, with Z dropped.
     /// </summary>
-    public static void WriteAngularDim(AngularDim e, WriteContext data)
+    public static void WriteAngularDim(AngularDim e, DbWriteContext data)
     {
         using (OdDb3PointAngularDimension dim = OdDb3PointAngularDimension.createObject())
         {
@@ -489,7 +489,7 @@ internal sealed partial class EntityExporter
     /// Writes an attribute definition. The text style is set last, after the generic attributes,
     /// with "Standard" used when no style name is given.
     /// </summary>
-    public static void WriteAttribute(Attribute e, WriteContext data)
+    public static void WriteAttribute(Attribute e, DbWriteContext data)
     {
         using (OdDbAttributeDefinition dim = OdDbAttributeDefinition.createObject())
         {
@@ -527,7 +527,7 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WriteBar(Bar e, WriteContext data)
+    public static void WriteBar(Bar e, DbWriteContext data)
     {
         WriteDatabase.WriteObject(e, e.Vertices, e.Triangles, data);
     }
@@ -536,7 +536,7 @@ internal sealed partial class EntityExporter
     /// Views are written either as a block reference or as a viewport, depending on the context
     /// setting.
     /// </summary>
-    public static void WriteView(View e, WriteContext data)
+    public static void WriteView(View e, DbWriteContext data)
     {
         if (data.ExportViewCamerasAsBlocks)
         {
@@ -630,7 +630,7 @@ internal sealed partial class EntityExporter
     /// rotation and translation go through transformBy, which accepts only scaled-orthogonal
     /// matrices.
     /// </summary>
-    public static void WriteBlockReference(BlockReference e, WriteContext data)
+    public static void WriteBlockReference(BlockReference e, DbWriteContext data)
     {
         // A clone, because its columns are divided below and the entity's own transformation must
         // not change.
@@ -695,7 +695,7 @@ internal sealed partial class EntityExporter
     /// ratio. For example, width factor 1 with scale X 2 and scale Y 1 gives a width factor of 2
     /// and an unchanged height.
     /// </summary>
-    private static void WriteBlockReferenceAttributes(BlockReference e, WriteContext data, OdDbBlockReference blkRef, Transformation parentTransform, double scaleFactorX, double scaleFactorY, double scaleFactorZ)
+    private static void WriteBlockReferenceAttributes(BlockReference e, DbWriteContext data, OdDbBlockReference blkRef, Transformation parentTransform, double scaleFactorX, double scaleFactorY, double scaleFactorZ)
     {
         if (e.Attributes.Count > 0)
         {
@@ -784,7 +784,7 @@ internal sealed partial class EntityExporter
     /// Writes a planar chain of two or more lines and arcs as a single lightweight polyline. Any
     /// other chain is written segment by segment through WriteEntity.
     /// </summary>
-    public static void WriteCompositeCurve(CompositeCurve e, WriteContext data, BackgroundWorker worker, DoWorkEventArgs e1)
+    public static void WriteCompositeCurve(CompositeCurve e, DbWriteContext data, BackgroundWorker worker, DoWorkEventArgs e1)
     {
         // The tolerance scales with the size. For example, a box diagonal of 1000 gives 1e-6.
         // Before regen the box is null and the absolute 1e-9 applies.
@@ -874,7 +874,7 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WriteDiametricDim(DiametricDim e, WriteContext data)
+    public static void WriteDiametricDim(DiametricDim e, DbWriteContext data)
     {
         using (OdDbDiametricDimension dim = OdDbDiametricDimension.createObject())
         {
@@ -904,12 +904,12 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WriteJoint(Joint e, WriteContext data)
+    public static void WriteJoint(Joint e, DbWriteContext data)
     {
         WriteDatabase.WriteObject(e, e.Vertices, e.Triangles, data);
     }
 
-    public static void WriteLinearDim(LinearDim e, WriteContext data)
+    public static void WriteLinearDim(LinearDim e, DbWriteContext data)
     {
         using (OdDbRotatedDimension dim = OdDbRotatedDimension.createObject())
         {
@@ -963,7 +963,7 @@ internal sealed partial class EntityExporter
         txtPosition = transform * e.DimLinePosition;
     }
 
-    public static void WriteOrdinateDim(OrdinateDim e, WriteContext data)
+    public static void WriteOrdinateDim(OrdinateDim e, DbWriteContext data)
     {
         using (OdDbOrdinateDimension dim = OdDbOrdinateDimension.createObject())
         {
@@ -1022,7 +1022,7 @@ internal sealed partial class EntityExporter
     /// Vertices are rotated into the leader plane's XY and then moved back by the entity matrix
     /// after the arrowhead is set.
     /// </summary>
-    public static void WriteLeader(Leader e, WriteContext data)
+    public static void WriteLeader(Leader e, DbWriteContext data)
     {
         using (OdDbLeader dwgLeader = OdDbLeader.createObject())
         {
@@ -1068,7 +1068,7 @@ internal sealed partial class EntityExporter
     /// A planar path becomes a lightweight polyline with normal and elevation. Otherwise a 3D
     /// polyline is written.
     /// </summary>
-    public static void WriteLinearPath(LinearPath e, WriteContext data)
+    public static void WriteLinearPath(LinearPath e, DbWriteContext data)
     {
         double tol = 1e-6;
 
@@ -1134,7 +1134,7 @@ internal sealed partial class EntityExporter
         throw new EyeshotException("Contour definition for linear path is not supported.");
     }
 
-    public static void WriteMultilineText(MultilineText e, WriteContext data)
+    public static void WriteMultilineText(MultilineText e, DbWriteContext data)
     {
         using (OdDbMText dwgMTxt = OdDbMText.createObject())
         {
@@ -1236,7 +1236,7 @@ internal sealed partial class EntityExporter
     /// Saves the image as a numbered PNG in the temp directory and references it by file name only,
     /// so the file must sit next to the drawing.
     /// </summary>
-    public static void WritePicture(Picture e, WriteContext data)
+    public static void WritePicture(Picture e, DbWriteContext data)
     {
         string tempImageFilePath = string.Concat(data.TempDirectory, data.TempFileCounter++, ".png");
         try
@@ -1312,7 +1312,7 @@ internal sealed partial class EntityExporter
     /// Writes the cloud as points inside a new block named "EYE_CLOUD&lt;n&gt;" and inserts that
     /// block once.
     /// </summary>
-    public static void WritePointCloud(PointCloud e, WriteContext data)
+    public static void WritePointCloud(PointCloud e, DbWriteContext data)
     {
         int nameIndex = 0;
         string blockName = "EYE_CLOUD"+nameIndex;
@@ -1398,7 +1398,7 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WriteQuad(Quad e, WriteContext data)
+    public static void WriteQuad(Quad e, DbWriteContext data)
     {
         using (OdDbFace dwgFace = OdDbFace.createObject())
         {
@@ -1416,7 +1416,7 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WriteRadialDim(RadialDim e, WriteContext data)
+    public static void WriteRadialDim(RadialDim e, DbWriteContext data)
     {
         using (OdDbRadialDimension dim = OdDbRadialDimension.createObject())
         {
@@ -1471,12 +1471,12 @@ internal sealed partial class EntityExporter
         chordPnt = new Point3D(calculatedX, dist * Math.Sin(alpha));
     }
 
-    public static void WriteRegion(Region e, WriteContext data)
+    public static void WriteRegion(Region e, DbWriteContext data)
     {
         WriteDatabase.WriteObject(e, e.Vertices, e.Triangles, data);
     }
 
-    public static void WriteText(Text e, WriteContext data)
+    public static void WriteText(Text e, DbWriteContext data)
     {
         using (OdDbText dwgTxt = OdDbText.createObject())
         {
@@ -1508,7 +1508,7 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WriteTable(Table e, WriteContext data)
+    public static void WriteTable(Table e, DbWriteContext data)
     {
         using (OdDbTable dwgTable = OdDbTable.createObject())
         {
@@ -1559,7 +1559,7 @@ internal sealed partial class EntityExporter
         }
     }
 
-    public static void WriteTriangle(Triangle e, WriteContext data)
+    public static void WriteTriangle(Triangle e, DbWriteContext data)
     {
         using (OdDbFace dwgFace = OdDbFace.createObject())
         {
@@ -1581,7 +1581,7 @@ internal sealed partial class EntityExporter
     /// <summary>
     /// FEM meshes are turned into a plain mesh and sent back through the dispatcher.
     /// </summary>
-    public static void WriteFemMesh(FemMesh e, WriteContext data, System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs e1)
+    public static void WriteFemMesh(FemMesh e, DbWriteContext data, System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs e1)
     {
         Mesh mesh = e.ConvertToMesh(false);
         WriteEntity(mesh, data, worker, e1);
@@ -1591,7 +1591,7 @@ internal sealed partial class EntityExporter
     /// Writes a triangle mesh as a subdivision mesh at level 0. The face list holds 4 ints per
     /// triangle: the count 3 and then three vertex indices.
     /// </summary>
-    public static void WriteMesh(Mesh e, WriteContext data)
+    public static void WriteMesh(Mesh e, DbWriteContext data)
     {
         OdDbSubDMesh dwgMesh = OdDbSubDMesh.createObject();
         try
@@ -1694,7 +1694,7 @@ internal sealed partial class EntityExporter
     /// Control points are stored weighted (homogeneous), so X, Y and Z are divided by W to get
     /// Cartesian points.
     /// </summary>
-    public static void WriteSpline(Curve e, WriteContext data)
+    public static void WriteSpline(Curve e, DbWriteContext data)
     {
         using(OdDbSpline dwgSpline = OdDbSpline.createObject())
         {
@@ -1757,7 +1757,7 @@ internal sealed partial class EntityExporter
         return dif;
     }
 
-    public static void WriteBrepSurfaces(Brep e, WriteContext data, BackgroundWorker worker, DoWorkEventArgs e1)
+    public static void WriteBrepSurfaces(Brep e, DbWriteContext data, BackgroundWorker worker, DoWorkEventArgs e1)
     {
         foreach (Surface surface in e.ConvertToSurfaces(0.0))
         {
@@ -1769,7 +1769,7 @@ internal sealed partial class EntityExporter
     /// Without ACIS export the Brep goes out as a smooth mesh. With it, a 3D solid is written only
     /// when the builder returns a body.
     /// </summary>
-    public static void WriteBrep(Brep e, WriteContext data)
+    public static void WriteBrep(Brep e, DbWriteContext data)
     {
         if (!data.ExportAsAcisSolid)
         {
@@ -1792,7 +1792,7 @@ internal sealed partial class EntityExporter
     /// <summary>
     /// Creates an ACIS body from a Brep, or returns null.
     /// </summary>
-    private static OdRxObject CreateOdModeler(Brep e, WriteContext data)
+    private static OdRxObject CreateOdModeler(Brep e, DbWriteContext data)
     {
         OdBrepBuilder brep;
         uint complexId;
@@ -2283,7 +2283,7 @@ internal sealed partial class EntityExporter
         return null;
     }
 
-    public static void WriteSurface(Surface e, WriteContext data)
+    public static void WriteSurface(Surface e, DbWriteContext data)
     {
         if (!data.ExportAsAcisSolid)
         {
@@ -2487,7 +2487,7 @@ internal sealed partial class EntityExporter
     /// Loops are built in the hatch plane's XY coordinates, and the whole hatch is moved into place
     /// after it is appended.
     /// </summary>
-    public static void WriteHatch(HatchRegion e, WriteContext data)
+    public static void WriteHatch(HatchRegion e, DbWriteContext data)
     {
         using (OdDbHatch dwgHatch = OdDbHatch.createObject())
         {

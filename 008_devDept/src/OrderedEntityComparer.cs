@@ -8,6 +8,6 @@ internal sealed class OrderedEntityComparer : EntityComparerBase {
     public override int Compare(devDept.Eyeshot.Entities.Entity a, devDept.Eyeshot.Entities.Entity b) {
         System.Drawing.Color colorA = a.GetColor((devDept.Eyeshot.Entities.BlockReference)null, Layers, (devDept.Eyeshot.Document)null);
         System.Drawing.Color colorB = b.GetColor((devDept.Eyeshot.Entities.BlockReference)null, Layers, (devDept.Eyeshot.Document)null);
-        return CompareWithColors(a, b, colorA, colorB);
+        return CompareByDepth(a, b, colorA, colorB);
     }
 }

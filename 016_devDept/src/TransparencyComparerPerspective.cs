@@ -11,9 +11,9 @@ internal sealed class TransparencyComparerPerspective : EntityComparerBase
 
     public override int Compare(Entity ex, Entity ey)
     {
-        var xMarkup = Workspace.hmi(ex, cyw, cyx, null);
-        var yMarkup = Workspace.hmi(ey, cyw, cyx, null);
+        var xMarkup = Workspace.hmi(ex, Layers, Materials, null);
+        var yMarkup = Workspace.hmi(ey, Layers, Materials, null);
 
-        return cyy(ex, ey, xMarkup, yMarkup);
+        return CompareByDepth(ex, ey, xMarkup, yMarkup);
     }
 }

@@ -7,9 +7,9 @@ internal sealed class EntityComparer : EntityComparerBase
 
 	public override int Compare(devDept.Eyeshot.Entities.Entity A_0, devDept.Eyeshot.Entities.Entity A_1)
 	{
-		bool flag = devDept.Eyeshot.Environment.ahwb(A_0, null, tja, tjb, null);
-		bool flag2 = devDept.Eyeshot.Environment.ahwb(A_1, null, tja, tjb, null);
+		bool flag = devDept.Eyeshot.Environment.ahwb(A_0, null, Layers, Materials, null);
+		bool flag2 = devDept.Eyeshot.Environment.ahwb(A_1, null, Layers, Materials, null);
 		// Pass the two flags in the same order as the entities they were computed from.
-		return tjc(A_0, A_1, flag, flag2);
+		return CompareByDepth(A_0, A_1, flag, flag2);
 	}
 }

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using System.Globalization;
 using System.Reflection;
-using devDept.Eyeshot.CustomSettings;
 using System.Windows.Forms;
 
 namespace devDept.Eyeshot.Converters

@@ -4,7 +4,6 @@ using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Globalization;
 using System.Reflection;
-using devDept.Eyeshot.CustomSettings;
 using devDept.Graphics;
 
 namespace devDept.Eyeshot.Converters
