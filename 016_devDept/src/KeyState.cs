@@ -124,33 +124,33 @@ internal sealed class KeyState
         return !this.IsOutOfRange(key) && !this.IsDown(key);
     }
 
-    internal bool IsDown(devDept.Eyeshot.Control.modifierKeys mk)
+    internal bool IsDown(devDept.Eyeshot.modifierKeys mk)
     {
         switch (mk)
         {
-            case devDept.Eyeshot.Control.modifierKeys.None:
+            case devDept.Eyeshot.modifierKeys.None:
                 // None means no modifier is held. Unknown values count as down.
                 return !this.AreModifiersDown(System.Windows.Forms.Keys.Control) && !this.AreModifiersDown(System.Windows.Forms.Keys.Shift) && !this.AreModifiersDown(System.Windows.Forms.Keys.Alt);
-            case devDept.Eyeshot.Control.modifierKeys.Alt:
+            case devDept.Eyeshot.modifierKeys.Alt:
                 return this.AreModifiersDown(System.Windows.Forms.Keys.Alt);
-            case devDept.Eyeshot.Control.modifierKeys.Shift:
+            case devDept.Eyeshot.modifierKeys.Shift:
                 return this.AreModifiersDown(System.Windows.Forms.Keys.Shift);
-            case devDept.Eyeshot.Control.modifierKeys.Ctrl:
+            case devDept.Eyeshot.modifierKeys.Ctrl:
                 return this.AreModifiersDown(System.Windows.Forms.Keys.Control);
-            case devDept.Eyeshot.Control.modifierKeys.CtrlAlt:
+            case devDept.Eyeshot.modifierKeys.CtrlAlt:
                 return this.AreModifiersDown(System.Windows.Forms.Keys.Alt | System.Windows.Forms.Keys.Control);
-            case devDept.Eyeshot.Control.modifierKeys.CtrlShift:
+            case devDept.Eyeshot.modifierKeys.CtrlShift:
                 return this.AreModifiersDown(System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Control);
-            case devDept.Eyeshot.Control.modifierKeys.ShiftAlt:
+            case devDept.Eyeshot.modifierKeys.ShiftAlt:
                 return this.AreModifiersDown(System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Alt);
-            case devDept.Eyeshot.Control.modifierKeys.CtrlShiftAlt:
+            case devDept.Eyeshot.modifierKeys.CtrlShiftAlt:
                 return this.AreModifiersDown(System.Windows.Forms.Keys.Alt | System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Shift);
             default:
                 return true;
         }
     }
 
-    internal bool IsUp(devDept.Eyeshot.Control.modifierKeys mk)
+    internal bool IsUp(devDept.Eyeshot.modifierKeys mk)
     {
         return !this.IsDown(mk);
     }
