@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using devDept.Eyeshot;
 
 /// <summary>
 /// Samples each curve of the source shape, adding points until the polyline is fine enough for

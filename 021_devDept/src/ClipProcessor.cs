@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using devDept.Geometry;
 using devDept.Graphics;
+using devDept.Eyeshot;
 
 /// <summary>
 /// Gathers points and counts their hits against triangles in the context, registering each hit in

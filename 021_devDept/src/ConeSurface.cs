@@ -1,4 +1,5 @@
 using System;
+using devDept.Eyeshot;
 
 /// <summary>
 /// Cone-tipped cutter: Tolerance2 is the shaft radius, Clearance the height of the conical part,

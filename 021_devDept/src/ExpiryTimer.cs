@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
+using devDept.Eyeshot;
 
 /// <summary>
 /// Self-rearming one-shot timer. It rechecks the policy at most once a day. Once the policy's

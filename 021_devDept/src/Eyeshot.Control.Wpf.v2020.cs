@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using devDept.Eyeshot.Dicom;
 using static devDept.Eyeshot.Environment;
+using devDept.Eyeshot;
 
 #endregion
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using devDept.Eyeshot;
 
 /// <summary>
 /// Passes hit tests and drawing to child profiles, each shifted along Z by its own offset. The four

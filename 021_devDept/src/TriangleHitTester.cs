@@ -1,4 +1,5 @@
 using System;
+using devDept.Eyeshot;
 
 internal class TriangleHitTester : IDisposable {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]

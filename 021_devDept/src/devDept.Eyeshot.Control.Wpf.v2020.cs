@@ -1,4 +1,5 @@
 using System;
+using devDept.Eyeshot;
 
 internal sealed class SeriesBase : SceneNode {
     #region Fields

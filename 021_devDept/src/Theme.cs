@@ -7,10 +7,10 @@ using System.Threading;
 using System.Xml;
 
 /// <summary>
-/// Material description for graphical purpose.
+/// Colour scheme, icon and images of the licensing dialogs.
 /// </summary>
 [Serializable]
-internal sealed class Material : IFreezable, IXmlPersistable {
+internal sealed class Theme : IFreezable, IXmlPersistable {
     public static readonly Color DefaultColor = Color.FromArgb(55, 106, 162);
 
     /// <summary>
@@ -33,7 +33,7 @@ internal sealed class Material : IFreezable, IXmlPersistable {
     /// <summary>
     /// Constructor.
     /// </summary>
-    public Material() {
+    public Theme() {
         // Each child collection pushes itself onto the component stack and names its property
         // before forwarding, so listeners receive the path to the changed part.
         valueMap.AddChangeHandler(delegate(object sender, ChangeArgs args) {
@@ -52,7 +52,7 @@ internal sealed class Material : IFreezable, IXmlPersistable {
     /// <summary>
     /// Constructor.
     /// </summary>
-    public Material(Color color) : this() {
+    public Theme(Color color) : this() {
         SetColor(color, true);
     }
 
@@ -60,7 +60,7 @@ internal sealed class Material : IFreezable, IXmlPersistable {
     /// Copy constructor.
     /// </summary>
     /// <param name="o">Source object. Items collection is copied with shallow copy.</param>
-    public Material(Material o, Color color) : this() {
+    public Theme(Theme o, Color color) : this() {
         foreach (DictionaryEntry e in o.colorMap.GetItems()) {
             colorMap.GetItems().Add(e.Key, e.Value);
         }
