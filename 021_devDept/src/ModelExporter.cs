@@ -5,7 +5,7 @@ using System.Globalization;
 using System.IO;
 using devDept.Geometry;
 
-internal sealed class ModelExporter : ProgressReporter
+internal sealed class ModelExporter : LoaderBase
 {
 
 	#region Constructors

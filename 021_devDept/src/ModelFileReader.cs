@@ -9,7 +9,7 @@ using devDept.Geometry;
 /// Reads a fixed-column exchange file and builds one entity per directory record. Parameter records
 /// are then applied to the entities they point back to.
 /// </summary>
-internal sealed class ModelFileReader : ProgressReporter {
+internal sealed class ModelFileReader : LoaderBase {
  public linearUnitsType Units;
 
  public double ScaleFactor;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 
-internal sealed partial class ModelLoader : ProgressReporter
+internal sealed partial class ModelLoader : LoaderBase
 {
 	private List<string> headerLines;
 

@@ -8,7 +8,7 @@ using devDept.Geometry;
 /// Writes a header section, then every entity's definition followed by every entity's data,
 /// reporting progress after each entity.
 /// </summary>
-internal sealed class ReportWriter : ProgressReporter
+internal sealed class ReportWriter : LoaderBase
 {
     private TextWriter writer;
 
