@@ -122,7 +122,7 @@ internal sealed class ActivationState2
         modules = value;
     }
 
-    public bool IsDiagnosticMode()
+    public bool IsDiagnosticsEnabled()
     {
         return diagnosticMode;
     }
@@ -318,7 +318,7 @@ internal sealed class ActivationState2
         filter = value;
     }
 
-    public ActivationHandler GetHandler()
+    public ActivationHandler GetErrorReporter()
     {
         return handler;
     }

@@ -143,9 +143,9 @@ internal abstract class AttributedElement : LicenseComponent2, AttributeMap, ILi
 
 	protected bool InvokeHandler(LicenseSession session)
 	{
-		if (session.GetLicenseSettings().fvi() != null)
+		if (session.GetLicenseSettings().GetValidateCallback() != null)
 		{
-			return session.GetLicenseSettings().fvi().Invoke(this, session, ShouldHandle(session));
+			return session.GetLicenseSettings().GetValidateCallback().Invoke(this, session, ShouldHandle(session));
 		}
 		return ShouldHandle(session);
 	}

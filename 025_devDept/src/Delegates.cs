@@ -14,6 +14,11 @@ internal delegate bool ValidateCallback(ILicensed licensed, LicenseSession sessi
 
 internal delegate bool FilterPredicate(ActivationLicense license, LicenseSession session);
 
+/// <summary>
+/// Receives the session and its error report when a licence request fails.
+/// </summary>
+internal delegate void ActivationHandler(LicenseSession session, string report);
+
 internal delegate void ProgressChangedHandler(object sender, ResultEventArgs e);
 
 /// <summary>

@@ -11,7 +11,7 @@ using System.Threading;
 abstract class LicenseGuard : IDisposable {
     internal FemMode femMode;
     internal SessionState SessionState;
-    internal ConnectionPhase phase;
+    internal EditionCode phase;
     internal RuntimeContext context;
     internal ReportSink ReportSink;
     static readonly object watchLock = new object();
@@ -72,11 +72,11 @@ abstract class LicenseGuard : IDisposable {
 
     internal licenseType MapLicenseKind() {
         switch (phase) {
-            case ConnectionPhase.Pro:
+            case EditionCode.Pro:
                 return licenseType.Pro;
-            case ConnectionPhase.Ultimate:
+            case EditionCode.Ultimate:
                 return licenseType.Ultimate;
-            case ConnectionPhase.Fem:
+            case EditionCode.Fem:
                 return licenseType.Fem;
             default:
                 return licenseType.None;
