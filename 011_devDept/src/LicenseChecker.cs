@@ -64,7 +64,7 @@ internal sealed class LicenseChecker
 
 	private void StartDebuggerCheckTimer()
 	{
-		if (RuntimeHelper2.IsPlatformWindows())
+		if (PlatformInfo.IsWindows())
 		{
 			// Guarding on null keeps a second call from replacing, and so leaking, a running
 			// timer.
@@ -152,9 +152,9 @@ internal sealed class LicenseChecker
 	internal static double Scale;
 
 	internal bool isVerified;
-	internal RuntimeHelper2.LicenseRecord licenseRecord;
+	internal PlatformInfo.ActivationKind licenseRecord;
 
-	internal static readonly IntPtr currentProcessHandle = RuntimeHelper2.IsPlatformWindows() ? Process.GetCurrentProcess().Handle : IntPtr.Zero;
+	internal static readonly IntPtr currentProcessHandle = PlatformInfo.IsWindows() ? Process.GetCurrentProcess().Handle : IntPtr.Zero;
 	static readonly HttpClient httpClient = new HttpClient { Timeout = AppPaths.RetryInterval };
 
 	internal LicenseData settingsSource;

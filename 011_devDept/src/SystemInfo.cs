@@ -35,7 +35,7 @@ internal static class SystemInfo
 #pragma warning restore
             // The searchers are created only on Windows. On other platforms they stay null, and
             // QueryFirst and QueryAll return before touching them.
-            if (RuntimeHelper2.IsWindows())
+            if (PlatformInfo.IsWindows())
             {
                 operatingSystemSearcher = new ManagementObjectSearcher(StringResources.GetString(923194278));
                 biosSearcher = new ManagementObjectSearcher(StringResources.GetString(923194236));
@@ -641,7 +641,7 @@ internal static class SystemInfo
             {
                 // WindowsIdentity exists only on Windows, so other platforms get an empty string
                 // without calling it.
-                currentUserIdentity = RuntimeHelper2.IsWindows() ? WindowsIdentity.GetCurrent().Name : string.Empty;
+                currentUserIdentity = PlatformInfo.IsWindows() ? WindowsIdentity.GetCurrent().Name : string.Empty;
             }
             catch (Exception ex)
             {
@@ -748,7 +748,7 @@ internal static class SystemInfo
     {
         // The Windows check comes before touching the searcher, because off Windows the searcher
         // fields are null.
-        if (!RuntimeHelper2.IsWindows())
+        if (!PlatformInfo.IsWindows())
             return string.Empty;
 
         try
@@ -774,7 +774,7 @@ internal static class SystemInfo
     {
         var list = new List<string>();
 
-        if (!RuntimeHelper2.IsWindows())
+        if (!PlatformInfo.IsWindows())
             return list;
 
         try

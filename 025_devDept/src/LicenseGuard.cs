@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 
 abstract class LicenseGuard : IDisposable {
-    internal FemMode femMode;
+    internal BuildMode femMode;
     internal SessionState SessionState;
     internal EditionCode phase;
     internal RuntimeContext context;
@@ -63,7 +63,7 @@ abstract class LicenseGuard : IDisposable {
     }
 
     internal licenseType ResolveLicenseType() {
-        if (femMode == FemMode.Complete) {
+        if (femMode == BuildMode.Runtime) {
             return licenseType.Fem;
         } else {
             return MapLicenseKind();
@@ -84,7 +84,7 @@ abstract class LicenseGuard : IDisposable {
     }
 
     void StartDebuggerWatch() {
-        if (!PlatformInfo.abru()) {
+        if (!PlatformInfo.IsWindows()) {
             return;
         }
 

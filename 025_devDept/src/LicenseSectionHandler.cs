@@ -10,7 +10,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 	/// </summary>
 	public object Create(object parent, object configContext, XmlNode section)
 	{
-		if (PlatformInfo.abru())
+		if (PlatformInfo.IsWindows())
 		{
 			var options = !(parent is RequestOptions) ? new RequestOptions() : parent as RequestOptions;
 			if (section == null)
