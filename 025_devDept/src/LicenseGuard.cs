@@ -9,9 +9,9 @@ using System.Runtime.InteropServices;
 using System.Threading;
 
 abstract class LicenseGuard : IDisposable {
-    internal FemMode femMode;
+    internal BuildMode femMode;
     internal SessionState SessionState;
-    internal ConnectionPhase phase;
+    internal EditionCode phase;
     internal RuntimeContext context;
     internal ReportSink ReportSink;
     static readonly object watchLock = new object();
@@ -63,7 +63,7 @@ abstract class LicenseGuard : IDisposable {
     }
 
     internal licenseType ResolveLicenseType() {
-        if (femMode == FemMode.Complete) {
+        if (femMode == BuildMode.Runtime) {
             return licenseType.Fem;
         } else {
             return MapLicenseKind();
@@ -72,11 +72,11 @@ abstract class LicenseGuard : IDisposable {
 
     internal licenseType MapLicenseKind() {
         switch (phase) {
-            case ConnectionPhase.Pro:
+            case EditionCode.Pro:
                 return licenseType.Pro;
-            case ConnectionPhase.Ultimate:
+            case EditionCode.Ultimate:
                 return licenseType.Ultimate;
-            case ConnectionPhase.Fem:
+            case EditionCode.Fem:
                 return licenseType.Fem;
             default:
                 return licenseType.None;
@@ -84,7 +84,7 @@ abstract class LicenseGuard : IDisposable {
     }
 
     void StartDebuggerWatch() {
-        if (!PlatformInfo.abru()) {
+        if (!PlatformInfo.IsWindows()) {
             return;
         }
 
