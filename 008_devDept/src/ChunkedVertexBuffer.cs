@@ -14,21 +14,21 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
 
     #region Constructors
 
-    public ChunkedVertexBuffer(Session device, int maxVertices, int maxIndices)
+    public ChunkedVertexBuffer(SharpDX.Direct3D11.Device device, int maxVertices, int maxIndices)
     {
         vb = new List<List<float>>();
         ib = new List<List<int>>();
 
         // Create buffers resources
-        vertexBuffer = new List<D3DBuffer>(
-            new[] { D3DBuffer.CreateBuffer<float>(device, AccessMode.VertexBuffer, new float[maxVertices], 0, SamplingMode.Dynamic, BindingSet.Write, ResourceMiscFlags.None, 0) });
+        vertexBuffer = new List<SharpDX.Direct3D11.Buffer>(
+            new[] { SharpDX.Direct3D11.Buffer.Create<float>(device, SharpDX.Direct3D11.BindFlags.VertexBuffer, new float[maxVertices], 0, SharpDX.Direct3D11.ResourceUsage.Dynamic, SharpDX.Direct3D11.CpuAccessFlags.Write, SharpDX.Direct3D11.ResourceOptionFlags.None, 0) });
 
         // No index buffer is created when maxIndices is zero, so instances built this way must
         // only take the non-indexed Draw path.
         if (maxIndices > 0)
         {
-            indexBuffer = new List<D3DBuffer>(
-                new[] { D3DBuffer.CreateBuffer<int>(device, AccessMode.IndexBuffer, new int[maxIndices], 0, SamplingMode.Dynamic, BindingSet.Write, ResourceMiscFlags.None, 0) });
+            indexBuffer = new List<SharpDX.Direct3D11.Buffer>(
+                new[] { SharpDX.Direct3D11.Buffer.Create<int>(device, SharpDX.Direct3D11.BindFlags.IndexBuffer, new int[maxIndices], 0, SharpDX.Direct3D11.ResourceUsage.Dynamic, SharpDX.Direct3D11.CpuAccessFlags.Write, SharpDX.Direct3D11.ResourceOptionFlags.None, 0) });
         }
 
         this.maxVertices = maxVertices;
@@ -39,7 +39,7 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
         // Adds one entry with a single zero-count chunk so vertexBufferData is not empty after
         // construction and Draw does not return early.
         var meshVertexInfo = new devDept.Graphics.vertexBufferData();
-        meshVertexInfo.SetVertexBuffer(NativeBounds.Undefined);
+        meshVertexInfo.SetVertexBuffer(SharpDX.Direct3D.PrimitiveTopology.Undefined);
         meshVertexInfo.nElementsPerChunk.Add(0);
         vertexBufferData.Add(meshVertexInfo);
     }
@@ -47,7 +47,7 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
     /// <summary>
     /// Capacity equals the given array lengths. A null ib gives a buffer with no index storage.
     /// </summary>
-    public ChunkedVertexBuffer(Session device, float[] vb, int[] ib, NativeBounds pt, int dim) : this(device, vb.Length, ib != null ? ib.Length : 0)
+    public ChunkedVertexBuffer(SharpDX.Direct3D11.Device device, float[] vb, int[] ib, SharpDX.Direct3D.PrimitiveTopology pt, int dim) : this(device, vb.Length, ib != null ? ib.Length : 0)
     {
         Update(vb, 0, vb.Length, dim, ib, 0, ib != null ? ib.Length : 0, pt);
     }
@@ -66,27 +66,27 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
 
     #region Methods
 
-    public void SetPoints2D(IList<Point2D> vb, NativeBounds primitiveType, int verticesPerChunk)
+    public void SetPoints2D(IList<Point2D> vb, SharpDX.Direct3D.PrimitiveTopology primitiveType, int verticesPerChunk)
     {
         Update(DXUtils.Vectorize(vb), primitiveType, verticesPerChunk);
     }
 
-    public void SetPoints3D(IList<Point3D> vb, NativeBounds primitiveType, int verticesPerChunk)
+    public void SetPoints3D(IList<Point3D> vb, SharpDX.Direct3D.PrimitiveTopology primitiveType, int verticesPerChunk)
     {
         Update(DXUtils.Vectorize(vb), primitiveType, verticesPerChunk);
     }
 
-    public void SetPointsRgb(IList<PointRGB> vb, NativeBounds primitiveType, int verticesPerChunk)
+    public void SetPointsRgb(IList<PointRGB> vb, SharpDX.Direct3D.PrimitiveTopology primitiveType, int verticesPerChunk)
     {
         Update(DXUtils.Vectorize(vb), primitiveType, verticesPerChunk);
     }
 
-    public void Update(float[] vb, int startVertex, int length, NativeBounds primitiveType, int verticesPerChunk)
+    public void Update(float[] vb, int startVertex, int length, SharpDX.Direct3D.PrimitiveTopology primitiveType, int verticesPerChunk)
     {
         Update(vb, startVertex, length, verticesPerChunk, null, 0, 0, primitiveType);
     }
 
-    public void Update(float[] vb, NativeBounds primitiveType, int verticesPerChunk)
+    public void Update(float[] vb, SharpDX.Direct3D.PrimitiveTopology primitiveType, int verticesPerChunk)
     {
         Update(vb, 0, vb.Length, verticesPerChunk, null, 0, 0, primitiveType);
     }
@@ -103,7 +103,7 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
             Update(this.vb[0].ToArray(), 0, this.vb[0].Count, this.dim, null, 0, 0, this.vertexBufferData[0].GetVertexBuffer());
     }
 
-    public void Update(float[] vb, int startVertex, int length, int verticesPerChunk, int[] ib, int startIndex, int indexCount, NativeBounds primitiveType)
+    public void Update(float[] vb, int startVertex, int length, int verticesPerChunk, int[] ib, int startIndex, int indexCount, SharpDX.Direct3D.PrimitiveTopology primitiveType)
     {
         // A zero chunk size returns before clearing anything, so the previous data stays in place.
         if (verticesPerChunk == 0)
@@ -165,9 +165,9 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
 
         var vbInfo = vertexBufferData[chunk];
 
-        d3dImContext.GetInputAssembler().SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer[0], GetStride(), 0));
+        d3dImContext.GetInputAssembler().SetVertexBuffers(0, new SharpDX.Direct3D11.VertexBufferBinding(vertexBuffer[0], GetStride(), 0));
 
-        BufferView mappedResource;
+        SharpDX.DataStream mappedResource;
 
         // A non-negative startIndex marks an indexed entry. A negative one means the entry draws
         // chunks firstChunk through lastChunk without indices.
@@ -180,16 +180,16 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
             }
 
             // Copy vertices to vertex buffer
-            d3dImContext.MapSubresource(vertexBuffer[0], MapMode.WriteDiscard, MapFlags.None, out mappedResource);
+            d3dImContext.MapSubresource(vertexBuffer[0], SharpDX.Direct3D11.MapMode.WriteDiscard, SharpDX.Direct3D11.MapFlags.None, out mappedResource);
             mappedResource.WriteRange<float>(vb[0].ToArray(), vbInfo.startVertex, vb[0].Count);        // Use startVertex as offset for writing
             d3dImContext.UnmapSubresource(vertexBuffer[0], 0);
 
             // copy indices to index buffer
-            d3dImContext.MapSubresource(indexBuffer[0], MapMode.WriteDiscard, MapFlags.None, out mappedResource);
+            d3dImContext.MapSubresource(indexBuffer[0], SharpDX.Direct3D11.MapMode.WriteDiscard, SharpDX.Direct3D11.MapFlags.None, out mappedResource);
             mappedResource.WriteRange<int>(ib[0].ToArray(), vbInfo.startIndex, ib[0].Count);       // use startIndex as offset for writing
             d3dImContext.UnmapSubresource(indexBuffer[0], 0);
 
-            d3dImContext.GetInputAssembler().SetIndexBuffer(indexBuffer[0], BlockHeader.R32_UInt, 0);
+            d3dImContext.GetInputAssembler().SetIndexBuffer(indexBuffer[0], SharpDX.DXGI.Format.R32_UInt, 0);
 
 
             d3dImContext.DrawIndexed(vbInfo.nElementsPerChunk[0], vbInfo.startIndex, vbInfo.startVertex);
@@ -202,7 +202,7 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
             for (int i = vbInfo.firstChunk; i <= vbInfo.lastChunk; i++)
             {
                 // Copy vertices to vertex buffer
-                d3dImContext.MapSubresource(vertexBuffer[0], MapMode.WriteDiscard, MapFlags.None, out mappedResource);
+                d3dImContext.MapSubresource(vertexBuffer[0], SharpDX.Direct3D11.MapMode.WriteDiscard, SharpDX.Direct3D11.MapFlags.None, out mappedResource);
                 mappedResource.WriteRange<float>(vb[i].ToArray(), i == 0 ? vbInfo.startVertex : 0, vb[i].Count);      // Use startVertex as offset for writing
                 d3dImContext.UnmapSubresource(vertexBuffer[0], 0);
 

@@ -49,16 +49,16 @@ internal static class GeometryConverter {
 	}
 }
 internal sealed class RenderHost2 {
-	public readonly ComDocument Session;
-	public readonly ComObjectHandle Buffers;
+	public readonly SharpDX.Direct3D11.Texture2D Session;
+	public readonly SharpDX.Direct3D11.RenderTargetView Buffers;
 	internal RendererCore Renderer;
 	internal HostState State;
 	/// <summary>
 	/// Buffers is built from Session, so Session has to be created first.
 	/// </summary>
-	internal RenderHost2(Session session, PipelineConfig config) {
-		Session = new ComDocument(session, config);
-		Buffers = new ComObjectHandle(session, (Key2)Session);
+	internal RenderHost2(SharpDX.Direct3D11.Device session, SharpDX.Direct3D11.Texture2DDescription config) {
+		Session = new SharpDX.Direct3D11.Texture2D(session, config);
+		Buffers = new SharpDX.Direct3D11.RenderTargetView(session, (SharpDX.Direct3D11.Resource)Session);
 		RendererSettings settings = new RendererSettings();
 		settings.Mode = RenderMode.Default;
 		Renderer = new RendererCore(session, settings);

@@ -2,12 +2,12 @@ using devDept.Graphics;
 
 internal sealed class RenderBatch : ChunkedVertexBuffer
 {
-    public RenderBatch(Session vertexProperties, int offsetInVertexBuffer, int offsetInIndexBuffer) : base(vertexProperties, offsetInVertexBuffer, offsetInIndexBuffer)
+    public RenderBatch(SharpDX.Direct3D11.Device vertexProperties, int offsetInVertexBuffer, int offsetInIndexBuffer) : base(vertexProperties, offsetInVertexBuffer, offsetInIndexBuffer)
     {
 
     }
 
-    public RenderBatch(Session vertexProperties, float[] coordinates, int[] indexes, NativeBounds primitivesType, int colorOffset) : base(vertexProperties, coordinates, indexes, primitivesType, colorOffset)
+    public RenderBatch(SharpDX.Direct3D11.Device vertexProperties, float[] coordinates, int[] indexes, SharpDX.Direct3D.PrimitiveTopology primitivesType, int colorOffset) : base(vertexProperties, coordinates, indexes, primitivesType, colorOffset)
     {
 
     }

@@ -20,16 +20,16 @@ internal sealed class RenderHost : IDisposable
     internal TextFactory renderer;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal Session context;
+    internal SharpDX.Direct3D11.Device context;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private Stopwatch frameTimer;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private ckz renderBuffer;
+    private SharpDX.Direct3D11.DeviceContext renderBuffer;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private ComDocument renderBufferTarget;
+    private SharpDX.Direct3D11.Texture2D renderBufferTarget;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly List<RenderHost.PendingSurface> pendingSurfaces = new List<RenderHost.PendingSurface>();
@@ -43,7 +43,7 @@ internal sealed class RenderHost : IDisposable
     [DllImport("user32.dll", EntryPoint = "GetDesktopWindow")]
     private static extern IntPtr GetDesktopWindow();
 
-    public RenderHost(Session driver, ckz renderBuffer, ComDocument renderBufferTarget)
+    public RenderHost(SharpDX.Direct3D11.Device driver, SharpDX.Direct3D11.DeviceContext renderBuffer, SharpDX.Direct3D11.Texture2D renderBufferTarget)
     {
         if (driver == null)
         {
@@ -153,7 +153,7 @@ internal sealed class RenderHost : IDisposable
             this.height = height;
         }
 
-        public void Present(Session session, ckz device, ComDocument renderTarget, IntPtr sharedHandle)
+        public void Present(SharpDX.Direct3D11.Device session, SharpDX.Direct3D11.DeviceContext device, SharpDX.Direct3D11.Texture2D renderTarget, IntPtr sharedHandle)
         {
             device.adyb(target.aeva, 0, renderTarget, 0, target.aeva.GetData().luu);
             session.ajbd().adzh(target.aevc);

@@ -16,7 +16,7 @@ internal sealed class ShaderResourceProgram<T0, T1> : EffectBase<T0, T1> where T
     /// <summary>
     /// Only stores the settings. Shader resources are loaded when Compile runs.
     /// </summary>
-    public ShaderResourceProgram(Session device, FeatureLevel featureLevel, string shaderFile, IntPoint bindingInfo, bool processGeometryShader = true) : base(device)
+    public ShaderResourceProgram(SharpDX.Direct3D11.Device device, FeatureLevel featureLevel, string shaderFile, IntPoint bindingInfo, bool processGeometryShader = true) : base(device)
     {
         vertexShaderExtension = ResourceStrings.GetString(984977345);
         geometryShaderExtension = ResourceStrings.GetString(984977399);
@@ -25,9 +25,9 @@ internal sealed class ShaderResourceProgram<T0, T1> : EffectBase<T0, T1> where T
         this.processGeometryShader = processGeometryShader;
     }
 
-    private NativeComObject3 VertexShader { get; set; }
+    private SharpDX.Direct3D11.GeometryShader VertexShader { get; set; }
 
-    private NativeComObject3 GeometryShader { get; set; }
+    private SharpDX.Direct3D11.GeometryShader GeometryShader { get; set; }
 
     public IntPoint GetBindingInfo()
     {
@@ -48,7 +48,7 @@ internal sealed class ShaderResourceProgram<T0, T1> : EffectBase<T0, T1> where T
         primaryBytecode = ShaderBytecode.FromStream(ResourceAssembly.GetManifestResourceStream(ResourceStrings.GetString(984977310) + shaderFile + vertexShaderExtension));
 
         var d3dDevice = ((D3DRenderContext)context).D3dDevice;
-        VertexShader = new NativeComObject3(d3dDevice, (byte[])primaryBytecode, (ClassLinkage)null);
+        VertexShader = new SharpDX.Direct3D11.GeometryShader(d3dDevice, (byte[])primaryBytecode, (ClassLinkage)null);
         // Geometry shader failures are swallowed. Compile still returns true and GeometryShader
         // stays null, so BindShader with subdivision then passes null.
         try
@@ -56,7 +56,7 @@ internal sealed class ShaderResourceProgram<T0, T1> : EffectBase<T0, T1> where T
             if (processGeometryShader)
             {
                 secondaryBytecode = ShaderBytecode.FromStream(ResourceAssembly.GetManifestResourceStream(ResourceStrings.GetString(984977310) + shaderFile + geometryShaderExtension));
-                GeometryShader = new NativeComObject3(d3dDevice, (byte[])secondaryBytecode, (ClassLinkage)null);
+                GeometryShader = new SharpDX.Direct3D11.GeometryShader(d3dDevice, (byte[])secondaryBytecode, (ClassLinkage)null);
             }
         }
         catch (Exception)

@@ -11,7 +11,7 @@ namespace devDept.Graphics
 	public class D3DRenderContextWPF : D3DRenderContext
 	{
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		internal ComDocument sharedBackBuffer;
+		internal SharpDX.Direct3D11.Texture2D sharedBackBuffer;
 		public D3DWPFImageSource wpfImageSource;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		internal RenderHost2 currentSurface;
@@ -26,7 +26,7 @@ namespace devDept.Graphics
 		{
 		}
 
-		internal override ComDocument GetCurrentSurface() { return windowsRTView.Session; }
+		internal override SharpDX.Direct3D11.Texture2D GetCurrentSurface() { return windowsRTView.Session; }
 
 		public override bool InitProgDrawCompositing()
 		{
@@ -55,7 +55,7 @@ namespace devDept.Graphics
 			}
 		}
 
-		private protected override void InitializeRenderSurface(NativeCollection2 collection)
+		private protected override void InitializeRenderSurface(SharpDX.DXGI.Adapter collection)
 		{
 			base.InitializeRenderSurface(collection);
 
@@ -69,9 +69,9 @@ namespace devDept.Graphics
 
 				renderHost = new RenderHost(dev, Context, sharedBackBuffer);
 
-				PipelineConfig surfDesc = sharedBackBuffer.GetData();
+				SharpDX.Direct3D11.Texture2DDescription surfDesc = sharedBackBuffer.Description;
 				log.Trace(ControlData.InstanceId, string.Format(ResourceStrings.GetString(984980612),
-					surfDesc.Format, surfDesc.BindFlags, surfDesc.MiscFlags));
+					surfDesc.Format, surfDesc.BindFlags, surfDesc.OptionFlags));
 
 				wpfImageSource = new D3DWPFImageSource(this);
 			}
@@ -94,14 +94,14 @@ namespace devDept.Graphics
 		/// backBufferTexture gets the render target view that selection draws into, and
 		/// sharedBackBuffer is handed to the image source.
 		/// </summary>
-		private protected override void CreateBackBuffers(PipelineConfig desc)
+		private protected override void CreateBackBuffers(SharpDX.Direct3D11.Texture2DDescription desc)
 		{
-			desc.MiscFlags = ResourceMiscFlags.Shared;
-			backBufferTexture = new ComDocument(dev, desc);
-			backBufferView = new ComObjectHandle(dev, backBufferTexture);
+			desc.OptionFlags = SharpDX.Direct3D11.ResourceOptionFlags.Shared;
+			backBufferTexture = new SharpDX.Direct3D11.Texture2D(dev, desc);
+			backBufferView = new SharpDX.Direct3D11.RenderTargetView(dev, backBufferTexture);
 
-			desc.MiscFlags = ResourceMiscFlags.Shared;
-			sharedBackBuffer = new ComDocument(dev, desc);
+			desc.OptionFlags = SharpDX.Direct3D11.ResourceOptionFlags.Shared;
+			sharedBackBuffer = new SharpDX.Direct3D11.Texture2D(dev, desc);
 		}
 
 		protected override void InitResourceBuffers(Size size)
@@ -116,29 +116,29 @@ namespace devDept.Graphics
 			}
 		}
 
-		internal override PipelineConfig CreateRenderTargetDescription(int width, int height)
+		internal override SharpDX.Direct3D11.Texture2DDescription CreateRenderTargetDescription(int width, int height)
 		{
-			sampleDescription = GetSampleDescription(BlockHeader.B8G8R8A8_UNorm);
+			sampleDescription = GetSampleDescription(SharpDX.DXGI.Format.B8G8R8A8_UNorm);
 
-			var texDesc = new PipelineConfig
+			var texDesc = new SharpDX.Direct3D11.Texture2DDescription
 			{
-				BindFlags = AccessMode.RenderTarget,
-				Format = BlockHeader.B8G8R8A8_UNorm,
-				VertexCount = width,
-				IndexCount = height,
-				InstanceCount = 1,
-				SampleDesc = sampleDescription,
-				Usage = SamplingMode.Default,
-				MiscFlags = ResourceMiscFlags.None,
-				CpuAccess = BindingSet.None,
-				BaseOffset = 1
+				BindFlags = SharpDX.Direct3D11.BindFlags.RenderTarget,
+				Format = SharpDX.DXGI.Format.B8G8R8A8_UNorm,
+				Width = width,
+				Height = height,
+				MipLevels = 1,
+				SampleDescription = sampleDescription,
+				Usage = SharpDX.Direct3D11.ResourceUsage.Default,
+				OptionFlags = SharpDX.Direct3D11.ResourceOptionFlags.None,
+				CpuAccessFlags = SharpDX.Direct3D11.CpuAccessFlags.None,
+				ArraySize = 1
 			};
 
 			// A multisampled texture gets no shader-resource binding at feature level 9_3 or
 			// below.
 			if (featureLevel > FeatureLevel.Level_9_3 || sampleDescription.Count == 1)
 			{
-				texDesc.BindFlags |= AccessMode.ShaderResource;
+				texDesc.BindFlags |= SharpDX.Direct3D11.BindFlags.ShaderResource;
 			}
 
 			return texDesc;

@@ -69,28 +69,28 @@ namespace devDept.Graphics
 		/// Creates a single-level, single-slice texture from the caller's description. No shader
 		/// resource view is created here.
 		/// </summary>
-		internal void InitFromDescription(RenderContextBase renderContext, Size size, BindingSet cpuAccess, SamplingMode usage, BlockHeader format, AccessMode bindFlags, SampleDescription sampleDesc)
+		internal void InitFromDescription(RenderContextBase renderContext, Size size, SharpDX.Direct3D11.CpuAccessFlags cpuAccess, SharpDX.Direct3D11.ResourceUsage usage, SharpDX.DXGI.Format format, SharpDX.Direct3D11.BindFlags bindFlags, SharpDX.DXGI.SampleDescription sampleDesc)
 		{
 			D3DRenderContext context = (D3DRenderContext)renderContext;
-			Session dev = context.dev;
+			SharpDX.Direct3D11.Device dev = context.dev;
 
 			CheckTextureSize(context, new Size(size.Width, size.Height));
 
-			PipelineConfig texDesc = new PipelineConfig
+			SharpDX.Direct3D11.Texture2DDescription texDesc = new SharpDX.Direct3D11.Texture2DDescription
 			{
-				VertexCount = size.Width,
-				IndexCount = size.Height,
-				BaseOffset = 1,
-				InstanceCount = 1,
+				Width = size.Width,
+				Height = size.Height,
+				ArraySize = 1,
+				MipLevels = 1,
 				Format = format,
 				Usage = usage,
-				MiscFlags = ResourceMiscFlags.None,
-				CpuAccess = cpuAccess,
-				SampleDesc = sampleDesc,
+				OptionFlags = SharpDX.Direct3D11.ResourceOptionFlags.None,
+				CpuAccessFlags = cpuAccess,
+				SampleDescription = sampleDesc,
 				BindFlags = bindFlags
 			};
 
-			texture = new ComDocument(dev, texDesc);
+			texture = new SharpDX.Direct3D11.Texture2D(dev, texDesc);
 
 			this.Size = size;
 		}
@@ -98,7 +98,7 @@ namespace devDept.Graphics
 		void Initialize(RenderContextBase renderContext, Bitmap bitmap, Size size, FilterMode filterMode, bool anisotropicFiltering, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
 		{
 			D3DRenderContext context = (D3DRenderContext)renderContext;
-			Session dev = context.dev; 
+			SharpDX.Direct3D11.Device dev = context.dev; 
 
 			// A texture that is being reloaded releases its old resources first.
 			if (texture != null)
@@ -119,12 +119,12 @@ namespace devDept.Graphics
 				PixelFormat.Format32bppArgb);
 
 			int mipLevels = 1;
-			AccessMode bindFlags = AccessMode.ShaderResource;
-			ResourceMiscFlags optionFlag = ResourceMiscFlags.None;
+			SharpDX.Direct3D11.BindFlags bindFlags = SharpDX.Direct3D11.BindFlags.ShaderResource;
+			SharpDX.Direct3D11.ResourceOptionFlags optionFlag = SharpDX.Direct3D11.ResourceOptionFlags.None;
 
 			// create our texture from the Bitmap..
-			MappedRegion[] initialData = null;
-			SamplingMode txUsage = SamplingMode.Default;
+			SharpDX.DataBox[] initialData = null;
+			SharpDX.Direct3D11.ResourceUsage txUsage = SharpDX.Direct3D11.ResourceUsage.Default;
 
 			MipMapping = false;
 
@@ -138,35 +138,35 @@ namespace devDept.Graphics
 					// GenerateMips needs RenderTarget binding and the GenerateMipMaps flag. No
 					// initial data is passed in this case, so level 0 is uploaded after creation.
 					mipLevels = 0;
-					bindFlags |= AccessMode.RenderTarget;
-					optionFlag |= ResourceMiscFlags.GenerateMipMaps;
+					bindFlags |= SharpDX.Direct3D11.BindFlags.RenderTarget;
+					optionFlag |= SharpDX.Direct3D11.ResourceOptionFlags.GenerateMipMaps;
 
 					MipMapping = true;
 					break;
 				default:
 					//non mipmaps
-					initialData = new MappedRegion[]{
-						new MappedRegion(data.Scan0, data.Stride, 0),
+					initialData = new SharpDX.DataBox[]{
+						new SharpDX.DataBox(data.Scan0, data.Stride, 0),
 					};
 					break;
 			}
 
 			CheckTextureSize(context, size);
 
-			PipelineConfig texDesc = new PipelineConfig
+			SharpDX.Direct3D11.Texture2DDescription texDesc = new SharpDX.Direct3D11.Texture2DDescription
 			{
-				VertexCount = size.Width,
-				IndexCount = size.Height,
-				BaseOffset = 1,
-				InstanceCount = mipLevels,
-				Format = BlockHeader.B8G8R8A8_UNorm,
+				Width = size.Width,
+				Height = size.Height,
+				ArraySize = 1,
+				MipLevels = mipLevels,
+				Format = SharpDX.DXGI.Format.B8G8R8A8_UNorm,
 				Usage = txUsage,
-				SampleDesc = new SampleDescription(1, 0),
+				SampleDescription = new SharpDX.DXGI.SampleDescription(1, 0),
 				BindFlags = bindFlags,
-				MiscFlags = optionFlag
+				OptionFlags = optionFlag
 			};
 
-			texture = new ComDocument(dev, texDesc, initialData);
+			texture = new SharpDX.Direct3D11.Texture2D(dev, texDesc, initialData);
 			shaderResourceView = new ComObjectBase2(dev, texture);
 
 			// Level 0 goes through a separate buffer of height times stride bytes, e.g. 64 rows of
@@ -176,7 +176,7 @@ namespace devDept.Graphics
 				//mipmaps
 				BufferView stream = new BufferView(size.Height * data.Stride, true, true);
 				stream.WriteRange(data.Scan0, stream.Length);
-				var mipDataBox = new MappedRegion(stream.GetDataPointer(), data.Stride, 1);
+				var mipDataBox = new SharpDX.DataBox(stream.GetDataPointer(), data.Stride, 1);
 				context.Context.UpdateSubresource(mipDataBox, texture, 0);
 				stream.Dispose();
 				((D3DRenderContext)renderContext).Context.GenerateMips(shaderResourceView);
@@ -208,76 +208,76 @@ namespace devDept.Graphics
 
 			//NOTE: Do not clear state here, or you lose the whole rendering
 
-			PipelineConfig texDesc = ctx.backBufferDesc;
+			SharpDX.Direct3D11.Texture2DDescription texDesc = ctx.backBufferDesc;
 			// Starts from the back buffer description, so any field not set below is inherited
 			// from it.
-			texDesc.VertexCount = width;
-			texDesc.IndexCount = height;
+			texDesc.Width = width;
+			texDesc.Height = height;
 
-			texDesc.MiscFlags = ResourceMiscFlags.None;
+			texDesc.OptionFlags = SharpDX.Direct3D11.ResourceOptionFlags.None;
 
 			MipMapping = false;
 
 			// Only a linearMipmapLinear minification filter gets a mip chain.
 			if (minFilter == textureFilteringFunctionType.linearMipmapLinear)
 			{
-				texDesc.InstanceCount = 0;
-				texDesc.MiscFlags = ResourceMiscFlags.GenerateMipMaps;
+				texDesc.MipLevels = 0;
+				texDesc.OptionFlags = SharpDX.Direct3D11.ResourceOptionFlags.GenerateMipMaps;
 				MipMapping = true;
 			}
 
 			if (renderTarget)
 			{
-				texDesc.BindFlags = AccessMode.ShaderResource | AccessMode.RenderTarget;
+				texDesc.BindFlags = SharpDX.Direct3D11.BindFlags.ShaderResource | SharpDX.Direct3D11.BindFlags.RenderTarget;
 
 				// Render targets follow the context's BGRA support. Other textures are dynamic and
 				// written by the CPU.
 				if (ctx.IsBgraSupported())
 				{
-					texDesc.Format = BlockHeader.B8G8R8A8_UNorm;
+					texDesc.Format = SharpDX.DXGI.Format.B8G8R8A8_UNorm;
 				}
 				else
 				{
-					texDesc.Format = BlockHeader.R8G8B8A8_UNorm;
+					texDesc.Format = SharpDX.DXGI.Format.R8G8B8A8_UNorm;
 				}
 
 				if (minFilter != textureFilteringFunctionType.linearMipmapLinear)
 				{
-					texDesc.InstanceCount = 1;
+					texDesc.MipLevels = 1;
 				}
 
-				texDesc.Usage = SamplingMode.Default;
+				texDesc.Usage = SharpDX.Direct3D11.ResourceUsage.Default;
 
-				texDesc.CpuAccess = BindingSet.None;
+				texDesc.CpuAccessFlags = SharpDX.Direct3D11.CpuAccessFlags.None;
 
-				texDesc.BaseOffset = 1;
+				texDesc.ArraySize = 1;
 			}
 			else
 			{
-				texDesc.CpuAccess = BindingSet.Write;
-				texDesc.Usage = SamplingMode.Dynamic;
-				texDesc.BindFlags = AccessMode.ShaderResource;
+				texDesc.CpuAccessFlags = SharpDX.Direct3D11.CpuAccessFlags.Write;
+				texDesc.Usage = SharpDX.Direct3D11.ResourceUsage.Dynamic;
+				texDesc.BindFlags = SharpDX.Direct3D11.BindFlags.ShaderResource;
 			}
 
 			// Multisampling is used only when requested and above feature level 9_3.
 			if (ctx.featureLevel > FeatureLevel.Level_9_3 && multisample)
 			{
-				texDesc.SampleDesc = ctx.sampleDescription;
+				texDesc.SampleDescription = ctx.sampleDescription;
 			}
 			else
 			{
-				texDesc.SampleDesc = new SampleDescription(1, 0);
+				texDesc.SampleDescription = new SharpDX.DXGI.SampleDescription(1, 0);
 			}
 
 			// A multisampled texture is limited to one level, overriding a mip request.
-			if (texDesc.SampleDesc.Count > 1)
+			if (texDesc.SampleDescription.Count > 1)
 			{
-				texDesc.InstanceCount = 1;
+				texDesc.MipLevels = 1;
 			}
 
-			CheckTextureSize(ctx, new System.Drawing.Size(texDesc.VertexCount, texDesc.IndexCount));
+			CheckTextureSize(ctx, new System.Drawing.Size(texDesc.Width, texDesc.Height));
 
-			texture = new ComDocument(ctx.dev, texDesc);
+			texture = new SharpDX.Direct3D11.Texture2D(ctx.dev, texDesc);
 			shaderResourceView = new ComObjectBase2(ctx.dev, texture);
 
 			textureIndex = ((D3DRenderContext)context).CreateSamplerState(MapFilterMode(minFilter, magFilter), repeatS, repeatT, ctx.dev, 16f);
@@ -287,7 +287,7 @@ namespace devDept.Graphics
 			if (renderTarget)
 			{
 				// Only render targets get a render target view.
-				textureView = new ComObjectHandle(ctx.dev, texture);
+				textureView = new SharpDX.Direct3D11.RenderTargetView(ctx.dev, texture);
 			}
 		}
 
@@ -325,7 +325,7 @@ namespace devDept.Graphics
 		/// <returns>the depth buffer values</returns>
 		public short[] ReadDepths(System.Drawing.Rectangle rect)
 		{
-			return ReadDepths(rect, (ComDocument)texture);
+			return ReadDepths(rect, (SharpDX.Direct3D11.Texture2D)texture);
 		}
 
 		public void Load(RenderContextBase renderContext, Bitmap bmp)

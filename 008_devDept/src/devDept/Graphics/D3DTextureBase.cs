@@ -11,7 +11,7 @@ namespace devDept.Graphics
 	{
 		[System.CLSCompliant(false)]
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		internal Key2 texture;
+		internal SharpDX.Direct3D11.Resource texture;
 		[System.CLSCompliant(false)]
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		internal ComObjectBase2 shaderResourceView;

@@ -9,7 +9,7 @@ namespace devDept.Graphics
 		/// Hidden from the debugger view and reached only through the internal get and set methods.
 		/// </summary>
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		NativeBounds vertexBuffer;
+		SharpDX.Direct3D.PrimitiveTopology vertexBuffer;
 
 		public int startVertex;
 		public List<int> nElementsPerChunk = new List<int>();
@@ -24,12 +24,12 @@ namespace devDept.Graphics
 		{
 		}
 
-		internal NativeBounds GetVertexBuffer()
+		internal SharpDX.Direct3D.PrimitiveTopology GetVertexBuffer()
 		{
 			return vertexBuffer;
 		}
 
-		internal void SetVertexBuffer(NativeBounds value)
+		internal void SetVertexBuffer(SharpDX.Direct3D.PrimitiveTopology value)
 		{
 			this.vertexBuffer = value;
 		}
