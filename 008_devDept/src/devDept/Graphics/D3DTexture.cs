@@ -14,7 +14,7 @@ namespace devDept.Graphics
 	{
 		[System.CLSCompliant(false)]
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		internal ComObjectHandle textureView;
+		internal SharpDX.Direct3D11.RenderTargetView textureView;
 
 		protected D3DTexture()
 		{
@@ -53,7 +53,7 @@ namespace devDept.Graphics
 						ImageLockMode.ReadOnly,
 						PixelFormat.Format32bppArgb);
 
-				((D3DRenderContext)renderContext).Context.UpdateSubresource(texture, 0, new Box3D(xOffset, yOffset, 0, x1, y1, 1), data.Scan0, data.Stride, 0);
+				((D3DRenderContext)renderContext).Context.UpdateSubresource(texture, 0, new SharpDX.Direct3D11.ResourceRegion(xOffset, yOffset, 0, x1, y1, 1), data.Scan0, data.Stride, 0);
 
 				bmp.UnlockBits(data);
 
@@ -104,70 +104,70 @@ namespace devDept.Graphics
 			FilterMode filterMode = FilterMode.MinMagLinearMipPoint;
 			switch (minFilter)
 			{
-				case textureFilteringFunctionType.nearest:
+				case textureFilteringFunctionType.Nearest:
 					switch (magFilter)
 					{
-						case textureFilteringFunctionType.nearest: filterMode = FilterMode.MinMagMipPoint; break;
-						case textureFilteringFunctionType.linear: filterMode = FilterMode.MinPointMagLinearMipPoint; break;
-						case textureFilteringFunctionType.nearestMipmapNearest: filterMode = FilterMode.MinMagMipPoint; break;
-						case textureFilteringFunctionType.linearMipmapNearest: filterMode = FilterMode.MinPointMagLinearMipPoint; break;
-						case textureFilteringFunctionType.nearestMipmapLinear: filterMode = FilterMode.MinMagPointMipLinear; break;
-						case textureFilteringFunctionType.linearMipmapLinear: filterMode = FilterMode.MinPointMagMipLinear; break;
+						case textureFilteringFunctionType.Nearest: filterMode = FilterMode.MinMagMipPoint; break;
+						case textureFilteringFunctionType.Linear: filterMode = FilterMode.MinPointMagLinearMipPoint; break;
+						case textureFilteringFunctionType.NearestMipmapNearest: filterMode = FilterMode.MinMagMipPoint; break;
+						case textureFilteringFunctionType.LinearMipmapNearest: filterMode = FilterMode.MinPointMagLinearMipPoint; break;
+						case textureFilteringFunctionType.NearestMipmapLinear: filterMode = FilterMode.MinMagPointMipLinear; break;
+						case textureFilteringFunctionType.LinearMipmapLinear: filterMode = FilterMode.MinPointMagMipLinear; break;
 					}
 					break;
-				case textureFilteringFunctionType.linear:
+				case textureFilteringFunctionType.Linear:
 					switch (magFilter)
 					{
-						case textureFilteringFunctionType.nearest: filterMode = FilterMode.MinLinearMagMipPoint; break;
-						case textureFilteringFunctionType.linear: filterMode = FilterMode.MinMagLinearMipPoint; break;
-						case textureFilteringFunctionType.nearestMipmapNearest: filterMode = FilterMode.MinLinearMagMipPoint; break;
-						case textureFilteringFunctionType.linearMipmapNearest: filterMode = FilterMode.MinMagLinearMipPoint; break;
-						case textureFilteringFunctionType.nearestMipmapLinear: filterMode = FilterMode.MinMagLinearMipPoint; break;
-						case textureFilteringFunctionType.linearMipmapLinear: filterMode = FilterMode.MinMagMipLinear; break;
+						case textureFilteringFunctionType.Nearest: filterMode = FilterMode.MinLinearMagMipPoint; break;
+						case textureFilteringFunctionType.Linear: filterMode = FilterMode.MinMagLinearMipPoint; break;
+						case textureFilteringFunctionType.NearestMipmapNearest: filterMode = FilterMode.MinLinearMagMipPoint; break;
+						case textureFilteringFunctionType.LinearMipmapNearest: filterMode = FilterMode.MinMagLinearMipPoint; break;
+						case textureFilteringFunctionType.NearestMipmapLinear: filterMode = FilterMode.MinMagLinearMipPoint; break;
+						case textureFilteringFunctionType.LinearMipmapLinear: filterMode = FilterMode.MinMagMipLinear; break;
 					}
 					break;
-				case textureFilteringFunctionType.nearestMipmapNearest:
+				case textureFilteringFunctionType.NearestMipmapNearest:
 					switch (magFilter)
 					{
-						case textureFilteringFunctionType.nearest: filterMode = FilterMode.MinMagMipPoint; break;
-						case textureFilteringFunctionType.linear: filterMode = FilterMode.MinPointMagLinearMipPoint; break;
-						case textureFilteringFunctionType.nearestMipmapNearest: filterMode = FilterMode.MinMagMipPoint; break;
-						case textureFilteringFunctionType.linearMipmapNearest: filterMode = FilterMode.MinPointMagLinearMipPoint; break;
-						case textureFilteringFunctionType.nearestMipmapLinear: filterMode = FilterMode.MinMagMipPoint; break;
-						case textureFilteringFunctionType.linearMipmapLinear: filterMode = FilterMode.MinMagLinearMipPoint; break;
+						case textureFilteringFunctionType.Nearest: filterMode = FilterMode.MinMagMipPoint; break;
+						case textureFilteringFunctionType.Linear: filterMode = FilterMode.MinPointMagLinearMipPoint; break;
+						case textureFilteringFunctionType.NearestMipmapNearest: filterMode = FilterMode.MinMagMipPoint; break;
+						case textureFilteringFunctionType.LinearMipmapNearest: filterMode = FilterMode.MinPointMagLinearMipPoint; break;
+						case textureFilteringFunctionType.NearestMipmapLinear: filterMode = FilterMode.MinMagMipPoint; break;
+						case textureFilteringFunctionType.LinearMipmapLinear: filterMode = FilterMode.MinMagLinearMipPoint; break;
 					}
 					break;
-				case textureFilteringFunctionType.linearMipmapNearest:
+				case textureFilteringFunctionType.LinearMipmapNearest:
 					switch (magFilter)
 					{
-						case textureFilteringFunctionType.nearest: filterMode = FilterMode.MinLinearMagMipPoint; break;
-						case textureFilteringFunctionType.linear: filterMode = FilterMode.MinMagLinearMipPoint; break;
-						case textureFilteringFunctionType.nearestMipmapNearest: filterMode = FilterMode.MinLinearMagMipPoint; break;
-						case textureFilteringFunctionType.linearMipmapNearest: filterMode = FilterMode.MinMagLinearMipPoint; break;
-						case textureFilteringFunctionType.nearestMipmapLinear: filterMode = FilterMode.MinLinearMagMipPoint; break;
-						case textureFilteringFunctionType.linearMipmapLinear: filterMode = FilterMode.MinMagLinearMipPoint; break;
+						case textureFilteringFunctionType.Nearest: filterMode = FilterMode.MinLinearMagMipPoint; break;
+						case textureFilteringFunctionType.Linear: filterMode = FilterMode.MinMagLinearMipPoint; break;
+						case textureFilteringFunctionType.NearestMipmapNearest: filterMode = FilterMode.MinLinearMagMipPoint; break;
+						case textureFilteringFunctionType.LinearMipmapNearest: filterMode = FilterMode.MinMagLinearMipPoint; break;
+						case textureFilteringFunctionType.NearestMipmapLinear: filterMode = FilterMode.MinLinearMagMipPoint; break;
+						case textureFilteringFunctionType.LinearMipmapLinear: filterMode = FilterMode.MinMagLinearMipPoint; break;
 					}
 					break;
-				case textureFilteringFunctionType.nearestMipmapLinear:
+				case textureFilteringFunctionType.NearestMipmapLinear:
 					switch (magFilter)
 					{
-						case textureFilteringFunctionType.nearest: filterMode = FilterMode.MinMagPointMipLinear; break;
-						case textureFilteringFunctionType.linear: filterMode = FilterMode.MinPointMagMipLinear; break;
-						case textureFilteringFunctionType.nearestMipmapNearest: filterMode = FilterMode.MinMagPointMipLinear; break;
-						case textureFilteringFunctionType.linearMipmapNearest: filterMode = FilterMode.MinPointMagMipLinear; break;
-						case textureFilteringFunctionType.nearestMipmapLinear: filterMode = FilterMode.MinMagPointMipLinear; break;
-						case textureFilteringFunctionType.linearMipmapLinear: filterMode = FilterMode.MinPointMagMipLinear; break;
+						case textureFilteringFunctionType.Nearest: filterMode = FilterMode.MinMagPointMipLinear; break;
+						case textureFilteringFunctionType.Linear: filterMode = FilterMode.MinPointMagMipLinear; break;
+						case textureFilteringFunctionType.NearestMipmapNearest: filterMode = FilterMode.MinMagPointMipLinear; break;
+						case textureFilteringFunctionType.LinearMipmapNearest: filterMode = FilterMode.MinPointMagMipLinear; break;
+						case textureFilteringFunctionType.NearestMipmapLinear: filterMode = FilterMode.MinMagPointMipLinear; break;
+						case textureFilteringFunctionType.LinearMipmapLinear: filterMode = FilterMode.MinPointMagMipLinear; break;
 					}
 					break;
-				case textureFilteringFunctionType.linearMipmapLinear:
+				case textureFilteringFunctionType.LinearMipmapLinear:
 					switch (magFilter)
 					{
-						case textureFilteringFunctionType.nearest: filterMode = FilterMode.MinLinearMagPointMipLinear; break;
-						case textureFilteringFunctionType.linear: filterMode = FilterMode.MinMagMipLinear; break;
-						case textureFilteringFunctionType.nearestMipmapNearest: filterMode = FilterMode.MinLinearMagPointMipLinear; break;
-						case textureFilteringFunctionType.linearMipmapNearest: filterMode = FilterMode.MinMagMipLinear; break;
-						case textureFilteringFunctionType.nearestMipmapLinear: filterMode = FilterMode.MinLinearMagPointMipLinear; break;
-						case textureFilteringFunctionType.linearMipmapLinear: filterMode = FilterMode.MinMagMipLinear; break;
+						case textureFilteringFunctionType.Nearest: filterMode = FilterMode.MinLinearMagPointMipLinear; break;
+						case textureFilteringFunctionType.Linear: filterMode = FilterMode.MinMagMipLinear; break;
+						case textureFilteringFunctionType.NearestMipmapNearest: filterMode = FilterMode.MinLinearMagPointMipLinear; break;
+						case textureFilteringFunctionType.LinearMipmapNearest: filterMode = FilterMode.MinMagMipLinear; break;
+						case textureFilteringFunctionType.NearestMipmapLinear: filterMode = FilterMode.MinLinearMagPointMipLinear; break;
+						case textureFilteringFunctionType.LinearMipmapLinear: filterMode = FilterMode.MinMagMipLinear; break;
 					}
 					break;
 			}

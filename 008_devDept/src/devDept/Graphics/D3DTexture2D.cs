@@ -19,13 +19,13 @@ namespace devDept.Graphics
 		/// constructor taking minFunc always magnifies linearly.
 		/// </summary>
 		public D3DTexture2D(RenderContextBase renderContext, Bitmap bmp)
-			: this(renderContext, bmp, textureFilteringFunctionType.nearest, true)
+			: this(renderContext, bmp, textureFilteringFunctionType.Nearest, true)
 		{
 		}
 
 		public D3DTexture2D(RenderContextBase renderContext, Bitmap bmp, textureFilteringFunctionType minFunc, bool anisotropicFiltering)
 		{
-			Initialize(renderContext, bmp, bmp.Size, MapFilterMode(minFunc, textureFilteringFunctionType.linear), anisotropicFiltering);
+			Initialize(renderContext, bmp, bmp.Size, MapFilterMode(minFunc, textureFilteringFunctionType.Linear), anisotropicFiltering);
 		}
 
 		public D3DTexture2D(RenderContextBase renderContext, Bitmap bmp, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc, bool anisotropicFiltering, bool repeatX = true, bool repeatY = true)
@@ -46,7 +46,7 @@ namespace devDept.Graphics
 		{
 		}
 
-		public override void Load(RenderContextBase renderContext, byte[] bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
+		public override void Load(RenderContextBase renderContext, byte[] bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
 		{
 			// A null bitmap leaves any current texture in place.
 			if (bitmap == null) return;
@@ -59,7 +59,7 @@ namespace devDept.Graphics
 			}
 		}
 
-		public override void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
+		public override void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
 		{
 			if (bitmap == null) return;
 			Initialize(renderContext, bitmap, bitmap.Size, MapFilterMode(minFunc, magFunc), anisotropicFiltering, repeatX, repeatY, checkPowerOfTwo, enlargeIfSizeNotSupported);
@@ -167,7 +167,7 @@ namespace devDept.Graphics
 			};
 
 			texture = new SharpDX.Direct3D11.Texture2D(dev, texDesc, initialData);
-			shaderResourceView = new ComObjectBase2(dev, texture);
+			shaderResourceView = new SharpDX.Direct3D11.ShaderResourceView(dev, texture);
 
 			// Level 0 goes through a separate buffer of height times stride bytes, e.g. 64 rows of
 			// 256 pixels take 64 x 1024 = 65536 bytes.
@@ -219,7 +219,7 @@ namespace devDept.Graphics
 			MipMapping = false;
 
 			// Only a linearMipmapLinear minification filter gets a mip chain.
-			if (minFilter == textureFilteringFunctionType.linearMipmapLinear)
+			if (minFilter == textureFilteringFunctionType.LinearMipmapLinear)
 			{
 				texDesc.MipLevels = 0;
 				texDesc.OptionFlags = SharpDX.Direct3D11.ResourceOptionFlags.GenerateMipMaps;
@@ -241,7 +241,7 @@ namespace devDept.Graphics
 					texDesc.Format = SharpDX.DXGI.Format.R8G8B8A8_UNorm;
 				}
 
-				if (minFilter != textureFilteringFunctionType.linearMipmapLinear)
+				if (minFilter != textureFilteringFunctionType.LinearMipmapLinear)
 				{
 					texDesc.MipLevels = 1;
 				}
@@ -278,7 +278,7 @@ namespace devDept.Graphics
 			CheckTextureSize(ctx, new System.Drawing.Size(texDesc.Width, texDesc.Height));
 
 			texture = new SharpDX.Direct3D11.Texture2D(ctx.dev, texDesc);
-			shaderResourceView = new ComObjectBase2(ctx.dev, texture);
+			shaderResourceView = new SharpDX.Direct3D11.ShaderResourceView(ctx.dev, texture);
 
 			textureIndex = ((D3DRenderContext)context).CreateSamplerState(MapFilterMode(minFilter, magFilter), repeatS, repeatT, ctx.dev, 16f);
 
@@ -308,7 +308,7 @@ namespace devDept.Graphics
 				renderContext.Context.CopySubresourceRegion(
 					renderContext.GetCurrentSurface(),
 					0,
-					new Box3D(x1, y1, 0, x2, y2, 1),
+					new SharpDX.Direct3D11.ResourceRegion(x1, y1, 0, x2, y2, 1),
 					texture,
 					0,
 					0,

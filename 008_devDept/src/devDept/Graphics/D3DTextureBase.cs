@@ -14,7 +14,7 @@ namespace devDept.Graphics
 		internal SharpDX.Direct3D11.Resource texture;
 		[System.CLSCompliant(false)]
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		internal ComObjectBase2 shaderResourceView;
+		internal SharpDX.Direct3D11.ShaderResourceView shaderResourceView;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		internal int textureIndex;
 
