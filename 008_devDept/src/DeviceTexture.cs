@@ -149,16 +149,16 @@ internal sealed partial class DeviceTexture : NativeHandleWrapper2
     unsafe private static DeviceTexture LoadFromPointerNative(DocumentHandle3 device, IntPtr data, int sizeInBytes, int width, int height, int depth, int mipLevels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 mipFilter, int loadFlags, IntPtr info, Color4Bytes[] palette)
     {
         DeviceTexture texture;
-        // Reinterprets the bits of loadFlags as NativeResult with no value conversion, so the
+        // Reinterprets the bits of loadFlags as a RawColorBGRA with no value conversion, so the
         // flags reach native code unchanged.
-        NativeBridge.CreateTextureFromMemory(device, data, sizeInBytes, width, height, depth, mipLevels, (int)layout, brush, extra, (int)filter, (int)mipFilter, *(NativeResult*)(&loadFlags), info, palette, out texture);
+        NativeBridge.CreateTextureFromMemory(device, data, sizeInBytes, width, height, depth, mipLevels, (int)layout, brush, extra, (int)filter, (int)mipFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&loadFlags), info, palette, out texture);
         return texture;
     }
 
     unsafe private static DeviceTexture LoadFromFileNative(DocumentHandle3 device, string fileName, int width, int height, int depth, int mipLevels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 mipFilter, int loadFlags, IntPtr info, Color4Bytes[] palette)
     {
         DeviceTexture texture;
-        NativeBridge.CreateTextureFromFileEx(device, fileName, width, height, depth, mipLevels, (int)layout, brush, extra, (int)filter, (int)mipFilter, *(NativeResult*)(&loadFlags), info, palette, out texture);
+        NativeBridge.CreateTextureFromFileEx(device, fileName, width, height, depth, mipLevels, (int)layout, brush, extra, (int)filter, (int)mipFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&loadFlags), info, palette, out texture);
         return texture;
     }
 }

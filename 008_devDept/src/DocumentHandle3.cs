@@ -34,17 +34,17 @@ internal partial class DocumentHandle3 : ComObject
     {
         return NativeBridge.GetRenderer(this);
     }
-    public void DrawElements(DrawMode mode, NativeResult type, float value, int count)
+    public void DrawElements(DrawMode mode, SharpDX.Mathematics.Interop.RawColorBGRA type, float value, int count)
     {
         // With no state rectangles, the core call gets a count of zero and a null array.
         DrawElementsCore(0, null, mode, type, value, count);
     }
-    public void DrawElementsWithStates(DrawMode mode, NativeResult type, float value, int count, NativeRect2[] states)
+    public void DrawElementsWithStates(DrawMode mode, SharpDX.Mathematics.Interop.RawColorBGRA type, float value, int count, NativeRect2[] states)
     {
         // A null array is sent as count zero rather than dereferenced.
         DrawElementsCore(states == null ? 0 : states.Length, states, mode, type, value, count);
     }
-    public void BindResource(NativeSurface2 surface, NativeResult type)
+    public void BindResource(NativeSurface2 surface, SharpDX.Mathematics.Interop.RawColorBGRA type)
     {
         BindResource(surface, default(NativeRect2?), type);
     }

@@ -212,16 +212,16 @@ internal sealed partial class Surface : NativeHandleWrapper2 {
 	private static Surface CreateFromPointer(DocumentHandle3 document, System.IntPtr data, int size, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
 		Surface surface;
 		unsafe {
-			// The 32 bits of colorKey are reinterpreted as NativeResult, not converted; for
+			// The 32 bits of colorKey are reinterpreted as RawColorBGRA, not converted; for
 			// example, -16777216 arrives as 0xFF000000.
-			NativeBridge.OpenFromMemory(document, data, size, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(NativeResult*)(&colorKey), imageInfo, palette, out surface);
+			NativeBridge.OpenFromMemory(document, data, size, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&colorKey), imageInfo, palette, out surface);
 		}
 		return surface;
 	}
 	private static Surface CreateFromFile(DocumentHandle3 document, string fileName, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
 		Surface surface;
 		unsafe {
-			NativeBridge.OpenFromFile(document, fileName, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(NativeResult*)(&colorKey), imageInfo, palette, out surface);
+			NativeBridge.OpenFromFile(document, fileName, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&colorKey), imageInfo, palette, out surface);
 		}
 		return surface;
 	}

@@ -83,7 +83,7 @@ internal sealed partial class NativeBufferView : ComObject
 		this.WriteState(value);
 	}
 
-	public unsafe void UploadData<T>(T[] data, NativeResult result) where T : unmanaged
+	public unsafe void UploadData<T>(T[] data, SharpDX.Mathematics.Interop.RawColorBGRA result) where T : unmanaged
 	{
 		// The element size must equal that of ColorValue3, because the native call receives only a
 		// pointer and an element count.
@@ -98,7 +98,7 @@ internal sealed partial class NativeBufferView : ComObject
 		}
 	}
 
-	public unsafe void UploadDataRange<T>(T[] data, Matrix4Data range, NativeResult result) where T : unmanaged
+	public unsafe void UploadDataRange<T>(T[] data, Matrix4Data range, SharpDX.Mathematics.Interop.RawColorBGRA result) where T : unmanaged
 	{
 		// Same size rule as UploadData. The range is passed by reference to the native call.
 		if (StringMarshaller.SizeOf<T>() != sizeof(ColorValue3)) {

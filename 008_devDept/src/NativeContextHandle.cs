@@ -29,7 +29,7 @@ internal sealed partial class NativeContextHandle : ComObject
 		WriteString(text, text.Length);
 	}
 
-	public unsafe int InvokeNative(NativeSurface surface, string name, NativeRect2 rect, NativeFlags flags, NativeResult result)
+	public unsafe int InvokeNative(NativeSurface surface, string name, NativeRect2 rect, NativeFlags flags, SharpDX.Mathematics.Interop.RawColorBGRA result)
 	{
 		// A zero return from native code is treated as failure and raises InvalidStateException.
 		int num = InvokeNative(surface, name, name.Length, new IntPtr(&rect), (int)flags, result);
@@ -40,7 +40,7 @@ internal sealed partial class NativeContextHandle : ComObject
 		return num;
 	}
 
-	public int InvokeNative(NativeSurface surface, string name, int x, int y, NativeResult result)
+	public int InvokeNative(NativeSurface surface, string name, int x, int y, SharpDX.Mathematics.Interop.RawColorBGRA result)
 	{
 		return InvokeNative(surface, name, new NativeRect2(x, y, 0, 0), NativeFlags.UsePosition, result);
 	}
@@ -57,7 +57,7 @@ internal sealed partial class NativeContextHandle : ComObject
 	public unsafe NativeRect2 QueryNative(NativeSurface surface, string name, NativeRect2 rect, NativeFlags flags)
 	{
 		int nullRef = -1;
-		InvokeNative(surface, name, name.Length, new IntPtr(&rect), (int)flags | 0x400, *(NativeResult*)(&nullRef));
+		InvokeNative(surface, name, name.Length, new IntPtr(&rect), (int)flags | 0x400, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&nullRef));
 		return rect;
 	}
 
@@ -67,7 +67,7 @@ internal sealed partial class NativeContextHandle : ComObject
 	public unsafe NativeRect2 QueryNative(NativeSurface surface, string name, NativeRect2 rect, NativeFlags flags, out int result)
 	{
 		int nullRef = -1;
-		result = InvokeNative(surface, name, name.Length, new IntPtr(&rect), (int)flags | 0x400, *(NativeResult*)(&nullRef));
+		result = InvokeNative(surface, name, name.Length, new IntPtr(&rect), (int)flags | 0x400, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&nullRef));
 		return rect;
 	}
 

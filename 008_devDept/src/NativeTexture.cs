@@ -155,15 +155,15 @@ internal sealed partial class NativeTexture : NativeHandleWrapper2
 
 	private unsafe static NativeTexture LoadFromMemory(DocumentHandle3 document, IntPtr data, int size, int width, int height, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 mipFilter, int options, IntPtr info, Color4Bytes[] palette)
 	{
-		NativeBridge.mhb(document, data, size, width, height, (int)layout, brush, extra, (int)filter, (int)mipFilter, *(NativeResult*)(&options), info, palette, out var outputData);
+		NativeBridge.mhb(document, data, size, width, height, (int)layout, brush, extra, (int)filter, (int)mipFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&options), info, palette, out var outputData);
 		return outputData;
 	}
 
 	private unsafe static NativeTexture LoadFromFile(DocumentHandle3 document, string path, int width, int height, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 mipFilter, int options, IntPtr info, Color4Bytes[] palette)
 	{
-		// The bits of options are reinterpreted as a NativeResult with no range check; the same
+		// The bits of options are reinterpreted as a RawColorBGRA with no range check; the same
 		// happens in LoadFromMemory.
-		NativeBridge.mib(document, path, width, height, (int)layout, brush, extra, (int)filter, (int)mipFilter, *(NativeResult*)(&options), info, palette, out var outputData);
+		NativeBridge.mib(document, path, width, height, (int)layout, brush, extra, (int)filter, (int)mipFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&options), info, palette, out var outputData);
 		return outputData;
 	}
 
