@@ -161,11 +161,11 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
         BeforePrimitivesTopologySet(chunk);
 
         var d3dImContext = renderContext.ImmediateContext;
-        d3dImContext.GetInputAssembler().SetPrimitiveTopology(vertexBufferData[chunk].GetVertexBuffer());
+        d3dImContext.InputAssembler.PrimitiveTopology = vertexBufferData[chunk].GetVertexBuffer();
 
         var vbInfo = vertexBufferData[chunk];
 
-        d3dImContext.GetInputAssembler().SetVertexBuffers(0, new SharpDX.Direct3D11.VertexBufferBinding(vertexBuffer[0], GetStride(), 0));
+        d3dImContext.InputAssembler.SetVertexBuffers(0, new SharpDX.Direct3D11.VertexBufferBinding(vertexBuffer[0], GetStride(), 0));
 
         SharpDX.DataStream mappedResource;
 
@@ -189,7 +189,7 @@ internal class ChunkedVertexBuffer : EntityDrawBuffer
             mappedResource.WriteRange<int>(ib[0].ToArray(), vbInfo.startIndex, ib[0].Count);       // use startIndex as offset for writing
             d3dImContext.UnmapSubresource(indexBuffer[0], 0);
 
-            d3dImContext.GetInputAssembler().SetIndexBuffer(indexBuffer[0], SharpDX.DXGI.Format.R32_UInt, 0);
+            d3dImContext.InputAssembler.SetIndexBuffer(indexBuffer[0], SharpDX.DXGI.Format.R32_UInt, 0);
 
 
             d3dImContext.DrawIndexed(vbInfo.nElementsPerChunk[0], vbInfo.startIndex, vbInfo.startVertex);

@@ -155,15 +155,15 @@ internal sealed class RenderHost : IDisposable
 
         public void Present(SharpDX.Direct3D11.Device session, SharpDX.Direct3D11.DeviceContext device, SharpDX.Direct3D11.Texture2D renderTarget, IntPtr sharedHandle)
         {
-            device.adyb(target.aeva, 0, renderTarget, 0, target.aeva.GetData().luu);
-            session.ajbd().adzh(target.aevc);
-            session.ajbd().aeac();
+            device.ResolveSubresource(target.aeva, 0, renderTarget, 0, target.aeva.Description.Format);
+            session.ImmediateContext.End(target.aevc);
+            session.ImmediateContext.Flush();
             // Spins until the session reports the queued work for this target as done. There is no
             // timeout.
             do
             {
             }
-            while (!session.ajbd().adxx(target.aevc));
+            while (!session.ImmediateContext.IsDataAvailable(target.aevc));
             // The back buffer is swapped and the dirty rectangle marked only while the D3DImage is
             // locked.
             image.Lock();

@@ -16,7 +16,7 @@ internal sealed class ShaderResourceProgram<T0, T1> : EffectBase<T0, T1> where T
     /// <summary>
     /// Only stores the settings. Shader resources are loaded when Compile runs.
     /// </summary>
-    public ShaderResourceProgram(SharpDX.Direct3D11.Device device, FeatureLevel featureLevel, string shaderFile, IntPoint bindingInfo, bool processGeometryShader = true) : base(device)
+    public ShaderResourceProgram(SharpDX.Direct3D11.Device device, SharpDX.Direct3D.FeatureLevel featureLevel, string shaderFile, IntPoint bindingInfo, bool processGeometryShader = true) : base(device)
     {
         vertexShaderExtension = ResourceStrings.GetString(984977345);
         geometryShaderExtension = ResourceStrings.GetString(984977399);
@@ -83,14 +83,14 @@ internal sealed class ShaderResourceProgram<T0, T1> : EffectBase<T0, T1> where T
 
     public override void BindShader(DeviceContext context, bool subdivision)
     {
-        context.GetShaderStage().SetShader(subdivision ? GeometryShader : VertexShader);
+        context.GeometryShader.Set(subdivision ? GeometryShader : VertexShader);
 
         // A negative X or Y leaves that constant buffer slot unbound.
         if (GetBindingInfo().X >= 0)
-            context.GetShaderStage().SetConstantBuffer(GetBindingInfo().X, GetConstantBuffer1());
+            context.GeometryShader.SetConstantBuffer(GetBindingInfo().X, GetConstantBuffer1());
 
         if (GetBindingInfo().Y >= 0)
-            context.GetShaderStage().SetConstantBuffer(GetBindingInfo().Y, GetConstantBuffer2());
+            context.GeometryShader.SetConstantBuffer(GetBindingInfo().Y, GetConstantBuffer2());
     }
 
     #endregion

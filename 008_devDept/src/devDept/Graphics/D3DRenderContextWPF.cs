@@ -61,7 +61,7 @@ namespace devDept.Graphics
 
 			var log = devDept.Diagnostic.Logger.Instance;
 
-			string sdkStr = dev.GetDeviceRemovedReason() == default(ResourceOwner) ? string.Empty : ResourceStrings.GetString(984980528) + GetDescriptionText(dev.GetDeviceRemovedReason());
+			string sdkStr = dev.DeviceRemovedReason == default(SharpDX.Result) ? string.Empty : ResourceStrings.GetString(984980528) + GetDescriptionText(dev.DeviceRemovedReason);
 
 			try
 			{
@@ -136,7 +136,7 @@ namespace devDept.Graphics
 
 			// A multisampled texture gets no shader-resource binding at feature level 9_3 or
 			// below.
-			if (featureLevel > FeatureLevel.Level_9_3 || sampleDescription.Count == 1)
+			if (featureLevel > SharpDX.Direct3D.FeatureLevel.Level_9_3 || sampleDescription.Count == 1)
 			{
 				texDesc.BindFlags |= SharpDX.Direct3D11.BindFlags.ShaderResource;
 			}
@@ -244,10 +244,10 @@ namespace devDept.Graphics
 				windowsRTView = currentSurface;
 				currentSurface = null;
 			}
-			catch (InvalidStateException)
+			catch (SharpDX.SharpDXException)
 			{
 				// An invalid state is reported with the device-removed reason.
-				throw new GraphicsException(GetDescriptionText(dev.GetDeviceRemovedReason()));
+				throw new GraphicsException(GetDescriptionText(dev.DeviceRemovedReason));
 			}
 		}
 

@@ -68,7 +68,7 @@ namespace devDept.Graphics
 		/// </summary>
 		protected void CheckTextureSize(D3DRenderContext context, Size size)
 		{
-			int textureDimensionRange = context.featureLevel < FeatureLevel.Level_11_0 ? 8192 : 16384; 
+			int textureDimensionRange = context.featureLevel < SharpDX.Direct3D.FeatureLevel.Level_11_0 ? 8192 : 16384; 
 
 			if (size.Width > textureDimensionRange || size.Height > textureDimensionRange)
 			{

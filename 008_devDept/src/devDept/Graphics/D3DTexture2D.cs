@@ -107,7 +107,7 @@ namespace devDept.Graphics
 
 				if (renderContext is D3DRenderContextWF && renderContext.IsControlMinimized)
 				{
-					dev.GetImmediateContext().ClearState();
+					dev.ImmediateContext.ClearState();
 				}
 			}
 
@@ -260,7 +260,7 @@ namespace devDept.Graphics
 			}
 
 			// Multisampling is used only when requested and above feature level 9_3.
-			if (ctx.featureLevel > FeatureLevel.Level_9_3 && multisample)
+			if (ctx.featureLevel > SharpDX.Direct3D.FeatureLevel.Level_9_3 && multisample)
 			{
 				texDesc.SampleDescription = ctx.sampleDescription;
 			}

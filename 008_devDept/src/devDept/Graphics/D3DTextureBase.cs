@@ -48,8 +48,8 @@ namespace devDept.Graphics
 			D3DRenderContext ctx = (D3DRenderContext)renderContext;
 
 			// The sampler and the view go to the slot whose number is the texture unit.
-			ctx.Context.GetPixelShader().SetSampler((int)textureUnit, ctx.textureSamplers[textureIndex]);
-			ctx.Context.GetPixelShader().SetShaderResource((int)textureUnit, shaderResourceView);
+			ctx.Context.PixelShader.SetSampler((int)textureUnit, ctx.textureSamplers[textureIndex]);
+			ctx.Context.PixelShader.SetShaderResource((int)textureUnit, shaderResourceView);
 		}
 
 		/// <summary>
