@@ -51,7 +51,7 @@ internal static class GeometryConverter {
 internal sealed class RenderHost2 {
 	public readonly SharpDX.Direct3D11.Texture2D Session;
 	public readonly SharpDX.Direct3D11.RenderTargetView Buffers;
-	internal RendererCore Renderer;
+	internal SharpDX.Direct3D11.Query Renderer;
 	internal HostState State;
 	/// <summary>
 	/// Buffers is built from Session, so Session has to be created first.
@@ -59,9 +59,9 @@ internal sealed class RenderHost2 {
 	internal RenderHost2(SharpDX.Direct3D11.Device session, SharpDX.Direct3D11.Texture2DDescription config) {
 		Session = new SharpDX.Direct3D11.Texture2D(session, config);
 		Buffers = new SharpDX.Direct3D11.RenderTargetView(session, (SharpDX.Direct3D11.Resource)Session);
-		RendererSettings settings = new RendererSettings();
-		settings.Mode = RenderMode.Default;
-		Renderer = new RendererCore(session, settings);
+		SharpDX.Direct3D11.QueryDescription settings = new SharpDX.Direct3D11.QueryDescription();
+		settings.Type = SharpDX.Direct3D11.QueryType.Event;
+		Renderer = new SharpDX.Direct3D11.Query(session, settings);
 	}
 	/// <summary>
 	/// State becomes Disposed only after all three Dispose calls return. If one throws, the later

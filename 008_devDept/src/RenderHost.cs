@@ -76,7 +76,7 @@ internal sealed class RenderHost : IDisposable
         // Pending surfaces are released before the renderer and device they depend on.
         foreach (RenderHost.PendingSurface item in this.pendingSurfaces)
         {
-            item.target.aeve();
+            item.target.Shutdown();
         }
         pendingSurfaces.Clear();
         TextFactory rendererRef = this.renderer;
@@ -112,14 +112,14 @@ internal sealed class RenderHost : IDisposable
                 {
                     item.Present(this.context, this.renderBuffer, this.renderBufferTarget, this.surfaceHost.wtp());
                     // Each target is marked as no longer pending after it has been presented.
-                    item.target.aevd = bgo.Null;
+                    item.target.State = HostState.Null;
                 }
                 pendingSurfaces.Clear();
             }
         }
     }
 
-    internal void QueueSurface(D3DWPFImageSource d3ds, coo acceleratedScene, int imageWidth, int imageHeight)
+    internal void QueueSurface(D3DWPFImageSource d3ds, RenderHost2 acceleratedScene, int imageWidth, int imageHeight)
     {
         if (d3ds == null)
         {
@@ -137,7 +137,7 @@ internal sealed class RenderHost : IDisposable
         private readonly D3DImage image;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public readonly coo target;
+        public readonly RenderHost2 target;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly int width;
@@ -145,7 +145,7 @@ internal sealed class RenderHost : IDisposable
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly int height;
 
-        public PendingSurface(System.Windows.Interop.D3DImage image, coo target, int width, int height)
+        public PendingSurface(System.Windows.Interop.D3DImage image, RenderHost2 target, int width, int height)
         {
             this.image = image;
             this.target = target;
@@ -155,15 +155,15 @@ internal sealed class RenderHost : IDisposable
 
         public void Present(SharpDX.Direct3D11.Device session, SharpDX.Direct3D11.DeviceContext device, SharpDX.Direct3D11.Texture2D renderTarget, IntPtr sharedHandle)
         {
-            device.ResolveSubresource(target.aeva, 0, renderTarget, 0, target.aeva.Description.Format);
-            session.ImmediateContext.End(target.aevc);
+            device.ResolveSubresource(target.Session, 0, renderTarget, 0, target.Session.Description.Format);
+            session.ImmediateContext.End(target.Renderer);
             session.ImmediateContext.Flush();
             // Spins until the session reports the queued work for this target as done. There is no
             // timeout.
             do
             {
             }
-            while (!session.ImmediateContext.IsDataAvailable(target.aevc));
+            while (!session.ImmediateContext.IsDataAvailable(target.Renderer));
             // The back buffer is swapped and the dirty rectangle marked only while the D3DImage is
             // locked.
             image.Lock();
