@@ -41,11 +41,11 @@ internal sealed class D3DHaloCompositing : HaloSelectionCompositingBase
       return true;
     }
     wf shaderHolder = new wf();
-    shaderHolder.Shader = new bwv<cih, RenderState>(parentRenderContext.apss, parentRenderContext.apti, ResourceStrings.GetString(984977284), new VertexElementDesc[3]
+    shaderHolder.Shader = new ParameterBinding<cih, RenderState>(parentRenderContext.apss, parentRenderContext.apti, ResourceStrings.GetString(984977284), new SharpDX.Direct3D11.InputElement[3]
     {
-      new VertexElementDesc(ResourceStrings.GetString(984977077), 0, BlockHeader.R32G32B32_Float, 0, 0),
-      new VertexElementDesc(ResourceStrings.GetString(984977066), 0, BlockHeader.R32G32B32_Float, VertexElementDesc.GetAppendOffset(), 0),
-      new VertexElementDesc(ResourceStrings.GetString(984977241), 0, BlockHeader.R32G32_Float, VertexElementDesc.GetAppendOffset(), 0)
+      new SharpDX.Direct3D11.InputElement(ResourceStrings.GetString(984977077), 0, SharpDX.DXGI.Format.R32G32B32_Float, 0, 0),
+      new SharpDX.Direct3D11.InputElement(ResourceStrings.GetString(984977066), 0, SharpDX.DXGI.Format.R32G32B32_Float, SharpDX.Direct3D11.InputElement.AppendAligned, 0),
+      new SharpDX.Direct3D11.InputElement(ResourceStrings.GetString(984977241), 0, SharpDX.DXGI.Format.R32G32_Float, SharpDX.Direct3D11.InputElement.AppendAligned, 0)
     }, new IntPoint(0, -1), new IntPoint(-1, 1), false);
     this.Shader = shaderHolder;
     parentRenderContext.Shaders.Add(HaloShaderType, this.Shader);
