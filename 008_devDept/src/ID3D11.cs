@@ -35,7 +35,7 @@ internal interface ISequenceConverter
 /// <summary>
 /// Combines two colour values into a four-component float vector.
 /// </summary>
-internal delegate FloatVector4 CompareHandler(ColorValue3 first, ColorValue3 second);
+internal delegate FloatVector4 CompareHandler(SharpDX.Mathematics.Interop.RawVector3 first, SharpDX.Mathematics.Interop.RawVector3 second);
 
 /// <summary>
 /// The argument is passed by reference so that handlers can change it in place, and later handlers

@@ -160,15 +160,15 @@ internal sealed partial class NativeSurface : ComObject
     /// Copies of the nullable values are made on the stack, and their addresses are valid only for
     /// the duration of the native call. A missing value is passed as a zero pointer.
     /// </summary>
-    public unsafe void Draw(Surface surface, SharpDX.Mathematics.Interop.RawColorBGRA result, System.Nullable<NativeRect2> rect, System.Nullable<ColorValue3> firstColor, System.Nullable<ColorValue3> secondColor)
+    public unsafe void Draw(Surface surface, SharpDX.Mathematics.Interop.RawColorBGRA result, System.Nullable<NativeRect2> rect, System.Nullable<SharpDX.Mathematics.Interop.RawVector3> firstColor, System.Nullable<SharpDX.Mathematics.Interop.RawVector3> secondColor)
     {
         NativeRect2 pRect = default(NativeRect2);
         if (rect.HasValue)
             pRect = rect.Value;
-        ColorValue3 pFirst = default(ColorValue3);
+        SharpDX.Mathematics.Interop.RawVector3 pFirst = default(SharpDX.Mathematics.Interop.RawVector3);
         if (firstColor.HasValue)
             pFirst = firstColor.Value;
-        ColorValue3 pSecond = default(ColorValue3);
+        SharpDX.Mathematics.Interop.RawVector3 pSecond = default(SharpDX.Mathematics.Interop.RawVector3);
         if (secondColor.HasValue)
             pSecond = secondColor.Value;
         Draw(surface, rect.HasValue ? (IntPtr)(&pRect) : System.IntPtr.Zero, firstColor.HasValue ? (IntPtr)(&pFirst) : System.IntPtr.Zero, secondColor.HasValue ? (IntPtr)(&pSecond) : System.IntPtr.Zero, result);

@@ -85,9 +85,9 @@ internal sealed partial class NativeBufferView : ComObject
 
 	public unsafe void UploadData<T>(T[] data, SharpDX.Mathematics.Interop.RawColorBGRA result) where T : unmanaged
 	{
-		// The element size must equal that of ColorValue3, because the native call receives only a
+		// The element size must equal that of RawVector3, because the native call receives only a
 		// pointer and an element count.
-		if (StringMarshaller.SizeOf<T>() != sizeof(ColorValue3)) {
+		if (StringMarshaller.SizeOf<T>() != sizeof(SharpDX.Mathematics.Interop.RawVector3)) {
 			throw new System.ArgumentException(ResourceStrings.GetString(984718842));
 		}
 		// Taking data[0] throws for an empty or null array. The array stays pinned only for the
@@ -101,7 +101,7 @@ internal sealed partial class NativeBufferView : ComObject
 	public unsafe void UploadDataRange<T>(T[] data, Matrix4Data range, SharpDX.Mathematics.Interop.RawColorBGRA result) where T : unmanaged
 	{
 		// Same size rule as UploadData. The range is passed by reference to the native call.
-		if (StringMarshaller.SizeOf<T>() != sizeof(ColorValue3)) {
+		if (StringMarshaller.SizeOf<T>() != sizeof(SharpDX.Mathematics.Interop.RawVector3)) {
 			throw new System.ArgumentException(ResourceStrings.GetString(984718842));
 		}
 		fixed (T* p = &data[0]) {

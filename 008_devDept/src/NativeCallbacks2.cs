@@ -18,7 +18,7 @@ internal static class NativeCallbacks2
     }
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    private unsafe delegate ResourceOwner ExpressionCallback(FloatVector4* result, ColorValue3* first, ColorValue3* second, IntPtr handle);
+    private unsafe delegate ResourceOwner ExpressionCallback(FloatVector4* result, SharpDX.Mathematics.Interop.RawVector3* first, SharpDX.Mathematics.Interop.RawVector3* second, IntPtr handle);
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
     private unsafe delegate ResourceOwner ValueCallback(FloatVector4* result, Point2F* first, Point2F* second, IntPtr handle);
@@ -53,7 +53,7 @@ internal static class NativeCallbacks2
     /// <summary>
     /// Same pattern as InvokeValue, except the handle refers to a CompareHandler.
     /// </summary>
-    private static unsafe ResourceOwner InvokeExpression(FloatVector4* result, ColorValue3* first, ColorValue3* second, IntPtr handle)
+    private static unsafe ResourceOwner InvokeExpression(FloatVector4* result, SharpDX.Mathematics.Interop.RawVector3* first, SharpDX.Mathematics.Interop.RawVector3* second, IntPtr handle)
     {
         System.Runtime.InteropServices.GCHandle gcHandle;
         ResourceOwner tempResult;

@@ -17,10 +17,10 @@ internal struct SceneTransform
 	public FloatVector4 Tertiary;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public ColorValue3 Origin;
+	public SharpDX.Mathematics.Interop.RawVector3 Origin;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public ColorValue3 Target;
+	public SharpDX.Mathematics.Interop.RawVector3 Target;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public float OffsetX;
