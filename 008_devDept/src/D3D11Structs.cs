@@ -390,25 +390,25 @@ internal struct ObjectTransform
     public float SlopeScale;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Matrix4 Origin;
+    public SharpDX.Matrix Origin;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Matrix4 AxisX;
+    public SharpDX.Matrix AxisX;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Matrix4 AxisY;
+    public SharpDX.Matrix AxisY;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Matrix4 AxisZ;
+    public SharpDX.Matrix AxisZ;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public ColorValue Scale;
+    public SharpDX.Vector4 Scale;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public ColorValue Rotation;
+    public SharpDX.Vector4 Rotation;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public ColorValue Translation;
+    public SharpDX.Vector4 Translation;
 }
 
 /// <summary>
@@ -436,13 +436,13 @@ internal struct PipelineConfig
     public SampleDescription SampleDesc;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public SamplingMode Usage;
+    public SharpDX.Direct3D11.ResourceUsage Usage;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public AccessMode BindFlags;
+    public SharpDX.Direct3D11.BindFlags BindFlags;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public BindingSet CpuAccess;
+    public SharpDX.Direct3D11.CpuAccessFlags CpuAccess;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public ResourceMiscFlags MiscFlags;
@@ -557,19 +557,19 @@ internal struct TextureDescriptor
     public SampleDescription SampleDesc;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public SamplingMode Usage;
+    public SharpDX.Direct3D11.ResourceUsage Usage;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public AccessMode BindFlags;
+    public SharpDX.Direct3D11.BindFlags BindFlags;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public BindingSet CpuAccess;
+    public SharpDX.Direct3D11.CpuAccessFlags CpuAccess;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public ResourceMiscFlags MiscFlags;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public ModeKind Extra;
+    public SharpDX.Direct3D11.TextureLayout Extra;
 }
 
 /// <summary>

@@ -69,10 +69,10 @@ internal sealed class D3DHaloCompositing : HaloSelectionCompositingBase
       Height = HaloWidthWires,
       FirstVector = new SharpDX.Vector2(this._texColor.Size.Width, (float) this._texColor.Size.Height),
       SecondVector = new SharpDX.Vector2(1f / this._texColor.Size.Width, 1f / this._texColor.Size.Height),
-      FirstSlot = new ColorValue(HaloInnerColor.R / 255f, HaloInnerColor.G / 255f, HaloInnerColor.B / 255f, HaloInnerColor.A / 255f),
-      SecondSlot = new ColorValue(HaloOuterColor.R / 255f, HaloOuterColor.G / 255f, HaloOuterColor.B / 255f, HaloOuterColor.A / 255f),
-      ThirdSlot = new ColorValue(FillColorFront.R / 255f, FillColorFront.G / 255f, FillColorFront.B / 255f, FillColorFront.A / 255f),
-      FourthSlot = new ColorValue(FillColorBack.R / 255f, FillColorBack.G / 255f, FillColorBack.B / 255f, FillColorBack.A / 255f)
+      FirstSlot = new SharpDX.Vector4(HaloInnerColor.R / 255f, HaloInnerColor.G / 255f, HaloInnerColor.B / 255f, HaloInnerColor.A / 255f),
+      SecondSlot = new SharpDX.Vector4(HaloOuterColor.R / 255f, HaloOuterColor.G / 255f, HaloOuterColor.B / 255f, HaloOuterColor.A / 255f),
+      ThirdSlot = new SharpDX.Vector4(FillColorFront.R / 255f, FillColorFront.G / 255f, FillColorFront.B / 255f, FillColorFront.A / 255f),
+      FourthSlot = new SharpDX.Vector4(FillColorBack.R / 255f, FillColorBack.G / 255f, FillColorBack.B / 255f, FillColorBack.A / 255f)
     };
     this.ParentRenderContext.aqcw.yzv = renderState;
   }

@@ -760,31 +760,31 @@ internal struct ViewState2 : IStateBinder
 {
     [System.Diagnostics.DebuggerBrowsable(
             System.Diagnostics.DebuggerBrowsableState.Never)]
-    public ColorValue Plane0;
+    public SharpDX.Vector4 Plane0;
 
     [System.Diagnostics.DebuggerBrowsable(
             System.Diagnostics.DebuggerBrowsableState.Never)]
-    public ColorValue Plane1;
+    public SharpDX.Vector4 Plane1;
 
     [System.Diagnostics.DebuggerBrowsable(
             System.Diagnostics.DebuggerBrowsableState.Never)]
-    public ColorValue Plane2;
+    public SharpDX.Vector4 Plane2;
 
     [System.Diagnostics.DebuggerBrowsable(
             System.Diagnostics.DebuggerBrowsableState.Never)]
-    public ColorValue Plane3;
+    public SharpDX.Vector4 Plane3;
 
     [System.Diagnostics.DebuggerBrowsable(
             System.Diagnostics.DebuggerBrowsableState.Never)]
-    public ColorValue Plane4;
+    public SharpDX.Vector4 Plane4;
 
     [System.Diagnostics.DebuggerBrowsable(
             System.Diagnostics.DebuggerBrowsableState.Never)]
-    public ColorValue Plane5;
+    public SharpDX.Vector4 Plane5;
 
     [System.Diagnostics.DebuggerBrowsable(
             System.Diagnostics.DebuggerBrowsableState.Never)]
-    public ColorValue FlagBits;
+    public SharpDX.Vector4 FlagBits;
 
     [System.Diagnostics.DebuggerBrowsable(
             System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -806,7 +806,7 @@ internal struct ViewState2 : IStateBinder
     public int GetSlot()
     {
         // Returns the marshalled size of this struct. Field order and types therefore define the
-        // native layout: six ColorValue planes, FlagBits, then four floats. Adding or reordering
+        // native layout: six Vector4 planes, FlagBits, then four floats. Adding or reordering
         // fields changes both size and layout.
         return System.Runtime.InteropServices.Marshal.SizeOf(this);
     }

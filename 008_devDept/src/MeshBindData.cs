@@ -17,35 +17,35 @@ internal struct MeshBindData
 		// are skipped when positions are null.
 		if (positions != null)
 		{
-			this.Positions = new ColorValue(positions);
-			this.Normals = new ColorValue(normals);
-			this.Tangents = new ColorValue(tangents);
+			this.Positions = new SharpDX.Vector4(positions);
+			this.Normals = new SharpDX.Vector4(normals);
+			this.Tangents = new SharpDX.Vector4(tangents);
 		}
 	}
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Normals;
+	public SharpDX.Vector4 Normals;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Positions;
+	public SharpDX.Vector4 Positions;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Tangents;
+	public SharpDX.Vector4 Tangents;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Vector3 XCurve;
+	public SharpDX.Vector3 XCurve;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public float Enabled;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Vector3 YCurve;
+	public SharpDX.Vector3 YCurve;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public float Scale;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Vector3 ZCurve;
+	public SharpDX.Vector3 ZCurve;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public float Offset;

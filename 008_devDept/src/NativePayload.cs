@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 internal struct NativePayload : IItemProcessor
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Matrix4 payload;
+    public SharpDX.Matrix payload;
     /// <summary>
     /// Structure size.
     /// </summary>

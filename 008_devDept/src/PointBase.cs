@@ -6,13 +6,13 @@ internal struct PointBase : IItemProcessor
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private BaseState state;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Matrix4 Rotation;
+	public SharpDX.Matrix Rotation;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public TripleHandle Surface;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public TextureHandle Front;
+	public SharpDX.Color4 Front;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public TextureHandle Back;
+	public SharpDX.Color4 Back;
 	public int GetProcessedCount()
 	{
 		// Gives the unmanaged size of this struct in bytes, so adding or reordering fields changes

@@ -34,7 +34,7 @@ internal struct ShaderConstants : IStateBinder
     public ShaderHeader Header;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public ColorValue Footer;
+    public SharpDX.Vector4 Footer;
 
     /// <summary>
     /// The slot value is the marshalled byte size of this struct, so adding or reordering fields

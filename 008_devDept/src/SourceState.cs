@@ -3,7 +3,7 @@ using System.Drawing;
 sealed class SourceState
 {
 	public MeshBindData[] Meshes;
-	public ColorValue[] Materials;
+	public SharpDX.Vector4[] Materials;
 	public art Bounds;
 	public Size ViewSize;
 	public bool IsVisible;
@@ -15,7 +15,7 @@ sealed class SourceState
 	public MeshVertex Animations;
 	public ParameterBlock Transform;
 	public RenderHeader Textures;
-	public ColorValue Overlay;
+	public SharpDX.Vector4 Overlay;
 	public ObjectTransform Selection;
 	public float Scale;
 
@@ -26,6 +26,6 @@ sealed class SourceState
 	public SourceState(int meshCount)
 	{
 		Meshes = new MeshBindData[meshCount];
-		Materials = new ColorValue[6];
+		Materials = new SharpDX.Vector4[6];
 	}
 }

@@ -25,7 +25,7 @@ internal struct TransformBlock : IStateBinder
 	public ViewState2 Transform;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Bounds;
+	public SharpDX.Vector4 Bounds;
 
 	[SpecialName]
 	public int GetSlot()

@@ -1,14 +1,14 @@
 /// <summary>
-/// Holds three texture handles stored in a fixed order.
+/// Holds three colours stored in a fixed order.
 /// </summary>
 internal struct TripleHandle
 {
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public TextureHandle Primary;
+	public SharpDX.Color4 Primary;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public TextureHandle Secondary;
+	public SharpDX.Color4 Secondary;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public TextureHandle Tertiary;
+	public SharpDX.Color4 Tertiary;
 }

@@ -10,7 +10,7 @@ internal struct ViewportState : IItemProcessor
     private aur inner;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public ColorValue position;
+    public SharpDX.Vector4 position;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public float scaleX;
@@ -36,7 +36,7 @@ internal struct ViewportState : IItemProcessor
     {
         // The inner record is filled first so it holds the same source as the fields copied below.
         inner.__ncec1881d7f043a3efc08791a(a);
-        this.position = new ColorValue(a.xsk().pkn());
+        this.position = new SharpDX.Vector4(a.xsk().pkn());
         this.scaleX = a.xry;
         this.scaleY = a.xrz;
         this.flags = a.xsb;

@@ -8,34 +8,34 @@ using System.Runtime.InteropServices;
 internal struct ResourceTable : IStateBinder
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color0;
+	public SharpDX.Vector4 Color0;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color1;
+	public SharpDX.Vector4 Color1;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color2;
+	public SharpDX.Vector4 Color2;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color3;
+	public SharpDX.Vector4 Color3;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color4;
+	public SharpDX.Vector4 Color4;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color5;
+	public SharpDX.Vector4 Color5;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color6;
+	public SharpDX.Vector4 Color6;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color7;
+	public SharpDX.Vector4 Color7;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color8;
+	public SharpDX.Vector4 Color8;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public ColorValue Color9;
+	public SharpDX.Vector4 Color9;
 
 	[SpecialName]
 	public int GetSlot()
