@@ -811,7 +811,7 @@ internal struct ViewState2 : IStateBinder
         return System.Runtime.InteropServices.Marshal.SizeOf(this);
     }
 
-    public void LoadFrom(SourceState state)
+    public void SetState(SourceState state)
     {
         // state.yzn must hold at least six entries.
         Plane0 = state.yzn[0];

@@ -45,7 +45,7 @@ internal struct ShaderConstants : IStateBinder
         return Marshal.SizeOf<ShaderConstants>(this);
     }
 
-    public void Load(SourceState a)
+    public void SetState(SourceState a)
     {
         // The source must hold at least eight vectors, or the indexer throws.
         Slot0 = a.Vectors[0];

@@ -8,7 +8,7 @@ internal struct ShaderStateBlock : IStateBinder
         return Marshal.SizeOf<ShaderStateBlock>(this);
     }
 
-    public void Load(SourceState a)
+    public void SetState(SourceState a)
     {
         // The whole struct is replaced by the source state block.
         this = a.StateBlock;

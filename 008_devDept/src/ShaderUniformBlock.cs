@@ -23,7 +23,7 @@ internal struct ShaderUniformBlock<T0> : IStateBinder where T0 : struct, IStateB
     [SpecialName]
     public int GetSlot() { return Marshal.SizeOf<ShaderUniformBlock<T0>>(this); }
 
-    public void __ncec1881d7f043a3efc08791a(SourceState state)
+    public void SetState(SourceState state)
     {
         // The inner block is filled before the flags of this level.
         this.inner.__ncec1881d7f043a3efc08791a(state);

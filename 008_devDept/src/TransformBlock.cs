@@ -33,7 +33,7 @@ internal struct TransformBlock : IStateBinder
 		return Marshal.SizeOf<TransformBlock>(this);
 	}
 
-	public void __ncec1881d7f043a3efc08791a(SourceState shaderParameters)
+	public void SetState(SourceState shaderParameters)
 	{
 		// yzm must have at least four entries.
 		Column0 = shaderParameters.yzm[0];

@@ -44,7 +44,7 @@ internal struct ResourceTable : IStateBinder
 		return Marshal.SizeOf<ResourceTable>(this);
 	}
 
-	public void CopyFrom(SourceState state)
+	public void SetState(SourceState state)
 	{
 		this = state.yzt;
 	}
