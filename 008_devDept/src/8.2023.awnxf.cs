@@ -7,13 +7,13 @@ using System.Drawing;
 internal sealed class PointSource
 {
     public TripleHandle Surface;
-    public TextureHandle Brush;
-    public TextureHandle Pen;
-    private Matrix4 transform;
-    private Matrix4 projection;
-    public Matrix4 Rotation;
-    private TextureHandle clip;
-    private Matrix4 inverse;
+    public SharpDX.Color4 Brush;
+    public SharpDX.Color4 Pen;
+    private SharpDX.Matrix transform;
+    private SharpDX.Matrix projection;
+    public SharpDX.Matrix Rotation;
+    private SharpDX.Color4 clip;
+    private SharpDX.Matrix inverse;
     public float ScaleY = 1.0f;
     public float ScaleX = 1.0f;
     public uint Mask = 65535u;
@@ -21,53 +21,53 @@ internal sealed class PointSource
     public float Opacity;
     public float Depth;
 
-    public Matrix4 GetTransform()
+    public SharpDX.Matrix GetTransform()
     {
         return this.transform;
     }
 
-    public void SetTransform(Matrix4 value)
+    public void SetTransform(SharpDX.Matrix value)
     {
         this.transform = value;
     }
 
-    public Matrix4 GetProjection()
+    public SharpDX.Matrix GetProjection()
     {
         return this.projection;
     }
 
-    public void SetProjection(Matrix4 value)
+    public void SetProjection(SharpDX.Matrix value)
     {
         this.projection = value;
         // Rotation is rebuilt on every projection change. It is built from the projection's
         // sixteen values with entries 3, 7 and 11 cleared.
-        float[] data = this.projection.qbv();
+        float[] data = this.projection.ToArray();
         data[3] = data[7] = data[11] = 0.0f;
 
         {
-            var rotation = new Matrix4(data);
-            rotation.qbl();
-            rotation.qbm();
+            var rotation = new SharpDX.Matrix(data);
+            rotation.Invert();
+            rotation.Transpose();
             this.Rotation = rotation;
         }
     }
 
-    public Matrix4 GetInverse()
+    public SharpDX.Matrix GetInverse()
     {
         return this.inverse;
     }
 
-    public void SetInverse(Matrix4 value)
+    public void SetInverse(SharpDX.Matrix value)
     {
         this.inverse = value;
     }
 
-    public TextureHandle GetClip()
+    public SharpDX.Color4 GetClip()
     {
         return this.clip;
     }
 
-    public void SetClip(TextureHandle value)
+    public void SetClip(SharpDX.Color4 value)
     {
         this.clip = value;
     }

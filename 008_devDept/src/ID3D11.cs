@@ -27,6 +27,17 @@ internal interface IStateBinder
     int GetSlot();
 }
 
+/// <summary>
+/// The per-frame counterpart of IStateBinder: a constant-buffer struct filled from a PointSource,
+/// whose marshalled size GetProcessedCount gives.
+/// </summary>
+internal interface IItemProcessor
+{
+    void CopyFrom(PointSource source);
+
+    int GetProcessedCount();
+}
+
 internal interface ISequenceConverter
 {
     IReadOnlyList<ResourceRecord> MapToList(IEnumerable<ResourceSource> sources);

@@ -15,7 +15,7 @@ internal struct NativePayload : IItemProcessor
         return Marshal.SizeOf<NativePayload>(this);
     }
 
-    public void LoadFrom(PointSource source)
+    public void CopyFrom(PointSource source)
     {
         payload = source.GetTransform();
     }

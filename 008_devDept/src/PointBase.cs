@@ -22,7 +22,7 @@ internal struct PointBase : IItemProcessor
 	/// <summary>
 	/// Brush is stored in Front and Pen in Back.
 	/// </summary>
-	public void __ncec1881d7f043a3efc08791a(PointSource context)
+	public void CopyFrom(PointSource context)
 	{
 		this.state.__ncec1881d7f043a3efc08791a(context);
 		Rotation = context.Rotation;

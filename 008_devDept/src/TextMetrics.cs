@@ -14,7 +14,7 @@ internal struct TextMetrics : IItemProcessor
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private float reserved2;
 
-    public void Process(PointSource source)
+    public void CopyFrom(PointSource source)
     {
         point.Process(source);
         Baseline = source.Baseline;

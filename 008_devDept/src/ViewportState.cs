@@ -32,7 +32,7 @@ internal struct ViewportState : IItemProcessor
         return Marshal.SizeOf<ViewportState>(this);
     }
 
-    public void __ncec1881d7f043a3efc08791a(PointSource a)
+    public void CopyFrom(PointSource a)
     {
         // The inner record is filled first so it holds the same source as the fields copied below.
         inner.__ncec1881d7f043a3efc08791a(a);
