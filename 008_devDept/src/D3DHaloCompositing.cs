@@ -41,11 +41,11 @@ internal sealed class D3DHaloCompositing : HaloSelectionCompositingBase
       return true;
     }
     wf shaderHolder = new wf();
-    shaderHolder.Shader = new bwv<cih, RenderState>(parentRenderContext.apss, parentRenderContext.apti, ResourceStrings.GetString(984977284), new VertexElementDesc[3]
+    shaderHolder.Shader = new ParameterBinding<cih, RenderState>(parentRenderContext.apss, parentRenderContext.apti, ResourceStrings.GetString(984977284), new SharpDX.Direct3D11.InputElement[3]
     {
-      new VertexElementDesc(ResourceStrings.GetString(984977077), 0, BlockHeader.R32G32B32_Float, 0, 0),
-      new VertexElementDesc(ResourceStrings.GetString(984977066), 0, BlockHeader.R32G32B32_Float, VertexElementDesc.GetAppendOffset(), 0),
-      new VertexElementDesc(ResourceStrings.GetString(984977241), 0, BlockHeader.R32G32_Float, VertexElementDesc.GetAppendOffset(), 0)
+      new SharpDX.Direct3D11.InputElement(ResourceStrings.GetString(984977077), 0, SharpDX.DXGI.Format.R32G32B32_Float, 0, 0),
+      new SharpDX.Direct3D11.InputElement(ResourceStrings.GetString(984977066), 0, SharpDX.DXGI.Format.R32G32B32_Float, SharpDX.Direct3D11.InputElement.AppendAligned, 0),
+      new SharpDX.Direct3D11.InputElement(ResourceStrings.GetString(984977241), 0, SharpDX.DXGI.Format.R32G32_Float, SharpDX.Direct3D11.InputElement.AppendAligned, 0)
     }, new IntPoint(0, -1), new IntPoint(-1, 1), false);
     this.Shader = shaderHolder;
     parentRenderContext.Shaders.Add(HaloShaderType, this.Shader);
@@ -69,10 +69,10 @@ internal sealed class D3DHaloCompositing : HaloSelectionCompositingBase
       Height = HaloWidthWires,
       FirstVector = new SharpDX.Vector2(this._texColor.Size.Width, (float) this._texColor.Size.Height),
       SecondVector = new SharpDX.Vector2(1f / this._texColor.Size.Width, 1f / this._texColor.Size.Height),
-      FirstSlot = new ColorValue(HaloInnerColor.R / 255f, HaloInnerColor.G / 255f, HaloInnerColor.B / 255f, HaloInnerColor.A / 255f),
-      SecondSlot = new ColorValue(HaloOuterColor.R / 255f, HaloOuterColor.G / 255f, HaloOuterColor.B / 255f, HaloOuterColor.A / 255f),
-      ThirdSlot = new ColorValue(FillColorFront.R / 255f, FillColorFront.G / 255f, FillColorFront.B / 255f, FillColorFront.A / 255f),
-      FourthSlot = new ColorValue(FillColorBack.R / 255f, FillColorBack.G / 255f, FillColorBack.B / 255f, FillColorBack.A / 255f)
+      FirstSlot = new SharpDX.Vector4(HaloInnerColor.R / 255f, HaloInnerColor.G / 255f, HaloInnerColor.B / 255f, HaloInnerColor.A / 255f),
+      SecondSlot = new SharpDX.Vector4(HaloOuterColor.R / 255f, HaloOuterColor.G / 255f, HaloOuterColor.B / 255f, HaloOuterColor.A / 255f),
+      ThirdSlot = new SharpDX.Vector4(FillColorFront.R / 255f, FillColorFront.G / 255f, FillColorFront.B / 255f, FillColorFront.A / 255f),
+      FourthSlot = new SharpDX.Vector4(FillColorBack.R / 255f, FillColorBack.G / 255f, FillColorBack.B / 255f, FillColorBack.A / 255f)
     };
     this.ParentRenderContext.aqcw.yzv = renderState;
   }

@@ -49,19 +49,19 @@ internal static class GeometryConverter {
 	}
 }
 internal sealed class RenderHost2 {
-	public readonly ComDocument Session;
-	public readonly ComObjectHandle Buffers;
-	internal RendererCore Renderer;
+	public readonly SharpDX.Direct3D11.Texture2D Session;
+	public readonly SharpDX.Direct3D11.RenderTargetView Buffers;
+	internal SharpDX.Direct3D11.Query Renderer;
 	internal HostState State;
 	/// <summary>
 	/// Buffers is built from Session, so Session has to be created first.
 	/// </summary>
-	internal RenderHost2(Session session, PipelineConfig config) {
-		Session = new ComDocument(session, config);
-		Buffers = new ComObjectHandle(session, (Key2)Session);
-		RendererSettings settings = new RendererSettings();
-		settings.Mode = RenderMode.Default;
-		Renderer = new RendererCore(session, settings);
+	internal RenderHost2(SharpDX.Direct3D11.Device session, SharpDX.Direct3D11.Texture2DDescription config) {
+		Session = new SharpDX.Direct3D11.Texture2D(session, config);
+		Buffers = new SharpDX.Direct3D11.RenderTargetView(session, (SharpDX.Direct3D11.Resource)Session);
+		SharpDX.Direct3D11.QueryDescription settings = new SharpDX.Direct3D11.QueryDescription();
+		settings.Type = SharpDX.Direct3D11.QueryType.Event;
+		Renderer = new SharpDX.Direct3D11.Query(session, settings);
 	}
 	/// <summary>
 	/// State becomes Disposed only after all three Dispose calls return. If one throws, the later
@@ -212,16 +212,16 @@ internal sealed partial class Surface : NativeHandleWrapper2 {
 	private static Surface CreateFromPointer(DocumentHandle3 document, System.IntPtr data, int size, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
 		Surface surface;
 		unsafe {
-			// The 32 bits of colorKey are reinterpreted as NativeResult, not converted; for
+			// The 32 bits of colorKey are reinterpreted as RawColorBGRA, not converted; for
 			// example, -16777216 arrives as 0xFF000000.
-			NativeBridge.OpenFromMemory(document, data, size, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(NativeResult*)(&colorKey), imageInfo, palette, out surface);
+			NativeBridge.OpenFromMemory(document, data, size, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&colorKey), imageInfo, palette, out surface);
 		}
 		return surface;
 	}
 	private static Surface CreateFromFile(DocumentHandle3 document, string fileName, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
 		Surface surface;
 		unsafe {
-			NativeBridge.OpenFromFile(document, fileName, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(NativeResult*)(&colorKey), imageInfo, palette, out surface);
+			NativeBridge.OpenFromFile(document, fileName, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&colorKey), imageInfo, palette, out surface);
 		}
 		return surface;
 	}

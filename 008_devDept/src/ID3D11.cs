@@ -27,6 +27,17 @@ internal interface IStateBinder
     int GetSlot();
 }
 
+/// <summary>
+/// The per-frame counterpart of IStateBinder: a constant-buffer struct filled from a PointSource,
+/// whose marshalled size GetProcessedCount gives.
+/// </summary>
+internal interface IItemProcessor
+{
+    void CopyFrom(PointSource source);
+
+    int GetProcessedCount();
+}
+
 internal interface ISequenceConverter
 {
     IReadOnlyList<ResourceRecord> MapToList(IEnumerable<ResourceSource> sources);
@@ -35,7 +46,7 @@ internal interface ISequenceConverter
 /// <summary>
 /// Combines two colour values into a four-component float vector.
 /// </summary>
-internal delegate FloatVector4 CompareHandler(ColorValue3 first, ColorValue3 second);
+internal delegate FloatVector4 CompareHandler(SharpDX.Mathematics.Interop.RawVector3 first, SharpDX.Mathematics.Interop.RawVector3 second);
 
 /// <summary>
 /// The argument is passed by reference so that handlers can change it in place, and later handlers

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 internal struct NativePayload : IItemProcessor
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Matrix4 payload;
+    public SharpDX.Matrix payload;
     /// <summary>
     /// Structure size.
     /// </summary>
@@ -15,7 +15,7 @@ internal struct NativePayload : IItemProcessor
         return Marshal.SizeOf<NativePayload>(this);
     }
 
-    public void LoadFrom(PointSource source)
+    public void CopyFrom(PointSource source)
     {
         payload = source.GetTransform();
     }

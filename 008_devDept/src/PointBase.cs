@@ -6,13 +6,13 @@ internal struct PointBase : IItemProcessor
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private BaseState state;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Matrix4 Rotation;
+	public SharpDX.Matrix Rotation;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public TripleHandle Surface;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public TextureHandle Front;
+	public SharpDX.Color4 Front;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public TextureHandle Back;
+	public SharpDX.Color4 Back;
 	public int GetProcessedCount()
 	{
 		// Gives the unmanaged size of this struct in bytes, so adding or reordering fields changes
@@ -22,7 +22,7 @@ internal struct PointBase : IItemProcessor
 	/// <summary>
 	/// Brush is stored in Front and Pen in Back.
 	/// </summary>
-	public void __ncec1881d7f043a3efc08791a(PointSource context)
+	public void CopyFrom(PointSource context)
 	{
 		this.state.__ncec1881d7f043a3efc08791a(context);
 		Rotation = context.Rotation;

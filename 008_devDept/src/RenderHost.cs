@@ -20,16 +20,16 @@ internal sealed class RenderHost : IDisposable
     internal TextFactory renderer;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal Session context;
+    internal SharpDX.Direct3D11.Device context;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private Stopwatch frameTimer;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private ckz renderBuffer;
+    private SharpDX.Direct3D11.DeviceContext renderBuffer;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private ComDocument renderBufferTarget;
+    private SharpDX.Direct3D11.Texture2D renderBufferTarget;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly List<RenderHost.PendingSurface> pendingSurfaces = new List<RenderHost.PendingSurface>();
@@ -43,7 +43,7 @@ internal sealed class RenderHost : IDisposable
     [DllImport("user32.dll", EntryPoint = "GetDesktopWindow")]
     private static extern IntPtr GetDesktopWindow();
 
-    public RenderHost(Session driver, ckz renderBuffer, ComDocument renderBufferTarget)
+    public RenderHost(SharpDX.Direct3D11.Device driver, SharpDX.Direct3D11.DeviceContext renderBuffer, SharpDX.Direct3D11.Texture2D renderBufferTarget)
     {
         if (driver == null)
         {
@@ -76,7 +76,7 @@ internal sealed class RenderHost : IDisposable
         // Pending surfaces are released before the renderer and device they depend on.
         foreach (RenderHost.PendingSurface item in this.pendingSurfaces)
         {
-            item.target.aeve();
+            item.target.Shutdown();
         }
         pendingSurfaces.Clear();
         TextFactory rendererRef = this.renderer;
@@ -112,14 +112,14 @@ internal sealed class RenderHost : IDisposable
                 {
                     item.Present(this.context, this.renderBuffer, this.renderBufferTarget, this.surfaceHost.wtp());
                     // Each target is marked as no longer pending after it has been presented.
-                    item.target.aevd = bgo.Null;
+                    item.target.State = HostState.Null;
                 }
                 pendingSurfaces.Clear();
             }
         }
     }
 
-    internal void QueueSurface(D3DWPFImageSource d3ds, coo acceleratedScene, int imageWidth, int imageHeight)
+    internal void QueueSurface(D3DWPFImageSource d3ds, RenderHost2 acceleratedScene, int imageWidth, int imageHeight)
     {
         if (d3ds == null)
         {
@@ -137,7 +137,7 @@ internal sealed class RenderHost : IDisposable
         private readonly D3DImage image;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public readonly coo target;
+        public readonly RenderHost2 target;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly int width;
@@ -145,7 +145,7 @@ internal sealed class RenderHost : IDisposable
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly int height;
 
-        public PendingSurface(System.Windows.Interop.D3DImage image, coo target, int width, int height)
+        public PendingSurface(System.Windows.Interop.D3DImage image, RenderHost2 target, int width, int height)
         {
             this.image = image;
             this.target = target;
@@ -153,17 +153,17 @@ internal sealed class RenderHost : IDisposable
             this.height = height;
         }
 
-        public void Present(Session session, ckz device, ComDocument renderTarget, IntPtr sharedHandle)
+        public void Present(SharpDX.Direct3D11.Device session, SharpDX.Direct3D11.DeviceContext device, SharpDX.Direct3D11.Texture2D renderTarget, IntPtr sharedHandle)
         {
-            device.adyb(target.aeva, 0, renderTarget, 0, target.aeva.GetData().luu);
-            session.ajbd().adzh(target.aevc);
-            session.ajbd().aeac();
+            device.ResolveSubresource(target.Session, 0, renderTarget, 0, target.Session.Description.Format);
+            session.ImmediateContext.End(target.Renderer);
+            session.ImmediateContext.Flush();
             // Spins until the session reports the queued work for this target as done. There is no
             // timeout.
             do
             {
             }
-            while (!session.ajbd().adxx(target.aevc));
+            while (!session.ImmediateContext.IsDataAvailable(target.Renderer));
             // The back buffer is swapped and the dirty rectangle marked only while the D3DImage is
             // locked.
             image.Lock();

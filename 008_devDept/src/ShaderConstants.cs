@@ -34,7 +34,7 @@ internal struct ShaderConstants : IStateBinder
     public ShaderHeader Header;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public ColorValue Footer;
+    public SharpDX.Vector4 Footer;
 
     /// <summary>
     /// The slot value is the marshalled byte size of this struct, so adding or reordering fields
@@ -45,7 +45,7 @@ internal struct ShaderConstants : IStateBinder
         return Marshal.SizeOf<ShaderConstants>(this);
     }
 
-    public void Load(SourceState a)
+    public void SetState(SourceState a)
     {
         // The source must hold at least eight vectors, or the indexer throws.
         Slot0 = a.Vectors[0];

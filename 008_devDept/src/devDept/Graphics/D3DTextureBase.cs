@@ -11,10 +11,10 @@ namespace devDept.Graphics
 	{
 		[System.CLSCompliant(false)]
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		internal Key2 texture;
+		internal SharpDX.Direct3D11.Resource texture;
 		[System.CLSCompliant(false)]
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		internal ComObjectBase2 shaderResourceView;
+		internal SharpDX.Direct3D11.ShaderResourceView shaderResourceView;
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 		internal int textureIndex;
 
@@ -48,8 +48,8 @@ namespace devDept.Graphics
 			D3DRenderContext ctx = (D3DRenderContext)renderContext;
 
 			// The sampler and the view go to the slot whose number is the texture unit.
-			ctx.Context.GetPixelShader().SetSampler((int)textureUnit, ctx.textureSamplers[textureIndex]);
-			ctx.Context.GetPixelShader().SetShaderResource((int)textureUnit, shaderResourceView);
+			ctx.Context.PixelShader.SetSampler((int)textureUnit, ctx.textureSamplers[textureIndex]);
+			ctx.Context.PixelShader.SetShaderResource((int)textureUnit, shaderResourceView);
 		}
 
 		/// <summary>
