@@ -23,12 +23,12 @@ internal abstract partial class ComObjectBase4 : NativeObjectBase2 {
 			((IHandleProvider)GetOwner()).GetRefCount();
 
 			pV = cons.GetHandle();
-			return ComInterface2.dje_z2BSJKBHS_ejd.aitm();
+			return ComInterface2.Ok.aitm();
 		}
 
 		pV = IntPtr.Zero;
 
-		return ComInterface2.dje_zQLGMJ2C9_ejd.aiwy();
+		return ComInterface2.NoInterface.GetNumericCode();
 	}
 
 
