@@ -58,7 +58,7 @@ internal sealed class CachedRampConverter : BindingResult
     internal override double[] ConvertToRgb(params double[] d)
     {
         // Maps the single value through the domain mapper, then lets the inner space produce RGB.
-        var normalized = DomainMapper().__n0834230ea65f20071c5dd99f(new[] { d[0] });
+        var normalized = DomainMapper().multVectByMat(new[] { d[0] });
         return InnerMap().ConvertToRgb(normalized);
     }
 
@@ -105,7 +105,7 @@ internal sealed class CachedRampConverter : BindingResult
 
     private IPointSource CreateColor(double value)
     {
-        var normalized = DomainMapper().__n0834230ea65f20071c5dd99f(new[] { value });
+        var normalized = DomainMapper().multVectByMat(new[] { value });
         return InnerMap().__n04760269923c37c20780ccac(normalized);
     }
 }

@@ -221,7 +221,7 @@ internal sealed class ErrorCodeTable : IResourceLookup2
 		return map[index].Value;
 	}
 
-	public string GetNameForCode(int code)
+	public string GetLabel(int code)
 	{
 		ErrorCodeTable.CodeFilter filter = new ErrorCodeTable.CodeFilter();
 		filter.Code = code;
@@ -250,7 +250,7 @@ internal sealed class ErrorCodeTable : IResourceLookup2
 		return map[index].Key;
 	}
 
-	public int GetIndex(string name)
+	public int IndexOf(string name)
 	{
 		foreach (KeyValuePair<int, KeyValuePair<int, string>> item in map)
 		{

@@ -28,7 +28,7 @@ internal sealed class FallbackSource : IResourceLookup2
         throw new NotSupportedException(StringTable.lha(873862351));
     }
 
-    public string GetDisplayName(int index)
+    public string GetLabel(int index)
     {
         throw new NotSupportedException(StringTable.lha(873862351));
     }

@@ -58,7 +58,7 @@ internal abstract class LookupTable2 : IResourceLookup2
     /// Single throws when no entry or more than one entry has this code; key 0 already holds code
     /// 0.
     /// </summary>
-    public virtual string GetNameByCode(int code) => entries.Single(entry => entry.Value.Code == code).Value.Name;
+    public virtual string GetLabel(int code) => entries.Single(entry => entry.Value.Code == code).Value.Name;
 
     public virtual int GetSortOrder(int key)
     {
@@ -70,7 +70,7 @@ internal abstract class LookupTable2 : IResourceLookup2
         return 0;
     }
 
-    public int FindKey(string name)
+    public int IndexOf(string name)
     {
         foreach (var entry in entries)
         {

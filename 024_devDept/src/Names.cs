@@ -153,7 +153,7 @@ internal sealed class Names : IResourceLookup2
     /// Looks up by native error code rather than position. Single throws when no entry has that
     /// code, and also when two entries share it.
     /// </summary>
-    public string Description(int code)
+    public string GetLabel(int code)
     {
         return _sdk
             .Single(_ => _.Value.Key == code)
@@ -173,7 +173,7 @@ internal sealed class Names : IResourceLookup2
     /// Reverse lookup from message text to position, using an exact ordinal match. The first
     /// matching entry wins.
     /// </summary>
-    public int Translate(string value)
+    public int IndexOf(string value)
     {
         foreach (var kvp in _sdk)
         {

@@ -286,7 +286,7 @@ internal sealed class StringTable2 : IResourceLookup2
 		return entries[index].Value;
 	}
 
-	public string GetNameBySortOrder(int sortOrder)
+	public string GetLabel(int sortOrder)
 	{
 		// Single scans every entry and throws when no entry, or more than one entry, carries this
 		// sort order. Each call costs time in proportion to the table size.
@@ -302,7 +302,7 @@ internal sealed class StringTable2 : IResourceLookup2
 	/// Ordinal, case-sensitive match that returns the first matching position. When nothing matches
 	/// it also returns 0, so a caller cannot tell a miss from a match at position 0.
 	/// </summary>
-	public int GetIndex(string name)
+	public int IndexOf(string name)
 	{
 		foreach (var v in entries)
 		{

@@ -1,0 +1,13 @@
+/// <summary>
+/// The kind of a shading, numbered as the shading dictionary's type entry (1 to 7).
+/// </summary>
+internal enum Document
+{
+    FunctionBased = 1,
+    Axial = 2,
+    Radial = 3,
+    FreeFormGouraud = 4,
+    LatticeFormGouraud = 5,
+    CoonsPatch = 6,
+    TensorProductPatch = 7
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// The way a run of text reads along its baseline.
+/// </summary>
+internal enum SegmentKind
+{
+    Unknown,
+    LeftToRight,
+    RightToLeft,
+    BottomToTop,
+    TopToBottom
+}
