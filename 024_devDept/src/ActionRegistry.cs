@@ -37,18 +37,18 @@ internal static class ActionRegistry
     /// </summary>
     public static void ExecuteCommand(Canvas canvas)
     {
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        int firstIndex = (int)canvas.xwl().xus();
-        int secondIndex = (int)canvas.xwl().xus();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        int firstIndex = (int)canvas.GetStack().PopBottom();
+        int secondIndex = (int)canvas.GetStack().PopBottom();
         string firstName = EncodingRegistry.GetInstance().ntn()[firstIndex];
         string secondName = EncodingRegistry.GetInstance().ntn()[secondIndex];
-        IReadOnlyList<VectorPath> paths = canvas.xwp(firstName);
+        IReadOnlyList<VectorPath> paths = canvas.GetCharacter(firstName);
         // The result for the second name is not used; only the paths for the first name are passed
         // on.
-        canvas.xwp(secondName);
-        canvas.xwq(paths);
-        canvas.xwl().xuv();
+        canvas.GetCharacter(secondName);
+        canvas.AddPaths(paths);
+        canvas.GetStack().Clear();
     }
 }

@@ -28,12 +28,12 @@ internal sealed class DefaultStyle
 
     public static void ApplyDefinition(Canvas canvas)
     {
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        canvas.xwl().xuv();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().Clear();
     }
 }

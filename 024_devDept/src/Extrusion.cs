@@ -31,21 +31,21 @@ internal static class BoxLayoutStyle
 	{
 		// Four values are taken from the canvas stack in this order; reordering these reads
 		// changes which value lands in which offset.
-		double dy1 = canvas.xwl().xus();
-		double dx2 = canvas.xwl().xus();
-		double dy2 = canvas.xwl().xus();
-		double dx3 = canvas.xwl().xus();
-		double x1 = canvas.xwj().GetX();
-		double y1 = canvas.xwj().GetY() + dy1;
+		double dy1 = canvas.GetStack().PopBottom();
+		double dx2 = canvas.GetStack().PopBottom();
+		double dy2 = canvas.GetStack().PopBottom();
+		double dx3 = canvas.GetStack().PopBottom();
+		double x1 = canvas.GetCurrentPoint().GetX();
+		double y1 = canvas.GetCurrentPoint().GetY() + dy1;
 		double x2 = x1 + dx2;
 		double y2 = y1 + dy2;
 		double x3 = x2 + dx3;
 		double y3 = y2;
 		// Appends a curve to the last path, so at least one path must already exist.
-		canvas.xwh()[canvas.xwh().Count - 1].CurveTo(x1, y1, x2, y2, x3, y3);
-		canvas.xwk(new DoublePoint(x3, y3));
+		canvas.GetPaths()[canvas.GetPaths().Count - 1].CurveTo(x1, y1, x2, y2, x3, y3);
+		canvas.SetCurrentPoint(new DoublePoint(x3, y3));
 		// The last point becomes the current point before the stack is cleared.
-		canvas.xwl().xuv();
+		canvas.GetStack().Clear();
 	}
 
 
@@ -181,9 +181,9 @@ internal static class FlatLayoutStyle
 	public static void RenderEmpty(Canvas canvas)
 	{
 		// Consumes two values and clears the stack without drawing anything.
-		canvas.xwl().xus();
-		canvas.xwl().xus();
-		canvas.xwl().xuv();
+		canvas.GetStack().PopBottom();
+		canvas.GetStack().PopBottom();
+		canvas.GetStack().Clear();
 	}
 
 

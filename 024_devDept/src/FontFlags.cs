@@ -18,15 +18,15 @@ internal static class FontFlags {
     /// same state object, and command entries run against this canvas.
     /// </summary>
     public static void ProcessLayers(Canvas canvas) {
-        int index = (int)canvas.xwl().xur();
-        foreach (Either<double, Command> entry in canvas.xvw()[index].xps()) {
+        int index = (int)canvas.GetStack().PopTop();
+        foreach (Either<double, Command> entry in canvas.GetSubroutines()[index].GetCommands()) {
             double value;
-            if (entry.__n17f8cf50b248743dac111e29(out value))
-                canvas.xwl().xut(value);
+            if (entry.TryGetFirst(out value))
+                canvas.GetStack().Push(value);
             else {
                 Command next;
-                if (entry.__neb8a92b3b2ba856aee0f1d54(out next))
-                    next.xdb(canvas);
+                if (entry.TryGetSecond(out next))
+                    next.Run(canvas);
             }
         }
     }

@@ -28,11 +28,11 @@ internal sealed class GlyphSource : IDataCursor {
         TransformMatrix transform = DefaultMatrix;
         if (source != null) {
             GlyphStore store;
-            if (source.__n17f8cf50b248743dac111e29(out store)) {
+            if (source.TryGetFirst(out store)) {
                 transform = store.vbi();
             } else {
                 ChartDataSource chart;
-                if (source.__neb8a92b3b2ba856aee0f1d54(out chart)) {
+                if (source.TryGetSecond(out chart)) {
                     transform = chart.GetFirstValue();
                 }
             }
@@ -101,7 +101,7 @@ internal sealed class GlyphSource : IDataCursor {
 
                 bool found = false;
                 GlyphStore store;
-                if (source.__n17f8cf50b248743dac111e29(out store))
+                if (source.TryGetFirst(out store))
                     found = store.vbh().TryGetValue(code, out name);
 
                 return found;
@@ -179,10 +179,10 @@ internal sealed class GlyphSource : IDataCursor {
         ChartDataSource chart;
         // The glyph store path calls codeTable without a null check, so a store source needs a
         // code table.
-        if (source.__n17f8cf50b248743dac111e29(out store)) {
+        if (source.TryGetFirst(out store)) {
             glyphName = codeTable.GetName(code);
             bounds = store.vbm(glyphName);
-        } else if (source.__neb8a92b3b2ba856aee0f1d54(out chart)) {
+        } else if (source.TryGetSecond(out chart)) {
             QueryContext query = chart.GetFirstSeries();
             if (codeTable != null)
                 label = codeTable.GetName(code);
@@ -219,10 +219,10 @@ internal sealed class GlyphSource : IDataCursor {
         string label, glyphName;
         GlyphStore store;
         ChartDataSource chart;
-        if (source.__n17f8cf50b248743dac111e29(out store)) {
+        if (source.TryGetFirst(out store)) {
             glyphName = codeTable.GetName(code);
             found = store.vbq(glyphName);
-        } else if (source.__neb8a92b3b2ba856aee0f1d54(out chart)) {
+        } else if (source.TryGetSecond(out chart)) {
             QueryContext query = chart.GetFirstSeries();
             if (codeTable != null)
                 label = codeTable.GetName(code);

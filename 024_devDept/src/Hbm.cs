@@ -377,7 +377,7 @@ internal static class ProfileDefaults
     /// The default command action; it invalidates the canvas's context.
     /// </summary>
     public static void ApplyDefaults(Canvas a) {
-        a.GetContext().Invalidate();
+        a.GetStack().Clear();
         }
     }
 

@@ -31,13 +31,13 @@ internal static class LayoutDefaults
     /// </summary>
     public static void ApplyPathCommand(Canvas canvas)
     {
-        var index = (int)canvas.Operands().Pop();
-        var count = (int)canvas.Operands().Pop();
+        var index = (int)canvas.GetStack().PopTop();
+        var count = (int)canvas.GetStack().PopTop();
         // Arguments are popped top-first, so they end up in reverse of the order they were pushed.
         var arguments = new List<double>(count);
         for (var k = 0; k < count; k++)
         {
-            arguments.Add(canvas.Operands().Pop());
+            arguments.Add(canvas.GetStack().PopTop());
         }
 
         switch (index)
@@ -52,7 +52,7 @@ internal static class LayoutDefaults
                     throw new NotSupportedException(StringTable.Get(873876588));
                 }
 
-                var current = canvas.CurrentPoint();
+                var current = canvas.GetCurrentPoint();
                 // Point 0 is relative to the current point, and point 1 is relative to point 0.
                 // Subtracting the current point again leaves point 1 relative to the current
                 // point.
@@ -60,23 +60,23 @@ internal static class LayoutDefaults
                 var first = canvas.FlexPoints()[1].Offset(reference.GetX(), reference.GetY());
                 first = first.Offset(-current.GetX(), -current.GetY());
 
-                canvas.Operands().Push(first.GetX());
-                canvas.Operands().Push(first.GetY());
-                canvas.Operands().Push(canvas.FlexPoints()[2].GetX());
-                canvas.Operands().Push(canvas.FlexPoints()[2].GetY());
-                canvas.Operands().Push(canvas.FlexPoints()[3].GetX());
-                canvas.Operands().Push(canvas.FlexPoints()[3].GetY());
+                canvas.GetStack().Push(first.GetX());
+                canvas.GetStack().Push(first.GetY());
+                canvas.GetStack().Push(canvas.FlexPoints()[2].GetX());
+                canvas.GetStack().Push(canvas.FlexPoints()[2].GetY());
+                canvas.GetStack().Push(canvas.FlexPoints()[3].GetX());
+                canvas.GetStack().Push(canvas.FlexPoints()[3].GetY());
                 // Each CurveTo takes three control pairs from the operand stack, so pushes must
                 // stay in x, y order.
-                TransformOps.CurveTo(canvas);
+                TransformOps.AppendCurveSegment(canvas);
 
-                canvas.Operands().Push(canvas.FlexPoints()[4].GetX());
-                canvas.Operands().Push(canvas.FlexPoints()[4].GetY());
-                canvas.Operands().Push(canvas.FlexPoints()[5].GetX());
-                canvas.Operands().Push(canvas.FlexPoints()[5].GetY());
-                canvas.Operands().Push(canvas.FlexPoints()[6].GetX());
-                canvas.Operands().Push(canvas.FlexPoints()[6].GetY());
-                TransformOps.CurveTo(canvas);
+                canvas.GetStack().Push(canvas.FlexPoints()[4].GetX());
+                canvas.GetStack().Push(canvas.FlexPoints()[4].GetY());
+                canvas.GetStack().Push(canvas.FlexPoints()[5].GetX());
+                canvas.GetStack().Push(canvas.FlexPoints()[5].GetY());
+                canvas.GetStack().Push(canvas.FlexPoints()[6].GetX());
+                canvas.GetStack().Push(canvas.FlexPoints()[6].GetY());
+                TransformOps.AppendCurveSegment(canvas);
 
                 canvas.ClearFlexPoints();
                 return;
@@ -84,14 +84,14 @@ internal static class LayoutDefaults
             // Flex start: resets the PostScript stack and records the current point.
             case 1:
                 canvas.PostScriptStack().Clear();
-                canvas.PostScriptStack().Push(canvas.CurrentPoint().GetX());
-                canvas.PostScriptStack().Push(canvas.CurrentPoint().GetY());
+                canvas.PostScriptStack().Push(canvas.GetCurrentPoint().GetX());
+                canvas.PostScriptStack().Push(canvas.GetCurrentPoint().GetY());
                 canvas.SetFlexing(true);
                 return;
             // Adds one more flex point by pushing the current position.
             case 2:
-                canvas.PostScriptStack().Push(canvas.CurrentPoint().GetX());
-                canvas.PostScriptStack().Push(canvas.CurrentPoint().GetY());
+                canvas.PostScriptStack().Push(canvas.GetCurrentPoint().GetX());
+                canvas.PostScriptStack().Push(canvas.GetCurrentPoint().GetY());
                 return;
             case 3:
                 // This case takes exactly one argument, or it throws.

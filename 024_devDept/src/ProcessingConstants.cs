@@ -33,7 +33,7 @@ internal static class ProcessingConstants
     public static void CopyMeasure(Canvas canvas)
     {
         // The value is copied as is, with no conversion between the two measures.
-        double value = canvas.GetSourceMeasure().GetValue();
-        canvas.GetTargetMeasure().SetValue(value);
+        double value = canvas.PostScriptStack().PopTop();
+        canvas.GetStack().Push(value);
     }
 }

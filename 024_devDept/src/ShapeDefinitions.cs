@@ -31,24 +31,24 @@ internal static class ShapeDefinitions
     /// </summary>
     public static void BuildPath(Canvas canvas)
     {
-        double dx1 = canvas.xwl().xus();
-        double dx2 = canvas.xwl().xus();
-        double dy2 = canvas.xwl().xus();
-        double dy3 = canvas.xwl().xus();
+        double dx1 = canvas.GetStack().PopBottom();
+        double dx2 = canvas.GetStack().PopBottom();
+        double dy2 = canvas.GetStack().PopBottom();
+        double dy3 = canvas.GetStack().PopBottom();
 
         // With current point (10, 0) and values 2, 3, 4, 5: control points (12, 0) and (15, 4),
         // end point (15, 9).
-        double x1 = canvas.xwj().GetX() + dx1;
-        double y1 = canvas.xwj().GetY();
+        double x1 = canvas.GetCurrentPoint().GetX() + dx1;
+        double y1 = canvas.GetCurrentPoint().GetY();
         double x2 = x1 + dx2;
         double y2 = y1 + dy2;
         double x3 = x2;
         double y3 = y2 + dy3;
 
         // Appends to the last path, so at least one path must already exist.
-        canvas.xwh()[canvas.xwh().Count - 1].CurveTo(x1, y1, x2, y2, x3, y3);
+        canvas.GetPaths()[canvas.GetPaths().Count - 1].CurveTo(x1, y1, x2, y2, x3, y3);
         // The end point becomes the new current point for the next command.
-        canvas.xwk(new DoublePoint(x3, y3));
-        canvas.xwl().xuv();
+        canvas.SetCurrentPoint(new DoublePoint(x3, y3));
+        canvas.GetStack().Clear();
     }
 }

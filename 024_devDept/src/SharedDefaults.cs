@@ -31,7 +31,7 @@ internal static class SharedDefaults
     public static void ApplyRule(Canvas canvas)
     {
         // Throws if the list is empty, since the index would be -1.
-        canvas.xwh()[canvas.xwh().Count - 1].zfs();
-        canvas.xwl().xuv();
+        canvas.GetPaths()[canvas.GetPaths().Count - 1].Close();
+        canvas.GetStack().Clear();
     }
 }

@@ -40,9 +40,9 @@ internal static class StrokeTools {
 	/// EndGlyph runs in both cases.
 	/// </summary>
 	public static void ApplyStroke(Canvas canvas) {
-		double advance = canvas.GetState().GetAdvance();
-		if (canvas.IsMeasuring()) {
-			canvas.Translate(new DoublePoint(advance, 0d));
+		double advance = canvas.GetStack().PopBottom();
+		if (canvas.IsFlexing()) {
+			canvas.AddFlexPoint(new DoublePoint(advance, 0d));
 		} else {
 			DoublePoint current = canvas.GetCurrentPoint();
 			double x = current.GetX() + advance;
@@ -52,6 +52,6 @@ internal static class StrokeTools {
 			canvas.GetPaths().Add(new VectorPath());
 			canvas.GetPaths()[canvas.GetPaths().Count - 1].MoveTo(x, y);
 		}
-		canvas.GetState().EndGlyph();
+		canvas.GetStack().Clear();
 	}
 }

@@ -32,12 +32,12 @@ internal static class TransformOps
         // Six deltas are read in this order, and each point is relative to the previous point, not
         // to the start. From (10,0) with deltas (1,2),(3,4),(5,6), the points are
         // (11,2),(14,6),(19,12).
-        double dx1 = canvas.GetReader().ReadDouble();
-        double dy1 = canvas.GetReader().ReadDouble();
-        double dx2 = canvas.GetReader().ReadDouble();
-        double dy2 = canvas.GetReader().ReadDouble();
-        double dx3 = canvas.GetReader().ReadDouble();
-        double dy3 = canvas.GetReader().ReadDouble();
+        double dx1 = canvas.GetStack().PopBottom();
+        double dy1 = canvas.GetStack().PopBottom();
+        double dx2 = canvas.GetStack().PopBottom();
+        double dy2 = canvas.GetStack().PopBottom();
+        double dx3 = canvas.GetStack().PopBottom();
+        double dy3 = canvas.GetStack().PopBottom();
         x1 = canvas.GetCurrentPoint().GetX() + dx1;
         y1 = canvas.GetCurrentPoint().GetY() + dy1;
         x2 = x1 + dx2;
@@ -46,8 +46,8 @@ internal static class TransformOps
         y3 = y2 + dy3;
         // Appends to the last figure, so at least one figure must exist. The end point then
         // becomes the current point.
-        canvas.GetFigures()[canvas.GetFigures().Count - 1].AddBezier(x1, y1, x2, y2, x3, y3);
+        canvas.GetPaths()[canvas.GetPaths().Count - 1].CurveTo(x1, y1, x2, y2, x3, y3);
         canvas.SetCurrentPoint(new DoublePoint(x3, y3));
-        canvas.GetReader().EndCommand();
+        canvas.GetStack().Clear();
     }
 }

@@ -31,6 +31,6 @@ internal static class ViewportDefaults
     /// </summary>
     public static void ResetView(Canvas canvas)
     {
-        canvas.xwl().xuv();
+        canvas.GetStack().Clear();
     }
 }

@@ -29,12 +29,12 @@ internal static class ViewportState
     /// </summary>
     public static void ApplyCameraState(Canvas canvas)
     {
-        double first = canvas.xwl().xus();
-        double second = canvas.xwl().xus();
-        canvas.xwc(first);
-        canvas.xvy(second);
-        canvas.xwk(new DoublePoint(first, 0d));
+        double first = canvas.GetStack().PopBottom();
+        double second = canvas.GetStack().PopBottom();
+        canvas.SetLeftSideBearing(first);
+        canvas.SetWidth(second);
+        canvas.SetCurrentPoint(new DoublePoint(first, 0d));
         // The view is reset only after the values have been applied.
-        canvas.xwl().xuv();
+        canvas.GetStack().Clear();
     }
 }

@@ -41,13 +41,13 @@ internal static class PathDefaults
     {
         double x,
             y;
-        double num = arg.GetOperands().PopNumber();
-        double num2 = arg.GetOperands().PopNumber();
+        double num = arg.GetStack().PopBottom();
+        double num2 = arg.GetStack().PopBottom();
         x = arg.GetCurrentPoint().GetX() + num;
         y = arg.GetCurrentPoint().GetY() + num2;
-        arg.GetSubpaths()[arg.GetSubpaths().Count - 1].AddPoint(x, y);
+        arg.GetPaths()[arg.GetPaths().Count - 1].LineTo(x, y);
         arg.SetCurrentPoint(new DoublePoint(x, y));
-        arg.GetOperands().Clear();
+        arg.GetStack().Clear();
     }
 
     #endregion

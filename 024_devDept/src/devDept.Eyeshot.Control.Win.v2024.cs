@@ -53,11 +53,11 @@ internal static class CharStringDecoder {
 				// Operator codes that are not recognised come back as null and are left out of the
 				// program.
 				if (command != null) {
-					result.Add(new Either<double, Command>.ld(command));
+					result.Add(Either<double, Command>.FromSecond(command));
 				}
 			} else {
 				int number = ReadNumber(code, data, ref i);
-				result.Add(new Either<double, Command>.le(number));
+				result.Add(Either<double, Command>.FromFirst(number));
 			}
 		}
 		return result;
