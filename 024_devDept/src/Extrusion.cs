@@ -100,7 +100,7 @@ internal sealed class BoundedSeries : SceneNode
 			// A null sequence is rejected; an empty one makes Min and Max throw.
 			throw new ArgumentException(StringTable.lha(873915370), StringTable.lha(873914410));
 		}
-		List<RotatedRectangle> rectangles = items.Select(item => GeometryHelpers.ToAxisAligned(item.abix())).ToList<RotatedRectangle>();
+		List<RotatedRectangle> rectangles = items.Select(item => GeometryHelpers.ToAxisAligned(item.GetBounds())).ToList<RotatedRectangle>();
 		// Bounds combine the extremes of every item's axis-aligned rectangle.
 		this.SetBounds(new RotatedRectangle(rectangles.Min(rect => rect.MinX()), rectangles.Min(rect => rect.MaxY()), rectangles.Max(rect => rect.MaxX()), rectangles.Max(rect => rect.MinY())));
 		this.items = items.ToArray<DataItem>();
@@ -127,7 +127,7 @@ internal sealed class BoundedSeries : SceneNode
 		// Items are grouped by the top edge of their rectangles; every group carries the same
 		// name.
 		return GroupFactory.uyx(from item in this.GetItems()
-		group item by item.abix().MaxY() into grouping
+		group item by item.GetBounds().MaxY() into grouping
 		select new DataGroup(GroupFactory.uyx(grouping), name));
 	}
 

@@ -108,7 +108,7 @@ internal sealed partial class PairGeometryAnalyzer : IItemOrderer
         var gapDistances = new ConcurrentBag<double>();
 
         var tree = new NearestSearchTree<DataItem>(RowDatas,
-                                                   (x => x.abix().ThirdCorner())
+                                                   (x => x.GetBounds().ThirdCorner())
                                                   );
 
         System.Threading.Tasks.Parallel.For(0, RowDatas.Count,
@@ -116,17 +116,17 @@ internal sealed partial class PairGeometryAnalyzer : IItemOrderer
                                             (i) =>
                                             {
                                                 var current = RowDatas[i];
-                                                foreach (var j in tree.FindNearestK(current, 2, x => x.abix().FourthCorner(), (x, y) => CostFunctions.xew(x, y)))
+                                                foreach (var j in tree.FindNearestK(current, 2, x => x.GetBounds().FourthCorner(), (x, y) => CostFunctions.xew(x, y)))
                                                 {
                                                     if (alignedRange.Contains(CalAngle_T(current, j.Item1)))
-                                                        alignedDistances.Add(CostFunctions.xew(current.abix().FourthCorner(), j.Item1.abix().ThirdCorner()));
+                                                        alignedDistances.Add(CostFunctions.xew(current.GetBounds().FourthCorner(), j.Item1.GetBounds().ThirdCorner()));
                                                 }
-                                                foreach (var j in tree.FindNearestK(current, 2, x => x.abix().FirstCorner(), (x, y) => CostFunctions.xew(x, y)))
+                                                foreach (var j in tree.FindNearestK(current, 2, x => x.GetBounds().FirstCorner(), (x, y) => CostFunctions.xew(x, y)))
                                                 {
                                                     var angle = CalAngle_Y(current, j.Item1);
                                                     if (crossRange.Contains(angle))
                                                     {
-                                                        var distance = CostFunctions.xew(current.abix().Center(), j.Item1.abix().Center());
+                                                        var distance = CostFunctions.xew(current.GetBounds().Center(), j.Item1.GetBounds().Center());
                                                         if (angle > 90d)
                                                         {
                                                             angle -= 180d;
@@ -136,8 +136,8 @@ internal sealed partial class PairGeometryAnalyzer : IItemOrderer
                                                         // both half heights. The absolute value keeps the
                                                         // result the same after an angle is folded by 180.
                                                         var gap = Math.Abs(distance * Math.Cos((90d - angle) * Math.PI / 180d))
-                                                                  - current.abix().Height() / 2d
-                                                                  - j.Item1.abix().Height() / 2d;
+                                                                  - current.GetBounds().Height() / 2d
+                                                                  - j.Item1.GetBounds().Height() / 2d;
                                                         // A negative gap means the two items overlap across
                                                         // that direction. Such pairs are dropped so they
                                                         // cannot pull the spacing value down.
@@ -218,9 +218,9 @@ internal sealed partial class PairGeometryAnalyzer : IItemOrderer
     /// </summary>
     private static double CalAngle_T(DataItem n1, DataItem n2)
     {
-        var start = n1.abix().FourthCorner();
-        double bearing = CostFunctions.xez(start, n2.abix().ThirdCorner());
-        double second_diff = CostFunctions.xfc(bearing - n1.abix().Angle());
+        var start = n1.GetBounds().FourthCorner();
+        double bearing = CostFunctions.xez(start, n2.GetBounds().ThirdCorner());
+        double second_diff = CostFunctions.xfc(bearing - n1.GetBounds().Angle());
         if (second_diff > 90)
         {
             second_diff -= 180;
@@ -395,9 +395,9 @@ internal sealed partial class PairGeometryAnalyzer : IItemOrderer
     /// </summary>
     private static double CalAngle_Y(DataItem n1, DataItem n2)
     {
-        var center = n1.abix().Center();
-        double bearing = CostFunctions.xez(center, n2.abix().Center());
-        double s = CostFunctions.xfc(bearing - n1.abix().Angle());
+        var center = n1.GetBounds().Center();
+        double bearing = CostFunctions.xez(center, n2.GetBounds().Center());
+        double s = CostFunctions.xfc(bearing - n1.GetBounds().Angle());
         if (s < 0d)
         {
             s += 180d;

@@ -27,6 +27,9 @@ internal static partial class StringTable {
 	}
 	// The same lookup under the name 014's copy of this table gave it; its callers use that name.
 	internal static string Lookup(int id) => GetString(id);
+	// The same lookup under the two other names 024's callers use.
+	internal static string lha(int id) => GetString(id);
+	internal static string Get(int id) => GetString(id);
 	[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private static string LoadString(int id, bool cacheResult) {
 		int seedA = -636359927;
@@ -90,7 +93,7 @@ internal static partial class StringTable {
 					int start = 0;
 					int item = 0;
 					int step = 0;
-					IValueSource<int> enumerator = null;
+					System.Collections.Generic.IEnumerator<int> enumerator = null;
 					int mixed = 0;
 					int accumulator = 0;
 					start = seedCopy;
@@ -102,15 +105,15 @@ internal static partial class StringTable {
 					count = accumulator;
 					item = 0;
 					step = 1981544279 - seedA + seedB;
-					enumerator = ((ISequence<int>)new Ranges.RangeBuilder(1176232144 ^ seedA ^ seedB){spb = count}).GetEnumerator();
+					enumerator = ((System.Collections.Generic.IEnumerable<int>)new Ranges.RangeBuilder(1176232144 ^ seedA ^ seedB){spb = count}).GetEnumerator();
 					try {
-						while (enumerator.__n77c6dd98f114aca331b94cf9()) {
-							item = enumerator.__nfac5cb85188e5513a751a5cb();
+						while (enumerator.MoveNext()) {
+							item = enumerator.Current;
 							accumulator ^= item - step;
 							step -= accumulator + 3 >> 8;
 						}
 					} finally {
-						enumerator?.__n2ad219001e89f9805a165f35();
+						enumerator?.Dispose();
 					}
 					key ^= 1041418338 - seedA - seedB + -~-~~-(-~~(seedA + -1040703585 + seedB));
 					int accumulated = accumulator;
