@@ -5,6 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+
 #pragma warning disable CS1591
 
 sealed class ExportJob : ICursorFactory
@@ -232,100 +233,6 @@ sealed partial class RecordFactory
 		return string.Empty;
 	}
 }
-sealed class MediaInfo
-{
-	private PageKey?
-		level;
-	readonly string
-		name;
-	readonly string
-		author;
-	readonly string
-		description;
-	public MediaInfo(PageKey? level,
-		string name, string author, string description)
-	{
-		SetLevel(level);
-		this.name = name;
-		this.author = author;
-		this.description = description;
-	}
-	public PageKey? GetLevel()
-	{
-		return level;
-	}
-	public void
-		SetLevel(PageKey? value)
-	{
-		level = value;
-	}
-
-	[AllowNull]
-	public string Name =>
-		name;
-
-
-	[AllowNull] public string
-		Author =>
-		author;
-
-	[AllowNull] public string
-		Description =>
-		description;
-
-	public override string
-		ToString()
-	{
-		string
-		result = string.Empty;
-
-		if (GetLevel()
-			.HasValue)
-		{
-			result += string.Format(StringTable.lha(873907180),
-			GetLevel());
-		}
-
-		result =
-			AppendPart(
-				 Name,
-				StringTable.lha(873907139), result);
-
-		result =
-			AppendPart(Author,
-			StringTable.lha(873906230), result);
-
-		result =
-			AppendPart(Description,
-			StringTable.lha(873906219), result);
-		return
-		result;
-	}
-
-	internal static string AppendPart
-	(string
-		 value,
-		string label, string text)
-	{
-		if (
-					value == null)
-			return
-				text;
-
-		if (text.Length > 0)
-		{
-			text +=
-			StringTable.lha(873906206);
-		}
-
-		text =
-			text + label +
-			StringTable.lha(873906182) +
-			value + StringTable.lha(873896049);
-		return text;
-	}
-
-}
 struct SlotEntry
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -384,55 +291,6 @@ sealed class BindingAttribute : Attribute
 		get { return
 		key; }
 		private set { key = value; }
-	}
-}
-sealed class ObjectRef
-{
-	private readonly TextEncodingKind document;
-	private readonly ushort number;private readonly ushort generation;private readonly ushort flags;
-	private readonly string label;
-
-	public ObjectRef(TextEncodingKind document, ushort number,
-		ushort generation, ushort flags, string label)
-	{
-		this.document = document;
-		this.number
-			= number;
-		this.generation= generation;
-
-		this.flags = flags;
-
-		this.label = label ??
-			throw new ArgumentNullException(
-				StringTable.lha(873877520));
-	}
-	public TextEncodingKind GetDocument()
-	{
-		return document;
-	}
-	public ushort GetNumber()
-	{
-		return number;
-	}
-	public ushort GetGeneration()
-	{
-		return generation;
-	}
-	public ushort GetFlags()
-	{
-		return flags;
-	}
-
-	public string GetLabel()
-	{
-		return label;
-	}
-	public override string ToString()
-	{
-		return string.Format(StringTable.lha(873877535),
-			GetDocument(),
-			GetFlags(),
-			 GetLabel());
 	}
 }
 sealed class PageLayout
@@ -775,59 +633,6 @@ sealed class DecimalArrayObject : IBlobSerializer
 			StringTable.lha(873858778));
 	}
 }
-struct ColorValue2
-{
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-readonly byte
-		red;
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	readonly byte
-		green;
-	[DebuggerBrowsable(
-		DebuggerBrowsableState.Never)]
-	readonly byte
-		blue;
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	readonly byte
-		alpha;
-	public ColorValue2(byte red,
-	byte green,
-	byte blue,
-	byte alpha)
-	{this.red = red;
-		this.green = green;
-		this.blue
-		= blue;
-		this.alpha = alpha;
-	}
-	public readonly byte GetRed() { return red; }
-
-	public readonly byte GetGreen()
-	{
-		return
-		green;
-	}
-	public readonly byte GetBlue() {
-		return
-			blue;
-	}
-	public readonly byte GetAlpha()
-	{
-		return alpha;
-	}
-
-	public override
-		string ToString()
-	{
-		return
-			string.Format(StringTable.lha(873872532),
-				GetRed(),
-				GetGreen(),
-				GetBlue(),
-				GetAlpha()
-				);
-	}
-}
 [Guid("9eb576dd-9f77-4d86-81aa-8bab5fe490e2")]
 sealed class WrappedHandle :
 	NativeObjectHandle2
@@ -859,148 +664,6 @@ muz(
 		}
 
 		return new WrappedHandle(ptr);
-	}
-}
-[Guid(
-"035f3ab4-482e-4e50-b41f-8a7f8bd8960b")]
-partial class NativeComHandle : NativeText
-{
-	public NativeComHandle(
-		nint handle)
-		: base(handle)
-	{
-	}
-
-
-	public static explicit operator NativeComHandle(
-		nint ptr)
-	{
-		if (ptr ==
-		 IntPtr.Zero)
-		{
-			return null;
-		}
-		return new NativeComHandle(ptr);
-	}
-
-	public nint GetHandle3()
-	{
-		GetHandleCore(
-			out nint result);
-		return result;
-	}
-	public int GetFlags()
-	{
-		GetFlagsCore(
-			out int result);
-		return result;
-	}
-	public void SetFlags(
-		int
-		value)
-	{
-		SetFlagsCore(
-			value);
-	}
-}
-struct LayoutData
-{
-	[DebuggerBrowsable(
-		DebuggerBrowsableState.Never)]
-	public int
-	Type;
-
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public
-		nint
-		Data;
-	[DebuggerBrowsable(
-		DebuggerBrowsableState.Never)]
-	public
-		int
-		Size;
-
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public nint
-		Extra;
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public int
-		Flags;
-
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public
-		int
-		Count;
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public
-		NativeHandleBase3
-		Owner;
-	internal void ReadFrom(
-		ref LayoutData.LayoutDataNative native)
-	{
-	}
-
-	internal void
-		WriteTo(
-		ref LayoutData.LayoutDataNative native)
-	{
-		native.Type =
-			Type;
-
-		native.Data =
-			Data;
-
-		native.Size =
-			Size;
-
-		native.Extra
-			= Extra;
-
-		native.Flags =
-			Flags;
-
-		native.Count =
-			Count;
-
-		native.Owner =
-			NativeObject.
-			GetCallbackHandle<NativeHandleBase3>(Owner);
-	}
-
-	[StructLayout(
-		LayoutKind.Sequential,
-		CharSet = CharSet.Unicode)]
-	internal struct LayoutDataNative
-	{
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public int Type;
-		[DebuggerBrowsable(
-			DebuggerBrowsableState.Never)]
-		public
-			nint
-			Data;
-
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public
-			int
-			Size;
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public nint
-			Extra;
-
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public int
-			Flags;
-
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public int
-			Count;
-
-		[DebuggerBrowsable(
-			DebuggerBrowsableState.Never)]
-		public
-			nint
-			Owner;
 	}
 }
 sealed class OperandList
@@ -1093,5 +756,6 @@ sealed class OperandList
 		}
 	}
 }
+
 
 #pragma warning restore CS1591

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 
+
 class ActiveSweep {
     internal SweepEventNode EventQueue;
     internal SweepEventNode ActiveEvents;
@@ -850,44 +851,6 @@ class ActiveSweep {
         edge.next = null;
     }
 }
-/// <summary>
-/// Can be applied several times to one method or parameter.
-/// </summary>
-[System.AttributeUsage(System.AttributeTargets.Method | System.AttributeTargets.Parameter, AllowMultiple = true)]
-sealed class InfoAttribute : System.Attribute {
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    string description;
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    int code;
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    string remarks;
-    public InfoAttribute() {
-    }
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] [AllowNull] public string Description {
-        get {
-            return description;
-        }
-        set {
-            description = value;
-        }
-    }
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public int Code {
-        get {
-            return code;
-        }
-        set {
-            code = value;
-        }
-    }
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] [AllowNull] public string Remarks {
-        get {
-            return remarks;
-        }
-        set {
-            remarks = value;
-        }
-    }
-}
 sealed class IccBasedColorSpace : BindingResult {
     readonly int channelCount;
     readonly BindingResult alternate;
@@ -984,43 +947,11 @@ sealed class IccBasedColorSpace : BindingResult {
         return Alternate.TransformBytes(bytes);
     }
 }
-abstract class EncodingBase : System.Text.Encoding {
-    protected EncodingBase() {
-    }
-    /// <summary>
-    /// One SevenBitEncoding instance shared by all callers.
-    /// </summary>
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public static readonly System.Text.Encoding DefaultEncoding = new SevenBitEncoding();
-}
 sealed class RingPair {
     public RingNode FirstRing;
     public RingNode SecondRing;
     public IntPoint Origin;
     public RingPair() {
-    }
-}
-static class DefaultOptions {
-    public static readonly byte DefaultPriority = 11;
-    public static readonly System.Nullable<byte> OptionalPriority = null;
-    /// <summary>
-    /// Both flags are readonly and false, so the two getters always return false.
-    /// </summary>
-    static readonly bool firstFlag = false;
-    static readonly bool secondFlag = false;
-    /// <summary>
-    /// The default command runs NoOpHandler, which does nothing.
-    /// </summary>
-    static readonly Command defaultHandler = new Command(StringTable.GetString(873862664), NoOpHandler);
-    public static bool IsFirstFlagEnabled() {
-        return firstFlag;
-    }
-    public static bool IsSecondFlagEnabled() {
-        return secondFlag;
-    }
-    public static Command GetDefaultHandler() {
-        return defaultHandler;
-    }
-    public static void NoOpHandler(Canvas canvas) {
     }
 }
 sealed class StyleResolver {
@@ -1098,31 +1029,5 @@ sealed class StyleResolver {
         // A missing nia number gives value 0.
         int value = entry.TryGetAs<NumericObject>(InternedString.nia, out number) ? number.ToInt() : 0;
         return new PageStyle(kind, variant, value);
-    }
-}
-sealed class SymbolMarker : IBlobSerializer {
-    public const string Symbol = "s";
-    SymbolMarker() {
-    }
-    /// <summary>
-    /// Single shared instance; the constructor is private.
-    /// </summary>
-    public static readonly SymbolMarker Instance = new SymbolMarker();
-    [System.Runtime.CompilerServices.SpecialName]
-    public string GetText() {
-        return StringTable.GetString(873858938);
-    }
-    /// <summary>
-    /// Only turns antialiasing on.
-    /// </summary>
-    public void SaveTo(IDrawingContext context) {
-        context.SetAntialias(true);
-    }
-    public void LoadFrom(System.IO.Stream stream) {
-        StreamEncoder.abgw(stream, StringTable.GetString(873858938), false);
-        StreamEncoder.abgz(stream);
-    }
-    public override string ToString() {
-        return StringTable.GetString(873858938);
     }
 }

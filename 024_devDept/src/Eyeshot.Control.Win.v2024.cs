@@ -7,93 +7,7 @@ using devDept.Graphics;
 using devDept.Eyeshot;
 using System.IO;
 using devDept.Eyeshot.Control;
-#nullable enable
-#pragma warning disable 0618
-#pragma warning disable 1587
 
-/// <summary>
-/// Single shared instance. The private constructor prevents others, so reference equality
-/// identifies this command.
-/// </summary>
-internal sealed class LabelValue : IBlobSerializer
-{
-    public const string Symbol = "ET";
-    private LabelValue() { }
-    public static readonly LabelValue Instance = new LabelValue();
-
-    public string GetText() => StringTable.lha(873882428);
-
-    /// <summary>
-    /// Applies the same matrix through two separate state calls, in this order.
-    /// </summary>
-    public void SaveTo(IDrawingContext context)
-    {
-        context.GetCurrentState().ipo(TransformMatrix.ivp);
-        context.GetCurrentState().ipq(TransformMatrix.ivp);
-    }
-
-    /// <summary>
-    /// Writes the command text, then the terminator written by abgz.
-    /// </summary>
-    public void LoadFrom(Stream stream)
-    {
-        StreamEncoder.abgw(stream, StringTable.lha(873882428), false);
-        StreamEncoder.abgz(stream);
-    }
-    public override string ToString() => StringTable.lha(873882428);
-}
-
-/// <summary>
-/// Single shared instance, like LabelValue.
-/// </summary>
-internal sealed class FlagValue : IBlobSerializer
-{
-    public const string Symbol = "b*";
-    private FlagValue() { }
-    public static readonly FlagValue Instance = new FlagValue();
-
-    public string GetText() => StringTable.lha(873885174);
-    public void SaveTo(IDrawingContext context) { context.DrawImageScaled((FontDescriptor)1, true); }
-
-    public void LoadFrom(Stream stream)
-    {
-        StreamEncoder.abgw(stream, StringTable.lha(873885174), false);
-        StreamEncoder.abgz(stream);
-    }
-    public override string ToString() => StringTable.lha(873885174);
-}
-
-/// <summary>
-/// A named set of annotations tied to an owning rectangle. Only the note can change after
-/// construction.
-/// </summary>
-internal sealed class AnnotationGroup
-{
-    private readonly RotatedRectangle owner;
-    private readonly string name;
-    private readonly IReadOnlyList<LineAnnotation> members;
-    private string note = string.Empty;
-    private readonly MemberDescriptor options;
-
-    public AnnotationGroup(RotatedRectangle owner, IReadOnlyList<LineAnnotation> members, string? name, string? note, MemberDescriptor options)
-    {
-        this.owner = owner;
-        this.name = name ?? string.Empty;
-        this.members = members ?? throw new ArgumentNullException(StringTable.lha(873908060));
-        // Goes through SetNote so construction and later edits share one path.
-        SetNote(note ?? string.Empty);
-        this.options = options ?? throw new ArgumentNullException(StringTable.lha(873908043));
-    }
-
-    public RotatedRectangle GetOwner() => this.owner;
-    public string GetName() => name;
-    public IReadOnlyList<LineAnnotation> GetMembers() => members;
-    public string GetNote() => note;
-    public void SetNote(string value) => note = value;
-    public MemberDescriptor GetOptions() => this.options;
-
-    public override string ToString() => StringTable.lha(873908150) + GetName() + StringTable.lha(873908131) + GetNote() + StringTable.lha(873896033);
-}
 
 internal class EnvironmentMapShader : BoolConverter
 {
@@ -177,52 +91,6 @@ internal class EnvironmentMapShader : BoolConverter
     }
 }
 
-internal struct IntegerPair : IEquatable<IntegerPair>
-{
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int X;
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Y;
-
-    public IntegerPair(int x, int y)
-    {
-        X = x;
-        Y = y;
-    }
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public static readonly IntegerPair Zero = new IntegerPair(0, 0);
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public static readonly IntegerPair Default = Zero;
-
-    public bool Equals(IntegerPair other) => other.X == X && other.Y == Y;
-
-    public override bool Equals(object? obj)
-    {
-        // Boxed values of other types, and null, compare unequal.
-        if (obj is not IntegerPair) { return false; }
-
-        return Equals((IntegerPair) obj);
-    }
-
-    /// <summary>
-    /// unchecked lets X * 397 wrap instead of throwing under checked builds. For example, (1, 2)
-    /// hashes to 397 ^ 2 = 399. Values equal under Equals always hash the same.
-    /// </summary>
-    public override int GetHashCode()
-    {
-        unchecked
-        {
-            return (X * 397) ^ Y;
-        }
-    }
-
-    public static bool operator ==(IntegerPair left, IntegerPair right) => left.Equals(right);
-    public static bool operator !=(IntegerPair left, IntegerPair right) => !left.Equals(right);
-    public override string ToString() => string.Format(StringTable.lha(873910696), X, Y);
-}
-
 internal class BinaryRecord : azu
 {
     private readonly short shortOne;
@@ -297,12 +165,6 @@ internal class BinaryRecord : azu
         BinaryHelper.lcu(stream, GetUshortTwo());
         BinaryHelper.lcu(stream, GetUshortThree());
     }
-}
-
-[AttributeUsage(AttributeTargets.Method)]
-internal sealed class MethodMarkerAttribute2 : Attribute
-{
-    public MethodMarkerAttribute2() { }
 }
 
 internal sealed class ProximityGrouper : IItemSequenceMapper
@@ -630,30 +492,6 @@ internal sealed class ProximityGrouper : IItemSequenceMapper
     }
 }
 
-internal sealed class DecimalValue : IBlobSerializer
-{
-    public const string Symbol = "Ts";
-    private readonly decimal value;
-    public DecimalValue(decimal value) { this.value = value; }
-    public string GetText() => StringTable.lha(873881725);
-    public decimal GetValue() => value;
-    /// <summary>
-    /// The decimal is converted to double for the context, so digits beyond double precision are
-    /// lost.
-    /// </summary>
-    public void SaveTo(IDrawingContext context) { context.Rotate((double) GetValue()); }
-
-    /// <summary>
-    /// Writes the value followed by its command text.
-    /// </summary>
-    public void LoadFrom(Stream stream)
-    {
-        StreamEncoder.abhb(stream, GetValue(), StringTable.lha(873881725));
-    }
-
-    public override string ToString() => string.Format(StringTable.lha(873896162), GetValue(), StringTable.lha(873881725));
-}
-
 internal sealed class CheckboxItem : NamedItemBase
 {
     private readonly ChoiceValue source;
@@ -679,28 +517,6 @@ internal sealed class CheckboxItem : NamedItemBase
     public ChoiceValue GetSource() => source;
     public InternedString GetLayout() => layout;
     public bool IsDefaultChecked() => defaultChecked;
-}
-
-internal sealed class DecimalAmount : IBlobSerializer
-{
-    public const string Symbol = "G";
-    private readonly decimal amount;
-
-    public DecimalAmount(decimal amount) { this.amount = amount; }
-
-    public string GetText() => StringTable.lha(873913532);
-    public decimal GetAmount() => amount;
-    public void SaveTo(IDrawingContext context) { context.__ne6ba878e92080abeb2e8c1e4().sta().__n71ce751c7f409bfe2fc8baaa(GetAmount()); }
-
-    /// <summary>
-    /// Writes the amount followed by its command text.
-    /// </summary>
-    public void LoadFrom(Stream stream)
-    {
-        StreamEncoder.abhb(stream, GetAmount(), StringTable.lha(873913532));
-    }
-
-    public override string ToString() => string.Format(StringTable.lha(873896162), GetAmount(), StringTable.lha(873913532));
 }
 
 internal abstract class PatternBase : IPointSource

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using devDept.Eyeshot.Control.Dicom;
 
+
 internal static class CharStringDecoder {
 	/// <summary>
 	/// Throws ArgumentNullException if either list is null. Empty lists give an empty cache.
@@ -153,27 +154,6 @@ internal static class CharStringDecoder {
 		return null;
 	}
 }
-internal sealed class DefaultSentinel
-{
-}
-[Guid("4f5b196e-c2bd-495e-bd01-1fded38e4969")]
-internal sealed class NativeObjectHandle : NativeObject2
-{
-	public static explicit operator NativeObjectHandle?(nint a)
-	{
-		// A zero handle converts to null instead of producing a wrapper.
-		if (!(a == IntPtr.Zero))
-		{
-			return new NativeObjectHandle(a);
-		}
-		return null;
-	}
-
-	public NativeObjectHandle(nint handle)
-		: base(handle)
-	{
-	}
-}
 internal sealed class ResourceResolver
 {
 	private readonly IReadOnlyDictionary<string, Destination> destinations;
@@ -194,59 +174,6 @@ internal sealed class ResourceResolver
 	internal bool TryResolve(ReadOnlyCommandList array, ILogWriter log, bool strict, out Destination destination)
 	{
 		return DestinationParser.TryParseDestination(array, resolver, log, strict, out destination);
-	}
-}
-internal sealed class TagInfo2
-{
-	private readonly int order;
-
-	private readonly bool enabled;
-
-	private readonly string name;
-
-	private readonly string alias;
-
-	private readonly bool hasAlias;
-
-	public TagInfo2(int order, bool enabled, string name, string alias = null)
-	{
-		this.order = order;
-		this.enabled = enabled;
-		this.name = name;
-		this.alias = alias;
-		// Worked out once here, so HasAlias is true only when an alias was given, even an empty
-		// one.
-		hasAlias = alias != null;
-	}
-
-	public int GetOrder()
-	{
-		return order;
-	}
-
-	public bool GetEnabled()
-	{
-		return enabled;
-	}
-
-	public string GetName()
-	{
-		return name;
-	}
-
-	public string GetAlias()
-	{
-		return alias;
-	}
-
-	public bool HasAlias()
-	{
-		return hasAlias;
-	}
-
-	public override string ToString()
-	{
-		return string.Format(StringTable.lha(873907118), GetOrder(), GetName(), GetEnabled());
 	}
 }
 [Guid("9bb4ab81-ab1a-4d8f-b506-fc04200b6ee7")]
@@ -275,50 +202,6 @@ internal partial class ObjectReference : NativeObject2
 	}
 
 	public ObjectReference(nint handle)
-		: base(handle)
-	{
-	}
-}
-[Guid("3d3e0379-f9de-4d58-bb6c-18d62992f1a6")]
-internal partial class NativeText : NativeModuleHandle
-{
-	public unsafe string ReadString()
-	{
-		// Only 1023 bytes are offered so that one byte is always left for the terminator written
-		// below. cbData comes back as the length actually written.
-		byte* ptr = stackalloc byte[1024];
-		int cbData = 1023;
-		// Returns an empty string, not null, when aito() reports true.
-		if (nud(NativeKeys.abhu, ref cbData, (nint)ptr).aito())
-		{
-			return string.Empty;
-		}
-		ptr[cbData] = 0;
-		return Marshal.PtrToStringAnsi((nint)ptr);
-	}
-
-	public void WriteString(string text)
-	{
-		// Null and empty text are both sent as length zero with a null pointer.
-		if (string.IsNullOrEmpty(text))
-		{
-			nub(NativeKeys.abhu, 0, IntPtr.Zero);
-			return;
-		}
-		nint intPtr = NativeMemory.aiqn(text);
-		nub(NativeKeys.abhu, text.Length, intPtr);
-	}
-
-	public static explicit operator NativeText?(nint a)
-	{
-		if (!(a == IntPtr.Zero))
-		{
-			return new NativeText(a);
-		}
-		return null;
-	}
-
-	public NativeText(nint handle)
 		: base(handle)
 	{
 	}
@@ -472,123 +355,6 @@ internal sealed class LongValueCache : cje
 		entries[entry.iqw()] = entry;
 	}
 }
-[Guid("00000000-0000-0000-C000-000000000046")]
-internal class ComObjectBase : NativeObject, IHandleProvider, IDisposableChain, IDisposable
-{
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public static Action<string> LogAction = message => { };
-
-	ComInterface2 IHandleProvider.QueryHandle(ref global::System.Guid iid, out IntPtr pointer)
-	{
-		return (ComInterface2)Marshal.QueryInterface(GetHandle(), in iid, out pointer);
-	}
-
-	/// <summary>
-	/// This calls AddRef, so every call raises the native count by one and has to be paired with a
-	/// Release.
-	/// </summary>
-	int IHandleProvider.GetRefCount()
-	{
-		if (GetHandle() == IntPtr.Zero)
-		{
-			throw new InvalidOperationException(StringTable.lha(873905399));
-		}
-		return Marshal.AddRef(GetHandle());
-	}
-
-	int IHandleProvider.Release()
-	{
-		if (GetHandle() == IntPtr.Zero)
-		{
-			throw new InvalidOperationException(StringTable.lha(873905399));
-		}
-		return Marshal.Release(GetHandle());
-	}
-
-	/// <summary>
-	/// Unlike GetInterfacePointer, this passes the query result to aitp().
-	/// </summary>
-	public virtual void QueryInterface(global::System.Guid iid, out IntPtr pointer)
-	{
-		((IHandleProvider)this).QueryHandle(ref iid, out pointer).aitp();
-	}
-
-	/// <summary>
-	/// The query result is ignored, so a failed query gives back whatever pointer was written,
-	/// which starts as IntPtr.Zero.
-	/// </summary>
-	public virtual IntPtr GetInterfacePointer(global::System.Guid iid)
-	{
-		IntPtr pointer = IntPtr.Zero;
-		((IHandleProvider)this).QueryHandle(ref iid, out pointer);
-		return pointer;
-	}
-
-	/// <summary>
-	/// True if the two are equal or wrap the same native pointer. A single null argument gives
-	/// false.
-	/// </summary>
-	public static bool AreSameObject<T>(T first, T second) where T : ComObjectBase
-	{
-		if (Equals(first, second))
-		{
-			return true;
-		}
-		if ((object)first == null || (object)second == null)
-		{
-			return false;
-		}
-		return first.GetHandle() == second.GetHandle();
-	}
-
-	/// <summary>
-	/// Replaces this handle with the interface that source exposes for this type's GUID.
-	/// </summary>
-	protected void AssignFrom<T>(T source) where T : ComObjectBase
-	{
-		source.QueryInterface(NativeMemory.aiqf(GetType()), out var pointer);
-		SetHandle(pointer);
-	}
-
-	protected override void OnHandleReleasing()
-	{
-		if (FeatureFlags.LegacyMode)
-		{
-			TrackedRegistry.Unregister(this);
-		}
-	}
-
-	protected override void OnHandleReleased(IntPtr handle)
-	{
-		if (FeatureFlags.LegacyMode)
-		{
-			TrackedRegistry.Register(this);
-		}
-	}
-
-	public static explicit operator ComObjectBase?(nint a)
-	{
-		if (!(a == IntPtr.Zero))
-		{
-			return new ComObjectBase(a);
-		}
-		return null;
-	}
-
-	public ComObjectBase(object comObject)
-	{
-		SetHandle(Marshal.GetIUnknownForObject(comObject));
-	}
-
-	protected ComObjectBase()
-	{
-	}
-
-	public ComObjectBase(nint handle)
-		: base(handle)
-	{
-	}
-}
 [Guid("29038f61-3839-4626-91fd-086879011a05")]
 internal partial class NativeResultHandle2 : ItemHandle
 {
@@ -611,45 +377,6 @@ internal partial class NativeResultHandle2 : ItemHandle
 	public NativeResultHandle2(nint handle)
 		: base(handle)
 	{
-	}
-}
-internal sealed class SymbolWriter : IBlobSerializer
-{
-	public const string Symbol = "B";
-
-	public static readonly SymbolWriter Instance;
-
-	private SymbolWriter()
-	{
-	}
-
-	public string GetText()
-	{
-		return StringTable.lha(873857506);
-	}
-
-	public void SaveTo(IDrawingContext context)
-	{
-		context.DrawImageScaled((FontDescriptor)2, false);
-	}
-
-	public void LoadFrom(Stream stream)
-	{
-		StreamEncoder.abgw(stream, StringTable.lha(873857506), false);
-		StreamEncoder.abgz(stream);
-	}
-
-	public override string ToString()
-	{
-		return StringTable.lha(873857506);
-	}
-
-	/// <summary>
-	/// Only one instance exists. The constructor is private.
-	/// </summary>
-	static SymbolWriter()
-	{
-		Instance = new SymbolWriter();
 	}
 }
 internal sealed class TypedValueEventArgs : EventArgs
@@ -684,117 +411,5 @@ internal sealed class TypedValueEventArgs : EventArgs
 	private void SetEventValue(object value)
 	{
 		eventValue = value;
-	}
-}
-internal sealed class ZlibFilter : IDataTransform
-{
-	private readonly bool isComplete = true;
-
-	public bool IsComplete()
-	{
-		return isComplete;
-	}
-
-	public byte[] Transform(IReadOnlyList<byte> data, PropertyMap parameters, int generation)
-	{
-		if (data == null)
-		{
-			throw new global::System.ArgumentNullException(StringTable.lha(873864997));
-		}
-		PropertyMap decodeParameters = ParamFactory.khp(parameters, generation);
-		int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.nlv, -1);
-		byte[] array = data.ToArray();
-		byte[] array2;
-		try
-		{
-			array2 = Inflate(array);
-			// A predictor of -1 means the setting is absent, so the inflated bytes are returned as
-			// they are.
-			if (predictor == -1)
-			{
-				return array2;
-			}
-			// Each setting has a default: 1, 8 and 1, and the first one is capped at 32.
-			int imageRow = global::System.Math.Min(ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.nar, 1), 32);
-			int imageColumn = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.myp, 8);
-			int defaultColumnAddition = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.nat, 1);
-			return PredictorApplier.kdx(array2, predictor, imageRow, imageColumn, defaultColumnAddition);
-		}
-		catch
-		{
-			return array;
-		}
-	}
-
-	private byte[] Inflate(byte[] data)
-	{
-		using MemoryStream memoryStream = new MemoryStream(data);
-		using MemoryStream memoryStream2 = new MemoryStream();
-		// Skips the two-byte zlib header because DeflateStream reads raw deflate data. The
-		// trailing checksum is not read.
-		memoryStream.ReadByte();
-		memoryStream.ReadByte();
-		try
-		{
-			using DeflateStream deflateStream = new DeflateStream(memoryStream, CompressionMode.Decompress);
-			deflateStream.CopyTo(memoryStream2);
-			return memoryStream2.ToArray();
-		}
-		catch (InvalidDataException ex)
-		{
-			throw new ProcessingException(StringTable.lha(873864976), ex);
-		}
-	}
-
-	public byte[] Deflate(Stream source, PropertyMap parameters, int generation)
-	{
-		MemoryStream memoryStream = new MemoryStream();
-		try
-		{
-			source.CopyTo(memoryStream);
-		}
-		finally
-		{
-			if (memoryStream != null)
-			{
-				((global::System.IDisposable)memoryStream).Dispose();
-			}
-		}
-		// ToArray is valid after the Dispose above, because MemoryStream keeps its buffer.
-		byte[] array = memoryStream.ToArray();
-		MemoryStream memoryStream2 = new MemoryStream();
-		try
-		{
-			using (DeflateStream deflateStream = new DeflateStream(memoryStream2, CompressionLevel.Fastest))
-			{
-				deflateStream.Write(array, 0, array.Length);
-				// Close flushes the last deflate block. MemoryStream.ToArray still works after the
-				// stream is closed.
-				deflateStream.Close();
-				byte[] array2 = memoryStream2.ToArray();
-				// The output is a zlib wrapper: a 2-byte header, the raw deflate data, then a
-				// 4-byte Adler-32. For example, 10 compressed bytes give 16 bytes in total.
-				byte[] array3 = new byte[2 + array2.Length + 4];
-				array3[0] = 120;
-				array3[1] = 1;
-				global::System.Array.Copy(array2, 0, array3, 2, array2.Length);
-				int checksum = Checksum.Adler32(array);
-				int offset = 2 + array2.Length;
-				// The checksum is written big-endian, most significant byte first, and is computed
-				// over the uncompressed input.
-				array3[offset++] = (byte)(checksum >> 24);
-				array3[offset++] = (byte)(checksum >> 16);
-				array3[offset++] = (byte)(checksum >> 8);
-				array3[offset] = (byte)checksum;
-				return array3;
-			}
-		}
-		finally
-		{
-			if (memoryStream2 != null)
-			{
-				((global::System.IDisposable)memoryStream2).Dispose();
-			}
-		}
 	}
 }

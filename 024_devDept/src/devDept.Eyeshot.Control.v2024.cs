@@ -3,18 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-internal interface ICipherBlock
-{
-    int GetBlockSize();
-
-    int GetKeySize();
-
-    /// <summary>
-    /// The caller supplies the random source, so the same block can be driven by different
-    /// generators. count bytes are read starting at inputOffset. The return value is an int count.
-    /// </summary>
-    int EncryptWithRng(byte[] input, int inputOffset, int count, byte[] output, int outputOffset, System.Security.Cryptography.RandomNumberGenerator rng);
-}
 
 internal interface IBufferCodec
 {
@@ -87,70 +75,6 @@ internal interface IByteReader : IDisposable
     IByteReader Duplicate();
 }
 
-internal interface IMetadataSource
-{
-    int GetVersion();
-
-    byte[] GetData();
-
-    long GetLength();
-}
-
-internal interface IEncodingHandler
-{
-    void Initialize();
-
-    string GetEncodingName();
-
-    int EncodeBytes(byte[] buffer, int offset);
-
-    int DecodeBytes(byte[] buffer);
-}
-
-internal interface IRecordMapper
-{
-    /// <summary>
-    /// Takes a read-only list, so mapping never changes the caller's annotations. The result is an
-    /// enumerable and may be lazy.
-    /// </summary>
-    System.Collections.Generic.IEnumerable<DataItem> MapRecords(System.Collections.Generic.IReadOnlyList<LineAnnotation> annotations);
-}
-
-/// <summary>
-/// Exposes the wrapped disposable through GetInner and SetInner alongside its own Dispose.
-/// </summary>
-internal interface IDisposableChain : System.IDisposable
-{
-    System.IDisposable GetInner();
-
-    void SetInner(System.IDisposable inner);
-}
-
-internal interface IEntryProvider
-{
-    /// <summary>
-    /// Takes count, the stream to read from and a log to write to, and returns a read-only list of
-    /// entries.
-    /// </summary>
-    System.Collections.Generic.IReadOnlyList<IBlobSerializer> ReadEntries(int count, IByteStream2 stream, ILogWriter log);
-}
-
-/// <summary>
-/// Each value is given explicitly, so reordering the members does not change their numeric codes.
-/// </summary>
-internal enum FaxEncoding : int
-{
-    ModifiedHuffman = 0,
-    Group3_1D = 1,
-    Group3_2D = 2,
-    Group4_2D = 3,
-}
-
-internal interface IContextFactory
-{
-    IDataCursor CreateContext(PropertyMap properties);
-}
-
 internal interface IStreamDecoder
 {
     /// <summary>
@@ -158,61 +82,6 @@ internal interface IStreamDecoder
     /// them.
     /// </summary>
     void Decode(System.IO.Stream input, CodecOptions options, CodecState state, byte[] buffer, byte[] output);
-}
-
-/// <summary>
-/// This Guid is the COM IUnknown identifier. QueryHandle, GetRefCount and Release follow the query
-/// and reference-count roles of that interface.
-/// </summary>
-[Guid("00000000-0000-0000-C000-000000000046")]
-internal interface IHandleProvider : IDisposableChain, System.IDisposable
-{
-    ComInterface2 QueryHandle(ref Guid interfaceId, out nint handle);
-
-    int GetRefCount();
-
-    int Release();
-}
-
-/// <summary>
-/// Two ints in sequential order, 8 bytes, with Width first.
-/// </summary>
-[StructLayout(LayoutKind.Sequential)]
-internal struct SizeInfo
-{
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Width;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Height;
-}
-
-/// <summary>
-/// Three ints followed by a float, 16 bytes in sequential order.
-/// </summary>
-[StructLayout(LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-internal struct RegionRecord
-{
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Count;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Flags;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Extra;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float Ratio;
-}
-
-/// <summary>
-/// The only member is 0, so a default or zero-initialised CompressionKind already means this kind.
-/// The byte base type keeps it one byte wide in records.
-/// </summary>
-internal enum CompressionKind : byte
-{
-    DeflateWithSlidingWindow = 0,
 }
 
 /// <summary>
@@ -272,56 +141,6 @@ internal interface IByteStream : IStreamBuffer, IHandleProvider, IDisposableChai
     NativeInfo OpenSubStream(StreamName name);
 
     IByteStream Clone();
-}
-
-/// <summary>
-/// A parameterless callback with no result.
-/// </summary>
-internal delegate void WorkHandler();
-
-/// <summary>
-/// Twelve floats laid out row by row, from M11 to M34, for 48 bytes. Pack = 4 matches float
-/// alignment, so no padding is inserted. Field order is the native memory order and must not be
-/// changed.
-/// </summary>
-[StructLayout(LayoutKind.Sequential, Pack = 4)]
-internal struct Matrix3x4
-{
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M11;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M12;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M13;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M14;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M21;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M22;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M23;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M24;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M31;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M32;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M33;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public float M34;
 }
 
 /// <summary>

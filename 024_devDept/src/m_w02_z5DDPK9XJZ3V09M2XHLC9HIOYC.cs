@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
 
+
 #nullable disable
 #pragma warning disable 465, 649, 1591
 
@@ -121,30 +122,6 @@ internal struct PayloadUnion
   }
 }
 
-/// <summary>
-/// Field order and types fix the native layout; the two longs follow three ints, so sequential
-/// layout may insert padding before Created to align it.
-/// </summary>
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct FileStampRecord
-{
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Major;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Minor;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Revision;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public long Created;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public long Modified;
-}
-
-internal interface ITransformer2
-{
-  IEntityBuilder Convert(IEntityBuilder builder);
-}
-
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 internal struct RenderState
 {
@@ -168,15 +145,6 @@ internal struct RenderState
   public BufferMode Stencil;
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public BufferLock Format;
-}
-
-/// <summary>
-/// This redeclares GetCurrent with a typed result and hides the object-returning member of
-/// IObjectState, so calls through the base interface still return object.
-/// </summary>
-internal interface IValueSource<T> : IObjectState, IResettable
-{
-  new T GetCurrent();
 }
 
 /// <summary>
@@ -209,19 +177,6 @@ internal interface IRefreshable : IHandleProvider, IDisposableChain, IDisposable
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct DescriptorRecord
-{
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public NativeBool Descriptor;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Width;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Height;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public ColorValue3 Origin;
-}
-
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 internal struct PairRecord
 {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -235,31 +190,6 @@ internal struct PairRecord
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct RectInt
-{
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Left;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Top;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Right;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Bottom;
-}
-
-internal interface IObjectState
-{
-  bool IsActive();
-  object GetCurrent();
-  void Reset2();
-}
-
-internal interface IIndexMapper
-{
-  int MapIndex(int index);
-}
-
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 internal struct SubresourceInfo
 {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -270,33 +200,6 @@ internal struct SubresourceInfo
   public MatrixTransform Extent;
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public NativeBool Layer;
-}
-
-/// <summary>
-/// This is a COM import bound by IID; method order defines the vtable slots, so methods must not be
-/// reordered, inserted or removed.
-/// </summary>
-[ComImport]
-[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-[Guid("4f62c8da-9c53-4b22-93df-927a862bbb03")]
-internal interface IAffineTransform : IDisposable
-{
-  [MethodImpl(MethodImplOptions.InternalCall)]
-  void SetOffset([In] float x, [In] float y);
-
-  /// <summary>
-  /// Twelve floats in row order, four rows of three, as a 4x3 affine matrix with the translation in
-  /// the fourth row.
-  /// </summary>
-  [MethodImpl(MethodImplOptions.InternalCall)]
-  void SetMatrix([In] float m11, [In] float m12, [In] float m13, [In] float m21, [In] float m22, [In] float m23, [In] float m31, [In] float m32, [In] float m33, [In] float m41, [In] float m42, [In] float m43);
-
-  /// <summary>
-  /// The rotation quaternion (qx, qy, qz, qw) comes first, then the translation (tx, ty, tz);
-  /// swapping the groups silently changes the transform.
-  /// </summary>
-  [MethodImpl(MethodImplOptions.InternalCall)]
-  void SetQuaternion([In] float qx, [In] float qy, [In] float qz, [In] float qw, [In] float tx, [In] float ty, [In] float tz);
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
@@ -320,96 +223,10 @@ internal struct PipelineStateRecord
   public BufferLock Tag;
 }
 
-internal interface IBlobSerializer
-{
-  string GetText();
-  void LoadFrom(Stream stream);
-  void SaveTo(IDrawingContext context);
-}
-
-/// <summary>
-/// Pack = 4 with four ints and two floats gives 24 bytes with no padding, matching a viewport of X,
-/// Y, Width, Height, MinDepth, MaxDepth.
-/// </summary>
-[StructLayout(LayoutKind.Sequential, Pack = 4)]
-internal struct ViewportRecord
-{
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int X;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Y;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Width;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Height;
-  /// <summary>
-  /// MinDepth and MaxDepth are floats, not ints, so they must keep these types for the layout to
-  /// stay at 24 bytes.
-  /// </summary>
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public float MinDepth;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public float MaxDepth;
-}
-
-internal interface IIntValueHolder
-{
-  int GetValue();
-  void SetValue(int value);
-}
-
-internal interface IDataBuffer : IDisposable
-{
-  bool IsReadable();
-  void SetWritable(bool writable);
-  Stream OpenStream();
-  KeyWrapper Wrap(Expression2 item);
-  KeyWrapper Wrap(Expression2 item, KeyWrapper key);
-  KeyWrapper CreateItem();
-  void SetLimit(decimal limit);
-  void Connect(KeyWrapper source, KeyWrapper target);
-}
-
-internal interface IResourceLookup
-{
-  DataTable Lookup(string name);
-}
-
-/// <summary>
-/// Two single bytes come before an int, so sequential layout pads two bytes after MinorVersion to
-/// align Count at offset 4.
-/// </summary>
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct FormatDescriptor
-{
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public byte MajorVersion;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public byte MinorVersion;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Count;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Flags;
-}
-
-internal enum TextEncodingKind
-{
-  Unicode,
-  Macintosh,
-  Iso,
-  Windows,
-}
-
 internal interface IBlobCompiler : IBaseCommon, IItemSource, IDisposable
 {
   ResourceHandle CreateResource(PageKey key);
   void Bind(PageKey key, Expression2 item);
-}
-
-internal enum TokenKind
-{
-  Type1 = 1,
-  Type2 = 2,
 }
 
 /// <summary>
@@ -433,13 +250,6 @@ internal struct ExtentRecord
   public IntPtr Owner;
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public int Count;
-}
-
-internal interface IItemProvider2
-{
-  IReadOnlyList<IDataTransform> GetItems(PropertyMap properties);
-  IReadOnlyList<IDataTransform> GetItemsFor(IReadOnlyList<InternedString> names);
-  IReadOnlyList<IDataTransform> GetAllItems();
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
@@ -469,36 +279,6 @@ internal struct InputElementRecord
   public int Slot;
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public FormatTag Format;
-}
-
-/// <summary>
-/// Both entry points use StdCall and raw pointers; the out parameters receive interface pointers
-/// that the caller then owns and must release.
-/// </summary>
-internal static class D3D11Interop
-{
-  [DllImport("d3d11.dll", EntryPoint = "D3D11CreateDevice", CallingConvention = CallingConvention.StdCall)]
-  private static extern unsafe int CreateDevice(void* adapter, int driverType, void* software, int flags, void* featureLevels, int featureLevelCount, int sdkVersion, void* device, void* featureLevel, void* immediateContext);
-
-  [DllImport("d3d11.dll", EntryPoint = "D3D11On12CreateDevice", CallingConvention = CallingConvention.StdCall)]
-  private static extern unsafe int CreateDeviceOn12(void* device12, int flags, void* featureLevels, int featureLevelCount, void* commandQueues, int queueCount, int nodeMask, void* device, void* immediateContext, void* chosenFeatureLevel);
-}
-
-/// <summary>
-/// Handle and Window are nint, so the offset of Flags, and the size of the struct, differ between
-/// 32-bit and 64-bit processes.
-/// </summary>
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode )]
-internal struct HandleRecord
-{
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public ObjectIdentity Source;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public nint Handle;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public nint Window;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public int Flags;
 }
 
 internal interface IMetadataReader

@@ -5,25 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 
-/// <summary>
-/// Sequential layout keeps the fields in declaration order in memory, so reordering, adding or
-/// removing a field changes the native layout that anything marshalling this struct relies on.
-/// </summary>
-[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
-internal struct SessionRecord
-{
-	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public System.Guid Id;
-
-	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Flags;
-
-	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Mode;
-
-	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public ColorValue3 Handle;
-}
 
 /// <summary>
 /// Members are called through the proxy named in the attribute, so a signature change here has to
@@ -39,28 +20,6 @@ internal interface IContentStream : IDisposableChain, IDisposable
 	System.IO.Stream OpenStream(ContentKind kind, string name, System.IO.Stream source);
 
 	void ReleaseStream(System.IO.Stream stream);
-}
-
-/// <summary>
-/// The entry points are bound by name at the first call, so a missing export in dxgi.dll only
-/// surfaces then, as an EntryPointNotFoundException.
-/// </summary>
-internal static class DxgiNative
-{
-	/// <summary>
-	/// Both pointers are passed straight to native code: riid has to point to an interface GUID,
-	/// and factory to writable storage for the returned interface pointer. The int result is an
-	/// HRESULT, where a negative value means failure.
-	/// </summary>
-	[global::System.Runtime.InteropServices.DllImport("dxgi.dll", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, EntryPoint = "CreateDXGIFactory1")]
-	private static extern unsafe int CreateFactory1(void* riid, void* factory);
-
-	/// <summary>
-	/// Same contract as CreateFactory1, with an extra leading flags argument passed through
-	/// unchanged.
-	/// </summary>
-	[global::System.Runtime.InteropServices.DllImport("dxgi.dll", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, EntryPoint = "CreateDXGIFactory2")]
-	private static extern unsafe int CreateFactory2(int flags, void* riid, void* factory);
 }
 
 /// <summary>
@@ -90,13 +49,6 @@ internal struct SurfaceDescription
 
 	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
 	public NativeBool Sampling;
-}
-
-internal interface IDescribable
-{
-	string GetName();
-
-	FourCcChunk GetChannels();
 }
 
 /// <summary>
@@ -259,17 +211,6 @@ internal struct ColorMatrix
 	public ColorSpace2 Space;
 }
 
-/// <summary>
-/// Values start at 1, so default(ColorMode), which is 0, is not a named member; code reading an
-/// uninitialised field sees neither Coloured nor Uncoloured. Uncoloured is implicitly 2.
-/// </summary>
-internal enum ColorMode : byte
-{
-	Coloured = 1,
-
-	Uncoloured
-}
-
 [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
 internal struct PaintRegion
 {
@@ -287,35 +228,6 @@ internal struct PaintRegion
 
 	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
 	public Alignment Alignment;
-}
-
-[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
-internal struct LayoutBounds
-{
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Left;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Top;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Width;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Height;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Padding;
-}
-
-internal interface ITransformer
-{
-	Expression2 Transform(PageKey key, Expression2 source);
-}
-
-internal interface IItemProvider : IItemProvider2
-{
-	IReadOnlyList<IDataTransform> GetItems(PropertyMap properties, IBlobCompiler compiler);
 }
 
 internal interface IStreamWriter
@@ -428,74 +340,6 @@ internal struct MeasureUnion
 	}
 }
 
-[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
-internal struct TimestampBlock
-{
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public long Start;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public long End;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public long Elapsed;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public long Stamp;
-}
-
-/// <summary>
-/// No StructLayout attribute is given, but C# structs default to sequential layout, so field order
-/// still fixes the layout. The two short fields sit between ints, which may insert padding after
-/// Minor.
-/// </summary>
-internal struct PrinterSettings2
-{
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Width;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Height;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Depth;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public short Major;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public short Minor;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Columns;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Rows;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Planes;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Frames;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Lines;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Bytes;
-}
-
-/// <summary>
-/// Values are implicit: Butt is 0, Round 1, ProjectingSquare 2. Reordering changes any stored or
-/// written numeric value.
-/// </summary>
-internal enum LineCap
-{
-	Butt,
-	Round,
-	ProjectingSquare
-}
-
 internal interface IVersionedSource
 {
 	EncodingKind GetEncoding();
@@ -524,17 +368,6 @@ internal struct Margins2
 	public int Weight;
 }
 
-internal interface ILabelled : IIntValueHolder
-{
-	string GetLabel();
-
-	void SetLabel(string label);
-
-	string GetCaption();
-
-	void SetCaption(string caption);
-}
-
 /// <summary>
 /// The AllowNull attribute is placed on this method, so a null result is part of its declared
 /// contract.
@@ -543,70 +376,6 @@ internal interface IAnnotationRenderer
 {
 	[AllowNull]
 	IBlobSerializer RenderAnnotations(EndMarker marker, IReadOnlyList<Expression2> annotations);
-}
-
-/// <summary>
-/// Three GUIDs first, then ints, then two shorts; the trailing shorts may leave tail padding. Field
-/// order is the marshalled order.
-/// </summary>
-[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, CharSet = global::System.Runtime.InteropServices.CharSet.Unicode)]
-internal struct AdapterDescription
-{
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public System.Guid ClassId;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public System.Guid InterfaceId;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public System.Guid ProvisionId;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Flags;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Capacity;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Count;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Index;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Offset;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Size;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Length;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Limit;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Mode;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Level;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Priority;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public int Timeout;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public short Major;
-
-	[global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-	public short Minor;
-}
-
-internal interface IEntrySource
-{
-	System.Collections.Generic.IEnumerable<FormField> EnumerateEntries();
 }
 
 /// <summary>

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Runtime.InteropServices;
+using devDept.Eyeshot.Control.Dicom;
+internal sealed class DefaultSentinel
+{
+}

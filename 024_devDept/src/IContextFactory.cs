@@ -1,0 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+internal interface IContextFactory
+{
+    IDataCursor CreateContext(PropertyMap properties);
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using OpenGL;
+using devDept.Graphics;
+using devDept.Eyeshot;
+using System.IO;
+using devDept.Eyeshot.Control;
+[AttributeUsage(AttributeTargets.Method)]
+internal sealed class MethodMarkerAttribute2 : Attribute
+{
+    public MethodMarkerAttribute2() { }
+}

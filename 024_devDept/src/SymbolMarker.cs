@@ -1,0 +1,27 @@
+using System.Diagnostics.CodeAnalysis;
+sealed class SymbolMarker : IBlobSerializer {
+    public const string Symbol = "s";
+    SymbolMarker() {
+    }
+    /// <summary>
+    /// Single shared instance; the constructor is private.
+    /// </summary>
+    public static readonly SymbolMarker Instance = new SymbolMarker();
+    [System.Runtime.CompilerServices.SpecialName]
+    public string GetText() {
+        return StringTable.GetString(873858938);
+    }
+    /// <summary>
+    /// Only turns antialiasing on.
+    /// </summary>
+    public void SaveTo(IDrawingContext context) {
+        context.SetAntialias(true);
+    }
+    public void LoadFrom(System.IO.Stream stream) {
+        StreamEncoder.abgw(stream, StringTable.GetString(873858938), false);
+        StreamEncoder.abgz(stream);
+    }
+    public override string ToString() {
+        return StringTable.GetString(873858938);
+    }
+}

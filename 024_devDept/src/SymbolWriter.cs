@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Runtime.InteropServices;
+using devDept.Eyeshot.Control.Dicom;
+internal sealed class SymbolWriter : IBlobSerializer
+{
+	public const string Symbol = "B";
+
+	public static readonly SymbolWriter Instance;
+
+	private SymbolWriter()
+	{
+	}
+
+	public string GetText()
+	{
+		return StringTable.lha(873857506);
+	}
+
+	public void SaveTo(IDrawingContext context)
+	{
+		context.DrawImageScaled((FontDescriptor)2, false);
+	}
+
+	public void LoadFrom(Stream stream)
+	{
+		StreamEncoder.abgw(stream, StringTable.lha(873857506), false);
+		StreamEncoder.abgz(stream);
+	}
+
+	public override string ToString()
+	{
+		return StringTable.lha(873857506);
+	}
+
+	/// <summary>
+	/// Only one instance exists. The constructor is private.
+	/// </summary>
+	static SymbolWriter()
+	{
+		Instance = new SymbolWriter();
+	}
+}

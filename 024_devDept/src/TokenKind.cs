@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+internal enum TokenKind
+{
+  Type1 = 1,
+  Type2 = 2,
+}
