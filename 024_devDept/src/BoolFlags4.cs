@@ -37,7 +37,7 @@ internal struct BoolFlags4 : System.IEquatable<BoolFlags4>, System.IFormattable 
 		thirdBit = values[2] ? 1 : 0;
 		fourthBit = values[3] ? 1 : 0;
 	}
-	public static readonly int SizeInBytes = NativeMemory.aipu<BoolFlags4>();
+	public static readonly int SizeInBytes = NativeMemory.SizeOf<BoolFlags4>();
 	public static readonly BoolFlags4 Empty = default;
 	public static readonly BoolFlags4 First = new BoolFlags4(true, false, false, false);
 	public static readonly BoolFlags4 Second = new BoolFlags4(false, true, false, false);

@@ -34,7 +34,7 @@ internal static class CharClass
         // current stays 0.
         while (stream.CanRead())
         {
-            current = stream.GetCurrentByte();
+            current = stream.ReadByte();
             if (IsTerminator(current))
             {
                 break;
@@ -53,24 +53,24 @@ internal static class CharClass
     public static void SkipToken(IByteStream2 stream)
     {
         stream.CanRead();
-        byte current = stream.GetCurrentByte();
+        byte current = stream.ReadByte();
         // A '%' starts a comment that runs to the next CR or LF and is skipped like whitespace.
         while (IsWhitespace(current) || current == '%')
         {
             if (current == '%')
             {
                 stream.CanRead();
-                current = stream.GetCurrentByte();
+                current = stream.ReadByte();
                 while (!IsTerminator(current))
                 {
                     stream.CanRead();
-                    current = stream.GetCurrentByte();
+                    current = stream.ReadByte();
                 }
             }
             else
             {
                 stream.CanRead();
-                current = stream.GetCurrentByte();
+                current = stream.ReadByte();
             }
         }
 
@@ -121,7 +121,7 @@ internal static class CharClass
         foreach (char expected in text)
         {
             // Each char is compared with one byte, so any char above 255 never matches.
-            if (stream.GetCurrentByte() != expected)
+            if (stream.ReadByte() != expected)
             {
                 matches = false;
                 break;
@@ -222,7 +222,7 @@ internal static class CharClass
         var builder = new StringBuilder();
         while (stream.CanRead())
         {
-            byte current = stream.GetCurrentByte();
+            byte current = stream.ReadByte();
             // Only these bytes end a number. Tab, '/', ']' and ')' are kept in the token and left
             // for the parse to reject.
             if (current == ' ' || current == '\n' || current == '\r' || current == '<' || current == '[' || current == '(' || current == 0)

@@ -88,7 +88,7 @@ internal sealed class CodeTable : CodeTableBase
 	/// </summary>
 	private static readonly CodeTable Instance = new CodeTable();
 
-	public override string __nfedd904a5ffaec51f09113a1()
+	public override string GetTableName()
 	{
 		return StringTable.lha(873867137);
 	}

@@ -86,7 +86,7 @@ internal sealed class ComInterface : ComBase
 				first = shadow;
 				shadows.Add(ComObjectBase4.InterfaceId, first);
 			}
-			shadows.Add(NativeMemory.aiqf(item), shadow);
+			shadows.Add(NativeMemory.GetGuid(item), shadow);
 
 			// Base interfaces with a proxy-stub map to the same shadow. Dictionary.Add throws if
 			// the same Guid comes up twice.
@@ -94,7 +94,7 @@ internal sealed class ComInterface : ComBase
 			{
 				if (ProxyStubAttribute.ReadFrom(inherited) != null)
 				{
-					shadows.Add(NativeMemory.aiqf(inherited), shadow);
+					shadows.Add(NativeMemory.GetGuid(inherited), shadow);
 				}
 			}
 		}
@@ -104,7 +104,7 @@ internal sealed class ComInterface : ComBase
 		int count = 0;
 		foreach (Guid id in shadows.Keys)
 		{
-			if (id != NativeMemory.aiqf(typeof(ams)) && id != NativeMemory.aiqf(typeof(IHandleProvider)))
+			if (id != NativeMemory.GetGuid(typeof(ams)) && id != NativeMemory.GetGuid(typeof(IHandleProvider)))
 			{
 				count++;
 			}
@@ -112,14 +112,14 @@ internal sealed class ComInterface : ComBase
 
 		// Each pointers entry is an address inside this unmanaged block, so it stays valid only as
 		// long as the block does.
-		nativeGuids = Marshal.AllocHGlobal(NativeMemory.aipu<Guid>() * count);
+		nativeGuids = Marshal.AllocHGlobal(NativeMemory.SizeOf<Guid>() * count);
 		SetPointers(new IntPtr[count]);
 
 		int index = 0;
 		Guid* guids = (Guid*)nativeGuids;
 		foreach (Guid id in shadows.Keys)
 		{
-			if (id != NativeMemory.aiqf(typeof(ams)) && id != NativeMemory.aiqf(typeof(IHandleProvider)))
+			if (id != NativeMemory.GetGuid(typeof(ams)) && id != NativeMemory.GetGuid(typeof(IHandleProvider)))
 			{
 				guids[index] = id;
 				GetPointers()[index] = new IntPtr(guids + index);
@@ -130,7 +130,7 @@ internal sealed class ComInterface : ComBase
 
 	internal IntPtr GetInterfacePointer(Type type)
 	{
-		return GetInterfacePointer(NativeMemory.aiqf(type));
+		return GetInterfacePointer(NativeMemory.GetGuid(type));
 	}
 
 	internal IntPtr GetInterfacePointer(Guid id)

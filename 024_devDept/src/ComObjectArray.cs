@@ -23,8 +23,8 @@ internal class ComObjectArray : ComBase, IEnumerable
 			// A fresh array is allocated here and filled through SetItem so each native slot
 			// receives its handle.
 			items = new ComObjectBase[count];
-			int sizeInBytes = count * NativeMemory.aipu<nint>();
-			buffer = NativeMemory.aiqh(sizeInBytes, 16);
+			int sizeInBytes = count * NativeMemory.SizeOf<nint>();
+			buffer = NativeMemory.Allocate(sizeInBytes, 16);
 			int index = 0;
 			while (index < count)
 			{
@@ -37,8 +37,8 @@ internal class ComObjectArray : ComBase, IEnumerable
 	public ComObjectArray(int count)
 	{
 		items = new ComObjectBase[count];
-		int sizeInBytes = count * NativeMemory.aipu<nint>();
-		buffer = NativeMemory.aiqh(sizeInBytes, 16);
+		int sizeInBytes = count * NativeMemory.SizeOf<nint>();
+		buffer = NativeMemory.Allocate(sizeInBytes, 16);
 	}
 
 	public nint GetBuffer()
@@ -82,7 +82,7 @@ internal class ComObjectArray : ComBase, IEnumerable
 		}
 		// Native memory is released even when not disposing, while the managed references are
 		// dropped only on a disposing call.
-		NativeMemory.aiqk(buffer);
+		NativeMemory.Free(buffer);
 		buffer = IntPtr.Zero;
 	}
 

@@ -80,7 +80,7 @@ internal class ComObjectBase : NativeObject, IHandleProvider, IDisposableChain, 
 	/// </summary>
 	protected void AssignFrom<T>(T source) where T : ComObjectBase
 	{
-		source.QueryInterface(NativeMemory.aiqf(GetType()), out var pointer);
+		source.QueryInterface(NativeMemory.GetGuid(GetType()), out var pointer);
 		SetHandle(pointer);
 	}
 

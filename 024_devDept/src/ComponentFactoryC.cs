@@ -25,7 +25,7 @@ internal sealed class ComponentFactoryC : CodeTableBase
     }
 
     [SpecialName]
-    public override string __nfedd904a5ffaec51f09113a1()
+    public override string GetTableName()
     {
         return StringTable.GetString(873871157);
     }

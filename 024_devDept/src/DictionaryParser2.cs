@@ -62,13 +62,13 @@ internal sealed class DictionaryParser2 : IValueReader
         bool flag = false;
         while (stream.CanRead())
         {
-            if (stream.GetCurrentByte() == (byte)60)
+            if (stream.ReadByte() == (byte)60)
             {
                 flag = true;
                 break;
             }
 
-            if (!CharClass.IsWhitespace(stream.GetCurrentByte()))
+            if (!CharClass.IsWhitespace(stream.ReadByte()))
             {
                 break;
             }

@@ -8,7 +8,7 @@ internal sealed class DisposableTracker : ComBase {
 	/// <summary>
 	/// Walks from the end so RemoveAt never shifts unvisited items, and the most recently tracked
 	/// item is released first. IDisposable items are disposed only when disposing is true. Every
-	/// other item is passed to NativeMemory.aiqk either way.
+	/// other item is passed to NativeMemory.Free either way.
 	/// </summary>
 	public void DisposeAll(bool disposing) {
 		if (items == null) {
@@ -21,7 +21,7 @@ internal sealed class DisposableTracker : ComBase {
 					disposable.Dispose();
 				}
 			} else {
-				NativeMemory.aiqk((nint)item);
+				NativeMemory.Free((nint)item);
 			}
 			items.RemoveAt(index);
 		}
@@ -35,7 +35,7 @@ internal sealed class DisposableTracker : ComBase {
 		items = null;
 	}
 	/// <summary>
-	/// Accepts only IDisposable values or nint; any nint must also pass NativeMemory.aiqj with 16,
+	/// Accepts only IDisposable values or nint; any nint must also pass NativeMemory.IsAligned with 16,
 	/// or ArgumentException is thrown. Null and zero are returned without being tracked, and a
 	/// value already tracked is not added twice.
 	/// </summary>
@@ -43,7 +43,7 @@ internal sealed class DisposableTracker : ComBase {
 		if (!(value is global::System.IDisposable) && !(value is nint)) {
 			throw new global::System.ArgumentException(StringTable.GetString(873898600));
 		}
-		if (value is nint && !NativeMemory.aiqj((nint)(object)value, 16)) {
+		if (value is nint && !NativeMemory.IsAligned((nint)(object)value, 16)) {
 			throw new global::System.ArgumentException(StringTable.GetString(873898677));
 		}
 		if (!object.Equals(value, default(T))) {
@@ -66,7 +66,7 @@ internal sealed class DisposableTracker : ComBase {
 			if (value is global::System.IDisposable disposable) {
 				disposable.Dispose();
 			} else {
-				NativeMemory.aiqk((nint)(object)value);
+				NativeMemory.Free((nint)(object)value);
 			}
 			value = default(T);
 		}

@@ -184,7 +184,7 @@ internal sealed class EncodingRegistry : CodeTableBase
         return instance;
     }
 
-    public override string GetName()
+    public override string GetTableName()
     {
         return StringTable.Get(873870382);
     }

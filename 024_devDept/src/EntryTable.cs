@@ -12,7 +12,7 @@ internal abstract class EntryTable : CodeTableBase
     {
     }
 
-    public override string __nfedd904a5ffaec51f09113a1()
+    public override string GetTableName()
     {
         return _tableName;
     }

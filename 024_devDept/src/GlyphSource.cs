@@ -79,7 +79,7 @@ internal sealed class GlyphSource : IDataCursor {
     /// </summary>
     public int ReadIndex(IByteStream2 stream, out int length) {
         length = 1;
-        return stream.__ncee020841f94074bb3f619b1();
+        return stream.ReadByte();
     }
 
     /// <summary>

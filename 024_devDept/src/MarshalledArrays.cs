@@ -89,15 +89,15 @@ internal sealed partial class MarshalledArrays
 		SetIxItems(new SourceItem[layout.ixCount]);
 		// Copies only when there are items, so a handle is not read for an empty array.
 		if (layout.ixCount > 0)
-			NativeMemory.aipy<SourceItem>(layout.ixHandle, GetIxItems(), 0, layout.ixCount);
+			NativeMemory.Copy<SourceItem>(layout.ixHandle, GetIxItems(), 0, layout.ixCount);
 
 		SetBqmItems(new LogSeverity[layout.bqmCount]);
 		if (layout.bqmCount > 0)
-			NativeMemory.aipy<LogSeverity>(layout.bqmHandle, GetBqmItems(), 0, layout.bqmCount);
+			NativeMemory.Copy<LogSeverity>(layout.bqmHandle, GetBqmItems(), 0, layout.bqmCount);
 
 		SetChgItems(new ChangeItem[layout.chgCount]);
 		if (layout.chgCount > 0)
-			NativeMemory.aipy<ChangeItem>(layout.chgHandle, GetChgItems(), 0, layout.chgCount);
+			NativeMemory.Copy<ChangeItem>(layout.chgHandle, GetChgItems(), 0, layout.chgCount);
 	}
 
 	/// <summary>
@@ -111,21 +111,21 @@ internal sealed partial class MarshalledArrays
 			// Allocates 4 bytes per element, for example 3 items take 12 bytes; this memory must
 			// be freed later through Release.
 			layout.ixHandle = Marshal.AllocHGlobal(4 * layout.ixCount);
-			NativeMemory.aiqb<SourceItem>(layout.ixHandle, GetIxItems(), 0, layout.ixCount);
+			NativeMemory.Write<SourceItem>(layout.ixHandle, GetIxItems(), 0, layout.ixCount);
 		}
 
 		layout.bqmCount = GetBqmItems() == null ? 0 : GetBqmItems().Length;
 		if (layout.bqmCount > 0)
 		{
 			layout.bqmHandle = Marshal.AllocHGlobal(4 * layout.bqmCount);
-			NativeMemory.aiqb<LogSeverity>(layout.bqmHandle, GetBqmItems(), 0, layout.bqmCount);
+			NativeMemory.Write<LogSeverity>(layout.bqmHandle, GetBqmItems(), 0, layout.bqmCount);
 		}
 
 		layout.chgCount = GetChgItems() == null ? 0 : GetChgItems().Length;
 		if (layout.chgCount > 0)
 		{
 			layout.chgHandle = Marshal.AllocHGlobal(4 * layout.chgCount);
-			NativeMemory.aiqb<ChangeItem>(layout.chgHandle, GetChgItems(), 0, layout.chgCount);
+			NativeMemory.Write<ChangeItem>(layout.chgHandle, GetChgItems(), 0, layout.chgCount);
 		}
 	}
 }

@@ -90,7 +90,7 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
             throw new InvalidOperationException(afn.lha(873900069));
         }
         byte[] array = new byte[Length];
-        NativeMemory.aipy(Pointer, array, 0, Length);
+        NativeMemory.Copy(Pointer, array, 0, Length);
         return array;
     }
 
@@ -105,7 +105,7 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
         {
             throw new InvalidOperationException(afn.lha(873901007));
         }
-        T[] array = new T[Length / NativeMemory.aipu<T>()];
+        T[] array = new T[Length / NativeMemory.SizeOf<T>()];
         CopyTo(array, 0, array.Length);
         return array;
     }
@@ -130,11 +130,11 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
         }
         // The bounds check uses the element size times count against the buffer length. It does
         // not check offset + count against the array length.
-        if (count * NativeMemory.aipu<T>() > Length)
+        if (count * NativeMemory.SizeOf<T>() > Length)
         {
             throw new ArgumentOutOfRangeException(afn.lha(873900100), afn.lha(873900211));
         }
-        NativeMemory.aipy(Pointer, array, offset, count);
+        NativeMemory.Copy(Pointer, array, offset, count);
     }
 
     public void CopyFrom<T>(T[] array) where T : struct
@@ -169,11 +169,11 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
         {
             throw new ArgumentOutOfRangeException(afn.lha(873900248), afn.lha(873900118));
         }
-        if (count * NativeMemory.aipu<T>() > Length)
+        if (count * NativeMemory.SizeOf<T>() > Length)
         {
             throw new ArgumentOutOfRangeException(afn.lha(873900231), afn.lha(873900211));
         }
-        NativeMemory.aiqb(Pointer, array, offset, count);
+        NativeMemory.Write(Pointer, array, offset, count);
     }
 
     public static bool operator ==(NativeBuffer left, NativeBuffer right) { return left.Equals(right); }

@@ -27,7 +27,7 @@ internal partial class NativeHandle5 : NativeText
 
 	public static NativeHandle5 Open(SessionHandle session, int index)
 	{
-		session.rjg(index, NativeMemory.aiqf(typeof(NativeHandle5)), out IntPtr pointer);
+		session.rjg(index, NativeMemory.GetGuid(typeof(NativeHandle5)), out IntPtr pointer);
 		return new NativeHandle5(pointer);
 	}
 

@@ -12,7 +12,7 @@ internal partial class NativeItemSource : ComBaseObject
         this(IntPtr.Zero)
     {
         IntPtr handle;
-        DxgiNative.ldz(NativeMemory.aiqf(GetType()), out handle);
+        DxgiNative.ldz(NativeMemory.GetGuid(GetType()), out handle);
         this.SetHandle(handle);
     }
 
@@ -26,14 +26,14 @@ internal partial class NativeItemSource : ComBaseObject
     public ItemHandle AcquireItem()
     {
         IntPtr handle;
-        this.put(NativeMemory.aiqf(typeof(ItemHandle)), out handle);
+        this.put(NativeMemory.GetGuid(typeof(ItemHandle)), out handle);
         return new ItemHandle(handle);
     }
 
     public ItemHandle AcquireItemAt(long a)
     {
         IntPtr handle;
-        this.pus(a, NativeMemory.aiqf(typeof(ItemHandle)), out handle);
+        this.pus(a, NativeMemory.GetGuid(typeof(ItemHandle)), out handle);
         return new ItemHandle(handle);
     }
 

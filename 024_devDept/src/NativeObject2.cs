@@ -39,7 +39,7 @@ internal partial class NativeObject2 : ComObjectBase
             SetStringValue(NativeKeys.StringValue, 0, IntPtr.Zero);
             return;
         }
-        var intPtr = NativeMemory.StringToAnsi(value);
+        var intPtr = NativeMemory.ToAnsiPointer(value);
         SetStringValue(NativeKeys.StringValue, value.Length, intPtr);
         Marshal.FreeHGlobal(intPtr);
     }

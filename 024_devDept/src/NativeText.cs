@@ -32,7 +32,7 @@ internal partial class NativeText : NativeModuleHandle
 			nub(NativeKeys.abhu, 0, IntPtr.Zero);
 			return;
 		}
-		nint intPtr = NativeMemory.aiqn(text);
+		nint intPtr = NativeMemory.ToAnsiPointer(text);
 		nub(NativeKeys.abhu, text.Length, intPtr);
 	}
 

@@ -31,17 +31,17 @@ internal sealed class PathTokenParser : IValueReader
         {
             // '/' ends the name, so back-to-back names split apart; '}' ']' ')' '>' are not in
             // this list and stay part of the name.
-            if (CharClass.kln(stream.__ncee020841f94074bb3f619b1()) ||
-                stream.__ncee020841f94074bb3f619b1() == '{' ||
-                stream.__ncee020841f94074bb3f619b1() == '<' ||
-                stream.__ncee020841f94074bb3f619b1() == '/' ||
-                stream.__ncee020841f94074bb3f619b1() == '[' ||
-                stream.__ncee020841f94074bb3f619b1() == '(')
+            if (CharClass.IsWhitespace(stream.ReadByte()) ||
+                stream.ReadByte() == '{' ||
+                stream.ReadByte() == '<' ||
+                stream.ReadByte() == '/' ||
+                stream.ReadByte() == '[' ||
+                stream.ReadByte() == '(')
             {
                 break;
             }
 
-            text.Append((char)stream.__ncee020841f94074bb3f619b1());
+            text.Append((char)stream.ReadByte());
         }
 
         // The leading '/' is left out; a lone '/' yields an empty name.

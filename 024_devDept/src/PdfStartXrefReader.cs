@@ -62,7 +62,7 @@ internal static class PdfStartXrefReader
 			{
 				// Byte-by-byte match against the keyword; a mismatch resets the count without
 				// re-testing the current byte.
-				if (stream.__ncee020841f94074bb3f619b1() == startXrefBytes[matched])
+				if (stream.ReadByte() == startXrefBytes[matched])
 				{
 					matched++;
 				}

@@ -1,7 +1,7 @@
 using System.Text;
 
 /// <summary>
-/// Reads a token that starts with '%' and runs up to the first byte CharClass.klo accepts; the rest
+/// Reads a token that starts with '%' and runs up to the first byte CharClass.IsTerminator accepts; the rest
 /// of the line becomes a keyword.
 /// </summary>
 internal sealed class PercentTokenParser : IValueReader
@@ -28,9 +28,9 @@ internal sealed class PercentTokenParser : IValueReader
         var text = new StringBuilder();
         // The end of the stream also ends the token, so a trailing token without a terminator is
         // still returned.
-        while (stream.CanRead() && !CharClass.klo(stream.__ncee020841f94074bb3f619b1()))
+        while (stream.CanRead() && !CharClass.IsTerminator(stream.ReadByte()))
         {
-            text.Append((char)stream.__ncee020841f94074bb3f619b1());
+            text.Append((char)stream.ReadByte());
         }
 
         // The leading '%' is not part of the text; an immediate terminator yields an empty

@@ -169,7 +169,7 @@ internal sealed class PrefixCodeDecoder
 
 		// The buffer holds the longest code, so no read can run past _maxLength bytes.
 		byte[] buffer = new byte[_maxLength];
-		buffer[0] = stream.__ncee020841f94074bb3f619b1();
+		buffer[0] = stream.ReadByte();
 		// Fills up to the shortest code length before any match is tried, stopping early if
 		// CanSeek reports true.
 		for (int i = 1; i < _minLength; i++)
@@ -202,7 +202,7 @@ internal sealed class PrefixCodeDecoder
 	{
 		if (!stream.CanRead())
 			throw new InvalidOperationException("Unexpected end of data, length " + stream.GetLength().ToString());
-		return stream.__ncee020841f94074bb3f619b1();
+		return stream.ReadByte();
 	}
 
 	/// <summary>

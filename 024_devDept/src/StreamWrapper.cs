@@ -32,7 +32,7 @@ internal sealed class StreamWrapper : RefCountedComObject, IByteStream, IStreamB
 			int read = _stream!.Read(_buffer, 0, chunk);
 			if (read == 0)
 				return total;
-			NativeMemory.aiqb<byte>(new IntPtr((byte*)buffer + total), _buffer, 0, read);
+			NativeMemory.Write<byte>(new IntPtr((byte*)buffer + total), _buffer, 0, read);
 			count -= read;
 			total += read;
 		}
@@ -48,7 +48,7 @@ internal sealed class StreamWrapper : RefCountedComObject, IByteStream, IStreamB
 		while (count > 0)
 		{
 			int chunk = Math.Min(count, _buffer.Length);
-			NativeMemory.aipy<byte>(new IntPtr((byte*)buffer + total), _buffer, 0, chunk);
+			NativeMemory.Copy<byte>(new IntPtr((byte*)buffer + total), _buffer, 0, chunk);
 			_stream!.Write(_buffer, 0, chunk);
 			count -= chunk;
 			total += chunk;

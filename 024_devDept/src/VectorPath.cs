@@ -725,7 +725,7 @@ internal abstract class ColorTransformBase
 		return _curveSettings;
 	}
 
-	public Document Document()
+	public Document GetDocument()
 	{
 		return _document;
 	}

@@ -230,7 +230,7 @@ internal sealed class VirtualKeyNames : CodeTableBase
         return Instance;
     }
 
-    public override string __nfedd904a5ffaec51f09113a1()
+    public override string GetTableName()
     {
         return "3bbbaee24a4a4694008b3a8f79e54777";
     }

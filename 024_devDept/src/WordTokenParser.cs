@@ -26,7 +26,7 @@ internal sealed class WordTokenParser : IValueReader
     {
         value = null;
 
-        if (CharClass.kln(first))
+        if (CharClass.IsWhitespace(first))
         {
             return false;
         }
@@ -38,19 +38,19 @@ internal sealed class WordTokenParser : IValueReader
         while (stream.CanRead())
         {
             // The delimiters end the word and are not appended.
-            if (CharClass.kln(stream.__ncee020841f94074bb3f619b1()) ||
-                stream.__ncee020841f94074bb3f619b1() == '<' ||
-                stream.__ncee020841f94074bb3f619b1() == '[' ||
-                stream.__ncee020841f94074bb3f619b1() == '/' ||
-                stream.__ncee020841f94074bb3f619b1() == ']' ||
-                stream.__ncee020841f94074bb3f619b1() == '>' ||
-                stream.__ncee020841f94074bb3f619b1() == '(' ||
-                stream.__ncee020841f94074bb3f619b1() == ')')
+            if (CharClass.IsWhitespace(stream.ReadByte()) ||
+                stream.ReadByte() == '<' ||
+                stream.ReadByte() == '[' ||
+                stream.ReadByte() == '/' ||
+                stream.ReadByte() == ']' ||
+                stream.ReadByte() == '>' ||
+                stream.ReadByte() == '(' ||
+                stream.ReadByte() == ')')
             {
                 break;
             }
 
-            text.Append((char)stream.__ncee020841f94074bb3f619b1());
+            text.Append((char)stream.ReadByte());
         }
 
         var word = text.ToString();
