@@ -42,8 +42,8 @@ internal static class ActionRegistry
         canvas.GetStack().PopBottom();
         int firstIndex = (int)canvas.GetStack().PopBottom();
         int secondIndex = (int)canvas.GetStack().PopBottom();
-        string firstName = EncodingRegistry.GetInstance().ntn()[firstIndex];
-        string secondName = EncodingRegistry.GetInstance().ntn()[secondIndex];
+        string firstName = EncodingRegistry.GetInstance().GetIdToName()[firstIndex];
+        string secondName = EncodingRegistry.GetInstance().GetIdToName()[secondIndex];
         IReadOnlyList<VectorPath> paths = canvas.GetCharacter(firstName);
         // The result for the second name is not used; only the paths for the first name are passed
         // on.

@@ -19,13 +19,13 @@ static class DictionaryExtensions
             if (map == null)
                 throw new ApplicationException("NimDictionary holds an incorrect internal type" + v.GetType());
             // Returning the entries object itself lets callers edit the stored table in place.
-            var dd = map.GetEntries() as Dictionary<string, Expression2>;
+            var dd = map.GetValue() as Dictionary<string, Expression2>;
             if (dd != null)
                 return dd;
 
             // The entries are not a Dictionary, so they are copied; storing the copy under the key
             // makes later edits through the returned dictionary land in the stored table.
-            dd = map.GetEntries().ToDictionary(g => g.Key, g => g.Value);
+            dd = map.GetValue().ToDictionary(g => g.Key, g => g.Value);
             dict[key] = (Expression2)PropertyMap.FromDictionary(dd);
             return dd;
         }
@@ -50,11 +50,11 @@ static class DictionaryExtensions
             var map = v as PropertyMap;
             if (map == null)
                 throw new ApplicationException("NimDictionary holds an incorrect internal type" + v.GetType());
-            var dd = map.GetEntries() as Dictionary<string, Expression2>;
+            var dd = map.GetValue() as Dictionary<string, Expression2>;
             if (dd != null)
                 return dd;
 
-            dd = map.GetEntries().ToDictionary(g => g.Key, g => g.Value);
+            dd = map.GetValue().ToDictionary(g => g.Key, g => g.Value);
             dict[key] = (Expression2)PropertyMap.FromDictionary(dd);
             return dd;
         }
@@ -77,13 +77,13 @@ static class DictionaryExtensions
         // A terminal node is yielded with the current list, which excludes the node itself.
         if (graph.IsTerminal())
         {
-            yield return (graph.Map, parents);
+            yield return (graph.Source, parents);
             yield break;
         }
         // A fresh copy is made per level so siblings and already-yielded results do not share an
         // ancestor list that later additions would change.
         parents = parents.ToList();
-        parents.Add(graph.Map);
+        parents.Add(graph.Source);
         foreach (var child in graph.Children)
             foreach (var x in EnumerateDependents(child, parents))
                 yield return x;
