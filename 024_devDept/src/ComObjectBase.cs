@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices;
-using devDept.Eyeshot.Control.Dicom;
 [Guid("00000000-0000-0000-C000-000000000046")]
 internal class ComObjectBase : NativeObject, IHandleProvider, IDisposableChain, IDisposable
 {

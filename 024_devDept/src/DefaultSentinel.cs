@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices;
-using devDept.Eyeshot.Control.Dicom;
 internal sealed class DefaultSentinel
 {
 }

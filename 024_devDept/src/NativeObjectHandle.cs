@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices;
-using devDept.Eyeshot.Control.Dicom;
 [Guid("4f5b196e-c2bd-495e-bd01-1fded38e4969")]
 internal sealed class NativeObjectHandle : NativeObject2
 {

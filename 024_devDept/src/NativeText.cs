@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices;
-using devDept.Eyeshot.Control.Dicom;
 [Guid("3d3e0379-f9de-4d58-bb6c-18d62992f1a6")]
 internal partial class NativeText : NativeModuleHandle
 {
