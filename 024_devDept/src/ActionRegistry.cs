@@ -35,7 +35,7 @@ internal static class ActionRegistry
     /// The first three values read are discarded. The fourth and fifth are used as indices into the
     /// EncodingRegistry name list, so both must be in range.
     /// </summary>
-    public static void ExecuteCommand(Canvas canvas)
+    public static void ExecuteCommand(CharStringCanvas canvas)
     {
         canvas.GetStack().PopBottom();
         canvas.GetStack().PopBottom();

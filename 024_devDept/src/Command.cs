@@ -6,9 +6,9 @@ using System;
 internal sealed class Command
 {
     private readonly string name;
-    private readonly Action<Canvas> run;
+    private readonly Action<CharStringCanvas> run;
 
-    public Command(string name, Action<Canvas> run)
+    public Command(string name, Action<CharStringCanvas> run)
     {
         this.name = name ?? throw new ArgumentNullException(nameof(name));
         this.run = run ?? throw new ArgumentNullException(nameof(run));
@@ -19,7 +19,7 @@ internal sealed class Command
         return name;
     }
 
-    public void Run(Canvas canvas)
+    public void Run(CharStringCanvas canvas)
     {
         run(canvas);
     }

@@ -20,6 +20,6 @@ static class DefaultOptions {
     public static Command GetDefaultHandler() {
         return defaultHandler;
     }
-    public static void NoOpHandler(Canvas canvas) {
+    public static void NoOpHandler(CharStringCanvas canvas) {
     }
 }

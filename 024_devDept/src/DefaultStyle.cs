@@ -9,7 +9,7 @@ internal sealed class DefaultStyle
 
     private static readonly bool PrimaryEnabled = true;
     private static readonly bool SecondaryEnabled = true;
-    private static readonly Command definition = new Command(StringTable.lha(873876761), new System.Action<Canvas>(ApplyDefinition));
+    private static readonly Command definition = new Command(StringTable.lha(873876761), new System.Action<CharStringCanvas>(ApplyDefinition));
 
     public static bool IsPrimaryEnabled()
     {
@@ -26,7 +26,7 @@ internal sealed class DefaultStyle
         return definition;
     }
 
-    public static void ApplyDefinition(Canvas canvas)
+    public static void ApplyDefinition(CharStringCanvas canvas)
     {
         canvas.GetStack().PopBottom();
         canvas.GetStack().PopBottom();

@@ -27,7 +27,7 @@ internal static class BoxLayoutStyle
 	}
 
 
-	public static void ApplyLayout(Canvas canvas)
+	public static void ApplyLayout(CharStringCanvas canvas)
 	{
 		// Four values are taken from the canvas stack in this order; reordering these reads
 		// changes which value lands in which offset.
@@ -62,7 +62,7 @@ internal static class BoxLayoutStyle
 	private static readonly bool visible = true;
 
 
-	private static readonly Command renderRule = new Command(StringTable.lha(873862863), new Action<Canvas>(BoxLayoutStyle.ApplyLayout));
+	private static readonly Command renderRule = new Command(StringTable.lha(873862863), new Action<CharStringCanvas>(BoxLayoutStyle.ApplyLayout));
 }
 
 
@@ -178,7 +178,7 @@ internal static class FlatLayoutStyle
 	}
 
 
-	public static void RenderEmpty(Canvas canvas)
+	public static void RenderEmpty(CharStringCanvas canvas)
 	{
 		// Consumes two values and clears the stack without drawing anything.
 		canvas.GetStack().PopBottom();
@@ -200,5 +200,5 @@ internal static class FlatLayoutStyle
 	private static readonly bool visible = true;
 
 
-	private static readonly Command renderRule = new Command(StringTable.lha(873861605), new Action<Canvas>(FlatLayoutStyle.RenderEmpty));
+	private static readonly Command renderRule = new Command(StringTable.lha(873861605), new Action<CharStringCanvas>(FlatLayoutStyle.RenderEmpty));
 }

@@ -17,7 +17,7 @@ internal static class FontFlags {
     /// Walks the entries of the item picked by the current index: numeric entries are passed to the
     /// same state object, and command entries run against this canvas.
     /// </summary>
-    public static void ProcessLayers(Canvas canvas) {
+    public static void ProcessLayers(CharStringCanvas canvas) {
         int index = (int)canvas.GetStack().PopTop();
         foreach (Either<double, Command> entry in canvas.GetSubroutines()[index].GetCommands()) {
             double value;

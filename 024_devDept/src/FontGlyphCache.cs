@@ -72,7 +72,7 @@ sealed class FontGlyphCache
     {
         // The canvas calls back into this cache for glyphs that refer to other glyphs by id or by
         // name. A glyph that refers to itself would recurse without end.
-        var outlineConverter = new Canvas(this.GetIdToSource(), this.GetGlyphsById, this.GetGlyphsByName);
+        var outlineConverter = new CharStringCanvas(this.GetIdToSource(), this.GetGlyphsById, this.GetGlyphsByName);
         foreach (var next in type1Charstring.GetCommands())
         {
             // Number operands are pushed onto the stack, and commands run against the stack as it

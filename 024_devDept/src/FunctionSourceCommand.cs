@@ -6,7 +6,7 @@ internal sealed class FunctionSourceCommand : ColorTransformBase
 
 	private readonly Brush3[] transforms;
 
-	public FunctionSourceCommand(bool enabled, PropertyMap properties, BindingResult binding, RotatedRectangle? unit, double[] domain, double[] coefficients, TransformMatrix settings, Brush3[] transforms) : base(Document.FunctionBased, enabled, properties, binding, unit, domain)
+	public FunctionSourceCommand(bool enabled, PropertyMap properties, BindingResult binding, RotatedRectangle? unit, double[] domain, double[] coefficients, TransformMatrix settings, Brush3[] transforms) : base(ShadingKind.FunctionBased, enabled, properties, binding, unit, domain)
 	{
 		// The arrays are stored by reference and not copied.
 		this.coefficients = coefficients;

@@ -12,7 +12,7 @@ internal sealed class LatticeGouraudForm : ColorTransformBase
 	/// afterwards change this form.
 	/// </summary>
 	public LatticeGouraudForm(bool visible, CachedValue cached, BindingResult binding, RotatedRectangle? bounds, double[] values, int orderU, int orderV, int orderW, double[] knots, Brush3[] brushes)
-		: base(Document.LatticeFormGouraud, visible, cached.GetDictionary(), binding, bounds, values)
+		: base(ShadingKind.LatticeFormGouraud, visible, cached.GetDictionary(), binding, bounds, values)
 	{
 		this.orderU = orderU;
 		this.orderV = orderV;

@@ -29,7 +29,7 @@ internal static class LayoutDefaults
     /// Runs an operator taken from the operand stack. Order from the top is: subroutine index,
     /// argument count, then that many arguments.
     /// </summary>
-    public static void ApplyPathCommand(Canvas canvas)
+    public static void ApplyPathCommand(CharStringCanvas canvas)
     {
         var index = (int)canvas.GetStack().PopTop();
         var count = (int)canvas.GetStack().PopTop();

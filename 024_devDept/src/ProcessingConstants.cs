@@ -13,7 +13,7 @@ internal static class ProcessingConstants
     /// <summary>
     /// Built once at type initialization; GetValueProcessor returns this same instance every time.
     /// </summary>
-    private static readonly Command valueProcessor = new Command(StringTable.GetString(873876703), new Action<Canvas>(CopyMeasure));
+    private static readonly Command valueProcessor = new Command(StringTable.GetString(873876703), new Action<CharStringCanvas>(CopyMeasure));
 
     public static bool GetEnableTracing()
     {
@@ -30,7 +30,7 @@ internal static class ProcessingConstants
         return valueProcessor;
     }
 
-    public static void CopyMeasure(Canvas canvas)
+    public static void CopyMeasure(CharStringCanvas canvas)
     {
         // The value is copied as is, with no conversion between the two measures.
         double value = canvas.PostScriptStack().PopTop();

@@ -15,7 +15,7 @@ internal static class ProfileDefaults
     private static readonly bool strictEnabled = true;
 
     private static readonly Command defaultAction =
-        new Command(StringTable.GetString(873862773), new Action<Canvas>(ApplyDefaults));
+        new Command(StringTable.GetString(873862773), new Action<CharStringCanvas>(ApplyDefaults));
 
     public static bool IsLegacyEnabled() {
         return legacyEnabled;
@@ -32,7 +32,7 @@ internal static class ProfileDefaults
     /// <summary>
     /// The default command action; it invalidates the canvas's context.
     /// </summary>
-    public static void ApplyDefaults(Canvas a) {
+    public static void ApplyDefaults(CharStringCanvas a) {
         a.GetStack().Clear();
         }
     }

@@ -35,7 +35,7 @@ internal static class ShadingFactory
             // dictionary-only source is rejected here instead of failing later on a null stream.
             if (shadingTypeValue.ToInt() >= 4 && stream == null)
             {
-                throw new ArgumentNullException(StringTable.Get(873974871), string.Format(StringTable.Get(873974859), (Document)shadingTypeValue.ToInt()));
+                throw new ArgumentNullException(StringTable.Get(873974871), string.Format(StringTable.Get(873974859), (ShadingKind)shadingTypeValue.ToInt()));
             }
         }
         else
@@ -45,7 +45,7 @@ internal static class ShadingFactory
 
         // An out-of-range number still casts to the enum without error. Unknown values reach the
         // default branch of the switch and throw ParseException there.
-        Document cbShadingType = (Document)shadingTypeValue.ToInt();
+        ShadingKind cbShadingType = (ShadingKind)shadingTypeValue.ToInt();
 
         colorSpace = null;
         // ColorSpace may be a name or an array. For an array, only its first element, which must
@@ -91,19 +91,19 @@ internal static class ShadingFactory
 
         switch (cbShadingType)
         {
-            case Document.FunctionBased:
+            case ShadingKind.FunctionBased:
                 return CreateFunctionBased(dictionary, colorSpace, background, bbox, antiAlias, compiler, provider);
-            case Document.Axial:
+            case ShadingKind.Axial:
                 return CreateAxial(dictionary, colorSpace, background, bbox, antiAlias, compiler, provider);
-            case Document.Radial:
+            case ShadingKind.Radial:
                 return CreateRadial(dictionary, colorSpace, background, bbox, antiAlias, compiler, provider);
-            case Document.FreeFormGouraud:
+            case ShadingKind.FreeFormGouraud:
                 return CreateFreeFormGouraud(stream, colorSpace, background, bbox, antiAlias, compiler, provider);
-            case Document.LatticeFormGouraud:
+            case ShadingKind.LatticeFormGouraud:
                 return CreateLatticeFormGouraud(stream, colorSpace, background, bbox, antiAlias, compiler, provider);
-            case Document.CoonsPatch:
+            case ShadingKind.CoonsPatch:
                 return CreateCoonsPatch(stream, colorSpace, background, bbox, antiAlias, compiler, provider);
-            case Document.TensorProductPatch:
+            case ShadingKind.TensorProductPatch:
                 return CreateTensorProductPatch(stream, colorSpace, background, bbox, antiAlias, compiler, provider);
             default:
                 throw new ParseException(string.Format(StringTable.Get(873975069), cbShadingType));
@@ -169,7 +169,7 @@ internal static class ShadingFactory
         // parse throws from FunctionParser, not from here.
         if (!dictionary.ContainsKey2(InternedString.Function))
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975112), InternedString.Function, Document.FunctionBased));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975112), InternedString.Function, ShadingKind.FunctionBased));
         }
         var functions = ParseFunctions(dictionary.GetValue()[(string)InternedString.Function], compiler, provider);
 
@@ -193,7 +193,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Coords, Document.Axial));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Coords, ShadingKind.Axial));
         }
 
         m_Coords = null;
@@ -211,7 +211,7 @@ internal static class ShadingFactory
 
         if (!dictionary.ContainsKey2(InternedString.Function))
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Function, Document.Axial));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Function, ShadingKind.Axial));
         }
         var functions = ParseFunctions(dictionary.GetValue()[(string)InternedString.Function], compiler, provider);
         // Without Extend, neither end is extended: {false, false}.
@@ -243,7 +243,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Coords, Document.Radial));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Coords, ShadingKind.Radial));
         }
 
         m_Coords = null;
@@ -259,7 +259,7 @@ internal static class ShadingFactory
 
         if (!dictionary.ContainsKey2(InternedString.Function))
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Function, Document.Radial));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Function, ShadingKind.Radial));
         }
         var functions = ParseFunctions(dictionary.GetValue()[(string)InternedString.Function], compiler, provider);
         // The default is no extension at either end; a present Extend replaces this with its
@@ -293,7 +293,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, Document.FreeFormGouraud));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, ShadingKind.FreeFormGouraud));
         }
 
         if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
@@ -302,7 +302,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, Document.FreeFormGouraud));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, ShadingKind.FreeFormGouraud));
         }
 
         if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
@@ -311,7 +311,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, Document.FreeFormGouraud));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, ShadingKind.FreeFormGouraud));
         }
 
         if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
@@ -322,7 +322,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Decode, Document.FreeFormGouraud));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Decode, ShadingKind.FreeFormGouraud));
         }
 
         functions = null;
@@ -354,7 +354,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, Document.LatticeFormGouraud));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, ShadingKind.LatticeFormGouraud));
         }
 
         if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
@@ -363,7 +363,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, Document.LatticeFormGouraud));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, ShadingKind.LatticeFormGouraud));
         }
 
         // The VerticesPerRow value is held in cbBitsPerFlag and passed in that constructor slot.
@@ -373,7 +373,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.VerticesPerRow, Document.LatticeFormGouraud));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.VerticesPerRow, ShadingKind.LatticeFormGouraud));
         }
 
         if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
@@ -382,7 +382,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Decode, Document.LatticeFormGouraud));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Decode, ShadingKind.LatticeFormGouraud));
         }
 
         functions = null;
@@ -412,7 +412,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, Document.CoonsPatch));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, ShadingKind.CoonsPatch));
         }
 
         if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
@@ -421,7 +421,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, Document.CoonsPatch));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, ShadingKind.CoonsPatch));
         }
 
         if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
@@ -430,7 +430,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, Document.CoonsPatch));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, ShadingKind.CoonsPatch));
         }
 
         if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
@@ -439,7 +439,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Decode, Document.CoonsPatch));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Decode, ShadingKind.CoonsPatch));
         }
 
         functions = null;
@@ -469,7 +469,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, Document.TensorProductPatch));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerCoordinate, ShadingKind.TensorProductPatch));
         }
 
         if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerComponent, compiler, out var bitsPerComponentValue))
@@ -478,7 +478,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, Document.TensorProductPatch));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerComponent, ShadingKind.TensorProductPatch));
         }
 
         if (ByteSequenceMerger.TryGet<NumericObject>(stream.GetDictionary(), InternedString.BitsPerFlag, compiler, out var bitsPerFlagValue))
@@ -487,7 +487,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, Document.TensorProductPatch));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.BitsPerFlag, ShadingKind.TensorProductPatch));
         }
 
         if (ByteSequenceMerger.TryGet<ReadOnlyCommandList>(stream.GetDictionary(), InternedString.Decode, compiler, out var decodeArray))
@@ -496,7 +496,7 @@ internal static class ShadingFactory
         }
         else
         {
-            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Decode, Document.TensorProductPatch));
+            throw new ArgumentNullException(string.Format(StringTable.Get(873975192), InternedString.Decode, ShadingKind.TensorProductPatch));
         }
 
         functions = null;

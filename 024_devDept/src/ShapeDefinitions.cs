@@ -29,7 +29,7 @@ internal static class ShapeDefinitions
     /// Reads four values from the canvas: the control points share the current Y and the end point
     /// shares x2.
     /// </summary>
-    public static void BuildPath(Canvas canvas)
+    public static void BuildPath(CharStringCanvas canvas)
     {
         double dx1 = canvas.GetStack().PopBottom();
         double dx2 = canvas.GetStack().PopBottom();

@@ -11,7 +11,7 @@ internal static class SharedDefaults
     /// Built once at type load; the rule acts on the last item of the canvas list, then on a second
     /// canvas object.
     /// </summary>
-    private static readonly Command defaultRule = new Command(StringTable.lha(873876849), new Action<Canvas>(ApplyRule));
+    private static readonly Command defaultRule = new Command(StringTable.lha(873876849), new Action<CharStringCanvas>(ApplyRule));
 
     public static bool IsDisabled()
     {
@@ -28,7 +28,7 @@ internal static class SharedDefaults
         return defaultRule;
     }
 
-    public static void ApplyRule(Canvas canvas)
+    public static void ApplyRule(CharStringCanvas canvas)
     {
         // Throws if the list is empty, since the index would be -1.
         canvas.GetPaths()[canvas.GetPaths().Count - 1].Close();

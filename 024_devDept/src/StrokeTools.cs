@@ -39,7 +39,7 @@ internal static class StrokeTools {
 	/// point right by the advance and opens a new path there, so later drawing starts fresh.
 	/// EndGlyph runs in both cases.
 	/// </summary>
-	public static void ApplyStroke(Canvas canvas) {
+	public static void ApplyStroke(CharStringCanvas canvas) {
 		double advance = canvas.GetStack().PopBottom();
 		if (canvas.IsFlexing()) {
 			canvas.AddFlexPoint(new DoublePoint(advance, 0d));

@@ -11,7 +11,7 @@ internal sealed class TensorPatchSurface : ColorTransformBase
     private readonly Brush3[] transforms;
 
     public TensorPatchSurface(bool enabled, CachedValue cache, BindingResult colorSpace, RotatedRectangle? bounds, double[] background, int gridU, int gridV, int layers, double[] weights, Brush3[] transforms)
-        : base(Document.TensorProductPatch, enabled, cache.GetDictionary(), colorSpace, bounds, background)
+        : base(ShadingKind.TensorProductPatch, enabled, cache.GetDictionary(), colorSpace, bounds, background)
     {
         this.gridU = gridU;
         this.gridV = gridV;

@@ -73,7 +73,7 @@ internal sealed class ComponentTriple
 internal sealed class RadialSeries : ColorTransformBase
 {
 
-	public RadialSeries(bool completed, PropertyMap properties, BindingResult binding, RotatedRectangle? bounds, double[] values, double[] xValues, double[] yValues, Brush3[] transforms, bool[] enabledFlags) : base(Document.Radial, completed, properties, binding, bounds, values)
+	public RadialSeries(bool completed, PropertyMap properties, BindingResult binding, RotatedRectangle? bounds, double[] values, double[] xValues, double[] yValues, Brush3[] transforms, bool[] enabledFlags) : base(ShadingKind.Radial, completed, properties, binding, bounds, values)
 	{
 		this.xValues = xValues;
 		this.yValues = yValues;

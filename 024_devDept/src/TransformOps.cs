@@ -9,7 +9,7 @@ internal static class TransformOps
 
     private static readonly bool available = true;
 
-    private static readonly Command defaultShape = new Command(StringTable.GetString(873862697), new Action<Canvas>(AppendCurveSegment));
+    private static readonly Command defaultShape = new Command(StringTable.GetString(873862697), new Action<CharStringCanvas>(AppendCurveSegment));
 
     public static bool IsSupported()
     {
@@ -26,7 +26,7 @@ internal static class TransformOps
         return defaultShape;
     }
 
-    public static void AppendCurveSegment(Canvas canvas)
+    public static void AppendCurveSegment(CharStringCanvas canvas)
     {
         double x1, y1, x2, y2, x3, y3;
         // Six deltas are read in this order, and each point is relative to the previous point, not

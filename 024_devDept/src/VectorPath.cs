@@ -698,7 +698,7 @@ internal sealed class VectorPath
 internal abstract class ColorTransformBase
 {
 	private readonly PropertyMap _curveSettings;
-	private readonly Document _document;
+	private readonly ShadingKind _document;
 	private readonly BindingResult _colorProfile;
 	private readonly double[] _samples;
 	private readonly RotatedRectangle? _sourceBounds;
@@ -708,7 +708,7 @@ internal abstract class ColorTransformBase
 	public abstract Brush3[]? GetTransforms();
 
 
-	protected internal ColorTransformBase(Document document, bool isEnabled, PropertyMap curveSettings, BindingResult colorProfile, RotatedRectangle? sourceBounds, double[] samples)
+	protected internal ColorTransformBase(ShadingKind document, bool isEnabled, PropertyMap curveSettings, BindingResult colorProfile, RotatedRectangle? sourceBounds, double[] samples)
 	{
 		_document = document;
 		_isEnabled = isEnabled;
@@ -725,7 +725,7 @@ internal abstract class ColorTransformBase
 		return _curveSettings;
 	}
 
-	public Document GetDocument()
+	public ShadingKind Document()
 	{
 		return _document;
 	}

@@ -9,7 +9,7 @@ internal static class ViewportDefaults
     public static readonly byte? OptionalCode = 0;
     private static readonly bool _isDisabled = false;
     private static readonly bool _isEnabled = true;
-    private static readonly Command _registration = new Command(StringTable.lha(873876799), new Action<Canvas>(ResetView));
+    private static readonly Command _registration = new Command(StringTable.lha(873876799), new Action<CharStringCanvas>(ResetView));
 
     public static bool IsDisabled()
     {
@@ -29,7 +29,7 @@ internal static class ViewportDefaults
     /// <summary>
     /// Resets the view through the canvas helper.
     /// </summary>
-    public static void ResetView(Canvas canvas)
+    public static void ResetView(CharStringCanvas canvas)
     {
         canvas.GetStack().Clear();
     }

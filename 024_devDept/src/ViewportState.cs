@@ -6,7 +6,7 @@ internal static class ViewportState
     public static readonly byte? OptionalValue = null;
     private static readonly bool _isActive = true;
     private static readonly bool _isReady = true;
-    private static readonly Command _registration = new Command(StringTable.lha(873876833), new Action<Canvas>(ApplyCameraState));
+    private static readonly Command _registration = new Command(StringTable.lha(873876833), new Action<CharStringCanvas>(ApplyCameraState));
 
     public static bool IsActive()
     {
@@ -27,7 +27,7 @@ internal static class ViewportState
     /// Reads two values in turn, so the order of the two reads matters: the first one read is also
     /// used as the X of the point.
     /// </summary>
-    public static void ApplyCameraState(Canvas canvas)
+    public static void ApplyCameraState(CharStringCanvas canvas)
     {
         double first = canvas.GetStack().PopBottom();
         double second = canvas.GetStack().PopBottom();

@@ -9,7 +9,7 @@ internal sealed class AxialSegmentData : ColorTransformBase
     readonly Brush3[] normalValues;
     readonly bool[] normalFlags;
 
-    public AxialSegmentData(bool reverseLines, PropertyMap vertices, BindingResult indices, RotatedRectangle? measure, double[] distances, double[] inner, double[] outer, Brush3[] normals, bool[] normalsMask) : base(Document.Axial, reverseLines, vertices, indices, measure, distances)
+    public AxialSegmentData(bool reverseLines, PropertyMap vertices, BindingResult indices, RotatedRectangle? measure, double[] distances, double[] inner, double[] outer, Brush3[] normals, bool[] normalsMask) : base(ShadingKind.Axial, reverseLines, vertices, indices, measure, distances)
     {
         innerValues = inner;
         outerValues = outer;

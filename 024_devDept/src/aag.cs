@@ -11,7 +11,7 @@ internal static class PathDefaults
 
     private static readonly bool isEnabled = true;
     private static readonly bool isVisible = true;
-    private static readonly Command pointCommand = new Command(StringTable.GetString(873861571), new Action<Canvas>(AddOffsetPoint));
+    private static readonly Command pointCommand = new Command(StringTable.GetString(873861571), new Action<CharStringCanvas>(AddOffsetPoint));
 
     #endregion
 
@@ -37,7 +37,7 @@ internal static class PathDefaults
     /// 3 then 4 adds (13, 24). At least one subpath must exist. The new point becomes current, so
     /// the next offset chains from it. Remaining operands are discarded.
     /// </summary>
-    public static void AddOffsetPoint(Canvas arg)
+    public static void AddOffsetPoint(CharStringCanvas arg)
     {
         double x,
             y;

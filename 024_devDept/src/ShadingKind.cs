@@ -1,7 +1,7 @@
 /// <summary>
 /// The kind of a shading, numbered as the shading dictionary's type entry (1 to 7).
 /// </summary>
-internal enum Document
+internal enum ShadingKind
 {
     FunctionBased = 1,
     Axial = 2,

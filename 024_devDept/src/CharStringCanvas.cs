@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// PostScript stacks, the paths drawn so far, the current point, flex points, side bearing and
 /// width, the font's subroutines and a way to fetch other glyphs (for accented characters).
 /// </summary>
-internal sealed class Canvas
+internal sealed class CharStringCanvas
 {
     private readonly IReadOnlyDictionary<int, FontGlyphCache.GlyphProgram> subroutines;
     private readonly Func<int, IReadOnlyList<VectorPath>> glyphById;
@@ -20,7 +20,7 @@ internal sealed class Canvas
     private double leftSideBearing;
     private double width;
 
-    public Canvas(IReadOnlyDictionary<int, FontGlyphCache.GlyphProgram> subroutines, Func<int, IReadOnlyList<VectorPath>> glyphById, Func<string, IReadOnlyList<VectorPath>> glyphByName)
+    public CharStringCanvas(IReadOnlyDictionary<int, FontGlyphCache.GlyphProgram> subroutines, Func<int, IReadOnlyList<VectorPath>> glyphById, Func<string, IReadOnlyList<VectorPath>> glyphByName)
     {
         this.subroutines = subroutines ?? throw new ArgumentNullException(nameof(subroutines));
         this.glyphById = glyphById;
