@@ -35,20 +35,20 @@ internal static class ActionRegistry
     /// The first three values read are discarded. The fourth and fifth are used as indices into the
     /// EncodingRegistry name list, so both must be in range.
     /// </summary>
-    public static void ExecuteCommand(Canvas canvas)
+    public static void ExecuteCommand(CharStringCanvas canvas)
     {
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        canvas.xwl().xus();
-        int firstIndex = (int)canvas.xwl().xus();
-        int secondIndex = (int)canvas.xwl().xus();
-        string firstName = EncodingRegistry.GetInstance().ntn()[firstIndex];
-        string secondName = EncodingRegistry.GetInstance().ntn()[secondIndex];
-        IReadOnlyList<VectorPath> paths = canvas.xwp(firstName);
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        canvas.GetStack().PopBottom();
+        int firstIndex = (int)canvas.GetStack().PopBottom();
+        int secondIndex = (int)canvas.GetStack().PopBottom();
+        string firstName = EncodingRegistry.GetInstance().GetIdToName()[firstIndex];
+        string secondName = EncodingRegistry.GetInstance().GetIdToName()[secondIndex];
+        IReadOnlyList<VectorPath> paths = canvas.GetCharacter(firstName);
         // The result for the second name is not used; only the paths for the first name are passed
         // on.
-        canvas.xwp(secondName);
-        canvas.xwq(paths);
-        canvas.xwl().xuv();
+        canvas.GetCharacter(secondName);
+        canvas.AddPaths(paths);
+        canvas.GetStack().Clear();
     }
 }

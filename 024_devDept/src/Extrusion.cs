@@ -27,25 +27,25 @@ internal static class BoxLayoutStyle
 	}
 
 
-	public static void ApplyLayout(Canvas canvas)
+	public static void ApplyLayout(CharStringCanvas canvas)
 	{
 		// Four values are taken from the canvas stack in this order; reordering these reads
 		// changes which value lands in which offset.
-		double dy1 = canvas.xwl().xus();
-		double dx2 = canvas.xwl().xus();
-		double dy2 = canvas.xwl().xus();
-		double dx3 = canvas.xwl().xus();
-		double x1 = canvas.xwj().GetX();
-		double y1 = canvas.xwj().GetY() + dy1;
+		double dy1 = canvas.GetStack().PopBottom();
+		double dx2 = canvas.GetStack().PopBottom();
+		double dy2 = canvas.GetStack().PopBottom();
+		double dx3 = canvas.GetStack().PopBottom();
+		double x1 = canvas.GetCurrentPoint().GetX();
+		double y1 = canvas.GetCurrentPoint().GetY() + dy1;
 		double x2 = x1 + dx2;
 		double y2 = y1 + dy2;
 		double x3 = x2 + dx3;
 		double y3 = y2;
 		// Appends a curve to the last path, so at least one path must already exist.
-		canvas.xwh()[canvas.xwh().Count - 1].CurveTo(x1, y1, x2, y2, x3, y3);
-		canvas.xwk(new DoublePoint(x3, y3));
+		canvas.GetPaths()[canvas.GetPaths().Count - 1].CurveTo(x1, y1, x2, y2, x3, y3);
+		canvas.SetCurrentPoint(new DoublePoint(x3, y3));
 		// The last point becomes the current point before the stack is cleared.
-		canvas.xwl().xuv();
+		canvas.GetStack().Clear();
 	}
 
 
@@ -62,7 +62,7 @@ internal static class BoxLayoutStyle
 	private static readonly bool visible = true;
 
 
-	private static readonly Command renderRule = new Command(StringTable.lha(873862863), new Action<Canvas>(BoxLayoutStyle.ApplyLayout));
+	private static readonly Command renderRule = new Command(StringTable.lha(873862863), new Action<CharStringCanvas>(BoxLayoutStyle.ApplyLayout));
 }
 
 
@@ -100,7 +100,7 @@ internal sealed class BoundedSeries : SceneNode
 			// A null sequence is rejected; an empty one makes Min and Max throw.
 			throw new ArgumentException(StringTable.lha(873915370), StringTable.lha(873914410));
 		}
-		List<RotatedRectangle> rectangles = items.Select(item => GeometryHelpers.ToAxisAligned(item.abix())).ToList<RotatedRectangle>();
+		List<RotatedRectangle> rectangles = items.Select(item => GeometryHelpers.ToAxisAligned(item.GetBounds())).ToList<RotatedRectangle>();
 		// Bounds combine the extremes of every item's axis-aligned rectangle.
 		this.SetBounds(new RotatedRectangle(rectangles.Min(rect => rect.MinX()), rectangles.Min(rect => rect.MaxY()), rectangles.Max(rect => rect.MaxX()), rectangles.Max(rect => rect.MinY())));
 		this.items = items.ToArray<DataItem>();
@@ -127,7 +127,7 @@ internal sealed class BoundedSeries : SceneNode
 		// Items are grouped by the top edge of their rectangles; every group carries the same
 		// name.
 		return GroupFactory.uyx(from item in this.GetItems()
-		group item by item.abix().MaxY() into grouping
+		group item by item.GetBounds().MaxY() into grouping
 		select new DataGroup(GroupFactory.uyx(grouping), name));
 	}
 
@@ -178,12 +178,12 @@ internal static class FlatLayoutStyle
 	}
 
 
-	public static void RenderEmpty(Canvas canvas)
+	public static void RenderEmpty(CharStringCanvas canvas)
 	{
 		// Consumes two values and clears the stack without drawing anything.
-		canvas.xwl().xus();
-		canvas.xwl().xus();
-		canvas.xwl().xuv();
+		canvas.GetStack().PopBottom();
+		canvas.GetStack().PopBottom();
+		canvas.GetStack().Clear();
 	}
 
 
@@ -200,5 +200,5 @@ internal static class FlatLayoutStyle
 	private static readonly bool visible = true;
 
 
-	private static readonly Command renderRule = new Command(StringTable.lha(873861605), new Action<Canvas>(FlatLayoutStyle.RenderEmpty));
+	private static readonly Command renderRule = new Command(StringTable.lha(873861605), new Action<CharStringCanvas>(FlatLayoutStyle.RenderEmpty));
 }

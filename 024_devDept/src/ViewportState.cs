@@ -6,7 +6,7 @@ internal static class ViewportState
     public static readonly byte? OptionalValue = null;
     private static readonly bool _isActive = true;
     private static readonly bool _isReady = true;
-    private static readonly Command _registration = new Command(StringTable.lha(873876833), new Action<Canvas>(ApplyCameraState));
+    private static readonly Command _registration = new Command(StringTable.lha(873876833), new Action<CharStringCanvas>(ApplyCameraState));
 
     public static bool IsActive()
     {
@@ -27,14 +27,14 @@ internal static class ViewportState
     /// Reads two values in turn, so the order of the two reads matters: the first one read is also
     /// used as the X of the point.
     /// </summary>
-    public static void ApplyCameraState(Canvas canvas)
+    public static void ApplyCameraState(CharStringCanvas canvas)
     {
-        double first = canvas.xwl().xus();
-        double second = canvas.xwl().xus();
-        canvas.xwc(first);
-        canvas.xvy(second);
-        canvas.xwk(new DoublePoint(first, 0d));
+        double first = canvas.GetStack().PopBottom();
+        double second = canvas.GetStack().PopBottom();
+        canvas.SetLeftSideBearing(first);
+        canvas.SetWidth(second);
+        canvas.SetCurrentPoint(new DoublePoint(first, 0d));
         // The view is reset only after the values have been applied.
-        canvas.xwl().xuv();
+        canvas.GetStack().Clear();
     }
 }

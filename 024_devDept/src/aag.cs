@@ -11,7 +11,7 @@ internal static class PathDefaults
 
     private static readonly bool isEnabled = true;
     private static readonly bool isVisible = true;
-    private static readonly Command pointCommand = new Command(StringTable.GetString(873861571), new Action<Canvas>(AddOffsetPoint));
+    private static readonly Command pointCommand = new Command(StringTable.GetString(873861571), new Action<CharStringCanvas>(AddOffsetPoint));
 
     #endregion
 
@@ -37,17 +37,17 @@ internal static class PathDefaults
     /// 3 then 4 adds (13, 24). At least one subpath must exist. The new point becomes current, so
     /// the next offset chains from it. Remaining operands are discarded.
     /// </summary>
-    public static void AddOffsetPoint(Canvas arg)
+    public static void AddOffsetPoint(CharStringCanvas arg)
     {
         double x,
             y;
-        double num = arg.GetOperands().PopNumber();
-        double num2 = arg.GetOperands().PopNumber();
+        double num = arg.GetStack().PopBottom();
+        double num2 = arg.GetStack().PopBottom();
         x = arg.GetCurrentPoint().GetX() + num;
         y = arg.GetCurrentPoint().GetY() + num2;
-        arg.GetSubpaths()[arg.GetSubpaths().Count - 1].AddPoint(x, y);
+        arg.GetPaths()[arg.GetPaths().Count - 1].LineTo(x, y);
         arg.SetCurrentPoint(new DoublePoint(x, y));
-        arg.GetOperands().Clear();
+        arg.GetStack().Clear();
     }
 
     #endregion
