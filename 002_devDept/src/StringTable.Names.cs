@@ -1,9 +1,7 @@
 /// <summary>
-/// The hidden-string lookup under the names 002's callers use for it.
+/// The hidden-string lookup under the other name 002's callers use for it (Get is in 024's StringTable.cs).
 /// </summary>
 internal static partial class StringTable
 {
-    internal static string Get(int id) => GetString(id);
-
     internal static string plg(int id) => GetString(id);
 }
