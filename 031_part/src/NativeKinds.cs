@@ -4,4 +4,4 @@ internal sealed class Attachment { }
 internal sealed class Journal { }
 internal sealed class Timeline { }
 internal sealed class NativeArchive { }
-internal sealed class NativeDocument { }
+internal sealed class NativeDocumentKind { }

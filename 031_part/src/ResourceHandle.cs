@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]
-internal sealed class DocumentNativeHandle : HandleBase<NativeDocument>
+internal sealed class DocumentNativeHandle : HandleBase<NativeDocumentKind>
 {
     public DocumentNativeHandle(IntPtr pUnknwn) : base(pUnknwn) { }
 
