@@ -895,7 +895,7 @@ internal sealed class LicenseValidator2 : System.ComponentModel.LicenseContext, 
                     string filePrefix;
                     string errorLogger = String.Format(StringResolver.Lookup(966166372), NetworkSettings.GetProductInfo(out filePrefix),
                         devDept.Diagnostic.Logger.Instance.Id);
-                    var path = Path.GetDirectoryName(devDept.Diagnostic.Logger.Instance.Filename);
+                    var path = Path.GetDirectoryName(devDept.Diagnostic.Logger.Instance.FilePath);
 
                     logFilePath = Path.Combine(path, errorLogger);
                     try

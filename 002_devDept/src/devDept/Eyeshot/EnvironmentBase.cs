@@ -820,7 +820,7 @@ namespace devDept.Eyeshot
 			Bitmap[] bmp = new Bitmap[13];
 
 			string strTraceLevel = EnumExtender.GetDisplayName(Logger.Instance.TraceLevel);
-			if (Logger.Instance.CaptureBackbufferImages && Logger.Instance.TraceLevel == TraceLevelType.Off)
+			if (Logger.Instance.CaptureBackbufferImages && Logger.Instance.TraceLevel == System.Diagnostics.TraceLevel.Off)
 				strTraceLevel = StringTable.GetString(-908595882);
 
 			bmp[k++] = CreateTextBitmap(string.Format(StringTable.GetString(-908942817), strTraceLevel, Logger.Instance.Id), f, c, transparent, h, RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);

@@ -202,7 +202,7 @@ namespace devDept.Eyeshot.Control
                     {
                         // The backbuffer label shows only with diagnostic display on and either
                         // tracing or backbuffer capture active.
-                        if (Logger.Instance.TraceLevel != LogLevel.None || Logger.Instance.CaptureBackbufferImages)
+                        if (Logger.Instance.TraceLevel != System.Diagnostics.TraceLevel.Off || Logger.Instance.CaptureBackbufferImages)
                         {
                             DrawBackbufferLabel(myParams);
                             fpsPosYOffset += 20;
