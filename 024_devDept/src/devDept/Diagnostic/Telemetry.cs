@@ -32,7 +32,7 @@ namespace devDept.Diagnostic
 		{
 			string key = module + "/" + feature;
 			int count = usages.AddOrUpdate(key, 1, (k, n) => n + 1);
-			Logger.Instance.Trace("Usage {0} #{1}", key, count);
+			Logger.Instance.Trace(string.Format("Usage {0} #{1}", key, count));
 		}
 	}
 }
