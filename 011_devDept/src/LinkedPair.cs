@@ -57,11 +57,7 @@ internal sealed class LinkedPair<T0, T1> where T0 : class where T1 : class {
 	}
 
 	public override string ToString() {
-		DefaultInterpolatedStringHandler builder = new DefaultInterpolatedStringHandler(4, 2);
-		builder.AppendFormatted<T0>(this.Value);
-		builder.AppendLiteral(StringResources.GetString(923207706));
-		builder.AppendFormatted<T1>(this.GetPartnerValue());
-		return builder.ToStringAndClear();
+		return this.Value + StringResources.GetString(923207706) + this.GetPartnerValue();
 	}
 	#endregion Methods
 }

@@ -12,7 +12,7 @@ internal static class NumberParser
 	static NumberParser()
 	{
 		numberFormat = new NumberFormatInfo();
-		numberFormat.NumberDecimalSeparator = StringResources.Resolve(923163917);
+		numberFormat.NumberDecimalSeparator = StringResources.GetString(923163917);
 	}
 	public static double ParseDouble(this string @this)
 	{

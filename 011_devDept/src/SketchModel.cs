@@ -78,7 +78,7 @@ internal sealed class SketchModel : SketchBase
 					{
 						// A sub-curve of the clone that has no counterpart in the original leaves
 						// its constraints unresolvable, so the copy is aborted.
-						throw new EyeshotException(StringResources.Resolve(922894380) + subCurve.GetId().value + StringResources.Resolve(922894336));
+						throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(922894380) + subCurve.GetId().value + StringResources.GetString(922894336));
 					}
 				}
 				CopyConstraints(sketchCurves[id], constraintsToBeAdded, curve.constraints, constraintsRefs, idMap);
@@ -281,7 +281,7 @@ internal sealed class SketchModel : SketchBase
 				{
 					SketchItem item = stack.Pop();
 					solver.AddVariables(item.EnumerateParams());
-					solver.AddEquations(item.EnumerateValues());
+					solver.AddEquations(item.EnumerateBasisValues());
 					SketchCurve curve = item as SketchCurve;
 					// Fixed curves supply their params and values but stop the walk, so
 					// constraints beyond them are not pulled in.
@@ -291,7 +291,7 @@ internal sealed class SketchModel : SketchBase
 						{
 							stack.Push(curve.ParentCurve);
 						}
-						foreach (SketchPoint point in curve.GetPoints())
+						foreach (SketchPoint point in curve.EnumeratePoints())
 						{
 							if (visited.Add(point))
 							{
@@ -332,14 +332,14 @@ internal sealed class SketchModel : SketchBase
 			if (!curve.Fixed)
 			{
 				solver.AddVariables(curve.EnumerateParams());
-				solver.AddEquations(curve.EnumerateValues());
+				solver.AddEquations(curve.EnumerateBasisValues());
 			}
 		}
 		// Fixed curves are skipped, but every constraint except the excluded one is still added.
 		foreach (Constraint constraint in constraints.Values.Where(c => !ReferenceEquals(c, excludedConstraint)))
 		{
 			solver.AddVariables(constraint.EnumerateParams());
-			solver.AddEquations(constraint.EnumerateValues());
+			solver.AddEquations(constraint.EnumerateBasisValues());
 		}
 	}
 
@@ -471,7 +471,7 @@ internal sealed class SketchModel : SketchBase
 		paramsRefs[Thread.CurrentThread.ManagedThreadId].Clear();
 		// Removing the entry keeps the static dictionary from growing with every thread id that
 		// ever cloned.
-		paramsRefs.Remove(Thread.CurrentThread.ManagedThreadId, out var unused);
+		paramsRefs.TryRemove(Thread.CurrentThread.ManagedThreadId, out var unused);
 		return clone;
 	}
 

@@ -28,14 +28,19 @@ internal sealed class TangentConstraint : ValueConstraint
 
     internal TangentConstraint(SketchModel model) : base(model) { }
 
+    private TangentConstraint(TangentConstraint another) : base(another)
+    {
+        SetSide(another.GetSide());
+    }
+
     internal TangentConstraint(SketchModel model, SketchCurve first, SketchCurve second)
         : base(model)
     {
-        akva<SketchCurve>(first);
-        akva<SketchCurve>(second);
-        almt.albx(1.0);
-        __n33d725e78701346448792ffa();
-        almy();
+        AddEntity(first);
+        AddEntity(second);
+        valueParam.SetValue(1.0);
+        SetDefaultName();
+        SetDescription();
     }
 
     internal TangentSide GetSide()
@@ -48,12 +53,12 @@ internal sealed class TangentConstraint : ValueConstraint
         side = value;
     }
 
-    internal override Enum GetEnumSide()
+    internal override Enum GetEnumValue()
     {
         return GetSide();
     }
 
-    internal override void SetEnumSide(Enum value)
+    internal override void SetEnumValue(Enum value)
     {
         SetSide((TangentSide)value);
     }
@@ -82,22 +87,22 @@ internal sealed class TangentConstraint : ValueConstraint
         var firstCenter = GetCenter(first);
         var secondCenter = GetCenter(second);
 
-        return firstCenter != null && secondCenter != null && firstCenter.alle(secondCenter);
+        return firstCenter != null && secondCenter != null && firstCenter.IsCoincident(secondCenter);
     }
 
     /// <summary>
     /// For separate centers, Outside asks the center distance to equal the sum of both measures. An
     /// inside side asks it to equal their difference, with the outer curve's measure larger. Each
-    /// case also subtracts almt.alby(). With measures 5 and 2, Outside gives 7 and SecondInside
+    /// case also subtracts (Scalar)valueParam. With measures 5 and 2, Outside gives 7 and SecondInside
     /// gives 3.
     /// </summary>
-    internal override IEnumerable<Scalar> GetEquations()
+    internal override IEnumerable<Scalar> GetResiduals()
     {
-        var first = akvc(0);
-        var second = akvc(1);
+        var first = GetEntity(0);
+        var second = GetEntity(1);
 
-        var firstMeasure = first.__ne9ad0d1b981601a2f72c7402();
-        var secondMeasure = second.__ne9ad0d1b981601a2f72c7402();
+        var firstMeasure = first.GetRadiusTerm();
+        var secondMeasure = second.GetRadiusTerm();
 
         // Concentric curves have zero center distance, so only the measure difference is
         // constrained. Every side other than FirstInside, Outside included, takes the second curve
@@ -106,44 +111,49 @@ internal sealed class TangentConstraint : ValueConstraint
         {
             if (GetSide() == TangentSide.FirstInside)
             {
-                yield return firstMeasure - secondMeasure - almt.alby();
+                yield return firstMeasure - secondMeasure - (Scalar)valueParam;
             }
             else
             {
-                yield return secondMeasure - firstMeasure - almt.alby();
+                yield return secondMeasure - firstMeasure - (Scalar)valueParam;
             }
         }
         else
         {
-            var distance = (CurveEvaluator.EndVectorInFrame(first, __n7edf6051b93105024d46c80a().AuxiliaryData) - CurveEvaluator.EndVectorInFrame(second, __n7edf6051b93105024d46c80a().AuxiliaryData)).akye();
+            var distance = (CurveEvaluator.EndVectorInFrame(first, GetDocument().AuxiliaryData) - CurveEvaluator.EndVectorInFrame(second, GetDocument().AuxiliaryData)).Magnitude();
             switch (GetSide())
             {
                 case TangentSide.Outside:
-                    yield return distance - firstMeasure - secondMeasure - almt.alby();
+                    yield return distance - firstMeasure - secondMeasure - (Scalar)valueParam;
                     break;
                 case TangentSide.FirstInside:
-                    yield return secondMeasure - firstMeasure - distance - almt.alby();
+                    yield return secondMeasure - firstMeasure - distance - (Scalar)valueParam;
                     break;
                 case TangentSide.SecondInside:
-                    yield return firstMeasure - secondMeasure - distance - almt.alby();
+                    yield return firstMeasure - secondMeasure - distance - (Scalar)valueParam;
                     break;
             }
         }
     }
 
-    private protected override Transformation ComputeTransformation()
+    public override object Clone()
     {
-        var first = akvc(0);
-        var second = akvc(1);
-        var firstVector = CurveEvaluator.EndVectorInFrame(first, null).akyh();
-        var secondVector = CurveEvaluator.EndVectorInFrame(second, null).akyh();
+        return new TangentConstraint(this);
+    }
+
+    private protected override Transformation BuildTransformation()
+    {
+        var first = GetEntity(0);
+        var second = GetEntity(1);
+        var firstVector = CurveEvaluator.EndVectorInFrame(first, null).ToVector3D();
+        var secondVector = CurveEvaluator.EndVectorInFrame(second, null).ToVector3D();
 
         // Concentric curves get a transform built from the first curve's vector only, since the
         // second adds no direction.
         if (HaveSameCenter(first, second))
         {
-            return TransformationFactory.hlr(__n7edf6051b93105024d46c80a().AuxiliaryData) * new Translation(firstVector);
+            return TransformationFactory.FromOrientation(GetDocument().AuxiliaryData) * new Translation(firstVector);
         }
-        return akvm(firstVector, secondVector, __n7edf6051b93105024d46c80a().AuxiliaryData);
+        return PointsTransformation(firstVector, secondVector, GetDocument().AuxiliaryData);
     }
 }

@@ -101,16 +101,6 @@ internal interface IResourceProvider
 }
 
 /// <summary>
-/// Stored as a byte, with AxisX through AxisZ numbered 0 to 2.
-/// </summary>
-internal enum AxisKind2 : byte
-{
-    AxisX = 0,
-    AxisY = 1,
-    AxisZ = 2,
-}
-
-/// <summary>
 /// File header with a tag, a five-part version, an offset and 64-bit length and capacity fields.
 /// </summary>
 internal struct FileHeader3

@@ -26,6 +26,9 @@ namespace devDept.Geometry
 		/// <summary>The square root of 2.</summary>
 		public static readonly double Sqrt2 = Math.Sqrt(2);
 
+		/// <summary>Values smaller than this count as zero.</summary>
+		public const double ZeroTolerance = 1e-12;
+
 		/// <summary>Parses a number written with the invariant culture.</summary>
 		public static double DoubleParse(string s)
 		{

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using devDept.Geometry.ConstraintSolver;
 
 namespace devDept.Serialization
 {
@@ -8,5 +10,99 @@ namespace devDept.Serialization
 	/// </summary>
 	public abstract class SketchItemSurrogate
 	{
+		/// <summary>The id of the item within its sketch.</summary>
+		public int Id;
+
+		protected SketchItemSurrogate(SketchItem item)
+		{
+			Id = item.GetId() != null ? item.GetId().value : 0;
+		}
+	}
+
+	/// <summary>A constraint's copy: its item data and the ids of the curves it binds.</summary>
+	public abstract class ConstraintSurrogate : SketchItemSurrogate
+	{
+		public int[] EntityIds;
+
+		protected ConstraintSurrogate(Constraint constraint) : base(constraint)
+		{
+			EntityIds = constraint.GetEntities().Select(e => e.GetId() != null ? e.GetId().value : 0).ToArray();
+		}
+	}
+
+	/// <summary>A value constraint's copy: also its value and whether it is a reference.</summary>
+	public abstract class ValueConstraintSurrogate : ConstraintSurrogate
+	{
+		public double Value;
+
+		public bool Reference;
+
+		protected ValueConstraintSurrogate(ValueConstraint constraint) : base(constraint)
+		{
+			Value = constraint.GetValue();
+			Reference = constraint.Reference;
+		}
+	}
+
+	public class CoincidentConstraintSurrogate : ConstraintSurrogate
+	{
+		public CoincidentConstraintSurrogate(CoincidentConstraint constraint) : base(constraint) { }
+	}
+
+	public class CollinearConstraintSurrogate : ConstraintSurrogate
+	{
+		public CollinearConstraintSurrogate(CollinearConstraint constraint) : base(constraint) { }
+	}
+
+	public class CollinearPointsConstraintSurrogate : ConstraintSurrogate
+	{
+		public CollinearPointsConstraintSurrogate(CollinearPointsConstraint constraint) : base(constraint) { }
+	}
+
+	public class PerpendicularConstraintSurrogate : ConstraintSurrogate
+	{
+		public PerpendicularConstraintSurrogate(PerpendicularConstraint constraint) : base(constraint) { }
+	}
+
+	public class PolygonConstraintSurrogate : ConstraintSurrogate
+	{
+		public PolygonConstraintSurrogate(PolygonConstraint constraint) : base(constraint) { }
+	}
+
+	/// <summary>Also keeps the fixed coordinates.</summary>
+	public class PointFixedConstraintSurrogate : ConstraintSurrogate
+	{
+		public double X, Y;
+
+		public PointFixedConstraintSurrogate(PointFixedConstraint constraint) : base(constraint)
+		{
+			X = constraint.X.Evaluate();
+			Y = constraint.YCoordinate.Evaluate();
+		}
+	}
+
+	public class EqualConstraintSurrogate : ValueConstraintSurrogate
+	{
+		public EqualConstraintSurrogate(EqualConstraint constraint) : base(constraint) { }
+	}
+
+	public class PointOnConstraintSurrogate : ValueConstraintSurrogate
+	{
+		public PointOnConstraintSurrogate(PointOnConstraint constraint) : base(constraint) { }
+	}
+
+	public class PointAtConstraintSurrogate : PointOnConstraintSurrogate
+	{
+		public PointAtConstraintSurrogate(PointAtConstraint constraint) : base(constraint) { }
+	}
+
+	public class PointLineDistanceConstraintSurrogate : ValueConstraintSurrogate
+	{
+		public PointLineDistanceConstraintSurrogate(PointLineDistanceConstraint constraint) : base(constraint) { }
+	}
+
+	public class PointsDistanceConstraintSurrogate : ValueConstraintSurrogate
+	{
+		public PointsDistanceConstraintSurrogate(PointsDistanceConstraint constraint) : base(constraint) { }
 	}
 }

@@ -34,11 +34,11 @@ namespace devDept.Geometry.ConstraintSolver
 
 		#endregion
 
-		internal override IEnumerable<Scalar> GetDependencies()
+		internal override IEnumerable<Scalar> GetResiduals()
 		{
 			// The residual is 2·radius − target, so the solver drives it to zero; a diameter of 10
 			// gives a radius of 5.
-			yield return GetRadiusVector() * (Scalar)2d - m_supportingEquation.AsValue();
+			yield return GetRadiusVector() * (Scalar)2d - (Scalar)valueParam;
 		}
 
 		public override SketchItemSurrogate ConvertToSurrogate()
@@ -52,9 +52,9 @@ namespace devDept.Geometry.ConstraintSolver
 
 		internal override Constraint CreateConstraint(SketchCurve a, SketchCurve b=null)
 		{
-			var res = new DiameterConstraint(getSolver(), a);
+			var res = new DiameterConstraint(GetDocument(), a);
 			// The new constraint takes this one's current target value, so only the curve changes.
-			res.SetValue(m_supportingEquation.doubleValue());
+			res.SetValue(valueParam.GetValue());
 			return res;
 		}
 	}

@@ -12,6 +12,28 @@ namespace devDept.Eyeshot.Entities
 	[Serializable]
 	public abstract class NurbsBase : Entity
 	{
+		/// <summary>
+		/// Cholesky factor of the symmetric n x n matrix a: lower * lower^T = a. Where a pivot is not
+		/// positive the factor gets a zero there, which callers read as a singular matrix.
+		/// </summary>
+		internal static void Cholesky(double[,] a, int n, out double[,] lower)
+		{
+			lower = new double[n, n];
+			for (int i = 0; i < n; i++)
+			{
+				for (int j = 0; j <= i; j++)
+				{
+					double sum = a[i, j];
+					for (int k = 0; k < j; k++)
+						sum -= lower[i, k] * lower[j, k];
+					if (i == j)
+						lower[i, i] = sum > 0 ? Math.Sqrt(sum) : 0;
+					else
+						lower[i, j] = lower[j, j] != 0 ? sum / lower[j, j] : 0;
+				}
+			}
+		}
+
 		protected internal int degree;
 		protected internal double[] knotVector;
 		protected internal Point4D[] controlPoints;

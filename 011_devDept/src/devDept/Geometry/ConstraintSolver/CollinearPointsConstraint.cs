@@ -17,9 +17,9 @@ namespace devDept.Geometry.ConstraintSolver
         {
             // The order of these calls sets the indices that EvaluateAt uses, so curve3 is read
             // back as index 2, the end point.
-            AddAffectedCurve(curve1);
-            AddAffectedCurve(curve2);
-            AddAffectedCurve(curve3);
+            AddEntity(curve1);
+            AddEntity(curve2);
+            AddEntity(curve3);
         }
 
         protected CollinearPointsConstraint(CollinearPointsConstraint another)
@@ -36,7 +36,7 @@ namespace devDept.Geometry.ConstraintSolver
         {
             // Index 2 is the third affected curve, evaluated against the sketch model's auxiliary
             // data.
-            return EvaluateAt(2, GetSketchModel().AuxiliaryData);
+            return EvaluateAt(2, GetDocument().AuxiliaryData);
         }
 
         internal override IEnumerable<Scalar> GetResiduals()
@@ -51,10 +51,10 @@ namespace devDept.Geometry.ConstraintSolver
             yield return Scalar.Atan2(mid0.y - start0.y, mid0.x - start0.x) - Scalar.Atan2(end0.y - mid0.y, end0.x - mid0.x);
         }
 
-        internal override ExpVector EvaluateAt(int i, ComputationContext context)
+        internal override ExpVector EvaluateAt(int i, IVectorSet context)
         {
             // This expects the affected curve at index i to be a SketchPoint.
-            return CurveEvaluator.Evaluate(GetAffectedCurve<SketchPoint>(i), context);
+            return CurveEvaluator.FirstVector(GetEntity<SketchPoint>(i), context);
         }
 
         #region ICloneable Members

@@ -15,8 +15,8 @@ namespace devDept.Geometry.ConstraintSolver
         /// </summary>
         internal CoincidentConstraint(SketchModel a, SketchCurve b, SketchCurve c) : base(a)
         {
-            base.AddCurve(b);
-            base.AddCurve(c);
+            base.AddEntity(b);
+            base.AddEntity(c);
         }
 
         #region "Serialization"
@@ -27,24 +27,24 @@ namespace devDept.Geometry.ConstraintSolver
         {
             // Slot 0 is cast to SketchPoint, so a curve of another type in that slot makes this
             // getter throw InvalidCastException.
-            get { return (SketchPoint)GetCurve(0); }
-            set { SetCurve(0, value); }
+            get { return (SketchPoint)GetEntity(0); }
+            set { SetEntity(0, value); }
         }
         public SketchPoint SecondPoint
         {
-            get { return (SketchPoint)GetCurve(1); }
-            set { SetCurve(1, value); }
+            get { return (SketchPoint)GetEntity(1); }
+            set { SetEntity(1, value); }
         }
-        internal override IEnumerable<Scalar> EnumerateResiduals() 
+        internal override IEnumerable<Scalar> GetResiduals() 
         {
-            ExpVector vectorP = CurveEvaluator.GetPoint(FirstPoint, 0, GetContext().AuxiliaryData);
-            ExpVector vectorA = CurveEvaluator.GetPoint(SecondPoint, 0, GetContext().AuxiliaryData);
+            ExpVector vectorP = CurveEvaluator.VectorAtIndex(FirstPoint, 0, GetDocument().AuxiliaryData);
+            ExpVector vectorA = CurveEvaluator.VectorAtIndex(SecondPoint, 0, GetDocument().AuxiliaryData);
 
             yield return vectorP.x - vectorA.x;
             yield return vectorP.y - vectorA.y;
             // The z difference is only yielded when the context reports changes; otherwise only x
             // and y are driven to zero.
-            if (GetContext().HasChanges)
+            if (GetDocument().HasChanges)
                 yield return vectorP.z - vectorA.z;
         }
         /// <summary>
@@ -85,25 +85,25 @@ namespace devDept.Geometry.ConstraintSolver
         internal CollinearConstraint(SketchModel a, SketchCurve b, SketchCurve c)
             : base(a)
         {
-            base.AddCurve(b);
-            base.AddCurve(c);
+            base.AddEntity(b);
+            base.AddEntity(c);
         }
 
         #region "Serialization"
         protected CollinearConstraint(SerializationInfo info, StreamingContext context) : base(info, context) {}
         #endregion
 
-        internal override IEnumerable<Scalar> EnumerateResiduals() 
+        internal override IEnumerable<Scalar> GetResiduals() 
         {
              // The curves are read as SketchLine; index 0 and index 1 are the two lines in the
              // order they were added.
-             SketchCurve a = GetCurveAs<SketchLine>(0);
-             SketchCurve b = GetCurveAs<SketchLine>(1);
+             SketchCurve a = GetEntity<SketchLine>(0);
+             SketchCurve b = GetEntity<SketchLine>(1);
 
-             ExpVector a1 = CurveEvaluator.GetPoint(a, 0, GetContext().AuxiliaryData) - CurveEvaluator.GetPoint(a, 1, GetContext().AuxiliaryData);
-             ExpVector b1 = CurveEvaluator.GetPoint(b, 0, GetContext().AuxiliaryData) - CurveEvaluator.GetPoint(b, 1, GetContext().AuxiliaryData);
+             ExpVector a1 = CurveEvaluator.VectorAtIndex(a, 0, GetDocument().AuxiliaryData) - CurveEvaluator.VectorAtIndex(a, 1, GetDocument().AuxiliaryData);
+             ExpVector b1 = CurveEvaluator.VectorAtIndex(b, 0, GetDocument().AuxiliaryData) - CurveEvaluator.VectorAtIndex(b, 1, GetDocument().AuxiliaryData);
 
-             ExpVector s = CurveEvaluator.GetPoint(a, 1, GetContext().AuxiliaryData) - CurveEvaluator.GetPoint(b, 1, GetContext().AuxiliaryData);
+             ExpVector s = CurveEvaluator.VectorAtIndex(a, 1, GetDocument().AuxiliaryData) - CurveEvaluator.VectorAtIndex(b, 1, GetDocument().AuxiliaryData);
 
              // Zero when the two direction vectors are parallel: the z part of a1 x b1 is
              // a1.x*b1.y - a1.y*b1.x, for example (2,0) and (4,0) give 0.
@@ -123,7 +123,7 @@ namespace devDept.Geometry.ConstraintSolver
 
         internal override Constraint CreateConstraint(SketchCurve sketchCurve, SketchCurve sketchCurve_2)
         {
-            return new CollinearConstraint(GetContext(), sketchCurve, sketchCurve_2);
+            return new CollinearConstraint(GetDocument(), sketchCurve, sketchCurve_2);
         }
 
 

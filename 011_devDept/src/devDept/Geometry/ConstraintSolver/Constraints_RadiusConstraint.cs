@@ -34,7 +34,7 @@ namespace devDept.Geometry.ConstraintSolver
 		internal RadiusConstraint(SketchModel s, SketchCurve cr) : base(s)
 		{
 			// The curve must be added before Init, since the radius term is read from curve 0.
-			AddCurve<SketchCurve>(cr);
+			AddEntity(cr);
 			Init();
 		}
 
@@ -45,26 +45,26 @@ namespace devDept.Geometry.ConstraintSolver
 
         internal Scalar GetRadiusVector()
 	    {
-            return GetCurve(0).GetRadiusTerm();
+            return GetEntity(0).GetRadiusTerm();
 	    }
 
 	    private ExpVector ExpV()
 	    {
-		    return CurveEvaluator.From(GetCurve(0), null);
+		    return CurveEvaluator.EndVectorInFrame(GetEntity(0), null);
 	    }
 
-        internal override System.Collections.Generic.IEnumerable<Scalar> GetDependencies()
+        internal override System.Collections.Generic.IEnumerable<Scalar> GetResiduals()
         {
             // Residual is zero when the curve's radius term equals the constraint value, so the
             // solver drives the radius to the stored value.
-            yield return GetRadiusVector() - _Value.GetValue();
+            yield return GetRadiusVector() - valueParam.GetValue();
         }
 
-        private protected override Transformation CreateTransformation()
+        private protected override Transformation BuildTransformation()
         {
             // Places the annotation at the constant part of the curve expression, then applies the
             // transform built from the context's auxiliary data.
-            return TransformationFactory.Create(GetContext().AuxiliaryData) * new Translation(CurveEvaluator.From(GetCurve(0), GetContext().AuxiliaryData).ConstPart());
+            return TransformationFactory.FromOrientation(GetDocument().AuxiliaryData) * new Translation(CurveEvaluator.EndVectorInFrame(GetEntity(0), GetDocument().AuxiliaryData).ToVector3D());
         }
 
 
@@ -89,10 +89,10 @@ namespace devDept.Geometry.ConstraintSolver
 
 		internal override Constraint CreateConstraint(SketchCurve a, SketchCurve? b = null)
 		{
-			var result = new RadiusConstraint(GetContext(), a);
+			var result = new RadiusConstraint(GetDocument(), a);
 			// Copies the current value, so the new constraint on curve a keeps this constraint's
 			// radius instead of taking a fresh one.
-			result.SetValue(_Value.GetCurrentValue());
+			result.SetValue(valueParam.GetValue());
 			return result;
 		}
 	}

@@ -22,24 +22,24 @@ namespace devDept.Geometry.ConstraintSolver
 		internal EqualConstraint(SketchModel context)
 			: base(context)
 		{
-			almv = true;
+			isReferenceSet = true;
 		}
 
 		internal EqualConstraint(SketchModel context, SketchCurve sketchCurve1, SketchCurve sketchCurve2)
 			: base(context)
 		{
-			akva(sketchCurve1);
-			akva(sketchCurve2);
+			AddEntity(sketchCurve1);
+			AddEntity(sketchCurve2);
 			// The ratio starts at 1.0 so the two measures are made equal, not proportional.
-			almt.albx(1.0);
-			almv = true;
+			valueParam.SetValue(1.0);
+			isReferenceSet = true;
 		}
 
 		protected EqualConstraint(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
-			SetFirstMeasure((MeasureKind)info.GetValue(StringTable.GetString(922896287), typeof(MeasureKind)));
-			SetSecondMeasure((MeasureKind)info.GetValue(StringTable.GetString(922896265), typeof(MeasureKind)));
+			SetFirstMeasure((MeasureKind)info.GetValue(StringResources.GetString(922896287), typeof(MeasureKind)));
+			SetSecondMeasure((MeasureKind)info.GetValue(StringResources.GetString(922896265), typeof(MeasureKind)));
 		}
 
 		/// <summary>
@@ -70,55 +70,55 @@ namespace devDept.Geometry.ConstraintSolver
 			measures[1] = value;
 		}
 
-		internal override IEnumerable<Scalar> GetResidualTerms()
+		internal override IEnumerable<Scalar> GetResiduals()
 		{
 			Scalar[] array = new Scalar[2];
 			for (int i = 0; i < 2; i++)
 			{
-				SketchCurve sketchCurve = akvc(i);
+				SketchCurve sketchCurve = GetEntity(i);
 				// Each curve's term follows its own measure, so a length can be equated with a
 				// radius or diameter; a value outside the enum leaves the slot null.
 				switch (measures[i])
 				{
 					case MeasureKind.Length:
-						array[i] = sketchCurve.__nb826355f5fa11af61b31f393();
+						array[i] = sketchCurve.GetLengthTerm();
 						break;
 					case MeasureKind.Radius:
-						array[i] = sketchCurve.__ne9ad0d1b981601a2f72c7402();
+						array[i] = sketchCurve.GetRadiusTerm();
 						break;
 					case MeasureKind.Diameter:
 						// Diameter is built as twice the radius term, so radius 3 yields 6.
-						array[i] = sketchCurve.__ne9ad0d1b981601a2f72c7402() * (Scalar)2.0;
+						array[i] = sketchCurve.GetRadiusTerm() * (Scalar)2.0;
 						break;
 				}
 			}
 			// Residual is first measure minus second times the ratio term; with ratio 1, lengths 5
 			// and 5 give 0, so the solver drives this toward zero.
-			var item = array[0] - array[1] * (Scalar)almt;
+			var item = array[0] - array[1] * (Scalar)valueParam;
 			yield return item;
 		}
 
 		private protected override Transformation BuildTransformation()
 		{
-			return TransformationFactory.hlr(__n7edf6051b93105024d46c80a().AuxiliaryData);
+			return TransformationFactory.FromOrientation(GetDocument().AuxiliaryData);
 		}
 
 		private protected override void WriteXmlAttributes(XmlTextWriter writer)
 		{
-			writer.WriteAttributeString(StringTable.GetString(922896242), measures[0].ToString());
-			writer.WriteAttributeString(StringTable.GetString(922896224), measures[1].ToString());
+			writer.WriteAttributeString(StringResources.GetString(922896242), measures[0].ToString());
+			writer.WriteAttributeString(StringResources.GetString(922896224), measures[1].ToString());
 		}
 
 		private protected override void ReadXmlAttributes(XmlNode node)
 		{
 			// A missing attribute keeps the current measure, so older XML loads as Length.
-			if (node.Attributes[StringTable.GetString(922896242)] != null)
+			if (node.Attributes[StringResources.GetString(922896242)] != null)
 			{
-				NumberParser.ukl(node.Attributes[StringTable.GetString(922896242)].Value, ref measures[0]);
+				NumberParser.ParseEnumInto(node.Attributes[StringResources.GetString(922896242)].Value, ref measures[0]);
 			}
-			if (node.Attributes[StringTable.GetString(922896224)] != null)
+			if (node.Attributes[StringResources.GetString(922896224)] != null)
 			{
-				NumberParser.ukl(node.Attributes[StringTable.GetString(922896224)].Value, ref measures[1]);
+				NumberParser.ParseEnumInto(node.Attributes[StringResources.GetString(922896224)].Value, ref measures[1]);
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace devDept.Geometry.ConstraintSolver
 		internal override Constraint CreateConstraint(SketchCurve curve1, SketchCurve curve2 = null)
 		{
 			// The copy keeps this constraint's measures but binds the new curves.
-			EqualConstraint equalConstraint = new EqualConstraint(__n7edf6051b93105024d46c80a(), curve1, curve2);
+			EqualConstraint equalConstraint = new EqualConstraint(GetDocument(), curve1, curve2);
 			equalConstraint.SetFirstMeasure(GetFirstMeasure());
 			equalConstraint.SetSecondMeasure(GetSecondMeasure());
 			return equalConstraint;
@@ -144,8 +144,8 @@ namespace devDept.Geometry.ConstraintSolver
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
 			base.GetObjectData(info, context);
-			info.AddValue(StringTable.GetString(922896287), GetFirstMeasure());
-			info.AddValue(StringTable.GetString(922896265), GetSecondMeasure());
+			info.AddValue(StringResources.GetString(922896287), GetFirstMeasure());
+			info.AddValue(StringResources.GetString(922896265), GetSecondMeasure());
 		}
 
 		internal enum MeasureKind : byte

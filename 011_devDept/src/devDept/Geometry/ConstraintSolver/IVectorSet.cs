@@ -43,6 +43,13 @@ internal static class TransformationFactory
         return ToLocal(to, v, true);
     }
 
+    /// <summary>The transformation from frame to world coordinates (identity for the world frame).</summary>
+    public static Transformation FromOrientation(IVectorSet frame)
+    {
+        if (frame == null) return new Identity();
+        return new Transformation(frame.Origin, frame.AxisX, frame.AxisY, frame.AxisZ);
+    }
+
     static ExpVector ToWorld(IVectorSet frame, ExpVector v, bool point)
     {
         if (frame == null) return v;

@@ -28,8 +28,8 @@ namespace devDept.Geometry.ConstraintSolver
 
         internal PerpendicularConstraint(SketchModel model, SketchCurve item1, SketchCurve item2) : base(model)
         {
-            AddItem(item1);
-            AddItem(item2);
+            AddEntity(item1);
+            AddEntity(item2);
 
             Check();
         }
@@ -68,17 +68,17 @@ namespace devDept.Geometry.ConstraintSolver
         /// </summary>
         internal override IEnumerable<Scalar> GetResiduals()
         {
-            SketchCurve sketch1 = GetItem<SketchLine>(0);
-            SketchCurve sketch2 = GetItem<SketchLine>(1);
+            SketchCurve sketch1 = GetEntity<SketchLine>(0);
+            SketchCurve sketch2 = GetEntity<SketchLine>(1);
 
-            ExpVector v1 = CurveEvaluator.EvaluatePoint(sketch1, 0, GetModel().AuxiliaryData) - CurveEvaluator.EvaluatePoint(sketch1, 1, GetModel().AuxiliaryData);
-            ExpVector v2 = CurveEvaluator.EvaluatePoint(sketch2, 0, GetModel().AuxiliaryData) - CurveEvaluator.EvaluatePoint(sketch2, 1, GetModel().AuxiliaryData);
+            ExpVector v1 = CurveEvaluator.VectorAtIndex(sketch1, 0, GetDocument().AuxiliaryData) - CurveEvaluator.VectorAtIndex(sketch1, 1, GetDocument().AuxiliaryData);
+            ExpVector v2 = CurveEvaluator.VectorAtIndex(sketch2, 0, GetDocument().AuxiliaryData) - CurveEvaluator.VectorAtIndex(sketch2, 1, GetDocument().AuxiliaryData);
 
             // While the model has changes the plain angle expression is used; otherwise the
             // GetAngleVar form is used, with its third argument false.
-            Scalar p = GetModel().HasChanges ?
-                     VectorMath3.GetAngle(v1, v2)
-                   : VectorMath3.GetAngleVar(v1, v2, false);
+            Scalar p = GetDocument().HasChanges ?
+                     VectorMath3.UnsignedAngle(v1, v2)
+                   : VectorMath3.SignedAngle(v1, v2, false);
 
             // The handedness defaults to LeftHand, the first enum member, when never set.
             switch (GetHandedness())
@@ -105,7 +105,7 @@ namespace devDept.Geometry.ConstraintSolver
 
         internal override Constraint CreateConstraint(SketchCurve item1, SketchCurve item2 = null)
         {
-            PerpendicularConstraint result = new PerpendicularConstraint(GetModel(), item1, item2);
+            PerpendicularConstraint result = new PerpendicularConstraint(GetDocument(), item1, item2);
 
             return result;
         }

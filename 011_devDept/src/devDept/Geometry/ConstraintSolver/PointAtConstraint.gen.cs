@@ -57,9 +57,9 @@ namespace devDept.Geometry.ConstraintSolver
         {
             PointAtConstraint result;
             if (item1 is SketchPoint)
-                result = new PointAtConstraint(GetModel(), item1, item2, Value.GetValue());
+                result = new PointAtConstraint(GetDocument(), item1, item2, valueParam.GetValue());
             else
-                result = new PointAtConstraint(GetModel(), item2, item1, Value.GetValue());
+                result = new PointAtConstraint(GetDocument(), item2, item1, valueParam.GetValue());
 
             return result;
         }

@@ -40,7 +40,7 @@ namespace devDept.Geometry.ConstraintSolver
             X = new Scalar(item.X.GetValue());
             YCoordinate = new Scalar(item.Y.GetValue());
 
-            AddItem(item);
+            AddEntity(item);
         }
 
         protected PointFixedConstraint(SerializationInfo info, StreamingContext context) : base(info, context)
@@ -54,17 +54,17 @@ namespace devDept.Geometry.ConstraintSolver
         /// </summary>
         public SketchCurve Point
         {
-            get { return GetItem(0); }
-            set { SetItem(0, value); }
+            get { return GetEntity(0); }
+            set { SetEntity(0, value); }
         }
 
         /// <summary>
         /// Two residuals, x and y each minus its fixed value; both are zero when the point sits on
         /// the stored coordinates, e.g. point (3,4) fixed at (3,4).
         /// </summary>
-        internal override IEnumerable<Scalar> GetCoordinateResiduals()
+        internal override IEnumerable<Scalar> GetResiduals()
         {
-            ExpVector v = CurveEvaluator.EvaluatePoint(GetItem(0), 0, GetModel().AuxiliaryData);
+            ExpVector v = CurveEvaluator.VectorAtIndex(GetEntity(0), 0, GetDocument().AuxiliaryData);
 
             yield return v.x - X;
 
@@ -80,8 +80,8 @@ namespace devDept.Geometry.ConstraintSolver
         private protected override void ReadXmlAttributes(System.Xml.XmlNode el)
         {
             // Both attributes must be present; a missing one throws on the null Attributes lookup.
-            X = new Scalar(NumberParser.Parse(el.Attributes["__x"].Value));
-            YCoordinate = new Scalar(NumberParser.Parse(el.Attributes["__y"].Value));
+            X = new Scalar(NumberParser.ParseDouble(el.Attributes["__x"].Value));
+            YCoordinate = new Scalar(NumberParser.ParseDouble(el.Attributes["__y"].Value));
         }
         /// <summary>
         /// Updates the starting position

@@ -58,8 +58,8 @@ namespace devDept.Geometry.ConstraintSolver {
         private Constraint.ConstraintVariant variant;
         internal Constraint.ConstraintVariant GetVariant () => variant;
         internal void SetVariant (Constraint.ConstraintVariant value) => variant = value;
-        internal override Enum GetVariantValue() => GetVariant();
-        internal override void SetVariantValue(Enum value) => SetVariant((Constraint.ConstraintVariant) value);
+        internal override Enum GetEnumValue() => GetVariant();
+        internal override void SetEnumValue(Enum value) => SetVariant((Constraint.ConstraintVariant) value);
 
         #endregion
 
@@ -87,21 +87,21 @@ namespace devDept.Geometry.ConstraintSolver {
 
         #region Conversion from 2D
 
-        internal ExpVector GetPointVector () => CurveEvaluator.FirstVector(Point, GetSketch().AuxiliaryData);
+        internal ExpVector GetPointVector () => CurveEvaluator.FirstVector(Point, GetDocument().AuxiliaryData);
         /// <summary>
         /// The line's first vector is its start and the second its end; each call enumerates the
         /// line's vectors again.
         /// </summary>
-        internal ExpVector GetLineStartVector () => CurveEvaluator.EnumerateVectors(Line, GetSketch().AuxiliaryData).ToArray()[0];
-        internal ExpVector GetLineEndVector () => CurveEvaluator.EnumerateVectors(Line, GetSketch().AuxiliaryData).ToArray()[1];
+        internal ExpVector GetLineStartVector () => CurveEvaluator.EnumerateVectors(Line, GetDocument().AuxiliaryData).ToArray()[0];
+        internal ExpVector GetLineEndVector () => CurveEvaluator.EnumerateVectors(Line, GetDocument().AuxiliaryData).ToArray()[1];
 
         /// <summary>
         /// These read positions without auxiliary data and feed only the placement transformation,
         /// not the equations.
         /// </summary>
-        private Vector3D p => CurveEvaluator.FirstVector(Point, null).ToPoint3D();
-        private Vector3D l1 => CurveEvaluator.EnumerateVectors(Line, null).ToArray()[0].ToPoint3D();
-        private Vector3D l2 => CurveEvaluator.EnumerateVectors(Line, null).ToArray()[1].ToPoint3D();
+        private Vector3D p => CurveEvaluator.FirstVector(Point, null).ToVector3D();
+        private Vector3D l1 => CurveEvaluator.EnumerateVectors(Line, null).ToArray()[0].ToVector3D();
+        private Vector3D l2 => CurveEvaluator.EnumerateVectors(Line, null).ToArray()[1].ToVector3D();
 
         #endregion
 
@@ -109,7 +109,7 @@ namespace devDept.Geometry.ConstraintSolver {
 
         internal override IEnumerable<Scalar> GetResiduals () {
             // A single residual, zero when the point-line distance equals the stored value.
-            yield return VectorMath3.PointLineDistance(GetPointVector(), GetLineStartVector(), GetLineEndVector(), GetSketch().HasChanges) - (Scalar) valueParam;
+            yield return VectorMath3.PointLineDistance(GetPointVector(), GetLineStartVector(), GetLineEndVector(), GetDocument().HasChanges) - (Scalar) valueParam;
         }
 
         #endregion
@@ -148,9 +148,9 @@ namespace devDept.Geometry.ConstraintSolver {
         /// </summary>
         internal override Constraint CreateConstraint (SketchCurve a, SketchCurve b = null) {
             if (a is SketchPoint) {
-                return new PointLineDistanceConstraint(GetSketch(), a, b);
+                return new PointLineDistanceConstraint(GetDocument(), a, b);
             }
-            return new PointLineDistanceConstraint(GetSketch(), b, a);
+            return new PointLineDistanceConstraint(GetDocument(), b, a);
         }
 
         public override void GetObjectData (SerializationInfo info, StreamingContext context) {

@@ -72,8 +72,8 @@ namespace devDept.Geometry.ConstraintSolver {
 
         #region Conversion from 2D
 
-        internal ExpVector GetPointExpVector () => CurveEvaluator.FirstVector(Point, GetSketch().AuxiliaryData);
-        private Vector3D p => CurveEvaluator.FirstVector(Point, null).ToPoint3D();
+        internal ExpVector GetPointExpVector () => CurveEvaluator.FirstVector(Point, GetDocument().AuxiliaryData);
+        private Vector3D p => CurveEvaluator.FirstVector(Point, null).ToVector3D();
 
         #endregion
 
@@ -102,7 +102,7 @@ namespace devDept.Geometry.ConstraintSolver {
             // never t = 1.
             double step = 1.0 / 8;
             var solver = new ConstraintSystemSolver();
-            solver.AddVariables(GetParameters());
+            solver.AddVariables(EnumerateParams());
             // The residual expressions are built once here and evaluated again after every solve.
             List<Scalar> residuals = GetResiduals().ToList();
             solver.AddEquations(GetResiduals());
@@ -132,10 +132,10 @@ namespace devDept.Geometry.ConstraintSolver {
         internal override IEnumerable<Scalar> GetResiduals () {
             ExpVector p = GetPointExpVector();
             // Two equations in the plane, plus z only when the sketch HasChanges.
-            var diff = CurveEvaluator.GetPointInFrame(Curve, (Scalar) valueParam, GetSketch().AuxiliaryData) - p;
+            var diff = CurveEvaluator.GetPointInFrame(Curve, (Scalar) valueParam, GetDocument().AuxiliaryData) - p;
             yield return diff.x;
             yield return diff.y;
-            if (GetSketch().HasChanges) {
+            if (GetDocument().HasChanges) {
                 yield return diff.z;
             }
         }
@@ -145,9 +145,9 @@ namespace devDept.Geometry.ConstraintSolver {
         #region Solver Constraint
 
         private protected override Transformation BuildTransformation () {
-            var p = CurveEvaluator.FirstVector(Point, GetSketch().AuxiliaryData).ToPoint3D();
+            var p = CurveEvaluator.FirstVector(Point, GetDocument().AuxiliaryData).ToVector3D();
             // Flattened to Z = 0 to match the residuals, which drop z in this case.
-            if (!GetSketch().HasChanges) {
+            if (!GetDocument().HasChanges) {
                 p.Z = 0;
             }
             return TransformationFactory.FromOrientation(GetOrientation()) * new Translation(p);
@@ -185,7 +185,7 @@ namespace devDept.Geometry.ConstraintSolver {
                 o = a;
             }
             return
-                new PointOnConstraint(GetSketch(), ss, o);
+                new PointOnConstraint(GetDocument(), ss, o);
         }
     }
 

@@ -59,8 +59,8 @@ namespace devDept.Geometry.ConstraintSolver {
 
         #endregion
 
-        internal ExpVector GetStartVector () => P(0, GetSketch().AuxiliaryData);
-        internal ExpVector GetEndVector () => P(1, GetSketch().AuxiliaryData);
+        internal ExpVector GetStartVector () => P(0, GetDocument().AuxiliaryData);
+        internal ExpVector GetEndVector () => P(1, GetDocument().AuxiliaryData);
 
 
         #region Equation
@@ -80,10 +80,10 @@ namespace devDept.Geometry.ConstraintSolver {
         /// </summary>
         private ExpVector P (int n, IVectorSet plane) {
             if (Is<SketchLine>(1)) {
-                return CurveEvaluator.VectorAtIndex(V<SketchLine>(0), n, plane);
+                return CurveEvaluator.VectorAtIndex(GetEntity<SketchLine>(0), n, plane);
             }
             if (Is<SketchPoint>(2)) {
-                return CurveEvaluator.VectorAtIndex(V<SketchPoint>(n), 0, plane);
+                return CurveEvaluator.VectorAtIndex(GetEntity<SketchPoint>(n), 0, plane);
             }
             return null;
         }
@@ -93,10 +93,10 @@ namespace devDept.Geometry.ConstraintSolver {
         /// </summary>
         private Vector3D p (int n, IVectorSet plane) {
             if (Is<SketchLine>(1)) {
-                return CurveEvaluator.PositionAtIndex(V<SketchLine>(0), n, plane);
+                return CurveEvaluator.PositionAtIndex(GetEntity<SketchLine>(0), n, plane);
             }
             if (Is<SketchPoint>(2)) {
-                return CurveEvaluator.PositionAtIndex(V<SketchPoint>(n), 0, plane);
+                return CurveEvaluator.PositionAtIndex(GetEntity<SketchPoint>(n), 0, plane);
             }
             return new Vector3D();
         }
@@ -109,7 +109,7 @@ namespace devDept.Geometry.ConstraintSolver {
             // Positions without auxiliary data, used only to place the constraint.
             Vector3D p1 = p(0, null);
             Vector3D p2 = p(1, null);
-            return PointsTransformation(p1, p2, GetSketch().AuxiliaryData);
+            return PointsTransformation(p1, p2, GetDocument().AuxiliaryData);
         }
 
         #endregion

@@ -75,7 +75,7 @@ namespace devDept.Geometry.ConstraintSolver {
         /// </summary>
         private SketchPoint PolygonCenter (SketchPoint[] points) {
             // initiai center
-            SketchPoint c = new SketchPoint(GetSketch());
+            SketchPoint c = new SketchPoint(GetDocument());
             foreach (SketchPoint pp in points) {
                 c.X.SetValue(c.X.GetValue() + pp.X.GetValue());
                 c.Y.SetValue(c.Y.GetValue() + pp.Y.GetValue());
@@ -113,16 +113,16 @@ namespace devDept.Geometry.ConstraintSolver {
                 // The last end wraps to points[0]; for 4 sides (len 8) the pairs are 1-2, 3-4,
                 // 5-6, 7-0.
                 int iNext = i < len - 1 ? i + 1 : 0;
-                yield return points[i].P().x - points[iNext].P().x;
-                yield return points[i].P().y - points[iNext].P().y;
+                yield return points[i].ToExpVector().x - points[iNext].ToExpVector().x;
+                yield return points[i].ToExpVector().y - points[iNext].ToExpVector().y;
             }
 
             // Equality of sides repeated approach
-            Scalar dir = (points[1].P() - points[0].P()).Magnitude();
+            Scalar dir = (points[1].ToExpVector() - points[0].ToExpVector()).Magnitude();
             // For 6 sides (len 12) i runs 2, 4, 6, tying sides 1 to 3 to side 0; the last two
             // sides get no length equation here.
             for (int i = 2; i < len - 4; i = i + 2) {
-                Scalar diff = (points[i + 1].P() - points[i].P()).Magnitude() - dir;
+                Scalar diff = (points[i + 1].ToExpVector() - points[i].ToExpVector()).Magnitude() - dir;
                 yield return diff;
             }
 
@@ -131,11 +131,11 @@ namespace devDept.Geometry.ConstraintSolver {
             // Compares each side with the next up to the last side; the last-to-first pair is not
             // compared.
             for (int i = 0; i < len - 2; i = i + 2) {
-                ExpVector line1 = points[i + 1].P() - points[i].P();
-                ExpVector line2 = points[i + 3].P() - points[i + 2].P();
+                ExpVector line1 = points[i + 1].ToExpVector() - points[i].ToExpVector();
+                ExpVector line2 = points[i + 3].ToExpVector() - points[i + 2].ToExpVector();
                 // The signed angle fixes the turning direction in the plane; the unsigned one used
                 // when HasChanges does not.
-                Scalar angle = (GetSketch().HasChanges) ? VectorMath3.UnsignedAngle(line1, line2) : VectorMath3.SignedAngle(line1, line2, false);
+                Scalar angle = (GetDocument().HasChanges) ? VectorMath3.UnsignedAngle(line1, line2) : VectorMath3.SignedAngle(line1, line2, false);
                 // they should be all equal
                 Scalar diff = angle - (Scalar) ang;
                 yield return diff;
@@ -145,7 +145,7 @@ namespace devDept.Geometry.ConstraintSolver {
             ExpVector one = new ExpVector((Scalar) .0, (Scalar) .0, (Scalar) .0);
             for (int i = 0; i < sidesPer2; i++) {
                 SketchPoint pp = points[2 * i];
-                one += pp.P();
+                one += pp.ToExpVector();
             }
             one = one / (Scalar) sidesPer2;
             // The center enters as its current numeric value, so this equation pulls the vertices

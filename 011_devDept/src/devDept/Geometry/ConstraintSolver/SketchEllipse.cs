@@ -13,7 +13,7 @@ namespace devDept.Geometry.ConstraintSolver {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         internal SketchPoint center;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal Param radiusX = new(StringTable.GetString(922894458), true), radiusY = new(StringTable.GetString(922894449), true);
+        internal Param radiusX = new(StringResources.GetString(922894458), true), radiusY = new(StringResources.GetString(922894449), true);
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         internal ExpBasis2d basis = new();
         #endregion
@@ -105,7 +105,7 @@ namespace devDept.Geometry.ConstraintSolver {
             const int n = 4;
             ExpVector[] result = new ExpVector[n];
             for(int i = 0; i < n; i++) {
-                Param parameterValue = new(StringTable.GetString(922895066), true);
+                Param parameterValue = new(StringResources.GetString(922895066), true);
                 ExpVector x = EvaluateAt(parameterValue);
                 // The term built above refers to this Param symbolically, so setting its value
                 // after EvaluateAt still fixes sample i at q = i/4, e.g. 0, 0.25, 0.5, 0.75.
@@ -116,16 +116,16 @@ namespace devDept.Geometry.ConstraintSolver {
         }
         private protected override void WriteXmlAttributes(XmlTextWriter writer) {
             // Radii are written as magnitudes, so a negative radius reloads as positive.
-            writer.WriteAttributeString(StringTable.GetString(922894458), NumberParser.Format(Math.Abs(RadiusX)));
-            writer.WriteAttributeString(StringTable.GetString(922894449), NumberParser.Format(Math.Abs(RadiusY)));
-            writer.WriteAttributeString(StringTable.GetString(922894410), basis.ToString());
+            writer.WriteAttributeString(StringResources.GetString(922894458), NumberParser.ToInvariantString(Math.Abs(RadiusX)));
+            writer.WriteAttributeString(StringResources.GetString(922894449), NumberParser.ToInvariantString(Math.Abs(RadiusY)));
+            writer.WriteAttributeString(StringResources.GetString(922894410), basis.ToString());
         }
         private protected override void ReadXmlAttributes(XmlNode node) {
             // Attribute names must match those written by WriteXmlAttributes. A missing attribute
             // makes the indexer return null and throws.
-            RadiusX = NumberParser.Parse(node.Attributes[StringTable.GetString(922894458)].Value);
-            RadiusY = NumberParser.Parse(node.Attributes[StringTable.GetString(922894449)].Value);
-            basis.Parse(node.Attributes[StringTable.GetString(922894410)].Value);
+            RadiusX = NumberParser.ParseDouble(node.Attributes[StringResources.GetString(922894458)].Value);
+            RadiusY = NumberParser.ParseDouble(node.Attributes[StringResources.GetString(922894449)].Value);
+            basis.Parse(node.Attributes[StringResources.GetString(922894410)].Value);
         }
 
         internal override ExpVector EvaluateAt(Scalar parameter) {
@@ -149,7 +149,7 @@ namespace devDept.Geometry.ConstraintSolver {
         /// </summary>
         internal override void ApplyToEntity() {
             Ellipse another = (Ellipse)GetEntity();
-            Align3D align3D = new(Geometry.Plane.XY, GetSketchModel().WorkPlane);
+            Align3D align3D = new(Geometry.Plane.XY, GetDocument().WorkPlane);
             another.Plane = Plane;
             another.Plane.TransformBy(align3D);
             // The drawn entity always gets positive radii, whatever sign the solver left.
@@ -157,11 +157,11 @@ namespace devDept.Geometry.ConstraintSolver {
             another.RadiusY = Math.Abs(RadiusY);
         }
         internal override curve ToEyeshotCurve() {
-            Ellipse result = new(GetSketchModel().WorkPlane, Center.Position, Math.Abs(RadiusX), Math.Abs(RadiusY));
+            Ellipse result = new(GetDocument().WorkPlane, Center.Position, Math.Abs(RadiusX), Math.Abs(RadiusY));
             // Rotation comes from the angle between world X and the ellipse's X axis, applied
             // about the work-plane normal through the center.
             double rot = Vector2D.SignedAngleBetween(Vector2D.AxisX, Plane.AxisX);
-            result.Rotate(rot, GetSketchModel().WorkPlane.AxisZ, Center.Position);
+            result.Rotate(rot, GetDocument().WorkPlane.AxisZ, Center.Position);
             return result;
         }
         /// <summary>

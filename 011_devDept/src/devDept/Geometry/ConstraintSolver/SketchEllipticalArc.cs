@@ -130,7 +130,7 @@ namespace devDept.Geometry.ConstraintSolver
             var center = this.CenterSketchPoint.ToExpVector();
             ExpVector start = StartSketchPoint.ToExpVector() - center;
 
-            return VectorMath3.AngleBetween(new ExpVector(1, 0, 0), start, true);
+            return VectorMath3.SignedAngle(new ExpVector(1, 0, 0), start, true);
         }
 
         internal Scalar SweepAngle()
@@ -142,7 +142,7 @@ namespace devDept.Geometry.ConstraintSolver
                 ExpVector start = StartSketchPoint.ToExpVector() - center;
                 ExpVector end = EndSketchPoint.ToExpVector() - center;
 
-                return VectorMath3.AngleBetween(start, end, true);
+                return VectorMath3.SignedAngle(start, end, true);
             }
 
             return 2 * System.Math.PI;
