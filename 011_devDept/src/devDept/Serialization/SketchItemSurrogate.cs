@@ -17,6 +17,23 @@ namespace devDept.Serialization
 		{
 			Id = item.GetId() != null ? item.GetId().value : 0;
 		}
+
+		/// <summary>
+		/// A new item of the kind this surrogate is named after (its name less "Surrogate"), outside
+		/// any sketch, with the stored data.
+		/// </summary>
+		protected virtual SketchItem ConvertToObject()
+		{
+			Type type = typeof(SketchItem).Assembly.GetType(typeof(SketchItem).Namespace + "." + GetType().Name.Substring(0, GetType().Name.Length - "Surrogate".Length), true);
+			SketchItem item = (SketchItem)Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, new object[] { null }, null);
+			CopyDataToObject(item);
+			return item;
+		}
+
+		protected virtual void CopyDataToObject(SketchItem item)
+		{
+			item.SetId(new Geometry.ConstraintSolver.Id(Id));
+		}
 	}
 
 	/// <summary>A constraint's copy: its item data and the ids of the curves it binds.</summary>
@@ -41,6 +58,14 @@ namespace devDept.Serialization
 		{
 			Value = constraint.GetValue();
 			Reference = constraint.Reference;
+		}
+
+		protected override void CopyDataToObject(SketchItem item)
+		{
+			base.CopyDataToObject(item);
+			ValueConstraint constraint = (ValueConstraint)item;
+			constraint.SetValue(Value);
+			constraint.Reference = Reference;
 		}
 	}
 

@@ -330,7 +330,7 @@ namespace devDept.Geometry.ConstraintSolver
             return valueParam.GetValue();
         }
 
-        public void SetValue(double value)
+        public virtual void SetValue(double value)
         {
             valueParam.SetValue(value);
         }

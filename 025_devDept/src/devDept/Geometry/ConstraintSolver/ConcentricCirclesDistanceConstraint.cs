@@ -11,47 +11,48 @@ namespace devDept.Geometry.ConstraintSolver {
 
         internal hvOrientation? orientation;
 
-        internal ConcentricCirclesDistanceConstraint(SketchInternal doc) : base(doc) {
+        internal ConcentricCirclesDistanceConstraint(SketchModel doc) : base(doc) {
         }
 
         protected ConcentricCirclesDistanceConstraint(ConcentricCirclesDistanceConstraint another) : base(another) {
         }
 
-        internal ConcentricCirclesDistanceConstraint(SketchInternal doc, SketchCurve c1, SketchCurve c2) : base(doc) {
+        internal ConcentricCirclesDistanceConstraint(SketchModel doc, SketchCurve c1, SketchCurve c2) : base(doc) {
             
-            Add(c1);
-            Add(c2);
+            AddEntity(c1);
+            AddEntity(c2);
 
-            Initialize();
+            SetCurrentValue();
+            SetDescription();
         }
 
         protected ConcentricCirclesDistanceConstraint(SerializationInfo info, StreamingContext context) : base(info, context) {
         }
 
         public SketchCurve FirstCircle {
-            get { return GetSketchCurveAt(0); }
-            set { SetItem(0, value); }
+            get { return GetEntity(0); }
+            set { SetEntity(0, value); }
         }
 
         public SketchCurve SecondCircle {
-            get { return GetSketchCurveAt(1); }
-            set { SetItem(1, value); }
+            get { return GetEntity(1); }
+            set { SetEntity(1, value); }
         }
 
         internal ExpVector GetFirstCirclePoint() {
 
             // Takes the first point of the first circle, in the sketch plane.
-            return FirstCircle.ToExpVector(SketchInternal.plane).ToArray()[0];
+            return CurveEvaluator.EnumerateVectors(FirstCircle, GetDocument().AuxiliaryData).ToArray()[0];
         }
         
-        internal override IEnumerable<Exp> EnumerateResiduals() {
+        internal override IEnumerable<Scalar> GetResiduals() {
 
-            var cx = FirstCircle.GetRadiusExp();
-            var rx = SecondCircle.GetRadiusExp();
+            var cx = FirstCircle.GetRadiusTerm();
+            var rx = SecondCircle.GetRadiusTerm();
 
             // Zero when the first radius exceeds the second by value, e.g. radii 10 and 7 satisfy
             // 3; swapping the circles needs -3.
-            yield return cx - rx - value;
+            yield return cx - rx - (Scalar)valueParam;
         }
         
         public override object Clone() {
@@ -59,7 +60,7 @@ namespace devDept.Geometry.ConstraintSolver {
         }
 
         internal override Constraint CreateConstraint(SketchCurve c, SketchCurve clone = null) {
-            var ccDistance = new ConcentricCirclesDistanceConstraint(this.SketchInternal, c, clone);
+            var ccDistance = new ConcentricCirclesDistanceConstraint(GetDocument(), c, clone);
 
             return ccDistance;
         }

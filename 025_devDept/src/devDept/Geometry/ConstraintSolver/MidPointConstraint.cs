@@ -21,7 +21,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// Class constructor
         /// </summary>
         /// <param name="a">Parent <see cref="SketchInternal"/> object</param>
-        internal MidPointConstraint( SketchInternal a ) : base( a )
+        internal MidPointConstraint( SketchModel a ) : base( a )
         {
         }
 
@@ -31,7 +31,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// <param name="a">Parent <see cref="SketchInternal"/> object</param>
         /// <param name="b">The point that lies on the given curve</param>
         /// <param name="c">The curve on which the given point must lie on</param>
-        internal MidPointConstraint( SketchInternal a, SketchCurve b, SketchCurve c )
+        internal MidPointConstraint( SketchModel a, SketchCurve b, SketchCurve c )
             : base( a, b, c, 0.5 )
         {
         }
@@ -53,7 +53,7 @@ namespace devDept.Geometry.ConstraintSolver
             // The argument is ignored so the fraction always stays at the midpoint; the
             // initializing constructor passes 0.5 to the base, which calls this override and
             // stores 0.5 here.
-            value.andi(0.5);
+            valueParam.SetValue(0.5);
         }
 
         /// <summary>

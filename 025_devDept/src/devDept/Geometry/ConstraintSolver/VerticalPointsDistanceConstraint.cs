@@ -17,19 +17,19 @@ namespace devDept.Geometry.ConstraintSolver
 		{
 		}
 
-		internal VerticalPointsDistanceConstraint(SketchInternal sketch) : base(sketch)
+		internal VerticalPointsDistanceConstraint(SketchModel sketch) : base(sketch)
 		{
 		}
 
-		internal VerticalPointsDistanceConstraint(SketchInternal sketch, SketchCurve curveA, SketchCurve curveB) : base(sketch)
+		internal VerticalPointsDistanceConstraint(SketchModel sketch, SketchCurve curveA, SketchCurve curveB) : base(sketch)
 		{
-			AddCurve(curveA);
-			AddCurve(curveB);
+			AddEntity(curveA);
+			AddEntity(curveB);
 
 			// The value is initialised from both curves, so it must follow the AddCurve calls and
 			// precede AddToSketch.
-			InitValue();
-			AddToSketch();
+			SetCurrentValue();
+			SetDescription();
 		}
 
 		protected VerticalPointsDistanceConstraint(SerializationInfo info, StreamingContext context) : base(info, context)
@@ -39,53 +39,53 @@ namespace devDept.Geometry.ConstraintSolver
 
 		internal ExpVector FirstPointExpression()
 		{
-			return Support(0, SketchInternal.plane);
+			return Support(0, GetDocument().AuxiliaryData);
 		}
 		internal ExpVector SecondPointExpression()
 		{
-			return Support(1, SketchInternal.plane);
+			return Support(1, GetDocument().AuxiliaryData);
 		}
 
-		internal override IEnumerable<Exp> GetExpressions()
+		internal override IEnumerable<Scalar> GetResiduals()
 		{
 			ExpVector vectorA = FirstPointExpression();
 			ExpVector vectorB = SecondPointExpression();
 
 			// Residual is zero when A.y minus B.y equals value, so the sign matters: value 5 means
 			// A sits 5 units above B, and -5 puts it below.
-			yield return Exp.From(vectorA.y - vectorB.y) - value;
+			yield return vectorA.y - vectorB.y - (Scalar)valueParam;
 		}
-		private ExpVector Support(int i, IGeometryFrame plane)
+		private ExpVector Support(int i, IVectorSet plane)
 		{
 			// A line supplies both ends, so i selects the line's start or end; otherwise i selects
 			// which of the two points to use. Any other pairing yields null.
-			if (HasCurve<SketchLine>(1))
-				return SketchPointVectors.GetConstraintExp(GetCurve<SketchLine>(0), i, plane);
-			else if (HasCurve<SketchPoint>(2))
-				return SketchPointVectors.GetConstraintExp(GetCurve<SketchPoint>(i), 0, plane);
+			if (Is<SketchLine>(1))
+				return CurveEvaluator.VectorAtIndex(GetEntity<SketchLine>(0), i, plane);
+			else if (Is<SketchPoint>(2))
+				return CurveEvaluator.VectorAtIndex(GetEntity<SketchPoint>(i), 0, plane);
 			else
 				return null;
 		}
-		private Vector3D SupportValue(int i, IGeometryFrame plane)
+		private Vector3D SupportValue(int i, IVectorSet plane)
 		{
-			if (HasCurve<SketchLine>(1))
-				return SketchPointVectors.GetConstraintValue(GetCurve<SketchLine>(0), i, plane);
-			else if (HasCurve<SketchPoint>(2))
-				return SketchPointVectors.GetConstraintValue(GetCurve<SketchPoint>(i), 0, plane);
+			if (Is<SketchLine>(1))
+				return CurveEvaluator.PositionAtIndex(GetEntity<SketchLine>(0), i, plane);
+			else if (Is<SketchPoint>(2))
+				return CurveEvaluator.PositionAtIndex(GetEntity<SketchPoint>(i), 0, plane);
 			else
 				return new Vector3D();
 		}
 		/// <summary>
 		/// Affine transformation to be applied to graphics to represent the constraint.
 		/// </summary>
-		private protected override Transformation CreateTransformation()
+		private protected override Transformation BuildTransformation()
 		{
 			// Passing a null frame here, unlike the expression path, gives the point values used
 			// only to place the graphic.
 			Vector3D pointA = SupportValue(0, null);
 			Vector3D pointB = SupportValue(1, null);
 
-			return GetTransformation(pointA, pointB, SketchInternal.plane);
+			return PointsTransformation(pointA, pointB, GetDocument().AuxiliaryData);
 		}
 		public override SketchItemSurrogate ConvertToSurrogate()
 		{
