@@ -130,4 +130,28 @@ namespace devDept.Serialization
 	{
 		public PointsDistanceConstraintSurrogate(PointsDistanceConstraint constraint) : base(constraint) { }
 	}
+
+	/// <summary>A curve's copy: its item data and whether it is fixed or for construction.</summary>
+	public abstract class SketchCurveSurrogate : SketchItemSurrogate
+	{
+		public bool Fixed, Construction;
+
+		protected SketchCurveSurrogate(SketchCurve curve) : base(curve)
+		{
+			Fixed = curve.Fixed;
+			Construction = curve.Construction;
+		}
+	}
+
+	/// <summary>Also keeps the radii.</summary>
+	public class SketchEllipseSurrogate : SketchCurveSurrogate
+	{
+		public double RadiusX, RadiusY;
+
+		public SketchEllipseSurrogate(SketchEllipse ellipse) : base(ellipse)
+		{
+			RadiusX = ellipse.RadiusX;
+			RadiusY = ellipse.RadiusY;
+		}
+	}
 }

@@ -76,6 +76,7 @@ namespace devDept.Eyeshot.Entities
         public Plane Plane
         {
             get { return plane; }
+            set { plane = value; }
         }
 
         /// <summary>The centre of the ellipse.</summary>
@@ -88,12 +89,14 @@ namespace devDept.Eyeshot.Entities
         public double RadiusX
         {
             get { return radiusX; }
+            set { radiusX = value; }
         }
 
         /// <summary>The radius along the plane Y axis.</summary>
         public double RadiusY
         {
             get { return radiusY; }
+            set { radiusY = value; }
         }
 
         /// <inheritdoc/>

@@ -41,7 +41,7 @@ namespace devDept.Geometry.ConstraintSolver
             StartSketchPoint = AddChild<SketchPoint>(new SketchPoint(problem));
             EndSketchPoint = AddChild<SketchPoint>(end);
             StartSketchPoint.SetPosition(start.X, start.Y);
-            CenterSketchPoint.SetPosition(center.X, center.Y);
+            this.center.SetPosition(center.X, center.Y);
         }
 
         protected SketchEllipticalArc(SketchEllipticalArc another) : base(another)
@@ -86,17 +86,17 @@ namespace devDept.Geometry.ConstraintSolver
         /// </summary>
         internal override System.Collections.Generic.IEnumerable<Param> EnumerateParams() {
 
-            yield return RadiusXParam;
-            yield return RadiusYParam;
+            yield return radiusX;
+            yield return radiusY;
 
-            foreach (Param param in Orientation.EnumerateParams()) {
+            foreach (Param param in basis.Params) {
                 yield return param;
             }
         }
 
         internal override System.Collections.Generic.IEnumerable<Scalar> EnumerateBasisValues()
         {
-            foreach (Scalar value in Orientation.EnumerateValues())
+            foreach (Scalar value in basis.Values)
             {
                 yield return value;
             }
@@ -105,29 +105,29 @@ namespace devDept.Geometry.ConstraintSolver
             // the axis-aligned equation below applies to a rotated ellipse.
             ExpVector recentered = StartSketchPoint.ToExpVector() - Center.ToExpVector();
             ExpVector endRecentered = EndSketchPoint.ToExpVector() - Center.ToExpVector();
-            recentered = Orientation.ToLocal(recentered);
-            endRecentered = Orientation.ToLocal(endRecentered);
+            recentered = basis.ToLocal(recentered);
+            endRecentered = basis.ToLocal(endRecentered);
 
             // Each basis value is the ellipse equation (x/rx)² + (y/ry)² - 1 for an endpoint in
             // the ellipse's local frame, so it is zero exactly when that endpoint lies on the
             // curve; a point at local (rx, 0) gives 1 + 0 - 1 = 0.
-            yield return recentered.x * recentered.x / (RadiusXParam.GetOwner() * RadiusXParam.GetOwner()) + recentered.y * recentered.y / (RadiusYParam.GetOwner() * RadiusYParam.GetOwner()) - 1;
-            yield return endRecentered.x * endRecentered.x / (RadiusXParam.GetOwner() * RadiusXParam.GetOwner()) + endRecentered.y * endRecentered.y / (RadiusYParam.GetOwner() * RadiusYParam.GetOwner()) - 1;
+            yield return recentered.x * recentered.x / (radiusX.GetOwner() * radiusX.GetOwner()) + recentered.y * recentered.y / (radiusY.GetOwner() * radiusY.GetOwner()) - 1;
+            yield return endRecentered.x * endRecentered.x / (radiusX.GetOwner() * radiusX.GetOwner()) + endRecentered.y * endRecentered.y / (radiusY.GetOwner() * radiusY.GetOwner()) - 1;
         }
 
         internal override System.Collections.Generic.IEnumerable<SketchPoint> EnumeratePoints() {
             yield return StartSketchPoint;
             yield return EndSketchPoint;
-            yield return CenterSketchPoint;
+            yield return center;
         }
 
 		internal override bool HasChanges() {
-			return StartSketchPoint.HasChanges() || EndSketchPoint.HasChanges() || CenterSketchPoint.HasChanges();
+			return StartSketchPoint.HasChanges() || EndSketchPoint.HasChanges() || center.HasChanges();
 		}
 
         private Scalar GetStartAngle()
         {
-            var center = this.CenterSketchPoint.ToExpVector();
+            var center = this.center.ToExpVector();
             ExpVector start = StartSketchPoint.ToExpVector() - center;
 
             return VectorMath3.SignedAngle(new ExpVector(1, 0, 0), start, true);
@@ -138,7 +138,7 @@ namespace devDept.Geometry.ConstraintSolver
             // Coincident start and end points are treated as a full turn, so the sweep is 2π and
             // never zero.
             if (!StartSketchPoint.IsCoincident(EndSketchPoint)) {
-                var center = this.CenterSketchPoint.ToExpVector();
+                var center = this.center.ToExpVector();
                 ExpVector start = StartSketchPoint.ToExpVector() - center;
                 ExpVector end = EndSketchPoint.ToExpVector() - center;
 
@@ -149,11 +149,11 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         internal Scalar GetRadius() {
-            return (StartSketchPoint.ToExpVector() - CenterSketchPoint.ToExpVector()).Magnitude();
+            return (StartSketchPoint.ToExpVector() - center.ToExpVector()).Magnitude();
         }
 
         internal ExpVector GetCenterVector() {
-            return this.CenterSketchPoint.ToExpVector();
+            return this.center.ToExpVector();
         }
 
 		public override object Clone() {
