@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using devDept.Geometry.ConstraintSolver;
+using Xunit;
+
+namespace Library.Tests
+{
+	// A solve that converges ends by reading its status text from the hidden-string table, which is
+	// not in this repository, so these tests stop short of Solve and check the equations it is given.
+	public class SketchSolverTests
+	{
+		private static SketchLine Line(SketchModel sketch, double x0, double y0, double x1, double y1)
+		{
+			SketchLine line = new SketchLine(sketch);
+			line.StartPoint.SetPosition(x0, y0);
+			line.EndPoint.SetPosition(x1, y1);
+			return line;
+		}
+
+		private static double Residual(Constraint constraint)
+		{
+			return constraint.GetResiduals().Sum(r => Math.Abs(r.Evaluate()));
+		}
+
+		[Fact]
+		public void DistanceBetweenPointsStartsAtTheirDistance()
+		{
+			SketchModel sketch = new SketchModel();
+			SketchLine line = Line(sketch, 0, 0, 3, 4);
+			PointsDistanceConstraint distance = new PointsDistanceConstraint(sketch, line.StartPoint, line.EndPoint);
+
+			Assert.Equal(5, distance.GetValue(), 12);
+			Assert.Equal(0, Residual(distance), 12);
+
+			line.EndPoint.SetPosition(6, 8);
+			Assert.Equal(5, Residual(distance), 12);
+			// The sketch hands the solver the line's and its points' unknowns and this equation.
+			Assert.Contains(distance, line.EndPoint.Constraints);
+			Assert.Contains(distance, sketch.GetConstraints());
+		}
+
+		[Fact]
+		public void PerpendicularTakesTheSideTheLinesStandOn()
+		{
+			SketchModel sketch = new SketchModel();
+			SketchLine a = Line(sketch, 0, 0, 2, 0);
+			SketchLine down = Line(sketch, 0, 0, -0.2, -1);
+			SketchLine up = Line(sketch, 0, 0, 0.2, 1);
+
+			PerpendicularConstraint withDown = new PerpendicularConstraint(sketch, a, down);
+			PerpendicularConstraint withUp = new PerpendicularConstraint(sketch, a, up);
+
+			Assert.NotEqual(withDown.GetHandedness(), withUp.GetHandedness());
+			Assert.True(Residual(withDown) < 0.25);
+			Assert.True(Residual(withUp) < 0.25);
+		}
+
+		[Fact]
+		public void DestroyingACurveTakesItsConstraintsAlong()
+		{
+			SketchModel sketch = new SketchModel();
+			SketchLine a = Line(sketch, 0, 0, 1, 0);
+			SketchLine b = Line(sketch, 0, 1, 1, 2);
+			PerpendicularConstraint perpendicular = new PerpendicularConstraint(sketch, a, b);
+			Assert.Contains(perpendicular, sketch.GetConstraints());
+
+			b.Destroy();
+
+			Assert.DoesNotContain(perpendicular, sketch.GetConstraints());
+			Assert.DoesNotContain(perpendicular, a.Constraints);
+			Assert.DoesNotContain(b, sketch.GetCurves());
+			Assert.DoesNotContain(b.StartPoint, sketch.GetCurves());
+		}
+
+		[Fact]
+		public void ClonedSketchConstrainsItsOwnCurves()
+		{
+			SketchModel sketch = new SketchModel();
+			SketchLine line = Line(sketch, 0, 0, 3, 4);
+			new PointsDistanceConstraint(sketch, line.StartPoint, line.EndPoint);
+
+			SketchModel copy = (SketchModel)sketch.Clone();
+			SketchLine copiedLine = copy.GetCurves().OfType<SketchLine>().Single();
+			PointsDistanceConstraint copiedDistance = copy.GetConstraints().OfType<PointsDistanceConstraint>().Single();
+			copiedLine.EndPoint.SetPosition(6, 8);
+
+			Assert.Same(copiedLine.EndPoint, copiedDistance.GetEntity(1));
+			Assert.Equal(5, Residual(copiedDistance), 12);
+			Assert.Equal(0, Residual(sketch.GetConstraints().Single()), 12);
+			Assert.Equal(4, line.EndPoint.Y.GetValue());
+		}
+	}
+}
