@@ -56,6 +56,24 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void DrawnEntityKnowsItsSketchCurve()
+		{
+			SketchModel sketch = new SketchModel();
+			SketchLine line = Line(sketch, 0, 0, 1, 0);
+			line.Construction = true;
+			devDept.Eyeshot.Entities.Line drawn = new devDept.Eyeshot.Entities.Line(0, 0, 0, 1, 0, 0);
+			devDept.Eyeshot.Entities.Line other = new devDept.Eyeshot.Entities.Line(0, 0, 0, 1, 0, 0);
+			drawn.sketchLink = new LinkedPair<devDept.Eyeshot.Entities.Entity, SketchItem>(drawn);
+			line.entityLink.Link(drawn.sketchLink);
+
+			Assert.Same(drawn, line.GetEntity());
+			Assert.True(devDept.Eyeshot.Entities.SketchEntityExtensions.IsSketchEntity(drawn));
+			Assert.True(devDept.Eyeshot.Entities.SketchEntityExtensions.IsConstruction(drawn));
+			Assert.False(devDept.Eyeshot.Entities.SketchEntityExtensions.IsFixed(drawn));
+			Assert.False(devDept.Eyeshot.Entities.SketchEntityExtensions.IsSketchEntity(other));
+		}
+
+		[Fact]
 		public void DestroyingACurveTakesItsConstraintsAlong()
 		{
 			SketchModel sketch = new SketchModel();
