@@ -213,7 +213,7 @@ internal interface IDrawableNode
 	IEnumerable<ICountedItem> GetItems();
 }
 
-internal interface IVectorSet
+internal partial interface IVectorSet
 {
 	devDept.Geometry.Vector3D Normal();
 	devDept.Geometry.Vector3D Direction();
