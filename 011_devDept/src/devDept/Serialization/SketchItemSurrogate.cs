@@ -69,68 +69,6 @@ namespace devDept.Serialization
 		}
 	}
 
-	public class CoincidentConstraintSurrogate : ConstraintSurrogate
-	{
-		public CoincidentConstraintSurrogate(CoincidentConstraint constraint) : base(constraint) { }
-	}
-
-	public class CollinearConstraintSurrogate : ConstraintSurrogate
-	{
-		public CollinearConstraintSurrogate(CollinearConstraint constraint) : base(constraint) { }
-	}
-
-	public class CollinearPointsConstraintSurrogate : ConstraintSurrogate
-	{
-		public CollinearPointsConstraintSurrogate(CollinearPointsConstraint constraint) : base(constraint) { }
-	}
-
-	public class PerpendicularConstraintSurrogate : ConstraintSurrogate
-	{
-		public PerpendicularConstraintSurrogate(PerpendicularConstraint constraint) : base(constraint) { }
-	}
-
-	public class PolygonConstraintSurrogate : ConstraintSurrogate
-	{
-		public PolygonConstraintSurrogate(PolygonConstraint constraint) : base(constraint) { }
-	}
-
-	/// <summary>Also keeps the fixed coordinates.</summary>
-	public class PointFixedConstraintSurrogate : ConstraintSurrogate
-	{
-		public double X, Y;
-
-		public PointFixedConstraintSurrogate(PointFixedConstraint constraint) : base(constraint)
-		{
-			X = constraint.X.Evaluate();
-			Y = constraint.YCoordinate.Evaluate();
-		}
-	}
-
-	public class EqualConstraintSurrogate : ValueConstraintSurrogate
-	{
-		public EqualConstraintSurrogate(EqualConstraint constraint) : base(constraint) { }
-	}
-
-	public class PointOnConstraintSurrogate : ValueConstraintSurrogate
-	{
-		public PointOnConstraintSurrogate(PointOnConstraint constraint) : base(constraint) { }
-	}
-
-	public class PointAtConstraintSurrogate : PointOnConstraintSurrogate
-	{
-		public PointAtConstraintSurrogate(PointAtConstraint constraint) : base(constraint) { }
-	}
-
-	public class PointLineDistanceConstraintSurrogate : ValueConstraintSurrogate
-	{
-		public PointLineDistanceConstraintSurrogate(PointLineDistanceConstraint constraint) : base(constraint) { }
-	}
-
-	public class PointsDistanceConstraintSurrogate : ValueConstraintSurrogate
-	{
-		public PointsDistanceConstraintSurrogate(PointsDistanceConstraint constraint) : base(constraint) { }
-	}
-
 	/// <summary>A curve's copy: its item data and whether it is fixed or for construction.</summary>
 	public abstract class SketchCurveSurrogate : SketchItemSurrogate
 	{
@@ -140,18 +78,6 @@ namespace devDept.Serialization
 		{
 			Fixed = curve.Fixed;
 			Construction = curve.Construction;
-		}
-	}
-
-	/// <summary>Also keeps the radii.</summary>
-	public class SketchEllipseSurrogate : SketchCurveSurrogate
-	{
-		public double RadiusX, RadiusY;
-
-		public SketchEllipseSurrogate(SketchEllipse ellipse) : base(ellipse)
-		{
-			RadiusX = ellipse.RadiusX;
-			RadiusY = ellipse.RadiusY;
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// <summary>
         /// Class constructor
         /// </summary>
-        /// <param name="a">Parent <see cref="SketchInternal"/> object</param>
+        /// <param name="a">Parent <see cref="SketchModel"/> object</param>
         internal MidPointConstraint( SketchModel a ) : base( a )
         {
         }
@@ -28,7 +28,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// <summary>
         /// Initializing constructor
         /// </summary>
-        /// <param name="a">Parent <see cref="SketchInternal"/> object</param>
+        /// <param name="a">Parent <see cref="SketchModel"/> object</param>
         /// <param name="b">The point that lies on the given curve</param>
         /// <param name="c">The curve on which the given point must lie on</param>
         internal MidPointConstraint( SketchModel a, SketchCurve b, SketchCurve c )

@@ -6,9 +6,4 @@ namespace devDept.Serialization
 	{
 		public MidPointConstraintSurrogate(MidPointConstraint constraint) : base(constraint) { }
 	}
-
-	public class ConcentricCirclesDistanceConstraintSurrogate : ValueConstraintSurrogate
-	{
-		public ConcentricCirclesDistanceConstraintSurrogate(ConcentricCirclesDistanceConstraint constraint) : base(constraint) { }
-	}
 }

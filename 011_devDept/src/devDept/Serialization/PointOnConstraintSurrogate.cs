@@ -1,0 +1,9 @@
+using devDept.Geometry.ConstraintSolver;
+
+namespace devDept.Serialization
+{
+	public class PointOnConstraintSurrogate : ValueConstraintSurrogate
+	{
+		public PointOnConstraintSurrogate(PointOnConstraint constraint) : base(constraint) { }
+	}
+}

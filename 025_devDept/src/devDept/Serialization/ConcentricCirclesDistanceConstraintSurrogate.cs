@@ -1,0 +1,9 @@
+using devDept.Geometry.ConstraintSolver;
+
+namespace devDept.Serialization
+{
+	public class ConcentricCirclesDistanceConstraintSurrogate : ValueConstraintSurrogate
+	{
+		public ConcentricCirclesDistanceConstraintSurrogate(ConcentricCirclesDistanceConstraint constraint) : base(constraint) { }
+	}
+}
