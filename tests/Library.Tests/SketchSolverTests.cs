@@ -74,6 +74,24 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void ReadingMakesItemsByTheirWrittenKind()
+		{
+			SketchModel sketch = new SketchModel();
+
+			SketchCurve line = SketchCurve.FromId("SketchLine", sketch);
+			Constraint tangent = Constraint.FromId(typeof(TangentConstraint).FullName, sketch);
+			Constraint distance = Constraint.FromId("PointsDistanceConstraint", sketch);
+
+			Assert.IsType<SketchLine>(line);
+			Assert.IsType<TangentConstraint>(tangent);
+			Assert.IsType<PointsDistanceConstraint>(distance);
+			// The line and its two end points are in the sketch, and so are both constraints.
+			Assert.Equal(3, sketch.GetCurves().Count);
+			Assert.Equal(2, sketch.GetConstraints().Count());
+			Assert.Throws<TypeLoadException>(() => SketchCurve.FromId("NoSuchCurve", sketch));
+		}
+
+		[Fact]
 		public void DestroyingACurveTakesItsConstraintsAlong()
 		{
 			SketchModel sketch = new SketchModel();

@@ -228,17 +228,17 @@ namespace devDept.Geometry.ConstraintSolver
                 curve?.constraints.Remove(this);
         }
 
-        /// <summary>A constraint of the given type name (as WriteXml writes it), made in model.</summary>
+        /// <summary>A constraint of the given type name (as WriteXml writes it; kinds outside this namespace by full name), made in model.</summary>
         internal static Constraint FromId(string type, SketchModel model)
         {
-            Type constraintType = typeof(Constraint).Assembly.GetType(typeof(Constraint).Namespace + "." + type, true);
+            Type constraintType = typeof(Constraint).Assembly.GetType(typeof(Constraint).Namespace + "." + type) ?? typeof(Constraint).Assembly.GetType(type, true);
             return (Constraint)Activator.CreateInstance(constraintType, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, new object[] { model }, null);
         }
 
         internal override void WriteXml(XmlTextWriter writer)
         {
             writer.WriteStartElement("constraint");
-            writer.WriteAttributeString("type", GetType().Name);
+            writer.WriteAttributeString("type", GetType().Namespace == typeof(Constraint).Namespace ? GetType().Name : GetType().FullName);
             Enum variant = GetEnumValue();
             if (variant != null)
                 writer.WriteAttributeString("variant", variant.ToString());
