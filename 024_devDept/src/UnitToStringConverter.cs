@@ -389,7 +389,7 @@ internal sealed class FormatSpec
 }
 
 
-internal static class SequenceFactory
+internal static partial class SequenceFactory
 {
 }
 

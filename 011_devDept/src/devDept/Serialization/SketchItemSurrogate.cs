@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using devDept.Geometry.ConstraintSolver;
 
 namespace devDept.Serialization
 {
@@ -8,5 +10,74 @@ namespace devDept.Serialization
 	/// </summary>
 	public abstract class SketchItemSurrogate
 	{
+		/// <summary>The id of the item within its sketch.</summary>
+		public int Id;
+
+		protected SketchItemSurrogate(SketchItem item)
+		{
+			Id = item.GetId() != null ? item.GetId().value : 0;
+		}
+
+		/// <summary>
+		/// A new item of the kind this surrogate is named after (its name less "Surrogate"), outside
+		/// any sketch, with the stored data.
+		/// </summary>
+		protected virtual SketchItem ConvertToObject()
+		{
+			Type type = typeof(SketchItem).Assembly.GetType(typeof(SketchItem).Namespace + "." + GetType().Name.Substring(0, GetType().Name.Length - "Surrogate".Length), true);
+			SketchItem item = (SketchItem)Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, new object[] { null }, null);
+			CopyDataToObject(item);
+			return item;
+		}
+
+		protected virtual void CopyDataToObject(SketchItem item)
+		{
+			item.SetId(new Geometry.ConstraintSolver.Id(Id));
+		}
+	}
+
+	/// <summary>A constraint's copy: its item data and the ids of the curves it binds.</summary>
+	public abstract class ConstraintSurrogate : SketchItemSurrogate
+	{
+		public int[] EntityIds;
+
+		protected ConstraintSurrogate(Constraint constraint) : base(constraint)
+		{
+			EntityIds = constraint.GetEntities().Select(e => e.GetId() != null ? e.GetId().value : 0).ToArray();
+		}
+	}
+
+	/// <summary>A value constraint's copy: also its value and whether it is a reference.</summary>
+	public abstract class ValueConstraintSurrogate : ConstraintSurrogate
+	{
+		public double Value;
+
+		public bool Reference;
+
+		protected ValueConstraintSurrogate(ValueConstraint constraint) : base(constraint)
+		{
+			Value = constraint.GetValue();
+			Reference = constraint.Reference;
+		}
+
+		protected override void CopyDataToObject(SketchItem item)
+		{
+			base.CopyDataToObject(item);
+			ValueConstraint constraint = (ValueConstraint)item;
+			constraint.SetValue(Value);
+			constraint.Reference = Reference;
+		}
+	}
+
+	/// <summary>A curve's copy: its item data and whether it is fixed or for construction.</summary>
+	public abstract class SketchCurveSurrogate : SketchItemSurrogate
+	{
+		public bool Fixed, Construction;
+
+		protected SketchCurveSurrogate(SketchCurve curve) : base(curve)
+		{
+			Fixed = curve.Fixed;
+			Construction = curve.Construction;
+		}
 	}
 }

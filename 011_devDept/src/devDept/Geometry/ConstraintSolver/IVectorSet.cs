@@ -5,7 +5,7 @@ using devDept.Geometry.ConstraintSolver;
 /// A coordinate frame (origin and three axes in world coordinates) in which sketch vectors are
 /// expressed; a null frame stands for the world frame.
 /// </summary>
-internal interface IVectorSet
+internal partial interface IVectorSet
 {
     Point3D Origin { get; }
     Vector3D AxisX { get; }
@@ -41,6 +41,13 @@ internal static class TransformationFactory
     public static ExpVector ChangeCsName(IVectorSet to, ExpVector v)
     {
         return ToLocal(to, v, true);
+    }
+
+    /// <summary>The transformation from frame to world coordinates (identity for the world frame).</summary>
+    public static Transformation FromOrientation(IVectorSet frame)
+    {
+        if (frame == null) return new Identity();
+        return new Transformation(frame.Origin, frame.AxisX, frame.AxisY, frame.AxisZ);
     }
 
     static ExpVector ToWorld(IVectorSet frame, ExpVector v, bool point)

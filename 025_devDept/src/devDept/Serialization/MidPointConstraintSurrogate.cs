@@ -1,0 +1,9 @@
+using devDept.Geometry.ConstraintSolver;
+
+namespace devDept.Serialization
+{
+	public class MidPointConstraintSurrogate : PointAtConstraintSurrogate
+	{
+		public MidPointConstraintSurrogate(MidPointConstraint constraint) : base(constraint) { }
+	}
+}
