@@ -689,7 +689,7 @@ namespace devDept.Eyeshot
 			// or removed lists.
 			for (int i = 0; i < selectedItems.Length; i++)
 			{
-				Labels.Label lb = (Labels.Label)selectedItems[i].Item;
+				Control.Labels.Label lb = (Control.Labels.Label)selectedItems[i].Item;
 				if (invert)
 					lb.Selected = !lb.Selected;
 				else

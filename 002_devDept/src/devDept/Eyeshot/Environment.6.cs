@@ -11,7 +11,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using devDept;
 using devDept.Eyeshot.Translators;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Point = System.Drawing.Point;
@@ -691,9 +691,9 @@ namespace devDept.Eyeshot
 
             // Labels are always cloned and appended, with no name check, so copying twice
             // duplicates them.
-            foreach (devDept.Eyeshot.Labels.Label lb in GetLastViewport().Labels)
+            foreach (devDept.Eyeshot.Control.Labels.Label lb in GetLastViewport().Labels)
             {
-                destination.GetLastViewport().Labels.Add((devDept.Eyeshot.Labels.Label)lb.Clone());
+                destination.GetLastViewport().Labels.Add((devDept.Eyeshot.Control.Labels.Label)lb.Clone());
             }
 
             foreach (Layer ly in Layers)

@@ -1,6 +1,6 @@
 #define WINFORMS
 using devDept.Diagnostic;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using devDept.Geometry;
 using devDept.Graphics;
 using System;

@@ -1059,7 +1059,7 @@ namespace devDept.Eyeshot
       {
         if (this.ActionMode == actionType.SelectVisibleByPickLabel)
         {
-          foreach (devDept.Eyeshot.Labels.Label label in activeVp.Labels)
+          foreach (devDept.Eyeshot.Control.Labels.Label label in activeVp.Labels)
           {
             if (label.myb.selectionState.HasFlag(selectionStatus))
               removedItems.Add(new SelectedItem(label));

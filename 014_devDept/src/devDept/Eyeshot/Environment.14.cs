@@ -7,7 +7,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Graphics;
 using System.Linq;
 using devDept.Collections;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using devDept.Geometry;
 using System.Windows.Forms;
 using devDept.Serialization.Binary;
@@ -736,7 +736,7 @@ namespace devDept.Eyeshot
 
             for (int i = 0; i < addedArray.Length; i++)
             {
-                devDept.Eyeshot.Labels.Label lb = (devDept.Eyeshot.Labels.Label)addedArray[i].Item;
+                devDept.Eyeshot.Control.Labels.Label lb = (devDept.Eyeshot.Control.Labels.Label)addedArray[i].Item;
                 if (invert)
                     lb.Selected = !lb.Selected;
                 else
@@ -814,7 +814,7 @@ namespace devDept.Eyeshot
                 {
                     info = ((Entity)item.Item).jxl(item.Parents);
                 }
-                else if (item.Item is devDept.Eyeshot.Labels.Label)
+                else if (item.Item is devDept.Eyeshot.Control.Labels.Label)
                 {
                     // Labels are cast to Entity here, so this branch assumes Label derives from
                     // Entity.

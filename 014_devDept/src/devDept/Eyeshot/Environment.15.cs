@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using devDept.Geometry;
 using devDept.Graphics;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using System.Xml.Serialization;
 using System.ComponentModel.Design.Serialization;
 using System.CodeDom;
@@ -678,7 +678,7 @@ namespace devDept.Eyeshot
 			// Labels are added with no duplicate check, so copying twice duplicates them.
 			foreach (var v in GetLabels())
 			{
-				destination.GetLabels().Add((devDept.Eyeshot.Labels.Label)v.Clone());
+				destination.GetLabels().Add((devDept.Eyeshot.Control.Labels.Label)v.Clone());
 			}
 
 			foreach (var v in Layers)

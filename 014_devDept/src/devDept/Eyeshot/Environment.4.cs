@@ -62,9 +62,9 @@ namespace devDept.Eyeshot
                 InitializeShaders(true);
         }
 
-        internal devDept.Eyeshot.Labels.TextOnly CreateTextLabel(Point3D location, string text, Font font, Color color)
+        internal devDept.Eyeshot.Control.Labels.TextOnly CreateTextLabel(Point3D location, string text, Font font, Color color)
         {
-            devDept.Eyeshot.Labels.TextOnly ret = new devDept.Eyeshot.Labels.TextOnly(location, text, font, color);
+            devDept.Eyeshot.Control.Labels.TextOnly ret = new devDept.Eyeshot.Control.Labels.TextOnly(location, text, font, color);
 
             // Regenerated at scale 1 so the label is ready to draw as soon as it is returned.
             ret.Regen(renderContext, 1.0f);

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows;
 using devDept.Diagnostic;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using devDept.Geometry;
 using devDept.Graphics;
 

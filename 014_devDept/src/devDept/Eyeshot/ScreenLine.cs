@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using View = devDept.Graphics.View;
 using devDept.Serialization;
 using devDept.Eyeshot.Heidi;

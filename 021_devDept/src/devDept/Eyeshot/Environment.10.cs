@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using devDept.Eyeshot.Collections;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using devDept.Geometry;
 using devDept.Graphics;
 using Point = System.Drawing.Point;
@@ -1272,7 +1272,7 @@ namespace devDept.Eyeshot
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        internal Labels.LabelList Labels
+        internal Control.Labels.LabelList Labels
         {
             get
             {

@@ -3,7 +3,7 @@ using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Eyeshot.Definitions;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using System;
 using System.Drawing;
 using System.Collections.Generic;

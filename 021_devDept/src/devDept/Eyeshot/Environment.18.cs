@@ -7,7 +7,7 @@ using System.Linq;
 using devDept.Geometry;
 using devDept.Serialization;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using devDept.Eyeshot.Translators;
 using Debug = System.Diagnostics.Debug;
 
@@ -499,7 +499,7 @@ namespace devDept.Eyeshot
 
                 if (item.Item is devDept.Eyeshot.Entities.Entity)
                     infoItem = ((devDept.Eyeshot.Entities.Entity)item.Item).GetSelectionInfoItem(item.Parents);
-                else if (item.Item is devDept.Eyeshot.Labels.Label)
+                else if (item.Item is devDept.Eyeshot.Control.Labels.Label)
                     infoItem = ((devDept.Eyeshot.Entities.Entity)item.Item).GetSelectionInfoItem(item.Parents);
                 else
                     throw new EyeshotException(StringResolver.Lookup(965887237));

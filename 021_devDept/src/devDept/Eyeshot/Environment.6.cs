@@ -633,9 +633,9 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Generates a text label at the given position.
 		/// </summary>
-		internal devDept.Eyeshot.Labels.TextOnly CreateTextLabel(devDept.Geometry.Point3D pos, String strNameTag, System.Drawing.Font font, Color color)
+		internal devDept.Eyeshot.Control.Labels.TextOnly CreateTextLabel(devDept.Geometry.Point3D pos, String strNameTag, System.Drawing.Font font, Color color)
 		{
-			devDept.Eyeshot.Labels.TextOnly labelDisplayList = new devDept.Eyeshot.Labels.TextOnly(pos, strNameTag, font, color);
+			devDept.Eyeshot.Control.Labels.TextOnly labelDisplayList = new devDept.Eyeshot.Control.Labels.TextOnly(pos, strNameTag, font, color);
 			labelDisplayList.Regen(renderContext, 1f);
 			return labelDisplayList;
 		}

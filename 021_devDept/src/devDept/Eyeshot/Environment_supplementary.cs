@@ -612,8 +612,8 @@ namespace devDept.Eyeshot
 					destination.Materials2.Add((Material)material.Clone());
 
 			// Labels
-			foreach (devDept.Eyeshot.Labels.Label label in Labels)
-				destination.Labels.Add((devDept.Eyeshot.Labels.Label)label.Clone());
+			foreach (devDept.Eyeshot.Control.Labels.Label label in Labels)
+				destination.Labels.Add((devDept.Eyeshot.Control.Labels.Label)label.Clone());
 
 			// Layers
 			foreach (Layer layer in Layers)

@@ -761,7 +761,7 @@ namespace devDept.Eyeshot
             SelectedItem[] selectedItems = GetSelectedItems<Entity>(GetActiveViewport(), selectionBox, firstOnly, this.Entities, cxt.visibleOnlyLabels, selectableOnly, false, false);
             for (int i = 0; i < selectedItems.Length; i++)
             {
-                Labels.Label lbl = (Labels.Label)selectedItems[i].Item;
+                Control.Labels.Label lbl = (Control.Labels.Label)selectedItems[i].Item;
 
                 if (invert)
                 {

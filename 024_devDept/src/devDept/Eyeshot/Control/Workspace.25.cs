@@ -12,7 +12,7 @@ using vx = devDept.Eyeshot.Entities;
 using vxX = devDept.Eyeshot.Translators;
 using gr = devDept.Graphics;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control

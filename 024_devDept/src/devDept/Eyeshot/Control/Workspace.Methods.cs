@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using devDept.Diagnostic;
 using devDept.Eyeshot.Control.Labels;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Labels;
 using devDept.Geometry;
 using devDept.Graphics;
 using Timer = System.Timers.Timer;

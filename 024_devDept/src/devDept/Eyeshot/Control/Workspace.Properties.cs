@@ -2,7 +2,7 @@ using System.ComponentModel;
 
 
 #region NAMESPACES
-using devDept.Eyeshot.Labels;
+using devDept.Eyeshot.Control.Labels;
 using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Serialization;
