@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
 using devDept.Eyeshot.Control;
-using devDept.Eyeshot.Control.Labels;
 using devDept.Geometry;
 
 namespace devDept.Eyeshot

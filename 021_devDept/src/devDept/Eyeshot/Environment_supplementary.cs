@@ -113,7 +113,7 @@ namespace devDept.Eyeshot
 
 			if (GetActiveViewport().Contains(mousePos))
 			{
-				if (GetActiveViewport().LabelList.Count == 0)
+				if (GetActiveViewport().Labels.Count == 0)
 					return new int[] { };
 				else
 					return GetEntityIndicesAt(mousePos, SelectionPass.Labels, selectableOnly);

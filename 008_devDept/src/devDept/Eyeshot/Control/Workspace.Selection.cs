@@ -966,7 +966,7 @@ namespace devDept.Eyeshot.Control
             if (GetActiveViewport().Contains(mousePos))
             {
                 // Label picking depends on the viewport's label list, not on Entities.
-                if (GetActiveViewport().LabelList.Count == 0)
+                if (GetActiveViewport().Labels.Count == 0)
                     return new int[0];
 
                 return GetIndicesUnderMouse(mousePos, DrawPass2.Label, selectableOnly);
