@@ -1,13 +1,15 @@
-using System;
+using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 
 namespace devDept.Eyeshot.Control.Labels
 {
 	/// <summary>
 	/// An item drawn at a point of a viewport, on top of the scene. A viewport keeps its labels in
-	/// its <see cref="LabelList"/>; labels are picked and selected apart from the entities.
+	/// its <see cref="LabelList"/>; labels are picked and selected apart from the entities, but the
+	/// selection code treats a picked label as an entity, so a label is one, with its point as its
+	/// only vertex.
 	/// </summary>
-	public abstract partial class Label : ICloneable
+	public abstract partial class Label : Entity
 	{
 		/// <summary>
 		/// How the width of a label is measured.
@@ -22,33 +24,25 @@ namespace devDept.Eyeshot.Control.Labels
 
 		protected Label(Point3D position)
 		{
-			Position = position;
-			Visible = true;
-			Selectable = true;
+			_vertices = new Point3D[] { position };
+			UpdateBoundingBox();
 		}
 
 		/// <summary>
-		/// Copies another label's point and states; the point is copied, not shared.
+		/// Copies another label: its point (a copy, not shared) and its attributes and states.
 		/// </summary>
-		protected Label(Label another)
+		protected Label(Label another) : base(another)
 		{
-			Position = another.Position == null ? null : new Point3D(another.Position.X, another.Position.Y, another.Position.Z);
-			Visible = another.Visible;
-			Selectable = another.Selectable;
 			Selected = another.Selected;
 		}
 
 		/// <summary>
-		/// Gets or sets the world point the label is drawn at.
+		/// Gets or sets the world point the label is drawn at; transforming the label moves it.
 		/// </summary>
-		public Point3D Position { get; set; }
-
-		public bool Visible { get; set; }
-
-		public bool Selected { get; set; }
-
-		public bool Selectable { get; set; }
-
-		public abstract object Clone();
+		public Point3D Position
+		{
+			get { return _vertices[0]; }
+			set { _vertices[0] = value; UpdateBoundingBox(); }
+		}
 	}
 }

@@ -1,11 +1,12 @@
 using System.Drawing;
 using System.Drawing.Text;
+using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 
 namespace devDept.Eyeshot.Control.Labels
 {
 	/// <summary>
-	/// A label made of a line of text only, drawn with its own font and color.
+	/// A label made of a line of text only, drawn with its own font and color (the entity color).
 	/// </summary>
 	public partial class TextOnly : Label
 	{
@@ -14,20 +15,18 @@ namespace devDept.Eyeshot.Control.Labels
 			Text = text;
 			Font = font;
 			Color = color;
+			ColorMethod = colorMethodType.byEntity;
 		}
 
 		protected TextOnly(TextOnly another) : base(another)
 		{
 			Text = another.Text;
 			Font = another.Font;
-			Color = another.Color;
 		}
 
 		public string Text { get; set; }
 
 		public Font Font { get; set; }
-
-		public Color Color { get; set; }
 
 		/// <summary>
 		/// Gets the image of the text built by the last <see cref="BuildImage"/>, transparent around the
