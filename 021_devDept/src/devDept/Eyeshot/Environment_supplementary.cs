@@ -113,7 +113,7 @@ namespace devDept.Eyeshot
 
 			if (GetActiveViewport().Contains(mousePos))
 			{
-				if (GetActiveViewport().LabelList.Count == 0)
+				if (GetActiveViewport().Labels.Count == 0)
 					return new int[] { };
 				else
 					return GetEntityIndicesAt(mousePos, SelectionPass.Labels, selectableOnly);
@@ -612,8 +612,8 @@ namespace devDept.Eyeshot
 					destination.Materials2.Add((Material)material.Clone());
 
 			// Labels
-			foreach (devDept.Eyeshot.Labels.Label label in Labels)
-				destination.Labels.Add((devDept.Eyeshot.Labels.Label)label.Clone());
+			foreach (devDept.Eyeshot.Control.Labels.Label label in Labels)
+				destination.Labels.Add((devDept.Eyeshot.Control.Labels.Label)label.Clone());
 
 			// Layers
 			foreach (Layer layer in Layers)
