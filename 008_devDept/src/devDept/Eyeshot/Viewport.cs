@@ -66,7 +66,7 @@ namespace devDept.Eyeshot
 
         public ObservableCollection<Grid> Grids { get; set; }
 
-        public LabelList Labels { get; set; }
+        public Control.Labels.LabelList Labels { get; set; }
 
         /// <summary>
         /// Gets or sets whether labels that overlap others are hidden.
