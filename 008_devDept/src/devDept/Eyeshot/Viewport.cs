@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Drawing;
 using devDept.Eyeshot.Control;
 using devDept.Geometry;
@@ -20,10 +19,10 @@ namespace devDept.Eyeshot
             Camera = new Camera();
             DisplayMode = displayType.Shaded;
             InitialView = viewType.Trimetric;
-            ToolBars = new ObservableCollection<ToolBar>();
-            Legends = new ObservableCollection<Legend>();
-            Grids = new ObservableCollection<Grid>();
-            OriginSymbols = new ObservableCollection<OriginSymbol>();
+            ToolBars = new ToolBar[0];
+            Legends = new Legend[0];
+            Grids = new Grid[0];
+            OriginSymbols = new OriginSymbol[0];
         }
 
         public Camera Camera { get; set; }
@@ -58,13 +57,13 @@ namespace devDept.Eyeshot
 
         public OriginSymbol OriginSymbol { get; set; }
 
-        public ObservableCollection<OriginSymbol> OriginSymbols { get; set; }
+        public OriginSymbol[] OriginSymbols { get; set; }
 
-        public ObservableCollection<ToolBar> ToolBars { get; set; }
+        public ToolBar[] ToolBars { get; set; }
 
-        public ObservableCollection<Legend> Legends { get; set; }
+        public Legend[] Legends { get; set; }
 
-        public ObservableCollection<Grid> Grids { get; set; }
+        public Grid[] Grids { get; set; }
 
         public Control.Labels.LabelList Labels { get; set; }
 
