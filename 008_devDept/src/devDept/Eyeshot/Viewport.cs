@@ -23,6 +23,7 @@ namespace devDept.Eyeshot
             Legends = new Legend[0];
             Grids = new Grid[0];
             OriginSymbols = new OriginSymbol[0];
+            SavedViews = new SavedViewsManager(10);
         }
 
         public Camera Camera { get; set; }
@@ -64,6 +65,46 @@ namespace devDept.Eyeshot
         public Legend[] Legends { get; set; }
 
         public Grid[] Grids { get; set; }
+
+        /// <summary>
+        /// Gets the first toolbar, null when there is none.
+        /// </summary>
+        public ToolBar ToolBar
+        {
+            get { return ToolBars != null && ToolBars.Length > 0 ? ToolBars[0] : null; }
+        }
+
+        /// <summary>
+        /// Gets the first legend, null when there is none.
+        /// </summary>
+        public Legend Legend
+        {
+            get { return Legends != null && Legends.Length > 0 ? Legends[0] : null; }
+        }
+
+        /// <summary>
+        /// Gets the first grid, null when there is none.
+        /// </summary>
+        public Grid Grid
+        {
+            get { return Grids != null && Grids.Length > 0 ? Grids[0] : null; }
+        }
+
+        /// <summary>
+        /// Gets or sets the history of the views of this viewport.
+        /// </summary>
+        public SavedViewsManager SavedViews
+        {
+            get { return _savedViews; }
+            set
+            {
+                _savedViews = value;
+                if (value != null)
+                    value.viewport = this;
+            }
+        }
+
+        private SavedViewsManager _savedViews;
 
         public Control.Labels.LabelList Labels { get; set; }
 
@@ -288,6 +329,71 @@ namespace devDept.Eyeshot
                 for (int c = 0; c < 4; c++)
                     result[c * 4 + r] = a[r, 4 + c];
             return result;
+        }
+
+        /// <summary>
+        /// The history of the views of a viewport: <see cref="Save"/> adds the current camera after
+        /// the current view (dropping the views that followed it), <see cref="Previous"/> and
+        /// <see cref="Next"/> move through the history and put its camera back.
+        /// </summary>
+        public class SavedViewsManager
+        {
+            internal Viewport viewport;
+
+            private readonly List<Camera> views = new List<Camera>();
+
+            private int current = -1;
+
+            public SavedViewsManager(int maximumNumber)
+            {
+                MaximumNumber = maximumNumber;
+            }
+
+            /// <summary>
+            /// Gets or sets how many views are kept; the oldest go first.
+            /// </summary>
+            public int MaximumNumber { get; set; }
+
+            public void Save()
+            {
+                viewport.SaveView(out Camera saved);
+
+                views.RemoveRange(current + 1, views.Count - current - 1);
+                views.Add(saved);
+                while (views.Count > MaximumNumber && views.Count > 1)
+                    views.RemoveAt(0);
+                current = views.Count - 1;
+            }
+
+            /// <summary>
+            /// Replaces the current view with the current camera.
+            /// </summary>
+            public void UpdateCurrent()
+            {
+                if (current < 0)
+                    return;
+
+                viewport.SaveView(out Camera saved);
+                views[current] = saved;
+            }
+
+            public void Previous()
+            {
+                if (current <= 0)
+                    return;
+
+                current--;
+                viewport.RestoreView(views[current]);
+            }
+
+            public void Next()
+            {
+                if (current >= views.Count - 1)
+                    return;
+
+                current++;
+                viewport.RestoreView(views[current]);
+            }
         }
     }
 }
