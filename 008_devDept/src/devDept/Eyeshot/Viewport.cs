@@ -24,6 +24,7 @@ namespace devDept.Eyeshot
             Grids = new Grid[0];
             OriginSymbols = new OriginSymbol[0];
             SavedViews = new SavedViewsManager(10);
+            Labels = new Control.Labels.LabelList();
         }
 
         public Camera Camera { get; set; }
