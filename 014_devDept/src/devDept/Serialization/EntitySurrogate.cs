@@ -9,15 +9,14 @@ namespace devDept.Serialization
     /// data from and to the entity, then calls the base; this level holds the attributes every
     /// entity has.
     /// </summary>
-    public abstract class EntitySurrogate
+    public abstract class EntitySurrogate : Surrogate<Entity>
     {
         protected EntitySurrogate()
         {
         }
 
-        protected EntitySurrogate(Entity entity)
+        protected EntitySurrogate(Entity entity) : base(entity)
         {
-            CopyDataFromObject(entity);
         }
 
         public string LayerName { get; set; }
@@ -45,7 +44,7 @@ namespace devDept.Serialization
         /// <summary>
         /// Writes the surrogate's data into the entity.
         /// </summary>
-        protected virtual void CopyDataToObject(Entity entity)
+        protected override void CopyDataToObject(Entity entity)
         {
             entity.LayerName = LayerName;
             entity.Color = Color;
@@ -63,7 +62,7 @@ namespace devDept.Serialization
         /// <summary>
         /// Reads the entity's data into the surrogate.
         /// </summary>
-        protected virtual void CopyDataFromObject(Entity entity)
+        protected override void CopyDataFromObject(Entity entity)
         {
             LayerName = entity.LayerName;
             Color = entity.Color;
@@ -76,6 +75,19 @@ namespace devDept.Serialization
             MaterialName = entity.MaterialName;
             Visible = entity.Visible;
             GroupIndex = entity.GroupIndex;
+        }
+
+        /// <summary>
+        /// A null surrogate gives a null entity.
+        /// </summary>
+        public static implicit operator Entity(EntitySurrogate surrogate)
+        {
+            return (object)surrogate == null ? null : surrogate.ConvertToObject();
+        }
+
+        public static implicit operator EntitySurrogate(Entity source)
+        {
+            return (object)source == null ? null : source.ConvertToSurrogate();
         }
     }
 }

@@ -74,6 +74,14 @@ namespace devDept.Eyeshot
 				Groups.Add(new List<int>(group));
 		}
 
+		/// <summary>
+		/// Builds the block a surrogate holds.
+		/// </summary>
+		protected internal Block(BlockSurrogate surrogate) : this(surrogate.Name, surrogate.BasePoint)
+		{
+			surrogate.CopyDataTo(this);
+		}
+
 		protected Block(SerializationInfo info, StreamingContext context)
 			: this(info.GetString("Name"), (Point3D)info.GetValue("BasePoint", typeof(Point3D)))
 		{
