@@ -40,6 +40,12 @@ namespace devDept.Geometry
 			V2 = mappings[V2];
 		}
 
+		/// <summary>Returns the serializable copy of this line.</summary>
+		public virtual devDept.Serialization.IndexLineSurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.IndexLineSurrogate(this);
+		}
+
 		/// <summary>Returns a copy of this line.</summary>
 		public virtual object Clone()
 		{

@@ -104,6 +104,12 @@ namespace devDept.Geometry
 			Y = p.Y;
 		}
 
+		/// <summary>Returns the serializable copy of this point.</summary>
+		public virtual devDept.Serialization.Point2DSurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.Point2DSurrogate(this);
+		}
+
 		/// <summary>Returns a copy of this point.</summary>
 		public virtual object Clone()
 		{

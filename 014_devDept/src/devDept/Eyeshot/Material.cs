@@ -218,6 +218,14 @@ namespace devDept.Eyeshot
             writer.WriteLine();
         }
 
+        /// <summary>
+        /// Returns the serializable copy of this material; derived materials return their own.
+        /// </summary>
+        public virtual devDept.Serialization.MaterialSurrogate ConvertToSurrogate()
+        {
+            return new devDept.Serialization.MaterialSurrogate(this);
+        }
+
         public virtual object Clone()
         {
             Material copy = (Material)MemberwiseClone();
