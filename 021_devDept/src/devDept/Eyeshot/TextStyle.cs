@@ -68,6 +68,14 @@ namespace devDept.Eyeshot
 			return new TextStyle(this);
 		}
 
+		/// <summary>
+		/// Returns the serializable copy of this style; derived styles return their own.
+		/// </summary>
+		public virtual devDept.Serialization.TextStyleSurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.TextStyleSurrogate(this);
+		}
+
 		public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
 			info.AddValue(nameof(Name), Name);
