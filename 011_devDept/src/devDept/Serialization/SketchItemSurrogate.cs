@@ -1,8 +1,5 @@
 using System;
-<<<<<<< HEAD
 using System.Linq;
-=======
->>>>>>> s2-surr
 using devDept.Geometry.ConstraintSolver;
 
 namespace devDept.Serialization
@@ -13,11 +10,18 @@ namespace devDept.Serialization
 	/// </summary>
 	public abstract class SketchItemSurrogate : Surrogate<SketchItem>
 	{
-<<<<<<< HEAD
 		/// <summary>The id of the item within its sketch.</summary>
 		public int Id;
 
-		protected SketchItemSurrogate(SketchItem item)
+		protected SketchItemSurrogate()
+		{
+		}
+
+		protected SketchItemSurrogate(SketchItem item) : base(item)
+		{
+		}
+
+		protected override void CopyDataFromObject(SketchItem item)
 		{
 			Id = item.GetId() != null ? item.GetId().value : 0;
 		}
@@ -26,7 +30,7 @@ namespace devDept.Serialization
 		/// A new item of the kind this surrogate is named after (its name less "Surrogate"), outside
 		/// any sketch, with the stored data.
 		/// </summary>
-		protected virtual SketchItem ConvertToObject()
+		protected override SketchItem ConvertToObject()
 		{
 			Type type = typeof(SketchItem).Assembly.GetType(typeof(SketchItem).Namespace + "." + GetType().Name.Substring(0, GetType().Name.Length - "Surrogate".Length), true);
 			SketchItem item = (SketchItem)Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, new object[] { null }, null);
@@ -34,9 +38,22 @@ namespace devDept.Serialization
 			return item;
 		}
 
-		protected virtual void CopyDataToObject(SketchItem item)
+		protected override void CopyDataToObject(SketchItem item)
 		{
 			item.SetId(new Geometry.ConstraintSolver.Id(Id));
+		}
+
+		/// <summary>
+		/// A null surrogate gives a null item.
+		/// </summary>
+		public static implicit operator SketchItem(SketchItemSurrogate surrogate)
+		{
+			return (object)surrogate == null ? null : surrogate.ConvertToObject();
+		}
+
+		public static implicit operator SketchItemSurrogate(SketchItem source)
+		{
+			return (object)source == null ? null : source.ConvertToSurrogate();
 		}
 	}
 
@@ -82,39 +99,6 @@ namespace devDept.Serialization
 		{
 			Fixed = curve.Fixed;
 			Construction = curve.Construction;
-=======
-		protected SketchItemSurrogate()
-		{
-		}
-
-		protected SketchItemSurrogate(SketchItem item) : base(item)
-		{
-		}
-
-		/// <summary>
-		/// Nothing at this level: the id and the owning sketch are given by the sketch the item is
-		/// added to, not read back from the file.
-		/// </summary>
-		protected override void CopyDataToObject(SketchItem item)
-		{
-		}
-
-		protected override void CopyDataFromObject(SketchItem item)
-		{
-		}
-
-		/// <summary>
-		/// A null surrogate gives a null item.
-		/// </summary>
-		public static implicit operator SketchItem(SketchItemSurrogate surrogate)
-		{
-			return (object)surrogate == null ? null : surrogate.ConvertToObject();
-		}
-
-		public static implicit operator SketchItemSurrogate(SketchItem source)
-		{
-			return (object)source == null ? null : source.ConvertToSurrogate();
->>>>>>> s2-surr
 		}
 	}
 }
