@@ -59,7 +59,7 @@ namespace Teigha.Core
         public static dynamic odrxDynamicLinker(params object[] args) { throw StandIn.Missing("Globals.odrxDynamicLinker"); }
         public static dynamic odrxSystemServices(params object[] args) { throw StandIn.Missing("Globals.odrxSystemServices"); }
     }
-    public enum LineWeight { kLnWtByLayer, kLnWtByBlock }
+    public enum LineWeight { kLnWtByLayer = -1, kLnWtByBlock = -2, kLnWtByLwDefault = -3 }
     public class MemoryManager : StandIn
     {
         public MemoryManager(params object[] args) : base(args) { }
@@ -527,6 +527,8 @@ namespace Teigha.Core
     public class OdStreamBuf : Teigha.Core.OdRxObject
     {
         public OdStreamBuf(params object[] args) : base(args) { }
+        public dynamic length(params object[] args) { throw StandIn.Missing("OdStreamBuf.length"); }
+        public dynamic getBytesByNum(params object[] args) { throw StandIn.Missing("OdStreamBuf.getBytesByNum"); }
         public dynamic Dispose(params object[] args) { throw StandIn.Missing("OdStreamBuf.Dispose"); }
     }
     public class OdUInt8Array : List<byte>
@@ -557,7 +559,33 @@ namespace Teigha.PRC
 
 namespace Teigha.TD
 {
-    public enum CellAlignment {  }
+    public class PdfExportModule : Teigha.Core.OdRxModule
+    {
+        public PdfExportModule(params object[] args) : base(args) { }
+        public dynamic create(params object[] args) { throw StandIn.Missing("PdfExportModule.create"); }
+    }
+    public class OdPdfExport : Teigha.Core.OdRxObject
+    {
+        public OdPdfExport(params object[] args) : base(args) { }
+        public dynamic exportPdf(params object[] args) { throw StandIn.Missing("OdPdfExport.exportPdf"); }
+        public dynamic exportPdfErrorCode(params object[] args) { throw StandIn.Missing("OdPdfExport.exportPdfErrorCode"); }
+    }
+    public class PDFExportParams : StandIn
+    {
+        public PDFExportParams(params object[] args) : base(args) { }
+        public dynamic setDatabase(params object[] args) { throw StandIn.Missing("PDFExportParams.setDatabase"); }
+        public dynamic setOutput(params object[] args) { throw StandIn.Missing("PDFExportParams.setOutput"); }
+    }
+    public enum CellAlignment { kTopLeft = 1, kTopCenter, kTopRight, kMiddleLeft, kMiddleCenter, kMiddleRight, kBottomLeft, kBottomCenter, kBottomRight }
+    public enum UnitsValue { kUnitsUndefined, kUnitsInches, kUnitsFeet, kUnitsMiles, kUnitsMillimeters, kUnitsCentimeters, kUnitsMeters, kUnitsKilometers, kUnitsMicroinches, kUnitsMils, kUnitsYards, kUnitsAngstroms, kUnitsNanometers, kUnitsMicrons, kUnitsDecimeters, kUnitsDekameters, kUnitsHectometers, kUnitsGigameters, kUnitsAstronomical, kUnitsLightYears, kUnitsParsecs, kUnitsUSSurveyFeet }
+    public enum SaveType { kDwg, kDxf }
+    public enum DwgVersion { vAC12, vAC14, vAC15, vAC18, vAC21, vAC24, vAC27, vAC32 }
+    public enum MeasurementValue { kEnglish, kMetric }
+    public class ExHostAppServices : Teigha.TD.OdDbHostAppServices
+    {
+        public ExHostAppServices(params object[] args) : base(args) { }
+        public dynamic createDatabase(params object[] args) { throw StandIn.Missing("ExHostAppServices.createDatabase"); }
+    }
     public class EdgeArray : List<object>
     {
         public EdgeArray(params object[] args) { }
@@ -780,6 +808,7 @@ namespace Teigha.TD
     {
         public OdDbBlockTable(params object[] args) : base(args) { }
         public dynamic add(params object[] args) { throw StandIn.Missing("OdDbBlockTable.add"); }
+        public dynamic getAt(params object[] args) { throw StandIn.Missing("OdDbBlockTable.getAt"); }
         public dynamic newIterator(params object[] args) { throw StandIn.Missing("OdDbBlockTable.newIterator"); }
     }
     public class OdDbBlockTableRecord : Teigha.TD.OdDbSymbolTableRecord
@@ -832,11 +861,16 @@ namespace Teigha.TD
     public class OdDbDatabase : Teigha.Core.OdRxObject
     {
         public OdDbDatabase(params object[] args) : base(args) { }
+        public dynamic setComments(params object[] args) { throw StandIn.Missing("OdDbDatabase.setComments"); }
+        public dynamic purge(params object[] args) { throw StandIn.Missing("OdDbDatabase.purge"); }
         public dynamic audit(params object[] args) { throw StandIn.Missing("OdDbDatabase.audit"); }
         public dynamic getATTMODE(params object[] args) { throw StandIn.Missing("OdDbDatabase.getATTMODE"); }
         public dynamic getBlockTableId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getBlockTableId"); }
         public dynamic getINSBASE(params object[] args) { throw StandIn.Missing("OdDbDatabase.getINSBASE"); }
         public dynamic getINSUNITS(params object[] args) { throw StandIn.Missing("OdDbDatabase.getINSUNITS"); }
+        public dynamic setINSUNITS(params object[] args) { throw StandIn.Missing("OdDbDatabase.setINSUNITS"); }
+        public dynamic getModelSpaceId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getModelSpaceId"); }
+        public dynamic writeFile(params object[] args) { throw StandIn.Missing("OdDbDatabase.writeFile"); }
         public dynamic getLTSCALE(params object[] args) { throw StandIn.Missing("OdDbDatabase.getLTSCALE"); }
         public dynamic getLayerTableId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getLayerTableId"); }
         public dynamic getLinetypeTableId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getLinetypeTableId"); }
@@ -1010,11 +1044,17 @@ namespace Teigha.TD
     public class OdDbLayerTable : Teigha.TD.OdDbSymbolTable
     {
         public OdDbLayerTable(params object[] args) : base(args) { }
+        public dynamic add(params object[] args) { throw StandIn.Missing("OdDbLayerTable.add"); }
         public dynamic newIterator(params object[] args) { throw StandIn.Missing("OdDbLayerTable.newIterator"); }
     }
     public class OdDbLayerTableRecord : Teigha.TD.OdDbSymbolTableRecord
     {
         public OdDbLayerTableRecord(params object[] args) : base(args) { }
+        public static dynamic createObject(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.createObject"); }
+        public dynamic setName(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.setName"); }
+        public dynamic setColor(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.setColor"); }
+        public dynamic setIsOff(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.setIsOff"); }
+        public dynamic setIsLocked(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.setIsLocked"); }
         public dynamic color(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.color"); }
         public dynamic getName(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.getName"); }
         public dynamic isDependent(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.isDependent"); }
@@ -1109,7 +1149,7 @@ namespace Teigha.TD
     public class OdDbMText : Teigha.TD.OdDbEntity
     {
         public OdDbMText(params object[] args) : base(args) { }
-        public enum AttachmentPoint { kBaseAlign, kBaseFit, kBaseLeft }
+        public enum AttachmentPoint { kTopLeft = 1, kTopCenter, kTopRight, kMiddleLeft, kMiddleCenter, kMiddleRight, kBottomLeft, kBottomCenter, kBottomRight, kBaseLeft, kBaseCenter, kBaseRight, kBaseAlign, kBottomAlign, kMiddleAlign, kTopAlign, kBaseFit, kBottomFit, kMiddleFit, kTopFit, kBaseMid, kBottomMid, kMiddleMid, kTopMid }
         public enum FlowDirection { kBtoT }
         public dynamic attachment(params object[] args) { throw StandIn.Missing("OdDbMText.attachment"); }
         public dynamic contents(params object[] args) { throw StandIn.Missing("OdDbMText.contents"); }
@@ -1321,6 +1361,7 @@ namespace Teigha.TD
     public class OdDbRasterImageDef : Teigha.TD.OdDbObject
     {
         public OdDbRasterImageDef(params object[] args) : base(args) { }
+        public static dynamic createImageDictionary(params object[] args) { throw StandIn.Missing("OdDbRasterImageDef.createImageDictionary"); }
         public dynamic Dispose(params object[] args) { throw StandIn.Missing("OdDbRasterImageDef.Dispose"); }
         public static dynamic createObject(params object[] args) { throw StandIn.Missing("OdDbRasterImageDef.createObject"); }
         public dynamic setImage(params object[] args) { throw StandIn.Missing("OdDbRasterImageDef.setImage"); }
@@ -1489,6 +1530,11 @@ namespace Teigha.TD
     public class OdDbTextStyleTableRecord : Teigha.TD.OdDbSymbolTableRecord
     {
         public OdDbTextStyleTableRecord(params object[] args) : base(args) { }
+        public static dynamic createObject(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.createObject"); }
+        public dynamic setName(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.setName"); }
+        public dynamic setFileName(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.setFileName"); }
+        public dynamic setFont(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.setFont"); }
+        public dynamic setXScale(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.setXScale"); }
         public static dynamic cast(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.cast"); }
         public dynamic fileName(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.fileName"); }
         public dynamic font<T0, T1, T2, T3, T4>(ref T0 a0, out T1 a1, out T2 a2, out T3 a3, out T4 a4) { a1 = default(T1); a2 = default(T2); a3 = default(T3); a4 = default(T4); throw StandIn.Missing("OdDbTextStyleTableRecord.font"); }
@@ -1582,8 +1628,8 @@ namespace Teigha.TD
     public enum OpenMode { kForRead, kForWrite }
     public enum Planarity {  }
     public enum Poly3dType { k3dSimplePoly, kQuadSplinePoly, kCubicSplinePoly }
-    public enum TextHorzMode {  }
-    public enum TextVertMode {  }
+    public enum TextHorzMode { kTextLeft, kTextCenter, kTextRight, kTextAlign, kTextMid, kTextFit }
+    public enum TextVertMode { kTextBase, kTextBottom, kTextVertMid, kTextTop }
     public enum Visibility { kVisible }
     public enum XrefStatus { kXrfNotAnXref, kXrfResolved }
 }

@@ -1,3 +1,4 @@
+using devDept.Eyeshot.Control;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
@@ -407,8 +408,8 @@ namespace devDept.Eyeshot.Translators
         /// <param name="environment">The environment to fill.</param>
         internal override void FillEnvironment(Environment environment, bool replaceRootBlock = false, RegenOptions ro = null, bool addBlockReference = false)
         {
-            if (environment is Model)
-                FillMaterials((Model)environment);
+            if (environment is Design)
+                FillMaterials((Design)environment);
 
             FillLineTypes(environment);
             FillHatchPatterns(environment);
@@ -421,7 +422,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds the materials in the file to model <c>Materials</c> collection.
         /// </summary>
         /// <param name="environment">Target <c>Model</c>.</param>
-        public void FillMaterials(Model environment)
+        public void FillMaterials(Design environment)
         {
             AddItemsToEyeshotKeyedCollection(Materials, environment.Materials);
         }
@@ -459,7 +460,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds entities, blocks, layers, textStyles, lineTypes, hatchPatterns, sheets to our platform <c>Drawings</c> collections. 
         /// </summary>
         /// <param name="drawings">Target drawings.</param>
-        public virtual void AddToDrawings(Drawings drawings)
+        public virtual void AddToDrawings(Drawing drawings)
         {
             FillAllDrawingsCollectionsData(drawings);
         }
@@ -468,7 +469,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds possible data to the specified drawings collection.
         /// </summary>
         /// <param name="drawings">The aimed drawings collection where to add data.</param>
-        protected virtual void FillAllDrawingsCollectionsData(Drawings drawings)
+        protected virtual void FillAllDrawingsCollectionsData(Drawing drawings)
         {
             FillDrawingsTextStyles(drawings);
             FillDrawingsLineTypes(drawings);
@@ -482,7 +483,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds the sheets in file to the collection of the <c>drawings</c> parameter object.
         /// </summary>
         /// <param name="drawings">The target <c>Drawings</c>.</param>
-        public void FillDrawingsSheets(Drawings drawings)
+        public void FillDrawingsSheets(Drawing drawings)
         {
             AddItemsToEyeshotKeyedCollection(DrawingsSheets, drawings.Sheets);
         }
@@ -491,7 +492,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds the blocks in file to the collection of the <c>drawings</c> parameter object.
         /// </summary>
         /// <param name="drawings">The target <c>Drawings</c>.</param>
-        public void FillDrawingsBlocks(Drawings drawings)
+        public void FillDrawingsBlocks(Drawing drawings)
         {
             AddItemsToEyeshotKeyedCollection(DrawingsBlocks, drawings.Blocks);
         }
@@ -500,7 +501,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds the layers in file to the collection of the <c>drawings</c> parameter object.
         /// </summary>
         /// <param name="drawings">The target <c>Drawings</c>.</param>
-        public void FillDrawingsLayers(Drawings drawings)
+        public void FillDrawingsLayers(Drawing drawings)
         {
             AddItemsToEyeshotKeyedCollection(DrawingsLayers, drawings.Layers);
         }
@@ -509,7 +510,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds the text styles in file to the collection of the <c>drawings</c> parameter object.
         /// </summary>
         /// <param name="drawings">The target <c>Drawings</c>.</param>
-        public void FillDrawingsTextStyles(Drawings drawings)
+        public void FillDrawingsTextStyles(Drawing drawings)
         {
             AddItemsToEyeshotKeyedCollection(DrawingsTextStyles, drawings.TextStyles);
         }
@@ -518,7 +519,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds the line styles in file to the collection of the <c>drawings</c> parameter object.
         /// </summary>
         /// <param name="drawings">The target <c>Drawings</c>.</param>
-        public void FillDrawingsLineTypes(Drawings drawings)
+        public void FillDrawingsLineTypes(Drawing drawings)
         {
             AddItemsToEyeshotKeyedCollection(DrawingsLineTypes, drawings.LineTypes);
         }
@@ -527,7 +528,7 @@ namespace devDept.Eyeshot.Translators
         /// Adds the hatch patterns in file to the collection of the <c>drawings</c> parameter object.
         /// </summary>
         /// <param name="drawings">The target <c>Drawings</c>.</param>
-        public void FillDrawingsHatchPatterns(Drawings drawings)
+        public void FillDrawingsHatchPatterns(Drawing drawings)
         {
             AddItemsToEyeshotKeyedCollection(DrawingsHatchPatterns, drawings.HatchPatterns);
         }

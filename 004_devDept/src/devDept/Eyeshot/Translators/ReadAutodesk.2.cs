@@ -499,7 +499,7 @@ namespace devDept.Eyeshot.Translators
 			BlockEx block = new BlockEx(blockName, new Point3D(origin));
 			
 			block.Description = blockTableRecord.comments();
-			block.Units = WriteDatabase.ReadDatabaseLinearUnitsType(blockTableRecord.blockInsertUnits());
+			block.Units = WriteDatabase.ConvertAcadUnitType(blockTableRecord.blockInsertUnits());
 			if (blockTableRecord.isAnonymous())
 				block.BlockSource = blockSourceType.Anonymous;
 

@@ -472,7 +472,7 @@ namespace devDept.Eyeshot.Translators
 
             double[] origin = ToCoordinates3d(acadMtext.location());
             double lineSpaceDistance = acadMtext.lineSpacingFactor() * textHeight * 5.0 / 3.0;
-            Entities.Text.alignmentType alignment = WriteDatabase.ConvertAcadAlignment(acadMtext.attachment());
+            Entities.Text.alignmentType alignment = WriteDatabase.GetAlignment(acadMtext.attachment());
             var rot = acadMtext.rotation();
             Point3D position = new Point3D(origin);
 

@@ -698,7 +698,7 @@ namespace devDept.Eyeshot.Translators
             return res;
         }
 
-        internal void ApplyEntityProperties(Entities.IEntity e, OdDbEntity attDef, ReadEntityData context)
+        internal void ApplyEntityProperties(Entities.Entity e, OdDbEntity attDef, ReadEntityData context)
         {
             // The source entity is wrapped so that the shared property-copy overload can be used.
             var asAtt = new EntityProperties(attDef);

@@ -16,7 +16,7 @@ namespace devDept.Eyeshot.Translators
         /// <summary>
         /// Applies the common properties (visibility, layer, line weight, color, linetype, XData and material) to the given entity.
         /// </summary>        
-        internal void ApplyEntityProperties(IEntity entity, ReadAutodesk.EntityProperties properties, ReadAutodesk.ReadEntityData data)
+        internal void ApplyEntityProperties(Entity entity, ReadAutodesk.EntityProperties properties, ReadAutodesk.ReadEntityData data)
         {
             // The layer name is also written into data.testLayer before it is checked.
             entity.Visible = properties.GetVisible();
@@ -37,7 +37,7 @@ namespace devDept.Eyeshot.Translators
                 entity.LineWeightMethod = colorMethodType.byEntity;
                 // Only an explicit weight is converted. The by-layer and by-block values set just
                 // the method.
-                entity.LineWeight = WriteDatabase.rg(properties.GetLineWeight());
+                entity.LineWeight = (float)WriteDatabase.ReadDatabaseLineWeight(properties.GetLineWeight());
             }
 
             if (properties.GetColor().isByBlock())

@@ -673,8 +673,8 @@ namespace devDept.Eyeshot.Translators
 			string text = ot.textString();
 
 			double height = ot.height();
-			Teigha.TD.OdDbMText.AttachmentPoint attachment = WriteDatabase.AttachmentConversion(ot.horizontalMode(), ot.verticalMode());
-			Text.alignmentType alignment = WriteDatabase.ConvertMTextAttachmentToTextAlignmentType(attachment);
+			Teigha.TD.OdDbMText.AttachmentPoint attachment = WriteDatabase.GetAttachmentPoint(ot.horizontalMode(), ot.verticalMode());
+			Text.alignmentType alignment = WriteDatabase.GetAlignment(attachment);
 
 			Plane plane = CreateOcsPlane(TransformVectorFrom3dTo2d(ot.normal()));
 			plane.Rotate(ot.rotation(), plane.AxisZ, Point3D.Origin);

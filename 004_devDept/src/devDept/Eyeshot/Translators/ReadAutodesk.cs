@@ -1,3 +1,4 @@
+using devDept.Eyeshot.Control;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -283,7 +284,7 @@ namespace devDept.Eyeshot.Translators
             FillTextStyles(environment);
             FillLineTypes(environment);
             // Materials are copied only into Model environments.
-            if (environment is Model m)
+            if (environment is Design m)
             {
                 FillMaterials(m);
             }
@@ -319,7 +320,7 @@ namespace devDept.Eyeshot.Translators
             base.AddToScene(environment, color);
         }
 
-        public override void AddToDrawings(Drawings drawings)
+        public override void AddToDrawings(Drawing drawings)
         {
             drawings.AttributeReferenceVisibilityMode = AttributeReferenceVisibilityMode;
             
@@ -342,7 +343,7 @@ namespace devDept.Eyeshot.Translators
             }
         }
  
-        public void FillMaterials(Model environment)
+        public void FillMaterials(Design environment)
         {
             CopyMissingItems(Materials, environment.Materials);
         }

@@ -1,3 +1,4 @@
+using devDept.Eyeshot.Control;
 using System.Drawing;
 
 using devDept.Eyeshot.Entities;
@@ -15,7 +16,7 @@ namespace devDept.Eyeshot.Translators
 		///<summary>
 		///Constructs PDF parameter with default paper size and view rectangle.
 		///</summary>
-		public WritePdfParams(Model model) : this(model, new Size(842, 595), new Rectangle(10, 10, 822, 575))
+		public WritePdfParams(Design model) : this(model, new Size(842, 595), new Rectangle(10, 10, 822, 575))
 		{
 		}
 
@@ -25,7 +26,7 @@ namespace devDept.Eyeshot.Translators
 		///<param name="model">The model.</param>
 		///<param name="paperSize">Param for PaperSize.</param>
 		///<param name="viewRect">Param for ViewRect.</param>
-		public WritePdfParams(Model model, Size paperSize, Rectangle viewRect)
+		public WritePdfParams(Design model, Size paperSize, Rectangle viewRect)
 			: base(model)
 		{
 			PaperSize = paperSize;

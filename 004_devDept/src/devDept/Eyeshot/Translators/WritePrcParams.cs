@@ -1,3 +1,4 @@
+using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
@@ -14,7 +15,7 @@ namespace devDept.Eyeshot.Translators
 		/// Constructs the PRC writing parameters.
 		/// </summary>
 		/// <param name="model">The model to export.</param>
-		public WritePrcParams(Model model) : base(model, null)
+		public WritePrcParams(Design model) : base(model, null)
 		{
 		}
 

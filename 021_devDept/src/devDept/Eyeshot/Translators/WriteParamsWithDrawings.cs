@@ -1,3 +1,4 @@
+using devDept.Eyeshot.Control;
 using System;
 using System.Collections.Generic;
 using devDept.Eyeshot.Entities;
@@ -9,21 +10,21 @@ namespace devDept.Eyeshot.Translators
 {
 	public class WriteParamsWithDrawings : WriteParamsWithTextStyles
 	{
-		public WriteParamsWithDrawings(Environment model, Drawings drawings, bool selectedOnly = false) : base(model, selectedOnly)
+		public WriteParamsWithDrawings(Environment model, Drawing drawings, bool selectedOnly = false) : base(model, selectedOnly)
 		{
 			Drawings = drawings;
 		}
 
-		public WriteParamsWithDrawings(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null, MaterialKeyedCollection materials = null, TextStyleKeyedCollection textStyles = null, LineTypeKeyedCollection lineTypes = null, linearUnitsType units = linearUnitsType.Millimeters, bool selectedOnly = false, Drawings drawings = null) : base(entities,
+		public WriteParamsWithDrawings(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null, MaterialKeyedCollection materials = null, TextStyleKeyedCollection textStyles = null, LineTypeKeyedCollection lineTypes = null, linearUnitsType units = linearUnitsType.Millimeters, bool selectedOnly = false, Drawing drawings = null) : base(entities,
 			layers, blocks, materials, textStyles, lineTypes, units, selectedOnly)
 		{
 			Drawings = drawings;
 		}
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		Drawings __drawings;
+		Drawing __drawings;
 
-		public Drawings Drawings
+		public Drawing Drawings
         {
             get { return __drawings; }
             set { __drawings = value; }

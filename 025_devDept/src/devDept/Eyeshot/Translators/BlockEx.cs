@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Translators
 	/// </summary>
 	[Serializable]
 	[Obsolete("Deprecated in favor of Block.")]
-	internal sealed class BlockEx : Block, IReadWriteDataEx
+	public sealed class BlockEx : Block, IReadWriteDataEx, devDept.Graphics.IKeyedCollectionDisposableItem<BlockEx>
 	{
 		internal BlockEx( string name, Point3D basePoint ) : base(name, basePoint) { }
 
@@ -19,7 +19,27 @@ namespace devDept.Eyeshot.Translators
 		/// <summary>
 		/// Passes false to the base copy constructor, whose meaning lies in Block.
 		/// </summary>
-		public BlockEx(BlockEx another) : base(another, false) { }
+		public BlockEx(BlockEx another) : base(another, false)
+		{
+			_exportMode = another._exportMode;
+			IsResolved = another.IsResolved;
+		}
+
+		internal Translators.WriteAutodesk.blockExportType _exportMode;
+
+		/// <summary>
+		/// How the block is written to a CAD file.
+		/// </summary>
+		public Translators.WriteAutodesk.blockExportType ExportMode
+		{
+			get { return _exportMode; }
+			set { _exportMode = value; }
+		}
+
+		/// <summary>
+		/// True when the external file of a referenced block was found on reading.
+		/// </summary>
+		public bool IsResolved { get; internal set; }
 
 		#region Serialization
 
