@@ -170,6 +170,9 @@ namespace Teigha.Core
     public class OdCmEntityColor : StandIn
     {
         public OdCmEntityColor(params object[] args) : base(args) { }
+        public dynamic setColorIndex(params object[] args) { throw StandIn.Missing("OdCmEntityColor.setColorIndex"); }
+        public dynamic setRGB(params object[] args) { throw StandIn.Missing("OdCmEntityColor.setRGB"); }
+        public static dynamic lookUpACI(params object[] args) { throw StandIn.Missing("OdCmEntityColor.lookUpACI"); }
         public static dynamic Items_ColorMethod { get; set; }
         public dynamic blue(params object[] args) { throw StandIn.Missing("OdCmEntityColor.blue"); }
         public dynamic green(params object[] args) { throw StandIn.Missing("OdCmEntityColor.green"); }
@@ -345,6 +348,7 @@ namespace Teigha.Core
     public class OdGeMatrix3d : StandIn
     {
         public OdGeMatrix3d(params object[] args) : base(args) { }
+        public dynamic setCoordSystem(params object[] args) { throw StandIn.Missing("OdGeMatrix3d.setCoordSystem"); }
         public dynamic this[int i0, int i1] { get { throw StandIn.Missing("OdGeMatrix3d indexer"); } set { throw StandIn.Missing("OdGeMatrix3d indexer"); } }
         public dynamic isScaledOrtho(params object[] args) { throw StandIn.Missing("OdGeMatrix3d.isScaledOrtho"); }
     }
@@ -968,6 +972,14 @@ namespace Teigha.TD
     public class OdDbEntity : Teigha.TD.OdDbObject
     {
         public OdDbEntity(params object[] args) : base(args) { }
+        public dynamic setLayer(params object[] args) { throw StandIn.Missing("OdDbEntity.setLayer"); }
+        public dynamic setColorIndex(params object[] args) { throw StandIn.Missing("OdDbEntity.setColorIndex"); }
+        public dynamic setColor(params object[] args) { throw StandIn.Missing("OdDbEntity.setColor"); }
+        public dynamic setTransparency(params object[] args) { throw StandIn.Missing("OdDbEntity.setTransparency"); }
+        public dynamic setLinetype(params object[] args) { throw StandIn.Missing("OdDbEntity.setLinetype"); }
+        public dynamic setLinetypeScale(params object[] args) { throw StandIn.Missing("OdDbEntity.setLinetypeScale"); }
+        public dynamic setLineWeight(params object[] args) { throw StandIn.Missing("OdDbEntity.setLineWeight"); }
+        public dynamic setVisibility(params object[] args) { throw StandIn.Missing("OdDbEntity.setVisibility"); }
         public dynamic color(params object[] args) { throw StandIn.Missing("OdDbEntity.color"); }
         public dynamic explodeGeometry { get => Get("explodeGeometry"); set => Set("explodeGeometry", value); }
         public dynamic getGeomExtents(params object[] args) { throw StandIn.Missing("OdDbEntity.getGeomExtents"); }
@@ -1622,6 +1634,12 @@ namespace Teigha.TD
     public class OdResBuf : StandIn
     {
         public OdResBuf(params object[] args) : base(args) { }
+        public dynamic getBinaryChunk(params object[] args) { throw StandIn.Missing("OdResBuf.getBinaryChunk"); }
+        public dynamic getPoint3d(params object[] args) { throw StandIn.Missing("OdResBuf.getPoint3d"); }
+        public dynamic getDouble(params object[] args) { throw StandIn.Missing("OdResBuf.getDouble"); }
+        public dynamic getInt16(params object[] args) { throw StandIn.Missing("OdResBuf.getInt16"); }
+        public dynamic getInt32(params object[] args) { throw StandIn.Missing("OdResBuf.getInt32"); }
+        public dynamic getString(params object[] args) { throw StandIn.Missing("OdResBuf.getString"); }
         public dynamic next(params object[] args) { throw StandIn.Missing("OdResBuf.next"); }
         public dynamic restype(params object[] args) { throw StandIn.Missing("OdResBuf.restype"); }
     }
@@ -1630,6 +1648,6 @@ namespace Teigha.TD
     public enum Poly3dType { k3dSimplePoly, kQuadSplinePoly, kCubicSplinePoly }
     public enum TextHorzMode { kTextLeft, kTextCenter, kTextRight, kTextAlign, kTextMid, kTextFit }
     public enum TextVertMode { kTextBase, kTextBottom, kTextVertMid, kTextTop }
-    public enum Visibility { kVisible }
+    public enum Visibility { kInvisible = 1, kVisible = 0 }
     public enum XrefStatus { kXrfNotAnXref, kXrfResolved }
 }

@@ -90,7 +90,7 @@ namespace devDept.Eyeshot.Translators
                 {
                     int type = rb.restype();
                     // Each value is stored with its group code as a short.
-                    entity.XData.Add(new KeyValuePair<short, object>(Convert.ToInt16(type), EntityConversions.dm(rb, type)));
+                    entity.XData.Add(new KeyValuePair<short, object>(Convert.ToInt16(type), EntityConversions.GetResBufValue(rb, type)));
                     rb = rb.next();
                 }
                 // An empty chain gives null rather than an empty list.
