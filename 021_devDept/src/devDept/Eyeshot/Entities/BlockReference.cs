@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using devDept.Geometry;
 
@@ -50,7 +51,14 @@ namespace devDept.Eyeshot.Entities
         {
             transformation = (Transformation)another.transformation.Clone();
             BlockName = another.BlockName;
+            foreach (KeyValuePair<string, AttributeReference> pair in another.Attributes)
+                Attributes.Add(pair.Key, (AttributeReference)pair.Value.Clone());
         }
+
+        /// <summary>
+        /// The attribute references of this block reference, by tag.
+        /// </summary>
+        public AttributeReferenceDictionary Attributes { get; } = new AttributeReferenceDictionary();
 
         /// <summary>
         /// The rotation about Z followed by the move to the insertion point.
