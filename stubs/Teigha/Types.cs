@@ -59,7 +59,7 @@ namespace Teigha.Core
         public static dynamic odrxDynamicLinker(params object[] args) { throw StandIn.Missing("Globals.odrxDynamicLinker"); }
         public static dynamic odrxSystemServices(params object[] args) { throw StandIn.Missing("Globals.odrxSystemServices"); }
     }
-    public enum LineWeight { kLnWtByLayer, kLnWtByBlock }
+    public enum LineWeight { kLnWtByLayer = -1, kLnWtByBlock = -2, kLnWtByLwDefault = -3 }
     public class MemoryManager : StandIn
     {
         public MemoryManager(params object[] args) : base(args) { }
@@ -170,6 +170,9 @@ namespace Teigha.Core
     public class OdCmEntityColor : StandIn
     {
         public OdCmEntityColor(params object[] args) : base(args) { }
+        public dynamic setColorIndex(params object[] args) { throw StandIn.Missing("OdCmEntityColor.setColorIndex"); }
+        public dynamic setRGB(params object[] args) { throw StandIn.Missing("OdCmEntityColor.setRGB"); }
+        public static dynamic lookUpACI(params object[] args) { throw StandIn.Missing("OdCmEntityColor.lookUpACI"); }
         public static dynamic Items_ColorMethod { get; set; }
         public dynamic blue(params object[] args) { throw StandIn.Missing("OdCmEntityColor.blue"); }
         public dynamic green(params object[] args) { throw StandIn.Missing("OdCmEntityColor.green"); }
@@ -345,6 +348,7 @@ namespace Teigha.Core
     public class OdGeMatrix3d : StandIn
     {
         public OdGeMatrix3d(params object[] args) : base(args) { }
+        public dynamic setCoordSystem(params object[] args) { throw StandIn.Missing("OdGeMatrix3d.setCoordSystem"); }
         public dynamic this[int i0, int i1] { get { throw StandIn.Missing("OdGeMatrix3d indexer"); } set { throw StandIn.Missing("OdGeMatrix3d indexer"); } }
         public dynamic isScaledOrtho(params object[] args) { throw StandIn.Missing("OdGeMatrix3d.isScaledOrtho"); }
     }
@@ -527,6 +531,8 @@ namespace Teigha.Core
     public class OdStreamBuf : Teigha.Core.OdRxObject
     {
         public OdStreamBuf(params object[] args) : base(args) { }
+        public dynamic length(params object[] args) { throw StandIn.Missing("OdStreamBuf.length"); }
+        public dynamic getBytesByNum(params object[] args) { throw StandIn.Missing("OdStreamBuf.getBytesByNum"); }
         public dynamic Dispose(params object[] args) { throw StandIn.Missing("OdStreamBuf.Dispose"); }
     }
     public class OdUInt8Array : List<byte>
@@ -557,7 +563,33 @@ namespace Teigha.PRC
 
 namespace Teigha.TD
 {
-    public enum CellAlignment {  }
+    public class PdfExportModule : Teigha.Core.OdRxModule
+    {
+        public PdfExportModule(params object[] args) : base(args) { }
+        public dynamic create(params object[] args) { throw StandIn.Missing("PdfExportModule.create"); }
+    }
+    public class OdPdfExport : Teigha.Core.OdRxObject
+    {
+        public OdPdfExport(params object[] args) : base(args) { }
+        public dynamic exportPdf(params object[] args) { throw StandIn.Missing("OdPdfExport.exportPdf"); }
+        public dynamic exportPdfErrorCode(params object[] args) { throw StandIn.Missing("OdPdfExport.exportPdfErrorCode"); }
+    }
+    public class PDFExportParams : StandIn
+    {
+        public PDFExportParams(params object[] args) : base(args) { }
+        public dynamic setDatabase(params object[] args) { throw StandIn.Missing("PDFExportParams.setDatabase"); }
+        public dynamic setOutput(params object[] args) { throw StandIn.Missing("PDFExportParams.setOutput"); }
+    }
+    public enum CellAlignment { kTopLeft = 1, kTopCenter, kTopRight, kMiddleLeft, kMiddleCenter, kMiddleRight, kBottomLeft, kBottomCenter, kBottomRight }
+    public enum UnitsValue { kUnitsUndefined, kUnitsInches, kUnitsFeet, kUnitsMiles, kUnitsMillimeters, kUnitsCentimeters, kUnitsMeters, kUnitsKilometers, kUnitsMicroinches, kUnitsMils, kUnitsYards, kUnitsAngstroms, kUnitsNanometers, kUnitsMicrons, kUnitsDecimeters, kUnitsDekameters, kUnitsHectometers, kUnitsGigameters, kUnitsAstronomical, kUnitsLightYears, kUnitsParsecs, kUnitsUSSurveyFeet }
+    public enum SaveType { kDwg, kDxf }
+    public enum DwgVersion { vAC12, vAC14, vAC15, vAC18, vAC21, vAC24, vAC27, vAC32 }
+    public enum MeasurementValue { kEnglish, kMetric }
+    public class ExHostAppServices : Teigha.TD.OdDbHostAppServices
+    {
+        public ExHostAppServices(params object[] args) : base(args) { }
+        public dynamic createDatabase(params object[] args) { throw StandIn.Missing("ExHostAppServices.createDatabase"); }
+    }
     public class EdgeArray : List<object>
     {
         public EdgeArray(params object[] args) { }
@@ -780,6 +812,7 @@ namespace Teigha.TD
     {
         public OdDbBlockTable(params object[] args) : base(args) { }
         public dynamic add(params object[] args) { throw StandIn.Missing("OdDbBlockTable.add"); }
+        public dynamic getAt(params object[] args) { throw StandIn.Missing("OdDbBlockTable.getAt"); }
         public dynamic newIterator(params object[] args) { throw StandIn.Missing("OdDbBlockTable.newIterator"); }
     }
     public class OdDbBlockTableRecord : Teigha.TD.OdDbSymbolTableRecord
@@ -832,11 +865,16 @@ namespace Teigha.TD
     public class OdDbDatabase : Teigha.Core.OdRxObject
     {
         public OdDbDatabase(params object[] args) : base(args) { }
+        public dynamic setComments(params object[] args) { throw StandIn.Missing("OdDbDatabase.setComments"); }
+        public dynamic purge(params object[] args) { throw StandIn.Missing("OdDbDatabase.purge"); }
         public dynamic audit(params object[] args) { throw StandIn.Missing("OdDbDatabase.audit"); }
         public dynamic getATTMODE(params object[] args) { throw StandIn.Missing("OdDbDatabase.getATTMODE"); }
         public dynamic getBlockTableId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getBlockTableId"); }
         public dynamic getINSBASE(params object[] args) { throw StandIn.Missing("OdDbDatabase.getINSBASE"); }
         public dynamic getINSUNITS(params object[] args) { throw StandIn.Missing("OdDbDatabase.getINSUNITS"); }
+        public dynamic setINSUNITS(params object[] args) { throw StandIn.Missing("OdDbDatabase.setINSUNITS"); }
+        public dynamic getModelSpaceId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getModelSpaceId"); }
+        public dynamic writeFile(params object[] args) { throw StandIn.Missing("OdDbDatabase.writeFile"); }
         public dynamic getLTSCALE(params object[] args) { throw StandIn.Missing("OdDbDatabase.getLTSCALE"); }
         public dynamic getLayerTableId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getLayerTableId"); }
         public dynamic getLinetypeTableId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getLinetypeTableId"); }
@@ -934,6 +972,14 @@ namespace Teigha.TD
     public class OdDbEntity : Teigha.TD.OdDbObject
     {
         public OdDbEntity(params object[] args) : base(args) { }
+        public dynamic setLayer(params object[] args) { throw StandIn.Missing("OdDbEntity.setLayer"); }
+        public dynamic setColorIndex(params object[] args) { throw StandIn.Missing("OdDbEntity.setColorIndex"); }
+        public dynamic setColor(params object[] args) { throw StandIn.Missing("OdDbEntity.setColor"); }
+        public dynamic setTransparency(params object[] args) { throw StandIn.Missing("OdDbEntity.setTransparency"); }
+        public dynamic setLinetype(params object[] args) { throw StandIn.Missing("OdDbEntity.setLinetype"); }
+        public dynamic setLinetypeScale(params object[] args) { throw StandIn.Missing("OdDbEntity.setLinetypeScale"); }
+        public dynamic setLineWeight(params object[] args) { throw StandIn.Missing("OdDbEntity.setLineWeight"); }
+        public dynamic setVisibility(params object[] args) { throw StandIn.Missing("OdDbEntity.setVisibility"); }
         public dynamic color(params object[] args) { throw StandIn.Missing("OdDbEntity.color"); }
         public dynamic explodeGeometry { get => Get("explodeGeometry"); set => Set("explodeGeometry", value); }
         public dynamic getGeomExtents(params object[] args) { throw StandIn.Missing("OdDbEntity.getGeomExtents"); }
@@ -1010,11 +1056,17 @@ namespace Teigha.TD
     public class OdDbLayerTable : Teigha.TD.OdDbSymbolTable
     {
         public OdDbLayerTable(params object[] args) : base(args) { }
+        public dynamic add(params object[] args) { throw StandIn.Missing("OdDbLayerTable.add"); }
         public dynamic newIterator(params object[] args) { throw StandIn.Missing("OdDbLayerTable.newIterator"); }
     }
     public class OdDbLayerTableRecord : Teigha.TD.OdDbSymbolTableRecord
     {
         public OdDbLayerTableRecord(params object[] args) : base(args) { }
+        public static dynamic createObject(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.createObject"); }
+        public dynamic setName(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.setName"); }
+        public dynamic setColor(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.setColor"); }
+        public dynamic setIsOff(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.setIsOff"); }
+        public dynamic setIsLocked(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.setIsLocked"); }
         public dynamic color(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.color"); }
         public dynamic getName(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.getName"); }
         public dynamic isDependent(params object[] args) { throw StandIn.Missing("OdDbLayerTableRecord.isDependent"); }
@@ -1109,7 +1161,7 @@ namespace Teigha.TD
     public class OdDbMText : Teigha.TD.OdDbEntity
     {
         public OdDbMText(params object[] args) : base(args) { }
-        public enum AttachmentPoint { kBaseAlign, kBaseFit, kBaseLeft }
+        public enum AttachmentPoint { kTopLeft = 1, kTopCenter, kTopRight, kMiddleLeft, kMiddleCenter, kMiddleRight, kBottomLeft, kBottomCenter, kBottomRight, kBaseLeft, kBaseCenter, kBaseRight, kBaseAlign, kBottomAlign, kMiddleAlign, kTopAlign, kBaseFit, kBottomFit, kMiddleFit, kTopFit, kBaseMid, kBottomMid, kMiddleMid, kTopMid }
         public enum FlowDirection { kBtoT }
         public dynamic attachment(params object[] args) { throw StandIn.Missing("OdDbMText.attachment"); }
         public dynamic contents(params object[] args) { throw StandIn.Missing("OdDbMText.contents"); }
@@ -1321,6 +1373,7 @@ namespace Teigha.TD
     public class OdDbRasterImageDef : Teigha.TD.OdDbObject
     {
         public OdDbRasterImageDef(params object[] args) : base(args) { }
+        public static dynamic createImageDictionary(params object[] args) { throw StandIn.Missing("OdDbRasterImageDef.createImageDictionary"); }
         public dynamic Dispose(params object[] args) { throw StandIn.Missing("OdDbRasterImageDef.Dispose"); }
         public static dynamic createObject(params object[] args) { throw StandIn.Missing("OdDbRasterImageDef.createObject"); }
         public dynamic setImage(params object[] args) { throw StandIn.Missing("OdDbRasterImageDef.setImage"); }
@@ -1489,6 +1542,11 @@ namespace Teigha.TD
     public class OdDbTextStyleTableRecord : Teigha.TD.OdDbSymbolTableRecord
     {
         public OdDbTextStyleTableRecord(params object[] args) : base(args) { }
+        public static dynamic createObject(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.createObject"); }
+        public dynamic setName(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.setName"); }
+        public dynamic setFileName(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.setFileName"); }
+        public dynamic setFont(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.setFont"); }
+        public dynamic setXScale(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.setXScale"); }
         public static dynamic cast(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.cast"); }
         public dynamic fileName(params object[] args) { throw StandIn.Missing("OdDbTextStyleTableRecord.fileName"); }
         public dynamic font<T0, T1, T2, T3, T4>(ref T0 a0, out T1 a1, out T2 a2, out T3 a3, out T4 a4) { a1 = default(T1); a2 = default(T2); a3 = default(T3); a4 = default(T4); throw StandIn.Missing("OdDbTextStyleTableRecord.font"); }
@@ -1576,14 +1634,20 @@ namespace Teigha.TD
     public class OdResBuf : StandIn
     {
         public OdResBuf(params object[] args) : base(args) { }
+        public dynamic getBinaryChunk(params object[] args) { throw StandIn.Missing("OdResBuf.getBinaryChunk"); }
+        public dynamic getPoint3d(params object[] args) { throw StandIn.Missing("OdResBuf.getPoint3d"); }
+        public dynamic getDouble(params object[] args) { throw StandIn.Missing("OdResBuf.getDouble"); }
+        public dynamic getInt16(params object[] args) { throw StandIn.Missing("OdResBuf.getInt16"); }
+        public dynamic getInt32(params object[] args) { throw StandIn.Missing("OdResBuf.getInt32"); }
+        public dynamic getString(params object[] args) { throw StandIn.Missing("OdResBuf.getString"); }
         public dynamic next(params object[] args) { throw StandIn.Missing("OdResBuf.next"); }
         public dynamic restype(params object[] args) { throw StandIn.Missing("OdResBuf.restype"); }
     }
     public enum OpenMode { kForRead, kForWrite }
     public enum Planarity {  }
     public enum Poly3dType { k3dSimplePoly, kQuadSplinePoly, kCubicSplinePoly }
-    public enum TextHorzMode {  }
-    public enum TextVertMode {  }
-    public enum Visibility { kVisible }
+    public enum TextHorzMode { kTextLeft, kTextCenter, kTextRight, kTextAlign, kTextMid, kTextFit }
+    public enum TextVertMode { kTextBase, kTextBottom, kTextVertMid, kTextTop }
+    public enum Visibility { kInvisible = 1, kVisible = 0 }
     public enum XrefStatus { kXrfNotAnXref, kXrfResolved }
 }
