@@ -59,13 +59,6 @@ internal interface IEnumeratorSource
 	IEnumeratorBase CreateEnumerator();
 }
 
-internal struct IntPair
-{
-	public int First;
-
-	public int Second;
-}
-
 internal interface IChunkInfo
 {
 	int GetKind();

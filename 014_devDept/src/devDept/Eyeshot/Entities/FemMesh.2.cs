@@ -505,7 +505,7 @@ namespace devDept.Eyeshot.Entities
 
             double offset;
 
-            if (plotMode != plotType.NoPlot)
+            if (plotMode != plotType.None)
             {
                 // Visible face centroids are refreshed before compiling so the compiled geometry
                 // reads current results.
@@ -527,14 +527,14 @@ namespace devDept.Eyeshot.Entities
             #region compile drawSolid
             // With a clipping plane or no plot, geometry is drawn undeformed; otherwise nodes are
             // displaced by ampFactor.
-            if (plotMode == plotType.NoPlot || this.ClippingPlane != null)
+            if (plotMode == plotType.None || this.ClippingPlane != null)
                 offset = 0.0;
             else
                 offset = this.ampFactor;
 
             // The solved, coloured list needs a legend for its colour table. Without one, or
             // before solving, the plain mesh is compiled instead.
-            if (this.solved && data.Legend != null && plotMode != plotType.NoPlot)
+            if (this.solved && data.Legend != null && plotMode != plotType.None)
             {
                 data.RenderContext.Compile(this.drawSolved, this.DrawEntity, data.Legend);
             }
@@ -664,7 +664,7 @@ namespace devDept.Eyeshot.Entities
             #endregion
 
             // Compile drawSelected            
-            if (this.IsBeamStudy && this.solved && plotMode != plotType.NoPlot) 
+            if (this.IsBeamStudy && this.solved && plotMode != plotType.None) 
             {
                 data.RenderContext.Compile(this.drawSelected, (RenderContextBase a, object b) =>
                 {                  
@@ -914,7 +914,7 @@ namespace devDept.Eyeshot.Entities
                 gl.TexEnvi(gl.GL_TEXTURE_ENV, gl.GL_TEXTURE_ENV_MODE, gl.GL_MODULATE); // need GL_MODULATE mode when using glColor(...)
 
             // turn off shininess and specular light
-            if (plotMode != plotType.NoPlot && solved && drawSolved.IsValid())
+            if (plotMode != plotType.None && solved && drawSolved.IsValid())
             {
                 // The material is saved here so it can be restored after drawing, because
                 // SetMaterial below overwrites it.

@@ -86,7 +86,7 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// Computes maximum and minimum nodal values of simulation results. Support class method, do not use.
 		/// </summary>
-		public void ComputePlot(Environment simulation, Legend theLegend, bool postProcessingOnly)
+		public void ComputePlot(IWorkspace simulation, ILegend theLegend, bool postProcessingOnly)
 		{
 			// When postProcessingOnly is true, the results are marked as solved before the range
 			// is computed. When it is false, solved is left as it was.
