@@ -7,6 +7,7 @@ using System.Linq;
 using devDept.Graphics;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using devDept.Eyeshot.Control;
 
 namespace devDept.Eyeshot
 {
@@ -26,7 +27,7 @@ namespace devDept.Eyeshot
 		private int totalViews;		// number of views
 		private int currentViewIndex;
 		private Viewport viewportModel2d;
-		private Model mainModel;		
+		private Design mainModel;		
 		private linearUnitsType mainModelUnits;
 		private int selectedViewport;
 		private string silhouettesLayerName;
@@ -45,10 +46,10 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Creates a new instance of ViewBuilder class for a collection of views.
 		/// </summary>
-		/// <param name="model">Your 3D <see cref="Model">Model</see>.</param>
-		/// <param name="drawings">The <see cref="Drawings">Drawings</see> that contains the views to build.</param>
+		/// <param name="model">Your 3D <see cref="Design">Design</see>.</param>
+		/// <param name="drawings">The <see cref="Drawing">Drawing</see> that contains the views to build.</param>
 		/// <param name="dirtyOnly">Build views only if dirty.</param>
-		public ViewBuilder(Model model, Drawings drawings, bool dirtyOnly = false)
+		public ViewBuilder(Design model, Drawing drawings, bool dirtyOnly = false)
 		{
 			Dictionary<Sheet, IList<View>> sheetsViews = new Dictionary<Sheet, IList<View>>();
 
@@ -82,14 +83,14 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Creates a new instance of ViewBuilder class for a single view.
 		/// </summary>
-		internal ViewBuilder(Model m, Drawings dr, View v, Sheet s) : this(m, dr, new Dictionary<Sheet, IList<View>>() {{s, new List<View>() {v}}})
+		internal ViewBuilder(Design m, Drawing dr, View v, Sheet s) : this(m, dr, new Dictionary<Sheet, IList<View>>() {{s, new List<View>() {v}}})
 		{
 		}
 
 		/// <summary>
 		/// Creates a new instance of ViewBuilder class for a collection of views.
 		/// </summary>
-		internal ViewBuilder(Model m, Drawings dr, Dictionary<Sheet, IList<View>> sw)
+		internal ViewBuilder(Design m, Drawing dr, Dictionary<Sheet, IList<View>> sw)
 		{
 			Init(m, dr, sw);
 		}
@@ -97,7 +98,7 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Common constructor code.
 		/// </summary>
-		private void Init(Model m, Drawings dr, Dictionary<Sheet, IList<View>> sw)
+		private void Init(Design m, Drawing dr, Dictionary<Sheet, IList<View>> sw)
 		{
 		#region Sets Properties
 
@@ -260,9 +261,9 @@ namespace devDept.Eyeshot
 		{
 			System.Drawing.Size originalViewerSize = viewportModel2d.Size;
 
-			// Viewport state is changed on its dispatcher thread because DoWork runs on a
+			// Viewport state is changed on the workspace's UI thread because DoWork runs on a
 			// background worker; the hidden-line computation itself runs outside this call.
-			viewportModel2d.Dispatcher.Invoke(
+			mainModel.Invoke(
 				(Action)(() =>
 				{
 					// Sets the temporary viewport settings based on the settings stored in the view.
@@ -313,7 +314,7 @@ namespace devDept.Eyeshot
 			hiddenLinesView = null;
 
 			// Release the virtual viewport resource after view generation is complete.
-			viewportModel2d.Dispatcher.Invoke(
+			mainModel.Invoke(
 				(Action)(() =>
 				{
 					viewportModel2d.Size = originalViewerSize;
@@ -637,7 +638,7 @@ namespace devDept.Eyeshot
 		{
 			Block block = new Block(view.BlockName);
 
-			mainModel.Dispatcher.Invoke(
+			mainModel.Invoke(
 				(Action)(() =>
 				{
 					// Throws on the dispatcher before any model or viewport state is changed, so
@@ -922,13 +923,13 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
-		/// Adds the bulding blocks to the Drawings object
+		/// Adds the bulding blocks to the Drawing object
 		/// </summary>
-		public void AddToDrawings(Drawings drawings)
+		public void AddToDrawings(Drawing drawings)
 		{
 			drawings.renderContext.MakeCurrent();
 
-			Sheet activeSheet = drawings.GetActiveSheet();
+			Sheet activeSheet = drawings.ActiveSheet;
 
 			List<Block> blocks = new List<Block>();
 			List<Entity> entities = new List<Entity>();
