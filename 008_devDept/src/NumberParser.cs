@@ -5,7 +5,7 @@ using System.Text;
 /// <summary>
 /// Reads a numeric token from the byte reader.
 /// </summary>
-internal sealed class NumberParser : IEntryLookup
+internal sealed class NumberTokenParser : IEntryLookup
 {
     /// <summary>
     /// The buffer is reused across calls, so one instance must not parse two tokens at once.
@@ -13,7 +13,7 @@ internal sealed class NumberParser : IEntryLookup
     private readonly StringBuilder TextBuffer = new StringBuilder();
     private readonly bool AdvanceAfterRead = true;
 
-    public NumberParser()
+    public NumberTokenParser()
     {
     }
 
