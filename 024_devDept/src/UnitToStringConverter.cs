@@ -416,7 +416,7 @@ internal static class EmbeddedResourceReader
 	}
 }
 
-internal static class SequenceFactory
+internal static partial class SequenceFactory
 {
 }
 

@@ -5,7 +5,7 @@ using devDept.Geometry.ConstraintSolver;
 /// A coordinate frame (origin and three axes in world coordinates) in which sketch vectors are
 /// expressed; a null frame stands for the world frame.
 /// </summary>
-internal interface IVectorSet
+internal partial interface IVectorSet
 {
     Point3D Origin { get; }
     Vector3D AxisX { get; }

@@ -1,0 +1,6 @@
+/// <summary>
+/// An object record of a drawing file.
+/// </summary>
+internal sealed class ObjectRecord
+{
+}
