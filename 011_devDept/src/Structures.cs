@@ -55,11 +55,6 @@ internal struct SampledRange
 	public int Count;
 }
 
-internal struct WeightedValue
-{
-	internal double Weight;
-	internal int Order;
-}
 
 internal struct IntPoint
 {

@@ -1,0 +1,5 @@
+internal struct WeightedValue
+{
+	internal double Weight;
+	internal int Order;
+}
