@@ -31,7 +31,7 @@ internal class ContainerNode : Element2
 	}
 	
 	/// <summary>
-	/// Searches direct children and recurses only into ConversionUnit children. Throws if no child
+	/// Searches direct children and recurses only into DimensionTarget children. Throws if no child
 	/// was ever linked.
 	/// </summary>
 	internal virtual bool ContainsBye()
@@ -39,12 +39,12 @@ internal class ContainerNode : Element2
 		bool ret = false;
 		
 		NamedEntry namedEntry = null;
-		ConversionUnit conversionUnit = null;
+		DimensionTarget conversionUnit = null;
 
 		foreach (ContainerNode child in children)
 		{
 			namedEntry = child as NamedEntry;
-			conversionUnit = child as ConversionUnit;
+			conversionUnit = child as DimensionTarget;
 			if (namedEntry != null)
 			{
 				ret = true;
@@ -65,12 +65,12 @@ internal class ContainerNode : Element2
 		bool ret = false;
 		
 		BoundHandler boundHandler = null;
-		ConversionUnit conversionUnit = null;
+		DimensionTarget conversionUnit = null;
 
 		foreach (ContainerNode child in children)
 		{
 			boundHandler = child as BoundHandler;
-			conversionUnit = child as ConversionUnit;
+			conversionUnit = child as DimensionTarget;
 			if (boundHandler != null)
 			{
 				ret = true;
@@ -96,12 +96,12 @@ internal class ContainerNode : Element2
 		linearUnitsType lm = linearUnitsType.Millimeters;
 
 		NamedRecordEntry siUnit = null;
-		ConversionUnit conversionUnit = null;
+		DimensionTarget conversionUnit = null;
 		
 		foreach (ContainerNode child in children)
 		{
 			siUnit = child as NamedRecordEntry;
-			conversionUnit = child as ConversionUnit;
+			conversionUnit = child as DimensionTarget;
 			if (siUnit != null)
 			{
 				break;
@@ -139,10 +139,10 @@ internal class ContainerNode : Element2
 		}
 		else if (conversionUnit != null)
 		{
-			lengthUnit = conversionUnit.UnitName.ToUpper();
+			lengthUnit = conversionUnit.Label.ToUpper();
 			// factor comes from the conversion unit itself; the unit name only picks the enum,
 			// compared upper-case.
-			factor = conversionUnit.GetLengthFactor();
+			factor = conversionUnit.GetLinearScale();
 			
 			if (lengthUnit == StringResources.GetString(923141980))
 			{ 
@@ -183,12 +183,12 @@ internal class ContainerNode : Element2
 		string lengthUnit = string.Empty;
 		
 		NamedRecordEntry siUnit = null;
-		ConversionUnit conversionUnit = null;
+		DimensionTarget conversionUnit = null;
 		
 		foreach (ContainerNode child in children)
 		{
 			siUnit = child as NamedRecordEntry;
-			conversionUnit = child as ConversionUnit;
+			conversionUnit = child as DimensionTarget;
 			if (siUnit != null)
 			{
 				break;
@@ -219,8 +219,8 @@ internal class ContainerNode : Element2
 		}
 		else if (conversionUnit != null)
 		{
-			lengthUnit = conversionUnit.UnitName.ToUpper();
-			conversionUnit.GetLengthFactor();
+			lengthUnit = conversionUnit.Label.ToUpper();
+			conversionUnit.GetLinearScale();
 
 			if (lengthUnit == StringResources.GetString(923141934) || lengthUnit == StringResources.GetString(923141923) || lengthUnit == StringResources.GetString(923141910))
 			{ 
@@ -273,14 +273,14 @@ internal class ContainerNode : Element2
 	internal angularUnitsType GetAngularUnits(ref double factor)
 	{
 		NamedRecordEntry siUnit = null;
-		ConversionUnit conversionUnit = null;
+		DimensionTarget conversionUnit = null;
 		string angleUnit;
 		angularUnitsType am = angularUnitsType.Radians;
 		
 		foreach (ContainerNode child in children)
 		{
 			siUnit = child as NamedRecordEntry;
-			conversionUnit = child as ConversionUnit;
+			conversionUnit = child as DimensionTarget;
 			if (siUnit != null)
 			{
 				break;
@@ -304,8 +304,8 @@ internal class ContainerNode : Element2
 		}
 		else if (conversionUnit != null)
 		{
-			angleUnit = conversionUnit.UnitName.ToUpper();
-			factor = conversionUnit.GetAngleFactor();
+			angleUnit = conversionUnit.Label.ToUpper();
+			factor = conversionUnit.GetAngularScale();
 			
 			if (factor != 1)
 			{

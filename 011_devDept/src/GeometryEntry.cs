@@ -700,7 +700,7 @@ internal sealed class GeometryEntry : Element2
 				degree = curve.GetDeclaredCount();
 				// Knots are read only when the curve stores them explicitly. Otherwise the
 				// caller's knots list is left unchanged.
-				if (curve.GetStateKind() == CurveRecord.CurveState.WithKnots)
+				if (curve.GetStateKind() == StateKind.WithKnots)
 				{
 					knots = curve.ExpandKnots();
 				}

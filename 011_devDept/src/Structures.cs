@@ -55,7 +55,6 @@ internal struct SampledRange
 	public int Count;
 }
 
-
 internal struct IntPoint
 {
 	public int Column;
