@@ -38,10 +38,10 @@ internal sealed class CompositeStepEntity : Element2
         {
             // Every member must wrap a BoundaryProvider, or the cast gives null and the call on it
             // throws.
-            BoundaryProvider provider = (members[i] as ParsedEntry).Entity as BoundaryProvider;
+            BoundaryProvider provider = (members[i] as ParsedEntry).Target as BoundaryProvider;
             List<bool> flags = new List<bool>();
             ElementShape[] items;
-            provider.GetShapes(out items, ref flags);
+            provider.CollectEntities(out items, ref flags);
             foreach (ElementShape shape in items)
                 shapes.Add(shape);
         }

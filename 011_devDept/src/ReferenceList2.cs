@@ -112,11 +112,11 @@ internal sealed class ReferenceList2 : Element2
 						entries.Add(curve);
 					}
 
-					blj region = Find(index, dictionary) as blj;
+					ParsedEntry2 region = Find(index, dictionary) as ParsedEntry2;
 					if (region != null)
 					{
-						region.__nb464eeaca81469f30bbeacf5(dictionary, dxfVersion2010OrMore);
-						entries.Add(region.vrk);
+						region.Reset(dictionary, dxfVersion2010OrMore);
+						entries.Add(region.linkedItem);
 					}
 
 					ReferenceNode hatch = Find(index, dictionary) as ReferenceNode;
