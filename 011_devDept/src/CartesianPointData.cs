@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using StepTranslator;
+using devDept.Geometry;
 
 /// <summary>
 /// A point record of an exchange file: two or three coordinates in parentheses (a missing z is 0).
