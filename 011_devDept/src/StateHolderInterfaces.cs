@@ -31,7 +31,7 @@ internal interface IStateHolderProvider
 /// Returns a typed cursor instead of IEnumerator, so foreach does not apply; callers iterate by
 /// hand and call Release.
 /// </summary>
-internal interface IIterable<T> : IStateHolderProvider
+internal interface IStateIterable<T> : IStateHolderProvider
 {
 	ICurrentItem<T> GetEnumerator();
 }

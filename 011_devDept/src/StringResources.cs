@@ -110,7 +110,7 @@ internal static class StringResources
                     int shift = (seedA ^ 1423037464) - seedB;
                     SequenceFactory.TransformedSequence sequence = new SequenceFactory.TransformedSequence(1280396379 - seedA | seedB);
                     sequence.Seed = mixed;
-                    ICurrentItem<int> enumerator = ((IIterable<int>)sequence).GetEnumerator();
+                    ICurrentItem<int> enumerator = ((IStateIterable<int>)sequence).GetEnumerator();
                     try
                     {
                         while (enumerator.IsActive())

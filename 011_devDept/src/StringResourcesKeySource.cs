@@ -5,7 +5,7 @@ using System;
 
 internal static partial class SequenceFactory
 {
-	internal sealed class TransformedSequence : IIterable<int>
+	internal sealed class TransformedSequence : IStateIterable<int>
 	{
 		internal int Seed;
 

@@ -286,7 +286,7 @@ internal sealed class StringTable2 : IResourceLookup2
 		return entries[index].Value;
 	}
 
-	public string GetNameBySortOrder(int sortOrder)
+	public string GetLabel(int sortOrder)
 	{
 		// Single scans every entry and throws when no entry, or more than one entry, carries this
 		// sort order. Each call costs time in proportion to the table size.
@@ -302,7 +302,7 @@ internal sealed class StringTable2 : IResourceLookup2
 	/// Ordinal, case-sensitive match that returns the first matching position. When nothing matches
 	/// it also returns 0, so a caller cannot tell a miss from a match at position 0.
 	/// </summary>
-	public int GetIndex(string name)
+	public int IndexOf(string name)
 	{
 		foreach (var v in entries)
 		{
@@ -388,128 +388,11 @@ internal sealed class FormatSpec
 	}
 }
 
-internal static class EmbeddedResourceReader
-{
-	public static byte[] ReadEmbeddedResource()
-	{
-		// The resource is found by a case-insensitive suffix match on its name, and the first
-		// match wins. If no name matches, an InvalidOperationException is thrown before any stream
-		// is opened.
-		string resourceName = ResourceNameProvider.jwe(typeof(EmbeddedResourceReader).Assembly)
-		.FirstOrDefault(name => name.EndsWith(StringTable.lha(873972455), StringComparison.InvariantCultureIgnoreCase));
-
-		if (resourceName == null)
-		{
-			throw new InvalidOperationException(StringTable.lha(873972442));
-		}
-
-		using (Stream manifestResourceStream = typeof(ResourceHost).Assembly.GetManifestResourceStream(resourceName))
-		{
-			using (MemoryStream memoryStream = new MemoryStream())
-			{
-				// When no stream is returned, nothing is copied and an empty array is returned
-				// instead of an exception.
-				manifestResourceStream?.CopyTo(memoryStream);
-				return memoryStream.ToArray();
-			}
-		}
-	}
-}
 
 internal static partial class SequenceFactory
 {
 }
 
-internal static class PayloadWriter
-{
-	/// <summary>
-	/// One encoder instance is shared by every call to SerializeCharMap.
-	/// </summary>
-	private static readonly BinaryEncoder encoder = new BinaryEncoder();
-
-	/// <summary>
-	/// Writes a fixed header, then one entry per charMap pair, then a fixed trailer. The order of
-	/// calls is the layout of the output, so reordering them changes the bytes produced. An empty
-	/// map still produces the header and trailer with a count of zero.
-	/// </summary>
-	public static IReadOnlyList<byte> SerializeCharMap(IReadOnlyDictionary<char, byte> charMap)
-	{
-		using (var memStream = new MemoryStream())
-		{
-			encoder.__nbe7971179e183db403eab336(InternedString.nab, memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nmb, memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873972575), true);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873584), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abha(memStream, new decimal(12));
-			StreamEncoder.abgy(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873503), true);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873584), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873972658), false);
-			StreamEncoder.abgz(memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nae, memStream);
-			var dataDef = new PropertyMap(
-				new Dictionary<InternedString, Expression2>
-				{
-					{InternedString.nmt, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.cad)},
-					{InternedString.nks, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.cad)},
-					{InternedString.nov, new NumericObject(decimal.Zero)}
-				});
-
-			encoder.__nbe7971179e183db403eab336(dataDef, memStream);
-			StreamEncoder.abgy(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873482), false);
-			StreamEncoder.abgz(memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nak, memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nru(StringTable.lha(873972648)), memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873482), false);
-			StreamEncoder.abgz(memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nal, memStream);
-			StreamEncoder.abhb(memStream, new decimal(2), StringTable.lha(873873482));
-			StreamEncoder.abhb(memStream, decimal.One, StringTable.lha(873969770));
-			// These two bounds declare the code range 00 to FF, which matches the byte values
-			// charMap can hold.
-			encoder.__nbe7971179e183db403eab336(new Bound(new[] { '0', '0' }), memStream);
-			encoder.__nbe7971179e183db403eab336(new Bound(new[] { 'F', 'F' }), memStream);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873969092), false);
-			StreamEncoder.abgz(memStream);
-			// The count written here must equal the number of code/character pairs the loop below
-			// emits.
-			StreamEncoder.abhb(memStream, charMap.Count, StringTable.lha(873969728));
-			// Pairs are written in the dictionary's enumeration order, and every pair ends with
-			// its own abgz call.
-			foreach (var entry in charMap)
-			{
-				var character = entry.Key;
-				// The char is split into two bytes and written high byte first. For example,
-				// 0x0141 gives high 0x01 and low 0x41.
-				var low = (byte)character;
-				var high = (byte)(character >> 8);
-				// Each code is a single byte, so it always falls inside the 00 to FF range written
-				// above.
-				var codeHex = ByteConverter.uxz(new[] {entry.Value});
-				var charHex = ByteConverter.uxz(new[] {high, low});
-				encoder.__nbe7971179e183db403eab336(new Bound(codeHex.ToCharArray()), memStream);
-				encoder.__nbe7971179e183db403eab336(new Bound(charHex.ToCharArray()), memStream);
-				StreamEncoder.abgz(memStream);
-			}
-
-			StreamEncoder.abgw(memStream, StringTable.lha(873967842), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873967826), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873972609), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873874742), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873874742), false);
-			StreamEncoder.abgz(memStream);
-			return memStream.ToArray();
-		}
-	}
-}
 
 internal sealed class ThreadNative
 {
