@@ -55,12 +55,6 @@ internal struct SampledRange
 	public int Count;
 }
 
-internal struct WeightedValue
-{
-	internal double Weight;
-	internal int Order;
-}
-
 internal struct IntPoint
 {
 	public int Column;
