@@ -169,7 +169,7 @@ internal class Entity2
     {
         if (hasCopies)
         {
-            Entity2 nodeColorLayer = new ColorEntity(Color, suffix);
+            Entity2 nodeColorLayer = new ColorElement(Color, suffix);
             nodeColorLayer.AssignNumber(ref nodeIndex);
             children.Add(nodeColorLayer);
         }

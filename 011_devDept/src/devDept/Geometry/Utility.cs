@@ -417,5 +417,13 @@ namespace devDept.Geometry
 				return 1;
 			return MetersPerUnit[(int)from] / MetersPerUnit[(int)to];
 		}
+
+		/// <summary>Writes a real number for a numbered-record export line: invariant culture, shortest
+		/// round-trip form, with a decimal point whenever it has no exponent.</summary>
+		public static string WriteFloatNumber(double value)
+		{
+			string text = value.ToString("R", CultureInfo.InvariantCulture);
+			return text.IndexOfAny(new[] { '.', 'E' }) < 0 ? text + "." : text;
+		}
 	}
 }
