@@ -3,7 +3,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using devDept.Eyeshot.Converters;
+using devDept.Eyeshot.Control.Converters;
 
 #endregion
 

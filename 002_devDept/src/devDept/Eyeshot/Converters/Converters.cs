@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Converters;
+using devDept.Eyeshot.Control.Converters;
 using devDept.Geometry;
 using devDept.Graphics;
 
