@@ -783,7 +783,7 @@ namespace devDept.Eyeshot.Control
 					objectManipulator.Dispose();
 
 				objectManipulator = value;
-				objectManipulator.Owner = this;
+				objectManipulator.OwnerWorkspace = this;
 
 				objectManipulator.CheckAndFixDefaultLayerName(this);
 
