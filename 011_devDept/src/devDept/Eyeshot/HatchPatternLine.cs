@@ -49,7 +49,7 @@ namespace devDept.Eyeshot
 
             // The total pattern length is computed here once and reused by copies and
             // serialization rather than recomputed.
-            LineType.CheckPattern(pattern, true, out length);
+            LinePattern.CheckPattern(pattern, true, out length);
             Pattern = pattern;
         }
 
@@ -506,14 +506,14 @@ namespace devDept.Eyeshot
 
                 // Segments produced for the lead-in are discarded; this call only advances the
                 // pattern state up to P0.
-                LineType.GetPenDowns(remainingInvisible, 
+                LinePattern.GetPenDowns(remainingInvisible, 
                     this.Pattern, 
                     lineScale, 
                     out Segment3D[] _, 
                     ref ipen2,
                     ref parametersPos2);
 
-                LineType.GetPenDowns(line2DSegment, 
+                LinePattern.GetPenDowns(line2DSegment, 
                     this.Pattern, 
                     lineScale, 
                     out Segment3D[] orgLinesSegments,

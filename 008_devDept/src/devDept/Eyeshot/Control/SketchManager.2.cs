@@ -161,7 +161,7 @@ namespace devDept.Eyeshot.Control {
 			amll = design.CurrentBlock;
 			SetSketchEntity(sketchEntity);
 			amll.sketchEntity = sketchEntity;
-			constructionLineType = new LineType(Utility.GetUnusedLineTypeName(ResourceStrings.GetString(984984586), design.LineTypes, true), SketchEntity.constructionCurvesPattern, null);
+			constructionLineType = new LinePattern(Utility.GetUnusedLineTypeName(ResourceStrings.GetString(984984586), design.LineTypes, true), SketchEntity.constructionCurvesPattern, null);
 			if (!design.LineTypes.Contains(constructionLineType)) {
 				design.LineTypes.Add(constructionLineType);
 			}

@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Control
 	public sealed partial class SketchManager : ISketchManager
 	{
 		SketchEntity currentSketchEntity;
-		LineType constructionLineType;
+		LinePattern constructionLineType;
 		Viewport viewport;
 		readonly Design design;
 		SketchSerializer interactionState;
