@@ -45,7 +45,7 @@ namespace devDept.Eyeshot {
             if (a)
             {
                 AddRootBlock();
-                Environment?.aenj();
+                Environment?.ResetToRootBlock();
             }
         }
 
@@ -75,7 +75,7 @@ namespace devDept.Eyeshot {
                 foreach (Block item in this.Items)
                     item.Entities.AssignEnvironment(a);
 
-                Environment.aenj();
+                Environment.ResetToRootBlock();
             }
         }
 
