@@ -118,5 +118,21 @@ namespace devDept.Eyeshot
 		{
 			baseList.RemoveAt(index);
 		}
+
+		/// <summary>
+		/// When the layer named <paramref name="layerName"/> goes, the curves of a composite curve
+		/// that were on it move to the layer of the composite curve itself.
+		/// </summary>
+		internal static void SetLayerOfGroupEntities(string layerName, Entity entity)
+		{
+			if (!(entity is CompositeCurve composite))
+				return;
+
+			foreach (ICurve curve in composite.CurveList)
+			{
+				if (curve is Entity member && member.LayerName == layerName)
+					member.LayerName = composite.LayerName;
+			}
+		}
 	}
 }

@@ -142,6 +142,14 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Tells whether two item names are the same; names ignore case.
+		/// </summary>
+		internal static bool AreEqualStrings(string a, string b)
+		{
+			return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
 		/// Tells whether any of <paramref name="entities"/> uses the item named <paramref name="name"/>.
 		/// </summary>
 		protected virtual bool AreEntitiesWith(string name, IList<Entity> entities)

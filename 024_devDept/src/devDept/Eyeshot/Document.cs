@@ -113,6 +113,11 @@ namespace devDept.Eyeshot
 		public attributeReferenceVisibilityType AttributeReferenceVisibilityMode { get; set; } = attributeReferenceVisibilityType.Normal;
 
 		/// <summary>
+		/// Gets the drawing context of the workspace the document is attached to; null while it is attached to none.
+		/// </summary>
+		internal devDept.Graphics.RenderContextBase RenderContext => workspace?.RenderContext;
+
+		/// <summary>
 		/// Attaches the document to <paramref name="workspace"/>, or detaches it when null.
 		/// </summary>
 		internal void SetWorkspace(IWorkspaceInternal workspace)
