@@ -4,7 +4,6 @@ namespace devDept.Eyeshot
 	using devDept.Geometry;
 	using devDept.Graphics;
 	using OpenGL;
-	using Shaders;
 	using System;
 	using System.Collections.Concurrent;
 	using System.ComponentModel;

@@ -484,7 +484,7 @@ namespace devDept.Eyeshot
             public DrawParams GfxParams;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal IsSmallParams afpe;
+            internal IsSmallParams isSmallParams;
 
             public CompileParams CompileParamsForAttributes;
 

@@ -1,9 +1,7 @@
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Heal;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using devDept.Graphics;
-using devDept.Graphics.Shaders;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

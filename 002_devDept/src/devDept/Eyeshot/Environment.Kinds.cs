@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using System.Drawing;
+using devDept.Geometry;
+using devDept.Graphics;
+using devDept.Eyeshot.Entities;
+
+namespace devDept.Eyeshot
+{
+    public abstract partial class Environment : EnvironmentBase
+    {
+        /// <summary>
+        /// What a selection or picking pass draws and reads back.
+        /// </summary>
+        internal enum SelectionPass
+        {
+            Entity,
+            Entities,
+            Edge,
+            Edges,
+            Face,
+            Faces,
+            Vertex,
+            Vertices,
+            Label,
+            Labels,
+            LabelSelection,
+            EntityPick,
+            SelectByWindow,
+            SelectVisibleByBox,
+            SelectVisibleByWindow,
+            SelectVisibleByLasso,
+            ManipulatorSelection,
+            GeometryIndex,
+            BoundingBoxesOnly
+        }
+
+        /// <summary>
+        /// Direction of a keyboard pan or rotation step.
+        /// </summary>
+        internal enum PanRotateDirection
+        {
+            None,
+            Left,
+            Right,
+            Up,
+            Down
+        }
+
+        /// <summary>
+        /// Direction of a keyboard zoom step.
+        /// </summary>
+        internal enum ZoomDirection
+        {
+            None,
+            In,
+            Out
+        }
+
+        /// <summary>
+        /// Display list of the scene with its two draw buffers.
+        /// </summary>
+        internal sealed class SceneDisplayList
+        {
+            internal sealed class DisplayBuffer
+            {
+            }
+        }
+
+        /// <summary>
+        /// Wire attributes that also carry the color the wires are drawn with (afmr).
+        /// </summary>
+        internal class GfxAttributesColorBase : GfxAttributesWire
+        {
+            #region Data
+
+            internal Color afmr;
+
+            #endregion
+
+            #region Constructors
+
+            public GfxAttributesColorBase()
+            {
+            }
+
+            protected GfxAttributesColorBase(GfxAttributesColorBase other)
+                : base(other)
+            {
+                afmr = other.afmr;
+            }
+
+            public GfxAttributesColorBase(Color color, Color defaultColor, LayerKeyedCollection layers)
+                : base(defaultColor, layers)
+            {
+                afmr = color;
+            }
+
+            #endregion
+
+            #region Methods
+
+            public override object Clone()
+            {
+                return new GfxAttributesColorBase(this);
+            }
+
+            #endregion
+        }
+
+        internal sealed class DrawEntitiesDirectionParams : DrawEntitiesParams
+        {
+            #region Constructors
+
+            public DrawEntitiesDirectionParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, GfxAttributes attributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatus, bool planarReflections)
+                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawDirectionParams(environment.Parents), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
+            {
+            }
+
+            #endregion
+        }
+
+        internal class DrawEntitiesWireframeParams : DrawEntitiesWireParams
+        {
+            #region Data
+
+            /// <summary>
+            /// Draws a transparent entity that is not drawn in the z-buffer-only pass.
+            /// </summary>
+            public DrawSceneState transparentForZBuffer;
+
+            #endregion
+
+            #region Constructors
+
+            public DrawEntitiesWireframeParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, GfxAttributesWire attributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatus, bool planarReflections)
+                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
+            {
+            }
+
+            #endregion
+        }
+    }
+}
