@@ -57,6 +57,14 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// How the points of a closed loop of curves are built.
+        /// </summary>
+        internal enum LoopOptions
+        {
+            LengthBased
+        }
+
+        /// <summary>
         /// Display list of the scene with its two draw buffers.
         /// </summary>
         internal sealed class SceneDisplayList

@@ -18,7 +18,6 @@ using widthMethodType = devDept.Eyeshot.Control.Labels.Label.widthMethodType;
 using System.Net;
 using devDept.Eyeshot.Entities;
 using devDept.Serialization;
-using devDept.Eyeshot.Translators.XML;
 using System.Runtime.Remoting.Messaging;
 using devDept.Geometry;
 using Point = System.Drawing.Point;

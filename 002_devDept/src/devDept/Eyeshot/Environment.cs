@@ -55,9 +55,9 @@ namespace devDept.Eyeshot {
         private Mouse3DSettings mouse3DSettings;
         internal Mouse3DDevice RenderState;
         internal bool IsRenderStateDirty;
-        private devDept.Eyeshot.Mouse3D.ButtonEventHandler mouse3DButtonDownHandler;
-        private devDept.Eyeshot.Mouse3D.ButtonEventHandler mouse3DButtonUpHandler;
-        private devDept.Eyeshot.Mouse3D.MoveEventHandler mouse3DMoveHandler;
+        private devDept.Eyeshot.Control.Mouse3D.ButtonEventHandler mouse3DButtonDownHandler;
+        private devDept.Eyeshot.Control.Mouse3D.ButtonEventHandler mouse3DButtonUpHandler;
+        private devDept.Eyeshot.Control.Mouse3D.MoveEventHandler mouse3DMoveHandler;
 
         /// <summary>
         /// A threading timer runs its callback on a thread-pool thread. Callbacks can overlap when
