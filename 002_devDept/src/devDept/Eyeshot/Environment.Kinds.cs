@@ -75,6 +75,18 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// The reference that stands in the scene for the block being edited in place
+        /// (CurrentBlockRefData.ParentSceneBlockReference).
+        /// </summary>
+        internal sealed class SceneBlockReference : BlockReference
+        {
+            public SceneBlockReference(double x, double y, double z, string blockName, double rotationInRadians)
+                : base(x, y, z, blockName, rotationInRadians)
+            {
+            }
+        }
+
+        /// <summary>
         /// Wire attributes that also carry the color the wires are drawn with (afmr).
         /// </summary>
         internal class GfxAttributesColorBase : GfxAttributesWire

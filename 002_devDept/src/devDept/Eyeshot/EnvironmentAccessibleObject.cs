@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace devDept.Eyeshot
 {
-    public class EnvironmentAccessibleObject : Control.ControlAccessibleObject, Accessibility.IAccessible
+    public class EnvironmentAccessibleObject : System.Windows.Forms.Control.ControlAccessibleObject, Accessibility.IAccessible
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private EnvironmentAccessibilityHelper accessibilityHelper;
