@@ -353,7 +353,7 @@ namespace devDept.Eyeshot {
 
         private bool suspendSelectionColor;
 
-        private Environment.SelectedItem currentSelectedItem;
+        private SelectedItem currentSelectedItem;
 
         protected ShortcutKeysSettings shortcutKeys;
 

@@ -57,7 +57,7 @@ namespace devDept.Geometry
 		{
 			foreach (Tuple<Stack<BlockReference>, Entity> current in b)
 			{
-				if (a.Item2 == current.Item2 && Environment.SelectedItemBase.afqu(a.Item1, current.Item1))
+				if (a.Item2 == current.Item2 && SelectedItemBase.afqu(a.Item1, current.Item1))
 				{
 					return true;
 				}
