@@ -1,5 +1,6 @@
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using static devDept.Eyeshot.Entities.Mesh;
 
 namespace devDept.Serialization
 {

@@ -194,7 +194,7 @@ namespace devDept.Eyeshot.Entities
 				for ( int i = 0; i < selInfoSubItems.SubItems.Length; i++ )
 				{
 					if ( selInfoSubItems.SubItems[ i ].IsFlagSet( data.SelectionStatus ) )
-						data.RenderContext.Draw( faces[ i ].adim );
+						data.RenderContext.Draw( faces[ i ].graphicsData );
 				}
 
 				data.RenderContext.PopShader();
@@ -212,14 +212,14 @@ namespace devDept.Eyeshot.Entities
 		/// <param name="faceData">Face data.</param>
 		public void CompileSelectedFace( RenderContextBase renderContext, FaceElement faceData )
 		{
-			if ( faceData.adim == null )
+			if ( faceData.graphicsData == null )
 			{
-				faceData.adim = renderContext.CreateEntityGraphicsData( faceData );
+				faceData.graphicsData = renderContext.CreateEntityGraphicsData( faceData );
 			}
 
 			// Graphics data is created once per face and reused; later calls only recompile it
 			// with the current triangles.
-			renderContext.Compile( faceData.adim, DrawFace, faceData.Triangles );
+			renderContext.Compile( faceData.graphicsData, DrawFace, faceData.Triangles );
 		}
 
 		public void DrawFace( RenderContextBase renderContext, object data )

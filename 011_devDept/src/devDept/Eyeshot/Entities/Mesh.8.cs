@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using devDept.Graphics;
-using devDept.Eyeshot.Entities.Interfaces;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -139,10 +138,10 @@ namespace devDept.Eyeshot.Entities
             /// </summary>
             public List<int> Triangles
             {
-                get { return adil; }
+                get { return faceTriangles; }
                 // Stores the given list itself, not a copy, so later changes made by the caller
                 // show through Triangles. Null is accepted without a check.
-                set { adil = value; }
+                set { faceTriangles = value; }
             }
 
             /// <summary>
@@ -150,9 +149,9 @@ namespace devDept.Eyeshot.Entities
             /// </summary>
             public void Dispose()
             {
-                // The null-conditional call lets a face element be disposed when adim was never
-                // assigned. Only adim is released; the Triangles list is not cleared.
-                adim?.Dispose();
+                // The null-conditional call lets a face element be disposed when graphicsData was never
+                // assigned. Only graphicsData is released; the Triangles list is not cleared.
+                graphicsData?.Dispose();
             }
         }
     }
