@@ -378,10 +378,10 @@ namespace devDept.Eyeshot
 					// selection mode, in case it was left in face mode.
 					case selectionFilterType.Entity: //entity selection
 						foreach (var item in removedItems)
-							if (item.Item is ISelectionMode si)
+							if (item.Item is ISelectableSubItems si)
 								si.SelectionMode = selectionFilterType.Entity;
 						foreach (var item in addedItems)
-							if (item.Item is ISelectionMode si)
+							if (item.Item is ISelectableSubItems si)
 								si.SelectionMode = selectionFilterType.Entity;
 						break;
 					case selectionFilterType.Face: //face selection

@@ -101,10 +101,10 @@ namespace devDept.Eyeshot
 
         internal static bool TryFindSelectionInfoItem(Stack<BlockReference> parents, Entity ent, out SelectionInfoItem selectionInfoEnt)
         {
-            return TryFindSelectionInfoItem(parents, ent, ent.GetSelectionInfoItems(), out selectionInfoEnt);
+            return TryFindItemIn(parents, ent, ent.GetSelectionInfoItems(), out selectionInfoEnt);
         }
 
-        internal static bool TryFindSelectionInfoItem<T>(Stack<BlockReference> parents, Entity ent, List<T> selectionItemsInstances, out T selectionInfoEnt) where T : SelectionInfoItemBase, new()
+        internal static bool TryFindItemIn<T>(Stack<BlockReference> parents, Entity ent, List<T> selectionItemsInstances, out T selectionInfoEnt) where T : SelectionInfoItemBase, new()
         {
             selectionInfoEnt = null;
 
@@ -150,7 +150,7 @@ namespace devDept.Eyeshot
         public SelectionInfoItemBase(Stack<BlockReference> parents, ISelectableItem item) : base(parents, item)
         { }
 
-        internal static T GetOrAddInstance<T>(Stack<BlockReference> parents, ISelectableItem item, T emptyParentsPossibleInstance, List<T> selectionItemsInstances, int nSubItems, object[][] subItemsArray) where T : SelectionInfoItemBase, new()
+        internal static T FindInstanceOrCreate<T>(Stack<BlockReference> parents, ISelectableItem item, T emptyParentsPossibleInstance, List<T> selectionItemsInstances, int nSubItems, object[][] subItemsArray = null) where T : SelectionInfoItemBase, new()
         {
             // With no parents and a ready instance, that instance is returned and the list is
             // neither searched nor changed. With no parents and a null instance, the call
@@ -222,6 +222,21 @@ namespace devDept.Eyeshot
 
             return null;
         }
+
+        /// <summary>
+        /// Tells whether the sub-item at index of the item, as placed by parents, is selected (any flag).
+        /// Asking creates the item's record, sized to the current sub-item count, when it has none yet.
+        /// </summary>
+        internal static bool IsSubItemSelected<T>(ISelectableItem item, IList<T> subItems, List<SelectionInfoSubItems> selectionInfo, int index, Stack<BlockReference> parents) where T : class
+        {
+            if (subItems == null)
+                return false;
+
+            if (index < 0 || index >= subItems.Count)
+                throw new ArgumentOutOfRangeException(nameof(index));
+
+            return FindInstanceOrCreate(parents, item, null, selectionInfo, subItems.Count).SubItems[index].IsSelected();
+        }
     }
 
     public class SelectionInfoSubItems : SelectionInfoItemBase
@@ -237,7 +252,7 @@ namespace devDept.Eyeshot
         public void InitSubItems(int nSubItems)
         {
             // With zero or negative counts, SubItems is left as it was, which is null on a new
-            // instance. HasAnySelected treats null as nothing selected.
+            // instance. IsAnySelected treats null as nothing selected.
             if (nSubItems > 0)
                 SubItems = new SelectionInfo[nSubItems];
         }
@@ -261,21 +276,44 @@ namespace devDept.Eyeshot
             return name;
         }
 
-        internal static bool HasAnySelected<T>(List<T> items) where T : SelectionInfoSubItems
+        /// <summary>
+        /// Selects or unselects (permanently) the sub-item at index of the owner, as placed by parents. While any
+        /// of its sub-items stays selected the owner is in the filter's selection mode; when none is left, a mode
+        /// that belongs to this filter goes back to Entity.
+        /// </summary>
+        internal static void SetSubItemSelected<T>(selectionFilterType filter, int index, bool select, ISelectableSubItems owner, IList<T> subItems, List<SelectionInfoSubItems> selectionInfo, Stack<BlockReference> parents) where T : class
+        {
+            if (subItems == null)
+                throw new EyeshotException(GetFilterLabel<T>(filter));
+
+            if (index < 0 || index >= subItems.Count)
+                throw new ArgumentOutOfRangeException(nameof(index), GetFilterLabel<T>(filter));
+
+            SelectionInfoSubItems info = FindInstanceOrCreate(parents, (ISelectableItem)owner, null, selectionInfo, subItems.Count);
+
+            info.SubItems[index].SetSelected(select);
+
+            if (IsAnySelected(info.SubItems))
+                owner.SelectionMode = filter;
+            else if (owner.SelectionMode == filter)
+                owner.SelectionMode = selectionFilterType.Entity;
+        }
+
+        internal static bool IsAnySelected<T>(List<T> items) where T : SelectionInfoSubItems
         {
             if (items == null)
                 return false;
 
             foreach (T item in items)
             {
-                if (item.SubItems != null && HasAnySelected(item.SubItems))
+                if (item.SubItems != null && IsAnySelected(item.SubItems))
                     return true;
             }
 
             return false;
         }
 
-        internal static bool HasAnySelected(SelectionInfo[] this_)
+        internal static bool IsAnySelected(SelectionInfo[] this_)
         {
             if (this_ == null)
                 return false;
@@ -291,7 +329,7 @@ namespace devDept.Eyeshot
             return false;
         }
 
-        internal static bool HasAnySelected(SelectionInfo[] this_, selectionStatusType flag)
+        internal static bool IsAnySelected(SelectionInfo[] this_, selectionStatusType flag)
         {
             if (this_ == null)
                 return false;
@@ -305,7 +343,7 @@ namespace devDept.Eyeshot
             return false;
         }
 
-        internal static void ResetSelection(selectionStatusType selectionStatus, ISelectionMode this_, List<SelectionInfoSubItems> selectionInfoSubItems)
+        internal static void ResetSelection(selectionStatusType selectionStatus, ISelectableSubItems this_, List<SelectionInfoSubItems> selectionInfoSubItems)
         {
             // A Temporary reset only drops the highlight flag and keeps the containers, so
             // permanent selections survive. Any other status clears the whole list, permanent
