@@ -116,8 +116,8 @@ namespace devDept.Eyeshot
 
             // A GroupMarker is looked up through its Target, so the marker finds the entry
             // stored for the entity it stands for.
-            if (ent is GroupMarker)
-                newInstanceToFind.Init(parents, ((GroupMarker)ent).Target);
+            if (ent is Environment.GroupMarker)
+                newInstanceToFind.Init(parents, ((Environment.GroupMarker)ent).Target);
             else
                 newInstanceToFind.Init(parents, ent);
 
