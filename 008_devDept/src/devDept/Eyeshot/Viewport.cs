@@ -30,6 +30,11 @@ namespace devDept.Eyeshot
         public Camera Camera { get; set; }
 
         /// <summary>
+        /// Gets the workspace this viewport belongs to.
+        /// </summary>
+        public Workspace ParentWorkspace { get; internal set; }
+
+        /// <summary>
         /// Gets or sets the top left corner of the viewport in the control.
         /// </summary>
         public Point Location { get; set; }
