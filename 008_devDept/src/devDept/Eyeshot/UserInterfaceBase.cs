@@ -8,7 +8,7 @@ namespace devDept.Eyeshot
     /// Base of the items drawn over a viewport (legends and the like): it knows its parent viewport,
     /// reports property changes and takes a snapshot of itself from the workspace's render context.
     /// </summary>
-    public abstract class UserInterfaceBase : DependencyObject, IUserInterfaceElement
+    public abstract class UserInterfaceBase : FrameworkElement, IUserInterfaceElement
     {
         /// <summary>
         /// Gets or sets the viewport this item was last drawn in.
@@ -34,16 +34,12 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// Occurs when a property of this item changes; the property is null when the whole item changed.
-        /// </summary>
-        public event DependencyPropertyChangedEventHandler PropertyChanged;
-
-        /// <summary>
-        /// Called after the update of any property, so the owner can redraw.
+        /// Called after the update of any property (null when the whole item changed): the workspace of the
+        /// parent viewport is asked to repaint.
         /// </summary>
         protected virtual void RaisePropertyChangedEvent(object source, DependencyProperty property)
         {
-            PropertyChanged?.Invoke(source, new DependencyPropertyChangedEventArgs(property, null, null));
+            ParentViewport?.ParentWorkspace?.Invalidate();
         }
 
         /// <summary>

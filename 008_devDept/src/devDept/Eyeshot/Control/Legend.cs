@@ -1707,13 +1707,13 @@ namespace devDept.Eyeshot.Control
                 if (!Lighting)
                 {
                     control.RenderContext.SetColorWireframe(t);
-                    control.RenderContext.DrawLineStrip(
+                    control.RenderContext.DrawLineStrip(new[] {
                         new Point2D(x + ItemSize.Width * 1.333f, y2),
                         new Point2D(x, y2),
                         new Point2D(x, y2 + h),
-                        new Point2D(x + ItemSize.Width * 1.333f, y2 + h));
+                        new Point2D(x + ItemSize.Width * 1.333f, y2 + h)});
 
-                    control.RenderContext.DrawLine(x + ItemSize.Width, y2, 0, x + ItemSize.Width, y2 + h, 0);
+                    control.RenderContext.DrawLine(new Point2D(x + ItemSize.Width, y2), new Point2D(x + ItemSize.Width, y2 + h));
                 }
             }
             else
@@ -1986,7 +1986,7 @@ namespace devDept.Eyeshot.Control
             {
                 var renderContext = viewport.ParentWorkspace.RenderContext;
                 renderContext.ClearColor(backgroundColor);
-                renderContext.ClearDepthStencil();
+                renderContext.ClearDepthStencil(true, true);
                 size = boundsInViewport.Size; // changes the desired size to force recalculation of textures to fit the buffer
             }
 
