@@ -82,6 +82,12 @@ namespace devDept.Eyeshot
             return IsDark ? Color.White : Color.Black;
         }
 
+        /// <summary>The opposite of <see cref="GetContrastColor"/>: white on a light background, black on a dark one.</summary>
+        public Color GetContrastColorInverted()
+        {
+            return IsDark ? Color.Black : Color.White;
+        }
+
         /// <summary>
         /// Scale that makes the image cover a viewport of the given size, keeping its aspect; gives
         /// the image size it is scaled from.
