@@ -109,6 +109,14 @@ namespace devDept.Eyeshot.Control
         }
 
         /// <summary>
+        /// Gets the default font of Windows Forms controls, the one items drawn over a viewport start with.
+        /// </summary>
+        internal static System.Drawing.Font GetDefaultFont()
+        {
+            return DefaultFont;
+        }
+
+        /// <summary>
         /// Tells the control its handle; the base does nothing with it.
         /// </summary>
         internal virtual void LogControlHandle(nint handle)
