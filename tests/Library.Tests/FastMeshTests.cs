@@ -19,6 +19,13 @@ namespace Library.Tests
 			Assert.Equal(9, a.PointArray.Length);
 			Assert.Equal(6, merged.BoxMax.X, 6);
 			Assert.Equal(5, merged.BoxMax.Z, 6);
+
+			// A move shifts the points and the box but leaves the normals.
+			a.Translate(0, 0, 2);
+			Assert.Equal(2, a.GetPoints()[1].Z, 6);
+			Assert.Equal(2, a.BoxMin.Z, 6);
+			Assert.Equal(1, a.NormalArray[2], 6);
+			Assert.Equal(2, a.GetTriangles()[0].V3);
 		}
 
 		[Fact]

@@ -180,6 +180,56 @@ namespace devDept.Eyeshot.Entities
             }
         }
 
+        /// <summary>The points as Point3D, one per x, y, z triple.</summary>
+        public Point3D[] GetPoints()
+        {
+            Point3D[] result = new Point3D[PointArray.Length / 3];
+            for (int i = 0; i < result.Length; i++)
+                result[i] = new Point3D(PointArray[3 * i], PointArray[3 * i + 1], PointArray[3 * i + 2]);
+            return result;
+        }
+
+        /// <summary>The triangles as IndexTriangle; an unindexed mesh gives one per three points.</summary>
+        public IndexTriangle[] GetTriangles()
+        {
+            int[] indices = TriangleArray ?? Sequence(PointArray.Length / 3);
+            IndexTriangle[] result = new IndexTriangle[indices.Length / 3];
+            for (int i = 0; i < result.Length; i++)
+                result[i] = new IndexTriangle(indices[3 * i], indices[3 * i + 1], indices[3 * i + 2]);
+            return result;
+        }
+
+        /// <summary>
+        /// Moves the points by the transformation and turns the normals by its linear part,
+        /// keeping them of unit length.
+        /// </summary>
+        public override void TransformBy(Transformation xform)
+        {
+            for (int i = 0; i + 2 < PointArray.Length; i += 3)
+                Apply(xform, PointArray, i, 1);
+
+            for (int i = 0; NormalArray != null && i + 2 < NormalArray.Length; i += 3)
+            {
+                Apply(xform, NormalArray, i, 0);
+                double length = Math.Sqrt(NormalArray[i] * NormalArray[i] + NormalArray[i + 1] * NormalArray[i + 1] + NormalArray[i + 2] * NormalArray[i + 2]);
+                if (length > 0)
+                {
+                    for (int k = 0; k < 3; k++)
+                        NormalArray[i + k] = (float)(NormalArray[i + k] / length);
+                }
+            }
+
+            base.TransformBy(xform);
+        }
+
+        // w is 1 for a point (translation applies) and 0 for a direction.
+        private static void Apply(Transformation xform, float[] array, int i, double w)
+        {
+            double x = array[i], y = array[i + 1], z = array[i + 2];
+            for (int r = 0; r < 3; r++)
+                array[i + r] = (float)(xform[r, 0] * x + xform[r, 1] * y + xform[r, 2] * z + xform[r, 3] * w);
+        }
+
         protected override bool ComputeBoundingBox(out Point3D min, out Point3D max)
         {
             min = max = null;
