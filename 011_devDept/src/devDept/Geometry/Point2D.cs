@@ -78,6 +78,12 @@ namespace devDept.Geometry
 			return Distance(this, other);
 		}
 
+		/// <summary>The closest point to this one on the infinite line through the segment.</summary>
+		public Point2D ProjectTo(Segment2D segment)
+		{
+			return segment.PointAt(segment.Project(this));
+		}
+
 		/// <summary>The point halfway between two points.</summary>
 		public static Point2D MidPoint(Point2D p1, Point2D p2)
 		{
