@@ -156,12 +156,6 @@ namespace devDept.Eyeshot.Entities
             return _vertices != null && UtilityEx.AllVerticesInScreenPolygon(data, _vertices, _vertices.Length);
         }
 
-        /// <summary>Whether the entity, reached through the given block references, is selected; the base looks at the entity as a whole.</summary>
-        internal virtual bool IsSelected(Stack<BlockReference> parents, selectionStatusType status)
-        {
-            return Selected;
-        }
-
         /// <summary>Clears the selection of the faces; the base has no faces.</summary>
         internal virtual void ClearSelectionFaces(selectionStatusType status)
         {

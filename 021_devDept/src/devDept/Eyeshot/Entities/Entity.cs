@@ -13,7 +13,7 @@ namespace devDept.Eyeshot.Entities
     /// visibility, selection and user data) and the axis-aligned bounding box of the geometry.
     /// </summary>
     [Serializable]
-    public abstract partial class Entity : ICloneable, ISerializable, IDisposable
+    public abstract partial class Entity : ICloneable, ISerializable, IDisposable, ISelectableItem
     {
         /// <summary>
         /// The points that describe the entity; derived classes fill and read them directly.
@@ -235,6 +235,47 @@ namespace devDept.Eyeshot.Entities
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Tells if the entity is selected where it is reached through the given block references.
+        /// </summary>
+        [Obsolete("use GetSelection(parents) instead.")]
+        public bool IsSelected(Stack<BlockReference> parents = null)
+        {
+            return GetSelection(parents);
+        }
+
+        /// <summary>
+        /// Tells if the entity is selected where it is reached through the given block references.
+        /// </summary>
+        public bool GetSelection(Stack<BlockReference> parents = null)
+        {
+            return IsSelected(parents, selectionStatusType.Permanent);
+        }
+
+        /// <summary>
+        /// Whether the entity, reached through the given block references, is selected; the base looks at the entity as a whole.
+        /// </summary>
+        internal virtual bool IsSelected(Stack<BlockReference> parents, selectionStatusType status)
+        {
+            return Selected;
+        }
+
+        /// <summary>
+        /// Tells if the entity is selected in any of its instances; the base has one selection for all.
+        /// </summary>
+        public virtual bool IsAnyInstanceSelected()
+        {
+            return Selected;
+        }
+
+        /// <summary>
+        /// Clears the selection of the entity in all of its instances.
+        /// </summary>
+        public virtual void ClearSelectionForAllInstances()
+        {
+            Selected = false;
         }
 
         /// <summary>
