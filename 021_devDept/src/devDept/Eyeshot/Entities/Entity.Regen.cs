@@ -52,12 +52,6 @@ namespace devDept.Eyeshot.Entities
             return Dump();
         }
 
-        /// <summary>The serialization surrogate of the entity; null for an entity without one.</summary>
-        public virtual EntitySurrogate ConvertToSurrogate()
-        {
-            return null;
-        }
-
         /// <summary>Applies a transformation to the entity geometry.</summary>
         private protected virtual void ApplyTransformInternal(Transformation xform, bool UsingCustomHatch)
         {
