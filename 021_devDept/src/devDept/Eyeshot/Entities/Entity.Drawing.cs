@@ -40,6 +40,51 @@ namespace devDept.Eyeshot.Entities
             data.RenderContext.Draw(drawData);
         }
 
+        /// <summary>Draws the entity in its picking colour.</summary>
+        protected internal virtual void DrawForSelection(DrawForSelectionParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the entity in its picking colour in wireframe display mode.</summary>
+        protected internal virtual void DrawForSelectionWireframe(DrawForSelectionParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the faces in their picking colours; the base has no faces.</summary>
+        protected internal virtual void DrawForSelectionFaces(DrawForSelectionParams data)
+        {
+        }
+
+        /// <summary>Draws the edges in their picking colours; the base has no edges.</summary>
+        protected internal virtual void DrawForSelectionEdges(DrawForSelectionParams data)
+        {
+        }
+
+        /// <summary>Draws the vertices in their picking colours; the base picks no vertices.</summary>
+        protected internal virtual void DrawForSelectionVertices(DrawForSelectionParams data)
+        {
+        }
+
+        /// <summary>The silhouette data for the hidden lines view; null for an entity without any.</summary>
+        internal virtual SilhoWireData PreProcessSilhouettes(PreProcessSilhouettesParams data)
+        {
+            return null;
+        }
+
+        /// <summary>The silhouette data of the entity's exact geometry; null in the base.</summary>
+        internal virtual SilhoWireData GetSilhouetteData(PreProcessSilhouettesParams data)
+        {
+            return null;
+        }
+
+        /// <summary>The silhouette data of the entity's tessellation; null in the base.</summary>
+        internal virtual SilhoWireData GetMeshSilhouette(PreProcessSilhouettesParams data)
+        {
+            return null;
+        }
+
         /// <summary>Draws the entity when selected.</summary>
         protected internal virtual void DrawSelected(DrawParams data)
         {

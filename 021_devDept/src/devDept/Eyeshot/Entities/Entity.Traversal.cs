@@ -156,6 +156,12 @@ namespace devDept.Eyeshot.Entities
             return _vertices != null && UtilityEx.AllVerticesInScreenPolygon(data, _vertices, _vertices.Length);
         }
 
+        /// <summary>Looks for the vertex closest to the picked point in the given shell; the base has none.</summary>
+        internal virtual bool FindClosestVertex(FindClosestVertexParams data, int shellIndex)
+        {
+            return false;
+        }
+
         /// <summary>Clears the selection of the faces; the base has no faces.</summary>
         internal virtual void ClearSelectionFaces(selectionStatusType status)
         {
