@@ -45,6 +45,21 @@ namespace Library.Tests
 #pragma warning restore CS0618
 
 		[Fact]
+		public void SelectionAskedThroughISelectableItemFollowsTheEntity()
+		{
+			devDept.Eyeshot.ISelectableItem item = new Line(0, 0, 4, 0);
+			Assert.False(item.GetSelection());
+
+			item.Selected = true;
+			Assert.True(item.GetSelection(new System.Collections.Generic.Stack<BlockReference>()));
+			Assert.True(item.IsAnyInstanceSelected());
+
+			item.ClearSelectionForAllInstances();
+			Assert.False(item.GetSelection());
+			Assert.False(item.IsAnyInstanceSelected());
+		}
+
+		[Fact]
 		public void CurvesChainAndTrimThroughTheirDomains()
 		{
 			// A slot outline: two segments joined by two half circles, given out of order and
