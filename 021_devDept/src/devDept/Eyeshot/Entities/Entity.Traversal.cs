@@ -156,10 +156,10 @@ namespace devDept.Eyeshot.Entities
             return _vertices != null && UtilityEx.AllVerticesInScreenPolygon(data, _vertices, _vertices.Length);
         }
 
-        /// <summary>Whether the entity, reached through the given block references, is selected; the base looks at the entity as a whole.</summary>
-        internal virtual bool IsSelected(Stack<BlockReference> parents, selectionStatusType status)
+        /// <summary>Looks for the vertex closest to the picked point in the given shell; the base has none.</summary>
+        internal virtual bool FindClosestVertex(FindClosestVertexParams data, int shellIndex)
         {
-            return Selected;
+            return false;
         }
 
         /// <summary>Clears the selection of the faces; the base has no faces.</summary>
