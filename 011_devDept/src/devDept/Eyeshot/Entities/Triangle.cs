@@ -42,6 +42,31 @@ namespace devDept.Eyeshot.Entities
             UpdateBoundingBox();
         }
 
+        /// <summary>
+        /// Signed area of the triangle (x1, y1) (x2, y2) (x3, y3): positive when the corners run
+        /// counterclockwise, negative when clockwise, zero when they are aligned.
+        /// </summary>
+        public static double Area2D(double x1, double y1, double x2, double y2, double x3, double y3)
+        {
+            return 0.5 * ((x2 - x1) * (y3 - y1) - (x3 - x1) * (y2 - y1));
+        }
+
+        /// <summary>
+        /// Shape quality of the triangle p1 p2 p3: 4 sqrt(3) area over the sum of the squared edge
+        /// lengths, 1 for an equilateral triangle and 0 for a degenerate one.
+        /// </summary>
+        public static double Quality(Point3D p1, Point3D p2, Point3D p3)
+        {
+            Vector3D a = new Vector3D(p1, p2);
+            Vector3D b = new Vector3D(p1, p3);
+            Vector3D c = new Vector3D(p2, p3);
+            Vector3D n = Vector3D.Cross(a, b);
+            double twiceArea = System.Math.Sqrt(n.X * n.X + n.Y * n.Y + n.Z * n.Z);
+            double sum = a.X * a.X + a.Y * a.Y + a.Z * a.Z + b.X * b.X + b.Y * b.Y + b.Z * b.Z + c.X * c.X + c.Y * c.Y + c.Z * c.Z;
+
+            return sum == 0 ? 0 : 2 * System.Math.Sqrt(3) * twiceArea / sum;
+        }
+
         public override object Clone()
         {
             return new Triangle(this);
