@@ -290,51 +290,14 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// Inverts a 4x4 matrix by Gauss-Jordan elimination with partial pivoting.
+        /// Inverts a column-major 4x4 matrix through Transformation (read in row order it is the
+        /// transpose, whose inverse read back in row order is the column-major inverse).
         /// </summary>
         private static double[] Invert(double[] m)
         {
-            double[,] a = new double[4, 8];
-            for (int r = 0; r < 4; r++)
-            {
-                for (int c = 0; c < 4; c++)
-                    a[r, c] = m[c * 4 + r];
-                a[r, 4 + r] = 1;
-            }
-
-            for (int col = 0; col < 4; col++)
-            {
-                int pivot = col;
-                for (int r = col + 1; r < 4; r++)
-                    if (Math.Abs(a[r, col]) > Math.Abs(a[pivot, col]))
-                        pivot = r;
-
-                for (int c = 0; c < 8; c++)
-                {
-                    double tmp = a[col, c];
-                    a[col, c] = a[pivot, c];
-                    a[pivot, c] = tmp;
-                }
-
-                double d = a[col, col];
-                for (int c = 0; c < 8; c++)
-                    a[col, c] /= d;
-
-                for (int r = 0; r < 4; r++)
-                {
-                    if (r == col)
-                        continue;
-                    double f = a[r, col];
-                    for (int c = 0; c < 8; c++)
-                        a[r, c] -= f * a[col, c];
-                }
-            }
-
-            double[] result = new double[16];
-            for (int r = 0; r < 4; r++)
-                for (int c = 0; c < 4; c++)
-                    result[c * 4 + r] = a[r, 4 + c];
-            return result;
+            Transformation t = new Transformation(m);
+            t.Invert();
+            return t.ToArray();
         }
 
         /// <summary>
