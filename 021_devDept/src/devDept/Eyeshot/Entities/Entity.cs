@@ -346,27 +346,13 @@ namespace devDept.Eyeshot.Entities
             if (points == null)
                 return false;
 
-            foreach (Point3D p in points)
-            {
-                if (p == null)
-                    continue;
+            Utility.ComputeBoundingBox(points, out Point3D lo, out Point3D hi);
+            if (lo.X > hi.X)
+                return false;
 
-                if (min == null)
-                {
-                    min = new Point3D(p.X, p.Y, p.Z);
-                    max = new Point3D(p.X, p.Y, p.Z);
-                    continue;
-                }
-
-                if (p.X < min.X) min.X = p.X;
-                if (p.Y < min.Y) min.Y = p.Y;
-                if (p.Z < min.Z) min.Z = p.Z;
-                if (p.X > max.X) max.X = p.X;
-                if (p.Y > max.Y) max.Y = p.Y;
-                if (p.Z > max.Z) max.Z = p.Z;
-            }
-
-            return min != null;
+            min = lo;
+            max = hi;
+            return true;
         }
 
         #endregion
