@@ -1147,7 +1147,7 @@ namespace devDept.Eyeshot.Entities
 		/// For internal use only.
 		/// </summary>
 		/// <param name="data"></param>
-		protected internal override void DrawForSelectionWireframe(DrawForSelectionParams data)
+		protected internal override void DrawForSelectionWireframe(GfxDrawForSelectionParams data)
 		{
 			data.RenderContext.Draw(graphicsData);
 		}
@@ -1156,7 +1156,7 @@ namespace devDept.Eyeshot.Entities
 		/// For internal use only.
 		/// </summary>
 		/// <param name="data"></param>
-		protected internal override void DrawForSelectionEdges(DrawForSelectionParams data)
+		protected internal override void DrawForSelectionEdges(GfxDrawForSelectionParams data)
 		{
 			for (int i = 0; i < Edges.Length; i++)
 			{
@@ -1169,7 +1169,7 @@ namespace devDept.Eyeshot.Entities
 			}
 		}
 
-		protected internal override void DrawForSelectionVertices(DrawForSelectionParams data)
+		protected internal override void DrawForSelectionVertices(GfxDrawForSelectionParams data)
 		{
 			for (int i = 0; i < Vertices.Length; i++)
 			{
@@ -1180,7 +1180,7 @@ namespace devDept.Eyeshot.Entities
 			}
 		}
 
-		protected internal override void DrawForSelectionFaces(DrawForSelectionParams data)
+		protected internal override void DrawForSelectionFaces(GfxDrawForSelectionParams data)
 		{
 			int sel = 0;
 

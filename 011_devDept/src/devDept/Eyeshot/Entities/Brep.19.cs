@@ -323,7 +323,7 @@ namespace devDept.Eyeshot.Entities
         #endregion
 
         #region Miscellaneous
-        protected internal override void DrawForSelection(DrawForSelectionParams data)
+        protected internal override void DrawForSelection(GfxDrawForSelectionParams data)
         {
             DrawAllGraphics(data);
         }

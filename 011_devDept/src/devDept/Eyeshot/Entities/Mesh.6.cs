@@ -370,7 +370,7 @@ namespace devDept.Eyeshot.Entities
 			}
 		}
 
-		protected internal override void DrawForSelectionFaces( DrawForSelectionParams data )
+		protected internal override void DrawForSelectionFaces(GfxDrawForSelectionParams data )
 		{
 			for ( int i = 0; i < Triangles.Length; i++ )
 			{
@@ -389,12 +389,12 @@ namespace devDept.Eyeshot.Entities
 			}
 		}
 
-		protected internal override void DrawForSelection( DrawForSelectionParams data )
+		protected internal override void DrawForSelection(GfxDrawForSelectionParams data )
 		{
 			DrawMeshData( data );
 		}
 
-		protected internal override void DrawForSelectionWireframe( DrawForSelectionParams data )
+		protected internal override void DrawForSelectionWireframe(GfxDrawForSelectionParams data )
 		{
 			if ( data.Isocurves )
 			{

@@ -41,29 +41,29 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>Draws the entity in its picking colour.</summary>
-        protected internal virtual void DrawForSelection(DrawForSelectionParams data)
+        protected internal virtual void DrawForSelection(GfxDrawForSelectionParams data)
         {
             Draw(data);
         }
 
         /// <summary>Draws the entity in its picking colour in wireframe display mode.</summary>
-        protected internal virtual void DrawForSelectionWireframe(DrawForSelectionParams data)
+        protected internal virtual void DrawForSelectionWireframe(GfxDrawForSelectionParams data)
         {
             Draw(data);
         }
 
         /// <summary>Draws the faces in their picking colours; the base has no faces.</summary>
-        protected internal virtual void DrawForSelectionFaces(DrawForSelectionParams data)
+        protected internal virtual void DrawForSelectionFaces(GfxDrawForSelectionParams data)
         {
         }
 
         /// <summary>Draws the edges in their picking colours; the base has no edges.</summary>
-        protected internal virtual void DrawForSelectionEdges(DrawForSelectionParams data)
+        protected internal virtual void DrawForSelectionEdges(GfxDrawForSelectionParams data)
         {
         }
 
         /// <summary>Draws the vertices in their picking colours; the base picks no vertices.</summary>
-        protected internal virtual void DrawForSelectionVertices(DrawForSelectionParams data)
+        protected internal virtual void DrawForSelectionVertices(GfxDrawForSelectionParams data)
         {
         }
 

@@ -11,6 +11,7 @@ using devDept.Geometry;
 using devDept.Graphics;
 using Attribute = devDept.Eyeshot.Entities.Attribute;
 using static devDept.Eyeshot.Environment;
+using ComputeEntitiesVisibilityParams = devDept.Eyeshot.Environment.ComputeEntitiesVisibilityParams<devDept.Eyeshot.Entities.Entity>;
 
 namespace devDept.Eyeshot.Control
 {

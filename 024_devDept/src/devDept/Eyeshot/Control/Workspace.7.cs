@@ -10,6 +10,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.Linq;
 using static devDept.Eyeshot.Environment;
+using ComputeEntitiesVisibilityParams = devDept.Eyeshot.Environment.ComputeEntitiesVisibilityParams<devDept.Eyeshot.Entities.Entity>;
 
 namespace devDept.Eyeshot.Control
 {
