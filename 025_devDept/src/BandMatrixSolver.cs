@@ -49,7 +49,7 @@ internal sealed class BandMatrixSolver
 		Rotation2x2Solver rotationSolver = new Rotation2x2Solver(evaluator, cdg);
 		avn avn = new avn(evaluator, cdg, rr, scaler);
 		bsz bsz = new bsz(evaluator, scratch, meshBuffer, rotationSolver, avn, air);
-		Pipeline pipeline = new Pipeline(comparer, errorSink);
+		MatrixVectorPipeline pipeline = new MatrixVectorPipeline(comparer, errorSink);
 		BandUpdater bandUpdater = new BandUpdater(errorSink);
 		BeamAssembler beamAssembler = new BeamAssembler(pipeline, bandUpdater, comparer);
 		xi xi = new xi(beamAssembler, avn, errorSink);

@@ -33,7 +33,7 @@ sealed class BlockSolverHost {
 		SequenceBuilder sequence = new SequenceBuilder();
 		ColumnCopier copier = new ColumnCopier();
 		FactorizationHelper factorization = new FactorizationHelper();
-		Pipeline pipeline = new Pipeline(comparer, errors);
+		MatrixVectorPipeline pipeline = new MatrixVectorPipeline(comparer, errors);
 		BandUpdater bandUpdater = new BandUpdater(errors);
 		BeamAssembler assembler = new BeamAssembler(pipeline, bandUpdater, comparer);
 		EdgeTable edges = new EdgeTable(settings);

@@ -32,7 +32,7 @@ internal sealed class Decomposer
 		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
 		TriangularKernel triangularKernel = new TriangularKernel(comparer, errorSink);
 		MatrixKernel kernel = new MatrixKernel(comparer, scratch, multiplier, triangularKernel);
-		Pipeline pipeline = new Pipeline(comparer, errorSink);
+		MatrixVectorPipeline pipeline = new MatrixVectorPipeline(comparer, errorSink);
 		VectorKernel vectorKernel = new VectorKernel(comparer, errorSink);
 		PanelFactorizer factorizer = new PanelFactorizer(pipeline, vectorKernel, comparer);
 		BandUpdater bandUpdater = new BandUpdater(errorSink);

@@ -710,7 +710,7 @@ internal sealed class ComputeServices
         ayw mergeStep = new ayw(scratch, mergeSolver, splineContext, vectorOps, errorSink);
         apa deflation = new apa(factorization, evaluator, rotations, scratch, copier, vectorOps, rankUpdater, arrayScaler, errorSink);
         ip secularStep = new ip(settings, reflector, scratch, secularSolver, errorSink);
-        Pipeline pipeline = new Pipeline(letterComparer, errorSink);
+        MatrixVectorPipeline pipeline = new MatrixVectorPipeline(letterComparer, errorSink);
         uo vectorUpdater = new uo(scratch, pipeline, rankUpdater, errorSink);
         bvp mergeDriver = new bvp(multiplier, deflation, secularStep, vectorUpdater, vectorOps, errorSink);
         api qlSolver = new api(evaluator);

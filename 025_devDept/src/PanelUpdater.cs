@@ -32,7 +32,7 @@ internal sealed class PanelUpdater
 		WorkspaceBuffer buffer = new WorkspaceBuffer();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		CharMatcher matcher = new CharMatcher();
-		Pipeline pipeline = new Pipeline(comparer, sink);
+		MatrixVectorPipeline pipeline = new MatrixVectorPipeline(comparer, sink);
 		BandUpdater bandUpdater = new BandUpdater(sink);
 		BeamAssembler assembler = new BeamAssembler(pipeline, bandUpdater, comparer);
 		EdgeTable edges = new EdgeTable(settings);

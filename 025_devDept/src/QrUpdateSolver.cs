@@ -5,14 +5,14 @@ using System;
 internal sealed class QrUpdateSolver
 {
     private MatrixMultiplier multiplier;
-    private Pipeline pipeline;
+    private MatrixVectorPipeline pipeline;
     private ReflectorGenerator reflector;
     private VectorSwapper swapper;
     private FactorizationHelper factorization;
     private Evaluator2 evaluator;
     private EuclideanNorm norm;
 
-    public QrUpdateSolver(MatrixMultiplier multiplier, Pipeline pipeline, ReflectorGenerator reflector, VectorSwapper swapper, FactorizationHelper factorization, Evaluator2 evaluator, EuclideanNorm norm)
+    public QrUpdateSolver(MatrixMultiplier multiplier, MatrixVectorPipeline pipeline, ReflectorGenerator reflector, VectorSwapper swapper, FactorizationHelper factorization, Evaluator2 evaluator, EuclideanNorm norm)
     {
         this.multiplier = multiplier;
         this.pipeline = pipeline;
@@ -38,7 +38,7 @@ internal sealed class QrUpdateSolver
         VectorSwapper vectorSwapper = new VectorSwapper();
         FactorizationHelper helper = new FactorizationHelper();
         MatrixMultiplier matrixMultiplier = new MatrixMultiplier(comparer, errors);
-        Pipeline vectorPipeline = new Pipeline(comparer, errors);
+        MatrixVectorPipeline vectorPipeline = new MatrixVectorPipeline(comparer, errors);
         EdgeTable edges = new EdgeTable(settings);
         SeriesSolver series = new SeriesSolver(settings);
         VertexTable vertices = new VertexTable(settings);

@@ -32,7 +32,7 @@ internal sealed class SpectralSolver
 		NormHelper norms = new NormHelper();
 		TreeBuilder builder = new TreeBuilder();
 		MatrixMultiplier matrixMultiplier = new MatrixMultiplier(comparer, sink);
-		Pipeline pipeline = new Pipeline(comparer, sink);
+		MatrixVectorPipeline pipeline = new MatrixVectorPipeline(comparer, sink);
 		ArrayCopier copier = new ArrayCopier(comparer);
 		EdgeTable edges = new EdgeTable(settings);
 		SeriesSolver series = new SeriesSolver(settings);

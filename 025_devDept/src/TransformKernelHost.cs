@@ -32,7 +32,7 @@ internal sealed class TransformKernelHost
 		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		errorSink = new ErrorSink();
 		SettingsStore store = new SettingsStore();
-		Pipeline pipeline;
+		MatrixVectorPipeline pipeline;
 		NormCalculator norm = new NormCalculator();
 		HypotCalculator hypot = new HypotCalculator();
 		ArrayScaler scaler = new ArrayScaler();
@@ -42,7 +42,7 @@ internal sealed class TransformKernelHost
 		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
 		TriangularKernel triangular = new TriangularKernel(comparer, errorSink);
 		BlockUpdater updater = new BlockUpdater(comparer, scratch, multiplier, triangular, errorSink);
-		pipeline = new Pipeline(comparer, errorSink);
+		pipeline = new MatrixVectorPipeline(comparer, errorSink);
 		TriangularMultiplier triangularMultiplier = new TriangularMultiplier(comparer, errorSink);
 		TriangularFactorBuilder builder = new TriangularFactorBuilder(pipeline, triangularMultiplier, errorSink, comparer);
 		EdgeTable edges = new EdgeTable(store);
