@@ -103,7 +103,7 @@ internal sealed class LevelEstimator
                 halton_ = halton;
             }
 
-            halton = context.Advance(halton, w);
+            halton = context.Add(halton, w);
         }
 
         if (halton >= 1)
@@ -116,7 +116,7 @@ internal sealed class LevelEstimator
         // first loop.
         for (; localExponent <= newFields; localExponent++)
         {
-            halton = context.Advance(halton * generatorIndex, 0);
+            halton = context.Add(halton * generatorIndex, 0);
         }
 
         result = halton;
