@@ -44,7 +44,7 @@ internal sealed class AbsoluteSumCalculator
 	        result = sum;
 	        return result;
 	    }
-	    remainder = MathUtil.Mod(count, 6);
+	    remainder = MathUtil.Modulo(count, 6);
 	    if (remainder != 0)
 	    {
 	        index = 1;

@@ -154,7 +154,7 @@ internal sealed class InterpolationSolver
 			// This copies a stride-0 source of the single zero in rhsBuffer[0], which clears all
 			// 16 matrix entries. rhsBuffer is filled with the real right-hand side only after
 			// this.
-			this.workspace.Copy(16, this.rhsBuffer, 0, 0, ref this.matrix, 0, 1);
+			this.workspace.CopyVector(16, this.rhsBuffer, 0, 0, ref this.matrix, 0, 1);
 			// The diagonal of the 4x4 Kronecker form pairs each left diagonal entry with each
 			// right diagonal entry.
 			this.matrix[5 + matrixBase] = left[1 + leftStride + leftBase] + signValue * right[1 + rightStride + rightBase];

@@ -21,7 +21,7 @@ internal sealed class MatrixColumnScaler
             {
                 // The leftover count modulo 5 is scaled first so the main loop can go five at a
                 // time; count 12 scales 2 items, then 10.
-                remainder = MathUtil.foe(count, 5);
+                remainder = MathUtil.Modulo(count, 5);
                 if (remainder != 0)
                 {
                     position = 1;

@@ -103,14 +103,14 @@ internal sealed class RotationSolver
                     cs = Math.Sqrt(1.0 + ratio * ratio);
                     sigma = absDot * cs;
                     sn = beta / absDot / cs;
-                    cs = MathUtil.fod(1.0, dot) / cs;
+                    cs = MathUtil.CopySign(1.0, dot) / cs;
                     return;
                 }
                 ratio = absDot / absBeta;
                 sn = Math.Sqrt(1.0 + ratio * ratio);
                 sigma = absBeta * sn;
                 cs = dot / absBeta / sn;
-                sn = MathUtil.fod(1.0, beta) / sn;
+                sn = MathUtil.CopySign(1.0, beta) / sn;
                 return;
             }
 
@@ -190,14 +190,14 @@ internal sealed class RotationSolver
                     sn = Math.Sqrt(1.0 + ratio * ratio);
                     sigma = absAlpha * (ratio / sn);
                     cs = -(beta / absDot) / sn;
-                    sn = MathUtil.fod(1.0, dot) / sn;
+                    sn = MathUtil.CopySign(1.0, dot) / sn;
                     return;
                 }
                 ratio = absDot / absBeta;
                 cs = Math.Sqrt(1.0 + ratio * ratio);
                 sigma = absAlpha / cs;
                 sn = dot / absBeta / cs;
-                cs = -MathUtil.fod(1.0, beta) / cs;
+                cs = -MathUtil.CopySign(1.0, beta) / cs;
                 return;
             }
 

@@ -42,6 +42,11 @@ internal static class StringResources
         return Resolve(id, true);
     }
 
+    internal static string Resolve(int id)
+    {
+        return GetString(id);
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static string Resolve(int id, bool cacheResult)
     {

@@ -39,7 +39,7 @@ internal sealed class VectorSwapper
 
 		// The count modulo 3 is swapped first, so that the unrolled loop below always has full
 		// groups of three.
-		int remainder = MathUtil.foe(count, 3);
+		int remainder = MathUtil.Modulo(count, 3);
 		if (remainder != 0)
 		{
 			for (int i = 1; i <= remainder; i++)
