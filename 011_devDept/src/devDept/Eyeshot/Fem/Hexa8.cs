@@ -12,6 +12,9 @@ namespace devDept.Eyeshot.Fem
 	public class Hexa8 : Element3D
 	{
 
+		public Hexa8(int n1, int n2, int n3, int n4, int n5, int n6, int n7, int n8, Material mat)
+			: this(new[] { n1, n2, n3, n4, n5, n6, n7, n8 }, mat) { }
+
 		public Hexa8(IEnumerable<int> nodeIndices, Material mat) : base(8, mat)
 		{
 			Connection = nodeIndices.ToArray();

@@ -12,6 +12,9 @@ namespace devDept.Eyeshot.Fem
 	public class Penta6 : Element3D
 	{
 
+		public Penta6(int n1, int n2, int n3, int n4, int n5, int n6, Material mat)
+			: this(new[] { n1, n2, n3, n4, n5, n6 }, mat) { }
+
 		public Penta6(IEnumerable<int> nodeIndices, Material mat) : base(6, mat)
 		{
 			Connection = nodeIndices.ToArray();
