@@ -39,6 +39,17 @@ namespace devDept.Eyeshot.Fem
 		}
 
 		/// <summary>
+		/// Product of the row recorded for a restrained equation (see Process) with the vector x.
+		/// </summary>
+		public double MultiplyBy(double[] x)
+		{
+			double sum = 0;
+			foreach (Geometry.Coefficient c in Coefficients)
+				sum += c.Val * x[c.Pos];
+			return sum;
+		}
+
+		/// <summary>
 		/// Define the equation with the format needed by the solver
 		/// </summary>
 		public void Process(int rowIndex, int[] indicesMap, double[] rowValues, Entities.FemMesh mesh, int numberOfDimensions, Boolean freeMem, Boolean mass)

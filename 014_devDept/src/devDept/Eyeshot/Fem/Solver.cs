@@ -56,7 +56,7 @@ namespace devDept.Eyeshot.Fem
         /// <summary>
         /// Implements the BackgroundWorker DoWork event handler.
         /// </summary>
-        protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+        public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
             #region Preprocessing
 
@@ -277,7 +277,7 @@ namespace devDept.Eyeshot.Fem
                 // clear tempRow
                 Array.Clear(tempRow, 0, totalNumberOfEquations);
 
-                equations[i].Process(i, tempRow, femMesh, numberOfDegreesOfFreedom, equations, colNo, matrix, true, loadVector);
+                equations[i].Process(i, tempRow, femMesh, numberOfDegreesOfFreedom, true);
                 
                 if (!isSymmetric)
                 {
@@ -344,7 +344,7 @@ namespace devDept.Eyeshot.Fem
                     colNums[i] = new List<int>();
                     cols[i] = new List<double>();
 
-                    equations[i].Process(i, tempRow[k], femMesh, numberOfDegreesOfFreedom, equations, colNums[i], cols[i], false, loadVector);
+                    equations[i].Process(i, tempRow[k], femMesh, numberOfDegreesOfFreedom, false);
 
                     equations[i].Compress(i, tempRow[k], colNums[i], cols[i], equations, loadVector, ref symmetric[k]);
 
