@@ -69,7 +69,7 @@ namespace devDept.Eyeshot.Fem
 		}
 
 		/// <summary>
-		/// Computes, at the given (1-based) Gauss point, the determinant of the Jacobian, the
+		/// Computes, at the given (1-based) Gauss point, the absolute determinant of the Jacobian, the
 		/// point position (row gaussPoint - 1 of gaussCoords) and the shape function derivatives
 		/// with respect to x and y (cartesianDerivatives, [node, direction]).
 		/// </summary>
@@ -89,18 +89,21 @@ namespace devDept.Eyeshot.Fem
 				y += shapeFun[i] * p.Y;
 			}
 
-			det = j00 * j11 - j01 * j10;
+			double signedDet = j00 * j11 - j01 * j10;
 
-			if (det <= 0)
-				throw new EyeshotException("Element " + elemIndex + " has a zero or negative area: check its node order.");
+			if (signedDet == 0)
+				throw new EyeshotException("Element " + elemIndex + " has a zero area.");
+
+			// the area factor; a clockwise element gives the same matrices as a counterclockwise one
+			det = Math.Abs(signedDet);
 
 			gaussCoords[gaussPoint - 1, 0] = x;
 			gaussCoords[gaussPoint - 1, 1] = y;
 
 			for (int i = 0; i < NumberOfNodes; i++)
 			{
-				cartesianDerivatives[i, 0] = (j11 * dNdxi[i, 0] - j01 * dNdxi[i, 1]) / det;
-				cartesianDerivatives[i, 1] = (-j10 * dNdxi[i, 0] + j00 * dNdxi[i, 1]) / det;
+				cartesianDerivatives[i, 0] = (j11 * dNdxi[i, 0] - j01 * dNdxi[i, 1]) / signedDet;
+				cartesianDerivatives[i, 1] = (-j10 * dNdxi[i, 0] + j00 * dNdxi[i, 1]) / signedDet;
 			}
 		}
 

@@ -56,8 +56,8 @@ namespace devDept.Eyeshot.Fem
 		}
 
 		/// <summary>
-		/// Shape functions, shape function derivatives with respect to x, y, z and determinant of
-		/// the Jacobian at a point of the parent element.
+		/// Shape functions, shape function derivatives with respect to x, y, z and absolute determinant
+		/// of the Jacobian at a point of the parent element.
 		/// </summary>
 		protected double Jacob3(int elemIndex, Point3D[] nodes, double[] point, double[] shapeFun, double[,] cartesian)
 		{
@@ -80,8 +80,8 @@ namespace devDept.Eyeshot.Fem
 			           - j[0, 1] * (j[1, 0] * j[2, 2] - j[1, 2] * j[2, 0])
 			           + j[0, 2] * (j[1, 0] * j[2, 1] - j[1, 1] * j[2, 0]);
 
-			if (det <= 0)
-				throw new EyeshotException("Element " + elemIndex + " has a zero or negative volume: check its node order.");
+			if (det == 0)
+				throw new EyeshotException("Element " + elemIndex + " has a zero volume.");
 
 			double[,] inv = new double[3, 3];
 			inv[0, 0] = (j[1, 1] * j[2, 2] - j[1, 2] * j[2, 1]) / det;
@@ -98,7 +98,8 @@ namespace devDept.Eyeshot.Fem
 				for (int b = 0; b < 3; b++)
 					cartesian[i, b] = inv[b, 0] * dNdxi[i, 0] + inv[b, 1] * dNdxi[i, 1] + inv[b, 2] * dNdxi[i, 2];
 
-			return det;
+			// the volume factor; a mirrored node order gives the same matrices
+			return Math.Abs(det);
 		}
 
 		/// <summary>Strain-displacement matrix (Ex, Ey, Ez, Gxy, Gyz, Gxz).</summary>
