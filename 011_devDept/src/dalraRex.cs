@@ -42,7 +42,7 @@ internal sealed class SurfaceBoundsCalculator
         if (count == 1)
         {
             curve = curves[0].GetNurbsForm();
-            startPoint = curve.controlPoints[1].Euclid;
+            startPoint = curve.acdr[1].Euclid;
             uv = this.ProjectToUv(startPoint, writeParams);
             if (uv != null)
                 uvPoints.Add(new devDept.Geometry.Point2D(uv.U, uv.V));

@@ -6,18 +6,14 @@ namespace devDept.Geometry
 	/// A point with the surface parameters (U, V) it was evaluated at.
 	/// </summary>
 	[Serializable]
-	public class PointUv : Point3D
+	public class PointUv : PointU
 	{
-		/// <summary>U parameter.</summary>
-		public double U;
-
 		/// <summary>V parameter.</summary>
 		public double V;
 
 		/// <summary>Creates a point with its parameters.</summary>
-		public PointUv(double x, double y, double z, double u, double v) : base(x, y, z)
+		public PointUv(double x, double y, double z, double u, double v) : base(x, y, z, u)
 		{
-			U = u;
 			V = v;
 		}
 

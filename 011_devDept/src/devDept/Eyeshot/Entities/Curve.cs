@@ -22,7 +22,7 @@ namespace devDept.Eyeshot.Entities
 		/// Control points are the 3D coordinates of the NURBS curve.
 		/// </summary>
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal Point4D[] ctrlPoints;
+		internal Point4D[] ctrlPoints { get { return acdr; } set { acdr = value; } }
 
 		//speciali fields used when curve is part of a brep
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -189,7 +189,7 @@ namespace devDept.Eyeshot.Entities
 		protected Curve(Curve another, bool keepTessellation = false) : base(another, keepTessellation)
 		{
 			Resize(another.ControlPointCount(), another.degree);
-			CopyPoints(another.ctrlPoints, ref this.ctrlPoints);
+			CopyPoints(another.ctrlPoints, ref this.acdr);
 			another.knots.CopyTo(this.knots, 0);
 			degree = another.degree;
 
@@ -950,7 +950,7 @@ namespace devDept.Eyeshot.Entities
 			// The fit starts as a degree-1 curve through all points, and the degree is raised one
 			// step per pass.
 			degree = 1;
-			InitializeBasis(Q, u, this.degree, out this.knots, out this.ctrlPoints);
+			InitializeBasis(Q, u, this.degree, out this.adkd, out this.acdr);
 
 			int flag, k;
 
@@ -1064,7 +1064,7 @@ namespace devDept.Eyeshot.Entities
 			int pts = Q.Count;
 			var Knots1 = new double[pts];
 			degree = 1;
-			PrepareKnotsAndPoints(Q, uu, this.degree, out this.knots, out this.ctrlPoints);
+			PrepareKnotsAndPoints(Q, uu, this.degree, out this.adkd, out this.acdr);
 
 			int flag, k;
 

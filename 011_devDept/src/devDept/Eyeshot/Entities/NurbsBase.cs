@@ -35,8 +35,16 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		protected internal int degree;
-		protected internal double[] knotVector;
-		protected internal Point4D[] controlPoints;
+
+		/// <summary>Knot vector (of the U direction on a surface).</summary>
+		internal double[] adkd;
+
+		/// <summary>The degree (of the U direction on a surface), under the short name.</summary>
+		internal int adkc
+		{
+			get { return degree; }
+			set { degree = value; }
+		}
 
 		protected NurbsBase(entityNatureType nature) : base(nature)
 		{
@@ -45,13 +53,15 @@ namespace devDept.Eyeshot.Entities
 		protected NurbsBase(NurbsBase another) : base(another)
 		{
 			degree = another.degree;
-			knotVector = (double[])another.knotVector?.Clone();
-			if (another.controlPoints != null)
-			{
-				controlPoints = new Point4D[another.controlPoints.Length];
-				for (int i = 0; i < controlPoints.Length; i++)
-					controlPoints[i] = (Point4D)another.controlPoints[i].Clone();
-			}
+			adkd = (double[])another.adkd?.Clone();
+		}
+
+		/// <summary>
+		/// Copies another entity's degree and knots; the tessellation is made again on the next
+		/// regeneration either way.
+		/// </summary>
+		protected NurbsBase(NurbsBase another, bool keepTessellation) : this(another)
+		{
 		}
 
 		protected NurbsBase(SerializationInfo info, StreamingContext context) : base(info, context)

@@ -17,7 +17,7 @@ namespace devDept.Eyeshot.Entities {
             ControlBoundingBox(out boxMin, out boxMax);
             // The plane is bounded by the control-point box, which always holds the whole curve,
             // so every crossing lies inside the finite surface.
-            Surface planeSurface = Surface.aelr(pln, boxMin, boxMax);
+            Surface planeSurface = Surface.CreateTrimmedSurface(pln, boxMin, boxMax);
             SurfaceIntersector intersector = new SurfaceIntersector();
             // The distance passed is the diagonal of the control-point box, so it scales with the
             // size of the curve.
@@ -36,7 +36,7 @@ namespace devDept.Eyeshot.Entities {
         public devDept.Geometry.Point3D[] IntersectWith(devDept.Geometry.Plane pln, double tol) {
             devDept.Geometry.Point3D boxMin, boxMax;
             ControlBoundingBox(out boxMin, out boxMax);
-            Surface planeSurface = Surface.aelr(pln, boxMin, boxMax);
+            Surface planeSurface = Surface.CreateTrimmedSurface(pln, boxMin, boxMax);
             SurfaceIntersector intersector = new SurfaceIntersector();
             return intersector.IntersectCurveWithSurface(this, planeSurface, pln, new devDept.Geometry.Size3D(boxMin, boxMax).Diagonal);
         }
