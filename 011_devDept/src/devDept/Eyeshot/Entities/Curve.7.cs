@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using devDept.Serialization;
 using devDept.Geometry;
 using devDept.Eyeshot.Translators;
-using devDept.Eyeshot.Entities.Utilities;
 
 namespace devDept.Eyeshot.Entities
 {

@@ -26,6 +26,11 @@ namespace devDept.Eyeshot.Entities
 			set { adkd = value; }
 		}
 
+		/// <summary>How a point is projected on the curve; worked out again when dirty.</summary>
+		[NonSerialized]
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		internal ProjectionMode adki;
+
 		/// <summary>The Bezier segments cache, under the short name.</summary>
 		private Curve[] acdy
 		{
@@ -73,6 +78,19 @@ namespace devDept.Eyeshot.Entities
 			/// <summary>Same knots and control points, opposite direction.</summary>
 			SplineIdenticalOpposite = 6,
 			OppositeEqual = 6,
+		}
+
+		/// <summary>How a point is projected on the curve.</summary>
+		internal enum ProjectionMode
+		{
+			/// <summary>Not worked out yet.</summary>
+			dirty,
+			/// <summary>The curve is a line.</summary>
+			linear,
+			/// <summary>Span by span, on the Bezier segments.</summary>
+			bezier,
+			/// <summary>On the whole curve.</summary>
+			curved,
 		}
 
 		/// <summary>Outcome of replacing a curve piece by one line or arc.</summary>
