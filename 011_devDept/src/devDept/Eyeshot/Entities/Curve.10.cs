@@ -353,7 +353,7 @@ namespace devDept.Eyeshot.Entities
 		/// first and last control points coincide within a tolerance relative to the control box. A
 		/// line is never treated as closed.
 		/// </summary>
-		internal override void __n10defc5cf4f05e8170adec4d()
+		internal virtual void __n10defc5cf4f05e8170adec4d()
 		{
 			geometricalAttributesDirty = false;
 			if (IsLine)

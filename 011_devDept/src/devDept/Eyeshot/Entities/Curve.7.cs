@@ -78,7 +78,7 @@ namespace devDept.Eyeshot.Entities
 					// the k-th end derivative to the k-th forward difference of the control
 					// points.
 					coeff *= span / (degree - s);
-					double binomial = adkl(k, s);
+					double binomial = Binomial(k, s);
 					// Alternating binomial signs invert the forward-difference relation, so that
 					// control point k can be solved from the earlier ones.
 					if ((k + s - 1) % 2 == 0)
@@ -103,7 +103,7 @@ namespace devDept.Eyeshot.Entities
 				for (t = 0; t < m; t++)
 				{
 					coeff *= span / (degree - t);
-					double binomial = adkl(m, t);
+					double binomial = Binomial(m, t);
 					if ((m + t - 1) % 2 == 0)
 					{
 						points[degree - m] += binomial * points[degree - t];

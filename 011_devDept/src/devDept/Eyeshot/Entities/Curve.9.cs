@@ -657,7 +657,7 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			// control points removed, regen to update graphics representation
-			acqk = regenType.RegenAndCompile;
+			RegenMode = regenType.RegenAndCompile;
 
 		}
 

@@ -26,6 +26,11 @@ namespace devDept.Eyeshot.Entities
 			set { adkd = value; }
 		}
 
+		/// <summary>Set while the cached closure and rationality flags are out of date.</summary>
+		[NonSerialized]
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		internal bool geometricalAttributesDirty = true;
+
 		/// <summary>How a point is projected on the curve; worked out again when dirty.</summary>
 		[NonSerialized]
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]

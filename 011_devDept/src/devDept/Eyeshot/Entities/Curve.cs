@@ -26,7 +26,7 @@ namespace devDept.Eyeshot.Entities
 
 		//speciali fields used when curve is part of a brep
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal InitialPoint startSpecialPoint;
+		internal InitialPoint acds;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal InitialPoint EndInitialPoint;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -134,7 +134,7 @@ namespace devDept.Eyeshot.Entities
 			// These clamped knots on [0, 1] define a single cubic Bezier span.
 			this.knots = new double[] { 0, 0, 0, 0, 1, 1, 1, 1 };
 
-			CalculateCurveDatastructure();
+			__n10defc5cf4f05e8170adec4d();
 		}
 
 		/// <summary>
@@ -162,7 +162,7 @@ namespace devDept.Eyeshot.Entities
 			if (!this.IsValid(null))
 				throw new EyeshotException("The Curve is not valid!");
 
-			CalculateCurveDatastructure();
+			__n10defc5cf4f05e8170adec4d();
 		}
 
 		/// <summary>
@@ -178,7 +178,7 @@ namespace devDept.Eyeshot.Entities
 
 			// BuildConicArc may leave ctrlPoints null. The curve data is then not built.
 			if (ctrlPoints != null)
-				CalculateCurveDatastructure();
+				__n10defc5cf4f05e8170adec4d();
 		}
 
 		/// <summary>
@@ -204,7 +204,7 @@ namespace devDept.Eyeshot.Entities
 			EdgeIndex = another.EdgeIndex;
 
 			//speciali fields used when curve is part of a brep
-			this.startSpecialPoint = another.startSpecialPoint;
+			this.acds = another.acds;
 			this.EndInitialPoint = another.EndInitialPoint;
 			this.faceTopology = another.faceTopology;
 			this.spanIndices = another.spanIndices;
@@ -232,7 +232,7 @@ namespace devDept.Eyeshot.Entities
 			degree = (int)info.GetInt32("degree");
 			ctrlPoints = (Point4D[])info.GetValue("ctrlPoints", typeof(Point4D[]));
 
-			CalculateCurveDatastructure();
+			__n10defc5cf4f05e8170adec4d();
 		}
 		#endregion
 
@@ -934,7 +934,7 @@ namespace devDept.Eyeshot.Entities
 			if (!c.FitApproximation(Q, d, deg, err))
 				return null;       
 
-			c.CalculateCurveDatastructure();   
+			c.__n10defc5cf4f05e8170adec4d();   
 
 			return c;
 		}

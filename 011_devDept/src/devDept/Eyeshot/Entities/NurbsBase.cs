@@ -103,6 +103,44 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// The (p + 1) x (p + 1) matrix M that turns the control points P of a degree p Bezier
+		/// curve into the coefficients a of its power form, a = M P:
+		/// M[i, j] = (-1)^(i - j) C(p, i) C(i, j) for j &lt;= i, zero above the diagonal.
+		/// </summary>
+		internal static double[,] BezierToPowerMatrix(int p)
+		{
+			double[,] m = new double[p + 1, p + 1];
+			for (int i = 0; i <= p; i++)
+			{
+				for (int j = 0; j <= i; j++)
+					m[i, j] = ((i - j) % 2 == 0 ? 1 : -1) * Binomial(p, i) * Binomial(i, j);
+			}
+			return m;
+		}
+
+		/// <summary>
+		/// The inverse of the lower triangular (p + 1) x (p + 1) matrix m made by
+		/// <see cref="BezierToPowerMatrix"/>, by forward substitution: it turns power-form
+		/// coefficients back into Bezier control points.
+		/// </summary>
+		internal static double[,] PowerToBezierMatrix(int p, double[,] m)
+		{
+			double[,] inverse = new double[p + 1, p + 1];
+			for (int k = 0; k <= p; k++)
+			{
+				inverse[k, k] = 1.0 / m[k, k];
+				for (int i = k + 1; i <= p; i++)
+				{
+					double sum = 0;
+					for (int j = k; j < i; j++)
+						sum += m[i, j] * inverse[j, k];
+					inverse[i, k] = -sum / m[i, i];
+				}
+			}
+			return inverse;
+		}
+
+		/// <summary>
 		/// The Bernstein polynomial B(i, n) at u.
 		/// </summary>
 		public static double Bernstain(int i, int n, double u)

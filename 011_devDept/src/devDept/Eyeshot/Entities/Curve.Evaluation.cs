@@ -1,0 +1,82 @@
+using System;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot.Entities
+{
+	public partial class Curve
+	{
+		/// <summary>
+		/// Position and derivatives up to order d of a rational curve at u (The NURBS Book, A4.2):
+		/// the derivatives of the weighted points are worked out first, then divided through by
+		/// the weight function.
+		/// </summary>
+		private Vector3D[] achp(double u, int d)
+		{
+			double[,] aders = HomogeneousDerivatives(u, d, true);
+			Vector3D[] ck = new Vector3D[d + 1];
+			for (int k = 0; k <= d; k++)
+			{
+				double x = aders[k, 0], y = aders[k, 1], z = aders[k, 2];
+				for (int i = 1; i <= k; i++)
+				{
+					double b = Binomial(k, i) * aders[i, 3];
+					x -= b * ck[k - i].X;
+					y -= b * ck[k - i].Y;
+					z -= b * ck[k - i].Z;
+				}
+				ck[k] = new Vector3D(x / aders[0, 3], y / aders[0, 3], z / aders[0, 3]);
+			}
+			return ck;
+		}
+
+		/// <summary>
+		/// Position and derivatives up to order d of a non-rational curve at u (The NURBS Book,
+		/// A3.2); those above the degree are zero.
+		/// </summary>
+		private Vector3D[] achq(double u, int d)
+		{
+			double[,] ders = HomogeneousDerivatives(u, d, false);
+			Vector3D[] ck = new Vector3D[d + 1];
+			for (int k = 0; k <= d; k++)
+				ck[k] = new Vector3D(ders[k, 0], ders[k, 1], ders[k, 2]);
+			return ck;
+		}
+
+		/// <summary>
+		/// Derivatives up to order d at u of the control points taken as they are (weighted X, Y,
+		/// Z and W when withWeights, else X, Y, Z): result[k, c] is coordinate c of the k-th one.
+		/// </summary>
+		private double[,] HomogeneousDerivatives(double u, int d, bool withWeights)
+		{
+			double[,] result = new double[d + 1, 4];
+			int du = Math.Min(d, degree);
+			int span = KnotVectorExtender.FindSpan(adkd, acdr.Length - 1, degree, u);
+			double[,] nders = KnotVectorExtender.DersBasisFuns(adkd, span, u, degree, du);
+			for (int k = 0; k <= du; k++)
+			{
+				for (int j = 0; j <= degree; j++)
+				{
+					Point4D p = acdr[span - degree + j];
+					double n = nders[k, j];
+					result[k, 0] += n * p.X;
+					result[k, 1] += n * p.Y;
+					result[k, 2] += n * p.Z;
+					result[k, 3] += n * (withWeights ? p.W : 1.0);
+				}
+			}
+			return result;
+		}
+
+		/// <summary>How many knots equal value.</summary>
+		private static int Multiplicity(double[] knots, double value)
+		{
+			int count = 0;
+			foreach (double knot in knots)
+			{
+				if (knot == value)
+					count++;
+			}
+			return count;
+		}
+	}
+}
