@@ -4,7 +4,7 @@ namespace devDept.Eyeshot.Entities
 {
 	/// <summary>
 	/// Knot vector routines shared by the NURBS curve and surface (The NURBS Book, chapters 2
-	/// and 5). Spans are counted as in the book: span i holds the parameters in
+	/// and 5); the plain ones also extend double[]. Spans are counted as in the book: span i holds the parameters in
 	/// [knots[i], knots[i + 1]).
 	/// </summary>
 	internal static class KnotVectorExtender
@@ -216,26 +216,26 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>The first knot.</summary>
-		internal static double Left(double[] knots)
+		internal static double Left(this double[] knots)
 		{
 			return knots[0];
 		}
 
 		/// <summary>The last knot.</summary>
-		internal static double Right(double[] knots)
+		internal static double Right(this double[] knots)
 		{
 			return knots[knots.Length - 1];
 		}
 
 		/// <summary>Adds offset to every knot.</summary>
-		internal static void Offset(double[] knots, double offset)
+		internal static void Offset(this double[] knots, double offset)
 		{
 			for (int i = 0; i < knots.Length; i++)
 				knots[i] += offset;
 		}
 
 		/// <summary>Multiplies every knot by factor.</summary>
-		internal static void Scale(double[] knots, double factor)
+		internal static void Scale(this double[] knots, double factor)
 		{
 			for (int i = 0; i < knots.Length; i++)
 				knots[i] *= factor;
