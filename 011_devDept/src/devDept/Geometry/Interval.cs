@@ -28,6 +28,12 @@ namespace devDept.Geometry
 		/// <summary>The larger end.</summary>
 		public double High => Math.Max(t0, t1);
 
+		/// <summary>The start value t0.</summary>
+		public double Left => t0;
+
+		/// <summary>The end value t1.</summary>
+		public double Right => t1;
+
 		/// <summary>t1 - t0 (negative for a decreasing interval).</summary>
 		public double Length => t1 - t0;
 

@@ -121,6 +121,14 @@ namespace devDept.Geometry
 			return new Point2D(dx * AxisX.X + dy * AxisX.Y + dz * AxisX.Z, dx * AxisY.X + dy * AxisY.Y + dz * AxisY.Z);
 		}
 
+		/// <summary>The plane coordinates (along AxisX and AxisY) of the projection of a point.</summary>
+		public void Project(Point3D point, out double u, out double v)
+		{
+			Point2D uv = Project(point);
+			u = uv.X;
+			v = uv.Y;
+		}
+
 		/// <summary>The 3D point at the given plane coordinates.</summary>
 		public Point3D PointAt(double u, double v)
 		{
