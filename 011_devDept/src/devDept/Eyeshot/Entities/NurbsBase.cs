@@ -103,6 +103,31 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Knots for interpolating points at the parameters uk with a degree p curve, by averaging
+		/// (The NURBS Book, 9.8): p + 1 zeros, each inner knot the mean of p consecutive
+		/// parameters, p + 1 ones. knots is made anew unless it already has uk.Length + p + 1
+		/// entries.
+		/// </summary>
+		internal static void adko(double[] uk, int p, ref double[] knots)
+		{
+			int n = uk.Length - 1;
+			if (knots == null || knots.Length != n + p + 2)
+				knots = new double[n + p + 2];
+			for (int i = 0; i <= p; i++)
+			{
+				knots[i] = 0.0;
+				knots[n + 1 + i] = 1.0;
+			}
+			for (int j = 1; j <= n - p; j++)
+			{
+				double sum = 0.0;
+				for (int i = j; i < j + p; i++)
+					sum += uk[i];
+				knots[j + p] = sum / p;
+			}
+		}
+
+		/// <summary>
 		/// The (p + 1) x (p + 1) matrix M that turns the control points P of a degree p Bezier
 		/// curve into the coefficients a of its power form, a = M P:
 		/// M[i, j] = (-1)^(i - j) C(p, i) C(i, j) for j &lt;= i, zero above the diagonal.
@@ -160,16 +185,18 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// Parameters of the points q in [0, 1] proportional to the chord length up to each point;
-		/// returns the total chord length.
+		/// Parameters of the points q in [0, 1] proportional to the chord length up to each point,
+		/// or with squareRoot to the sum of the square roots of the chords (centripetal);
+		/// returns the total of what was summed.
 		/// </summary>
-		public static double ChordLengthParametrization<T>(IList<T> q, out double[] u) where T : Point3D
+		public static double ChordLengthParametrization<T>(IList<T> q, out double[] u, bool squareRoot = false) where T : Point3D
 		{
 			u = new double[q.Count];
 			double total = 0;
 			for (int i = 1; i < q.Count; i++)
 			{
-				total += Point3D.Distance(q[i - 1], q[i]);
+				double chord = Point3D.Distance(q[i - 1], q[i]);
+				total += squareRoot ? Math.Sqrt(chord) : chord;
 				u[i] = total;
 			}
 
