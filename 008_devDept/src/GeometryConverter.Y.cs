@@ -92,16 +92,16 @@ internal sealed class KernelNative {
 	}
 }
 [System.Runtime.InteropServices.Guid("85C31227-3DE5-4f00-9B3A-F11AC38C18B5")]
-internal sealed partial class Surface : NativeHandleWrapper2 {
-	public Surface(System.IntPtr nativePointer) : base(nativePointer) {
+internal sealed partial class ImageSurface : NativeHandleWrapper2 {
+	public ImageSurface(System.IntPtr nativePointer) : base(nativePointer) {
 	}
 	/// <summary>
 	/// Starts with a zero pointer; CreateSurface receives this wrapper and sets its native object.
 	/// </summary>
-	public Surface(DocumentHandle3 document, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra) : base(System.IntPtr.Zero) {
+	public ImageSurface(DocumentHandle3 document, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra) : base(System.IntPtr.Zero) {
 		document.CreateSurface(width, height, levels, (int)layout, brush, extra, this, System.IntPtr.Zero);
 	}
-	public Surface(DocumentHandle3 document, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ref System.IntPtr sharedHandle) : base(System.IntPtr.Zero) {
+	public ImageSurface(DocumentHandle3 document, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ref System.IntPtr sharedHandle) : base(System.IntPtr.Zero) {
 		unsafe {
 			// sharedHandle is pinned so native code can read and write it in place, and the caller
 			// sees the result through ref.
@@ -110,9 +110,9 @@ internal sealed partial class Surface : NativeHandleWrapper2 {
 			}
 		}
 	}
-	public static explicit operator Surface(System.IntPtr nativePointer) {
+	public static explicit operator ImageSurface(System.IntPtr nativePointer) {
 		if (!(nativePointer == System.IntPtr.Zero)) {
-			return new Surface(nativePointer);
+			return new ImageSurface(nativePointer);
 		}
 		return null;
 	}
@@ -124,11 +124,11 @@ internal sealed partial class Surface : NativeHandleWrapper2 {
 		NativeBridge.GetDescriptor(document, ref drawCall.Index, ref drawCall.Count, ref drawCall.Flags, (int)layout, ref drawCall.Descriptor, extra);
 		return drawCall;
 	}
-	public static void Blit(Surface target, Surface source, SamplingFilter filter, CopyMode mode, float amount) {
+	public static void Blit(ImageSurface target, ImageSurface source, SamplingFilter filter, CopyMode mode, float amount) {
 		// This overload passes no palette.
 		NativeBridge.CopySurface(target, source, null, (int)filter, (int)mode, amount);
 	}
-	public static void Blit(Surface target, Surface source, Color4Bytes[] palette, SamplingFilter filter, CopyMode mode, float amount) {
+	public static void Blit(ImageSurface target, ImageSurface source, Color4Bytes[] palette, SamplingFilter filter, CopyMode mode, float amount) {
 		NativeBridge.CopySurface(target, source, palette, (int)filter, (int)mode, amount);
 	}
 	public void SetUserData(ValueFunc callback) {
@@ -181,36 +181,36 @@ internal sealed partial class Surface : NativeHandleWrapper2 {
 			Unlock(new System.IntPtr((void*)(&rectangle)));
 		}
 	}
-	public static Surface Open(DocumentHandle3 document, string fileName) {
-		Surface surface;
+	public static ImageSurface Open(DocumentHandle3 document, string fileName) {
+		ImageSurface surface;
 		NativeBridge.OpenFile(document, fileName, out surface);
 		return surface;
 	}
-	public static Surface Open(DocumentHandle3 document, string fileName, BufferLayout layout, ExtraData extra) {
+	public static ImageSurface Open(DocumentHandle3 document, string fileName, BufferLayout layout, ExtraData extra) {
 		// Uses -1 for width, height and levels, an Unknown brush, Default filters and color key 0.
 		return Open(document, fileName, -1, -1, -1, layout, Brush2.Unknown, extra, ImageFormat2.Default, ImageFormat2.Default, 0);
 	}
-	public static Surface Open(DocumentHandle3 document, string fileName, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
+	public static ImageSurface Open(DocumentHandle3 document, string fileName, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
 		return CreateFromFile(document, fileName, width, height, levels, layout, brush, extra, filter, levelFilter, colorKey, System.IntPtr.Zero, null);
 	}
-	public static Surface OpenFromBytes(DocumentHandle3 document, byte[] data, BufferLayout layout, ExtraData extra) {
+	public static ImageSurface OpenFromBytes(DocumentHandle3 document, byte[] data, BufferLayout layout, ExtraData extra) {
 		return OpenFromBytes(document, data, -1, -1, -1, layout, Brush2.Unknown, extra, ImageFormat2.Default, ImageFormat2.Default, 0);
 	}
-	public static Surface OpenFromBytes(DocumentHandle3 document, byte[] data, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
+	public static ImageSurface OpenFromBytes(DocumentHandle3 document, byte[] data, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
 		return CreateFromBytes(document, data, width, height, levels, layout, brush, extra, filter, levelFilter, colorKey, System.IntPtr.Zero, null);
 	}
-	public static Surface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, BufferLayout layout, ExtraData extra) {
+	public static ImageSurface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, BufferLayout layout, ExtraData extra) {
 		// Passes size 0, with the same defaults as Open.
 		return OpenFromStream(document, stream, 0, -1, -1, layout, Brush2.Unknown, extra, ImageFormat2.Default, ImageFormat2.Default, 0);
 	}
-	public static Surface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
+	public static ImageSurface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
 		return OpenFromStream(document, stream, 0, width, height, levels, layout, brush, extra, filter, levelFilter, colorKey);
 	}
-	public static Surface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, int size, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
+	public static ImageSurface OpenFromStream(DocumentHandle3 document, System.IO.Stream stream, int size, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey) {
 		return CreateFromStream(document, stream, size, width, height, levels, layout, brush, extra, filter, levelFilter, colorKey, System.IntPtr.Zero, null);
 	}
-	private static Surface CreateFromPointer(DocumentHandle3 document, System.IntPtr data, int size, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
-		Surface surface;
+	private static ImageSurface CreateFromPointer(DocumentHandle3 document, System.IntPtr data, int size, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
+		ImageSurface surface;
 		unsafe {
 			// The 32 bits of colorKey are reinterpreted as RawColorBGRA, not converted; for
 			// example, -16777216 arrives as 0xFF000000.
@@ -218,8 +218,8 @@ internal sealed partial class Surface : NativeHandleWrapper2 {
 		}
 		return surface;
 	}
-	private static Surface CreateFromFile(DocumentHandle3 document, string fileName, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
-		Surface surface;
+	private static ImageSurface CreateFromFile(DocumentHandle3 document, string fileName, int width, int height, int levels, BufferLayout layout, Brush2 brush, ExtraData extra, ImageFormat2 filter, ImageFormat2 levelFilter, int colorKey, System.IntPtr imageInfo, Color4Bytes[] palette) {
+		ImageSurface surface;
 		unsafe {
 			NativeBridge.OpenFromFile(document, fileName, width, height, levels, (int)layout, brush, extra, (int)filter, (int)levelFilter, *(SharpDX.Mathematics.Interop.RawColorBGRA*)(&colorKey), imageInfo, palette, out surface);
 		}

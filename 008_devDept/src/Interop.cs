@@ -150,7 +150,7 @@ internal sealed partial class NativeSurface : ComObject
         ApplyTransform(ref transform);
     }
 
-    public void Draw(Surface surface, SharpDX.Mathematics.Interop.RawColorBGRA result)
+    public void Draw(ImageSurface surface, SharpDX.Mathematics.Interop.RawColorBGRA result)
     {
         // Zero pointers mean no rectangle and no colours.
         Draw(surface, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, result);
@@ -160,7 +160,7 @@ internal sealed partial class NativeSurface : ComObject
     /// Copies of the nullable values are made on the stack, and their addresses are valid only for
     /// the duration of the native call. A missing value is passed as a zero pointer.
     /// </summary>
-    public unsafe void Draw(Surface surface, SharpDX.Mathematics.Interop.RawColorBGRA result, System.Nullable<NativeRect2> rect, System.Nullable<SharpDX.Mathematics.Interop.RawVector3> firstColor, System.Nullable<SharpDX.Mathematics.Interop.RawVector3> secondColor)
+    public unsafe void Draw(ImageSurface surface, SharpDX.Mathematics.Interop.RawColorBGRA result, System.Nullable<NativeRect2> rect, System.Nullable<SharpDX.Mathematics.Interop.RawVector3> firstColor, System.Nullable<SharpDX.Mathematics.Interop.RawVector3> secondColor)
     {
         NativeRect2 pRect = default(NativeRect2);
         if (rect.HasValue)

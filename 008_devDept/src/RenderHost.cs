@@ -35,7 +35,7 @@ internal sealed class RenderHost : IDisposable
     internal readonly List<RenderHost.PendingSurface> pendingSurfaces = new List<RenderHost.PendingSurface>();
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal Surface swapChain;
+    internal ImageSurface swapChain;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal NativeSurface2 surfaceHost;
