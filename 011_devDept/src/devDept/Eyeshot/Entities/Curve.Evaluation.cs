@@ -67,6 +67,59 @@ namespace devDept.Eyeshot.Entities
 			return result;
 		}
 
+		/// <summary>
+		/// Fills the node table of <see cref="AdaptiveIntegrate"/>: nested Clenshaw-Curtis rules on
+		/// cosine-spaced nodes with 4, 8, 16 and 32 intervals, normalised to a unit interval. Level
+		/// I (53, 49, 43, 33 for N = 4, 8, 16, 32) holds at I + 1 the value 1 - cos(pi / N) that
+		/// places and steps the new nodes, at I the weight of the halved end-point sum, and at
+		/// I - s the weight of stored sample s: the centre, then the node pairs in the order they
+		/// were added (pi/4; pi/8, 3pi/8; pi/16, ...).
+		/// </summary>
+		private static void adkp(double[] table)
+		{
+			int index = 53;
+			for (int n = 4, count = 1; n <= 32; n *= 2, count *= 2)
+			{
+				table[index + 1] = 1.0 - Math.Cos(Math.PI / n);
+				table[index] = ClenshawCurtisWeight(n, 0);
+				for (int s = 1; s <= 2 * count; s++)
+				{
+					// Sample 1 is the centre; sample s of block b (2^(b-1) < s <= 2^b) is the pair
+					// at angle (2m - 1) pi / 2^(b + 1), m = s - 2^(b-1).
+					int j;
+					if (s == 1)
+					{
+						j = n / 2;
+					}
+					else
+					{
+						int block = 1;
+						while ((1 << block) < s)
+							block++;
+						int m = s - (1 << (block - 1));
+						j = (2 * m - 1) * n / (1 << (block + 1));
+					}
+					table[index - s] = ClenshawCurtisWeight(n, j) / 2.0;
+				}
+				index -= 2 * count + 2;
+			}
+		}
+
+		/// <summary>
+		/// Weight of node j = 0..n of the n-interval Clenshaw-Curtis rule on [-1, 1] (n even).
+		/// </summary>
+		private static double ClenshawCurtisWeight(int n, int j)
+		{
+			double sum = 0.0;
+			for (int k = 1; k <= n / 2; k++)
+			{
+				double b = k == n / 2 ? 1.0 : 2.0;
+				sum += b * Math.Cos(2.0 * k * j * Math.PI / n) / (4.0 * k * k - 1.0);
+			}
+			double c = j == 0 || j == n ? 1.0 : 2.0;
+			return c / n * (1.0 - sum);
+		}
+
 		/// <summary>How many knots equal value.</summary>
 		private static int Multiplicity(double[] knots, double value)
 		{
