@@ -175,6 +175,34 @@ namespace devDept.Eyeshot.Entities
 			}
 		}
 
+		/// <summary>
+		/// The first knot strictly inside the domain that appears at least minMultiplicity times:
+		/// index is its last occurrence (where knot insertion adds copies after it and a split
+		/// cuts) and multiplicity its count. False when there is none.
+		/// </summary>
+		internal static bool FindMultipleKnots(double[] knots, int degree, int minMultiplicity, out int index, out int multiplicity)
+		{
+			int end = knots.Length - degree - 1;
+			int i = degree + 1;
+			while (i < end)
+			{
+				int j = i;
+				while (j + 1 < end && knots[j + 1] == knots[i])
+					j++;
+				int count = j - i + 1;
+				if (count >= minMultiplicity && knots[i] > knots[degree] && knots[i] < knots[end])
+				{
+					index = j;
+					multiplicity = count;
+					return true;
+				}
+				i = j + 1;
+			}
+			index = -1;
+			multiplicity = 0;
+			return false;
+		}
+
 		/// <summary>How many times the knot at index appears in the knot vector.</summary>
 		internal static int Multiplicity(double[] knots, int index)
 		{
