@@ -35,8 +35,16 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		protected internal int degree;
-		protected internal double[] knotVector;
-		protected internal Point4D[] controlPoints;
+
+		/// <summary>Knot vector (of the U direction on a surface).</summary>
+		internal double[] adkd;
+
+		/// <summary>The degree (of the U direction on a surface), under the short name.</summary>
+		internal int adkc
+		{
+			get { return degree; }
+			set { degree = value; }
+		}
 
 		protected NurbsBase(entityNatureType nature) : base(nature)
 		{
@@ -45,13 +53,15 @@ namespace devDept.Eyeshot.Entities
 		protected NurbsBase(NurbsBase another) : base(another)
 		{
 			degree = another.degree;
-			knotVector = (double[])another.knotVector?.Clone();
-			if (another.controlPoints != null)
-			{
-				controlPoints = new Point4D[another.controlPoints.Length];
-				for (int i = 0; i < controlPoints.Length; i++)
-					controlPoints[i] = (Point4D)another.controlPoints[i].Clone();
-			}
+			adkd = (double[])another.adkd?.Clone();
+		}
+
+		/// <summary>
+		/// Copies another entity's degree and knots; the tessellation is made again on the next
+		/// regeneration either way.
+		/// </summary>
+		protected NurbsBase(NurbsBase another, bool keepTessellation) : this(another)
+		{
 		}
 
 		protected NurbsBase(SerializationInfo info, StreamingContext context) : base(info, context)
@@ -93,6 +103,69 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Knots for interpolating points at the parameters uk with a degree p curve, by averaging
+		/// (The NURBS Book, 9.8): p + 1 zeros, each inner knot the mean of p consecutive
+		/// parameters, p + 1 ones. knots is made anew unless it already has uk.Length + p + 1
+		/// entries.
+		/// </summary>
+		internal static void adko(double[] uk, int p, ref double[] knots)
+		{
+			int n = uk.Length - 1;
+			if (knots == null || knots.Length != n + p + 2)
+				knots = new double[n + p + 2];
+			for (int i = 0; i <= p; i++)
+			{
+				knots[i] = 0.0;
+				knots[n + 1 + i] = 1.0;
+			}
+			for (int j = 1; j <= n - p; j++)
+			{
+				double sum = 0.0;
+				for (int i = j; i < j + p; i++)
+					sum += uk[i];
+				knots[j + p] = sum / p;
+			}
+		}
+
+		/// <summary>
+		/// The (p + 1) x (p + 1) matrix M that turns the control points P of a degree p Bezier
+		/// curve into the coefficients a of its power form, a = M P:
+		/// M[i, j] = (-1)^(i - j) C(p, i) C(i, j) for j &lt;= i, zero above the diagonal.
+		/// </summary>
+		internal static double[,] BezierToPowerMatrix(int p)
+		{
+			double[,] m = new double[p + 1, p + 1];
+			for (int i = 0; i <= p; i++)
+			{
+				for (int j = 0; j <= i; j++)
+					m[i, j] = ((i - j) % 2 == 0 ? 1 : -1) * Binomial(p, i) * Binomial(i, j);
+			}
+			return m;
+		}
+
+		/// <summary>
+		/// The inverse of the lower triangular (p + 1) x (p + 1) matrix m made by
+		/// <see cref="BezierToPowerMatrix"/>, by forward substitution: it turns power-form
+		/// coefficients back into Bezier control points.
+		/// </summary>
+		internal static double[,] PowerToBezierMatrix(int p, double[,] m)
+		{
+			double[,] inverse = new double[p + 1, p + 1];
+			for (int k = 0; k <= p; k++)
+			{
+				inverse[k, k] = 1.0 / m[k, k];
+				for (int i = k + 1; i <= p; i++)
+				{
+					double sum = 0;
+					for (int j = k; j < i; j++)
+						sum += m[i, j] * inverse[j, k];
+					inverse[i, k] = -sum / m[i, i];
+				}
+			}
+			return inverse;
+		}
+
+		/// <summary>
 		/// The Bernstein polynomial B(i, n) at u.
 		/// </summary>
 		public static double Bernstain(int i, int n, double u)
@@ -112,16 +185,18 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// Parameters of the points q in [0, 1] proportional to the chord length up to each point;
-		/// returns the total chord length.
+		/// Parameters of the points q in [0, 1] proportional to the chord length up to each point,
+		/// or with squareRoot to the sum of the square roots of the chords (centripetal);
+		/// returns the total of what was summed.
 		/// </summary>
-		public static double ChordLengthParametrization<T>(IList<T> q, out double[] u) where T : Point3D
+		public static double ChordLengthParametrization<T>(IList<T> q, out double[] u, bool squareRoot = false) where T : Point3D
 		{
 			u = new double[q.Count];
 			double total = 0;
 			for (int i = 1; i < q.Count; i++)
 			{
-				total += Point3D.Distance(q[i - 1], q[i]);
+				double chord = Point3D.Distance(q[i - 1], q[i]);
+				total += squareRoot ? Math.Sqrt(chord) : chord;
 				u[i] = total;
 			}
 
