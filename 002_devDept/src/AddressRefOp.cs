@@ -25,7 +25,7 @@ internal sealed class AddressRefOp : IReportExporter
         return Symbol;
     }
 
-    public void Render(IDrawingContext processor)
+    public void Render(IPdfDrawingContext processor)
     {
     }
 

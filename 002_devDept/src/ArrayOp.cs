@@ -41,7 +41,7 @@ internal sealed class ArrayOp : IReportExporter
 		return m_Operands;
 	}
 
-	public void Render(IDrawingContext context)
+	public void Render(IPdfDrawingContext context)
 	{
 		context.DrawLines(GetComponents());
 	}

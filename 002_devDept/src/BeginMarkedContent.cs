@@ -46,7 +46,7 @@ internal sealed class BeginMarkedContent : IReportExporter
 		get	{ return this.properties; }
 	}
 
-	public void Render(IDrawingContext processor)
+	public void Render(IPdfDrawingContext processor)
 	{
 		processor.DrawArc(GetTag(), PropertyObject, PropertyList);
 	}

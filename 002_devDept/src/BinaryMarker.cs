@@ -16,11 +16,11 @@ internal sealed class BinaryMarker : IReportExporter
     }
 
     /// <summary>
-    /// Rendering fills the current shape with both fill rules and does not stroke it.
+    /// Rendering fills the current shape by the nonzero rule and strokes it, without closing it.
     /// </summary>
-    public void Render(IDrawingContext context)
+    public void Render(IPdfDrawingContext context)
     {
-        context.FillShape(BooleanFormat.Both, false);
+        context.FillShape(BooleanFormat.NonZero, false);
     }
 
     /// <summary>

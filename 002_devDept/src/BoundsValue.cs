@@ -49,7 +49,7 @@ sealed class BoundsValue : IReportExporter
 		return bottom;
 	}
 
-	public void Render(IDrawingContext context)
+	public void Render(IPdfDrawingContext context)
 	{
 		// Decimals are converted to double only for drawing. WriteTo writes the exact decimal
 		// values.

@@ -18,10 +18,10 @@ internal sealed class BtSymbolFormat : IReportExporter
         return StringTable.plg(-909072864);
     }
 
-    public void Render(IDrawingContext context)
+    public void Render(IPdfDrawingContext context)
     {
-        context.GetTextStyle().uqv(PdfMatrix.Identity);
-        context.GetTextStyle().uqx(PdfMatrix.Identity);
+        context.GetTextStyle().SetTextMatrix(PdfMatrix.Identity);
+        context.GetTextStyle().SetLineMatrix(PdfMatrix.Identity);
     }
 
     /// <summary>

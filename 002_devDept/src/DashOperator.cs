@@ -14,7 +14,7 @@ internal sealed class DashOperator : IReportExporter
     #region Public Properties
     public WeightedSeries GetPattern() { return _value; }
     #endregion
-    public void Render(IDrawingContext a)
+    public void Render(IPdfDrawingContext a)
     {
         a.SetFont(GetPattern());
     }

@@ -24,7 +24,7 @@ internal sealed class DecimalConstant2 : IReportExporter
     /// <summary>
     /// Sets the vertical scale directly from the stored decimal; converting to double may round it.
     /// </summary>
-    public void Render(IDrawingContext context)
+    public void Render(IPdfDrawingContext context)
     {
         context.SetScaleY((double)GetAmount());
     }

@@ -55,7 +55,7 @@ internal sealed class DecimalMatrix : IReportExporter
     /// <summary>
     /// Nothing is drawn; the matrix is only written out.
     /// </summary>
-    public void Render(IDrawingContext a)
+    public void Render(IPdfDrawingContext a)
     {
     }
 

@@ -31,7 +31,7 @@ internal sealed class DecimalPair : IReportExporter
 		return second;
 	}
 
-	public void Render(IDrawingContext A_0)
+	public void Render(IPdfDrawingContext A_0)
 	{
 		// Converting decimal to double may lose precision for values with many digits.
 		A_0.Translate((double)GetFirst(), (double)GetSecond());

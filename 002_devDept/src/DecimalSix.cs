@@ -77,7 +77,7 @@ internal sealed class DecimalSix : IReportExporter
 		return coefficients;
 	}
 
-	public void Render(IDrawingContext context)
+	public void Render(IPdfDrawingContext context)
 	{
 		// Each decimal is widened to double for the drawing context, so digits beyond double
 		// precision are lost.

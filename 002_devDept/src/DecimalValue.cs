@@ -16,7 +16,7 @@ internal sealed class DecimalValue : IReportExporter
 
     public decimal GetValue() => value;
 
-    public void Render(IDrawingContext context) =>
+    public void Render(IPdfDrawingContext context) =>
         context.SetWidth(GetValue());
 
     public void WriteTo(System.IO.Stream stream) =>

@@ -24,7 +24,7 @@ internal sealed class DimensionValue : IReportExporter
         return this.mMargin;
     }
 
-    public void Render(IDrawingContext context)
+    public void Render(IPdfDrawingContext context)
     {
         context.SetOpacity(this.GetAmount());
     }

@@ -198,7 +198,7 @@ internal sealed class UnaryDecimalOpB : IReportExporter
 		this.amount = amount;
 	}
 
-	public void Render(IDrawingContext context)
+	public void Render(IPdfDrawingContext context)
 	{
 		// The decimal is converted to double here, so digits beyond double precision are lost.
 		context.SetRotation((double)GetAmount());

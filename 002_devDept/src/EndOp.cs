@@ -19,7 +19,7 @@ internal sealed class EndOp : IReportExporter
         return Symbol;
     }
 
-    public void Render(IDrawingContext processor)
+    public void Render(IPdfDrawingContext processor)
     {
         // Rendering only resets the transform on the context.
         processor.ResetTransform();

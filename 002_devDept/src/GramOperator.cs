@@ -21,7 +21,7 @@ internal sealed class GramOperator : IReportExporter
     {
         return value;
     }
-    public void Render(IDrawingContext a)
+    public void Render(IPdfDrawingContext a)
     {
         a.GetFillStyle().__nf7c5dc69a27b7b59a19cc9d8(GetValue());
     }

@@ -61,7 +61,7 @@ internal sealed class Quantity : IReportExporter {
 	/// <summary>
 	/// Sets the value as a miter limit on the drawing context.
 	/// </summary>
-	public void Render (IDrawingContext visitor) => visitor.SetMiterLimit (GetAmount ());
+	public void Render (IPdfDrawingContext visitor) => visitor.SetMiterLimit (GetAmount ());
 
 	public void WriteTo (Stream stream) => StreamWriterExtensions.WriteNamedDecimal (stream, GetAmount (), StringTable.plg (-908904347));
 
@@ -147,7 +147,7 @@ internal sealed class EmcSentinel : IReportExporter {
 	
 	public string GetName () => StringTable.plg (-909074336);
 
-	public void Render (IDrawingContext visitor) => visitor.CloseFigure ();
+	public void Render (IPdfDrawingContext visitor) => visitor.CloseFigure ();
 
 	public void WriteTo (Stream stream)
 	{

@@ -7,5 +7,5 @@ internal interface IReportExporter
 {
     string GetName();
     void WriteTo(Stream stream);
-    void Render(IDrawingContext context);
+    void Render(IPdfDrawingContext context);
 }

@@ -49,7 +49,7 @@ sealed class Literal : IReportExporter
         }
     }
 
-    public void Render(IDrawingContext context)
+    public void Render(IPdfDrawingContext context)
     {
         EndOp endOp = EndOp.wbt;
         // Text is checked first here while WriteTo checks Data first, so the two agree only when

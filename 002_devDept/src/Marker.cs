@@ -15,7 +15,7 @@ internal sealed class Marker : IReportExporter
 
 	public string GetName() => "h";
 
-	public void Render(IDrawingContext context)
+	public void Render(IPdfDrawingContext context)
 	{
 		Point2? state = context.GetOptionalState();
 		if (state.HasValue)

@@ -31,7 +31,7 @@ internal sealed class NegateOp : IReportExporter
 		return options;
 	}
 
-	public void Render(IDrawingContext context)
+	public void Render(IPdfDrawingContext context)
 	{
 		context.SetImage(GetMode());
 	}

@@ -13,7 +13,7 @@ sealed class NullOperand : IReportExporter // W
 
     public string GetName() => StringTable.plg(-908915564);
 
-    public void Render(IDrawingContext a) => a.SetColor(BooleanFormat.NonZero);
+    public void Render(IPdfDrawingContext a) => a.SetColor(BooleanFormat.NonZero);
 
     /// <summary>
     /// Writes only the name and terminator, with no operands.

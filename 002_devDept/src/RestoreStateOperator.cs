@@ -13,7 +13,7 @@ internal sealed class RestoreStateOperator : IReportExporter
     {
         return Symbol;
     }
-    public void Render(IDrawingContext a)
+    public void Render(IPdfDrawingContext a)
     {
         // Needs a count from the context greater than 1, otherwise throws
         // InvalidOperationException.

@@ -18,7 +18,7 @@ sealed class SerializableSingleton : IReportExporter
 	}
 #pragma warning restore 1591
 
-	public void Render(IDrawingContext p)
+	public void Render(IPdfDrawingContext p)
 	{
 		p.__n7ace742c861b5b423decb020(true);
 	}

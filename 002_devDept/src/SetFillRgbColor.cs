@@ -28,7 +28,7 @@ internal sealed class SetFillRgbColor : IReportExporter
 
 	public decimal GetBlue() => blue;
 
-	public void Render(IDrawingContext processor)
+	public void Render(IPdfDrawingContext processor)
 	{
 		processor.GetFillStyle().__n4cfdc91119c5fab9f18824ed(GetRed(), GetGreen(), GetBlue());
 	}

@@ -20,7 +20,7 @@ internal sealed class SetStrokeColor : IReportExporter
 
 	public IReadOnlyList<decimal> GetValues() => values;
 
-	public void Render(IDrawingContext processor)
+	public void Render(IPdfDrawingContext processor)
 	{
 		// Only 1, 3 or 4 components lead to a call; any other count renders nothing. The style
 		// object used is the one GetFillStyle returns.

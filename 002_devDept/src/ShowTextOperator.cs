@@ -50,7 +50,7 @@ internal sealed class ShowTextOperator : IReportExporter
     /// The sub-operators must render in this order: position from the first value, then height from
     /// the second, then the end operator, then the text.
     /// </summary>
-    public void Render(IDrawingContext a)
+    public void Render(IPdfDrawingContext a)
     {
         var positionOp = new DecimalConstant2(GetFirstValue());
         var heightOp = new HeightOperator(GetSecondValue());

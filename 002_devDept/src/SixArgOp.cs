@@ -41,7 +41,7 @@ sealed class SixArgOp : IReportExporter
     /// <summary>
     /// Each decimal becomes a double, so digits beyond double precision are rounded.
     /// </summary>
-    public void Render(IDrawingContext a) => a.CurveTo((double) GetMatrixA(), (double) GetMatrixB(), (double) GetMatrixC(), (double) GetMatrixD(), (double) GetMatrixE(), (double) GetMatrixF());
+    public void Render(IPdfDrawingContext a) => a.CurveTo((double) GetMatrixA(), (double) GetMatrixB(), (double) GetMatrixC(), (double) GetMatrixD(), (double) GetMatrixE(), (double) GetMatrixF());
 
     /// <summary>
     /// Postfix order: all six operands, each followed by a separator, then the operator name and a

@@ -37,11 +37,11 @@ internal sealed class TextMatrix : IReportExporter
 	/// <summary>
 	/// The same matrix is applied to the text style through two calls.
 	/// </summary>
-	public void Render(IDrawingContext context)
+	public void Render(IPdfDrawingContext context)
 	{
 		PdfMatrix matrix = PdfMatrix.FromArray(GetElements());
-		context.GetTextStyle().uqv(matrix);
-		context.GetTextStyle().uqx(matrix);
+		context.GetTextStyle().SetTextMatrix(matrix);
+		context.GetTextStyle().SetLineMatrix(matrix);
 	}
 
 	/// <summary>

@@ -16,7 +16,7 @@ internal sealed class EmptyOperand : global::IReportExporter
 		return global::StringTable.GetString(-909073727);
 	}
 
-	public void Render(global::IDrawingContext context) {
+	public void Render(global::IPdfDrawingContext context) {
 		// Drawing this operator switches the context to even-odd filling.
 		context.SetColor(global::BooleanFormat.EvenOdd);
 	}

@@ -309,7 +309,7 @@ internal sealed class FlagSymbol : IReportExporter
     [System.Runtime.CompilerServices.SpecialName]
     public string GetName() => StringTable.plg(-908978041);
 
-    public void Render(IDrawingContext context) => context.DrawShape(BooleanFormat.Flag, false);
+    public void Render(IPdfDrawingContext context) => context.DrawShape(BooleanFormat.NonZero, false);
 
     /// <summary>
     /// The symbol text is written followed by a terminator.

@@ -360,7 +360,7 @@ internal sealed class RealNumber : IReportExporter
     /// <summary>
     /// Applies the stored value as the horizontal scale, converted from decimal to double.
     /// </summary>
-    public void Render(IDrawingContext context) => context.SetScaleX((double) this.GetValue());
+    public void Render(IPdfDrawingContext context) => context.SetScaleX((double) this.GetValue());
 
     public void WriteTo(Stream stream) => StreamWriterExtensions.WriteNamedDecimal(stream, this.GetValue(), StringTable.GetString(-909073146));
 
@@ -442,7 +442,7 @@ internal sealed class FalseObject : IReportExporter
 
     public string GetName() => StringTable.GetString(-908923125);
 
-    public void Render(IDrawingContext context) => context.DrawShape(BooleanFormat.False, false);
+    public void Render(IPdfDrawingContext context) => context.DrawShape(BooleanFormat.NonZero, false);
 
     public void WriteTo(Stream stream)
     {

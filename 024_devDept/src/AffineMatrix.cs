@@ -36,26 +36,26 @@ internal sealed class AffineMatrix : IBlobSerializer
         TransformMatrix matrix = TransformMatrix.iwh(GetValues());
         // The same matrix is handed to two methods on the current state, and both calls are kept
         // in this order.
-        context.GetCurrentState().ipo(matrix);
-        context.GetCurrentState().ipq(matrix);
+        context.GetCurrentState().SetTextMatrix(matrix);
+        context.GetCurrentState().SetLineMatrix(matrix);
     }
 
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abha(stream, GetValues()[0]);
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetValues()[1]);
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetValues()[2]);
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetValues()[3]);
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetValues()[4]);
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetValues()[5]);
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abgw(stream, StringTable.lha(873882459), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetValues()[0]);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetValues()[1]);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetValues()[2]);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetValues()[3]);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetValues()[4]);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetValues()[5]);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873882459), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

@@ -28,8 +28,8 @@ internal sealed class BxSymbol : IBlobSerializer
     public void LoadFrom(Stream stream)
     {
         // Writes the symbol text and then the terminator to the stream.
-        StreamEncoder.abgw(stream, StringTable.lha(873885634), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885634), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

@@ -31,8 +31,8 @@ sealed class ByteListValue : IBlobSerializer
     /// </summary>
     public void LoadFrom(System.IO.Stream writeTo)
     {
-        StreamEncoder.WriteText(writeTo, StringTable.GetString(873884964), false);
-        StreamEncoder.WriteLine(writeTo);
+        StreamWriterExtensions.WriteText(writeTo, StringTable.GetString(873884964), false);
+        StreamWriterExtensions.WriteTerminator(writeTo);
     }
     public override string ToString()
     {

@@ -29,8 +29,8 @@ internal sealed class ClosePathOperator : IBlobSerializer
 	public void LoadFrom(Stream stream)
 	{
 		// Writes the operator symbol followed by the terminator the encoder adds.
-		StreamEncoder.abgw(stream, "h", false);
-		StreamEncoder.abgz(stream);
+		StreamWriterExtensions.WriteText(stream, "h", false);
+		StreamWriterExtensions.WriteTerminator(stream);
 	}
 
 	public override string ToString()

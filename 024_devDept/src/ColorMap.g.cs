@@ -583,11 +583,11 @@ sealed class DecimalArrayObject : IBlobSerializer
 {
 	public const string Symbol = "d";
 
-	private readonly ArrayData data;
+	private readonly WeightedSeries data;
 
 	public DecimalArrayObject(decimal[] values, int count)
 	{
-		data = new ArrayData(count, values);
+		data = new WeightedSeries(count, values);
 	}
 
 	[global::System.Runtime.CompilerServices.SpecialName]
@@ -596,7 +596,7 @@ sealed class DecimalArrayObject : IBlobSerializer
 		return StringTable.lha(873858778);
 	}
 
-	public ArrayData GetArray()
+	public WeightedSeries GetArray()
 	{
 		return data;
 	}
@@ -608,28 +608,28 @@ sealed class DecimalArrayObject : IBlobSerializer
 
 	public void LoadFrom(Stream stream)
 	{
-		StreamEncoder.abgw(stream, StringTable.lha(873884751), false);
-		for (int i = 0; i < GetArray().ajgi.Count; i++)
+		StreamWriterExtensions.WriteText(stream, StringTable.lha(873884751), false);
+		for (int i = 0; i < GetArray().Values.Count; i++)
 		{
-			StreamEncoder.abha(stream, GetArray().ajgi[i]);
-			if (i < GetArray().ajgi.Count - 1)
+			StreamWriterExtensions.WriteDecimal(stream, GetArray().Values[i]);
+			if (i < GetArray().Values.Count - 1)
 			{
-				StreamEncoder.abgy(stream);
+				StreamWriterExtensions.WriteSeparator(stream);
 			}
 		}
-		StreamEncoder.abgw(stream, StringTable.lha(873884855), false);
-		StreamEncoder.abgy(stream);
-		StreamEncoder.abha(stream, (decimal)GetArray().urd());
-		StreamEncoder.abgy(stream);
-		StreamEncoder.abgw(stream, StringTable.lha(873858778), false);
-		StreamEncoder.abgz(stream);
+		StreamWriterExtensions.WriteText(stream, StringTable.lha(873884855), false);
+		StreamWriterExtensions.WriteSeparator(stream);
+		StreamWriterExtensions.WriteDecimal(stream, (decimal)GetArray().GetOffset());
+		StreamWriterExtensions.WriteSeparator(stream);
+		StreamWriterExtensions.WriteText(stream, StringTable.lha(873858778), false);
+		StreamWriterExtensions.WriteTerminator(stream);
 	}
 
 	public override string ToString()
 	{
 		return string.Format(StringTable.lha(873906380),
-			GetArray().ajgi,
-			GetArray().urd(),
+			GetArray().Values,
+			GetArray().GetOffset(),
 			StringTable.lha(873858778));
 	}
 }

@@ -23,7 +23,7 @@ internal sealed class DecimalAmount : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abhb(stream, GetAmount(), StringTable.lha(873913532));
+        StreamWriterExtensions.WriteNamedDecimal(stream, GetAmount(), StringTable.lha(873913532));
     }
 
     public override string ToString() => string.Format(StringTable.lha(873896162), GetAmount(), StringTable.lha(873913532));

@@ -39,9 +39,9 @@ internal sealed class DecimalBounds2 : IBlobSerializer
 	public void LoadFrom(Stream stream)
 	{
 		// Order matters: low value, separator, then high value with the marker.
-		StreamEncoder.abha(stream, GetLow());
-		StreamEncoder.abgy(stream);
-		StreamEncoder.abhb(stream, GetHigh(), "d0");
+		StreamWriterExtensions.WriteDecimal(stream, GetLow());
+		StreamWriterExtensions.WriteSeparator(stream);
+		StreamWriterExtensions.WriteNamedDecimal(stream, GetHigh(), "d0");
 	}
 
 	public override string ToString()

@@ -61,16 +61,16 @@ internal sealed class DecimalQuad : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abha(stream, GetStartX());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetStartY());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetEndX());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetEndY());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abgw(stream, StringTable.lha(873858610), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetStartX());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetStartY());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetEndX());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetEndY());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873858610), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

@@ -61,16 +61,16 @@ internal sealed class DecimalQuad2 : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.WriteNumber(stream, GetFirstValue());
-        StreamEncoder.WriteSpace(stream);
-        StreamEncoder.WriteNumber(stream, GetSecondValue());
-        StreamEncoder.WriteSpace(stream);
-        StreamEncoder.WriteNumber(stream, GetThirdValue());
-        StreamEncoder.WriteSpace(stream);
-        StreamEncoder.WriteNumber(stream, GetFourthValue());
-        StreamEncoder.WriteSpace(stream);
-        StreamEncoder.WriteText(stream, StringTable.GetString(873858898), false);
-        StreamEncoder.WriteLineBreak(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetFirstValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetSecondValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetThirdValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetFourthValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.GetString(873858898), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

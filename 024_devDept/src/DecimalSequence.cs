@@ -41,11 +41,11 @@ internal sealed class DecimalSequence : IBlobSerializer
     {
         foreach (decimal value in GetValues())
         {
-            StreamEncoder.abha(stream, value);
-            StreamEncoder.abgy(stream);
+            StreamWriterExtensions.WriteDecimal(stream, value);
+            StreamWriterExtensions.WriteSeparator(stream);
         }
-        StreamEncoder.abgw(stream, afn.lha(873885165), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, afn.lha(873885165), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

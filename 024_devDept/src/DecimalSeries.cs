@@ -38,11 +38,11 @@ internal sealed class DecimalSeries : IBlobSerializer
         // For values 0.5 and 1, "0.5 1 " comes before the operator.
         foreach (var item in GetValues())
         {
-            StreamEncoder.WriteNumber(stream, item);
-            StreamEncoder.WriteSpace(stream);
+            StreamWriterExtensions.WriteDecimal(stream, item);
+            StreamWriterExtensions.WriteSeparator(stream);
         }
-        StreamEncoder.WriteOperator(stream, StringTable.GetString(873882153), false);
-        StreamEncoder.WriteNewLine(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.GetString(873882153), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

@@ -25,7 +25,7 @@ internal sealed class DecimalValue : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abhb(stream, GetValue(), StringTable.lha(873881725));
+        StreamWriterExtensions.WriteNamedDecimal(stream, GetValue(), StringTable.lha(873881725));
     }
 
     public override string ToString() => string.Format(StringTable.lha(873896162), GetValue(), StringTable.lha(873881725));

@@ -28,8 +28,8 @@ internal sealed class EmcMarker : IBlobSerializer
 	/// </summary>
 	public void LoadFrom(Stream stream)
 	{
-		StreamEncoder.WriteOperator(stream, StringTable.Get(873885035), false);
-		StreamEncoder.WriteLineBreak(stream);
+		StreamWriterExtensions.WriteText(stream, StringTable.Get(873885035), false);
+		StreamWriterExtensions.WriteTerminator(stream);
 	}
 
 	public override string ToString()

@@ -64,16 +64,16 @@ internal sealed class EndPointCurveOperation : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abha(stream, GetOriginX());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetOriginY());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetExtentX());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetExtentY());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abgw(stream, StringTable.lha(873858906), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetOriginX());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetOriginY());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetExtentX());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetExtentY());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873858906), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

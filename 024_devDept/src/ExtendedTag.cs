@@ -32,8 +32,8 @@ internal sealed class ExtendedTag : IBlobSerializer
     public void LoadFrom(System.IO.Stream stream)
     {
         // Writes the same fixed text that GetText and ToString return.
-        StreamEncoder.abgw(stream, StringTable.lha(873885643), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885643), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     /// <summary>

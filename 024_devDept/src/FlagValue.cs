@@ -17,12 +17,12 @@ internal sealed class FlagValue : IBlobSerializer
     public static readonly FlagValue Instance = new FlagValue();
 
     public string GetText() => StringTable.lha(873885174);
-    public void SaveTo(IDrawingContext context) { context.DrawImageScaled((FontDescriptor)1, true); }
+    public void SaveTo(IDrawingContext context) { context.DrawImageScaled(BooleanFormat.EvenOdd, true); }
 
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abgw(stream, StringTable.lha(873885174), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885174), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
     public override string ToString() => StringTable.lha(873885174);
 }

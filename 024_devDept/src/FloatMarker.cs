@@ -20,7 +20,7 @@ internal sealed class FloatMarker : IBlobSerializer
 
     public void SaveTo(IDrawingContext context)
     {
-        context.DrawImage((FontDescriptor)2, false);
+        context.DrawImage(BooleanFormat.NonZero, false);
     }
 
     /// <summary>
@@ -28,8 +28,8 @@ internal sealed class FloatMarker : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abgw(stream, afn.lha(873858762), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, afn.lha(873858762), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

@@ -751,7 +751,7 @@ internal static class GeometryHelpers {
     /// signed, and it is in the clipper's scaled integer units squared.
     /// </summary>
     public static double Area(this StyleRunList shapes) {
-        System.Collections.Generic.List<System.Collections.Generic.List<IntPoint>> simplified = Clipper.ozp(System.Linq.Enumerable.ToList<System.Collections.Generic.List<IntPoint>>(System.Linq.Enumerable.Select<VectorPath, System.Collections.Generic.List<IntPoint>>(shapes, (VectorPath path) => System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(path)))), shapes.GetFamily() == FontDescriptor.NonZero ? FillRule.NonZero : FillRule.EvenOdd);
+        System.Collections.Generic.List<System.Collections.Generic.List<IntPoint>> simplified = Clipper.ozp(System.Linq.Enumerable.ToList<System.Collections.Generic.List<IntPoint>>(System.Linq.Enumerable.Select<VectorPath, System.Collections.Generic.List<IntPoint>>(shapes, (VectorPath path) => System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(path)))), shapes.GetFamily() == BooleanFormat.NonZero ? FillRule.NonZero : FillRule.EvenOdd);
         double area = 0d;
         foreach (System.Collections.Generic.List<IntPoint> polygon in simplified) {
             area += Clipper.ozn(polygon);
@@ -760,11 +760,11 @@ internal static class GeometryHelpers {
     }
     public static bool Contains(this StyleRunList shapes, DoublePoint point, bool inclusive) {
         System.Collections.Generic.List<System.Collections.Generic.List<IntPoint>> polygons = System.Linq.Enumerable.ToList<System.Collections.Generic.List<IntPoint>>(System.Linq.Enumerable.Select<VectorPath, System.Collections.Generic.List<IntPoint>>(shapes, (VectorPath path) => System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(path))));
-        return IsInside(PathConverter.vvf(point), polygons, shapes.GetFamily() == FontDescriptor.NonZero ? FillRule.NonZero : FillRule.EvenOdd, inclusive);
+        return IsInside(PathConverter.vvf(point), polygons, shapes.GetFamily() == BooleanFormat.NonZero ? FillRule.NonZero : FillRule.EvenOdd, inclusive);
     }
     public static bool Contains(this StyleRunList shapes, RotatedRectangle rectangle, bool inclusive) {
         System.Collections.Generic.List<System.Collections.Generic.List<IntPoint>> polygons = System.Linq.Enumerable.ToList<System.Collections.Generic.List<IntPoint>>(System.Linq.Enumerable.Select<VectorPath, System.Collections.Generic.List<IntPoint>>(shapes, (VectorPath path) => System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(path))));
-        FillRule fillRule = shapes.GetFamily() == FontDescriptor.NonZero ? FillRule.NonZero : FillRule.EvenOdd;
+        FillRule fillRule = shapes.GetFamily() == BooleanFormat.NonZero ? FillRule.NonZero : FillRule.EvenOdd;
         foreach (IntPoint vertex in PathConverter.vve(rectangle)) {
             if (!IsInside(vertex, polygons, fillRule, inclusive)) {
                 return false;
@@ -774,7 +774,7 @@ internal static class GeometryHelpers {
     }
     public static bool Contains(this StyleRunList shapes, VectorPath path, bool inclusive) {
         System.Collections.Generic.List<System.Collections.Generic.List<IntPoint>> polygons = System.Linq.Enumerable.ToList<System.Collections.Generic.List<IntPoint>>(System.Linq.Enumerable.Select<VectorPath, System.Collections.Generic.List<IntPoint>>(shapes, (VectorPath shape) => System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(shape))));
-        FillRule fillRule = shapes.GetFamily() == FontDescriptor.NonZero ? FillRule.NonZero : FillRule.EvenOdd;
+        FillRule fillRule = shapes.GetFamily() == BooleanFormat.NonZero ? FillRule.NonZero : FillRule.EvenOdd;
         foreach (IntPoint vertex in PathConverter.vve(path)) {
             if (!IsInside(vertex, polygons, fillRule, inclusive)) {
                 return false;
@@ -784,7 +784,7 @@ internal static class GeometryHelpers {
     }
     public static bool Contains(this StyleRunList shapes, StyleRunList other, bool inclusive) {
         System.Collections.Generic.List<System.Collections.Generic.List<IntPoint>> polygons = System.Linq.Enumerable.ToList<System.Collections.Generic.List<IntPoint>>(System.Linq.Enumerable.Select<VectorPath, System.Collections.Generic.List<IntPoint>>(shapes, (VectorPath path) => System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(path))));
-        FillRule fillRule = shapes.GetFamily() == FontDescriptor.NonZero ? FillRule.NonZero : FillRule.EvenOdd;
+        FillRule fillRule = shapes.GetFamily() == BooleanFormat.NonZero ? FillRule.NonZero : FillRule.EvenOdd;
         foreach (VectorPath path in other) {
             foreach (IntPoint vertex in PathConverter.vve(path)) {
                 if (!IsInside(vertex, polygons, fillRule, inclusive)) {

@@ -10,11 +10,9 @@ internal interface IDrawingContext
 
     void SetCurrentPath(DoublePoint point);
 
-    sp GetCurrentState();
+    TextMatrixState<TransformMatrix> GetCurrentState();
 
     int GetDepth();
-
-    ModelState GetModelState();
 
     /// <summary>
     /// Save and Restore are expected in matched pairs; each Restore returns to the state of the
@@ -39,9 +37,9 @@ internal interface IDrawingContext
 
     void SetAntialias(bool enabled);
 
-    void DrawImage(FontDescriptor descriptor, bool flag);
+    void DrawImage(BooleanFormat descriptor, bool flag);
 
-    void DrawImageScaled(FontDescriptor descriptor, bool flag);
+    void DrawImageScaled(BooleanFormat descriptor, bool flag);
 
     void MoveTo(double x, double y);
 
@@ -75,7 +73,7 @@ internal interface IDrawingContext
 
     void DrawBytes(IReadOnlyList<byte> bytes);
 
-    void DrawShape(FontDescriptor descriptor);
+    void DrawShape(BooleanFormat descriptor);
 
     /// <summary>
     /// The scale and offset setters take decimal rather than double, so callers convert values read
@@ -85,7 +83,7 @@ internal interface IDrawingContext
 
     void ApplyEffect(LineCap cap);
 
-    void ApplyFilter(ArrayData data);
+    void ApplyFilter(WeightedSeries data);
 
     void ApplyMask(LineJoin join);
 
@@ -101,7 +99,7 @@ internal interface IDrawingContext
 
     void SetHeight(double height);
 
-    void ApplyTransformMatrix(aox matrix);
+    void ApplyTransformMatrix(TransformMatrix matrix);
 
     void Rotate(double angle);
 

@@ -28,8 +28,8 @@ internal sealed class LabelValue : IBlobSerializer
     /// </summary>
     public void SaveTo(IDrawingContext context)
     {
-        context.GetCurrentState().ipo(TransformMatrix.ivp);
-        context.GetCurrentState().ipq(TransformMatrix.ivp);
+        context.GetCurrentState().SetTextMatrix(TransformMatrix.ivp);
+        context.GetCurrentState().SetLineMatrix(TransformMatrix.ivp);
     }
 
     /// <summary>
@@ -37,8 +37,8 @@ internal sealed class LabelValue : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abgw(stream, StringTable.lha(873882428), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873882428), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
     public override string ToString() => StringTable.lha(873882428);
 }

@@ -44,7 +44,7 @@ internal sealed class LevelCode : IBlobSerializer
 	/// </summary>
 	public void LoadFrom(Stream stream)
 	{
-		StreamEncoder.WriteValue(stream, (decimal)(int)GetLevel(), StringTable.Get(873857482));
+		StreamWriterExtensions.WriteNamedDecimal(stream, (decimal)(int)GetLevel(), StringTable.Get(873857482));
 	}
 
 	public override string ToString()

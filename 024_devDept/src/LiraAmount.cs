@@ -31,7 +31,7 @@ internal sealed class LiraAmount : IBlobSerializer
 
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abhb(stream, GetAmount(), GetText());
+        StreamWriterExtensions.WriteNamedDecimal(stream, GetAmount(), GetText());
     }
 
     public override string ToString()

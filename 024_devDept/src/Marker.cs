@@ -17,7 +17,7 @@ internal sealed class Marker : IBlobSerializer
 
     public void SaveTo(IDrawingContext context)
     {
-        context.DrawImageScaled(FontDescriptor.Standard, false);
+        context.DrawImageScaled(BooleanFormat.EvenOdd, false);
     }
 
     public void LoadFrom(Stream stream)

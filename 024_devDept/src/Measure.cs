@@ -41,12 +41,12 @@ internal sealed class Measure : IBlobSerializer {
     /// order.
     /// </summary>
     public void LoadFrom(System.IO.Stream stream) {
-        StreamEncoder.abha(stream, GetLowerValue());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, GetUpperValue());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abgw(stream, "TD", false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetLowerValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, GetUpperValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, "TD", false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString() {

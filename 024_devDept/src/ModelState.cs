@@ -15,7 +15,7 @@ internal sealed class ModelState: IProducer<ModelState> {
 
   private decimal limit = 10m;
 
-  private ArrayData palette = ArrayData.urf();
+  private WeightedSeries palette = WeightedSeries.GetEmpty();
 
   private SamplerState mode = SamplerState.Linear;
 
@@ -93,11 +93,11 @@ internal sealed class ModelState: IProducer<ModelState> {
     this.limit = value;
   }
 
-  public ArrayData GetPalette() {
+  public WeightedSeries GetPalette() {
     return this.palette;
   }
 
-  public void SetPalette( ArrayData value ) {
+  public void SetPalette( WeightedSeries value ) {
     this.palette = value;
   }
 

@@ -617,12 +617,12 @@ internal sealed class TextMoveOperator : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.WriteNumber(stream, OffsetX());
-        StreamEncoder.WriteSpace(stream);
-        StreamEncoder.WriteNumber(stream, OffsetY());
-        StreamEncoder.WriteSpace(stream);
-        StreamEncoder.WriteText(stream, StringTable.Get(873882386), false);
-        StreamEncoder.WriteLineBreak(stream);
+        StreamWriterExtensions.WriteDecimal(stream, OffsetX());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, OffsetY());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.Get(873882386), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

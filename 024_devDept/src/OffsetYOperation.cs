@@ -30,7 +30,7 @@ sealed class OffsetYOperation : IBlobSerializer
     /// </summary>
     public void LoadFrom(System.IO.Stream writeTo)
     {
-        StreamEncoder.WriteValue(writeTo, GetValue(), StringTable.GetString(873858594));
+        StreamWriterExtensions.WriteNamedDecimal(writeTo, GetValue(), StringTable.GetString(873858594));
     }
     public override string ToString()
     {

@@ -21,16 +21,16 @@ internal static class PayloadWriter
 		{
 			encoder.__nbe7971179e183db403eab336(InternedString.nab, memStream);
 			encoder.__nbe7971179e183db403eab336(InternedString.nmb, memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873972575), true);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873584), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abha(memStream, new decimal(12));
-			StreamEncoder.abgy(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873503), true);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873584), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873972658), false);
-			StreamEncoder.abgz(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873972575), true);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873584), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
+			StreamWriterExtensions.WriteDecimal(memStream, new decimal(12));
+			StreamWriterExtensions.WriteSeparator(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873503), true);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873584), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873972658), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
 			encoder.__nbe7971179e183db403eab336(InternedString.nae, memStream);
 			var dataDef = new PropertyMap(
 				new Dictionary<InternedString, Expression2>
@@ -41,26 +41,26 @@ internal static class PayloadWriter
 				});
 
 			encoder.__nbe7971179e183db403eab336(dataDef, memStream);
-			StreamEncoder.abgy(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873482), false);
-			StreamEncoder.abgz(memStream);
+			StreamWriterExtensions.WriteSeparator(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873482), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
 			encoder.__nbe7971179e183db403eab336(InternedString.nak, memStream);
 			encoder.__nbe7971179e183db403eab336(InternedString.nru(StringTable.lha(873972648)), memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873873482), false);
-			StreamEncoder.abgz(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873482), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
 			encoder.__nbe7971179e183db403eab336(InternedString.nal, memStream);
-			StreamEncoder.abhb(memStream, new decimal(2), StringTable.lha(873873482));
-			StreamEncoder.abhb(memStream, decimal.One, StringTable.lha(873969770));
+			StreamWriterExtensions.WriteNamedDecimal(memStream, new decimal(2), StringTable.lha(873873482));
+			StreamWriterExtensions.WriteNamedDecimal(memStream, decimal.One, StringTable.lha(873969770));
 			// These two bounds declare the code range 00 to FF, which matches the byte values
 			// charMap can hold.
 			encoder.__nbe7971179e183db403eab336(new Bound(new[] { '0', '0' }), memStream);
 			encoder.__nbe7971179e183db403eab336(new Bound(new[] { 'F', 'F' }), memStream);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873969092), false);
-			StreamEncoder.abgz(memStream);
+			StreamWriterExtensions.WriteTerminator(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873969092), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
 			// The count written here must equal the number of code/character pairs the loop below
 			// emits.
-			StreamEncoder.abhb(memStream, charMap.Count, StringTable.lha(873969728));
+			StreamWriterExtensions.WriteNamedDecimal(memStream, charMap.Count, StringTable.lha(873969728));
 			// Pairs are written in the dictionary's enumeration order, and every pair ends with
 			// its own abgz call.
 			foreach (var entry in charMap)
@@ -76,19 +76,19 @@ internal static class PayloadWriter
 				var charHex = ByteConverter.uxz(new[] {high, low});
 				encoder.__nbe7971179e183db403eab336(new Bound(codeHex.ToCharArray()), memStream);
 				encoder.__nbe7971179e183db403eab336(new Bound(charHex.ToCharArray()), memStream);
-				StreamEncoder.abgz(memStream);
+				StreamWriterExtensions.WriteTerminator(memStream);
 			}
 
-			StreamEncoder.abgw(memStream, StringTable.lha(873967842), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873967826), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873972609), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873874742), false);
-			StreamEncoder.abgz(memStream);
-			StreamEncoder.abgw(memStream, StringTable.lha(873874742), false);
-			StreamEncoder.abgz(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873967842), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873967826), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873972609), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873874742), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
+			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873874742), false);
+			StreamWriterExtensions.WriteTerminator(memStream);
 			return memStream.ToArray();
 		}
 	}

@@ -47,7 +47,7 @@ internal sealed class ProcessingLevel : IBlobSerializer
     /// </summary>
     public void LoadFrom(System.IO.Stream a)
     {
-        StreamEncoder.WriteValue(a, (decimal)(int)GetKind(), StringTable.GetString(873858850));
+        StreamWriterExtensions.WriteNamedDecimal(a, (decimal)(int)GetKind(), StringTable.GetString(873858850));
     }
 
     public override string ToString()

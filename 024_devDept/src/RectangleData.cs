@@ -57,16 +57,16 @@ internal sealed class RectangleData : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abha(stream, Left());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, Top());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, Right());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, Bottom());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abgw(stream, StringTable.lha(873885065), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteDecimal(stream, Left());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, Top());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, Right());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, Bottom());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885065), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

@@ -40,14 +40,14 @@ internal sealed class RgbColor : IBlobSerializer {
     /// </summary>
     public void LoadFrom(global::System.IO.Stream a)
     {
-        StreamEncoder.abha(a, Red());
-        StreamEncoder.abgy(a);
-        StreamEncoder.abha(a, Green());
-        StreamEncoder.abgy(a);
-        StreamEncoder.abha(a, Blue());
-        StreamEncoder.abgy(a);
-        StreamEncoder.abgw(a, StringTable.lha(873882165), false);
-        StreamEncoder.abgz(a);
+        StreamWriterExtensions.WriteDecimal(a, Red());
+        StreamWriterExtensions.WriteSeparator(a);
+        StreamWriterExtensions.WriteDecimal(a, Green());
+        StreamWriterExtensions.WriteSeparator(a);
+        StreamWriterExtensions.WriteDecimal(a, Blue());
+        StreamWriterExtensions.WriteSeparator(a);
+        StreamWriterExtensions.WriteText(a, StringTable.lha(873882165), false);
+        StreamWriterExtensions.WriteTerminator(a);
     }
     public override string ToString()
     {

@@ -44,9 +44,9 @@ sealed class DecimalRange : IBlobSerializer
 	public void LoadFrom(Stream stream) {
 		// Writes start, end and the text, each followed by the same abgy call, so a reader must
 		// expect this order.
-		StreamEncoder.abha(stream,GetRangeStart()); StreamEncoder.abgy(stream);
-		StreamEncoder.abha(stream,GetRangeEnd()); StreamEncoder.abgy(stream);
-		StreamEncoder.abgw(stream, StringTable.lha(873918334), false); StreamEncoder.abgy(stream);
+		StreamWriterExtensions.WriteDecimal(stream,GetRangeStart()); StreamWriterExtensions.WriteSeparator(stream);
+		StreamWriterExtensions.WriteDecimal(stream,GetRangeEnd()); StreamWriterExtensions.WriteSeparator(stream);
+		StreamWriterExtensions.WriteText(stream, StringTable.lha(873918334), false); StreamWriterExtensions.WriteSeparator(stream);
 	}
 
 	public override string ToString() {

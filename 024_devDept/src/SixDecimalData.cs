@@ -72,17 +72,17 @@ internal sealed class SixDecimalData : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abha(stream, FirstValue());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, SecondValue());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, ThirdValue());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, FourthValue());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abha(stream, FifthValue());
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abhb(stream, SixthValue(), StringTable.lha(873881688));
+        StreamWriterExtensions.WriteDecimal(stream, FirstValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, SecondValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, ThirdValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, FourthValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteDecimal(stream, FifthValue());
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteNamedDecimal(stream, SixthValue(), StringTable.lha(873881688));
     }
 
     public override string ToString()

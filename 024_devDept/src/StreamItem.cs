@@ -35,9 +35,9 @@ internal sealed class StreamItem : IBlobSerializer
     public void LoadFrom(Stream stream)
     {
         encoder.__nbe7971179e183db403eab336(GetSource(), stream);
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abgw(stream, StringTable.lha(873885045), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885045), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
     public override string ToString()
     {

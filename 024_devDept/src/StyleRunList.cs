@@ -5,14 +5,14 @@ using System.Collections.Generic;
 /// </summary>
 internal sealed class StyleRunList : List<VectorPath>
 {
-	private FontDescriptor family;
+	private BooleanFormat family;
 	private bool leading;
 	private bool trailing;
 	private IPointSource leadingRun;
 	private bool justified;
 	private IPointSource trailingRun;
 	private decimal indent;
-	private ArrayData? limit;
+	private WeightedSeries? limit;
 	private LineCap spacing;
 	private LineJoin alignment;
 	private string label;
@@ -21,12 +21,12 @@ internal sealed class StyleRunList : List<VectorPath>
 	{
 	}
 
-	public FontDescriptor GetFamily()
+	public BooleanFormat GetFamily()
 	{
 		return family;
 	}
 
-	private void SetFamily(FontDescriptor value)
+	private void SetFamily(BooleanFormat value)
 	{
 		family = value;
 	}
@@ -91,12 +91,12 @@ internal sealed class StyleRunList : List<VectorPath>
 		indent = value;
 	}
 
-	public ArrayData? GetLimit()
+	public WeightedSeries? GetLimit()
 	{
 		return limit;
 	}
 
-	internal void SetLimit(ArrayData? value)
+	internal void SetLimit(WeightedSeries? value)
 	{
 		limit = value;
 	}
@@ -135,7 +135,7 @@ internal sealed class StyleRunList : List<VectorPath>
 	/// Clears trailing and justified so only leading state remains. The font set here is what Clone
 	/// carries over.
 	/// </summary>
-	public void StartLeading(FontDescriptor font)
+	public void StartLeading(BooleanFormat font)
 	{
 		SetTrailing(false);
 		SetJustified(false);
@@ -146,7 +146,7 @@ internal sealed class StyleRunList : List<VectorPath>
 	/// <summary>
 	/// Leaves leading and justified unchanged, so either may still be set.
 	/// </summary>
-	public void StartTrailing(FontDescriptor font)
+	public void StartTrailing(BooleanFormat font)
 	{
 		SetTrailing(true);
 		SetFamily(font);

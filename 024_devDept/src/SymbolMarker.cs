@@ -18,8 +18,8 @@ sealed class SymbolMarker : IBlobSerializer {
         context.SetAntialias(true);
     }
     public void LoadFrom(System.IO.Stream stream) {
-        StreamEncoder.abgw(stream, StringTable.GetString(873858938), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.GetString(873858938), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
     public override string ToString() {
         return StringTable.GetString(873858938);

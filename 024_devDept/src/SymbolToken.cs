@@ -34,8 +34,8 @@ internal sealed class SymbolToken : IBlobSerializer
 
 	public void LoadFrom(Stream stream)
 	{
-		StreamEncoder.abgw(stream, StringTable.GetString(873858578), false);
-		StreamEncoder.abgz(stream);
+		StreamWriterExtensions.WriteText(stream, StringTable.GetString(873858578), false);
+		StreamWriterExtensions.WriteTerminator(stream);
 	}
 
 	public override string ToString()

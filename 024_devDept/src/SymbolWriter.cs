@@ -22,13 +22,13 @@ internal sealed class SymbolWriter : IBlobSerializer
 
 	public void SaveTo(IDrawingContext context)
 	{
-		context.DrawImageScaled((FontDescriptor)2, false);
+		context.DrawImageScaled(BooleanFormat.NonZero, false);
 	}
 
 	public void LoadFrom(Stream stream)
 	{
-		StreamEncoder.abgw(stream, StringTable.lha(873857506), false);
-		StreamEncoder.abgz(stream);
+		StreamWriterExtensions.WriteText(stream, StringTable.lha(873857506), false);
+		StreamWriterExtensions.WriteTerminator(stream);
 	}
 
 	public override string ToString()

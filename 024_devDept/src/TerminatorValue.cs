@@ -23,7 +23,7 @@ internal sealed class TerminatorValue : IBlobSerializer
     /// </summary>
     public void SaveTo(IDrawingContext context)
     {
-        context.DrawShape(FontDescriptor.Clip);
+        context.DrawShape(BooleanFormat.NonZero);
     }
 
     /// <summary>
@@ -31,8 +31,8 @@ internal sealed class TerminatorValue : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.WriteText(stream, StringTable.GetString(873858658), false);
-        StreamEncoder.WriteLineBreak(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.GetString(873858658), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

@@ -173,7 +173,7 @@ internal sealed class TextReportBuilder : ads
             formula = string.Format(StringTable.lha(873917801), runs.GetIndent());
 
             // The dash list is written only when it has entries.
-            if (runs.GetLimit() is {} hatch && hatch.ajgi.Count > 0) {
+            if (runs.GetLimit() is {} hatch && hatch.Values.Count > 0) {
                 fill = StringTable.lha(873917767) + string.Join(StringTable.lha(873906206), hatch.ajgi) + StringTable.lha(873896836);
             }
 

@@ -28,8 +28,8 @@ internal sealed class TextSymbol : IBlobSerializer
 
 	public void LoadFrom(Stream stream)
 	{
-		StreamEncoder.abgw(stream, StringTable.GetString(873858562), false);
-		StreamEncoder.abgz(stream);
+		StreamWriterExtensions.WriteText(stream, StringTable.GetString(873858562), false);
+		StreamWriterExtensions.WriteTerminator(stream);
 	}
 
 	public override string ToString()

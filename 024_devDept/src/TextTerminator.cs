@@ -26,8 +26,8 @@ internal sealed class TextTerminator : IBlobSerializer
 
 	public void LoadFrom(Stream stream)
 	{
-		StreamEncoder.abgw(stream, "T*", false);
-		StreamEncoder.abgz(stream);
+		StreamWriterExtensions.WriteText(stream, "T*", false);
+		StreamWriterExtensions.WriteTerminator(stream);
 	}
 
 	public override string ToString()

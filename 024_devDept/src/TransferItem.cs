@@ -53,9 +53,9 @@ internal sealed class TransferItem : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abgw(stream, this.Source.ToString(), false);
-        StreamEncoder.abgy(stream);
-        StreamEncoder.abhb(stream, this.GetAmount(), StringTable.GetString(873881625));
+        StreamWriterExtensions.WriteText(stream, this.Source.ToString(), false);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteNamedDecimal(stream, this.GetAmount(), StringTable.GetString(873881625));
     }
 
     public override string ToString()

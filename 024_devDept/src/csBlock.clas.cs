@@ -25,10 +25,10 @@ internal sealed class ExtGStateResource : IBlobSerializer
   {
     // Writes the prefixed resource name, a space, then the operator token, and ends the line; the
     // order forms one operand-then-operator statement.
-    StreamEncoder.WriteText(stream, StringTable.Get(873884708) + this.GetStateObject().GetName(), false);
-    StreamEncoder.WriteSpace(stream);
-    StreamEncoder.WriteText(stream, StringTable.Get(873902963), false);
-    StreamEncoder.WriteLineEnd(stream);
+    StreamWriterExtensions.WriteText(stream, StringTable.Get(873884708) + this.GetStateObject().GetName(), false);
+    StreamWriterExtensions.WriteSeparator(stream);
+    StreamWriterExtensions.WriteText(stream, StringTable.Get(873902963), false);
+    StreamWriterExtensions.WriteTerminator(stream);
   }
 
   public override string ToString()

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 /// <summary>
 /// Path-drawing state machine with a stack of saved graphics states.
 /// </summary>
-internal interface IDrawingContext
+internal interface IPdfDrawingContext
 {
 	IVectorEditor GetFillStyle();
 	Point2 GetCurrentState();
 	void SetCurrentState(Point2 state);
-	bog GetTextStyle();
+	TextMatrixState<PdfMatrix> GetTextStyle();
 	int GetStateDepth();
 	/// <summary>
 	/// SaveState and RestoreState must be paired; GetStateDepth reports how many saves are
