@@ -23,7 +23,7 @@ internal sealed class GramOperator : IReportExporter
     }
     public void Render(IPdfDrawingContext a)
     {
-        a.GetFillStyle().__nf7c5dc69a27b7b59a19cc9d8(GetValue());
+        a.GetFillStyle().SetOffset(GetValue());
     }
     public void WriteTo(Stream a)
     {

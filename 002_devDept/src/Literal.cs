@@ -51,7 +51,7 @@ sealed class Literal : IReportExporter
 
     public void Render(IPdfDrawingContext context)
     {
-        EndOp endOp = EndOp.wbt;
+        EndOp endOp = EndOp.Instance;
         // Text is checked first here while WriteTo checks Data first, so the two agree only when
         // exactly one is set.
         ByteArrayOpB operand = Text != null ? new ByteArrayOpB(Text) : new ByteArrayOpB(Data);

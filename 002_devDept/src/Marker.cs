@@ -18,9 +18,9 @@ internal sealed class Marker : IReportExporter
 	public void Render(IPdfDrawingContext context)
 	{
 		Point2? state = context.GetOptionalState();
-		if (state.HasValue)
+		if (state != null)
 		{
-			context.SetCurrentState(state.Value);
+			context.SetCurrentState(state);
 		}
 	}
 

@@ -17,8 +17,8 @@ internal sealed class RestoreStateOperator : IReportExporter
     {
         // Needs a count from the context greater than 1, otherwise throws
         // InvalidOperationException.
-        if (a.__n6f6ecca94b56c8c3c4dbf3a6() > 1)
-            a.SaveState();
+        if (a.GetStateDepth() > 1)
+            a.RestoreState();
         else
             throw new InvalidOperationException("cannot close figure if no other points");
     }

@@ -262,7 +262,7 @@ internal sealed class ScriptFactory : IRasterizer {
             return new AddressUnaryOpB((PdfName) operands[0]);
         }
         case string op when op == StringTable.plg(-909072878): {
-            return EndOp.wbt;
+            return EndOp.Instance;
         }
         case string op when op == StringTable.plg(-908941060): {
             // Exactly one operand is required, either text or a byte string. Bytes are copied into

@@ -20,7 +20,7 @@ sealed class SerializableSingleton : IReportExporter
 
 	public void Render(IPdfDrawingContext p)
 	{
-		p.__n7ace742c861b5b423decb020(true);
+		p.SetClip(true);
 	}
 
     public void WriteTo(System.IO.Stream stream)

@@ -30,7 +30,7 @@ internal sealed class SetFillRgbColor : IReportExporter
 
 	public void Render(IPdfDrawingContext processor)
 	{
-		processor.GetFillStyle().__n4cfdc91119c5fab9f18824ed(GetRed(), GetGreen(), GetBlue());
+		processor.GetFillStyle().SetHighlight(GetRed(), GetGreen(), GetBlue());
 	}
 
 	public void WriteTo(Stream output)

@@ -26,13 +26,13 @@ internal sealed class SetStrokeColor : IReportExporter
 		// object used is the one GetFillStyle returns.
 		switch (GetValues().Count) {
 			case 1:
-				processor.GetFillStyle().__na61c0936f566e53ad7770145(GetValues()[0]);
+				processor.GetFillStyle().SetRadius(GetValues()[0]);
 				break;
 			case 3:
-				processor.GetFillStyle().__n14dfede79ac52389bb55401a(GetValues()[0], GetValues()[1], GetValues()[2]);
+				processor.GetFillStyle().SetComponents(GetValues()[0], GetValues()[1], GetValues()[2]);
 				break;
 			case 4:
-				processor.GetFillStyle().__n1c5b5fef82830c94e1bd662f(GetValues()[0], GetValues()[1], GetValues()[2], GetValues()[3]);
+				processor.GetFillStyle().SetColor(GetValues()[0], GetValues()[1], GetValues()[2], GetValues()[3]);
 				break;
 		}
 	}

@@ -54,7 +54,7 @@ internal sealed class ShowTextOperator : IReportExporter
     {
         var positionOp = new DecimalConstant2(GetFirstValue());
         var heightOp = new HeightOperator(GetSecondValue());
-        var endOp = EndOp.wbt;
+        var endOp = EndOp.Instance;
         ByteArrayOpB textOp;
         // String text takes precedence when rendering, but WriteTo checks the bytes first. The two
         // agree because only one is ever set.

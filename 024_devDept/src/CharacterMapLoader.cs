@@ -11,16 +11,16 @@ internal sealed class CharacterMapLoader
     public static CharacterMap LoadResource(string name)
     {
         // The resource name is a fixed prefix plus the name that is passed in.
-        using (Stream stream = typeof(CharacterMapLoader).Assembly.GetManifestResourceStream(afn.lha(873866359) + name))
+        using (Stream stream = typeof(CharacterMapLoader).Assembly.GetManifestResourceStream(StringTable.lha(873866359) + name))
         {
             if (stream == null)
             {
-                throw new ArgumentException(afn.lha(873866319) + name + afn.lha(873896049));
+                throw new ArgumentException(StringTable.lha(873866319) + name + StringTable.lha(873896049));
             }
             int? capacity = null;
             // Presizes the dictionary for one known table to avoid rehashing while loading. The
             // name comparison ignores case.
-            if (string.Equals(afn.lha(873867260), name, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(StringTable.lha(873867260), name, StringComparison.OrdinalIgnoreCase))
             {
                 capacity = 4300;
             }
@@ -42,7 +42,7 @@ internal sealed class CharacterMapLoader
     {
         if (stream == null)
         {
-            throw new ArgumentNullException(afn.lha(873866382));
+            throw new ArgumentNullException(StringTable.lha(873866382));
         }
         var map = capacity.HasValue ? new Dictionary<string, string>(capacity.Value) : new Dictionary<string, string>();
         using (var reader = new StreamReader(stream))
@@ -57,7 +57,7 @@ internal sealed class CharacterMapLoader
                     var parts = line.Split(new char[] {';'}, StringSplitOptions.RemoveEmptyEntries);
                     if (parts.Length != 2)
                     {
-                        throw new InvalidOperationException(afn.lha(873866485) + line);
+                        throw new InvalidOperationException(StringTable.lha(873866485) + line);
                     }
                     var key = parts[0];
                     // Split keeps empty entries, so a double space makes int.Parse throw. Each

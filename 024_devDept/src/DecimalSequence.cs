@@ -20,7 +20,7 @@ internal sealed class DecimalSequence : IBlobSerializer
     [SpecialName]
     public string GetText()
     {
-        return afn.lha(873885165);
+        return StringTable.lha(873885165);
     }
 
     public IReadOnlyList<decimal> GetValues()
@@ -44,7 +44,7 @@ internal sealed class DecimalSequence : IBlobSerializer
             StreamWriterExtensions.WriteDecimal(stream, value);
             StreamWriterExtensions.WriteSeparator(stream);
         }
-        StreamWriterExtensions.WriteText(stream, afn.lha(873885165), false);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885165), false);
         StreamWriterExtensions.WriteTerminator(stream);
     }
 
@@ -52,6 +52,6 @@ internal sealed class DecimalSequence : IBlobSerializer
     {
         // Values are joined with a separator, formatted with a fixed format string, and followed
         // by a suffix.
-        return string.Join(afn.lha(873906206), GetValues().Select(value => value.ToString(afn.lha(873862151))).ToArray()) + afn.lha(873885146);
+        return string.Join(StringTable.lha(873906206), GetValues().Select(value => value.ToString(StringTable.lha(873862151))).ToArray()) + StringTable.lha(873885146);
     }
 }

@@ -15,7 +15,7 @@ internal sealed class FloatMarker : IBlobSerializer
     [SpecialName]
     public string GetText()
     {
-        return afn.lha(873858762);
+        return StringTable.lha(873858762);
     }
 
     public void SaveTo(IDrawingContext context)
@@ -28,12 +28,12 @@ internal sealed class FloatMarker : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamWriterExtensions.WriteText(stream, afn.lha(873858762), false);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873858762), false);
         StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()
     {
-        return afn.lha(873858762);
+        return StringTable.lha(873858762);
     }
 }

@@ -17,14 +17,14 @@ internal sealed class GlyphTable : IDescribable, IStreamWriter
     public GlyphTable(FourCcChunk chunk, IReadOnlyList<GlyphEntry2> items, IReadOnlyList<short> codes)
     {
         this.chunk = chunk;
-        this.items = items ?? throw new ArgumentNullException(afn.lha(873876446));
-        this.codes = codes ?? throw new ArgumentNullException(afn.lha(873876421));
+        this.items = items ?? throw new ArgumentNullException(StringTable.lha(873876446));
+        this.codes = codes ?? throw new ArgumentNullException(StringTable.lha(873876421));
     }
 
     [SpecialName]
     public string __ndad6a3ffa51a4c6779c6af40()
     {
-        return afn.lha(873879297);
+        return StringTable.lha(873879297);
     }
 
     [SpecialName]
@@ -50,7 +50,7 @@ internal sealed class GlyphTable : IDescribable, IStreamWriter
     {
         if (index < 0)
         {
-            throw new ArgumentOutOfRangeException(afn.lha(873875504), afn.lha(873875519));
+            throw new ArgumentOutOfRangeException(StringTable.lha(873875504), StringTable.lha(873875519));
         }
         if (index < this.GetItems().Count)
         {

@@ -17,7 +17,7 @@ internal sealed class LengthPrefixedStream : Stream
 
     public LengthPrefixedStream(Stream inner)
     {
-        this.inner = inner ?? throw new ArgumentNullException(afn.lha(873962623));
+        this.inner = inner ?? throw new ArgumentNullException(StringTable.lha(873962623));
     }
 
     public override bool CanRead

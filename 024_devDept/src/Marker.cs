@@ -22,8 +22,8 @@ internal sealed class Marker : IBlobSerializer
 
     public void LoadFrom(Stream stream)
     {
-        clk.abgw(stream, StringTable.lha(873885156), false);
-        clk.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885156), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

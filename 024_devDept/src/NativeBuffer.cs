@@ -64,7 +64,7 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
     {
         if (Pointer == IntPtr.Zero)
         {
-            throw new InvalidOperationException(afn.lha(873901007));
+            throw new InvalidOperationException(StringTable.lha(873901007));
         }
         return new MemoryHandle(this);
     }
@@ -73,7 +73,7 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
     {
         if (Pointer == IntPtr.Zero)
         {
-            throw new InvalidOperationException(afn.lha(873901007));
+            throw new InvalidOperationException(StringTable.lha(873901007));
         }
         return new StreamHandle(this);
     }
@@ -82,12 +82,12 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
     {
         if (Pointer == IntPtr.Zero)
         {
-            throw new InvalidOperationException(afn.lha(873901007));
+            throw new InvalidOperationException(StringTable.lha(873901007));
         }
         // Guards the byte array allocation against a negative length.
         if (Length < 0)
         {
-            throw new InvalidOperationException(afn.lha(873900069));
+            throw new InvalidOperationException(StringTable.lha(873900069));
         }
         byte[] array = new byte[Length];
         NativeMemory.Copy(Pointer, array, 0, Length);
@@ -103,7 +103,7 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
     {
         if (Pointer == IntPtr.Zero)
         {
-            throw new InvalidOperationException(afn.lha(873901007));
+            throw new InvalidOperationException(StringTable.lha(873901007));
         }
         T[] array = new T[Length / NativeMemory.SizeOf<T>()];
         CopyTo(array, 0, array.Length);
@@ -114,25 +114,25 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
     {
         if (array == null)
         {
-            throw new ArgumentNullException(afn.lha(873900034));
+            throw new ArgumentNullException(StringTable.lha(873900034));
         }
         if (Pointer == IntPtr.Zero)
         {
-            throw new InvalidOperationException(afn.lha(873901007));
+            throw new InvalidOperationException(StringTable.lha(873901007));
         }
         if (offset < 0)
         {
-            throw new ArgumentOutOfRangeException(afn.lha(873900041), afn.lha(873900148));
+            throw new ArgumentOutOfRangeException(StringTable.lha(873900041), StringTable.lha(873900148));
         }
         if (count <= 0)
         {
-            throw new ArgumentOutOfRangeException(afn.lha(873900139), afn.lha(873900118));
+            throw new ArgumentOutOfRangeException(StringTable.lha(873900139), StringTable.lha(873900118));
         }
         // The bounds check uses the element size times count against the buffer length. It does
         // not check offset + count against the array length.
         if (count * NativeMemory.SizeOf<T>() > Length)
         {
-            throw new ArgumentOutOfRangeException(afn.lha(873900100), afn.lha(873900211));
+            throw new ArgumentOutOfRangeException(StringTable.lha(873900100), StringTable.lha(873900211));
         }
         NativeMemory.Copy(Pointer, array, offset, count);
     }
@@ -141,11 +141,11 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
     {
         if (array == null)
         {
-            throw new ArgumentNullException(afn.lha(873900283));
+            throw new ArgumentNullException(StringTable.lha(873900283));
         }
         if (Pointer == IntPtr.Zero)
         {
-            throw new InvalidOperationException(afn.lha(873901007));
+            throw new InvalidOperationException(StringTable.lha(873901007));
         }
         // An empty array fails the count > 0 check in the overload below.
         CopyFrom(array, 0, array.Length);
@@ -155,23 +155,23 @@ internal struct NativeBuffer : IEquatable<NativeBuffer>
     {
         if (array == null)
         {
-            throw new ArgumentNullException(afn.lha(873900262));
+            throw new ArgumentNullException(StringTable.lha(873900262));
         }
         if (Pointer == IntPtr.Zero)
         {
-            throw new InvalidOperationException(afn.lha(873901007));
+            throw new InvalidOperationException(StringTable.lha(873901007));
         }
         if (offset < 0)
         {
-            throw new ArgumentOutOfRangeException(afn.lha(873900269), afn.lha(873900148));
+            throw new ArgumentOutOfRangeException(StringTable.lha(873900269), StringTable.lha(873900148));
         }
         if (count <= 0)
         {
-            throw new ArgumentOutOfRangeException(afn.lha(873900248), afn.lha(873900118));
+            throw new ArgumentOutOfRangeException(StringTable.lha(873900248), StringTable.lha(873900118));
         }
         if (count * NativeMemory.SizeOf<T>() > Length)
         {
-            throw new ArgumentOutOfRangeException(afn.lha(873900231), afn.lha(873900211));
+            throw new ArgumentOutOfRangeException(StringTable.lha(873900231), StringTable.lha(873900211));
         }
         NativeMemory.Write(Pointer, array, offset, count);
     }

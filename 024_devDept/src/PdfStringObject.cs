@@ -41,7 +41,7 @@ internal sealed class PdfStringObject : IBlobSerializer
 
     public void SaveTo(IDrawingContext context)
     {
-        TextTerminator terminator = TextTerminator.qbh;
+        TextTerminator terminator = TextTerminator.Instance;
         // Text takes precedence; Bytes is used only when Text is null.
         StringPayload payload = this.Text != null ? new StringPayload(this.Text) : new StringPayload(this.Bytes);
         terminator.SaveTo(context);
@@ -54,14 +54,14 @@ internal sealed class PdfStringObject : IBlobSerializer
         // the raw bytes and then a fixed string.
         if (this.Bytes == null)
         {
-            clk.abgw(stream, StringTable.lha(873896057) + this.Text + StringTable.lha(873882432), false);
-            clk.abgz(stream);
+            StreamWriterExtensions.WriteText(stream, StringTable.lha(873896057) + this.Text + StringTable.lha(873882432), false);
+            StreamWriterExtensions.WriteTerminator(stream);
             return;
         }
-        clk.abgx(stream, this.Bytes);
-        clk.abgy(stream);
-        clk.abgw(stream, StringTable.lha(873896836), false);
-        clk.abgz(stream);
+        StreamWriterExtensions.WriteHex(stream, this.Bytes);
+        StreamWriterExtensions.WriteSeparator(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873896836), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

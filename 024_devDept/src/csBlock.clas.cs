@@ -25,7 +25,7 @@ internal sealed class ExtGStateResource : IBlobSerializer
   {
     // Writes the prefixed resource name, a space, then the operator token, and ends the line; the
     // order forms one operand-then-operator statement.
-    StreamWriterExtensions.WriteText(stream, StringTable.Get(873884708) + this.GetStateObject().GetName(), false);
+    StreamWriterExtensions.WriteText(stream, StringTable.Get(873884708) + this.GetStateObject().GetValue(), false);
     StreamWriterExtensions.WriteSeparator(stream);
     StreamWriterExtensions.WriteText(stream, StringTable.Get(873902963), false);
     StreamWriterExtensions.WriteTerminator(stream);
