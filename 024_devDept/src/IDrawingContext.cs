@@ -99,7 +99,7 @@ internal interface IDrawingContext
 
     void SetHeight(double height);
 
-    void ApplyTransformMatrix(TransformMatrix matrix);
+    void ApplyTransformMatrix(PathPaintMode matrix);
 
     void Rotate(double angle);
 
