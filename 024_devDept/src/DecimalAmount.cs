@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using OpenGL;
 using devDept.Graphics;
 using devDept.Eyeshot;
 using System.IO;

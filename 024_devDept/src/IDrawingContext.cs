@@ -99,7 +99,7 @@ internal interface IDrawingContext
 
     void SetHeight(double height);
 
-    void ApplyTransformMatrix(PathPaintMode matrix);
+    void ApplyTransformMatrix(PaintMode matrix);
 
     void Rotate(double angle);
 
