@@ -1,14 +1,14 @@
 using System.IO;
 
-internal sealed class Marker : IBlobSerializer
+internal sealed class EvenOddFillStroke : IBlobSerializer
 {
     public const string Symbol = "B*";
 
-    private Marker()
+    private EvenOddFillStroke()
     {
     }
 
-    public static readonly Marker Instance = new Marker();
+    public static readonly EvenOddFillStroke Instance = new EvenOddFillStroke();
 
     public string GetText()
     {
