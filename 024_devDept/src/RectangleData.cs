@@ -20,9 +20,9 @@ internal sealed class RectangleData : IBlobSerializer
         this.bottom = bottom;
     }
 
-    public string GetText
+    public string GetText()
     {
-        get { return StringTable.lha(873885065); }
+        return StringTable.lha(873885065);
     }
 
     public decimal Left()

@@ -24,9 +24,9 @@ internal sealed class SixDecimalData : IBlobSerializer
         sixthValue = sixth;
     }
 
-    public string GetText
+    public string GetText()
     {
-        get { return StringTable.lha(873881688); }
+        return StringTable.lha(873881688);
     }
 
     public decimal FirstValue()

@@ -2,16 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using OpenGL;
 using devDept.Graphics;
 using devDept.Eyeshot;
 using System.IO;
 using devDept.Eyeshot.Control;
-internal sealed class DecimalValue : IBlobSerializer
+internal sealed class TextRiseValue : IBlobSerializer
 {
     public const string Symbol = "Ts";
     private readonly decimal value;
-    public DecimalValue(decimal value) { this.value = value; }
+    public TextRiseValue(decimal value) { this.value = value; }
     public string GetText() => StringTable.lha(873881725);
     public decimal GetValue() => value;
     /// <summary>
