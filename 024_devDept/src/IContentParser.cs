@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-internal interface IEntryProvider
+internal interface IContentParser
 {
     /// <summary>
     /// Takes count, the stream to read from and a log to write to, and returns a read-only list of

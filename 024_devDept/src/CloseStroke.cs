@@ -1,12 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
-sealed class SymbolMarker : IBlobSerializer {
+sealed class CloseStroke : IBlobSerializer {
     public const string Symbol = "s";
-    SymbolMarker() {
+    CloseStroke() {
     }
     /// <summary>
     /// Single shared instance; the constructor is private.
     /// </summary>
-    public static readonly SymbolMarker Instance = new SymbolMarker();
+    public static readonly CloseStroke Instance = new CloseStroke();
     [System.Runtime.CompilerServices.SpecialName]
     public string GetText() {
         return StringTable.GetString(873858938);
