@@ -300,7 +300,7 @@ sealed class PageLayout
 	readonly PropertyMap parameters;
 	readonly int pageNumber;
 	readonly Brush2 mediaBox;
-	readonly Document2 document;
+	readonly MediaBox document;
 	readonly ContentResult page;
 	readonly PageRotation orientation;
 	readonly double scaleX;
@@ -310,7 +310,7 @@ sealed class PageLayout
 
 	internal PageLayout(
 		int pageNumber, PropertyMap parameters,
-		Document2 document, Brush2 mediaBox, PageRotation orientation, ContentResult page,
+		MediaBox document, Brush2 mediaBox, PageRotation orientation, ContentResult page,
 		ResourceTable resources,
 		IBlobCompiler context)
 	{
@@ -378,7 +378,7 @@ sealed class PageLayout
 	{
 		return mediaBox;
 	}
-	public Document2 GetDocument()
+	public MediaBox GetDocument()
 	{
 		return document;
 	}

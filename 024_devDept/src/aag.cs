@@ -189,7 +189,7 @@ internal sealed class FallbackPaint
 {
     #region Fields
 
-    private Document2 renderState;
+    private MediaBox renderState;
     private int depth;
     /// <summary>
     /// GetPending returns this same queue, so callers enqueue and dequeue on it directly.
@@ -213,12 +213,12 @@ internal sealed class FallbackPaint
         return null;
     }
 
-    public Document2 GetRenderState()
+    public MediaBox GetRenderState()
     {
         return this.renderState;
     }
 
-    public void SetRenderState(Document2 value)
+    public void SetRenderState(MediaBox value)
     {
         this.renderState = value;
     }
