@@ -15,12 +15,12 @@ internal sealed class Marker : IReportExporter
 
 	public string GetName() => "h";
 
-	public void Render(IDrawingContext context)
+	public void Render(IPdfDrawingContext context)
 	{
 		Point2? state = context.GetOptionalState();
-		if (state.HasValue)
+		if (state != null)
 		{
-			context.SetCurrentState(state.Value);
+			context.SetCurrentState(state);
 		}
 	}
 

@@ -13,11 +13,11 @@ internal sealed class RestoreStateOperator : IReportExporter
     {
         return Symbol;
     }
-    public void Render(IDrawingContext a)
+    public void Render(IPdfDrawingContext a)
     {
         // Needs a count from the context greater than 1, otherwise throws
         // InvalidOperationException.
-        if (a.__n6f6ecca94b56c8c3c4dbf3a6() > 1)
+        if (a.GetStateDepth() > 1)
             a.SaveState();
         else
             throw new InvalidOperationException("cannot close figure if no other points");

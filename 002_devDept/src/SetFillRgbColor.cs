@@ -28,9 +28,9 @@ internal sealed class SetFillRgbColor : IReportExporter
 
 	public decimal GetBlue() => blue;
 
-	public void Render(IDrawingContext processor)
+	public void Render(IPdfDrawingContext processor)
 	{
-		processor.GetFillStyle().__n4cfdc91119c5fab9f18824ed(GetRed(), GetGreen(), GetBlue());
+		processor.GetFillStyle().SetHighlight(GetRed(), GetGreen(), GetBlue());
 	}
 
 	public void WriteTo(Stream output)

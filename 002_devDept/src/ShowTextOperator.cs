@@ -50,11 +50,11 @@ internal sealed class ShowTextOperator : IReportExporter
     /// The sub-operators must render in this order: position from the first value, then height from
     /// the second, then the end operator, then the text.
     /// </summary>
-    public void Render(IDrawingContext a)
+    public void Render(IPdfDrawingContext a)
     {
         var positionOp = new DecimalConstant2(GetFirstValue());
         var heightOp = new HeightOperator(GetSecondValue());
-        var endOp = EndOp.wbt;
+        var endOp = EndOp.Instance;
         ByteArrayOpB textOp;
         // String text takes precedence when rendering, but WriteTo checks the bytes first. The two
         // agree because only one is ever set.

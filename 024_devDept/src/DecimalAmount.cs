@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using OpenGL;
 using devDept.Graphics;
 using devDept.Eyeshot;
 using System.IO;
@@ -23,7 +22,7 @@ internal sealed class DecimalAmount : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abhb(stream, GetAmount(), StringTable.lha(873913532));
+        StreamWriterExtensions.WriteNamedDecimal(stream, GetAmount(), StringTable.lha(873913532));
     }
 
     public override string ToString() => string.Format(StringTable.lha(873896162), GetAmount(), StringTable.lha(873913532));

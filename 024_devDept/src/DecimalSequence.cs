@@ -20,7 +20,7 @@ internal sealed class DecimalSequence : IBlobSerializer
     [SpecialName]
     public string GetText()
     {
-        return afn.lha(873885165);
+        return StringTable.lha(873885165);
     }
 
     public IReadOnlyList<decimal> GetValues()
@@ -41,17 +41,17 @@ internal sealed class DecimalSequence : IBlobSerializer
     {
         foreach (decimal value in GetValues())
         {
-            StreamEncoder.abha(stream, value);
-            StreamEncoder.abgy(stream);
+            StreamWriterExtensions.WriteDecimal(stream, value);
+            StreamWriterExtensions.WriteSeparator(stream);
         }
-        StreamEncoder.abgw(stream, afn.lha(873885165), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885165), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()
     {
         // Values are joined with a separator, formatted with a fixed format string, and followed
         // by a suffix.
-        return string.Join(afn.lha(873906206), GetValues().Select(value => value.ToString(afn.lha(873862151))).ToArray()) + afn.lha(873885146);
+        return string.Join(StringTable.lha(873906206), GetValues().Select(value => value.ToString(StringTable.lha(873862151))).ToArray()) + StringTable.lha(873885146);
     }
 }

@@ -15,12 +15,12 @@ internal sealed class FloatMarker : IBlobSerializer
     [SpecialName]
     public string GetText()
     {
-        return afn.lha(873858762);
+        return StringTable.lha(873858762);
     }
 
     public void SaveTo(IDrawingContext context)
     {
-        context.DrawImage((FontDescriptor)2, false);
+        context.DrawImage(BooleanFormat.NonZero, false);
     }
 
     /// <summary>
@@ -28,12 +28,12 @@ internal sealed class FloatMarker : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abgw(stream, afn.lha(873858762), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873858762), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()
     {
-        return afn.lha(873858762);
+        return StringTable.lha(873858762);
     }
 }

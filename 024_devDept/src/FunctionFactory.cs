@@ -213,7 +213,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873885183))
 			return ClipEvenOddOperator.Instance;
 		if (name == StringTable.Get(873885156))
-			return Marker.Instance;
+			return EvenOddFillStroke.Instance;
 		if (name == StringTable.Get(873882405))
 			return TextTerminator.Instance;
 		if (name == StringTable.Get(873885634))
@@ -237,7 +237,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873902963))
 			return new ExtGStateResource((InternedString)arguments[0]);
 		if (name == StringTable.Get(873881725))
-			return new DecimalValue(ReadDecimalValue(arguments[0]));
+			return new TextRiseValue(ReadDecimalValue(arguments[0]));
 		if (name == StringTable.Get(873902958))
 			return new ColorSpaceName((InternedString)arguments[0]);
 		if (name == StringTable.Get(873882423))

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using OpenGL;
 using devDept.Graphics;
 using devDept.Eyeshot;
 using System.IO;
@@ -28,8 +27,8 @@ internal sealed class LabelValue : IBlobSerializer
     /// </summary>
     public void SaveTo(IDrawingContext context)
     {
-        context.GetCurrentState().ipo(TransformMatrix.ivp);
-        context.GetCurrentState().ipq(TransformMatrix.ivp);
+        context.GetCurrentState().SetTextMatrix(TransformMatrix.ivp);
+        context.GetCurrentState().SetLineMatrix(TransformMatrix.ivp);
     }
 
     /// <summary>
@@ -37,8 +36,8 @@ internal sealed class LabelValue : IBlobSerializer
     /// </summary>
     public void LoadFrom(Stream stream)
     {
-        StreamEncoder.abgw(stream, StringTable.lha(873882428), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873882428), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
     public override string ToString() => StringTable.lha(873882428);
 }

@@ -1,12 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
-sealed class SymbolMarker : IBlobSerializer {
+sealed class CloseStroke : IBlobSerializer {
     public const string Symbol = "s";
-    SymbolMarker() {
+    CloseStroke() {
     }
     /// <summary>
     /// Single shared instance; the constructor is private.
     /// </summary>
-    public static readonly SymbolMarker Instance = new SymbolMarker();
+    public static readonly CloseStroke Instance = new CloseStroke();
     [System.Runtime.CompilerServices.SpecialName]
     public string GetText() {
         return StringTable.GetString(873858938);
@@ -18,8 +18,8 @@ sealed class SymbolMarker : IBlobSerializer {
         context.SetAntialias(true);
     }
     public void LoadFrom(System.IO.Stream stream) {
-        StreamEncoder.abgw(stream, StringTable.GetString(873858938), false);
-        StreamEncoder.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.GetString(873858938), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
     public override string ToString() {
         return StringTable.GetString(873858938);
