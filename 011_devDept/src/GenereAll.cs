@@ -150,7 +150,7 @@ internal sealed class ToolpathCollection : ToolpathSequence
     public void Run(Setup setup, Geometry3D geometry, BoundingBox bounds)
     {
         this.geometry = geometry;
-        foreach (Command command in Commands)
+        foreach (ToolpathCommand command in Commands)
         {
             ((ToolpathIntersector)command).Configure(setup, this.geometry, bounds);
         }

@@ -12,7 +12,7 @@ internal sealed class PointCloud : Entity2
     public Point3D[] points;
 
     public PointCloud(Point3D[] a, string b)
-      : base(StringResources.GetString(923234295), source: false, b, Color.Black)
+      : base(StringResources.GetString(923234295), visible: false, b, Color.Black)
     {
         this.points = a;
         this.isFlagged = (short) 502;

@@ -11,7 +11,7 @@ internal sealed class PointEntity : Entity2
     private Point3D position;
 
     public PointEntity(Point3D a, string b)
-      : base(StringResources.GetString(923234295), source: false, b, Color.Black)
+      : base(StringResources.GetString(923234295), visible: false, b, Color.Black)
     {
         this.position = a;
         this.isFlagged = (short) 116;

@@ -1,6 +1,6 @@
 using devDept.Geometry;
 
-internal sealed class RegionEntityScanner : Command
+internal sealed class RegionEntityScanner : ToolpathCommand
 {
     public RegionEntityScanner()
     {

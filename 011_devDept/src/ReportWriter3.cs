@@ -261,9 +261,9 @@ sealed class ReportWriter3 : LoaderBase
             entities[j].WriteSection(
                 this.writer,
                 ref directoryIndex);
-            // When ueg returns false the writer is closed and the method returns without the
+            // When ReportProgress returns false the writer is closed and the method returns without the
             // terminating line, leaving the file incomplete.
-            if (!this.ueg(
+            if (!this.ReportProgress(
                     j + 1,
                     total))
             {
@@ -277,7 +277,7 @@ sealed class ReportWriter3 : LoaderBase
             entities[k].WriteLines(
                 this.writer,
                 ref parameterIndex);
-            if (!this.ueg(
+            if (!this.ReportProgress(
                     count + k + 1,
                     total))
             {

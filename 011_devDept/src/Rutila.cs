@@ -14,7 +14,7 @@ internal sealed partial class ChannelTableBuilder
 	}
 }
 
-internal class ToolpathSequence : Command
+internal class ToolpathSequence : ToolpathCommand
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	protected CurveData Source;

@@ -31,7 +31,7 @@ internal sealed class ToolpathLayers : ParallelGridBuilder
         this.Collector.bounds.Min = new Vector32(this.geometry.GetBoxMin(setup).X, this.geometry.GetBoxMin(setup).Y, this.geometry.GetBoxMin(setup).Z);
         this.Collector.bounds.Max = new Vector32(this.geometry.GetBoxMax(setup).X, this.geometry.GetBoxMax(setup).Y, this.geometry.GetBoxMax(setup).Z);
 
-        foreach (Command layer in this.Layers)
+        foreach (ToolpathCommand layer in this.Layers)
         {
             ((LayerBuilder)layer).Initialize(setup, stock, box);
         }

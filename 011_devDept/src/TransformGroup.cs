@@ -6,7 +6,7 @@ using devDept.Geometry;
 /// Projects each segment chain onto the faces gathered by BeginScan. ConstrainX and ConstrainY are
 /// never both set; when one is set, the search point has that coordinate forced to 0.
 /// </summary>
-internal class TransformGroup : Command
+internal class TransformGroup : ToolpathCommand
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     protected List<SegmentChain> Items;

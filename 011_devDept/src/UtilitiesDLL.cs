@@ -132,7 +132,7 @@ internal sealed class BeamElement : Element2
 /// Collects points and improves each one against triangles. processedCount counts the Apply calls
 /// whose CanImprove check passed.
 /// </summary>
-internal class ToolpathTask : Command
+internal class ToolpathTask : ToolpathCommand
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     protected List<IncumbentPoint> pendingItems;

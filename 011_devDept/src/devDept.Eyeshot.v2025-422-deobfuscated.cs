@@ -764,7 +764,7 @@ internal class UnimplementedValueProvider : ElementBase
     {
     }
 }
-internal sealed class AdaptiveSubdivisionSampler : Command
+internal sealed class AdaptiveSubdivisionSampler : ToolpathCommand
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     protected double _tolerance;

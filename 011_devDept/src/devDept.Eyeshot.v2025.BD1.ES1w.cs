@@ -171,7 +171,7 @@ internal static class RuntimeHelper
     }
 }
 
-internal class ParallelGridBuilder : Command
+internal class ParallelGridBuilder : ToolpathCommand
 {
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]

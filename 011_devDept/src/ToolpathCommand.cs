@@ -1,4 +1,4 @@
-internal abstract class Command : System.IDisposable {
+internal abstract class ToolpathCommand : System.IDisposable {
 
 	#region Fields
 
@@ -27,7 +27,7 @@ internal abstract class Command : System.IDisposable {
 	protected uint globalIndex;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	protected System.Collections.Generic.List< Command > children = new System.Collections.Generic.List< Command >();
+	protected System.Collections.Generic.List< ToolpathCommand > children = new System.Collections.Generic.List< ToolpathCommand >();
 
 	#endregion
 
@@ -39,7 +39,7 @@ internal abstract class Command : System.IDisposable {
 
 	#region Methods
 
-	public Command() {
+	public ToolpathCommand() {
 	}
 
 	public virtual void Dispose() {
@@ -47,21 +47,21 @@ internal abstract class Command : System.IDisposable {
 
 	public virtual void BeginScan(TriangleCollector value) {
 		collector = value;
-		foreach (Command child in children) {
+		foreach (ToolpathCommand child in children) {
 			child.BeginScan(value);
 		}
 	}
 
 	public virtual void SetCutter(Cutter value) {
 		cutter = value;
-		foreach (Command child in children) {
+		foreach (ToolpathCommand child in children) {
 			child.SetCutter(cutter);
 		}
 	}
 
 	public void SetGlobalIndex(uint value) {
 		globalIndex = value;
-		foreach (Command child in children) {
+		foreach (ToolpathCommand child in children) {
 			child.SetGlobalIndex(globalIndex);
 		}
 	}
@@ -76,7 +76,7 @@ internal abstract class Command : System.IDisposable {
 
 	public void SetTag(uint value) {
 		tag = value;
-		foreach (Command child in children) {
+		foreach (ToolpathCommand child in children) {
 			child.SetTag(tag);
 		}
 	}
@@ -87,7 +87,7 @@ internal abstract class Command : System.IDisposable {
 
 	public virtual void SetResolution(double value) {
 		resolution = value;
-		foreach (Command child in children) {
+		foreach (ToolpathCommand child in children) {
 			child.SetResolution(resolution);
 		}
 	}

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 
-internal static class StringCodec
+internal static class ProtectedStringCodec
 {
     #region Public Methods and Operators
     /// <summary>
