@@ -248,7 +248,7 @@ internal sealed partial class ArgumentDecoder {
     /// Joins the next count string tokens into one buffer, putting a separator after each, then
     /// binds that buffer to a field of the entry; returns 8 when the binding fails, otherwise 0.
     /// </summary>
-    public static int ReadStringTable(WriteContext context, FontFile font, ItemBatch batch, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, System.Collections.Generic.Dictionary<string, NativeTypeResolver.CacheEntry> cache) {
+    public static int ReadStringTable(WriteContext context, FontFile font, ItemBatch batch, ObjectRecord entry, System.Collections.Generic.Dictionary<string, NativeTypeResolver.CacheEntry> cache) {
         SizedRecord record = batch.Items[(int)batch.Count];
         int used = 0;
         // The first guess at the capacity is the span of the header token; when it runs out the
@@ -631,7 +631,7 @@ internal sealed partial class ArgumentDecoder {
         string text = StringResources.GetString(922947799);
         SizedRecord record = batch.Items[(int)batch.Count];
         FontFile.CharacterMapTable table = font.CharMap;
-        new dje_zLARSYF9AL5VDK85GZRDVV_ejd();
+        new ObjectRecord();
         char[] array = new char[80];
         int count = record.dje_zSCLB59M9_ejd;
         if (record.dje_z6FR5S9VG_ejd != (TokenKind)1)

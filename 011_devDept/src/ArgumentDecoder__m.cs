@@ -4,7 +4,7 @@ using System.Globalization;
 
 internal sealed partial class ArgumentDecoder
 {
-    public static int DecodeArgument(WriteContext context, dje_zLARSYF9AL5VDK85GZRDVV_ejd block, ItemBatch batch, object target, string parentName, string memberName, NativeTypeResolver.FieldLayout[] fields, Dictionary<string, NativeTypeResolver.CacheEntry> typeCache)
+    public static int DecodeArgument(WriteContext context, ObjectRecord block, ItemBatch batch, object target, string parentName, string memberName, NativeTypeResolver.FieldLayout[] fields, Dictionary<string, NativeTypeResolver.CacheEntry> typeCache)
     {
         NativeTypeResolver.FieldLayout field;
         SizedRecord current;

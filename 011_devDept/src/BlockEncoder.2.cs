@@ -7,7 +7,7 @@ internal sealed partial class BlockEncoder
     /// character (index 3 for 13-character names, index 0 otherwise), and only then compares the
     /// full string, so a name must match both the bucket and the exact text.
     /// </summary>
-    public static object ResolveTypeByName(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd document)
+    public static object ResolveTypeByName(string name, ObjectRecord document)
     {
         // A null name, an unknown length, or a name that fits a bucket but differs in text all
         // fall through to the ArgumentException at the end.
@@ -349,7 +349,7 @@ internal sealed partial class BlockEncoder
         throw new System.ArgumentException(StringResources.GetString(922927108), StringResources.GetString(922968571));
     }
 
-    public static int OpenSession(WriteContext output, WriteContext section, WriteContext extra, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, string name)
+    public static int OpenSession(WriteContext output, WriteContext section, WriteContext extra, ObjectRecord document, string name)
     {
         Log2.LogWriter2.Write(StringResources.GetString(922968560) + name + StringResources.GetString(923156690));
         // The section is prepared with 128 before anything is written into it.
@@ -372,7 +372,7 @@ internal sealed partial class BlockEncoder
         return InitializeSession(output, section, extra, document, name);
     }
 
-    public static int InitializeSession(WriteContext output, WriteContext section, WriteContext extra, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, string name)
+    public static int InitializeSession(WriteContext output, WriteContext section, WriteContext extra, ObjectRecord document, string name)
     {
         _ = document.Owner;
         // A fresh ChannelData replaces the previous one, so lookups through dje_z9253YRCD_ejd
@@ -382,7 +382,7 @@ internal sealed partial class BlockEncoder
         return 0;
     }
 
-    public static int FinishBlock(WriteContext output, WriteContext section, WriteContext extra, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, FontFile font, int result)
+    public static int FinishBlock(WriteContext output, WriteContext section, WriteContext extra, ObjectRecord document, FontFile font, int result)
     {
         // Diagnostics are written here only if no end position has been recorded yet;
         // WriteDiagnostics sets EndTicks when it is zero.
@@ -409,17 +409,17 @@ internal sealed partial class BlockEncoder
         return result;
     }
 
-    public static void ReportDiagnostics(WriteContext output, WriteContext section, WriteContext extra, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, FontFile font)
+    public static void ReportDiagnostics(WriteContext output, WriteContext section, WriteContext extra, ObjectRecord document, FontFile font)
     {
         WriteDiagnostics(output, section, extra, document, font);
     }
 
-    public static void EnsureDiagnostics(WriteContext output, WriteContext section, WriteContext extra, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, FontFile font)
+    public static void EnsureDiagnostics(WriteContext output, WriteContext section, WriteContext extra, ObjectRecord document, FontFile font)
     {
         WriteDiagnostics(output, section, extra, document, font);
     }
 
-    public static void WriteDiagnostics(WriteContext output, WriteContext section, WriteContext extra, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, FontFile font)
+    public static void WriteDiagnostics(WriteContext output, WriteContext section, WriteContext extra, ObjectRecord document, FontFile font)
     {
         Log2.LogWriter5.Write(StringResources.GetString(922968539), output.vwg - document.Timestamp, (int)output.vwi);
         Log2.LogWriter3.Write(StringResources.GetString(922968509), output.vwg - document.Timestamp, output.vwi.ToString(), document.Timestamp);
@@ -472,7 +472,7 @@ internal sealed partial class BlockEncoder
         TextUtilities.StoreLimit(output);
     }
 
-    public static void TraceTransfer(dje_zLARSYF9AL5VDK85GZRDVV_ejd document, WriteContext target, WriteContext source)
+    public static void TraceTransfer(ObjectRecord document, WriteContext target, WriteContext source)
     {
         long targetBits = PrimitiveReader.rlj(target);
         long sourceBits = PrimitiveReader.rlj(source);
@@ -484,7 +484,7 @@ internal sealed partial class BlockEncoder
         PrimitiveReader.rpl(target, source);
     }
 
-    public static void ApplyVersionFixups(dje_zLARSYF9AL5VDK85GZRDVV_ejd document, WriteContext context, WriteContext output)
+    public static void ApplyVersionFixups(ObjectRecord document, WriteContext context, WriteContext output)
     {
         // The extra records are written only for this one document kind and when vwl is 21 or
         // more, in the order primary record, name entries, version tag.
@@ -496,7 +496,7 @@ internal sealed partial class BlockEncoder
         }
     }
 
-    public static int EmitNameEntries(dje_zLARSYF9AL5VDK85GZRDVV_ejd document, WriteContext output, int groupCode)
+    public static int EmitNameEntries(ObjectRecord document, WriteContext output, int groupCode)
     {
         if (document.Entries.Records.Alternates != null)
         {
@@ -532,7 +532,7 @@ internal sealed partial class BlockEncoder
         return 0;
     }
 
-    public static void EmitVersionTag(dje_zLARSYF9AL5VDK85GZRDVV_ejd document, WriteContext output, int groupCode)
+    public static void EmitVersionTag(ObjectRecord document, WriteContext output, int groupCode)
     {
         TextUtilities.StoreLimit(output);
         // From Release2004 on, the record is written only when dje_zEHTWN5D7KVBHJYBCL5C5S_ejd is
@@ -602,7 +602,7 @@ internal sealed partial class BlockEncoder
         Log2.LogWriter3.Write(StringResources.GetString(922968378), count);
     }
 
-    public static int ReportIfDiagnostic(WriteContext output, WriteContext section, WriteContext extra, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, FontFile font, int result)
+    public static int ReportIfDiagnostic(WriteContext output, WriteContext section, WriteContext extra, ObjectRecord document, FontFile font, int result)
     {
         // Diagnostics are written only for Release13 and later, while StoreLimit runs for every
         // version.

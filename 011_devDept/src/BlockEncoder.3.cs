@@ -97,7 +97,7 @@ internal sealed partial class BlockEncoder
 	{
 		WriteContext copy = new WriteContext(context);
 		FontFile.dje_z6WXAVA26AQSH7NPAVXZNR_ejd lookup = fontFile.LookupData;
-		dje_zLARSYF9AL5VDK85GZRDVV_ejd header = new dje_zLARSYF9AL5VDK85GZRDVV_ejd();
+		ObjectRecord header = new ObjectRecord();
 		header.Title = StringResources.GetString(922942274);
 		int result = 0;
 		// Without a source or with a zero length there is nothing to write, so 1 is returned

@@ -9,7 +9,7 @@ internal sealed partial class BlockEncoder
     public static int PrepareRecord(
         FontFile font,
         WriteContext context,
-        dje_zLARSYF9AL5VDK85GZRDVV_ejd entry)
+        ObjectRecord entry)
     {
         TableHeader2 header = gav(font, entry);
         if (header == null)
@@ -92,7 +92,7 @@ internal sealed partial class BlockEncoder
         return 0;
     }
 
-    public static int ExecuteEntry(WriteContext source, WriteContext target, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry)
+    public static int ExecuteEntry(WriteContext source, WriteContext target, ObjectRecord entry)
     {
         ChannelData channel = entry.Entries.dje_z9253YRCD_ejd;
         return InstructionEmitter.EmitThirdPass(source, target, channel, entry, null);
@@ -171,7 +171,7 @@ internal sealed partial class BlockEncoder
         // With either of the two context flags set, the budget doubles. For example, start 1000
         // and count 50 give end 1100 instead of 1050.
         long end = start + count;
-        dje_zLARSYF9AL5VDK85GZRDVV_ejd record = table.GetHandle().Header.Records[(int)table.GetHandle().Identifier];
+        ObjectRecord record = table.GetHandle().Header.Records[(int)table.GetHandle().Identifier];
         if (Convert.ToBoolean(context.vwj & (ErrorCode | MaxSmallSize)))
         {
             end += count;
@@ -366,7 +366,7 @@ internal sealed partial class BlockEncoder
         WriteContext source,
         WriteContext target,
         WriteContext stream,
-        dje_zLARSYF9AL5VDK85GZRDVV_ejd entry,
+        ObjectRecord entry,
         string name)
     {
         Log2.LogWriter2.Write(StringResources.GetString(922949512) + name + StringResources.GetString(923156690));
@@ -383,7 +383,7 @@ internal sealed partial class BlockEncoder
         return ReturnSuccess(source, target, stream, entry, name);
     }
 
-    public static int ReturnSuccess(WriteContext source, WriteContext target, WriteContext stream, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, string name)
+    public static int ReturnSuccess(WriteContext source, WriteContext target, WriteContext stream, ObjectRecord entry, string name)
     {
         return 0;
     }
@@ -392,7 +392,7 @@ internal sealed partial class BlockEncoder
     /// The primary cursor only ever moves forward, to whichever context advanced further. The
     /// secondary is released only when it is a distinct object.
     /// </summary>
-    public static int MergeCursorAndReturn(WriteContext primary, WriteContext secondary, WriteContext stream, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, FontFile font, int result)
+    public static int MergeCursorAndReturn(WriteContext primary, WriteContext secondary, WriteContext stream, ObjectRecord entry, FontFile font, int result)
     {
         if (secondary.vwg > primary.vwg)
         {
@@ -410,7 +410,7 @@ internal sealed partial class BlockEncoder
     /// Returns 2048 when the entry, the source or the channel is missing. Target inherits source's
     /// version and flag fields before anything is written.
     /// </summary>
-    public static int PrepareContextState(dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, WriteContext source, WriteContext target, WriteContext stream)
+    public static int PrepareContextState(ObjectRecord entry, WriteContext source, WriteContext target, WriteContext stream)
     {
         int result = 0;
         ChannelData channel = entry?.Entries.dje_z9253YRCD_ejd;
@@ -530,7 +530,7 @@ internal sealed partial class BlockEncoder
         return 0;
     }
 
-    public static int ProcessTableEntries(WriteContext source, ChannelData channel, int index, WriteContext target, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, FontFile font)
+    public static int ProcessTableEntries(WriteContext source, ChannelData channel, int index, WriteContext target, ObjectRecord entry, FontFile font)
     {
         // When the version code is 21 or above, more than 4096 alternates is rejected with 64.
         if ((int)source.vwl >= 21 && channel.dje_z9VHXJLSPF4HL47B329VRZ_ejd > 4096u)
@@ -557,7 +557,7 @@ internal sealed partial class BlockEncoder
     /// From 2004 on, the group 360 record is written only when the channel field is zero. From
     /// Release 13 up to 2004 it is always written. Older versions write nothing.
     /// </summary>
-    public static void EmitPointRange(WriteContext source, ChannelData channel, int index, WriteContext target, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, FontFile font)
+    public static void EmitPointRange(WriteContext source, ChannelData channel, int index, WriteContext target, ObjectRecord entry, FontFile font)
     {
         SaveStateSnapshot(source);
         if (CodeTables.IsAtOrAbove(FormatVersion.Release2004, source))

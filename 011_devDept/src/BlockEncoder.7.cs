@@ -89,7 +89,7 @@ internal sealed partial class BlockEncoder
     /// Returns 0 unless an entity record at R_2000 or later is handed to ExecuteEntry, whose result
     /// is passed back.
     /// </summary>
-    public static int BuildEntityFlags(dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, WriteContext output)
+    public static int BuildEntityFlags(ObjectRecord record, WriteContext context, WriteContext output)
     {
         int dxf_result = 0;
         if (record.dje_zC66NCAB398UJQYUW2DPAD_ejd == dje_zXTYDKS96ZH4RE9ANY96XQMTLDEAK29R64S6M7F7T_ejd.DWG_TYPE_LAYER)
@@ -179,7 +179,7 @@ internal sealed partial class BlockEncoder
         WriteByFormat(context, value, format, code);
     }
 
-    public static int WriteHandleArray(WriteContext context, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, Point2D3[] handles, uint count, int code)
+    public static int WriteHandleArray(WriteContext context, ObjectRecord record, Point2D3[] handles, uint count, int code)
     {
         // The resolver receives the array by ref and may replace it before the loop indexes into
         // it.
@@ -253,7 +253,7 @@ internal sealed partial class BlockEncoder
         return false;
     }
 
-    public static void WriteEntityList(WriteContext context, FontFile file, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, Frame2[] frames, uint count, int code, int subCode)
+    public static void WriteEntityList(WriteContext context, FontFile file, ObjectRecord record, Frame2[] frames, uint count, int code, int subCode)
     {
         if (count > 0)
         {
@@ -267,7 +267,7 @@ internal sealed partial class BlockEncoder
         }
     }
 
-    public static void WriteEntityArray(WriteContext context, Vector33[] ids, uint numIds, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, int code)
+    public static void WriteEntityArray(WriteContext context, Vector33[] ids, uint numIds, ObjectRecord record, int code)
     {
         // Both the array and the count are passed by ref, so the loop below uses the values the
         // resolver returns.
@@ -286,7 +286,7 @@ internal sealed partial class BlockEncoder
     /// chosen by the flag written under code 290, and the trailing 110-112 triples and code 297
     /// follow either way.
     /// </summary>
-    public static void WriteBlockHeader(WriteContext context, WriteContext source, WriteContext target, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, FontFile file, MeshRecord mesh)
+    public static void WriteBlockHeader(WriteContext context, WriteContext source, WriteContext target, ObjectRecord record, FontFile file, MeshRecord mesh)
     {
         _ = FeatureFlags.uga;
         WriteDoubleAlt(context, mesh.BoundsRadius, "BD", 40);
@@ -373,7 +373,7 @@ internal sealed partial class BlockEncoder
     /// Fills in missing link fields on an entity or object record according to the owner's format
     /// version, then sets up the entity's previous/next sibling links.
     /// </summary>
-    public static void ResolveNodeLinks(ref dje_zLARSYF9AL5VDK85GZRDVV_ejd record)
+    public static void ResolveNodeLinks(ref ObjectRecord record)
     {
         FontFile owner = record.Owner;
         _ = record.Title;
@@ -413,7 +413,7 @@ internal sealed partial class BlockEncoder
             // Records of length 5 or 6 get no link handling here.
             if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000 && owner.CharMap.dje_zSSJR9MXT_ejd <= FormatVersion.Release2004 && record.Length != 6 && record.Length != 5)
             {
-                dje_zLARSYF9AL5VDK85GZRDVV_ejd previous = FindPreviousSibling(record);
+                ObjectRecord previous = FindPreviousSibling(record);
                 data.dje_zWQGQ37MXFEY9GSQ_ejd = null;
                 if (previous != null)
                 {
@@ -455,7 +455,7 @@ internal sealed partial class BlockEncoder
     /// Looks at the owner's record at index owner.Length. Returns it only if it is an entity with a
     /// matching key that is neither SEQEND nor ENDBLK; otherwise returns null.
     /// </summary>
-    public static dje_zLARSYF9AL5VDK85GZRDVV_ejd FindPreviousSibling(dje_zLARSYF9AL5VDK85GZRDVV_ejd record)
+    public static ObjectRecord FindPreviousSibling(ObjectRecord record)
     {
         FontFile owner = record.Owner;
         if (record.dje_zC66NCAB398UJQYUW2DPAD_ejd != 0)
@@ -465,7 +465,7 @@ internal sealed partial class BlockEncoder
         // Both bounds must hold before indexing into Records.
         if (owner.Length < record.Checksum && owner.Length < owner.Checksum)
         {
-            dje_zLARSYF9AL5VDK85GZRDVV_ejd candidate = owner.Records[(int)owner.Length];
+            ObjectRecord candidate = owner.Records[(int)owner.Length];
             if (candidate.dje_zC66NCAB398UJQYUW2DPAD_ejd == 0 && candidate.Entries.dje_z9253YRCD_ejd.dje_z67BTYN95LH7Y782_ejd == record.Entries.dje_z9253YRCD_ejd.dje_z67BTYN95LH7Y782_ejd)
             {
                 if (candidate.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_SEQEND || candidate.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_ENDBLK)

@@ -10,7 +10,7 @@ internal sealed partial class BlockHeaderLocator
     /// </summary>
     public static MeasurementSet2 BuildTextBlock(FontFile seg, LayoutBlock ifcProduct, double depth, int width, string name, ref Point3Data direction, string profileId, string guid)
     {
-        dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null; dje_zLARSYF9AL5VDK85GZRDVV_ejd beamPlacement = null; dje_zLARSYF9AL5VDK85GZRDVV_ejd lpPlacement = null; RecordBlock ownerHistory = null; MeasurementSet2 beam = null; int conversion = 0;
+        ObjectRecord localPlacement = null; ObjectRecord beamPlacement = null; ObjectRecord lpPlacement = null; RecordBlock ownerHistory = null; MeasurementSet2 beam = null; int conversion = 0;
         if ((!IsValidIdentifier(profileId)))
         {
             return null as MeasurementSet2;
@@ -50,7 +50,7 @@ internal sealed partial class BlockHeaderLocator
     /// </summary>
     public static MeasurementSet2 CreateTextElement(FontFile model, LayoutBlock ifcProduct, double depth, int width, Point3Data direction, string profileId, string guid)
     {
-         MeasurementSet2 beam; RecordBlock ownerHistory; dje_zLARSYF9AL5VDK85GZRDVV_ejd lpPlacement; dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement; int conversion = 0;
+         MeasurementSet2 beam; RecordBlock ownerHistory; ObjectRecord lpPlacement; ObjectRecord localPlacement; int conversion = 0;
         ownerHistory = LocateBlockHeader(ifcProduct.GetKey());
         lpPlacement = ResolveEntry(ifcProduct, ref conversion);
         localPlacement = null;
@@ -95,7 +95,7 @@ internal sealed partial class BlockHeaderLocator
     /// </summary>
     public static ParticleEmitter CreateLabelElement(FontFile model, RecordBlock ifcProduct, double depth, int width, string profileId, Point3Data direction, string name, string guid)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd ownerHistory = null;
+         ObjectRecord ownerHistory = null;
         WriteSizedRecord(model, ifcProduct, ref ownerHistory, StringResources.GetString(922891200));
         tzr(direction);
         tzq(depth);
@@ -120,11 +120,11 @@ internal sealed partial class BlockHeaderLocator
     /// or Top entry does not resolve, a new header record is written and becomes the first link;
     /// otherwise the new placement is appended after the current Top.
     /// </summary>
-    public static LayoutBlock LinkSeriesData(FontFile model, RecordBlock owner, LayoutBlock product, dje_zLARSYF9AL5VDK85GZRDVV_ejd origin, dje_zLARSYF9AL5VDK85GZRDVV_ejd newOrigin)
+    public static LayoutBlock LinkSeriesData(FontFile model, RecordBlock owner, LayoutBlock product, ObjectRecord origin, ObjectRecord newOrigin)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null;
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd local = ObjectFactory.naw(origin.Owner, product.Bottom);
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd lp = ObjectFactory.naw(origin.Owner, product.Top);
+         ObjectRecord localPlacement = null;
+         ObjectRecord local = ObjectFactory.naw(origin.Owner, product.Bottom);
+         ObjectRecord lp = ObjectFactory.naw(origin.Owner, product.Top);
         // If either end of the chain cannot be resolved, the chain is rebuilt from scratch, so a
         // count of 1 and a single child are set here rather than incremented.
         if ((local == null || lp == null))
@@ -177,7 +177,7 @@ internal sealed partial class BlockHeaderLocator
     /// </summary>
     public static Segment4 CreateCalloutShape(FontFile model, RecordBlock ifcProduct, ref Point3Data origin, ref Point3Data xAngle, ref Point3Data yAngle)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null;
+         ObjectRecord localPlacement = null;
         WriteSizedRecord(model, ifcProduct, ref localPlacement, StringResources.GetString(922892340));
         if ((int)model.CharMap.dje_zSSJR9MXT_ejd <= 9)
         {
@@ -203,7 +203,7 @@ internal sealed partial class BlockHeaderLocator
 
     public static QuadPoints CreateLeaderLineShape(FontFile model, RecordBlock ifcProduct, ref Point3Data origin, ref Point3Data plane1, ref Point3Data plane2, ref Point3Data plane3)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null;
+         ObjectRecord localPlacement = null;
         WriteSizedRecord(model, ifcProduct, ref localPlacement, StringResources.GetString(922892316));
         if ((int)model.CharMap.dje_zSSJR9MXT_ejd <= 9)
         {
@@ -233,7 +233,7 @@ internal sealed partial class BlockHeaderLocator
 
     public static SectionRecord2 CreateBracketShape(FontFile model, RecordBlock ifcProduct, ref Point3Data origin, ref Point3Data plane1, ref Point3Data plane2, ref Point3Data plane3)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null;
+         ObjectRecord localPlacement = null;
         WriteSizedRecord(model, ifcProduct, ref localPlacement, StringResources.GetString(922892293));
         if ((int)model.CharMap.dje_zSSJR9MXT_ejd <= 9)
         {
@@ -261,7 +261,7 @@ internal sealed partial class BlockHeaderLocator
 
     public static dje_zHWFWWFK4YG4MEXBA3DT7SBL9E9MF5CENBSSLK55JU4AA2DV9Y2585_ejd CreateMarkerShape(FontFile model, RecordBlock ifcProduct, Point3Data xAxis, Point3Data yAxis, double angle)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null;
+         ObjectRecord localPlacement = null;
         WriteSizedRecord(model, ifcProduct, ref localPlacement, StringResources.GetString(922892270));
         if ((int)model.CharMap.dje_zSSJR9MXT_ejd <= 9)
         {
@@ -286,7 +286,7 @@ internal sealed partial class BlockHeaderLocator
 
     public static FontCollectionEntry CreateToggleShape(FontFile model, RecordBlock ifcProduct, Point3Data firstAxis, Point3Data secondAxis, bool useSecondAsZ)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null;
+         ObjectRecord localPlacement = null;
         WriteSizedRecord(model, ifcProduct, ref localPlacement, StringResources.GetString(922892199));
         if ((int)model.CharMap.dje_zSSJR9MXT_ejd <= 9)
         {
@@ -310,7 +310,7 @@ internal sealed partial class BlockHeaderLocator
 
     public static dje_zR5JLVZCXCD5MYKVT8LPEL2CFFL7Q62VD56SSE5WZAQ54SNLE6PCL2_ejd CreateRoundedShape(FontFile model, RecordBlock ifcProduct, Point3Data xAxis, Point3Data yAxis, double angle)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null;
+         ObjectRecord localPlacement = null;
         WriteSizedRecord(model, ifcProduct, ref localPlacement, StringResources.GetString(922892245));
         if ((int)model.CharMap.dje_zSSJR9MXT_ejd <= 9)
         {
@@ -333,7 +333,7 @@ internal sealed partial class BlockHeaderLocator
 
     public static Segment5 CreateRotatedShape(FontFile model, RecordBlock ifcProduct, Point3Data xAxis, Point3Data yAxis, Point3Data direction, double radius)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd localPlacement = null;
+         ObjectRecord localPlacement = null;
         WriteSizedRecord(model, ifcProduct, ref localPlacement, StringResources.GetString(922892222));
         if ((int)model.CharMap.dje_zSSJR9MXT_ejd <= 9)
         {
@@ -362,7 +362,7 @@ internal sealed partial class BlockHeaderLocator
 
     public static Light CreateColoredBox(FontFile model, RecordBlock ifcProduct, Point3Data direction)
     {
-         dje_zLARSYF9AL5VDK85GZRDVV_ejd placement = null;
+         ObjectRecord placement = null;
         WriteSizedRecord(model, ifcProduct, ref placement, StringResources.GetString(923140784));
         // The point's X, Y and Z map to the red, second and blue channels of the record, in that
         // order.

@@ -1,6 +1,6 @@
 internal sealed partial class ChannelTableBuilder
 {
-	public static object LookupByName(string instance_name, dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg)
+	public static object LookupByName(string instance_name, ObjectRecord dwg)
 	{
 		if (instance_name != null)
 		{
@@ -84,7 +84,7 @@ internal sealed partial class ChannelTableBuilder
 		throw new System.ArgumentException(StringResources.GetString(922927108), StringResources.GetString(922949210));
 	}
 
-	public static int Prepare(WriteContext fh, WriteContext hdl_dwg, WriteContext dat, dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, string source_file)
+	public static int Prepare(WriteContext fh, WriteContext hdl_dwg, WriteContext dat, ObjectRecord dwg, string source_file)
 	{
 		Log2.LogWriter2.Write(StringResources.GetString(922968560) + source_file + StringResources.GetString(923156690));
 		// The handle stream is prepared with 128 before klr runs, and a non-zero result from klr
@@ -104,14 +104,14 @@ internal sealed partial class ChannelTableBuilder
 		return Initialize(fh, hdl_dwg, dat, dwg, source_file);
 	}
 
-	public static int Initialize(WriteContext fh, WriteContext hdl_dwg, WriteContext dat, dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, string source_file)
+	public static int Initialize(WriteContext fh, WriteContext hdl_dwg, WriteContext dat, ObjectRecord dwg, string source_file)
 	{
 		dwg.Entries.dje_z9253YRCD_ejd = new ChannelData();
 		ServiceResolver.Resolve(source_file, dwg.Entries.dje_zZ8LMQRF9_ejd);
 		return 0;
 	}
 
-	public static int Finish(WriteContext fh_dest, WriteContext fh_src, WriteContext hdl_dwg, dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, FontFile obj, int ret)
+	public static int Finish(WriteContext fh_dest, WriteContext fh_src, WriteContext hdl_dwg, ObjectRecord dwg, FontFile obj, int ret)
 	{
 		// A zero EndTicks means the state log has not run yet, so it is emitted here before the
 		// stream positions are merged.
@@ -135,17 +135,17 @@ internal sealed partial class ChannelTableBuilder
 		return ret;
 	}
 
-	public static void Emit(WriteContext fh_dest, WriteContext hdl_dwg, WriteContext src, dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, FontFile obj)
+	public static void Emit(WriteContext fh_dest, WriteContext hdl_dwg, WriteContext src, ObjectRecord dwg, FontFile obj)
 	{
 		WriteStateLog(fh_dest, hdl_dwg, src, dwg, obj);
 	}
 
-	public static void EmitAlternate(WriteContext fh_dest, WriteContext hdl_dwg, WriteContext src, dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, FontFile obj)
+	public static void EmitAlternate(WriteContext fh_dest, WriteContext hdl_dwg, WriteContext src, ObjectRecord dwg, FontFile obj)
 	{
 		WriteStateLog(fh_dest, hdl_dwg, src, dwg, obj);
 	}
 
-	public static void WriteStateLog(WriteContext fh_dest, WriteContext hdl_dwg, WriteContext src, dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, FontFile obj)
+	public static void WriteStateLog(WriteContext fh_dest, WriteContext hdl_dwg, WriteContext src, ObjectRecord dwg, FontFile obj)
 	{
 		Log2.LogWriter5.Write(StringResources.GetString(922968539), fh_dest.vwg - dwg.Timestamp, (int)fh_dest.vwi);
 		Log2.LogWriter3.Write(StringResources.GetString(922968509), fh_dest.vwg - dwg.Timestamp, fh_dest.vwi.ToString(), dwg.Timestamp);
@@ -192,7 +192,7 @@ internal sealed partial class ChannelTableBuilder
 		TextUtilities.StoreLimit(fh_dest);
 	}
 
-	public static void TraceCopy(dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, WriteContext dat, WriteContext src)
+	public static void TraceCopy(ObjectRecord dwg, WriteContext dat, WriteContext src)
 	{
 		long datPosition = PrimitiveReader.rlj(dat);
 		long srcPosition = PrimitiveReader.rlj(src);
@@ -204,7 +204,7 @@ internal sealed partial class ChannelTableBuilder
 		PrimitiveReader.rpl(dat, src);
 	}
 
-	public static void TryApplyMarker(dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, WriteContext dat, WriteContext fh)
+	public static void TryApplyMarker(ObjectRecord dwg, WriteContext dat, WriteContext fh)
 	{
 		// The marker records are written only for one object kind and when the dat field vwl is at
 		// least 21.
@@ -216,7 +216,7 @@ internal sealed partial class ChannelTableBuilder
 		}
 	}
 
-	public static int CheckEntries(dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, WriteContext dat, int obj_idx)
+	public static int CheckEntries(ObjectRecord dwg, WriteContext dat, int obj_idx)
 	{
 		if (dwg.Entries.dje_zZ8LMQRF9_ejd.Alternates != null)
 		{
@@ -244,7 +244,7 @@ internal sealed partial class ChannelTableBuilder
 		return 0;
 	}
 
-	public static void EmitFinal(dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, WriteContext dat, int obj_idx)
+	public static void EmitFinal(ObjectRecord dwg, WriteContext dat, int obj_idx)
 	{
 		TextUtilities.StoreLimit(dat);
 		// From Release2004 on, the record is written only when the flag field is zero. From
@@ -308,7 +308,7 @@ internal sealed partial class ChannelTableBuilder
 		Log2.LogWriter3.Write(StringResources.GetString(922968378), field_length);
 	}
 
-	public static int ProcessEntry(WriteContext fh, WriteContext hdl_dwg, WriteContext dat, dje_zLARSYF9AL5VDK85GZRDVV_ejd dwg, FontFile obj, int ret)
+	public static int ProcessEntry(WriteContext fh, WriteContext hdl_dwg, WriteContext dat, ObjectRecord dwg, FontFile obj, int ret)
 	{
 		// The state log is written only for Release13 and later, while StoreLimit runs for every
 		// release.

@@ -699,7 +699,7 @@ internal sealed partial class ChannelTableBuilder
     /// <summary>
     /// Puts a single record in the output file
     /// </summary>
-    public static void WriteSingleRecord(dje_zLARSYF9AL5VDK85GZRDVV_ejd state, WriteContext context)
+    public static void WriteSingleRecord(ObjectRecord state, WriteContext context)
     {
         // The terminator is written before the state is dispatched, and a zero terminator ends the
         // record with nothing after it.

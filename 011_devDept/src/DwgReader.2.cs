@@ -93,7 +93,7 @@ internal sealed partial class DwgReader {
     return name;
   }
   
-  private static void Reset(dje_zLARSYF9AL5VDK85GZRDVV_ejd segment)
+  private static void Reset(ObjectRecord segment)
   {
     
   }
@@ -110,7 +110,7 @@ internal sealed partial class DwgReader {
   /// rewinds so the caller's read position is unchanged. Returns 0 on success and 64 when the
   /// position is already past the end.
   /// </summary>
-  public static int CopyRemainingBits(WriteContext context, dje_zLARSYF9AL5VDK85GZRDVV_ejd segment)
+  public static int CopyRemainingBits(WriteContext context, ObjectRecord segment)
   {
     long position = PrimitiveReader.GetPosition(context);
     // Sequence counts bytes and position counts bits, hence the factor of 8. Example: Sequence 10

@@ -371,7 +371,7 @@ internal sealed partial class DwgReader
 	{
 		int result = 0;
 		FontFile.dje_z6WXAVA26AQSH7NPAVXZNR_ejd lookup = file.LookupData;
-		dje_zLARSYF9AL5VDK85GZRDVV_ejd message = new dje_zLARSYF9AL5VDK85GZRDVV_ejd();
+		ObjectRecord message = new ObjectRecord();
 		message.Title = StringResources.GetString(922942274);
 		if (context.vwe == null || context.vwf == 0)
 		{
@@ -472,7 +472,7 @@ internal sealed partial class DwgReader
 		return 0;
 	}
 
-	public static int ReadFileHeader(WriteContext context, FontFile file, dje_zLARSYF9AL5VDK85GZRDVV_ejd message)
+	public static int ReadFileHeader(WriteContext context, FontFile file, ObjectRecord message)
 	{
 		DeviceStatus status = file.dje_z7PFLP49NAUY65WWGYB9HC_ejd;
 		int size = CodeTables.RecordSize114;

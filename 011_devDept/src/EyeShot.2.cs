@@ -10,7 +10,7 @@ internal sealed partial class ServiceResolver
     /// huge allocation. Returns 64 on rejection and 0 when the count fits. The overloads below
     /// follow the same rules for other element types.
     /// </summary>
-    public static int CheckArrayBounds(ref VpElement[] a, ref uint b, int c, WriteContext d, dje_zLARSYF9AL5VDK85GZRDVV_ejd e)
+    public static int CheckArrayBounds(ref VpElement[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
 
@@ -40,7 +40,7 @@ internal sealed partial class ServiceResolver
 
         return 0;
     }
-    public static int CheckArrayBounds(ref AqxElement[] a, ref uint b, int c, WriteContext d, dje_zLARSYF9AL5VDK85GZRDVV_ejd e)
+    public static int CheckArrayBounds(ref AqxElement[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
 
@@ -64,32 +64,7 @@ internal sealed partial class ServiceResolver
 
         return 0;
     }
-    public static int CheckArrayBounds(ref SectionTable[] a, ref uint b, int c, WriteContext d, dje_zLARSYF9AL5VDK85GZRDVV_ejd e)
-    {
-
-
-        if (qsp(d, e) < 0)
-        {
-            b = 0;
-            if (a != null)
-                a = null;
-            return 64;
-        }
-
-
-
-
-        if (b * c > qsp(d, e))
-        {
-            b = 0;
-            if (a != null)
-                a = null;
-            return 64;
-        }
-
-        return 0;
-    }
-    public static int CheckArrayBounds(ref BqzElement[] a, ref uint b, int c, WriteContext d, dje_zLARSYF9AL5VDK85GZRDVV_ejd e)
+    public static int CheckArrayBounds(ref SectionTable[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
 
@@ -114,7 +89,7 @@ internal sealed partial class ServiceResolver
 
         return 0;
     }
-    public static int CheckArrayBounds(ref uint[] a, ref uint b, int c, WriteContext d, dje_zLARSYF9AL5VDK85GZRDVV_ejd e)
+    public static int CheckArrayBounds(ref BqzElement[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
 
@@ -139,7 +114,32 @@ internal sealed partial class ServiceResolver
 
         return 0;
     }
-    public static int CheckArrayBounds(ref RecordInfo[] a, ref uint b, int c, WriteContext d, dje_zLARSYF9AL5VDK85GZRDVV_ejd e)
+    public static int CheckArrayBounds(ref uint[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
+    {
+
+
+        if (qsp(d, e) < 0)
+        {
+            b = 0;
+            if (a != null)
+                a = null;
+            return 64;
+        }
+
+
+
+
+        if (b * c > qsp(d, e))
+        {
+            b = 0;
+            if (a != null)
+                a = null;
+            return 64;
+        }
+
+        return 0;
+    }
+    public static int CheckArrayBounds(ref RecordInfo[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
         if (qsp(d, e) < 0)
         {
@@ -166,7 +166,7 @@ internal sealed partial class ServiceResolver
     /// This overload takes a ushort count, so the size product stays small, but the same two checks
     /// apply.
     /// </summary>
-    public static int CheckArrayBounds(ref FeatureRecord[] a, ref ushort b, int c, WriteContext d, dje_zLARSYF9AL5VDK85GZRDVV_ejd e)
+    public static int CheckArrayBounds(ref FeatureRecord[] a, ref ushort b, int c, WriteContext d, ObjectRecord e)
     {
 
 
@@ -191,7 +191,7 @@ internal sealed partial class ServiceResolver
 
         return 0;
     }
-    public static void ResolveHandle(WriteContext a, int b, FontFile c, dje_zLARSYF9AL5VDK85GZRDVV_ejd d, ref Frame2 e, string f, int g)
+    public static void ResolveHandle(WriteContext a, int b, FontFile c, ObjectRecord d, ref Frame2 e, string f, int g)
     {
         e = DwgReader.omb(a, d, c);
     }
@@ -243,7 +243,7 @@ internal sealed partial class ServiceResolver
         else
             return (char)0;
     }
-    public static int ReadItemArray(WriteContext dat, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007FileSize, ref Point2D3[] section, uint section_count, int lastversion)
+    public static int ReadItemArray(WriteContext dat, ObjectRecord preR2007FileSize, ref Point2D3[] section, uint section_count, int lastversion)
     {
         qsu(dat, ref section, 32, section_count, preR2007FileSize);
 
@@ -272,7 +272,7 @@ internal sealed partial class ServiceResolver
 
         return 0;
     }
-    public static int ReadLinkedItems(WriteContext dat, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007FileSize, ref Point2D3[] sections, uint numberOfsections, int lastversion)
+    public static int ReadLinkedItems(WriteContext dat, ObjectRecord preR2007FileSize, ref Point2D3[] sections, uint numberOfsections, int lastversion)
     {
         // Same guard as ReadItemArray, but with an element size of 36 instead of 32.
         qsu(dat, ref sections, 36, numberOfsections, preR2007FileSize);
@@ -311,18 +311,18 @@ internal sealed partial class ServiceResolver
         return 0;
     }
 
-    public static void ReadValues(WriteContext dat, ref double[] value, string UNUSED_Varname, uint value_count, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007FileSize, int lastversion)
+    public static void ReadValues(WriteContext dat, ref double[] value, string UNUSED_Varname, uint value_count, ObjectRecord preR2007FileSize, int lastversion)
     {
         qsa(dat, ref value, UNUSED_Varname, (int)value_count, preR2007FileSize, lastversion);
     }
 
-    public static void ReadValues(WriteContext dat, ref uint[] value, string UNUSED_Varname, uint value_count, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007FileSize, int lastversion)
+    public static void ReadValues(WriteContext dat, ref uint[] value, string UNUSED_Varname, uint value_count, ObjectRecord preR2007FileSize, int lastversion)
     {
         ReadUIntArray(dat, ref value, UNUSED_Varname, (int)value_count, preR2007FileSize, lastversion);
     }
 
 
-    public static void ReadUIntArray(WriteContext dat, ref uint[] value, string UNUSED_Varname, int value_count, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007FileSize, int lastversion)
+    public static void ReadUIntArray(WriteContext dat, ref uint[] value, string UNUSED_Varname, int value_count, ObjectRecord preR2007FileSize, int lastversion)
     {
         if (value_count > 0)
         {
@@ -343,7 +343,7 @@ internal sealed partial class ServiceResolver
         }
     }
 
-    public static DwgErrorCode ReadHandleArray(WriteContext dat, ref Vector33[] value, ref uint value_count, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007FileSize, int lastversion)
+    public static DwgErrorCode ReadHandleArray(WriteContext dat, ref Vector33[] value, ref uint value_count, ObjectRecord preR2007FileSize, int lastversion)
     {
         // CheckCount may set value_count to 0 here. In that case nothing is allocated and
         // DWG_NOERR is still returned.
@@ -366,7 +366,7 @@ internal sealed partial class ServiceResolver
         return DwgErrorCode.DWG_NOERR;
     }
 
-    public static void ReadHandleArray(WriteContext dat, ref Vector33[] value, ref ushort value_count, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007FileSize, int lastversion)
+    public static void ReadHandleArray(WriteContext dat, ref Vector33[] value, ref ushort value_count, ObjectRecord preR2007FileSize, int lastversion)
     {
         CheckCount(dat, ref value, 35, ref value_count, preR2007FileSize);
 
@@ -388,7 +388,7 @@ internal sealed partial class ServiceResolver
             }
         }
     }
-    public static void CheckCount(WriteContext UNUSED_AuxData, ref Vector33[] value_ptr, int UNUSED_Elem_bitsize, ref uint value_count, dje_zLARSYF9AL5VDK85GZRDVV_ejd UNUSED_PreR2007FileSize)
+    public static void CheckCount(WriteContext UNUSED_AuxData, ref Vector33[] value_ptr, int UNUSED_Elem_bitsize, ref uint value_count, ObjectRecord UNUSED_PreR2007FileSize)
     {
         // Prevent a huge loop.
         if (value_count > qsp(UNUSED_AuxData, UNUSED_PreR2007FileSize) || value_count * qsq(UNUSED_Elem_bitsize) > qsp(UNUSED_AuxData, UNUSED_PreR2007FileSize))
@@ -397,7 +397,7 @@ internal sealed partial class ServiceResolver
         }
     }
 
-    public static void CheckCount(WriteContext UNUSED_AuxData, ref Vector33[] value_ptr, int UNUSED_Elem_bitsize, ref ushort value_count, dje_zLARSYF9AL5VDK85GZRDVV_ejd UNUSED_PreR2007FileSize)
+    public static void CheckCount(WriteContext UNUSED_AuxData, ref Vector33[] value_ptr, int UNUSED_Elem_bitsize, ref ushort value_count, ObjectRecord UNUSED_PreR2007FileSize)
     {
         // Prevent a huge loop.
         if (value_count > qsp(UNUSED_AuxData, UNUSED_PreR2007FileSize) || value_count * qsq(UNUSED_Elem_bitsize) > qsp(UNUSED_AuxData, UNUSED_PreR2007FileSize))
@@ -488,7 +488,7 @@ internal sealed partial class ServiceResolver
     }
 
 
-    public static void ReadSubItems(WriteContext dat, FontFile section_id, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007EncryptionFlag, ref Frame2[] section_pages, uint page_count, int encoding, int lastversion)
+    public static void ReadSubItems(WriteContext dat, FontFile section_id, ObjectRecord preR2007EncryptionFlag, ref Frame2[] section_pages, uint page_count, int encoding, int lastversion)
     {
         // Oversized page counts return silently, with section_pages left unchanged.
         if (page_count > qsp(dat, preR2007EncryptionFlag))
@@ -512,7 +512,7 @@ internal sealed partial class ServiceResolver
     }
 
 
-    public static void ReadIndexed(uint size_decomp, int encoding, WriteContext dat, dje_zLARSYF9AL5VDK85GZRDVV_ejd preR2007FileSize, Frame2[] decomp)
+    public static void ReadIndexed(uint size_decomp, int encoding, WriteContext dat, ObjectRecord preR2007FileSize, Frame2[] decomp)
     {
         qso(size_decomp, encoding, dat, preR2007FileSize, decomp);
     }

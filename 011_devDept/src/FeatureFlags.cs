@@ -247,7 +247,7 @@ internal sealed class FeatureFlags
 		Emitter.mof(key, value, writer, code);
 	}
 
-	public static void CopyObjectHeader(dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, WriteContext source, WriteContext target, FontFile font, ref Frame2 frame)
+	public static void CopyObjectHeader(ObjectRecord obj, WriteContext source, WriteContext target, FontFile font, ref Frame2 frame)
 	{
 		// The two version tests are independent, so one source can both copy its buffer bounds and
 		// run the three header calls.
@@ -269,7 +269,7 @@ internal sealed class FeatureFlags
 	/// Otherwise it reads Note, then Kind/Code16b/Flag, then Detail from handleReader, and rebuilds
 	/// Code16 from Flag and Kind. Both paths end with qrw on reader.
 	/// </summary>
-	public static void ReadEntityData(dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, WriteContext reader, WriteContext handleReader, WriteContext stringReader, FontFile font, ref ExtendedItem item)
+	public static void ReadEntityData(ObjectRecord obj, WriteContext reader, WriteContext handleReader, WriteContext stringReader, FontFile font, ref ExtendedItem item)
 	{
 		if (ServiceResolver.qrl(FormatVersion.Release13, reader))
 		{
@@ -320,7 +320,7 @@ internal sealed class FeatureFlags
 	/// The field order matches ReadEntityData branch for branch, so the two must change together.
 	/// item is passed by ref, so a write can change the caller's Kind, Flag and Code16.
 	/// </summary>
-	public static void WriteEntityData(dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, WriteContext writer, WriteContext handleWriter, FontFile font, ref ExtendedItem item)
+	public static void WriteEntityData(ObjectRecord obj, WriteContext writer, WriteContext handleWriter, FontFile font, ref ExtendedItem item)
 	{
 		if (ServiceResolver.qrl(FormatVersion.Release13, writer))
 		{
@@ -365,7 +365,7 @@ internal sealed class FeatureFlags
 	/// Text output of the same fields in the same order. Detail goes to handleWriter rather than
 	/// writer, and Code16 is left unchanged.
 	/// </summary>
-	public static void WriteEntityDataText(dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, WriteContext writer, WriteContext handleWriter, FontFile font, ref ExtendedItem item)
+	public static void WriteEntityDataText(ObjectRecord obj, WriteContext writer, WriteContext handleWriter, FontFile font, ref ExtendedItem item)
 	{
 		if (ServiceResolver.qrl(FormatVersion.Release13, writer))
 		{
@@ -452,7 +452,7 @@ internal sealed class FeatureFlags
 		text = PrimitiveReader.rmt(reader, (uint)length);
 	}
 
-	public static void WriteHandleReference(WriteContext writer, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj)
+	public static void WriteHandleReference(WriteContext writer, ObjectRecord obj)
 	{
 		// Version is treated as a bit length and rounded up to whole bytes. 13 bits gives 1 + 1 =
 		// 2 bytes, and 16 bits gives exactly 2.
@@ -467,7 +467,7 @@ internal sealed class FeatureFlags
 		Emitter.mml(obj.Label, (int)byteCount, writer, 0);
 	}
 
-	public static void WriteObjectTrace(WriteContext writer, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj)
+	public static void WriteObjectTrace(WriteContext writer, ObjectRecord obj)
 	{
 		if (TraceEnabled)
 		{
@@ -476,7 +476,7 @@ internal sealed class FeatureFlags
 		CanWriteStyles();
 	}
 
-	public static bool WriteHandleBytes(WriteContext writer, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj)
+	public static bool WriteHandleBytes(WriteContext writer, ObjectRecord obj)
 	{
 		FontFile font = obj.Owner;
 		// Writes only when the two CharMap fields are equal, Label is non-null and Version is
@@ -503,14 +503,14 @@ internal sealed class FeatureFlags
 	{
 	}
 
-	public static int ProcessRecord(ShaderParams parameters, WriteContext writer, WriteContext handleWriter, WriteContext stringWriter, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj)
+	public static int ProcessRecord(ShaderParams parameters, WriteContext writer, WriteContext handleWriter, WriteContext stringWriter, ObjectRecord obj)
 	{
 		// Always returns 0, so CombineFlags returns flags unchanged.
 		_ = obj.Owner;
 		return 0;
 	}
 
-	public static int CombineFlags(int flags, ShaderParams parameters, WriteContext writer, WriteContext handleWriter, WriteContext stringWriter, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj)
+	public static int CombineFlags(int flags, ShaderParams parameters, WriteContext writer, WriteContext handleWriter, WriteContext stringWriter, ObjectRecord obj)
 	{
 		return flags |= ProcessRecord(parameters, writer, handleWriter, stringWriter, obj);
 	}
@@ -606,7 +606,7 @@ internal sealed class FeatureFlags
 	/// values may have been set to null by then. Otherwise values is replaced by a new array, so a
 	/// caller's old array is never filled.
 	/// </summary>
-	public static int ReadULongArray(WriteContext reader, ref ulong[] values, string name, uint count, string typeName, int code, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj)
+	public static int ReadULongArray(WriteContext reader, ref ulong[] values, string name, uint count, string typeName, int code, ObjectRecord obj)
 	{
 		if (count > 0)
 		{
@@ -627,7 +627,7 @@ internal sealed class FeatureFlags
 		return 0;
 	}
 
-	public static int CheckULongArraySize(ref ulong[] values, string typeName, uint count, WriteContext reader, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj)
+	public static int CheckULongArraySize(ref ulong[] values, string typeName, uint count, WriteContext reader, ObjectRecord obj)
 	{
 		// Rejects the read when count alone, or count times the element size LookupChar gives for
 		// typeName, exceeds qsp for this reader and object.
@@ -730,12 +730,12 @@ internal sealed class FeatureFlags
 		ServiceResolver.ReadRangedDouble(ref value, flags, reader);
 	}
 
-	public static void ReadStringAt(WriteContext reader, ref string text, WriteContext stringReader, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, int code)
+	public static void ReadStringAt(WriteContext reader, ref string text, WriteContext stringReader, ObjectRecord obj, int code)
 	{
 		ServiceResolver.qrv(reader, ref text, obj, stringReader, code);
 	}
 
-	public static void SetEmptyTarget(dje_zTDCNZH7AMGEY3337DNCE79FTJ7YMSHN9SUA4V8ZFDD3BSHZ_ejd target, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj)
+	public static void SetEmptyTarget(dje_zTDCNZH7AMGEY3337DNCE79FTJ7YMSHN9SUA4V8ZFDD3BSHZ_ejd target, ObjectRecord obj)
 	{
 	}
 
@@ -847,7 +847,7 @@ internal sealed class FeatureFlags
 		BlockEncoder.WriteByFormat(writer, value, StringResources.GetString(922894110), flags);
 	}
 
-	public static void WriteEntityHandle(WriteContext writer, int code, FontFile font, dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, ref Frame2 frame, int flags)
+	public static void WriteEntityHandle(WriteContext writer, int code, FontFile font, ObjectRecord obj, ref Frame2 frame, int flags)
 	{
 		ServiceResolver.qsk(writer, code, font, obj, ref frame, flags);
 	}
@@ -902,7 +902,7 @@ internal sealed class FeatureFlags
 		ServiceResolver.ReadUShortField(reader, ref value, flags);
 	}
 
-	public static void ReadDoubleBlock(dje_zLARSYF9AL5VDK85GZRDVV_ejd obj, WriteContext reader, ref double value, int flags)
+	public static void ReadDoubleBlock(ObjectRecord obj, WriteContext reader, ref double value, int flags)
 	{
 		ServiceResolver.ReadBoundedDouble(obj, reader, ref value, flags);
 	}

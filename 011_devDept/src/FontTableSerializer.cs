@@ -14,7 +14,7 @@ internal sealed class FontTableSerializer {
 
 	#region Static Methods
 
-	public static int Read(WriteContext context, FontFile fontFile, dje_zLARSYF9AL5VDK85GZRDVV_ejd settings, FontFile.NameTable table) {
+	public static int Read(WriteContext context, FontFile fontFile, ObjectRecord settings, FontFile.NameTable table) {
 		ServiceResolver.ReadUInt32Checked(context, ref table.dje_zAKR9DL2SKYXMSCZ_ejd, StringResources.GetString(922893828), 0);
 		ServiceResolver.ReadStringArray(context, settings, ref table.dje_zM23VR82B_ejd, StringResources.GetString(922927634), table.dje_zAKR9DL2SKYXMSCZ_ejd, 0);
 		ServiceResolver.ReadUInt32Checked(context, ref table.dje_zHESAJCDCV4PNQ2Q_ejd, StringResources.GetString(922893828), 0);
@@ -44,7 +44,7 @@ internal sealed class FontTableSerializer {
 		return 0;
 	}
 
-	public static int Write(WriteContext context, FontFile fontFile, dje_zLARSYF9AL5VDK85GZRDVV_ejd settings, FontFile.NameTable table) {
+	public static int Write(WriteContext context, FontFile fontFile, ObjectRecord settings, FontFile.NameTable table) {
 		Emitter.mof(StringResources.GetString(922948550), table.dje_zAKR9DL2SKYXMSCZ_ejd, context, 0);
 		Emitter.mqp(StringResources.GetString(922948531), table.dje_zM23VR82B_ejd, context, table.dje_zAKR9DL2SKYXMSCZ_ejd, 0);
 		Emitter.mof(StringResources.GetString(922948516), table.dje_zHESAJCDCV4PNQ2Q_ejd, context, 0);

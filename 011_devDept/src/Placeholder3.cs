@@ -8,7 +8,7 @@ internal sealed partial class Placeholder3 {
     // a single read shifts every later field. Handle references come mostly from handleContext,
     // and text comes from stringContext in the block at the end. owner stays null for the whole
     // method and is passed as is to every handle and string read.
-    dje_zLARSYF9AL5VDK85GZRDVV_ejd owner = (dje_zLARSYF9AL5VDK85GZRDVV_ejd) null;
+    ObjectRecord owner = (ObjectRecord) null;
     // In Release20132 this value is assigned directly, ahead of every other header field.
     if (ServiceResolver.qro(FormatVersion.Release2013, context))
       file.VerticalData.dje_zDASHC2KPL8TPYGH5CKPU8Z6YZYKXYEVPES_ejd = PrimitiveReader.rmu(context);

@@ -6,7 +6,7 @@ internal sealed partial class RecordEncoder {
     /// returns 0 or the status from the final qsx call on success, 8 for an unknown scale kind, 64
     /// when a count fails the uhl limit check, or a result carrying bit 8 from ApplyFlags.
     /// </summary>
-    public static int SerializeModule(string file, dje_zLARSYF9AL5VDK85GZRDVV_ejd app, WriteContext chFile, FontFile pFile,
+    public static int SerializeModule(string file, ObjectRecord app, WriteContext chFile, FontFile pFile,
         ObjectType vars) {
         int result = 0;
         // chFile2 is a second context built from the main one and is the one passed to every qsk

@@ -1,6 +1,6 @@
 internal sealed partial class RecordEncoder
 {
-    public static int WriteBasicHeader(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteBasicHeader(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         // A fresh context holds data for this record only, while regWriter shares the caller's
         // writer. mlt starts the record, and mlv at the end returns its result.
@@ -13,7 +13,7 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteExtendedHeader(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteExtendedHeader(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
@@ -30,7 +30,7 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteNameTable(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteNameTable(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
@@ -105,7 +105,7 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteSectionTable(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteSectionTable(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
@@ -175,7 +175,7 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// This writes only the common record start and end, with no body fields.
     /// </summary>
-    public static int WriteEmptySection(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteEmptySection(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
@@ -183,7 +183,7 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteFlagBlock(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteFlagBlock(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
@@ -258,7 +258,7 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteCharFlags(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteCharFlags(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
@@ -329,7 +329,7 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteAttribute(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteAttribute(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
@@ -354,7 +354,7 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteEntryArray(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteEntryArray(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;

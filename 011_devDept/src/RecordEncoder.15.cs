@@ -3,7 +3,7 @@ internal sealed partial class RecordEncoder {
     /// Emits the style record of document under name. The write state is opened by Emitter.mlt and
     /// closed by Emitter.mlv, and the value from Emitter.mlv is returned. font is not used here.
     /// </summary>
-    public static int WriteStyles(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd document,
+    public static int WriteStyles(string name, ObjectRecord document,
         WriteContext context,
         FontFile font, ObjectType objectType) {
         // Emitter.mlt receives a fresh scratch context together with the caller's context. The
@@ -94,7 +94,7 @@ internal sealed partial class RecordEncoder {
     /// depends on the target release, so the output grows with newer releases. Returns
     /// Emitter.mlv(), or 64 when Ratio falls outside ±360.
     /// </summary>
-    public static int WriteDetails(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd document,
+    public static int WriteDetails(string name, ObjectRecord document,
         WriteContext context,
         FontFile font, ObjectType objectType) {
         WriteContext scratch = new WriteContext();
@@ -681,7 +681,7 @@ internal sealed partial class RecordEncoder {
     /// Emits the trailer record. Everything between opening the state with Emitter.mlt and closing
     /// it with Emitter.mlv is left to FeatureFlags.uhn.
     /// </summary>
-    public static int WriteTrailer(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd document,
+    public static int WriteTrailer(string name, ObjectRecord document,
         WriteContext context,
         FontFile font, ObjectType objectType) {
         WriteContext scratch = new WriteContext();

@@ -7,7 +7,7 @@ internal sealed partial class RecordEncoder
 	/// Writes the mesh record: each list is preceded by its count, and the count decides how many
 	/// elements are emitted.
 	/// </summary>
-	public static int WriteFileHeader(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteFileHeader(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
@@ -51,7 +51,7 @@ internal sealed partial class RecordEncoder
 	/// Writes a layout node; the returned 64 marks an Id above 10, otherwise the emitter's result
 	/// is returned.
 	/// </summary>
-	public static int WriteTableEntry(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteTableEntry(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
@@ -106,7 +106,7 @@ internal sealed partial class RecordEncoder
 	/// Writes the object control; its labeled fields are skipped entirely when the feature flag is
 	/// set.
 	/// </summary>
-	public static int WriteObjectControl(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteObjectControl(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
@@ -131,7 +131,7 @@ internal sealed partial class RecordEncoder
 		return Emitter.mlv();
 	}
 
-	public static int WriteSimpleObject(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteSimpleObject(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
@@ -149,7 +149,7 @@ internal sealed partial class RecordEncoder
 		return Emitter.mlv();
 	}
 
-	public static int WriteStyleFlags(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteStyleFlags(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
@@ -171,7 +171,7 @@ internal sealed partial class RecordEncoder
 	/// <summary>
 	/// Writes a text style whose fields and handle order depend on the file release of the context.
 	/// </summary>
-	public static int WriteTextStyle(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteTextStyle(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
@@ -299,7 +299,7 @@ internal sealed partial class RecordEncoder
 	/// Reads a text style entity in the same field order as WriteTextStyleEntity writes it; any
 	/// change must be made to both.
 	/// </summary>
-	public static int ReadTextStyle(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int ReadTextStyle(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
@@ -322,7 +322,7 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadDoubleWrapper(ref style.Floor, 39, context);
 			if (FlagSwitches.OptionOne)
 			{
-				dje_zLARSYF9AL5VDK85GZRDVV_ejd styleRecord;
+				ObjectRecord styleRecord;
 				// The style record comes from the anchor handle when present; otherwise Slot
 				// indexes the style control's entry list.
 				if (style.Anchor != null)
@@ -332,7 +332,7 @@ internal sealed partial class RecordEncoder
 				else
 				{
 					Frame2 controlFrame = fontFile.VerticalData.dje_zJQP8V9G7FDDL5D9CEBN5F_ejd;
-					dje_zLARSYF9AL5VDK85GZRDVV_ejd controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
+					ObjectRecord controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
 					SealedMarker control = (controlRecord != null && controlRecord.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
 					// Slot is checked against the control's count before indexing, so an
 					// out-of-range slot gives no style record instead of throwing.
@@ -359,7 +359,7 @@ internal sealed partial class RecordEncoder
 		return ServiceResolver.qsx(context, copy, original, record, result);
 	}
 
-	public static int WriteTextStyleEntity(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteTextStyleEntity(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
@@ -385,7 +385,7 @@ internal sealed partial class RecordEncoder
 			// record from the anchor or the slot.
 			if (FlagSwitches.OptionOne)
 			{
-				dje_zLARSYF9AL5VDK85GZRDVV_ejd styleRecord;
+				ObjectRecord styleRecord;
 				if (style.Anchor != null)
 				{
 					styleRecord = ObjectFactory.nan(fontFile, style.Anchor.Ticks);
@@ -393,7 +393,7 @@ internal sealed partial class RecordEncoder
 				else
 				{
 					Frame2 controlFrame = fontFile.VerticalData.dje_zJQP8V9G7FDDL5D9CEBN5F_ejd;
-					dje_zLARSYF9AL5VDK85GZRDVV_ejd controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
+					ObjectRecord controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
 					SealedMarker control = (controlRecord != null && controlRecord.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
 					Frame2 entryFrame = (control != null && control.otj.juv != null && style.Slot < control.otj.juu) ? control.otj.juv[(int)style.Slot] : null;
 					styleRecord = ((entryFrame != null) ? ObjectFactory.nan(fontFile, entryFrame.Ticks) : null);
@@ -419,7 +419,7 @@ internal sealed partial class RecordEncoder
 	/// Reads a dimension-style record holding text, two short fields and a size-limited pixel
 	/// block.
 	/// </summary>
-	public static int ReadDimensionStyle(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int ReadDimensionStyle(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);

@@ -7,7 +7,7 @@ internal sealed partial class RecordEncoder
 	/// at code 10 and adds optional fields by flag bits; from Release13 on it always writes the
 	/// full triple, speed and target.
 	/// </summary>
-	public static int EncodeBaseRecord(string signature, dje_zLARSYF9AL5VDK85GZRDVV_ejd propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
+	public static int EncodeBaseRecord(string signature, ObjectRecord propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
 	{
 		int returnedValue = 0;
 		WriteContext dataPackage = new WriteContext();
@@ -50,7 +50,7 @@ internal sealed partial class RecordEncoder
 	/// fields, Release13 to Release14 with every field in a fixed order, and Release2000 on with a
 	/// leading mask whose set bits suppress fields.
 	/// </summary>
-	public static int EncodeDetailedRecord(string signature, dje_zLARSYF9AL5VDK85GZRDVV_ejd propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
+	public static int EncodeDetailedRecord(string signature, ObjectRecord propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
 	{
 		int returnedValue = 0;
 		WriteContext dataPackage = new WriteContext();
@@ -218,7 +218,7 @@ internal sealed partial class RecordEncoder
 	/// the handle section at the end writes Parent, Children and Owner in release-specific
 	/// positions.
 	/// </summary>
-	public static int EncodeExtendedRecord(string signature, dje_zLARSYF9AL5VDK85GZRDVV_ejd propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
+	public static int EncodeExtendedRecord(string signature, ObjectRecord propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
 	{
 		int returnedValue = 0;
 		WriteContext dataPackage = new WriteContext();
@@ -450,7 +450,7 @@ internal sealed partial class RecordEncoder
 	/// Delegates the body to uhp and finishes with the separate dataPackage, unlike the other
 	/// encoders, which merge bufferIn with itself.
 	/// </summary>
-	public static int EncodeSimpleRecord(string signature, dje_zLARSYF9AL5VDK85GZRDVV_ejd propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
+	public static int EncodeSimpleRecord(string signature, ObjectRecord propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
 	{
 		int returnedValue = 0;
 		WriteContext dataPackage = new WriteContext();
@@ -464,7 +464,7 @@ internal sealed partial class RecordEncoder
 	/// The count at code 70 is written before the diagnostics and also sizes the handle array that
 	/// follows, so the two must agree.
 	/// </summary>
-	public static int EncodeCountedRecord(string signature, dje_zLARSYF9AL5VDK85GZRDVV_ejd propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
+	public static int EncodeCountedRecord(string signature, ObjectRecord propertyData, WriteContext bufferIn, FontFile internalData, ObjectType references)
 	{
 		int returnedValue = 0;
 		WriteContext dataPackage = new WriteContext();

@@ -5,7 +5,7 @@ internal sealed partial class RecordEncoder
 	/// code. The layer block and the matrix block are mutually exclusive. Trailing points and the
 	/// last char code are read in every case.
 	/// </summary>
-	public static void Deserialize(WriteContext context, WriteContext resourceContext, WriteContext sharedContext, dje_zLARSYF9AL5VDK85GZRDVV_ejd scope, FontFile fontFile, MeshRecord record)
+	public static void Deserialize(WriteContext context, WriteContext resourceContext, WriteContext sharedContext, ObjectRecord scope, FontFile fontFile, MeshRecord record)
 	{
 		_ = FeatureFlags.uga;
 		ServiceResolver.ReadRangedDouble(ref record.BoundsRadius, 40, context);
@@ -185,7 +185,7 @@ internal sealed partial class RecordEncoder
 	/// revision, generation, zoom, rotation, page count, opacity, then the count, the entries and
 	/// the title.
 	/// </summary>
-	public static int DeserializeChunks(WriteContext context, WriteContext sharedContext, dje_zLARSYF9AL5VDK85GZRDVV_ejd scope, dje_zCAARU8AD5YZYPJ228SF8V2RC3QQNHNEAVS_ejd data)
+	public static int DeserializeChunks(WriteContext context, WriteContext sharedContext, ObjectRecord scope, dje_zCAARU8AD5YZYPJ228SF8V2RC3QQNHNEAVS_ejd data)
 	{
 		int num = 0;
 		_ = scope.Owner;
@@ -228,7 +228,7 @@ internal sealed partial class RecordEncoder
 	/// This is the binary counterpart of DeserializeChunks, with the same order, the same group
 	/// codes and the same count limit.
 	/// </summary>
-	public static int SerializeChunks(WriteContext context, WriteContext sharedContext, dje_zLARSYF9AL5VDK85GZRDVV_ejd scope, dje_zCAARU8AD5YZYPJ228SF8V2RC3QQNHNEAVS_ejd data)
+	public static int SerializeChunks(WriteContext context, WriteContext sharedContext, ObjectRecord scope, dje_zCAARU8AD5YZYPJ228SF8V2RC3QQNHNEAVS_ejd data)
 	{
 		int result = 0;
 		_ = scope.Owner;

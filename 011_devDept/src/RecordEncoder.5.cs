@@ -6,7 +6,7 @@ internal sealed partial class RecordEncoder
 	/// Encodes one metrics record and returns a status code; 64 means a range check failed and the
 	/// record was abandoned part-way, with the offending field reset to zero.
 	/// </summary>
-	public static int WriteRecord(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd source, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteRecord(string name, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		// The copy taken here, before any field is handled, is passed to qsw at the end; qtb
 		// receives both it and current, and current can be replaced through its ref parameter.
@@ -288,7 +288,7 @@ internal sealed partial class RecordEncoder
 	/// <summary>
 	/// Same framing as WriteRecord without any metrics fields: only qtb, uho and the final qsw run.
 	/// </summary>
-	public static int WriteRecordSimple(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd source, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteRecordSimple(string name, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		WriteContext start = new WriteContext(context);
 		WriteContext current = context;
@@ -301,7 +301,7 @@ internal sealed partial class RecordEncoder
 	/// Handles the chunk table: Priority, Capacity with its Stats reference, then the list of chunk
 	/// entries.
 	/// </summary>
-	public static int ReadRecordEntries(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd source, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int ReadRecordEntries(string name, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		ChunkTable table;
 		int count;

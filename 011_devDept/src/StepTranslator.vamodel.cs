@@ -15,7 +15,7 @@ internal sealed class BufferExchange
     /// qsp limit, it is reset to 0 and 64 is returned. The product is taken in long so the
     /// multiplication cannot overflow int.
     /// </summary>
-    public static int ExchangeBuffers(WriteContext vlars, WriteContext qPt, dje_zLARSYF9AL5VDK85GZRDVV_ejd P_VARS, FontFile QL)
+    public static int ExchangeBuffers(WriteContext vlars, WriteContext qPt, ObjectRecord P_VARS, FontFile QL)
     {
         P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd = PrimitiveReader.rmb(vlars);
         if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))
@@ -62,7 +62,7 @@ internal sealed class BufferExchange
     /// Same sequence as ExchangeBuffers, writing through Emitter. The value is emitted before the
     /// size check, so a reset to 0 changes only the in-memory record.
     /// </summary>
-    public static int PackBuffers(WriteContext vlars, WriteContext qPt, dje_zLARSYF9AL5VDK85GZRDVV_ejd P_VARS)
+    public static int PackBuffers(WriteContext vlars, WriteContext qPt, ObjectRecord P_VARS)
     {
         Emitter.moh(StringResources.GetString(922928568), P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd, vlars, 0);
         if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))
@@ -103,7 +103,7 @@ internal sealed class BufferExchange
     /// Same sequence again through BlockEncoder. Both character fields are written with the same
     /// label string.
     /// </summary>
-    public static int UnpackBuffers(WriteContext vlars, WriteContext qPt, dje_zLARSYF9AL5VDK85GZRDVV_ejd P_VARS)
+    public static int UnpackBuffers(WriteContext vlars, WriteContext qPt, ObjectRecord P_VARS)
     {
         BlockEncoder.WriteUInt32Alt(vlars, P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd, StringResources.GetString(922894101), 0);
         if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))

@@ -20,7 +20,7 @@ sealed class InstructionEmitter {
     /// EmitThirdPass, or the passes will disagree about which records exist. It returns 0 normally
     /// and 64 on the early counter reset.
     /// </summary>
-    public static int EmitFirstPass(WriteContext source, WriteContext target, ChannelData channel, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, FontFile font) {
+    public static int EmitFirstPass(WriteContext source, WriteContext target, ChannelData channel, ObjectRecord document, FontFile font) {
         var result = 0;
         if (FlagSwitches.OptionOne) {
             ServiceResolver.ReadRecordArray(channel, 4, target, document, font);
@@ -130,7 +130,7 @@ sealed class InstructionEmitter {
     /// This pass mirrors EmitFirstPass, but it writes named records through Emitter instead of
     /// resolving them. Keep its conditions in step with the other two passes.
     /// </summary>
-    public static int EmitSecondPass(WriteContext source, WriteContext target, ChannelData channel, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, FontFile font) {
+    public static int EmitSecondPass(WriteContext source, WriteContext target, ChannelData channel, ObjectRecord document, FontFile font) {
         var result = 0;
         if (FlagSwitches.OptionOne) {
             ServiceResolver.ReadRecordArray(channel, 4, target, document, font);
@@ -234,7 +234,7 @@ sealed class InstructionEmitter {
     /// This pass mirrors the other two through BlockEncoder. It takes its version checks from
     /// CodeTables, with the same bounds as the ServiceResolver checks used elsewhere.
     /// </summary>
-    public static int EmitThirdPass(WriteContext source, WriteContext target, ChannelData channel, dje_zLARSYF9AL5VDK85GZRDVV_ejd document, FontFile font) {
+    public static int EmitThirdPass(WriteContext source, WriteContext target, ChannelData channel, ObjectRecord document, FontFile font) {
         var result = 0;
         if (FlagSwitches.OptionOne) {
             BlockEncoder.ProcessTableEntries(source, channel, 4, target, document, font);

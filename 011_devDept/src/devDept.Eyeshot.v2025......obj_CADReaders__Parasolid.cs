@@ -4,7 +4,7 @@ internal sealed partial class RecordEncoder
    /// Writes a profile block: opens a session with a fresh handle stream while strings share the
    /// main context, writes fields in fixed order, then finishes the block.
    /// </summary>
-   public static int WriteProfileBlock(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, WriteContext context, FontFile file, ObjectType objectType)
+   public static int WriteProfileBlock(string name, ObjectRecord entry, WriteContext context, FontFile file, ObjectType objectType)
    {
     int result = 0;
     WriteContext handles = new WriteContext();
@@ -61,7 +61,7 @@ internal sealed partial class RecordEncoder
    /// The record count is written before diagnostics and the record array, and the same count
    /// bounds the array that follows.
    /// </summary>
-   public static int WriteRecordArray(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, WriteContext context, FontFile file, ObjectType objectType)
+   public static int WriteRecordArray(string name, ObjectRecord entry, WriteContext context, FontFile file, ObjectType objectType)
    {
     int result = 0;
     WriteContext handles = new WriteContext();
@@ -77,7 +77,7 @@ internal sealed partial class RecordEncoder
    /// Writes the child count, then per child a native header followed by two values and a string
    /// link; Children must hold at least that many entries.
    /// </summary>
-   public static int WriteNodeList(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, WriteContext context, FontFile file, ObjectType objectType)
+   public static int WriteNodeList(string name, ObjectRecord entry, WriteContext context, FontFile file, ObjectType objectType)
    {
     int index;
     SceneNode2 node;
@@ -99,7 +99,7 @@ internal sealed partial class RecordEncoder
     BlockEncoder.EnsureDiagnostics(context, handles, strings, entry, file);
     return result = BlockEncoder.FinishBlock(context, handles, strings, entry, file, result);
    }
-   public static void ReadNativeHeader(NativeHeader header, WriteContext data, WriteContext handles, WriteContext strings, FontFile file, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry)
+   public static void ReadNativeHeader(NativeHeader header, WriteContext data, WriteContext handles, WriteContext strings, FontFile file, ObjectRecord entry)
    {
     // Reads fields in the same order and with the same codes as WriteNativeHeader writes them; any
     // change to one side must be mirrored in the other and in DumpNativeHeader, or later fields
@@ -223,7 +223,7 @@ internal sealed partial class RecordEncoder
    /// Reads a BinaryHeader in the exact order WriteBinaryHeader writes it; the handle field is read
    /// from the handles stream, not from data.
    /// </summary>
-   public static void ReadBinaryHeader(WriteContext data, WriteContext handles, WriteContext strings, FontFile file, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry, BinaryHeader binary)
+   public static void ReadBinaryHeader(WriteContext data, WriteContext handles, WriteContext strings, FontFile file, ObjectRecord entry, BinaryHeader binary)
    {
     ServiceResolver.ReadUIntValue(data, ref binary.dje_z7BPRVCDZ96FC3VQ_ejd, 90);
     ServiceResolver.ReadUIntValue(data, ref binary.dje_zUEX6LK3H5H7ZBSQ_ejd, 91);
@@ -255,7 +255,7 @@ internal sealed partial class RecordEncoder
    /// Writes a NativeHeader; the field order and the Revision, Checksum and RowCount conditions
    /// must stay identical to ReadNativeHeader.
    /// </summary>
-   public static void WriteNativeHeader(NativeHeader header, WriteContext data, WriteContext handles, WriteContext strings, FontFile file, dje_zLARSYF9AL5VDK85GZRDVV_ejd entry)
+   public static void WriteNativeHeader(NativeHeader header, WriteContext data, WriteContext handles, WriteContext strings, FontFile file, ObjectRecord entry)
    {
     BlockEncoder.WriteUInt32Alt(data, header.Magic, StringResources.GetString(922894101), 90);
     BlockEncoder.WriteUInt16Alt(data, header.Revision, StringResources.GetString(922894110), 170);

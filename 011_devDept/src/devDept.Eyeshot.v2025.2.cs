@@ -327,13 +327,13 @@ internal sealed class Helpers
 	public Helpers()
 	{
 	}
-	public static void ProcessSeqendEntity(dje_zLARSYF9AL5VDK85GZRDVV_ejd entity, uint index, Frame2[] frames)
+	public static void ProcessSeqendEntity(ObjectRecord entity, uint index, Frame2[] frames)
 	{
-		dje_zLARSYF9AL5VDK85GZRDVV_ejd parent = null;
+		ObjectRecord parent = null;
 		LayoutBlock layout = null;
 		FontFile file = entity.Owner;
 		_ = entity.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd;
-		parent = new dje_zLARSYF9AL5VDK85GZRDVV_ejd();
+		parent = new ObjectRecord();
 		layout = new LayoutBlock();
 		// Only SEQEND entities are handled. Any other type leaves the entity unchanged.
 		if (entity.dje_zY8KEAYNT52RL6J3ULETKC_ejd != ObjectType.DWG_TYPE_SEQEND)
