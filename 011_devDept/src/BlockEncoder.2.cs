@@ -21,43 +21,43 @@ internal sealed partial class BlockEncoder
                         case 'C':
                             if (name == StringResources.GetString(922890933))
                             {
-                                return document.Entries.Records.Slots.dje_z2UG5ZFAJCPBSKN2_ejd;
+                                return document.Entries.Value.Slots.dje_z2UG5ZFAJCPBSKN2_ejd;
                             }
                             break;
                         case 'E':
                             if (name == StringResources.GetString(922890894))
                             {
-                                return document.Entries.Records.Slots.dje_zNE5PNMAQJWRPW6YH4H9WQ_ejd;
+                                return document.Entries.Value.Slots.dje_zNE5PNMAQJWRPW6YH4H9WQ_ejd;
                             }
                             break;
                         case 'I':
                             if (name == StringResources.GetString(922890720))
                             {
-                                return document.Entries.Records.Slots.dje_z7WZGPWC5K8AXF34S3JWPX_ejd;
+                                return document.Entries.Value.Slots.dje_z7WZGPWC5K8AXF34S3JWPX_ejd;
                             }
                             break;
                         case 'L':
                             if (name == StringResources.GetString(922890874))
                             {
-                                return document.Entries.Records.Slots.dje_zZ7CBVYK2ABH4RFQ_ejd;
+                                return document.Entries.Value.Slots.dje_zZ7CBVYK2ABH4RFQ_ejd;
                             }
                             break;
                         case 'P':
                             if (name == StringResources.GetString(922890842))
                             {
-                                return document.Entries.Records.Slots.dje_z8B7BWZNQ7RSZED2SZPPLF_ejd;
+                                return document.Entries.Value.Slots.dje_z8B7BWZNQ7RSZED2SZPPLF_ejd;
                             }
                             break;
                         case 'R':
                             if (name == StringResources.GetString(922890752))
                             {
-                                return document.Entries.Records.Slots.dje_zHVUKNUAF62T4U8METDGFC_ejd;
+                                return document.Entries.Value.Slots.dje_zHVUKNUAF62T4U8METDGFC_ejd;
                             }
                             break;
                         case 'T':
                             if (name == StringResources.GetString(922887079))
                             {
-                                return document.Entries.Records.Slots.dje_z4ZFYN39MEQH2DNPS5WJ47B8ZF4TQ_ejd;
+                                return document.Entries.Value.Slots.dje_z4ZFYN39MEQH2DNPS5WJ47B8ZF4TQ_ejd;
                             }
                             break;
                     }
@@ -69,25 +69,25 @@ internal sealed partial class BlockEncoder
                         case 'B':
                             if (name == StringResources.GetString(922890913))
                             {
-                                return document.Entries.Records.Slots.dje_zDGGJFS4JK9USSH2_ejd;
+                                return document.Entries.Value.Slots.dje_zDGGJFS4JK9USSH2_ejd;
                             }
                             break;
                         case 'C':
                             if (name == StringResources.GetString(922887252))
                             {
-                                return document.Entries.Records.Slots.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
+                                return document.Entries.Value.Slots.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
                             }
                             break;
                         case 'M':
                             if (name == StringResources.GetString(922886256))
                             {
-                                return document.Entries.Records.Slots.dje_z3RXZLWCLKN5UH5TQZJE4VAB9A82A_ejd;
+                                return document.Entries.Value.Slots.dje_z3RXZLWCLKN5UH5TQZJE4VAB9A82A_ejd;
                             }
                             break;
                         case 'V':
                             if (name == StringResources.GetString(922890810))
                             {
-                                return document.Entries.Records.Slots.dje_z8ENUUXDUU3G5MQZ_ejd;
+                                return document.Entries.Value.Slots.dje_z8ENUUXDUU3G5MQZ_ejd;
                             }
                             break;
                     }
@@ -99,19 +99,19 @@ internal sealed partial class BlockEncoder
                         case 'P':
                             if (name == StringResources.GetString(922890533))
                             {
-                                return document.Entries.Records.Slots.dje_zP2TW3NFMM3M8HKTX7X6FD_ejd;
+                                return document.Entries.Value.Slots.dje_zP2TW3NFMM3M8HKTX7X6FD_ejd;
                             }
                             break;
                         case 'U':
                             if (name == StringResources.GetString(922890780))
                             {
-                                return document.Entries.Records.Slots.dje_zQEZ4UNZZU8QY9VZ_ejd;
+                                return document.Entries.Value.Slots.dje_zQEZ4UNZZU8QY9VZ_ejd;
                             }
                             break;
                         case 'V':
                             if (name == StringResources.GetString(922934100))
                             {
-                                return document.Entries.Records.Slots.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
+                                return document.Entries.Value.Slots.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
                             }
                             break;
                     }
@@ -123,13 +123,13 @@ internal sealed partial class BlockEncoder
                         case 'D':
                             if (name == StringResources.GetString(922890665))
                             {
-                                return document.Entries.Records.Slots.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd;
+                                return document.Entries.Value.Slots.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd;
                             }
                             break;
                         case 'M':
                             if (name == StringResources.GetString(923260624))
                             {
-                                return document.Entries.Records.Slots.dje_zRV2RXBQP_ejd;
+                                return document.Entries.Value.Slots.dje_zRV2RXBQP_ejd;
                             }
                             break;
                     }
@@ -141,19 +141,19 @@ internal sealed partial class BlockEncoder
                         case 'D':
                             if (name == StringResources.GetString(922890993))
                             {
-                                return document.Entries.Records.Slots.dje_zZXVXTCGFFEBSUH8RZ4XM3_ejd;
+                                return document.Entries.Value.Slots.dje_zZXVXTCGFFEBSUH8RZ4XM3_ejd;
                             }
                             break;
                         case 'M':
                             if (name == StringResources.GetString(922890599))
                             {
-                                return document.Entries.Records.Slots.dje_zGNJ4RH3HB4VZTYSLNJ6C4_ejd;
+                                return document.Entries.Value.Slots.dje_zGNJ4RH3HB4VZTYSLNJ6C4_ejd;
                             }
                             break;
                         case 'T':
                             if (name == StringResources.GetString(922934229))
                             {
-                                return document.Entries.Records.Slots.dje_zJAG7PYV9VNNENWBXPVS2E_ejd;
+                                return document.Entries.Value.Slots.dje_zJAG7PYV9VNNENWBXPVS2E_ejd;
                             }
                             break;
                     }
@@ -165,7 +165,7 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922890700))
                             {
-                                return document.Entries.Records.Slots.dje_zFPA2LJUJDAGH8UA_ejd;
+                                return document.Entries.Value.Slots.dje_zFPA2LJUJDAGH8UA_ejd;
                             }
                             break;
                         case 'B':
@@ -174,7 +174,7 @@ internal sealed partial class BlockEncoder
                                 // Some names resolve from dje_z9253YRCD_ejd rather than Records;
                                 // those values belong to the ChannelData that InitializeSession
                                 // replaces.
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zGCE6NY9M_ejd;
+                                return document.Entries.Key.Slots.dje_zGCE6NY9M_ejd;
                             }
                             break;
                         case 'L':
@@ -182,39 +182,39 @@ internal sealed partial class BlockEncoder
                             {
                                 // Two names share length 5 and first letter here, so both full
                                 // comparisons are needed.
-                                return document.Entries.Records.Slots.dje_z9SAZDRB5W5G6DGZ_ejd;
+                                return document.Entries.Value.Slots.dje_z9SAZDRB5W5G6DGZ_ejd;
                             }
                             if (name == StringResources.GetString(922893891))
                             {
-                                return document.Entries.Records.Slots.dje_z58326Y2G6RJSU4A_ejd;
+                                return document.Entries.Value.Slots.dje_z58326Y2G6RJSU4A_ejd;
                             }
                             break;
                         case 'P':
                             if (name == StringResources.GetString(923140784))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zZBSEKDDW_ejd;
+                                return document.Entries.Key.Slots.dje_zZBSEKDDW_ejd;
                             }
                             break;
                         case 'S':
                             if (name == StringResources.GetString(922890854))
                             {
-                                return document.Entries.Records.Slots.dje_zK3LKZHMQ_ejd;
+                                return document.Entries.Value.Slots.dje_zK3LKZHMQ_ejd;
                             }
                             if (name == StringResources.GetString(922934534))
                             {
-                                return document.Entries.Records.Slots.dje_zD65YP88XYTF7R2Q_ejd;
+                                return document.Entries.Value.Slots.dje_zD65YP88XYTF7R2Q_ejd;
                             }
                             break;
                         case 'V':
                             if (name == StringResources.GetString(922890732))
                             {
-                                return document.Entries.Records.Slots.dje_z4VLC29YMW4CT5H2_ejd;
+                                return document.Entries.Value.Slots.dje_z4VLC29YMW4CT5H2_ejd;
                             }
                             break;
                         case 'X':
                             if (name == StringResources.GetString(922891005))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zRUL26G38L3SYYRZ_ejd;
+                                return document.Entries.Key.Slots.dje_zRUL26G38L3SYYRZ_ejd;
                             }
                             break;
                     }
@@ -226,25 +226,25 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922891200))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zRSB2VRHWLSXKDZQ_ejd;
+                                return document.Entries.Key.Slots.dje_zRSB2VRHWLSXKDZQ_ejd;
                             }
                             break;
                         case 'C':
                             if (name == StringResources.GetString(923171479))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zCFT3PPR7XFVHNWQ_ejd;
+                                return document.Entries.Key.Slots.dje_zCFT3PPR7XFVHNWQ_ejd;
                             }
                             break;
                         case 'E':
                             if (name == StringResources.GetString(922891175))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zA2H5QQR9L4YCHZZ_ejd;
+                                return document.Entries.Key.Slots.dje_zA2H5QQR9L4YCHZZ_ejd;
                             }
                             break;
                         case 'L':
                             if (name == StringResources.GetString(922890497))
                             {
-                                return document.Entries.Records.Slots.dje_zS64NGBEM_ejd;
+                                return document.Entries.Value.Slots.dje_zS64NGBEM_ejd;
                             }
                             break;
                     }
@@ -256,13 +256,13 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922931197))
                             {
-                                return document.Entries.Records.Slots.dje_zUCEGMES7TFWWWTCUWS9RD46VRXFNRGB7Q3_ejd;
+                                return document.Entries.Value.Slots.dje_zUCEGMES7TFWWWTCUWS9RD46VRXFNRGB7Q3_ejd;
                             }
                             break;
                         case 'V':
                             if (name == StringResources.GetString(922927135))
                             {
-                                return document.Entries.Records.Slots.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
+                                return document.Entries.Value.Slots.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
                             }
                             break;
                     }
@@ -274,13 +274,13 @@ internal sealed partial class BlockEncoder
                         case 'E':
                             if (name == StringResources.GetString(923171466))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zAJQP8LNUFDAYRGZ_ejd;
+                                return document.Entries.Key.Slots.dje_zAJQP8LNUFDAYRGZ_ejd;
                             }
                             break;
                         case 'X':
                             if (name == StringResources.GetString(922890547))
                             {
-                                return document.Entries.Records.Slots.dje_zPLM966C3W5NSMMZ_ejd;
+                                return document.Entries.Value.Slots.dje_zPLM966C3W5NSMMZ_ejd;
                             }
                             break;
                     }
@@ -292,13 +292,13 @@ internal sealed partial class BlockEncoder
                         case 'L':
                             if (name == StringResources.GetString(923171562))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_z3USXHQDQ_ejd;
+                                return document.Entries.Key.Slots.dje_z3USXHQDQ_ejd;
                             }
                             break;
                         case 'T':
                             if (name == StringResources.GetString(922892495))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zJVN6AZW8_ejd;
+                                return document.Entries.Key.Slots.dje_zJVN6AZW8_ejd;
                             }
                             break;
                     }
@@ -310,13 +310,13 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922892484))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zZ3KQKUQK_ejd;
+                                return document.Entries.Key.Slots.dje_zZ3KQKUQK_ejd;
                             }
                             break;
                         case 'R':
                             if (name == StringResources.GetString(922893932))
                             {
-                                return document.Entries.dje_z9253YRCD_ejd.Slots.dje_zUMDM7UQB_ejd;
+                                return document.Entries.Key.Slots.dje_zUMDM7UQB_ejd;
                             }
                             break;
                     }
@@ -325,21 +325,21 @@ internal sealed partial class BlockEncoder
                 case 16:
                     if (name == StringResources.GetString(922890688))
                     {
-                        return document.Entries.Records.Slots.dje_zQLMSFWBHY48Q4RNC2UQJD_ejd;
+                        return document.Entries.Value.Slots.dje_zQLMSFWBHY48Q4RNC2UQJD_ejd;
                     }
 
                     break;
                 case 15:
                     if (name == StringResources.GetString(922887059))
                     {
-                        return document.Entries.Records.Slots.dje_zBKWMJUYKCD69VQ5LCEMQZMY6GJPQ_ejd;
+                        return document.Entries.Value.Slots.dje_zBKWMJUYKCD69VQ5LCEMQZMY6GJPQ_ejd;
                     }
 
                     break;
                 case 19:
                     if (name == StringResources.GetString(922932094))
                     {
-                        return document.Entries.Records.Slots.dje_zQMS8QV9MTASFRHMX6MQ3YJ4Q6YAQ_ejd;
+                        return document.Entries.Value.Slots.dje_zQMS8QV9MTASFRHMX6MQ3YJ4Q6YAQ_ejd;
                     }
 
                     break;
@@ -377,8 +377,8 @@ internal sealed partial class BlockEncoder
         _ = document.Owner;
         // A fresh ChannelData replaces the previous one, so lookups through dje_z9253YRCD_ejd
         // after this see only values set for the current session.
-        document.Entries.dje_z9253YRCD_ejd = new ChannelData();
-        ServiceResolver.Resolve(name, document.Entries.Records);
+        document.Entries.Key = new ChannelData();
+        ServiceResolver.Resolve(name, document.Entries.Value);
         return 0;
     }
 
@@ -490,7 +490,7 @@ internal sealed partial class BlockEncoder
         // more, in the order primary record, name entries, version tag.
         if (document.dje_zC66NCAB398UJQYUW2DPAD_ejd == dje_zXTYDKS96ZH4RE9ANY96XQMTLDEAK29R64S6M7F7T_ejd.dje_zHS9XS55AQDNX88EJY_ejd && (int)context.vwl >= 21)
         {
-            WriteRecord(output, document.Entries.Records.Primary, StringResources.GetString(922928119), 4, 330);
+            WriteRecord(output, document.Entries.Value.Primary, StringResources.GetString(922928119), 4, 330);
             EmitNameEntries(document, output, 4);
             EmitVersionTag(document, output, 3);
         }
@@ -498,20 +498,20 @@ internal sealed partial class BlockEncoder
 
     public static int EmitNameEntries(ObjectRecord document, WriteContext output, int groupCode)
     {
-        if (document.Entries.Records.Alternates != null)
+        if (document.Entries.Value.Alternates != null)
         {
             // The return value is discarded, so a length over 65280 has no effect on what is
             // written here.
-            ClampLength(StringResources.GetString(922928568), document.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd);
+            ClampLength(StringResources.GetString(922928568), document.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd);
             // Entries are written only for Release13 and later; on older formats a non-null
             // Alternates produces no output.
             if (CodeTables.IsAtOrAbove(FormatVersion.Release13, output))
             {
                 // The count comes from dje_z9VHXJLSPF4HL47B329VRZ_ejd, not from the Alternates
                 // length, so Alternates must hold at least that many items.
-                for (int i = 0; i < document.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd; i++)
+                for (int i = 0; i < document.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd; i++)
                 {
-                    WriteRecord(output, document.Entries.Records.Alternates[i], StringResources.GetString(922972132), groupCode, 330);
+                    WriteRecord(output, document.Entries.Value.Alternates[i], StringResources.GetString(922972132), groupCode, 330);
                 }
             }
         }
@@ -540,14 +540,14 @@ internal sealed partial class BlockEncoder
         // nothing.
         if (CodeTables.IsAtOrAbove(FormatVersion.Release2004, output))
         {
-            if (document.Entries.Records.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd == 0)
+            if (document.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd == 0)
             {
-                WriteRecord(output, document.Entries.Records.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), groupCode, 360);
+                WriteRecord(output, document.Entries.Value.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), groupCode, 360);
             }
         }
         else if (CodeTables.IsAtOrAbove(FormatVersion.Release13, output))
         {
-            WriteRecord(output, document.Entries.Records.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), groupCode, 360);
+            WriteRecord(output, document.Entries.Value.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), groupCode, 360);
         }
 
         TextUtilities.StoreLimit(output);

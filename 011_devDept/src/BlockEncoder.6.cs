@@ -94,7 +94,7 @@ internal sealed partial class BlockEncoder
 
     public static int ExecuteEntry(WriteContext source, WriteContext target, ObjectRecord entry)
     {
-        ChannelData channel = entry.Entries.dje_z9253YRCD_ejd;
+        ChannelData channel = entry.Entries.Key;
         return InstructionEmitter.EmitThirdPass(source, target, channel, entry, null);
     }
 
@@ -455,11 +455,11 @@ internal sealed partial class BlockEncoder
         }
         if (CodeTables.IsWithinRange(FormatVersion.Release2000, FormatVersion.Release2007, source))
         {
-            entry.dje_z2UCQWGL2NFT6MN73ZMPER_ejd = PrimitiveReader.rlj(source);
+            entry.StartTicks = PrimitiveReader.rlj(source);
             PrimitiveReader.rlq(source, entry.Revision);
             // The saved position is logged as bytes and bits. For example, 8003 is logged as byte
             // 1000, bit 3.
-            Log2.LogWriter3.Write(StringResources.GetString(922949491), (object)entry.Revision, (object)(entry.dje_z2UCQWGL2NFT6MN73ZMPER_ejd / 8L), (object)(entry.dje_z2UCQWGL2NFT6MN73ZMPER_ejd % 8L));
+            Log2.LogWriter3.Write(StringResources.GetString(922949491), (object)entry.Revision, (object)(entry.StartTicks / 8L), (object)(entry.StartTicks % 8L));
         }
         entry.Separator = Convert.ToChar(0);
         if (entry.Revision != 0u)
@@ -562,14 +562,14 @@ internal sealed partial class BlockEncoder
         SaveStateSnapshot(source);
         if (CodeTables.IsAtOrAbove(FormatVersion.Release2004, source))
         {
-            if (entry.Entries.dje_z9253YRCD_ejd.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd == 0)
+            if (entry.Entries.Key.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd == 0)
             {
-                WriteRecord(source, entry.Entries.dje_z9253YRCD_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), index, 360);
+                WriteRecord(source, entry.Entries.Key.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), index, 360);
             }
         }
         else if (CodeTables.IsAtOrAbove(FormatVersion.Release13, source))
         {
-            WriteRecord(source, entry.Entries.dje_z9253YRCD_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), index, 360);
+            WriteRecord(source, entry.Entries.Key.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), index, 360);
         }
         SaveStateSnapshot(source);
     }

@@ -98,7 +98,7 @@ internal sealed partial class BlockEncoder
             // tag only from R_2000 on; for older versions nothing is written.
             if (context.vwl >= FormatVersion.Release2000)
             {
-                WriteRecord(output, record.Entries.dje_zZ8LMQRF9_ejd.dje_zA4G538L2WHTL9W27XSLN4_ejd, "AcDbSymbolTableRecord", 4, 330);
+                WriteRecord(output, record.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd, "AcDbSymbolTableRecord", 4, 330);
                 EmitNameEntries(record, output, 4);
                 EmitVersionTag(record, output, 3);
             }
@@ -378,7 +378,7 @@ internal sealed partial class BlockEncoder
         FontFile owner = record.Owner;
         _ = record.Title;
         bool isEntity = record.dje_zC66NCAB398UJQYUW2DPAD_ejd == 0;
-        if (isEntity ? (record.Entries.dje_z9253YRCD_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd == null) : (record.Entries.dje_zZ8LMQRF9_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd == null))
+        if (isEntity ? (record.Entries.Key.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd == null) : (record.Entries.Value.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd == null))
         {
             // From R_2010 on, a missing link is only flagged; between R_2000 and R_2010 one is
             // created with naq kind 3.
@@ -386,25 +386,25 @@ internal sealed partial class BlockEncoder
             {
                 if (isEntity)
                 {
-                    record.Entries.dje_z9253YRCD_ejd.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd = '\u0001';
+                    record.Entries.Key.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd = '\u0001';
                 }
                 else
                 {
-                    record.Entries.dje_zZ8LMQRF9_ejd.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd = '\u0001';
+                    record.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd = '\u0001';
                 }
             }
             else if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000 && !isEntity)
             {
-                record.Entries.dje_zZ8LMQRF9_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd = ObjectFactory.naq(owner, 3L, 0uL, record);
+                record.Entries.Value.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd = ObjectFactory.naq(owner, 3L, 0uL, record);
             }
             else if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000 & isEntity)
             {
-                record.Entries.dje_z9253YRCD_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd = ObjectFactory.naq(owner, 3L, 0uL, record);
+                record.Entries.Key.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd = ObjectFactory.naq(owner, 3L, 0uL, record);
             }
         }
         if (isEntity)
         {
-            ChannelData data = record.Entries.dje_z9253YRCD_ejd;
+            ChannelData data = record.Entries.Key;
             // Within R_2000 to R_2002, entities whose value is below 3 get their flag set to 1.
             if (owner.CharMap.dje_zSSJR9MXT_ejd >= FormatVersion.Release2000 && owner.CharMap.dje_zSSJR9MXT_ejd <= FormatVersion.Release2000 && data.dje_zREU9672DZ69M5DLEDL4RR_ejd < 3)
             {
@@ -421,8 +421,8 @@ internal sealed partial class BlockEncoder
                     // and '\0'; when they are consecutive, the link is cleared and marked '1'.
                     if (previous.Checksum + 1 != record.Checksum)
                     {
-                        previous.Entries.dje_z9253YRCD_ejd.dje_zZDCN8XJPXZF6NNQ_ejd = '\0';
-                        previous.Entries.dje_z9253YRCD_ejd.dje_zWQGQ37MXFEY9GSQ_ejd = ObjectFactory.naq(owner, 4L, (ulong)record.Details.dje_zR7UXH43T_ejd, previous);
+                        previous.Entries.Key.dje_zZDCN8XJPXZF6NNQ_ejd = '\0';
+                        previous.Entries.Key.dje_zWQGQ37MXFEY9GSQ_ejd = ObjectFactory.naq(owner, 4L, (ulong)record.Details.dje_zR7UXH43T_ejd, previous);
                         data.dje_zZDCN8XJPXZF6NNQ_ejd = '\0';
                         data.dje_z3UCE6U8VZDSBCL2_ejd = ObjectFactory.naq(owner, 4L, (ulong)record.Details.dje_zR7UXH43T_ejd, previous);
                     }
@@ -466,9 +466,9 @@ internal sealed partial class BlockEncoder
         if (owner.Length < record.Checksum && owner.Length < owner.Checksum)
         {
             ObjectRecord candidate = owner.Records[(int)owner.Length];
-            if (candidate.dje_zC66NCAB398UJQYUW2DPAD_ejd == 0 && candidate.Entries.dje_z9253YRCD_ejd.dje_z67BTYN95LH7Y782_ejd == record.Entries.dje_z9253YRCD_ejd.dje_z67BTYN95LH7Y782_ejd)
+            if (candidate.dje_zC66NCAB398UJQYUW2DPAD_ejd == 0 && candidate.Entries.Key.dje_z67BTYN95LH7Y782_ejd == record.Entries.Key.dje_z67BTYN95LH7Y782_ejd)
             {
-                if (candidate.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_SEQEND || candidate.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_ENDBLK)
+                if (candidate.Kind == ObjectType.DWG_TYPE_SEQEND || candidate.Kind == ObjectType.DWG_TYPE_ENDBLK)
                 {
                     return null;
                 }

@@ -31,7 +31,7 @@ internal sealed partial class BlockHeaderLocator
         }
         // The label is written under the owner found through the product's Left entry, not under
         // the product itself.
-        ownerHistory = localPlacement.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zDGGJFS4JK9USSH2_ejd;
+        ownerHistory = localPlacement.Entries.Value.dje_z2M8CRSQW_ejd.dje_zDGGJFS4JK9USSH2_ejd;
         CreateLabelElement(seg, ownerHistory, depth, width, name, direction, profileId, guid);
         beam = CreateTextElement(seg, ifcProduct, depth, width, direction, profileId, guid);
         beamPlacement = ResolveEntry((ICurveKeyAccessor)beam, ref conversion);
@@ -65,7 +65,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null as MeasurementSet2;
         }
-        beam = localPlacement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zHUAN3NR9_ejd;
+        beam = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zHUAN3NR9_ejd;
         beam.Tag = tzj(model, profileId);
         beam.Name = tzj(model, guid);
         beam.Start.dje_zWEW6Y5WA_ejd = direction.X;
@@ -83,7 +83,7 @@ internal sealed partial class BlockHeaderLocator
         ownerHistory.dje_zNYQSEQ6DZ9ENDVECX53R3_ejd = '1';
         // The product's Left is repointed to the new record, using the handle taken from the
         // record's own entry, and the product placement is the owner.
-        ifcProduct.Left = ObjectFactory.naq(model, 5L, (ulong)localPlacement.Entries.dje_z9253YRCD_ejd.dje_zA4G538L2WHTL9W27XSLN4_ejd.Ticks, lpPlacement);
+        ifcProduct.Left = ObjectFactory.naq(model, 5L, (ulong)localPlacement.Entries.Key.dje_zA4G538L2WHTL9W27XSLN4_ejd.Ticks, lpPlacement);
         LinkSeriesData(model, ownerHistory, ifcProduct, lpPlacement, localPlacement);
         return beam;
     }
@@ -99,7 +99,7 @@ internal sealed partial class BlockHeaderLocator
         WriteSizedRecord(model, ifcProduct, ref ownerHistory, StringResources.GetString(922891200));
         tzr(direction);
         tzq(depth);
-        ParticleEmitter profile = ownerHistory.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zRSB2VRHWLSXKDZQ_ejd;
+        ParticleEmitter profile = ownerHistory.Entries.Key.dje_z2M8CRSQW_ejd.dje_zRSB2VRHWLSXKDZQ_ejd;
         profile.Caption = tzj(model, profileId);
         profile.Name = tzj(model, name);
         profile.Label = tzj(model, guid);
@@ -132,9 +132,9 @@ internal sealed partial class BlockHeaderLocator
             WriteSizedRecord(model, owner, ref localPlacement, StringResources.GetString(922891162));
             product.Marker = '1';
             product.dje_z6PH35QKLU72JWREL7CCVV_ejd = 1u;
-            localPlacement.Entries.dje_z9253YRCD_ejd.dje_z67BTYN95LH7Y782_ejd = '1';
-            localPlacement.Entries.dje_z9253YRCD_ejd.dje_zZDCN8XJPXZF6NNQ_ejd = '1';
-            localPlacement.Entries.dje_z9253YRCD_ejd.dje_zA4G538L2WHTL9W27XSLN4_ejd = ObjectFactory.naq(model, 4L, (ulong)origin.Details.dje_zR7UXH43T_ejd, origin);
+            localPlacement.Entries.Key.dje_z67BTYN95LH7Y782_ejd = '1';
+            localPlacement.Entries.Key.dje_zZDCN8XJPXZF6NNQ_ejd = '1';
+            localPlacement.Entries.Key.dje_zA4G538L2WHTL9W27XSLN4_ejd = ObjectFactory.naq(model, 4L, (ulong)origin.Details.dje_zR7UXH43T_ejd, origin);
             product.Right = ObjectFactory.naq(model, 4L, (ulong)newOrigin.Details.dje_zR7UXH43T_ejd, origin);
             // With only one link, Right and Top refer to the same handle, and the child array
             // holds just that handle.
@@ -152,7 +152,7 @@ internal sealed partial class BlockHeaderLocator
             // The new placement becomes the new Top and is also written into the new placement's
             // own entry, so the chain stays walkable from the newest link.
             product.Top = ObjectFactory.naq(packedGeometryModel, 4L, (ulong)newOrigin.Details.dje_zR7UXH43T_ejd, origin);
-            newOrigin.Entries.dje_z9253YRCD_ejd.dje_z3UCE6U8VZDSBCL2_ejd = product.Top;
+            newOrigin.Entries.Key.dje_z3UCE6U8VZDSBCL2_ejd = product.Top;
             // The count is incremented before the resize, so the array grows by exactly one slot.
             // For example, a count of 3 becomes 4, Children grows to length 4, and index 3
             // receives the new Top.
@@ -160,7 +160,7 @@ internal sealed partial class BlockHeaderLocator
             System.Array.Resize<Frame2>(ref product.Children, (int)product.dje_z6PH35QKLU72JWREL7CCVV_ejd);
             // The previous Top entry (lp) is pointed at the new placement, which keeps the forward
             // link from the old tail to the new one.
-            lp.Entries.dje_z9253YRCD_ejd.dje_zWQGQ37MXFEY9GSQ_ejd = ObjectFactory.naq(packedGeometryModel, 3L, (ulong)newOrigin.Details.dje_zR7UXH43T_ejd, origin);
+            lp.Entries.Key.dje_zWQGQ37MXFEY9GSQ_ejd = ObjectFactory.naq(packedGeometryModel, 3L, (ulong)newOrigin.Details.dje_zR7UXH43T_ejd, origin);
             product.Children[(int)product.dje_z6PH35QKLU72JWREL7CCVV_ejd - 1] = product.Top;
             // Bottom is resolved again after the links above change, so StoreChunk writes the
             // updated count and children into the current header entry.
@@ -183,7 +183,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        Segment4 skey = localPlacement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zP46ZFQUW8MMTKCPTZKW9PJAR3HDJXVSDQW_ejd;
+        Segment4 skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zP46ZFQUW8MMTKCPTZKW9PJAR3HDJXVSDQW_ejd;
         tyr(ref model, skey.Source);
         tzr(origin);
         tzr(xAngle);
@@ -209,7 +209,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        QuadPoints skey = localPlacement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_z9VGGGYXFXKCXRLWJFZQGJA92W9K3SJ4UKX_ejd;
+        QuadPoints skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_z9VGGGYXFXKCXRLWJFZQGJA92W9K3SJ4UKX_ejd;
         tyr(ref model, skey.Origin);
         tzr(origin);
         tzr(plane1);
@@ -239,7 +239,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        SectionRecord2 skey = localPlacement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zFZDLAE9PTBD93V3HWUTZZQ29ZWMWVPJF63_ejd;
+        SectionRecord2 skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zFZDLAE9PTBD93V3HWUTZZQ29ZWMWVPJF63_ejd;
         tyr(ref model, skey.dje_zSM6PXVYEC4FKQ32_ejd);
         tzr(origin);
         tzr(plane1);
@@ -267,7 +267,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        dje_zHWFWWFK4YG4MEXBA3DT7SBL9E9MF5CENBSSLK55JU4AA2DV9Y2585_ejd skey = localPlacement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zRMBCYGDFK93BQL2N9Z8G9HBBH5XDMBESUS_ejd;
+        dje_zHWFWWFK4YG4MEXBA3DT7SBL9E9MF5CENBSSLK55JU4AA2DV9Y2585_ejd skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zRMBCYGDFK93BQL2N9Z8G9HBBH5XDMBESUS_ejd;
         tyr(ref model, skey.Origin);
         tzr(xAxis);
         tzr(yAxis);
@@ -292,7 +292,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        FontCollectionEntry skey = localPlacement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_z6756HGTWUL3WZHFYF85PAXQBEQN2Y2U7YA_ejd;
+        FontCollectionEntry skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_z6756HGTWUL3WZHFYF85PAXQBEQN2Y2U7YA_ejd;
         tyr(ref model, skey.PrimaryFont);
         tzr(firstAxis);
         tzr(secondAxis);
@@ -316,7 +316,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        dje_zR5JLVZCXCD5MYKVT8LPEL2CFFL7Q62VD56SSE5WZAQ54SNLE6PCL2_ejd skey = localPlacement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zKT7W8RAU6MZXGEE7D829AC7FX685M95ZJ3_ejd;
+        dje_zR5JLVZCXCD5MYKVT8LPEL2CFFL7Q62VD56SSE5WZAQ54SNLE6PCL2_ejd skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zKT7W8RAU6MZXGEE7D829AC7FX685M95ZJ3_ejd;
         tyr(ref model, skey.Transform);
         tzr(xAxis);
         tzr(yAxis);
@@ -339,7 +339,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        Segment5 skey = localPlacement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_z3F8KRZPRDUGFRC3SLWLYZG847TPYHJNATS_ejd;
+        Segment5 skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_z3F8KRZPRDUGFRC3SLWLYZG847TPYHJNATS_ejd;
         tyr(ref model, skey.Extent);
         tzr(xAxis);
         tzr(yAxis);
@@ -366,6 +366,6 @@ internal sealed partial class BlockHeaderLocator
         WriteSizedRecord(model, ifcProduct, ref placement, StringResources.GetString(923140784));
         // The point's X, Y and Z map to the red, second and blue channels of the record, in that
         // order.
-        Light res = placement.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zZBSEKDDW_ejd; res.Red = direction.X; res.dje_zUAQ3FUNS_ejd = direction.Y; res.Blue = direction.Z; return res;
+        Light res = placement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zZBSEKDDW_ejd; res.Red = direction.X; res.dje_zUAQ3FUNS_ejd = direction.Y; res.Blue = direction.Z; return res;
     }
 }

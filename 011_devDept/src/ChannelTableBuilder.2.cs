@@ -9,75 +9,75 @@ internal sealed partial class ChannelTableBuilder
 			switch (instance_name.Length)
 			{
 				case 13:
-					if (instance_name == StringResources.GetString(922890933)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z2UG5ZFAJCPBSKN2_ejd;
-					if (instance_name == StringResources.GetString(922890894)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zNE5PNMAQJWRPW6YH4H9WQ_ejd;
-					if (instance_name == StringResources.GetString(922890720)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z7WZGPWC5K8AXF34S3JWPX_ejd;
-					if (instance_name == StringResources.GetString(922890874)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zZ7CBVYK2ABH4RFQ_ejd;
-					if (instance_name == StringResources.GetString(922890842)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z8B7BWZNQ7RSZED2SZPPLF_ejd;
-					if (instance_name == StringResources.GetString(922890752)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zHVUKNUAF62T4U8METDGFC_ejd;
-					if (instance_name == StringResources.GetString(922887079)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z4ZFYN39MEQH2DNPS5WJ47B8ZF4TQ_ejd;
+					if (instance_name == StringResources.GetString(922890933)) return dwg.Entries.Value.Slots.dje_z2UG5ZFAJCPBSKN2_ejd;
+					if (instance_name == StringResources.GetString(922890894)) return dwg.Entries.Value.Slots.dje_zNE5PNMAQJWRPW6YH4H9WQ_ejd;
+					if (instance_name == StringResources.GetString(922890720)) return dwg.Entries.Value.Slots.dje_z7WZGPWC5K8AXF34S3JWPX_ejd;
+					if (instance_name == StringResources.GetString(922890874)) return dwg.Entries.Value.Slots.dje_zZ7CBVYK2ABH4RFQ_ejd;
+					if (instance_name == StringResources.GetString(922890842)) return dwg.Entries.Value.Slots.dje_z8B7BWZNQ7RSZED2SZPPLF_ejd;
+					if (instance_name == StringResources.GetString(922890752)) return dwg.Entries.Value.Slots.dje_zHVUKNUAF62T4U8METDGFC_ejd;
+					if (instance_name == StringResources.GetString(922887079)) return dwg.Entries.Value.Slots.dje_z4ZFYN39MEQH2DNPS5WJ47B8ZF4TQ_ejd;
 					break;
 				case 12:
-					if (instance_name == StringResources.GetString(922890913)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zDGGJFS4JK9USSH2_ejd;
-					if (instance_name == StringResources.GetString(922887252)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
-					if (instance_name == StringResources.GetString(922886256)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z3RXZLWCLKN5UH5TQZJE4VAB9A82A_ejd;
-					if (instance_name == StringResources.GetString(922890810)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z8ENUUXDUU3G5MQZ_ejd;
+					if (instance_name == StringResources.GetString(922890913)) return dwg.Entries.Value.Slots.dje_zDGGJFS4JK9USSH2_ejd;
+					if (instance_name == StringResources.GetString(922887252)) return dwg.Entries.Value.Slots.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
+					if (instance_name == StringResources.GetString(922886256)) return dwg.Entries.Value.Slots.dje_z3RXZLWCLKN5UH5TQZJE4VAB9A82A_ejd;
+					if (instance_name == StringResources.GetString(922890810)) return dwg.Entries.Value.Slots.dje_z8ENUUXDUU3G5MQZ_ejd;
 					break;
 				case 11:
-					if (instance_name == StringResources.GetString(922890533)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zP2TW3NFMM3M8HKTX7X6FD_ejd;
-					if (instance_name == StringResources.GetString(922890780)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zQEZ4UNZZU8QY9VZ_ejd;
-					if (instance_name == StringResources.GetString(922934100)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
+					if (instance_name == StringResources.GetString(922890533)) return dwg.Entries.Value.Slots.dje_zP2TW3NFMM3M8HKTX7X6FD_ejd;
+					if (instance_name == StringResources.GetString(922890780)) return dwg.Entries.Value.Slots.dje_zQEZ4UNZZU8QY9VZ_ejd;
+					if (instance_name == StringResources.GetString(922934100)) return dwg.Entries.Value.Slots.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
 					break;
 				case 8:
-					if (instance_name == StringResources.GetString(922890665)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd;
-					if (instance_name == StringResources.GetString(923260624)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zRV2RXBQP_ejd;
+					if (instance_name == StringResources.GetString(922890665)) return dwg.Entries.Value.Slots.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd;
+					if (instance_name == StringResources.GetString(923260624)) return dwg.Entries.Value.Slots.dje_zRV2RXBQP_ejd;
 					break;
 				case 10:
-					if (instance_name == StringResources.GetString(922890993)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zZXVXTCGFFEBSUH8RZ4XM3_ejd;
-					if (instance_name == StringResources.GetString(922890599)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zGNJ4RH3HB4VZTYSLNJ6C4_ejd;
-					if (instance_name == StringResources.GetString(922934229)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zJAG7PYV9VNNENWBXPVS2E_ejd;
+					if (instance_name == StringResources.GetString(922890993)) return dwg.Entries.Value.Slots.dje_zZXVXTCGFFEBSUH8RZ4XM3_ejd;
+					if (instance_name == StringResources.GetString(922890599)) return dwg.Entries.Value.Slots.dje_zGNJ4RH3HB4VZTYSLNJ6C4_ejd;
+					if (instance_name == StringResources.GetString(922934229)) return dwg.Entries.Value.Slots.dje_zJAG7PYV9VNNENWBXPVS2E_ejd;
 					break;
 				case 5:
-					if (instance_name == StringResources.GetString(922890700)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zFPA2LJUJDAGH8UA_ejd;
-					if (instance_name == StringResources.GetString(922891187)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zGCE6NY9M_ejd;
-					if (instance_name == StringResources.GetString(922890822)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z9SAZDRB5W5G6DGZ_ejd;
-					if (instance_name == StringResources.GetString(922893891)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z58326Y2G6RJSU4A_ejd;
-					if (instance_name == StringResources.GetString(923140784)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zZBSEKDDW_ejd;
-					if (instance_name == StringResources.GetString(922890854)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zK3LKZHMQ_ejd;
-					if (instance_name == StringResources.GetString(922934534)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zD65YP88XYTF7R2Q_ejd;
-					if (instance_name == StringResources.GetString(922890732)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_z4VLC29YMW4CT5H2_ejd;
-					if (instance_name == StringResources.GetString(922891005)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zRUL26G38L3SYYRZ_ejd;
+					if (instance_name == StringResources.GetString(922890700)) return dwg.Entries.Value.Slots.dje_zFPA2LJUJDAGH8UA_ejd;
+					if (instance_name == StringResources.GetString(922891187)) return dwg.Entries.Key.Slots.dje_zGCE6NY9M_ejd;
+					if (instance_name == StringResources.GetString(922890822)) return dwg.Entries.Value.Slots.dje_z9SAZDRB5W5G6DGZ_ejd;
+					if (instance_name == StringResources.GetString(922893891)) return dwg.Entries.Value.Slots.dje_z58326Y2G6RJSU4A_ejd;
+					if (instance_name == StringResources.GetString(923140784)) return dwg.Entries.Key.Slots.dje_zZBSEKDDW_ejd;
+					if (instance_name == StringResources.GetString(922890854)) return dwg.Entries.Value.Slots.dje_zK3LKZHMQ_ejd;
+					if (instance_name == StringResources.GetString(922934534)) return dwg.Entries.Value.Slots.dje_zD65YP88XYTF7R2Q_ejd;
+					if (instance_name == StringResources.GetString(922890732)) return dwg.Entries.Value.Slots.dje_z4VLC29YMW4CT5H2_ejd;
+					if (instance_name == StringResources.GetString(922891005)) return dwg.Entries.Key.Slots.dje_zRUL26G38L3SYYRZ_ejd;
 					break;
 				case 6:
-					if (instance_name == StringResources.GetString(922891200)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zRSB2VRHWLSXKDZQ_ejd;
-					if (instance_name == StringResources.GetString(923171479)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zCFT3PPR7XFVHNWQ_ejd;
-					if (instance_name == StringResources.GetString(922891175)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zA2H5QQR9L4YCHZZ_ejd;
-					if (instance_name == StringResources.GetString(922890497)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zS64NGBEM_ejd;
+					if (instance_name == StringResources.GetString(922891200)) return dwg.Entries.Key.Slots.dje_zRSB2VRHWLSXKDZQ_ejd;
+					if (instance_name == StringResources.GetString(923171479)) return dwg.Entries.Key.Slots.dje_zCFT3PPR7XFVHNWQ_ejd;
+					if (instance_name == StringResources.GetString(922891175)) return dwg.Entries.Key.Slots.dje_zA2H5QQR9L4YCHZZ_ejd;
+					if (instance_name == StringResources.GetString(922890497)) return dwg.Entries.Value.Slots.dje_zS64NGBEM_ejd;
 					break;
 				case 20:
-					if (instance_name == StringResources.GetString(922931197)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zUCEGMES7TFWWWTCUWS9RD46VRXFNRGB7Q3_ejd;
-					if (instance_name == StringResources.GetString(922927135)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
+					if (instance_name == StringResources.GetString(922931197)) return dwg.Entries.Value.Slots.dje_zUCEGMES7TFWWWTCUWS9RD46VRXFNRGB7Q3_ejd;
+					if (instance_name == StringResources.GetString(922927135)) return dwg.Entries.Value.Slots.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
 					break;
 				case 7:
-					if (instance_name == StringResources.GetString(923171466)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zAJQP8LNUFDAYRGZ_ejd;
-					if (instance_name == StringResources.GetString(922890547)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zPLM966C3W5NSMMZ_ejd;
+					if (instance_name == StringResources.GetString(923171466)) return dwg.Entries.Key.Slots.dje_zAJQP8LNUFDAYRGZ_ejd;
+					if (instance_name == StringResources.GetString(922890547)) return dwg.Entries.Value.Slots.dje_zPLM966C3W5NSMMZ_ejd;
 					break;
 				case 4:
-					if (instance_name == StringResources.GetString(923171562)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_z3USXHQDQ_ejd;
-					if (instance_name == StringResources.GetString(922892495)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zJVN6AZW8_ejd;
+					if (instance_name == StringResources.GetString(923171562)) return dwg.Entries.Key.Slots.dje_z3USXHQDQ_ejd;
+					if (instance_name == StringResources.GetString(922892495)) return dwg.Entries.Key.Slots.dje_zJVN6AZW8_ejd;
 					break;
 				case 3:
-					if (instance_name == StringResources.GetString(922892484)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zZ3KQKUQK_ejd;
-					if (instance_name == StringResources.GetString(922893932)) return dwg.Entries.dje_z9253YRCD_ejd.Slots.dje_zUMDM7UQB_ejd;
+					if (instance_name == StringResources.GetString(922892484)) return dwg.Entries.Key.Slots.dje_zZ3KQKUQK_ejd;
+					if (instance_name == StringResources.GetString(922893932)) return dwg.Entries.Key.Slots.dje_zUMDM7UQB_ejd;
 					break;
 				case 16:
-					if (instance_name == StringResources.GetString(922890688)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zQLMSFWBHY48Q4RNC2UQJD_ejd;
+					if (instance_name == StringResources.GetString(922890688)) return dwg.Entries.Value.Slots.dje_zQLMSFWBHY48Q4RNC2UQJD_ejd;
 					break;
 				case 15:
-					if (instance_name == StringResources.GetString(922887059)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zBKWMJUYKCD69VQ5LCEMQZMY6GJPQ_ejd;
+					if (instance_name == StringResources.GetString(922887059)) return dwg.Entries.Value.Slots.dje_zBKWMJUYKCD69VQ5LCEMQZMY6GJPQ_ejd;
 					break;
 				case 19:
-					if (instance_name == StringResources.GetString(922932094)) return dwg.Entries.dje_zZ8LMQRF9_ejd.Slots.dje_zQMS8QV9MTASFRHMX6MQ3YJ4Q6YAQ_ejd;
+					if (instance_name == StringResources.GetString(922932094)) return dwg.Entries.Value.Slots.dje_zQMS8QV9MTASFRHMX6MQ3YJ4Q6YAQ_ejd;
 					break;
 			}
 		}
@@ -106,8 +106,8 @@ internal sealed partial class ChannelTableBuilder
 
 	public static int Initialize(WriteContext fh, WriteContext hdl_dwg, WriteContext dat, ObjectRecord dwg, string source_file)
 	{
-		dwg.Entries.dje_z9253YRCD_ejd = new ChannelData();
-		ServiceResolver.Resolve(source_file, dwg.Entries.dje_zZ8LMQRF9_ejd);
+		dwg.Entries.Key = new ChannelData();
+		ServiceResolver.Resolve(source_file, dwg.Entries.Value);
 		return 0;
 	}
 
@@ -210,7 +210,7 @@ internal sealed partial class ChannelTableBuilder
 		// least 21.
 		if (dwg.dje_zC66NCAB398UJQYUW2DPAD_ejd == dje_zXTYDKS96ZH4RE9ANY96XQMTLDEAK29R64S6M7F7T_ejd.dje_zIJT4PFMGE9HH8LME8XEA3_ejd && (int)dat.vwl >= 21)
 		{
-			WriteRecord(fh, dwg.Entries.dje_zZ8LMQRF9_ejd.Primary, StringResources.GetString(922928119), 4, 330);
+			WriteRecord(fh, dwg.Entries.Value.Primary, StringResources.GetString(922928119), 4, 330);
 			CheckEntries(dwg, fh, 4);
 			EmitFinal(dwg, fh, 3);
 		}
@@ -218,16 +218,16 @@ internal sealed partial class ChannelTableBuilder
 
 	public static int CheckEntries(ObjectRecord dwg, WriteContext dat, int obj_idx)
 	{
-		if (dwg.Entries.dje_zZ8LMQRF9_ejd.Alternates != null)
+		if (dwg.Entries.Value.Alternates != null)
 		{
-			CheckLimit(StringResources.GetString(922928568), dwg.Entries.dje_zZ8LMQRF9_ejd.dje_z9VHXJLSPF4HL47B329VRZ_ejd);
+			CheckLimit(StringResources.GetString(922928568), dwg.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd);
 			if (CodeTables.IsAtOrAbove(FormatVersion.Release13, dat))
 			{
 				// The loop runs up to the stored count, which is not checked against the length of
 				// Alternates, and the result of CheckLimit is ignored.
-				for (int i = 0; i < (long)dwg.Entries.dje_zZ8LMQRF9_ejd.dje_z9VHXJLSPF4HL47B329VRZ_ejd; i++)
+				for (int i = 0; i < (long)dwg.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd; i++)
 				{
-					WriteRecord(dat, dwg.Entries.dje_zZ8LMQRF9_ejd.Alternates[i], StringResources.GetString(922972132), obj_idx, 330);
+					WriteRecord(dat, dwg.Entries.Value.Alternates[i], StringResources.GetString(922972132), obj_idx, 330);
 				}
 			}
 		}
@@ -251,14 +251,14 @@ internal sealed partial class ChannelTableBuilder
 		// Release13 up to Release2004 it is always written, and earlier releases write nothing.
 		if (CodeTables.IsAtOrAbove(FormatVersion.Release2004, dat))
 		{
-			if (dwg.Entries.dje_zZ8LMQRF9_ejd.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd == 0)
+			if (dwg.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd == 0)
 			{
-				WriteRecord(dat, dwg.Entries.dje_zZ8LMQRF9_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), obj_idx, 360);
+				WriteRecord(dat, dwg.Entries.Value.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), obj_idx, 360);
 			}
 		}
 		else if (CodeTables.IsAtOrAbove(FormatVersion.Release13, dat))
 		{
-			WriteRecord(dat, dwg.Entries.dje_zZ8LMQRF9_ejd.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), obj_idx, 360);
+			WriteRecord(dat, dwg.Entries.Value.dje_z77PYGLV9FHR3HH6VKJWN6CUPRR4Q_ejd, StringResources.GetString(922972097), obj_idx, 360);
 		}
 		TextUtilities.StoreLimit(dat);
 	}

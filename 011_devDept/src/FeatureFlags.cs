@@ -275,7 +275,7 @@ internal sealed class FeatureFlags
 		{
 			// Layers read Code16 as a typed ushort. Other objects read it through a generic read
 			// and narrow it to ushort.
-			if (obj.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_LAYER)
+			if (obj.Kind == ObjectType.DWG_TYPE_LAYER)
 			{
 				ServiceResolver.ReadUShortTyped(reader, ref item.Code16, 0);
 			}
@@ -324,7 +324,7 @@ internal sealed class FeatureFlags
 	{
 		if (ServiceResolver.qrl(FormatVersion.Release13, writer))
 		{
-			if (obj.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_LAYER)
+			if (obj.Kind == ObjectType.DWG_TYPE_LAYER)
 			{
 				Emitter.moc(StringResources.GetString(922894074), item.Code16, writer, 70);
 			}
@@ -369,7 +369,7 @@ internal sealed class FeatureFlags
 	{
 		if (ServiceResolver.qrl(FormatVersion.Release13, writer))
 		{
-			if (obj.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_LAYER)
+			if (obj.Kind == ObjectType.DWG_TYPE_LAYER)
 			{
 				BlockEncoder.WriteUInt16(writer, item.Code16, StringResources.GetString(922893993), 70);
 			}

@@ -8,7 +8,7 @@ internal sealed partial class RecordEncoder
     /// in file order, so reordering the reads misaligns every field that follows. outputStream is a
     /// separate context built from inputStream and is used for handle references.
     /// </summary>
-    public static int ReadEntity(string specialString, DrawingDocument document, WriteContext inputStream, FontFile handle, ObjectType ent)
+    public static int ReadEntity(string specialString, ObjectRecord document, WriteContext inputStream, FontFile handle, ObjectType ent)
 
     {
         WriteContext outputStream = new WriteContext(inputStream);
@@ -21,7 +21,7 @@ internal sealed partial class RecordEncoder
 
 
         #region Common to Classes and DLines
-        PlayerState dimension = document.Entries.Records.Entries.ActiveState;
+        PlayerState dimension = document.Entries.Value.Entries.ActiveState;
         // When the common header sets the skipping state, the entity is completed right away and
         // none of the style fields below are read.
         FeatureFlags.ReadCommonHeader(document, inputStream, outputStream, initialOutputStream, handle, ref dimension.Header);
@@ -171,7 +171,7 @@ internal sealed partial class RecordEncoder
     /// applies: the branches are keyed to format release, and the handle block near the end has to
     /// follow the releases exactly as written.
     /// </summary>
-    public static int ReadEntityCompact(string specialString,  DrawingDocument document, WriteContext inputStream, FontFile handle, ObjectType ent)
+    public static int ReadEntityCompact(string specialString,  ObjectRecord document, WriteContext inputStream, FontFile handle, ObjectType ent)
     {
         WriteContext outputStream = new WriteContext(inputStream);
 
@@ -179,7 +179,7 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadEntityHeaderCompact(inputStream, document, specialString, ent, outputStream, ref initialOutputStream);
 
         #region Common to Classes and DLines
-        ShipmentRecord dimension = document.Entries.Items.Entries.ActiveRecord;
+        ShipmentRecord dimension = document.Entries.Key.Entries.ActiveRecord;
 
         if (ServiceResolver.IsAtMost(FormatVersion.Release13, inputStream))
         {

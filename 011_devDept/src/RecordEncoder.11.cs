@@ -16,7 +16,7 @@ internal sealed partial class RecordEncoder {
         // qtc may replace chOut, which starts as chFile; the string reads through uil and the
         // WriteWithVersion calls below use whatever chOut holds after this call.
         ServiceResolver.qtc(chFile, app, file, vars, chFile2, ref chOut);
-        dje_z9253YRCD_ejd container = app.Entries.dje_z9253YRCD_ejd;
+        dje_z9253YRCD_ejd container = app.Entries.Key;
         dje_zXSQ79KGSD2W8EHME96WBNP9PWP7A_ejd table = container.dje_z2M8CRSQW_ejd.dje_zKX3J46PG_ejd;
         FeatureFlags.uho(chFile, app);
         // Release 2010 and later take this short path. It reads a few header values and then hands

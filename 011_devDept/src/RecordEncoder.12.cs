@@ -11,7 +11,7 @@ internal sealed partial class RecordEncoder
 
 		// The color channels use group codes 10, 20 and 30, and the direction uses 210. Field
 		// order here is the stream order, so reordering these calls shifts every later field.
-		Light light = record.Entries.Body.Content.Light;
+		Light light = record.Entries.Key.Content.Light;
 
 		// Color
 		ServiceResolver.ReadRangedDouble(ref light.Red, 10, context);
@@ -32,7 +32,7 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		Trajectory trajectory = record.Entries.Body.Content.Trajectory;
+		Trajectory trajectory = record.Entries.Key.Content.Trajectory;
 
 		// Before Release13, only origin and duration are always present. Target and the Z
 		// elevation follow only when their bits in the body flags are set.
@@ -42,12 +42,12 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadBoundedDouble(record, context, ref trajectory.Duration, 40);
 
 			// Optional fields
-			if (FeatureFlags.TestFlag(record.Entries.Body, 1) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 1) != 0)
 				ServiceResolver.ReadNormalLegacy(ref trajectory.Target, context, 210);
 
 			// Flag bit 2 carries an elevation that overwrites the Z already read with the legacy
 			// origin, so it must come after the origin read.
-			if (FeatureFlags.TestFlag(record.Entries.Body, 2) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 2) != 0)
 				ServiceResolver.ReadBoundedDouble(record, context, ref trajectory.Origin.Z, 38);
 		}
 		else
@@ -70,7 +70,7 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		OffsetData offset = record.Entries.Body.Content.OffsetData;
+		OffsetData offset = record.Entries.Key.Content.OffsetData;
 
 		// This uses the same flag layout as the trajectory record. Bit 1 gates the normal and bit
 		// 2 gates the Z elevation written over the origin.
@@ -82,10 +82,10 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadBoundedDouble(record, context, ref offset.ScaleY, 51);
 
 			// Optional fields
-			if (FeatureFlags.TestFlag(record.Entries.Body, 1) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 1) != 0)
 				ServiceResolver.ReadNormalLegacy(ref offset.Normal, context, 210);
 
-			if (FeatureFlags.TestFlag(record.Entries.Body, 2) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 2) != 0)
 				ServiceResolver.ReadBoundedDouble(record, context, ref offset.Origin.Z, 38);
 		}
 		else
@@ -110,8 +110,8 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Body.Content.Axis.Start, 10, context);
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Body.Content.Axis.End, 11, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Axis.Start, 10, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Axis.End, 11, context);
 
 		ServiceResolver.ReadVersion13Data(context, record);
 		return ServiceResolver.EndObject(context, output, current, record, 0);
@@ -123,12 +123,12 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Body.Content.Grid.Origin, 10, context);
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Body.Content.Grid.Corner, 11, context);
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Body.Content.Grid.Normal, 210, context);
-		ServiceResolver.ReadRangedDouble(ref record.Entries.Body.Content.Grid.Spacing, 40, context);
-		ServiceResolver.ReadRangedDouble(ref record.Entries.Body.Content.Grid.ScaleX, 41, context);
-		ServiceResolver.ReadRangedDouble(ref record.Entries.Body.Content.Grid.ScaleY, 42, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Grid.Origin, 10, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Grid.Corner, 11, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Grid.Normal, 210, context);
+		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Content.Grid.Spacing, 40, context);
+		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Content.Grid.ScaleX, 41, context);
+		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Content.Grid.ScaleY, 42, context);
 
 		ServiceResolver.ReadVersion13Data(context, record);
 		return ServiceResolver.EndObject(context, output, current, record, 0);
@@ -140,7 +140,7 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		GlyphInfo glyph = record.Entries.Body.Content.Glyph;
+		GlyphInfo glyph = record.Entries.Key.Content.Glyph;
 
 		// Under this setting, the hash reference goes before the geometry. Otherwise it is handled
 		// after the Release13 data at the end of the method.
@@ -154,38 +154,38 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadTextValue(ref glyph.Name, 1, context);
 
 			// Optional fields
-			if (FeatureFlags.TestFlag(record.Entries.Body, 1) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 1) != 0)
 				ServiceResolver.ReadBoundedDouble(record, context, ref glyph.Baseline, 50);
 
-			if (FeatureFlags.TestFlag(record.Entries.Body, 2) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 2) != 0)
 				ServiceResolver.ReadBoundedDouble(record, context, ref glyph.Xheight, 41);
 
-			if (FeatureFlags.TestFlag(record.Entries.Body, 4) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 4) != 0)
 				ServiceResolver.ReadBoundedDouble(record, context, ref glyph.Descender, 51);
 
 			// Flag bit 8 holds one raw character that bypasses the typed field helpers. It is read
 			// or written depending on direction, and then the flag state is reset.
-			if (FeatureFlags.TestFlag(record.Entries.Body, 8) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 8) != 0)
 			{
 				if (FeatureFlags.IsReading)
-					record.Entries.Body.ExtendedFlags = PrimitiveReader.ReadRawChar(context);
+					record.Entries.Key.ExtendedFlags = PrimitiveReader.ReadRawChar(context);
 
 				if (FeatureFlags.IsWriting)
-					PrimitiveReader.WriteRawChar(context, (char)record.Entries.Body.ExtendedFlags);
+					PrimitiveReader.WriteRawChar(context, (char)record.Entries.Key.ExtendedFlags);
 
 				FeatureFlags.ResetState();
 			}
 
-			if (FeatureFlags.TestFlag(record.Entries.Body, 16) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 16) != 0)
 				ServiceResolver.ReadNamedShort(context, StringResources.GetString(922894083), ref glyph.Index, 71);
 
-			if (FeatureFlags.TestFlag(record.Entries.Body, 32) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 32) != 0)
 				ServiceResolver.ReadNamedShort(context, StringResources.GetString(922894083), ref glyph.Weight, 72);
 
-			if (FeatureFlags.TestFlag(record.Entries.Body, 64) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 64) != 0)
 				ServiceResolver.ReadPointLegacy(ref glyph.Pen, context, 11);
 
-			if (FeatureFlags.TestFlag(record.Entries.Body, 256) != 0)
+			if (FeatureFlags.TestFlag(record.Entries.Key, 256) != 0)
 				ServiceResolver.ReadNamedShort(context, StringResources.GetString(922894083), ref glyph.Flags, 73);
 		}
 
@@ -274,7 +274,7 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		LayoutBlock layout = record.Entries.Body.Content.Layout;
+		LayoutBlock layout = record.Entries.Key.Content.Layout;
 
 		// Under OptionOne, the marker is written early only when it is nonzero.
 		if (FlagSwitches.OptionOne && layout.Marker != 0)

@@ -7,7 +7,7 @@ internal sealed partial class RecordEncoder
     /// label holder. The caption is written with group code 2, and the value returned by EndObject
     /// is passed back to the caller.
     /// </summary>
-    public static int WriteHeaderBlock(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteHeaderBlock(string recordName, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         // The local context is built from the incoming one, and the incoming context is kept as
         // the parent. Both are handed to BeginObject, so the object is opened relative to the
@@ -15,7 +15,7 @@ internal sealed partial class RecordEncoder
         WriteContext local = new WriteContext(context);
         WriteContext parent = context;
         Emitter.BeginObject(context, source, recordName, objectType, local, parent);
-        LabelHolder holder = source.Entries.Entity.Entries.LabelHolder;
+        LabelHolder holder = source.Entries.Key.Entries.LabelHolder;
         Emitter.WriteSubclassMarker(StringResources.GetString(922935680), context);
         FeatureFlags.WriteNameField(StringResources.GetString(923145239), holder.Caption, context, 2, 0);
         // Only when the feature is enabled is a string record read back into holder.Caption by
@@ -34,7 +34,7 @@ internal sealed partial class RecordEncoder
     /// Writes the same opening as WriteHeaderBlock but with its own subclass marker and no fields.
     /// Begin and end are still paired, so the caller receives an EndObject result.
     /// </summary>
-    public static int WriteHeaderMinimal(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteHeaderMinimal(string recordName, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext local = new WriteContext(context);
         WriteContext parent = context;
@@ -49,12 +49,12 @@ internal sealed partial class RecordEncoder
     /// When FeatureFlags.IsEnabled() is true, only the record opening, the common table data and
     /// the end are written.
     /// </summary>
-    public static int WriteCoreSettings(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteCoreSettings(string recordName, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        PlayerState state = source.Entries.Records.Entries.PlayerState;
+        PlayerState state = source.Entries.Value.Entries.PlayerState;
         // Common table data goes out before any version check, so it is present for every target
         // version.
         FeatureFlags.WriteCommonTableData(source, context, local, fontFile, ref state.CommonData);
@@ -203,12 +203,12 @@ internal sealed partial class RecordEncoder
     /// Writes the flags with code 70 first, then the subclass marker, then the name. The flags are
     /// passed to WriteTextBlock together with the name. This has the same shape as WriteLayerData.
     /// </summary>
-    public static int WriteViewportData(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteViewportData(string recordName, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        ViewportEntry viewport = source.Entries.Records.Entries.Viewport;
+        ViewportEntry viewport = source.Entries.Value.Entries.Viewport;
         Emitter.WriteBitShort(StringResources.GetString(922893196), viewport.Common.Flags, context, 70);
         Emitter.WriteSubclassMarker(StringResources.GetString(922918613), context);
         Emitter.WriteTextBlock(viewport.Common.Name, StringResources.GetString(922893140), context, viewport.Common.Flags, 4, 0);
@@ -219,12 +219,12 @@ internal sealed partial class RecordEncoder
     /// Uses the same layout as WriteViewportData but reads from the layer entry. The shared string
     /// IDs give both records identical field names.
     /// </summary>
-    public static int WriteLayerData(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteLayerData(string recordName, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        LayerEntry layer = source.Entries.Records.Entries.Layer;
+        LayerEntry layer = source.Entries.Value.Entries.Layer;
         Emitter.WriteBitShort(StringResources.GetString(922893196), layer.Common.Flags, context, 70);
         Emitter.WriteSubclassMarker(StringResources.GetString(922918613), context);
         Emitter.WriteTextBlock(layer.Common.Name, StringResources.GetString(922893140), context, layer.Common.Flags, 4, 0);
@@ -235,12 +235,12 @@ internal sealed partial class RecordEncoder
     /// Here the subclass marker comes before the index flags (70), which is the reverse of the
     /// viewport and layer records.
     /// </summary>
-    public static int WriteDimensionStyle(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteDimensionStyle(string recordName, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        Label label = source.Entries.Records.Entries.Label;
+        Label label = source.Entries.Value.Entries.Label;
         Emitter.WriteSubclassMarker(StringResources.GetString(922918595), context);
         Emitter.WriteBitShort(StringResources.GetString(922894074), label.Index, context, 70);
         Emitter.WriteString(StringResources.GetString(923145239), label.Text, context, 300);
@@ -254,12 +254,12 @@ internal sealed partial class RecordEncoder
     /// Writes the style record. The version check at the top also decides the value of Left, and
     /// Left in turn controls whether Kind (297) is written further down.
     /// </summary>
-    public static int WriteTextStyleData(string recordName, SourceObject source, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteTextStyleData(string recordName, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        TextStyleEntry style = source.Entries.Records.Entries.TextStyle;
+        TextStyleEntry style = source.Entries.Value.Entries.TextStyle;
         Emitter.WriteSubclassMarker(StringResources.GetString(922918521), context);
         // From 2010 on, Left is written with group code 179 and may be forced to 2 first. Before
         // 2010 it is written with code 0, and only when optional fields are on.
@@ -359,7 +359,7 @@ internal sealed partial class RecordEncoder
     /// Writes pan, gain and kind as Int16 values, then the samples as one array. Each field name is
     /// the given prefix followed by a fixed suffix.
     /// </summary>
-    public static void WriteDoubleArrayField(WriteContext context, string prefix, ChannelSettings settings, SourceObject source, int panGroup, int gainGroup, int kindGroup, int samplesGroup)
+    public static void WriteDoubleArrayField(WriteContext context, string prefix, ChannelSettings settings, ObjectRecord source, int panGroup, int gainGroup, int kindGroup, int samplesGroup)
     {
         Emitter.WriteInt16(prefix + StringResources.GetString(922917768), settings.Pan, context, panGroup);
         Emitter.WriteInt16(prefix + StringResources.GetString(922917750), settings.Gain, context, gainGroup);
@@ -378,7 +378,7 @@ internal sealed partial class RecordEncoder
     /// follows the channel depends on its value: channel 1 adds the sound string, channel 2 repeats
     /// the array fields, and any other value adds nothing.
     /// </summary>
-    public static void WriteNestedRecord(WriteContext context, string prefix, ChannelSettings settings, SourceObject source, int volumeGroup, int channelGroup, int soundGroup, int panGroup, int gainGroup, int kindGroup, int samplesGroup)
+    public static void WriteNestedRecord(WriteContext context, string prefix, ChannelSettings settings, ObjectRecord source, int volumeGroup, int channelGroup, int soundGroup, int panGroup, int gainGroup, int kindGroup, int samplesGroup)
     {
         Emitter.WriteReal(context, prefix + StringResources.GetString(922917696), settings.Volume, volumeGroup);
         // The array fields are written here unconditionally, before the channel. For channel 2

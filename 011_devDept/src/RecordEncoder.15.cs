@@ -14,7 +14,7 @@ internal sealed partial class RecordEncoder {
         // parameters holds the one style entry shown here. Every value below is read from it, and
         // one field may be changed by the ranged read further down.
         ShaderParams parameters =
-            document.Entries.Records
+            document.Entries.Value
                 .Entries.dje_zRV2RXBQP_ejd;
         Emitter.mme(StringResources.GetString(922917647), context);
         Emitter.mnr(StringResources.GetString(923145239), parameters.VertexShader, context, 1);
@@ -102,7 +102,7 @@ internal sealed partial class RecordEncoder {
         Emitter.mlt(context, document, name, objectType, scratch, current);
         // metrics is changed in place, both by the defaults and by the out-of-range reset, so
         // those changes stay on the document after this call.
-        FontMetrics metrics = document.Entries.Records
+        FontMetrics metrics = document.Entries.Value
                 .Entries.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
         Emitter.mme(StringResources.GetString(922917437), context);
         // Defaults are filled in only when ServiceResolver.qrp holds for Release2007 and

@@ -5,7 +5,7 @@ using System.Drawing;
 
 internal sealed partial class RecordEncoder
 {
-    public static int WriteMethodHeader(string a, RecordSource b, WriteContext c, FontFile d, ObjectType e)
+    public static int WriteMethodHeader(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e)
     {
         ChunkTable f;
         int g, h;
@@ -14,7 +14,7 @@ internal sealed partial class RecordEncoder
         i = new WriteContext();
         WriteContext k = c;
         Emitter.BeginObject(c, b, a, e, i, k);
-        f = b.Entries.Records.Entries.Table;
+        f = b.Entries.Value.Entries.Table;
         if (FeatureFlags.IsCompact())
         {
             Emitter.WriteSubclass(StringResources.GetString(922914850), c);
@@ -99,12 +99,12 @@ internal sealed partial class RecordEncoder
     }
 
 
-    public static int WriteRecordLayout(string a, RecordSource b, WriteContext c, FontFile d, ObjectType e)
+    public static int WriteRecordLayout(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e)
     {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         Emitter.BeginObject(c, b, a, e, f, g);
-        StyleBlock h = b.Entries.Records.Entries.Style;
+        StyleBlock h = b.Entries.Value.Entries.Style;
         Emitter.WriteSubclass(StringResources.GetString(922914795), c);
         Emitter.WriteShort(StringResources.GetString(922914767), h.Code, c, 70);
         Emitter.WriteText(StringResources.GetString(922914742), h.Title, c, 3);
@@ -186,12 +186,12 @@ internal sealed partial class RecordEncoder
     }
 
 
-    public static int WriteInterfaceLayout(string a, RecordSource b, WriteContext c, FontFile d, ObjectType e)
+    public static int WriteInterfaceLayout(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e)
     {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         Emitter.BeginObject(c, b, a, e, f, g);
-        ProfileBlock h = b.Entries.Records.Entries.Profile;
+        ProfileBlock h = b.Entries.Value.Entries.Profile;
         Emitter.WriteSubclass(StringResources.GetString(922914795), c);
         Emitter.WriteShort(StringResources.GetString(922914767), h.Code, c, 70);
         Emitter.WriteText(StringResources.GetString(922914742), h.Title, c, 3);
@@ -254,12 +254,12 @@ internal sealed partial class RecordEncoder
     }
 
 
-    public static int WriteFieldList(string a, RecordSource b, WriteContext c, FontFile d, ObjectType e)
+    public static int WriteFieldList(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e)
     {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         Emitter.BeginObject(c, b, a, e, f, g);
-        SceneNode2 h = b.Entries.Records.Entries.SceneNode;
+        SceneNode2 h = b.Entries.Value.Entries.SceneNode;
         Emitter.WriteSubclass(StringResources.GetString(922913471), c);
         // The count is written before the group, and the loop assumes Children holds at least
         // ChildCount entries.
@@ -280,7 +280,7 @@ internal sealed partial class RecordEncoder
         return Emitter.EndObject();
     }
 
-    public static int WriteAttributes(string a, RecordSource b, WriteContext c, FontFile d, ObjectType e)
+    public static int WriteAttributes(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e)
     {
         int h = 0;
         WriteContext f = new WriteContext(c);
@@ -291,19 +291,19 @@ internal sealed partial class RecordEncoder
         return Emitter.EndEntity(h);
     }
 
-    public static int WriteParameterList(string a, RecordSource b, WriteContext c, FontFile d, ObjectType e)
+    public static int WriteParameterList(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e)
     {
         int i = 0;
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         Emitter.BeginEntity(c, b, a, e, f, g);
-        Segment3 h = b.Entries.Geometry.Entries.Segment;
+        Segment3 h = b.Entries.Key.Entries.Segment;
         Emitter.WriteSubclass(StringResources.GetString(922913415), c);
         // Releases up to R13 store 3D or 2D points depending on geometry flag 4. Extrusion and
         // thickness are written here only when mask bits 1 and 2 are set.
         if (ServiceResolver.IsAtMost(FormatVersion.Release13, c))
         {
-            if (FeatureFlags.GetFlags(b.Entries.Geometry, 4) != 0)
+            if (FeatureFlags.GetFlags(b.Entries.Key, 4) != 0)
             {
                 Emitter.WritePoint(c, h.Start, StringResources.GetString(922913400), 10);
             }
@@ -311,7 +311,7 @@ internal sealed partial class RecordEncoder
             {
                 Emitter.WritePoint2D(c, h.Start, StringResources.GetString(922913400), 10);
             }
-            if (FeatureFlags.GetFlags(b.Entries.Geometry, 4) != 0)
+            if (FeatureFlags.GetFlags(b.Entries.Key, 4) != 0)
             {
                 Emitter.WritePoint(c, h.End, StringResources.GetString(922913388), 11);
             }
@@ -319,11 +319,11 @@ internal sealed partial class RecordEncoder
             {
                 Emitter.WritePoint2D(c, h.End, StringResources.GetString(922913388), 11);
             }
-            if (FeatureFlags.GetMask(b.Entries.Geometry, 1) != 0)
+            if (FeatureFlags.GetMask(b.Entries.Key, 1) != 0)
             {
                 Emitter.WritePoint(c, h.Offset, StringResources.GetString(922939241), 210);
             }
-            if (FeatureFlags.GetMask(b.Entries.Geometry, 2) != 0)
+            if (FeatureFlags.GetMask(b.Entries.Key, 2) != 0)
             {
                 Emitter.WriteFieldDouble(c, StringResources.GetString(922939257), h.Length, 39);
             }
@@ -388,7 +388,7 @@ internal sealed partial class RecordEncoder
         return Emitter.EndEntity(i);
     }
 
-    public static int WriteMethodAttributes(string a, RecordSource b, WriteContext c, FontFile d, ObjectType e)
+    public static int WriteMethodAttributes(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e)
     {
         Curve2 f;
         int g;
@@ -396,7 +396,7 @@ internal sealed partial class RecordEncoder
         WriteContext i = new WriteContext(c);
         WriteContext j = c;
         Emitter.BeginEntity(c, b, a, e, i, j);
-        f = b.Entries.Geometry.Entries.Curve;
+        f = b.Entries.Key.Entries.Curve;
         Emitter.WriteSubclass(StringResources.GetString(922913310), c);
         if (!FlagSwitches.OptionOne) { Emitter.WriteShort(StringResources.GetString(922894074), f.Degree, c, 70); }
         // Bits of Degree gate the optional fields. Bit 2 controls tension, bit 3 the bias, bit 1

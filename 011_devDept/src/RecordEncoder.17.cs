@@ -3,28 +3,28 @@ using System.Runtime.InteropServices;
 using System.Numerics;
 
 internal sealed partial class RecordEncoder {
-    public static int WriteMainRecord(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int WriteMainRecord(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         // A copy of the context is taken before BeginRecord and handed to it alongside the live
         // context. This lets the record start see the state as it was on entry.
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Keyframe keyframe = record.Entries.Object.Data.Keyframe;
+        Keyframe keyframe = record.Entries.Key.Data.Keyframe;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913173), context);
         if (ServiceResolver.IsVersionUpTo(FormatVersion.Release13, context)) {
             // Each bit (1, 2, 4, 8) of the object's flags gates one legacy field independently, so
             // any subset of the four may appear.
-            if (FeatureFlags.TestBit(record.Entries.Object, 1) != 0) {
+            if (FeatureFlags.TestBit(record.Entries.Key, 1) != 0) {
                 Emitter.WriteValueWithDefault(StringResources.GetString(922894074), (object)keyframe.Flags, context, StringResources.GetString(922894083), 70);
             }
-            if (FeatureFlags.TestBit(record.Entries.Object, 2) != 0) {
+            if (FeatureFlags.TestBit(record.Entries.Key, 2) != 0) {
                 Emitter.WriteLegacyDouble(context, StringResources.GetString(922913152), keyframe.Time, 40);
             }
-            if (FeatureFlags.TestBit(record.Entries.Object, 4) != 0) {
+            if (FeatureFlags.TestBit(record.Entries.Key, 4) != 0) {
                 Emitter.WriteLegacyInt16(StringResources.GetString(922913134), keyframe.Index, context, 75);
             }
-            if (FeatureFlags.TestBit(record.Entries.Object, 8) != 0) {
+            if (FeatureFlags.TestBit(record.Entries.Key, 8) != 0) {
                 Emitter.WriteLegacyDouble(context, StringResources.GetString(922913117), keyframe.Value, 40);
             }
         }
@@ -66,26 +66,26 @@ internal sealed partial class RecordEncoder {
         return Emitter.EndRecord(result);
     }
 
-    public static int WriteSecondaryRecord(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int WriteSecondaryRecord(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Transform transform = record.Entries.Object.Data.Transform;
+        Transform transform = record.Entries.Key.Data.Transform;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913051), context);
         Emitter.WriteSubclassMarker(StringResources.GetString(922913034), context);
         if (ServiceResolver.IsVersionUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteLegacyPoint(context, transform.Pivot, StringResources.GetString(922913015), 10);
-            if (FeatureFlags.TestBit(record.Entries.Object, 1) != 0) {
+            if (FeatureFlags.TestBit(record.Entries.Key, 1) != 0) {
                 Emitter.WriteLegacyDouble(context, StringResources.GetString(922913152), transform.Rotation, 40);
             }
-            if (FeatureFlags.TestBit(record.Entries.Object, 2) != 0) {
+            if (FeatureFlags.TestBit(record.Entries.Key, 2) != 0) {
                 Emitter.WriteLegacyDouble(context, StringResources.GetString(922913117), transform.Skew, 41);
             }
-            if (FeatureFlags.TestBit(record.Entries.Object, 4) != 0) {
+            if (FeatureFlags.TestBit(record.Entries.Key, 4) != 0) {
                 Emitter.WriteLegacyDouble(context, StringResources.GetString(922913003), transform.Angle, 50);
             }
-            if (FeatureFlags.TestBit(record.Entries.Object, 8) != 0) {
+            if (FeatureFlags.TestBit(record.Entries.Key, 8) != 0) {
                 Emitter.WriteInt16(StringResources.GetString(922894074), transform.Code, context, 70);
             }
         }
@@ -131,12 +131,12 @@ internal sealed partial class RecordEncoder {
         return Emitter.EndRecord(result);
     }
 
-    public static int WriteShortRecord(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int WriteShortRecord(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Cursor2 cursor = record.Entries.Object.Data.Cursor;
+        Cursor2 cursor = record.Entries.Key.Data.Cursor;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913051), context);
         Emitter.WriteSubclassMarker(StringResources.GetString(922912973), context);
         Emitter.WriteInt16(StringResources.GetString(922894074), cursor.Code, context, 0);
@@ -145,12 +145,12 @@ internal sealed partial class RecordEncoder {
         return Emitter.EndRecord(result);
     }
 
-    public static int WriteLimitFields(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int WriteLimitFields(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        MotionData motion = record.Entries.Object.Data.Motion;
+        MotionData motion = record.Entries.Key.Data.Motion;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912946), context);
         Emitter.WritePoint(context, motion.Position, StringResources.GetString(923214571), 10);
         Emitter.WritePoint(context, motion.Rotation, StringResources.GetString(922912928), 1);
@@ -161,12 +161,12 @@ internal sealed partial class RecordEncoder {
         return Emitter.EndRecord(result);
     }
 
-    public static int WriteLightSettings(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int WriteLightSettings(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        CharPair charPair = record.Entries.Object.Data.CharPair;
+        CharPair charPair = record.Entries.Key.Data.CharPair;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912897), context);
         if (!FeatureFlags.IsEnabled()) {
             // When the flag is off, Marker is forced to 1 before the fields are written.
@@ -191,12 +191,12 @@ internal sealed partial class RecordEncoder {
         return Emitter.EndRecord(result);
     }
 
-    public static int WriteSegments(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int WriteSegments(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Sprite sprite = record.Entries.Object.Data.Sprite;
+        Sprite sprite = record.Entries.Key.Data.Sprite;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912876), context);
         FeatureFlags.IsEnabled();
         Emitter.WriteDouble(context, StringResources.GetString(922938009), sprite.Opacity, 40);
@@ -239,12 +239,12 @@ internal sealed partial class RecordEncoder {
         return Emitter.EndRecord(result);
     }
 
-    public static int WriteTimingFields(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int WriteTimingFields(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Interval interval = record.Entries.Object.Data.Range;
+        Interval interval = record.Entries.Key.Data.Range;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912667), context);
         Emitter.WritePoint(context, interval.Start, StringResources.GetString(922913015), 10);
         // Start and End share group code 10, so their order in the stream is what tells them
@@ -253,12 +253,12 @@ internal sealed partial class RecordEncoder {
         return Emitter.EndRecord(result);
     }
 
-    public static int WriteFlagsRecord(string name, RecordSource record, WriteContext context, FontFile font, ObjectType objectType) {
+    public static int WriteFlagsRecord(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType) {
         int result = 0;
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        FontFile2 fontData = record.Entries.Object.Data.FontData;
+        FontFile2 fontData = record.Entries.Key.Data.FontData;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912638), context);
         Emitter.WriteInt32(StringResources.GetString(922912621), (int)fontData.MinorVersion, context, 0);
         // This branch only adjusts values on read; nothing is emitted for these versions here.

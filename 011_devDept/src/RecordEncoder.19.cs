@@ -4,13 +4,13 @@ internal sealed partial class RecordEncoder {
     /// transform part, write the subclass marker and the type-specific fields, write the owner
     /// handle and then the own handle, and end the record.
     /// </summary>
-    public static int BuildPrimaryPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildPrimaryPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
         // Only the FontCollectionEntry member of Data is read, so the node must hold a font entry.
-        FontCollectionEntry entry = node.Entries.Value.Data.FontCollectionEntry;
+        FontCollectionEntry entry = node.Entries.Key.Data.FontCollectionEntry;
         WriteCommonHeader(context, node, entry.PrimaryFont);
         Emitter.WriteSubclass(StringResources.GetString(922910983), context);
         Emitter.WritePoint3D(context, entry.PrimaryFont.Extrusion, StringResources.GetString(922911057), 0);
@@ -34,14 +34,14 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteHandle(context, entry.PrimaryFont.Handle, StringResources.GetString(922918072), 5, 0);
         return Emitter.EndRecord(result);
     }
-    public static int BuildSecondaryPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildSecondaryPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
         // Position comes before the extrusion here, while the timed record below writes the
         // extrusion first; keep each order as it stands.
-        WeightedRecord record = node.Entries.Value.Data.WeightedRecord;
+        WeightedRecord record = node.Entries.Key.Data.WeightedRecord;
         WriteCommonHeader(context, node, record.Origin);
         Emitter.WriteSubclass(StringResources.GetString(922910910), context);
         Emitter.WritePoint3D(context, record.Position, StringResources.GetString(922910881), 15);
@@ -51,12 +51,12 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteHandle(context, record.Origin.Handle, StringResources.GetString(922918072), 5, 0);
         return Emitter.EndRecord(result);
     }
-    public static int BuildTertiaryPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildTertiaryPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        TimedRecord record = node.Entries.Value.Data.TimedRecord;
+        TimedRecord record = node.Entries.Key.Data.TimedRecord;
         WriteCommonHeader(context, node, record.Transform);
         Emitter.WriteSubclass(StringResources.GetString(922910845), context);
         Emitter.WritePoint3D(context, record.Transform.Extrusion, StringResources.GetString(922911057), 0);
@@ -66,12 +66,12 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteHandle(context, record.Transform.Handle, StringResources.GetString(922918072), 5, 0);
         return Emitter.EndRecord(result);
     }
-    public static int BuildFooterPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildFooterPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        SectionRecord2 section = node.Entries.Value.Data.SectionRecord2;
+        SectionRecord2 section = node.Entries.Key.Data.SectionRecord2;
         WriteCommonHeader(context, node, section.Header);
         Emitter.WriteSubclass(StringResources.GetString(922910819), context);
         Emitter.WritePoint3D(context, section.Header.Extrusion, StringResources.GetString(922911057), 0);
@@ -82,12 +82,12 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteHandle(context, section.Header.Handle, StringResources.GetString(922918072), 5, 0);
         return Emitter.EndRecord(result);
     }
-    public static int BuildListPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildListPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        QuadPoints quad = node.Entries.Value.Data.QuadPoints;
+        QuadPoints quad = node.Entries.Key.Data.QuadPoints;
         WriteCommonHeader(context, node, quad.Origin);
         Emitter.WriteSubclass(StringResources.GetString(922910770), context);
         // The extrusion goes out in compact form and only when extended data is on, unlike the
@@ -103,12 +103,12 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteHandle(context, quad.Origin.Handle, StringResources.GetString(922918072), 5, 0);
         return Emitter.EndRecord(result);
     }
-    public static int BuildDetailPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildDetailPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        DetailRecord detail = node.Entries.Value.Data.DetailRecord;
+        DetailRecord detail = node.Entries.Key.Data.DetailRecord;
         // Runs before the common header, so any context state it sets is already in place when the
         // header is written.
         FeatureFlags.PrepareDetail(context, node);
@@ -129,12 +129,12 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteHandle(context, detail.Header.Handle, StringResources.GetString(922918072), 5, 2);
         return Emitter.EndRecord(result);
     }
-    public static int BuildSummaryPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildSummaryPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        Segment4 segment = node.Entries.Value.Data.Segment4;
+        Segment4 segment = node.Entries.Key.Data.Segment4;
         WriteCommonHeader(context, node, segment.Source);
         Emitter.WriteSubclass(StringResources.GetString(922911116), context);
         // R_9 and earlier store the endpoints as 2D points; later versions store them as 3D.
@@ -154,12 +154,12 @@ internal sealed partial class RecordEncoder {
     /// <summary>
     /// No common header is written for this record, unlike the point and curve records.
     /// </summary>
-    public static int BuildOptionsPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildOptionsPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        CameraRig camera = node.Entries.Value.Data.CameraRig;
+        CameraRig camera = node.Entries.Key.Data.CameraRig;
         Emitter.WriteSubclass(StringResources.GetString(922926909), context);
         _ = FlagSwitches.OptionOne;
         Emitter.WriteVector(context, camera.Eye, StringResources.GetString(922926886), 10);
@@ -218,12 +218,12 @@ internal sealed partial class RecordEncoder {
     /// No common header is written for this record. Fields depend on the format release, binary or
     /// text output, and the Key mask.
     /// </summary>
-    public static int BuildStatusPanel(string name, RecordNode node, WriteContext context, FontFile fontFile, ObjectType objectType) {
+    public static int BuildStatusPanel(string name, ObjectRecord node, WriteContext context, FontFile fontFile, ObjectType objectType) {
         int result = 0;
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        ParticleEmitter emitter = node.Entries.Value.Data.ParticleEmitter;
+        ParticleEmitter emitter = node.Entries.Key.Data.ParticleEmitter;
         Emitter.WriteSubclass(StringResources.GetString(922926729), context);
         // Versions below Release13 are handled by RequireVersion before any version-specific
         // fields are written.

@@ -1,6 +1,6 @@
 internal sealed partial class RecordEncoder
 {
-	public static int ReadLayout(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType type)
+	public static int ReadLayout(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType type)
 	{
 		// Handles are read through their own copy of the context, so handle reads don't advance
 		// the data position. stringContext starts as the main context, and BeginObject may point
@@ -8,7 +8,7 @@ internal sealed partial class RecordEncoder
 		WriteContext handleContext = new WriteContext(context);
 		WriteContext stringContext = context;
 		ServiceResolver.BeginObject(context, record, name, type, handleContext, ref stringContext);
-		ConfigBlock layout = record.Entries.Records.Entries.Layout;
+		ConfigBlock layout = record.Entries.Value.Entries.Layout;
 		ServiceResolver.ReadTextEntry(context, ref layout.Extents.PageName, record, stringContext, 0);
 		ServiceResolver.ReadTextEntry(context, ref layout.Extents.PrinterName, record, stringContext, 0);
 		layout.Extents.PlotFlags = PrimitiveReader.ReadBitShort(context);
@@ -132,7 +132,7 @@ internal sealed partial class RecordEncoder
 		return ServiceResolver.EndObject(context, handleContext, context, record, 0);
 	}
 
-	public static int ReadSymbolEntry(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType type)
+	public static int ReadSymbolEntry(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType type)
 	{
 		SymbolEntry entry;
 		int index;
@@ -141,7 +141,7 @@ internal sealed partial class RecordEncoder
 		WriteContext handleContext = new WriteContext(context);
 		stringContext = context;
 		ServiceResolver.BeginObject(context, record, name, type, handleContext, ref stringContext);
-		entry = record.Entries.Records.Entries.Style;
+		entry = record.Entries.Value.Entries.Style;
 		FeatureFlags.Prepare(context, record);
 		// Up to 2007 the entry is a fixed set of scalar fields. Later versions use a start and end
 		// cell layout.
@@ -222,12 +222,12 @@ internal sealed partial class RecordEncoder
 		return ServiceResolver.EndObject(context, handleContext, context, record, 0);
 	}
 
-	public static int ReadHeading(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType type)
+	public static int ReadHeading(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType type)
 	{
 		WriteContext handleContext = new WriteContext(context);
 		WriteContext stringContext = context;
 		ServiceResolver.BeginObject(context, record, name, type, handleContext, ref stringContext);
-		HeadingEntry heading = record.Entries.Records.Entries.Heading;
+		HeadingEntry heading = record.Entries.Value.Entries.Heading;
 		// Kind is read before the title, matching the order in the file.
 		ServiceResolver.ReadCharValue(context, ref heading.Kind, 280);
 		ServiceResolver.ReadTextEntry(context, ref heading.Title, record, stringContext, 0);
@@ -235,12 +235,12 @@ internal sealed partial class RecordEncoder
 		return ServiceResolver.EndObject(context, handleContext, context, record, 0);
 	}
 
-	public static int ReadLabel(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType type)
+	public static int ReadLabel(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType type)
 	{
 		WriteContext handleContext = new WriteContext(context);
 		WriteContext stringContext = context;
 		ServiceResolver.BeginEntity(context, record, name, type, handleContext, ref stringContext);
-		LabelHolder label = record.Entries.Entity.Entries.Label;
+		LabelHolder label = record.Entries.Key.Entries.Label;
 		// Group 2 holds the caption in all versions.
 		ServiceResolver.ReadStringRecord(context, ref label.Caption, 2, stringContext, record);
 		ServiceResolver.ReadVersion13Data(context, record);
@@ -248,24 +248,24 @@ internal sealed partial class RecordEncoder
 		// value.
 		if (FeatureFlags.IsLegacyFormat())
 		{
-			DrawingObject owner = label.GetKey().Owner != null && label.GetKey().Owner.Target != null ? label.GetKey().Owner.Target : null;
+			ObjectRecord owner = label.GetKey().Owner != null && label.GetKey().Owner.Target != null ? label.GetKey().Owner.Target : null;
 			ServiceResolver.TraceIntPair(0, 70);
 			if (owner != null && owner.ObjectKind == ObjectType.DWG_TYPE_BLOCK_HEADER)
 			{
-				_ = owner.Entries.Records.Entries;
+				_ = owner.Entries.Value.Entries;
 			}
 			ServiceResolver.ReadStringRecord(context, ref label.Caption, 3, stringContext, record);
 		}
 		return ServiceResolver.EndEntity(context, handleContext, context, record, 0);
 	}
 
-	public static int ReadEntity(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType type)
+	public static int ReadEntity(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType type)
 	{
 		WriteContext handleContext = new WriteContext(context);
 		WriteContext stringContext = context;
 		// This entity type carries only the common entity data and no fields of its own.
 		ServiceResolver.BeginEntity(context, record, name, type, handleContext, ref stringContext);
-		_ = record.Entries.Entity.Entries;
+		_ = record.Entries.Key.Entries;
 		ServiceResolver.ReadVersion13Data(context, record);
 		return ServiceResolver.EndEntity(context, handleContext, context, record, 0);
 	}

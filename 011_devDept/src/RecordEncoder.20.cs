@@ -7,7 +7,7 @@ internal sealed partial class RecordEncoder
 	/// vertices, then pattern lines, then seed points. Returns 64 as soon as a count or edge type
 	/// is out of range, with the offending field reset to zero in the record.
 	/// </summary>
-	public static int WriteWorldData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteWorldData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		HatchRecord hatch;
 		int pathIndex, edgeIndex, lineIndex;
@@ -18,7 +18,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		hatch = record.Entries.Content.Entries.Hatch;
+		hatch = record.Entries.Key.Entries.Hatch;
 		Emitter.WriteSubclass(StringResources.GetString(922939633), context);
 
 		// Both this test and the one below can hold at once, and then the chunk data is written
@@ -286,13 +286,13 @@ internal sealed partial class RecordEncoder
 	/// Release2000 and later write a flag byte, compress the first corner, write the other corners
 	/// relative to it, and write the flags only when that byte is zero.
 	/// </summary>
-	public static int WriteConfigData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteConfigData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		FaceRecord face = record.Entries.Content.Entries.Face;
+		FaceRecord face = record.Entries.Key.Entries.Face;
 		Emitter.WriteSubclass(StringResources.GetString(922924205), context);
 
 		if (ServiceResolver.IsInRange(FormatVersion.Release13, FormatVersion.Release14, context))
@@ -348,13 +348,13 @@ internal sealed partial class RecordEncoder
 	/// handles. Release2004 and later carry a counted handle array instead, and the count itself is
 	/// written only from Release2004.
 	/// </summary>
-	public static int WriteLightingData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteLightingData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		PointTriple point = record.Entries.Content.Entries.PointTriple;
+		PointTriple point = record.Entries.Key.Entries.PointTriple;
 		Emitter.WriteSubclass(StringResources.GetString(922924097), context);
 
 		if (!FeatureFlags.IsTextMode())
@@ -383,13 +383,13 @@ internal sealed partial class RecordEncoder
 		return Emitter.Finish(result);
 	}
 
-	public static int WriteMeshData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteMeshData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		ReferenceHolder holder = record.Entries.Content.Entries.ReferenceHolder;
+		ReferenceHolder holder = record.Entries.Key.Entries.ReferenceHolder;
 		Emitter.WriteSubclass(StringResources.GetString(922913051), context);
 		Emitter.WriteSubclass(StringResources.GetString(922924044), context);
 		Emitter.WriteCode(StringResources.GetString(922894074), holder.Tag, context, 0);
@@ -398,13 +398,13 @@ internal sealed partial class RecordEncoder
 		return Emitter.Finish(result);
 	}
 
-	public static int WriteTextureData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteTextureData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		ColorPalette palette = record.Entries.Content.Entries.ColorPalette;
+		ColorPalette palette = record.Entries.Key.Entries.ColorPalette;
 		Emitter.WriteSubclass(StringResources.GetString(922924015), context);
 
 		// When OptionOne is set, no palette data is written beyond the subclass marker.
@@ -442,13 +442,13 @@ internal sealed partial class RecordEncoder
 	/// triple: fixed pair for Release13 to Release2000, a counted array from Release2004, then the
 	/// owner handle.
 	/// </summary>
-	public static int WriteMaterialData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteMaterialData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		ColorMap colorMap = record.Entries.Content.Entries.ColorMap;
+		ColorMap colorMap = record.Entries.Key.Entries.ColorMap;
 		Emitter.WriteSubclass(StringResources.GetString(922923912), context);
 		FeatureFlags.IsTextMode();
 		Emitter.WriteInt16(StringResources.GetString(922894074), colorMap.Red, context, 0);
@@ -474,13 +474,13 @@ internal sealed partial class RecordEncoder
 		return Emitter.Finish(result);
 	}
 
-	public static int WriteSoundData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteSoundData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		Link link = record.Entries.Content.Entries.Link;
+		Link link = record.Entries.Key.Entries.Link;
 		Emitter.WriteSubclass(StringResources.GetString(922913051), context);
 		Emitter.WriteSubclass(StringResources.GetString(922924044), context);
 		Emitter.WriteCode(StringResources.GetString(922894074), link.Letter, context, 0);
@@ -489,13 +489,13 @@ internal sealed partial class RecordEncoder
 		return Emitter.Finish(result);
 	}
 
-	public static int WriteScriptData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteScriptData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		TraceRecord trace = record.Entries.Content.Entries.Trace;
+		TraceRecord trace = record.Entries.Key.Entries.Trace;
 		Emitter.WriteSubclass(StringResources.GetString(922923830), context);
 
 		// Release13 and earlier write the four corners first, then the normal and the thickness
@@ -507,11 +507,11 @@ internal sealed partial class RecordEncoder
 			Emitter.WritePoint3D(context, trace.Tail, StringResources.GetString(922924176), 11);
 			Emitter.WritePoint3D(context, trace.Bend, StringResources.GetString(922924162), 12);
 			Emitter.WritePoint3D(context, trace.Twist, StringResources.GetString(922924148), 13);
-			if (FeatureFlags.TestBit(record.Entries.Content, 1) != 0)
+			if (FeatureFlags.TestBit(record.Entries.Key, 1) != 0)
 			{
 				Emitter.WriteNormal(context, trace.Position, StringResources.GetString(922939241), 210);
 			}
-			if (FeatureFlags.TestBit(record.Entries.Content, 2) != 0)
+			if (FeatureFlags.TestBit(record.Entries.Key, 2) != 0)
 			{
 				Emitter.WriteOptionalDouble(context, StringResources.GetString(922938951), trace.Mass, 38);
 			}
@@ -529,13 +529,13 @@ internal sealed partial class RecordEncoder
 		return Emitter.Finish(result);
 	}
 
-	public static int WriteEventData(string name, RecordNode record, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteEventData(string name, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		Bone bone = record.Entries.Content.Entries.Bone;
+		Bone bone = record.Entries.Key.Entries.Bone;
 		// The bone shares the same subclass marker and field order as the trace record, so any
 		// change to one layout needs the same change in the other.
 		Emitter.WriteSubclass(StringResources.GetString(922923830), context);
@@ -546,11 +546,11 @@ internal sealed partial class RecordEncoder
 			Emitter.WritePoint3D(context, bone.Tail, StringResources.GetString(922924176), 11);
 			Emitter.WritePoint3D(context, bone.Bend, StringResources.GetString(922924162), 12);
 			Emitter.WritePoint3D(context, bone.Twist, StringResources.GetString(922924148), 13);
-			if (FeatureFlags.TestBit(record.Entries.Content, 1) != 0)
+			if (FeatureFlags.TestBit(record.Entries.Key, 1) != 0)
 			{
 				Emitter.WriteNormal(context, bone.Position, StringResources.GetString(922939241), 210);
 			}
-			if (FeatureFlags.TestBit(record.Entries.Content, 2) != 0)
+			if (FeatureFlags.TestBit(record.Entries.Key, 2) != 0)
 			{
 				Emitter.WriteOptionalDouble(context, StringResources.GetString(922938951), bone.Mass, 38);
 			}

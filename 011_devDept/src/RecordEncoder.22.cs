@@ -9,14 +9,14 @@ internal sealed partial class RecordEncoder
     /// Prints a texture record as its text, width, height and then its pixel bytes. The pixel bytes
     /// are printed only when the size passes the limit.
     /// </summary>
-    public static int ProcessFirstPass(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType objectType)
+    public static int ProcessFirstPass(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType objectType)
     {
         // The handle context is a copy of the main context, while the string context shares the
         // main context instance itself.
         WriteContext handleContext = new WriteContext(context);
         WriteContext stringContext = context;
         Emitter.BeginEntry(context, record, name, objectType, handleContext, stringContext);
-        TextureSlot texture = record.Entries.Records.Entries.Texture;
+        TextureSlot texture = record.Entries.Value.Entries.Texture;
         Emitter.PrintLabel(StringResources.GetString(922923005), context);
         Emitter.PrintText(StringResources.GetString(923145239), texture.Text, context, 300);
         Emitter.PrintUShort(StringResources.GetString(922922989), texture.Width, context, 70);
@@ -38,12 +38,12 @@ internal sealed partial class RecordEncoder
     /// Writes a texture record in the same field order as the print pass, adding an explicit size
     /// field ahead of the pixels.
     /// </summary>
-    public static int ProcessSecondPass(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType objectType)
+    public static int ProcessSecondPass(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext stringContext = context;
         BlockEncoder.OpenSession(context, handleContext, stringContext, record, name);
-        TextureSlot texture = record.Entries.Records.Entries.Texture;
+        TextureSlot texture = record.Entries.Value.Entries.Texture;
         BlockEncoder.WriteStringTo(context, texture.Text, stringContext, 300);
         BlockEncoder.WriteUInt16Alt(context, texture.Width, StringResources.GetString(922894110), 70);
         BlockEncoder.WriteUInt16Alt(context, texture.Height, StringResources.GetString(922894110), 71);
@@ -70,12 +70,12 @@ internal sealed partial class RecordEncoder
     /// Reads a light record into the shared light object. Which fields are read depends on the file
     /// version, the record sequence number and the feature flags.
     /// </summary>
-    public static int ProcessThirdPass(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType objectType)
+    public static int ProcessThirdPass(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext stringContext = context;
         ServiceResolver.BeginRead(context, record, name, objectType, handleContext, ref stringContext);
-        LightSource light = record.Entries.Records.Entries.Light;
+        LightSource light = record.Entries.Value.Entries.Light;
         // The common header is read first, because every version-dependent field below follows it.
         FeatureFlags.ReadCommon(record, context, handleContext, stringContext, file, ref light.Header);
         // Files below Release13 use the older sequence-driven layout. Release13 and later use the
@@ -233,12 +233,12 @@ internal sealed partial class RecordEncoder
     /// Prints a light record with the same version and sequence gates as the read pass, so that the
     /// printed output follows the field order of the stream.
     /// </summary>
-    public static int ProcessFourthPass(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType objectType)
+    public static int ProcessFourthPass(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext stringContext = context;
         Emitter.BeginEntry(context, record, name, objectType, handleContext, stringContext);
-        LightSource light = record.Entries.Records.Entries.Light;
+        LightSource light = record.Entries.Value.Entries.Light;
         FeatureFlags.DumpCommon(record, context, handleContext, file, ref light.Header);
         if (ServiceResolver.IsBelow(FormatVersion.Release13, context))
         {
@@ -356,14 +356,14 @@ internal sealed partial class RecordEncoder
     /// Writes a light record using the same gates and order as the read pass, so that a written
     /// record can be read back field for field.
     /// </summary>
-    public static int ProcessFifthPass(string name, DrawingObject record, WriteContext context, FontFile file, ObjectType objectType)
+    public static int ProcessFifthPass(string name, ObjectRecord record, WriteContext context, FontFile file, ObjectType objectType)
     {
         // The handle context starts empty here rather than as a copy of the main context. Origin,
         // target, axis, tangent, bitangent and normal are all written through it.
         WriteContext handleContext = new WriteContext();
         WriteContext stringContext = context;
         BlockEncoder.OpenSession(context, handleContext, stringContext, record, name);
-        LightSource light = record.Entries.Records.Entries.Light;
+        LightSource light = record.Entries.Value.Entries.Light;
         FeatureFlags.WriteCommon(record, context, handleContext, file, ref light.Header);
         if (CodeTables.IsBelowLimit(FormatVersion.Release13, context))
         {

@@ -6,7 +6,7 @@ internal sealed partial class RecordEncoder
     /// WriteTables plus a trailing sequence and modifier section; older files get every field
     /// written inline below.
     /// </summary>
-    public static int WriteSheet(string name, DocumentModel document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteSheet(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         int num = 0;
         // The header gets both a separate copy of the context and the live context. Field writes
@@ -16,7 +16,7 @@ internal sealed partial class RecordEncoder
         Emitter.WriteObjectHeader(context, document, name, objectType, copy, source);
         // Every field below comes from this one record. RouteCount and RangeCount on it can be
         // changed while writing, so the caller's record can differ after the call.
-        var record = document.Entries.Current.Entries.Data;
+        var record = document.Entries.Key.Entries.Data;
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             Emitter.WriteName(StringResources.GetString(922936080), record.Symbol, context, 0);

@@ -14,7 +14,7 @@ internal sealed partial class RecordEncoder {
         // This must come before any type-specific field, because it fills in the shared part that
         // every object starts with.
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        Light light = record.Entries.Header.Payload.Light;
+        Light light = record.Entries.Key.Payload.Light;
         // The subclass marker comes before this type's own fields.
         Emitter.WriteSubclassMarker(StringResources.GetString(922919341), context);
         Emitter.WriteRawDouble(context, StringResources.GetString(923153331), light.Red, 10);
@@ -33,17 +33,17 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        Trajectory trajectory = record.Entries.Header.Payload.Trajectory;
+        Trajectory trajectory = record.Entries.Key.Payload.Trajectory;
         Emitter.WriteSubclassMarker(StringResources.GetString(922919313), context);
         // Older formats use raw and bit encodings. Direction and elevation are written only when
         // header bits 1 and 2 are set.
         if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, trajectory.Origin, StringResources.GetString(923214571), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(922924627), trajectory.Duration, 40);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 1) != 0) {
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 1) != 0) {
                 Emitter.WriteRawVector(context, trajectory.Target, StringResources.GetString(922939241), 210);
             }
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 2) != 0) {
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 2) != 0) {
                 // In older formats the elevation is taken from Origin.Z and stored as its own
                 // field.
                 Emitter.WriteBitDouble(context, StringResources.GetString(922919296), trajectory.Origin.Z, 38);
@@ -66,7 +66,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        GlyphInfo glyph = record.Entries.Header.Payload.Glyph;
+        GlyphInfo glyph = record.Entries.Key.Payload.Glyph;
         // This handle goes into the data context before the subclass marker, and only when layers
         // can be written.
         if (FeatureFlags.CanWriteLayers()) Emitter.WriteHandle(context, glyph.Hash, StringResources.GetString(922938051), 5, 7);
@@ -77,18 +77,18 @@ internal sealed partial class RecordEncoder {
             Emitter.WriteRawPoint(context, glyph.Outline, StringResources.GetString(922926886), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(923149020), glyph.Midline, 40);
             Emitter.WriteText(StringResources.GetString(922922517), glyph.Name, context, 1);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 1) != 0) Emitter.WriteBitDouble(context, StringResources.GetString(922937997), glyph.Baseline, 50);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 2) != 0) Emitter.WriteBitDouble(context, StringResources.GetString(922938265), glyph.Xheight, 41);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 4) != 0) Emitter.WriteBitDouble(context, StringResources.GetString(922938246), glyph.Descender, 51);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 8) != 0) {
-                if (FeatureFlags.TraceEnabled) record.Entries.Header.Tag = PrimitiveReader.ReadRawByte(context);
-                if (FeatureFlags.SkipChecks) PrimitiveReader.WriteRawChar(context, (char)record.Entries.Header.Tag);
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 1) != 0) Emitter.WriteBitDouble(context, StringResources.GetString(922937997), glyph.Baseline, 50);
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 2) != 0) Emitter.WriteBitDouble(context, StringResources.GetString(922938265), glyph.Xheight, 41);
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 4) != 0) Emitter.WriteBitDouble(context, StringResources.GetString(922938246), glyph.Descender, 51);
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 8) != 0) {
+                if (FeatureFlags.TraceEnabled) record.Entries.Key.Tag = PrimitiveReader.ReadRawByte(context);
+                if (FeatureFlags.SkipChecks) PrimitiveReader.WriteRawChar(context, (char)record.Entries.Key.Tag);
                 FeatureFlags.CanWriteHandles();
             }
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 16) != 0) Emitter.WriteOptional(StringResources.GetString(922938226), glyph.Index, context, StringResources.GetString(922894083), 71);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 32) != 0) Emitter.WriteOptional(StringResources.GetString(922926675), glyph.Weight, context, StringResources.GetString(922894083), 72);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 64) != 0) Emitter.WriteOptional(StringResources.GetString(922926714), glyph.Pen, context, StringResources.GetString(922894083), 11);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 256) != 0) Emitter.WriteOptional(StringResources.GetString(922926653), glyph.Flags, context, StringResources.GetString(922894083), 73);
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 16) != 0) Emitter.WriteOptional(StringResources.GetString(922938226), glyph.Index, context, StringResources.GetString(922894083), 71);
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 32) != 0) Emitter.WriteOptional(StringResources.GetString(922926675), glyph.Weight, context, StringResources.GetString(922894083), 72);
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 64) != 0) Emitter.WriteOptional(StringResources.GetString(922926714), glyph.Pen, context, StringResources.GetString(922894083), 11);
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 256) != 0) Emitter.WriteOptional(StringResources.GetString(922926653), glyph.Flags, context, StringResources.GetString(922894083), 73);
         }
         // In this version range every field is written unconditionally, in an order of its own.
         if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context)) {
@@ -146,7 +146,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        LayoutBlock layout = record.Entries.Header.Payload.Layout;
+        LayoutBlock layout = record.Entries.Key.Payload.Layout;
         Emitter.WriteSubclassMarker(StringResources.GetString(922922765), context);
         // With this option, the marker goes out early, and only when it is nonzero.
         if (FlagSwitches.OptionOne && layout.Marker != 0) Emitter.WriteBool(StringResources.GetString(922926856), layout.Marker, context, 66);
@@ -248,17 +248,17 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        OffsetData offset = record.Entries.Header.Payload.OffsetData;
+        OffsetData offset = record.Entries.Key.Payload.OffsetData;
         Emitter.WriteSubclassMarker(StringResources.GetString(922919313), context);
         if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, offset.Origin, StringResources.GetString(923214571), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(922924627), offset.OffsetX, 40);
             Emitter.WriteBitDouble(context, StringResources.GetString(922937908), offset.ScaleX, 50);
             Emitter.WriteBitDouble(context, StringResources.GetString(922937890), offset.ScaleY, 51);
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 1) != 0) {
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 1) != 0) {
                 Emitter.WriteRawVector(context, offset.Direction, StringResources.GetString(922939241), 210);
             }
-            if (FeatureFlags.MaskFlagsA(record.Entries.Header, 2) != 0) {
+            if (FeatureFlags.MaskFlagsA(record.Entries.Key, 2) != 0) {
                 Emitter.WriteBitDouble(context, StringResources.GetString(922919296), offset.Origin.Z, 38);
             }
         } else {

@@ -1,6 +1,6 @@
 internal sealed partial class RecordEncoder
 {
-    public static int EmitFullConfig(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitFullConfig(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         // The copy and the original context are both handed to Begin, and End closes the record
@@ -8,7 +8,7 @@ internal sealed partial class RecordEncoder
         WriteContext copy = new WriteContext(context);
         WriteContext owner = context;
         Emitter.Begin(context, record, path, objectType, copy, owner);
-        MeasurementSet2 measurement = record.Entries.Primary.Entries.Measurement;
+        MeasurementSet2 measurement = record.Entries.Key.Entries.Measurement;
         // Left is written here only when the feature flag is on, and is written again
         // unconditionally at the end of the record with code 0.
         if (FeatureFlags.IsEnabled())
@@ -129,17 +129,17 @@ internal sealed partial class RecordEncoder
         return Emitter.End(result);
     }
 
-    public static int EmitPreludeOnly(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitPreludeOnly(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext copy = new WriteContext(context);
         WriteContext owner = context;
         Emitter.Begin(context, record, path, objectType, copy, owner);
-        _ = record.Entries.Primary.Entries;
+        _ = record.Entries.Key.Entries;
         return Emitter.End(result);
     }
 
-    public static int EmitCounterBlock(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitCounterBlock(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         // Each block opens a fresh session context alongside the caller's context. OpenSession and
@@ -147,7 +147,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        RangeBounds range = record.Entries.Records.Entries.Range;
+        RangeBounds range = record.Entries.Value.Entries.Range;
         if (!FeatureFlags.IsEnabled())
         {
             BlockEncoder.WriteUInt32Alt(context, range.Common.Count, StringResources.GetString(922894101), 0);
@@ -161,13 +161,13 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitStatusBlockA(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitStatusBlockA(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        EmptyState2 state = record.Entries.Records.Entries.EmptyState;
+        EmptyState2 state = record.Entries.Value.Entries.EmptyState;
         if (FeatureFlags.IsEnabled())
         {
             // With the flag on, the count is written minus one. A reader adds one back, so a block
@@ -184,13 +184,13 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitStatusBlockB(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitStatusBlockB(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        SealedMarker marker = record.Entries.Records.Entries.Sealed;
+        SealedMarker marker = record.Entries.Value.Entries.Sealed;
         if (FeatureFlags.IsEnabled())
         {
             BlockEncoder.WriteByFormatForward(context, marker.Common.Count - 1, StringResources.GetString(922893828), 70);
@@ -204,13 +204,13 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitTimerBlockA(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitTimerBlockA(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        TransitionElement transition = record.Entries.Records.Entries.Transition;
+        TransitionElement transition = record.Entries.Value.Entries.Transition;
         BlockEncoder.WriteUInt16Alt(context, transition.Common.Count, StringResources.GetString(922894110), 70);
         BlockEncoder.ReportDiagnostics(context, session, owner, record, font);
         BlockEncoder.WriteRecordArrayForward(context, transition.Common.Items, transition.Common.Count, 2, 0);
@@ -219,13 +219,13 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitStatusBlockC(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitStatusBlockC(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        EmptyElement empty = record.Entries.Records.Entries.Empty;
+        EmptyElement empty = record.Entries.Value.Entries.Empty;
         if (FeatureFlags.IsEnabled())
         {
             BlockEncoder.WriteByFormatForward(context, empty.Common.Count - 1, StringResources.GetString(922893828), 70);
@@ -239,26 +239,26 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitTimerBlockB(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitTimerBlockB(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        PlainElement plain = record.Entries.Records.Entries.Plain;
+        PlainElement plain = record.Entries.Value.Entries.Plain;
         BlockEncoder.WriteUInt16Alt(context, plain.Common.Count, StringResources.GetString(922894110), 70);
         BlockEncoder.ReportDiagnostics(context, session, owner, record, font);
         BlockEncoder.WriteRecordArrayForward(context, plain.Common.Items, plain.Common.Count, 2, 0);
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitStatusBlockD(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitStatusBlockD(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        Sentinel sentinel = record.Entries.Records.Entries.Sentinel;
+        Sentinel sentinel = record.Entries.Value.Entries.Sentinel;
         if (FeatureFlags.IsEnabled())
         {
             BlockEncoder.WriteByFormatForward(context, sentinel.Common.Count - 1, StringResources.GetString(922893828), 70);
@@ -272,26 +272,26 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitCounterSimple(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitCounterSimple(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        EmptyRecord emptyRecord = record.Entries.Records.Entries.EmptyRecord;
+        EmptyRecord emptyRecord = record.Entries.Value.Entries.EmptyRecord;
         BlockEncoder.WriteUInt16Alt(context, emptyRecord.Common.Count, StringResources.GetString(922894110), 70);
         BlockEncoder.ReportDiagnostics(context, session, owner, record, font);
         BlockEncoder.WriteRecordArrayForward(context, emptyRecord.Common.Items, emptyRecord.Common.Count, 2, 0);
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitSensorBlock(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitSensorBlock(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        DelimitedElement delimited = record.Entries.Records.Entries.Delimited;
+        DelimitedElement delimited = record.Entries.Value.Entries.Delimited;
         BlockEncoder.WriteUInt16Alt(context, delimited.Common.Count, StringResources.GetString(922894110), 70);
         if (ServiceResolver.IsFrom(FormatVersion.Release2000, context))
         {
@@ -305,13 +305,13 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitChannelPair(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitChannelPair(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        LayerGroup layers = record.Entries.Records.Entries.Layers;
+        LayerGroup layers = record.Entries.Value.Entries.Layers;
         if (FlagSwitches.OptionOne)
         {
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2000, context))
@@ -357,13 +357,13 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitChannelWithFlags(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitChannelWithFlags(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        ArrayContainer arrays = record.Entries.Records.Entries.Arrays;
+        ArrayContainer arrays = record.Entries.Value.Entries.Arrays;
         if (FeatureFlags.IsEnabled())
         {
             if (ServiceResolver.IsFrom(FormatVersion.Release2000, context))
@@ -408,7 +408,7 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitTrailer(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitTrailer(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
@@ -418,13 +418,13 @@ internal sealed partial class RecordEncoder
         return BlockEncoder.FinishBlock(context, session, owner, record, font, result);
     }
 
-    public static int EmitDiagnosticBlock(string path, DataRecord record, WriteContext context, FontFile font, ObjectType objectType)
+    public static int EmitDiagnosticBlock(string path, ObjectRecord record, WriteContext context, FontFile font, ObjectType objectType)
     {
         int result = 0;
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        ConfigBlock2 config = record.Entries.Records.Entries.Config;
+        ConfigBlock2 config = record.Entries.Value.Entries.Config;
         // PrepareConfig takes config.State by reference and may update it before any field is
         // written.
         FeatureFlags.PrepareConfig(record, context, session, font, ref config.State);

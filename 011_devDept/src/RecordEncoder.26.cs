@@ -7,7 +7,7 @@ internal sealed partial class RecordEncoder
 	/// FilePath, document and font are handed to the session and finish helpers, and type is not
 	/// read here. Returns whatever FinishBlock reports for the block.
 	/// </summary>
-	public static int WriteRecord2(string FilePath, DrawingDocument document, WriteContext context, FontFile font, ObjectType type)
+	public static int WriteRecord2(string FilePath, ObjectRecord document, WriteContext context, FontFile font, ObjectType type)
 	{
 		int result = 0;
 		WriteContext session = new WriteContext();
@@ -17,7 +17,7 @@ internal sealed partial class RecordEncoder
 		// The session must be open before any field is written, because the forward reference at
 		// line 215 writes into session rather than context.
 		BlockEncoder.OpenSession(context, session, output, document, FilePath);
-		ConfigBlock4 style = document.Entries.Records.Entries.Settings;
+		ConfigBlock4 style = document.Entries.Value.Entries.Settings;
 		// When the reset applies, the header flags are replaced by Grade, not combined with it,
 		// before the header is written. This discards any other bits the header held.
 		if (FeatureFlags.ShouldResetFlags())

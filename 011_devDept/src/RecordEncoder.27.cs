@@ -1,7 +1,7 @@
 internal sealed partial class RecordEncoder
 {
 
-    public static int WriteRecord3(string name, DrawingDocument document, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteRecord3(string name, ObjectRecord document, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         int result = 0;
         // The body gets its own context, while output is the same object as context. OpenSession
@@ -9,7 +9,7 @@ internal sealed partial class RecordEncoder
         WriteContext body = new WriteContext();
         WriteContext output = context;
         BlockEncoder.OpenSession(context, body, output, document, name);
-        PlayerState state = document.Entries.Records.Entries.ActiveState;
+        PlayerState state = document.Entries.Value.Entries.ActiveState;
         FeatureFlags.PrepareEntry(document, context, body, fontFile, ref state.Reference);
         // In text mode the fields go out in group-code order. The Release13 branch and the binary
         // branch below use a different, fixed field order. A reader depends on that exact order,
@@ -243,13 +243,13 @@ internal sealed partial class RecordEncoder
         return result = BlockEncoder.FinishBlock(context, body, output, document, fontFile, result);
     }
 
-    public static int WriteTable(string name, DrawingDocument document, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteTable(string name, ObjectRecord document, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         int result = 0;
         WriteContext body = new WriteContext();
         WriteContext output = context;
         BlockEncoder.OpenSession(context, body, output, document, name);
-        ChunkTable table = document.Entries.Records.Entries.Table;
+        ChunkTable table = document.Entries.Value.Entries.Table;
         // In text mode, Priority is written before the capacity for Release2000 and later.
         if (FeatureFlags.IsStreamMode())
         {

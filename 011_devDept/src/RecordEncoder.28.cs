@@ -4,13 +4,13 @@ internal sealed partial class RecordEncoder
     /// Writes the annotation style settings record; the field order here is the order in the
     /// output, so moving a call changes the file layout.
     /// </summary>
-    public static int WriteConfig(string name, Document document, WriteContext context, FontFile fonts, ObjectType type)
+    public static int WriteConfig(string name, ObjectRecord document, WriteContext context, FontFile fonts, ObjectType type)
     {
         int result = 0;
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        ConfigBlock config = document.Entries.Records.Entries.Config;
+        ConfigBlock config = document.Entries.Value.Entries.Config;
         BlockEncoder.WriteStringTo(context, config.Extents.PrimaryName, target, 1);
         BlockEncoder.WriteStringTo(context, config.Extents.SecondaryName, target, 2);
         BlockEncoder.WriteUInt16Alt(context, config.Extents.Mode, StringResources.GetString(922894110), 0);
@@ -113,13 +113,13 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// Writes a symbol definition and, for release 2007 and later, its item sections.
     /// </summary>
-    public static int WriteSymbol(string name, Document document, WriteContext context, FontFile fonts, ObjectType type)
+    public static int WriteSymbol(string name, ObjectRecord document, WriteContext context, FontFile fonts, ObjectType type)
     {
         int result = 0;
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        SymbolEntry symbol = document.Entries.Records.Entries.Symbol;
+        SymbolEntry symbol = document.Entries.Value.Entries.Symbol;
         // When the record is to be skipped the method returns 0 at once, without finishing the
         // block that was opened above.
         if (FeatureFlags.SkipRecord(context, document))
@@ -191,13 +191,13 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// Writes a text label record: index, text, offset and prefix.
     /// </summary>
-    public static int WriteLabel(string name, Document document, WriteContext context, FontFile fonts, ObjectType type)
+    public static int WriteLabel(string name, ObjectRecord document, WriteContext context, FontFile fonts, ObjectType type)
     {
         int result = 0;
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        Label label = document.Entries.Records.Entries.Label;
+        Label label = document.Entries.Value.Entries.Label;
         BlockEncoder.WriteUInt16Alt(context, label.Index, StringResources.GetString(922894110), 70);
         BlockEncoder.WriteStringTo(context, label.Text, target, 300);
         BlockEncoder.WriteDoubleAlt(context, label.OffsetX, StringResources.GetString(922894092), 140);
@@ -210,13 +210,13 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// Writes a multi-part style record; several fields depend on the target release.
     /// </summary>
-    public static int WriteStyle(string name, Document document, WriteContext context, FontFile fonts, ObjectType type)
+    public static int WriteStyle(string name, ObjectRecord document, WriteContext context, FontFile fonts, ObjectType type)
     {
         int result = 0;
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        StyleRecord style = document.Entries.Records.Entries.Style;
+        StyleRecord style = document.Entries.Value.Entries.Style;
         // The version field under code 179 exists only from release 2010 on.
         if (CodeTables.IsAtOrAbove(FormatVersion.Release2010, context))
         {
@@ -303,13 +303,13 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// Writes a titled entry: its kind under code 280 and then its title.
     /// </summary>
-    public static int WriteHeading(string name, Document document, WriteContext context, FontFile fonts, ObjectType type)
+    public static int WriteHeading(string name, ObjectRecord document, WriteContext context, FontFile fonts, ObjectType type)
     {
         int result = 0;
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        TitleRecord heading = document.Entries.Records.Entries.Heading;
+        TitleRecord heading = document.Entries.Value.Entries.Heading;
         BlockEncoder.WriteCharValue(context, heading.Kind, StringResources.GetString(922894083), 280);
         BlockEncoder.WriteStringTo(context, heading.Title, target, 1);
         BlockEncoder.EnsureDiagnostics(context, buffer, target, document, fonts);
@@ -320,7 +320,7 @@ internal sealed partial class RecordEncoder
     /// Writes a record with no fields; the result of SkipRecord is not used, so the block is always
     /// finished.
     /// </summary>
-    public static int WriteEmpty(string name, Document document, WriteContext context, FontFile fonts, ObjectType type)
+    public static int WriteEmpty(string name, ObjectRecord document, WriteContext context, FontFile fonts, ObjectType type)
     {
         int result = 0;
         WriteContext buffer = new WriteContext();

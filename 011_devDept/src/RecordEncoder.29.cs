@@ -4,13 +4,13 @@ internal sealed partial class RecordEncoder
     /// Writes a text style record, returning the status from FinishBlock, or 64 when Ratio falls
     /// outside -360..360.
     /// </summary>
-    public static int WriteExtendedLayout(string name, DocumentModel document, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteExtendedLayout(string name, ObjectRecord document, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         int result = 0;
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, scratch, target, document, name);
-        FontMetrics metrics = document.Entries.Records.Entries.Metrics;
+        FontMetrics metrics = document.Entries.Value.Entries.Metrics;
         // For Release2007 and later with the feature flag active, these metrics fields are
         // overwritten with fixed values before anything is written, so whatever the document held
         // for them is replaced in the output and in the shared metrics object.
@@ -204,13 +204,13 @@ internal sealed partial class RecordEncoder
     /// Writes a material record: two strings, then colour subrecords and map entries in a fixed
     /// order, then six named scale values from Release2007 on.
     /// </summary>
-    public static int WriteSecondarySection(string name, DocumentModel document, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteSecondarySection(string name, ObjectRecord document, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         int result = 0;
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, scratch, target, document, name);
-        ShaderParams shader = document.Entries.Records.Entries.Shader;
+        ShaderParams shader = document.Entries.Value.Entries.Shader;
         BlockEncoder.WriteStringTo(context, shader.VertexShader, target, 1);
         BlockEncoder.WriteStringTo(context, shader.Name, target, 2);
         WriteSubrecord(context, shader.AmbientLight, 70, 40, 90);
@@ -256,13 +256,13 @@ internal sealed partial class RecordEncoder
     /// Writes a layer record as a flat run of fields; the group codes are fixed and do not depend
     /// on the format release.
     /// </summary>
-    public static int WriteSummaryBlock2(string name, DocumentModel document, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteSummaryBlock2(string name, ObjectRecord document, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         int result = 0;
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, scratch, target, document, name);
-        SceneNode node = document.Entries.Records.Entries.Node;
+        SceneNode node = document.Entries.Value.Entries.Node;
         BlockEncoder.WriteUInt32Alt(context, node.Id, StringResources.GetString(922894101), 90);
         BlockEncoder.WriteCharAlt(context, node.Visible, StringResources.GetString(923160805), 290);
         BlockEncoder.WriteHeader(context, target, node.Style, 63);
@@ -282,18 +282,18 @@ internal sealed partial class RecordEncoder
     /// Writes a line segment record. Which coordinate layout is used depends on the release: before
     /// Release13, Release13 through Release14, or Release2000 and later.
     /// </summary>
-    public static int WriteTerminalBlock(string name, DocumentModel document, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteTerminalBlock(string name, ObjectRecord document, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         int result = 0;
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, scratch, target, document, name);
-        Segment3 segment = document.Entries.Objects.Entries.Segment;
+        Segment3 segment = document.Entries.Key.Entries.Segment;
         if (CodeTables.IsBelowLimit(FormatVersion.Release13, context))
         {
             // Flag bit 4 on the object set chooses the counted triple form over the header pair
             // for the start and end points.
-            if (FeatureFlags.GetFlagBits(document.Entries.Objects, 4) != 0)
+            if (FeatureFlags.GetFlagBits(document.Entries.Key, 4) != 0)
             {
                 BlockEncoder.DumpTripleWithCount(context, segment.Start, 10);
             }
@@ -301,7 +301,7 @@ internal sealed partial class RecordEncoder
             {
                 BlockEncoder.WriteHeaderPair(context, segment.Start, 10);
             }
-            if (FeatureFlags.GetFlagBits(document.Entries.Objects, 4) != 0)
+            if (FeatureFlags.GetFlagBits(document.Entries.Key, 4) != 0)
             {
                 BlockEncoder.DumpTripleWithCount(context, segment.End, 11);
             }
@@ -311,11 +311,11 @@ internal sealed partial class RecordEncoder
             }
             // Offset (210) and Length (39) are written in this pre-Release13 branch only when flag
             // bits 1 and 2 are set.
-            if (FeatureFlags.TestFlag(document.Entries.Objects, 1) != 0)
+            if (FeatureFlags.TestFlag(document.Entries.Key, 1) != 0)
             {
                 BlockEncoder.DumpTripleWithCount(context, segment.Offset, 210);
             }
-            if (FeatureFlags.TestFlag(document.Entries.Objects, 2) != 0)
+            if (FeatureFlags.TestFlag(document.Entries.Key, 2) != 0)
             {
                 BlockEncoder.WriteDouble(context, segment.Length, StringResources.GetString(922927708), 39);
             }
@@ -383,13 +383,13 @@ internal sealed partial class RecordEncoder
     /// Writes a light record: three colour components, intensity, a direction triple under code
     /// 210, and reach.
     /// </summary>
-    public static int WriteTrailerBlock2(string name, DocumentModel document, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteTrailerBlock2(string name, ObjectRecord document, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         int result = 0;
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, scratch, target, document, name);
-        Light light = document.Entries.Objects.Entries.Light;
+        Light light = document.Entries.Key.Entries.Light;
         BlockEncoder.WriteDoubleAlt(context, light.Red, StringResources.GetString(922894092), 10);
         BlockEncoder.WriteDoubleAlt(context, light.Green, StringResources.GetString(922894092), 20);
         BlockEncoder.WriteDoubleAlt(context, light.Blue, StringResources.GetString(922894092), 30);

@@ -1,6 +1,6 @@
 internal sealed partial class RecordEncoder
 {
-	public static int WriteSectionProperties(string name, DocumentData document, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteSectionProperties(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		// The record gets its own context built from the caller's. Target starts as the caller's
 		// context, and BeginRecord may replace it through the ref argument. Handle and text-field
@@ -8,7 +8,7 @@ internal sealed partial class RecordEncoder
 		WriteContext record = new WriteContext(context);
 		WriteContext target = context;
 		ServiceResolver.BeginRecord(context, document, name, objectType, record, ref target);
-		ConfigBlock4 section = document.Entries.Records.Entries.SectionSettings;
+		ConfigBlock4 section = document.Entries.Value.Entries.SectionSettings;
 		// The grade is copied into the common block before WriteCommonData runs, so the common
 		// data written at the next step already carries it. Moving this below that call would
 		// change what is written.
@@ -300,30 +300,30 @@ internal sealed partial class RecordEncoder
 		return ServiceResolver.FinishRecord(context, record, context, document, 0);
 	}
 
-	public static int WriteListProperties(string name, DocumentData document, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteListProperties(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		WriteContext record = new WriteContext(context);
 		WriteContext target = context;
 		ServiceResolver.BeginRecord(context, document, name, objectType, record, ref target);
-		ListBlock list = document.Entries.Records.Entries.ListSettings;
+		ListBlock list = document.Entries.Value.Entries.ListSettings;
 		// The count is written before the header and the handles. The same count bounds how many
 		// handles WriteReferenceList emits at 271, so the two must agree. With a count of zero, no
 		// handles are written.
 		ServiceResolver.ReadUShortField(context, ref list.Table.Count, 70);
-		// The list header comes from document.Entries.Records.ListHeader, not from the list block
+		// The list header comes from document.Entries.Value.ListHeader, not from the list block
 		// itself, and it is written between the count and the handles.
-		FeatureFlags.WriteListHeader(document, record, context, font, ref document.Entries.Records.ListHeader);
+		FeatureFlags.WriteListHeader(document, record, context, font, ref document.Entries.Value.ListHeader);
 		ServiceResolver.WriteReferenceList(record, ref list.Table.Handles, list.Table.Count, 4, font, document);
 		// List records close through FinishListRecord rather than FinishRecord.
 		return ServiceResolver.FinishListRecord(context, record, context, document, 0);
 	}
 
-	public static int WriteStyleProperties(string name, DocumentData document, WriteContext context, FontFile font, ObjectType objectType)
+	public static int WriteStyleProperties(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
 	{
 		WriteContext record = new WriteContext(context);
 		WriteContext target = context;
 		ServiceResolver.BeginRecord(context, document, name, objectType, record, ref target);
-		Label label = document.Entries.Records.Entries.LabelStyle;
+		Label label = document.Entries.Value.Entries.LabelStyle;
 		// PrepareLabel runs before the first field, so anything it changes on the context or the
 		// document applies to every write below.
 		FeatureFlags.PrepareLabel(context, document);

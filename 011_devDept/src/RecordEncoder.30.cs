@@ -14,18 +14,18 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		// The preamble must run before any field so the entity header comes first in the stream.
 		BlockEncoder.ProcessWithPreamble(bufferIn, dataPackage, bufferOut, propertyData, signature);
-		Trajectory local = propertyData.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zCFT3PPR7XFVHNWQ_ejd;
+		Trajectory local = propertyData.Entries.Key.dje_z2M8CRSQW_ejd.dje_zCFT3PPR7XFVHNWQ_ejd;
 		if (CodeTables.IsBelowLimit(FormatVersion.Release13, bufferIn))
 		{
 			BlockEncoder.WriteHeaderPair(bufferIn, local.Origin, 10);
 			BlockEncoder.WriteDouble(bufferIn, local.Duration, StringResources.GetString(922927708), 40);
 			// Bit 1 of the entity flags selects the optional target triple (code 210); bit 2
 			// selects the separate elevation double (code 38).
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 1) != 0)
+			if (bep.uht(propertyData.Entries.Key, 1) != 0)
 			{
 				BlockEncoder.DumpTripleWithCount(bufferIn, local.Target, 210);
 			}
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 2) != 0)
+			if (bep.uht(propertyData.Entries.Key, 2) != 0)
 			{
 				BlockEncoder.WriteDouble(bufferIn, local.Origin.dje_zB2MTLCU2_ejd, StringResources.GetString(922927708), 38);
 			}
@@ -57,7 +57,7 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		BlockEncoder.ProcessWithPreamble(bufferIn, dataPackage, bufferOut, propertyData, signature);
 		GlyphInfo local;
-		local = propertyData.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zJVN6AZW8_ejd;
+		local = propertyData.Entries.Key.dje_z2M8CRSQW_ejd.dje_zJVN6AZW8_ejd;
 		if ( bep.ugf() )
 		{
 			BlockEncoder.WriteRecordForward(bufferIn, local.Hash, StringResources.GetString(922938051), 5, 7);
@@ -69,45 +69,45 @@ internal sealed partial class RecordEncoder
 			BlockEncoder.WritePair(bufferIn, local.Outline, 10);
 			BlockEncoder.WriteDouble(bufferIn, local.Midline, StringResources.GetString(922927708), 40);
 			BlockEncoder.WriteStringValue(bufferIn, local.Name, 1);
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 1) != 0)
+			if (bep.uht(propertyData.Entries.Key, 1) != 0)
 			{
 				BlockEncoder.WriteDouble(bufferIn, local.Baseline, StringResources.GetString(922927708), 50);
 			}
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 2) != 0)
+			if (bep.uht(propertyData.Entries.Key, 2) != 0)
 			{
 				BlockEncoder.WriteDouble(bufferIn, local.Xheight, StringResources.GetString(922927708), 41);
 			}
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 4) != 0)
+			if (bep.uht(propertyData.Entries.Key, 4) != 0)
 			{
 				BlockEncoder.WriteDouble(bufferIn, local.Descender, StringResources.GetString(922927708), 51);
 			}
 			// Bit 8 reads a value back from the buffer instead of writing, storing it on the
 			// entity before it is used as a char.
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 8) != 0)
+			if (bep.uht(propertyData.Entries.Key, 8) != 0)
 			{
 				if (bep.ufx)
 				{
-					propertyData.Entries.dje_z9253YRCD_ejd.dje_zJV6RWPXTWM99XSSCZY3SE_ejd = PrimitiveReader.rll(bufferIn);
+					propertyData.Entries.Key.dje_zJV6RWPXTWM99XSSCZY3SE_ejd = PrimitiveReader.rll(bufferIn);
 				}
 				if (bep.ufy)
 				{
-					PrimitiveReader.rmv(bufferIn, (char)propertyData.Entries.dje_z9253YRCD_ejd.dje_zJV6RWPXTWM99XSSCZY3SE_ejd);
+					PrimitiveReader.rmv(bufferIn, (char)propertyData.Entries.Key.dje_zJV6RWPXTWM99XSSCZY3SE_ejd);
 				}
 				bep.uge();
 			}
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 16) != 0)
+			if (bep.uht(propertyData.Entries.Key, 16) != 0)
 			{
 				BlockEncoder.WriteObjectCore(bufferIn, local.Index, StringResources.GetString(922894083), 71);
 			}
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 32) != 0)
+			if (bep.uht(propertyData.Entries.Key, 32) != 0)
 			{
 				BlockEncoder.WriteObjectCore(bufferIn, local.Weight, StringResources.GetString(922894083), 72);
 			}
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 64) != 0)
+			if (bep.uht(propertyData.Entries.Key, 64) != 0)
 			{
 				BlockEncoder.WritePair(bufferIn, local.Pen, 11);
 			}
-			if (bep.uht(propertyData.Entries.dje_z9253YRCD_ejd, 256) != 0)
+			if (bep.uht(propertyData.Entries.Key, 256) != 0)
 			{
 				BlockEncoder.WriteObjectCore(bufferIn, local.Flags, StringResources.GetString(922894083), 73);
 			}
@@ -225,7 +225,7 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		BlockEncoder.ProcessWithPreamble(bufferIn, dataPackage, bufferOut, propertyData, signature);
 		ShipmentRecord local;
-		local = propertyData.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zGCC2FWA4UKQTF6B9HBX8D_ejd;
+		local = propertyData.Entries.Key.dje_z2M8CRSQW_ejd.dje_zGCC2FWA4UKQTF6B9HBX8D_ejd;
 		if (ServiceResolver.qrl(FormatVersion.Release13, bufferIn))
 		{
 			BlockEncoder.DumpTripleWithCount(bufferIn, local.Created, 10);
@@ -471,7 +471,7 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		BlockEncoder.OpenSession(bufferIn, dataPackage, bufferOut, propertyData, signature);
 		dje_zW7WM6VY79ZAZADA55KBGQZ49RUKR48N6L9RRV8GEMX37A5Z_ejd local;
-		local = propertyData.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
+		local = propertyData.Entries.Value.dje_z2M8CRSQW_ejd.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
 		BlockEncoder.WriteUInt16Alt(bufferIn, local.otj.juu, StringResources.GetString(922894110), 70);
 		BlockEncoder.ReportDiagnostics(bufferIn, dataPackage, bufferOut, propertyData, internalData);
 		BlockEncoder.WriteRecordArrayForward(bufferIn, local.otj.juv, local.otj.juu, 4, 0);

@@ -11,7 +11,7 @@ internal sealed partial class RecordEncoder
     /// Writes the layout block for the current table entry. The marker decides whether the linked
     /// records and children are written.
     /// </summary>
-    public static int ApplyRateValues(string label, RecordTable table, WriteContext context, FontFile font, ObjectType objectType)
+    public static int ApplyRateValues(string label, ObjectRecord table, WriteContext context, FontFile font, ObjectType objectType)
     {
         var result = 0;
         var extraContext = new WriteContext();
@@ -19,7 +19,7 @@ internal sealed partial class RecordEncoder
         // same place.
         var baseContext = context;
         BlockEncoder.ProcessWithPreamble(context, extraContext, baseContext, table, label);
-        LayoutBlock entry = table.Entries.Current.Entries.Layout;
+        LayoutBlock entry = table.Entries.Key.Entries.Layout;
         if (FlagSwitches.OptionOne && entry.Marker != 0)
         {
             BlockEncoder.WriteCharAlt(context, entry.Marker, StringResources.GetString(923160805), 66);
@@ -183,13 +183,13 @@ internal sealed partial class RecordEncoder
         return result = BlockEncoder.MergeCursorAndReturn(context, extraContext, baseContext, table, font, result);
     }
 
-    public static int ApplyModeSettings(string label, RecordTable table, WriteContext context, FontFile font, ObjectType objectType)
+    public static int ApplyModeSettings(string label, ObjectRecord table, WriteContext context, FontFile font, ObjectType objectType)
     {
         var result = 0;
         var extraContext = new WriteContext();
         var baseContext = context;
         BlockEncoder.ProcessWithPreamble(context, extraContext, baseContext, table, label);
-        OffsetData entry = table.Entries.Current.Entries.OffsetInfo;
+        OffsetData entry = table.Entries.Key.Entries.OffsetInfo;
         // Release13 writes the origin as a pair. Its Z value is written separately under code 38,
         // and only when flag 2 of the current entry is set.
         if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
@@ -200,12 +200,12 @@ internal sealed partial class RecordEncoder
             BlockEncoder.WriteDouble(context, entry.ScaleY, StringResources.GetString(922927708), 51);
             // The offset under code 210 is written only when flag 1 is set. A zero flag leaves it
             // out of the Release13 output.
-            if (FeatureFlags.GetFlag(table.Entries.Current, 1) != 0)
+            if (FeatureFlags.GetFlag(table.Entries.Key, 1) != 0)
             {
                 BlockEncoder.DumpTripleWithCount(context, entry.Offset, 210);
             }
 
-            if (FeatureFlags.GetFlag(table.Entries.Current, 2) != 0)
+            if (FeatureFlags.GetFlag(table.Entries.Key, 2) != 0)
             {
                 BlockEncoder.WriteDouble(context, entry.Origin.Z, StringResources.GetString(922927708), 38);
             }
@@ -226,13 +226,13 @@ internal sealed partial class RecordEncoder
         return result = BlockEncoder.MergeCursorAndReturn(context, extraContext, baseContext, table, font, result);
     }
 
-    public static int ApplyFlagSettings(string label, RecordTable table, WriteContext context, FontFile font, ObjectType objectType)
+    public static int ApplyFlagSettings(string label, ObjectRecord table, WriteContext context, FontFile font, ObjectType objectType)
     {
         var result = 0;
         var extraContext = new WriteContext();
         var baseContext = context;
         BlockEncoder.ProcessWithPreamble(context, extraContext, baseContext, table, label);
-        MeasurementSet2 entry = table.Entries.Current.Entries.Measurements;
+        MeasurementSet2 entry = table.Entries.Key.Entries.Measurements;
         if (FeatureFlags.IsActive())
         {
             BlockEncoder.WriteRecordForward(context, entry.Left, StringResources.GetString(922938051), 5, 7);
@@ -366,7 +366,7 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// This record has no body fields, only the shared opening and closing steps.
     /// </summary>
-    public static int ApplyBasicSettings(string label, RecordTable table, WriteContext context, FontFile font, ObjectType objectType)
+    public static int ApplyBasicSettings(string label, ObjectRecord table, WriteContext context, FontFile font, ObjectType objectType)
     {
         var result = 0;
         var extraContext = new WriteContext();
@@ -376,7 +376,7 @@ internal sealed partial class RecordEncoder
         return result = BlockEncoder.MergeCursorAndReturn(context, extraContext, baseContext, table, font, result);
     }
 
-    public static int ApplyExtendedSettings(string label, RecordTable table, WriteContext context, FontFile font, ObjectType objectType)
+    public static int ApplyExtendedSettings(string label, ObjectRecord table, WriteContext context, FontFile font, ObjectType objectType)
     {
         var result = 0;
         var extraContext = new WriteContext();
@@ -384,7 +384,7 @@ internal sealed partial class RecordEncoder
         // This method opens with OpenSession and closes with FinishBlock, unlike the other methods
         // here, which use ProcessWithPreamble and MergeCursorAndReturn.
         BlockEncoder.OpenSession(context, extraContext, baseContext, table, label);
-        ExtendedSettingsRecord entry = table.Entries.Records.Entries.
+        ExtendedSettingsRecord entry = table.Entries.Value.Entries.
             ExtendedSettings;
         BlockEncoder.WriteUInt16Alt(context, entry.Flags, StringResources.GetString(922894110), 70);
         BlockEncoder.WriteStringTo(context, entry.Name, baseContext, 3);

@@ -83,14 +83,14 @@ internal sealed partial class RecordEncoder
 	/// PatchHeader write it. Any change to the order or to a version test has to be made in all
 	/// three, or the fields after it are read from the wrong offset.
 	/// </summary>
-	public static int EmitHeader(string name, DocumentInfo info, WriteContext context, FontFile file, ObjectType objectType)
+	public static int EmitHeader(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
 		// context2 is a separate copy that is passed as the handle stream to ReadHandle, while the
 		// primary context keeps reading data fields.
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = context;
 		ServiceResolver.BeginRecord(context, info, name, objectType, context2, ref context3);
-		SoundProfile Header = info.Entries.Records.Entries.Sound;
+		SoundProfile Header = info.Entries.Value.Entries.Sound;
 		ServiceResolver.ReadText(context, ref Header.Title, info, context3, 0);
 		ServiceResolver.ReadText(context, ref Header.Artist, info, context3, 0);
 		Header.Track = PrimitiveReader.ReadUInt16(context);
@@ -179,12 +179,12 @@ internal sealed partial class RecordEncoder
 	/// Writes a readable dump in the same order as EmitHeader. All outputs use the same context, so
 	/// the dump has no separate handle stream.
 	/// </summary>
-	public static int EmitHeaderDiagnostics(string name, DocumentInfo info, WriteContext context, FontFile file, ObjectType objectType)
+	public static int EmitHeaderDiagnostics(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
 		WriteContext context2 = context;
 		WriteContext context3 = context;
 		Emitter.BeginRecord(context, info, name, objectType, context2, context3);
-		SoundProfile h = info.Entries.Records.Entries.Sound;
+		SoundProfile h = info.Entries.Value.Entries.Sound;
 		Emitter.WriteLabel(StringResources.GetString(922937481), context);
 		Emitter.WriteText(StringResources.GetString(922964926), h.Title, context, 1);
 		Emitter.WriteText(StringResources.GetString(922964903), h.Artist, context, 2);
@@ -243,12 +243,12 @@ internal sealed partial class RecordEncoder
 	/// Writes the sound record back using the same field order as EmitHeader. It always returns 0,
 	/// so range problems reported by CheckCount are not passed back to the caller.
 	/// </summary>
-	public static int PatchHeader(string name, DocumentInfo info, WriteContext context, FontFile file, ObjectType objectType)
+	public static int PatchHeader(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = context;
 		BlockEncoder.OpenSession(context, context2, context3, info, name);
-		SoundProfile Header = info.Entries.Records.Entries.Sound;
+		SoundProfile Header = info.Entries.Value.Entries.Sound;
 		BlockEncoder.WriteStringTo(context, Header.Title, context3, 1);
 		BlockEncoder.WriteStringTo(context, Header.Artist, context3, 2);
 		// In extended mode Album and Genre are also written earlier under codes 4 and 6, in
@@ -311,7 +311,7 @@ internal sealed partial class RecordEncoder
 	/// <summary>
 	/// Starts a record and writes no fields, so the record keeps only its header.
 	/// </summary>
-	public static int SkipHeader(string name, DocumentInfo info, WriteContext context, FontFile file, ObjectType objectType)
+	public static int SkipHeader(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
 		WriteContext context2 = context;
 		WriteContext context3 = context;
@@ -322,12 +322,12 @@ internal sealed partial class RecordEncoder
 	/// <summary>
 	/// Reads a mesh batch. Revision is the element count for both Vertices and Items.
 	/// </summary>
-	public static int EmitArrayTable(string name, DocumentInfo info, WriteContext context, FontFile file, ObjectType objectType)
+	public static int EmitArrayTable(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = null;
 		ServiceResolver.BeginRecord(context, info, name, objectType, context2, ref context3);
-		MeshBatch FacHeader = info.Entries.Records.Entries.Mesh;
+		MeshBatch FacHeader = info.Entries.Value.Entries.Mesh;
 		ServiceResolver.ReadUIntValue(context, ref FacHeader.Revision, 0);
 		// If the count exceeds 50000 the method returns 0x40 before any array is sized from it. A
 		// corrupt count therefore cannot cause a very large allocation, and the record is left
@@ -362,12 +362,12 @@ internal sealed partial class RecordEncoder
 	/// This is the dump counterpart of EmitArrayTable and applies the same 50000 count limit before
 	/// writing the arrays.
 	/// </summary>
-	public static int EmitArrayTableChecked(string name, DocumentInfo info, WriteContext context, FontFile file, ObjectType objectType)
+	public static int EmitArrayTableChecked(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = context;
 		Emitter.BeginRecord(context, info, name, objectType, context2, context3);
-		MeshBatch FacHeader = info.Entries.Records.Entries.Mesh;
+		MeshBatch FacHeader = info.Entries.Value.Entries.Mesh;
 		Emitter.WriteLabel(StringResources.GetString(922964469), context);
 		Emitter.WriteUInt32(StringResources.GetString(922964445), FacHeader.Revision, context, 0);
 		if (FeatureFlags.ExceedsLimit(FacHeader.Revision, 50000) != 0)
@@ -395,12 +395,12 @@ internal sealed partial class RecordEncoder
 	/// Reads a link segment. In release 13 files it holds three short values. Other releases hold a
 	/// character code followed by start and end handles.
 	/// </summary>
-	public static int EmitTail(string name, DocumentInfo info, WriteContext context, FontFile file, ObjectType objectType)
+	public static int EmitTail(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = context;
 		ServiceResolver.BeginRecord(context, info, name, objectType, context2, ref context3);
-		LinkSegment Header = info.Entries.Records.Entries.Link;
+		LinkSegment Header = info.Entries.Value.Entries.Link;
 		FeatureFlags.ReadCommon(info, context, context2, context3, file, ref Header.Common);
 		if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
 		{
@@ -420,12 +420,12 @@ internal sealed partial class RecordEncoder
 		return ServiceResolver.EndRecord(context, context2, context, info, 0);
 	}
 
-	public static int EmitTailChecked(string name, DocumentInfo info, WriteContext context, FontFile file, ObjectType objectType)
+	public static int EmitTailChecked(string name, ObjectRecord info, WriteContext context, FontFile file, ObjectType objectType)
 	{
 		WriteContext context2 = new WriteContext();
 		WriteContext context3 = context;
 		Emitter.BeginRecord(context, info, name, objectType, context2, context3);
-		LinkSegment Header = info.Entries.Records.Entries.Link;
+		LinkSegment Header = info.Entries.Value.Entries.Link;
 		FeatureFlags.WriteCommon(info, context, context2, file, ref Header.Common);
 		if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
 		{

@@ -9,7 +9,7 @@ internal sealed partial class RecordEncoder {
 	/// Writes the span record: the shared preamble, then the start and end triples, then the
 	/// diagnostic trailer step. Always returns 0.
 	/// </summary>
-	public static int EmitHeader2(string filename, RsxObj context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
+	public static int EmitHeader2(string filename, ObjectRecord context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
 		SpanRecord span;
 		WriteContext scratch, target;
 
@@ -18,7 +18,7 @@ internal sealed partial class RecordEncoder {
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
 		// The span is read from the current entry, after the preamble has run.
-		span = context.Entries.Current.Entries.Span;
+		span = context.Entries.Key.Entries.Span;
 
 		BlockEncoder.WriteTriple(binWriter, span.Start, 10);
 		BlockEncoder.WriteTriple(binWriter, span.End, 10);
@@ -31,7 +31,7 @@ internal sealed partial class RecordEncoder {
 	/// Writes a stroke style record. Which fields appear depends on the target release of
 	/// binWriter, so a change in the order of writes changes the layout for that release.
 	/// </summary>
-	public static int EmitCommonFields(string filename, RsxObj context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
+	public static int EmitCommonFields(string filename, ObjectRecord context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
 		StrokeStyle stroke;
 		uint index;
 		WriteContext scratch, target;
@@ -41,7 +41,7 @@ internal sealed partial class RecordEncoder {
 		target = binWriter;
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
-		stroke = context.Entries.Current.Entries.Stroke;
+		stroke = context.Entries.Key.Entries.Stroke;
 
 		FeatureFlags.Check();
 		BlockEncoder.WriteCharAlt(binWriter, stroke.Glyph, StringResources.GetString(923160805), 0);
@@ -117,7 +117,7 @@ internal sealed partial class RecordEncoder {
 	/// Writes a font data record. MinorVersion picks between two layouts: an odd value writes the
 	/// glyph layout, an even value writes the origin, limit and point layout.
 	/// </summary>
-	public static int EmitDataSection(string filename, RsxObj context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
+	public static int EmitDataSection(string filename, ObjectRecord context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
 		FontFile2 font;
 		int glyphIndex;
 		uint pointIndex;
@@ -129,7 +129,7 @@ internal sealed partial class RecordEncoder {
 		target = binWriter;
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
-		font = context.Entries.Current.Entries.Font;
+		font = context.Entries.Key.Entries.Font;
 
 		BlockEncoder.WriteUInt32Alt(binWriter, font.MinorVersion, StringResources.GetString(922894101), 0);
 		// With Recompute set and a target at or below Release2013, FileSize is derived from
@@ -223,7 +223,7 @@ internal sealed partial class RecordEncoder {
 	/// Writes a link record. It opens with OpenSession rather than the shared preamble and never
 	/// runs the diagnostic trailer. The link is read from Records, not Current.
 	/// </summary>
-	public static int EmitEntrySection(string filename, RsxObj context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
+	public static int EmitEntrySection(string filename, ObjectRecord context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
 		LinkSegment link;
 		WriteContext scratch, target;
 
@@ -231,7 +231,7 @@ internal sealed partial class RecordEncoder {
 		target = binWriter;
 		BlockEncoder.OpenSession(binWriter, scratch, target, context, filename);
 
-		link = context.Entries.Records.Entries.Link;
+		link = context.Entries.Value.Entries.Link;
 
 		FeatureFlags.Prepare(context, binWriter, scratch, fontFile, ref link.State);
 		// Releases before Release13 store three 16-bit values. Later releases store a mode byte
@@ -252,7 +252,7 @@ internal sealed partial class RecordEncoder {
 	/// Writes an order record. It returns 64 early if version validation fails, and then skips the
 	/// trailer step. Every other path returns 0.
 	/// </summary>
-	public static int EmitControlFields(string filename, RsxObj context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
+	public static int EmitControlFields(string filename, ObjectRecord context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
 		int status = 0;
 		WriteContext scratch, target;
 
@@ -261,7 +261,7 @@ internal sealed partial class RecordEncoder {
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
 		OrderRecord order;
-		order = context.Entries.Current.Entries.Order;
+		order = context.Entries.Key.Entries.Order;
 
 		BlockEncoder.WriteTriple(binWriter, order.Placed, 10);
 		BlockEncoder.WriteTriple(binWriter, order.Shipped, 210);
@@ -361,7 +361,7 @@ internal sealed partial class RecordEncoder {
 	/// Writes a character pair record. Count is written only for Release2004 and later, and it
 	/// sizes the Items forward array that follows the trailer step.
 	/// </summary>
-	public static int EmitFooter(string filename, RsxObj context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
+	public static int EmitFooter(string filename, ObjectRecord context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
 		int status = 0;
 
 		WriteContext scratch, target;
@@ -371,7 +371,7 @@ internal sealed partial class RecordEncoder {
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
 		CharPair pair;
-		pair = context.Entries.Current.Entries.Pair;
+		pair = context.Entries.Key.Entries.Pair;
 
 		if (!FeatureFlags.Check()) {
 			pair.Marker = '\u0001';
@@ -399,7 +399,7 @@ internal sealed partial class RecordEncoder {
 	/// Writes a keyframe record. Most fields appear only for Release13 and later. When the Compact
 	/// flag is set, the time, value, tag and weight group is left out.
 	/// </summary>
-	public static int EmitTrailer2(string filename, RsxObj context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
+	public static int EmitTrailer2(string filename, ObjectRecord context, WriteContext binWriter, FontFile fontFile, ObjectType objectType) {
 		int status = 0;
 
 		WriteContext scratch, target;
@@ -409,7 +409,7 @@ internal sealed partial class RecordEncoder {
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
 		Keyframe keyframe;
-		keyframe = context.Entries.Current.Entries.Keyframe;
+		keyframe = context.Entries.Key.Entries.Keyframe;
 
 		if (CodeTables.IsAtOrAbove(FormatVersion.Release13, binWriter)) {
 			if (FeatureFlags.Check()) {

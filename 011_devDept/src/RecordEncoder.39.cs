@@ -3,27 +3,27 @@ using System;
 internal sealed partial class RecordEncoder {
 
     #region Public Methods
-    public static int WriteModeOneParams( string name,DrawingObject obj,
+    public static int WriteModeOneParams( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         int error = 0;
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        Transform item = obj.Entries.Entity.Entries.Transform;
+        Transform item = obj.Entries.Key.Entries.Transform;
         // Releases below 13 write each optional field only when its bit is set in the entity's
         // options: 1 for Rotation (40), 2 for Skew (41), 4 for Angle (50), 8 for Code (70).
         if ( CodeTables.IsBelowLimit ( FormatVersion.Release13, context ) ) {
             BlockEncoder.WriteHeaderPair( context, item.Pivot, 10 );
-            if ( FeatureFlags.HasOption( obj.Entries.Entity, 1 ) != 0 ) {
+            if ( FeatureFlags.HasOption( obj.Entries.Key, 1 ) != 0 ) {
                BlockEncoder.WriteDouble( context, item.Rotation, StringResources.GetString( 922927708 ), 40 );
             }
-            if ( FeatureFlags.HasOption( obj.Entries.Entity, 2 ) != 0 ) {
+            if ( FeatureFlags.HasOption( obj.Entries.Key, 2 ) != 0 ) {
                BlockEncoder.WriteDouble( context, item.Skew, StringResources.GetString( 922927708 ), 41 );
             }
-            if ( FeatureFlags.HasOption( obj.Entries.Entity, 4 ) != 0 ) {
+            if ( FeatureFlags.HasOption( obj.Entries.Key, 4 ) != 0 ) {
                BlockEncoder.WriteDouble( context, item.Angle, StringResources.GetString( 922927708 ), 50 );
             }
-            if ( FeatureFlags.HasOption( obj.Entries.Entity, 8 ) != 0 ) {
+            if ( FeatureFlags.HasOption( obj.Entries.Key, 8 ) != 0 ) {
                BlockEncoder.WriteChar( context, item.Code, StringResources.GetString( 922894083 ), 70 );
             }
         }
@@ -65,24 +65,24 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int ResetLevelState( string name,DrawingObject obj,
+    public static int ResetLevelState( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        Cursor2 cursor = obj.Entries.Entity.Entries.Cursor;
+        Cursor2 cursor = obj.Entries.Key.Entries.Cursor;
         BlockEncoder.WriteChar( context, cursor.Code, StringResources.GetString( 922894083 ), 0 );
         BlockEncoder.WriteTriple( context, cursor.Position, 10 );
         BlockEncoder.ReportIfDiagnostic( context, start, active, obj, file, 0 );
         return 0;
     }
 
-    public static int WriteEntryTables( string name,DrawingObject obj,
+    public static int WriteEntryTables( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.OpenSession( context, start, active, obj, name );
-        MeshBatch batch = obj.Entries.Records.Entries.MeshBatch;
+        MeshBatch batch = obj.Entries.Value.Entries.MeshBatch;
         BlockEncoder.WriteUInt32Alt( context, batch.Revision, StringResources.GetString( 922894101 ), 0 );
         // Revision is the element count for both arrays below, so it is capped at 50000 right
         // after it is written; above that the method returns 64 and writes no vertices or handles.
@@ -109,13 +109,13 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int WriteSurfaceSetup( string name,DrawingObject obj,
+    public static int WriteSurfaceSetup( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         int error = 0;
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        QuadPoints quad = obj.Entries.Entity.Entries.QuadPoints;
+        QuadPoints quad = obj.Entries.Key.Entries.QuadPoints;
         WriteEntityHeader ( context, active, obj, quad.Origin );
         // Compact output leaves out the normal pair.
         if ( !FeatureFlags.IsCompact ) {
@@ -133,12 +133,12 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int WriteSurfaceSetupAlt( string name,DrawingObject obj,
+    public static int WriteSurfaceSetupAlt( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        SectionRecord2 section = obj.Entries.Entity.Entries.SectionRecord;
+        SectionRecord2 section = obj.Entries.Key.Entries.SectionRecord;
         WriteEntityHeader ( context, active, obj, section.Origin );
         BlockEncoder.WriteTriple( context, section.Origin.Normal, 0 );
         BlockEncoder.WriteTriple( context, section.Start, 13 );
@@ -150,12 +150,12 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int WriteHeaderFlags( string name,DrawingObject obj,
+    public static int WriteHeaderFlags( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        WeightedRecord record = obj.Entries.Entity.Entries.WeightedRecord;
+        WeightedRecord record = obj.Entries.Key.Entries.WeightedRecord;
         WriteEntityHeader ( context, active, obj, record.Origin );
         BlockEncoder.WriteTriple( context, record.Axis, 15 );
         BlockEncoder.WriteTriple( context, record.Origin.Normal, 0 );
@@ -166,13 +166,13 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int WriteMixedConfig( string name,DrawingObject obj,
+    public static int WriteMixedConfig( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         int error = 0;
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        Segment5 segment = obj.Entries.Entity.Entries.Segment;
+        Segment5 segment = obj.Entries.Key.Entries.Segment;
         WriteEntityHeader ( context, active, obj, segment.Extent );
         // Release 9 and earlier store the segment endpoints as two-value pairs; later releases use
         // full triples.
@@ -201,7 +201,7 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int WriteFlaggedLayout( string name,DrawingObject obj,
+    public static int WriteFlaggedLayout( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         FontCollectionEntry entry;
         char  code;
@@ -211,7 +211,7 @@ internal sealed partial class RecordEncoder {
         start = new WriteContext();
         active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        entry = obj.Entries.Entity.Entries.FontCollectionEntry;
+        entry = obj.Entries.Key.Entries.FontCollectionEntry;
         WriteEntityHeader ( context, active, obj, entry.PrimaryFont );
         BlockEncoder.WriteTriple( context, entry.PrimaryFont.Normal, 0 );
         BlockEncoder.WriteTriple( context, entry.FirstRange, 13 );
@@ -231,12 +231,12 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int WriteLevelBlock( string name,DrawingObject obj,
+    public static int WriteLevelBlock( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        TimedRecord record = obj.Entries.Entity.Entries.TimedRecord;
+        TimedRecord record = obj.Entries.Key.Entries.TimedRecord;
         WriteEntityHeader ( context, active, obj, record.Transform );
         BlockEncoder.WriteTriple( context, record.Transform.Normal, 0 );
         BlockEncoder.WriteTriple( context, record.Axis, 15 );
@@ -247,13 +247,13 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int WriteChannelGroup2( string name,DrawingObject obj,
+    public static int WriteChannelGroup2( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         int error = 0;
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        GlyphRecord glyph = obj.Entries.Entity.Entries.GlyphRecord;
+        GlyphRecord glyph = obj.Entries.Key.Entries.GlyphRecord;
         // Releases 13 and 14 store all four points as full triples with Flags (70) following them.
         if ( CodeTables.IsWithinRange ( FormatVersion.Release13, FormatVersion.Release14, context ) ) {
             BlockEncoder.WriteTriple( context, glyph.Anchor, 10 );
@@ -305,7 +305,7 @@ internal sealed partial class RecordEncoder {
         return 0;
     }
 
-    public static int WriteRecordTable( string name,DrawingObject obj,
+    public static int WriteRecordTable( string name,ObjectRecord obj,
       WriteContext context,FontFile file,ObjectType objectType ) {
         Sprite sprite;
         int frameIndex;
@@ -316,7 +316,7 @@ internal sealed partial class RecordEncoder {
         start = new WriteContext();
         active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        sprite = obj.Entries.Entity.Entries.Sprite;
+        sprite = obj.Entries.Key.Entries.Sprite;
         // In exchange output the Clip handle (340) comes first; it is written again at the end of
         // the record with no group code.
         if ( FeatureFlags.IsExchangeFormat() ) {

@@ -1,9 +1,9 @@
 internal sealed partial class RecordEncoder {
-	public static int WritePictureParams(string file, DocumentModel model, WriteContext context, FontFile assembly, ObjectType type) {
+	public static int WritePictureParams(string file, ObjectRecord model, WriteContext context, FontFile assembly, ObjectType type) {
 		WriteContext buf = new WriteContext(context);
 		WriteContext fileBuf = context;
 		ServiceResolver.BeginSection(context, model, file, type, buf, ref fileBuf);
-		HeaderRecord memento = model.Entries.Records.Entries.Header;
+		HeaderRecord memento = model.Entries.Value.Entries.Header;
 		// From Release2010 on, a version field is written ahead of the header fields; 10 and newer
 		// change the layout below.
 		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context)) {
@@ -156,7 +156,7 @@ internal sealed partial class RecordEncoder {
 		}
 	}
 
-	public static void WriteQuantMatrix(WriteContext buf, ref EnvelopeRecord ceHeader, DocumentModel model, int versionIndex, int argsOffsetIndex, int argsIndex, int nominateByArrowIndex) {
+	public static void WriteQuantMatrix(WriteContext buf, ref EnvelopeRecord ceHeader, ObjectRecord model, int versionIndex, int argsOffsetIndex, int argsIndex, int nominateByArrowIndex) {
 		ServiceResolver.ReadCharValue(buf, ref ceHeader.Pan, versionIndex);
 		ServiceResolver.ReadCharValue(buf, ref ceHeader.Gain, argsOffsetIndex);
 		ServiceResolver.ReadCharValue(buf, ref ceHeader.Kind, argsIndex);
@@ -166,7 +166,7 @@ internal sealed partial class RecordEncoder {
 		ServiceResolver.ReadDoubleArray(buf, ref ceHeader.Samples, StringResources.GetString(922894092), 16, model, nominateByArrowIndex);
 	}
 
-	public static void WriteLayerBlock(WriteContext buf, WriteContext handleBuf, ShaderParams p, ref EnvelopeRecord lDimHeader, DocumentModel model, int alignmentFlag, int endingArrowIndexFlag, int alignedArrowIndexFlag, int versionIndex, int offsetIndex, int argsIndex, int alignmentArgundex) {
+	public static void WriteLayerBlock(WriteContext buf, WriteContext handleBuf, ShaderParams p, ref EnvelopeRecord lDimHeader, ObjectRecord model, int alignmentFlag, int endingArrowIndexFlag, int alignedArrowIndexFlag, int versionIndex, int offsetIndex, int argsIndex, int alignmentArgundex) {
 		ServiceResolver.ReadRangedDouble(ref lDimHeader.Volume, alignmentFlag, buf);
 		WriteQuantMatrix(buf, ref lDimHeader, model, versionIndex, offsetIndex, argsIndex, alignmentArgundex);
 		ServiceResolver.ReadCharValue(buf, ref lDimHeader.Channel, endingArrowIndexFlag);
@@ -179,11 +179,11 @@ internal sealed partial class RecordEncoder {
 		}
 	}
 
-	public static int WriteExtendedParams(string file, DocumentModel model, WriteContext context, FontFile assembly, ObjectType type) {
+	public static int WriteExtendedParams(string file, ObjectRecord model, WriteContext context, FontFile assembly, ObjectType type) {
 		WriteContext buf = new WriteContext(context);
 		WriteContext checkSum = context;
 		ServiceResolver.BeginSection(context, model, file, type, buf, ref checkSum);
-		ShaderParams ceHeader = model.Entries.Records.Entries.Shading;
+		ShaderParams ceHeader = model.Entries.Value.Entries.Shading;
 		ServiceResolver.ReadReference(context, ref ceHeader.VertexShader, model, checkSum, 1);
 		ServiceResolver.ReadReference(context, ref ceHeader.PixelShader, model, checkSum, 2);
 		WriteScalingPair(context, ref ceHeader.AmbientLight, 70, 40, 90);

@@ -9,12 +9,12 @@ internal sealed partial class RecordEncoder
     /// Release2000, and the status flag is written twice at that version when extended mode is on,
     /// first under 73 and then under 0.
     /// </summary>
-    public static int WriteHeaderSection(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteHeaderSection(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         Emitter.BeginRecord(context, document, name, objectType, sectionContext, outerContext);
-        NamedEntry2 entry = document.Entries.Objects.Entries.NamedEntry;
+        NamedEntry2 entry = document.Entries.Key.Entries.NamedEntry;
         Emitter.WriteHeading(StringResources.GetString(922963613), context);
         Emitter.WriteUInt16(StringResources.GetString(922896368), entry.Length, context, 72);
         if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2000, context))
@@ -45,13 +45,13 @@ internal sealed partial class RecordEncoder
     /// only when the name is not null and Id is positive, so an empty entry produces no character
     /// data.
     /// </summary>
-    public static int WriteSectionBody(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteSectionBody(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         int status = 0;
         WriteContext sectionContext = new WriteContext();
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        NamedEntry2 entry = document.Entries.Objects.Entries.NamedEntry;
+        NamedEntry2 entry = document.Entries.Key.Entries.NamedEntry;
         // Feature state is cleared before any field, so the extended check below sees a fresh
         // state for each record.
         FeatureFlags.ResetState();
@@ -134,12 +134,12 @@ internal sealed partial class RecordEncoder
     /// Despite its name, this fills the command from an input stream in the same field order the
     /// two writers use; any change in order must be made in all three.
     /// </summary>
-    public static int WriteLayoutRecord(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteLayoutRecord(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         ServiceResolver.ReadCommandHeader(context, document, name, objectType, sectionContext, ref outerContext);
-        Command2 command = document.Entries.Objects.Entries.Command;
+        Command2 command = document.Entries.Key.Entries.Command;
         FeatureFlags.BeginRead(context, document);
         ServiceResolver.ReadUIntValue(context, ref command.Id, 90);
         ServiceResolver.ReadPoint3DWrapper(ref command.Position, 10, context);
@@ -185,12 +185,12 @@ internal sealed partial class RecordEncoder
         return 0;
     }
 
-    public static int WriteLayoutRecordFields(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteLayoutRecordFields(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         Emitter.BeginRecord(context, document, name, objectType, sectionContext, outerContext);
-        Command2 command = document.Entries.Objects.Entries.Command;
+        Command2 command = document.Entries.Key.Entries.Command;
         FeatureFlags.BeginWrite(context, document);
         Emitter.WriteHeading(StringResources.GetString(922963549), context);
         Emitter.WriteUInt32(StringResources.GetString(922891860), command.Id, context, 90);
@@ -233,13 +233,13 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// Binary form of the command record; the field order matches the reader and the tagged writer.
     /// </summary>
-    public static int WriteLayoutRecordBody(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteLayoutRecordBody(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         int status = 0;
         WriteContext sectionContext = new WriteContext();
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        Command2 command = document.Entries.Objects.Entries.Command;
+        Command2 command = document.Entries.Key.Entries.Command;
         // A skip decision made after the preamble returns with no fields and no diagnostic report.
         if (FeatureFlags.ShouldSkip(context, document))
         {
@@ -285,12 +285,12 @@ internal sealed partial class RecordEncoder
     /// Reads a table directory. Version and Count are each checked against 5000 just after they are
     /// read.
     /// </summary>
-    public static int WriteIndexRecord(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteIndexRecord(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         ServiceResolver.ReadDirectoryHeader(context, document, name, objectType, sectionContext, ref outerContext);
-        TableDirectory directory = document.Entries.Records.Entries.Directory;
+        TableDirectory directory = document.Entries.Value.Entries.Directory;
         FeatureFlags.BeginRead(context, document);
         ServiceResolver.ReadUIntValue(context, ref directory.Version, 90);
         FeatureFlags.CheckLimit(directory.Version, 5000);
@@ -300,12 +300,12 @@ internal sealed partial class RecordEncoder
         return 0;
     }
 
-    public static int WriteIndexRecordFields(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteIndexRecordFields(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         Emitter.BeginTableRecord(context, document, name, objectType, sectionContext, outerContext);
-        TableDirectory directory = document.Entries.Records.Entries.Directory;
+        TableDirectory directory = document.Entries.Value.Entries.Directory;
         FeatureFlags.BeginWrite(context, document);
         Emitter.WriteHeading(StringResources.GetString(922963531), context);
         Emitter.WriteUInt32(StringResources.GetString(922963507), directory.Version, context, 90);
@@ -319,12 +319,12 @@ internal sealed partial class RecordEncoder
     /// Binary form of the directory; unlike the tagged writer it writes Version and Count without
     /// the 5000 checks.
     /// </summary>
-    public static int WriteIndexRecordBody(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteIndexRecordBody(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         BlockEncoder.OpenSession(context, sectionContext, outerContext, document, name);
-        TableDirectory directory = document.Entries.Records.Entries.Directory;
+        TableDirectory directory = document.Entries.Value.Entries.Directory;
         if (FeatureFlags.ShouldSkip(context, document))
         {
             return 0;
@@ -337,24 +337,24 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// Writes the two labels under groups 10 and 11, First always ahead of Second.
     /// </summary>
-    public static int WriteLabelPair(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteLabelPair(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         Emitter.BeginRecord(context, document, name, objectType, sectionContext, outerContext);
         Emitter.WriteHeading(StringResources.GetString(922963479), context);
-        Emitter.WriteLabel(context, document.Entries.Objects.Entries.Labels.First, StringResources.GetString(922913015), 10);
-        Emitter.WriteLabel(context, document.Entries.Objects.Entries.Labels.Second, StringResources.GetString(922912651), 11);
+        Emitter.WriteLabel(context, document.Entries.Key.Entries.Labels.First, StringResources.GetString(922913015), 10);
+        Emitter.WriteLabel(context, document.Entries.Key.Entries.Labels.Second, StringResources.GetString(922912651), 11);
         return 0;
     }
 
-    public static int WriteLabelPairBody(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteLabelPairBody(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        BlockEncoder.WriteTriple(context, document.Entries.Objects.Entries.Labels.First, 10);
-        BlockEncoder.WriteTriple(context, document.Entries.Objects.Entries.Labels.Second, 11);
+        BlockEncoder.WriteTriple(context, document.Entries.Key.Entries.Labels.First, 10);
+        BlockEncoder.WriteTriple(context, document.Entries.Key.Entries.Labels.Second, 11);
         BlockEncoder.ReportIfDiagnostic(context, sectionContext, outerContext, document, font, 0);
         return 0;
     }
@@ -363,12 +363,12 @@ internal sealed partial class RecordEncoder
     /// The header is written before its base point, and the two handle references go out after the
     /// diagnostic report, so they trail the block.
     /// </summary>
-    public static int WriteCompressedBlock(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteCompressedBlock(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext sectionContext = new WriteContext();
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        CompressedBlockData block = document.Entries.Objects.Entries.CompressedBlock;
+        CompressedBlockData block = document.Entries.Key.Entries.CompressedBlock;
         WriteBlockHeader(context, outerContext, document, block.Header);
         // The base point goes under group 0; Start, Middle and End follow under 13, 14 and 15.
         BlockEncoder.WriteTriple(context, block.Header.Base, 0);
@@ -392,13 +392,13 @@ internal sealed partial class RecordEncoder
     /// indices, Span bone pairs, then Mark weights. Each count is written just before the items it
     /// governs.
     /// </summary>
-    public static int WriteRowEntries(string name, DrawingDocument document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteRowEntries(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         int status = 0;
         WriteContext sectionContext = new WriteContext();
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        MeshData mesh = document.Entries.Objects.Entries.Mesh;
+        MeshData mesh = document.Entries.Key.Entries.Mesh;
         BlockEncoder.WriteUInt16Alt(context, mesh.Version, StringResources.GetString(922894110), 71);
         BlockEncoder.WriteCharAlt(context, mesh.Shade, StringResources.GetString(923160805), 72);
         BlockEncoder.WriteUInt32Alt(context, mesh.Stride, StringResources.GetString(922894101), 91);

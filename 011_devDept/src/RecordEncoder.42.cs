@@ -6,7 +6,7 @@ internal sealed partial class RecordEncoder
 	/// Writes one building-element record; the field order and group codes must match what a reader
 	/// expects, so steps cannot be reordered or skipped independently.
 	/// </summary>
-	public static void WriteDocument(string name, DocumentModel document, WriteContext context, FontFile font, ObjectType type)
+	public static void WriteDocument(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType type)
 	{
 		const int version = 0;
 
@@ -16,7 +16,7 @@ internal sealed partial class RecordEncoder
 		// the same context.
 		BlockEncoder.ProcessWithPreamble(context, d2dExtendedEntity, context, document, name);
 
-		ConfigBlock3 entity = document.Entries.Current.Entries.Config;
+		ConfigBlock3 entity = document.Entries.Key.Entries.Config;
 
 		// Fields guarded by the Release2010 check exist only in files at or above that format, so
 		// older targets omit them entirely rather than writing defaults.

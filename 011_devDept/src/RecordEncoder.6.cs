@@ -1,11 +1,11 @@
 using System;
 
 internal sealed partial class RecordEncoder {
-    public static int WritePrimaryBody(string a, DocumentData b, WriteContext c, FontFile d, ObjectType e) {
+    public static int WritePrimaryBody(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e) {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginObject(c, b, a, e, f, ref g);
-        PrimaryRecord h = b.Entries.Records.Entries.PrimaryEntry;
+        PrimaryRecord h = b.Entries.Value.Entries.PrimaryEntry;
         ServiceResolver.ReadUShortField(c, ref h.Code, 70);
         ServiceResolver.ReadText(c, ref h.Name, b, g, 3);
         ServiceResolver.ReadCharCode(c, ref h.Kind, 290);
@@ -70,11 +70,11 @@ internal sealed partial class RecordEncoder {
         ServiceResolver.FinishObject(c, b);
         return ServiceResolver.EndObject(c, f, c, b, 0);
     }
-    public static int WriteSecondaryBody(string a, DocumentData b, WriteContext c, FontFile d, ObjectType e) {
+    public static int WriteSecondaryBody(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e) {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginObject(c, b, a, e, f, ref g);
-        ProfileBlock h = b.Entries.Records.Entries.SecondaryEntry;
+        ProfileBlock h = b.Entries.Value.Entries.SecondaryEntry;
         ServiceResolver.ReadUShortField(c, ref h.Code, 70);
         ServiceResolver.ReadText(c, ref h.Title, b, g, 3);
         ServiceResolver.ReadCharCode(c, ref h.Kind, 290);
@@ -126,11 +126,11 @@ internal sealed partial class RecordEncoder {
         ServiceResolver.FinishObject(c, b);
         return ServiceResolver.EndObject(c, f, c, b, 0);
     }
-    public static int WriteEntryTable(string a, DocumentData b, WriteContext c, FontFile d, ObjectType e) {
+    public static int WriteEntryTable(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e) {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginObject(c, b, a, e, f, ref g);
-        SceneNode2 h = b.Entries.Records.Entries.TableEntry;
+        SceneNode2 h = b.Entries.Value.Entries.TableEntry;
         ServiceResolver.ReadUIntValue(c, ref h.ChildCount, 90);
         if(FeatureFlags.ExceedsLimit(h.ChildCount, 20000) != 0) {
             h.ChildCount = 0;
@@ -151,33 +151,33 @@ internal sealed partial class RecordEncoder {
         }
         return ServiceResolver.EndObject(c, f, c, b, 0);
     }
-    public static int WriteSimpleRecord(string a, DocumentData b, WriteContext c, FontFile d, ObjectType e) {
+    public static int WriteSimpleRecord(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e) {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginEntity(c, b, a, e, f, ref g);
         FeatureFlags.ReadCommonData(c, b);
         return ServiceResolver.EndEntity(c, f, g, b, 0);
     }
-    public static int WriteExtendedRecord(string a, DocumentData b, WriteContext c, FontFile d, ObjectType e) {
+    public static int WriteExtendedRecord(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e) {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginEntity(c, b, a, e, f, ref g);
-        Segment3 h = b.Entries.Items.Entries.Segment;
+        Segment3 h = b.Entries.Key.Entries.Segment;
         if (ServiceResolver.IsVersionOrBelow(FormatVersion.Release13, c)) {
-            if (FeatureFlags.TestBits(b.Entries.Items, 4) != 0) {
+            if (FeatureFlags.TestBits(b.Entries.Key, 4) != 0) {
                 ServiceResolver.ReadPointFull(ref h.Start, c, 10);
             } else {
                 ServiceResolver.ReadPointFlat(ref h.Start, c, 10);
             }
-            if (FeatureFlags.TestBits(b.Entries.Items, 4) != 0) {
+            if (FeatureFlags.TestBits(b.Entries.Key, 4) != 0) {
                 ServiceResolver.ReadPointFull(ref h.End, c, 11);
             } else {
                 ServiceResolver.ReadPointFlat(ref h.End, c, 11);
             }
-            if (FeatureFlags.HasFlag(b.Entries.Items, 1) != 0) {
+            if (FeatureFlags.HasFlag(b.Entries.Key, 1) != 0) {
                 ServiceResolver.ReadPointFull(ref h.Offset, c, 210);
             }
-            if (FeatureFlags.HasFlag(b.Entries.Items, 2) != 0) {
+            if (FeatureFlags.HasFlag(b.Entries.Key, 2) != 0) {
                 ServiceResolver.ReadBoundedDouble(b, c, ref h.Length, 39);
             }
         }
@@ -217,13 +217,13 @@ internal sealed partial class RecordEncoder {
         ServiceResolver.ReadVersion13Data(c, b);
         return ServiceResolver.EndEntity(c, f, g, b, 0);
     }
-    public static int WriteFlaggedRecord(string a, DocumentData b, WriteContext c, FontFile d, ObjectType e) {
+    public static int WriteFlaggedRecord(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e) {
         Curve2 f;
         int g, h;
         WriteContext i = new WriteContext(c);
         WriteContext j = c;
         ServiceResolver.BeginEntity(c, b, a, e, i, ref j);
-        f = b.Entries.Items.Entries.Curve;
+        f = b.Entries.Key.Entries.Curve;
         if(FlagSwitches.OptionOne) {
             ServiceResolver.ReadUIntValue(c, ref f.Count, 90);
         } else {
@@ -286,22 +286,22 @@ internal sealed partial class RecordEncoder {
         ServiceResolver.ReadVersion13Data(c, b);
         return ServiceResolver.EndEntity(c, i, j, b, 0);
     }
-    public static int WriteTrailerRecord(string a, DocumentData b, WriteContext c, FontFile d, ObjectType e) {
+    public static int WriteTrailerRecord(string a, ObjectRecord b, WriteContext c, FontFile d, ObjectType e) {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginEntity(c, b, a, e, f, ref g);
-        Keyframe h = b.Entries.Items.Entries.Keyframe;
+        Keyframe h = b.Entries.Key.Entries.Keyframe;
         if (ServiceResolver.IsVersionOrBelow(FormatVersion.Release13, c)) {
-            if (FeatureFlags.HasFlag(b.Entries.Items, 1) != 0) {
+            if (FeatureFlags.HasFlag(b.Entries.Key, 1) != 0) {
                 ServiceResolver.ReadLabeledShort(c, StringResources.GetString(922894083), ref h.Flags, 70);
             }
-            if (FeatureFlags.HasFlag(b.Entries.Items, 2) != 0) {
+            if (FeatureFlags.HasFlag(b.Entries.Key, 2) != 0) {
                 ServiceResolver.ReadBoundedDouble(b, c, ref h.Time, 40);
             }
-            if (FeatureFlags.HasFlag(b.Entries.Items, 4) != 0) {
+            if (FeatureFlags.HasFlag(b.Entries.Key, 4) != 0) {
                 ServiceResolver.ReadUShortTyped(c, ref h.Mode, 75);
             }
-            if (FeatureFlags.HasFlag(b.Entries.Items, 8) != 0) {
+            if (FeatureFlags.HasFlag(b.Entries.Key, 8) != 0) {
                 ServiceResolver.ReadBoundedDouble(b, c, ref h.Value, 40);
             }
         }

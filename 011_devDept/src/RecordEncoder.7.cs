@@ -1,26 +1,26 @@
 internal sealed partial class RecordEncoder {
-    public static int WriteBaseSettings(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteBaseSettings(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Transform obj = record.Entries.Item.Entries.Transform;
+        Transform obj = record.Entries.Key.Entries.Transform;
         if (ServiceResolver.IsBeforeVersion(FormatVersion.Release13, context))
         {
             ServiceResolver.ReadPoint3DRaw(ref obj.Pivot, context, 10);
-            if (FeatureFlags.TestFlag(record.Entries.Item, 1) != 0)
+            if (FeatureFlags.TestFlag(record.Entries.Key, 1) != 0)
             {
                 ServiceResolver.ReadBoundedDouble(record, context, ref obj.Rotation, 40);
             }
-            if (FeatureFlags.TestFlag(record.Entries.Item, 2) != 0)
+            if (FeatureFlags.TestFlag(record.Entries.Key, 2) != 0)
             {
                 ServiceResolver.ReadBoundedDouble(record, context, ref obj.Skew, 41);
             }
-            if (FeatureFlags.TestFlag(record.Entries.Item, 4) != 0)
+            if (FeatureFlags.TestFlag(record.Entries.Key, 4) != 0)
             {
                 ServiceResolver.ReadBoundedDouble(record, context, ref obj.Angle, 50);
             }
-            if (FeatureFlags.TestFlag(record.Entries.Item, 8) != 0)
+            if (FeatureFlags.TestFlag(record.Entries.Key, 8) != 0)
             {
                 ServiceResolver.ReadCharValue(context, ref obj.Code, 70);
             }
@@ -65,12 +65,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteTimerDefaults(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteTimerDefaults(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Cursor2 obj = record.Entries.Item.Entries.Cursor;
+        Cursor2 obj = record.Entries.Key.Entries.Cursor;
         ServiceResolver.ReadCharValue(context, ref obj.Code, 0);
         ServiceResolver.ReadPoint3DChecked(ref obj.Position, 10, context);
         _ = FeatureFlags.IsTextMode();
@@ -78,12 +78,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteModeFlags(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteModeFlags(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        CharPair obj = record.Entries.Item.Entries.CharPair;
+        CharPair obj = record.Entries.Key.Entries.CharPair;
         if (!FeatureFlags.IsTextMode())
         {
             obj.Flag = '\u0001';
@@ -108,12 +108,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteTableEntries(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteTableEntries(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Sprite obj = record.Entries.Item.Entries.Sprite;
+        Sprite obj = record.Entries.Key.Entries.Sprite;
         _ = FeatureFlags.IsTextMode();
         ServiceResolver.ReadRangedDouble(ref obj.Scale, 40, context);
         ServiceResolver.ReadCharValue(context, ref obj.Layer, 70);
@@ -177,24 +177,24 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteRangeHeader(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteRangeHeader(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        PointRange obj = record.Entries.Item.Entries.Range;
+        PointRange obj = record.Entries.Key.Entries.Range;
         ServiceResolver.ReadPoint3DChecked(ref obj.Start, 10, context);
         ServiceResolver.ReadPoint3DChecked(ref obj.End, 10, context);
         ServiceResolver.ReadVersion13Data(context, record);
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteStatusBits(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteStatusBits(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        FontFile2 obj = record.Entries.Item.Entries.FontData;
+        FontFile2 obj = record.Entries.Key.Entries.FontData;
         ServiceResolver.ReadUShortValue(context, ref obj.MinorVersion, 0);
         if (ServiceResolver.IsUpToVersion(FormatVersion.Release2013, context))
         {
@@ -291,12 +291,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteLinkSettings(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteLinkSettings(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Segment5 obj = record.Entries.Item.Entries.SegmentRecord;
+        Segment5 obj = record.Entries.Key.Entries.SegmentRecord;
         WriteCommonData(context, objectContext, record, obj.Extent);
         _ = FeatureFlags.IsJsonMode;
         if (ServiceResolver.IsUpToVersion(FormatVersion.R_9, context))
@@ -326,12 +326,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteLinkFlags(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteLinkFlags(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        FontCollectionEntry obj = record.Entries.Item.Entries.FontEntry;
+        FontCollectionEntry obj = record.Entries.Key.Entries.FontEntry;
         WriteCommonData(context, objectContext, record, obj.PrimaryFont);
         ServiceResolver.ReadPoint3DChecked(ref obj.PrimaryFont.Normal, 0, context);
         ServiceResolver.ReadPoint3DChecked(ref obj.FirstRange, 13, context);
@@ -350,12 +350,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteAddressConfig(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteAddressConfig(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        WeightedOrigin obj = record.Entries.Item.Entries.WeightedOrigin;
+        WeightedOrigin obj = record.Entries.Key.Entries.WeightedOrigin;
         WriteCommonData(context, objectContext, record, obj.Origin);
         _ = FeatureFlags.IsJsonMode;
         ServiceResolver.ReadPoint3DChecked(ref obj.Direction, 15, context);
@@ -367,12 +367,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteAddressGroup(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteAddressGroup(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        TimedTransform obj = record.Entries.Item.Entries.TimedTransform;
+        TimedTransform obj = record.Entries.Key.Entries.TimedTransform;
         WriteCommonData(context, objectContext, record, obj.Transform);
         _ = FeatureFlags.IsJsonMode;
         ServiceResolver.ReadPoint3DChecked(ref obj.Transform.Normal, 0, context);
@@ -384,12 +384,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteChannelGroup(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteChannelGroup(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        SectionRecord2 obj = record.Entries.Item.Entries.Section;
+        SectionRecord2 obj = record.Entries.Key.Entries.Section;
         WriteCommonData(context, objectContext, record, obj.Origin);
         _ = FeatureFlags.IsJsonMode;
         ServiceResolver.ReadPoint3DChecked(ref obj.Origin.Normal, 0, context);
@@ -402,12 +402,12 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(context, handleContext, objectContext, record, 0);
     }
 
-    public static int WriteChannelMask(string name, DocumentObject record, WriteContext context, FontFile fontFile, ObjectType objectType)
+    public static int WriteChannelMask(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        QuadPoints obj = record.Entries.Item.Entries.Quad;
+        QuadPoints obj = record.Entries.Key.Entries.Quad;
         WriteCommonData(context, objectContext, record, obj.Origin);
         _ = FeatureFlags.IsJsonMode;
         if (!FeatureFlags.IsJsonMode)

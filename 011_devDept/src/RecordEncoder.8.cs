@@ -5,12 +5,12 @@ using System.ComponentModel;
 
 internal sealed partial class RecordEncoder
 {
-    public static int WriteHeaderFull(string name, DrawingData document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteHeaderFull(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        HeaderRecord header = document.Entries.Active.Entries.Header;
+        HeaderRecord header = document.Entries.Key.Entries.Header;
         FeatureFlags.ReadEntityPrefix(context, document);
         RecordEncoder.ReadCommonData(context, textContext, document, header.Source);
         _ = FeatureFlags.LegacyMode;
@@ -31,12 +31,12 @@ internal sealed partial class RecordEncoder
         return result;
     }
 
-    public static int WriteHeaderCompact(string name, DrawingData document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteHeaderCompact(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        Segment4 segment = document.Entries.Active.Entries.Segment;
+        Segment4 segment = document.Entries.Key.Entries.Segment;
         RecordEncoder.ReadCommonData(context, textContext, document, segment.Source);
         _ = FeatureFlags.LegacyMode;
         bool isEarlyRelease = ServiceResolver.IsVersionAtMost(FormatVersion.R_9, context);
@@ -64,12 +64,12 @@ internal sealed partial class RecordEncoder
     /// Release13 to Release14, or as a mode byte followed by only the components that mode needs
     /// from Release2000 on.
     /// </summary>
-    public static int WriteExtendedBlock(string name, DrawingData document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteExtendedBlock(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        CameraRig camera = document.Entries.Active.Entries.Camera;
+        CameraRig camera = document.Entries.Key.Entries.Camera;
         _ = FlagSwitches.OptionOne;
         ServiceResolver.ReadPoint3DWrapper(ref camera.Eye, 10, context);
         bool isRelease13Or14 = ServiceResolver.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context);
@@ -176,12 +176,12 @@ internal sealed partial class RecordEncoder
     /// Decodes a text-like object. From Release2000 on, a key byte marks which fields are left out.
     /// A set bit means the field is not stored and keeps its current or default value.
     /// </summary>
-    public static int WriteStatusBlock(string name, DrawingData document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteStatusBlock(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        ParticleEmitter emitter = document.Entries.Active.Entries.Emitter;
+        ParticleEmitter emitter = document.Entries.Key.Entries.Emitter;
         ServiceResolver.IsVersionAfter(FormatVersion.Release13, context);
         bool isRelease13Or14 = ServiceResolver.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context);
         if (isRelease13Or14)
@@ -339,12 +339,12 @@ internal sealed partial class RecordEncoder
     /// Delivered, Tax, Discount, Subtotal and Total again, replacing the values read earlier in
     /// this method.
     /// </summary>
-    public static int WriteTrailerBlock(string name, DrawingData document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteTrailerBlock(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        OrderRecord order = document.Entries.Active.Entries.Order;
+        OrderRecord order = document.Entries.Key.Entries.Order;
         ServiceResolver.ReadPoint3DChecked(ref order.Placed, 10, context);
         ServiceResolver.ReadPoint3DChecked(ref order.Shipped, 210, context);
         ServiceResolver.ReadPoint3DChecked(ref order.Delivered, 11, context);
@@ -460,12 +460,12 @@ internal sealed partial class RecordEncoder
     /// Decodes a grid-like object. Some fields are present only in certain release ranges, and
     /// those ranges overlap.
     /// </summary>
-    public static int WriteSummaryBlock(string name, DrawingData document, WriteContext context, FontFile font, ObjectType objectType)
+    public static int WriteSummaryBlock(string name, ObjectRecord document, WriteContext context, FontFile font, ObjectType objectType)
     {
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        StrokeStyle stroke = document.Entries.Active.Entries.Stroke;
+        StrokeStyle stroke = document.Entries.Key.Entries.Stroke;
         FeatureFlags.ShouldSkip();
         ServiceResolver.ReadCharCode(context, ref stroke.Glyph, 0);
         FeatureFlags.ShouldSkip();

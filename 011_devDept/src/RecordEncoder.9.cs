@@ -1,7 +1,7 @@
 using System;
 
 internal sealed partial class RecordEncoder {
-    public static int SerializeV1(string file, DocumentData binaryFile, WriteContext binReader, FontFile localStruct, ObjectType currentBlock)
+    public static int SerializeV1(string file, ObjectRecord binaryFile, WriteContext binReader, FontFile localStruct, ObjectType currentBlock)
     {
         ConfigBlock3 block;
         int uintValue;
@@ -9,7 +9,7 @@ internal sealed partial class RecordEncoder {
         WriteContext textReader = new WriteContext(binReader);
         WriteContext binReader2 = binReader;
         ServiceResolver.BeginObject(binReader, binaryFile, file, currentBlock, textReader, ref binReader2);
-        block = binaryFile.Entries.Current.Entries.Style;
+        block = binaryFile.Entries.Key.Entries.Style;
         FeatureFlags.Prepare(binReader, binaryFile);
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, binReader))
         {
@@ -207,7 +207,7 @@ internal sealed partial class RecordEncoder {
         return ServiceResolver.EndObject(binReader, textReader, binReader2, binaryFile, 0);
     }
 
-    public static int SerializeV2(string file, DocumentData binaryFile, WriteContext binReader, FontFile localStruct, ObjectType currentBlock)
+    public static int SerializeV2(string file, ObjectRecord binaryFile, WriteContext binReader, FontFile localStruct, ObjectType currentBlock)
     {
         FillRecord block;
         int uintValue;
@@ -224,7 +224,7 @@ internal sealed partial class RecordEncoder {
         WriteContext textReader = new WriteContext(binReader);
         binReader2 = binReader;
         ServiceResolver.BeginObject(binReader, binaryFile, file, currentBlock, textReader, ref binReader2);
-        block = binaryFile.Entries.Current.Entries.Fill;
+        block = binaryFile.Entries.Key.Entries.Fill;
         if (!FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release2004, binReader))
         {
             num |= DeserializeChunks(binReader, binReader2, binaryFile, block);

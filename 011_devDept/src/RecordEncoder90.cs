@@ -1,13 +1,13 @@
 #pragma warning disable CS8618, CS0108, CS0162, CS0649, CS1591, CS1587
 internal sealed partial class RecordEncoder {
-public static int WriteBaseRecords(string tag, RecordSource source, WriteContext context, FontFile font, ObjectType type) {
+public static int WriteBaseRecords(string tag, ObjectRecord source, WriteContext context, FontFile font, ObjectType type) {
 int result = 0;
 // The scope is a new context built from the caller's context, while the original is passed on as
 // the parent. Every write below goes to the original context.
 WriteContext scope = new WriteContext(context);
 WriteContext parent = context;
 Emitter.BeginRecord(context, source, tag, type, scope, parent);
-OrderRecord order = source.Entries.Header.Entries.Order;
+OrderRecord order = source.Entries.Key.Entries.Order;
 Emitter.WriteSubclass(StringResources.GetString(922926586), context);
 Emitter.WritePoint(context, order.Placed, StringResources.GetString(922926886), 10);
 Emitter.WritePoint(context, order.Shipped, StringResources.GetString(922939241), 210);
@@ -102,12 +102,12 @@ Emitter.WriteArray(context, order.Readings, StringResources.GetString(922925886)
 }
 return Emitter.EndRecord(result);
 }
-public static int WriteSummaryRecords(string tag, RecordSource source, WriteContext context, FontFile font, ObjectType type) {
+public static int WriteSummaryRecords(string tag, ObjectRecord source, WriteContext context, FontFile font, ObjectType type) {
 int result = 0;
 WriteContext scope = new WriteContext(context);
 WriteContext parent = context;
 Emitter.BeginRecord(context, source, tag, type, scope, parent);
-StrokeStyle style = source.Entries.Header.Entries.Stroke;
+StrokeStyle style = source.Entries.Key.Entries.Stroke;
 Emitter.WriteSubclass(StringResources.GetString(922925865), context);
 FeatureFlags.IsSuppressed();
 Emitter.WriteByte(StringResources.GetString(922925848), style.Glyph, context, 0);
@@ -160,14 +160,14 @@ Emitter.WriteReference(context, style.Primary, StringResources.GetString(9229254
 Emitter.WriteReference(context, style.Secondary, StringResources.GetString(922910998), 5, 0);
 return Emitter.EndRecord(result);
 }
-public static int WriteTableRecords(string tag, RecordSource source, WriteContext context, FontFile font, ObjectType type) {
+public static int WriteTableRecords(string tag, ObjectRecord source, WriteContext context, FontFile font, ObjectType type) {
 ConfigBlock3 config;
 int groupIndex, segmentIndex, totalIndex, vertexIndex, segmentVertexIndex, handlerIndex;
 int result = 0;
 WriteContext scope = new WriteContext(context);
 WriteContext parent = context;
 Emitter.BeginRecord(context, source, tag, type, scope, parent);
-config = source.Entries.Header.Entries.Config;
+config = source.Entries.Key.Entries.Config;
 FeatureFlags.Prepare(context, source);
 Emitter.WriteSubclass(StringResources.GetString(922925456), context);
 // Index gets group code 270 only for Release2010 and later. The same resource string is used for

@@ -17,27 +17,27 @@ internal sealed class BufferExchange
     /// </summary>
     public static int ExchangeBuffers(WriteContext vlars, WriteContext qPt, ObjectRecord P_VARS, FontFile QL)
     {
-        P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd = PrimitiveReader.rmb(vlars);
-        if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))
+        P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd = PrimitiveReader.rmb(vlars);
+        if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))
         {
-            P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
+            P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
             return 64;
         }
         // These fields exist only from the given format version on, and qro checks the version of
         // vlars.
         if (ServiceResolver.qro(FormatVersion.Release2004, vlars))
         {
-            P_VARS.Entries.Records.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd = PrimitiveReader.rmc(vlars);
+            P_VARS.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd = PrimitiveReader.rmc(vlars);
         }
         if (ServiceResolver.qro(FormatVersion.Release2013, vlars))
         {
-            P_VARS.Entries.Records.dje_zPXW28W2PHNPJX5JYA46ND_ejd = PrimitiveReader.rmc(vlars);
+            P_VARS.Entries.Value.dje_zPXW28W2PHNPJX5JYA46ND_ejd = PrimitiveReader.rmc(vlars);
         }
         // OptionOne decides whether the entries 3 and 4 are handled here, before the early return,
         // or at the end in the reverse order 4 then 3. Reader and writers must agree on this.
         if (FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
         {
-            ServiceResolver.qss(vlars, 3, QL, P_VARS, ref P_VARS.Entries.Records.dje_zA4G538L2WHTL9W27XSLN4_ejd);
+            ServiceResolver.qss(vlars, 3, QL, P_VARS, ref P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd);
             ServiceResolver.qsn(4, P_VARS, vlars, QL);
         }
         // When nau holds and neither flag is set, the remaining fields are skipped and 0 is
@@ -48,12 +48,12 @@ internal sealed class BufferExchange
         }
         if (ServiceResolver.qro(FormatVersion.Release13, vlars))
         {
-            ServiceResolver.qsm(qPt, 4, QL, P_VARS, ref P_VARS.Entries.Records.dje_zA4G538L2WHTL9W27XSLN4_ejd, 0);
+            ServiceResolver.qsm(qPt, 4, QL, P_VARS, ref P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd, 0);
         }
         if (!FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
         {
             ServiceResolver.qsn(4, P_VARS, qPt, QL);
-            ServiceResolver.qss(qPt, 3, QL, P_VARS, ref P_VARS.Entries.Records.dje_zA4G538L2WHTL9W27XSLN4_ejd);
+            ServiceResolver.qss(qPt, 3, QL, P_VARS, ref P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd);
         }
         return 0;
     }
@@ -64,19 +64,19 @@ internal sealed class BufferExchange
     /// </summary>
     public static int PackBuffers(WriteContext vlars, WriteContext qPt, ObjectRecord P_VARS)
     {
-        Emitter.moh(StringResources.GetString(922928568), P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd, vlars, 0);
-        if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))
+        Emitter.moh(StringResources.GetString(922928568), P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd, vlars, 0);
+        if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))
         {
-            P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
+            P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
             return 64;
         }
         if (ServiceResolver.qro(FormatVersion.Release2004, vlars))
         {
-            Emitter.mok(StringResources.GetString(922928531), P_VARS.Entries.Records.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd, vlars, 0);
+            Emitter.mok(StringResources.GetString(922928531), P_VARS.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd, vlars, 0);
         }
         if (ServiceResolver.qro(FormatVersion.Release2013, vlars))
         {
-            Emitter.mok(StringResources.GetString(922928495), P_VARS.Entries.Records.dje_zPXW28W2PHNPJX5JYA46ND_ejd, vlars, 0);
+            Emitter.mok(StringResources.GetString(922928495), P_VARS.Entries.Value.dje_zPXW28W2PHNPJX5JYA46ND_ejd, vlars, 0);
         }
         if (FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
         {
@@ -89,7 +89,7 @@ internal sealed class BufferExchange
         }
         if (ServiceResolver.qro(FormatVersion.Release13, vlars))
         {
-            Emitter.mna(vlars, P_VARS.Entries.Records.dje_zA4G538L2WHTL9W27XSLN4_ejd, StringResources.GetString(922928119), 4, 330);
+            Emitter.mna(vlars, P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd, StringResources.GetString(922928119), 4, 330);
         }
         if (!FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
         {
@@ -105,19 +105,19 @@ internal sealed class BufferExchange
     /// </summary>
     public static int UnpackBuffers(WriteContext vlars, WriteContext qPt, ObjectRecord P_VARS)
     {
-        BlockEncoder.WriteUInt32Alt(vlars, P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd, StringResources.GetString(922894101), 0);
-        if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))
+        BlockEncoder.WriteUInt32Alt(vlars, P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd, StringResources.GetString(922894101), 0);
+        if (FlagSwitches.EnableSecondFlags && (long)P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd * Convert.ToInt32(CodeTables.KindNames[23]) > ServiceResolver.qsp(qPt, P_VARS))
         {
-            P_VARS.Entries.Records.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
+            P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
             return 64;
         }
         if (ServiceResolver.qro(FormatVersion.Release2004, vlars))
         {
-            BlockEncoder.WriteCharAlt(vlars, P_VARS.Entries.Records.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd, StringResources.GetString(923160805), 0);
+            BlockEncoder.WriteCharAlt(vlars, P_VARS.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd, StringResources.GetString(923160805), 0);
         }
         if (ServiceResolver.qro(FormatVersion.Release2013, vlars))
         {
-            BlockEncoder.WriteCharAlt(vlars, P_VARS.Entries.Records.dje_zPXW28W2PHNPJX5JYA46ND_ejd, StringResources.GetString(923160805), 0);
+            BlockEncoder.WriteCharAlt(vlars, P_VARS.Entries.Value.dje_zPXW28W2PHNPJX5JYA46ND_ejd, StringResources.GetString(923160805), 0);
         }
         if (FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
         {
@@ -130,7 +130,7 @@ internal sealed class BufferExchange
         }
         if (ServiceResolver.qro(FormatVersion.Release13, vlars))
         {
-            BlockEncoder.WriteRecordForward(vlars, P_VARS.Entries.Records.dje_zA4G538L2WHTL9W27XSLN4_ejd, StringResources.GetString(922928119), 4, 330);
+            BlockEncoder.WriteRecordForward(vlars, P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd, StringResources.GetString(922928119), 4, 330);
         }
         if (!FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
         {

@@ -332,31 +332,31 @@ internal sealed class Helpers
 		ObjectRecord parent = null;
 		LayoutBlock layout = null;
 		FontFile file = entity.Owner;
-		_ = entity.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd;
+		_ = entity.Entries.Key.dje_z2M8CRSQW_ejd;
 		parent = new ObjectRecord();
 		layout = new LayoutBlock();
 		// Only SEQEND entities are handled. Any other type leaves the entity unchanged.
-		if (entity.dje_zY8KEAYNT52RL6J3ULETKC_ejd != ObjectType.DWG_TYPE_SEQEND)
+		if (entity.Kind != ObjectType.DWG_TYPE_SEQEND)
 		{
 			return;
 		}
-		parent = ObjectFactory.naw(file, entity.Entries.dje_z9253YRCD_ejd.dje_zA4G538L2WHTL9W27XSLN4_ejd);
+		parent = ObjectFactory.naw(file, entity.Entries.Key.dje_zA4G538L2WHTL9W27XSLN4_ejd);
 		if (parent == null)
 		{
-			_ = entity.Entries.dje_z9253YRCD_ejd.dje_zA4G538L2WHTL9W27XSLN4_ejd;
+			_ = entity.Entries.Key.dje_zA4G538L2WHTL9W27XSLN4_ejd;
 			return;
 		}
 		// The stamp is cleared only after the parent has been found.
-		entity.Entries.dje_z9253YRCD_ejd.dje_zA4G538L2WHTL9W27XSLN4_ejd.Stamp = null;
+		entity.Entries.Key.dje_zA4G538L2WHTL9W27XSLN4_ejd.Stamp = null;
 		System.Collections.Generic.Dictionary<string, NativeTypeResolver.CacheEntry> entriesByName;
 		// The field name depends on whether the parent's title has the given prefix.
 		string fieldName = TextUtilities.HasPrefix(parent.Title, StringResources.GetString(922947934)) ? StringResources.GetString(923258963) : StringResources.GetString(922947918);
-		layout = parent.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_z7FJH63EH_ejd;
+		layout = parent.Entries.Key.dje_z2M8CRSQW_ejd.dje_z7FJH63EH_ejd;
 		// If the parent has no layout yet, one is built from the parent's entries.
 		if (layout == null)
 		{
 			layout = new LayoutBlock();
-			layout.__n08b3532b79e7cc495a82ddec(parent.Entries.dje_z9253YRCD_ejd);
+			layout.__n08b3532b79e7cc495a82ddec(parent.Entries.Key);
 		}
 		// Fields are bound by name only when the caller supplied neither an index nor frames.
 		if (index == 0 && frames == null)
