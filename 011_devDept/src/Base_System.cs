@@ -1,4 +1,5 @@
 using System;
+using devDept.Eyeshot.v2025;
 
 internal sealed class ChunkHeader
 {
@@ -279,7 +280,7 @@ internal sealed class MeshBuilder : IBodyFactory
 					MessageQueue.GetInstance().MoveEntry(string.Format(StringResources.GetString(923150024), points[i].Id), StringResources.GetString(923149964));
 				}
 
-				points[i].kind = EdgeKind2.Duplicate;
+				points[i].kind = EdgeKind2.Undead;
 				contour.qxb++;
 				continue;
 			}

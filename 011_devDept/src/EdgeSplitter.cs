@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using devDept.Geometry;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Inserts constraint segments into the triangulation in ContourData. Constrained edges that a
@@ -102,7 +103,7 @@ internal sealed class EdgeSplitter
                     if (determinant > 0.0)
                     {
                         // A cell is marked at most once, so markedCells holds no duplicates.
-                        if (data.Tracer.ComputeVisibility(g, ref ry) != LocateResult.OUTSIDE && !ry.IsCellMarked())
+                        if (data.Tracer.ComputeVisibility(g, ref ry) != LocateResult.Outside && !ry.IsCellMarked())
                         {
                             ry.MarkCell();
                             markedCells.Add(ry.Cell);
@@ -135,7 +136,7 @@ internal sealed class EdgeSplitter
                     if (determinant > 0.0)
                     {
                         // Points that fall in an already marked cell keep the default start cell.
-                        if (data.Tracer.ComputeVisibility(w.Center, ref ry) != LocateResult.OUTSIDE && !ry.IsCellMarked())
+                        if (data.Tracer.ComputeVisibility(w.Center, ref ry) != LocateResult.Outside && !ry.IsCellMarked())
                         {
                             startCells[iN] = ry.Cell;
                             startCells[iN].rank = w.Level;
@@ -371,10 +372,10 @@ internal sealed class EdgeSplitter
                         }
                     }
 
-                    // A vertex surrounded only by removed cells is flagged Collinear and counted.
+                    // A vertex surrounded only by removed cells is flagged Undead and counted.
                     if (allColineared)
                     {
-                        p.kind = EdgeKind2.Collinear;
+                        p.kind = EdgeKind2.Undead;
                         data.CollinearCount++;
                     }
                 }
@@ -513,7 +514,7 @@ internal sealed class EdgeSplitter
         // Id and hashValue share the next id, and the point is registered before insertion.
         q.Id = q.hashValue = data.NextPointId++;
         data.PointsById.Add(q.hashValue, q);
-        if (data.InsertPoint(q, ref mlocn, ref edge, false, false) != InsertResult.VALID)
+        if (data.InsertPoint(q, ref mlocn, ref edge, false, false) != InsertResult.Successful)
         {
             messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].", "lintersect");
             throw new Exception("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].");
@@ -765,7 +766,7 @@ internal sealed class EdgeSplitter
             startl.Cell = ldomGts;
             startl.Edge = 0;
             startl.MoveToTwin();
-            if (tracer.ComputeVisibility(p1, ref startl) != LocateResult.NOT_VERTEX)
+            if (tracer.ComputeVisibility(p1, ref startl) != LocateResult.OnVertex)
             {
                 messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.", "insert_vertices[2]");
                 throw new Exception("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.");
@@ -788,7 +789,7 @@ internal sealed class EdgeSplitter
             chstl.Cell = ldomGts;
             chstl.Edge = 0;
             chstl.MoveToTwin();
-            if (tracer.ComputeVisibility(p2, ref chstl) != LocateResult.NOT_VERTEX)
+            if (tracer.ComputeVisibility(p2, ref chstl) != LocateResult.OnVertex)
             {
                 messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.", "insert_vertices[1]");
                 throw new Exception("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Smooths a 2D mesh. On each pass, every node with Group 0 moves to the centroid of the ring

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using devDept.Eyeshot.v2025;
 
 internal sealed class NetworkLayout : IBodyFactory {
 
@@ -31,7 +32,7 @@ internal sealed class NetworkLayout : IBodyFactory {
 
             // Duplicate points are not inserted; they are marked undead and counted so callers can
             // skip them.
-            if (data.InsertVertex(point, ref start, ref state, false, false) == ResultCode2.Duplicate) {
+            if (data.InsertVertex(point, ref start, ref state, false, false) == InsertResult.Duplicate) {
                 if (MessageQueue.IsEnabled())
                     MessageQueue.GetInstance().MoveEntry(StringResources.GetString(923149938), StringResources.GetString(923149887));
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using devDept.Eyeshot.v2025;
 
 internal sealed class ShapeBuilder
 {

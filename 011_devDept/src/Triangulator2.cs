@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Sweep-line triangulation of planar sites. One min-heap holds both sites and pending circle
@@ -114,13 +115,13 @@ internal sealed class Triangulator2 : IBodyFactory {
             HeapRemoveAt(heap, count, 0);
             count--;
             
-            // Coincident sites are marked Duplicate and counted in qxb instead of being inserted.
+            // Coincident sites are marked Undead and counted in qxb instead of being inserted.
             if (rightmost.X == leftmost.X && rightmost.Y == leftmost.Y) {
                 if (MessageQueue.IsEnabled()) {
                     MessageQueue.GetInstance().MoveEntry(StringResources.GetString(923149785) + leftmost.Id.ToString() + StringResources.GetString(923151953), StringResources.GetString(923149730));
                 }
                 
-                leftmost.kind = EdgeKind2.Duplicate;
+                leftmost.kind = EdgeKind2.Undead;
                 contour.qxb++;
             }
         } while (rightmost.X == leftmost.X && rightmost.Y == leftmost.Y);
@@ -190,7 +191,7 @@ internal sealed class Triangulator2 : IBodyFactory {
                         MessageQueue.GetInstance().MoveEntry(StringResources.GetString(923149785) + site.Id.ToString() + StringResources.GetString(923151953), StringResources.GetString(923149698));
                     }
                     
-                    site.kind = EdgeKind2.Duplicate;
+                    site.kind = EdgeKind2.Undead;
                     contour.qxb++;
                     // A skipped duplicate creates no edges, so no circle events are checked for
                     // it.

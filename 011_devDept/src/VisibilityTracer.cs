@@ -1,6 +1,6 @@
 internal sealed class VisibilityTracer
 {
-	private EdgeSet edgeSet;
+	private NeighborNodes edgeSet;
 
 	private ContourData contour;
 
@@ -17,7 +17,7 @@ internal sealed class VisibilityTracer
 	{
 		contour = model;
 		geometry = standardFunctions;
-		edgeSet = new EdgeSet(model);
+		edgeSet = new NeighborNodes(model);
 	}
 
 	public void CopyTo(ref Edge3 me)
@@ -68,7 +68,7 @@ internal sealed class VisibilityTracer
 					avlEdge.RotateNext();
 					return LocateResult.OnEdge;
 				}
-				return LocateResult.Outside;
+				return LocateResult.InTriangle;
 			}
 			if (flag)
 			{
@@ -87,13 +87,13 @@ internal sealed class VisibilityTracer
 				if (cursor.Edge.Id != -1)
 				{
 					next.CopyTo(ref avlEdge);
-					return LocateResult.Blocked;
+					return LocateResult.Outside;
 				}
 			}
 			if (avlEdge.Cell.level == -1)
 			{
 				next.CopyTo(ref avlEdge);
-				return LocateResult.Blocked;
+				return LocateResult.Outside;
 			}
 			vertex3 = avlEdge.GetVertex();
 		}
