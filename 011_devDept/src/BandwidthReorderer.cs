@@ -14,8 +14,8 @@ internal sealed class BandwidthReorderer
 
 	public int[] Reorder(ContourData contour)
 	{
-		// The graph is built only after the contour has been switched to one-based indexing.
-		contour.ShiftToFortranStyle(IndexBase.OneBased);
+		// The graph is built only after the vertices have been numbered from 0 in order.
+		contour.Renumber();
 		return Reorder(new CompressedGraph(contour));
 	}
 

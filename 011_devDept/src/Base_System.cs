@@ -255,7 +255,7 @@ internal sealed class MeshBuilder : IBodyFactory
 	{
 		geometry = constraints.wfl()();
 		contour = new ContourData(constraints);
-		contour.qxz(input);
+		contour.LoadVertices(input);
 		Edge3 leftEdge = default(Edge3);
 		Edge3 rightEdge = default(Edge3);
 		int count = input.Count;
@@ -281,7 +281,7 @@ internal sealed class MeshBuilder : IBodyFactory
 				}
 
 				points[i].kind = EdgeKind2.Undead;
-				contour.qxb++;
+				contour.UndeadCount++;
 				continue;
 			}
 
@@ -300,7 +300,7 @@ internal sealed class MeshBuilder : IBodyFactory
 		}
 
 		Triangulate(0, kept - 1, 0, ref leftEdge, ref rightEdge);
-		contour.qxe = CloseHull(ref leftEdge);
+		contour.HullSize = CloseHull(ref leftEdge);
 		return contour;
 	}
 
@@ -394,7 +394,7 @@ internal sealed class MeshBuilder : IBodyFactory
 		while (moved);
 		leftInner.wzr(ref leftEdge);
 		rightInner.wzr(ref rightEdge);
-		contour.qyb(ref baseEdge);
+		contour.MakeTriangle(ref baseEdge);
 		baseEdge.xai(ref leftInner);
 		baseEdge.wzs();
 		baseEdge.xai(ref rightInner);
@@ -427,7 +427,7 @@ internal sealed class MeshBuilder : IBodyFactory
 			bool rightBelow = geometry.TriangleArea(rightCandidate, baseLeft, baseRight) <= 0.0;
 			if (leftBelow && rightBelow)
 			{
-				contour.qyb(ref newEdge);
+				contour.MakeTriangle(ref newEdge);
 				newEdge.xaf(baseLeft);
 				newEdge.xag(baseRight);
 				newEdge.xai(ref baseEdge);
@@ -556,10 +556,10 @@ internal sealed class MeshBuilder : IBodyFactory
 		int count = last - first + 1;
 		if (count == 2)
 		{
-			contour.qyb(ref leftEdge);
+			contour.MakeTriangle(ref leftEdge);
 			leftEdge.xaf(points[first]);
 			leftEdge.xag(points[first + 1]);
-			contour.qyb(ref rightEdge);
+			contour.MakeTriangle(ref rightEdge);
 			rightEdge.xaf(points[first + 1]);
 			rightEdge.xag(points[first]);
 			leftEdge.xai(ref rightEdge);
@@ -579,10 +579,10 @@ internal sealed class MeshBuilder : IBodyFactory
 			Edge3 edgeB = default(Edge3);
 			Edge3 edgeC = default(Edge3);
 			Edge3 edgeD = default(Edge3);
-			contour.qyb(ref edgeA);
-			contour.qyb(ref edgeB);
-			contour.qyb(ref edgeC);
-			contour.qyb(ref edgeD);
+			contour.MakeTriangle(ref edgeA);
+			contour.MakeTriangle(ref edgeB);
+			contour.MakeTriangle(ref edgeC);
+			contour.MakeTriangle(ref edgeD);
 			double area = geometry.TriangleArea(points[first], points[first + 1], points[first + 2]);
 			// Three collinear points get no triangle, only two edge pairs chained through the
 			// middle point.
@@ -679,13 +679,13 @@ internal sealed class MeshBuilder : IBodyFactory
 
 	private int CloseHull(ref Edge3 start)
 	{
-		bool markGroups = !contour.qxm.fvf();
+		bool markGroups = !contour.Options.GetUseNetworkCheck();
 		Edge3 outer = default(Edge3);
 		Edge3 current = default(Edge3);
 		Edge3 next = default(Edge3);
 		start.wzt(ref outer);
 		outer.wzr();
-		contour.qxo.vwq[0] = outer;
+		contour.SuperTriangle.links[0] = outer;
 		start.xad(ref current);
 		int count = 0;
 		// Walks once around the outer hull starting from the given edge and returns the number of
@@ -705,9 +705,9 @@ internal sealed class MeshBuilder : IBodyFactory
 				}
 			}
 
-			current.xaj(contour.qxo);
+			current.xaj(contour.SuperTriangle);
 			next.wzr(ref current);
-			contour.qyk(next.wzl);
+			contour.DeallocateTriangle(next.wzl);
 		}
 		while (!current.xae(start));
 		return count;

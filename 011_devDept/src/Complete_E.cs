@@ -52,7 +52,7 @@ internal sealed class NeighborNodes : System.Collections.Generic.IEnumerable<Gra
     {
         // The count is only raised again when the node count has changed since the last call, and
         // it never drops except through Reset.
-        int localSize = points.nodes.Count;
+        int localSize = points.Cells.Count;
         if (lastCount != localSize)
         {
             lastCount = localSize;
@@ -67,7 +67,7 @@ internal sealed class NeighborNodes : System.Collections.Generic.IEnumerable<Gra
     public IEnumerator<GraphNode2> GetEnumerator()
     {
         // Each enumeration samples anew from the shared Random, so two passes can differ.
-        return points.nodes.GetNearestNeighbors(neighborCount, radomObject).GetEnumerator();
+        return points.Cells.GetNearestNeighbors(neighborCount, radomObject).GetEnumerator();
     }
     /// <summary>
     /// Returns an IEnumerator on neigbors.

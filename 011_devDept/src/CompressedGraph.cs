@@ -19,7 +19,7 @@ internal sealed class CompressedGraph
 	/// </summary>
 	public CompressedGraph(ContourData aMesh)
 	{
-		NodeCount = aMesh.qws.Count;
+		NodeCount = aMesh.Vertices.Count;
 		offsets = CountRowOffsets(aMesh);
 		entryCount = offsets[NodeCount];
 		adjacency = FillAdjacency(aMesh, offsets);
@@ -85,7 +85,7 @@ internal sealed class CompressedGraph
 			// Each row starts with one slot for the node itself.
 			array[i] = 1;
 		}
-		foreach (GraphNode2 node in aMesh.qwq)
+		foreach (GraphNode2 node in aMesh.Cells)
 		{
 			int level = node.level;
 			int first = node.elements[0].hsm;
@@ -138,7 +138,7 @@ internal sealed class CompressedGraph
 			array2[array[i]] = i;
 			array[i]++;
 		}
-		foreach (GraphNode2 node in aMesh.qwq)
+		foreach (GraphNode2 node in aMesh.Cells)
 		{
 			int level = node.level;
 			int first = node.elements[0].hsm;

@@ -17,11 +17,11 @@ internal sealed class Contour2 : IElementSource, ICountedItem {
     }
 
     public int Total() {
-        return records[0].hsm;
+        return records[0].Id;
     }
 
     public int Used() {
-        return records[1].hsm;
+        return records[1].Id;
     }
 
     public int Count() {
@@ -33,10 +33,10 @@ internal sealed class Contour2 : IElementSource, ICountedItem {
     }
 
     /// <summary>
-    /// Returns null when the slot's vwo is -1.
+    /// Returns null when the slot's cell Id is -1.
     /// </summary>
     public IIndexedValues GetSubset(int index) {
-        if (this.slots[index].Cell.vwo != -1)
+        if (this.slots[index].Cell.Id != -1)
             return this.slots[index].Cell;
         return null;
     }

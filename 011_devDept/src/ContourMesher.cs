@@ -53,11 +53,11 @@ internal sealed class ContourMesher : IDrawableNode
     /// </summary>
     private void Build()
     {
-        this.contour.Prepare();
-        this.contour.Triangulate();
+        this.contour.Renumber();
+        this.contour.MapVertices();
         this.sections = new List<TreeNode>(this.contour.Vertices.Count);
         // The array is indexed by node Index, so Index values must stay below Nodes.Count.
-        this.points = new PlanePoint[this.contour.Nodes.Count];
+        this.points = new PlanePoint[this.contour.Cells.Count];
         this.extraPoints = new List<PlanePoint>(this.contour.Contours.Count * 4);
         this.ProjectNodes();
         this.MarkNodes();
@@ -96,7 +96,7 @@ internal sealed class ContourMesher : IDrawableNode
         second = 0;
         // The first and second values are passed by ref, so each projection can carry state over
         // to the next node.
-        foreach (GraphNode2 node in this.contour.Nodes)
+        foreach (GraphNode2 node in this.contour.Cells)
         {
             edge.Node = node;
             projected = this.geometry.Project(edge.GetOrigin(), edge.GetDestination(), edge.GetApex(), ref first, ref second);
@@ -119,7 +119,7 @@ internal sealed class ContourMesher : IDrawableNode
         CursorState cursor = default(CursorState);
         CursorState neighborCursor = default(CursorState);
         // Visited is cleared first so that an earlier run does not block this fill.
-        foreach (GraphNode2 node in this.contour.Nodes)
+        foreach (GraphNode2 node in this.contour.Cells)
         {
             node.Visited = false;
         }
@@ -220,7 +220,7 @@ internal sealed class ContourMesher : IDrawableNode
         Edge3 next = default(Edge3);
         CursorState nextCursor = default(CursorState);
         CursorState edgeCursor = default(CursorState);
-        baseCount = this.contour.Nodes.Count;
+        baseCount = this.contour.Cells.Count;
         children = new List<PlanePoint>();
         vertex.tag.CopyTo(ref start);
         // The walk must begin at an edge whose origin is this vertex. Otherwise the ring it goes
@@ -303,7 +303,7 @@ internal sealed class ContourMesher : IDrawableNode
         Edge3 around = default(Edge3);
         CursorState nextCursor = default(CursorState);
         CursorState edgeCursor = default(CursorState);
-        baseCount = this.contour.Nodes.Count;
+        baseCount = this.contour.Cells.Count;
         children = new List<PlanePoint>();
         vertex.tag.CopyTo(ref start);
         if ((PlanePoint)start.GetOrigin() != (PlanePoint)vertex)

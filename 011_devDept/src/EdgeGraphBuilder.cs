@@ -38,17 +38,17 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 
 	private void Build()
 	{
-		contour.Prepare();
-		contour.Compute();
+		contour.Renumber();
+		contour.MapVertices();
 		// Room for every vertex plus one extra point per boundary record; extra points are
 		// numbered after the vertices.
-		points = new PlanePoint[contour.Vertices.Count + contour.BoundaryCount];
-		sections = new Dictionary<int, TreeNode>(contour.Regions.Count);
+		points = new PlanePoint[contour.Cells.Count + contour.HullSize];
+		sections = new Dictionary<int, TreeNode>(contour.Vertices.Count);
 		boundaryPoints = new Dictionary<int, PlanePoint>();
 		extraCount = 0;
 		bounds = new BoundingBox2D();
 		ProjectVertices();
-		foreach (TaggedPlanePoint region in contour.Regions.Values)
+		foreach (TaggedPlanePoint region in contour.Vertices.Values)
 		{
 			sections.Add(region.Id, new TreeNode(region));
 		}
@@ -65,7 +65,7 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		Edge3 edge = default(Edge3);
 		u = 0d;
 		v = 0d;
-		foreach (GraphNode2 vertex in contour.Vertices)
+		foreach (GraphNode2 vertex in contour.Cells)
 		{
 			edge.Node = vertex;
 			point = projector.Project(edge.SiteA(), edge.SiteB(), edge.SiteC(), ref u, ref v);
@@ -128,7 +128,7 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		// Open region: the ring is finished with boundary points at both open ends and marked not
 		// expanded.
 		section.SetExpanded(false);
-		vertexCount = contour.Vertices.Count;
+		vertexCount = contour.Cells.Count;
 		current.GetTwin(ref next);
 		next.GetCursor(ref cursor);
 		key = cursor.Entry.Id;

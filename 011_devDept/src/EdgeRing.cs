@@ -5,7 +5,7 @@ internal sealed class EdgeRing
 
 	public EdgeRing(ContourData model)
 	{
-		model.qya();
+		model.MapVertices();
 	}
 
 	/// <summary>

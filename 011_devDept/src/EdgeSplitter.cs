@@ -44,9 +44,9 @@ internal sealed class EdgeSplitter
         }
 
         options.isFlagged = (model.GetSections().Count > 0);
-        data.FirstCache = null;
-        data.SecondCache = null;
-        data.ThirdCache = null;
+        data.InfVertex1 = null;
+        data.InfVertex2 = null;
+        data.InfVertex3 = null;
 
         // Segments go in first. The cell marking in InsertWeightedPoints spreads only across
         // unconstrained edges, so constrained edges must exist by then.
@@ -58,7 +58,7 @@ internal sealed class EdgeSplitter
 
         if (options.GetUseNetworkCheck())
         {
-            if (data.InputPoints.Count > 0)
+            if (data.Cells.Count > 0)
             {
                 data.AddedPoints.AddRange(model.GetPoints());
                 data.WeightedPoints.AddRange(model.GetSections());
@@ -172,11 +172,11 @@ internal sealed class EdgeSplitter
         data.SegmentCount = 0;
         if (options.GetUseNetworkCheck())
         {
-            if (data.InputPoints.Count == 0)
+            if (data.Cells.Count == 0)
                 return;
 
             if (model.GetViews().Count > 0)
-                data.PrepareSegments();
+                data.MapVertices();
 
             foreach (IElementSource source in model.GetViews())
             {
@@ -376,7 +376,7 @@ internal sealed class EdgeSplitter
                     if (allColineared)
                     {
                         p.kind = EdgeKind2.Undead;
-                        data.CollinearCount++;
+                        data.UndeadCount++;
                     }
                 }
                 cl.Edge++;
@@ -388,17 +388,17 @@ internal sealed class EdgeSplitter
                 cl.MoveToTwin(ref twin);
                 if (twin.Cell.level == -1)
                 {
-                    data.TriangleCount--;
+                    data.HullSize--;
 
                 }
                 else
                 {
                     twin.SetCellOfEdge(ldomGts);
-                    data.TriangleCount++;
+                    data.HullSize++;
                 }
                 cl.Edge++;
             }
-            data.UpdateCell(cl.Cell);
+            data.DeallocateTriangle(cl.Cell);
         }
         markedCells.Clear();
     }
@@ -513,8 +513,8 @@ internal sealed class EdgeSplitter
 
         // Id and hashValue share the next id, and the point is registered before insertion.
         q.Id = q.hashValue = data.NextPointId++;
-        data.PointsById.Add(q.hashValue, q);
-        if (data.InsertPoint(q, ref mlocn, ref edge, false, false) != InsertResult.Successful)
+        data.Vertices.Add(q.hashValue, q);
+        if (data.InsertVertex(q, ref mlocn, ref edge, false, false) != InsertResult.Successful)
         {
             messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].", "lintersect");
             throw new Exception("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].");

@@ -490,7 +490,7 @@ internal static class MeshValidator
 				edge.Edge++;
 			}
 		}
-		data.UpdateVertexTags();
+		data.MapVertices();
 		foreach (TaggedPlanePoint vertex in data.Vertices.Values)
 		{
 			if (vertex.tag.Cell == null && MessageQueue.IsEnabled())
@@ -523,9 +523,9 @@ internal static class MeshValidator
 		bool previousFlag = ValidationOptions.GetGlobalFlag();
 		ValidationOptions.SetGlobalFlag(false);
 		int errors = 0;
-		TaggedPlanePoint superA = data.SuperVertexA;
-		TaggedPlanePoint superB = data.SuperVertexB;
-		TaggedPlanePoint superC = data.SuperVertexC;
+		TaggedPlanePoint superA = data.InfVertex1;
+		TaggedPlanePoint superB = data.InfVertex2;
+		TaggedPlanePoint superC = data.InfVertex3;
 		foreach (GraphNode2 cell in data.Cells)
 		{
 			edge.Cell = cell;

@@ -34,15 +34,15 @@ internal sealed class GraphNode2 : IIndexedValues
 
     public int Count() { return rank; }
 
-    public void SetCount(int value) { rank = value; }
+    public void Count(int value) { rank = value; }
 
     public double Tolerance() { return weight; }
 
     public void Tolerance(double value) { weight = value; }
 
-    public TaggedPlanePoint GetElement(int index) { return elements[index]; }
+    public TaggedPlanePoint GetPoint(int index) { return elements[index]; }
 
-    public int ComputeOffset(int index) { return elements[index].hsm; }
+    public int ComputeOffset(int index) { return elements[index].Id; }
     /// <summary>
     /// A linked cell whose Id is -1 counts as no neighbour, and null is returned.
     /// </summary>
@@ -67,11 +67,11 @@ internal sealed class GraphNode2 : IIndexedValues
     }
 
     /// <summary>
-    /// An edge whose ojn is -1 counts as absent.
+    /// An edge whose hashValue is -1 counts as absent.
     /// </summary>
     public IElementSource GetView(int index)
     {
-        if (children[index].Edge.ojn != -1)
+        if (children[index].Edge.hashValue != -1)
         {
             return children[index].Edge;
         }

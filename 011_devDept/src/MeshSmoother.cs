@@ -52,7 +52,7 @@ internal sealed class MeshSmoother : IProgressiveLoader
 		ContourData contour = (ContourData)(object)tessellation;
 		ShapeBuilder builder = new ShapeBuilder(constraints);
 		IPointGeometry context = constraints.GetPointFactory().Invoke();
-		buildOptions.Configure(contour.Source.GetSettings());
+		buildOptions.Configure(contour.Options.GetLookupMode());
 		for (int i = 0; i < iterations; i++)
 		{
 			SmoothStep(contour, meshBuilder, context, progress, i, iterations);
@@ -123,15 +123,15 @@ internal sealed class MeshSmoother : IProgressiveLoader
 
 	private Graph BuildGraph(ContourData co)
 	{
-		Graph val = new Graph(co.TaggedPoints.Count);
-		foreach (TaggedPlanePoint value in co.TaggedPoints.Values)
+		Graph val = new Graph(co.Vertices.Count);
+		foreach (TaggedPlanePoint value in co.Vertices.Values)
 		{
 			// kind is reset before the point is reused in the new graph.
 			value.kind = EdgeKind2.None;
 			val.GetElements().Add(value);
 		}
-		val.GetViews().AddRange((IEnumerable<IElementSource>)co.Sources.Values);
-		val.GetPoints().AddRange((IEnumerable<PlanePoint>)co.Points);
+		val.GetViews().AddRange((IEnumerable<IElementSource>)co.Contours.Values);
+		val.GetPoints().AddRange((IEnumerable<PlanePoint>)co.AddedPoints);
 		val.GetSections().AddRange((IEnumerable<WeightedPoint>)co.WeightedPoints);
 		return val;
 	}

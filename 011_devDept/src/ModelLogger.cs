@@ -51,7 +51,7 @@ internal sealed class ModelLogger
 	public void Log(ContourData model, bool skipUnchanged) {
 		WriteStep(model, skipUnchanged);
 		// Stored for the skip test in the next WriteStep.
-		lastCellCount = model.__ne8b40b0a8f9c4dc026296b06().Count;
+		lastCellCount = model.Cells.Count;
 	}
 
 	public void Close() {
@@ -92,7 +92,7 @@ internal sealed class ModelLogger
 
 	private void WriteStep(ContourData model, bool skipUnchanged) {
 		// Skips only when asked to and the cell count equals the last logged one.
-		if ((lastCellCount == model.qwq.Count) & skipUnchanged) {
+		if ((lastCellCount == model.Cells.Count) & skipUnchanged) {
 			return;
 		}
 
@@ -102,16 +102,16 @@ internal sealed class ModelLogger
 		// in for them.
 		if (PointsChanged(model)) {
 			StorePointIds(model);
-			writer.WriteLine(StringResources.GetString(923151532), model.qws.Count);
+			writer.WriteLine(StringResources.GetString(923151532), model.Vertices.Count);
 
-			foreach (TaggedPlanePoint current in model.qws.Values) {
+			foreach (TaggedPlanePoint current in model.Vertices.Values) {
 				writer.WriteLine(StringResources.GetString(923151522), current.Id, current.X.ToString(numberFormat), current.Y.ToString(numberFormat), current.Group);
 			}
 		} else {
 			writer.WriteLine(StringResources.GetString(923162260));
 		}
 
-		writer.WriteLine(StringResources.GetString(923151532), model.qwr.Count);
+		writer.WriteLine(StringResources.GetString(923151532), model.Contours.Count);
 
 		Edge3 twin = default(Edge3);
 
@@ -121,7 +121,7 @@ internal sealed class ModelLogger
 			CursorState cursor = default(CursorState);
 			cursor.Side = 0;
 
-			foreach (Contour2 contour in model.qwr.Values) {
+			foreach (Contour2 contour in model.Contours.Values) {
 				// Only contours with a positive hashValue are written.
 				if (contour.hashValue > 0) {
 					cursor.Edge = contour;
@@ -132,11 +132,11 @@ internal sealed class ModelLogger
 			}
 		}
 
-		writer.WriteLine(StringResources.GetString(923151532), model.qwq.Count);
+		writer.WriteLine(StringResources.GetString(923151532), model.Cells.Count);
 
 		Edge3 edge = default(Edge3);
 
-		foreach (GraphNode2 cell in model.qwq) {
+		foreach (GraphNode2 cell in model.Cells) {
 			edge.Cell = cell;
 			TaggedPlanePoint next = edge.GetNextVertex();
 			TaggedPlanePoint previous = edge.GetPreviousVertex();
@@ -165,13 +165,13 @@ internal sealed class ModelLogger
 	/// Compares ids in enumeration order, so the same ids in another order count as a change.
 	/// </summary>
 	private bool PointsChanged(ContourData model) {
-		if ((lastPointIds == null) || (model.__n8bbc3091782c5f1fd5cae413().Count != lastPointIds.Length)) {
+		if ((lastPointIds == null) || (model.Vertices.Values.Count != lastPointIds.Length)) {
 			return true;
 		}
 
 		int index = 0;
 
-		foreach (TaggedPlanePoint current in model.__n8bbc3091782c5f1fd5cae413()) {
+		foreach (TaggedPlanePoint current in model.Vertices.Values) {
 			if (current.Id != lastPointIds[index++]) {
 				return true;
 			}
@@ -182,13 +182,13 @@ internal sealed class ModelLogger
 
 	private void StorePointIds(ContourData model) {
 		// Reuses the array when the point count is unchanged.
-		if ((lastPointIds == null) || (model.__n8bbc3091782c5f1fd5cae413().Count != lastPointIds.Length)) {
-			lastPointIds = new int[model.__n8bbc3091782c5f1fd5cae413().Count];
+		if ((lastPointIds == null) || (model.Vertices.Values.Count != lastPointIds.Length)) {
+			lastPointIds = new int[model.Vertices.Values.Count];
 		}
 
 		int index = 0;
 
-		foreach (var point in model.__n8bbc3091782c5f1fd5cae413()) {
+		foreach (var point in model.Vertices.Values) {
 			lastPointIds[index++] = point.Id;
 		}
 	}

@@ -27,7 +27,7 @@ internal sealed class NetworkLayout : IBodyFactory {
         foreach (TaggedPlanePoint point in data.Vertices.Values) {
             // Each point search starts from the dummy triangle, whose first neighbour is the
             // current entry triangle.
-            start.Triangle = data.Dummy;
+            start.Triangle = data.SuperTriangle;
             CursorState state = default(CursorState);
 
             // Duplicate points are not inserted; they are marked undead and counted so callers can
@@ -69,7 +69,7 @@ internal sealed class NetworkLayout : IBodyFactory {
         triangle.SetDestination(data.InfVertex2);
         triangle.SetApex(data.InfVertex3);
 
-        data.Dummy.Neighbors[0] = triangle;
+        data.SuperTriangle.links[0] = triangle;
     }
 
     private int RemoveBoundingTriangle() {
@@ -83,10 +83,10 @@ internal sealed class NetworkLayout : IBodyFactory {
         Edge3 dissolveEdge = default(Edge3);
 
         // Vertex groups are marked only when there are no segments.
-        bool markVertices = !data.Segments.HasItems();
+        bool markVertices = !data.Options.GetUseNetworkCheck();
 
         // find a boundary triangle and mark where to stop
-        nextEdge.Triangle = data.Dummy;
+        nextEdge.Triangle = data.SuperTriangle;
         nextEdge.Orientation = 0;
         nextEdge.Symmetric();
         nextEdge.Previous(ref finalEdge);
@@ -107,7 +107,7 @@ internal sealed class NetworkLayout : IBodyFactory {
 
         // Moved before deletion so the entry triangle stays valid after the bounding triangles are
         // freed.
-        data.Dummy.Neighbors[0] = searchEdge;
+        data.SuperTriangle.links[0] = searchEdge;
 
         // Starts at -2 so the count ends as the number of hull edges left after the bounding
         // triangle's sides are removed.
@@ -124,7 +124,7 @@ internal sealed class NetworkLayout : IBodyFactory {
                     origin.Group = 1;
             }
 
-            dissolveEdge.Detach(data.Dummy);
+            dissolveEdge.Detach(data.SuperTriangle);
             nextEdge.Next(ref deadTriangle);
             deadTriangle.Symmetric(ref nextEdge);
             data.DeallocateTriangle(deadTriangle.Triangle);

@@ -12,7 +12,7 @@ internal sealed class PairEnumerator : IEnumerator<IndexTriple2>
 
 	public PairEnumerator(ContourData velativo)
 	{
-		enumEnt = velativo.qwq.GetEnumerator();
+		enumEnt = velativo.Cells.GetEnumerator();
 		// The first MoveNext result is not checked, so an empty collection leaves Current on its
 		// default value.
 		enumEnt.MoveNext();

@@ -108,7 +108,7 @@ internal sealed class TriangleStatistics
 
         double maxl2, area2, ratio, aspect, dot, triangleMaxCos;
 
-        foreach(GraphNode2 loop in m.Triangles)
+        foreach(GraphNode2 loop in m.Cells)
         {
             triangleMaxCos = 0;
             triangleCos = 1.0;

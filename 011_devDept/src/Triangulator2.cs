@@ -68,11 +68,11 @@ internal sealed class Triangulator2 : IBodyFactory {
         geometry = constraints.wfl().Invoke();
         contour = new ContourData(constraints);
         
-        contour.qxz(points);
+        contour.LoadVertices(points);
         // The branch in the sweep loop sends every entry whose key is under qwy.hmw() down the
         // circle-event path, so this key must stay under every site's X. When hmx exceeds hmw, the
         // key sits nine gaps below hmw: hmw 0 and hmx 4 give −36.
-        circleEventKey = 10.0 * contour.qwy.hmw() - 9.0 * contour.qwy.hmx();
+        circleEventKey = 10.0 * contour.Bounds.GetMinX() - 9.0 * contour.Bounds.GetMaxX();
         treeNodes = new System.Collections.Generic.List<Triangulator2.TreeNode>();
         
         Triangulator2.TreeNode root = null;
@@ -86,8 +86,8 @@ internal sealed class Triangulator2 : IBodyFactory {
         
         // Two edges glued along all three sides by three twin links form the starting pair that
         // the first two distinct sites attach to.
-        contour.qyb(ref afl);
-        contour.qyb(ref afr);
+        contour.MakeTriangle(ref afl);
+        contour.MakeTriangle(ref afr);
         afl.LinkTwin(ref afr);
         
         afl.RotateNext();
@@ -122,7 +122,7 @@ internal sealed class Triangulator2 : IBodyFactory {
                 }
                 
                 leftmost.kind = EdgeKind2.Undead;
-                contour.qxb++;
+                contour.UndeadCount++;
             }
         } while (rightmost.X == leftmost.X && rightmost.Y == leftmost.Y);
         
@@ -153,7 +153,7 @@ internal sealed class Triangulator2 : IBodyFactory {
             
             // Circle event: the face closes, so events queued on the two neighbouring edges are
             // cancelled before the edge is removed.
-            if (dequeue.SortKey < contour.qwy.hmw()) {
+            if (dequeue.SortKey < contour.Bounds.GetMinX()) {
                 
                 edge = dequeue.Edge;
                 edge.TwinThenNext(ref leftEdge);
@@ -167,7 +167,7 @@ internal sealed class Triangulator2 : IBodyFactory {
                     edge.RotatePrevious(ref hullEdge);
                 }
                 
-                contour.qyf(ref edge);
+                contour.FlipEdge(ref edge);
                 edge.SetVertex(null);
                 
                 edge.RotatePrevious(ref afl);
@@ -192,7 +192,7 @@ internal sealed class Triangulator2 : IBodyFactory {
                     }
                     
                     site.kind = EdgeKind2.Undead;
-                    contour.qxb++;
+                    contour.UndeadCount++;
                     // A skipped duplicate creates no edges, so no circle events are checked for
                     // it.
                     processed = false;
@@ -204,8 +204,8 @@ internal sealed class Triangulator2 : IBodyFactory {
                     foundEdge.CopyTo(ref rightEdge);
                     foundEdge.MoveToTwin(ref leftEdge);
                     
-                    contour.qyb(ref afl);
-                    contour.qyb(ref afr);
+                    contour.MakeTriangle(ref afl);
+                    contour.MakeTriangle(ref afr);
                     
                     TaggedPlanePoint opposite = rightEdge.GetPreviousVertex();
                     afl.SetNextVertex(opposite);
@@ -284,7 +284,7 @@ internal sealed class Triangulator2 : IBodyFactory {
         treeNodes.Clear();
         
         hullEdge.RotatePrevious();
-        contour.qxe = CloseHull(ref hullEdge);
+        contour.HullSize = CloseHull(ref hullEdge);
         
         return contour;
     }
@@ -392,7 +392,7 @@ internal sealed class Triangulator2 : IBodyFactory {
         TaggedPlanePoint site;
         Triangulator2.HeapEntry entry;
         
-        foreach(var item in contour.qws.Values) {
+        foreach(var item in contour.Vertices.Values) {
             site = item;
             entry = new Triangulator2.HeapEntry();
             entry.Site = site;
@@ -689,8 +689,8 @@ internal sealed class Triangulator2 : IBodyFactory {
         Edge3 current = default;
         Edge3 next = default;
 
-        markGroups = !contour.qxm.fvf();
-        outerCell = contour.qxo;
+        markGroups = !contour.Options.GetUseNetworkCheck();
+        outerCell = contour.SuperTriangle;
         hullEdge.RotatePrevious(ref previous);
         previous.MoveToTwin();
         outerCell.links[0] = previous;
@@ -712,7 +712,7 @@ internal sealed class Triangulator2 : IBodyFactory {
             }
             current.SetCellOfEdge(outerCell);
             next.MoveToTwin(ref current);
-            contour.qyk(next.Cell);
+            contour.DeallocateTriangle(next.Cell);
         } while (!current.IsSameEdge(hullEdge));
         
         return count;

@@ -81,10 +81,10 @@ internal sealed class VisibilityTracer
 				vertex = vertex3;
 			}
 			next.MoveToTwin(ref avlEdge);
-			if (contour.HasFrame & ignoreFrameEdges)
+			if (contour.HasConstraints & ignoreFrameEdges)
 			{
 				next.GetAttribute(ref cursor);
-				if (cursor.Edge.Id != -1)
+				if (cursor.Edge.hashValue != -1)
 				{
 					next.CopyTo(ref avlEdge);
 					return LocateResult.Outside;

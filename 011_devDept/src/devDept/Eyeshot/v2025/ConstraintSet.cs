@@ -9,19 +9,19 @@ internal sealed class ConstraintSet
 {
 	private Func<IPointGeometry> geometryFactory;
 
-	private Func<bqp> builderFactory;
+	private Func<CellPool> builderFactory;
 
 	public ConstraintSet()
-		: this(() => StrategyFactory.zyr(), () => new bqp())
+		: this(() => StrategyFactory.zyr(), () => new CellPool())
 	{
 	}
 
 	public ConstraintSet(Func<IPointGeometry> geometry)
-		: this(geometry, () => new bqp())
+		: this(geometry, () => new CellPool())
 	{
 	}
 
-	public ConstraintSet(Func<IPointGeometry> geometry, Func<bqp> builder)
+	public ConstraintSet(Func<IPointGeometry> geometry, Func<CellPool> builder)
 	{
 		SetGeometryFactory(geometry);
 		SetBuilderFactory(builder);
@@ -37,12 +37,12 @@ internal sealed class ConstraintSet
 		geometryFactory = value;
 	}
 
-	public Func<bqp> GetBuilderFactory()
+	public Func<CellPool> GetBuilderFactory()
 	{
 		return builderFactory;
 	}
 
-	public void SetBuilderFactory(Func<bqp> value)
+	public void SetBuilderFactory(Func<CellPool> value)
 	{
 		builderFactory = value;
 	}
