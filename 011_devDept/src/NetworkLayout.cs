@@ -27,7 +27,7 @@ internal sealed class NetworkLayout : IBodyFactory {
         foreach (TaggedPlanePoint point in data.Vertices.Values) {
             // Each point search starts from the dummy triangle, whose first neighbour is the
             // current entry triangle.
-            start.Triangle = data.SuperTriangle;
+            start.Cell = data.SuperTriangle;
             CursorState state = default(CursorState);
 
             // Duplicate points are not inserted; they are marked undead and counted so callers can
@@ -65,9 +65,9 @@ internal sealed class NetworkLayout : IBodyFactory {
         data.InfVertex3 = new TaggedPlanePoint(0.5 * (bounds.GetMinX() + bounds.GetMaxX()), bounds.GetMaxY() + 60 * size);
 
         data.MakeTriangle(ref triangle);
-        triangle.SetOrigin(data.InfVertex1);
-        triangle.SetDestination(data.InfVertex2);
-        triangle.SetApex(data.InfVertex3);
+        triangle.SetNextVertex(data.InfVertex1);
+        triangle.SetPreviousVertex(data.InfVertex2);
+        triangle.SetVertex(data.InfVertex3);
 
         data.SuperTriangle.links[0] = triangle;
     }
@@ -86,23 +86,23 @@ internal sealed class NetworkLayout : IBodyFactory {
         bool markVertices = !data.Options.GetUseNetworkCheck();
 
         // find a boundary triangle and mark where to stop
-        nextEdge.Triangle = data.SuperTriangle;
-        nextEdge.Orientation = 0;
-        nextEdge.Symmetric();
-        nextEdge.Previous(ref finalEdge);
-        nextEdge.Next();
-        nextEdge.Symmetric();
+        nextEdge.Cell = data.SuperTriangle;
+        nextEdge.Edge = 0;
+        nextEdge.MoveToTwin();
+        nextEdge.RotatePrevious(ref finalEdge);
+        nextEdge.RotateNext();
+        nextEdge.MoveToTwin();
 
         // find a boundary triangle that is not part of the bounding triangle
-        nextEdge.Previous(ref searchEdge);
-        searchEdge.Symmetric();
-        nextEdge.Next(ref checkEdge);
-        checkEdge.Symmetric();
+        nextEdge.RotatePrevious(ref searchEdge);
+        searchEdge.MoveToTwin();
+        nextEdge.RotateNext(ref checkEdge);
+        checkEdge.MoveToTwin();
         // An Id of -1 marks the outer dummy; if the neighbour is the dummy, step once more to
         // reach a real triangle.
-        if (checkEdge.Triangle.Id == -1) {
-            searchEdge.Previous();
-            searchEdge.Symmetric();
+        if (checkEdge.Cell.Id == -1) {
+            searchEdge.RotatePrevious();
+            searchEdge.MoveToTwin();
         }
 
         // Moved before deletion so the entry triangle stays valid after the bounding triangles are
@@ -112,28 +112,28 @@ internal sealed class NetworkLayout : IBodyFactory {
         // Starts at -2 so the count ends as the number of hull edges left after the bounding
         // triangle's sides are removed.
         hullSize = -2;
-        while (!nextEdge.SameAs(finalEdge)) {
+        while (!nextEdge.IsSameEdge(finalEdge)) {
             hullSize++;
-            nextEdge.Previous(ref dissolveEdge);
-            dissolveEdge.Symmetric();
+            nextEdge.RotatePrevious(ref dissolveEdge);
+            dissolveEdge.MoveToTwin();
 
-            if (markVertices && dissolveEdge.Triangle.Id != -1) {
-                origin = dissolveEdge.Origin();
+            if (markVertices && dissolveEdge.Cell.Id != -1) {
+                origin = dissolveEdge.GetNextVertex();
                 // Group 0 is raised to 1 so hull vertices are known; other groups are kept.
                 if (origin.Group == 0)
                     origin.Group = 1;
             }
 
-            dissolveEdge.Detach(data.SuperTriangle);
-            nextEdge.Next(ref deadTriangle);
-            deadTriangle.Symmetric(ref nextEdge);
-            data.DeallocateTriangle(deadTriangle.Triangle);
+            dissolveEdge.SetCellOfEdge(data.SuperTriangle);
+            nextEdge.RotateNext(ref deadTriangle);
+            deadTriangle.MoveToTwin(ref nextEdge);
+            data.DeallocateTriangle(deadTriangle.Cell);
 
-            if (nextEdge.Triangle.Id == -1)
+            if (nextEdge.Cell.Id == -1)
                 dissolveEdge.CopyTo(ref nextEdge);
         }
 
-        data.DeallocateTriangle(finalEdge.Triangle);
+        data.DeallocateTriangle(finalEdge.Cell);
         return hullSize;
     }
 }
