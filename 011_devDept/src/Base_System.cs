@@ -253,7 +253,7 @@ internal sealed class MeshBuilder : IBodyFactory
 
 	public IBodyModel Create(System.Collections.Generic.IList<TaggedPlanePoint> input, ConstraintSet constraints)
 	{
-		geometry = constraints.wfl()();
+		geometry = constraints.GetGeometryFactory()();
 		contour = new ContourData(constraints);
 		contour.LoadVertices(input);
 		Edge3 leftEdge = default(Edge3);
@@ -314,10 +314,10 @@ internal sealed class MeshBuilder : IBodyFactory
 		Edge3 spare = default(Edge3);
 		Edge3 scratch = default(Edge3);
 		Edge3 baseEdge = default(Edge3);
-		TaggedPlanePoint leftPoint = leftInner.xab();
-		TaggedPlanePoint leftNext = leftInner.xac();
-		TaggedPlanePoint rightPoint = rightInner.xaa();
-		TaggedPlanePoint rightNext = rightInner.xac();
+		TaggedPlanePoint leftPoint = leftInner.GetPreviousVertex();
+		TaggedPlanePoint leftNext = leftInner.GetVertex();
+		TaggedPlanePoint rightPoint = rightInner.GetNextVertex();
+		TaggedPlanePoint rightNext = rightInner.GetVertex();
 		TaggedPlanePoint outerLeft;
 		TaggedPlanePoint outerLeftNext;
 		TaggedPlanePoint outerRight;
@@ -328,42 +328,42 @@ internal sealed class MeshBuilder : IBodyFactory
 		// chosen.
 		if (randomize && direction == 1)
 		{
-			outerLeft = leftOuter.xaa();
-			outerLeftNext = leftOuter.xac();
-			outerRight = rightOuter.xab();
-			outerRightNext = rightOuter.xac();
+			outerLeft = leftOuter.GetNextVertex();
+			outerLeftNext = leftOuter.GetVertex();
+			outerRight = rightOuter.GetPreviousVertex();
+			outerRightNext = rightOuter.GetVertex();
 			while (outerLeftNext.Y < outerLeft.Y)
 			{
-				leftOuter.wzs();
-				leftOuter.wzr();
+				leftOuter.RotateNext();
+				leftOuter.MoveToTwin();
 				outerLeft = outerLeftNext;
-				outerLeftNext = leftOuter.xac();
+				outerLeftNext = leftOuter.GetVertex();
 			}
 
-			leftInner.wzr(ref scratch);
-			for (candidate = scratch.xac(); candidate.Y > leftPoint.Y; candidate = scratch.xac())
+			leftInner.MoveToTwin(ref scratch);
+			for (candidate = scratch.GetVertex(); candidate.Y > leftPoint.Y; candidate = scratch.GetVertex())
 			{
-				scratch.wzs(ref leftInner);
+				scratch.RotateNext(ref leftInner);
 				leftNext = leftPoint;
 				leftPoint = candidate;
-				leftInner.wzr(ref scratch);
+				leftInner.MoveToTwin(ref scratch);
 			}
 
 			while (rightNext.Y < rightPoint.Y)
 			{
-				rightInner.wzs();
-				rightInner.wzr();
+				rightInner.RotateNext();
+				rightInner.MoveToTwin();
 				rightPoint = rightNext;
-				rightNext = rightInner.xac();
+				rightNext = rightInner.GetVertex();
 			}
 
-			rightOuter.wzr(ref scratch);
-			for (candidate = scratch.xac(); candidate.Y > outerRight.Y; candidate = scratch.xac())
+			rightOuter.MoveToTwin(ref scratch);
+			for (candidate = scratch.GetVertex(); candidate.Y > outerRight.Y; candidate = scratch.GetVertex())
 			{
-				scratch.wzs(ref rightOuter);
+				scratch.RotateNext(ref rightOuter);
 				outerRightNext = outerRight;
 				outerRight = candidate;
-				rightOuter.wzr(ref scratch);
+				rightOuter.MoveToTwin(ref scratch);
 			}
 		}
 
@@ -375,50 +375,50 @@ internal sealed class MeshBuilder : IBodyFactory
 			moved = false;
 			if (geometry.TriangleArea(leftPoint, leftNext, rightPoint) > 0.0)
 			{
-				leftInner.wzt();
-				leftInner.wzr();
+				leftInner.RotatePrevious();
+				leftInner.MoveToTwin();
 				leftPoint = leftNext;
-				leftNext = leftInner.xac();
+				leftNext = leftInner.GetVertex();
 				moved = true;
 			}
 
 			if (geometry.TriangleArea(rightNext, rightPoint, leftPoint) > 0.0)
 			{
-				rightInner.wzs();
-				rightInner.wzr();
+				rightInner.RotateNext();
+				rightInner.MoveToTwin();
 				rightPoint = rightNext;
-				rightNext = rightInner.xac();
+				rightNext = rightInner.GetVertex();
 				moved = true;
 			}
 		}
 		while (moved);
-		leftInner.wzr(ref leftEdge);
-		rightInner.wzr(ref rightEdge);
+		leftInner.MoveToTwin(ref leftEdge);
+		rightInner.MoveToTwin(ref rightEdge);
 		contour.MakeTriangle(ref baseEdge);
-		baseEdge.xai(ref leftInner);
-		baseEdge.wzs();
-		baseEdge.xai(ref rightInner);
-		baseEdge.wzs();
-		baseEdge.xaf(rightPoint);
-		baseEdge.xag(leftPoint);
-		outerLeft = leftOuter.xaa();
+		baseEdge.LinkTwin(ref leftInner);
+		baseEdge.RotateNext();
+		baseEdge.LinkTwin(ref rightInner);
+		baseEdge.RotateNext();
+		baseEdge.SetNextVertex(rightPoint);
+		baseEdge.SetPreviousVertex(leftPoint);
+		outerLeft = leftOuter.GetNextVertex();
 		// If a base endpoint is also the outer hull edge's endpoint, the outer handle is moved
 		// onto the base so it still lies on the merged hull.
 		if (leftPoint == outerLeft)
 		{
-			baseEdge.wzs(ref leftOuter);
+			baseEdge.RotateNext(ref leftOuter);
 		}
 
-		outerRight = rightOuter.xab();
+		outerRight = rightOuter.GetPreviousVertex();
 		if (rightPoint == outerRight)
 		{
-			baseEdge.wzt(ref rightOuter);
+			baseEdge.RotatePrevious(ref rightOuter);
 		}
 
 		TaggedPlanePoint baseLeft = leftPoint;
 		TaggedPlanePoint baseRight = rightPoint;
-		TaggedPlanePoint leftCandidate = leftEdge.xac();
-		TaggedPlanePoint rightCandidate = rightEdge.xac();
+		TaggedPlanePoint leftCandidate = leftEdge.GetVertex();
+		TaggedPlanePoint rightCandidate = rightEdge.GetVertex();
 		while (true)
 		{
 			// The merge stops once neither candidate lies above the base edge; the base then is
@@ -428,34 +428,34 @@ internal sealed class MeshBuilder : IBodyFactory
 			if (leftBelow && rightBelow)
 			{
 				contour.MakeTriangle(ref newEdge);
-				newEdge.xaf(baseLeft);
-				newEdge.xag(baseRight);
-				newEdge.xai(ref baseEdge);
-				newEdge.wzs();
-				newEdge.xai(ref rightEdge);
-				newEdge.wzs();
-				newEdge.xai(ref leftEdge);
+				newEdge.SetNextVertex(baseLeft);
+				newEdge.SetPreviousVertex(baseRight);
+				newEdge.LinkTwin(ref baseEdge);
+				newEdge.RotateNext();
+				newEdge.LinkTwin(ref rightEdge);
+				newEdge.RotateNext();
+				newEdge.LinkTwin(ref leftEdge);
 				if (randomize && direction == 1)
 				{
-					outerLeft = leftOuter.xaa();
-					outerLeftNext = leftOuter.xac();
-					outerRight = rightOuter.xab();
-					outerRightNext = rightOuter.xac();
-					leftOuter.wzr(ref scratch);
-					for (candidate = scratch.xac(); candidate.X < outerLeft.X; candidate = scratch.xac())
+					outerLeft = leftOuter.GetNextVertex();
+					outerLeftNext = leftOuter.GetVertex();
+					outerRight = rightOuter.GetPreviousVertex();
+					outerRightNext = rightOuter.GetVertex();
+					leftOuter.MoveToTwin(ref scratch);
+					for (candidate = scratch.GetVertex(); candidate.X < outerLeft.X; candidate = scratch.GetVertex())
 					{
-						scratch.wzt(ref leftOuter);
+						scratch.RotatePrevious(ref leftOuter);
 						outerLeftNext = outerLeft;
 						outerLeft = candidate;
-						leftOuter.wzr(ref scratch);
+						leftOuter.MoveToTwin(ref scratch);
 					}
 
 					while (outerRightNext.X > outerRight.X)
 					{
-						rightOuter.wzt();
-						rightOuter.wzr();
+						rightOuter.RotatePrevious();
+						rightOuter.MoveToTwin();
 						outerRight = outerRightNext;
-						outerRightNext = rightOuter.xac();
+						outerRightNext = rightOuter.GetVertex();
 					}
 				}
 
@@ -464,66 +464,66 @@ internal sealed class MeshBuilder : IBodyFactory
 
 			if (!leftBelow)
 			{
-				leftEdge.wzt(ref newEdge);
-				newEdge.wzr();
-				TaggedPlanePoint probe = newEdge.xac();
+				leftEdge.RotatePrevious(ref newEdge);
+				newEdge.MoveToTwin();
+				TaggedPlanePoint probe = newEdge.GetVertex();
 				if (probe != null)
 				{
 					// Edges that fail the in-circle test against the base and the next candidate
 					// are removed one by one, so the new triangle is empty of other points.
 					for (bool inside = geometry.__n34434d9fced43e861dbcd56a(baseLeft, baseRight, leftCandidate, probe) > 0.0; inside; inside = (probe != null && geometry.__n34434d9fced43e861dbcd56a(baseLeft, baseRight, leftCandidate, probe) > 0.0))
 					{
-						newEdge.wzs();
-						newEdge.wzr(ref previous);
-						newEdge.wzs();
-						newEdge.wzr(ref following);
-						newEdge.xai(ref previous);
-						leftEdge.xai(ref following);
-						leftEdge.wzs();
-						leftEdge.wzr(ref spare);
-						newEdge.wzt();
-						newEdge.xai(ref spare);
-						leftEdge.xaf(baseLeft);
-						leftEdge.xag(null);
-						leftEdge.xah(probe);
-						newEdge.xaf(null);
-						newEdge.xag(leftCandidate);
-						newEdge.xah(probe);
+						newEdge.RotateNext();
+						newEdge.MoveToTwin(ref previous);
+						newEdge.RotateNext();
+						newEdge.MoveToTwin(ref following);
+						newEdge.LinkTwin(ref previous);
+						leftEdge.LinkTwin(ref following);
+						leftEdge.RotateNext();
+						leftEdge.MoveToTwin(ref spare);
+						newEdge.RotatePrevious();
+						newEdge.LinkTwin(ref spare);
+						leftEdge.SetNextVertex(baseLeft);
+						leftEdge.SetPreviousVertex(null);
+						leftEdge.SetVertex(probe);
+						newEdge.SetNextVertex(null);
+						newEdge.SetPreviousVertex(leftCandidate);
+						newEdge.SetVertex(probe);
 						leftCandidate = probe;
-						following.xad(ref newEdge);
-						probe = newEdge.xac();
+						following.CopyTo(ref newEdge);
+						probe = newEdge.GetVertex();
 					}
 				}
 			}
 
 			if (!rightBelow)
 			{
-				rightEdge.wzs(ref newEdge);
-				newEdge.wzr();
-				TaggedPlanePoint probe = newEdge.xac();
+				rightEdge.RotateNext(ref newEdge);
+				newEdge.MoveToTwin();
+				TaggedPlanePoint probe = newEdge.GetVertex();
 				if (probe != null)
 				{
 					for (bool inside = geometry.__n34434d9fced43e861dbcd56a(baseLeft, baseRight, rightCandidate, probe) > 0.0; inside; inside = (probe != null && geometry.__n34434d9fced43e861dbcd56a(baseLeft, baseRight, rightCandidate, probe) > 0.0))
 					{
-						newEdge.wzt();
-						newEdge.wzr(ref previous);
-						newEdge.wzt();
-						newEdge.wzr(ref following);
-						newEdge.xai(ref previous);
-						rightEdge.xai(ref following);
-						rightEdge.wzt();
-						rightEdge.wzr(ref spare);
-						newEdge.wzs();
-						newEdge.xai(ref spare);
-						rightEdge.xaf(null);
-						rightEdge.xag(baseRight);
-						rightEdge.xah(probe);
-						newEdge.xaf(rightCandidate);
-						newEdge.xag(null);
-						newEdge.xah(probe);
+						newEdge.RotatePrevious();
+						newEdge.MoveToTwin(ref previous);
+						newEdge.RotatePrevious();
+						newEdge.MoveToTwin(ref following);
+						newEdge.LinkTwin(ref previous);
+						rightEdge.LinkTwin(ref following);
+						rightEdge.RotatePrevious();
+						rightEdge.MoveToTwin(ref spare);
+						newEdge.RotateNext();
+						newEdge.LinkTwin(ref spare);
+						rightEdge.SetNextVertex(null);
+						rightEdge.SetPreviousVertex(baseRight);
+						rightEdge.SetVertex(probe);
+						newEdge.SetNextVertex(rightCandidate);
+						newEdge.SetPreviousVertex(null);
+						newEdge.SetVertex(probe);
 						rightCandidate = probe;
-						following.xad(ref newEdge);
-						probe = newEdge.xac();
+						following.CopyTo(ref newEdge);
+						probe = newEdge.GetVertex();
 					}
 				}
 			}
@@ -532,21 +532,21 @@ internal sealed class MeshBuilder : IBodyFactory
 			// unless it is below the base or the right candidate lies inside its circle.
 			if (leftBelow || (!rightBelow && geometry.__n34434d9fced43e861dbcd56a(leftCandidate, baseLeft, baseRight, rightCandidate) > 0.0))
 			{
-				baseEdge.xai(ref rightEdge);
-				rightEdge.wzt(ref baseEdge);
-				baseEdge.xag(baseLeft);
+				baseEdge.LinkTwin(ref rightEdge);
+				rightEdge.RotatePrevious(ref baseEdge);
+				baseEdge.SetPreviousVertex(baseLeft);
 				baseRight = rightCandidate;
-				baseEdge.wzr(ref rightEdge);
-				rightCandidate = rightEdge.xac();
+				baseEdge.MoveToTwin(ref rightEdge);
+				rightCandidate = rightEdge.GetVertex();
 			}
 			else
 			{
-				baseEdge.xai(ref leftEdge);
-				leftEdge.wzs(ref baseEdge);
-				baseEdge.xaf(baseRight);
+				baseEdge.LinkTwin(ref leftEdge);
+				leftEdge.RotateNext(ref baseEdge);
+				baseEdge.SetNextVertex(baseRight);
 				baseLeft = leftCandidate;
-				baseEdge.wzr(ref leftEdge);
-				leftCandidate = leftEdge.xac();
+				baseEdge.MoveToTwin(ref leftEdge);
+				leftCandidate = leftEdge.GetVertex();
 			}
 		}
 	}
@@ -557,19 +557,19 @@ internal sealed class MeshBuilder : IBodyFactory
 		if (count == 2)
 		{
 			contour.MakeTriangle(ref leftEdge);
-			leftEdge.xaf(points[first]);
-			leftEdge.xag(points[first + 1]);
+			leftEdge.SetNextVertex(points[first]);
+			leftEdge.SetPreviousVertex(points[first + 1]);
 			contour.MakeTriangle(ref rightEdge);
-			rightEdge.xaf(points[first + 1]);
-			rightEdge.xag(points[first]);
-			leftEdge.xai(ref rightEdge);
-			leftEdge.wzt();
-			rightEdge.wzs();
-			leftEdge.xai(ref rightEdge);
-			leftEdge.wzt();
-			rightEdge.wzs();
-			leftEdge.xai(ref rightEdge);
-			rightEdge.wzt(ref leftEdge);
+			rightEdge.SetNextVertex(points[first + 1]);
+			rightEdge.SetPreviousVertex(points[first]);
+			leftEdge.LinkTwin(ref rightEdge);
+			leftEdge.RotatePrevious();
+			rightEdge.RotateNext();
+			leftEdge.LinkTwin(ref rightEdge);
+			leftEdge.RotatePrevious();
+			rightEdge.RotateNext();
+			leftEdge.LinkTwin(ref rightEdge);
+			rightEdge.RotatePrevious(ref leftEdge);
 			return;
 		}
 
@@ -588,79 +588,79 @@ internal sealed class MeshBuilder : IBodyFactory
 			// middle point.
 			if (area == 0.0)
 			{
-				edgeA.xaf(points[first]);
-				edgeA.xag(points[first + 1]);
-				edgeB.xaf(points[first + 1]);
-				edgeB.xag(points[first]);
-				edgeC.xaf(points[first + 2]);
-				edgeC.xag(points[first + 1]);
-				edgeD.xaf(points[first + 1]);
-				edgeD.xag(points[first + 2]);
-				edgeA.xai(ref edgeB);
-				edgeC.xai(ref edgeD);
-				edgeA.wzs();
-				edgeB.wzt();
-				edgeC.wzs();
-				edgeD.wzt();
-				edgeA.xai(ref edgeD);
-				edgeB.xai(ref edgeC);
-				edgeA.wzs();
-				edgeB.wzt();
-				edgeC.wzs();
-				edgeD.wzt();
-				edgeA.xai(ref edgeB);
-				edgeC.xai(ref edgeD);
-				edgeB.xad(ref leftEdge);
-				edgeC.xad(ref rightEdge);
+				edgeA.SetNextVertex(points[first]);
+				edgeA.SetPreviousVertex(points[first + 1]);
+				edgeB.SetNextVertex(points[first + 1]);
+				edgeB.SetPreviousVertex(points[first]);
+				edgeC.SetNextVertex(points[first + 2]);
+				edgeC.SetPreviousVertex(points[first + 1]);
+				edgeD.SetNextVertex(points[first + 1]);
+				edgeD.SetPreviousVertex(points[first + 2]);
+				edgeA.LinkTwin(ref edgeB);
+				edgeC.LinkTwin(ref edgeD);
+				edgeA.RotateNext();
+				edgeB.RotatePrevious();
+				edgeC.RotateNext();
+				edgeD.RotatePrevious();
+				edgeA.LinkTwin(ref edgeD);
+				edgeB.LinkTwin(ref edgeC);
+				edgeA.RotateNext();
+				edgeB.RotatePrevious();
+				edgeC.RotateNext();
+				edgeD.RotatePrevious();
+				edgeA.LinkTwin(ref edgeB);
+				edgeC.LinkTwin(ref edgeD);
+				edgeB.CopyTo(ref leftEdge);
+				edgeC.CopyTo(ref rightEdge);
 				return;
 			}
 
-			edgeA.xaf(points[first]);
-			edgeB.xag(points[first]);
-			edgeD.xaf(points[first]);
+			edgeA.SetNextVertex(points[first]);
+			edgeB.SetPreviousVertex(points[first]);
+			edgeD.SetNextVertex(points[first]);
 			if (area > 0.0)
 			{
-				edgeA.xag(points[first + 1]);
-				edgeB.xaf(points[first + 1]);
-				edgeC.xag(points[first + 1]);
-				edgeA.xah(points[first + 2]);
-				edgeC.xaf(points[first + 2]);
-				edgeD.xag(points[first + 2]);
+				edgeA.SetPreviousVertex(points[first + 1]);
+				edgeB.SetNextVertex(points[first + 1]);
+				edgeC.SetPreviousVertex(points[first + 1]);
+				edgeA.SetVertex(points[first + 2]);
+				edgeC.SetNextVertex(points[first + 2]);
+				edgeD.SetPreviousVertex(points[first + 2]);
 			}
 			else
 			{
-				edgeA.xag(points[first + 2]);
-				edgeB.xaf(points[first + 2]);
-				edgeC.xag(points[first + 2]);
-				edgeA.xah(points[first + 1]);
-				edgeC.xaf(points[first + 1]);
-				edgeD.xag(points[first + 1]);
+				edgeA.SetPreviousVertex(points[first + 2]);
+				edgeB.SetNextVertex(points[first + 2]);
+				edgeC.SetPreviousVertex(points[first + 2]);
+				edgeA.SetVertex(points[first + 1]);
+				edgeC.SetNextVertex(points[first + 1]);
+				edgeD.SetPreviousVertex(points[first + 1]);
 			}
 
-			edgeA.xai(ref edgeB);
-			edgeA.wzs();
-			edgeA.xai(ref edgeC);
-			edgeA.wzs();
-			edgeA.xai(ref edgeD);
-			edgeB.wzt();
-			edgeC.wzs();
-			edgeB.xai(ref edgeC);
-			edgeB.wzt();
-			edgeD.wzt();
-			edgeB.xai(ref edgeD);
-			edgeC.wzs();
-			edgeD.wzt();
-			edgeC.xai(ref edgeD);
-			edgeB.xad(ref leftEdge);
+			edgeA.LinkTwin(ref edgeB);
+			edgeA.RotateNext();
+			edgeA.LinkTwin(ref edgeC);
+			edgeA.RotateNext();
+			edgeA.LinkTwin(ref edgeD);
+			edgeB.RotatePrevious();
+			edgeC.RotateNext();
+			edgeB.LinkTwin(ref edgeC);
+			edgeB.RotatePrevious();
+			edgeD.RotatePrevious();
+			edgeB.LinkTwin(ref edgeD);
+			edgeC.RotateNext();
+			edgeD.RotatePrevious();
+			edgeC.LinkTwin(ref edgeD);
+			edgeB.CopyTo(ref leftEdge);
 			// For a clockwise triple the right handle is taken from the left one rather than from
 			// edgeC.
 			if (area > 0.0)
 			{
-				edgeC.xad(ref rightEdge);
+				edgeC.CopyTo(ref rightEdge);
 			}
 			else
 			{
-				leftEdge.wzs(ref rightEdge);
+				leftEdge.RotateNext(ref rightEdge);
 			}
 
 			return;
@@ -683,33 +683,33 @@ internal sealed class MeshBuilder : IBodyFactory
 		Edge3 outer = default(Edge3);
 		Edge3 current = default(Edge3);
 		Edge3 next = default(Edge3);
-		start.wzt(ref outer);
-		outer.wzr();
+		start.RotatePrevious(ref outer);
+		outer.MoveToTwin();
 		contour.SuperTriangle.links[0] = outer;
-		start.xad(ref current);
+		start.CopyTo(ref current);
 		int count = 0;
 		// Walks once around the outer hull starting from the given edge and returns the number of
 		// hull edges; hull points in group 0 are moved to group 1 only when group marking is on.
 		do
 		{
 			count++;
-			current.wzs(ref next);
-			current.wzt();
-			current.wzr();
-			if (markGroups && current.wzl.vwp != -1)
+			current.RotateNext(ref next);
+			current.RotatePrevious();
+			current.MoveToTwin();
+			if (markGroups && current.Cell.level != -1)
 			{
-				TaggedPlanePoint point = current.xaa();
+				TaggedPlanePoint point = current.GetNextVertex();
 				if (point.Group == 0)
 				{
 					point.Group = 1;
 				}
 			}
 
-			current.xaj(contour.SuperTriangle);
-			next.wzr(ref current);
-			contour.DeallocateTriangle(next.wzl);
+			current.SetCellOfEdge(contour.SuperTriangle);
+			next.MoveToTwin(ref current);
+			contour.DeallocateTriangle(next.Cell);
 		}
-		while (!current.xae(start));
+		while (!current.IsSameEdge(start));
 		return count;
 	}
 }

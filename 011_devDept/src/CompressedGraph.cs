@@ -88,10 +88,10 @@ internal sealed class CompressedGraph
 		foreach (GraphNode2 node in aMesh.Cells)
 		{
 			int level = node.level;
-			int first = node.elements[0].hsm;
-			int second = node.elements[1].hsm;
-			int third = node.elements[2].hsm;
-			int num = node.links[2].wzl.level;
+			int first = node.elements[0].Id;
+			int second = node.elements[1].Id;
+			int third = node.elements[2].Id;
+			int num = node.links[2].Cell.level;
 			// An edge is counted when the neighbour's level is negative or above this node's
 			// level. It then adds one slot at each endpoint.
 			if (num < 0 || level < num)
@@ -99,13 +99,13 @@ internal sealed class CompressedGraph
 				array[first]++;
 				array[second]++;
 			}
-			num = node.links[0].wzl.level;
+			num = node.links[0].Cell.level;
 			if (num < 0 || level < num)
 			{
 				array[second]++;
 				array[third]++;
 			}
-			num = node.links[1].wzl.level;
+			num = node.links[1].Cell.level;
 			if (num < 0 || level < num)
 			{
 				array[third]++;
@@ -141,10 +141,10 @@ internal sealed class CompressedGraph
 		foreach (GraphNode2 node in aMesh.Cells)
 		{
 			int level = node.level;
-			int first = node.elements[0].hsm;
-			int second = node.elements[1].hsm;
-			int third = node.elements[2].hsm;
-			int num = node.links[2].wzl.level;
+			int first = node.elements[0].Id;
+			int second = node.elements[1].Id;
+			int third = node.elements[2].Id;
+			int num = node.links[2].Cell.level;
 			// This test must match the one in CountRowOffsets, or the rows overflow into each
 			// other.
 			if (num < 0 || level < num)
@@ -152,13 +152,13 @@ internal sealed class CompressedGraph
 				array2[array[first]++] = second;
 				array2[array[second]++] = first;
 			}
-			num = node.links[0].wzl.level;
+			num = node.links[0].Cell.level;
 			if (num < 0 || level < num)
 			{
 				array2[array[second]++] = third;
 				array2[array[third]++] = second;
 			}
-			num = node.links[1].wzl.level;
+			num = node.links[1].Cell.level;
 			if (num < 0 || level < num)
 			{
 				array2[array[first]++] = third;

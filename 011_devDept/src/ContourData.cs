@@ -373,7 +373,7 @@ internal sealed class ContourData : IBodyModel
                     }
                     else
                     {
-                        flip = geometry.TetrahedronVolume(left, vertex, right, far) > 0.0;
+                        flip = geometry.InCircle(left, vertex, right, far) > 0.0;
                     }
                     if (flip)
                     {

@@ -170,7 +170,7 @@ internal interface IModelFactory
 internal interface IPointGeometry
 {
 	double TriangleArea(PlanePoint first, PlanePoint second, PlanePoint third);
-	double TetrahedronVolume(PlanePoint first, PlanePoint second, PlanePoint third, PlanePoint fourth);
+	double InCircle(PlanePoint first, PlanePoint second, PlanePoint third, PlanePoint fourth);
 	/// <summary>
 	/// u and v are passed by ref so the projection returns the parameters of the result along with
 	/// the point.

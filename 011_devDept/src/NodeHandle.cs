@@ -16,11 +16,11 @@ internal sealed class NodeHandle
     /// </summary>
     public override int GetHashCode()
     {
-        return Node.aacc.ojn;
+        return Node.Edge.hashValue;
     }
 
     public override string ToString()
     {
-        return string.Format(StringResources.GetString(923149064), Node.aacc.ojn);
+        return string.Format(StringResources.GetString(923149064), Node.Edge.hashValue);
     }
 }

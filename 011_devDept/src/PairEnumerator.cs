@@ -16,8 +16,8 @@ internal sealed class PairEnumerator : IEnumerator<IndexTriple2>
 		// The first MoveNext result is not checked, so an empty collection leaves Current on its
 		// default value.
 		enumEnt.MoveNext();
-		componenteCorrente.wzl = enumEnt.Current;
-		componenteCorrente.wzm = 0;
+		componenteCorrente.Cell = enumEnt.Current;
+		componenteCorrente.Edge = 0;
 	}
 
 	TaggedPlanePoint vel1, vel2;
@@ -33,7 +33,7 @@ internal sealed class PairEnumerator : IEnumerator<IndexTriple2>
 
 	public bool MoveNext()
 	{
-		if (componenteCorrente.wzl == null)
+		if (componenteCorrente.Cell == null)
 		{
 			return false;
 		}
@@ -43,12 +43,12 @@ internal sealed class PairEnumerator : IEnumerator<IndexTriple2>
 		while (velFine == null)
 		{
 			// Each item is visited at three positions (0 to 2) before moving to the next.
-			if (componenteCorrente.wzm == 3)
+			if (componenteCorrente.Edge == 3)
 			{
 				if (enumEnt.MoveNext())
 				{
-					componenteCorrente.wzl = enumEnt.Current;
-					componenteCorrente.wzm = 0;
+					componenteCorrente.Cell = enumEnt.Current;
+					componenteCorrente.Edge = 0;
 				}
 				else
 				{
@@ -56,20 +56,20 @@ internal sealed class PairEnumerator : IEnumerator<IndexTriple2>
 				}
 			}
 
-			componenteCorrente.wzr(ref segmentoVelocita);
+			componenteCorrente.MoveToTwin(ref segmentoVelocita);
 
-			// A triple is emitted only from the side with the lower vwp, or when there is no
+			// A triple is emitted only from the side with the lower level, or when there is no
 			// neighbour (-1), so each shared pair is reported once.
-			if (componenteCorrente.wzl.vwp < segmentoVelocita.wzl.vwp || segmentoVelocita.wzl.vwp == -1)
+			if (componenteCorrente.Cell.level < segmentoVelocita.Cell.level || segmentoVelocita.Cell.level == -1)
 			{
-				vel1 = componenteCorrente.xaa();
-				vel2 = componenteCorrente.xab();
+				vel1 = componenteCorrente.GetNextVertex();
+				vel2 = componenteCorrente.GetPreviousVertex();
 
-				componenteCorrente.xan(ref blocco);
+				componenteCorrente.GetAttribute(ref blocco);
 
-				velFine = new IndexTriple2(vel1.Id, vel2.Id, blocco.aacc.ojr);
+				velFine = new IndexTriple2(vel1.Id, vel2.Id, blocco.Edge.recordCount);
 			}
-			componenteCorrente.wzm++;
+			componenteCorrente.Edge++;
 		}
 		return true;
 	}

@@ -65,7 +65,7 @@ internal sealed class Triangulator2 : IBodyFactory {
     }
 
     public IBodyModel Create(System.Collections.Generic.IList<TaggedPlanePoint> points, ConstraintSet constraints) {
-        geometry = constraints.wfl().Invoke();
+        geometry = constraints.GetGeometryFactory().Invoke();
         contour = new ContourData(constraints);
         
         contour.LoadVertices(points);
@@ -107,7 +107,7 @@ internal sealed class Triangulator2 : IBodyFactory {
             // Every remaining site coincides with the first one, so no second distinct site exists
             // to start the sweep.
             if (count == 0) {
-                MessageQueue.GetInstance().__n5decb188ed93fb1e85b0feaf(StringResources.GetString(923149855), StringResources.GetString(923149815));
+                MessageQueue.GetInstance().ReportError(StringResources.GetString(923149855), StringResources.GetString(923149815));
                 throw new Exception(StringResources.GetString(923149855));
             }
             

@@ -405,7 +405,7 @@ internal sealed class EdgeEntry
 
 	public override string ToString()
 	{
-		return string.Format(StringResources.GetString(923149048), Owner.wzl.vwo);
+		return string.Format(StringResources.GetString(923149048), Owner.Cell.Id);
 	}
 }
 internal sealed class TriangleTree : LevelTriangle
