@@ -17,7 +17,7 @@ internal sealed class ContourMesher : IDrawableNode
 
     public ContourMesher(ContourData contour) : this(contour, true) { }
 
-    private IPointGeometry geometry = StrategyFactory.CreateGeometry();
+    private IPointGeometry geometry = StrategyFactory.Create();
     private bool refineInner = true;
     /// <summary>
     /// When refineInner is false, interior vertices get no section at all.

@@ -13,7 +13,7 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 	private Dictionary<int, PlanePoint> boundaryPoints;
 	private int extraCount;
 	private BoundingBox2D bounds;
-	private IPointGeometry projector = StrategyFactory.CreateProjector();
+	private IPointGeometry projector = StrategyFactory.Create();
 
 	public EdgeGraphBuilder(ContourData contour)
 	{

@@ -424,7 +424,7 @@ internal sealed class GeometryLookup
 
 internal static class MeshValidator
 {
-	private static StrategyFactory predicates = StrategyFactory.CreateDefault();
+	private static StrategyFactory predicates = StrategyFactory.Create();
 	/// <summary>
 	/// Counts orientation and adjacency faults across all cells and restores the global validation
 	/// flag before returning. Vertices without a cell are only logged, never counted.
@@ -451,7 +451,7 @@ internal static class MeshValidator
 					TaggedPlanePoint vertex = edge.GetVertex();
 					// Checked only at edge 0, so each triangle is tested once. Degenerate
 					// triangles (orientation 0) count as faults too.
-					if (predicates.Orientation(next, previous, vertex) <= 0d)
+					if (predicates.TriangleArea(next, previous, vertex) <= 0d)
 					{
 						if (MessageQueue.IsEnabled())
 						{

@@ -110,7 +110,7 @@ internal sealed class ModelNode2
 			double cx = v1.X;
 			double cy = v1.Y;
 
-			last = strategy.__n45cf855355d00a2dbd8a4f19(v0, v1, v2);
+			last = strategy.TriangleArea(v0, v1, v2);
 			// Below tolerance, the direction is perpendicular to v0→v2. Otherwise it points from
 			// v1 toward the midpoint of v0 and v2. dy holds the X offset and dx the Y offset.
 			if (System.Math.Abs(last) < tolerance) {

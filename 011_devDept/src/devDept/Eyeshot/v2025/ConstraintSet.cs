@@ -12,7 +12,7 @@ internal sealed class ConstraintSet
 	private Func<CellPool> builderFactory;
 
 	public ConstraintSet()
-		: this(() => StrategyFactory.zyr(), () => new CellPool())
+		: this(() => StrategyFactory.Create(), () => new CellPool())
 	{
 	}
 
