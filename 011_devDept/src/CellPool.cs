@@ -49,6 +49,14 @@ internal sealed class CellPool : IEnumerable<GraphNode2>
         return cell;
     }
 
+    /// <summary>
+    /// A new, empty pool for another triangulation; it shares no cell with this one.
+    /// </summary>
+    public CellPool CreateCopy()
+    {
+        return new CellPool();
+    }
+
     public void Release(GraphNode2 cell)
     {
         Edge3.ClearBoundary(cell);

@@ -8,7 +8,7 @@ using devDept.Eyeshot.v2025;
 /// </summary>
 internal sealed class MeshSmoother : IProgressiveLoader
 {
-	private SmoothingState state;
+	private CellPool state;
 
 	private ConstraintSet constraints;
 
@@ -24,7 +24,7 @@ internal sealed class MeshSmoother : IProgressiveLoader
 	public MeshSmoother(IMeshBuilder iterativeStrategy)
 	{
 		meshBuilder = iterativeStrategy;
-		state = new SmoothingState();
+		state = new CellPool();
 		constraints = new ConstraintSet(() => StrategyFactory.Create(), CreateState);
 		BuildOptions options = new BuildOptions();
 		options.SetEnabled(true);
@@ -51,7 +51,7 @@ internal sealed class MeshSmoother : IProgressiveLoader
 		// tessellation must be a ContourData, or this cast throws.
 		ContourData contour = (ContourData)(object)tessellation;
 		ShapeBuilder builder = new ShapeBuilder(constraints);
-		IPointGeometry context = constraints.GetPointFactory().Invoke();
+		IPointGeometry context = constraints.GetGeometryFactory().Invoke();
 		buildOptions.Configure(contour.Options.GetLookupMode());
 		for (int i = 0; i < iterations; i++)
 		{
@@ -139,7 +139,7 @@ internal sealed class MeshSmoother : IProgressiveLoader
 	/// <summary>
 	/// Each request gets its own copy, so callers never share one state.
 	/// </summary>
-	private SmoothingState CreateState()
+	private CellPool CreateState()
 	{
 		return state.CreateCopy();
 	}
