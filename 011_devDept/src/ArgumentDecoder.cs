@@ -279,7 +279,7 @@ internal sealed partial class ArgumentDecoder {
         }
 
         Log2.LogWriter3.Write(StringResources.GetString(922945981), (object)new string(array));
-        if (!NativeTypeResolver.TryBindObjectField(entry.Entries.Key.dje_z2M8CRSQW_ejd.dje_z6Q77J8JQTY5BHXRGUWS6X_ejd, entry.Title, StringResources.GetString(922946890), array, false, cache)) {
+        if (!NativeTypeResolver.TryBindObjectField(entry.Entries.Key.Slots.dje_z6Q77J8JQTY5BHXRGUWS6X_ejd, entry.Title, StringResources.GetString(922946890), array, false, cache)) {
             return 8;
         }
 

@@ -669,7 +669,7 @@ internal sealed partial class ArgumentDecoder
                     if (TextUtilities.MatchesExactly(typeName, StringResources.GetString(922943410))
                         && count != 0)
                     {
-                        block.Entries.Key.dje_z2M8CRSQW_ejd.dje_z9NZVYSREFA96LBA_ejd.dje_zMHC6NZ4HCVGKFQQ_ejd = Convert.ToChar(count);
+                        block.Entries.Key.Slots.dje_z9NZVYSREFA96LBA_ejd.dje_zMHC6NZ4HCVGKFQQ_ejd = Convert.ToChar(count);
 
                         Log2.LogWriter3.Write(StringResources.GetString(922946650),
                                 new object[] { count });

@@ -21,43 +21,43 @@ internal sealed partial class BlockEncoder
                         case 'C':
                             if (name == StringResources.GetString(922890933))
                             {
-                                return document.Entries.Value.Slots.dje_z2UG5ZFAJCPBSKN2_ejd;
+                                return document.Entries.Value.Table.dje_z2UG5ZFAJCPBSKN2_ejd;
                             }
                             break;
                         case 'E':
                             if (name == StringResources.GetString(922890894))
                             {
-                                return document.Entries.Value.Slots.dje_zNE5PNMAQJWRPW6YH4H9WQ_ejd;
+                                return document.Entries.Value.Table.dje_zNE5PNMAQJWRPW6YH4H9WQ_ejd;
                             }
                             break;
                         case 'I':
                             if (name == StringResources.GetString(922890720))
                             {
-                                return document.Entries.Value.Slots.dje_z7WZGPWC5K8AXF34S3JWPX_ejd;
+                                return document.Entries.Value.Table.Section17;
                             }
                             break;
                         case 'L':
                             if (name == StringResources.GetString(922890874))
                             {
-                                return document.Entries.Value.Slots.dje_zZ7CBVYK2ABH4RFQ_ejd;
+                                return document.Entries.Value.Table.dje_zZ7CBVYK2ABH4RFQ_ejd;
                             }
                             break;
                         case 'P':
                             if (name == StringResources.GetString(922890842))
                             {
-                                return document.Entries.Value.Slots.dje_z8B7BWZNQ7RSZED2SZPPLF_ejd;
+                                return document.Entries.Value.Table.dje_z8B7BWZNQ7RSZED2SZPPLF_ejd;
                             }
                             break;
                         case 'R':
                             if (name == StringResources.GetString(922890752))
                             {
-                                return document.Entries.Value.Slots.dje_zHVUKNUAF62T4U8METDGFC_ejd;
+                                return document.Entries.Value.Table.dje_zHVUKNUAF62T4U8METDGFC_ejd;
                             }
                             break;
                         case 'T':
                             if (name == StringResources.GetString(922887079))
                             {
-                                return document.Entries.Value.Slots.dje_z4ZFYN39MEQH2DNPS5WJ47B8ZF4TQ_ejd;
+                                return document.Entries.Value.Table.dje_z4ZFYN39MEQH2DNPS5WJ47B8ZF4TQ_ejd;
                             }
                             break;
                     }
@@ -69,25 +69,25 @@ internal sealed partial class BlockEncoder
                         case 'B':
                             if (name == StringResources.GetString(922890913))
                             {
-                                return document.Entries.Value.Slots.dje_zDGGJFS4JK9USSH2_ejd;
+                                return document.Entries.Value.Table.dje_zDGGJFS4JK9USSH2_ejd;
                             }
                             break;
                         case 'C':
                             if (name == StringResources.GetString(922887252))
                             {
-                                return document.Entries.Value.Slots.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
+                                return document.Entries.Value.Table.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
                             }
                             break;
                         case 'M':
                             if (name == StringResources.GetString(922886256))
                             {
-                                return document.Entries.Value.Slots.dje_z3RXZLWCLKN5UH5TQZJE4VAB9A82A_ejd;
+                                return document.Entries.Value.Table.dje_z3RXZLWCLKN5UH5TQZJE4VAB9A82A_ejd;
                             }
                             break;
                         case 'V':
                             if (name == StringResources.GetString(922890810))
                             {
-                                return document.Entries.Value.Slots.dje_z8ENUUXDUU3G5MQZ_ejd;
+                                return document.Entries.Value.Table.dje_z8ENUUXDUU3G5MQZ_ejd;
                             }
                             break;
                     }
@@ -99,19 +99,19 @@ internal sealed partial class BlockEncoder
                         case 'P':
                             if (name == StringResources.GetString(922890533))
                             {
-                                return document.Entries.Value.Slots.dje_zP2TW3NFMM3M8HKTX7X6FD_ejd;
+                                return document.Entries.Value.Table.dje_zP2TW3NFMM3M8HKTX7X6FD_ejd;
                             }
                             break;
                         case 'U':
                             if (name == StringResources.GetString(922890780))
                             {
-                                return document.Entries.Value.Slots.dje_zQEZ4UNZZU8QY9VZ_ejd;
+                                return document.Entries.Value.Table.dje_zQEZ4UNZZU8QY9VZ_ejd;
                             }
                             break;
                         case 'V':
                             if (name == StringResources.GetString(922934100))
                             {
-                                return document.Entries.Value.Slots.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
+                                return document.Entries.Value.Table.Section79;
                             }
                             break;
                     }
@@ -123,13 +123,13 @@ internal sealed partial class BlockEncoder
                         case 'D':
                             if (name == StringResources.GetString(922890665))
                             {
-                                return document.Entries.Value.Slots.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd;
+                                return document.Entries.Value.Table.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd;
                             }
                             break;
                         case 'M':
                             if (name == StringResources.GetString(923260624))
                             {
-                                return document.Entries.Value.Slots.dje_zRV2RXBQP_ejd;
+                                return document.Entries.Value.Table.dje_zRV2RXBQP_ejd;
                             }
                             break;
                     }
@@ -141,19 +141,19 @@ internal sealed partial class BlockEncoder
                         case 'D':
                             if (name == StringResources.GetString(922890993))
                             {
-                                return document.Entries.Value.Slots.dje_zZXVXTCGFFEBSUH8RZ4XM3_ejd;
+                                return document.Entries.Value.Table.Section54;
                             }
                             break;
                         case 'M':
                             if (name == StringResources.GetString(922890599))
                             {
-                                return document.Entries.Value.Slots.dje_zGNJ4RH3HB4VZTYSLNJ6C4_ejd;
+                                return document.Entries.Value.Table.dje_zGNJ4RH3HB4VZTYSLNJ6C4_ejd;
                             }
                             break;
                         case 'T':
                             if (name == StringResources.GetString(922934229))
                             {
-                                return document.Entries.Value.Slots.dje_zJAG7PYV9VNNENWBXPVS2E_ejd;
+                                return document.Entries.Value.Table.dje_zJAG7PYV9VNNENWBXPVS2E_ejd;
                             }
                             break;
                     }
@@ -165,7 +165,7 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922890700))
                             {
-                                return document.Entries.Value.Slots.dje_zFPA2LJUJDAGH8UA_ejd;
+                                return document.Entries.Value.Table.Section18;
                             }
                             break;
                         case 'B':
@@ -182,33 +182,33 @@ internal sealed partial class BlockEncoder
                             {
                                 // Two names share length 5 and first letter here, so both full
                                 // comparisons are needed.
-                                return document.Entries.Value.Slots.dje_z9SAZDRB5W5G6DGZ_ejd;
+                                return document.Entries.Value.Table.Section08;
                             }
                             if (name == StringResources.GetString(922893891))
                             {
-                                return document.Entries.Value.Slots.dje_z58326Y2G6RJSU4A_ejd;
+                                return document.Entries.Value.Table.Section04;
                             }
                             break;
                         case 'P':
                             if (name == StringResources.GetString(923140784))
                             {
-                                return document.Entries.Key.Slots.dje_zZBSEKDDW_ejd;
+                                return document.Entries.Key.Slots.Gains;
                             }
                             break;
                         case 'S':
                             if (name == StringResources.GetString(922890854))
                             {
-                                return document.Entries.Value.Slots.dje_zK3LKZHMQ_ejd;
+                                return document.Entries.Value.Table.Section06;
                             }
                             if (name == StringResources.GetString(922934534))
                             {
-                                return document.Entries.Value.Slots.dje_zD65YP88XYTF7R2Q_ejd;
+                                return document.Entries.Value.Table.dje_zD65YP88XYTF7R2Q_ejd;
                             }
                             break;
                         case 'V':
                             if (name == StringResources.GetString(922890732))
                             {
-                                return document.Entries.Value.Slots.dje_z4VLC29YMW4CT5H2_ejd;
+                                return document.Entries.Value.Table.dje_z4VLC29YMW4CT5H2_ejd;
                             }
                             break;
                         case 'X':
@@ -226,13 +226,13 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922891200))
                             {
-                                return document.Entries.Key.Slots.dje_zRSB2VRHWLSXKDZQ_ejd;
+                                return document.Entries.Key.Slots.Delta;
                             }
                             break;
                         case 'C':
                             if (name == StringResources.GetString(923171479))
                             {
-                                return document.Entries.Key.Slots.dje_zCFT3PPR7XFVHNWQ_ejd;
+                                return document.Entries.Key.Slots.Tau;
                             }
                             break;
                         case 'E':
@@ -244,7 +244,7 @@ internal sealed partial class BlockEncoder
                         case 'L':
                             if (name == StringResources.GetString(922890497))
                             {
-                                return document.Entries.Value.Slots.dje_zS64NGBEM_ejd;
+                                return document.Entries.Value.Table.dje_zS64NGBEM_ejd;
                             }
                             break;
                     }
@@ -256,13 +256,13 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922931197))
                             {
-                                return document.Entries.Value.Slots.dje_zUCEGMES7TFWWWTCUWS9RD46VRXFNRGB7Q3_ejd;
+                                return document.Entries.Value.Table.dje_zUCEGMES7TFWWWTCUWS9RD46VRXFNRGB7Q3_ejd;
                             }
                             break;
                         case 'V':
                             if (name == StringResources.GetString(922927135))
                             {
-                                return document.Entries.Value.Slots.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
+                                return document.Entries.Value.Table.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
                             }
                             break;
                     }
@@ -280,7 +280,7 @@ internal sealed partial class BlockEncoder
                         case 'X':
                             if (name == StringResources.GetString(922890547))
                             {
-                                return document.Entries.Value.Slots.dje_zPLM966C3W5NSMMZ_ejd;
+                                return document.Entries.Value.Table.dje_zPLM966C3W5NSMMZ_ejd;
                             }
                             break;
                     }
@@ -325,21 +325,21 @@ internal sealed partial class BlockEncoder
                 case 16:
                     if (name == StringResources.GetString(922890688))
                     {
-                        return document.Entries.Value.Slots.dje_zQLMSFWBHY48Q4RNC2UQJD_ejd;
+                        return document.Entries.Value.Table.Section19;
                     }
 
                     break;
                 case 15:
                     if (name == StringResources.GetString(922887059))
                     {
-                        return document.Entries.Value.Slots.dje_zBKWMJUYKCD69VQ5LCEMQZMY6GJPQ_ejd;
+                        return document.Entries.Value.Table.Section56;
                     }
 
                     break;
                 case 19:
                     if (name == StringResources.GetString(922932094))
                     {
-                        return document.Entries.Value.Slots.dje_zQMS8QV9MTASFRHMX6MQ3YJ4Q6YAQ_ejd;
+                        return document.Entries.Value.Table.Section53;
                     }
 
                     break;

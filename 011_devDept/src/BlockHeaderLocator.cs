@@ -31,7 +31,7 @@ internal sealed partial class BlockHeaderLocator
         }
         // The label is written under the owner found through the product's Left entry, not under
         // the product itself.
-        ownerHistory = localPlacement.Entries.Value.dje_z2M8CRSQW_ejd.dje_zDGGJFS4JK9USSH2_ejd;
+        ownerHistory = localPlacement.Entries.Value.Table.dje_zDGGJFS4JK9USSH2_ejd;
         CreateLabelElement(seg, ownerHistory, depth, width, name, direction, profileId, guid);
         beam = CreateTextElement(seg, ifcProduct, depth, width, direction, profileId, guid);
         beamPlacement = ResolveEntry((ICurveKeyAccessor)beam, ref conversion);
@@ -65,7 +65,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null as MeasurementSet2;
         }
-        beam = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zHUAN3NR9_ejd;
+        beam = localPlacement.Entries.Key.Slots.dje_zHUAN3NR9_ejd;
         beam.Tag = tzj(model, profileId);
         beam.Name = tzj(model, guid);
         beam.Start.dje_zWEW6Y5WA_ejd = direction.X;
@@ -99,7 +99,7 @@ internal sealed partial class BlockHeaderLocator
         WriteSizedRecord(model, ifcProduct, ref ownerHistory, StringResources.GetString(922891200));
         tzr(direction);
         tzq(depth);
-        ParticleEmitter profile = ownerHistory.Entries.Key.dje_z2M8CRSQW_ejd.dje_zRSB2VRHWLSXKDZQ_ejd;
+        ParticleEmitter profile = ownerHistory.Entries.Key.Slots.Delta;
         profile.Caption = tzj(model, profileId);
         profile.Name = tzj(model, name);
         profile.Label = tzj(model, guid);
@@ -183,7 +183,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        Segment4 skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zP46ZFQUW8MMTKCPTZKW9PJAR3HDJXVSDQW_ejd;
+        Segment4 skey = localPlacement.Entries.Key.Slots.Psi;
         tyr(ref model, skey.Source);
         tzr(origin);
         tzr(xAngle);
@@ -209,7 +209,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        QuadPoints skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_z9VGGGYXFXKCXRLWJFZQGJA92W9K3SJ4UKX_ejd;
+        QuadPoints skey = localPlacement.Entries.Key.Slots.Sample;
         tyr(ref model, skey.Origin);
         tzr(origin);
         tzr(plane1);
@@ -239,7 +239,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        SectionRecord2 skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zFZDLAE9PTBD93V3HWUTZZQ29ZWMWVPJF63_ejd;
+        SectionRecord2 skey = localPlacement.Entries.Key.Slots.Omega;
         tyr(ref model, skey.dje_zSM6PXVYEC4FKQ32_ejd);
         tzr(origin);
         tzr(plane1);
@@ -267,7 +267,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        dje_zHWFWWFK4YG4MEXBA3DT7SBL9E9MF5CENBSSLK55JU4AA2DV9Y2585_ejd skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zRMBCYGDFK93BQL2N9Z8G9HBBH5XDMBESUS_ejd;
+        dje_zHWFWWFK4YG4MEXBA3DT7SBL9E9MF5CENBSSLK55JU4AA2DV9Y2585_ejd skey = localPlacement.Entries.Key.Slots.dje_zRMBCYGDFK93BQL2N9Z8G9HBBH5XDMBESUS_ejd;
         tyr(ref model, skey.Origin);
         tzr(xAxis);
         tzr(yAxis);
@@ -292,7 +292,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        FontCollectionEntry skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_z6756HGTWUL3WZHFYF85PAXQBEQN2Y2U7YA_ejd;
+        FontCollectionEntry skey = localPlacement.Entries.Key.Slots.Phi;
         tyr(ref model, skey.PrimaryFont);
         tzr(firstAxis);
         tzr(secondAxis);
@@ -316,7 +316,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        dje_zR5JLVZCXCD5MYKVT8LPEL2CFFL7Q62VD56SSE5WZAQ54SNLE6PCL2_ejd skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zKT7W8RAU6MZXGEE7D829AC7FX685M95ZJ3_ejd;
+        dje_zR5JLVZCXCD5MYKVT8LPEL2CFFL7Q62VD56SSE5WZAQ54SNLE6PCL2_ejd skey = localPlacement.Entries.Key.Slots.dje_zKT7W8RAU6MZXGEE7D829AC7FX685M95ZJ3_ejd;
         tyr(ref model, skey.Transform);
         tzr(xAxis);
         tzr(yAxis);
@@ -339,7 +339,7 @@ internal sealed partial class BlockHeaderLocator
         {
             return null;
         }
-        Segment5 skey = localPlacement.Entries.Key.dje_z2M8CRSQW_ejd.dje_z3F8KRZPRDUGFRC3SLWLYZG847TPYHJNATS_ejd;
+        Segment5 skey = localPlacement.Entries.Key.Slots.Chi;
         tyr(ref model, skey.Extent);
         tzr(xAxis);
         tzr(yAxis);
@@ -366,6 +366,6 @@ internal sealed partial class BlockHeaderLocator
         WriteSizedRecord(model, ifcProduct, ref placement, StringResources.GetString(923140784));
         // The point's X, Y and Z map to the red, second and blue channels of the record, in that
         // order.
-        Light res = placement.Entries.Key.dje_z2M8CRSQW_ejd.dje_zZBSEKDDW_ejd; res.Red = direction.X; res.dje_zUAQ3FUNS_ejd = direction.Y; res.Blue = direction.Z; return res;
+        Light res = placement.Entries.Key.Slots.Gains; res.Red = direction.X; res.dje_zUAQ3FUNS_ejd = direction.Y; res.Blue = direction.Z; return res;
     }
 }

@@ -9,58 +9,58 @@ internal sealed partial class ChannelTableBuilder
 			switch (instance_name.Length)
 			{
 				case 13:
-					if (instance_name == StringResources.GetString(922890933)) return dwg.Entries.Value.Slots.dje_z2UG5ZFAJCPBSKN2_ejd;
-					if (instance_name == StringResources.GetString(922890894)) return dwg.Entries.Value.Slots.dje_zNE5PNMAQJWRPW6YH4H9WQ_ejd;
-					if (instance_name == StringResources.GetString(922890720)) return dwg.Entries.Value.Slots.dje_z7WZGPWC5K8AXF34S3JWPX_ejd;
-					if (instance_name == StringResources.GetString(922890874)) return dwg.Entries.Value.Slots.dje_zZ7CBVYK2ABH4RFQ_ejd;
-					if (instance_name == StringResources.GetString(922890842)) return dwg.Entries.Value.Slots.dje_z8B7BWZNQ7RSZED2SZPPLF_ejd;
-					if (instance_name == StringResources.GetString(922890752)) return dwg.Entries.Value.Slots.dje_zHVUKNUAF62T4U8METDGFC_ejd;
-					if (instance_name == StringResources.GetString(922887079)) return dwg.Entries.Value.Slots.dje_z4ZFYN39MEQH2DNPS5WJ47B8ZF4TQ_ejd;
+					if (instance_name == StringResources.GetString(922890933)) return dwg.Entries.Value.Table.dje_z2UG5ZFAJCPBSKN2_ejd;
+					if (instance_name == StringResources.GetString(922890894)) return dwg.Entries.Value.Table.dje_zNE5PNMAQJWRPW6YH4H9WQ_ejd;
+					if (instance_name == StringResources.GetString(922890720)) return dwg.Entries.Value.Table.Section17;
+					if (instance_name == StringResources.GetString(922890874)) return dwg.Entries.Value.Table.dje_zZ7CBVYK2ABH4RFQ_ejd;
+					if (instance_name == StringResources.GetString(922890842)) return dwg.Entries.Value.Table.dje_z8B7BWZNQ7RSZED2SZPPLF_ejd;
+					if (instance_name == StringResources.GetString(922890752)) return dwg.Entries.Value.Table.dje_zHVUKNUAF62T4U8METDGFC_ejd;
+					if (instance_name == StringResources.GetString(922887079)) return dwg.Entries.Value.Table.dje_z4ZFYN39MEQH2DNPS5WJ47B8ZF4TQ_ejd;
 					break;
 				case 12:
-					if (instance_name == StringResources.GetString(922890913)) return dwg.Entries.Value.Slots.dje_zDGGJFS4JK9USSH2_ejd;
-					if (instance_name == StringResources.GetString(922887252)) return dwg.Entries.Value.Slots.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
-					if (instance_name == StringResources.GetString(922886256)) return dwg.Entries.Value.Slots.dje_z3RXZLWCLKN5UH5TQZJE4VAB9A82A_ejd;
-					if (instance_name == StringResources.GetString(922890810)) return dwg.Entries.Value.Slots.dje_z8ENUUXDUU3G5MQZ_ejd;
+					if (instance_name == StringResources.GetString(922890913)) return dwg.Entries.Value.Table.dje_zDGGJFS4JK9USSH2_ejd;
+					if (instance_name == StringResources.GetString(922887252)) return dwg.Entries.Value.Table.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
+					if (instance_name == StringResources.GetString(922886256)) return dwg.Entries.Value.Table.dje_z3RXZLWCLKN5UH5TQZJE4VAB9A82A_ejd;
+					if (instance_name == StringResources.GetString(922890810)) return dwg.Entries.Value.Table.dje_z8ENUUXDUU3G5MQZ_ejd;
 					break;
 				case 11:
-					if (instance_name == StringResources.GetString(922890533)) return dwg.Entries.Value.Slots.dje_zP2TW3NFMM3M8HKTX7X6FD_ejd;
-					if (instance_name == StringResources.GetString(922890780)) return dwg.Entries.Value.Slots.dje_zQEZ4UNZZU8QY9VZ_ejd;
-					if (instance_name == StringResources.GetString(922934100)) return dwg.Entries.Value.Slots.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
+					if (instance_name == StringResources.GetString(922890533)) return dwg.Entries.Value.Table.dje_zP2TW3NFMM3M8HKTX7X6FD_ejd;
+					if (instance_name == StringResources.GetString(922890780)) return dwg.Entries.Value.Table.dje_zQEZ4UNZZU8QY9VZ_ejd;
+					if (instance_name == StringResources.GetString(922934100)) return dwg.Entries.Value.Table.Section79;
 					break;
 				case 8:
-					if (instance_name == StringResources.GetString(922890665)) return dwg.Entries.Value.Slots.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd;
-					if (instance_name == StringResources.GetString(923260624)) return dwg.Entries.Value.Slots.dje_zRV2RXBQP_ejd;
+					if (instance_name == StringResources.GetString(922890665)) return dwg.Entries.Value.Table.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd;
+					if (instance_name == StringResources.GetString(923260624)) return dwg.Entries.Value.Table.dje_zRV2RXBQP_ejd;
 					break;
 				case 10:
-					if (instance_name == StringResources.GetString(922890993)) return dwg.Entries.Value.Slots.dje_zZXVXTCGFFEBSUH8RZ4XM3_ejd;
-					if (instance_name == StringResources.GetString(922890599)) return dwg.Entries.Value.Slots.dje_zGNJ4RH3HB4VZTYSLNJ6C4_ejd;
-					if (instance_name == StringResources.GetString(922934229)) return dwg.Entries.Value.Slots.dje_zJAG7PYV9VNNENWBXPVS2E_ejd;
+					if (instance_name == StringResources.GetString(922890993)) return dwg.Entries.Value.Table.Section54;
+					if (instance_name == StringResources.GetString(922890599)) return dwg.Entries.Value.Table.dje_zGNJ4RH3HB4VZTYSLNJ6C4_ejd;
+					if (instance_name == StringResources.GetString(922934229)) return dwg.Entries.Value.Table.dje_zJAG7PYV9VNNENWBXPVS2E_ejd;
 					break;
 				case 5:
-					if (instance_name == StringResources.GetString(922890700)) return dwg.Entries.Value.Slots.dje_zFPA2LJUJDAGH8UA_ejd;
+					if (instance_name == StringResources.GetString(922890700)) return dwg.Entries.Value.Table.Section18;
 					if (instance_name == StringResources.GetString(922891187)) return dwg.Entries.Key.Slots.dje_zGCE6NY9M_ejd;
-					if (instance_name == StringResources.GetString(922890822)) return dwg.Entries.Value.Slots.dje_z9SAZDRB5W5G6DGZ_ejd;
-					if (instance_name == StringResources.GetString(922893891)) return dwg.Entries.Value.Slots.dje_z58326Y2G6RJSU4A_ejd;
-					if (instance_name == StringResources.GetString(923140784)) return dwg.Entries.Key.Slots.dje_zZBSEKDDW_ejd;
-					if (instance_name == StringResources.GetString(922890854)) return dwg.Entries.Value.Slots.dje_zK3LKZHMQ_ejd;
-					if (instance_name == StringResources.GetString(922934534)) return dwg.Entries.Value.Slots.dje_zD65YP88XYTF7R2Q_ejd;
-					if (instance_name == StringResources.GetString(922890732)) return dwg.Entries.Value.Slots.dje_z4VLC29YMW4CT5H2_ejd;
+					if (instance_name == StringResources.GetString(922890822)) return dwg.Entries.Value.Table.Section08;
+					if (instance_name == StringResources.GetString(922893891)) return dwg.Entries.Value.Table.Section04;
+					if (instance_name == StringResources.GetString(923140784)) return dwg.Entries.Key.Slots.Gains;
+					if (instance_name == StringResources.GetString(922890854)) return dwg.Entries.Value.Table.Section06;
+					if (instance_name == StringResources.GetString(922934534)) return dwg.Entries.Value.Table.dje_zD65YP88XYTF7R2Q_ejd;
+					if (instance_name == StringResources.GetString(922890732)) return dwg.Entries.Value.Table.dje_z4VLC29YMW4CT5H2_ejd;
 					if (instance_name == StringResources.GetString(922891005)) return dwg.Entries.Key.Slots.dje_zRUL26G38L3SYYRZ_ejd;
 					break;
 				case 6:
-					if (instance_name == StringResources.GetString(922891200)) return dwg.Entries.Key.Slots.dje_zRSB2VRHWLSXKDZQ_ejd;
-					if (instance_name == StringResources.GetString(923171479)) return dwg.Entries.Key.Slots.dje_zCFT3PPR7XFVHNWQ_ejd;
+					if (instance_name == StringResources.GetString(922891200)) return dwg.Entries.Key.Slots.Delta;
+					if (instance_name == StringResources.GetString(923171479)) return dwg.Entries.Key.Slots.Tau;
 					if (instance_name == StringResources.GetString(922891175)) return dwg.Entries.Key.Slots.dje_zA2H5QQR9L4YCHZZ_ejd;
-					if (instance_name == StringResources.GetString(922890497)) return dwg.Entries.Value.Slots.dje_zS64NGBEM_ejd;
+					if (instance_name == StringResources.GetString(922890497)) return dwg.Entries.Value.Table.dje_zS64NGBEM_ejd;
 					break;
 				case 20:
-					if (instance_name == StringResources.GetString(922931197)) return dwg.Entries.Value.Slots.dje_zUCEGMES7TFWWWTCUWS9RD46VRXFNRGB7Q3_ejd;
-					if (instance_name == StringResources.GetString(922927135)) return dwg.Entries.Value.Slots.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
+					if (instance_name == StringResources.GetString(922931197)) return dwg.Entries.Value.Table.dje_zUCEGMES7TFWWWTCUWS9RD46VRXFNRGB7Q3_ejd;
+					if (instance_name == StringResources.GetString(922927135)) return dwg.Entries.Value.Table.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
 					break;
 				case 7:
 					if (instance_name == StringResources.GetString(923171466)) return dwg.Entries.Key.Slots.dje_zAJQP8LNUFDAYRGZ_ejd;
-					if (instance_name == StringResources.GetString(922890547)) return dwg.Entries.Value.Slots.dje_zPLM966C3W5NSMMZ_ejd;
+					if (instance_name == StringResources.GetString(922890547)) return dwg.Entries.Value.Table.dje_zPLM966C3W5NSMMZ_ejd;
 					break;
 				case 4:
 					if (instance_name == StringResources.GetString(923171562)) return dwg.Entries.Key.Slots.dje_z3USXHQDQ_ejd;
@@ -71,13 +71,13 @@ internal sealed partial class ChannelTableBuilder
 					if (instance_name == StringResources.GetString(922893932)) return dwg.Entries.Key.Slots.dje_zUMDM7UQB_ejd;
 					break;
 				case 16:
-					if (instance_name == StringResources.GetString(922890688)) return dwg.Entries.Value.Slots.dje_zQLMSFWBHY48Q4RNC2UQJD_ejd;
+					if (instance_name == StringResources.GetString(922890688)) return dwg.Entries.Value.Table.Section19;
 					break;
 				case 15:
-					if (instance_name == StringResources.GetString(922887059)) return dwg.Entries.Value.Slots.dje_zBKWMJUYKCD69VQ5LCEMQZMY6GJPQ_ejd;
+					if (instance_name == StringResources.GetString(922887059)) return dwg.Entries.Value.Table.Section56;
 					break;
 				case 19:
-					if (instance_name == StringResources.GetString(922932094)) return dwg.Entries.Value.Slots.dje_zQMS8QV9MTASFRHMX6MQ3YJ4Q6YAQ_ejd;
+					if (instance_name == StringResources.GetString(922932094)) return dwg.Entries.Value.Table.Section53;
 					break;
 			}
 		}

@@ -21,7 +21,7 @@ internal sealed partial class RecordEncoder
 
 
         #region Common to Classes and DLines
-        PlayerState dimension = document.Entries.Value.Entries.ActiveState;
+        PlayerState dimension = document.Entries.Value.Table.Section16;
         // When the common header sets the skipping state, the entity is completed right away and
         // none of the style fields below are read.
         FeatureFlags.ReadCommonHeader(document, inputStream, outputStream, initialOutputStream, handle, ref dimension.Header);
@@ -179,7 +179,7 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadEntityHeaderCompact(inputStream, document, specialString, ent, outputStream, ref initialOutputStream);
 
         #region Common to Classes and DLines
-        ShipmentRecord dimension = document.Entries.Key.Entries.ActiveRecord;
+        ShipmentRecord dimension = document.Entries.Key.Slots.Spans;
 
         if (ServiceResolver.IsAtMost(FormatVersion.Release13, inputStream))
         {

@@ -11,7 +11,7 @@ internal sealed partial class RecordEncoder
 
 		// The color channels use group codes 10, 20 and 30, and the direction uses 210. Field
 		// order here is the stream order, so reordering these calls shifts every later field.
-		Light light = record.Entries.Key.Content.Light;
+		Light light = record.Entries.Key.Slots.Gains;
 
 		// Color
 		ServiceResolver.ReadRangedDouble(ref light.Red, 10, context);
@@ -32,7 +32,7 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		Trajectory trajectory = record.Entries.Key.Content.Trajectory;
+		Trajectory trajectory = record.Entries.Key.Slots.Tau;
 
 		// Before Release13, only origin and duration are always present. Target and the Z
 		// elevation follow only when their bits in the body flags are set.
@@ -70,7 +70,7 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		OffsetData offset = record.Entries.Key.Content.OffsetData;
+		OffsetData offset = record.Entries.Key.Slots.Rho;
 
 		// This uses the same flag layout as the trajectory record. Bit 1 gates the normal and bit
 		// 2 gates the Z elevation written over the origin.
@@ -110,8 +110,8 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Axis.Start, 10, context);
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Axis.End, 11, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Slots.Axis.Start, 10, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Slots.Axis.End, 11, context);
 
 		ServiceResolver.ReadVersion13Data(context, record);
 		return ServiceResolver.EndObject(context, output, current, record, 0);
@@ -123,12 +123,12 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Grid.Origin, 10, context);
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Grid.Corner, 11, context);
-		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Content.Grid.Normal, 210, context);
-		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Content.Grid.Spacing, 40, context);
-		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Content.Grid.ScaleX, 41, context);
-		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Content.Grid.ScaleY, 42, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Slots.Grid.Origin, 10, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Slots.Grid.Corner, 11, context);
+		ServiceResolver.ReadPoint3DChecked(ref record.Entries.Key.Slots.Grid.Normal, 210, context);
+		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Slots.Grid.Spacing, 40, context);
+		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Slots.Grid.ScaleX, 41, context);
+		ServiceResolver.ReadRangedDouble(ref record.Entries.Key.Slots.Grid.ScaleY, 42, context);
 
 		ServiceResolver.ReadVersion13Data(context, record);
 		return ServiceResolver.EndObject(context, output, current, record, 0);
@@ -140,7 +140,7 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		GlyphInfo glyph = record.Entries.Key.Content.Glyph;
+		GlyphInfo glyph = record.Entries.Key.Slots.Beta;
 
 		// Under this setting, the hash reference goes before the geometry. Otherwise it is handled
 		// after the Release13 data at the end of the method.
@@ -274,7 +274,7 @@ internal sealed partial class RecordEncoder
 		WriteContext current = context;
 		ServiceResolver.BeginObject(context, record, name, objectType, output, ref current);
 
-		LayoutBlock layout = record.Entries.Key.Content.Layout;
+		LayoutBlock layout = record.Entries.Key.Slots.Theta;
 
 		// Under OptionOne, the marker is written early only when it is nonzero.
 		if (FlagSwitches.OptionOne && layout.Marker != 0)

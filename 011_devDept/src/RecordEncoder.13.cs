@@ -7,7 +7,7 @@ internal sealed partial class RecordEncoder
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        EmptyRecord tblHeader = version.Entries.Value.Entries.dje_z7WZGPWC5K8AXF34S3JWPX_ejd;
+        EmptyRecord tblHeader = version.Entries.Value.Table.Section17;
         Emitter.mog(StringResources.GetString(922893196), tblHeader.otj.juu, dwgReader, 70);
         Emitter.mmd(tblHeader.otj.juv, StringResources.GetString(922893140), dwgReader, tblHeader.otj.juu, 2, 0);
         return Emitter.mlv();
@@ -18,7 +18,7 @@ internal sealed partial class RecordEncoder
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        DelimitedElement tblHeader = version.Entries.Value.Entries.dje_zQLMSFWBHY48Q4RNC2UQJD_ejd;
+        DelimitedElement tblHeader = version.Entries.Value.Table.Section19;
         Emitter.mog(StringResources.GetString(922893196), tblHeader.otj.juu, dwgReader, 70);
         if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
         {
@@ -35,7 +35,7 @@ internal sealed partial class RecordEncoder
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        LayerGroup tblHeader = version.Entries.Value.Entries.dje_zZXVXTCGFFEBSUH8RZ4XM3_ejd;
+        LayerGroup tblHeader = version.Entries.Value.Table.Section54;
         if (FlagSwitches.OptionOne)
         {
             Emitter.mme(StringResources.GetString(922938575), dwgReader);
@@ -110,7 +110,7 @@ internal sealed partial class RecordEncoder
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        ArrayContainer tblHeader = version.Entries.Value.Entries.dje_zBKWMJUYKCD69VQ5LCEMQZMY6GJPQ_ejd;
+        ArrayContainer tblHeader = version.Entries.Value.Table.Section56;
         if (FeatureFlags.ugf())
         {
             Emitter.mme(StringResources.GetString(922938575), dwgReader);
@@ -188,7 +188,7 @@ internal sealed partial class RecordEncoder
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        ConfigBlock2 tblHeader = version.Entries.Value.Entries.dje_z58326Y2G6RJSU4A_ejd;
+        ConfigBlock2 tblHeader = version.Entries.Value.Table.Section04;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         // These colour and style values are written only for releases before Release13.
         if (ServiceResolver.qrl(FormatVersion.Release13, dwgReader))
@@ -263,7 +263,7 @@ internal sealed partial class RecordEncoder
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        MeasurementSet tblHeader = version.Entries.Value.Entries.dje_zK3LKZHMQ_ejd;
+        MeasurementSet tblHeader = version.Entries.Value.Table.Section06;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         if (ServiceResolver.qro(FormatVersion.Release13, dwgReader))
         {
@@ -334,7 +334,7 @@ internal sealed partial class RecordEncoder
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        FlagRecord tblHeader = version.Entries.Value.Entries.dje_zFPA2LJUJDAGH8UA_ejd;
+        FlagRecord tblHeader = version.Entries.Value.Table.Section18;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         if (ServiceResolver.qro(FormatVersion.Release13, dwgReader))
         {
@@ -359,7 +359,7 @@ internal sealed partial class RecordEncoder
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        WaveData tblHeader = version.Entries.Value.Entries.dje_z9SAZDRB5W5G6DGZ_ejd;
+        WaveData tblHeader = version.Entries.Value.Table.Section08;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         if (ServiceResolver.qrl(FormatVersion.Release13, dwgReader))
         {

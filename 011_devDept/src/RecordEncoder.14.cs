@@ -15,7 +15,7 @@ internal sealed partial class RecordEncoder
         WriteContext local = new WriteContext(context);
         WriteContext parent = context;
         Emitter.BeginObject(context, source, recordName, objectType, local, parent);
-        LabelHolder holder = source.Entries.Key.Entries.LabelHolder;
+        LabelHolder holder = source.Entries.Key.Slots.Epsilon;
         Emitter.WriteSubclassMarker(StringResources.GetString(922935680), context);
         FeatureFlags.WriteNameField(StringResources.GetString(923145239), holder.Caption, context, 2, 0);
         // Only when the feature is enabled is a string record read back into holder.Caption by
@@ -54,7 +54,7 @@ internal sealed partial class RecordEncoder
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        PlayerState state = source.Entries.Value.Entries.PlayerState;
+        PlayerState state = source.Entries.Value.Table.Section16;
         // Common table data goes out before any version check, so it is present for every target
         // version.
         FeatureFlags.WriteCommonTableData(source, context, local, fontFile, ref state.CommonData);
@@ -208,7 +208,7 @@ internal sealed partial class RecordEncoder
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        ViewportEntry viewport = source.Entries.Value.Entries.Viewport;
+        ViewportEntry viewport = source.Entries.Value.Table.Viewport;
         Emitter.WriteBitShort(StringResources.GetString(922893196), viewport.Common.Flags, context, 70);
         Emitter.WriteSubclassMarker(StringResources.GetString(922918613), context);
         Emitter.WriteTextBlock(viewport.Common.Name, StringResources.GetString(922893140), context, viewport.Common.Flags, 4, 0);
@@ -224,7 +224,7 @@ internal sealed partial class RecordEncoder
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        LayerEntry layer = source.Entries.Value.Entries.Layer;
+        LayerEntry layer = source.Entries.Value.Table.Layer;
         Emitter.WriteBitShort(StringResources.GetString(922893196), layer.Common.Flags, context, 70);
         Emitter.WriteSubclassMarker(StringResources.GetString(922918613), context);
         Emitter.WriteTextBlock(layer.Common.Name, StringResources.GetString(922893140), context, layer.Common.Flags, 4, 0);
@@ -240,7 +240,7 @@ internal sealed partial class RecordEncoder
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        Label label = source.Entries.Value.Entries.Label;
+        Label label = source.Entries.Value.Table.Section73;
         Emitter.WriteSubclassMarker(StringResources.GetString(922918595), context);
         Emitter.WriteBitShort(StringResources.GetString(922894074), label.Index, context, 70);
         Emitter.WriteString(StringResources.GetString(923145239), label.Text, context, 300);
@@ -259,7 +259,7 @@ internal sealed partial class RecordEncoder
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        TextStyleEntry style = source.Entries.Value.Entries.TextStyle;
+        TextStyleEntry style = source.Entries.Value.Table.TextStyle;
         Emitter.WriteSubclassMarker(StringResources.GetString(922918521), context);
         // From 2010 on, Left is written with group code 179 and may be forced to 2 first. Before
         // 2010 it is written with code 0, and only when optional fields are on.

@@ -14,7 +14,7 @@ internal sealed partial class RecordEncoder
         i = new WriteContext();
         WriteContext k = c;
         Emitter.BeginObject(c, b, a, e, i, k);
-        f = b.Entries.Value.Entries.Table;
+        f = b.Entries.Value.Table.Table;
         if (FeatureFlags.IsCompact())
         {
             Emitter.WriteSubclass(StringResources.GetString(922914850), c);
@@ -104,7 +104,7 @@ internal sealed partial class RecordEncoder
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         Emitter.BeginObject(c, b, a, e, f, g);
-        StyleBlock h = b.Entries.Value.Entries.Style;
+        StyleBlock h = b.Entries.Value.Table.Style;
         Emitter.WriteSubclass(StringResources.GetString(922914795), c);
         Emitter.WriteShort(StringResources.GetString(922914767), h.Code, c, 70);
         Emitter.WriteText(StringResources.GetString(922914742), h.Title, c, 3);
@@ -191,7 +191,7 @@ internal sealed partial class RecordEncoder
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         Emitter.BeginObject(c, b, a, e, f, g);
-        ProfileBlock h = b.Entries.Value.Entries.Profile;
+        ProfileBlock h = b.Entries.Value.Table.Section53;
         Emitter.WriteSubclass(StringResources.GetString(922914795), c);
         Emitter.WriteShort(StringResources.GetString(922914767), h.Code, c, 70);
         Emitter.WriteText(StringResources.GetString(922914742), h.Title, c, 3);
@@ -259,7 +259,7 @@ internal sealed partial class RecordEncoder
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         Emitter.BeginObject(c, b, a, e, f, g);
-        SceneNode2 h = b.Entries.Value.Entries.SceneNode;
+        SceneNode2 h = b.Entries.Value.Table.Section49;
         Emitter.WriteSubclass(StringResources.GetString(922913471), c);
         // The count is written before the group, and the loop assumes Children holds at least
         // ChildCount entries.
@@ -297,7 +297,7 @@ internal sealed partial class RecordEncoder
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         Emitter.BeginEntity(c, b, a, e, f, g);
-        Segment3 h = b.Entries.Key.Entries.Segment;
+        Segment3 h = b.Entries.Key.Slots.Upsilon;
         Emitter.WriteSubclass(StringResources.GetString(922913415), c);
         // Releases up to R13 store 3D or 2D points depending on geometry flag 4. Extrusion and
         // thickness are written here only when mask bits 1 and 2 are set.
@@ -396,7 +396,7 @@ internal sealed partial class RecordEncoder
         WriteContext i = new WriteContext(c);
         WriteContext j = c;
         Emitter.BeginEntity(c, b, a, e, i, j);
-        f = b.Entries.Key.Entries.Curve;
+        f = b.Entries.Key.Slots.Matrices;
         Emitter.WriteSubclass(StringResources.GetString(922913310), c);
         if (!FlagSwitches.OptionOne) { Emitter.WriteShort(StringResources.GetString(922894074), f.Degree, c, 70); }
         // Bits of Degree gate the optional fields. Bit 2 controls tension, bit 3 the bias, bit 1

@@ -10,7 +10,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Keyframe keyframe = record.Entries.Key.Data.Keyframe;
+        Keyframe keyframe = record.Entries.Key.Slots.Omicron;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913173), context);
         if (ServiceResolver.IsVersionUpTo(FormatVersion.Release13, context)) {
             // Each bit (1, 2, 4, 8) of the object's flags gates one legacy field independently, so
@@ -71,7 +71,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Transform transform = record.Entries.Key.Data.Transform;
+        Transform transform = record.Entries.Key.Slots.Kappa;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913051), context);
         Emitter.WriteSubclassMarker(StringResources.GetString(922913034), context);
         if (ServiceResolver.IsVersionUpTo(FormatVersion.Release13, context)) {
@@ -136,7 +136,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Cursor2 cursor = record.Entries.Key.Data.Cursor;
+        Cursor2 cursor = record.Entries.Key.Slots.Lambda;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913051), context);
         Emitter.WriteSubclassMarker(StringResources.GetString(922912973), context);
         Emitter.WriteInt16(StringResources.GetString(922894074), cursor.Code, context, 0);
@@ -150,7 +150,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        MotionData motion = record.Entries.Key.Data.Motion;
+        MotionData motion = record.Entries.Key.Slots.Holds;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912946), context);
         Emitter.WritePoint(context, motion.Position, StringResources.GetString(923214571), 10);
         Emitter.WritePoint(context, motion.Rotation, StringResources.GetString(922912928), 1);
@@ -166,7 +166,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        CharPair charPair = record.Entries.Key.Data.CharPair;
+        CharPair charPair = record.Entries.Key.Slots.Pi;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912897), context);
         if (!FeatureFlags.IsEnabled()) {
             // When the flag is off, Marker is forced to 1 before the fields are written.
@@ -196,7 +196,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Sprite sprite = record.Entries.Key.Data.Sprite;
+        Sprite sprite = record.Entries.Key.Slots.Trims;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912876), context);
         FeatureFlags.IsEnabled();
         Emitter.WriteDouble(context, StringResources.GetString(922938009), sprite.Opacity, 40);
@@ -244,7 +244,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Interval interval = record.Entries.Key.Data.Range;
+        Interval interval = record.Entries.Key.Slots.Range;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912667), context);
         Emitter.WritePoint(context, interval.Start, StringResources.GetString(922913015), 10);
         // Start and End share group code 10, so their order in the stream is what tells them
@@ -258,7 +258,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        FontFile2 fontData = record.Entries.Key.Data.FontData;
+        FontFile2 fontData = record.Entries.Key.Slots.Shifts;
         Emitter.WriteSubclassMarker(StringResources.GetString(922912638), context);
         Emitter.WriteInt32(StringResources.GetString(922912621), (int)fontData.MinorVersion, context, 0);
         // This branch only adjusts values on read; nothing is emitted for these versions here.

@@ -14,7 +14,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext();
         WriteContext mainContext = context;
         Emitter.saveObjectCommonData(context, record, name, type, handleContext, mainContext);
-        ConfigBlock4 block = record.Entries.Value.Entries.Settings;
+        ConfigBlock4 block = record.Entries.Value.Table.Section20;
         // When this flag is set, DictionaryHandle must hold Grade before the handles stream is
         // written on the next line. Moving this below that call would write the handles stream
         // with the old value.
@@ -333,7 +333,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext mainContext = context;
         Emitter.saveObjectCommonDataExt(context, record, name, type, handleContext, mainContext);
-        Segment5 segment = record.Entries.Key.Entries.Segment;
+        Segment5 segment = record.Entries.Key.Slots.Chi;
         // The extent is written before any segment field, so it comes first in the output.
         sParaWrite(context, record, segment.Extent);
         Emitter.saveStringToBw(StringResources.GetString(922911116), context);

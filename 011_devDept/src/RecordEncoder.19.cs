@@ -10,7 +10,7 @@ internal sealed partial class RecordEncoder {
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
         // Only the FontCollectionEntry member of Data is read, so the node must hold a font entry.
-        FontCollectionEntry entry = node.Entries.Key.Data.FontCollectionEntry;
+        FontCollectionEntry entry = node.Entries.Key.Slots.Phi;
         WriteCommonHeader(context, node, entry.PrimaryFont);
         Emitter.WriteSubclass(StringResources.GetString(922910983), context);
         Emitter.WritePoint3D(context, entry.PrimaryFont.Extrusion, StringResources.GetString(922911057), 0);
@@ -41,7 +41,7 @@ internal sealed partial class RecordEncoder {
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
         // Position comes before the extrusion here, while the timed record below writes the
         // extrusion first; keep each order as it stands.
-        WeightedRecord record = node.Entries.Key.Data.WeightedRecord;
+        WeightedRecord record = node.Entries.Key.Slots.WeightedRecord;
         WriteCommonHeader(context, node, record.Origin);
         Emitter.WriteSubclass(StringResources.GetString(922910910), context);
         Emitter.WritePoint3D(context, record.Position, StringResources.GetString(922910881), 15);
@@ -56,7 +56,7 @@ internal sealed partial class RecordEncoder {
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        TimedRecord record = node.Entries.Key.Data.TimedRecord;
+        TimedRecord record = node.Entries.Key.Slots.TimedRecord;
         WriteCommonHeader(context, node, record.Transform);
         Emitter.WriteSubclass(StringResources.GetString(922910845), context);
         Emitter.WritePoint3D(context, record.Transform.Extrusion, StringResources.GetString(922911057), 0);
@@ -71,7 +71,7 @@ internal sealed partial class RecordEncoder {
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        SectionRecord2 section = node.Entries.Key.Data.SectionRecord2;
+        SectionRecord2 section = node.Entries.Key.Slots.Omega;
         WriteCommonHeader(context, node, section.Header);
         Emitter.WriteSubclass(StringResources.GetString(922910819), context);
         Emitter.WritePoint3D(context, section.Header.Extrusion, StringResources.GetString(922911057), 0);
@@ -87,7 +87,7 @@ internal sealed partial class RecordEncoder {
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        QuadPoints quad = node.Entries.Key.Data.QuadPoints;
+        QuadPoints quad = node.Entries.Key.Slots.Sample;
         WriteCommonHeader(context, node, quad.Origin);
         Emitter.WriteSubclass(StringResources.GetString(922910770), context);
         // The extrusion goes out in compact form and only when extended data is on, unlike the
@@ -108,7 +108,7 @@ internal sealed partial class RecordEncoder {
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        DetailRecord detail = node.Entries.Key.Data.DetailRecord;
+        DetailRecord detail = node.Entries.Key.Slots.DetailRecord;
         // Runs before the common header, so any context state it sets is already in place when the
         // header is written.
         FeatureFlags.PrepareDetail(context, node);
@@ -134,7 +134,7 @@ internal sealed partial class RecordEncoder {
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        Segment4 segment = node.Entries.Key.Data.Segment4;
+        Segment4 segment = node.Entries.Key.Slots.Psi;
         WriteCommonHeader(context, node, segment.Source);
         Emitter.WriteSubclass(StringResources.GetString(922911116), context);
         // R_9 and earlier store the endpoints as 2D points; later versions store them as 3D.
@@ -159,7 +159,7 @@ internal sealed partial class RecordEncoder {
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        CameraRig camera = node.Entries.Key.Data.CameraRig;
+        CameraRig camera = node.Entries.Key.Slots.Iota;
         Emitter.WriteSubclass(StringResources.GetString(922926909), context);
         _ = FlagSwitches.OptionOne;
         Emitter.WriteVector(context, camera.Eye, StringResources.GetString(922926886), 10);
@@ -223,7 +223,7 @@ internal sealed partial class RecordEncoder {
         WriteContext nested = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, node, name, objectType, nested, current);
-        ParticleEmitter emitter = node.Entries.Key.Data.ParticleEmitter;
+        ParticleEmitter emitter = node.Entries.Key.Slots.Delta;
         Emitter.WriteSubclass(StringResources.GetString(922926729), context);
         // Versions below Release13 are handled by RequireVersion before any version-specific
         // fields are written.

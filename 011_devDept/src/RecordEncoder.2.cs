@@ -8,7 +8,7 @@ internal sealed partial class RecordEncoder
 		WriteContext handleContext = new WriteContext(context);
 		WriteContext stringContext = context;
 		ServiceResolver.BeginObject(context, record, name, type, handleContext, ref stringContext);
-		ConfigBlock layout = record.Entries.Value.Entries.Layout;
+		ConfigBlock layout = record.Entries.Value.Table.Section61;
 		ServiceResolver.ReadTextEntry(context, ref layout.Extents.PageName, record, stringContext, 0);
 		ServiceResolver.ReadTextEntry(context, ref layout.Extents.PrinterName, record, stringContext, 0);
 		layout.Extents.PlotFlags = PrimitiveReader.ReadBitShort(context);
@@ -141,7 +141,7 @@ internal sealed partial class RecordEncoder
 		WriteContext handleContext = new WriteContext(context);
 		stringContext = context;
 		ServiceResolver.BeginObject(context, record, name, type, handleContext, ref stringContext);
-		entry = record.Entries.Value.Entries.Style;
+		entry = record.Entries.Value.Table.Style;
 		FeatureFlags.Prepare(context, record);
 		// Up to 2007 the entry is a fixed set of scalar fields. Later versions use a start and end
 		// cell layout.
@@ -227,7 +227,7 @@ internal sealed partial class RecordEncoder
 		WriteContext handleContext = new WriteContext(context);
 		WriteContext stringContext = context;
 		ServiceResolver.BeginObject(context, record, name, type, handleContext, ref stringContext);
-		HeadingEntry heading = record.Entries.Value.Entries.Heading;
+		HeadingEntry heading = record.Entries.Value.Table.Heading;
 		// Kind is read before the title, matching the order in the file.
 		ServiceResolver.ReadCharValue(context, ref heading.Kind, 280);
 		ServiceResolver.ReadTextEntry(context, ref heading.Title, record, stringContext, 0);
@@ -240,7 +240,7 @@ internal sealed partial class RecordEncoder
 		WriteContext handleContext = new WriteContext(context);
 		WriteContext stringContext = context;
 		ServiceResolver.BeginEntity(context, record, name, type, handleContext, ref stringContext);
-		LabelHolder label = record.Entries.Key.Entries.Label;
+		LabelHolder label = record.Entries.Key.Slots.Epsilon;
 		// Group 2 holds the caption in all versions.
 		ServiceResolver.ReadStringRecord(context, ref label.Caption, 2, stringContext, record);
 		ServiceResolver.ReadVersion13Data(context, record);

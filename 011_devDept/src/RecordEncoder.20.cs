@@ -18,7 +18,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		hatch = record.Entries.Key.Entries.Hatch;
+		hatch = record.Entries.Key.Slots.Hatch;
 		Emitter.WriteSubclass(StringResources.GetString(922939633), context);
 
 		// Both this test and the one below can hold at once, and then the chunk data is written
@@ -292,7 +292,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		FaceRecord face = record.Entries.Key.Entries.Face;
+		FaceRecord face = record.Entries.Key.Slots.Face;
 		Emitter.WriteSubclass(StringResources.GetString(922924205), context);
 
 		if (ServiceResolver.IsInRange(FormatVersion.Release13, FormatVersion.Release14, context))
@@ -354,7 +354,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		PointTriple point = record.Entries.Key.Entries.PointTriple;
+		PointTriple point = record.Entries.Key.Slots.Filters;
 		Emitter.WriteSubclass(StringResources.GetString(922924097), context);
 
 		if (!FeatureFlags.IsTextMode())
@@ -389,7 +389,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		ReferenceHolder holder = record.Entries.Key.Entries.ReferenceHolder;
+		ReferenceHolder holder = record.Entries.Key.Slots.Nu;
 		Emitter.WriteSubclass(StringResources.GetString(922913051), context);
 		Emitter.WriteSubclass(StringResources.GetString(922924044), context);
 		Emitter.WriteCode(StringResources.GetString(922894074), holder.Tag, context, 0);
@@ -404,7 +404,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		ColorPalette palette = record.Entries.Key.Entries.ColorPalette;
+		ColorPalette palette = record.Entries.Key.Slots.Xi;
 		Emitter.WriteSubclass(StringResources.GetString(922924015), context);
 
 		// When OptionOne is set, no palette data is written beyond the subclass marker.
@@ -448,7 +448,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		ColorMap colorMap = record.Entries.Key.Entries.ColorMap;
+		ColorMap colorMap = record.Entries.Key.Slots.Colors;
 		Emitter.WriteSubclass(StringResources.GetString(922923912), context);
 		FeatureFlags.IsTextMode();
 		Emitter.WriteInt16(StringResources.GetString(922894074), colorMap.Red, context, 0);
@@ -480,7 +480,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		Link link = record.Entries.Key.Entries.Link;
+		Link link = record.Entries.Key.Slots.Mu;
 		Emitter.WriteSubclass(StringResources.GetString(922913051), context);
 		Emitter.WriteSubclass(StringResources.GetString(922924044), context);
 		Emitter.WriteCode(StringResources.GetString(922894074), link.Letter, context, 0);
@@ -495,7 +495,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		TraceRecord trace = record.Entries.Key.Entries.Trace;
+		TraceRecord trace = record.Entries.Key.Slots.Trace;
 		Emitter.WriteSubclass(StringResources.GetString(922923830), context);
 
 		// Release13 and earlier write the four corners first, then the normal and the thickness
@@ -535,7 +535,7 @@ internal sealed partial class RecordEncoder
 		WriteContext snapshot = new WriteContext(context);
 		WriteContext current = context;
 		Emitter.Begin(context, record, name, objectType, snapshot, current);
-		Bone bone = record.Entries.Key.Entries.Bone;
+		Bone bone = record.Entries.Key.Slots.Steps;
 		// The bone shares the same subclass marker and field order as the trace record, so any
 		// change to one layout needs the same change in the other.
 		Emitter.WriteSubclass(StringResources.GetString(922923830), context);

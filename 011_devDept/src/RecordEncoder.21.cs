@@ -13,7 +13,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlw(context, record, name, objectType, copy, original);
-		MeshData mesh = record.Entries.Key.dje_z2M8CRSQW_ejd.dje_z76TPR6VP5EG2J8A_ejd;
+		MeshData mesh = record.Entries.Key.Slots.Paths;
 		Emitter.mme(StringResources.GetString(922923814), context);
 		Emitter.mog(StringResources.GetString(922923795), mesh.dje_zU2XHM6UTWN6KA72_ejd, context, 71);
 		Emitter.mok(StringResources.GetString(922923782), mesh.Shade, context, 72);
@@ -57,7 +57,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlw(context, record, name, objectType, copy, original);
-		LayoutNode node = record.Entries.Key.dje_z2M8CRSQW_ejd.dje_z278PWCHB_ejd;
+		LayoutNode node = record.Entries.Key.Slots.Profiles;
 		Emitter.mme(StringResources.GetString(922939406), context);
 		Emitter.moh(StringResources.GetString(922891860), node.Id, context, 90);
 		// An Id above 10 stops the write with 64 after the Id itself has been emitted, so the
@@ -111,7 +111,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlt(context, record, name, objectType, copy, original);
-		LabeledRecord labeled = record.Entries.Value.dje_z2M8CRSQW_ejd.dje_zPWBS5BFBD5KC55DSHJBSF_ejd;
+		LabeledRecord labeled = record.Entries.Value.Table.Section59;
 		Emitter.mme(StringResources.GetString(922939473), context);
 		Emitter.moh(StringResources.GetString(922891860), labeled.Id, context, 90);
 		// The same version gate as in the table entry: values above 10 return 64 before any field
@@ -136,7 +136,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlt(context, record, name, objectType, copy, original);
-		CounterNode counter = record.Entries.Value.dje_z2M8CRSQW_ejd.dje_zL9XVJU62W3YLKPDDPZJMD5U89AZ2SXD4Z2_ejd;
+		CounterNode counter = record.Entries.Value.Table.Section60;
 		Emitter.mme(StringResources.GetString(922939438), context);
 		Emitter.moh(StringResources.GetString(922891860), counter.Value, context, 90);
 		// Value above 10 returns 64 after it was written; otherwise only the header and this value
@@ -154,7 +154,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlt(context, record, name, objectType, copy, original);
-		VersionBlock block = record.Entries.Value.dje_z2M8CRSQW_ejd.dje_zCFMSCJ3JJAETEQRKC5YS5UM6NF8A_ejd;
+		VersionBlock block = record.Entries.Value.Table.Section72;
 		Emitter.mme(StringResources.GetString(922923353), context);
 		Emitter.moh(StringResources.GetString(922891860), block.Version, context, 90);
 		// Versions above 10 return 64 and leave the three flag fields unwritten.
@@ -177,7 +177,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlw(context, record, name, objectType, copy, original);
-		ShipmentRecord entry = record.Entries.Key.dje_z2M8CRSQW_ejd.dje_zGCC2FWA4UKQTF6B9HBX8D_ejd;
+		ShipmentRecord entry = record.Entries.Key.Slots.Spans;
 		Emitter.mme(StringResources.GetString(922923277), context);
 		// Up to Release13 the insertion point and sizes use the older emitters and an extra
 		// group-68 value is written; later releases use the other emitters and omit it.
@@ -305,7 +305,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		ServiceResolver.qtc(context, record, name, objectType, copy, ref original);
-		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.Key.dje_z2M8CRSQW_ejd.dje_z6DMJ5DVV98S93FQ_ejd;
+		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.Key.Slots.dje_z6DMJ5DVV98S93FQ_ejd;
 		if (ServiceResolver.qro(FormatVersion.Release13, context))
 		{
 			ServiceResolver.ReadPoint3DChecked(ref style.Reference, 10, context);
@@ -333,7 +333,7 @@ internal sealed partial class RecordEncoder
 				{
 					Frame2 controlFrame = fontFile.VerticalData.dje_zJQP8V9G7FDDL5D9CEBN5F_ejd;
 					ObjectRecord controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
-					SealedMarker control = (controlRecord != null && controlRecord.Kind == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.Value.dje_z2M8CRSQW_ejd.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
+					SealedMarker control = (controlRecord != null && controlRecord.Kind == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.Value.Table.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
 					// Slot is checked against the control's count before indexing, so an
 					// out-of-range slot gives no style record instead of throwing.
 					Frame2 entryFrame = (control != null && control.otj.juv != null && style.Slot < control.otj.juu) ? control.otj.juv[(int)style.Slot] : null;
@@ -343,7 +343,7 @@ internal sealed partial class RecordEncoder
 				// record skips the name step.
 				if (styleRecord != null && styleRecord.Kind == ObjectType.DWG_TYPE_STYLE)
 				{
-					ServiceResolver.SkipNameLength(styleRecord.Entries.Value.dje_z2M8CRSQW_ejd.dje_zK3LKZHMQ_ejd.tqo.oxp, 2u, 0);
+					ServiceResolver.SkipNameLength(styleRecord.Entries.Value.Table.Section06.tqo.oxp, 2u, 0);
 				}
 			}
 			else
@@ -365,7 +365,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlw(context, record, name, objectType, copy, original);
-		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.Key.dje_z2M8CRSQW_ejd.dje_z6DMJ5DVV98S93FQ_ejd;
+		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.Key.Slots.dje_z6DMJ5DVV98S93FQ_ejd;
 		Emitter.mme(StringResources.GetString(922923036), context);
 		if (ServiceResolver.qro(FormatVersion.Release13, context))
 		{
@@ -394,13 +394,13 @@ internal sealed partial class RecordEncoder
 				{
 					Frame2 controlFrame = fontFile.VerticalData.dje_zJQP8V9G7FDDL5D9CEBN5F_ejd;
 					ObjectRecord controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
-					SealedMarker control = (controlRecord != null && controlRecord.Kind == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.Value.dje_z2M8CRSQW_ejd.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
+					SealedMarker control = (controlRecord != null && controlRecord.Kind == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.Value.Table.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
 					Frame2 entryFrame = (control != null && control.otj.juv != null && style.Slot < control.otj.juu) ? control.otj.juv[(int)style.Slot] : null;
 					styleRecord = ((entryFrame != null) ? ObjectFactory.nan(fontFile, entryFrame.Ticks) : null);
 				}
 				if (styleRecord != null && styleRecord.Kind == ObjectType.DWG_TYPE_STYLE)
 				{
-					Emitter.mnb(styleRecord.Entries.Value.dje_z2M8CRSQW_ejd.dje_zK3LKZHMQ_ejd.tqo.oxp, context);
+					Emitter.mnb(styleRecord.Entries.Value.Table.Section06.tqo.oxp, context);
 				}
 			}
 			else
@@ -425,7 +425,7 @@ internal sealed partial class RecordEncoder
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		ServiceResolver.qtb(context, record, name, objectType, copy, ref original);
-		TextureSlot texture = record.Entries.Value.dje_z2M8CRSQW_ejd.dje_zQX2U4VEY_ejd;
+		TextureSlot texture = record.Entries.Value.Table.Section22;
 		ServiceResolver.qrv(context, ref texture.Text, record, original, 300);
 		ServiceResolver.ReadUShortField(context, ref texture.dje_zXR5STANP_ejd, 70);
 		ServiceResolver.ReadUShortField(context, ref texture.Height, 71);

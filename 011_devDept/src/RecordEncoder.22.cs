@@ -16,7 +16,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext stringContext = context;
         Emitter.BeginEntry(context, record, name, objectType, handleContext, stringContext);
-        TextureSlot texture = record.Entries.Value.Entries.Texture;
+        TextureSlot texture = record.Entries.Value.Table.Section22;
         Emitter.PrintLabel(StringResources.GetString(922923005), context);
         Emitter.PrintText(StringResources.GetString(923145239), texture.Text, context, 300);
         Emitter.PrintUShort(StringResources.GetString(922922989), texture.Width, context, 70);
@@ -43,7 +43,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext stringContext = context;
         BlockEncoder.OpenSession(context, handleContext, stringContext, record, name);
-        TextureSlot texture = record.Entries.Value.Entries.Texture;
+        TextureSlot texture = record.Entries.Value.Table.Section22;
         BlockEncoder.WriteStringTo(context, texture.Text, stringContext, 300);
         BlockEncoder.WriteUInt16Alt(context, texture.Width, StringResources.GetString(922894110), 70);
         BlockEncoder.WriteUInt16Alt(context, texture.Height, StringResources.GetString(922894110), 71);
@@ -75,7 +75,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext stringContext = context;
         ServiceResolver.BeginRead(context, record, name, objectType, handleContext, ref stringContext);
-        LightSource light = record.Entries.Value.Entries.Light;
+        LightSource light = record.Entries.Value.Table.Section10;
         // The common header is read first, because every version-dependent field below follows it.
         FeatureFlags.ReadCommon(record, context, handleContext, stringContext, file, ref light.Header);
         // Files below Release13 use the older sequence-driven layout. Release13 and later use the
@@ -238,7 +238,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext stringContext = context;
         Emitter.BeginEntry(context, record, name, objectType, handleContext, stringContext);
-        LightSource light = record.Entries.Value.Entries.Light;
+        LightSource light = record.Entries.Value.Table.Section10;
         FeatureFlags.DumpCommon(record, context, handleContext, file, ref light.Header);
         if (ServiceResolver.IsBelow(FormatVersion.Release13, context))
         {
@@ -363,7 +363,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext();
         WriteContext stringContext = context;
         BlockEncoder.OpenSession(context, handleContext, stringContext, record, name);
-        LightSource light = record.Entries.Value.Entries.Light;
+        LightSource light = record.Entries.Value.Table.Section10;
         FeatureFlags.WriteCommon(record, context, handleContext, file, ref light.Header);
         if (CodeTables.IsBelowLimit(FormatVersion.Release13, context))
         {

@@ -16,7 +16,7 @@ internal sealed partial class RecordEncoder
         Emitter.WriteObjectHeader(context, document, name, objectType, copy, source);
         // Every field below comes from this one record. RouteCount and RangeCount on it can be
         // changed while writing, so the caller's record can differ after the call.
-        var record = document.Entries.Key.Entries.Data;
+        var record = document.Entries.Key.Slots.Data;
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             Emitter.WriteName(StringResources.GetString(922936080), record.Symbol, context, 0);

@@ -14,7 +14,7 @@ internal sealed partial class RecordEncoder {
         // This must come before any type-specific field, because it fills in the shared part that
         // every object starts with.
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        Light light = record.Entries.Key.Payload.Light;
+        Light light = record.Entries.Key.Slots.Gains;
         // The subclass marker comes before this type's own fields.
         Emitter.WriteSubclassMarker(StringResources.GetString(922919341), context);
         Emitter.WriteRawDouble(context, StringResources.GetString(923153331), light.Red, 10);
@@ -33,7 +33,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        Trajectory trajectory = record.Entries.Key.Payload.Trajectory;
+        Trajectory trajectory = record.Entries.Key.Slots.Tau;
         Emitter.WriteSubclassMarker(StringResources.GetString(922919313), context);
         // Older formats use raw and bit encodings. Direction and elevation are written only when
         // header bits 1 and 2 are set.
@@ -66,7 +66,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        GlyphInfo glyph = record.Entries.Key.Payload.Glyph;
+        GlyphInfo glyph = record.Entries.Key.Slots.Beta;
         // This handle goes into the data context before the subclass marker, and only when layers
         // can be written.
         if (FeatureFlags.CanWriteLayers()) Emitter.WriteHandle(context, glyph.Hash, StringResources.GetString(922938051), 5, 7);
@@ -146,7 +146,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        LayoutBlock layout = record.Entries.Key.Payload.Layout;
+        LayoutBlock layout = record.Entries.Key.Slots.Theta;
         Emitter.WriteSubclassMarker(StringResources.GetString(922922765), context);
         // With this option, the marker goes out early, and only when it is nonzero.
         if (FlagSwitches.OptionOne && layout.Marker != 0) Emitter.WriteBool(StringResources.GetString(922926856), layout.Marker, context, 66);
@@ -248,7 +248,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext dataContext = context;
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
-        OffsetData offset = record.Entries.Key.Payload.OffsetData;
+        OffsetData offset = record.Entries.Key.Slots.Rho;
         Emitter.WriteSubclassMarker(StringResources.GetString(922919313), context);
         if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, offset.Origin, StringResources.GetString(923214571), 10);

@@ -8,7 +8,7 @@ internal sealed partial class RecordEncoder
         WriteContext copy = new WriteContext(context);
         WriteContext owner = context;
         Emitter.Begin(context, record, path, objectType, copy, owner);
-        MeasurementSet2 measurement = record.Entries.Key.Entries.Measurement;
+        MeasurementSet2 measurement = record.Entries.Key.Slots.Gamma;
         // Left is written here only when the feature flag is on, and is written again
         // unconditionally at the end of the record with code 0.
         if (FeatureFlags.IsEnabled())
@@ -147,7 +147,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        RangeBounds range = record.Entries.Value.Entries.Range;
+        RangeBounds range = record.Entries.Value.Table.Section01;
         if (!FeatureFlags.IsEnabled())
         {
             BlockEncoder.WriteUInt32Alt(context, range.Common.Count, StringResources.GetString(922894101), 0);
@@ -167,7 +167,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        EmptyState2 state = record.Entries.Value.Entries.EmptyState;
+        EmptyState2 state = record.Entries.Value.Table.Section03;
         if (FeatureFlags.IsEnabled())
         {
             // With the flag on, the count is written minus one. A reader adds one back, so a block
@@ -190,7 +190,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        SealedMarker marker = record.Entries.Value.Entries.Sealed;
+        SealedMarker marker = record.Entries.Value.Table.Section05;
         if (FeatureFlags.IsEnabled())
         {
             BlockEncoder.WriteByFormatForward(context, marker.Common.Count - 1, StringResources.GetString(922893828), 70);
@@ -210,7 +210,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        TransitionElement transition = record.Entries.Value.Entries.Transition;
+        TransitionElement transition = record.Entries.Value.Table.Transition;
         BlockEncoder.WriteUInt16Alt(context, transition.Common.Count, StringResources.GetString(922894110), 70);
         BlockEncoder.ReportDiagnostics(context, session, owner, record, font);
         BlockEncoder.WriteRecordArrayForward(context, transition.Common.Items, transition.Common.Count, 2, 0);
@@ -225,7 +225,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        EmptyElement empty = record.Entries.Value.Entries.Empty;
+        EmptyElement empty = record.Entries.Value.Table.Section09;
         if (FeatureFlags.IsEnabled())
         {
             BlockEncoder.WriteByFormatForward(context, empty.Common.Count - 1, StringResources.GetString(922893828), 70);
@@ -245,7 +245,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        PlainElement plain = record.Entries.Value.Entries.Plain;
+        PlainElement plain = record.Entries.Value.Table.Plain;
         BlockEncoder.WriteUInt16Alt(context, plain.Common.Count, StringResources.GetString(922894110), 70);
         BlockEncoder.ReportDiagnostics(context, session, owner, record, font);
         BlockEncoder.WriteRecordArrayForward(context, plain.Common.Items, plain.Common.Count, 2, 0);
@@ -258,7 +258,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        Sentinel sentinel = record.Entries.Value.Entries.Sentinel;
+        Sentinel sentinel = record.Entries.Value.Table.Section13;
         if (FeatureFlags.IsEnabled())
         {
             BlockEncoder.WriteByFormatForward(context, sentinel.Common.Count - 1, StringResources.GetString(922893828), 70);
@@ -278,7 +278,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        EmptyRecord emptyRecord = record.Entries.Value.Entries.EmptyRecord;
+        EmptyRecord emptyRecord = record.Entries.Value.Table.Section17;
         BlockEncoder.WriteUInt16Alt(context, emptyRecord.Common.Count, StringResources.GetString(922894110), 70);
         BlockEncoder.ReportDiagnostics(context, session, owner, record, font);
         BlockEncoder.WriteRecordArrayForward(context, emptyRecord.Common.Items, emptyRecord.Common.Count, 2, 0);
@@ -291,7 +291,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        DelimitedElement delimited = record.Entries.Value.Entries.Delimited;
+        DelimitedElement delimited = record.Entries.Value.Table.Section19;
         BlockEncoder.WriteUInt16Alt(context, delimited.Common.Count, StringResources.GetString(922894110), 70);
         if (ServiceResolver.IsFrom(FormatVersion.Release2000, context))
         {
@@ -311,7 +311,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        LayerGroup layers = record.Entries.Value.Entries.Layers;
+        LayerGroup layers = record.Entries.Value.Table.Section54;
         if (FlagSwitches.OptionOne)
         {
             if (CodeTables.IsAtOrAbove(FormatVersion.Release2000, context))
@@ -363,7 +363,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        ArrayContainer arrays = record.Entries.Value.Entries.Arrays;
+        ArrayContainer arrays = record.Entries.Value.Table.Section56;
         if (FeatureFlags.IsEnabled())
         {
             if (ServiceResolver.IsFrom(FormatVersion.Release2000, context))
@@ -424,7 +424,7 @@ internal sealed partial class RecordEncoder
         WriteContext session = new WriteContext();
         WriteContext owner = context;
         BlockEncoder.OpenSession(context, session, owner, record, path);
-        ConfigBlock2 config = record.Entries.Value.Entries.Config;
+        ConfigBlock2 config = record.Entries.Value.Table.Section04;
         // PrepareConfig takes config.State by reference and may update it before any field is
         // written.
         FeatureFlags.PrepareConfig(record, context, session, font, ref config.State);

@@ -17,7 +17,7 @@ internal sealed partial class RecordEncoder
 		// The session must be open before any field is written, because the forward reference at
 		// line 215 writes into session rather than context.
 		BlockEncoder.OpenSession(context, session, output, document, FilePath);
-		ConfigBlock4 style = document.Entries.Value.Entries.Settings;
+		ConfigBlock4 style = document.Entries.Value.Table.Section20;
 		// When the reset applies, the header flags are replaced by Grade, not combined with it,
 		// before the header is written. This discards any other bits the header held.
 		if (FeatureFlags.ShouldResetFlags())

@@ -9,7 +9,7 @@ internal sealed partial class RecordEncoder
         WriteContext body = new WriteContext();
         WriteContext output = context;
         BlockEncoder.OpenSession(context, body, output, document, name);
-        PlayerState state = document.Entries.Value.Entries.ActiveState;
+        PlayerState state = document.Entries.Value.Table.Section16;
         FeatureFlags.PrepareEntry(document, context, body, fontFile, ref state.Reference);
         // In text mode the fields go out in group-code order. The Release13 branch and the binary
         // branch below use a different, fixed field order. A reader depends on that exact order,
@@ -249,7 +249,7 @@ internal sealed partial class RecordEncoder
         WriteContext body = new WriteContext();
         WriteContext output = context;
         BlockEncoder.OpenSession(context, body, output, document, name);
-        ChunkTable table = document.Entries.Value.Entries.Table;
+        ChunkTable table = document.Entries.Value.Table.Table;
         // In text mode, Priority is written before the capacity for Release2000 and later.
         if (FeatureFlags.IsStreamMode())
         {

@@ -10,7 +10,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        ConfigBlock config = document.Entries.Value.Entries.Config;
+        ConfigBlock config = document.Entries.Value.Table.Section61;
         BlockEncoder.WriteStringTo(context, config.Extents.PrimaryName, target, 1);
         BlockEncoder.WriteStringTo(context, config.Extents.SecondaryName, target, 2);
         BlockEncoder.WriteUInt16Alt(context, config.Extents.Mode, StringResources.GetString(922894110), 0);
@@ -119,7 +119,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        SymbolEntry symbol = document.Entries.Value.Entries.Symbol;
+        SymbolEntry symbol = document.Entries.Value.Table.Section78;
         // When the record is to be skipped the method returns 0 at once, without finishing the
         // block that was opened above.
         if (FeatureFlags.SkipRecord(context, document))
@@ -197,7 +197,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        Label label = document.Entries.Value.Entries.Label;
+        Label label = document.Entries.Value.Table.Section73;
         BlockEncoder.WriteUInt16Alt(context, label.Index, StringResources.GetString(922894110), 70);
         BlockEncoder.WriteStringTo(context, label.Text, target, 300);
         BlockEncoder.WriteDoubleAlt(context, label.OffsetX, StringResources.GetString(922894092), 140);
@@ -216,7 +216,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        StyleRecord style = document.Entries.Value.Entries.Style;
+        StyleRecord style = document.Entries.Value.Table.Style;
         // The version field under code 179 exists only from release 2010 on.
         if (CodeTables.IsAtOrAbove(FormatVersion.Release2010, context))
         {
@@ -309,7 +309,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        TitleRecord heading = document.Entries.Value.Entries.Heading;
+        TitleRecord heading = document.Entries.Value.Table.Heading;
         BlockEncoder.WriteCharValue(context, heading.Kind, StringResources.GetString(922894083), 280);
         BlockEncoder.WriteStringTo(context, heading.Title, target, 1);
         BlockEncoder.EnsureDiagnostics(context, buffer, target, document, fonts);

@@ -10,7 +10,7 @@ internal sealed partial class RecordEncoder
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, scratch, target, document, name);
-        FontMetrics metrics = document.Entries.Value.Entries.Metrics;
+        FontMetrics metrics = document.Entries.Value.Table.Section79;
         // For Release2007 and later with the feature flag active, these metrics fields are
         // overwritten with fixed values before anything is written, so whatever the document held
         // for them is replaced in the output and in the shared metrics object.
@@ -210,7 +210,7 @@ internal sealed partial class RecordEncoder
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, scratch, target, document, name);
-        ShaderParams shader = document.Entries.Value.Entries.Shader;
+        ShaderParams shader = document.Entries.Value.Table.Section62;
         BlockEncoder.WriteStringTo(context, shader.VertexShader, target, 1);
         BlockEncoder.WriteStringTo(context, shader.Name, target, 2);
         WriteSubrecord(context, shader.AmbientLight, 70, 40, 90);
@@ -262,7 +262,7 @@ internal sealed partial class RecordEncoder
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, scratch, target, document, name);
-        SceneNode node = document.Entries.Value.Entries.Node;
+        SceneNode node = document.Entries.Value.Table.Section76;
         BlockEncoder.WriteUInt32Alt(context, node.Id, StringResources.GetString(922894101), 90);
         BlockEncoder.WriteCharAlt(context, node.Visible, StringResources.GetString(923160805), 290);
         BlockEncoder.WriteHeader(context, target, node.Style, 63);
@@ -288,7 +288,7 @@ internal sealed partial class RecordEncoder
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, scratch, target, document, name);
-        Segment3 segment = document.Entries.Key.Entries.Segment;
+        Segment3 segment = document.Entries.Key.Slots.Upsilon;
         if (CodeTables.IsBelowLimit(FormatVersion.Release13, context))
         {
             // Flag bit 4 on the object set chooses the counted triple form over the header pair
@@ -389,7 +389,7 @@ internal sealed partial class RecordEncoder
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, scratch, target, document, name);
-        Light light = document.Entries.Key.Entries.Light;
+        Light light = document.Entries.Key.Slots.Gains;
         BlockEncoder.WriteDoubleAlt(context, light.Red, StringResources.GetString(922894092), 10);
         BlockEncoder.WriteDoubleAlt(context, light.Green, StringResources.GetString(922894092), 20);
         BlockEncoder.WriteDoubleAlt(context, light.Blue, StringResources.GetString(922894092), 30);

@@ -8,7 +8,7 @@ internal sealed partial class RecordEncoder
 		WriteContext record = new WriteContext(context);
 		WriteContext target = context;
 		ServiceResolver.BeginRecord(context, document, name, objectType, record, ref target);
-		ConfigBlock4 section = document.Entries.Value.Entries.SectionSettings;
+		ConfigBlock4 section = document.Entries.Value.Table.Section20;
 		// The grade is copied into the common block before WriteCommonData runs, so the common
 		// data written at the next step already carries it. Moving this below that call would
 		// change what is written.
@@ -305,7 +305,7 @@ internal sealed partial class RecordEncoder
 		WriteContext record = new WriteContext(context);
 		WriteContext target = context;
 		ServiceResolver.BeginRecord(context, document, name, objectType, record, ref target);
-		ListBlock list = document.Entries.Value.Entries.ListSettings;
+		ListBlock list = document.Entries.Value.Table.ListSettings;
 		// The count is written before the header and the handles. The same count bounds how many
 		// handles WriteReferenceList emits at 271, so the two must agree. With a count of zero, no
 		// handles are written.
@@ -323,7 +323,7 @@ internal sealed partial class RecordEncoder
 		WriteContext record = new WriteContext(context);
 		WriteContext target = context;
 		ServiceResolver.BeginRecord(context, document, name, objectType, record, ref target);
-		Label label = document.Entries.Value.Entries.LabelStyle;
+		Label label = document.Entries.Value.Table.Section73;
 		// PrepareLabel runs before the first field, so anything it changes on the context or the
 		// document applies to every write below.
 		FeatureFlags.PrepareLabel(context, document);

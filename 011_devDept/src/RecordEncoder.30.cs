@@ -14,7 +14,7 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		// The preamble must run before any field so the entity header comes first in the stream.
 		BlockEncoder.ProcessWithPreamble(bufferIn, dataPackage, bufferOut, propertyData, signature);
-		Trajectory local = propertyData.Entries.Key.dje_z2M8CRSQW_ejd.dje_zCFT3PPR7XFVHNWQ_ejd;
+		Trajectory local = propertyData.Entries.Key.Slots.Tau;
 		if (CodeTables.IsBelowLimit(FormatVersion.Release13, bufferIn))
 		{
 			BlockEncoder.WriteHeaderPair(bufferIn, local.Origin, 10);
@@ -57,7 +57,7 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		BlockEncoder.ProcessWithPreamble(bufferIn, dataPackage, bufferOut, propertyData, signature);
 		GlyphInfo local;
-		local = propertyData.Entries.Key.dje_z2M8CRSQW_ejd.dje_zJVN6AZW8_ejd;
+		local = propertyData.Entries.Key.Slots.dje_zJVN6AZW8_ejd;
 		if ( bep.ugf() )
 		{
 			BlockEncoder.WriteRecordForward(bufferIn, local.Hash, StringResources.GetString(922938051), 5, 7);
@@ -225,7 +225,7 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		BlockEncoder.ProcessWithPreamble(bufferIn, dataPackage, bufferOut, propertyData, signature);
 		ShipmentRecord local;
-		local = propertyData.Entries.Key.dje_z2M8CRSQW_ejd.dje_zGCC2FWA4UKQTF6B9HBX8D_ejd;
+		local = propertyData.Entries.Key.Slots.Spans;
 		if (ServiceResolver.qrl(FormatVersion.Release13, bufferIn))
 		{
 			BlockEncoder.DumpTripleWithCount(bufferIn, local.Created, 10);
@@ -471,7 +471,7 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		BlockEncoder.OpenSession(bufferIn, dataPackage, bufferOut, propertyData, signature);
 		dje_zW7WM6VY79ZAZADA55KBGQZ49RUKR48N6L9RRV8GEMX37A5Z_ejd local;
-		local = propertyData.Entries.Value.dje_z2M8CRSQW_ejd.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
+		local = propertyData.Entries.Value.Table.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
 		BlockEncoder.WriteUInt16Alt(bufferIn, local.otj.juu, StringResources.GetString(922894110), 70);
 		BlockEncoder.ReportDiagnostics(bufferIn, dataPackage, bufferOut, propertyData, internalData);
 		BlockEncoder.WriteRecordArrayForward(bufferIn, local.otj.juv, local.otj.juu, 4, 0);

@@ -19,7 +19,7 @@ internal sealed partial class RecordEncoder
         // same place.
         var baseContext = context;
         BlockEncoder.ProcessWithPreamble(context, extraContext, baseContext, table, label);
-        LayoutBlock entry = table.Entries.Key.Entries.Layout;
+        LayoutBlock entry = table.Entries.Key.Slots.Theta;
         if (FlagSwitches.OptionOne && entry.Marker != 0)
         {
             BlockEncoder.WriteCharAlt(context, entry.Marker, StringResources.GetString(923160805), 66);
@@ -189,7 +189,7 @@ internal sealed partial class RecordEncoder
         var extraContext = new WriteContext();
         var baseContext = context;
         BlockEncoder.ProcessWithPreamble(context, extraContext, baseContext, table, label);
-        OffsetData entry = table.Entries.Key.Entries.OffsetInfo;
+        OffsetData entry = table.Entries.Key.Slots.Rho;
         // Release13 writes the origin as a pair. Its Z value is written separately under code 38,
         // and only when flag 2 of the current entry is set.
         if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
@@ -232,7 +232,7 @@ internal sealed partial class RecordEncoder
         var extraContext = new WriteContext();
         var baseContext = context;
         BlockEncoder.ProcessWithPreamble(context, extraContext, baseContext, table, label);
-        MeasurementSet2 entry = table.Entries.Key.Entries.Measurements;
+        MeasurementSet2 entry = table.Entries.Key.Slots.Gamma;
         if (FeatureFlags.IsActive())
         {
             BlockEncoder.WriteRecordForward(context, entry.Left, StringResources.GetString(922938051), 5, 7);

@@ -90,7 +90,7 @@ internal sealed partial class RecordEncoder
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = context;
 		ServiceResolver.BeginRecord(context, info, name, objectType, context2, ref context3);
-		SoundProfile Header = info.Entries.Value.Entries.Sound;
+		SoundProfile Header = info.Entries.Value.Table.Section71;
 		ServiceResolver.ReadText(context, ref Header.Title, info, context3, 0);
 		ServiceResolver.ReadText(context, ref Header.Artist, info, context3, 0);
 		Header.Track = PrimitiveReader.ReadUInt16(context);
@@ -184,7 +184,7 @@ internal sealed partial class RecordEncoder
 		WriteContext context2 = context;
 		WriteContext context3 = context;
 		Emitter.BeginRecord(context, info, name, objectType, context2, context3);
-		SoundProfile h = info.Entries.Value.Entries.Sound;
+		SoundProfile h = info.Entries.Value.Table.Section71;
 		Emitter.WriteLabel(StringResources.GetString(922937481), context);
 		Emitter.WriteText(StringResources.GetString(922964926), h.Title, context, 1);
 		Emitter.WriteText(StringResources.GetString(922964903), h.Artist, context, 2);
@@ -248,7 +248,7 @@ internal sealed partial class RecordEncoder
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = context;
 		BlockEncoder.OpenSession(context, context2, context3, info, name);
-		SoundProfile Header = info.Entries.Value.Entries.Sound;
+		SoundProfile Header = info.Entries.Value.Table.Section71;
 		BlockEncoder.WriteStringTo(context, Header.Title, context3, 1);
 		BlockEncoder.WriteStringTo(context, Header.Artist, context3, 2);
 		// In extended mode Album and Genre are also written earlier under codes 4 and 6, in
@@ -327,7 +327,7 @@ internal sealed partial class RecordEncoder
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = null;
 		ServiceResolver.BeginRecord(context, info, name, objectType, context2, ref context3);
-		MeshBatch FacHeader = info.Entries.Value.Entries.Mesh;
+		MeshBatch FacHeader = info.Entries.Value.Table.Section75;
 		ServiceResolver.ReadUIntValue(context, ref FacHeader.Revision, 0);
 		// If the count exceeds 50000 the method returns 0x40 before any array is sized from it. A
 		// corrupt count therefore cannot cause a very large allocation, and the record is left
@@ -367,7 +367,7 @@ internal sealed partial class RecordEncoder
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = context;
 		Emitter.BeginRecord(context, info, name, objectType, context2, context3);
-		MeshBatch FacHeader = info.Entries.Value.Entries.Mesh;
+		MeshBatch FacHeader = info.Entries.Value.Table.Section75;
 		Emitter.WriteLabel(StringResources.GetString(922964469), context);
 		Emitter.WriteUInt32(StringResources.GetString(922964445), FacHeader.Revision, context, 0);
 		if (FeatureFlags.ExceedsLimit(FacHeader.Revision, 50000) != 0)
@@ -400,7 +400,7 @@ internal sealed partial class RecordEncoder
 		WriteContext context2 = new WriteContext(context);
 		WriteContext context3 = context;
 		ServiceResolver.BeginRecord(context, info, name, objectType, context2, ref context3);
-		LinkSegment Header = info.Entries.Value.Entries.Link;
+		LinkSegment Header = info.Entries.Value.Table.Section15;
 		FeatureFlags.ReadCommon(info, context, context2, context3, file, ref Header.Common);
 		if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
 		{
@@ -425,7 +425,7 @@ internal sealed partial class RecordEncoder
 		WriteContext context2 = new WriteContext();
 		WriteContext context3 = context;
 		Emitter.BeginRecord(context, info, name, objectType, context2, context3);
-		LinkSegment Header = info.Entries.Value.Entries.Link;
+		LinkSegment Header = info.Entries.Value.Table.Section15;
 		FeatureFlags.WriteCommon(info, context, context2, file, ref Header.Common);
 		if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
 		{

@@ -10,7 +10,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, buffer, target, record, name);
-        ParticleEmitter emitter = record.Entries.Key.Entries.Emitter;
+        ParticleEmitter emitter = record.Entries.Key.Slots.Delta;
         // The result of this release check is discarded, so the call has no effect on which fields
         // follow.
         CodeTables.IsBelowLimit(FormatVersion.Release13, context);
@@ -171,7 +171,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, buffer, target, record, name);
-        Curve2 curve = record.Entries.Key.Entries.Curve;
+        Curve2 curve = record.Entries.Key.Slots.Matrices;
         // With OptionOne set, only Count is written up front and the vertex data block below is
         // skipped.
         if (FlagSwitches.OptionOne)
@@ -285,7 +285,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, buffer, target, record, name);
-        SectionTableData table = record.Entries.Key.Entries.SectionTable;
+        SectionTableData table = record.Entries.Key.Slots.SectionTable;
         if (!FlagSwitches.OptionOne && ServiceResolver.SupportsVersion(FormatVersion.Release2004, context))
         {
             // Chunk data is written only from Release2004 on, and only when OptionOne is not set.
@@ -501,7 +501,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, buffer, target, record, name);
-        Segment4 segment = record.Entries.Key.Entries.Segment;
+        Segment4 segment = record.Entries.Key.Slots.Psi;
         EncodeSource(context, target, record, segment.Source);
         _ = FeatureFlags.WriteFlags;
         if (CodeTables.IsAtOrBelow(FormatVersion.R_9, context))
@@ -534,7 +534,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, buffer, target, record, name);
-        MotionData motion = record.Entries.Key.Entries.Motion;
+        MotionData motion = record.Entries.Key.Slots.Holds;
         BlockEncoder.WriteTriple(context, motion.Position, 10);
         BlockEncoder.WriteTriple(context, motion.Rotation, 11);
         BlockEncoder.WriteTriple(context, motion.Offset, 210);

@@ -18,7 +18,7 @@ internal sealed partial class RecordEncoder {
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
 		// The span is read from the current entry, after the preamble has run.
-		span = context.Entries.Key.Entries.Span;
+		span = context.Entries.Key.Slots.Span;
 
 		BlockEncoder.WriteTriple(binWriter, span.Start, 10);
 		BlockEncoder.WriteTriple(binWriter, span.End, 10);
@@ -41,7 +41,7 @@ internal sealed partial class RecordEncoder {
 		target = binWriter;
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
-		stroke = context.Entries.Key.Entries.Stroke;
+		stroke = context.Entries.Key.Slots.Curves;
 
 		FeatureFlags.Check();
 		BlockEncoder.WriteCharAlt(binWriter, stroke.Glyph, StringResources.GetString(923160805), 0);
@@ -129,7 +129,7 @@ internal sealed partial class RecordEncoder {
 		target = binWriter;
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
-		font = context.Entries.Key.Entries.Font;
+		font = context.Entries.Key.Slots.Font;
 
 		BlockEncoder.WriteUInt32Alt(binWriter, font.MinorVersion, StringResources.GetString(922894101), 0);
 		// With Recompute set and a target at or below Release2013, FileSize is derived from
@@ -231,7 +231,7 @@ internal sealed partial class RecordEncoder {
 		target = binWriter;
 		BlockEncoder.OpenSession(binWriter, scratch, target, context, filename);
 
-		link = context.Entries.Value.Entries.Link;
+		link = context.Entries.Value.Table.Section15;
 
 		FeatureFlags.Prepare(context, binWriter, scratch, fontFile, ref link.State);
 		// Releases before Release13 store three 16-bit values. Later releases store a mode byte
@@ -261,7 +261,7 @@ internal sealed partial class RecordEncoder {
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
 		OrderRecord order;
-		order = context.Entries.Key.Entries.Order;
+		order = context.Entries.Key.Slots.Slopes;
 
 		BlockEncoder.WriteTriple(binWriter, order.Placed, 10);
 		BlockEncoder.WriteTriple(binWriter, order.Shipped, 210);
@@ -371,7 +371,7 @@ internal sealed partial class RecordEncoder {
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
 		CharPair pair;
-		pair = context.Entries.Key.Entries.Pair;
+		pair = context.Entries.Key.Slots.Pair;
 
 		if (!FeatureFlags.Check()) {
 			pair.Marker = '\u0001';
@@ -409,7 +409,7 @@ internal sealed partial class RecordEncoder {
 		BlockEncoder.ProcessWithPreamble(binWriter, scratch, target, context, filename);
 
 		Keyframe keyframe;
-		keyframe = context.Entries.Key.Entries.Keyframe;
+		keyframe = context.Entries.Key.Slots.Omicron;
 
 		if (CodeTables.IsAtOrAbove(FormatVersion.Release13, binWriter)) {
 			if (FeatureFlags.Check()) {

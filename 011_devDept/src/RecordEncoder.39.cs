@@ -9,7 +9,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        Transform item = obj.Entries.Key.Entries.Transform;
+        Transform item = obj.Entries.Key.Slots.Kappa;
         // Releases below 13 write each optional field only when its bit is set in the entity's
         // options: 1 for Rotation (40), 2 for Skew (41), 4 for Angle (50), 8 for Code (70).
         if ( CodeTables.IsBelowLimit ( FormatVersion.Release13, context ) ) {
@@ -70,7 +70,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        Cursor2 cursor = obj.Entries.Key.Entries.Cursor;
+        Cursor2 cursor = obj.Entries.Key.Slots.Lambda;
         BlockEncoder.WriteChar( context, cursor.Code, StringResources.GetString( 922894083 ), 0 );
         BlockEncoder.WriteTriple( context, cursor.Position, 10 );
         BlockEncoder.ReportIfDiagnostic( context, start, active, obj, file, 0 );
@@ -82,7 +82,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.OpenSession( context, start, active, obj, name );
-        MeshBatch batch = obj.Entries.Value.Entries.MeshBatch;
+        MeshBatch batch = obj.Entries.Value.Table.Section75;
         BlockEncoder.WriteUInt32Alt( context, batch.Revision, StringResources.GetString( 922894101 ), 0 );
         // Revision is the element count for both arrays below, so it is capped at 50000 right
         // after it is written; above that the method returns 64 and writes no vertices or handles.
@@ -115,7 +115,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        QuadPoints quad = obj.Entries.Key.Entries.QuadPoints;
+        QuadPoints quad = obj.Entries.Key.Slots.Sample;
         WriteEntityHeader ( context, active, obj, quad.Origin );
         // Compact output leaves out the normal pair.
         if ( !FeatureFlags.IsCompact ) {
@@ -138,7 +138,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        SectionRecord2 section = obj.Entries.Key.Entries.SectionRecord;
+        SectionRecord2 section = obj.Entries.Key.Slots.Omega;
         WriteEntityHeader ( context, active, obj, section.Origin );
         BlockEncoder.WriteTriple( context, section.Origin.Normal, 0 );
         BlockEncoder.WriteTriple( context, section.Start, 13 );
@@ -155,7 +155,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        WeightedRecord record = obj.Entries.Key.Entries.WeightedRecord;
+        WeightedRecord record = obj.Entries.Key.Slots.WeightedRecord;
         WriteEntityHeader ( context, active, obj, record.Origin );
         BlockEncoder.WriteTriple( context, record.Axis, 15 );
         BlockEncoder.WriteTriple( context, record.Origin.Normal, 0 );
@@ -172,7 +172,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        Segment5 segment = obj.Entries.Key.Entries.Segment;
+        Segment5 segment = obj.Entries.Key.Slots.Chi;
         WriteEntityHeader ( context, active, obj, segment.Extent );
         // Release 9 and earlier store the segment endpoints as two-value pairs; later releases use
         // full triples.
@@ -211,7 +211,7 @@ internal sealed partial class RecordEncoder {
         start = new WriteContext();
         active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        entry = obj.Entries.Key.Entries.FontCollectionEntry;
+        entry = obj.Entries.Key.Slots.Phi;
         WriteEntityHeader ( context, active, obj, entry.PrimaryFont );
         BlockEncoder.WriteTriple( context, entry.PrimaryFont.Normal, 0 );
         BlockEncoder.WriteTriple( context, entry.FirstRange, 13 );
@@ -236,7 +236,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        TimedRecord record = obj.Entries.Key.Entries.TimedRecord;
+        TimedRecord record = obj.Entries.Key.Slots.TimedRecord;
         WriteEntityHeader ( context, active, obj, record.Transform );
         BlockEncoder.WriteTriple( context, record.Transform.Normal, 0 );
         BlockEncoder.WriteTriple( context, record.Axis, 15 );
@@ -253,7 +253,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        GlyphRecord glyph = obj.Entries.Key.Entries.GlyphRecord;
+        GlyphRecord glyph = obj.Entries.Key.Slots.GlyphRecord;
         // Releases 13 and 14 store all four points as full triples with Flags (70) following them.
         if ( CodeTables.IsWithinRange ( FormatVersion.Release13, FormatVersion.Release14, context ) ) {
             BlockEncoder.WriteTriple( context, glyph.Anchor, 10 );
@@ -316,7 +316,7 @@ internal sealed partial class RecordEncoder {
         start = new WriteContext();
         active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        sprite = obj.Entries.Key.Entries.Sprite;
+        sprite = obj.Entries.Key.Slots.Trims;
         // In exchange output the Clip handle (340) comes first; it is written again at the end of
         // the record with no group code.
         if ( FeatureFlags.IsExchangeFormat() ) {

@@ -3,7 +3,7 @@ internal sealed partial class RecordEncoder {
 		WriteContext buf = new WriteContext(context);
 		WriteContext fileBuf = context;
 		ServiceResolver.BeginSection(context, model, file, type, buf, ref fileBuf);
-		HeaderRecord memento = model.Entries.Value.Entries.Header;
+		HeaderRecord memento = model.Entries.Value.Table.Header;
 		// From Release2010 on, a version field is written ahead of the header fields; 10 and newer
 		// change the layout below.
 		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context)) {
@@ -183,7 +183,7 @@ internal sealed partial class RecordEncoder {
 		WriteContext buf = new WriteContext(context);
 		WriteContext checkSum = context;
 		ServiceResolver.BeginSection(context, model, file, type, buf, ref checkSum);
-		ShaderParams ceHeader = model.Entries.Value.Entries.Shading;
+		ShaderParams ceHeader = model.Entries.Value.Table.Section62;
 		ServiceResolver.ReadReference(context, ref ceHeader.VertexShader, model, checkSum, 1);
 		ServiceResolver.ReadReference(context, ref ceHeader.PixelShader, model, checkSum, 2);
 		WriteScalingPair(context, ref ceHeader.AmbientLight, 70, 40, 90);

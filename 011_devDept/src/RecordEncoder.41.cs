@@ -14,7 +14,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         Emitter.BeginRecord(context, document, name, objectType, sectionContext, outerContext);
-        NamedEntry2 entry = document.Entries.Key.Entries.NamedEntry;
+        NamedEntry2 entry = document.Entries.Key.Slots.Pads;
         Emitter.WriteHeading(StringResources.GetString(922963613), context);
         Emitter.WriteUInt16(StringResources.GetString(922896368), entry.Length, context, 72);
         if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2000, context))
@@ -51,7 +51,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext();
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        NamedEntry2 entry = document.Entries.Key.Entries.NamedEntry;
+        NamedEntry2 entry = document.Entries.Key.Slots.Pads;
         // Feature state is cleared before any field, so the extended check below sees a fresh
         // state for each record.
         FeatureFlags.ResetState();
@@ -139,7 +139,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         ServiceResolver.ReadCommandHeader(context, document, name, objectType, sectionContext, ref outerContext);
-        Command2 command = document.Entries.Key.Entries.Command;
+        Command2 command = document.Entries.Key.Slots.Nodes;
         FeatureFlags.BeginRead(context, document);
         ServiceResolver.ReadUIntValue(context, ref command.Id, 90);
         ServiceResolver.ReadPoint3DWrapper(ref command.Position, 10, context);
@@ -190,7 +190,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         Emitter.BeginRecord(context, document, name, objectType, sectionContext, outerContext);
-        Command2 command = document.Entries.Key.Entries.Command;
+        Command2 command = document.Entries.Key.Slots.Nodes;
         FeatureFlags.BeginWrite(context, document);
         Emitter.WriteHeading(StringResources.GetString(922963549), context);
         Emitter.WriteUInt32(StringResources.GetString(922891860), command.Id, context, 90);
@@ -239,7 +239,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext();
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        Command2 command = document.Entries.Key.Entries.Command;
+        Command2 command = document.Entries.Key.Slots.Nodes;
         // A skip decision made after the preamble returns with no fields and no diagnostic report.
         if (FeatureFlags.ShouldSkip(context, document))
         {
@@ -290,7 +290,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         ServiceResolver.ReadDirectoryHeader(context, document, name, objectType, sectionContext, ref outerContext);
-        TableDirectory directory = document.Entries.Value.Entries.Directory;
+        TableDirectory directory = document.Entries.Value.Table.Section77;
         FeatureFlags.BeginRead(context, document);
         ServiceResolver.ReadUIntValue(context, ref directory.Version, 90);
         FeatureFlags.CheckLimit(directory.Version, 5000);
@@ -305,7 +305,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         Emitter.BeginTableRecord(context, document, name, objectType, sectionContext, outerContext);
-        TableDirectory directory = document.Entries.Value.Entries.Directory;
+        TableDirectory directory = document.Entries.Value.Table.Section77;
         FeatureFlags.BeginWrite(context, document);
         Emitter.WriteHeading(StringResources.GetString(922963531), context);
         Emitter.WriteUInt32(StringResources.GetString(922963507), directory.Version, context, 90);
@@ -324,7 +324,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         BlockEncoder.OpenSession(context, sectionContext, outerContext, document, name);
-        TableDirectory directory = document.Entries.Value.Entries.Directory;
+        TableDirectory directory = document.Entries.Value.Table.Section77;
         if (FeatureFlags.ShouldSkip(context, document))
         {
             return 0;
@@ -343,8 +343,8 @@ internal sealed partial class RecordEncoder
         WriteContext outerContext = context;
         Emitter.BeginRecord(context, document, name, objectType, sectionContext, outerContext);
         Emitter.WriteHeading(StringResources.GetString(922963479), context);
-        Emitter.WriteLabel(context, document.Entries.Key.Entries.Labels.First, StringResources.GetString(922913015), 10);
-        Emitter.WriteLabel(context, document.Entries.Key.Entries.Labels.Second, StringResources.GetString(922912651), 11);
+        Emitter.WriteLabel(context, document.Entries.Key.Slots.Labels.First, StringResources.GetString(922913015), 10);
+        Emitter.WriteLabel(context, document.Entries.Key.Slots.Labels.Second, StringResources.GetString(922912651), 11);
         return 0;
     }
 
@@ -353,8 +353,8 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext(context);
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        BlockEncoder.WriteTriple(context, document.Entries.Key.Entries.Labels.First, 10);
-        BlockEncoder.WriteTriple(context, document.Entries.Key.Entries.Labels.Second, 11);
+        BlockEncoder.WriteTriple(context, document.Entries.Key.Slots.Labels.First, 10);
+        BlockEncoder.WriteTriple(context, document.Entries.Key.Slots.Labels.Second, 11);
         BlockEncoder.ReportIfDiagnostic(context, sectionContext, outerContext, document, font, 0);
         return 0;
     }
@@ -368,7 +368,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext();
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        CompressedBlockData block = document.Entries.Key.Entries.CompressedBlock;
+        CompressedBlockData block = document.Entries.Key.Slots.CompressedBlock;
         WriteBlockHeader(context, outerContext, document, block.Header);
         // The base point goes under group 0; Start, Middle and End follow under 13, 14 and 15.
         BlockEncoder.WriteTriple(context, block.Header.Base, 0);
@@ -398,7 +398,7 @@ internal sealed partial class RecordEncoder
         WriteContext sectionContext = new WriteContext();
         WriteContext outerContext = context;
         BlockEncoder.ProcessWithPreamble(context, sectionContext, outerContext, document, name);
-        MeshData mesh = document.Entries.Key.Entries.Mesh;
+        MeshData mesh = document.Entries.Key.Slots.Paths;
         BlockEncoder.WriteUInt16Alt(context, mesh.Version, StringResources.GetString(922894110), 71);
         BlockEncoder.WriteCharAlt(context, mesh.Shade, StringResources.GetString(923160805), 72);
         BlockEncoder.WriteUInt32Alt(context, mesh.Stride, StringResources.GetString(922894101), 91);

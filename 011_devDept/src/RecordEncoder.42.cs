@@ -16,7 +16,7 @@ internal sealed partial class RecordEncoder
 		// the same context.
 		BlockEncoder.ProcessWithPreamble(context, d2dExtendedEntity, context, document, name);
 
-		ConfigBlock3 entity = document.Entries.Key.Entries.Config;
+		ConfigBlock3 entity = document.Entries.Key.Slots.Vectors;
 
 		// Fields guarded by the Release2010 check exist only in files at or above that format, so
 		// older targets omit them entirely rather than writing defaults.

@@ -13,7 +13,7 @@ internal sealed partial class RecordEncoder
 		WriteContext start = new WriteContext(context);
 		WriteContext current = context;
 		ServiceResolver.qtb(context, source, name, objectType, start, ref current);
-		FontMetrics metrics = source.Entries.Value.dje_z2M8CRSQW_ejd.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
+		FontMetrics metrics = source.Entries.Value.Table.Section79;
 		FeatureFlags.uho(context, source);
 		// Defaults are seeded only for releases the qrp check selects and only when ufx is set, so
 		// any field the active branch below does not handle keeps these values instead of stale
@@ -309,7 +309,7 @@ internal sealed partial class RecordEncoder
 		long position;
 		WriteContext current = context;
 		ServiceResolver.qtb(context, source, name, objectType, start, ref current);
-		table = source.Entries.Value.dje_z2M8CRSQW_ejd.dje_zPLM966C3W5NSMMZ_ejd;
+		table = source.Entries.Value.Table.dje_zPLM966C3W5NSMMZ_ejd;
 		// Priority appears before or after Capacity depending on the flags; the second site is
 		// skipped when OptionOne is set.
 		if (FeatureFlags.ugf() && ServiceResolver.qro(FormatVersion.Release2000, context))

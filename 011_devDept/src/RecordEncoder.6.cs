@@ -5,7 +5,7 @@ internal sealed partial class RecordEncoder {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginObject(c, b, a, e, f, ref g);
-        PrimaryRecord h = b.Entries.Value.Entries.PrimaryEntry;
+        PrimaryRecord h = b.Entries.Value.Table.PrimaryEntry;
         ServiceResolver.ReadUShortField(c, ref h.Code, 70);
         ServiceResolver.ReadText(c, ref h.Name, b, g, 3);
         ServiceResolver.ReadCharCode(c, ref h.Kind, 290);
@@ -74,7 +74,7 @@ internal sealed partial class RecordEncoder {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginObject(c, b, a, e, f, ref g);
-        ProfileBlock h = b.Entries.Value.Entries.SecondaryEntry;
+        ProfileBlock h = b.Entries.Value.Table.Section53;
         ServiceResolver.ReadUShortField(c, ref h.Code, 70);
         ServiceResolver.ReadText(c, ref h.Title, b, g, 3);
         ServiceResolver.ReadCharCode(c, ref h.Kind, 290);
@@ -130,7 +130,7 @@ internal sealed partial class RecordEncoder {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginObject(c, b, a, e, f, ref g);
-        SceneNode2 h = b.Entries.Value.Entries.TableEntry;
+        SceneNode2 h = b.Entries.Value.Table.Section49;
         ServiceResolver.ReadUIntValue(c, ref h.ChildCount, 90);
         if(FeatureFlags.ExceedsLimit(h.ChildCount, 20000) != 0) {
             h.ChildCount = 0;
@@ -162,7 +162,7 @@ internal sealed partial class RecordEncoder {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginEntity(c, b, a, e, f, ref g);
-        Segment3 h = b.Entries.Key.Entries.Segment;
+        Segment3 h = b.Entries.Key.Slots.Upsilon;
         if (ServiceResolver.IsVersionOrBelow(FormatVersion.Release13, c)) {
             if (FeatureFlags.TestBits(b.Entries.Key, 4) != 0) {
                 ServiceResolver.ReadPointFull(ref h.Start, c, 10);
@@ -223,7 +223,7 @@ internal sealed partial class RecordEncoder {
         WriteContext i = new WriteContext(c);
         WriteContext j = c;
         ServiceResolver.BeginEntity(c, b, a, e, i, ref j);
-        f = b.Entries.Key.Entries.Curve;
+        f = b.Entries.Key.Slots.Matrices;
         if(FlagSwitches.OptionOne) {
             ServiceResolver.ReadUIntValue(c, ref f.Count, 90);
         } else {
@@ -290,7 +290,7 @@ internal sealed partial class RecordEncoder {
         WriteContext f = new WriteContext(c);
         WriteContext g = c;
         ServiceResolver.BeginEntity(c, b, a, e, f, ref g);
-        Keyframe h = b.Entries.Key.Entries.Keyframe;
+        Keyframe h = b.Entries.Key.Slots.Omicron;
         if (ServiceResolver.IsVersionOrBelow(FormatVersion.Release13, c)) {
             if (FeatureFlags.HasFlag(b.Entries.Key, 1) != 0) {
                 ServiceResolver.ReadLabeledShort(c, StringResources.GetString(922894083), ref h.Flags, 70);

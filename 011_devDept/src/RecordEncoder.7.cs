@@ -4,7 +4,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Transform obj = record.Entries.Key.Entries.Transform;
+        Transform obj = record.Entries.Key.Slots.Kappa;
         if (ServiceResolver.IsBeforeVersion(FormatVersion.Release13, context))
         {
             ServiceResolver.ReadPoint3DRaw(ref obj.Pivot, context, 10);
@@ -70,7 +70,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Cursor2 obj = record.Entries.Key.Entries.Cursor;
+        Cursor2 obj = record.Entries.Key.Slots.Lambda;
         ServiceResolver.ReadCharValue(context, ref obj.Code, 0);
         ServiceResolver.ReadPoint3DChecked(ref obj.Position, 10, context);
         _ = FeatureFlags.IsTextMode();
@@ -83,7 +83,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        CharPair obj = record.Entries.Key.Entries.CharPair;
+        CharPair obj = record.Entries.Key.Slots.Pi;
         if (!FeatureFlags.IsTextMode())
         {
             obj.Flag = '\u0001';
@@ -113,7 +113,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Sprite obj = record.Entries.Key.Entries.Sprite;
+        Sprite obj = record.Entries.Key.Slots.Trims;
         _ = FeatureFlags.IsTextMode();
         ServiceResolver.ReadRangedDouble(ref obj.Scale, 40, context);
         ServiceResolver.ReadCharValue(context, ref obj.Layer, 70);
@@ -182,7 +182,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        PointRange obj = record.Entries.Key.Entries.Range;
+        PointRange obj = record.Entries.Key.Slots.Range;
         ServiceResolver.ReadPoint3DChecked(ref obj.Start, 10, context);
         ServiceResolver.ReadPoint3DChecked(ref obj.End, 10, context);
         ServiceResolver.ReadVersion13Data(context, record);
@@ -194,7 +194,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        FontFile2 obj = record.Entries.Key.Entries.FontData;
+        FontFile2 obj = record.Entries.Key.Slots.Shifts;
         ServiceResolver.ReadUShortValue(context, ref obj.MinorVersion, 0);
         if (ServiceResolver.IsUpToVersion(FormatVersion.Release2013, context))
         {
@@ -296,7 +296,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Segment5 obj = record.Entries.Key.Entries.SegmentRecord;
+        Segment5 obj = record.Entries.Key.Slots.Chi;
         WriteCommonData(context, objectContext, record, obj.Extent);
         _ = FeatureFlags.IsJsonMode;
         if (ServiceResolver.IsUpToVersion(FormatVersion.R_9, context))
@@ -331,7 +331,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        FontCollectionEntry obj = record.Entries.Key.Entries.FontEntry;
+        FontCollectionEntry obj = record.Entries.Key.Slots.Phi;
         WriteCommonData(context, objectContext, record, obj.PrimaryFont);
         ServiceResolver.ReadPoint3DChecked(ref obj.PrimaryFont.Normal, 0, context);
         ServiceResolver.ReadPoint3DChecked(ref obj.FirstRange, 13, context);
@@ -355,7 +355,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        WeightedOrigin obj = record.Entries.Key.Entries.WeightedOrigin;
+        WeightedOrigin obj = record.Entries.Key.Slots.WeightedOrigin;
         WriteCommonData(context, objectContext, record, obj.Origin);
         _ = FeatureFlags.IsJsonMode;
         ServiceResolver.ReadPoint3DChecked(ref obj.Direction, 15, context);
@@ -372,7 +372,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        TimedTransform obj = record.Entries.Key.Entries.TimedTransform;
+        TimedTransform obj = record.Entries.Key.Slots.TimedTransform;
         WriteCommonData(context, objectContext, record, obj.Transform);
         _ = FeatureFlags.IsJsonMode;
         ServiceResolver.ReadPoint3DChecked(ref obj.Transform.Normal, 0, context);
@@ -389,7 +389,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        SectionRecord2 obj = record.Entries.Key.Entries.Section;
+        SectionRecord2 obj = record.Entries.Key.Slots.Omega;
         WriteCommonData(context, objectContext, record, obj.Origin);
         _ = FeatureFlags.IsJsonMode;
         ServiceResolver.ReadPoint3DChecked(ref obj.Origin.Normal, 0, context);
@@ -407,7 +407,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        QuadPoints obj = record.Entries.Key.Entries.Quad;
+        QuadPoints obj = record.Entries.Key.Slots.Sample;
         WriteCommonData(context, objectContext, record, obj.Origin);
         _ = FeatureFlags.IsJsonMode;
         if (!FeatureFlags.IsJsonMode)

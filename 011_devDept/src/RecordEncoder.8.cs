@@ -10,7 +10,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        HeaderRecord header = document.Entries.Key.Entries.Header;
+        HeaderRecord header = document.Entries.Key.Slots.Header;
         FeatureFlags.ReadEntityPrefix(context, document);
         RecordEncoder.ReadCommonData(context, textContext, document, header.Source);
         _ = FeatureFlags.LegacyMode;
@@ -36,7 +36,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        Segment4 segment = document.Entries.Key.Entries.Segment;
+        Segment4 segment = document.Entries.Key.Slots.Psi;
         RecordEncoder.ReadCommonData(context, textContext, document, segment.Source);
         _ = FeatureFlags.LegacyMode;
         bool isEarlyRelease = ServiceResolver.IsVersionAtMost(FormatVersion.R_9, context);
@@ -69,7 +69,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        CameraRig camera = document.Entries.Key.Entries.Camera;
+        CameraRig camera = document.Entries.Key.Slots.Iota;
         _ = FlagSwitches.OptionOne;
         ServiceResolver.ReadPoint3DWrapper(ref camera.Eye, 10, context);
         bool isRelease13Or14 = ServiceResolver.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context);
@@ -181,7 +181,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        ParticleEmitter emitter = document.Entries.Key.Entries.Emitter;
+        ParticleEmitter emitter = document.Entries.Key.Slots.Delta;
         ServiceResolver.IsVersionAfter(FormatVersion.Release13, context);
         bool isRelease13Or14 = ServiceResolver.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context);
         if (isRelease13Or14)
@@ -344,7 +344,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        OrderRecord order = document.Entries.Key.Entries.Order;
+        OrderRecord order = document.Entries.Key.Slots.Slopes;
         ServiceResolver.ReadPoint3DChecked(ref order.Placed, 10, context);
         ServiceResolver.ReadPoint3DChecked(ref order.Shipped, 210, context);
         ServiceResolver.ReadPoint3DChecked(ref order.Delivered, 11, context);
@@ -465,7 +465,7 @@ internal sealed partial class RecordEncoder
         WriteContext handleContext = new WriteContext(context);
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
-        StrokeStyle stroke = document.Entries.Key.Entries.Stroke;
+        StrokeStyle stroke = document.Entries.Key.Slots.Curves;
         FeatureFlags.ShouldSkip();
         ServiceResolver.ReadCharCode(context, ref stroke.Glyph, 0);
         FeatureFlags.ShouldSkip();

@@ -9,7 +9,7 @@ internal sealed partial class RecordEncoder {
         WriteContext textReader = new WriteContext(binReader);
         WriteContext binReader2 = binReader;
         ServiceResolver.BeginObject(binReader, binaryFile, file, currentBlock, textReader, ref binReader2);
-        block = binaryFile.Entries.Key.Entries.Style;
+        block = binaryFile.Entries.Key.Slots.Style;
         FeatureFlags.Prepare(binReader, binaryFile);
         if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, binReader))
         {
@@ -224,7 +224,7 @@ internal sealed partial class RecordEncoder {
         WriteContext textReader = new WriteContext(binReader);
         binReader2 = binReader;
         ServiceResolver.BeginObject(binReader, binaryFile, file, currentBlock, textReader, ref binReader2);
-        block = binaryFile.Entries.Key.Entries.Fill;
+        block = binaryFile.Entries.Key.Slots.Fill;
         if (!FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release2004, binReader))
         {
             num |= DeserializeChunks(binReader, binReader2, binaryFile, block);

@@ -10,7 +10,7 @@ internal sealed partial class RecordEncoder
     WriteContext handles = new WriteContext();
     WriteContext strings = context;
     BlockEncoder.OpenSession(context, handles, strings, entry, name);
-    ProfileBlock block = entry.Entries.Value.dje_z2M8CRSQW_ejd.dje_zQMS8QV9MTASFRHMX6MQ3YJ4Q6YAQ_ejd;
+    ProfileBlock block = entry.Entries.Value.Table.Section53;
     BlockEncoder.WriteUInt16Alt(context, block.Code, StringResources.GetString(922894110), 70);
     BlockEncoder.WriteStringTo(context, block.Title, strings, 3);
     BlockEncoder.WriteCharAlt(context, block.Kind, StringResources.GetString(923160805), 290);
@@ -67,7 +67,7 @@ internal sealed partial class RecordEncoder
     WriteContext handles = new WriteContext();
     WriteContext strings = context;
     BlockEncoder.OpenSession(context, handles, strings, entry, name);
-    dje_zHJUBU9APM223VJATY97MC67GA9JASCP2DS_ejd block = entry.Entries.Value.dje_z2M8CRSQW_ejd.dje_zQL7GVCLT5R89QBQ_ejd;
+    dje_zHJUBU9APM223VJATY97MC67GA9JASCP2DS_ejd block = entry.Entries.Value.Table.dje_zQL7GVCLT5R89QBQ_ejd;
     BlockEncoder.WriteUInt16Alt(context, block.otj.juu, StringResources.GetString(922894110), 70);
     BlockEncoder.ReportDiagnostics(context, handles, strings, entry, file);
     BlockEncoder.WriteRecordArrayForward(context, block.otj.juv, block.otj.juu, 4, 0);
@@ -86,7 +86,7 @@ internal sealed partial class RecordEncoder
     handles = new WriteContext();
     strings = context;
     BlockEncoder.OpenSession(context, handles, strings, entry, name);
-    node = entry.Entries.Value.dje_z2M8CRSQW_ejd.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
+    node = entry.Entries.Value.Table.dje_zWJM8PZUT33H6X8HJM7MB62HLGLDQ_ejd;
     BlockEncoder.WriteUInt32Alt(context, node.dje_zHAGC4K2Z6H9KRGA_ejd, StringResources.GetString(922894101), 90);
     // The unsigned count is compared through 64-bit casts so large values stay positive.
     for (index = 0; (long)(ulong)index < (long)(ulong)node.dje_zHAGC4K2Z6H9KRGA_ejd; index++)

@@ -351,7 +351,7 @@ internal sealed class Helpers
 		System.Collections.Generic.Dictionary<string, NativeTypeResolver.CacheEntry> entriesByName;
 		// The field name depends on whether the parent's title has the given prefix.
 		string fieldName = TextUtilities.HasPrefix(parent.Title, StringResources.GetString(922947934)) ? StringResources.GetString(923258963) : StringResources.GetString(922947918);
-		layout = parent.Entries.Key.dje_z2M8CRSQW_ejd.dje_z7FJH63EH_ejd;
+		layout = parent.Entries.Key.Slots.dje_z7FJH63EH_ejd;
 		// If the parent has no layout yet, one is built from the parent's entries.
 		if (layout == null)
 		{
