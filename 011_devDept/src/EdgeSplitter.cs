@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using devDept.Geometry;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Inserts constraint segments into the triangulation in ContourData. Constrained edges that a
@@ -43,9 +44,9 @@ internal sealed class EdgeSplitter
         }
 
         options.isFlagged = (model.GetSections().Count > 0);
-        data.FirstCache = null;
-        data.SecondCache = null;
-        data.ThirdCache = null;
+        data.InfVertex1 = null;
+        data.InfVertex2 = null;
+        data.InfVertex3 = null;
 
         // Segments go in first. The cell marking in InsertWeightedPoints spreads only across
         // unconstrained edges, so constrained edges must exist by then.
@@ -57,7 +58,7 @@ internal sealed class EdgeSplitter
 
         if (options.GetUseNetworkCheck())
         {
-            if (data.InputPoints.Count > 0)
+            if (data.Cells.Count > 0)
             {
                 data.AddedPoints.AddRange(model.GetPoints());
                 data.WeightedPoints.AddRange(model.GetSections());
@@ -102,7 +103,7 @@ internal sealed class EdgeSplitter
                     if (determinant > 0.0)
                     {
                         // A cell is marked at most once, so markedCells holds no duplicates.
-                        if (data.Tracer.ComputeVisibility(g, ref ry) != LocateResult.OUTSIDE && !ry.IsCellMarked())
+                        if (data.Tracer.ComputeVisibility(g, ref ry) != LocateResult.Outside && !ry.IsCellMarked())
                         {
                             ry.MarkCell();
                             markedCells.Add(ry.Cell);
@@ -135,7 +136,7 @@ internal sealed class EdgeSplitter
                     if (determinant > 0.0)
                     {
                         // Points that fall in an already marked cell keep the default start cell.
-                        if (data.Tracer.ComputeVisibility(w.Center, ref ry) != LocateResult.OUTSIDE && !ry.IsCellMarked())
+                        if (data.Tracer.ComputeVisibility(w.Center, ref ry) != LocateResult.Outside && !ry.IsCellMarked())
                         {
                             startCells[iN] = ry.Cell;
                             startCells[iN].rank = w.Level;
@@ -171,11 +172,11 @@ internal sealed class EdgeSplitter
         data.SegmentCount = 0;
         if (options.GetUseNetworkCheck())
         {
-            if (data.InputPoints.Count == 0)
+            if (data.Cells.Count == 0)
                 return;
 
             if (model.GetViews().Count > 0)
-                data.PrepareSegments();
+                data.MapVertices();
 
             foreach (IElementSource source in model.GetViews())
             {
@@ -371,11 +372,11 @@ internal sealed class EdgeSplitter
                         }
                     }
 
-                    // A vertex surrounded only by removed cells is flagged Collinear and counted.
+                    // A vertex surrounded only by removed cells is flagged Undead and counted.
                     if (allColineared)
                     {
-                        p.kind = EdgeKind2.Collinear;
-                        data.CollinearCount++;
+                        p.kind = EdgeKind2.Undead;
+                        data.UndeadCount++;
                     }
                 }
                 cl.Edge++;
@@ -387,17 +388,17 @@ internal sealed class EdgeSplitter
                 cl.MoveToTwin(ref twin);
                 if (twin.Cell.level == -1)
                 {
-                    data.TriangleCount--;
+                    data.HullSize--;
 
                 }
                 else
                 {
                     twin.SetCellOfEdge(ldomGts);
-                    data.TriangleCount++;
+                    data.HullSize++;
                 }
                 cl.Edge++;
             }
-            data.UpdateCell(cl.Cell);
+            data.DeallocateTriangle(cl.Cell);
         }
         markedCells.Clear();
     }
@@ -512,8 +513,8 @@ internal sealed class EdgeSplitter
 
         // Id and hashValue share the next id, and the point is registered before insertion.
         q.Id = q.hashValue = data.NextPointId++;
-        data.PointsById.Add(q.hashValue, q);
-        if (data.InsertPoint(q, ref mlocn, ref edge, false, false) != InsertResult.VALID)
+        data.Vertices.Add(q.hashValue, q);
+        if (data.InsertVertex(q, ref mlocn, ref edge, false, false) != InsertResult.Successful)
         {
             messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].", "lintersect");
             throw new Exception("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].");
@@ -765,7 +766,7 @@ internal sealed class EdgeSplitter
             startl.Cell = ldomGts;
             startl.Edge = 0;
             startl.MoveToTwin();
-            if (tracer.ComputeVisibility(p1, ref startl) != LocateResult.NOT_VERTEX)
+            if (tracer.ComputeVisibility(p1, ref startl) != LocateResult.OnVertex)
             {
                 messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.", "insert_vertices[2]");
                 throw new Exception("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.");
@@ -788,7 +789,7 @@ internal sealed class EdgeSplitter
             chstl.Cell = ldomGts;
             chstl.Edge = 0;
             chstl.MoveToTwin();
-            if (tracer.ComputeVisibility(p2, ref chstl) != LocateResult.NOT_VERTEX)
+            if (tracer.ComputeVisibility(p2, ref chstl) != LocateResult.OnVertex)
             {
                 messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.", "insert_vertices[1]");
                 throw new Exception("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.");

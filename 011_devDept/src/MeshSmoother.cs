@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Smooths a 2D mesh. On each pass, every node with Group 0 moves to the centroid of the ring
@@ -7,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 internal sealed class MeshSmoother : IProgressiveLoader
 {
-	private SmoothingState state;
+	private CellPool state;
 
 	private ConstraintSet constraints;
 
@@ -23,7 +24,7 @@ internal sealed class MeshSmoother : IProgressiveLoader
 	public MeshSmoother(IMeshBuilder iterativeStrategy)
 	{
 		meshBuilder = iterativeStrategy;
-		state = new SmoothingState();
+		state = new CellPool();
 		constraints = new ConstraintSet(() => StrategyFactory.Create(), CreateState);
 		BuildOptions options = new BuildOptions();
 		options.SetEnabled(true);
@@ -50,8 +51,8 @@ internal sealed class MeshSmoother : IProgressiveLoader
 		// tessellation must be a ContourData, or this cast throws.
 		ContourData contour = (ContourData)(object)tessellation;
 		ShapeBuilder builder = new ShapeBuilder(constraints);
-		IPointGeometry context = constraints.GetPointFactory().Invoke();
-		buildOptions.Configure(contour.Source.GetSettings());
+		IPointGeometry context = constraints.GetGeometryFactory().Invoke();
+		buildOptions.Configure(contour.Options.GetLookupMode());
 		for (int i = 0; i < iterations; i++)
 		{
 			SmoothStep(contour, meshBuilder, context, progress, i, iterations);
@@ -122,15 +123,15 @@ internal sealed class MeshSmoother : IProgressiveLoader
 
 	private Graph BuildGraph(ContourData co)
 	{
-		Graph val = new Graph(co.TaggedPoints.Count);
-		foreach (TaggedPlanePoint value in co.TaggedPoints.Values)
+		Graph val = new Graph(co.Vertices.Count);
+		foreach (TaggedPlanePoint value in co.Vertices.Values)
 		{
 			// kind is reset before the point is reused in the new graph.
 			value.kind = EdgeKind2.None;
 			val.GetElements().Add(value);
 		}
-		val.GetViews().AddRange((IEnumerable<IElementSource>)co.Sources.Values);
-		val.GetPoints().AddRange((IEnumerable<PlanePoint>)co.Points);
+		val.GetViews().AddRange((IEnumerable<IElementSource>)co.Contours.Values);
+		val.GetPoints().AddRange((IEnumerable<PlanePoint>)co.AddedPoints);
 		val.GetSections().AddRange((IEnumerable<WeightedPoint>)co.WeightedPoints);
 		return val;
 	}
@@ -138,7 +139,7 @@ internal sealed class MeshSmoother : IProgressiveLoader
 	/// <summary>
 	/// Each request gets its own copy, so callers never share one state.
 	/// </summary>
-	private SmoothingState CreateState()
+	private CellPool CreateState()
 	{
 		return state.CreateCopy();
 	}

@@ -6,7 +6,7 @@ internal sealed partial class RecordEncoder {
     /// returns 0 or the status from the final qsx call on success, 8 for an unknown scale kind, 64
     /// when a count fails the uhl limit check, or a result carrying bit 8 from ApplyFlags.
     /// </summary>
-    public static int SerializeModule(string file, dje_zLARSYF9AL5VDK85GZRDVV_ejd app, WriteContext chFile, FontFile pFile,
+    public static int SerializeModule(string file, ObjectRecord app, WriteContext chFile, FontFile pFile,
         ObjectType vars) {
         int result = 0;
         // chFile2 is a second context built from the main one and is the one passed to every qsk
@@ -16,7 +16,7 @@ internal sealed partial class RecordEncoder {
         // qtc may replace chOut, which starts as chFile; the string reads through uil and the
         // WriteWithVersion calls below use whatever chOut holds after this call.
         ServiceResolver.qtc(chFile, app, file, vars, chFile2, ref chOut);
-        dje_z9253YRCD_ejd container = app.Entries.dje_z9253YRCD_ejd;
+        dje_z9253YRCD_ejd container = app.Entries.Key;
         dje_zXSQ79KGSD2W8EHME96WBNP9PWP7A_ejd table = container.dje_z2M8CRSQW_ejd.dje_zKX3J46PG_ejd;
         FeatureFlags.uho(chFile, app);
         // Release 2010 and later take this short path. It reads a few header values and then hands

@@ -1,24 +1,24 @@
 internal sealed partial class RecordEncoder
 {
-    public static int WriteBasicHeader(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteBasicHeader(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         // A fresh context holds data for this record only, while regWriter shares the caller's
         // writer. mlt starts the record, and mlv at the end returns its result.
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        EmptyRecord tblHeader = version.Entries.Records.Entries.dje_z7WZGPWC5K8AXF34S3JWPX_ejd;
+        EmptyRecord tblHeader = version.Entries.Value.Table.Section17;
         Emitter.mog(StringResources.GetString(922893196), tblHeader.otj.juu, dwgReader, 70);
         Emitter.mmd(tblHeader.otj.juv, StringResources.GetString(922893140), dwgReader, tblHeader.otj.juu, 2, 0);
         return Emitter.mlv();
     }
 
-    public static int WriteExtendedHeader(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteExtendedHeader(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        DelimitedElement tblHeader = version.Entries.Records.Entries.dje_zQLMSFWBHY48Q4RNC2UQJD_ejd;
+        DelimitedElement tblHeader = version.Entries.Value.Table.Section19;
         Emitter.mog(StringResources.GetString(922893196), tblHeader.otj.juu, dwgReader, 70);
         if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
         {
@@ -30,12 +30,12 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteNameTable(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteNameTable(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        LayerGroup tblHeader = version.Entries.Records.Entries.dje_zZXVXTCGFFEBSUH8RZ4XM3_ejd;
+        LayerGroup tblHeader = version.Entries.Value.Table.Section54;
         if (FlagSwitches.OptionOne)
         {
             Emitter.mme(StringResources.GetString(922938575), dwgReader);
@@ -105,12 +105,12 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteSectionTable(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteSectionTable(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        ArrayContainer tblHeader = version.Entries.Records.Entries.dje_zBKWMJUYKCD69VQ5LCEMQZMY6GJPQ_ejd;
+        ArrayContainer tblHeader = version.Entries.Value.Table.Section56;
         if (FeatureFlags.ugf())
         {
             Emitter.mme(StringResources.GetString(922938575), dwgReader);
@@ -175,7 +175,7 @@ internal sealed partial class RecordEncoder
     /// <summary>
     /// This writes only the common record start and end, with no body fields.
     /// </summary>
-    public static int WriteEmptySection(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteEmptySection(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
@@ -183,12 +183,12 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteFlagBlock(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteFlagBlock(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        ConfigBlock2 tblHeader = version.Entries.Records.Entries.dje_z58326Y2G6RJSU4A_ejd;
+        ConfigBlock2 tblHeader = version.Entries.Value.Table.Section04;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         // These colour and style values are written only for releases before Release13.
         if (ServiceResolver.qrl(FormatVersion.Release13, dwgReader))
@@ -258,12 +258,12 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteCharFlags(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteCharFlags(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        MeasurementSet tblHeader = version.Entries.Records.Entries.dje_zK3LKZHMQ_ejd;
+        MeasurementSet tblHeader = version.Entries.Value.Table.Section06;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         if (ServiceResolver.qro(FormatVersion.Release13, dwgReader))
         {
@@ -329,12 +329,12 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteAttribute(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteAttribute(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        FlagRecord tblHeader = version.Entries.Records.Entries.dje_zFPA2LJUJDAGH8UA_ejd;
+        FlagRecord tblHeader = version.Entries.Value.Table.Section18;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         if (ServiceResolver.qro(FormatVersion.Release13, dwgReader))
         {
@@ -354,12 +354,12 @@ internal sealed partial class RecordEncoder
         return Emitter.mlv();
     }
 
-    public static int WriteEntryArray(string metaName, dje_zLARSYF9AL5VDK85GZRDVV_ejd version, WriteContext dwgReader, FontFile dep, ObjectType parent)
+    public static int WriteEntryArray(string metaName, ObjectRecord version, WriteContext dwgReader, FontFile dep, ObjectType parent)
     {
         WriteContext docOutput = new WriteContext();
         WriteContext regWriter = dwgReader;
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
-        WaveData tblHeader = version.Entries.Records.Entries.dje_z9SAZDRB5W5G6DGZ_ejd;
+        WaveData tblHeader = version.Entries.Value.Table.Section08;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         if (ServiceResolver.qrl(FormatVersion.Release13, dwgReader))
         {

@@ -7,13 +7,13 @@ internal sealed partial class RecordEncoder
 	/// Writes the mesh record: each list is preceded by its count, and the count decides how many
 	/// elements are emitted.
 	/// </summary>
-	public static int WriteFileHeader(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteFileHeader(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlw(context, record, name, objectType, copy, original);
-		MeshData mesh = record.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_z76TPR6VP5EG2J8A_ejd;
+		MeshData mesh = record.Entries.Key.Slots.Paths;
 		Emitter.mme(StringResources.GetString(922923814), context);
 		Emitter.mog(StringResources.GetString(922923795), mesh.dje_zU2XHM6UTWN6KA72_ejd, context, 71);
 		Emitter.mok(StringResources.GetString(922923782), mesh.Shade, context, 72);
@@ -51,13 +51,13 @@ internal sealed partial class RecordEncoder
 	/// Writes a layout node; the returned 64 marks an Id above 10, otherwise the emitter's result
 	/// is returned.
 	/// </summary>
-	public static int WriteTableEntry(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteTableEntry(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlw(context, record, name, objectType, copy, original);
-		LayoutNode node = record.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_z278PWCHB_ejd;
+		LayoutNode node = record.Entries.Key.Slots.Profiles;
 		Emitter.mme(StringResources.GetString(922939406), context);
 		Emitter.moh(StringResources.GetString(922891860), node.Id, context, 90);
 		// An Id above 10 stops the write with 64 after the Id itself has been emitted, so the
@@ -106,12 +106,12 @@ internal sealed partial class RecordEncoder
 	/// Writes the object control; its labeled fields are skipped entirely when the feature flag is
 	/// set.
 	/// </summary>
-	public static int WriteObjectControl(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteObjectControl(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlt(context, record, name, objectType, copy, original);
-		LabeledRecord labeled = record.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zPWBS5BFBD5KC55DSHJBSF_ejd;
+		LabeledRecord labeled = record.Entries.Value.Table.Section59;
 		Emitter.mme(StringResources.GetString(922939473), context);
 		Emitter.moh(StringResources.GetString(922891860), labeled.Id, context, 90);
 		// The same version gate as in the table entry: values above 10 return 64 before any field
@@ -131,12 +131,12 @@ internal sealed partial class RecordEncoder
 		return Emitter.mlv();
 	}
 
-	public static int WriteSimpleObject(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteSimpleObject(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlt(context, record, name, objectType, copy, original);
-		CounterNode counter = record.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zL9XVJU62W3YLKPDDPZJMD5U89AZ2SXD4Z2_ejd;
+		CounterNode counter = record.Entries.Value.Table.Section60;
 		Emitter.mme(StringResources.GetString(922939438), context);
 		Emitter.moh(StringResources.GetString(922891860), counter.Value, context, 90);
 		// Value above 10 returns 64 after it was written; otherwise only the header and this value
@@ -149,12 +149,12 @@ internal sealed partial class RecordEncoder
 		return Emitter.mlv();
 	}
 
-	public static int WriteStyleFlags(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteStyleFlags(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlt(context, record, name, objectType, copy, original);
-		VersionBlock block = record.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zCFMSCJ3JJAETEQRKC5YS5UM6NF8A_ejd;
+		VersionBlock block = record.Entries.Value.Table.Section72;
 		Emitter.mme(StringResources.GetString(922923353), context);
 		Emitter.moh(StringResources.GetString(922891860), block.Version, context, 90);
 		// Versions above 10 return 64 and leave the three flag fields unwritten.
@@ -171,13 +171,13 @@ internal sealed partial class RecordEncoder
 	/// <summary>
 	/// Writes a text style whose fields and handle order depend on the file release of the context.
 	/// </summary>
-	public static int WriteTextStyle(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteTextStyle(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlw(context, record, name, objectType, copy, original);
-		ShipmentRecord entry = record.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_zGCC2FWA4UKQTF6B9HBX8D_ejd;
+		ShipmentRecord entry = record.Entries.Key.Slots.Spans;
 		Emitter.mme(StringResources.GetString(922923277), context);
 		// Up to Release13 the insertion point and sizes use the older emitters and an extra
 		// group-68 value is written; later releases use the other emitters and omit it.
@@ -299,13 +299,13 @@ internal sealed partial class RecordEncoder
 	/// Reads a text style entity in the same field order as WriteTextStyleEntity writes it; any
 	/// change must be made to both.
 	/// </summary>
-	public static int ReadTextStyle(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int ReadTextStyle(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		ServiceResolver.qtc(context, record, name, objectType, copy, ref original);
-		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_z6DMJ5DVV98S93FQ_ejd;
+		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.Key.Slots.dje_z6DMJ5DVV98S93FQ_ejd;
 		if (ServiceResolver.qro(FormatVersion.Release13, context))
 		{
 			ServiceResolver.ReadPoint3DChecked(ref style.Reference, 10, context);
@@ -322,7 +322,7 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadDoubleWrapper(ref style.Floor, 39, context);
 			if (FlagSwitches.OptionOne)
 			{
-				dje_zLARSYF9AL5VDK85GZRDVV_ejd styleRecord;
+				ObjectRecord styleRecord;
 				// The style record comes from the anchor handle when present; otherwise Slot
 				// indexes the style control's entry list.
 				if (style.Anchor != null)
@@ -332,8 +332,8 @@ internal sealed partial class RecordEncoder
 				else
 				{
 					Frame2 controlFrame = fontFile.VerticalData.dje_zJQP8V9G7FDDL5D9CEBN5F_ejd;
-					dje_zLARSYF9AL5VDK85GZRDVV_ejd controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
-					SealedMarker control = (controlRecord != null && controlRecord.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
+					ObjectRecord controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
+					SealedMarker control = (controlRecord != null && controlRecord.Kind == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.Value.Table.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
 					// Slot is checked against the control's count before indexing, so an
 					// out-of-range slot gives no style record instead of throwing.
 					Frame2 entryFrame = (control != null && control.otj.juv != null && style.Slot < control.otj.juu) ? control.otj.juv[(int)style.Slot] : null;
@@ -341,9 +341,9 @@ internal sealed partial class RecordEncoder
 				}
 				// Only a resolved record of the style type is used; any other type or a missing
 				// record skips the name step.
-				if (styleRecord != null && styleRecord.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_STYLE)
+				if (styleRecord != null && styleRecord.Kind == ObjectType.DWG_TYPE_STYLE)
 				{
-					ServiceResolver.SkipNameLength(styleRecord.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zK3LKZHMQ_ejd.tqo.oxp, 2u, 0);
+					ServiceResolver.SkipNameLength(styleRecord.Entries.Value.Table.Section06.tqo.oxp, 2u, 0);
 				}
 			}
 			else
@@ -359,13 +359,13 @@ internal sealed partial class RecordEncoder
 		return ServiceResolver.qsx(context, copy, original, record, result);
 	}
 
-	public static int WriteTextStyleEntity(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteTextStyleEntity(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		Emitter.mlw(context, record, name, objectType, copy, original);
-		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.dje_z9253YRCD_ejd.dje_z2M8CRSQW_ejd.dje_z6DMJ5DVV98S93FQ_ejd;
+		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.Key.Slots.dje_z6DMJ5DVV98S93FQ_ejd;
 		Emitter.mme(StringResources.GetString(922923036), context);
 		if (ServiceResolver.qro(FormatVersion.Release13, context))
 		{
@@ -385,7 +385,7 @@ internal sealed partial class RecordEncoder
 			// record from the anchor or the slot.
 			if (FlagSwitches.OptionOne)
 			{
-				dje_zLARSYF9AL5VDK85GZRDVV_ejd styleRecord;
+				ObjectRecord styleRecord;
 				if (style.Anchor != null)
 				{
 					styleRecord = ObjectFactory.nan(fontFile, style.Anchor.Ticks);
@@ -393,14 +393,14 @@ internal sealed partial class RecordEncoder
 				else
 				{
 					Frame2 controlFrame = fontFile.VerticalData.dje_zJQP8V9G7FDDL5D9CEBN5F_ejd;
-					dje_zLARSYF9AL5VDK85GZRDVV_ejd controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
-					SealedMarker control = (controlRecord != null && controlRecord.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
+					ObjectRecord controlRecord = (controlFrame != null) ? ObjectFactory.nan(fontFile, controlFrame.Ticks) : null;
+					SealedMarker control = (controlRecord != null && controlRecord.Kind == ObjectType.DWG_TYPE_STYLE_CONTROL) ? controlRecord.Entries.Value.Table.dje_zZ7CBVYK2ABH4RFQ_ejd : null;
 					Frame2 entryFrame = (control != null && control.otj.juv != null && style.Slot < control.otj.juu) ? control.otj.juv[(int)style.Slot] : null;
 					styleRecord = ((entryFrame != null) ? ObjectFactory.nan(fontFile, entryFrame.Ticks) : null);
 				}
-				if (styleRecord != null && styleRecord.dje_zY8KEAYNT52RL6J3ULETKC_ejd == ObjectType.DWG_TYPE_STYLE)
+				if (styleRecord != null && styleRecord.Kind == ObjectType.DWG_TYPE_STYLE)
 				{
-					Emitter.mnb(styleRecord.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zK3LKZHMQ_ejd.tqo.oxp, context);
+					Emitter.mnb(styleRecord.Entries.Value.Table.Section06.tqo.oxp, context);
 				}
 			}
 			else
@@ -419,13 +419,13 @@ internal sealed partial class RecordEncoder
 	/// Reads a dimension-style record holding text, two short fields and a size-limited pixel
 	/// block.
 	/// </summary>
-	public static int ReadDimensionStyle(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd record, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int ReadDimensionStyle(string name, ObjectRecord record, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		int result = 0;
 		WriteContext copy = new WriteContext(context);
 		WriteContext original = context;
 		ServiceResolver.qtb(context, record, name, objectType, copy, ref original);
-		TextureSlot texture = record.Entries.dje_zZ8LMQRF9_ejd.dje_z2M8CRSQW_ejd.dje_zQX2U4VEY_ejd;
+		TextureSlot texture = record.Entries.Value.Table.Section22;
 		ServiceResolver.qrv(context, ref texture.Text, record, original, 300);
 		ServiceResolver.ReadUShortField(context, ref texture.dje_zXR5STANP_ejd, 70);
 		ServiceResolver.ReadUShortField(context, ref texture.Height, 71);

@@ -6,14 +6,14 @@ internal sealed partial class RecordEncoder
 	/// Encodes one metrics record and returns a status code; 64 means a range check failed and the
 	/// record was abandoned part-way, with the offending field reset to zero.
 	/// </summary>
-	public static int WriteRecord(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd source, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteRecord(string name, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		// The copy taken here, before any field is handled, is passed to qsw at the end; qtb
 		// receives both it and current, and current can be replaced through its ref parameter.
 		WriteContext start = new WriteContext(context);
 		WriteContext current = context;
 		ServiceResolver.qtb(context, source, name, objectType, start, ref current);
-		FontMetrics metrics = source.Entries.Records.dje_z2M8CRSQW_ejd.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
+		FontMetrics metrics = source.Entries.Value.Table.Section79;
 		FeatureFlags.uho(context, source);
 		// Defaults are seeded only for releases the qrp check selects and only when ufx is set, so
 		// any field the active branch below does not handle keeps these values instead of stale
@@ -288,7 +288,7 @@ internal sealed partial class RecordEncoder
 	/// <summary>
 	/// Same framing as WriteRecord without any metrics fields: only qtb, uho and the final qsw run.
 	/// </summary>
-	public static int WriteRecordSimple(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd source, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int WriteRecordSimple(string name, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		WriteContext start = new WriteContext(context);
 		WriteContext current = context;
@@ -301,7 +301,7 @@ internal sealed partial class RecordEncoder
 	/// Handles the chunk table: Priority, Capacity with its Stats reference, then the list of chunk
 	/// entries.
 	/// </summary>
-	public static int ReadRecordEntries(string name, dje_zLARSYF9AL5VDK85GZRDVV_ejd source, WriteContext context, FontFile fontFile, ObjectType objectType)
+	public static int ReadRecordEntries(string name, ObjectRecord source, WriteContext context, FontFile fontFile, ObjectType objectType)
 	{
 		ChunkTable table;
 		int count;
@@ -309,7 +309,7 @@ internal sealed partial class RecordEncoder
 		long position;
 		WriteContext current = context;
 		ServiceResolver.qtb(context, source, name, objectType, start, ref current);
-		table = source.Entries.Records.dje_z2M8CRSQW_ejd.dje_zPLM966C3W5NSMMZ_ejd;
+		table = source.Entries.Value.Table.dje_zPLM966C3W5NSMMZ_ejd;
 		// Priority appears before or after Capacity depending on the flags; the second site is
 		// skipped when OptionOne is set.
 		if (FeatureFlags.ugf() && ServiceResolver.qro(FormatVersion.Release2000, context))

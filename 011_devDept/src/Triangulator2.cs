@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Sweep-line triangulation of planar sites. One min-heap holds both sites and pending circle
@@ -64,14 +65,14 @@ internal sealed class Triangulator2 : IBodyFactory {
     }
 
     public IBodyModel Create(System.Collections.Generic.IList<TaggedPlanePoint> points, ConstraintSet constraints) {
-        geometry = constraints.wfl().Invoke();
+        geometry = constraints.GetGeometryFactory().Invoke();
         contour = new ContourData(constraints);
         
-        contour.qxz(points);
+        contour.LoadVertices(points);
         // The branch in the sweep loop sends every entry whose key is under qwy.hmw() down the
         // circle-event path, so this key must stay under every site's X. When hmx exceeds hmw, the
         // key sits nine gaps below hmw: hmw 0 and hmx 4 give −36.
-        circleEventKey = 10.0 * contour.qwy.hmw() - 9.0 * contour.qwy.hmx();
+        circleEventKey = 10.0 * contour.Bounds.GetMinX() - 9.0 * contour.Bounds.GetMaxX();
         treeNodes = new System.Collections.Generic.List<Triangulator2.TreeNode>();
         
         Triangulator2.TreeNode root = null;
@@ -85,8 +86,8 @@ internal sealed class Triangulator2 : IBodyFactory {
         
         // Two edges glued along all three sides by three twin links form the starting pair that
         // the first two distinct sites attach to.
-        contour.qyb(ref afl);
-        contour.qyb(ref afr);
+        contour.MakeTriangle(ref afl);
+        contour.MakeTriangle(ref afr);
         afl.LinkTwin(ref afr);
         
         afl.RotateNext();
@@ -106,7 +107,7 @@ internal sealed class Triangulator2 : IBodyFactory {
             // Every remaining site coincides with the first one, so no second distinct site exists
             // to start the sweep.
             if (count == 0) {
-                MessageQueue.GetInstance().__n5decb188ed93fb1e85b0feaf(StringResources.GetString(923149855), StringResources.GetString(923149815));
+                MessageQueue.GetInstance().ReportError(StringResources.GetString(923149855), StringResources.GetString(923149815));
                 throw new Exception(StringResources.GetString(923149855));
             }
             
@@ -114,14 +115,14 @@ internal sealed class Triangulator2 : IBodyFactory {
             HeapRemoveAt(heap, count, 0);
             count--;
             
-            // Coincident sites are marked Duplicate and counted in qxb instead of being inserted.
+            // Coincident sites are marked Undead and counted in qxb instead of being inserted.
             if (rightmost.X == leftmost.X && rightmost.Y == leftmost.Y) {
                 if (MessageQueue.IsEnabled()) {
                     MessageQueue.GetInstance().MoveEntry(StringResources.GetString(923149785) + leftmost.Id.ToString() + StringResources.GetString(923151953), StringResources.GetString(923149730));
                 }
                 
-                leftmost.kind = EdgeKind2.Duplicate;
-                contour.qxb++;
+                leftmost.kind = EdgeKind2.Undead;
+                contour.UndeadCount++;
             }
         } while (rightmost.X == leftmost.X && rightmost.Y == leftmost.Y);
         
@@ -152,7 +153,7 @@ internal sealed class Triangulator2 : IBodyFactory {
             
             // Circle event: the face closes, so events queued on the two neighbouring edges are
             // cancelled before the edge is removed.
-            if (dequeue.SortKey < contour.qwy.hmw()) {
+            if (dequeue.SortKey < contour.Bounds.GetMinX()) {
                 
                 edge = dequeue.Edge;
                 edge.TwinThenNext(ref leftEdge);
@@ -166,7 +167,7 @@ internal sealed class Triangulator2 : IBodyFactory {
                     edge.RotatePrevious(ref hullEdge);
                 }
                 
-                contour.qyf(ref edge);
+                contour.FlipEdge(ref edge);
                 edge.SetVertex(null);
                 
                 edge.RotatePrevious(ref afl);
@@ -190,8 +191,8 @@ internal sealed class Triangulator2 : IBodyFactory {
                         MessageQueue.GetInstance().MoveEntry(StringResources.GetString(923149785) + site.Id.ToString() + StringResources.GetString(923151953), StringResources.GetString(923149698));
                     }
                     
-                    site.kind = EdgeKind2.Duplicate;
-                    contour.qxb++;
+                    site.kind = EdgeKind2.Undead;
+                    contour.UndeadCount++;
                     // A skipped duplicate creates no edges, so no circle events are checked for
                     // it.
                     processed = false;
@@ -203,8 +204,8 @@ internal sealed class Triangulator2 : IBodyFactory {
                     foundEdge.CopyTo(ref rightEdge);
                     foundEdge.MoveToTwin(ref leftEdge);
                     
-                    contour.qyb(ref afl);
-                    contour.qyb(ref afr);
+                    contour.MakeTriangle(ref afl);
+                    contour.MakeTriangle(ref afr);
                     
                     TaggedPlanePoint opposite = rightEdge.GetPreviousVertex();
                     afl.SetNextVertex(opposite);
@@ -283,7 +284,7 @@ internal sealed class Triangulator2 : IBodyFactory {
         treeNodes.Clear();
         
         hullEdge.RotatePrevious();
-        contour.qxe = CloseHull(ref hullEdge);
+        contour.HullSize = CloseHull(ref hullEdge);
         
         return contour;
     }
@@ -391,7 +392,7 @@ internal sealed class Triangulator2 : IBodyFactory {
         TaggedPlanePoint site;
         Triangulator2.HeapEntry entry;
         
-        foreach(var item in contour.qws.Values) {
+        foreach(var item in contour.Vertices.Values) {
             site = item;
             entry = new Triangulator2.HeapEntry();
             entry.Site = site;
@@ -688,8 +689,8 @@ internal sealed class Triangulator2 : IBodyFactory {
         Edge3 current = default;
         Edge3 next = default;
 
-        markGroups = !contour.qxm.fvf();
-        outerCell = contour.qxo;
+        markGroups = !contour.Options.GetUseNetworkCheck();
+        outerCell = contour.SuperTriangle;
         hullEdge.RotatePrevious(ref previous);
         previous.MoveToTwin();
         outerCell.links[0] = previous;
@@ -711,7 +712,7 @@ internal sealed class Triangulator2 : IBodyFactory {
             }
             current.SetCellOfEdge(outerCell);
             next.MoveToTwin(ref current);
-            contour.qyk(next.Cell);
+            contour.DeallocateTriangle(next.Cell);
         } while (!current.IsSameEdge(hullEdge));
         
         return count;
