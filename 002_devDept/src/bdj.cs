@@ -93,17 +93,3 @@ internal sealed class SegmentEntity : ElementBase2
 		End = new Point3D(devDept.Geometry.Utility.DoubleParse(fields[4]), devDept.Geometry.Utility.DoubleParse(fields[5]), devDept.Geometry.Utility.DoubleParse(fields[6]));
 	}
 }
-
-/// <summary>
-/// One shared zero-length array per element type, so callers must not rely on getting a fresh
-/// instance.
-/// </summary>
-internal static class EmptyArray<T>
-{
-	private static readonly T[] empty = new T[0];
-
-	public static T[] Get()
-	{
-		return empty;
-	}
-}

@@ -360,24 +360,6 @@ internal struct CornerRadii
     public RawBool BottomRight;
 }
 
-/// <summary>
-/// Unlike ViewportRecord, this record stores an origin and a size. Right is X plus Width.
-/// </summary>
-internal struct IntRectangle
-{
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int X;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Y;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Width;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Height;
-}
-
 internal struct ObjectTransform
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]

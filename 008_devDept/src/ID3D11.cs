@@ -47,9 +47,3 @@ internal interface ISequenceConverter
 /// Combines two colour values into a four-component float vector.
 /// </summary>
 internal delegate FloatVector4 CompareHandler(SharpDX.Mathematics.Interop.RawVector3 first, SharpDX.Mathematics.Interop.RawVector3 second);
-
-/// <summary>
-/// The argument is passed by reference so that handlers can change it in place, and later handlers
-/// see those changes.
-/// </summary>
-internal delegate void RefEventHandler<T>(object sender, ref T e);

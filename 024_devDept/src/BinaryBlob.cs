@@ -87,7 +87,7 @@ internal sealed partial class BinaryBlob : IDisposable
 		{
 			if (message != null)
 			{
-				if (FeatureFlags.CacheEnabled)
+				if (RuntimeSwitches.CacheEnabled)
 				{
 					throw new SigningException(status, NativeMemory.ToText(message));
 				}
@@ -278,13 +278,13 @@ internal sealed partial class BinaryBlob : IDisposable
 		for (int index = 0; index < chunkCount; index++)
 		{
 			int offset = BitConverter.ToInt32(bytes, 32 + 4 * index);
-			ResourceOwner tag = (ResourceOwner)BitConverter.ToUInt32(bytes, offset);
+			SharpDX.Multimedia.FourCC tag = (SharpDX.Multimedia.FourCC)BitConverter.ToUInt32(bytes, offset);
 			// Either of two tags marks the program chunk; if both appear, the later one wins.
-			if (tag == (ResourceOwner)StringTable.Get(873902764) || tag == (ResourceOwner)StringTable.Get(873902747))
+			if (tag == (SharpDX.Multimedia.FourCC)StringTable.Get(873902764) || tag == (SharpDX.Multimedia.FourCC)StringTable.Get(873902747))
 			{
 				programChunk = offset;
 			}
-			if (tag == (ResourceOwner)StringTable.Get(873902726))
+			if (tag == (SharpDX.Multimedia.FourCC)StringTable.Get(873902726))
 			{
 				signatureChunk = offset;
 			}

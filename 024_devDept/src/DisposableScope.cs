@@ -12,7 +12,7 @@ internal partial class DisposableScope : NativeItemList
 	public DisposableScope() : base(IntPtr.Zero)
 	{
 		IntPtr pointer;
-		DxgiNative.ldz(NativeMemory.GetGuid(GetType()), out pointer);
+		DxgiNative.CreateFactory(NativeMemory.GetGuid(GetType()), out pointer);
 		pez(pointer);
 	}
 

@@ -53,7 +53,7 @@ internal sealed class LzwDecoder : IDataTransform
         Dictionary<int, byte[]> dictionary = InitializeDictionary();
         int bitsToSkip = 9;
 
-        BitReader bitInputStream = new BitReader(rgCompressed);
+        LzwBitReader bitInputStream = new LzwBitReader(rgCompressed);
 
         int previousCode = -1;
         while (true)

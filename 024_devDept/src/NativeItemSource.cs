@@ -12,7 +12,7 @@ internal partial class NativeItemSource : ComBaseObject
         this(IntPtr.Zero)
     {
         IntPtr handle;
-        DxgiNative.ldz(NativeMemory.GetGuid(GetType()), out handle);
+        DxgiNative.CreateFactory(NativeMemory.GetGuid(GetType()), out handle);
         this.SetHandle(handle);
     }
 

@@ -512,7 +512,7 @@ internal struct NameValuePair : IEquatable<NameValuePair>
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 4)]
-internal struct IntRectangle
+internal struct IntRegion
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public int X;
@@ -523,7 +523,7 @@ internal struct IntRectangle
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public int Height;
 
-    public IntRectangle(int x, int y, int width, int height)
+    public IntRegion(int x, int y, int width, int height)
     {
         X = x;
         Y = y;
@@ -543,7 +543,7 @@ internal partial class NativeResource : DisposableScope
         : this(IntPtr.Zero)
     {
         nint pointer;
-        DxgiNative.CreateFactory(enableDebug ? 1 : 0, NativeMemory.GetGuid(GetType()), out pointer);
+        DxgiNative.CreateFactoryWithFlags(enableDebug ? 1 : 0, NativeMemory.GetGuid(GetType()), out pointer);
         SetHandle(pointer);
     }
 

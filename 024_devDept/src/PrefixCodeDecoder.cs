@@ -15,13 +15,13 @@ internal sealed class PrefixCodeDecoder
 	private readonly IReadOnlyDictionary<int, string> _names;
 	private readonly IReadOnlyList<CodeEntry> _entries;
 	private readonly IReadOnlyList<CodeGroup> _groups;
-	private readonly IReadOnlyDictionary<int, SegmentInfo> _byKey;
+	private readonly IReadOnlyDictionary<int, CodeSegmentInfo> _byKey;
 	private readonly CodeKind _kind;
 	private readonly bool _fixedLength;
 	private readonly int _maxLength;
 	private readonly int _minLength = 4;
 
-	public PrefixCodeDecoder(TaggedText source, int capacity, int kind, string name, string label, IReadOnlyDictionary<int, string> names, IReadOnlyList<CodeEntry> entries, IReadOnlyList<CodeGroup> groups, IReadOnlyList<SegmentInfo> segments)
+	public PrefixCodeDecoder(TaggedText source, int capacity, int kind, string name, string label, IReadOnlyDictionary<int, string> names, IReadOnlyList<CodeEntry> entries, IReadOnlyList<CodeGroup> groups, IReadOnlyList<CodeSegmentInfo> segments)
 	{
 		if (segments == null)
 			throw new ArgumentNullException(nameof(segments));
@@ -48,8 +48,8 @@ internal sealed class PrefixCodeDecoder
 		}
 
 		// A later segment with the same key replaces an earlier one.
-		Dictionary<int, SegmentInfo> byKey = new Dictionary<int, SegmentInfo>();
-		foreach (SegmentInfo segment in segments)
+		Dictionary<int, CodeSegmentInfo> byKey = new Dictionary<int, CodeSegmentInfo>();
+		foreach (CodeSegmentInfo segment in segments)
 			byKey[segment.mbf()] = segment;
 		_byKey = byKey;
 	}
@@ -106,7 +106,7 @@ internal sealed class PrefixCodeDecoder
 	}
 
 	[NonLocalized]
-	public IReadOnlyDictionary<int, SegmentInfo> ByKey
+	public IReadOnlyDictionary<int, CodeSegmentInfo> ByKey
 	{
 		get
 		{
@@ -139,7 +139,7 @@ internal sealed class PrefixCodeDecoder
 	/// </summary>
 	public int LookupValue(int key)
 	{
-		SegmentInfo segment;
+		CodeSegmentInfo segment;
 		if (ByKey.TryGetValue(key, out segment))
 			return segment.mbg();
 

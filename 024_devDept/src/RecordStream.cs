@@ -87,9 +87,9 @@ internal sealed class RecordStream : IEnumerator<StreamChunk>, IEnumerable<Strea
 			}
 		}
 
-		ResourceOwner id = reader.ReadUInt32();
-		bool isList = id == (ResourceOwner)StringTable.GetString(873913619);
-		bool isRiff = id == (ResourceOwner)StringTable.GetString(873913630);
+		SharpDX.Multimedia.FourCC id = reader.ReadUInt32();
+		bool isList = id == (SharpDX.Multimedia.FourCC)StringTable.GetString(873913619);
+		bool isRiff = id == (SharpDX.Multimedia.FourCC)StringTable.GetString(873913630);
 		uint size = 0u;
 
 		// The very first id must be the riff code. Any other id marks the reader failed, and every

@@ -13,9 +13,9 @@ internal class ResourceShaderProgram<TSegment, TCommand> : ShaderPipeline<TSegme
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private InputElement[] inputElements;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private GridPoint primarySlots;
+    private SharpDX.Point primarySlots;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private GridPoint auxSlots;
+    private SharpDX.Point auxSlots;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string primaryVertexSuffix;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -43,19 +43,19 @@ internal class ResourceShaderProgram<TSegment, TCommand> : ShaderPipeline<TSegme
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private ComObjectHandle2 auxPixelShader;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private GridPoint primaryBinding;
+    private SharpDX.Point primaryBinding;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private GridPoint auxBinding;
+    private SharpDX.Point auxBinding;
 
     /// <summary>
     /// Uses one name for both the vertex and the pixel resource.
     /// </summary>
-    public ResourceShaderProgram(NativeSession session, ItemTag level, string name, InputElement[] inputElements, GridPoint primarySlots, GridPoint auxSlots, bool loadAux = true)
+    public ResourceShaderProgram(NativeSession session, ItemTag level, string name, InputElement[] inputElements, SharpDX.Point primarySlots, SharpDX.Point auxSlots, bool loadAux = true)
         : this(session, level, name, name, inputElements, primarySlots, auxSlots, loadAux)
     {
     }
 
-    public ResourceShaderProgram(NativeSession session, ItemTag level, string vertexName, string pixelName, InputElement[] inputElements, GridPoint primarySlots, GridPoint auxSlots, bool loadAux = true)
+    public ResourceShaderProgram(NativeSession session, ItemTag level, string vertexName, string pixelName, InputElement[] inputElements, SharpDX.Point primarySlots, SharpDX.Point auxSlots, bool loadAux = true)
         : base(session)
     {
         // Feature level 9_3 selects different resource suffixes for every shader variant.
@@ -126,22 +126,22 @@ internal class ResourceShaderProgram<TSegment, TCommand> : ShaderPipeline<TSegme
             context.ojh().sbv(useAux ? auxPixelShader : primaryPixelShader);
     }
 
-    public GridPoint PrimaryBinding()
+    public SharpDX.Point PrimaryBinding()
     {
         return primaryBinding;
     }
 
-    private void SetPrimaryBinding(GridPoint value)
+    private void SetPrimaryBinding(SharpDX.Point value)
     {
         primaryBinding = value;
     }
 
-    public GridPoint AuxBinding()
+    public SharpDX.Point AuxBinding()
     {
         return auxBinding;
     }
 
-    private void SetAuxBinding(GridPoint value)
+    private void SetAuxBinding(SharpDX.Point value)
     {
         auxBinding = value;
     }

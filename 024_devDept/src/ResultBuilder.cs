@@ -17,7 +17,7 @@ internal sealed class ResultBuilder
 	private string label;
 	private int index = -1;
 	private IReadOnlyList<CodeEntry> layers;
-	private IReadOnlyList<SegmentInfo> segments;
+	private IReadOnlyList<CodeSegmentInfo> segments;
     private List<CodeGroup> items = new List<CodeGroup>();
     private readonly Dictionary<int, string> names = new Dictionary<int, string>();
 
@@ -86,12 +86,12 @@ internal sealed class ResultBuilder
 		this.layers = value;
 	}
 
-	public IReadOnlyList<SegmentInfo> GetSegments()
+	public IReadOnlyList<CodeSegmentInfo> GetSegments()
 	{
 		return this.segments;
 	}
 
-	public void SetSegments(IReadOnlyList<SegmentInfo> value)
+	public void SetSegments(IReadOnlyList<CodeSegmentInfo> value)
 	{
 		this.segments = value;
 	}
@@ -125,7 +125,7 @@ internal sealed class ResultBuilder
     {
         // Null layers, items, segments or names become empty collections, so the decoder never
         // receives a null list.
-        return new PrefixCodeDecoder(this.ResolveContext(), this.GetIndex(), this.GetMode(), this.GetTitle(), this.GetLabel(), this.GetNames() ?? new Dictionary<int, string>(), this.GetLayers() ?? new CodeEntry[0], this.GetItems() ?? new CodeGroup[0], this.GetSegments() ?? Array.Empty<SegmentInfo>());
+        return new PrefixCodeDecoder(this.ResolveContext(), this.GetIndex(), this.GetMode(), this.GetTitle(), this.GetLabel(), this.GetNames() ?? new Dictionary<int, string>(), this.GetLayers() ?? new CodeEntry[0], this.GetItems() ?? new CodeGroup[0], this.GetSegments() ?? Array.Empty<CodeSegmentInfo>());
     }
 
     private TaggedText ResolveContext()

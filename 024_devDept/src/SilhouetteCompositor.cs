@@ -71,7 +71,7 @@ internal sealed class SilhouetteCompositor : SilhoCompositingBase
 			new InputElement(StringTable.Get(873627983), 0, ColorValue3.R32G32B32_Float, 0, 0),
 			new InputElement(StringTable.Get(873628094), 0, ColorValue3.R32G32B32_Float, InputElement.AppendAlignedElement(), 0),
 			new InputElement(StringTable.Get(873628075), 0, ColorValue3.R32G32_Float, InputElement.AppendAlignedElement(), 0)
-		}, new GridPoint(0, -1), new GridPoint(0, 1), false);
+		}, new SharpDX.Point(0, -1), new SharpDX.Point(0, 1), false);
 		base.CleanDepth = pass;
 		pass = new ShaderPass();
 		pass.Shader = new ResourceShaderProgram<StateBlob, ControlStateBlock>(parentRenderContext.Device, parentRenderContext.ShaderVersion, StringTable.Get(873639936), new InputElement[3]
@@ -79,7 +79,7 @@ internal sealed class SilhouetteCompositor : SilhoCompositingBase
 			new InputElement(StringTable.Get(873627983), 0, ColorValue3.R32G32B32_Float, 0, 0),
 			new InputElement(StringTable.Get(873628094), 0, ColorValue3.R32G32B32_Float, InputElement.AppendAlignedElement(), 0),
 			new InputElement(StringTable.Get(873628075), 0, ColorValue3.R32G32_Float, InputElement.AppendAlignedElement(), 0)
-		}, new GridPoint(0, -1), new GridPoint(0, 1), false);
+		}, new SharpDX.Point(0, -1), new SharpDX.Point(0, 1), false);
 		base.ComputeSilho = pass;
 		pass = new ShaderPass();
 		pass.Shader = new ResourceShaderProgram<StateBlob, ControlStateBlock>(parentRenderContext.Device, parentRenderContext.ShaderVersion, StringTable.Get(873640055), new InputElement[3]
@@ -87,7 +87,7 @@ internal sealed class SilhouetteCompositor : SilhoCompositingBase
 			new InputElement(StringTable.Get(873627983), 0, ColorValue3.R32G32B32_Float, 0, 0),
 			new InputElement(StringTable.Get(873628094), 0, ColorValue3.R32G32B32_Float, InputElement.AppendAlignedElement(), 0),
 			new InputElement(StringTable.Get(873628075), 0, ColorValue3.R32G32_Float, InputElement.AppendAlignedElement(), 0)
-		}, new GridPoint(0, -1), new GridPoint(0, 1), false);
+		}, new SharpDX.Point(0, -1), new SharpDX.Point(0, 1), false);
 		base.InflateSilho = pass;
 		pass = new ShaderPass();
 		pass.Shader = new ResourceShaderProgram<StateBlob, TransformBlock>(parentRenderContext.Device, parentRenderContext.ShaderVersion, StringTable.Get(873640042), new InputElement[3]
@@ -95,7 +95,7 @@ internal sealed class SilhouetteCompositor : SilhoCompositingBase
 			new InputElement(StringTable.Get(873627983), 0, ColorValue3.R32G32B32_Float, 0, 0),
 			new InputElement(StringTable.Get(873628094), 0, ColorValue3.R32G32B32_Float, InputElement.AppendAlignedElement(), 0),
 			new InputElement(StringTable.Get(873628075), 0, ColorValue3.R32G32_Float, InputElement.AppendAlignedElement(), 0)
-		}, new GridPoint(0, -1), new GridPoint(0, 1), false);
+		}, new SharpDX.Point(0, -1), new SharpDX.Point(0, 1), false);
 		base.FXAA = pass;
 		// Registration order matches the keys 1 to 4 that identify each pass.
 		parentRenderContext.Shaders.Add((shaderType)1, CleanDepth);

@@ -5,7 +5,7 @@ internal sealed class StreamChunk
 {
 	#region Fields
 	private Stream _stream;
-	private ResourceOwner _owner;
+	private SharpDX.Multimedia.FourCC _owner;
 	private uint _length;
 	private uint _offset;
 	private bool _isPrimary;
@@ -13,7 +13,7 @@ internal sealed class StreamChunk
 	#endregion Fields
 
 	#region Constructors
-	public StreamChunk(Stream stream, ResourceOwner owner, uint length, uint offset, bool isPrimary = false, bool isSecondary = false)
+	public StreamChunk(Stream stream, SharpDX.Multimedia.FourCC owner, uint length, uint offset, bool isPrimary = false, bool isSecondary = false)
 	{
 		_stream = stream;
 		_owner = owner;
@@ -30,7 +30,7 @@ internal sealed class StreamChunk
 		return _stream;
 	}
 
-	public ResourceOwner Owner()
+	public SharpDX.Multimedia.FourCC Owner()
 	{
 		return _owner;
 	}

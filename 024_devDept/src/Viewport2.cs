@@ -190,11 +190,11 @@ internal struct Viewport2 : IEquatable<Viewport2>
     }
 
     /// <summary>
-    /// Reinterprets the raw bytes, so ViewportRecord must share this exact layout.
+    /// Reinterprets the raw bytes, so SharpDX.Mathematics.Interop.RawViewport must share this exact layout.
     /// </summary>
-    public unsafe static implicit operator ViewportRecord(Viewport2 viewport)
+    public unsafe static implicit operator SharpDX.Mathematics.Interop.RawViewport(Viewport2 viewport)
     {
-        return *(ViewportRecord*)(&viewport);
+        return *(SharpDX.Mathematics.Interop.RawViewport*)(&viewport);
     }
 
     public unsafe static implicit operator AffineMatrix2(Viewport2 viewport)
@@ -203,7 +203,7 @@ internal struct Viewport2 : IEquatable<Viewport2>
         return *(AffineMatrix2*)(&record);
     }
 
-    public unsafe static implicit operator Viewport2(ViewportRecord record)
+    public unsafe static implicit operator Viewport2(SharpDX.Mathematics.Interop.RawViewport record)
     {
         return *(Viewport2*)(&record);
     }

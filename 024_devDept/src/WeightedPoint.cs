@@ -10,12 +10,12 @@ using System.Runtime.InteropServices;
 internal struct WeightedPoint
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Vector3 Point;
+    public SharpDX.Mathematics.Interop.RawVector3 Point;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public float Weight;
 
-    public WeightedPoint(Vector3 point, float weight)
+    public WeightedPoint(SharpDX.Mathematics.Interop.RawVector3 point, float weight)
     {
         Point = point;
         Weight = weight;

@@ -1,9 +1,9 @@
-internal sealed class BitReader {
+internal sealed class LzwBitReader {
     private readonly System.Collections.Generic.IReadOnlyList<byte> data;
     private int bitOffset;
     private int position;
 
-    public BitReader(System.Collections.Generic.IReadOnlyList<byte> bytes) {
+    public LzwBitReader(System.Collections.Generic.IReadOnlyList<byte> bytes) {
         data = bytes ?? throw new System.ArgumentNullException("eeprom");
     }
 

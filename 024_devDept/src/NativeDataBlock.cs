@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// total size differ between 32-bit and 64-bit processes.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct ResourceDescriptor
+internal struct NativeDataBlock
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public int Type;

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Native resource record with a kind tag, two pointers and an owner.
 /// </summary>
-internal struct NativeInfo
+internal struct NativeResultRecord
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public int Kind;

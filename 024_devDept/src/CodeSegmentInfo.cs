@@ -3,7 +3,7 @@ using System.Diagnostics;
 /// <summary>
 /// Width and height are stored without a range check. ToString writes width first.
 /// </summary>
-internal struct SegmentInfo
+internal struct CodeSegmentInfo
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private readonly int width;
@@ -11,7 +11,7 @@ internal struct SegmentInfo
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private readonly int height;
 
-	public SegmentInfo(int width, int height)
+	public CodeSegmentInfo(int width, int height)
 	{
 		this.width = width;
 		this.height = height;
