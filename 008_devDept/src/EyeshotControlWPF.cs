@@ -36,7 +36,7 @@ internal struct PixelPair
 
 	public int Y;
 }
-internal struct BoundsBox
+internal struct RecordBounds
 {
 	public int Left;
 

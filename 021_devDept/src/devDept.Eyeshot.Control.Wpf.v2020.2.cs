@@ -23,23 +23,6 @@ internal sealed class LayerComparer : EqualityComparer<Layer>
     }
 }
 
-internal sealed class EntityColorComparer : DepthComparerBase
-{
-    public EntityColorComparer(Point3D a, LayerKeyedCollection b, MaterialKeyedCollection c)
-        : base(a, b, c)
-    {
-
-    }
-
-    public override int Compare(Entity a, Entity b)
-    {
-        Color c = devDept.Eyeshot.Environment.ResolveEntityDiffuseColor(a, null, this.layers, this.materials);
-        Color d = devDept.Eyeshot.Environment.ResolveEntityDiffuseColor(b, null, this.layers, this.materials);
-
-        return CompareByTransparencyAndDistance(a, b, c, d);
-    }
-}
-
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0"), DebuggerNonUserCode]
 internal sealed class ImageResources3
 {

@@ -6,7 +6,7 @@ using devDept.Geometry;
 /// Orders entities with the base rules, after working out transparency from layers and materials
 /// for each one.
 /// </summary>
-internal sealed class DepthTransparencySorter : EntityComparer
+internal sealed class DepthTransparencySorter : EntityComparerBase
 {
     public DepthTransparencySorter(Point3D viewPoint, LayerKeyedCollection layerCollection, MaterialKeyedCollection materialCollection)
         : base(viewPoint, layerCollection, materialCollection)
@@ -15,8 +15,8 @@ internal sealed class DepthTransparencySorter : EntityComparer
 
     public override int Compare(Entity first, Entity second)
     {
-        bool firstTransparent = devDept.Eyeshot.Control.Workspace.IsEntityTransparent(first, null, layers, materials, null);
-        bool secondTransparent = devDept.Eyeshot.Control.Workspace.IsEntityTransparent(second, null, layers, materials, null);
-        return CompareEntities(first, second, firstTransparent, secondTransparent);
+        bool firstTransparent = devDept.Eyeshot.Control.Workspace.IsEntityTransparent(first, null, Layers, Materials, null);
+        bool secondTransparent = devDept.Eyeshot.Control.Workspace.IsEntityTransparent(second, null, Layers, Materials, null);
+        return CompareByDepth(first, second, firstTransparent, secondTransparent);
     }
 }

@@ -88,7 +88,7 @@ static partial class DocumentLoader
         // The start offset returned by the xref reader is shifted by the header length.
         var startOfEncryptedSection = PdfStartXrefReader.ReadStartXref(file, tokenEnumerator, options.GetIsLenient()) + headerSection.GetLength();
 
-        var patchEexecToSync = new OffsetAdjuster(sectionLocator);
+        var patchEexecToSync = new EexecOffsetAdjuster(sectionLocator);
         // The adjuster keeps the original offset when the locator finds nothing, which it signals
         // with -1.
         startOfEncryptedSection = patchEexecToSync.AdjustOffset(startOfEncryptedSection, tokenEnumerator, file, options.GetIsLenient());
@@ -113,7 +113,7 @@ static partial class DocumentLoader
         var outlineFontContext = new ResourceContentFactory(eexecScanner, glyphSource, buildContext, new FunctionCache(new FunctionFactory()), options.GetLogger());
         var glyphDescriptions = GlyphSetBuilder.Build(prologSection, fontDictionary, eexecScanner, outlineFontContext, options.GetLogger(), options.GetIsLenient());
         var cffTableVersionIdProvider = new VersionProvider(eexecScanner, buildContext, privateDictLazilyLoadedWrapper.Source);
-        var psOperatorHandler = new ContextHolder(options.GetLogger(), eexecScanner);
+        var psOperatorHandler = new PsOperatorContext(options.GetLogger(), eexecScanner);
         return new GlyphRun(file, headerSection, privateDictLazilyLoadedWrapper.Source, glyphDescriptions, fontMatrix, encoding, eexecScanner, buildContext, cffTableVersionIdProvider, psOperatorHandler, options);
     }
 

@@ -11,7 +11,7 @@ using devDept.Geometry;
 /// <param name="viewPos"> camera position </param>
 /// <param name="layers"> this.Layers </param>
 /// <param name="materials"> this.Materials </param>
-internal sealed class EntityColorComparer : EntityComparer
+internal sealed class EntityColorComparer : EntityComparerBase
 {
     /// <summary>
     /// Sorting only needs the camera position, layers and materials, which the base comparer keeps.
@@ -22,11 +22,11 @@ internal sealed class EntityColorComparer : EntityComparer
     {
         // Colors are resolved through the layers alone, so an entity that takes its color from its
         // layer sorts by that layer's color.
-        Color xColor = x.GetColor(null, layers, null);
-        Color yColor = y.GetColor(null, layers, null);
+        Color xColor = x.GetColor(null, Layers, null);
+        Color yColor = y.GetColor(null, Layers, null);
 
         // The base comparer decides the order from the two colors.
-        return OrderComparer(x, y, xColor, yColor);
+        return CompareByDepth(x, y, xColor, yColor);
     }
 }
 

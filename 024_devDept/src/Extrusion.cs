@@ -138,7 +138,7 @@ internal sealed class BoundedSeries : SceneNode
 
 
 
-internal static class ThresholdCalculator
+internal static class WordGapThreshold
 {
 
 	public static double GetScaledWidth(LineAnnotation annotation)
@@ -150,7 +150,7 @@ internal static class ThresholdCalculator
 	public static bool IsWithinThreshold(double x, LineAnnotation annotation)
 	{
 		// The limit is 0.22 of the opacity: 0.27 minus 0.05. With opacity 10, x must exceed 2.2.
-		return x > ThresholdCalculator.GetScaledWidth(annotation) - annotation.GetOpacity() * 0.05;
+		return x > WordGapThreshold.GetScaledWidth(annotation) - annotation.GetOpacity() * 0.05;
 	}
 }
 

@@ -954,11 +954,11 @@ sealed class RingPair {
     public RingPair() {
     }
 }
-sealed class StyleResolver {
+sealed class PageStyleResolver {
     readonly PropertyMap properties;
     readonly PageStyle firstStyle;
     readonly PageStyle secondStyle;
-    public StyleResolver(PropertyMap map, InternedString firstName, InternedString secondName) {
+    public PageStyleResolver(PropertyMap map, InternedString firstName, InternedString secondName) {
         if (firstName == null) {
             throw new System.ArgumentNullException(StringTable.GetString(873916219));
         }

@@ -120,7 +120,7 @@ sealed class FontMetricsReader : ITextScanner
         string name = CharacterMap.GetSecondary().GetName(character);
         if (string.Equals(name, StringTable.GetString(873862266), System.StringComparison.OrdinalIgnoreCase))
             return -1;
-        return CodeTable.GetInstance().GetId(name);
+        return CharCodeNameTable.GetInstance().GetId(name);
     }
 
     private int GetEncodingCode(char character)

@@ -213,7 +213,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873885183))
 			return ClipEvenOddOperator.Instance;
 		if (name == StringTable.Get(873885156))
-			return Marker.Instance;
+			return EvenOddFillStrokeOperator.Instance;
 		if (name == StringTable.Get(873882405))
 			return TextTerminator.Instance;
 		if (name == StringTable.Get(873885634))
@@ -237,7 +237,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873902963))
 			return new ExtGStateResource((InternedString)arguments[0]);
 		if (name == StringTable.Get(873881725))
-			return new DecimalValue(ReadDecimalValue(arguments[0]));
+			return new TextRiseOperator(ReadDecimalValue(arguments[0]));
 		if (name == StringTable.Get(873902958))
 			return new ColorSpaceName((InternedString)arguments[0]);
 		if (name == StringTable.Get(873882423))
@@ -283,7 +283,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873884996))
 			return new ShadingFill((InternedString)arguments[0]);
 		if (name == StringTable.Get(873882165))
-			return new RgbColor(ReadDecimalValue(arguments[0]), ReadDecimalValue(arguments[1]), ReadDecimalValue(arguments[2]));
+			return new RgbFillColorOperator(ReadDecimalValue(arguments[0]), ReadDecimalValue(arguments[1]), ReadDecimalValue(arguments[2]));
 		if (name == StringTable.Get(873882153))
 			return new ColorComponents(ReadParameterList(arguments, false));
 		if (name == StringTable.Get(873882225))

@@ -371,12 +371,12 @@ internal static class GeometryHelpers {
     public static System.Collections.Generic.List<Line> Intersection(this RotatedRectangle rectangle, System.Collections.Generic.List<Line> lines) {
         Clipper clipper = new Clipper(0);
         clipper.qwg(System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(rectangle)), PolyKind.Clip, true);
-        ChildCollection result;
+        PolylineTree result;
         System.Collections.Generic.List<Line> clipped;
         foreach (Line line in lines) {
             clipper.qwg(PathConverter.vvf(line), PolyKind.Subject, false);
         }
-        result = new ChildCollection();
+        result = new PolylineTree();
         if (clipper.ows(ClipOperation.Intersection, result, FillRule.EvenOdd)) {
             clipped = new System.Collections.Generic.List<Line>();
             foreach (Polyline polyline in result.idy) {
@@ -501,7 +501,7 @@ internal static class GeometryHelpers {
         Clipper clipper = new Clipper(0);
         clipper.qwg(System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(rectangle)), PolyKind.Clip, true);
         clipper.qwg(new System.Collections.Generic.List<IntPoint>(){PathConverter.vvf(start), PathConverter.vvf(end)}, PolyKind.Subject, false);
-        ChildCollection result = new ChildCollection();
+        PolylineTree result = new PolylineTree();
         if (clipper.ows(ClipOperation.Intersection, result, FillRule.EvenOdd)) {
             if (result.idy.Count == 0) {
                 return null;
@@ -520,7 +520,7 @@ internal static class GeometryHelpers {
         Clipper clipper = new Clipper(0);
         clipper.qwg(System.Linq.Enumerable.ToList<IntPoint>(PathConverter.vve(rectangle)), PolyKind.Clip, true);
         clipper.qwg(new System.Collections.Generic.List<IntPoint>(){PathConverter.vvf(start), PathConverter.vvf(end)}, PolyKind.Subject, false);
-        ChildCollection result = new ChildCollection();
+        PolylineTree result = new PolylineTree();
         return clipper.ows(ClipOperation.Intersection, result, FillRule.EvenOdd) && result.idy.Count > 0;
     }
     private static bool IsParallel(DoublePoint start1, DoublePoint end1, DoublePoint start2, DoublePoint end2) {

@@ -31,7 +31,7 @@ internal sealed class GlyphRun : IDisposable
 	private readonly IItemProvider _itemProvider;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private readonly ContextHolder _contextHolder;
+	private readonly PsOperatorContext _contextHolder;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private readonly Policy _policy;
@@ -56,7 +56,7 @@ internal sealed class GlyphRun : IDisposable
 	/// The record may be null; it only decides whether GetItem wraps failures. The result factory
 	/// is not run here.
 	/// </summary>
-	internal GlyphRun(IByteStream2 stream, DecimalSource decimalSource, ChangeSet changeSet, Context context, Mapping mapping, EncodedRecord record, IBlobCompiler compiler, IItemProvider itemProvider, Factories factories, ContextHolder contextHolder, Policy policy)
+	internal GlyphRun(IByteStream2 stream, DecimalSource decimalSource, ChangeSet changeSet, Context context, Mapping mapping, EncodedRecord record, IBlobCompiler compiler, IItemProvider itemProvider, Factories factories, PsOperatorContext contextHolder, Policy policy)
 	{
 		_stream = stream;
 		_decimalSource = decimalSource ?? throw new ArgumentNullException(StringTable.GetString(873956872));

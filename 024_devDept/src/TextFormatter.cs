@@ -90,8 +90,8 @@ internal static class TextFormatter
 					{
 						double startX = current.GetStart().GetX();
 						// Adjacent same-line runs with no gap between them get a space only when
-						// ThresholdCalculator accepts the horizontal distance.
-						if (ThresholdCalculator.IsWithinThreshold(startX - previous.GetEnd().GetX(), previous))
+						// WordGapThreshold accepts the horizontal distance.
+						if (WordGapThreshold.IsWithinThreshold(startX - previous.GetEnd().GetX(), previous))
 						{
 							builder.Append(' ');
 							separated = true;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-internal static class PathDefaults
+internal static class RelativeLineToCommand
 {
     #region Fields
 

@@ -100,7 +100,7 @@ internal static class CharStringDecoder {
 				case 0:
 					return ViewportDefaults.GetRegistration();
 				case 1:
-					return DefaultStyle.GetDefinition();
+					return CharStringDiscardCommand.GetDefinition();
 				case 2:
 					return bkl.vvb();
 				case 6:
@@ -173,7 +173,7 @@ internal sealed class ResourceResolver
 
 	internal bool TryResolve(ReadOnlyCommandList array, ILogWriter log, bool strict, out Destination destination)
 	{
-		return DestinationParser.TryParseDestination(array, resolver, log, strict, out destination);
+		return PdfDestinationParser.TryParseDestination(array, resolver, log, strict, out destination);
 	}
 }
 [Guid("9bb4ab81-ab1a-4d8f-b506-fc04200b6ee7")]

@@ -296,7 +296,7 @@ internal interface IItemFilter
 
 internal delegate void CompletionHandler();
 
-internal interface IItemProvider
+internal interface IItemArrayProvider
 {
 	Handle[] GetItemsArray();
 

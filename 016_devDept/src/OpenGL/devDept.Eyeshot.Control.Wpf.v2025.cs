@@ -31,13 +31,13 @@ internal delegate void CompletionHandler();
 /// </summary>
 internal interface IInputLayoutBinder { void BindResource(SharpDX.Direct3D11.DeviceContext context, ShaderParameters2 parameters); void BindBuffer(SharpDX.Direct3D11.DeviceContext context, FrameData frame); SharpDX.Direct3D11.InputLayout GetInputLayout(); void SetInputLayout(SharpDX.Direct3D11.InputLayout layout); void ApplyState(SharpDX.Direct3D11.DeviceContext context, bool enabled); void ApplyFlag(SharpDX.Direct3D11.DeviceContext context, bool enabled); }
 
-internal interface IItemCollection<T> : IItemProvider { IItemEnumerator<T> GetEnumerator(); }
+internal interface IItemCollection<T> : IRendererProvider { IItemEnumerator<T> GetEnumerator(); }
 
 internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
 
 internal interface IRenderItem { void Attach(ShaderParameters2 parameters); int GetIndex(); }
 
-internal interface IItemProvider { IItemCursor GetRenderer(); }
+internal interface IRendererProvider { IItemCursor GetRenderer(); }
 
 /// <summary>
 /// COM vtable binding as above: the order of SetPoint, SetMatrix and SetPlacement must match the
@@ -47,91 +47,6 @@ internal interface IItemProvider { IItemCursor GetRenderer(); }
 [System.Runtime.InteropServices.Guid("4f62c8da-9c53-4b22-93df-927a862bbb03")]
 [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
 internal interface IComMatrixSetter : System.IDisposable { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] void SetPoint([System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y); [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] void SetMatrix([System.Runtime.InteropServices.In] float m11, [System.Runtime.InteropServices.In] float m12, [System.Runtime.InteropServices.In] float m13, [System.Runtime.InteropServices.In] float m21, [System.Runtime.InteropServices.In] float m22, [System.Runtime.InteropServices.In] float m23, [System.Runtime.InteropServices.In] float m31, [System.Runtime.InteropServices.In] float m32, [System.Runtime.InteropServices.In] float m33, [System.Runtime.InteropServices.In] float m41, [System.Runtime.InteropServices.In] float m42, [System.Runtime.InteropServices.In] float m43); [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] void SetPlacement([System.Runtime.InteropServices.In] float first, [System.Runtime.InteropServices.In] float second, [System.Runtime.InteropServices.In] float third, [System.Runtime.InteropServices.In] float fourth, [System.Runtime.InteropServices.In] float fifth, [System.Runtime.InteropServices.In] float sixth, [System.Runtime.InteropServices.In] float seventh); }
-
-/// <summary>
-/// Imported COM interface that derives from IUnknown, so calls go through the vtable by slot
-/// position. The declaration order of members, including each property's get and set, must follow
-/// the native interface exactly. Inserting, removing or reordering a member silently calls the
-/// wrong native method.
-/// </summary>
-[System.Runtime.InteropServices.ComImport]
-[System.Runtime.InteropServices.Guid("A22AC519-8300-48a0-BEF4-F1BE8737DBA4")]
-[System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-internal interface IManipulationProcessor : System.Runtime.InteropServices.ComTypes.IConnectionPointContainer {
-    gm SupportedManipulations {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        set;
-    }
-
-    float PivotPointX {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        set;
-    }
-
-    float PivotPointY {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        set;
-    }
-
-    float PivotRadius {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        set;
-    }
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    void CompleteManipulation();
-
-    /// <summary>
-    /// The same manipulatorId must be passed for the down, every move, and the up of one contact. A
-    /// contact that never receives its up keeps the manipulation open.
-    /// </summary>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    void ProcessDown([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y);
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    void ProcessMove([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y);
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    void ProcessUp([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y);
-
-    /// <summary>
-    /// The timed variants take the event time so velocities reflect the real spacing of input
-    /// rather than the moment of the call.
-    /// </summary>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    void ProcessDownWithTime([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y, [System.Runtime.InteropServices.In] int timestamp);
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    void ProcessMoveWithTime([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y, [System.Runtime.InteropServices.In] int timestamp);
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    void ProcessUpWithTime([System.Runtime.InteropServices.In] uint manipulatorId, [System.Runtime.InteropServices.In] float x, [System.Runtime.InteropServices.In] float y, [System.Runtime.InteropServices.In] int timestamp);
-
-    /// <summary>
-    /// Velocities describe the most recent input and are only meaningful after at least one move.
-    /// </summary>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    float GetVelocityX();
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    float GetVelocityY();
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    float GetExpansionVelocity();
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-    float GetAngularVelocity();
-
-    float MinimumScaleRotateRadius {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
-        set;
-    }
-}
 
 internal interface IDisposalHook { void Release(); }
 

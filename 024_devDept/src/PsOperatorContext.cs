@@ -1,12 +1,12 @@
 /// <summary>
 /// Holds a log writer and a blob compiler side by side.
 /// </summary>
-internal sealed class ContextHolder
+internal sealed class PsOperatorContext
 {
 	private readonly ILogWriter logWriter;
 	private readonly IBlobCompiler blobCompiler;
 
-	public ContextHolder(ILogWriter logWriter, IBlobCompiler blobCompiler)
+	public PsOperatorContext(ILogWriter logWriter, IBlobCompiler blobCompiler)
 	{
 		this.logWriter = logWriter;
 		this.blobCompiler = blobCompiler;

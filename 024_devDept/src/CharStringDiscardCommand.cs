@@ -1,6 +1,6 @@
-internal sealed class DefaultStyle
+internal sealed class CharStringDiscardCommand
 {
-    public DefaultStyle()
+    public CharStringDiscardCommand()
     {
     }
 

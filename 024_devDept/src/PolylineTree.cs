@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 
-internal sealed class ChildCollection : Polyline
+internal sealed class PolylineTree : Polyline
 {
   internal List<Polyline> Children;
 
-  public ChildCollection () => this.Children = new List<Polyline> ();
+  public PolylineTree () => this.Children = new List<Polyline> ();
 
   /// <summary>
   /// Empties both Children and idy together.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 
-internal sealed class PolylineSimplifier
+internal sealed class PolylineOffsetter
 {
     private IntPoint lowest;
 
@@ -12,7 +12,7 @@ internal sealed class PolylineSimplifier
 
     private readonly Polyline root = new Polyline();
 
-    public PolylineSimplifier(double borderTolerance = 2, double differenceTolerance = 0.25)
+    public PolylineOffsetter(double borderTolerance = 2, double differenceTolerance = 0.25)
     {
         SetMinimumLength(borderTolerance);
         SetTolerance(differenceTolerance);

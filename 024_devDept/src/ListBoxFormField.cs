@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using System;
 using System.Collections.Generic;
 
-internal sealed class ListBoxControl : NamedItemBase
+internal sealed class ListBoxFormField : NamedItemBase
 {
     private readonly cdv style;
 
@@ -14,7 +14,7 @@ internal sealed class ListBoxControl : NamedItemBase
     /// Entries and labels are required; selections may be null, and a missing maxItems becomes
     /// zero.
     /// </summary>
-    public ListBoxControl(PropertyMap properties, string name, cdv style, MediaInfo media, IReadOnlyList<TagInfo2> entries, IReadOnlyList<string> labels, IReadOnlyList<int> selections, int? maxItems, int? displayOrder, RotatedRectangle? bounds) :
+    public ListBoxFormField(PropertyMap properties, string name, cdv style, MediaInfo media, IReadOnlyList<TagInfo2> entries, IReadOnlyList<string> labels, IReadOnlyList<int> selections, int? maxItems, int? displayOrder, RotatedRectangle? bounds) :
         base(properties, name, (uint) style, FormFieldKind.ListBox, media, displayOrder, bounds) {
         this.style = style;
 

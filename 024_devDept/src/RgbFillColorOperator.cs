@@ -1,11 +1,11 @@
 using System.IO;
 
-internal sealed class RgbColor : IBlobSerializer {
+internal sealed class RgbFillColorOperator : IBlobSerializer {
     public const string Symbol = "rg";
     private readonly decimal red;
     private readonly decimal green;
     private readonly decimal blue;
-    public RgbColor(decimal a, decimal b, decimal c)
+    public RgbFillColorOperator(decimal a, decimal b, decimal c)
     {
         red = a;
         green = b;

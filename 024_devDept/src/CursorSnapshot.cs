@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-internal struct Cursor2
+internal struct CursorSnapshot
 {
 	public NativeState Table;
 	public nint Start;
@@ -11,7 +11,7 @@ internal struct Cursor2
 	/// <summary>
 	/// Only the node is filled in; Head, Tail, Rank and Serial in the state are left as they were.
 	/// </summary>
-	internal void Query(ref Cursor2.CursorState state)
+	internal void Query(ref CursorSnapshot.CursorState state)
 	{
 		Table.QueryNode(ref state.Node);
 	}
@@ -20,7 +20,7 @@ internal struct Cursor2
 	/// Restore reverses Capture: node first, then the four scalar fields are copied back one for
 	/// one.
 	/// </summary>
-	internal void Restore(ref Cursor2.CursorState state)
+	internal void Restore(ref CursorSnapshot.CursorState state)
 	{
 		Table.RestoreNode(ref state.Node);
 		Start = state.Head;
@@ -29,7 +29,7 @@ internal struct Cursor2
 		Stamp = state.Serial;
 	}
 
-	internal void Capture(ref Cursor2.CursorState state)
+	internal void Capture(ref CursorSnapshot.CursorState state)
 	{
 		Table.CaptureNode(ref state.Node);
 		state.Head = Start;

@@ -2,11 +2,11 @@
 /// Replaces the offset with the located one only when the locator returns a value of 0 or more.
 /// Otherwise the offset given is kept.
 /// </summary>
-sealed class OffsetAdjuster
+sealed class EexecOffsetAdjuster
 {
     private readonly SectionLocator locator;
 
-    public OffsetAdjuster(SectionLocator hintSubrsBuilder)
+    public EexecOffsetAdjuster(SectionLocator hintSubrsBuilder)
     {
         this.locator = hintSubrsBuilder;
     }

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed class IndexedColorSpace : BindingResult
+internal sealed class IndexedPaletteColorSpace : BindingResult
 {
 	private readonly BindingResult baseSpace;
 
@@ -13,7 +13,7 @@ internal sealed class IndexedColorSpace : BindingResult
 
 	private readonly ConcurrentDictionary<double, IPointSource> colorCache = new ConcurrentDictionary<double, IPointSource>();
 
-	public IndexedColorSpace(BindingResult baseColorSpace, byte hival, IReadOnlyList<byte> lookup)
+	public IndexedPaletteColorSpace(BindingResult baseColorSpace, byte hival, IReadOnlyList<byte> lookup)
 		: base(ColorSpaceKind.Indexed)
 	{
 		baseSpace = baseColorSpace ?? throw new ArgumentNullException("baseColorSpace");
@@ -29,7 +29,7 @@ internal sealed class IndexedColorSpace : BindingResult
 	internal static BindingResult CreateTwoColor(BindingResult baseColorSpace, double[] decode)
 	{
 		bool inverted = decode.Length >= 2 && decode[0] == 1.0 && decode[1] == 0.0;
-		return new IndexedColorSpace(baseColorSpace, 1, (!inverted) ? new byte[2] { 0, byte.MaxValue } : new byte[2] { byte.MaxValue, 0 });
+		return new IndexedPaletteColorSpace(baseColorSpace, 1, (!inverted) ? new byte[2] { 0, byte.MaxValue } : new byte[2] { byte.MaxValue, 0 });
 	}
 
 	/// <summary>

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 /// Singleton table that maps single-byte character codes to names. It covers 32 through 126 and 161
 /// through 254; 127 through 160 and 240 have no entry.
 /// </summary>
-internal sealed class CodeTable : CodeTableBase
+internal sealed class CharCodeNameTable : CodeTableBase
 {
 	/// <summary>
 	/// Each name is resolved through StringTable once, when the static field is initialized, before
@@ -62,7 +62,7 @@ internal sealed class CodeTable : CodeTableBase
 		, (251, StringTable.lha(873867189)), (252, StringTable.lha(873867168)), (253, StringTable.lha(873867183)), (254, StringTable.lha(873867162))
 	};
 
-	public static CodeTable GetInstance()
+	public static CharCodeNameTable GetInstance()
 	{
 		return Instance;
 	}
@@ -71,7 +71,7 @@ internal sealed class CodeTable : CodeTableBase
 	/// Private so that the shared Instance is the only table; entries are added in array order
 	/// through the base Add method.
 	/// </summary>
-	private CodeTable()
+	private CharCodeNameTable()
 	{
 		foreach (var item in Entries)
 		{
@@ -86,7 +86,7 @@ internal sealed class CodeTable : CodeTableBase
 	/// before this constructor reads it. Moving this field above Entries would make the constructor
 	/// see a null array.
 	/// </summary>
-	private static readonly CodeTable Instance = new CodeTable();
+	private static readonly CharCodeNameTable Instance = new CharCodeNameTable();
 
 	public override string GetTableName()
 	{

@@ -1,7 +1,7 @@
 /// <summary>
 /// Tagged block that holds fixed integer layout values, set once in the constructor.
 /// </summary>
-internal sealed class ViewportSettings : TaggedBlock
+internal sealed class ViewportLayoutBlock : TaggedBlock
 {
     private readonly int columns;
 
@@ -29,7 +29,7 @@ internal sealed class ViewportSettings : TaggedBlock
 
     private readonly int stride;
 
-    public ViewportSettings(FourCcTag tag, float factor, int version, int columnsValue, int rowsValue, int depthValue, int marginValue, int paddingValue, int spacingValue, int offsetValue, int scaleValue, int leftValue, int topValue, int rightValue, int bottomValue, int strideValue) : base(tag, factor, version)
+    public ViewportLayoutBlock(FourCcTag tag, float factor, int version, int columnsValue, int rowsValue, int depthValue, int marginValue, int paddingValue, int spacingValue, int offsetValue, int scaleValue, int leftValue, int topValue, int rightValue, int bottomValue, int strideValue) : base(tag, factor, version)
     {
         columns = columnsValue;
         rows = rowsValue;

@@ -1,6 +1,6 @@
 using System;
 
-internal static class GlyphLookup
+internal static class ColorSpaceFamilyLookup
 {
     /// <summary>
     /// Sorts every kind into Device, CIE-based or Special. Any value not listed throws, so a new

@@ -1,14 +1,14 @@
 using System.IO;
 
-internal sealed class Marker : IBlobSerializer
+internal sealed class EvenOddFillStrokeOperator : IBlobSerializer
 {
     public const string Symbol = "B*";
 
-    private Marker()
+    private EvenOddFillStrokeOperator()
     {
     }
 
-    public static readonly Marker Instance = new Marker();
+    public static readonly EvenOddFillStrokeOperator Instance = new EvenOddFillStrokeOperator();
 
     public string GetText()
     {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Reads the destinations of a document and parses explicit destination arrays.
 /// </summary>
-internal static class DestinationParser
+internal static class PdfDestinationParser
 {
     /// <summary>
     /// Collects the named destinations of a document, either from its destination dictionary or
