@@ -111,9 +111,9 @@ internal static class DefaultSettings2 {
 /// <summary>
 /// Logger that discards every message. Use it where logging is required but output is not wanted.
 /// </summary>
-internal sealed class NullLogger : ILogger {
+internal sealed class SilentLogger : ILogger {
 	
-	public NullLogger () {
+	public SilentLogger () {
 	}
 	
 	public void LogInfo (string s) {

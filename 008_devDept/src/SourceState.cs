@@ -9,7 +9,7 @@ sealed class SourceState
 	public bool IsVisible;
 	public bool IsDirty;
 	public TransformData Camera;
-	public ResourceTable Lights;
+	public LightColorBlock Lights;
 	public ShaderStateBlock Shadows;
 	public RenderState Skeleton;
 	public MeshVertex Animations;

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Ten colour values laid out in sequence, copied wholesale from a SourceState.
 /// </summary>
-internal struct ResourceTable : IStateBinder
+internal struct LightColorBlock : IStateBinder
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public SharpDX.Vector4 Color0;
@@ -41,7 +41,7 @@ internal struct ResourceTable : IStateBinder
 	public int GetSlot()
 	{
 		// Returns the marshalled size in bytes, not an index.
-		return Marshal.SizeOf<ResourceTable>(this);
+		return Marshal.SizeOf<LightColorBlock>(this);
 	}
 
 	public void SetState(SourceState state)

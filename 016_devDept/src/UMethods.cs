@@ -259,7 +259,7 @@ internal sealed class MultisampleRenderTarget : RenderTarget
 }
 
 #region Buffers
-internal sealed class CachedBuffer : VertexBatch
+internal sealed class CachedBuffer : ChunkedVertexBatch
 {
 	public CachedBuffer(Device device, int vertexCount, int indexCount) : base(device, vertexCount, indexCount)
 	{

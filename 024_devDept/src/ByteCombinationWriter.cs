@@ -4,7 +4,7 @@ internal sealed class ByteCombinationWriter : IRenderPass<NumericObject>
     {
     }
 
-    public void Visit(NumericObject value, IItemSource source, ResultBuilder builder)
+    public void Visit(NumericObject value, IItemSource source, PrefixCodeDecoderBuilder builder)
     {
         for (int rangeIndex = 0; rangeIndex < value.ToInt(); rangeIndex++)
         {

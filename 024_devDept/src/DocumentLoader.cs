@@ -103,7 +103,7 @@ static partial class DocumentLoader
         var openTypePrivateDictionaryEntries = encoding == null ? Transformers.GetIdentity() : new EncodingTransformer(encoding, privateDict, options.GetFontNames());
         eexecScanner.SetTransformer(openTypePrivateDictionaryEntries);
         var glyphTable = new RecordFactory(eexecScanner, buildContext);
-        var gidInfoProvider = new TableReader(eexecScanner);
+        var gidInfoProvider = new FontEncodingReader(eexecScanner);
         var otfTableBuilder = new TableBuilder(glyphTable, buildContext, eexecScanner, options.GetLogger());
         var metricsTableBuilder = new ExportJob(eexecScanner, buildContext, gidInfoProvider);
         var outlineTableBuilder = new OutlineBuilder(options.GetLogger(), eexecScanner, buildContext, gidInfoProvider, OutlineDefaults.Standard, metricsTableBuilder);

@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IRenderPass<in T>
 {
-    void Visit(T item, IItemSource source, ResultBuilder builder);
+    void Visit(T item, IItemSource source, PrefixCodeDecoderBuilder builder);
 }

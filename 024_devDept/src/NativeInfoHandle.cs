@@ -22,9 +22,9 @@ internal sealed partial class NativeInfoHandle : NativeObject
 	/// <summary>
 	/// The descriptor is filled by ReadInfo through its out parameter.
 	/// </summary>
-	public NativeDescriptor GetInfo()
+	public NativeNameDescriptor GetInfo()
 	{
-		NativeDescriptor result;
+		NativeNameDescriptor result;
 		ReadInfo(out result);
 		return result;
 	}

@@ -21,11 +21,11 @@ internal sealed class NullLogger : ILogWriter
     {
     }
 
-    public void __ncc3529c71fbaf853e7ecad34(string log)
+    public void LogError(string log)
     {
     }
 
-    public void __ncc3529c71fbaf853e7ecad34(string log, Exception ex)
+    public void LogError(string log, Exception ex)
     {
     }
 }

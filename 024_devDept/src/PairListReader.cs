@@ -11,7 +11,7 @@ internal sealed class PairListReader : IRenderPass<NumericObject>
     /// <summary>
     /// Reads up to ksk() pairs of bounds; a matching end marker stops early.
     /// </summary>
-    public void Visit(NumericObject repair, IItemSource backup, ResultBuilder restore)
+    public void Visit(NumericObject repair, IItemSource backup, PrefixCodeDecoderBuilder restore)
     {
         List<CodeEntry> points = new List<CodeEntry>(repair.ToInt());
 

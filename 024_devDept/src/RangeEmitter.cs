@@ -1,6 +1,6 @@
 internal sealed class RangeEmitter : IRenderPass<NumericObject>
 {
-	public void Visit(NumericObject count, IItemSource source, ResultBuilder builder)
+	public void Visit(NumericObject count, IItemSource source, PrefixCodeDecoderBuilder builder)
 	{
 		// The count is re-read on every pass; each entry takes a start bound, an end bound and a
 		// number, in that order.

@@ -168,7 +168,7 @@ internal sealed partial class ComWrapper3 : ComObjectBase {
 }
 internal struct ValueWrapper<T> : ICommandSink where T : struct, ICommandSink {
 	private T inner;
-	private TransformRecord record;
+	private InstanceTransformRecord record;
 	/// <summary>
 	/// Returns the marshaled size in bytes of the whole wrapper, inner value and record included.
 	/// </summary>

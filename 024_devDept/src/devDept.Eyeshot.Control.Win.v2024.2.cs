@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-struct TransformBlock : ICommandSink
+struct SilhouetteConstants : ICommandSink
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float2Block Position;
 
@@ -28,7 +28,7 @@ struct TransformBlock : ICommandSink
     {
         // GetPriority returns a byte size from Marshal.SizeOf, not a ranking; the value follows
         // the marshalled layout, so any field change alters it.
-        return System.Runtime.InteropServices.Marshal.SizeOf<TransformBlock>(this);
+        return System.Runtime.InteropServices.Marshal.SizeOf<SilhouetteConstants>(this);
     }
 
     public void Submit(BlockReader a)

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using devDept.Eyeshot.Control.Dicom;
 
 
-internal static class CharStringDecoder {
+internal static class CharStringProgramParser {
 	/// <summary>
 	/// Throws ArgumentNullException if either list is null. Empty lists give an empty cache.
 	/// </summary>
@@ -141,7 +141,7 @@ internal static class CharStringDecoder {
 		case 11:
 			return axa.qzf();
 		case 13:
-			return ViewportState.GetRegistration();
+			return SideBearingWidthCommand.GetRegistration();
 		case 14:
 			return bnn.wkp();
 		case 21:
@@ -358,9 +358,9 @@ internal sealed class LongValueCache : cje
 [Guid("29038f61-3839-4626-91fd-086879011a05")]
 internal partial class NativeResultHandle2 : ItemHandle
 {
-	public TextBuffer ReadResult()
+	public FixedGlyphBuffer ReadResult()
 	{
-		TextBuffer result;
+		FixedGlyphBuffer result;
 		oed(out result);
 		return result;
 	}

@@ -13,7 +13,7 @@ namespace devDept.Eyeshot
 	{
 		#region Fields
 
-		private static readonly ILogger logger = new NullLogger();
+		private static readonly ILogger logger = new SilentLogger();
 		private static readonly IEntityQueries entityQueries = bia.tde;
 
 		#endregion

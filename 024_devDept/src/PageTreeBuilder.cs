@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed partial class TreeBuilder
+internal sealed partial class PageTreeBuilder
 {
     /// <summary>
     /// Builds the node tree from the root element, then indexes the geometry nodes by geometry ID.

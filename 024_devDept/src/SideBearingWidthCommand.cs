@@ -1,6 +1,6 @@
 using System;
 
-internal static class ViewportState
+internal static class SideBearingWidthCommand
 {
     public static readonly byte MaxDepth = 13;
     public static readonly byte? OptionalValue = null;

@@ -8,7 +8,7 @@ using System.Text;
 /// setters, then hands them all to a PrefixCodeDecoder in Build. Index starts at -1 until SetIndex
 /// is called.
 /// </summary>
-internal sealed class ResultBuilder
+internal sealed class PrefixCodeDecoderBuilder
 {
     private TaggedText context;
     private readonly OptionSet options = new OptionSet();

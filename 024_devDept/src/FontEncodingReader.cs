@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 
-internal sealed class TableReader : Canvas2
+internal sealed class FontEncodingReader : Canvas2
 {
     private readonly IBlobCompiler _compiler;
 
-    public TableReader(IBlobCompiler compiler)
+    public FontEncodingReader(IBlobCompiler compiler)
     {
         _compiler = compiler;
     }

@@ -15,12 +15,12 @@ using Format = SharpDX.DXGI.Format;
 /// Dynamic single-buffer batch whose CPU-side data is uploaded into one reusable vertex buffer on
 /// every Render call.
 /// </summary>
-class VertexBatch : VertexBatchBase {
+class ChunkedVertexBatch : VertexBatchBase {
 
     readonly int _maxVertices;
     readonly int _maxIndices;
 
-    public VertexBatch(Device device, int maxVertices, int maxIndices) {
+    public ChunkedVertexBatch(Device device, int maxVertices, int maxIndices) {
         vertexData = new List<List<float>>();
         indexData = new List<List<int>>();
         // The vertex buffer holds maxVertices floats, so the capacity is counted in floats, not in
@@ -46,7 +46,7 @@ class VertexBatch : VertexBatchBase {
         }
     }
 
-    public VertexBatch(Device device, float[] vertexData, int[] indexData, SharpDX.Direct3D.PrimitiveTopology primitiveTopology, int stride)
+    public ChunkedVertexBatch(Device device, float[] vertexData, int[] indexData, SharpDX.Direct3D.PrimitiveTopology primitiveTopology, int stride)
         : this(device, vertexData.Length, indexData != null ? indexData.Length : 0) {
         UpdateVertices(vertexData, 0, vertexData.Length, stride, indexData, 0, indexData != null ? indexData.Length : 0, primitiveTopology);
     }

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// Managed copy of a native descriptor. The name is kept as a string, and the layout struct holds
 /// it as a pointer.
 /// </summary>
-internal struct NativeDescriptor
+internal struct NativeNameDescriptor
 {
 	#region Classes
 	/// <summary>

@@ -7,7 +7,7 @@ using System.Diagnostics;
 /// CharBlock carries a declared native layout. Width, Height and Handle here are separate from the
 /// fields of the same names inside CharBlock.
 /// </summary>
-internal struct TextBuffer
+internal struct FixedGlyphBuffer
 {
   /// <summary>
   /// Every field is hidden from the debugger variable windows. This changes no behaviour at run

@@ -6,7 +6,7 @@ using System.Text;
 /// Joins positioned text runs into one string. Spaces, line breaks and optional blank lines are
 /// inferred from run geometry.
 /// </summary>
-internal static class TextFormatter
+internal static class PageTextFormatter
 {
 	private static readonly HashSet<string> keywords = new HashSet<string>()
 	{
@@ -18,16 +18,16 @@ internal static class TextFormatter
 	public static string Format(PageLayout layout, bool keepBlankLines)
 	{
 		PageLayout source = layout;
-		TextFormatter.FormatOptions options = new TextFormatter.FormatOptions();
+		PageTextFormatter.FormatOptions options = new PageTextFormatter.FormatOptions();
 		options.SetKeepBlankLines(keepBlankLines);
 		return Format(source, options);
 	}
 
-	public static string Format(PageLayout layout, TextFormatter.FormatOptions options)
+	public static string Format(PageLayout layout, PageTextFormatter.FormatOptions options)
 	{
 		if (options == null)
 		{
-			options = new TextFormatter.FormatOptions();
+			options = new PageTextFormatter.FormatOptions();
 		}
 
 		LineAnnotation current, previous;

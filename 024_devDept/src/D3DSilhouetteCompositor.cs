@@ -1,9 +1,9 @@
 using devDept.Graphics;
 using System.Drawing;
 
-internal sealed class SilhouetteCompositor : SilhoCompositingBase
+internal sealed class D3DSilhouetteCompositor : SilhoCompositingBase
 {
-	public SilhouetteCompositor()
+	public D3DSilhouetteCompositor()
 	{
 	}
 
@@ -90,7 +90,7 @@ internal sealed class SilhouetteCompositor : SilhoCompositingBase
 		}, new SharpDX.Point(0, -1), new SharpDX.Point(0, 1), false);
 		base.InflateSilho = pass;
 		pass = new ShaderPass();
-		pass.Shader = new ResourceShaderProgram<StateBlob, TransformBlock>(parentRenderContext.Device, parentRenderContext.ShaderVersion, StringTable.Get(873640042), new InputElement[3]
+		pass.Shader = new ResourceShaderProgram<StateBlob, SilhouetteConstants>(parentRenderContext.Device, parentRenderContext.ShaderVersion, StringTable.Get(873640042), new InputElement[3]
 		{
 			new InputElement(StringTable.Get(873627983), 0, ColorValue3.R32G32B32_Float, 0, 0),
 			new InputElement(StringTable.Get(873628094), 0, ColorValue3.R32G32B32_Float, InputElement.AppendAlignedElement(), 0),

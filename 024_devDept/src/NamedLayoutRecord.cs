@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-internal struct ManagedRecord
+internal struct NamedLayoutRecord
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public string Name;

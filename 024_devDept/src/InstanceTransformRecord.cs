@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// No StructLayout attribute is given, so the default for a struct, sequential, applies; field
 /// order still sets the memory layout.
 /// </summary>
-internal struct TransformRecord
+internal struct InstanceTransformRecord
 {
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)

@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
 
-internal static class ReferenceResolver
+internal static class ArrayReferenceResolver
 {
     /// <summary>
     /// Succeeds when the item is an array, or is a name whose repository entry has an array as
