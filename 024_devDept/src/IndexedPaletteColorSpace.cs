@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed class IndexedPaletteColorSpace : BindingResult
+{
+	private readonly BindingResult baseSpace;
+
+	private readonly byte highValue;
+
+	private readonly IReadOnlyList<byte> lookupTable;
+
+	private readonly ConcurrentDictionary<double, IPointSource> colorCache = new ConcurrentDictionary<double, IPointSource>();
+
+	public IndexedPaletteColorSpace(BindingResult baseColorSpace, byte hival, IReadOnlyList<byte> lookup)
+		: base(ColorSpaceKind.Indexed)
+	{
+		baseSpace = baseColorSpace ?? throw new ArgumentNullException("baseColorSpace");
+		highValue = hival;
+		lookupTable = lookup;
+		wjl(baseColorSpace.wjj());
+	}
+
+	/// <summary>
+	/// Builds a one-bit palette with two entries; a decode array starting with 1 then 0 swaps them
+	/// so index 0 maps to 255 and index 1 to 0.
+	/// </summary>
+	internal static BindingResult CreateTwoColor(BindingResult baseColorSpace, double[] decode)
+	{
+		bool inverted = decode.Length >= 2 && decode[0] == 1.0 && decode[1] == 0.0;
+		return new IndexedPaletteColorSpace(baseColorSpace, 1, (!inverted) ? new byte[2] { 0, byte.MaxValue } : new byte[2] { byte.MaxValue, 0 });
+	}
+
+	/// <summary>
+	/// Replaces each palette index with its base-space components, so output length is
+	/// indices.Count times the component count; for RGB, indices {0, 2} read table bytes 0..2 and
+	/// 6..8. Kinds not listed here return the indices unchanged.
+	/// </summary>
+	internal byte[] ExpandIndices(IReadOnlyList<byte> indices)
+	{
+		Func<byte, IEnumerable<byte>> expand = null;
+		int componentCount = 1;
+		switch (wjk())
+		{
+		case ColorSpaceKind.DeviceRGB:
+		case ColorSpaceKind.CalRGB:
+		case ColorSpaceKind.Lab:
+			expand = ExpandThree;
+			componentCount = 3;
+			break;
+		case ColorSpaceKind.DeviceCMYK:
+			expand = ExpandFour;
+			componentCount = 4;
+			break;
+		case ColorSpaceKind.DeviceGray:
+		case ColorSpaceKind.CalGray:
+		case ColorSpaceKind.Separation:
+			expand = ExpandOne;
+			componentCount = 1;
+			break;
+		case ColorSpaceKind.ICCBased:
+		case ColorSpaceKind.DeviceN:
+			// Component count comes from the base space here, so the table stride is that count
+			// rather than a fixed 1, 3 or 4.
+			expand = (byte i) =>
+			{
+				byte[] components = new byte[GetBaseSpace().__ne55cd321149dd1a2429ed4ed()];
+				for (int p = 0; p < GetBaseSpace().__ne55cd321149dd1a2429ed4ed(); p++)
+				{
+					components[p] = GetLookupTable()[i * GetBaseSpace().__ne55cd321149dd1a2429ed4ed() + p];
+				}
+				return components;
+			};
+			componentCount = GetBaseSpace().__ne55cd321149dd1a2429ed4ed();
+			break;
+		}
+		if (expand != null)
+		{
+			byte[] result = new byte[indices.Count * componentCount];
+			int position = 0;
+			foreach (byte index in indices)
+			{
+				foreach (byte component in expand(index))
+				{
+					result[position++] = component;
+				}
+			}
+			return result;
+		}
+		return indices.ToArray();
+	}
+
+	private IPointSource LookupColor(double index)
+	{
+		// Table bytes are scaled to 0..1 before the base space resolves them, so 255 becomes 1.0
+		// and 128 becomes about 0.502.
+		return GetBaseSpace().__n04760269923c37c20780ccac(ExpandIndices(new byte[1] { (byte)index }).Select((byte b) => (double)(int)b / 255.0).ToArray());
+	}
+
+	private IEnumerable<byte> ExpandThree(byte index)
+	{
+		byte[] components = new byte[3];
+		for (int i = 0; i < 3; i++)
+		{
+			components[i] = GetLookupTable()[index * 3 + i];
+		}
+		return components;
+	}
+
+	private IEnumerable<byte> ExpandFour(byte index)
+	{
+		byte[] components = new byte[4];
+		for (int i = 0; i < 4; i++)
+		{
+			components[i] = GetLookupTable()[index * 4 + i];
+		}
+		return components;
+	}
+
+	private IEnumerable<byte> ExpandOne(byte index)
+	{
+		return new byte[1] { GetLookupTable()[index] };
+	}
+
+	public override IPointSource __nd7a85eebf91b838804c91001()
+	{
+		// The initial colour is palette entry 0.
+		return __n04760269923c37c20780ccac(new double[1]);
+	}
+
+	internal override double[] __ne1a234369c419b2dcaab656e(params double[] values)
+	{
+		return GetBaseSpace().__ne1a234369c419b2dcaab656e(ExpandIndices(new byte[1] { (byte)values[0] }).Select((byte b) => (double)(int)b / 255.0).ToArray());
+	}
+
+	public override IPointSource __n04760269923c37c20780ccac(params double[] values)
+	{
+		// An indexed space has exactly one component, so any other array length is rejected.
+		if (values == null || values.Length != __ne55cd321149dd1a2429ed4ed())
+		{
+			throw new ArgumentException(string.Format(StringTable.lha(873887358), __ne55cd321149dd1a2429ed4ed(), values.Length), "values");
+		}
+		// Results are cached per index value, so each palette entry is resolved once; the index is
+		// truncated to a byte inside the lookup.
+		return colorCache.GetOrAdd(values[0], LookupColor);
+	}
+
+	internal override IReadOnlyList<byte> __nc4b186e980fafc8adc4f2785(IReadOnlyList<byte> indices)
+	{
+		byte[] expanded = ExpandIndices(indices);
+		return GetBaseSpace().__nc4b186e980fafc8adc4f2785(expanded);
+	}
+
+	internal override int __nc2f68d08f3a46b90808fa831()
+	{
+		return GetBaseSpace().__nc2f68d08f3a46b90808fa831();
+	}
+
+	public override int __ne55cd321149dd1a2429ed4ed()
+	{
+		return 1;
+	}
+
+	public BindingResult GetBaseSpace()
+	{
+		return baseSpace;
+	}
+
+	public byte GetHighValue()
+	{
+		return highValue;
+	}
+
+	/// <summary>Gets the indexed color values.</summary>
+	public IReadOnlyList<byte> GetLookupTable()
+	{
+		return lookupTable;
+	}
+}
