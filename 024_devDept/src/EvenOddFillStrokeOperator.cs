@@ -17,13 +17,13 @@ internal sealed class EvenOddFillStrokeOperator : IBlobSerializer
 
     public void SaveTo(IDrawingContext context)
     {
-        context.DrawImageScaled(FontDescriptor.Standard, false);
+        context.DrawImageScaled(BooleanFormat.EvenOdd, false);
     }
 
     public void LoadFrom(Stream stream)
     {
-        clk.abgw(stream, StringTable.lha(873885156), false);
-        clk.abgz(stream);
+        StreamWriterExtensions.WriteText(stream, StringTable.lha(873885156), false);
+        StreamWriterExtensions.WriteTerminator(stream);
     }
 
     public override string ToString()

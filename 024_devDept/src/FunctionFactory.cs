@@ -213,11 +213,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873885183))
 			return ClipEvenOddOperator.Instance;
 		if (name == StringTable.Get(873885156))
-<<<<<<< HEAD
-			return EvenOddFillStroke.Instance;
-=======
 			return EvenOddFillStrokeOperator.Instance;
->>>>>>> s5-clash-024
 		if (name == StringTable.Get(873882405))
 			return TextTerminator.Instance;
 		if (name == StringTable.Get(873885634))
@@ -241,11 +237,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873902963))
 			return new ExtGStateResource((InternedString)arguments[0]);
 		if (name == StringTable.Get(873881725))
-<<<<<<< HEAD
-			return new TextRiseValue(ReadDecimalValue(arguments[0]));
-=======
 			return new TextRiseOperator(ReadDecimalValue(arguments[0]));
->>>>>>> s5-clash-024
 		if (name == StringTable.Get(873902958))
 			return new ColorSpaceName((InternedString)arguments[0]);
 		if (name == StringTable.Get(873882423))

@@ -6,19 +6,11 @@ using devDept.Graphics;
 using devDept.Eyeshot;
 using System.IO;
 using devDept.Eyeshot.Control;
-<<<<<<<< HEAD:024_devDept/src/TextRiseValue.cs
-internal sealed class TextRiseValue : IBlobSerializer
-{
-    public const string Symbol = "Ts";
-    private readonly decimal value;
-    public TextRiseValue(decimal value) { this.value = value; }
-========
 internal sealed class TextRiseOperator : IBlobSerializer
 {
     public const string Symbol = "Ts";
     private readonly decimal value;
     public TextRiseOperator(decimal value) { this.value = value; }
->>>>>>>> s5-clash-024:024_devDept/src/TextRiseOperator.cs
     public string GetText() => StringTable.lha(873881725);
     public decimal GetValue() => value;
     /// <summary>
