@@ -213,7 +213,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873885183))
 			return ClipEvenOddOperator.Instance;
 		if (name == StringTable.Get(873885156))
-			return EvenOddFillStrokeOperator.Instance;
+			return EvenOddFillStroke.Instance;
 		if (name == StringTable.Get(873882405))
 			return TextTerminator.Instance;
 		if (name == StringTable.Get(873885634))

@@ -1,14 +1,14 @@
 using System.IO;
 
-internal sealed class EvenOddFillStrokeOperator : IBlobSerializer
+internal sealed class EvenOddFillStroke : IBlobSerializer
 {
     public const string Symbol = "B*";
 
-    private EvenOddFillStrokeOperator()
+    private EvenOddFillStroke()
     {
     }
 
-    public static readonly EvenOddFillStrokeOperator Instance = new EvenOddFillStrokeOperator();
+    public static readonly EvenOddFillStroke Instance = new EvenOddFillStroke();
 
     public string GetText()
     {
