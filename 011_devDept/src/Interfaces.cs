@@ -161,7 +161,7 @@ internal interface IContextProvider
 	ParameterRange GetContext();
 }
 
-internal interface IModelFactory
+internal interface IBodyModelFactory
 {
 	IBodyModel Create(IDocumentModel model, ScanOptions options);
 	IBodyModel Create(IDocumentModel model, BuildOptions buildOptions, ScanOptions options);
