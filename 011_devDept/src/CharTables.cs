@@ -28,7 +28,7 @@ internal sealed partial class CharTables
 		pb.gzf,
 		auc.rjn,
 		le.fts,
-		LookupTables.CodeTable,
+		CodeLengthTables.CodeTable,
 		ahm.mla,
 		Api.psl,
 		EmptyMarker4.yzc,

@@ -592,7 +592,7 @@ internal sealed class DirectionEntity : Element2
     }
 }
 
-internal static class ListExtensions
+internal static class ListResizeExtensions
 {
     /// <summary>
     /// Shrinks by removing the tail, or grows by appending copies of value; for reference types

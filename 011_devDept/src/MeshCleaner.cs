@@ -842,7 +842,7 @@ internal sealed class MeshCleaner
             num2++;
         }
         list.Sort(new UintPairComparer());
-        ListExtensions.Resize(list, Convert.ToInt32(MeshUtilities.RemoveDuplicatePairs(0u, (uint)list.Count, list)), new Tuple<uint, uint>(0u, 0u));
+        ListResizeExtensions.Resize(list, Convert.ToInt32(MeshUtilities.RemoveDuplicatePairs(0u, (uint)list.Count, list)), new Tuple<uint, uint>(0u, 0u));
         a.Clear();
         num = Convert.ToUInt32(list.Count);
         num4 = 0u;

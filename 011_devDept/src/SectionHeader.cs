@@ -73,7 +73,7 @@ internal static class SampleStatistics
     }
 }
 
-internal sealed class LookupTables
+internal sealed class CodeLengthTables
 {
     public static ushort[] CodeTable = null;
     public static ushort[] LengthTable = { 1, 1, 2, 3, 5, 8, 5, 4, 3, 2 };
