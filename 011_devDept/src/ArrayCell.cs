@@ -429,7 +429,7 @@ internal sealed class ArrayCell : Element2 {
             // The cell's two points are pushed into the function before export, so the function is
             // written with them.
             if (this.points != null) {
-                function.SetCoords(this.points[0].pta(), this.points[1].pta());
+                function.SetCoords(this.points[0].GetPoint(), this.points[1].GetPoint());
             }
             targetRef = function.Export(exporter, false);
         }
@@ -461,7 +461,7 @@ internal sealed class ArrayCell : Element2 {
             int count = this.points.Count, i;
             for (i = 0; i < count; i++) {
                 // Point references are obtained before WriteEntity assigns this cell's id.
-                int pointRef = CartesianPointData.ptc(this.points[i].pta(), exporter);
+                int pointRef = CartesianPointData.Write(this.points[i].GetPoint(), exporter);
                 pointRefs.Add(pointRef);
             }
 
@@ -480,7 +480,7 @@ internal sealed class ArrayCell : Element2 {
             var pointRefs = new System.Collections.Generic.List<int>();
             int count = this.points.Count, i;
             for (i = 0; i < count; i++) {
-                int pointRef = CartesianPointData.ptc(this.points[i].pta(), exporter);
+                int pointRef = CartesianPointData.Write(this.points[i].GetPoint(), exporter);
                 pointRefs.Add(pointRef);
             }
 

@@ -128,7 +128,7 @@ internal sealed class Circle2 : Element2
 	internal int WriteRecord(StepExporter exporter)
 	{
 		string buffer;
-		int buffer2 = CartesianPointData.ptd(Header.GetPoint(), exporter);
+		int buffer2 = CartesianPointData.Write(Header.GetPoint(), exporter);
 		int buffer3 = 0;
 		double[] array = new double[3];
 		if (Origin != null)

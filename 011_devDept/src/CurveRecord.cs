@@ -443,9 +443,9 @@ internal sealed partial class CurveRecord : Element2
         {
             CartesianPointData point = this.points[i];
             double weight = this.weights[i];
-            point.GetValues()[0] = point.GetValues()[0] * weight;
-            point.GetValues()[1] = point.GetValues()[1] * weight;
-            point.GetValues()[2] = point.GetValues()[2] * weight;
+            point.GetPoint()[0] = point.GetPoint()[0] * weight;
+            point.GetPoint()[1] = point.GetPoint()[1] * weight;
+            point.GetPoint()[2] = point.GetPoint()[2] * weight;
         }
     }
 
@@ -477,7 +477,7 @@ internal sealed partial class CurveRecord : Element2
                 ArrayCell cell = this.referenceItem as ArrayCell;
                 if (cell != null)
                 {
-                    value = cell.Write(exporter);
+                    value = cell.WriteDimension(exporter);
                 }
                 List<int> list = new List<int>();
                 foreach (Element2 current in this.referenceItems)
@@ -536,7 +536,7 @@ internal sealed partial class CurveRecord : Element2
         // this curve.
         if (this.IsLoaded)
         {
-            int callerLevelNum = ValueReader.WriteCoordinates(this.Coordinates, exporter);
+            int callerLevelNum = ValueReader.WriteSummaryReport(this.Coordinates, exporter);
             int associationId = this.WriteAssociation(ref callerLevelNum, ref id, exporter);
             string text10 = string.Empty;
             string text11 = string.Empty;
@@ -572,7 +572,7 @@ internal sealed partial class CurveRecord : Element2
         int count = this.points.Count;
         for (int i = 0; i < count; i = (i + 1))
         {
-            int id = CartesianPointData.Write(this.points[i].GetValues(), exporter);
+            int id = CartesianPointData.Write(this.points[i].GetPoint(), exporter);
             list.Add(id);
         }
         string text = string.Empty;

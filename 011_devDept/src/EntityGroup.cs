@@ -9,6 +9,7 @@ internal sealed class EntityGroup : Element2
 	internal string Label2;
 	public List<Element2> Children;
 	public List<Element2> Annotations;
+	public List<Element2> Dimensions;
 	private List<int> childIds;
 
 	internal EntityGroup(CommandNode head, Dictionary<int, Element2> elements, ref int nextId, bool flag)

@@ -178,7 +178,7 @@ using System.Collections.Generic;
             { 
                 // Every point is written again through the exporter, which returns the id to
                 // reference. A null entry from resolution throws here.
-                int sV = CartesianPointData.ptc(points[i].pta(), owriter);
+                int sV = CartesianPointData.Write(points[i].GetPoint(), owriter);
                 vertexIndex.Add(sV);
             }
 

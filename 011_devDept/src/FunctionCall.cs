@@ -140,7 +140,7 @@ internal sealed class FunctionCall : Element2
 		}
 		else if (target is FunctionCell)
 		{
-			targetId = (target as FunctionCell).slp(exporter, false);
+			targetId = (target as FunctionCell).Export(exporter, false);
 		}
 		else if (target is DirectionEntity)
 		{
@@ -156,7 +156,7 @@ internal sealed class FunctionCall : Element2
 		}
 		else if (target is ArrayCell)
 		{
-			targetId = (target as ArrayCell).oji(exporter);
+			targetId = (target as ArrayCell).WriteDimension(exporter);
 		}
 		// Reserves this entity's id and starts its line. The target id and the argument references
 		// are then appended before the line is written out.
@@ -215,7 +215,7 @@ internal sealed class FunctionCall : Element2
 			}
 			else if (element is PointLoad)
 			{
-				int item = (element as PointLoad).oql(exporter);
+				int item = (element as PointLoad).EvaluateAndLog(exporter);
 				list.Add(item);
 			}
 			else if (element is IndexedTermBinding)
@@ -230,7 +230,7 @@ internal sealed class FunctionCall : Element2
 			}
 			else if (element is ArrayCell)
 			{
-				int item = (element as ArrayCell).oji(exporter);
+				int item = (element as ArrayCell).WriteDimension(exporter);
 				list.Add(item);
 			}
 			else if (element is DirectionEntity)
@@ -250,12 +250,12 @@ internal sealed class FunctionCall : Element2
 			}
 			else if (element is FunctionCell)
 			{
-				int item = (element as FunctionCell).slp(exporter, false);
+				int item = (element as FunctionCell).Export(exporter, false);
 				list.Add(item);
 			}
 			else if (element is PercentCell)
 			{
-				int item = (element as PercentCell).wst(exporter);
+				int item = (element as PercentCell).WriteStep(exporter);
 				list.Add(item);
 			}
 			else if (element is ParsedCurveElement)

@@ -139,7 +139,7 @@ internal sealed class FunctionCell : Element2
 			int intValue = -1;
 			double[] array = new double[3];
 			ComputeDirection(startPoint, endPoint, ref array);
-			DirectionStepEntity.nkk(array, ref intValue, exporter);
+			DirectionStepEntity.Export(array, ref intValue, exporter);
 			int num = CartesianPointData.Write(startPoint, exporter);
 			text = string.Empty;
 			result = exporter.WriteEntity(StringResources.GetString(923144817), ref text);

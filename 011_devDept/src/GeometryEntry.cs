@@ -73,12 +73,12 @@ internal sealed class GeometryEntry : Element2
 			this.Indices = new List<int>();
 			// Each end point keeps its own vertex id as a point index, so the vertex can be
 			// written or matched again later.
-			this.SetStartData(new HomogeneousPoint(shape.StartVertex.Point));
-			this.SetEndData(new HomogeneousPoint(shape.EndVertex.Point));
-			this.GetStartData().SetPointIndex(shape.StartVertex.Id);
-			this.GetEndData().SetPointIndex(shape.EndVertex.Id);
-			Element2 source = shape.Geometry;
-			this.IsReversed = shape.Reversed;
+			this.SetStartData(new HomogeneousPoint(shape.firstRef.Point));
+			this.SetEndData(new HomogeneousPoint(shape.secondRef.Point));
+			this.GetStartData().SetPointIndex(shape.firstRef.Id);
+			this.GetEndData().SetPointIndex(shape.secondRef.Id);
+			Element2 source = shape.thirdRef;
+			this.IsReversed = shape.isFlagged;
 			if (source is FunctionCell functionCell)
 			{
 				this.SetKind(EdgeKind3.Function);
@@ -434,9 +434,9 @@ internal sealed class GeometryEntry : Element2
 			return false;
 		}
 		FunctionCell cell = this.Target as FunctionCell;
-		center = cell.Location.GetValues();
-		radius = cell.Circle.Radius;
-		normal = cell.Circle.Normal.components;
+		center = cell.leftNode.GetValues();
+		radius = cell.rightNode.Radius;
+		normal = cell.rightNode.Normal.components;
 		return true;
 	}
 
@@ -535,7 +535,7 @@ internal sealed class GeometryEntry : Element2
 		CartesianPointData location = record.Segment.Location;
 		if (location != null)
 		{
-			origin = location.GetValues();
+			origin = location.GetPoint();
 		}
 		weight = record.Weight;
 		Vector3Record refDirectionRecord = record.Segment.RefDirection;
@@ -561,7 +561,7 @@ internal sealed class GeometryEntry : Element2
 		CartesianPointData location = face.body.Location;
 		if (location != null)
 		{
-			origin = location.GetValues();
+			origin = location.GetPoint();
 		}
 		scale = face.scale;
 		offset = face.offset;
@@ -603,7 +603,7 @@ internal sealed class GeometryEntry : Element2
 		CartesianPointData location = record.Plane.Location;
 		if (location != null)
 		{
-			origin = location.GetValues();
+			origin = location.GetPoint();
 		}
 		scale = record.Scale;
 		Vector3Record axisRecord = record.Plane.Axis;
@@ -652,7 +652,7 @@ internal sealed class GeometryEntry : Element2
 		CartesianPointData location = entity.Frame.Location;
 		if (location != null)
 		{
-			origin = location.GetValues();
+			origin = location.GetPoint();
 		}
 		originX = entity.OriginX;
 		originY = entity.OriginY;
@@ -755,7 +755,7 @@ internal sealed class GeometryEntry : Element2
 	public bool IsCapped()
 	{
 		ArrayCell cell = this.Target as ArrayCell;
-		return cell != null && cell.IsCapped();
+		return cell != null && cell.GetMultiPoint();
 	}
 
 	/// <summary>
@@ -767,14 +767,14 @@ internal sealed class GeometryEntry : Element2
 		ArrayCell cell = this.Target as ArrayCell;
 		if (cell != null)
 		{
-			capped = cell.IsCapped();
-			if (!cell.IsCapped())
+			capped = cell.GetMultiPoint();
+			if (!cell.GetMultiPoint())
 			{
-				basis = new GeometryEntry(cell.Basis);
+				basis = new GeometryEntry(cell.target);
 				basis.SetSourceIndex(cell.Id);
-				basis.IsReversed = cell.Reversed;
-				startOffset = cell.GetStartOffset();
-				endOffset = cell.GetEndOffset();
+				basis.IsReversed = cell.isAligned;
+				startOffset = cell.GetOriginX();
+				endOffset = cell.GetOriginY();
 				return true;
 			}
 		}
@@ -790,14 +790,14 @@ internal sealed class GeometryEntry : Element2
 		ArrayCell cell = this.Target as ArrayCell;
 		if (cell != null)
 		{
-			capped = cell.IsCapped();
-			if (cell.IsCapped())
+			capped = cell.GetMultiPoint();
+			if (cell.GetMultiPoint())
 			{
-				basis = new GeometryEntry(cell.Basis);
+				basis = new GeometryEntry(cell.target);
 				basis.SetSourceIndex(cell.Id);
-				basis.IsReversed = cell.Reversed;
-				startVector = cell.GetVectors()[0].GetValues();
-				endVector = cell.GetVectors()[1].GetValues();
+				basis.IsReversed = cell.isAligned;
+				startVector = cell.GetPoints()[0].GetValues();
+				endVector = cell.GetPoints()[1].GetValues();
 				return true;
 			}
 		}
@@ -1020,7 +1020,7 @@ internal sealed class GeometryEntry : Element2
 				targetId = (this.Target as WrappedEntry).WriteEntry(exporter);
 				break;
 			case EdgeKind3.Function:
-				targetId = (this.Target as FunctionCell).WriteEntry(exporter, false);
+				targetId = (this.Target as FunctionCell).Export(exporter, false);
 				break;
 			case EdgeKind3.Dimension:
 				targetId = (this.Target as DimensionRecord).Report(exporter);
@@ -1060,7 +1060,7 @@ internal sealed class GeometryEntry : Element2
 					ArrayCell cell = this.Target as ArrayCell;
 					if (cell != null)
 					{
-						targetId = cell.WriteEntry(exporter);
+						targetId = cell.WriteDimension(exporter);
 					}
 					break;
 				}

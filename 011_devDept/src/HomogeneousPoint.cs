@@ -37,9 +37,9 @@ internal sealed class HomogeneousPoint
       this.SetPointIndex(-1);
 
       coordinates = new System.Double[4];
-      coordinates[0] = iSource.GetCoordinates()[0];
-      coordinates[1] = iSource.GetCoordinates()[1];
-      coordinates[2] = iSource.GetCoordinates()[2];
+      coordinates[0] = iSource.GetPoint()[0];
+      coordinates[1] = iSource.GetPoint()[1];
+      coordinates[2] = iSource.GetPoint()[2];
       coordinates[3] = 1.0;
    }
 
@@ -68,7 +68,7 @@ internal sealed class HomogeneousPoint
    internal System.Int32 WriteDescription(StepExporter
          iStreamOut)
    {
-      System.Int32 id = CartesianPointData.WriteCoordinates(GetCoordinates(),
+      System.Int32 id = CartesianPointData.Write(GetCoordinates(),
          iStreamOut);
       System.String line = System.String.Empty;
       System.Int32 result = iStreamOut.WriteEntity(StringResources.GetString(923144633), ref line);

@@ -119,7 +119,7 @@ internal sealed class IndexListEntry : Element2
         foreach (CartesianPointData point in items)
         {
             reference = 0;
-            reference = CartesianPointData.ptc(point.GetPoint(), exporter);
+            reference = CartesianPointData.Write(point.GetPoint(), exporter);
             references.Add(reference);
         }
 

@@ -140,7 +140,7 @@ internal sealed class LinkedSegmentItem : Element2
 		}
 		else if (this.StartTarget is PointLoad)
 		{
-			value = (this.StartTarget as PointLoad).oql(exporter);
+			value = (this.StartTarget as PointLoad).EvaluateAndLog(exporter);
 		}
 		else if (this.StartTarget is IndexedTermBinding)
 		{
@@ -152,7 +152,7 @@ internal sealed class LinkedSegmentItem : Element2
 		}
 		else if (this.StartTarget is ArrayCell)
 		{
-			value = (this.StartTarget as ArrayCell).oji(exporter);
+			value = (this.StartTarget as ArrayCell).WriteDimension(exporter);
 		}
 		else if (this.StartTarget is DirectionEntity)
 		{
@@ -168,11 +168,11 @@ internal sealed class LinkedSegmentItem : Element2
 		}
 		else if (this.StartTarget is FunctionCell)
 		{
-			value = (this.StartTarget as FunctionCell).slp(exporter, false);
+			value = (this.StartTarget as FunctionCell).Export(exporter, false);
 		}
 		else if (this.StartTarget is PercentCell)
 		{
-			value = (this.StartTarget as PercentCell).wst(exporter);
+			value = (this.StartTarget as PercentCell).WriteStep(exporter);
 		}
 		else if (this.StartTarget is ParsedCurveElement)
 		{

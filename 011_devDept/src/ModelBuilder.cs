@@ -419,7 +419,7 @@ internal sealed class ModelBuilder : Element2
                 // A FaceData is added for every member, even one with no entries, so Nodes[index]
                 // stays aligned with Members[index].
                 writer.Nodes.Add(new FaceData());
-                member.ojy.GetEntries(out entries);
+                member.Target.GetEntries(out entries);
                 if (entries.Length != 0)
                 {
                     foreach (CompositeStepEntity memberEntry in entries)
@@ -427,7 +427,7 @@ internal sealed class ModelBuilder : Element2
                         try
                         {
                             ModelWrapper memberWrapper = new ModelWrapper(memberEntry);
-                            writer.Nodes[index].vxc().Add(memberWrapper);
+                            writer.Nodes[index].GetMarkers().Add(memberWrapper);
                             BuildSurfaceRecords(memberEntry, memberWrapper, writer);
                         }
                         catch (Exception)
@@ -487,7 +487,7 @@ internal sealed class ModelBuilder : Element2
         ModelBuilder model = new ModelBuilder();
         models.Add(model);
         Initialize(model, level, name, linearUnits, angularUnits, nameIds, namedModels, body.Id);
-        ChildNodeGroup nodes = body.uys;
+        ChildNodeGroup nodes = body.Source;
         // Only ReferenceLink3 children become faces. The model is still created and named when
         // there are none.
         if (nodes.Children != null)
@@ -748,22 +748,22 @@ internal sealed class ModelBuilder : Element2
                     }
                     if (pair.Region != null)
                     {
-                        foreach (TargetReference regionTarget in pair.Region.uua)
+                        foreach (TargetReference regionTarget in pair.Region.Blocks)
                         {
                             AddSheetFaces(model, regionTarget, log);
                             empty = false;
                         }
-                        foreach (GroupEntity regionGroup in pair.Region.uuc)
+                        foreach (GroupEntity regionGroup in pair.Region.Curves)
                         {
                             AddSolidFaces(model, regionGroup, log);
                             empty = false;
                         }
-                        foreach (ReportTable regionTable in pair.Region.uub)
+                        foreach (ReportTable regionTable in pair.Region.Points)
                         {
                             AddReportTable(model, regionTable, log, ref edgeIndex);
                             empty = false;
                         }
-                        foreach (CurveGroup regionCurves in pair.Region.uue)
+                        foreach (CurveGroup regionCurves in pair.Region.Solids)
                         {
                             AddFaceItems(model, regionCurves, log);
                             empty = false;
@@ -773,7 +773,7 @@ internal sealed class ModelBuilder : Element2
                     {
                         if (pair.Curve != null)
                         {
-                            foreach (int itemId in pair.Curve.lnr())
+                            foreach (int itemId in pair.Curve.GetIndices())
                             {
                                 Element2 item = Element2.Find(itemId, elements);
                                 if (item != null)
@@ -880,14 +880,14 @@ internal sealed class ModelBuilder : Element2
                                                 model.GetGroups().Add(shellInfo);
                                                 shellModel.SetAttached(true);
                                             }
-                                            if (pair.Shell.uys != null)
+                                            if (pair.Shell.Source != null)
                                             {
-                                                ChildNodeGroup shellNodes = pair.Shell.uys;
+                                                ChildNodeGroup shellNodes = pair.Shell.Source;
                                                 shellModel.Curves.Add(shellNodes);
                                             }
-                                            if (pair.Shell.uyt != null)
+                                            if (pair.Shell.LoadRef != null)
                                             {
-                                                IndexedSection shellSection = pair.Shell.uyt;
+                                                IndexedSection shellSection = pair.Shell.LoadRef;
                                                 shellModel.Points.Add(shellSection);
                                             }
                                             empty = false;
@@ -945,7 +945,7 @@ internal sealed class ModelBuilder : Element2
             if (element is Attribute2 attribute)
             {
                 model = new ModelBuilder();
-                if (attribute.uua.Count > 0)
+                if (attribute.Blocks.Count > 0)
                 {
                     if (modelsByLevel.TryGetValue(level, out ModelBuilder levelModel))
                     {
@@ -957,21 +957,21 @@ internal sealed class ModelBuilder : Element2
                         modelsByLevel.Add(level, model);
                         Initialize(model, level, name, linearUnits, angularUnits, nameIds, namedModels, attribute.Id);
                     }
-                    foreach (TargetReference attributeTarget in attribute.uua)
+                    foreach (TargetReference attributeTarget in attribute.Blocks)
                     {
                         AddSheetFaces(model, attributeTarget, log);
                     }
                 }
-                if (attribute.uud.Count > 0)
+                if (attribute.Surfaces.Count > 0)
                 {
                     models.Add(model);
                     Initialize(model, level, name, linearUnits, angularUnits, nameIds, namedModels, attribute.Id);
                 }
-                foreach (GroupEntity attributeGroup in attribute.uuc)
+                foreach (GroupEntity attributeGroup in attribute.Curves)
                 {
                     AddGroupEntity(models, linearUnits, angularUnits, nameIds, namedModels, modelsByLevel, level, name, attributeGroup, log);
                 }
-                if (attribute.uub.Count > 0)
+                if (attribute.Points.Count > 0)
                 {
                     ModelBuilder namedModel = null;
                     // Looks up a model by the name as passed. A model whose name was uniqued with
@@ -993,7 +993,7 @@ internal sealed class ModelBuilder : Element2
                         models.Add(model);
                         Initialize(model, level, name, linearUnits, angularUnits, nameIds, namedModels, attribute.Id);
                     }
-                    foreach (ReportTable attributeTable in attribute.uub)
+                    foreach (ReportTable attributeTable in attribute.Points)
                     {
                         AddReportTable(model, attributeTable, log, ref edgeIndex);
                     }
@@ -1111,7 +1111,7 @@ internal sealed class ModelBuilder : Element2
                 {
                     // Shapes with no sma are dropped without trace and do not add to the member's
                     // edge list.
-                    if (shape.sma != null)
+                    if (shape.thirdRef != null)
                     {
                         GeometryEntry entry = new GeometryEntry(shape);
                         // The wrapper lists every edge index it uses, including ones the writer
@@ -1335,9 +1335,9 @@ internal sealed class ModelBuilder : Element2
                             // The predecessor is looked up again in the shared list by coordinates
                             // within 1e-12, so the edge joins the merged point rather than this
                             // loop's own instance.
-                            CartesianPointData previous = points.Find(candidate => Math.Abs(candidate.pta()[0] - loop[position - 1].pta()[0]) < 1e-12 &&
-                            Math.Abs(candidate.pta()[1] - loop[position - 1].pta()[1]) < 1e-12 &&
-                            Math.Abs(candidate.pta()[2] - loop[position - 1].pta()[2]) < 1e-12);
+                            CartesianPointData previous = points.Find(candidate => Math.Abs(candidate.GetPoint()[0] - loop[position - 1].GetPoint()[0]) < 1e-12 &&
+                            Math.Abs(candidate.GetPoint()[1] - loop[position - 1].GetPoint()[1]) < 1e-12 &&
+                            Math.Abs(candidate.GetPoint()[2] - loop[position - 1].GetPoint()[2]) < 1e-12);
                             CartesianPointData current = points[pointIndex];
                             AddEdge(previous, current, wrapper, position, writer, edgeGroups, groupIndex, loop, ref edgeIndex);
                         }
@@ -1345,12 +1345,12 @@ internal sealed class ModelBuilder : Element2
 
                     // An empty polygon throws on this index. The exception reaches the caller's
                     // catch and only the entity id is logged.
-                    CartesianPointData last = points.Find(candidate => Math.Abs(candidate.pta()[0] - loop[loop.Length - 1].pta()[0]) < 1e-12 &&
-                    Math.Abs(candidate.pta()[1] - loop[loop.Length - 1].pta()[1]) < 1e-12 &&
-                    Math.Abs(candidate.pta()[2] - loop[loop.Length - 1].pta()[2]) < 1e-12);
-                    CartesianPointData first = points.Find(candidate => Math.Abs(candidate.pta()[0] - loop[0].pta()[0]) < 1e-12 &&
-                    Math.Abs(candidate.pta()[1] - loop[0].pta()[1]) < 1e-12 &&
-                    Math.Abs(candidate.pta()[2] - loop[0].pta()[2]) < 1e-12);
+                    CartesianPointData last = points.Find(candidate => Math.Abs(candidate.GetPoint()[0] - loop[loop.Length - 1].GetPoint()[0]) < 1e-12 &&
+                    Math.Abs(candidate.GetPoint()[1] - loop[loop.Length - 1].GetPoint()[1]) < 1e-12 &&
+                    Math.Abs(candidate.GetPoint()[2] - loop[loop.Length - 1].GetPoint()[2]) < 1e-12);
+                    CartesianPointData first = points.Find(candidate => Math.Abs(candidate.GetPoint()[0] - loop[0].GetPoint()[0]) < 1e-12 &&
+                    Math.Abs(candidate.GetPoint()[1] - loop[0].GetPoint()[1]) < 1e-12 &&
+                    Math.Abs(candidate.GetPoint()[2] - loop[0].GetPoint()[2]) < 1e-12);
                     // This closes the polygon from the last point back to the first. Passing
                     // loop.Length makes AddEdge wrap the end id to loop[0].
                     AddEdge(last, first, wrapper, loop.Length, writer, edgeGroups, groupIndex, loop, ref edgeIndex);

@@ -396,7 +396,7 @@ internal sealed class ModelWrapper : Element2
 		PlacementEntity table = (Model as SectionReference).Table;
 		if (table != null)
 		{
-			a = table.Location.ToArray();
+			a = table.Location.GetPoint();
 			c = table.Axis.components;
 			b = table.RefDirection.components;
 		}
@@ -415,9 +415,9 @@ internal sealed class ModelWrapper : Element2
 			return false;
 		}
 		PointLoad pointLoad = Model as PointLoad;
-		a = new GeometryEntry(pointLoad.Target);
-		b = pointLoad.Load.Magnitude;
-		c = pointLoad.Load.Direction.components;
+		a = new GeometryEntry(pointLoad.target);
+		b = pointLoad.evaluator.Magnitude;
+		c = pointLoad.evaluator.Direction.components;
 		return true;
 	}
 
@@ -698,7 +698,7 @@ internal sealed class ModelWrapper : Element2
 		CartesianPointData origin = parsedEntity.Resolved.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
 		b = parsedEntity.Tolerance;
 		Vector3Record axis = parsedEntity.Resolved.Axis;
@@ -718,7 +718,7 @@ internal sealed class ModelWrapper : Element2
 		CartesianPointData origin = curveElement.Reference.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
 		b = curveElement.FirstValue;
 		Vector3Record axis = curveElement.Reference.Axis;
@@ -736,14 +736,14 @@ internal sealed class ModelWrapper : Element2
 			return false;
 		}
 		PercentCell cell = Model as PercentCell;
-		CartesianPointData origin = cell.Placement.Location;
+		CartesianPointData origin = cell.geometry.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
-		b = cell.Value;
-		Vector3Record axis = cell.Placement.Axis;
-		Vector3Record refDirection = cell.Placement.RefDirection;
+		b = cell.offsetValue;
+		Vector3Record axis = cell.geometry.Axis;
+		Vector3Record refDirection = cell.geometry.RefDirection;
 		d = refDirection.components;
 		c = axis.components;
 		return true;
@@ -759,7 +759,7 @@ internal sealed class ModelWrapper : Element2
 		CartesianPointData origin = beam.Placement.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
 		b = beam.Width;
 		c = beam.Depth;
@@ -780,7 +780,7 @@ internal sealed class ModelWrapper : Element2
 		CartesianPointData origin = hingedBeam.Placement.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
 		b = hingedBeam.Width;
 		c = hingedBeam.Depth;
@@ -939,13 +939,13 @@ internal sealed class ModelWrapper : Element2
 			BoundaryProvider provider = entry.Content as BoundaryProvider;
 			if (provider != null)
 			{
-				provider.GetShapes(out ElementShape[] shapes, ref flags);
+				provider.CollectEntities(out ElementShape[] shapes, ref flags);
 				foreach (ElementShape shape in shapes)
 				{
 					// Shapes with no geometry are skipped, so a result group may be shorter than
 					// the flags that GetShapes returns. WriteElements then falls back to the
 					// all-true flag.
-					if (shape.Geometry != null)
+					if (shape.thirdRef != null)
 					{
 						GeometryEntry item = new GeometryEntry(shape);
 						item.IsSelected = entry.GetEnabled();
@@ -982,7 +982,7 @@ internal sealed class ModelWrapper : Element2
 			List<GeometryEntry> list = new List<GeometryEntry>();
 			List<bool> list2 = new List<bool>();
 			ChildNode child = a.Children[i];
-			List<EntityReference> list3 = child.References;
+			List<EntityReference> list3 = child.Segments;
 			if (list3.Count <= 0)
 			{
 				continue;
@@ -1027,7 +1027,7 @@ internal sealed class ModelWrapper : Element2
 				node.GetChildren(out CartesianPointData[] children);
 				foreach (CartesianPointData item in children)
 				{
-					CartesianPointData item2 = new CartesianPointData(item.ToArray());
+					CartesianPointData item2 = new CartesianPointData(item.GetPoint());
 					list.Add(item2);
 				}
 				NodeGroups.Add(list);
@@ -1036,7 +1036,7 @@ internal sealed class ModelWrapper : Element2
 			BoundaryProvider provider = (BoundaryProvider)entry.Content;
 			if (provider != null)
 			{
-				provider.GetShapes(out ElementShape[] shapes, ref list3);
+				provider.CollectEntities(out ElementShape[] shapes, ref list3);
 				foreach (ElementShape shape in shapes)
 				{
 					GeometryEntry item3 = new GeometryEntry(shape);
@@ -1132,7 +1132,7 @@ internal sealed class ModelWrapper : Element2
 			// written.
 			if (this.Coordinates[0] != -1.0)
 			{
-				int num3 = ValueReader.WriteCoordinates(this.Coordinates, exporter);
+				int num3 = ValueReader.WriteSummaryReport(this.Coordinates, exporter);
 				// num2 stays -1 when no coordinates exist, and that -1 is written into the
 				// trailing record as is.
 				num2 = WriteCoordinateRecord(num3, index, exporter);
@@ -1288,7 +1288,7 @@ internal sealed class ModelWrapper : Element2
 			BoundaryProvider provider = Elements[i];
 			List<int> list2 = new List<int>();
 			int item;
-			foreach (int item2 in provider.PointIndices)
+			foreach (int item2 in provider.Indices)
 			{
 				item = (int)b[item2];
 				list2.Add(item);
@@ -1312,7 +1312,7 @@ internal sealed class ModelWrapper : Element2
 		// The coordinate record id is not kept, so nothing in this path refers to it.
 		if (this.Coordinates[0] != -1.0)
 		{
-			num = ValueReader.WriteCoordinates(this.Coordinates, c);
+			num = ValueReader.WriteSummaryReport(this.Coordinates, c);
 			WriteCoordinateRecord(num, a, c);
 		}
 	}
@@ -1356,7 +1356,7 @@ internal sealed class ModelWrapper : Element2
 		}
 		else if (kind == ModelKind.PointLoad)
 		{
-			num = (Model as PointLoad).WriteLoad(exporter);
+			num = (Model as PointLoad).EvaluateAndLog(exporter);
 		}
 		else if (kind == ModelKind.Beam)
 		{
@@ -1368,7 +1368,7 @@ internal sealed class ModelWrapper : Element2
 		}
 		else if (kind == ModelKind.PercentCell)
 		{
-			num = (Model as PercentCell).WriteCell(exporter);
+			num = (Model as PercentCell).WriteStep(exporter);
 		}
 		else if (kind == ModelKind.CurveElement)
 		{
@@ -1449,7 +1449,7 @@ internal sealed class ModelWrapper : Element2
 		List<int> list = new List<int>();
 		foreach (CartesianPointData item in a)
 		{
-			int num = CartesianPointData.WritePoint(item.ToArray(), e);
+			int num = CartesianPointData.Write(item.GetPoint(), e);
 			list.Add(num);
 		}
 		string text = string.Empty;

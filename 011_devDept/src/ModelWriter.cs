@@ -289,7 +289,7 @@ internal sealed class ModelWriter : Element2
 		List<int> list2 = new List<int>();
 		foreach (FaceData node in this.Nodes)
 		{
-			List<ModelWrapper> list3 = node.GetModels();
+			List<ModelWrapper> list3 = node.GetMarkers();
 			int num = 0;
 			foreach (ModelWrapper wrapper in list3)
 			{
@@ -321,7 +321,7 @@ internal sealed class ModelWriter : Element2
 	{
 		List<int> list = new List<int>();
 		int num = 0;
-		foreach (ModelWrapper wrapper in this.RootNode.GetModels())
+		foreach (ModelWrapper wrapper in this.RootNode.GetMarkers())
 		{
 			wrapper.WriteElements(ref num, this.attributeIds, exporter);
 			list.Add(num);

@@ -202,7 +202,7 @@ internal sealed class PatchData : Element2
             List<int> row = new List<int>();
             for (int j = 0; j < columns; j++)
             {
-                row.Add(CartesianPointData.Write(control_points[i][j].GetCoordinates(), exporter));
+                row.Add(CartesianPointData.Write(control_points[i][j].GetPoint(), exporter));
             }
             point_ids.Add(row);
         }
@@ -500,7 +500,7 @@ internal sealed class PatchData : Element2
             for (int j = 0; j < source.Count; j++)
             {
                 row.Add(source[j]);
-                row_weights.Add(source[j].GetCoordinates()[3]);
+                row_weights.Add(source[j].GetPoint()[3]);
             }
             control_points.Add(row);
             GetWeights().Add(row_weights);

@@ -127,7 +127,7 @@ internal sealed class PointLoad : Element2
         }
         if (this.evaluator != null)
         {
-            evaluatorId = this.evaluator.WriteEntry(exporter);
+            evaluatorId = this.evaluator.Export(exporter);
         }
         string str = string.Empty;
         // WriteEntity returns the new id and fills str with the start of the line, to which the

@@ -79,11 +79,11 @@ internal sealed class PointGroup
 			List<int> ids = new List<int>();
 			foreach (HomogeneousPoint point in this.items)
 			{
-				int id = CartesianPointData.ptc(point.GetCoordinates(), exporter);
+				int id = CartesianPointData.Write(point.GetCoordinates(), exporter);
 				ids.Add(id);
 			}
 			string references = string.Empty;
-			StepValueHelper.AppendEntityReferences<int>(ids, ref references);
+			StepValueHelper.AppendEntityReferences(ids, ref references);
 			line = string.Empty;
 			// WriteEntity fills line with the entity header, and the formatted body is appended to
 			// it.

@@ -168,7 +168,7 @@ internal sealed class StepExporter : LoaderBase
 					for (int k = 0; k < refs.Count; k++)
 					{
 						childRefs.Add(refs[k]);
-						if (!this.UpdateProgress(k, refs.Count))
+						if (!this.ReportProgress(k, refs.Count))
 						{
 							return;
 						}
@@ -183,7 +183,7 @@ internal sealed class StepExporter : LoaderBase
 					line += string.Format(StringResources.GetString(923143557), group.Caption, group.Label2, refsText);
 					line += StringResources.GetString(923167892);
 					this.GetWriter().WriteLine(line);
-					this.UpdateProgress(100, 100);
+					this.ReportProgress(100, 100);
 				}
 			}
 
@@ -195,7 +195,7 @@ internal sealed class StepExporter : LoaderBase
 					for (int k = 0; k < refs.Count; k++)
 					{
 						dimensionRefs.Add(refs[k]);
-						if (!this.UpdateProgress(k, refs.Count))
+						if (!this.ReportProgress(k, refs.Count))
 						{
 							// Stopping here returns before any set, dimension product or
 							// annotation lines are written.
@@ -210,7 +210,7 @@ internal sealed class StepExporter : LoaderBase
 					line += string.Format(StringResources.GetString(923143557), group.Caption, group.Label2, refsText);
 					line += StringResources.GetString(923167892);
 					this.GetWriter().WriteLine(line);
-					this.UpdateProgress(100, 100);
+					this.ReportProgress(100, 100);
 				}
 			}
 		}
@@ -279,7 +279,7 @@ internal sealed class StepExporter : LoaderBase
 					line += string.Format(StringResources.GetString(923143557), group.Caption, group.Label2, refsText);
 					line += StringResources.GetString(923167892);
 					this.GetWriter().WriteLine(line);
-					this.UpdateProgress(100, 100);
+					this.ReportProgress(100, 100);
 				}
 			}
 		}
@@ -381,7 +381,7 @@ internal sealed class StepExporter : LoaderBase
 					// bodies, lastRef stays -1 and the link would point to -1.
 					if (builder.Coordinates[0] != -1d)
 					{
-						int valueRef = ValueReader.WriteCoordinates(builder.Coordinates, this);
+						int valueRef = ValueReader.WriteSummaryReport(builder.Coordinates, this);
 						WriteLink(valueRef, lastRef);
 					}
 				}
@@ -396,7 +396,7 @@ internal sealed class StepExporter : LoaderBase
 
 				if (table.Coordinates[0] != -1d)
 				{
-					int valueRef = ValueReader.WriteCoordinates(table.Coordinates, this);
+					int valueRef = ValueReader.WriteSummaryReport(table.Coordinates, this);
 					WriteLink(valueRef, lastRef);
 				}
 			}
@@ -424,7 +424,7 @@ internal sealed class StepExporter : LoaderBase
 			// which is already numbered.
 			if (wrapper.Coordinates[0] != -1d)
 			{
-				int valueRef = ValueReader.WriteCoordinates(wrapper.Coordinates, this);
+				int valueRef = ValueReader.WriteSummaryReport(wrapper.Coordinates, this);
 				WriteLink(valueRef, entryRef);
 			}
 
@@ -445,19 +445,19 @@ internal sealed class StepExporter : LoaderBase
 		{
 			// The value is written for every item, including unsupported types that are skipped
 			// below, so those leave an unreferenced value in the file.
-			int valueRef = ValueReader.WriteScaledCoordinates(item.Coordinates, this, 0.5);
+			int valueRef = ValueReader.WriteDetailedReport(item.Coordinates, this, 0.5);
 
 			if (item is CartesianPointData point)
 			{
-				entryRef = CartesianPointData.WritePoint(point.GetCoordinates(), this);
+				entryRef = CartesianPointData.Write(point.GetPoint(), this);
 			}
 			else if (item is ArrayCell arrayCell)
 			{
-				entryRef = arrayCell.WriteEntry(this);
+				entryRef = arrayCell.WriteDimension(this);
 			}
 			else if (item is FunctionCell functionCell)
 			{
-				entryRef = functionCell.WriteEntry(this, true);
+				entryRef = functionCell.Export(this, true);
 			}
 			else if (item is DirectionEntity direction)
 			{
@@ -564,7 +564,7 @@ internal sealed class StepExporter : LoaderBase
 						itemRefs.Add(itemRef);
 						if (body.Coordinates[0] != -1d)
 						{
-							int valueRef = ValueReader.WriteCoordinates(body.Coordinates, this);
+							int valueRef = ValueReader.WriteSummaryReport(body.Coordinates, this);
 							WriteLink(valueRef, itemRef);
 						}
 					}
@@ -579,7 +579,7 @@ internal sealed class StepExporter : LoaderBase
 						itemRefs.Add(itemRef);
 						if (table.Coordinates[0] != -1d)
 						{
-							int valueRef = ValueReader.WriteCoordinates(table.Coordinates, this);
+							int valueRef = ValueReader.WriteSummaryReport(table.Coordinates, this);
 							WriteLink(valueRef, itemRef);
 						}
 					}
@@ -610,7 +610,7 @@ internal sealed class StepExporter : LoaderBase
 							itemRefs.Add(itemRef);
 							if (body.Coordinates[0] != -1d)
 							{
-								int valueRef = ValueReader.WriteCoordinates(body.Coordinates, this);
+								int valueRef = ValueReader.WriteSummaryReport(body.Coordinates, this);
 								WriteLink(valueRef, itemRef);
 							}
 						}
@@ -628,7 +628,7 @@ internal sealed class StepExporter : LoaderBase
 							itemRefs.Add(itemRef);
 							if (table.Coordinates[0] != -1d)
 							{
-								int valueRef = ValueReader.WriteCoordinates(table.Coordinates, this);
+								int valueRef = ValueReader.WriteSummaryReport(table.Coordinates, this);
 								WriteLink(valueRef, itemRef);
 							}
 						}
@@ -691,7 +691,7 @@ internal sealed class StepExporter : LoaderBase
 				// Progress is reported only for parts. If UpdateProgress returns false, the export
 				// stops early and the later passes are skipped, but RunExport still writes the
 				// footer and returns true.
-				if (!this.UpdateProgress(j, count))
+				if (!this.ReportProgress(j, count))
 				{
 					return;
 				}
@@ -818,13 +818,13 @@ internal sealed class StepExporter : LoaderBase
 				}
 			}
 
-			if (!this.UpdateProgress(k, count))
+			if (!this.ReportProgress(k, count))
 			{
 				return;
 			}
 		}
 
-		this.UpdateProgress(100, 100);
+		this.ReportProgress(100, 100);
 
 		// Sub-assemblies placed inside assemblies
 		foreach (ModelBuilder builder in modelBuilders)
@@ -1095,7 +1095,7 @@ internal sealed class StepExporter : LoaderBase
 
 	private int WriteAxisPlacement(double[] origin, double[] axis, double[] refDirection)
 	{
-		int originRef = CartesianPointData.WritePoint(origin, this);
+		int originRef = CartesianPointData.Write(origin, this);
 		int axisRef = 0;
 		WriteDirection(axis, ref axisRef);
 		int directionRef = 0;
@@ -1194,7 +1194,7 @@ internal sealed class StepExporter : LoaderBase
 
 			if (wrapper.Coordinates[0] != -1d)
 			{
-				int valueRef = ValueReader.WriteCoordinates(wrapper.Coordinates, this);
+				int valueRef = ValueReader.WriteSummaryReport(wrapper.Coordinates, this);
 				int linkRef = WriteLink(valueRef, entryRef);
 				links.Add(linkRef);
 			}
@@ -1215,13 +1215,13 @@ internal sealed class StepExporter : LoaderBase
 			this.GetWriter().WriteLine(line);
 			entries.Add(entryRef);
 
-			if (!this.UpdateProgress(k, count))
+			if (!this.ReportProgress(k, count))
 			{
 				return;
 			}
 		}
 
-		this.UpdateProgress(100, 100);
+		this.ReportProgress(100, 100);
 	}
 
 	private int WriteLink(int valueRef, int itemRef)

@@ -36,19 +36,19 @@ internal sealed class StepParsedEntity : Element2
 			case ParseState2.Unparsed:
 			{
 				string text = Text;
-				int index = text.IndexOf(StringResources.Resolve(923163388));
+				int index = text.IndexOf(StringResources.GetString(923163388));
 				while (index > -1)
 				{
 					// Removes the first character each time the marker is found anywhere, so it
 					// drops as many leading characters as there are markers.
 					text = text.Remove(0, 1);
-					index = text.IndexOf(StringResources.Resolve(923163388));
+					index = text.IndexOf(StringResources.GetString(923163388));
 				}
-				index = text.IndexOf(StringResources.Resolve(923163380));
+				index = text.IndexOf(StringResources.GetString(923163380));
 				while (index > -1)
 				{
 					text = text.Remove(index, 1);
-					index = text.IndexOf(StringResources.Resolve(923163380));
+					index = text.IndexOf(StringResources.GetString(923163380));
 				}
 				string reference = string.Empty;
 				StepValueHelper.SplitTopLevelComma(ref text, ref reference);
@@ -92,8 +92,8 @@ internal sealed class StepParsedEntity : Element2
 		double tolerance = Tolerance;
 		int placementId = Resolved.WriteEntity(exporter);
 		string line = string.Empty;
-		int id = exporter.WriteEntity(StringResources.Resolve(923145492), ref line);
-		string arguments = string.Format(StringResources.Resolve(923145686), placementId, StepTranslator.ExtensionMethodsStep.ToStringStep(tolerance));
+		int id = exporter.WriteEntity(StringResources.GetString(923145492), ref line);
+		string arguments = string.Format(StringResources.GetString(923145686), placementId, StepTranslator.ExtensionMethodsStep.ToStringStep(tolerance));
 		line += arguments;
 		exporter.GetWriter().WriteLine(line);
 		return id;
