@@ -219,7 +219,7 @@ internal sealed class ConfigLoader
         else if (name == StringResources.GetString(923170188))
             element = new IndexedReference(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923170167))
-            element = new ShapeElement(id, name, arguments, entities, ref count, alternate);
+            element = new StepShapeElement(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923170148))
             element = new ParseNode(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923171639))

@@ -73,8 +73,8 @@ internal sealed class GeometryEntry : Element2
 			this.Indices = new List<int>();
 			// Each end point keeps its own vertex id as a point index, so the vertex can be
 			// written or matched again later.
-			this.SetStartData(new HomogeneousPoint(shape.firstRef.Point));
-			this.SetEndData(new HomogeneousPoint(shape.secondRef.Point));
+			this.SetStartData(new HomogeneousPoint(shape.firstRef.Target));
+			this.SetEndData(new HomogeneousPoint(shape.secondRef.Target));
 			this.GetStartData().SetPointIndex(shape.firstRef.Id);
 			this.GetEndData().SetPointIndex(shape.secondRef.Id);
 			Element2 source = shape.thirdRef;
@@ -434,9 +434,9 @@ internal sealed class GeometryEntry : Element2
 			return false;
 		}
 		FunctionCell cell = this.Target as FunctionCell;
-		center = cell.leftNode.GetValues();
-		radius = cell.rightNode.Radius;
-		normal = cell.rightNode.Normal.components;
+		center = cell.leftNode.GetPoint();
+		radius = cell.rightNode.Magnitude;
+		normal = cell.rightNode.Direction.components;
 		return true;
 	}
 
@@ -796,8 +796,8 @@ internal sealed class GeometryEntry : Element2
 				basis = new GeometryEntry(cell.target);
 				basis.SetSourceIndex(cell.Id);
 				basis.IsReversed = cell.isAligned;
-				startVector = cell.GetPoints()[0].GetValues();
-				endVector = cell.GetPoints()[1].GetValues();
+				startVector = cell.GetPoints()[0].GetPoint();
+				endVector = cell.GetPoints()[1].GetPoint();
 				return true;
 			}
 		}

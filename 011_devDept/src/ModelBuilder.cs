@@ -145,7 +145,7 @@ internal sealed class ModelBuilder : Element2
                         }
                         // Material entities supply no sections or node groups, so those arguments
                         // are null. AddGroupContents checks for null.
-                        AddGroupContents(models, linearUnits, angularUnits, nameIds, namedModels, log, visited, single.Material.uua, single.Material.uuc, single.Material.uue, null, null, defaultModel);
+                        AddGroupContents(models, linearUnits, angularUnits, nameIds, namedModels, log, visited, single.Material.Blocks, single.Material.Curves, single.Material.Solids, null, null, defaultModel);
                     }
                     else
                     {
@@ -165,8 +165,8 @@ internal sealed class ModelBuilder : Element2
                         {
                             if (single.Joint != null)
                             {
-                                ChildNodeGroup nodeGroup = single.Joint.uys;
-                                IndexedSection section = single.Joint.uyt;
+                                ChildNodeGroup nodeGroup = single.Joint.Source;
+                                IndexedSection section = single.Joint.LoadRef;
                                 // Joints get their own model only when they carry a node group or
                                 // a section; otherwise nothing is made.
                                 AddCurvesAndPoints(models, 0, single.Joint.Tag, linearUnits, angularUnits, nameIds, namedModels, single.Joint.Id, nodeGroup, section);
@@ -1103,10 +1103,10 @@ internal sealed class ModelBuilder : Element2
         {
             List<GeometryEntry> entries = new List<GeometryEntry>();
             ParsedEntry parsed = (ParsedEntry)entity.members[i];
-            if (parsed.aait is BoundaryProvider)
+            if (parsed.Target is BoundaryProvider)
             {
                 List<bool> flags = new List<bool>();
-                ((BoundaryProvider)parsed.aait).rfq(out ElementShape[] shapes, ref flags);
+                ((BoundaryProvider)parsed.Target).rfq(out ElementShape[] shapes, ref flags);
                 foreach (ElementShape shape in shapes)
                 {
                     // Shapes with no sma are dropped without trace and do not add to the member's
@@ -1145,7 +1145,7 @@ internal sealed class ModelBuilder : Element2
             }
             else
             {
-                if (parsed.aait is IndexedNode node)
+                if (parsed.Target is IndexedNode node)
                 {
                     node.GetChildren(out CartesianPointData[] points);
                     for (int j = 0; j < points.Length; j++)
@@ -1303,9 +1303,9 @@ internal sealed class ModelBuilder : Element2
         {
             ParsedEntry parsed = (ParsedEntry)members[groupIndex];
             // Boundary members are skipped here. Only IndexedNode polygons produce loop records.
-            if (!(parsed.aait is BoundaryProvider))
+            if (!(parsed.Target is BoundaryProvider))
             {
-                if (parsed.aait is IndexedNode indexed)
+                if (parsed.Target is IndexedNode indexed)
                 {
                     indexed.GetChildren(out loop);
                     List<CartesianPointData> loopPoints = new List<CartesianPointData>();

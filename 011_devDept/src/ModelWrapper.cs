@@ -818,52 +818,52 @@ internal sealed class ModelWrapper : Element2
 			return false;
 		}
 		SubModel subModel = Model as SubModel;
-		a = new ModelWrapper(subModel.Source);
-		if (subModel.Source is WeightedGroupRecord)
+		a = new ModelWrapper(subModel.source);
+		if (subModel.source is WeightedGroupRecord)
 		{
 			a.SetKind(ModelKind.WeightedGroup);
 		}
-		else if (subModel.Source is PatchData)
+		else if (subModel.source is PatchData)
 		{
 			a.SetKind(ModelKind.Patch);
 		}
-		else if (subModel.Source is ParsedCurveElement)
+		else if (subModel.source is ParsedCurveElement)
 		{
 			a.SetKind(ModelKind.CurveElement);
 		}
-		else if (subModel.Source is StepParsedEntity)
+		else if (subModel.source is StepParsedEntity)
 		{
 			a.SetKind(ModelKind.ParsedEntity);
 		}
-		else if (subModel.Source is HingedBeam)
+		else if (subModel.source is HingedBeam)
 		{
 			a.SetKind(ModelKind.HingedBeam);
 		}
-		else if (subModel.Source is SectionReference)
+		else if (subModel.source is SectionReference)
 		{
 			a.SetKind(ModelKind.Section);
 		}
-		else if (subModel.Source is IndexedGroupRecord)
+		else if (subModel.source is IndexedGroupRecord)
 		{
 			a.SetKind(ModelKind.IndexedGroup);
 		}
-		else if (subModel.Source is PercentCell)
+		else if (subModel.source is PercentCell)
 		{
 			a.SetKind(ModelKind.PercentCell);
 		}
-		else if (subModel.Source is PointLoad)
+		else if (subModel.source is PointLoad)
 		{
 			a.SetKind(ModelKind.PointLoad);
 		}
-		else if (subModel.Source is IndexedTermBinding)
+		else if (subModel.source is IndexedTermBinding)
 		{
 			a.SetKind(ModelKind.IndexedTerm);
 		}
-		else if (subModel.Source is BeamElement)
+		else if (subModel.source is BeamElement)
 		{
 			a.SetKind(ModelKind.Beam);
 		}
-		b = subModel.Offset;
+		b = subModel.factor;
 		return true;
 	}
 
@@ -935,8 +935,8 @@ internal sealed class ModelWrapper : Element2
 			ParsedEntry entry = a.members[i] as ParsedEntry;
 			List<GeometryEntry> list = new List<GeometryEntry>();
 			List<bool> flags = new List<bool>();
-			ElementFlags.Add(entry.IsPrimary);
-			BoundaryProvider provider = entry.Content as BoundaryProvider;
+			ElementFlags.Add(entry.GetEnabled());
+			BoundaryProvider provider = entry.Target as BoundaryProvider;
 			if (provider != null)
 			{
 				provider.CollectEntities(out ElementShape[] shapes, ref flags);
@@ -1020,8 +1020,8 @@ internal sealed class ModelWrapper : Element2
 			List<CartesianPointData> list = new List<CartesianPointData>();
 			List<GeometryEntry> list2 = new List<GeometryEntry>();
 			List<bool> list3 = new List<bool>();
-			ElementFlags.Add(entry.IsPrimary);
-			IndexedNode node = entry.Content as IndexedNode;
+			ElementFlags.Add(entry.GetEnabled());
+			IndexedNode node = entry.Target as IndexedNode;
 			if (node != null)
 			{
 				node.GetChildren(out CartesianPointData[] children);
@@ -1033,7 +1033,7 @@ internal sealed class ModelWrapper : Element2
 				NodeGroups.Add(list);
 				continue;
 			}
-			BoundaryProvider provider = (BoundaryProvider)entry.Content;
+			BoundaryProvider provider = (BoundaryProvider)entry.Target;
 			if (provider != null)
 			{
 				provider.CollectEntities(out ElementShape[] shapes, ref list3);
@@ -1376,7 +1376,7 @@ internal sealed class ModelWrapper : Element2
 		}
 		else if (kind == ModelKind.SubModel)
 		{
-			num = (Model as SubModel).WriteSubModel(exporter);
+			num = (Model as SubModel).WriteResult(exporter);
 		}
 		return num;
 	}

@@ -106,7 +106,7 @@ internal sealed class ReportingLink : Element2
 		}
 		else if (entity is PointLoad)
 		{
-			entityValue = (entity as PointLoad).WriteLoad(exporter);
+			entityValue = (entity as PointLoad).EvaluateAndLog(exporter);
 		}
 		else if (entity is IndexedTermBinding)
 		{

@@ -1,11 +1,11 @@
 /// <summary>
-/// Record whose second field names a ShapeElement by instance id; the first field is read and
+/// Record whose second field names a StepShapeElement by instance id; the first field is read and
 /// discarded.
 /// </summary>
 internal sealed class SingleLink : Element2
 {
 	int targetId = -1;
-	internal ShapeElement target;
+	internal StepShapeElement target;
 	
 	internal SingleLink(int instanceNumber, string name, string internalName, System.Collections.Generic.Dictionary<int, Element2> extractedInstances, ref int extractedInstancesCount, bool isFake) 
 		: base(instanceNumber, name, internalName, extractedInstances, ref extractedInstancesCount, isFake)
@@ -45,9 +45,9 @@ internal sealed class SingleLink : Element2
 				break;
 				
 			case ParseState2.Parsed:
-				// Moves to Linked only when the lookup yields a ShapeElement; otherwise stays
+				// Moves to Linked only when the lookup yields a StepShapeElement; otherwise stays
 				// Parsed and retries on the next call.
-				target = Find(targetId, extractedInstances) as ShapeElement;
+				target = Find(targetId, extractedInstances) as StepShapeElement;
 				if (target != null)
 				{
 					Visited = true;

@@ -603,7 +603,7 @@ internal sealed class StepExporter : LoaderBase
 					{
 						// Part bodies with no items in their root node are skipped. Assemblies
 						// above write all their bodies without this check.
-						if (body.RootNode.GetItems().Count > 0)
+						if (body.RootNode.GetMarkers().Count > 0)
 						{
 							body.WriteSections(builder.GetName(), sharedRefs, ref lastRef, linearUnits, angularUnits, this);
 							itemRef = lastRef;
