@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
 
-internal sealed class FontFile
+internal sealed class TrueTypeFont
 {
 	private readonly float scale;
 
@@ -20,7 +20,7 @@ internal sealed class FontFile
 
 	private readonly int entryCount;
 
-	internal FontFile(float scale, IReadOnlyDictionary<string, FourCcTag> valueTables, Serialization2 source)
+	internal TrueTypeFont(float scale, IReadOnlyDictionary<string, FourCcTag> valueTables, Serialization2 source)
 	{
 		this.scale = scale;
 		if (valueTables == null)

@@ -5,13 +5,13 @@ internal sealed class FontMeasurer : IDocumentReader
 {
     private readonly Definition definition;
     private readonly NameTableBase names;
-    private readonly FontFile fontFile;
+    private readonly TrueTypeFont fontFile;
     private readonly FontMeasurer.LayoutSpan widths;
     private readonly PdfName header;
     private readonly bool ready;
     private ViewOptions settings;
 
-    public FontMeasurer(PdfName header, Definition definition, NameTableBase names, FontFile fontFile, FontMeasurer.LayoutSpan widths)
+    public FontMeasurer(PdfName header, Definition definition, NameTableBase names, TrueTypeFont fontFile, FontMeasurer.LayoutSpan widths)
     {
         this.definition = definition;
         // Names are required, because every lookup path uses them. Definition and font file may be

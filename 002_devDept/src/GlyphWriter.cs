@@ -6,7 +6,7 @@ using System.IO;
 
 internal static class GlyphWriter
 {
-    public static PackedTable WriteCompiledGlyphs(FontFile font, byte[] fontData, FontSubset.GlyphRequest[] glyphs)
+    public static PackedTable WriteCompiledGlyphs(TrueTypeFont font, byte[] fontData, FontSubset.GlyphRequest[] glyphs)
     {
         if (font == null)
             throw new ArgumentNullException(nameof(font));
@@ -114,7 +114,7 @@ internal static class GlyphWriter
         }
     }
 
-    private static GlyphEntry[] ReadGlyphEntries(FontFile font, BitReader reader)
+    private static GlyphEntry[] ReadGlyphEntries(TrueTypeFont font, BitReader reader)
     {
         LocationTable locaTable = font.GetTables().GetLocaTable();
         int numGlyphPreviews = locaTable.GetOffsets().Count - 1;

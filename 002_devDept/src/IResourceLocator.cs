@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IResourceLocator
 {
-	FontFile Lookup(string name);
+	TrueTypeFont Lookup(string name);
 }

@@ -5,18 +5,18 @@ internal sealed class CharacterMap : IShapeInfo
 {
     private readonly IReadOnlyDictionary<int, int> glyphs;
 
-    private readonly FontFile font;
+    private readonly TrueTypeFont font;
 
     private readonly ushort code;
 
-    private CharacterMap(FontFile font, ushort code, IReadOnlyDictionary<int, int> glyphs)
+    private CharacterMap(TrueTypeFont font, ushort code, IReadOnlyDictionary<int, int> glyphs)
     {
         this.glyphs = glyphs ?? throw new ArgumentNullException(StringResolver.GetString(-436568126));
         this.font = font;
         this.code = code;
     }
 
-    public FontFile GetFont()
+    public TrueTypeFont GetFont()
     {
         return font;
     }
@@ -40,7 +40,7 @@ internal sealed class CharacterMap : IShapeInfo
     /// Reads a high-byte subheader table: 256 keys, each a byte offset divided by 8 to give the
     /// subheader index.
     /// </summary>
-    public static CharacterMap Read(ByteReader reader, int glyphCount, FontFile font, ushort code)
+    public static CharacterMap Read(ByteReader reader, int glyphCount, TrueTypeFont font, ushort code)
     {
         // Two 16-bit header fields are skipped.
         reader.ReadUInt16();

@@ -595,7 +595,7 @@ internal enum ToolKind
 
 internal interface IShapeInfo
 {
-	FontFile GetFont();
+	TrueTypeFont GetFont();
 
 	ushort GetCode();
 

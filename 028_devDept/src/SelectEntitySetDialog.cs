@@ -371,12 +371,12 @@ sealed class TrimmedTableSubtable : IShapeInfo, IStreamWriter
 {
     readonly int IndexCount;
     readonly ushort[] values_;
-    readonly FontFile font_;
+    readonly TrueTypeFont font_;
     readonly ushort code_;
     readonly int StartIndex;
     readonly int EndIndex;
 
-    public TrimmedTableSubtable(FontFile font, ushort code, int startIndex, int indexCount, ushort[] values)
+    public TrimmedTableSubtable(TrueTypeFont font, ushort code, int startIndex, int indexCount, ushort[] values)
     {
         StartIndex = startIndex;
         IndexCount = indexCount;
@@ -386,7 +386,7 @@ sealed class TrimmedTableSubtable : IShapeInfo, IStreamWriter
         code_ = code;
     }
 
-    public FontFile GetFont() => font_;
+    public TrueTypeFont GetFont() => font_;
     public ushort GetCode() => code_;
     public int GetFirstCode() => StartIndex;
 
@@ -405,7 +405,7 @@ sealed class TrimmedTableSubtable : IShapeInfo, IStreamWriter
         return values_[localId];
     }
 
-    public static TrimmedTableSubtable ReadTrimmedTable(ByteReader reader, FontFile font, ushort code)
+    public static TrimmedTableSubtable ReadTrimmedTable(ByteReader reader, TrueTypeFont font, ushort code)
     {
         // The two leading uint16 fields are read and discarded. Save writes them back from the
         // format tag and the recomputed length.
