@@ -65,7 +65,7 @@ internal sealed class QuadraticSolver
 				}
 				else
 				{
-					result.Model = Config.Secant;
+					result.Model = Config.TwoPoints;
 				}
 			}
 		}
