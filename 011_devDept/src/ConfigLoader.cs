@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Text;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Reads the numbered statements of a model text file and turns each into a typed element, a

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using devDept.Geometry;
+using devDept.Eyeshot.v2025;
 using Xbim.IO.Step21;
 
 internal sealed class StepModelLoader : LoaderBase

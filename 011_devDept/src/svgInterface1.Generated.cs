@@ -1,6 +1,7 @@
 using devDept.Geometry;
 using System;
 using System.Collections.Generic;
+using devDept.Eyeshot.v2025;
 
 internal class HiddenLineWireData : devDept.Eyeshot.SilhoWireData
 {
