@@ -756,15 +756,15 @@ internal sealed class ModelWrapper : Element2
 			return false;
 		}
 		BeamElement beam = Model as BeamElement;
-		CartesianPointData origin = beam.Placement.Location;
+		CartesianPointData origin = beam.Reference.Location;
 		if (origin != null)
 		{
 			a = origin.GetPoint();
 		}
-		b = beam.Width;
-		c = beam.Depth;
-		Vector3Record axis = beam.Placement.Axis;
-		Vector3Record refDirection = beam.Placement.RefDirection;
+		b = beam.OffsetX;
+		c = beam.OffsetY;
+		Vector3Record axis = beam.Reference.Axis;
+		Vector3Record refDirection = beam.Reference.RefDirection;
 		e = refDirection.components;
 		d = axis.components;
 		return true;
@@ -1360,7 +1360,7 @@ internal sealed class ModelWrapper : Element2
 		}
 		else if (kind == ModelKind.Beam)
 		{
-			num = (Model as BeamElement).WriteBeam(exporter);
+			num = (Model as BeamElement).WriteEntity(exporter);
 		}
 		else if (kind == ModelKind.HingedBeam)
 		{
