@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Text;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Reads the numbered statements of a model text file and turns each into a typed element, a
@@ -219,7 +220,7 @@ internal sealed class ConfigLoader
         else if (name == StringResources.GetString(923170188))
             element = new IndexedReference(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923170167))
-            element = new ShapeElement(id, name, arguments, entities, ref count, alternate);
+            element = new StepShapeElement(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923170148))
             element = new ParseNode(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923171639))

@@ -396,7 +396,7 @@ internal sealed class ModelWrapper : Element2
 		PlacementEntity table = (Model as SectionReference).Table;
 		if (table != null)
 		{
-			a = table.Location.ToArray();
+			a = table.Location.GetPoint();
 			c = table.Axis.components;
 			b = table.RefDirection.components;
 		}
@@ -415,9 +415,9 @@ internal sealed class ModelWrapper : Element2
 			return false;
 		}
 		PointLoad pointLoad = Model as PointLoad;
-		a = new GeometryEntry(pointLoad.Target);
-		b = pointLoad.Load.Magnitude;
-		c = pointLoad.Load.Direction.components;
+		a = new GeometryEntry(pointLoad.target);
+		b = pointLoad.evaluator.Magnitude;
+		c = pointLoad.evaluator.Direction.components;
 		return true;
 	}
 
@@ -698,7 +698,7 @@ internal sealed class ModelWrapper : Element2
 		CartesianPointData origin = parsedEntity.Resolved.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
 		b = parsedEntity.Tolerance;
 		Vector3Record axis = parsedEntity.Resolved.Axis;
@@ -718,7 +718,7 @@ internal sealed class ModelWrapper : Element2
 		CartesianPointData origin = curveElement.Reference.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
 		b = curveElement.FirstValue;
 		Vector3Record axis = curveElement.Reference.Axis;
@@ -736,14 +736,14 @@ internal sealed class ModelWrapper : Element2
 			return false;
 		}
 		PercentCell cell = Model as PercentCell;
-		CartesianPointData origin = cell.Placement.Location;
+		CartesianPointData origin = cell.geometry.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
-		b = cell.Value;
-		Vector3Record axis = cell.Placement.Axis;
-		Vector3Record refDirection = cell.Placement.RefDirection;
+		b = cell.offsetValue;
+		Vector3Record axis = cell.geometry.Axis;
+		Vector3Record refDirection = cell.geometry.RefDirection;
 		d = refDirection.components;
 		c = axis.components;
 		return true;
@@ -756,15 +756,15 @@ internal sealed class ModelWrapper : Element2
 			return false;
 		}
 		BeamElement beam = Model as BeamElement;
-		CartesianPointData origin = beam.Placement.Location;
+		CartesianPointData origin = beam.Reference.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
-		b = beam.Width;
-		c = beam.Depth;
-		Vector3Record axis = beam.Placement.Axis;
-		Vector3Record refDirection = beam.Placement.RefDirection;
+		b = beam.OffsetX;
+		c = beam.OffsetY;
+		Vector3Record axis = beam.Reference.Axis;
+		Vector3Record refDirection = beam.Reference.RefDirection;
 		e = refDirection.components;
 		d = axis.components;
 		return true;
@@ -780,7 +780,7 @@ internal sealed class ModelWrapper : Element2
 		CartesianPointData origin = hingedBeam.Placement.Location;
 		if (origin != null)
 		{
-			a = origin.ToArray();
+			a = origin.GetPoint();
 		}
 		b = hingedBeam.Width;
 		c = hingedBeam.Depth;
@@ -818,52 +818,52 @@ internal sealed class ModelWrapper : Element2
 			return false;
 		}
 		SubModel subModel = Model as SubModel;
-		a = new ModelWrapper(subModel.Source);
-		if (subModel.Source is WeightedGroupRecord)
+		a = new ModelWrapper(subModel.source);
+		if (subModel.source is WeightedGroupRecord)
 		{
 			a.SetKind(ModelKind.WeightedGroup);
 		}
-		else if (subModel.Source is PatchData)
+		else if (subModel.source is PatchData)
 		{
 			a.SetKind(ModelKind.Patch);
 		}
-		else if (subModel.Source is ParsedCurveElement)
+		else if (subModel.source is ParsedCurveElement)
 		{
 			a.SetKind(ModelKind.CurveElement);
 		}
-		else if (subModel.Source is StepParsedEntity)
+		else if (subModel.source is StepParsedEntity)
 		{
 			a.SetKind(ModelKind.ParsedEntity);
 		}
-		else if (subModel.Source is HingedBeam)
+		else if (subModel.source is HingedBeam)
 		{
 			a.SetKind(ModelKind.HingedBeam);
 		}
-		else if (subModel.Source is SectionReference)
+		else if (subModel.source is SectionReference)
 		{
 			a.SetKind(ModelKind.Section);
 		}
-		else if (subModel.Source is IndexedGroupRecord)
+		else if (subModel.source is IndexedGroupRecord)
 		{
 			a.SetKind(ModelKind.IndexedGroup);
 		}
-		else if (subModel.Source is PercentCell)
+		else if (subModel.source is PercentCell)
 		{
 			a.SetKind(ModelKind.PercentCell);
 		}
-		else if (subModel.Source is PointLoad)
+		else if (subModel.source is PointLoad)
 		{
 			a.SetKind(ModelKind.PointLoad);
 		}
-		else if (subModel.Source is IndexedTermBinding)
+		else if (subModel.source is IndexedTermBinding)
 		{
 			a.SetKind(ModelKind.IndexedTerm);
 		}
-		else if (subModel.Source is BeamElement)
+		else if (subModel.source is BeamElement)
 		{
 			a.SetKind(ModelKind.Beam);
 		}
-		b = subModel.Offset;
+		b = subModel.factor;
 		return true;
 	}
 
@@ -935,17 +935,17 @@ internal sealed class ModelWrapper : Element2
 			ParsedEntry entry = a.members[i] as ParsedEntry;
 			List<GeometryEntry> list = new List<GeometryEntry>();
 			List<bool> flags = new List<bool>();
-			ElementFlags.Add(entry.IsPrimary);
-			BoundaryProvider provider = entry.Content as BoundaryProvider;
+			ElementFlags.Add(entry.GetEnabled());
+			BoundaryProvider provider = entry.Target as BoundaryProvider;
 			if (provider != null)
 			{
-				provider.GetShapes(out ElementShape[] shapes, ref flags);
+				provider.CollectEntities(out ElementShape[] shapes, ref flags);
 				foreach (ElementShape shape in shapes)
 				{
 					// Shapes with no geometry are skipped, so a result group may be shorter than
 					// the flags that GetShapes returns. WriteElements then falls back to the
 					// all-true flag.
-					if (shape.Geometry != null)
+					if (shape.thirdRef != null)
 					{
 						GeometryEntry item = new GeometryEntry(shape);
 						item.IsSelected = entry.GetEnabled();
@@ -982,7 +982,7 @@ internal sealed class ModelWrapper : Element2
 			List<GeometryEntry> list = new List<GeometryEntry>();
 			List<bool> list2 = new List<bool>();
 			ChildNode child = a.Children[i];
-			List<EntityReference> list3 = child.References;
+			List<EntityReference> list3 = child.Segments;
 			if (list3.Count <= 0)
 			{
 				continue;
@@ -1020,23 +1020,23 @@ internal sealed class ModelWrapper : Element2
 			List<CartesianPointData> list = new List<CartesianPointData>();
 			List<GeometryEntry> list2 = new List<GeometryEntry>();
 			List<bool> list3 = new List<bool>();
-			ElementFlags.Add(entry.IsPrimary);
-			IndexedNode node = entry.Content as IndexedNode;
+			ElementFlags.Add(entry.GetEnabled());
+			IndexedNode node = entry.Target as IndexedNode;
 			if (node != null)
 			{
 				node.GetChildren(out CartesianPointData[] children);
 				foreach (CartesianPointData item in children)
 				{
-					CartesianPointData item2 = new CartesianPointData(item.ToArray());
+					CartesianPointData item2 = new CartesianPointData(item.GetPoint());
 					list.Add(item2);
 				}
 				NodeGroups.Add(list);
 				continue;
 			}
-			BoundaryProvider provider = (BoundaryProvider)entry.Content;
+			BoundaryProvider provider = (BoundaryProvider)entry.Target;
 			if (provider != null)
 			{
-				provider.GetShapes(out ElementShape[] shapes, ref list3);
+				provider.CollectEntities(out ElementShape[] shapes, ref list3);
 				foreach (ElementShape shape in shapes)
 				{
 					GeometryEntry item3 = new GeometryEntry(shape);
@@ -1132,7 +1132,7 @@ internal sealed class ModelWrapper : Element2
 			// written.
 			if (this.Coordinates[0] != -1.0)
 			{
-				int num3 = ValueReader.WriteCoordinates(this.Coordinates, exporter);
+				int num3 = ValueReader.WriteSummaryReport(this.Coordinates, exporter);
 				// num2 stays -1 when no coordinates exist, and that -1 is written into the
 				// trailing record as is.
 				num2 = WriteCoordinateRecord(num3, index, exporter);
@@ -1288,7 +1288,7 @@ internal sealed class ModelWrapper : Element2
 			BoundaryProvider provider = Elements[i];
 			List<int> list2 = new List<int>();
 			int item;
-			foreach (int item2 in provider.PointIndices)
+			foreach (int item2 in provider.Indices)
 			{
 				item = (int)b[item2];
 				list2.Add(item);
@@ -1312,7 +1312,7 @@ internal sealed class ModelWrapper : Element2
 		// The coordinate record id is not kept, so nothing in this path refers to it.
 		if (this.Coordinates[0] != -1.0)
 		{
-			num = ValueReader.WriteCoordinates(this.Coordinates, c);
+			num = ValueReader.WriteSummaryReport(this.Coordinates, c);
 			WriteCoordinateRecord(num, a, c);
 		}
 	}
@@ -1356,11 +1356,11 @@ internal sealed class ModelWrapper : Element2
 		}
 		else if (kind == ModelKind.PointLoad)
 		{
-			num = (Model as PointLoad).WriteLoad(exporter);
+			num = (Model as PointLoad).EvaluateAndLog(exporter);
 		}
 		else if (kind == ModelKind.Beam)
 		{
-			num = (Model as BeamElement).WriteBeam(exporter);
+			num = (Model as BeamElement).WriteEntity(exporter);
 		}
 		else if (kind == ModelKind.HingedBeam)
 		{
@@ -1368,7 +1368,7 @@ internal sealed class ModelWrapper : Element2
 		}
 		else if (kind == ModelKind.PercentCell)
 		{
-			num = (Model as PercentCell).WriteCell(exporter);
+			num = (Model as PercentCell).WriteStep(exporter);
 		}
 		else if (kind == ModelKind.CurveElement)
 		{
@@ -1376,7 +1376,7 @@ internal sealed class ModelWrapper : Element2
 		}
 		else if (kind == ModelKind.SubModel)
 		{
-			num = (Model as SubModel).WriteSubModel(exporter);
+			num = (Model as SubModel).WriteResult(exporter);
 		}
 		return num;
 	}
@@ -1449,7 +1449,7 @@ internal sealed class ModelWrapper : Element2
 		List<int> list = new List<int>();
 		foreach (CartesianPointData item in a)
 		{
-			int num = CartesianPointData.WritePoint(item.ToArray(), e);
+			int num = CartesianPointData.Write(item.GetPoint(), e);
 			list.Add(num);
 		}
 		string text = string.Empty;
