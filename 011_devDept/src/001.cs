@@ -21,13 +21,13 @@ internal sealed class SeriesWrapper : ValueSource
     }
 }
 
-internal sealed class Triangle2 : IIndexedValues
+internal sealed class IndexedTriangle : IIndexedValues
 {
     internal int[] Dimensions;
     internal int OrderValue;
     internal double ToleranceValue;
 
-    public Triangle2(int first, int second, int third)
+    public IndexedTriangle(int first, int second, int third)
     {
         Dimensions = new int[] { first, second, third };
     }

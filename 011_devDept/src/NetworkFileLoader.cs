@@ -378,7 +378,7 @@ internal sealed class NetworkFileLoader {
 
                 // Vertex indices are rebased with the index base from the most recently read
                 // vertex file, so they are only meaningful after one has been loaded.
-                Triangle2 triangle = new Triangle2(int.Parse(s[1]) - indexBase, int.Parse(s[2]) - indexBase, int.Parse(s[3]) - indexBase);
+                IndexedTriangle triangle = new IndexedTriangle(int.Parse(s[1]) - indexBase, int.Parse(s[2]) - indexBase, int.Parse(s[3]) - indexBase);
                 if (w > 0 & flag)
                 {
                     int result = 0;

@@ -148,7 +148,7 @@ internal sealed class ShapeBuilder
             start.SetMarker(1);
         }
 
-        var triangles = new Triangle2[2 * columns * rows];
+        var triangles = new IndexedTriangle[2 * columns * rows];
         index = 0;
         for (int m = 0; m < columns; m++)
         {
@@ -161,13 +161,13 @@ internal sealed class ShapeBuilder
                 int upper = n + (rows + 1) * (m + 1);
                 if ((m + n) % 2 == 0)
                 {
-                    triangles[index++] = new Triangle2(lower, upper, upper + 1);
-                    triangles[index++] = new Triangle2(lower, upper + 1, lower + 1);
+                    triangles[index++] = new IndexedTriangle(lower, upper, upper + 1);
+                    triangles[index++] = new IndexedTriangle(lower, upper + 1, lower + 1);
                 }
                 else
                 {
-                    triangles[index++] = new Triangle2(lower, upper, lower + 1);
-                    triangles[index++] = new Triangle2(upper, upper + 1, lower + 1);
+                    triangles[index++] = new IndexedTriangle(lower, upper, lower + 1);
+                    triangles[index++] = new IndexedTriangle(upper, upper + 1, lower + 1);
                 }
             }
         }
