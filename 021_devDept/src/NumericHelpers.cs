@@ -203,7 +203,7 @@ internal static class NumericHelpers
 	/// a combination of bisection, the secant method and inverse quadratic interpolation.
 	/// eps1 is the relative tolerance and eps2 the absolute tolerance.
 	///</summary>  
-	public static Double FindRootBrent(Double a, Double b, Double eps1, Double eps2, BracketSolver e)
+	public static Double FindRootBrent(Double a, Double b, Double eps1, Double eps2, EllipsePhaseSolver e)
 	{
 		Double fa, fb, fc;
 		Double s, p, q, m, mflag, tol;

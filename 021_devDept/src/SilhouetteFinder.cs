@@ -4,7 +4,7 @@ using System;
 /// Finds where a line crosses the outline of an ellipse pushed out along its normal by Offset. It
 /// does this by bracketing sign changes of a signed distance and refining them with Brent's method.
 /// </summary>
-internal sealed class SilhouetteFinder : BracketSolver
+internal sealed class SilhouetteFinder : EllipsePhaseSolver
 {
     private Coord3 uAxis = new Coord3();
     private Coord3 vAxis = new Coord3();

@@ -7,6 +7,17 @@ internal class Triangle2
     public Coord3 Normal;
     public BoundingBox3 Owner;
 
+    /// <summary>
+    /// Copies the three corners, then computes the normal and the box around them.
+    /// </summary>
+    public Triangle2(Coord3 first, Coord3 second, Coord3 third)
+    {
+        Vertices = new Coord3[] { new Coord3(first), new Coord3(second), new Coord3(third) };
+        Owner = new BoundingBox3();
+        ComputeNormal();
+        RegisterWithOwner();
+    }
+
     // Intersects the triangle with the horizontal plane at the given height.
     public bool ComputeSlice(ref Coord3 start, ref Coord3 end, double z)
     {

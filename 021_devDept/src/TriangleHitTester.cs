@@ -35,19 +35,19 @@ internal class TriangleHitTester : IDisposable {
     }
     /// <summary>
     /// Rejects the triangle when the point, widened by Tolerance2 on each side, misses the owner's
-    /// XY box. The code reads ejy as the box maximum and ejz as the box minimum. Z is never tested.
+    /// XY box. Z is never tested.
     /// </summary>
     public bool TouchesBounds(Coord3 point, Triangle2 triangle) {
-        if (triangle.Owner.ejy.X < point.X - Tolerance2) {
+        if (triangle.Owner.Max.X < point.X - Tolerance2) {
             return false;
         }
-        if (triangle.Owner.ejz.X > point.X + Tolerance2) {
+        if (triangle.Owner.Min.X > point.X + Tolerance2) {
             return false;
         }
-        if (triangle.Owner.ejy.Y < point.Y - Tolerance2) {
+        if (triangle.Owner.Max.Y < point.Y - Tolerance2) {
             return false;
         }
-        return triangle.Owner.ejz.Y <= point.Y + Tolerance2;
+        return triangle.Owner.Min.Y <= point.Y + Tolerance2;
     }
     /// <summary>
     /// Same XY box test as above, but with explicit corners. A box exactly Tolerance2 away still
@@ -196,8 +196,8 @@ internal class TriangleHitTester : IDisposable {
     /// </summary>
     public bool RenderTriangle(SegmentSet segments, Boundary boundary, Triangle2 triangle) {
         var owner = triangle.Owner;
-        var min = owner.ejz;
-        var max = owner.ejy;
+        var min = owner.Min;
+        var max = owner.Max;
         var verticesHit = false;
         var faceHit = false;
         var edgesHit = false;

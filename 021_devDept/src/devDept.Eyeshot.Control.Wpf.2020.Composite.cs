@@ -436,7 +436,7 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 			double num = System.Math.Atan( vector.Z / vector.X );
 			double height = System.Math.Abs( this.Radius2 / System.Math.Sin( num ) );
 			Coord3 origin = new Coord3( 0.0, p1.Y, 0.0 );
-			BracketSolver solver = new BracketSolver( origin, height, r, this.Offset );
+			EllipsePhaseSolver solver = new EllipsePhaseSolver( origin, height, r, this.Offset );
 			solver.Solve();
 			solver.UpdateBracket( p1, vector );
 			Coord3 internalTangent = solver.GetBracketPosition();

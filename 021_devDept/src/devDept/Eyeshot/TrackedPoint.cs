@@ -76,7 +76,7 @@ namespace devDept.Eyeshot
 
 		public bool IsBelowMinimum(Triangle2 triangle)
 		{
-			bool below = this.Z < triangle.Owner.ejy.Z;
+			bool below = this.Z < triangle.Owner.Max.Z;
 			return (!below ? false : true);
 		}
 

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Finds the phase where the offset point of an ellipse with radii RadiusA and RadiusB has Y = 0.
 /// </summary>
-internal class BracketSolver
+internal class EllipsePhaseSolver
 {
     public double Ratio;
     protected double RadiusA;
@@ -15,11 +15,11 @@ internal class BracketSolver
     protected Coord3 origin = new Coord3();
     protected Coord3 anchor = new Coord3();
 
-    public BracketSolver()
+    public EllipsePhaseSolver()
     {
     }
 
-    public BracketSolver(Coord3 origin, double radiusA, double radiusB, double offset)
+    public EllipsePhaseSolver(Coord3 origin, double radiusA, double radiusB, double offset)
     {
         this.origin.CopyFrom(origin);
         RadiusA = radiusA;
