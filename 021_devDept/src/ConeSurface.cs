@@ -333,7 +333,7 @@ internal sealed class ConeSurface : TriangleHitTester
 
     #endregion
 
-    public override double GetHeightAtRadius(double radius)
+    public override double GetHeightOffset(double radius)
     {
         double height = radius / Math.Tan(Angle);
         return height;

@@ -261,12 +261,12 @@ internal class SegmentChain : TriangleHitTester {
 		return false;
 	}
 
-	public override double __nadf9e755660f8a936dd52479(double angle) {
+	public override double GetHeightOffset(double angle) {
 
 		int index = IndexOfStart(angle);
 		// The child works in its own frame, so its offset is added back to give a value in this
 		// chain's frame.
-		double radius = Children[index].__nadf9e755660f8a936dd52479(angle) + Offsets[index];
+		double radius = Children[index].GetHeightOffset(angle) + Offsets[index];
 		return radius;
 	}
 

@@ -141,7 +141,7 @@ internal sealed class SphericalProfile : TriangleHitTester
     /// Depth of the spherical cap at radial offset a. For R = 5 and a = 3: 5 - 4 = 1. It needs |a|
     /// &lt;= R.
     /// </summary>
-    public override double __nadf9e755660f8a936dd52479(double a)
+    public override double GetHeightOffset(double a)
     {
         double d = Tolerance2 - Math.Sqrt(NumericHelpers.Square(Tolerance2) - NumericHelpers.Square(a));
         return d;

@@ -427,7 +427,7 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		// When the segment is level, the range comes directly from the profile height at p1.Y.
 		if( NumericHelpers.IsNearZero( p1.Z - p2.Z ) )
 		{
-			result = new System.Tuple<double, double>( 0.0, p1.Z - this.__nadf9e755660f8a936dd52479( p1.Y ) );
+			result = new System.Tuple<double, double>( 0.0, p1.Z - this.GetHeightOffset( p1.Y ) );
 		}
 		else
 		{
@@ -451,7 +451,7 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 	/// outside marker. For example, with Offset 3 and Radius2 2, y=4 gives 2 - sqrt(3) ≈ 0.268, and
 	/// y=5 gives 2.
 	/// </summary>
-	public override double __nadf9e755660f8a936dd52479( double y ) {
+	public override double GetHeightOffset( double y ) {
 		double result;
 		if( y <= this.Offset ) {
 			result = 0.0;

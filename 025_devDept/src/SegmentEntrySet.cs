@@ -1,4 +1,4 @@
-internal sealed class SegmentSet
+internal sealed class SegmentEntrySet
 {
 	public uint Count;
 
