@@ -427,7 +427,7 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 		// When the segment is level, the range comes directly from the profile height at p1.Y.
 		if( NumericHelpers.IsNearZero( p1.Z - p2.Z ) )
 		{
-			result = new System.Tuple<double, double>( 0.0, p1.Z - this.__nadf9e755660f8a936dd52479( p1.Y ) );
+			result = new System.Tuple<double, double>( 0.0, p1.Z - this.GetHeightOffset( p1.Y ) );
 		}
 		else
 		{
@@ -436,7 +436,7 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 			double num = System.Math.Atan( vector.Z / vector.X );
 			double height = System.Math.Abs( this.Radius2 / System.Math.Sin( num ) );
 			Coord3 origin = new Coord3( 0.0, p1.Y, 0.0 );
-			BracketSolver solver = new BracketSolver( origin, height, r, this.Offset );
+			EllipsePhaseSolver solver = new EllipsePhaseSolver( origin, height, r, this.Offset );
 			solver.Solve();
 			solver.UpdateBracket( p1, vector );
 			Coord3 internalTangent = solver.GetBracketPosition();
@@ -451,7 +451,7 @@ internal sealed class TrapezoidProfile : TriangleHitTester {
 	/// outside marker. For example, with Offset 3 and Radius2 2, y=4 gives 2 - sqrt(3) ≈ 0.268, and
 	/// y=5 gives 2.
 	/// </summary>
-	public override double __nadf9e755660f8a936dd52479( double y ) {
+	public override double GetHeightOffset( double y ) {
 		double result;
 		if( y <= this.Offset ) {
 			result = 0.0;
