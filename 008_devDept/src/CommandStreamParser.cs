@@ -76,7 +76,7 @@ internal sealed class CommandStreamParser : IItemSource
 						}
 
 						long num2 = jsonTokenReader.__nb5ac5eeed4fcf89a2d222f1b() - 3;
-						content.__n7499f23e1a1eaabee4abf53e(string.Format(ResourceStrings.GetString(984661547), num2));
+						content.Warning(string.Format(ResourceStrings.GetString(984661547), num2));
 
 						// Example: num = 100 and num2 = 160 re-read 60 bytes starting at offset
 						// 100.
@@ -134,7 +134,7 @@ internal sealed class CommandStreamParser : IItemSource
 							// block merged with the bytes from num.
 							if (CommandStreamParser.TryFindLastDataBlock(list, out previousBlock, out blockIndex) && num.HasValue)
 							{
-								content.__n7499f23e1a1eaabee4abf53e(string.Format(ResourceStrings.GetString(984661982), identifier.GetValue(), num) + ResourceStrings.GetString(984661896));
+								content.Warning(string.Format(ResourceStrings.GetString(984661982), identifier.GetValue(), num) + ResourceStrings.GetString(984661896));
 								IReadOnlyList<byte> readOnlyList = jsonTokenReader.adqe(num.Value);
 								list.RemoveRange(blockIndex, list.Count - blockIndex);
 								RawDataBlock mergedBlock = new RawDataBlock(previousBlock.GetData().Concat(readOnlyList).ToList());
@@ -151,7 +151,7 @@ internal sealed class CommandStreamParser : IItemSource
 									continue;
 								}
 
-								content.__n7499f23e1a1eaabee4abf53e(ResourceStrings.GetString(984661927) + identifier.GetValue() + ResourceStrings.GetString(984658022));
+								content.Warning(ResourceStrings.GetString(984661927) + identifier.GetValue() + ResourceStrings.GetString(984658022));
 							}
 						}
 					}

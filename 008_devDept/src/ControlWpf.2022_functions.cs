@@ -1345,7 +1345,7 @@ internal sealed class TextShowOperator : ExportBase
   public void Accept(Visitor visitor)
   {
     // Accept prefers Text, but WriteTo prefers Bytes. The two differ only when a caller sets both.
-    ByteSequenceReader sequence = new ByteSequenceReader(Text != null ? StringBytes.vra(Text) : Bytes);
+    ByteSequenceReader sequence = new ByteSequenceReader(Text != null ? ByteEncoder.GetBytes(Text) : Bytes);
     visitor.__n4a7f275c6f7da4078c1f4b76(sequence);
   }
 

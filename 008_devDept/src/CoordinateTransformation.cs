@@ -231,7 +231,7 @@ internal static class TableReader2
 
     private static string ReadSignature(ITokenSource source)
     {
-        return source.ReadString(4, StringBytes.Ascii);
+        return source.ReadString(4, System.Text.Encoding.ASCII);
     }
 
     private static TableHeader ReadHeader(ITokenSource source)
@@ -269,7 +269,7 @@ internal static class TableReader2
                 throw new InvalidOperationException(string.Format(ResourceStrings.GetString(984678745), length, i, source.GetPosition()));
             }
 
-            strings[i] = source.ReadString(length, StringBytes.Ascii);
+            strings[i] = source.ReadString(length, System.Text.Encoding.ASCII);
         }
 
         return strings;

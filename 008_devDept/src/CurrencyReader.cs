@@ -88,7 +88,7 @@ internal static class CurrencyReader
         {
             bytesRead = reader.ReadInto(header, 64);
 
-            string headerString = StringBytes.vrb(header);
+            string headerString = ByteEncoder.GetString(header);
 
             int idxFirst = headerString.IndexOf(ResourceStrings.GetString(984660602), StringComparison.OrdinalIgnoreCase);
             int idxSecond = headerString.IndexOf(ResourceStrings.GetString(984660590), StringComparison.OrdinalIgnoreCase);
@@ -133,7 +133,7 @@ internal static class CurrencyReader
         // throwing.
         if (lenient)
         {
-            log.__n7499f23e1a1eaabee4abf53e(ResourceStrings.GetString(984660578) + token.GetValue() + ResourceStrings.GetString(984722594));
+            log.Warning(ResourceStrings.GetString(984660578) + token.GetValue() + ResourceStrings.GetString(984722594));
 
             return new Allowance(1.4m, ResourceStrings.GetString(984660725), 0L);
         }

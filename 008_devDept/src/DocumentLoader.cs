@@ -28,5 +28,5 @@ internal sealed class DocumentLoader {
     /// The bytes are transformed before decoding. Text that is not well-formed XML makes
     /// XDocument.Parse throw XmlException.
     /// </summary>
-    public XDocument ParseDocument() => XDocument.Parse(StringBytes.Decode(Enumerable.ToArray<byte>(this.GetBytes())));
+    public XDocument ParseDocument() => XDocument.Parse(ByteEncoder.GetString(Enumerable.ToArray<byte>(this.GetBytes())));
 }

@@ -43,7 +43,7 @@ internal sealed class NameTableReader : INodeBuilder<NameTable>
         {
             // The default encoding remains for unlisted platforms and for ISO encoding IDs other
             // than 0 and 1.
-            Encoding encoding = StringBytes.DefaultEncoding;
+            Encoding encoding = ByteEncoder.Encoding;
             switch (record.GetPlatformId())
             {
                 case CharacterEncoding.Windows:

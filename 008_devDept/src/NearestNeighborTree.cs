@@ -31,9 +31,9 @@ internal class NearestNeighborTree<T>
 		// Even depths split on X and odd depths on Y; TreeNode derives the same axis from depth,
 		// so the two rules must stay in step.
 		if (depth % 2 == 0)
-			Array.Sort(list, (p, q) => p.Point.X.CompareTo(q.Point.X));
+			Array.Sort(list, (p, q) => p.Point.GetX().CompareTo(q.Point.GetX()));
 		else
-			Array.Sort(list, (p, q) => p.Point.Y.CompareTo(q.Point.Y));
+			Array.Sort(list, (p, q) => p.Point.GetY().CompareTo(q.Point.GetY()));
 
 		// With two items the larger one becomes the split node and the smaller its left leaf; the
 		// right child stays null.
@@ -87,7 +87,7 @@ internal class NearestNeighborTree<T>
 		var bestDistance = metric(node.GetPoint(), coordinate);
 		TreeNode<T> result = null;
 		double? distance = null;
-		var searchValue = node.GetSplitsOnX() ? coordinate.X : coordinate.Y;
+		var searchValue = node.GetSplitsOnX() ? coordinate.GetX() : coordinate.GetY();
 
 		void TakeIfCloser()
 		{
@@ -174,7 +174,7 @@ internal class NearestNeighborTree<T>
 
 		TreeNode<T> result = null;
 		var distance = double.NaN;
-		var searchValue = node.GetSplitsOnX() ? coordinate.X : coordinate.Y;
+		var searchValue = node.GetSplitsOnX() ? coordinate.GetX() : coordinate.GetY();
 
 		void OfferIfCloser()
 		{
@@ -233,7 +233,7 @@ internal class NearestNeighborTree<T>
 
 		public double GetAxisValue()
 		{
-			return GetSplitsOnX() ? GetPoint().X : GetPoint().Y;
+			return GetSplitsOnX() ? GetPoint().GetX() : GetPoint().GetY();
 		}
 
 		public Point2D2 GetPoint() => _point;

@@ -52,7 +52,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			}
 			else
 			{
-				documentId = StringBytes.ToBytes(firstId.GetValue());
+				documentId = ByteEncoder.GetBytes(firstId.GetValue());
 			}
 		}
 		else
@@ -84,7 +84,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 					|| filters.GetStreamFilter()?.GetMethod() == CryptFilter.CryptMethod.AesV3);
 		}
 
-		Encoding encoding = StringBytes.DefaultEncoding;
+		Encoding encoding = ByteEncoder.Encoding;
 		// Revisions 5 and 6 take UTF-8 password bytes. Older revisions use the default single-byte
 		// encoding.
 		if (encryption.GetRevision() == 5 || encryption.GetRevision() == 6)
@@ -350,7 +350,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 				return value;
 			}
 
-			byte[] bytes = StringBytes.ToBytes(text.GetValue());
+			byte[] bytes = ByteEncoder.GetBytes(text.GetValue());
 			return DecodeString(DecryptBytes(bytes, key));
 		}
 
@@ -430,7 +430,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			}
 		}
 
-		return new StringItem(StringBytes.FromBytes(bytes), StringItem.EncodingHint.Default);
+		return new StringItem(ByteEncoder.GetString(bytes), StringItem.EncodingHint.Default);
 	}
 
 	private byte[] DecryptBytes(byte[] data, NodeKey key)

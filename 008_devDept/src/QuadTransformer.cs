@@ -6,18 +6,18 @@ internal static class QuadTransformer
 	/// </summary>
 	public static PdfRectangle TransformQuad(Catalog first, Catalog second, Catalog third, PdfRectangle quad)
 	{
-		Point2D2 corner1 = quad.sge();
-		Point2D2 corner2 = quad.sgf();
-		Point2D2 corner3 = quad.sgh();
-		Point2D2 corner4 = quad.sgg();
-		double x1 = corner1.aaqg();
-		double y1 = corner1.aaqh();
-		double x2 = corner2.aaqg();
-		double y2 = corner2.aaqh();
-		double x3 = corner3.aaqg();
-		double y3 = corner3.aaqh();
-		double x4 = corner4.aaqg();
-		double y4 = corner4.aaqh();
+		Point2D2 corner1 = quad.TopLeft;
+		Point2D2 corner2 = quad.TopRight;
+		Point2D2 corner3 = quad.BottomLeft;
+		Point2D2 corner4 = quad.BottomRight;
+		double x1 = corner1.GetX();
+		double y1 = corner1.GetY();
+		double x2 = corner2.GetX();
+		double y2 = corner2.GetY();
+		double x3 = corner3.GetX();
+		double y3 = corner3.GetY();
+		double x4 = corner4.GetX();
+		double y4 = corner4.GetY();
 		Catalog[] transforms = { first, second, third };
 		foreach (Catalog transform in transforms)
 		{

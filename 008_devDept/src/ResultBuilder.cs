@@ -114,7 +114,7 @@ internal sealed class ResultBuilder
 
 	public void SetStringFromBytes(IReadOnlyList<byte> key, IReadOnlyList<byte> value)
 	{
-		// A single-byte value goes through StringBytes.vrb; longer values are decoded as
+		// A single-byte value goes through ByteEncoder.GetString; longer values are decoded as
 		// big-endian UTF-16.
 		SetStringFromBytes(key, DecodeString(value.ToArray()));
 	}
@@ -189,7 +189,7 @@ internal sealed class ResultBuilder
 	{
 		if (bytes.Length == 1)
 		{
-			return StringBytes.vrb(bytes);
+			return ByteEncoder.GetString(bytes);
 		}
 		return Encoding.BigEndianUnicode.GetString(bytes);
 	}

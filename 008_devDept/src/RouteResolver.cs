@@ -40,7 +40,7 @@ internal sealed class RouteResolver
         // order.
         if (current == null)
         {
-            log.__n7499f23e1a1eaabee4abf53e(string.Format(ResourceStrings.GetString(984729223), startId));
+            log.Warning(string.Format(ResourceStrings.GetString(984729223), startId));
             chain.AddRange(entries.Select(item => item.GetOffset()));
             chain.Sort();
         }
@@ -68,7 +68,7 @@ internal sealed class RouteResolver
                 current = entries.FirstOrDefault(item => item.GetOffset() == off || item.GetOffset() == (off + gap));
                 if (current == null)
                 {
-                    log.__n7499f23e1a1eaabee4abf53e(ResourceStrings.GetString(984729465) + off.ToString());
+                    log.Warning(ResourceStrings.GetString(984729465) + off.ToString());
                     break;
                 }
 

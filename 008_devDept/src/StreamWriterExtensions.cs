@@ -4,12 +4,12 @@ internal static class StreamWriterExtensions
     /// Both separator bytes are the first byte of their encoded resource string, taken once when
     /// the type is first used.
     /// </summary>
-    static readonly byte trueByte = ayk.vra(ResourceStrings.GetString(984740881))[0];
-    static readonly byte falseByte = ayk.vra(ResourceStrings.GetString(984734448))[0];
+    static readonly byte trueByte = ByteEncoder.GetBytes(ResourceStrings.GetString(984740881))[0];
+    static readonly byte falseByte = ByteEncoder.GetBytes(ResourceStrings.GetString(984734448))[0];
 
     public static void WriteText(this System.IO.Stream a, string b, bool c)
     {
-        byte[] d = ayk.vra(b);
+        byte[] d = ByteEncoder.GetBytes(b);
         a.Write(d, 0, d.Length);
         if (c)
         {

@@ -172,7 +172,7 @@ internal static class TokenReader
         catch (System.FormatException ex)
         {
             // Rewinds to the start of the bad number so the reported offset points at it.
-            a.Seek(a.GetPosition() - StringBytes.vra(stringBuilder.ToString()).Length);
+            a.Seek(a.GetPosition() - ByteEncoder.GetBytes(stringBuilder.ToString()).Length);
             throw new System.InvalidOperationException(System.String.Format("String '{1}' does not represent a valid signed integer at offset {0}.", a.GetPosition(), stringBuilder), ex);
         }
     }
@@ -207,7 +207,7 @@ internal static class TokenReader
         }
         catch (System.Exception ex)
         {
-            a.Seek(a.GetPosition() - StringBytes.vra(stringBuilder.ToString()).Length);
+            a.Seek(a.GetPosition() - ByteEncoder.GetBytes(stringBuilder.ToString()).Length);
             throw new ReaderException(System.String.Format("Cannot decode embedded CMAP file stream. Failed to decode unsigned integer. At offset: {0}", a.GetPosition()), ex);
         }
     }

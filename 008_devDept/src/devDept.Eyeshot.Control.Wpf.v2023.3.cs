@@ -203,7 +203,7 @@ internal static class BlobResolver
 
         if (LookupExtensions.TryGetTable(values, type, kind, out item))
         {
-            return StringBytes.vra(item.GetValue());
+            return ByteEncoder.GetBytes(item.GetValue());
         }
 
         TextItem text;
