@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 [Guid("81BDCBCA-64D4-426d-AE8D-AD0147F4275C")]
-internal partial class AutomationHost : ComObject
+internal partial class AutomationHost : SharpDX.ComObject
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private SessionHandle session;

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("DD13C59C-36FA-4098-A8FB-C7ED39DC8546")]
-internal sealed partial class ComBufferList : ComObject
+internal sealed partial class ComBufferList : SharpDX.ComObject
 {
     public ComBufferList(IntPtr handle) : base(handle)
     {

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 
 [Guid("6E6FFA6A-9BAE-4613-A51E-91652D508C21")]
-internal sealed partial class ComHandleWrapper : ComObjectBase {
+internal sealed partial class ComHandleWrapper : SharpDX.CppObject {
 	public ComHandleWrapper(IntPtr scope)
 		: base(scope) {
 	}

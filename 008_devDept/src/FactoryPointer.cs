@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Wraps a COM pointer for the interface with this GUID.
 /// </summary>
 [Guid("CAC701EE-80FC-4122-8242-10B39C8CEC34")]
-internal sealed class FactoryPointer : ComObject
+internal sealed class FactoryPointer : SharpDX.ComObject
 {
 	public FactoryPointer(IntPtr pointer)
 		: base(pointer)

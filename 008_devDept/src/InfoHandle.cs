@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [global::System.Runtime.InteropServices.GuidAttribute("313f1b4b-c7b0-4fa2-9d9d-8d380b64385e")]
-internal sealed partial class InfoHandle : ComObject
+internal sealed partial class InfoHandle : SharpDX.ComObject
 {
     public InfoHandle(System.IntPtr a) : base(a)
     {

@@ -3,7 +3,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [System.Runtime.InteropServices.Guid("d379ba7f-9042-4ac4-9f5e-58192a4c6bd8")]
-internal sealed partial class NativeBufferView : ComObject
+internal sealed partial class NativeBufferView : SharpDX.ComObject
 {
 	public NativeBufferView(System.IntPtr nativePointer) : base(nativePointer)
 	{

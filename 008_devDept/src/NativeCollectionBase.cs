@@ -1,7 +1,7 @@
 /// <summary>
 /// Native collection of elements, rows and columns, read and written by start index and count.
 /// </summary>
-internal abstract class NativeCollectionBase : ComObjectBase
+internal abstract class NativeCollectionBase : SharpDX.CppObject
 {
     internal abstract void FillColumns(int start, int count, NativeColumn[] target);
 

@@ -1,4 +1,4 @@
-internal sealed class NativeHandleRef2 : ComObjectBase {
+internal sealed class NativeHandleRef2 : SharpDX.CppObject {
     public NativeHandleRef2(System.IntPtr pointer) : base(pointer) {
     }
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("7ed943dd-52e8-40b5-a8d8-76685c406330")]
-internal partial class NativeObjectHandle3 : ComObject
+internal partial class NativeObjectHandle3 : SharpDX.ComObject
 {
 	public NativeObjectHandle3(IntPtr pointer)
 		: base(pointer)

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("ac8948ec-f86d-43e2-96de-31fc35f96d9e")]
-internal sealed partial class NativeParameters : ComObject
+internal sealed partial class NativeParameters : SharpDX.ComObject
 {
 
     public NativeParameters(IntPtr pointer)

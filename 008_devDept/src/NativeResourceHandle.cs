@@ -1,5 +1,5 @@
 using System;
-internal sealed class NativeResourceHandle : ComObjectBase
+internal sealed class NativeResourceHandle : SharpDX.CppObject
 {
     /// <summary>
     /// Wraps the pointer as given; the explicit conversion maps zero to null.

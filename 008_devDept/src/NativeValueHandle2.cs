@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("698cfb3f-9289-4d95-9a57-33a94b5a65f9")]
-internal partial class NativeValueHandle2 : ComObject
+internal partial class NativeValueHandle2 : SharpDX.ComObject
 {
     public NativeValueHandle2(IntPtr pointer) : base(pointer)
     {

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("42757488-334f-47fe-982e-1a65d08cc462")]
-internal sealed partial class NativeValueWrapper : ComObjectBase
+internal sealed partial class NativeValueWrapper : SharpDX.CppObject
 {
     public NativeValueWrapper(IntPtr a) : base(a) { }
 

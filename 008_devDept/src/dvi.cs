@@ -1017,7 +1017,7 @@ internal static class ScenarioBuilder
 }
 
 [System.Runtime.InteropServices.Guid("EB62D63D-93DD-4318-8AE8-C6F83AD371B8")]
-internal sealed partial class ComObjectHandle3 : ComObjectBase
+internal sealed partial class ComObjectHandle3 : SharpDX.CppObject
 {
     public ComObjectHandle3(System.IntPtr pointer) 
         : base(pointer)

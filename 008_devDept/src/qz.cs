@@ -362,7 +362,7 @@ internal struct ScratchBuffer
 }
 
 [System.Runtime.InteropServices.Guid("51F23923-F3E5-4BD1-91CB-606177D8DB4C")]
-internal sealed partial class ComHandle : ComObjectBase
+internal sealed partial class ComHandle : SharpDX.CppObject
 {
 	public ComHandle(System.IntPtr handle) : base(handle)
 	{
