@@ -31,7 +31,7 @@ internal struct MarshalledInfo
     {
         // Allocates unmanaged memory for the name. Each call must be followed by exactly one
         // FreeNative on the same struct.
-        @ref.NamePtr = Name == null ? IntPtr.Zero : StringMarshaller.StringToHGlobalAnsi(Name);
+        @ref.NamePtr = Name == null ? IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(Name);
         @ref.Flags = Flags;
         @ref.Data = Data;
         @ref.Extra = Extra;

@@ -57,7 +57,7 @@ internal struct NativeRecord4
         data.Code = Code ;
         // Allocates native memory for the text. ReleaseNative must be called after the native side
         // is done with data.
-        data.Text = Text == null ? System.IntPtr.Zero : StringMarshaller.ToAnsiPointer(Text );
+        data.Text = Text == null ? System.IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(Text );
         data.Level = Level ;
         data.FlagA = FlagA ;
         data.FlagB = FlagB ;

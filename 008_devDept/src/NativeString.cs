@@ -34,7 +34,7 @@ internal struct NativeString
     /// </summary>
     internal void WriteNative(ref NativeString.NativeRecord a)
     {
-        a.buffer = label == null ? System.IntPtr.Zero : StringMarshaller.abtb(label);
+        a.buffer = label == null ? System.IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(label);
         a.offset = offset;
         a.size = size;
     }

@@ -34,7 +34,7 @@ internal struct NativeStringPair
     {
         layout.Fill = Fill;
         // A null text is written as a zero pointer, which FreeTextPointer then skips.
-        layout.TextPointer = Text == null ? System.IntPtr.Zero : StringMarshaller.AllocateAnsi(Text);
+        layout.TextPointer = Text == null ? System.IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(Text);
     }
 
     internal struct NativeLayout

@@ -21,7 +21,7 @@ internal struct NativeStringRecord
 	internal void ToNative(ref NativeRecordBuffer value)
 	{
 		// Null Text is passed as a zero pointer.
-		value.Pointer = ((this.Text == null) ? IntPtr.Zero : StringMarshaller.abtb(this.Text));
+		value.Pointer = ((this.Text == null) ? IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(this.Text));
 		value.Count = this.Count;
 	}
 

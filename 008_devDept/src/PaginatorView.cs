@@ -51,8 +51,8 @@ internal struct StringPair
     internal void WriteTo(ref NativePair native)
     {
         // These allocations stay alive until Free or Release runs. Release frees with FreeHGlobal.
-        native.KeyPointer = Key == null ? IntPtr.Zero : StringMarshaller.Allocate(Key);
-        native.ValuePointer = Value == null ? IntPtr.Zero : StringMarshaller.Allocate(Value);
+        native.KeyPointer = Key == null ? IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(Key);
+        native.ValuePointer = Value == null ? IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(Value);
     }
 
     internal struct NativePair

@@ -181,7 +181,7 @@ internal struct ManagedRecord {
         // A null string becomes a zero pointer, so null survives a round trip; an empty string
         // gets a real pointer and comes back as an empty string, not null.
         a.Text01 = ((this.Text01 == null) 
-                    ? System.IntPtr.Zero : StringMarshaller.abtb(this.Text01));
+                    ? System.IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(this.Text01));
         a.Int02 = this.Int02;
         a.Int03 = this.Int03;
         a.Int04 = this.Int04;
@@ -209,7 +209,7 @@ internal struct ManagedRecord {
         a.Stamp = this.Stamp;
         a.Long01 = this.Long01;
         a.Text02 = ((this.Text02 == null) 
-                    ? System.IntPtr.Zero : StringMarshaller.abtb(this.Text02));
+                    ? System.IntPtr.Zero : SharpDX.Utilities.StringToHGlobalAnsi(this.Text02));
         a.Int26 = this.Int26;
         a.Handle1 = this.Handle1;
         a.Handle2 = this.Handle2;
@@ -319,7 +319,7 @@ internal struct ManagedRecord {
         
         /// <summary>
         /// Both pointers go to FreeHGlobal, so any memory placed in Text01 or Text02 must come from
-        /// an allocator that FreeHGlobal can release, including whatever StringMarshaller.abtb
+        /// an allocator that FreeHGlobal can release, including whatever Utilities.StringToHGlobalAnsi
         /// returns.
         /// </summary>
         internal void FreeUnmanagedMemory() {

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 
 [Guid("119E7452-DE9E-40fe-8806-88F90C12B441")]
-internal class ComFactoryWrapper : ComObjectBase
+internal class ComFactoryWrapper : SharpDX.ComObject
 {
 
 	public ComFactoryWrapper(nint handle) : base(handle)

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Wraps a pointer to a native COM object.
 /// </summary>
 [Guid("D67441C7-672A-476f-9E82-CD55B44949CE")]
-internal sealed class ComPointerHandle : ComObjectBase
+internal sealed class ComPointerHandle : SharpDX.ComObject
 {
     public ComPointerHandle(IntPtr contextPtr)
         : base(contextPtr)

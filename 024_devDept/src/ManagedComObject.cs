@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("469E07F7-045A-48D5-AA12-68A478CDF75D")]
-internal sealed class ManagedComObject : ComObjectBase {
+internal sealed class ManagedComObject : SharpDX.ComObject {
 
 	public ManagedComObject(ObjectRegistry parentCollection) : this(string.Empty, parentCollection) {
 	}
