@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 
 [Guid("ab3c758f-093e-4356-b762-4db18f1b3a01")]
-internal sealed partial class ComBufferWrapper : ComObject {
+internal sealed partial class ComBufferWrapper : SharpDX.ComObject {
 	public ComBufferWrapper(IntPtr scope)
 		: base(scope) {
 	}

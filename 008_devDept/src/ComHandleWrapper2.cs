@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 #nullable enable
 
 [Guid("10EC4D5B-975A-4689-B9E4-D0AAC30FE333")]
-internal partial class ComHandleWrapper2 : ComObject
+internal partial class ComHandleWrapper2 : SharpDX.ComObject
 {
     public ComHandleWrapper2(IntPtr native)
         : base(native)

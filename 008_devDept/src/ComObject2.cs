@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("54133220-1CE8-43D3-8236-9855C5CEECFF")]
-internal sealed partial class ComObject2 : ComObject
+internal sealed partial class ComObject2 : SharpDX.ComObject
 {
 	public ComObject2()
 	{

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 [Guid("EFC5557E-6265-4613-8A94-43857889EB36")]
-internal sealed partial class ComObjectWrapper2 : ComObject
+internal sealed partial class ComObjectWrapper2 : SharpDX.ComObject
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private DocumentHandle document;

@@ -3,7 +3,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("b2daad8b-03d4-4dbf-95eb-32ab4b63d0ab")]
-internal sealed partial class ComResourceWrapper : ComObject
+internal sealed partial class ComResourceWrapper : SharpDX.ComObject
 {
 	/// <summary>
 	/// A zero pointer gives null instead of a wrapper.

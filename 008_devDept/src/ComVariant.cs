@@ -304,10 +304,10 @@ internal struct ComVariant
         else
         {
             // Only the wrapper's raw pointer is stored in the variant.
-            if (target is ComObject nativeObject)
+            if (target is SharpDX.ComObject nativeObject)
             {
                 SetVarType(VarType.VT_UNKNOWN);
-                _valueUnion.PointerValue = nativeObject.GetPointer();
+                _valueUnion.PointerValue = nativeObject.NativePointer;
                 return;
             }
             if (target is DateTime)

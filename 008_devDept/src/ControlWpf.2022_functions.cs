@@ -1193,7 +1193,7 @@ internal partial class ComBoolean : cim
 }
 
 [Guid("017c18ac-103f-4417-8c51-6bf6ef1e56be")]
-internal partial class NativeBuffer2 : ComObject
+internal partial class NativeBuffer2 : SharpDX.ComObject
 {
   public NativeBuffer2(IntPtr pointer) : base(pointer)
   {

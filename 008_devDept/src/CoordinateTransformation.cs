@@ -30,7 +30,7 @@ internal sealed class GlyphCursor : ReadOnlyCollection<GlyphMetrics>
 }
 
 [Guid("54384F1B-5B3E-4BB7-AE01-60BA3097CBB6")]
-internal sealed partial class NativeCollection3 : ComObject
+internal sealed partial class NativeCollection3 : SharpDX.ComObject
 {
     public NativeCollection3(IntPtr pointer)
         : base(pointer)

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [global::System.Runtime.InteropServices.GuidAttribute("1841e5c8-16b0-489b-bcc8-44cfb0d5deae")]
-internal partial class DocumentHandle2 : ComObject
+internal partial class DocumentHandle2 : SharpDX.ComObject
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     protected internal Session session;

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 
 [Guid("D0223B96-BF7A-43fd-92BD-A43B0D82B9EB")]
-internal partial class DocumentHandle3 : ComObject
+internal partial class DocumentHandle3 : SharpDX.ComObject
 {
     /// <summary>
     /// Creation is delegated to the host, which receives this instance as its target.

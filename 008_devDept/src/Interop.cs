@@ -3,7 +3,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("8d536ca1-0cca-4956-a837-786963755584")]
-internal sealed partial class NativeRenderObject : ComObject
+internal sealed partial class NativeRenderObject : SharpDX.ComObject
 {
     public NativeRenderObject(IntPtr pUnk)
         : base(pUnk)
@@ -109,7 +109,7 @@ internal partial class NativeRequest : DocumentHandle2
 }
 
 [Guid("ba0b762d-7d28-43ec-b9dc-2f84443b0614")]
-internal sealed partial class NativeSurface : ComObject
+internal sealed partial class NativeSurface : SharpDX.ComObject
 {
     public NativeSurface(IntPtr pUnk)
         : base(pUnk)

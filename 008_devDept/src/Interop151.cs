@@ -376,7 +376,7 @@ internal sealed class WeightedItem
 }
 
 [Guid("D80DD70C-8D2F-4751-94A1-03C79B3556DB")]
-internal sealed class NativeSurface3 : ComObject
+internal sealed class NativeSurface3 : SharpDX.ComObject
 {
     public NativeSurface3(IntPtr handle) : base(handle)
     {

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("8BA5FB08-5195-40e2-AC58-0D989C3A0102")]
-internal sealed partial class NativeBuffer : ComObject
+internal sealed partial class NativeBuffer : SharpDX.ComObject
 {
 	/// <summary>
 	/// Wraps a native memory buffer handle. The explicit IntPtr conversion turns a zero handle into

@@ -1,7 +1,7 @@
 using System;
 
 [System.Runtime.InteropServices.Guid("05EEC05D-8F7D-4362-B999-D1BAF357C704")]
-internal partial class NativeComBase : ComObject {
+internal partial class NativeComBase : SharpDX.ComObject {
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	protected internal DocumentHandle3 buffer;
 

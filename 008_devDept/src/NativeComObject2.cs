@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("f2e9edc1-d307-4525-9886-0fafaa44163c")]
-internal partial class NativeComObject2 : ComObject
+internal partial class NativeComObject2 : SharpDX.ComObject
 {
 	/// <summary>
 	/// A zero pointer converts to null rather than to a wrapper around a null pointer.

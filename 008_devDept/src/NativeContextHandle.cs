@@ -3,7 +3,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("d79dbb70-5f21-4d36-bbc2-ff525c213cdc")]
-internal sealed partial class NativeContextHandle : ComObject
+internal sealed partial class NativeContextHandle : SharpDX.ComObject
 {
 	/// <summary>
 	/// The base starts with a null pointer; the native initializer fills this wrapper in.

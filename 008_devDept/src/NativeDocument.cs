@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("B07C4FE5-310D-4ba8-A23C-4F0F206F218B")]
-internal sealed partial class NativeDocument : ComObject
+internal sealed partial class NativeDocument : SharpDX.ComObject
 {
 	public NativeDocument(IntPtr pointer)
 		: base(pointer)

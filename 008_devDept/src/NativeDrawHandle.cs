@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("794950F2-ADFC-458a-905E-10A10B0B503B")]
-internal partial class NativeDrawHandle : ComObject
+internal partial class NativeDrawHandle : SharpDX.ComObject
 {
     // constructor required for marshalling
     public NativeDrawHandle(IntPtr pNativeObject)

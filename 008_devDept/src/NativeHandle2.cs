@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("3ce6cc22-dbf2-44f4-894d-f9c34a337139")]
-internal sealed partial class NativeHandle2 : ComObject
+internal sealed partial class NativeHandle2 : SharpDX.ComObject
 {
     public NativeHandle2(IntPtr nativePtr) : base(nativePtr)
     {

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("aec22fb8-76f3-4639-9be0-28eb43a67a2e")]
-internal class NativeObject : ComObject
+internal class NativeObject : SharpDX.ComObject
 {
 
     public NativeObject(IntPtr pointer)

@@ -1,5 +1,5 @@
 [System.Runtime.InteropServices.Guid("24F416E6-1F67-4aa7-B88E-D33F6F3128A1")]
-internal sealed partial class NativeObject2 : ComObject
+internal sealed partial class NativeObject2 : SharpDX.ComObject
 {
     /// <summary>
     /// Wraps an existing native interface pointer; callers needing a null result for a zero pointer

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("79aab587-6dbc-4fa7-82de-37fa1781c5ce")]
-internal sealed partial class NativeObjectHandle : ComObject
+internal sealed partial class NativeObjectHandle : SharpDX.ComObject
 {
 
     public NativeObjectHandle(IntPtr pointer) : base(pointer)

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("cef08cfc-7b4f-4429-9624-2a690a933201")]
-internal sealed partial class NativePointerWrapper : ComObject
+internal sealed partial class NativePointerWrapper : SharpDX.ComObject
 {
     public NativePointerWrapper(IntPtr pointer) : base(pointer)
     {

@@ -1,6 +1,6 @@
 using SharpDX.Mathematics.Interop;
 [System.Runtime.InteropServices.Guid("6543dbb6-1b48-42f5-ab82-e97ec74326f6")]
-internal sealed partial class NativeStreamHandle : ComObject {
+internal sealed partial class NativeStreamHandle : SharpDX.ComObject {
     /// <summary>
     /// Each accessor forwards to its native call with no caching, so every read queries the native
     /// object again.

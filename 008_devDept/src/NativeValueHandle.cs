@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 [Guid("79cf2233-7536-4948-9d36-1e4692dc5760")]
-internal sealed partial class NativeValueHandle : ComObject
+internal sealed partial class NativeValueHandle : SharpDX.ComObject
 {
     /// <summary>
     /// Starts unattached and binds to the session through AttachTo.

@@ -239,7 +239,7 @@ internal struct Ray : IEquatable<Ray>, IFormattable
 }
 
 [Guid("41e7d1f2-a591-4f7b-a2e5-fa9c843e1c12")]
-internal sealed class NativeReference2 : ComObject
+internal sealed class NativeReference2 : SharpDX.ComObject
 {
 	public NativeReference2(IntPtr pointer)
 	: base(pointer)

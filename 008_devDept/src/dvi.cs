@@ -552,7 +552,7 @@ internal sealed class NativeResourceTracker : CallbackBase
     }
 }
 
-internal sealed class TypedCollection<T> : avm, System.Collections.Generic.IEnumerable<T>, System.Collections.IEnumerable where T : ComObject
+internal sealed class TypedCollection<T> : avm, System.Collections.Generic.IEnumerable<T>, System.Collections.IEnumerable where T : SharpDX.ComObject
 {
     public TypedCollection(params T[] items) 
         : base(items)
@@ -578,7 +578,7 @@ internal sealed class TypedCollection<T> : avm, System.Collections.Generic.IEnum
     {
         return new TypedCollection<T>.TypedEnumerator<T>(ssj.GetEnumerator());
     }
-    private struct TypedEnumerator<TItem> : System.Collections.Generic.IEnumerator<TItem>, System.Collections.IEnumerator, System.IDisposable where TItem : ComObject
+    private struct TypedEnumerator<TItem> : System.Collections.Generic.IEnumerator<TItem>, System.Collections.IEnumerator, System.IDisposable where TItem : SharpDX.ComObject
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private readonly System.Collections.IEnumerator inner;
