@@ -27,6 +27,6 @@ internal static class ActionDescriptors
     public static void ApplyDescriptor(ItemIndex a)
     {
         // Applying the descriptor only advances the primary buffer.
-        a.GetPrimaryBuffer().jok();
+        a.GetPrimaryBuffer().Clear();
     }
 }

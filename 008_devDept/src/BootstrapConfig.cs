@@ -35,8 +35,8 @@ internal static class BootstrapConfig
 	/// </summary>
 	public static void ConfigureBuilder(ItemIndex builder)
 	{
-		builder.GetPrimaryBuffer().Advance();
-		builder.GetPrimaryBuffer().Advance();
-		builder.GetPrimaryBuffer().Complete();
+		builder.GetPrimaryBuffer().Dequeue();
+		builder.GetPrimaryBuffer().Dequeue();
+		builder.GetPrimaryBuffer().Clear();
 	}
 }

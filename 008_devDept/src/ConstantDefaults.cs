@@ -27,7 +27,7 @@ internal static class ConstantDefaults
     /// </summary>
     public static void ApplyDoubleValue(ItemIndex index)
     {
-        double value = index.GetSecondaryBuffer().PopDouble();
-        index.GetPrimaryBuffer().PushDouble(value);
+        double value = index.GetSecondaryBuffer().Pop();
+        index.GetPrimaryBuffer().Push(value);
     }
 }

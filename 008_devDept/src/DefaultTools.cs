@@ -43,14 +43,14 @@ internal static class DefaultTools
 	/// </summary>
 	public static void ApplyOffset(ItemIndex items)
 	{
-		double offsetX = items.GetPrimaryBuffer().joh();
-		double offsetY = items.GetPrimaryBuffer().joh();
+		double offsetX = items.GetPrimaryBuffer().Dequeue();
+		double offsetY = items.GetPrimaryBuffer().Dequeue();
 		double x = items.GetCurrentItem().GetX() + offsetX;
 		double y = items.GetCurrentItem().GetY() + offsetY;
 
-		items.GetItems()[items.GetItems().Count - 1].xnt(x, y);
+		items.GetItems()[items.GetItems().Count - 1].LineTo(x, y);
 		items.SetCurrentItem(new Point2D2(x, y));
-		items.GetPrimaryBuffer().jok();
+		items.GetPrimaryBuffer().Clear();
 	}
 
 	#endregion

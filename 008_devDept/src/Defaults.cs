@@ -34,12 +34,12 @@ internal static class Defaults
     /// </summary>
     public static void AdvancePosition(ItemIndex index)
     {
-        double step = index.GetPrimaryBuffer().joh();
-        double x = index.GetCurrentItem().aaqg() + step;
+        double step = index.GetPrimaryBuffer().Dequeue();
+        double x = index.GetCurrentItem().GetX() + step;
         // Needs at least one item, since an empty list gives index -1.
         ContentElement last = index.GetItems()[index.GetItems().Count - 1];
-        last.xnt(x, index.GetCurrentItem().aaqh());
-        index.SetCurrentItem(new Point2D2(x, index.GetCurrentItem().aaqh()));
-        index.GetPrimaryBuffer().jok();
+        last.LineTo(x, index.GetCurrentItem().GetY());
+        index.SetCurrentItem(new Point2D2(x, index.GetCurrentItem().GetY()));
+        index.GetPrimaryBuffer().Clear();
     }
 }

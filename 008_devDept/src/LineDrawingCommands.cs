@@ -28,20 +28,20 @@ internal static class LineDrawingCommands
     public static void DrawRectangleSegments(ItemIndex a)
     {
         double b, c, d, e, f, g;
-        double i = a.GetPrimaryBuffer().joh();
-        double j = a.GetPrimaryBuffer().joh();
-        double l = a.GetPrimaryBuffer().joh();
-        double m = a.GetPrimaryBuffer().joh();
+        double i = a.GetPrimaryBuffer().Dequeue();
+        double j = a.GetPrimaryBuffer().Dequeue();
+        double l = a.GetPrimaryBuffer().Dequeue();
+        double m = a.GetPrimaryBuffer().Dequeue();
         // Only the first point is offset from the current item's X; its Y is taken unchanged.
-        b = a.GetCurrentItem().aaqg() + i;
-        c = a.GetCurrentItem().aaqh();
+        b = a.GetCurrentItem().GetX() + i;
+        c = a.GetCurrentItem().GetY();
         d = b + j;
         e = c + l;
         // The final point shares X with the second point, so the last leg is vertical.
         f = d;
         g = e + m;
-        a.GetItems()[a.GetItems().Count - 1].xnv(b, c, d, e, f, g);
+        a.GetItems()[a.GetItems().Count - 1].CurveTo(b, c, d, e, f, g);
         a.SetCurrentItem(new Point2D2(f, g));
-        a.GetPrimaryBuffer().jok();
+        a.GetPrimaryBuffer().Clear();
     }
 }

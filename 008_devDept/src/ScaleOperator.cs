@@ -33,8 +33,8 @@ internal static class ScaleOperator
     /// </summary>
     public static void ExecuteScale(ItemIndex index)
     {
-        double divisor = index.GetPrimaryBuffer().PopNumber();
-        double quotient = index.GetPrimaryBuffer().PopNumber() / divisor;
+        double divisor = index.GetPrimaryBuffer().Pop();
+        double quotient = index.GetPrimaryBuffer().Pop() / divisor;
         index.GetPrimaryBuffer().Push(quotient);
     }
 }

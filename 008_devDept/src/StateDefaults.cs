@@ -17,13 +17,13 @@ internal static class StateDefaults {
 		return frameHandler;
 	}
 	public static void ProcessFrame(ItemIndex a) {
-		var mode = a.GetPrimaryBuffer().GetMode();
+		var mode = a.GetPrimaryBuffer().Pop();
 		// The lookup table is indexed by the buffer's mode as an int. Items run in list order:
 		// each one either sets a number on the primary buffer or dispatches a nested handler.
 		// Items that hold neither are skipped.
 		foreach (ResolverRegistry<double, NamedHandler> entry in a.GetLookupTable()[ (int)mode ].GetItems())
 			if (entry.TryGetFirst( out double value ))
-				a.GetPrimaryBuffer().SetValue( value );
+				a.GetPrimaryBuffer().Push( value );
 			else if (entry.TryGetSecond( out NamedHandler handler ))
 				handler.Dispatch( a );
 	}

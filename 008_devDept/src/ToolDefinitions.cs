@@ -49,7 +49,7 @@ internal static class ToolDefinitions
 			double x = current.GetX();
 			index.SetCurrentItem(new Point2D2(x, y));
 			index.GetItems().Add(new ContentElement());
-			index.GetItems()[index.GetItems().Count - 1].SetPosition(x, y);
+			index.GetItems()[index.GetItems().Count - 1].MoveTo(x, y);
 		}
 		index.GetPrimaryBuffer().Clear();
 	}

@@ -32,7 +32,7 @@ internal static class VerticalMoveOperators
         ContentElement last = state.GetItems()[state.GetItems().Count - 1];
         // x is unchanged. For example, current (2,5) and distance 3 give an end point and new
         // current point of (2,8).
-        last.SetEndPoint(current.GetX(), y);
+        last.LineTo(current.GetX(), y);
         state.SetCurrentItem(new Point2D2(current.GetX(), y));
         state.GetPrimaryBuffer().Clear();
     }
