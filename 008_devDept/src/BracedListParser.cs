@@ -58,7 +58,7 @@ internal sealed class BracedListParser : IEntryLookup
             else if (token[0] == '/')
             {
                 // The leading slash is removed before parsing.
-                list.Add(ComponentTypes.Parse(token.Substring(1)));
+                list.Add(ComponentTypes.FromString(token.Substring(1)));
             }
             else if (token[0] == '(' && token[token.Length - 1] == ')')
             {

@@ -835,7 +835,7 @@ internal sealed class GlyphLoader : INamedNode
   {
     if (contourCount == 0)
     {
-      return new awd(true, EmptyCollections<byte>.acsk(), EmptyCollections<ushort>.acsk(), EmptyCollections<adz>.acsk(), new BoundingBox((short)0, (short)0, (short)0, (short)0));
+      return new awd(true, EmptyCollections<byte>.GetEmpty(), EmptyCollections<ushort>.GetEmpty(), EmptyCollections<adz>.GetEmpty(), new BoundingBox((short)0, (short)0, (short)0, (short)0));
     }
     ushort[] endPoints = reader.ReadUInt16Array(contourCount);
     ushort instructionLength = reader.ReadUInt16();

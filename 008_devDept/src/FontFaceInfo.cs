@@ -31,7 +31,7 @@ internal sealed class FontFaceInfo {
 		this.fullName = fullName;
 		this.cacheKey = cacheKey;
 		this.options = options;
-		this.faces = faces ?? EmptyCollections<FaceRecord>.EmptyList();
+		this.faces = faces ?? EmptyCollections<FaceRecord>.GetEmpty();
 		this.range = range;
 		PrimaryLookup = primaryLookup;
 		SecondaryLookup = secondaryLookup;

@@ -202,7 +202,7 @@ internal static class FontSubsetter
 
     private static MetricsEntry BuildMetricsTable(TableEntry entry, GlyphProgram glyphs)
     {
-        return new MetricsEntry(entry.GetRecord(), glyphs.jja(), EmptyCollections<short>.acsk());
+        return new MetricsEntry(entry.GetRecord(), glyphs.jja(), EmptyCollections<short>.GetEmpty());
     }
 
     private static byte[] CopyTableData(byte[] fontData, TableEntry entry)

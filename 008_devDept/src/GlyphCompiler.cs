@@ -387,7 +387,7 @@ internal static class GlyphCompiler
             this.startOffset = startOffset;
             this.kind = kind;
             this.length = length;
-            this.references = references ?? EmptyCollections<CodeReference>.acsk();
+            this.references = references ?? EmptyCollections<CodeReference>.GetEmpty();
         }
 
         public CodeBlock(int startOffset)
@@ -395,7 +395,7 @@ internal static class GlyphCompiler
             this.startOffset = startOffset;
             kind = BlockKind.None;
             length = 0;
-            references = EmptyCollections<CodeReference>.acsk();
+            references = EmptyCollections<CodeReference>.GetEmpty();
         }
 
         public int StartOffset()

@@ -121,7 +121,7 @@ internal sealed class ITokenSource
     {
         if (length == 0)
         {
-            return new ITokenSource(EmptyCollections<byte>.Empty());
+            return new ITokenSource(EmptyCollections<byte>.GetEmpty());
         }
         if (start > data.Count - 1 || (start + length) > data.Count)
         {

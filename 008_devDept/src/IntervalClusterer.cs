@@ -25,7 +25,7 @@ internal sealed class IntervalClusterer : ISequenceConverter
     {
         if (sources == null || !sources.Any())
         {
-            return EmptyCollections<ResourceRecord>.acsk();
+            return EmptyCollections<ResourceRecord>.GetEmpty();
         }
         return MapToList(sources, settings.GetMinimumSpan(), settings.GetWidthMeasure(), settings.GetGapMeasure(), settings.GetTitle(), settings.GetDescription());
     }
@@ -37,7 +37,7 @@ internal sealed class IntervalClusterer : ISequenceConverter
         sources = sources.Where(source => !string.IsNullOrWhiteSpace(source.aaoq()));
         if (!sources.Any())
         {
-            return EmptyCollections<ResourceRecord>.acsk();
+            return EmptyCollections<ResourceRecord>.GetEmpty();
         }
 
         var all = new acp(sources);

@@ -35,7 +35,7 @@ internal sealed class NameTokenParser : IEntryLookup
             // interned, so equal names share one instance.
             name.Append((char)current);
         }
-        result = ComponentTypes.Intern(name.ToString());
+        result = ComponentTypes.FromString(name.ToString());
         return true;
     }
 }

@@ -57,7 +57,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 		}
 		else
 		{
-			documentId = EmptyCollections<byte>.GetArray();
+			documentId = EmptyCollections<byte>.GetEmpty();
 		}
 
 		// Without an encryption dictionary the handler stays keyless, so _fileKey is null and
@@ -158,7 +158,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			{
 				AppendBlock(md5, PasswordPadding);
 				AppendBlock(md5, documentId);
-				md5.TransformFinalBlock(EmptyCollections<byte>.GetArray(), 0, 0);
+				md5.TransformFinalBlock(EmptyCollections<byte>.GetEmpty(), 0, 0);
 				byte[] hash = md5.Hash;
 
 				byte[] result = Rc4Cipher.Transform(key, hash);
@@ -523,7 +523,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 				AppendBlock(md5, new byte[] { 255, 255, 255, 255 });
 			}
 
-			md5.TransformFinalBlock(EmptyCollections<byte>.GetArray(), 0, 0);
+			md5.TransformFinalBlock(EmptyCollections<byte>.GetEmpty(), 0, 0);
 			byte[] hash = md5.Hash;
 
 			if (revision == 3 || revision == 4)
@@ -612,7 +612,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			}
 			else
 			{
-				sha.TransformFinalBlock(EmptyCollections<byte>.GetArray(), 0, 0);
+				sha.TransformFinalBlock(EmptyCollections<byte>.GetEmpty(), 0, 0);
 			}
 
 			return sha.Hash;
@@ -671,7 +671,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 	{
 		if (userKey == null)
 		{
-			userKey = EmptyCollections<byte>.GetArray();
+			userKey = EmptyCollections<byte>.GetEmpty();
 		}
 		else
 		{
@@ -696,7 +696,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			sha.TransformBlock(password, 0, password.Length, null, 0);
 			sha.TransformBlock(salt, 0, salt.Length, null, 0);
 			sha.TransformBlock(userKey, 0, userKey.Length, null, 0);
-			sha.TransformFinalBlock(EmptyCollections<byte>.GetArray(), 0, 0);
+			sha.TransformFinalBlock(EmptyCollections<byte>.GetEmpty(), 0, 0);
 			hash = sha.Hash;
 		}
 

@@ -23,7 +23,7 @@ internal sealed class TextShapeCatalog : ISequenceConverter
         // Null or empty input gives the shared empty list; otherwise the whole input becomes one
         // record.
         return a == null || !System.Linq.Enumerable.Any(a)
-            ? EmptyCollections<ResourceRecord>.acsk()
+            ? EmptyCollections<ResourceRecord>.GetEmpty()
             : new System.Collections.Generic.List<ResourceRecord> { new ResourceRecord(new acp(a).nbx(options.GetTitle()), options.GetDescription()) };
     }
 

@@ -88,7 +88,7 @@ internal sealed partial class PathSegmentSplitter : ISegmentSplitter
 	{
 		if (inputGeometries is not { Count: > 0 })
 		{
-			return EmptyCollections<ResourceSource>.Empty();
+			return EmptyCollections<ResourceSource>.GetEmpty();
 		}
 
 		// When enabled, segments are split per orientation in the order Horizontal, AntiDiagonal,

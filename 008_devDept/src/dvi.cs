@@ -242,7 +242,7 @@ internal sealed class ProfileResolver : cvo
     /// </summary>
     public bool TryGetItems(int index, out System.Collections.Generic.IReadOnlyList<ContentElement> items)
     {
-        items = EmptyCollections<ContentElement>.acsk();
+        items = EmptyCollections<ContentElement>.GetEmpty();
         TileQuery query = GetQuery();
         if (query.GetHandler() == null)
         {
