@@ -36,7 +36,7 @@ internal sealed class NumberTokenParser : IEntryLookup
 
         bool lastWasSign = isSign;
         // Scanning stops at the first other byte and leaves the reader on it.
-        while (reader.MoveNext())
+        while (reader.Advance())
         {
             byte next = reader.GetCurrentByte();
             if (next == '+' || next == '-')
