@@ -5,7 +5,7 @@ using System.Diagnostics;
 /// <summary>
 /// Plain two-value coordinate; a default instance is (0, 0).
 /// </summary>
-internal struct CoordinatePair {
+internal struct Point2D2 {
 
 	#region Fields (public only)
 
@@ -17,12 +17,12 @@ internal struct CoordinatePair {
 	#endregion Fields (public only)
 
 	#region Constructors
-	public CoordinatePair(double x = 0.0, double y = 0.0) {
+	public Point2D2(double x = 0.0, double y = 0.0) {
 		this.X = x;
 		this.Y = y;
 	}
 
-	public CoordinatePair(CoordinatePair other) {
+	public Point2D2(Point2D2 other) {
 		X = other.X;
 		Y = other.Y;
 	}
@@ -30,7 +30,7 @@ internal struct CoordinatePair {
 	/// <summary>
 	/// Major maps to X and Minor to Y.
 	/// </summary>
-	public CoordinatePair(LongPair pair) {
+	public Point2D2(LongPair pair) {
 		X = pair.Major;
 		Y = pair.Minor;
 	}
