@@ -25,7 +25,7 @@ internal sealed class PathOffsetter
 	/// <summary>
 	/// Unit normals of the segments of the path currently being offset.
 	/// </summary>
-	private List<DoublePoint> normals = new List<DoublePoint>();
+	private List<PointD> normals = new List<PointD>();
 
 	/// <summary>
 	/// Offset distance.
@@ -259,7 +259,7 @@ internal sealed class PathOffsetter
 	/// <param name="a"></param>
 	/// <param name="b"></param>
 	/// <returns></returns>
-	internal static DoublePoint GetUnitNormal(ContextInfo a, ContextInfo b)
+	internal static PointD GetUnitNormal(ContextInfo a, ContextInfo b)
 	{
 		// Returns (dy, -dx) divided by the length. From (0,0) to (3,4) this gives (0.8, -0.6);
 		// coincident points give the zero vector.
@@ -267,12 +267,12 @@ internal sealed class PathOffsetter
 		double d = b.pnd - a.pnd;
 
 		if (c == 0.0 && d == 0.0)
-			return default(DoublePoint);
+			return default(PointD);
 
 		double e = 1.0 / Math.Sqrt(c * c + d * d);
 		c *= e;
 		d *= e;
-		return new DoublePoint(d, -c);
+		return new PointD(d, -c);
 	}
 
 	/// <summary>
@@ -420,7 +420,7 @@ internal sealed class PathOffsetter
 			}
 			else
 			{
-				this.normals.Add(new DoublePoint(this.normals[len - 2]));
+				this.normals.Add(new PointD(this.normals[len - 2]));
 			}
 
 			if (node.vcp == EndType.ClosedPolygon)
@@ -452,10 +452,10 @@ internal sealed class PathOffsetter
 				// segment traversed backwards.
 				for (int j = len - 1; j > 0; j--)
 				{
-					this.normals[j] = new DoublePoint(-this.normals[j - 1].yrb, -this.normals[j - 1].yrc);
+					this.normals[j] = new PointD(-this.normals[j - 1].X, -this.normals[j - 1].Y);
 				}
 
-				this.normals[0] = new DoublePoint(-lastNormal.yrb, -lastNormal.yrc);
+				this.normals[0] = new PointD(-lastNormal.X, -lastNormal.Y);
 
 				k = 0;
 
@@ -480,11 +480,11 @@ internal sealed class PathOffsetter
 				{
 					int last = len - 1;
 					this.destPath.Add(new ContextInfo(
-						RoundToLong(this.sourcePath[last].pnc + this.normals[last].yrb * delta),
-						RoundToLong(this.sourcePath[last].pnd + this.normals[last].yrc * delta)));
+						RoundToLong(this.sourcePath[last].pnc + this.normals[last].X * delta),
+						RoundToLong(this.sourcePath[last].pnd + this.normals[last].Y * delta)));
 					this.destPath.Add(new ContextInfo(
-						RoundToLong(this.sourcePath[last].pnc - this.normals[last].yrb * delta),
-						RoundToLong(this.sourcePath[last].pnd - this.normals[last].yrc * delta)));
+						RoundToLong(this.sourcePath[last].pnc - this.normals[last].X * delta),
+						RoundToLong(this.sourcePath[last].pnd - this.normals[last].Y * delta)));
 				}
 				else
 				{
@@ -493,7 +493,7 @@ internal sealed class PathOffsetter
 					this.sinA = 0.0;
 					// With the end normal negated and sinA at 0, Atan2 returns π, so the cap turns
 					// a half circle.
-					this.normals[last] = new DoublePoint(-this.normals[last].yrb, -this.normals[last].yrc);
+					this.normals[last] = new PointD(-this.normals[last].X, -this.normals[last].Y);
 
 					if (node.vcp == EndType.OpenSquare)
 					{
@@ -508,10 +508,10 @@ internal sealed class PathOffsetter
 				// reverse the normals
 				for (int j = len - 1; j > 0; j--)
 				{
-					this.normals[j] = new DoublePoint(-this.normals[j - 1].yrb, -this.normals[j - 1].yrc);
+					this.normals[j] = new PointD(-this.normals[j - 1].X, -this.normals[j - 1].Y);
 				}
 
-				this.normals[0] = new DoublePoint(-this.normals[1].yrb, -this.normals[1].yrc);
+				this.normals[0] = new PointD(-this.normals[1].X, -this.normals[1].Y);
 
 				// k = len - 1 makes the first join on the way back use the reversed last segment.
 				k = len - 1;
@@ -523,11 +523,11 @@ internal sealed class PathOffsetter
 				if (node.vcp == EndType.OpenButt)
 				{
 					this.destPath.Add(new ContextInfo(
-						RoundToLong(this.sourcePath[0].pnc - this.normals[0].yrb * delta),
-						RoundToLong(this.sourcePath[0].pnd - this.normals[0].yrc * delta)));
+						RoundToLong(this.sourcePath[0].pnc - this.normals[0].X * delta),
+						RoundToLong(this.sourcePath[0].pnd - this.normals[0].Y * delta)));
 					this.destPath.Add(new ContextInfo(
-						RoundToLong(this.sourcePath[0].pnc + this.normals[0].yrb * delta),
-						RoundToLong(this.sourcePath[0].pnd + this.normals[0].yrc * delta)));
+						RoundToLong(this.sourcePath[0].pnc + this.normals[0].X * delta),
+						RoundToLong(this.sourcePath[0].pnd + this.normals[0].Y * delta)));
 				}
 				else
 				{
@@ -646,15 +646,15 @@ internal sealed class PathOffsetter
 	{
 		// sinA is the cross product of the two normals. When |sinA·delta| < 1 the two offset
 		// points are under one unit apart, and a turn below 90° emits just one vertex.
-		this.sinA = this.normals[previous].yrb * this.normals[index].yrc - this.normals[index].yrb * this.normals[previous].yrc;
+		this.sinA = this.normals[previous].X * this.normals[index].Y - this.normals[index].X * this.normals[previous].Y;
 		if (Math.Abs(this.sinA * this.delta) < 1.0)
 		{
-			double cosA = this.normals[previous].yrb * this.normals[index].yrb + this.normals[index].yrc * this.normals[previous].yrc;
+			double cosA = this.normals[previous].X * this.normals[index].X + this.normals[index].Y * this.normals[previous].Y;
 			if (cosA > 0.0)
 			{
 				this.destPath.Add(new ContextInfo(
-					RoundToLong(this.sourcePath[index].pnc + this.normals[previous].yrb * this.delta),
-					RoundToLong(this.sourcePath[index].pnd + this.normals[previous].yrc * this.delta)));
+					RoundToLong(this.sourcePath[index].pnc + this.normals[previous].X * this.delta),
+					RoundToLong(this.sourcePath[index].pnd + this.normals[previous].Y * this.delta)));
 				return;
 			}
 		}
@@ -676,12 +676,12 @@ internal sealed class PathOffsetter
 		if (this.sinA * this.delta < 0.0)
 		{
 			this.destPath.Add(new ContextInfo(
-				RoundToLong(this.sourcePath[index].pnc + this.normals[previous].yrb * this.delta),
-				RoundToLong(this.sourcePath[index].pnd + this.normals[previous].yrc * this.delta)));
+				RoundToLong(this.sourcePath[index].pnc + this.normals[previous].X * this.delta),
+				RoundToLong(this.sourcePath[index].pnd + this.normals[previous].Y * this.delta)));
 			this.destPath.Add(this.sourcePath[index]);
 			this.destPath.Add(new ContextInfo(
-				RoundToLong(this.sourcePath[index].pnc + this.normals[index].yrb * this.delta),
-				RoundToLong(this.sourcePath[index].pnd + this.normals[index].yrc * this.delta)));
+				RoundToLong(this.sourcePath[index].pnc + this.normals[index].X * this.delta),
+				RoundToLong(this.sourcePath[index].pnd + this.normals[index].Y * this.delta)));
 		}
 		else
 		{
@@ -691,7 +691,7 @@ internal sealed class PathOffsetter
 					// r = 1 + cos θ; the miter point lies delta·sqrt(2/r) from the vertex, so r ≥
 					// 2/limit² keeps it within limit·delta. A 90° turn gives r = 1 and a distance
 					// of delta·√2.
-					double r = 1.0 + (this.normals[index].yrb * this.normals[previous].yrb + this.normals[index].yrc * this.normals[previous].yrc);
+					double r = 1.0 + (this.normals[index].X * this.normals[previous].X + this.normals[index].Y * this.normals[previous].Y);
 					if (r >= this.miterLim)
 					{
 						this.DoMiter(index, previous, r);
@@ -721,13 +721,13 @@ internal sealed class PathOffsetter
 		// tan(θ/4) shifts each offset point sideways along its edge; a 90° turn uses tan(π/8) ≈
 		// 0.414.
 		double num = Math.Tan(Math.Atan2(this.sinA,
-			                  this.normals[k].yrb * this.normals[j].yrb + this.normals[k].yrc * this.normals[j].yrc) / 4.0);
+			                  this.normals[k].X * this.normals[j].X + this.normals[k].Y * this.normals[j].Y) / 4.0);
 		this.destPath.Add(new ContextInfo(
-			RoundToLong(this.sourcePath[j].pnc + this.delta * (this.normals[k].yrb - this.normals[k].yrc * num)),
-			RoundToLong(this.sourcePath[j].pnd + this.delta * (this.normals[k].yrc + this.normals[k].yrb * num))));
+			RoundToLong(this.sourcePath[j].pnc + this.delta * (this.normals[k].X - this.normals[k].Y * num)),
+			RoundToLong(this.sourcePath[j].pnd + this.delta * (this.normals[k].Y + this.normals[k].X * num))));
 		this.destPath.Add(new ContextInfo(
-			RoundToLong(this.sourcePath[j].pnc + this.delta * (this.normals[j].yrb + this.normals[j].yrc * num)),
-			RoundToLong(this.sourcePath[j].pnd + this.delta * (this.normals[j].yrc - this.normals[j].yrb * num))));
+			RoundToLong(this.sourcePath[j].pnc + this.delta * (this.normals[j].X + this.normals[j].Y * num)),
+			RoundToLong(this.sourcePath[j].pnd + this.delta * (this.normals[j].Y - this.normals[j].X * num))));
 	}
 
 	internal void DoMiter(int j, int k, double r)
@@ -735,19 +735,19 @@ internal sealed class PathOffsetter
 		double num = this.delta / r;
 
 		this.destPath.Add(new ContextInfo(
-			RoundToLong(this.sourcePath[j].pnc + (this.normals[k].yrb + this.normals[j].yrb) * num),
-			RoundToLong(this.sourcePath[j].pnd + (this.normals[k].yrc + this.normals[j].yrc) * num)));
+			RoundToLong(this.sourcePath[j].pnc + (this.normals[k].X + this.normals[j].X) * num),
+			RoundToLong(this.sourcePath[j].pnd + (this.normals[k].Y + this.normals[j].Y) * num)));
 	}
 
 	internal void DoRound(int j, int k)
 	{
 		double f = Math.Atan2(this.sinA,
-			this.normals[k].yrb * this.normals[j].yrb + this.normals[k].yrc * this.normals[j].yrc);
+			this.normals[k].X * this.normals[j].X + this.normals[k].Y * this.normals[j].Y);
 		// The step count is at least 1. With stepsPerRad ≈ 2.23, a 90° turn gives RoundToLong(3.5)
 		// = 4 steps, and the exact end point is added after the loop.
 		int num = Math.Max((int)RoundToLong(this.stepsPerRad * Math.Abs(f)), 1);
-		double x = this.normals[k].yrb;
-		double y = this.normals[k].yrc;
+		double x = this.normals[k].X;
+		double y = this.normals[k].Y;
 		for (int i = 0; i < num; i++)
 		{
 			this.destPath.Add(new ContextInfo(
@@ -759,7 +759,7 @@ internal sealed class PathOffsetter
 		}
 
 		this.destPath.Add(new ContextInfo(
-			RoundToLong(this.sourcePath[j].pnc + this.normals[j].yrb * this.delta),
-			RoundToLong(this.sourcePath[j].pnd + this.normals[j].yrc * this.delta)));
+			RoundToLong(this.sourcePath[j].pnc + this.normals[j].X * this.delta),
+			RoundToLong(this.sourcePath[j].pnd + this.normals[j].Y * this.delta)));
 	}
 }

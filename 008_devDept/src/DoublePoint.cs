@@ -23,10 +23,10 @@ internal struct DoublePoint
 	}
 
 	/// <summary>
-	/// Converts the LongPair's Major and Minor to double. Long values above 2^53 lose precision.
+	/// Converts the LongPair's First and Second to double. Long values above 2^53 lose precision.
 	/// </summary>
 	public DoublePoint(LongPair pair)
-		: this(pair.Major, pair.Minor)
+		: this(pair.First, pair.Second)
 	{
 	}
 }
