@@ -835,7 +835,7 @@ internal sealed class GlyphLoader : INamedNode
   {
     if (contourCount == 0)
     {
-      return new awd(true, EmptyCollections<byte>.acsk(), EmptyCollections<ushort>.acsk(), EmptyCollections<adz>.acsk(), new BoundingBox((short)0, (short)0, (short)0, (short)0));
+      return new awd(true, EmptyCollections<byte>.GetEmpty(), EmptyCollections<ushort>.GetEmpty(), EmptyCollections<adz>.GetEmpty(), new BoundingBox((short)0, (short)0, (short)0, (short)0));
     }
     ushort[] endPoints = reader.ReadUInt16Array(contourCount);
     ushort instructionLength = reader.ReadUInt16();
@@ -1193,7 +1193,7 @@ internal partial class ComBoolean : cim
 }
 
 [Guid("017c18ac-103f-4417-8c51-6bf6ef1e56be")]
-internal partial class NativeBuffer2 : ComObject
+internal partial class NativeBuffer2 : SharpDX.ComObject
 {
   public NativeBuffer2(IntPtr pointer) : base(pointer)
   {
@@ -1345,7 +1345,7 @@ internal sealed class TextShowOperator : ExportBase
   public void Accept(Visitor visitor)
   {
     // Accept prefers Text, but WriteTo prefers Bytes. The two differ only when a caller sets both.
-    ByteSequenceReader sequence = new ByteSequenceReader(Text != null ? StringBytes.vra(Text) : Bytes);
+    ByteSequenceReader sequence = new ByteSequenceReader(Text != null ? ByteEncoder.GetBytes(Text) : Bytes);
     visitor.__n4a7f275c6f7da4078c1f4b76(sequence);
   }
 

@@ -52,12 +52,12 @@ internal sealed class PdfSecurityHandler : IConverter2
 			}
 			else
 			{
-				documentId = StringBytes.ToBytes(firstId.GetValue());
+				documentId = ByteEncoder.GetBytes(firstId.GetValue());
 			}
 		}
 		else
 		{
-			documentId = EmptyCollections<byte>.GetArray();
+			documentId = EmptyCollections<byte>.GetEmpty();
 		}
 
 		// Without an encryption dictionary the handler stays keyless, so _fileKey is null and
@@ -84,7 +84,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 					|| filters.GetStreamFilter()?.GetMethod() == CryptFilter.CryptMethod.AesV3);
 		}
 
-		Encoding encoding = StringBytes.DefaultEncoding;
+		Encoding encoding = ByteEncoder.Encoding;
 		// Revisions 5 and 6 take UTF-8 password bytes. Older revisions use the default single-byte
 		// encoding.
 		if (encryption.GetRevision() == 5 || encryption.GetRevision() == 6)
@@ -158,7 +158,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			{
 				AppendBlock(md5, PasswordPadding);
 				AppendBlock(md5, documentId);
-				md5.TransformFinalBlock(EmptyCollections<byte>.GetArray(), 0, 0);
+				md5.TransformFinalBlock(EmptyCollections<byte>.GetEmpty(), 0, 0);
 				byte[] hash = md5.Hash;
 
 				byte[] result = Rc4Cipher.Transform(key, hash);
@@ -350,7 +350,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 				return value;
 			}
 
-			byte[] bytes = StringBytes.ToBytes(text.GetValue());
+			byte[] bytes = ByteEncoder.GetBytes(text.GetValue());
 			return DecodeString(DecryptBytes(bytes, key));
 		}
 
@@ -430,7 +430,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			}
 		}
 
-		return new StringItem(StringBytes.FromBytes(bytes), StringItem.EncodingHint.Default);
+		return new StringItem(ByteEncoder.GetString(bytes), StringItem.EncodingHint.Default);
 	}
 
 	private byte[] DecryptBytes(byte[] data, NodeKey key)
@@ -523,7 +523,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 				AppendBlock(md5, new byte[] { 255, 255, 255, 255 });
 			}
 
-			md5.TransformFinalBlock(EmptyCollections<byte>.GetArray(), 0, 0);
+			md5.TransformFinalBlock(EmptyCollections<byte>.GetEmpty(), 0, 0);
 			byte[] hash = md5.Hash;
 
 			if (revision == 3 || revision == 4)
@@ -612,7 +612,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			}
 			else
 			{
-				sha.TransformFinalBlock(EmptyCollections<byte>.GetArray(), 0, 0);
+				sha.TransformFinalBlock(EmptyCollections<byte>.GetEmpty(), 0, 0);
 			}
 
 			return sha.Hash;
@@ -671,7 +671,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 	{
 		if (userKey == null)
 		{
-			userKey = EmptyCollections<byte>.GetArray();
+			userKey = EmptyCollections<byte>.GetEmpty();
 		}
 		else
 		{
@@ -696,7 +696,7 @@ internal sealed class PdfSecurityHandler : IConverter2
 			sha.TransformBlock(password, 0, password.Length, null, 0);
 			sha.TransformBlock(salt, 0, salt.Length, null, 0);
 			sha.TransformBlock(userKey, 0, userKey.Length, null, 0);
-			sha.TransformFinalBlock(EmptyCollections<byte>.GetArray(), 0, 0);
+			sha.TransformFinalBlock(EmptyCollections<byte>.GetEmpty(), 0, 0);
 			hash = sha.Hash;
 		}
 

@@ -242,7 +242,7 @@ internal sealed class ProfileResolver : cvo
     /// </summary>
     public bool TryGetItems(int index, out System.Collections.Generic.IReadOnlyList<ContentElement> items)
     {
-        items = EmptyCollections<ContentElement>.acsk();
+        items = EmptyCollections<ContentElement>.GetEmpty();
         TileQuery query = GetQuery();
         if (query.GetHandler() == null)
         {
@@ -552,7 +552,7 @@ internal sealed class NativeResourceTracker : CallbackBase
     }
 }
 
-internal sealed class TypedCollection<T> : avm, System.Collections.Generic.IEnumerable<T>, System.Collections.IEnumerable where T : ComObject
+internal sealed class TypedCollection<T> : avm, System.Collections.Generic.IEnumerable<T>, System.Collections.IEnumerable where T : SharpDX.ComObject
 {
     public TypedCollection(params T[] items) 
         : base(items)
@@ -578,7 +578,7 @@ internal sealed class TypedCollection<T> : avm, System.Collections.Generic.IEnum
     {
         return new TypedCollection<T>.TypedEnumerator<T>(ssj.GetEnumerator());
     }
-    private struct TypedEnumerator<TItem> : System.Collections.Generic.IEnumerator<TItem>, System.Collections.IEnumerator, System.IDisposable where TItem : ComObject
+    private struct TypedEnumerator<TItem> : System.Collections.Generic.IEnumerator<TItem>, System.Collections.IEnumerator, System.IDisposable where TItem : SharpDX.ComObject
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private readonly System.Collections.IEnumerator inner;
@@ -1017,7 +1017,7 @@ internal static class ScenarioBuilder
 }
 
 [System.Runtime.InteropServices.Guid("EB62D63D-93DD-4318-8AE8-C6F83AD371B8")]
-internal sealed partial class ComObjectHandle3 : ComObjectBase
+internal sealed partial class ComObjectHandle3 : SharpDX.CppObject
 {
     public ComObjectHandle3(System.IntPtr pointer) 
         : base(pointer)
