@@ -7,9 +7,6 @@ using System.Globalization;
 
 
 
-internal sealed class ReservedMarker
-{
-}
 
 
 
