@@ -758,12 +758,12 @@ internal sealed class FeatureFlags
 	{
 	}
 
-	public static void ApplyNgk(EntryRecord target, RecordEntry value)
+	public static void ApplyNgk(CategoryEntry target, RecordEntry value)
 	{
 		SetNgkValue(target, value);
 	}
 
-	public static void SetNgkValue(EntryRecord target, RecordEntry value)
+	public static void SetNgkValue(CategoryEntry target, RecordEntry value)
 	{
 		target.Category = value;
 	}

@@ -1,4 +1,4 @@
-internal sealed class SilhouetteFaceData : devGarrevex.Eyeshot.SilhoWireData
+internal sealed class SilhouetteFaceData : devDept.Eyeshot.SilhoWireData
 {
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -14,14 +14,14 @@ internal sealed class SilhouetteFaceData : devGarrevex.Eyeshot.SilhoWireData
     public double[] Depths;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    public devGarrevex.Geometry.Vector3D[] Normals;
+    public devDept.Geometry.Vector3D[] Normals;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private bool flag;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     public System.Collections.Generic.IList<int> VisibleIndices;
-    public SilhouetteFaceData(devGarrevex.Eyeshot.Entities.Entity entity, System.Collections.Generic.Stack<devGarrevex.Eyeshot.Entities.BlockReference> blockRefStack) : base(entity, blockRefStack)
+    public SilhouetteFaceData(devDept.Eyeshot.Entities.Entity entity, System.Collections.Generic.Stack<devDept.Eyeshot.Entities.BlockReference> blockRefStack) : base(entity, blockRefStack)
     {
     }
     /// <summary>
@@ -66,7 +66,7 @@ internal sealed class SilhouetteFaceData : devGarrevex.Eyeshot.SilhoWireData
     /// </summary>
     internal void ComputeNormals()
     {
-        this.Normals = new devGarrevex.Geometry.Vector3D[this.Faces.Length];
+        this.Normals = new devDept.Geometry.Vector3D[this.Faces.Length];
         int[] vertexIndices;
         double[] candidate;
         int i;
@@ -85,9 +85,9 @@ internal sealed class SilhouetteFaceData : devGarrevex.Eyeshot.SilhoWireData
                 base.ScreenVertices[vertexIndices[1], 1],
                 base.ScreenVertices[vertexIndices[1], 2]
             };
-            devGarrevex.Geometry.Vector3D firstEdge = new devGarrevex.Geometry.Vector3D(second[0] - origin[0], second[1] - origin[1], second[2] - origin[2]);
+            devDept.Geometry.Vector3D firstEdge = new devDept.Geometry.Vector3D(second[0] - origin[0], second[1] - origin[1], second[2] - origin[2]);
             firstEdge.Normalize();
-            devGarrevex.Geometry.Vector3D otherEdge = null;
+            devDept.Geometry.Vector3D otherEdge = null;
             // Searches from the last vertex down for a second edge that is not parallel to the
             // first, so collinear leading vertices do not produce a zero cross product.
             for (i = vertexIndices.Length - 1; i > 1; i--)
@@ -98,14 +98,14 @@ internal sealed class SilhouetteFaceData : devGarrevex.Eyeshot.SilhoWireData
                     base.ScreenVertices[vertexIndices[i], 1],
                     base.ScreenVertices[vertexIndices[i], 2]
                 };
-                otherEdge = new devGarrevex.Geometry.Vector3D(candidate[0] - origin[0], candidate[1] - origin[1], candidate[2] - origin[2]);
+                otherEdge = new devDept.Geometry.Vector3D(candidate[0] - origin[0], candidate[1] - origin[1], candidate[2] - origin[2]);
                 otherEdge.Normalize();
-                if (!devGarrevex.Geometry.Vector3D.AreParallel(firstEdge, otherEdge))
+                if (!devDept.Geometry.Vector3D.AreParallel(firstEdge, otherEdge))
                 {
                     break;
                 }
             }
-            devGarrevex.Geometry.Vector3D normal = devGarrevex.Geometry.Vector3D.Cross(firstEdge, otherEdge);
+            devDept.Geometry.Vector3D normal = devDept.Geometry.Vector3D.Cross(firstEdge, otherEdge);
             // The normal is flipped toward non-negative screen Z, so the result does not depend on
             // the face's winding order.
             if (normal.Z < 0.0)
