@@ -91,7 +91,7 @@ internal sealed class Binding : ParsedRecord
 		}
 	}
 
-	internal int WriteEntry(DrawingSession session)
+	internal int WriteEntry(StepExporter session)
 	{
 		// For source types not listed below, num stays -1 and is written as is.
 		int num = -1;
@@ -126,7 +126,7 @@ internal sealed class Binding : ParsedRecord
 		// target must be resolved before this point, because a null target throws here.
 		int num2 = target.WriteReport(session);
 		string text = string.Empty;
-		int num3 = session.BeginEntry(StringLookup.GetString(1159832363), ref text);
+		int num3 = session.WriteEntity(StringLookup.GetString(1159832363), ref text);
 		string arg = string.Format(StringLookup.GetString(1159746374), num, num2);
 		text += arg;
 		session.GetWriter().WriteLine(text);

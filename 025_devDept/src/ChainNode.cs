@@ -118,7 +118,7 @@ internal sealed class ChainRecord : ParsedRecord
   /// Writes the child codes first, then the source's code, and returns the handle the session
   /// assigns to this line.
   /// </summary>
-  internal int EvaluateAndLog(DrawingSession session)
+  internal int EvaluateAndLog(StepExporter session)
   {
     int code = -1;
     string output = string.Empty;
@@ -147,10 +147,10 @@ internal sealed class ChainRecord : ParsedRecord
     else if (this.Source is Binding)
       code = (this.Source as Binding).WriteEntry(session);
     // The session prefix in output must come before the formatted line.
-    int handle = session.yhm(StringLookup.GetString(1159838239), ref output);
+    int handle = session.WriteEntity(StringLookup.GetString(1159838239), ref output);
     string line = string.Format(StringLookup.GetString(1159833878), (object) code, (object) text);
     string message = output + line;
-    session.yhr().WriteLine(message);
+    session.GetWriter().WriteLine(message);
     return handle;
   }
 
@@ -158,7 +158,7 @@ internal sealed class ChainRecord : ParsedRecord
   /// Collects one code per child that matches a known type, in ChildIndices order, and appends
   /// their joined text.
   /// </summary>
-  private void AppendChildCodes(ref string text, DrawingSession session)
+  private void AppendChildCodes(ref string text, StepExporter session)
   {
     List<int> codes = new List<int>();
     _ = this.Children.Count;

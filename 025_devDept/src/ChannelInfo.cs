@@ -3,7 +3,7 @@
 /// <summary>
 /// Holds seven public offsets and a settings reference. Every value defaults to zero or null.
 /// </summary>
-internal sealed class ChannelInfo : BindableBase
+internal sealed class ChannelOffsets : BindableBase
 {
 	private OwnerRef m_settings;
 

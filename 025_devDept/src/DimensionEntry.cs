@@ -466,7 +466,7 @@ internal sealed class DimensionEntry : ParsedRecord
     /// target is of an unlisted type, -1 is written as its number. The method returns the number
     /// that session.yhm hands out.
     /// </summary>
-    internal int WriteCommand(DrawingSession session)
+    internal int WriteCommand(StepExporter session)
     {
         int temp_contatore = -1;
         int recordNumber;
@@ -530,7 +530,7 @@ internal sealed class DimensionEntry : ParsedRecord
 
             string joined = string.Empty;
             TextScanner.yep(temp_list, ref joined);
-            recordNumber = session.yhm(StringLookup.GetString(1159838384), ref temp2);
+            recordNumber = session.WriteEntity(StringLookup.GetString(1159838384), ref temp2);
             string line = string.Format(StringLookup.GetString(1159838424), temp_contatore, temp_list[0], temp_list[1], temp, keyword);
             temp2 += line;
         }
@@ -547,7 +547,7 @@ internal sealed class DimensionEntry : ParsedRecord
             // Invariant culture keeps the decimal separator the same whatever the machine locale.
             string first = offsetA.ToString(StringLookup.GetString(1159767494), System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
             string second = offsetB.ToString(StringLookup.GetString(1159767494), System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-            recordNumber = session.yhm(StringLookup.GetString(1159838384), ref temp2);
+            recordNumber = session.WriteEntity(StringLookup.GetString(1159838384), ref temp2);
             string line = string.Format(StringLookup.GetString(1159837957), temp_contatore, first, second, temp, keyword, temp_list[0], temp_list[1]);
             temp2 += line;
         }
@@ -556,12 +556,12 @@ internal sealed class DimensionEntry : ParsedRecord
             string keyword = StringLookup.GetString(1159741672);
             string first = offsetA.ToString(StringLookup.GetString(1159767494), System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
             string second = offsetB.ToString(StringLookup.GetString(1159767494), System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-            recordNumber = session.yhm(StringLookup.GetString(1159838384), ref temp2);
+            recordNumber = session.WriteEntity(StringLookup.GetString(1159838384), ref temp2);
             string line = string.Format(StringLookup.GetString(1159838042), temp_contatore, first, second, temp, keyword);
             temp2 += line;
         }
 
-        session.yhr().WriteLine(temp2);
+        session.GetWriter().WriteLine(temp2);
         return recordNumber;
     }
 

@@ -3,7 +3,7 @@ using System.Diagnostics;
 /// <summary>
 /// Row, Column and Layer are signed ints with no bounds checks here.
 /// </summary>
-internal struct IndexTriple
+internal struct CellIndexTriple
 {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public int Row;

@@ -1368,7 +1368,7 @@ internal sealed class ModelNode : ParsedRecord
         Entries.Add(range);
     }
 
-    internal void WriteOutputA(string label, ref List<int> ids, ref int lastId, DrawingSession session)
+    internal void WriteOutputA(string label, ref List<int> ids, ref int lastId, StepExporter session)
     {
         string line;
         List<int> entryListIds = new List<int>();
@@ -1387,7 +1387,7 @@ internal sealed class ModelNode : ParsedRecord
             line = string.Empty;
             // BeginRecord reserves the record id and starts the line. The formatted body is
             // appended, and the full line is written at once.
-            recordId = session.BeginRecord(StringLookup.GetString(1159833788), ref line);
+            recordId = session.WriteEntity(StringLookup.GetString(1159833788), ref line);
             text = string.Format(StringLookup.GetString(1159747663), label, listId);
             line += text;
             writer.WriteLine(line);
@@ -1396,7 +1396,7 @@ internal sealed class ModelNode : ParsedRecord
         }
     }
 
-    internal void WriteOutputB(string label, ref List<int> ids, ref int lastId, DrawingSession session)
+    internal void WriteOutputB(string label, ref List<int> ids, ref int lastId, StepExporter session)
     {
         string line;
         List<int> entryListIds = new List<int>();
@@ -1418,7 +1418,7 @@ internal sealed class ModelNode : ParsedRecord
         foreach (int listId in entryListIds)
         {
             line = string.Empty;
-            recordId = session.BeginRecord(StringLookup.GetString(1159833799), ref line);
+            recordId = session.WriteEntity(StringLookup.GetString(1159833799), ref line);
             text = string.Format(StringLookup.GetString(1159833838), label, listId, emptyListIds[0]);
             line += text;
             writer.WriteLine(line);
@@ -1427,11 +1427,11 @@ internal sealed class ModelNode : ParsedRecord
         }
     }
 
-    private void WriteEmptyList(ref int id, DrawingSession session)
+    private void WriteEmptyList(ref int id, StepExporter session)
     {
         List<int> listValues = new List<int>();
         string line = string.Empty;
-        id = session.BeginRecord(StringLookup.GetString(1159833841), ref line);
+        id = session.WriteEntity(StringLookup.GetString(1159833841), ref line);
         listValues.Add(0);
         string text = string.Format(StringLookup.GetString(1159833366), listValues[0]);
         line += text;
@@ -1439,7 +1439,7 @@ internal sealed class ModelNode : ParsedRecord
         session.GetWriter().WriteLine(line);
     }
 
-    private void WriteEntryList(ref int id, DrawingSession session)
+    private void WriteEntryList(ref int id, StepExporter session)
     {
         string line;
         List<int> entryIds = new List<int>();
@@ -1454,7 +1454,7 @@ internal sealed class ModelNode : ParsedRecord
             entryIds.Add(entryId);
         }
         line = string.Empty;
-        id = session.BeginRecord(StringLookup.GetString(1159747674), ref line);
+        id = session.WriteEntity(StringLookup.GetString(1159747674), ref line);
         joined = string.Empty;
         TextScanner.JoinIds(entryIds, ref joined);
         line += joined;

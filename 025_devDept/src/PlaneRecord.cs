@@ -102,12 +102,12 @@ internal sealed class PlaneRecord : ParsedRecord
 		}
 	}
 
-	internal int WriteRecord(DrawingSession session)
+	internal int WriteRecord(StepExporter session)
 	{
 		// The basis is written first, since this line refers to it by its returned id.
 		int basisId = basis.Write(session);
 		string line = string.Empty;
-		int id = session.BeginRecord(StringLookup.GetString(1159832372), ref line);
+		int id = session.WriteEntity(StringLookup.GetString(1159832372), ref line);
 		// The distance uses invariant culture so the decimal separator does not depend on the
 		// machine locale.
 		string values = string.Format(StringLookup.GetString(1159833442), basisId, Distance.ToString(StringLookup.GetString(1159767494), CultureInfo.InvariantCulture.NumberFormat));

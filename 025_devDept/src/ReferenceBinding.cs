@@ -64,7 +64,7 @@ using System.Collections.Generic;
                     }
             }
         }
-        internal int LogResult(DrawingSession session) {
+        internal int LogResult(StepExporter session) {
             // -1 is written for a target of none of the listed types and for a missing size
             // provider.
             int ver1 = -1, ver2 = -1;
@@ -94,10 +94,10 @@ using System.Collections.Generic;
             // The linked records are written before this line, and their returned numbers go into
             // it.
             string s = string.Empty;
-            int num = session.yhm(StringLookup.GetString(1159838247), ref s);
+            int num = session.WriteEntity(StringLookup.GetString(1159838247), ref s);
             string txt = string.Format(StringLookup.GetString(1159838274), ver1, ver2);
             s += txt;
-            session.yhr().WriteLine(s);
+            session.GetWriter().WriteLine(s);
             return num;
         }
     }

@@ -99,7 +99,7 @@ internal sealed class RelationItem : ParsedRecord
 	}
 
 
-	internal int WriteReport(DrawingSession session)
+	internal int WriteReport(StepExporter session)
 	{
 		// The owner is exported first to obtain its handle. An unlisted type leaves it at -1.
 		int ownerHandle = -1;
@@ -140,14 +140,14 @@ internal sealed class RelationItem : ParsedRecord
 			ownerHandle = (left as LeafNodeM).Export(session);
 
 		string header = string.Empty;
-		int headerHandle = session.AddEntry(StringLookup.GetString(1159833147), ref header);
+		int headerHandle = session.WriteEntity(StringLookup.GetString(1159833147), ref header);
 		StreamWriter stream = session.GetWriter();
 		stream.WriteLine(header);
 
 		string line = string.Empty;
 		// The returned value is the handle of this entry, and its line references both the owner
 		// handle and the header handle.
-		int bytesWritten = session.AddEntry(StringLookup.GetString(1159833248), ref line);
+		int bytesWritten = session.WriteEntity(StringLookup.GetString(1159833248), ref line);
 		line += string.Format(StringLookup.GetString(1159833310), ownerHandle, headerHandle);
 		stream.WriteLine(line);
 

@@ -99,7 +99,7 @@ internal sealed class SplineSegment : ParsedRecord
 	/// <summary>Writes a description of the segment to a drawing session.</summary>
 	/// <param name="a">Session to write to.</param>
 	/// <returns>Result reported by the session.</returns>
-	internal int Describe(DrawingSession a)
+	internal int Describe(StepExporter a)
 	{
 		int result = 0;
 
@@ -107,10 +107,10 @@ internal sealed class SplineSegment : ParsedRecord
 		// Requires Spline to be resolved; a null Spline throws here.
 		int count = Spline.phk(a);
 		string line = string.Format(StringLookup.GetString(1159832391), count);
-		result = a.yhm(StringLookup.GetString(1159832404), ref text);
+		result = a.WriteEntity(StringLookup.GetString(1159832404), ref text);
 		text += line;
 
-		a.yhr().WriteLine(text);
+		a.GetWriter().WriteLine(text);
 
 		return result;
 	}

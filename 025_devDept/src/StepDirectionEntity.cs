@@ -66,7 +66,7 @@ internal sealed class StepDirectionEntity : ParsedRecord
     }
   }
 
-  internal static void WriteNormalizedPoint(double[] vector, ref int entityId, DrawingSession session)
+  internal static void WriteNormalizedPoint(double[] vector, ref int entityId, StepExporter session)
   {
     if (vector == null)
     {
@@ -82,7 +82,7 @@ internal sealed class StepDirectionEntity : ParsedRecord
       num2 /= num4;
       num3 /= num4;
     }
-    int num5 = session.yhn();
+    int num5 = session.NextId();
     string value = string.Format(StringLookup.GetString(1159833957), new object[]
     {
       num5,
@@ -90,16 +90,16 @@ internal sealed class StepDirectionEntity : ParsedRecord
       sr.ToStringStep(num2),
       sr.ToStringStep(num3)
     });
-    StreamWriter writer = session.yhr();
+    StreamWriter writer = session.GetWriter();
     writer.WriteLine(value);
     string value2 = string.Empty;
-    entityId = session.yhm(StringLookup.GetString(1159839623), ref value2);
+    entityId = session.WriteEntity(StringLookup.GetString(1159839623), ref value2);
     string value3 = string.Format(StringLookup.GetString(1159833442), num5, sr.ToStringStep(num4));
     value2 += value3;
     writer.WriteLine(value2);
   }
 
-  internal static void WriteScaledPoint(double[] vector, double magnitude, ref int entityId, DrawingSession session)
+  internal static void WriteScaledPoint(double[] vector, double magnitude, ref int entityId, StepExporter session)
   {
     if (vector == null)
     {
@@ -108,7 +108,7 @@ internal sealed class StepDirectionEntity : ParsedRecord
     double num = vector[0];
     double num2 = vector[1];
     double num3 = vector[2];
-    int pointId = session.yhn();
+    int pointId = session.NextId();
     string value = string.Format(StringLookup.GetString(1159833957), new object[]
     {
       pointId,
@@ -116,10 +116,10 @@ internal sealed class StepDirectionEntity : ParsedRecord
       sr.ToStringStep(num2),
       sr.ToStringStep(num3)
     });
-    StreamWriter writer = session.yhr();
+    StreamWriter writer = session.GetWriter();
     writer.WriteLine(value);
     string value2 = string.Empty;
-    entityId = session.yhm(StringLookup.GetString(1159839623), ref value2);
+    entityId = session.WriteEntity(StringLookup.GetString(1159839623), ref value2);
     double num4 = magnitude;
     string value3 = string.Format(StringLookup.GetString(1159833442), pointId, sr.ToStringStep(num4));
     value2 += value3;
@@ -134,12 +134,12 @@ internal sealed class StepDirectionEntity : ParsedRecord
     return Math.Sqrt(num * num + num2 * num2 + num3 * num3);
   }
 
-  internal int WriteEntity(DrawingSession session)
+  internal int WriteEntity(StepExporter session)
   {
     double num = this.Direction.abwa[0];
     double num2 = this.Direction.abwa[1];
     double num3 = this.Direction.abwa[2];
-    int pointId = session.yhn();
+    int pointId = session.NextId();
     string value = string.Format(StringLookup.GetString(1159833957), new object[]
     {
       pointId,
@@ -147,10 +147,10 @@ internal sealed class StepDirectionEntity : ParsedRecord
       sr.ToStringStep(num2),
       sr.ToStringStep(num3)
     });
-    StreamWriter writer = session.yhr();
+    StreamWriter writer = session.GetWriter();
     writer.WriteLine(value);
     string value2 = string.Empty;
-    int result = session.yhm(StringLookup.GetString(1159839623), ref value2);
+    int result = session.WriteEntity(StringLookup.GetString(1159839623), ref value2);
     double num4 = this.Magnitude;
     string value3 = string.Format(StringLookup.GetString(1159833442), pointId, sr.ToStringStep(num4));
     value2 += value3;

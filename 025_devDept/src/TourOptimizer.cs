@@ -449,6 +449,40 @@ internal sealed partial class TourOptimizer
                 return current;
             }
         }
+        /// <summary>
+        /// Yields the first link, then each time the remaining link nearest to the one yielded
+        /// before it.
+        /// </summary>
+        bool System.Collections.IEnumerator.MoveNext()
+        {
+            switch (state)
+            {
+                case 0:
+                    state = -1;
+                    remaining = System.Linq.Enumerable.ToList(source);
+                    if (remaining.Count == 0)
+                    {
+                        return false;
+                    }
+                    probe = new DistanceProbe();
+                    current = remaining[0];
+                    break;
+                case 1:
+                    state = -1;
+                    if (remaining.Count == 0)
+                    {
+                        return false;
+                    }
+                    current = SelectMinimum(remaining, probe.DistanceToOrigin);
+                    break;
+                default:
+                    return false;
+            }
+            remaining.Remove(current);
+            probe.Origin = current;
+            state = 1;
+            return true;
+        }
         [System.Diagnostics.DebuggerHidden]
         void System.Collections.IEnumerator.Reset()
         {
