@@ -1,8 +1,3 @@
-/// <summary>
-/// Event-style handler that receives the change data in a ChangedEventArgs.
-/// </summary>
-internal delegate void StatusChangedHandler(object sender, ChangedEventArgs e);
-
 internal delegate void RenderCallback(devDept.Graphics.RenderContextBase context, devDept.Graphics.VBOParams parameters);
 
 internal delegate void EntityDrawCallback(devDept.Eyeshot.DrawParams data, devDept.Eyeshot.Entities.Entity entity, bool selected, devDept.Eyeshot.Environment.GfxAttributesWire attributes);

@@ -100,6 +100,13 @@ internal interface ILicenseProvider
     License2 GetLicense();
 }
 
+internal interface IEventSource
+{
+    void AddHandler(StatusChangedHandler handler);
+    void RemoveHandler(StatusChangedHandler handler);
+    void Clear2();
+}
+
 internal interface IStorageHolder
 {
     IHandlerSlot GetHandlerSlot();

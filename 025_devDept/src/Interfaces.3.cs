@@ -78,13 +78,6 @@ internal interface IResetter
     void ResetTo(LicenseSession session, int value);
 }
 
-internal interface IEventSource
-{
-    void AddHandler(StatusChangedHandler handler);
-    void RemoveHandler(StatusChangedHandler handler);
-    void Clear2();
-}
-
 internal interface IIndexedValue
 {
     ChangeNotifier GetMode();
