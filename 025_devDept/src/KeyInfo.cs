@@ -600,7 +600,7 @@ internal sealed class KeyInfo : IEventSource {
 	/// Compatibility is checked before any field changes, so a refused fingerprint leaves the key
 	/// as it was.
 	/// </summary>
-	public bool Bind(string finalKeyOverride, ILicenseInfo licenseInfo) {
+	public bool Bind(string finalKeyOverride, ILicenseSummary licenseInfo) {
 		EnsureWritable();
 		if (!IsCompatibleFingerprint(finalKeyOverride))
 			return false;
@@ -617,7 +617,7 @@ internal sealed class KeyInfo : IEventSource {
 	}
 
 	public bool Bind(string finalKeyOverride) {
-		return Bind(finalKeyOverride, (ILicenseInfo)null);
+		return Bind(finalKeyOverride, (ILicenseSummary)null);
 	}
 
 	/// <summary>
