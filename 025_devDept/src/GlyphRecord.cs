@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 /// Sequential layout keeps the field order as declared for interop marshalling.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-internal sealed class GlyphRecord
+internal sealed class GlyphOutlineRecord
 {
 	public PageRecord Page;
 	public char Type;
@@ -23,7 +23,7 @@ internal sealed class GlyphRecord
 	public char Style;
 	public char State;
 
-	public GlyphRecord()
+	public GlyphOutlineRecord()
 	{
 	}
 }

@@ -14,7 +14,7 @@ sealed class PageRecord : IHandlerSlot {
     public uint Level;
     public char Glyph;
     public uint Offset;
-    public GlyphRecord[] Geometries;
+    public GlyphOutlineRecord[] Geometries;
     public uint Extent;
     public Mesh2[] Slots;
     public char Tag;

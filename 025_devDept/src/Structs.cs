@@ -75,6 +75,56 @@ internal struct Coordinate2D
 }
 
 /// <summary>
+/// Large value type with many array, string and struct members. Passing it by value copies every
+/// field, though the arrays and strings stay shared.
+/// </summary>
+internal struct ElementRecord
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public char Start;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public char Marker;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public ushort Version;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public uint Flags;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public uint[] Codes;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public string Name;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public string Description;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public char Separator;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public char Terminator;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public Vec3Store Extent;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public uint Order;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public char Delimiter;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public uint Mask;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public GlyphOutlineRecord Frame;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public uint Ordinal;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public Mesh2 Mesh;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public char Prefix;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public PageRecord Lighting;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public uint Stamp;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public BlockInfo Material;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public char Suffix;
+}
+
+/// <summary>
 /// Nothing enforces Count &lt;= Capacity, or either of them against Items.Length.
 /// </summary>
 internal struct BufferBlock
