@@ -1,6 +1,6 @@
 sealed class PageRecord : IHandlerSlot {
     Annotation annotation;
-    public ElementRecord Style;
+    public ElementDataBlock Style;
     public char Marker;
     public char Separator;
     public ushort Stride;

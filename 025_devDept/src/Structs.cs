@@ -78,7 +78,7 @@ internal struct Coordinate2D
 /// Large value type with many array, string and struct members. Passing it by value copies every
 /// field, though the arrays and strings stay shared.
 /// </summary>
-internal struct ElementRecord
+internal struct ElementDataBlock
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public char Start;
