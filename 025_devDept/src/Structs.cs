@@ -127,7 +127,7 @@ internal struct ElementDataBlock
 /// <summary>
 /// Nothing enforces Count &lt;= Capacity, or either of them against Items.Length.
 /// </summary>
-internal struct BufferBlock
+internal struct UIntTripleBuffer
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public uint Count;

@@ -198,7 +198,7 @@ internal interface IIndexedItemProvider : IVersionNumbers
     IGridNode GetTableAt(int index);
 }
 
-internal interface INamed
+internal interface ITagged
 {
     string GetTag();
     void SetTag(string tag);
@@ -333,7 +333,7 @@ internal interface IVectorProvider
 /// ValidateLicense take the document the license is checked against, and BeginValidation raises
 /// completed when the check ends.
 /// </summary>
-internal interface ILicenseSettings : INamed, ITokenSource
+internal interface ILicenseSettings : ITagged, ITokenSource
 {
     bool IsActive();
     IPageContext GetLicenseKey();
