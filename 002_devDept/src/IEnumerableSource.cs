@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The filtered overload narrows the same item set.
 /// </summary>
-internal interface IEnumerableSource<T>
+internal interface IFilteredItemSource<T>
 {
     IEnumerable<T> GetItems();
     IEnumerable<T> GetItems(ItemFilter filter);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Mutable collection contract; AddRange adds each item of the sequence in turn.
 /// </summary>
-internal interface IListSink<T0> : IEnumerableSource<T0>
+internal interface IListSink<T0> : IFilteredItemSource<T0>
 {
 	void Add(T0 value);
 	void Remove(T0 value);

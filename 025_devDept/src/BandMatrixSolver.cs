@@ -49,11 +49,11 @@ internal sealed class BandMatrixSolver
 		Rotation2x2Solver rotationSolver = new Rotation2x2Solver(evaluator, cdg);
 		avn avn = new avn(evaluator, cdg, rr, scaler);
 		bsz bsz = new bsz(evaluator, scratch, meshBuffer, rotationSolver, avn, air);
-		Pipeline pipeline = new Pipeline(comparer, errorSink);
+		MatrixVectorKernel pipeline = new MatrixVectorKernel(comparer, errorSink);
 		BandUpdater bandUpdater = new BandUpdater(errorSink);
 		BeamAssembler beamAssembler = new BeamAssembler(pipeline, bandUpdater, comparer);
 		xi xi = new xi(beamAssembler, avn, errorSink);
-		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
+		MatrixProductKernel multiplier = new MatrixProductKernel(comparer, errorSink);
 		TriangularKernel kernel = new TriangularKernel(comparer, errorSink);
 		bcf bcf = new bcf(comparer, errorSink);
 		aet aet = new aet(axpy, scratch, multiplier, pipeline, chx, avn, scaler, kernel, bcf);

@@ -21,7 +21,7 @@ internal sealed class BandSolverRunner
 	{
 		var unitsFormat = new FirstLetterComparer();
 		var display = new ErrorSink();
-		var pipeline = new Pipeline(unitsFormat, display);
+		var pipeline = new MatrixVectorKernel(unitsFormat, display);
 		var bandUpdater = new BandUpdater(display);
 		var assembler = new BeamAssembler(pipeline, bandUpdater, unitsFormat);
 		this.unitsFormat = unitsFormat;

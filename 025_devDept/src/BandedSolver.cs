@@ -3,16 +3,16 @@ using System;
 /// <summary>
 /// solves tridiagonal linear systems by gaussian elimination with partial pivoting.
 /// </summary>
-internal sealed class BandedSolver
+internal sealed class BandSolveKernel
 {
     private ErrorSink errorSink;
 
-    public BandedSolver(ErrorSink errorSink)
+    public BandSolveKernel(ErrorSink errorSink)
     {
         this.errorSink = errorSink;
     }
 
-    public BandedSolver()
+    public BandSolveKernel()
     {
         this.errorSink = new ErrorSink();
     }

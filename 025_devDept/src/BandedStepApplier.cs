@@ -4,11 +4,11 @@
 /// </summary>
 internal sealed class BandedStepApplier
 {
-    private Pipeline pipeline;
+    private MatrixVectorKernel pipeline;
     private SignHelper signHelper;
     private FirstLetterComparer comparer;
 
-    public BandedStepApplier(Pipeline pipeline, SignHelper signHelper, FirstLetterComparer comparer)
+    public BandedStepApplier(MatrixVectorKernel pipeline, SignHelper signHelper, FirstLetterComparer comparer)
     {
         this.pipeline = pipeline;
         this.signHelper = signHelper;
@@ -19,7 +19,7 @@ internal sealed class BandedStepApplier
     {
         var defaultComparer = new FirstLetterComparer();
         var errorSink = new ErrorSink();
-        var defaultPipeline = new Pipeline(defaultComparer, errorSink);
+        var defaultPipeline = new MatrixVectorKernel(defaultComparer, errorSink);
         var defaultSignHelper = new SignHelper(defaultComparer, errorSink);
         pipeline = defaultPipeline;
         signHelper = defaultSignHelper;

@@ -1,10 +1,10 @@
 internal sealed class BeamAssembler
 {
-    private Pipeline pipeline;
+    private MatrixVectorKernel pipeline;
     private BandUpdater bandUpdater;
     private FirstLetterComparer comparer;
 
-    public BeamAssembler(Pipeline pipeline, BandUpdater bandUpdater, FirstLetterComparer comparer)
+    public BeamAssembler(MatrixVectorKernel pipeline, BandUpdater bandUpdater, FirstLetterComparer comparer)
     {
         this.pipeline = pipeline;
         this.bandUpdater = bandUpdater;
@@ -17,7 +17,7 @@ internal sealed class BeamAssembler
         // updater.
         FirstLetterComparer firstLetterComparer = new FirstLetterComparer();
         ErrorSink errorSink = new ErrorSink();
-        Pipeline newPipeline = new Pipeline(firstLetterComparer, errorSink);
+        MatrixVectorKernel newPipeline = new MatrixVectorKernel(firstLetterComparer, errorSink);
         BandUpdater newBandUpdater = new BandUpdater(errorSink);
         pipeline = newPipeline;
         bandUpdater = newBandUpdater;

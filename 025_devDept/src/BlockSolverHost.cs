@@ -33,7 +33,7 @@ sealed class BlockSolverHost {
 		SequenceBuilder sequence = new SequenceBuilder();
 		ColumnCopier copier = new ColumnCopier();
 		FactorizationHelper factorization = new FactorizationHelper();
-		Pipeline pipeline = new Pipeline(comparer, errors);
+		MatrixVectorKernel pipeline = new MatrixVectorKernel(comparer, errors);
 		BandUpdater bandUpdater = new BandUpdater(errors);
 		BeamAssembler assembler = new BeamAssembler(pipeline, bandUpdater, comparer);
 		EdgeTable edges = new EdgeTable(settings);
@@ -43,7 +43,7 @@ sealed class BlockSolverHost {
 		Evaluator2 evaluator = new Evaluator2(comparer, topology);
 		NewtonStepper stepper = new NewtonStepper(evaluator, buffers, scaler, arrayScaler);
 		ReflectorRunner reflectorRunner = new ReflectorRunner(assembler, stepper, errors);
-		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errors);
+		MatrixProductKernel multiplier = new MatrixProductKernel(comparer, errors);
 		TriangularKernel triangularKernel = new TriangularKernel(comparer, errors);
 		WorkspaceBuilder workspaceBuilder = new WorkspaceBuilder(comparer, scratch, multiplier, triangularKernel);
 		SignHelper signHelper = new SignHelper(comparer, errors);

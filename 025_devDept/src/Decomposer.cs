@@ -29,10 +29,10 @@ internal sealed class Decomposer
 		ArrayScaler scaler = new ArrayScaler();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		EnvironmentInfo environment = new EnvironmentInfo();
-		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
+		MatrixProductKernel multiplier = new MatrixProductKernel(comparer, errorSink);
 		TriangularKernel triangularKernel = new TriangularKernel(comparer, errorSink);
 		MatrixKernel kernel = new MatrixKernel(comparer, scratch, multiplier, triangularKernel);
-		Pipeline pipeline = new Pipeline(comparer, errorSink);
+		MatrixVectorKernel pipeline = new MatrixVectorKernel(comparer, errorSink);
 		VectorKernel vectorKernel = new VectorKernel(comparer, errorSink);
 		PanelFactorizer factorizer = new PanelFactorizer(pipeline, vectorKernel, comparer);
 		BandUpdater bandUpdater = new BandUpdater(errorSink);

@@ -634,7 +634,7 @@ internal sealed class ComputeServices
 
     private avi normEstimator;
 
-    private MatrixMultiplier multiplier;
+    private MatrixProductKernel multiplier;
 
     private chx copier;
 
@@ -653,7 +653,7 @@ internal sealed class ComputeServices
     private bxb swapper;
 
     private ErrorSink errorSink;
-    public ComputeServices(FirstLetterComparer letterComparer, aut tuning, Evaluator2 evaluator, avi normEstimator, MatrixMultiplier multiplier, chx copier, cen divideSolver, amx scaler, TriangularFiller triangularFiller, baf sortHelper, bca smallSolver, cgx valuesSolver, bxb swapper, ErrorSink errorSink)
+    public ComputeServices(FirstLetterComparer letterComparer, aut tuning, Evaluator2 evaluator, avi normEstimator, MatrixProductKernel multiplier, chx copier, cen divideSolver, amx scaler, TriangularFiller triangularFiller, baf sortHelper, bca smallSolver, cgx valuesSolver, bxb swapper, ErrorSink errorSink)
     {
         this.letterComparer = letterComparer;
         this.tuning = tuning;
@@ -700,7 +700,7 @@ internal sealed class ComputeServices
         TopologyContext topology = new TopologyContext(settings, edges, series, vertices);
         Evaluator2 evaluator = new Evaluator2(letterComparer, topology);
         avi normEstimator = new avi(letterComparer, normCalculator);
-        MatrixMultiplier multiplier = new MatrixMultiplier(letterComparer, errorSink);
+        MatrixProductKernel multiplier = new MatrixProductKernel(letterComparer, errorSink);
         chx copier = new chx(letterComparer);
         caf mergeSolver = new caf(factorization, evaluator, rotations, scratch, copier, vectorOps, rankUpdater, arrayScaler, errorSink);
         BracketSolver bracketSolver = new BracketSolver(evaluator);
@@ -710,7 +710,7 @@ internal sealed class ComputeServices
         ayw mergeStep = new ayw(scratch, mergeSolver, splineContext, vectorOps, errorSink);
         apa deflation = new apa(factorization, evaluator, rotations, scratch, copier, vectorOps, rankUpdater, arrayScaler, errorSink);
         ip secularStep = new ip(settings, reflector, scratch, secularSolver, errorSink);
-        Pipeline pipeline = new Pipeline(letterComparer, errorSink);
+        MatrixVectorKernel pipeline = new MatrixVectorKernel(letterComparer, errorSink);
         uo vectorUpdater = new uo(scratch, pipeline, rankUpdater, errorSink);
         bvp mergeDriver = new bvp(multiplier, deflation, secularStep, vectorUpdater, vectorOps, errorSink);
         api qlSolver = new api(evaluator);

@@ -32,7 +32,7 @@ internal sealed class PanelUpdater
 		WorkspaceBuffer buffer = new WorkspaceBuffer();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		CharMatcher matcher = new CharMatcher();
-		Pipeline pipeline = new Pipeline(comparer, sink);
+		MatrixVectorKernel pipeline = new MatrixVectorKernel(comparer, sink);
 		BandUpdater bandUpdater = new BandUpdater(sink);
 		BeamAssembler assembler = new BeamAssembler(pipeline, bandUpdater, comparer);
 		EdgeTable edges = new EdgeTable(settings);
@@ -41,7 +41,7 @@ internal sealed class PanelUpdater
 		TopologyContext topology = new TopologyContext(settings, edges, series, vertices);
 		ReflectorGenerator generator = new ReflectorGenerator(new Evaluator2(comparer, topology), hypot, norms, scaler);
 		RowFactorizer factorizer = new RowFactorizer(assembler, generator, sink);
-		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, sink);
+		MatrixProductKernel multiplier = new MatrixProductKernel(comparer, sink);
 		TriangularKernel kernel = new TriangularKernel(comparer, sink);
 		BlockReflector reflector = new BlockReflector(comparer, buffer, multiplier, kernel);
 		TriangularVectorOps vectorOps = new TriangularVectorOps(comparer, sink);

@@ -4,12 +4,12 @@ using System;
 /// General matrix-vector product of the dense linear algebra routines, with Fortran-style 1-based
 /// indices through the shift offsets.
 /// </summary>
-internal sealed class Pipeline
+internal sealed class MatrixVectorKernel
 {
 	FirstLetterComparer _comparer;
 	ErrorSink _errorSink;
 
-	public Pipeline(FirstLetterComparer comparer, ErrorSink errorSink)
+	public MatrixVectorKernel(FirstLetterComparer comparer, ErrorSink errorSink)
 	{
 		_comparer = comparer;
 		_errorSink = errorSink;

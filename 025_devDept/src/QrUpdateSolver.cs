@@ -4,15 +4,15 @@ using System;
 
 internal sealed class QrUpdateSolver
 {
-    private MatrixMultiplier multiplier;
-    private Pipeline pipeline;
+    private MatrixProductKernel multiplier;
+    private MatrixVectorKernel pipeline;
     private ReflectorGenerator reflector;
     private VectorSwapper swapper;
     private FactorizationHelper factorization;
     private Evaluator2 evaluator;
     private EuclideanNorm norm;
 
-    public QrUpdateSolver(MatrixMultiplier multiplier, Pipeline pipeline, ReflectorGenerator reflector, VectorSwapper swapper, FactorizationHelper factorization, Evaluator2 evaluator, EuclideanNorm norm)
+    public QrUpdateSolver(MatrixProductKernel multiplier, MatrixVectorKernel pipeline, ReflectorGenerator reflector, VectorSwapper swapper, FactorizationHelper factorization, Evaluator2 evaluator, EuclideanNorm norm)
     {
         this.multiplier = multiplier;
         this.pipeline = pipeline;
@@ -37,8 +37,8 @@ internal sealed class QrUpdateSolver
         ArrayScaler scaler = new ArrayScaler();
         VectorSwapper vectorSwapper = new VectorSwapper();
         FactorizationHelper helper = new FactorizationHelper();
-        MatrixMultiplier matrixMultiplier = new MatrixMultiplier(comparer, errors);
-        Pipeline vectorPipeline = new Pipeline(comparer, errors);
+        MatrixProductKernel matrixMultiplier = new MatrixProductKernel(comparer, errors);
+        MatrixVectorKernel vectorPipeline = new MatrixVectorKernel(comparer, errors);
         EdgeTable edges = new EdgeTable(settings);
         SeriesSolver series = new SeriesSolver(settings);
         VertexTable vertices = new VertexTable(settings);

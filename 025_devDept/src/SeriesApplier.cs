@@ -25,7 +25,7 @@ internal sealed class SeriesApplier
 		TopologyContext topology = new TopologyContext(settings, edges, series, vertices);
 		Evaluator2 evaluator = new Evaluator2(comparer, topology);
 		ReflectorGenerator generator = new ReflectorGenerator(evaluator, numeric, precision, scaler);
-		Pipeline pipeline = new Pipeline(comparer, errorSink);
+		MatrixVectorKernel pipeline = new MatrixVectorKernel(comparer, errorSink);
 		BandUpdater bandUpdater = new BandUpdater(errorSink);
 		ReflectorApplier applier = new ReflectorApplier(axpy, scratch, pipeline, bandUpdater, comparer);
 		this.generator = generator;

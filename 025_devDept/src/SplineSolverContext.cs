@@ -3,15 +3,15 @@ using System;
 internal sealed class SplineSolverContext
 {
 	SettingsStore _settings;
-	NormCalculator _normCalculator;
+	NormKernel _normCalculator;
 	WorkspaceBuffer _scratchBuffer;
-	MatrixMultiplier _multiplier;
+	MatrixProductKernel _multiplier;
 	MatrixCopier _matrixCopier;
 	RootFinder _rootFinder;
 	TriangularFiller _filler;
 	ErrorSink _errorSink;
 
-	public SplineSolverContext(SettingsStore settings, NormCalculator normCalculator, WorkspaceBuffer scratchBuffer, MatrixMultiplier multiplier, MatrixCopier matrixCopier, RootFinder rootFinder, TriangularFiller filler, ErrorSink errorSink)
+	public SplineSolverContext(SettingsStore settings, NormKernel normCalculator, WorkspaceBuffer scratchBuffer, MatrixProductKernel multiplier, MatrixCopier matrixCopier, RootFinder rootFinder, TriangularFiller filler, ErrorSink errorSink)
 	{
 		_settings = settings;
 		_normCalculator = normCalculator;
@@ -26,12 +26,12 @@ internal sealed class SplineSolverContext
 	public SplineSolverContext()
 	{
 		SettingsStore settings = new SettingsStore();
-		NormCalculator normCalculator = new NormCalculator();
+		NormKernel normCalculator = new NormKernel();
 		WorkspaceBuffer scratchBuffer = new WorkspaceBuffer();
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		ErrorSink errorSink = new ErrorSink();
 		ToleranceSettings tolerances = new ToleranceSettings();
-		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
+		MatrixProductKernel multiplier = new MatrixProductKernel(comparer, errorSink);
 		MatrixCopier matrixCopier = new MatrixCopier(comparer);
 		EdgeTable edgeTable = new EdgeTable(settings);
 		SeriesSolver seriesSolver = new SeriesSolver(settings);

@@ -34,7 +34,7 @@ internal struct SecretPayload
 /// <summary>
 /// Nothing here enforces that Low is no greater than High.
 /// </summary>
-internal struct IntRange
+internal struct IntPairRange
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     public int Low;

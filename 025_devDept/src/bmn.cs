@@ -647,7 +647,7 @@ public TriangularSolver2() {
     FirstLetterComparer comparer = new FirstLetterComparer();
     ErrorSink errorSink = new ErrorSink();
     ArrayScaler arrayScaler = new ArrayScaler();
-    Pipeline pipeline = new Pipeline(comparer, errorSink);
+    MatrixVectorKernel pipeline = new MatrixVectorKernel(comparer, errorSink);
     BandUpdater updater = new BandUpdater(errorSink);
     BeamAssembler assembler = new BeamAssembler(pipeline, updater, comparer);
     beamAssembler = assembler;

@@ -41,10 +41,10 @@ internal static class LookupFactory<TItem> {
     }
 }
 internal sealed class BandSolver {
-    private Pipeline pipeline;
+    private MatrixVectorKernel pipeline;
     private avn solver;
     private ArrayScaler scaler;
-    public BandSolver(Pipeline pipeline, avn solver, ArrayScaler scaler) {
+    public BandSolver(MatrixVectorKernel pipeline, avn solver, ArrayScaler scaler) {
         this.pipeline = pipeline;
         this.solver = solver;
         this.scaler = scaler;
@@ -57,7 +57,7 @@ internal sealed class BandSolver {
         cdg second = new cdg();
         rr third = new rr();
         arrayScaler = new ArrayScaler();
-        Pipeline newPipeline = new Pipeline(comparer, errors);
+        MatrixVectorKernel newPipeline = new MatrixVectorKernel(comparer, errors);
         EdgeTable edges = new EdgeTable(settings);
         SeriesSolver series = new SeriesSolver(settings);
         VertexTable vertices = new VertexTable(settings);

@@ -2,7 +2,7 @@
 /// A struct, so SetRootNode on a copy, including one boxed as BindableBase, leaves the original
 /// unchanged.
 /// </summary>
-internal struct ValueWrapper : global::BindableBase {
+internal struct BindableValueWrapper : global::BindableBase {
 	/// <summary>
 	/// Hidden from debugger displays; read it through GetRootNode.
 	/// </summary>
