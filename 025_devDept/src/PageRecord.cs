@@ -1,6 +1,6 @@
 sealed class PageRecord : IHandlerSlot {
     Annotation annotation;
-    public ElementRecord Style;
+    public ElementDataBlock Style;
     public char Marker;
     public char Separator;
     public ushort Stride;
@@ -14,7 +14,7 @@ sealed class PageRecord : IHandlerSlot {
     public uint Level;
     public char Glyph;
     public uint Offset;
-    public GlyphRecord[] Geometries;
+    public GlyphOutlineRecord[] Geometries;
     public uint Extent;
     public Mesh2[] Slots;
     public char Tag;

@@ -4,7 +4,7 @@ using System;
 
 internal sealed class QrUpdateSolver
 {
-    private MatrixMultiplier multiplier;
+    private MatrixProductKernel multiplier;
     private MatrixVectorPipeline pipeline;
     private ReflectorGenerator reflector;
     private VectorSwapper swapper;
@@ -12,7 +12,7 @@ internal sealed class QrUpdateSolver
     private Evaluator2 evaluator;
     private EuclideanNorm norm;
 
-    public QrUpdateSolver(MatrixMultiplier multiplier, MatrixVectorPipeline pipeline, ReflectorGenerator reflector, VectorSwapper swapper, FactorizationHelper factorization, Evaluator2 evaluator, EuclideanNorm norm)
+    public QrUpdateSolver(MatrixProductKernel multiplier, MatrixVectorPipeline pipeline, ReflectorGenerator reflector, VectorSwapper swapper, FactorizationHelper factorization, Evaluator2 evaluator, EuclideanNorm norm)
     {
         this.multiplier = multiplier;
         this.pipeline = pipeline;
@@ -37,7 +37,7 @@ internal sealed class QrUpdateSolver
         ArrayScaler scaler = new ArrayScaler();
         VectorSwapper vectorSwapper = new VectorSwapper();
         FactorizationHelper helper = new FactorizationHelper();
-        MatrixMultiplier matrixMultiplier = new MatrixMultiplier(comparer, errors);
+        MatrixProductKernel matrixMultiplier = new MatrixProductKernel(comparer, errors);
         MatrixVectorPipeline vectorPipeline = new MatrixVectorPipeline(comparer, errors);
         EdgeTable edges = new EdgeTable(settings);
         SeriesSolver series = new SeriesSolver(settings);

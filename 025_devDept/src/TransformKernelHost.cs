@@ -33,13 +33,13 @@ internal sealed class TransformKernelHost
 		errorSink = new ErrorSink();
 		SettingsStore store = new SettingsStore();
 		MatrixVectorPipeline pipeline;
-		NormCalculator norm = new NormCalculator();
+		NormKernel norm = new NormKernel();
 		HypotCalculator hypot = new HypotCalculator();
 		ArrayScaler scaler = new ArrayScaler();
 		StridedAxpy axpy = new StridedAxpy();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		EnvironmentChecker checker = new EnvironmentChecker();
-		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
+		MatrixProductKernel multiplier = new MatrixProductKernel(comparer, errorSink);
 		TriangularKernel triangular = new TriangularKernel(comparer, errorSink);
 		BlockUpdater updater = new BlockUpdater(comparer, scratch, multiplier, triangular, errorSink);
 		pipeline = new MatrixVectorPipeline(comparer, errorSink);
