@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal static class ArchiveReader
+internal static class ProfileArchiveReader
 {
     /// <summary>
     /// The signature is compared against the rejected kinds before anything else is read, so

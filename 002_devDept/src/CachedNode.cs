@@ -16,7 +16,7 @@ internal class CachedNode
     protected string Body;
     protected bool IsActive;
     protected Hashtable Registry;
-    private ListReference _context;
+    private NodeListReference _context;
     public Entity2 Target;
     public double[] Coordinates;
     internal bool IsInitialized;
@@ -129,7 +129,7 @@ internal class CachedNode
     {
     }
 
-    internal virtual void SetContext(ListReference context)
+    internal virtual void SetContext(NodeListReference context)
     {
         _context = context;
     }

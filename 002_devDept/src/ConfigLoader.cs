@@ -7,7 +7,7 @@ using System.Collections.Specialized;
 /// Reads the data section of an exchange file into an id-keyed entity table, keeping header
 /// statements, issue calls, references and results in separate lists.
 /// </summary>
-internal sealed class ConfigLoader
+internal sealed class ExchangeFileReader
 {
 	private List<string> headerLines;
 	private Hashtable entities;
@@ -22,7 +22,7 @@ internal sealed class ConfigLoader
 	private string qwordMarker = StringTable.Get(-908872094);
 	private string blockMarker = StringTable.Get(-908872120);
 
-	public ConfigLoader()
+	public ExchangeFileReader()
 	{
 		IsActive = true;
 		headerLines = new List<string>();
@@ -211,7 +211,7 @@ internal sealed class ConfigLoader
 		else if (type == StringTable.Get(-908883740))
 			node = new AnchorNode(id, type, args, items);
 		else if (type == StringTable.Get(-908882121))
-			node = new IndexedReference(id, type, args, items);
+			node = new IndexedNodeReference(id, type, args, items);
 		else if (type == StringTable.Get(-908882168))
 			node = new TextNode(id, type, args, items);
 		else if (type == StringTable.Get(-908882059))
@@ -435,7 +435,7 @@ internal sealed class ConfigLoader
 		else if (name == StringTable.Get(-908885177))
 			node = new EnumReference(call, entities);
 		else if (name == StringTable.Get(-908882461))
-			node = new ListReference(call, entities);
+			node = new NodeListReference(call, entities);
 		else if (name == StringTable.Get(-908885090))
 			node = new BlockReference(call, entities);
 		else if (name == StringTable.Get(-908885105))

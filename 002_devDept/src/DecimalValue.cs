@@ -1,13 +1,13 @@
 /// <summary>
 /// Decimal value written under a fixed name. Render applies it as a width.
 /// </summary>
-internal sealed class DecimalValue : IReportExporter
+internal sealed class LineWidthValue : IReportExporter
 {
     public const string Symbol = "i";
 
     private readonly decimal value;
 
-    public DecimalValue(decimal number)
+    public LineWidthValue(decimal number)
     {
         value = number;
     }

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 
-internal sealed class FrameBuilder : ISelectionBuilder
+internal sealed class SelectionFrameBuilder : ISelectionBuilder
 {
     private readonly IPersistentStore store;
     private readonly IDrawableRegistry registry;
@@ -10,7 +10,7 @@ internal sealed class FrameBuilder : ISelectionBuilder
     private readonly IFeatureProvider featureProvider;
     private readonly ILogger logger;
 
-    public FrameBuilder(IPersistentStore store, IDrawableRegistry registry, IDrawableSource drawableSource,
+    public SelectionFrameBuilder(IPersistentStore store, IDrawableRegistry registry, IDrawableSource drawableSource,
        IFeatureProvider featureProvider, ILogger logger)
     {
         this.registry = registry;

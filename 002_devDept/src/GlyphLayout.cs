@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// and the underlying metrics.
 /// </summary>
 [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Naming", "CA1724:TypeNamesShouldNotMatchNamespaces")]
-internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
+internal sealed class CidGlyphLayout : IDocumentReader, ISlotProvider
 {
     private readonly PdfName font;
     private readonly IModelInfo metrics;
@@ -19,7 +19,7 @@ internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
     private readonly Dictionary<int, BuildResult> cache = new Dictionary<int, BuildResult>();
 
     /// <summary>
-    /// Initializes a new instance of the <see cref="GlyphLayout"/> class.
+    /// Initializes a new instance of the <see cref="CidGlyphLayout"/> class.
     /// </summary>
     /// <param name="model"><see cref="PdfName"/> being instantiated from.</param>
     /// <param name="objectDatabase"><see cref="IModelInfo"/> being instantiated from.</param>
@@ -27,7 +27,7 @@ internal sealed class GlyphLayout : IDocumentReader, ISlotProvider
     /// <param name="locale">The content the glyph ranges are built from.</param>
     /// <param name="extendedCharacterSet">Alternative shape definitions for characters; may be <b>null</b>.</param>
     /// <param name="useJis">A flag stored with this instance.</param>
-    public GlyphLayout(PdfName model, IModelInfo objectDatabase, Content characterSet, Content locale, Content extendedCharacterSet, bool useJis)
+    public CidGlyphLayout(PdfName model, IModelInfo objectDatabase, Content characterSet, Content locale, Content extendedCharacterSet, bool useJis)
     {
         font = model ?? throw new ArgumentNullException(nameof(model));
         metrics = objectDatabase ?? throw new ArgumentNullException(nameof(objectDatabase));

@@ -3,14 +3,14 @@ using System.Collections;
 /// <summary>
 /// Holds two numeric references read from the body, resolved lazily against the registry.
 /// </summary>
-internal sealed class IndexedReference : CachedNode
+internal sealed class IndexedNodeReference : CachedNode
 {
     private int firstId;
     private int secondId;
     internal avt Target2;
     internal bti Source;
 
-    internal IndexedReference(int id, string typeName, string body, Hashtable registry)
+    internal IndexedNodeReference(int id, string typeName, string body, Hashtable registry)
         : base(id, typeName, body, registry)
     {
         secondId = -1;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Node that refers to a parent and a list of children by id. All lookups run in the constructor.
 /// </summary>
-internal sealed class ListReference : CachedNode
+internal sealed class NodeListReference : CachedNode
 {
     internal List<CachedNode> Children;
 
@@ -13,7 +13,7 @@ internal sealed class ListReference : CachedNode
 
     private System.Collections.Generic.List<int> childIds;
 
-    internal ListReference(CallNode call, System.Collections.Hashtable registry) : base(call.index, call.name, string.Empty, registry)
+    internal NodeListReference(CallNode call, System.Collections.Hashtable registry) : base(call.index, call.name, string.Empty, registry)
     {
         childIds = new System.Collections.Generic.List<int>();
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Single shared table mapping numeric codes to names, filled once from the entries below.
 /// </summary>
-internal sealed class LookupTable : ErrorCodeTable2
+internal sealed class SharedCodeNameTable : ErrorCodeTable2
 {
 	private static readonly (int, string)[] entries = new (int, string)[16]
 	{
@@ -23,9 +23,9 @@ internal sealed class LookupTable : ErrorCodeTable2
 		(360, StringTable.plg(-908893723))
 	};
 
-	private static readonly LookupTable instance = new LookupTable();
+	private static readonly SharedCodeNameTable instance = new SharedCodeNameTable();
 
-	private LookupTable()
+	private SharedCodeNameTable()
 	{
 		(int, string)[] array = entries;
 		for (int i = 0; i < array.Length; i++)
@@ -37,7 +37,7 @@ internal sealed class LookupTable : ErrorCodeTable2
 		}
 	}
 
-	public static LookupTable GetInstance2()
+	public static SharedCodeNameTable GetInstance2()
 	{
 		return instance;
 	}

@@ -4,9 +4,9 @@ using System.Text;
 /// Reads a font name table: header, fixed-size records, then strings from the storage area at the
 /// table offset plus the header's string offset.
 /// </summary>
-sealed class NameTableReader : IResultFactory<akd>
+sealed class FontNameTableParser : IResultFactory<akd>
 {
-    public NameTableReader()
+    public FontNameTableParser()
     {
     }
 

@@ -4,7 +4,7 @@ using System.Linq;
 /// <summary>
 /// Lazily built store of definitions that supports both by-name and by-id lookup.
 /// </summary>
-internal sealed class ResourceKey
+internal sealed class ShapeRecipeTable
 {
 	/// <summary>
 	/// Sequence of steps describing a definition.
@@ -37,8 +37,8 @@ internal sealed class ResourceKey
 
 	private readonly IReadOnlyDictionary<int, string> _shapes;
 
-	private readonly IReadOnlyDictionary<string, ResourceKey.FunctionRecipe> _shapeNamed;
-	private readonly IReadOnlyDictionary<int, ResourceKey.FunctionRecipe> _shapeCodes;
+	private readonly IReadOnlyDictionary<string, ShapeRecipeTable.FunctionRecipe> _shapeNamed;
+	private readonly IReadOnlyDictionary<int, ShapeRecipeTable.FunctionRecipe> _shapeCodes;
 
 	private readonly object _lock = new object();
 
@@ -46,9 +46,9 @@ internal sealed class ResourceKey
 	private readonly Dictionary<string, jb> _shapeMap =
 		new Dictionary<string, jb>();
 
-	public ResourceKey(IReadOnlyDictionary<string, ResourceKey.FunctionRecipe> shapeNamed,
+	public ShapeRecipeTable(IReadOnlyDictionary<string, ShapeRecipeTable.FunctionRecipe> shapeNamed,
 		IReadOnlyDictionary<int, string> shapes,
-		IReadOnlyDictionary<int, ResourceKey.FunctionRecipe> shapeCodes)
+		IReadOnlyDictionary<int, ShapeRecipeTable.FunctionRecipe> shapeCodes)
 	{
 		_shapes = shapes ?? throw new System.ArgumentNullException(StringTable.plg(-908894365));
 		_shapeNamed = shapeNamed ?? throw new System.ArgumentNullException(StringTable.plg(-908894378));
@@ -58,7 +58,7 @@ internal sealed class ResourceKey
 	/// <summary>
 	/// Definitions mapped to their names.
 	/// </summary>
-	public IReadOnlyDictionary<string, ResourceKey.FunctionRecipe> GetEntriesByName()
+	public IReadOnlyDictionary<string, ShapeRecipeTable.FunctionRecipe> GetEntriesByName()
 	{
 		return _shapeNamed;
 	}
@@ -66,7 +66,7 @@ internal sealed class ResourceKey
 	/// <summary>
 	/// Definitions mapped to their ids.
 	/// </summary>
-	public IReadOnlyDictionary<int, ResourceKey.FunctionRecipe> GetEntriesById()
+	public IReadOnlyDictionary<int, ShapeRecipeTable.FunctionRecipe> GetEntriesById()
 	{
 		return _shapeCodes;
 	}
@@ -108,7 +108,7 @@ internal sealed class ResourceKey
 		return true;
 	}
 
-	private jb Build(ResourceKey.FunctionRecipe definition)
+	private jb Build(ShapeRecipeTable.FunctionRecipe definition)
 	{
 		var sh = new OperationContext(GetEntriesById(),
 			ResolveById, ResolveByName);

@@ -115,7 +115,7 @@ internal sealed class ScriptFactory : IRasterizer {
             return new AddressLiteral((PdfName) operands[0]);
         }
         case string op when op == StringTable.plg(-908980154): {
-            return new DecimalValue(ToDecimal(operands[0]));
+            return new LineWidthValue(ToDecimal(operands[0]));
         }
         case string op when op == StringTable.plg(-908914076): {
             return new IntLiteral(ToInt(operands[0]));

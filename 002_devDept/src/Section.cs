@@ -2,7 +2,7 @@ using System;
 
 class Section
 {
-    internal Section(SolverOptions a, MatrixSource b, IStringTable c, Either<ResourceKey, CharStringFont> d, NameTableBase e)
+    internal Section(SolverOptions a, MatrixSource b, IStringTable c, Either<ShapeRecipeTable, CharStringFont> d, NameTableBase e)
     {
         canvas = a;
         matrixSource = b;
@@ -14,7 +14,7 @@ class Section
     readonly SolverOptions canvas;
     readonly MatrixSource matrixSource;
     readonly IStringTable fontSource;
-    readonly Either<ResourceKey, CharStringFont> resourceMap;
+    readonly Either<ShapeRecipeTable, CharStringFont> resourceMap;
     readonly NameTableBase nameTable;
 
     internal SolverOptions GetCanvas() => canvas;
@@ -23,7 +23,7 @@ class Section
 
     internal IStringTable GetFontSource() => fontSource;
 
-    internal Either<ResourceKey, CharStringFont> GetResourceMap() => resourceMap;
+    internal Either<ShapeRecipeTable, CharStringFont> GetResourceMap() => resourceMap;
 
     public NameTableBase GetNameTable() => nameTable;
 
@@ -37,14 +37,14 @@ class Section
     public decimal GetCanvasScale() => GetCanvas()?.GetMinimum() ?? decimal.Zero;
 
     /// <summary>
-    /// Throws when the map holds a ResourceKey and returns null when it holds no CharStringFont.
+    /// Throws when the map holds a ShapeRecipeTable and returns null when it holds no CharStringFont.
     /// </summary>
     public PdfRectangle? ComputeBounds(string a)
     {
         // Both scales are read before the map check, so overrides run even on the throwing path.
         var c = GetHorizontalScale(a);
         var d = GetVerticalScale(a);
-        if (GetResourceMap().__nc674e6171e318afe1637d2e8(out ResourceKey _))
+        if (GetResourceMap().__nc674e6171e318afe1637d2e8(out ShapeRecipeTable _))
             throw new NotImplementedException(StringTable.plg(-908892037));
         if (!GetResourceMap().__n078bcf3e70929273e6496fcd(out CharStringFont f))
             return null;

@@ -1,6 +1,6 @@
 using System;
 
-internal static class ToolDefaults
+internal static class ShapeToolDefaults
 {
 	public static readonly byte StepSize = 5;
 	public static readonly byte? OptionalCode = null;

@@ -2,17 +2,17 @@
 /// Binary tree node with a priority, a depth and its own point buffer; a node with no children is a
 /// leaf.
 /// </summary>
-sealed class TreeNode4
+sealed class PriorityTreeNode
 {
     int priority;
-    TreeNode4 left;
-    TreeNode4 right;
+    PriorityTreeNode left;
+    PriorityTreeNode right;
     PointBuffer buffer;
     int depth;
 
-    #region public TreeNode4()
+    #region public PriorityTreeNode()
 
-    public TreeNode4()
+    public PriorityTreeNode()
     {
         this.buffer = new PointBuffer();
         priority = 0;
@@ -21,13 +21,13 @@ sealed class TreeNode4
 
     #endregion
 
-    #region public bool IsBefore(TreeNode4 other)
+    #region public bool IsBefore(PriorityTreeNode other)
 
     /// <summary>
     /// Strict comparison, so nodes with equal priority are not before each other; other must not be
     /// null.
     /// </summary>
-    public bool IsBefore(TreeNode4 other)
+    public bool IsBefore(PriorityTreeNode other)
     {
         return this.priority < other.GetPriority();
     }
@@ -52,36 +52,36 @@ sealed class TreeNode4
 
     #endregion
 
-    #region public void SetLeft(TreeNode4 value)
+    #region public void SetLeft(PriorityTreeNode value)
 
-    public void SetLeft(TreeNode4 value)
+    public void SetLeft(PriorityTreeNode value)
     {
         this.left = value;
     }
 
     #endregion
 
-    #region public TreeNode4 GetLeft()
+    #region public PriorityTreeNode GetLeft()
 
-    public TreeNode4 GetLeft()
+    public PriorityTreeNode GetLeft()
     {
         return this.left;
     }
 
     #endregion
 
-    #region public void SetRight(TreeNode4 value)
+    #region public void SetRight(PriorityTreeNode value)
 
-    public void SetRight(TreeNode4 value)
+    public void SetRight(PriorityTreeNode value)
     {
         this.right = value;
     }
 
     #endregion
 
-    #region public TreeNode4 GetRight()
+    #region public PriorityTreeNode GetRight()
 
-    public TreeNode4 GetRight()
+    public PriorityTreeNode GetRight()
     {
         return this.right;
     }

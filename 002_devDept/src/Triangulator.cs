@@ -5,7 +5,7 @@ using System.Linq;
 /// Thin entry points that forward to SequenceHolder.gzj; the double[] overload first wraps each
 /// point in an ng vertex.
 /// </summary>
-internal static class Triangulator
+internal static class PointSetTriangulator
 {
 	public static bta<TVertex, TFace> Triangulate<TVertex, TFace>(IList<TVertex> vertices, double tolerance) where TVertex : IDoubleArraySource where TFace : ArrayStorageBase<TVertex, TFace>, new()
 	{

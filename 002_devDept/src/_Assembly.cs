@@ -301,11 +301,11 @@ sealed class ErrorCodeTable : NameTableBase
 	}
 }
 
-sealed class LzwDecoder : IEncryptor
+sealed class LzwFilter : IEncryptor
 {
 	private readonly bool ready = true;
 	
-	public LzwDecoder() : base()
+	public LzwFilter() : base()
 	{
 		
 	}
@@ -688,23 +688,23 @@ sealed class MatrixRecord : CachedNode
 	}
 }
 
-sealed class QuadNode : QuadTreeNodeBase
+sealed class SilhouetteQuadNode : QuadTreeNodeBase
 {
 	internal System.Collections.Generic.IList<int> Indices;
 	
-	public QuadNode(QuadBounds bounds) : this(bounds, null)
+	public SilhouetteQuadNode(QuadBounds bounds) : this(bounds, null)
 	{
 	}
 	
-	public QuadNode(QuadBounds bounds, System.Collections.Generic.IList<int> indices)
+	public SilhouetteQuadNode(QuadBounds bounds, System.Collections.Generic.IList<int> indices)
 	{
 		Indices = indices;
-		hup = new QuadNode[4];
+		hup = new SilhouetteQuadNode[4];
 	}
 	
-	public QuadNode[] GetChildren()
+	public SilhouetteQuadNode[] GetChildren()
 	{
-		return (QuadNode[])hup;
+		return (SilhouetteQuadNode[])hup;
 	}
 	
 	public void Build(devDept.Geometry.SilhoPolyRegion[] regions, double[,] transform, QuadBounds bounds, bool flag)
@@ -745,10 +745,10 @@ sealed class QuadNode : QuadTreeNodeBase
 		child = bounds.xea()[1];
 		devDept.Eyeshot.HiddenLinesView.agdx(child.xdw, child.xdx, child.xdy, child.xdz, regions, transform, second, out right[0], out right[1]);
 
-		GetChildren()[0] = new QuadNode(bounds, left[0]);
-		GetChildren()[1] = new QuadNode(bounds, right[0]);
-		GetChildren()[2] = new QuadNode(bounds, left[1]);
-		GetChildren()[3] = new QuadNode(bounds, right[1]);
+		GetChildren()[0] = new SilhouetteQuadNode(bounds, left[0]);
+		GetChildren()[1] = new SilhouetteQuadNode(bounds, right[0]);
+		GetChildren()[2] = new SilhouetteQuadNode(bounds, left[1]);
+		GetChildren()[3] = new SilhouetteQuadNode(bounds, right[1]);
 
 		Indices = null;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Holds the kerning subtables read from a font's kern table.
 /// </summary>
-internal sealed class EntryTable
+internal sealed class KerningTable
 {
     private readonly IReadOnlyList<SegmentGroup> entries;
 
@@ -11,7 +11,7 @@ internal sealed class EntryTable
     /// Null groups are dropped, so the entry count can be lower than the subtable count in the
     /// header.
     /// </summary>
-    public EntryTable(IReadOnlyList<SegmentGroup> groups)
+    public KerningTable(IReadOnlyList<SegmentGroup> groups)
     {
         List<SegmentGroup> list = new List<SegmentGroup>();
         foreach (SegmentGroup group in groups)
@@ -29,7 +29,7 @@ internal sealed class EntryTable
         return entries;
     }
 
-    public static EntryTable ReadFrom(BigEndianReader reader, GlyphTableRecord record)
+    public static KerningTable ReadFrom(BigEndianReader reader, GlyphTableRecord record)
     {
         // The table version is skipped; the next value is the number of subtables.
         reader.Seek(record.GetOffset());
@@ -61,7 +61,7 @@ internal sealed class EntryTable
                     break;
             }
         }
-        return new EntryTable(groups);
+        return new KerningTable(groups);
     }
 
     private static SegmentGroup ReadFormat0(int version, BigEndianReader reader, RecordKind kind)

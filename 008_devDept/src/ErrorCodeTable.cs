@@ -5,8 +5,8 @@ using System.Runtime.CompilerServices;
 /// Maps character codes to names through gtf. The table is filled once, by the constructor of the
 /// shared instance.
 /// </summary>
-internal class ErrorCodeTable : FontMap {
-    protected ErrorCodeTable()
+internal class CharCodeNameTable : FontMap {
+    protected CharCodeNameTable()
     {
         // Several codes share one name, so the mapping is many-to-one. Each entry is registered
         // once, in array order.
@@ -240,9 +240,9 @@ internal class ErrorCodeTable : FontMap {
     /// Created during type initialization, so an exception thrown by the constructor surfaces as
     /// TypeInitializationException on first use of the type.
     /// </summary>
-    private static readonly ErrorCodeTable Instance = new ErrorCodeTable();
+    private static readonly CharCodeNameTable Instance = new CharCodeNameTable();
 
-    public static ErrorCodeTable GetInstance()
+    public static CharCodeNameTable GetInstance()
     {
         return Instance;
     }

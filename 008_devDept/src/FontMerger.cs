@@ -263,8 +263,8 @@ internal static class FontMerger
         // Other SceneLayerBase types fall to default and keep their original id.
         switch (value)
         {
-            case SceneLayer _:
-                return new SceneLayer(options);
+            case OptionSceneLayer _:
+                return new OptionSceneLayer(options);
 
             case NamedOperand operand:
                 return new NamedOperand(options, operand.GetName());

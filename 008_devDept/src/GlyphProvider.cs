@@ -10,14 +10,14 @@ internal sealed class GlyphProvider : IReader, IIndexedLookup
     private readonly Symbol names;
     private readonly bool embedded;
     private readonly ComponentTypes source;
-    private readonly IDocumentReader face;
+    private readonly IFontDocumentReader face;
     private readonly Symbol charMap;
     private readonly EncodingCapabilities capabilities;
     private readonly BlockData block;
 
     private readonly Dictionary<int, WeightedItem> entries = new Dictionary<int, WeightedItem>();
 
-    public GlyphProvider(ComponentTypes source, IDocumentReader face, Symbol charMap, Symbol encoding, Symbol names, bool embedded)
+    public GlyphProvider(ComponentTypes source, IFontDocumentReader face, Symbol charMap, Symbol encoding, Symbol names, bool embedded)
     {
         this.names = names;
         this.embedded = embedded;
@@ -39,7 +39,7 @@ internal sealed class GlyphProvider : IReader, IIndexedLookup
     public ComponentTypes Source => this.source;
 
     [Preserve]
-    public IDocumentReader Face => this.face;
+    public IFontDocumentReader Face => this.face;
 
     [Preserve]
     public Symbol CharMap => this.charMap;

@@ -5,7 +5,7 @@ using RawGeometry;
 /// <summary>
 /// Read access to a document's tables, weights, items and entries by index or key.
 /// </summary>
-internal interface IDocumentReader
+internal interface IFontDocumentReader
 {
 	ComponentTypes GetVectorA();
 

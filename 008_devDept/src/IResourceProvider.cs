@@ -1,7 +1,7 @@
 /// <summary>
 /// Returns a RenderResult and takes no arguments.
 /// </summary>
-internal interface IResourceProvider
+internal interface IRenderResultProvider
 {
 	RenderResult Provide();
 }

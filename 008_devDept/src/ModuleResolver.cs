@@ -59,7 +59,7 @@ internal sealed class ModuleResolver : IConverter3
     /// Rejects a dictionary whose type entry is missing or is not the font type before a reader is
     /// built.
     /// </summary>
-    private IDocumentReader CreateReader(ValueDictionary dictionary)
+    private IFontDocumentReader CreateReader(ValueDictionary dictionary)
     {
         ComponentTypes type = ComponentRegistry.GetNameEntry(dictionary, ComponentTypes.Type);
         // A null type gives null here, which is not true, so a missing type entry also throws.
@@ -110,7 +110,7 @@ internal sealed class ModuleResolver : IConverter3
     /// Returns a symbol and true only when enabled, an encoding name exists, and the reader reports
     /// a recognised registry and ordering. Every other case gives (null, false).
     /// </summary>
-    private static (Symbol, bool) ResolveCollectionSymbol(ValueDictionary dictionary, bool enabled, IDocumentReader reader)
+    private static (Symbol, bool) ResolveCollectionSymbol(ValueDictionary dictionary, bool enabled, IFontDocumentReader reader)
     {
         if (!enabled)
         {

@@ -23,7 +23,7 @@ internal sealed class LookupNameAttribute2 : Attribute
 /// A key/value string pair copied to and from native ANSI string pointers. A null string and a null
 /// pointer map to each other in both directions.
 /// </summary>
-internal struct StringPair
+internal struct MarshaledStringPair
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public string Key;
@@ -31,7 +31,7 @@ internal struct StringPair
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public string Value;
 
-    public StringPair(string key, string value)
+    public MarshaledStringPair(string key, string value)
     {
         Key = key;
         Value = value;

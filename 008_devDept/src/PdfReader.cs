@@ -582,7 +582,7 @@ internal sealed class SignatureAnnotation : DescriptorBase
 /// Gives the glyph widths, bounds, outlines and table for one font. It prefers the glyph reader's
 /// data and falls back to the width table, the default width and the resolved node.
 /// </summary>
-internal sealed class PageRenderState : IDocumentReader
+internal sealed class PageRenderState : IFontDocumentReader
 {
     private readonly GlyphReaderBase glyphReader;
     private readonly LookupTable colorTable;
@@ -847,7 +847,7 @@ internal sealed class ResourceBinding3 : IConverter3
     }
 }
 
-internal sealed class StandardEncoding : ErrorCodeTable
+internal sealed class StandardEncoding : CharCodeNameTable
 {
     private StandardEncoding()
     {

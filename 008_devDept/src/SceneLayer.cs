@@ -1,9 +1,9 @@
 /// <summary>
 /// A layer whose base is given a default data context.
 /// </summary>
-internal sealed class SceneLayer : SceneLayerBase
+internal sealed class OptionSceneLayer : SceneLayerBase
 {
-	public SceneLayer(LayerOptions options)
+	public OptionSceneLayer(LayerOptions options)
 		: base(default(DataContext), options)
 	{
 	}

@@ -18,7 +18,7 @@ internal sealed class ServiceHost {
 		private SizedItem resolver;
 		private FontFileHeader registry;
 		private CMapTable metrics;
-		private EntryTable store;
+		private KerningTable store;
 		private TransportInfo transport;
 		private FontHeaderBase context;
 		public GlyphLoader GetClock() {
@@ -69,10 +69,10 @@ internal sealed class ServiceHost {
 		public void SetMetrics(CMapTable a) {
 			metrics = a;
 		}
-		public EntryTable GetStore() {
+		public KerningTable GetStore() {
 			return store;
 		}
-		public void SetStore(EntryTable a) {
+		public void SetStore(KerningTable a) {
 			store = a;
 		}
 		public TransportInfo GetTransport() {
@@ -103,7 +103,7 @@ internal sealed class ServiceHost {
 	private readonly TransportInfo transport;
 	private readonly FontFileHeader registry;
 	private readonly CMapTable metrics;
-	private readonly EntryTable store;
+	private readonly KerningTable store;
 	private readonly FontHeaderBase context;
 	/// <summary>
 	/// The values from GetOptions, GetLogSink and GetResolver are required and throw
@@ -152,7 +152,7 @@ internal sealed class ServiceHost {
 	public CMapTable GetMetrics() {
 		return metrics;
 	}
-	internal EntryTable GetStore() {
+	internal KerningTable GetStore() {
 		return store;
 	}
 	public FontHeaderBase GetContext() {

@@ -19,7 +19,7 @@ internal sealed partial class ShapeFactory
     /// Reads a font dictionary and returns one of two font kinds by font type; any other type gives
     /// null.
     /// </summary>
-    public IDocumentReader CreateShape(ValueDictionary a)
+    public IFontDocumentReader CreateShape(ValueDictionary a)
     {
         var subtype = ComponentRegistry.sbc(a, ComponentTypes.tmj);
         // An unsupported subtype throws instead of returning null.

@@ -2,7 +2,7 @@ using SharpDX.Mathematics.Interop;
 /// <summary>
 /// Pairs a bounds record with the handle that owns it.
 /// </summary>
-internal struct StateHolder
+internal struct BoundsState
 {
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public BoundsRecord Info;

@@ -1,7 +1,7 @@
 /// <summary>
 /// Processes a point and records its baseline; the three reserved floats only pad the layout.
 /// </summary>
-internal struct TextMetrics : IItemProcessor
+internal struct GlyphPointMetrics : IItemProcessor
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private PointBase point;
@@ -25,6 +25,6 @@ internal struct TextMetrics : IItemProcessor
     {
         // Returns the marshalled byte size of the struct rather than any count of items, so adding
         // or removing fields changes the value.
-        return System.Runtime.InteropServices.Marshal.SizeOf<TextMetrics>(this);
+        return System.Runtime.InteropServices.Marshal.SizeOf<GlyphPointMetrics>(this);
     }
 }

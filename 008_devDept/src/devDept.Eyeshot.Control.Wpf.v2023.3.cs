@@ -144,11 +144,11 @@ internal struct MarshalledRecord
     }
 }
 
-internal sealed class Sentinel : ExportBase
+internal sealed class ClosePathValue : ExportBase
 {
     public const string Symbol = "h";
 
-    private Sentinel()
+    private ClosePathValue()
     {
     }
 
@@ -156,7 +156,7 @@ internal sealed class Sentinel : ExportBase
     /// The private constructor makes this the only instance, so tokens can be compared by
     /// reference.
     /// </summary>
-    public static readonly Sentinel Instance = new Sentinel();
+    public static readonly ClosePathValue Instance = new ClosePathValue();
 
     [SpecialName]
     public string Label()

@@ -148,11 +148,11 @@ internal sealed class ResourceEntry
     }
 }
 
-internal sealed class ProfileResolver : cvo
+internal sealed class FontBlockResolver : cvo
 {
     private readonly qh source;
     private readonly BlockData resolved;
-    public ProfileResolver(qh provider)
+    public FontBlockResolver(qh provider)
     {
         source = provider;
         resolved = CreateBlockData(provider?.jnl());
@@ -168,7 +168,7 @@ internal sealed class ProfileResolver : cvo
     /// </summary>
     private static BlockData CreateBlockData(TileQuery query)
     {
-        ProfileResolver.SourceHolder holder;
+        FontBlockResolver.SourceHolder holder;
         holder.Query = query;
         if (holder.Query == null)
         {
@@ -255,7 +255,7 @@ internal sealed class ProfileResolver : cvo
         }
         return false;
     }
-    private static BlockData CreateBlock(bool isBold, int weight, ref ProfileResolver.SourceHolder holder)
+    private static BlockData CreateBlock(bool isBold, int weight, ref FontBlockResolver.SourceHolder holder)
     {
         return new BlockData(null, isBold, weight, holder.Query.GetScale() != decimal.Zero);
     }

@@ -83,7 +83,7 @@ public struct ChunkTable
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public ShaderParams Section62;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public dje_zHCU5H9EQ5CXRGH4DLYE8VZT8F5E6YRRBHCJJSTV6U898J9A_ejd Section63;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public dje_z9SEDPRXCTT6W8KTRJ3E55LSF57DA8SMEMV3BDMR7_ejd Section64;
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public ItemRecord Section65;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public AnchoredTextRecord Section65;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public BoundaryRecord Section66;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public ContainerWrapper Section67;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public FlagHolder Section68;

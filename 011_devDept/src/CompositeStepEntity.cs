@@ -38,7 +38,7 @@ internal sealed class CompositeStepEntity : Element2
         {
             // Every member must wrap a BoundaryProvider, or the cast gives null and the call on it
             // throws.
-            BoundaryProvider provider = (members[i] as ParsedEntry).Target as BoundaryProvider;
+            BoundaryProvider provider = (members[i] as StepMemberEntry).Target as BoundaryProvider;
             List<bool> flags = new List<bool>();
             ElementShape[] items;
             provider.CollectEntities(out items, ref flags);

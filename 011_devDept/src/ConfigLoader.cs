@@ -6,7 +6,7 @@ using System.Text;
 /// Reads the numbered statements of a model text file and turns each into a typed element, a
 /// command element or a metadata entry. The element map is rebuilt on every call to Load.
 /// </summary>
-internal sealed class ConfigLoader
+internal sealed class ModelTextLoader
 {
     private Dictionary<int, Element2> entities;
     private List<MetadataEntry> metadata;
@@ -22,7 +22,7 @@ internal sealed class ConfigLoader
     private string patchKey = StringResources.GetString(923171938);
     private string targetKey = StringResources.GetString(923171916);
 
-    public ConfigLoader()
+    public ModelTextLoader()
     {
         IsActive = true;
         metadata = new List<MetadataEntry>();
@@ -116,9 +116,9 @@ internal sealed class ConfigLoader
         else if (name == StringResources.GetString(923171319))
             element = new CompositeStepEntity(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923171299))
-            element = new ParsedEntry(id, name, arguments, entities, false, ref count, alternate);
+            element = new StepMemberEntry(id, name, arguments, entities, false, ref count, alternate);
         else if (name == StringResources.GetString(923171282))
-            element = new ParsedEntry(id, name, arguments, entities, true, ref count, alternate);
+            element = new StepMemberEntry(id, name, arguments, entities, true, ref count, alternate);
         else if (name == StringResources.GetString(923171259))
             element = new BoundaryProvider(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923171243))

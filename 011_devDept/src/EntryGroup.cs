@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Groups named transforms and link records under one name. The accessors hand out the live lists,
 /// so callers change the group directly.
 /// </summary>
-internal sealed class EntryGroup
+internal sealed class NamedTransformGroup
 {
 	private readonly string name;
 
@@ -12,7 +12,7 @@ internal sealed class EntryGroup
 
 	private readonly List<LinkRecord2> links;
 
-	public EntryGroup(string name)
+	public NamedTransformGroup(string name)
 	{
 		this.name = name;
 		entries = new List<NamedTransform>();

@@ -1036,20 +1036,20 @@ internal sealed class FeatureFile
 		if (clRender.HasKey(StringResources.GetString(922954093)))
 		{
 			PropertyBag clPerspectiveOpen = new PropertyBag(clRender.GetValue(StringResources.GetString(922954093)));
-			info.Tool = new Padding();
+			info.Tool = new TickTimes();
 			if (clPerspectiveOpen.HasKey(StringResources.GetString(922954057)))
 			{
 				// Only stream lengths are recorded here; the bytes themselves are copied later by
 				// WriteGeometry.
-				info.Tool.rjz = new StreamWrapper(clPerspectiveOpen.GetValue(StringResources.GetString(922954057))).Length();
+				info.Tool.rjz = new SegmentStream(clPerspectiveOpen.GetValue(StringResources.GetString(922954057))).Length();
 			}
 			if (clPerspectiveOpen.HasKey(StringResources.GetString(922954041)))
 			{
-				info.Tool.rka = new StreamWrapper(clPerspectiveOpen.GetValue(StringResources.GetString(922954041))).Length();
+				info.Tool.rka = new SegmentStream(clPerspectiveOpen.GetValue(StringResources.GetString(922954041))).Length();
 			}
 			if (clPerspectiveOpen.HasKey(StringResources.GetString(922954026)))
 			{
-				info.Tool.rkb = new StreamWrapper(clPerspectiveOpen.GetValue(StringResources.GetString(922954026))).Length();
+				info.Tool.rkb = new SegmentStream(clPerspectiveOpen.GetValue(StringResources.GetString(922954026))).Length();
 			}
 			info.Tool.rkd = new IntegerValue(clPerspectiveOpen.GetValue(StringResources.GetString(922954010))).iwx();
 			info.Tool.rkc = new IntegerValue(clPerspectiveOpen.GetValue(StringResources.GetString(922953992))).iwx();
@@ -1060,15 +1060,15 @@ internal sealed class FeatureFile
 			info.Machine = new BoxParams();
 			if (clPerspectiveFov.HasKey(StringResources.GetString(922954057)))
 			{
-				info.Machine.wcv = new StreamWrapper(clPerspectiveFov.GetValue(StringResources.GetString(922954057))).Length();
+				info.Machine.wcv = new SegmentStream(clPerspectiveFov.GetValue(StringResources.GetString(922954057))).Length();
 			}
 			if (clPerspectiveFov.HasKey(StringResources.GetString(922954041)))
 			{
-				info.Machine.wcw = new StreamWrapper(clPerspectiveFov.GetValue(StringResources.GetString(922954041))).Length();
+				info.Machine.wcw = new SegmentStream(clPerspectiveFov.GetValue(StringResources.GetString(922954041))).Length();
 			}
 			if (clPerspectiveFov.HasKey(StringResources.GetString(922954026)))
 			{
-				info.Machine.wcx = new StreamWrapper(clPerspectiveFov.GetValue(StringResources.GetString(922954026))).Length();
+				info.Machine.wcx = new SegmentStream(clPerspectiveFov.GetValue(StringResources.GetString(922954026))).Length();
 			}
 			info.Machine.wda = new PointAccessor(clPerspectiveFov.GetValue(StringResources.GetString(922953947))).GetX();
 			info.Machine.wcz = new IntegerValue(clPerspectiveFov.GetValue(StringResources.GetString(922954010))).iwx();
@@ -1084,15 +1084,15 @@ internal sealed class FeatureFile
 			info.Layer = new RunStatistics();
 			if (clOrthographic.HasKey(StringResources.GetString(922954057)))
 			{
-				info.Layer.StartTicks = new StreamWrapper(clOrthographic.GetValue(StringResources.GetString(922954057))).Length();
+				info.Layer.StartTicks = new SegmentStream(clOrthographic.GetValue(StringResources.GetString(922954057))).Length();
 			}
 			if (clOrthographic.HasKey(StringResources.GetString(922954041)))
 			{
-				info.Layer.StopTicks = new StreamWrapper(clOrthographic.GetValue(StringResources.GetString(922954041))).Length();
+				info.Layer.StopTicks = new SegmentStream(clOrthographic.GetValue(StringResources.GetString(922954041))).Length();
 			}
 			if (clOrthographic.HasKey(StringResources.GetString(922954026)))
 			{
-				info.Layer.CallCount = new StreamWrapper(clOrthographic.GetValue(StringResources.GetString(922954026))).Length();
+				info.Layer.CallCount = new SegmentStream(clOrthographic.GetValue(StringResources.GetString(922954026))).Length();
 			}
 			info.Layer.ByteCount = new IntegerValue(clOrthographic.GetValue(StringResources.GetString(922954010))).iwx();
 			info.Layer.RetryCount = new IntegerValue(clOrthographic.GetValue(StringResources.GetString(922953992))).iwx();
@@ -1105,15 +1105,15 @@ internal sealed class FeatureFile
 			info.Document = new BoxSet();
 			if (clPerspective.HasKey(StringResources.GetString(922954057)))
 			{
-				info.Document.fjw = new StreamWrapper(clPerspective.GetValue(StringResources.GetString(922954057))).Length();
+				info.Document.fjw = new SegmentStream(clPerspective.GetValue(StringResources.GetString(922954057))).Length();
 			}
 			if (clPerspective.HasKey(StringResources.GetString(922954041)))
 			{
-				info.Document.fjx = new StreamWrapper(clPerspective.GetValue(StringResources.GetString(922954041))).Length();
+				info.Document.fjx = new SegmentStream(clPerspective.GetValue(StringResources.GetString(922954041))).Length();
 			}
 			if (clPerspective.HasKey(StringResources.GetString(922954026)))
 			{
-				info.Document.fjy = new StreamWrapper(clPerspective.GetValue(StringResources.GetString(922954026))).Length();
+				info.Document.fjy = new SegmentStream(clPerspective.GetValue(StringResources.GetString(922954026))).Length();
 			}
 			info.Document.fka = new IntegerValue(clPerspective.GetValue(StringResources.GetString(922954010))).iwx();
 			info.Document.fjz = new IntegerValue(clPerspective.GetValue(StringResources.GetString(922953992))).iwx();
@@ -1208,19 +1208,19 @@ internal sealed class FeatureFile
 		}
 		if (clProperties.HasKey(StringResources.GetString(922954057)))
 		{
-			propResHoriz = new StreamWrapper(clProperties.GetValue(StringResources.GetString(922954057))).Length();
+			propResHoriz = new SegmentStream(clProperties.GetValue(StringResources.GetString(922954057))).Length();
 			propFormat = ExtentKind.FIF_PNG;
 		}
 		else if (clProperties.HasKey(StringResources.GetString(922954041)))
 		{
-			propResHoriz = new StreamWrapper(clProperties.GetValue(StringResources.GetString(922954041))).Length();
+			propResHoriz = new SegmentStream(clProperties.GetValue(StringResources.GetString(922954041))).Length();
 			propFormat = ExtentKind.FIF_JPEG;
 		}
 		if (clProperties.HasKey(StringResources.GetString(922954026)))
 		{
 			if (propFormat == ExtentKind.UnexistingFixedType)
 			{
-				propResHoriz = new StreamWrapper(clProperties.GetValue(StringResources.GetString(922954026))).Length();
+				propResHoriz = new SegmentStream(clProperties.GetValue(StringResources.GetString(922954026))).Length();
 				propFormat = ExtentKind.FIF_TARGA;
 			}
 			filePropFormat = ExtentKind.FIF_TARGA;
@@ -1289,7 +1289,7 @@ internal sealed class FeatureFile
 		case ExtentKind.FIF_PNG:
 			if (clProperties.HasKey(StringResources.GetString(922954057)))
 			{
-				StreamWrapper pngStream = new StreamWrapper(clProperties.GetValue(StringResources.GetString(922954057)));
+				SegmentStream pngStream = new SegmentStream(clProperties.GetValue(StringResources.GetString(922954057)));
 				pngStream.WriteBlock(buffer, bufferSize, length);
 				result = length;
 			}
@@ -1297,7 +1297,7 @@ internal sealed class FeatureFile
 		case ExtentKind.FIF_JPEG:
 			if (clProperties.HasKey(StringResources.GetString(922954041)))
 			{
-				StreamWrapper jpegStream = new StreamWrapper(clProperties.GetValue(StringResources.GetString(922954041)));
+				SegmentStream jpegStream = new SegmentStream(clProperties.GetValue(StringResources.GetString(922954041)));
 				jpegStream.WriteBlock(buffer, bufferSize, length);
 				result = length;
 			}
@@ -1305,7 +1305,7 @@ internal sealed class FeatureFile
 		case ExtentKind.FIF_TARGA:
 			if (clProperties.HasKey(StringResources.GetString(922954026)))
 			{
-				StreamWrapper targaStream = new StreamWrapper(clProperties.GetValue(StringResources.GetString(922954026)));
+				SegmentStream targaStream = new SegmentStream(clProperties.GetValue(StringResources.GetString(922954026)));
 				targaStream.WriteBlock(buffer, bufferSize, length);
 				result = length;
 			}

@@ -27,7 +27,7 @@ internal sealed class ImportSession : LoaderBase
     private Dictionary<string, string> renamedEntities;
     private NamedTransform rootDefinition;
 
-    private readonly Dictionary<string, EntryGroup> groups = [];
+    private readonly Dictionary<string, NamedTransformGroup> groups = [];
 
     public ImportSession()
     {
@@ -395,7 +395,7 @@ internal sealed class ImportSession : LoaderBase
         }
     }
 
-    private bool ProcessNode(GraphNode node, EntryGroup group, ByteBuffer buffer, ParameterBlock reader)
+    private bool ProcessNode(GraphNode node, NamedTransformGroup group, ByteBuffer buffer, ParameterBlock reader)
     {
         if (Cancelled)
         {
@@ -415,7 +415,7 @@ internal sealed class ImportSession : LoaderBase
 
             if (!GetGroups().ContainsKey(s3))
             {
-                EntryGroup cl1 = new EntryGroup(s3);
+                NamedTransformGroup cl1 = new NamedTransformGroup(s3);
                 ProcessNode(node.GetChildren()[0], cl1, buffer, reader);
                 GetGroups().Add(s3, cl1);
             }
@@ -436,7 +436,7 @@ internal sealed class ImportSession : LoaderBase
 
                         group.Entries().Add(blockDefinition2);
 
-                        EntryGroup cl1 = new EntryGroup(s3);
+                        NamedTransformGroup cl1 = new NamedTransformGroup(s3);
                         GetGroups().Add(s3, cl1);
 
                         group = cl1;
@@ -542,7 +542,7 @@ internal sealed class ImportSession : LoaderBase
             {
                 if (node.GetParent() == null)
                 {
-                    EntryGroup cl1 = new EntryGroup(GetNodeName(node) + StringResources.Resolve(923145751) + node.Count().ToString());
+                    NamedTransformGroup cl1 = new NamedTransformGroup(GetNodeName(node) + StringResources.Resolve(923145751) + node.Count().ToString());
 
                     GetGroups().Add(cl1.GroupName(), cl1);
 
@@ -595,7 +595,7 @@ internal sealed class ImportSession : LoaderBase
                                 AddUnsupported(s);
                             }
 
-                            foreach (KeyValuePair<string, EntryGroup> keyValuePair in dn.GetGroups())
+                            foreach (KeyValuePair<string, NamedTransformGroup> keyValuePair in dn.GetGroups())
                             {
                                 if (keyValuePair.Key != dn.GetRootDefinition().GetName())
                                 {
@@ -804,7 +804,7 @@ internal sealed class ImportSession : LoaderBase
         return _layerName;
     }
 
-    private void AddGeometry(int handle, ElementReader element, SectionHeader section, ZoneInfo zone, devDept.Geometry.Transformation transformation, Color color, string layerName, EntryGroup group)
+    private void AddGeometry(int handle, ElementReader element, SectionHeader section, ZoneInfo zone, devDept.Geometry.Transformation transformation, Color color, string layerName, NamedTransformGroup group)
     {
         try
         {
@@ -1067,7 +1067,7 @@ internal sealed class ImportSession : LoaderBase
         rootDefinition = definition;
     }
 
-    public Dictionary<string, EntryGroup> GetGroups()
+    public Dictionary<string, NamedTransformGroup> GetGroups()
     {
         return groups;
     }

@@ -1,11 +1,11 @@
 #pragma warning disable
 using System;
 
-internal sealed class LabeledPoint {
+internal sealed class LabeledPosition {
     public String Label;
     public devDept.Geometry.Point3D Position;
 
-    public LabeledPoint (
+    public LabeledPosition (
         String label,
         devDept.Geometry.Point3D position) {
         Label = label;

@@ -1102,7 +1102,7 @@ internal sealed class ModelBuilder : Element2
         for (int i = 0; i < entity.members.Count; i++)
         {
             List<GeometryEntry> entries = new List<GeometryEntry>();
-            ParsedEntry parsed = (ParsedEntry)entity.members[i];
+            StepMemberEntry parsed = (StepMemberEntry)entity.members[i];
             if (parsed.aait is BoundaryProvider)
             {
                 List<bool> flags = new List<bool>();
@@ -1301,7 +1301,7 @@ internal sealed class ModelBuilder : Element2
         }
         for (groupIndex = 0; groupIndex < members.Count; groupIndex++)
         {
-            ParsedEntry parsed = (ParsedEntry)members[groupIndex];
+            StepMemberEntry parsed = (StepMemberEntry)members[groupIndex];
             // Boundary members are skipped here. Only IndexedNode polygons produce loop records.
             if (!(parsed.aait is BoundaryProvider))
             {

@@ -916,7 +916,7 @@ internal sealed class ModelWrapper : Element2
 
 	/// <summary>
 	/// Fills the wrapper from a composite entity, making one result group and one flag group per
-	/// member. Every member must be a ParsedEntry, because a member of another type is null at
+	/// member. Every member must be a StepMemberEntry, because a member of another type is null at
 	/// IsPrimary and throws. A member without a boundary provider still adds empty groups, so the
 	/// indices stay aligned with ElementFlags.
 	/// </summary>
@@ -932,7 +932,7 @@ internal sealed class ModelWrapper : Element2
 		_outputFlag = a.IsReversed();
 		for (int i = 0; i < a.members.Count; i++)
 		{
-			ParsedEntry entry = a.members[i] as ParsedEntry;
+			StepMemberEntry entry = a.members[i] as StepMemberEntry;
 			List<GeometryEntry> list = new List<GeometryEntry>();
 			List<bool> flags = new List<bool>();
 			ElementFlags.Add(entry.IsPrimary);
@@ -1016,7 +1016,7 @@ internal sealed class ModelWrapper : Element2
 		_outputFlag = a.IsFlagged();
 		for (int i = 0; i < a.children.Count; i++)
 		{
-			ParsedEntry entry = (ParsedEntry)a.children[i];
+			StepMemberEntry entry = (StepMemberEntry)a.children[i];
 			List<CartesianPointData> list = new List<CartesianPointData>();
 			List<GeometryEntry> list2 = new List<GeometryEntry>();
 			List<bool> list3 = new List<bool>();

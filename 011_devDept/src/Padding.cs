@@ -3,7 +3,7 @@
 /// <summary>
 /// Public tick fields only; nothing here relates them to each other.
 /// </summary>
-internal sealed class Padding
+internal sealed class TickTimes
 {
     public long StartTicks;
     public long StopTicks;
@@ -11,7 +11,7 @@ internal sealed class Padding
     public long LastTicks;
     public long TotalTicks;
 
-    public Padding()
+    public TickTimes()
     {
     }
 }

@@ -6,7 +6,7 @@ using System.Text;
 /// <summary>
 /// Exchange-file entry that names another element by reference id and resolves it in later passes.
 /// </summary>
-sealed class ParsedEntry :
+sealed class StepMemberEntry :
     Element2
 {
     private int referenceId;
@@ -16,7 +16,7 @@ sealed class ParsedEntry :
     public Element2 Target;
 
     private bool enabled;
-    public ParsedEntry(
+    public StepMemberEntry(
         int id,
         string type,
         string text,

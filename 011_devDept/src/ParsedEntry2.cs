@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 
-internal sealed class ParsedEntry2 : Element2 {
+internal sealed class StepRegionEntry : Element2 {
     public int index;
     public bool isFlagged;
     public CompositeStepEntity linkedItem;
-    public ParsedEntry2(int id, string name, string text, Dictionary<int, Element2> entries, ref int position, bool strict) : base(id, name, text, entries, ref position, strict) {
+    public StepRegionEntry(int id, string name, string text, Dictionary<int, Element2> entries, ref int position, bool strict) : base(id, name, text, entries, ref position, strict) {
         index = -1;
         isFlagged = false;
         linkedItem = null;

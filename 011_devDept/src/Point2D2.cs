@@ -5,7 +5,7 @@ using System.Diagnostics;
 /// <summary>
 /// Plain two-value coordinate; a default instance is (0, 0).
 /// </summary>
-internal struct Point2D2 {
+internal struct PlanarPoint {
 
 	#region Fields (public only)
 
@@ -17,12 +17,12 @@ internal struct Point2D2 {
 	#endregion Fields (public only)
 
 	#region Constructors
-	public Point2D2(double x = 0.0, double y = 0.0) {
+	public PlanarPoint(double x = 0.0, double y = 0.0) {
 		this.X = x;
 		this.Y = y;
 	}
 
-	public Point2D2(Point2D2 other) {
+	public PlanarPoint(PlanarPoint other) {
 		X = other.X;
 		Y = other.Y;
 	}
@@ -30,7 +30,7 @@ internal struct Point2D2 {
 	/// <summary>
 	/// Major maps to X and Minor to Y.
 	/// </summary>
-	public Point2D2(LongPair pair) {
+	public PlanarPoint(LongPair pair) {
 		X = pair.Major;
 		Y = pair.Minor;
 	}

@@ -1,6 +1,6 @@
 using System;
 
-internal sealed class ProcessingPipeline
+internal sealed class SolverStagePipeline
 {
 	private StringMatcher matcher;
 
@@ -16,7 +16,7 @@ internal sealed class ProcessingPipeline
 
 	private ErrorLog errorLog;
 
-	public ProcessingPipeline(StringMatcher matcher, AdapterFactory adapterFactory, NormCalculator normCalculator, WorkspaceBuffer workspace, Solver solver, ValueSolver valueSolver, ErrorLog errorLog)
+	public SolverStagePipeline(StringMatcher matcher, AdapterFactory adapterFactory, NormCalculator normCalculator, WorkspaceBuffer workspace, Solver solver, ValueSolver valueSolver, ErrorLog errorLog)
 	{
 		this.matcher = matcher;
 		this.adapterFactory = adapterFactory;
@@ -27,7 +27,7 @@ internal sealed class ProcessingPipeline
 		this.errorLog = errorLog;
 	}
 
-	public ProcessingPipeline()
+	public SolverStagePipeline()
 	{
 		StringMatcher matcher = new StringMatcher();
 		Context context = new Context();

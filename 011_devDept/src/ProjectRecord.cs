@@ -23,7 +23,7 @@ internal sealed class ProjectRecord
 
     public SolverSettings Material;
 
-    public Padding Tool;
+    public TickTimes Tool;
 
     public BoxParams Machine;
 

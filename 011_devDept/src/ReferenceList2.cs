@@ -112,7 +112,7 @@ internal sealed class ReferenceList2 : Element2
 						entries.Add(curve);
 					}
 
-					ParsedEntry2 region = Find(index, dictionary) as ParsedEntry2;
+					StepRegionEntry region = Find(index, dictionary) as StepRegionEntry;
 					if (region != null)
 					{
 						region.Reset(dictionary, dxfVersion2010OrMore);

@@ -3,7 +3,7 @@
 /// </summary>
 internal sealed class RequestContext
 {
-    public ImageHeader Source;
+    public DocumentSummaryInfo Source;
 
     public Frame2 Options;
 

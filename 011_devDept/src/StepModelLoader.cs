@@ -21,7 +21,7 @@ internal sealed class StepModelLoader : LoaderBase
 
 	private List<ModelBuilder> models;
 
-	private ConfigLoader configLoader;
+	private ModelTextLoader configLoader;
 
 	private Dictionary<int, Element2> entities;
 
@@ -1252,7 +1252,7 @@ internal sealed class StepModelLoader : LoaderBase
 	{
 		bool result = false;
 		statusMessage = StringResources.GetString(923144200);
-		configLoader = new ConfigLoader();
+		configLoader = new ModelTextLoader();
 		entities = new Dictionary<int, Element2>();
 		// Only after a successful load are references resolved, groups linked, the header built
 		// and root units read; on failure all of these are skipped and false is returned.

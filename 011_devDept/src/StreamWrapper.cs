@@ -1,14 +1,14 @@
 using System;
 
-internal sealed class StreamWrapper
+internal sealed class SegmentStream
 {
 	private SegmentOperand segment;
 
-	public StreamWrapper()
+	public SegmentStream()
 	{
 	}
 
-	public StreamWrapper(ItemWrapper item)
+	public SegmentStream(ItemWrapper item)
 	{
 		// Only a wrapped item whose handle is ValueKind.Segment is accepted; any other kind throws
 		// here, so the segment field is set whenever this constructor returns.

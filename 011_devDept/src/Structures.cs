@@ -55,7 +55,7 @@ internal struct SampledRange
 	public int Count;
 }
 
-internal struct IntPoint
+internal struct GridCell
 {
 	public int Column;
 	public int Row;

@@ -1,8 +1,8 @@
-internal sealed class TextureData
+internal sealed class MatrixArrayData
 {
 	internal float[][] Values;
 
-	public TextureData(ArrayDescriptor descriptor, int flags, string name, float[][] matrix, float scale, int[] first, int[] second, int[] third, float[][] values)
+	public MatrixArrayData(ArrayDescriptor descriptor, int flags, string name, float[][] matrix, float scale, int[] first, int[] second, int[] third, float[][] values)
 	{
 		Values = values;
 	}
@@ -11,7 +11,7 @@ internal sealed class TextureData
 	/// Each read advances the buffer, so fields must be read in stored order. The trailing matrix
 	/// exists only when bit 0 of flags is set; otherwise Values is null.
 	/// </summary>
-	public static TextureData Read(ParameterBlock block)
+	public static MatrixArrayData Read(ParameterBlock block)
 	{
 		ByteBuffer buffer = block.GetSource();
 		ArrayDescriptor descriptor = ArrayDescriptor.Read(block);
@@ -27,6 +27,6 @@ internal sealed class TextureData
 		{
 			values = buffer.ReadFloatMatrix();
 		}
-		return new TextureData(descriptor, flags, name, matrix, scale, first, second, third, values);
+		return new MatrixArrayData(descriptor, flags, name, matrix, scale, first, second, third, values);
 	}
 }

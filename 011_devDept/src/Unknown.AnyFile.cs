@@ -590,7 +590,7 @@ internal sealed class SectionTable {
     public SectionTable() {
     }
 }
-internal sealed class ImageHeader : ISurfaceKeyAccessor {
+internal sealed class DocumentSummaryInfo : ISurfaceKeyAccessor {
     private ChunkData handle;
     public ushort version;
     public string title;
@@ -613,7 +613,7 @@ internal sealed class ImageHeader : ISurfaceKeyAccessor {
     public uint profileSize;
     public RequestContext[] children;
     public Frame2 extra;
-    public ImageHeader() {
+    public DocumentSummaryInfo() {
     }
     public ChunkData GetHandle() {
         return handle;

@@ -92,7 +92,7 @@ internal sealed class ObservableHistory<T0> : CircularBuffer<T0>
     /// Depth stops growing at one less than the buffer length. Position returns to 0, so a push
     /// after stepping back starts from the newest entry.
     /// </summary>
-    public override void Push(T0 value)
+    public override void Write(T0 value)
     {
         if (Depth() < items.Length - 1)
         {
@@ -100,7 +100,7 @@ internal sealed class ObservableHistory<T0> : CircularBuffer<T0>
             SetDepth(current + 1);
         }
         SetPosition(0);
-        base.Push(value);
+        base.Write(value);
         OnChanged();
     }
 

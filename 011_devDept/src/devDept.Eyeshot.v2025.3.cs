@@ -286,7 +286,7 @@ internal sealed class SoundChannel : ISurfaceKeyAccessor
         handle = a;
     }
 }
-internal sealed class ItemRecord
+internal sealed class AnchoredTextRecord
 {
     public Anchor Source;
 
@@ -320,7 +320,7 @@ internal sealed class ItemRecord
 
     public Vector33 Direction;
 
-    public ItemRecord()
+    public AnchoredTextRecord()
     {
     }
 }

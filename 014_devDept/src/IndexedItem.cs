@@ -1,13 +1,13 @@
 /// <summary>
 /// Pairs an item with two indices.
 /// </summary>
-internal struct IndexedItem
+internal struct IndexedComponent
 {
     public ComponentOwner Item;
     public int FirstIndex;
     public int SecondIndex;
 
-    public IndexedItem(int firstIndex, int secondIndex, ComponentOwner item)
+    public IndexedComponent(int firstIndex, int secondIndex, ComponentOwner item)
     {
         FirstIndex = firstIndex;
         Item = item;

@@ -889,11 +889,11 @@ internal static class ShapeFileReader
 }
 
 
-internal sealed class LookupTable
+internal sealed class IntMapTable
 {
   private Dictionary<int, IntMapReader> entries;
 
-  public LookupTable(int version, Dictionary<int, IntMapReader> entries)
+  public IntMapTable(int version, Dictionary<int, IntMapReader> entries)
   {
     this.entries = entries;
   }
@@ -906,7 +906,7 @@ internal sealed class LookupTable
     }
     return null;
   }
-  public static LookupTable Read(EntitySnapshot snapshot)
+  public static IntMapTable Read(EntitySnapshot snapshot)
   {
     ByteBuffer buffer = snapshot.GetSource();
     Dictionary<int, IntMapReader> dictionary = new Dictionary<int, IntMapReader>();
@@ -923,6 +923,6 @@ internal sealed class LookupTable
       // A repeated key overwrites the earlier entry, so the last one read wins.
       dictionary[key] = IntMapReader.ReadFrom(buffer);
     }
-    return new LookupTable(version, dictionary);
+    return new IntMapTable(version, dictionary);
   }
 }

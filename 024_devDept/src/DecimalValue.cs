@@ -7,11 +7,11 @@ using devDept.Graphics;
 using devDept.Eyeshot;
 using System.IO;
 using devDept.Eyeshot.Control;
-internal sealed class DecimalValue : IBlobSerializer
+internal sealed class TextRotationValue : IBlobSerializer
 {
     public const string Symbol = "Ts";
     private readonly decimal value;
-    public DecimalValue(decimal value) { this.value = value; }
+    public TextRotationValue(decimal value) { this.value = value; }
     public string GetText() => StringTable.lha(873881725);
     public decimal GetValue() => value;
     /// <summary>

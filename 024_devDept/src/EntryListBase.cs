@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The constructor registers each entry with the base table through SetEntry.
 /// </summary>
-internal abstract class EntryListBase : EntryTable
+internal abstract class EntryListBase : CodeNameTable
 {
   private readonly IReadOnlyList<EntryListBase.EntryItem> entries;
 

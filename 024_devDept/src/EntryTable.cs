@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-internal abstract class EntryTable : CodeTableBase
+internal abstract class CodeNameTable : CodeTableBase
 {
     /// <summary>
     /// This is the code-to-name map. Codes with no entry resolve to the default name.
@@ -8,7 +8,7 @@ internal abstract class EntryTable : CodeTableBase
     private readonly Dictionary<int, string> _names = new Dictionary<int, string>(250);
     private readonly string _tableName = StringTable.lha(873873191);
 
-    protected EntryTable()
+    protected CodeNameTable()
     {
     }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-internal sealed class ErrorCodeTable : IResourceLookup2
+internal sealed class IndexedErrorTable : IResourceLookup2
 {
 	private readonly IReadOnlyDictionary<int, KeyValuePair<int, string>> map;
 
@@ -10,7 +10,7 @@ internal sealed class ErrorCodeTable : IResourceLookup2
 	/// Entries are renumbered 0, 1, 2 in enumeration order, so map indexes are positions rather
 	/// than error codes.
 	/// </summary>
-	private ErrorCodeTable()
+	private IndexedErrorTable()
 	{
 		Dictionary<int, KeyValuePair<int, string>> dictionary = new Dictionary<int, KeyValuePair<int, string>>();
 		int num = 0;
@@ -200,9 +200,9 @@ internal sealed class ErrorCodeTable : IResourceLookup2
 	/// <summary>
 	/// Built once when the type is first used; every caller shares the same instance.
 	/// </summary>
-	private static readonly ErrorCodeTable _singleton = new ErrorCodeTable();
+	private static readonly IndexedErrorTable _singleton = new IndexedErrorTable();
 
-	public static ErrorCodeTable GetInstance()
+	public static IndexedErrorTable GetInstance()
 	{
 		return _singleton;
 	}
@@ -223,7 +223,7 @@ internal sealed class ErrorCodeTable : IResourceLookup2
 
 	public string GetLabel(int code)
 	{
-		ErrorCodeTable.CodeFilter filter = new ErrorCodeTable.CodeFilter();
+		IndexedErrorTable.CodeFilter filter = new IndexedErrorTable.CodeFilter();
 		filter.Code = code;
 		// Searches by error code; Single throws when the code is absent, and would also throw if a
 		// code appeared twice.

@@ -237,7 +237,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873902963))
 			return new ExtGStateResource((InternedString)arguments[0]);
 		if (name == StringTable.Get(873881725))
-			return new DecimalValue(ReadDecimalValue(arguments[0]));
+			return new TextRotationValue(ReadDecimalValue(arguments[0]));
 		if (name == StringTable.Get(873902958))
 			return new ColorSpaceName((InternedString)arguments[0]);
 		if (name == StringTable.Get(873882423))

@@ -5,11 +5,11 @@ using System.Collections.Generic;
 /// Decodes an LZW stream and, when the predictor parameter is above 1, undoes the predictor on the
 /// decoded bytes.
 /// </summary>
-internal sealed class LzwDecoder : IDataTransform
+internal sealed class LzwTransform : IDataTransform
 {
     private readonly bool _isComplete = true;
 
-    public LzwDecoder()
+    public LzwTransform()
     {
     }
 

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 #nullable enable
 
 [Guid("0000000c-0000-0000-C000-000000000046")]
-internal sealed class StreamWrapper : RefCountedComObject, IByteStream, IStreamBuffer, IHandleProvider, IDisposableChain, IDisposable
+internal sealed class ComStreamWrapper : RefCountedComObject, IByteStream, IStreamBuffer, IHandleProvider, IDisposableChain, IDisposable
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private Stream? _stream;
@@ -14,7 +14,7 @@ internal sealed class StreamWrapper : RefCountedComObject, IByteStream, IStreamB
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private byte[] _buffer = new byte[4096];
 
-	public StreamWrapper(Stream stream)
+	public ComStreamWrapper(Stream stream)
 	{
 		_stream = stream;
 	}
@@ -109,7 +109,7 @@ internal sealed class StreamWrapper : RefCountedComObject, IByteStream, IStreamB
 	/// </summary>
 	public IByteStream __na709e0bebb4085b57daabd52()
 	{
-		return new StreamWrapper(_stream!);
+		return new ComStreamWrapper(_stream!);
 	}
 
 	protected override void Dispose2(bool disposing)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal sealed class IndexedReference : ParsedRecord
+internal sealed class IndexedRecordReference : ParsedRecord
 {
 	private int targetIndex;
 
@@ -11,7 +11,7 @@ internal sealed class IndexedReference : ParsedRecord
 
 	private List<Binding> bindings;
 
-	internal IndexedReference(int id, string kind, string expression, Dictionary<int, ParsedRecord> records, ref int position, bool force) : base(id, kind, expression, records, ref position, force)
+	internal IndexedRecordReference(int id, string kind, string expression, Dictionary<int, ParsedRecord> records, ref int position, bool force) : base(id, kind, expression, records, ref position, force)
 	{
 		targetIndex = -1;
 		itemIndices = null;

@@ -1,7 +1,7 @@
 /// <summary>
 /// Plain data holder with no behaviour.
 /// </summary>
-internal sealed class ItemRecord
+internal sealed class NativeItemRecord
 {
 	public pi Owner;
 

@@ -31,7 +31,7 @@ internal sealed class NamedReference : ParsedRecord
 				TextScanner.yeq(ref expression,
 					ref token);
 				token = token.Trim();
-				// Each token loses its first character before use, the same way IndexedReference
+				// Each token loses its first character before use, the same way IndexedRecordReference
 				// reads its tokens.
 				token = token.Remove(0,
 					1);

@@ -2,11 +2,11 @@
 /// <summary>
 /// Mutable 2D point. Both coordinates are 0 until SetPosition is called.
 /// </summary>
-internal sealed class Point2D2
+internal sealed class MutablePoint2D
 {
 	public double X;
 	public double Y;
-	public Point2D2()
+	public MutablePoint2D()
 	{
 	}
 	public void SetPosition(double x, double y)

@@ -11,9 +11,9 @@ internal sealed class TreeNode3
 
 	internal TreeNode3 Parent;
 
-	internal TreeNode4 Left;
+	internal PriorityLineNode Left;
 
-	internal TreeNode4 Right;
+	internal PriorityLineNode Right;
 
 	internal tb Payload;
 }

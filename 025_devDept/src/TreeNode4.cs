@@ -1,14 +1,14 @@
 /// <summary>
 /// Node with links to the previous and next line; nothing here keeps the two links consistent.
 /// </summary>
-internal sealed class TreeNode4
+internal sealed class PriorityLineNode
 {
     internal int Priority;
     internal NodeData Payload;
-    internal TreeNode4 PreviousLine;
-    internal TreeNode4 NextLine;
+    internal PriorityLineNode PreviousLine;
+    internal PriorityLineNode NextLine;
 
-    public TreeNode4()
+    public PriorityLineNode()
     {
     }
 }

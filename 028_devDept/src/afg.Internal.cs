@@ -88,10 +88,10 @@ internal sealed class ListPool<T> {
   }
 }
 
-internal sealed class LzwDecoder : IByteEncoder {
+internal sealed class LzwByteDecoder : IByteEncoder {
   private readonly bool complete = true;
 
-  public LzwDecoder() {
+  public LzwByteDecoder() {
   }
 
   [System.Runtime.CompilerServices.SpecialName]

@@ -84,7 +84,7 @@ namespace devDept.Eyeshot.Translators {
             }
         }
         
-        private void AddBlocks(IList<EntryGroup> groups) {
+        private void AddBlocks(IList<NamedTransformGroup> groups) {
             foreach (var group in groups) {
                 Block block = new Block(group.GroupName());
                 this.Blocks.Add(block);
