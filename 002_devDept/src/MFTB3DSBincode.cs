@@ -133,22 +133,22 @@ internal sealed class ScriptedAsset : CachedNode
     }
 }
 
-internal sealed class TreeNode2
+internal sealed class OwnedTreeNode
 {
     public int[] Ids;
     public int Count;
     public int Depth;
     public bool IsLeaf;
     public bool IsVisited;
-    public TreeNode2 Parent;
+    public OwnedTreeNode Parent;
     public double[] Weights;
     public double Threshold;
-    public TreeNode2 Next;
+    public OwnedTreeNode Next;
     public int Level;
     public int[] Order;
     public TreeOwner Owner;
 
-    public TreeNode2(int size, int depth, TreeOwner owner)
+    public OwnedTreeNode(int size, int depth, TreeOwner owner)
     {
         Depth = depth;
         Ids = new int[size];

@@ -7,7 +7,7 @@ using System.Diagnostics;
 /// Base for scene nodes. The setters for context, style, tag, mode and opacity write the value and
 /// then push it down to every child, so a whole subtree carries the same display settings.
 /// </summary>
-internal abstract class SceneNode : IDisposable
+internal abstract class PaletteSceneNode : IDisposable
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	protected double Opacity;
@@ -18,7 +18,7 @@ internal abstract class SceneNode : IDisposable
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	protected Material4 Style;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	protected TriangleCollector Context;
+	protected IndexLineCollector Context;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	protected Palette2 Palette;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -29,9 +29,9 @@ internal abstract class SceneNode : IDisposable
 	public abstract void Draw();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	protected List<SceneNode> Children = new List<SceneNode>();
+	protected List<PaletteSceneNode> Children = new List<PaletteSceneNode>();
 
-	public SceneNode()
+	public PaletteSceneNode()
 	{
 	}
 
@@ -39,12 +39,12 @@ internal abstract class SceneNode : IDisposable
 	{
 	}
 
-	public virtual void SetContext(TriangleCollector context)
+	public virtual void SetContext(IndexLineCollector context)
 	{
 		Context = context;
 		// Recursion only goes through Children, so a node added after this call keeps its old
 		// context until the setter is called again.
-		foreach (SceneNode child in Children)
+		foreach (PaletteSceneNode child in Children)
 		{
 			child.SetContext(context);
 		}
@@ -53,7 +53,7 @@ internal abstract class SceneNode : IDisposable
 	public virtual void SetStyle(Material4 style)
 	{
 		Style = style;
-		foreach (SceneNode child in Children)
+		foreach (PaletteSceneNode child in Children)
 		{
 			child.SetStyle(Style);
 		}
@@ -62,7 +62,7 @@ internal abstract class SceneNode : IDisposable
 	public void SetTag(uint tag)
 	{
 		Tag = tag;
-		foreach (SceneNode child in Children)
+		foreach (PaletteSceneNode child in Children)
 		{
 			child.SetTag(Tag);
 		}
@@ -83,7 +83,7 @@ internal abstract class SceneNode : IDisposable
 	public void SetMode(uint mode)
 	{
 		Mode = mode;
-		foreach (SceneNode child in Children)
+		foreach (PaletteSceneNode child in Children)
 		{
 			child.SetMode(Mode);
 		}
@@ -99,7 +99,7 @@ internal abstract class SceneNode : IDisposable
 		// Opacity is passed down unchanged. Children get the parent's value and do not multiply it
 		// with their own.
 		Opacity = opacity;
-		foreach (SceneNode child in Children)
+		foreach (PaletteSceneNode child in Children)
 		{
 			child.SetOpacity(Opacity);
 		}

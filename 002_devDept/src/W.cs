@@ -334,14 +334,14 @@ internal sealed class PointFileReader : global::System.IDisposable
 	public PointFileReader() {
 	}
 
-	public PointFileReader(System.String path, global::TriangleCollector collector, out global::devDept.Geometry.Point3D[] points) {
+	public PointFileReader(System.String path, global::IndexLineCollector collector, out global::devDept.Geometry.Point3D[] points) {
 		points = this.ReadFile(path, collector);
 	}
 
 	public void Dispose() {
 	}
 
-	private global::devDept.Geometry.Point3D[] ReadFile(System.String path, global::TriangleCollector collector) {
+	private global::devDept.Geometry.Point3D[] ReadFile(System.String path, global::IndexLineCollector collector) {
 		System.Single[,] corners;
 		System.String[] tokens;
 		System.Int32 vertexIndex;

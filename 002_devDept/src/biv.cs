@@ -584,10 +584,10 @@ internal sealed class NamedTriple
 
 internal sealed class BlockSlots
 {
-	public TreeNode2 PrimaryBlock;
-	public TreeNode2 SecondaryBlock;
+	public OwnedTreeNode PrimaryBlock;
+	public OwnedTreeNode SecondaryBlock;
 
-	public TreeNode2 TertiaryBlock;
+	public OwnedTreeNode TertiaryBlock;
 	public int StartIndex;
 	public int EndIndex;
 }

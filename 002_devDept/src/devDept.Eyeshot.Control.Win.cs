@@ -549,13 +549,13 @@ internal sealed class OperatingSystemInfo : IChangeNotifier {
 	}
 }
 
-internal sealed class TriangleCollector : IDisposable {
+internal sealed class IndexLineCollector : IDisposable {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public LinkedList<IndexLine2> Lines = new LinkedList<IndexLine2>();
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public MeshBuilder mesh = new MeshBuilder();
 	
-	public TriangleCollector ( ) {
+	public IndexLineCollector ( ) {
 	}
 
 	public void Dispose ( ) {

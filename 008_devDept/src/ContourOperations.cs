@@ -85,7 +85,7 @@ internal static class ContourOperations
             // Open-path results come back as a tree whose direct children each hold one polyline.
             if (engine.Execute(ClipType.Intersection, tree, clipFill, subjectFill))
             {
-                foreach (TreeNode2 node in tree.Children)
+                foreach (PayloadTreeNode node in tree.Children)
                 {
                     if (node.GetEntries().Count > 0)
                     {

@@ -190,7 +190,7 @@ internal struct DrawState
 
 	public TripleOffset Extent;
 }
-internal struct RecordHeader
+internal struct ChunkRecordHeader
 {
 	public int Type;
 

@@ -1,8 +1,8 @@
 /// <summary>
 /// A singly linked node holding a long value and the following node.
 /// </summary>
-internal sealed class Node
+internal sealed class LinkedValueNode
 {
 	public long Value;
-	public Node Next;
+	public LinkedValueNode Next;
 }

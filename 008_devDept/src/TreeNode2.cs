@@ -3,26 +3,26 @@ using System.Collections.Generic;
 /// <summary>
 /// Tree node that keeps its index in the parent so it can find its siblings without searching.
 /// </summary>
-internal class TreeNode2
+internal class PayloadTreeNode
 {
-    private TreeNode2 parent;
+    private PayloadTreeNode parent;
     internal int IndexInParent;
     internal NodeKind Payload;
     internal NodeSource Source;
     private bool flag;
     internal List<LongPair> Entries = new List<LongPair>();
-    internal List<TreeNode2> Children = new List<TreeNode2>();
+    internal List<PayloadTreeNode> Children = new List<PayloadTreeNode>();
 
-    public TreeNode2()
+    public PayloadTreeNode()
     {
     }
 
-    public TreeNode2 Parent()
+    public PayloadTreeNode Parent()
     {
         return parent;
     }
 
-    public void SetParent(TreeNode2 node)
+    public void SetParent(PayloadTreeNode node)
     {
         parent = node;
     }
@@ -49,7 +49,7 @@ internal class TreeNode2
     private bool IsEvenDepth()
     {
         bool even = true;
-        for (TreeNode2 node = Parent(); node != null; node = node.Parent())
+        for (PayloadTreeNode node = Parent(); node != null; node = node.Parent())
         {
             even = !even;
         }
@@ -70,7 +70,7 @@ internal class TreeNode2
     /// IndexInParent must match the position in Children. Adding through anything other than this
     /// method breaks NextSibling.
     /// </summary>
-    internal void AddChild(TreeNode2 child)
+    internal void AddChild(PayloadTreeNode child)
     {
         int index = Children.Count;
         Children.Add(child);
@@ -82,7 +82,7 @@ internal class TreeNode2
     /// A leaf falls through to its next sibling, or an ancestor's sibling. This gives pre-order
     /// traversal that ends with null.
     /// </summary>
-    public TreeNode2 FirstChild()
+    public PayloadTreeNode FirstChild()
     {
         if (Children.Count > 0)
         {
@@ -95,7 +95,7 @@ internal class TreeNode2
     /// The last child climbs to its parent's next sibling, so the value returned may not share this
     /// node's parent.
     /// </summary>
-    internal TreeNode2 NextSibling()
+    internal PayloadTreeNode NextSibling()
     {
         if (Parent() == null)
         {

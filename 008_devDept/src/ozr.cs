@@ -623,9 +623,9 @@ internal sealed class ProjectSettings : js<ProjectSettings>
 /// <summary>
 /// Items and Children are kept side by side; Reset clears both.
 /// </summary>
-internal sealed class TaskList : TreeNode2
+internal sealed class TaskList : PayloadTreeNode
 {
-	internal List<TreeNode2> Items = new List<TreeNode2>();
+	internal List<PayloadTreeNode> Items = new List<PayloadTreeNode>();
 
 	public TaskList()
 	{
@@ -643,7 +643,7 @@ internal sealed class TaskList : TreeNode2
 		Children.Clear();
 	}
 
-	public TreeNode2 PeekFirst()
+	public PayloadTreeNode PeekFirst()
 	{
 		if (Children.Count > 0)
 		{

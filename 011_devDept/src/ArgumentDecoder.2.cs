@@ -488,7 +488,7 @@ internal sealed partial class ArgumentDecoder
     /// Accepts an array of 2 to 5 children and returns null otherwise, with nothing consumed. The
     /// first value selects the frame kind and the last read value supplies the ticks.
     /// </summary>
-    public static Frame2 ReadCompositeRecord(WriteContext context, FontFile fontFile, ItemBatch topLevelIndex, string id, RecordHeader dirs, int append)
+    public static Frame2 ReadCompositeRecord(WriteContext context, FontFile fontFile, ItemBatch topLevelIndex, string id, DatedRecordHeader dirs, int append)
     {
         Frame2 dateString;
         SizedRecord result = topLevelIndex.Items[(int)topLevelIndex.Count];
@@ -506,7 +506,7 @@ internal sealed partial class ArgumentDecoder
             long num3 = Convert.ToInt64(ReadInt64(context, topLevelIndex));
             long num4 = Convert.ToInt64(ReadInt64(context, topLevelIndex));
             // dirs is passed only when the first value is outside 1..5.
-            dateString = ObjectFactory.CreateFrame(fontFile, num2, (ulong)num4, num2 <= 0L || num2 >= 6L ? dirs : (RecordHeader)null);
+            dateString = ObjectFactory.CreateFrame(fontFile, num2, (ulong)num4, num2 <= 0L || num2 >= 6L ? dirs : (DatedRecordHeader)null);
             if (num1 != dateString.Buffer.Sequence || num3 != dateString.Buffer.Scale)
             {
                 dateString.Buffer.Sequence = Convert.ToChar(num1);
@@ -525,12 +525,12 @@ internal sealed partial class ArgumentDecoder
             long num4 = Convert.ToInt64(ReadInt64(context, topLevelIndex));
             // Here dirs is passed when the first value is 0 or at least 6. Unlike the four-element
             // form, negative values get null.
-            dateString = ObjectFactory.CreateFrame(fontFile, num2, (ulong)num4, num2 == 0L || num2 >= 6L ? dirs : (RecordHeader)null);
+            dateString = ObjectFactory.CreateFrame(fontFile, num2, (ulong)num4, num2 == 0L || num2 >= 6L ? dirs : (DatedRecordHeader)null);
         }
         else
         {
             long num4 = Convert.ToInt64(ReadInt64(context, topLevelIndex));
-            RecordHeader ptmActualUnit = num2 == 0L || num2 >= 6L ? dirs : (RecordHeader)null;
+            DatedRecordHeader ptmActualUnit = num2 == 0L || num2 >= 6L ? dirs : (DatedRecordHeader)null;
             dateString = ObjectFactory.CreateFrame(fontFile, num2, (ulong)num4, ptmActualUnit);
         }
         // A negative append logs the id alone. Otherwise the index is shown in brackets.

@@ -538,7 +538,7 @@ internal sealed partial class BlockEncoder
 		return result;
 	}
 
-	public static void WriteFlagged(RecordHeader header, WriteContext writer)
+	public static void WriteFlagged(DatedRecordHeader header, WriteContext writer)
 	{
 		PrimitiveReader.PutByteChar(writer, header.Terminator);
 		TextUtilities.StoreLimit(writer);

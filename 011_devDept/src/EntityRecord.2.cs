@@ -5,7 +5,7 @@ using System;
 /// <summary>
 /// Plain record read from a model file.
 /// </summary>
-internal sealed class EntityRecord
+internal sealed partial class EntityRecord
 {
 	public ConfigBlock3 Layer;
 	public char PrefixChar;

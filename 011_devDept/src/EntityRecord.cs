@@ -1,4 +1,4 @@
-internal sealed class EntityRecord {
+internal sealed partial class EntityRecord {
 
 	#region Fields
 

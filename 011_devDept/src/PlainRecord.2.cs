@@ -1,6 +1,6 @@
 /// <summary>
 /// Adds nothing to RecordBase, so it is used only as a distinct type.
 /// </summary>
-internal sealed class PlainRecord : RecordBase
+internal sealed class PlainMarkerRecord : RecordBase
 {
 }

@@ -262,7 +262,7 @@ internal sealed partial class RecordEncoder
         WriteContext scratch = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, scratch, target, document, name);
-        SceneNode node = document.Entries.Records.Entries.Node;
+        StyleEntryRecord node = document.Entries.Records.Entries.Node;
         BlockEncoder.WriteUInt32Alt(context, node.Id, StringResources.GetString(922894101), 90);
         BlockEncoder.WriteCharAlt(context, node.Visible, StringResources.GetString(923160805), 290);
         BlockEncoder.WriteHeader(context, target, node.Style, 63);

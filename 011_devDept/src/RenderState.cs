@@ -6,10 +6,10 @@ using System.Runtime.CompilerServices;
 /// Plain data holder with public fields and no logic; every member keeps its default until whoever
 /// builds the record assigns it.
 /// </summary>
-internal sealed class RenderState
+internal sealed class SlotTableState
 {
     /// <summary>
-    /// A struct, so Slots is stored inline in each RenderState. Write a slot as state.Slots.Name;
+    /// A struct, so Slots is stored inline in each SlotTableState. Write a slot as state.Slots.Name;
     /// changing a local copy of Slots leaves this state untouched.
     /// </summary>
     public struct MemberSlots
@@ -303,7 +303,7 @@ internal sealed class RenderState
     /// Leaves everything at its default: zero counters, null arrays and nodes, '\0' characters and
     /// default slots.
     /// </summary>
-    public RenderState()
+    public SlotTableState()
     {
     }
 }

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 /// Sequential layout keeps Rows, Columns and Capacity in declared order.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-internal sealed class Section
+internal sealed class GridSection
 {
 	public uint Rows;
 

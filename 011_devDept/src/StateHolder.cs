@@ -3,7 +3,7 @@ internal sealed class StateHolder : ResourceBase
     /// <summary>
     /// Null until set_Owner runs; set_Owner(null) clears it unchecked.
     /// </summary>
-    private RenderState owner;
+    private SlotTableState owner;
 
     public ushort Revision;
 
@@ -21,13 +21,13 @@ internal sealed class StateHolder : ResourceBase
     public EntryTable Table = new EntryTable();
 
     [System.Runtime.CompilerServices.SpecialName]
-    public RenderState get_Owner()
+    public SlotTableState get_Owner()
     {
         return owner;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public void set_Owner(RenderState value)
+    public void set_Owner(SlotTableState value)
     {
         owner = value;
     }

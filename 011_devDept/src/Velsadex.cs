@@ -1,6 +1,6 @@
 // ReSharper disable All
 
-internal sealed class SceneNode : ISurfaceKeyAccessor
+internal sealed class StyleEntryRecord : ISurfaceKeyAccessor
 {
 	/// <summary>
 	/// Holds whatever was last passed to SetHandle, and the default value for ChunkData until
@@ -19,7 +19,7 @@ internal sealed class SceneNode : ISurfaceKeyAccessor
 	public ushort Order;
 	public char Marker;
 
-	public SceneNode()
+	public StyleEntryRecord()
 	{
 	}
 

@@ -255,7 +255,7 @@ internal sealed class ItemLink : ICurveKeyAccessor {
     [SpecialName]
     public void SetKey(ChannelData value) { key = value; }
 }
-internal sealed class RecordHeader {
+internal sealed class DatedRecordHeader {
     public uint Sequence;
     public long Timestamp;
     public int Length;
@@ -268,7 +268,7 @@ internal sealed class RecordHeader {
     /// EntryPair is a struct field, so its Key and Value are both null on a new header until set.
     /// Assigning through Entries.Key edits this header's copy directly.
     /// </summary>
-    public RecordHeader.EntryPair Entries;
+    public DatedRecordHeader.EntryPair Entries;
     public FontFile Owner;
     public TableHeader2 Metadata;
     public uint Revision;
@@ -286,7 +286,7 @@ internal sealed class RecordHeader {
     /// not, and start null.
     /// </summary>
     public TaggedValue Details = new TaggedValue();
-    public RecordHeader() { }
+    public DatedRecordHeader() { }
     public struct EntryPair {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public ChannelData Key;

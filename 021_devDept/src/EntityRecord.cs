@@ -1,14 +1,14 @@
-internal sealed class EntityRecord
+internal sealed class MaterialEntityRecord
 {
     aim material = null;
     MeshData2 texture = null;
     qy detail;
 
-    public EntityRecord(long flags, IntQuad bounds, int count)
+    public MaterialEntityRecord(long flags, IntQuad bounds, int count)
         : this(flags, bounds, count, -1, null, null, null, null, null)
     { }
 
-    public EntityRecord(long flags, IntQuad bounds, int count, int id, aim material, MeshData2 texture, qy detail, SignalBatch[] batches, CodeTable codes)
+    public MaterialEntityRecord(long flags, IntQuad bounds, int count, int id, aim material, MeshData2 texture, qy detail, SignalBatch[] batches, CodeTable codes)
     {
         this.material = material;
         this.texture = texture;
@@ -36,7 +36,7 @@ internal sealed class EntityRecord
     /// Reads are taken in stream order. Changing their order or the flag checks misaligns every
     /// later record.
     /// </summary>
-    public static EntityRecord Read(EntitySnapshot source)
+    public static MaterialEntityRecord Read(EntitySnapshot source)
     {
         ByteBuffer buffer = source.GetSource();
         long flags = buffer.ReadLongValue();
@@ -45,7 +45,7 @@ internal sealed class EntityRecord
 
         int count = buffer.ReadCount();
         // A count of zero or less ends the record with no id or optional parts.
-        if (count <= 0) { return new EntityRecord(flags, k, count); }
+        if (count <= 0) { return new MaterialEntityRecord(flags, k, count); }
 
         int id = buffer.ReadCount();
 
@@ -66,7 +66,7 @@ internal sealed class EntityRecord
         CodeTable y = null;
         if ((flags & 64) != (long)0) { y = CodeTable.FromSource(source); }
 
-        return new EntityRecord(flags, k, count, id, m, p, r, u, y);
+        return new MaterialEntityRecord(flags, k, count, id, m, p, r, u, y);
     }
 
     #endregion

@@ -354,7 +354,7 @@ internal sealed class ParameterListProvider
         {
             return tables.__n80d448dca4d016b0a971e2be().__n9c20941702a3ef7d500800e3();
         }
-        EntityRecord entry = GetRecord();
+        MaterialEntityRecord entry = GetRecord();
         if (entry != null)
         {
             return entry.GetMaterial().__n9c20941702a3ef7d500800e3();
@@ -369,7 +369,7 @@ internal sealed class ParameterListProvider
         {
             return tables.__n7c223e18ae97949d4762dc0d().__n6b11b1b526dfc259d3c3fb05();
         }
-        EntityRecord entry = GetRecord();
+        MaterialEntityRecord entry = GetRecord();
         if (entry != null)
         {
             return entry.GetTexture().__n6b11b1b526dfc259d3c3fb05();
@@ -384,7 +384,7 @@ internal sealed class ParameterListProvider
         {
             return tables.__n9afce714e88e4f2ebea40b9a().__ncb8a53524159fc1960ad7d30();
         }
-        EntityRecord entry = GetRecord();
+        MaterialEntityRecord entry = GetRecord();
         if (entry != null)
         {
             qy points = entry.__n9afce714e88e4f2ebea40b9a();
@@ -425,7 +425,7 @@ internal sealed class ParameterListProvider
         return secondary.__n6e523dbc670703d807b48a75();
     }
 
-    private EntityRecord GetRecord()
+    private MaterialEntityRecord GetRecord()
     {
         TopologyData topology = GetTopology();
         if (topology == null)

@@ -1,14 +1,14 @@
-internal sealed class Section {
+internal sealed class SurfaceMatrixSection {
     internal float[][] transforms;
 
-    public Section(ArrayData aMatrix, System.Int32 aFlags, System.String aSource,
+    public SurfaceMatrixSection(ArrayData aMatrix, System.Int32 aFlags, System.String aSource,
         System.Single[][] aControlPoints, System.Single aDistanceTolerance, System.Int32[] aKnotsCountU,
         System.Int32[] aKnotsCountV, System.Int32[] aControlPointsCount, System.Single[][] values) {
         this.transforms = values;
     }
 
 
-    public static Section ReadSection(EntitySnapshot a) {
+    public static SurfaceMatrixSection ReadSection(EntitySnapshot a) {
         ByteBuffer buffer = a.GetSource();
         int flags;
         float[][] TexCoordsControlPoints;
@@ -25,6 +25,6 @@ internal sealed class Section {
             TexCoordsControlPoints = buffer.ReadVector3Pair();
         }
 
-        return new Section(matrix, flags, source, controlPoints, distanceTolerance, knotsCountU, knotsCountV, controlPointsCount, TexCoordsControlPoints);
+        return new SurfaceMatrixSection(matrix, flags, source, controlPoints, distanceTolerance, knotsCountU, knotsCountV, controlPointsCount, TexCoordsControlPoints);
     }
 }

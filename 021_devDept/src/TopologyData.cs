@@ -14,9 +14,9 @@ internal sealed class TopologyData {
  private IList<int> secondUnsigned;
  private IList<int> fifthIndices;
 
- private EntityRecord context;
+ private MaterialEntityRecord context;
 
- public TopologyData(IList<IList<int>> primaryTables, IList<int> firstIndices, IList<int> secondIndices, IList<int> firstUnsigned, IList<IList<int>> secondaryTables, IList<int> thirdIndices, IList<int> fourthIndices, long[] packedValues, IList<int> secondUnsigned, IList<int> fifthIndices, long count, EntityRecord context) {
+ public TopologyData(IList<IList<int>> primaryTables, IList<int> firstIndices, IList<int> secondIndices, IList<int> firstUnsigned, IList<IList<int>> secondaryTables, IList<int> thirdIndices, IList<int> fourthIndices, long[] packedValues, IList<int> secondUnsigned, IList<int> fifthIndices, long count, MaterialEntityRecord context) {
   this.primaryTables = primaryTables;
   this.firstIndices = firstIndices;
   this.secondIndices = secondIndices;
@@ -36,7 +36,7 @@ internal sealed class TopologyData {
   return decoder.Decode();
  }
 
- public EntityRecord GetContext() {
+ public MaterialEntityRecord GetContext() {
   return context;
  }
 
@@ -69,7 +69,7 @@ internal sealed class TopologyData {
   // The count is read so the stream position stays correct. The constructor accepts it but does
   // not store it.
   long count = buffer.ReadUInt32();
-  EntityRecord context = EntityRecord.Read(snapshot);
+  MaterialEntityRecord context = MaterialEntityRecord.Read(snapshot);
   return new TopologyData(primaryTables, firstIndices, secondIndices, firstUnsigned, secondaryTables, thirdIndices, fourthIndices, packedValues, secondUnsigned, fifthIndices, count, context);
  }
 }

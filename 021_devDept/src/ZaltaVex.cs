@@ -1088,11 +1088,11 @@ internal sealed class DeactivationForm : ThemedUserControl
 	}
 }
 
-internal sealed class RecordHeader : RecordBase
+internal sealed class VersionedRecordHeader : RecordBase
 {
 	private VersionedHeader header;
 
-	public RecordHeader(VersionedHeader a, short b, short c, short d, short e, short f, short g)
+	public VersionedRecordHeader(VersionedHeader a, short b, short c, short d, short e, short f, short g)
 	{
 		header = a;
 	}
@@ -1103,11 +1103,11 @@ internal sealed class RecordHeader : RecordBase
 		return header.GetVersion();
 	}
 
-	public static RecordHeader Read(EntitySnapshot a)
+	public static VersionedRecordHeader Read(EntitySnapshot a)
 	{
 		ByteBuffer buffer = a.GetSource();
 		// Six 16-bit counts follow the header and are each cast to short. Values above 32767
 		// become negative.
-		return new RecordHeader(VersionedHeader.ReadHeader(a), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount());
+		return new VersionedRecordHeader(VersionedHeader.ReadHeader(a), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount(), (short) buffer.ReadUShortCount());
 	}
 }

@@ -68,7 +68,7 @@ internal static class BoxLayoutStyle
 
 
 
-internal sealed class BoundedSeries : SceneNode
+internal sealed class BoundedSeries : BoundsTreeNode
 {
 
 	public IReadOnlyList<DataItem> GetItems()
@@ -93,7 +93,7 @@ internal sealed class BoundedSeries : SceneNode
 	}
 
 
-	public BoundedSeries(IEnumerable<DataItem> items) : base((SceneNode[])null)
+	public BoundedSeries(IEnumerable<DataItem> items) : base((BoundsTreeNode[])null)
 	{
 		if (items == null)
 		{

@@ -4,13 +4,13 @@ using System.Runtime.InteropServices;
 [Guid("6f15aaf2-d208-4e89-9ab4-489535d34f9c")]
 internal partial class NativeProgramObject : NativeHandleBase3
 {
-	public NativeProgramObject(NativeSession session, RenderState state)
+	public NativeProgramObject(NativeSession session, ProgramStateDescriptor state)
 		: base(IntPtr.Zero)
 	{
 		session.CreateProgram(ref state, null, this);
 	}
 
-	public NativeProgramObject(NativeSession session, RenderState state, params Location[] locations)
+	public NativeProgramObject(NativeSession session, ProgramStateDescriptor state, params Location[] locations)
 		: base(IntPtr.Zero)
 	{
 		BindingEntry[] array = null;
@@ -30,7 +30,7 @@ internal partial class NativeProgramObject : NativeHandleBase3
 		session.CreateProgram(ref state, array, this);
 	}
 
-	public NativeProgramObject(NativeSession session, RenderState state, BindingEntry[] bindings)
+	public NativeProgramObject(NativeSession session, ProgramStateDescriptor state, BindingEntry[] bindings)
 		: base(IntPtr.Zero)
 	{
 		session.CreateProgram(ref state, bindings, this);
@@ -47,7 +47,7 @@ internal partial class NativeProgramObject : NativeHandleBase3
 	/// </summary>
 	public override int QueryInfo(int scale, int height, out int fontSize)
 	{
-		RenderState state = GetDescriptor();
+		ProgramStateDescriptor state = GetDescriptor();
 		fontSize = NativeHandleBase3.ShiftClamp(scale, state.Y);
 		return NativeHandleBase3.MultiplyAdd(scale, height, state.Width);
 	}
@@ -62,9 +62,9 @@ internal partial class NativeProgramObject : NativeHandleBase3
 		return null;
 	}
 
-	public RenderState GetDescriptor()
+	public ProgramStateDescriptor GetDescriptor()
 	{
-		RenderState p;
+		ProgramStateDescriptor p;
 		ReadDescriptor(out p);
 		return p;
 	}

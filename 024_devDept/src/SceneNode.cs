@@ -3,27 +3,27 @@ using System.Linq;
 /// <summary>
 /// Tree node whose bounds enclose all of its children.
 /// </summary>
-internal class SceneNode
+internal class BoundsTreeNode
 {
 	private RotatedRectangle bounds;
-	private SceneNode[] children;
-	public SceneNode(params SceneNode[] nodes)
-		: this(nodes != null ? ((IEnumerable<SceneNode>)nodes).ToList<SceneNode>() : null)
+	private BoundsTreeNode[] children;
+	public BoundsTreeNode(params BoundsTreeNode[] nodes)
+		: this(nodes != null ? ((IEnumerable<BoundsTreeNode>)nodes).ToList<BoundsTreeNode>() : null)
 	{
 	}
-	public SceneNode(IEnumerable<SceneNode> nodes)
+	public BoundsTreeNode(IEnumerable<BoundsTreeNode> nodes)
 	{
 		if (nodes != null && nodes.Any())
 		{
 			SetChildren(nodes.ToArray());
 			// The rectangle takes the top edge from the smallest MaxY and the bottom from the
 			// largest MinY, so it assumes Y grows downward in this rectangle type.
-			SetBounds(new RotatedRectangle(nodes.Min((SceneNode a) => a.GetBounds().MinX()), nodes.Min((SceneNode b) => b.GetBounds().MaxY()), nodes.Max((SceneNode a) => a.GetBounds().MaxX()), nodes.Max((SceneNode b) => b.GetBounds().MinY())));
+			SetBounds(new RotatedRectangle(nodes.Min((BoundsTreeNode a) => a.GetBounds().MinX()), nodes.Min((BoundsTreeNode b) => b.GetBounds().MaxY()), nodes.Max((BoundsTreeNode a) => a.GetBounds().MaxX()), nodes.Max((BoundsTreeNode b) => b.GetBounds().MinY())));
 		}
 		else
 		{
 			// A node with no children gets an empty array and keeps default bounds.
-			SetChildren(EmptyArray<SceneNode>.Get());
+			SetChildren(EmptyArray<BoundsTreeNode>.Get());
 		}
 	}
 	public virtual bool IsLeaf()
@@ -38,11 +38,11 @@ internal class SceneNode
 	{
 		bounds = value;
 	}
-	public SceneNode[] GetChildren()
+	public BoundsTreeNode[] GetChildren()
 	{
 		return children;
 	}
-	public void SetChildren(SceneNode[] value)
+	public void SetChildren(BoundsTreeNode[] value)
 	{
 		children = value;
 	}
@@ -70,26 +70,26 @@ internal class SceneNode
 	/// Leaves contribute their own CountNodes result; inner nodes are walked recursively instead of
 	/// counted.
 	/// </summary>
-	private void CountInto(IEnumerable<SceneNode> nodes, ref int count)
+	private void CountInto(IEnumerable<BoundsTreeNode> nodes, ref int count)
 	{
 		if (!nodes.Any())
 		{
 			return;
 		}
-		foreach (SceneNode item in from o in nodes
+		foreach (BoundsTreeNode item in from o in nodes
 			where o.IsLeaf()
 			select o)
 		{
 			count = count + item.CountNodes();
 		}
-		foreach (SceneNode item2 in from o in nodes
+		foreach (BoundsTreeNode item2 in from o in nodes
 			where !o.IsLeaf()
 			select o)
 		{
 			CountInto(item2.GetChildren(), ref count);
 		}
 	}
-	private void CollectInto(IEnumerable<SceneNode> nodes, ref List<BoundedSeries> items, int depth)
+	private void CollectInto(IEnumerable<BoundsTreeNode> nodes, ref List<BoundedSeries> items, int depth)
 	{
 		if (!nodes.Any())
 		{
@@ -106,7 +106,7 @@ internal class SceneNode
 			items.Add(item);
 		}
 		depth++;
-		foreach (SceneNode item2 in flag ? (from o in nodes
+		foreach (BoundsTreeNode item2 in flag ? (from o in nodes
 			where !o.IsLeaf()
 			orderby o.GetBounds().MinX()
 			select o).ToList() : (from o in nodes

@@ -123,7 +123,7 @@ internal struct PayloadUnion
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct RenderState
+internal struct ProgramStateDescriptor
 {
   [DebuggerBrowsable(DebuggerBrowsableState.Never)]
   public int X;

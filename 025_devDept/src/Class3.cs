@@ -353,7 +353,7 @@ internal sealed class HeaderVariables : IHandlerSlot
     }
 }
 
-internal sealed class SpatialQueryOperation : SceneNode
+internal sealed class SpatialQueryOperation : SourceSceneNode
 {
     /// <summary>
     /// Flags is set to 1 here and passed to Source.SetRange whenever a target is set.

@@ -5,7 +5,7 @@ using System.Diagnostics;
 /// Samples curves recursively until each chord is short enough and flat enough; points are
 /// collected in parameter order.
 /// </summary>
-internal sealed class CurveApproximator : SceneNode
+internal sealed class CurveApproximator : SourceSceneNode
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)] protected double Tolerance;
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)] protected double CornerThreshold;

@@ -4,7 +4,7 @@
 /// A plain holder for layout and drawing values. The fields carry no checks. Options is created
 /// here and is never null on a new instance; the other reference fields start null.
 /// </summary>
-internal sealed class RenderState
+internal sealed class GridLayoutState
 {
 	private Annotation layout;
 	public Vec3Store Origin;

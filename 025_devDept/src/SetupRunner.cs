@@ -20,7 +20,7 @@ internal sealed class SetupRunner : Base
 	public void ProcessSetup(Setup setup, Geometry3D geometry, SetupOptions options)
 	{
 		this.geometry = geometry;
-		foreach (SceneNode item in Children)
+		foreach (SourceSceneNode item in Children)
 		{
 			((SetupNode)item).Apply(setup, this.geometry, options);
 		}

@@ -1,5 +1,5 @@
 /// <summary>
-/// The span a TreeNode2 covers; the node only holds it.
+/// The span a SpanTreeNode covers; the node only holds it.
 /// </summary>
 internal sealed class SpanInfo
 {

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using devDept.Geometry;
 
-internal class ToolpathGroup : SceneNode
+internal class ToolpathGroup : SourceSceneNode
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	protected List<Item2> items;

@@ -1,18 +1,18 @@
 using System;
 
-internal sealed class TreeNode2
+internal sealed class SpanTreeNode
 {
 	/// <summary>
 	/// Sibling is null until it is linked. The other fields start at their defaults.
 	/// </summary>
-	internal TreeNode2()
+	internal SpanTreeNode()
 	{
 		this.Sibling = null;
 	}
 
-	internal TreeNode2 Parent;
+	internal SpanTreeNode Parent;
 
-	internal TreeNode2 Left;
+	internal SpanTreeNode Left;
 
 	internal NodeData Data;
 
@@ -24,5 +24,5 @@ internal sealed class TreeNode2
 
 	internal double Weight;
 
-	internal TreeNode2 Sibling;
+	internal SpanTreeNode Sibling;
 }

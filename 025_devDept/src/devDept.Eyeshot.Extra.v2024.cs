@@ -331,7 +331,7 @@ sealed internal class AssemblyMetadataOverrideAttribute : Attribute
 /// Base for a tree of nodes; each Set method stores the value and pushes it to every child, so a
 /// whole subtree shares scale, flags, offset, context and target.
 /// </summary>
-abstract internal class SceneNode : IDisposable
+abstract internal class SourceSceneNode : IDisposable
 {
     #region protected fields
 
@@ -356,20 +356,20 @@ abstract internal class SceneNode : IDisposable
 
     public abstract void Update();
 
-    #region protected List<SceneNode> Children - List containing the components
+    #region protected List<SourceSceneNode> Children - List containing the components
 
     /// <summary>
     /// Children are propagated to by every Set call; a child added after a Set keeps its old values
     /// until the next Set on the parent.
     /// </summary>
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    protected System.Collections.Generic.List<SceneNode> Children = new System.Collections.Generic.List<SceneNode>();
+    protected System.Collections.Generic.List<SourceSceneNode> Children = new System.Collections.Generic.List<SourceSceneNode>();
 
     #endregion
 
-    #region SceneNode()
+    #region SourceSceneNode()
 
-    public SceneNode()
+    public SourceSceneNode()
     {
 
     }
@@ -385,7 +385,7 @@ abstract internal class SceneNode : IDisposable
 
         // Recursion goes depth-first through Children; a cycle in the tree would recurse without
         // end.
-        foreach (SceneNode item in this.Children)
+        foreach (SourceSceneNode item in this.Children)
         {
             item.SetTarget((Context)this.Target);
         }
@@ -395,7 +395,7 @@ abstract internal class SceneNode : IDisposable
     {
         this.Context = (IPoint)point;
 
-        foreach (SceneNode item in this.Children)
+        foreach (SourceSceneNode item in this.Children)
         {
             item.SetContext(this.Context);
         }
@@ -405,7 +405,7 @@ abstract internal class SceneNode : IDisposable
     {
         this.Offset = value;
 
-        foreach (SceneNode item in this.Children)
+        foreach (SourceSceneNode item in this.Children)
         {
             item.SetOffset((uint)this.Offset);
         }
@@ -428,7 +428,7 @@ abstract internal class SceneNode : IDisposable
     {
         this.Flags = value;
 
-        foreach (SceneNode item in this.Children)
+        foreach (SourceSceneNode item in this.Children)
         {
             item.SetFlags((uint)this.Flags);
         }
@@ -446,7 +446,7 @@ abstract internal class SceneNode : IDisposable
     {
         this.Scale = value;
 
-        foreach (SceneNode item in this.Children)
+        foreach (SourceSceneNode item in this.Children)
         {
             item.SetScale((double)this.Scale);
         }
