@@ -741,12 +741,6 @@ internal enum ServiceKind
 	AnyServerOrService = WebServerOrXmlService | NTService,
 }
 
-#region delegate
-
-internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams p0);
-
-#endregion
-
 internal interface ILicense
 {
 	string GetProductName();

@@ -14,6 +14,20 @@ namespace devDept.Eyeshot.Translators
     {
         public LayerKeyedCollection Layers = new LayerKeyedCollection();
 
+        public string Author { get; protected set; }
+
+        public string Organization { get; protected set; }
+
+        public string OriginatingSystem { get; protected set; }
+
+        public string FileName { get; protected set; }
+
+        public DateTime Timestamp { get; protected set; }
+
+        public string PreProcessor { get; protected set; }
+
+        internal static string sourceTag = StringResources.GetString(923144279);
+
         public ReadFileAsyncWithBlocksAndLayers(Stream stream) : base(stream)
         {
         }
