@@ -160,7 +160,7 @@ internal sealed class SortKeyComparer : IComparer<Point3>
 	}
 }
 
-internal static class TokenTable
+internal static class StandardGlyphNameTable
 {
 	public static readonly int TokenCount;
 
@@ -168,7 +168,7 @@ internal static class TokenTable
 
 	public static readonly IReadOnlyDictionary<string, int> TokenIndexes;
 
-	static TokenTable()
+	static StandardGlyphNameTable()
     {
 		// 0x102 is 258, the 16 full rows of 16 names plus the 2 names in the last row. The name
 		// list must hold at least this many entries.
@@ -192,9 +192,9 @@ internal static class TokenTable
 			StringTable.plg(-908913295), StringTable.plg(-908912385), StringTable.plg(-908912407), StringTable.plg(-908912421), StringTable.plg(-908912589), StringTable.plg(-908912190), StringTable.plg(-908912607), StringTable.plg(-908895889), StringTable.plg(-908895901), StringTable.plg(-908895920), StringTable.plg(-908895931), StringTable.plg(-908895818), StringTable.plg(-908895835), StringTable.plg(-908895852), StringTable.plg(-908895863), StringTable.plg(-908895746),
 			StringTable.plg(-908895757), StringTable.plg(-908895776)};
 
-        Dictionary<string, int> preRefChgHashtable = new Dictionary<string, int>(TokenTable.TokenCount);
+        Dictionary<string, int> preRefChgHashtable = new Dictionary<string, int>(StandardGlyphNameTable.TokenCount);
 
-        for (int i = 0; i < TokenTable.TokenCount; i++)
+        for (int i = 0; i < StandardGlyphNameTable.TokenCount; i++)
 		{
 			// Maps each name to its position. A repeated name keeps the highest index, because the
 			// indexer overwrites without throwing.

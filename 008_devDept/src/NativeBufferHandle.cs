@@ -39,7 +39,7 @@ internal sealed partial class NativeBufferHandle : NativeComBase
 		return null;
 	}
 
-	public ShaderBundle GetInfo()
+	public BufferInfoBundle GetInfo()
 	{
 		QueryInfo(out var info);
 		return info;

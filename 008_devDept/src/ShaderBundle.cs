@@ -1,7 +1,7 @@
 /// <summary>
 /// Version is the last field, so a layout change before it moves its offset.
 /// </summary>
-internal struct ShaderBundle
+internal struct BufferInfoBundle
 {
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public Brush2 Meta;
