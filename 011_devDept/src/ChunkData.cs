@@ -83,7 +83,7 @@ public struct ChunkTable
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public ShaderParams Section62;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public dje_zHCU5H9EQ5CXRGH4DLYE8VZT8F5E6YRRBHCJJSTV6U898J9A_ejd Section63;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public dje_z9SEDPRXCTT6W8KTRJ3E55LSF57DA8SMEMV3BDMR7_ejd Section64;
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public ItemRecord Section65;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public AnchoredTextRecord Section65;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public BoundaryRecord Section66;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public ContainerWrapper Section67;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public FlagHolder Section68;
@@ -94,7 +94,7 @@ public struct ChunkTable
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public Label Section73;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public dje_z66YTHRBNR6YDNQCLR5M3X7SM6HW9AFTXKT4TCLEWAYT2W2R86R2R2_ejd Section74;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public MeshBatch Section75;
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public SceneNode Section76;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public StyleEntryRecord Section76;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public TableDirectory Section77;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public SymbolEntry Section78;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]public FontMetrics Section79;
