@@ -64,7 +64,7 @@ internal sealed class MeshBatch : ISurfaceKeyAccessor {
     }
 }
 
-internal sealed class SceneLayer : Boundary {
+internal sealed class SceneLayer : TaggedSpan {
     public Frame2 Origin;
     public Vector33 Position;
     public double Width;

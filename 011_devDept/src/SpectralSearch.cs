@@ -253,11 +253,11 @@ internal sealed class SpectralSearch
     }
 }
 
-internal class Boundary
+internal class TaggedSpan
 {
     public char Tag;
     public Vector33 Start;
     public Vector33 End;
     public double Length;
-    public Boundary() { }
+    public TaggedSpan() { }
 }
