@@ -1,4 +1,4 @@
-internal sealed class ContextHolder
+internal sealed class VersionedBuffer
 {
     public Buffer2 Storage;
 
@@ -7,7 +7,7 @@ internal sealed class ContextHolder
     /// <summary>
     /// Revision starts at zero with a fresh, empty buffer.
     /// </summary>
-    public ContextHolder()
+    public VersionedBuffer()
     {
         Storage = new Buffer2();
     }

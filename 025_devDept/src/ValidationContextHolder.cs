@@ -1,7 +1,7 @@
 /// <summary>
 /// Carries a single ValidationContext reference.
 /// </summary>
-internal sealed class ContextHolder
+internal sealed class ValidationContextHolder
 {
 	public ValidationContext Context;
 }

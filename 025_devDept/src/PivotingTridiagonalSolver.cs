@@ -3,16 +3,16 @@ using System;
 /// <summary>
 /// solves tridiagonal linear systems by gaussian elimination with partial pivoting.
 /// </summary>
-internal sealed class BandedSolver
+internal sealed class PivotingTridiagonalSolver
 {
     private ErrorSink errorSink;
 
-    public BandedSolver(ErrorSink errorSink)
+    public PivotingTridiagonalSolver(ErrorSink errorSink)
     {
         this.errorSink = errorSink;
     }
 
-    public BandedSolver()
+    public PivotingTridiagonalSolver()
     {
         this.errorSink = new ErrorSink();
     }

@@ -1,6 +1,6 @@
 using System;
 
-static class ArrayHelper
+static class InstanceArrayHelper
 {
 	/// <summary>
 	/// Fills each slot with a new instance, so the result has no null entries.
