@@ -29,7 +29,7 @@ internal sealed class Decomposer
 		ArrayScaler scaler = new ArrayScaler();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		EnvironmentInfo environment = new EnvironmentInfo();
-		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
+		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errorSink);
 		TriangularKernel triangularKernel = new TriangularKernel(comparer, errorSink);
 		MatrixKernel kernel = new MatrixKernel(comparer, scratch, multiplier, triangularKernel);
 		Pipeline pipeline = new Pipeline(comparer, errorSink);

@@ -756,7 +756,7 @@ internal sealed class LinearSolver
 		RowSwapper rowSwapper = new RowSwapper();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		MachineConstants constants = new MachineConstants();
-		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, sink);
+		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, sink);
 		EdgeTable edges = new EdgeTable(settings);
 		SeriesSolver series = new SeriesSolver(settings);
 		VertexTable vertices = new VertexTable(settings);

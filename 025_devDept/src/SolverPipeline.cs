@@ -10,7 +10,7 @@ internal sealed class SolverPipeline
     private SettingsStore settings;
     private IntegerScaler scaler;
     private WorkspaceBuffer scratch;
-    private MatrixMultiplier multiplier;
+    private GeneralMatrixMultiplier multiplier;
     private Multiplier blockCopier;
     private EigenBisector bisector;
     private Evaluator3 evaluator;
@@ -20,7 +20,7 @@ internal sealed class SolverPipeline
 
     #region constructors
 
-    public SolverPipeline(SettingsStore settings, IntegerScaler scaler, WorkspaceBuffer scratch, MatrixMultiplier multiplier, Multiplier blockCopier, EigenBisector bisector, Evaluator3 evaluator, ErrorSink errors)
+    public SolverPipeline(SettingsStore settings, IntegerScaler scaler, WorkspaceBuffer scratch, GeneralMatrixMultiplier multiplier, Multiplier blockCopier, EigenBisector bisector, Evaluator3 evaluator, ErrorSink errors)
     {
         this.settings = settings;
         this.scaler = scaler;
@@ -40,7 +40,7 @@ internal sealed class SolverPipeline
         FirstLetterComparer comparer = new FirstLetterComparer();
         ErrorSink errors = new ErrorSink();
         Settings3 options = new Settings3();
-        MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errors);
+        GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errors);
         Multiplier blockCopier = new Multiplier(comparer);
         EdgeTable edgeTable = new EdgeTable(settings);
         SeriesSolver seriesSolver = new SeriesSolver(settings);

@@ -289,7 +289,6 @@ namespace OpenGL.Delegates {
     public delegate void glGetQueryObjectuivARB(int target, int pname, uint[] iparams);
 }
 
-internal struct IntRange { [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public int Start; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public int End; }
 
 /// <summary>
 /// Constant-buffer image copied to the shader as it lies in memory, so its field order must match

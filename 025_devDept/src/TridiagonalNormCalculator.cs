@@ -1,14 +1,14 @@
 using System;
-internal sealed class NormCalculator
+internal sealed class TridiagonalNormCalculator
 {
 	private FirstLetterComparer comparer;
 	private ScaledNormCalculator scaledNorm;
-	public NormCalculator(FirstLetterComparer comparer, ScaledNormCalculator scaledNorm)
+	public TridiagonalNormCalculator(FirstLetterComparer comparer, ScaledNormCalculator scaledNorm)
 	{
 		this.comparer = comparer;
 		this.scaledNorm = scaledNorm;
 	}
-	public NormCalculator()
+	public TridiagonalNormCalculator()
 	{
 		FirstLetterComparer firstLetterComparer = new FirstLetterComparer();
 		ScaledNormCalculator scaledNormCalculator = new ScaledNormCalculator();

@@ -2,7 +2,7 @@
 /// A plain node record. Parent and Mark start at -1, which means not set, while every counter
 /// starts at zero.
 /// </summary>
-internal sealed class SearchNode
+internal sealed class IndexedSearchNode
 {
 	public int Depth;
 
@@ -20,7 +20,7 @@ internal sealed class SearchNode
 
 	public BitVector Tag;
 
-	public SearchNode()
+	public IndexedSearchNode()
 	{
 		Depth = 0;
 		Level = 0;

@@ -1,8 +1,8 @@
-sealed class ValueSnapshot
+sealed class IntTripleSnapshot
 {
 	public int[] values;
 	public int count;
-	public ValueSnapshot()
+	public IntTripleSnapshot()
 	{
 		values=new int[3];
 		count=0;
@@ -10,7 +10,7 @@ sealed class ValueSnapshot
 	/// <summary>
 	/// This relies on this array being at least as long as the source. Both hold 3.
 	/// </summary>
-	public void CopyFrom(ValueSnapshot a)
+	public void CopyFrom(IntTripleSnapshot a)
 	{
 		count=a.count;
 		for(int b=0;b < a.values.Length;b++)
