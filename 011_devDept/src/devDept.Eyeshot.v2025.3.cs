@@ -40,7 +40,7 @@ internal sealed class RecordEntry : ISurfaceKeyAccessor
 
     public uint Version;
 
-    public EntryRecord[] Extras;
+    public LabeledEntryRecord[] Extras;
 
     public RecordEntry()
     {

@@ -329,9 +329,9 @@ internal sealed class BranchPair
 	private readonly KeyParameter second;
 }
 
-internal sealed class EntryRecord : EntryBase
+internal sealed class OptionalTextEntry : EntryBase
 {
-	public EntryRecord()
+	public OptionalTextEntry()
 	{
 	}
 

@@ -13,7 +13,7 @@ internal sealed class DicomTagSet
     {
         // Only entries whose name equals diagnosticId and whose version equals ownerType are kept.
         // A later entry with the same formatted key overwrites an earlier one.
-        foreach (AssemblyInfo item in EntryRegistry.GetEntries().Where(ad => ad.GetName().Equals(diagnosticId)).Where(ad => ad.GetVersion().Equals(ownerType)))
+        foreach (AssemblyDescriptor item in EntryRegistry.GetEntries().Where(ad => ad.GetName().Equals(diagnosticId)).Where(ad => ad.GetVersion().Equals(ownerType)))
         {
             string text = string.Format(StringResolver.Lookup(966123240), item.GetVersion(), ownerMember, item.GetCulture());
             dictionary[text] = new StringTriplet(text, item.GetPublicKey(), item.GetHashAlgorithm());

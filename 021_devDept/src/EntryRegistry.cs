@@ -8,11 +8,11 @@ internal sealed class EntryRegistry
     /// Holds a single entry. GetEntries returns this same list instance, so any change a caller
     /// makes is seen by all callers.
     /// </summary>
-    private static readonly List<AssemblyInfo> entries = new List<AssemblyInfo>()
+    private static readonly List<AssemblyDescriptor> entries = new List<AssemblyDescriptor>()
     {
-        new AssemblyInfo(StringResolver.Lookup(966123259), StringResolver.Lookup(966123227), StringResolver.Lookup(966123222), StringResolver.Lookup(966123183), StringResolver.Lookup(966236316))
+        new AssemblyDescriptor(StringResolver.Lookup(966123259), StringResolver.Lookup(966123227), StringResolver.Lookup(966123222), StringResolver.Lookup(966123183), StringResolver.Lookup(966236316))
     };
-    public static List<AssemblyInfo> GetEntries()
+    public static List<AssemblyDescriptor> GetEntries()
     {
         return EntryRegistry.entries;
     }

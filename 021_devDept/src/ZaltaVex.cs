@@ -357,7 +357,7 @@ internal sealed class FlagTable : EntityBase
 	}
 }
 
-internal sealed class AssemblyInfo
+internal sealed class AssemblyDescriptor
 {
 	private string name;
 	private string version;
@@ -365,7 +365,7 @@ internal sealed class AssemblyInfo
 	private string publicKey;
 	private string hashAlgorithm;
 
-	public AssemblyInfo(string a, string b, string c, string d, string e)
+	public AssemblyDescriptor(string a, string b, string c, string d, string e)
 	{
 		SetName(a);
 		SetVersion(b);

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 internal struct TokenSpan : BindableBase
 {
 	/// <summary>
-	/// Owner accessor pair, matching the one in RecordHeader.
+	/// Owner accessor pair, matching the one in BinaryRecordHeader.
 	/// </summary>
 	[SpecialName]
 	public OwnerRef GetOwner()

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 /// <summary>
 /// Header fields of one binary record. Owner is reached only through the accessor pair.
 /// </summary>
-internal sealed class RecordHeader : BindableBase
+internal sealed class BinaryRecordHeader : BindableBase
 {
 	[SpecialName]
 	public OwnerRef GetOwner()

@@ -1,12 +1,12 @@
 /// <summary>
 /// A plain record with public fields. It checks nothing.
 /// </summary>
-internal sealed class EntryRecord
+internal sealed class LabeledEntryRecord
 {
     public RecordEntry Category;
     public string Label;
     public DataHeader Detail;
-    public EntryRecord()
+    public LabeledEntryRecord()
     {
     }
 }
