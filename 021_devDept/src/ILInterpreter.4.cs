@@ -428,7 +428,7 @@ internal sealed partial class ILInterpreter
     {
       this.RunTypeInitializer();
       if (args == null)
-        args = EmptyArray<object>.Empty;
+        args = EmptyArray<object>.Get();
       this.cwu = context;
       this.cxa = typeArguments;
       this.cwr = methodTypeArguments;

@@ -295,7 +295,7 @@ internal sealed partial class ModelSerializer
             ControlObjectWriter.omq(c, header, header.zqq);
         }
 
-        if (!FeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_2000, c)) ControlObjectWriter.okd(c, header.zqp, StringLookup.GetString(1159869730), 280);
+        if (!ModuleFeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_2000, c)) ControlObjectWriter.okd(c, header.zqp, StringLookup.GetString(1159869730), 280);
 
         ControlObjectWriter.olo(c, objectDataEnd, objectDataStreamStart, b, d);
 
@@ -332,9 +332,9 @@ internal sealed partial class ModelSerializer
 
         // gvd is given zqt with 10000 as its limit before the list is used.
         FeatureFlags2.gvd(header.zqt, 10000);
-        if (!FeatureFlags.EnableRendering)
+        if (!ModuleFeatureFlags.EnableRendering)
             ControlObjectWriter.oko(objectDataEnd, header.zqu, (int)header.zqt, 4);
-        if (FeatureFlags.EnableCore &&
+        if (ModuleFeatureFlags.EnableCore &&
             header.zqu.Length != 0)
         {
             // Only the first zqt entries are written, each under code 340. Every entry up to zqt
@@ -464,7 +464,7 @@ internal sealed partial class ModelSerializer
 
         if (BinaryWriter.tyx(DwgVersion.R_2007, c))
         {
-            if (FeatureFlags.EnableRendering)
+            if (ModuleFeatureFlags.EnableRendering)
             {
                 // With EnableRendering on, the string-data cursor is set back to c, so yfb goes
                 // into the main stream. b.Terminator is also set to 1.

@@ -12,7 +12,7 @@ internal sealed class RecordCodec
         if ((int)state.yxw.zab < 26 && sref.zdv < 3)
         {
             BinaryWriter.ucn(cursor, ref sref.zdx, 0);
-            if (!FeatureFlags.EnableGeometry)
+            if (!ModuleFeatureFlags.EnableGeometry)
                 BinaryWriter.uch(cursor, ref sref.zdw, StringLookup.GetString(1159869870), 0);
             else
             {
@@ -24,7 +24,7 @@ internal sealed class RecordCodec
         else
         {
             BinaryWriter.ucn(cursor, ref sref.zdx, 0);
-            if (!FeatureFlags.EnableGeometry)
+            if (!ModuleFeatureFlags.EnableGeometry)
             {
                 BinaryWriter.uch(cursor, ref sref.zdw, StringLookup.GetString(1159869870), 0);
             }
@@ -47,7 +47,7 @@ internal sealed class RecordCodec
         if ((int)state.yxw.zab < 26 && sref.zdv < 3)
         {
             FieldWriter.qme(StringLookup.GetString(1159868515), sref.zdx, cursor, 0);
-            if (!FeatureFlags.EnableGeometry)
+            if (!ModuleFeatureFlags.EnableGeometry)
                 FieldWriter.qjz(StringLookup.GetString(1159868558), sref.zdw, cursor, 0);
             else
             {
@@ -59,7 +59,7 @@ internal sealed class RecordCodec
         else
         {
             FieldWriter.qme(StringLookup.GetString(1159868515), sref.zdx, cursor, 0);
-            if (!FeatureFlags.EnableGeometry)
+            if (!ModuleFeatureFlags.EnableGeometry)
             {
                 FieldWriter.qjz(StringLookup.GetString(1159868558), sref.zdw, cursor, 0);
             }

@@ -28,7 +28,7 @@ sealed class RecordWriter
    {
       int result = 0;
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          BinaryWriter.ubj(annotation, 4, target, record, state);
          BinaryWriter.ubk(annotation, 3, target, record, state);
@@ -41,7 +41,7 @@ sealed class RecordWriter
          BinaryWriter.tzv(target, 4, state, record, ref annotation.iub, 0);
       }
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          if (annotation.isz != 0)
          {
@@ -65,7 +65,7 @@ sealed class RecordWriter
 
          // With EnableRendering set, an ita above 100000 is reset to 0 and the method returns 64
          // before any later fields are written. The following call therefore sees a count of zero.
-         if (FeatureFlags.EnableRendering && annotation.ita > 100000)
+         if (ModuleFeatureFlags.EnableRendering && annotation.ita > 100000)
          {
             annotation.ita = 0;
             return 64;
@@ -75,7 +75,7 @@ sealed class RecordWriter
          BinaryWriter.ubk(annotation, 3, target, record, state);
       }
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          // isz is refreshed from source only when it is 1, or when it is 0 and iub is the same
          // object as the layer's nvk handle.
@@ -90,7 +90,7 @@ sealed class RecordWriter
       if (BinaryWriter.tyv(DwgVersion.R_13, DwgVersion.R_14, source))
       {
          BinaryWriter.tzv(target, 5, state, record, ref annotation.iug, 0);
-         if (FeatureFlags.EnableRendering && source.RightNode == DwgVersion.R_2000)
+         if (ModuleFeatureFlags.EnableRendering && source.RightNode == DwgVersion.R_2000)
          {
             // Rewrites itc from ith before the test below: ith under 3 sets itc to 1, which skips
             // iuh.
@@ -122,7 +122,7 @@ sealed class RecordWriter
 
          // itp of 29 skips the conversion. Here the converted code is thrown away, while the
          // logged and alt variants also write it with code 370.
-         if (FeatureFlags.EnableCore && annotation.itp != 29)
+         if (ModuleFeatureFlags.EnableCore && annotation.itp != 29)
          {
             Converter2.nho(annotation.itp);
          }
@@ -180,7 +180,7 @@ sealed class RecordWriter
    {
       int result = 0;
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          BinaryWriter.ubj(annotation, 4, target, record, state);
          BinaryWriter.ubk(annotation, 3, target, record, state);
@@ -191,7 +191,7 @@ sealed class RecordWriter
          FieldWriter.qiu(target, annotation.iub, StringLookup.GetString(1159858500), 4, 330);
       }
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          if (annotation.isz != 0)
          {
@@ -212,7 +212,7 @@ sealed class RecordWriter
       else
       {
 
-         if (FeatureFlags.EnableRendering && annotation.ita > 100000)
+         if (ModuleFeatureFlags.EnableRendering && annotation.ita > 100000)
          {
             annotation.ita = 0;
             return 64;
@@ -226,7 +226,7 @@ sealed class RecordWriter
       // version-dependent field.
       FieldWriter.qhy(StringLookup.GetString(1159858518), source);
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          if (annotation.isz == 1 || (annotation.isz == 0 && ReferenceEquals(annotation.iub, record.Layer.yyj.nvk)))
          {
@@ -237,7 +237,7 @@ sealed class RecordWriter
       if (BinaryWriter.tyv(DwgVersion.R_13, DwgVersion.R_14, source))
       {
          FieldWriter.qiu(target, annotation.iug, StringLookup.GetString(1159858535), 5, 0);
-         if (FeatureFlags.EnableRendering && source.RightNode == DwgVersion.R_2000)
+         if (ModuleFeatureFlags.EnableRendering && source.RightNode == DwgVersion.R_2000)
          {
             annotation.itc = (char)(annotation.ith < 3 ? 1 : 0);
          }
@@ -263,7 +263,7 @@ sealed class RecordWriter
             FieldWriter.qiu(target, annotation.iuh, StringLookup.GetString(1159858555), 5, 0);
          }
 
-         if (FeatureFlags.EnableCore && annotation.itp != 29)
+         if (ModuleFeatureFlags.EnableCore && annotation.itp != 29)
          {
             int code = Converter2.nho(annotation.itp);
             // A label is written first and then the converted itp as a char with group code 370.
@@ -323,7 +323,7 @@ sealed class RecordWriter
    {
       int result = 0;
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          ControlObjectWriter.omz(source, annotation, 4, target, record, state);
          ControlObjectWriter.ona(source, annotation, 3, target, record, state);
@@ -334,7 +334,7 @@ sealed class RecordWriter
          ControlObjectWriter.okk(target, annotation.iub, StringLookup.GetString(1159858500), 4, 330);
       }
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          if (annotation.isz != 0)
          {
@@ -355,7 +355,7 @@ sealed class RecordWriter
       else
       {
 
-         if (FeatureFlags.EnableRendering && annotation.ita > 100000)
+         if (ModuleFeatureFlags.EnableRendering && annotation.ita > 100000)
          {
             annotation.ita = 0;
             return 64;
@@ -365,7 +365,7 @@ sealed class RecordWriter
          ControlObjectWriter.ona(source, annotation, 3, target, record, state);
       }
 
-      if (FeatureFlags.EnableCore)
+      if (ModuleFeatureFlags.EnableCore)
       {
          if (annotation.isz == 1 || (annotation.isz == 0 && ReferenceEquals(annotation.iub, record.Layer.yyj.nvk)))
          {
@@ -376,7 +376,7 @@ sealed class RecordWriter
       if (VersionCheck.tjm(DwgVersion.R_13, DwgVersion.R_14, source))
       {
          ControlObjectWriter.okk(target, annotation.iug, StringLookup.GetString(1159858535), 5, 0);
-         if (FeatureFlags.EnableRendering && source.RightNode == DwgVersion.R_2000)
+         if (ModuleFeatureFlags.EnableRendering && source.RightNode == DwgVersion.R_2000)
          {
             annotation.itc = (char)(annotation.ith < 3 ? 1 : 0);
          }
@@ -402,7 +402,7 @@ sealed class RecordWriter
             ControlObjectWriter.okk(target, annotation.iuh, StringLookup.GetString(1159858555), 5, 0);
          }
 
-         if (FeatureFlags.EnableCore && annotation.itp != 29)
+         if (ModuleFeatureFlags.EnableCore && annotation.itp != 29)
          {
             int code = Converter2.nho(annotation.itp);
             FieldWriter.qik(source, StringLookup.GetString(1159858451));

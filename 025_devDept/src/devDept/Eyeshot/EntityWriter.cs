@@ -18,7 +18,7 @@ namespace devDept.Eyeshot
 		/// </summary>
 		private static bool ExceedsSizeLimit(StreamCursor dataCursor, ParsedRecord2 record)
 		{
-			if (!FeatureFlags.EnableRendering)
+			if (!ModuleFeatureFlags.EnableRendering)
 			{
 				return false;
 			}
@@ -49,14 +49,14 @@ namespace devDept.Eyeshot
 			}
 			// The 3 and 4 fields are written before the hzi entry when EnableCore is set and after
 			// it otherwise, so the field order follows that flag.
-			if (FeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
+			if (ModuleFeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
 			{
 				BinaryWriter.uab(cursor, 3, state, record, ref record.Header.wfj.hzi);
 				BinaryWriter.tzw(4, record, cursor, state);
 			}
 			// Unless diagnostics or geometry are enabled, records matching nhn stop here with
 			// success and skip the hzi entry.
-			if (!FeatureFlags.EnableDiagnostics && !FeatureFlags.EnableGeometry && Converter2.nhn(record))
+			if (!ModuleFeatureFlags.EnableDiagnostics && !ModuleFeatureFlags.EnableGeometry && Converter2.nhn(record))
 			{
 				return 0;
 			}
@@ -64,7 +64,7 @@ namespace devDept.Eyeshot
 			{
 				BinaryWriter.tzv(dataCursor, 4, state, record, ref record.Header.wfj.hzi, 0);
 			}
-			if (!FeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
+			if (!ModuleFeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
 			{
 				BinaryWriter.tzw(4, record, dataCursor, state);
 				BinaryWriter.uab(dataCursor, 3, state, record, ref record.Header.wfj.hzi);
@@ -91,12 +91,12 @@ namespace devDept.Eyeshot
 			{
 				FieldWriter.qkd(StringLookup.GetString(1159859147), record.Header.wfj.hzn, cursor, 0);
 			}
-			if (FeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
+			if (ModuleFeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
 			{
 				FieldWriter.qjj(cursor, record, 3);
 				FieldWriter.qji(cursor, record, 4);
 			}
-			if (!FeatureFlags.EnableDiagnostics && !FeatureFlags.EnableGeometry && Converter2.nhn(record))
+			if (!ModuleFeatureFlags.EnableDiagnostics && !ModuleFeatureFlags.EnableGeometry && Converter2.nhn(record))
 			{
 				return 0;
 			}
@@ -104,7 +104,7 @@ namespace devDept.Eyeshot
 			{
 				FieldWriter.qiu(cursor, record.Header.wfj.hzi, StringLookup.GetString(1159858500), 4, 330);
 			}
-			if (!FeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
+			if (!ModuleFeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
 			{
 				FieldWriter.qji(cursor, record, 4);
 				FieldWriter.qjj(cursor, record, 3);
@@ -131,12 +131,12 @@ namespace devDept.Eyeshot
 			{
 				ControlObjectWriter.oke(cursor, record.Header.wfj.hzn, StringLookup.GetString(1159766071), 0);
 			}
-			if (FeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
+			if (ModuleFeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
 			{
 				ControlObjectWriter.olu(record, cursor, 3);
 				ControlObjectWriter.ols(record, cursor, 4);
 			}
-			if (!FeatureFlags.EnableDiagnostics && !FeatureFlags.EnableGeometry && Converter2.nhn(record))
+			if (!ModuleFeatureFlags.EnableDiagnostics && !ModuleFeatureFlags.EnableGeometry && Converter2.nhn(record))
 			{
 				return 0;
 			}
@@ -144,7 +144,7 @@ namespace devDept.Eyeshot
 			{
 				ControlObjectWriter.okk(cursor, record.Header.wfj.hzi, StringLookup.GetString(1159858500), 4, 330);
 			}
-			if (!FeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
+			if (!ModuleFeatureFlags.EnableCore && BinaryWriter.tyx(DwgVersion.R_13, cursor))
 			{
 				ControlObjectWriter.ols(record, cursor, 4);
 				ControlObjectWriter.olu(record, cursor, 3);

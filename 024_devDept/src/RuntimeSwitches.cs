@@ -1,7 +1,7 @@
 /// <summary>
 /// Process-wide mutable switches; changes affect every caller.
 /// </summary>
-internal static class FeatureFlags
+internal static class RuntimeSwitches
 {
     public static bool LegacyMode = false;
     public static bool DebugMode = false;

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-internal sealed class FeatureFlags
+internal sealed class ModuleFeatureFlags
 {
 	public static bool EnableCore;
 	public static bool EnableGeometry;
@@ -9,7 +9,7 @@ internal sealed class FeatureFlags
 	public static bool EnableDiagnostics;
 	public static bool EnableLegacy;
 
-	public FeatureFlags()
+	public ModuleFeatureFlags()
 	{
 	}
 
