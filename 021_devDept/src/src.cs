@@ -743,7 +743,6 @@ internal enum ServiceKind
 
 #region delegate
 
-internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams p0);
 
 #endregion
 
