@@ -549,7 +549,6 @@ internal struct NativeHandleRef
 
 	public SharpDX.PointerSize Owner;
 }
-internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
 internal struct TripleOffset
 {
 	public int X;

@@ -33,7 +33,6 @@ internal interface IInputLayoutBinder { void BindResource(SharpDX.Direct3D11.Dev
 
 internal interface IItemCollection<T> : IItemProvider { IItemEnumerator<T> GetEnumerator(); }
 
-internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
 
 internal interface IRenderItem { void Attach(ShaderParameters2 parameters); int GetIndex(); }
 

@@ -1,0 +1,1 @@
+internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
