@@ -3,7 +3,7 @@ using devDept.Geometry;
 /// <summary>
 /// Values, when present, are per-vertex, so indexed like Vertices.
 /// </summary>
-internal sealed class MeshData2 : bsb
+internal sealed class ValuedMeshData : bsb
 {
 	public Point3D[] Vertices;
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// A plain record that groups a header, a payload, flag bits and a label.
 /// </summary>
-internal sealed class Packet
+internal sealed class LabeledPacket
 {
 	public ArcData Header;
 

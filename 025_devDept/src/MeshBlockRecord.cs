@@ -1,7 +1,7 @@
 /// <summary>
 /// A mesh record with counts, items, nodes and attached blocks.
 /// </summary>
-internal sealed class MeshRecord
+internal sealed class MeshBlockRecord
 {
 	public MeshHeader Header;
 

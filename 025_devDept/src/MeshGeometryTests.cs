@@ -5,9 +5,9 @@ using devDept.Geometry;
 /// Geometric tests on a triangle mesh. Vertices are projected to 2D by casting to Point2D, so Z is
 /// ignored.
 /// </summary>
-internal sealed class MeshValidator : MeshEditor
+internal sealed class MeshGeometryTests : MeshEditor
 {
-	public MeshValidator(Point3D[] vertices, IndexTriangle[] indexTriangles)
+	public MeshGeometryTests(Point3D[] vertices, IndexTriangle[] indexTriangles)
 		: base(vertices, indexTriangles)
 	{
 	}

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-internal sealed class PathNode
+internal sealed class NumberedPathNode
 {
 	public Vector3D2 Position = new Vector3D2();
 
@@ -18,12 +18,12 @@ internal sealed class PathNode
 
 	public List<cfo>.Enumerator RightCursor;
 
-	public PathNode()
+	public NumberedPathNode()
 	{
 		AssignId();
 	}
 
-	public PathNode(Vector3D2 position, rb parent)
+	public NumberedPathNode(Vector3D2 position, rb parent)
 	{
 		// Position is copied into the node's own vector by uph, not by assigning the reference.
 		Position.uph(position);
@@ -31,7 +31,7 @@ internal sealed class PathNode
 		AssignId();
 	}
 
-	public PathNode(Vector3D2 position, rb parent, List<cfo>.Enumerator leftCursor, List<cfo>.Enumerator rightCursor)
+	public NumberedPathNode(Vector3D2 position, rb parent, List<cfo>.Enumerator leftCursor, List<cfo>.Enumerator rightCursor)
 	{
 		LeftCursor = leftCursor;
 		RightCursor = rightCursor;

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Computes the singular values and vectors of a merged block from the roots of its secular equation.
 /// </summary>
-internal sealed class SolverPipeline
+internal sealed class SecularEquationSolver
 {
     #region private fields
 
@@ -20,7 +20,7 @@ internal sealed class SolverPipeline
 
     #region constructors
 
-    public SolverPipeline(SettingsStore settings, IntegerScaler scaler, WorkspaceBuffer scratch, GeneralMatrixMultiplier multiplier, Multiplier blockCopier, EigenBisector bisector, Evaluator3 evaluator, ErrorSink errors)
+    public SecularEquationSolver(SettingsStore settings, IntegerScaler scaler, WorkspaceBuffer scratch, GeneralMatrixMultiplier multiplier, Multiplier blockCopier, EigenBisector bisector, Evaluator3 evaluator, ErrorSink errors)
     {
         this.settings = settings;
         this.scaler = scaler;
@@ -32,7 +32,7 @@ internal sealed class SolverPipeline
         this.errors = errors;
     }
 
-    public SolverPipeline()
+    public SecularEquationSolver()
     {
         SettingsStore settings = new SettingsStore();
         IntegerScaler scaler = new IntegerScaler();

@@ -1,7 +1,7 @@
 /// <summary>
 /// holds the data of a record together with its context, children and parent.
 /// </summary>
-internal sealed class ExtendedRecord
+internal sealed class HashedRecordNode
 {
     /// <summary>
     /// No relation between Start, End, Length and Position is enforced here, and Chars, Context,
@@ -18,9 +18,9 @@ internal sealed class ExtendedRecord
     public char[] Chars;
     public RenderState2 Context;
     public cga[] Children;
-    public ExtendedRecord Parent;
+    public HashedRecordNode Parent;
 
-    public ExtendedRecord()
+    public HashedRecordNode()
     {
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Holds a run of contours together with its offsets and length.
 /// </summary>
-internal sealed class SegmentRecord
+internal sealed class ContourRun
 {
 	public List<Contour> items = new List<Contour>();
 

@@ -1,4 +1,4 @@
-internal sealed class ShapeInfo
+internal sealed class MarkerStyle
 {
 	/// <summary>
 	/// Owner annotation for this marker and style.
@@ -7,7 +7,7 @@ internal sealed class ShapeInfo
 	public char marker;
 	public Vec3Store style;
 
-	public ShapeInfo()
+	public MarkerStyle()
 	{
 	}
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 
-internal sealed class GroupNode2 : Element4
+internal sealed class LabeledGroupElement : Element4
 {
     private List<int> indices;
     private string label;
@@ -11,7 +11,7 @@ internal sealed class GroupNode2 : Element4
     private bool[] pairedGroups;
     private int number;
 
-    public GroupNode2(string label, int number, Element4[][] groups, bool[] simpleGroups, bool[] pairedGroups, string name)
+    public LabeledGroupElement(string label, int number, Element4[][] groups, bool[] simpleGroups, bool[] pairedGroups, string name)
         : base(StringLookup.GetString(1159810221), false, name, Color.Empty)
     {
         TypeId = 308;
@@ -23,7 +23,7 @@ internal sealed class GroupNode2 : Element4
         this.number = number;
     }
 
-    public GroupNode2(int a, int b, int c, int d, bool e, bool f, int g)
+    public LabeledGroupElement(int a, int b, int c, int d, bool e, bool f, int g)
         : base(a, b, c, d, e, f, g)
     {
     }

@@ -6,9 +6,9 @@ using devDept.Geometry;
 /// <summary>
 /// Orders items by the curve parameter of their projection onto the curve.
 /// </summary>
-internal sealed class CurveProjectionComparer : IComparer<ProjectedItem>
+internal sealed class ProjectedItemComparer : IComparer<ProjectedItem>
 {
-	public CurveProjectionComparer(Curve curve)
+	public ProjectedItemComparer(Curve curve)
 	{
 		this.curve = curve;
 	}
