@@ -8,11 +8,11 @@ using devDept.Geometry;
 /// Writes a header section, then every entity's definition followed by every entity's data,
 /// reporting progress after each entity.
 /// </summary>
-internal sealed class ReportWriter : LoaderBase
+internal sealed class EntityReportWriter : LoaderBase
 {
     private TextWriter writer;
 
-    public ReportWriter(TextWriter writer)
+    public EntityReportWriter(TextWriter writer)
     {
         this.writer = writer;
     }

@@ -8,7 +8,7 @@ using System.Drawing;
 /// A plane surface written as IGES entity type 198, form 1, with an origin point and two extension
 /// child entities.
 /// </summary>
-internal sealed class PlaneEntity : Entity
+internal sealed class PlaneSurfaceEntity : Entity
 	{
     [DebuggerBrowsable( DebuggerBrowsableState.Never )]
     private int surfaceOriginId;
@@ -23,7 +23,7 @@ internal sealed class PlaneEntity : Entity
     [DebuggerBrowsable( DebuggerBrowsableState.Never )]
     private Plane plane;
 
-    public PlaneEntity( Plane pln, double rightHandFactor, double heightFactor, string name ) : base( StringResolver.GetString( -436470304 ), false, name, Color.Black ) {
+    public PlaneSurfaceEntity( Plane pln, double rightHandFactor, double heightFactor, string name ) : base( StringResolver.GetString( -436470304 ), false, name, Color.Black ) {
         plane = pln;
         this.rightHandFactor = rightHandFactor;
         this.heightFactor = heightFactor;
@@ -36,7 +36,7 @@ internal sealed class PlaneEntity : Entity
 
     // This constructor is needed to read IGES files.
 
-    public PlaneEntity( int formNumber, int directoryParameterEntry ) : base( formNumber, 0, 0, 0, true, false, directoryParameterEntry ) {
+    public PlaneSurfaceEntity( int formNumber, int directoryParameterEntry ) : base( formNumber, 0, 0, 0, true, false, directoryParameterEntry ) {
         }
 
     /// <summary>

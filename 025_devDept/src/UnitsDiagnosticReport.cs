@@ -5,7 +5,7 @@ using System.IO;
 /// Writes a diagnostic report of an export record's unit settings to the console and, in one
 /// overload, also to a stream.
 /// </summary>
-internal static class ReportWriter
+internal static class UnitsDiagnosticReport
 {
     private static string header = StringLookup.GetString(1159867680);
 
