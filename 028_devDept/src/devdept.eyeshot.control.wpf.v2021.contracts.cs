@@ -305,7 +305,7 @@ internal enum MemoryKind : int
 /// Matches ILicenseSettings.ValidateLicense with extra arguments, so a validator can be passed
 /// where showing UI is optional.
 /// </summary>
-internal delegate ValidationResult LicenseValidator(Document document, bool showUserInterface, object[] arguments);
+internal delegate ValidationResult DocumentValidationHandler(Document document, bool showUserInterface, object[] arguments);
 
 internal interface IReferenceResolver
 {
