@@ -132,7 +132,7 @@ internal struct SilhouetteInfo
 	public SilhoPolygonData Polygon;
 }
 
-internal delegate bool FilterPredicate(DataSource source, ValidationContext context, bool value);
+internal delegate bool SourceFilterPredicate(DataSource source, ValidationContext context, bool value);
 
 internal interface IFilterSource : DataSource
 {

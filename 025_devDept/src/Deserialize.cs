@@ -379,11 +379,11 @@ internal sealed class ProjectedLead : LeadMotion
 	}
 }
 
-internal sealed class ChunkRecord
+internal sealed class BlobChunkRecord
 {
 	private ChunkInfo source;
 
-	public ChunkRecord(ByteBlob blob, ChunkInfo source, int kind, Block4 block)
+	public BlobChunkRecord(ByteBlob blob, ChunkInfo source, int kind, Block4 block)
 	{
 		this.source = source;
 	}
@@ -397,7 +397,7 @@ internal sealed class ChunkRecord
 	/// Version 9 and later carry a blob before the chunk info. Older streams instead carry a Block4
 	/// after the kind. The kind must be 1 in every version.
 	/// </summary>
-	public static ChunkRecord Read(Reader reader)
+	public static BlobChunkRecord Read(Reader reader)
 	{
 		ByteBlob blob = null;
 		if (reader.GetVersion() >= 9d)
@@ -413,7 +413,7 @@ internal sealed class ChunkRecord
 		if (reader.GetVersion() < 9d)
 			block = Block4.Read(reader);
 
-		return new ChunkRecord(blob, info, kind, block);
+		return new BlobChunkRecord(blob, info, kind, block);
 	}
 }
 

@@ -12,7 +12,7 @@ internal sealed class ModelHeader
 
 	public char Flag;
 
-	public NodeState[] Edges;
+	public WeightedEdge[] Edges;
 
 	public uint Total;
 

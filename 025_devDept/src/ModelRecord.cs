@@ -1,6 +1,6 @@
 internal sealed class ModelRecord
 {
-  public ItemGroup Header;
+  public BoundItemGroup Header;
 
   public string Name;
 

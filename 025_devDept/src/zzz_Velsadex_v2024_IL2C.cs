@@ -31,7 +31,7 @@ internal sealed class ShapeOptimizer
 	/// template volume, or 0 when relaxation fails or the quality is not above 1e-12. The result
 	/// goes into column 0 of result and resultEntries[0] only on success.
 	/// </summary>
-	public double Optimize(CellKey cell, MetricSet metrics, NodalVector values, Matrix result, apo[] resultEntries, BoundarySearch search, Evaluator evaluator, double weight)
+	public double Optimize(CellKey cell, MetricSet metrics, NodalVector values, Matrix result, apo[] resultEntries, BoundarySearch search, CellEvaluator evaluator, double weight)
 	{
 		uint node;
 		Matrix points;
@@ -124,7 +124,7 @@ internal sealed class ShapeOptimizer
 	/// In that case points and entries are restored to the best snapshot, not left at the last
 	/// move.
 	/// </summary>
-	private bool TryRelax(Matrix points, apo[] entries, uint[] boundaryIds, BoundarySearch search, double step, Evaluator evaluator, double weight, ref double energy)
+	private bool TryRelax(Matrix points, apo[] entries, uint[] boundaryIds, BoundarySearch search, double step, CellEvaluator evaluator, double weight, ref double energy)
 	{
 		bool ok;
 		uint newNode;
@@ -1316,11 +1316,11 @@ internal sealed class SeriesSolver
 	}
 }
 
-internal sealed class ResultRecord : BindableBase
+internal sealed class BoundResultRecord : BindableBase
 {
 	OwnerRef owner;
 
-	public ResultRecord() : base()
+	public BoundResultRecord() : base()
 	{
 	}
 

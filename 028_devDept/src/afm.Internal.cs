@@ -353,14 +353,14 @@ internal sealed class SurfaceSegmenter : aji {
   }
 }
 
-internal sealed class WrappedNode : rw {
+internal sealed class IndexedWrappedNode : rw {
   private cgn inner;
 
   private int primaryIndex;
 
   private int secondaryIndex;
 
-  public WrappedNode(cgn inner, int primaryIndex, int secondaryIndex) {
+  public IndexedWrappedNode(cgn inner, int primaryIndex, int secondaryIndex) {
     this.inner = inner;
     this.primaryIndex = primaryIndex;
     this.secondaryIndex = secondaryIndex;
@@ -386,7 +386,7 @@ internal sealed class WrappedNode : rw {
   /// the copy as its new parent.
   /// </summary>
   public override rw Clone(rw parent) {
-    WrappedNode copy = new WrappedNode(inner.__n1605f005c89a947a84bd91fd(), primaryIndex, secondaryIndex);
+    IndexedWrappedNode copy = new IndexedWrappedNode(inner.__n1605f005c89a947a84bd91fd(), primaryIndex, secondaryIndex);
     copy.__naa5bb69406f3d07d7d98b5f0(__neca2f1e91acf26329e5fadf8());
     copy.__n0c6c97f672c6ce02a446bfd2(__n8b7af0e356aa5c38ddfeed9c());
     copy.__n9bbaa3557d207e611145229e(parent);
@@ -396,8 +396,8 @@ internal sealed class WrappedNode : rw {
     return copy;
   }
 
-  public static WrappedNode FromSource(ReadContext context) {
+  public static IndexedWrappedNode FromSource(ReadContext context) {
     aiy header = context.__n2150f19be72f6b69ad5052cc();
-    return new WrappedNode(cgn.zmu(context), header.maf(), header.mae());
+    return new IndexedWrappedNode(cgn.zmu(context), header.maf(), header.mae());
   }
 }

@@ -23,7 +23,7 @@ internal struct Dimensions { [DebuggerBrowsable(DebuggerBrowsableState.Never)] p
 /// Input bundle for blending two surfaces. Tangents, the merge parameters and the mirrored copies
 /// are filled by code that uses this struct; nothing here checks them.
 /// </summary>
-internal struct SurfaceBlendData
+internal struct SurfacePairBlendData
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public Surface Surface0;

@@ -174,7 +174,7 @@ namespace devDept.Eyeshot.Entities {
 				Compiling = true;
 				// The texture length reaches the batch only when a material exists; otherwise null
 				// is passed.
-				data.RenderContext.Compile(_colorGroupsDrawData[i].Item1, new MeshBatch(templateList, (mat != null) ? _textureLength : (float?)null).Draw);
+				data.RenderContext.Compile(_colorGroupsDrawData[i].Item1, new MeshPartBatch(templateList, (mat != null) ? _textureLength : (float?)null).Draw);
 				Compiling = false;
 			}
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Plain field record; Header stays null until it is assigned.
 /// </summary>
-internal sealed class MeasurementRecord
+internal sealed class DimensionMeasurement
 {
     public Vec3Store Points;
 

@@ -1,9 +1,9 @@
 /// <summary>
 /// Passes evaluation to the given cell. The vector and samples arguments are not used.
 /// </summary>
-internal sealed class Evaluator
+internal sealed class CellEvaluator
 {
-	public Evaluator()
+	public CellEvaluator()
 	{
 	}
 

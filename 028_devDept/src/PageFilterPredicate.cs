@@ -1,4 +1,4 @@
 /// <summary>
 /// Decides whether a document passes a filter within a given page context.
 /// </summary>
-internal delegate bool FilterPredicate(IPageContext context, Document document);
+internal delegate bool PageFilterPredicate(IPageContext context, Document document);

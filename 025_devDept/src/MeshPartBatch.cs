@@ -8,13 +8,13 @@ using System.Linq;
 /// Merges several mesh parts into one indexed triangle draw, rebuilding all buffers on each Draw
 /// call.
 /// </summary>
-internal sealed class MeshBatch
+internal sealed class MeshPartBatch
 {
     private readonly List<MeshPart> parts;
 
     private readonly float? textureScale;
 
-    public MeshBatch(List<MeshPart> parts, float? textureScale)
+    public MeshPartBatch(List<MeshPart> parts, float? textureScale)
     {
         this.parts = parts;
         this.textureScale = textureScale;

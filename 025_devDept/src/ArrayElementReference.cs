@@ -4,13 +4,13 @@ using System;
 /// Kind 11. A reference to one element of an array, given by its index vector, which has one entry
 /// per dimension.
 /// </summary>
-internal sealed class ArrayValue : ReferenceValue
+internal sealed class ArrayElementReference : ReferenceValue
 {
     private Array array;
 
     private int[] indices;
 
-    public ArrayValue()
+    public ArrayElementReference()
         : base(11)
     {
     }
@@ -54,7 +54,7 @@ internal sealed class ArrayValue : ReferenceValue
     /// </summary>
     public override ValueBase Clone()
     {
-        ArrayValue obj = new ArrayValue();
+        ArrayElementReference obj = new ArrayElementReference();
         obj.SetArray(GetArray());
         obj.SetIndices(GetIndices());
         obj.fbs(fbr());
@@ -70,7 +70,7 @@ internal sealed class ArrayValue : ReferenceValue
         SetValueType(value.GetValueType());
         if (value.GetKind() == GetKind())
         {
-            ArrayValue other = (ArrayValue)value;
+            ArrayElementReference other = (ArrayElementReference)value;
             SetArray(other.GetArray());
             SetIndices(other.GetIndices());
             fbs(other.fbr());
@@ -88,7 +88,7 @@ internal sealed class ArrayValue : ReferenceValue
     /// </summary>
     public override bool IsEqualTo(ReferenceValue other)
     {
-        ArrayValue otherArray = (ArrayValue)other;
+        ArrayElementReference otherArray = (ArrayElementReference)other;
         return (object)GetArray() == (object)otherArray.GetArray() && IntArrayHelpers.ArrayEquals(GetIndices(), otherArray.GetIndices());
     }
 }
