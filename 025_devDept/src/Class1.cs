@@ -18,7 +18,7 @@ internal sealed class SceneState
     public ByteBuffer2 Buffer = new ByteBuffer2(2);
 }
 
-internal static class GeometryExtensions
+internal static class VectorDataExtensions
 {
     /// <summary>
     /// Adds each component of b to a, moving a by the offset.

@@ -3,14 +3,14 @@ using System.Globalization;
 using System.IO;
 using devDept.Geometry;
 
-internal sealed class UnitsReportWriter : ExporterBase
+internal sealed class UnitsExporter : ExporterBase
 {
     private TextWriter output;
 
     /// <summary>
     /// Constructor
     /// </summary>
-    public UnitsReportWriter(TextWriter output)
+    public UnitsExporter(TextWriter output)
     {
         this.output = output;
     }

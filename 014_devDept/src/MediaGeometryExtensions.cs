@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Media;
 
-static class GeometryExtensions
+static class MediaGeometryExtensions
 {
     /// <summary>
     /// Flattens any WPF geometry into a PathGeometry, then replays each figure into a GDI+ path,

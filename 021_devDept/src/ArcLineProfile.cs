@@ -1,11 +1,11 @@
 /// <summary>
 /// Line profile made of one circular arc profile placed at half the length.
 /// </summary>
-internal sealed class LineSegment2 : SegmentChain
+internal sealed class ArcLineProfile : SegmentChain
 {
-    public LineSegment2() { }
+    public ArcLineProfile() { }
 
-    public LineSegment2(double length, double height)
+    public ArcLineProfile(double length, double height)
         : base()
     {
         TriangleHitTester profile = new CircularArcProfile(length, height);
