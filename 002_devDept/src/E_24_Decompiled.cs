@@ -346,6 +346,38 @@ internal sealed class SeparationColorSpace : ColorSpace
 		return items;
 	}
 }
+[ModeAttribute(Mode.Inherited)]
+internal sealed class NoteAttribute : Attribute
+{
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	private string note;
+
+	[DebugHidden]
+	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+	public string Note
+	{
+		get
+		{
+			return note;
+		}
+		private set
+		{
+			note = value;
+		}
+	}
+
+	/// <summary>
+	/// Without an argument, Note stays null.
+	/// </summary>
+	public NoteAttribute()
+	{
+	}
+
+	public NoteAttribute([NonLocalized] string note)
+	{
+		Note = note;
+	}
+}
 internal sealed class PathData : IEntityModel, IDeepCopy, IModelFactory
 {
 	private readonly PdfRectangle metrics;

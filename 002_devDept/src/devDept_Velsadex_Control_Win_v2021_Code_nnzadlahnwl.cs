@@ -12,6 +12,21 @@ using System.Windows.Forms.VisualStyles;
 using System.IO;
 using ContentAlignment = System.Drawing.ContentAlignment;
 
+/// <summary>
+/// Index starts at -1 until SetIndex assigns one.
+/// </summary>
+internal abstract class IndexedItem
+{
+    private int index = -1;
+
+    protected IndexedItem()
+    {
+    }
+
+    public int GetIndex() => this.index;
+
+    public void SetIndex(int value) => this.index = value;
+}
 
 /// <summary>
 /// Lays out and paints a caption and an icon inside GetBounds(). Paint must be given the Graphics

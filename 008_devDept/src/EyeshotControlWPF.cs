@@ -549,6 +549,7 @@ internal struct NativeHandleRef
 
 	public SharpDX.PointerSize Owner;
 }
+internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
 internal struct TripleOffset
 {
 	public int X;

@@ -550,6 +550,14 @@ internal sealed class ElementSizeCache<T0>
 	public static readonly int Size = Buffer.ByteLength(new T0[1]);
 }
 
+internal static class EmptyArray<T0>
+{
+	/// <summary>
+	/// One shared zero-length instance per element type. It is immutable in practice, since it has
+	/// no slots to write.
+	/// </summary>
+	public static readonly T0[] Empty = new T0[0];
+}
 
 internal sealed class PointerValue : VariantBase
 {

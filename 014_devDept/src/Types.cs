@@ -163,6 +163,7 @@ internal enum ServerRoles
 	AnyServerOrService = WebServerOrXmlService | NTService
 }
 
+internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams data);
 
 internal delegate bool MessageFilterPredicate(ItemContainer container, ValidationContext context);
 

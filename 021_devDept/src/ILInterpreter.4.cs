@@ -428,7 +428,7 @@ internal sealed partial class ILInterpreter
     {
       this.RunTypeInitializer();
       if (args == null)
-        args = EmptyArray<object>.Get();
+        args = EmptyArray<object>.Empty;
       this.cwu = context;
       this.cxa = typeArguments;
       this.cwr = methodTypeArguments;

@@ -743,6 +743,7 @@ internal enum ServiceKind
 
 #region delegate
 
+internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams p0);
 
 #endregion
 
