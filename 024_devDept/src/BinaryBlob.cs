@@ -87,7 +87,7 @@ internal sealed partial class BinaryBlob : IDisposable
 		{
 			if (message != null)
 			{
-				if (RuntimeSwitches.CacheEnabled)
+				if (FeatureFlags.CacheEnabled)
 				{
 					throw new SigningException(status, NativeMemory.ToText(message));
 				}

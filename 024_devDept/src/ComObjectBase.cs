@@ -85,7 +85,7 @@ internal class ComObjectBase : NativeObject, IHandleProvider, IDisposableChain, 
 
 	protected override void OnHandleReleasing()
 	{
-		if (RuntimeSwitches.LegacyMode)
+		if (FeatureFlags.LegacyMode)
 		{
 			TrackedRegistry.Unregister(this);
 		}
@@ -93,7 +93,7 @@ internal class ComObjectBase : NativeObject, IHandleProvider, IDisposableChain, 
 
 	protected override void OnHandleReleased(IntPtr handle)
 	{
-		if (RuntimeSwitches.LegacyMode)
+		if (FeatureFlags.LegacyMode)
 		{
 			TrackedRegistry.Register(this);
 		}

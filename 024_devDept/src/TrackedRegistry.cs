@@ -69,7 +69,7 @@ internal static class TrackedRegistry {
     private static global::System.Collections.Generic.Dictionary<nint, global::System.Collections.Generic.List<TrackedEntry>> GetTable()
     {
         global::System.Collections.Generic.Dictionary<nint, global::System.Collections.Generic.List<TrackedEntry>> a;
-        if (RuntimeSwitches.StrictChecks) {
+        if (FeatureFlags.StrictChecks) {
             if (threadEntries == null) {
                 threadEntries = new global::System.Collections.Generic.Dictionary<nint, global::System.Collections.Generic.List<TrackedEntry>>(PointerComparer.gxj);
             }

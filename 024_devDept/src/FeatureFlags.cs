@@ -1,7 +1,7 @@
 /// <summary>
 /// Process-wide mutable switches; changes affect every caller.
 /// </summary>
-internal static class RuntimeSwitches
+internal static class FeatureFlags
 {
     public static bool LegacyMode = false;
     public static bool DebugMode = false;
