@@ -758,12 +758,12 @@ internal sealed class FeatureFlags
 	{
 	}
 
-	public static void ApplyNgk(LabeledEntryRecord target, RecordEntry value)
+	public static void ApplyNgk(EntryRecord target, RecordEntry value)
 	{
 		SetNgkValue(target, value);
 	}
 
-	public static void SetNgkValue(LabeledEntryRecord target, RecordEntry value)
+	public static void SetNgkValue(EntryRecord target, RecordEntry value)
 	{
 		target.Category = value;
 	}

@@ -403,20 +403,20 @@ internal abstract class GraphNode : ICountable {
         mappings = map;
     }
 }
-internal sealed class BlockedTriangularSolver {
+internal sealed class TriangularSolver {
     private BandReducer bandReducer;
     private Assembler2 assembler;
     private ColumnSolver columnSolver;
     private ErrorLog errorLog;
     private BufferPool2 bufferPool;
-    public BlockedTriangularSolver(BandReducer bandReducer, Assembler2 assembler, ColumnSolver columnSolver, ErrorLog errorLog, BufferPool2 bufferPool) {
+    public TriangularSolver(BandReducer bandReducer, Assembler2 assembler, ColumnSolver columnSolver, ErrorLog errorLog, BufferPool2 bufferPool) {
         this.bandReducer = bandReducer;
         this.assembler = assembler;
         this.columnSolver = columnSolver;
         this.errorLog = errorLog;
         this.bufferPool = bufferPool;
     }
-    public BlockedTriangularSolver() {
+    public TriangularSolver() {
         StringMatcher matcher = new StringMatcher();
         ErrorLog log = new ErrorLog();
         Context context = new Context();

@@ -40,7 +40,7 @@ internal sealed class RecordEntry : ISurfaceKeyAccessor
 
     public uint Version;
 
-    public LabeledEntryRecord[] Extras;
+    public EntryRecord[] Extras;
 
     public RecordEntry()
     {

@@ -329,9 +329,9 @@ internal sealed class BranchPair
 	private readonly KeyParameter second;
 }
 
-internal sealed class OptionalTextEntry : EntryBase
+internal sealed class EntryRecord : EntryBase
 {
-	public OptionalTextEntry()
+	public EntryRecord()
 	{
 	}
 

@@ -53,7 +53,7 @@ internal sealed class BandMatrixSolver
 		BandUpdater bandUpdater = new BandUpdater(errorSink);
 		BeamAssembler beamAssembler = new BeamAssembler(pipeline, bandUpdater, comparer);
 		xi xi = new xi(beamAssembler, avn, errorSink);
-		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errorSink);
+		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
 		TriangularKernel kernel = new TriangularKernel(comparer, errorSink);
 		bcf bcf = new bcf(comparer, errorSink);
 		aet aet = new aet(axpy, scratch, multiplier, pipeline, chx, avn, scaler, kernel, bcf);

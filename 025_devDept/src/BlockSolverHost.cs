@@ -43,7 +43,7 @@ sealed class BlockSolverHost {
 		Evaluator2 evaluator = new Evaluator2(comparer, topology);
 		NewtonStepper stepper = new NewtonStepper(evaluator, buffers, scaler, arrayScaler);
 		ReflectorRunner reflectorRunner = new ReflectorRunner(assembler, stepper, errors);
-		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errors);
+		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errors);
 		TriangularKernel triangularKernel = new TriangularKernel(comparer, errors);
 		WorkspaceBuilder workspaceBuilder = new WorkspaceBuilder(comparer, scratch, multiplier, triangularKernel);
 		SignHelper signHelper = new SignHelper(comparer, errors);

@@ -314,7 +314,7 @@ internal sealed class HeaderVariables : IHandlerSlot
     public uint CountM;
     public uint CountN;
     public uint CountO;
-    public DimensionMeasurement[] DimensionArray;
+    public MeasurementRecord[] DimensionArray;
     public uint CountP;
     public Block2[] BlockArray;
     public EntryRecord EntityListA = new EntryRecord();

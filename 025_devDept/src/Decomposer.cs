@@ -29,7 +29,7 @@ internal sealed class Decomposer
 		ArrayScaler scaler = new ArrayScaler();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		EnvironmentInfo environment = new EnvironmentInfo();
-		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errorSink);
+		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
 		TriangularKernel triangularKernel = new TriangularKernel(comparer, errorSink);
 		MatrixKernel kernel = new MatrixKernel(comparer, scratch, multiplier, triangularKernel);
 		Pipeline pipeline = new Pipeline(comparer, errorSink);

@@ -5,6 +5,7 @@ internal delegate void StatusChangedHandler(object sender, ChangedEventArgs e);
 
 internal delegate void RenderCallback(devDept.Graphics.RenderContextBase context, devDept.Graphics.VBOParams parameters);
 
+internal delegate void EntityDrawCallback(devDept.Eyeshot.DrawParams data, devDept.Eyeshot.Entities.Entity entity, bool selected, devDept.Eyeshot.Environment.GfxAttributesWire attributes);
 
 /// <summary>
 /// firstValidation lets the callback distinguish the first validation from later ones.

@@ -379,11 +379,11 @@ internal sealed class ProjectedLead : LeadMotion
 	}
 }
 
-internal sealed class BlobChunkRecord
+internal sealed class ChunkRecord
 {
 	private ChunkInfo source;
 
-	public BlobChunkRecord(ByteBlob blob, ChunkInfo source, int kind, Block4 block)
+	public ChunkRecord(ByteBlob blob, ChunkInfo source, int kind, Block4 block)
 	{
 		this.source = source;
 	}
@@ -397,7 +397,7 @@ internal sealed class BlobChunkRecord
 	/// Version 9 and later carry a blob before the chunk info. Older streams instead carry a Block4
 	/// after the kind. The kind must be 1 in every version.
 	/// </summary>
-	public static BlobChunkRecord Read(Reader reader)
+	public static ChunkRecord Read(Reader reader)
 	{
 		ByteBlob blob = null;
 		if (reader.GetVersion() >= 9d)
@@ -413,7 +413,7 @@ internal sealed class BlobChunkRecord
 		if (reader.GetVersion() < 9d)
 			block = Block4.Read(reader);
 
-		return new BlobChunkRecord(blob, info, kind, block);
+		return new ChunkRecord(blob, info, kind, block);
 	}
 }
 
@@ -756,7 +756,7 @@ internal sealed class LinearSolver
 		RowSwapper rowSwapper = new RowSwapper();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		MachineConstants constants = new MachineConstants();
-		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, sink);
+		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, sink);
 		EdgeTable edges = new EdgeTable(settings);
 		SeriesSolver series = new SeriesSolver(settings);
 		VertexTable vertices = new VertexTable(settings);

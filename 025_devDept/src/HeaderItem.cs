@@ -1,5 +1,5 @@
 /// <summary>
-/// One item of a BinaryRecordHeader's Items; the header only holds it.
+/// One item of a RecordHeader's Items; the header only holds it.
 /// </summary>
 internal sealed class HeaderItem
 {

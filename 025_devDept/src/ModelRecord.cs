@@ -1,6 +1,6 @@
 internal sealed class ModelRecord
 {
-  public BoundItemGroup Header;
+  public ItemGroup Header;
 
   public string Name;
 

@@ -634,7 +634,7 @@ internal sealed class ComputeServices
 
     private avi normEstimator;
 
-    private GeneralMatrixMultiplier multiplier;
+    private MatrixMultiplier multiplier;
 
     private chx copier;
 
@@ -653,7 +653,7 @@ internal sealed class ComputeServices
     private bxb swapper;
 
     private ErrorSink errorSink;
-    public ComputeServices(FirstLetterComparer letterComparer, aut tuning, Evaluator2 evaluator, avi normEstimator, GeneralMatrixMultiplier multiplier, chx copier, cen divideSolver, amx scaler, TriangularFiller triangularFiller, baf sortHelper, bca smallSolver, cgx valuesSolver, bxb swapper, ErrorSink errorSink)
+    public ComputeServices(FirstLetterComparer letterComparer, aut tuning, Evaluator2 evaluator, avi normEstimator, MatrixMultiplier multiplier, chx copier, cen divideSolver, amx scaler, TriangularFiller triangularFiller, baf sortHelper, bca smallSolver, cgx valuesSolver, bxb swapper, ErrorSink errorSink)
     {
         this.letterComparer = letterComparer;
         this.tuning = tuning;
@@ -700,7 +700,7 @@ internal sealed class ComputeServices
         TopologyContext topology = new TopologyContext(settings, edges, series, vertices);
         Evaluator2 evaluator = new Evaluator2(letterComparer, topology);
         avi normEstimator = new avi(letterComparer, normCalculator);
-        GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(letterComparer, errorSink);
+        MatrixMultiplier multiplier = new MatrixMultiplier(letterComparer, errorSink);
         chx copier = new chx(letterComparer);
         caf mergeSolver = new caf(factorization, evaluator, rotations, scratch, copier, vectorOps, rankUpdater, arrayScaler, errorSink);
         BracketSolver bracketSolver = new BracketSolver(evaluator);

@@ -41,7 +41,7 @@ internal sealed class PanelUpdater
 		TopologyContext topology = new TopologyContext(settings, edges, series, vertices);
 		ReflectorGenerator generator = new ReflectorGenerator(new Evaluator2(comparer, topology), hypot, norms, scaler);
 		RowFactorizer factorizer = new RowFactorizer(assembler, generator, sink);
-		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, sink);
+		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, sink);
 		TriangularKernel kernel = new TriangularKernel(comparer, sink);
 		BlockReflector reflector = new BlockReflector(comparer, buffer, multiplier, kernel);
 		TriangularVectorOps vectorOps = new TriangularVectorOps(comparer, sink);

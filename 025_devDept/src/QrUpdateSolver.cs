@@ -4,7 +4,7 @@ using System;
 
 internal sealed class QrUpdateSolver
 {
-    private GeneralMatrixMultiplier multiplier;
+    private MatrixMultiplier multiplier;
     private Pipeline pipeline;
     private ReflectorGenerator reflector;
     private VectorSwapper swapper;
@@ -12,7 +12,7 @@ internal sealed class QrUpdateSolver
     private Evaluator2 evaluator;
     private EuclideanNorm norm;
 
-    public QrUpdateSolver(GeneralMatrixMultiplier multiplier, Pipeline pipeline, ReflectorGenerator reflector, VectorSwapper swapper, FactorizationHelper factorization, Evaluator2 evaluator, EuclideanNorm norm)
+    public QrUpdateSolver(MatrixMultiplier multiplier, Pipeline pipeline, ReflectorGenerator reflector, VectorSwapper swapper, FactorizationHelper factorization, Evaluator2 evaluator, EuclideanNorm norm)
     {
         this.multiplier = multiplier;
         this.pipeline = pipeline;
@@ -37,7 +37,7 @@ internal sealed class QrUpdateSolver
         ArrayScaler scaler = new ArrayScaler();
         VectorSwapper vectorSwapper = new VectorSwapper();
         FactorizationHelper helper = new FactorizationHelper();
-        GeneralMatrixMultiplier matrixMultiplier = new GeneralMatrixMultiplier(comparer, errors);
+        MatrixMultiplier matrixMultiplier = new MatrixMultiplier(comparer, errors);
         Pipeline vectorPipeline = new Pipeline(comparer, errors);
         EdgeTable edges = new EdgeTable(settings);
         SeriesSolver series = new SeriesSolver(settings);

@@ -4,7 +4,7 @@ internal sealed class SpectralSolver
 {
 	private WorkspaceBuffer scratch;
 
-	private GeneralMatrixMultiplier multiplier;
+	private MatrixMultiplier multiplier;
 
 	private SubproblemSolver subproblemSolver;
 
@@ -12,7 +12,7 @@ internal sealed class SpectralSolver
 
 	private ErrorSink errorSink;
 
-	public SpectralSolver(WorkspaceBuffer scratchBuffer, GeneralMatrixMultiplier matrixMultiplier, SubproblemSolver solver, TreeBuilder builder, ErrorSink sink)
+	public SpectralSolver(WorkspaceBuffer scratchBuffer, MatrixMultiplier matrixMultiplier, SubproblemSolver solver, TreeBuilder builder, ErrorSink sink)
 	{
 		scratch = scratchBuffer;
 		multiplier = matrixMultiplier;
@@ -31,7 +31,7 @@ internal sealed class SpectralSolver
 		ArrayScaler scaler = new ArrayScaler();
 		NormHelper norms = new NormHelper();
 		TreeBuilder builder = new TreeBuilder();
-		GeneralMatrixMultiplier matrixMultiplier = new GeneralMatrixMultiplier(comparer, sink);
+		MatrixMultiplier matrixMultiplier = new MatrixMultiplier(comparer, sink);
 		Pipeline pipeline = new Pipeline(comparer, sink);
 		ArrayCopier copier = new ArrayCopier(comparer);
 		EdgeTable edges = new EdgeTable(settings);

@@ -5,13 +5,13 @@ internal sealed class SplineSolverContext
 	SettingsStore _settings;
 	NormCalculator _normCalculator;
 	WorkspaceBuffer _scratchBuffer;
-	GeneralMatrixMultiplier _multiplier;
+	MatrixMultiplier _multiplier;
 	MatrixCopier _matrixCopier;
 	RootFinder _rootFinder;
 	TriangularFiller _filler;
 	ErrorSink _errorSink;
 
-	public SplineSolverContext(SettingsStore settings, NormCalculator normCalculator, WorkspaceBuffer scratchBuffer, GeneralMatrixMultiplier multiplier, MatrixCopier matrixCopier, RootFinder rootFinder, TriangularFiller filler, ErrorSink errorSink)
+	public SplineSolverContext(SettingsStore settings, NormCalculator normCalculator, WorkspaceBuffer scratchBuffer, MatrixMultiplier multiplier, MatrixCopier matrixCopier, RootFinder rootFinder, TriangularFiller filler, ErrorSink errorSink)
 	{
 		_settings = settings;
 		_normCalculator = normCalculator;
@@ -31,7 +31,7 @@ internal sealed class SplineSolverContext
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		ErrorSink errorSink = new ErrorSink();
 		ToleranceSettings tolerances = new ToleranceSettings();
-		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errorSink);
+		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
 		MatrixCopier matrixCopier = new MatrixCopier(comparer);
 		EdgeTable edgeTable = new EdgeTable(settings);
 		SeriesSolver seriesSolver = new SeriesSolver(settings);

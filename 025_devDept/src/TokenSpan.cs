@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 internal struct TokenSpan : BindableBase
 {
 	/// <summary>
-	/// Owner accessor pair, matching the one in BinaryRecordHeader.
+	/// Owner accessor pair, matching the one in RecordHeader.
 	/// </summary>
 	[SpecialName]
 	public OwnerRef GetOwner()

@@ -39,7 +39,7 @@ internal sealed class TransformKernelHost
 		StridedAxpy axpy = new StridedAxpy();
 		FloatingPointProbe probe = new FloatingPointProbe();
 		EnvironmentChecker checker = new EnvironmentChecker();
-		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errorSink);
+		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errorSink);
 		TriangularKernel triangular = new TriangularKernel(comparer, errorSink);
 		BlockUpdater updater = new BlockUpdater(comparer, scratch, multiplier, triangular, errorSink);
 		pipeline = new Pipeline(comparer, errorSink);

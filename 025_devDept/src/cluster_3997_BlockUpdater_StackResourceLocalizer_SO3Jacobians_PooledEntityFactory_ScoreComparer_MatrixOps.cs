@@ -408,13 +408,13 @@ internal sealed class BlockUpdater
 
 	private WorkspaceBuffer scratch;
 
-	private GeneralMatrixMultiplier multiplier;
+	private MatrixMultiplier multiplier;
 
 	private TriangularKernel triangular;
 
 	private ErrorSink errors;
 
-	public BlockUpdater(FirstLetterComparer comparer, WorkspaceBuffer scratch, GeneralMatrixMultiplier multiplier, TriangularKernel triangular, ErrorSink errors)
+	public BlockUpdater(FirstLetterComparer comparer, WorkspaceBuffer scratch, MatrixMultiplier multiplier, TriangularKernel triangular, ErrorSink errors)
 	{
 		this.comparer = comparer;
 		this.scratch = scratch;
@@ -428,7 +428,7 @@ internal sealed class BlockUpdater
 		FirstLetterComparer comparer = new FirstLetterComparer();
 		WorkspaceBuffer scratch = new WorkspaceBuffer();
 		ErrorSink errors = new ErrorSink();
-		GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errors);
+		MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errors);
 		TriangularKernel triangular = new TriangularKernel(comparer, errors);
 		this.comparer = comparer;
 		this.scratch = scratch;

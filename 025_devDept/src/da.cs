@@ -232,7 +232,7 @@ internal sealed class ShapeAssembler {
             helperModel.xnr.jth = 6u;
             helperModel.xny(record, options);
             if (!record.jss()) {
-                BoundsGeometry.BoundsHelper.ApplyOperation(record.jqi, record.jqp, record.jqv, record.jqw, nodal, faces);
+                Geometry2.BoundsHelper.ApplyOperation(record.jqi, record.jqp, record.jqv, record.jqw, nodal, faces);
             }
             end = model.hux(faces.GetStartIndex(), faces.GetEndIndex(), faces, false);
             faces.Resize(end - faces.GetStartIndex());

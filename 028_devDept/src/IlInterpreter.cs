@@ -1067,7 +1067,7 @@ internal sealed partial class IlInterpreter
 		this.RunClassConstructor();
 		if (arguments == null)
 		{
-			arguments = EmptyArray<object>.Get();
+			arguments = EmptyArray<object>.Value;
 		}
 		this.ContextArguments = contextArguments;
 		this.TypeArgs = typeArguments;

@@ -412,7 +412,7 @@ internal interface IDocumentView
 	void Apply(Change change);
 }
 
-internal interface ICollectionWriter<T> : IScaledItemSource<T>
+internal interface ICollectionWriter<T> : IEnumerableSource<T>
 {
 	void Add(T item);
 

@@ -33,6 +33,7 @@ internal interface IInputLayoutBinder { void BindResource(SharpDX.Direct3D11.Dev
 
 internal interface IItemCollection<T> : IItemProvider { IItemEnumerator<T> GetEnumerator(); }
 
+internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
 
 internal interface IRenderItem { void Attach(ShaderParameters2 parameters); int GetIndex(); }
 
@@ -288,6 +289,7 @@ namespace OpenGL.Delegates {
     public delegate void glGetQueryObjectuivARB(int target, int pname, uint[] iparams);
 }
 
+internal struct IntRange { [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public int Start; [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public int End; }
 
 /// <summary>
 /// Constant-buffer image copied to the shader as it lies in memory, so its field order must match

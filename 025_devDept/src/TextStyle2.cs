@@ -3,7 +3,7 @@ using System.Diagnostics;
 /// <summary>
 /// Plain record of text style values; the owner is reached only through GetParent and SetParent.
 /// </summary>
-internal struct TextStyleRecord : BindableBase
+internal struct TextStyle2 : BindableBase
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private OwnerRef owner;

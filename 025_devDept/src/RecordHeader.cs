@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 /// <summary>
 /// Header fields of one binary record. Owner is reached only through the accessor pair.
 /// </summary>
-internal sealed class BinaryRecordHeader : BindableBase
+internal sealed class RecordHeader : BindableBase
 {
 	[SpecialName]
 	public OwnerRef GetOwner()

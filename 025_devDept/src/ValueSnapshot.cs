@@ -1,8 +1,8 @@
-sealed class IntTripleSnapshot
+sealed class ValueSnapshot
 {
 	public int[] values;
 	public int count;
-	public IntTripleSnapshot()
+	public ValueSnapshot()
 	{
 		values=new int[3];
 		count=0;
@@ -10,7 +10,7 @@ sealed class IntTripleSnapshot
 	/// <summary>
 	/// This relies on this array being at least as long as the source. Both hold 3.
 	/// </summary>
-	public void CopyFrom(IntTripleSnapshot a)
+	public void CopyFrom(ValueSnapshot a)
 	{
 		count=a.count;
 		for(int b=0;b < a.values.Length;b++)

@@ -2,7 +2,7 @@
 /// Fixed-layout header fields. Both char buffers are created with 12 elements, so any reader
 /// filling them must stay within that length.
 /// </summary>
-internal sealed class FixedHeaderRecord
+internal sealed class FileHeader
 {
 	public char[] nameBuffer = new char[12];
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Plain holder; the fields have no checks.
 /// </summary>
-internal sealed class SizedRecordEntry : IHandlerSlot
+internal sealed class RecordEntry : IHandlerSlot
 {
 	private Annotation annotation;
 	public ushort Width;
@@ -9,7 +9,7 @@ internal sealed class SizedRecordEntry : IHandlerSlot
 	public uint Code;
 	public string Label;
 
-	public SizedRecordEntry()
+	public RecordEntry()
 	{
 	}
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Carries a single ValidationContext reference.
 /// </summary>
-internal sealed class ValidationContextHolder
+internal sealed class ContextHolder
 {
 	public ValidationContext Context;
 }

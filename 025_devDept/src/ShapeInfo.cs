@@ -1,4 +1,4 @@
-internal sealed class MarkerStyle
+internal sealed class ShapeInfo
 {
 	/// <summary>
 	/// Owner annotation for this marker and style.
@@ -7,7 +7,7 @@ internal sealed class MarkerStyle
 	public char marker;
 	public Vec3Store style;
 
-	public MarkerStyle()
+	public ShapeInfo()
 	{
 	}
 

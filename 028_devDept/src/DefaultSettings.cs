@@ -1,6 +1,6 @@
 using System;
 
-internal static class CommandDefaults
+internal static class DefaultSettings
 {
 	public static readonly byte DefaultCode = 11;
 	public static readonly byte? OptionalCode = null;

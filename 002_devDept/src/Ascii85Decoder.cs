@@ -5,7 +5,7 @@ using System.IO;
 /// <summary>
 /// Decodes ASCII85 text. Each group of five base-85 digits becomes up to four bytes.
 /// </summary>
-internal sealed class Ascii85Filter : IEncryptor
+internal sealed class Ascii85Decoder : IEncryptor
 {
     public byte[] Decode(IReadOnlyList<byte> data, PdfDictionary parameters, int length)
     {

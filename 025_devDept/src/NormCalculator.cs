@@ -1,14 +1,14 @@
 using System;
-internal sealed class TridiagonalNormCalculator
+internal sealed class NormCalculator
 {
 	private FirstLetterComparer comparer;
 	private ScaledNormCalculator scaledNorm;
-	public TridiagonalNormCalculator(FirstLetterComparer comparer, ScaledNormCalculator scaledNorm)
+	public NormCalculator(FirstLetterComparer comparer, ScaledNormCalculator scaledNorm)
 	{
 		this.comparer = comparer;
 		this.scaledNorm = scaledNorm;
 	}
-	public TridiagonalNormCalculator()
+	public NormCalculator()
 	{
 		FirstLetterComparer firstLetterComparer = new FirstLetterComparer();
 		ScaledNormCalculator scaledNormCalculator = new ScaledNormCalculator();

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Host is a plain stored reference; setting it raises no change notification.
 /// </summary>
-internal sealed class BoundItemGroup : BindableBase
+internal sealed class ItemGroup : BindableBase
 {
 	private OwnerRef host = null;
 

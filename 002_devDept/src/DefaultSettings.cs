@@ -1,6 +1,6 @@
 using System;
 
-internal static class OperationDefaults
+internal static class DefaultSettings
 {
     public static readonly byte DefaultSize = 0x0c;
     public static readonly byte? OptionalLevel = 0x11;

@@ -3,14 +3,14 @@ using System;
 /// <summary>
 /// Computes the singular values and vectors of a merged block from the roots of its secular equation.
 /// </summary>
-internal sealed class SecularEquationSolver
+internal sealed class SolverPipeline
 {
     #region private fields
 
     private SettingsStore settings;
     private IntegerScaler scaler;
     private WorkspaceBuffer scratch;
-    private GeneralMatrixMultiplier multiplier;
+    private MatrixMultiplier multiplier;
     private Multiplier blockCopier;
     private EigenBisector bisector;
     private Evaluator3 evaluator;
@@ -20,7 +20,7 @@ internal sealed class SecularEquationSolver
 
     #region constructors
 
-    public SecularEquationSolver(SettingsStore settings, IntegerScaler scaler, WorkspaceBuffer scratch, GeneralMatrixMultiplier multiplier, Multiplier blockCopier, EigenBisector bisector, Evaluator3 evaluator, ErrorSink errors)
+    public SolverPipeline(SettingsStore settings, IntegerScaler scaler, WorkspaceBuffer scratch, MatrixMultiplier multiplier, Multiplier blockCopier, EigenBisector bisector, Evaluator3 evaluator, ErrorSink errors)
     {
         this.settings = settings;
         this.scaler = scaler;
@@ -32,7 +32,7 @@ internal sealed class SecularEquationSolver
         this.errors = errors;
     }
 
-    public SecularEquationSolver()
+    public SolverPipeline()
     {
         SettingsStore settings = new SettingsStore();
         IntegerScaler scaler = new IntegerScaler();
@@ -40,7 +40,7 @@ internal sealed class SecularEquationSolver
         FirstLetterComparer comparer = new FirstLetterComparer();
         ErrorSink errors = new ErrorSink();
         Settings3 options = new Settings3();
-        GeneralMatrixMultiplier multiplier = new GeneralMatrixMultiplier(comparer, errors);
+        MatrixMultiplier multiplier = new MatrixMultiplier(comparer, errors);
         Multiplier blockCopier = new Multiplier(comparer);
         EdgeTable edgeTable = new EdgeTable(settings);
         SeriesSolver seriesSolver = new SeriesSolver(settings);

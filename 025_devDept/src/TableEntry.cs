@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 /// Plain data holder. The root-node accessors read and write the owner field as given, with no
 /// checks.
 /// </summary>
-internal sealed class VersionStampEntry : BindableBase
+internal sealed class TableEntry : BindableBase
 {
   private OwnerRef owner;
   
@@ -16,7 +16,7 @@ internal sealed class VersionStampEntry : BindableBase
   
   public ushort Revision;
   
-  public VersionStampEntry()
+  public TableEntry()
   {
   }
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 /// Generates points along the start-edge direction through endEdge, covering the extents of the
 /// accepted points.
 /// </summary>
-sealed class DirectionalPointSampler : System.IDisposable {
-	public DirectionalPointSampler() {
+sealed class CurveSampler : System.IDisposable {
+	public CurveSampler() {
 	}
 	public void Dispose() {
 	}

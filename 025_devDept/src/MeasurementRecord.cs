@@ -1,7 +1,7 @@
 /// <summary>
 /// Plain field record; Header stays null until it is assigned.
 /// </summary>
-internal sealed class DimensionMeasurement
+internal sealed class MeasurementRecord
 {
     public Vec3Store Points;
 

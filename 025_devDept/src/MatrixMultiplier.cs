@@ -3,18 +3,18 @@ using System;
 /// <summary>
 /// Computes C = alpha * op(A) * op(B) + beta * C on column-major arrays.
 /// </summary>
-internal sealed class GeneralMatrixMultiplier
+internal sealed class MatrixMultiplier
 {
 	private FirstLetterComparer comparer;
 	private ErrorSink errors;
 
-	public GeneralMatrixMultiplier(FirstLetterComparer comparer, ErrorSink errors)
+	public MatrixMultiplier(FirstLetterComparer comparer, ErrorSink errors)
 	{
 		this.comparer = comparer;
 		this.errors = errors;
 	}
 
-	public GeneralMatrixMultiplier()
+	public MatrixMultiplier()
 	{
 		FirstLetterComparer newComparer = new FirstLetterComparer();
 		ErrorSink newErrors = new ErrorSink();

@@ -3,16 +3,16 @@ using System;
 /// <summary>
 /// solves tridiagonal linear systems by gaussian elimination with partial pivoting.
 /// </summary>
-internal sealed class PivotingTridiagonalSolver
+internal sealed class BandedSolver
 {
     private ErrorSink errorSink;
 
-    public PivotingTridiagonalSolver(ErrorSink errorSink)
+    public BandedSolver(ErrorSink errorSink)
     {
         this.errorSink = errorSink;
     }
 
-    public PivotingTridiagonalSolver()
+    public BandedSolver()
     {
         this.errorSink = new ErrorSink();
     }

@@ -2,7 +2,7 @@
 /// A plain node record. Parent and Mark start at -1, which means not set, while every counter
 /// starts at zero.
 /// </summary>
-internal sealed class IndexedSearchNode
+internal sealed class SearchNode
 {
 	public int Depth;
 
@@ -20,7 +20,7 @@ internal sealed class IndexedSearchNode
 
 	public BitVector Tag;
 
-	public IndexedSearchNode()
+	public SearchNode()
 	{
 		Depth = 0;
 		Level = 0;

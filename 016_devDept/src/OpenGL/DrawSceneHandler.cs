@@ -1,1 +1,0 @@
-internal delegate void DrawSceneHandler(devDept.Eyeshot.Environment.DrawSceneParams parameters);
