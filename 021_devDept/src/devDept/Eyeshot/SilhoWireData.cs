@@ -46,5 +46,19 @@ namespace devDept.Eyeshot
 		/// The vertices on screen, one row each: x, y and depth.
 		/// </summary>
 		public double[,] ScreenVertices;
+
+		/// <summary>
+		/// What the data holds: the wires alone, or the wires and the triangles that fill them.
+		/// </summary>
+		public silhoDataType DataMode;
+
+		/// <summary>
+		/// Kinds of silhouette data.
+		/// </summary>
+		public enum silhoDataType
+		{
+			WireOnly,
+			WireAndTriangles
+		}
 	}
 }
