@@ -2,9 +2,9 @@ using devDept.Graphics;
 using devDept.Geometry;
 using devDept.Eyeshot;
 
-internal sealed class MeshEntity : hw
+internal sealed class CompiledMeshEntity : hw
 {
-    public MeshEntity(string name, double width, double height, Vector3D normal, hx schedule) : base(name, (devDept.Eyeshot.Entities.Mesh.natureType)5, width, height, normal, schedule)
+    public CompiledMeshEntity(string name, double width, double height, Vector3D normal, hx schedule) : base(name, (devDept.Eyeshot.Entities.Mesh.natureType)5, width, height, normal, schedule)
     {
     }
 

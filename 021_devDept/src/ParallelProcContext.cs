@@ -50,7 +50,7 @@ internal sealed class ArrayData {
 	}
 }
 
-internal struct NodeKey
+internal struct PolylineSegmentData
 {
 	public override string ToString() {
 		// Only Depth is printed.
@@ -60,7 +60,7 @@ internal struct NodeKey
 	public int Slot;
 	public int Depth;
 	public bool IsLeaf;
-	public NodeKey(int level, int slot, int depth, bool isLeaf)
+	public PolylineSegmentData(int level, int slot, int depth, bool isLeaf)
 	{
 		Level = level;
 		Slot = slot;

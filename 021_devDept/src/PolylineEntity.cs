@@ -4,10 +4,10 @@ using System.Drawing;
 
 internal sealed class PolylineEntity : EntityBase
 {
-    public NodeKey[] segments;
+    public PolylineSegmentData[] segments;
     internal bool IsClosed;
 
-    public PolylineEntity(NodeKey[] segments, bool isClosed, string layer)
+    public PolylineEntity(PolylineSegmentData[] segments, bool isClosed, string layer)
         : base("BasicPanelCharacter", false, layer, Color.Black)
     {
         this.segments = segments;
@@ -38,7 +38,7 @@ internal sealed class PolylineEntity : EntityBase
         AppendToEntityData(numChars, ',');
 
         // first numChars-1 elements have a comma at the end, last one has ';'
-        NodeKey tmpData;
+        PolylineSegmentData tmpData;
         for (int i = 0; i < numChars - 1; i++)
         {
             tmpData = segments[i];
@@ -66,13 +66,13 @@ internal sealed class PolylineEntity : EntityBase
         int i;
 
         int n = StringUtility.ParseCount(parts[iPartIndex++]);
-        segments = new NodeKey[n];
+        segments = new PolylineSegmentData[n];
         // Segment fields start at part 2, just after the count read from part 1.
         iPartIndex = 2;
         for (i = 0; i < n; i++)
         {
             // The third field is stored one lower than it appears in the data.
-            NodeKey bc = new NodeKey(StringUtility.ParseCount(parts[iPartIndex++]), StringUtility.ParseCount(parts[iPartIndex++]), StringUtility.ParseCount(parts[iPartIndex++]) - 1, StringUtility.ParseCount(parts[iPartIndex++]) == 1);
+            PolylineSegmentData bc = new PolylineSegmentData(StringUtility.ParseCount(parts[iPartIndex++]), StringUtility.ParseCount(parts[iPartIndex++]), StringUtility.ParseCount(parts[iPartIndex++]) - 1, StringUtility.ParseCount(parts[iPartIndex++]) == 1);
             int numModifiers = StringUtility.ParseCount(parts[iPartIndex++]);
             if (numModifiers > 0)
             {
