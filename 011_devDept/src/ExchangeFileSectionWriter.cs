@@ -8,11 +8,11 @@ using devDept.Geometry;
 /// Writes the start and global header sections of an exchange file, then each entity's directory
 /// and parameter data with progress.
 /// </summary>
-sealed class ReportWriter3 : LoaderBase
+sealed class ExchangeFileSectionWriter : LoaderBase
 {
     private TextWriter writer;
 
-    public ReportWriter3(TextWriter writer)
+    public ExchangeFileSectionWriter(TextWriter writer)
     {
         this.writer = writer;
     }
