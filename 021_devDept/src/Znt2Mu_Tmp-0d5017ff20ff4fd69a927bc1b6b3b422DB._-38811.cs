@@ -526,11 +526,11 @@ internal sealed class IPAddressRange : IFreezable {
 }
 
 [System.Serializable]
-internal sealed class ImageResources2 : StateBag {
+internal sealed class ImageCollection : StateBag {
     private readonly System.Collections.Hashtable imageCache =
         new System.Collections.Hashtable();
 
-    public ImageResources2() : base(StringResolver.Lookup(966155636)) {
+    public ImageCollection() : base(StringResolver.Lookup(966155636)) {
     }
 
     public System.Drawing.Bitmap this[string key] {

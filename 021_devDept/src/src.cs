@@ -523,11 +523,6 @@ internal interface IBlockDecoder
 	int DecodeBlock(byte[] p0, int p1, int p2, byte[] p3, int p4, RandomNumberGenerator p5);
 }
 
-internal interface IIterable<T0>: IEnumerableSource
-{
-	ResultEnumerator<T0> GetEnumerator();
-}
-
 internal interface IEnumeratorBase
 {
 	bool MoveNext();

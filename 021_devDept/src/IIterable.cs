@@ -1,0 +1,4 @@
+internal interface IIterable<T0>: IEnumerableSource
+{
+	ResultEnumerator<T0> GetEnumerator();
+}
