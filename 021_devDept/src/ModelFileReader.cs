@@ -213,7 +213,7 @@ internal sealed class ModelFileReader : LoaderBase {
       entity = new OffsetSurfaceEntity(sequence, color, level, matrix, subordinate, visible, form);
       break;
      case 141:
-      entity = new PolygonEntity(sequence, color, level, matrix, subordinate, visible, form);
+      entity = new CurveBoundaryEntity(sequence, color, level, matrix, subordinate, visible, form);
       break;
      case 142:
       entity = new SectionRecord(sequence, color, level, matrix, subordinate, visible, form);

@@ -465,7 +465,7 @@ using System.Xml;
         }
     }
 
-    internal sealed class PolygonEntity : EntityBase
+    internal sealed class CurveBoundaryEntity : EntityBase
     {
         public int PatternIndex;
 
@@ -483,7 +483,7 @@ using System.Xml;
 
         private int[] pointIndices;
 
-        public PolygonEntity(int patternIndex, EntityBase[] endEntities, EntityBase[] startEntities, string layer)
+        public CurveBoundaryEntity(int patternIndex, EntityBase[] endEntities, EntityBase[] startEntities, string layer)
                 : base("fbabbfb3-e3d1-4920-8d2d-e3340949fd20", false, layer, System.Drawing.Color.Black)
         {
             this.PatternIndex = patternIndex;
@@ -494,7 +494,7 @@ using System.Xml;
             return;
         }
 
-        public PolygonEntity(int id, int first, int second, int third, bool firstOption, bool secondOption, int kind)
+        public CurveBoundaryEntity(int id, int first, int second, int third, bool firstOption, bool secondOption, int kind)
                 : base(id, first, second, third, firstOption, secondOption, kind)
         {
             return;
