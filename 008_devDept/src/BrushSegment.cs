@@ -4,7 +4,7 @@ using System.Diagnostics;
 /// <summary>
 /// Integer position with start and end brushes and a text handle.
 /// </summary>
-internal struct Segment
+internal struct BrushSegment
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public int X;
