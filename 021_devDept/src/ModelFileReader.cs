@@ -207,7 +207,7 @@ internal sealed class ModelFileReader : LoaderBase {
       entity = new NurbsCurve(sequence, color, level, matrix, subordinate, visible, form);
       break;
      case 128:
-      entity = new NurbsCurve2(sequence, color, level, matrix, subordinate, visible, form);
+      entity = new NurbsSurfaceEntity(sequence, color, level, matrix, subordinate, visible, form);
       break;
      case 140:
       entity = new OffsetSurfaceEntity(sequence, color, level, matrix, subordinate, visible, form);

@@ -7,7 +7,7 @@ using devDept.Geometry;
 /// Rational B-spline surface in U and V, stored as homogeneous control points (X, Y, Z
 /// premultiplied by W) with separate knot vectors.
 /// </summary>
-internal sealed class NurbsCurve2 : EntityBase
+internal sealed class NurbsSurfaceEntity : EntityBase
 {
 
     #region Data members
@@ -33,7 +33,7 @@ internal sealed class NurbsCurve2 : EntityBase
 
     #region Constructors
 
-    public NurbsCurve2(int degreeU, double[] knotU, int degreeV, double[] knotV, Point4D[,] controlPoints, string layer)
+    public NurbsSurfaceEntity(int degreeU, double[] knotU, int degreeV, double[] knotV, Point4D[,] controlPoints, string layer)
         : base(StringResolver.Lookup(966157161), false, layer, System.Drawing.Color.Black)
     {
         this._knotU = knotU;
@@ -61,7 +61,7 @@ internal sealed class NurbsCurve2 : EntityBase
     /// <summary>
     /// Periodic flags are always false here; only parsing can set them.
     /// </summary>
-    public NurbsCurve2(int degreeU, double[] knotU, int degreeV, double[] knotV, Point4D[,] controlPoints, bool closedU, bool closedV, int invertNormalCount, double uMin, double uMax, double vMin, double vMax, bool visibility, string layer, Color color )
+    public NurbsSurfaceEntity(int degreeU, double[] knotU, int degreeV, double[] knotV, Point4D[,] controlPoints, bool closedU, bool closedV, int invertNormalCount, double uMin, double uMax, double vMin, double vMax, bool visibility, string layer, Color color )
         : base( StringResolver.Lookup(966157161), visibility, layer, color )
     {
         this._knotU = knotU;
@@ -84,7 +84,7 @@ internal sealed class NurbsCurve2 : EntityBase
         this.EntityLabel = StringResolver.Lookup(966191958);
     }
 
-    public NurbsCurve2(int colorMethod, int layerIndex, int materialIndex, int lineTypeIndex, bool selected, bool toggleSelected, int lineWeightMethod)
+    public NurbsSurfaceEntity(int colorMethod, int layerIndex, int materialIndex, int lineTypeIndex, bool selected, bool toggleSelected, int lineWeightMethod)
         : base(colorMethod, layerIndex, materialIndex, lineTypeIndex, selected, toggleSelected, lineWeightMethod)
     { }
 
