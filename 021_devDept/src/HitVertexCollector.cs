@@ -7,7 +7,7 @@ using devDept.Geometry;
 /// <summary>
 /// Collects the vertices hit during a pick traversal, using the base parameters.
 /// </summary>
-internal sealed class HitVertexCollector : RenderTraversalParams {
+internal sealed class HitVertexCollector : BlockTraversalParams {
  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
  public List<HitVertex> HitVertices;
 

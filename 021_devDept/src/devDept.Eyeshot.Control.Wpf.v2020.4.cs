@@ -961,7 +961,7 @@ internal sealed class CircularArcProfile : TriangleHitTester
     }
 }
 
-internal sealed class VertexHitTest : RenderTraversalParams
+internal sealed class VertexHitTest : BlockTraversalParams
 {
     public double BestDistance;
     public devDept.Eyeshot.Entities.HitVertex BestVertex;
