@@ -26,7 +26,7 @@ internal sealed class Theme : IFreezable, IXmlPersistable {
     /// </summary>
     private int suppressEvents;
     private bool locked;
-    private readonly ImageResources2 valueMap = new ImageResources2();
+    private readonly IconMap valueMap = new IconMap();
     private readonly ColorScheme colorMap = new ColorScheme();
     private readonly RecordCollection recordList = new RecordCollection();
 
@@ -120,7 +120,7 @@ internal sealed class Theme : IFreezable, IXmlPersistable {
         OnChanged(e);
     }
 
-    public ImageResources2 GetValueMap() {
+    public IconMap GetValueMap() {
         return valueMap;
     }
 

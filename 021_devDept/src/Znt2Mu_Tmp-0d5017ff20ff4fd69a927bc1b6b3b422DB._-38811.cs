@@ -526,11 +526,11 @@ internal sealed class IPAddressRange : IFreezable {
 }
 
 [System.Serializable]
-internal sealed class ImageCollection : StateBag {
+internal sealed class IconMap : StateBag {
     private readonly System.Collections.Hashtable imageCache =
         new System.Collections.Hashtable();
 
-    public ImageCollection() : base(StringResolver.Lookup(966155636)) {
+    public IconMap() : base(StringResolver.Lookup(966155636)) {
     }
 
     public System.Drawing.Bitmap this[string key] {
