@@ -1,7 +1,7 @@
 /// <summary>
 /// Line profile made of one circular arc profile placed at half the length.
 /// </summary>
-internal sealed class ArcLineProfile : SegmentChain
+internal sealed class ArcLineProfile : CompositeProfile
 {
     public ArcLineProfile() { }
 

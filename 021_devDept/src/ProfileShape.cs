@@ -1,4 +1,4 @@
-internal sealed class ProfileShape : SegmentChain {
+internal sealed class ProfileShape : CompositeProfile {
  public ProfileShape() {}
 
  public ProfileShape(double width, double height) {

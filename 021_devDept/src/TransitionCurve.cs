@@ -4,7 +4,7 @@ using System;
 /// Builds a three-part chain: a trapezoid profile, a cone and an arc profile, placed one above the
 /// other along a shared axis.
 /// </summary>
-internal sealed class TransitionCurve : SegmentChain
+internal sealed class TransitionCurve : CompositeProfile
 {
     public TransitionCurve() : base() { }
 

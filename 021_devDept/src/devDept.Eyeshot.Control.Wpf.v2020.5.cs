@@ -818,7 +818,7 @@ internal sealed class WizardForm : global::ImagePanel
         base.__nc18276fbaeed6b7702fe501f(sender, e);
     }
 }
-internal sealed class PlateGeometry : global::SegmentChain
+internal sealed class PlateGeometry : global::CompositeProfile
 {
     public PlateGeometry()
     {

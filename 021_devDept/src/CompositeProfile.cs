@@ -6,7 +6,7 @@ using devDept.Eyeshot;
 /// Passes hit tests and drawing to child profiles, each shifted along Z by its own offset. The four
 /// lists are parallel and indexed together, so entries must only be added through AddChild.
 /// </summary>
-internal class SegmentChain : TriangleHitTester {
+internal class CompositeProfile : TriangleHitTester {
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	protected System.Collections.Generic.List<double> StartPositions = new System.Collections.Generic.List<double>();
@@ -17,7 +17,7 @@ internal class SegmentChain : TriangleHitTester {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	protected System.Collections.Generic.List<TriangleHitTester> Children = new System.Collections.Generic.List<TriangleHitTester>();
 
-	public SegmentChain() {
+	public CompositeProfile() {
 		StartPositions = new System.Collections.Generic.List<double>();
 		Children = new System.Collections.Generic.List<TriangleHitTester>();
 		Tolerance2 = 0;
