@@ -33,14 +33,14 @@ internal sealed class EmptyOperand : global::IReportExporter
 	}
 }
 
-internal sealed class Bounds
+internal sealed class AxisRanges
 {
 
 	private global::PointRecord rangeX;
 	private global::PointRecord rangeY;
 	private global::PointRecord rangeZ;
 
-	public Bounds(global::System.Nullable<global::System.Int32> index1, global::System.Nullable<global::System.Int32> index2, global::System.Nullable<global::System.Int32> index3, global::System.Nullable<global::System.Int32> index4, global::PointRecord pointX, global::PointRecord pointY, global::PointRecord pointZ, global::PointRecord pointW) {
+	public AxisRanges(global::System.Nullable<global::System.Int32> index1, global::System.Nullable<global::System.Int32> index2, global::System.Nullable<global::System.Int32> index3, global::System.Nullable<global::System.Int32> index4, global::PointRecord pointX, global::PointRecord pointY, global::PointRecord pointZ, global::PointRecord pointW) {
 		this.rangeX = pointX;
 		this.rangeY = pointY;
 		this.rangeZ = pointZ;
@@ -67,7 +67,7 @@ internal sealed class Bounds
 		};
 	}
 
-	public static global::Bounds ReadBounds(global::DataSource source) {
+	public static global::AxisRanges ReadBounds(global::DataSource source) {
 		global::BinaryReader2 reader;
 		global::System.Int32 mode;
 		global::PointRecord pointX;
@@ -101,7 +101,7 @@ internal sealed class Bounds
 		}
 		// Only the first three point records are kept; the integers and the fourth record are not
 		// stored.
-		return new global::Bounds(index1, index2, index3, index4, pointX, pointY, pointZ, pointW);
+		return new global::AxisRanges(index1, index2, index3, index4, pointX, pointY, pointZ, pointW);
 	}
 }
 
