@@ -8,7 +8,7 @@ internal sealed class MaterialEntityRecord
         : this(flags, bounds, count, -1, null, null, null, null, null)
     { }
 
-    public MaterialEntityRecord(long flags, IntQuad bounds, int count, int id, aim material, MeshData2 texture, qy detail, SignalBatch[] batches, CodeTable codes)
+    public MaterialEntityRecord(long flags, IntQuad bounds, int count, int id, aim material, MeshData2 texture, qy detail, SignalBatch[] batches, MaskedIndexTable codes)
     {
         this.material = material;
         this.texture = texture;
@@ -63,8 +63,8 @@ internal sealed class MaterialEntityRecord
         // Eight empty batch slots. Nothing is read for them.
         SignalBatch[] u = new SignalBatch[8];
 
-        CodeTable y = null;
-        if ((flags & 64) != (long)0) { y = CodeTable.FromSource(source); }
+        MaskedIndexTable y = null;
+        if ((flags & 64) != (long)0) { y = MaskedIndexTable.FromSource(source); }
 
         return new MaterialEntityRecord(flags, k, count, id, m, p, r, u, y);
     }

@@ -181,15 +181,15 @@ internal sealed class CurveSource : ModelBase
     }
 }
 
-internal sealed class CodeTable
+internal sealed class MaskedIndexTable
 {
-    public CodeTable(int id, IList<int> indices)
+    public MaskedIndexTable(int id, IList<int> indices)
     {
     }
 
-    public static CodeTable FromSource(EntitySnapshot snapshot)
+    public static MaskedIndexTable FromSource(EntitySnapshot snapshot)
     {
-        return new CodeTable(snapshot.GetSource().GetId(), IndexReader.ReadMasked16Indices(snapshot, ElementKind2.GA));
+        return new MaskedIndexTable(snapshot.GetSource().GetId(), IndexReader.ReadMasked16Indices(snapshot, ElementKind2.GA));
     }
 }
 
