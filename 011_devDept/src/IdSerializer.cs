@@ -606,7 +606,7 @@ internal sealed class XmlModelReader
 /// An entity group that writes and reads its linked feeder entities as comma-delimited numeric
 /// fields, with the last field ending in ';'.
 /// </summary>
-internal sealed class IndexedGroup : Entity2
+internal sealed class BoundaryCurveGroup : Entity2
 {
 	public int Dimension;
 	private int _currentBufferIndex;
@@ -616,7 +616,7 @@ internal sealed class IndexedGroup : Entity2
 	private int[] _indexList;
 	private int[] _countList;
 	private int[] _idList;
-	public IndexedGroup(int bufferCount, Entity2[] nextFeeders, Entity2[] prevFeeders, string name)
+	public BoundaryCurveGroup(int bufferCount, Entity2[] nextFeeders, Entity2[] prevFeeders, string name)
 		: base(StringResources.GetString(923229361), false, name, System.Drawing.Color.Black)
 	{
 		this.Dimension = bufferCount;
@@ -625,7 +625,7 @@ internal sealed class IndexedGroup : Entity2
 		this.isFlagged = 141;
 		this.label = StringResources.GetString(923234310);
 	}
-	public IndexedGroup(int type, int pid, int id, int bufferCount, bool hasNext, bool hasPrev, int buffersLeft)
+	public BoundaryCurveGroup(int type, int pid, int id, int bufferCount, bool hasNext, bool hasPrev, int buffersLeft)
 		: base(type, pid, id, bufferCount, hasNext, hasPrev, buffersLeft)
 	{
 	}

@@ -483,7 +483,7 @@ internal sealed class DrawingFileReader:LoaderBase {
                                   entity=new Vector3DItem(sequenceNumber,color,level,transformIndex,dependent,visible,form);
                                 break;
                             case 141:
-                                  entity=new IndexedGroup(sequenceNumber,color,level,transformIndex,dependent,visible,form);
+                                  entity=new BoundaryCurveGroup(sequenceNumber,color,level,transformIndex,dependent,visible,form);
                                 break;
                             case 142:
                                   entity=new ChildElement(sequenceNumber,color,level,transformIndex,dependent,visible,form);

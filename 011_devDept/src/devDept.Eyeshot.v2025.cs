@@ -655,9 +655,9 @@ internal sealed class ChildGroup : Entity2
                         }
                         else if (set.Length > 2)
                         {
-                            if (item is IndexedGroup)
+                            if (item is BoundaryCurveGroup)
                             {
-                                IndexedGroup group = (IndexedGroup)item;
+                                BoundaryCurveGroup group = (BoundaryCurveGroup)item;
                                 group.Dimension = previous;
                                 dimension = group.Dimension;
                                 groupNumbers.Add(number);
