@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Shader constant block of eight vectors plus header and footer, filled from a source state.
 /// </summary>
-internal struct ShaderConstants : IStateBinder
+internal struct ShaderConstantBlock : IStateBinder
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public ShaderVector Slot0;
@@ -42,7 +42,7 @@ internal struct ShaderConstants : IStateBinder
     /// </summary>
     public int GetSlot()
     {
-        return Marshal.SizeOf<ShaderConstants>(this);
+        return Marshal.SizeOf<ShaderConstantBlock>(this);
     }
 
     public void SetState(SourceState a)
