@@ -577,9 +577,9 @@ internal class NameList : ObjectListBase
 }
 
 [Serializable]
-internal sealed class ItemList : ObjectListBase
+internal sealed class ListItemCollection : ObjectListBase
 {
-    public ItemList() : base() { }
+    public ListItemCollection() : base() { }
 
     [System.Runtime.CompilerServices.IndexerName("IndexerEx")]
     public ListItem this[int index]
@@ -604,7 +604,7 @@ internal sealed class ItemList : ObjectListBase
             AddItem(m);
     }
 
-    public void AddRange(ItemList value)
+    public void AddRange(ListItemCollection value)
     {
         if(value == null)
             return;
