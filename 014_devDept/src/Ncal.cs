@@ -287,12 +287,12 @@ internal abstract class UnsupportedValue : VariantBase
 	}
 }
 
-internal sealed class BranchPair
+internal sealed class KeyParameterPair
 {
 	/// <summary>
 	/// Both parameters must be non-null. The flag is kept exactly as given.
 	/// </summary>
-	public BranchPair(bool a, KeyParameter b, KeyParameter c)
+	public KeyParameterPair(bool a, KeyParameter b, KeyParameter c)
 	{
 		if (b == null)
 		{
