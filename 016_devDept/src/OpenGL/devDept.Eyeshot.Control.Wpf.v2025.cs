@@ -16,12 +16,6 @@ internal interface IEncryptionParameters { int GetKeySize(); int GetIvSize(); in
 
 internal interface ITextCodec { void Flush(); string GetName(); int GetByteCount(byte[] buffer, int offset); int GetTotalByteCount(byte[] buffer); }
 
-/// <summary>
-/// Disposable because it may hold unmanaged storage. Clone returns a separate buffer that must be
-/// disposed on its own.
-/// </summary>
-internal interface IByteBuffer : System.IDisposable { int GetPosition(); void ReadByte(int index, out byte value); void WriteByte(int index, ref byte value); void Truncate(); IByteBuffer Clone(); }
-
 internal interface IResultHandler { string GetTitle(); void SetOwner(bool enabled, dm parameters); int GetBlockSize(); bool IsEnabled(); int CopyBlock(byte[] input, int inputOffset, byte[] output, int outputOffset); void Activate(); }
 
 internal delegate void CompletionHandler();
