@@ -1459,7 +1459,7 @@ internal sealed partial class IlInterpreter
         }
 
         Type e = ResolveType(b.GetToken(), false);
-        if (!TypeMatcher.MatchTypes(a, e, out c)) return false;
+        if (!TypeMatcher.MatchScore(a, e, out c)) return false;
         return true;
     }
 

@@ -462,7 +462,7 @@ internal static class DestinationParser
         {
             string message = string.Format(ResourceStrings.GetString(984654674), operands);
             logger?.Warn(message);
-            destination = new LayerOptions(pageNumber, DestinationKind.FitPage, DecimalBounds.GetEmpty());
+            destination = new LayerOptions(pageNumber, DestinationKind.FitPage, DecimalBounds.GetUnbounded());
             return true;
         }
 
@@ -477,7 +477,7 @@ internal static class DestinationParser
 
         if (fit.Matches(ComponentTypes.Fit))
         {
-            destination = new LayerOptions(pageNumber, DestinationKind.FitPage, DecimalBounds.GetEmpty());
+            destination = new LayerOptions(pageNumber, DestinationKind.FitPage, DecimalBounds.GetUnbounded());
             return true;
         }
 
@@ -509,7 +509,7 @@ internal static class DestinationParser
 
         if (fit.Matches(ComponentTypes.FitB))
         {
-            destination = new LayerOptions(pageNumber, DestinationKind.FitBoundingBox, DecimalBounds.GetEmpty());
+            destination = new LayerOptions(pageNumber, DestinationKind.FitBoundingBox, DecimalBounds.GetUnbounded());
             return true;
         }
 

@@ -9,13 +9,13 @@ using System.Diagnostics.CodeAnalysis;
 /// </summary>
 internal class QueryContext
 {
-	readonly Layer2 options;
+	readonly FontTopDictionary options;
 	readonly Bounds range;
 	readonly IResourceLookup2 source;
 	readonly Either<FontGlyphCache, CurveCache> lookup;
 	readonly CodeTableBase resolver;
 
-	internal QueryContext(Layer2 c, Bounds x, IResourceLookup2 a, Either<FontGlyphCache, CurveCache> m, CodeTableBase r)
+	internal QueryContext(FontTopDictionary c, Bounds x, IResourceLookup2 a, Either<FontGlyphCache, CurveCache> m, CodeTableBase r)
 	{
 		options = c;
 		range = x;
@@ -24,7 +24,7 @@ internal class QueryContext
 		resolver = r;
 	}
 
-	internal Layer2 GetOptions() => options;
+	internal FontTopDictionary GetOptions() => options;
 
 	internal Bounds GetRange() => range;
 

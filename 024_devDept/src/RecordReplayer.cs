@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Parses a compact font top dictionary into a Layer2, one operator at a time with its collected
+/// Parses a compact font top dictionary into a FontTopDictionary, one operator at a time with its collected
 /// operands.
 /// </summary>
-internal sealed class RecordReplayer : DictionaryParser<Layer2, Layer2>
+internal sealed class RecordReplayer : DictionaryParser<FontTopDictionary, FontTopDictionary>
 {
-    public override Layer2 Deserialize(FontDataReader reader, IReadOnlyList<string> strings)
+    public override FontTopDictionary Deserialize(FontDataReader reader, IReadOnlyList<string> strings)
     {
-        Layer2 result = new Layer2();
+        FontTopDictionary result = new FontTopDictionary();
         ParseInto(result, reader, strings);
         return result;
     }
 
-    protected override void ApplyCommand(Layer2 target, List<Operand> operands, OperatorKey key, IReadOnlyList<string> strings)
+    protected override void ApplyCommand(FontTopDictionary target, List<Operand> operands, OperatorKey key, IReadOnlyList<string> strings)
     {
         switch (key.GetCode())
         {
@@ -161,7 +161,7 @@ internal sealed class RecordReplayer : DictionaryParser<Layer2, Layer2>
                 int privateSize = ReadInt(operands, 0);
                 operands.RemoveAt(0);
                 int privateOffset = ReadInt(operands, 0);
-                target.SetPrivate(new Layer2.PrivateRange(privateSize, privateOffset));
+                target.SetPrivate(new FontTopDictionary.PrivateRange(privateSize, privateOffset));
                 return;
             // Unknown operators are ignored so newer dictionaries still parse.
             default:

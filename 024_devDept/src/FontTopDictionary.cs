@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Plain holder of settings. Setters do not validate, so a minimum above the maximum is accepted.
 /// </summary>
-internal sealed class Layer2
+internal sealed class FontTopDictionary
 {
 	private string title;
 	private string author;
@@ -20,7 +20,7 @@ internal sealed class Layer2
 	/// <summary>
 	/// A null range means no range has been set.
 	/// </summary>
-	private Nullable<Layer2.GridPosition> range;
+	private Nullable<FontTopDictionary.GridPosition> range;
 	private int pageCount;
 	private string label;
 	private string description;
@@ -46,7 +46,7 @@ internal sealed class Layer2
 	/// </summary>
 	private OptionBag options = new OptionBag();
 
-	public Layer2()
+	public FontTopDictionary()
 	{
 	}
 
@@ -243,12 +243,12 @@ internal sealed class Layer2
 		lastIndex = value;
 	}
 
-	public Nullable<Layer2.GridPosition> GetRange()
+	public Nullable<FontTopDictionary.GridPosition> GetRange()
 	{
 		return range;
 	}
 
-	public void SetRange(Nullable<Layer2.GridPosition> value)
+	public void SetRange(Nullable<FontTopDictionary.GridPosition> value)
 	{
 		range = value;
 	}

@@ -6,7 +6,7 @@ using System.Diagnostics;
 /// order and category. No value is validated.
 /// </summary>
 [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter, AllowMultiple = true)]
-internal sealed class TagAttribute3 : Attribute
+internal sealed class OrderedLabelAttribute : Attribute
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private string label;
@@ -17,7 +17,7 @@ internal sealed class TagAttribute3 : Attribute
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private string category;
 
-	public TagAttribute3()
+	public OrderedLabelAttribute()
 	{
 	}
 

@@ -1,10 +1,10 @@
-internal sealed class NamedEntry : NamedGlyphBase {
+internal sealed class LabeledGlyphEntry : NamedGlyphBase {
     private readonly string label;
 
     /// <summary>
     /// The comment must not be null; the other arguments go to the base unchanged.
     /// </summary>
-    public NamedEntry(string name, int line, Destination destination, System.Collections.Generic.IReadOnlyList<aqj> items, string comment) : base(name, line, destination, items) {
+    public LabeledGlyphEntry(string name, int line, Destination destination, System.Collections.Generic.IReadOnlyList<aqj> items, string comment) : base(name, line, destination, items) {
         label = comment ?? throw new System.ArgumentNullException("comment");
     }
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-internal interface ITransformer
+internal interface IExpressionTransformer
 {
 	Expression2 Transform(PageKey key, Expression2 source);
 }

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// changes the native layout.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 4)]
-internal struct WeightedPoint
+internal struct WeightedVector3
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public SharpDX.Mathematics.Interop.RawVector3 Point;
@@ -15,7 +15,7 @@ internal struct WeightedPoint
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public float Weight;
 
-    public WeightedPoint(SharpDX.Mathematics.Interop.RawVector3 point, float weight)
+    public WeightedVector3(SharpDX.Mathematics.Interop.RawVector3 point, float weight)
     {
         Point = point;
         Weight = weight;
