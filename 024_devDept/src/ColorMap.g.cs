@@ -272,14 +272,14 @@ struct SlotEntry
 	AttributeTargets.Parameter |
 	AttributeTargets.Field |
 	AttributeTargets.Property)]
-sealed class BindingAttribute : Attribute
+sealed class KeyedBindingAttribute : Attribute
 {
 	[DebuggerBrowsable(
 		DebuggerBrowsableState.Never)]
 	string key;
-	public BindingAttribute() { }
+	public KeyedBindingAttribute() { }
 
-	public BindingAttribute([NonLocalized] string key)
+	public KeyedBindingAttribute([NonLocalized] string key)
 	{
 		Key = key;
 	}

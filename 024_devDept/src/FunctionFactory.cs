@@ -277,7 +277,7 @@ internal sealed class FunctionFactory : IAnnotationRenderer
 		if (name == StringTable.Get(873884952))
 			return new XObjectInvocation((InternedString)arguments[0]);
 		if (name == StringTable.Get(873882386))
-			return new TextMoveOperator(ReadDecimalValue(arguments[0]), ReadDecimalValue(arguments[1]));
+			return new TextLineMoveOperator(ReadDecimalValue(arguments[0]), ReadDecimalValue(arguments[1]));
 		if (name == StringTable.Get(873882395))
 			return new Measure(ReadDecimalValue(arguments[0]), ReadDecimalValue(arguments[1]));
 		if (name == StringTable.Get(873884996))

@@ -200,11 +200,11 @@ internal static class FunctionParser
         }
     }
 
-internal sealed class CharBuffer
+internal sealed class CharSequenceBuffer
     {
     private readonly IReadOnlyList<char> characters;
 
-    public CharBuffer(IReadOnlyList<char> characters)
+    public CharSequenceBuffer(IReadOnlyList<char> characters)
         {
         this.characters = characters;
         }

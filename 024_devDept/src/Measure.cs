@@ -32,7 +32,7 @@ internal sealed class Measure : IBlobSerializer {
     public void SaveTo(IDrawingContext context) {
         LiraAmount leading = new LiraAmount(-GetUpperValue());
         leading.SaveTo(context);
-        TextMoveOperator move = new TextMoveOperator(GetLowerValue(), GetUpperValue());
+        TextLineMoveOperator move = new TextLineMoveOperator(GetLowerValue(), GetUpperValue());
         move.SaveTo(context);
     }
 

@@ -566,14 +566,14 @@ internal partial class NativeResource : DisposableScope
     }
 }
 
-internal sealed class TextMoveOperator : IBlobSerializer
+internal sealed class TextLineMoveOperator : IBlobSerializer
 {
     public const string Symbol = "Td";
 
     private readonly decimal offsetX;
     private readonly decimal offsetY;
 
-    public TextMoveOperator(decimal x, decimal y)
+    public TextLineMoveOperator(decimal x, decimal y)
     {
         offsetX = x;
         offsetY = y;
