@@ -184,7 +184,7 @@ internal class SerializedRecord : INamedSource, IStreamWriter
 	/// three trailing counters; a reader must consume them in exactly this order, so reordering any
 	/// call changes the stream layout.
 	/// </summary>
-	public virtual void Save(System.IO.Stream stream)
+	public virtual void Write(System.IO.Stream stream)
 	{
 		BinaryIO.WriteUInt16(stream, TypeCode());
 		BinaryIO.WriteInt16(stream, SizeCode());
@@ -264,7 +264,7 @@ internal sealed class NameTokenParser : IRecordStep
 	/// Reads a name token that begins with '/'; for any other first byte it returns false and
 	/// leaves key null so another step can try.
 	/// </summary>
-	public bool TryRead(byte first, IByteReader reader, out IKey key)
+	public bool TryRead(byte first, IByteStreamReader reader, out IKey key)
 	{
 		key = null;
 

@@ -14,7 +14,7 @@ internal sealed class NewlineMatcher : IRecordStep
     /// Matches a single carriage return or line feed byte and returns the shared sentinel; any
     /// other byte leaves key null.
     /// </summary>
-    public bool TryRead(byte value, IByteReader reader, out IKey key)
+    public bool TryRead(byte value, IByteStreamReader reader, out IKey key)
     {
         key = null;
         bool flag = value != 13 && value != 10;

@@ -5,7 +5,7 @@ using System.Text;
 
 internal sealed class ObjectLexer
 {
-	private readonly IByteReader reader;
+	private readonly IByteStreamReader reader;
 
 	private readonly List<string> comments;
 
@@ -21,7 +21,7 @@ internal sealed class ObjectLexer
 
 	private readonly StringBuilder stringBuilder = new StringBuilder();
 
-	public ObjectLexer(IByteReader reader)
+	public ObjectLexer(IByteStreamReader reader)
 	{
 		this.reader = reader;
 		comments = new List<string>();

@@ -15,11 +15,6 @@ internal enum ExportFormat
 	PostScript
 }
 
-internal interface IStreamWriter
-{
-	void Save(Stream stream);
-}
-
 internal interface IStreamCursor : IRecordSet
 {
 	void SeekTo(long position);
@@ -33,7 +28,7 @@ internal interface IStreamCursor : IRecordSet
 	void Attach(IRecordStep step);
 }
 
-internal interface ITransformer
+internal interface IParseResultTransformer
 {
 	ParseResult Transform(LinkRecord record, ParseOptions options, ParseResult result);
 }
@@ -271,7 +266,7 @@ internal interface IRecordSource
 
 	Source GetSource();
 
-	int ReadInt(IByteReader reader, out int value);
+	int ReadInt(IByteStreamReader reader, out int value);
 
 	bool TryGetName(int index, out string name);
 
@@ -350,7 +345,7 @@ internal interface IListHost
 	Bounds GetBounds();
 }
 
-internal interface IByteReader : IDisposable
+internal interface IByteStreamReader : IDisposable
 {
 	long ReadInt64();
 
@@ -684,7 +679,7 @@ internal interface IRecordStep
 {
 	bool IsFinished();
 
-	bool TryRead(byte value, IByteReader reader, out IKey key);
+	bool TryRead(byte value, IByteStreamReader reader, out IKey key);
 }
 
 internal interface IIndexMapper

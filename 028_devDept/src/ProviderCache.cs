@@ -36,7 +36,7 @@ internal static class ProviderCache
     /// <summary>
     /// Bypasses the cache and always asks the loader directly.
     /// </summary>
-    public static Codec GetProvider(IByteReader reader)
+    public static Codec GetProvider(IByteStreamReader reader)
     {
         if (reader == null)
         {

@@ -335,7 +335,7 @@ sealed class TrimmedTableSubtable : IShapeInfo, IStreamWriter
         return new TrimmedTableSubtable(font, code, firstCode, entryCount, indices);
     }
 
-    public void Save(Stream output)
+    public void Write(Stream output)
     {
         BinaryIO.Write(output, (ushort)6);
         // The length is 10 header bytes plus 2 bytes per entry. Example: 4 entries gives 18. The

@@ -152,7 +152,7 @@ internal interface IEntityProvider : IMeshBuilder
 
 internal interface IEntityListProvider
 {
-    IReadOnlyList<IDocumentStore> GetEntitiesAt(int index, IByteReader reader, ILogSink log);
+    IReadOnlyList<IDocumentStore> GetEntitiesAt(int index, IByteStreamReader reader, ILogSink log);
 }
 
 internal interface IEntityTransform
@@ -399,7 +399,7 @@ internal interface IEntityEditor
     int GetStateDepth();
     void BeginBatch();
     void EndBatch();
-    void SetStyle(IByteReader reader);
+    void SetStyle(IByteStreamReader reader);
     void SetKeys(IReadOnlyList<IKey> keys);
     void SetBinding(Binding binding);
     void ClearPoints();

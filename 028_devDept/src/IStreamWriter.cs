@@ -1,0 +1,6 @@
+using System.IO;
+
+internal interface IStreamWriter
+{
+	void Save(Stream stream);
+}
