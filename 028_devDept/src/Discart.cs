@@ -661,15 +661,15 @@ internal sealed class NetworkSettings
 	}
 }
 #endregion
-#region ProductInfo
-internal sealed class ProductInfo : INamedSource
+#region ProductDescriptor
+internal sealed class ProductDescriptor : INamedSource
 {
 	private readonly CanvasSurface canvas;
 	private readonly string name;
 	private readonly string edition;
 	private readonly string publisher;
 	private readonly IReadOnlyList<ProductLink> items;
-	public ProductInfo(CanvasSurface canvas, string name, string edition, string publisher, IReadOnlyList<ProductLink> items)
+	public ProductDescriptor(CanvasSurface canvas, string name, string edition, string publisher, IReadOnlyList<ProductLink> items)
 	{
 		this.canvas = canvas;
 		this.name = name;

@@ -302,7 +302,7 @@ internal enum MemoryKind : int
 }
 
 /// <summary>
-/// Matches ILicenseSettings.ValidateLicense with extra arguments, so a validator can be passed
+/// Matches ILicenseOptions.ValidateLicense with extra arguments, so a validator can be passed
 /// where showing UI is optional.
 /// </summary>
 internal delegate ValidationResult DocumentValidationHandler(Document document, bool showUserInterface, object[] arguments);
@@ -333,7 +333,7 @@ internal interface IVectorProvider
 /// ValidateLicense take the document the license is checked against, and BeginValidation raises
 /// completed when the check ends.
 /// </summary>
-internal interface ILicenseSettings : ITagged, ITokenSource
+internal interface ILicenseOptions : ITagged, ITokenSource
 {
     bool IsActive();
     IPageContext GetLicenseKey();

@@ -18,7 +18,7 @@ internal struct Margins
 /// <summary>
 /// Plain value pair of Width and Height, with no units or range rule enforced here.
 /// </summary>
-internal struct Dimensions { [DebuggerBrowsable(DebuggerBrowsableState.Never)] public int Width; [DebuggerBrowsable(DebuggerBrowsableState.Never)] public int Height; }
+internal struct IntSize { [DebuggerBrowsable(DebuggerBrowsableState.Never)] public int Width; [DebuggerBrowsable(DebuggerBrowsableState.Never)] public int Height; }
 /// <summary>
 /// Input bundle for blending two surfaces. Tangents, the merge parameters and the mirrored copies
 /// are filled by code that uses this struct; nothing here checks them.

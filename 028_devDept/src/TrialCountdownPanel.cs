@@ -8,7 +8,7 @@ using System.Windows.Forms;
 /// Panel that shows an image or a message, and whose close button stays disabled while a per-second
 /// countdown runs.
 /// </summary>
-internal sealed class CountdownPanel : ConfigEntry
+internal sealed class TrialCountdownPanel : ConfigEntry
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private Timer countdownTimer;
@@ -21,7 +21,7 @@ internal sealed class CountdownPanel : ConfigEntry
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private IContainer components;
 
-    public CountdownPanel(cba owner)
+    public TrialCountdownPanel(cba owner)
       : base(owner)
     {
         this.InitializeComponent();

@@ -5,7 +5,7 @@ using System;
 /// between readers without copying. The constructor performs no validation, so the edges need not
 /// agree with width and height.
 /// </summary>
-internal sealed class FrameHeader : INamedSource
+internal sealed class CanvasFrameHeader : INamedSource
 {
 	private readonly CanvasSurface canvas;
 	private readonly int width;
@@ -27,7 +27,7 @@ internal sealed class FrameHeader : INamedSource
 	/// Parameters are stored in exactly this order; flags sits between right and bottom, so
 	/// positional callers must follow it.
 	/// </summary>
-	public FrameHeader(CanvasSurface canvas, int width, int height, short left, short top, short right, ushort flags, short bottom, short depth, short offsetX, short offsetY, short scaleX, short scaleY, short tilt, ushort mode)
+	public CanvasFrameHeader(CanvasSurface canvas, int width, int height, short left, short top, short right, ushort flags, short bottom, short depth, short offsetX, short offsetY, short scaleX, short scaleY, short tilt, ushort mode)
 	{
 		this.canvas = canvas;
 		this.width = width;

@@ -1,10 +1,10 @@
 /// <summary>
 /// Tree node holding a key, two child ports and a back link to its parent.
 /// </summary>
-internal sealed class Node2
+internal sealed class PortTreeNode
 {
     internal long Key;
     internal Port LeftChild;
     internal Port RightChild;
-    internal Node2 Parent;
+    internal PortTreeNode Parent;
 }
