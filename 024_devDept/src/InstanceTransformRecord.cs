@@ -79,7 +79,7 @@ internal struct InstanceTransformRecord
 [
     StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)
 ]
-internal struct HeaderRecord
+internal struct NativeHeaderRecord
 {
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)

@@ -77,7 +77,7 @@ internal sealed partial class PipelineState : NativeObject {
 	/// Sends one stack-built rectangle as a one-element array.
 	/// </summary>
 	public unsafe void SetScissorRect(int left, int top, int right, int bottom) {
-		IntQuad rect = new IntQuad {left = left, top = top, right = right, bottom = bottom};
+		IntQuad rect = new IntQuad {Left = left, Top = top, Right = right, Bottom = bottom};
 		SetScissorRectsNative(1, (IntPtr)(&rect));
 	}
 	/// <summary>

@@ -1,9 +1,9 @@
 using System.IO;
 
 /// <summary>
-/// Page margins saved as four numbers followed by a keyword on a single line.
+/// The k operator: four fill colour components (cyan, magenta, yellow, black) followed by the keyword on a single line.
 /// </summary>
-internal sealed class Margins2 : IDocumentStore
+internal sealed class CmykFillColorOperator : IDocumentStore
 {
     public const string Symbol = "k";
 
@@ -15,7 +15,7 @@ internal sealed class Margins2 : IDocumentStore
 
     private readonly decimal bottom;
 
-    public Margins2(decimal left, decimal top, decimal right, decimal bottom)
+    public CmykFillColorOperator(decimal left, decimal top, decimal right, decimal bottom)
     {
         this.left = left;
         this.top = top;
