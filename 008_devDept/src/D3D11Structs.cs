@@ -20,7 +20,7 @@ internal struct ResourceUnion
     /// </summary>
     [FieldOffset(4)]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Marker FloatBlock;
+    public TagBlock FloatBlock;
 
     [FieldOffset(4)]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]

@@ -430,7 +430,7 @@ internal struct ValueUnion3
 		public int Gamma;
 	}
 }
-internal struct Marker
+internal struct TagBlock
 {
 	public int Tag;
 }
