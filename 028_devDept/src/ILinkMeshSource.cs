@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Builds meshes from a link, from paints, or from defaults.
 /// </summary>
-internal interface IMeshBuilder
+internal interface ILinkMeshSource
 {
     IReadOnlyList<IByteEncoder> GetMeshesFromLink(LinkRecord link);
     IReadOnlyList<IByteEncoder> GetMeshesFromPaints(IReadOnlyList<Binding> paints);
