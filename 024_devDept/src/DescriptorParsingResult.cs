@@ -5,13 +5,13 @@ using System.Collections.Generic;
 internal sealed class ChartDataSource
 {
 
-	public ChartDataSource(ColorValue2 source, IReadOnlyDictionary<string, QueryContext> series)
+	public ChartDataSource(ColorValue2 source, IReadOnlyDictionary<string, CompactFontProgram> series)
 	{
 		this.source = source;
 		this.seriesByName = (series ?? throw new ArgumentNullException(StringTable.lha(873872553)));
 		// Keeps only the first entry in enumeration order; an empty dictionary leaves the first
 		// series null.
-		foreach (KeyValuePair<string, QueryContext> keyValuePair in series)
+		foreach (KeyValuePair<string, CompactFontProgram> keyValuePair in series)
 		{
 			this.firstSeries = keyValuePair.Value;
 			return;
@@ -25,13 +25,13 @@ internal sealed class ChartDataSource
 	}
 
 
-	public IReadOnlyDictionary<string, QueryContext> GetSeriesByName()
+	public IReadOnlyDictionary<string, CompactFontProgram> GetSeriesByName()
 	{
 		return this.seriesByName;
 	}
 
 
-	public QueryContext GetFirstSeries()
+	public CompactFontProgram GetFirstSeries()
 	{
 		return this.firstSeries;
 	}
@@ -39,7 +39,7 @@ internal sealed class ChartDataSource
 
 	public TransformMatrix GetFirstValue()
 	{
-		foreach (KeyValuePair<string, QueryContext> keyValuePair in this.GetSeriesByName())
+		foreach (KeyValuePair<string, CompactFontProgram> keyValuePair in this.GetSeriesByName())
 		{
 			return keyValuePair.Value.GetDefaultUnit();
 		}
@@ -57,7 +57,7 @@ internal sealed class ChartDataSource
 
 	public string GetLabelText(int index)
 	{
-		QueryContext context = this.GetFirstSeries();
+		CompactFontProgram context = this.GetFirstSeries();
 		if (context.GetResolver() != null)
 		{
 			return context.GetResolver().__ncf05a6e5a2463782874416af(index);
@@ -71,10 +71,10 @@ internal sealed class ChartDataSource
 	private readonly ColorValue2 source;
 
 
-	private readonly IReadOnlyDictionary<string, QueryContext> seriesByName;
+	private readonly IReadOnlyDictionary<string, CompactFontProgram> seriesByName;
 
 
-	private readonly QueryContext firstSeries;
+	private readonly CompactFontProgram firstSeries;
 }
 
 

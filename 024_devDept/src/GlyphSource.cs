@@ -183,7 +183,7 @@ internal sealed class GlyphSource : IDataCursor {
             glyphName = codeTable.GetName(code);
             bounds = store.vbm(glyphName);
         } else if (source.TryGetSecond(out chart)) {
-            QueryContext query = chart.GetFirstSeries();
+            CompactFontProgram query = chart.GetFirstSeries();
             if (codeTable != null)
                 label = codeTable.GetName(code);
             else
@@ -223,7 +223,7 @@ internal sealed class GlyphSource : IDataCursor {
             glyphName = codeTable.GetName(code);
             found = store.vbq(glyphName);
         } else if (source.TryGetSecond(out chart)) {
-            QueryContext query = chart.GetFirstSeries();
+            CompactFontProgram query = chart.GetFirstSeries();
             if (codeTable != null)
                 label = codeTable.GetName(code);
             else

@@ -7,7 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 /// Bundles the settings, value range, resource source, cache and code table needed for curve
 /// queries. It only holds references and does not copy them.
 /// </summary>
-internal class QueryContext
+internal class CompactFontProgram
 {
 	readonly FontTopDictionary options;
 	readonly Bounds range;
@@ -15,7 +15,7 @@ internal class QueryContext
 	readonly Either<FontGlyphCache, CurveCache> lookup;
 	readonly CodeTableBase resolver;
 
-	internal QueryContext(FontTopDictionary c, Bounds x, IResourceLookup2 a, Either<FontGlyphCache, CurveCache> m, CodeTableBase r)
+	internal CompactFontProgram(FontTopDictionary c, Bounds x, IResourceLookup2 a, Either<FontGlyphCache, CurveCache> m, CodeTableBase r)
 	{
 		options = c;
 		range = x;
