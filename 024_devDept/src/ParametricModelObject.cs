@@ -7,15 +7,15 @@ using System.Diagnostics.CodeAnalysis;
 /// Bundles the settings, value range, resource source, cache and code table needed for curve
 /// queries. It only holds references and does not copy them.
 /// </summary>
-internal class QueryContext
+internal class CompactFontProgram
 {
-	readonly Layer2 options;
+	readonly FontTopDictionary options;
 	readonly Bounds range;
 	readonly IResourceLookup2 source;
 	readonly Either<FontGlyphCache, CurveCache> lookup;
 	readonly CodeTableBase resolver;
 
-	internal QueryContext(Layer2 c, Bounds x, IResourceLookup2 a, Either<FontGlyphCache, CurveCache> m, CodeTableBase r)
+	internal CompactFontProgram(FontTopDictionary c, Bounds x, IResourceLookup2 a, Either<FontGlyphCache, CurveCache> m, CodeTableBase r)
 	{
 		options = c;
 		range = x;
@@ -24,7 +24,7 @@ internal class QueryContext
 		resolver = r;
 	}
 
-	internal Layer2 GetOptions() => options;
+	internal FontTopDictionary GetOptions() => options;
 
 	internal Bounds GetRange() => range;
 

@@ -152,7 +152,7 @@ internal interface IEntityProvider : IMeshBuilder
 
 internal interface IEntityListProvider
 {
-    IReadOnlyList<IDocumentStore> GetEntitiesAt(int index, IByteReader reader, ILogSink log);
+    IReadOnlyList<IDocumentStore> GetEntitiesAt(int index, IByteStreamReader reader, ILogSink log);
 }
 
 internal interface IEntityTransform
@@ -302,7 +302,7 @@ internal enum MemoryKind : int
 }
 
 /// <summary>
-/// Matches ILicenseSettings.ValidateLicense with extra arguments, so a validator can be passed
+/// Matches ILicenseOptions.ValidateLicense with extra arguments, so a validator can be passed
 /// where showing UI is optional.
 /// </summary>
 internal delegate ValidationResult DocumentValidationHandler(Document document, bool showUserInterface, object[] arguments);
@@ -333,7 +333,7 @@ internal interface IVectorProvider
 /// ValidateLicense take the document the license is checked against, and BeginValidation raises
 /// completed when the check ends.
 /// </summary>
-internal interface ILicenseSettings : ITagged, ITokenSource
+internal interface ILicenseOptions : ITagged, ITokenSource
 {
     bool IsActive();
     IPageContext GetLicenseKey();
@@ -399,7 +399,7 @@ internal interface IEntityEditor
     int GetStateDepth();
     void BeginBatch();
     void EndBatch();
-    void SetStyle(IByteReader reader);
+    void SetStyle(IByteStreamReader reader);
     void SetKeys(IReadOnlyList<IKey> keys);
     void SetBinding(Binding binding);
     void ClearPoints();
