@@ -103,7 +103,7 @@ internal sealed class EnumWrapper : ValueBase
                 SetEnum((Enum)(object)Enum.ToObject(enumValue.GetType(), ((StringBox)(object)value).esw()));
                 break;
             case 9:
-                SetEnum((Enum)(object)Enum.ToObject(enumValue.GetType(), ((Int32Box)(object)value).ezv()));
+                SetEnum((Enum)(object)Enum.ToObject(enumValue.GetType(), ((Int32Box)(object)value).GetNumber()));
                 break;
             default:
                 throw new ArgumentOutOfRangeException();

@@ -141,7 +141,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateOverlayShader(bool secondPass)
     {
         return new ShaderBuilder<OglRenderContext.sq>(null)
-            .Begin(null, ImageResources.GetBytes01())
+            .Begin(null, ControlResources.GetBytes01())
             .ApplyDefine(secondPass ? ResourceStrings.GetString(-539677) : null, false, true)
             .ApplySet(ResourceStrings.GetString(-540142), lightingBlinnPhong ? ResourceStrings.GetString(-558191) : ResourceStrings.GetString(-558151), false, true)
             .CreateShader();
@@ -150,7 +150,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateBackgroundShader()
     {
         return new ShaderBuilder<OglRenderContext.su>(null)
-            .Begin(null, ImageResources.GetBytes07())
+            .Begin(null, ControlResources.GetBytes07())
             .ApplyDefines(GetBackgroundDefines(), true, true)
             .CreateShader();
     }
@@ -158,7 +158,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateSampledShader()
     {
         return new ShaderBuilder<OglRenderContext.sp>(null)
-            .Begin(null, ImageResources.GetBytes08())
+            .Begin(null, ControlResources.GetBytes08())
             .ApplyDefine(ResourceStrings.GetString(-539677), false, true)
             .ApplySet(ResourceStrings.GetString(-540154), samples.ToString(CultureInfo.InvariantCulture), false, true)
             .CreateShader();
@@ -167,7 +167,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateSamplerShader()
     {
         return new ShaderBuilder<OglRenderContext.sp>(null)
-            .Begin(null, ImageResources.GetBytes08())
+            .Begin(null, ControlResources.GetBytes08())
             .ApplySet(ResourceStrings.GetString(-540154), samples.ToString(CultureInfo.InvariantCulture), false, true)
             .CreateShader();
     }
@@ -175,28 +175,28 @@ internal sealed class ShaderFactory
     internal GLShader CreateFlatShader()
     {
         return new ShaderBuilder<OglRenderContext.sl>(null)
-            .Begin(null, ImageResources.GetBytes09())
+            .Begin(null, ControlResources.GetBytes09())
             .CreateShader();
     }
 
     internal GLShader CreateEdgeShader()
     {
         return new ShaderBuilder<OglRenderContext.sj>(null)
-            .Begin(null, ImageResources.GetBytes10())
+            .Begin(null, ControlResources.GetBytes10())
             .CreateShader();
     }
 
     internal GLShader CreatePointShader()
     {
         return new ShaderBuilder<OglRenderContext.sv>(null)
-            .Begin(null, ImageResources.GetBytes03())
+            .Begin(null, ControlResources.GetBytes03())
             .CreateShader();
     }
 
     internal GLShader CreateGradientShader()
     {
         return new ShaderBuilder<OglRenderContext.sm>(null)
-            .Begin(null, ImageResources.GetBytes13())
+            .Begin(null, ControlResources.GetBytes13())
             .ApplyDefines(GetBackgroundDefines(), true, true)
             .CreateShader();
     }
@@ -208,7 +208,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateRealisticShader<T>(bool lighting, bool receiveShadows, bool attributeColor, bool blockAttributeColor, bool renderSecondPass, bool gamma) where T : ShaderBase, new()
     {
         ShaderBuilder<T> builder = new ShaderBuilder<T>(rc);
-        builder.Begin(ImageResources.GetBytes20(), ImageResources.GetBytes19())
+        builder.Begin(ControlResources.GetBytes20(), ControlResources.GetBytes19())
             .ApplyDefine(ResourceStrings.GetString(-540108), false, true)
             .ApplyDefine(ResourceStrings.GetString(-540067), true, true)
             .ApplyDefine(ResourceStrings.GetString(-540093), true, true)
@@ -251,21 +251,21 @@ internal sealed class ShaderFactory
     internal GLShader CreateSilhouetteShader()
     {
         return new ShaderBuilder<OglRenderContext.sz>(null)
-            .Begin(null, ImageResources.GetBytes14())
+            .Begin(null, ControlResources.GetBytes14())
             .CreateShader();
     }
 
     internal GLShader CreateDepthShader()
     {
         return new ShaderBuilder<OglRenderContext.si>(null)
-            .Begin(null, ImageResources.GetBytes15())
+            .Begin(null, ControlResources.GetBytes15())
             .CreateShader();
     }
 
     internal GLShader CreateReflectionShader()
     {
         return new ShaderBuilder<OglRenderContext.sr>(null)
-            .Begin(null, ImageResources.GetBytes17())
+            .Begin(null, ControlResources.GetBytes17())
             .ApplyDefines(GetBackgroundDefines(), true, true)
             .CreateShader();
     }
@@ -277,7 +277,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateShadowedShader<T>(bool receiveShadows) where T : ShaderBase, new()
     {
         ShaderBuilder<T> builder = new ShaderBuilder<T>(rc)
-            .Begin(ImageResources.GetBytes20(), ImageResources.GetBytes19())
+            .Begin(ControlResources.GetBytes20(), ControlResources.GetBytes19())
             .ApplyDefine(ResourceStrings.GetString(-540108), false, true)
             .ApplyDefine(ResourceStrings.GetString(-540036), true, true)
             .ApplyDefine(ResourceStrings.GetString(-540093), true, true)
@@ -298,7 +298,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateUnlitShader<T>() where T : ShaderBase, new()
     {
         ShaderBuilder<T> builder = new ShaderBuilder<T>(rc)
-            .Begin(ImageResources.GetBytes20(), ImageResources.GetBytes19())
+            .Begin(ControlResources.GetBytes20(), ControlResources.GetBytes19())
             .ApplyDefine(ResourceStrings.GetString(-540108), false, true)
             .ApplyTexture(textureEnvironmentType.Normal);
 
@@ -312,7 +312,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateWireShader()
     {
         return new ShaderBuilder<OglRenderContext.sx>(null)
-            .Begin(null, ImageResources.GetBytes05())
+            .Begin(null, ControlResources.GetBytes05())
             .ApplyDefine(ResourceStrings.GetString(-540108), false, true)
             .CreateShader();
     }
@@ -320,7 +320,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateVolumeShader()
     {
         return new ShaderBuilder<OglRenderContext.ta>(null)
-            .Begin(null, ImageResources.GetBytes18())
+            .Begin(null, ControlResources.GetBytes18())
             .CreateShader();
     }
 
@@ -330,7 +330,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateTexturedShader<T>() where T : ShaderBase, new()
     {
         return new ShaderBuilder<T>(rc)
-            .Begin(ImageResources.GetBytes20(), ImageResources.GetBytes19())
+            .Begin(ControlResources.GetBytes20(), ControlResources.GetBytes19())
             .ApplyDefine(ResourceStrings.GetString(-539938), false, true)
             .ApplyDefine(ResourceStrings.GetString(-539968), true, false)
             .ApplyDefines(GetBackgroundDefines(), true, true)
@@ -342,7 +342,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateMaterialShader<T>(bool receiveShadows) where T : ShaderBase, new()
     {
         ShaderBuilder<T> builder = new ShaderBuilder<T>(rc)
-            .Begin(ImageResources.GetBytes20(), ImageResources.GetBytes19())
+            .Begin(ControlResources.GetBytes20(), ControlResources.GetBytes19())
             .ApplyDefine(ResourceStrings.GetString(-540108), false, true)
             .ApplyDefine(ResourceStrings.GetString(-540093), true, true)
             .ApplyDefines(CreateLights(), true, true)
@@ -365,7 +365,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateCompositeShader<T>(bool multipleLights, bool attributeColor, bool receiveShadows, bool cubeMap, bool standardMaterial, bool renderSecondPass, bool gamma) where T : ShaderBase, new()
     {
         ShaderBuilder<T> builder = new ShaderBuilder<T>(rc)
-            .Begin(ImageResources.GetBytes20(), ImageResources.GetBytes19())
+            .Begin(ControlResources.GetBytes20(), ControlResources.GetBytes19())
             .ApplyDefine(ResourceStrings.GetString(-540002), false, true)
             .ApplyDefine(attributeColor ? ResourceStrings.GetString(-540024) : ResourceStrings.GetString(-539969), true, true)
             .ApplyDefines(GetBackgroundDefines(), true, true)
@@ -401,7 +401,7 @@ internal sealed class ShaderFactory
     internal GLShader CreateLineShader()
     {
         return new ShaderBuilder<OglRenderContext.so>(null)
-            .Begin(null, ImageResources.GetBytes06())
+            .Begin(null, ControlResources.GetBytes06())
             .ApplyDefine(ResourceStrings.GetString(-540108), false, true)
             .CreateShader();
     }

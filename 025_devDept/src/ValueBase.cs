@@ -52,7 +52,7 @@ internal abstract class ValueBase
             }
             else
             {
-                return new ObjectValue();
+                return new ObjectBox();
             }
         }
         type = TypeResolver2.fgo(type);
@@ -87,7 +87,7 @@ internal abstract class ValueBase
                 result = new UInt32Value();
                 break;
             case 1:
-                result = new Int32Value();
+                result = new Int32Box();
                 break;
             case 26:
                 result = new SingleValue();
@@ -105,7 +105,7 @@ internal abstract class ValueBase
                 result = new UIntPtrValue();
                 break;
             case 7:
-                result = new ObjectValue();
+                result = new ObjectBox();
                 // Records the runtime type only when it differs from fgg, so a box of that exact
                 // type keeps no declared type.
                 if (value != null && (object)value.GetType() != (object)TypeResolver2.fgg)
@@ -141,7 +141,7 @@ internal abstract class ValueBase
                     return result;
                 }
             case 5:
-                result = new ObjectValue();
+                result = new ObjectBox();
                 result.SetValueType(type);
                 break;
             // Returns early. A null becomes a default instance unless the type is fgk. A failed
@@ -169,7 +169,7 @@ internal abstract class ValueBase
                     return result;
                 }
             default:
-                result = new ObjectValue();
+                result = new ObjectBox();
                 break;
         }
         // Null leaves each box at its default value.

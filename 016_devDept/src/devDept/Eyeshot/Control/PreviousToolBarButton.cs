@@ -89,18 +89,18 @@ namespace devDept.Eyeshot.Control
             switch (vp.Background.ColorTheme)
             {
                 case colorThemeType.WhiteBackground:
-                    DrawImage(g, ImageResources.GetBitmap16(), x, y, width, height);
+                    DrawImage(g, ControlResources.GetBitmap16(), x, y, width, height);
                     break;
                 case colorThemeType.BlackBackground:
-                    DrawImage(g, ImageResources.GetBitmap17(), x, y, width, height);
+                    DrawImage(g, ControlResources.GetBitmap17(), x, y, width, height);
                     break;
                 default:
                     // A dark background gets the same bitmap as the white theme, and a light one
                     // the black-theme bitmap.
                     if (dark)
-                        DrawImage(g, ImageResources.GetBitmap16(), x, y, width, height);
+                        DrawImage(g, ControlResources.GetBitmap16(), x, y, width, height);
                     else
-                        DrawImage(g, ImageResources.GetBitmap17(), x, y, width, height);
+                        DrawImage(g, ControlResources.GetBitmap17(), x, y, width, height);
                     break;
             }
         }

@@ -111,16 +111,16 @@ namespace devDept.Eyeshot.Control
 			switch (vp.Background.ColorTheme)
 			{
 				case colorThemeType.Dark:
-					DrawImage(g, ImageResources.GetBitmap52(), x, y, width, height);
+					DrawImage(g, ControlResources.GetBitmap52(), x, y, width, height);
 					break;
 				case colorThemeType.Light:
-					DrawImage(g, ImageResources.GetBitmap53(), x, y, width, height);
+					DrawImage(g, ControlResources.GetBitmap53(), x, y, width, height);
 					break;
 				default:
 					if (darkTheme)
-						DrawImage(g, ImageResources.GetBitmap52(), x, y, width, height);
+						DrawImage(g, ControlResources.GetBitmap52(), x, y, width, height);
 					else
-						DrawImage(g, ImageResources.GetBitmap53(), x, y, width, height);
+						DrawImage(g, ControlResources.GetBitmap53(), x, y, width, height);
 					break;
 			}
 		}

@@ -371,7 +371,7 @@ namespace devDept.Eyeshot.Control {
 
                 // The drawing template reads the same embedded data as the design template, with
                 // the camera never restored.
-                ReadFile rfWithDrawing = new ReadFile(new MemoryStream(ImageResources.GetBytes12()), false, contentType.Design) { RestoreCamera = false };
+                ReadFile rfWithDrawing = new ReadFile(new MemoryStream(ControlResources.GetBytes12()), false, contentType.Design) { RestoreCamera = false };
                 rfWithDrawing.DoWork();
                 rfWithDrawing.AddTo(drd);
                 drd.ActiveSheetIndex = 0;
@@ -398,7 +398,7 @@ namespace devDept.Eyeshot.Control {
                 if (drd != null)
                     drd.Clear();
 
-                var rfWithDrawing = new ReadFile(new MemoryStream(ImageResources.GetBytes12()), false, contentType.Design) { RestoreCamera = restoreCamera };
+                var rfWithDrawing = new ReadFile(new MemoryStream(ControlResources.GetBytes12()), false, contentType.Design) { RestoreCamera = restoreCamera };
                 rfWithDrawing.DoWork();
                 rfWithDrawing.AddTo(dsn);
 
@@ -457,7 +457,7 @@ namespace devDept.Eyeshot.Control {
                 man.Entities.Clear();
                 man.Materials.Clear();
 
-                ReadFile rfWithoutDrawing = new ReadFile(new MemoryStream(ImageResources.GetBytes16()), false, contentType.Design) { RestoreCamera = restoreCamera };
+                ReadFile rfWithoutDrawing = new ReadFile(new MemoryStream(ControlResources.GetBytes16()), false, contentType.Design) { RestoreCamera = restoreCamera };
                 rfWithoutDrawing.DoWork();
                 rfWithoutDrawing.AddTo(man);
 
@@ -483,7 +483,7 @@ namespace devDept.Eyeshot.Control {
                 sim.Entities.Clear();
                 sim.Materials.Clear();
 
-                ReadFile rfWithoutDrawing = new ReadFile(new MemoryStream(ImageResources.GetBytes21()), false, contentType.Design) { RestoreCamera = restoreCamera };
+                ReadFile rfWithoutDrawing = new ReadFile(new MemoryStream(ControlResources.GetBytes21()), false, contentType.Design) { RestoreCamera = restoreCamera };
                 rfWithoutDrawing.DoWork();
                 rfWithoutDrawing.AddTo(sim);
 

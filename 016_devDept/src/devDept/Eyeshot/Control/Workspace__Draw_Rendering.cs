@@ -281,7 +281,7 @@ namespace devDept.Eyeshot.Control
 
         private void CreateOverlayTexture()
         {
-            OverlayTexture = ActiveRenderContext.CreateTexture2D(ImageResources.GetBitmap06(), textureFilteringFunctionType.Point, textureFilteringFunctionType.Point, true, false, true, true);
+            OverlayTexture = ActiveRenderContext.CreateTexture2D(ControlResources.GetBitmap06(), textureFilteringFunctionType.Point, textureFilteringFunctionType.Point, true, false, true, true);
         }
 
         private void DrawFrameRateOverlay(DrawSceneParams data, int offset)

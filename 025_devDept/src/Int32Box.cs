@@ -3,16 +3,16 @@ using System;
 /// <summary>
 /// Kind 1. Holds an int.
 /// </summary>
-internal sealed class Int32Value : ValueBase
+internal sealed class Int32Box : ValueBase
 {
     private int number;
 
-    public Int32Value()
+    public Int32Box()
         : base(1)
     {
     }
 
-    public Int32Value(int i)
+    public Int32Box(int i)
         : this()
     {
         number = i;
@@ -74,7 +74,7 @@ internal sealed class Int32Value : ValueBase
 
     public override ValueBase Clone()
     {
-        Int32Value obj = new Int32Value();
+        Int32Box obj = new Int32Box();
         obj.SetNumber(number);
         obj.SetValueType(GetValueType());
         return obj;
@@ -101,7 +101,7 @@ internal sealed class Int32Value : ValueBase
                 converted = ((SingleValue)value).epb();
                 break;
             case 1:
-                converted = ((Int32Value)value).GetNumber();
+                converted = ((Int32Box)value).GetNumber();
                 break;
             case 17:
                 converted = ((UInt16Value)value).fcc();
@@ -116,7 +116,7 @@ internal sealed class Int32Value : ValueBase
                 converted = System.Convert.ToInt32((object)((EnumValue)value).fau());
                 break;
             case 7:
-                converted = System.Convert.ToInt32(((ObjectValue)value).GetObject());
+                converted = System.Convert.ToInt32(((ObjectBox)value).GetObject());
                 break;
             case 0:
                 converted = (int)(IntPtr)((IntPtrValue)value).fcs();

@@ -2,11 +2,11 @@
 /// Kind 7. Holds any object by reference. Clone and AssignFrom share the same instance and do not
 /// copy it.
 /// </summary>
-internal sealed class ObjectValue : ValueBase
+internal sealed class ObjectBox : ValueBase
 {
     private object value;
 
-    public ObjectValue()
+    public ObjectBox()
         : base(7)
     {
     }
@@ -43,7 +43,7 @@ internal sealed class ObjectValue : ValueBase
 
     public override ValueBase Clone()
     {
-        ObjectValue obj = new ObjectValue();
+        ObjectBox obj = new ObjectBox();
         obj.SetObject(value);
         obj.SetValueType(GetValueType());
         return obj;

@@ -3,13 +3,13 @@
 /// </summary>
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-internal sealed class ImageResources {
+internal sealed class ControlResources {
     
     private static global::System.Resources.ResourceManager resourceMan;
     
     private static global::System.Globalization.CultureInfo resourceCulture;
     
-    internal ImageResources() {
+    internal ControlResources() {
     }
     
     /// <summary>
@@ -17,7 +17,7 @@ internal sealed class ImageResources {
     /// </summary>
     internal static global::System.Resources.ResourceManager GetResourceManager() {
         if ((resourceMan == null)) {
-            global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(ResourceStrings.GetString(-588578), typeof(ImageResources).Assembly);
+            global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(ResourceStrings.GetString(-588578), typeof(ControlResources).Assembly);
             resourceMan = temp;
         }
         return resourceMan;
