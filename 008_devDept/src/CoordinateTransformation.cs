@@ -126,7 +126,7 @@ internal static class TableReader2
     /// The reads below must stay in this order, because each one starts where the previous one
     /// stopped.
     /// </summary>
-    public static EntryCollection ReadTable(ITokenSource source)
+    public static FontEntryTable ReadTable(ITokenSource source)
     {
         string signature = ReadSignature(source);
 
@@ -165,7 +165,7 @@ internal static class TableReader2
             sections[name] = reader.ReadSection(source, name, topEntries[i], strings, globalEntries);
         }
 
-        return new EntryCollection(header, sections);
+        return new FontEntryTable(header, sections);
     }
 
     private static string ReadSignature(ITokenSource source)

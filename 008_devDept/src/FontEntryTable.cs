@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-internal sealed class EntryCollection
+internal sealed class FontEntryTable
 {
 	private readonly FontSource source;
 	private readonly IReadOnlyDictionary<string, TileQuery> entries;
 	private readonly TileQuery firstEntry;
 
-	public EntryCollection(FontSource source, IReadOnlyDictionary<string, TileQuery> entries)
+	public FontEntryTable(FontSource source, IReadOnlyDictionary<string, TileQuery> entries)
 	{
 		this.source = source;
 		this.entries = entries ?? throw new ArgumentNullException(ResourceStrings.GetString(984678624));
