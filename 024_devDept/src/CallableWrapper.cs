@@ -19,7 +19,7 @@ internal sealed partial class CallableWrapper : ComObjectBase4
 		return NativeObject.GetCallbackHandle<IRefreshable>(target);
 	}
 
-	protected override NativeCallbackTable GetVTable()
+	protected override CallbackTable GetVTable()
 	{
 		return vtable;
 	}
@@ -29,7 +29,7 @@ internal sealed partial class CallableWrapper : ComObjectBase4
 		public CallableVtable() : base(1)
 		{
 			// Registers the single callback slot declared by base(1).
-			Register(new ReturnCodeCallback(HandleCall));
+			RegisterCallback(new ReturnCodeCallback(HandleCall));
 		}
 
 		[UnmanagedFunctionPointer(CallingConvention.StdCall)]

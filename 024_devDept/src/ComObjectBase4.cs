@@ -42,16 +42,16 @@ internal abstract partial class ComObjectBase4 : NativeObjectBase2 {
 	}
 
 
-	internal partial class ComVTable : NativeCallbackTable {
+	internal partial class ComVTable : CallbackTable {
 		/// <summary>
 		/// Three extra slots are reserved for QueryInterface, AddRef and Release. They are
 		/// registered first and in that order, which is the IUnknown layout, so derived methods
 		/// follow after them.
 		/// </summary>
 		public ComVTable(int methodCount) : base(methodCount + 3) {
-			Register(new QueryInterfaceDelegate(zto));
-			Register(new AddRefDelegate(ztp));
-			Register(new ReleaseDelegate(ztq));
+			RegisterCallback(new QueryInterfaceDelegate(zto));
+			RegisterCallback(new AddRefDelegate(ztp));
+			RegisterCallback(new ReleaseDelegate(ztq));
 		}
 
 		[UnmanagedFunctionPointer(CallingConvention.StdCall)]

@@ -30,7 +30,7 @@ internal abstract class NativeObjectBase2 : NativeObject
         Marshal.WriteIntPtr(GetHandle(), GetVTable().GetTablePointer());
         *(nint*)((nint)GetHandle() + sizeof(nint)) = System.Runtime.InteropServices.GCHandle.ToIntPtr(handle);
     }
-    protected abstract NativeCallbackTable GetVTable();
+    protected abstract CallbackTable GetVTable();
     /// <summary>
     /// ptr must point to a block made by Initialize; the second pointer-sized slot holds the
     /// handle, and the cast throws if the target is not of type T.
