@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-internal sealed class DocumentLoader {
+internal sealed class XmlPayloadReader {
     private readonly IFontCatalog fontCatalog;
     private readonly ComponentKind kind;
     private readonly ByteSequenceValue value;
 
-    internal DocumentLoader(ByteSequenceValue value, IFontCatalog fontCatalog, ComponentKind kind) {
+    internal XmlPayloadReader(ByteSequenceValue value, IFontCatalog fontCatalog, ComponentKind kind) {
         // Both dependencies are required. Null throws ArgumentNullException at construction
         // instead of failing later inside ApplyTransforms.
         this.fontCatalog = fontCatalog ?? throw new ArgumentNullException(ResourceStrings.GetString(984727740));
