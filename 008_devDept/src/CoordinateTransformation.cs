@@ -5,9 +5,9 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
-internal sealed class Placeholder3
+internal sealed class EmptyTypeMarker
 {
-    public Placeholder3()
+    public EmptyTypeMarker()
     {
     }
 }
