@@ -354,7 +354,7 @@ internal sealed class FaxDecoderStream : StreamWrapper
     {
       // Past the end, the whole request is zero-filled and count is returned. A Read never returns
       // 0.
-      ArrayHelpers.FillRange<byte>(buffer, offset, offset + count, (byte) 0);
+      ArrayRangeFiller.FillRange<byte>(buffer, offset, offset + count, (byte) 0);
       return count;
     }
     if (this.decodedPosition >= this.decodedLength)
@@ -362,7 +362,7 @@ internal sealed class FaxDecoderStream : StreamWrapper
       this.FetchRow();
       if (this.decodedLength < 0)
       {
-        ArrayHelpers.FillRange<byte>(buffer, offset, offset + count, (byte) 0);
+        ArrayRangeFiller.FillRange<byte>(buffer, offset, offset + count, (byte) 0);
         return count;
       }
     }

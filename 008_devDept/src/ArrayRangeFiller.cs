@@ -1,6 +1,6 @@
 using System;
 
-internal static class ArrayHelpers
+internal static class ArrayRangeFiller
 {
 	public static void FillRange<TItem>(TItem[] self, int sourceIndex,  
 		int length, 
