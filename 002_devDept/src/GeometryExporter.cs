@@ -647,7 +647,7 @@ internal sealed class GeometryExporter : ExporterBase
 				if (cItem.Configs.Count > 0)
 				{
 					List<int> placements = new List<int>();
-					foreach (ConfigBlock cConfig in cItem.Configs)
+					foreach (PartConfiguration cConfig in cItem.Configs)
 					{
 						string sLabel = string.Empty;
 						double[] targetOrigin = new double[3];

@@ -6,12 +6,12 @@ using System.Threading;
 /// Holds one record of label, id, priority, units and six data arrays, plus a static per-thread
 /// counter keyed by managed thread id.
 /// </summary>
-sealed class ConfigBlock
+sealed class PartConfiguration
 {
 	public string Label;
 	internal int Id;
 
-	public ConfigBlock()
+	public PartConfiguration()
 	{
         this.Label = string.Empty;
         // -1 means no id, so TryGetId reports false for it.
@@ -19,7 +19,7 @@ sealed class ConfigBlock
         this.SetDescription(string.Empty);
     }
 
-	public ConfigBlock(int a)
+	public PartConfiguration(int a)
 	{
         this.Label = string.Empty;
         this.Id = a;
@@ -145,16 +145,16 @@ sealed class ConfigBlock
 	/// </summary>
 	internal static int IncrementThreadValue()
 	{
-		int num = ConfigBlock.GetThreadValue() + 1;
-		ConfigBlock.SetThreadValue(num);
+		int num = PartConfiguration.GetThreadValue() + 1;
+		PartConfiguration.SetThreadValue(num);
 		return num;
 	}
 
 	/// <summary>
-	/// Returns a <see cref="T:System.String" /> that represents the current <see cref="T:ConfigBlock" />.
+	/// Returns a <see cref="T:System.String" /> that represents the current <see cref="T:PartConfiguration" />.
 	/// </summary>
 	/// <returns>
-	/// A <see cref="T:System.String" /> that represents the current <see cref="T:ConfigBlock" />.
+	/// A <see cref="T:System.String" /> that represents the current <see cref="T:PartConfiguration" />.
 	/// </returns>
 	public override string ToString()
 	{
