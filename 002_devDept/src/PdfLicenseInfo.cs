@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-sealed class LicenseData
+sealed class PdfLicenseInfo
 {
     /// <summary>
     /// Every string may be null; a null store becomes an empty dictionary, so GetStore never
     /// returns null.
     /// </summary>
-    internal LicenseData(PdfDictionary a, string b, string c, string d, string e, string f, string g, string h, string i)
+    internal PdfLicenseInfo(PdfDictionary a, string b, string c, string d, string e, string f, string g, string h, string i)
     {
         store = a ?? new PdfDictionary(new Dictionary<PdfName, Expression2>());
         productName = b;
@@ -47,9 +47,9 @@ sealed class LicenseData
     /// <summary>
     /// Shared instance with every field null, so its text holds no entries.
     /// </summary>
-    static readonly LicenseData empty = new LicenseData(null, null, null, null, null, null, null, null, null);
+    static readonly PdfLicenseInfo empty = new PdfLicenseInfo(null, null, null, null, null, null, null, null, null);
 
-    internal static LicenseData GetEmpty()
+    internal static PdfLicenseInfo GetEmpty()
     {
         return empty;
     }
