@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 
-internal static class TextUtilities
+internal static class CombiningMarkText
 {
     private static readonly HashSet<string> Keywords = new HashSet<string>
     {
