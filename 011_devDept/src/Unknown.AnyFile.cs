@@ -548,7 +548,7 @@ internal sealed class LinkRecord : ISurfaceKeyAccessor {
     }
 }
 internal sealed class CharRecord {
-    public Binding header;
+    public DiffuseBinding header;
     public char marker;
     public Frame2 trailer;
     public CharRecord() {

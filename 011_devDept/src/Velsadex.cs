@@ -173,12 +173,12 @@ internal sealed class KeyedLineSegment : ICurveKeyAccessor
 	}
 }
 
-internal sealed class Binding : ISurfaceKeyAccessor
+internal sealed class DiffuseBinding : ISurfaceKeyAccessor
 {
 	private ChunkData handle;
 	public HeaderBlock2 Diffuse;
 
-	public Binding()
+	public DiffuseBinding()
 	{
 	}
 
