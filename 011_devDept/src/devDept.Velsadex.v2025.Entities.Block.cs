@@ -1,8 +1,8 @@
 /// <summary>
-/// Segment holds a start value, the limits given by Minimum and Maximum, and separate scale factors
+/// AxisScaleSegment holds a start value, the limits given by Minimum and Maximum, and separate scale factors
 /// for the two axes.
 /// </summary>
-internal sealed class Segment
+internal sealed class AxisScaleSegment
 {
 	public dje_zT9AHTVDVPL7LP8JNTSYJ98AE2RY2BPLA7W_ejd Start;
 
