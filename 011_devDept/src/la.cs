@@ -25,7 +25,7 @@ internal sealed class RunStatistics
 /// Holds colour components as 16-bit values together with a key reached through the accessor
 /// interface.
 /// </summary>
-internal sealed class PackedRecord : ICurveKeyAccessor
+internal sealed class Color16Record : ICurveKeyAccessor
 {
     private ChannelData _key;
 
