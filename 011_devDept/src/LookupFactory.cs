@@ -5,8 +5,8 @@ using System;
 /// </summary>
 internal static class LookupFactory<T0>
 {
-    public static LookupTable<T0, TKey> Create<TKey>(Func<T0, TKey> keySelector)
+    public static KeyedComparer<T0, TKey> Create<TKey>(Func<T0, TKey> keySelector)
     {
-        return new LookupTable<T0, TKey>(keySelector);
+        return new KeyedComparer<T0, TKey>(keySelector);
     }
 }
