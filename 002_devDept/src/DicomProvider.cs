@@ -8,7 +8,7 @@ using System.Linq;
 /// Process-wide cache of parsed content keyed by path, with case ignored; all access goes through
 /// one lock.
 /// </summary>
-internal static class ResourceCache
+internal static class ParsedContentCache
 {
     static readonly Dictionary<string, Content> registry = new Dictionary<string, Content>(StringComparer.OrdinalIgnoreCase);
     static readonly object syncRoot = new object();
