@@ -140,7 +140,7 @@ internal struct BoundaryRecord
 	public Vector33 Secondary;
 }
 
-internal struct SectionEntry
+internal struct SectionTableEntry
 {
 	public string Name;
 	public uint Size;
