@@ -294,7 +294,7 @@ internal sealed class NameTokenParser : IRecordStep
 	}
 }
 
-internal sealed class ParseState
+internal sealed class LineParseState
 {
 	public int Position;
 	public int LineNumber;
@@ -305,7 +305,7 @@ internal sealed class ParseState
 	public long Offset;
 	public ParseNode Current;
 
-	public ParseState()
+	public LineParseState()
 	{
 		Position = 0;
 		Flags = 0;

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Record of parse state passed to and from native code; fields keep this order, since a sequential
 /// layout would follow declaration order.
 /// </summary>
-internal struct ParseState
+internal struct NativeParseState
 {
     public string Name;
     public int Kind;

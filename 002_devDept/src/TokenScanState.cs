@@ -1,7 +1,7 @@
 /// <summary>
 /// Index and Length start at -1 to mean not yet set; everything else starts at zero.
 /// </summary>
-internal sealed class ParseState
+internal sealed class TokenScanState
 {
     public int Mode;
     public int Start;
@@ -12,7 +12,7 @@ internal sealed class ParseState
     public long Offset;
     public ars Token;
 
-    public ParseState()
+    public TokenScanState()
     {
         Mode = 0;
         Position = 0;
