@@ -479,7 +479,7 @@ internal sealed class SurfaceWrapper : GraphNode
     {
         // The surface and both coordinate arrays are copied, so changes to the clone do not reach
         // the source.
-        SurfaceWrapper result = new SurfaceWrapper(surface.Clone(), NumericHelpers.CopyArray(textureCoordinates), NumericHelpers.CopyArray(textureCoordinates2));
+        SurfaceWrapper result = new SurfaceWrapper(surface.Clone(), ArrayCodecHelpers.CopyArray(textureCoordinates), ArrayCodecHelpers.CopyArray(textureCoordinates2));
         result.SetDependencies(GetDependencies());
         result.SetMappings(GetMappings());
         // The parent is set before the children are cloned, and each child is cloned with the new

@@ -751,8 +751,8 @@ public Vertex3 End;
 public ShapeRecord3() {
 }
 }
-internal sealed class NumericHelpers {
-public NumericHelpers() {
+internal sealed class ArrayCodecHelpers {
+public ArrayCodecHelpers() {
 }
 private static string[][] entries = new string[][] {
 new string[] { StringLookup.GetString(1159823605), StringLookup.GetString(1159773215) },
