@@ -6,7 +6,7 @@ using devDept.Geometry;
 using devDept.Eyeshot;
 
 //Quad tree node used by the hidden lines algorithm. Loops inside thread to avoid overheads.
-internal sealed class QuadTreeNode : ItemNode {
+internal sealed class QuadTreeNode : IndexedTreeNode {
 	internal IList<GfxElement> Segments;
 	internal double MinX;
 	internal double MaxX;

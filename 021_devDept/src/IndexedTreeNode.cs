@@ -1,16 +1,16 @@
 using System.Collections.Generic;
 
-internal class ItemNode
+internal class IndexedTreeNode
 {
-    protected ItemNode[] children;
+    protected IndexedTreeNode[] children;
 
-    public ItemNode()
+    public IndexedTreeNode()
     {
     }
 
-    internal ItemNode FindByPath(List<int> indexi)
+    internal IndexedTreeNode FindByPath(List<int> indexi)
     {
-        ItemNode currNode = this;
+        IndexedTreeNode currNode = this;
 
         for (int i = 0; i < indexi.Count; i++)
         {
@@ -21,14 +21,14 @@ internal class ItemNode
         return currNode;
     }
 
-    internal ItemNode FindByPath(LinkedList<int> indexi)
+    internal IndexedTreeNode FindByPath(LinkedList<int> indexi)
     {
         LinkedListNode<int> current = indexi.First;
 
         if (current != null)
         {
             // Same walk as the list overload; an empty linked list returns this node.
-            ItemNode node = children[current.Value];
+            IndexedTreeNode node = children[current.Value];
             while (current.Next != null)
             {
                 current = current.Next;
