@@ -1,21 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-<<<<<<<< HEAD:008_devDept/src/FontTileCollection.cs
 internal sealed class FontTileCollection
-========
-internal sealed class FontTileCollection
->>>>>>>> s5-r3-c:008_devDept/src/FontTileCollection.cs
 {
 	private readonly FontSource source;
 	private readonly IReadOnlyDictionary<string, TileQuery> entries;
 	private readonly TileQuery firstEntry;
 
-<<<<<<<< HEAD:008_devDept/src/FontTileCollection.cs
 	public FontTileCollection(FontSource source, IReadOnlyDictionary<string, TileQuery> entries)
-========
-	public FontTileCollection(FontSource source, IReadOnlyDictionary<string, TileQuery> entries)
->>>>>>>> s5-r3-c:008_devDept/src/FontTileCollection.cs
 	{
 		this.source = source;
 		this.entries = entries ?? throw new ArgumentNullException(ResourceStrings.GetString(984678624));
