@@ -39,7 +39,7 @@ internal sealed class ThumbnailSaveWork : devDept.WorkUnit, IDisposable
         newThumbnail = thumbnail;
     }
 
-    protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs args)
+    public override void DoWork(BackgroundWorker worker, DoWorkEventArgs args)
     {
         Stream content = null;
 

@@ -53,12 +53,12 @@ internal sealed class DeviceGrayFunction : ChannelMapperBase
         else                   return new ConstantFunction ( gray );
     }
 
-    public override IColorSource __nadc8129fbe65ec4365b8d84e ( )
+    public override IColorSource GetInitialColor( )
     {
         return ConstantFunction.nsp ( );
     }
 
-    internal override IReadOnlyList<byte> __nc16587b57b93f7767f1fedcc ( IReadOnlyList<byte> componentValues )
+    internal override IReadOnlyList<byte> TransformBytes( IReadOnlyList<byte> componentValues )
     {
         return componentValues;
     }

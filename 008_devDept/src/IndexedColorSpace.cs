@@ -152,15 +152,15 @@ internal sealed class IndexedColorSpace : ChannelMapperBase
         return ((IEnumerable<byte>)a).ToArray();
     }
 
-    public override IColorSource __nadc8129fbe65ec4365b8d84e()
+    public override IColorSource GetInitialColor()
     {
         return this.Encode(new double[1]);
     }
 
-    internal override IReadOnlyList<byte> __nc16587b57b93f7767f1fedcc(IReadOnlyList<byte> a)
+    internal override IReadOnlyList<byte> TransformBytes(IReadOnlyList<byte> a)
     {
         byte[] array = this.ExpandLookup(a);
-        return BaseSpace().__nc16587b57b93f7767f1fedcc(array);
+        return BaseSpace().TransformBytes(array);
     }
 
     private IEnumerable<byte> LookupSingle(byte index)

@@ -309,12 +309,12 @@ internal sealed class CmykColorSpace : ChannelMapperBase
         return new CmykColor(cyan, magenta, yellow, black);
     }
 
-    public override IColorSource GetDefaultColor()
+    public override IColorSource GetInitialColor()
     {
         return CmykColor.GetBlack();
     }
 
-    internal override IReadOnlyList<byte> ConvertBytes(IReadOnlyList<byte> bytes)
+    internal override IReadOnlyList<byte> TransformBytes(IReadOnlyList<byte> bytes)
     {
         return bytes;
     }

@@ -53,12 +53,12 @@ internal sealed class RgbColorSpace : ChannelMapperBase
 		return new RgbColor(red, green, blue);
 	}
 
-	public override IColorSource GetDefaultColor()
+	public override IColorSource GetInitialColor()
 	{
 		return RgbColor.Black;
 	}
 
-	internal override IReadOnlyList<byte> MapSamples(IReadOnlyList<byte> samples)
+	internal override IReadOnlyList<byte> TransformBytes(IReadOnlyList<byte> samples)
 	{
 		return samples;
 	}

@@ -29,15 +29,15 @@ internal sealed class CachedRampConverter : BindingResult
         this.interp1dx = interpolation1d;
     }
 
-    public override int Dimension
+    public override int ChannelCount()
     {
-        get { return 1; }
+        return 1;
     }
 
-    internal override int TotalDimension
+    internal override int Precision()
     {
         // Output width is that of the inner space, not this one-component input.
-        get { return InnerMap().Dimension; }
+        return InnerMap().ChannelCount();
     }
 
     public InternedString InnerTransform()
@@ -55,22 +55,22 @@ internal sealed class CachedRampConverter : BindingResult
         return interp1dx;
     }
 
-    internal override double[] ConvertToRgb(params double[] d)
+    internal override double[] ApplyCurve(params double[] d)
     {
         // Maps the single value through the domain mapper, then lets the inner space produce RGB.
         var normalized = DomainMapper().multVectByMat(new[] { d[0] });
-        return InnerMap().ConvertToRgb(normalized);
+        return InnerMap().ApplyCurve(normalized);
     }
 
-    public override IPointSource __n04760269923c37c20780ccac(params double[] ds)
+    public override IPointSource ToPointSource(params double[] ds)
     {
-        if (ds == null || ds.Length != Dimension)
-            throw new ArgumentException($"Invalid dimension for {nameof(ds)}. Require an array of {Dimension} components, but actually {ds?.Length ?? 0}.", nameof(ds));
+        if (ds == null || ds.Length != ChannelCount())
+            throw new ArgumentException($"Invalid dimension for {nameof(ds)}. Require an array of {ChannelCount()} components, but actually {ds?.Length ?? 0}.", nameof(ds));
         else
             return RGBFromValues1D.GetOrAdd(ds[0], CreateColor);
     }
 
-    internal override IReadOnlyList<byte> ConvertPixels(IReadOnlyList<byte> sourceBytes)
+    internal override IReadOnlyList<byte> TransformBytes(IReadOnlyList<byte> sourceBytes)
     {
         var convertedRGBs = new Dictionary<int, double[]>();
         var converted2RGBBytes = new List<byte>();
@@ -84,28 +84,28 @@ internal sealed class CachedRampConverter : BindingResult
             // Caches per byte value, so at most 256 distinct conversions happen per call.
             if (!convertedRGBs.TryGetValue(value, out var rgb))
             {
-                rgb = ConvertToRgb(value / 255.0);
+                rgb = ApplyCurve(value / 255.0);
                 convertedRGBs[value] = rgb;
             }
 
             // Writes as many bytes as the inner space returns, so the output is not necessarily
             // three per pixel.
             for (int j = 0; j < rgb.Length; j++){
-                converted2RGBBytes.Add(BindingResult.wjm(rgb[j]));
+                converted2RGBBytes.Add(ToByteScale(rgb[j]));
             }
         }
         return converted2RGBBytes;
     }
 
-    public override IPointSource CreateBlack()
+    public override IPointSource CreateState()
     {
         // Uses the value 1 as black for this space.
-        return this.__n04760269923c37c20780ccac(1d);
+        return this.ToPointSource(1d);
     }
 
     private IPointSource CreateColor(double value)
     {
         var normalized = DomainMapper().multVectByMat(new[] { value });
-        return InnerMap().__n04760269923c37c20780ccac(normalized);
+        return InnerMap().ToPointSource(normalized);
     }
 }

@@ -48,15 +48,15 @@ internal sealed class CalRgbColorSpace : BindingResult
     }
 
     /// <inheritdoc/>
-    public override int ComponentCount()
+    public override int ChannelCount()
     {
         return 3;
     }
 
     /// <inheritdoc/>
-    internal override int ComponentCountInternal()
+    internal override int Precision()
     {
-        return this.ComponentCount();
+        return this.ChannelCount();
     }
 
     public System.Collections.Generic.IReadOnlyList<double> WhitePoint()
@@ -86,40 +86,40 @@ internal sealed class CalRgbColorSpace : BindingResult
     }
 
     /// <inheritdoc/>
-    internal override System.Collections.Generic.IReadOnlyList<byte> ConvertBytes(System.Collections.Generic.IReadOnlyList<byte> inputBuffer)
+    internal override System.Collections.Generic.IReadOnlyList<byte> TransformBytes(System.Collections.Generic.IReadOnlyList<byte> inputBuffer)
     {
         var output = new System.Collections.Generic.List<byte>();
         for (int i = 0; i < inputBuffer.Count; i += 3)
         {
-            var r = this.ConvertValues(inputBuffer[i] / 255.0, inputBuffer[i + 1] / 255.0, inputBuffer[i + 2] / 255.0);
-            output.Add(BindingResult.wjm(r[0]));
-            output.Add(BindingResult.wjm(r[1]));
-            output.Add(BindingResult.wjm(r[2]));
+            var r = this.ApplyCurve(inputBuffer[i] / 255.0, inputBuffer[i + 1] / 255.0, inputBuffer[i + 2] / 255.0);
+            output.Add(ToByteScale(r[0]));
+            output.Add(ToByteScale(r[1]));
+            output.Add(ToByteScale(r[2]));
         }
 
         return output;
     }
 
     /// <inheritdoc/>
-    internal override double[] ConvertValues(params double[] valuesBuffer)
+    internal override double[] ApplyCurve(params double[] valuesBuffer)
     {
         var (L, u, v) = this.converter.Convert((valuesBuffer[0], valuesBuffer[1], valuesBuffer[2]));
         return new[] { L, u, v };
     }
 
     /// <inheritdoc/>
-    public override IPointSource ToColor(params double[] v)
+    public override IPointSource ToPointSource(params double[] v)
     {
-        if (v == null || v.Length != this.ComponentCount())
+        if (v == null || v.Length != this.ChannelCount())
         {
-            throw new System.ArgumentException(string.Format(StringTable.lha(873887358), this.ComponentCount(), v == null ? 0 : v.Length), StringTable.lha(873887546));
+            throw new System.ArgumentException(string.Format(StringTable.lha(873887358), this.ChannelCount(), v == null ? 0 : v.Length), StringTable.lha(873887546));
         }
 
         return this.ToColor((v[0], v[1], v[2]));
     }
 
     /// <inheritdoc/>
-    public override IPointSource CreateBlackColor()
+    public override IPointSource CreateState()
     {
         return this.ToColor((0, 0, 0));
     }

@@ -928,12 +928,12 @@ sealed class IccBasedColorSpace : BindingResult {
     internal override double[] ApplyCurve(params double[] values) {
         return Alternate.ApplyCurve(values);
     }
-    public override IPointSource __n04760269923c37c20780ccac(params double[] values) {
+    public override IPointSource ToPointSource(params double[] values) {
         if (values != null) {
             // values must hold exactly ChannelCount entries, and they are passed to the alternate
             // unchanged.
             if (values.Length == ChannelCount()) {
-                return Alternate.__n04760269923c37c20780ccac(values);
+                return Alternate.ToPointSource(values);
             }
         }
         throw new System.ArgumentException(string.Format(StringTable.GetString(873887358), ChannelCount(), values.Length), StringTable.GetString(873886776));
@@ -941,7 +941,7 @@ sealed class IccBasedColorSpace : BindingResult {
     public override IPointSource CreateState() {
         // Every channel gets the same start value, computed from the first channel's range only.
         double[] values = System.Linq.Enumerable.ToArray<double>(System.Linq.Enumerable.Repeat<double>(Brush3.izs(0, Ranges[0], Ranges[1]), ChannelCount()));
-        return __n04760269923c37c20780ccac(values);
+        return ToPointSource(values);
     }
     internal override System.Collections.Generic.IReadOnlyList<byte> TransformBytes(System.Collections.Generic.IReadOnlyList<byte> bytes) {
         return Alternate.TransformBytes(bytes);

@@ -15,7 +15,7 @@ internal static class ImageDecoder
         try
         {
             collection = ImageFilters.vhj(source.GetView(), collection, source.GetMipLevels(), source.GetWidth(), source.__nb54bfa9fc67f58fdafe20f20());
-            var num = source.GetView().__nc2f68d08f3a46b90808fa831();
+            var num = source.GetView().Precision();
             var flag = num == 3;
             var writer = PixelBuffer.zlk(source.GetWidth(), source.__nb54bfa9fc67f58fdafe20f20(), false);
             // Expected byte count is width × height × components; for example, 10×4 RGB needs 120

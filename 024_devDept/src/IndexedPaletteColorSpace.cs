@@ -65,14 +65,14 @@ internal sealed class IndexedPaletteColorSpace : BindingResult
 			// rather than a fixed 1, 3 or 4.
 			expand = (byte i) =>
 			{
-				byte[] components = new byte[GetBaseSpace().__ne55cd321149dd1a2429ed4ed()];
-				for (int p = 0; p < GetBaseSpace().__ne55cd321149dd1a2429ed4ed(); p++)
+				byte[] components = new byte[GetBaseSpace().ChannelCount()];
+				for (int p = 0; p < GetBaseSpace().ChannelCount(); p++)
 				{
-					components[p] = GetLookupTable()[i * GetBaseSpace().__ne55cd321149dd1a2429ed4ed() + p];
+					components[p] = GetLookupTable()[i * GetBaseSpace().ChannelCount() + p];
 				}
 				return components;
 			};
-			componentCount = GetBaseSpace().__ne55cd321149dd1a2429ed4ed();
+			componentCount = GetBaseSpace().ChannelCount();
 			break;
 		}
 		if (expand != null)
@@ -95,7 +95,7 @@ internal sealed class IndexedPaletteColorSpace : BindingResult
 	{
 		// Table bytes are scaled to 0..1 before the base space resolves them, so 255 becomes 1.0
 		// and 128 becomes about 0.502.
-		return GetBaseSpace().__n04760269923c37c20780ccac(ExpandIndices(new byte[1] { (byte)index }).Select((byte b) => (double)(int)b / 255.0).ToArray());
+		return GetBaseSpace().ToPointSource(ExpandIndices(new byte[1] { (byte)index }).Select((byte b) => (double)(int)b / 255.0).ToArray());
 	}
 
 	private IEnumerable<byte> ExpandThree(byte index)
@@ -123,41 +123,41 @@ internal sealed class IndexedPaletteColorSpace : BindingResult
 		return new byte[1] { GetLookupTable()[index] };
 	}
 
-	public override IPointSource __nd7a85eebf91b838804c91001()
+	public override IPointSource CreateState()
 	{
 		// The initial colour is palette entry 0.
-		return __n04760269923c37c20780ccac(new double[1]);
+		return ToPointSource(new double[1]);
 	}
 
-	internal override double[] __ne1a234369c419b2dcaab656e(params double[] values)
+	internal override double[] ApplyCurve(params double[] values)
 	{
-		return GetBaseSpace().__ne1a234369c419b2dcaab656e(ExpandIndices(new byte[1] { (byte)values[0] }).Select((byte b) => (double)(int)b / 255.0).ToArray());
+		return GetBaseSpace().ApplyCurve(ExpandIndices(new byte[1] { (byte)values[0] }).Select((byte b) => (double)(int)b / 255.0).ToArray());
 	}
 
-	public override IPointSource __n04760269923c37c20780ccac(params double[] values)
+	public override IPointSource ToPointSource(params double[] values)
 	{
 		// An indexed space has exactly one component, so any other array length is rejected.
-		if (values == null || values.Length != __ne55cd321149dd1a2429ed4ed())
+		if (values == null || values.Length != ChannelCount())
 		{
-			throw new ArgumentException(string.Format(StringTable.lha(873887358), __ne55cd321149dd1a2429ed4ed(), values.Length), "values");
+			throw new ArgumentException(string.Format(StringTable.lha(873887358), ChannelCount(), values.Length), "values");
 		}
 		// Results are cached per index value, so each palette entry is resolved once; the index is
 		// truncated to a byte inside the lookup.
 		return colorCache.GetOrAdd(values[0], LookupColor);
 	}
 
-	internal override IReadOnlyList<byte> __nc4b186e980fafc8adc4f2785(IReadOnlyList<byte> indices)
+	internal override IReadOnlyList<byte> TransformBytes(IReadOnlyList<byte> indices)
 	{
 		byte[] expanded = ExpandIndices(indices);
-		return GetBaseSpace().__nc4b186e980fafc8adc4f2785(expanded);
+		return GetBaseSpace().TransformBytes(expanded);
 	}
 
-	internal override int __nc2f68d08f3a46b90808fa831()
+	internal override int Precision()
 	{
-		return GetBaseSpace().__nc2f68d08f3a46b90808fa831();
+		return GetBaseSpace().Precision();
 	}
 
-	public override int __ne55cd321149dd1a2429ed4ed()
+	public override int ChannelCount()
 	{
 		return 1;
 	}

@@ -54,14 +54,14 @@ internal sealed class LabColorSpace : BindingResult
         mCIEXYZColorSpace = new ColorTransform(new ValueTuple<double, double, double>(WhitePoint()[0], WhitePoint()[1], WhitePoint()[2]), ColorSpace3.Standard);
     }
 
-    public override int Dimension
+    public override int ChannelCount()
     {
-        get { return 3; }
+        return 3;
     }
 
-    internal override int TotalDimension
+    internal override int Precision()
     {
-        get { return Dimension; }
+        return ChannelCount();
     }
 
     /// <summary>
@@ -90,11 +90,11 @@ internal sealed class LabColorSpace : BindingResult
 
     private RgbColor2 ToColor(ValueTuple<double, double, double> lab)
     {
-        var rgb = ConvertToRgb(lab.Item1, lab.Item2, lab.Item3);
+        var rgb = ApplyCurve(lab.Item1, lab.Item2, lab.Item3);
         return new RgbColor2(rgb[0], rgb[1], rgb[2]);
     }
 
-    internal override IReadOnlyList<byte> ConvertPixels(IReadOnlyList<byte> sourceBytes)
+    internal override IReadOnlyList<byte> TransformBytes(IReadOnlyList<byte> sourceBytes)
     {
         var bytes = new List<byte>();
 
@@ -102,10 +102,10 @@ internal sealed class LabColorSpace : BindingResult
         // so L also arrives in 0..1 here.
         for (int i = 0; i < sourceBytes.Count; i += 3)
         {
-            var rgb = ConvertToRgb((sourceBytes[i + 0] / 255.0), (sourceBytes[i + 1] / 255.0), (sourceBytes[i + 2] / 255.0));
-            bytes.Add(BindingResult.wjm(rgb[0]));
-            bytes.Add(BindingResult.wjm(rgb[1]));
-            bytes.Add(BindingResult.wjm(rgb[2]));
+            var rgb = ApplyCurve((sourceBytes[i + 0] / 255.0), (sourceBytes[i + 1] / 255.0), (sourceBytes[i + 2] / 255.0));
+            bytes.Add(ToByteScale(rgb[0]));
+            bytes.Add(ToByteScale(rgb[1]));
+            bytes.Add(ToByteScale(rgb[2]));
         }
 
         return bytes;
@@ -123,7 +123,7 @@ internal sealed class LabColorSpace : BindingResult
     /// <summary>
     /// d is [L, a, b]; a and b are passed with the a and b bounds from Ranges() before use.
     /// </summary>
-    internal override double[] ConvertToRgb(params double[] d)
+    internal override double[] ApplyCurve(params double[] d)
     {
         var a_ = Brush3.izs(d[1], Ranges()[0], Ranges()[1]);
         var c_ = Brush3.izs(d[2], Ranges()[2], Ranges()[3]);
@@ -144,16 +144,16 @@ internal sealed class LabColorSpace : BindingResult
         return ret;
     }
 
-    public override IPointSource __n04760269923c37c20780ccac(params double[] ds)
+    public override IPointSource ToPointSource(params double[] ds)
     {
         // Exactly three components are required; null reports a length of 0 in the message.
-        if (ds == null || ds.Length != Dimension)
-            throw new ArgumentException($"Invalid dimension for {nameof(ds)}. Require an array of {Dimension} components, but actually {ds?.Length ?? 0}.", nameof(ds));
+        if (ds == null || ds.Length != ChannelCount())
+            throw new ArgumentException($"Invalid dimension for {nameof(ds)}. Require an array of {ChannelCount()} components, but actually {ds?.Length ?? 0}.", nameof(ds));
         else
             return ToColor(new ValueTuple<double, double, double>(ds[0], ds[1], ds[2]));
     }
 
-    public override IPointSource CreateBlack()
+    public override IPointSource CreateState()
     {
         // Black is L = 0 with a and b taken from zero and the range bounds, so it stays valid when
         // zero lies outside the a or b range.

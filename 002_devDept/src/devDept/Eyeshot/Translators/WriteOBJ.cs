@@ -172,7 +172,7 @@ namespace devDept.Eyeshot.Translators
         }
 
         /// <summary>DoWork function called by background worker.</summary>
-		protected internal override void DoWork(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs doWorkEventArgs)
 		{
             DoWorkCore(worker, doWorkEventArgs);
 		}

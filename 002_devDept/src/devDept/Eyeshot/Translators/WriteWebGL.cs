@@ -230,7 +230,7 @@ namespace devDept.Eyeshot.Translators
             htmlTemplate = templatePath;
         }
 
-        protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+        public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
             Diagnostics2.GetInstance().Trace(Diagnostics2.GetCaller(), "", null);
             try

@@ -43,7 +43,7 @@ namespace devDept.Eyeshot.Translators
 		/// <summary>
 		/// Performs the work of serializing the model to ASC format.
 		/// </summary>
-		protected internal override void DoWork(BackgroundWorker worker,DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker,DoWorkEventArgs doWorkEventArgs)
 		{
 			InitializeDoWork();
 			DoWork2(worker, doWorkEventArgs);

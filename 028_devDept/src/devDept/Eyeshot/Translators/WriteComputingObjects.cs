@@ -29,7 +29,7 @@ namespace devDept.Eyeshot.Translators
 		/// <summary>
 		/// Performs the work of serializing the model.
 		/// </summary>
-		protected internal override void DoWork(BackgroundWorker worker,DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker,DoWorkEventArgs doWorkEventArgs)
 		{
 			InitializeDoWork();
 			DoWork2(worker, doWorkEventArgs);
