@@ -18,7 +18,7 @@ internal abstract partial class ComObjectBase4 : NativeObjectBase2 {
 	/// is set to IntPtr.Zero, so callers never get a stale pointer.
 	/// </summary>
 	protected int QueryInterfaceCore(ref Guid iid, out IntPtr pV) {
-		ComObjectBase4 cons = (ComObjectBase4)((ComInterface)GetOwner().__na74c60d4092aecf1471aede4()).mdv(iid);
+		ComObjectBase4 cons = (ComObjectBase4)((ComInterface)GetOwner().GetInner()).mdv(iid);
 		if (cons != null) {
 			((IHandleProvider)GetOwner()).GetRefCount();
 

@@ -139,7 +139,7 @@ internal class NativeObject
             return ((NativeObject) callback).GetHandle();
         }
 
-        var weakCallback = callback.__na74c60d4092aecf1471aede4() as ComInterface;
+        var weakCallback = callback.GetInner() as ComInterface;
         // A new wrapper is built only when the callback has none attached yet.
         if (weakCallback == null) {
             weakCallback = new ComInterface();
@@ -155,7 +155,7 @@ internal class NativeObject
     /// <summary>
     /// Native objects cannot be chained as inner disposables, so both chain members always throw.
     /// </summary>
-    IDisposable IDisposableChain.__na74c60d4092aecf1471aede4() {
+    IDisposable IDisposableChain.GetInner() {
         throw new InvalidOperationException(StringTable.lha(873905511));
     }
 

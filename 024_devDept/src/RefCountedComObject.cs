@@ -49,7 +49,7 @@ internal abstract class RefCountedComObject : ComBase, IDisposableChain, IDispos
                 // object.
                 if (c1 == 1)
                 {
-                    ((IDisposableChain)this).__na74c60d4092aecf1471aede4().Dispose();
+                    ((IDisposableChain)this).GetInner().Dispose();
                     ((IDisposableChain)this).SetInner(null);
                 }
                 return c1 - 1;
@@ -60,14 +60,14 @@ internal abstract class RefCountedComObject : ComBase, IDisposableChain, IDispos
 
     public ComInterface2 QueryHandle(ref Guid iid, out IntPtr handle)
     {
-        var c1 = (ComInterface)((IDisposableChain)this).__na74c60d4092aecf1471aede4();
+        var c1 = (ComInterface)((IDisposableChain)this).GetInner();
         handle = c1.mdu(iid);
         // A zero handle is reported as NoInterface instead of as an error.
         if (handle == IntPtr.Zero) return ComInterface2.NoInterface;
         return ComInterface2.Ok;
     }
 
-    IDisposable IDisposableChain.__na74c60d4092aecf1471aede4() => this.inner;
+    IDisposable IDisposableChain.GetInner() => this.inner;
 
     void IDisposableChain.SetInner(IDisposable p) => this.inner = p;
 }
