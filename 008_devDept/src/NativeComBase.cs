@@ -46,9 +46,9 @@ internal partial class NativeComBase : SharpDX.ComObject {
         }
     }
 
-    protected override void OnRelease(IntPtr handle) {
+    protected override void NativePointerUpdated(IntPtr handle) {
         ReleaseBuffer();
-        base.OnRelease(handle);
+        base.NativePointerUpdated(handle);
     }
 
     protected override void Dispose(bool disposing) {
@@ -59,7 +59,7 @@ internal partial class NativeComBase : SharpDX.ComObject {
     }
 
     /// <summary>
-    /// Nulls the field after releasing, so a later Dispose or OnRelease does not release twice.
+    /// Nulls the field after releasing, so a later Dispose or NativePointerUpdated does not release twice.
     /// </summary>
     private void ReleaseBuffer() {
         if (buffer != null) {
