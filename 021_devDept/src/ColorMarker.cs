@@ -1,9 +1,9 @@
 using System.Drawing;
 
-internal sealed class ColorMarker : EntityBase {
+internal sealed class ColorMarker : ElementBase2 {
  public ColorMarker(Color color, string layerName) : base("TABLE COLOR", false, layerName, color) {
-  typeNumber = 314;
-  description = "AutoCAD Color Index (ACI)";
+  EntityType = 314;
+  EntityLabel = "AutoCAD Color Index (ACI)";
  }
 
  public ColorMarker(int sequence, int colorNumber, int level, int matrix, bool subordinate, bool visible, int form) : base(sequence, colorNumber, level, matrix, subordinate, visible, form) {}
@@ -13,24 +13,24 @@ internal sealed class ColorMarker : EntityBase {
  /// </summary>
  public override void WriteParameters(System.Collections.Generic.Dictionary<string, int> indices) {
   base.WriteParameters(indices);
-  double red = 100 * color.R / 255d;
-  double green = 100 * color.G / 255d;
-  double blue = 100 * color.B / 255d;
-  AppendParameter(red, ',');
-  AppendParameter(green, ',');
-  AppendParameter(blue, ';');
+  double red = 100 * Color.R / 255d;
+  double green = 100 * Color.G / 255d;
+  double blue = 100 * Color.B / 255d;
+  WriteValue(red, ',');
+  WriteValue(green, ',');
+  WriteValue(blue, ';');
  }
 
- public override void LoadAttributes(string data, System.Collections.Generic.List<EntityBase> entities) {
-  string[] fields = SplitParameters(data);
+ public override void ReadParameters(string data, System.Collections.Generic.List<ElementBase2> entities) {
+  string[] fields = SplitFields(data);
   // The reverse of the write step, truncated on the way back. Field 0 is skipped.
   int red = (int)(devDept.Geometry.Utility.DoubleParse(fields[1]) * 255d / 100d);
   int green = (int)(devDept.Geometry.Utility.DoubleParse(fields[2]) * 255d / 100d);
   int blue = (int)(devDept.Geometry.Utility.DoubleParse(fields[3]) * 255d / 100d);
-  color = Color.FromArgb(red, green, blue);
+  Color = Color.FromArgb(red, green, blue);
  }
 
  public Color GetColor() {
-  return color;
+  return Color;
  }
 }

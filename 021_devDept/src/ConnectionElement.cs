@@ -4,16 +4,16 @@ using System.Collections.Generic;
 /// <summary>
 ///   Group entity that marks its members when linked
 /// </summary>
-internal sealed class ConnectionElement : EntityBase
+internal sealed class ConnectionElement : ElementBase2
 {
     public ConnectionElement(int directoryIndex, int parameterIndex, int parameterLines, int structure, bool blanked, bool subordinate, int form)
         : base(directoryIndex, parameterIndex, parameterLines, structure, blanked, subordinate, form)
     {
-        TypeNumber = 402;
-        TypeName = StringResolver.Lookup(965893832);
+        EntityType = 402;
+        EntityLabel = StringResolver.Lookup(965893832);
     }
 
-    public override void LinkElements(string parameters, List<EntityBase> entities)
+    public override void ReadParameters(string parameters, List<ElementBase2> entities)
     {
         // A trailing ';' is cut before splitting. The second field holds the count, and it is
         // clamped to the fields that actually follow.
@@ -29,7 +29,7 @@ internal sealed class ConnectionElement : EntityBase
                 // A pointer is halved to get the entity position; one out of range is skipped.
                 int entityIndex = pointers[i] / 2;
                 if (entityIndex >= 0 && entityIndex < entities.Count)
-                    entities[entityIndex].SetDependent(true);
+                    entities[entityIndex].SetMarked(true);
             }
         }
     }

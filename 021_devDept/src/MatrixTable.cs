@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using devDept.Geometry;
 
-internal sealed class MatrixTable : EntityBase
+internal sealed class MatrixTable : ElementBase2
 {
 	#region Variables
 
@@ -20,8 +20,8 @@ internal sealed class MatrixTable : EntityBase
 
 	public MatrixTable(bool enabled, string layer, Color color, bool extra) : base(StringResolver.Lookup(966157161), enabled, layer, color)
 	{
-		entityType = 114;
-		entityLabel = StringResolver.Lookup(965893844);
+		EntityType = 114;
+		EntityLabel = StringResolver.Lookup(965893844);
 	}
 
 	public MatrixTable(int first, int second, int third, int fourth, bool fifth, bool sixth, int seventh) : base(first, second, third, fourth, fifth, sixth, seventh)
@@ -40,9 +40,9 @@ internal sealed class MatrixTable : EntityBase
 		coefficients = this.coefficients;
 	}
 
-	public override void ParseFields(string text, List<EntityBase> entities)
+	public override void ReadParameters(string text, List<ElementBase2> entities)
 	{
-		string[] fields = EntityBase.SplitFields(text);
+		string[] fields = ElementBase2.SplitFields(text);
 
 		if (fields.Length < 5)
 			return;

@@ -7,7 +7,7 @@ using devDept.Geometry;
 /// Rational B-spline surface in U and V, stored as homogeneous control points (X, Y, Z
 /// premultiplied by W) with separate knot vectors.
 /// </summary>
-internal sealed class NurbsSurfaceEntity : EntityBase
+internal sealed class NurbsSurfaceEntity : ElementBase2
 {
 
     #region Data members
@@ -110,69 +110,69 @@ internal sealed class NurbsSurfaceEntity : EntityBase
     /// degrees, closed flags, three zero flags, knots, weights, Euclidean points, then the range
     /// ended by ';'.
     /// </summary>
-    public override void SerializeContent(Dictionary<string, int> classDictionary)
+    public override void WriteParameters(Dictionary<string, int> classDictionary)
     {
-        base.SerializeContent(classDictionary);
+        base.WriteParameters(classDictionary);
 
         // A 4 by 3 grid writes 3 and 2, which the parser turns back into sizes by adding one.
-        AppendValue(this._controlPoints.GetLength(0) - 1, ',');
-        AppendValue(this._controlPoints.GetLength(1) - 1, ',');
-        AppendValue(this._degreeU, ',');
-        AppendValue(this._degreeV, ',');
-        AppendValue(this._closedU, ',');
-        AppendValue(this._closedV, ',');
-        // These three zeros fill the flag slots that ParseFields reads as invert count and
+        WriteValue(this._controlPoints.GetLength(0) - 1, ',');
+        WriteValue(this._controlPoints.GetLength(1) - 1, ',');
+        WriteValue(this._degreeU, ',');
+        WriteValue(this._degreeV, ',');
+        WriteValue(this._closedU, ',');
+        WriteValue(this._closedV, ',');
+        // These three zeros fill the flag slots that ReadParameters reads as invert count and
         // periodic flags, so those values are not round-tripped.
-        AppendValue(0, ',');
-        AppendValue(0, ',');
-        AppendValue(0, ',');
+        WriteValue(0, ',');
+        WriteValue(0, ',');
+        WriteValue(0, ',');
 
         int xKnot;
         for (xKnot = 0; xKnot < this._knotU.Length; xKnot++)
-            AppendDouble(this._knotU[xKnot], ',');
+            WriteValue(this._knotU[xKnot], ',');
 
         int yKnot;
         for (yKnot = 0; yKnot < this._knotV.Length; yKnot++)
-            AppendDouble(this._knotV[yKnot], ',');
+            WriteValue(this._knotV[yKnot], ',');
 
         int j;
         int i;
-        // U varies fastest inside each V row; ParseFields uses the same order, so both loops must
+        // U varies fastest inside each V row; ReadParameters uses the same order, so both loops must
         // change together.
         for (j = 0; j < this._controlPoints.GetLength(1); j++)
         {
             for (i = 0; i < this._controlPoints.GetLength(0); i++)
-                AppendDouble(this._controlPoints[i, j].W, ','); // weight
+                WriteValue(this._controlPoints[i, j].W, ','); // weight
         }
 
         for (j = 0; j < this._controlPoints.GetLength(1); j++)
         {
             for (i = 0; i < this._controlPoints.GetLength(0); i++)
             {
-                // Euclid divides out the weight; ParseFields multiplies it back in, keeping the
+                // Euclid divides out the weight; ReadParameters multiplies it back in, keeping the
                 // stored points homogeneous.
                 Point3D point = this._controlPoints[i, j].Euclid; // convert to euclidean space
-                AppendDouble(point.X, ',');
-                AppendDouble(point.Y, ',');
-                AppendDouble(point.Z, ',');
+                WriteValue(point.X, ',');
+                WriteValue(point.Y, ',');
+                WriteValue(point.Z, ',');
             }
         }
 
-        AppendDouble(this._uMin, ',');
-        AppendDouble(this._uMax, ',');
-        AppendDouble(this._vMin, ',');
-        AppendDouble(this._vMax, ';');
+        WriteValue(this._uMin, ',');
+        WriteValue(this._uMax, ',');
+        WriteValue(this._vMin, ',');
+        WriteValue(this._vMax, ';');
     }
 
     /// <summary>
     /// Field 0 is the entity type, so the data start at index 1. Fields are read strictly in
     /// sequence, and a short record throws IndexOutOfRange.
     /// </summary>
-    public override void ParseFields(string data, List<EntityBase> serializationList)
+    public override void ReadParameters(string data, List<ElementBase2> serializationList)
     {
         int xParam;
 
-        string[] dataArray = EntityBase.SplitFields(data);
+        string[] dataArray = ElementBase2.SplitFields(data);
 
         int xCP = StringUtility.ParseCount(dataArray[1]);
         int yCP = StringUtility.ParseCount(dataArray[2]);

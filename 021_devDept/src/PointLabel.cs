@@ -1,20 +1,20 @@
 using System.Collections.Generic;
 using devDept.Geometry;
 
-internal sealed class PointLabel : EntityBase {
+internal sealed class PointLabel : ElementBase2 {
     private Point3D position;
 
     public PointLabel(Point3D pt, string name)
         : base(StringResolver.Lookup(966157161), false, name, System.Drawing.Color.Black) {
-        fdd = 116;
-        fde = StringResolver.Lookup(966191973);
+        EntityType = 116;
+        EntityLabel = StringResolver.Lookup(966191973);
         this.position = pt;
     }
 
     public PointLabel(Point3D pt, bool bbox, string name, System.Drawing.Color color)
         : base(StringResolver.Lookup(966157161), bbox, name, color) {
-        fdd = 116;
-        fde = StringResolver.Lookup(966191973);
+        EntityType = 116;
+        EntityLabel = StringResolver.Lookup(966191973);
         this.position = pt;
     }
 
@@ -26,15 +26,15 @@ internal sealed class PointLabel : EntityBase {
         return this.position;
     }
 
-    public override void __naa05eddb6fd2209db336fa15(Dictionary<string, int> DicDim) {
-        base.__naa05eddb6fd2209db336fa15(DicDim);
-        fet(this.GetPosition().X, ',');
-        fet(this.GetPosition().Y, ',');
-        fet(this.GetPosition().Z, ';');
+    public override void WriteParameters(Dictionary<string, int> DicDim) {
+        base.WriteParameters(DicDim);
+        WriteValue(this.GetPosition().X, ',');
+        WriteValue(this.GetPosition().Y, ',');
+        WriteValue(this.GetPosition().Z, ';');
     }
 
-    public override void ParseArguments(string line, List<EntityBase> List) {
-        string[] word = EntityBase.few(line);
+    public override void ReadParameters(string line, List<ElementBase2> List) {
+        string[] word = ElementBase2.SplitFields(line);
         if (word.Length > 3) {
             this.position = new Point3D(devDept.Geometry.Utility.DoubleParse(word[1]), devDept.Geometry.Utility.DoubleParse(word[2]), devDept.Geometry.Utility.DoubleParse(word[3]));
         } else {

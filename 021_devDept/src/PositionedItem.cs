@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using devDept.Geometry;
 
-internal sealed class PositionedItem : EntityBase
+internal sealed class PositionedItem : ElementBase2
 {
 	public int ItemIndex;
 
@@ -17,8 +17,8 @@ internal sealed class PositionedItem : EntityBase
 		this.Position = position;
 		// Both public constructors set the same type code and name, so serialization sees one
 		// kind.
-		this.fdd = 122;
-		this.fde = StringResolver.Lookup(965893645);
+		this.EntityType = 122;
+		this.EntityLabel = StringResolver.Lookup(965893645);
 	}
 
 	public PositionedItem(EntityBase content, Point3D position, bool selected, string layerName, Color color)
@@ -26,8 +26,8 @@ internal sealed class PositionedItem : EntityBase
 	{
 		this.content = content;
 		this.Position = position;
-		this.fdd = 122;
-		this.fde = StringResolver.Lookup(965893645);
+		this.EntityType = 122;
+		this.EntityLabel = StringResolver.Lookup(965893645);
 	}
 
 	public PositionedItem(int first, int second, int third, int fourth, bool firstFlag, bool secondFlag, int fifth)
@@ -39,34 +39,34 @@ internal sealed class PositionedItem : EntityBase
 	/// The write order is index, X, Y, Z, ending with ';'. Deserialize reads parts 1-4 in that
 	/// order, with part 0 handled by the base.
 	/// </summary>
-	public override void __naa05eddb6fd2209db336fa15(Dictionary<string, int> stringTable)
+	public override void WriteParameters(Dictionary<string, int> stringTable)
 	{
-		base.__naa05eddb6fd2209db336fa15(stringTable);
-		this.fer(this.ItemIndex, ',');
-		this.fet(this.Position.X, ',');
-		this.fet(this.Position.Y, ',');
-		this.fet(this.Position.Z, ';');
+		base.WriteParameters(stringTable);
+		this.WriteValue(this.ItemIndex, ',');
+		this.WriteValue(this.Position.X, ',');
+		this.WriteValue(this.Position.Y, ',');
+		this.WriteValue(this.Position.Z, ';');
 	}
 
-	public override void Deserialize(string data, List<EntityBase> entities)
+	public override void ReadParameters(string data, List<ElementBase2> entities)
 	{
-		string[] parts = EntityBase.few(data);
+		string[] parts = ElementBase2.SplitFields(data);
 		this.ItemIndex = StringUtility.ParseCount(parts[1]);
-		this.fdv(this.ItemIndex, entities);
+		this.Link(this.ItemIndex, entities);
 		this.Position = new Point3D(devDept.Geometry.Utility.DoubleParse(parts[2]), devDept.Geometry.Utility.DoubleParse(parts[3]), devDept.Geometry.Utility.DoubleParse(parts[4]));
 	}
 
 	/// <summary>
 	/// The content is numbered right after this item, so ItemIndex points at it. It is then added
-	/// to fdh.
+	/// to Children.
 	/// </summary>
-	public override void __n0cafad94c324dcc8ae5fb022(ref int index, string name)
+	public override void Resolve(ref int index, string name)
 	{
-		base.__n0cafad94c324dcc8ae5fb022(ref index, name);
-		this.content.__n0cafad94c324dcc8ae5fb022(ref index, name);
+		base.Resolve(ref index, name);
+		this.content.Resolve(ref index, name);
 		this.ItemIndex = index;
-		this.content.fel(ref index);
-		this.content.fdt(StringResolver.Lookup(965886562));
-		this.fdh.Add(this.content);
+		this.content.Assign(ref index);
+		this.content.SetGroup(StringResolver.Lookup(965886562));
+		this.Children.Add(this.content);
 	}
 }

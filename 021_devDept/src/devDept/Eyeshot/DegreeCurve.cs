@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace devDept.Eyeshot
 {
-	internal sealed class DegreeCurve : EntityBase
+	internal sealed class DegreeCurve : ElementBase2
 	{
 		public int countU;
 
@@ -22,32 +22,32 @@ namespace devDept.Eyeshot
 			this.form = form;
 			this.directionFlag = 0;
 			this.developableFlag = 0;
-			this.fdd = 118;
-			this.fde = StringResolver.Lookup(965893737);
+			this.EntityType = 118;
+			this.EntityLabel = StringResolver.Lookup(965893737);
 		}
 
 		public DegreeCurve(int index, int sequence, int count, int form, bool visible, bool dependent, int level) : base(index, sequence, count, form, visible, dependent, level)
 		{
 		}
 
-		public override void __naa05eddb6fd2209db336fa15(Dictionary<string, int> table)
+		public override void WriteParameters(Dictionary<string, int> table)
 		{
-			base.__naa05eddb6fd2209db336fa15(table);
-			this.fer(this.countU, ',');
-			this.fer(this.countV, ',');
-			this.fer(this.directionFlag, ',');
-			this.fer(this.developableFlag, ';');
+			base.WriteParameters(table);
+			this.WriteValue(this.countU, ',');
+			this.WriteValue(this.countV, ',');
+			this.WriteValue(this.directionFlag, ',');
+			this.WriteValue(this.developableFlag, ';');
 		}
 
-		public override void ReadFrom(string line, List<EntityBase> entities)
+		public override void ReadParameters(string line, List<ElementBase2> entities)
 		{
-			string[] fields = EntityBase.few(line);
+			string[] fields = ElementBase2.SplitFields(line);
 			this.countU = StringUtility.ParseCount(fields[1]);
-			// fdv is called on each count field as soon as it is read, before the next field is
+			// Link is called on each count field as soon as it is read, before the next field is
 			// parsed.
-			this.fdv(this.countU, entities);
+			this.Link(this.countU, entities);
 			this.countV = StringUtility.ParseCount(fields[2]);
-			this.fdv(this.countV, entities);
+			this.Link(this.countV, entities);
 			this.directionFlag = StringUtility.ParseCount(fields[3]);
 			this.developableFlag = StringUtility.ParseCount(fields[4]);
 		}

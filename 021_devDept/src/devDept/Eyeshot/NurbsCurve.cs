@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace devDept.Eyeshot
 {
-	internal sealed class NurbsCurve : EntityBase
+	internal sealed class NurbsCurve : ElementBase2
 	{
 		private double[] knots;
 
@@ -44,8 +44,8 @@ namespace devDept.Eyeshot
 			// throws here.
 			this.startParameter = knots[0];
 			this.endParameter = knots[(int)knots.Length - 1];
-			this.fdd = 126;
-			this.fde = StringResolver.Lookup(966184515);
+			this.EntityType = 126;
+			this.EntityLabel = StringResolver.Lookup(966184515);
 		}
 
 		public NurbsCurve(int index, int sequence, int count, int form, bool visible, bool dependent, int level) : base(index, sequence, count, form, visible, dependent, level)
@@ -61,43 +61,43 @@ namespace devDept.Eyeshot
 			endParameter = this.endParameter;
 		}
 
-		public override void __naa05eddb6fd2209db336fa15(Dictionary<string, int> table)
+		public override void WriteParameters(Dictionary<string, int> table)
 		{
-			base.__naa05eddb6fd2209db336fa15(table);
+			base.WriteParameters(table);
 			// Written as the upper index, so 5 control points give 4. ReadFrom adds the 1 back.
-			this.fer((int)this.controlPoints.GetLength(0) - 1, ',');
-			this.fer(this.degree, ',');
-			this.fer(this.isPlanar, ',');
-			this.fer(this.isClosed, ',');
-			this.fer(0, ',');
-			this.fer(0, ',');
+			this.WriteValue((int)this.controlPoints.GetLength(0) - 1, ',');
+			this.WriteValue(this.degree, ',');
+			this.WriteValue(this.isPlanar, ',');
+			this.WriteValue(this.isClosed, ',');
+			this.WriteValue(0, ',');
+			this.WriteValue(0, ',');
 			for (int i = 0; i < (int)this.knots.Length; i++)
 			{
-				this.fet(this.knots[i], ',');
+				this.WriteValue(this.knots[i], ',');
 			}
 			for (int j = 0; j < (int)this.controlPoints.Length; j++)
 			{
-				this.fet(this.controlPoints[j].W, ',');
+				this.WriteValue(this.controlPoints[j].W, ',');
 			}
 			for (int k = 0; k < this.controlPoints.GetLength(0); k++)
 			{
 				Point3D euclid = this.controlPoints[k].Euclid;
-				this.fet(euclid.X, ',');
-				this.fet(euclid.Y, ',');
-				this.fet(euclid.Z, ',');
+				this.WriteValue(euclid.X, ',');
+				this.WriteValue(euclid.Y, ',');
+				this.WriteValue(euclid.Z, ',');
 			}
-			this.fet(this.startParameter, ',');
-			this.fet(this.endParameter, ',');
+			this.WriteValue(this.startParameter, ',');
+			this.WriteValue(this.endParameter, ',');
 			// These trailing constant fields are written so the record keeps its field count;
 			// ReadFrom does not read them.
-			this.fet(0d, ',');
-			this.fet(0d, ',');
-			this.fet(1d, ';');
+			this.WriteValue(0d, ',');
+			this.WriteValue(0d, ',');
+			this.WriteValue(1d, ';');
 		}
 
-		public override void ReadFrom(string line, List<EntityBase> entities)
+		public override void ReadParameters(string line, List<ElementBase2> entities)
 		{
-			string[] fields = EntityBase.few(line);
+			string[] fields = ElementBase2.SplitFields(line);
 			// The count field is an upper index, so the array size is that value plus 1.
 			this.controlPoints = new Point4D[StringUtility.ParseCount(fields[1]) + 1];
 			this.degree = StringUtility.ParseCount(fields[2]);
