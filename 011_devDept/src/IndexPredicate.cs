@@ -55,7 +55,7 @@ internal sealed class IndexPredicate : UIntHashSet {
         marks.SetAt (index, stamp + startIndexForDuplicates);
     }
 
-    public override void MarkIndex (uint index) {
+    public override void Add (uint index) {
         MarkRange (index, 0);
     }
 

@@ -72,18 +72,18 @@ internal sealed class ScratchSet : UIntVector
     public void Insert(uint value)
     {
         UInt32 length = GetLength();
-        // The new value's index is the current length, the slot TryAdd fills. A duplicate value is
+        // The new value's index is the current length, the slot Append fills. A duplicate value is
         // ignored and keeps its first index.
         Tuple<UInt32, UInt32> entry = new Tuple<UInt32, UInt32>(value, length);
 
         if (!indexByValue.ContainsKey(entry.Item1))
         {
             indexByValue.Add(entry.Item1, entry.Item2);
-            base.TryAdd(value);
+            base.Append(value);
         }
     }
 
-    public override bool TryAdd(uint value)
+    public override bool Append(uint value)
     {
         Insert(value);
         return true;
