@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 
-internal sealed class PolylineEntity : EntityBase
+internal sealed class PolylineEntity : ElementBase2
 {
     public PolylineSegmentData[] segments;
     internal bool IsClosed;
@@ -12,9 +12,9 @@ internal sealed class PolylineEntity : EntityBase
     {
         this.segments = segments;
         // Fields used when the entity is built from layer and segments; the handle constructor
-        // leaves segments null until ReadEntityData runs.
+        // leaves segments null until ReadParameters runs.
         EntityType = 508;
-        EntityData = "BasicPanelCharacter\nFalse\n";
+        EntityLabel = "BasicPanelCharacter\nFalse\n";
         IsClosed = isClosed;
     }
     
@@ -29,38 +29,38 @@ internal sealed class PolylineEntity : EntityBase
             segments[i].Slot = value;
     }
 
-    public override void Serialize(Dictionary<string, int> activeBlocks)
+    public override void WriteParameters(Dictionary<string, int> activeBlocks)
     {
-        base.Serialize(activeBlocks);
+        base.WriteParameters(activeBlocks);
         // An empty segments array makes the index numChars-1 equal -1, so serialising with no
         // segments throws.
         int numChars = segments.Length;
-        AppendToEntityData(numChars, ',');
+        WriteValue(numChars, ',');
 
         // first numChars-1 elements have a comma at the end, last one has ';'
         PolylineSegmentData tmpData;
         for (int i = 0; i < numChars - 1; i++)
         {
             tmpData = segments[i];
-            AppendToEntityData(tmpData.Level, ',');
-            AppendToEntityData(tmpData.Slot, ',');
-            AppendToEntityData(tmpData.Depth, ',');
-            AppendToEntityData(tmpData.IsLeaf, ',');
+            WriteValue(tmpData.Level, ',');
+            WriteValue(tmpData.Slot, ',');
+            WriteValue(tmpData.Depth, ',');
+            WriteValue(tmpData.IsLeaf, ',');
             // A modifier count of zero is always written; the reader expects this field after each
             // segment.
-            AppendToEntityData(0, ',');
+            WriteValue(0, ',');
         }
         tmpData = segments[numChars - 1];
-        AppendToEntityData(tmpData.Level, ',');
-        AppendToEntityData(tmpData.Slot, ',');
-        AppendToEntityData(tmpData.Depth, ',');
-        AppendToEntityData(tmpData.IsLeaf, ',');
-        AppendToEntityData(0, ';');
+        WriteValue(tmpData.Level, ',');
+        WriteValue(tmpData.Slot, ',');
+        WriteValue(tmpData.Depth, ',');
+        WriteValue(tmpData.IsLeaf, ',');
+        WriteValue(0, ';');
     }
 
-    public override void ReadEntityData(string data, List<EntityBase> entities)
+    public override void ReadParameters(string data, List<ElementBase2> entities)
     {
-        string[] parts = EntityBase.Split(data);
+        string[] parts = ElementBase2.SplitFields(data);
 
         int iPartIndex = 1;
         int i;
@@ -83,7 +83,7 @@ internal sealed class PolylineEntity : EntityBase
                     StringUtility.ParseCount(parts[iPartIndex++]);
                     int Handle = StringUtility.ParseCount(parts[iPartIndex++]);
 
-                    SetBlock(Handle, entities);
+                    Link(Handle, entities);
                 }
             }
             segments[i] = bc;
