@@ -16,9 +16,9 @@ internal sealed class MetricsEntry : INamedNode, IStreamWriter
 		this.indices = indices ?? throw new ArgumentNullException(ResourceStrings.GetString(984710268));
 	}
 
-	public string Name
+	public string Name()
 	{
-		get { return ResourceStrings.GetString(984704768); }
+		return ResourceStrings.GetString(984704768);
 	}
 
 	public GlyphTableRecord GetContent()

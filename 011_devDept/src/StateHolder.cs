@@ -1,4 +1,4 @@
-internal sealed class StateHolder : ResourceBase
+internal sealed class StateHolder
 {
     /// <summary>
     /// Null until set_Owner runs; set_Owner(null) clears it unchecked.

@@ -151,7 +151,7 @@ internal sealed class DropShadow: IXmlPersistable {
 	public override string ToString() {
 		return string.Empty;
 	}
-	public bool WriteXml(XmlWriter writer,SerializationContext context) {
+	public bool WriteXml(XmlWriter writer,IXmlContext context) {
 		CallerGuard.ThrowIfNull(writer,StringResolver.Lookup(966147586));
 		// When all settings equal their defaults no element is written at all, and ReadXml
 		// restores those defaults for each missing attribute.

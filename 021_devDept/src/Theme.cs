@@ -241,7 +241,7 @@ internal sealed class Theme : IFreezable, IXmlPersistable {
         locked = true;
     }
 
-    public bool WriteXml(XmlWriter output, SerializationContext context) {
+    public bool WriteXml(XmlWriter output, IXmlContext context) {
         CallerGuard.ThrowIfNull(output, StringResolver.Lookup(966147586));
         // Nothing is written for an empty material, yet true is still returned.
         if (HasContent()) {

@@ -90,7 +90,7 @@ sealed class FontMetricsReader : ITextScanner
         return output.Add(fontMatch);
     }
 
-    public byte EncodeCharacter(char c)
+    public byte GetByteValue(char c)
     {
         int adjustedCharCode = GetCharacterCode(c);
         var cid = this.metrics.GetCharacterMetrics()

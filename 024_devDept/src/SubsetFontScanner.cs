@@ -143,7 +143,7 @@ internal sealed class SubsetFontScanner : ITextScanner
 	/// Returns the existing code for a character or assigns the next free one; the lock keeps
 	/// assignment consistent when called from several threads.
 	/// </summary>
-	public byte __nfce66b417b13020deea5155d(char character)
+	public byte GetByteValue(char character)
 	{
 		lock (syncRoot)
 		{
