@@ -94,7 +94,7 @@ internal sealed class CmapTable : IDescribable, IStreamWriter
     /// Writes a header, then the subtables, then seeks back to patch the offsets, leaving the
     /// stream positioned at the end of the table; the stream must support seeking.
     /// </summary>
-    public void WriteTo(Stream stream)
+    public void Write(Stream stream)
     {
         var position = stream.Position;
         BinaryHelper.lcu(stream, GetPlatformId());
@@ -123,7 +123,7 @@ internal sealed class CmapTable : IDescribable, IStreamWriter
 
             // Offsets are relative to where this table began, not to the start of the stream.
             array2[j] = stream.Position - position;
-            flag.WriteTo(stream);
+            flag.Write(stream);
         }
 
         var position2 = stream.Position;

@@ -25,11 +25,11 @@ internal sealed class ExtendedFontHeaderRecord : BinaryRecord
 	{
 		return trailerB;
 	}
-	public override void WriteTo(System.IO.Stream stream)
+	public override void Write(System.IO.Stream stream)
 	{
 		// The base fields are written first and the two trailers last, giving the same prefix as a
 		// base record.
-		base.WriteTo(stream);
+		base.Write(stream);
 		BinaryHelper.lcu(stream, GetTrailerA());
 		BinaryHelper.lcu(stream, GetTrailerB());
 	}

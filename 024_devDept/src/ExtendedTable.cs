@@ -32,9 +32,9 @@ internal class ExtendedTable : Os2Table
     /// bytes. The output is 8 bytes longer than the base, and flags of 1 are written as 00 00 00
     /// 01. Swapping the two writes changes the layout that readers see.
     /// </summary>
-    public override void WriteTo(Stream stream)
+    public override void Write(Stream stream)
     {
-        base.WriteTo(stream);
+        base.Write(stream);
         BinaryHelper.WriteUInt32BigEndian(stream, GetExtensionFlags());
         BinaryHelper.WriteUInt32BigEndian(stream, GetExtensionSize());
     }

@@ -155,9 +155,9 @@ internal class BinaryRecord : azu
     /// The base fields go first, then two shorts and three ushorts in exactly this order. A reader
     /// must consume them in the same sequence.
     /// </summary>
-    public override void WriteTo(Stream stream)
+    public override void Write(Stream stream)
     {
-        base.WriteTo(stream);
+        base.Write(stream);
 
         BinaryHelper.lcv(stream, GetShortOne());
         BinaryHelper.lcv(stream, GetShortTwo());

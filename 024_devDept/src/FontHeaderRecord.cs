@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 /// <summary>
 /// Immutable record that serializes its fields to a stream in a fixed order; the read order of a
-/// consumer must match WriteTo exactly.
+/// consumer must match Write exactly.
 /// </summary>
 internal class FontHeaderRecord : IDescribable, IStreamWriter
 {
@@ -155,7 +155,7 @@ internal class FontHeaderRecord : IDescribable, IStreamWriter
 	{
 		return extra3;
 	}
-	public virtual void WriteTo(System.IO.Stream stream)
+	public virtual void Write(System.IO.Stream stream)
 	{
 		BinaryHelper.lcu(stream, GetVersion());
 		BinaryHelper.lcv(stream, GetRevision());

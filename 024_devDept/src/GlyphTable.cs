@@ -63,7 +63,7 @@ internal sealed class GlyphTable : IDescribable, IStreamWriter
     /// Layout: for each item, its two values in order, followed by all the codes. There is no count
     /// prefix, so the reader must know both lengths.
     /// </summary>
-    public void WriteTo(Stream stream)
+    public void Write(Stream stream)
     {
         for (int i = 0; i < this.GetItems().Count; ++i)
         {

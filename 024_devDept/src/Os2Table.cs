@@ -93,9 +93,9 @@ internal class Os2Table : FontHeaderRecord
     }
 
     /// <inheritdoc/>
-    public override void WriteTo(System.IO.Stream stream)
+    public override void Write(System.IO.Stream stream)
     {
-        base.WriteTo(stream);
+        base.Write(stream);
         BinaryHelper.lcv(stream, this.TypoAscender());
         BinaryHelper.lcv(stream, this.TypoDescender());
         BinaryHelper.lcv(stream, this.TypoLineGap());

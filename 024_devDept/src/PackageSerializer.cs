@@ -73,7 +73,7 @@ internal static class PackageSerializer
             }
 
             // The table count is stored as a byte, so more than 255 tables would wrap around.
-            new DirectoryHeader((byte)tags.Count).WriteTo(stream);
+            new DirectoryHeader((byte)tags.Count).Write(stream);
 
             // table directory, rewritten with checksums once the table data is known
             TableEntry[] entries = new TableEntry[tags.Count];
@@ -83,7 +83,7 @@ internal static class PackageSerializer
                 // Records the directory slot position so it can be overwritten once the length and
                 // checksum are known.
                 TableEntry entry = new TableEntry(tag, stream.Position, font.GetTables()[tag]);
-                entry.GetInfo().WriteTo(stream);
+                entry.GetInfo().Write(stream);
                 entries[count++] = entry;
             }
 
@@ -98,7 +98,7 @@ internal static class PackageSerializer
 
                 if (tag == StringTable.Get(873879322))
                 {
-                    CreateCharMapTable(font, entry, charMap).WriteTo(stream);
+                    CreateCharMapTable(font, entry, charMap).Write(stream);
                 }
                 else if (tag == StringTable.Get(873877898))
                 {
@@ -107,12 +107,12 @@ internal static class PackageSerializer
                 }
                 else if (tag == StringTable.Get(873879297))
                 {
-                    CreateMetricsTable(entry, compiled).WriteTo(stream);
+                    CreateMetricsTable(entry, compiled).Write(stream);
                 }
                 else if (tag == StringTable.Get(873879228))
                 {
                     OffsetTable offsets = new OffsetTable(entry.GetInfo(), OffsetTable.IndexFormat.Long, compiled.GetLocations());
-                    offsets.WriteTo(stream);
+                    offsets.Write(stream);
                 }
                 else if (tag == StringTable.Get(873878012))
                 {
@@ -167,7 +167,7 @@ internal static class PackageSerializer
                     FourCcChunk record = new FourCcChunk(entry.GetTag(), checksum, (uint)entry.GetLength(), entry.GetChecksum());
 
                     stream.Seek(entry.GetOffset(), SeekOrigin.Begin);
-                    record.WriteTo(stream);
+                    record.Write(stream);
                 }
             }
 

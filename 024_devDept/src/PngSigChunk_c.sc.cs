@@ -50,7 +50,7 @@ internal struct FourCcChunk : IStreamWriter
     {
         return new FourCcChunk(type, 0, 0, 0);
     }
-    public void WriteTo(Stream outstm)
+    public void Write(Stream outstm)
     {
         for (int i = 0; i < GetTag().Length; ++i)
             outstm.WriteByte((byte)GetTag()[i]);

@@ -230,11 +230,6 @@ internal struct PaintRegion
 	public Alignment Alignment;
 }
 
-internal interface IStreamWriter
-{
-	void WriteTo(System.IO.Stream stream);
-}
-
 /// <summary>
 /// Explicit layout: Handle at 0, Table at 4, Buffer at 8, and every field from offset 12 on aliases
 /// the same bytes. Only the view last written holds meaningful data.

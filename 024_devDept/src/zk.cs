@@ -144,7 +144,7 @@ internal sealed class CmapFormat6Subtable : IVersionedSource, IStreamWriter
 
     public static CmapFormat6Subtable Read(ByteReader reader, EncodingKind encoding, ushort version)
     {
-        // Reads past the two fields that come before firstCode in the layout WriteTo emits after
+        // Reads past the two fields that come before firstCode in the layout Write emits after
         // the format. Their values are not kept.
         reader.ReadUInt16();
         reader.ReadUInt16();
@@ -154,7 +154,7 @@ internal sealed class CmapFormat6Subtable : IVersionedSource, IStreamWriter
         return new CmapFormat6Subtable(encoding, version, first, count, array);
     }
 
-    public void WriteTo(Stream stream)
+    public void Write(Stream stream)
     {
         BinaryHelper.WriteUInt16BigEndian(stream, (ushort)6);
         // Length is a 10-byte header (five uint16 fields) plus 2 bytes per glyph, so 100 glyphs
