@@ -16,12 +16,9 @@ internal sealed class CmapTable : IDescribable, IStreamWriter
         this.chunk = chunk;
     }
     #region Properties
-    public string TypeName
+    public string GetName()
     {
-        get
-        {
-            return StringTable.lha(873879322);
-        }
+        return StringTable.lha(873879322);
     }
     #endregion
     #region Methods

@@ -543,7 +543,7 @@ internal abstract class PatternBase : IPointSource
     public PropertyMap GetRight() => right;
     public TransformMatrix GetMode() => mode;
 
-    public ColorSpaceKind __nc684e01f93dbfe97ba56c562() => colorSpace;
+    public ColorSpaceKind GetColorSpace() => colorSpace;
 
     /// <summary>
     /// A pattern has no coordinate triple, so this always throws.

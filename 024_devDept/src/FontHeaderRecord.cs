@@ -58,7 +58,7 @@ internal class FontHeaderRecord : IDescribable, IStreamWriter
 		this.extra3 = extra3;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
-	public string __ndad6a3ffa51a4c6779c6af40()
+	public string GetName()
 	{
 		return StringTable.lha(873879217);
 	}

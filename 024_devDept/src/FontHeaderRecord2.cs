@@ -43,7 +43,7 @@ internal sealed partial class FontHeaderRecord2 : IDescribable
         this.glyphDataFormat = glyphDataFormat;
     }
 
-    public string GetTag()
+    public string GetName()
     {
         return StringTable.Get(873878012);
     }

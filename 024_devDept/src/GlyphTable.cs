@@ -22,7 +22,7 @@ internal sealed class GlyphTable : IDescribable, IStreamWriter
     }
 
     [SpecialName]
-    public string __ndad6a3ffa51a4c6779c6af40()
+    public string GetName()
     {
         return StringTable.lha(873879297);
     }

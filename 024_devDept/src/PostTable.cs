@@ -44,7 +44,7 @@ internal sealed class PostTable : IDescribable
         _glyphNames = filteredGlyphNames ?? throw new ArgumentNullException("filteredGlyphNames");
     }
 
-    public string __ndad6a3ffa51a4c6779c6af40()
+    public string GetName()
     {
         return "TableTagPost";
     }
