@@ -100,14 +100,14 @@ internal interface IEntityMetadata
 }
 
 /// <summary>
-/// Entries are addressed by name, so names should be unique within a collection for Remove and
-/// Rename to be unambiguous.
+/// Entries are addressed by name, so names should be unique within a collection for Rename and
+/// MoveEntry to be unambiguous.
 /// </summary>
 internal interface IEntityCollection<T> where T : IEntityMetadata
 {
 	void Add(T item);
 	void Clear();
-	void Remove(string name);
+	void AddEntry(string name);
 	void Rename(string oldName, string newName);
 	void MoveEntry(string source, string target);
 	IList<T> Items();

@@ -31,7 +31,7 @@ internal sealed class Message : IEntityMetadata {
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public DateTime CreatedAt () {
+    public DateTime Timestamp () {
         return createdAt;
     }
 

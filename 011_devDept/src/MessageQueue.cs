@@ -68,7 +68,7 @@ sealed class MessageQueue : IEntityCollection<Message>
                 target));
     }
 
-    public void RenameEntry(string source, string target)
+    public void Rename(string source, string target)
     {
         this.messages.Add(
             new Message(
