@@ -32,23 +32,17 @@ internal sealed class IndexedTriangle : IIndexedValues
         Dimensions = new int[] { first, second, third };
     }
 
-    public int Index
-    {
-        get { return 0; }
-        set { }
-    }
+    public int Index() { return 0; }
 
-    public int Count
-    {
-        get { return OrderValue; }
-        set { OrderValue = value; }
-    }
+    public void Index(int value) { }
 
-    public double Tolerance
-    {
-        get { return ToleranceValue; }
-        set { ToleranceValue = value; }
-    }
+    public int Count() { return OrderValue; }
+
+    public void Count(int value) { OrderValue = value; }
+
+    public double Tolerance() { return ToleranceValue; }
+
+    public void Tolerance(double value) { ToleranceValue = value; }
 
     public TaggedPlanePoint GetPoint(int i)
     {

@@ -43,7 +43,7 @@ internal sealed class PairNode : IElementSource, ICountedItem
 	/// <summary>
 	/// Position 0 is the first point and position 1 the second; any other position throws.
 	/// </summary>
-	public TaggedPlanePoint GetItem(int position)
+	public TaggedPlanePoint GetPoint(int position)
 	{
 		switch (position)
 		{
