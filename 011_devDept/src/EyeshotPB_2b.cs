@@ -334,7 +334,7 @@ internal sealed class ItemPools : IMeshBuilder {
         bodyPool.Rewind();
         nodePool.Rewind();
     }
-    public VertexFan GetVertex(double x, double y) {
+    public VertexFan CreateFan(double x, double y) {
         VertexFan vertex;
         if (vertexPool.TryPop(out vertex)) {
             vertex.X = x;
