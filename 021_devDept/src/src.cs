@@ -511,8 +511,8 @@ internal interface ICloseable
 
 internal interface SerialNode
 {
-	int GetLength();
-	byte[] GetData();
+	int GetRecordCount();
+	byte[] GetPayload();
 	long GetTimestamp();
 }
 
