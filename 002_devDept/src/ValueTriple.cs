@@ -44,7 +44,7 @@ internal sealed class ValueTriple : IGridInfo
         return a;
     }
 
-    public ShapeElement GetShape(int a)
+    public ShapeElement GetElement(int a)
     {
         return null;
     }
@@ -93,7 +93,7 @@ internal sealed class ValueTriple : IGridInfo
         this.Scale = a;
     }
 
-    public int GetIndex()
+    public int GetLevel()
     {
         int a = this.Index;
         return a;
