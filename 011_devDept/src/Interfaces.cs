@@ -59,7 +59,7 @@ internal interface IPathChecker
 /// <summary>
 /// Paths should be checked with IsValid before open or save, which this interface inherits.
 /// </summary>
-internal interface IDocumentStore : IPathChecker
+internal interface IModelDocumentStore : IPathChecker
 {
 	IDocumentModel OpenDocument(string path);
 	void Save(IDocumentModel model, string path);

@@ -34,13 +34,13 @@ internal static class ProviderRegistry
     }
 
     /// <summary>
-    /// foreach casts every entry to IDocumentStore, so an earlier entry lacking that interface
+    /// foreach casts every entry to IModelDocumentStore, so an earlier entry lacking that interface
     /// throws an InvalidCastException. Null entries are skipped, and a path that no entry accepts
     /// throws.
     /// </summary>
     public static IDocumentModel ResolveProvider(string path)
     {
-        foreach (IDocumentStore item in providers)
+        foreach (IModelDocumentStore item in providers)
         {
             if (item != null && item.IsValid(path))
             {
@@ -52,7 +52,7 @@ internal static class ProviderRegistry
 
     public static void Assign(IDocumentModel document, string path)
     {
-        foreach (IDocumentStore item in providers)
+        foreach (IModelDocumentStore item in providers)
         {
             if (item != null && item.IsValid(path))
             {

@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IRenderBuilder
 {
-    IRecordSource Build(LinkRecord link);
+    IBindingRecord Build(LinkRecord link);
 }

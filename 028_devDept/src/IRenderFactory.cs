@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IRenderFactory
 {
-    IRecordSource Create(LinkRecord link);
+    IBindingRecord Create(LinkRecord link);
 }

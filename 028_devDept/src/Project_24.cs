@@ -81,13 +81,13 @@ internal interface IContextResolver
 
 	void Reset();
 
-	IRecordSource Resolve(Binding binding);
+	IBindingRecord Resolve(Binding binding);
 
 	ByteSequence GetBytes(Binding binding);
 
 	LinkRecord FindContext(Binding binding);
 
-	IRecordSource Bind(Expression expression);
+	IBindingRecord Bind(Expression expression);
 
 	bool TryGetLexeme(Binding binding, out Lexeme lexeme);
 
@@ -256,7 +256,7 @@ internal interface IGestureRecognizer : IConnectionPointContainer
 	}
 }
 
-internal interface IRecordSource
+internal interface IBindingRecord
 {
 	Binding GetKey();
 
