@@ -172,13 +172,6 @@ internal enum ColorTableFlags : byte
     AlphaChannelUsed = 4,
 }
 
-[EditorBrowsable(EditorBrowsableState.Never)]
-internal interface IXmlPersistable
-{
-    bool WriteXml(XmlWriter writer, XmlWriteContext context);
-    bool ReadXml(XmlReader reader);
-}
-
 internal delegate void EntityCallback(TaskOutcome outcome);
 
 /// <summary>
@@ -312,7 +305,7 @@ internal interface IReferenceResolver
     ReferenceTarget ResolveReference(string reference);
 }
 
-internal interface IValueReader
+internal interface IBoxValueReader
 {
     Source GetOptions();
     bool TryGetBox(int index, out Box box);
