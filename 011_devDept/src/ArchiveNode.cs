@@ -9,13 +9,13 @@ abstract class ArchiveNode
     string childName;
 
     public abstract ValueKind GetKind();
-    public abstract bool MatchesNode(ArchiveNode compatibleStack);
-    public abstract bool HasChildName(string localName);
-    public abstract void CollectNames(HashSet<string> localNames, ArchiveNode compatibleStack);
+    public virtual bool MatchesNode(ArchiveNode compatibleStack) { throw new Exception(); }
+    public virtual bool HasChildName(string localName) { throw new Exception(); }
+    public virtual void CollectNames(HashSet<string> localNames, ArchiveNode compatibleStack) { }
     /// <summary>
     /// Subclasses read their own record from the paged file at the given nesting level.
     /// </summary>
-    public abstract void ReadRecord(ArchiveReader context, PagedFile midi, int level, char[] naggingMsg);
+    public virtual void ReadRecord(ArchiveReader context, PagedFile midi, int level, char[] naggingMsg) { throw new Exception(); }
 
     public ArchiveNode() { }
 
