@@ -16,12 +16,9 @@ internal sealed class CmapTable : IDescribable, IStreamWriter
         this.chunk = chunk;
     }
     #region Properties
-    public string TypeName
+    public string GetName()
     {
-        get
-        {
-            return StringTable.lha(873879322);
-        }
+        return StringTable.lha(873879322);
     }
     #endregion
     #region Methods
@@ -94,7 +91,7 @@ internal sealed class CmapTable : IDescribable, IStreamWriter
     /// Writes a header, then the subtables, then seeks back to patch the offsets, leaving the
     /// stream positioned at the end of the table; the stream must support seeking.
     /// </summary>
-    public void WriteTo(Stream stream)
+    public void Write(Stream stream)
     {
         var position = stream.Position;
         BinaryHelper.lcu(stream, GetPlatformId());
@@ -123,7 +120,7 @@ internal sealed class CmapTable : IDescribable, IStreamWriter
 
             // Offsets are relative to where this table began, not to the start of the stream.
             array2[j] = stream.Position - position;
-            flag.WriteTo(stream);
+            flag.Write(stream);
         }
 
         var position2 = stream.Position;

@@ -155,9 +155,9 @@ internal class BinaryRecord : azu
     /// The base fields go first, then two shorts and three ushorts in exactly this order. A reader
     /// must consume them in the same sequence.
     /// </summary>
-    public override void WriteTo(Stream stream)
+    public override void Write(Stream stream)
     {
-        base.WriteTo(stream);
+        base.Write(stream);
 
         BinaryHelper.lcv(stream, GetShortOne());
         BinaryHelper.lcv(stream, GetShortTwo());
@@ -543,7 +543,7 @@ internal abstract class PatternBase : IPointSource
     public PropertyMap GetRight() => right;
     public TransformMatrix GetMode() => mode;
 
-    public ColorSpaceKind __nc684e01f93dbfe97ba56c562() => colorSpace;
+    public ColorSpaceKind GetColorSpace() => colorSpace;
 
     /// <summary>
     /// A pattern has no coordinate triple, so this always throws.

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 /// <summary>
 /// Immutable record that serializes its fields to a stream in a fixed order; the read order of a
-/// consumer must match WriteTo exactly.
+/// consumer must match Write exactly.
 /// </summary>
 internal class FontHeaderRecord : IDescribable, IStreamWriter
 {
@@ -58,7 +58,7 @@ internal class FontHeaderRecord : IDescribable, IStreamWriter
 		this.extra3 = extra3;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
-	public string __ndad6a3ffa51a4c6779c6af40()
+	public string GetName()
 	{
 		return StringTable.lha(873879217);
 	}
@@ -155,7 +155,7 @@ internal class FontHeaderRecord : IDescribable, IStreamWriter
 	{
 		return extra3;
 	}
-	public virtual void WriteTo(System.IO.Stream stream)
+	public virtual void Write(System.IO.Stream stream)
 	{
 		BinaryHelper.lcu(stream, GetVersion());
 		BinaryHelper.lcv(stream, GetRevision());

@@ -22,7 +22,7 @@ internal sealed class GlyphTable : IDescribable, IStreamWriter
     }
 
     [SpecialName]
-    public string __ndad6a3ffa51a4c6779c6af40()
+    public string GetName()
     {
         return StringTable.lha(873879297);
     }
@@ -63,7 +63,7 @@ internal sealed class GlyphTable : IDescribable, IStreamWriter
     /// Layout: for each item, its two values in order, followed by all the codes. There is no count
     /// prefix, so the reader must know both lengths.
     /// </summary>
-    public void WriteTo(Stream stream)
+    public void Write(Stream stream)
     {
         for (int i = 0; i < this.GetItems().Count; ++i)
         {
