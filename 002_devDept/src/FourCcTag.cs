@@ -71,9 +71,9 @@ internal struct FourCcTag : IStreamLoader
 		{
 			dest.WriteByte((byte)GetFourCc()[i]);
 		}
-		BinaryWriterHelper.WriteUInt32(dest, GetFirstValue());
-		BinaryWriterHelper.WriteUInt32(dest, GetSecondValue());
-		BinaryWriterHelper.WriteUInt32(dest, GetThirdValue());
+		BinaryWriterHelper.WriteUInt32BigEndian(dest, GetFirstValue());
+		BinaryWriterHelper.WriteUInt32BigEndian(dest, GetSecondValue());
+		BinaryWriterHelper.WriteUInt32BigEndian(dest, GetThirdValue());
 	}
 
 	public override string ToString()

@@ -22,15 +22,15 @@ internal sealed class HeaderWriter : IStreamLoader
     public void Load(System.IO.Stream stream)
     {
         stream.Write(Version, 0, Version.Length);
-        BinaryWriterHelper.WriteUInt16(stream, (ushort)tableCount);
+        BinaryWriterHelper.WriteUInt16BigEndian(stream, (ushort)tableCount);
         // For 10 tables: maxPower 8, searchRange 128, entrySelector 3, rangeShift 160-128 = 32.
         ushort maxPower = HighestPowerOfTwo(tableCount);
         ushort searchRange = (ushort)(maxPower * 16);
         ushort entrySelector = (ushort)System.Math.Log((double)maxPower, 2.0);
         ushort rangeShift = (ushort)(tableCount * 16 - searchRange);
-        BinaryWriterHelper.WriteUInt16(stream, searchRange);
-        BinaryWriterHelper.WriteUInt16(stream, entrySelector);
-        BinaryWriterHelper.WriteUInt16(stream, rangeShift);
+        BinaryWriterHelper.WriteUInt16BigEndian(stream, searchRange);
+        BinaryWriterHelper.WriteUInt16BigEndian(stream, entrySelector);
+        BinaryWriterHelper.WriteUInt16BigEndian(stream, rangeShift);
     }
 
     /// <summary>

@@ -44,7 +44,7 @@ internal sealed class BandMatrixUpdater
 		// Only the first character of uplo is compared.
 		uplo = uplo.Substring(0, 1);
 		info = 0;
-		if (!matcher.Matches(uplo, StringResources.GetString(923160912)) && !matcher.Matches(uplo, StringResources.GetString(923160904)))
+		if (!matcher.IsSameInitial(uplo, StringResources.GetString(923160912)) && !matcher.IsSameInitial(uplo, StringResources.GetString(923160904)))
 		{
 			info = 1;
 		}
@@ -85,7 +85,7 @@ internal sealed class BandMatrixUpdater
 			jx = kx;
 			jy = ky;
 		}
-		if (matcher.Matches(uplo, StringResources.GetString(923160912)))
+		if (matcher.IsSameInitial(uplo, StringResources.GetString(923160912)))
 		{
 			if (incX == 1 && incY == 1)
 			{

@@ -40,22 +40,22 @@ internal sealed class GradientCalc {
 		imA = -1 - lda + offsetA;
 		imB = -1 - ldb + offsetB;
 		side = side.Substring(0, 1); uplo = uplo.Substring(0, 1); transa = transa.Substring(0, 1); diag = diag.Substring(0, 1);
-		lside = matcher.ulv(side, StringResources.GetString(923160904));
+		lside = matcher.IsSameInitial(side, StringResources.GetString(923160904));
 		if (lside) {
 			nrowa = m;
 		} else {
 			nrowa = n;
 		}
-		nounit = matcher.ulv(diag, StringResources.GetString(923160896));
-		upper = matcher.ulv(uplo, StringResources.GetString(923160912));
+		nounit = matcher.IsSameInitial(diag, StringResources.GetString(923160896));
+		upper = matcher.IsSameInitial(uplo, StringResources.GetString(923160912));
 		info = 0;
-		if (!lside && !matcher.ulv(side, StringResources.GetString(923160765))) {
+		if (!lside && !matcher.IsSameInitial(side, StringResources.GetString(923160765))) {
 			info = 1;
-		} else if (!upper && !matcher.ulv(uplo, StringResources.GetString(923160904))) {
+		} else if (!upper && !matcher.IsSameInitial(uplo, StringResources.GetString(923160904))) {
 			info = 2;
-		} else if (!matcher.ulv(transa, StringResources.GetString(923160896)) && !matcher.ulv(transa, StringResources.GetString(923160620)) && !matcher.ulv(transa, StringResources.GetString(923160612))) {
+		} else if (!matcher.IsSameInitial(transa, StringResources.GetString(923160896)) && !matcher.IsSameInitial(transa, StringResources.GetString(923160620)) && !matcher.IsSameInitial(transa, StringResources.GetString(923160612))) {
 			info = 3;
-		} else if (!matcher.ulv(diag, StringResources.GetString(923160912)) && !matcher.ulv(diag, StringResources.GetString(923160896))) {
+		} else if (!matcher.IsSameInitial(diag, StringResources.GetString(923160912)) && !matcher.IsSameInitial(diag, StringResources.GetString(923160896))) {
 			info = 4;
 		} else if (m < 0) {
 			info = 5;
@@ -78,7 +78,7 @@ internal sealed class GradientCalc {
 			return;
 		}
 		if (lside) {
-			if (matcher.ulv(transa, StringResources.GetString(923160896))) {
+			if (matcher.IsSameInitial(transa, StringResources.GetString(923160896))) {
 				// FORM B := ALPHA*A*B.
 				if (upper) {
 					for (j = 1; j <= n; j++) {
@@ -136,7 +136,7 @@ internal sealed class GradientCalc {
 				}
 			}
 		} else {
-			if (matcher.ulv(transa, StringResources.GetString(923160896))) {
+			if (matcher.IsSameInitial(transa, StringResources.GetString(923160896))) {
 				// FORM B := ALPHA*B*A.
 				if (upper) {
 					for (j = n; j >= 1; j += -1) {

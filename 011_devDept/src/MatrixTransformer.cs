@@ -44,13 +44,13 @@ internal sealed class MatrixTransformer
 		offset = -1 - leadingDimension + matrixOffset;
 		job = job.Substring(0, 1);
 		side = side.Substring(0, 1);
-		useScale = matcher.ulv(side, StringResources.GetString(923160765));
-		useInverse = matcher.ulv(side, StringResources.GetString(923160904));
+		useScale = matcher.IsSameInitial(side, StringResources.GetString(923160765));
+		useInverse = matcher.IsSameInitial(side, StringResources.GetString(923160904));
 		info = 0;
 		// Argument checks run in parameter order and stop at the first failure; info holds the
 		// negated position of the bad argument, and a nonzero info is logged and nothing is
 		// changed.
-		if (!matcher.ulv(job, StringResources.GetString(923160896)) && !matcher.ulv(job, StringResources.GetString(923160888)) && !matcher.ulv(job, StringResources.GetString(923160720)) && !matcher.ulv(job, StringResources.GetString(923160805)))
+		if (!matcher.IsSameInitial(job, StringResources.GetString(923160896)) && !matcher.IsSameInitial(job, StringResources.GetString(923160888)) && !matcher.IsSameInitial(job, StringResources.GetString(923160720)) && !matcher.IsSameInitial(job, StringResources.GetString(923160805)))
 		{
 			info = -1;
 		}
@@ -92,12 +92,12 @@ internal sealed class MatrixTransformer
 		{
 			return;
 		}
-		if (matcher.ulv(job, StringResources.GetString(923160896)))
+		if (matcher.IsSameInitial(job, StringResources.GetString(923160896)))
 		{
 			return;
 		}
 		// Scaling is skipped when low equals high, because that range holds a single row.
-		if (low != high && (matcher.ulv(job, StringResources.GetString(923160720)) || matcher.ulv(job, StringResources.GetString(923160805))))
+		if (low != high && (matcher.IsSameInitial(job, StringResources.GetString(923160720)) || matcher.IsSameInitial(job, StringResources.GetString(923160805))))
 		{
 			if (useScale)
 			{
@@ -124,7 +124,7 @@ internal sealed class MatrixTransformer
 		}
 		// The permutation pass runs only for the two job codes that include swapping, and always
 		// after the scaling pass.
-		if (!matcher.ulv(job, StringResources.GetString(923160888)) && !matcher.ulv(job, StringResources.GetString(923160805)))
+		if (!matcher.IsSameInitial(job, StringResources.GetString(923160888)) && !matcher.IsSameInitial(job, StringResources.GetString(923160805)))
 		{
 			return;
 		}

@@ -82,15 +82,15 @@ internal sealed class SymmetricRankUpdater
 		uplo = uplo.Substring(0, 1);
 		trans = trans.Substring(0, 1);
 
-		int rowsA = matcher.Matches(trans, StringResources.Resolve(923160896)) ? n : k;
-		bool upper = matcher.Matches(uplo, StringResources.Resolve(923160912));
+		int rowsA = matcher.IsSameInitial(trans, StringResources.Resolve(923160896)) ? n : k;
+		bool upper = matcher.IsSameInitial(uplo, StringResources.Resolve(923160912));
 
 		int info = 0;
-		if (!upper && !matcher.Matches(uplo, StringResources.Resolve(923160904)))
+		if (!upper && !matcher.IsSameInitial(uplo, StringResources.Resolve(923160904)))
 		{
 			info = 1;
 		}
-		else if (!matcher.Matches(trans, StringResources.Resolve(923160896)) && !matcher.Matches(trans, StringResources.Resolve(923160620)) && !matcher.Matches(trans, StringResources.Resolve(923160612)))
+		else if (!matcher.IsSameInitial(trans, StringResources.Resolve(923160896)) && !matcher.IsSameInitial(trans, StringResources.Resolve(923160620)) && !matcher.IsSameInitial(trans, StringResources.Resolve(923160612)))
 		{
 			info = 2;
 		}
@@ -141,7 +141,7 @@ internal sealed class SymmetricRankUpdater
 			return;
 		}
 
-		bool noTrans = matcher.Matches(trans, StringResources.Resolve(923160896));
+		bool noTrans = matcher.IsSameInitial(trans, StringResources.Resolve(923160896));
 		for (int j = 1; j <= n; j++)
 		{
 			int first = upper ? 1 : j;

@@ -62,12 +62,12 @@ internal sealed class StepSolver
 		x[1 + xBase] = 1d;
 		// Applies the reflector to y: y -= tau * (v·y) * v.
 		scale = -tau * vectorMath.DotProduct(count, x, xOffset, incX, y, yOffset, incY);
-		buffer.Axpy(count, scale, x, xOffset, incX, ref y, yOffset, incY);
+		buffer.Apply(count, scale, x, xOffset, incX, ref y, yOffset, incY);
 		// Second reflector acts on y below its first element, leaving a diagonal and one
 		// off-diagonal value.
 		dispatcher.GenerateReflector(count - 1, ref y[1 + incY + yBase], ref y, 1 + 2 * incY + yBase, incY, ref tau);
 		diagonal = y[1 + yBase];
 		offDiagonal = y[1 + incY + yBase];
-		blas.SolveTwoByTwo(alpha, diagonal, offDiagonal, ref result, ref extra);
+		blas.ComputeSingularValues(alpha, diagonal, offDiagonal, ref result, ref extra);
 	}
 }

@@ -35,17 +35,17 @@ internal sealed class SymmetricMatrixNorm {
 		double Value = 0; I = 0; double Sum = 0, Absa = 0;
 		double Scale = 0, Ssq = 0; int ImA; int ImW;
 		ImA = -1 - mda + lda; ImW = -1 + mya; norm = norm.Substring(0, 1); uplo = uplo.Substring(0, 1);
-		if (n == 0) { Value = 0; } else if (matcher.ulv(norm, StringResources.GetString(923160843))) {
+		if (n == 0) { Value = 0; } else if (matcher.IsSameInitial(norm, StringResources.GetString(923160843))) {
 			// FIND MAX(ABS(A(I,J)))
-			Value = 0; if (matcher.ulv(uplo, StringResources.GetString(923160912))) {
+			Value = 0; if (matcher.IsSameInitial(uplo, StringResources.GetString(923160912))) {
 				// A IS UPPER TRIANGULAR
 				for (J = 1; J <= n; J++) for (I = 1; I <= J; I++) Value = System.Math.Max(Value, System.Math.Abs(A[I + J * mda + ImA])); //  Loop End 
 			} else {
 				for (J = 1; J <= n; J++) for (I = J; I <= n; I++) Value = System.Math.Max(Value, System.Math.Abs(A[I + J * mda + ImA])); //  Loop End 
 			}
-		} else if (matcher.ulv(norm, StringResources.GetString(923160880)) || matcher.ulv(norm, StringResources.GetString(923160728)) || norm == StringResources.GetString(923159821)) {
+		} else if (matcher.IsSameInitial(norm, StringResources.GetString(923160880)) || matcher.IsSameInitial(norm, StringResources.GetString(923160728)) || norm == StringResources.GetString(923159821)) {
 			// FIND NORM 1(A).
-			Value = 0; if (matcher.ulv(uplo, StringResources.GetString(923160912))) {
+			Value = 0; if (matcher.IsSameInitial(uplo, StringResources.GetString(923160912))) {
 				// A IS UPPER TRIANGULAR
 				for (J = 1; J <= n; J++) {
 					Sum = 0;
@@ -65,10 +65,10 @@ internal sealed class SymmetricMatrixNorm {
 					Value = System.Math.Max(Value, Sum);
 				}
 			}
-		} else if (matcher.ulv(norm, StringResources.GetString(923160757)) || matcher.ulv(norm, StringResources.GetString(923160749))) {
+		} else if (matcher.IsSameInitial(norm, StringResources.GetString(923160757)) || matcher.IsSameInitial(norm, StringResources.GetString(923160749))) {
 			// FIND NORM_F (A).
 			Scale = 0; Ssq = 1;
-			if (matcher.ulv(uplo, StringResources.GetString(923160912))) {
+			if (matcher.IsSameInitial(uplo, StringResources.GetString(923160912))) {
 				for (J = 2; J <= n; J++) sumOfSquares.AccumulateSumOfSquares(J - 1, A, 1 + J * mda + ImA, 1, ref Scale, ref Ssq); //  Loop End 
 			} else {
 				for (J = 1; J <= n - 1; J++) sumOfSquares.AccumulateSumOfSquares(n - J, A, J + 1 + J * mda + ImA, 1, ref Scale, ref Ssq); //  Loop End 

@@ -111,7 +111,7 @@ internal sealed class TransformationRecord : Entity2
 
         scale = tr.ScaleFactorX;
         // Within tolerance of 1, the copy is returned unmodified.
-        if (devDept.Geometry.Utility.Compare(devDept.Geometry.Utility.CompareTolerance, scale, 1.0) != 0) {
+        if (devDept.Geometry.Utility.Compare(devDept.Geometry.Utility.ZeroTolerance, scale, 1.0) != 0) {
             // Example: with scale 2, a row 2, 0, 0, 5 becomes 1, 0, 0, 5.
             tr1[0, 0] /= scale;
             tr1[0, 1] /= scale;

@@ -45,15 +45,15 @@ internal sealed class TriangularSolver2
 		diag = diag.Substring(0, 1);
 		bool useDiagonal = false;
 		int errors = 0;
-		if (!matcher.Matches(trans, "N") && !matcher.Matches(trans, "n"))
+		if (!matcher.IsSameInitial(trans, "N") && !matcher.IsSameInitial(trans, "n"))
 		{
 			errors = 1;
 		}
-		else if (!matcher.Matches(uplo, "U") && !matcher.Matches(uplo, "L") && !matcher.Matches(uplo, "l"))
+		else if (!matcher.IsSameInitial(uplo, "U") && !matcher.IsSameInitial(uplo, "L") && !matcher.IsSameInitial(uplo, "l"))
 		{
 			errors = 2;
 		}
-		else if (!matcher.Matches(diag, "N") && !matcher.Matches(diag, "U"))
+		else if (!matcher.IsSameInitial(diag, "N") && !matcher.IsSameInitial(diag, "U"))
 		{
 			errors = 3;
 		}
@@ -79,7 +79,7 @@ internal sealed class TriangularSolver2
 			if (n != 0)
 			{
 				// The diagonal factor is multiplied in only when diag is "U".
-				useDiagonal = matcher.Matches(diag, "U");
+				useDiagonal = matcher.IsSameInitial(diag, "U");
 				if (increment <= 0)
 				{
 					// A negative increment starts from the far end. For example, n = 3 and
@@ -93,9 +93,9 @@ internal sealed class TriangularSolver2
 						start = 1;
 					}
 				}
-				if (matcher.Matches(uplo, "U"))
+				if (matcher.IsSameInitial(uplo, "U"))
 				{
-					if (matcher.Matches(trans, "N"))
+					if (matcher.IsSameInitial(trans, "N"))
 					{
 						if (increment == 1)
 						{
@@ -195,7 +195,7 @@ internal sealed class TriangularSolver2
 						}
 					}
 				}
-				else if (matcher.Matches(trans, "N"))
+				else if (matcher.IsSameInitial(trans, "N"))
 				{
 					if (increment == 1)
 					{

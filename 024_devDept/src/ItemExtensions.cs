@@ -12,11 +12,11 @@ internal static class ItemExtensions
 		{
 			throw new ArgumentNullException(StringTable.Get(873973870));
 		}
-		if (index < 0 || index >= array.GetItems().Count)
+		if (index < 0 || index >= array.GetValue().Count)
 		{
 			throw new ArgumentOutOfRangeException(string.Format(StringTable.Get(873973845), index, array));
 		}
-		NumericObject number = (object)array.GetItems()[index] as NumericObject;
+		NumericObject number = (object)array.GetValue()[index] as NumericObject;
 		if (number != null)
 		{
 			return number;

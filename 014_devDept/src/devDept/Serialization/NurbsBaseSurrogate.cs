@@ -40,13 +40,13 @@ namespace devDept.Serialization
         protected override void CopyDataToObject(Entity entity)
         {
             // Vertices are set on any entity, but degree and knots only on a NurbsBase.
-            entity.vertices = Vertices;
+            entity.Vertices = Vertices;
             NurbsBase nurbsBase = entity as NurbsBase;
 
             if (nurbsBase != null)
             {
                 nurbsBase.degree = p;
-                nurbsBase.knotVector = U;
+                nurbsBase.adkd = U;
             }
             base.CopyDataToObject(entity);
         }
@@ -59,7 +59,7 @@ namespace devDept.Serialization
             if (nurbsBase != null)
             {
                 p = nurbsBase.degree;
-                U = nurbsBase.knotVector;
+                U = nurbsBase.adkd;
             }
             base.CopyDataFromObject(entity);
         }
