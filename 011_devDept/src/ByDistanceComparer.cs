@@ -44,7 +44,7 @@
                 return 0;
             }
             // RowCount is equal for both arcs here, so one contour point serves both.
-            Vector2 origin = contour[(int)first.RowCount].epv();
+            Vector2 origin = contour[(int)first.RowCount].GetOrigin();
             double firstDistance = SquaredDistance(origin, first.RowBuffer);
             double secondDistance = SquaredDistance(origin, second.RowBuffer);
             if (firstDistance < secondDistance)

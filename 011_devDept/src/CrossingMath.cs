@@ -20,8 +20,8 @@ internal sealed class CrossingMath
         if (contour.Vertices().Count == 1)
         {
             CrossingMath.bestIndex = 0U;
-            CrossingMath.bestDistance = Vector2.Magnitude(Vector2.Subtract(point, contour[0].GetPosition()));
-            CrossingMath.bestPoint = contour[0].GetPosition();
+            CrossingMath.bestDistance = Vector2.Magnitude(Vector2.Subtract(point, contour[0].GetOrigin()));
+            CrossingMath.bestPoint = contour[0].GetOrigin();
         }
         else
         {
@@ -33,7 +33,7 @@ internal sealed class CrossingMath
             uint next = AngleMath.NextIndex(CrossingMath.bestIndex, contour);
             // When the closest point lands exactly on the end vertex of the best segment, the
             // index moves to that vertex.
-            if (Vector2.AreEqual(CrossingMath.bestPoint, contour[(int) next].GetPosition()))
+            if (Vector2.AreEqual(CrossingMath.bestPoint, contour[(int) next].GetOrigin()))
                 CrossingMath.bestIndex = next;
             // On an open contour the last vertex starts no segment, so the index steps back to the
             // final segment's start.

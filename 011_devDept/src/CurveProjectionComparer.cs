@@ -18,8 +18,8 @@ internal sealed class CurveProjectionComparer : IComparer<ParamHit>
 
   public int Compare(ParamHit p1, ParamHit p2)
   {
-    curve.Project(new Point3D(p1.Point.GetX(), p1.Point.GetY()), out double yVal);
-    curve.Project(new Point3D(p2.Point.GetX(), p2.Point.GetY()), out double yVal2);
+    curve.Project(new Point3D(p1.Buffer.GetX(), p1.Buffer.GetY()), out double yVal);
+    curve.Project(new Point3D(p2.Buffer.GetX(), p2.Buffer.GetY()), out double yVal2);
     if (yVal < yVal2)
       return -1;
     if (yVal > yVal2)

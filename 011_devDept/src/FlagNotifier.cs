@@ -28,7 +28,7 @@ internal sealed class FlagNotifier
         if (val < std_visits.Count && !std_visits[(int)val])
         {
             std_visits[(int)val] = true;
-            std_store.Add(val);
+            std_store.Append(val);
         }
     }
 

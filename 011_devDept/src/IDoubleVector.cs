@@ -42,7 +42,7 @@ internal class IDoubleVector
 
 	public bool Add(double value0, double value1)
 	{
-		bool added = buffer.TryAppendPair(offset + count, value0, value1);
+		bool added = buffer.TryAppend(offset + count, value0, value1);
 		if (added)
 		{
 			count += 2u;
@@ -52,7 +52,7 @@ internal class IDoubleVector
 
 	public bool Add(double value0, double value1, double value2)
 	{
-		bool added = buffer.TryAppendTriple(offset + count, value0, value1, value2);
+		bool added = buffer.TryAppend(offset + count, value0, value1, value2);
 		if (added)
 		{
 			count += 3u;
@@ -62,7 +62,7 @@ internal class IDoubleVector
 
 	public bool Add(double value0, double value1, double value2, double value3)
 	{
-		bool added = buffer.TryAppendQuad(offset + count, value0, value1, value2, value3);
+		bool added = buffer.TryAppend(offset + count, value0, value1, value2, value3);
 		if (added)
 		{
 			count += 4u;

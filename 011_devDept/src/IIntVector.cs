@@ -169,7 +169,7 @@ internal sealed class IIntVector {
     }
 
     public bool TryAppend(int first, int second) {
-        bool appended = storage.TryAppendPair(offset + count, first, second);
+        bool appended = storage.TryAppend(offset + count, first, second);
         if (appended) {
             count += 2;
         }
@@ -178,7 +178,7 @@ internal sealed class IIntVector {
     }
 
     public bool TryAppend(int first, int second, int third) {
-        bool appended = storage.TryAppendTriple(offset + count, first, second, third);
+        bool appended = storage.TryAppend(offset + count, first, second, third);
         if (appended) {
             count += 3;
         }
@@ -187,7 +187,7 @@ internal sealed class IIntVector {
     }
 
     public bool TryAppend(int first, int second, int third, int fourth) {
-        bool appended = storage.TryAppendQuad(offset + count, first, second, third, fourth);
+        bool appended = storage.TryAppend(offset + count, first, second, third, fourth);
         if (appended) {
             count += 4;
         }

@@ -203,7 +203,7 @@ internal sealed class ItemSequence
 
     public bool Append(Segment2 first, Segment2 second)
     {
-        bool appended = items.TryAppendPair(offset + count, first, second);
+        bool appended = items.TryAppend(offset + count, first, second);
         if (appended)
         {
             count += 2;
@@ -213,7 +213,7 @@ internal sealed class ItemSequence
 
     public bool Append(Segment2 first, Segment2 second, Segment2 third)
     {
-        bool appended = items.TryAppendTriple(offset + count, first, second, third);
+        bool appended = items.TryAppend(offset + count, first, second, third);
         if (appended)
         {
             count += 3;
@@ -223,7 +223,7 @@ internal sealed class ItemSequence
 
     public bool Append(Segment2 first, Segment2 second, Segment2 third, Segment2 fourth)
     {
-        bool appended = items.TryAppendQuad(offset + count, first, second, third, fourth);
+        bool appended = items.TryAppend(offset + count, first, second, third, fourth);
         if (appended)
         {
             count += 4;

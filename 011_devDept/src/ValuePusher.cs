@@ -12,6 +12,6 @@ internal sealed class ValuePusher : IndexVisitorBase
 
     public override void Visit(uint value)
     {
-        Target.Add(value);
+        Target.Append(value);
     }
 }

@@ -49,7 +49,7 @@ internal sealed class WorkBuffers
 
 	public void SetPrimaryValue(uint itemCount)
 	{
-		this.Primary.Add(itemCount);
+		this.Primary.Append(itemCount);
 	}
 
 	public void Apply(uint itemCount, uint stride, UIntVector coordsSource)

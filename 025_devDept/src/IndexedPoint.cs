@@ -12,7 +12,7 @@ internal sealed class IndexedPoint
 	public IndexedPoint(uint index, Contour contour)
 	{
 		this.Index = index;
-		this.Point = new Contour(contour.GetClosed(), contour.CopySegments());
+		this.Point = new Contour(contour.IsClosed(), contour.CopySegments());
 	}
 
 	public uint Index;
