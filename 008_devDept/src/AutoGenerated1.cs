@@ -88,7 +88,7 @@ internal static class ToolDefaults
 
 
 [Guid("a8be2ac4-199f-4946-b331-79599fb98de7")]
-internal partial class NativeView : NativeObject3
+internal partial class NativeView : SharpDX.DXGI.SwapChain1
 {
     #region Constructors and Destructors
 

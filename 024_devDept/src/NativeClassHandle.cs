@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 [Guid("790a45f7-0d42-4876-983a-0a55cfe6f4aa")]
-internal partial class NativeClassHandle : SessionHandle
+internal partial class NativeClassHandle : SharpDX.DXGI.SwapChain
 {
     /// <summary>
     /// Passes IntPtr.Zero to the base handle and then lets the resource call fill this instance.

@@ -141,8 +141,8 @@ public void Write(DataSource2 source, System.IO.Stream stream) {
 	throw new System.NotSupportedException();
 }
 }
-internal sealed class Geometry2 {
-public Geometry2() {
+internal sealed class BoundsOps {
+public BoundsOps() {
 }
 internal sealed class BoundsHelper {
 public BoundsHelper() {

@@ -227,7 +227,7 @@ internal sealed class ShapeAssembler {
             helperModel.xnr.jth = 6u;
             helperModel.xny(record, options);
             if (!record.jss()) {
-                Geometry2.BoundsHelper.ApplyOperation(record.jqi, record.jqp, record.jqv, record.jqw, nodal, faces);
+                BoundsOps.BoundsHelper.ApplyOperation(record.jqi, record.jqp, record.jqv, record.jqw, nodal, faces);
             }
             end = model.hux(faces.GetStartIndex(), faces.GetEndIndex(), faces, false);
             faces.Resize(end - faces.GetStartIndex());

@@ -1,7 +1,7 @@
 /// <summary>
 /// Red-black tree node; IsNil marks sentinel leaves rather than using null.
 /// </summary>
-internal sealed class TreeNode3
+internal sealed class RedBlackNode
 {
 	internal int Key;
 
@@ -9,7 +9,7 @@ internal sealed class TreeNode3
 
 	internal bool IsNil;
 
-	internal TreeNode3 Parent;
+	internal RedBlackNode Parent;
 
 	internal PriorityLineNode Left;
 

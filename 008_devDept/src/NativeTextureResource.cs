@@ -1,11 +1,11 @@
 [System.Runtime.InteropServices.Guid("24F416E6-1F67-4aa7-B88E-D33F6F3128A1")]
-internal sealed partial class NativeObject2 : SharpDX.ComObject
+internal sealed partial class NativeTextureResource : SharpDX.ComObject
 {
     /// <summary>
     /// Wraps an existing native interface pointer; callers needing a null result for a zero pointer
     /// should use the explicit conversion instead.
     /// </summary>
-    public NativeObject2(System.IntPtr pointer)
+    public NativeTextureResource(System.IntPtr pointer)
         : base(pointer)
     {
     }
@@ -14,11 +14,11 @@ internal sealed partial class NativeObject2 : SharpDX.ComObject
     /// A zero pointer converts to null rather than to a wrapper around nothing, so callers can test
     /// the result with a plain null check.
     /// </summary>
-    public static explicit operator NativeObject2(System.IntPtr pointer)
+    public static explicit operator NativeTextureResource(System.IntPtr pointer)
     {
         if (!(pointer == System.IntPtr.Zero))
         {
-            return new NativeObject2(pointer);
+            return new NativeTextureResource(pointer);
         }
 
         return null;
@@ -57,58 +57,58 @@ internal sealed partial class NativeObject2 : SharpDX.ComObject
         NativeBridge.DispatchNative(this, colors, new System.IntPtr((void*)(&viewportValue)), context, brush, first, second, extraColors, new System.IntPtr((void*)(&bounds)), format, *(int*)(&result));
     }
 
-    public static void Run(NativeObject2 target, string path, ImageFormat2 format, int options)
+    public static void Run(NativeTextureResource target, string path, ImageFormat2 format, int options)
     {
         // Zero pointers stand for "no source or destination rectangle", so the whole image is
         // used.
         NativeBridge.RunNative(target, null, System.IntPtr.Zero, path, System.IntPtr.Zero, format, options, System.IntPtr.Zero);
     }
 
-    public static unsafe void RunWithArgs(NativeObject2 target, string path, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination)
+    public static unsafe void RunWithArgs(NativeTextureResource target, string path, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination)
     {
         // Destination goes before the path and source after it, which is the reverse of this
         // method's parameter order; keep that order when editing.
         NativeBridge.RunNative(target, null, new System.IntPtr((void*)(&destination)), path, new System.IntPtr((void*)(&source)), format, options, System.IntPtr.Zero);
     }
 
-    public static void RunWithArgsOut(NativeObject2 target, string path, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination, out OperationResult result)
+    public static void RunWithArgsOut(NativeTextureResource target, string path, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination, out OperationResult result)
     {
         RunWithArgsOut(target, path, format, options, source, destination, (Color4Bytes[])null, out result);
     }
 
-    public static void RunBytes(NativeObject2 target, byte[] data, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination, out OperationResult result)
+    public static void RunBytes(NativeTextureResource target, byte[] data, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination, out OperationResult result)
     {
         RunBytes(target, data, format, options, source, destination, (Color4Bytes[])null, out result);
     }
 
-    public static void RunStream(NativeObject2 target, System.IO.Stream stream, ImageFormat2 format, int options)
+    public static void RunStream(NativeTextureResource target, System.IO.Stream stream, ImageFormat2 format, int options)
     {
         RunStreamCore(target, stream, format, options, System.IntPtr.Zero, System.IntPtr.Zero, null, System.IntPtr.Zero);
     }
 
-    public static unsafe void RunStreamWithArgs(NativeObject2 target, System.IO.Stream stream, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination)
+    public static unsafe void RunStreamWithArgs(NativeTextureResource target, System.IO.Stream stream, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination)
     {
         RunStreamCore(target, stream, format, options, new System.IntPtr((void*)(&source)), new System.IntPtr((void*)(&destination)), null, System.IntPtr.Zero);
     }
 
-    public static void RunStreamWithArgsOut(NativeObject2 target, System.IO.Stream stream, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination, out OperationResult result)
+    public static void RunStreamWithArgsOut(NativeTextureResource target, System.IO.Stream stream, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination, out OperationResult result)
     {
         RunStreamWithArgsOut(target, stream, format, options, source, destination, (Color4Bytes[])null, out result);
     }
 
-    public static void RunWithHandle(NativeObject2 target, NativeObject2 other, ImageFormat2 format, int options)
+    public static void RunWithHandle(NativeTextureResource target, NativeTextureResource other, ImageFormat2 format, int options)
     {
         // Both color arrays are null and both rectangle pointers are zero, so neither object gets
         // a subregion or a palette.
         NativeBridge.RunWithHandleNative(target, null, System.IntPtr.Zero, other, null, System.IntPtr.Zero, format, options);
     }
 
-    public static void RunWithHandleArgs(NativeObject2 target, NativeObject2 other, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination)
+    public static void RunWithHandleArgs(NativeTextureResource target, NativeTextureResource other, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination)
     {
         RunWithHandleFull(target, other, format, options, source, destination, (Color4Bytes[])null, (Color4Bytes[])null);
     }
 
-    public static unsafe void RunWithHandleFull(NativeObject2 target, NativeObject2 other, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination, Color4Bytes[] targetColors, Color4Bytes[] otherColors)
+    public static unsafe void RunWithHandleFull(NativeTextureResource target, NativeTextureResource other, ImageFormat2 format, int options, ViewportRect source, ViewportRect destination, Color4Bytes[] targetColors, Color4Bytes[] otherColors)
     {
         // Destination goes with the target and source with the other object, matching the pairing
         // of the color arrays.
@@ -135,36 +135,36 @@ internal sealed partial class NativeObject2 : SharpDX.ComObject
         return new SurfaceInfo(info.Handle, info.Width, info.Height);
     }
 
-    public static void Execute(NativeObject2 target, string name, MethodDescriptor method)
+    public static void Execute(NativeTextureResource target, string name, MethodDescriptor method)
     {
         NativeBridge.ExecuteNative(name, method, target, null, System.IntPtr.Zero);
     }
 
-    public static void ExecuteWithArg(NativeObject2 target, string name, MethodDescriptor method, ViewportRect viewport)
+    public static void ExecuteWithArg(NativeTextureResource target, string name, MethodDescriptor method, ViewportRect viewport)
     {
         ExecuteFull(target, name, method, viewport, (Color4Bytes[])null);
     }
 
-    public static unsafe void ExecuteFull(NativeObject2 target, string name, MethodDescriptor method, ViewportRect viewport, Color4Bytes[] colors)
+    public static unsafe void ExecuteFull(NativeTextureResource target, string name, MethodDescriptor method, ViewportRect viewport, Color4Bytes[] colors)
     {
         // The viewport's address is taken from this method's own copy, so the native side must not
         // keep it after the call returns.
         NativeBridge.ExecuteNative(name, method, target, colors, new System.IntPtr((void*)(&viewport)));
     }
 
-    public static BufferView Evaluate(NativeObject2 target, MethodDescriptor method)
+    public static BufferView Evaluate(NativeTextureResource target, MethodDescriptor method)
     {
         SharpDX.Direct3D.Blob buffer;
         NativeBridge.EvaluateNative(out buffer, method, target, null, System.IntPtr.Zero);
         return new BufferView(buffer);
     }
 
-    public static BufferView EvaluateWithArg(NativeObject2 target, MethodDescriptor method, ViewportRect viewport)
+    public static BufferView EvaluateWithArg(NativeTextureResource target, MethodDescriptor method, ViewportRect viewport)
     {
         return EvaluateFull(target, method, viewport, (Color4Bytes[])null);
     }
 
-    public static unsafe BufferView EvaluateFull(NativeObject2 target, MethodDescriptor method, ViewportRect viewport, Color4Bytes[] colors)
+    public static unsafe BufferView EvaluateFull(NativeTextureResource target, MethodDescriptor method, ViewportRect viewport, Color4Bytes[] colors)
     {
         SharpDX.Direct3D.Blob buffer;
         NativeBridge.EvaluateNative(out buffer, method, target, colors, new System.IntPtr((void*)(&viewport)));
