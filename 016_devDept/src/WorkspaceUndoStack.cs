@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Windows.Forms;
 using System.Linq;
 using devDept;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 

@@ -4,6 +4,7 @@ using devDept.Graphics;
 using System.Linq;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Fem;
+using Rotation = devDept.Eyeshot.Fem.Rotation;
 namespace devDept.Serialization
 {
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Drawing.Drawing2D;
 using System.Collections;
 using System.Collections.Concurrent;

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Reflection;
 using devDept.Geometry;
 using System.Windows.Media;
+using Color = System.Drawing.Color;
 
 namespace devDept.Eyeshot.Converters
 {
