@@ -282,13 +282,13 @@ internal sealed class SnapshotRecord
         this.Coordinates = new Contour(coordinates.IsClosed(), coordinates.VerticesCopy());
     }
 }
-internal sealed class ConfigEntry
+internal sealed class LabeledLinkEntry
 {
     public LinkRecord Source;
     public string Label;
     public Frame2 Descriptor;
 
-    public ConfigEntry()
+    public LabeledLinkEntry()
     {
     }
 }
