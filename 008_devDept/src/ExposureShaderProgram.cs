@@ -21,7 +21,7 @@ internal sealed class ExposureShaderProgram : EnvironmentShader
 		base.Initialize(parameters);
 	}
 
-	protected override void ComposeStrings(devDept.Graphics.realisticShadowQualityType shadowQuality, devDept.Eyeshot.Control.BackgroundSettings background, devDept.Eyeshot.LightSettings[] lights)
+	protected override void ComposeStrings(devDept.Graphics.realisticShadowQualityType shadowQuality, devDept.Eyeshot.BackgroundSettings background, devDept.Eyeshot.LightSettings[] lights)
 	{
 		base.ComposeStrings(shadowQuality, background, lights);
 		// The over-exposure code is appended to the finished base vertex and fragment source.

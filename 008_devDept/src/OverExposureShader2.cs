@@ -40,7 +40,7 @@ internal sealed class OverExposureShader2 : ReflectionShader
 
 	#region Protected Methods
 
-	protected override void ComposeStrings(devDept.Graphics.realisticShadowQualityType shadowQuality, devDept.Eyeshot.Control.BackgroundSettings background, devDept.Eyeshot.LightSettings[] lights)
+	protected override void ComposeStrings(devDept.Graphics.realisticShadowQualityType shadowQuality, devDept.Eyeshot.BackgroundSettings background, devDept.Eyeshot.LightSettings[] lights)
 	{
 		base.ComposeStrings(shadowQuality, background, lights);
 

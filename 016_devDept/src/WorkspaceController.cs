@@ -8,7 +8,7 @@ using devDept.Eyeshot.Control;
 using devDept.Eyeshot.UIAutomation;
 using devDept.Geometry;
 using devDept.Graphics;
-using Grid = devDept.Eyeshot.Control.Grid;
+using Grid = devDept.Eyeshot.Grid;
 
 /// <summary>
 /// Runs named test-driver actions against one workspace and keeps a text result for each. Call
