@@ -1,4 +1,3 @@
-using devDept.LinAlgebra;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;

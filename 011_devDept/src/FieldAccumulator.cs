@@ -1,6 +1,5 @@
 using System;
 using devDept;
-using devDept.Eyeshot.Collections;
 
 #nullable disable
 

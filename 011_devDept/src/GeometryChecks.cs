@@ -1,4 +1,3 @@
-using devDept.LinAlgebra;
 using System;
 
 internal static class GeometryChecks

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Entities.Toolpath;
 using devDept.Geometry;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using devDept;
-using devDept.Compatibility;
 using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Serialization;

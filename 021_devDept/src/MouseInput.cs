@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
-using devDept.Eyeshot.Mouse3D;
+using devDept.Eyeshot.Control.Mouse3D;
 
 #region class MouseInput
 

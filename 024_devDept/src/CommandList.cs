@@ -11,12 +11,7 @@ using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using devDept.Eyeshot.Collections;
-using devDept.Eyeshot.Displays.Shading;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Faceting;
-using devDept.Eyeshot.Geometry;
-using devDept.Eyeshot.Rendering;
 using devDept.Geometry;
 
 [Guid("D5A2F60C-37B2-44A2-937B-8D8EB9726821")]

@@ -15,12 +15,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using devDept.Eyeshot.Collections;
-using devDept.Eyeshot.Displays.Shading;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Faceting;
-using devDept.Eyeshot.Geometry;
-using devDept.Eyeshot.Rendering;
 using devDept.Geometry;
 
 [Guid("c0bfa96c-e089-44fb-8eaf-26f8796190da")]

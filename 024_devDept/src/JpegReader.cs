@@ -13,12 +13,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using devDept.Eyeshot.Collections;
-using devDept.Eyeshot.Displays.Shading;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Faceting;
-using devDept.Eyeshot.Geometry;
-using devDept.Eyeshot.Rendering;
 using devDept.Geometry;
 
 internal static class JpegReader {

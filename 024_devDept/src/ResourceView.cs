@@ -12,12 +12,7 @@ using System.Runtime;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using devDept.Eyeshot.Collections;
-using devDept.Eyeshot.Displays.Shading;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Faceting;
-using devDept.Eyeshot.Geometry;
-using devDept.Eyeshot.Rendering;
 using devDept.Geometry;
 
 [Guid("8a6bb301-7e7e-41F4-a8e0-5b32f7f99b18")]

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using devDept.Bim.Ifc;
 using Xbim.Common;
 
 namespace devDept.Eyeshot
