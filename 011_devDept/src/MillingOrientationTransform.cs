@@ -1,5 +1,4 @@
 using devDept.Eyeshot;
-using devDept.Eyeshot.Entities.Toolpath;
 using devDept.Eyeshot.Milling;
 using devDept.Geometry;
 

@@ -12,7 +12,7 @@ using devDept.Geometry.ConstraintSolver;
 using devDept.Graphics;
 using DIMA = devDept.Eyeshot.Entities.Dimension;
 using PT = devDept.Eyeshot.Entities.Point;
-using SketchEllipticalArc = devDept.Geometry.ConstraintSolver.Entities.SketchEllipticalArc;
+using SketchEllipticalArc = devDept.Geometry.ConstraintSolver.SketchEllipticalArc;
 using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control {

@@ -1,5 +1,4 @@
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Entities.Toolpath;
 using devDept.Geometry;
 using System;
 using System.Diagnostics;
