@@ -22,13 +22,13 @@ internal sealed class ColorScheme : ChangeTrackingPropertyBag
     /// Gets or sets the color for the specified key.
     /// </summary>
     [IndexerName("Item")]
-    public Color this[string key] { get { object o = LookupValue( key, new string[0]); if (o == null) { return Color.Empty; } return (Color) o; } set { if (string.Compare(key, "Base", true) == 0) { ApplyBaseColor(value, false); SetValue(key, value); } else { if (value == Color.Empty) SetValue(key, null); else SetValue(key, value); } } }
+    public Color this[string key] { get { object o = GetValue( key, new string[0]); if (o == null) { return Color.Empty; } return (Color) o; } set { if (string.Compare(key, "Base", true) == 0) { ApplyBaseColor(value, false); SetValue(key, value); } else { if (value == Color.Empty) SetValue(key, null); else SetValue(key, value); } } }
 
     /// <summary>
     /// Gets the color for the specified key, also looking into the given additional schemes.
     /// </summary>
     [IndexerName("Item")]
-    public Color this[string key, string[] additionalSchemes] { get { object o = LookupValue( key, additionalSchemes); if (o == null) { return Color.Empty; } return (Color) o; } }
+    public Color this[string key, string[] additionalSchemes] { get { object o = GetValue( key, additionalSchemes); if (o == null) { return Color.Empty; } return (Color) o; } }
 
     #region Xml persistence
 

@@ -52,13 +52,13 @@ internal sealed class EnumWrapper : ValueBase
     }
 
     /// <summary>
-    /// Copies the field transferred through erp/ero, then converts the source value according to
+    /// Copies the field transferred through SetValueType/GetValueType, then converts the source value according to
     /// its kind tag. An unknown kind throws.
     /// </summary>
     public override ValueBase AssignFrom(ValueBase value)
     {
-        erp(value.ero());
-        int kind = value.ern();
+        SetValueType(value.GetValueType());
+        int kind = value.GetKind();
         switch (kind)
         {
             case 20:
@@ -115,7 +115,7 @@ internal sealed class EnumWrapper : ValueBase
     public override ValueBase Clone()
     {
         EnumWrapper copy = new EnumWrapper(enumValue);
-        copy.erp(ero());
+        copy.SetValueType(GetValueType());
         return copy;
     }
 

@@ -15,7 +15,7 @@ internal sealed class ItemCollection : ItemListBase
     /// </summary>
     [IndexerName("Item")]
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public IpAddressRange this[int index] { get { return GetList()[index] as IpAddressRange; } set { GetList()[index] = value; } }
+    public IpAddressRange this[int index] { get { return GetInnerList()[index] as IpAddressRange; } set { GetInnerList()[index] = value; } }
 
     /// <summary>
     /// A range may belong to only one collection, so adding one that already has an Owner throws.
@@ -26,32 +26,32 @@ internal sealed class ItemCollection : ItemListBase
     /// <summary>
 		/// Adds a <see cref="IpAddressRange"/> to the collection.
 		/// </summary>
-    public void AddItem(IpAddressRange item) { GetList().Add(item); }
+    public void AddItem(IpAddressRange item) { GetInnerList().Add(item); }
 
     /// <summary>
     /// Inserts an item into the collection at the specified index.
     /// </summary>
-		public void InsertItem(int index, IpAddressRange item) { GetList().Insert(index, item); }
+		public void InsertItem(int index, IpAddressRange item) { GetInnerList().Insert(index, item); }
 
     /// <summary>
     /// Removes the first occurrence of a specific object from the collection.
     /// </summary>
-    public void RemoveItem(IpAddressRange item) { GetList().Remove(item); }
+    public void RemoveItem(IpAddressRange item) { GetInnerList().Remove(item); }
 		
     /// <summary>
     /// Copies the entire collection to a compatible one-dimensional Array, starting at the specified index of the target array.
     /// </summary>
-    public void CopyItemsTo(IpAddressRange[] array, int index) { GetList().CopyTo(array, index); }
+    public void CopyItemsTo(IpAddressRange[] array, int index) { GetInnerList().CopyTo(array, index); }
 
     /// <summary>
     /// Determines the index of a specific item in the collection.
     /// </summary>
-    public int IndexOfItem(IpAddressRange item) { return GetList().IndexOf(item); }
+    public int IndexOfItem(IpAddressRange item) { return GetInnerList().IndexOf(item); }
 
     /// <summary>
     /// Determines whether the collection contains a specific element.
     /// </summary>
-    public bool ContainsItem(IpAddressRange item) { return GetList().Contains(item); }
+    public bool ContainsItem(IpAddressRange item) { return GetInnerList().Contains(item); }
 
   
 }

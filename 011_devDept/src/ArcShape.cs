@@ -77,7 +77,7 @@ internal sealed class ArcShape : GridEntity
 	{
 		// With copies the second child is referenced, otherwise the first.
 		int number = 0;
-		if (xdz != null)
+		if (children != null)
 		{
 			number = (hasCopies ? children[1].GetNumber() : children[0].GetNumber());
 		}

@@ -19,7 +19,7 @@ internal sealed class IndexedPaletteColorSpace : BindingResult
 		baseSpace = baseColorSpace ?? throw new ArgumentNullException("baseColorSpace");
 		highValue = hival;
 		lookupTable = lookup;
-		wjl(baseColorSpace.wjj());
+		SetActiveConfiguration(baseColorSpace.GetConfiguration());
 	}
 
 	/// <summary>
@@ -41,7 +41,7 @@ internal sealed class IndexedPaletteColorSpace : BindingResult
 	{
 		Func<byte, IEnumerable<byte>> expand = null;
 		int componentCount = 1;
-		switch (wjk())
+		switch (GetActiveConfiguration())
 		{
 		case ColorSpaceKind.DeviceRGB:
 		case ColorSpaceKind.CalRGB:
