@@ -17,8 +17,8 @@ internal sealed class ByteRangePattern
     {
         this.firstBytes = firstBytes;
         this.secondBytes = secondBytes;
-        firstValue = cwd.ahyd(firstBytes, firstBytes.Count);
-        secondValue = cwd.ahyd(secondBytes, secondBytes.Count);
+        firstValue = ByteExtensions.ReadBigEndian(firstBytes, firstBytes.Count);
+        secondValue = ByteExtensions.ReadBigEndian(secondBytes, secondBytes.Count);
         // Only the first sequence sets the required input length.
         byteCount = firstBytes.Count;
     }
@@ -68,7 +68,7 @@ internal sealed class ByteRangePattern
         {
             return false;
         }
-        int value = cwd.ahyd(data, length);
+        int value = ByteExtensions.ReadBigEndian(data, length);
         // Inclusive range: an input whose value equals either bound matches.
         return value >= GetFirstValue() && value <= GetSecondValue();
     }

@@ -122,7 +122,7 @@ internal sealed class SessionInfo
 	public DateTimeOffset? ParseCreated()
 	{
 		DateTimeOffset value;
-		if (!aou.rms(this.CreatedText, out value))
+		if (!PdfDateParser.TryParsePdfDate(this.CreatedText, out value))
 		{
 			return null;
 		}
@@ -132,7 +132,7 @@ internal sealed class SessionInfo
 	public DateTimeOffset? ParseModified()
 	{
 		DateTimeOffset value;
-		if (!aou.rms(this.ModifiedText, out value))
+		if (!PdfDateParser.TryParsePdfDate(this.ModifiedText, out value))
 		{
 			return null;
 		}
