@@ -68,7 +68,7 @@ internal sealed class PngEncoder
 
     public void WriteTo(System.IO.Stream stream)
     {
-        stream.Write(PngHeaders.kvl, 0, PngHeaders.kvl.Length);
+        stream.Write(PngSignatureHeader.Signature, 0, PngSignatureHeader.Signature.Length);
         ChunkWriter chunk = new ChunkWriter(stream);
         // An IHDR body is 13 bytes: width and height take 4 each, and bit depth, colour type,
         // compression, filter and interlace take 1 each.
