@@ -146,7 +146,7 @@ internal sealed class ComputeEngine
 		{
 			// Each a[i] becomes the square root of the accumulated product, keeping a[i]'s
 			// original sign.
-			a[i + aOff] = StringBuilderHelper.CopySign(Math.Sqrt(Math.Abs(g[thirdWorkBase + i + gOff])), a[i + aOff]);
+			a[i + aOff] = MathUtil.CopySign(Math.Sqrt(Math.Abs(g[thirdWorkBase + i + gOff])), a[i + aOff]);
 		}
 		for (int j = 1; j <= m; j++)
 		{

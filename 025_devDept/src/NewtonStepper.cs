@@ -59,7 +59,7 @@ internal sealed class NewtonStepper
 
         // beta has the opposite sign of alpha, so alpha - beta adds magnitudes and cannot cancel.
         // Example: alpha 3 and tail norm 4 give beta -5, tau 1.6, and x scaled by 1/8.
-        double beta = -StringBuilderHelper.CopySign(bufferSet.Hypotenuse(alpha, xNorm), alpha);
+        double beta = -MathUtil.CopySign(bufferSet.Hypotenuse(alpha, xNorm), alpha);
         double safeMinimum = evaluator.GetMachineConstant(StringLookup.GetString(1159766172)) /
                              evaluator.GetMachineConstant(StringLookup.GetString(1159766143));
 
@@ -80,7 +80,7 @@ internal sealed class NewtonStepper
 
             // x and alpha have changed, so the norm and beta are recomputed from the scaled data.
             xNorm = normScaler.ComputeNorm(n - 1, x, xOffset, incX);
-            beta = -StringBuilderHelper.CopySign(bufferSet.Hypotenuse(alpha, xNorm), alpha);
+            beta = -MathUtil.CopySign(bufferSet.Hypotenuse(alpha, xNorm), alpha);
         }
 
         tau = (beta - alpha) / beta;

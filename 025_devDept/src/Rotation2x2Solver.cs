@@ -59,7 +59,7 @@ internal sealed class Rotation2x2Solver
 			b = -c;
 			c = 0.0;
 		}
-		else if (a - d == 0.0 && StringBuilderHelper.CopySign(1.0, b) != StringBuilderHelper.CopySign(1.0, c))
+		else if (a - d == 0.0 && MathUtil.CopySign(1.0, b) != MathUtil.CopySign(1.0, c))
 		{
 			cs = 1.0;
 			sn = 0.0;
@@ -70,7 +70,7 @@ internal sealed class Rotation2x2Solver
 			p = 0.5 * temp;
 			// Terms are scaled by max(|p|, bcmax) so the squared terms do not overflow.
 			bcmax = Math.Max(Math.Abs(b), Math.Abs(c));
-			bcmis = Math.Min(Math.Abs(b), Math.Abs(c)) * StringBuilderHelper.CopySign(1.0, b) * StringBuilderHelper.CopySign(1.0, c);
+			bcmis = Math.Min(Math.Abs(b), Math.Abs(c)) * MathUtil.CopySign(1.0, b) * MathUtil.CopySign(1.0, c);
 			scale = Math.Max(Math.Abs(p), bcmax);
 			z = p / scale * p + bcmax / scale * bcmis;
 			// z measures the discriminant. At or above 4*eps the eigenvalues are treated as real,
@@ -78,7 +78,7 @@ internal sealed class Rotation2x2Solver
 			if (z >= 4.0 * eps)
 			{
 				// Adding the root with p's sign avoids cancellation.
-				z = p + StringBuilderHelper.CopySign(Math.Sqrt(scale) * Math.Sqrt(z), p);
+				z = p + MathUtil.CopySign(Math.Sqrt(scale) * Math.Sqrt(z), p);
 				a = d + z;
 				d = d + -(bcmax / z) * bcmis;
 				tau = this.numeric.Hypot(c, z);
@@ -94,7 +94,7 @@ internal sealed class Rotation2x2Solver
 				sigma = b + c;
 				tau = this.numeric.Hypot(sigma, temp);
 				cs = Math.Sqrt(0.5 * (1.0 + Math.Abs(sigma) / tau));
-				sn = -(p / (tau * cs)) * StringBuilderHelper.CopySign(1.0, sigma);
+				sn = -(p / (tau * cs)) * MathUtil.CopySign(1.0, sigma);
 				aa = a * cs + b * sn;
 				bb = -a * sn + b * cs;
 				cc = c * cs + d * sn;
@@ -113,11 +113,11 @@ internal sealed class Rotation2x2Solver
 					{
 						// When b and c have the same sign the roots are real. A second rotation
 						// makes c zero and is combined into cs and sn.
-						if (StringBuilderHelper.CopySign(1.0, b) == StringBuilderHelper.CopySign(1.0, c))
+						if (MathUtil.CopySign(1.0, b) == MathUtil.CopySign(1.0, c))
 						{
 							double sab = Math.Sqrt(Math.Abs(b));
 							sac = Math.Sqrt(Math.Abs(c));
-							p = StringBuilderHelper.CopySign(sab * sac, c);
+							p = MathUtil.CopySign(sab * sac, c);
 							tau = 1.0 / Math.Sqrt(Math.Abs(b + c));
 							a = temp + p;
 							d = temp - p;

@@ -163,7 +163,7 @@ internal sealed class SolverPipeline
                 z[i + zBase] = z[i + zBase] * (u[i + j * ldu + uBase] * vt[i + j * ldvt + vtBase] / (dsigma[i + dsigmaBase] - dsigma[j + dsigmaBase]) / (dsigma[i + dsigmaBase] + dsigma[j + dsigmaBase]));
             for (int j = i; j <= k - 1; j++)
                 z[i + zBase] = z[i + zBase] * (u[i + j * ldu + uBase] * vt[i + j * ldvt + vtBase] / (dsigma[i + dsigmaBase] - dsigma[j + 1 + dsigmaBase]) / (dsigma[i + dsigmaBase] + dsigma[j + 1 + dsigmaBase]));
-            z[i + zBase] = StringBuilderHelper.CopySign(Math.Sqrt(Math.Abs(z[i + zBase])), q[i + ldq + qBase]);
+            z[i + zBase] = MathUtil.CopySign(Math.Sqrt(Math.Abs(z[i + zBase])), q[i + ldq + qBase]);
         }
 
         // Left singular vectors of the modified problem.

@@ -33,7 +33,7 @@ internal sealed class StridedAxpy {
 		}
 		// Unit stride: the n mod 4 leading elements are done first, then blocks of four. For n=10
 		// that is 1..2, then 3..6 and 7..10.
-		m = StringBuilderHelper.Mod(n,4);
+		m = MathUtil.Modulo(n,4);
 		if(m != 0) {
 			i = 1;
 			for (; i <= m; i++) {
