@@ -173,7 +173,7 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>Gets or sets <see cref="Eyeshot.LineType" />.</summary>		
-		public LineType LineType { get; set; }
+		public LinePattern LineType { get; set; }
 
 		#endregion
 	}

@@ -11,7 +11,7 @@ namespace devDept.Eyeshot
     /// attributes refer to, the block references it is nested in, and the colors and materials of
     /// the current pass (normal, selected, grayed out).
     /// </summary>
-    public class DrawParams
+    public class DrawParams : GraphicsEnvironmentParams
     {
         /// <summary>
         /// Viewport being drawn, reachable without going through the public property.
@@ -51,8 +51,6 @@ namespace devDept.Eyeshot
                 RenderContext = shaderParams.RenderContext;
         }
 
-        public RenderContextBase RenderContext { get; set; }
-
         public Viewport Viewport
         {
             get { return viewportInternal; }
@@ -90,10 +88,6 @@ namespace devDept.Eyeshot
         /// Gets or sets the size of a screen pixel in world units.
         /// </summary>
         public float ScreenToWorld { get; set; }
-
-        public int MaxPatternRepetitions { get; set; }
-
-        public bool CompileWires { get; set; }
 
         /// <summary>
         /// Gets or sets the color, line weight and line type resolved for the entity.
