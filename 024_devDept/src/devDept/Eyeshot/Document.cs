@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot
 {
@@ -100,7 +101,17 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Gets or sets the factor every line type's dashes are scaled by.
 		/// </summary>
-		public double LineTypeScale { get; set; } = 1;
+		public float LineTypeScale { get; set; } = 1;
+
+		/// <summary>
+		/// Gets or sets the maximum number of pattern repetitions allowed between two vertices of a curve.
+		/// </summary>
+		public int MaxPatternRepetitions { get; set; } = 1000;
+
+		/// <summary>
+		/// Gets or sets the units of the document's geometry.
+		/// </summary>
+		public linearUnitsType Units { get; set; }
 
 		/// <summary>
 		/// Gets or sets the color of entities whose color comes from nowhere else.

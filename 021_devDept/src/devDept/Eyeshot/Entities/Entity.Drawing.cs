@@ -192,5 +192,25 @@ namespace devDept.Eyeshot.Entities
         protected internal virtual void ComputeOffsetOnCameraAxes(OffsetOnCameraAxesParams data)
         {
         }
+
+        /// <summary>
+        /// Gets the line type the entity is drawn with, taken from the entity or from its layer as
+        /// <see cref="LineTypeMethod"/> says; null when that name is not in <paramref name="lineTypes"/>.
+        /// </summary>
+        internal LinePattern GetLineType(LineTypeKeyedCollection lineTypes, LayerKeyedCollection layers)
+        {
+            string name = null;
+            switch (LineTypeMethod)
+            {
+                case colorMethodType.byEntity:
+                    name = LineTypeName;
+                    break;
+                case colorMethodType.byLayer:
+                    if (layers != null && LayerName != null && layers.TryGetValue(LayerName, out Layer layer))
+                        name = layer.LineTypeName;
+                    break;
+            }
+            return name != null && lineTypes != null && lineTypes.TryGetValue(name, out LinePattern lineType) ? lineType : null;
+        }
     }
 }

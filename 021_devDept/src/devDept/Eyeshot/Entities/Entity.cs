@@ -133,26 +133,6 @@ namespace devDept.Eyeshot.Entities
         public virtual colorMethodType LineTypeMethod { get; set; }
 
         /// <summary>
-        /// Gets the line type the entity is drawn with, taken from the entity or from its layer as
-        /// <see cref="LineTypeMethod"/> says; null when that name is not in <paramref name="lineTypes"/>.
-        /// </summary>
-        internal LinePattern GetLineType(LineTypeKeyedCollection lineTypes, LayerKeyedCollection layers)
-        {
-            string name = null;
-            switch (LineTypeMethod)
-            {
-                case colorMethodType.byEntity:
-                    name = LineTypeName;
-                    break;
-                case colorMethodType.byLayer:
-                    if (layers != null && LayerName != null && layers.TryGetValue(LayerName, out Layer layer))
-                        name = layer.LineTypeName;
-                    break;
-            }
-            return name != null && lineTypes != null && lineTypes.TryGetValue(name, out LinePattern lineType) ? lineType : null;
-        }
-
-        /// <summary>
         /// Scale factor of the line type pattern.
         /// </summary>
         public float LineTypeScale { get; set; }
