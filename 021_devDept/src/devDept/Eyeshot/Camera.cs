@@ -314,12 +314,5 @@ namespace devDept.Eyeshot
 		internal sealed class CameraSharedData
 		{
 		}
-
-		/// <summary>
-		/// State of the camera rig an environment keeps for its camera.
-		/// </summary>
-		internal sealed class RigState
-		{
-		}
 	}
 }
