@@ -126,7 +126,7 @@ namespace devDept.Eyeshot {
         internal bool IsTextureDirty;
         internal devDept.Graphics.TextureBase BackgroundTexture;
         private devDept.Graphics.TextureBase[] textures;
-        internal Camera.RigState CameraRig;
+        internal Camera.CameraSharedData CameraRig;
         private string statusText;
         private devDept.Graphics.EntityGraphicsData entityGraphics;
 
