@@ -125,7 +125,7 @@ namespace devDept.Eyeshot {
 
         internal bool IsTextureDirty;
         internal devDept.Graphics.TextureBase BackgroundTexture;
-        private devDept.Graphics.TextureBase[] textures;
+        private devDept.Graphics.TextureBase[] secondaryBuffers;
         internal Camera.CameraSharedData CameraRig;
         private string statusText;
         private devDept.Graphics.EntityGraphicsData entityGraphics;
@@ -139,7 +139,7 @@ namespace devDept.Eyeshot {
         private bool isDisposed;
         private bool isUpdatingView;
 
-        internal MultiTouchController InputHandler;
+        internal MultiTouchController multiTouchController;
 
         /// <summary>
         /// Each bitmap holds unmanaged GDI+ memory. Dispose the old one before replacing it or
@@ -153,9 +153,9 @@ namespace devDept.Eyeshot {
 
         private viewportLayoutType viewportLayout;
         private bool isLayoutDirty;
-        internal devDept.Graphics.IEnvironment GraphicsEnvironment;
-        private devDept.Graphics.TextureMosaic mosaicTexture;
-        private devDept.Graphics.TextureMosaic mosaicTextureBackup;
+        internal devDept.Graphics.IEnvironment environmentTexture;
+        private devDept.Graphics.TextureMosaic infoMosaic;
+        private devDept.Graphics.TextureMosaic diagnosticMosaic;
         internal bool IsBackgroundDirty;
         internal System.Drawing.Bitmap Snapshot;
         private bool isResizing;
@@ -164,7 +164,7 @@ namespace devDept.Eyeshot {
         private Environment.ErrorEventHandler errorHandler;
 
         internal System.Threading.Timer frameTimer;
-        private System.Diagnostics.Stopwatch frameStopwatch;
+        private System.Diagnostics.Stopwatch fpsTimer;
         internal bool IsAnimating;
         private bool isContextLost;
         private System.Drawing.Size lastClientSize;
@@ -175,7 +175,7 @@ namespace devDept.Eyeshot {
         private SelectionBoxColorsSettings selectionBoxColors;
         private double zoomLevel;
         private MagnifyingGlassSettings magnifyingGlass;
-        internal devDept.Graphics.TextureBase SelectionTexture;
+        internal devDept.Graphics.TextureBase highlightTexture;
 
         /// <summary>
         /// Attribute references start visible until this is changed.
@@ -197,7 +197,7 @@ namespace devDept.Eyeshot {
         /// An AutoResetEvent releases one waiter per Set and then resets itself. A Set with no
         /// waiter stays signalled only until the next wait.
         /// </summary>
-        private System.Threading.AutoResetEvent workSignal;
+        private System.Threading.AutoResetEvent workerStoppedEvent;
         private Environment.WorkCompletedEventHandler workCompletedHandler;
         private Environment.WorkCancelledEventHandler workCancelledHandler;
         private Environment.WorkFailedEventHandler workFailedHandler;
@@ -263,7 +263,7 @@ namespace devDept.Eyeshot {
         private bool isDesignTimeMode;
 
         internal BoundingBoxSettings BoundingBox;
-        private ButtonSettings buttonSettings;
+        private ButtonSettings buttonStyle;
         private bool isButtonHovered;
         internal devDept.Eyeshot.LightSettings[] Lights;
         /// <summary>

@@ -17,22 +17,244 @@ namespace devDept.Eyeshot
 	/// </summary>
 	public abstract partial class Environment: EnvironmentBase
 	{
+#region Fields
+		internal TextureBase defaultTexture;
+		private TextureBase labelTexture;
+		private TextureBase statusLabel;
+		private Bitmap buttonFillBitmap;
+		private Bitmap cornerUpperLeft;
+		private Bitmap cornerUpperRight;
+		private Bitmap cornerLowerRight;
+		private Bitmap cornerLowerLeft;
+		private Bitmap designSceneBitmap;
+		private Bitmap printerBitmap;
+		private System.Timers.Timer cameraChangedTimer;
+		private int cameraChangedFrequency = 100;
+		internal Cursor zoomWindowCursor;
+		private Cursor defaultCursor;
+		private bool trackerStarted;
+		private bool settingLayout;
+		internal bool suppressLayoutCheck;
+		private bool renderSuspended;
+		private bool dpiScaled;
+		internal bool designSceneActive;
+		private bool hasRendererError;
+		private string rendererErrorMessage;
+		internal bool compilationSuspended;
+		internal bool suspendDesignUpdate;
+		private int viewportCounter;
+		private bool multipleSelection;
+#endregion
+#region Viewports and settings
+		/// <summary>
+		/// Gets a value indicating the ID of current instance.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public string InstanceId
+		{
+			get { return controlData == null ? null : controlData.InstanceId.ToString(); }
+		}
+
+		internal int GetActiveViewportIndex()
+		{
+			return activeViewportIndex;
+		}
+
+		internal void SetActiveViewportIndex(int viewportIndex)
+		{
+			activeViewportIndex = viewportIndex;
+		}
+
+		internal Viewport GetActiveViewport()
+		{
+			// An index past the end returns null rather than throwing.
+			if (activeViewportIndex < viewports.Count)
+				return viewports[activeViewportIndex];
+
+			return null;
+		}
+
+		/// <summary>
+		/// Makes sure the control has its viewports before a view method uses the active one.
+		/// </summary>
+		internal void EnsureInitialized()
+		{
+			if (viewports.Count == 0)
+				InitializeViewports();
+		}
+
+		internal int GetClientWidth() { return ClientSize.Width; }
+
+		internal int GetClientHeight() { return ClientSize.Height; }
+
+		/// <summary>
+		/// Default viewport action mode.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public actionType ActionMode
+		{
+			get { return currentAction; }
+			set
+			{
+				previousAction = currentAction;
+				currentAction = value;
+			}
+		}
+
+		internal bool IsSelectByPickAction()
+		{
+			return currentAction == actionType.SelectByPick ||
+				currentAction == actionType.SelectVisibleByPick ||
+				currentAction == actionType.SelectVisibleByPickLabel ||
+				currentAction == actionType.SelectVisibleByPickDynamic;
+		}
+
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
+		public bool MultipleSelection
+		{
+			get { return multipleSelection; }
+			set { multipleSelection = value; }
+		}
+
+		/// <summary>
+		/// Gets or sets the size in pixels of the pick box, kept between 4 and 32.
+		/// </summary>
+		[Category("Environment - Selection")]
+		public int PickBoxSize
+		{
+			get { return pickBufferSize; }
+			set
+			{
+				Utility.LimitRange(4, ref value, 32);
+				pickBufferSize = value;
+			}
+		}
+
+		[Category("Environment - User Interface")]
+		public ButtonSettings ButtonStyle
+		{
+			get { return buttonStyle; }
+			set
+			{
+				buttonStyle = value;
+				BuildCornerImages();
+			}
+		}
+
+		public MagnifyingGlassSettings MagnifyingGlass
+		{
+			get { return magnifyingGlass; }
+			set { magnifyingGlass = value; }
+		}
+
+		public MultiTouchSettings MultiTouch
+		{
+			get { return multiTouchSettings; }
+			set { multiTouchSettings = value; }
+		}
+
+		public bool IsHardwareAccelerated
+		{
+			get { return controlData.isHardwareAccelerated; }
+		}
+
+		/// <summary>
+		/// Gets or sets value representing minimum time (in ms) between two consecutive CameraChanged events.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public int CameraChangedFrequency
+		{
+			get { return cameraChangedFrequency; }
+			set
+			{
+				cameraChangedFrequency = value;
+				if (cameraChangedTimer != null)
+					cameraChangedTimer.Interval = value;
+			}
+		}
+
+		public LayerKeyedCollection Layers
+		{
+			get { return LayerCollection; }
+			set { LayerCollection = value; }
+		}
+
+		public TextStyleKeyedCollection TextStyles
+		{
+			get { return textStyles; }
+			set { textStyles = value; }
+		}
+
+		public LineTypeKeyedCollection LineTypes
+		{
+			get { return lineTypes; }
+			set { lineTypes = value; }
+		}
+
+		public HatchPatternKeyedCollection HatchPatterns
+		{
+			get { return hatchPatterns; }
+			set { hatchPatterns = value; }
+		}
+#endregion
+#region Blocks
+		/// <summary>
+		/// Gets the open block.
+		/// </summary>
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
+		public Block OpenBlock
+		{
+			get { return OpenBlocks.Peek().Block; }
+		}
+
+		/// <summary>
+		/// Gets the current block: the block of the current block reference, else the open block.
+		/// </summary>
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
+		public Block CurrentBlock
+		{
+			get
+			{
+				if (CurrentBlockReference == null)
+					return OpenBlock;
+
+				return Blocks[CurrentBlockReference.BlockName];
+			}
+		}
+
+		public Block RootBlock { get { return Blocks[Blocks.RootBlockName]; } }
+
+		/// <summary>
+		/// Gets the entities of the current block.
+		/// </summary>
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
+		public EntityList Entities { get { return CurrentBlock.Entities; } }
+
+		/// <summary>
+		/// Gets the transformation of the current block reference, or null if there is none.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public Transformation CurrentTransformation
+		{
+			get { return CurrentBlockReference?.AccumulatedParentsTransform; }
+		}
+#endregion
 #region Dispose
 		internal override void ReleaseResources()
 		{
 			base.ReleaseResources();
 
 			CancelPendingOperations(true);
-			printDocument.PrintPage -= PrintDocument_PrintPage;
+			PrintDocument.PrintPage -= PrintDocument_PrintPage;
 			GetBackgroundElement().Dispose();
 			RingBuffer.GetInstance().ReleaseObject(this);
 			FreeGraphicsResources(false, true);
 			ClearBlocks(false);
 			ResetInternalState();
-			if (pendingItems != null) pendingItems.Clear();
+			if (PendingEntities != null) PendingEntities.Clear();
 			if (LayerCollection != null) LayerCollection.EndUpdate(null, false);
 			if (Materials != null) Materials.Clear();
-			if (temporaryEntities != null) temporaryEntities.Clear();
+			if (TempEntities != null) TempEntities.Clear();
 			if (temporaryLabels != null) temporaryLabels.Clear();
 			if (imageCache != null) imageCache.FreeResources(false);
 			if (defaultTexture != null) defaultTexture.Dispose();
@@ -153,7 +375,7 @@ namespace devDept.Eyeshot
 				renderContext.MakeCurrent();
 
 				GetBackgroundElement().ReleaseShape();
-				navigationSymbol.FreeResources();
+				manipulationGuard.FreeResources();
 				foreach (ClippingPlaneBase cp in ClippingPlanes)
 					((ClippingPlane)cp).Dispose();
 
@@ -250,7 +472,7 @@ namespace devDept.Eyeshot
 
 		public virtual void Clear()
 		{
-			if (pendingItems != null) pendingItems.Clear();
+			if (PendingEntities != null) PendingEntities.Clear();
 
 			StopWork();
 
@@ -270,8 +492,8 @@ namespace devDept.Eyeshot
 
 			ResetInternalState();
 
-			for (int i = 0; i < layoutViewports.Count; i++)
-				layoutViewports[i].ClearLayerStyles();
+			for (int i = 0; i < viewports.Count; i++)
+				viewports[i].ClearLayerStyles();
 
 			ResetActiveLayer(false);
 
@@ -326,7 +548,7 @@ namespace devDept.Eyeshot
 				((Viewport)item).ScaleForDPI();
 			}
 
-			navigationSymbol.Size = UtilityEx.ScaleForDpi(navigationSymbol.Size, Utility.GetScalingLevel());
+			manipulationGuard.Size = UtilityEx.ScaleForDpi(manipulationGuard.Size, Utility.GetScalingLevel());
 			ButtonStyle.Size = UtilityEx.ScaleForDpi(ButtonStyle.Size, Utility.GetScalingLevel());
 			MagnifyingGlass.Size = UtilityEx.ScaleForDpi(MagnifyingGlass.Size, Utility.GetScalingLevel());
 			PickBoxSize = UtilityEx.ScaleForDpi(PickBoxSize, Utility.GetScalingLevel());
@@ -399,7 +621,7 @@ namespace devDept.Eyeshot
 							}
 							catch(Exception)
 							{
-								selectedRenderer = rendererType.OpenGL; //Falls back to OpenGL
+								renderer = rendererType.OpenGL; //Falls back to OpenGL
 							}
 							break;
 					}
@@ -426,7 +648,7 @@ namespace devDept.Eyeshot
 				renderContext.InitializeStates();
 
 				Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595413));
-				renderContext.UpdateActiveLights(activeLights);
+				renderContext.UpdateActiveLights(Lights);
 
 				if (!IsDesignMode()) UpdateBackgroundStyle();
 
@@ -454,8 +676,8 @@ namespace devDept.Eyeshot
 
 					for (int i = 0; i < viewports.Count; i++)
 					{
-						layoutViewports[i].InitViewCube(GetClientHeight(), renderContext, true);
-						layoutViewports[i].UpdateViewCube();
+						viewports[i].InitViewCube(GetClientHeight(), renderContext, true);
+						viewports[i].UpdateViewCube();
 					}
 
 					if (this.ProgressBar == null) progressBar = new ProgressBar();
@@ -508,7 +730,7 @@ namespace devDept.Eyeshot
 
 		private void ResizeShadowMaps()
 		{
-			if (renderContext == null || layoutViewports.Count == 0 || !renderContext.HasShadow() || !renderContext.HasMultiTexture())
+			if (renderContext == null || viewports.Count == 0 || !renderContext.HasShadow() || !renderContext.HasMultiTexture())
 				return;
 
 			if (!IsNavigationSymbolVisible())
@@ -746,9 +968,9 @@ namespace devDept.Eyeshot
 			if (GetBackgroundElement().Visible && GetBackgroundElement().Shape.RegenMode != backFaceRegenModeType.Never)
 				GetBackgroundElement().Shape.Regen(renderContext, 1f);
 
-			navigationSymbol.Owner = this;
-			navigationSymbol.ParentViewport = viewport;
-			navigationSymbol.CompileNavigationSymbol(this, defaultTexture);
+			manipulationGuard.Owner = this;
+			manipulationGuard.ParentViewport = viewport;
+			manipulationGuard.CompileNavigationSymbol(this, defaultTexture);
 
 			CompileEnvironmentEntities(renderContext);
 
@@ -849,7 +1071,7 @@ namespace devDept.Eyeshot
 		/// <returns></returns>
 		internal bool IsIdleForRedraw()
 		{
-			return !redrawPending && !hasFocus;
+			return !IsRedrawPending && !hasFocus;
 		}
 
 		[Description("Affects the font of the fps string.")]

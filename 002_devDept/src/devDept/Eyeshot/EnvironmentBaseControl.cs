@@ -29,7 +29,7 @@ namespace devDept.Eyeshot
 
         internal Cursor pickCursor;
 
-        private rendererType renderer = rendererType.OpenGL;
+        internal rendererType renderer = rendererType.OpenGL;
 
         private ToolTip toolTip;
 
