@@ -7,6 +7,7 @@ using Point = System.Drawing.Point;
 using Environment = devDept.Eyeshot.Environment;
 using System.Windows.Forms;
 using devDept.Eyeshot.MultiTouch.Manipulation;
+using devDept.Eyeshot.Control.MultiTouch;
 
 /// <summary>
 /// Turns touch contacts into viewport rotate, pan, zoom and pick actions. Each contact keeps a
@@ -49,9 +50,9 @@ internal sealed class MultiTouchController
         if (client.Platform == PlatformID.Win32NT && client.Version.Major >= 6 && Handler.DigitizerCapabilities.IsMultiTouchReady)
         {
             manipulationProcessor = new ManipulationProcessor(ProcessorManipulations.ALL);
-            touchHandler = Win32Helper.Factory.CreateHandler<TouchHandler>(a.aepw());
+            touchHandler = Win32Helper.Factory.CreateHandler<TouchHandler>(a.GetWindowHandle());
             touchHandler.ParentWF = a;
-            a.aeos();
+            a.AttachMultiTouchHandlers();
             manipulationProcessor.ManipulationDelta += new EventHandler<ManipulationDeltaEventArgs>(OnManipulationDelta);
             manipulationProcessor.PivotRadius = 2.0f;
             multiTouchReady = true;
@@ -86,13 +87,13 @@ internal sealed class MultiTouchController
         // The point is recorded in viewport coordinates for the gesture math, but the processor is
         // given the screen point.
         Point d = ToScreenPoint(c);
-        touchViewportIndex = environment.aevd(d);
-        Viewport e = environment.aewj();
+        touchViewportIndex = environment.UpdateViewportUnderMouse(d);
+        Viewport e = environment.GetActiveViewport();
         Point f = e.ScreenToViewport(d);
         if (b)
         {
             primaryTouch.PreviousLocation = new Point(f.X, f.Y);
-            e.akey(f, environment.amsd, e.Rotate.RotationMode);
+            e.akey(f, environment.manipulationGuard, e.Rotate.RotationMode);
         }
         else
             secondaryTouch.PreviousLocation = new Point(f.X, f.Y);
@@ -112,8 +113,8 @@ internal sealed class MultiTouchController
     private void MoveTouch(int a, bool b, Point c)
     {
         Point d = ToScreenPoint(c);
-        environment.aevd(d);
-        Viewport e = environment.aewj();
+        environment.UpdateViewportUnderMouse(d);
+        Viewport e = environment.GetActiveViewport();
         Point f = e.ScreenToViewport(d);
         if (b)
             primaryTouch.CurrentLocation = new Point(f.X, f.Y);
@@ -124,7 +125,7 @@ internal sealed class MultiTouchController
         // EndTouch resets the flag.
         if (!dragStarted)
         {
-            environment.aevs(touchViewportIndex);
+            environment.RaiseCameraMoveBegin(touchViewportIndex);
             dragStarted = true;
         }
     }
@@ -141,7 +142,7 @@ internal sealed class MultiTouchController
     private void EndTouch(int a, Point b)
     {
         Point c = ToScreenPoint(b);
-        environment.aevd(c);
+        environment.UpdateViewportUnderMouse(c);
         // Any lift clears the secondary contact, so a remaining finger is treated as a single
         // touch, which rotates.
         secondaryTouch = new TouchPair(Point.Empty, Point.Empty);
@@ -152,7 +153,7 @@ internal sealed class MultiTouchController
             // touchViewportIndex is reset just below, so the end-of-drag notification is sent only
             // if it was still set.
             if (HasActiveTouch())
-                environment.aevt(touchViewportIndex);
+                environment.RaiseCameraMoveEnd(touchViewportIndex);
             dragStarted = false;
         }
         touchViewportIndex = -1;
@@ -175,7 +176,7 @@ internal sealed class MultiTouchController
     {
         if (environment.ActionMode != actionType.None)
             return;
-        Viewport d = environment.aewj();
+        Viewport d = environment.GetActiveViewport();
         Segment2D f;
         double g;
         Segment2D h;
@@ -192,11 +193,11 @@ internal sealed class MultiTouchController
                 if (environment.MultiTouch.Rotate && d.Rotate.Enabled)
                 {
                     if (d.Rotate.RotationMode == rotationType.Turntable)
-                        environment.__na566ea39abf93c25405d3f16(-primaryTouch.CurrentLocation.X + primaryTouch.PreviousLocation.X, -primaryTouch.CurrentLocation.Y + primaryTouch.PreviousLocation.Y, false);
+                        environment.RotateCamera(-primaryTouch.CurrentLocation.X + primaryTouch.PreviousLocation.X, -primaryTouch.CurrentLocation.Y + primaryTouch.PreviousLocation.Y, false);
                     else
                     {
-                        environment.__na566ea39abf93c25405d3f16(l, (double)(primaryTouch.CurrentLocation.Y - primaryTouch.PreviousLocation.Y), false, false);
-                        environment.__na566ea39abf93c25405d3f16(m, (double)(primaryTouch.CurrentLocation.X - primaryTouch.PreviousLocation.X), false, false);
+                        environment.RotateCamera(l, (double)(primaryTouch.CurrentLocation.Y - primaryTouch.PreviousLocation.Y), false, false);
+                        environment.RotateCamera(m, (double)(primaryTouch.CurrentLocation.X - primaryTouch.PreviousLocation.X), false, false);
                     }
                 }
             }
@@ -213,7 +214,7 @@ internal sealed class MultiTouchController
                     // centre is restored afterwards so the setting is not lost.
                     i = d.Rotate.RotationCenter;
                     d.Rotate.RotationCenter = rotationCenterType.ViewportCenter;
-                    environment.__na566ea39abf93c25405d3f16(n, -a, false, false);
+                    environment.RotateCamera(n, -a, false, false);
                     d.Rotate.RotationCenter = i;
                 }
                 if (environment.MultiTouch.Pan && d.Pan.Enabled)
@@ -239,20 +240,20 @@ internal sealed class MultiTouchController
     }
     public void OnPickSelect(object a, MouseEventArgs b)
     {
-        environment.afjd();
+        environment.IsMultiSelectActive();
         // Picks within a 30×30 rectangle centred on the last primary touch point. The action mode
         // is switched only for this call and then restored.
         if (!primaryTouch.PreviousLocation.IsEmpty)
         {
             Point tmpPointCopy;
-            environment.aewj().akcs(primaryTouch.PreviousLocation, out tmpPointCopy);
+            environment.GetActiveViewport().akcs(primaryTouch.PreviousLocation, out tmpPointCopy);
             actionType act = environment.ActionMode;
-            environment.aeir = true;
+            environment.isProcessingAction = true;
             environment.ActionMode = actionType.SelectVisibleByPick;
             // The 15-pixel offset centres the 30-pixel square on the touch point.
-            environment.afjf(MouseButtons.Left, new Rectangle(tmpPointCopy.X - 15, tmpPointCopy.Y - 15, 30, 30));
+            environment.ProcessPickSelection(MouseButtons.Left, new Rectangle(tmpPointCopy.X - 15, tmpPointCopy.Y - 15, 30, 30));
             environment.ActionMode = act;
-            environment.aeir = false;
+            environment.isProcessingAction = false;
         }
     }
     public void OnMouseIdle(object a, MouseEventArgs b)
@@ -261,7 +262,7 @@ internal sealed class MultiTouchController
     }
     internal void ReleaseResources()
     {
-        environment.aeot();
+        environment.DetachMultiTouchHandlers();
         if (manipulationProcessor != null)
         {
             manipulationProcessor.Dispose();

@@ -141,9 +141,9 @@ namespace devDept.Eyeshot
             /// </summary>
             public ViewStateSnapshot(Environment environment)
             {
-                rotationMode = environment.aewj().Rotate.RotationMode;
+                rotationMode = environment.GetActiveViewport().Rotate.RotationMode;
                 actionMode = environment.ActionMode;
-                rotationCenter = environment.aewj().Rotate.RotationCenter;
+                rotationCenter = environment.GetActiveViewport().Rotate.RotationCenter;
             }
 
             #endregion
@@ -156,8 +156,8 @@ namespace devDept.Eyeshot
             /// </summary>
             internal void RestoreState(Environment environment)
             {
-                environment.aewj().Rotate.RotationMode = rotationMode;
-                environment.aewj().Rotate.RotationCenter = rotationCenter;
+                environment.GetActiveViewport().Rotate.RotationMode = rotationMode;
+                environment.GetActiveViewport().Rotate.RotationCenter = rotationCenter;
                 environment.ActionMode = actionMode;
             }
 
@@ -169,7 +169,7 @@ namespace devDept.Eyeshot
             #region Constructors
 
             public DrawEntitiesWireParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, GfxAttributesWire attributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatus, bool planarReflections)
-                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawParams(environment.Parents), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
+                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawParams(environment.ParentStack), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
             {
             }
 
@@ -202,7 +202,7 @@ namespace devDept.Eyeshot
             #region Constructors
 
             public DrawEntitiesGfxParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, GfxAttributes attributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatus, bool planarReflections)
-                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawParams(environment.Parents), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
+                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawParams(environment.ParentStack), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
             {
             }
 
@@ -276,7 +276,7 @@ namespace devDept.Eyeshot
             /// from lineWeightFactor.
             /// </summary>
             public DrawEdgesEntitiesParams(Environment environment, Viewport viewport, float edgesLineWeight, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, GfxAttributes attributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatus, bool planarReflections)
-                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawEdgesParams(edgesLineWeight, environment.Parents), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
+                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawEdgesParams(edgesLineWeight, environment.ParentStack), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
             {
             }
 
@@ -517,7 +517,7 @@ namespace devDept.Eyeshot
                 GfxParams.TextStyles = environment.TextStyles;
                 GfxParams.LineTypes = environment.LineTypes;
                 GfxParams.RenderContext = environment.renderContext;
-                GfxParams.FontDefs = environment.aefw;
+                GfxParams.FontDefs = environment.FontData;
                 // Gray-out always starts off here. Callers that need it must set it after
                 // construction.
                 GfxParams.ForceGray = false;
@@ -576,7 +576,7 @@ namespace devDept.Eyeshot
             /// <summary>
             /// The rendered pass uses RenderParams as its DrawParams type.
             /// </summary>
-            public DrawEntitiesRenderedParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, GfxAttributesRendered gfxAttributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatusMode, bool planarReflections) : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new RenderParams(environment.Parents), gfxAttributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatusMode, planarReflections)
+            public DrawEntitiesRenderedParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, GfxAttributesRendered gfxAttributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatusMode, bool planarReflections) : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new RenderParams(environment.ParentStack), gfxAttributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatusMode, planarReflections)
             {
             }
 
@@ -615,7 +615,7 @@ namespace devDept.Eyeshot
                 ShaderParameters shaderParams, Transformation blockRefTransform,
                 DrawForSelectionEntityDelegate drawCallBack, bool selectableOnly = true,
                 bool leafSelection = false, bool internalSelection = false) : base(environment, viewport, 0,
-                selectionLineWeightScaleFactor, viewport.ajxk, entList, new GfxDrawForSelectionParams(environment.Parents),
+                selectionLineWeightScaleFactor, viewport.ajxk, entList, new GfxDrawForSelectionParams(environment.ParentStack),
                 attributes, false, false, shaderParams, blockRefTransform, selectionStatusType.Permanent, false)
             {
                 SelectableOnly = selectableOnly;
@@ -925,12 +925,12 @@ namespace devDept.Eyeshot
             }
 
             /// <summary>
-            /// True only when the viewport is the exact instance returned by aewj, compared by
+            /// True only when the viewport is the exact instance returned by GetActiveViewport, compared by
             /// reference.
             /// </summary>
             internal static bool IsEnvironmentViewport(Environment environment, Viewport viewport)
             {
-                return viewport == environment.aewj();
+                return viewport == environment.GetActiveViewport();
             }
 
             /// <summary>
@@ -1344,7 +1344,7 @@ namespace devDept.Eyeshot
 
             /// <summary>
             /// When forceGray is set, the given material is ignored and the environment's shared
-            /// material aekg is returned.
+            /// material defaultMaterial is returned.
             /// </summary>
             internal virtual Material ResolveMaterial(MaterialKeyedCollection materials, Material material, bool forceGray, Environment env, Entity entity)
             {
@@ -1353,7 +1353,7 @@ namespace devDept.Eyeshot
                     return material;
                 }
 
-                return Environment.aekg;
+                return Environment.defaultMaterial;
             }
 
             #endregion

@@ -132,7 +132,7 @@ namespace devDept.Eyeshot
             #region Constructors
 
             public DrawEntitiesDirectionParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, GfxAttributes attributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatus, bool planarReflections)
-                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawDirectionParams(environment.Parents), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
+                : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, entList, new DrawDirectionParams(environment.ParentStack), attributes, parentSelected, simplify, shaderParams, drawZBufferOnly, blockRefTransform, selectionStatus, planarReflections)
             {
             }
 

@@ -161,7 +161,7 @@ namespace devDept.Eyeshot {
         private bool isResizing;
         private bool isMouseOverControl;
         internal string DiagnosticInfo;
-        private Environment.ErrorEventHandler errorHandler;
+        private Environment.ErrorEventHandler errorOccurred;
 
         internal System.Threading.Timer frameTimer;
         private System.Diagnostics.Stopwatch fpsTimer;
@@ -330,7 +330,7 @@ namespace devDept.Eyeshot {
         private string shaderName;
         private string fragmentShaderName;
         private string effectName;
-        private ObjectManipulator manipulationGuard;
+        internal ObjectManipulator manipulationGuard;
         private bool isManipulating;
         private TurboSettings turboSettings;
 

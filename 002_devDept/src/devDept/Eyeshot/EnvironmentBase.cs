@@ -44,6 +44,13 @@ namespace devDept.Eyeshot
 		internal bool suspendDesignUpdate;
 		private int viewportCounter;
 		private bool multipleSelection;
+
+		private static readonly Color defaultGray = Color.FromArgb(255, Color.Gray);
+		/// <summary>
+		/// This material is static, so one instance is shared by every Environment. Changing it
+		/// affects all of them.
+		/// </summary>
+		private static readonly Material defaultMaterial = new Material("MaterialBorder", defaultGray, defaultGray, Color.Black, 0.0f, 0.0f);
 #endregion
 #region Viewports and settings
 		/// <summary>
@@ -196,6 +203,101 @@ namespace devDept.Eyeshot
 			get { return hatchPatterns; }
 			set { hatchPatterns = value; }
 		}
+
+		/// <summary>
+		/// Makes the viewport under the mouse the active one.
+		/// </summary>
+		/// <returns>The index of the viewport under the mouse, or -1 if there is none.</returns>
+		internal int UpdateViewportUnderMouse(Point mousePos)
+		{
+			for (int i = 0; i < viewports.Count; i++)
+			{
+				if (new Rectangle(viewports[i].Location, viewports[i].Size).Contains(mousePos))
+				{
+					SetActiveViewportIndex(i);
+					return i;
+				}
+			}
+
+			return -1;
+		}
+
+		internal void RaiseCameraMoveBegin(int viewportIndex)
+		{
+			if (cameraMoveStartHandler != null)
+				cameraMoveStartHandler(this, new CameraMoveEventArgs(viewportIndex));
+		}
+
+		internal void RaiseCameraMoveEnd(int viewportIndex)
+		{
+			if (cameraMoveEndHandler != null)
+				cameraMoveEndHandler(this, new CameraMoveEventArgs(viewportIndex));
+		}
+
+		public virtual void ZoomCamera(Point mousePos, int dy, bool animate)
+		{
+			GetActiveViewport().ZoomCamera(mousePos, dy, animate);
+		}
+
+		public virtual void PanCamera(Point from, Point to, bool animate)
+		{
+			GetActiveViewport().PanCamera(from, to, animate);
+		}
+
+		internal virtual void RotateCamera(int dx, int dy, bool animate)
+		{
+			GetActiveViewport().RotateCamera(dx, dy, animate);
+		}
+
+		internal virtual void RotateCamera(Vector3D axisOfRotation, double angle, bool toward, bool animate)
+		{
+			GetActiveViewport().RotateCamera(axisOfRotation, angle, toward, animate);
+		}
+
+		/// <summary>
+		/// Subscribes the touch handlers of the multi-touch controller, if multi-touch is enabled.
+		/// </summary>
+		internal void AttachMultiTouchHandlers()
+		{
+			// Detaching first keeps repeated calls from subscribing the handlers twice.
+			DetachMultiTouchHandlers();
+
+			if (MultiTouch.Enabled)
+			{
+				multiTouchDownHandler += OnMultiTouchDown;
+				multiTouchMoveHandler += OnMultiTouchMove;
+				multiTouchUpHandler += OnMultiTouchUp;
+				mouseUpHandler += OnMultiTouchClick;
+			}
+		}
+
+		internal void DetachMultiTouchHandlers()
+		{
+			multiTouchDownHandler -= OnMultiTouchDown;
+			multiTouchMoveHandler -= OnMultiTouchMove;
+			multiTouchUpHandler -= OnMultiTouchUp;
+			mouseUpHandler -= OnMultiTouchClick;
+		}
+
+		protected internal virtual void OnMultiTouchDown(object sender, Control.MultiTouch.TouchEventArgs e)
+		{
+			multiTouchController.OnTouchDown(sender, e);
+		}
+
+		protected internal virtual void OnMultiTouchMove(object sender, Control.MultiTouch.TouchEventArgs e)
+		{
+			multiTouchController.OnTouchMove(sender, e);
+		}
+
+		protected internal virtual void OnMultiTouchUp(object sender, Control.MultiTouch.TouchEventArgs e)
+		{
+			multiTouchController.OnTouchUp(sender, e);
+		}
+
+		private void OnMultiTouchClick(object sender, MouseEventArgs e)
+		{
+			multiTouchController.OnPickSelect(sender, e);
+		}
 #endregion
 #region Blocks
 		/// <summary>
@@ -223,6 +325,26 @@ namespace devDept.Eyeshot
 		}
 
 		public Block RootBlock { get { return Blocks[Blocks.RootBlockName]; } }
+
+		/// <summary>
+		/// Gets the blocks kept beside <see cref="Blocks"/>, created on first use.
+		/// </summary>
+		internal BlockKeyedCollection GetSecondaryBlocks()
+		{
+			if (blockCollection == null)
+				blockCollection = new BlockKeyedCollection();
+
+			return blockCollection;
+		}
+
+		internal BlockKeyedCollection GetAllBlocks()
+		{
+			var retVal = new BlockKeyedCollection(Blocks);
+
+			retVal.AddRange(GetSecondaryBlocks());
+
+			return retVal;
+		}
 
 		/// <summary>
 		/// Gets the entities of the current block.
@@ -503,16 +625,16 @@ namespace devDept.Eyeshot
 		{
 			DisposeBlockEntities(true);
 
-			if (blockResources != null) blockResources.FreeGraphicsResources(freeAll);
-			ReferencedBlocks.Clear();
+			if (Blocks != null) Blocks.FreeGraphicsResources(freeAll);
+			Blocks.Clear();
 			GetSecondaryBlocks().Clear();
 		}
 
 		private void DisposeBlockEntities(bool skipFinalize)
 		{
-			if (!skipFinalize && blockResources != null) blockResources.FinalizeSymbolResources();
+			if (!skipFinalize && Blocks != null) Blocks.FinalizeSymbolResources();
 
-			foreach (Block bl in ReferencedBlocks)
+			foreach (Block bl in Blocks)
 			{
 				foreach (var entity in bl.Entities)
 				{
