@@ -65,7 +65,6 @@ namespace devDept.Eyeshot {
         /// marshalled to the UI thread. Keeping the timer in a field also keeps it reachable, since
         /// an unreferenced timer can be collected and stop firing.
         /// </summary>
-        System.Threading.Timer redrawTimer;
         bool isRedrawTimerRunning = false;
         System.Threading.Timer animationTimer;
         bool isAnimationTimerRunning = false;
@@ -252,6 +251,7 @@ namespace devDept.Eyeshot {
         /// control directly, but ticks stall while the UI thread is busy.
         /// </summary>
         private System.Windows.Forms.Timer tooltipTimer;
+        System.Windows.Forms.Timer redrawTimer;
         private int tooltipDelay;
 
         internal PolygonSelectionHelper polygonSelector;

@@ -298,6 +298,112 @@ namespace devDept.Eyeshot
 		{
 			multiTouchController.OnPickSelect(sender, e);
 		}
+
+		private void RedrawTimer_Tick(object sender, EventArgs e)
+		{
+			redrawTimer.Stop();
+			IsRedrawPending = false;
+			Invalidate();
+		}
+
+		/// <summary>
+		/// Raises the camera-changed notification for the active viewport; Elapsed comes on a pool
+		/// thread, so the call is marshalled to the UI thread.
+		/// </summary>
+		private void CameraChangedTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+		{
+			if (InvokeRequired)
+				BeginInvoke(new Action(() => RaiseCameraChanged(GetActiveViewportIndex())));
+			else
+				RaiseCameraChanged(GetActiveViewportIndex());
+		}
+
+		internal void RaiseCameraChanged(int viewportIndex)
+		{
+			if (cameraMoveHandler != null)
+				cameraMoveHandler(this, new CameraMoveEventArgs(viewportIndex));
+		}
+
+		/// <summary>
+		/// Runs the action on the UI thread, directly when already there.
+		/// </summary>
+		internal void InvokeSafely(ReleaseAction action)
+		{
+			if (InvokeRequired)
+				Invoke(action);
+			else
+				action();
+		}
+
+		/// <summary>
+		/// Marks the paint as failed; PaintDesignError shows the message instead of the scene.
+		/// </summary>
+		internal void SetErrorInPaint(string message)
+		{
+			hasRendererError = true;
+			rendererErrorMessage = message;
+			controlData.errorInPaint = true;
+		}
+
+		internal bool HasVendorInformationString()
+		{
+			return !string.IsNullOrEmpty(RendererVendor);
+		}
+
+		/// <summary>
+		/// Frees the font data built for text drawing.
+		/// </summary>
+		protected internal void ClearCharDefs()
+		{
+			if (FontData == null)
+				return;
+
+			foreach (var fontData in FontData.Values)
+				fontData.Dispose();
+
+			FontData.Clear();
+		}
+
+		internal void DisposeStandardShaders()
+		{
+			if (StandardShaders == null)
+				return;
+
+			foreach (IShaderTechnique shader in StandardShaders.Values)
+				(shader as IDisposable)?.Dispose();
+
+			StandardShaders = null;
+		}
+
+		public Bitmap RenderToBitmap(Size bitmapSize, double lineWeightFactor, bool drawBackground, bool hdwAcceleration = true)
+		{
+			return GetActiveViewport().RenderToBitmap(bitmapSize, lineWeightFactor, drawBackground, hdwAcceleration);
+		}
+
+		/// <summary>
+		/// Redraws the image the control shows at design time.
+		/// </summary>
+		public void UpdateDesignModeScene()
+		{
+			// The flag also guards against nested updates from the callbacks.
+			if (suspendDesignUpdate || renderContext == null || viewports.Count == 0)
+				return;
+
+			suspendDesignUpdate = true;
+
+			if (designTimeFuncHandler != null)
+				designTimeFuncHandler();
+
+			if (designSceneBitmap != null)
+				designSceneBitmap.Dispose();
+
+			designSceneBitmap = RenderToBitmap(ClientSize, 0, true);
+
+			if (designTimeActionHandler != null)
+				designTimeActionHandler();
+
+			suspendDesignUpdate = false;
+		}
 #endregion
 #region Blocks
 		/// <summary>
