@@ -524,7 +524,7 @@ namespace devDept.Eyeshot
                 GfxParams.Viewport = viewport;
                 GfxParams.SelectionStatus = selectionStatus;
                 GfxParams.ActionMode = environment.ActionMode;
-                GfxParams.adav(planarReflections);
+                GfxParams.PlanarReflections = planarReflections;
                 GfxParams.Attributes = attributes;
                 GfxParams.LineWeightFactor = lineWeightFactor;
                 GfxParams.SelectionLineWeightScaleFactor = selectionLineWeightScaleFactor;

@@ -511,16 +511,16 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// Regen refills entity.vertices at the given chordal error. The copy then drops the final
+        /// Regen refills entity.Vertices at the given chordal error. The copy then drops the final
         /// vertex, and an empty vertex array makes Array.Resize throw.
         /// </summary>
         private static Point3D[] GetRegenPoints(double chordalError, ICurve curve)
         {
             var entity = (Entity)curve;
-            entity.Regen(chordalError);
+            entity.Regen(new RegenParams(chordalError));
 
-            var points = new Point3D[entity.vertices.Length];
-            Array.Copy(entity.vertices, points, entity.vertices.Length);
+            var points = new Point3D[entity.Vertices.Length];
+            Array.Copy(entity.Vertices, points, entity.Vertices.Length);
             Array.Resize(ref points, points.Length - 1);
 
             return points;

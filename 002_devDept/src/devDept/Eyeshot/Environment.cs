@@ -177,9 +177,9 @@ namespace devDept.Eyeshot {
         internal devDept.Graphics.TextureBase highlightTexture;
 
         /// <summary>
-        /// Attribute references start visible until this is changed.
+        /// Attribute references start in Normal mode until this is changed.
         /// </summary>
-        attributeReferenceVisibilityType attributeReferenceVisibility = attributeReferenceVisibilityType.Visible;
+        attributeReferenceVisibilityType attributeReferenceVisibility = attributeReferenceVisibilityType.Normal;
 
         private System.ComponentModel.IContainer components;
         private System.ComponentModel.RunWorkerCompletedEventHandler backgroundCompletedHandler;
