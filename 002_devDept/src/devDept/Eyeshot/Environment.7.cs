@@ -647,7 +647,7 @@ namespace devDept.Eyeshot
                 if (selectionItemsBuilt)
                     return;
 
-                selectionItemsBuilt = SelectedItemBase.afqu(GfxParams.Parents, Environment.ParentStack);
+                selectionItemsBuilt = SelectedItemBase.AreParentsEqual(GfxParams.Parents, Environment.ParentStack);
             }
 
             #endregion

@@ -90,6 +90,14 @@ namespace devDept.Eyeshot
 				InitializeViewports();
 		}
 
+		/// <summary>
+		/// Gets the bounding box element drawn around the scene.
+		/// </summary>
+		internal BoundingBoxSettings GetBackgroundElement()
+		{
+			return BoundingBox;
+		}
+
 		internal int GetClientWidth() { return ClientSize.Width; }
 
 		internal int GetClientHeight() { return ClientSize.Height; }
@@ -690,7 +698,7 @@ namespace devDept.Eyeshot
 			}
 
 			if (!renderContext.MultitexturingSupported)
-				ShadowSettings.EnvironmentMapping = false;
+				RenderedSettings.EnvironmentMapping = false;
 
 			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596967));
 		}
@@ -965,7 +973,7 @@ namespace devDept.Eyeshot
 				return;
 
 			bool renderedShadows = false;
-			renderContext.ResizeShadowMaps(Size, ShadowSettings.RealisticShadowQuality, ref renderedShadows);
+			renderContext.ResizeShadowMaps(Size, RenderedSettings.RealisticShadowQuality, ref renderedShadows);
 			if (renderedShadows) enableDefaultStandardShaders(true);
 		}
 
@@ -1209,7 +1217,7 @@ namespace devDept.Eyeshot
 
 			// image of background to use with environment mapping is recompiled
 			if (environmentTexture != null) environmentTexture.Dispose();
-			environmentTexture = renderContext.CompileEnvironment(ShadowSettings.EnvironmentMappingImage);
+			environmentTexture = renderContext.CompileEnvironment(RenderedSettings.EnvironmentMappingImage);
 
 			CreateInfoMosaic(renderContext, IsHardwareAccelerated, Font, GetWindowHandle());
 			CreateDiagnosticMosaic(renderContext, Font, GetWindowHandle());
