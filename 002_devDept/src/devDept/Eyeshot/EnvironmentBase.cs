@@ -412,6 +412,78 @@ namespace devDept.Eyeshot
 
 			suspendDesignUpdate = false;
 		}
+
+		/// <summary>
+		/// Runs the work unit on the worker thread. The stopped event is set even when the work
+		/// throws, so whoever waits on it is released.
+		/// </summary>
+		private void BackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+		{
+			BackgroundWorker bw = sender as BackgroundWorker;
+			WorkUnit workUnit = (WorkUnit)e.Argument;
+
+			try
+			{
+				System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
+				sw.Start();
+
+				if (workerStoppedEvent != null)
+				{
+					workerStoppedEvent.Dispose();
+					workerStoppedEvent = null;
+				}
+				workerStoppedEvent = new AutoResetEvent(false);
+
+				workUnit.DoWork(bw, e);
+				sw.Stop();
+				workUnit.ExecutionTime = sw.ElapsedMilliseconds;
+			}
+			finally
+			{
+				workerStoppedEvent.Set();
+			}
+		}
+
+		private void BackgroundWorker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+		{
+			// Late reports after a cancel request are dropped.
+			if (backgroundWorker.CancellationPending)
+				return;
+
+			if (progressChangedHandler != null)
+				progressChangedHandler(this, e);
+		}
+
+		/// <summary>
+		/// Runs on the thread that started the worker once the work finishes, fails or is cancelled.
+		/// </summary>
+		private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			if (e.Error != null)
+			{
+				currentWorkUnit.WorkFailed(this);
+				if (workFailedHandler != null)
+					workFailedHandler(this, new WorkFailedEventArgs(currentWorkUnit, e.Error));
+			}
+			else if (e.Cancelled)
+			{
+				currentWorkUnit.WorkCancelled(this);
+				if (workCancelledHandler != null)
+					workCancelledHandler(this, new WorkUnitEventArgs(currentWorkUnit));
+			}
+			else
+			{
+				currentWorkUnit.WorkCompleted(this);
+				if (workCompletedHandler != null)
+					workCompletedHandler(this, new WorkCompletedEventArgs(currentWorkUnit));
+			}
+
+			// The unit is kept if a handler above already started new work.
+			if (!backgroundWorker.IsBusy)
+				currentWorkUnit = null;
+
+			Invalidate();
+		}
 #endregion
 #region Blocks
 		/// <summary>
