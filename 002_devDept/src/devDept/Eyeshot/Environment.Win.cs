@@ -1080,10 +1080,10 @@ namespace devDept.Eyeshot
         {
             for (int i = 0; i < subItemsInfo.Count; i++)
             {
-                if (subItemsInfo[i].ContainsState.IsFlagSet(status))
+                if (subItemsInfo[i].selectionInfo.IsFlagSet(status))
                 {
                     items.Add(new SelectedItem(subItemsInfo[i].Parents, entity));
-                    subItemsInfo[i].ContainsState.UnsetFlag(status);
+                    subItemsInfo[i].selectionInfo.UnsetFlag(status);
                 }
             }
         }
