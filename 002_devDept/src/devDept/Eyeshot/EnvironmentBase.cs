@@ -544,7 +544,7 @@ namespace devDept.Eyeshot
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public Transformation CurrentTransformation
 		{
-			get { return CurrentBlockReference?.AccumulatedParentsTransform; }
+			get { return blockTransformation; }
 		}
 #endregion
 #region Dispose
