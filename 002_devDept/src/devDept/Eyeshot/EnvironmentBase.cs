@@ -111,7 +111,11 @@ namespace devDept.Eyeshot
 			get { return currentAction; }
 			set
 			{
-				previousAction = currentAction;
+				// While an action is being processed the new mode is only recorded; the outgoing
+				// one is not kept as the previous action.
+				if (!isProcessingAction)
+					previousAction = currentAction;
+
 				currentAction = value;
 			}
 		}
