@@ -90,6 +90,14 @@ namespace devDept.Eyeshot
 				InitializeViewports();
 		}
 
+		/// <summary>
+		/// Gets the bounding box element drawn around the scene.
+		/// </summary>
+		internal BoundingBoxSettings GetBackgroundElement()
+		{
+			return BoundingBox;
+		}
+
 		internal int GetClientWidth() { return ClientSize.Width; }
 
 		internal int GetClientHeight() { return ClientSize.Height; }
@@ -103,7 +111,11 @@ namespace devDept.Eyeshot
 			get { return currentAction; }
 			set
 			{
-				previousAction = currentAction;
+				// While an action is being processed the new mode is only recorded; the outgoing
+				// one is not kept as the previous action.
+				if (!isProcessingAction)
+					previousAction = currentAction;
+
 				currentAction = value;
 			}
 		}
@@ -298,6 +310,184 @@ namespace devDept.Eyeshot
 		{
 			multiTouchController.OnPickSelect(sender, e);
 		}
+
+		private void RedrawTimer_Tick(object sender, EventArgs e)
+		{
+			redrawTimer.Stop();
+			IsRedrawPending = false;
+			Invalidate();
+		}
+
+		/// <summary>
+		/// Raises the camera-changed notification for the active viewport; Elapsed comes on a pool
+		/// thread, so the call is marshalled to the UI thread.
+		/// </summary>
+		private void CameraChangedTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+		{
+			if (InvokeRequired)
+				BeginInvoke(new Action(() => RaiseCameraChanged(GetActiveViewportIndex())));
+			else
+				RaiseCameraChanged(GetActiveViewportIndex());
+		}
+
+		internal void RaiseCameraChanged(int viewportIndex)
+		{
+			if (cameraMoveHandler != null)
+				cameraMoveHandler(this, new CameraMoveEventArgs(viewportIndex));
+		}
+
+		/// <summary>
+		/// Runs the action on the UI thread, directly when already there.
+		/// </summary>
+		internal void InvokeSafely(ReleaseAction action)
+		{
+			if (InvokeRequired)
+				Invoke(action);
+			else
+				action();
+		}
+
+		/// <summary>
+		/// Marks the paint as failed; PaintDesignError shows the message instead of the scene.
+		/// </summary>
+		internal void SetErrorInPaint(string message)
+		{
+			hasRendererError = true;
+			rendererErrorMessage = message;
+			controlData.errorInPaint = true;
+		}
+
+		internal bool HasVendorInformationString()
+		{
+			return !string.IsNullOrEmpty(RendererVendor);
+		}
+
+		/// <summary>
+		/// Frees the font data built for text drawing.
+		/// </summary>
+		protected internal void ClearCharDefs()
+		{
+			if (FontData == null)
+				return;
+
+			foreach (var fontData in FontData.Values)
+				fontData.Dispose();
+
+			FontData.Clear();
+		}
+
+		internal void DisposeStandardShaders()
+		{
+			if (StandardShaders == null)
+				return;
+
+			foreach (IShaderTechnique shader in StandardShaders.Values)
+				(shader as IDisposable)?.Dispose();
+
+			StandardShaders = null;
+		}
+
+		public Bitmap RenderToBitmap(Size bitmapSize, double lineWeightFactor, bool drawBackground, bool hdwAcceleration = true)
+		{
+			return GetActiveViewport().RenderToBitmap(bitmapSize, lineWeightFactor, drawBackground, hdwAcceleration);
+		}
+
+		/// <summary>
+		/// Redraws the image the control shows at design time.
+		/// </summary>
+		public void UpdateDesignModeScene()
+		{
+			// The flag also guards against nested updates from the callbacks.
+			if (suspendDesignUpdate || renderContext == null || viewports.Count == 0)
+				return;
+
+			suspendDesignUpdate = true;
+
+			if (designTimeFuncHandler != null)
+				designTimeFuncHandler();
+
+			if (designSceneBitmap != null)
+				designSceneBitmap.Dispose();
+
+			designSceneBitmap = RenderToBitmap(ClientSize, 0, true);
+
+			if (designTimeActionHandler != null)
+				designTimeActionHandler();
+
+			suspendDesignUpdate = false;
+		}
+
+		/// <summary>
+		/// Runs the work unit on the worker thread. The stopped event is set even when the work
+		/// throws, so whoever waits on it is released.
+		/// </summary>
+		private void BackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+		{
+			BackgroundWorker bw = sender as BackgroundWorker;
+			WorkUnit workUnit = (WorkUnit)e.Argument;
+
+			try
+			{
+				System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
+				sw.Start();
+
+				if (workerStoppedEvent != null)
+				{
+					workerStoppedEvent.Dispose();
+					workerStoppedEvent = null;
+				}
+				workerStoppedEvent = new AutoResetEvent(false);
+
+				workUnit.DoWork(bw, e);
+				sw.Stop();
+				workUnit.ExecutionTime = sw.ElapsedMilliseconds;
+			}
+			finally
+			{
+				workerStoppedEvent.Set();
+			}
+		}
+
+		private void BackgroundWorker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+		{
+			// Late reports after a cancel request are dropped.
+			if (backgroundWorker.CancellationPending)
+				return;
+
+			if (progressChangedHandler != null)
+				progressChangedHandler(this, e);
+		}
+
+		/// <summary>
+		/// Runs on the thread that started the worker once the work finishes, fails or is cancelled.
+		/// </summary>
+		private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			if (e.Error != null)
+			{
+				currentWorkUnit.WorkFailed(this);
+				if (workFailedHandler != null)
+					workFailedHandler(this, new WorkFailedEventArgs(currentWorkUnit, e.Error));
+			}
+			else if (e.Cancelled)
+			{
+				currentWorkUnit.WorkCancelled(this);
+				if (workCancelledHandler != null)
+					workCancelledHandler(this, new WorkUnitEventArgs(currentWorkUnit));
+			}
+			else
+			{
+				currentWorkUnit.WorkCompleted(this);
+				if (workCompletedHandler != null)
+					workCompletedHandler(this, new WorkCompletedEventArgs(currentWorkUnit));
+			}
+
+			// The unit is kept if a handler above already started new work.
+			if (!backgroundWorker.IsBusy)
+				currentWorkUnit = null;
+
+			Invalidate();
+		}
 #endregion
 #region Blocks
 		/// <summary>
@@ -358,7 +548,7 @@ namespace devDept.Eyeshot
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public Transformation CurrentTransformation
 		{
-			get { return CurrentBlockReference?.AccumulatedParentsTransform; }
+			get { return blockTransformation; }
 		}
 #endregion
 #region Dispose
@@ -584,7 +774,7 @@ namespace devDept.Eyeshot
 			}
 
 			if (!renderContext.MultitexturingSupported)
-				ShadowSettings.EnvironmentMapping = false;
+				RenderedSettings.EnvironmentMapping = false;
 
 			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596967));
 		}
@@ -859,7 +1049,7 @@ namespace devDept.Eyeshot
 				return;
 
 			bool renderedShadows = false;
-			renderContext.ResizeShadowMaps(Size, ShadowSettings.RealisticShadowQuality, ref renderedShadows);
+			renderContext.ResizeShadowMaps(Size, RenderedSettings.RealisticShadowQuality, ref renderedShadows);
 			if (renderedShadows) enableDefaultStandardShaders(true);
 		}
 
@@ -1103,7 +1293,7 @@ namespace devDept.Eyeshot
 
 			// image of background to use with environment mapping is recompiled
 			if (environmentTexture != null) environmentTexture.Dispose();
-			environmentTexture = renderContext.CompileEnvironment(ShadowSettings.EnvironmentMappingImage);
+			environmentTexture = renderContext.CompileEnvironment(RenderedSettings.EnvironmentMappingImage);
 
 			CreateInfoMosaic(renderContext, IsHardwareAccelerated, Font, GetWindowHandle());
 			CreateDiagnosticMosaic(renderContext, Font, GetWindowHandle());
