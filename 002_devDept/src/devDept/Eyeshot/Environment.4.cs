@@ -420,7 +420,7 @@ namespace devDept.Eyeshot
 					// An item inside blocks is wrapped in a GroupMarker, so the buffer update sees
 					// it with its parent chain.
 					if (si.HasParents())
-						list.Add(new GroupMarker(si, Layers, Blocks, Materials2));
+						list.Add(new GroupMarker(si, Layers, Blocks, Materials));
 					else
 						list.Add((Entity)si.Item);
 				}

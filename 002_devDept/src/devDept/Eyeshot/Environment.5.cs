@@ -484,7 +484,7 @@ namespace devDept.Eyeshot
             GfxDrawForSelectionParams data = (GfxDrawForSelectionParams) (object) myParams.GfxParams;
 
             Stack<BlockReference> fullParents = GetSelectionParents(data);
-            Stack<BlockReference> parents = GetBlockParentStack(data);
+            Stack<BlockReference> parents = PrepareBlockList(data);
             for ( int i = GetStartIndex(myParams); i < myParams.entList.Count; i++ )
             {
                 ent = myParams.entList[i];
@@ -549,7 +549,7 @@ namespace devDept.Eyeshot
             GfxDrawForSelectionParams data = (GfxDrawForSelectionParams) (object) myParams.GfxParams;
 
             Stack<BlockReference> fullParents = GetSelectionParents(data);
-            Stack<BlockReference> parents = GetBlockParentStack(data);
+            Stack<BlockReference> parents = PrepareBlockList(data);
 
             for ( int i = 0; i < myParams.entList.Count; i++ )
             {
@@ -601,7 +601,7 @@ namespace devDept.Eyeshot
             GfxDrawForSelectionParams data = (GfxDrawForSelectionParams) (object) myParams.GfxParams;
 
             Stack<BlockReference> fullParents = GetSelectionParents(data);
-            Stack<BlockReference> parents = GetBlockParentStack(data);
+            Stack<BlockReference> parents = PrepareBlockList(data);
 
             for ( int i = 0; i < myParams.entList.Count; i++ )
             {

@@ -61,7 +61,7 @@ namespace devDept.Eyeshot
                 DrawForSelectionPass(viewport, entityCollection, viewport.DisplayMode, SelectionPass.Entity, ref addInfo, selectableOnly, caching, showPartiallySelected);
 
                 int frame, error;
-                viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetLastViewportIndex(), InstanceId, true, addInfo, selectableOnly, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), showPartiallySelected, out frame, out error, false);
+                viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, true, addInfo, selectableOnly, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), showPartiallySelected, out frame, out error, false);
                 // Clearing the inner image makes the next pick rebuild it against the entity image
                 // just captured, rather than reusing one built for an older view.
                 viewport.Camera.GetSelectionBuffer().SelectionImage.InnerSelectionImage = null;
@@ -188,7 +188,7 @@ namespace devDept.Eyeshot
             EnsureItemInEntities(item);
 
             Segment3D segment = new Segment3D();
-            Viewport vpt = GetLastViewport();
+            Viewport vpt = GetActiveViewport();
             var frame = vpt.GetViewFrame();
             double x, y, z;
             Point virtualPos;
@@ -261,7 +261,7 @@ namespace devDept.Eyeshot
         /// <param name="mouseLocation">Position of the mouse.</param>
         public void RotateCamera(Point mouseLocation)
         {
-            GetLastViewport().RotateCamera(mouseLocation);
+            GetActiveViewport().RotateCamera(mouseLocation);
 
             return;
         }
@@ -288,7 +288,7 @@ namespace devDept.Eyeshot
         /// <param name="selectedOnly">True if fitBox is based only on selected entities.</param>
         public void SetView(Vector3D direction, bool fit, bool animate, int margin = 10, bool selectedOnly = false)
         {
-            GetLastViewport().SetView(direction, fit, animate, margin, selectedOnly);
+            GetActiveViewport().SetView(direction, fit, animate, margin, selectedOnly);
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace devDept.Eyeshot
         /// <param name="selectedOnly">True if fitBox is based only on selected entities.</param>
         public void SetView(Vector3D direction, Vector3D upVector, bool fit, bool animate, int margin = 10, bool selectedOnly = false)
         {
-            GetLastViewport().SetView(direction, upVector, fit, animate, margin, selectedOnly);
+            GetActiveViewport().SetView(direction, upVector, fit, animate, margin, selectedOnly);
         }
 
 
@@ -330,7 +330,7 @@ namespace devDept.Eyeshot
         {
             SetCurrentContext();
 
-            if (GetLastViewport().Contains(mousePos))
+            if (GetActiveViewport().Contains(mousePos))
             {
                 // An empty model returns an empty array without rendering a selection pass.
                 if (Entities.Count == 0)
@@ -351,7 +351,7 @@ namespace devDept.Eyeshot
         {
             SetCurrentContext();
 
-            if (GetLastViewport().Contains(mousePos))
+            if (GetActiveViewport().Contains(mousePos))
             {
                 if (Entities.Count == 0)
                     return new SelectedItem[0];
@@ -371,10 +371,10 @@ namespace devDept.Eyeshot
         {
             SetCurrentContext();
 
-            if (GetLastViewport().Contains(mousePos))
+            if (GetActiveViewport().Contains(mousePos))
             {
                 // Label picking checks the viewport's inner labels, not Entities, for emptiness.
-                if (GetLastViewport().InnerLabels.Count == 0)
+                if (GetActiveViewport().InnerLabels.Count == 0)
                     return new int[0];
 
                 return GetEntityIndicesUnderCursor(mousePos, SelectionPass.Label, selectableOnly);
@@ -390,7 +390,7 @@ namespace devDept.Eyeshot
 
             // Internal (partially selected) items are included only when assembly selection works
             // at leaf level.
-            return GetVisibleIndices(GetLastViewport(), selectionBox, false, GetRootEntities(), pickingCriteria, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
+            return GetVisibleIndices(GetActiveViewport(), selectionBox, false, GetRootEntities(), pickingCriteria, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
         }
 
         SelectedItem[] GetItemsUnderCursor(Point mousePos, SelectionPass pickingCriteria, bool selectableOnly)
@@ -403,20 +403,20 @@ namespace devDept.Eyeshot
             // Sub-item passes reuse the same cache refresh as PickItemAt: the entity image must be
             // current before the inner image is read.
             if (pickingCriteria != SelectionPass.Edge && pickingCriteria != SelectionPass.Vertex && pickingCriteria != SelectionPass.Face)
-                return GetVisibleItems(GetLastViewport(), selectionBox, false, list, pickingCriteria, selectableOnly, false, showInternal);
+                return GetVisibleItems(GetActiveViewport(), selectionBox, false, list, pickingCriteria, selectableOnly, false, showInternal);
 
-            Viewport vpt = GetLastViewport();
+            Viewport vpt = GetActiveViewport();
             if (vpt.Camera.GetSelectionBuffer().ChangedView(vpt.Camera.GetModelViewProjectionMatrix(false), showInternal) || selectableOnly != vpt.Camera.GetSelectionBuffer().SelectionImage.SelectableOnly)
             {                
                 Dictionary<int, SelectedItem> addInfo = null;
                 DrawForSelectionPass(vpt, list, vpt.DisplayMode, SelectionPass.Entity, ref addInfo, selectableOnly, false, showInternal);
 
                 int frame, error;
-                vpt.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, vpt, GetLastViewportIndex(), InstanceId, true, addInfo, selectableOnly, vpt.Camera.GetModelViewProjectionMatrix(false), new Rectangle(vpt.Location, vpt.Size), showInternal, out frame, out error, false);
+                vpt.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, vpt, GetActiveViewportIndex(), InstanceId, true, addInfo, selectableOnly, vpt.Camera.GetModelViewProjectionMatrix(false), new Rectangle(vpt.Location, vpt.Size), showInternal, out frame, out error, false);
                 vpt.Camera.GetSelectionBuffer().SelectionImage.InnerSelectionImage = null;
             }
 
-            return GetVisibleItems(GetLastViewport(), selectionBox, false, list, pickingCriteria, selectableOnly, false, showInternal);
+            return GetVisibleItems(GetActiveViewport(), selectionBox, false, list, pickingCriteria, selectableOnly, false, showInternal);
         }
 
 
@@ -431,7 +431,7 @@ namespace devDept.Eyeshot
         {
             SetCurrentContext();
 
-            return GetVisibleIndices(GetLastViewport(), selectionBox, false, GetRootEntities(), SelectionPass.Entity, selectableOnly, false, false);
+            return GetVisibleIndices(GetActiveViewport(), selectionBox, false, GetRootEntities(), SelectionPass.Entity, selectableOnly, false, false);
         }
 
         /// <summary>
@@ -447,7 +447,7 @@ namespace devDept.Eyeshot
             var list = GetRootEntities();
             bool showInternal = GetAssemblySelectionType() == assemblySelectionType.Leaf;
 
-            return GetVisibleItems(GetLastViewport(), selectionBox, false, list, ToSubItemKind(GetSelectionFilterMode()), selectableOnly, false, showInternal);
+            return GetVisibleItems(GetActiveViewport(), selectionBox, false, list, ToSubItemKind(GetSelectionFilterMode()), selectableOnly, false, showInternal);
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace devDept.Eyeshot
         {
             SetCurrentContext();
 
-            return GetVisibleIndices(GetLastViewport(), selectionBox, false, Entities, SelectionPass.Label, selectableOnly, false, false);
+            return GetVisibleIndices(GetActiveViewport(), selectionBox, false, Entities, SelectionPass.Label, selectableOnly, false, false);
         }
 
 
@@ -533,7 +533,7 @@ namespace devDept.Eyeshot
 
                 if (pickingCriteria == SelectionPass.Entity || internalSelectionImage)
                 {
-                    rgbValues = viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetLastViewportIndex(), InstanceId, true, items, selectableOnly, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), showPartiallySelected, out stride, out bpp, internalSelectionImage);
+                    rgbValues = viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, true, items, selectableOnly, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), showPartiallySelected, out stride, out bpp, internalSelectionImage);
                 }
                 else
                 {
@@ -541,7 +541,7 @@ namespace devDept.Eyeshot
                     // starts at the box corner.
                     ClipSelectionBox(viewport, ref selectionBox);
 
-                    rgbValues = viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetLastViewportIndex(), InstanceId, false, items, selectableOnly, null, selectionBox, showPartiallySelected, out stride, out bpp, false);
+                    rgbValues = viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, false, items, selectableOnly, null, selectionBox, showPartiallySelected, out stride, out bpp, false);
                     // Moving the box to the origin makes its coordinates match the cropped image
                     // rather than the screen.
                     selectionBox.Location = new Point(0, 0);
@@ -683,17 +683,17 @@ namespace devDept.Eyeshot
                     destination.TextStyles.Add((TextStyle)ts.Clone());
             }
 
-            foreach (Material mat in Materials2)
+            foreach (Material mat in Materials)
             {
-                if (!destination.Materials2.Contains(mat.Name))
-                    destination.Materials2.Add((Material)mat.Clone());
+                if (!destination.Materials.Contains(mat.Name))
+                    destination.Materials.Add((Material)mat.Clone());
             }
 
             // Labels are always cloned and appended, with no name check, so copying twice
             // duplicates them.
-            foreach (devDept.Eyeshot.Control.Labels.Label lb in GetLastViewport().Labels)
+            foreach (devDept.Eyeshot.Control.Labels.Label lb in GetActiveViewport().Labels)
             {
-                destination.GetLastViewport().Labels.Add((devDept.Eyeshot.Control.Labels.Label)lb.Clone());
+                destination.GetActiveViewport().Labels.Add((devDept.Eyeshot.Control.Labels.Label)lb.Clone());
             }
 
             foreach (Layer ly in Layers)
@@ -740,11 +740,11 @@ namespace devDept.Eyeshot
 
             // Builds new collections holding only the resources that entities reference, then
             // swaps them in together to keep them consistent.
-            UtilityEx.CopyUsedResources(this.Entities, this.Layers, this.Blocks, this.Materials2, this.TextStyles, this.LineTypes, this.HatchPatterns, out layers, out blocks, out materials, out textStyles, out lineTypes, out hatchPatterns, true, true);
+            UtilityEx.CopyUsedResources(this.Entities, this.Layers, this.Blocks, this.Materials, this.TextStyles, this.LineTypes, this.HatchPatterns, out layers, out blocks, out materials, out textStyles, out lineTypes, out hatchPatterns, true, true);
 
             this.Layers = layers;
             this.Blocks = blocks;
-            this.Materials2 = materials;
+            this.Materials = materials;
             this.TextStyles = textStyles;
             this.LineTypes = lineTypes;
             this.HatchPatterns = hatchPatterns;
@@ -789,7 +789,7 @@ namespace devDept.Eyeshot
             if (viewports.Count == 0)
                 return;
 
-            Viewport vpt = GetLastViewport();
+            Viewport vpt = GetActiveViewport();
             Camera camera = vpt.Camera;
             // When set, rotation pivots on the point under the viewport centre.
             if (setCamera)
@@ -826,7 +826,7 @@ namespace devDept.Eyeshot
             // Near and far planes follow the new camera so geometry is not clipped.
             AdjustNearAndFarPlanes();
 
-            UpdateCursor(GetLastViewportIndex());
+            UpdateCursor(GetActiveViewportIndex());
         }
 
 
@@ -839,13 +839,13 @@ namespace devDept.Eyeshot
             // Public calls reset the depth range first and mark the selection buffer dirty
             // afterwards; keyboard calls pass false because OnKeyDown resets the range itself.
             if (setCamera)
-                GetLastViewport().Camera.InvalidateZRange(true);
+                GetActiveViewport().Camera.InvalidateZRange(true);
 
             ZoomCamera(amount, false);
             AdjustNearAndFarPlanes();
 
             if (setCamera)
-                GetLastViewport().Camera.GetSelectionBuffer().Dirty = true;
+                GetActiveViewport().Camera.GetSelectionBuffer().Dirty = true;
         }
 
 
@@ -856,7 +856,7 @@ namespace devDept.Eyeshot
                 return;
 
             if (setCamera)
-                GetLastViewport().Camera.InvalidateZRange(true);
+                GetActiveViewport().Camera.InvalidateZRange(true);
 
             PanCamera(new Point(0, 0), panPoint, false);
             AdjustNearAndFarPlanes();
@@ -993,7 +993,7 @@ namespace devDept.Eyeshot
             if (viewports.Count > 0)
             {
                 bool changed;
-                Viewport vpt = GetLastViewport();
+                Viewport vpt = GetActiveViewport();
                 changed = false;
 
                 if (vpt.Zoom.Enabled)
@@ -1192,9 +1192,9 @@ namespace devDept.Eyeshot
                     Entities.DeleteSelected();
                     // Extents are recomputed after deletion so the near and far planes and fit use
                     // the remaining geometry.
-                    GetLastViewport().UpdateExtents(Entities, false, false, GetBoundingBoxSettings().OverrideSceneExtents);
+                    GetActiveViewport().UpdateExtents(Entities, false, false, GetBoundingBoxSettings().OverrideSceneExtents);
                     AdjustNearAndFarPlanes();
-                    GetLastViewport().Camera.InvalidateZRange(true);
+                    GetActiveViewport().Camera.InvalidateZRange(true);
                     RefreshEntities();
                     changed = false;
                     e.Handled = true;
@@ -1212,7 +1212,7 @@ namespace devDept.Eyeshot
                 if (changed)
                 {
                     // Each camera change from a key saves a view so it can be returned to.
-                    GetLastViewport().SavedViews.Save();
+                    GetActiveViewport().SavedViews.Save();
                     Invalidate();
                 }
             }
@@ -1222,7 +1222,7 @@ namespace devDept.Eyeshot
 
         bool IsNavigationKey(Keys key)
         {
-            return GetLastViewport().Navigation.Mode != Camera.navigationType.None && (key == ShortcutKeys.NavigationBackward || key == ShortcutKeys.NavigationDown || key == ShortcutKeys.NavigationUp || key == ShortcutKeys.NavigationForward || key == ShortcutKeys.NavigationLeft || key == ShortcutKeys.NavigationRight);
+            return GetActiveViewport().Navigation.Mode != Camera.navigationType.None && (key == ShortcutKeys.NavigationBackward || key == ShortcutKeys.NavigationDown || key == ShortcutKeys.NavigationUp || key == ShortcutKeys.NavigationForward || key == ShortcutKeys.NavigationLeft || key == ShortcutKeys.NavigationRight);
         }
 
         PanRotateDirection GetRotateDirection(KeyEventArgs e)
@@ -1281,14 +1281,14 @@ namespace devDept.Eyeshot
             // it is only accepted.
             if (keyData == (Keys.LButton | Keys.Back | Keys.Shift)) // workaround on Environment 2015 SP1
             {
-                if (GetLastViewportIndex() == 0)
+                if (GetActiveViewportIndex() == 0)
                     return true;
 
                 for (int i = viewports.Count - 1; i > 0; i--)
                 {
-                    if (GetLastViewportIndex() == i)
+                    if (GetActiveViewportIndex() == i)
                     {
-                        SetLastViewport(i - 1);
+                        SetActiveViewportIndex(i - 1);
                         Invalidate();
                         return true;
                     }
@@ -1298,14 +1298,14 @@ namespace devDept.Eyeshot
             {
                 // Tab moves to the next viewport and stays on the last one, so the control keeps
                 // focus instead of tabbing away.
-                if (GetLastViewportIndex() == viewports.Count - 1)
+                if (GetActiveViewportIndex() == viewports.Count - 1)
                     return true;
 
                 for (int i = 0; i < viewports.Count - 1; i++)
                 {
-                    if (GetLastViewportIndex() == i)
+                    if (GetActiveViewportIndex() == i)
                     {
-                        SetLastViewport(i + 1);
+                        SetActiveViewportIndex(i + 1);
                         Invalidate();
                         return true;
                     }
@@ -1315,13 +1315,13 @@ namespace devDept.Eyeshot
             // ZOOM and PAN keys will work only when the appropriate ZOOM/PAN is enabled (for each viewport)
             if (pressedKeys.IsPressed(modifierKeys.Ctrl))
             {
-                if (GetLastViewport().Zoom.Enabled)
+                if (GetActiveViewport().Zoom.Enabled)
                 {
                     if (keyData == ShortcutKeys.ZoomIn || keyData == ShortcutKeys.ZoomOut)
                         return true;
                 }
 
-                if (GetLastViewport().Pan.Enabled)
+                if (GetActiveViewport().Pan.Enabled)
                 {
                     if (keyData == ShortcutKeys.PanUp || keyData == ShortcutKeys.PanDown || keyData == ShortcutKeys.PanLeft || keyData == ShortcutKeys.PanRight)
                         return true;
@@ -1329,7 +1329,7 @@ namespace devDept.Eyeshot
             }
             else
             {
-                if (GetLastViewport().Rotate.Enabled)
+                if (GetActiveViewport().Rotate.Enabled)
                 {
                     if (keyData == ShortcutKeys.RotateUp || keyData == ShortcutKeys.RotateDown || keyData == ShortcutKeys.RotateLeft || keyData == ShortcutKeys.RotateRight)
                         return true;
