@@ -378,14 +378,14 @@ namespace devDept.Eyeshot
 			// fit, home, share) do their work and release the button themselves.
 			if (tbButton is ZoomWindowToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 					actionModeTmp = actionType.ZoomWindow;
 
 				found = true;
 			}
 			else if (tbButton is MagnifyingGlassToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 					actionModeTmp = actionType.MagnifyingGlass;
 
 				found = true;
@@ -396,7 +396,7 @@ namespace devDept.Eyeshot
 				// has that feature disabled.
 				if (GetActiveViewport().Zoom.Enabled)
 				{
-					if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+					if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 						actionModeTmp = actionType.Zoom;
 
 					found = true;
@@ -406,7 +406,7 @@ namespace devDept.Eyeshot
 			{
 				if (GetActiveViewport().Pan.Enabled)
 				{
-					if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+					if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 						actionModeTmp = actionType.Pan;
 
 					found = true;
@@ -416,7 +416,7 @@ namespace devDept.Eyeshot
 			{
 				if (GetActiveViewport().Rotate.Enabled)
 				{
-					if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+					if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 						actionModeTmp = actionType.Rotate;
 
 					found = true;
@@ -424,7 +424,7 @@ namespace devDept.Eyeshot
 			}
 			else if (tbButton is ZoomFitToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 				{
 					ZoomFit();
                     tbButton.Parent.ReleaseButton(this);
@@ -433,7 +433,7 @@ namespace devDept.Eyeshot
 			}
 			else if (tbButton is HomeToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 				{
 					SetView(GetActiveViewport().InitialView, true, this.AnimateCamera);
                     tbButton.Parent.ReleaseButton(this);
@@ -441,7 +441,7 @@ namespace devDept.Eyeshot
 			}
 			else if (tbButton is ShareToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 				{
 					System.Windows.Forms.MessageBox.Show(StringTable.plg(-908598622), StringTable.plg(-908598651));
                     tbButton.Parent.ReleaseButton(this);
@@ -452,7 +452,7 @@ namespace devDept.Eyeshot
 			// changing ActionMode.
 			if (found)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 				{
 					ActionMode = actionModeTmp;
 				}

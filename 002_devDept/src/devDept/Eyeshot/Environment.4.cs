@@ -19,7 +19,7 @@ namespace devDept.Eyeshot
 		{
 			for (int i = 0; i < parentsList.Count; i++)
 			{
-				var selectionInfo = parentsList[i].GetShellsSelectionInfos();
+				var selectionInfo = parentsList[i].GetSubItemsArray();
 				for (int j = 0; j < selectionInfo.GetLength(0); j++)
 				{
 					var selInfoJ = selectionInfo[j];
@@ -184,7 +184,7 @@ namespace devDept.Eyeshot
 		{
 			// The legacy removed indexes are turned into items first, so they stay part of the
 			// removed set after processing.
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelectionByPolygon(selectionPolygon, invert, eventArgs);
 
@@ -214,7 +214,7 @@ namespace devDept.Eyeshot
 		[Obsolete("Use the overload with the SelectionChangedEventArgs parameter.")]
 		protected virtual void ProcessSelectionByPolygonEnclosed(List<Point2D> selectionPolygon, bool invert, out int[] added, List<int> removed)
 		{
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelectionByPolygonEnclosed(selectionPolygon, invert, eventArgs);
 
@@ -243,7 +243,7 @@ namespace devDept.Eyeshot
 		[Obsolete("Use the overload with the SelectionChangedEventArgs parameter.")]
 		protected virtual void ProcessSelectionByPolygonVisibleOnly(List<Point2D> selectionPolygon, bool invert, out int[] added, List<int> removed)
 		{
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelectionByPolygonVisibleOnly(selectionPolygon, invert, eventArgs);
 
@@ -282,11 +282,11 @@ namespace devDept.Eyeshot
 		/// </summary>
 		internal void ExportSelectionIndices(SelectionChangedEventArgs eventArgs, out int[] added, List<int> removed)
 		{
-			added = SelectedItem.ToIndexes(eventArgs.AddedItems, Entities).ToArray();
+			added = SelectedItem.GetEntityIndices(eventArgs.AddedItems, Entities).ToArray();
 			if (removed == null)
 				throw new EyeshotException(StringTable.GetString(-908597409));
 			removed.Clear();
-			removed.AddRange(SelectedItem.ToIndexes(eventArgs.RemovedItems, Entities));
+			removed.AddRange(SelectedItem.GetEntityIndices(eventArgs.RemovedItems, Entities));
 		}
 
 		/// <summary>
@@ -371,7 +371,7 @@ namespace devDept.Eyeshot
 				RefreshSelectedFaces(vp, addedItems);
 			else
 			{
-				var selectionStatus = SelectionInfo.GetSelectionFlagFromBoolean(temporarySelection);
+				var selectionStatus = SelectionInfo.GetSelectionStatus(temporarySelection);
 				switch (GetBackendSelectionFilter())
 				{
 					// With entity filtering, every touched item is switched back to whole-entity
@@ -595,7 +595,7 @@ namespace devDept.Eyeshot
 					Array.Resize(ref subItemsInfo.SubItems, si.Index + 1);
 			}
 			else if (((SelectedFace)si).ShellIndex > 0)
-				return shellsInfo.GetShellsSelectionInfos()[((SelectedFace)si).ShellIndex - 1];
+				return shellsInfo.GetSubItemsArray()[((SelectedFace)si).ShellIndex - 1];
 
 			return subItemsInfo.SubItems;
 		}
@@ -713,7 +713,7 @@ namespace devDept.Eyeshot
 		[Obsolete("Use the overload with the SelectionChangedEventArgs parameter.")]
 		public virtual void ProcessSelection(System.Drawing.Rectangle selectionBox, bool firstOnly, bool invert, out int[] added, List<int> removed, bool selectableOnly = true)
 		{
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelection(selectionBox, firstOnly, invert, eventArgs, selectableOnly);
 
@@ -734,7 +734,7 @@ namespace devDept.Eyeshot
 			// that block's entities, not Entities.
 			int[] screenCrossIndexes = GetCrossingEntities(selectionBox, firstOnly, selectableOnly);
 
-			ApplySelectionItems(invert, SelectedItem.CreateFromIndexesList(screenCrossIndexes, ParentStack, GetSelectionSourceEntities()), eventArgs, false);
+			ApplySelectionItems(invert, SelectedItem.CreateSelectedItems(screenCrossIndexes, ParentStack, GetSelectionSourceEntities()), eventArgs, false);
 		}
 
 		private bool IsVisibleSelectionActive()
@@ -764,7 +764,7 @@ namespace devDept.Eyeshot
 			Entity entity;
 			SelectionInfoItem selectionInfo;
 
-			selectionStatusType selectionMode = SelectionInfo.GetSelectionFlagFromBoolean(temporarySelection);
+			selectionStatusType selectionMode = SelectionInfo.GetSelectionStatus(temporarySelection);
 			var backendFilteringEnabled = IsSubItemFilterActive(GetBackendSelectionFilter());
 
 			var addedItems = new List<SelectedItem>();
@@ -790,8 +790,8 @@ namespace devDept.Eyeshot
 
 				// A permanent pick clears a leftover temporary flag, so the item does not keep
 				// both states.
-				if (temporarySelection is false && selectionInfo.selectionInfo.selectionTemporary == selectionStatusType.Temporary)
-					selectionInfo.selectionInfo.selectionTemporary = selectionStatusType.None;
+				if (temporarySelection is false && selectionInfo.selectionInfo.flags == selectionStatusType.Temporary)
+					selectionInfo.selectionInfo.flags = selectionStatusType.None;
 				if (invert)
 				{
 					// GetSelection reads the state before the toggle, so a previously selected
@@ -876,7 +876,7 @@ namespace devDept.Eyeshot
 					// selectableOnly=false also admits entities that are not selectable and
 					// entities on locked layers. Hidden ones are still excluded.
 					if (!selectableOnly || ent.Selectable && !layer.Locked)
-						if (ent.IsInFrustum(frustumParams) && ent.IsCrossing(frustumParams))
+						if (ent.IsInFrustum(frustumParams) && ent.InsideOrCrossingFrustum(frustumParams))
 						{
 							entities.Add(i);
 							// firstOnly stops at the first hit in list order, not the nearest one.
@@ -926,7 +926,7 @@ namespace devDept.Eyeshot
 				if (layer.Visible && ent.Visible)
 				{
 					if (!selectableOnly || ent.Selectable && !layer.Locked)
-						if (ent.IsInFrustum(frustumParams) && ent.IsCrossing(frustumParams))
+						if (ent.IsInFrustum(frustumParams) && ent.InsideOrCrossingFrustum(frustumParams))
 						{
 							entities.Add(i);
 							if (firstOnly)
@@ -985,7 +985,7 @@ namespace devDept.Eyeshot
 				Entity ent = entList[i];
 				if (planesParams.SmallParams != null && ent.IsSmall(planesParams.SmallParams))
 					continue;
-				if (ent.IsCandidateOfSelection(LayerCollection) && ent.IsCrossingScreenPolygon(planesParams))
+				if (ent.IsCandidateOfSelection(LayerCollection) && ent.InsideOrCrossingScreenPolygon(planesParams))
 				{
 					entitiesCrossing.Add(i);
 					// Returns as soon as one entity crosses the polygon, giving an array with at
@@ -1009,7 +1009,7 @@ namespace devDept.Eyeshot
 		[Obsolete("Use the overload with the SelectionChangedEventArgs parameter.")]
 		public virtual void ProcessSelectionEnclosed(System.Drawing.Rectangle selectionBox, bool firstOnly, bool invert, out int[] added, List<int> removed)
 		{
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelectionEnclosed(selectionBox, firstOnly, invert, eventArgs);
 
@@ -1027,7 +1027,7 @@ namespace devDept.Eyeshot
 		{
 			// Enclosed selection picks only entities fully inside the frustum, and never
 			// temporarily.
-			var screenCrossIndexes = SelectedItem.CreateFromIndexesList(FindEntitiesInFrustum(selectionBox, firstOnly), GetSelectionSourceEntities());
+			var screenCrossIndexes = SelectedItem.CreateSelectedItems(FindEntitiesInFrustum(selectionBox, firstOnly), GetSelectionSourceEntities());
 
 			ApplySelectionItems(invert, screenCrossIndexes.ToArray(), eventArgs, false);
 		}

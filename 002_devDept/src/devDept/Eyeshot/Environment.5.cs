@@ -342,7 +342,7 @@ namespace devDept.Eyeshot
             // Every pass except an entity pick overwrites the selection data of the camera, so it
             // is marked dirty to force it to be rebuilt later.
             if (selectionAction != SelectionPass.EntityPick)
-                activeViewport.Camera.GetSelectionData().Dirty = true;
+                activeViewport.Camera.ZBufferData.Dirty = true;
 
             renderContext.EndDrawForSelection();
         }
@@ -521,7 +521,7 @@ namespace devDept.Eyeshot
                 else
                 {
                     // Selection data that is left out here makes the cached selection image stale.
-                    myParams.GfxParams.Viewport.Camera.GetSelectionData().Dirty = true;
+                    myParams.GfxParams.Viewport.Camera.ZBufferData.Dirty = true;
                 }
 
                 if (!data.InternalSelection)
@@ -573,7 +573,7 @@ namespace devDept.Eyeshot
                 }
                 else
                 {
-                    myParams.GfxParams.Viewport.Camera.GetSelectionData().Dirty = true;
+                    myParams.GfxParams.Viewport.Camera.ZBufferData.Dirty = true;
                 }
 
                 if (!data.InternalSelection)
@@ -625,7 +625,7 @@ namespace devDept.Eyeshot
                 }
                 else
                 {
-                    data.Viewport.Camera.GetSelectionData().Dirty = true;
+                    data.Viewport.Camera.ZBufferData.Dirty = true;
                 }
 
                 if (!data.InternalSelection)
@@ -1054,7 +1054,7 @@ namespace devDept.Eyeshot
         {
             foreach ( Viewport viewport in allViewports )
             {
-                viewport.Camera.GetSelectionData().SelectionImage.Clear();
+                viewport.Camera.ZBufferData.SelectionImage.Clear();
             }
         }
 

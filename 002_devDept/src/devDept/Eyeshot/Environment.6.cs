@@ -56,15 +56,15 @@ namespace devDept.Eyeshot
             // Edge, vertex and face picks read an inner image built on top of the entity selection
             // image, so the entity image is redrawn and captured first whenever the camera matrix
             // changed or the selectableOnly flag differs from the cached one.
-            if (viewport.Camera.GetSelectionBuffer().ChangedView(viewport.Camera.GetModelViewProjectionMatrix(false), showPartiallySelected) || selectableOnly != viewport.Camera.GetSelectionBuffer().SelectionImage.SelectableOnly)
+            if (viewport.Camera.ZBufferData.ChangedView(viewport.Camera.GetModelViewProjectionMatrix(false), showPartiallySelected) || selectableOnly != viewport.Camera.ZBufferData.SelectionImage.SelectableOnly)
             {
                 DrawForSelectionPass(viewport, entityCollection, viewport.DisplayMode, SelectionPass.Entity, ref addInfo, selectableOnly, caching, showPartiallySelected);
 
                 int frame, error;
-                viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, true, addInfo, selectableOnly, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), showPartiallySelected, out frame, out error, false);
+                viewport.Camera.ZBufferData.CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, true, addInfo, selectableOnly, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), showPartiallySelected, out frame, out error, false);
                 // Clearing the inner image makes the next pick rebuild it against the entity image
                 // just captured, rather than reusing one built for an older view.
-                viewport.Camera.GetSelectionBuffer().SelectionImage.InnerSelectionImage = null;
+                viewport.Camera.ZBufferData.SelectionImage.InnerSelectionImage = null;
             }
 
             res = PickEntityIndex(viewport, mousePos, entityCollection, pickingCriteria, selectableOnly, caching, showPartiallySelected, out addInfo);
@@ -406,14 +406,14 @@ namespace devDept.Eyeshot
                 return GetVisibleItems(GetActiveViewport(), selectionBox, false, list, pickingCriteria, selectableOnly, false, showInternal);
 
             Viewport vpt = GetActiveViewport();
-            if (vpt.Camera.GetSelectionBuffer().ChangedView(vpt.Camera.GetModelViewProjectionMatrix(false), showInternal) || selectableOnly != vpt.Camera.GetSelectionBuffer().SelectionImage.SelectableOnly)
+            if (vpt.Camera.ZBufferData.ChangedView(vpt.Camera.GetModelViewProjectionMatrix(false), showInternal) || selectableOnly != vpt.Camera.ZBufferData.SelectionImage.SelectableOnly)
             {                
                 Dictionary<int, SelectedItem> addInfo = null;
                 DrawForSelectionPass(vpt, list, vpt.DisplayMode, SelectionPass.Entity, ref addInfo, selectableOnly, false, showInternal);
 
                 int frame, error;
-                vpt.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, vpt, GetActiveViewportIndex(), InstanceId, true, addInfo, selectableOnly, vpt.Camera.GetModelViewProjectionMatrix(false), new Rectangle(vpt.Location, vpt.Size), showInternal, out frame, out error, false);
-                vpt.Camera.GetSelectionBuffer().SelectionImage.InnerSelectionImage = null;
+                vpt.Camera.ZBufferData.CaptureBackbuffer(renderContext, vpt, GetActiveViewportIndex(), InstanceId, true, addInfo, selectableOnly, vpt.Camera.GetModelViewProjectionMatrix(false), new Rectangle(vpt.Location, vpt.Size), showInternal, out frame, out error, false);
+                vpt.Camera.ZBufferData.SelectionImage.InnerSelectionImage = null;
             }
 
             return GetVisibleItems(GetActiveViewport(), selectionBox, false, list, pickingCriteria, selectableOnly, false, showInternal);
@@ -527,13 +527,13 @@ namespace devDept.Eyeshot
             // A fresh draw is needed for labels, for a missing inner image, for polygon selection,
             // after a view change, or when the cached entity image was built with a different
             // selectableOnly value; otherwise the cached image and id map are reused.
-            if (isLabel || (internalSelectionImage && viewport.Camera.GetSelectionBuffer().SelectionImage.InnerSelectionImage == null) || (ActionMode == actionType.SelectVisibleByPolygon || viewport.Camera.GetSelectionBuffer().ChangedView(viewport.Camera.GetModelViewProjectionMatrix(false), showPartiallySelected) || (!internalSelectionImage && selectableOnly != viewport.Camera.GetSelectionBuffer().SelectionImage.SelectableOnly)))
+            if (isLabel || (internalSelectionImage && viewport.Camera.ZBufferData.SelectionImage.InnerSelectionImage == null) || (ActionMode == actionType.SelectVisibleByPolygon || viewport.Camera.ZBufferData.ChangedView(viewport.Camera.GetModelViewProjectionMatrix(false), showPartiallySelected) || (!internalSelectionImage && selectableOnly != viewport.Camera.ZBufferData.SelectionImage.SelectableOnly)))
             {
                 DrawForSelectionPass(viewport, entityCollection, viewport.DisplayMode, pickingCriteria, ref items, selectableOnly, caching, showPartiallySelected);
 
                 if (pickingCriteria == SelectionPass.Entity || internalSelectionImage)
                 {
-                    rgbValues = viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, true, items, selectableOnly, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), showPartiallySelected, out stride, out bpp, internalSelectionImage);
+                    rgbValues = viewport.Camera.ZBufferData.CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, true, items, selectableOnly, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), showPartiallySelected, out stride, out bpp, internalSelectionImage);
                 }
                 else
                 {
@@ -541,7 +541,7 @@ namespace devDept.Eyeshot
                     // starts at the box corner.
                     ClipSelectionBox(viewport, ref selectionBox);
 
-                    rgbValues = viewport.Camera.GetSelectionBuffer().CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, false, items, selectableOnly, null, selectionBox, showPartiallySelected, out stride, out bpp, false);
+                    rgbValues = viewport.Camera.ZBufferData.CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, false, items, selectableOnly, null, selectionBox, showPartiallySelected, out stride, out bpp, false);
                     // Moving the box to the origin makes its coordinates match the cropped image
                     // rather than the screen.
                     selectionBox.Location = new Point(0, 0);
@@ -555,16 +555,16 @@ namespace devDept.Eyeshot
                 // would resolve to the wrong items.
                 if (internalSelectionImage)
                 {
-                    rgbValues = viewport.Camera.GetSelectionBuffer().SelectionImage.InnerSelectionImage;
-                    items = (Dictionary<int, SelectedItem>)viewport.Camera.GetSelectionBuffer().SelectionImage.InnerIdItemsMap;
+                    rgbValues = viewport.Camera.ZBufferData.SelectionImage.InnerSelectionImage;
+                    items = (Dictionary<int, SelectedItem>)viewport.Camera.ZBufferData.SelectionImage.InnerIdItemsMap;
                 }
                 else
                 {
-                    rgbValues = viewport.Camera.GetSelectionBuffer().SelectionImage.Image;
-                    items = (Dictionary<int, SelectedItem>)viewport.Camera.GetSelectionBuffer().SelectionImage.IdItemsMap;
+                    rgbValues = viewport.Camera.ZBufferData.SelectionImage.Image;
+                    items = (Dictionary<int, SelectedItem>)viewport.Camera.ZBufferData.SelectionImage.IdItemsMap;
                 }
-                stride = viewport.Camera.GetSelectionBuffer().SelectionImage.Stride;
-                bpp = viewport.Camera.GetSelectionBuffer().SelectionImage.Bpp;
+                stride = viewport.Camera.ZBufferData.SelectionImage.Stride;
+                bpp = viewport.Camera.ZBufferData.SelectionImage.Bpp;
             }
 
             return GetVisibleEntitiesFromBackBuffer(viewport, rgbValues, stride, bpp, selectionBox, firstOnly);
@@ -784,6 +784,25 @@ namespace devDept.Eyeshot
 
         #region Private
 
+        /// <summary>
+        /// Makes the control's render context current, so that picking can draw into and read its
+        /// back buffer.
+        /// </summary>
+        internal void SetCurrentContext()
+        {
+            if (renderContext != null)
+                renderContext.MakeCurrent();
+        }
+
+        /// <summary>
+        /// Repaints the control at once after an editing shortcut changed the entities.
+        /// </summary>
+        internal void RefreshEntities()
+        {
+            Invalidate();
+            Update();
+        }
+
         void RotateView(double degreeAngle, bool setCamera, bool rotateY)
         {
             if (viewports.Count == 0)
@@ -845,7 +864,7 @@ namespace devDept.Eyeshot
             AdjustNearAndFarPlanes();
 
             if (setCamera)
-                GetActiveViewport().Camera.GetSelectionBuffer().Dirty = true;
+                GetActiveViewport().Camera.ZBufferData.Dirty = true;
         }
 
 
