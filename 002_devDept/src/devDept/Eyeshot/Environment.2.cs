@@ -15,6 +15,7 @@ namespace devDept.Eyeshot
 	using System.Runtime.InteropServices;
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
+	using ToolBarButton = devDept.Eyeshot.Control.ToolBarButton;
 	
 	/// <summary>
 	/// Represents a user interaction environment.

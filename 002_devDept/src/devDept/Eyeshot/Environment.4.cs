@@ -303,7 +303,7 @@ namespace devDept.Eyeshot
 			// Visible-only selection reads the rendered selection image, and face picking in
 			// wireframe mode is rejected.
 			var vp = GetActiveViewport();
-			if (vp.DisplayMode == displayType.Wireframe && GetBackendSelectionFilter() == selectionFilterType.Face)
+			if (vp.DisplayMode == displayType.Wireframe && GetSelectionFilterType() == selectionFilterType.Face)
 				throw new EyeshotException(StringTable.GetString(-908597337));
 
 			var selectedItems = GetVisibleItems<Entity>(vp, selectionBox, firstOnly, GetSelectableEntities(), SelectionPass.Entities, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
@@ -367,12 +367,12 @@ namespace devDept.Eyeshot
 
 			// For edge and vertex filters only the added items are redrawn into the selection
 			// buffer. Removed items get no buffer update here.
-			if (GetBackendSelectionFilter() != selectionFilterType.Entity && GetBackendSelectionFilter() != selectionFilterType.Face)
+			if (GetSelectionFilterType() != selectionFilterType.Entity && GetSelectionFilterType() != selectionFilterType.Face)
 				RefreshSelectedFaces(vp, addedItems);
 			else
 			{
 				var selectionStatus = SelectionInfo.GetSelectionStatus(temporarySelection);
-				switch (GetBackendSelectionFilter())
+				switch (GetSelectionFilterType())
 				{
 					// With entity filtering, every touched item is switched back to whole-entity
 					// selection mode, in case it was left in face mode.
@@ -765,7 +765,7 @@ namespace devDept.Eyeshot
 			SelectionInfoItem selectionInfo;
 
 			selectionStatusType selectionMode = SelectionInfo.GetSelectionStatus(temporarySelection);
-			var backendFilteringEnabled = IsSubItemFilterActive(GetBackendSelectionFilter());
+			var backendFilteringEnabled = IsSubItemFilterActive(GetSelectionFilterType());
 
 			var addedItems = new List<SelectedItem>();
 

@@ -1067,7 +1067,7 @@ namespace devDept.Eyeshot
         public int GetEntityUnderMouseCursor(Point mousePos, bool selectableOnly = true)
         {
             // The out map is discarded here. Only the picked entity index is returned.
-            return this.PickEntityIndex<Entity>(GetActiveViewport(), mousePos, GetEntities(), SelectionPass.EntityPick, selectableOnly, false, false, out Dictionary<int, SelectedItem> idItemsMap);
+            return this.PickEntityIndex<Entity>(GetActiveViewport(), mousePos, GetRootEntities(), SelectionPass.EntityPick, selectableOnly, false, false, out Dictionary<int, SelectedItem> idItemsMap);
         }
 
         /// <summary>
@@ -1078,7 +1078,7 @@ namespace devDept.Eyeshot
         /// <returns>The item under the mouse cursor</returns>
         public SelectedItem GetItemUnderMouseCursor(Point mousePos, bool selectableOnly = true)
         {
-            return this.PickItemAt<Entity>(GetActiveViewport(), mousePos, GetEntities(), GetActiveViewport().DisplayMode, ToSubItemKind(GetSelectionFilterMode()), selectableOnly, false, GetAssemblySelectionMode() == assemblySelectionType.Leaf);
+            return this.PickItemAt<Entity>(GetActiveViewport(), mousePos, GetRootEntities(), GetActiveViewport().DisplayMode, ToSubItemKind(GetSelectionFilterType()), selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
         }
 
         /// <summary>
@@ -1089,7 +1089,7 @@ namespace devDept.Eyeshot
         /// <returns>The label under the mouse cursor</returns>
         public int GetLabelUnderMouseCursor(Point mousePos, bool selectableOnly = true)
         {
-            return this.PickEntityIndex<Entity>(GetActiveViewport(), mousePos, this.Entities, SelectionPass.LabelSelection, selectableOnly, false, GetAssemblySelectionMode() == assemblySelectionType.Leaf, out Dictionary<int, SelectedItem> idItemsMap);
+            return this.PickEntityIndex<Entity>(GetActiveViewport(), mousePos, this.Entities, SelectionPass.LabelSelection, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf, out Dictionary<int, SelectedItem> idItemsMap);
         }
     }
 }

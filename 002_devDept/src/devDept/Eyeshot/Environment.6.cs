@@ -356,7 +356,7 @@ namespace devDept.Eyeshot
                 if (Entities.Count == 0)
                     return new SelectedItem[0];
 
-                return GetItemsUnderCursor(mousePos, ToSubItemKind(GetSelectionFilterMode()), selectableOnly);
+                return GetItemsUnderCursor(mousePos, ToSubItemKind(GetSelectionFilterType()), selectableOnly);
             }
             return new SelectedItem[0];
         }
@@ -447,7 +447,7 @@ namespace devDept.Eyeshot
             var list = GetRootEntities();
             bool showInternal = GetAssemblySelectionType() == assemblySelectionType.Leaf;
 
-            return GetVisibleItems(GetActiveViewport(), selectionBox, false, list, ToSubItemKind(GetSelectionFilterMode()), selectableOnly, false, showInternal);
+            return GetVisibleItems(GetActiveViewport(), selectionBox, false, list, ToSubItemKind(GetSelectionFilterType()), selectableOnly, false, showInternal);
         }
 
         /// <summary>
