@@ -65,7 +65,6 @@ namespace devDept.Eyeshot {
         /// marshalled to the UI thread. Keeping the timer in a field also keeps it reachable, since
         /// an unreferenced timer can be collected and stop firing.
         /// </summary>
-        System.Threading.Timer redrawTimer;
         bool isRedrawTimerRunning = false;
         System.Threading.Timer animationTimer;
         bool isAnimationTimerRunning = false;
@@ -125,7 +124,7 @@ namespace devDept.Eyeshot {
 
         internal bool IsTextureDirty;
         internal devDept.Graphics.TextureBase BackgroundTexture;
-        private devDept.Graphics.TextureBase[] textures;
+        private devDept.Graphics.TextureBase[] secondaryBuffers;
         internal Camera.CameraSharedData CameraRig;
         private string statusText;
         private devDept.Graphics.EntityGraphicsData entityGraphics;
@@ -139,7 +138,7 @@ namespace devDept.Eyeshot {
         private bool isDisposed;
         private bool isUpdatingView;
 
-        internal MultiTouchController InputHandler;
+        internal MultiTouchController multiTouchController;
 
         /// <summary>
         /// Each bitmap holds unmanaged GDI+ memory. Dispose the old one before replacing it or
@@ -153,18 +152,18 @@ namespace devDept.Eyeshot {
 
         private viewportLayoutType viewportLayout;
         private bool isLayoutDirty;
-        internal devDept.Graphics.IEnvironment GraphicsEnvironment;
-        private devDept.Graphics.TextureMosaic mosaicTexture;
-        private devDept.Graphics.TextureMosaic mosaicTextureBackup;
+        internal devDept.Graphics.IEnvironment environmentTexture;
+        private devDept.Graphics.TextureMosaic infoMosaic;
+        private devDept.Graphics.TextureMosaic diagnosticMosaic;
         internal bool IsBackgroundDirty;
         internal System.Drawing.Bitmap Snapshot;
         private bool isResizing;
         private bool isMouseOverControl;
         internal string DiagnosticInfo;
-        private Environment.ErrorEventHandler errorHandler;
+        private Environment.ErrorEventHandler errorOccurred;
 
         internal System.Threading.Timer frameTimer;
-        private System.Diagnostics.Stopwatch frameStopwatch;
+        private System.Diagnostics.Stopwatch fpsTimer;
         internal bool IsAnimating;
         private bool isContextLost;
         private System.Drawing.Size lastClientSize;
@@ -175,7 +174,7 @@ namespace devDept.Eyeshot {
         private SelectionBoxColorsSettings selectionBoxColors;
         private double zoomLevel;
         private MagnifyingGlassSettings magnifyingGlass;
-        internal devDept.Graphics.TextureBase SelectionTexture;
+        internal devDept.Graphics.TextureBase highlightTexture;
 
         /// <summary>
         /// Attribute references start visible until this is changed.
@@ -197,7 +196,7 @@ namespace devDept.Eyeshot {
         /// An AutoResetEvent releases one waiter per Set and then resets itself. A Set with no
         /// waiter stays signalled only until the next wait.
         /// </summary>
-        private System.Threading.AutoResetEvent workSignal;
+        private System.Threading.AutoResetEvent workerStoppedEvent;
         private Environment.WorkCompletedEventHandler workCompletedHandler;
         private Environment.WorkCancelledEventHandler workCancelledHandler;
         private Environment.WorkFailedEventHandler workFailedHandler;
@@ -252,6 +251,7 @@ namespace devDept.Eyeshot {
         /// control directly, but ticks stall while the UI thread is busy.
         /// </summary>
         private System.Windows.Forms.Timer tooltipTimer;
+        System.Windows.Forms.Timer redrawTimer;
         private int tooltipDelay;
 
         internal PolygonSelectionHelper polygonSelector;
@@ -263,7 +263,7 @@ namespace devDept.Eyeshot {
         private bool isDesignTimeMode;
 
         internal BoundingBoxSettings BoundingBox;
-        private ButtonSettings buttonSettings;
+        private ButtonSettings buttonStyle;
         private bool isButtonHovered;
         internal devDept.Eyeshot.LightSettings[] Lights;
         /// <summary>
@@ -330,7 +330,7 @@ namespace devDept.Eyeshot {
         private string shaderName;
         private string fragmentShaderName;
         private string effectName;
-        private ObjectManipulator manipulationGuard;
+        internal ObjectManipulator manipulationGuard;
         private bool isManipulating;
         private TurboSettings turboSettings;
 
