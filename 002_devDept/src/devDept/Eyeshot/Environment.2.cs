@@ -57,6 +57,41 @@ namespace devDept.Eyeshot
 		}
 		
 		/// <summary>
+		/// Forces the environment to update itself. In the designer it runs the design-time
+		/// setup, fits the near and far planes to the camera it may have changed, runs the
+		/// design-time action and repaints; elsewhere it does nothing.
+		/// </summary>
+		public void UpdateEnvironment()
+		{
+			// Nothing happens while the design scene is being updated.
+			if (suspendDesignUpdate)
+				return;
+
+			if (renderContext != null && IsDesignMode())
+			{
+				if (designTimeFuncHandler != null)
+					designTimeFuncHandler();
+
+				// The setup handler may have changed the viewport list.
+				if (activeViewportIndex >= 0 && activeViewportIndex < viewports.Count)
+					AdjustNearAndFarPlanes();
+
+				if (designTimeActionHandler != null)
+					designTimeActionHandler();
+
+				Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// Adjusts the near and far clipping planes of the active viewport's camera.
+		/// </summary>
+		public void AdjustNearAndFarPlanes()
+		{
+			GetActiveViewport().Camera.AdjustNearAndFarPlanes();
+		}
+
+		/// <summary>
 		/// This follows the designer's ShouldSerialize/Reset pattern. Only a true value is written,
 		/// because false is the default.
 		/// </summary>
@@ -226,17 +261,19 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Gets or sets the maximum number of pattern repetitions allowed between two vertices of a curve.
 		/// </summary>
+		private int maxPatternRepetitions = GetDefaultMaxPatternRepetitions();
+
 		[Category("Environment - Performance")]
 		[Description("Gets or sets the maximum number of pattern repetitions allowed between two vertices of a curve.")]
 		public int MaxPatternRepetitions
 		{
 			get
 			{
-				return aela;
+				return maxPatternRepetitions;
 			}
 			set
 			{
-				aela = value;
+				maxPatternRepetitions = value;
 			}
 		}
 		
@@ -318,14 +355,16 @@ namespace devDept.Eyeshot
 
 		#region Background
 
+		private Color displayColor;
+
 		internal Color GetDisplayColor()
 		{
-			return aeld;
+			return displayColor;
 		}
 
 		internal void SetDisplayColor(Color value)
 		{
-			aeld = value;
+			displayColor = value;
 		}
 		#endregion Background
 
@@ -539,6 +578,8 @@ namespace devDept.Eyeshot
 
 		#region Development
 
+		private bool showNormals;
+
 		/// <summary>
 		/// If True normals are drawn.
 		/// </summary>
@@ -549,11 +590,11 @@ namespace devDept.Eyeshot
 		{
 			get
 			{
-				return aeli;
+				return showNormals;
 			}
 			set
 			{
-				aeli = value;
+				showNormals = value;
 			}
 		}
 

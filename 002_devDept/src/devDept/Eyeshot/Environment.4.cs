@@ -41,9 +41,9 @@ namespace devDept.Eyeshot
 			{
 				// The zoom needs a drag on both axes. If the start and end share an X or a Y, the
 				// zoom is skipped but the gesture still ends.
-				if (selectionStartPoint.X != aein.X && selectionStartPoint.Y != aein.Y)
+				if (selectionStartPoint.X != selectionEndPoint.X && selectionStartPoint.Y != selectionEndPoint.Y)
 				{
-					ZoomWindow(selectionStartPoint, aein);
+					ZoomWindow(selectionStartPoint, selectionEndPoint);
 					Invalidate();
 				}
 
@@ -159,7 +159,7 @@ namespace devDept.Eyeshot
 		private void GetSelectionBounds(out Point p1, out Point p2, out Size size)
 		{
 			p1 = new Point(selectionStartPoint.X, selectionStartPoint.Y);
-			p2 = new Point(aein.X, aein.Y);
+			p2 = new Point(selectionEndPoint.X, selectionEndPoint.Y);
 
 			PrepareSelectionPoints(ref p1, ref p2);
 
@@ -311,18 +311,18 @@ namespace devDept.Eyeshot
 			if (this is Drawings drawings)
 				drawings.ProcessVisibleViews(selectionBox, firstOnly, selectableOnly, temporarySelection, ref selectedItems);
 
-			// With several hits the cached inner selection image and aenc are dropped. With one
-			// hit they are reset only when that item differs from aenc, so repeated picks of the
+			// With several hits the cached inner selection image and currentSelectedItem are dropped. With one
+			// hit they are reset only when that item differs from currentSelectedItem, so repeated picks of the
 			// same item keep the cache.
 			if (selectedItems.Length > 1)
 			{
 				vp.Camera.GetRenderContextUtility().SelectionImage.InnerSelectionImage = null;
-				aenc = null;
+				currentSelectedItem = null;
 			}
-			else if (selectedItems.Length == 1 && ReferenceEquals(selectedItems[0], aenc) == false)
+			else if (selectedItems.Length == 1 && ReferenceEquals(selectedItems[0], currentSelectedItem) == false)
 			{
 				vp.Camera.GetRenderContextUtility().SelectionImage.InnerSelectionImage = null;
-				aenc = selectedItems[0];
+				currentSelectedItem = selectedItems[0];
 			}
 
 			ApplySelectionItems(invert, selectedItems, eventArgs, temporarySelection);

@@ -645,7 +645,7 @@ namespace devDept.Eyeshot
 
         /// <summary>
         /// In leaf selection, selectability is checked against the full chain of parents. Otherwise
-        /// the current Parents stack is used.
+        /// the current ParentStack is used.
         /// </summary>
         private Stack<BlockReference> GetSelectionParents(GfxDrawForSelectionParams data)
         {
@@ -654,7 +654,7 @@ namespace devDept.Eyeshot
                 return data.FullParents;
             }
 
-            return Parents;
+            return ParentStack;
         }
 
         /// <summary>

@@ -1115,11 +1115,11 @@ namespace devDept.Eyeshot
 
                 // Navigation starts only when no other key action ran and no navigation is active
                 // yet.
-                if (!changed && IsNavigationKey(e.KeyCode) && !e.Handled && aenf == null)
+                if (!changed && IsNavigationKey(e.KeyCode) && !e.Handled && navigationTimer == null)
                 {
                     vpt.Camera.StartNavigation(this, pressedKeys, navigationState, 1d);
                     changed = true;
-                    aene = true;
+                    isNavigationTimerActive = true;
                 }
 
                 if (e.KeyData == ShortcutKeys.UngroupSelection && !e.Handled)
