@@ -737,6 +737,29 @@ namespace devDept.Eyeshot
 			ApplySelectionItems(invert, SelectedItem.CreateSelectedItems(screenCrossIndexes, ParentStack, GetSelectionSourceEntities()), eventArgs, false);
 		}
 
+		protected bool IsSelectByBoxAction()
+		{
+			return currentAction == actionType.SelectByBox ||
+				currentAction == actionType.SelectVisibleByBox ||
+				currentAction == actionType.SelectByBoxEnclosed;
+		}
+
+		protected bool IsSelectByPolygonAction()
+		{
+			return currentAction == actionType.SelectByPolygon ||
+				currentAction == actionType.SelectByPolygonEnclosed ||
+				currentAction == actionType.SelectVisibleByPolygon;
+		}
+
+		/// <summary>
+		/// Control held down acts like MultipleSelection: the new selection toggles into the
+		/// existing one instead of replacing it.
+		/// </summary>
+		internal bool IsInvertSelection()
+		{
+			return MultipleSelection || ModifierKeys == Keys.Control;
+		}
+
 		private bool IsVisibleSelectionActive()
 		{
 			return IsVisibleSelectionAction(ActionMode);

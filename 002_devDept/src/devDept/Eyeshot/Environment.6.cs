@@ -795,6 +795,14 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Asks the running background work to stop.
+        /// </summary>
+        public void CancelWork()
+        {
+            backgroundWorker.CancelAsync();
+        }
+
+        /// <summary>
         /// Repaints the control at once after an editing shortcut changed the entities.
         /// </summary>
         internal void RefreshEntities()
@@ -1211,7 +1219,7 @@ namespace devDept.Eyeshot
                     Entities.DeleteSelected();
                     // Extents are recomputed after deletion so the near and far planes and fit use
                     // the remaining geometry.
-                    GetActiveViewport().UpdateExtents(Entities, false, false, GetBoundingBoxSettings().OverrideSceneExtents);
+                    GetActiveViewport().UpdateExtents(Entities, false, false, BoundingBox.OverrideSceneExtents);
                     AdjustNearAndFarPlanes();
                     GetActiveViewport().Camera.InvalidateZRange(true);
                     RefreshEntities();
