@@ -316,12 +316,12 @@ namespace devDept.Eyeshot
 			// same item keep the cache.
 			if (selectedItems.Length > 1)
 			{
-				vp.Camera.GetRenderContextUtility().SelectionImage.InnerSelectionImage = null;
+				vp.Camera.ZBufferData.SelectionImage.InnerSelectionImage = null;
 				currentSelectedItem = null;
 			}
 			else if (selectedItems.Length == 1 && ReferenceEquals(selectedItems[0], currentSelectedItem) == false)
 			{
-				vp.Camera.GetRenderContextUtility().SelectionImage.InnerSelectionImage = null;
+				vp.Camera.ZBufferData.SelectionImage.InnerSelectionImage = null;
 				currentSelectedItem = selectedItems[0];
 			}
 
