@@ -118,23 +118,23 @@ namespace devDept.Eyeshot
 		{
 			get
 			{
-				return controlData.antialiasingSamples;
+				return (devDept.Graphics.antialiasingSamplesNumberType)controlData.antialiasingSamples;
 			}
 			set
 			{
-				controlData.antialiasingSamples = value;
+				controlData.antialiasingSamples = (int)value;
 			}
 		}
 		
 		private bool ShouldSerializeAntiAliasingSamples()
 		{
-			// Value4 is the default sample count, so only other values are serialized.
-			return this.AntiAliasingSamples != devDept.Graphics.antialiasingSamplesNumberType.Value4;
+			// x4 is the default sample count, so only other values are serialized.
+			return this.AntiAliasingSamples != devDept.Graphics.antialiasingSamplesNumberType.x4;
 		}
 
 		private void ResetAntiAliasingSamples()
 		{
-			this.AntiAliasingSamples = devDept.Graphics.antialiasingSamplesNumberType.Value4;
+			this.AntiAliasingSamples = devDept.Graphics.antialiasingSamplesNumberType.x4;
 		}
 
 		#endregion Full Screen Antialiasing

@@ -992,6 +992,19 @@ namespace devDept.Eyeshot
 			return transl;
 		}
 
+		/// <summary>
+		/// Returns the full transformation of the provided stack: the parents enumerate top first
+		/// and each one is multiplied on the left, so an empty stack gives the identity.
+		/// </summary>
+		public Transformation GetStackTransformation(Stack<BlockReference> parents)
+		{
+			Transformation transformation = new Identity();
+			foreach (BlockReference parent in parents)
+				transformation = parent.GetFullTransformation(Blocks) * transformation;
+
+			return transformation;
+		}
+
 		internal int[] GetEntitiesInScreenPolygon(IList<Point2D> selectionPolygon, IList<Segment2D> selectionPolyLine2D, int[] polyLineIndexes, double[] vhs, Point2D max2D, Point2D min2D, bool firstOnly)
 		{
 			int i;

@@ -206,7 +206,7 @@ namespace devDept.Eyeshot
                 {
                     // For an entity pick, silhouettes and contours are drawn first, so they take
                     // part in the id buffer before the entities are drawn.
-                    cevParamsT = base.GetComputeEntitiesVisibilityParams(GetViewportIndex(activeViewport), entList);
+                    cevParamsT = GetComputeEntitiesVisibilityParams(GetViewportIndex(activeViewport), entList);
 
                     if (contourSelectable)
                         SilhouetteAndContourDrawRoutine_Selection(cevParamsT, false);
@@ -234,7 +234,7 @@ namespace devDept.Eyeshot
 
                 if (IsSmallObjectCullingEnabled(false))
                 {
-                    myParams.SmallParams = new IsSmallParams(activeViewport);
+                    myParams.isSmallParams = new IsSmallParams(activeViewport);
                 }
 
                 // Layer 0 is unlocked temporarily for passes that do not select, so its entities
@@ -354,10 +354,10 @@ namespace devDept.Eyeshot
                 viewportIndex = viewportIndex,
                 boundingBox = BoundingBox,
                 entities = entList,
-                entityGlobalMin = BoundingBox.globalMin,
-                entityGlobalMax = BoundingBox.globalMax,
+                entityGlobalMin = Entities.BoxMin,
+                entityGlobalMax = Entities.BoxMax,
                 layers = LayerCollection,
-                animating = IsAnimating()
+                animating = IsAnimating
             };
         }
 
@@ -503,7 +503,7 @@ namespace devDept.Eyeshot
                 {
 
                     // Small entities skip the increment as well, just like the placeholders.
-                    if ( myParams.SmallParams != null && ent.IsSmall(myParams.SmallParams) )
+                    if ( myParams.isSmallParams != null && ent.IsSmall(myParams.isSmallParams) )
                     {
                         continue;
                     }
@@ -1052,7 +1052,7 @@ namespace devDept.Eyeshot
         /// </summary>
         public void UpdateVisibleSelection()
         {
-            foreach ( Viewport viewport in allViewports )
+            foreach ( Viewport viewport in viewports )
             {
                 viewport.Camera.ZBufferData.SelectionImage.Clear();
             }

@@ -33,6 +33,15 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Gets the layer named <paramref name="name"/>, or the default layer (the first) when the
+		/// collection has no layer by that name.
+		/// </summary>
+		internal Layer GetLayerOrDefault(string name)
+		{
+			return !string.IsNullOrEmpty(name) && Contains(name) ? this[name] : this[0];
+		}
+
+		/// <summary>
 		/// Tells whether the default layer (the first) is visible; true when there is no layer.
 		/// </summary>
 		internal bool SelectedLayerStaysOn()

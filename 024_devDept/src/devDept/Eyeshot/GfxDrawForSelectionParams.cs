@@ -18,6 +18,9 @@ namespace devDept.Eyeshot
 
         public bool InternalSelection { get; set; }
 
+        /// <summary>Id of the false color the next item is drawn with; the caller advances it per item.</summary>
+        public int FalseColorIndex { get; set; }
+
         /// <summary>Items drawn for leaf selection by their false-color id; null otherwise.</summary>
         public Dictionary<int, SelectedItem> IdItemsMap { get; set; }
     }
