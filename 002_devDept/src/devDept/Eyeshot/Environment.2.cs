@@ -15,6 +15,7 @@ namespace devDept.Eyeshot
 	using System.Runtime.InteropServices;
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
+	using ToolBarButton = devDept.Eyeshot.Control.ToolBarButton;
 	
 	/// <summary>
 	/// Represents a user interaction environment.
@@ -56,6 +57,41 @@ namespace devDept.Eyeshot
 		}
 		
 		/// <summary>
+		/// Forces the environment to update itself. In the designer it runs the design-time
+		/// setup, fits the near and far planes to the camera it may have changed, runs the
+		/// design-time action and repaints; elsewhere it does nothing.
+		/// </summary>
+		public void UpdateEnvironment()
+		{
+			// Nothing happens while the design scene is being updated.
+			if (suspendDesignUpdate)
+				return;
+
+			if (renderContext != null && IsDesignMode())
+			{
+				if (designTimeFuncHandler != null)
+					designTimeFuncHandler();
+
+				// The setup handler may have changed the viewport list.
+				if (activeViewportIndex >= 0 && activeViewportIndex < viewports.Count)
+					AdjustNearAndFarPlanes();
+
+				if (designTimeActionHandler != null)
+					designTimeActionHandler();
+
+				Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// Adjusts the near and far clipping planes of the active viewport's camera.
+		/// </summary>
+		public void AdjustNearAndFarPlanes()
+		{
+			GetActiveViewport().Camera.AdjustNearAndFarPlanes();
+		}
+
+		/// <summary>
 		/// This follows the designer's ShouldSerialize/Reset pattern. Only a true value is written,
 		/// because false is the default.
 		/// </summary>
@@ -82,23 +118,23 @@ namespace devDept.Eyeshot
 		{
 			get
 			{
-				return controlData.antialiasingSamples;
+				return (devDept.Graphics.antialiasingSamplesNumberType)controlData.antialiasingSamples;
 			}
 			set
 			{
-				controlData.antialiasingSamples = value;
+				controlData.antialiasingSamples = (int)value;
 			}
 		}
 		
 		private bool ShouldSerializeAntiAliasingSamples()
 		{
-			// Value4 is the default sample count, so only other values are serialized.
-			return this.AntiAliasingSamples != devDept.Graphics.antialiasingSamplesNumberType.Value4;
+			// x4 is the default sample count, so only other values are serialized.
+			return this.AntiAliasingSamples != devDept.Graphics.antialiasingSamplesNumberType.x4;
 		}
 
 		private void ResetAntiAliasingSamples()
 		{
-			this.AntiAliasingSamples = devDept.Graphics.antialiasingSamplesNumberType.Value4;
+			this.AntiAliasingSamples = devDept.Graphics.antialiasingSamplesNumberType.x4;
 		}
 
 		#endregion Full Screen Antialiasing
@@ -225,17 +261,19 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Gets or sets the maximum number of pattern repetitions allowed between two vertices of a curve.
 		/// </summary>
+		private int maxPatternRepetitions = GetDefaultMaxPatternRepetitions();
+
 		[Category("Environment - Performance")]
 		[Description("Gets or sets the maximum number of pattern repetitions allowed between two vertices of a curve.")]
 		public int MaxPatternRepetitions
 		{
 			get
 			{
-				return aela;
+				return maxPatternRepetitions;
 			}
 			set
 			{
-				aela = value;
+				maxPatternRepetitions = value;
 			}
 		}
 		
@@ -317,14 +355,16 @@ namespace devDept.Eyeshot
 
 		#region Background
 
+		private Color displayColor;
+
 		internal Color GetDisplayColor()
 		{
-			return aeld;
+			return displayColor;
 		}
 
 		internal void SetDisplayColor(Color value)
 		{
-			aeld = value;
+			displayColor = value;
 		}
 		#endregion Background
 
@@ -378,14 +418,14 @@ namespace devDept.Eyeshot
 			// fit, home, share) do their work and release the button themselves.
 			if (tbButton is ZoomWindowToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 					actionModeTmp = actionType.ZoomWindow;
 
 				found = true;
 			}
 			else if (tbButton is MagnifyingGlassToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 					actionModeTmp = actionType.MagnifyingGlass;
 
 				found = true;
@@ -396,7 +436,7 @@ namespace devDept.Eyeshot
 				// has that feature disabled.
 				if (GetActiveViewport().Zoom.Enabled)
 				{
-					if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+					if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 						actionModeTmp = actionType.Zoom;
 
 					found = true;
@@ -406,7 +446,7 @@ namespace devDept.Eyeshot
 			{
 				if (GetActiveViewport().Pan.Enabled)
 				{
-					if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+					if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 						actionModeTmp = actionType.Pan;
 
 					found = true;
@@ -416,7 +456,7 @@ namespace devDept.Eyeshot
 			{
 				if (GetActiveViewport().Rotate.Enabled)
 				{
-					if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+					if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 						actionModeTmp = actionType.Rotate;
 
 					found = true;
@@ -424,7 +464,7 @@ namespace devDept.Eyeshot
 			}
 			else if (tbButton is ZoomFitToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 				{
 					ZoomFit();
                     tbButton.Parent.ReleaseButton(this);
@@ -433,7 +473,7 @@ namespace devDept.Eyeshot
 			}
 			else if (tbButton is HomeToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 				{
 					SetView(GetActiveViewport().InitialView, true, this.AnimateCamera);
                     tbButton.Parent.ReleaseButton(this);
@@ -441,7 +481,7 @@ namespace devDept.Eyeshot
 			}
 			else if (tbButton is ShareToolBarButton)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 				{
 					System.Windows.Forms.MessageBox.Show(StringTable.plg(-908598622), StringTable.plg(-908598651));
                     tbButton.Parent.ReleaseButton(this);
@@ -452,7 +492,7 @@ namespace devDept.Eyeshot
 			// changing ActionMode.
 			if (found)
 			{
-				if (tbButton.GetButtonState() == ToolBarButton.buttonState.Enabled)
+				if (tbButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
 				{
 					ActionMode = actionModeTmp;
 				}
@@ -538,6 +578,8 @@ namespace devDept.Eyeshot
 
 		#region Development
 
+		private bool showNormals;
+
 		/// <summary>
 		/// If True normals are drawn.
 		/// </summary>
@@ -548,11 +590,11 @@ namespace devDept.Eyeshot
 		{
 			get
 			{
-				return aeli;
+				return showNormals;
 			}
 			set
 			{
-				aeli = value;
+				showNormals = value;
 			}
 		}
 

@@ -19,7 +19,7 @@ namespace devDept.Eyeshot
 		{
 			for (int i = 0; i < parentsList.Count; i++)
 			{
-				var selectionInfo = parentsList[i].GetShellsSelectionInfos();
+				var selectionInfo = parentsList[i].GetSubItemsArray();
 				for (int j = 0; j < selectionInfo.GetLength(0); j++)
 				{
 					var selInfoJ = selectionInfo[j];
@@ -41,9 +41,9 @@ namespace devDept.Eyeshot
 			{
 				// The zoom needs a drag on both axes. If the start and end share an X or a Y, the
 				// zoom is skipped but the gesture still ends.
-				if (selectionStartPoint.X != aein.X && selectionStartPoint.Y != aein.Y)
+				if (selectionStartPoint.X != selectionEndPoint.X && selectionStartPoint.Y != selectionEndPoint.Y)
 				{
-					ZoomWindow(selectionStartPoint, aein);
+					ZoomWindow(selectionStartPoint, selectionEndPoint);
 					Invalidate();
 				}
 
@@ -159,7 +159,7 @@ namespace devDept.Eyeshot
 		private void GetSelectionBounds(out Point p1, out Point p2, out Size size)
 		{
 			p1 = new Point(selectionStartPoint.X, selectionStartPoint.Y);
-			p2 = new Point(aein.X, aein.Y);
+			p2 = new Point(selectionEndPoint.X, selectionEndPoint.Y);
 
 			PrepareSelectionPoints(ref p1, ref p2);
 
@@ -184,7 +184,7 @@ namespace devDept.Eyeshot
 		{
 			// The legacy removed indexes are turned into items first, so they stay part of the
 			// removed set after processing.
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelectionByPolygon(selectionPolygon, invert, eventArgs);
 
@@ -214,7 +214,7 @@ namespace devDept.Eyeshot
 		[Obsolete("Use the overload with the SelectionChangedEventArgs parameter.")]
 		protected virtual void ProcessSelectionByPolygonEnclosed(List<Point2D> selectionPolygon, bool invert, out int[] added, List<int> removed)
 		{
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelectionByPolygonEnclosed(selectionPolygon, invert, eventArgs);
 
@@ -243,7 +243,7 @@ namespace devDept.Eyeshot
 		[Obsolete("Use the overload with the SelectionChangedEventArgs parameter.")]
 		protected virtual void ProcessSelectionByPolygonVisibleOnly(List<Point2D> selectionPolygon, bool invert, out int[] added, List<int> removed)
 		{
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelectionByPolygonVisibleOnly(selectionPolygon, invert, eventArgs);
 
@@ -282,11 +282,11 @@ namespace devDept.Eyeshot
 		/// </summary>
 		internal void ExportSelectionIndices(SelectionChangedEventArgs eventArgs, out int[] added, List<int> removed)
 		{
-			added = SelectedItem.ToIndexes(eventArgs.AddedItems, Entities).ToArray();
+			added = SelectedItem.GetEntityIndices(eventArgs.AddedItems, Entities).ToArray();
 			if (removed == null)
 				throw new EyeshotException(StringTable.GetString(-908597409));
 			removed.Clear();
-			removed.AddRange(SelectedItem.ToIndexes(eventArgs.RemovedItems, Entities));
+			removed.AddRange(SelectedItem.GetEntityIndices(eventArgs.RemovedItems, Entities));
 		}
 
 		/// <summary>
@@ -303,7 +303,7 @@ namespace devDept.Eyeshot
 			// Visible-only selection reads the rendered selection image, and face picking in
 			// wireframe mode is rejected.
 			var vp = GetActiveViewport();
-			if (vp.DisplayMode == displayType.Wireframe && GetBackendSelectionFilter() == selectionFilterType.Face)
+			if (vp.DisplayMode == displayType.Wireframe && GetSelectionFilterType() == selectionFilterType.Face)
 				throw new EyeshotException(StringTable.GetString(-908597337));
 
 			var selectedItems = GetVisibleItems<Entity>(vp, selectionBox, firstOnly, GetSelectableEntities(), SelectionPass.Entities, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
@@ -311,18 +311,18 @@ namespace devDept.Eyeshot
 			if (this is Drawings drawings)
 				drawings.ProcessVisibleViews(selectionBox, firstOnly, selectableOnly, temporarySelection, ref selectedItems);
 
-			// With several hits the cached inner selection image and aenc are dropped. With one
-			// hit they are reset only when that item differs from aenc, so repeated picks of the
+			// With several hits the cached inner selection image and currentSelectedItem are dropped. With one
+			// hit they are reset only when that item differs from currentSelectedItem, so repeated picks of the
 			// same item keep the cache.
 			if (selectedItems.Length > 1)
 			{
-				vp.Camera.GetRenderContextUtility().SelectionImage.InnerSelectionImage = null;
-				aenc = null;
+				vp.Camera.ZBufferData.SelectionImage.InnerSelectionImage = null;
+				currentSelectedItem = null;
 			}
-			else if (selectedItems.Length == 1 && ReferenceEquals(selectedItems[0], aenc) == false)
+			else if (selectedItems.Length == 1 && ReferenceEquals(selectedItems[0], currentSelectedItem) == false)
 			{
-				vp.Camera.GetRenderContextUtility().SelectionImage.InnerSelectionImage = null;
-				aenc = selectedItems[0];
+				vp.Camera.ZBufferData.SelectionImage.InnerSelectionImage = null;
+				currentSelectedItem = selectedItems[0];
 			}
 
 			ApplySelectionItems(invert, selectedItems, eventArgs, temporarySelection);
@@ -367,12 +367,12 @@ namespace devDept.Eyeshot
 
 			// For edge and vertex filters only the added items are redrawn into the selection
 			// buffer. Removed items get no buffer update here.
-			if (GetBackendSelectionFilter() != selectionFilterType.Entity && GetBackendSelectionFilter() != selectionFilterType.Face)
+			if (GetSelectionFilterType() != selectionFilterType.Entity && GetSelectionFilterType() != selectionFilterType.Face)
 				RefreshSelectedFaces(vp, addedItems);
 			else
 			{
-				var selectionStatus = SelectionInfo.GetSelectionFlagFromBoolean(temporarySelection);
-				switch (GetBackendSelectionFilter())
+				var selectionStatus = SelectionInfo.GetSelectionStatus(temporarySelection);
+				switch (GetSelectionFilterType())
 				{
 					// With entity filtering, every touched item is switched back to whole-entity
 					// selection mode, in case it was left in face mode.
@@ -420,7 +420,7 @@ namespace devDept.Eyeshot
 					// An item inside blocks is wrapped in a GroupMarker, so the buffer update sees
 					// it with its parent chain.
 					if (si.HasParents())
-						list.Add(new GroupMarker(si, Layers, Blocks, Materials2));
+						list.Add(new GroupMarker(si, Layers, Blocks, Materials));
 					else
 						list.Add((Entity)si.Item);
 				}
@@ -595,7 +595,7 @@ namespace devDept.Eyeshot
 					Array.Resize(ref subItemsInfo.SubItems, si.Index + 1);
 			}
 			else if (((SelectedFace)si).ShellIndex > 0)
-				return shellsInfo.GetShellsSelectionInfos()[((SelectedFace)si).ShellIndex - 1];
+				return shellsInfo.GetSubItemsArray()[((SelectedFace)si).ShellIndex - 1];
 
 			return subItemsInfo.SubItems;
 		}
@@ -713,7 +713,7 @@ namespace devDept.Eyeshot
 		[Obsolete("Use the overload with the SelectionChangedEventArgs parameter.")]
 		public virtual void ProcessSelection(System.Drawing.Rectangle selectionBox, bool firstOnly, bool invert, out int[] added, List<int> removed, bool selectableOnly = true)
 		{
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelection(selectionBox, firstOnly, invert, eventArgs, selectableOnly);
 
@@ -734,7 +734,30 @@ namespace devDept.Eyeshot
 			// that block's entities, not Entities.
 			int[] screenCrossIndexes = GetCrossingEntities(selectionBox, firstOnly, selectableOnly);
 
-			ApplySelectionItems(invert, SelectedItem.CreateFromIndexesList(screenCrossIndexes, ParentStack, GetSelectionSourceEntities()), eventArgs, false);
+			ApplySelectionItems(invert, SelectedItem.CreateSelectedItems(screenCrossIndexes, ParentStack, GetSelectionSourceEntities()), eventArgs, false);
+		}
+
+		protected bool IsSelectByBoxAction()
+		{
+			return currentAction == actionType.SelectByBox ||
+				currentAction == actionType.SelectVisibleByBox ||
+				currentAction == actionType.SelectByBoxEnclosed;
+		}
+
+		protected bool IsSelectByPolygonAction()
+		{
+			return currentAction == actionType.SelectByPolygon ||
+				currentAction == actionType.SelectByPolygonEnclosed ||
+				currentAction == actionType.SelectVisibleByPolygon;
+		}
+
+		/// <summary>
+		/// Control held down acts like MultipleSelection: the new selection toggles into the
+		/// existing one instead of replacing it.
+		/// </summary>
+		internal bool IsInvertSelection()
+		{
+			return MultipleSelection || ModifierKeys == Keys.Control;
 		}
 
 		private bool IsVisibleSelectionActive()
@@ -764,8 +787,8 @@ namespace devDept.Eyeshot
 			Entity entity;
 			SelectionInfoItem selectionInfo;
 
-			selectionStatusType selectionMode = SelectionInfo.GetSelectionFlagFromBoolean(temporarySelection);
-			var backendFilteringEnabled = IsSubItemFilterActive(GetBackendSelectionFilter());
+			selectionStatusType selectionMode = SelectionInfo.GetSelectionStatus(temporarySelection);
+			var backendFilteringEnabled = IsSubItemFilterActive(GetSelectionFilterType());
 
 			var addedItems = new List<SelectedItem>();
 
@@ -790,8 +813,8 @@ namespace devDept.Eyeshot
 
 				// A permanent pick clears a leftover temporary flag, so the item does not keep
 				// both states.
-				if (temporarySelection is false && selectionInfo.selectionInfo.selectionTemporary == selectionStatusType.Temporary)
-					selectionInfo.selectionInfo.selectionTemporary = selectionStatusType.None;
+				if (temporarySelection is false && selectionInfo.selectionInfo.flags == selectionStatusType.Temporary)
+					selectionInfo.selectionInfo.flags = selectionStatusType.None;
 				if (invert)
 				{
 					// GetSelection reads the state before the toggle, so a previously selected
@@ -876,7 +899,7 @@ namespace devDept.Eyeshot
 					// selectableOnly=false also admits entities that are not selectable and
 					// entities on locked layers. Hidden ones are still excluded.
 					if (!selectableOnly || ent.Selectable && !layer.Locked)
-						if (ent.IsInFrustum(frustumParams) && ent.IsCrossing(frustumParams))
+						if (ent.IsInFrustum(frustumParams) && ent.InsideOrCrossingFrustum(frustumParams))
 						{
 							entities.Add(i);
 							// firstOnly stops at the first hit in list order, not the nearest one.
@@ -926,7 +949,7 @@ namespace devDept.Eyeshot
 				if (layer.Visible && ent.Visible)
 				{
 					if (!selectableOnly || ent.Selectable && !layer.Locked)
-						if (ent.IsInFrustum(frustumParams) && ent.IsCrossing(frustumParams))
+						if (ent.IsInFrustum(frustumParams) && ent.InsideOrCrossingFrustum(frustumParams))
 						{
 							entities.Add(i);
 							if (firstOnly)
@@ -969,6 +992,19 @@ namespace devDept.Eyeshot
 			return transl;
 		}
 
+		/// <summary>
+		/// Returns the full transformation of the provided stack: the parents enumerate top first
+		/// and each one is multiplied on the left, so an empty stack gives the identity.
+		/// </summary>
+		public Transformation GetStackTransformation(Stack<BlockReference> parents)
+		{
+			Transformation transformation = new Identity();
+			foreach (BlockReference parent in parents)
+				transformation = parent.GetFullTransformation(Blocks) * transformation;
+
+			return transformation;
+		}
+
 		internal int[] GetEntitiesInScreenPolygon(IList<Point2D> selectionPolygon, IList<Segment2D> selectionPolyLine2D, int[] polyLineIndexes, double[] vhs, Point2D max2D, Point2D min2D, bool firstOnly)
 		{
 			int i;
@@ -985,7 +1021,7 @@ namespace devDept.Eyeshot
 				Entity ent = entList[i];
 				if (planesParams.SmallParams != null && ent.IsSmall(planesParams.SmallParams))
 					continue;
-				if (ent.IsCandidateOfSelection(LayerCollection) && ent.IsCrossingScreenPolygon(planesParams))
+				if (ent.IsCandidateOfSelection(LayerCollection) && ent.InsideOrCrossingScreenPolygon(planesParams))
 				{
 					entitiesCrossing.Add(i);
 					// Returns as soon as one entity crosses the polygon, giving an array with at
@@ -1009,7 +1045,7 @@ namespace devDept.Eyeshot
 		[Obsolete("Use the overload with the SelectionChangedEventArgs parameter.")]
 		public virtual void ProcessSelectionEnclosed(System.Drawing.Rectangle selectionBox, bool firstOnly, bool invert, out int[] added, List<int> removed)
 		{
-			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateFromIndexesList(removed, GetSelectionSourceEntities()).ToArray(), this);
+			SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(null, SelectedItem.CreateSelectedItems(removed, GetSelectionSourceEntities()).ToArray(), this);
 
 			ProcessSelectionEnclosed(selectionBox, firstOnly, invert, eventArgs);
 
@@ -1027,7 +1063,7 @@ namespace devDept.Eyeshot
 		{
 			// Enclosed selection picks only entities fully inside the frustum, and never
 			// temporarily.
-			var screenCrossIndexes = SelectedItem.CreateFromIndexesList(FindEntitiesInFrustum(selectionBox, firstOnly), GetSelectionSourceEntities());
+			var screenCrossIndexes = SelectedItem.CreateSelectedItems(FindEntitiesInFrustum(selectionBox, firstOnly), GetSelectionSourceEntities());
 
 			ApplySelectionItems(invert, screenCrossIndexes.ToArray(), eventArgs, false);
 		}

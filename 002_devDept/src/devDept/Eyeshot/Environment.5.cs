@@ -206,7 +206,7 @@ namespace devDept.Eyeshot
                 {
                     // For an entity pick, silhouettes and contours are drawn first, so they take
                     // part in the id buffer before the entities are drawn.
-                    cevParamsT = base.GetComputeEntitiesVisibilityParams(GetViewportIndex(activeViewport), entList);
+                    cevParamsT = GetComputeEntitiesVisibilityParams(GetViewportIndex(activeViewport), entList);
 
                     if (contourSelectable)
                         SilhouetteAndContourDrawRoutine_Selection(cevParamsT, false);
@@ -234,7 +234,7 @@ namespace devDept.Eyeshot
 
                 if (IsSmallObjectCullingEnabled(false))
                 {
-                    myParams.SmallParams = new IsSmallParams(activeViewport);
+                    myParams.isSmallParams = new IsSmallParams(activeViewport);
                 }
 
                 // Layer 0 is unlocked temporarily for passes that do not select, so its entities
@@ -342,7 +342,7 @@ namespace devDept.Eyeshot
             // Every pass except an entity pick overwrites the selection data of the camera, so it
             // is marked dirty to force it to be rebuilt later.
             if (selectionAction != SelectionPass.EntityPick)
-                activeViewport.Camera.GetSelectionData().Dirty = true;
+                activeViewport.Camera.ZBufferData.Dirty = true;
 
             renderContext.EndDrawForSelection();
         }
@@ -354,10 +354,10 @@ namespace devDept.Eyeshot
                 viewportIndex = viewportIndex,
                 boundingBox = BoundingBox,
                 entities = entList,
-                entityGlobalMin = BoundingBox.globalMin,
-                entityGlobalMax = BoundingBox.globalMax,
+                entityGlobalMin = Entities.BoxMin,
+                entityGlobalMax = Entities.BoxMax,
                 layers = LayerCollection,
-                animating = IsAnimating()
+                animating = IsAnimating
             };
         }
 
@@ -484,7 +484,7 @@ namespace devDept.Eyeshot
             GfxDrawForSelectionParams data = (GfxDrawForSelectionParams) (object) myParams.GfxParams;
 
             Stack<BlockReference> fullParents = GetSelectionParents(data);
-            Stack<BlockReference> parents = GetBlockParentStack(data);
+            Stack<BlockReference> parents = PrepareBlockList(data);
             for ( int i = GetStartIndex(myParams); i < myParams.entList.Count; i++ )
             {
                 ent = myParams.entList[i];
@@ -503,7 +503,7 @@ namespace devDept.Eyeshot
                 {
 
                     // Small entities skip the increment as well, just like the placeholders.
-                    if ( myParams.SmallParams != null && ent.IsSmall(myParams.SmallParams) )
+                    if ( myParams.isSmallParams != null && ent.IsSmall(myParams.isSmallParams) )
                     {
                         continue;
                     }
@@ -521,7 +521,7 @@ namespace devDept.Eyeshot
                 else
                 {
                     // Selection data that is left out here makes the cached selection image stale.
-                    myParams.GfxParams.Viewport.Camera.GetSelectionData().Dirty = true;
+                    myParams.GfxParams.Viewport.Camera.ZBufferData.Dirty = true;
                 }
 
                 if (!data.InternalSelection)
@@ -549,7 +549,7 @@ namespace devDept.Eyeshot
             GfxDrawForSelectionParams data = (GfxDrawForSelectionParams) (object) myParams.GfxParams;
 
             Stack<BlockReference> fullParents = GetSelectionParents(data);
-            Stack<BlockReference> parents = GetBlockParentStack(data);
+            Stack<BlockReference> parents = PrepareBlockList(data);
 
             for ( int i = 0; i < myParams.entList.Count; i++ )
             {
@@ -573,7 +573,7 @@ namespace devDept.Eyeshot
                 }
                 else
                 {
-                    myParams.GfxParams.Viewport.Camera.GetSelectionData().Dirty = true;
+                    myParams.GfxParams.Viewport.Camera.ZBufferData.Dirty = true;
                 }
 
                 if (!data.InternalSelection)
@@ -601,7 +601,7 @@ namespace devDept.Eyeshot
             GfxDrawForSelectionParams data = (GfxDrawForSelectionParams) (object) myParams.GfxParams;
 
             Stack<BlockReference> fullParents = GetSelectionParents(data);
-            Stack<BlockReference> parents = GetBlockParentStack(data);
+            Stack<BlockReference> parents = PrepareBlockList(data);
 
             for ( int i = 0; i < myParams.entList.Count; i++ )
             {
@@ -625,7 +625,7 @@ namespace devDept.Eyeshot
                 }
                 else
                 {
-                    data.Viewport.Camera.GetSelectionData().Dirty = true;
+                    data.Viewport.Camera.ZBufferData.Dirty = true;
                 }
 
                 if (!data.InternalSelection)
@@ -645,7 +645,7 @@ namespace devDept.Eyeshot
 
         /// <summary>
         /// In leaf selection, selectability is checked against the full chain of parents. Otherwise
-        /// the current Parents stack is used.
+        /// the current ParentStack is used.
         /// </summary>
         private Stack<BlockReference> GetSelectionParents(GfxDrawForSelectionParams data)
         {
@@ -654,7 +654,7 @@ namespace devDept.Eyeshot
                 return data.FullParents;
             }
 
-            return Parents;
+            return ParentStack;
         }
 
         /// <summary>
@@ -1052,9 +1052,9 @@ namespace devDept.Eyeshot
         /// </summary>
         public void UpdateVisibleSelection()
         {
-            foreach ( Viewport viewport in allViewports )
+            foreach ( Viewport viewport in viewports )
             {
-                viewport.Camera.GetSelectionData().SelectionImage.Clear();
+                viewport.Camera.ZBufferData.SelectionImage.Clear();
             }
         }
 
@@ -1067,7 +1067,7 @@ namespace devDept.Eyeshot
         public int GetEntityUnderMouseCursor(Point mousePos, bool selectableOnly = true)
         {
             // The out map is discarded here. Only the picked entity index is returned.
-            return this.PickEntityIndex<Entity>(GetActiveViewport(), mousePos, GetEntities(), SelectionPass.EntityPick, selectableOnly, false, false, out Dictionary<int, SelectedItem> idItemsMap);
+            return this.PickEntityIndex<Entity>(GetActiveViewport(), mousePos, GetRootEntities(), SelectionPass.EntityPick, selectableOnly, false, false, out Dictionary<int, SelectedItem> idItemsMap);
         }
 
         /// <summary>
@@ -1078,7 +1078,7 @@ namespace devDept.Eyeshot
         /// <returns>The item under the mouse cursor</returns>
         public SelectedItem GetItemUnderMouseCursor(Point mousePos, bool selectableOnly = true)
         {
-            return this.PickItemAt<Entity>(GetActiveViewport(), mousePos, GetEntities(), GetActiveViewport().DisplayMode, ToSubItemKind(GetSelectionFilterMode()), selectableOnly, false, GetAssemblySelectionMode() == assemblySelectionType.Leaf);
+            return this.PickItemAt<Entity>(GetActiveViewport(), mousePos, GetRootEntities(), GetActiveViewport().DisplayMode, ToSubItemKind(GetSelectionFilterType()), selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
         }
 
         /// <summary>
@@ -1089,7 +1089,7 @@ namespace devDept.Eyeshot
         /// <returns>The label under the mouse cursor</returns>
         public int GetLabelUnderMouseCursor(Point mousePos, bool selectableOnly = true)
         {
-            return this.PickEntityIndex<Entity>(GetActiveViewport(), mousePos, this.Entities, SelectionPass.LabelSelection, selectableOnly, false, GetAssemblySelectionMode() == assemblySelectionType.Leaf, out Dictionary<int, SelectedItem> idItemsMap);
+            return this.PickEntityIndex<Entity>(GetActiveViewport(), mousePos, this.Entities, SelectionPass.LabelSelection, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf, out Dictionary<int, SelectedItem> idItemsMap);
         }
     }
 }
