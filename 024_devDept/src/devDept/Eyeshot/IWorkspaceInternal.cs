@@ -42,7 +42,7 @@ namespace devDept.Eyeshot
 		IList<Entity> GetAllEntities();
 		Transformation CurrentTransformationInverse { get; }
 
-		bool DrawTrianglesForShadowMap(DrawEntitiesParams drawParams);
+		bool DrawTrianglesForShadowMap(Control.Workspace.DrawEntitiesParams drawParams);
 		bool IsAnimationRunning { get; }
 		bool IsCloserVertex(Point3D pickP, double curMin, double newMin);
 		bool IsIsolated(IIsolateParams isolateParams, Entity entity);

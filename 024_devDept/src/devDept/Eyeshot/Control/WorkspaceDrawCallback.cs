@@ -5,7 +5,7 @@ namespace devDept.Eyeshot.Control
     /// <summary>
     /// A drawing pass the workspace hands to entities and block references to draw their content.
     /// </summary>
-    internal delegate void WorkspaceDrawCallback(DrawEntitiesParams data);
+    internal delegate void WorkspaceDrawCallback(Workspace.DrawEntitiesParams data);
 }
 
 namespace devDept.Eyeshot.Control
@@ -14,7 +14,7 @@ namespace devDept.Eyeshot.Control
     /// A selection drawing pass the workspace hands to block references to draw their content
     /// in false colors.
     /// </summary>
-    public delegate void WorkspaceDrawForSelectionCallback(DrawEntitiesParams data);
+    public delegate void WorkspaceDrawForSelectionCallback(Workspace.DrawEntitiesParams data);
 }
 
 namespace devDept.Eyeshot
