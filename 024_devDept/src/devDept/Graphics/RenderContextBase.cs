@@ -155,6 +155,11 @@ namespace devDept.Graphics
 
 		public abstract bool InitProgDrawCompositing();
 
+		/// <summary>
+		/// Off-screen targets of the progressive drawing, made by <see cref="InitProgDrawCompositing"/>.
+		/// </summary>
+		public ProgDrawCompositingBase ProgDrawCompositingBase { get; set; }
+
 		protected abstract void ClearBuffers();
 
 		protected internal abstract void ResetRenderTarget();

@@ -18,11 +18,11 @@ namespace devDept.Eyeshot.Control
 		{
 			private void DrawCrosshairGuides(DrawParams myParams, int pwidth, int pheight)
 			{
-				lm.PushRasterizerState();
-				lm.SetState(rasterizerStateType.CCW_PolygonFill_NoCullFace_NoPolygonOffset, false);
+				renderContext.PushRasterizerState();
+				renderContext.SetState(rasterizerStateType.CCW_PolygonFill_NoCullFace_NoPolygonOffset, false);
 				// XOR drawing keeps the guides and text visible on any background. It is turned
 				// off after the textures and again after the lines.
-				lm.EnableXORForTexture(true, myParams.ShaderParams);
+				renderContext.EnableXORForTexture(true, myParams.ShaderParams);
 				System.Drawing.SizeF scale = devDept.Geometry.UtilityEx.GetScalingLevel();
 
 				// Positions are in pixels, scaled by the display scaling factor and centered on
@@ -32,34 +32,34 @@ namespace devDept.Eyeshot.Control
 				
 				if (myParams.ShaderParams != null)
 				{
-					lm.SetShader(shaderType.TextureBrushShadows, null, false);
-					lm.UpdateConstantBufferPerFrame(myParams.ShaderParams);
+					renderContext.SetShader(shaderType.TextureBrushShadows, null, false);
+					renderContext.UpdateConstantBufferPerFrame(myParams.ShaderParams);
 				}
 				System.Drawing.Rectangle dummyRect;
 				
-				DrawTextureAligned(lm, TextureList[0], (int)testText3DPositionTx, (int)testText3DPositionTy, System.Drawing.ContentAlignment.BottomLeft, false, false, out dummyRect);
+				DrawTextureAligned(renderContext, TextureList[0], (int)testText3DPositionTx, (int)testText3DPositionTy, System.Drawing.ContentAlignment.BottomLeft, false, false, out dummyRect);
 
 				if (splashLogo.IsFullLogoPresent())
 				{
 					float eyeshotText3DPositionTx = pwidth / 2 - 265 * scale.Width / 2;
 					float eyeshotText3DPositionTy = pheight / 2 - 16 * scale.Height / 2 - 20 * scale.Height;
-					DrawTextureAligned(lm, TextureList[2], (int)eyeshotText3DPositionTx, (int)eyeshotText3DPositionTy, System.Drawing.ContentAlignment.BottomLeft, false, false, out dummyRect);
+					DrawTextureAligned(renderContext, TextureList[2], (int)eyeshotText3DPositionTx, (int)eyeshotText3DPositionTy, System.Drawing.ContentAlignment.BottomLeft, false, false, out dummyRect);
 				}
 				else
 				{
 					float eyeshotText3DPositionTx = pwidth / 2 - 140 * scale.Width / 2;
 					float eyeshotText3DPositionTy = pheight / 2 - 16 * scale.Height / 2 - 20 * scale.Height;
-					DrawTextureAligned(lm, TextureList[1], (int)eyeshotText3DPositionTx, (int)eyeshotText3DPositionTy, System.Drawing.ContentAlignment.BottomLeft, false, false, out dummyRect);
+					DrawTextureAligned(renderContext, TextureList[1], (int)eyeshotText3DPositionTx, (int)eyeshotText3DPositionTy, System.Drawing.ContentAlignment.BottomLeft, false, false, out dummyRect);
 				}
 
-				lm.EnableXORForTexture(false, myParams.ShaderParams);
-				lm.EnableXOR(true);
+				renderContext.EnableXORForTexture(false, myParams.ShaderParams);
+				renderContext.EnableXOR(true);
 
-				lm.SetShader(shaderType.Lines, null, false);
-				lm.SetLineSize(1, true, false);
+				renderContext.SetShader(shaderType.Lines, null, false);
+				renderContext.SetLineSize(1, true, false);
 				// Each pair of points is one line segment. The center cross leaves a gap around
 				// the text: 280 scaled pixels horizontally and 30 above and below vertically.
-				lm.DrawLines(new float[] {  pwidth / 12,          pheight / 2,				0,
+				renderContext.DrawLines(new float[] {  pwidth / 12,          pheight / 2,				0,
 											pwidth / 2 - 280 * scale.Width / 2, pheight / 2,				0,
 
 											pwidth / 2 + 280 * scale.Width / 2, pheight / 2,				0,
@@ -72,17 +72,17 @@ namespace devDept.Eyeshot.Control
 											pwidth / 2,               pheight - pheight / 12,	0
 						});
 
-				lm.EnableXOR(false);
+				renderContext.EnableXOR(false);
 			}
 
 			private void DrawCornerMarks(int pwidth, int pheight)
 			{
-				lm.EnableXOR(true);
-				lm.SetLineSize(1, true, false);
+				renderContext.EnableXOR(true);
+				renderContext.SetLineSize(1, true, false);
 
 				// The segments run from 1/10 to 1/12 of the inset on each side, forming a frame of
 				// crossing lines near the corners.
-				lm.DrawLines(new float[] {
+				renderContext.DrawLines(new float[] {
 											pwidth / 10,				pheight / 12,			0,
 											pwidth / 10,				pheight - pheight / 12, 0,
 
@@ -97,7 +97,7 @@ namespace devDept.Eyeshot.Control
 											pwidth - pwidth / 12,		    pheight - pheight / 10, 0
 						});
 
-				lm.EnableXOR(false);
+				renderContext.EnableXOR(false);
 			}
 
 		/// <summary>
@@ -123,14 +123,14 @@ namespace devDept.Eyeshot.Control
 
 			SetupSceneLighting(vp, myParams.PlanarReflections, myParams.ZoomRect, myParams.CameraEyePos, false);
 
-			if (lm.ShadersSupported)
+			if (renderContext.ShadersSupported)
 			{
 				if (myParams.PlanarReflections)
 				{
 					myParams.ShaderParams = BuildReflectionParams(myParams);
-					myParams.ShaderParams.PrepareForRender(lm, RenderedDisplaySettings.EnvironmentMapping ? CurrentEnvironment : null);
-					lm.GetShaderAndEnable(myParams.ShaderParams);
-					lm.UpdateConstantBufferPerFrame(myParams.ShaderParams);
+					myParams.ShaderParams.PrepareForRender(renderContext, RenderedDisplaySettings.EnvironmentMapping ? CurrentEnvironment : null);
+					renderContext.GetShaderAndEnable(myParams.ShaderParams);
+					renderContext.UpdateConstantBufferPerFrame(myParams.ShaderParams);
 				} 
 				else
 				{
@@ -142,7 +142,7 @@ namespace devDept.Eyeshot.Control
 					myParams.RenderContext.GetShaderAndEnable(myParams.ShaderParams);
 				}
 
-				lm.UpdateShaders(myParams.ShaderParams);
+				renderContext.UpdateShaders(myParams.ShaderParams);
 			}
 			
 			var camera = vp.Camera;
@@ -157,7 +157,7 @@ namespace devDept.Eyeshot.Control
 				EnsureStaticSelectionCompositing();
 
 			if (ControlData.isFsaaAvailable)
-				lm.EnableMultisample(ControlData.AntiAliasing);
+				renderContext.EnableMultisample(ControlData.AntiAliasing);
 
 			camera.SetProjectionMatrixType(Camera.projectionMatrixType.Matrix44);
 
@@ -169,21 +169,21 @@ namespace devDept.Eyeshot.Control
 				// onscreen buffer and the buffers are restored afterward.
 				if (CanUseSeparateBuffers(myParams))
 				{
-					lm.ProgDrawCompositingBase.BindTarget(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear);
+					renderContext.ProgDrawCompositingBase.BindTarget(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear);
 				}
 
 				vp.SetupModelViewMatrix(myParams.RenderContext, myParams.PlanarReflections, selection.SelectionMin, selection.SelectionMax, Entities.Count, GetHeight(), myParams.CameraEyePos);
 
 				if (CanUseSeparateBuffers(myParams))
 				{
-					lm.ProgDrawCompositingBase.RestoreBuffers();
+					renderContext.ProgDrawCompositingBase.RestoreBuffers();
 				}
 			}
 			#endregion
 			
 			#region Depth buffer only rendering
 
-			lm.ProcessClippingPlanes(ClippingPlanes, false);
+			renderContext.ProcessClippingPlanes(ClippingPlanes, false);
 
 			camera.SetupModelView(true, myParams.PlanarReflections, myParams.CameraEyePos, false);
 
@@ -198,14 +198,14 @@ namespace devDept.Eyeshot.Control
 
 					if (CanUseSeparateBuffers(myParams))
 					{
-						lm.ProgDrawCompositingBase.BindTarget(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear);
+						renderContext.ProgDrawCompositingBase.BindTarget(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear);
 					}
 
 					depthBufferOnlyRendering.PerformRender(myParams.RenderContext, OrientationMode, GetDoubleValueTwo(), ComputePlanarReflectionPlane(), null, selection.SelectionMin, selection.SelectionMax);
 
 					if (CanUseSeparateBuffers(myParams))
 					{
-						lm.ProgDrawCompositingBase.RestoreBuffers();
+						renderContext.ProgDrawCompositingBase.RestoreBuffers();
 					}
 
 					Utility.RestoreClippingPlanesStatus(ClippingPlanes, myParams.RenderContext, previousClippingPlanesEnabledArray);
@@ -222,7 +222,7 @@ namespace devDept.Eyeshot.Control
 			if ((!CanUseSortedBatches(myParams)) && (!myParams.isProgressiveDrawing))
 				ComputeEntitiesVisibility(CreateVisibilityParams(GetViewportIndex(vp), myParams.Entities), new FrustumParams(vp.GetFrustum(myParams.PlanarReflections), this, myParams.Blocks), myParams.Simplify, myParams.isProgressiveDrawing);
 			
-			lm.PushModelView();
+			renderContext.PushModelView();
 
 			if (!myParams.PlanarReflections)
 				vp.SetViewFrame(myParams.ViewFrame);
@@ -230,13 +230,13 @@ namespace devDept.Eyeshot.Control
 			// The depth/stencil clear is skipped for later progressive batches so their depth
 			// tests keep earlier batches.
 			if(!myParams.isProgressiveDrawing || FpsCounter == 0)
-				lm.ClearDepthStencil(myParams.ClearDepthBuffer,false,0);
+				renderContext.ClearDepthStencil(myParams.ClearDepthBuffer,false,0);
 
 			if (myParams.DoShadows)
 				DrawFixedPipelineScene(myParams);
 			else
 			{
-				lm.ProcessLightAttributes(false, myParams.PlanarReflections);
+				renderContext.ProcessLightAttributes(false, myParams.PlanarReflections);
 
 				DrawObjects(myParams, false); // visible only
 
@@ -251,7 +251,7 @@ namespace devDept.Eyeshot.Control
 				}
 			}
 
-			lm.CloseTexture(true);
+			renderContext.CloseTexture(true);
 			#endregion
 
 			if (AccurateTransparency)
@@ -259,22 +259,22 @@ namespace devDept.Eyeshot.Control
 				if (vp.DisplayMode == displayType.Rendered || vp.DisplayMode == displayType.Shaded || vp.DisplayMode == displayType.Flat)
 				{
 					// The transparent pass is skipped while drawing only for depth.
-					if (!lm.IsDrawingForDepth)
+					if (!renderContext.IsDrawingForDepth)
 					{
 						var ds = GetDisplayModeSettings(vp.DisplayMode);
 
-						lm.PushRasterizerState();
+						renderContext.PushRasterizerState();
 						SetRasterizerState(ds, false);
 						
 						if (vp.DisplayMode == displayType.Flat)
-							lm.SetLighting(false);
+							renderContext.SetLighting(false);
 
-						lm.PushShader();
+						renderContext.PushShader();
 
 						DrawTransparentScene(myParams, Selection.Color);
 						
-						lm.PopShader();
-						lm.PopRasterizerState();
+						renderContext.PopShader();
+						renderContext.PopRasterizerState();
 					}
 				}
 			}
@@ -295,33 +295,33 @@ namespace devDept.Eyeshot.Control
 				}
 			}
 
-			if(!myParams.PlanarReflections) lm.DisableClipPlanes();
+			if(!myParams.PlanarReflections) renderContext.DisableClipPlanes();
 
 			if (!myParams.PlanarReflections && GetBoundingBoxSettings().Visible)
 			{
-				lm.PushModelView();
+				renderContext.PushModelView();
 				var min = selection.SelectionMin;
 				var max = selection.SelectionMax;
 				// The bounding box is drawn in a unit set by the selection minimum and sized by
 				// the selection span.
-				lm.SetMatrices(camera.ProjectionMatrix, camera.ModelViewMatrix);
-				lm.TranslateMatrixModelView(min.X, min.Y, min.Z);
+				renderContext.SetMatrices(camera.ProjectionMatrix, camera.ModelViewMatrix);
+				renderContext.TranslateMatrixModelView(min.X, min.Y, min.Z);
 
 				GetBoundingBoxSettings().Draw(vp, myParams.RenderContext, myParams.DrawScale, Point3D.Origin, new Point3D(max.X - min.X, max.Y - min.Y, max.Z - min.Z));
-				lm.PopModelView();
+				renderContext.PopModelView();
 			}
 
-			lm.PopModelView();
+			renderContext.PopModelView();
 			
 			if (ControlData.IsAntiAliasingEnabled())
-				lm.EnableMultisample(false);
+				renderContext.EnableMultisample(false);
 
-			lm.SetLighting(false);
+			renderContext.SetLighting(false);
 		}
 
 		private void DrawSilhouetteOverlay(DrawSceneParams myParams)
 		{
-			lm.silhoCompositing?.DrawOnTopOfCurrentTarget(((Viewport)myParams.Viewport).GetBackgroundColor(), ClippingPlanes);
+			renderContext.silhoCompositing?.DrawOnTopOfCurrentTarget(((Viewport)myParams.Viewport).GetBackgroundColor(), ClippingPlanes);
 		}
 
 		private bool AnyLightYieldsShadow()
@@ -361,7 +361,7 @@ namespace devDept.Eyeshot.Control
 		{
 			// Matrices are cleared before the first light placement, so stationary lights are
 			// positioned before any camera transform is applied.
-			lm.SetMatrices(null, null);
+			renderContext.SetMatrices(null, null);
 
 			if (!planarReflections)
 				SetActiveLightPositions(true, false);
@@ -374,13 +374,13 @@ namespace devDept.Eyeshot.Control
 
 			vp.Camera.SetupModelView(true, planarReflections, viewportCamParamsMode, isForSelectionBox);
 
-			lm.SetSceneAmbient(Utility.ColorToFloatArray(sceneAmbient));
-			lm.ProcessMaterial();
+			renderContext.SetSceneAmbient(Utility.ColorToFloatArray(sceneAmbient));
+			renderContext.ProcessMaterial();
 
 			if (CurrentBlockReference != null)
-				lm.NormalizeNormals(true);
+				renderContext.NormalizeNormals(true);
 			else
-				lm.NormalizeNormals(false);
+				renderContext.NormalizeNormals(false);
 		}
 
 		internal bool HasActiveDisplayModes()
@@ -415,7 +415,7 @@ namespace devDept.Eyeshot.Control
 		/// <param name="planarReflections">pass false before performing the actual reflections rendering, pass true when rendering reflections</param>
 		internal void SetActiveLightPositions(bool calledByDrawScene, bool planarReflections)
 		{
-			LightSettings[] lights= lm.ActiveLights;
+			LightSettings[] lights= renderContext.ActiveLights;
 
 			for (int i = 0; i < lights.Length; i++)
 			{
@@ -430,7 +430,7 @@ namespace devDept.Eyeshot.Control
 				if (!GetLightDirectionIfNeeded(ls, calledByDrawScene, planarReflections, out lightPos, out lightDir))
 					continue;
 
-				lm.SetLightPosition(i, ls.Type, lightPos, lightDir);
+				renderContext.SetLightPosition(i, ls.Type, lightPos, lightDir);
 			}
 		}
 
@@ -472,7 +472,7 @@ namespace devDept.Eyeshot.Control
 			if (HasPendingRepaint() || FpsCounter > 0 || IsMovingOrDragging())
 				return;
 
-			lm.MakeCurrent();
+			renderContext.MakeCurrent();
 
 			if (IsBackgroundBusy)
 			{
@@ -497,7 +497,7 @@ namespace devDept.Eyeshot.Control
 				Viewport = GetActiveViewport(),
 				SwapBuffer = true,
 				DesignTime = false,
-				RenderContext = lm,
+				RenderContext = renderContext,
 				Blocks = GetAllBlocks()
 			});
 		}
@@ -507,12 +507,12 @@ namespace devDept.Eyeshot.Control
 			if (HasPendingRepaint() || FpsCounter > 0 || IsMovingOrDragging())
 				return;
 
-			lm.SwapBuffers();
+			renderContext.SwapBuffers();
 		}
 
 		protected internal virtual void DrawViewport(DrawSceneParams myParams)
 		{
-			lm.SetLineSize(1, false, false);
+			renderContext.SetLineSize(1, false, false);
 
 			Viewport vp = (Viewport)myParams.Viewport;
 
@@ -550,7 +550,7 @@ namespace devDept.Eyeshot.Control
 			{
 				if (myParams.DoShadows)
 				{
-					if (lm.ShadersSupported)
+					if (renderContext.ShadersSupported)
 					{
 						myParams.ShaderParams = CreateShaderParameters(myParams);
 					}
@@ -582,7 +582,7 @@ namespace devDept.Eyeshot.Control
 				// buffers are cleared again.
 				if (FpsCounter == 0 && CanUseSeparateBuffers(myParams))
 				{
-					lm.ProgDrawCompositingBase.ClearAllBuffers(Color.FromArgb(0, 0, 0, 0), true, true);
+					renderContext.ProgDrawCompositingBase.ClearAllBuffers(Color.FromArgb(0, 0, 0, 0), true, true);
 				}
 
 				if (!myParams.ZBufferOnly)
@@ -591,15 +591,15 @@ namespace devDept.Eyeshot.Control
 
 					// Clears the static texture so that the selection buffer operations are performed on a clear texture
 					if (UsesStaticSelectionCompositing(vp))
-						lm.staticSelectionCompositing.Clear(vp.GetBackgroundColor(), ClippingPlanes);
+						renderContext.staticSelectionCompositing.Clear(vp.GetBackgroundColor(), ClippingPlanes);
 				}
 				
-				lm.ClearDepthStencil(true, false, 0);
+				renderContext.ClearDepthStencil(true, false, 0);
 
 				if (FpsCounter == 0 && CanUseSeparateBuffers(myParams))
 				{
-					lm.ProgDrawCompositingBase.CopyBackBufferTo(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear, true, false);
-					lm.ProgDrawCompositingBase.ClearAllBuffers(Color.Empty, false, true);
+					renderContext.ProgDrawCompositingBase.CopyBackBufferTo(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear, true, false);
+					renderContext.ProgDrawCompositingBase.ClearAllBuffers(Color.Empty, false, true);
 				}
 			}
 
@@ -658,21 +658,21 @@ namespace devDept.Eyeshot.Control
 
 			if (vp.DisplayMode == displayType.Rendered)
 			{
-				if (RenderedDisplaySettings.PlanarReflections && RenderedDisplaySettings.PlanarReflectionsIntensity > 0f && !data.TransparentBackground() && lm.ReflectionsSupported)
+				if (RenderedDisplaySettings.PlanarReflections && RenderedDisplaySettings.PlanarReflectionsIntensity > 0f && !data.TransparentBackground() && renderContext.ReflectionsSupported)
 				{
-					lm.PushMatrices();
+					renderContext.PushMatrices();
 
 					if (!data.isProgressiveDrawing || FpsCounter == 0)
 					{
 						if (CanUseSeparateBuffers(data))
-							lm.ProgDrawCompositingBase.CopyBackBufferTo(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear, true, false);
+							renderContext.ProgDrawCompositingBase.CopyBackBufferTo(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear, true, false);
 					}
 
-					lm.ClearDepthStencil(true, false, 0);
+					renderContext.ClearDepthStencil(true, false, 0);
 
 					InvokeWithStereoPasses(new DrawCallback(DrawPlanarReflections), data);
 
-					lm.PopMatrices();
+					renderContext.PopMatrices();
 				}
 			}
 		}
@@ -714,7 +714,7 @@ namespace devDept.Eyeshot.Control
 		internal ShaderParameters CreateShaderParameters(DrawSceneParams myParams)
 		{
 			var sp = new ShaderParameters( 
-				lm,
+				renderContext,
 				myParams.ViewFrame,
 				myParams.Viewport.Camera,
 				RenderedDisplaySettings.ShadowMode,
@@ -732,19 +732,19 @@ namespace devDept.Eyeshot.Control
 
 		void SetAnaglyphLeftMask()
 		{
-			lm.SetColorMask(colorMaskFlags.Red | colorMaskFlags.Alpha);
+			renderContext.SetColorMask(colorMaskFlags.Red | colorMaskFlags.Alpha);
 		}
 
 		void SetAnaglyphRightMask()
 		{
-			lm.ClearDepthStencil(true, false, 0);
+			renderContext.ClearDepthStencil(true, false, 0);
 
-			lm.SetColorMask(colorMaskFlags.Green | colorMaskFlags.Blue | colorMaskFlags.Alpha);
+			renderContext.SetColorMask(colorMaskFlags.Green | colorMaskFlags.Blue | colorMaskFlags.Alpha);
 		}
 
 		void EndAnaglyphPass(Camera camera)
 		{
-			lm.SetColorMask(colorMaskFlags.Red | colorMaskFlags.Green | colorMaskFlags.Blue | colorMaskFlags.Alpha);
+			renderContext.SetColorMask(colorMaskFlags.Red | colorMaskFlags.Green | colorMaskFlags.Blue | colorMaskFlags.Alpha);
 			camera.UpdateMatrices();
 		}
 
@@ -776,8 +776,8 @@ namespace devDept.Eyeshot.Control
 			{
 				// The render context is made current before disposing the old manipulator and
 				// compiling the new UI elements. A null value would fail at the Owner assignment.
-				if (lm != null)
-					lm.MakeCurrent();
+				if (renderContext != null)
+					renderContext.MakeCurrent();
 
 				if (objectManipulator != null)
 					objectManipulator.Dispose();
@@ -787,7 +787,7 @@ namespace devDept.Eyeshot.Control
 
 				objectManipulator.CheckAndFixDefaultLayerName(this);
 
-				if (lm != null)
+				if (renderContext != null)
 					CompileUserInterfaceElements();
 
 				UpdateScene();
@@ -820,7 +820,7 @@ namespace devDept.Eyeshot.Control
 				Thumbnail = true,
 				Entities = Entities,
 				Blocks = Blocks,
-				RenderContext = lm,
+				RenderContext = renderContext,
 				Bpp = 4
 			};
 			
@@ -911,15 +911,15 @@ namespace devDept.Eyeshot.Control
 
 		private void DrawTextureAt(Bitmap bitmap, int x, int y, ContentAlignment textAlign, out Rectangle size)
 		{
-			var texture = lm.CreateTexture2D(bitmap, textureFilteringFunctionType.Nearest, textureFilteringFunctionType.Nearest, false, true, true, true);
+			var texture = renderContext.CreateTexture2D(bitmap, textureFilteringFunctionType.Nearest, textureFilteringFunctionType.Nearest, false, true, true, true);
 
-			lm.PushShader();
-			lm.PushBlendState();
+			renderContext.PushShader();
+			renderContext.PushBlendState();
 
-			DrawTextureAligned(lm, texture, x, y, textAlign, false, true, out size);
+			DrawTextureAligned(renderContext, texture, x, y, textAlign, false, true, out size);
 			
-			lm.PopBlendState();
-			lm.PopShader();
+			renderContext.PopBlendState();
+			renderContext.PopShader();
 
 			texture.Dispose();
 		}

@@ -444,7 +444,7 @@ namespace devDept.Eyeshot.Control
 			}
 
 			UpdateSortedEntities();
-			agan.Stop();
+			debouncingTimer.Stop();
 
 			if (e.Button == MouseButtons.Left)
 			{
@@ -465,13 +465,13 @@ namespace devDept.Eyeshot.Control
 
 			if (vpUnderMouse.Navigation.aeac(ahje, ahjd))
 			{
-				if (!agam)
+				if (!navigationActive)
 				{
 					BeginNavigation();
 					return;
 				}
 			}
-			else if(IsNavigationActive2() && agam)
+			else if(IsNavigationActive2() && navigationActive)
 				SetNavigationActive2(false);
 		}
 
@@ -798,7 +798,7 @@ namespace devDept.Eyeshot.Control
 						}
 						else if (ActionMode == actionType.SelectVisibleByPickDynamic)
 						{
-							if (!Moving && !agad)
+							if (!Moving && !refreshPending)
 								p |= HandleSelectionClick(e, upBox, vpUnderMouse, ref p);
 						}
 					}
@@ -818,7 +818,7 @@ namespace devDept.Eyeshot.Control
 
 			bool f = vpUnderMouse.Navigation.aeac(ahje, ahjd);
 
-			if (!Moving & f && !agam)
+			if (!Moving & f && !navigationActive)
 				BeginNavigation();
 
 			if (Moving | f)
@@ -943,8 +943,8 @@ namespace devDept.Eyeshot.Control
 
 				ProcessSelectionVisibleOnly(r, true, false, agab, true, true);
 
-				// A change is reported only without an offscreen context and while agak is false.
-				if (!HasOffscreenContext() && !agak)
+				// A change is reported only without an offscreen context and while cameraMoveStarted is false.
+				if (!HasOffscreenContext() && !cameraMoveStarted)
 					l = agab.AddedItems.Count > 0 || agab.RemovedItems.Count > 0;
 			}
 

@@ -73,20 +73,20 @@ namespace devDept.Eyeshot.Control
             if (UsesDynamicSelectionCompositing(viewport))
             {
                 useHalo = true;
-                ahjf.dynamicSelectionCompositing?.SetTarget();
-                ahjf.dynamicSelectionCompositing?.Clear(((Viewport)data.Viewport).afmb(), ClippingPlanes);
+                renderContext.dynamicSelectionCompositing?.SetTarget();
+                renderContext.dynamicSelectionCompositing?.Clear(((Viewport)data.Viewport).afmb(), ClippingPlanes);
                 data.isDrawingDynamicWithHalo = true;
             }
-            ahjf.ProcessLightAttributes(false, false);
+            renderContext.ProcessLightAttributes(false, false);
             SetupSceneLighting(viewport, data.PlanarReflections, data.ZoomRect, data.CameraEyePos, true);
             filter = GetSelectionFilter();
             switch (filter)
 			{
 				case selectionFilterType.SelectByNames:
                 case selectionFilterType.SelectByEverything:
-                    ahjf.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
+                    renderContext.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
                     data.RenderContext.SetLighting(false);
-                    ahjf.InitializeCurrentWireColor();
+                    renderContext.InitializeCurrentWireColor();
                     aglm(data, GetDisplayModeSettings(data.Viewport.DisplayMode), false);
                     break;
                 case selectionFilterType.SelectByFace:
@@ -148,9 +148,9 @@ namespace devDept.Eyeshot.Control
                     }
                     if ((GetSelectionFilter() & selectionFilterType.SelectByNames) != 0)
                     {
-                        ahjf.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
+                        renderContext.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
                         data.RenderContext.SetLighting(false);
-                        ahjf.InitializeCurrentWireColor();
+                        renderContext.InitializeCurrentWireColor();
                         aglm(data, GetDisplayModeSettings(data.Viewport.DisplayMode), false);
                     }
                     if ((GetSelectionFilter() & selectionFilterType.SelectByEntity) != 0)
@@ -172,9 +172,9 @@ namespace devDept.Eyeshot.Control
             // composited result is drawn over the current target.
             if (useHalo)
             {
-                ((CompositingBase)ahjf.dynamicSelectionCompositing)?.ResetTarget();
-                ahjf.dynamicSelectionCompositing?.Update(Selection.HaloInnerColorDynamic, Selection.HaloOuterColorDynamic, Selection.ColorDynamic, ScaleColor(Selection.ColorDynamic, 0.3), Selection.HaloWidthPolygons, Selection.HaloWidthWires);
-                ((CompositingBase)ahjf.dynamicSelectionCompositing)?.DrawOnTopOfCurrentTarget(((Viewport)data.Viewport).afmb(), ClippingPlanes);
+                ((CompositingBase)renderContext.dynamicSelectionCompositing)?.ResetTarget();
+                renderContext.dynamicSelectionCompositing?.Update(Selection.HaloInnerColorDynamic, Selection.HaloOuterColorDynamic, Selection.ColorDynamic, ScaleColor(Selection.ColorDynamic, 0.3), Selection.HaloWidthPolygons, Selection.HaloWidthWires);
+                ((CompositingBase)renderContext.dynamicSelectionCompositing)?.DrawOnTopOfCurrentTarget(((Viewport)data.Viewport).afmb(), ClippingPlanes);
                 data.isDrawingDynamicWithHalo = false;
             }
         }
@@ -213,11 +213,11 @@ namespace devDept.Eyeshot.Control
         }
 		protected internal bool Moving
 		{
-			get { return agac; }
+			get { return isMoving; }
 		}
 		internal void SetMoving(bool moving)
 		{
-			agac = moving;
+			isMoving = moving;
 		}
 		internal void FinishMoving(int viewportIndex)
 		{
@@ -229,7 +229,7 @@ namespace devDept.Eyeshot.Control
 		}
 		internal bool IsMovingOrDragging()
 		{
-			return Moving || agad || Manipulator != null && Manipulator.Visible && !Manipulator.ShowPreviewOnTop && Manipulator.Dragging;
+			return Moving || refreshPending || Manipulator != null && Manipulator.Visible && !Manipulator.ShowPreviewOnTop && Manipulator.Dragging;
 		}
         private void UpdateMovingState(Viewport viewport, System.Windows.Forms.MouseEventArgs e)
         {
@@ -285,13 +285,13 @@ namespace devDept.Eyeshot.Control
 			{
 				CameraMoveEventHandler old;
 				CameraMoveEventHandler cur;
-				old = agaf;
+				old = cameraMoveBegin;
 				do
 				{
 					cur = old;
 					CameraMoveEventHandler comb;
 					comb = ((CameraMoveEventHandler)(System.Delegate.Combine(cur, value)));
-					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref agaf, comb, cur);
+					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref cameraMoveBegin, comb, cur);
 				}
 				while ((old != cur));
 			}
@@ -299,13 +299,13 @@ namespace devDept.Eyeshot.Control
 			{
 				CameraMoveEventHandler old;
 				CameraMoveEventHandler cur;
-				old = agaf;
+				old = cameraMoveBegin;
 				do
 				{
 					cur = old;
 					CameraMoveEventHandler rem;
 					rem = ((CameraMoveEventHandler)(System.Delegate.Remove(cur, value)));
-					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref agaf, rem, cur);
+					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref cameraMoveBegin, rem, cur);
 				}
 				while ((old != cur));
 			}
@@ -317,13 +317,13 @@ namespace devDept.Eyeshot.Control
 			{
 				CameraMoveEventHandler old;
 				CameraMoveEventHandler cur;
-				old = agag;
+				old = cameraMoveEnd;
 				do
 				{
 					cur = old;
 					CameraMoveEventHandler comb;
 					comb = ((CameraMoveEventHandler)(System.Delegate.Combine(cur, value)));
-					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref agag, comb, cur);
+					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref cameraMoveEnd, comb, cur);
 				}
 				while ((old != cur));
 			}
@@ -331,13 +331,13 @@ namespace devDept.Eyeshot.Control
 			{
 				CameraMoveEventHandler old;
 				CameraMoveEventHandler cur;
-				old = agag;
+				old = cameraMoveEnd;
 				do
 				{
 					cur = old;
 					CameraMoveEventHandler rem;
 					rem = ((CameraMoveEventHandler)(System.Delegate.Remove(cur, value)));
-					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref agag, rem, cur);
+					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref cameraMoveEnd, rem, cur);
 				}
 				while ((old != cur));
 			}
@@ -349,13 +349,13 @@ namespace devDept.Eyeshot.Control
 			{
 				CameraMoveEventHandler old;
 				CameraMoveEventHandler cur;
-				old = agah;
+				old = cameraChanged;
 				do
 				{
 					cur = old;
 					CameraMoveEventHandler comb;
 					comb = ((CameraMoveEventHandler)(System.Delegate.Combine(cur, value)));
-					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref agah, comb, cur);
+					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref cameraChanged, comb, cur);
 				}
 				while ((old != cur));
 			}
@@ -363,13 +363,13 @@ namespace devDept.Eyeshot.Control
 			{
 				CameraMoveEventHandler old;
 				CameraMoveEventHandler cur;
-				old = agah;
+				old = cameraChanged;
 				do
 				{
 					cur = old;
 					CameraMoveEventHandler rem;
 					rem = ((CameraMoveEventHandler)(System.Delegate.Remove(cur, value)));
-					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref agah, rem, cur);
+					old = Interlocked.CompareExchange<CameraMoveEventHandler>(ref cameraChanged, rem, cur);
 				}
 				while ((old != cur));
 			}
@@ -377,15 +377,15 @@ namespace devDept.Eyeshot.Control
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public int CameraChangedFrequency
 		{
-			get { return agai; }
+			get { return cameraChangedFrequency; }
 			// Changing the interval of a running timer is applied by stopping and restarting it,
 			// which also restarts its current period.
 			set 
 			{
-				agai = value;
+				cameraChangedFrequency = value;
 				if (AnimationTimer != null)
 				{
-					AnimationTimer.Interval = agai;
+					AnimationTimer.Interval = cameraChangedFrequency;
 					if (AnimationTimer.Enabled) { AnimationTimer.Stop(); AnimationTimer.Start(); }
 				}
 			}
@@ -406,30 +406,30 @@ namespace devDept.Eyeshot.Control
 		internal void RaiseCameraChanged(int viewportIndex)
 		{
 			ResetProgressiveCounters();
-			if (agah != null) { agah(this, new CameraMoveEventArgs(viewportIndex)); }
+			if (cameraChanged != null) { cameraChanged(this, new CameraMoveEventArgs(viewportIndex)); }
 		}
 		/// <summary>
-		/// agak records that a move is in progress, so repeated calls raise CameraMoveBegin only
-		/// once until RaiseCameraMoveEnd clears it; when agal is set, no begin event is raised at
+		/// cameraMoveStarted records that a move is in progress, so repeated calls raise CameraMoveBegin only
+		/// once until RaiseCameraMoveEnd clears it; when cameraMoveEventsSuppressed is set, no begin event is raised at
 		/// all.
 		/// </summary>
 		internal void RaiseCameraMoveBegin(int viewportIndex)
 		{
-			if (agal) { return; }
-			if (agak) { return; }
+			if (cameraMoveEventsSuppressed) { return; }
+			if (cameraMoveStarted) { return; }
 			ResetProgressiveCounters();
-            if (agaf != null)
+            if (cameraMoveBegin != null)
             {
-                agaf(this, new CameraMoveEventArgs(viewportIndex));
+                cameraMoveBegin(this, new CameraMoveEventArgs(viewportIndex));
             }
             // CameraChanged is raised once right away, and AnimationTimer then repeats it at
             // CameraChangedFrequency until the move ends.
-            if (agah != null && !AnimationTimer.Enabled)
+            if (cameraChanged != null && !AnimationTimer.Enabled)
             {
                 RaiseCameraChanged(GetActiveViewportIndex());
                 AnimationTimer.Start();
             }
-			agak = true;
+			cameraMoveStarted = true;
 		}
 		internal void RaiseCameraMoveEnd(int viewportIndex)
 		{
@@ -442,16 +442,16 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         internal void RaiseCameraMoveEnd(int viewportIndex, out bool needsRepaint)
         {
-            if (!agak)
+            if (!cameraMoveStarted)
             {
                 needsRepaint = false;
                 return;
             }
             Viewports[viewportIndex].SavedViews.Save();
-            if (agag != null) { agag(this, new CameraMoveEventArgs(viewportIndex)); }
+            if (cameraMoveEnd != null) { cameraMoveEnd(this, new CameraMoveEventArgs(viewportIndex)); }
             needsRepaint = Mouse3D.adsb(Viewports[viewportIndex]);
             if (AnimationTimer != null && AnimationTimer.Enabled) { AnimationTimer.Stop(); }
-            agak = false;
+            cameraMoveStarted = false;
         }
 		public virtual void ZoomCamera(int dy) 
 		{
@@ -593,7 +593,7 @@ namespace devDept.Eyeshot.Control
             {
                 MagnifyingGlass.admm(this, e.Location);
             }
-            agad = false;
+            refreshPending = false;
             // The final repaint is skipped while a camera animation is running or while agap
             // reports busy.
             if (!viewport.IsCameraAnimating() && !agap.vmv())
@@ -623,17 +623,17 @@ namespace devDept.Eyeshot.Control
 		{
 			if (active)
 			{
-				if (!agam)
+				if (!navigationActive)
 				{
-					agam = true;
+					navigationActive = true;
 					ahjx(true);
 				}
 			}
 			else
 			{
-				if (agam)
+				if (navigationActive)
 				{
-					agam = false;
+					navigationActive = false;
 					ahjx(false);
 				}
 			}
@@ -677,19 +677,19 @@ namespace devDept.Eyeshot.Control
 		}
 		private void CreateRefreshTimer()
 		{
-			if (agan != null) { return; }
-			agan = new System.Windows.Forms.Timer();
+			if (debouncingTimer != null) { return; }
+			debouncingTimer = new System.Windows.Forms.Timer();
 			// Interval in milliseconds; this is the wheel idle time that marks the end of a zoom
 			// burst.
-			agan.Interval = 300;
-			agan.Tick += OnRefreshTimerTick;
+			debouncingTimer.Interval = 300;
+			debouncingTimer.Tick += OnRefreshTimerTick;
 		}
 		private bool StartRefreshTimer()
 		{
 			// In design mode the timer is never started, so a wheel burst there never gets its
 			// closing refit and CameraMoveEnd.
 			if (IsDesignMode()) { return false; }
-			agan.Start();
+			debouncingTimer.Start();
 			return true;
 		}
 		/// <summary>
@@ -699,7 +699,7 @@ namespace devDept.Eyeshot.Control
 		private void OnRefreshTimerTick(object sender, System.EventArgs e)
 		{
 			UiTimerTicks = 0;
-			agan.Stop(); agad = false;
+			debouncingTimer.Stop(); refreshPending = false;
 			if (!UseFastTransparency()) 
 			{ 
 				ClearFlattenedTree(false); 
@@ -757,7 +757,7 @@ namespace devDept.Eyeshot.Control
                 }
                 // While the refresh timer is idle this wheel tick starts a new burst; while it is
                 // running, a Space input type ends the handler here.
-                if (!agan.Enabled)
+                if (!debouncingTimer.Enabled)
                 {
                     GetActiveViewport().afrx(true);
                 }
@@ -773,7 +773,7 @@ namespace devDept.Eyeshot.Control
                 }
                 Viewport viewport;
                 viewport = GetActiveViewport();
-                agad = true;
+                refreshPending = true;
                 int delta;
                 // Only the sign of the wheel delta is kept, so every notch zooms by a fixed step
                 // of 32 however large the raw delta is; for example, a delta of 120 or of 240 both
@@ -795,7 +795,7 @@ namespace devDept.Eyeshot.Control
                             break;
                     }
                 }
-                viewport.afnt(GetHeight(), ahjf, true);
+                viewport.afnt(GetHeight(), renderContext, true);
                 DefaultAction = actionType.None;
                 RedrawCurrent();
                 // The Z range is marked stale because the zoom moved the camera; the near and far
@@ -807,7 +807,7 @@ namespace devDept.Eyeshot.Control
                 // Stopping and then restarting the timer restarts its 300 ms interval, so it fires
                 // only after the wheel has been still for that long; this debounces the end of the
                 // move.
-                agan.Stop();
+                debouncingTimer.Stop();
                 StartRefreshTimer();
             }
         }
@@ -832,10 +832,10 @@ namespace devDept.Eyeshot.Control
 			List<Point3D> points;
 			points = new List<Point3D>(13);
 			extents = new List<Point3D>(2);
-			if (agaw.ackq.X != double.MaxValue)
+			if (boundingBoxSettings.SceneBoxMin.X != double.MaxValue)
 			{
-				extents.Add(agaw.ackq);
-				extents.Add(agaw.ackp);
+				extents.Add(boundingBoxSettings.SceneBoxMin);
+				extents.Add(boundingBoxSettings.SceneBoxMax);
 			}
             if (TempEntities2.globalMin.X != double.MaxValue)
             {
@@ -935,7 +935,7 @@ namespace devDept.Eyeshot.Control
 		}
 		internal int GetActiveViewportIndex()
 		{
-			return agas;
+			return activeViewportIndex;
 		}
 		/// <summary>
 		/// The range is checked only when viewports exist and hit testing is off; otherwise any
@@ -947,11 +947,11 @@ namespace devDept.Eyeshot.Control
 			{
 				if (index >= Viewports.Count || index < 0) { throw new EyeshotException(StringTable.lha(873629780)); }
 			}
-			agas = index;
+			activeViewportIndex = index;
 		}
 		internal Viewport GetActiveViewport()
 		{
-			return Viewports[agas];
+			return Viewports[activeViewportIndex];
 		}
 		/// <summary>
 		/// Gets the viewport the user works in.
@@ -960,23 +960,23 @@ namespace devDept.Eyeshot.Control
 		public Viewport ActiveViewport => GetActiveViewport();
 		internal void SetViewportsForDesignTime(DesignTimeFuncHandler handler)
 		{
-            if (agat == null) { AddViewportsDesignTimeHandler(handler); }
+            if (viewportsDesignTime == null) { AddViewportsDesignTimeHandler(handler); }
 		}
 		internal void RestoreViewportsForDesignTime(DesignTimeFuncHandler handler)
 		{
-            if (agau == null) { AddRestoreDesignTimeHandler(handler); }
+            if (restoreDesignTime == null) { AddRestoreDesignTimeHandler(handler); }
 		}
 		private void AddViewportsDesignTimeHandler(DesignTimeFuncHandler handler)
 		{
 			DesignTimeFuncHandler old;
 			DesignTimeFuncHandler cur;
-			old = agat;
+			old = viewportsDesignTime;
 			do
 			{
 				cur = old;
 				DesignTimeFuncHandler comb;
 				comb = ((DesignTimeFuncHandler)(System.Delegate.Combine(cur, handler)));
-				old = Interlocked.CompareExchange<DesignTimeFuncHandler>(ref agat, comb, cur);
+				old = Interlocked.CompareExchange<DesignTimeFuncHandler>(ref viewportsDesignTime, comb, cur);
 			}
 			while ((old != cur));
 		}
@@ -984,13 +984,13 @@ namespace devDept.Eyeshot.Control
 		{
 			DesignTimeFuncHandler old;
 			DesignTimeFuncHandler cur;
-			old = agat;
+			old = viewportsDesignTime;
 			do
 			{
 				cur = old;
 				DesignTimeFuncHandler rem;
 				rem = ((DesignTimeFuncHandler)(System.Delegate.Remove(cur, handler)));
-				old = Interlocked.CompareExchange<DesignTimeFuncHandler>(ref agat, rem, cur);
+				old = Interlocked.CompareExchange<DesignTimeFuncHandler>(ref viewportsDesignTime, rem, cur);
 			}
 			while ((old != cur));
 		}
@@ -998,13 +998,13 @@ namespace devDept.Eyeshot.Control
 		{
 			DesignTimeFuncHandler old;
 			DesignTimeFuncHandler cur;
-			old = agau;
+			old = restoreDesignTime;
 			do
 			{
 				cur = old;
 				DesignTimeFuncHandler comb;
 				comb = ((DesignTimeFuncHandler)(System.Delegate.Combine(cur, handler)));
-				old = Interlocked.CompareExchange<DesignTimeFuncHandler>(ref agau, comb, cur);
+				old = Interlocked.CompareExchange<DesignTimeFuncHandler>(ref restoreDesignTime, comb, cur);
 			}
 			while ((old != cur));
 		}
@@ -1012,13 +1012,13 @@ namespace devDept.Eyeshot.Control
 		{
 			DesignTimeFuncHandler old;
 			DesignTimeFuncHandler cur;
-			old = agau;
+			old = restoreDesignTime;
 			do
 			{
 				cur = old;
 				DesignTimeFuncHandler rem;
 				rem = ((DesignTimeFuncHandler)(System.Delegate.Remove(cur, handler)));
-				old = Interlocked.CompareExchange<DesignTimeFuncHandler>(ref agau, rem, cur);
+				old = Interlocked.CompareExchange<DesignTimeFuncHandler>(ref restoreDesignTime, rem, cur);
 			}
 			while ((old != cur));
 		}
@@ -1030,35 +1030,35 @@ namespace devDept.Eyeshot.Control
 		{
 			devDept.Diagnostic.Logger.Instance.Warn(
 				InstanceId,
-				$"{StringTable.lha(873629857)}{agav}{StringTable.lha(873629945)}{suspend}{StringTable.lha(873629924)}");
-			agav = suspend;
+				$"{StringTable.lha(873629857)}{updatesSuspended}{StringTable.lha(873629945)}{suspend}{StringTable.lha(873629924)}");
+			updatesSuspended = suspend;
 		}
 		void IWorkspaceInternal.UpdateWorkspace()
 		{
 			UpdateScene();
 		}
 		/// <summary>
-		/// When agav is set, updates are suspended and nothing is done. The design-time handlers
+		/// When updatesSuspended is set, updates are suspended and nothing is done. The design-time handlers
 		/// run before and after the near and far planes are refitted, and the plane refit is
 		/// skipped when the active index is out of range.
 		/// </summary>
 		internal void UpdateScene()
 		{
-			if (agav) { return; }	
-			if (ahjf != null && IsDesignMode())
+			if (updatesSuspended) { return; }	
+			if (renderContext != null && IsDesignMode())
 			{
 				UpdateDesignModeScene();
-				if (agat != null) { agat(); }
+				if (viewportsDesignTime != null) { viewportsDesignTime(); }
 				if (GetActiveViewportIndex() >= 0 && GetActiveViewportIndex() < Viewports.Count) { AdjustNearAndFarPlanes(); }
-				if (agau != null) { agau(); }
+				if (restoreDesignTime != null) { restoreDesignTime(); }
 				Invalidate();
 			}
         }
         internal void ReloadEntities()
         {
-            if (ahjf != null && HasShadowedViewport())
+            if (renderContext != null && HasShadowedViewport())
             {
-                agbe.mmy(RendererVersion, GetActiveEntities(), agaw.ackq, agaw.ackp, this);
+                agbe.mmy(RendererVersion, GetActiveEntities(), boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax, this);
             }
         }
         internal void UploadEntities()
@@ -1067,7 +1067,7 @@ namespace devDept.Eyeshot.Control
             {
                 return;
             }
-            if (ahjf == null)
+            if (renderContext == null)
             {
                 return;
             }
@@ -1078,7 +1078,7 @@ namespace devDept.Eyeshot.Control
                 // instead of being thrown, so a bad upload never escapes to the caller.
                 try
                 {
-                    agbe.mmy(RendererVersion, source, agaw.ackq, agaw.ackp, this);
+                    agbe.mmy(RendererVersion, source, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax, this);
                     RecoverFromGlError();
                 }
                 catch (Exception ex)
@@ -1086,7 +1086,7 @@ namespace devDept.Eyeshot.Control
                     SetPaintError(ex.ToString());
                     if (ErrorHandler != null)
                     {
-                        ErrorHandler(this, new ErrorOccurredEventArgs(ex.ToString(), ex.StackTrace, ahjf.GraphicsDataWithError));
+                        ErrorHandler(this, new ErrorOccurredEventArgs(ex.ToString(), ex.StackTrace, renderContext.GraphicsDataWithError));
                     }
                 }
             }

@@ -446,10 +446,10 @@ namespace devDept.Eyeshot.Control
             cParams.viewportIndex = viewportIndex;
             // Visibility uses the workspace-wide bounding box, so culling is measured against the
             // extents of the whole scene.
-            cParams.boundingBox = agaw;
+            cParams.boundingBox = boundingBoxSettings;
             cParams.entities = entities;
-            cParams.entityGlobalMin = agaw.Min;
-            cParams.entityGlobalMax = agaw.Max;
+            cParams.entityGlobalMin = boundingBoxSettings.Min;
+            cParams.entityGlobalMax = boundingBoxSettings.Max;
             cParams.layers = Layers;
             cParams.animating = IsAnimating();
 

@@ -180,15 +180,15 @@ namespace devDept.Eyeshot.Control
             // already being rendered is dropped, not queued.
             if (IsFrameRequested) return;
 
-            if (agav) return;
+            if (updatesSuspended) return;
 
             IsFrameRequested = true;
 
-            agat?.Invoke();
+            viewportsDesignTime?.Invoke();
 
             RenderSceneToBitmap();
 
-            agau?.Invoke();
+            restoreDesignTime?.Invoke();
 
             // Cleared only after the callbacks and the render have returned; an exception in
             // between leaves it set and blocks later design-time frames.
@@ -417,7 +417,7 @@ namespace devDept.Eyeshot.Control
             {
                 ahjf.MakeCurrent();
                 ahjf.Resize(Size);
-                agad = true;
+                refreshPending = true;
             }
 
             ProgressBar.aeid();
@@ -430,7 +430,7 @@ namespace devDept.Eyeshot.Control
                 // UiTimerTicks is post-incremented, so the entities are re-sorted only on the
                 // first resize that follows a context resize. Later resizes skip this until the
                 // counter is reset.
-                if (UiTimerTicks++ == 0 && agad)
+                if (UiTimerTicks++ == 0 && refreshPending)
                 {
                     UpdateSortedEntities();
                 }
@@ -480,10 +480,10 @@ namespace devDept.Eyeshot.Control
                 }
             }
 
-            if (ahjf != null && agan != null)
+            if (ahjf != null && debouncingTimer != null)
             {
                 // Restarting the timer delays the deferred refresh until the resizing stops.
-                agan.Stop();
+                debouncingTimer.Stop();
                 StartRefreshTimer();
             }
 

@@ -28,21 +28,21 @@ namespace devDept.Eyeshot.Control
 		/// </summary>
 		private void SetupBackfaceLighting(ShaderParameters sp, ref bool[] lightsCache)
 		{
-			activeDisplay.SetLighting(true);
+			renderContext.SetLighting(true);
 
-			lightsCache = new bool[activeDisplay.ActiveLights.Length];
-			for (int i = 0; i < activeDisplay.ActiveLights.Length; ++i)
+			lightsCache = new bool[renderContext.ActiveLights.Length];
+			for (int i = 0; i < renderContext.ActiveLights.Length; ++i)
 			{
-				lightsCache[i] = activeDisplay.ActiveLights[i].Active;
-				activeDisplay.ActiveLights[i].Active = false;
-				activeDisplay.SetLightStatus(i, false);
+				lightsCache[i] = renderContext.ActiveLights[i].Active;
+				renderContext.ActiveLights[i].Active = false;
+				renderContext.SetLightStatus(i, false);
 			}
 
 			// A white scene ambient with all lights off means the back-face ambient colour is what
 			// shows.
-			activeDisplay.SetSceneAmbient(new[] {1.0f, 1.0f, 1.0f, 1.0f});
-			activeDisplay.SetMaterialBackAmbient(BackfaceSettings.Color, false);
-			activeDisplay.BeginDrawMulticolorWithAmbientAndDiffuse(sp);
+			renderContext.SetSceneAmbient(new[] {1.0f, 1.0f, 1.0f, 1.0f});
+			renderContext.SetMaterialBackAmbient(BackfaceSettings.Color, false);
+			renderContext.BeginDrawMulticolorWithAmbientAndDiffuse(sp);
 
 			// Shaders are compiled only on first use. Both get the same parameters before the
 			// current shader is enabled and the per-frame buffer is refreshed.
@@ -58,8 +58,8 @@ namespace devDept.Eyeshot.Control
 					StandardShaders[shaderType.AmbientPlusSpecularMulticolor].Compile(sp.RenderContext);
 				StandardShaders[shaderType.AmbientPlusSpecularMulticolor].SetParameters(sp);
 
-				activeDisplay.GetShaderAndEnable(sp);
-				activeDisplay.UpdateConstantBufferPerFrame(sp);
+				renderContext.GetShaderAndEnable(sp);
+				renderContext.UpdateConstantBufferPerFrame(sp);
 			}
 		}
 
@@ -76,19 +76,19 @@ namespace devDept.Eyeshot.Control
 		{
 			// The depth-stencil and blend states are pushed here and popped in reverse order after
 			// drawing, so the caller's states come back.
-			activeDisplay.PushDepthStencilState();
-			activeDisplay.SetState(depthStencilStateType.ZWriteDisablePost, false);
+			renderContext.PushDepthStencilState();
+			renderContext.SetState(depthStencilStateType.ZWriteDisablePost, false);
 
-			activeDisplay.PushBlendState();
-			activeDisplay.SetState(blendStateType.BlendTransparent, false);
+			renderContext.PushBlendState();
+			renderContext.SetState(blendStateType.BlendTransparent, false);
 			
-			activeDisplay.ProcessClippingPlanesVisibility(ClippingPlanes, true);
+			renderContext.ProcessClippingPlanesVisibility(ClippingPlanes, true);
 
 			// Which faces are culled depends on hardware acceleration or the fore-colour back-face
 			// method. It also depends on whether wires are drawn.
 			bool cullingForegound = ControlData.isHardwareAccelerated || BackfaceOptions.ColorMethod == backfaceColorMethodType.UseForeColor;
 			bool drawWires = ShowsWires(GetDisplayModeSettings(p.DrawParams.Viewport.DisplayMode));
-			activeDisplay.SetState(drawWires ? (cullingForegound ? rasterizerStateType.SolidBackOnForeFrontOnBack : rasterizerStateType.SolidFrontOnBackBackOnFront) : (cullingForegound ? rasterizerStateType.SolidBack : rasterizerStateType.SolidFrontOnBack), false);
+			renderContext.SetState(drawWires ? (cullingForegound ? rasterizerStateType.SolidBackOnForeFrontOnBack : rasterizerStateType.SolidFrontOnBackBackOnFront) : (cullingForegound ? rasterizerStateType.SolidBack : rasterizerStateType.SolidFrontOnBack), false);
 
 			IList<Entities.Entity> backup = null;
 			// Under AccurateTransparency only the parent scene block reference of the current
@@ -100,27 +100,27 @@ namespace devDept.Eyeshot.Control
 				p.entList = new Entities.Entity[] { GetCurrentBlockReferences().Peek().ParentSceneBlockReference };
 			}
 
-			activeDisplay.UpdateConstantBufferPerFrame(null);
+			renderContext.UpdateConstantBufferPerFrame(null);
 
 			drawEntitiesRoutine(p);
 
 			if (AccurateTransparency)
 				p.entList = backup;
 
-			activeDisplay.SetState(rasterizerStateType.SolidFrontOnBackBackOnFront, false);
+			renderContext.SetState(rasterizerStateType.SolidFrontOnBackBackOnFront, false);
 
-			activeDisplay.PopBlendState();
-			activeDisplay.PopDepthStencilState();
+			renderContext.PopBlendState();
+			renderContext.PopDepthStencilState();
 
 			// After the colour pass, transparent entities are drawn again into depth only, for the
 			// depth and silhouette passes. The colour mask has to be re-enabled, or every later
 			// draw writes no colour.
 			if(IsDepthPassRequested() || IsSilhouettePassRequested())
 			{
-				activeDisplay.SetColorMask(colorMaskFlags.None);
+				renderContext.SetColorMask(colorMaskFlags.None);
 				p.drawZBufferOnly = true;
 				drawEntitiesRoutine(p);
-				activeDisplay.SetColorMask(colorMaskFlags.red|colorMaskFlags.green |colorMaskFlags.blue |colorMaskFlags.alpha);//must be restored
+				renderContext.SetColorMask(colorMaskFlags.red|colorMaskFlags.green |colorMaskFlags.blue |colorMaskFlags.alpha);//must be restored
 			}
 		}
 
@@ -241,14 +241,14 @@ namespace devDept.Eyeshot.Control
                                 SetCameraProjection(p.Viewport.Camera, selected);
                             if (nature == entityNatureType.Surface || nature == entityNatureType.MeshEntityAspect)
                             {
-                                activeDisplay.SetLighting(true);
+                                renderContext.SetLighting(true);
                                 if (material != null)
                                 {
                                     if (selected)
                                     {
                                         Color backup = p.SelectionMaterial.Diffuse;
                                         p.SelectionMaterial.Diffuse = Color.FromArgb(material.Diffuse.A, selColor);
-                                        activeDisplay.SetMaterial(p.SelectionMaterial, selected, p);
+                                        renderContext.SetMaterial(p.SelectionMaterial, selected, p);
                                         p.SelectionMaterial.Diffuse = backup;
                                         if (insideColor)
                                         {
@@ -260,9 +260,9 @@ namespace devDept.Eyeshot.Control
                                     else
                                     {
                                         if (material.TextureImage != null) 
-                                            activeDisplay.SetShader(shaderType.DiffuseTexture1, sp, false);
+                                            renderContext.SetShader(shaderType.DiffuseTexture1, sp, false);
 
-                                        activeDisplay.SetMaterial(material, selected, p);
+                                        renderContext.SetMaterial(material, selected, p);
                                     }
                                 }
                             }
@@ -289,8 +289,8 @@ namespace devDept.Eyeshot.Control
                             // faces use the plain selection colour.
                             if (!selected && material.TextureImage != null)
                             {
-                                activeDisplay.SetShader(material.AlphaMapImage!=null ? shaderType.DiffuseTexture2 : shaderType.DiffuseTexture1, sp, false);
-                                material.SetTexture(activeDisplay);
+                                renderContext.SetShader(material.AlphaMapImage!=null ? shaderType.DiffuseTexture2 : shaderType.DiffuseTexture1, sp, false);
+                                material.SetTexture(renderContext);
                             }
                             if (selected)
                             {
@@ -327,9 +327,9 @@ namespace devDept.Eyeshot.Control
                 setMatrixAndColorForText = setMatrixAndColorForWire;
             }
 
-            activeDisplay.InitializePreviousColorsHiddenLines(HiddenLinesOptions.ColorMethod == hiddenLinesColorMethodType.ObjectColorForEdges);
-            activeDisplay.SetState(depthStencilStateType.ZTestZWriteStencilUpdate, false);
-            activeDisplay.SetLighting(HiddenLinesOptions.Lighting);
+            renderContext.InitializePreviousColorsHiddenLines(HiddenLinesOptions.ColorMethod == hiddenLinesColorMethodType.ObjectColorForEdges);
+            renderContext.SetState(depthStencilStateType.ZTestZWriteStencilUpdate, false);
+            renderContext.SetLighting(HiddenLinesOptions.Lighting);
 
             if (HiddenLinesOptions.Lighting || BackfaceSettings.ColorMethod == backfaceColorMethodType.UseMaterial)
             {
@@ -384,7 +384,7 @@ namespace devDept.Eyeshot.Control
             // This will maintain the original order in entList
             p.entList = backup;
 
-            if (!activeDisplay.IsDrawingForDepth)
+            if (!renderContext.IsDrawingForDepth)
             {
                 bool needsTransparency = ShouldDrawTransparency(p);
             
@@ -407,7 +407,7 @@ namespace devDept.Eyeshot.Control
                     // instead of the ambient ones used for opaque entities.
                     if (BackfaceSettings.ColorMethod == backfaceColorMethodType.UseMaterial && !HiddenLinesOptions.Lighting)
                     {
-                        activeDisplay.SetLighting(true);
+                        renderContext.SetLighting(true);
                         if (HiddenLines.ColorMethod == hiddenLinesColorMethodType.ObjectMaterial)
                             setMatrixAndColorForPoly = ApplyTexturedShadedColor;
                         else
@@ -429,7 +429,7 @@ namespace devDept.Eyeshot.Control
                 if (AccurateTransparency && HiddenLinesOptions.ColorMethod != hiddenLinesColorMethodType.ObjectColorForEdges)
                 {
                     if (HiddenLinesOptions.Lighting || BackfaceSettings.ColorMethod == backfaceColorMethodType.UseMaterial)
-                        activeDisplay.SetLighting(true);
+                        renderContext.SetLighting(true);
                     
                     DrawTransparentScene(sceneParams, p.DrawParams.SelectionColor);
                 }
@@ -442,7 +442,7 @@ namespace devDept.Eyeshot.Control
                     if (!AccurateTransparency)
                     {
                         // Blend state was modified by the first pass, since this pass is intended to be in ZBuffer only mode, it makes no sense to have transparency.
-                        activeDisplay.SetState(blendStateType.Default, false);
+                        renderContext.SetState(blendStateType.Default, false);
 
                         // First pass is equal to the original drawing, this is the ZBuffer pass that is needed to configure the depthtest and that allows selecting entities
                         p.drawFastTransparencyEntityCallBack = DrawHiddenLinesEntity;
@@ -452,44 +452,44 @@ namespace devDept.Eyeshot.Control
                         p.SetMatrixAndColorForPolygons = setMatrixAndColorForPoly;
                         p.SetMatrixAndColorForWire = setMatrixAndColorForWire;
                         DrawFastVisibleTransparent(p);
-                        activeDisplay.SetState(blendStateType.ColorWriteAll, false);
+                        renderContext.SetState(blendStateType.ColorWriteAll, false);
                     }
 
-                    activeDisplay.SetLighting(false);
+                    renderContext.SetLighting(false);
 
                     // The first wire pass draws stippled with the depth test disabled. The second
                     // pass draws unstippled under DepthRejectVisibleFragments.
-                    activeDisplay.SetState(depthStencilStateType.ZTestDisabledPostZWriteEnabled, false);
+                    renderContext.SetState(depthStencilStateType.ZTestDisabledPostZWriteEnabled, false);
 
                     // When simplifying, dashed silhouettes are drawn only in object-space mode.
                     bool drawSilhouettes = ShouldDrawDashedSilhouettes(settings, sceneParams.Simplify);
 
-                    activeDisplay.SetLineStipple(3, HiddenLinesOptions.DashedHiddenLinesPattern, sceneParams.Viewport.Camera);
-                    activeDisplay.EnableLineStipple(true);
+                    renderContext.SetLineStipple(3, HiddenLinesOptions.DashedHiddenLinesPattern, sceneParams.Viewport.Camera);
+                    renderContext.EnableLineStipple(true);
                     DrawHiddenLinesWires(sceneParams, settings, true);
 
                     if (drawSilhouettes)
                         DrawSilhouettesEntities(sceneParams, settings, true);
 
-                    activeDisplay.EnableLineStipple(false);
+                    renderContext.EnableLineStipple(false);
 
-                    activeDisplay.SetState(depthStencilStateType.DepthRejectVisibleFragments, false);
+                    renderContext.SetState(depthStencilStateType.DepthRejectVisibleFragments, false);
                     DrawHiddenLinesWires(sceneParams, settings, false);
                     if (drawSilhouettes)
                     {
                         // The culling state is changed only for the second silhouette pass.
-                        activeDisplay.SetState(rasterizerStateType.SolidFrontOnBack, false);
+                        renderContext.SetState(rasterizerStateType.SolidFrontOnBack, false);
                         DrawSilhouettesEntities(sceneParams, settings, false);
                     }
 
-                    activeDisplay.EnableLineStipple(false);
-                    activeDisplay.SetState(depthStencilStateType.ZTestZWriteStencilUpdate, false);
+                    renderContext.EnableLineStipple(false);
+                    renderContext.SetState(depthStencilStateType.ZTestZWriteStencilUpdate, false);
                 }
             }
                 
             // This restores the lights saved by SetupBackfaceLighting.
             if(lightsCache!=null) RestoreMulticolorLighting(sceneParams.ShaderParams, lightsCache);
-            activeDisplay.SetState(rasterizerStateType.SolidFrontOnBack, false);
+            renderContext.SetState(rasterizerStateType.SolidFrontOnBack, false);
         }
 
         private bool ShouldDrawDashedSilhouettes(DisplayModeSettings setting, bool simplify)
@@ -674,11 +674,11 @@ namespace devDept.Eyeshot.Control
 
             bool simplify = sceneParams.Simplify;
 
-            activeDisplay.SetLighting(false);
+            renderContext.SetLighting(false);
             
-            activeDisplay.SetShader(shaderType.FlatColor, null, false);
-            activeDisplay.SetState(depthStencilStateType.ZTestZWriteStencilUpdate, false);
-            activeDisplay.SetColorWireframe(Color.Black, false);
+            renderContext.SetShader(shaderType.FlatColor, null, false);
+            renderContext.SetState(depthStencilStateType.ZTestZWriteStencilUpdate, false);
+            renderContext.SetColorWireframe(Color.Black, false);
 
             bool shouldUseDepthNormalsTexture = ShouldDrawVertices(sceneParams);
             
@@ -690,8 +690,8 @@ namespace devDept.Eyeshot.Control
             if (IsSimulationRunning)
             {
                 Color inverseColor = GetActiveViewport().Background.GetContrastColor();
-                activeDisplay.SetLineSize(1, false, false);
-                activeDisplay.SetColorWireframe(inverseColor, false);
+                renderContext.SetLineSize(1, false, false);
+                renderContext.SetColorWireframe(inverseColor, false);
 
                 DrawParams dp = new DrawParams(
                     viewport,
@@ -747,7 +747,7 @@ namespace devDept.Eyeshot.Control
 
                 paramsForEnts = new DrawEntitiesParams(this, sceneParams.Entities, dp, simplify);
 
-                activeDisplay.SetShader(shaderType.FlatColor, null, false);
+                renderContext.SetShader(shaderType.FlatColor, null, false);
 
                 // IsPicking stays true around both wire draws, the normal draw and the halo draw,
                 // and is reset after them.
@@ -772,7 +772,7 @@ namespace devDept.Eyeshot.Control
                     paramsForEnts.isDrawingStaticWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloStatic = sceneParams.SelectionStatus == selectionStatusType.Static;
                     paramsForEnts.isDrawingDynamicWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloDynamic = sceneParams.SelectionStatus == selectionStatusType.Dynamic;
 
-                    HaloSelectionCompositingBase hc = paramsForEnts.isDrawingDynamicWithHalo ? activeDisplay.dynamicSelectionCompositing : activeDisplay.staticSelectionCompositing;
+                    HaloSelectionCompositingBase hc = paramsForEnts.isDrawingDynamicWithHalo ? renderContext.dynamicSelectionCompositing : renderContext.staticSelectionCompositing;
 
                     hc.SetTarget();
                     DrawBlockEntities(paramsForEnts);
@@ -822,7 +822,7 @@ namespace devDept.Eyeshot.Control
                 paramsForEnts.isDrawingStaticWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloStatic = selectionStatus == selectionStatusType.Static;
                 paramsForEnts.isDrawingDynamicWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloDynamic = selectionStatus == selectionStatusType.Dynamic;
 
-                HaloSelectionCompositingBase hc = paramsForEnts.isDrawingDynamicWithHalo ? activeDisplay.dynamicSelectionCompositing : activeDisplay.staticSelectionCompositing;
+                HaloSelectionCompositingBase hc = paramsForEnts.isDrawingDynamicWithHalo ? renderContext.dynamicSelectionCompositing : renderContext.staticSelectionCompositing;
                 hc.SetTarget();
                 // The selection colours are saved before the halo vertex pass and restored
                 // afterwards.
@@ -837,15 +837,15 @@ namespace devDept.Eyeshot.Control
                 hc.ResetTarget();
             }
 
-            activeDisplay.SetShader(shaderType.FlatColor, null, false);
+            renderContext.SetShader(shaderType.FlatColor, null, false);
         }
 
         private void SetupVertexDrawing(Viewport viewport)
         {
-            activeDisplay.SetShader(shaderType.Vertices, null, false);
+            renderContext.SetShader(shaderType.Vertices, null, false);
             // The vertex size is relative to screen height.
-            activeDisplay.SetPointSize(viewport.VertexSize * GetActualScreenInfo().Height, false, false);
-            activeDisplay.SetState(rasterizerStateType.SolidPoints, false);
+            renderContext.SetPointSize(viewport.VertexSize * GetActualScreenInfo().Height, false, false);
+            renderContext.SetState(rasterizerStateType.SolidPoints, false);
         }
     }
 }

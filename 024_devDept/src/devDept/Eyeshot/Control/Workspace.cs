@@ -479,17 +479,22 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private SelectionChangedEventArgs mediator;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool doPan;
+		private bool isMoving;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal bool slidingInertia;
+		internal bool refreshPending;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal bool rotateToFixPoint;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private CameraMoveEventHandler CameraPanned;
+		private CameraMoveEventHandler cameraMoveBegin;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private CameraMoveEventHandler CameraRolled;
+		private CameraMoveEventHandler cameraMoveEnd;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private CameraMoveEventHandler CameraZoomed;
+		private CameraMoveEventHandler cameraChanged;
+		/// <summary>
+		/// Minimum time in ms between two CameraChanged events while the camera moves.
+		/// </summary>
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private int cameraChangedFrequency = 100;
 		/// <summary>
 		/// System.Timers.Timer raises Elapsed on a thread-pool thread unless SynchronizingObject is
 		/// set. The animation handler therefore cannot assume it runs on the UI thread.
@@ -497,11 +502,11 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal System.Timers.Timer AnimationTimer;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool tempLinAttChanged;
+		private bool cameraMoveStarted;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal bool mustUpdate;
+		internal bool cameraMoveEventsSuppressed;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool firstRegen;
+		private bool navigationActive;
 		/// <summary>
 		/// A Windows Forms timer raises Tick on the UI thread through the message loop. Tick only
 		/// fires while that loop is pumping, and handlers may touch the control directly.
@@ -518,13 +523,13 @@ namespace devDept.Eyeshot.Control
 		private ViewportList viewports;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int width;
+		private int activeViewportIndex;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private DesignTimeFuncHandler DesignTimePrint;
+		private DesignTimeFuncHandler viewportsDesignTime;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private DesignTimeFuncHandler DesignTimeSaveImage;
+		private DesignTimeFuncHandler restoreDesignTime;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool firstDraw;
+		private bool updatesSuspended;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal BoundingBoxSettings boundingBoxSettings;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
