@@ -172,7 +172,7 @@ namespace devDept.Eyeshot.Control
 					renderContext.ProgDrawCompositingBase.BindTarget(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear);
 				}
 
-				vp.SetupModelViewMatrix(myParams.RenderContext, myParams.PlanarReflections, selection.SelectionMin, selection.SelectionMax, Entities.Count, GetHeight(), myParams.CameraEyePos);
+				vp.SetupModelViewMatrix(myParams.RenderContext, myParams.PlanarReflections, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax, Entities.Count, GetHeight(), myParams.CameraEyePos);
 
 				if (CanUseSeparateBuffers(myParams))
 				{
@@ -201,7 +201,7 @@ namespace devDept.Eyeshot.Control
 						renderContext.ProgDrawCompositingBase.BindTarget(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear);
 					}
 
-					depthBufferOnlyRendering.PerformRender(myParams.RenderContext, OrientationMode, GetDoubleValueTwo(), ComputePlanarReflectionPlane(), null, selection.SelectionMin, selection.SelectionMax);
+					planarShadowRenderer.DrawBase(myParams.RenderContext, OrientationMode, GetDoubleValueTwo(), ComputePlanarReflectionPlane(), null, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax);
 
 					if (CanUseSeparateBuffers(myParams))
 					{
@@ -300,8 +300,8 @@ namespace devDept.Eyeshot.Control
 			if (!myParams.PlanarReflections && GetBoundingBoxSettings().Visible)
 			{
 				renderContext.PushModelView();
-				var min = selection.SelectionMin;
-				var max = selection.SelectionMax;
+				var min = boundingBoxSettings.SceneBoxMin;
+				var max = boundingBoxSettings.SceneBoxMax;
 				// The bounding box is drawn in a unit set by the selection minimum and sized by
 				// the selection span.
 				renderContext.SetMatrices(camera.ProjectionMatrix, camera.ModelViewMatrix);
@@ -326,9 +326,9 @@ namespace devDept.Eyeshot.Control
 
 		private bool AnyLightYieldsShadow()
 		{
-			for (int i = 0; i < transformations.Length; i++)
+			for (int i = 0; i < lightSettings.Length; i++)
 			{
-				if (transformations[i].Active && transformations[i].YieldShadow)
+				if (lightSettings[i].Active && lightSettings[i].YieldShadow)
 					return true;
 			}
 			return false;
@@ -374,7 +374,7 @@ namespace devDept.Eyeshot.Control
 
 			vp.Camera.SetupModelView(true, planarReflections, viewportCamParamsMode, isForSelectionBox);
 
-			renderContext.SetSceneAmbient(Utility.ColorToFloatArray(sceneAmbient));
+			renderContext.SetSceneAmbient(Utility.ColorToFloatArray(globalAmbient));
 			renderContext.ProcessMaterial();
 
 			if (CurrentBlockReference != null)
@@ -398,9 +398,9 @@ namespace devDept.Eyeshot.Control
 			double extent = 0;
 
 			if (OrientationMode == orientationType.YAxisUp)
-				extent = selection.SelectionMax.Y - selection.SelectionMin.Y;
+				extent = boundingBoxSettings.SceneBoxMax.Y - boundingBoxSettings.SceneBoxMin.Y;
 			else if (OrientationMode == orientationType.ZAxisUp)
-				extent = selection.SelectionMax.Z - selection.SelectionMin.Z;
+				extent = boundingBoxSettings.SceneBoxMax.Z - boundingBoxSettings.SceneBoxMin.Z;
 
 			// Shadows are skipped when the vertical extent is at most 0.1% of the largest box
 			// dimension, as with a flat scene. An orientation other than Y-up or Z-up leaves the
@@ -650,11 +650,19 @@ namespace devDept.Eyeshot.Control
 			Array.Copy(prMatrix, vp.Camera.ProjectionMatrix, 16);
 		}
 
+		/// <summary>
+		/// Back colour of the parent control, transparent black when there is none.
+		/// </summary>
+		internal Color ParentBackColor()
+		{
+			return Parent != null ? Parent.BackColor : Color.FromArgb(0, 0, 0, 0);
+		}
+
 		protected virtual void DrawViewportBackground(DrawSceneParams data)
 		{
 			Viewport vp = (Viewport)data.Viewport;
 
-			vp.DrawBackground(data.RenderContext, GetHeight(), data.ZoomRect, false, 0f, GetBackgroundTexture(), false);
+			vp.DrawBackground(data.RenderContext, GetHeight(), data.ZoomRect, false, 0f, ParentBackColor(), false);
 
 			if (vp.DisplayMode == displayType.Rendered)
 			{

@@ -857,7 +857,7 @@ namespace devDept.Eyeshot.Control
                 }
                 else if (ControlData.isHardwareAccelerated && viewport.afjh != displayType.Wireframe)
                 {
-                    ApplyOrientationBounds(viewport, min, agbe.mnb(OrientationMode2, null, min, max, GetDoubleValueOne()));
+                    ApplyOrientationBounds(viewport, min, planarShadowRenderer.mnb(OrientationMode2, null, min, max, GetDoubleValueOne()));
                 }
                 points.AddRange(Utility.GetBoundingBoxCorners(min, max));
             }
@@ -901,16 +901,16 @@ namespace devDept.Eyeshot.Control
                 // restored only in those same modes.
                 switch (WaitCursorMode2)
                 {
-                    case waitCursorType.Gnaw:
-                    case waitCursorType.Wait:
-                        SetCursorForType(Workspace.cursorType.Wait);
+                    case waitCursorType.BoundingBoxOnly:
+                    case waitCursorType.RegenAndBoundingBox:
+                        SetCursorForType(cursorType.Wait);
                         break;
                 }
                 UpdateBoundingBox();
                 switch (WaitCursorMode2)
                 {
-                    case waitCursorType.Gnaw:
-                    case waitCursorType.Wait:
+                    case waitCursorType.BoundingBoxOnly:
+                    case waitCursorType.RegenAndBoundingBox:
                         SetCursorFromContainer(CursorContainer);
                         break;
                 }
@@ -1058,7 +1058,7 @@ namespace devDept.Eyeshot.Control
         {
             if (renderContext != null && HasShadowedViewport())
             {
-                agbe.mmy(RendererVersion, GetActiveEntities(), boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax, this);
+                planarShadowRenderer.DrawShadows(RendererVersion, GetActiveEntities(), boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax, this);
             }
         }
         internal void UploadEntities()
@@ -1078,7 +1078,7 @@ namespace devDept.Eyeshot.Control
                 // instead of being thrown, so a bad upload never escapes to the caller.
                 try
                 {
-                    agbe.mmy(RendererVersion, source, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax, this);
+                    planarShadowRenderer.DrawShadows(RendererVersion, source, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax, this);
                     RecoverFromGlError();
                 }
                 catch (Exception ex)

@@ -979,7 +979,7 @@ namespace devDept.Eyeshot.Control
 
 			// A NaN elevation means no floor height could be found, so the default XY plane is
 			// returned unchanged.
-			double elevation = reflectionHelper.GetElevation(OrientationMode, null, sceneExtents.Max, sceneExtents.Min, GetDoubleValueOne());
+			double elevation = reflectionHelper.GetElevation(OrientationMode, null, boundingBoxSettings.Max, boundingBoxSettings.Min, GetDoubleValueOne());
 
 			if (double.IsNaN(elevation))
 				return plane;

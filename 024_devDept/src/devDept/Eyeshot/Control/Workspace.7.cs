@@ -198,8 +198,8 @@ namespace devDept.Eyeshot.Control
 
         private bool ShouldDrawSsao(DrawSceneParams p)
         {
-            // In progressive drawing, SSAO is skipped while the progressiveDrawing flag is set.
-            return IsAmbientOcclusionEnabled() && !p.SkipSsao && p.Viewport.DisplayMode == displayType.Rendered && !p.PlanarReflections && !p.RenderContext.IsDrawingForDepth && (!p.isProgressiveDrawing || !progressiveDrawing);
+            // In progressive drawing, SSAO is skipped while the transparencyPassStarted flag is set.
+            return IsAmbientOcclusionEnabled() && !p.SkipSsao && p.Viewport.DisplayMode == displayType.Rendered && !p.PlanarReflections && !p.RenderContext.IsDrawingForDepth && (!p.isProgressiveDrawing || !transparencyPassStarted);
         }
 
         private bool ShouldDrawImageBasedSilhouettes(DrawSceneParams p)
@@ -207,7 +207,7 @@ namespace devDept.Eyeshot.Control
             if (GetDisplayModeSettings(p.Viewport.DisplayMode).SilhouettesDrawingMode == silhouettesDrawingType.Image && !p.SkipImageBasedSilho &&
                 (p.Viewport.DisplayMode == displayType.Rendered || p.Viewport.DisplayMode == displayType.Shaded || p.Viewport.DisplayMode == displayType.Flat) && !p.PlanarReflections && 
                 !p.RenderContext.IsDrawingForDepth && !p.ObjectManipulatorDrawPreview)
-                    return !p.isProgressiveDrawing || !progressiveDrawing;
+                    return !p.isProgressiveDrawing || !transparencyPassStarted;
 
             return false;
         }
@@ -618,8 +618,8 @@ namespace devDept.Eyeshot.Control
                 Point3D[] bbCorners;
                 // When scene extents are overridden, the override box decides the shortcut, not
                 // the extents computed from the entities.
-                if (sceneExtents.OverrideSceneExtents)
-                    bbCorners = Utility.GetBoundingBoxCorners(sceneExtents.Min, sceneExtents.Max);
+                if (boundingBoxSettings.OverrideSceneExtents)
+                    bbCorners = Utility.GetBoundingBoxCorners(boundingBoxSettings.Min, boundingBoxSettings.Max);
                 else
                     bbCorners = Utility.GetBoundingBoxCorners(p.entityGlobalMin, p.entityGlobalMax);
 
@@ -721,7 +721,7 @@ namespace devDept.Eyeshot.Control
                 }
             }
 
-            if (drawWires)
+            if (ShowCurveDirection)
             {
                 GfxAttributes wireAttributes;
                 if (viewport.CurrentDisplayMode == displayType.HiddenLines && HiddenLines.ColorMethod == hiddenLinesColorMethodType.ObjectColorForEdges)
@@ -844,7 +844,7 @@ namespace devDept.Eyeshot.Control
         {
             renderContext.SetShader(shaderType.Vertices, null, false);
             // The vertex size is relative to screen height.
-            renderContext.SetPointSize(viewport.VertexSize * GetActualScreenInfo().Height, false, false);
+            renderContext.SetPointSize(viewport.VertexSize * UtilityEx.GetScalingLevel().Height, false, false);
             renderContext.SetState(rasterizerStateType.SolidPoints, false);
         }
     }

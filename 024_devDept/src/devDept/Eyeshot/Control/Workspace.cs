@@ -306,15 +306,15 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private readonly Queue<double> FrameTimes;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int fontSize;
+		private int progressiveBatchSize;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int DroppedFrameCount;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool IsFpsVisible;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int fpsTarget;
+		private int progressiveStartIndex;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool useFpsForRegen;
+		private bool transparencyPassStarted;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int FpsCounter;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -365,7 +365,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private string TertiaryLabel;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private ObjectManipulator tempLinEntityController;
+		private ObjectManipulator objectManipulator;
 
 		#region Entity Manipulation
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]

@@ -46,7 +46,7 @@ namespace devDept.Eyeshot.Control
             Viewport vp = (Viewport)drawSceneParams.Viewport;
             return new ReflectionShaderParameters(renderContext, drawSceneParams.ViewFrame, vp.Camera, RenderedDisplaySettings.ShadowMode, RenderedDisplaySettings.RealisticShadowQuality,
                                                        vp.BackgroundInternal, BackfaceSettings, RenderedDisplaySettings.EnvironmentMapping, drawSceneParams.DrawScale / drawSceneParams.ViewportScaleRatio,
-                                                       drawSceneParams.ZoomRect, GetReflectionOption(), RenderedDisplaySettings.PlanarReflectionsIntensity, drawSceneParams.PlanarReflectionsPlane,
+                                                       drawSceneParams.ZoomRect, ParentBackColor(), RenderedDisplaySettings.PlanarReflectionsIntensity, drawSceneParams.PlanarReflectionsPlane,
                                                        d, CurrentTransformation ?? new Identity());
         }
 
@@ -873,7 +873,7 @@ namespace devDept.Eyeshot.Control
 
 		private void RestoreMulticolorLighting(ShaderParameters roShP, bool[] originalStatus)
 		{
-			renderContext.SetSceneAmbient(Utility.ColorToFloatArray(ambientColor));
+			renderContext.SetSceneAmbient(Utility.ColorToFloatArray(globalAmbient));
 			renderContext.EndDrawMulticolorWithAmbientAndDiffuse(roShP);
 
 			// Assumes originalStatus has at least as many entries as the active lights.
