@@ -626,7 +626,7 @@ namespace devDept.Eyeshot.Control
 				if (!navigationActive)
 				{
 					navigationActive = true;
-					ahjx(true);
+					SetNavigationActive(true);
 				}
 			}
 			else
@@ -634,7 +634,7 @@ namespace devDept.Eyeshot.Control
 				if (navigationActive)
 				{
 					navigationActive = false;
-					ahjx(false);
+					SetNavigationActive(false);
 				}
 			}
 		}

@@ -840,6 +840,133 @@ namespace devDept.Eyeshot.Control
             renderContext.SetShader(shaderType.FlatColor, null, false);
         }
 
+        /// <summary>
+        /// Shaded colour: faces are lit with the colour on both sides, lines and points are drawn
+        /// unlit. A selected entity takes the selection colour.
+        /// </summary>
+        private void ApplyShadedColorSelection(ShaderParameters shaderParams, DrawParams data, entityNatureType nature, Color entityColor, Material material, bool selected, Color selectionColor, bool setInsideColors)
+        {
+            SetCameraProjection(data.Viewport.Camera, selected);
+            Color color = selected ? selectionColor : entityColor;
+            if (nature == entityNatureType.Polygon || nature == entityNatureType.RichPolygon)
+            {
+                renderContext.SetLighting(true);
+                renderContext.SetMaterialFrontAmbientAndDiffuse(color, false);
+                renderContext.SetMaterialBackDiffuse(color, false);
+            }
+            else
+            {
+                renderContext.SetLighting(false);
+                renderContext.SetColorWireframe(color, false);
+            }
+            // The inside colours are recorded only when the entity itself is selected.
+            if (selected && setInsideColors)
+            {
+                data.InsideSelectionColor = Color.FromArgb(entityColor.A, selectionColor);
+                data.InsideColor = entityColor;
+                data.ColorMode = colorType.Shaded;
+            }
+        }
+
+        /// <summary>
+        /// Unlit: the entity colour (the selection colour with the entity alpha when selected) is
+        /// the only thing that shows.
+        /// </summary>
+        private void ApplyUnlitWireColor(ShaderParameters shaderParams, DrawParams data, entityNatureType nature, Color entityColor, Material material, bool selected, Color selectionColor, bool setInsideColors)
+        {
+            SetCameraProjection(data.Viewport.Camera, selected);
+            Color color = selected ? Color.FromArgb(entityColor.A, selectionColor) : entityColor;
+            data.RenderContext.SetLighting(false);
+            renderContext.SetColorWireframe(color, false);
+            if (selected && setInsideColors)
+            {
+                data.InsideColor = entityColor;
+                data.InsideSelectionColor = color;
+                data.ColorMode = colorType.Wireframe;
+            }
+        }
+
+        /// <summary>
+        /// Unlit material colour; unselected textured materials switch to the texture shader.
+        /// </summary>
+        private void ApplyTexturedWireColor(ShaderParameters shaderParams, DrawParams data, entityNatureType nature, Color entityColor, Material material, bool selected, Color selectionColor, bool setInsideColors)
+        {
+            SetCameraProjection(data.Viewport.Camera, selected);
+            if (!selected && material.TextureImage != null)
+            {
+                renderContext.SetShader(material.AlphaMapImage != null ? shaderType.DiffuseTexture2 : shaderType.DiffuseTexture1, shaderParams, false);
+                material.SetTexture(renderContext);
+            }
+            // The selection colour keeps the material alpha, so a transparent material stays
+            // transparent when selected.
+            Color color = selected ? Color.FromArgb(material.Diffuse.A, selectionColor) : material.Diffuse;
+            if (selected && setInsideColors)
+            {
+                data.InsideColor = material.Diffuse;
+                data.InsideSelectionColor = color;
+                data.ColorMode = colorType.Wireframe;
+            }
+            data.RenderContext.SetLighting(false);
+            data.RenderContext.SetColorWireframe(color, false);
+        }
+
+        /// <summary>
+        /// Front ambient from the entity colour, selected or not.
+        /// </summary>
+        private void ApplyFrontAmbientColor(ShaderParameters shaderParams, DrawParams data, entityNatureType nature, Color entityColor, Material material, bool selected, Color selectionColor, bool setInsideColors)
+        {
+            SetCameraProjection(data.Viewport.Camera, selected);
+            Color color = selected ? Color.FromArgb(entityColor.A, selectionColor) : entityColor;
+            renderContext.SetMaterialFrontAmbient(color, false);
+            if (selected && setInsideColors)
+            {
+                data.InsideColor = entityColor;
+                data.InsideSelectionColor = color;
+                data.ColorMode = colorType.ColorFrontMaterialAmbient;
+            }
+        }
+
+        /// <summary>
+        /// Material colour on the front (ambient and diffuse) and back (diffuse) faces; selected
+        /// entities are drawn in the selection colour. Unselected textured materials switch to
+        /// the texture shader.
+        /// </summary>
+        private void ApplyTexturedShadedColor(ShaderParameters shaderParams, DrawParams data, entityNatureType nature, Color entityColor, Material material, bool selected, Color selectionColor, bool setInsideColors)
+        {
+            SetCameraProjection(data.Viewport.Camera, selected);
+            if (!selected && material.TextureImage != null)
+            {
+                renderContext.SetShader(material.AlphaMapImage != null ? shaderType.DiffuseTexture2 : shaderType.DiffuseTexture1, shaderParams, false);
+                material.SetTexture(renderContext);
+            }
+            ApplyWireOrDiffuseColor(shaderParams, data, nature, material.Diffuse, material, selected, selectionColor, setInsideColors);
+        }
+
+        /// <summary>
+        /// Entity colour on the front (ambient and diffuse) and back (diffuse) faces; selected
+        /// entities are drawn in the selection colour as wires.
+        /// </summary>
+        private void ApplyWireOrDiffuseColor(ShaderParameters shaderParams, DrawParams data, entityNatureType nature, Color entityColor, Material material, bool selected, Color selectionColor, bool setInsideColors)
+        {
+            SetCameraProjection(data.Viewport.Camera, selected);
+            Color color = selected ? Color.FromArgb(entityColor.A, selectionColor) : entityColor;
+            if (selected)
+            {
+                renderContext.SetColorWireframe(color, false);
+                if (setInsideColors)
+                {
+                    data.InsideColor = entityColor;
+                    data.InsideSelectionColor = color;
+                    data.ColorMode = colorType.ColorWireFrameSelected_ColorFrontMaterialAmbientDiffuse_ColorBackMaterialDiffuseNotSelected;
+                }
+            }
+            else
+            {
+                renderContext.SetMaterialFrontAmbientAndDiffuse(color, false);
+                renderContext.SetMaterialBackDiffuse(color, false);
+            }
+        }
+
         private void SetupVertexDrawing(Viewport viewport)
         {
             renderContext.SetShader(shaderType.Vertices, null, false);
