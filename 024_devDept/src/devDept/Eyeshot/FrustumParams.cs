@@ -22,10 +22,25 @@ namespace devDept.Eyeshot
             Transformation = transformation;
         }
 
+        /// <summary>
+        /// Frustum test of a workspace's entities, with the blocks their references point to.
+        /// </summary>
+        public FrustumParams(Plane[] frustum, Control.Workspace workspace, BlockKeyedCollection blocks)
+        {
+            Frustum = frustum;
+            Workspace = workspace;
+            Blocks = blocks;
+        }
+
         /// <summary>Planes bounding the frustum; null means everything is inside.</summary>
         public Plane[] Frustum { get; set; }
 
         public Environment Environment { get; set; }
+
+        public Control.Workspace Workspace { get; set; }
+
+        /// <summary>Blocks the block references of the tested entities point to.</summary>
+        public BlockKeyedCollection Blocks { get; set; }
 
         public Transformation Transformation { get; set; }
 

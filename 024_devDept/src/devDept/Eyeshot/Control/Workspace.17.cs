@@ -190,6 +190,14 @@ namespace devDept.Eyeshot.Control
 
             return ProgressBar.Contains(e.Location);
         }
+        /// <summary>
+        /// Restricts the mouse cursor to the rectangle, in client coordinates; an empty rectangle
+        /// frees it.
+        /// </summary>
+        internal void ClipCursor(Rectangle rect)
+        {
+            Cursor.Clip = rect == Rectangle.Empty ? Rectangle.Empty : RectangleToScreen(rect);
+        }
         private void UpdateOverlayHover(Viewport viewport, Point location)
         {
             ToolBar hitToolBar;
@@ -583,7 +591,7 @@ namespace devDept.Eyeshot.Control
             }
             if (!agae) 
             {
-                ahjy(Rectangle.Empty); 
+                ClipCursor(Rectangle.Empty); 
             }
             if (!viewport.afoh())
             {

@@ -11,6 +11,7 @@ using System.Collections;
 using System.Linq;
 using System.Drawing.Drawing2D;
 using static devDept.Eyeshot.Environment;
+using Point = System.Drawing.Point;
 using ComputeEntitiesVisibilityParams = devDept.Eyeshot.Environment.ComputeEntitiesVisibilityParams<devDept.Eyeshot.Entities.Entity>;
 
 namespace devDept.Eyeshot.Control
