@@ -9,6 +9,34 @@ using devDept.Graphics;
 
 internal sealed partial class BspRenderer
 {
+	public enum NodeKind
+	{
+		Branch = 0,
+		FrontLeaf = 1,
+		BackLeaf = 2
+	}
+
+	/// <summary>
+	/// The values -1 and 1 are multiplied together as signs when edges are classified.
+	/// </summary>
+	internal enum PlaneSide
+	{
+		Negative = -1,
+		OnPlane = 0,
+		Positive = 1
+	}
+
+	/// <summary>
+	/// Tuning of the tree: how many candidate planes ChooseSplitPlane tries, and whether only the
+	/// coplanar group facing the camera is drawn at a split node.
+	/// </summary>
+	internal static class BspSettings
+	{
+		internal static int MAX_CANDIDATES = 48;
+
+		internal static bool frontFacingOnly = false;
+	}
+
 	private RenderContextBase renderContext;
 	private static float tolerance;
 
@@ -340,10 +368,10 @@ internal sealed partial class BspRenderer
 		// Planarity check. The fourth corner must lie on the plane through a with normal e, within
 		// tolerance. If it does not, the quad becomes two triangles (a,b,c) and (a,c,d), and the
 		// second gets its own normal, so that neither is non-planar when split.
-		if (Math.Abs(Vector3D.Dot(a, e) - Vector3D.Dot(d, e)) > tolerance)
+		if (Math.Abs(Vector3D.Dot(a.AsVector, e) - Vector3D.Dot(d.AsVector, e)) > tolerance)
 		{
 			AddPolygon(a, b, c, e, f, g, i);
-			AddPolygon(a, c, d, Quad.ComputeNormal(a, c, d), f, g, i);
+			AddPolygon(a, c, d, new Vector3D(a, c, d), f, g, i);
 			return;
 		}
 		Plane b2 = new Plane(a, e);
@@ -584,7 +612,7 @@ internal sealed partial class BspRenderer
 		backfaceSettings = f;
 		Point3D location = a.Camera.Location;
 		Vector3D viewNormal = a.Camera.ViewNormal;
-		Render(a.afjh, b, location, viewNormal, c, d, e);
+		Render(a.DisplayMode, b, location, viewNormal, c, d, e);
 	}
 
 	private void Render(displayType display, BspNode b, Point3D c, Vector3D d, FrontFacingTest e, IEnvironment f, Color g)

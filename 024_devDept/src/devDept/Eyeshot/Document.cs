@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot
 {
@@ -106,6 +107,21 @@ namespace devDept.Eyeshot
 		/// Gets or sets the color of entities whose color comes from nowhere else.
 		/// </summary>
 		public Color DefaultColor { get; set; } = Color.Black;
+
+		/// <summary>
+		/// Gets or sets the units the model is measured in.
+		/// </summary>
+		public linearUnitsType Units { get; set; } = linearUnitsType.Millimeters;
+
+		/// <summary>
+		/// Gets or sets the maximum number of line type pattern repetitions between two vertices of a curve.
+		/// </summary>
+		public int MaxPatternRepetitions { get; set; } = 1000;
+
+		/// <summary>
+		/// Gets or sets the maximum number of pattern lines of a hatch.
+		/// </summary>
+		public int MaxHatchPatternLines { get; set; } = 1000000;
 
 		/// <summary>
 		/// Gets or sets when the attributes of block references are shown.

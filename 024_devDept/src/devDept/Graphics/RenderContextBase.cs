@@ -401,7 +401,7 @@ namespace devDept.Graphics
 
 		#region Shaders
 
-		public abstract object CurrentShader { get; }
+		public abstract shaderType CurrentShader { get; }
 
 		public abstract void SetShader(shaderType type, ShaderParameters shaderParams, bool force);
 
@@ -590,6 +590,11 @@ namespace devDept.Graphics
 		/// Draws the primitives buffered since the last call.
 		/// </summary>
 		public abstract void DrawCurrentBuffer();
+
+		/// <summary>
+		/// Starts buffering triangles, drawn by the next <see cref="DrawCurrentBuffer"/>.
+		/// </summary>
+		public abstract void GLBeginDrawTriangles();
 
 		public abstract void EndDrawBufferedLines();
 

@@ -1000,7 +1000,7 @@ namespace devDept.Eyeshot.Control
 					SkipSsao = true
 				};
 
-				ahjf.UpdateActiveLights(agaz);
+				ahjf.UpdateActiveLights(lights);
 
 				if (ahjf.ShadersSupported)
 				{

@@ -160,6 +160,8 @@ namespace devDept.Eyeshot.Control
             UpdateScene();
         }
 
+        private bool showCurveDirection;
+
         /// <summary>
         /// <para>If true, curve direction is displayed.</para>
         /// </summary>
@@ -345,6 +347,8 @@ namespace devDept.Eyeshot.Control
         }
 
         // DEFAULT COLOR
+        private Color defaultColor;
+
         internal Color GetBackgroundColor()
         {
             return defaultColor;
@@ -900,6 +904,8 @@ namespace devDept.Eyeshot.Control
             }
         }
 
+        private bool showFps;
+
         // Visibility of the text string that contains the current fps (frames per second).
         [Category("Workspace"),
         Description("Frame per second rate text visibility status.")]
@@ -927,12 +933,12 @@ namespace devDept.Eyeshot.Control
         // WorldUnits
         internal linearUnitsType GetLinearUnits()
         {
-            return baseRestartLoop.Units;
+            return Document.Units;
         }
 
         internal void SetLinearUnits(linearUnitsType a)
         {
-            baseRestartLoop.Units = a;
+            Document.Units = a;
         }
 
         internal float GetLineWeightScale()
@@ -1176,14 +1182,14 @@ namespace devDept.Eyeshot.Control
 
         internal int GetIntegerValue()
         {
-            return isInFrustumControlVertices;
+            return fpsTarget;
         }
 
         internal void SetIntegerValue(int a)
         {
             // Changing this count resets the progressive state and then recomputes the frame
             // budget, in that order.
-            isInFrustumControlVertices = a;
+            fpsTarget = a;
             ResetProgressiveState();
             UpdateFrameBudget();
         }
@@ -1200,10 +1206,10 @@ namespace devDept.Eyeshot.Control
         Description("Gets or sets the maximum number of pattern repetitions allowed between two vertices of a curve.")]
         public int MaxPatternRepetitions
         {
-            get { return baseRestartLoop.MaxPatternRepetitions; }
+            get { return Document.MaxPatternRepetitions; }
             set
             {
-                baseRestartLoop.MaxPatternRepetitions = value;
+                Document.MaxPatternRepetitions = value;
             }
         }
 
@@ -1225,10 +1231,10 @@ namespace devDept.Eyeshot.Control
         Description("Gets or sets the maximum number of hatch pattern lines allowed for an Hatch.")]
         public int MaxHatchPatternLines
         {
-            get { return baseRestartLoop.MaxHatchPatternLines; }
+            get { return Document.MaxHatchPatternLines; }
             set
             {
-                baseRestartLoop.MaxHatchPatternLines = value;
+                Document.MaxHatchPatternLines = value;
             }
         }
 

@@ -528,12 +528,12 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal BoundingBoxSettings boundingBoxSettings;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private ButtonSettings buttonSettings;
+		private ButtonSettings buttonStyle;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool sessionStarted;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal LightSettings[] lightSettings;
+		internal LightSettings[] lights;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal Color globalAmbient;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -557,7 +557,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal DisplayModeSettingsShaded ShadedDisplayOptions;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal DisplayModeSettingsFlat displayModeSettingsFlat;
+		internal DisplayModeSettingsFlat flatSettings;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal DisplayModeSettingsRendered RenderedDisplayOptions;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -572,7 +572,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int mouseMoveBehavior;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private Camera.perspectiveFitType perspectiveFitType;
+		private Camera.perspectiveFitType isInFrustumMode;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal HiddenLinesSettings HiddenLinesOptions;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
