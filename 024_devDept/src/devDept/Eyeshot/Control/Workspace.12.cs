@@ -509,16 +509,21 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		}
 	}
 
+	/// <summary>
+	/// Inverse of <see cref="CurrentTransformation"/>, built on first use; cleared whenever the block stack changes.
+	/// </summary>
+	private Transformation _currentTransformation;
+
 	internal Transformation GetInverseCurrentTransformation()
 	{
 		if (CurrentTransformation != null)
 		{
-			if (afys == null)
+			if (_currentTransformation == null)
 			{
-				afys = (Transformation)CurrentTransformation.Clone();
-				afys.Invert();
+				_currentTransformation = (Transformation)CurrentTransformation.Clone();
+				_currentTransformation.Invert();
 			}
-			return afys;
+			return _currentTransformation;
 		}
 		return null;
 	}
@@ -684,7 +689,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		GetCurrentBlockReferences().Push(new CurrentBlockRefData(index, blockReference, parentReference));
 		// Clearing the cached inverse forces GetInverseCurrentTransformation to rebuild it for the
 		// new top of stack; leaving it would keep the previous level's inverse.
-		afys = null;
+		_currentTransformation = null;
 		// The parent reference carries the inverse of the entered reference's full transformation,
 		// so the surrounding scene is drawn in the entered block's local space. Cloning keeps
 		// Invert from changing the reference's own transformation.

@@ -496,7 +496,7 @@ namespace devDept.Eyeshot.Control
 
 		bool IWorkspaceInternal.skipMoveTo => IsPicking;
 
-		BlockReference IWorkspaceInternal.BlockReferenceForObjectManipulator => afyp;
+		BlockReference IWorkspaceInternal.BlockReferenceForObjectManipulator => selectingBlock;
 
 		IObjectManipulator IWorkspaceInternal.ObjectManipulator => Manipulator;
 
@@ -533,7 +533,7 @@ namespace devDept.Eyeshot.Control
 
 		void IWorkspaceInternal.FireSelectionChanged(SelectionChangedEventArgs e)
 		{
-			FireSelectionChanged(e);
+			EyeshotSelectionChanged(e);
 		}
 
 		Color IWorkspaceInternal.MakeDarkerColor(Color inputColor, double factor)
@@ -680,7 +680,7 @@ namespace devDept.Eyeshot.Control
 			ResolveTextFont(str, rc, textStyle, fontsDataCollection, isAnnotation, out listWord);
 		}
 
-		Color IWorkspaceInternal.ambientLight => agba;
+		Color IWorkspaceInternal.ambientLight => globalAmbient;
 
 		void IWorkspaceInternal.AddToken(string token, RenderContextBase rc, string tokenized, fontStyle fontStyle, FontData fontData)
 		{

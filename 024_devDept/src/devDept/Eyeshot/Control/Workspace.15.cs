@@ -363,7 +363,7 @@ namespace devDept.Eyeshot.Control
 					{
 						// The Z range is invalidated only on the first press; repeats of a held
 						// key are already in the navigation set and keep it.
-						if (!currentKeyboardNavigationMode.Contains(e.KeyCode))
+						if (!KeyTracker.IsDown(e.KeyCode))
 							viewport.Camera.InvalidateZRange(true);
 
 						switch (zoomChange)
@@ -392,7 +392,7 @@ namespace devDept.Eyeshot.Control
 
 					if (panChange != NavigationDirection.None)
 					{
-						if (!currentKeyboardNavigationMode.Contains(e.KeyCode))
+						if (!KeyTracker.IsDown(e.KeyCode))
 							viewport.Camera.InvalidateZRange(true);
 
 						switch (panChange)
@@ -429,7 +429,7 @@ namespace devDept.Eyeshot.Control
 						// The rotation center is reset to the viewport middle on a first press or
 						// after the flag was cleared; IsShortcutEnabled then holds it while the
 						// key repeats.
-						if (!currentKeyboardNavigationMode.Contains(e.KeyCode) || !IsShortcutEnabled)
+						if (!KeyTracker.IsDown(e.KeyCode) || !IsShortcutEnabled)
 							viewport.ScreenToViewport(viewport.Size.Width / 2, viewport.Size.Height / 2);
 
 						IsShortcutEnabled = true;
@@ -466,13 +466,13 @@ namespace devDept.Eyeshot.Control
 
 				// The key is recorded after zoom/pan/rotate ran, so their Contains checks above
 				// see only earlier keys.
-				currentKeyboardNavigationMode.Add(e.KeyCode, e.Modifiers);
+				KeyTracker.KeyDown(e.KeyCode, e.Modifiers);
 
 
 				//Navigation
 				if (!invalidate && IsNavigationKey(e.KeyCode) && !e.Handled && NavigationTimer == null)
 				{
-					viewport.NavigationKeyDown(this, currentKeyboardNavigationMode, keyboardMode, 1d);
+					viewport.NavigationKeyDown(this, KeyTracker, keyboardMode, 1d);
 					invalidate = true;
 
 					IsNavigationActive = true;
@@ -729,7 +729,7 @@ namespace devDept.Eyeshot.Control
 			}
 
 			// With Ctrl held, zoom and pan keys are input keys; without it, only rotate keys are.
-			if (currentKeyboardNavigationMode.Contains(modifierKeys.Ctrl))
+			if (KeyTracker.IsDown(modifierKeys.Ctrl))
 			{
 				if (GetActiveViewport().Zoom.Enabled)
 				{
@@ -775,7 +775,7 @@ namespace devDept.Eyeshot.Control
 
 
 			// The key is removed so later presses count as first presses.
-			currentKeyboardNavigationMode.Remove(e.KeyCode, e.Modifiers);
+			KeyTracker.KeyUp(e.KeyCode, e.Modifiers);
 			base.OnKeyUp(e);
 		}
 
@@ -818,7 +818,7 @@ namespace devDept.Eyeshot.Control
 				}
 				else
 				{
-					selectedViewport.NavigationKeyDown(this, currentKeyboardNavigationMode, keyboardMode, 1);
+					selectedViewport.NavigationKeyDown(this, KeyTracker, keyboardMode, 1);
 
 					RedrawCurrent();
 
@@ -850,6 +850,12 @@ namespace devDept.Eyeshot.Control
 
 
 		#region Pick
+
+		internal Cursor zoomWindowCursor;
+		internal Cursor zoomCursor;
+		internal Cursor panCursor;
+		internal Cursor rotateCursor;
+		internal Cursor pickBoxCursor;
 
 		internal void LoadPickCursor()
 		{

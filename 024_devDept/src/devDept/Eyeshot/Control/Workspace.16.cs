@@ -96,7 +96,7 @@ namespace devDept.Eyeshot.Control
 			if (agae)
 			{
 				agae = false;
-				agap.Reset();
+				lassoSelector.Reset();
 
 				if (ahjf != null)
 				{
@@ -431,7 +431,7 @@ namespace devDept.Eyeshot.Control
 					// is also discarded, so its points do not carry over into the next selection.
 					agae = false;
 					if (IsSelectByPolygonAction())
-						agap.Reset();
+						lassoSelector.Reset();
 				}
 
 				StartZoomPanRotate(argsMod, vpUnderMouse);

@@ -596,7 +596,7 @@ namespace devDept.Eyeshot.Control
             agad = false;
             // The final repaint is skipped while a camera animation is running or while agap
             // reports busy.
-            if (!viewport.IsCameraAnimating() && !agap.vmv())
+            if (!viewport.IsCameraAnimating() && !lassoSelector.vmv())
             {
                 PaintBackBuffer();
                 SwapBuffers();

@@ -139,24 +139,28 @@ namespace devDept.Eyeshot.Control
             }
         }
 
+        // Ticks added to the elapsed count at each animation tick, and milliseconds between ticks.
+        private int animationStep;
+        private int animationInterval;
+
         internal int GetAnimationStep()
         {
-            return agck;
+            return animationStep;
         }
 
         internal void SetAnimationStep(int value)
         {
-            agck = value;
+            animationStep = value;
         }
 
         internal int GetAnimationInterval()
         {
-            return agcl;
+            return animationInterval;
         }
 
         internal void SetAnimationInterval(int durationMilliseconds)
         {
-            agcl = durationMilliseconds;
+            animationInterval = durationMilliseconds;
         }
 
         internal int GetAnimationElapsed()
@@ -545,8 +549,8 @@ namespace devDept.Eyeshot.Control
 		[Category("Workspace")]
 		public event SelectionChangedEventHandler SelectionChanged
 		{
-			add { agco += value; }
-			remove { agco -= value; }
+			add { selectionChangedHandler += value; }
+			remove { selectionChangedHandler -= value; }
 		}
 		#endregion
 		#endregion
@@ -822,6 +826,8 @@ namespace devDept.Eyeshot.Control
 		private bool ShouldSerializeAnimateCamera() { return AnimateCamera; }
 		private void ResetAnimateCamera() { AnimateCamera = false; }
 
+		private int animateCameraDuration = 300;
+
 		/// <summary>
 		/// Gets or sets the duration of the camera animation.
 		/// </summary>
@@ -829,8 +835,8 @@ namespace devDept.Eyeshot.Control
 		[Description("Gets or sets the duration of the camera animation.")]
 		public int AnimateCameraDuration
 		{
-			get { return agcr; }
-			set { agcr = value; }
+			get { return animateCameraDuration; }
+			set { animateCameraDuration = value; }
 		}
 
 		/// <summary>
@@ -865,7 +871,7 @@ namespace devDept.Eyeshot.Control
 		protected override void OnMouseClick(MouseEventArgs e)
 		{
             if (MultiTouchHandler != null && MultiTouchHandler.IsSupported())
-				aful?.Invoke(this, e);
+				CustomMouseDown?.Invoke(this, e);
 
 			base.OnMouseClick(e);
 		}
@@ -915,12 +921,12 @@ namespace devDept.Eyeshot.Control
 						{
 							case actionType.SelectByPick:
 								ProcessSelection(r, true, isMulti, e, true);
-								ZoomToFitDisplayCaption(e);
+								EyeshotSelectionChanged(e);
 								break;
 							case actionType.SelectVisibleByPick:
 							case actionType.SelectVisibleByPickDynamic:
 								ProcessSelectionVisibleOnly(r, true, isMulti, e, true, false);
-								ZoomToFitDisplayCaption(e);
+								EyeshotSelectionChanged(e);
 								break;
 							case actionType.SelectVisibleByPickLabel:
 								ProcessSelectionVisibleOnlyLabels(r, true, isMulti, e, true);

@@ -55,7 +55,7 @@ namespace devDept.Eyeshot.Control
 					{
 						// AddPoint returns true only when the lasso is ready to be applied. Until
 						// then each mouse up just adds a vertex and no selection is processed.
-						if (agap.AddPoint(e, this, vp))
+						if (lassoSelector.AddPoint(e, this, vp))
 						{
 							// Deselection is gathered into eventArgs before the new selection is
 							// processed, so added and removed items are reported in one event.
@@ -64,23 +64,23 @@ namespace devDept.Eyeshot.Control
 							switch (currentAction)
 							{
 								case actionType.SelectByPolygon:
-									ProcessSelectionByPolygon(agap.Points, invert, eventArgs);
-									FinalizeSelectionForMouseUp(eventArgs);
+									ProcessSelectionByPolygon(lassoSelector.Points, invert, eventArgs);
+									EyeshotSelectionChanged(eventArgs);
 									break;
 								case actionType.SelectByPolygonEnclosed:
-									ProcessSelectionByPolygonEnclosed(agap.Points, invert, eventArgs);
-									FinalizeSelectionForMouseUp(eventArgs);
+									ProcessSelectionByPolygonEnclosed(lassoSelector.Points, invert, eventArgs);
+									EyeshotSelectionChanged(eventArgs);
 									break;
 								case actionType.SelectByPolygonVisibleOnly:
-									ProcessSelectionByPolygonVisibleOnly(agap.Points, invert, eventArgs);
-									FinalizeSelectionForMouseUp(eventArgs);
+									ProcessSelectionByPolygonVisibleOnly(lassoSelector.Points, invert, eventArgs);
+									EyeshotSelectionChanged(eventArgs);
 									break;
 							}
 						}
 
 						// The Process methods reset the lasso after selecting. Once no points
 						// remain, the polygon interaction is over and the flag is cleared.
-						if (!agap.HasPoints())
+						if (!lassoSelector.HasPoints())
 						{
 							agae = false;
 						}
@@ -106,15 +106,15 @@ namespace devDept.Eyeshot.Control
 								{
 									case actionType.SelectVisibleByPick:
 										ProcessSelectionVisibleOnly(selectionRect, false, invert, eventArgs);
-										FinalizeSelectionForMouseUp(eventArgs);
+										EyeshotSelectionChanged(eventArgs);
 										break;
 									case actionType.SelectByPick:
 										ProcessSelection(selectionRect, false, invert, eventArgs, true);
-										FinalizeSelectionForMouseUp(eventArgs);
+										EyeshotSelectionChanged(eventArgs);
 										break;
 									case actionType.SelectEnclosedByPick:
 										ProcessSelectionEnclosed(selectionRect, false, invert, eventArgs);
-										FinalizeSelectionForMouseUp(eventArgs);
+										EyeshotSelectionChanged(eventArgs);
 										break;
 								}
 							}
@@ -156,8 +156,8 @@ namespace devDept.Eyeshot.Control
 		public virtual void ProcessSelectionByPolygon(List<Point2D> selectionPolygon, bool invert, SelectionChangedEventArgs eventArgs)
 		{
 			int[] pickingResults;
-			agap.SelectEntities(this, selectionPolygon, invert, eventArgs, true, false, false, out pickingResults, actionType.SelectByPolygon);
-			agap.Reset();
+			lassoSelector.SelectEntities(this, selectionPolygon, invert, eventArgs, true, false, false, out pickingResults, actionType.SelectByPolygon);
+			lassoSelector.Reset();
 		}
 
 		/// <summary>
@@ -169,8 +169,8 @@ namespace devDept.Eyeshot.Control
 		public virtual void ProcessSelectionByPolygonEnclosed(List<Point2D> selectionPolygon, bool invert, SelectionChangedEventArgs eventArgs)
 		{
 			int[] pickingResults;
-			agap.SelectEntities(this, selectionPolygon, invert, eventArgs, true, false, false, out pickingResults, actionType.SelectByPolygonEnclosed);
-			agap.Reset();
+			lassoSelector.SelectEntities(this, selectionPolygon, invert, eventArgs, true, false, false, out pickingResults, actionType.SelectByPolygonEnclosed);
+			lassoSelector.Reset();
 		}
 
 		/// <summary>
@@ -183,8 +183,8 @@ namespace devDept.Eyeshot.Control
 		public virtual void ProcessSelectionByPolygonVisibleOnly(List<Point2D> selectionPolygon, bool invert, SelectionChangedEventArgs eventArgs)
 		{
 			int[] pickingResults;
-			agap.SelectEntities(this, selectionPolygon, invert, eventArgs, true, false, false, out pickingResults, actionType.SelectByPolygonVisibleOnly);
-			agap.Reset();
+			lassoSelector.SelectEntities(this, selectionPolygon, invert, eventArgs, true, false, false, out pickingResults, actionType.SelectByPolygonVisibleOnly);
+			lassoSelector.Reset();
 		}
 
 		/// <summary>
@@ -239,18 +239,18 @@ namespace devDept.Eyeshot.Control
 			{
 				activeViewport.Camera.ZBufferData.SelectionImage.InnerSelectionImage = null;
 
-				agct = null;
+				m_HighestPrioritySelectedItem = null;
 			}
 			else if (selItems.Length == 1)
 			{
 				// changed last selected item, must re-draw
-				if (!selItems[0].Equals(agct))
+				if (!selItems[0].Equals(m_HighestPrioritySelectedItem))
 				{
 					// The cached image is only dropped when the single hit differs from the
 					// previous one. Repeating the same pick reuses the cache.
 					activeViewport.Camera.ZBufferData.SelectionImage.InnerSelectionImage = null;
 
-					agct = selItems[0];
+					m_HighestPrioritySelectedItem = selItems[0];
 				}
 			}
 

@@ -153,7 +153,7 @@ namespace devDept.Eyeshot.Control
 				}
 
 				var sim = ToSelectionScope(GetSelectionFilter());
-				GetSelectedSubItems(GetActiveViewport(), rectangle, isSelection, ent, sim, false,
+				GetVisibleEntitiesFromBackBuffer(GetActiveViewport(), rectangle, isSelection, ent, sim, false,
 					                    false, false, out SelectedItem[] ss);
 
 				// Nothing inside the rectangle: the item's sub-item info and selection mode stay
@@ -382,7 +382,7 @@ namespace devDept.Eyeshot.Control
 					ent.Add((Entity)a.Item);
 				}
 
-				GetSelectedSubItems(GetActiveViewport(), rectangle, isSelection, ent, sim, false,
+				GetVisibleEntitiesFromBackBuffer(GetActiveViewport(), rectangle, isSelection, ent, sim, false,
 					false, false, out SelectedItem[] ss);
 				
 				SelectionInfoSubItems brInfo = null;

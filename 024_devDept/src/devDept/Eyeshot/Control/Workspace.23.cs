@@ -74,7 +74,7 @@ namespace devDept.Eyeshot.Control
 						// For a Brep the picking pass returns the selected faces directly as
 						// sub-items. Meshes and solids return triangle indices instead, and those
 						// are grouped into faces below.
-						ahec(GetActiveViewport(), selectionBox, firstOnly, ent, SelectionFlags.Entities, false, false, false, out subItems);
+						GetVisibleEntitiesFromBackBuffer(GetActiveViewport(), selectionBox, firstOnly, ent, SelectionFlags.Entities, false, false, false, out subItems);
 
 						parentInfo = SelectionInfoItemBase.FindInstanceOrCreate(face.Parents, face.Item, null, ((Brep)face.Item).FacesSelectionInfo, ((Brep)face.Item).Faces.Length);
 						// Inner shells keep their own selection info, apart from the outer faces.
@@ -95,7 +95,7 @@ namespace devDept.Eyeshot.Control
 					}
 					else if (face.Item is IFaceSelectable)
 					{
-						int[] idx = ahec(GetActiveViewport(), selectionBox, firstOnly, ent, SelectionFlags.Entities, false, false, false, out _);
+						int[] idx = GetVisibleEntitiesFromBackBuffer(GetActiveViewport(), selectionBox, firstOnly, ent, SelectionFlags.Entities, false, false, false, out _);
 						// Triangle indices from the pick are turned into one SelectedFace per face
 						// element. Several triangles of the same face produce a single entry.
 						subItems = CollectSelectedFaces(flag, idx, face).ToArray();
@@ -527,7 +527,7 @@ namespace devDept.Eyeshot.Control
 		/// <param name="selectableOnly">If true only selectable entities are returned.</param>
 		public virtual void ProcessSelectionVisibleOnlyLabels(System.Drawing.Rectangle selectionBox, bool firstOnly, bool invert, SelectionChangedEventArgs eventArgs, bool selectableOnly = true)
 		{
-			ahec(GetActiveViewport(), selectionBox, firstOnly, Entities, SelectionFlags.Labels, selectableOnly, false, false, out SelectedItem[] selItems);
+			GetVisibleEntitiesFromBackBuffer(GetActiveViewport(), selectionBox, firstOnly, Entities, SelectionFlags.Labels, selectableOnly, false, false, out SelectedItem[] selItems);
 
 			for (int i = 0; i < selItems.Length; i++)
 			{

@@ -153,7 +153,7 @@ namespace devDept.Eyeshot.Control
             bool renderSurfaces = selectionMode == SelectionFlags.Entities || depthPeeling;
 
             if (currentAction == actionType.SelectByFloodFill && renderSurfaces)
-                agap.DrawMaskOverlay(GfxRenderer, vp.Size, depthPeeling);
+                lassoSelector.DrawMaskOverlay(GfxRenderer, vp.Size, depthPeeling);
             
             if (renderSurfaces)
                 GfxRenderer.ProcessClippingPlanes(ClippingPlanes, true);
@@ -425,7 +425,7 @@ namespace devDept.Eyeshot.Control
             }
             
             if (currentAction == actionType.SelectByFloodFill)
-                agap.DisableStencilTest(GfxRenderer);
+                lassoSelector.DisableStencilTest(GfxRenderer);
 
             GfxRenderer.DisableClipPlanes();
             

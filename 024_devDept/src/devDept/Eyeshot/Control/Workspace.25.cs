@@ -33,7 +33,7 @@ namespace devDept.Eyeshot.Control
 
             // Disable lighting during selection
             if (ent.IsPolygonal())
-                _worldContext.SetShader(gr.shaderType.UniformColorNoLightAndFinalColorID);
+                renderContext.SetShader(gr.shaderType.UniformColorNoLightAndFinalColorID);
             else
             {
                 // The selection pass picks by colour ID, so every shader chosen here is a no-light
@@ -43,15 +43,15 @@ namespace devDept.Eyeshot.Control
                 switch (ent.GetPrimitiveTypeForWireframe(myParams.DrawParams))
                 {
                     case gr.shaderPrimitiveType.Points:
-                        _worldContext.SetShader(gr.shaderType.UniformColorNoLightAndFinalColorID);
+                        renderContext.SetShader(gr.shaderType.UniformColorNoLightAndFinalColorID);
                         break;
 
                     case gr.shaderPrimitiveType.Lines:
-                        _worldContext.SetShader(gr.shaderType.UniformColorLinesNoLightAndFinalColorID);
+                        renderContext.SetShader(gr.shaderType.UniformColorLinesNoLightAndFinalColorID);
                         break;
 
                     default:
-                        _worldContext.SetShader(gr.shaderType.UniformColorDisjointLinesNoLightAndFinalColorID);
+                        renderContext.SetShader(gr.shaderType.UniformColorDisjointLinesNoLightAndFinalColorID);
                         break;
                 }
             }
@@ -106,7 +106,7 @@ namespace devDept.Eyeshot.Control
             if (SelectionFilter == selectionFilterType.Edge && lineWeight < 1f)
                 lineWeight = 1.0f;
 
-            ent.SetLineWeight(_worldContext, lineWeight);
+            ent.SetLineWeight(renderContext, lineWeight);
 
             return true;
         }
@@ -125,7 +125,7 @@ namespace devDept.Eyeshot.Control
             // The flag is set whether or not anyone listens to SelectionChanged.
             IsBackgroundBusy = true;
 
-            if (SelectionChanged != null)
+            if (selectionChangedHandler != null)
             {
                 for (int i = 0; i < a.AddedItems.Count; i++)
                 {
@@ -153,7 +153,7 @@ namespace devDept.Eyeshot.Control
                         i--;
                     }
                 }
-                SelectionChanged(this, a);
+                selectionChangedHandler(this, a);
             }
         }
 
@@ -958,7 +958,7 @@ namespace devDept.Eyeshot.Control
         internal SelectedItem[] GeItemsUnderMouseCursor(Viewport vp, Rectangle selectionBox, IList<Entity> entities,
                                                         SelectionFlags backBufferType, bool getFirstOnly, bool selectableOnly, bool leafOnly)
         {
-            _worldContext.MakeCurrent();
+            renderContext.MakeCurrent();
             // Edge, vertex and face picks are first resolved at entity level. Only the entities
             // hit are then examined for their sub-items, which avoids clashes between the facets
             // of different entities in the same buffer.
@@ -1029,14 +1029,14 @@ namespace devDept.Eyeshot.Control
         {
             EnsureViewports();
 
-            if (m_polygonEstimator.IsBusy())
+            if (lassoSelector.IsBusy())
             {
                 throw new EyeshotException(ResourceStrings.BusyActionExceptionText);
             }
 
-            SelectedItem[] items = m_polygonEstimator.GetVisibleItemsBySelectionPolygon(this, screenSelectionPolygon, false, null, false, false,
+            SelectedItem[] items = lassoSelector.SelectEntities(this, screenSelectionPolygon, false, null, false, false,
                                                                                selectableOnly, out int[] res, actionType.SelectVisibleByPolygon);
-            m_polygonEstimator.RemoveRedrawActions();
+            lassoSelector.RemoveRedrawActions();
 
             return items;
         }
@@ -1073,7 +1073,7 @@ namespace devDept.Eyeshot.Control
 
             bool getInnerSelItems = getFirstOnly && !makeFilterDetection;
 
-            _worldContext.MakeCurrent();
+            renderContext.MakeCurrent();
 
             Dictionary<int, SelectedItem> idItemsMap = null;
 
@@ -1108,7 +1108,7 @@ namespace devDept.Eyeshot.Control
                 if (backBufferCaptureType == SelectionFlags.EntityIndices || mustReRenderUnderlyingItems)
                 {
                     var viewMatrix = vp.Camera.GetModelViewProjectionMatrix(false);
-                    bkBuff = vp.Camera.ZBufferData.CaptureBackbuffer(_worldContext, vp, GetActiveViewportIndex(), InstanceId, true, idItemsMap,
+                    bkBuff = vp.Camera.ZBufferData.CaptureBackbuffer(renderContext, vp, GetActiveViewportIndex(), InstanceId, true, idItemsMap,
                                                                      selectableOnly, viewMatrix, new Rectangle(vp.Location, vp.Size),
                                                                      leafOnly, out offset, out bpp, mustReRenderUnderlyingItems);
                 }
@@ -1119,13 +1119,13 @@ namespace devDept.Eyeshot.Control
                     // corner.
                     ClipSelectionBox(vp, ref selectionBox);
 
-                    bkBuff = vp.Camera.ZBufferData.CaptureBackbuffer(_worldContext, vp, GetActiveViewportIndex(), InstanceId, false,
+                    bkBuff = vp.Camera.ZBufferData.CaptureBackbuffer(renderContext, vp, GetActiveViewportIndex(), InstanceId, false,
                                                                      idItemsMap, selectableOnly, null, selectionBox, leafOnly,
                                                                      out offset, out bpp, false);
                     // Use Selection Rectangle dimensions and origin
                     selectionBox.Location = new Point(0, 0);
 
-                    return ResolveVisibleItems(_worldContext.GetEntityIndicesFromBmp(selectionBox, getInnerSelItems, bkBuff, bpp, offset),
+                    return ResolveVisibleItems(renderContext.GetEntityIndicesFromBmp(selectionBox, getInnerSelItems, bkBuff, bpp, offset),
                                                idItemsMap, makeFilterDetection, getFirstOnly, out selItems);
                 }
             }

@@ -315,8 +315,8 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		{
 			// Waits for the gate to be signalled, then signals it again so the next waiter is not
 			// blocked, before running the callback.
-			Owner.agce.WaitOne();
-			Owner.agce.Set();
+			Owner.autoResetEvent.WaitOne();
+			Owner.autoResetEvent.Set();
 			Callback();
 		}
 	}

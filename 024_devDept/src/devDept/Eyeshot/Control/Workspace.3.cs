@@ -31,8 +31,8 @@ namespace devDept.Eyeshot.Control
 		{
 			// This event and the other multitouch events store their handlers in backing delegates
 			// that the Raise methods below invoke.
-			add { afui += value; }
-			remove { afui -= value; }
+			add { FingerMove += value; }
+			remove { FingerMove -= value; }
 		}
 
 		/// <summary> Occurs when a multitouch movement is performed. </summary>
@@ -49,8 +49,8 @@ namespace devDept.Eyeshot.Control
 		[Category("Workspace")]
 		public event MouseEventHandler MultiTouchDoubleClick
 		{
-			add { afuk += value; }
-			remove { afuk -= value; }
+			add { CustomMouseDoubleClick += value; }
+			remove { CustomMouseDoubleClick -= value; }
 		}
 
 		/// <summary> Occurs when a finger touches and holds a multitouch surface. </summary>
@@ -58,8 +58,8 @@ namespace devDept.Eyeshot.Control
 		[Category("Workspace")]
 		public event MouseEventHandler MultiTouchClick
 		{
-			add { aful += value; }
-			remove { aful -= value; }
+			add { CustomMouseDown += value; }
+			remove { CustomMouseDown -= value; }
 		}
 		#endregion
 
@@ -73,9 +73,9 @@ namespace devDept.Eyeshot.Control
 
         internal void RaiseMultiTouchUp(TouchEventArgs a)
         {
-            if (afui != null)
+            if (FingerMove != null)
             {                 
-                afui(this, a); 
+                FingerMove(this, a); 
             }
         }
 
@@ -89,17 +89,17 @@ namespace devDept.Eyeshot.Control
 
         internal void RaiseMultiTouchDoubleClick(MouseEventArgs a)
         {
-            if (afuk != null)
+            if (CustomMouseDoubleClick != null)
             {                 
-                afuk(this, a); 
+                CustomMouseDoubleClick(this, a); 
             }
         }
 
         internal void RaiseMultiTouchClick(MouseEventArgs a)
         {
-            if (aful != null)
+            if (CustomMouseDown != null)
             {                 
-                aful(this, a); 
+                CustomMouseDown(this, a); 
             }
         }
 
@@ -152,9 +152,9 @@ namespace devDept.Eyeshot.Control
                 MultiTouchEnded(this, a); 
             }
 
-            if (afui != null && a.IsTouchUp)
+            if (FingerMove != null && a.IsTouchUp)
             { 
-                afui(this, a); 
+                FingerMove(this, a); 
             }
         }
 
@@ -460,12 +460,12 @@ namespace devDept.Eyeshot.Control
 
         internal BlockKeyedCollection GetBlockCollection()
         {
-            return afve;
+            return blockStore;
         }
 
         internal void SetBlockCollection(BlockKeyedCollection blocks)
         {
-            afve = blocks;
+            blockStore = blocks;
         }
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]

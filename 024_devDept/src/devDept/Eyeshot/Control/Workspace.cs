@@ -652,7 +652,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool settingToFirstPerson;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private SelectedItem selectionRectangle;
+		private SelectedItem m_HighestPrioritySelectedItem;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal CpcState2 CpcState;
