@@ -102,38 +102,38 @@ namespace devDept.Eyeshot.Control.Converters
 		/// <param name="propertyValues">The property values</param>
 		public override object CreateInstance(System.ComponentModel.ITypeDescriptorContext context, System.Collections.IDictionary propertyValues)
 		{
-			// The four keys of this type come first, then the shared keys under their base class
-			// property names; the order must match the constructor chosen here.
-			return new ManufactureShortcutKeysSettings((Keys)propertyValues[nameof(ManufactureShortcutKeysSettings.Start)],
-                                                        (Keys)propertyValues[nameof(ManufactureShortcutKeysSettings.Pause)],
-                                                        (Keys)propertyValues[nameof(ManufactureShortcutKeysSettings.Next)],
-                                                        (Keys)propertyValues[nameof(ManufactureShortcutKeysSettings.Previous)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.FrameSelected)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.FrameAll)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.FrameSelectedCurrentDirection)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.FrameAllCurrentDirection)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.DynZoom)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.Zoom)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ZoomWindow)],
+			// The shared keys come first under their base class property names, then the four keys
+			// of this type; the order is the one ConvertTo writes and the constructor takes.
+			return new ManufactureShortcutKeysSettings((Keys)propertyValues[nameof(ShortcutKeysSettings.SelectAll)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.InvertSelection)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.DeleteSelection)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ZoomFit)],
                                                         (Keys)propertyValues[nameof(ShortcutKeysSettings.ZoomIn)],
                                                         (Keys)propertyValues[nameof(ShortcutKeysSettings.ZoomOut)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.Pan)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.PanTarget)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.RotateCamera)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.RotateWorld)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.RotateTrackball)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewFront)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewBack)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewTop)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewBottom)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewLeft)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewRight)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewIso1)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewIso2)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewIso3)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewIso4)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewAxonometric)],
-                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.ViewHome)]);
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.CopySelection)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.PasteSelection)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.CutSelection)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.GroupSelection)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.UngroupSelection)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.RotateRight)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.RotateUp)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.RotateLeft)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.RotateDown)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.PanRight)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.PanUp)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.PanLeft)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.PanDown)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.CancelBackgroundWork)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.NavigationRight)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.NavigationLeft)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.NavigationUp)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.NavigationDown)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.NavigationForward)],
+                                                        (Keys)propertyValues[nameof(ShortcutKeysSettings.NavigationBackward)],
+                                                        (Keys)propertyValues[nameof(ManufactureShortcutKeysSettings.Start)],
+                                                        (Keys)propertyValues[nameof(ManufactureShortcutKeysSettings.Pause)],
+                                                        (Keys)propertyValues[nameof(ManufactureShortcutKeysSettings.Next)],
+                                                        (Keys)propertyValues[nameof(ManufactureShortcutKeysSettings.Previous)]);
 		}
 
         #endregion //Public Methods

@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using System.Globalization;
+using devDept.Eyeshot.Converters;
 
 namespace devDept.Eyeshot.Control.Converters
 {
@@ -101,7 +102,7 @@ namespace devDept.Eyeshot.Control.Converters
             (
                 (MouseButton)propertyValues![nameof(MovementSettingsBase.MouseButton)]!,
                 (double)propertyValues[nameof(MovementSettingsBase.KeysStep)]!,
-                (bool)propertyValues[nameof(MovementSettingsBase.Visible)]!,
+                (bool)propertyValues[nameof(MovementSettingsBase.Enabled)]!,
                 (double)propertyValues[nameof(RotateSettings.Speed)]!,
                 (rotationType)propertyValues[nameof(RotateSettings.RotationMode)]!,
                 (rotationCenterType)propertyValues[nameof(RotateSettings.RotationCenter)]!,

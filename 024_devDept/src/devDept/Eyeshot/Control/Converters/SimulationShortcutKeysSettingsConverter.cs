@@ -37,9 +37,9 @@ namespace devDept.Eyeshot.Control.Converters
         /// <returns>A  System.Object that represents the converted value.</returns>
         public override object? ConvertTo(ITypeDescriptorContext? context, CultureInfo? culture, object? value, Type destinationType)
         {
-            // The type tested here is ManufactureShortcutKeysSettings, so only those values take
+            // The type tested here is SimulationShortcutKeysSettings, so only those values take
             // this path; all others go to the base shortcut converter.
-            if (value is ManufactureShortcutKeysSettings shortcuts && destinationType == typeof(InstanceDescriptor))
+            if (value is SimulationShortcutKeysSettings shortcuts && destinationType == typeof(InstanceDescriptor))
             {
                 // Twenty-eight slots: 26 inherited keys plus Start and Pause.
                 object[] properties = new object[28];
@@ -56,7 +56,7 @@ namespace devDept.Eyeshot.Control.Converters
                 properties[i++] = shortcuts.Pause;
 
                 // The lookup needs a constructor taking 28 Keys values.
-                ConstructorInfo? constructor = typeof(ManufactureShortcutKeysSettings).GetConstructor(types);
+                ConstructorInfo? constructor = typeof(SimulationShortcutKeysSettings).GetConstructor(types);
 
                 return new InstanceDescriptor(constructor, properties, false);
             }

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.ComponentModel.Design.Serialization;
 using System.Reflection;
+using devDept.Eyeshot.Converters;
 
 
 namespace devDept.Eyeshot.Control.Converters
