@@ -12,6 +12,12 @@ namespace devDept.Eyeshot
         {
         }
 
+        public Mouse3DSettings(bool enabled, double speedFactor, bool lockHorizon, bool singleAxisFilter, bool autoCenterOfRotation, centerOfRotationVisibilityType centerOfRotationVisibilityMode)
+            : this(enabled, speedFactor, lockHorizon, singleAxisFilter, autoCenterOfRotation)
+        {
+            CenterOfRotationVisibilityMode = centerOfRotationVisibilityMode;
+        }
+
         public Mouse3DSettings(bool enabled, double speedFactor, bool lockHorizon, bool singleAxisFilter, bool autoCenterOfRotation)
         {
             Enabled = enabled;
@@ -30,5 +36,10 @@ namespace devDept.Eyeshot
         public bool SingleAxisFilter { get; set; }
 
         public bool AutoCenterOfRotation { get; set; }
+
+        /// <summary>
+        /// Gets or sets when the center of rotation is drawn.
+        /// </summary>
+        public centerOfRotationVisibilityType CenterOfRotationVisibilityMode { get; set; }
     }
 }

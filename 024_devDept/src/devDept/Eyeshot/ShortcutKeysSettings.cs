@@ -43,6 +43,20 @@ namespace devDept.Eyeshot
             NavigationBackward = navigationBackward;
         }
 
+        /// <summary>
+        /// True when any key differs from the one the parameterless constructor sets.
+        /// </summary>
+        internal bool ShouldSerialize()
+        {
+            ShortcutKeysSettings defaults = new ShortcutKeysSettings();
+            foreach (System.Reflection.PropertyInfo property in typeof(ShortcutKeysSettings).GetProperties())
+            {
+                if (!Equals(property.GetValue(this), property.GetValue(defaults)))
+                    return true;
+            }
+            return false;
+        }
+
         public Keys SelectAll { get; set; }
 
         public Keys InvertSelection { get; set; }

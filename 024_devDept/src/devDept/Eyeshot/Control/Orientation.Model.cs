@@ -1,3 +1,5 @@
+using devDept.Graphics;
+
 namespace devDept.Eyeshot.Control
 {
     /// <summary>
