@@ -119,6 +119,21 @@ namespace devDept.Eyeshot
 		public Color DefaultColor { get; set; } = Color.Black;
 
 		/// <summary>
+		/// Gets or sets the units the model is measured in.
+		/// </summary>
+		public linearUnitsType Units { get; set; } = linearUnitsType.Millimeters;
+
+		/// <summary>
+		/// Gets or sets the maximum number of line type pattern repetitions between two vertices of a curve.
+		/// </summary>
+		public int MaxPatternRepetitions { get; set; } = 1000;
+
+		/// <summary>
+		/// Gets or sets the maximum number of pattern lines of a hatch.
+		/// </summary>
+		public int MaxHatchPatternLines { get; set; } = 1000000;
+
+		/// <summary>
 		/// Gets or sets when the attributes of block references are shown.
 		/// </summary>
 		public attributeReferenceVisibilityType AttributeReferenceVisibilityMode { get; set; } = attributeReferenceVisibilityType.Normal;

@@ -533,12 +533,12 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal BoundingBoxSettings boundingBoxSettings;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private ButtonSettings buttonSettings;
+		private ButtonSettings buttonStyle;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool sessionStarted;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal LightSettings[] lightSettings;
+		internal LightSettings[] lights;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal Color globalAmbient;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -562,7 +562,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal DisplayModeSettingsShaded ShadedDisplayOptions;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal DisplayModeSettingsFlat displayModeSettingsFlat;
+		internal DisplayModeSettingsFlat flatSettings;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal DisplayModeSettingsRendered RenderedDisplayOptions;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -577,7 +577,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int mouseMoveBehavior;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private Camera.perspectiveFitType perspectiveFitType;
+		private Camera.perspectiveFitType isInFrustumMode;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal HiddenLinesSettings HiddenLinesOptions;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -657,7 +657,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool settingToFirstPerson;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private SelectedItem selectionRectangle;
+		private SelectedItem m_HighestPrioritySelectedItem;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal CpcState2 CpcState;
