@@ -106,7 +106,7 @@ namespace devDept.Eyeshot.Entities
 
 			torus.SetNature(meshNature, edgeStyleType.None);
 
-			// BuildTorus returns false for radii below Utility.also, fewer than 3 sides or fewer
+			// BuildTorus returns false for radii below Utility.ZeroTolerance, fewer than 3 sides or fewer
 			// than 2 rings, so invalid input surfaces here as an exception.
 			if (!torus.BuildTorus(majorRadius, minorRadius, sides, rings, 0.0, 1.0, true, false))
 				throw (new Exception(StringResources.GetString(923183261)));
@@ -124,7 +124,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			// These are the minimum sizes for a closed tube: a 2-sided cross-section or a single
 			// ring cannot enclose a volume.
-			if (minorRadius < Utility.also || majorRadius < Utility.also || sides < 3 || rings < 2) { return false; }
+			if (minorRadius < Utility.ZeroTolerance || majorRadius < Utility.ZeroTolerance || sides < 3 || rings < 2) { return false; }
 
 			int index, segment, seg, i, j, ni, li, mi;
 
@@ -405,7 +405,7 @@ namespace devDept.Eyeshot.Entities
 			double lastStep = sValue;
 			double fraction = 1.0;
 			double remainder = totalRings - Math.Floor(totalRings);
-			if (remainder > Utility.also)
+			if (remainder > Utility.ZeroTolerance)
 			{
 				lastStep = remainder * sValue;
 				fraction = remainder;
@@ -601,7 +601,7 @@ namespace devDept.Eyeshot.Entities
 
 		private bool BuildArrow(double cylRadius, double cylLength, double coneRadius, double coneLength, int sides)
 		{
-            if (cylRadius < Utility.also || cylLength < Utility.also || coneRadius < Utility.also || coneLength < Utility.also || sides < 3) { return false; }
+            if (cylRadius < Utility.ZeroTolerance || cylLength < Utility.ZeroTolerance || coneRadius < Utility.ZeroTolerance || coneLength < Utility.ZeroTolerance || sides < 3) { return false; }
 
             int side, slice, i, j, k;
 

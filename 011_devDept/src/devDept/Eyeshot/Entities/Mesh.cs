@@ -532,12 +532,12 @@ namespace devDept.Eyeshot.Entities
 
 		/// <summary>
 		/// Fills an 8-vertex box that runs from the origin to (width, depth, height). It returns
-		/// false, and changes nothing, when any dimension is below Utility.also, so the generic
+		/// false, and changes nothing, when any dimension is below Utility.ZeroTolerance, so the generic
 		/// factory then throws.
 		/// </summary>
 		private bool BuildBox(double width, double depth, double height)
 		{
-			if(width < Utility.also || depth < Utility.also || height < Utility.also)
+			if(width < Utility.ZeroTolerance || depth < Utility.ZeroTolerance || height < Utility.ZeroTolerance)
 				return false;
 
 			// defining vertices
@@ -863,12 +863,12 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// It fails when both radii are below Utility.also, when the height is below it, or when
+		/// It fails when both radii are below Utility.ZeroTolerance, when the height is below it, or when
 		/// slices is less than 3. Only one radius may be zero, which gives a pointed cone.
 		/// </summary>
 		private bool BuildCone(double baseRadius, double topRadius, double height, int slices)
 		{
-			if((baseRadius < Utility.also && topRadius < Utility.also) || height < Utility.also || slices < 3)
+			if((baseRadius < Utility.ZeroTolerance && topRadius < Utility.ZeroTolerance) || height < Utility.ZeroTolerance || slices < 3)
 				return false;
 
 			// For per-facet natures the generator makes no base or top normals, and normals are

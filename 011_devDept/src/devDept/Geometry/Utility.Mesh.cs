@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using devDept.Eyeshot.Entities;
+
+namespace devDept.Geometry
+{
+	/// <summary>
+	/// Vertex, triangle and frame helpers for building meshes.
+	/// </summary>
+	public partial class Utility
+	{
+		/// <summary>Creates a vertex on the XY plane of the point type the mesh nature needs.</summary>
+		public static Point3D CreateVertex(Mesh.natureType meshNature, double x, double y)
+		{
+			return CreateVertex(meshNature, x, y, 0);
+		}
+
+		/// <summary>Creates a vertex of the point type the mesh nature needs: multicolor natures carry the color in
+		/// the vertex (a <see cref="PointRGB"/>, black at start), the other natures take a plain <see cref="Point3D"/>.</summary>
+		public static Point3D CreateVertex(Mesh.natureType meshNature, double x, double y, double z)
+		{
+			switch (meshNature)
+			{
+				case Mesh.natureType.MulticolorPlain:
+				case Mesh.natureType.MulticolorSmooth:
+					return new PointRGB(x, y, z, Color.Black);
+				default:
+					return new Point3D(x, y, z);
+			}
+		}
+
+		/// <summary>
+		/// Sets the vertex at <paramref name="index"/> on a torus around the Z axis: the ring of radius
+		/// <paramref name="majorRadius"/> at angle (cosU, sinU), the tube of radius <paramref name="minorRadius"/>
+		/// at angle (cosV, sinV). With <paramref name="computeNormal"/> the unit normal of the tube is stored too.
+		/// </summary>
+		public static void CreateVertex(Mesh.natureType meshNature, double majorRadius, double minorRadius, int index, double cosU, double sinU, double cosV, double sinV, bool computeNormal, IList<Point3D> vertices, IList<Vector3D> normals)
+		{
+			if (computeNormal)
+				normals[index] = new Vector3D(cosV * cosU, cosV * sinU, sinV);
+
+			double ring = majorRadius + minorRadius * cosV;
+
+			vertices[index] = CreateVertex(meshNature, ring * cosU, ring * sinU, minorRadius * sinV);
+		}
+
+		/// <summary>Creates a triangle of the type the mesh nature needs; normal and texture indices, where the type
+		/// has them, are the vertex indices.</summary>
+		public static IndexTriangle CreateTriangle(Mesh.natureType meshNature, int v1, int v2, int v3)
+		{
+			return CreateTriangle(meshNature, v1, v2, v3, v1, v2, v3);
+		}
+
+		/// <summary>Creates a triangle of the type the mesh nature needs, with the given normal indices (not used by
+		/// the plain natures); texture indices, where the type has them, are the vertex indices.</summary>
+		public static IndexTriangle CreateTriangle(Mesh.natureType meshNature, int v1, int v2, int v3, int n1, int n2, int n3)
+		{
+			switch (meshNature)
+			{
+				case Mesh.natureType.ColorPlain:
+					return new ColorTriangle(v1, v2, v3, 0, 0, 0);
+				case Mesh.natureType.RichPlain:
+					return new RichTriangle(v1, v2, v3);
+				case Mesh.natureType.Smooth:
+				case Mesh.natureType.MulticolorSmooth:
+					return new SmoothTriangle(v1, v2, v3, n1, n2, n3);
+				case Mesh.natureType.ColorSmooth:
+					return new ColorSmoothTriangle(v1, v2, v3, n1, n2, n3, 0, 0, 0);
+				case Mesh.natureType.RichSmooth:
+					return new RichSmoothTriangle(v1, v2, v3, n1, n2, n3, v1, v2, v3);
+				default:
+					return new IndexTriangle(v1, v2, v3);
+			}
+		}
+
+		/// <summary>True when the profile has at least three points and its last point repeats its first.</summary>
+		public static bool IsClosedProfile(IList<Point3D> points)
+		{
+			return points.Count > 2 && points[0].Equals(points[points.Count - 1]);
+		}
+
+		/// <summary>The transformation that moves the origin to <paramref name="origin"/> and turns the X axis
+		/// onto <paramref name="direction"/>.</summary>
+		public static Transformation GetOrientationTransformation(Point3D origin, Vector3D direction)
+		{
+			Vector3D xAxis = new Vector3D(direction);
+			xAxis.Normalize();
+			Transformation.AutocadOCS(xAxis, out Vector3D yAxis, out Vector3D zAxis);
+			return new Transformation(origin, xAxis, yAxis, zAxis);
+		}
+	}
+}
