@@ -593,6 +593,32 @@ namespace devDept.Graphics
 
 		public abstract void EndDrawBufferedLines();
 
+		/// <summary>
+		/// Makes the graphics data an entity (or a part of one) is compiled into; the base data holds no buffer.
+		/// </summary>
+		public virtual EntityGraphicsData CreateEntityGraphicsData(object parent)
+		{
+			return new EntityGraphicsData(parent);
+		}
+
+		/// <summary>
+		/// Fills <paramref name="data"/> with the primitives <paramref name="callback"/> draws with <paramref name="param"/>.
+		/// </summary>
+		public abstract void Compile(EntityGraphicsData data, DrawEntityCallBack callback, object param);
+
+		/// <summary>
+		/// Draws the compiled graphics data.
+		/// </summary>
+		public virtual void Draw(EntityGraphicsData data)
+		{
+			data?.DrawBuffer(this, false);
+		}
+
+		/// <summary>
+		/// Gives the diffuse material color back to the viewport's after an entity drew with its own colors.
+		/// </summary>
+		public abstract void ResetColorDiffuse();
+
 		#endregion
 
 		#region Selection
