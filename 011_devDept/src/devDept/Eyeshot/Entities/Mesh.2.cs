@@ -31,7 +31,7 @@ namespace devDept.Eyeshot.Entities
         #region Triangles
 
 
-        private double GetReferenceCenter() => localMin == null ? Utility.ComputeTolerance(_vertices) : Utility.ComputeTolerance(BoxSize.Diagonal);
+        private double GetReferenceCenter() => boxMin == null ? Utility.ComputeTolerance(_vertices) : Utility.ComputeTolerance(BoxSize.Diagonal);
 
         internal void WeldAtReferenceCenter(bool keepEdges, bool mergeVertices, bool keepTopology)
             => WeldWithGap(GetReferenceCenter(), keepEdges, mergeVertices, keepTopology);
@@ -150,8 +150,8 @@ namespace devDept.Eyeshot.Entities
 		{
 			base.GetObjectData(info, ctxt);
 
-			info.AddValue(GetString(923182822), localMin);
-			info.AddValue(GetString(923182806), localMax);
+			info.AddValue(GetString(923182822), boxMin);
+			info.AddValue(GetString(923182806), boxMax);
 			info.AddValue(GetString(923182790), nature);
 
 			info.AddValue(GetString(923179436), _vertices);

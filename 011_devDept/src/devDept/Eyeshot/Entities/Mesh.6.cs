@@ -493,7 +493,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			// Bounds are refreshed first so the box used for mapping matches the current vertices.
 			UpdateBoundingBox();
-			ApplyMaterial( matName, mappingMode, scaleX, scaleY, localMin, localMax );
+			ApplyMaterial( matName, mappingMode, scaleX, scaleY, boxMin, boxMax );
 		}
 
 	/// <summary>
@@ -521,7 +521,7 @@ namespace devDept.Eyeshot.Entities
 		public void ApplyTextureMapping( textureMappingType mappingMode, double scaleX, double scaleY )
 		{
 			UpdateBoundingBox();
-			ApplyTextureMapping( mappingMode, scaleX, scaleY, localMin, localMax );
+			ApplyTextureMapping( mappingMode, scaleX, scaleY, boxMin, boxMax );
 		}
 
 		/// <summary>
@@ -1138,10 +1138,10 @@ namespace devDept.Eyeshot.Entities
 			fastMesh.CopyAttributes( meshToBeConverted );
 
 			// FastMesh has an existing coordinates precalculated, so let's not waste time calculating that all over
-			if ( localMin != null && localMax != null )
+			if ( boxMin != null && boxMax != null )
 			{
-				fastMesh.localMin = (Point3D)localMin.Clone();
-				fastMesh.localMax = (Point3D)localMax.Clone();
+				fastMesh.boxMin = (Point3D)boxMin.Clone();
+				fastMesh.boxMax = (Point3D)boxMax.Clone();
 				fastMesh.UpdateBoundingBoxSphere();
 
 				// Avoid regeneration, only compile

@@ -196,12 +196,12 @@ namespace devDept.Eyeshot.Entities
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]internal static string serializationKey = StringResources.GetString(923182660);
         public Mesh(SerializationInfo info, StreamingContext ctxt) : base(info, ctxt)
         {
-            localMin = (Point3D)info.GetValue(StringResources.GetString(923182822), typeof(Point3D));
-            localMax = (Point3D)info.GetValue(StringResources.GetString(923182806), typeof(Point3D));
+            boxMin = (Point3D)info.GetValue(StringResources.GetString(923182822), typeof(Point3D));
+            boxMax = (Point3D)info.GetValue(StringResources.GetString(923182806), typeof(Point3D));
 
             // When both bounds were stored, the bounding data is restored directly, and the regen
             // mode is set so that only compilation runs and no new tessellation is made.
-            if (localMin != (Point3D)null && localMax != (Point3D)null)
+            if (boxMin != (Point3D)null && boxMax != (Point3D)null)
             {
                 UpdateBoundingBoxSphere();
                 this.RegenMode = regenType.CompileOnly;
@@ -557,7 +557,7 @@ namespace devDept.Eyeshot.Entities
 			// through the last three arguments.
 			switch (nature)
 			{
-				case natureType.Plain: case natureType.TexturedWithNormals: case natureType.PlainWithUVMap: case natureType.SmoothWithUVMap:
+				case natureType.Plain: case natureType.ColorPlain: case natureType.MulticolorPlain: case natureType.RichPlain:
 
                     // defining normals
                     cachedNormals = new Vector3D[12];
@@ -877,7 +877,7 @@ namespace devDept.Eyeshot.Entities
 			bool includeBaseUpperNormals = true;
 			switch (this.nature)
 			{
-				case natureType.Plain: case natureType.TexturedWithNormals: case natureType.PlainWithUVMap: case natureType.SmoothWithUVMap:
+				case natureType.Plain: case natureType.ColorPlain: case natureType.MulticolorPlain: case natureType.RichPlain:
                     includeBaseUpperNormals = false;
 					break;
 			}

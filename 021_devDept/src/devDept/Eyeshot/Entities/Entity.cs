@@ -28,7 +28,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// Corners of the axis-aligned bounding box, null until the box is first computed.
         /// </summary>
-        protected Point3D boxMin, boxMax;
+        protected internal Point3D boxMin, boxMax;
 
         private regenType regenMode = regenType.RegenAndCompile;
 
