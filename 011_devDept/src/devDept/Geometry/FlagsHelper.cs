@@ -11,7 +11,7 @@ namespace devDept.Geometry
 		///   <see langword="true" /> if the specified value is set; otherwise, <see langword="false" />.</returns>
 		/// <typeparam name="T">the <see langword="enum" /> type of the value</typeparam>
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		public static bool IsSet<T>(T flags, T flag) where T : struct
+		public static bool IsSet<T>(this T flags, T flag) where T : struct
 		{
 			// Boxing and unboxing to int works only for enums whose underlying type is int. Any
 			// other type throws InvalidCastException at run time.

@@ -89,5 +89,25 @@ namespace devDept.Geometry
 			Transformation.AutocadOCS(xAxis, out Vector3D yAxis, out Vector3D zAxis);
 			return new Transformation(origin, xAxis, yAxis, zAxis);
 		}
+
+		/// <summary>Reverses the winding of every triangle by swapping its second and third corners, with their
+		/// normal and texture coordinate indices where the triangle has them.</summary>
+		public static void FlipTriangles(IList<IndexTriangle> triangles)
+		{
+			foreach (IndexTriangle t in triangles)
+			{
+				int v = t.V2; t.V2 = t.V3; t.V3 = v;
+
+				if (t is ITriangleSupportsNormals n)
+				{
+					int k = n.N2; n.N2 = n.N3; n.N3 = k;
+				}
+
+				if (t is ITriangleSupportsTextureCoords tc)
+				{
+					int k = tc.T2; tc.T2 = tc.T3; tc.T3 = k;
+				}
+			}
+		}
 	}
 }

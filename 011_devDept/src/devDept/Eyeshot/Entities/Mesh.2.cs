@@ -501,12 +501,12 @@ namespace devDept.Eyeshot.Entities
 			Brep.Edge[] edges = new Brep.Edge[AdjacencyCounts.GetLength(0)];
 
 			EdgeIndexMap edgeMap;
-			edgeMap.Indices = new Dictionary<(int, int), int>();
+			edgeMap.edgeIndices = new Dictionary<(int, int), int>();
 
 			for (int i = 0; i < AdjacencyCounts.GetLength(0); ++i)
 			{
 				edges[i] = new Brep.Edge(new Line((Point3D)_vertices[AdjacencyCounts[i, 0]].Clone(), (Point3D)_vertices[AdjacencyCounts[i, 1]].Clone()), AdjacencyCounts[i, 0], AdjacencyCounts[i, 1]);
-				edgeMap.Indices[(AdjacencyCounts[i, 0], AdjacencyCounts[i, 1])] = i;
+				edgeMap.edgeIndices[(AdjacencyCounts[i, 0], AdjacencyCounts[i, 1])] = i;
 			}
 
 			Brep.Face[] faces = new Brep.Face[TriangleIndices.Length];
@@ -740,7 +740,7 @@ namespace devDept.Eyeshot.Entities
         /// <param name="slices"></param>
         /// <param name="meshNature"></param>
         /// <returns></returns>
-        public static T CreateCylinder<T>(double radius, double height, int slices, natureType meshNature) where T : Mesh, new() => CreateCone<T>(radius, radius, height, slices, meshNature, edgeStyleType.FeatureEdges);
+        public static T CreateCylinder<T>(double radius, double height, int slices, natureType meshNature) where T : Mesh, new() => CreateCone<T>(radius, radius, height, slices, meshNature, edgeStyleType.Sharp);
 
 
         /// <summary>
@@ -807,7 +807,7 @@ namespace devDept.Eyeshot.Entities
 		/// <param name="slices"></param>
 		/// <param name="meshNature"></param>
 		/// <returns></returns>
-		public static T CreateCylinder<T>(double radius, Point3D point1, Point3D point2, int slices, natureType meshNature) where T : Mesh, new() => CreateCone<T>(radius, radius, point1, point2, slices, meshNature, edgeStyleType.FeatureEdges);
+		public static T CreateCylinder<T>(double radius, Point3D point1, Point3D point2, int slices, natureType meshNature) where T : Mesh, new() => CreateCone<T>(radius, radius, point1, point2, slices, meshNature, edgeStyleType.Sharp);
 
 
         /// <summary>

@@ -584,7 +584,7 @@ namespace devDept.Eyeshot.Entities
             {
                 edgeLines = value;
                 // A pending full regeneration is kept. Otherwise a compile alone is enough.
-                if (RegenMode == regenType.None)
+                if (RegenMode == regenType.NotNeeded)
                     RegenMode = regenType.CompileOnly;
             }
         }
@@ -638,7 +638,7 @@ namespace devDept.Eyeshot.Entities
 
                 // If nothing was pending, a recompile is enough. Any other pending mode is raised
                 // to a full regeneration.
-                if (RegenMode == regenType.None)
+                if (RegenMode == regenType.NotNeeded)
                     RegenMode = regenType.CompileOnly;
                 else
                     RegenMode = regenType.RegenAndCompile;
@@ -657,7 +657,7 @@ namespace devDept.Eyeshot.Entities
             set
             {
                 textureCoords = value;
-                if (RegenMode == regenType.None)
+                if (RegenMode == regenType.NotNeeded)
                     RegenMode = regenType.CompileOnly;
                 else
                     RegenMode = regenType.RegenAndCompile;
@@ -816,7 +816,7 @@ namespace devDept.Eyeshot.Entities
             // point. numRevertices must not exceed numFaces+1.
             double[] cf = new double[steps];
             double[] sf = new double[steps];
-            double a = riv.Min;
+            double a = riv.Low;
             // The angle step is the span divided by numFaces. For example, PI/2 over 3 faces gives
             // steps of PI/6.
             double dA = riv.Length / numFaces;
@@ -832,7 +832,7 @@ namespace devDept.Eyeshot.Entities
             int indn;
             // When the sweep starts at angle 0 and the flag is set, ring 0 keeps the original
             // profile points instead of recomputed ones.
-            if (riv.Min == 0 && Doilbordi)
+            if (riv.Low == 0 && Doilbordi)
                 indn = 1;
             else
                 indn = 0;
@@ -918,7 +918,7 @@ namespace devDept.Eyeshot.Entities
         {
             // Degenerate input returns false instead of building a sphere. The radius must be at
             // least Epsilon, with at least 3 slices and 2 stacks.
-            if (radius < Utility.Epsilon || slices < 3 || stacks < 2) return false;
+            if (radius < Utility.ZeroTolerance || slices < 3 || stacks < 2) return false;
 
             bool askTexture = true;
             // Flat natures take no texture coordinates, and their normals are recomputed after

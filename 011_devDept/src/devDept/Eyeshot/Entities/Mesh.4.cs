@@ -828,7 +828,7 @@ namespace devDept.Eyeshot.Entities
             {
                 point3DArray = new Point3D[sectionEdgesList[index1].Length];
                 for (int index2 = 0; index2 < point3DArray.Length; ++index2)
-                    point3DArray[index2] = sectionEdgesList[index1][index2].P1;
+                    point3DArray[index2] = sectionEdgesList[index1][index2].Point;
                 curveArray[index1] = (ICurve)new LinearPath(point3DArray);
             }
             return curveArray;
@@ -849,7 +849,7 @@ namespace devDept.Eyeshot.Entities
                 for (int index2 = 0; index2 < point3DArray.Length; ++index2)
                 {
                     BoundaryPoint sectionEdge = mycedgesList[index1][index2];
-                    point3DArray[index2] = sectionEdge.P1;
+                    point3DArray[index2] = sectionEdge.Point;
                     // edges[i][j] is the mesh edge that produced point j of curve i.
                     sharedEdgeArray[index2] = sectionEdge.Edge;
                 }

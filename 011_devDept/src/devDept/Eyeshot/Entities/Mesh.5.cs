@@ -468,7 +468,7 @@ namespace devDept.Eyeshot.Entities
 
             // The largest box dimension is the divisor for positions, so a box 10 wide puts the
             // centre at 0.5 and the edges near 0 and 1 before scaling.
-            float fTextureRepeating = (float)boxSize.Max;
+            float fTextureRepeating = (float)Math.Max(boxSize.X, Math.Max(boxSize.Y, boxSize.Z));
 
             // A scale above 1 shrinks the coordinates and a scale below 1 repeats the texture. A
             // scale of zero produces an infinite factor.
@@ -476,7 +476,7 @@ namespace devDept.Eyeshot.Entities
             float fScaleFactorY = 1.0f / (float)scaleY;
 
             // This is the box centre, the origin the mapping routines measure positions from.
-            Point3D centre = boxMin + (Point3D)boxSize / 2.0;
+            Point3D centre = boxMin + new Point3D(boxSize.X, boxSize.Y, boxSize.Z) / 2.0;
 
             switch (mappingMode)
             {
@@ -1146,7 +1146,7 @@ namespace devDept.Eyeshot.Entities
         {
             // With edges off or not present, the edge buffer is disposed and Edges is nulled, so
             // the edges are not drawn.
-            if (EdgeStyle == edgeStyleType.NoEdges || Edges == null)
+            if (EdgeStyle == edgeStyleType.None || Edges == null)
             {
                 Edges = null;
                 drawEdgesData.Dispose();

@@ -431,7 +431,7 @@ namespace devDept.Eyeshot.Entities
 				lw *= data.SelectionLineWeightScaleFactor;
 			}
 
-			acsg( data, lw );
+			SetLineWeight( data.RenderContext, lw );
 		}
 
 		/// <summary>
@@ -448,12 +448,12 @@ namespace devDept.Eyeshot.Entities
 				lw *= data.SelectionLineWeightScaleFactor;
 			}
 
-			acsg( data, lw );
+			SetLineWeight( data.RenderContext, lw );
 		}
 
 		protected internal override void DrawEdges( DrawParams data )
 		{
-			if ( EdgeStyle != edgeStyleType.NoEdge && !LightWeight && drawEdgesData.IsValid() )
+			if ( EdgeStyle != edgeStyleType.None && !LightWeight && drawEdgesData.IsValid() )
 			{
 				if ( ShouldSkipWireframe( data, SelectionMode ) )
 					// No edges with wireframe mode
@@ -470,8 +470,8 @@ namespace devDept.Eyeshot.Entities
 
 			// The duplicate-free edge list is built lazily on the first silhouette draw and kept
 			// until cleared.
-			if ( acqo == null )
-				acqo = Utility.GetEdgesWithoutDuplicates( Triangles, Vertices.Length );
+			if ( silhouetteEdges == null )
+				silhouetteEdges = Utility.GetEdgesWithoutDuplicates( Triangles, Vertices.Length );
 
 			if ( ShouldSkipWireframe( data, SelectionMode ) )
 				// No edges with wireframe mode
@@ -536,6 +536,16 @@ namespace devDept.Eyeshot.Entities
 
 		#region Octree
 		/// <summary>
+		/// The octree of the triangles, made by <see cref="BuildOctree"/>; null when none is built.
+		/// </summary>
+		private object octree;
+
+		/// <summary>
+		/// The edges without duplicates the silhouettes are drawn from, made on the first silhouette draw.
+		/// </summary>
+		internal IndexLine[] silhouetteEdges;
+
+		/// <summary>
 		/// Generates data for octree containment.
 		/// </summary> 
 		/// <param name="maxNumTriangles">Split stops if the number of triangles is lower that this value. Parameter ignored if 0.</param>
@@ -547,8 +557,8 @@ namespace devDept.Eyeshot.Entities
 				throw new EyeshotException( StringResources.GetString( 923182167 ) );
 			}
 
-			acqj = new Octree( this, maxNumTriangles );
-			( (Octree)acqj ).DoWork();
+			octree = new Octree( this, maxNumTriangles );
+			( (Octree)octree ).DoWork();
 		}
 
 		/// <summary>
@@ -556,7 +566,7 @@ namespace devDept.Eyeshot.Entities
 		/// </summary> 
 		public void ClearOctree()
 		{
-			acqj = null;
+			octree = null;
 		}
 		#endregion
 		#endregion
@@ -828,7 +838,7 @@ namespace devDept.Eyeshot.Entities
 
 			// An invalid nature stops regeneration before normals or edges are computed from
 			// inconsistent triangles.
-			if ( adce == natureType.Invalid )
+			if ( nature == natureType.Invalid )
 				throw new EyeshotException( StringResources.GetString( 923182065 ) );
 
 			// Normals and edges are computed only when missing, so callers that change vertices
@@ -836,7 +846,7 @@ namespace devDept.Eyeshot.Entities
 			if ( cachedNormals == null )
 				UpdateNormals();
 
-			if ( adcl == null )
+			if ( edgeLines == null )
 				ComputeEdges();
 
 			// Cached face data is dropped only if no face is selected, so regeneration keeps the

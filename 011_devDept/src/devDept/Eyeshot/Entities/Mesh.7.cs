@@ -497,9 +497,9 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		// The map is looked up by the forward key first, then by the reversed pair. If neither
 		// orientation is present, the second lookup throws KeyNotFoundException. isForward reports
 		// which orientation was found.
-		if (!map.EdgeIndices.TryGetValue(new ValueTuple<int, int>(v1, v2), out var value))
+		if (!map.edgeIndices.TryGetValue(new ValueTuple<int, int>(v1, v2), out var value))
 		{
-			value = map.EdgeIndices[new ValueTuple<int, int>(v2, v1)];
+			value = map.edgeIndices[new ValueTuple<int, int>(v2, v1)];
 			isForward = false;
 		}
 		return value;

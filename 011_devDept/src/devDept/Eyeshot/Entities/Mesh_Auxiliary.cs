@@ -20,18 +20,18 @@ namespace devDept.Eyeshot.Entities
                 triangle.V2,
                 triangle.V3
             };
-            Point3D start = loop.First.Value.Position;
+            Point3D start = loop.First.Value.Point;
             // The sign of this cross product, taken against the plane normal, tells whether the
             // loop's first step runs the same way as the winding of the triangle that owns the
             // edge.
-            Vector3D cross = Vector3D.Cross(Vector3D.Subtract(loop.First.Next.Value.Position, start), new Vector3D(vertices[indices[0]], vertices[indices[1]], vertices[indices[2]]));
+            Vector3D cross = Vector3D.Cross(Vector3D.Subtract(loop.First.Next.Value.Point, start), new Vector3D(vertices[indices[0]], vertices[indices[1]], vertices[indices[2]]));
             // A copy of the cutting plane moved to pass through the origin. Its distance to a
             // vector is then just the vector's component along the normal.
             Plane normalPlane = new Plane(new double[]
             {
-                plane[0],
-                plane[1],
-                plane[2],
+                plane.X,
+                plane.Y,
+                plane.Z,
                 0.0
             });
             // Zero counts as aligned, so a degenerate cross product reports true.
@@ -473,7 +473,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         private static void AppendDistinct(LinkedList<BoundaryPoint> loop, BoundaryPoint point)
         {
-            if (loop.Last.Value.Position != point.Position)
+            if (loop.Last.Value.Point != point.Point)
             {
                 loop.AddLast(point);
             }
@@ -871,7 +871,7 @@ namespace devDept.Eyeshot.Entities
                 _pointCoord[i] = -1;
             }
 
-            bool hasTexCoords = (adce == natureType.RichPlain || adce == natureType.RichSmooth) && TextureCoords != null;
+            bool hasTexCoords = (nature == natureType.RichPlain || nature == natureType.RichSmooth) && TextureCoords != null;
 
             texIndex = 0;
             List<PointF> _textureCoords = new List<PointF>();
@@ -932,7 +932,7 @@ namespace devDept.Eyeshot.Entities
                     vt1 = 0;
                     vt2 = 0;
                     vt3 = 0;
-                    switch (adce)
+                    switch (nature)
                     {
                         case natureType.RichPlain:
                             {
@@ -1095,7 +1095,7 @@ namespace devDept.Eyeshot.Entities
                 }
             }
 
-            bool hasTexCoords = (adce == natureType.RichPlain || adce == natureType.RichSmooth) && TextureCoords != null;
+            bool hasTexCoords = (nature == natureType.RichPlain || nature == natureType.RichSmooth) && TextureCoords != null;
 
             Mesh mesh1 = new Mesh(vertices1, triangles1);
             // Texture indices are kept as they are by AddTriangle, so the whole coordinate array

@@ -564,7 +564,7 @@ namespace devDept.Eyeshot.Entities
             }
             // Changed normals have to reach the graphics side, so a mesh that needed no
             // regeneration is at least recompiled.
-            if (RegenMode == regenType.NoRegen)
+            if (RegenMode == regenType.NotNeeded)
                 RegenMode = regenType.CompileOnly;
         }
         /// <summary>Used by UpdateNormals for NormalAveraging.AveragedByAngle case.</summary>
@@ -756,7 +756,7 @@ namespace devDept.Eyeshot.Entities
         {
             UpdateEdges();
 
-            if (RegenMode == regenType.NoRegen)
+            if (RegenMode == regenType.NotNeeded)
                 RegenMode = regenType.CompileOnly;
         }
 

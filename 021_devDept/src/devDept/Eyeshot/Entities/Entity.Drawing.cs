@@ -163,6 +163,12 @@ namespace devDept.Eyeshot.Entities
         {
         }
 
+        /// <summary>Sets the width the lines of the entity are drawn with.</summary>
+        public virtual void SetLineWeight(RenderContextBase renderContext, float weight)
+        {
+            renderContext.SetLineSize(weight);
+        }
+
         /// <summary>Lets an entity set the line weight of its silhouettes; the base keeps the current one.</summary>
         protected internal virtual void SetLineWeightForSilhouettes(DrawSilhouettesParams data)
         {

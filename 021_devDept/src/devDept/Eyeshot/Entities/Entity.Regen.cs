@@ -24,6 +24,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Regenerates the entity with the given chordal deviation.
+        /// </summary>
+        public void Regen(double deviation)
+        {
+            Regen(new RegenParams(deviation));
+        }
+
+        /// <summary>
         /// A quick box estimate: the bounding box when it is up to date, else the vertices.
         /// </summary>
         public virtual Point3D[] EstimateBoundingBox(BlockKeyedCollection blocks, LayerKeyedCollection layers)
