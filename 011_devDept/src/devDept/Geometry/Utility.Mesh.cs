@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 
 namespace devDept.Geometry
@@ -108,6 +109,54 @@ namespace devDept.Geometry
 					int k = tc.T2; tc.T2 = tc.T3; tc.T3 = k;
 				}
 			}
+		}
+
+		/// <summary>The plane of a closed contour through its first point, with the contour's Newell normal (so the
+		/// contour winds counterclockwise on it); null when the points enclose no area.</summary>
+		public static Plane GetContourPlane(IList<Point3D> points)
+		{
+			double nx = 0, ny = 0, nz = 0;
+			for (int i = 0; i < points.Count; i++)
+			{
+				Point3D a = points[i], b = points[(i + 1) % points.Count];
+				nx += (a.Y - b.Y) * (a.Z + b.Z);
+				ny += (a.Z - b.Z) * (a.X + b.X);
+				nz += (a.X - b.X) * (a.Y + b.Y);
+			}
+
+			Vector3D normal = new Vector3D(nx, ny, nz);
+			if (!normal.Normalize())
+				return null;
+
+			return new Plane(points[0], normal);
+		}
+
+		/// <summary>Tessellates an outer curve and the inner curves, each regenerated with the given parameters,
+		/// into the point loops of a planar region; the inner loops are null when there are no inner curves.</summary>
+		public static void TessellateContours(ICurve outer, IList<ICurve> inners, RegenParams regenParams, out IList<Point3D> outerPoints, out IList<IList<Point3D>> innerPoints)
+		{
+			outerPoints = Tessellate(outer, regenParams);
+			innerPoints = null;
+			if (inners == null)
+				return;
+
+			var loops = new List<IList<Point3D>>(inners.Count);
+			foreach (ICurve inner in inners)
+				loops.Add(Tessellate(inner, regenParams));
+			innerPoints = loops;
+		}
+
+		/// <summary>Tessellates an outer curve and the inner curves with the given chordal tolerance.</summary>
+		public static void TessellateContours(ICurve outer, IList<ICurve> inners, double tolerance, out IList<Point3D> outerPoints, out IList<IList<Point3D>> innerPoints)
+		{
+			TessellateContours(outer, inners, new RegenParams(tolerance), out outerPoints, out innerPoints);
+		}
+
+		private static IList<Point3D> Tessellate(ICurve curve, RegenParams regenParams)
+		{
+			Entity entity = (Entity)curve;
+			entity.Regen(regenParams);
+			return entity.Vertices;
 		}
 	}
 }

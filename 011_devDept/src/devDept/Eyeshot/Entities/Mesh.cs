@@ -975,6 +975,45 @@ namespace devDept.Eyeshot.Entities
             return CreatePlanar<T>(outer, null, meshNature);
         }
 
+        /// <summary>
+        /// Generates a <see cref="Mesh"/> lying on a sketch plane, closed by the outer contour and with the inner contours as holes.
+        /// </summary>
+        /// <typeparam name="T">A type that inherits the <see cref="Entities.Mesh"/> class.</typeparam>
+        /// <param name="sketchPlane">Plane upon which the mesh is generated.</param>
+        /// <param name="outer">Vertices of the outer contour expressed in Plane's coordinate system.</param>
+        /// <param name="inners">Vertices of the inner contours expressed in Plane's coordinate system, or null.</param>
+        /// <param name="meshNature">Mesh <see cref="natureType">nature</see>.</param>
+        /// <returns>The generated mesh.</returns>
+        public static T CreatePlanar<T>(Plane sketchPlane, IList<Point2D> outer, IList<IList<Point2D>> inners, natureType meshNature) where T : Mesh, new()
+        {
+            return TriangulateContours<Point2D, T>(sketchPlane, outer, inners, meshNature);
+        }
+
+        /// <summary>
+        /// Generates a <see cref="Mesh"/> closed by the outer contour and with the inner contours as holes.
+        /// </summary>
+        /// <param name="outer">Vertices of the outer contour.</param>
+        /// <param name="inners">Vertices of the inner contours, or null.</param>
+        /// <param name="meshNature">Mesh <see cref="natureType">nature</see>.</param>
+        /// <returns>The generated mesh.</returns>
+        public static Mesh CreatePlanar(IList<Point3D> outer, IList<IList<Point3D>> inners, natureType meshNature)
+        {
+            return CreatePlanar<Mesh>(outer, inners, meshNature);
+        }
+
+        /// <summary>
+        /// Generates a <see cref="Mesh"/> closed by the outer contour and with the inner contours as holes.
+        /// </summary>
+        /// <typeparam name="T">A type that inherits the <see cref="Entities.Mesh"/> class.</typeparam>
+        /// <param name="outer">Vertices of the outer contour.</param>
+        /// <param name="inners">Vertices of the inner contours, or null.</param>
+        /// <param name="meshNature">Mesh <see cref="natureType">nature</see>.</param>
+        /// <returns>The generated mesh.</returns>
+        public static T CreatePlanar<T>(IList<Point3D> outer, IList<IList<Point3D>> inners, natureType meshNature) where T : Mesh, new()
+        {
+            return TriangulateContours<Point3D, T>(null, outer, inners, meshNature);
+        }
+
         /// <summary>                                               
 		/// Generates a <see cref="Mesh"/> on XY plane closed by an outer curve tessellation.
 		/// </summary>
@@ -992,14 +1031,14 @@ namespace devDept.Eyeshot.Entities
 		{
 			// The curves are tessellated by using regenParams. points is the outer loop and
 			// otherPoints holds the inner loops, which become holes.
-			Utility.aluu(outer, inners, regenParams, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
+			Utility.TessellateContours(outer, inners, regenParams, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
             return CreatePlanar<T>(points, otherPoints, meshNature);
         }
 
 
         internal static T CreateRegionMesh<T>(ICurve outer, IList<ICurve> inners, double tolerance, natureType meshNature) where T : Mesh, new()
         {
-            Utility.aluu(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
+            Utility.TessellateContours(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
             return CreatePlanar<T>(points, otherPoints, meshNature);
         }
 
@@ -1019,7 +1058,7 @@ namespace devDept.Eyeshot.Entities
         [Obsolete("Use Region.ConvertToMesh() instead.", false)]
         public static Mesh CreatePlanar(ICurve outer, IList<ICurve> inners, double tolerance, natureType meshNature)
 		{
-			Utility.aluu(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
+			Utility.TessellateContours(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
 			return CreatePlanar(points, otherPoints, meshNature);
 		}
 		
@@ -1039,7 +1078,7 @@ namespace devDept.Eyeshot.Entities
 		[Obsolete("Use Region.ConvertToMesh() instead.", false)]
 		public static T CreatePlanar<T>(ICurve outer, IList<ICurve> inners, double tolerance, natureType meshNature) where T : Mesh, new()
 		{
-			Utility.aluu(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
+			Utility.TessellateContours(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
 			return CreatePlanar<T>(points, otherPoints, meshNature);
 		}
 	}
