@@ -7,7 +7,7 @@ using devDept.Eyeshot.Entities;
 namespace devDept.Geometry
 {
 	/// <summary>
-	/// Vertex, triangle and frame helpers for building meshes.
+	/// Vertex, triangle, contour, frame and bounding box helpers for building meshes and framing them.
 	/// </summary>
 	public partial class Utility
 	{
@@ -157,6 +157,50 @@ namespace devDept.Geometry
 			Entity entity = (Entity)curve;
 			entity.Regen(regenParams);
 			return entity.Vertices;
+		}
+
+		/// <summary>The distinct edges of the triangles as rows (smaller vertex index, larger vertex index).</summary>
+		public static int[,] GetUniqueEdges(IList<IndexTriangle> triangles, int vertexCount)
+		{
+			int count = GetEdgesWithoutDuplicates(triangles, vertexCount, out LinkedList<SharedEdge>[] edges);
+			return GetUniqueEdges(edges, count);
+		}
+
+		/// <summary>The <paramref name="count"/> edges held in per-vertex edge lists, as rows (list vertex index,
+		/// <see cref="SharedEdge.V2"/>).</summary>
+		public static int[,] GetUniqueEdges(IList<LinkedList<SharedEdge>> edges, int count)
+		{
+			int[,] result = new int[count, 2];
+			int k = 0;
+			for (int i = 0; i < edges.Count && k < count; i++)
+			{
+				if (edges[i] == null)
+					continue;
+
+				foreach (SharedEdge e in edges[i])
+				{
+					result[k, 0] = i;
+					result[k, 1] = e.V2;
+					if (++k == count)
+						break;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>True when a coordinate of the point is not a number or out of the single precision range the
+		/// graphics work in, as the empty-box sentinels <see cref="Point3D.MaxValue"/> and <see cref="Point3D.MinValue"/> are.</summary>
+		public static bool InvalidOGLPoint(Point3D p)
+		{
+			return double.IsNaN(p.X) || double.IsNaN(p.Y) || double.IsNaN(p.Z) ||
+				Math.Abs(p.X) > float.MaxValue || Math.Abs(p.Y) > float.MaxValue || Math.Abs(p.Z) > float.MaxValue;
+		}
+
+		/// <summary>The box an empty scene falls back to: both corners at the origin.</summary>
+		public static void ResetBBox(out Point3D min, out Point3D max)
+		{
+			min = new Point3D(0, 0, 0);
+			max = new Point3D(0, 0, 0);
 		}
 	}
 }

@@ -307,7 +307,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>The edge (min, max) in lists made by <see cref="GetEdgesWithoutDuplicates(IList{IndexTriangle}, int, out LinkedList{SharedEdge}[])"/>, or null.</summary>
-		public static SharedEdge GetEdge(int min, int max, LinkedList<SharedEdge>[] edges)
+		public static SharedEdge GetEdge(int min, int max, IList<LinkedList<SharedEdge>> edges)
 		{
 			foreach (SharedEdge e in edges[min])
 				if (e.V2 == max)

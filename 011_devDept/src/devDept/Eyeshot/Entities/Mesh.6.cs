@@ -861,7 +861,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			// Light-weight meshes skip unique edges unless forced.
 			if ( force || !LightWeight )
-				AdjacencyCounts = Utility.GetEdgesWithoutDuplicates( Triangles, Vertices.Length );
+				AdjacencyCounts = Utility.GetUniqueEdges( Triangles, Vertices.Length );
 		}
 
 		#region Convert Mesh to FastMesh

@@ -408,6 +408,8 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		return new Element2[1] { lw };
 	}
 
+	private selectionFilterType _selectionMode = selectionFilterType.Entity;
+
 	/// <summary>
 	/// Gets or sets selection method.
 	/// </summary>

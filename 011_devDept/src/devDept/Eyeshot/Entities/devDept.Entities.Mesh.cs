@@ -389,7 +389,7 @@ namespace devDept.Eyeshot.Entities
             UpdateNormals();
             RegenMode = regenType.RegenAndCompile;
             //Eliminate duplicates for mesh graphics execution
-            AdjacencyCounts = Utility.GetEdgesWithoutDuplicates(TriangleIndices, _vertices.Length);
+            AdjacencyCounts = Utility.GetUniqueEdges(TriangleIndices, _vertices.Length);
             UpdateEdges();
             return booleanFailureType.Success;
         }
@@ -470,7 +470,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Calculates the edge table without computing edges nor edge normals.</summary>
         internal void ComputeUniqueEdges()
         {
-            AdjacencyCounts = Utility.GetEdgesWithoutDuplicates(TriangleIndices, _vertices.Length);
+            AdjacencyCounts = Utility.GetUniqueEdges(TriangleIndices, _vertices.Length);
         }
 
         /// <summary>

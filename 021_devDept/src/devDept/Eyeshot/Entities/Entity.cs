@@ -76,6 +76,16 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Copy constructor; unless <paramref name="keepTessellation"/> is true the copy is marked to be
+        /// regenerated, so its tessellation is built anew before it is drawn.
+        /// </summary>
+        protected Entity(Entity another, bool keepTessellation) : this(another)
+        {
+            if (!keepTessellation)
+                regenMode = regenType.RegenAndCompile;
+        }
+
+        /// <summary>
         /// Serialization constructor: reads back what <see cref="GetObjectData"/> wrote.
         /// </summary>
         protected Entity(SerializationInfo info, StreamingContext context) : this()
@@ -313,6 +323,29 @@ namespace devDept.Eyeshot.Entities
         public Size3D BoxSize
         {
             get { return boxMin == null || boxMax == null ? null : new Size3D(boxMin, boxMax); }
+        }
+
+        /// <summary>
+        /// Grows <paramref name="min"/> and <paramref name="max"/>, in place, to take in the bounding box of the
+        /// entity, moved by <paramref name="transformation"/> when one is given. False when the entity has no box.
+        /// </summary>
+        internal virtual bool CombineBoundingBox(Transformation transformation, Point3D min, Point3D max)
+        {
+            if (boxMin == null || boxMax == null)
+                return false;
+
+            if (transformation == null)
+            {
+                Utility.UpdateMinMaxQuick(boxMin, min, max);
+                Utility.UpdateMinMaxQuick(boxMax, min, max);
+            }
+            else
+            {
+                foreach (Point3D corner in Utility.GetBoundingBoxCorners(boxMin, boxMax))
+                    Utility.UpdateMinMaxQuick(transformation * corner, min, max);
+            }
+
+            return true;
         }
 
         /// <summary>
