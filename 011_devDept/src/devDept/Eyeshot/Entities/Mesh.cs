@@ -196,12 +196,12 @@ namespace devDept.Eyeshot.Entities
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]internal static string serializationKey = StringResources.GetString(923182660);
         public Mesh(SerializationInfo info, StreamingContext ctxt) : base(info, ctxt)
         {
-            localMin = (Point3D)info.GetValue(StringResources.GetString(923182822), typeof(Point3D));
-            localMax = (Point3D)info.GetValue(StringResources.GetString(923182806), typeof(Point3D));
+            boxMin = (Point3D)info.GetValue(StringResources.GetString(923182822), typeof(Point3D));
+            boxMax = (Point3D)info.GetValue(StringResources.GetString(923182806), typeof(Point3D));
 
             // When both bounds were stored, the bounding data is restored directly, and the regen
             // mode is set so that only compilation runs and no new tessellation is made.
-            if (localMin != (Point3D)null && localMax != (Point3D)null)
+            if (boxMin != (Point3D)null && boxMax != (Point3D)null)
             {
                 UpdateBoundingBoxSphere();
                 this.RegenMode = regenType.CompileOnly;
@@ -532,12 +532,12 @@ namespace devDept.Eyeshot.Entities
 
 		/// <summary>
 		/// Fills an 8-vertex box that runs from the origin to (width, depth, height). It returns
-		/// false, and changes nothing, when any dimension is below Utility.also, so the generic
+		/// false, and changes nothing, when any dimension is below Utility.ZeroTolerance, so the generic
 		/// factory then throws.
 		/// </summary>
 		private bool BuildBox(double width, double depth, double height)
 		{
-			if(width < Utility.also || depth < Utility.also || height < Utility.also)
+			if(width < Utility.ZeroTolerance || depth < Utility.ZeroTolerance || height < Utility.ZeroTolerance)
 				return false;
 
 			// defining vertices
@@ -557,7 +557,7 @@ namespace devDept.Eyeshot.Entities
 			// through the last three arguments.
 			switch (nature)
 			{
-				case natureType.Plain: case natureType.TexturedWithNormals: case natureType.PlainWithUVMap: case natureType.SmoothWithUVMap:
+				case natureType.Plain: case natureType.ColorPlain: case natureType.MulticolorPlain: case natureType.RichPlain:
 
                     // defining normals
                     cachedNormals = new Vector3D[12];
@@ -863,12 +863,12 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// It fails when both radii are below Utility.also, when the height is below it, or when
+		/// It fails when both radii are below Utility.ZeroTolerance, when the height is below it, or when
 		/// slices is less than 3. Only one radius may be zero, which gives a pointed cone.
 		/// </summary>
 		private bool BuildCone(double baseRadius, double topRadius, double height, int slices)
 		{
-			if((baseRadius < Utility.also && topRadius < Utility.also) || height < Utility.also || slices < 3)
+			if((baseRadius < Utility.ZeroTolerance && topRadius < Utility.ZeroTolerance) || height < Utility.ZeroTolerance || slices < 3)
 				return false;
 
 			// For per-facet natures the generator makes no base or top normals, and normals are
@@ -877,7 +877,7 @@ namespace devDept.Eyeshot.Entities
 			bool includeBaseUpperNormals = true;
 			switch (this.nature)
 			{
-				case natureType.Plain: case natureType.TexturedWithNormals: case natureType.PlainWithUVMap: case natureType.SmoothWithUVMap:
+				case natureType.Plain: case natureType.ColorPlain: case natureType.MulticolorPlain: case natureType.RichPlain:
                     includeBaseUpperNormals = false;
 					break;
 			}
@@ -975,6 +975,45 @@ namespace devDept.Eyeshot.Entities
             return CreatePlanar<T>(outer, null, meshNature);
         }
 
+        /// <summary>
+        /// Generates a <see cref="Mesh"/> lying on a sketch plane, closed by the outer contour and with the inner contours as holes.
+        /// </summary>
+        /// <typeparam name="T">A type that inherits the <see cref="Entities.Mesh"/> class.</typeparam>
+        /// <param name="sketchPlane">Plane upon which the mesh is generated.</param>
+        /// <param name="outer">Vertices of the outer contour expressed in Plane's coordinate system.</param>
+        /// <param name="inners">Vertices of the inner contours expressed in Plane's coordinate system, or null.</param>
+        /// <param name="meshNature">Mesh <see cref="natureType">nature</see>.</param>
+        /// <returns>The generated mesh.</returns>
+        public static T CreatePlanar<T>(Plane sketchPlane, IList<Point2D> outer, IList<IList<Point2D>> inners, natureType meshNature) where T : Mesh, new()
+        {
+            return TriangulateContours<Point2D, T>(sketchPlane, outer, inners, meshNature);
+        }
+
+        /// <summary>
+        /// Generates a <see cref="Mesh"/> closed by the outer contour and with the inner contours as holes.
+        /// </summary>
+        /// <param name="outer">Vertices of the outer contour.</param>
+        /// <param name="inners">Vertices of the inner contours, or null.</param>
+        /// <param name="meshNature">Mesh <see cref="natureType">nature</see>.</param>
+        /// <returns>The generated mesh.</returns>
+        public static Mesh CreatePlanar(IList<Point3D> outer, IList<IList<Point3D>> inners, natureType meshNature)
+        {
+            return CreatePlanar<Mesh>(outer, inners, meshNature);
+        }
+
+        /// <summary>
+        /// Generates a <see cref="Mesh"/> closed by the outer contour and with the inner contours as holes.
+        /// </summary>
+        /// <typeparam name="T">A type that inherits the <see cref="Entities.Mesh"/> class.</typeparam>
+        /// <param name="outer">Vertices of the outer contour.</param>
+        /// <param name="inners">Vertices of the inner contours, or null.</param>
+        /// <param name="meshNature">Mesh <see cref="natureType">nature</see>.</param>
+        /// <returns>The generated mesh.</returns>
+        public static T CreatePlanar<T>(IList<Point3D> outer, IList<IList<Point3D>> inners, natureType meshNature) where T : Mesh, new()
+        {
+            return TriangulateContours<Point3D, T>(null, outer, inners, meshNature);
+        }
+
         /// <summary>                                               
 		/// Generates a <see cref="Mesh"/> on XY plane closed by an outer curve tessellation.
 		/// </summary>
@@ -992,14 +1031,14 @@ namespace devDept.Eyeshot.Entities
 		{
 			// The curves are tessellated by using regenParams. points is the outer loop and
 			// otherPoints holds the inner loops, which become holes.
-			Utility.aluu(outer, inners, regenParams, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
+			Utility.TessellateContours(outer, inners, regenParams, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
             return CreatePlanar<T>(points, otherPoints, meshNature);
         }
 
 
         internal static T CreateRegionMesh<T>(ICurve outer, IList<ICurve> inners, double tolerance, natureType meshNature) where T : Mesh, new()
         {
-            Utility.aluu(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
+            Utility.TessellateContours(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
             return CreatePlanar<T>(points, otherPoints, meshNature);
         }
 
@@ -1019,7 +1058,7 @@ namespace devDept.Eyeshot.Entities
         [Obsolete("Use Region.ConvertToMesh() instead.", false)]
         public static Mesh CreatePlanar(ICurve outer, IList<ICurve> inners, double tolerance, natureType meshNature)
 		{
-			Utility.aluu(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
+			Utility.TessellateContours(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
 			return CreatePlanar(points, otherPoints, meshNature);
 		}
 		
@@ -1039,7 +1078,7 @@ namespace devDept.Eyeshot.Entities
 		[Obsolete("Use Region.ConvertToMesh() instead.", false)]
 		public static T CreatePlanar<T>(ICurve outer, IList<ICurve> inners, double tolerance, natureType meshNature) where T : Mesh, new()
 		{
-			Utility.aluu(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
+			Utility.TessellateContours(outer, inners, tolerance, out IList<Point3D> points, out IList<IList<Point3D>> otherPoints);
 			return CreatePlanar<T>(points, otherPoints, meshNature);
 		}
 	}

@@ -389,7 +389,7 @@ namespace devDept.Eyeshot.Entities
             UpdateNormals();
             RegenMode = regenType.RegenAndCompile;
             //Eliminate duplicates for mesh graphics execution
-            AdjacencyCounts = Utility.GetEdgesWithoutDuplicates(TriangleIndices, _vertices.Length);
+            AdjacencyCounts = Utility.GetUniqueEdges(TriangleIndices, _vertices.Length);
             UpdateEdges();
             return booleanFailureType.Success;
         }
@@ -470,7 +470,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Calculates the edge table without computing edges nor edge normals.</summary>
         internal void ComputeUniqueEdges()
         {
-            AdjacencyCounts = Utility.GetEdgesWithoutDuplicates(TriangleIndices, _vertices.Length);
+            AdjacencyCounts = Utility.GetUniqueEdges(TriangleIndices, _vertices.Length);
         }
 
         /// <summary>
@@ -564,7 +564,7 @@ namespace devDept.Eyeshot.Entities
             }
             // Changed normals have to reach the graphics side, so a mesh that needed no
             // regeneration is at least recompiled.
-            if (RegenMode == regenType.NoRegen)
+            if (RegenMode == regenType.NotNeeded)
                 RegenMode = regenType.CompileOnly;
         }
         /// <summary>Used by UpdateNormals for NormalAveraging.AveragedByAngle case.</summary>
@@ -756,7 +756,7 @@ namespace devDept.Eyeshot.Entities
         {
             UpdateEdges();
 
-            if (RegenMode == regenType.NoRegen)
+            if (RegenMode == regenType.NotNeeded)
                 RegenMode = regenType.CompileOnly;
         }
 

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using devDept.Eyeshot;
+using devDept.Eyeshot.Entities;
+
+namespace devDept.Geometry
+{
+	/// <summary>
+	/// Vertex, triangle, contour, frame and bounding box helpers for building meshes and framing them.
+	/// </summary>
+	public partial class Utility
+	{
+		/// <summary>Creates a vertex on the XY plane of the point type the mesh nature needs.</summary>
+		public static Point3D CreateVertex(Mesh.natureType meshNature, double x, double y)
+		{
+			return CreateVertex(meshNature, x, y, 0);
+		}
+
+		/// <summary>Creates a vertex of the point type the mesh nature needs: multicolor natures carry the color in
+		/// the vertex (a <see cref="PointRGB"/>, black at start), the other natures take a plain <see cref="Point3D"/>.</summary>
+		public static Point3D CreateVertex(Mesh.natureType meshNature, double x, double y, double z)
+		{
+			switch (meshNature)
+			{
+				case Mesh.natureType.MulticolorPlain:
+				case Mesh.natureType.MulticolorSmooth:
+					return new PointRGB(x, y, z, Color.Black);
+				default:
+					return new Point3D(x, y, z);
+			}
+		}
+
+		/// <summary>
+		/// Sets the vertex at <paramref name="index"/> on a torus around the Z axis: the ring of radius
+		/// <paramref name="majorRadius"/> at angle (cosU, sinU), the tube of radius <paramref name="minorRadius"/>
+		/// at angle (cosV, sinV). With <paramref name="computeNormal"/> the unit normal of the tube is stored too.
+		/// </summary>
+		public static void CreateVertex(Mesh.natureType meshNature, double majorRadius, double minorRadius, int index, double cosU, double sinU, double cosV, double sinV, bool computeNormal, IList<Point3D> vertices, IList<Vector3D> normals)
+		{
+			if (computeNormal)
+				normals[index] = new Vector3D(cosV * cosU, cosV * sinU, sinV);
+
+			double ring = majorRadius + minorRadius * cosV;
+
+			vertices[index] = CreateVertex(meshNature, ring * cosU, ring * sinU, minorRadius * sinV);
+		}
+
+		/// <summary>Creates a triangle of the type the mesh nature needs; normal and texture indices, where the type
+		/// has them, are the vertex indices.</summary>
+		public static IndexTriangle CreateTriangle(Mesh.natureType meshNature, int v1, int v2, int v3)
+		{
+			return CreateTriangle(meshNature, v1, v2, v3, v1, v2, v3);
+		}
+
+		/// <summary>Creates a triangle of the type the mesh nature needs, with the given normal indices (not used by
+		/// the plain natures); texture indices, where the type has them, are the vertex indices.</summary>
+		public static IndexTriangle CreateTriangle(Mesh.natureType meshNature, int v1, int v2, int v3, int n1, int n2, int n3)
+		{
+			switch (meshNature)
+			{
+				case Mesh.natureType.ColorPlain:
+					return new ColorTriangle(v1, v2, v3, 0, 0, 0);
+				case Mesh.natureType.RichPlain:
+					return new RichTriangle(v1, v2, v3);
+				case Mesh.natureType.Smooth:
+				case Mesh.natureType.MulticolorSmooth:
+					return new SmoothTriangle(v1, v2, v3, n1, n2, n3);
+				case Mesh.natureType.ColorSmooth:
+					return new ColorSmoothTriangle(v1, v2, v3, n1, n2, n3, 0, 0, 0);
+				case Mesh.natureType.RichSmooth:
+					return new RichSmoothTriangle(v1, v2, v3, n1, n2, n3, v1, v2, v3);
+				default:
+					return new IndexTriangle(v1, v2, v3);
+			}
+		}
+
+		/// <summary>True when the profile has at least three points and its last point repeats its first.</summary>
+		public static bool IsClosedProfile(IList<Point3D> points)
+		{
+			return points.Count > 2 && points[0].Equals(points[points.Count - 1]);
+		}
+
+		/// <summary>The transformation that moves the origin to <paramref name="origin"/> and turns the X axis
+		/// onto <paramref name="direction"/>.</summary>
+		public static Transformation GetOrientationTransformation(Point3D origin, Vector3D direction)
+		{
+			Vector3D xAxis = new Vector3D(direction);
+			xAxis.Normalize();
+			Transformation.AutocadOCS(xAxis, out Vector3D yAxis, out Vector3D zAxis);
+			return new Transformation(origin, xAxis, yAxis, zAxis);
+		}
+
+		/// <summary>Reverses the winding of every triangle by swapping its second and third corners, with their
+		/// normal and texture coordinate indices where the triangle has them.</summary>
+		public static void FlipTriangles(IList<IndexTriangle> triangles)
+		{
+			foreach (IndexTriangle t in triangles)
+			{
+				int v = t.V2; t.V2 = t.V3; t.V3 = v;
+
+				if (t is ITriangleSupportsNormals n)
+				{
+					int k = n.N2; n.N2 = n.N3; n.N3 = k;
+				}
+
+				if (t is ITriangleSupportsTextureCoords tc)
+				{
+					int k = tc.T2; tc.T2 = tc.T3; tc.T3 = k;
+				}
+			}
+		}
+
+		/// <summary>The plane of a closed contour through its first point, with the contour's Newell normal (so the
+		/// contour winds counterclockwise on it); null when the points enclose no area.</summary>
+		public static Plane GetContourPlane(IList<Point3D> points)
+		{
+			double nx = 0, ny = 0, nz = 0;
+			for (int i = 0; i < points.Count; i++)
+			{
+				Point3D a = points[i], b = points[(i + 1) % points.Count];
+				nx += (a.Y - b.Y) * (a.Z + b.Z);
+				ny += (a.Z - b.Z) * (a.X + b.X);
+				nz += (a.X - b.X) * (a.Y + b.Y);
+			}
+
+			Vector3D normal = new Vector3D(nx, ny, nz);
+			if (!normal.Normalize())
+				return null;
+
+			return new Plane(points[0], normal);
+		}
+
+		/// <summary>Tessellates an outer curve and the inner curves, each regenerated with the given parameters,
+		/// into the point loops of a planar region; the inner loops are null when there are no inner curves.</summary>
+		public static void TessellateContours(ICurve outer, IList<ICurve> inners, RegenParams regenParams, out IList<Point3D> outerPoints, out IList<IList<Point3D>> innerPoints)
+		{
+			outerPoints = Tessellate(outer, regenParams);
+			innerPoints = null;
+			if (inners == null)
+				return;
+
+			var loops = new List<IList<Point3D>>(inners.Count);
+			foreach (ICurve inner in inners)
+				loops.Add(Tessellate(inner, regenParams));
+			innerPoints = loops;
+		}
+
+		/// <summary>Tessellates an outer curve and the inner curves with the given chordal tolerance.</summary>
+		public static void TessellateContours(ICurve outer, IList<ICurve> inners, double tolerance, out IList<Point3D> outerPoints, out IList<IList<Point3D>> innerPoints)
+		{
+			TessellateContours(outer, inners, new RegenParams(tolerance), out outerPoints, out innerPoints);
+		}
+
+		private static IList<Point3D> Tessellate(ICurve curve, RegenParams regenParams)
+		{
+			Entity entity = (Entity)curve;
+			entity.Regen(regenParams);
+			return entity.Vertices;
+		}
+
+		/// <summary>The distinct edges of the triangles as rows (smaller vertex index, larger vertex index).</summary>
+		public static int[,] GetUniqueEdges(IList<IndexTriangle> triangles, int vertexCount)
+		{
+			int count = GetEdgesWithoutDuplicates(triangles, vertexCount, out LinkedList<SharedEdge>[] edges);
+			return GetUniqueEdges(edges, count);
+		}
+
+		/// <summary>The <paramref name="count"/> edges held in per-vertex edge lists, as rows (list vertex index,
+		/// <see cref="SharedEdge.V2"/>).</summary>
+		public static int[,] GetUniqueEdges(IList<LinkedList<SharedEdge>> edges, int count)
+		{
+			int[,] result = new int[count, 2];
+			int k = 0;
+			for (int i = 0; i < edges.Count && k < count; i++)
+			{
+				if (edges[i] == null)
+					continue;
+
+				foreach (SharedEdge e in edges[i])
+				{
+					result[k, 0] = i;
+					result[k, 1] = e.V2;
+					if (++k == count)
+						break;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>True when a coordinate of the point is not a number or out of the single precision range the
+		/// graphics work in, as the empty-box sentinels <see cref="Point3D.MaxValue"/> and <see cref="Point3D.MinValue"/> are.</summary>
+		public static bool InvalidOGLPoint(Point3D p)
+		{
+			return double.IsNaN(p.X) || double.IsNaN(p.Y) || double.IsNaN(p.Z) ||
+				Math.Abs(p.X) > float.MaxValue || Math.Abs(p.Y) > float.MaxValue || Math.Abs(p.Z) > float.MaxValue;
+		}
+
+		/// <summary>The box an empty scene falls back to: both corners at the origin.</summary>
+		public static void ResetBBox(out Point3D min, out Point3D max)
+		{
+			min = new Point3D(0, 0, 0);
+			max = new Point3D(0, 0, 0);
+		}
+	}
+}
