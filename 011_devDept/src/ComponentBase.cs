@@ -61,7 +61,7 @@ internal class ComponentBase : ShellGenerator.EdgeFilter
         this.ClearAll();
     }
 
-    public void MergeInto(ElementSnapshot other)
+    public void MergeInto(ElementSetTracker other)
     {
         this.UnionWith(other);
         MeshUtilities.CopyTo(other.primaryPairs, new MeshUtilities.FaceCollector((ICollection<Segment2>) this.primaryPairs));
@@ -119,7 +119,7 @@ internal class ComponentBase : ShellGenerator.EdgeFilter
     /// Padding to the longer length keeps every index the loop uses in range. Returns the number of
     /// newly set flags.
     /// </summary>
-    public uint UnionWith(ElementSnapshot other)
+    public uint UnionWith(ElementSetTracker other)
     {
         uint before = this.GetCount();
         int size = Math.Max(this.flags.Count, other.flags.Count);

@@ -13,8 +13,8 @@ class DomainGraph
     public BloomFilterSet Regions;
     public readonly TetraElement Buffer = new TetraElement();
 
-    public ElementSnapshot ForwardIndex = new ElementSnapshot(new TetraElement(), true);
-    public ElementSnapshot BackwardIndex = new ElementSnapshot(new TetraElement(), false);
+    public ElementSetTracker ForwardIndex = new ElementSetTracker(new TetraElement(), true);
+    public ElementSetTracker BackwardIndex = new ElementSetTracker(new TetraElement(), false);
     public BitStore Adjacency = new BitStore(Convert.ToUInt32(TetraElement.TetraTopology.NBR_BOUNDARIES));
     public BitStore AdjacencyOrder = new BitStore(Convert.ToUInt32(TetraElement.TetraTopology.NBR_BOUNDARIES));
     public UIntVector Labels = new UIntVector();
@@ -64,11 +64,11 @@ class DomainGraph
     {
         return -(1);
     }
-    public ElementSnapshot GetForwardIndex()
+    public ElementSetTracker GetForwardIndex()
     {
         return this.ForwardIndex;
     }
-    public ElementSnapshot GetBackwardIndex()
+    public ElementSetTracker GetBackwardIndex()
     {
         return this.BackwardIndex;
     }

@@ -58,9 +58,9 @@ internal class ElementSetTracker : ComponentBase {
 
 	#region Methods (public)
 
-	public void MergeFrom(ElementSnapshot snapshot) {
-		this.eju(snapshot);
-		foreach (Triangle4 triangle in snapshot.qfh) {
+	public void MergeFrom(ElementSetTracker snapshot) {
+		this.MergeInto(snapshot);
+		foreach (Triangle4 triangle in snapshot.primarySet) {
 			if (this.primarySet.Add(triangle)) {
 				this.primaryComparer.EntryCount++;
 
@@ -75,7 +75,7 @@ internal class ElementSetTracker : ComponentBase {
 				}
 			}
 		}
-		foreach (Triangle4 triangle in snapshot.qfj) {
+		foreach (Triangle4 triangle in snapshot.secondarySet) {
 			if (this.secondarySet.Add(triangle)) {
 				this.secondaryComparer.EntryCount++;
 

@@ -5,7 +5,7 @@ internal sealed class Evaluator
 {
 	private readonly MeshBuilder2 mesh;
 
-	private readonly ElementSnapshot snapshot;
+	private readonly ElementSetTracker snapshot;
 
 	public Evaluator(MeshBuilder2 meshBuilder)
 	{
@@ -13,7 +13,7 @@ internal sealed class Evaluator
 		snapshot = meshBuilder.ytb();
 	}
 
-	public Evaluator(MeshBuilder2 meshBuilder, ElementSnapshot elementSnapshot)
+	public Evaluator(MeshBuilder2 meshBuilder, ElementSetTracker elementSnapshot)
 	{
 		mesh = meshBuilder;
 		snapshot = elementSnapshot;

@@ -37,7 +37,7 @@ internal sealed class MeshCleaner
 
     public HashSet<uint> FixedVertices = new HashSet<uint>();
 
-    public ElementSnapshot Output = new ElementSnapshot(new TetraElement(), true);
+    public ElementSetTracker Output = new ElementSetTracker(new TetraElement(), true);
 
     public enum TetrahedrdorviRia
     {

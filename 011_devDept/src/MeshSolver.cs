@@ -17,7 +17,7 @@ internal sealed class MeshSolver
 	public MeshSolver() {}
 
 	public void Solve(WorkBuffers degenerateMapper, Context2 elements, BitStore hasher,
-		BitStore nodeElementList, BoundedWork vectorSet, MeshSettings tag, ElementSnapshot avoid,
+		BitStore nodeElementList, BoundedWork vectorSet, MeshSettings tag, ElementSetTracker avoid,
 		uint quadMeshTarget, IndexPredicate pool, BoundedRandom selector, double tol)
 	{
 		bool			stuck;
@@ -351,7 +351,7 @@ internal sealed class MeshSolver
 	// sides are stored.
 
 	private static void LinkCollinearBoundaries(WorkBuffers a, Context2 b, BitStore c, BitStore d, BoundedWork e,
-		MeshSettings f, ElementSnapshot g, IndexPredicate h)
+		MeshSettings f, ElementSetTracker g, IndexPredicate h)
 	{
 		var wing = a.GetPrimary();
 		var cd1 = a.GetSecondary();
@@ -451,7 +451,7 @@ internal sealed class MeshSolver
 	// This routine collects the snapshot edges of front elements that are
 	// not yet covered by the secondary front and returns the best one.
 
-	private bool FindSharedEdge(WorkBuffers a, BitStore b, BitStore c, ElementSnapshot d,
+	private bool FindSharedEdge(WorkBuffers a, BitStore b, BitStore c, ElementSetTracker d,
 		IndexPredicate e, ref Segment2 f, TetraElement g)
 	{
 		var wing = a.GetPrimary();

@@ -1593,7 +1593,7 @@ namespace devDept.Geometry
 	        isset = new BitArray(32);
 	        SolverBase2 neighbourhoodStorage = new SolverBase2();
 
-	        ElementSnapshot signs = new ElementSnapshot(new TetraElement(), true);
+	        ElementSetTracker signs = new ElementSetTracker(new TetraElement(), true);
 
 	        worse_elem_id = 0u;
 
