@@ -44,8 +44,8 @@ internal sealed class FieldAccumulator
                     // uint.MaxValue marks a boundary with no neighbouring cell and is skipped.
                     if (cellIndex != uint.MaxValue)
                     {
-                        this.cells[cellIndex].fpb += (float)TetraElement.nuv(geometry, offset, grid, boundary);
-                        this.cells[cellIndex].fpd += (float)TetraElement.nuh<uint>(offset, boundary);
+                        this.cells[cellIndex].Scale += (float)TetraElement.nuv(geometry, offset, grid, boundary);
+                        this.cells[cellIndex].Target += (float)TetraElement.nuh<uint>(offset, boundary);
                     }
                 }
             }
@@ -83,11 +83,11 @@ internal sealed class FieldAccumulator
             flag = this.cells.ResizeFill(index + 1U, new Cell(0.0f, 0.0f));
         }
         if (flag)
-            this.cells[index].fpf((float)value, (float)weight);
+            this.cells[index].Initialize((float)value, (float)weight);
         return flag;
     }
 
-    public void ClearPoint(uint index) => this.cells[index].fpg();
+    public void ClearPoint(uint index) => this.cells[index].Reset();
 
     public void GetMinAndAverage(UIntVector indices, ref double minimum, ref double average, bool normalized)
     {
@@ -105,7 +105,7 @@ internal sealed class FieldAccumulator
             for (uint count = 0; count < length; ++count)
             {
                 uint cellIndex = indices.GetValueAt(position);
-                double value = this.cells[cellIndex].fph(normalized);
+                double value = this.cells[cellIndex].GetTargetRatio(normalized);
                 minimum = Math.Min(minimum, value);
                 average += value;
                 ++position;
@@ -135,9 +135,9 @@ internal sealed class FieldAccumulator
             uint position = indices.GetBaseOffset();
             for (; count < length; ++count)
             {
-                // The listed cells are first reset through fpj so the adjusted values start fresh
-                // before the signed grids are added.
-                this.cells.GetItem(indices.GetValueAt(position)).fpj();
+                // The listed cells are first reset through SyncCurrentToTarget so the adjusted
+                // values start fresh before the signed grids are added.
+                this.cells.GetItem(indices.GetValueAt(position)).SyncCurrentToTarget();
                 ++position;
             }
             // Positive then negative contributions go into the adjusted field, the opposite order
@@ -148,7 +148,7 @@ internal sealed class FieldAccumulator
             uint current = indices.GetBaseOffset();
             while (counter < length)
             {
-                double value = this.cells.GetItem(indices.GetValueAt(current)).fpi(normalized);
+                double value = this.cells.GetItem(indices.GetValueAt(current)).GetCurrentRatio(normalized);
                 minimum = Math.Min(minimum, value);
                 average += value;
                 ++counter;
@@ -170,7 +170,7 @@ internal sealed class FieldAccumulator
             {
                 uint cellIndex = grid.GetValueAt(offset + boundary);
                 if (cellIndex != uint.MaxValue)
-                    this.cells[cellIndex].fpd += (float)(sign * TetraElement.nuh<uint>(offset, boundary));
+                    this.cells[cellIndex].Target += (float)(sign * TetraElement.nuh<uint>(offset, boundary));
             }
             offset += pitch;
         }
@@ -190,7 +190,7 @@ internal sealed class FieldAccumulator
                 // lookup.
                 uint cellIndex = grid.GetBase() == 0U ? grid.GetValueAt(offset + boundary) : grid[offset + boundary];
                 if (cellIndex != uint.MaxValue)
-                    this.cells[cellIndex].fpe += (float)(sign * TetraElement.nuh<uint>(offset, boundary));
+                    this.cells[cellIndex].Current += (float)(sign * TetraElement.nuh<uint>(offset, boundary));
             }
             offset += pitch;
         }
