@@ -208,7 +208,7 @@ internal sealed class Contour : ICloneable
 	{
 		// A lone vertex only encloses area when it carries a closed free-form curve, so anything
 		// else counts as zero area.
-		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != SegmentKind.Curve))
+		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != 2))
 		{
 			return;
 		}
@@ -350,7 +350,7 @@ internal sealed class Contour : ICloneable
 	{
 		BulgedSegment current = c.vertices[(int)a];
 		BulgedSegment next = c.vertices[(int)b];
-		if (current.GetSegmentKind() == SegmentKind.Line)
+		if (current.GetSegmentKind() == 0)
 		{
 			// The else-if skips the max test when the min already moved. That is only correct
 			// while d already holds a point with this coordinate.
@@ -371,7 +371,7 @@ internal sealed class Contour : ICloneable
 				d.MaxY = next.GetOriginY();
 			}
 		}
-		else if (current.GetSegmentKind() == SegmentKind.Arc)
+		else if (current.GetSegmentKind() == 1)
 		{
 			// An arc starts from the box around its two endpoints. The extreme points it passes
 			// through (centre ± radius on an axis) are then added, based on the quadrant of each
@@ -577,7 +577,7 @@ internal sealed class Contour : ICloneable
 	/// </summary>
 	public static int CountCrossings(Contour a, Vector2 b)
 	{
-		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != SegmentKind.Curve))
+		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != 2))
 		{
 			return 0;
 		}
@@ -597,11 +597,11 @@ internal sealed class Contour : ICloneable
 	{
 		BulgedSegment p = a.vertices[(int)b];
 		BulgedSegment p2 = a.vertices[(int)c];
-		if (p.GetSegmentKind() == SegmentKind.Line)
+		if (p.GetSegmentKind() == 0)
 		{
 			CountLineCrossing(d, p, p2, ref e);
 		}
-		else if (p.GetSegmentKind() == SegmentKind.Arc)
+		else if (p.GetSegmentKind() == 1)
 		{
 			CountSegmentCrossing(p, p2, d, ref e);
 		}
@@ -889,7 +889,7 @@ internal sealed class Contour : ICloneable
 	/// </summary>
 	public static double Area(Contour a)
 	{
-		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != SegmentKind.Curve))
+		if (!a.IsLoop() || a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != 2))
 		{
 			return 0.0;
 		}
@@ -906,7 +906,7 @@ internal sealed class Contour : ICloneable
 		ref double d
 	)
 	{
-		if (c.vertices[(int)a].GetSegmentKind() == SegmentKind.Curve)
+		if (c.vertices[(int)a].GetSegmentKind() == 2)
 		{
 			// A curve is regenerated and its polyline is added with the shoelace formula. Its
 			// endpoint chord is not added.
@@ -982,7 +982,7 @@ internal sealed class Contour : ICloneable
 		Contour a
 	)
 	{
-		if (a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != SegmentKind.Curve))
+		if (a.VertexCount() == 0 || (a.VertexCount() == 1 && a[0].GetSegmentKind() != 2))
 		{
 			return;
 		}
