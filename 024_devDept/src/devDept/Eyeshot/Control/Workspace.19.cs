@@ -145,9 +145,9 @@ namespace devDept.Eyeshot.Control
         {
             // The value is read once and cached in a static field. An empty or missing registry
             // value leaves the cache empty, so the registry is read again on the next call.
-            if (string.IsNullOrEmpty(appUserName))
-                appUserName = ReadRegistryValue("CompanyName", version);
-            return appUserName;
+            if (string.IsNullOrEmpty(DefaultVertexShaderPath))
+                DefaultVertexShaderPath = ReadRegistryValue("CompanyName", version);
+            return DefaultVertexShaderPath;
         }
 
         internal static string GetSecondaryInstallPath(Version version)

@@ -20,7 +20,7 @@ namespace devDept.Eyeshot.Control
 		protected Workspace()
 		{
 			ControlData = new ControlData { askForHwAcc = DefaultAskForHardwareAcceleration() };
-			BlockStore = new BlockKeyedCollection(StringComparer.CurrentCultureIgnoreCase);
+			blockStore = new BlockKeyedCollection(StringComparer.CurrentCultureIgnoreCase);
 			ExtraBlockStore = new BlockKeyedCollection(StringComparer.CurrentCultureIgnoreCase);
 			CameraData = new Camera.CameraSharedData();
 			StatusText = StringTable.Get(873634086);
@@ -46,27 +46,27 @@ namespace devDept.Eyeshot.Control
 			ActionHistory = new Stack<actionType>();
 			SelectionFilter = selectionFilterType.Entity;
 			CurrentCursor = Cursors.Default;
-			Lasso = new LassoSelector();
-			DefaultLights = new LightSettings[] { CreateKeyLight(), CreateFillLight(), CreateBackLight(), CreateTopLight(), CreateWhiteLight1(), CreateWhiteLight2(), CreateWhiteLight3(), CreateWhiteLight4() };
-			AmbientLightColor = Color.FromArgb(50, 50, 50);
+			lassoSelector = new LassoSelector();
+			lightSettings = new LightSettings[] { CreateKeyLight(), CreateFillLight(), CreateBackLight(), CreateTopLight(), CreateWhiteLight1(), CreateWhiteLight2(), CreateWhiteLight3(), CreateWhiteLight4() };
+			globalAmbient = Color.FromArgb(50, 50, 50);
 			NearClipDistance = DefaultZeroValue();
 			FarClipDistance = 0.2;
 			ClippingPlaneBase[] planes = new ClippingPlane[] { new ClippingPlane(), new ClippingPlane(), new ClippingPlane(), new ClippingPlane(), new ClippingPlane(), new ClippingPlane() };
 			ClippingPlanes = planes;
-			ShadowRenderer = new PlanarShadowRenderer();
+			planarShadowRenderer = new PlanarShadowRenderer();
 			BackfaceOptions = new BackfaceSettings();
 			SelectionOptions = new SelectionSettings();
 			DisplayModeOptions = CreateWireframeDisplaySettings();
 			ShadedDisplayOptions = CreateShadedDisplaySettings();
-			FlatDisplayOptions = CreateFlatDisplaySettings();
+			displayModeSettingsFlat = CreateFlatDisplaySettings();
 			RenderedDisplayOptions = CreateRenderedDisplaySettings();
 			OrientationMode = orientationType.UpAxisZ;
 			ZoomFactor = 1f;
 			WaitCursorMode2 = waitCursorType.RegenAndBoundingBox;
-			FrameRate = DefaultIntegerValue();
+			isInFrustumControlVertices = DefaultIntegerValue();
 			HiddenLinesOptions = CreateDefaultHiddenLinesSettings();
 			ProgressIndicator = new ProgressBar();
-			AutoRefresh = true;
+			compileWires = true;
 			WorkCount = -1;
 			WorkState = new object();
 			IsViewLocked = true;
@@ -176,18 +176,18 @@ namespace devDept.Eyeshot.Control
 
 			RedrawCurrent();
 
-			mouse3dGameController = true;
+			agad = true;
 
 			// A stopped timer means this move begins a new motion. The cursor is centred in the
 			// viewport and CameraMoveBegin is raised once. Later packets only restart the timer,
 			// so the begin event does not repeat while motion continues.
-			if (!viewportMouse3DTimer.Enabled)
+			if (!agan.Enabled)
 			{
 				vp.SetCursorPositionProgrammatically(vp.Size.Width / 2, vp.Size.Height / 2);
 				RaiseCameraMoveBegin(GetActiveViewportIndex());
 			}
 
-			viewportMouse3DTimer.Stop();
+			agan.Stop();
 			StartRefreshTimer();
 		}
 
@@ -469,14 +469,14 @@ namespace devDept.Eyeshot.Control
 			
 			ZoomMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DReferenceObjectToolStripMenuItem", Localization.UsedCulture));
 			PanMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DShowHideMouse3DToolStripMenuItem", Localization.UsedCulture)){Checked = !isDrawing, Enabled = !isDrawing, CheckOnClick = true };
-			enableMouse3DToolStripMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DEnableMouse3DToolStripMenuItem", Localization.UsedCulture)) {Checked = true, CheckOnClick = true};
+			Mouse3DMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DEnableMouse3DToolStripMenuItem", Localization.UsedCulture)) {Checked = true, CheckOnClick = true};
 			AutoCenterMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DAutoCenterOfRotationToolStripMenuItem", Localization.UsedCulture)) { CheckOnClick = true};
-			none = new ToolStripMenuItem(Localization.GetString("mouse3DNone", Localization.UsedCulture));
-			show = new ToolStripMenuItem(Localization.GetString("mouse3DShow", Localization.UsedCulture));
-			hide = new ToolStripMenuItem(Localization.GetString("mouse3DHide", Localization.UsedCulture));
+			CenterNeverShowMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DNone", Localization.UsedCulture));
+			CenterAlwaysShowMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DShow", Localization.UsedCulture));
+			CenterShowWhenActiveMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DHide", Localization.UsedCulture));
 			cotOptionsMenu = new ToolStripMenuItem(Localization.GetString("mouse3DAdjust3DCOTOptionsToolStripMenuItem", Localization.UsedCulture))
 				{ Enabled = !isDrawing};
-			autoCenterOfRotationGL = new ToolStripMenuItem(Localization.GetString("mouse3DUseAdvancedCOTAlgorithmToolStripMenuItem", Localization.UsedCulture))
+			LockHorizonMenuItem = new ToolStripMenuItem(Localization.GetString("mouse3DUseAdvancedCOTAlgorithmToolStripMenuItem", Localization.UsedCulture))
 				{ Enabled = !isDrawing, CheckOnClick = true };
 		}
 
@@ -484,7 +484,7 @@ namespace devDept.Eyeshot.Control
 		{
 			CreateMouse3DMenuItems();
 
-			mouse3DSettingsMenuItem = new ToolStripItem[] { PanMenuItem, enableMouse3DToolStripMenuItem, new ToolStripSeparator(), ZoomMenuItem, new ToolStripSeparator(), cotOptionsMenu, autoCenterOfRotationGL};
+			mouse3DSettingsMenuItem = new ToolStripItem[] { PanMenuItem, Mouse3DMenuItem, new ToolStripSeparator(), ZoomMenuItem, new ToolStripSeparator(), cotOptionsMenu, LockHorizonMenuItem};
 
 			var cm = ContextMenuStrip;
 
@@ -505,9 +505,9 @@ namespace devDept.Eyeshot.Control
 			CreateMouse3DMenuItems();
 			PanMenuItem.CheckedChanged += OnRotateMenuClick;
 
-			enableMouse3DToolStripMenuItem.CheckedChanged += (s, e) =>
+			Mouse3DMenuItem.CheckedChanged += (s, e) =>
 			{
-				Mouse3D.Enabled = enableMouse3DToolStripMenuItem.Checked;
+				Mouse3D.Enabled = Mouse3DMenuItem.Checked;
 			};
 
 			// Builds one speed entry for each tdx.Element value, in order. Each entry's label is
@@ -557,25 +557,25 @@ namespace devDept.Eyeshot.Control
 				Mouse3D.AutoCenterOfRotation = AutoCenterMenuItem.Checked;
 			};
 
-			cotOptionsMenu.DropDownItems.AddRange(new ToolStripItem[] { AutoCenterMenuItem, new ToolStripSeparator(),  none, show, hide });
+			cotOptionsMenu.DropDownItems.AddRange(new ToolStripItem[] { AutoCenterMenuItem, new ToolStripSeparator(),  CenterNeverShowMenuItem, CenterAlwaysShowMenuItem, CenterShowWhenActiveMenuItem });
 
 			cotOptionsMenu.DropDownOpening += UpdateMouse3DMenus;
 
-			none.Click += ResetCenterVisibility;
+			CenterNeverShowMenuItem.Click += ResetCenterVisibility;
 
-			show.Click += (o, ea) =>
+			CenterAlwaysShowMenuItem.Click += (o, ea) =>
 			{
 				Mouse3D.CenterOfRotationVisibilityMode = centerOfRotationVisibilityType.On;
 				Invalidate();
 			};
 
-			hide.Click += (o, ea) =>
+			CenterShowWhenActiveMenuItem.Click += (o, ea) =>
 			{
 				Mouse3D.CenterOfRotationVisibilityMode = centerOfRotationVisibilityType.Transparent;
 				Invalidate();
 			};
 
-			autoCenterOfRotationGL.CheckedChanged += SetLockHorizon;
+			LockHorizonMenuItem.CheckedChanged += SetLockHorizon;
 
 			ContextMenuStrip.Opening += RefreshMouse3DMenus;
 		}

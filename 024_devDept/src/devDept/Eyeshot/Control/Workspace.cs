@@ -31,9 +31,9 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal RawInputDevice MessageRouterField;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal CameraMotionController data;
+		internal CameraMotionController MotionController;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int controlID;
+		private int mouse3DButtonPressedCount;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private Mouse3D.ButtonEventHandler Mouse3DButtonPressed;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -58,16 +58,16 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private System.Windows.Forms.ToolStripMenuItem VSAmbientOcclusion;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private System.Windows.Forms.ToolStripMenuItem VSShadowMap;
+		private System.Windows.Forms.ToolStripMenuItem cotOptionsMenu;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private System.Windows.Forms.ToolStripMenuItem VSTransparencyOIT;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private System.Windows.Forms.ToolStripItem[] contextMenuItems;
+		private System.Windows.Forms.ToolStripItem[] mouse3DSettingsMenuItem;
 		#endregion
 
 		#region Multi touch operations.
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private MultiTouchSettings multiTouchSettings;
+		private MultiTouchSettings multiTouch;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private MultiTouch.MultiTouchEventHandler MultiTouchDownHandler;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -246,7 +246,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool IsDrawing;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private Size minToolBarSize;
+		private Size LastSize;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool IsResizing;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -306,7 +306,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private readonly Queue<double> FrameTimes;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int fontSize;
+		private int CurrentFrameIndex;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int DroppedFrameCount;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -590,7 +590,7 @@ namespace devDept.Eyeshot.Control
 		/// </summary>
 		protected float fps;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool do_not_show;
+		private bool compileWires;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private System.Type ControlType;
 		/// <summary>
@@ -620,7 +620,7 @@ namespace devDept.Eyeshot.Control
 		/// before any wait count as one.
 		/// </summary>
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private AutoResetEvent are;
+		private AutoResetEvent autoResetEvent;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private WorkUnit.WorkCompletedEventHandler WorkCompletedHandler;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -648,7 +648,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool IsSelectionVisible;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int renderFrame;
+		private int HoverDelay;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool settingToFirstPerson;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
