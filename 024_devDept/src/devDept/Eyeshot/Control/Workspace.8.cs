@@ -16,7 +16,7 @@ namespace devDept.Eyeshot.Control
 			renderContext.SetShader(shaderType.Points);
 			// The point size follows the viewport height. For example, a ratio of 0.01 at a height
 			// of 800 pixels gives 8-pixel points.
-			renderContext.SetPointSize(viewport.PointSizeRatio * GetViewSize().Height, false, false);
+			renderContext.SetPointSize(viewport.PointSizeRatio * GetScalingLevel().Height, false, false);
 			renderContext.SetState(rasterizerStateType.CCW_PolygonPoint);
 		}
 
@@ -194,7 +194,7 @@ namespace devDept.Eyeshot.Control
 		    switch (displayMode)
 		    {
 				case displayType.Wireframe:               return DisplayModeOptions;
-				case displayType.Flat:                    return FlatDisplayOptions;
+				case displayType.Flat:                    return displayModeSettingsFlat;
 				case displayType.Shaded:                  return ShadedDisplayOptions;
 				case displayType.Rendered:                return RenderedDisplayOptions;
 				case displayType.HiddenLines:             return HiddenLinesOptions;
@@ -794,7 +794,7 @@ namespace devDept.Eyeshot.Control
 		{
 			// Returning false skips the entity. ent is passed by ref and may be replaced by the
 			// preparation.
-			if (!PrepareEntityForDrawAlt(myParams, ent, prevAttributes, callback))
+			if (!PrepareEntityForDraw(myParams, ent, prevAttributes, callback))
 				return false;
 
 			UpdateForceGray(myParams.DrawParams, ent);
@@ -1010,5 +1010,262 @@ namespace devDept.Eyeshot.Control
 		{
 			ent.DrawFast(drawParams);
 		}
+
+		#region Entity preparation and selection colors
+
+		/// <summary>
+		/// Resets the attributes to the caller's originals, then propagates the entity's layer and
+		/// material. A block reference draws its own content through the callback here, and false
+		/// tells the caller not to draw it again as a plain entity.
+		/// </summary>
+		private bool PrepareEntityForDraw(DrawEntitiesParams myParams, Entity ent, GfxAttributes originalAttributes, WorkspaceDrawCallback callBack)
+		{
+			myParams.DrawParams.Attributes.Assign(originalAttributes);
+			myParams.DrawParams.Attributes.Propagate(ent, Layers.GetItemFast(ent.LayerName), Materials);
+
+			if (ent is BlockReference br)
+			{
+				br.Draw(myParams, callBack);
+				return false;
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// As PrepareEntityForDraw, but the normals are normalized while a block reference draws
+		/// its content, because the block transformation can scale them.
+		/// </summary>
+		private bool PrepareWireEntityForDraw(DrawEntitiesParams myParams, Entity ent, GfxAttributesWire originalAttributes, WorkspaceDrawCallback callBack)
+		{
+			myParams.DrawParams.Attributes.Assign(originalAttributes);
+			myParams.DrawParams.Attributes.Propagate(ent, Layers.GetItemFast(ent.LayerName), Materials);
+
+			if (ent is BlockReference br)
+			{
+				renderContext.NormalizeNormals(true);
+				br.Draw(myParams, callBack);
+				renderContext.NormalizeNormals(false);
+				return false;
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Selected entities are drawn with the vector projection, so they stay on top of the
+		/// others; the rest use the normal one.
+		/// </summary>
+		private void SetCameraProjection(Camera camera, bool selected)
+		{
+			camera.SetProjectionMatrixType(selected ? Camera.projectionMatrixType.Vector : Camera.projectionMatrixType.Normal);
+		}
+
+		/// <summary>
+		/// Sets the wire color, the wire selection color when selected. The projection is left to
+		/// the caller.
+		/// </summary>
+		private void ApplyWireSelectionColor(DrawParams drawParams, Color color, bool selected)
+		{
+			renderContext.SetColorWireframe(selected ? drawParams.WireSelectionColor : color);
+			drawParams.Selected = selected;
+
+			if (selected)
+			{
+				drawParams.InsideSelectionColor = drawParams.WireSelectionColor;
+				drawParams.InsideColor = color;
+				drawParams.ColorMode = colorType.Wireframe;
+			}
+		}
+
+		/// <summary>
+		/// Sets the wire color, the given selection color as it is when selected. The projection is
+		/// left to the caller.
+		/// </summary>
+		private void ApplyWireframeSelection(DrawParams drawParams, Color color, Color selectionColor, bool selected)
+		{
+			drawParams.RenderContext.SetColorWireframe(selected ? selectionColor : color, false);
+			drawParams.Selected = selected;
+
+			if (selected)
+			{
+				drawParams.InsideColor = color;
+				drawParams.InsideSelectionColor = selectionColor;
+				drawParams.ColorMode = colorType.Wireframe;
+			}
+		}
+
+		/// <summary>
+		/// Sets the projection and the wire color. When selected, the selection color keeps the
+		/// entity's alpha, so a transparent entity stays transparent.
+		/// </summary>
+		private void ApplyWireframeColorSelection(DrawParams drawParams, Color color, Color selectionColor, bool selected)
+		{
+			SetCameraProjection(drawParams.Viewport.Camera, selected);
+
+			Color finalColor = selected ? Color.FromArgb(color.A, selectionColor) : color;
+			drawParams.RenderContext.SetColorWireframe(finalColor, false);
+
+			if (selected)
+			{
+				drawParams.InsideColor = color;
+				drawParams.InsideSelectionColor = finalColor;
+				drawParams.ColorMode = colorType.Wireframe;
+			}
+		}
+
+		/// <summary>
+		/// Sets the projection and the front ambient and diffuse color, keeping the entity's alpha
+		/// on the selection color.
+		/// </summary>
+		private void ApplyAmbientDiffuseSelection(DrawParams drawParams, Color color, Color selectionColor, bool selected)
+		{
+			SetCameraProjection(drawParams.Viewport.Camera, selected);
+
+			Color finalColor = selected ? Color.FromArgb(color.A, selectionColor) : color;
+			drawParams.RenderContext.SetMaterialFrontAmbientAndDiffuse(finalColor, false);
+
+			if (selected)
+			{
+				drawParams.InsideSelectionColor = finalColor;
+				drawParams.InsideColor = color;
+				drawParams.ColorMode = colorType.ColorWireFrameSelected_ColorFrontMaterialAmbientDiffuse_ColorBackMaterialDiffuseNotSelected;
+			}
+		}
+
+		/// <summary>
+		/// Sets the projection and the color by entity nature: polygons are lit with the color on
+		/// front and back, wires and points are drawn unlit in the color. When selected, the
+		/// selection color keeps the entity's alpha.
+		/// </summary>
+		private void ApplyNatureColorSelection(DrawParams drawParams, entityNatureType nature, Color color, bool selected, Color selectionColor)
+		{
+			SetCameraProjection(drawParams.Viewport.Camera, selected);
+
+			Color finalColor = selected ? Color.FromArgb(color.A, selectionColor) : color;
+
+			if (selected)
+			{
+				drawParams.InsideSelectionColor = finalColor;
+				drawParams.InsideColor = color;
+				drawParams.ColorMode = colorType.Shaded;
+			}
+
+			renderContext.CloseTexture(false);
+
+			if (nature == entityNatureType.Polygon || nature == entityNatureType.RichPolygon)
+			{
+				renderContext.SetLighting(true);
+				renderContext.SetMaterialFrontAmbientAndDiffuse(finalColor, false);
+
+				// A single back face color applies only to unselected entities, with the entity's
+				// alpha.
+				Color backColor = finalColor;
+				if (!selected && BackfaceOptions.ColorMethod == backfaceColorMethodType.SingleColor)
+					backColor = Color.FromArgb(finalColor.A, BackfaceOptions.Color);
+
+				renderContext.SetMaterialBackDiffuse(backColor, false);
+			}
+			else if (nature < entityNatureType.Polygon)
+			{
+				renderContext.SetLighting(false);
+				renderContext.SetColorWireframe(finalColor, false);
+			}
+		}
+
+		/// <summary>
+		/// Sets the projection and the material of a polygonal entity: the selection material when
+		/// selected, the entity's own otherwise.
+		/// </summary>
+		private void ApplyMaterialSelection(RenderParams renderParams, entityNatureType nature, Color color, bool selected, bool selectedInternal)
+		{
+			SetCameraProjection(renderParams.Viewport.Camera, selected);
+
+			Material material = selected ? renderParams.SelectionMaterial : renderParams.hqrData.Material;
+
+			if (selectedInternal)
+			{
+				renderParams.InsideSelectionMaterial = material;
+				renderParams.InsideMaterial = renderParams.hqrData.Material;
+				renderParams.ColorMode = colorType.Rendered;
+			}
+
+			ApplyPolygonMaterial(renderParams.RenderContext, nature, material);
+		}
+
+		/// <summary>
+		/// As ApplyMaterialSelection, but a selected entity keeps the alpha of its own material on
+		/// the shared selection material, which is restored afterwards.
+		/// </summary>
+		private void ApplyRenderedMaterialSelection(RenderParams renderParams, entityNatureType nature, Color color, bool selected, bool selectedInternal)
+		{
+			SetCameraProjection(renderParams.Viewport.Camera, selected);
+
+			if (selected)
+			{
+				Color diffuse = renderParams.SelectionMaterial.Diffuse;
+				renderParams.SelectionMaterial.Diffuse = Color.FromArgb(renderParams.hqrData.Material.Diffuse.A, diffuse);
+
+				ApplyPolygonMaterial(renderParams.RenderContext, nature, renderParams.SelectionMaterial);
+
+				if (selectedInternal)
+				{
+					// A clone is kept, because the shared material's diffuse is restored below.
+					renderParams.InsideSelectionMaterial = (Material)renderParams.SelectionMaterial.Clone();
+					renderParams.InsideMaterial = renderParams.hqrData.Material;
+					renderParams.ColorMode = colorType.Rendered;
+				}
+
+				renderParams.SelectionMaterial.Diffuse = diffuse;
+			}
+			else
+				ApplyPolygonMaterial(renderParams.RenderContext, nature, renderParams.hqrData.Material);
+		}
+
+		private static void ApplyPolygonMaterial(RenderContextBase context, entityNatureType nature, Material material)
+		{
+			if (nature == entityNatureType.Polygon || nature == entityNatureType.RichPolygon)
+			{
+				context.SetLighting(true);
+				context.SetMaterial(material, material.Diffuse, false);
+			}
+		}
+
+		/// <summary>
+		/// The entity's line weight: its own when set by entity, its parent's when set by parent
+		/// and a parent is given, the layer's otherwise.
+		/// </summary>
+		protected static float GetEntityLineWeight(Entity ent, Entity parent, LayerKeyedCollection layers)
+		{
+			float lineWeight = layers[ent.LayerName].LineWeight;
+
+			switch (ent.LineWeightMethod)
+			{
+				case colorMethodType.byEntity:
+					lineWeight = ent.LineWeight;
+					break;
+
+				case colorMethodType.byParent:
+					if (parent != null)
+						lineWeight = GetEntityLineWeight(parent, null, layers);
+					break;
+			}
+
+			return lineWeight;
+		}
+
+		/// <summary>
+		/// In a drawing, the entities of a vector view before its handle count are not drawn by the
+		/// entity passes. Elsewhere, and outside a vector view, no entity is skipped.
+		/// </summary>
+		private int GetVectorViewHandleCount(DrawEntitiesParams myParams)
+		{
+			if (this is Drawing && myParams.DrawParams.Parents.Count > 0 && myParams.DrawParams.Parents.Peek() is VectorView vv)
+				return vv.hdlCount;
+
+			return 0;
+		}
+
+		#endregion
 	}
 }
