@@ -40,7 +40,7 @@ namespace devDept.Eyeshot.Control
             // Display settings are overridden only when origin symbols, a visible manipulator or
             // custom origin items are present. Otherwise both backups stay null and nothing is
             // restored at the end.
-            if (vp.OriginSymbols != null || Manipulator.Visible || CustomOriginInputManager.AddedItems.Count > 0)
+            if (vp.OriginSymbols != null || Manipulator.Visible || agab.AddedItems.Count > 0)
             {
                 if (HasDynamicSelectionColorTransparency() && !myParams.PlanarReflections)
                     EnsureDynamicSelectionCompositing();
@@ -90,7 +90,7 @@ namespace devDept.Eyeshot.Control
 
             // This must be the same condition as the earlier one, so that a settings backup taken
             // there is always restored here.
-            if (vp.OriginSymbols != null || Manipulator.Visible || CustomOriginInputManager.AddedItems.Count > 0)
+            if (vp.OriginSymbols != null || Manipulator.Visible || agab.AddedItems.Count > 0)
             {
                 // Scene lighting is set before the selection overlay. The overlay is drawn while
                 // the Flat override is still active and before the original display mode comes
@@ -183,7 +183,7 @@ namespace devDept.Eyeshot.Control
 
             // The selection box is drawn only in the current viewport, and only when selection is
             // allowed.
-            if (AllowSelection && isCurrentViewport)
+            if (agae && isCurrentViewport)
                 vp.DrawSelectionBox(RenderContext, vp, SelectionBoxColors, vp.Size.Height, currentAction,
                     MouseDownPosition, LastMousePosition);
 
@@ -299,6 +299,69 @@ namespace devDept.Eyeshot.Control
             BackfaceSettings = backupBackFaceSettings;
 	    }
 
+        /// <summary>
+        /// Draws the static selection halo over the current target, with the selection color at
+        /// 0.3 brightness as its fourth color.
+        /// </summary>
+        internal void UpdateSelectionCompositing(Viewport viewport)
+        {
+            renderContext.staticSelectionCompositing.Update(Selection.HaloInnerColor, Selection.HaloOuterColor, Selection.Color, ScaleColor(Selection.Color, 0.3), Selection.HaloWidthPolygons, Selection.HaloWidthWires);
+            ((CompositingBase)renderContext.staticSelectionCompositing).DrawOnTopOfCurrentTarget(viewport.GetViewportRectangle(), ClippingPlanes);
+        }
+
+        /// <summary>
+        /// Draws the object manipulator with fully opaque selection colors, keeping their RGB. The
+        /// original colors are put back after the manipulator is drawn.
+        /// </summary>
+        protected internal virtual void DrawOMWithPreview(DrawSceneParams data)
+        {
+            Manipulator.ParentViewport = (Viewport)data.Viewport;
+            ((Viewport)data.Viewport).SetViewport(0.001f, 1f);
+
+            Color selectionColor = Selection.Color;
+            Color dynamicSelectionColor = Selection.ColorDynamic;
+            Selection.Color = Color.FromArgb(255, selectionColor);
+            Selection.ColorDynamic = Color.FromArgb(255, dynamicSelectionColor);
+
+            Manipulator.Prepare(data);
+            Manipulator.UpdateScreenToWorld((Viewport)data.Viewport, data.ViewFrame);
+
+            bool isSmoothUICompositingInUse = false;
+            if (IsSmoothUICompositingAvailable())
+            {
+                RenderContext.smoothUICompositing.SetMSTarget();
+                isSmoothUICompositingInUse = true;
+            }
+
+            Manipulator.DrawInternal(data);
+
+            Selection.Color = selectionColor;
+            Selection.ColorDynamic = dynamicSelectionColor;
+
+            if (isSmoothUICompositingInUse)
+                RenderContext.smoothUICompositing.ResetTarget();
+        }
+
+        /// <summary>
+        /// Draws the rotation center, only in the active viewport and only while it is shown: during
+        /// a rotation drag or a navigation shortcut when the viewport's ShowCenter is set, or while
+        /// the 3D mouse rotates the camera. The icon texture is made on first use.
+        /// </summary>
+        private void DrawRotateCenter(Viewport viewport, ShaderParameters shaderParams)
+        {
+            if (viewport != GetActiveViewport())
+                return;
+
+            bool visible = (currentAction == actionType.Rotate && Moving || IsShortcutEnabled) && viewport.Rotate.ShowCenter || Mouse3D.IsRotatingCamera();
+            if (!visible)
+                return;
+
+            if (CursorTexture == null)
+                CreateOverlayTexture();
+
+            viewport.DrawRotationCenterIcon(renderContext, shaderParams, CursorTexture);
+        }
+
         private void CreateOverlayTexture()
         {
             CursorTexture = RenderContext.CreateTexture2D(OverlayImage.Create(), textureFilteringFunctionType.Nearest, textureFilteringFunctionType.Nearest, true, false, true, true);
@@ -306,7 +369,7 @@ namespace devDept.Eyeshot.Control
 
         private void DrawFramesPerSecond(DrawSceneParams data, int posYOffset)
         {
-            if (fpsMosaic == null)
+            if (MosaicA == null)
             {
                 Logger.Instance.Warn(InstanceId, "fpsMosaic has not been initialized.");
                 return;
@@ -317,7 +380,7 @@ namespace devDept.Eyeshot.Control
             Size size = data.Viewport.Size;
             PointF pos = new PointF(userDefinedPosX, size.Height - posYOffset);
 
-            ComputeAlignedRasterPos(RenderContext, pos.X, pos.Y, (int)fpsMosaic.imagesSize[0].Width, (int)fpsMosaic.imagesSize[0].Height, ContentAlignment.TopLeft, out var posX, out var posY);
+            ComputeAlignedRasterPos(RenderContext, pos.X, pos.Y, (int)MosaicA.imagesSize[0].Width, (int)MosaicA.imagesSize[0].Height, ContentAlignment.TopLeft, out var posX, out var posY);
 
             pos = new PointF(posX, posY);
 
@@ -338,7 +401,7 @@ namespace devDept.Eyeshot.Control
             fpsTextures.AddRange(digits);
             // numOffset - 1 is image 1, the trailing image after the digits.
             fpsTextures.Add(numOffset - 1);
-            fpsMosaic.Draw(RenderContext, fpsTextures.ToArray(), ref pos, false);
+            MosaicA.Draw(RenderContext, fpsTextures.ToArray(), ref pos, false);
 
             RenderContext.EnableXORForTexture(false, data.ShaderParams);
         }

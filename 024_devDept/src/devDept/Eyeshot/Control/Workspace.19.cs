@@ -274,7 +274,7 @@ namespace devDept.Eyeshot.Control
                 DrawShadowSplit(param, displayModeSettings, firstDraw, split, AccurateTransparency ? DrawMode.InitializationAndAlphaAccumulation : DrawMode.FinalDraw);
                 
                 //Forcing reset to false in case more than one split is used
-                logoInCache = false;
+                inShadowPass = false;
                 // Returning here skips the camera restore below. In the spot light case the near
                 // and far planes were never changed, but the projection and frustum stay as they
                 // were set for the split.
@@ -297,7 +297,7 @@ namespace devDept.Eyeshot.Control
             renderContext.SetShader(shaderType.None, null, false);
             DrawEntitiesPass(param, firstDraw, transParameters);
             renderContext.PopShader();
-            logoInCache = true;
+            inShadowPass = true;
 
             bool stored = false;
             // Environment mapping is suspended while multiple lights cast shadows, then restored.
@@ -621,7 +621,7 @@ namespace devDept.Eyeshot.Control
 				// The cancel button goes on the toolbar when the indicator is hidden or uses a
 				// circular or speedometer style. OnBackgroundWorkCompleted removes it under the
 				// same condition, so the two tests must stay identical.
-				if (!ProgressIndicator.Visible || ProgressIndicator.StyleMode == styleType.Circular || ProgressIndicator.StyleMode == styleType.Speedometer)
+				if (!ProgressIndicator.Visible || ProgressIndicator.StyleMode == ProgressBar.styleType.Circular || ProgressIndicator.StyleMode == ProgressBar.styleType.Speedometer)
 					GetActiveViewport().GetToolBar().Buttons.Add(ProgressIndicator.CancelButton);
 
 				// CurrentWorkUnit must be set before RunWorkerAsync, because
@@ -708,7 +708,7 @@ namespace devDept.Eyeshot.Control
         {
 			ProgressIndicator.ViewportIndex = 0;
 			// Must match the condition in StartWork that added the cancel button.
-			if (!ProgressIndicator.Visible || ProgressIndicator.StyleMode == styleType.Circular || ProgressIndicator.StyleMode == styleType.Speedometer)
+			if (!ProgressIndicator.Visible || ProgressIndicator.StyleMode == ProgressBar.styleType.Circular || ProgressIndicator.StyleMode == ProgressBar.styleType.Speedometer)
 				GetActiveViewport().RemoveProgressCancelButton();
 			ProgressIndicator.SetControl(this);
 			// Error is checked before Cancelled, so a job that throws after cancel was requested

@@ -203,9 +203,9 @@ namespace devDept.Eyeshot.Control
 			isPolyl = default;
 			isEntityTransparent = default;
 
-			// When afye is set, only polygonal entities and block references go on. Anything else
+			// During a shadow pass, only polygonal entities and block references go on. Anything else
 			// is reported as not drawable.
-			if (afye && !ent.IsPolygonal() && !(ent is BlockReference))
+			if (inShadowPass && !ent.IsPolygonal() && !(ent is BlockReference))
 				return false;
 
 			// A false result stops the entity here. The callback is handed on so that this same

@@ -342,7 +342,7 @@ namespace devDept.Eyeshot.Control
 
 		#region Reflection
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool useReflectionShader;
+		private bool inShadowPass;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool IsHovering;
 		#endregion
