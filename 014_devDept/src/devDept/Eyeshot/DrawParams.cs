@@ -64,7 +64,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Gets the block references the entity is nested in, the innermost on top.
         /// </summary>
-        public Stack<BlockReference> Parents { get; private set; }
+        public Stack<BlockReference> Parents { get; internal set; }
 
         /// <summary>
         /// Gets or sets the whole chain of references down from the root, when it differs from <see cref="Parents"/>.
