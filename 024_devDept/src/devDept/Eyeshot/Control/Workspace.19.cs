@@ -362,7 +362,7 @@ namespace devDept.Eyeshot.Control
             else renderContext.SetState(rasterizerStateType.CullClockWise | rasterizerStateType.FillSolid);
             Point3D min, max;
             // The bounds are passed as max then min. The call returns them ordered in min and max.
-            Utility.GetBoundingBoxTransformed(null, data.BoundingBox.Max, data.BoundingBox.Min, out min, out max);
+            Utility.GetBoundingBoxTransformed(null, GetBoundingBoxSettings().Max, GetBoundingBoxSettings().Min, out min, out max);
             
             RenderParams renderParam = new RenderParams(viewport, param.Blocks, param.ShaderParams);
             // The shadow render uses zero line weight, no selection state and no reflections, so

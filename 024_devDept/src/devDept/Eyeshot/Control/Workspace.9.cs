@@ -852,7 +852,7 @@ namespace devDept.Eyeshot.Control
                         pass = PrimaryPass;
                     break;
 				case displayType.Flat:
-                    if (agbl.ColorMethod == flatColorMethodType.TransparentMaterial)
+                    if (displayModeSettingsFlat.ColorMethod == flatColorMethodType.TransparentMaterial)
                         pass = SecondaryPass;
                     else
                         pass = PrimaryPass;
