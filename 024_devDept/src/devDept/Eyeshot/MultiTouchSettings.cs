@@ -30,5 +30,18 @@ namespace devDept.Eyeshot
         public bool Pan { get; set; }
 
         public bool Rotate { get; set; }
+
+        /// <summary>
+        /// The workspace the settings belong to.
+        /// </summary>
+        internal Control.Workspace Parent { get; set; }
+
+        /// <summary>
+        /// Whether any setting differs from the given defaults, so the settings need to be saved.
+        /// </summary>
+        internal bool ShouldSerialize(MultiTouchSettings defaults)
+        {
+            return Enabled != defaults.Enabled || Zoom != defaults.Zoom || Pan != defaults.Pan || Rotate != defaults.Rotate;
+        }
     }
 }
