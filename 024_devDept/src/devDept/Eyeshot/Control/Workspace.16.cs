@@ -21,6 +21,21 @@ namespace devDept.Eyeshot.Control
 	using Cursor = System.Windows.Forms.Cursor;
 	public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager
 	{
+		/// <summary>
+		/// State of the modifier keys, as the navigation bindings read it.
+		/// </summary>
+		internal ModifierKeyState KeyTracker;
+
+		/// <summary>
+		/// State of the mouse buttons and the cursor position the navigation works with.
+		/// </summary>
+		internal MouseInputState InputTracker;
+
+		/// <summary>
+		/// Set while a drag rectangle (zoom window or box selection) is being drawn.
+		/// </summary>
+		private bool isDragging;
+
 		#region Methods
 
 		private void InvokeAndDeselect(IList<Entity> entities, EntityAction action)
@@ -93,12 +108,12 @@ namespace devDept.Eyeshot.Control
 		{
 			// Only a pending drag is flushed. The flag and polygon points are cleared before
 			// repainting.
-			if (agae)
+			if (isDragging)
 			{
-				agae = false;
+				isDragging = false;
 				agap.Reset();
 
-				if (ahjf != null)
+				if (renderContext != null)
 				{
 					PaintBackBuffer();
 					SwapBuffers();
@@ -123,8 +138,8 @@ namespace devDept.Eyeshot.Control
 				case actionType.SelectVisibleByPick:
 				case actionType.SelectVisibleByPickDynamic:
 				case actionType.SelectVisibleByPickLabel:
-					// While afyn.aeee() is true, selection modes show the default cursor.
-					if (afyn.aeee())
+					// While Manipulator.aeee() is true, selection modes show the default cursor.
+					if (Manipulator.aeee())
 						return cursorType.Default;
 					return cursorType.Pick;
 
@@ -137,7 +152,7 @@ namespace devDept.Eyeshot.Control
 				case actionType.SelectVisibleByPolygon:
 				case actionType.SelectByBoxEnclosed:
 				case actionType.SelectByPolygonEnclosed:
-					if (afyn.aeee())
+					if (Manipulator.aeee())
 						return cursorType.Default;
 					return cursorType.Cross;
 
@@ -382,7 +397,7 @@ namespace devDept.Eyeshot.Control
 			_mouseInputType = mouseInputType.Standard;
 			ToolAction = ActionMode;
 
-			ahje.gyb(e.Button);
+			InputTracker.SetButtonsDown(e.Button);
 
 			Focus();
 
@@ -423,13 +438,13 @@ namespace devDept.Eyeshot.Control
 			// The non-short-circuit | makes sure both sides are always evaluated. Navigation
 			// starts either when no drag is in progress, when a polygon selection is running, or
 			// whenever the pressed buttons match a navigation binding.
-			if ((!agae || IsSelectByPolygonAction()) | navButtons)
+			if ((!isDragging || IsSelectByPolygonAction()) | navButtons)
 			{
 				if (navButtons)
 				{
 					// A navigation button cancels a pending drag rectangle. A polygon in progress
 					// is also discarded, so its points do not carry over into the next selection.
-					agae = false;
+					isDragging = false;
 					if (IsSelectByPolygonAction())
 						agap.Reset();
 				}
@@ -448,12 +463,12 @@ namespace devDept.Eyeshot.Control
 
 			if (e.Button == MouseButtons.Left)
 			{
-				if (afyn.aeee() && afyn.OnMouseDown(e, vpUnderMouse))
+				if (Manipulator.aeee() && Manipulator.OnMouseDown(e, vpUnderMouse))
 					return;
 
 				if (IsDragAction())
 				{
-					agae = true;
+					isDragging = true;
 					LastMousePosition = new Point(argsMod.X, argsMod.Y);
 					MouseDownPosition = new Point(argsMod.X, argsMod.Y);
 				}
@@ -463,7 +478,7 @@ namespace devDept.Eyeshot.Control
 			else if (!IsNavigationActive2())
 				HandleSelectionClick(e.Button, null);
 
-			if (vpUnderMouse.Navigation.aeac(ahje, ahjd))
+			if (vpUnderMouse.Navigation.IsActivatedBy(InputTracker, KeyTracker))
 			{
 				if (!agam)
 				{
@@ -483,7 +498,7 @@ namespace devDept.Eyeshot.Control
 				{
 					if (System.Windows.Forms.Control.MouseButtons == (MouseButtons)viewport.Zoom.MouseButton.Button)
 					{
-						if (ahjd.whq(viewport.Zoom.MouseButton.ModifierKey) || System.Windows.Forms.Control.ModifierKeys == (Keys)viewport.Zoom.MouseButton.ModifierKey)
+						if (KeyTracker.IsModifierDown(viewport.Zoom.MouseButton.ModifierKey) || System.Windows.Forms.Control.ModifierKeys == (Keys)viewport.Zoom.MouseButton.ModifierKey)
 							return true;
 					}
 				}
@@ -512,7 +527,7 @@ namespace devDept.Eyeshot.Control
 				{
 					if (System.Windows.Forms.Control.MouseButtons == (MouseButtons)viewport.Pan.MouseButton.Button)
 					{
-						if (ahjd.whq(viewport.Pan.MouseButton.ModifierKey) || System.Windows.Forms.Control.ModifierKeys == (Keys)viewport.Pan.MouseButton.ModifierKey)
+						if (KeyTracker.IsModifierDown(viewport.Pan.MouseButton.ModifierKey) || System.Windows.Forms.Control.ModifierKeys == (Keys)viewport.Pan.MouseButton.ModifierKey)
 							return true;
 					}
 				}
@@ -539,7 +554,7 @@ namespace devDept.Eyeshot.Control
 				{
 					if (System.Windows.Forms.Control.MouseButtons == (MouseButtons)viewport.Rotate.MouseButton.Button)
 					{
-						if (ahjd.whq(viewport.Rotate.MouseButton.ModifierKey) || System.Windows.Forms.Control.ModifierKeys == (Keys)viewport.Rotate.MouseButton.ModifierKey)
+						if (KeyTracker.IsModifierDown(viewport.Rotate.MouseButton.ModifierKey) || System.Windows.Forms.Control.ModifierKeys == (Keys)viewport.Rotate.MouseButton.ModifierKey)
 							return true;
 					}
 				}
@@ -554,7 +569,7 @@ namespace devDept.Eyeshot.Control
 			IsActionPending = false;
 			SetCursorForType(cursorType.Rotate);
 
-			viewport.afre(new Point(e.X, e.Y), afyn, viewport.Rotate.RotationMode);
+			viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
 
 			LastMousePosition = new Point(e.X, e.Y);
 
@@ -571,9 +586,9 @@ namespace devDept.Eyeshot.Control
 			// The keys rank the bindings so that the one with the higher modifier mapping is tried
 			// first, with ties broken by Rotate, then Pan, then Zoom. Two bindings that map to the
 			// same key would throw on Add.
-			dictionary.Add(ModifierKeyMapper.urj(viewport.Zoom.MouseButton.ModifierKey) + 1, new Func<MouseEventArgs, Viewport, bool, bool>(TryStartZoom));
-			dictionary.Add(ModifierKeyMapper.urj(viewport.Pan.MouseButton.ModifierKey) + 2, new Func<MouseEventArgs, Viewport, bool, bool>(TryStartPan));
-			dictionary.Add(ModifierKeyMapper.urj(viewport.Rotate.MouseButton.ModifierKey) + 3, new Func<MouseEventArgs, Viewport, bool, bool>(TryStartRotate));
+			dictionary.Add(viewport.Zoom.MouseButton.ModifierKey.ToCode() + 1, new Func<MouseEventArgs, Viewport, bool, bool>(TryStartZoom));
+			dictionary.Add(viewport.Pan.MouseButton.ModifierKey.ToCode() + 2, new Func<MouseEventArgs, Viewport, bool, bool>(TryStartPan));
+			dictionary.Add(viewport.Rotate.MouseButton.ModifierKey.ToCode() + 3, new Func<MouseEventArgs, Viewport, bool, bool>(TryStartRotate));
 
 			foreach (var pair in dictionary.OrderByDescending(p => p.Key))
 			{
@@ -590,7 +605,7 @@ namespace devDept.Eyeshot.Control
 			// is left untouched.
 			if (e.Button == MouseButtons.Left && currentAction == actionType.Rotate)
 			{
-				viewport.afre(new Point(e.X, e.Y), afyn, viewport.Rotate.RotationMode);
+				viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
 				LastMousePosition = new Point(e.X, e.Y);
 			}
 			else
@@ -608,8 +623,8 @@ namespace devDept.Eyeshot.Control
 			IsSelectionChanged = true;
 			SetNavigationActive2(true);
 
-			ahje.gxz(this);
-			ahje.gyg();
+			InputTracker.CenterCursor(this);
+			InputTracker.ClearHistory();
 		}
 
 		internal void StartRotation(MouseEventArgs e, Viewport viewport, rotationType rotationMode)
@@ -632,7 +647,7 @@ namespace devDept.Eyeshot.Control
 
 			viewport.afkk = e.Location;	// Sets the point where rotation will occur: mouse down point.
 
-			viewport.afre(new Point(e.X, e.Y), afyn, viewport.Rotate.RotationMode); // Recalculates rotation center.
+			viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode); // Recalculates rotation center.
 
 			LastMousePosition = new Point(e.X, e.Y);
 
@@ -736,7 +751,7 @@ namespace devDept.Eyeshot.Control
 		{
 			base.OnMouseMove(e);
 
-			ahje.gxy(this, e.Location);
+			InputTracker.UpdateCursor(this, e.Location);
 
 			// The first move after navigation starts or the selection changes is consumed, and the
 			// flag is reset.
@@ -762,7 +777,7 @@ namespace devDept.Eyeshot.Control
 			bool p = false;
 			bool c3 = false;
 
-			if (agae)
+			if (isDragging)
 			{
 				if (!IsDrawing)
 					MouseDownPosition = new Point(argsMod.X, argsMod.Y);
@@ -816,7 +831,7 @@ namespace devDept.Eyeshot.Control
 				UpdateOverlayHover(vpUnderMouse, e.Location);
 			}
 
-			bool f = vpUnderMouse.Navigation.aeac(ahje, ahjd);
+			bool f = vpUnderMouse.Navigation.IsActivatedBy(InputTracker, KeyTracker);
 
 			if (!Moving & f && !agam)
 				BeginNavigation();
@@ -839,7 +854,7 @@ namespace devDept.Eyeshot.Control
 						if (!f)
 							return;
 
-						vpUnderMouse.afla(this, ahjd, ahje, 1d);
+						vpUnderMouse.afla(this, KeyTracker, InputTracker, 1d);
 
 						RedrawCurrent();
 						return;
@@ -897,17 +912,17 @@ namespace devDept.Eyeshot.Control
 			if (vpUnderMouse.afjy != null)
 				p |= vpUnderMouse.afjy.OnMouseMove(e, vpUnderMouse, c3);
 
-			if (ActionMode != actionType.MagnifyingGlass && afyn.aeee() && ActionMode != actionType.Pan && currentAction != actionType.Zoom && currentAction != actionType.Rotate && currentAction != actionType.ZoomWindow)
+			if (ActionMode != actionType.MagnifyingGlass && Manipulator.aeee() && ActionMode != actionType.Pan && currentAction != actionType.Zoom && currentAction != actionType.Rotate && currentAction != actionType.ZoomWindow)
 			{
-				if (afyn.Dragging)
-					p |= afyn.OnDrag(ref LastMousePosition, argsMod.Location, vpUnderMouse);
+				if (Manipulator.Dragging)
+					p |= Manipulator.OnDrag(ref LastMousePosition, argsMod.Location, vpUnderMouse);
 				else
-					p |= afyn.aees(this, vpUnderMouse, argsLocation, c3);
+					p |= Manipulator.aees(this, vpUnderMouse, argsLocation, c3);
 			}
 
 			if (p)
 			{
-				if (HasOffscreenContext() || afyn != null && !afyn.ShowPreviewOnTop && afyn.Visible && afyn.Dragging)
+				if (HasOffscreenContext() || Manipulator != null && !Manipulator.ShowPreviewOnTop && Manipulator.Visible && Manipulator.Dragging)
 				{
 					Invalidate();
 					return;
@@ -939,13 +954,13 @@ namespace devDept.Eyeshot.Control
 				int plsMax = PickBoxSize / 2;
 
 				Rectangle r = new Rectangle(e.X - plsMin, e.Y - plsMax, PickBoxSize, PickBoxSize);
-				CollectDeselectedItems(false, vpUnderMouse, agab, true);
+				CollectDeselectedItems(false, vpUnderMouse, mediator, true);
 
-				ProcessSelectionVisibleOnly(r, true, false, agab, true, true);
+				ProcessSelectionVisibleOnly(r, true, false, mediator, true, true);
 
 				// A change is reported only without an offscreen context and while agak is false.
 				if (!HasOffscreenContext() && !agak)
-					l = agab.AddedItems.Count > 0 || agab.RemovedItems.Count > 0;
+					l = mediator.AddedItems.Count > 0 || mediator.RemovedItems.Count > 0;
 			}
 
 			return l;
@@ -954,23 +969,23 @@ namespace devDept.Eyeshot.Control
 		private void DrawSelectionOverlay(Viewport viewport, BlockKeyedCollection blocks)
 		{
 			// When no items have been added, there is nothing to highlight.
-			if (agab.AddedItems.Count == 0)
+			if (mediator.AddedItems.Count == 0)
 				return;
 
 			// The depth range is narrowed to 0 to 0.001 while drawing the highlight, and
 			// afterwards the rest of the scene gets 0.001 to 1.
 			viewport.aflv(true, DrawSceneParams.IsCurrentViewport(this, viewport), 0.001f, 1f);
 
-			ahjf.SetState(depthStencilStateType.Default, false);
+			renderContext.SetState(depthStencilStateType.Default, false);
 
 			if (!UsesDynamicSelectionCompositing(viewport))
-				ahjf.ClearDepthStencil(true, false, 0);
+				renderContext.ClearDepthStencil(true, false, 0);
 
-			var entities = new List<Entity>(agab.AddedItems.Count);
+			var entities = new List<Entity>(mediator.AddedItems.Count);
 
-			for (int j = 0; j < agab.AddedItems.Count; j++)
+			for (int j = 0; j < mediator.AddedItems.Count; j++)
 			{
-				SelectedItem item = agab.AddedItems[j];
+				SelectedItem item = mediator.AddedItems[j];
 
 				if (item.Item is BlockReference)
 					entities.Add((Entity)item.Item);
@@ -980,7 +995,7 @@ namespace devDept.Eyeshot.Control
 
 			if (entities.Count > 0)
 			{
-				ahjf.ProcessClippingPlanes(ClippingPlanes, true);
+				renderContext.ProcessClippingPlanes(ClippingPlanes, true);
 
 				var drawParams = new DrawSceneParams
 				{
@@ -995,14 +1010,14 @@ namespace devDept.Eyeshot.Control
 					ZBufferOnly = true,
 					Entities = entities,
 					Blocks = blocks,
-					RenderContext = ahjf,
+					RenderContext = renderContext,
 					SelectionStatus = selectionStatusType.NotSelected,
 					SkipSsao = true
 				};
 
-				ahjf.UpdateActiveLights(agaz);
+				renderContext.UpdateActiveLights(agaz);
 
-				if (ahjf.ShadersSupported)
+				if (renderContext.ShadersSupported)
 				{
 					if (drawParams.ShaderParams == null)
 						drawParams.ShaderParams = CreateShaderParameters(drawParams);
@@ -1017,7 +1032,7 @@ namespace devDept.Eyeshot.Control
 
 				InvokeWithStereoPasses(new DrawCallback(RenderSelection), drawParams);
 
-				ahjf.DisableClipPlanes();
+				renderContext.DisableClipPlanes();
 			}
 
 			viewport.aflv(true, DrawSceneParams.IsCurrentViewport(this, viewport), 0f, 0.001f);

@@ -118,9 +118,9 @@ namespace devDept.Eyeshot.Control
         private void RenderSelectionPass(Viewport vp, IList<Entity> entities, displayType displayMode, SelectionFlags selectionMode, ref Dictionary<int, SelectedItem> idItemsMap,
             bool selectableOnly, bool useUshortColors, bool leafSelection)
         {
-            GfxRenderer.BeginDrawForSelection();
+            renderContext.BeginDrawForSelection();
 
-            ShaderParameters sp = new ShaderParameters(GfxRenderer)
+            ShaderParameters sp = new ShaderParameters(renderContext)
             {
                 ViewFrame = vp.GetViewFrame(),
                 Camera = vp.Camera,
@@ -130,40 +130,40 @@ namespace devDept.Eyeshot.Control
 
             PrepareSelectionView(selectionMode, vp, sp);
 
-            GfxRenderer.SetLighting(false);
+            renderContext.SetLighting(false);
             // The buffer is cleared to white, so white reads back as "no item". The wireframe
             // colour is also set to white below, so anything drawn before a false colour is
             // assigned counts as background.
-            GfxRenderer.ClearColor(Color.White);
+            renderContext.ClearColor(Color.White);
 
             //use stencil to know if wireframe shows through
             bool depthPeeling = (selectionMode & (SelectionFlags.Faces | SelectionFlags.Edges | SelectionFlags.Vertices)) > 0
                 || selectionMode == SelectionFlags.SubCurves || selectionMode == SelectionFlags.SubContours
                 || (selectionMode & (SelectionFlags.SketchPoints | SelectionFlags.SketchCurves)) > 0;
 
-            GfxRenderer.SetState(depthStencilStateType.ColorBufferOnly);
+            renderContext.SetState(depthStencilStateType.ColorBufferOnly);
             // The stencil is kept uncleared only when depth peeling, because the peeling pass
             // writes into it. Otherwise only depth and colour are reset.
-            GfxRenderer.ClearDepthStencil(!depthPeeling);
+            renderContext.ClearDepthStencil(!depthPeeling);
             
             int viewportIndex = 0;
 
-            GfxRenderer.SetShader(shaderType.UnshadedVertexColor, null);
+            renderContext.SetShader(shaderType.UnshadedVertexColor, null);
 
             bool renderSurfaces = selectionMode == SelectionFlags.Entities || depthPeeling;
 
             if (currentAction == actionType.SelectByFloodFill && renderSurfaces)
-                agap.DrawMaskOverlay(GfxRenderer, vp.Size, depthPeeling);
+                agap.DrawMaskOverlay(renderContext, vp.Size, depthPeeling);
             
             if (renderSurfaces)
-                GfxRenderer.ProcessClippingPlanes(ClippingPlanes, true);
+                renderContext.ProcessClippingPlanes(ClippingPlanes, true);
             else
-                GfxRenderer.DisableClipPlanes();
+                renderContext.DisableClipPlanes();
 
             // In wireframe mode, surface passes still need filled rasterization for depth. All
             // other cases follow the viewport's display settings.
             if (displayMode == displayType.Wireframe && renderSurfaces)
-                GfxRenderer.SetState(rasterizerStateType.RenderSurface);
+                renderContext.SetState(rasterizerStateType.RenderSurface);
             else
                 SetRasterizerState(GetDisplayModeSettings(vp.DisplayMode), false);
 
@@ -174,12 +174,12 @@ namespace devDept.Eyeshot.Control
                 // colours are collected.
                 case SelectionFlags.VerticesFrontLayer:
                     {
-                        GfxRenderer.SetState(depthStencilStateType.None);
+                        renderContext.SetState(depthStencilStateType.None);
 
                         // Selectin is done with false colors
                         idItemsMap = vp.GetVisibleFalseColors(viewportIndex, selectableOnly);
 
-                        GfxRenderer.SetState(depthStencilStateType.ColorBufferOnly);
+                        renderContext.SetState(depthStencilStateType.ColorBufferOnly);
 
                         break;
                     }
@@ -194,7 +194,7 @@ namespace devDept.Eyeshot.Control
                         // During flood fill with surfaces, the mask overlay has already set the
                         // stencil state, so it is left untouched.
                         if (currentAction != actionType.SelectByFloodFill || !renderSurfaces)
-                            GfxRenderer.SetState(depthPeeling ? depthStencilStateType.StencilIncrementAndTest : depthStencilStateType.ColorBufferOnly);
+                            renderContext.SetState(depthPeeling ? depthStencilStateType.StencilIncrementAndTest : depthStencilStateType.ColorBufferOnly);
         
                         if (selectionMode == SelectionFlags.Entities)
                         {
@@ -212,7 +212,7 @@ namespace devDept.Eyeshot.Control
                         if ((selectionMode & SelectionFlags.Vertices) > 0)
                             SetupPointRendering(vp);
                         
-                        GfxRenderer.SetColorWireframe(Color.White);
+                        renderContext.SetColorWireframe(Color.White);
                         
                         GfxDrawForSelectionParams drawForSelectionParams = new GfxDrawForSelectionParams(vp, blocks, sp)
                         {
@@ -262,7 +262,7 @@ namespace devDept.Eyeshot.Control
                                 // after drawing.
                                 case SelectionFlags.Edges | SelectionFlags.Vertices:
                                     {
-                                        GfxRenderer.LockShaders(true);
+                                        renderContext.LockShaders(true);
                                         myParams.drawCallBack = DrawSelectionEdgesPass;
                                         myParams.drawCallBack += DrawSelectionVerticesPass;
                                         break;
@@ -274,7 +274,7 @@ namespace devDept.Eyeshot.Control
                                     }
                                 case SelectionFlags.Vertices:
                                     {
-                                        GfxRenderer.LockShaders(true);
+                                        renderContext.LockShaders(true);
                                         myParams.drawCallBack = DrawSelectionVerticesPass;
                                         break;
                                     }
@@ -360,7 +360,7 @@ namespace devDept.Eyeshot.Control
                                 case SelectionFlags.Vertices:
                                     {
                                         myParams.drawCallBack = DrawSelectionVerticesPass;
-                                        GfxRenderer.LockShaders(true);
+                                        renderContext.LockShaders(true);
                                         break;
                                     }
                                 case SelectionFlags.SubCurves:
@@ -402,7 +402,7 @@ namespace devDept.Eyeshot.Control
                             // internal G-buffer pass.
                             if (((GfxDrawForSelectionParams)myParams.DrawParams).InternalSelection == false && BlockReferenceStack != null && BlockReferenceStack.Count != 0 && renderSurfaces)
                             {
-                                GfxRenderer.SetColorWireframe(Color.White);
+                                renderContext.SetColorWireframe(Color.White);
 
                                 myParams.SelectInScope = true;
                             }
@@ -418,25 +418,25 @@ namespace devDept.Eyeshot.Control
                         Layers[0].Locked = layerLocked;
                         idItemsMap = ((GfxDrawForSelectionParams)myParams.DrawParams).IdItemsMap;
 
-                        GfxRenderer.LockShaders(false);
+                        renderContext.LockShaders(false);
                     
                         break;
                     }
             }
             
             if (currentAction == actionType.SelectByFloodFill)
-                agap.DisableStencilTest(GfxRenderer);
+                agap.DisableStencilTest(renderContext);
 
-            GfxRenderer.DisableClipPlanes();
+            renderContext.DisableClipPlanes();
             
-            GfxRenderer.UpdateConstantBufferPerFrame(null);
+            renderContext.UpdateConstantBufferPerFrame(null);
             
             // Any sub-item pass overwrites the depth buffer used for picking, so the cached
             // z-buffer must be re-read next time.
             if (selectionMode != SelectionFlags.Entities)
                 vp.Camera.ZBufferData.Dirty = true;
             
-            GfxRenderer.EndDrawForSelection();
+            renderContext.EndDrawForSelection();
         }
 
         internal ComputeEntitiesVisibilityParams CreateVisibilityParams(int viewportIndex, IList<Entity> entities)
@@ -473,7 +473,7 @@ namespace devDept.Eyeshot.Control
                         // selection renders nothing here.
                         if (vp.ScreenToWorldMap == null)
                             break;
-                        vp.ScreenToWorldMap.DrawForSelection(new DrawSceneParams { Viewport = vp, RenderContext = GfxRenderer }, false, false);
+                        vp.ScreenToWorldMap.DrawForSelection(new DrawSceneParams { Viewport = vp, RenderContext = renderContext }, false, false);
                         break;
                     }
                 case SelectionFlags.Faces:
@@ -498,16 +498,16 @@ namespace devDept.Eyeshot.Control
                     {
                         // The manipulator's screen mapping is refreshed for this viewport before
                         // it is prepared and drawn, in that order.
-                        afyn.UpdateScreenToWorld(vp, srcViewport);
+                        Manipulator.UpdateScreenToWorld(vp, srcViewport);
                         DrawSceneParams drawSceneParams = new DrawSceneParams
                         {
                             Viewport = vp,
                             DrawScale = 1f,
                             CameraEyePos = CameraEyePosType.WalkingModel,
-                            RenderContext = GfxRenderer
+                            RenderContext = renderContext
                         };
-                        afyn.PrepareForSelection(drawSceneParams, false);
-                        afyn.DrawForSelection(drawSceneParams, false, false);
+                        Manipulator.PrepareForSelection(drawSceneParams, false);
+                        Manipulator.DrawForSelection(drawSceneParams, false, false);
                         break;
                     }
                 case SelectionFlags.VerticesFrontLayer:
@@ -555,8 +555,8 @@ namespace devDept.Eyeshot.Control
             if (!SuspendSetColorForSelection)
             {
                 byte r, g, b;
-                GfxRenderer.GetRGBForSelection(currentEntityId, out r, out g, out b);
-                GfxRenderer.SetColorWireframe(Color.FromArgb(r, g, b));
+                renderContext.GetRGBForSelection(currentEntityId, out r, out g, out b);
+                renderContext.SetColorWireframe(Color.FromArgb(r, g, b));
             }
         }
 

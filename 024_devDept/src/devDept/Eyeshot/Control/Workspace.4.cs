@@ -245,13 +245,13 @@ namespace devDept.Eyeshot.Control
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		[System.ComponentModel.Browsable(false)][DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		internal MaterialKeyedCollection Materials { get => DefaultViewport.Materials; set => DefaultViewport.Materials = value; }
+		internal MaterialKeyedCollection Materials { get => Document.Materials; set => Document.Materials = value; }
 
 		/// <summary>
 		/// Gets the collection of Layers in the document.
 		/// </summary>
 		[System.ComponentModel.Browsable(false)][DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public LayerKeyedCollection Layers { get => DefaultViewport.Layers; set => DefaultViewport.Layers = value; }
+		public LayerKeyedCollection Layers { get => Document.Layers; set => Document.Layers = value; }
 
 		internal void SetInternalElementsLayerName(string layerName)
 		{
@@ -298,7 +298,7 @@ namespace devDept.Eyeshot.Control
 		/// Gets the collection of LineTypes.
 		/// </summary>
 		[System.ComponentModel.Browsable(false)][DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public LineTypeKeyedCollection LineTypes { get => DefaultViewport.LineTypes; set => DefaultViewport.LineTypes = value; }
+		public LineTypeKeyedCollection LineTypes { get => Document.LineTypes; set => Document.LineTypes = value; }
 		#endregion
 
 		#region HatchPatterns
@@ -307,7 +307,7 @@ namespace devDept.Eyeshot.Control
 		/// Gets the collection of HatchPatterns.
 		/// </summary>
 		[System.ComponentModel.Browsable(false)][DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public HatchPatternKeyedCollection HatchPatterns { get => DefaultViewport.HatchPatterns; set => DefaultViewport.HatchPatterns = value; }
+		public HatchPatternKeyedCollection HatchPatterns { get => Document.HatchPatterns; set => Document.HatchPatterns = value; }
 		#endregion
 
 		#region TextStyles
@@ -316,7 +316,7 @@ namespace devDept.Eyeshot.Control
 		/// Gets the collection of TextStyles.
 		/// </summary>
 		[System.ComponentModel.Browsable(false)][DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public TextStyleKeyedCollection TextStyles { get => DefaultViewport.TextStyles; set => DefaultViewport.TextStyles = value; }
+		public TextStyleKeyedCollection TextStyles { get => Document.TextStyles; set => Document.TextStyles = value; }
         #endregion
 
         #region Work management
@@ -489,15 +489,15 @@ namespace devDept.Eyeshot.Control
 			if (backgroundWorker.IsBusy)
 			{
 				backgroundWorker.CancelAsync();
-				// Blocks until the worker signals that it has finished, so bwProcessed is not
+				// Blocks until the worker signals that it has finished, so are is not
 				// disposed while the worker may still set it.
-				bwProcessed.WaitOne();
+				are.WaitOne();
 			}
 
-			if (bwProcessed != null)
+			if (are != null)
 			{
-				bwProcessed.Dispose();
-				bwProcessed = null;
+				are.Dispose();
+				are = null;
 			}
 
 			backgroundWorker.DoWork -= doWorkHandler;
@@ -615,12 +615,12 @@ namespace devDept.Eyeshot.Control
 		{
 			IsRotating = false;
 
-			if (fileLoadTimer != null)
+			if (debouncingTimer != null)
 			{
-				fileLoadTimer.Stop();
-				fileLoadTimer.Tick -= OnRefreshTimerTick;
-				fileLoadTimer.Dispose();
-				fileLoadTimer = null;
+				debouncingTimer.Stop();
+				debouncingTimer.Tick -= OnRefreshTimerTick;
+				debouncingTimer.Dispose();
+				debouncingTimer = null;
 			}
 
 			DetachMouse3DEvents();
@@ -637,7 +637,7 @@ namespace devDept.Eyeshot.Control
 			{
 				// Stops the load timer before the context is released, so its tick cannot reach
 				// resources that are being freed.
-				fileLoadTimer?.Stop();
+				debouncingTimer?.Stop();
 
 				// Freeing graphics resources needs the context to be current. The context itself
 				// is disposed last, after everything that uses it.
@@ -778,10 +778,10 @@ namespace devDept.Eyeshot.Control
 
 			ClearBlockCollections();
 
-			DefaultViewport.Clear();
+			Document.Clear();
 
-			for (var cont = 0; cont < viewportLayout.Count; cont++)
-				viewportLayout[cont].DisableGrid();
+			for (var cont = 0; cont < viewports.Count; cont++)
+				viewports[cont].DisableGrid();
 
 			SetPaintError(false);
 		}
@@ -815,7 +815,7 @@ namespace devDept.Eyeshot.Control
 			// Size, fonts and element sizes are all multiplied by the same scaling level; for
 			// example, a level of 1.5 turns a 100×80 size into 150×120. Calling this twice scales
 			// twice.
-			Size = UtilityEx.MultiplySizeByFloat(Size, UtilityEx.GetScalingLevel());
+			Size = UtilityEx.ScaleForDpi(Size, GetScalingLevel());
 
 			ApplyScaling();
 		}
@@ -823,19 +823,19 @@ namespace devDept.Eyeshot.Control
 		private void ApplyScaling()
 		{
 			//Changing the global font to scale up
-			Font = UtilityEx.MultiplyFontByFloat(Font, false, UtilityEx.GetScalingLevel());
+			Font = UtilityEx.ScaleFontForDpi(Font, false, GetScalingLevel());
 
 			//Parsing the changes through the individual components
 			foreach (Viewport vp in Viewports)
 				vp.ScaleForDPI();
 
-			Manipulator.Size = UtilityEx.MultiplySizeByFloat(Manipulator.Size, UtilityEx.GetScalingLevel());
+			Manipulator.Size = UtilityEx.ScaleForDpi(Manipulator.Size, GetScalingLevel());
 
-			ButtonStyle.Size = UtilityEx.MultiplySizeByFloat(ButtonStyle.Size, UtilityEx.GetScalingLevel());
+			ButtonStyle.Size = UtilityEx.ScaleForDpi(ButtonStyle.Size, GetScalingLevel());
 
-			MagnifyingGlass.Size = UtilityEx.MultiplySizeByFloat(MagnifyingGlass.Size, UtilityEx.GetScalingLevel());
+			MagnifyingGlass.Size = UtilityEx.ScaleForDpi(MagnifyingGlass.Size, GetScalingLevel());
 
-			PickBoxSize = UtilityEx.MultiplyIntByFloat(PickBoxSize, UtilityEx.GetScalingLevel());
+			PickBoxSize = UtilityEx.ScaleForDpi(PickBoxSize, GetScalingLevel());
 		}
 	}
 	#endregion

@@ -26,6 +26,11 @@ namespace devDept.Eyeshot.Control
     public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager
     {
         /// <summary>
+        /// The last size the render surfaces were built for.
+        /// </summary>
+        private Size renderSize;
+
+        /// <summary>
         /// Paints an arrow marker next to the specified characters on the specified <see cref="PaintEventArgs"/>.
         /// </summary>
         /// <param name="e"><see cref="PaintEventArgs"/> where to draw the marker.</param>
@@ -68,7 +73,7 @@ namespace devDept.Eyeshot.Control
         {
             // glGetError only applies to an OpenGL context, so there is nothing to check under
             // Direct3D.
-            if (ahjf.IsDirect3D) { return; }
+            if (renderContext.IsDirect3D) { return; }
 
             var error = OpenGL.gl.GetError();
             if (error != OpenGL.gl.NO_ERROR)
@@ -76,7 +81,7 @@ namespace devDept.Eyeshot.Control
                 // With shaders available, the error is handled by turning off the high-quality
                 // shader path and rebuilding the dependent resources, then repainting. Without
                 // shaders there is no fallback, so the error is raised.
-                if (ahjf.ShadersSupported)
+                if (renderContext.ShadersSupported)
                 {
                     // The switch is cleared before the shadow maps and shaders are rebuilt, so
                     // that the rebuild sees the reduced mode.
@@ -88,7 +93,7 @@ namespace devDept.Eyeshot.Control
                 }
                 else
                 {
-                    throw new EyeshotException(ahjf.GetErrorString(error));
+                    throw new EyeshotException(renderContext.GetErrorString(error));
                 }
             }
         }
@@ -97,7 +102,7 @@ namespace devDept.Eyeshot.Control
         {
             IsSelectionPending = true;
             SetEnabledUnlessDesign(false);
-            ahjr(true);
+            DoubleBuffered = true;
             TraceLog("Fails to create OpenGL context. Check native libraries setup.", TraceLevel.Error, null);
         }
 
@@ -112,12 +117,12 @@ namespace devDept.Eyeshot.Control
             // When the error clears, the graphics data stored with the error is released. The
             // control is enabled again, except at design time, where Enabled is never changed.
             ControlData.errorInPaint = error;
-            if (!error && ahjf != null)
+            if (!error && renderContext != null)
             {
-                ahjf.GraphicsDataWithError = null;
+                renderContext.GraphicsDataWithError = null;
             }
             SetEnabledUnlessDesign(!error);
-            ahjr(error);
+            DoubleBuffered = error;
         }
 
         private void SetEnabledUnlessDesign(bool enabled)
@@ -198,12 +203,12 @@ namespace devDept.Eyeshot.Control
         internal bool RenderSceneToBitmap()
         {
             // Nothing is drawn during BeginInit/EndInit or before the render context exists.
-            if (IsHitTestEnabled || ahjf == null)
+            if (IsHitTestEnabled || renderContext == null)
             {
                 return false;
             }
 
-            ahjf.MakeCurrent();
+            renderContext.MakeCurrent();
 
             // camera and animation
             bool cameraChanged = false;
@@ -269,7 +274,7 @@ namespace devDept.Eyeshot.Control
                 SwapBuffer = false,
                 Entities = Entities,
                 Blocks = Blocks,
-                RenderContext = ahjf,
+                RenderContext = renderContext,
                 Bpp = 3,
             };
             // The scene is drawn straight into the locked pixel buffer; Bpp of 3 must match
@@ -311,7 +316,7 @@ namespace devDept.Eyeshot.Control
                 sceneParams.UpdateViewFrame();
             }
 
-            ((devDept.Graphics.RenderContext)ahjf).DrawOnTextureOrBitmap(targetTexture, null, bitmapData, stride, IsAntiAliasingAvailable, AskForAntiAliasing, ControlData.RealAntialiasingSamples, width, height, drawSceneFunc, sceneParams, swapBuffers, sceneParams.Bpp, false);
+            ((devDept.Graphics.RenderContext)renderContext).DrawOnTextureOrBitmap(targetTexture, null, bitmapData, stride, IsAntiAliasingAvailable, AskForAntiAliasing, ControlData.RealAntialiasingSamples, width, height, drawSceneFunc, sceneParams, swapBuffers, sceneParams.Bpp, false);
             if (viewport != null)
             {
                 // Restores the location saved above, so the temporary alignment never outlives the
@@ -338,7 +343,7 @@ namespace devDept.Eyeshot.Control
 
         private void RefreshRenderSurfaces()
         {
-            if (ahjf == null)
+            if (renderContext == null)
             {
                 return;
             }
@@ -360,7 +365,7 @@ namespace devDept.Eyeshot.Control
         private void CreateTextTextures()
         {
             Logger.Instance.Trace(InstanceId, StringTable.lha(873633556));
-            ahjf.MakeCurrent();
+            renderContext.MakeCurrent();
             // There are three slots, matching the primary, secondary and tertiary labels in order.
             TextureList = new TextureBase[3];
             Font largeFont = new Font(StringTable.lha(873633840), 20f);
@@ -368,15 +373,15 @@ namespace devDept.Eyeshot.Control
 
             using (Image image = GetTextImage(PrimaryLabel, largeFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
             {
-                TextureList[0] = ahjf.CreateTexture2D(image);
+                TextureList[0] = renderContext.CreateTexture2D(image);
             }
             using (Image image2 = GetTextImage(SecondaryLabel, smallFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
             {
-                TextureList[1] = ahjf.CreateTexture2D(image2);
+                TextureList[1] = renderContext.CreateTexture2D(image2);
             }
             using (Image image3 = GetTextImage(TertiaryLabel, smallFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
             {
-                TextureList[2] = ahjf.CreateTexture2D(image3);
+                TextureList[2] = renderContext.CreateTexture2D(image3);
             }
             largeFont.Dispose();
             smallFont.Dispose();
@@ -405,18 +410,18 @@ namespace devDept.Eyeshot.Control
             if (IsResizing)
             {
                 IsResizing = false;
-                // afws holds the last size that surfaces were rebuilt for; an identical restored
+                // renderSize holds the last size that surfaces were rebuilt for; an identical restored
                 // size needs no rebuild.
-                if (afws.Equals(Size))
+                if (renderSize.Equals(Size))
                 {
                     return;
                 }
             }
 
-            if (ahjf != null)
+            if (renderContext != null)
             {
-                ahjf.MakeCurrent();
-                ahjf.Resize(Size);
+                renderContext.MakeCurrent();
+                renderContext.Resize(Size);
                 agad = true;
             }
 
@@ -437,9 +442,9 @@ namespace devDept.Eyeshot.Control
             }
 
             // Sizes of 2 pixels or less are treated as degenerate; no surfaces are rebuilt for
-            // them, and afws is left unchanged so the next zoom ratio is taken against the last
+            // them, and renderSize is left unchanged so the next zoom ratio is taken against the last
             // valid size.
-            if (GetWidth() > 2 && GetHeight() > 2 && agar != null)
+            if (GetWidth() > 2 && GetHeight() > 2 && viewports != null)
             {
                 for (int i = 0; i < Viewports.Count; i++)
                 {
@@ -447,7 +452,7 @@ namespace devDept.Eyeshot.Control
 
                     viewport.afns(GetHeight(), false);
 
-                    if (ahjf != null)
+                    if (renderContext != null)
                     {
                         viewport.CompileBackground();
                     }
@@ -457,14 +462,14 @@ namespace devDept.Eyeshot.Control
 
                 // Recorded last so that ResizeViewports on the next resize scales zoom by
                 // newHeight / oldHeight.
-                afws = Size;
+                renderSize = Size;
             }
 
             // At design time, or with a pick pending, the frame is rendered synchronously to a
             // bitmap, since no live swap chain paint is used.
             if (IsDesignMode() || IsPickPending)
             {
-                if (ahjf != null)
+                if (renderContext != null)
                 {
                     ProgressBar.aeia();
                     UpdateDesignModeScene();
@@ -472,7 +477,7 @@ namespace devDept.Eyeshot.Control
             }
             else
             {
-                if (ahjf != null)
+                if (renderContext != null)
                 {
                     Invalidate();
 
@@ -480,7 +485,7 @@ namespace devDept.Eyeshot.Control
                 }
             }
 
-            if (ahjf != null && agan != null)
+            if (renderContext != null && agan != null)
             {
                 // Restarting the timer delays the deferred refresh until the resizing stops.
                 agan.Stop();
@@ -492,12 +497,12 @@ namespace devDept.Eyeshot.Control
 
         private void ResizeCaptureSurfaces()
         {
-            if (ahjf == null) return;
+            if (renderContext == null) return;
 
             // Capture surfaces are never created with a zero or negative size.
             if (GetWidth() <= 0 || GetHeight() <= 0) return;
 
-            ahjf.ResizeSurfacesForCapture(Size, ControlData.IsAntiAliasingEnabled());
+            renderContext.ResizeSurfacesForCapture(Size, ControlData.IsAntiAliasingEnabled());
         }
 
         internal int GetCompositingFlags()
@@ -523,14 +528,14 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         protected void ResizeViewports()
         {
-            if (GetWidth() <= 2 || GetHeight() <= 2 || agar == null)
+            if (GetWidth() <= 2 || GetHeight() <= 2 || viewports == null)
             {
                 return;
             }
 
             // Keeps the apparent scale when the height changes: going from a height of 400 to 600
             // multiplies each camera's ZoomFactor by 1.5.
-            float zoomRatio = (float)GetHeight() / (float)afws.Height;
+            float zoomRatio = (float)GetHeight() / (float)renderSize.Height;
             foreach (Viewport item in Viewports)
             {
                 // Viewports of 2 pixels or less keep their zoom, so a collapsed viewport is not
@@ -544,7 +549,7 @@ namespace devDept.Eyeshot.Control
 
         private void ApplyToolBarsToViewports(Viewport viewport)
         {
-            if (agar.Count == 0)
+            if (viewports.Count == 0)
             {
                 return;
             }
@@ -588,7 +593,7 @@ namespace devDept.Eyeshot.Control
             {
                 ClearAndRepaint();
             }
-            else if (agar.Count > 0 && ahjf != null)
+            else if (viewports.Count > 0 && renderContext != null)
             {
                 PaintBackBuffer();
                 SwapBuffers();
@@ -620,8 +625,8 @@ namespace devDept.Eyeshot.Control
             // interactive flag is always cleared afterwards.
             if (!IsInteractive)
             {
-                ahjd.wib();
-                ahje.gyh();
+                KeyTracker.ResetState();
+                InputTracker.gyh();
             }
             IsInteractive = false;
 
@@ -911,11 +916,11 @@ namespace devDept.Eyeshot.Control
             {
                 ControlData.useFrameBufferObject = value;
 
-                if (ahjf != null)
+                if (renderContext != null)
                 {
-                    ahjf.MakeCurrent();
+                    renderContext.MakeCurrent();
 
-                    ahjf.ClearShadowMaps();
+                    renderContext.ClearShadowMaps();
 
                     ResizeCaptureSurfaces();
 
@@ -932,7 +937,7 @@ namespace devDept.Eyeshot.Control
             {
                 // Direct3D always uses shaders, so this reports true there and ignores
                 // assignments.
-                if (ahjf != null && ahjf.IsDirect3D)
+                if (renderContext != null && renderContext.IsDirect3D)
                 {
                     return true;
                 }
@@ -940,7 +945,7 @@ namespace devDept.Eyeshot.Control
             }
             set
             {
-                if (ahjf != null && ahjf.IsDirect3D)
+                if (renderContext != null && renderContext.IsDirect3D)
 				{
 					return;
 				}
@@ -948,28 +953,28 @@ namespace devDept.Eyeshot.Control
 				bool useShaders = ControlData.UseShaders;
                 ControlData.UseShaders = value;
 
-                if (ahjf != null)
+                if (renderContext != null)
                 {
-                    ahjf.MakeCurrent();
+                    renderContext.MakeCurrent();
 
                     // Shadow maps are tied to the previous shading mode and are cleared only on an
                     // actual change.
                     if (useShaders != value)
                     {
-                        ahjf.ClearShadowMaps();
+                        renderContext.ClearShadowMaps();
                     }
 
                     if (value)
                     {
                         if (!useShaders)
                         {
-                            if (ahjf.ShadersSupported)
+                            if (renderContext.ShadersSupported)
                             {
                                 SetupShaders(true);
                             }
 
                             // signal to recompute everything
-                            ahjf.compositingAvailabilityFlags = int.MaxValue;
+                            renderContext.compositingAvailabilityFlags = int.MaxValue;
                         }
                     }
                     else
@@ -985,7 +990,7 @@ namespace devDept.Eyeshot.Control
 
         internal void SetupShaders(bool reloadEntities)
         {
-            if (ahjf.ShadersSupported)
+            if (renderContext.ShadersSupported)
             {
                 try
                 {
@@ -993,17 +998,17 @@ namespace devDept.Eyeshot.Control
                     {
                         UpdateViewportReflections();
                     }
-                    ahjf.InitStandardShaders(RenderedDisplaySettings.RealisticShadowQuality, ref StandardShaders, ahjf.ActiveLights);
-                    ahjf.InitBlurShader();
+                    renderContext.InitStandardShaders(RenderedDisplaySettings.RealisticShadowQuality, ref StandardShaders, renderContext.ActiveLights);
+                    renderContext.InitBlurShader();
                 }
                 catch (GraphicsException)
                 {
                     ControlData.ShadersHqrMainSwitch = false;
                     ResetShaders();
                 }
-                if (ahjf.CurrentShaderTechnique == null)
+                if (renderContext.CurrentShaderTechnique == null)
                 {
-                    ahjf.SetShader(shaderType.HallOfFame, null, true);
+                    renderContext.SetShader(shaderType.HallOfFame, null, true);
                 }
             }
 
@@ -1015,9 +1020,9 @@ namespace devDept.Eyeshot.Control
 
         internal void UpdateViewportReflections()
         {
-            if (ahjf == null) return;
+            if (renderContext == null) return;
 
-            ahjf.MakeCurrent();
+            renderContext.MakeCurrent();
 
             for (int i = 0; i < Viewports.Count; i++)
             {
@@ -1029,23 +1034,23 @@ namespace devDept.Eyeshot.Control
 
         internal void UpdateViewportReflection(Viewport viewport)
         {
-            if (ahjf == null) return;
+            if (renderContext == null) return;
 
-            if (!ahjf.ShadersSupported) return;
+            if (!renderContext.ShadersSupported) return;
 
-            ahjf.MakeCurrent();
+            renderContext.MakeCurrent();
 
             viewport.afpu();
         }
 
         private void FreeCompositingObjects()
         {
-            ahjf.FreeCompositingObjects();
+            renderContext.FreeCompositingObjects();
         }
 
         private void ResetShaders()
         {
-            if (agar == null) { return; }
+            if (viewports == null) { return; }
 
             for (int i = 0; i < Viewports.Count; i++)
             {
@@ -1055,16 +1060,16 @@ namespace devDept.Eyeshot.Control
             }
             // Under Direct3D, the shader list of the first viewport is also cleaned up, so one
             // list serves all viewports.
-            if (ahjf.IsDirect3D && Viewports.Count > 0)
+            if (renderContext.IsDirect3D && Viewports.Count > 0)
             {
                 var viewport = Viewports[0];
                 var shaderList = viewport.afpt();
-                ahjf.CleanUpShaders(ref shaderList);
+                renderContext.CleanUpShaders(ref shaderList);
             }
-            ahjf.CleanUpShaders(ref StandardShaders);
+            renderContext.CleanUpShaders(ref StandardShaders);
 
-            ahjf.SetShader(shaderType.None, null, false);
-            ahjf.SetShaders(null, false, null);
+            renderContext.SetShader(shaderType.None, null, false);
+            renderContext.SetShaders(null, false, null);
         }
 
         /// <summary>

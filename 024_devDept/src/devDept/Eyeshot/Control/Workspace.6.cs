@@ -305,7 +305,7 @@ namespace devDept.Eyeshot.Control
 		}
 		private void RefreshOtherViewports(int itemWithin)
 		{
-			if (displayedObjects.Count == 0 || renderContext == null)
+			if (viewports.Count == 0 || renderContext == null)
 				return;
 
 			renderContext.MakeCurrent();
@@ -322,7 +322,7 @@ namespace devDept.Eyeshot.Control
 				}
 			}
 
-			if (displayPhase == 0)
+			if (FpsCounter == 0)
 			{
 				ReadSurfaceBuffer(true, false);
 			}
@@ -331,7 +331,7 @@ namespace devDept.Eyeshot.Control
 		}
 		internal void ClearAndDraw()
 		{
-			if (displayedObjects.Count == 0 || renderContext == null)
+			if (viewports.Count == 0 || renderContext == null)
 				return;
 
 			renderContext.MakeCurrent();
@@ -395,7 +395,7 @@ namespace devDept.Eyeshot.Control
 				DrawSceneInternal(itemWithin == -1 ? null : Viewports[itemWithin], 1, GetLineWeightScale(), System.Drawing.RectangleF.Empty, false, false, false, true, false, null, true);
 			}
 
-			if (displayPhase == 0)
+			if (FpsCounter == 0)
 				ReadSurfaceBuffer(true, false);
 
 			if (renderContext.NeedsToCaptureDepth())
@@ -584,7 +584,7 @@ namespace devDept.Eyeshot.Control
 
 					// Sorted entities are rebuilt only at the start of a progressive sequence
 					// (phase 0), so the order stays stable across later batches.
-					if (displayPhase == 0)
+					if (FpsCounter == 0)
 					{
 						InitializeSortedEntities();
 
@@ -621,7 +621,7 @@ namespace devDept.Eyeshot.Control
 
 			// The background is cleared only on the first progressive batch. Later batches draw
 			// over the earlier ones, and the saved frame is repainted if that is pending.
-			if (!myParams.isProgressiveDrawing || displayPhase == 0)
+			if (!myParams.isProgressiveDrawing || FpsCounter == 0)
 			{
 				renderContext.ClearColor(backColor);
 
@@ -645,7 +645,7 @@ namespace devDept.Eyeshot.Control
 			{
 				// The surface is read back after every batch except a single-batch frame. The
 				// intermediate flag is set for batches that are not the last.
-				if (displayPhase != 0 || !myParams.isLastBatch)
+				if (FpsCounter != 0 || !myParams.isLastBatch)
 				{
 					ReadSurfaceBuffer(true, !myParams.isLastBatch);
 					MagnifyingGlass.SetBufferChanged(true);
@@ -673,9 +673,9 @@ namespace devDept.Eyeshot.Control
 				if (myParams.isLastBatch)
 				{
 					// Read this before ResetProgressiveCounters, because that call sets
-					// displayPhase back to 0. Selection is replayed only when the frame needed
+					// FpsCounter back to 0. Selection is replayed only when the frame needed
 					// more than one batch.
-					bool shouldReplaySelection = displayPhase != 0;
+					bool shouldReplaySelection = FpsCounter != 0;
 
 					ResetProgressiveCounters();
 
@@ -688,7 +688,7 @@ namespace devDept.Eyeshot.Control
 				{
 					// Move to the next progressive batch and request another paint. Each
 					// Invalidate draws one more batch until isLastBatch is reached.
-					displayPhase++;
+					FpsCounter++;
 
 					// This calls base.Invalidate directly, not the overridden Invalidate, because
 					// the override would call MarkDirty and restart progressive drawing from the
@@ -820,9 +820,9 @@ namespace devDept.Eyeshot.Control
 			}
 			else
 			{
-				for (int i = 0; i < displayedObjects.Count; i++)
+				for (int i = 0; i < viewports.Count; i++)
 				{
-					myParams.Viewport = displayedObjects[i];
+					myParams.Viewport = viewports[i];
 					DrawScene2(myParams);
 
 					if (myParams.DesignTime && i != GetActiveViewportIndex() && !myParams.Thumbnail)
@@ -854,7 +854,7 @@ namespace devDept.Eyeshot.Control
 
 				if (IsRenderingEnabled)
 				{
-					SizeF upperLeftCornerScalingLevel = devDept.Geometry.UtilityEx.GetScalingLevel();
+					SizeF upperLeftCornerScalingLevel = GetScalingLevel();
 
 					DrawText((int)(30f * upperLeftCornerScalingLevel.Width), GetHeight() - (int)(50f * upperLeftCornerScalingLevel.Height), "QmlsbCBHYXRlcyBpcyBhIHZhbXBpcmU=",
 						new Font("Tahoma", 14), System.Drawing.Color.FromArgb(127, background.GetContrastColor()), System.Drawing.Color.Empty, System.Drawing.ContentAlignment.TopLeft);
@@ -878,9 +878,9 @@ namespace devDept.Eyeshot.Control
 						BuildCornerImages();
 					}
 
-					for (int i = 0; i < displayedObjects.Count; i++)
+					for (int i = 0; i < viewports.Count; i++)
 					{
-						// This loop indexes Viewports with the count of displayedObjects, so it
+						// This loop indexes Viewports with the count of viewports, so it
 						// relies on there being no more displayed objects than viewports.
 						Viewports[i].SetScalebar(BorderOptions.CornerRadius, BorderOptions.Visible, SnapshotBitmap, HoverBitmap, CursorBitmap, LogoBitmap, OverlayBitmap);
 					}
@@ -906,7 +906,7 @@ namespace devDept.Eyeshot.Control
 		}
 		private bool CanUseStencilPasses()
 		{
-			return displayedObjects.Count > 1 && renderContext.HasStencil();
+			return viewports.Count > 1 && renderContext.HasStencil();
 		}
 		internal void SetupViewportMatrices(System.Drawing.RectangleF zoomRect, int[] viewportRect, System.Drawing.Size drawingSize, Viewport viewport, bool applyPickMatrix)
 		{

@@ -79,10 +79,10 @@ namespace devDept.Eyeshot.Control
 						switch (Renderer)
 						{
 							case rendererType.OpenGL:
-								CurrentContext = new OglRenderContext(Size, ControlData);
-								created = CurrentContext.Create();
+								renderContext = new OglRenderContext(Size, ControlData);
+								created = renderContext.Create();
 								if (created)
-									((OglRenderContext)CurrentContext).OpenglSetup(ControlData);
+									((OglRenderContext)renderContext).OpenglSetup(ControlData);
 								else
 								{
 									string message = "Error in creation of the OpenGl renderer.";
@@ -92,8 +92,8 @@ namespace devDept.Eyeshot.Control
 							case rendererType.Direct3D:
 								try
 								{
-									CurrentContext = new D3DRenderContextWF(Size, ControlData);
-									created = CurrentContext.Create();
+									renderContext = new D3DRenderContextWF(Size, ControlData);
+									created = renderContext.Create();
 								}
 								catch (Exception ex)
 								{
@@ -102,7 +102,7 @@ namespace devDept.Eyeshot.Control
 									// The continue starts the second pass, which reaches the
 									// OpenGL case. An OpenGL failure or a Direct3D Create()
 									// returning false gets no second attempt.
-									CurrentRenderer = rendererType.OpenGL;		// Retry creation in OpenGL (desktop only)
+									Renderer = rendererType.OpenGL;		// Retry creation in OpenGL (desktop only)
 									continue;
 								}
 
@@ -126,26 +126,26 @@ namespace devDept.Eyeshot.Control
                             Logger.Instance.Info(InstanceId, "Rendering system: name=[{0}] version=[{1}]", RendererName, RendererVersion);
 
                         Logger.Instance.Trace(InstanceId, "Initializing previous render colors", null);
-						CurrentContext.InitializePreviousColors();
-						CurrentContext.InitializeCurrentWireColor();
+						renderContext.InitializePreviousColors();
+						renderContext.InitializeCurrentWireColor();
 
 						Logger.Instance.Trace(InstanceId, "Initializing states", null);
 						// Apply default render modes
-						CurrentContext.InitializeStates();
+						renderContext.InitializeStates();
 
 						Logger.Instance.Trace(InstanceId, "Updating active lights", null);
-						CurrentContext.UpdateActiveLights(LightSettings);
+						renderContext.UpdateActiveLights(lightSettings);
 
 						if (!IsDesignMode())
 							RefreshRenderSurfaces();
 
-						AmbientOcclusionOptions = new AmbientOcclusionSettings(AmbientOcclusionSettings.aoQuality.Auto, CurrentContext);
+						AmbientOcclusionOptions = new AmbientOcclusionSettings(AmbientOcclusionSettings.aoQuality.Auto, renderContext);
 
                         // The Direct3D branch needs version 10.1 or later: 11.0 passes, 10.1
                         // passes, and 10.0 fails. OpenGL needs both framebuffer blit and packed
                         // depth-stencil.
-                        IsFpsVisible = (!CurrentContext.IsDirect3D && CurrentContext.HasFBBlit() && CurrentContext.HasPackedDepthStencil()) || (CurrentContext.IsDirect3D && (CurrentContext.RendererVersion.Major > 10 ||
-                            (CurrentContext.RendererVersion.Major == 10 && CurrentContext.RendererVersion.Minor >= 1)));
+                        IsFpsVisible = (!renderContext.IsDirect3D && renderContext.HasFBBlit() && renderContext.HasPackedDepthStencil()) || (renderContext.IsDirect3D && (renderContext.RendererVersion.Major > 10 ||
+                            (renderContext.RendererVersion.Major == 10 && renderContext.RendererVersion.Minor >= 1)));
 
                         Logger.Instance.Trace(InstanceId, "Can use ReverseZ depth: " + (IsFpsVisible ? "Yes" : "No"), null);
 
@@ -155,7 +155,7 @@ namespace devDept.Eyeshot.Control
 
 						Logger.Instance.Trace(InstanceId, "Creating empty nut shell", null);
 						// After having switched renderer, the previous entities should be regenerated for the new renderer
-						ActiveTexture = CurrentContext.CreateTexture2D();
+						ActiveTexture = renderContext.CreateTexture2D();
 
 						Logger.Instance.Trace(InstanceId, "Loading origin texture", null);
 						// A caller-supplied origin texture is used once, then disposed and cleared
@@ -163,7 +163,7 @@ namespace devDept.Eyeshot.Control
 						// resource.
 						using (Bitmap originTextureImage = OriginTextureOverride ?? ResourceImages.GetOriginTexture())
 						{
-							ActiveTexture.Load(CurrentContext, originTextureImage, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, true, true, true, false);
+							ActiveTexture.Load(renderContext, originTextureImage, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, true, true, true, false);
 
 							if (OriginTextureOverride != null)
 							{
@@ -183,14 +183,14 @@ namespace devDept.Eyeshot.Control
 						InitializeUserInterface();
 						InitializeGraphics();
 
-						// This loop is bounded by Viewports.Count but indexes ViewportLayouts, so
-						// ViewportLayouts must hold at least as many entries as there are
+						// This loop is bounded by Viewports.Count but indexes viewports, so
+						// viewports must hold at least as many entries as there are
 						// viewports.
 						int c;
 						for (c = 0; c < Viewports.Count; c++)
 						{
-							ViewportLayouts[c].SetHeight(GetHeight(), true);
-							ViewportLayouts[c].UpdateBounds();
+							viewports[c].SetHeight(GetHeight(), true);
+							viewports[c].UpdateBounds();
 						}
 
 						if (this.ProgressBar == null)
@@ -203,12 +203,12 @@ namespace devDept.Eyeshot.Control
 						if (IsDesignMode())
 							UpdateShadowMaps();
 
-						SelectionChangedArgs = new SelectionChangedEventArgs();
+						mediator = new SelectionChangedEventArgs();
 					}
 				}
 
-				KeyTracker = new KeyStateTracker();
-				InputTracker = new InputStateTracker();
+				KeyTracker = new ModifierKeyState();
+				InputTracker = new MouseInputState();
 
                 AnimationTimer = new Timer(CameraChangedFrequency);
 				AnimationTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnCameraTimerTick);
@@ -268,11 +268,11 @@ namespace devDept.Eyeshot.Control
 		{
 			// Shadow maps are resized only when a context and layouts exist and the hardware
 			// supports shadows and multitexturing.
-			if (CurrentContext == null || ViewportLayouts.Count == 0 || !CurrentContext.HasShadow() || !CurrentContext.HasMultiTexture() || !ShouldUseShadowMap())
+			if (renderContext == null || viewports.Count == 0 || !renderContext.HasShadow() || !renderContext.HasMultiTexture() || !ShouldUseShadowMap())
                 return;
 
             bool success = false;
-            CurrentContext.ResizeShadowMaps(Size, RenderedDisplaySettings.RealisticShadowQuality, ref success);
+            renderContext.ResizeShadowMaps(Size, RenderedDisplaySettings.RealisticShadowQuality, ref success);
             // Compositing objects are freed and the shaders rebuilt only when the resize
             // succeeded, because both depend on the shadow map size.
             if(success)
@@ -285,20 +285,20 @@ namespace devDept.Eyeshot.Control
 		private
             void ResizeCompositing()
 		{
-			CurrentContext.ResizeCompositingObjects(Size);
+			renderContext.ResizeCompositingObjects(Size);
 		}
 
 		private
 			void ResizeCompositingTargets()
 		{
-			CurrentContext.ProgDrawCompositingBase?.ResizeTargets();
+			renderContext.ProgDrawCompositingBase?.ResizeTargets();
 		}
 
 		internal
 			devDept.Eyeshot.Control.Labels.TextOnly CreateTextLabel(Point3D location, string text, Font font, Color fontColor)
 		{
 			devDept.Eyeshot.Control.Labels.TextOnly textOnly = new devDept.Eyeshot.Control.Labels.TextOnly(location, text, font, fontColor);
-			textOnly.Regen(CurrentContext, 1f);
+			textOnly.Regen(renderContext, 1f);
 			return textOnly;
 		}
 
@@ -528,7 +528,7 @@ namespace devDept.Eyeshot.Control
 				return;
 			}
 
-			if (CurrentContext == null)
+			if (renderContext == null)
 			{
 				Logger.Instance.Warn(InstanceId, StringTable.GetString(873631820), null);
 				return;
@@ -542,7 +542,7 @@ namespace devDept.Eyeshot.Control
 
 			// The context is made current before compiling, because every GPU resource below is
 			// created against it.
-			CurrentContext.MakeCurrent();
+			renderContext.MakeCurrent();
 
 			if (viewport == null)
 			{
@@ -553,13 +553,13 @@ namespace devDept.Eyeshot.Control
 				viewport.CompileUserInterface(ActiveTexture);
 
 			if (GetBoundingBoxSettings().Visible && GetBoundingBoxSettings().BoxEntity.RegenMode != default)
-				GetBoundingBoxSettings().BoxEntity.Regen(CurrentContext, 1f);
+				GetBoundingBoxSettings().BoxEntity.Regen(renderContext, 1f);
 
 			Manipulator.OwnerWorkspace = this;
 			Manipulator.ParentViewport = viewport;
 			Manipulator.CompileGraphics(this, ActiveTexture);
 
-			CompileEntities(CurrentContext);
+			CompileEntities(renderContext);
 
 			if (!IsDesignMode())
 				UpdateShadowMaps();
@@ -567,12 +567,12 @@ namespace devDept.Eyeshot.Control
 			ApplyToolBarsToViewports(viewport);
 
 			CurrentEnvironment?.Dispose();
-			CurrentEnvironment = CurrentContext.CompileEnvironment(RenderedDisplaySettings.EnvironmentMappingImage);
+			CurrentEnvironment = renderContext.CompileEnvironment(RenderedDisplaySettings.EnvironmentMappingImage);
 
-			BuildMainTextures(CurrentContext, IsHardwareAccelerated, Font, GetControlHandle());
-			BuildTraceTextures(CurrentContext, Font, GetControlHandle());
-			BuildPlaceholderTexture(CurrentContext, Font, GetControlHandle());
-			BuildLicenseTexture(CurrentContext, Font, GetControlHandle());
+			BuildMainTextures(renderContext, IsHardwareAccelerated, Font, GetControlHandle());
+			BuildTraceTextures(renderContext, Font, GetControlHandle());
+			BuildPlaceholderTexture(renderContext, Font, GetControlHandle());
+			BuildLicenseTexture(renderContext, Font, GetControlHandle());
 
 			if (CursorTexture != null)
 			{
@@ -598,8 +598,8 @@ namespace devDept.Eyeshot.Control
 
 			if (hardwareAccelerated)
 			{
-				if (CurrentContext.IsDirect3D)
-					rendererText += StringTable.GetString(873632001) + CurrentContext.RendererVersion.Major.ToString() + StringTable.GetString(873916829) + CurrentContext.RendererVersion.Minor.ToString() + StringTable.GetString(873907545);
+				if (renderContext.IsDirect3D)
+					rendererText += StringTable.GetString(873632001) + renderContext.RendererVersion.Major.ToString() + StringTable.GetString(873916829) + renderContext.RendererVersion.Minor.ToString() + StringTable.GetString(873907545);
 				else
 					rendererText += StringTable.GetString(873632012);
 
