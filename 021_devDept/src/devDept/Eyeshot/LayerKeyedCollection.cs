@@ -61,5 +61,27 @@ namespace devDept.Eyeshot
 			if (string.IsNullOrEmpty(entity.LayerName) || !Contains(entity.LayerName))
 				entity.LayerName = GetDefaultLayerName();
 		}
+
+		/// <summary>
+		/// Puts every one of <paramref name="entities"/> on the layer named <paramref name="layerName"/>;
+		/// nothing happens for a null collection.
+		/// </summary>
+		internal static void UpdateEntitiesLayerName(IEnumerable<Entity> entities, string layerName)
+		{
+			if (entities == null)
+				return;
+
+			foreach (Entity entity in entities)
+				entity.LayerName = layerName;
+		}
+
+		/// <summary>
+		/// Puts <paramref name="entity"/>, when there is one, on the layer named <paramref name="layerName"/>.
+		/// </summary>
+		internal static void UpdateEntitiesLayerName(Entity entity, string layerName)
+		{
+			if (entity != null)
+				entity.LayerName = layerName;
+		}
 	}
 }

@@ -47,5 +47,8 @@ namespace devDept.Eyeshot
 
         /// <summary>Workspace the plane belongs to.</summary>
         internal IWorkspace workspace;
+
+        /// <summary>The mesh that caps the section of closed solids the plane cuts; null while there is none.</summary>
+        internal devDept.Eyeshot.Entities.Mesh clippingPlaneMesh;
     }
 }

@@ -57,7 +57,7 @@ namespace devDept.Graphics
 
 		public string RendererName { get; protected set; }
 
-		public string RendererVersion { get; protected set; }
+		public System.Version RendererVersion { get; protected set; }
 
 		public string VendorName { get; protected set; }
 
@@ -102,9 +102,9 @@ namespace devDept.Graphics
 		#region Life cycle and frames
 
 		/// <summary>
-		/// Creates the device resources.
+		/// Creates the device resources; false when the device could not be created.
 		/// </summary>
-		public abstract void Create();
+		public abstract bool Create();
 
 		/// <summary>
 		/// Makes this context the current one of the calling thread.

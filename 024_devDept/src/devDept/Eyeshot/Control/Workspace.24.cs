@@ -560,12 +560,14 @@ namespace devDept.Eyeshot.Control
             }
         }
 
+        private bool suspendSetColorForSelection;
+
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public bool SuspendSetColorForSelection
         {
-            get { return agcs; }
-            set { agcs = value; }
+            get { return suspendSetColorForSelection; }
+            set { suspendSetColorForSelection = value; }
         }
 
         protected virtual void DrawForSelection(DrawEntitiesParams myParams)

@@ -544,11 +544,11 @@ namespace devDept.Eyeshot.Control
 
 		protected override void FreeCursors()
 		{
-			ReleaseCursor(ref dragScene);
-			ReleaseCursor(ref rotation);
-			ReleaseCursor(ref rectZoom);
-			ReleaseCursor(ref addVertex);
-			ReleaseCursor(ref deleteVertex);
+			ReleaseCursor(ref panCursor);
+			ReleaseCursor(ref rotateCursor);
+			ReleaseCursor(ref zoomWindowCursor);
+			ReleaseCursor(ref zoomCursor);
+			ReleaseCursor(ref pickBoxCursor);
 
 			if (CursorTypes != null)
 			{
@@ -579,13 +579,13 @@ namespace devDept.Eyeshot.Control
 
 			ZoomMenuItem?.Dispose();
 			PanMenuItem?.Dispose();
-			upperBlueModifier?.Dispose();
+			enableMouse3DToolStripMenuItem?.Dispose();
 			AutoCenterMenuItem?.Dispose();
-			vertGradientModifier?.Dispose();
-			vert1GradientModifier?.Dispose();
-			decalGrey?.Dispose();
-			decalOut?.Dispose();
-			previous?.Dispose();
+			none?.Dispose();
+			show?.Dispose();
+			hide?.Dispose();
+			cotOptionsMenu?.Dispose();
+			autoCenterOfRotationGL?.Dispose();
 		}
 
 		internal bool IsReady()
@@ -660,13 +660,13 @@ namespace devDept.Eyeshot.Control
 
 				ProgressIndicator?.Dispose();
 				ActiveTexture?.FreeResources();
-				thumbLight.Dispose();
+				Manipulator.Dispose();
 				EntityGraphics?.Dispose();
 
 				for (int i = 0; i < TextureList.Length; i++)
 					TextureList[i].Dispose();
 
-				InfoBitmap.Dispose();
+				planarShadowRenderer.Dispose();
 				MagnifyingGlass.Dispose();
 				ResetShaders();
 

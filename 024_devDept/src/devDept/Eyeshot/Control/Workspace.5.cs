@@ -6,6 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using Matrix = System.Drawing.Drawing2D.Matrix;
+using Point = System.Drawing.Point;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
@@ -371,15 +372,15 @@ namespace devDept.Eyeshot.Control
             Font largeFont = new Font(StringTable.lha(873633840), 20f);
             Font smallFont = new Font(StringTable.lha(873633840), 10f);
 
-            using (Image image = GetTextImage(PrimaryLabel, largeFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
+            using (Bitmap image = GetTextImage(PrimaryLabel, largeFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
             {
                 TextureList[0] = renderContext.CreateTexture2D(image);
             }
-            using (Image image2 = GetTextImage(SecondaryLabel, smallFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
+            using (Bitmap image2 = GetTextImage(SecondaryLabel, smallFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
             {
                 TextureList[1] = renderContext.CreateTexture2D(image2);
             }
-            using (Image image3 = GetTextImage(TertiaryLabel, smallFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
+            using (Bitmap image3 = GetTextImage(TertiaryLabel, smallFont, Color.White, Color.Transparent, ContentAlignment.BottomLeft, RotateFlipType.RotateNoneFlipY, true))
             {
                 TextureList[2] = renderContext.CreateTexture2D(image3);
             }

@@ -612,6 +612,15 @@ namespace devDept.Eyeshot.Control
 		}
 
 		/// <summary>
+		/// Gets the back color of the parent control, or transparent black when there is no parent:
+		/// the scene is cleared with it and the rounded corners are filled with it.
+		/// </summary>
+		internal Color GetActiveBackColor()
+		{
+			return Parent != null ? Parent.BackColor : Color.FromArgb(0, 0, 0, 0);
+		}
+
+		/// <summary>
 		/// It draws the background of the viewport/viewports
 		/// </summary>
 		/// <param name="myParams"></param>

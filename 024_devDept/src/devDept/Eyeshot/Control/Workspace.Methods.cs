@@ -52,7 +52,7 @@ namespace devDept.Eyeshot.Control
 
 				LogControlHandle(Handle);
 
-				CreateBuffers2D();
+				PrepareToolTip();
 
 				SetStyle(ControlStyles.ResizeRedraw, true);
 
@@ -161,7 +161,7 @@ namespace devDept.Eyeshot.Control
 						// A caller-supplied origin texture is used once, then disposed and cleared
 						// by the using block, so later handle creations load the built-in
 						// resource.
-						using (Bitmap originTextureImage = OriginTextureOverride ?? ResourceImages.GetOriginTexture())
+						using (Bitmap originTextureImage = OriginTextureOverride ?? ResourceBitmaps.GetBitmap18())
 						{
 							ActiveTexture.Load(renderContext, originTextureImage, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, true, true, true, false);
 
@@ -197,8 +197,7 @@ namespace devDept.Eyeshot.Control
 							ProgressIndicator = new ProgressBar();
 						ProgressIndicator.ParentWorkspace = this;
 
-						// Creates the 2D buffers (2D background and 2D layer buffer)
-						CreateBuffers2D();
+						PrepareToolTip();
 
 						if (IsDesignMode())
 							UpdateShadowMaps();
@@ -233,6 +232,23 @@ namespace devDept.Eyeshot.Control
 				Logger.Instance.Error(InstanceId, "Error in OnHandleCreated", ex);
 				throw;
 			}
+		}
+
+		private ToolTip toolTip;
+
+		/// <summary>
+		/// Makes the tooltip of the control, or sets the one made before again: it shows after
+		/// 200 ms and stays for 5 s.
+		/// </summary>
+		protected void PrepareToolTip()
+		{
+			if (toolTip == null)
+				toolTip = new ToolTip();
+
+			toolTip.AutoPopDelay = 5000;
+			toolTip.InitialDelay = 200;
+			toolTip.ReshowDelay = 100;
+			toolTip.Active = true;
 		}
 
 		private
@@ -322,14 +338,14 @@ namespace devDept.Eyeshot.Control
 					SnapshotBitmap.SetPixel(0, 0, color);
 				}
 
-				if (cornerRadius > 0 && CanDrawRoundedCorners())
+				if (cornerRadius > 0 && Parent != null)
 				{
 					// A square twice the radius is filled everywhere outside the inscribed circle.
 					// Each corner bitmap is one quadrant of it, cut out by drawing the square at a
 					// negative offset. With radius 8, the square is 16x16 and each corner is 8x8.
 					using (Bitmap bmp = new Bitmap(cornerRadius * 2, cornerRadius * 2, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
 					{
-						using (Graphics gr = Graphics.FromImage(bmp))
+						using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(bmp))
 						{
 							gr.Clear(System.Drawing.Color.Transparent);
 
@@ -338,29 +354,29 @@ namespace devDept.Eyeshot.Control
 							// The ellipse is one pixel smaller than the square, so its outline
 							// stays inside the bitmap.
 							path.AddEllipse(0, 0, cornerRadius * 2 - 1, cornerRadius * 2 - 1);
-							gr.FillPath(new SolidBrush(GetCornerBackColor()), path);
+							gr.FillPath(new SolidBrush(GetActiveBackColor()), path);
 							if (BorderOptions.Visible)
 								gr.DrawEllipse(new Pen(color), 0, 0, cornerRadius * 2 - 1, cornerRadius * 2 - 1);
 						}
 
 						HoverBitmap?.Dispose();
 						HoverBitmap = new Bitmap(cornerRadius, cornerRadius);
-                        using (Graphics gr = Graphics.FromImage(HoverBitmap))
+                        using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(HoverBitmap))
 							gr.DrawImage(bmp, 0, 0);
 
 						CursorBitmap?.Dispose();
 						CursorBitmap = new Bitmap(cornerRadius, cornerRadius);
-                        using (Graphics gr = Graphics.FromImage(CursorBitmap))
+                        using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(CursorBitmap))
 							gr.DrawImage(bmp, -cornerRadius, 0);
 
 						OverlayBitmap?.Dispose();
 						OverlayBitmap = new Bitmap(cornerRadius, cornerRadius);
-                        using (Graphics gr = Graphics.FromImage(OverlayBitmap))
+                        using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(OverlayBitmap))
 							gr.DrawImage(bmp, -cornerRadius, -cornerRadius);
 
 						LogoBitmap?.Dispose();
 						LogoBitmap = new Bitmap(cornerRadius, cornerRadius);
-                        using (Graphics gr = Graphics.FromImage(LogoBitmap))
+                        using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(LogoBitmap))
 							gr.DrawImage(bmp, 0, -cornerRadius);
 					} // "using" guarantees appropriate disposable of resources
 				}
