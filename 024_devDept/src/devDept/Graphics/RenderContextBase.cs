@@ -67,9 +67,9 @@ namespace devDept.Graphics
 		public bool IsControlMinimized { get; set; }
 
 		/// <summary>
-		/// Gets or sets whether compiling the graphics data of some entity failed.
+		/// Gets or sets the graphics data whose compiling failed; null when none did.
 		/// </summary>
-		public bool GraphicsDataWithError { get; set; }
+		public EntityGraphicsData GraphicsDataWithError { get; set; }
 
 		/// <summary>
 		/// Gets whether the context draws depth only, for shadow maps and depth captures.

@@ -397,7 +397,7 @@ namespace devDept.Eyeshot.Control
 			return propertiesApplied;
 		}
 
-		internal static void TraceLog(string message, TraceLevel level, Exception exception, object[] args)
+		internal static void TraceLog(string message, TraceLevel level, Exception exception, params object[] args)
 		{
 			switch (level)
 			{

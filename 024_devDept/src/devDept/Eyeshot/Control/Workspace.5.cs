@@ -627,7 +627,7 @@ namespace devDept.Eyeshot.Control
             if (!IsInteractive)
             {
                 KeyTracker.ResetState();
-                InputTracker.gyh();
+                InputTracker.ShiftButtonStates();
             }
             IsInteractive = false;
 

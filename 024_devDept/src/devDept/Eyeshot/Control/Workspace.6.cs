@@ -501,7 +501,7 @@ namespace devDept.Eyeshot.Control
 
 			FrameTimer.Restart();
 
-			renderContext.UpdateActiveLights(activeLights);
+			renderContext.UpdateActiveLights(lightSettings);
 
 			if (myParams.Viewport == null)
 				DrawBackground(myParams);
@@ -640,7 +640,7 @@ namespace devDept.Eyeshot.Control
 					return;
 				}
 			}
-			else if (myParams.isProgressiveDrawing && paintBackBufferPending)
+			else if (myParams.isProgressiveDrawing && transparencyPassStarted)
 			{
 				PaintBackBufferFrame(true);
 			}
@@ -814,7 +814,7 @@ namespace devDept.Eyeshot.Control
 
 			// The first overlay pass uses a 2D orthographic projection in pixels, and applies the
 			// pick matrix unless overlay picking is disabled.
-			SetupViewportMatrices(myParams.ZoomRect, new int[] { 0, 0, Size.Width, Size.Height }, Size, viewport, !overlayPickDisabled);
+			SetupViewportMatrices(myParams.ZoomRect, new int[] { 0, 0, Size.Width, Size.Height }, Size, viewport, !myParams.ZoomRect.IsEmpty);
 
 			DrawSketchOverlay(myParams);
 
@@ -889,8 +889,6 @@ namespace devDept.Eyeshot.Control
 
 					for (int i = 0; i < viewports.Count; i++)
 					{
-						// This loop indexes Viewports with the count of viewports, so it
-						// relies on there being no more displayed objects than viewports.
 						Viewports[i].SetScalebar(BorderOptions.CornerRadius, BorderOptions.Visible, SnapshotBitmap, HoverBitmap, CursorBitmap, LogoBitmap, OverlayBitmap);
 					}
 				}
@@ -988,7 +986,7 @@ namespace devDept.Eyeshot.Control
 
 			// A NaN elevation means no floor height could be found, so the default XY plane is
 			// returned unchanged.
-			double elevation = reflectionHelper.GetElevation(OrientationMode, null, sceneExtents.Max, sceneExtents.Min, GetDoubleValueOne());
+			double elevation = planarShadowRenderer.GetElevation(OrientationMode, null, sceneExtents.Max, sceneExtents.Min, GetDoubleValueOne());
 
 			if (double.IsNaN(elevation))
 				return plane;

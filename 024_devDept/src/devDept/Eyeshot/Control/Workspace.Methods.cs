@@ -183,9 +183,6 @@ namespace devDept.Eyeshot.Control
 						InitializeUserInterface();
 						InitializeGraphics();
 
-						// This loop is bounded by Viewports.Count but indexes viewports, so
-						// viewports must hold at least as many entries as there are
-						// viewports.
 						int c;
 						for (c = 0; c < Viewports.Count; c++)
 						{
@@ -426,7 +423,7 @@ namespace devDept.Eyeshot.Control
 
 			IsLayoutChanged = true;
 			// An incompatible layout is replaced by the one matching the viewport count. For
-			// example, Quadline with 3 viewports becomes ThreeLeft.
+			// example, FourViewports with 3 viewports becomes ThreeViewportsWithOneOnLeft.
 			if (!IsHitTestEnabled && !IsLayoutCompatible(value))
 				value = GetLayoutForViewportCount();	// Ignore the setting and apply a viewport layout which is consistent with the number of viewports
 
@@ -462,19 +459,19 @@ namespace devDept.Eyeshot.Control
 		internal
 			viewportLayoutType GetLayoutForViewportCount()
 		{
-			// Five or more viewports, or none, map to Auto.
+			// Five or more viewports, or none, map to Stacked.
 			switch (Viewports.Count)
 			{
 				case 1: 
-					return viewportLayoutType.Single;
+					return viewportLayoutType.SingleViewport;
 				case 2: 
-					return viewportLayoutType.Horizontal;
+					return viewportLayoutType.TwoViewportsHorizontal;
 				case 3: 
-					return viewportLayoutType.ThreeLeft;
+					return viewportLayoutType.ThreeViewportsWithOneOnLeft;
 				case 4: 
-					return viewportLayoutType.Quadline;
+					return viewportLayoutType.FourViewports;
 				default: 
-					return viewportLayoutType.Auto;
+					return viewportLayoutType.Stacked;
 			}
 		}
 
@@ -485,26 +482,26 @@ namespace devDept.Eyeshot.Control
             bool IsLayoutCompatible(viewportLayoutType layout)
         {
             int count = Viewports.Count;
-            // Layouts not listed here, such as Auto, accept any viewport count.
+            // Layouts not listed here, such as Stacked, accept any viewport count.
             switch (layout)
             {
                 case viewportLayoutType.None:
                     if (count != 0) return false;
                     break;
-                case viewportLayoutType.Single:
+                case viewportLayoutType.SingleViewport:
                     if (count != 1) return false;
                     break;
-                case viewportLayoutType.Horizontal:
-                case viewportLayoutType.Vertical:
+                case viewportLayoutType.TwoViewportsHorizontal:
+                case viewportLayoutType.TwoViewportsVertical:
                     if (count != 2) return false;
                     break;
-                case viewportLayoutType.ThreeLeft:
-                case viewportLayoutType.ThreeTop:
-                case viewportLayoutType.ThreeRight:
-                case viewportLayoutType.ThreeBottom:
+                case viewportLayoutType.ThreeViewportsWithOneOnLeft:
+                case viewportLayoutType.ThreeViewportsWithOneOnTop:
+                case viewportLayoutType.ThreeViewportsWithOneOnRight:
+                case viewportLayoutType.ThreeViewportsWithOneOnBottom:
                     if (count != 3) return false;
                     break;
-                case viewportLayoutType.Quadline:
+                case viewportLayoutType.FourViewports:
                     if (count != 4) return false;
                     break;
             }
