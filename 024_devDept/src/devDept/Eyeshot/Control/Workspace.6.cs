@@ -305,7 +305,7 @@ namespace devDept.Eyeshot.Control
 		}
 		private void RefreshOtherViewports(int itemWithin)
 		{
-			if (displayedObjects.Count == 0 || renderContext == null)
+			if (viewports.Count == 0 || renderContext == null)
 				return;
 
 			renderContext.MakeCurrent();
@@ -322,7 +322,7 @@ namespace devDept.Eyeshot.Control
 				}
 			}
 
-			if (displayPhase == 0)
+			if (FpsCounter == 0)
 			{
 				ReadSurfaceBuffer(true, false);
 			}
@@ -331,7 +331,7 @@ namespace devDept.Eyeshot.Control
 		}
 		internal void ClearAndDraw()
 		{
-			if (displayedObjects.Count == 0 || renderContext == null)
+			if (viewports.Count == 0 || renderContext == null)
 				return;
 
 			renderContext.MakeCurrent();
@@ -395,7 +395,7 @@ namespace devDept.Eyeshot.Control
 				DrawSceneInternal(itemWithin == -1 ? null : Viewports[itemWithin], 1, GetLineWeightScale(), System.Drawing.RectangleF.Empty, false, false, false, true, false, null, true);
 			}
 
-			if (displayPhase == 0)
+			if (FpsCounter == 0)
 				ReadSurfaceBuffer(true, false);
 
 			if (renderContext.NeedsToCaptureDepth())
@@ -501,7 +501,7 @@ namespace devDept.Eyeshot.Control
 
 			FrameTimer.Restart();
 
-			renderContext.UpdateActiveLights(activeLights);
+			renderContext.UpdateActiveLights(lightSettings);
 
 			if (myParams.Viewport == null)
 				DrawBackground(myParams);
@@ -584,7 +584,7 @@ namespace devDept.Eyeshot.Control
 
 					// Sorted entities are rebuilt only at the start of a progressive sequence
 					// (phase 0), so the order stays stable across later batches.
-					if (displayPhase == 0)
+					if (FpsCounter == 0)
 					{
 						InitializeSortedEntities();
 
@@ -612,6 +612,15 @@ namespace devDept.Eyeshot.Control
 		}
 
 		/// <summary>
+		/// Gets the back color of the parent control, or transparent black when there is no parent:
+		/// the scene is cleared with it and the rounded corners are filled with it.
+		/// </summary>
+		internal Color GetActiveBackColor()
+		{
+			return Parent != null ? Parent.BackColor : Color.FromArgb(0, 0, 0, 0);
+		}
+
+		/// <summary>
 		/// It draws the background of the viewport/viewports
 		/// </summary>
 		/// <param name="myParams"></param>
@@ -621,7 +630,7 @@ namespace devDept.Eyeshot.Control
 
 			// The background is cleared only on the first progressive batch. Later batches draw
 			// over the earlier ones, and the saved frame is repainted if that is pending.
-			if (!myParams.isProgressiveDrawing || displayPhase == 0)
+			if (!myParams.isProgressiveDrawing || FpsCounter == 0)
 			{
 				renderContext.ClearColor(backColor);
 
@@ -631,7 +640,7 @@ namespace devDept.Eyeshot.Control
 					return;
 				}
 			}
-			else if (myParams.isProgressiveDrawing && paintBackBufferPending)
+			else if (myParams.isProgressiveDrawing && transparencyPassStarted)
 			{
 				PaintBackBufferFrame(true);
 			}
@@ -645,7 +654,7 @@ namespace devDept.Eyeshot.Control
 			{
 				// The surface is read back after every batch except a single-batch frame. The
 				// intermediate flag is set for batches that are not the last.
-				if (displayPhase != 0 || !myParams.isLastBatch)
+				if (FpsCounter != 0 || !myParams.isLastBatch)
 				{
 					ReadSurfaceBuffer(true, !myParams.isLastBatch);
 					MagnifyingGlass.SetBufferChanged(true);
@@ -673,9 +682,9 @@ namespace devDept.Eyeshot.Control
 				if (myParams.isLastBatch)
 				{
 					// Read this before ResetProgressiveCounters, because that call sets
-					// displayPhase back to 0. Selection is replayed only when the frame needed
+					// FpsCounter back to 0. Selection is replayed only when the frame needed
 					// more than one batch.
-					bool shouldReplaySelection = displayPhase != 0;
+					bool shouldReplaySelection = FpsCounter != 0;
 
 					ResetProgressiveCounters();
 
@@ -688,7 +697,7 @@ namespace devDept.Eyeshot.Control
 				{
 					// Move to the next progressive batch and request another paint. Each
 					// Invalidate draws one more batch until isLastBatch is reached.
-					displayPhase++;
+					FpsCounter++;
 
 					// This calls base.Invalidate directly, not the overridden Invalidate, because
 					// the override would call MarkDirty and restart progressive drawing from the
@@ -805,7 +814,7 @@ namespace devDept.Eyeshot.Control
 
 			// The first overlay pass uses a 2D orthographic projection in pixels, and applies the
 			// pick matrix unless overlay picking is disabled.
-			SetupViewportMatrices(myParams.ZoomRect, new int[] { 0, 0, Size.Width, Size.Height }, Size, viewport, !overlayPickDisabled);
+			SetupViewportMatrices(myParams.ZoomRect, new int[] { 0, 0, Size.Width, Size.Height }, Size, viewport, !myParams.ZoomRect.IsEmpty);
 
 			DrawSketchOverlay(myParams);
 
@@ -820,9 +829,9 @@ namespace devDept.Eyeshot.Control
 			}
 			else
 			{
-				for (int i = 0; i < displayedObjects.Count; i++)
+				for (int i = 0; i < viewports.Count; i++)
 				{
-					myParams.Viewport = displayedObjects[i];
+					myParams.Viewport = viewports[i];
 					DrawScene2(myParams);
 
 					if (myParams.DesignTime && i != GetActiveViewportIndex() && !myParams.Thumbnail)
@@ -854,7 +863,7 @@ namespace devDept.Eyeshot.Control
 
 				if (IsRenderingEnabled)
 				{
-					SizeF upperLeftCornerScalingLevel = devDept.Geometry.UtilityEx.GetScalingLevel();
+					SizeF upperLeftCornerScalingLevel = GetScalingLevel();
 
 					DrawText((int)(30f * upperLeftCornerScalingLevel.Width), GetHeight() - (int)(50f * upperLeftCornerScalingLevel.Height), "QmlsbCBHYXRlcyBpcyBhIHZhbXBpcmU=",
 						new Font("Tahoma", 14), System.Drawing.Color.FromArgb(127, background.GetContrastColor()), System.Drawing.Color.Empty, System.Drawing.ContentAlignment.TopLeft);
@@ -878,10 +887,8 @@ namespace devDept.Eyeshot.Control
 						BuildCornerImages();
 					}
 
-					for (int i = 0; i < displayedObjects.Count; i++)
+					for (int i = 0; i < viewports.Count; i++)
 					{
-						// This loop indexes Viewports with the count of displayedObjects, so it
-						// relies on there being no more displayed objects than viewports.
 						Viewports[i].SetScalebar(BorderOptions.CornerRadius, BorderOptions.Visible, SnapshotBitmap, HoverBitmap, CursorBitmap, LogoBitmap, OverlayBitmap);
 					}
 				}
@@ -906,7 +913,7 @@ namespace devDept.Eyeshot.Control
 		}
 		private bool CanUseStencilPasses()
 		{
-			return displayedObjects.Count > 1 && renderContext.HasStencil();
+			return viewports.Count > 1 && renderContext.HasStencil();
 		}
 		internal void SetupViewportMatrices(System.Drawing.RectangleF zoomRect, int[] viewportRect, System.Drawing.Size drawingSize, Viewport viewport, bool applyPickMatrix)
 		{
@@ -979,7 +986,7 @@ namespace devDept.Eyeshot.Control
 
 			// A NaN elevation means no floor height could be found, so the default XY plane is
 			// returned unchanged.
-			double elevation = reflectionHelper.GetElevation(OrientationMode, null, boundingBoxSettings.Max, boundingBoxSettings.Min, GetDoubleValueOne());
+			double elevation = planarShadowRenderer.GetElevation(OrientationMode, null, sceneExtents.Max, sceneExtents.Min, GetDoubleValueOne());
 
 			if (double.IsNaN(elevation))
 				return plane;

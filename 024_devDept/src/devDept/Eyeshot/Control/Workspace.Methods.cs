@@ -52,7 +52,7 @@ namespace devDept.Eyeshot.Control
 
 				LogControlHandle(Handle);
 
-				CreateBuffers2D();
+				PrepareToolTip();
 
 				SetStyle(ControlStyles.ResizeRedraw, true);
 
@@ -79,10 +79,10 @@ namespace devDept.Eyeshot.Control
 						switch (Renderer)
 						{
 							case rendererType.OpenGL:
-								CurrentContext = new OglRenderContext(Size, ControlData);
-								created = CurrentContext.Create();
+								renderContext = new OglRenderContext(Size, ControlData);
+								created = renderContext.Create();
 								if (created)
-									((OglRenderContext)CurrentContext).OpenglSetup(ControlData);
+									((OglRenderContext)renderContext).OpenglSetup(ControlData);
 								else
 								{
 									string message = "Error in creation of the OpenGl renderer.";
@@ -92,8 +92,8 @@ namespace devDept.Eyeshot.Control
 							case rendererType.Direct3D:
 								try
 								{
-									CurrentContext = new D3DRenderContextWF(Size, ControlData);
-									created = CurrentContext.Create();
+									renderContext = new D3DRenderContextWF(Size, ControlData);
+									created = renderContext.Create();
 								}
 								catch (Exception ex)
 								{
@@ -102,7 +102,7 @@ namespace devDept.Eyeshot.Control
 									// The continue starts the second pass, which reaches the
 									// OpenGL case. An OpenGL failure or a Direct3D Create()
 									// returning false gets no second attempt.
-									CurrentRenderer = rendererType.OpenGL;		// Retry creation in OpenGL (desktop only)
+									Renderer = rendererType.OpenGL;		// Retry creation in OpenGL (desktop only)
 									continue;
 								}
 
@@ -126,26 +126,26 @@ namespace devDept.Eyeshot.Control
                             Logger.Instance.Info(InstanceId, "Rendering system: name=[{0}] version=[{1}]", RendererName, RendererVersion);
 
                         Logger.Instance.Trace(InstanceId, "Initializing previous render colors", null);
-						CurrentContext.InitializePreviousColors();
-						CurrentContext.InitializeCurrentWireColor();
+						renderContext.InitializePreviousColors();
+						renderContext.InitializeCurrentWireColor();
 
 						Logger.Instance.Trace(InstanceId, "Initializing states", null);
 						// Apply default render modes
-						CurrentContext.InitializeStates();
+						renderContext.InitializeStates();
 
 						Logger.Instance.Trace(InstanceId, "Updating active lights", null);
-						CurrentContext.UpdateActiveLights(LightSettings);
+						renderContext.UpdateActiveLights(lightSettings);
 
 						if (!IsDesignMode())
 							RefreshRenderSurfaces();
 
-						AmbientOcclusionOptions = new AmbientOcclusionSettings(AmbientOcclusionSettings.aoQuality.Auto, CurrentContext);
+						AmbientOcclusionOptions = new AmbientOcclusionSettings(AmbientOcclusionSettings.aoQuality.Auto, renderContext);
 
                         // The Direct3D branch needs version 10.1 or later: 11.0 passes, 10.1
                         // passes, and 10.0 fails. OpenGL needs both framebuffer blit and packed
                         // depth-stencil.
-                        IsFpsVisible = (!CurrentContext.IsDirect3D && CurrentContext.HasFBBlit() && CurrentContext.HasPackedDepthStencil()) || (CurrentContext.IsDirect3D && (CurrentContext.RendererVersion.Major > 10 ||
-                            (CurrentContext.RendererVersion.Major == 10 && CurrentContext.RendererVersion.Minor >= 1)));
+                        IsFpsVisible = (!renderContext.IsDirect3D && renderContext.HasFBBlit() && renderContext.HasPackedDepthStencil()) || (renderContext.IsDirect3D && (renderContext.RendererVersion.Major > 10 ||
+                            (renderContext.RendererVersion.Major == 10 && renderContext.RendererVersion.Minor >= 1)));
 
                         Logger.Instance.Trace(InstanceId, "Can use ReverseZ depth: " + (IsFpsVisible ? "Yes" : "No"), null);
 
@@ -155,15 +155,15 @@ namespace devDept.Eyeshot.Control
 
 						Logger.Instance.Trace(InstanceId, "Creating empty nut shell", null);
 						// After having switched renderer, the previous entities should be regenerated for the new renderer
-						ActiveTexture = CurrentContext.CreateTexture2D();
+						ActiveTexture = renderContext.CreateTexture2D();
 
 						Logger.Instance.Trace(InstanceId, "Loading origin texture", null);
 						// A caller-supplied origin texture is used once, then disposed and cleared
 						// by the using block, so later handle creations load the built-in
 						// resource.
-						using (Bitmap originTextureImage = OriginTextureOverride ?? ResourceImages.GetOriginTexture())
+						using (Bitmap originTextureImage = OriginTextureOverride ?? ResourceBitmaps.GetBitmap18())
 						{
-							ActiveTexture.Load(CurrentContext, originTextureImage, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, true, true, true, false);
+							ActiveTexture.Load(renderContext, originTextureImage, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, true, true, true, true, false);
 
 							if (OriginTextureOverride != null)
 							{
@@ -183,32 +183,28 @@ namespace devDept.Eyeshot.Control
 						InitializeUserInterface();
 						InitializeGraphics();
 
-						// This loop is bounded by Viewports.Count but indexes ViewportLayouts, so
-						// ViewportLayouts must hold at least as many entries as there are
-						// viewports.
 						int c;
 						for (c = 0; c < Viewports.Count; c++)
 						{
-							ViewportLayouts[c].SetHeight(GetHeight(), true);
-							ViewportLayouts[c].UpdateBounds();
+							viewports[c].SetHeight(GetHeight(), true);
+							viewports[c].UpdateBounds();
 						}
 
 						if (this.ProgressBar == null)
 							ProgressIndicator = new ProgressBar();
 						ProgressIndicator.ParentWorkspace = this;
 
-						// Creates the 2D buffers (2D background and 2D layer buffer)
-						CreateBuffers2D();
+						PrepareToolTip();
 
 						if (IsDesignMode())
 							UpdateShadowMaps();
 
-						SelectionChangedArgs = new SelectionChangedEventArgs();
+						mediator = new SelectionChangedEventArgs();
 					}
 				}
 
-				KeyTracker = new KeyStateTracker();
-				InputTracker = new InputStateTracker();
+				KeyTracker = new ModifierKeyState();
+				InputTracker = new MouseInputState();
 
                 AnimationTimer = new Timer(CameraChangedFrequency);
 				AnimationTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnCameraTimerTick);
@@ -233,6 +229,23 @@ namespace devDept.Eyeshot.Control
 				Logger.Instance.Error(InstanceId, "Error in OnHandleCreated", ex);
 				throw;
 			}
+		}
+
+		private ToolTip toolTip;
+
+		/// <summary>
+		/// Makes the tooltip of the control, or sets the one made before again: it shows after
+		/// 200 ms and stays for 5 s.
+		/// </summary>
+		protected void PrepareToolTip()
+		{
+			if (toolTip == null)
+				toolTip = new ToolTip();
+
+			toolTip.AutoPopDelay = 5000;
+			toolTip.InitialDelay = 200;
+			toolTip.ReshowDelay = 100;
+			toolTip.Active = true;
 		}
 
 		private
@@ -268,11 +281,11 @@ namespace devDept.Eyeshot.Control
 		{
 			// Shadow maps are resized only when a context and layouts exist and the hardware
 			// supports shadows and multitexturing.
-			if (CurrentContext == null || ViewportLayouts.Count == 0 || !CurrentContext.HasShadow() || !CurrentContext.HasMultiTexture() || !ShouldUseShadowMap())
+			if (renderContext == null || viewports.Count == 0 || !renderContext.HasShadow() || !renderContext.HasMultiTexture() || !ShouldUseShadowMap())
                 return;
 
             bool success = false;
-            CurrentContext.ResizeShadowMaps(Size, RenderedDisplaySettings.RealisticShadowQuality, ref success);
+            renderContext.ResizeShadowMaps(Size, RenderedDisplaySettings.RealisticShadowQuality, ref success);
             // Compositing objects are freed and the shaders rebuilt only when the resize
             // succeeded, because both depend on the shadow map size.
             if(success)
@@ -285,20 +298,20 @@ namespace devDept.Eyeshot.Control
 		private
             void ResizeCompositing()
 		{
-			CurrentContext.ResizeCompositingObjects(Size);
+			renderContext.ResizeCompositingObjects(Size);
 		}
 
 		private
 			void ResizeCompositingTargets()
 		{
-			CurrentContext.ProgDrawCompositingBase?.ResizeTargets();
+			renderContext.ProgDrawCompositingBase?.ResizeTargets();
 		}
 
 		internal
 			devDept.Eyeshot.Control.Labels.TextOnly CreateTextLabel(Point3D location, string text, Font font, Color fontColor)
 		{
 			devDept.Eyeshot.Control.Labels.TextOnly textOnly = new devDept.Eyeshot.Control.Labels.TextOnly(location, text, font, fontColor);
-			textOnly.Regen(CurrentContext, 1f);
+			textOnly.Regen(renderContext, 1f);
 			return textOnly;
 		}
 
@@ -322,14 +335,14 @@ namespace devDept.Eyeshot.Control
 					SnapshotBitmap.SetPixel(0, 0, color);
 				}
 
-				if (cornerRadius > 0 && CanDrawRoundedCorners())
+				if (cornerRadius > 0 && Parent != null)
 				{
 					// A square twice the radius is filled everywhere outside the inscribed circle.
 					// Each corner bitmap is one quadrant of it, cut out by drawing the square at a
 					// negative offset. With radius 8, the square is 16x16 and each corner is 8x8.
 					using (Bitmap bmp = new Bitmap(cornerRadius * 2, cornerRadius * 2, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
 					{
-						using (Graphics gr = Graphics.FromImage(bmp))
+						using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(bmp))
 						{
 							gr.Clear(System.Drawing.Color.Transparent);
 
@@ -338,29 +351,29 @@ namespace devDept.Eyeshot.Control
 							// The ellipse is one pixel smaller than the square, so its outline
 							// stays inside the bitmap.
 							path.AddEllipse(0, 0, cornerRadius * 2 - 1, cornerRadius * 2 - 1);
-							gr.FillPath(new SolidBrush(GetCornerBackColor()), path);
+							gr.FillPath(new SolidBrush(GetActiveBackColor()), path);
 							if (BorderOptions.Visible)
 								gr.DrawEllipse(new Pen(color), 0, 0, cornerRadius * 2 - 1, cornerRadius * 2 - 1);
 						}
 
 						HoverBitmap?.Dispose();
 						HoverBitmap = new Bitmap(cornerRadius, cornerRadius);
-                        using (Graphics gr = Graphics.FromImage(HoverBitmap))
+                        using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(HoverBitmap))
 							gr.DrawImage(bmp, 0, 0);
 
 						CursorBitmap?.Dispose();
 						CursorBitmap = new Bitmap(cornerRadius, cornerRadius);
-                        using (Graphics gr = Graphics.FromImage(CursorBitmap))
+                        using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(CursorBitmap))
 							gr.DrawImage(bmp, -cornerRadius, 0);
 
 						OverlayBitmap?.Dispose();
 						OverlayBitmap = new Bitmap(cornerRadius, cornerRadius);
-                        using (Graphics gr = Graphics.FromImage(OverlayBitmap))
+                        using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(OverlayBitmap))
 							gr.DrawImage(bmp, -cornerRadius, -cornerRadius);
 
 						LogoBitmap?.Dispose();
 						LogoBitmap = new Bitmap(cornerRadius, cornerRadius);
-                        using (Graphics gr = Graphics.FromImage(LogoBitmap))
+                        using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(LogoBitmap))
 							gr.DrawImage(bmp, 0, -cornerRadius);
 					} // "using" guarantees appropriate disposable of resources
 				}
@@ -410,7 +423,7 @@ namespace devDept.Eyeshot.Control
 
 			IsLayoutChanged = true;
 			// An incompatible layout is replaced by the one matching the viewport count. For
-			// example, Quadline with 3 viewports becomes ThreeLeft.
+			// example, FourViewports with 3 viewports becomes ThreeViewportsWithOneOnLeft.
 			if (!IsHitTestEnabled && !IsLayoutCompatible(value))
 				value = GetLayoutForViewportCount();	// Ignore the setting and apply a viewport layout which is consistent with the number of viewports
 
@@ -446,19 +459,19 @@ namespace devDept.Eyeshot.Control
 		internal
 			viewportLayoutType GetLayoutForViewportCount()
 		{
-			// Five or more viewports, or none, map to Auto.
+			// Five or more viewports, or none, map to Stacked.
 			switch (Viewports.Count)
 			{
 				case 1: 
-					return viewportLayoutType.Single;
+					return viewportLayoutType.SingleViewport;
 				case 2: 
-					return viewportLayoutType.Horizontal;
+					return viewportLayoutType.TwoViewportsHorizontal;
 				case 3: 
-					return viewportLayoutType.ThreeLeft;
+					return viewportLayoutType.ThreeViewportsWithOneOnLeft;
 				case 4: 
-					return viewportLayoutType.Quadline;
+					return viewportLayoutType.FourViewports;
 				default: 
-					return viewportLayoutType.Auto;
+					return viewportLayoutType.Stacked;
 			}
 		}
 
@@ -469,26 +482,26 @@ namespace devDept.Eyeshot.Control
             bool IsLayoutCompatible(viewportLayoutType layout)
         {
             int count = Viewports.Count;
-            // Layouts not listed here, such as Auto, accept any viewport count.
+            // Layouts not listed here, such as Stacked, accept any viewport count.
             switch (layout)
             {
                 case viewportLayoutType.None:
                     if (count != 0) return false;
                     break;
-                case viewportLayoutType.Single:
+                case viewportLayoutType.SingleViewport:
                     if (count != 1) return false;
                     break;
-                case viewportLayoutType.Horizontal:
-                case viewportLayoutType.Vertical:
+                case viewportLayoutType.TwoViewportsHorizontal:
+                case viewportLayoutType.TwoViewportsVertical:
                     if (count != 2) return false;
                     break;
-                case viewportLayoutType.ThreeLeft:
-                case viewportLayoutType.ThreeTop:
-                case viewportLayoutType.ThreeRight:
-                case viewportLayoutType.ThreeBottom:
+                case viewportLayoutType.ThreeViewportsWithOneOnLeft:
+                case viewportLayoutType.ThreeViewportsWithOneOnTop:
+                case viewportLayoutType.ThreeViewportsWithOneOnRight:
+                case viewportLayoutType.ThreeViewportsWithOneOnBottom:
                     if (count != 3) return false;
                     break;
-                case viewportLayoutType.Quadline:
+                case viewportLayoutType.FourViewports:
                     if (count != 4) return false;
                     break;
             }
@@ -528,7 +541,7 @@ namespace devDept.Eyeshot.Control
 				return;
 			}
 
-			if (CurrentContext == null)
+			if (renderContext == null)
 			{
 				Logger.Instance.Warn(InstanceId, StringTable.GetString(873631820), null);
 				return;
@@ -542,7 +555,7 @@ namespace devDept.Eyeshot.Control
 
 			// The context is made current before compiling, because every GPU resource below is
 			// created against it.
-			CurrentContext.MakeCurrent();
+			renderContext.MakeCurrent();
 
 			if (viewport == null)
 			{
@@ -553,13 +566,13 @@ namespace devDept.Eyeshot.Control
 				viewport.CompileUserInterface(ActiveTexture);
 
 			if (GetBoundingBoxSettings().Visible && GetBoundingBoxSettings().BoxEntity.RegenMode != default)
-				GetBoundingBoxSettings().BoxEntity.Regen(CurrentContext, 1f);
+				GetBoundingBoxSettings().BoxEntity.Regen(renderContext, 1f);
 
 			Manipulator.OwnerWorkspace = this;
 			Manipulator.ParentViewport = viewport;
 			Manipulator.CompileGraphics(this, ActiveTexture);
 
-			CompileEntities(CurrentContext);
+			CompileEntities(renderContext);
 
 			if (!IsDesignMode())
 				UpdateShadowMaps();
@@ -567,12 +580,12 @@ namespace devDept.Eyeshot.Control
 			ApplyToolBarsToViewports(viewport);
 
 			CurrentEnvironment?.Dispose();
-			CurrentEnvironment = CurrentContext.CompileEnvironment(RenderedDisplaySettings.EnvironmentMappingImage);
+			CurrentEnvironment = renderContext.CompileEnvironment(RenderedDisplaySettings.EnvironmentMappingImage);
 
-			BuildMainTextures(CurrentContext, IsHardwareAccelerated, Font, GetControlHandle());
-			BuildTraceTextures(CurrentContext, Font, GetControlHandle());
-			BuildPlaceholderTexture(CurrentContext, Font, GetControlHandle());
-			BuildLicenseTexture(CurrentContext, Font, GetControlHandle());
+			BuildMainTextures(renderContext, IsHardwareAccelerated, Font, GetControlHandle());
+			BuildTraceTextures(renderContext, Font, GetControlHandle());
+			BuildPlaceholderTexture(renderContext, Font, GetControlHandle());
+			BuildLicenseTexture(renderContext, Font, GetControlHandle());
 
 			if (CursorTexture != null)
 			{
@@ -598,8 +611,8 @@ namespace devDept.Eyeshot.Control
 
 			if (hardwareAccelerated)
 			{
-				if (CurrentContext.IsDirect3D)
-					rendererText += StringTable.GetString(873632001) + CurrentContext.RendererVersion.Major.ToString() + StringTable.GetString(873916829) + CurrentContext.RendererVersion.Minor.ToString() + StringTable.GetString(873907545);
+				if (renderContext.IsDirect3D)
+					rendererText += StringTable.GetString(873632001) + renderContext.RendererVersion.Major.ToString() + StringTable.GetString(873916829) + renderContext.RendererVersion.Minor.ToString() + StringTable.GetString(873907545);
 				else
 					rendererText += StringTable.GetString(873632012);
 
