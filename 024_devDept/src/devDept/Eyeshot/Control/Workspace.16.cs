@@ -111,7 +111,7 @@ namespace devDept.Eyeshot.Control
 			if (isDragging)
 			{
 				isDragging = false;
-				agap.Reset();
+				lassoSelector.Reset();
 
 				if (renderContext != null)
 				{
@@ -959,7 +959,7 @@ namespace devDept.Eyeshot.Control
 				ProcessSelectionVisibleOnly(r, true, false, mediator, true, true);
 
 				// A change is reported only without an offscreen context and while agak is false.
-				if (!HasOffscreenContext() && !agak)
+				if (!HasOffscreenContext() && !cameraMoveStarted)
 					l = mediator.AddedItems.Count > 0 || mediator.RemovedItems.Count > 0;
 			}
 
@@ -1015,14 +1015,14 @@ namespace devDept.Eyeshot.Control
 					SkipSsao = true
 				};
 
-				renderContext.UpdateActiveLights(agaz);
+				renderContext.UpdateActiveLights(lights);
 
 				if (renderContext.ShadersSupported)
 				{
 					if (drawParams.ShaderParams == null)
 						drawParams.ShaderParams = CreateShaderParameters(drawParams);
 
-					if (viewport.afjh == displayType.Rendered)
+					if (viewport.DisplayMode == displayType.Rendered)
 						drawParams.ShaderParams.PrepareForRender(drawParams.RenderContext, RenderedDisplaySettings.EnvironmentMapping ? CurrentEnvironment : null);
 
 					shaderType shader = drawParams.RenderContext.GetShaderAndEnable(drawParams.ShaderParams);

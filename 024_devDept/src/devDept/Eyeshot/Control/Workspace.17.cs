@@ -248,7 +248,7 @@ namespace devDept.Eyeshot.Control
             bool navigationMouse;
             navigationMouse = IsNavigationMouse(e);
             SetMoving((isZoomAction && navigationMouse));
-            SetMoving((Moving | (currentAction == actionType.None && viewport.Navigation.aeac(ahje, ahjd))));
+            SetMoving((Moving | (currentAction == actionType.None && viewport.Navigation.IsActivatedBy(InputTracker, KeyTracker))));
             if (Moving && !viewport.afoh())
             {
                 RaiseCameraMoveBegin(GetActiveViewportIndex());
@@ -257,7 +257,7 @@ namespace devDept.Eyeshot.Control
 
         private bool IsNavigationMouse(System.Windows.Forms.MouseEventArgs e)
         {
-            return (e.Button & MouseButtons.Left) != 0 && ahje.gyc(MouseButtons.Left) || MatchesNavigationButtons(e);
+            return (e.Button & MouseButtons.Left) != 0 && InputTracker.gyc(MouseButtons.Left) || MatchesNavigationButtons(e);
         }
         private bool MatchesNavigationButtons(System.Windows.Forms.MouseEventArgs e)
         {
@@ -265,15 +265,15 @@ namespace devDept.Eyeshot.Control
             viewport = GetActiveViewport();
             // A binding matches only when its button is in the event, that button is still tracked
             // as held, and the current modifier keys are exactly the ones bound.
-            if ((((int)e.Button & (int)viewport.Zoom.MouseButton.Button) != 0) && ((ahje.gyc(viewport.Zoom.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Zoom.MouseButton.ModifierKey)))
+            if ((((int)e.Button & (int)viewport.Zoom.MouseButton.Button) != 0) && ((InputTracker.gyc(viewport.Zoom.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Zoom.MouseButton.ModifierKey)))
             {
                 return true;
             }
-            else if ((((int)e.Button & (int)viewport.Pan.MouseButton.Button) != 0) && ((ahje.gyc(viewport.Pan.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Pan.MouseButton.ModifierKey)))
+            else if ((((int)e.Button & (int)viewport.Pan.MouseButton.Button) != 0) && ((InputTracker.gyc(viewport.Pan.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Pan.MouseButton.ModifierKey)))
             {
                 return true;
             }
-            else if ((((int)e.Button & (int)viewport.Rotate.MouseButton.Button) != 0) && ((ahje.gyc(viewport.Rotate.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Rotate.MouseButton.ModifierKey)))
+            else if ((((int)e.Button & (int)viewport.Rotate.MouseButton.Button) != 0) && ((InputTracker.gyc(viewport.Rotate.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Rotate.MouseButton.ModifierKey)))
             {
                 return true;
             }
@@ -567,17 +567,17 @@ namespace devDept.Eyeshot.Control
                 {
                     HandleMouseUp(mappedArgs);
                 }
-                if (viewport.Navigation.aeac(ahje, ahjd))
+                if (viewport.Navigation.IsActivatedBy(InputTracker, KeyTracker))
                 {
                     SetNavigationActive2(false);
                 }
             }
-            ahje.gyf(e.Button);
+            InputTracker.gyf(e.Button);
             if (viewport.afjy != null)
             {
                 viewport.afjy.OnMouseUp(e, viewport);
             }
-            afyn.OnMouseUp(e, viewport);
+            Manipulator.OnMouseUp(e, viewport);
             // Positions are reset to -1 to mark them unset; the down and last positions are
             // cleared only when the left button is released.
             MouseMovePosition.X = -1;
@@ -589,7 +589,7 @@ namespace devDept.Eyeshot.Control
                 LastMousePosition.X = -1;
                 LastMousePosition.Y = -1;
             }
-            if (!agae) 
+            if (!isDragging) 
             {
                 ClipCursor(Rectangle.Empty); 
             }
@@ -726,7 +726,7 @@ namespace devDept.Eyeshot.Control
                 bool context;
                 context = false;
 				HandleSelectionClick(mouseArgs, IsMouseOverOverlay(GetActiveViewport(), mouseArgs), GetActiveViewport(), ref context);
-				if (agab.AddedItems.Count > 0 || agab.RemovedItems.Count > 0)
+				if (mediator.AddedItems.Count > 0 || mediator.RemovedItems.Count > 0)
 				{
 					needsRepaint = true;
 				}
@@ -775,7 +775,7 @@ namespace devDept.Eyeshot.Control
                 }
                 // Wheel zoom is ignored during another camera move, and while agae is set unless a
                 // polygon selection is under way.
-                if (Moving || (agae && !IsSelectByPolygonAction()))
+                if (Moving || (isDragging && !IsSelectByPolygonAction()))
                 {
                     return;
                 }
@@ -856,14 +856,14 @@ namespace devDept.Eyeshot.Control
                 Utility.ComputeBoundingBox<Point3D>(extents, out min, out max);
                 // With planar reflections the lower bound is widened to take in the reflected
                 // maximum, so reflected geometry is not clipped.
-                if (viewport.afjh == displayType.Rendered && RenderedDisplaySettings.PlanarReflections)
+                if (viewport.DisplayMode == displayType.Rendered && RenderedDisplaySettings.PlanarReflections)
                 {
                     plane = ComputePlanarReflectionPlane();
                     Point3D reflected;
                     reflected = plane.Reflect(max);
                     ApplyOrientationBounds(viewport, min, Vector3D.Dot(plane.AxisZ, plane.Origin + plane.DistanceTo(reflected) * plane.AxisZ));
                 }
-                else if (ControlData.isHardwareAccelerated && viewport.afjh != displayType.Wireframe)
+                else if (ControlData.isHardwareAccelerated && viewport.DisplayMode != displayType.Wireframe)
                 {
                     ApplyOrientationBounds(viewport, min, planarShadowRenderer.mnb(OrientationMode2, null, min, max, GetDoubleValueOne()));
                 }
@@ -928,8 +928,8 @@ namespace devDept.Eyeshot.Control
 		[NotifyParentProperty(true)]
 		public ViewportList Viewports
 		{
-			get { return agar; }
-			set { agar = value; agar.aftn(this); }
+			get { return viewports; }
+			set { viewports = value; viewports.aftn(this); }
 		}
 		private bool AllowUpdate()
 		{
@@ -951,7 +951,7 @@ namespace devDept.Eyeshot.Control
 		/// </summary>
 		internal void SetActiveViewportIndex(int index)
 		{
-			if (agar != null && !IsHitTestEnabled)
+			if (viewports != null && !IsHitTestEnabled)
 			{
 				if (index >= Viewports.Count || index < 0) { throw new EyeshotException(StringTable.lha(873629780)); }
 			}

@@ -176,18 +176,18 @@ namespace devDept.Eyeshot.Control
 
 			RedrawCurrent();
 
-			agad = true;
+			refreshPending = true;
 
 			// A stopped timer means this move begins a new motion. The cursor is centred in the
 			// viewport and CameraMoveBegin is raised once. Later packets only restart the timer,
 			// so the begin event does not repeat while motion continues.
-			if (!agan.Enabled)
+			if (!debouncingTimer.Enabled)
 			{
 				vp.SetCursorPositionProgrammatically(vp.Size.Width / 2, vp.Size.Height / 2);
 				RaiseCameraMoveBegin(GetActiveViewportIndex());
 			}
 
-			agan.Stop();
+			debouncingTimer.Stop();
 			StartRefreshTimer();
 		}
 

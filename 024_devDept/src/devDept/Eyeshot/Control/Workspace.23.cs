@@ -243,11 +243,11 @@ namespace devDept.Eyeshot.Control
 						// force regeneration of selection buffers due to new face addition
 						if (face.Item is Solid)
 						{
-							((Solid)face.Item).CompileSelectedFace(ahjf, meshFace);
+							((Solid)face.Item).CompileSelectedFace(renderContext, meshFace);
 						}
 						else
 						{
-							((Mesh)face.Item).CompileSelectedFace(ahjf, meshFace);
+							((Mesh)face.Item).CompileSelectedFace(renderContext, meshFace);
 						}
 
 						// The new face element is appended last, so its index is Count - 1.
@@ -736,7 +736,7 @@ namespace devDept.Eyeshot.Control
 				return Array.Empty<int>();
 			}
 
-			var fParams = new FrustumParams(planes, extrusions, activeViewport.afjh, activeViewport.afja, null, MaxPatternRepetitions, this, accParentTransform)
+			var fParams = new FrustumParams(planes, extrusions, activeViewport.DisplayMode, activeViewport.afja, null, MaxPatternRepetitions, this, accParentTransform)
 			{
 				IsLeafSelection = assemblySelection == assemblySelectionType.Leaf,
 				FirstOnly = firstOnly

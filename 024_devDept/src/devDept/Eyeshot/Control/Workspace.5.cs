@@ -423,7 +423,7 @@ namespace devDept.Eyeshot.Control
             {
                 renderContext.MakeCurrent();
                 renderContext.Resize(Size);
-                agad = true;
+                refreshPending = true;
             }
 
             ProgressBar.aeid();
@@ -486,7 +486,7 @@ namespace devDept.Eyeshot.Control
                 }
             }
 
-            if (renderContext != null && agan != null)
+            if (renderContext != null && debouncingTimer != null)
             {
                 // Restarting the timer delays the deferred refresh until the resizing stops.
                 debouncingTimer.Stop();
