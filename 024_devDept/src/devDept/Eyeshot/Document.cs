@@ -104,16 +104,6 @@ namespace devDept.Eyeshot
 		public float LineTypeScale { get; set; } = 1;
 
 		/// <summary>
-		/// Gets or sets the maximum number of pattern repetitions allowed between two vertices of a curve.
-		/// </summary>
-		public int MaxPatternRepetitions { get; set; } = 1000;
-
-		/// <summary>
-		/// Gets or sets the units of the document's geometry.
-		/// </summary>
-		public linearUnitsType Units { get; set; }
-
-		/// <summary>
 		/// Gets or sets the color of entities whose color comes from nowhere else.
 		/// </summary>
 		public Color DefaultColor { get; set; } = Color.Black;
