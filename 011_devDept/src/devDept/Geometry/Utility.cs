@@ -29,12 +29,6 @@ namespace devDept.Geometry
 		/// <summary>Values smaller than this count as zero.</summary>
 		public const double ZeroTolerance = 1e-12;
 
-		/// <summary>
-		/// The workspaces alive in this process. They are held by weak references, so the list
-		/// keeps none of them alive; a workspace removes its own when it is disposed.
-		/// </summary>
-		internal static System.Collections.Concurrent.ConcurrentBag<WeakReference<devDept.Eyeshot.IWorkspaceInternal>> RuntimeInstances = new System.Collections.Concurrent.ConcurrentBag<WeakReference<devDept.Eyeshot.IWorkspaceInternal>>();
-
 		/// <summary>Parses a number written with the invariant culture.</summary>
 		public static double DoubleParse(string s)
 		{

@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Entities
     /// in the scene by <see cref="Transformation"/>.
     /// </summary>
     [Serializable]
-    public class BlockReference : Entity
+    public partial class BlockReference : Entity
     {
         private Transformation transformation;
 
@@ -80,17 +80,6 @@ namespace devDept.Eyeshot.Entities
         {
             get { return transformation; }
             set { transformation = value; RegenMode = regenType.RegenAndCompile; }
-        }
-
-        /// <summary>
-        /// The transformation that places the entities of the block: the block base point is
-        /// moved to the origin, then <see cref="Transformation"/> applies.
-        /// </summary>
-        public Transformation GetFullTransformation(BlockKeyedCollection blocks)
-        {
-            Point3D basePoint = blocks[BlockName].BasePoint;
-
-            return Transformation * new Translation(-basePoint.X, -basePoint.Y, -basePoint.Z);
         }
 
         /// <summary>
