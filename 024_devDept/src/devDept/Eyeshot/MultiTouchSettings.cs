@@ -3,7 +3,7 @@ namespace devDept.Eyeshot
     /// <summary>
     /// Touch input: whether it is on, and which gestures zoom, pan and rotate the view.
     /// </summary>
-    public class MultiTouchSettings
+    public partial class MultiTouchSettings
     {
         public MultiTouchSettings()
             : this(true)
@@ -30,11 +30,6 @@ namespace devDept.Eyeshot
         public bool Pan { get; set; }
 
         public bool Rotate { get; set; }
-
-        /// <summary>
-        /// The workspace the settings belong to.
-        /// </summary>
-        internal Control.Workspace Parent { get; set; }
 
         /// <summary>
         /// Whether any setting differs from the given defaults, so the settings need to be saved.
