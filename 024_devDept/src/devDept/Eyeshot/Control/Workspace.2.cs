@@ -36,7 +36,7 @@ namespace devDept.Eyeshot.Control
 			CameraAnimationTime = 1000d / DefaultIntegerValue();
 			FrameTimer = new Stopwatch();
 			FrameTimes = new Queue<double>();
-			CurrentFrameIndex = -1;
+			progressiveBatchSize = -1;
 			PrimaryLabel = StringTable.Get(873634076);
 			SecondaryLabel = StringTable.Get(873634165);
 			TertiaryLabel = StringTable.Get(873634133);

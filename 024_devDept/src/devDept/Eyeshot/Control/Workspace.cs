@@ -307,7 +307,6 @@ namespace devDept.Eyeshot.Control
 		private readonly Queue<double> FrameTimes;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int progressiveBatchSize;
-		private int CurrentFrameIndex;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int DroppedFrameCount;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
