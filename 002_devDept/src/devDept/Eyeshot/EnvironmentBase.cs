@@ -311,6 +311,24 @@ namespace devDept.Eyeshot
 			multiTouchController.OnPickSelect(sender, e);
 		}
 
+		/// <summary>
+		/// Stops the animation timer. Unless noLastRepaint is set, the control is repainted once
+		/// more.
+		/// </summary>
+		internal void CancelPendingOperations(bool noLastRepaint)
+		{
+			if (animationTimer != null)
+			{
+				animationTimer.Dispose();
+				animationTimer = null;
+			}
+
+			isAnimationTimerRunning = false;
+
+			if (!noLastRepaint)
+				Invalidate();
+		}
+
 		private void RedrawTimer_Tick(object sender, EventArgs e)
 		{
 			redrawTimer.Stop();
@@ -557,7 +575,7 @@ namespace devDept.Eyeshot
 			base.ReleaseResources();
 
 			CancelPendingOperations(true);
-			PrintDocument.PrintPage -= PrintDocument_PrintPage;
+			PrintDocument.PrintPage -= DrawPrintPage;
 			GetBackgroundElement().Dispose();
 			RingBuffer.GetInstance().ReleaseObject(this);
 			FreeGraphicsResources(false, true);
