@@ -1063,12 +1063,20 @@ namespace devDept.Eyeshot
 			if (renderContext == null || viewports.Count == 0 || !renderContext.HasShadow() || !renderContext.HasMultiTexture())
 				return;
 
-			if (!IsNavigationSymbolVisible())
+			if (!ShouldUseShadowMaps())
 				return;
 
 			bool renderedShadows = false;
 			renderContext.ResizeShadowMaps(Size, RenderedSettings.RealisticShadowQuality, ref renderedShadows);
 			if (renderedShadows) enableDefaultStandardShaders(true);
+		}
+
+		/// <summary>
+		/// Shadow maps are used only for realistic shadows on a render context that supports them.
+		/// </summary>
+		bool ShouldUseShadowMaps()
+		{
+			return renderContext.SupportShadows && RenderedSettings.ShadowMode == shadowType.Realistic;
 		}
 
 		internal TextOnly CreateTextLabel(Point3D p, string text, Font f, Color c)
