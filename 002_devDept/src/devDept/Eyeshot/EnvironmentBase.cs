@@ -396,13 +396,42 @@ namespace devDept.Eyeshot
 
 		internal void DisposeStandardShaders()
 		{
-			if (StandardShaders == null)
-				return;
+			renderContext.CleanUpShaders(ref StandardShaders);
+		}
 
-			foreach (IShaderTechnique shader in StandardShaders.Values)
-				(shader as IDisposable)?.Dispose();
+		/// <summary>
+		/// Builds the standard shaders. A GraphicsException during setup turns the high-quality
+		/// switch off and releases what was partly built, leaving rendering on the fixed path.
+		/// </summary>
+		internal void enableDefaultStandardShaders(bool refreshViewport)
+		{
+			if (renderContext.ShadersSupported)
+			{
+				try
+				{
+					if (RenderedSettings.PlanarReflections)
+					{
+						renderContext.MakeCurrent();
+						for (int i = 0; i < viewports.Count; i++)
+							viewports[i].CreateReflectionTextures();
+					}
 
-			StandardShaders = null;
+					renderContext.InitStandardShaders(RenderedSettings.RealisticShadowQuality, ref StandardShaders, renderContext.ActiveLights);
+					renderContext.InitBlurShader();
+				}
+				catch (GraphicsException)
+				{
+					controlData.ShadersHqrMainSwitch = false;
+					DisposeStandardShaders();
+				}
+
+				// Drawing always has a shader: the simple one when none was set up.
+				if (renderContext.CurrentShaderTechnique == null)
+					renderContext.SetShader(shaderType.Simple, null, false);
+			}
+
+			if (refreshViewport)
+				RefreshViewports();
 		}
 
 		public Bitmap RenderToBitmap(Size bitmapSize, double lineWeightFactor, bool drawBackground, bool hdwAcceleration = true)
