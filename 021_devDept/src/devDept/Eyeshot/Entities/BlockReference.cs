@@ -83,17 +83,6 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
-        /// The transformation that places the entities of the block: the block base point is
-        /// moved to the origin, then <see cref="Transformation"/> applies.
-        /// </summary>
-        public Transformation GetFullTransformation(BlockKeyedCollection blocks)
-        {
-            Point3D basePoint = blocks[BlockName].BasePoint;
-
-            return Transformation * new Translation(-basePoint.X, -basePoint.Y, -basePoint.Z);
-        }
-
-        /// <summary>
         /// Where the block origin lands: the translation part of the transformation.
         /// </summary>
         public Point3D InsertionPoint
