@@ -311,6 +311,24 @@ namespace devDept.Eyeshot
 			multiTouchController.OnPickSelect(sender, e);
 		}
 
+		/// <summary>
+		/// Stops the animation timer. Unless noLastRepaint is set, the control is repainted once
+		/// more.
+		/// </summary>
+		internal void CancelPendingOperations(bool noLastRepaint)
+		{
+			if (animationTimer != null)
+			{
+				animationTimer.Dispose();
+				animationTimer = null;
+			}
+
+			isAnimationTimerRunning = false;
+
+			if (!noLastRepaint)
+				Invalidate();
+		}
+
 		private void RedrawTimer_Tick(object sender, EventArgs e)
 		{
 			redrawTimer.Stop();
@@ -378,13 +396,42 @@ namespace devDept.Eyeshot
 
 		internal void DisposeStandardShaders()
 		{
-			if (StandardShaders == null)
-				return;
+			renderContext.CleanUpShaders(ref StandardShaders);
+		}
 
-			foreach (IShaderTechnique shader in StandardShaders.Values)
-				(shader as IDisposable)?.Dispose();
+		/// <summary>
+		/// Builds the standard shaders. A GraphicsException during setup turns the high-quality
+		/// switch off and releases what was partly built, leaving rendering on the fixed path.
+		/// </summary>
+		internal void enableDefaultStandardShaders(bool refreshViewport)
+		{
+			if (renderContext.ShadersSupported)
+			{
+				try
+				{
+					if (RenderedSettings.PlanarReflections)
+					{
+						renderContext.MakeCurrent();
+						for (int i = 0; i < viewports.Count; i++)
+							viewports[i].CreateReflectionTextures();
+					}
 
-			StandardShaders = null;
+					renderContext.InitStandardShaders(RenderedSettings.RealisticShadowQuality, ref StandardShaders, renderContext.ActiveLights);
+					renderContext.InitBlurShader();
+				}
+				catch (GraphicsException)
+				{
+					controlData.ShadersHqrMainSwitch = false;
+					DisposeStandardShaders();
+				}
+
+				// Drawing always has a shader: the simple one when none was set up.
+				if (renderContext.CurrentShaderTechnique == null)
+					renderContext.SetShader(shaderType.Simple, null, false);
+			}
+
+			if (refreshViewport)
+				RefreshViewports();
 		}
 
 		public Bitmap RenderToBitmap(Size bitmapSize, double lineWeightFactor, bool drawBackground, bool hdwAcceleration = true)
@@ -557,7 +604,7 @@ namespace devDept.Eyeshot
 			base.ReleaseResources();
 
 			CancelPendingOperations(true);
-			PrintDocument.PrintPage -= PrintDocument_PrintPage;
+			PrintDocument.PrintPage -= DrawPrintPage;
 			GetBackgroundElement().Dispose();
 			RingBuffer.GetInstance().ReleaseObject(this);
 			FreeGraphicsResources(false, true);
@@ -1045,12 +1092,20 @@ namespace devDept.Eyeshot
 			if (renderContext == null || viewports.Count == 0 || !renderContext.HasShadow() || !renderContext.HasMultiTexture())
 				return;
 
-			if (!IsNavigationSymbolVisible())
+			if (!ShouldUseShadowMaps())
 				return;
 
 			bool renderedShadows = false;
 			renderContext.ResizeShadowMaps(Size, RenderedSettings.RealisticShadowQuality, ref renderedShadows);
 			if (renderedShadows) enableDefaultStandardShaders(true);
+		}
+
+		/// <summary>
+		/// Shadow maps are used only for realistic shadows on a render context that supports them.
+		/// </summary>
+		bool ShouldUseShadowMaps()
+		{
+			return renderContext.SupportShadows && RenderedSettings.ShadowMode == shadowType.Realistic;
 		}
 
 		internal TextOnly CreateTextLabel(Point3D p, string text, Font f, Color c)
