@@ -39,6 +39,11 @@ namespace devDept.Eyeshot
 
         public Control.Workspace Workspace { get; set; }
 
+        internal IWorkspaceInternal workspaceInternal
+        {
+            get { return Workspace; }
+        }
+
         /// <summary>Blocks the block references of the tested entities point to.</summary>
         public BlockKeyedCollection Blocks { get; set; }
 

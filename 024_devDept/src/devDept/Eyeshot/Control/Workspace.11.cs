@@ -650,19 +650,11 @@ namespace devDept.Eyeshot.Control
 			Array.Copy(prMatrix, vp.Camera.ProjectionMatrix, 16);
 		}
 
-		/// <summary>
-		/// Back colour of the parent control, transparent black when there is none.
-		/// </summary>
-		internal Color ParentBackColor()
-		{
-			return Parent != null ? Parent.BackColor : Color.FromArgb(0, 0, 0, 0);
-		}
-
 		protected virtual void DrawViewportBackground(DrawSceneParams data)
 		{
 			Viewport vp = (Viewport)data.Viewport;
 
-			vp.DrawBackground(data.RenderContext, GetHeight(), data.ZoomRect, false, 0f, ParentBackColor(), false);
+			vp.DrawBackground(data.RenderContext, GetHeight(), data.ZoomRect, false, 0f, GetActiveBackColor(), false);
 
 			if (vp.DisplayMode == displayType.Rendered)
 			{

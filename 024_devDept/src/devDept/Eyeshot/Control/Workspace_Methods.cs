@@ -47,7 +47,7 @@ namespace devDept.Eyeshot.Control
             Viewport vp = (Viewport)drawSceneParams.Viewport;
             return new ReflectionShaderParameters(renderContext, drawSceneParams.ViewFrame, vp.Camera, RenderedDisplaySettings.ShadowMode, RenderedDisplaySettings.RealisticShadowQuality,
                                                        vp.BackgroundInternal, BackfaceSettings, RenderedDisplaySettings.EnvironmentMapping, drawSceneParams.DrawScale / drawSceneParams.ViewportScaleRatio,
-                                                       drawSceneParams.ZoomRect, ParentBackColor(), RenderedDisplaySettings.PlanarReflectionsIntensity, drawSceneParams.PlanarReflectionsPlane,
+                                                       drawSceneParams.ZoomRect, GetActiveBackColor(), RenderedDisplaySettings.PlanarReflectionsIntensity, drawSceneParams.PlanarReflectionsPlane,
                                                        d, CurrentTransformation ?? new Identity());
         }
 
