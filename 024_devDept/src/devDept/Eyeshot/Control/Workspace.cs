@@ -312,6 +312,11 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool IsFpsVisible;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private int fpsTarget;
+		/// <summary>
+		/// Index in the sorted entities where the next batch of a progressive drawing starts.
+		/// </summary>
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int progressiveStartIndex;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool transparencyPassStarted;
