@@ -326,9 +326,9 @@ namespace devDept.Eyeshot.Control
 
 		private bool AnyLightYieldsShadow()
 		{
-			for (int i = 0; i < lightSettings.Length; i++)
+			for (int i = 0; i < lights.Length; i++)
 			{
-				if (lightSettings[i].Active && lightSettings[i].YieldShadow)
+				if (lights[i].Active && lights[i].YieldShadow)
 					return true;
 			}
 			return false;

@@ -175,6 +175,11 @@ namespace devDept.Eyeshot.Control
 
 			public BoundingBoxSettings boundingBox;
 
+			/// <summary>
+			/// Scene extents, lights, camera and view frame the shadow maps are built from.
+			/// </summary>
+			public ShadowMapData.GfxShadowParams gfxShadowParams;
+
 			public bool animating;
 
 			/// <summary>
@@ -243,6 +248,24 @@ namespace devDept.Eyeshot.Control
 				drawParams.Simplify = simplify;
 				if (drawParams.RenderContext == null)
 					drawParams.RenderContext = workspace.RenderContext;
+			}
+
+			#endregion
+
+			#region Methods
+
+			/// <summary>
+			/// Index of the first active light that casts shadows, -1 when none does.
+			/// </summary>
+			public int GetFirstShadowLight()
+			{
+				for (int i = 0; i < gfxShadowParams.activeLights.Length; ++i)
+				{
+					if (gfxShadowParams.activeLights[i].YieldShadow)
+						return i;
+				}
+
+				return -1;
 			}
 
 			#endregion
