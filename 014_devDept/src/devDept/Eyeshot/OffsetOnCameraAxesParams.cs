@@ -33,7 +33,7 @@ namespace devDept.Eyeshot
 
 
         public OffsetOnCameraAxesParams(Transformation transform, Environment environment, Point2D m1, Point2D m2)
-            : base(transform, environment)
+            : base(transform, environment.Blocks)
         {
             // The points are stored as given, with no copy.
             this.FirstPoint = m1;

@@ -82,7 +82,7 @@ namespace devDept.Eyeshot.Control
 			{
 				// Zero or negative sizes throw; corner radius and gap have no such check.
 				if (value <= 0)
-					throw new devDept.EyeshotException(global::ResourceStrings.GetString(984663654));
+					throw new devDept.Eyeshot.EyeshotException(global::ResourceStrings.GetString(984663654));
 				_buttonSize = value;
 			}
 		}

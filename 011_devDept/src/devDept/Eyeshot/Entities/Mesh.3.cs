@@ -960,7 +960,7 @@ namespace devDept.Eyeshot.Entities
         
 		private static void BuildSweepVertices(ICurve c, Transformation worldXform, Transformation clippingXform, Plane[] clippingPlanes, double chordTolerance, out Point3D[] vertices)
 		{
-			Entity curve = (Entity)c.Clone();
+			Entity curve = (Entity)((Entity)c).Clone();
 			curve.Regen(chordTolerance);
 
 			// A closed curve gets one extra vertex that repeats its first vertex, so the grid rows

@@ -538,7 +538,12 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// The octree of the triangles, made by <see cref="BuildOctree"/>; null when none is built.
 		/// </summary>
-		private object octree;
+		private Octree octree;
+
+		/// <summary>
+		/// Gets the octree of the triangles made by <see cref="BuildOctree"/>; null when none is built.
+		/// </summary>
+		public Octree Octree => octree;
 
 		/// <summary>
 		/// The edges without duplicates the silhouettes are drawn from, made on the first silhouette draw.
@@ -838,7 +843,7 @@ namespace devDept.Eyeshot.Entities
 
 			// An invalid nature stops regeneration before normals or edges are computed from
 			// inconsistent triangles.
-			if ( nature == natureType.Invalid )
+			if ( nature == natureType.Undefined )
 				throw new EyeshotException( StringResources.GetString( 923182065 ) );
 
 			// Normals and edges are computed only when missing, so callers that change vertices

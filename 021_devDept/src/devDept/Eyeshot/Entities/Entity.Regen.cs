@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Xml.Linq;
 using devDept.Geometry;
 using devDept.Serialization;
 
@@ -137,6 +138,12 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Regenerates the entity for the export; nothing in the base.</summary>
         internal virtual void Regenerate(ExportTraversalParams dxfOutPutParams)
         {
+        }
+
+        /// <summary>The entity as an XML element; null in the base, which has no XML converter.</summary>
+        public virtual XElement GetXElement(bool includeAttributes = true)
+        {
+            return null;
         }
     }
 }
