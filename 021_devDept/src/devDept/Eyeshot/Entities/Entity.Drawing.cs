@@ -169,6 +169,12 @@ namespace devDept.Eyeshot.Entities
             renderContext.SetLineSize(weight);
         }
 
+        /// <summary>Draws the entity selected in flat display mode: as it is drawn selected.</summary>
+        protected internal virtual void DrawFlatSelected(DrawParams data)
+        {
+            DrawSelected(data);
+        }
+
         /// <summary>Lets an entity set the line weight of its silhouettes; the base keeps the current one.</summary>
         protected internal virtual void SetLineWeightForSilhouettes(DrawSilhouettesParams data)
         {

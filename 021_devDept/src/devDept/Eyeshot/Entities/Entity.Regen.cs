@@ -73,6 +73,24 @@ namespace devDept.Eyeshot.Entities
             return new Entity2[0];
         }
 
+        /// <summary>Whether the regenerated data the entity is drawn and exported from is complete; the base
+        /// has none of its own to check.</summary>
+        internal virtual bool __n137ffed6d4537707ce0bb32d()
+        {
+            return true;
+        }
+
+        /// <summary>Numbers the export items of the entity on its layer and adds them to <paramref name="items"/>.</summary>
+        internal virtual void __n1dfac15bed0ca3ee737ef352(IList<Entity2> items, BlockKeyedCollection blocks, ref int counter)
+        {
+            foreach (Entity2 item in CreateExportItems())
+            {
+                item.Prepare(ref counter, LayerName);
+                item.AssignNumber(ref counter);
+                item.CollectInto(items);
+            }
+        }
+
         /// <summary>The exported entities; none in the base.</summary>
         internal virtual Entity2[] CreateEntities()
         {
