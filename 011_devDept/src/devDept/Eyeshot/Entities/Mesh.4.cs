@@ -15,7 +15,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				if (p != null)
 				{
-					mesh.CutWithPlane(p, CutMode.Box);
+					mesh.CutWithPlane(p, CutMode.CloseIfClosed);
 				}
 			}
 		}

@@ -163,6 +163,34 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// The section of the triangles by the plane as chains of boundary points: every crossing edge not yet
+        /// walked starts a walk through the triangles on its sides, and the walks are joined end to end. The
+        /// octree is not used to narrow the search: all triangles are walked.
+        /// </summary>
+        private static List<BoundaryPoint[]> computeSectionEdgesList(PlaneEquation plane, IList<IndexTriangle> triangles, IList<Point3D> vertices, LinkedList<SharedEdge>[] edgesPerVertex, Octree octree)
+        {
+            List<EdgeRecord> records = CollectPlaneCrossings(plane, triangles, vertices, edgesPerVertex);
+            bool[] visited = new bool[triangles.Count];
+            EdgeIndexAndV2Comparer comparer = new EdgeIndexAndV2Comparer();
+            EdgeIndexComparer indexComparer = new EdgeIndexComparer();
+            List<BoundaryPoint[]> segments = new List<BoundaryPoint[]>();
+
+            for (int i = 0; i < records.Count; i++)
+            {
+                if (records[i].IsFlipped)
+                    continue;
+
+                LinkedList<BoundaryPoint> loop = TraceBoundaryLoop(i, records[i].Edge.Mum, records, visited, comparer, indexComparer, triangles, vertices)
+                    ?? TraceBoundaryLoop(i, records[i].Edge.Dad, records, visited, comparer, indexComparer, triangles, vertices);
+
+                if (loop != null)
+                    segments.Add(ToOrderedArray(loop, false));
+            }
+
+            return JoinSectionLoops(segments);
+        }
+
+        /// <summary>
         /// Returns the list contents in order, or in reverse order when reverse is true.
         /// </summary>
         private static T[] ToOrderedArray<T>(LinkedList<T> source, bool reverse) where T : class

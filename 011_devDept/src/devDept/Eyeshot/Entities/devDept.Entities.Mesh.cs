@@ -142,11 +142,11 @@ namespace devDept.Eyeshot.Entities
             }
             // CountCrossings returns -1 when a probe is inconclusive. The X, Z and Y axes are
             // tried in that order, and 1 means inside.
-            int result = CountCrossings(point, Utility.ProbeMode.AxisX);
+            int result = CountCrossings(point, Utility.ProbeMode.X);
             if (result != -1) return result == 1;
-            result = CountCrossings(point, Utility.ProbeMode.AxisZ);
+            result = CountCrossings(point, Utility.ProbeMode.Z);
             if (result != -1) return result == 1;
-            return CountCrossings(point, Utility.ProbeMode.AxisY) == 1;
+            return CountCrossings(point, Utility.ProbeMode.Y) == 1;
         }
         /// <summary>
         /// Casts four rays from the point: two opposite rays along the axis, then two tilted by 10
@@ -740,8 +740,8 @@ namespace devDept.Eyeshot.Entities
                 var p2 = vertices[tr.V2];
                 var p3 = vertices[tr.V3];
 
-                Vector3 v1 = new Vector3(p1.X - p3.X, p1.Y - p3.Y, p1.Z - p3.Z);
-                Vector3 v2 = new Vector3(p2.X - p1.X, p2.Y - p1.Y, p2.Z - p1.Z);
+                Vector3D v1 = new Vector3D(p1.X - p3.X, p1.Y - p3.Y, p1.Z - p3.Z);
+                Vector3D v2 = new Vector3D(p2.X - p1.X, p2.Y - p1.Y, p2.Z - p1.Z);
                 norms[j] = new Vector3D(
                     v1.Y * v2.Z - v1.Z * v2.Y,
                     v1.Z * v2.X - v1.X * v2.Z,
