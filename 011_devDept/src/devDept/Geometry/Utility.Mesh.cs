@@ -202,5 +202,17 @@ namespace devDept.Geometry
 			min = new Point3D(0, 0, 0);
 			max = new Point3D(0, 0, 0);
 		}
+
+		/// <summary>True when the first triangle, the base of an extrusion, faces along the extrusion
+		/// <paramref name="direction"/>, that is into the solid, so the triangles need flipping to face out.</summary>
+		public static bool CheckNormalFlip(IList<IndexTriangle> triangles, IList<Point3D> vertices, Vector3D direction)
+		{
+			if (triangles.Count == 0)
+				return false;
+
+			IndexTriangle t = triangles[0];
+			Vector3D normal = Vector3D.Cross(new Vector3D(vertices[t.V1], vertices[t.V2]), new Vector3D(vertices[t.V1], vertices[t.V3]));
+			return Vector3D.Dot(normal, direction) > 0;
+		}
 	}
 }

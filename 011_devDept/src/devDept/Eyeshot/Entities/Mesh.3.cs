@@ -899,7 +899,7 @@ namespace devDept.Eyeshot.Entities
 
         public static T CreateSphere<T>(double radius, int slices, int stacks) where T:Mesh, new()
         {
-            return CreateSphere<T>(radius, slices, stacks, natureType.PlainFlatNormalsWithTexture);
+            return CreateSphere<T>(radius, slices, stacks, natureType.RichPlain);
         }
 
         public static T CreateSphere<T>(double radius, int slices, int stacks, natureType meshNature) where T:Mesh, new()
@@ -923,7 +923,7 @@ namespace devDept.Eyeshot.Entities
             bool askTexture = true;
             // Flat natures take no texture coordinates, and their normals are recomputed after
             // generation.
-            if (nature == natureType.PlainFlatNormals || nature == natureType.PlainFlatNormalsWithColor || nature == natureType.PlasticNotSmoothWithColor || nature == natureType.PlainFlatNormalsWithMaterialAndColor)
+            if (nature == natureType.Plain || nature == natureType.ColorPlain || nature == natureType.MulticolorPlain)
                 askTexture = false;
             PointF[] cmTe;
             Utility.CreateSphere(nature, radius, slices, stacks, askTexture, false, out _vertices, out TriangleIndices, out cachedNormals, out cmTe);
