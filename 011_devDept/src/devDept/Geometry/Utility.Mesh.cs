@@ -214,5 +214,26 @@ namespace devDept.Geometry
 			Vector3D normal = Vector3D.Cross(new Vector3D(vertices[t.V1], vertices[t.V2]), new Vector3D(vertices[t.V1], vertices[t.V3]));
 			return Vector3D.Dot(normal, direction) > 0;
 		}
+
+		/// <summary>The tolerance for a size: 0.1% of the bounding box diagonal, never below 1e-6 (a diagonal of 500 gives 0.5).</summary>
+		public static double ComputeTolerance(double diagonal)
+		{
+			return Math.Max(diagonal * 0.001, 1e-6);
+		}
+
+		/// <summary>The tolerance for a set of points: 0.1% of the diagonal of their bounding box, never below 1e-6.</summary>
+		public static double ComputeTolerance(IList<Point3D> points)
+		{
+			ComputeBoundingBox(points, out Point3D min, out Point3D max);
+			return ComputeTolerance(new Size3D(min, max).Diagonal);
+		}
+
+		/// <summary>The angles a revolution sweeps, from the lower to the higher: the sweep of <paramref name="deltaAngle"/>
+		/// from <paramref name="startAngle"/>, at most one full turn, in either direction.</summary>
+		public static Interval FixRevAngle(double startAngle, double deltaAngle)
+		{
+			double sweep = Math.Min(Math.Abs(deltaAngle), 2 * Math.PI);
+			return deltaAngle < 0 ? new Interval(startAngle - sweep, startAngle) : new Interval(startAngle, startAngle + sweep);
+		}
 	}
 }
