@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using devDept.Eyeshot;
@@ -7,7 +6,7 @@ using devDept.Eyeshot.Entities;
 namespace devDept.Geometry
 {
 	/// <summary>
-	/// Vertex, triangle, contour, frame and bounding box helpers for building meshes and framing them.
+	/// Vertices and triangles of the type a mesh nature needs, and the point loops of curve-bounded planar meshes.
 	/// </summary>
 	public partial class Utility
 	{
@@ -75,62 +74,6 @@ namespace devDept.Geometry
 			}
 		}
 
-		/// <summary>True when the profile has at least three points and its last point repeats its first.</summary>
-		public static bool IsClosedProfile(IList<Point3D> points)
-		{
-			return points.Count > 2 && points[0].Equals(points[points.Count - 1]);
-		}
-
-		/// <summary>The transformation that moves the origin to <paramref name="origin"/> and turns the X axis
-		/// onto <paramref name="direction"/>.</summary>
-		public static Transformation GetOrientationTransformation(Point3D origin, Vector3D direction)
-		{
-			Vector3D xAxis = new Vector3D(direction);
-			xAxis.Normalize();
-			Transformation.AutocadOCS(xAxis, out Vector3D yAxis, out Vector3D zAxis);
-			return new Transformation(origin, xAxis, yAxis, zAxis);
-		}
-
-		/// <summary>Reverses the winding of every triangle by swapping its second and third corners, with their
-		/// normal and texture coordinate indices where the triangle has them.</summary>
-		public static void FlipTriangles(IList<IndexTriangle> triangles)
-		{
-			foreach (IndexTriangle t in triangles)
-			{
-				int v = t.V2; t.V2 = t.V3; t.V3 = v;
-
-				if (t is ITriangleSupportsNormals n)
-				{
-					int k = n.N2; n.N2 = n.N3; n.N3 = k;
-				}
-
-				if (t is ITriangleSupportsTextureCoords tc)
-				{
-					int k = tc.T2; tc.T2 = tc.T3; tc.T3 = k;
-				}
-			}
-		}
-
-		/// <summary>The plane of a closed contour through its first point, with the contour's Newell normal (so the
-		/// contour winds counterclockwise on it); null when the points enclose no area.</summary>
-		public static Plane GetContourPlane(IList<Point3D> points)
-		{
-			double nx = 0, ny = 0, nz = 0;
-			for (int i = 0; i < points.Count; i++)
-			{
-				Point3D a = points[i], b = points[(i + 1) % points.Count];
-				nx += (a.Y - b.Y) * (a.Z + b.Z);
-				ny += (a.Z - b.Z) * (a.X + b.X);
-				nz += (a.X - b.X) * (a.Y + b.Y);
-			}
-
-			Vector3D normal = new Vector3D(nx, ny, nz);
-			if (!normal.Normalize())
-				return null;
-
-			return new Plane(points[0], normal);
-		}
-
 		/// <summary>Tessellates an outer curve and the inner curves, each regenerated with the given parameters,
 		/// into the point loops of a planar region; the inner loops are null when there are no inner curves.</summary>
 		public static void TessellateContours(ICurve outer, IList<ICurve> inners, RegenParams regenParams, out IList<Point3D> outerPoints, out IList<IList<Point3D>> innerPoints)
@@ -157,83 +100,6 @@ namespace devDept.Geometry
 			Entity entity = (Entity)curve;
 			entity.Regen(regenParams);
 			return entity.Vertices;
-		}
-
-		/// <summary>The distinct edges of the triangles as rows (smaller vertex index, larger vertex index).</summary>
-		public static int[,] GetUniqueEdges(IList<IndexTriangle> triangles, int vertexCount)
-		{
-			int count = GetEdgesWithoutDuplicates(triangles, vertexCount, out LinkedList<SharedEdge>[] edges);
-			return GetUniqueEdges(edges, count);
-		}
-
-		/// <summary>The <paramref name="count"/> edges held in per-vertex edge lists, as rows (list vertex index,
-		/// <see cref="SharedEdge.V2"/>).</summary>
-		public static int[,] GetUniqueEdges(IList<LinkedList<SharedEdge>> edges, int count)
-		{
-			int[,] result = new int[count, 2];
-			int k = 0;
-			for (int i = 0; i < edges.Count && k < count; i++)
-			{
-				if (edges[i] == null)
-					continue;
-
-				foreach (SharedEdge e in edges[i])
-				{
-					result[k, 0] = i;
-					result[k, 1] = e.V2;
-					if (++k == count)
-						break;
-				}
-			}
-			return result;
-		}
-
-		/// <summary>True when a coordinate of the point is not a number or out of the single precision range the
-		/// graphics work in, as the empty-box sentinels <see cref="Point3D.MaxValue"/> and <see cref="Point3D.MinValue"/> are.</summary>
-		public static bool InvalidOGLPoint(Point3D p)
-		{
-			return double.IsNaN(p.X) || double.IsNaN(p.Y) || double.IsNaN(p.Z) ||
-				Math.Abs(p.X) > float.MaxValue || Math.Abs(p.Y) > float.MaxValue || Math.Abs(p.Z) > float.MaxValue;
-		}
-
-		/// <summary>The box an empty scene falls back to: both corners at the origin.</summary>
-		public static void ResetBBox(out Point3D min, out Point3D max)
-		{
-			min = new Point3D(0, 0, 0);
-			max = new Point3D(0, 0, 0);
-		}
-
-		/// <summary>True when the first triangle, the base of an extrusion, faces along the extrusion
-		/// <paramref name="direction"/>, that is into the solid, so the triangles need flipping to face out.</summary>
-		public static bool CheckNormalFlip(IList<IndexTriangle> triangles, IList<Point3D> vertices, Vector3D direction)
-		{
-			if (triangles.Count == 0)
-				return false;
-
-			IndexTriangle t = triangles[0];
-			Vector3D normal = Vector3D.Cross(new Vector3D(vertices[t.V1], vertices[t.V2]), new Vector3D(vertices[t.V1], vertices[t.V3]));
-			return Vector3D.Dot(normal, direction) > 0;
-		}
-
-		/// <summary>The tolerance for a size: 0.1% of the bounding box diagonal, never below 1e-6 (a diagonal of 500 gives 0.5).</summary>
-		public static double ComputeTolerance(double diagonal)
-		{
-			return Math.Max(diagonal * 0.001, 1e-6);
-		}
-
-		/// <summary>The tolerance for a set of points: 0.1% of the diagonal of their bounding box, never below 1e-6.</summary>
-		public static double ComputeTolerance(IList<Point3D> points)
-		{
-			ComputeBoundingBox(points, out Point3D min, out Point3D max);
-			return ComputeTolerance(new Size3D(min, max).Diagonal);
-		}
-
-		/// <summary>The angles a revolution sweeps, from the lower to the higher: the sweep of <paramref name="deltaAngle"/>
-		/// from <paramref name="startAngle"/>, at most one full turn, in either direction.</summary>
-		public static Interval FixRevAngle(double startAngle, double deltaAngle)
-		{
-			double sweep = Math.Min(Math.Abs(deltaAngle), 2 * Math.PI);
-			return deltaAngle < 0 ? new Interval(startAngle - sweep, startAngle) : new Interval(startAngle, startAngle + sweep);
 		}
 	}
 }
