@@ -926,7 +926,7 @@ namespace devDept.Eyeshot.Entities
             if (nature == natureType.Plain || nature == natureType.ColorPlain || nature == natureType.MulticolorPlain)
                 askTexture = false;
             PointF[] cmTe;
-            Utility.CreateSphere(nature, radius, slices, stacks, askTexture, false, out _vertices, out TriangleIndices, out cachedNormals, out cmTe);
+            UtilityEx.GenerateSphere(nature, radius, slices, stacks, askTexture, false, out _vertices, out TriangleIndices, out cachedNormals, out cmTe);
             if (!askTexture)
                 UpdateNormals();
             return true;

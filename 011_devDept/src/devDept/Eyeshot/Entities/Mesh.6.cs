@@ -711,7 +711,7 @@ namespace devDept.Eyeshot.Entities
 			if ( !EvaluateIntersectTriangles( data ) )
 				return false;
 
-			if ( Utility.InsideOrCrossingFrustum( data, Vertices, Triangles ) )
+			if ( UtilityEx.InsideOrCrossingFrustum( data, Vertices, Triangles ) )
 			{
 				AddSelectedItemLeaf( data );
 				return true;
@@ -725,7 +725,7 @@ namespace devDept.Eyeshot.Entities
 			if ( !EvaluateIntersectTriangles( data ) )
 				return false;
 
-			if ( Utility.ambo( Vertices, Triangles, data ) )
+			if ( UtilityEx.AnyTriangleInsideScreenPolygon( Vertices, Triangles, data ) )
 			{
 				AddSelectedItemLeaf( data );
 				return true;
@@ -811,7 +811,7 @@ namespace devDept.Eyeshot.Entities
 			if ( tr == null )
 				foreach ( IndexLine edge in Edges )
 				{
-					if ( Utility.ambp( Vertices[ edge.V1 ], Vertices[ edge.V2 ], data ) )
+					if ( UtilityEx.IsSegmentInScreenPolygon( Vertices[ edge.V1 ], Vertices[ edge.V2 ], data ) )
 					{
 						AddSelectedItemLeaf( data );
 						return true;
@@ -820,7 +820,7 @@ namespace devDept.Eyeshot.Entities
 			else
 				foreach ( IndexLine edge in Edges )
 				{
-					if ( Utility.ambp( ( tr * Vertices[ edge.V1 ] ), ( tr * Vertices[ edge.V2 ] ), data ) )
+					if ( UtilityEx.IsSegmentInScreenPolygon( ( tr * Vertices[ edge.V1 ] ), ( tr * Vertices[ edge.V2 ] ), data ) )
 					{
 						AddSelectedItemLeaf( data );
 						return true;

@@ -368,7 +368,7 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 	public double GetMass(Material material, linearUnitsType linearUnits, massUnitsType massUnits, out double convertedDensity)
 	{
 		Point3D zeroCenter;
-		return Utility.ComputeMass(material, MaterialName, massUnits, linearUnits, GetVolume(out zeroCenter), out convertedDensity);
+		return UtilityEx.ComputeMass(material, MaterialName, massUnits, linearUnits, GetVolume(out zeroCenter), out convertedDensity);
 	}
 
 	internal override Element2[] BuildTrianglePlanes(Color defaultColor, Dictionary<string, List<Element2>> dict, linearUnitsType linearUnits)

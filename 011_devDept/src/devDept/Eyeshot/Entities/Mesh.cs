@@ -882,7 +882,7 @@ namespace devDept.Eyeshot.Entities
 					break;
 			}
 
-			Utility.CreateCone(nature, baseRadius , topRadius, height, slices, includeBaseUpperNormals, out int numVertices, out int nt, out _vertices, out this.TriangleIndices, out this.cachedNormals);
+			UtilityEx.BuildCylinderGeometry(nature, baseRadius , topRadius, height, slices, includeBaseUpperNormals, out int numVertices, out int nt, out _vertices, out this.TriangleIndices, out this.cachedNormals);
 
 
             // adding sharp edges (to the triangles edges)
