@@ -185,6 +185,11 @@ namespace devDept.Graphics
 
 		public abstract void SetState(depthStencilStateType state, bool force);
 
+		/// <summary>
+		/// The depth and stencil state set last.
+		/// </summary>
+		public abstract depthStencilStateType CurrentDepthStencilState { get; }
+
 		public abstract void SetState(rasterizerStateType state);
 
 		public abstract void SetState(rasterizerStateType state, bool force);
@@ -315,6 +320,11 @@ namespace devDept.Graphics
 		}
 
 		public abstract void SetLighting(bool enable);
+
+		/// <summary>
+		/// Whether lighting is on.
+		/// </summary>
+		public abstract bool LightingEnabled();
 
 		public abstract void SetLightStatus(int index, bool active);
 
@@ -618,6 +628,16 @@ namespace devDept.Graphics
 		/// Gives the diffuse material color back to the viewport's after an entity drew with its own colors.
 		/// </summary>
 		public abstract void ResetColorDiffuse();
+
+		/// <summary>
+		/// Draws the normals of the triangles as segments of <paramref name="length"/>.
+		/// </summary>
+		public abstract void DrawNormals(Point3D[] vertices, IndexTriangle[] triangles, Vector3D[] normals, double length);
+
+		/// <summary>
+		/// Draws the normals as segments of <paramref name="length"/>, one from each triangle corner.
+		/// </summary>
+		public abstract void DrawNormalsPerVertex(Point3D[] vertices, IndexTriangle[] triangles, Vector3D[] normals, double length);
 
 		#endregion
 

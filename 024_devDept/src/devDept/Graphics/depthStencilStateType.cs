@@ -14,6 +14,10 @@ namespace devDept.Graphics
         /// <summary>Depth test less or equal.</summary>
         DepthTestLessEqual,
         /// <summary>Depth test off.</summary>
-        DepthTestOff
+        DepthTestOff,
+        /// <summary>Depth test less, depth write off.</summary>
+        DepthMaskFalse_DepthTestLess,
+        /// <summary>Depth test equal: only fragments at the stored depth pass.</summary>
+        DepthTestEqual
     }
 }
