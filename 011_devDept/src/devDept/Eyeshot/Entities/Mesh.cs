@@ -261,7 +261,7 @@ namespace devDept.Eyeshot.Entities
                     // The edge is oriented to follow its owning triangle (Mum), which keeps every
                     // edge of a loop pointing the same way. The walk below follows only these
                     // directions, so flipping one edge would break its loop.
-                    int start2 = TriangleTopology.foq(Triangles[sd.Mum], start) == sd.V2 ? start : sd.V2;
+                    int start2 = TriangleTopology.AdjacentVertex(Triangles[sd.Mum], start) == sd.V2 ? start : sd.V2;
                     int end2 = start2 == start ? sd.V2 : start;
 
                     PairSelector newBse = new PairSelector();
