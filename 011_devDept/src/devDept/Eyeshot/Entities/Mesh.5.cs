@@ -1253,7 +1253,7 @@ namespace devDept.Eyeshot.Entities
         /// <param name="data">The draw params.</param>
         protected internal override void SetShader(DrawParams data)
         {
-            if (data.RenderContext.Shaders == null) return;
+            if (!data.RenderContext.ShadersSupported) return;
 
             bool changed = false;
 
