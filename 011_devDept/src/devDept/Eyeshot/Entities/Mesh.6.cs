@@ -538,7 +538,12 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// The octree of the triangles, made by <see cref="BuildOctree"/>; null when none is built.
 		/// </summary>
-		private object octree;
+		private Octree octree;
+
+		/// <summary>
+		/// Gets the octree of the triangles made by <see cref="BuildOctree"/>; null when none is built.
+		/// </summary>
+		public Octree Octree => octree;
 
 		/// <summary>
 		/// The edges without duplicates the silhouettes are drawn from, made on the first silhouette draw.
@@ -706,7 +711,7 @@ namespace devDept.Eyeshot.Entities
 			if ( !EvaluateIntersectTriangles( data ) )
 				return false;
 
-			if ( Utility.InsideOrCrossingFrustum( data, Vertices, Triangles ) )
+			if ( UtilityEx.InsideOrCrossingFrustum( data, Vertices, Triangles ) )
 			{
 				AddSelectedItemLeaf( data );
 				return true;
@@ -720,7 +725,7 @@ namespace devDept.Eyeshot.Entities
 			if ( !EvaluateIntersectTriangles( data ) )
 				return false;
 
-			if ( Utility.ambo( Vertices, Triangles, data ) )
+			if ( UtilityEx.AnyTriangleInsideScreenPolygon( Vertices, Triangles, data ) )
 			{
 				AddSelectedItemLeaf( data );
 				return true;
@@ -806,7 +811,7 @@ namespace devDept.Eyeshot.Entities
 			if ( tr == null )
 				foreach ( IndexLine edge in Edges )
 				{
-					if ( Utility.ambp( Vertices[ edge.V1 ], Vertices[ edge.V2 ], data ) )
+					if ( UtilityEx.IsSegmentInScreenPolygon( Vertices[ edge.V1 ], Vertices[ edge.V2 ], data ) )
 					{
 						AddSelectedItemLeaf( data );
 						return true;
@@ -815,7 +820,7 @@ namespace devDept.Eyeshot.Entities
 			else
 				foreach ( IndexLine edge in Edges )
 				{
-					if ( Utility.ambp( ( tr * Vertices[ edge.V1 ] ), ( tr * Vertices[ edge.V2 ] ), data ) )
+					if ( UtilityEx.IsSegmentInScreenPolygon( ( tr * Vertices[ edge.V1 ] ), ( tr * Vertices[ edge.V2 ] ), data ) )
 					{
 						AddSelectedItemLeaf( data );
 						return true;
@@ -838,7 +843,7 @@ namespace devDept.Eyeshot.Entities
 
 			// An invalid nature stops regeneration before normals or edges are computed from
 			// inconsistent triangles.
-			if ( nature == natureType.Invalid )
+			if ( nature == natureType.Undefined )
 				throw new EyeshotException( StringResources.GetString( 923182065 ) );
 
 			// Normals and edges are computed only when missing, so callers that change vertices

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Xml.Linq;
 using devDept.Geometry;
 using devDept.Serialization;
 
@@ -72,6 +73,24 @@ namespace devDept.Eyeshot.Entities
             return new Entity2[0];
         }
 
+        /// <summary>Whether the regenerated data the entity is drawn and exported from is complete; the base
+        /// has none of its own to check.</summary>
+        internal virtual bool __n137ffed6d4537707ce0bb32d()
+        {
+            return true;
+        }
+
+        /// <summary>Numbers the export items of the entity on its layer and adds them to <paramref name="items"/>.</summary>
+        internal virtual void __n1dfac15bed0ca3ee737ef352(IList<Entity2> items, BlockKeyedCollection blocks, ref int counter)
+        {
+            foreach (Entity2 item in CreateExportItems())
+            {
+                item.Prepare(ref counter, LayerName);
+                item.AssignNumber(ref counter);
+                item.CollectInto(items);
+            }
+        }
+
         /// <summary>The exported entities; none in the base.</summary>
         internal virtual Entity2[] CreateEntities()
         {
@@ -137,6 +156,12 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Regenerates the entity for the export; nothing in the base.</summary>
         internal virtual void Regenerate(ExportTraversalParams dxfOutPutParams)
         {
+        }
+
+        /// <summary>The entity as an XML element; null in the base, which has no XML converter.</summary>
+        public virtual XElement GetXElement(bool includeAttributes = true)
+        {
+            return null;
         }
     }
 }
