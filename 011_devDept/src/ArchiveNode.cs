@@ -138,7 +138,7 @@ abstract class ArchiveNode
         for (int index = 0; index < components.Count; index++)
         {
             string localName = components[index].Data.GetName();
-            if (components[index].Data.GetNamespace() != components[0].Data.GetNamespace())
+            if (components[index].Data.GetWriter() != components[0].Data.GetWriter())
             {
                 throw new Exception();
             }

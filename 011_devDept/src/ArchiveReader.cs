@@ -82,10 +82,10 @@ sealed class ArchiveReader
         // to the caller.
         try
         {
-            ArchiveScanner scanner = new ArchiveScanner(archive);
+            XmlModelReader scanner = new XmlModelReader(archive);
 
-            scanner.Scan();
-            scanner.Complete();
+            scanner.Open();
+            scanner.ProcessNodes();
         }
         catch (Exception ex)
         {

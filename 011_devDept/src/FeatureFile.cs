@@ -7,7 +7,7 @@ internal sealed class FeatureFile
 {
 	private TextSource source;
 
-	private PropertyBag header;
+	private GroupView header;
 
 	private IndexedArray items;
 
@@ -79,7 +79,7 @@ internal sealed class FeatureFile
 		}
 		if (header.HasKey(StringResources.GetString(922955298)))
 		{
-			PropertyBag clProperties = new PropertyBag(header.GetValue(StringResources.GetString(922955298)));
+			GroupView clProperties = new GroupView(header.GetValue(StringResources.GetString(922955298)));
 			info.SetEnvironment(new Tuning());
 			info.GetEnvironment().SetThreshold(new PointAccessor(clProperties.GetValue(StringResources.GetString(922955275))).GetX());
 			if (clProperties.HasKey(StringResources.GetString(922955255)))
@@ -103,9 +103,9 @@ internal sealed class FeatureFile
 		{
 			return false;
 		}
-		PropertyBag clView = new PropertyBag(items.GetItem(i));
+		GroupView clView = new GroupView(items.GetItem(i));
 		BoundaryWrapper viewWrapper = new BoundaryWrapper(clView.GetValue(StringResources.GetString(923208383)));
-		PropertyBag clViewProperties = new PropertyBag(viewWrapper.GetWrapped());
+		GroupView clViewProperties = new GroupView(viewWrapper.GetWrapped());
 		info.iiw = new NamedReference(clView.GetValue(StringResources.GetString(922894668))).GetText();
 		info.ijs = viewWrapper.GetId();
 		if (clView.HasKey(StringResources.GetString(923145239)))
@@ -169,7 +169,7 @@ internal sealed class FeatureFile
 		}
 		if (clView.HasKey(StringResources.GetString(922954992)))
 		{
-			PropertyBag clProperties = new PropertyBag(clView.GetValue(StringResources.GetString(922954992)));
+			GroupView clProperties = new GroupView(clView.GetValue(StringResources.GetString(922954992)));
 			info.ijl = new Key6();
 			if (clProperties.HasKey(StringResources.GetString(922954974)))
 			{
@@ -191,15 +191,15 @@ internal sealed class FeatureFile
 		}
 		if (clView.HasKey(StringResources.GetString(922954860)))
 		{
-			PropertyBag clProperties = new PropertyBag(clView.GetValue(StringResources.GetString(922954860)));
+			GroupView clProperties = new GroupView(clView.GetValue(StringResources.GetString(922954860)));
 			info.ijq = new OwnerHolder();
 			if (clProperties.HasKey(StringResources.GetString(922954833)))
 			{
-				PropertyBag camera = new PropertyBag(clProperties.GetValue(StringResources.GetString(922954833)));
+				GroupView camera = new GroupView(clProperties.GetValue(StringResources.GetString(922954833)));
 				info.ijq.SetOwner(new MarkerInfo());
 				info.ijq.GetOwner().trm(new NamedReference(camera.GetValue(StringResources.GetString(922954812))).GetText());
 				BoundaryWrapper cameraPerspectiveFov = new BoundaryWrapper(camera.GetValue(StringResources.GetString(922922958)));
-				PropertyBag cameraported = new PropertyBag(cameraPerspectiveFov.GetWrapped());
+				GroupView cameraported = new GroupView(cameraPerspectiveFov.GetWrapped());
 				info.ijq.GetOwner().tro(cameraPerspectiveFov.GetId());
 				if (cameraported.HasKey(StringResources.GetString(922954792)))
 				{
@@ -209,7 +209,7 @@ internal sealed class FeatureFile
 		}
 		if (clView.HasKey(StringResources.GetString(922954775)))
 		{
-			PropertyBag cameraPos = new PropertyBag(clView.GetValue(StringResources.GetString(922954775)));
+			GroupView cameraPos = new GroupView(clView.GetValue(StringResources.GetString(922954775)));
 			// BoundsTracker is created only in the Real branch. The Chunked branch writes into
 			// whatever ijm already holds.
 			if (cameraPos.GetValue(StringResources.GetString(922954753)).GetHandle() == ValueKind.Chunked)
@@ -234,7 +234,7 @@ internal sealed class FeatureFile
 		}
 		if (clView.HasKey(StringResources.GetString(922954663)))
 		{
-			PropertyBag imageSize = new PropertyBag(clView.GetValue(StringResources.GetString(922954663)));
+			GroupView imageSize = new GroupView(clView.GetValue(StringResources.GetString(922954663)));
 			info.ijn = new SixValueHolder();
 			// Each pair is decoded with the kind of its first key. If that kind is neither Chunked
 			// nor Real, the pair keeps the holder's defaults.
@@ -277,10 +277,10 @@ internal sealed class FeatureFile
 			{
 				info.ijk = new SolverSettings();
 			}
-			PropertyBag clOpt = new PropertyBag(clView.GetValue(StringResources.GetString(922954521)));
+			GroupView clOpt = new GroupView(clView.GetValue(StringResources.GetString(922954521)));
 			if (clOpt.HasKey(StringResources.GetString(922937997)))
 			{
-				PropertyBag clLens = new PropertyBag(clOpt.GetValue(StringResources.GetString(922937997)));
+				GroupView clLens = new GroupView(clOpt.GetValue(StringResources.GetString(922937997)));
 				if (info.ijk.GetPrecision() == null)
 				{
 					info.ijk.SetPrecision(new ScaleFactors());
@@ -292,7 +292,7 @@ internal sealed class FeatureFile
 			}
 			if (clOpt.HasKey(StringResources.GetString(922954510)))
 			{
-				PropertyBag clCone = new PropertyBag(clOpt.GetValue(StringResources.GetString(922954510)));
+				GroupView clCone = new GroupView(clOpt.GetValue(StringResources.GetString(922954510)));
 				if (info.ijk.GetLimits() == null)
 				{
 					info.ijk.SetLimits(new Vector3d());
@@ -304,7 +304,7 @@ internal sealed class FeatureFile
 		}
 		if (clView.HasKey(StringResources.GetString(922954492)))
 		{
-			PropertyBag clBack = new PropertyBag(clView.GetValue(StringResources.GetString(922954492)));
+			GroupView clBack = new GroupView(clView.GetValue(StringResources.GetString(922954492)));
 			info.iji = new Tuning();
 			info.iji.SetThreshold(new PointAccessor(clBack.GetValue(StringResources.GetString(922955275))).GetX());
 			if (clBack.HasKey(StringResources.GetString(922955255)))
@@ -314,7 +314,7 @@ internal sealed class FeatureFile
 		}
 		if (clView.HasKey(StringResources.GetString(922954469)))
 		{
-			PropertyBag clFront = new PropertyBag(clView.GetValue(StringResources.GetString(922954469)));
+			GroupView clFront = new GroupView(clView.GetValue(StringResources.GetString(922954469)));
 			info.ijj = new Tuning();
 			info.ijj.SetThreshold(new PointAccessor(clFront.GetValue(StringResources.GetString(922955275))).GetX());
 			if (clFront.HasKey(StringResources.GetString(922955255)))
@@ -533,7 +533,7 @@ internal sealed class FeatureFile
 		info.ijo.SetY(0.0);
 		if (clView.HasKey(StringResources.GetString(922954434)))
 		{
-			PropertyBag clImageAlignment = new PropertyBag(clView.GetValue(StringResources.GetString(922954434)));
+			GroupView clImageAlignment = new GroupView(clView.GetValue(StringResources.GetString(922954434)));
 			ItemWrapper horizontal = clImageAlignment.GetValue(StringResources.GetString(922954412));
 			ItemWrapper vertical = clImageAlignment.GetValue(StringResources.GetString(922954389));
 			if (horizontal.GetHandle() == ValueKind.Chunked)
@@ -623,7 +623,7 @@ internal sealed class FeatureFile
 		info.ijp.SetComponent6(0.0);
 		if (clView.HasKey(StringResources.GetString(922954366)))
 		{
-			PropertyBag clTransform = new PropertyBag(clView.GetValue(StringResources.GetString(922954366)));
+			GroupView clTransform = new GroupView(clView.GetValue(StringResources.GetString(922954366)));
 			// Only the first key's kind is checked, and all six keys are assumed to share that
 			// kind. A kind not covered here leaves all six components at 0.0.
 			if (clTransform.GetValue(StringResources.GetString(922954348)).GetHandle() == ValueKind.Chunked)
@@ -686,7 +686,7 @@ internal sealed class FeatureFile
 		return true;
 	}
 
-	public void ReadBounds(string name, PropertyBag clViewProperties, ref double horizontal, ref double vertical)
+	public void ReadBounds(string name, GroupView clViewProperties, ref double horizontal, ref double vertical)
 	{
 		// This returns early when the high value is already non-zero, so a value that has been set
 		// is never overwritten. A missing property also returns early, leaving both ref arguments
@@ -733,9 +733,9 @@ internal sealed class FeatureFile
 	/// </summary>
 	public FeatureSet CreateFeatureSet(int i, ulong operationID, FloatRowBuffer options)
 	{
-		PropertyBag clView = new PropertyBag(items.GetItem(i));
+		GroupView clView = new GroupView(items.GetItem(i));
 		BoundaryWrapper viewWrapper = new BoundaryWrapper(clView.GetValue(StringResources.GetString(923208383)));
-		PropertyBag clViewProperties = new PropertyBag(viewWrapper.GetWrapped());
+		GroupView clViewProperties = new GroupView(viewWrapper.GetWrapped());
 		int numViewProperties = clViewProperties.GetCount();
 		List<BufferAttribute> lstViewPropertyAddResult = new List<BufferAttribute>();
 		for (int j = 0; j < numViewProperties; j++)
@@ -852,9 +852,9 @@ internal sealed class FeatureFile
 	/// </summary>
 	public FeatureSet CreateFeatureSet(int i, ulong operationID, ColumnBuffers options)
 	{
-		PropertyBag clView = new PropertyBag(items.GetItem(i));
+		GroupView clView = new GroupView(items.GetItem(i));
 		BoundaryWrapper viewWrapper = new BoundaryWrapper(clView.GetValue(StringResources.GetString(923208383)));
-		PropertyBag clViewProperties = new PropertyBag(viewWrapper.GetWrapped());
+		GroupView clViewProperties = new GroupView(viewWrapper.GetWrapped());
 		int numViewProperties = clViewProperties.GetCount();
 		List<BufferAttribute> lstViewPropertyAddResult = new List<BufferAttribute>();
 		for (int indexer = 0; indexer < numViewProperties; indexer++)
@@ -975,7 +975,7 @@ internal sealed class FeatureFile
 		{
 			return false;
 		}
-		PropertyBag clRender = new PropertyBag(layers.GetItem(i));
+		GroupView clRender = new GroupView(layers.GetItem(i));
 		info.Description = new NamedReference(clRender.GetValue(StringResources.GetString(922894668))).GetText();
 		if (clRender.HasKey(StringResources.GetString(923145239)))
 		{
@@ -1003,7 +1003,7 @@ internal sealed class FeatureFile
 		}
 		if (clRender.HasKey(StringResources.GetString(922954119)))
 		{
-			PropertyBag clProperties = new PropertyBag(clRender.GetValue(StringResources.GetString(922954119)));
+			GroupView clProperties = new GroupView(clRender.GetValue(StringResources.GetString(922954119)));
 			info.Units = new Tuning();
 			info.Units.SetThreshold(new PointAccessor(clProperties.GetValue(StringResources.GetString(922955275))).GetX());
 			if (clProperties.HasKey(StringResources.GetString(922955255)))
@@ -1013,11 +1013,11 @@ internal sealed class FeatureFile
 		}
 		if (clRender.HasKey(StringResources.GetString(922954521)))
 		{
-			PropertyBag clOpt = new PropertyBag(clRender.GetValue(StringResources.GetString(922954521)));
+			GroupView clOpt = new GroupView(clRender.GetValue(StringResources.GetString(922954521)));
 			info.Material = new SolverSettings();
 			if (clOpt.HasKey(StringResources.GetString(922937997)))
 			{
-				PropertyBag clLens = new PropertyBag(clOpt.GetValue(StringResources.GetString(922937997)));
+				GroupView clLens = new GroupView(clOpt.GetValue(StringResources.GetString(922937997)));
 				info.Material.SetPrecision(new ScaleFactors());
 				info.Material.GetPrecision().SetFactor(new PointAccessor(clLens.GetValue(StringResources.GetString(922912422))).GetX());
 				info.Material.GetPrecision().SetFirstValue(new PointAccessor(clLens.GetValue(StringResources.GetString(923153331))).GetX());
@@ -1026,7 +1026,7 @@ internal sealed class FeatureFile
 			}
 			if (clOpt.HasKey(StringResources.GetString(922954510)))
 			{
-				PropertyBag clCone = new PropertyBag(clOpt.GetValue(StringResources.GetString(922954510)));
+				GroupView clCone = new GroupView(clOpt.GetValue(StringResources.GetString(922954510)));
 				info.Material.SetLimits(new Vector3d());
 				info.Material.GetLimits().SetX(new PointAccessor(clCone.GetValue(StringResources.GetString(923153331))).GetX());
 				info.Material.GetLimits().SetY(new PointAccessor(clCone.GetValue(StringResources.GetString(922895954))).GetX());
@@ -1035,7 +1035,7 @@ internal sealed class FeatureFile
 		}
 		if (clRender.HasKey(StringResources.GetString(922954093)))
 		{
-			PropertyBag clPerspectiveOpen = new PropertyBag(clRender.GetValue(StringResources.GetString(922954093)));
+			GroupView clPerspectiveOpen = new GroupView(clRender.GetValue(StringResources.GetString(922954093)));
 			info.Tool = new TickTimes();
 			if (clPerspectiveOpen.HasKey(StringResources.GetString(922954057)))
 			{
@@ -1056,7 +1056,7 @@ internal sealed class FeatureFile
 		}
 		if (clRender.HasKey(StringResources.GetString(922953975)))
 		{
-			PropertyBag clPerspectiveFov = new PropertyBag(clRender.GetValue(StringResources.GetString(922953975)));
+			GroupView clPerspectiveFov = new GroupView(clRender.GetValue(StringResources.GetString(922953975)));
 			info.Machine = new BoxParams();
 			if (clPerspectiveFov.HasKey(StringResources.GetString(922954057)))
 			{
@@ -1080,7 +1080,7 @@ internal sealed class FeatureFile
 		}
 		else if (clRender.HasKey(StringResources.GetString(922953850)))
 		{
-			PropertyBag clOrthographic = new PropertyBag(clRender.GetValue(StringResources.GetString(922953850)));
+			GroupView clOrthographic = new GroupView(clRender.GetValue(StringResources.GetString(922953850)));
 			info.Layer = new RunStatistics();
 			if (clOrthographic.HasKey(StringResources.GetString(922954057)))
 			{
@@ -1101,7 +1101,7 @@ internal sealed class FeatureFile
 		}
 		else if (clRender.HasKey(StringResources.GetString(922953820)))
 		{
-			PropertyBag clPerspective = new PropertyBag(clRender.GetValue(StringResources.GetString(922953820)));
+			GroupView clPerspective = new GroupView(clRender.GetValue(StringResources.GetString(922953820)));
 			info.Document = new BoxSet();
 			if (clPerspective.HasKey(StringResources.GetString(922954057)))
 			{
@@ -1149,29 +1149,29 @@ internal sealed class FeatureFile
 		propWidth = 0L;
 		propHeight = 0L;
 		propResHoriz = 0L;
-		PropertyBag clRender = new PropertyBag(layers.GetItem(i));
+		GroupView clRender = new GroupView(layers.GetItem(i));
 		if (clRender.HasKey(StringResources.GetString(922954093)))
 		{
-			bool result = ReadGeometryHeader(new PropertyBag(clRender.GetValue(StringResources.GetString(922954093))), out propFormat, out propWidth, out propHeight, out propResHoriz, out filePropFormat);
+			bool result = ReadGeometryHeader(new GroupView(clRender.GetValue(StringResources.GetString(922954093))), out propFormat, out propWidth, out propHeight, out propResHoriz, out filePropFormat);
 			propType = ChunkRef.UserProperty;
 			propBitDepth = propFormat;
 			return result;
 		}
 		if (clRender.HasKey(StringResources.GetString(922953975)))
 		{
-			PropertyBag clPerspectiveFov = new PropertyBag(clRender.GetValue(StringResources.GetString(922953975)));
+			GroupView clPerspectiveFov = new GroupView(clRender.GetValue(StringResources.GetString(922953975)));
 			propType = ChunkRef.InstancePropertyList;
 			return ReadGeometryHeader(clPerspectiveFov, out propFormat, out propWidth, out propHeight, out propResHoriz, out filePropFormat);
 		}
 		if (clRender.HasKey(StringResources.GetString(922953850)))
 		{
-			PropertyBag clOrthographic = new PropertyBag(clRender.GetValue(StringResources.GetString(922953850)));
+			GroupView clOrthographic = new GroupView(clRender.GetValue(StringResources.GetString(922953850)));
 			propType = ChunkRef.DisplayStyle;
 			return ReadGeometryHeader(clOrthographic, out propFormat, out propWidth, out propHeight, out propResHoriz, out filePropFormat);
 		}
 		if (clRender.HasKey(StringResources.GetString(922953820)))
 		{
-			PropertyBag clPerspective = new PropertyBag(clRender.GetValue(StringResources.GetString(922953820)));
+			GroupView clPerspective = new GroupView(clRender.GetValue(StringResources.GetString(922953820)));
 			propType = ChunkRef.OrganizationalMembership;
 			return ReadGeometryHeader(clPerspective, out propFormat, out propWidth, out propHeight, out propResHoriz, out filePropFormat);
 		}
@@ -1183,7 +1183,7 @@ internal sealed class FeatureFile
 	/// first stream present sets the format and size. The third stream is used for the size only
 	/// when neither of the others exists, but it always marks the file format.
 	/// </summary>
-	public static bool ReadGeometryHeader(PropertyBag clProperties, out ExtentKind propFormat, out long propWidth, out long propHeight, out long propResHoriz, out ExtentKind filePropFormat)
+	public static bool ReadGeometryHeader(GroupView clProperties, out ExtentKind propFormat, out long propWidth, out long propHeight, out long propResHoriz, out ExtentKind filePropFormat)
 	{
 		propWidth = 0L;
 		propHeight = 0L;
@@ -1238,7 +1238,7 @@ internal sealed class FeatureFile
 		{
 			return 0L;
 		}
-		PropertyBag clRender = new PropertyBag(layers.GetItem(i));
+		GroupView clRender = new GroupView(layers.GetItem(i));
 		switch (propType)
 		{
 		default:
@@ -1246,28 +1246,28 @@ internal sealed class FeatureFile
 		case ChunkRef.UserProperty:
 			if (clRender.HasKey(StringResources.GetString(922954093)))
 			{
-				PropertyBag clPerspectiveOpen = new PropertyBag(clRender.GetValue(StringResources.GetString(922954093)));
+				GroupView clPerspectiveOpen = new GroupView(clRender.GetValue(StringResources.GetString(922954093)));
 				return CopyBlock(clPerspectiveOpen, propFormat, buffer, bufferSize, length);
 			}
 			break;
 		case ChunkRef.InstancePropertyList:
 			if (clRender.HasKey(StringResources.GetString(922953975)))
 			{
-				PropertyBag clPerspectiveFov = new PropertyBag(clRender.GetValue(StringResources.GetString(922953975)));
+				GroupView clPerspectiveFov = new GroupView(clRender.GetValue(StringResources.GetString(922953975)));
 				return CopyBlock(clPerspectiveFov, propFormat, buffer, bufferSize, length);
 			}
 			break;
 		case ChunkRef.DisplayStyle:
 			if (clRender.HasKey(StringResources.GetString(922953850)))
 			{
-				PropertyBag clOrthographic = new PropertyBag(clRender.GetValue(StringResources.GetString(922953850)));
+				GroupView clOrthographic = new GroupView(clRender.GetValue(StringResources.GetString(922953850)));
 				return CopyBlock(clOrthographic, propFormat, buffer, bufferSize, length);
 			}
 			break;
 		case ChunkRef.OrganizationalMembership:
 			if (clRender.HasKey(StringResources.GetString(922953820)))
 			{
-				PropertyBag clPerspective = new PropertyBag(clRender.GetValue(StringResources.GetString(922953820)));
+				GroupView clPerspective = new GroupView(clRender.GetValue(StringResources.GetString(922953820)));
 				return CopyBlock(clPerspective, propFormat, buffer, bufferSize, length);
 			}
 			break;
@@ -1279,7 +1279,7 @@ internal sealed class FeatureFile
 	/// On success this reports the requested length, not a count returned by the stream. It reports
 	/// 0 when the format's stream key is absent.
 	/// </summary>
-	private long CopyBlock(PropertyBag clProperties, ExtentKind propFormat, byte[] buffer, int bufferSize, long length)
+	private long CopyBlock(GroupView clProperties, ExtentKind propFormat, byte[] buffer, int bufferSize, long length)
 	{
 		long result = 0L;
 		switch (propFormat)

@@ -455,7 +455,7 @@ internal sealed class XmlModelReader
 			elementInfo.Ordinal = Int64.Parse(reader.GetAttribute(StringResources.GetString(922956215)));
 			SourceContext iv = new SourceContext(_inputOutputBlock);
 			iv.SetIdRef(elementInfo.Ordinal);
-			iv.SetInstanceRef(_inputOutputBlock.Handle.GetInternalId((ulong)elementInfo.FirstId));
+			iv.SetInstanceRef(_inputOutputBlock.Handle.LogicalOffset((ulong)elementInfo.FirstId));
 			elementInfo.Node = iv;
 			ElementStack.Push(elementInfo);
 		}

@@ -140,8 +140,7 @@ internal sealed partial class PagedFile
 	/// </summary>
 	public static void VerifyPage(byte[] data, ulong page)
 	{
-		Crc32 crc = new Crc32();
-		uint num = crc.wjo(0u, data, 0, 1020);
+		uint num = Crc32C.Compute(0u, data, 0, 1020);
 		num = ReverseWordBytes(num);
 		uint num2 = BitConverter.ToUInt32(data, 1020);
 		if (num != num2)
@@ -157,9 +156,8 @@ internal sealed partial class PagedFile
 			throw new ArgumentException(StringResources.GetString(922957677));
 		}
 
-		Crc32 crc = new Crc32();
 		// Always hashes 1020 bytes, whatever the value of length.
-		return ReverseBytes(crc.wjo(0u, checksumBytes, 0, 1020));
+		return ReverseBytes(Crc32C.Compute(0u, checksumBytes, 0, 1020));
 	}
 
 	public static uint ReverseBytes(uint value)

@@ -4,13 +4,13 @@ using System;
 /// Keyed values backed by a PathNode. The parameterless constructor leaves store null, so every
 /// member throws until a store is set.
 /// </summary>
-internal sealed class PropertyBag
+internal sealed class GroupView
 {
-	public PropertyBag()
+	public GroupView()
 	{
 	}
 
-	public PropertyBag(PathNode node)
+	public GroupView(PathNode node)
 	{
 		this.store = node;
 	}
@@ -18,7 +18,7 @@ internal sealed class PropertyBag
 	/// <summary>
 	/// Throws unless the wrapper holds a Group value.
 	/// </summary>
-	public PropertyBag(ItemWrapper wrapper)
+	public GroupView(ItemWrapper wrapper)
 	{
 		if (wrapper.GetHandle() != ValueKind.Group)
 		{

@@ -245,35 +245,6 @@ internal sealed class BandSolver3
     }
 }
 
-internal class ItemWrapper
-{
-    public ArchiveNode Inner;
-
-    public ItemWrapper()
-    {
-    }
-
-    public ItemWrapper(ArchiveNode a)
-    {
-        Inner = a;
-    }
-
-    public ValueKind GetHandle()
-    {
-        return Inner.GetKind();
-    }
-
-    public ArchiveNode GetInner()
-    {
-        return Inner;
-    }
-
-    public string GetName()
-    {
-        return Inner.GetChildName();
-    }
-}
-
 internal sealed class VectorRecord
 {
     private int size;

@@ -12,7 +12,7 @@ internal sealed class ArchiveHeader
 
     public uint RecordCount;
 
-    public PackedHeader[] Records;
+    public PackedEntryHeader[] Records;
 
     public uint Flags;
 

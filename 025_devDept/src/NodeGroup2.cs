@@ -158,7 +158,7 @@ internal sealed class NodeGroup2 :
 }
 
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
-internal sealed class PackedHeader
+internal sealed class PackedEntryHeader
 {
     #region private fields
 
