@@ -68,10 +68,10 @@ internal static class CharMapSerializer
                 // and the shift below gives 0x00.
                 byte lowerChar = (byte)ch;
                 byte upperChar = (byte)(ch >> 8);
-                string representation = HexFormatter.jkk(new byte[] { kv.Value });
+                string representation = HexEncoder.ToHexString(new byte[] { kv.Value });
                 // The code is written high byte first, so 'A' becomes the four hex digits of 0x00
                 // then 0x41.
-                string code = HexFormatter.jkk(new byte[] { upperChar, lowerChar });
+                string code = HexEncoder.ToHexString(new byte[] { upperChar, lowerChar });
 
                 ValueSerializer.WriteValue(new ByteStringValue(representation.ToCharArray()), stream);
                 ValueSerializer.WriteValue(new ByteStringValue(code.ToCharArray()), stream);

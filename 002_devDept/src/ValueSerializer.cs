@@ -304,7 +304,7 @@ internal sealed class ValueSerializer
 
 	private static void WriteBoolean(BooleanValue value, System.IO.Stream stream)
 	{
-		byte[] bytes = value.GetItem() ? trueBytes : falseBytes;
+		byte[] bytes = value.GetValue() ? trueBytes : falseBytes;
 		stream.Write(bytes, 0, bytes.Length);
 		WriteSpace(stream);
 	}
@@ -360,7 +360,7 @@ internal sealed class ValueSerializer
 			// escape.
 			if (current < '!' || current > '~' || delimiters.Contains(current))
 			{
-				string hex = HexFormatter.Format(new byte[]
+				string hex = HexEncoder.ToHexString(new byte[]
 				{
 					(byte)current
 				});
