@@ -348,11 +348,11 @@ internal sealed class LongValueCache : cje
 		ahn state = stateProvider();
 		// If the state records a different value for this key, the entry is ignored unless force
 		// is true. Otherwise an entry with the same key replaces the old one.
-		if (!force && state != null && state.ajeh.TryGetValue(entry.iqw(), out var value) && entry.iqv() != value)
+		if (!force && state != null && state.ajeh.TryGetValue(entry.GetKey(), out var value) && entry.GetPosition() != value)
 		{
 			return;
 		}
-		entries[entry.iqw()] = entry;
+		entries[entry.GetKey()] = entry;
 	}
 }
 [Guid("29038f61-3839-4626-91fd-086879011a05")]

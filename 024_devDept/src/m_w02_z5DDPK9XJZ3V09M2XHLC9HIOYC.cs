@@ -212,12 +212,6 @@ internal struct PipelineStateRecord
   public BufferLock Tag;
 }
 
-internal interface IBlobCompiler : IBaseCommon, IItemSource, IDisposable
-{
-  ResourceHandle CreateResource(PageKey key);
-  void Bind(PageKey key, Expression2 item);
-}
-
 /// <summary>
 /// The IntPtr fields change size between 32-bit and 64-bit processes, so this struct's size and
 /// offsets depend on the process bitness.
