@@ -13,7 +13,7 @@ internal static class ArrayReferenceResolver
         InternedString reference;
         // A direct array wins. The repository is consulted only when the item is not an array but
         // is an InternedString.
-        if (!Finder.vjv<ReadOnlyCommandList>(value, compiler, out resolved) && Finder.vjv<InternedString>(value, compiler, out reference) && repository.TryGetOptions(reference, out ParsedResult result))
+        if (!Finder.TryResolve<ReadOnlyCommandList>(value, compiler, out resolved) && Finder.TryResolve<InternedString>(value, compiler, out reference) && repository.TryGetOptions(reference, out ParsedResult result))
         {
             resolved = (result.Secondary() as ReadOnlyCommandList);
         }

@@ -16,7 +16,7 @@ internal static class ByteSequenceMerger
             return true;
         }
         KeyWrapper wrapper = entry as KeyWrapper;
-        return wrapper != null && Finder.vjv(wrapper, compiler, out value);
+        return wrapper != null && Finder.TryResolve(wrapper, compiler, out value);
     }
 
     /// <summary>

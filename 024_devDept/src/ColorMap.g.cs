@@ -173,7 +173,7 @@ sealed partial class RecordFactory
 			return new BigEndianShortTable();
 		}
 		InternedString name;
-		if (Finder.vjv
+		if (Finder.TryResolve
 			<InternedString>(
 			entry, compiler,
 			out name))
@@ -183,7 +183,7 @@ sealed partial class RecordFactory
 
 		CachedValue stream;
 		if (!
-		Finder.vjv
+		Finder.TryResolve
 		<CachedValue>(
 		entry, compiler,
 			out stream))
@@ -194,7 +194,7 @@ sealed partial class RecordFactory
 			 dictionary));
 		}
 		return new BigEndianShortTable
-			(ByteSequenceMerger.irv(stream, provider, compiler));
+			(ByteSequenceMerger.ReconstructRows(stream, provider, compiler));
 	}
 
 	string ReadText(PropertyMap dictionary, InternedString key)
@@ -215,12 +215,12 @@ sealed partial class RecordFactory
 		}
 		if (value is KeyWrapper reference)
 		{
-			if (Finder.vjv(
+			if (Finder.TryResolve(
 			reference, compiler, out EncodedText resolvedText))
 			{
 				return resolvedText.GetValue();
 			}
-			if (Finder.vjv(
+			if (Finder.TryResolve(
 			reference, compiler, out Bound resolvedBound))
 			{
 				return resolvedBound.GetValue();

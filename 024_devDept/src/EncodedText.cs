@@ -9,6 +9,16 @@ internal sealed partial class EncodedText : IValueProvider<string>, Expression2,
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
     private readonly TextEncoding encoding;
     #endregion
+    /// <summary>
+    /// How the text is written: Literal is one byte per character, Unicode is UTF-16
+    /// little-endian, Utf16BigEndian is UTF-16 big-endian after the FE FF mark.
+    /// </summary>
+    public enum TextEncoding
+    {
+        Literal,
+        Unicode,
+        Utf16BigEndian
+    }
     public EncodedText(string text, TextEncoding encoding = default)
     {
         this.text = text ?? throw new ArgumentNullException(StringTable.lha(873973762));
@@ -41,7 +51,7 @@ internal sealed partial class EncodedText : IValueProvider<string>, Expression2,
                 Array.Copy(array, 0, array2, 2, array.Length);
                 return array2;
             default:
-                return ByteEncoder.sxl(MaybeInvalidBase64);
+                return ByteEncoder.GetBytes(MaybeInvalidBase64);
         }
     }
     public bool Equals(Expression2 other)

@@ -35,8 +35,8 @@ internal static class PayloadWriter
 			var dataDef = new PropertyMap(
 				new Dictionary<InternedString, Expression2>
 				{
-					{InternedString.nmt, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.cad)},
-					{InternedString.nks, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.cad)},
+					{InternedString.nmt, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.Literal)},
+					{InternedString.nks, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.Literal)},
 					{InternedString.nov, new NumericObject(decimal.Zero)}
 				});
 

@@ -56,13 +56,13 @@ internal static class PdfDestinationParser
         ReadOnlyCommandList array;
         // A destination is either a bare array or a dictionary holding the array under D, and the
         // bare array is tried first.
-        if (Finder.TryFind<ReadOnlyCommandList>(value, catalog, out array) && TryParseDestination(array, resolver, log, rejectNamed, out destination))
+        if (Finder.TryResolve<ReadOnlyCommandList>(value, catalog, out array) && TryParseDestination(array, resolver, log, rejectNamed, out destination))
         {
             return true;
         }
 
         PropertyMap map;
-        if (Finder.TryFind<PropertyMap>(value, catalog, out map)
+        if (Finder.TryResolve<PropertyMap>(value, catalog, out map)
             && ByteSequenceMerger.TryGet<ReadOnlyCommandList>(map, InternedString.D, catalog, out array)
             && TryParseDestination(array, resolver, log, rejectNamed, out destination))
         {

@@ -44,7 +44,7 @@ internal static class PdfStartXrefReader
         { 
 	        throw new ParseException(string.Format(StringTable.lha(873958295), offset)); 
         }
-        return number.ksl();
+        return number.ToLong();
 	}
 
 	private static long FindLastStartXref(IByteStream2 stream, int windowSize)

@@ -199,7 +199,7 @@ internal sealed class PrefixCodeDecoderBuilder
 			return text;
 		}
 
-		return ByteEncoder.sxm(bytes);
+		return ByteEncoder.GetString(bytes);
 	}
 
 	public void AddItem(CodeGroup tag)

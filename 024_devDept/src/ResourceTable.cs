@@ -60,7 +60,7 @@ internal sealed partial class ResourceTable
             {
                 result = bound.GetValue();
             }
-            else if (Finder.TryFind(pdfObject, compiler, out EncodedText encodedText2))
+            else if (Finder.TryResolve(pdfObject, compiler, out EncodedText encodedText2))
             {
                 result = encodedText2.GetValue();
             }

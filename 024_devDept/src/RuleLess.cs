@@ -95,7 +95,7 @@ static class ItemLookupExtensions {
 	public static long? GetNullableLong(this PropertyMap a, InternedString p)
 	{
 		if(a==null) throw new ArgumentNullException(StringTable.lha(873975341));
-		return (a.FindItem(p) as NumericObject)?.ksl();
+		return (a.FindItem(p) as NumericObject)?.ToLong();
 	}
 	public static bool GetBool(this PropertyMap a, InternedString p, bool otherwise)
 	{
@@ -112,8 +112,8 @@ static class ItemLookupExtensions {
 	public static bool TryGetItem<T>(this PropertyMap model, InternedString p1,IBlobCompiler p2,out T item) where T : Expression2
 	{
 		item=null;
-		// Succeeds only if the key exists and Finder.vjv turns its value into a T.
-		if(model.TryGet(p1,out Expression2 d) && Finder.vjv<T>(d, p2, out T typedValue)) {
+		// Succeeds only if the key exists and Finder.TryResolve turns its value into a T.
+		if(model.TryGet(p1,out Expression2 d) && Finder.TryResolve<T>(d, p2, out T typedValue)) {
 			item=typedValue;
 			return true;
 		}

@@ -24,13 +24,13 @@ internal sealed class XmlPackagePart
 
 	public IReadOnlyList<byte> GetBytes()
 	{
-		return ByteSequenceMerger.irv(Item, options, compiler);
+		return ByteSequenceMerger.ReconstructRows(Item, options, compiler);
 	}
 
 	public XDocument ToXml()
 	{
 		// The whole part is decoded to text and parsed in memory, and malformed content makes the
 		// parse throw.
-		return XDocument.Parse(ByteEncoder.sxm(GetBytes().ToArray()));
+		return XDocument.Parse(ByteEncoder.GetString(GetBytes().ToArray()));
 	}
 }
