@@ -6,7 +6,7 @@ using System.Linq;
 /// A hexadecimal string object of a PDF file (&lt;48 65&gt;): the hex digits as written, the bytes
 /// they stand for, and those bytes read as one-byte characters. An odd last digit is padded with 0.
 /// </summary>
-internal sealed class ByteStringValue : IEquatableLookup<string>, Expression2, IEquatable<Expression2>
+internal sealed class ByteStringValue : IEquatableLookup<string>, IValueProvider<string>, Expression2, IEquatable<Expression2>
 {
     readonly string hex;
     readonly byte[] bytes;
@@ -37,6 +37,9 @@ internal sealed class ByteStringValue : IEquatableLookup<string>, Expression2, I
 
     /// <summary>The bytes read as one-byte characters.</summary>
     public string GetItem() => text;
+
+    /// <summary>The bytes read as one-byte characters, as the readers that name it a value ask for it.</summary>
+    public string GetValue() => text;
 
     /// <summary>The hex digits as written.</summary>
     public string GetText() => hex;

@@ -8,12 +8,12 @@ internal sealed class ByteCombinationWriter : IRenderPass<NumericObject>
     {
         for (int rangeIndex = 0; rangeIndex < value.ToInt(); rangeIndex++)
         {
-            if (!source.TryGetItem<Bound>(out Bound start))
+            if (!source.TryGetItem<ByteStringValue>(out ByteStringValue start))
             {
                 throw new ImageFormatException(string.Format(StringTable.lha(873967886), source.GetItem()));
             }
 
-            if (!source.TryGetItem<Bound>(out Bound end))
+            if (!source.TryGetItem<ByteStringValue>(out ByteStringValue end))
             {
                 throw new ImageFormatException(string.Format(StringTable.lha(873967965), source.GetItem()));
             }
@@ -30,9 +30,9 @@ internal sealed class ByteCombinationWriter : IRenderPass<NumericObject>
             {
                 destinations = array;
             }
-            else if (item is Bound bound)
+            else if (item is ByteStringValue bound)
             {
-                destination = System.Linq.Enumerable.ToList(bound.aakw());
+                destination = System.Linq.Enumerable.ToList(bound.GetBytes());
             }
             else if (item is NumericObject)
             {
@@ -44,8 +44,8 @@ internal sealed class ByteCombinationWriter : IRenderPass<NumericObject>
             }
 
             bool done = false;
-            var current = new System.Collections.Generic.List<byte>(start.aakw());
-            System.Collections.Generic.IReadOnlyList<byte> last = end.aakw();
+            var current = new System.Collections.Generic.List<byte>(start.GetBytes());
+            System.Collections.Generic.IReadOnlyList<byte> last = end.GetBytes();
 
             if (current.Count == 0 || (destinations == null && destination.Count == 0))
             {
@@ -68,9 +68,9 @@ internal sealed class ByteCombinationWriter : IRenderPass<NumericObject>
                     {
                         builder.AddName(current, name.GetValue());
                     }
-                    else if (entry is Bound entryBound)
+                    else if (entry is ByteStringValue entryBound)
                     {
-                        builder.AddName(current, entryBound.aakw());
+                        builder.AddName(current, entryBound.GetBytes());
                     }
 
                     Increment(current, current.Count - 1);

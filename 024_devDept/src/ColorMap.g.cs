@@ -209,7 +209,7 @@ sealed partial class RecordFactory
 		{
 			return text.GetValue();
 		}
-		if (value is Bound bound)
+		if (value is ByteStringValue bound)
 		{
 			return bound.GetValue();
 		}
@@ -221,7 +221,7 @@ sealed partial class RecordFactory
 				return resolvedText.GetValue();
 			}
 			if (Finder.TryResolve(
-			reference, compiler, out Bound resolvedBound))
+			reference, compiler, out ByteStringValue resolvedBound))
 			{
 				return resolvedBound.GetValue();
 			}

@@ -40,7 +40,7 @@ sealed class DocumentInfo
                 {
                     result.Add(text);
                 }
-                else if (boundingBoxEntry is Bound indirectReference)
+                else if (boundingBoxEntry is ByteStringValue indirectReference)
                 {
                     result.Add(indirectReference);
                 }

@@ -22,25 +22,25 @@ internal sealed class PairListReader : IRenderPass<NumericObject>
             if (!backup.HasItem())
                 throw new InvalidOperationException(StringTable.lha(873969137));
 
-            // Skips the marker check when the item is not an EndMarker, so a Bound falls through
+            // Skips the marker check when the item is not an EndMarker, so a ByteStringValue falls through
             // to the x read.
             EndMarker tokenType = backup.GetItem() as EndMarker;
             if (tokenType != null && tokenType.GetValue() == StringTable.lha(873969092))
                 break;
 
-            Bound xExpr = backup.GetItem() as Bound;
+            ByteStringValue xExpr = backup.GetItem() as ByteStringValue;
             if (xExpr == null)
                 throw new InvalidOperationException(StringTable.lha(873966140) + backup.GetItem());
 
-            Bound yExpr;
+            ByteStringValue yExpr;
             if (!backup.HasItem())
                 throw new InvalidOperationException(StringTable.lha(873966140) + backup.GetItem());
-            yExpr = backup.GetItem() as Bound;
+            yExpr = backup.GetItem() as ByteStringValue;
             if (yExpr == null)
                 throw new InvalidOperationException(StringTable.lha(873966140) + backup.GetItem());
 
             // Each entry pairs the values from two consecutive bounds, x first, then y.
-            points.Add(new CodeEntry(xExpr.aakw(), yExpr.aakw()));
+            points.Add(new CodeEntry(xExpr.GetBytes(), yExpr.GetBytes()));
         }
 
         // Receives the list even when an end marker came first and it is empty.

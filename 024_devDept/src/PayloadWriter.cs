@@ -53,8 +53,8 @@ internal static class PayloadWriter
 			StreamWriterExtensions.WriteNamedDecimal(memStream, decimal.One, StringTable.lha(873969770));
 			// These two bounds declare the code range 00 to FF, which matches the byte values
 			// charMap can hold.
-			encoder.__nbe7971179e183db403eab336(new Bound(new[] { '0', '0' }), memStream);
-			encoder.__nbe7971179e183db403eab336(new Bound(new[] { 'F', 'F' }), memStream);
+			encoder.__nbe7971179e183db403eab336(new ByteStringValue(new[] { '0', '0' }), memStream);
+			encoder.__nbe7971179e183db403eab336(new ByteStringValue(new[] { 'F', 'F' }), memStream);
 			StreamWriterExtensions.WriteTerminator(memStream);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873969092), false);
 			StreamWriterExtensions.WriteTerminator(memStream);
@@ -74,8 +74,8 @@ internal static class PayloadWriter
 				// above.
 				var codeHex = ByteConverter.uxz(new[] {entry.Value});
 				var charHex = ByteConverter.uxz(new[] {high, low});
-				encoder.__nbe7971179e183db403eab336(new Bound(codeHex.ToCharArray()), memStream);
-				encoder.__nbe7971179e183db403eab336(new Bound(charHex.ToCharArray()), memStream);
+				encoder.__nbe7971179e183db403eab336(new ByteStringValue(codeHex.ToCharArray()), memStream);
+				encoder.__nbe7971179e183db403eab336(new ByteStringValue(charHex.ToCharArray()), memStream);
 				StreamWriterExtensions.WriteTerminator(memStream);
 			}
 

@@ -6,14 +6,14 @@ internal sealed class RangeEmitter : IRenderPass<NumericObject>
 		// number, in that order.
 		for (int index = 0; index < count.ToInt(); index++)
 		{
-			Bound startBound;
-			if (!source.TryGetItem<Bound>(out startBound))
+			ByteStringValue startBound;
+			if (!source.TryGetItem<ByteStringValue>(out startBound))
 			{
 				throw new ImageFormatException(StringTable.Get(873968877));
 			}
 
-			Bound endBound;
-			if (!source.TryGetItem<Bound>(out endBound))
+			ByteStringValue endBound;
+			if (!source.TryGetItem<ByteStringValue>(out endBound))
 			{
 				throw new ImageFormatException(StringTable.Get(873968920));
 			}
@@ -24,8 +24,8 @@ internal sealed class RangeEmitter : IRenderPass<NumericObject>
 				throw new ImageFormatException(StringTable.Get(873968962));
 			}
 
-			int start = Bound.ToInt32(startBound);
-			int end = Bound.ToInt32(endBound);
+			int start = ByteStringValue.ToInteger(startBound);
+			int end = ByteStringValue.ToInteger(endBound);
 			// Range ends and value are passed as read, without checking that start is at most end.
 			CodeGroup group = new CodeGroup(start, end, value.ToInt());
 			builder.AddItem(group);

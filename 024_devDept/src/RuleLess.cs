@@ -111,7 +111,7 @@ static class ItemLookupExtensions {
 	}
 	public static bool TryGetItem<T>(this PropertyMap model, InternedString p1,IBlobCompiler p2,out T item) where T : Expression2
 	{
-		item=null;
+		item=default(T);
 		// Succeeds only if the key exists and Finder.TryResolve turns its value into a T.
 		if(model.TryGet(p1,out Expression2 d) && Finder.TryResolve<T>(d, p2, out T typedValue)) {
 			item=typedValue;
@@ -122,12 +122,12 @@ static class ItemLookupExtensions {
 	public static bool TryGetString(this PropertyMap a,InternedString p1,IBlobCompiler p2,out string s)
 	{
 		s = null;
-		// Encoded text is tried first, then Bound; the first match wins.
+		// Encoded text is tried first, then ByteStringValue; the first match wins.
 		if(a.TryGetItem(p1,p2,out EncodedText atom)) {
 			s=atom.GetValue();
 			return true;
 		}
-		if(a.TryGetItem(p1,p2,out Bound atom2)) {
+		if(a.TryGetItem(p1,p2,out ByteStringValue atom2)) {
 			s=atom2.GetValue();
 			return true;
 		}
