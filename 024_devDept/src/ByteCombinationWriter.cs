@@ -10,17 +10,17 @@ internal sealed class ByteCombinationWriter : IRenderPass<NumericObject>
         {
             if (!source.TryGetItem<ByteStringValue>(out ByteStringValue start))
             {
-                throw new ImageFormatException(string.Format(StringTable.lha(873967886), source.GetItem()));
+                throw new DataFormatException(string.Format(StringTable.lha(873967886), source.GetItem()));
             }
 
             if (!source.TryGetItem<ByteStringValue>(out ByteStringValue end))
             {
-                throw new ImageFormatException(string.Format(StringTable.lha(873967965), source.GetItem()));
+                throw new DataFormatException(string.Format(StringTable.lha(873967965), source.GetItem()));
             }
 
             if (!source.HasItem())
             {
-                throw new ImageFormatException(StringTable.lha(873968017));
+                throw new DataFormatException(StringTable.lha(873968017));
             }
 
             System.Collections.Generic.List<byte> destination = null;

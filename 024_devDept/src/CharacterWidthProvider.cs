@@ -89,7 +89,7 @@ internal sealed class CharacterWidthProvider : IDataCursor
         {
             // Only codes from firstCode to lastCode, inclusive, have widths; the width of a code
             // is widths[code - firstCode].
-            throw new ImageFormatException(string.Format("No width is defined for character code {0}.", code));
+            throw new DataFormatException(string.Format("No width is defined for character code {0}.", code));
         }
 
         return new RotatedRectangle(0d, 0d, this.widths[code - this.firstCode], this.bounds.Height());

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// An inclusive range of byte codes of one fixed length, compared by their BitCodec integer value.
+/// An inclusive range of byte codes of one fixed length, compared by their big-endian integer value.
 /// </summary>
 internal sealed class CodeEntry
 {
@@ -16,8 +16,8 @@ internal sealed class CodeEntry
     {
         firstSequence = first;
         secondSequence = second;
-        firstValue = BitCodec.ToInteger(first, first.Count);
-        secondValue = BitCodec.ToInteger(second, second.Count);
+        firstValue = PrefixCodeDecoder.ToInt(first, first.Count);
+        secondValue = PrefixCodeDecoder.ToInt(second, second.Count);
         // The length comes from first only; second is converted using its own count.
         sequenceLength = first.Count;
     }
@@ -68,7 +68,7 @@ internal sealed class CodeEntry
             return false;
         }
 
-        int value = BitCodec.ToInteger(bytes, length);
+        int value = PrefixCodeDecoder.ToInt(bytes, length);
         // Both bounds are inclusive.
         return value >= GetFirstValue() && value <= GetSecondValue();
     }

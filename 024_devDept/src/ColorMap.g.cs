@@ -40,7 +40,7 @@ sealed partial class RecordFactory
 			InternedString.nqa);
 
 		if (!InternedString.nfb.nrv
-			(type)) { throw new ImageFormatException(
+			(type)) { throw new DataFormatException(
 				string.Format(StringTable.lha(873968274),
 			type)); }
 

@@ -41,7 +41,7 @@ internal sealed class FontEncodingReader : Canvas2
                 else
                 {
                     // Any entry that is neither a number nor a name makes the whole array invalid.
-                    throw new ImageFormatException(string.Format(StringTable.lha(873971266), array));
+                    throw new DataFormatException(string.Format(StringTable.lha(873971266), array));
                 }
             }
         }

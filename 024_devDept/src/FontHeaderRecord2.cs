@@ -153,7 +153,7 @@ internal sealed partial class FontHeaderRecord2 : IDescribable
         {
             created = reader.ReadDateTime();
         }
-        catch (ImageFormatException)
+        catch (DataFormatException)
         {
             created = DateTime.MinValue;
         }
@@ -163,7 +163,7 @@ internal sealed partial class FontHeaderRecord2 : IDescribable
         {
             modified = reader.ReadDateTime();
         }
-        catch (ImageFormatException)
+        catch (DataFormatException)
         {
             modified = DateTime.MinValue;
         }

@@ -27,7 +27,7 @@ internal static partial class ImageBuilder
 		GlyphTable glyphTable = table.aahm().jue();
 		if (glyphTable == null)
 		{
-			throw new ImageFormatException(string.Format(StringTable.lha(873879384), table));
+			throw new DataFormatException(string.Format(StringTable.lha(873879384), table));
 		}
 
 		// Every glyph region is parsed up front so components can be looked up by id while
@@ -91,7 +91,7 @@ internal static partial class ImageBuilder
 						// Two bytes are written per patch, so the offset must leave room for both.
 						if (offset > (long)bytes.Length - 2)
 						{
-							throw new ImageFormatException("Glyph component reference lies outside the glyph data.");
+							throw new DataFormatException("Glyph component reference lies outside the glyph data.");
 						}
 						// The new index is stored big-endian, high byte first.
 						bytes[(int)offset] = (byte)(index >> 8);
@@ -176,7 +176,7 @@ internal static partial class ImageBuilder
 	{
 		if (glyphId < 0 || glyphId >= regions.Length)
 		{
-			throw new ImageFormatException("Glyph index is out of range.");
+			throw new DataFormatException("Glyph index is out of range.");
 		}
 		return regions[glyphId];
 	}
@@ -231,7 +231,7 @@ internal static partial class ImageBuilder
 				// overflow.
 				if (repeat > pointCount - 1 - i)
 				{
-					throw new ImageFormatException("Glyph flag repeat count exceeds the number of points.");
+					throw new DataFormatException("Glyph flag repeat count exceeds the number of points.");
 				}
 				for (int r = 0; r < repeat; r++)
 				{

@@ -61,7 +61,7 @@ internal static class PackageSerializer
             foreach (string tag in RequiredTables)
             {
                 if (!font.GetTables().ContainsKey(tag))
-                    throw new ImageFormatException(StringTable.Get(873878660) + tag + StringTable.Get(873896049));
+                    throw new DataFormatException(StringTable.Get(873878660) + tag + StringTable.Get(873896049));
 
                 tags.Add(tag);
             }

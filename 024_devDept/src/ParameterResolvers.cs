@@ -8,7 +8,7 @@ internal static class ParameterResolvers {
       return number.ToInt();
     }
 
-    throw new ImageFormatException( string.Format( StringTable.lha( 873971348 ), ( object ) map ) );
+    throw new DataFormatException( string.Format( StringTable.lha( 873971348 ), ( object ) map ) );
   }
 
   public static int ResolveSecondCount( PropertyMap map ) {
@@ -16,7 +16,7 @@ internal static class ParameterResolvers {
       return number.ToInt();
     }
 
-    throw new ImageFormatException( string.Format( StringTable.lha( 873971348 ), ( object ) map ) );
+    throw new DataFormatException( string.Format( StringTable.lha( 873971348 ), ( object ) map ) );
   }
 
   /// <summary>
@@ -25,7 +25,7 @@ internal static class ParameterResolvers {
   /// </summary>
   public static RenderSettings ResolveRelated( IBlobCompiler compiler, PropertyMap map ) {
     if ( !ByteSequenceMerger.irt<PropertyMap>( map, InternedString.nfd, compiler, out PropertyMap related ) ) {
-      throw new ImageFormatException( string.Format( StringTable.lha( 873971527 ), ( object ) map ) );
+      throw new DataFormatException( string.Format( StringTable.lha( 873971527 ), ( object ) map ) );
     }
 
     return ColorSpace.ptk( related, compiler );

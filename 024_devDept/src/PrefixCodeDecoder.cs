@@ -39,8 +39,8 @@ internal sealed class PrefixCodeDecoder
 		// its default of 4.
 		if (Entries.Count > 0)
 		{
-			_maxLength = Entries.Max(entry => entry.kmr());
-			_minLength = Entries.Min(entry => entry.kmr());
+			_maxLength = Entries.Max(entry => entry.GetSequenceLength());
+			_minLength = Entries.Min(entry => entry.GetSequenceLength());
 		}
 		else
 		{
@@ -50,7 +50,7 @@ internal sealed class PrefixCodeDecoder
 		// A later segment with the same key replaces an earlier one.
 		Dictionary<int, CodeSegmentInfo> byKey = new Dictionary<int, CodeSegmentInfo>();
 		foreach (CodeSegmentInfo segment in segments)
-			byKey[segment.mbf()] = segment;
+			byKey[segment.Width()] = segment;
 		_byKey = byKey;
 	}
 
@@ -141,12 +141,12 @@ internal sealed class PrefixCodeDecoder
 	{
 		CodeSegmentInfo segment;
 		if (ByKey.TryGetValue(key, out segment))
-			return segment.mbg();
+			return segment.Height();
 
 		foreach (CodeGroup group in Groups)
 		{
 			int value;
-			if (group.jqi(key, out value))
+			if (group.TryMap(key, out value))
 				return value;
 		}
 
@@ -164,7 +164,7 @@ internal sealed class PrefixCodeDecoder
 		{
 			byte[] block = new byte[_minLength];
 			stream.ReadBlock(block, null);
-			return BitCodec.xcw(block, _minLength);
+			return ToInt(block, _minLength);
 		}
 
 		// The buffer holds the longest code, so no read can run past _maxLength bytes.
@@ -186,7 +186,7 @@ internal sealed class PrefixCodeDecoder
 			int length = i + 1;
 			foreach (CodeEntry entry in Entries)
 			{
-				if (entry.kmt(buffer, length))
+				if (entry.IsMatch(buffer, length))
 					return ToInt(buffer, length);
 			}
 
@@ -209,7 +209,7 @@ internal sealed class PrefixCodeDecoder
 	/// Packs bytes big-endian, for example bytes 0x01 0x02 give 258; more than four bytes shift the
 	/// first ones out of the int.
 	/// </summary>
-	private static int ToInt(byte[] buffer, int length)
+	internal static int ToInt(IReadOnlyList<byte> buffer, int length)
 	{
 		int value = 0;
 		for (int i = 0; i < length; i++)

@@ -139,9 +139,9 @@ internal sealed class PrefixCodeDecoderBuilder
 
         // A context is built from the options only when all three checks pass; otherwise the
         // stored context is returned unchanged even though its text is null.
-        if (this.GetOptions().vcd() && this.GetOptions().vbz() && this.GetOptions().vch())
+        if (this.GetOptions().HasText() && this.GetOptions().HasTag() && this.GetOptions().HasIndex())
         {
-            return new TaggedText(this.GetOptions().vbx(), this.GetOptions().vcb(), this.GetOptions().vcf());
+            return new TaggedText(this.GetOptions().GetText(), this.GetOptions().GetTag(), this.GetOptions().GetIndex());
         }
 
         return this.GetContext();

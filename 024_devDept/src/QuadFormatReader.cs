@@ -33,7 +33,7 @@ internal sealed class QuadFormatReader : ICursorFactory
         Expression2 value;
         if (!map.TryGet(InternedString.nfc, out value))
         {
-            throw new ImageFormatException(string.Format(StringTable.lha(873967780), map));
+            throw new DataFormatException(string.Format(StringTable.lha(873967780), map));
         }
 
         ReadOnlyCommandList array = value as ReadOnlyCommandList;

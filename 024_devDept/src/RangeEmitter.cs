@@ -9,19 +9,19 @@ internal sealed class RangeEmitter : IRenderPass<NumericObject>
 			ByteStringValue startBound;
 			if (!source.TryGetItem<ByteStringValue>(out startBound))
 			{
-				throw new ImageFormatException(StringTable.Get(873968877));
+				throw new DataFormatException(StringTable.Get(873968877));
 			}
 
 			ByteStringValue endBound;
 			if (!source.TryGetItem<ByteStringValue>(out endBound))
 			{
-				throw new ImageFormatException(StringTable.Get(873968920));
+				throw new DataFormatException(StringTable.Get(873968920));
 			}
 
 			NumericObject value;
 			if (!source.TryGetItem<NumericObject>(out value))
 			{
-				throw new ImageFormatException(StringTable.Get(873968962));
+				throw new DataFormatException(StringTable.Get(873968962));
 			}
 
 			int start = ByteStringValue.ToInteger(startBound);

@@ -75,7 +75,7 @@ internal sealed class SubsetFontScanner : ITextScanner
 		FontHeaderRecord header = fontData.aahm().jul();
 		if (header == null)
 		{
-			throw new ImageFormatException(StringTable.lha(873972693));
+			throw new DataFormatException(StringTable.lha(873972693));
 		}
 		BinaryRecord record = header as BinaryRecord;
 		if (record != null)
