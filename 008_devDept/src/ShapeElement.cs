@@ -1,7 +1,7 @@
 internal sealed class ShapeElement
 {
     readonly string label;
-    readonly bzt orientation;
+    readonly ShapeDirection orientation;
     readonly Point2D2 startPoint;
     readonly Point2D2 endPoint;
     readonly double weight;
@@ -61,7 +61,7 @@ internal sealed class ShapeElement
         return label;
     }
 
-    public bzt GetOrientation()
+    public ShapeDirection GetOrientation()
     {
         return orientation;
     }
@@ -144,22 +144,22 @@ internal sealed class ShapeElement
         return layer;
     }
 
-    bzt ComputeOrientation()
+    ShapeDirection ComputeOrientation()
     {
         // Within 0.0001 on Y counts as horizontal, and within it on X as vertical; anything else
         // is Unknown. A zero-length line reads as horizontal, Right.
-        if (System.Math.Abs(GetStartPoint().aaqh() - GetEndPoint().aaqh()) < 0.0001)
+        if (System.Math.Abs(GetStartPoint().GetY() - GetEndPoint().GetY()) < 0.0001)
         {
             // horizontal line
-            return GetStartPoint().aaqg() > GetEndPoint().aaqg() ? bzt.Left : bzt.Right;
+            return GetStartPoint().GetX() > GetEndPoint().GetX() ? ShapeDirection.Left : ShapeDirection.Right;
         }
-        else if (System.Math.Abs(GetStartPoint().aaqg() - GetEndPoint().aaqg()) < 0.0001)
+        else if (System.Math.Abs(GetStartPoint().GetX() - GetEndPoint().GetX()) < 0.0001)
         {
             // vertical line
-            return GetStartPoint().aaqh() > GetEndPoint().aaqh() ? bzt.Up : bzt.Down;
+            return GetStartPoint().GetY() > GetEndPoint().GetY() ? ShapeDirection.Up : ShapeDirection.Down;
         }
 
-        return bzt.Unknown;
+        return ShapeDirection.Unknown;
     }
 
     public override string ToString()
