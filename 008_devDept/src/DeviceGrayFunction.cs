@@ -48,14 +48,14 @@ internal sealed class DeviceGrayFunction : ChannelMapperBase
         double gray = components[0];
         // Black and white return shared constants instead of allocating; any other gray value gets
         // a new function.
-        if      ( gray == 0d ) return ConstantFunction.nsp ( );
-        else if ( gray == 1d ) return ConstantFunction.nsq ( );
+        if      ( gray == 0d ) return ConstantFunction.Black;
+        else if ( gray == 1d ) return ConstantFunction.White;
         else                   return new ConstantFunction ( gray );
     }
 
     public override IColorSource GetInitialColor( )
     {
-        return ConstantFunction.nsp ( );
+        return ConstantFunction.Black;
     }
 
     internal override IReadOnlyList<byte> TransformBytes( IReadOnlyList<byte> componentValues )

@@ -154,12 +154,6 @@ internal struct ViewportRect
 
 	public int Height;
 }
-internal interface IColorSource
-{
-	ColorSpaceKind CreateSource();
-
-	ValueTuple<double, double, double> GetColorTriple();
-}
 internal struct DrawState
 {
 	public OwnerRef Device;

@@ -34,7 +34,7 @@ internal sealed class ShapeElement
         IColorSource q;
         if (i == PaintMode.Stroke)
         {
-            IColorSource t = j ?? ConstantFunction.nsp();
+            IColorSource t = j ?? ConstantFunction.Black;
             q = t;
             strokeFill = t;
             primaryFill = q;
@@ -42,7 +42,7 @@ internal sealed class ShapeElement
         }
         else
         {
-            IColorSource w = l ?? ConstantFunction.nsp();
+            IColorSource w = l ?? ConstantFunction.Black;
             q = w;
             secondaryFill = w;
             primaryFill = q;

@@ -1,0 +1,8 @@
+using System;
+
+internal interface IColorSource
+{
+	ColorSpaceKind CreateSource();
+
+	ValueTuple<double, double, double> GetColorTriple();
+}
