@@ -433,14 +433,6 @@ internal interface IResolver
 	[Display]
 	ExportBase Resolve(Identifier2 identifier, IReadOnlyList<Expression2> arguments);
 }
-internal interface IListProvider
-{
-	IReadOnlyList<IDecoder> FindItems(ValueDictionary values);
-
-	IReadOnlyList<IDecoder> FindItemsBy(IReadOnlyList<ComponentTypes> types);
-
-	IReadOnlyList<IDecoder> GetAllItems();
-}
 /// <summary>
 /// Stored as a byte, and its only member has the value 0, so a zeroed field already means this
 /// method.

@@ -22,7 +22,7 @@ internal static class LookupExtensions
 
     public static IReadOnlyList<byte> ApplyTransforms(this ByteSequenceValue value, IListProvider provider)
     {
-        IReadOnlyList<IDecoder> decoders = provider.__neaed3235d8ece99562483ebf(value.GetDictionary());
+        IReadOnlyList<IDecoder> decoders = provider.FindItems(value.GetDictionary());
         IReadOnlyList<byte> bytes = value.GetValue();
         // Each decoder's output becomes the next one's input, so decoder order matters. The index
         // i is passed to each decoder.
@@ -35,7 +35,7 @@ internal static class LookupExtensions
 
     internal static IReadOnlyList<byte> ApplyTransforms(this ByteSequenceValue value, IFontCatalog catalog, ComponentKind kind)
     {
-        IReadOnlyList<IDecoder> decoders = catalog.__neaed3235d8ece99562483ebf(value.GetDictionary(), kind);
+        IReadOnlyList<IDecoder> decoders = catalog.GetDecoders(value.GetDictionary(), kind);
         IReadOnlyList<byte> bytes = value.GetValue();
         for (var i = 0; i < decoders.Count; i++)
         {
