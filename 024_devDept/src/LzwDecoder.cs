@@ -20,7 +20,7 @@ internal sealed class LzwDecoder : IDataTransform
 
     public byte[] Transform(IReadOnlyList<byte> data, PropertyMap parameters, int index)
     {
-        PropertyMap decodeParams = ParamFactory.khp(parameters, index);
+        PropertyMap decodeParams = ParamFactory.FindElement(parameters, index);
         int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.nlv, -1);
         int earlyChange = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.ndh, 1);
 

@@ -20,7 +20,7 @@ internal sealed class ZlibFilter : IDataTransform
 		{
 			throw new global::System.ArgumentNullException(StringTable.lha(873864997));
 		}
-		PropertyMap decodeParameters = ParamFactory.khp(parameters, generation);
+		PropertyMap decodeParameters = ParamFactory.FindElement(parameters, generation);
 		int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.nlv, -1);
 		byte[] array = data.ToArray();
 		byte[] array2;
