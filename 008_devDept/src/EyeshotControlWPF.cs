@@ -154,12 +154,6 @@ internal struct ViewportRect
 
 	public int Height;
 }
-internal interface IColorSource
-{
-	ColorSpaceKind CreateSource();
-
-	ValueTuple<double, double, double> GetColorTriple();
-}
 internal struct DrawState
 {
 	public OwnerRef Device;
@@ -438,14 +432,6 @@ internal interface IResolver
 {
 	[Display]
 	ExportBase Resolve(Identifier2 identifier, IReadOnlyList<Expression2> arguments);
-}
-internal interface IListProvider
-{
-	IReadOnlyList<IDecoder> FindItems(ValueDictionary values);
-
-	IReadOnlyList<IDecoder> FindItemsBy(IReadOnlyList<ComponentTypes> types);
-
-	IReadOnlyList<IDecoder> GetAllItems();
 }
 /// <summary>
 /// Stored as a byte, and its only member has the value 0, so a zeroed field already means this

@@ -40,7 +40,7 @@ sealed partial class RecordFactory
 			InternedString.nqa);
 
 		if (!InternedString.nfb.nrv
-			(type)) { throw new ImageFormatException(
+			(type)) { throw new DataFormatException(
 				string.Format(StringTable.lha(873968274),
 			type)); }
 
@@ -173,7 +173,7 @@ sealed partial class RecordFactory
 			return new BigEndianShortTable();
 		}
 		InternedString name;
-		if (Finder.vjv
+		if (Finder.TryResolve
 			<InternedString>(
 			entry, compiler,
 			out name))
@@ -183,7 +183,7 @@ sealed partial class RecordFactory
 
 		CachedValue stream;
 		if (!
-		Finder.vjv
+		Finder.TryResolve
 		<CachedValue>(
 		entry, compiler,
 			out stream))
@@ -194,7 +194,7 @@ sealed partial class RecordFactory
 			 dictionary));
 		}
 		return new BigEndianShortTable
-			(ByteSequenceMerger.irv(stream, provider, compiler));
+			(ByteSequenceMerger.ReconstructRows(stream, provider, compiler));
 	}
 
 	string ReadText(PropertyMap dictionary, InternedString key)
@@ -209,19 +209,19 @@ sealed partial class RecordFactory
 		{
 			return text.GetValue();
 		}
-		if (value is Bound bound)
+		if (value is ByteStringValue bound)
 		{
 			return bound.GetValue();
 		}
 		if (value is KeyWrapper reference)
 		{
-			if (Finder.vjv(
+			if (Finder.TryResolve(
 			reference, compiler, out EncodedText resolvedText))
 			{
 				return resolvedText.GetValue();
 			}
-			if (Finder.vjv(
-			reference, compiler, out Bound resolvedBound))
+			if (Finder.TryResolve(
+			reference, compiler, out ByteStringValue resolvedBound))
 			{
 				return resolvedBound.GetValue();
 			}
