@@ -66,7 +66,24 @@ namespace devDept.Eyeshot
 				/// renumbers every later action.
 				/// </summary>
 				None, Zoom, Pan, Rotate, ZoomWindow, MagnifyingGlass, SelectByPick, SelectByBox, SelectByPolygon, SelectVisibleByPick, SelectVisibleByPickDynamic, SelectVisibleByBox, SelectVisibleByPolygon, SelectByBoxEnclosed,
-				SelectByPolygonEnclosed, SelectVisibleByPickLabel
+				SelectByPolygonEnclosed, SelectVisibleByPickLabel,
+				SelectByFloodFill,
+				Select,
+				SelectByPolygonVisibleOnly,
+				WindowSelect,
+				AnnotationWindow,
+				AnnotationWindowPolygon,
+				CircleZoom,
+				CrossingDeselect,
+				CrossingSelect,
+				SelectEnclosedByPick,
+				SelectNoZoomNoPanNoRotate,
+				SelectPlane,
+				SelectSingleByPick,
+				SelectVisibleByFrustum,
+				SelectWindowPolygon,
+				WindowDeselect,
+				ZoomToFit,
 		}
 
 		///<summary>Defines the visibility mode for the attributes of BlockReference entities.  </summary>
@@ -77,7 +94,8 @@ namespace devDept.Eyeshot
 				/// <summary>Attributes are visible only for BlockReference entities in whose definition is marked as "Enabled" the property 'AttributeDefinition.Constant'.</summary>
 				Normal,
 				/// <summary>Attributes are always visible.</summary>
-				On
+				On,
+				FirstThenUndefined,
 		}
 
 		///<summary> Specifies the outcome of performing a boolean operation on geometry.  </summary>    
@@ -120,7 +138,12 @@ namespace devDept.Eyeshot
 				ColorFrontMaterialAmbient = 5,
 
 				/// <summary>Like ColorWireFrameSelected_ColorFrontMaterialAmbientDiffuse_ColorBackMaterialDiffuseNotSelected but mode uses the ffMaterial.Ambient instead of ffMaterial.Ambient and ffMaterial.Diffuse.</summary>
-				ColorWireFrameSelected_ColorFrontMaterialAmbientNotSelected = 6
+				ColorWireFrameSelected_ColorFrontMaterialAmbientNotSelected = 6,
+				White,
+				Color,
+				ColorByColorInsideSelectionColorOutside,
+				ColorByMaterialInsideSelectionMaterialOutside,
+				UsedColor,
 		}
 
 		///<summary>Defines the position of the coordinate system origin symbol in the viewport's window.</summary>
@@ -222,7 +245,10 @@ namespace devDept.Eyeshot
 				SingleColor = 0,
 
 				///<summary>Colors the surface pass(es), edges (if any) and lines with their Entity.Color.</summary>
-				EntityColor
+				EntityColor,
+				UseEntityColor,
+				ByEntity,
+				EdgeColor,
 		}
 
 		/// <summary> Specifies the color to be used to draw front faces of planar meshes in a colorType.Shaded viewport. </summary>
@@ -232,7 +258,8 @@ namespace devDept.Eyeshot
 				EntityColor,
 
 				///<summary>Colors the front faces with the corresponding ffMaterial.Diffuse.</summary>
-				EntityMaterial
+				EntityMaterial,
+				TransparentMaterial,
 		}
 
 		/// <summary> Specifies the color to be used to draw visible lines in displayType.HiddenLines. </summary>
@@ -245,7 +272,11 @@ namespace devDept.Eyeshot
 				EntityColor,
 
 				///<summary>Colors the surface pass(es) with their ffMaterial.Diffuse, visible edges (if any) and visible lines with their Entity.Color.</summary>				
-				EntityMaterial
+				EntityMaterial,
+				ObjectColorForEdges,
+				ObjectMaterial,
+				UseMaterial,
+				ByEntity,
 		}
 
 		/// <summary> Specifies the drawing mode. </summary>
@@ -317,7 +348,30 @@ namespace devDept.Eyeshot
 				Entity = 1,
 				Vertex = 2,
 				Edge = 4,
-				Face = 8
+				Face = 8,
+				Curve = 16,
+				CompositeCurveSubCurves = 32,
+				SubCurve = 64,
+				Region = 128,
+				RegionContours = 256,
+				RegionCurves = 512,
+				RegionSubContours = 1024,
+				Contour = 2048,
+				SubContour = 4096,
+				Sketch = 8192,
+				SketchCurve = 16384,
+				SketchProfile = 32768,
+				SketchPoint = 65536,
+				SelectByEntity = 131072,
+				SelectByNames = 262144,
+				SelectByBlock = 524288,
+				SelectByCurve = 1048576,
+				SelectByEverything = 2097152,
+				SelectByFace = 4194304,
+				SelectByMesh = 8388608,
+				SelectBySegment = 16777216,
+				SelectByVertex = 33554432,
+				Default = Entity,
 		}
 
 		///<summary>Defines the selection state of an entity instance.</summary>    
@@ -332,7 +386,19 @@ namespace devDept.Eyeshot
 
 				Permanent = 1,
 
-				Temporary = 2
+				Temporary = 2,
+				Unselected = None,
+				NotSelected = None,
+				Static = Permanent,
+				Selected = Permanent,
+				Dynamic = Temporary,
+				Highlighted = Temporary,
+				DynamicSelected = Temporary,
+				TemporarySelected = Temporary,
+				BlockContainer = 4,
+				FirstLevelOnly = 8,
+				Full = 16,
+				Unknown = 32,
 		}
 
 		///<summary> Method used to draw silhouettes in Viewport.Rendered rendering mode. </summary>
@@ -358,7 +424,12 @@ namespace devDept.Eyeshot
 				Always,
 
 				/// <summary> If set, silhouettes are drawn just after orbit rotations. </summary>
-				LastFrame
+				LastFrame,
+				None,
+				Image,
+				DrawHidden,
+				NoSilhouettes,
+				ObjectSpace,
 		}
 
 		///<summary>Defines various mappings for texture planning. </summary>
@@ -504,7 +575,9 @@ namespace devDept.Eyeshot
 				vcBackFaceTopRight,
 
 				///<summary>Other view. Actual direction of camera is defined with camera properties at run-time and current view become a previously defined view.</summary>
-				Other
+				Other,
+				Back = Rear,
+				IsoTopRight = Isometric,
 		}
 
 
@@ -539,7 +612,8 @@ namespace devDept.Eyeshot
 				FourViewports,
 
 				///<summary> Cascade viewports layout.</summary>
-				Stacked
+				Stacked,
+				NoActive,
 		}
 
 		/// <summary>
@@ -586,7 +660,8 @@ namespace devDept.Eyeshot
 				ConvexHull,
 
 				///<summary>The algorithm uses the convex hull of the projection of the scene onto the 2D plane perpendicular to the camera (in eye-space).</summary>
-				ConvexHull2D
+				ConvexHull2D,
+				None,
 		}
 
 		///<summary>Defines the zoom style to apply when using the mouse wheel or the Zoom action. </summary>
@@ -597,6 +672,8 @@ namespace devDept.Eyeshot
 
 				///<summary>When zooming, the viewport zoom in or zoom out the geometry while keeping the same geometric point where the mouse is.</summary>				
 				AtCursorLocation,
+				NoPivotPoint,
+				PivotPointUnderCursor,
 		}
 
 		#endregion

@@ -12,7 +12,7 @@ namespace devDept.Eyeshot
     /// Screen points are in pixels of the control, y down; the viewport maps them to and from the
     /// world through its camera.
     /// </summary>
-    public class Viewport : IViewport
+    public partial class Viewport : IViewport
     {
         public Viewport()
         {
@@ -228,7 +228,7 @@ namespace devDept.Eyeshot
         /// Intersects the lines of sight through <paramref name="screenPoints"/> with
         /// <paramref name="plane"/>, leaving out the points whose line is parallel to it.
         /// </summary>
-        public IList<Point3D> ScreenToPlane(IList<Point> screenPoints, PlaneEquation plane)
+        public Point3D[] ScreenToPlane(IList<Point> screenPoints, PlaneEquation plane)
         {
             List<Point3D> result = new List<Point3D>(screenPoints.Count);
             foreach (Point screenPoint in screenPoints)
@@ -236,7 +236,7 @@ namespace devDept.Eyeshot
                 if (ScreenToPlane(screenPoint, plane, out Point3D intersection))
                     result.Add(intersection);
             }
-            return result;
+            return result.ToArray();
         }
 
         /// <summary>

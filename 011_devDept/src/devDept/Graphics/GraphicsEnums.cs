@@ -10,6 +10,7 @@ namespace devDept.Graphics
         x4 = 4,
         x8 = 8,
         x16 = 16,
+        FourSamples = x4,
     }
 
     public enum backfaceColorMethodType : int
@@ -17,6 +18,16 @@ namespace devDept.Graphics
         Cull = 0,
         EntityColor = 1,
         SingleColor = 2,
+        UseMaterial = 3,
+        UseSameColor = 4,
+        useMulticolor = 5,
+        UseForeColor = 6,
+        useNormalColor = 7,
+        UseBackColor = 8,
+        UseDiffusePaint = 9,
+        UseFrontColor = 10,
+        UseObjectMaterial = 11,
+        useEntityColor = 12,
     }
 
     public enum backgroundStyleType : int
@@ -26,6 +37,7 @@ namespace devDept.Graphics
         LinearGradient = 2,
         CubicGradient = 3,
         Image = 4,
+        SingleColor = Solid,
     }
 
     public enum blendStateBlendFactorType : int
@@ -81,6 +93,19 @@ namespace devDept.Graphics
         Blend_SrcOne_DstOne_Mask_A = 19608,
         Blend_SrcZero_DstSrcAlpha_Mask_RGB = 19495,
         XOR = 20111,
+        Default = NoBlend,
+        EnableDisableBlend = Blend,
+        Standard = Blend,
+        BlendTransparent = Blend,
+        EnableTransparency = Blend,
+        Font2d = Blend,
+        Overlay = Blend,
+        Overlap = Blend,
+        Premultiplied = Blend_SrcOne_DstOneMinusSrcAlpha,
+        AlphaBlendKeepStencil = Blend,
+        SolidCustom = NoBlend,
+        ColorWriteAll = NoBlend,
+        NoBlendColor = ColorMaskOff,
     }
 
     public enum colorMaterialType : int
@@ -90,6 +115,9 @@ namespace devDept.Graphics
         FrontAndBackFaceDiffuse = 2,
         FrontFaceAmbient = 3,
         FrontAndBackFaceAmbient = 4,
+        Diffuse = FrontFaceDiffuse,
+        AmbientAndDiffuse = 5,
+        None = Disabled,
     }
 
     public enum depthFuncType : int
@@ -113,6 +141,9 @@ namespace devDept.Graphics
     {
         UpAxisY = 0,
         UpAxisZ = 1,
+        YAxisUp = UpAxisY,
+        ZAxisUp = UpAxisZ,
+        Scientific = 2,
     }
 
     public enum primitiveType : int
@@ -142,6 +173,7 @@ namespace devDept.Graphics
     {
         Line = 0,
         Fill = 1,
+        Solid = Fill,
     }
 
     public enum rasterizerPolygonOffsetType : int
@@ -207,6 +239,30 @@ namespace devDept.Graphics
         CW_PolygonFill_CullFaceFront_PolygonOffset_Minus_05_Minus1 = 117,
         CW_PolygonFill_NoCullFace_PolygonOffset_05_05 = 100,
         CW_PolygonFill_NoCullFace_PolygonOffset_Minus_05_Minus1 = 101,
+        DepthBiasEnabled = 1,
+        PolygonOffsetOn = 1,
+        FillSolid = 32,
+        CullClockWise = 64,
+        PointSmoothEnabled = 128,
+        MultisampleEnabled = 256,
+        PolygonModeFillAndLine = 512,
+        CCW_PolygonLine = CCW_PolygonLine_NoCullFace,
+        CCW_PolygonPoint = 1024,
+        CCW_PolygonFill_CullFaceBack = CCW_PolygonFill_CullFaceBack_NoPolygonOffset,
+        CCW_PolygonFill_CullFaceBack_PolygonOffset = CCW_PolygonFill_CullFaceBack_PolygonOffset_1_1,
+        CCW_PolygonFill_NoCullFace = CCW_PolygonFill_NoCullFace_NoPolygonOffset,
+        CCW_PolygonFill_NoCullFace_PolygonOffset = CCW_PolygonFill_NoCullFace_PolygonOffset_1_1,
+        SolidFill = CCW_PolygonFill_NoCullFace_NoPolygonOffset,
+        CullNoneSolidFill = CCW_PolygonFill_NoCullFace_NoPolygonOffset,
+        NoBackfaceCull = CCW_PolygonFill_NoCullFace_NoPolygonOffset,
+        SolidPoints = CCW_PolygonFill_NoCullFace_NoPolygonOffset,
+        SolidBack = CCW_PolygonFill_CullFaceBack_NoPolygonOffset,
+        SolidFrontOnBack = CCW_PolygonFill_CullFaceFront_NoPolygonOffset,
+        SolidBackOnForeFrontOnBack = CCW_PolygonFill_CullFaceBack_PolygonOffset_1_1,
+        SolidFrontOnBackBackOnFront = CCW_PolygonFill_CullFaceFront_PolygonOffset_1_1,
+        Quality = CCW_PolygonFill_CullFaceBack_NoPolygonOffset,
+        RenderSurface = CCW_PolygonFill_CullFaceBack_NoPolygonOffset,
+        RasterizerCullBackPntLineAA = CCW_PolygonLine_CullFaceBack,
     }
 
     public enum realisticShadowQualityType : int
@@ -221,6 +277,12 @@ namespace devDept.Graphics
         Polygon = 0,
         Line = 1,
         Point = 2,
+        Triangle = 3,
+        TriangleStripWithAdj = 4,
+        Vertex = 5,
+        Lines = 6,
+        Points = 7,
+        Pt = 8,
     }
 
     /// <summary>
@@ -294,6 +356,46 @@ namespace devDept.Graphics
         Texture1DShadow = 62,
         EnvironmentTexture1DShadow = 63,
         WriteDepth = 64,
+        Default = 65,
+        Defaults = 66,
+        Basic = 67,
+        BasicWireframe = 68,
+        FlatColor = 69,
+        FlatNoColor = 70,
+        Diffuse = 71,
+        DiffuseTexture1 = 72,
+        DiffuseTexture2 = 73,
+        DiffuseMap = 74,
+        DiffuseMapAlpha = 75,
+        DiffuseMapAlphaLighting = 76,
+        DiffuseMapLighting = 77,
+        AmbientPlusSpecularMulticolor = 78,
+        PhongNoColor = 79,
+        PhongMaterialsNoColor = 80,
+        PhongNoEffects = 81,
+        TextureMosaic = 82,
+        UniformColorNoLightAndFinalColorID = 83,
+        UniformColorDisjointLinesNoLightAndFinalColorID = 84,
+        UniformColorLinesNoLightAndFinalColorID = 85,
+        BasicTexture = 86,
+        BasicTextureWithTransparency = 87,
+        FragmentColor = 88,
+        HallOfFame = 89,
+        HardwareLight = 90,
+        HardwareLightWithBasicTexture = 91,
+        HardwareLightWithBasicTextureWithTransparency = 92,
+        Lines = 93,
+        NoShading = 94,
+        PointCloudDefault = 95,
+        Points = 96,
+        RdrFontAntialiased = 97,
+        SelectedFacesWithAdjacency = 98,
+        TextureBrushShadows = 99,
+        TextureDiffuseQuad = 100,
+        UnshadedVertexColor = 101,
+        VFragWireframe = 102,
+        VectorWithQuadsVerticalGradient = 103,
+        Vertices = 104,
     }
 
     public enum shadowType : int
@@ -301,6 +403,9 @@ namespace devDept.Graphics
         None = 0,
         Planar = 1,
         Realistic = 2,
+        GroundShadow = Planar,
+        ShadowMap = Realistic,
+        Playback = 3,
     }
 
     public enum stateEnableType : int
@@ -356,5 +461,6 @@ namespace devDept.Graphics
         LinearMipmapNearest = 3,
         NearestMipmapLinear = 4,
         LinearMipmapLinear = 5,
+        Disabled = Nearest,
     }
 }

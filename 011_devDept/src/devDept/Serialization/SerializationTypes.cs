@@ -19,6 +19,7 @@ namespace devDept.Serialization
         Geometry = 1,
         Tessellation = 2,
         GeometryAndTessellation = 3,
+        Binary = 4,
     }
 
     public enum fileType : byte

@@ -9,6 +9,7 @@ namespace devDept.Eyeshot
 		Perspective,
 
 		/// <summary>Parallel projection: size does not change with distance.</summary>
-		Orthographic
+		Orthographic,
+		Orthogonal = Orthographic,
 	}
 }

@@ -7,6 +7,8 @@ namespace devDept.Eyeshot
     {
         NeverShow,
         AlwaysShow,
-        ShowOnlyWhenMouseIsActive
+        ShowOnlyWhenMouseIsActive,
+        On = AlwaysShow,
+        Transparent,
     }
 }

@@ -81,7 +81,8 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// 
 		/// </summary>
-		CompileOnly
+		CompileOnly,
+		RegenOnly,
 	}
 
 	/// <exclude />
@@ -151,7 +152,11 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// An entity given by explicit vertices and faces.
 		/// </summary>
-		Explicit
+		Explicit,
+		MeshEntityAspect,
+		PropertyReference,
+		ReferenceMesh,
+		TechnologyReference,
 	}
 
 	/// <exclude />
@@ -274,7 +279,8 @@ namespace devDept.Eyeshot.Entities
 		/// <exclude />
 		Slim,
 		/// <exclude />
-		Thick		
+		Thick,
+		Normal = Slim,
 	}
 
 	/// <exclude />

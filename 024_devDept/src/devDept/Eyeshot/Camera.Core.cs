@@ -1,0 +1,281 @@
+using System.Collections;
+using System.Drawing;
+using devDept.Geometry;
+using devDept.Graphics;
+
+namespace devDept.Eyeshot
+{
+	/// <summary>
+	/// The members of the camera that the workspace drawing and selection use.
+	/// </summary>
+	public partial class Camera
+	{
+		private ZBufferData _zBufferData;
+
+		private Point3D _centerOfRotation;
+
+		/// <summary>
+		/// Gets the selection image captured for the view of this camera, reused while the view stays.
+		/// </summary>
+		internal ZBufferData ZBufferData
+		{
+			get { return _zBufferData ?? (_zBufferData = new ZBufferData()); }
+		}
+
+		/// <summary>
+		/// Gets or sets the point the camera turns around; the target when none was set.
+		/// </summary>
+		internal Point3D centerOfRotation
+		{
+			get { return _centerOfRotation ?? Target; }
+			set { _centerOfRotation = value; }
+		}
+
+		/// <summary>
+		/// Gets the transformation the scene is drawn with, null when there is none.
+		/// </summary>
+		internal Transformation SceneTransformation { get; private set; }
+
+		/// <summary>
+		/// Gets the inverse of <see cref="SceneTransformation"/>, null when there is none.
+		/// </summary>
+		internal Transformation SceneTransformationInverted { get; private set; }
+
+		internal bool useProjectionMatrixForSelected;
+
+		internal bool useNearOfFirstShadowSplitForSelected;
+
+		/// <summary>
+		/// Gets where the projection matrix comes from.
+		/// </summary>
+		internal projectionMatrixType ProjectionMatrixType { get; private set; }
+
+		internal void SetProjectionMatrixType(projectionMatrixType type)
+		{
+			ProjectionMatrixType = type;
+		}
+
+		/// <summary>
+		/// Puts the near and far planes back around the target; <paramref name="invalidateSelection"/>
+		/// also drops the captured selection image, that belongs to the old depth range.
+		/// </summary>
+		public void InvalidateZRange(bool invalidateSelection)
+		{
+			AdjustNearAndFarPlanes();
+
+			if (invalidateSelection && _zBufferData != null)
+				_zBufferData.Dirty = true;
+		}
+
+		internal void SetSceneTransformation(Transformation transformation)
+		{
+			SceneTransformation = transformation;
+
+			if (transformation == null)
+			{
+				SceneTransformationInverted = null;
+				return;
+			}
+
+			Transformation inverted = (Transformation)transformation.Clone();
+			inverted.Invert();
+			SceneTransformationInverted = inverted;
+		}
+
+		internal void RemoveSceneTransformation()
+		{
+			SceneTransformation = null;
+			SceneTransformationInverted = null;
+		}
+
+		/// <summary>
+		/// Multiplies the model view matrix by the scene transformation, applied to the scene first.
+		/// </summary>
+		internal void ApplySceneTransformation()
+		{
+			if (SceneTransformation == null)
+				return;
+
+			if (ModelViewMatrix == null)
+				UpdateMatrices();
+
+			// ToArray is row-major: read back in column order it is the column-major matrix's transpose.
+			double[] rows = SceneTransformation.ToArray();
+			double[] columns = new double[16];
+			for (int r = 0; r < 4; r++)
+				for (int c = 0; c < 4; c++)
+					columns[c * 4 + r] = rows[r * 4 + c];
+
+			ModelViewMatrix = Multiply(ModelViewMatrix, columns);
+		}
+
+		/// <summary>
+		/// Mirrors the view about <paramref name="plane"/>, to draw planar reflections.
+		/// </summary>
+		internal void Reflect(Plane plane)
+		{
+			PlaneEquation e = plane.Equation;
+			double length = System.Math.Sqrt(e.X * e.X + e.Y * e.Y + e.Z * e.Z);
+			double a = e.X / length, b = e.Y / length, c = e.Z / length, d = e.D / length;
+
+			double[] reflection =
+			{
+				1 - 2 * a * a, -2 * a * b, -2 * a * c, 0,
+				-2 * a * b, 1 - 2 * b * b, -2 * b * c, 0,
+				-2 * a * c, -2 * b * c, 1 - 2 * c * c, 0,
+				-2 * a * d, -2 * b * d, -2 * c * d, 1
+			};
+
+			if (ModelViewMatrix == null)
+				UpdateMatrices();
+
+			ModelViewMatrix = Multiply(ModelViewMatrix, reflection);
+		}
+
+		/// <summary>
+		/// Drops the captured selection image.
+		/// </summary>
+		public void Dispose()
+		{
+			_zBufferData?.SelectionImage.Clear();
+			_zBufferData = null;
+		}
+
+		/// <summary>
+		/// Multiplies two column-major 4x4 matrices: the result applies <paramref name="b"/> first.
+		/// </summary>
+		private static double[] Multiply(double[] a, double[] b)
+		{
+			double[] result = new double[16];
+			for (int col = 0; col < 4; col++)
+				for (int row = 0; row < 4; row++)
+				{
+					double sum = 0;
+					for (int k = 0; k < 4; k++)
+						sum += a[k * 4 + row] * b[col * 4 + k];
+					result[col * 4 + row] = sum;
+				}
+			return result;
+		}
+	}
+
+	/// <summary>
+	/// The selection image of a camera: the entity ids drawn in false colors and read back from the
+	/// back buffer, kept with the view they were drawn for so that picking in the same view reuses it.
+	/// </summary>
+	internal class ZBufferData
+	{
+		private double[] capturedView;
+
+		private bool capturedShowPartially;
+
+		/// <summary>
+		/// Gets or sets whether the image must be drawn again before it is read.
+		/// </summary>
+		internal bool Dirty = true;
+
+		internal SelectionImageData SelectionImage { get; } = new SelectionImageData();
+
+		/// <summary>
+		/// Tells whether the image was captured for another view (or not at all, or is dirty).
+		/// </summary>
+		internal bool ChangedView(double[] modelViewProjection, bool showPartially)
+		{
+			if (Dirty || capturedView == null || modelViewProjection == null || capturedShowPartially != showPartially)
+				return true;
+
+			for (int i = 0; i < capturedView.Length; i++)
+			{
+				if (capturedView[i] != modelViewProjection[i])
+					return true;
+			}
+
+			return false;
+		}
+
+		internal void ResetCapturedView()
+		{
+			capturedView = null;
+		}
+
+		/// <summary>
+		/// Reads <paramref name="rectangle"/> of the back buffer as 32 bit BGRA rows, from the top.
+		/// With <paramref name="keep"/> the image and its id map are kept for the view
+		/// <paramref name="modelViewProjection"/> (as the inner image when <paramref name="inner"/>).
+		/// </summary>
+		internal byte[] CaptureBackbuffer(RenderContextBase renderContext, Viewport viewport, int viewportIndex, object instanceId, bool keep, IDictionary idItemsMap, bool selectableOnly, double[] modelViewProjection, Rectangle rectangle, bool showPartially, out int stride, out int bpp, bool inner)
+		{
+			bpp = 4;
+			stride = rectangle.Width * bpp;
+			byte[] image = new byte[stride * rectangle.Height];
+
+			for (int y = 0; y < rectangle.Height; y++)
+			{
+				for (int x = 0; x < rectangle.Width; x++)
+				{
+					Color c = renderContext.GetPixel(rectangle.X + x, rectangle.Y + y);
+					int i = y * stride + x * bpp;
+					image[i] = c.B;
+					image[i + 1] = c.G;
+					image[i + 2] = c.R;
+					image[i + 3] = c.A;
+				}
+			}
+
+			if (!keep)
+				return image;
+
+			if (inner)
+			{
+				SelectionImage.InnerSelectionImage = image;
+				SelectionImage.InnerIdItemsMap = idItemsMap;
+				return image;
+			}
+
+			SelectionImage.Image = image;
+			SelectionImage.IdItemsMap = idItemsMap;
+			SelectionImage.Stride = stride;
+			SelectionImage.Bpp = bpp;
+			SelectionImage.SelectableOnly = selectableOnly;
+
+			capturedView = modelViewProjection == null ? null : (double[])modelViewProjection.Clone();
+			capturedShowPartially = showPartially;
+			Dirty = false;
+
+			return image;
+		}
+
+		/// <summary>
+		/// A captured selection image with the items its ids stand for.
+		/// </summary>
+		internal class SelectionImageData
+		{
+			internal byte[] Image;
+
+			internal IDictionary IdItemsMap;
+
+			/// <summary>
+			/// The image of the items inside the picked ones, drawn on request.
+			/// </summary>
+			internal byte[] InnerSelectionImage;
+
+			internal IDictionary InnerIdItemsMap;
+
+			internal int Stride;
+
+			internal int Bpp;
+
+			internal bool SelectableOnly;
+
+			internal void Clear()
+			{
+				Image = null;
+				IdItemsMap = null;
+				InnerSelectionImage = null;
+				InnerIdItemsMap = null;
+				Stride = 0;
+				Bpp = 0;
+			}
+		}
+	}
+}

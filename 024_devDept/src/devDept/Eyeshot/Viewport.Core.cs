@@ -1,0 +1,425 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Entity = devDept.Eyeshot.Entities.Entity;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// The camera navigation of the viewport that the workspace calls: views, orbit, zoom, pan and fit.
+    /// Angles are in degrees; screen points are in pixels of the control, y down.
+    /// </summary>
+    public partial class Viewport
+    {
+        /// <summary>
+        /// Degrees the camera turns for each pixel the mouse moves.
+        /// </summary>
+        private const double DegreesPerPixel = 0.5;
+
+        /// <summary>
+        /// The point where the rotation started (the mouse down point); each rotation step goes on from it.
+        /// </summary>
+        internal Point afkk;
+
+        /// <summary>
+        /// Gets the display mode the viewport draws with.
+        /// </summary>
+        internal displayType displayMode
+        {
+            get { return DisplayMode; }
+        }
+
+        internal displayType CurrentDisplayMode
+        {
+            get { return DisplayMode; }
+        }
+
+        internal displayType EffectiveDisplayMode
+        {
+            get { return DisplayMode; }
+        }
+
+        internal int screenWidth
+        {
+            get { return Size.Width; }
+        }
+
+        internal int screenHeight
+        {
+            get { return Size.Height; }
+        }
+
+        /// <summary>
+        /// Gets the viewport rectangle in the control.
+        /// </summary>
+        public Rectangle GetViewportRectangle()
+        {
+            return new Rectangle(Location, Size);
+        }
+
+        /// <summary>
+        /// Gets the color the background starts with: the top color of the background settings.
+        /// </summary>
+        internal Color GetBackgroundColor()
+        {
+            return Background != null ? Background.TopColor : Color.Empty;
+        }
+
+        public void AdjustNearAndFarPlanes()
+        {
+            Camera.AdjustNearAndFarPlanes();
+        }
+
+        public void Dispose()
+        {
+            Camera?.Dispose();
+        }
+
+        /// <summary>
+        /// Looks at the scene from a standard view.
+        /// </summary>
+        public void SetView(viewType view)
+        {
+            SetView(view, false, false);
+        }
+
+        /// <summary>
+        /// Looks at the scene from a standard view; <paramref name="fit"/> zooms to the scene extents.
+        /// </summary>
+        public void SetView(viewType view, bool fit, bool animate, int margin = 10, bool selectedOnly = false, int firstView = 0)
+        {
+            Vector3D direction, up = Vector3D.AxisZ;
+
+            switch (view)
+            {
+                case viewType.Front: direction = new Vector3D(0, 1, 0); break;
+                case viewType.Rear: direction = new Vector3D(0, -1, 0); break;
+                case viewType.Right: direction = new Vector3D(-1, 0, 0); break;
+                case viewType.Left: direction = new Vector3D(1, 0, 0); break;
+                case viewType.Top: direction = new Vector3D(0, 0, -1); up = Vector3D.AxisY; break;
+                case viewType.Bottom: direction = new Vector3D(0, 0, 1); up = new Vector3D(0, -1, 0); break;
+                case viewType.Dimetric: direction = new Vector3D(-1, 2, -1); break;
+                case viewType.Trimetric: direction = new Vector3D(-1, 3, -2); break;
+                case viewType.Isometric: direction = new Vector3D(-1, 1, -1); break;
+                default: return;
+            }
+
+            SetView(direction, up, fit, animate, margin, selectedOnly);
+        }
+
+        /// <summary>
+        /// Looks along <paramref name="direction"/> with the world Z axis up (Y when looking along Z).
+        /// </summary>
+        public void SetView(Vector3D direction, bool fit, bool animate, int margin = 10, bool selectedOnly = false)
+        {
+            bool alongZ = Math.Abs(direction.X) < 1e-9 && Math.Abs(direction.Y) < 1e-9;
+            SetView(direction, alongZ ? Vector3D.AxisY : Vector3D.AxisZ, fit, animate, margin, selectedOnly);
+        }
+
+        /// <summary>
+        /// Looks along <paramref name="direction"/> with <paramref name="upVector"/> pointing up on the screen.
+        /// </summary>
+        public void SetView(Vector3D direction, Vector3D upVector, bool fit, bool animate, int margin = 10, bool selectedOnly = false)
+        {
+            Vector3D zAxis = -direction;
+            zAxis.Normalize();
+            Vector3D xAxis = Vector3D.Cross(upVector, zAxis);
+            if (!xAxis.Normalize())
+                return;
+            Vector3D yAxis = Vector3D.Cross(zAxis, xAxis);
+
+            // The rows of the world to camera rotation are the camera axes.
+            double[,] m =
+            {
+                { xAxis.X, xAxis.Y, xAxis.Z },
+                { yAxis.X, yAxis.Y, yAxis.Z },
+                { zAxis.X, zAxis.Y, zAxis.Z }
+            };
+            Camera.Rotation = new Quaternion(m);
+            Camera.UpdateMatrices();
+
+            if (fit && ParentWorkspace != null)
+                ZoomFit(ParentWorkspace.Entities, selectedOnly, false, Zoom != null ? Zoom.PerspectiveFitMode : Camera.perspectiveFitType.Quick, false, false, margin, animate, true, false);
+        }
+
+        /// <summary>
+        /// Puts the camera at the given rotation, target, distance and zoom.
+        /// </summary>
+        public void SetView(Quaternion rotation, Point3D target, double distance, double zoomFactor, bool animate)
+        {
+            Camera.Rotation = rotation;
+            Camera.Target = target;
+            Camera.Distance = distance;
+            Camera.ZoomFactor = zoomFactor;
+            Camera.AdjustNearAndFarPlanes();
+            Camera.UpdateMatrices();
+        }
+
+        /// <summary>
+        /// Orbits the camera by the mouse move from the rotation start point to <paramref name="mouseLocation"/>.
+        /// </summary>
+        public void RotateCamera(Point mouseLocation)
+        {
+            RotateCamera(mouseLocation.X - afkk.X, mouseLocation.Y - afkk.Y, false);
+            afkk = mouseLocation;
+        }
+
+        /// <summary>
+        /// Orbits the camera about its center of rotation: <paramref name="dx"/> pixels about the
+        /// screen vertical, <paramref name="dy"/> pixels about the screen horizontal.
+        /// </summary>
+        public void RotateCamera(int dx, int dy, bool animate)
+        {
+            Camera.GetFrame(out _, out Vector3D xAxis, out Vector3D yAxis, out _);
+
+            if (dx != 0)
+                Orbit(yAxis, -dx * DegreesPerPixel);
+            if (dy != 0)
+                Orbit(xAxis, -dy * DegreesPerPixel);
+        }
+
+        public void RotateCamera(int dx, int dy)
+        {
+            RotateCamera(dx, dy, false);
+        }
+
+        /// <summary>
+        /// Orbits the camera by the mouse move from <paramref name="from"/> to <paramref name="to"/>.
+        /// </summary>
+        public void RotateCamera(Point from, Point to)
+        {
+            RotateCamera(to.X - from.X, to.Y - from.Y, false);
+        }
+
+        /// <summary>
+        /// Orbits the camera by <paramref name="angle"/> about a world axis through its center of
+        /// rotation; <paramref name="toward"/> false turns the other way.
+        /// </summary>
+        public void RotateCamera(Vector3D axisOfRotation, double angle, bool toward, bool animate)
+        {
+            Orbit(axisOfRotation, toward ? angle : -angle);
+        }
+
+        /// <summary>
+        /// Turns the camera by <paramref name="degrees"/> about <paramref name="axis"/> through the
+        /// center of rotation: the camera and its target move, the scene stays.
+        /// </summary>
+        private void Orbit(Vector3D axis, double degrees)
+        {
+            Vector3D u = new Vector3D(axis);
+            if (!u.Normalize())
+                return;
+
+            Point3D center = Camera.centerOfRotation;
+            Vector3D fromCenter = new Vector3D(Camera.Target.X - center.X, Camera.Target.Y - center.Y, Camera.Target.Z - center.Z);
+            Vector3D turned = RotateVector(fromCenter, u, degrees);
+
+            Camera.Target = new Point3D(center.X + turned.X, center.Y + turned.Y, center.Z + turned.Z);
+            // World to camera: undo the turn on the world before the old rotation.
+            Camera.Rotation = Camera.Rotation * new Quaternion(u, -degrees);
+            Camera.Rotation.Normalize();
+            Camera.UpdateMatrices();
+        }
+
+        /// <summary>
+        /// Rotates <paramref name="v"/> about the unit vector <paramref name="u"/> (Rodrigues).
+        /// </summary>
+        private static Vector3D RotateVector(Vector3D v, Vector3D u, double degrees)
+        {
+            double a = degrees * Math.PI / 180, cos = Math.Cos(a), sin = Math.Sin(a);
+            Vector3D cross = Vector3D.Cross(u, v);
+            double dot = Vector3D.Dot(u, v) * (1 - cos);
+            return new Vector3D(v.X * cos + cross.X * sin + u.X * dot, v.Y * cos + cross.Y * sin + u.Y * dot, v.Z * cos + cross.Z * sin + u.Z * dot);
+        }
+
+        public void ZoomCamera(int dy)
+        {
+            ZoomCamera(dy, false);
+        }
+
+        public void ZoomCamera(int dy, bool animate)
+        {
+            ZoomCamera(dy, Zoom != null ? Zoom.Speed : 1, animate);
+        }
+
+        public void ZoomCamera(int dy, double zoomSpeed)
+        {
+            ZoomCamera(dy, zoomSpeed, false);
+        }
+
+        /// <summary>
+        /// Zooms in by one step of 10% times <paramref name="zoomSpeed"/> for every 120 units of
+        /// <paramref name="dy"/> (a mouse wheel notch), out for negative values.
+        /// </summary>
+        public void ZoomCamera(int dy, double zoomSpeed, bool animate)
+        {
+            double factor = Math.Pow(1 + 0.1 * (zoomSpeed > 0 ? zoomSpeed : 1), dy / 120.0);
+
+            if (Zoom != null && Zoom.ReverseMouseWheel)
+                factor = 1 / factor;
+
+            if (Camera.ProjectionMode == projectionType.Perspective)
+            {
+                Camera.Distance /= factor;
+                Camera.AdjustNearAndFarPlanes();
+            }
+            else
+                Camera.ZoomFactor *= factor;
+
+            Camera.UpdateMatrices();
+        }
+
+        public void ZoomCamera(Point mousePos, int dy)
+        {
+            ZoomCamera(mousePos, dy, false);
+        }
+
+        /// <summary>
+        /// Zooms keeping the point under <paramref name="mousePos"/> where it is on the screen.
+        /// </summary>
+        public void ZoomCamera(Point mousePos, int dy, bool animate)
+        {
+            Point3D before = ScreenToWorld(mousePos);
+            ZoomCamera(dy, animate);
+            Point3D after = ScreenToWorld(mousePos);
+
+            if (before == null || after == null)
+                return;
+
+            Camera.Move(before.X - after.X, before.Y - after.Y, before.Z - after.Z);
+            Camera.UpdateMatrices();
+        }
+
+        public void PanCamera(Point from, Point to)
+        {
+            PanCamera(from, to, false);
+        }
+
+        /// <summary>
+        /// Moves the camera so that the scene point under <paramref name="from"/> goes under <paramref name="to"/>.
+        /// </summary>
+        public void PanCamera(Point from, Point to, bool animate)
+        {
+            Point3D p1 = ScreenToWorld(from);
+            Point3D p2 = ScreenToWorld(to);
+
+            if (p1 == null || p2 == null)
+                return;
+
+            Camera.Move(p1.X - p2.X, p1.Y - p2.Y, p1.Z - p2.Z);
+            Camera.UpdateMatrices();
+        }
+
+        /// <summary>
+        /// Gets the point under <paramref name="screenPoint"/> on the plane through the camera target
+        /// facing the camera; null when the line of sight misses it.
+        /// </summary>
+        public Point3D ScreenToWorld(Point screenPoint)
+        {
+            return ScreenToPlane(screenPoint, new PlaneEquation(Camera.Target, Camera.ViewNormal), out Point3D result) ? result : null;
+        }
+
+        public Point3D[] ScreenToWorld(IList<Point> screenPoints)
+        {
+            return ScreenToPlane(screenPoints, new PlaneEquation(Camera.Target, Camera.ViewNormal));
+        }
+
+        /// <summary>
+        /// Zooms and pans so that the window between <paramref name="p1"/> and <paramref name="p2"/>
+        /// fills the viewport.
+        /// </summary>
+        public void ZoomWindow(Point p1, Point p2, bool animate)
+        {
+            int width = Math.Abs(p2.X - p1.X), height = Math.Abs(p2.Y - p1.Y);
+            if (width == 0 || height == 0 || Size.Width == 0 || Size.Height == 0)
+                return;
+
+            Point3D center = ScreenToWorld(new Point((p1.X + p2.X) / 2, (p1.Y + p2.Y) / 2));
+            if (center == null)
+                return;
+
+            Camera.Target = center;
+            double scale = Math.Max((double)width / Size.Width, (double)height / Size.Height);
+
+            if (Camera.ProjectionMode == projectionType.Perspective)
+            {
+                Camera.Distance *= scale;
+                Camera.AdjustNearAndFarPlanes();
+            }
+            else
+                Camera.ZoomFactor /= scale;
+
+            Camera.UpdateMatrices();
+        }
+
+        /// <summary>
+        /// Zooms and pans so that the entities of the workspace fill the viewport.
+        /// </summary>
+        public void ZoomFit()
+        {
+            if (ParentWorkspace != null)
+                ZoomFit(ParentWorkspace.Entities, false, false, Zoom != null ? Zoom.PerspectiveFitMode : Camera.perspectiveFitType.Quick, false, false, Zoom != null ? Zoom.FitMargin : 10, false, true, false);
+        }
+
+        /// <summary>
+        /// Zooms and pans so that the boxes of <paramref name="entities"/> (the selected ones only
+        /// with <paramref name="selectedOnly"/>) fill the viewport, leaving <paramref name="margin"/>
+        /// pixels around them.
+        /// </summary>
+        public void ZoomFit(IList<Entity> entities, bool selectedOnly, bool fitLabels, Camera.perspectiveFitType perspectiveFitMode, bool includeLabels, bool forceFollowPerspectiveFitMode, int margin, bool animate, bool updateSavedViews, bool leafOnly)
+        {
+            Point3D min = null, max = null;
+
+            foreach (Entity entity in entities)
+            {
+                if (selectedOnly && !entity.Selected || entity.BoxMin == null || entity.BoxMax == null)
+                    continue;
+
+                if (min == null)
+                {
+                    min = (Point3D)entity.BoxMin.Clone();
+                    max = (Point3D)entity.BoxMax.Clone();
+                    continue;
+                }
+
+                min = new Point3D(Math.Min(min.X, entity.BoxMin.X), Math.Min(min.Y, entity.BoxMin.Y), Math.Min(min.Z, entity.BoxMin.Z));
+                max = new Point3D(Math.Max(max.X, entity.BoxMax.X), Math.Max(max.Y, entity.BoxMax.Y), Math.Max(max.Z, entity.BoxMax.Z));
+            }
+
+            if (min == null)
+                return;
+
+            ZoomFit(min, max, margin);
+        }
+
+        /// <summary>
+        /// Centers the camera on the box and sets its distance (perspective) or zoom (orthographic)
+        /// so that the sphere around the box fits the viewport less the margin.
+        /// </summary>
+        private void ZoomFit(Point3D min, Point3D max, int margin)
+        {
+            Camera.Target = new Point3D((min.X + max.X) / 2, (min.Y + max.Y) / 2, (min.Z + max.Z) / 2);
+
+            double radius = Math.Sqrt((max.X - min.X) * (max.X - min.X) + (max.Y - min.Y) * (max.Y - min.Y) + (max.Z - min.Z) * (max.Z - min.Z)) / 2;
+            if (radius <= 0)
+                radius = 1;
+
+            int shortSide = Math.Min(Size.Width, Size.Height);
+            double fill = shortSide > 2 * margin ? (double)(shortSide - 2 * margin) / shortSide : 1;
+            double aspect = Size.Height > 0 ? (double)Size.Width / Size.Height : 1;
+            double halfAngle = Camera.HorizontalAngleOfView * Math.PI / 360;
+            if (aspect > 1)
+                halfAngle = Math.Atan(Math.Tan(halfAngle) / aspect);
+
+            if (Camera.ProjectionMode == projectionType.Perspective)
+                Camera.Distance = radius / (Math.Sin(halfAngle) * fill);
+            else
+                // The orthographic view spans Distance / ZoomFactor across its width.
+                Camera.ZoomFactor = Camera.Distance * fill / (2 * radius * Math.Max(1, aspect));
+
+            Camera.AdjustNearAndFarPlanes();
+            Camera.UpdateMatrices();
+        }
+    }
+}
