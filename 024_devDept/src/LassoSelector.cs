@@ -35,7 +35,7 @@ internal sealed class LassoSelector
     /// </summary>
     public bool AddPoint(MouseEventArgs e, Workspace workspace, Viewport viewport)
     {
-        var clientPoint = viewport.afou(e.Location);
+        var clientPoint = viewport.ScreenToViewport(e.Location);
         var p = new Point2D(clientPoint.X, clientPoint.Y);
 
         if (e.Button == MouseButtons.Right)
@@ -176,10 +176,10 @@ internal sealed class LassoSelector
         switch (action)
         {
             case actionType.SelectVisibleByPolygon:
-                // The box corners are passed as (min X, max Y) and (max X, min Y) through afoz
+                // The box corners are passed as (min X, max Y) and (max X, min Y) through ViewportToScreen
                 // before the rectangle is built.
-                Point corner1 = activeViewport.afoz(new Point((int)min.X, (int)max.Y));
-                Point corner2 = activeViewport.afoz(new Point((int)max.X, (int)min.Y));
+                Point corner1 = activeViewport.ViewportToScreen(new Point((int)min.X, (int)max.Y));
+                Point corner2 = activeViewport.ViewportToScreen(new Point((int)max.X, (int)min.Y));
                 Rectangle rect = new Rectangle(corner1.X, corner1.Y, corner2.X - corner1.X, height);
 
                 if (applySelection)
@@ -221,7 +221,7 @@ internal sealed class LassoSelector
             return;
         }
 
-        Point point = viewport.afou(mouseLocation);
+        Point point = viewport.ScreenToViewport(mouseLocation);
         Point2D point2D = new Point2D(point.X, point.Y);
 
         if (stippling)

@@ -133,6 +133,119 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Gets the rotation of a camera looking at the scene from a standard view, null for the others.
+		/// </summary>
+		internal static Quaternion ToQuaternion(viewType view)
+		{
+			Vector3D up = Vector3D.AxisZ;
+			Vector3D direction;
+
+			switch (view)
+			{
+				case viewType.Front: direction = new Vector3D(0, 1, 0); break;
+				case viewType.Rear: direction = new Vector3D(0, -1, 0); break;
+				case viewType.Right: direction = new Vector3D(-1, 0, 0); break;
+				case viewType.Left: direction = new Vector3D(1, 0, 0); break;
+				case viewType.Top: direction = new Vector3D(0, 0, -1); up = Vector3D.AxisY; break;
+				case viewType.Bottom: direction = new Vector3D(0, 0, 1); up = new Vector3D(0, -1, 0); break;
+				case viewType.Isometric: direction = new Vector3D(-1, 1, -1); break;
+				case viewType.Dimetric: direction = new Vector3D(-1, 2, -1); break;
+				case viewType.Trimetric: direction = new Vector3D(-1, 3, -2); break;
+				default: return null;
+			}
+
+			return LookingAlong(direction, up);
+		}
+
+		/// <summary>
+		/// Gets the rotation of a camera looking along <paramref name="direction"/> with
+		/// <paramref name="up"/> pointing up on the screen; null when the two are parallel.
+		/// </summary>
+		internal static Quaternion LookingAlong(Vector3D direction, Vector3D up)
+		{
+			Vector3D zAxis = -direction;
+			zAxis.Normalize();
+			Vector3D xAxis = Vector3D.Cross(up, zAxis);
+			if (!xAxis.Normalize())
+				return null;
+			Vector3D yAxis = Vector3D.Cross(zAxis, xAxis);
+
+			// The rows of the world to camera rotation are the camera axes.
+			double[,] m =
+			{
+				{ xAxis.X, xAxis.Y, xAxis.Z },
+				{ yAxis.X, yAxis.Y, yAxis.Z },
+				{ zAxis.X, zAxis.Y, zAxis.Z }
+			};
+			return new Quaternion(m);
+		}
+
+		/// <summary>
+		/// Gets the plane the near clipping plane lies on, facing the way the camera looks.
+		/// </summary>
+		internal Plane NearPlane
+		{
+			get
+			{
+				Vector3D n = ViewNormal;
+				Point3D eye = Location;
+				return new Plane(new Point3D(eye.X + n.X * Near, eye.Y + n.Y * Near, eye.Z + n.Z * Near), n);
+			}
+		}
+
+		/// <summary>
+		/// Projects a world point to pixels of <paramref name="viewFrame"/> { x, y, width, height },
+		/// y up from its bottom.
+		/// </summary>
+		internal Point2D WorldToScreen(double x, double y, double z, int[] viewFrame)
+		{
+			double[] m = GetModelViewProjectionMatrix(false);
+			double cx = m[0] * x + m[4] * y + m[8] * z + m[12];
+			double cy = m[1] * x + m[5] * y + m[9] * z + m[13];
+			double cw = m[3] * x + m[7] * y + m[11] * z + m[15];
+
+			return new Point2D(viewFrame[0] + (cx / cw + 1) / 2 * viewFrame[2], viewFrame[1] + (cy / cw + 1) / 2 * viewFrame[3]);
+		}
+
+		/// <summary>
+		/// Intersects the line of sight through the control point <paramref name="screenPoint"/> (y down
+		/// in a control <paramref name="height"/> pixels high) with <paramref name="plane"/>.
+		/// </summary>
+		internal bool ScreenToPlaneInternal(Point screenPoint, PlaneEquation plane, int height, int[] viewFrame, out Point3D intersection)
+		{
+			double ndcX = 2.0 * (screenPoint.X - viewFrame[0]) / viewFrame[2] - 1;
+			double ndcY = 2.0 * (height - screenPoint.Y - viewFrame[1]) / viewFrame[3] - 1;
+
+			Transformation t = new Transformation(GetModelViewProjectionMatrix(false));
+			t.Invert();
+			double[] inverse = t.ToArray();
+
+			Point3D near = Unproject(inverse, ndcX, ndcY, -1);
+			Point3D far = Unproject(inverse, ndcX, ndcY, 1);
+			double dx = far.X - near.X, dy = far.Y - near.Y, dz = far.Z - near.Z;
+			double denominator = plane.X * dx + plane.Y * dy + plane.Z * dz;
+
+			if (System.Math.Abs(denominator) < 1e-12)
+			{
+				intersection = null;
+				return false;
+			}
+
+			double s = -(plane.X * near.X + plane.Y * near.Y + plane.Z * near.Z + plane.D) / denominator;
+			intersection = new Point3D(near.X + s * dx, near.Y + s * dy, near.Z + s * dz);
+			return true;
+		}
+
+		private static Point3D Unproject(double[] inverse, double x, double y, double z)
+		{
+			double rx = inverse[0] * x + inverse[4] * y + inverse[8] * z + inverse[12];
+			double ry = inverse[1] * x + inverse[5] * y + inverse[9] * z + inverse[13];
+			double rz = inverse[2] * x + inverse[6] * y + inverse[10] * z + inverse[14];
+			double rw = inverse[3] * x + inverse[7] * y + inverse[11] * z + inverse[15];
+			return new Point3D(rx / rw, ry / rw, rz / rw);
+		}
+
+		/// <summary>
 		/// Drops the captured selection image.
 		/// </summary>
 		public void Dispose()

@@ -89,23 +89,15 @@ namespace devDept.Eyeshot
         /// </summary>
         public void SetView(viewType view, bool fit, bool animate, int margin = 10, bool selectedOnly = false, int firstView = 0)
         {
-            Vector3D direction, up = Vector3D.AxisZ;
+            Quaternion rotation = Camera.ToQuaternion(view);
+            if (rotation == null)
+                return;
 
-            switch (view)
-            {
-                case viewType.Front: direction = new Vector3D(0, 1, 0); break;
-                case viewType.Rear: direction = new Vector3D(0, -1, 0); break;
-                case viewType.Right: direction = new Vector3D(-1, 0, 0); break;
-                case viewType.Left: direction = new Vector3D(1, 0, 0); break;
-                case viewType.Top: direction = new Vector3D(0, 0, -1); up = Vector3D.AxisY; break;
-                case viewType.Bottom: direction = new Vector3D(0, 0, 1); up = new Vector3D(0, -1, 0); break;
-                case viewType.Dimetric: direction = new Vector3D(-1, 2, -1); break;
-                case viewType.Trimetric: direction = new Vector3D(-1, 3, -2); break;
-                case viewType.Isometric: direction = new Vector3D(-1, 1, -1); break;
-                default: return;
-            }
+            Camera.Rotation = rotation;
+            Camera.UpdateMatrices();
 
-            SetView(direction, up, fit, animate, margin, selectedOnly);
+            if (fit)
+                FitScene(selectedOnly, margin, animate);
         }
 
         /// <summary>
@@ -122,24 +114,20 @@ namespace devDept.Eyeshot
         /// </summary>
         public void SetView(Vector3D direction, Vector3D upVector, bool fit, bool animate, int margin = 10, bool selectedOnly = false)
         {
-            Vector3D zAxis = -direction;
-            zAxis.Normalize();
-            Vector3D xAxis = Vector3D.Cross(upVector, zAxis);
-            if (!xAxis.Normalize())
+            Quaternion rotation = Camera.LookingAlong(direction, upVector);
+            if (rotation == null)
                 return;
-            Vector3D yAxis = Vector3D.Cross(zAxis, xAxis);
 
-            // The rows of the world to camera rotation are the camera axes.
-            double[,] m =
-            {
-                { xAxis.X, xAxis.Y, xAxis.Z },
-                { yAxis.X, yAxis.Y, yAxis.Z },
-                { zAxis.X, zAxis.Y, zAxis.Z }
-            };
-            Camera.Rotation = new Quaternion(m);
+            Camera.Rotation = rotation;
             Camera.UpdateMatrices();
 
-            if (fit && ParentWorkspace != null)
+            if (fit)
+                FitScene(selectedOnly, margin, animate);
+        }
+
+        private void FitScene(bool selectedOnly, int margin, bool animate)
+        {
+            if (ParentWorkspace != null)
                 ZoomFit(ParentWorkspace.Entities, selectedOnly, false, Zoom != null ? Zoom.PerspectiveFitMode : Camera.perspectiveFitType.Quick, false, false, margin, animate, true, false);
         }
 
@@ -420,6 +408,133 @@ namespace devDept.Eyeshot
 
             Camera.AdjustNearAndFarPlanes();
             Camera.UpdateMatrices();
+        }
+
+        /// <summary>
+        /// Gets the workspace the viewport belongs to.
+        /// </summary>
+        internal Control.Workspace parent
+        {
+            get { return ParentWorkspace; }
+        }
+
+        internal Color ClearColor
+        {
+            get { return GetBackgroundColor(); }
+        }
+
+        internal Rectangle GetBounds()
+        {
+            return GetViewportRectangle();
+        }
+
+        internal ToolBar GetToolBar()
+        {
+            return ToolBar;
+        }
+
+        /// <summary>
+        /// The camera never moves over time here: every change is applied at once.
+        /// </summary>
+        internal bool IsCameraAnimating()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Tells whether the control point is in the viewport and gives it in viewport pixels.
+        /// </summary>
+        internal bool afos(Point screenPoint, out Point viewportPoint)
+        {
+            viewportPoint = ScreenToViewport(screenPoint);
+            return Contains(screenPoint);
+        }
+
+        /// <summary>
+        /// Takes the location and size of the viewport from a view frame { x, y, width, height }.
+        /// </summary>
+        internal void SetViewFrame(int[] viewFrame)
+        {
+            Location = new Point(viewFrame[0], viewFrame[1]);
+            Size = new Size(viewFrame[2], viewFrame[3]);
+        }
+
+        internal void SetViewFrame(Viewport source)
+        {
+            SetViewFrame(source.GetViewFrame());
+        }
+
+        /// <summary>
+        /// Converts a control point (y down) to viewport pixels from the bottom left corner (y up).
+        /// </summary>
+        internal void WindowToViewport(Point windowPoint, out Point viewportPoint)
+        {
+            viewportPoint = new Point(windowPoint.X - Location.X, Size.Height - (windowPoint.Y - Location.Y));
+        }
+
+        /// <summary>
+        /// Gets the world point at viewport pixel (<paramref name="x"/>, <paramref name="y"/>) from the
+        /// bottom left of <paramref name="viewFrame"/> and depth <paramref name="z"/> (0 near plane, 1 far
+        /// plane): the inverse of <see cref="WorldToScreen(double, double, double)"/>.
+        /// </summary>
+        internal void GetWorldRay(int[] viewFrame, double x, double y, double z, out double worldX, out double worldY, out double worldZ)
+        {
+            double[] inverse = Invert(GetModelViewProjection());
+            Point3D p = Unproject(inverse, 2 * x / viewFrame[2] - 1, 2 * y / viewFrame[3] - 1, 2 * z - 1);
+            worldX = p.X;
+            worldY = p.Y;
+            worldZ = p.Z;
+        }
+
+        internal void ComputePickingRayVirtual(int[] viewFrame, double x, double y, double z, out double worldX, out double worldY, out double worldZ)
+        {
+            GetWorldRay(viewFrame, x, y, z, out worldX, out worldY, out worldZ);
+        }
+
+        /// <summary>
+        /// Makes the point under viewport pixel (<paramref name="x"/>, <paramref name="y"/>), on the
+        /// plane through the target, the center of rotation.
+        /// </summary>
+        internal void SetRotationCenterToCenterOfProjection(int x, int y)
+        {
+            Point3D center = ScreenToWorld(ViewportToScreen(new Point(x, y)));
+            if (center != null)
+                Camera.centerOfRotation = center;
+        }
+
+        /// <summary>
+        /// Gets the six planes bounding what the camera sees (left, right, bottom, top, near, far),
+        /// their normals pointing in.
+        /// </summary>
+        internal Plane[] GetFrustum(bool planarReflections)
+        {
+            double[] m = GetModelViewProjection();
+            Plane[] planes = new Plane[6];
+
+            for (int i = 0; i < 6; i++)
+            {
+                int row = i / 2;
+                double sign = i % 2 == 0 ? 1 : -1;
+                // Row r of the column-major matrix is m[r], m[r + 4], m[r + 8], m[r + 12].
+                double a = m[3] + sign * m[row], b = m[7] + sign * m[row + 4], c = m[11] + sign * m[row + 8], d = m[15] + sign * m[row + 12];
+                double length = Math.Sqrt(a * a + b * b + c * c);
+                planes[i] = new Plane(new PlaneEquation(a / length, b / length, c / length, d / length));
+            }
+
+            return planes;
+        }
+
+        public void ZoomFitSelectedLeaves(int margin, Camera.perspectiveFitType perspectiveFitMode)
+        {
+            if (ParentWorkspace != null)
+                ZoomFit(ParentWorkspace.Entities, true, false, perspectiveFitMode, false, true, margin, false, true, true);
+        }
+
+        public object Clone()
+        {
+            Viewport copy = (Viewport)MemberwiseClone();
+            copy.Camera = (Camera)Camera.Clone();
+            return copy;
         }
     }
 }
