@@ -160,11 +160,13 @@ namespace devDept.Eyeshot
         public void RotateCamera(int dx, int dy, bool animate)
         {
             Camera.GetFrame(out _, out Vector3D xAxis, out Vector3D yAxis, out _);
+            double degreesPerPixel = DegreesPerPixel * (Rotate != null && Rotate.Speed > 0 ? Rotate.Speed : 1);
 
+            // A turntable turns about the world Z axis, a trackball about the screen vertical.
             if (dx != 0)
-                Orbit(yAxis, -dx * DegreesPerPixel);
+                Orbit(Rotate != null && Rotate.RotationMode == rotationType.Turntable ? Vector3D.AxisZ : yAxis, -dx * degreesPerPixel);
             if (dy != 0)
-                Orbit(xAxis, -dy * DegreesPerPixel);
+                Orbit(xAxis, -dy * degreesPerPixel);
         }
 
         public void RotateCamera(int dx, int dy)
@@ -381,6 +383,44 @@ namespace devDept.Eyeshot
             ZoomFit(min, max, margin);
         }
 
+        public void ZoomFit(IList<SelectedItem> items, int margin)
+        {
+            ZoomFit(items, margin, Zoom != null ? Zoom.PerspectiveFitMode : Camera.perspectiveFitType.Quick);
+        }
+
+        /// <summary>
+        /// Zooms and pans so that the boxes of the selected items, placed through the block
+        /// references they sit in, fill the viewport.
+        /// </summary>
+        public void ZoomFit(IList<SelectedItem> items, int margin, Camera.perspectiveFitType perspectiveFitMode)
+        {
+            Point3D min = null, max = null;
+
+            foreach (SelectedItem item in items)
+            {
+                Entity entity = item.Item as Entity;
+                if (entity == null || entity.BoxMin == null || entity.BoxMax == null)
+                    continue;
+
+                Point3D a = entity.BoxMin, b = entity.BoxMax;
+                for (int corner = 0; corner < 8; corner++)
+                {
+                    Point3D p = new Point3D((corner & 1) == 0 ? a.X : b.X, (corner & 2) == 0 ? a.Y : b.Y, (corner & 4) == 0 ? a.Z : b.Z);
+
+                    // The stack gives the innermost reference first.
+                    if (item.Parents != null)
+                        foreach (Entities.BlockReference parent in item.Parents)
+                            p = parent.Transformation * p;
+
+                    min = min == null ? p : new Point3D(Math.Min(min.X, p.X), Math.Min(min.Y, p.Y), Math.Min(min.Z, p.Z));
+                    max = max == null ? p : new Point3D(Math.Max(max.X, p.X), Math.Max(max.Y, p.Y), Math.Max(max.Z, p.Z));
+                }
+            }
+
+            if (min != null)
+                ZoomFit(min, max, margin);
+        }
+
         /// <summary>
         /// Centers the camera on the box and sets its distance (perspective) or zoom (orthographic)
         /// so that the sphere around the box fits the viewport less the margin.
@@ -535,6 +575,37 @@ namespace devDept.Eyeshot
             Viewport copy = (Viewport)MemberwiseClone();
             copy.Camera = (Camera)Camera.Clone();
             return copy;
+        }
+
+        /// <summary>
+        /// Sets the point the next rotation turns about: the origin of the manipulator while it edits,
+        /// else the point the rotate settings ask for (a given point, the point under the mouse on the
+        /// plane through the target, or the point at the viewport center).
+        /// </summary>
+        internal void SetRotationCenter(Point mouseLocation, ObjectManipulator manipulator, rotationType rotationMode)
+        {
+            if (manipulator != null && manipulator.IsEditing() && manipulator.Transformation != null)
+            {
+                Camera.centerOfRotation = manipulator.Transformation * Point3D.Origin;
+                return;
+            }
+
+            Point3D center;
+            switch (Rotate != null ? Rotate.RotationCenter : rotationCenterType.ViewportCenter)
+            {
+                case rotationCenterType.Point:
+                    center = Rotate.Center;
+                    break;
+                case rotationCenterType.CursorLocation:
+                    center = ScreenToWorld(mouseLocation);
+                    break;
+                default:
+                    center = ScreenToWorld(new Point(Location.X + Size.Width / 2, Location.Y + Size.Height / 2));
+                    break;
+            }
+
+            if (center != null)
+                Camera.centerOfRotation = center;
         }
     }
 }

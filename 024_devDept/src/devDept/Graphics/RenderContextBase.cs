@@ -12,7 +12,7 @@ namespace devDept.Graphics
 	/// operations; this base keeps what does not depend on the device (the active lights, the
 	/// current colors and material, the shadow map splits, the capabilities found at creation).
 	/// </summary>
-	public abstract class RenderContextBase : IDisposable
+	public abstract partial class RenderContextBase : IDisposable
 	{
 		/// <summary>
 		/// Draws a scene from the state it is given, into whatever target the render context has bound.
@@ -386,9 +386,9 @@ namespace devDept.Graphics
 
 		public abstract void SetMaterialFrontAmbientAndDiffuse(Color color, bool force);
 
-		public abstract void SetMaterialBackAmbient(Color color, bool force);
+		public abstract void SetMaterialBackAmbient(Color color, bool force = false);
 
-		public abstract void SetMaterialBackDiffuse(Color color, bool force);
+		public abstract void SetMaterialBackDiffuse(Color color, bool force = false);
 
 		public abstract void SetMaterialFrontAmbient(Color color, bool force);
 
@@ -413,6 +413,11 @@ namespace devDept.Graphics
 		public void SetShader(shaderType type, ShaderParameters shaderParams)
 		{
 			SetShader(type, shaderParams, false);
+		}
+
+		public void SetShader(shaderType type)
+		{
+			SetShader(type, null, false);
 		}
 
 		public abstract void PushShader();

@@ -569,7 +569,7 @@ namespace devDept.Eyeshot.Control
 			IsActionPending = false;
 			SetCursorForType(cursorType.Rotate);
 
-			viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
+			viewport.SetRotationCenter(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
 
 			LastMousePosition = new Point(e.X, e.Y);
 
@@ -605,7 +605,7 @@ namespace devDept.Eyeshot.Control
 			// is left untouched.
 			if (e.Button == MouseButtons.Left && currentAction == actionType.Rotate)
 			{
-				viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
+				viewport.SetRotationCenter(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
 				LastMousePosition = new Point(e.X, e.Y);
 			}
 			else
@@ -647,7 +647,7 @@ namespace devDept.Eyeshot.Control
 
 			viewport.afkk = e.Location;	// Sets the point where rotation will occur: mouse down point.
 
-			viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode); // Recalculates rotation center.
+			viewport.SetRotationCenter(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode); // Recalculates rotation center.
 
 			LastMousePosition = new Point(e.X, e.Y);
 

@@ -74,7 +74,7 @@ namespace devDept.Eyeshot.Control
             {
                 useHalo = true;
                 renderContext.dynamicSelectionCompositing?.SetTarget();
-                renderContext.dynamicSelectionCompositing?.Clear(((Viewport)data.Viewport).afmb(), ClippingPlanes);
+                renderContext.dynamicSelectionCompositing?.Clear(((Viewport)data.Viewport).GetBackgroundColor(), ClippingPlanes);
                 data.isDrawingDynamicWithHalo = true;
             }
             renderContext.ProcessLightAttributes(false, false);
@@ -174,7 +174,7 @@ namespace devDept.Eyeshot.Control
             {
                 ((CompositingBase)renderContext.dynamicSelectionCompositing)?.ResetTarget();
                 renderContext.dynamicSelectionCompositing?.Update(Selection.HaloInnerColorDynamic, Selection.HaloOuterColorDynamic, Selection.ColorDynamic, ScaleColor(Selection.ColorDynamic, 0.3), Selection.HaloWidthPolygons, Selection.HaloWidthWires);
-                ((CompositingBase)renderContext.dynamicSelectionCompositing)?.DrawOnTopOfCurrentTarget(((Viewport)data.Viewport).afmb(), ClippingPlanes);
+                ((CompositingBase)renderContext.dynamicSelectionCompositing)?.DrawOnTopOfCurrentTarget(((Viewport)data.Viewport).GetBackgroundColor(), ClippingPlanes);
                 data.isDrawingDynamicWithHalo = false;
             }
         }
@@ -249,7 +249,7 @@ namespace devDept.Eyeshot.Control
             navigationMouse = IsNavigationMouse(e);
             SetMoving((isZoomAction && navigationMouse));
             SetMoving((Moving | (currentAction == actionType.None && viewport.Navigation.IsActivatedBy(InputTracker, KeyTracker))));
-            if (Moving && !viewport.afoh())
+            if (Moving && !viewport.IsCameraAnimating())
             {
                 RaiseCameraMoveBegin(GetActiveViewportIndex());
             }
@@ -593,7 +593,7 @@ namespace devDept.Eyeshot.Control
             {
                 ClipCursor(Rectangle.Empty); 
             }
-            if (!viewport.afoh())
+            if (!viewport.IsCameraAnimating())
             {
                 FinishMoving(GetActiveViewportIndex());
             }
@@ -620,7 +620,7 @@ namespace devDept.Eyeshot.Control
 			SetNavigationActive(false);
 			if (Moving || (currentAction == actionType.Select && ToolAction == actionType.Select))
 			{
-				if (!viewport.afoh())
+				if (!viewport.IsCameraAnimating())
 				{
 					viewport.SavedViews.Save();					
 					FinishMoving(GetActiveViewportIndex());

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace devDept.Graphics
+{
+	/// <summary>
+	/// The shader techniques a render context has built, by shader type.
+	/// </summary>
+	public abstract partial class RenderContextBase
+	{
+		/// <summary>
+		/// Gets or sets whether shadows are drawn for every light that casts them, not only the first.
+		/// </summary>
+		public static bool MultipleLightsWithShadows { get; set; }
+
+		/// <summary>
+		/// Gets the shader techniques built so far, null until the context has shaders.
+		/// </summary>
+		public Dictionary<shaderType, IShaderTechnique> Shaders { get; protected set; }
+
+		/// <summary>
+		/// Gets the technique of <see cref="CurrentShader"/>, null when it has none.
+		/// </summary>
+		public IShaderTechnique CurrentShaderTechnique
+		{
+			get { return Shaders != null && Shaders.TryGetValue(CurrentShader, out IShaderTechnique technique) ? technique : null; }
+		}
+	}
+}
