@@ -257,7 +257,7 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Multiplies two column-major 4x4 matrices: the result applies <paramref name="b"/> first.
 		/// </summary>
-		private static double[] Multiply(double[] a, double[] b)
+		internal static double[] Multiply(double[] a, double[] b)
 		{
 			double[] result = new double[16];
 			for (int col = 0; col < 4; col++)

@@ -607,5 +607,73 @@ namespace devDept.Eyeshot
             if (center != null)
                 Camera.centerOfRotation = center;
         }
+
+        /// <summary>
+        /// Gets the render context of the workspace, null before it has one.
+        /// </summary>
+        private Graphics.RenderContextBase RenderContext
+        {
+            get { return ParentWorkspace != null ? ParentWorkspace.RenderContext : null; }
+        }
+
+        /// <summary>
+        /// Makes the render context draw on this viewport, with depths from 0 to 1.
+        /// </summary>
+        internal void SetViewport()
+        {
+            SetViewport(0, 1);
+        }
+
+        /// <summary>
+        /// Makes the render context draw on this viewport, with depths from <paramref name="minDepth"/>
+        /// to <paramref name="maxDepth"/>.
+        /// </summary>
+        internal void SetViewport(float minDepth, float maxDepth)
+        {
+            RenderContext?.SetViewport(GetViewFrame(), minDepth, maxDepth);
+        }
+
+        /// <summary>
+        /// Sets a projection in pixels of the viewport (origin at its bottom left corner) with no
+        /// model view transformation, to draw on-screen items; <paramref name="setViewport"/> also
+        /// makes the render context draw on this viewport with the given depths.
+        /// </summary>
+        internal void SetProjection2D(bool setViewport, bool isCurrentViewport, float minDepth, float maxDepth)
+        {
+            if (RenderContext == null)
+                return;
+
+            if (setViewport)
+                SetViewport(minDepth, maxDepth);
+
+            SetPixelProjection(minDepth, maxDepth);
+        }
+
+        internal void SetPixelProjection(float minDepth, float maxDepth)
+        {
+            Graphics.RenderContextBase renderContext = RenderContext;
+            if (renderContext == null)
+                return;
+
+            renderContext.SetMatrices(Camera.myOrtho(renderContext, 0, Size.Width, 0, Size.Height, -1, 1), new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
+        }
+
+        /// <summary>
+        /// Sets the camera projection and model view on the render context; a non empty
+        /// <paramref name="zoomRect"/> narrows the projection to that rectangle of the viewport.
+        /// </summary>
+        internal void SetTransform(int height, RectangleF zoomRect, bool updateCamera)
+        {
+            Graphics.RenderContextBase renderContext = RenderContext;
+            double[] projection = GetProjection();
+
+            if (renderContext != null && !zoomRect.IsEmpty)
+                projection = Camera.Multiply(renderContext.ComputePickMatrix(zoomRect, Size, new int[] { 0, 0, Size.Width, Size.Height }), projection);
+
+            Camera.UpdateMatrices();
+            Camera.ProjectionMatrix = projection;
+
+            renderContext?.SetMatrices(projection, Camera.ModelViewMatrix);
+        }
     }
 }
