@@ -246,6 +246,61 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Turns the camera by <paramref name="degrees"/> about the world <paramref name="axis"/> through
+		/// the center <paramref name="rotationCenter"/> asks for (the target for the viewport center,
+		/// else the center of rotation): the camera and its target move round it, the scene stays.
+		/// Gives the new location, rotation and distance from the center; <paramref name="apply"/>
+		/// moves the camera there.
+		/// </summary>
+		internal void Rotate(int[] viewFrame, rotationCenterType rotationCenter, Vector3D axis, double degrees, bool apply, bool animate, out Point3D position, out Quaternion rotation, out double distanceToCenter)
+		{
+			Point3D center = rotationCenter == rotationCenterType.ViewportCenter ? Target : centerOfRotation;
+			Point3D location = Location;
+			Vector3D u = new Vector3D(axis);
+
+			if (!u.Normalize())
+			{
+				position = location;
+				rotation = (Quaternion)Rotation.Clone();
+				distanceToCenter = location.DistanceTo(center);
+				return;
+			}
+
+			Vector3D target = RotateVector(new Vector3D(Target.X - center.X, Target.Y - center.Y, Target.Z - center.Z), u, degrees);
+			Vector3D eye = RotateVector(new Vector3D(location.X - center.X, location.Y - center.Y, location.Z - center.Z), u, degrees);
+
+			position = new Point3D(center.X + eye.X, center.Y + eye.Y, center.Z + eye.Z);
+			// World to camera: undo the turn on the world before the old rotation.
+			rotation = Rotation * new Quaternion(u, -degrees);
+			rotation.Normalize();
+			distanceToCenter = position.DistanceTo(center);
+
+			if (!apply)
+				return;
+
+			Target = new Point3D(center.X + target.X, center.Y + target.Y, center.Z + target.Z);
+			Rotation = rotation;
+			UpdateMatrices();
+		}
+
+		internal void RotateByAngle(int[] viewFrame, rotationCenterType rotationCenter, Vector3D axis, double degrees, bool apply, bool animate, out Point3D position, out Quaternion rotation, out double distanceToCenter)
+		{
+			Rotate(viewFrame, rotationCenter, axis, degrees, apply, animate, out position, out rotation, out distanceToCenter);
+		}
+
+		/// <summary>
+		/// Rotates <paramref name="v"/> by <paramref name="degrees"/> about the unit vector
+		/// <paramref name="u"/> (Rodrigues).
+		/// </summary>
+		private static Vector3D RotateVector(Vector3D v, Vector3D u, double degrees)
+		{
+			double a = degrees * System.Math.PI / 180, cos = System.Math.Cos(a), sin = System.Math.Sin(a);
+			Vector3D cross = Vector3D.Cross(u, v);
+			double dot = Vector3D.Dot(u, v) * (1 - cos);
+			return new Vector3D(v.X * cos + cross.X * sin + u.X * dot, v.Y * cos + cross.Y * sin + u.Y * dot, v.Z * cos + cross.Z * sin + u.Z * dot);
+		}
+
+		/// <summary>
 		/// Drops the captured selection image.
 		/// </summary>
 		public void Dispose()

@@ -197,30 +197,7 @@ namespace devDept.Eyeshot
         /// </summary>
         private void Orbit(Vector3D axis, double degrees)
         {
-            Vector3D u = new Vector3D(axis);
-            if (!u.Normalize())
-                return;
-
-            Point3D center = Camera.centerOfRotation;
-            Vector3D fromCenter = new Vector3D(Camera.Target.X - center.X, Camera.Target.Y - center.Y, Camera.Target.Z - center.Z);
-            Vector3D turned = RotateVector(fromCenter, u, degrees);
-
-            Camera.Target = new Point3D(center.X + turned.X, center.Y + turned.Y, center.Z + turned.Z);
-            // World to camera: undo the turn on the world before the old rotation.
-            Camera.Rotation = Camera.Rotation * new Quaternion(u, -degrees);
-            Camera.Rotation.Normalize();
-            Camera.UpdateMatrices();
-        }
-
-        /// <summary>
-        /// Rotates <paramref name="v"/> about the unit vector <paramref name="u"/> (Rodrigues).
-        /// </summary>
-        private static Vector3D RotateVector(Vector3D v, Vector3D u, double degrees)
-        {
-            double a = degrees * Math.PI / 180, cos = Math.Cos(a), sin = Math.Sin(a);
-            Vector3D cross = Vector3D.Cross(u, v);
-            double dot = Vector3D.Dot(u, v) * (1 - cos);
-            return new Vector3D(v.X * cos + cross.X * sin + u.X * dot, v.Y * cos + cross.Y * sin + u.Y * dot, v.Z * cos + cross.Z * sin + u.Z * dot);
+            Camera.Rotate(GetViewFrame(), rotationCenterType.Point, axis, degrees, true, false, out _, out _, out _);
         }
 
         public void ZoomCamera(int dy)
