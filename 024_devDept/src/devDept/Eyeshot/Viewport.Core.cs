@@ -652,5 +652,52 @@ namespace devDept.Eyeshot
 
             renderContext?.SetMatrices(projection, Camera.ModelViewMatrix);
         }
+
+        /// <summary>
+        /// Gets the six planes (four sides, near, far) bounding what the camera sees through the
+        /// control rectangle <paramref name="rect"/>, their normals pointing in, and the four lines of
+        /// sight through its corners, from the near to the far plane.
+        /// </summary>
+        internal PlaneEquation[] CreateFrustumFromScreenRectangle(Rectangle rect, out Segment3D[] frustumLines)
+        {
+            double[] inverse = Invert(GetModelViewProjection());
+            Point[] corners = { rect.Location, new Point(rect.Right, rect.Top), new Point(rect.Right, rect.Bottom), new Point(rect.Left, rect.Bottom) };
+            Point3D[] near = new Point3D[4], far = new Point3D[4];
+            frustumLines = new Segment3D[4];
+
+            for (int i = 0; i < 4; i++)
+            {
+                Point p = ScreenToViewport(corners[i]);
+                double ndcX = 2.0 * p.X / Size.Width - 1;
+                double ndcY = 1 - 2.0 * p.Y / Size.Height;
+                near[i] = Unproject(inverse, ndcX, ndcY, -1);
+                far[i] = Unproject(inverse, ndcX, ndcY, 1);
+                frustumLines[i] = new Segment3D(near[i], far[i]);
+            }
+
+            Point3D inside = new Point3D(0, 0, 0);
+            for (int i = 0; i < 4; i++)
+                inside = new Point3D(inside.X + (near[i].X + far[i].X) / 8, inside.Y + (near[i].Y + far[i].Y) / 8, inside.Z + (near[i].Z + far[i].Z) / 8);
+
+            PlaneEquation[] planes = new PlaneEquation[6];
+            for (int i = 0; i < 4; i++)
+                planes[i] = PlaneFacing(near[i], far[i], near[(i + 1) % 4], inside);
+            planes[4] = PlaneFacing(near[0], near[1], near[2], inside);
+            planes[5] = PlaneFacing(far[0], far[1], far[2], inside);
+
+            return planes;
+        }
+
+        /// <summary>
+        /// Gets the plane through three points with its normal turned toward <paramref name="inside"/>.
+        /// </summary>
+        private static PlaneEquation PlaneFacing(Point3D a, Point3D b, Point3D c, Point3D inside)
+        {
+            Vector3D normal = Vector3D.Cross(new Vector3D(a, b), new Vector3D(a, c));
+            normal.Normalize();
+            PlaneEquation plane = new PlaneEquation(a, normal);
+
+            return plane.ValueAt(inside) >= 0 ? plane : new PlaneEquation(a, -normal);
+        }
     }
 }

@@ -888,10 +888,10 @@ namespace devDept.Eyeshot.Control
 
                 foreach (Viewport vp in Viewports)
                 {
-                    if (vp.grid != null && changed && renderContext != null)
+                    if (vp.Grid != null && changed && renderContext != null)
                     {
                         // this affects the vertices of the grid
-                        vp.grid.Compile(vp, new CompileParams(this), new RegenParams(Entities), OrientationMode);
+                        vp.Grid.Compile(vp, new CompileParams(this), new RegenParams(Entities), OrientationMode);
                     }
                 }
                 
