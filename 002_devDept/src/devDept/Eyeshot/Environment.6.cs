@@ -374,7 +374,7 @@ namespace devDept.Eyeshot
             if (GetActiveViewport().Contains(mousePos))
             {
                 // Label picking checks the viewport's inner labels, not Entities, for emptiness.
-                if (GetActiveViewport().InnerLabels.Count == 0)
+                if (GetActiveViewport().Labels.Count == 0)
                     return new int[0];
 
                 return GetEntityIndicesUnderCursor(mousePos, SelectionPass.Label, selectableOnly);

@@ -35,6 +35,11 @@ namespace devDept.Eyeshot
             get { return DisplayMode; }
         }
 
+        internal displayType currentDisplayMode
+        {
+            get { return DisplayMode; }
+        }
+
         internal displayType EffectiveDisplayMode
         {
             get { return DisplayMode; }
@@ -698,6 +703,16 @@ namespace devDept.Eyeshot
             PlaneEquation plane = new PlaneEquation(a, normal);
 
             return plane.ValueAt(inside) >= 0 ? plane : new PlaneEquation(a, -normal);
+        }
+
+        /// <summary>
+        /// Occurs when labels of the viewport are picked.
+        /// </summary>
+        public event EventHandler LabelSelectionChanged;
+
+        internal void FireLabelSelectionChanged(EventArgs e)
+        {
+            LabelSelectionChanged?.Invoke(this, e);
         }
     }
 }

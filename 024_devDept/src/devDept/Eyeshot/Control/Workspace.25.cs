@@ -923,7 +923,7 @@ namespace devDept.Eyeshot.Control
             {
                 // The emptiness test uses the viewport's labels, because label picking counts
                 // vp.Labels rather than entities.
-                if (GetActiveViewport().LabelsInternal.Count == 0)
+                if (GetActiveViewport().Labels.Count == 0)
                     return new int[] { };
 
                 Rectangle selBox = PickBoxRectangle(mousePos, SelectionFlags.LabelIndices);
