@@ -10,6 +10,7 @@ namespace devDept.Eyeshot
 	/// </summary>
 	public partial class Camera
 	{
+		[System.NonSerialized]
 		private ZBufferData _zBufferData;
 
 		private Point3D _centerOfRotation;

@@ -866,7 +866,7 @@ namespace devDept.Eyeshot.Control
 							if (vpUnderMouse.afjy != null && vpUnderMouse.afjy.Visible && vpUnderMouse.afjy.Dragging)
 								vpUnderMouse.afjy.afhs(e, vpUnderMouse, e.Location, fxDiff, fyDiff);
 							else
-								vpUnderMouse.afrf(new Point(argsMod.X, argsMod.Y), fxDiff, fyDiff, false);
+								vpUnderMouse.RotateCamera(-fxDiff, -fyDiff, false);
 
 							RedrawCurrent();
 						}
