@@ -311,9 +311,17 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Narrows <paramref name="projection"/> to the picking rectangle of <paramref name="pickMatrix"/>.
+		/// </summary>
+		internal static double[] ApplyPickMatrix(double[] pickMatrix, double[] projection)
+		{
+			return Multiply(pickMatrix, projection);
+		}
+
+		/// <summary>
 		/// Multiplies two column-major 4x4 matrices: the result applies <paramref name="b"/> first.
 		/// </summary>
-		internal static double[] Multiply(double[] a, double[] b)
+		private static double[] Multiply(double[] a, double[] b)
 		{
 			double[] result = new double[16];
 			for (int col = 0; col < 4; col++)

@@ -487,6 +487,14 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Converts a control point to viewport pixels from the top left corner.
+        /// </summary>
+        internal void ViewportToVirtual(Point screenPoint, out Point viewportPoint)
+        {
+            viewportPoint = ScreenToViewport(screenPoint);
+        }
+
+        /// <summary>
         /// Converts a control point (y down) to viewport pixels from the bottom left corner (y up).
         /// </summary>
         internal void WindowToViewport(Point windowPoint, out Point viewportPoint)
@@ -650,7 +658,7 @@ namespace devDept.Eyeshot
             double[] projection = GetProjection();
 
             if (renderContext != null && !zoomRect.IsEmpty)
-                projection = Camera.Multiply(renderContext.ComputePickMatrix(zoomRect, Size, new int[] { 0, 0, Size.Width, Size.Height }), projection);
+                projection = Camera.ApplyPickMatrix(renderContext.ComputePickMatrix(zoomRect, Size, new int[] { 0, 0, Size.Width, Size.Height }), projection);
 
             Camera.UpdateMatrices();
             Camera.ProjectionMatrix = projection;
