@@ -722,5 +722,13 @@ namespace devDept.Eyeshot
         {
             LabelSelectionChanged?.Invoke(this, e);
         }
+
+        /// <summary>
+        /// Sets the whole camera projection and model view on the render context.
+        /// </summary>
+        internal void SetCameraMatrices(int height, bool updateCamera)
+        {
+            SetTransform(height, RectangleF.Empty, updateCamera);
+        }
     }
 }

@@ -67,6 +67,11 @@ namespace devDept.Graphics
 		public bool IsControlMinimized { get; set; }
 
 		/// <summary>
+		/// Gets the settings and state of the control the context draws on (its size among them).
+		/// </summary>
+		public ControlData ControlData { get; protected set; }
+
+		/// <summary>
 		/// Gets or sets the graphics data whose compiling failed; null when none did.
 		/// </summary>
 		public EntityGraphicsData GraphicsDataWithError { get; set; }
