@@ -12,7 +12,7 @@ namespace devDept.Graphics
 	/// operations; this base keeps what does not depend on the device (the active lights, the
 	/// current colors and material, the shadow map splits, the capabilities found at creation).
 	/// </summary>
-	public abstract class RenderContextBase : IDisposable
+	public abstract partial class RenderContextBase : IDisposable
 	{
 		/// <summary>
 		/// Draws a scene from the state it is given, into whatever target the render context has bound.
@@ -65,6 +65,11 @@ namespace devDept.Graphics
 		/// Gets or sets whether the control that owns the context is minimized (nothing is drawn then).
 		/// </summary>
 		public bool IsControlMinimized { get; set; }
+
+		/// <summary>
+		/// Gets the settings and state of the control the context draws on (its size among them).
+		/// </summary>
+		public ControlData ControlData { get; protected set; }
 
 		/// <summary>
 		/// Gets or sets the graphics data whose compiling failed; null when none did.
@@ -396,9 +401,9 @@ namespace devDept.Graphics
 
 		public abstract void SetMaterialFrontAmbientAndDiffuse(Color color, bool force);
 
-		public abstract void SetMaterialBackAmbient(Color color, bool force);
+		public abstract void SetMaterialBackAmbient(Color color, bool force = false);
 
-		public abstract void SetMaterialBackDiffuse(Color color, bool force);
+		public abstract void SetMaterialBackDiffuse(Color color, bool force = false);
 
 		public abstract void SetMaterialFrontAmbient(Color color, bool force);
 
@@ -423,6 +428,11 @@ namespace devDept.Graphics
 		public void SetShader(shaderType type, ShaderParameters shaderParams)
 		{
 			SetShader(type, shaderParams, false);
+		}
+
+		public void SetShader(shaderType type)
+		{
+			SetShader(type, null, false);
 		}
 
 		public abstract void PushShader();

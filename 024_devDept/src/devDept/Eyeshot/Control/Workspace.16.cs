@@ -138,8 +138,8 @@ namespace devDept.Eyeshot.Control
 				case actionType.SelectVisibleByPick:
 				case actionType.SelectVisibleByPickDynamic:
 				case actionType.SelectVisibleByPickLabel:
-					// While Manipulator.aeee() is true, selection modes show the default cursor.
-					if (Manipulator.aeee())
+					// While Manipulator.IsEditing() is true, selection modes show the default cursor.
+					if (Manipulator.IsEditing())
 						return cursorType.Default;
 					return cursorType.Pick;
 
@@ -152,7 +152,7 @@ namespace devDept.Eyeshot.Control
 				case actionType.SelectVisibleByPolygon:
 				case actionType.SelectByBoxEnclosed:
 				case actionType.SelectByPolygonEnclosed:
-					if (Manipulator.aeee())
+					if (Manipulator.IsEditing())
 						return cursorType.Default;
 					return cursorType.Cross;
 
@@ -463,7 +463,7 @@ namespace devDept.Eyeshot.Control
 
 			if (e.Button == MouseButtons.Left)
 			{
-				if (Manipulator.aeee() && Manipulator.OnMouseDown(e, vpUnderMouse))
+				if (Manipulator.IsEditing() && Manipulator.OnMouseDown(e, vpUnderMouse))
 					return;
 
 				if (IsDragAction())
@@ -569,7 +569,7 @@ namespace devDept.Eyeshot.Control
 			IsActionPending = false;
 			SetCursorForType(cursorType.Rotate);
 
-			viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
+			viewport.SetRotationCenter(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
 
 			LastMousePosition = new Point(e.X, e.Y);
 
@@ -605,7 +605,7 @@ namespace devDept.Eyeshot.Control
 			// is left untouched.
 			if (e.Button == MouseButtons.Left && currentAction == actionType.Rotate)
 			{
-				viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
+				viewport.SetRotationCenter(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode);
 				LastMousePosition = new Point(e.X, e.Y);
 			}
 			else
@@ -647,7 +647,7 @@ namespace devDept.Eyeshot.Control
 
 			viewport.afkk = e.Location;	// Sets the point where rotation will occur: mouse down point.
 
-			viewport.afre(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode); // Recalculates rotation center.
+			viewport.SetRotationCenter(new Point(e.X, e.Y), Manipulator, viewport.Rotate.RotationMode); // Recalculates rotation center.
 
 			LastMousePosition = new Point(e.X, e.Y);
 
@@ -866,7 +866,7 @@ namespace devDept.Eyeshot.Control
 							if (vpUnderMouse.afjy != null && vpUnderMouse.afjy.Visible && vpUnderMouse.afjy.Dragging)
 								vpUnderMouse.afjy.afhs(e, vpUnderMouse, e.Location, fxDiff, fyDiff);
 							else
-								vpUnderMouse.afrf(new Point(argsMod.X, argsMod.Y), fxDiff, fyDiff, false);
+								vpUnderMouse.RotateCamera(-fxDiff, -fyDiff, false);
 
 							RedrawCurrent();
 						}
@@ -912,7 +912,7 @@ namespace devDept.Eyeshot.Control
 			if (vpUnderMouse.afjy != null)
 				p |= vpUnderMouse.afjy.OnMouseMove(e, vpUnderMouse, c3);
 
-			if (ActionMode != actionType.MagnifyingGlass && Manipulator.aeee() && ActionMode != actionType.Pan && currentAction != actionType.Zoom && currentAction != actionType.Rotate && currentAction != actionType.ZoomWindow)
+			if (ActionMode != actionType.MagnifyingGlass && Manipulator.IsEditing() && ActionMode != actionType.Pan && currentAction != actionType.Zoom && currentAction != actionType.Rotate && currentAction != actionType.ZoomWindow)
 			{
 				if (Manipulator.Dragging)
 					p |= Manipulator.OnDrag(ref LastMousePosition, argsMod.Location, vpUnderMouse);
