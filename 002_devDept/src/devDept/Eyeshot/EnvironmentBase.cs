@@ -90,6 +90,14 @@ namespace devDept.Eyeshot
 				InitializeViewports();
 		}
 
+		/// <summary>
+		/// Gets the bounding box element drawn around the scene.
+		/// </summary>
+		internal BoundingBoxSettings GetBackgroundElement()
+		{
+			return BoundingBox;
+		}
+
 		internal int GetClientWidth() { return ClientSize.Width; }
 
 		internal int GetClientHeight() { return ClientSize.Height; }
@@ -103,7 +111,11 @@ namespace devDept.Eyeshot
 			get { return currentAction; }
 			set
 			{
-				previousAction = currentAction;
+				// While an action is being processed the new mode is only recorded; the outgoing
+				// one is not kept as the previous action.
+				if (!isProcessingAction)
+					previousAction = currentAction;
+
 				currentAction = value;
 			}
 		}
@@ -404,6 +416,78 @@ namespace devDept.Eyeshot
 
 			suspendDesignUpdate = false;
 		}
+
+		/// <summary>
+		/// Runs the work unit on the worker thread. The stopped event is set even when the work
+		/// throws, so whoever waits on it is released.
+		/// </summary>
+		private void BackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+		{
+			BackgroundWorker bw = sender as BackgroundWorker;
+			WorkUnit workUnit = (WorkUnit)e.Argument;
+
+			try
+			{
+				System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
+				sw.Start();
+
+				if (workerStoppedEvent != null)
+				{
+					workerStoppedEvent.Dispose();
+					workerStoppedEvent = null;
+				}
+				workerStoppedEvent = new AutoResetEvent(false);
+
+				workUnit.DoWork(bw, e);
+				sw.Stop();
+				workUnit.ExecutionTime = sw.ElapsedMilliseconds;
+			}
+			finally
+			{
+				workerStoppedEvent.Set();
+			}
+		}
+
+		private void BackgroundWorker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+		{
+			// Late reports after a cancel request are dropped.
+			if (backgroundWorker.CancellationPending)
+				return;
+
+			if (progressChangedHandler != null)
+				progressChangedHandler(this, e);
+		}
+
+		/// <summary>
+		/// Runs on the thread that started the worker once the work finishes, fails or is cancelled.
+		/// </summary>
+		private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			if (e.Error != null)
+			{
+				currentWorkUnit.WorkFailed(this);
+				if (workFailedHandler != null)
+					workFailedHandler(this, new WorkFailedEventArgs(currentWorkUnit, e.Error));
+			}
+			else if (e.Cancelled)
+			{
+				currentWorkUnit.WorkCancelled(this);
+				if (workCancelledHandler != null)
+					workCancelledHandler(this, new WorkUnitEventArgs(currentWorkUnit));
+			}
+			else
+			{
+				currentWorkUnit.WorkCompleted(this);
+				if (workCompletedHandler != null)
+					workCompletedHandler(this, new WorkCompletedEventArgs(currentWorkUnit));
+			}
+
+			// The unit is kept if a handler above already started new work.
+			if (!backgroundWorker.IsBusy)
+				currentWorkUnit = null;
+
+			Invalidate();
+		}
 #endregion
 #region Blocks
 		/// <summary>
@@ -464,7 +548,7 @@ namespace devDept.Eyeshot
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public Transformation CurrentTransformation
 		{
-			get { return CurrentBlockReference?.AccumulatedParentsTransform; }
+			get { return blockTransformation; }
 		}
 #endregion
 #region Dispose
@@ -690,7 +774,7 @@ namespace devDept.Eyeshot
 			}
 
 			if (!renderContext.MultitexturingSupported)
-				ShadowSettings.EnvironmentMapping = false;
+				RenderedSettings.EnvironmentMapping = false;
 
 			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908596967));
 		}
@@ -965,7 +1049,7 @@ namespace devDept.Eyeshot
 				return;
 
 			bool renderedShadows = false;
-			renderContext.ResizeShadowMaps(Size, ShadowSettings.RealisticShadowQuality, ref renderedShadows);
+			renderContext.ResizeShadowMaps(Size, RenderedSettings.RealisticShadowQuality, ref renderedShadows);
 			if (renderedShadows) enableDefaultStandardShaders(true);
 		}
 
@@ -1209,7 +1293,7 @@ namespace devDept.Eyeshot
 
 			// image of background to use with environment mapping is recompiled
 			if (environmentTexture != null) environmentTexture.Dispose();
-			environmentTexture = renderContext.CompileEnvironment(ShadowSettings.EnvironmentMappingImage);
+			environmentTexture = renderContext.CompileEnvironment(RenderedSettings.EnvironmentMappingImage);
 
 			CreateInfoMosaic(renderContext, IsHardwareAccelerated, Font, GetWindowHandle());
 			CreateDiagnosticMosaic(renderContext, Font, GetWindowHandle());
