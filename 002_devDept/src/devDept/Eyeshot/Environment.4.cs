@@ -306,7 +306,7 @@ namespace devDept.Eyeshot
 			if (vp.DisplayMode == displayType.Wireframe && GetSelectionFilterType() == selectionFilterType.Face)
 				throw new EyeshotException(StringTable.GetString(-908597337));
 
-			var selectedItems = GetVisibleItems<Entity>(vp, selectionBox, firstOnly, GetSelectableEntities(), SelectionPass.Entities, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
+			var selectedItems = GetVisibleItems<Entity>(vp, selectionBox, firstOnly, GetSelectionSourceEntities(), SelectionPass.Entities, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
 
 			if (this is Drawings drawings)
 				drawings.ProcessVisibleViews(selectionBox, firstOnly, selectableOnly, temporarySelection, ref selectedItems);
@@ -844,7 +844,8 @@ namespace devDept.Eyeshot
 					SelectGroupMembers(current, invert, addedItems, removedItems, selectionMode);
 			}
 
-			eventArgs.SetChangedItems(addedItems, removedItems);
+			eventArgs.AddedItems = addedItems;
+			eventArgs.RemovedItems = removedItems;
 		}
 
 		/// <summary>

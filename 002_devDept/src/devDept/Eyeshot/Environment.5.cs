@@ -141,8 +141,8 @@ namespace devDept.Eyeshot
             {
                 ViewFrame = activeViewport.GetViewFrame(),
                 Camera = activeViewport.Camera,
-                ShadowMode = ShadowSettings.ShadowMode,
-                ShadowQuality = ShadowSettings.RealisticShadowQuality
+                ShadowMode = RenderedSettings.ShadowMode,
+                ShadowQuality = RenderedSettings.RealisticShadowQuality
             };
             SetupViewportForSelection(selectionAction, activeViewport, sp);
 
@@ -537,7 +537,7 @@ namespace devDept.Eyeshot
                 #endregion Check Entity Visibility
             }
 
-            ClearClippingPlanes();
+            EndWireBuffer();
         }
 
         private void DrawForSelectionAndMapIds<T>(DrawForSelectionParams<T> myParams) where T : Entity
@@ -589,7 +589,7 @@ namespace devDept.Eyeshot
                 #endregion Check Entity Visibility
             }
 
-            ClearClippingPlanes();
+            EndWireBuffer();
         }
 
         private void DrawShadedForSelection<T>(DrawForSelectionParams<T> myParams) where T : Entity
@@ -640,7 +640,7 @@ namespace devDept.Eyeshot
                 #endregion Check Entity Visibility
             }
 
-            ClearClippingPlanes();
+            EndWireBuffer();
         }
 
         /// <summary>
