@@ -884,7 +884,7 @@ namespace devDept.Eyeshot
 			// The selection transformation places entities of an open block into world space
 			// before the frustum test.
 			var frustumParams = new FrustumParams(planesEquations, selectionPolyLine3D, vp.screenWidth, vp.screenHeight, null, MaxPatternRepetitions, this, GetSelectionTransformation());
-			if (IsSmallEntityProcessingEnabled(false))
+			if (IsSmallObjectCullingEnabled(false))
 				frustumParams.SmallParams = new IsSmallParams(vp);
 
 			for (int i = 0; i < entList.Count; i++)
@@ -936,7 +936,7 @@ namespace devDept.Eyeshot
 			// This overload uses the caller's parent transformation and its own entity list, so
 			// the returned indexes refer to entList.
 			var frustumParams = new FrustumParams(planesEquations, selectionPolyLine3D, vp.screenWidth, vp.screenHeight, null, MaxPatternRepetitions, this, accParentTransform);
-			if (IsSmallEntityProcessingEnabled(false))
+			if (IsSmallObjectCullingEnabled(false))
 				frustumParams.SmallParams = new IsSmallParams(vp);
 
 			for (int i = 0; i < entList.Count; i++)
@@ -1015,7 +1015,7 @@ namespace devDept.Eyeshot
 			var vp = GetActiveViewport();
 			var entList = GetSelectionSourceEntities();
 			var planesParams = new ScreenPolygonParams(polyLineIndexes, vhs, selectionPolygon, selectionPolyLine2D, max2D, min2D, vp.screenWidth, vp.screenHeight, this, GetSelectionTransformation());
-			if (IsSmallEntityProcessingEnabled(false))
+			if (IsSmallObjectCullingEnabled(false))
 				planesParams.SmallParams = new IsSmallParams(vp);
 			for (i = 0; i < entList.Count; i++)
 			{

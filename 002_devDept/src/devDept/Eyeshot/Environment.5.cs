@@ -347,6 +347,15 @@ namespace devDept.Eyeshot
             renderContext.EndDrawForSelection();
         }
 
+        /// <summary>
+        /// Entities too small on screen are skipped only in still frames (not simplified), when
+        /// the active viewport sets a small size and turbo mode is off.
+        /// </summary>
+        internal bool IsSmallObjectCullingEnabled(bool simplify)
+        {
+            return GetActiveViewport().SmallSizeStill > 0 && !simplify && (turboSettings == null || !turboSettings.Enabled);
+        }
+
         protected Environment.ComputeEntitiesVisibilityParams<T> GetComputeEntitiesVisibilityParams<T>(int viewportIndex, IList<T> entList) where T : Entity
         {
             return new ComputeEntitiesVisibilityParams<T>()

@@ -119,6 +119,12 @@ namespace devDept.Eyeshot
         /// </summary>
         public bool AutoHideLabels { get; set; }
 
+        /// <summary>
+        /// Gets or sets the on-screen size in pixels below which entities are skipped in still
+        /// frames; 0 skips none.
+        /// </summary>
+        public int SmallSizeStill { get; set; }
+
         public bool ShowVertices { get; set; }
 
         public bool ShowVertexIndices { get; set; }

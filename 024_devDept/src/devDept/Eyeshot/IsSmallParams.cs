@@ -16,6 +16,7 @@ namespace devDept.Eyeshot
         {
             ModelViewProj = viewport.Camera.GetModelViewProjectionMatrix(false);
             ViewFrame = viewport.GetViewFrame();
+            SmallSize = viewport.SmallSizeStill;
         }
 
         /// <summary>Model-view-projection matrix, by columns.</summary>
