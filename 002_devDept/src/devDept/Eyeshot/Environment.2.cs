@@ -1081,6 +1081,54 @@ namespace devDept.Eyeshot
 			RenderOutlinedTextToRect(x, y, text, textFont, textColor, outlineColor, outlineThickness, textAlign, out _);
 		}
 
+        /// <summary>
+        /// Gets a GDI+ bitmap of the text with an outline. It measures on a screen device
+        /// context, so it is not thread safe.
+        /// </summary>
+        protected internal static Bitmap GetTextOutlinedImage(string text, Font font, Color color, Color outlineColor, RotateFlipType rotateFlip, float thickness)
+        {
+            Bitmap bmp;
+            using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+            {
+                SizeF size = gr.MeasureString(text, font);
+                if (size.IsEmpty)
+                    size = new SizeF(1, 1);
+
+                // The bitmap is grown by the thickness, since the outline passes are drawn offset
+                // by up to twice the thickness.
+                bmp = new Bitmap((int)Math.Ceiling(size.Width + thickness), (int)Math.Ceiling(size.Height + thickness));
+                using (System.Drawing.Graphics gr2 = System.Drawing.Graphics.FromImage(bmp))
+                {
+                    gr2.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+                    gr2.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBilinear;
+                    gr2.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
+
+                    TextOutliner(text, font, color, outlineColor, thickness, gr2, 0, 0);
+                }
+            }
+
+            bmp.RotateFlip(rotateFlip);
+
+            return bmp;
+        }
+
+        /// <summary>
+        /// Draws the text in the outline color at the nine offsets of a 3x3 grid, then in its own
+        /// color at the centre one.
+        /// </summary>
+        internal static void TextOutliner(string text, Font font, Color color, Color outlineColor, float thickness, System.Drawing.Graphics graphics, float x, float y)
+        {
+            using (SolidBrush borderBrush = new SolidBrush(outlineColor))
+            using (SolidBrush foreBrush = new SolidBrush(color))
+            {
+                for (int j = 0; j < 3; j++)
+                    for (int k = 0; k < 3; k++)
+                        graphics.DrawString(text, font, borderBrush, x + j * thickness, y + k * thickness);
+
+                graphics.DrawString(text, font, foreBrush, x + thickness, y + thickness);
+            }
+        }
+
         internal void RenderOutlinedTextToRect(int x, int y, string text, Font font, Color textColor, Color outlineColor, float outlineThickness, ContentAlignment align, out Rectangle r)
         {
             // The outlined text image uses the same vertical flip as plain text.
