@@ -118,11 +118,11 @@ namespace devDept.Eyeshot
 		{
 			get
 			{
-				return (devDept.Graphics.antialiasingSamplesNumberType)controlData.antialiasingSamples;
+				return controlData.antialiasingSamples;
 			}
 			set
 			{
-				controlData.antialiasingSamples = (int)value;
+				controlData.antialiasingSamples = value;
 			}
 		}
 		
