@@ -94,6 +94,33 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Draws the entities of the block through <paramref name="drawCallback"/>: the reference
+        /// goes on top of the parents, its full transformation on the model-view, and the block
+        /// entities become the list drawn; all three are put back afterwards. While the reference
+        /// is selected its entities draw with a selected parent.
+        /// </summary>
+        protected internal virtual void Draw<T>(T data, Environment.drawCallback<T> drawCallback) where T : Environment.DrawEntitiesParams
+        {
+            BlockKeyedCollection blocks = data.Environment.Blocks;
+            DrawParams gfxParams = data.GfxParams;
+            IList<Entity> entList = data.entList;
+            bool parentSelected = gfxParams.ParentSelected;
+
+            gfxParams.ParentSelected = parentSelected || IsSelected(gfxParams.Parents, gfxParams.SelectionStatus);
+            gfxParams.Parents.Push(this);
+            gfxParams.RenderContext.PushModelView();
+            gfxParams.RenderContext.MultMatrixModelView(GetFullTransformation(blocks));
+            data.entList = blocks[BlockName].Entities;
+
+            drawCallback(data);
+
+            data.entList = entList;
+            gfxParams.RenderContext.PopModelView();
+            gfxParams.Parents.Pop();
+            gfxParams.ParentSelected = parentSelected;
+        }
+
+        /// <summary>
         /// Where the block origin lands: the translation part of the transformation.
         /// </summary>
         public Point3D InsertionPoint
