@@ -103,6 +103,32 @@ namespace devDept.Eyeshot
 			return baseList.RemoveAll(match);
 		}
 
+		/// <summary>
+		/// Selects every entity of the list.
+		/// </summary>
+		public void SelectAll()
+		{
+			foreach (Entity ent in baseList)
+				ent.Selected = true;
+		}
+
+		/// <summary>
+		/// Selects the entities that are not selected and deselects the others.
+		/// </summary>
+		public void InvertSelection()
+		{
+			foreach (Entity ent in baseList)
+				ent.Selected = !ent.Selected;
+		}
+
+		/// <summary>
+		/// Removes the selected entities and frees their graphics resources.
+		/// </summary>
+		public void DeleteSelected()
+		{
+			RemoveAll(ent => ent.Selected);
+		}
+
 		private void MakeWorkspaceContextCurrent()
 		{
 			IWorkspaceInternal workspace = aiko();
