@@ -830,9 +830,9 @@ namespace devDept.Eyeshot
             {
                 // rotate
                 if (rotateY)
-                    BlockRotateCamera(0, (int)(-degreeAngle), false);
+                    RotateCamera(0, (int)(-degreeAngle), false);
                 else
-                    BlockRotateCamera((int)(-degreeAngle), 0, false);
+                    RotateCamera((int)(-degreeAngle), 0, false);
             }
             else
             {
@@ -857,6 +857,11 @@ namespace devDept.Eyeshot
         }
 
 
+
+        public virtual void ZoomCamera(int dy, bool animate)
+        {
+            GetActiveViewport().ZoomCamera(dy, animate);
+        }
 
         void ZoomBy(int amount, bool setCamera)
         {
