@@ -60,7 +60,7 @@ namespace devDept.Eyeshot
 				SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(this);
 				// While a manipulation is busy nothing is picked, and selectionInProgress stays as
 				// it is.
-				if (!manipulationGuard.IsBusy())
+				if (!manipulationGuard.Dragging)
 				{
 					bool invert = IsInvertSelection();
 
