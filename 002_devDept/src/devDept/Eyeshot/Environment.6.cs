@@ -1020,6 +1020,11 @@ namespace devDept.Eyeshot
 
         #region OnKeyDown
 
+        /// <summary>
+        /// True while a rotation key keeps rotating, so a repeated key does not move the pivot.
+        /// </summary>
+        private bool isKeyRotationActive;
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             if (viewports.Count > 0)
@@ -1087,12 +1092,12 @@ namespace devDept.Eyeshot
                     PanRotateDirection rotate = GetRotateDirection(e);
                     if (rotate != PanRotateDirection.None)
                     {
-                        // The pivot is re-centred on a new press or after rotation stopped; aend
-                        // marks an active key rotation.
-                        if (!pressedKeys.IsPressed(e.KeyCode) || !aend)
+                        // The pivot is re-centred on a new press or after rotation stopped;
+                        // isKeyRotationActive marks an active key rotation.
+                        if (!pressedKeys.IsPressed(e.KeyCode) || !isKeyRotationActive)
                             vpt.SetRotationCenterToCenterOfProjection(vpt.Size.Width / 2, vpt.Size.Height / 2);
 
-                        aend = true;
+                        isKeyRotationActive = true;
                     }
 
                     switch (rotate)
@@ -1119,7 +1124,7 @@ namespace devDept.Eyeshot
                 }
                 else
                 {
-                    aend = false;
+                    isKeyRotationActive = false;
                 }
 
                 // The press is recorded after the repeat checks above, so IsPressed reports only
