@@ -17,6 +17,12 @@ namespace devDept.Eyeshot.Entities
         internal EntityGraphicsData drawData;
 
         /// <summary>
+        /// Whether the entity was found visible and inside the view frustum when the scene last
+        /// computed it; simplified redraws read it instead of testing again.
+        /// </summary>
+        internal bool visibleAndInFrustum;
+
+        /// <summary>
         /// Makes the graphics data the entity compiles into, once.
         /// </summary>
         protected virtual void InitGraphicsData(RenderContextBase renderContext)
