@@ -288,7 +288,7 @@ namespace devDept.Eyeshot
             #region Data
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public DrawPrimitiveDelegate drawPrimitiveCallback;
+            public DrawPrimitiveDelegate drawPrimitive;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FastDrawContext fastDrawContext;
