@@ -96,6 +96,19 @@ namespace devDept.Eyeshot.Entities
             return coords.Count > 0;
         }
 
+        /// <summary>Whether the entity and its layer are both visible.</summary>
+        internal bool IsOnVisibleLayer(LayerKeyedCollection layers)
+        {
+            return Visible && layers[LayerName].Visible;
+        }
+
+        /// <summary>Whether the entity can be picked: it and its layer are visible, it is selectable and its layer is not locked.</summary>
+        internal bool IsCandidateOfSelection(LayerKeyedCollection layers)
+        {
+            Layer layer = layers[LayerName];
+            return Visible && layer.Visible && Selectable && !layer.Locked;
+        }
+
         /// <summary>Whether the entity is inside or crosses the selection frustum: its vertices crossing its edges or triangles.</summary>
         protected internal virtual bool InsideOrCrossingFrustum(FrustumParams data)
         {
