@@ -60,7 +60,7 @@ namespace devDept.Eyeshot
 				SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(this);
 				// While a manipulation is busy nothing is picked, and selectionInProgress stays as
 				// it is.
-				if (!manipulationGuard.IsBusy())
+				if (!manipulationGuard.Dragging)
 				{
 					bool invert = IsInvertSelection();
 
@@ -306,7 +306,7 @@ namespace devDept.Eyeshot
 			if (vp.DisplayMode == displayType.Wireframe && GetSelectionFilterType() == selectionFilterType.Face)
 				throw new EyeshotException(StringTable.GetString(-908597337));
 
-			var selectedItems = GetVisibleItems<Entity>(vp, selectionBox, firstOnly, GetSelectableEntities(), SelectionPass.Entities, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
+			var selectedItems = GetVisibleItems<Entity>(vp, selectionBox, firstOnly, GetSelectionSourceEntities(), SelectionPass.Entities, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf);
 
 			if (this is Drawings drawings)
 				drawings.ProcessVisibleViews(selectionBox, firstOnly, selectableOnly, temporarySelection, ref selectedItems);
@@ -844,7 +844,8 @@ namespace devDept.Eyeshot
 					SelectGroupMembers(current, invert, addedItems, removedItems, selectionMode);
 			}
 
-			eventArgs.SetChangedItems(addedItems, removedItems);
+			eventArgs.AddedItems = addedItems;
+			eventArgs.RemovedItems = removedItems;
 		}
 
 		/// <summary>
@@ -883,7 +884,7 @@ namespace devDept.Eyeshot
 			// The selection transformation places entities of an open block into world space
 			// before the frustum test.
 			var frustumParams = new FrustumParams(planesEquations, selectionPolyLine3D, vp.screenWidth, vp.screenHeight, null, MaxPatternRepetitions, this, GetSelectionTransformation());
-			if (IsSmallEntityProcessingEnabled(false))
+			if (IsSmallObjectCullingEnabled(false))
 				frustumParams.SmallParams = new IsSmallParams(vp);
 
 			for (int i = 0; i < entList.Count; i++)
@@ -935,7 +936,7 @@ namespace devDept.Eyeshot
 			// This overload uses the caller's parent transformation and its own entity list, so
 			// the returned indexes refer to entList.
 			var frustumParams = new FrustumParams(planesEquations, selectionPolyLine3D, vp.screenWidth, vp.screenHeight, null, MaxPatternRepetitions, this, accParentTransform);
-			if (IsSmallEntityProcessingEnabled(false))
+			if (IsSmallObjectCullingEnabled(false))
 				frustumParams.SmallParams = new IsSmallParams(vp);
 
 			for (int i = 0; i < entList.Count; i++)
@@ -1014,7 +1015,7 @@ namespace devDept.Eyeshot
 			var vp = GetActiveViewport();
 			var entList = GetSelectionSourceEntities();
 			var planesParams = new ScreenPolygonParams(polyLineIndexes, vhs, selectionPolygon, selectionPolyLine2D, max2D, min2D, vp.screenWidth, vp.screenHeight, this, GetSelectionTransformation());
-			if (IsSmallEntityProcessingEnabled(false))
+			if (IsSmallObjectCullingEnabled(false))
 				planesParams.SmallParams = new IsSmallParams(vp);
 			for (i = 0; i < entList.Count; i++)
 			{

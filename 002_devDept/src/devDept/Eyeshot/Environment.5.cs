@@ -141,8 +141,8 @@ namespace devDept.Eyeshot
             {
                 ViewFrame = activeViewport.GetViewFrame(),
                 Camera = activeViewport.Camera,
-                ShadowMode = ShadowSettings.ShadowMode,
-                ShadowQuality = ShadowSettings.RealisticShadowQuality
+                ShadowMode = RenderedSettings.ShadowMode,
+                ShadowQuality = RenderedSettings.RealisticShadowQuality
             };
             SetupViewportForSelection(selectionAction, activeViewport, sp);
 
@@ -347,6 +347,15 @@ namespace devDept.Eyeshot
             renderContext.EndDrawForSelection();
         }
 
+        /// <summary>
+        /// Entities too small on screen are skipped only in still frames (not simplified), when
+        /// the active viewport sets a small size and turbo mode is off.
+        /// </summary>
+        internal bool IsSmallObjectCullingEnabled(bool simplify)
+        {
+            return GetActiveViewport().SmallSizeStill > 0 && !simplify && (turboSettings == null || !turboSettings.Enabled);
+        }
+
         protected Environment.ComputeEntitiesVisibilityParams<T> GetComputeEntitiesVisibilityParams<T>(int viewportIndex, IList<T> entList) where T : Entity
         {
             return new ComputeEntitiesVisibilityParams<T>()
@@ -537,7 +546,7 @@ namespace devDept.Eyeshot
                 #endregion Check Entity Visibility
             }
 
-            ClearClippingPlanes();
+            EndWireBuffer();
         }
 
         private void DrawForSelectionAndMapIds<T>(DrawForSelectionParams<T> myParams) where T : Entity
@@ -589,7 +598,7 @@ namespace devDept.Eyeshot
                 #endregion Check Entity Visibility
             }
 
-            ClearClippingPlanes();
+            EndWireBuffer();
         }
 
         private void DrawShadedForSelection<T>(DrawForSelectionParams<T> myParams) where T : Entity
@@ -640,7 +649,7 @@ namespace devDept.Eyeshot
                 #endregion Check Entity Visibility
             }
 
-            ClearClippingPlanes();
+            EndWireBuffer();
         }
 
         /// <summary>
