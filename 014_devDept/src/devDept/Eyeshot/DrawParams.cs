@@ -144,6 +144,9 @@ namespace devDept.Eyeshot
 
         public float EdgeThickness { get; set; }
 
+        /// <summary>Whether the internal wires (isocurves) of the entities are drawn.</summary>
+        public bool Isocurves { get; set; }
+
         public Color SelectionColor { get; set; }
 
         public Color WireSelectionColor { get; set; }

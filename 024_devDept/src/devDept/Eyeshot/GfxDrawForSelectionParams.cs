@@ -8,9 +8,16 @@ namespace devDept.Eyeshot
     /// Drawing parameters of a selection pass: whether leaf items or internal items are picked,
     /// and the map from false-color ids to the items drawn with them.
     /// </summary>
-    public class GfxDrawForSelectionParams : DrawParams
+    public class GfxDrawForSelectionParams : DrawParams, IIsolateParams
     {
         public GfxDrawForSelectionParams(Stack<BlockReference> parents) : base(parents)
+        {
+        }
+
+        /// <summary>
+        /// Parameters of a selection drawing in the given viewport.
+        /// </summary>
+        public GfxDrawForSelectionParams(Viewport viewport, BlockKeyedCollection blocks, devDept.Graphics.ShaderParameters shaderParams) : base(viewport, blocks, shaderParams)
         {
         }
 
@@ -23,5 +30,11 @@ namespace devDept.Eyeshot
 
         /// <summary>Items drawn for leaf selection by their false-color id; null otherwise.</summary>
         public Dictionary<int, SelectedItem> IdItemsMap { get; set; }
+
+        /// <summary>Whether the pass picks the on-screen UI elements rather than the entities.</summary>
+        public bool UiElementSelection { get; set; }
+
+        /// <summary>Whether a block reference above the entities drawn is isolated.</summary>
+        public bool ParentIsolated { get; set; }
     }
 }

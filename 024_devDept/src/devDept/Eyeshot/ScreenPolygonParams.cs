@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
 
@@ -45,5 +46,14 @@ namespace devDept.Eyeshot
         public bool ForceSkipLeafAdd { get; set; }
 
         public bool Selected { get; set; }
+
+        /// <summary>Whether the entities are picked one by one inside the block references (leaf selection).</summary>
+        public bool IsLeafSelection { get; set; }
+
+        /// <summary>Whether the search stops at the first entity found.</summary>
+        public bool FirstOnly { get; set; }
+
+        /// <summary>The block references above the entities tested.</summary>
+        public Stack<BlockReference> Parents { get; set; } = new Stack<BlockReference>();
     }
 }

@@ -11,6 +11,30 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        /// <summary>Whether the entity is drawn as a solid, with faces: true for entities that have faces.</summary>
+        internal virtual bool IsSolid()
+        {
+            return this is IFace;
+        }
+
+        /// <summary>Whether the entity is a sketch entity, drawn in the sketch pass; not in the base.</summary>
+        internal virtual bool isSketchEntity
+        {
+            get { return false; }
+        }
+
+        /// <summary>Whether the entity has what it needs to be drawn: a bounding box and valid geometry.</summary>
+        internal virtual bool IsValidForDraw()
+        {
+            return boxMin != null && boxMax != null && IsValid();
+        }
+
+        /// <summary>The primitive the entity is drawn with in wireframe: points for a point entity, else lines.</summary>
+        internal virtual shaderPrimitiveType GetPrimitiveTypeForWireframe(DrawParams data)
+        {
+            return entityNature == entityNatureType.Point ? shaderPrimitiveType.Point : shaderPrimitiveType.Line;
+        }
+
         /// <summary>
         /// The compiled graphics of the entity, made on the first compile.
         /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using devDept.Geometry;
 using static devDept.Eyeshot.Environment;
@@ -10,6 +11,106 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        /// <summary>Whether the entity was found visible in the last scene update.</summary>
+        internal bool visible;
+
+        /// <summary>Whether the entity was found visible and inside the view frustum in the last scene update.</summary>
+        internal bool visibleAndInFrustum;
+
+        /// <summary>Size of the entity on screen, in pixels, from the last time it was measured; the scene sorts by it.</summary>
+        internal double screenSize;
+
+        /// <summary>Whether the flattened tree of the blocks holding the entity must be built again.</summary>
+        internal bool isDirtyForFlattenTree;
+
+        /// <summary>
+        /// Whether the bounding box of the entity, placed by the traversal transformation, is not
+        /// wholly behind any plane of the frustum. An entity without a box is taken as inside.
+        /// </summary>
+        protected internal virtual bool IsInFrustum(FrustumParams data)
+        {
+            if (boxMin == null || boxMax == null || data.Frustum == null)
+                return true;
+
+            Point3D[] corners = GetBoxCorners(data.Transformation);
+            foreach (Plane plane in data.Frustum)
+            {
+                bool allOutside = true;
+                foreach (Point3D corner in corners)
+                {
+                    if (plane.DistanceTo(corner) >= 0)
+                    {
+                        allOutside = false;
+                        break;
+                    }
+                }
+                if (allOutside)
+                    return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>Whether the entity is inside or crosses the selection frustum.</summary>
+        protected internal virtual bool IsCrossing(FrustumParams data)
+        {
+            return IsInFrustum(data) && InsideOrCrossingFrustum(data);
+        }
+
+        /// <summary>
+        /// Whether the bounding box of the entity is smaller on screen than <see cref="IsSmallParams.SmallSize"/>
+        /// pixels; the measured size is kept in <see cref="screenSize"/>. An entity without a box, or with a
+        /// corner behind the eye, is not small.
+        /// </summary>
+        internal virtual bool IsSmall(IsSmallParams data)
+        {
+            double[] m = data.ModelViewProj;
+            int[] viewFrame = data.ViewFrame;
+            if (boxMin == null || boxMax == null || m == null || viewFrame == null)
+                return false;
+
+            double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
+            foreach (Point3D p in GetBoxCorners(null))
+            {
+                // column-major model-view-projection matrix
+                double w = m[3] * p.X + m[7] * p.Y + m[11] * p.Z + m[15];
+                if (w <= 0)
+                    return false;
+                double x = viewFrame[0] + (1 + (m[0] * p.X + m[4] * p.Y + m[8] * p.Z + m[12]) / w) * viewFrame[2] / 2;
+                double y = viewFrame[1] + (1 + (m[1] * p.X + m[5] * p.Y + m[9] * p.Z + m[13]) / w) * viewFrame[3] / 2;
+                minX = Math.Min(minX, x); maxX = Math.Max(maxX, x);
+                minY = Math.Min(minY, y); maxY = Math.Max(maxY, y);
+            }
+
+            screenSize = Math.Max(maxX - minX, maxY - minY);
+            return screenSize < data.SmallSize;
+        }
+
+        /// <summary>Whether the layer the entity is on is visible; an entity whose layer is not in the collection counts as on a visible one.</summary>
+        internal bool IsOnVisibleLayer(LayerKeyedCollection layers)
+        {
+            return layers == null || LayerName == null || !layers.TryGetValue(LayerName, out Layer layer) || layer.Visible;
+        }
+
+        /// <summary>Shows or hides the entity where it is reached through the given block references; the base has one visibility for all.</summary>
+        internal virtual void SetVisibility(bool value, Stack<BlockReference> parents)
+        {
+            Visible = value;
+        }
+
+        /// <summary>The eight corners of the bounding box, placed by the transformation when one is given.</summary>
+        private Point3D[] GetBoxCorners(Transformation xform)
+        {
+            Point3D[] corners = new Point3D[8];
+            for (int i = 0; i < 8; i++)
+            {
+                corners[i] = new Point3D((i & 1) == 0 ? boxMin.X : boxMax.X, (i & 2) == 0 ? boxMin.Y : boxMax.Y, (i & 4) == 0 ? boxMin.Z : boxMax.Z);
+                if (xform != null)
+                    corners[i] = xform * corners[i];
+            }
+            return corners;
+        }
+
         /// <summary>
         /// Recomputes the bounding box; with a traversal that carries a transformation, the box
         /// of the entity placed by it.

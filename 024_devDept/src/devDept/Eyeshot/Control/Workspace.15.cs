@@ -1298,7 +1298,7 @@ namespace devDept.Eyeshot.Control
 									deselect += ent =>
 										{
 											if (ent is SketchEntity sketchEnt)
-												sketchEnt.ClearSketchCurvesSelection(selectionStatusType.Selected);
+												sketchEnt.ClearSketchCurvesSelection(selectionStatusType.Permanent);
 										};
 								}
 

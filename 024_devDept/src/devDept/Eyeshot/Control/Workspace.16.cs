@@ -59,7 +59,7 @@ namespace devDept.Eyeshot.Control
 		{
 			foreach (Entity entity in entities)
 			{
-				entity.ClearSelectionFaces(selectionStatusType.Selected);
+				entity.ClearSelectionFaces(selectionStatusType.Permanent);
 				entity.Selected = false;
 			}
 		}
@@ -71,7 +71,7 @@ namespace devDept.Eyeshot.Control
 				// Entities that are not Brep are skipped, and their selection is left unchanged.
 				if (entity is Brep brep)
 				{
-					brep.ClearEdgesSelection(selectionStatusType.Selected);
+					brep.ClearEdgesSelection(selectionStatusType.Permanent);
 					entity.Selected = false;
 				}
 			}
@@ -83,7 +83,7 @@ namespace devDept.Eyeshot.Control
 			{
 				if (entity is Brep brep)
 				{
-					brep.ClearVerticesSelection(selectionStatusType.Selected);
+					brep.ClearVerticesSelection(selectionStatusType.Permanent);
 					entity.Selected = false;
 				}
 			}
@@ -1011,7 +1011,7 @@ namespace devDept.Eyeshot.Control
 					Entities = entities,
 					Blocks = blocks,
 					RenderContext = renderContext,
-					SelectionStatus = selectionStatusType.NotSelected,
+					SelectionStatus = selectionStatusType.None,
 					SkipSsao = true
 				};
 
@@ -1041,7 +1041,7 @@ namespace devDept.Eyeshot.Control
 		private void DrawSelectionPass(DrawSceneParams data)
 		{
 			SetupSceneLighting((Viewport)data.Viewport, false, RectangleF.Empty, CameraEyePosType.Keep, true);
-			DrawVerticesWithSelection(data, true, selectionStatusType.NotSelected);
+			DrawVerticesWithSelection(data, true, selectionStatusType.None);
 		}
 
 		[SuppressMessage("Microsoft.Design", "CA1045:DoNotPassTypesByReference", MessageId = "2#"), SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "1#")]

@@ -371,7 +371,7 @@ namespace devDept.Eyeshot.Control
             renderParam.SelectionLineWeightScaleFactor = 1;
             renderParam.Attributes = new GfxAttributesRendered(Layers);
             renderParam.ParentSelected = false;
-            renderParam.SelectionStatus = selectionStatusType.Unselected;
+            renderParam.SelectionStatus = selectionStatusType.None;
             renderParam.PlanarReflections = false;
             renderParam.shouldUseSeparateBuffers = param.shouldUseSeparateBuffers;
             

@@ -971,7 +971,7 @@ namespace devDept.Eyeshot.Control
 						// For a drawing's temporary selection inside a single out-of-scope view,
 						// entities before hdlCount are skipped. This keeps the selected originals
 						// so they can be found later.
-						if (this is Drawing && selFlag == selectionStatusType.TemporarySelected && b.referencesToMe.Count == 1)
+						if (this is Drawing && selFlag == selectionStatusType.Temporary && b.referencesToMe.Count == 1)
 						{
 							if (b.referencesToMe.First() is VectorView vv && !vv.inScope)
 								startIndex = vv.hdlCount;
@@ -981,7 +981,7 @@ namespace devDept.Eyeshot.Control
 					}
 
 					// Special case for drawing because hatches are not included in Blocks and selectedHdlSegments of a view can be not empty even if the view is not selected.
-					if (selFlag == selectionStatusType.Selected && this is Drawing)
+					if (selFlag == selectionStatusType.Permanent && this is Drawing)
 					{
 						foreach (Entity ent in Entities)
 						{

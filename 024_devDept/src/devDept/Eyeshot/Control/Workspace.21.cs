@@ -347,7 +347,7 @@ namespace devDept.Eyeshot.Control
 				// For face scope on non-Brep entities, faces are rebuilt from the raw picking
 				// results rather than taken from the returned items.
 				if (!(item.Item is Brep) && selActualType == SelectionFlags.Face)
-					selItems = CollectSelectedFaces(selectionStatusType.Unknown, pickingResults, item).ToArray();
+					selItems = CollectSelectedFaces(selectionStatusType.None, pickingResults, item).ToArray();
 
 				// selItems can be null, so it is checked before being added.
 				if (selItems != null)

@@ -465,7 +465,7 @@ namespace devDept.Eyeshot.Control
 
 			// A highlight pass spreads only from newly received items. Other passes also spread
 			// from removed items, so a whole group is deselected together.
-			if (flag != selectionStatusType.Highlighted)
+			if (flag != selectionStatusType.Temporary)
 			{
 				otherItems.ForEach(sel => hc.Add((Entities.Entity)sel.Item));
 			}
@@ -628,7 +628,7 @@ namespace devDept.Eyeshot.Control
 
 				// A real selection clears any hover highlight first. Otherwise the stale
 				// Highlighted status would stay combined with the selected flag.
-				if (!hidden && selRec.SelectionInfo._selectionStatus == selectionStatusType.Highlighted)
+				if (!hidden && selRec.SelectionInfo._selectionStatus == selectionStatusType.Temporary)
 				{
 					selRec.SelectionInfo._selectionStatus = selectionStatusType.None;
 				}
@@ -699,7 +699,7 @@ namespace devDept.Eyeshot.Control
 		/// <returns>An array of SelectedItem that represents the crossing entities.</returns>
 		public SelectedItem[] GetCrossingEntities(System.Drawing.Rectangle selectionBox, bool firstOnly, out int[] selectedIndices, bool selectableOnly = true)
 		{
-			selectedIndices = GetCrossingIndices(selectionBox, GetSelectionSourceEntities(), firstOnly, selectableOnly, ComputeFullTransformation(), out SelectedItem[] selItems, (ent, fp) => ent.IsCrossing(fp), BlockReferenceStack);
+			selectedIndices = GetCrossingIndices(selectionBox, GetSelectionSourceEntities(), firstOnly, selectableOnly, ComputeFullTransformation(), out SelectedItem[] selItems, (ent, fp) => ent.IsCrossing((FrustumParams)fp), BlockReferenceStack);
 			return selItems;
 		}
 
@@ -715,7 +715,7 @@ namespace devDept.Eyeshot.Control
 		/// <returns>An array of SelectedItem that represents the crossing entities.</returns>
 		public virtual SelectedItem[] GetCrossingEntities(System.Drawing.Rectangle selectionBox, System.Collections.Generic.IList<Entity> entList, bool firstOnly, out int[] selectedIndices, bool selectableOnly = true, Transformation accParentTransform = null)
 		{
-			selectedIndices = GetCrossingIndices(selectionBox, entList, firstOnly, selectableOnly, accParentTransform, out SelectedItem[] selItems, (ent, fp) => ent.IsCrossing(fp), null);
+			selectedIndices = GetCrossingIndices(selectionBox, entList, firstOnly, selectableOnly, accParentTransform, out SelectedItem[] selItems, (ent, fp) => ent.IsCrossing((FrustumParams)fp), null);
 			return selItems;
 		}
 

@@ -410,7 +410,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 			CompositeCurve compositeCurve = entity as CompositeCurve;
 			if (compositeCurve != null)
 			{
-				compositeCurve.ClearSubCurvesSelection(selectionStatusType.Selected);
+				compositeCurve.ClearSubCurvesSelection(selectionStatusType.Permanent);
 			}
 		}
 
@@ -419,13 +419,13 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 			devDept.Eyeshot.Entities.Region region = entity as devDept.Eyeshot.Entities.Region;
 			if (region != null)
 			{
-				region.ClearSubContoursSelection(selectionStatusType.Selected);
+				region.ClearSubContoursSelection(selectionStatusType.Permanent);
 			}
 		}
 
 		internal void ClearFaceSelection(Entity entity)
 		{
-			entity.ClearSelectionFaces(selectionStatusType.Selected);
+			entity.ClearSelectionFaces(selectionStatusType.Permanent);
 		}
 
 		internal void ClearBrepEdgesSelection(Entity entity)
@@ -433,7 +433,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 			Brep brep = entity as Brep;
 			if (brep != null)
 			{
-				brep.ClearEdgesSelection(selectionStatusType.Selected);
+				brep.ClearEdgesSelection(selectionStatusType.Permanent);
 			}
 		}
 
@@ -442,7 +442,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 			Brep brep = entity as Brep;
 			if (brep != null)
 			{
-				brep.ClearVerticesSelection(selectionStatusType.Selected);
+				brep.ClearVerticesSelection(selectionStatusType.Permanent);
 			}
 		}
 

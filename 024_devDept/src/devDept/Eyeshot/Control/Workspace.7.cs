@@ -193,7 +193,7 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         private bool ShouldDrawSelectionHalo(DrawSceneParams p)
         {
-            return p.selectionFound && p.SelectionStatus == selectionStatusType.Static && !p.PlanarReflections && !p.RenderContext.IsDrawingForDepth;
+            return p.selectionFound && p.SelectionStatus == selectionStatusType.Permanent && !p.PlanarReflections && !p.RenderContext.IsDrawingForDepth;
         }
 
         private bool ShouldDrawSsao(DrawSceneParams p)
@@ -684,7 +684,7 @@ namespace devDept.Eyeshot.Control
             
             if (viewport.ShowVertices || shouldUseDepthNormalsTexture)
             {
-                DrawVerticesWithSelection(sceneParams, shouldUseDepthNormalsTexture, selectionStatusType.Static);
+                DrawVerticesWithSelection(sceneParams, shouldUseDepthNormalsTexture, selectionStatusType.Permanent);
             }
 
             if (IsSimulationRunning)
@@ -766,11 +766,11 @@ namespace devDept.Eyeshot.Control
 
                 // Selected wires are drawn a second time into the static or dynamic halo target,
                 // with the no-halo selection colour for the normal pass.
-                if ( (sceneParams.SelectionStatus == selectionStatusType.Static && UsesStaticSelectionCompositing(viewport)) || (sceneParams.SelectionStatus == selectionStatusType.Dynamic && UsesDynamicSelectionCompositing(viewport)) )
+                if ( (sceneParams.SelectionStatus == selectionStatusType.Permanent && UsesStaticSelectionCompositing(viewport)) || (sceneParams.SelectionStatus == selectionStatusType.Temporary && UsesDynamicSelectionCompositing(viewport)) )
                 {
                     paramsForEnts.DrawParams.WireSelectionColor = RenderContextBase.selectionWithoutHaloColor;
-                    paramsForEnts.isDrawingStaticWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloStatic = sceneParams.SelectionStatus == selectionStatusType.Static;
-                    paramsForEnts.isDrawingDynamicWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloDynamic = sceneParams.SelectionStatus == selectionStatusType.Dynamic;
+                    paramsForEnts.isDrawingStaticWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloStatic = sceneParams.SelectionStatus == selectionStatusType.Permanent;
+                    paramsForEnts.isDrawingDynamicWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloDynamic = sceneParams.SelectionStatus == selectionStatusType.Temporary;
 
                     HaloSelectionCompositingBase hc = paramsForEnts.isDrawingDynamicWithHalo ? renderContext.dynamicSelectionCompositing : renderContext.staticSelectionCompositing;
 
@@ -797,13 +797,13 @@ namespace devDept.Eyeshot.Control
                 SelectionLineWeightScaleFactor = 1,
                 Attributes = attributes,
                 ParentSelected = false,
-                SelectionStatus = shouldUseDepthNormalsTexture ? selectionStatus : selectionStatusType.Unselected,
+                SelectionStatus = shouldUseDepthNormalsTexture ? selectionStatus : selectionStatusType.None,
                 PlanarReflections = false
             };
 
             DrawEntitiesParams paramsForEnts = new DrawEntitiesParams(this, p.Entities, dp, false);
             paramsForEnts.DrawParams.ColorMode = colorType.Color;
-            paramsForEnts.DrawParams.InsideSelectionColor = paramsForEnts.DrawParams.SelectionColor = selectionStatus == selectionStatusType.Dynamic ? Selection.ColorDynamic : Selection.Color;
+            paramsForEnts.DrawParams.InsideSelectionColor = paramsForEnts.DrawParams.SelectionColor = selectionStatus == selectionStatusType.Temporary ? Selection.ColorDynamic : Selection.Color;
 
             if (CanUseSeparateBuffers(p) && !p.isLastBatch && p.isProgressiveDrawing)
             {
@@ -817,10 +817,10 @@ namespace devDept.Eyeshot.Control
             }
 
             IViewportInternal vp = p.viewportInternal;
-            if ( (selectionStatus == selectionStatusType.Static && UsesStaticSelectionCompositing(vp)) || (selectionStatus == selectionStatusType.Dynamic && UsesDynamicSelectionCompositing(vp)) )
+            if ( (selectionStatus == selectionStatusType.Permanent && UsesStaticSelectionCompositing(vp)) || (selectionStatus == selectionStatusType.Temporary && UsesDynamicSelectionCompositing(vp)) )
             {
-                paramsForEnts.isDrawingStaticWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloStatic = selectionStatus == selectionStatusType.Static;
-                paramsForEnts.isDrawingDynamicWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloDynamic = selectionStatus == selectionStatusType.Dynamic;
+                paramsForEnts.isDrawingStaticWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloStatic = selectionStatus == selectionStatusType.Permanent;
+                paramsForEnts.isDrawingDynamicWithHalo = paramsForEnts.DrawParams.IsDrawingForHaloDynamic = selectionStatus == selectionStatusType.Temporary;
 
                 HaloSelectionCompositingBase hc = paramsForEnts.isDrawingDynamicWithHalo ? renderContext.dynamicSelectionCompositing : renderContext.staticSelectionCompositing;
                 hc.SetTarget();
@@ -828,7 +828,7 @@ namespace devDept.Eyeshot.Control
                 // afterwards.
                 GetSelectionColors(out Color backup, out Color backupInside);
 
-                paramsForEnts.DrawParams.SelectionColor = selectionStatus == selectionStatusType.Dynamic ? Selection.ColorDynamic : Selection.Color;
+                paramsForEnts.DrawParams.SelectionColor = selectionStatus == selectionStatusType.Temporary ? Selection.ColorDynamic : Selection.Color;
 
                 DrawVertices(paramsForEnts);
 

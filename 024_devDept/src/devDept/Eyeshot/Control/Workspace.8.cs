@@ -99,8 +99,8 @@ namespace devDept.Eyeshot.Control
 			// Selected and dynamic compositing for DynamicSelected. Each case applies only while
 			// the pass is not itself drawing that kind of halo, so the halo pass still gets the
 			// highlighted look.
-			return !drawParams.IsDrawingForHaloStatic && UsesStaticSelectionCompositing(viewportInternal) && drawParams.SelectionStatus == selectionStatusType.Selected ||
-				   !drawParams.IsDrawingForHaloDynamic && UsesDynamicSelectionCompositing(viewportInternal) && drawParams.SelectionStatus == selectionStatusType.DynamicSelected;
+			return !drawParams.IsDrawingForHaloStatic && UsesStaticSelectionCompositing(viewportInternal) && drawParams.SelectionStatus == selectionStatusType.Permanent ||
+				   !drawParams.IsDrawingForHaloDynamic && UsesDynamicSelectionCompositing(viewportInternal) && drawParams.SelectionStatus == selectionStatusType.Temporary;
 		}
 
 		#endregion
