@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
 using devDept.Graphics;
 
 namespace devDept.Eyeshot.Entities
@@ -11,6 +14,121 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        /// <summary>How the halo around the entity looks when it is selected.</summary>
+        public haloType HaloMode { get; set; }
+
+        /// <summary>Draws the entity while the view moves: as <see cref="Draw"/> unless a derived class draws less.</summary>
+        protected internal virtual void DrawFast(DrawParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the entity in flat display mode while the view moves.</summary>
+        protected internal virtual void DrawFlatFast(DrawParams data)
+        {
+            DrawFlat(data);
+        }
+
+        /// <summary>Draws the entity when selected in wireframe display mode.</summary>
+        protected internal virtual void DrawWireframeSelected(DrawParams data)
+        {
+            DrawWireframe(data);
+        }
+
+        /// <summary>Draws the vertices, for entities whose vertices can be picked.</summary>
+        protected internal virtual void DrawVertices(DrawParams data)
+        {
+        }
+
+        /// <summary>Draws the entity into the depth buffer only.</summary>
+        protected internal virtual void DrawForDepthPass(DrawParams data)
+        {
+            Draw(data);
+        }
+
+        /// <summary>Draws the entity in rendered display mode while the view moves.</summary>
+        protected internal virtual void RenderFast(RenderParams data)
+        {
+            Render(data);
+        }
+
+        /// <summary>Draws the entity in hidden lines display mode with its material while the view moves.</summary>
+        protected internal virtual void DrawHiddenLinesMaterialFast(RenderParams data)
+        {
+            DrawHiddenLinesMaterial(data);
+        }
+
+        /// <summary>Draws the sub curves in their picking colours; the base has none.</summary>
+        protected internal virtual void DrawForSelectionSubCurves(GfxDrawForSelectionParams data)
+        {
+        }
+
+        /// <summary>Draws the contours in their picking colours; the base has none.</summary>
+        protected internal virtual void DrawForSelectionSubContours(GfxDrawForSelectionParams data)
+        {
+        }
+
+        /// <summary>Draws the sketch points in their picking colours; the base has none.</summary>
+        protected internal virtual void DrawForSelectionSketchPoints(GfxDrawForSelectionParams data)
+        {
+        }
+
+        /// <summary>Draws the sketch curves in their picking colours; the base has none.</summary>
+        protected internal virtual void DrawForSelectionSketchCurves(GfxDrawForSelectionParams data)
+        {
+        }
+
+        /// <summary>Moves the entity to the given animation time, for entities that are animated.</summary>
+        protected internal virtual void Animate(int elapsed)
+        {
+        }
+
+        /// <summary>The primitive the entity is drawn with in flat display mode: triangles for an entity with faces, else as in wireframe.</summary>
+        internal virtual shaderPrimitiveType GetPrimitiveTypeForFlat(DrawParams data)
+        {
+            return IsSolid() || IsPolygonal() ? shaderPrimitiveType.Polygon : GetPrimitiveTypeForWireframe(data);
+        }
+
+        /// <summary>The primitive the entity is drawn with in hidden lines display mode: as in flat display mode.</summary>
+        internal virtual shaderPrimitiveType GetPrimitiveTypeForHiddenLines(DrawParams data)
+        {
+            return GetPrimitiveTypeForFlat(data);
+        }
+
+        /// <summary>
+        /// The colour a text is drawn in: the entity colour, the layer colour or the colour of the
+        /// block reference above, as <see cref="ColorMethod"/> says.
+        /// </summary>
+        internal Color GetTextColorInternal(Stack<BlockReference> parents, LayerKeyedCollection layers, IWorkspace workspace)
+        {
+            switch (ColorMethod)
+            {
+                case colorMethodType.byLayer:
+                    if (layers != null && LayerName != null && layers.TryGetValue(LayerName, out Layer layer))
+                        return layer.Color;
+                    break;
+                case colorMethodType.byParent:
+                    if (parents != null && parents.Count > 0)
+                    {
+                        Stack<BlockReference> above = devDept.Geometry.Utility.CloneStack(parents);
+                        BlockReference parent = above.Pop();
+                        return parent.GetTextColorInternal(above, layers, workspace);
+                    }
+                    break;
+            }
+            return Color;
+        }
+
+        /// <summary>The decimal digits of a non-negative number, most significant first.</summary>
+        internal static int[] GetDigits(int value)
+        {
+            string text = Math.Abs(value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            int[] digits = new int[text.Length];
+            for (int i = 0; i < text.Length; i++)
+                digits[i] = text[i] - '0';
+            return digits;
+        }
+
         /// <summary>Whether the entity is drawn as a solid, with faces: true for entities that have faces.</summary>
         internal virtual bool IsSolid()
         {

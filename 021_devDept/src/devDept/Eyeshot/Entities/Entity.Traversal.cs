@@ -11,6 +11,27 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        /// <summary>Whether the entity is inside or crosses the selection polygon on screen.</summary>
+        protected internal virtual bool IsCrossingScreenPolygon(ScreenPolygonParams data)
+        {
+            return InsideOrCrossingScreenPolygon(data);
+        }
+
+        /// <summary>
+        /// Whether the entity can be picked: selectable (unless <paramref name="ignoreSelectable"/>),
+        /// visible and on a visible layer.
+        /// </summary>
+        internal bool IsSelectable(LayerKeyedCollection layers, bool ignoreSelectable)
+        {
+            return (ignoreSelectable || Selectable) && Visible && IsOnVisibleLayer(layers);
+        }
+
+        /// <summary>Whether the entity is a candidate for a selection: selectable, visible and on a visible layer.</summary>
+        internal bool IsCandidateOfSelection(LayerKeyedCollection layers)
+        {
+            return IsSelectable(layers, false);
+        }
+
         /// <summary>Whether the entity was found visible in the last scene update.</summary>
         internal bool visible;
 
