@@ -81,7 +81,11 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// 
 		/// </summary>
-		CompileOnly
+		CompileOnly,
+		/// <summary>
+		/// Regeneration is needed; compilation follows it later.
+		/// </summary>
+		RegenOnly
 	}
 
 	/// <exclude />
@@ -151,7 +155,19 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// An entity given by explicit vertices and faces.
 		/// </summary>
-		Explicit
+		Explicit,
+		/// <summary>
+		/// A mesh that stands for another entity and is drawn in its place.
+		/// </summary>
+		ReferenceMesh,
+		/// <summary>
+		/// A reference to technology data, not drawn.
+		/// </summary>
+		TechnologyReference,
+		/// <summary>
+		/// A reference to property data, not drawn.
+		/// </summary>
+		PropertyReference
 	}
 
 	/// <exclude />

@@ -11,6 +11,30 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        /// <summary>
+        /// Clears the given status from the sub items (vertices, edges, faces ...) of an item where
+        /// it is set, and returns the sub items cleared, one <typeparamref name="T"/> each.
+        /// </summary>
+        internal static List<SelectedSubItem> ClearChildrenItemsSelection<T>(selectionStatusType status, Stack<BlockReference> parents, ISelectableItem item, SelectionInfo[] subItems) where T : SelectedSubItem, new()
+        {
+            List<SelectedSubItem> cleared = new List<SelectedSubItem>();
+            if (subItems == null)
+                return cleared;
+
+            for (int i = 0; i < subItems.Length; i++)
+            {
+                if (!subItems[i].IsFlagSet(status))
+                    continue;
+
+                subItems[i].UnsetFlag(status);
+                T subItem = new T();
+                subItem.Init(parents, item, i);
+                cleared.Add(subItem);
+            }
+
+            return cleared;
+        }
+
         /// <summary>Whether the entity is inside or crosses the selection polygon on screen.</summary>
         protected internal virtual bool IsCrossingScreenPolygon(ScreenPolygonParams data)
         {

@@ -239,7 +239,7 @@ namespace devDept.Eyeshot.Control
                         setMatrixAndColorForPoly = 
                             (sp, p, nature, color, material, selected, selColor, insideColor) => {
                                 SetCameraProjection(p.Viewport.Camera, selected);
-                            if (nature == entityNatureType.Surface || nature == entityNatureType.MeshEntityAspect)
+                            if (nature == entityNatureType.Surface || nature == entityNatureType.Mesh)
                             {
                                 renderContext.SetLighting(true);
                                 if (material != null)
