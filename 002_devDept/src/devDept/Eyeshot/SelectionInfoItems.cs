@@ -87,6 +87,15 @@ namespace devDept.Eyeshot
 
         public SelectionInfoItem() { }
 
+        /// <summary>
+        /// The selection flags of the item, by reference, so that setting or clearing a flag through
+        /// it changes the item itself.
+        /// </summary>
+        internal ref SelectionInfo SelectionInfo
+        {
+            get { return ref selectionInfo; }
+        }
+
         public SelectionInfoItem(SelectionInfoItem another) : base(another.Parents, another.Item)
         {
             // The struct is copied by value, so the two items' flags change independently

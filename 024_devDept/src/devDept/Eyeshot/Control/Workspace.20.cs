@@ -942,7 +942,7 @@ namespace devDept.Eyeshot.Control
 
 		private void CollectDeselectedItems(bool isMulti, Viewport viewport, SelectionChangedEventArgs e, bool temporary)
 		{
-			selectionStatusType selFlag = SelectionInfo.GetSelectionFlag(temporary);
+			selectionStatusType selFlag = SelectionInfo.GetSelectionStatus(temporary);
 			List<SelectedItem> selectedItems = new();
 			// With multi-select active nothing is deselected and RemovedItems is an empty list.
 			if (!isMulti)
@@ -1087,7 +1087,7 @@ namespace devDept.Eyeshot.Control
         {
             for (int h = 0; h < selInfoSubItemsArrayList.Count; h++)
             {
-                SelectionInfo[][] subItems = selInfoSubItemsArrayList[h].SubItems;
+                SelectionInfo[][] subItems = selInfoSubItemsArrayList[h].GetSubItemsArray();
                 for (int i = 0; i < subItems.GetLength(0); i++)
                 {
                     SelectionInfo[] selInfoArray = subItems[i];

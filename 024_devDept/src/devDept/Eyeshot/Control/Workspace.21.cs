@@ -389,7 +389,7 @@ namespace devDept.Eyeshot.Control
 				NotifySelectedEntities(activeViewport, addedItems);
 			}
 
-			selectionStatusType selectionStatus = SelectionInfo.GetSelectionFlag(temporarySelection);
+			selectionStatusType selectionStatus = SelectionInfo.GetSelectionStatus(temporarySelection);
 			var processedItems = new List<SelectedItem>();
 
 			switch (GetSelectionFilter())

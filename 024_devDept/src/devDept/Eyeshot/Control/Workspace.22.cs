@@ -230,7 +230,7 @@ namespace devDept.Eyeshot.Control
 								fInfo.InitSubItems(br.Faces.Length);
 							}
 
-							if (fOuterInfo.SubItems == null)
+							if (fOuterInfo.GetSubItemsArray() == null)
 							{
 								fOuterInfo.InitSubItemsArray(br.Inners);
 							}

@@ -88,7 +88,7 @@ namespace devDept.Eyeshot.Control
 							parentInfo.InitSubItems(((Brep)face.Item).Faces.Length);
 						}
 
-						if (shell.SubItems == null)
+						if (shell.GetSubItemsArray() == null)
 						{
 							shell.InitSubItemsArray(((Brep)face.Item).Inners);
 						}
@@ -404,7 +404,7 @@ namespace devDept.Eyeshot.Control
 			{
 				// Shell arrays are not resized here. ApplySelectionChange sizes them in advance
 				// from the Brep's inner shells.
-				return shell.SubItems[((SelectedFace)sub).ShellIndex - 1];
+				return shell.GetSubItemsArray()[((SelectedFace)sub).ShellIndex - 1];
 			}
 
 			return parentInfo.SubItems;
@@ -602,7 +602,7 @@ namespace devDept.Eyeshot.Control
 			SelectionInfoItem selRec;
 			SelectedItem item;
 
-			selectionStatusType flag = SelectionInfo.GetSelectionFlag(hidden);
+			selectionStatusType flag = SelectionInfo.GetSelectionStatus(hidden);
 
 			bool direct = IsFilterActive(GetSelectionFilter());
 
@@ -628,9 +628,9 @@ namespace devDept.Eyeshot.Control
 
 				// A real selection clears any hover highlight first. Otherwise the stale
 				// Highlighted status would stay combined with the selected flag.
-				if (!hidden && selRec.SelectionInfo._selectionStatus == selectionStatusType.Temporary)
+				if (!hidden && selRec.SelectionInfo.flags == selectionStatusType.Temporary)
 				{
-					selRec.SelectionInfo._selectionStatus = selectionStatusType.None;
+					selRec.SelectionInfo.flags = selectionStatusType.None;
 				}
 
 				if (IsInvertModifierKeyActive)
@@ -818,7 +818,7 @@ namespace devDept.Eyeshot.Control
 				return null;
 			}
 
-			items.AddRange(SelectedItem.ConvertIndicesToItems(idx, frustumParams.Parents, entList));
+			items.AddRange(SelectedItem.CreateSelectedItems(idx, frustumParams.Parents, entList));
 
 			selItems = items.ToArray();
 
