@@ -11,6 +11,33 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        private SelectionInfoItem selectionInfoItem;
+
+        /// <summary>The selection flags of the entity where it is reached without block references above it.</summary>
+        internal SelectionInfoItem _selectionInfo
+        {
+            get { return selectionInfoItem ?? (selectionInfoItem = new SelectionInfoItem(this)); }
+        }
+
+        /// <summary>The selection flags of the entity for each chain of block references it is reached through.</summary>
+        internal List<SelectionInfoItem> InstanceSelectionInfo { get; } = new List<SelectionInfoItem>();
+
+        /// <summary>The selection flags of the entity where it is reached without block references above it.</summary>
+        internal SelectionInfoItem GetSelectionInfoItem()
+        {
+            return _selectionInfo;
+        }
+
+        partial void ReadSelected(ref bool value)
+        {
+            value = _selectionInfo.SelectionInfo.IsSelected();
+        }
+
+        partial void WriteSelected(bool value)
+        {
+            _selectionInfo.SelectionInfo.SetSelected(value);
+        }
+
         /// <summary>
         /// Clears the given status from the sub items (vertices, edges, faces ...) of an item where
         /// it is set, and returns the sub items cleared, one <typeparamref name="T"/> each.

@@ -157,10 +157,31 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public bool Visible { get; set; }
 
+        private bool selected;
+
         /// <summary>
         /// Whether the entity is selected as a whole.
         /// </summary>
-        public bool Selected { get; set; }
+        public bool Selected
+        {
+            get
+            {
+                bool value = selected;
+                ReadSelected(ref value);
+                return value;
+            }
+            set
+            {
+                selected = value;
+                WriteSelected(value);
+            }
+        }
+
+        /// <summary>Where the entity keeps selection flags, reads the selection state from them.</summary>
+        partial void ReadSelected(ref bool value);
+
+        /// <summary>Where the entity keeps selection flags, sets them from the selection state.</summary>
+        partial void WriteSelected(bool value);
 
         /// <summary>
         /// Whether the entity can be selected.
