@@ -804,7 +804,7 @@ namespace devDept.Eyeshot
 				{
 					case Entity ent:
 						entity = ent;
-						selectionInfo = entity.GetSelectionInfoByParentsStack(current.Parents);
+						selectionInfo = entity.GetSelectionInfo(current.Parents);
 						break;
 					default:
 						// Only entities can be processed here. Any other item type throws.

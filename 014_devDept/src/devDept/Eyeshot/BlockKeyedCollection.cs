@@ -496,7 +496,7 @@ namespace devDept.Eyeshot
             // Compile, and RegenMode is reset so the next pass does not redo the work.
             foreach (Entity entity in entities)
             {
-                cp.UpdatePattern(entity);
+                cp.UpdateLineType(entity);
                 entity.Compile(cp);
 
                 entity.RegenMode = regenType.NotNeeded;

@@ -147,6 +147,9 @@ namespace devDept.Eyeshot
         /// <summary>Whether the internal wires (isocurves) of the entities are drawn.</summary>
         public bool Isocurves { get; set; }
 
+        /// <summary>How the back faces are coloured in the workspace being drawn.</summary>
+        public backfaceColorMethodType BackFaceColorMethod { get; set; }
+
         public Color SelectionColor { get; set; }
 
         public Color WireSelectionColor { get; set; }

@@ -55,7 +55,7 @@ namespace devDept.Eyeshot.Entities
 				{
 					DrawMeshData( data );
 				}
-				else if ( viewportinternal.parent.Backface.ColorMethod == backfaceColorMethodType.SingleColor )
+				else if ( data.BackFaceColorMethod == backfaceColorMethodType.SingleColor )
 				{
 					// The front-face ambient color material is switched off right after the draw
 					// so later entities do not inherit it.
@@ -732,7 +732,7 @@ namespace devDept.Eyeshot.Entities
 		#region ThroughPoint
 		protected internal override bool ThroughTriangle( FrustumParams data )
 		{
-			if ( Entity.acrs( data, Vertices, Triangles ) )
+			if ( UtilityEx.InsideOrCrossingFrustum( data, Vertices, Triangles ) )
 			{
 				AddSelectedItemLeaf( data );
 				return true;
@@ -742,7 +742,7 @@ namespace devDept.Eyeshot.Entities
 
 		protected internal override bool ThroughTriangleScreenPolygon( ScreenPolygonParams data )
 		{
-			if ( Entity.acrt( Vertices, Triangles, data ) )
+			if ( UtilityEx.AnyTriangleInsideScreenPolygon( Vertices, Triangles, data ) )
 			{
 				AddSelectedItemLeaf( data );
 				return true;

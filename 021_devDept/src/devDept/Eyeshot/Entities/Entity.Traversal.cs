@@ -28,6 +28,15 @@ namespace devDept.Eyeshot.Entities
             return _selectionInfo;
         }
 
+        /// <summary>
+        /// The selection flags of the entity where it is reached through the given block references,
+        /// made on first use.
+        /// </summary>
+        internal SelectionInfoItem GetSelectionInfo(Stack<BlockReference> parents)
+        {
+            return SelectionInfoItemBase.FindInstanceOrCreate(parents, this, _selectionInfo, InstanceSelectionInfo, -1);
+        }
+
         partial void ReadSelected(ref bool value)
         {
             value = _selectionInfo.SelectionInfo.IsSelected();
