@@ -14,6 +14,22 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        /// <summary>Draws the entity when selected in flat display mode.</summary>
+        protected internal virtual void DrawFlatSelected(DrawParams data)
+        {
+            DrawFlat(data);
+        }
+
+        /// <summary>Sets the line size the edges are drawn with: the edge thickness, scaled when the entity is selected.</summary>
+        protected internal virtual void SetLineWeightForEdges(DrawEdgesParams data)
+        {
+            float thickness = data.Thickness;
+            if (data.Selected)
+                thickness *= data.SelectionLineWeightScaleFactor;
+
+            data.RenderContext.SetLineSize(thickness);
+        }
+
         /// <summary>How the halo around the entity looks when it is selected.</summary>
         public haloType HaloMode { get; set; }
 

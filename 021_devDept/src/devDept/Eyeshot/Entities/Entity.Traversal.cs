@@ -11,6 +11,42 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        /// <summary>
+        /// Whether the entity is shown where it is reached through the given block references: it and
+        /// they visible, on a visible layer.
+        /// </summary>
+        protected internal virtual bool IsVisible(Stack<BlockReference> parents, LayerKeyedCollection layers, attributeReferenceVisibilityType attributeReferenceVisibility)
+        {
+            return GetVisibility(parents) && IsOnVisibleLayer(layers);
+        }
+
+        /// <summary>Whether the entity, reached without block references, is shown.</summary>
+        internal bool IsVisible(LayerKeyedCollection layers)
+        {
+            return IsVisible(null, layers, default(attributeReferenceVisibilityType));
+        }
+
+        /// <summary>Whether the entity is shown and was found inside the view frustum in the last scene update.</summary>
+        protected internal virtual bool IsVisibleAndInFrustum(Stack<BlockReference> parents, LayerKeyedCollection layers, attributeReferenceVisibilityType attributeReferenceVisibility)
+        {
+            return visibleAndInFrustum && IsVisible(parents, layers, attributeReferenceVisibility);
+        }
+
+        /// <summary>The vertices placed by the traversal transformation.</summary>
+        protected internal virtual bool GetAllVertices(TraversalParams data, out IList<Point3D> vertices)
+        {
+            List<Point3D> points = new List<Point3D>();
+            if (_vertices != null)
+            {
+                Transformation xform = data?.Transformation;
+                foreach (Point3D v in _vertices)
+                    points.Add(xform == null ? v : xform * v);
+            }
+
+            vertices = points;
+            return points.Count > 0;
+        }
+
         private SelectionInfoItem selectionInfoItem;
 
         /// <summary>The selection flags of the entity where it is reached without block references above it.</summary>
