@@ -110,7 +110,7 @@ namespace devDept.Eyeshot
 
         internal static bool TryFindSelectionInfoItem(Stack<BlockReference> parents, Entity ent, out SelectionInfoItem selectionInfoEnt)
         {
-            return TryFindItemIn(parents, ent, ent.GetSelectionInfoItems(), out selectionInfoEnt);
+            return TryFindItemIn(parents, ent, ent.InstanceSelectionInfo, out selectionInfoEnt);
         }
 
         internal static bool TryFindItemIn<T>(Stack<BlockReference> parents, Entity ent, List<T> selectionItemsInstances, out T selectionInfoEnt) where T : SelectionInfoItemBase, new()

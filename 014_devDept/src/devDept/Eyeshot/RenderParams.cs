@@ -38,7 +38,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Parameters for drawing the entities of <paramref name="environment"/> in <paramref name="viewport"/>.
         /// </summary>
-        public RenderParams(Environment environment, Viewport viewport) : base(environment.Parents)
+        public RenderParams(Environment environment, Viewport viewport) : base(environment.ParentStack)
         {
             Viewport = viewport;
             RenderContext = environment.renderContext;

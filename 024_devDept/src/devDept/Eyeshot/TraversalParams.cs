@@ -21,6 +21,13 @@ namespace devDept.Eyeshot
             Parents = new Stack<BlockReference>();
         }
 
+        /// <summary>
+        /// Parameters of a traversal of the blocks of <paramref name="environment"/>, placed by <paramref name="transformation"/>.
+        /// </summary>
+        public TraversalParams(Transformation transformation, Environment environment) : this(transformation, environment?.Blocks)
+        {
+        }
+
         /// <summary>Transformation from the current entity's space to the world; null for none.</summary>
         public Transformation Transformation { get; set; }
 
