@@ -1053,15 +1053,15 @@ namespace devDept.Eyeshot
             {
                 Entity entity = entities[i];
 
-                if (entity.SelectionInfo.ContainsState.IsFlagSet(status))
+                if (entity._selectionInfo.SelectionInfo.IsFlagSet(status))
                 {
                     items.Add(new SelectedItem(entity));
                     // Clearing the flag right after recording keeps the entity from being reported
                     // twice.
-                    entity.SelectionInfo.ContainsState.UnsetFlag(status);
+                    entity._selectionInfo.SelectionInfo.UnsetFlag(status);
                 }
 
-                CollectInfoItemSelections(status, entity, entity.SelectionInfo.SubItemsInfo, items);
+                CollectInfoItemSelections(status, entity, entity.InstanceSelectionInfo, items);
 
                 switch (entity)
                 {
@@ -1072,7 +1072,7 @@ namespace devDept.Eyeshot
 
                 // Sub-item info is dropped only when no instance of the entity remains selected.
                 if (!entity.IsAnyInstanceSelected())
-                    entity.SelectionInfo.SubItemsInfo.Clear();
+                    entity.InstanceSelectionInfo.Clear();
             }
         }
 
