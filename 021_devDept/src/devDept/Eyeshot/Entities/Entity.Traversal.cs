@@ -73,6 +73,26 @@ namespace devDept.Eyeshot.Entities
             return SelectionInfoItemBase.FindInstanceOrCreate(parents, this, _selectionInfo, InstanceSelectionInfo, -1);
         }
 
+        partial void ReadSelected(Stack<BlockReference> parents, selectionStatusType status, ref bool value)
+        {
+            SelectionInfoItem instance = SelectionInfoItemBase.FindInstance(parents, this, _selectionInfo, InstanceSelectionInfo);
+            value = instance != null && instance.SelectionInfo.IsFlagSet(status);
+        }
+
+        partial void ReadAnyInstanceSelected(ref bool value)
+        {
+            foreach (SelectionInfoItem instance in InstanceSelectionInfo)
+            {
+                if (instance.SelectionInfo.IsSelected())
+                    value = true;
+            }
+        }
+
+        partial void ClearInstanceSelections()
+        {
+            InstanceSelectionInfo.Clear();
+        }
+
         partial void ReadSelected(ref bool value)
         {
             value = _selectionInfo.SelectionInfo.IsSelected();

@@ -290,15 +290,19 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         internal virtual bool IsSelected(Stack<BlockReference> parents, selectionStatusType status)
         {
-            return Selected;
+            bool value = Selected;
+            ReadSelected(parents, status, ref value);
+            return value;
         }
 
         /// <summary>
-        /// Tells if the entity is selected in any of its instances; the base has one selection for all.
+        /// Tells if the entity is selected in any of its instances.
         /// </summary>
         public virtual bool IsAnyInstanceSelected()
         {
-            return Selected;
+            bool value = Selected;
+            ReadAnyInstanceSelected(ref value);
+            return value;
         }
 
         /// <summary>
@@ -307,7 +311,17 @@ namespace devDept.Eyeshot.Entities
         public virtual void ClearSelectionForAllInstances()
         {
             Selected = false;
+            ClearInstanceSelections();
         }
+
+        /// <summary>Where the entity keeps selection flags per instance, reads the status of the instance reached through the given block references.</summary>
+        partial void ReadSelected(Stack<BlockReference> parents, selectionStatusType status, ref bool value);
+
+        /// <summary>Where the entity keeps selection flags per instance, tells whether any instance is selected.</summary>
+        partial void ReadAnyInstanceSelected(ref bool value);
+
+        /// <summary>Where the entity keeps selection flags per instance, clears them.</summary>
+        partial void ClearInstanceSelections();
 
         /// <summary>
         /// Tells if the entity uses sub-item (face, edge, vertex) selection rather than whole
