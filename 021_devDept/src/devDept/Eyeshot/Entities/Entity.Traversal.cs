@@ -334,16 +334,16 @@ namespace devDept.Eyeshot.Entities
             return coords.Count > 0;
         }
 
-        /// <summary>Whether the entity is inside or crosses the selection frustum: its vertices crossing its edges or triangles.</summary>
+        /// <summary>Whether the entity is inside or crosses the selection frustum: its edges or its triangles, where they are to be tested.</summary>
         protected internal virtual bool InsideOrCrossingFrustum(FrustumParams data)
         {
-            return EvaluateIntersectEdges(data) || EvaluateIntersectTriangles(data);
+            return EvaluateIntersectEdges(data) && IntersectEdgeOrIsoline(data) || EvaluateIntersectTriangles(data) && ThroughTriangle(data);
         }
 
-        /// <summary>Whether the entity is inside or crosses the selection polygon on screen.</summary>
+        /// <summary>Whether the entity is inside or crosses the selection polygon on screen: its edges or its triangles, where they are to be tested.</summary>
         protected internal virtual bool InsideOrCrossingScreenPolygon(ScreenPolygonParams data)
         {
-            return IntersectEdgeOrIsolineScreenPolygon(data) || ThroughTriangleScreenPolygon(data);
+            return EvaluateIntersectEdges(data) && IntersectEdgeOrIsolineScreenPolygon(data) || EvaluateIntersectTriangles(data) && ThroughTriangleScreenPolygon(data);
         }
 
         /// <summary>Whether the selection frustum passes through a triangle of the entity; the base has none.</summary>
@@ -370,16 +370,28 @@ namespace devDept.Eyeshot.Entities
             return false;
         }
 
-        /// <summary>Tests the edges against the selection frustum.</summary>
+        /// <summary>Whether the edges are to be tested against the selection frustum; always in the base.</summary>
         protected virtual bool EvaluateIntersectEdges(FrustumParams data)
         {
-            return IntersectEdgeOrIsoline(data);
+            return true;
         }
 
-        /// <summary>Tests the triangles against the selection frustum.</summary>
+        /// <summary>Whether the triangles are to be tested against the selection frustum; always in the base.</summary>
         protected virtual bool EvaluateIntersectTriangles(FrustumParams data)
         {
-            return ThroughTriangle(data);
+            return true;
+        }
+
+        /// <summary>Whether the edges are to be tested against the selection polygon; always in the base.</summary>
+        protected virtual bool EvaluateIntersectEdges(ScreenPolygonParams data)
+        {
+            return true;
+        }
+
+        /// <summary>Whether the triangles are to be tested against the selection polygon; always in the base.</summary>
+        protected virtual bool EvaluateIntersectTriangles(ScreenPolygonParams data)
+        {
+            return true;
         }
 
         /// <summary>Whether every vertex lies in the selection frustum.</summary>
