@@ -603,7 +603,7 @@ namespace devDept.Eyeshot.Entities
 
 		public void ClearFacesSelection( Stack<BlockReference> parents = null )
 		{
-			var index = SelectedItemBase.ahuh<SelectionInfoSubItems>( new SelectionInfoSubItems( parents, this ), FacesSelectionInfo );
+			var index = SelectedItemBase.IndexOfItem<SelectionInfoSubItems>( new SelectionInfoSubItems( parents, this ), FacesSelectionInfo );
 			if ( index >= 0 )
 				FacesSelectionInfo.RemoveAt( index );
 		}
