@@ -55,5 +55,8 @@ namespace devDept.Eyeshot
 
         /// <summary>The block references above the entities tested.</summary>
         public Stack<BlockReference> Parents { get; set; } = new Stack<BlockReference>();
+
+        /// <summary>The items picked one by one in leaf selection.</summary>
+        public List<SelectedItem> LeafSelectionInfo { get; set; } = new List<SelectedItem>();
     }
 }

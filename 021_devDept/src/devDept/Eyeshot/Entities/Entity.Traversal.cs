@@ -12,6 +12,26 @@ namespace devDept.Eyeshot.Entities
     public abstract partial class Entity
     {
         /// <summary>
+        /// In leaf selection, records the entity, reached through the block references of the
+        /// test, as picked; not while the sub items of an entity are tested.
+        /// </summary>
+        protected void AddSelectedItemLeaf(FrustumParams data)
+        {
+            if (data.IsLeafSelection && !data.ForceSkipLeafAdd)
+                data.LeafSelectionInfo.Add(new SelectedItem(Utility.CloneStack(data.Parents), this));
+        }
+
+        /// <summary>
+        /// In leaf selection, records the entity, reached through the block references of the
+        /// test, as picked; not while the sub items of an entity are tested.
+        /// </summary>
+        protected void AddSelectedItemLeaf(ScreenPolygonParams data)
+        {
+            if (data.IsLeafSelection && !data.ForceSkipLeafAdd)
+                data.LeafSelectionInfo.Add(new SelectedItem(Utility.CloneStack(data.Parents), this));
+        }
+
+        /// <summary>
         /// Whether the entity is shown where it is reached through the given block references: it and
         /// they visible, on a visible layer.
         /// </summary>
