@@ -87,6 +87,15 @@ namespace devDept.Eyeshot
 
         public SelectionInfoItem() { }
 
+        /// <summary>
+        /// The selection flags of the item, by reference, so that setting or clearing a flag through
+        /// it changes the item itself.
+        /// </summary>
+        internal ref SelectionInfo SelectionInfo
+        {
+            get { return ref selectionInfo; }
+        }
+
         public SelectionInfoItem(SelectionInfoItem another) : base(another.Parents, another.Item)
         {
             // The struct is copied by value, so the two items' flags change independently
@@ -101,7 +110,7 @@ namespace devDept.Eyeshot
 
         internal static bool TryFindSelectionInfoItem(Stack<BlockReference> parents, Entity ent, out SelectionInfoItem selectionInfoEnt)
         {
-            return TryFindItemIn(parents, ent, ent.GetSelectionInfoItems(), out selectionInfoEnt);
+            return TryFindItemIn(parents, ent, ent.InstanceSelectionInfo, out selectionInfoEnt);
         }
 
         internal static bool TryFindItemIn<T>(Stack<BlockReference> parents, Entity ent, List<T> selectionItemsInstances, out T selectionInfoEnt) where T : SelectionInfoItemBase, new()

@@ -82,7 +82,10 @@ namespace devDept.Eyeshot.Entities
 		/// 
 		/// </summary>
 		CompileOnly,
-		RegenOnly,
+		/// <summary>
+		/// Regeneration is needed; compilation follows it later.
+		/// </summary>
+		RegenOnly
 	}
 
 	/// <exclude />
@@ -153,10 +156,18 @@ namespace devDept.Eyeshot.Entities
 		/// An entity given by explicit vertices and faces.
 		/// </summary>
 		Explicit,
-		MeshEntityAspect,
-		PropertyReference,
+		/// <summary>
+		/// A mesh that stands for another entity and is drawn in its place.
+		/// </summary>
 		ReferenceMesh,
+		/// <summary>
+		/// A reference to technology data, not drawn.
+		/// </summary>
 		TechnologyReference,
+		/// <summary>
+		/// A reference to property data, not drawn.
+		/// </summary>
+		PropertyReference
 	}
 
 	/// <exclude />

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using devDept.Geometry;
 using static devDept.Eyeshot.Environment;
@@ -10,6 +11,263 @@ namespace devDept.Eyeshot.Entities
     /// </summary>
     public abstract partial class Entity
     {
+        /// <summary>
+        /// In leaf selection, records the entity, reached through the block references of the
+        /// test, as picked; not while the sub items of an entity are tested.
+        /// </summary>
+        protected void AddSelectedItemLeaf(FrustumParams data)
+        {
+            if (data.IsLeafSelection && !data.ForceSkipLeafAdd)
+                data.LeafSelectionInfo.Add(new SelectedItem(Utility.CloneStack(data.Parents), this));
+        }
+
+        /// <summary>
+        /// In leaf selection, records the entity, reached through the block references of the
+        /// test, as picked; not while the sub items of an entity are tested.
+        /// </summary>
+        protected void AddSelectedItemLeaf(ScreenPolygonParams data)
+        {
+            if (data.IsLeafSelection && !data.ForceSkipLeafAdd)
+                data.LeafSelectionInfo.Add(new SelectedItem(Utility.CloneStack(data.Parents), this));
+        }
+
+        /// <summary>
+        /// Whether the entity is shown where it is reached through the given block references: it and
+        /// they visible, on a visible layer.
+        /// </summary>
+        protected internal virtual bool IsVisible(Stack<BlockReference> parents, LayerKeyedCollection layers, attributeReferenceVisibilityType attributeReferenceVisibility)
+        {
+            return GetVisibility(parents) && IsOnVisibleLayer(layers);
+        }
+
+        /// <summary>Whether the entity, reached without block references, is shown.</summary>
+        internal bool IsVisible(LayerKeyedCollection layers)
+        {
+            return IsVisible(null, layers, default(attributeReferenceVisibilityType));
+        }
+
+        /// <summary>Whether the entity is shown and was found inside the view frustum in the last scene update.</summary>
+        protected internal virtual bool IsVisibleAndInFrustum(Stack<BlockReference> parents, LayerKeyedCollection layers, attributeReferenceVisibilityType attributeReferenceVisibility)
+        {
+            return visibleAndInFrustum && IsVisible(parents, layers, attributeReferenceVisibility);
+        }
+
+        /// <summary>The vertices placed by the traversal transformation.</summary>
+        protected internal virtual bool GetAllVertices(TraversalParams data, out IList<Point3D> vertices)
+        {
+            List<Point3D> points = new List<Point3D>();
+            if (_vertices != null)
+            {
+                Transformation xform = data?.Transformation;
+                foreach (Point3D v in _vertices)
+                    points.Add(xform == null ? v : xform * v);
+            }
+
+            vertices = points;
+            return points.Count > 0;
+        }
+
+        private SelectionInfoItem selectionInfoItem;
+
+        /// <summary>The selection flags of the entity where it is reached without block references above it.</summary>
+        internal SelectionInfoItem _selectionInfo
+        {
+            get { return selectionInfoItem ?? (selectionInfoItem = new SelectionInfoItem(this)); }
+        }
+
+        /// <summary>The selection flags of the entity for each chain of block references it is reached through.</summary>
+        internal List<SelectionInfoItem> InstanceSelectionInfo { get; } = new List<SelectionInfoItem>();
+
+        /// <summary>The selection flags of the entity where it is reached without block references above it.</summary>
+        internal SelectionInfoItem GetSelectionInfoItem()
+        {
+            return _selectionInfo;
+        }
+
+        /// <summary>
+        /// The selection flags of the entity where it is reached through the given block references,
+        /// made on first use.
+        /// </summary>
+        internal SelectionInfoItem GetSelectionInfo(Stack<BlockReference> parents)
+        {
+            return SelectionInfoItemBase.FindInstanceOrCreate(parents, this, _selectionInfo, InstanceSelectionInfo, -1);
+        }
+
+        partial void ReadSelected(Stack<BlockReference> parents, selectionStatusType status, ref bool value)
+        {
+            SelectionInfoItem instance = SelectionInfoItemBase.FindInstance(parents, this, _selectionInfo, InstanceSelectionInfo);
+            value = instance != null && instance.SelectionInfo.IsFlagSet(status);
+        }
+
+        partial void ReadAnyInstanceSelected(ref bool value)
+        {
+            foreach (SelectionInfoItem instance in InstanceSelectionInfo)
+            {
+                if (instance.SelectionInfo.IsSelected())
+                    value = true;
+            }
+        }
+
+        partial void ClearInstanceSelections()
+        {
+            InstanceSelectionInfo.Clear();
+        }
+
+        partial void ReadSelected(ref bool value)
+        {
+            value = _selectionInfo.SelectionInfo.IsSelected();
+        }
+
+        partial void WriteSelected(bool value)
+        {
+            _selectionInfo.SelectionInfo.SetSelected(value);
+        }
+
+        /// <summary>
+        /// Clears the given status from the sub items (vertices, edges, faces ...) of an item where
+        /// it is set, and returns the sub items cleared, one <typeparamref name="T"/> each.
+        /// </summary>
+        internal static List<SelectedSubItem> ClearChildrenItemsSelection<T>(selectionStatusType status, Stack<BlockReference> parents, ISelectableItem item, SelectionInfo[] subItems) where T : SelectedSubItem, new()
+        {
+            List<SelectedSubItem> cleared = new List<SelectedSubItem>();
+            if (subItems == null)
+                return cleared;
+
+            for (int i = 0; i < subItems.Length; i++)
+            {
+                if (!subItems[i].IsFlagSet(status))
+                    continue;
+
+                subItems[i].UnsetFlag(status);
+                T subItem = new T();
+                subItem.Init(parents, item, i);
+                cleared.Add(subItem);
+            }
+
+            return cleared;
+        }
+
+        /// <summary>Whether the entity is inside or crosses the selection polygon on screen.</summary>
+        protected internal virtual bool IsCrossingScreenPolygon(ScreenPolygonParams data)
+        {
+            return InsideOrCrossingScreenPolygon(data);
+        }
+
+        /// <summary>
+        /// Whether the entity can be picked: selectable (unless <paramref name="ignoreSelectable"/>),
+        /// visible and on a visible layer.
+        /// </summary>
+        internal bool IsSelectable(LayerKeyedCollection layers, bool ignoreSelectable)
+        {
+            return (ignoreSelectable || Selectable) && Visible && IsOnVisibleLayer(layers);
+        }
+
+        /// <summary>Whether the entity is a candidate for a selection: selectable, visible and on a visible layer.</summary>
+        internal bool IsCandidateOfSelection(LayerKeyedCollection layers)
+        {
+            return IsSelectable(layers, false);
+        }
+
+        /// <summary>Whether the entity was found visible in the last scene update.</summary>
+        internal bool visible;
+
+        /// <summary>Whether the entity was found visible and inside the view frustum in the last scene update.</summary>
+        internal bool visibleAndInFrustum;
+
+        /// <summary>Size of the entity on screen, in pixels, from the last time it was measured; the scene sorts by it.</summary>
+        internal double screenSize;
+
+        /// <summary>Whether the flattened tree of the blocks holding the entity must be built again.</summary>
+        internal bool isDirtyForFlattenTree;
+
+        /// <summary>
+        /// Whether the bounding box of the entity, placed by the traversal transformation, is not
+        /// wholly behind any plane of the frustum. An entity without a box is taken as inside.
+        /// </summary>
+        protected internal virtual bool IsInFrustum(FrustumParams data)
+        {
+            if (boxMin == null || boxMax == null || data.Frustum == null)
+                return true;
+
+            Point3D[] corners = GetBoxCorners(data.Transformation);
+            foreach (Plane plane in data.Frustum)
+            {
+                bool allOutside = true;
+                foreach (Point3D corner in corners)
+                {
+                    if (plane.DistanceTo(corner) >= 0)
+                    {
+                        allOutside = false;
+                        break;
+                    }
+                }
+                if (allOutside)
+                    return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>Whether the entity is inside or crosses the selection frustum.</summary>
+        protected internal virtual bool IsCrossing(FrustumParams data)
+        {
+            return IsInFrustum(data) && InsideOrCrossingFrustum(data);
+        }
+
+        /// <summary>
+        /// Whether the bounding box of the entity is smaller on screen than <see cref="IsSmallParams.SmallSize"/>
+        /// pixels; the measured size is kept in <see cref="screenSize"/>. An entity without a box, or with a
+        /// corner behind the eye, is not small.
+        /// </summary>
+        internal virtual bool IsSmall(IsSmallParams data)
+        {
+            double[] m = data.ModelViewProj;
+            int[] viewFrame = data.ViewFrame;
+            if (boxMin == null || boxMax == null || m == null || viewFrame == null)
+                return false;
+
+            double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
+            foreach (Point3D p in GetBoxCorners(null))
+            {
+                // column-major model-view-projection matrix
+                double w = m[3] * p.X + m[7] * p.Y + m[11] * p.Z + m[15];
+                if (w <= 0)
+                    return false;
+                double x = viewFrame[0] + (1 + (m[0] * p.X + m[4] * p.Y + m[8] * p.Z + m[12]) / w) * viewFrame[2] / 2;
+                double y = viewFrame[1] + (1 + (m[1] * p.X + m[5] * p.Y + m[9] * p.Z + m[13]) / w) * viewFrame[3] / 2;
+                minX = Math.Min(minX, x); maxX = Math.Max(maxX, x);
+                minY = Math.Min(minY, y); maxY = Math.Max(maxY, y);
+            }
+
+            screenSize = Math.Max(maxX - minX, maxY - minY);
+            return screenSize < data.SmallSize;
+        }
+
+        /// <summary>Whether the layer the entity is on is visible; an entity whose layer is not in the collection counts as on a visible one.</summary>
+        internal bool IsOnVisibleLayer(LayerKeyedCollection layers)
+        {
+            return layers == null || LayerName == null || !layers.TryGetValue(LayerName, out Layer layer) || layer.Visible;
+        }
+
+        /// <summary>Shows or hides the entity where it is reached through the given block references; the base has one visibility for all.</summary>
+        internal virtual void SetVisibility(bool value, Stack<BlockReference> parents)
+        {
+            Visible = value;
+        }
+
+        /// <summary>The eight corners of the bounding box, placed by the transformation when one is given.</summary>
+        private Point3D[] GetBoxCorners(Transformation xform)
+        {
+            Point3D[] corners = new Point3D[8];
+            for (int i = 0; i < 8; i++)
+            {
+                corners[i] = new Point3D((i & 1) == 0 ? boxMin.X : boxMax.X, (i & 2) == 0 ? boxMin.Y : boxMax.Y, (i & 4) == 0 ? boxMin.Z : boxMax.Z);
+                if (xform != null)
+                    corners[i] = xform * corners[i];
+            }
+            return corners;
+        }
+
         /// <summary>
         /// Recomputes the bounding box; with a traversal that carries a transformation, the box
         /// of the entity placed by it.
@@ -126,29 +384,16 @@ namespace devDept.Eyeshot.Entities
             return coords.Count > 0;
         }
 
-        /// <summary>Whether the entity and its layer are both visible.</summary>
-        internal bool IsOnVisibleLayer(LayerKeyedCollection layers)
-        {
-            return Visible && layers[LayerName].Visible;
-        }
-
-        /// <summary>Whether the entity can be picked: it and its layer are visible, it is selectable and its layer is not locked.</summary>
-        internal bool IsCandidateOfSelection(LayerKeyedCollection layers)
-        {
-            Layer layer = layers[LayerName];
-            return Visible && layer.Visible && Selectable && !layer.Locked;
-        }
-
-        /// <summary>Whether the entity is inside or crosses the selection frustum: its vertices crossing its edges or triangles.</summary>
+        /// <summary>Whether the entity is inside or crosses the selection frustum: its edges or its triangles, where they are to be tested.</summary>
         protected internal virtual bool InsideOrCrossingFrustum(FrustumParams data)
         {
-            return EvaluateIntersectEdges(data) || EvaluateIntersectTriangles(data);
+            return EvaluateIntersectEdges(data) && IntersectEdgeOrIsoline(data) || EvaluateIntersectTriangles(data) && ThroughTriangle(data);
         }
 
-        /// <summary>Whether the entity is inside or crosses the selection polygon on screen.</summary>
+        /// <summary>Whether the entity is inside or crosses the selection polygon on screen: its edges or its triangles, where they are to be tested.</summary>
         protected internal virtual bool InsideOrCrossingScreenPolygon(ScreenPolygonParams data)
         {
-            return IntersectEdgeOrIsolineScreenPolygon(data) || ThroughTriangleScreenPolygon(data);
+            return EvaluateIntersectEdges(data) && IntersectEdgeOrIsolineScreenPolygon(data) || EvaluateIntersectTriangles(data) && ThroughTriangleScreenPolygon(data);
         }
 
         /// <summary>Whether the selection frustum passes through a triangle of the entity; the base has none.</summary>
@@ -175,16 +420,28 @@ namespace devDept.Eyeshot.Entities
             return false;
         }
 
-        /// <summary>Tests the edges against the selection frustum.</summary>
+        /// <summary>Whether the edges are to be tested against the selection frustum; always in the base.</summary>
         protected virtual bool EvaluateIntersectEdges(FrustumParams data)
         {
-            return IntersectEdgeOrIsoline(data);
+            return true;
         }
 
-        /// <summary>Tests the triangles against the selection frustum.</summary>
+        /// <summary>Whether the triangles are to be tested against the selection frustum; always in the base.</summary>
         protected virtual bool EvaluateIntersectTriangles(FrustumParams data)
         {
-            return ThroughTriangle(data);
+            return true;
+        }
+
+        /// <summary>Whether the edges are to be tested against the selection polygon; always in the base.</summary>
+        protected virtual bool EvaluateIntersectEdges(ScreenPolygonParams data)
+        {
+            return true;
+        }
+
+        /// <summary>Whether the triangles are to be tested against the selection polygon; always in the base.</summary>
+        protected virtual bool EvaluateIntersectTriangles(ScreenPolygonParams data)
+        {
+            return true;
         }
 
         /// <summary>Whether every vertex lies in the selection frustum.</summary>
