@@ -108,20 +108,5 @@ namespace devDept.Eyeshot
         public Keys NavigationForward { get; set; }
 
         public Keys NavigationBackward { get; set; }
-
-        /// <summary>
-        /// Whether any shortcut differs from the default one, so the designer writes the settings.
-        /// </summary>
-        internal bool ShouldSerialize()
-        {
-            ShortcutKeysSettings defaults = new ShortcutKeysSettings();
-            foreach (System.Reflection.PropertyInfo property in typeof(ShortcutKeysSettings).GetProperties())
-            {
-                if (!Equals(property.GetValue(this), property.GetValue(defaults)))
-                    return true;
-            }
-
-            return false;
-        }
     }
 }
