@@ -84,5 +84,18 @@ namespace devDept.Eyeshot
         public bool Lighting { get; set; }
 
         public Color BorderColor { get; set; }
+
+        /// <summary>
+        /// Which projection the grid and axis extras are drawn with.
+        /// </summary>
+        internal enum GridDrawMode
+        {
+            Default,
+            Standard,
+            Axes,
+            Parallel,
+            Perspective,
+            Parallel_Perspective
+        }
     }
 }

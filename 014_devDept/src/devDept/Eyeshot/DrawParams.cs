@@ -51,7 +51,7 @@ namespace devDept.Eyeshot
                 RenderContext = shaderParams.RenderContext;
         }
 
-        public Viewport Viewport
+        public virtual Viewport Viewport
         {
             get { return viewportInternal; }
             set { viewportInternal = value; }

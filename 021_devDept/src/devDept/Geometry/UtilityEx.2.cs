@@ -902,5 +902,15 @@ namespace devDept.Geometry
 
             return result;
         }
+
+        /// <summary>
+        /// The axis along which a point is extended into a bounding segment (see CreateBoundingSegment).
+        /// </summary>
+        internal enum ExtensionDirection
+        {
+            X,
+            Y,
+            Z
+        }
     }
 }

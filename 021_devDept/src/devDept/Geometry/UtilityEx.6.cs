@@ -743,4 +743,16 @@ namespace devDept.Geometry
 			return GetCurveOverlapState(first, second, tolerance, ref flag, out var _, out var _, out var _);
 		}
 	}
+
+	/// <summary>
+	/// How two curves lie on each other (see UtilityEx.ClassifyOverlap).
+	/// </summary>
+	internal enum CurveOverlap
+	{
+		None,
+		Coincident,
+		FirstInsideSecond,
+		SecondInsideFirst,
+		PartialOverlap
+	}
 }

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using devDept.Eyeshot.Meshing;
 
 namespace devDept.Eyeshot.Triangulation
 {

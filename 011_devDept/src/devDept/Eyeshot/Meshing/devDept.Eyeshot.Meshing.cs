@@ -3,6 +3,7 @@ using MIConvexHull;
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using System.Collections.Concurrent;
+using devDept.Eyeshot.Triangulation;
 
 namespace devDept.Eyeshot.Meshing
 {
