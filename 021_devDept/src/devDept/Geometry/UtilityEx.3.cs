@@ -754,6 +754,13 @@ namespace devDept.Geometry
 
         internal static bool IsBlockLike(Entity entity) => (entity.oql()) || entity is BlockReference;
 
+        /// <summary>Entities made of faces (meshes, solids), drawn lit.</summary>
+        internal static bool IsSolid(Entity entity) => entity is IFace;
+
+        internal static bool IsCurve(Entity entity) => entity is ICurve;
+
+        internal static bool IsPolyline(Entity entity) => entity is LinearPath;
+
         internal static void ComputeDepthRange(Camera camera, Point3D[] points, out double near, out double far)
         {
             double max = Double.MinValue;

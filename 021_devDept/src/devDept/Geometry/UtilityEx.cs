@@ -738,6 +738,83 @@ namespace devDept.Geometry
             return returnValue;
         }
 
+        internal static Size ScaleForDpi(Size s, SizeF factor)
+        {
+            return new Size((int)(s.Width * factor.Width), (int)(s.Height * factor.Height));
+        }
+
+        internal static Point ScaleForDpi(Point p, SizeF factor)
+        {
+            return new Point((int)(p.X * factor.Width), (int)(p.Y * factor.Height));
+        }
+
+        /// <summary>
+        /// A single value scales by the width factor only, so horizontal and vertical DPI are
+        /// assumed to be equal.
+        /// </summary>
+        internal static int ScaleForDpi(int i, SizeF factor)
+        {
+            return (int)(i * factor.Width);
+        }
+
+        internal static float ScaleForDpi(float f, SizeF factor)
+        {
+            return f * factor.Width;
+        }
+
+        /// <summary>
+        /// Returns a new font of the same family, style and unit scaled by the width factor, or
+        /// null for null input. The old font is disposed only when disposeOld is set.
+        /// </summary>
+        internal static Font ScaleFontForDpi(Font f, bool disposeOld, SizeF factor)
+        {
+            Font font = null;
+            if (f != null)
+            {
+                font = new Font(f.FontFamily.Name, ScaleForDpi(f.Size, factor), f.Style, f.Unit);
+                if (disposeOld)
+                    f.Dispose();
+            }
+            return font;
+        }
+
+        /// <summary>
+        /// Builds a GDI+ font from WPF font settings, its size multiplied by scalingRatio.
+        /// </summary>
+        public static Font GetFont(System.Windows.Media.FontFamily fontFamily, System.Windows.FontStyle fontStyle, System.Windows.FontWeight fontWeight, double fontSize, float scalingRatio = 1f)
+        {
+            // WPF sizes are in 1/96 inch and GDI+ points are 1/72 inch. For example, 16 becomes 12
+            // points.
+            float sizeInPoints = Convert.ToSingle(fontSize * scalingRatio * 72 / 96);
+
+            if (fontFamily == null)
+                fontFamily = System.Windows.SystemFonts.CaptionFontFamily;
+
+            // The first family name is taken, whatever its language key.
+            string englishString = fontFamily.FamilyNames.FirstOrDefault().Value;
+
+            // translate fontStyle to GDI+ styles
+            System.Drawing.FontStyle styles = System.Drawing.FontStyle.Regular;
+            if (fontStyle == System.Windows.FontStyles.Italic || fontStyle == System.Windows.FontStyles.Oblique)
+            {
+                styles = System.Drawing.FontStyle.Italic;
+            }
+            // ... and fontWeight
+            if (fontWeight == System.Windows.FontWeights.Bold
+                || fontWeight == System.Windows.FontWeights.Black
+                || fontWeight == System.Windows.FontWeights.DemiBold
+                || fontWeight == System.Windows.FontWeights.ExtraBlack
+                || fontWeight == System.Windows.FontWeights.ExtraBold
+                || fontWeight == System.Windows.FontWeights.Heavy
+                || fontWeight == System.Windows.FontWeights.SemiBold
+                || fontWeight == System.Windows.FontWeights.UltraBlack
+                || fontWeight == System.Windows.FontWeights.UltraBold)
+            {
+                styles = styles | System.Drawing.FontStyle.Bold;
+            }
+            return new Font(englishString, sizeInPoints, styles);
+        }
+
         #endregion
 
         #region Only one specific method about the whole shape should belongs on this class (used by Triangle)

@@ -388,7 +388,7 @@ namespace devDept.Eyeshot.Control
 			if (drawSceneParams.PlanarReflections || drawSceneParams.ObjectManipulatorDrawPreview)
 				return;
 
-			bool[] clippingPlanesInitialStatus = UtilityEx.ahnp(ClippingPlanes, drawSceneParams.RenderContext);
+			bool[] clippingPlanesInitialStatus = UtilityEx.GetClippingPlanesActive(ClippingPlanes, drawSceneParams.RenderContext);
 
 			renderContext.PushRasterizerState();
 			renderContext.PushDepthStencilState();
