@@ -10,7 +10,7 @@ namespace devDept.Eyeshot
 	/// orthographic projection. Matrices are 4x4, column-major.
 	/// </summary>
 	[Serializable]
-	public class Camera : ICloneable
+	public partial class Camera : ICloneable
 	{
 		/// <summary>
 		/// How a perspective camera fits the scene when zooming to fit.

@@ -717,8 +717,8 @@ namespace devDept.Geometry
             Segment2D screenSeg;
             
             var rc = myParams.Environment.renderContext;
-            Camera.ntr(rc, myParams.ModelViewProj, myParams.ViewFrame, a.X, a.Y, a.Z, out double pa_X, out double pa_Y, out double pa_Z);
-            Camera.ntr(rc, myParams.ModelViewProj, myParams.ViewFrame, b.X, b.Y, b.Z, out double pb_X, out double pb_Y, out double pb_Z);
+            Camera.ProjectMultiThreadSafe(rc, myParams.ModelViewProj, myParams.ViewFrame, a.X, a.Y, a.Z, out double pa_X, out double pa_Y, out double pa_Z);
+            Camera.ProjectMultiThreadSafe(rc, myParams.ModelViewProj, myParams.ViewFrame, b.X, b.Y, b.Z, out double pb_X, out double pb_Y, out double pb_Z);
 
 
             // Projected depth above 1 marks a point behind the camera in perspective, where its
@@ -744,7 +744,7 @@ namespace devDept.Geometry
         #region else
         internal static bool IsPointInScreenPolygon (Point3D a, ScreenPolygonParams myParams)
         {
-            Camera.ntr(myParams.Environment.renderContext,myParams.ModelViewProj, myParams.ViewFrame, a.X, a.Y, a.Z, out double pa_X, out double pa_Y, out double pa_Z);
+            Camera.ProjectMultiThreadSafe(myParams.Environment.renderContext,myParams.ModelViewProj, myParams.ViewFrame, a.X, a.Y, a.Z, out double pa_X, out double pa_Y, out double pa_Z);
             if (pa_Z > 1.0) return false; // because in "perspective" the point will be magnified if behind the camera.(pa_Z > 1.0 is behind camera in perspective)
             
             if (PointInPolygon(new Point2D(pa_X, pa_Y), myParams.ScreenPolygon)) return true;
@@ -882,7 +882,7 @@ namespace devDept.Geometry
                 // count 9 covers three points.
                 for (int i = 0; i < count; i += 3)
                 {
-                    if (!Camera.nqz(pointArray[i], pointArray[i + 1], pointArray[i + 2], frustum))
+                    if (!Camera.IsInFrustum(pointArray[i], pointArray[i + 1], pointArray[i + 2], frustum))
                         return false;
                 }
             }
@@ -892,7 +892,7 @@ namespace devDept.Geometry
                 for (int i = 0; i < count; i += 3)
                 {
                     var tempPt = Transformation.ActOnLeftOne(pointArray[i], pointArray[i + 1], pointArray[i + 2], matrix);
-                    if (!Camera.nqz(tempPt[0], tempPt[1], tempPt[2], frustum))
+                    if (!Camera.IsInFrustum(tempPt[0], tempPt[1], tempPt[2], frustum))
                         return false;
                 }
             }
