@@ -49,5 +49,15 @@ namespace devDept.Eyeshot
 		{
 			return IsInFrustum(point.X, point.Y, point.Z, frustum);
 		}
+
+		internal static bool IsInFrustum(Point3D point, Plane[] frustum)
+		{
+			foreach (Plane plane in frustum)
+			{
+				if (plane.DistanceTo(point) < 0)
+					return false;
+			}
+			return true;
+		}
 	}
 }

@@ -620,6 +620,44 @@ namespace devDept.Geometry
 
 
         /// <summary>
+        /// Tells whether a triangle is inside the frustum or crosses it: what is left of the
+        /// triangle after clipping it by every frustum plane (normals pointing inward) is not empty.
+        /// </summary>
+        internal static bool InsideOrCrossingFrustum(Point3D p1, Point3D p2, Point3D p3, Plane[] frustum)
+        {
+            return ClipByFrustum(new List<Point3D> { p1, p2, p3 }, frustum);
+        }
+
+        internal static bool InsideOrCrossingFrustumQuad(Point3D p1, Point3D p2, Point3D p3, Point3D p4, Plane[] frustum)
+        {
+            return ClipByFrustum(new List<Point3D> { p1, p2, p3, p4 }, frustum);
+        }
+
+        private static bool ClipByFrustum(List<Point3D> polygon, Plane[] frustum)
+        {
+            foreach (Plane plane in frustum)
+            {
+                List<Point3D> clipped = new List<Point3D>(polygon.Count + 1);
+                for (int i = 0; i < polygon.Count; i++)
+                {
+                    Point3D a = polygon[i], b = polygon[(i + 1) % polygon.Count];
+                    double da = plane.DistanceTo(a), db = plane.DistanceTo(b);
+                    if (da >= 0)
+                        clipped.Add(a);
+                    if ((da >= 0) != (db >= 0))
+                    {
+                        double t = da / (da - db);
+                        clipped.Add(new Point3D(a.X + t * (b.X - a.X), a.Y + t * (b.Y - a.Y), a.Z + t * (b.Z - a.Z)));
+                    }
+                }
+                if (clipped.Count == 0)
+                    return false;
+                polygon = clipped;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Verify if at least one of points is inside or crossing frustum of camera.
         /// </summary>
         /// <param name="myParams">Describes information about the passed parameters.</param>
@@ -806,9 +844,9 @@ namespace devDept.Geometry
                     // switched back on after the callback.
                     renderContext.PushModelView();
                     renderContext.SetModelViewMatrix(viewport.Camera.ModelViewMatrix);
-                    renderContext.SetState(depthStencilStateType.DisableDepthTest);
+                    renderContext.SetState(depthStencilStateType.DepthTestOff);
                     callback(renderContext, viewport);
-                    renderContext.SetState(depthStencilStateType.EnableDepthTest);
+                    renderContext.SetState(depthStencilStateType.Default);
                     renderContext.PopModelView();
                     break;
                 case Grid.GridDrawMode.Parallel_Perspective:
@@ -831,7 +869,7 @@ namespace devDept.Geometry
             rc.SetProjectionMatrix(viewport.Camera.ntb(projectionMatrix).MatrixAsVectorByColumn);
             callback(rc, viewport);
             rc.PopProjection();
-            rc.SetState(depthStencilStateType.EnableDepthTest);
+            rc.SetState(depthStencilStateType.Default);
         }
 
 
