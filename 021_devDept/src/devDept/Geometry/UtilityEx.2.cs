@@ -95,12 +95,12 @@ namespace devDept.Geometry
             for (int index = 0; index < vertices.Length - 1; index++)
             {
                 // create an arc with the control points
-                Point2D p0 = vertices[index];
-                Point2D p1 = vertices[index + 1];
+                Point3D p0 = vertices[index];
+                Point3D p1 = vertices[index + 1];
                 // Centring each arc on its chord midpoint makes a half circle whose radius is half
                 // the chord, which equals averageRadius for full-length chords. The last chord may
                 // be shorter. Fewer than two points give an empty composite curve.
-                Arc arc1 = new Arc(plane, Point2D.MidPoint(p0, p1), p0, p1);
+                Arc arc1 = new Arc(plane, Point3D.MidPoint(p0, p1), p0.DistanceTo(p1) / 2, p0, p1);
                 curveList.Add(arc1);
             }
 
@@ -888,19 +888,53 @@ namespace devDept.Geometry
         {
             // Near-zero extents are skipped so flat shapes still give a usable size. Example: (0,
             // 5, 3) gives planarMin 5, then min(5, 3) = 3; (0, 0, 0) gives 0.
-            double planarMin = Math.Min(((Point2D)dimension).X, ((Point2D)dimension).Y);
+            double planarMin = Math.Min(dimension.X, dimension.Y);
             if (planarMin < 1E-06)
             {
-                planarMin = Math.Max(((Point2D)dimension).X, ((Point2D)dimension).Y);
+                planarMin = Math.Max(dimension.X, dimension.Y);
             }
 
-            double result = Math.Min(planarMin, ((Point3D)dimension).Z);
+            double result = Math.Min(planarMin, dimension.Z);
             if (result < 1E-06)
             {
-                result = Math.Max(planarMin, ((Point3D)dimension).Z);
+                result = Math.Max(planarMin, dimension.Z);
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// The mitre plane at the joint of two curves: through the joint point, with the normal
+        /// halfway between the curve's tangent and its neighbour's, so it cuts both at the same
+        /// angle. cutVector is the bend axis (normal to both tangents). Returns false when the
+        /// tangents are parallel, where no cut is needed.
+        /// </summary>
+        internal static bool GetCutPlane(Vector3D tangent, Vector3D neighbourTangent, Point3D jointPoint, bool leading, out Plane cutPlane, out Vector3D cutVector)
+        {
+            Vector3D t1 = (Vector3D)tangent.Clone();
+            Vector3D t2 = (Vector3D)neighbourTangent.Clone();
+            t1.Normalize();
+            t2.Normalize();
+            cutVector = Vector3D.Cross(t1, t2);
+            cutPlane = null;
+
+            if (cutVector.Length < 1e-9)
+                return false;
+
+            Vector3D normal = t1 + t2;
+            normal.Normalize();
+            cutPlane = new Plane(jointPoint, normal);
+            return true;
+        }
+
+        /// <summary>
+        /// The point 'to' moved on by distance along the direction from 'from' to 'to'.
+        /// </summary>
+        internal static void OffsetPoint(Point3D from, Point3D to, double distance, out Point3D result)
+        {
+            Vector3D direction = new Vector3D(from, to);
+            direction.Normalize();
+            result = to + direction * distance;
         }
 
         /// <summary>

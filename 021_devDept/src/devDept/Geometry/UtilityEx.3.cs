@@ -594,6 +594,83 @@ namespace devDept.Geometry
             return GetOuterIndexInternal(points); 
         }
 
+        /// <summary>
+        /// The loop whose bounding box has the longest diagonal: the outer loop encloses all the
+        /// others.
+        /// </summary>
+        private static int GetOuterIndexInternal(IList<IList<Point3D>> loops)
+        {
+            int outer = -1;
+            double maxDiagonal = -1;
+            for (int i = 0; i < loops.Count; i++)
+            {
+                Point3D min = Point3D.MaxValue, max = Point3D.MinValue;
+                foreach (Point3D p in loops[i])
+                    Utility.UpdateMinMaxQuick(p, min, max);
+                double diagonal = min.DistanceTo(max);
+                if (diagonal > maxDiagonal)
+                {
+                    maxDiagonal = diagonal;
+                    outer = i;
+                }
+            }
+            return outer;
+        }
+
+        /// <summary>
+        /// Sorts closed 2D loops into outer loops and their holes by nesting: a loop inside an even
+        /// number of others is an outer loop, a loop inside an odd number is a hole of the
+        /// innermost outer loop holding it. The points of each outer loop and of its holes are
+        /// given back too.
+        /// </summary>
+        private static void FindLoopsInternal(Point2D[][] loops, out Point2D[][] outerPoints, out Point2D[][][] innerPoints, out int[] outerIndex, out int[][] innerIndex)
+        {
+            int n = loops.Length;
+            int[] depth = new int[n];
+            int[] parent = new int[n];
+            for (int i = 0; i < n; i++)
+            {
+                parent[i] = -1;
+                for (int j = 0; j < n; j++)
+                {
+                    if (i == j || loops[i].Length == 0 || !Utility.PointInPolygon(loops[i][0], loops[j]))
+                        continue;
+                    depth[i]++;
+                    // The innermost container is the one inside the most others.
+                    if (parent[i] < 0 || ContainsLoop(loops[parent[i]], loops[j]))
+                        parent[i] = j;
+                }
+            }
+
+            List<int> outers = new List<int>();
+            for (int i = 0; i < n; i++)
+                if (depth[i] % 2 == 0)
+                    outers.Add(i);
+
+            outerIndex = outers.ToArray();
+            innerIndex = new int[outerIndex.Length][];
+            outerPoints = new Point2D[outerIndex.Length][];
+            innerPoints = new Point2D[outerIndex.Length][][];
+            for (int k = 0; k < outerIndex.Length; k++)
+            {
+                List<int> holes = new List<int>();
+                for (int i = 0; i < n; i++)
+                    if (depth[i] % 2 == 1 && parent[i] == outerIndex[k])
+                        holes.Add(i);
+
+                innerIndex[k] = holes.ToArray();
+                outerPoints[k] = loops[outerIndex[k]];
+                innerPoints[k] = new Point2D[holes.Count][];
+                for (int h = 0; h < holes.Count; h++)
+                    innerPoints[k][h] = loops[holes[h]];
+            }
+        }
+
+        private static bool ContainsLoop(Point2D[] container, Point2D[] loop)
+        {
+            return loop.Length > 0 && Utility.PointInPolygon(loop[0], container);
+        }
+
         #region draw check
         /// <summary>
         /// Verify if at least one of points is inside or crossing frustum of camera.
