@@ -17,6 +17,11 @@ namespace devDept.Geometry
 		/// <summary>Texture coordinate index of the third vertex.</summary>
 		public int T3 { get; set; }
 
+		/// <summary>Creates an empty triangle.</summary>
+		public RichTriangle()
+		{
+		}
+
 		/// <summary>Creates a triangle whose texture coordinate indices are its vertex indices.</summary>
 		public RichTriangle(int v1, int v2, int v3) : this(v1, v2, v3, v1, v2, v3)
 		{

@@ -18,6 +18,11 @@ namespace devDept.Geometry
 		/// <summary>Normal index of the third vertex.</summary>
 		public int N3 { get; set; }
 
+		/// <summary>Creates an empty triangle.</summary>
+		public SmoothTriangle()
+		{
+		}
+
 		/// <summary>Creates a triangle whose normal indices are its vertex indices.</summary>
 		public SmoothTriangle(int v1, int v2, int v3) : this(v1, v2, v3, v1, v2, v3)
 		{

@@ -251,7 +251,7 @@ namespace devDept.Geometry
             Point3D startPoint = modLine.StartPoint;
             Point3D endPoint = modLine.EndPoint;
             leadingCutoffPlane = (trailingCutoffPlane = null);
-            Vector3D tangent = modLine.Tangent;
+            Vector3D tangent = modLine.StartTangent;
             // Profile and holes are always cloned, so the outputs never alias the inputs even when
             // no cut plane is found.
             profileModified = (ICurve)((Entity)profile).Clone();

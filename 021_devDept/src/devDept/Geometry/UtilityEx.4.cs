@@ -568,6 +568,22 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>
+		/// The plane of coplanar triangles: through the first vertex of the first triangle, with
+		/// the normal of the triangles summed by area, so slivers do not tilt it.
+		/// </summary>
+		private static Plane GetTrianglesPlane( IList<IndexTriangle> triangles, IList<Point3D> vertices )
+		{
+			Vector3D normal = new Vector3D( 0, 0, 0 );
+			foreach( IndexTriangle t in triangles )
+			{
+				Vector3D cross = Vector3D.Cross( new Vector3D( vertices[t.V1], vertices[t.V2] ), new Vector3D( vertices[t.V1], vertices[t.V3] ) );
+				normal = normal + cross;
+			}
+			normal.Normalize();
+			return new Plane( (Point3D)vertices[triangles[0].V1].Clone(), normal );
+		}
+
+		/// <summary>
 		/// Checks whether a mesh (based on coplanar triangles) has normals pointing upward.
 		/// </summary>
 		/// <param name="triangles">Mesh.</param>
@@ -593,7 +609,7 @@ namespace devDept.Geometry
 			Vector3D clonedRay = (Vector3D)ray.Clone();
 
 			//rotate to point near positive X semi axis
-			Vector2D vec = plane.Project( clonedRay ) - plane.Project( new Vector3D( 0, 0, 0 ) );
+			Vector2D vec = (Vector2D)(plane.Project( clonedRay ) - plane.Project( new Vector3D( 0, 0, 0 ) ));
 			vec.Normalize();
 
 			var angle = System.Math.Acos( vec.X );

@@ -1118,7 +1118,7 @@ namespace devDept.Geometry
             // curve type throws.
             if (fcurve is Eyeshot.Entities.Line)
             {
-                result = ((Line)fcurve).Tangent;
+                result = ((Line)fcurve).StartTangent;
             }
             else if (fcurve is Eyeshot.Entities.Arc)
             {

@@ -15,4 +15,17 @@ namespace devDept.Geometry.Properties
 			get { return "The contour data is too small: a closed loop needs at least three points and the closing one."; }
 		}
 	}
+
+	/// <summary>
+	/// Settings of the geometry helpers (the messages of their checks).
+	/// </summary>
+	internal sealed class Settings
+	{
+		internal static Settings Default { get; } = new Settings();
+
+		internal string Mesh_natureNotSupported
+		{
+			get { return "This mesh nature is not supported."; }
+		}
+	}
 }
