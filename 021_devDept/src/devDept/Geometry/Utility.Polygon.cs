@@ -4,6 +4,12 @@ namespace devDept.Geometry
 {
 	public partial class Utility
 	{
+		/// <summary>True when the profile has at least three points and its last point repeats its first.</summary>
+		public static bool IsClosedProfile(IList<Point2D> points)
+		{
+			return points.Count > 2 && points[0].Equals(points[points.Count - 1]);
+		}
+
 		/// <summary>
 		/// Tells whether a polygon, taken on the XY plane, is convex: every turn between consecutive
 		/// edges goes the same way. A closing point equal to the first one is allowed.

@@ -24,6 +24,59 @@ namespace devDept.Geometry
 		#region Triangulate
 
 		/// <summary>
+		/// Turns the outer loop counter-clockwise and the inner loops clockwise, reversing the
+		/// lists in place where needed.
+		/// </summary>
+		static void CheckDir(IList<Point2D> outerLoop, IList<IList<Point2D>> innerLoops)
+		{
+			if (SignedArea(outerLoop) < 0)
+				ReverseInPlace(outerLoop);
+
+			if (innerLoops == null)
+				return;
+
+			foreach (IList<Point2D> loop in innerLoops)
+			{
+				if (SignedArea(loop) > 0)
+					ReverseInPlace(loop);
+			}
+		}
+
+		static double SignedArea(IList<Point2D> loop)
+		{
+			double area = 0;
+			for (int i = 0; i < loop.Count; i++)
+			{
+				Point2D a = loop[i], b = loop[(i + 1) % loop.Count];
+				area += a.X * b.Y - b.X * a.Y;
+			}
+			return area / 2;
+		}
+
+		static void ReverseInPlace(IList<Point2D> loop)
+		{
+			for (int i = 0, k = loop.Count - 1; i < k; i++, k--)
+			{
+				Point2D temp = loop[i];
+				loop[i] = loop[k];
+				loop[k] = temp;
+			}
+		}
+
+		static void BoundingRect(IList<Point2D> points, out Point2D min, out Point2D max)
+		{
+			min = new Point2D(double.MaxValue, double.MaxValue);
+			max = new Point2D(double.MinValue, double.MinValue);
+			foreach (Point2D p in points)
+			{
+				if (p.X < min.X) min.X = p.X;
+				if (p.Y < min.Y) min.Y = p.Y;
+				if (p.X > max.X) max.X = p.X;
+				if (p.Y > max.Y) max.Y = p.Y;
+			}
+		}
+
+		/// <summary>
 		/// Coverts a 2D polygon (inn and outer loop) in a mesh
 		/// </summary>
 		/// <param name="outerLoop"></param>

@@ -38,7 +38,7 @@ namespace devDept.Geometry
         {
             foreach (Tuple<Stack<BlockReference>, Entity> selItem in selEntities)
             {
-                if (object.ReferenceEquals(curSelItem.Item2, selItem.Item2) && Eyeshot.Environment.SelectedItemBase.AreEqualParentStacks(curSelItem.Item1, selItem.Item1))
+                if (object.ReferenceEquals(curSelItem.Item2, selItem.Item2) && SelectedItemBase.AreParentsEqual(curSelItem.Item1, selItem.Item1))
                     return true;
             }
             return false;
@@ -397,7 +397,7 @@ namespace devDept.Geometry
             
             returnValue &= CollectSharedItems(sharedItems, "Layers", env.Layers, toCompareWith.Layers, currId, compareId);
             returnValue &= CollectSharedItems(sharedItems, "Blocks", env.Blocks, toCompareWith.Blocks, currId, compareId);
-            returnValue &= CollectSharedItems(sharedItems, "Materials", env.Materials2, toCompareWith.Materials2, currId, compareId);
+            returnValue &= CollectSharedItems(sharedItems, "Materials", env.Materials, toCompareWith.Materials, currId, compareId);
             returnValue &= CollectSharedItems(sharedItems, "TextStyles", env.TextStyles, toCompareWith.TextStyles, currId, compareId);
             returnValue &= CollectSharedItems(sharedItems, "LineTypes", env.LineTypes, toCompareWith.LineTypes, currId, compareId);
 
@@ -534,7 +534,7 @@ namespace devDept.Geometry
 
         internal static bool IsPointOnSegment(Point3D pt, Segment3D seg)
         {
-            return Math.Abs(pt.DistanceTo(seg)) < 1e-9;
+            return Math.Abs(pt.DistanceTo(seg.PointAt(seg.ClosestPointTo(pt)))) < 1e-9;
         }
 
         private static bool IsProjectedPointOnSegment(Plane pl, Point2D pt2d, Segment3D seg)
