@@ -115,6 +115,13 @@ namespace devDept.Geometry
 			return Distance(this, other);
 		}
 
+		/// <summary>True when the point is within tolerance of the curve (of its closest point on it).</summary>
+		public bool IsOnCurve(devDept.Eyeshot.Entities.ICurve curve, double tolerance)
+		{
+			curve.ClosestPointTo(this, out double t);
+			return DistanceTo(curve.PointAt(t)) <= tolerance;
+		}
+
 		/// <summary>The point halfway between two points.</summary>
 		public static Point3D MidPoint(Point3D p1, Point3D p2)
 		{

@@ -447,5 +447,32 @@ namespace devDept.Eyeshot.Entities
         {
             return new CompositeCurve(this);
         }
+
+        /// <summary>
+        /// The points where two circles lying on a plane cross, and their number (0, 1 when they
+        /// touch, 2); missing points are null.
+        /// </summary>
+        internal static int IntersectionCircleCircle(Circle c1, Circle c2, Plane plane, out Point3D p1, out Point3D p2)
+        {
+            p1 = p2 = null;
+            Point2D a = plane.Project(c1.Center), b = plane.Project(c2.Center);
+            double r1 = c1.Radius, r2 = c2.Radius;
+            double dx = b.X - a.X, dy = b.Y - a.Y;
+            double d = Math.Sqrt(dx * dx + dy * dy);
+
+            if (d == 0 || d > r1 + r2 || d < Math.Abs(r1 - r2))
+                return 0;
+
+            // distance from a's centre to the chord, along the centre line, and half the chord
+            double along = (d * d + r1 * r1 - r2 * r2) / (2 * d);
+            double h = Math.Sqrt(Math.Max(0, r1 * r1 - along * along));
+            double mx = a.X + along * dx / d, my = a.Y + along * dy / d;
+
+            p1 = plane.PointAt(mx - h * dy / d, my + h * dx / d);
+            p2 = plane.PointAt(mx + h * dy / d, my - h * dx / d);
+            if (h == 0)
+                return 1;
+            return 2;
+        }
     }
 }

@@ -29,3 +29,17 @@ namespace devDept.Geometry.Properties
 		}
 	}
 }
+
+namespace devDept.Geometry
+{
+	/// <summary>
+	/// Messages of the geometry constructions.
+	/// </summary>
+	internal static class geometry
+	{
+		internal static string circles_not_on_same_plane
+		{
+			get { return "Circles are not in the same plane."; }
+		}
+	}
+}
