@@ -698,16 +698,16 @@ namespace devDept.Geometry
 			Point3D interPt;
 
 			// Duplicate edges are removed so each shared edge is tested once.
-			int[,] edges1 = GetEdgesWithoutDuplicates(tris1.ToList(), vert1.Length);
+			IndexLine[] edges1 = GetEdgesWithoutDuplicates(tris1.ToList(), vert1.Length);
 			Segment3D seg1;
 
-			for (int i = 0; i < edges1.GetLength(0); i++)
+			for (int i = 0; i < edges1.Length; i++)
 			{
-				seg1 = new Segment3D(vert1[edges1[i, 0]], vert1[edges1[i, 1]]);
+				seg1 = new Segment3D(vert1[edges1[i].V1], vert1[edges1[i].V2]);
 
 				for (int j = 0; j < tris2.Length; j++)
 				{
-					if (seg1.IntersectWith(vert2[tris2[j].V1], vert2[tris2[j].V2], vert2[tris2[j].V3], out interPt))
+					if (seg1.IntersectWith(vert2[tris2[j].V1], vert2[tris2[j].V2], vert2[tris2[j].V3], false, out interPt, out _, out _))
 					{
 						// In strict mode a hit is skipped when it matches a point on the tested
 						// edge or on any edge of the other triangle. Each tolerance equals that
@@ -736,16 +736,16 @@ namespace devDept.Geometry
 
 			// The roles are swapped to catch triangles of the first set pierced only by edges of
 			// the second.
-			int[,] edges2 = GetEdgesWithoutDuplicates(tris2.ToList(), vert2.Length);
+			IndexLine[] edges2 = GetEdgesWithoutDuplicates(tris2.ToList(), vert2.Length);
 			Segment3D seg2;
 
-			for (int i = 0; i < edges2.GetLength(0); i++)
+			for (int i = 0; i < edges2.Length; i++)
 			{
-				seg2 = new Segment3D(vert2[edges2[i, 0]], vert2[edges2[i, 1]]);
+				seg2 = new Segment3D(vert2[edges2[i].V1], vert2[edges2[i].V2]);
 
 				for (int j = 0; j < tris1.Length; j++)
 				{
-					if (seg2.IntersectWith(vert1[tris1[j].V1], vert1[tris1[j].V2], vert1[tris1[j].V3], out interPt))
+					if (seg2.IntersectWith(vert1[tris1[j].V1], vert1[tris1[j].V2], vert1[tris1[j].V3], false, out interPt, out _, out _))
 					{
 						if (!tolerant)
 						{

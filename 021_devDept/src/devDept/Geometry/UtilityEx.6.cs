@@ -38,7 +38,7 @@ namespace devDept.Geometry
 
 			Mesh mesh = new Mesh(nature);
 			int vertexCount = points.Length;
-			mesh.opa = new Point3D[vertexCount];
+			mesh.Vertices = new Point3D[vertexCount];
 			for (int index = 0; index < vertexCount; index++)
 			{
 				Point3D p = points[index];
@@ -46,11 +46,11 @@ namespace devDept.Geometry
 				// default color that can be changed later.
 				if (nature == Mesh.natureType.MulticolorPlain || nature == Mesh.natureType.MulticolorSmooth)
 				{
-					mesh.opa[index] = new PointRGB(p.X, p.Y, p.Z, Color.Beige.R, Color.Beige.G, Color.Beige.B);
+					mesh.Vertices[index] = new PointRGB(p.X, p.Y, p.Z, Color.Beige.R, Color.Beige.G, Color.Beige.B);
 				}
 				else
 				{
-					mesh.opa[index] = new Point3D(p.X, p.Y, p.Z);
+					mesh.Vertices[index] = new Point3D(p.X, p.Y, p.Z);
 				}
 			}
 
@@ -576,7 +576,7 @@ namespace devDept.Geometry
 				// Equal center, radius and angle span, together with a matching start point (or
 				// end point when reversed) and a coincident (or opposite) normal, fix the whole
 				// arc.
-				if (Point3D.AreEqual(arc.Center, arc2.Center, num) && Math.Abs(arc.Radius - arc2.Radius) < 1E-12 && Math.Abs(arc.angle.Length - arc2.angle.Length) <= 1E-12)
+				if (Point3D.AreEqual(arc.Center, arc2.Center, num) && Math.Abs(arc.Radius - arc2.Radius) < 1E-12 && Math.Abs(arc.Domain.Length - arc2.Domain.Length) <= 1E-12)
 				{
 					if (reversed)
 					{
@@ -612,7 +612,7 @@ namespace devDept.Geometry
 				// one lines up with the axis that carries the same radius in the other. For
 				// example, RadiusX 2 and RadiusY 1 along X matches RadiusX 1 and RadiusY 2 whose Y
 				// axis runs along that same line.
-				if (Point3D.AreEqual(ellipticalArc.Center, ellipticalArc2.Center, num) && Math.Abs(ellipticalArc.angle.Length - ellipticalArc2.angle.Length) <= 1E-12 && ((Math.Abs(ellipticalArc.RadiusX - ellipticalArc2.RadiusX) < 1E-12 && Math.Abs(ellipticalArc.RadiusY - ellipticalArc2.RadiusY) < 1E-12 && Vector3D.AreParallel(ellipticalArc.Plane.AxisX, ellipticalArc2.Plane.AxisX)) || (Math.Abs(ellipticalArc.RadiusY - ellipticalArc2.RadiusX) < 1E-12 && Math.Abs(ellipticalArc.RadiusX - ellipticalArc2.RadiusY) < 1E-12 && Vector3D.AreParallel(ellipticalArc.Plane.AxisX, ellipticalArc2.Plane.AxisY))))
+				if (Point3D.AreEqual(ellipticalArc.Center, ellipticalArc2.Center, num) && Math.Abs(ellipticalArc.Domain.Length - ellipticalArc2.Domain.Length) <= 1E-12 && ((Math.Abs(ellipticalArc.RadiusX - ellipticalArc2.RadiusX) < 1E-12 && Math.Abs(ellipticalArc.RadiusY - ellipticalArc2.RadiusY) < 1E-12 && Vector3D.AreParallel(ellipticalArc.Plane.AxisX, ellipticalArc2.Plane.AxisX)) || (Math.Abs(ellipticalArc.RadiusY - ellipticalArc2.RadiusX) < 1E-12 && Math.Abs(ellipticalArc.RadiusX - ellipticalArc2.RadiusY) < 1E-12 && Vector3D.AreParallel(ellipticalArc.Plane.AxisX, ellipticalArc2.Plane.AxisY))))
 				{
 					if (reversed && Point3D.AreEqual(ellipticalArc.StartPoint, ellipticalArc2.EndPoint, num) && Vector3D.AreOpposite(ellipticalArc.Plane.AxisZ, ellipticalArc2.Plane.AxisZ))
 					{

@@ -366,7 +366,7 @@ namespace devDept.Geometry
 			{
 				// Visibility is checked only for top-level entities; entities inside a visible
 				// block reference are all counted, whatever their own or their layer's visibility.
-				if (ent.Visible && layers.GetActiveValueOrDefault(ent.LayerName).Visible)
+				if (ent.Visible && layers.GetLayerOrDefault(ent.LayerName).Visible)
 				{
 					if (ent is BlockReference)
 					{
