@@ -8,7 +8,7 @@ namespace devDept.Eyeshot
 	/// A named line type: a pattern of pen-down (positive), pen-up (negative) and dot (zero) lengths.
 	/// </summary>
 	[Serializable]
-	public class LinePattern : ICloneable
+	public class LinePattern : devDept.Graphics.IKeyedCollectionItem<LinePattern>, ICloneable
 	{
 		public LinePattern(string name, float[] pattern, string description)
 		{
@@ -19,6 +19,11 @@ namespace devDept.Eyeshot
 
 		/// <summary>Gets or sets the name, the key of the pattern in its collection.</summary>
 		public string Name { get; set; }
+
+		public string GetKey()
+		{
+			return Name;
+		}
 
 		/// <summary>Gets or sets the successive pen-down, pen-up and dot lengths; empty or null for a continuous line.</summary>
 		public float[] Pattern { get; set; }

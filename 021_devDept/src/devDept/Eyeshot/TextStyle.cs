@@ -9,7 +9,7 @@ namespace devDept.Eyeshot
 	/// characters, and how much wider than high the characters are drawn.
 	/// </summary>
 	[Serializable]
-	public class TextStyle : ICloneable, ISerializable
+	public class TextStyle : devDept.Graphics.IKeyedCollectionItem<TextStyle>, ICloneable, ISerializable
 	{
 		/// <summary>
 		/// Name of the style a new model's texts use.
@@ -46,6 +46,11 @@ namespace devDept.Eyeshot
 		/// Gets or sets the name the style is kept under in its collection.
 		/// </summary>
 		public string Name { get; set; }
+
+		public string GetKey()
+		{
+			return Name;
+		}
 
 		public string FontFamilyName { get; set; }
 
