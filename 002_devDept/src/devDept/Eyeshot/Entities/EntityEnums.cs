@@ -202,10 +202,7 @@ namespace devDept.Eyeshot.Entities
 				RoadlikeFront,
 
 				///<summary> Simple alignment along the direction of the X axis of the active plane (WorldPlane.Top).</summary>
-				RoadlikeRight,
-
-				///<summary> Profile moved along each segment and cut by mitre planes at the joints (not for a single line)</summary>
-				SweepToMitre
+				RoadlikeRight
 		}
 		#endregion
 }

@@ -106,7 +106,11 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// Roadlike as right. This method RoadlikeRight will maintain the section oriented as the right view.
 		/// </summary>
-		RoadlikeRight
+		RoadlikeRight,
+		/// <summary>
+		/// Moves the section along each piece of the path and cuts the pieces by mitre planes at the joints (not for a single line).
+		/// </summary>
+		SweepToMitre
 	}
 
 
