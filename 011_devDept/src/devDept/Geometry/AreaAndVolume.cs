@@ -1,44 +1,25 @@
 using System;
 using System.Collections.Generic;
-using Mesh = devDept.Eyeshot.Entities.Mesh;
 
 namespace devDept.Geometry
 {
 	/// <summary>
 	/// Sums a property (area or volume) with its centroid over triangles added one set at a time.
 	/// </summary>
-	public abstract class AreaAndVolume
+	public abstract partial class AreaAndVolume
 	{
-		/// <summary>Adds the triangles of every mesh given (none for null).</summary>
-		protected AreaAndVolume(IEnumerable<Mesh> meshes)
-		{
-			if (meshes != null)
-				Add(meshes);
-		}
-
 		/// <summary>Adds triangles given by vertex indices.</summary>
 		public abstract void Add(IList<Point3D> vertices, IList<IndexTriangle> triangles);
-
-		public void Add(Mesh mesh)
-		{
-			Add(mesh.Vertices, mesh.Triangles);
-		}
-
-		public void Add(IEnumerable<Mesh> meshes)
-		{
-			foreach (Mesh mesh in meshes)
-				Add(mesh);
-		}
 	}
 
 	/// <summary>
 	/// Area and area centroid of triangles and planar polygons.
 	/// </summary>
-	public class AreaProperties : AreaAndVolume
+	public partial class AreaProperties : AreaAndVolume
 	{
 		private double sx, sy, sz;
 
-		public AreaProperties(IEnumerable<Mesh> meshes = null) : base(meshes)
+		public AreaProperties()
 		{
 		}
 
@@ -93,12 +74,12 @@ namespace devDept.Geometry
 	/// Volume, centroid and inertia of closed, outward-oriented triangle shells, from the signed
 	/// tetrahedra each triangle makes with the origin.
 	/// </summary>
-	public class VolumeProperties : AreaAndVolume
+	public partial class VolumeProperties : AreaAndVolume
 	{
 		// integrals of 1, x, y, z, x², y², z², xy, yz, zx over the volume
 		private readonly double[] integral = new double[10];
 
-		public VolumeProperties(IEnumerable<Mesh> meshes = null) : base(meshes)
+		public VolumeProperties()
 		{
 		}
 
