@@ -594,6 +594,83 @@ namespace devDept.Geometry
             return GetOuterIndexInternal(points); 
         }
 
+        /// <summary>
+        /// The loop whose bounding box has the longest diagonal: the outer loop encloses all the
+        /// others.
+        /// </summary>
+        private static int GetOuterIndexInternal(IList<IList<Point3D>> loops)
+        {
+            int outer = -1;
+            double maxDiagonal = -1;
+            for (int i = 0; i < loops.Count; i++)
+            {
+                Point3D min = Point3D.MaxValue, max = Point3D.MinValue;
+                foreach (Point3D p in loops[i])
+                    Utility.UpdateMinMaxQuick(p, min, max);
+                double diagonal = min.DistanceTo(max);
+                if (diagonal > maxDiagonal)
+                {
+                    maxDiagonal = diagonal;
+                    outer = i;
+                }
+            }
+            return outer;
+        }
+
+        /// <summary>
+        /// Sorts closed 2D loops into outer loops and their holes by nesting: a loop inside an even
+        /// number of others is an outer loop, a loop inside an odd number is a hole of the
+        /// innermost outer loop holding it. The points of each outer loop and of its holes are
+        /// given back too.
+        /// </summary>
+        private static void FindLoopsInternal(Point2D[][] loops, out Point2D[][] outerPoints, out Point2D[][][] innerPoints, out int[] outerIndex, out int[][] innerIndex)
+        {
+            int n = loops.Length;
+            int[] depth = new int[n];
+            int[] parent = new int[n];
+            for (int i = 0; i < n; i++)
+            {
+                parent[i] = -1;
+                for (int j = 0; j < n; j++)
+                {
+                    if (i == j || loops[i].Length == 0 || !Utility.PointInPolygon(loops[i][0], loops[j]))
+                        continue;
+                    depth[i]++;
+                    // The innermost container is the one inside the most others.
+                    if (parent[i] < 0 || ContainsLoop(loops[parent[i]], loops[j]))
+                        parent[i] = j;
+                }
+            }
+
+            List<int> outers = new List<int>();
+            for (int i = 0; i < n; i++)
+                if (depth[i] % 2 == 0)
+                    outers.Add(i);
+
+            outerIndex = outers.ToArray();
+            innerIndex = new int[outerIndex.Length][];
+            outerPoints = new Point2D[outerIndex.Length][];
+            innerPoints = new Point2D[outerIndex.Length][][];
+            for (int k = 0; k < outerIndex.Length; k++)
+            {
+                List<int> holes = new List<int>();
+                for (int i = 0; i < n; i++)
+                    if (depth[i] % 2 == 1 && parent[i] == outerIndex[k])
+                        holes.Add(i);
+
+                innerIndex[k] = holes.ToArray();
+                outerPoints[k] = loops[outerIndex[k]];
+                innerPoints[k] = new Point2D[holes.Count][];
+                for (int h = 0; h < holes.Count; h++)
+                    innerPoints[k][h] = loops[holes[h]];
+            }
+        }
+
+        private static bool ContainsLoop(Point2D[] container, Point2D[] loop)
+        {
+            return loop.Length > 0 && Utility.PointInPolygon(loop[0], container);
+        }
+
         #region draw check
         /// <summary>
         /// Verify if at least one of points is inside or crossing frustum of camera.
@@ -618,6 +695,44 @@ namespace devDept.Geometry
             return false;
         }
 
+
+        /// <summary>
+        /// Tells whether a triangle is inside the frustum or crosses it: what is left of the
+        /// triangle after clipping it by every frustum plane (normals pointing inward) is not empty.
+        /// </summary>
+        internal static bool InsideOrCrossingFrustum(Point3D p1, Point3D p2, Point3D p3, Plane[] frustum)
+        {
+            return ClipByFrustum(new List<Point3D> { p1, p2, p3 }, frustum);
+        }
+
+        internal static bool InsideOrCrossingFrustumQuad(Point3D p1, Point3D p2, Point3D p3, Point3D p4, Plane[] frustum)
+        {
+            return ClipByFrustum(new List<Point3D> { p1, p2, p3, p4 }, frustum);
+        }
+
+        private static bool ClipByFrustum(List<Point3D> polygon, Plane[] frustum)
+        {
+            foreach (Plane plane in frustum)
+            {
+                List<Point3D> clipped = new List<Point3D>(polygon.Count + 1);
+                for (int i = 0; i < polygon.Count; i++)
+                {
+                    Point3D a = polygon[i], b = polygon[(i + 1) % polygon.Count];
+                    double da = plane.DistanceTo(a), db = plane.DistanceTo(b);
+                    if (da >= 0)
+                        clipped.Add(a);
+                    if ((da >= 0) != (db >= 0))
+                    {
+                        double t = da / (da - db);
+                        clipped.Add(new Point3D(a.X + t * (b.X - a.X), a.Y + t * (b.Y - a.Y), a.Z + t * (b.Z - a.Z)));
+                    }
+                }
+                if (clipped.Count == 0)
+                    return false;
+                polygon = clipped;
+            }
+            return true;
+        }
 
         /// <summary>
         /// Verify if at least one of points is inside or crossing frustum of camera.
@@ -717,8 +832,8 @@ namespace devDept.Geometry
             Segment2D screenSeg;
             
             var rc = myParams.Environment.renderContext;
-            Camera.ntr(rc, myParams.ModelViewProj, myParams.ViewFrame, a.X, a.Y, a.Z, out double pa_X, out double pa_Y, out double pa_Z);
-            Camera.ntr(rc, myParams.ModelViewProj, myParams.ViewFrame, b.X, b.Y, b.Z, out double pb_X, out double pb_Y, out double pb_Z);
+            Camera.ProjectMultiThreadSafe(rc, myParams.ModelViewProj, myParams.ViewFrame, a.X, a.Y, a.Z, out double pa_X, out double pa_Y, out double pa_Z);
+            Camera.ProjectMultiThreadSafe(rc, myParams.ModelViewProj, myParams.ViewFrame, b.X, b.Y, b.Z, out double pb_X, out double pb_Y, out double pb_Z);
 
 
             // Projected depth above 1 marks a point behind the camera in perspective, where its
@@ -744,7 +859,7 @@ namespace devDept.Geometry
         #region else
         internal static bool IsPointInScreenPolygon (Point3D a, ScreenPolygonParams myParams)
         {
-            Camera.ntr(myParams.Environment.renderContext,myParams.ModelViewProj, myParams.ViewFrame, a.X, a.Y, a.Z, out double pa_X, out double pa_Y, out double pa_Z);
+            Camera.ProjectMultiThreadSafe(myParams.Environment.renderContext,myParams.ModelViewProj, myParams.ViewFrame, a.X, a.Y, a.Z, out double pa_X, out double pa_Y, out double pa_Z);
             if (pa_Z > 1.0) return false; // because in "perspective" the point will be magnified if behind the camera.(pa_Z > 1.0 is behind camera in perspective)
             
             if (PointInPolygon(new Point2D(pa_X, pa_Y), myParams.ScreenPolygon)) return true;
@@ -753,6 +868,13 @@ namespace devDept.Geometry
         }
 
         internal static bool IsBlockLike(Entity entity) => (entity.oql()) || entity is BlockReference;
+
+        /// <summary>Entities made of faces (meshes, solids), drawn lit.</summary>
+        internal static bool IsSolid(Entity entity) => entity is IFace;
+
+        internal static bool IsCurve(Entity entity) => entity is ICurve;
+
+        internal static bool IsPolyline(Entity entity) => entity is LinearPath;
 
         internal static void ComputeDepthRange(Camera camera, Point3D[] points, out double near, out double far)
         {
@@ -799,9 +921,9 @@ namespace devDept.Geometry
                     // switched back on after the callback.
                     renderContext.PushModelView();
                     renderContext.SetModelViewMatrix(viewport.Camera.ModelViewMatrix);
-                    renderContext.SetState(depthStencilStateType.DisableDepthTest);
+                    renderContext.SetState(depthStencilStateType.DepthTestOff);
                     callback(renderContext, viewport);
-                    renderContext.SetState(depthStencilStateType.EnableDepthTest);
+                    renderContext.SetState(depthStencilStateType.Default);
                     renderContext.PopModelView();
                     break;
                 case Grid.GridDrawMode.Parallel_Perspective:
@@ -824,7 +946,7 @@ namespace devDept.Geometry
             rc.SetProjectionMatrix(viewport.Camera.ntb(projectionMatrix).MatrixAsVectorByColumn);
             callback(rc, viewport);
             rc.PopProjection();
-            rc.SetState(depthStencilStateType.EnableDepthTest);
+            rc.SetState(depthStencilStateType.Default);
         }
 
 
@@ -875,7 +997,7 @@ namespace devDept.Geometry
                 // count 9 covers three points.
                 for (int i = 0; i < count; i += 3)
                 {
-                    if (!Camera.nqz(pointArray[i], pointArray[i + 1], pointArray[i + 2], frustum))
+                    if (!Camera.IsInFrustum(pointArray[i], pointArray[i + 1], pointArray[i + 2], frustum))
                         return false;
                 }
             }
@@ -885,7 +1007,7 @@ namespace devDept.Geometry
                 for (int i = 0; i < count; i += 3)
                 {
                     var tempPt = Transformation.ActOnLeftOne(pointArray[i], pointArray[i + 1], pointArray[i + 2], matrix);
-                    if (!Camera.nqz(tempPt[0], tempPt[1], tempPt[2], frustum))
+                    if (!Camera.IsInFrustum(tempPt[0], tempPt[1], tempPt[2], frustum))
                         return false;
                 }
             }

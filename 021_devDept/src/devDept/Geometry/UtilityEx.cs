@@ -38,7 +38,7 @@ namespace devDept.Geometry
         {
             foreach (Tuple<Stack<BlockReference>, Entity> selItem in selEntities)
             {
-                if (object.ReferenceEquals(curSelItem.Item2, selItem.Item2) && Eyeshot.Environment.SelectedItemBase.AreEqualParentStacks(curSelItem.Item1, selItem.Item1))
+                if (object.ReferenceEquals(curSelItem.Item2, selItem.Item2) && SelectedItemBase.AreParentsEqual(curSelItem.Item1, selItem.Item1))
                     return true;
             }
             return false;
@@ -397,7 +397,7 @@ namespace devDept.Geometry
             
             returnValue &= CollectSharedItems(sharedItems, "Layers", env.Layers, toCompareWith.Layers, currId, compareId);
             returnValue &= CollectSharedItems(sharedItems, "Blocks", env.Blocks, toCompareWith.Blocks, currId, compareId);
-            returnValue &= CollectSharedItems(sharedItems, "Materials", env.Materials2, toCompareWith.Materials2, currId, compareId);
+            returnValue &= CollectSharedItems(sharedItems, "Materials", env.Materials, toCompareWith.Materials, currId, compareId);
             returnValue &= CollectSharedItems(sharedItems, "TextStyles", env.TextStyles, toCompareWith.TextStyles, currId, compareId);
             returnValue &= CollectSharedItems(sharedItems, "LineTypes", env.LineTypes, toCompareWith.LineTypes, currId, compareId);
 
@@ -534,7 +534,7 @@ namespace devDept.Geometry
 
         internal static bool IsPointOnSegment(Point3D pt, Segment3D seg)
         {
-            return Math.Abs(pt.DistanceTo(seg)) < 1e-9;
+            return Math.Abs(pt.DistanceTo(seg.PointAt(seg.ClosestPointTo(pt)))) < 1e-9;
         }
 
         private static bool IsProjectedPointOnSegment(Plane pl, Point2D pt2d, Segment3D seg)
@@ -736,6 +736,83 @@ namespace devDept.Geometry
             }
 
             return returnValue;
+        }
+
+        internal static Size ScaleForDpi(Size s, SizeF factor)
+        {
+            return new Size((int)(s.Width * factor.Width), (int)(s.Height * factor.Height));
+        }
+
+        internal static Point ScaleForDpi(Point p, SizeF factor)
+        {
+            return new Point((int)(p.X * factor.Width), (int)(p.Y * factor.Height));
+        }
+
+        /// <summary>
+        /// A single value scales by the width factor only, so horizontal and vertical DPI are
+        /// assumed to be equal.
+        /// </summary>
+        internal static int ScaleForDpi(int i, SizeF factor)
+        {
+            return (int)(i * factor.Width);
+        }
+
+        internal static float ScaleForDpi(float f, SizeF factor)
+        {
+            return f * factor.Width;
+        }
+
+        /// <summary>
+        /// Returns a new font of the same family, style and unit scaled by the width factor, or
+        /// null for null input. The old font is disposed only when disposeOld is set.
+        /// </summary>
+        internal static Font ScaleFontForDpi(Font f, bool disposeOld, SizeF factor)
+        {
+            Font font = null;
+            if (f != null)
+            {
+                font = new Font(f.FontFamily.Name, ScaleForDpi(f.Size, factor), f.Style, f.Unit);
+                if (disposeOld)
+                    f.Dispose();
+            }
+            return font;
+        }
+
+        /// <summary>
+        /// Builds a GDI+ font from WPF font settings, its size multiplied by scalingRatio.
+        /// </summary>
+        public static Font GetFont(System.Windows.Media.FontFamily fontFamily, System.Windows.FontStyle fontStyle, System.Windows.FontWeight fontWeight, double fontSize, float scalingRatio = 1f)
+        {
+            // WPF sizes are in 1/96 inch and GDI+ points are 1/72 inch. For example, 16 becomes 12
+            // points.
+            float sizeInPoints = Convert.ToSingle(fontSize * scalingRatio * 72 / 96);
+
+            if (fontFamily == null)
+                fontFamily = System.Windows.SystemFonts.CaptionFontFamily;
+
+            // The first family name is taken, whatever its language key.
+            string englishString = fontFamily.FamilyNames.FirstOrDefault().Value;
+
+            // translate fontStyle to GDI+ styles
+            System.Drawing.FontStyle styles = System.Drawing.FontStyle.Regular;
+            if (fontStyle == System.Windows.FontStyles.Italic || fontStyle == System.Windows.FontStyles.Oblique)
+            {
+                styles = System.Drawing.FontStyle.Italic;
+            }
+            // ... and fontWeight
+            if (fontWeight == System.Windows.FontWeights.Bold
+                || fontWeight == System.Windows.FontWeights.Black
+                || fontWeight == System.Windows.FontWeights.DemiBold
+                || fontWeight == System.Windows.FontWeights.ExtraBlack
+                || fontWeight == System.Windows.FontWeights.ExtraBold
+                || fontWeight == System.Windows.FontWeights.Heavy
+                || fontWeight == System.Windows.FontWeights.SemiBold
+                || fontWeight == System.Windows.FontWeights.UltraBlack
+                || fontWeight == System.Windows.FontWeights.UltraBold)
+            {
+                styles = styles | System.Drawing.FontStyle.Bold;
+            }
+            return new Font(englishString, sizeInPoints, styles);
         }
 
         #endregion
@@ -1041,7 +1118,7 @@ namespace devDept.Geometry
             // curve type throws.
             if (fcurve is Eyeshot.Entities.Line)
             {
-                result = ((Line)fcurve).Tangent;
+                result = ((Line)fcurve).StartTangent;
             }
             else if (fcurve is Eyeshot.Entities.Arc)
             {
