@@ -164,20 +164,4 @@ namespace devDept.Eyeshot
 
         public Material InsideSelectionMaterial { get; set; }
     }
-
-    /// <summary>
-    /// What an entity needs to draw its direction arrows: the draw parameters and the height in
-    /// pixels of the viewport.
-    /// </summary>
-    public class DrawDirectionParams : DrawParams
-    {
-        public DrawDirectionParams(Stack<BlockReference> parents) : base(parents)
-        {
-        }
-
-        /// <summary>
-        /// Height in pixels of the viewport the arrows are drawn in.
-        /// </summary>
-        public int Height { get; set; }
-    }
 }

@@ -111,10 +111,5 @@ namespace devDept.Eyeshot
         /// <summary>The items picked one by one in leaf selection.</summary>
         public List<SelectedItem> LeafSelectionInfo { get; set; } = new List<SelectedItem>();
 
-        /// <summary>The workspace the selection is made in, with its display settings.</summary>
-        internal IWorkspaceInternal workspaceInternal
-        {
-            get { return Workspace as IWorkspaceInternal; }
-        }
     }
 }

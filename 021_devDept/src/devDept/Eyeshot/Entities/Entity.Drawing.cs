@@ -175,12 +175,6 @@ namespace devDept.Eyeshot.Entities
         internal EntityGraphicsData drawData;
 
         /// <summary>
-        /// Whether the entity was found visible and inside the view frustum when the scene last
-        /// computed it; simplified redraws read it instead of testing again.
-        /// </summary>
-        internal bool visibleAndInFrustum;
-
-        /// <summary>
         /// Makes the graphics data the entity compiles into, once.
         /// </summary>
         protected virtual void InitGraphicsData(RenderContextBase renderContext)
@@ -196,42 +190,6 @@ namespace devDept.Eyeshot.Entities
         {
             InitGraphicsData(data.RenderContext);
             RegenMode = regenType.NotNeeded;
-        }
-
-        /// <summary>
-        /// Whether the bounding box of the entity spans less than <see cref="IsSmallParams.SmallSize"/>
-        /// pixels on screen in both directions, so drawing and picking can skip it. An entity with
-        /// no box, or with a corner behind the eye, is not small.
-        /// </summary>
-        protected internal virtual bool IsSmall(IsSmallParams data)
-        {
-            if (boxMin == null || boxMax == null)
-                return false;
-
-            double[] m = data.ModelViewProj;
-            double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
-
-            for (int i = 0; i < 8; i++)
-            {
-                double x = (i & 1) == 0 ? boxMin.X : boxMax.X;
-                double y = (i & 2) == 0 ? boxMin.Y : boxMax.Y;
-                double z = (i & 4) == 0 ? boxMin.Z : boxMax.Z;
-
-                double w = m[3] * x + m[7] * y + m[11] * z + m[15];
-                if (w <= 0)
-                    return false;
-
-                // Normalized device coordinates to pixels of the view frame (x, y, width, height).
-                double sx = ((m[0] * x + m[4] * y + m[8] * z + m[12]) / w + 1) / 2 * data.ViewFrame[2];
-                double sy = ((m[1] * x + m[5] * y + m[9] * z + m[13]) / w + 1) / 2 * data.ViewFrame[3];
-
-                if (sx < minX) minX = sx;
-                if (sx > maxX) maxX = sx;
-                if (sy < minY) minY = sy;
-                if (sy > maxY) maxY = sy;
-            }
-
-            return maxX - minX < data.SmallSize && maxY - minY < data.SmallSize;
         }
 
         /// <summary>Draws the compiled graphics data.</summary>
@@ -367,12 +325,6 @@ namespace devDept.Eyeshot.Entities
         public virtual void SetLineWeight(RenderContextBase renderContext, float weight)
         {
             renderContext.SetLineSize(weight);
-        }
-
-        /// <summary>Draws the entity selected in flat display mode: as it is drawn selected.</summary>
-        protected internal virtual void DrawFlatSelected(DrawParams data)
-        {
-            DrawSelected(data);
         }
 
         /// <summary>Lets an entity set the line weight of its silhouettes; the base keeps the current one.</summary>

@@ -333,36 +333,6 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
-        /// The vertices placed by the traversal transformation. Returns false when there are none.
-        /// </summary>
-        protected internal virtual bool GetAllVertices(TraversalParams data, out IList<Point3D> vertices)
-        {
-            List<Point3D> points = new List<Point3D>();
-            if (_vertices != null)
-            {
-                Transformation xform = data?.Transformation;
-                foreach (Point3D v in _vertices)
-                    points.Add(xform == null ? v : xform * v);
-            }
-
-            vertices = points;
-            return points.Count > 0;
-        }
-
-        /// <summary>
-        /// Whether the entity shows: it and the block references it is reached through are visible, and so is
-        /// its layer when it is one of <paramref name="layers"/>. The attribute reference mode only concerns
-        /// attribute references.
-        /// </summary>
-        protected internal virtual bool IsVisible(Stack<BlockReference> parents, LayerKeyedCollection layers, attributeReferenceVisibilityType attributeReferenceVisibility)
-        {
-            if (!GetVisibility(parents))
-                return false;
-
-            return layers == null || LayerName == null || !layers.Contains(LayerName) || layers[LayerName].Visible;
-        }
-
-        /// <summary>
         /// The coordinates of the vertices, three floats each, placed by the traversal transformation.
         /// </summary>
         protected internal virtual bool GetAllVertices(TraversalParams data, out IList<float> verticesCoords)
