@@ -958,7 +958,7 @@ namespace devDept.Eyeshot.Control
 
 				ProcessSelectionVisibleOnly(r, true, false, mediator, true, true);
 
-				// A change is reported only without an offscreen context and while agak is false.
+				// A change is reported only without an offscreen context and while cameraMoveStarted is false.
 				if (!HasOffscreenContext() && !cameraMoveStarted)
 					l = mediator.AddedItems.Count > 0 || mediator.RemovedItems.Count > 0;
 			}

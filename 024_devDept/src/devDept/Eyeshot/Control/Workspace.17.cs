@@ -773,7 +773,7 @@ namespace devDept.Eyeshot.Control
                 {
                     return;
                 }
-                // Wheel zoom is ignored during another camera move, and while agae is set unless a
+                // Wheel zoom is ignored during another camera move, and while isDragging is set unless a
                 // polygon selection is under way.
                 if (Moving || (isDragging && !IsSelectByPolygonAction()))
                 {
