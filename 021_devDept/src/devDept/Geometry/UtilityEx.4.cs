@@ -903,13 +903,16 @@ namespace devDept.Geometry
 			double factor = 1;
 			switch( units )
 			{
-				case linearUnitsType.Meters:
+				case linearUnitsType.Centimeters:
+					factor = 10;
+					break;
+				case linearUnitsType.Decimeters:
 					factor = 100;
 					break;
-				case linearUnitsType.Kilometers:
+				case linearUnitsType.Meters:
 					factor = 1000;
 					break;
-				case linearUnitsType.Thousand_Kilometers:
+				case linearUnitsType.Kilometers:
 					factor = 1000000;
 					break;
 				case linearUnitsType.Inches:
