@@ -40,7 +40,7 @@ namespace devDept.Eyeshot.Control
             // Display settings are overridden only when origin symbols, a visible manipulator or
             // custom origin items are present. Otherwise both backups stay null and nothing is
             // restored at the end.
-            if (vp.OriginSymbols != null || Manipulator.Visible || agab.AddedItems.Count > 0)
+            if (vp.OriginSymbols != null || Manipulator.Visible || mediator.AddedItems.Count > 0)
             {
                 if (HasDynamicSelectionColorTransparency() && !myParams.PlanarReflections)
                     EnsureDynamicSelectionCompositing();
@@ -90,7 +90,7 @@ namespace devDept.Eyeshot.Control
 
             // This must be the same condition as the earlier one, so that a settings backup taken
             // there is always restored here.
-            if (vp.OriginSymbols != null || Manipulator.Visible || agab.AddedItems.Count > 0)
+            if (vp.OriginSymbols != null || Manipulator.Visible || mediator.AddedItems.Count > 0)
             {
                 // Scene lighting is set before the selection overlay. The overlay is drawn while
                 // the Flat override is still active and before the original display mode comes
@@ -183,7 +183,7 @@ namespace devDept.Eyeshot.Control
 
             // The selection box is drawn only in the current viewport, and only when selection is
             // allowed.
-            if (agae && isCurrentViewport)
+            if (isDragging && isCurrentViewport)
                 vp.DrawSelectionBox(RenderContext, vp, SelectionBoxColors, vp.Size.Height, currentAction,
                     MouseDownPosition, LastMousePosition);
 

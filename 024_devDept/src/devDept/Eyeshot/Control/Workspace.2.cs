@@ -47,7 +47,7 @@ namespace devDept.Eyeshot.Control
 			SelectionFilter = selectionFilterType.Entity;
 			CurrentCursor = Cursors.Default;
 			lassoSelector = new LassoSelector();
-			lightSettings = new LightSettings[] { CreateKeyLight(), CreateFillLight(), CreateBackLight(), CreateTopLight(), CreateWhiteLight1(), CreateWhiteLight2(), CreateWhiteLight3(), CreateWhiteLight4() };
+			lights = new LightSettings[] { CreateKeyLight(), CreateFillLight(), CreateBackLight(), CreateTopLight(), CreateWhiteLight1(), CreateWhiteLight2(), CreateWhiteLight3(), CreateWhiteLight4() };
 			globalAmbient = Color.FromArgb(50, 50, 50);
 			NearClipDistance = DefaultZeroValue();
 			FarClipDistance = 0.2;
@@ -58,12 +58,12 @@ namespace devDept.Eyeshot.Control
 			SelectionOptions = new SelectionSettings();
 			DisplayModeOptions = CreateWireframeDisplaySettings();
 			ShadedDisplayOptions = CreateShadedDisplaySettings();
-			displayModeSettingsFlat = CreateFlatDisplaySettings();
+			flatSettings = CreateFlatDisplaySettings();
 			RenderedDisplayOptions = CreateRenderedDisplaySettings();
 			OrientationMode = orientationType.UpAxisZ;
 			ZoomFactor = 1f;
 			WaitCursorMode2 = waitCursorType.RegenAndBoundingBox;
-			isInFrustumControlVertices = DefaultIntegerValue();
+			fpsTarget = DefaultIntegerValue();
 			HiddenLinesOptions = CreateDefaultHiddenLinesSettings();
 			ProgressIndicator = new ProgressBar();
 			compileWires = true;
@@ -176,18 +176,18 @@ namespace devDept.Eyeshot.Control
 
 			RedrawCurrent();
 
-			agad = true;
+			refreshPending = true;
 
 			// A stopped timer means this move begins a new motion. The cursor is centred in the
 			// viewport and CameraMoveBegin is raised once. Later packets only restart the timer,
 			// so the begin event does not repeat while motion continues.
-			if (!agan.Enabled)
+			if (!debouncingTimer.Enabled)
 			{
 				vp.SetCursorPositionProgrammatically(vp.Size.Width / 2, vp.Size.Height / 2);
 				RaiseCameraMoveBegin(GetActiveViewportIndex());
 			}
 
-			agan.Stop();
+			debouncingTimer.Stop();
 			StartRefreshTimer();
 		}
 

@@ -194,7 +194,7 @@ namespace devDept.Eyeshot.Control
 		    switch (displayMode)
 		    {
 				case displayType.Wireframe:               return DisplayModeOptions;
-				case displayType.Flat:                    return displayModeSettingsFlat;
+				case displayType.Flat:                    return flatSettings;
 				case displayType.Shaded:                  return ShadedDisplayOptions;
 				case displayType.Rendered:                return RenderedDisplayOptions;
 				case displayType.HiddenLines:             return HiddenLinesOptions;

@@ -852,7 +852,7 @@ namespace devDept.Eyeshot.Control
                         pass = PrimaryPass;
                     break;
 				case displayType.Flat:
-                    if (displayModeSettingsFlat.ColorMethod == flatColorMethodType.TransparentMaterial)
+                    if (flatSettings.ColorMethod == flatColorMethodType.TransparentMaterial)
                         pass = SecondaryPass;
                     else
                         pass = PrimaryPass;
