@@ -306,15 +306,15 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private readonly Queue<double> FrameTimes;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int CurrentFrameIndex;
+		private int progressiveBatchSize;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int DroppedFrameCount;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool IsFpsVisible;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int fpsTarget;
+		private int progressiveStartIndex;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool useFpsForRegen;
+		private bool transparencyPassStarted;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private int FpsCounter;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -365,7 +365,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private string TertiaryLabel;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private ObjectManipulator tempLinEntityController;
+		private ObjectManipulator objectManipulator;
 
 		#region Entity Manipulation
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -479,17 +479,22 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private SelectionChangedEventArgs mediator;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool doPan;
+		private bool isMoving;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal bool slidingInertia;
+		internal bool refreshPending;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal bool rotateToFixPoint;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private CameraMoveEventHandler CameraPanned;
+		private CameraMoveEventHandler cameraMoveBegin;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private CameraMoveEventHandler CameraRolled;
+		private CameraMoveEventHandler cameraMoveEnd;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private CameraMoveEventHandler CameraZoomed;
+		private CameraMoveEventHandler cameraChanged;
+		/// <summary>
+		/// Minimum time in ms between two CameraChanged events while the camera moves.
+		/// </summary>
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		private int cameraChangedFrequency = 100;
 		/// <summary>
 		/// System.Timers.Timer raises Elapsed on a thread-pool thread unless SynchronizingObject is
 		/// set. The animation handler therefore cannot assume it runs on the UI thread.
@@ -497,11 +502,11 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal System.Timers.Timer AnimationTimer;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool tempLinAttChanged;
+		private bool cameraMoveStarted;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal bool mustUpdate;
+		internal bool cameraMoveEventsSuppressed;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool firstRegen;
+		private bool navigationActive;
 		/// <summary>
 		/// A Windows Forms timer raises Tick on the UI thread through the message loop. Tick only
 		/// fires while that loop is pumping, and handlers may touch the control directly.
@@ -518,13 +523,13 @@ namespace devDept.Eyeshot.Control
 		private ViewportList viewports;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int width;
+		private int activeViewportIndex;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private DesignTimeFuncHandler DesignTimePrint;
+		private DesignTimeFuncHandler viewportsDesignTime;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private DesignTimeFuncHandler DesignTimeSaveImage;
+		private DesignTimeFuncHandler restoreDesignTime;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private bool firstDraw;
+		private bool updatesSuspended;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal BoundingBoxSettings boundingBoxSettings;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -570,7 +575,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal waitCursorType WaitCursorMode2;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int mouseMoveBehavior;
+		private int fpsTarget;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private Camera.perspectiveFitType perspectiveFitType;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
