@@ -600,7 +600,7 @@ namespace devDept.Eyeshot.Control
 					renderContext.EnableThickLines();
 					break;
 
-				case shaderPrimitiveType.Vertex:
+				case shaderPrimitiveType.Point:
 					renderContext.EnableThickPoints();
 					break;
 			}
@@ -624,7 +624,7 @@ namespace devDept.Eyeshot.Control
 					renderContext.EnableThickLines();
 					break;
 
-				case shaderPrimitiveType.Vertex:
+				case shaderPrimitiveType.Point:
 					renderContext.EnableThickPoints();
 					break;
 			}
@@ -687,7 +687,7 @@ namespace devDept.Eyeshot.Control
 					ApplyWireframeColorSelection(drawParams, currentColor, selectionColor, selectionFound);
 					break;
 
-				case shaderPrimitiveType.Vertex:
+				case shaderPrimitiveType.Point:
 					renderContext.SetLighting(false);
 					renderContext.SetShader(shaderType.BasicWireframe);
 					renderContext.EnableThickPoints();
@@ -773,7 +773,7 @@ namespace devDept.Eyeshot.Control
 					case shaderPrimitiveType.Line:
 						renderContext.EnableThickLinesInPolygonLineMode();
 						break;
-					case shaderPrimitiveType.Vertex:
+					case shaderPrimitiveType.Point:
 						renderContext.EnableThickPointsInPolygonLineMode();
 						break;
 				}

@@ -267,7 +267,7 @@ namespace devDept.Eyeshot.Control
 			{
 				if (drawParams.ShaderParams != null)
 				{
-					drawParams.ShaderParams.PrimitiveType = shaderPrimitiveType.TriangleStripWithAdj;
+					drawParams.ShaderParams.PrimitiveType = shaderPrimitiveType.Polygon;
 				}
 				RenderParams renderParams = (RenderParams) drawParams;
 				// The material is resolved with the current ForceGray, so gray entities get the
@@ -430,7 +430,7 @@ namespace devDept.Eyeshot.Control
 
 		private void DrawHiddenLinesEntity(DrawParams selectionFilter, Entity ent, GfxAttributesWire attributes)
 		{
-			if (HiddenLinesOptions.ColorMethod == hiddenLinesColorMethodType.UseMaterial && !selectionFilter.ForceGray)
+			if (HiddenLinesOptions.ColorMethod == hiddenLinesColorMethodType.EntityMaterial && !selectionFilter.ForceGray)
 			{
 				ent.DrawHiddenLinesMaterial((RenderParams)selectionFilter);
 			}
@@ -461,7 +461,7 @@ namespace devDept.Eyeshot.Control
 			// Surface primitives that are selected set up their shader here and return early. Lit
 			// adjacency faces are used when the entity itself is selected, and unlit wire when the
 			// selection is only inherited.
-			if (ent.GetPrimitiveTypeForHiddenLines(drawEntitiesParams.DrawParams) == shaderPrimitiveType.TriangleStripWithAdj)
+			if (ent.GetPrimitiveTypeForHiddenLines(drawEntitiesParams.DrawParams) == shaderPrimitiveType.Polygon)
 			{
 				if (selected)
 				{
@@ -522,13 +522,13 @@ namespace devDept.Eyeshot.Control
 			Material material = null;
 			// A material is looked up only for surface primitives. Lines and points always pass a
 			// null material.
-			if (drawEntitiesParams.UseMaterial && primitiveType == shaderPrimitiveType.TriangleStripWithAdj)
+			if (drawEntitiesParams.UseMaterial && primitiveType == shaderPrimitiveType.Polygon)
 				material = attributes.GetMaterial(Materials, GetDefaultMaterial(), drawEntitiesParams.DrawParams.ForceGray, this, ent);
 
 			Color color = Color.White;
 			switch (primitiveType)
 			{
-				case shaderPrimitiveType.TriangleStripWithAdj:
+				case shaderPrimitiveType.Polygon:
 				{
 					// Text uses the wire color even on surfaces, and the active shader rather than
 					// the fallback one.
@@ -556,14 +556,14 @@ namespace devDept.Eyeshot.Control
 
 					break;
 				}
-				case shaderPrimitiveType.Lines:
+				case shaderPrimitiveType.Line:
 					color = attributes.GetWireColor(drawEntitiesParams.DrawParams.ForceGray, (IWorkspaceInternal)this, ent);
 					if (!IsEntityVisibleForPass(drawEntitiesParams, ent, useDistanceAttribute, color, material))
 						return false;
 					RenderContext.EnableThickLines();
 					drawEntitiesParams.SetMatrixAndColorForWire(drawEntitiesParams.ShaderParams, drawEntitiesParams.DrawParams, ent.entityNature, color, null, selected, drawEntitiesParams.DrawParams.WireSelectionColor, ent.SelectedInternal());
 					break;
-				case shaderPrimitiveType.Points:
+				case shaderPrimitiveType.Point:
 					color = attributes.GetWireColor(drawEntitiesParams.DrawParams.ForceGray, (IWorkspaceInternal)this, ent);
 					if (!IsEntityVisibleForPass(drawEntitiesParams, ent, useDistanceAttribute, color, material))
 						return false;
@@ -621,7 +621,7 @@ namespace devDept.Eyeshot.Control
 					{
 						// Selected entities always take the plain hidden-lines path, so the
 						// selection color is not replaced by the material.
-						if (!selected && HiddenLinesOptions.ColorMethod == hiddenLinesColorMethodType.UseMaterial)
+						if (!selected && HiddenLinesOptions.ColorMethod == hiddenLinesColorMethodType.EntityMaterial)
 						{
 							ent.DrawHiddenLinesMaterial((RenderParams)drawParams.DrawParams);
 						}
@@ -846,13 +846,13 @@ namespace devDept.Eyeshot.Control
                     pass = SecondaryPass;
                     break;
                 case displayType.HiddenLines:
-                    if (HiddenLinesOptions.ColorMethod == hiddenLinesColorMethodType.UseMaterial)
+                    if (HiddenLinesOptions.ColorMethod == hiddenLinesColorMethodType.EntityMaterial)
                         pass = SecondaryPass;
                     else
                         pass = PrimaryPass;
                     break;
 				case displayType.Flat:
-                    if (flatSettings.ColorMethod == flatColorMethodType.TransparentMaterial)
+                    if (flatSettings.ColorMethod == flatColorMethodType.EntityMaterial)
                         pass = SecondaryPass;
                     else
                         pass = PrimaryPass;
