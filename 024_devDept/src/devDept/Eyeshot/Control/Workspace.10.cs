@@ -282,9 +282,9 @@ namespace devDept.Eyeshot.Control
 
             if (!showTheit)
             {
-                FlatDisplaySettings.SilhouettesDrawingMode = silhouettesDrawingType.None;
+                FlatDisplaySettings.SilhouettesDrawingMode = silhouettesDrawingType.Never;
                 FlatDisplaySettings.EdgeThickness = newDisplayModeSettings.EdgeThickness;
-                FlatDisplaySettings.EdgeColorMethod = edgeColorMethodType.ByEntity;
+                FlatDisplaySettings.EdgeColorMethod = edgeColorMethodType.EntityColor;
             }
 
             BackfaceSettings.ColorMethod = backfaceColorMethodType.SingleColor;

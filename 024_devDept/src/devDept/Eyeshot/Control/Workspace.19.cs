@@ -344,7 +344,7 @@ namespace devDept.Eyeshot.Control
 
         bool ShouldUseShadowMap()
         {
-            return renderContext.SupportShadows && (RenderedDisplaySettings.ShadowMode == shadowType.ShadowMap);
+            return renderContext.SupportShadows && (RenderedDisplaySettings.ShadowMode == shadowType.Realistic);
         }
         /// <summary>Create shadow map, including split shadow maps if necessary</summary>
         void DrawShadowCasters(DrawSceneParams param)
