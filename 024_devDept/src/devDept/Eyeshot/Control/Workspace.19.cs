@@ -208,7 +208,7 @@ namespace devDept.Eyeshot.Control
                     param.ShaderParams.BlockRefTransform = CurrentTransformation;
 
                 renderContext.PrepareShadersForShadowPass(i, shaderPasses, shadersListToUse, param.ShaderParams);
-                DrawScene(param, false);
+                DrawEntitiesPass(param, false, DrawMode.InitializationAndAlphaAccumulation);
                 param.ShaderParams.FirstPass = false;                              
                 
                 // Environment mapping is applied only in the first pass. It is turned off for
