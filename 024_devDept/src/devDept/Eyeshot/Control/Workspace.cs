@@ -580,7 +580,7 @@ namespace devDept.Eyeshot.Control
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal waitCursorType WaitCursorMode2;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private int fpsTarget;
+		private int mouseMoveBehavior;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private Camera.perspectiveFitType perspectiveFitType;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
