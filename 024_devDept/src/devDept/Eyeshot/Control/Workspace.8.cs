@@ -440,7 +440,7 @@ namespace devDept.Eyeshot.Control
 						// ambient material color.
 						GetHaloColors(ent, out var col, out var colBack);
 				
-						renderContext.SetMaterialBackAmbient(colBack);
+						renderContext.SetMaterialBackAmbient(colBack, false);
 					}
 
 					ent.DrawFlatSelected(myParams.DrawParams);
@@ -677,7 +677,7 @@ namespace devDept.Eyeshot.Control
 					SetMaterialShader(materialName, true, selectionFound);
 					// The back faces get the unmodified current color as diffuse, even when the
 					// front faces are highlighted.
-					renderContext.SetMaterialBackDiffuse(currentColor);
+					renderContext.SetMaterialBackDiffuse(currentColor, false);
 					break;
 
 				case shaderPrimitiveType.Line:
