@@ -208,7 +208,7 @@ namespace devDept.Eyeshot.Control
                     param.ShaderParams.BlockRefTransform = CurrentTransformation;
 
                 renderContext.PrepareShadersForShadowPass(i, shaderPasses, shadersListToUse, param.ShaderParams);
-                DrawScene(param, false);
+                DrawEntitiesPass(param, false, DrawMode.InitializationAndAlphaAccumulation);
                 param.ShaderParams.FirstPass = false;                              
                 
                 // Environment mapping is applied only in the first pass. It is turned off for
@@ -344,7 +344,7 @@ namespace devDept.Eyeshot.Control
 
         bool ShouldUseShadowMap()
         {
-            return renderContext.SupportShadows && (RenderedDisplaySettings.ShadowMode == shadowType.ShadowMap);
+            return renderContext.SupportShadows && (RenderedDisplaySettings.ShadowMode == shadowType.Realistic);
         }
         /// <summary>Create shadow map, including split shadow maps if necessary</summary>
         void DrawShadowCasters(DrawSceneParams param)

@@ -194,7 +194,7 @@ namespace devDept.Eyeshot.Control
 		    switch (displayMode)
 		    {
 				case displayType.Wireframe:               return DisplayModeOptions;
-				case displayType.Flat:                    return displayModeSettingsFlat;
+				case displayType.Flat:                    return flatSettings;
 				case displayType.Shaded:                  return ShadedDisplayOptions;
 				case displayType.Rendered:                return RenderedDisplayOptions;
 				case displayType.HiddenLines:             return HiddenLinesOptions;
@@ -440,7 +440,7 @@ namespace devDept.Eyeshot.Control
 						// ambient material color.
 						GetHaloColors(ent, out var col, out var colBack);
 				
-						renderContext.SetMaterialBackAmbient(colBack);
+						renderContext.SetMaterialBackAmbient(colBack, false);
 					}
 
 					ent.DrawFlatSelected(myParams.DrawParams);
@@ -600,7 +600,7 @@ namespace devDept.Eyeshot.Control
 					renderContext.EnableThickLines();
 					break;
 
-				case shaderPrimitiveType.Vertex:
+				case shaderPrimitiveType.Point:
 					renderContext.EnableThickPoints();
 					break;
 			}
@@ -624,7 +624,7 @@ namespace devDept.Eyeshot.Control
 					renderContext.EnableThickLines();
 					break;
 
-				case shaderPrimitiveType.Vertex:
+				case shaderPrimitiveType.Point:
 					renderContext.EnableThickPoints();
 					break;
 			}
@@ -677,7 +677,7 @@ namespace devDept.Eyeshot.Control
 					SetMaterialShader(materialName, true, selectionFound);
 					// The back faces get the unmodified current color as diffuse, even when the
 					// front faces are highlighted.
-					renderContext.SetMaterialBackDiffuse(currentColor);
+					renderContext.SetMaterialBackDiffuse(currentColor, false);
 					break;
 
 				case shaderPrimitiveType.Line:
@@ -687,7 +687,7 @@ namespace devDept.Eyeshot.Control
 					ApplyWireframeColorSelection(drawParams, currentColor, selectionColor, selectionFound);
 					break;
 
-				case shaderPrimitiveType.Vertex:
+				case shaderPrimitiveType.Point:
 					renderContext.SetLighting(false);
 					renderContext.SetShader(shaderType.BasicWireframe);
 					renderContext.EnableThickPoints();
@@ -773,7 +773,7 @@ namespace devDept.Eyeshot.Control
 					case shaderPrimitiveType.Line:
 						renderContext.EnableThickLinesInPolygonLineMode();
 						break;
-					case shaderPrimitiveType.Vertex:
+					case shaderPrimitiveType.Point:
 						renderContext.EnableThickPointsInPolygonLineMode();
 						break;
 				}
