@@ -12,8 +12,23 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
-		/// Gets the materials.
+		/// Gets or sets the materials.
 		/// </summary>
-		public MaterialKeyedCollection Materials { get; } = new MaterialKeyedCollection();
+		public MaterialKeyedCollection Materials
+		{
+			get { return materials; }
+			set { materials = value; materials.SetDocument(this); }
+		}
+
+		private MaterialKeyedCollection materials = new MaterialKeyedCollection();
+
+		/// <summary>
+		/// Empties the materials besides what every document empties.
+		/// </summary>
+		public override void Clear()
+		{
+			base.Clear();
+			Materials.Clear();
+		}
 	}
 }

@@ -78,24 +78,48 @@ namespace devDept.Eyeshot
 		public EntityList Entities => RootBlock.Entities;
 
 		/// <summary>
-		/// Gets the layers of the entities.
+		/// Gets or sets the layers of the entities.
 		/// </summary>
-		public LayerKeyedCollection Layers { get; } = new LayerKeyedCollection();
+		public LayerKeyedCollection Layers
+		{
+			get { return layers; }
+			set { layers = value; layers.SetDocument(this); }
+		}
+
+		private LayerKeyedCollection layers = new LayerKeyedCollection();
 
 		/// <summary>
-		/// Gets the styles of the texts.
+		/// Gets or sets the styles of the texts.
 		/// </summary>
-		public TextStyleKeyedCollection TextStyles { get; } = new TextStyleKeyedCollection();
+		public TextStyleKeyedCollection TextStyles
+		{
+			get { return textStyles; }
+			set { textStyles = value; textStyles.SetDocument(this); }
+		}
+
+		private TextStyleKeyedCollection textStyles = new TextStyleKeyedCollection();
 
 		/// <summary>
-		/// Gets the line types (dash patterns) of the entities.
+		/// Gets or sets the line types (dash patterns) of the entities.
 		/// </summary>
-		public LineTypeKeyedCollection LineTypes { get; } = new LineTypeKeyedCollection();
+		public LineTypeKeyedCollection LineTypes
+		{
+			get { return lineTypes; }
+			set { lineTypes = value; lineTypes.SetDocument(this); }
+		}
+
+		private LineTypeKeyedCollection lineTypes = new LineTypeKeyedCollection();
 
 		/// <summary>
-		/// Gets the hatch patterns of the hatches.
+		/// Gets or sets the hatch patterns of the hatches.
 		/// </summary>
-		public HatchPatternKeyedCollection HatchPatterns { get; } = new HatchPatternKeyedCollection();
+		public HatchPatternKeyedCollection HatchPatterns
+		{
+			get { return hatchPatterns; }
+			set { hatchPatterns = value; hatchPatterns.SetDocument(this); }
+		}
+
+		private HatchPatternKeyedCollection hatchPatterns = new HatchPatternKeyedCollection();
 
 		/// <summary>
 		/// Gets or sets the factor every line type's dashes are scaled by.
@@ -132,6 +156,19 @@ namespace devDept.Eyeshot
 		{
 			Entities.UpdateBoundingBox();
 			isBoundingBoxDirty = false;
+		}
+
+		/// <summary>
+		/// Empties the layers, text styles, line types and hatch patterns and frees the glyphs
+		/// drawn so far; the blocks are emptied by the workspace.
+		/// </summary>
+		public virtual void Clear()
+		{
+			Layers.Clear();
+			TextStyles.Clear();
+			LineTypes.Clear();
+			HatchPatterns.Clear();
+			ClearCharDefs();
 		}
 
 		/// <summary>

@@ -243,9 +243,12 @@ namespace devDept.Eyeshot.Control
 
 		#region Layers
 
+		/// <summary>
+		/// Gets or sets the materials of the document; null when the document has none (a drawing's).
+		/// </summary>
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		[System.ComponentModel.Browsable(false)][DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		internal MaterialKeyedCollection Materials { get => Document.Materials; set => Document.Materials = value; }
+		internal MaterialKeyedCollection Materials { get => (Document as DesignDocument)?.Materials; set => ((DesignDocument)Document).Materials = value; }
 
 		/// <summary>
 		/// Gets the collection of Layers in the document.
