@@ -115,6 +115,15 @@ namespace devDept.Eyeshot.Control
 			return res;
         }
 
+        /// <summary>
+        /// Tells whether a selection pass picks the workspace's own elements (the manipulator, drawn
+        /// from the extra blocks) instead of the model.
+        /// </summary>
+        private static bool IsUiElementSelection(SelectionFlags selectionMode)
+        {
+            return selectionMode == SelectionFlags.Manipulator;
+        }
+
         private void RenderSelectionPass(Viewport vp, IList<Entity> entities, displayType displayMode, SelectionFlags selectionMode, ref Dictionary<int, SelectedItem> idItemsMap,
             bool selectableOnly, bool useUshortColors, bool leafSelection)
         {

@@ -50,7 +50,7 @@ namespace devDept.Eyeshot.Control
 					blockName = Utility.GetUnusedBlockName(@"----", Blocks, false);
 				else if (Blocks.Contains(blockName))
 					// a block with the supplied name already exists
-					throw new EyeshotException(EntityUtility.BlockExists);
+					throw new EyeshotException("blockName is already present, please remove the block first if you want to call this method more than once");
 			}
 
 			List<string> usedBlocksNames = new List<string>();
