@@ -21,11 +21,11 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
         // shadow and the method exits before touching the render context.
         if (boxMax.X < boxMin.X) return; //No entities in scene
 
-        if (!workspace.ahjf.IsDirect3D)
+        if (!workspace.renderContext.IsDirect3D)
         {
 	        // Without a live OpenGL context there is nothing to draw into, so the method returns
 	        // early.
-	        if (workspace.ahjf.RenderingContext() == IntPtr.Zero)
+	        if (workspace.renderContext.RenderingContext() == IntPtr.Zero)
 		        return;
             
 	        // Shadows are skipped entirely on an OpenGL 1.1 context.
@@ -33,7 +33,7 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
 		        return; //OpenGL 1.1 is the gdi
         }
 
-        var renderContext = workspace.ahjf as RenderContextBase;
+        var renderContext = workspace.renderContext as RenderContextBase;
         renderContext.MakeCurrent();
 
         // Both flags are forced true here, so the shadow branch below always runs once the early
@@ -75,12 +75,12 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
         }
 
         // EndDraw runs whenever the early returns were passed, even if no shadow was drawn.
-        EndDraw(workspace.ahjf);
+        EndDraw(workspace.renderContext);
     }
 
     private void DrawShadowTriangles(IList<Entity> entities, Point3D boxMin, Point3D boxMax, Workspace workspace, Plane plane, Vector2D boxSizeOnPlane)
     {
-        var rc = workspace.ahjf as RenderContextBase;
+        var rc = workspace.renderContext as RenderContextBase;
 
         Color clearColor;
 
@@ -91,10 +91,10 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
 	        clearColor = Color.FromArgb(255, 0, 255, 0);
 
         // Don't want to clear the depth here, it is cleared in PreCreatePlanarShadows
-        workspace.ahjf.ClearColor(clearColor);
+        workspace.renderContext.ClearColor(clearColor);
         // Clearing the colour only keeps the depth buffer that PreCreatePlanarShadows already
         // cleared.
-        workspace.ahjf.SetProjectionMatrix(null);
+        workspace.renderContext.SetProjectionMatrix(null);
 
         // The camera is placed this far from the plane along its normal, measured to the box's max
         // corner.
@@ -113,7 +113,7 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
         {
 	        // The very wide near and far range keeps all geometry in the view whatever its depth
 	        // along the plane normal.
-	        var proj = Camera.myOrtho(workspace.ahjf, -inflatedBestSize / 2, inflatedBestSize / 2, -inflatedBestSize / 2,
+	        var proj = Camera.myOrtho(workspace.renderContext, -inflatedBestSize / 2, inflatedBestSize / 2, -inflatedBestSize / 2,
 	                                  inflatedBestSize / 2, -1000000, 1000000);
 
 	        var target = plane.PointAt(center2D);
@@ -127,14 +127,14 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
 	        rc.SetState(depthStencilStateType.DepthStencilDefault);
 	        rc.SetState(rasterizerStateType.RasterizerCullBack);
 	        // Additive blending lets overlapping shadow triangles build up in the shadow target.
-	        workspace.ahjf.SetState(blendStateType.AdditiveBlend);
-	        workspace.ahjf.SetLighting(false);
+	        workspace.renderContext.SetState(blendStateType.AdditiveBlend);
+	        workspace.renderContext.SetLighting(false);
 	        rc.SetColorWireframe(Color.Black);
 	        rc.SetShader(shaderType.ShadowMap);
 
 	        var viewport = workspace.GetActiveViewport();
 	        var drawParams = new RenderParams(viewport, workspace.GetAllBlocks()) {
-                ShaderParams = new ShaderParameters(workspace.ahjf, viewport.GetViewFrame(), viewport.Camera, workspace.RenderedDisplaySettings.ShadowMode, workspace.RenderedDisplaySettings.RealisticShadowQuality,
+                ShaderParams = new ShaderParameters(workspace.renderContext, viewport.GetViewFrame(), viewport.Camera, workspace.RenderedDisplaySettings.ShadowMode, workspace.RenderedDisplaySettings.RealisticShadowQuality,
                                                     viewport.Background, workspace.BackfaceSettings, workspace.RenderedDisplaySettings.EnvironmentMapping, workspace.CurrentTransformation ?? new Identity())
 	        };
 

@@ -13,7 +13,7 @@ internal sealed class ViewportShaderParameters : ShaderParameters
     /// <summary>
     /// Uses the identity transformation when there is no current transformation.
     /// </summary>
-    public ViewportShaderParameters(Viewport viewport, float screenScale, RectangleF viewportRectangle) : base(viewport.afiw.ahjf, viewport.GetViewFrame(), viewport.Camera, viewport.afiw.ajof.ShadowMode, viewport.afiw.ajof.RealisticShadowQuality, viewport.Background, viewport.afiw.ajob, viewport.afiw.ajof.EnvironmentMapping, screenScale, viewportRectangle, viewport.afiw.CurrentTransformation ?? new devDept.Geometry.Identity())
+    public ViewportShaderParameters(Viewport viewport, float screenScale, RectangleF viewportRectangle) : base(viewport.afiw.renderContext, viewport.GetViewFrame(), viewport.Camera, viewport.afiw.ajof.ShadowMode, viewport.afiw.ajof.RealisticShadowQuality, viewport.Background, viewport.afiw.ajob, viewport.afiw.ajof.EnvironmentMapping, screenScale, viewportRectangle, viewport.afiw.CurrentTransformation ?? new devDept.Geometry.Identity())
     {
     }
 }

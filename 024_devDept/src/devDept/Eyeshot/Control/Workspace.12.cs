@@ -35,14 +35,14 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 	internal void DrawBitmapAligned(int x, int y, Bitmap bitmap, ContentAlignment align, bool solidBlend, bool flipY)
 	{
 		// The texture lives only for this call and is disposed right after drawing.
-		TextureBase texture = ahjf.CreateTexture2D(bitmap, textureFilteringFunctionType.Nearest, textureFilteringFunctionType.Nearest, flipY: true, solidBlend, repeat: true, forReader: true);
-		DrawTextureAligned(ahjf, texture, x, y, align, flipY, forceSolidBlend: true, out var _);
+		TextureBase texture = renderContext.CreateTexture2D(bitmap, textureFilteringFunctionType.Nearest, textureFilteringFunctionType.Nearest, flipY: true, solidBlend, repeat: true, forReader: true);
+		DrawTextureAligned(renderContext, texture, x, y, align, flipY, forceSolidBlend: true, out var _);
 		texture.Dispose();
 	}
 
 	protected void DrawTexture(TextureBase texture, int x, int y, ContentAlignment align, bool flipY = false)
 	{
-		DrawTextureAligned(ahjf, texture, x, y, align, flipY, forceSolidBlend: true, out var dimension);
+		DrawTextureAligned(renderContext, texture, x, y, align, flipY, forceSolidBlend: true, out var dimension);
 	}
 
 	internal static void DrawTextureAligned(RenderContextBase renderContext, TextureBase texture, int x, int y, ContentAlignment align, bool flipY, bool forceSolidBlend, out Rectangle dimension)
@@ -143,11 +143,11 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 	{
 		// The blend state is pushed and restored so the solid blend set for the image does not
 		// leak into later drawing.
-		ahjf.PushBlendState();
-		ahjf.SetState(blendStateType.SolidCustom);
-		TextureBase texture = ahjf.CreateTexture2D(image, textureFilteringFunctionType.Disabled, textureFilteringFunctionType.Disabled, flipY: true, forceSolidBlend: true, repeat: true, forReader: true);
+		renderContext.PushBlendState();
+		renderContext.SetState(blendStateType.SolidCustom);
+		TextureBase texture = renderContext.CreateTexture2D(image, textureFilteringFunctionType.Disabled, textureFilteringFunctionType.Disabled, flipY: true, forceSolidBlend: true, repeat: true, forReader: true);
 		DrawTexture(texture, x, y, ContentAlignment.BottomLeft, flipY: true);
-		ahjf.PopBlendState();
+		renderContext.PopBlendState();
 		texture.Dispose();
 	}
 

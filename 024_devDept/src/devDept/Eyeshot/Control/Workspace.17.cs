@@ -73,20 +73,20 @@ namespace devDept.Eyeshot.Control
             if (UsesDynamicSelectionCompositing(viewport))
             {
                 useHalo = true;
-                ahjf.dynamicSelectionCompositing?.SetTarget();
-                ahjf.dynamicSelectionCompositing?.Clear(((Viewport)data.Viewport).afmb(), ClippingPlanes);
+                renderContext.dynamicSelectionCompositing?.SetTarget();
+                renderContext.dynamicSelectionCompositing?.Clear(((Viewport)data.Viewport).afmb(), ClippingPlanes);
                 data.isDrawingDynamicWithHalo = true;
             }
-            ahjf.ProcessLightAttributes(false, false);
+            renderContext.ProcessLightAttributes(false, false);
             SetupSceneLighting(viewport, data.PlanarReflections, data.ZoomRect, data.CameraEyePos, true);
             filter = GetSelectionFilter();
             switch (filter)
 			{
 				case selectionFilterType.SelectByNames:
                 case selectionFilterType.SelectByEverything:
-                    ahjf.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
+                    renderContext.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
                     data.RenderContext.SetLighting(false);
-                    ahjf.InitializeCurrentWireColor();
+                    renderContext.InitializeCurrentWireColor();
                     aglm(data, GetDisplayModeSettings(data.Viewport.DisplayMode), false);
                     break;
                 case selectionFilterType.SelectByFace:
@@ -148,9 +148,9 @@ namespace devDept.Eyeshot.Control
                     }
                     if ((GetSelectionFilter() & selectionFilterType.SelectByNames) != 0)
                     {
-                        ahjf.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
+                        renderContext.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
                         data.RenderContext.SetLighting(false);
-                        ahjf.InitializeCurrentWireColor();
+                        renderContext.InitializeCurrentWireColor();
                         aglm(data, GetDisplayModeSettings(data.Viewport.DisplayMode), false);
                     }
                     if ((GetSelectionFilter() & selectionFilterType.SelectByEntity) != 0)
@@ -172,9 +172,9 @@ namespace devDept.Eyeshot.Control
             // composited result is drawn over the current target.
             if (useHalo)
             {
-                ((CompositingBase)ahjf.dynamicSelectionCompositing)?.ResetTarget();
-                ahjf.dynamicSelectionCompositing?.Update(Selection.HaloInnerColorDynamic, Selection.HaloOuterColorDynamic, Selection.ColorDynamic, ScaleColor(Selection.ColorDynamic, 0.3), Selection.HaloWidthPolygons, Selection.HaloWidthWires);
-                ((CompositingBase)ahjf.dynamicSelectionCompositing)?.DrawOnTopOfCurrentTarget(((Viewport)data.Viewport).afmb(), ClippingPlanes);
+                ((CompositingBase)renderContext.dynamicSelectionCompositing)?.ResetTarget();
+                renderContext.dynamicSelectionCompositing?.Update(Selection.HaloInnerColorDynamic, Selection.HaloOuterColorDynamic, Selection.ColorDynamic, ScaleColor(Selection.ColorDynamic, 0.3), Selection.HaloWidthPolygons, Selection.HaloWidthWires);
+                ((CompositingBase)renderContext.dynamicSelectionCompositing)?.DrawOnTopOfCurrentTarget(((Viewport)data.Viewport).afmb(), ClippingPlanes);
                 data.isDrawingDynamicWithHalo = false;
             }
         }
@@ -240,7 +240,7 @@ namespace devDept.Eyeshot.Control
             bool navigationMouse;
             navigationMouse = IsNavigationMouse(e);
             SetMoving((isZoomAction && navigationMouse));
-            SetMoving((Moving | (currentAction == actionType.None && viewport.Navigation.aeac(ahje, ahjd))));
+            SetMoving((Moving | (currentAction == actionType.None && viewport.Navigation.IsActivatedBy(InputTracker, KeyTracker))));
             if (Moving && !viewport.afoh())
             {
                 RaiseCameraMoveBegin(GetActiveViewportIndex());
@@ -249,7 +249,7 @@ namespace devDept.Eyeshot.Control
 
         private bool IsNavigationMouse(System.Windows.Forms.MouseEventArgs e)
         {
-            return (e.Button & MouseButtons.Left) != 0 && ahje.gyc(MouseButtons.Left) || MatchesNavigationButtons(e);
+            return (e.Button & MouseButtons.Left) != 0 && InputTracker.AreButtonsDown(MouseButtons.Left) || MatchesNavigationButtons(e);
         }
         private bool MatchesNavigationButtons(System.Windows.Forms.MouseEventArgs e)
         {
@@ -257,15 +257,15 @@ namespace devDept.Eyeshot.Control
             viewport = GetActiveViewport();
             // A binding matches only when its button is in the event, that button is still tracked
             // as held, and the current modifier keys are exactly the ones bound.
-            if ((((int)e.Button & (int)viewport.Zoom.MouseButton.Button) != 0) && ((ahje.gyc(viewport.Zoom.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Zoom.MouseButton.ModifierKey)))
+            if ((((int)e.Button & (int)viewport.Zoom.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Zoom.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Zoom.MouseButton.ModifierKey)))
             {
                 return true;
             }
-            else if ((((int)e.Button & (int)viewport.Pan.MouseButton.Button) != 0) && ((ahje.gyc(viewport.Pan.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Pan.MouseButton.ModifierKey)))
+            else if ((((int)e.Button & (int)viewport.Pan.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Pan.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Pan.MouseButton.ModifierKey)))
             {
                 return true;
             }
-            else if ((((int)e.Button & (int)viewport.Rotate.MouseButton.Button) != 0) && ((ahje.gyc(viewport.Rotate.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Rotate.MouseButton.ModifierKey)))
+            else if ((((int)e.Button & (int)viewport.Rotate.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Rotate.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Rotate.MouseButton.ModifierKey)))
             {
                 return true;
             }
@@ -559,17 +559,17 @@ namespace devDept.Eyeshot.Control
                 {
                     HandleMouseUp(mappedArgs);
                 }
-                if (viewport.Navigation.aeac(ahje, ahjd))
+                if (viewport.Navigation.IsActivatedBy(InputTracker, KeyTracker))
                 {
                     SetNavigationActive2(false);
                 }
             }
-            ahje.gyf(e.Button);
+            InputTracker.SetButtonsUp(e.Button);
             if (viewport.afjy != null)
             {
                 viewport.afjy.OnMouseUp(e, viewport);
             }
-            afyn.OnMouseUp(e, viewport);
+            Manipulator.OnMouseUp(e, viewport);
             // Positions are reset to -1 to mark them unset; the down and last positions are
             // cleared only when the left button is released.
             MouseMovePosition.X = -1;
@@ -581,7 +581,7 @@ namespace devDept.Eyeshot.Control
                 LastMousePosition.X = -1;
                 LastMousePosition.Y = -1;
             }
-            if (!agae) 
+            if (!isDragging) 
             {
                 ahjy(Rectangle.Empty); 
             }
@@ -718,7 +718,7 @@ namespace devDept.Eyeshot.Control
                 bool context;
                 context = false;
 				HandleSelectionClick(mouseArgs, IsMouseOverOverlay(GetActiveViewport(), mouseArgs), GetActiveViewport(), ref context);
-				if (agab.AddedItems.Count > 0 || agab.RemovedItems.Count > 0)
+				if (mediator.AddedItems.Count > 0 || mediator.RemovedItems.Count > 0)
 				{
 					needsRepaint = true;
 				}
@@ -765,9 +765,9 @@ namespace devDept.Eyeshot.Control
                 {
                     return;
                 }
-                // Wheel zoom is ignored during another camera move, and while agae is set unless a
+                // Wheel zoom is ignored during another camera move, and while isDragging is set unless a
                 // polygon selection is under way.
-                if (Moving || (agae && !IsSelectByPolygonAction()))
+                if (Moving || (isDragging && !IsSelectByPolygonAction()))
                 {
                     return;
                 }
@@ -795,7 +795,7 @@ namespace devDept.Eyeshot.Control
                             break;
                     }
                 }
-                viewport.afnt(GetHeight(), ahjf, true);
+                viewport.afnt(GetHeight(), renderContext, true);
                 DefaultAction = actionType.None;
                 RedrawCurrent();
                 // The Z range is marked stale because the zoom moved the camera; the near and far
@@ -920,8 +920,8 @@ namespace devDept.Eyeshot.Control
 		[NotifyParentProperty(true)]
 		public ViewportList Viewports
 		{
-			get { return agar; }
-			set { agar = value; agar.aftn(this); }
+			get { return viewports; }
+			set { viewports = value; viewports.aftn(this); }
 		}
 		private bool AllowUpdate()
 		{
@@ -943,7 +943,7 @@ namespace devDept.Eyeshot.Control
 		/// </summary>
 		internal void SetActiveViewportIndex(int index)
 		{
-			if (agar != null && !IsHitTestEnabled)
+			if (viewports != null && !IsHitTestEnabled)
 			{
 				if (index >= Viewports.Count || index < 0) { throw new EyeshotException(StringTable.lha(873629780)); }
 			}
@@ -1045,7 +1045,7 @@ namespace devDept.Eyeshot.Control
 		internal void UpdateScene()
 		{
 			if (agav) { return; }	
-			if (ahjf != null && IsDesignMode())
+			if (renderContext != null && IsDesignMode())
 			{
 				UpdateDesignModeScene();
 				if (agat != null) { agat(); }
@@ -1056,7 +1056,7 @@ namespace devDept.Eyeshot.Control
         }
         internal void ReloadEntities()
         {
-            if (ahjf != null && HasShadowedViewport())
+            if (renderContext != null && HasShadowedViewport())
             {
                 agbe.mmy(RendererVersion, GetActiveEntities(), agaw.ackq, agaw.ackp, this);
             }
@@ -1067,7 +1067,7 @@ namespace devDept.Eyeshot.Control
             {
                 return;
             }
-            if (ahjf == null)
+            if (renderContext == null)
             {
                 return;
             }
@@ -1086,7 +1086,7 @@ namespace devDept.Eyeshot.Control
                     SetPaintError(ex.ToString());
                     if (ErrorHandler != null)
                     {
-                        ErrorHandler(this, new ErrorOccurredEventArgs(ex.ToString(), ex.StackTrace, ahjf.GraphicsDataWithError));
+                        ErrorHandler(this, new ErrorOccurredEventArgs(ex.ToString(), ex.StackTrace, renderContext.GraphicsDataWithError));
                     }
                 }
             }

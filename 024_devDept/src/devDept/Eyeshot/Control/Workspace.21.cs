@@ -37,7 +37,7 @@ namespace devDept.Eyeshot.Control
 					Invalidate();
 				}
 
-				agae = false;
+				isDragging = false;
 			}
 
 			// Operator precedence makes this (Left and box action) or polygon action, so a polygon
@@ -47,7 +47,7 @@ namespace devDept.Eyeshot.Control
 			{
 				var eventArgs = new SelectionChangedEventArgs();
 
-				if (!afyn.aeee())
+				if (!Manipulator.aeee())
 				{
 					bool invert = IsMultiSelectModifier();
 
@@ -82,7 +82,7 @@ namespace devDept.Eyeshot.Control
 						// remain, the polygon interaction is over and the flag is cleared.
 						if (!agap.HasPoints())
 						{
-							agae = false;
+							isDragging = false;
 						}
 					}
 					else
@@ -120,7 +120,7 @@ namespace devDept.Eyeshot.Control
 							}
 						}
 
-						agae = false;
+						isDragging = false;
 					}
 				}
 

@@ -243,11 +243,11 @@ namespace devDept.Eyeshot.Control
 						// force regeneration of selection buffers due to new face addition
 						if (face.Item is Solid)
 						{
-							((Solid)face.Item).CompileSelectedFace(ahjf, meshFace);
+							((Solid)face.Item).CompileSelectedFace(renderContext, meshFace);
 						}
 						else
 						{
-							((Mesh)face.Item).CompileSelectedFace(ahjf, meshFace);
+							((Mesh)face.Item).CompileSelectedFace(renderContext, meshFace);
 						}
 
 						// The new face element is appended last, so its index is Count - 1.

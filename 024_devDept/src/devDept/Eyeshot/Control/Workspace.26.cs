@@ -333,7 +333,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		{
 			// Updates the viewport with the stored navigation values before redrawing, so the
 			// timer callback sees the refreshed view.
-			TargetViewport.afla(Target, Target.ahjd, Target.ahje, 1.0);
+			TargetViewport.afla(Target, Target.KeyTracker, Target.InputTracker, 1.0);
 			Target.RedrawCurrent();
 			if (Target.NavigationTimerCallback != null)
 			{
@@ -779,7 +779,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		{
 			return new int[0];
 		}
-		return ahjf.GetEntityIndicesFromBmp(selectionBox, firstOnly, rgbValues, bpp, stride);
+		return renderContext.GetEntityIndicesFromBmp(selectionBox, firstOnly, rgbValues, bpp, stride);
 	}
 
 	private void ClipSelectionBox(Viewport viewport, ref Rectangle selectionBox)
@@ -809,7 +809,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 
 	public Color GetPixel(int x, int y)
 	{
-		return ahjf.GetPixel(x, y);
+		return renderContext.GetPixel(x, y);
 	}
 
 	public void CopyTo(Workspace destination, bool replaceRootBlock = true, bool keepTessellation = false)

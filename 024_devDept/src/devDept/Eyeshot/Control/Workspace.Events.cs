@@ -36,7 +36,7 @@ namespace devDept.Eyeshot.Control
 
 			if (IsDesignMode())
 			{
-				if (MosaicBitmap == null && CurrentContext != null)
+				if (MosaicBitmap == null && renderContext != null)
 					UpdateDesignModeScene();
 
 				if (MosaicBitmap != null)
@@ -118,7 +118,7 @@ namespace devDept.Eyeshot.Control
 			catch (Exception ex)
 			{
 				SetPaintError(ex.ToString());
-				ErrorHandler?.Invoke(this, new ErrorOccurredEventArgs(ex.ToString(), ex.StackTrace, CurrentContext.GraphicsDataWithError));
+				ErrorHandler?.Invoke(this, new ErrorOccurredEventArgs(ex.ToString(), ex.StackTrace, renderContext.GraphicsDataWithError));
 			}
 
 			// The frame is counted even when drawing threw an exception.
