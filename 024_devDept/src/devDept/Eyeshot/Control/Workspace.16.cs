@@ -459,7 +459,7 @@ namespace devDept.Eyeshot.Control
 			}
 
 			UpdateSortedEntities();
-			agan.Stop();
+			debouncingTimer.Stop();
 
 			if (e.Button == MouseButtons.Left)
 			{
@@ -480,13 +480,13 @@ namespace devDept.Eyeshot.Control
 
 			if (vpUnderMouse.Navigation.IsActivatedBy(InputTracker, KeyTracker))
 			{
-				if (!agam)
+				if (!navigationActive)
 				{
 					BeginNavigation();
 					return;
 				}
 			}
-			else if(IsNavigationActive2() && agam)
+			else if(IsNavigationActive2() && navigationActive)
 				SetNavigationActive2(false);
 		}
 
@@ -813,7 +813,7 @@ namespace devDept.Eyeshot.Control
 						}
 						else if (ActionMode == actionType.SelectVisibleByPickDynamic)
 						{
-							if (!Moving && !agad)
+							if (!Moving && !refreshPending)
 								p |= HandleSelectionClick(e, upBox, vpUnderMouse, ref p);
 						}
 					}
@@ -833,7 +833,7 @@ namespace devDept.Eyeshot.Control
 
 			bool f = vpUnderMouse.Navigation.IsActivatedBy(InputTracker, KeyTracker);
 
-			if (!Moving & f && !agam)
+			if (!Moving & f && !navigationActive)
 				BeginNavigation();
 
 			if (Moving | f)
@@ -958,8 +958,8 @@ namespace devDept.Eyeshot.Control
 
 				ProcessSelectionVisibleOnly(r, true, false, mediator, true, true);
 
-				// A change is reported only without an offscreen context and while agak is false.
-				if (!HasOffscreenContext() && !agak)
+				// A change is reported only without an offscreen context and while cameraMoveStarted is false.
+				if (!HasOffscreenContext() && !cameraMoveStarted)
 					l = mediator.AddedItems.Count > 0 || mediator.RemovedItems.Count > 0;
 			}
 

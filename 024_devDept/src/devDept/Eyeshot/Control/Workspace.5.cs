@@ -186,15 +186,15 @@ namespace devDept.Eyeshot.Control
             // already being rendered is dropped, not queued.
             if (IsFrameRequested) return;
 
-            if (agav) return;
+            if (updatesSuspended) return;
 
             IsFrameRequested = true;
 
-            agat?.Invoke();
+            viewportsDesignTime?.Invoke();
 
             RenderSceneToBitmap();
 
-            agau?.Invoke();
+            restoreDesignTime?.Invoke();
 
             // Cleared only after the callbacks and the render have returned; an exception in
             // between leaves it set and blocks later design-time frames.
@@ -423,7 +423,7 @@ namespace devDept.Eyeshot.Control
             {
                 renderContext.MakeCurrent();
                 renderContext.Resize(Size);
-                agad = true;
+                refreshPending = true;
             }
 
             ProgressBar.aeid();
@@ -436,7 +436,7 @@ namespace devDept.Eyeshot.Control
                 // UiTimerTicks is post-incremented, so the entities are re-sorted only on the
                 // first resize that follows a context resize. Later resizes skip this until the
                 // counter is reset.
-                if (UiTimerTicks++ == 0 && agad)
+                if (UiTimerTicks++ == 0 && refreshPending)
                 {
                     UpdateSortedEntities();
                 }
@@ -486,10 +486,10 @@ namespace devDept.Eyeshot.Control
                 }
             }
 
-            if (renderContext != null && agan != null)
+            if (renderContext != null && debouncingTimer != null)
             {
                 // Restarting the timer delays the deferred refresh until the resizing stops.
-                agan.Stop();
+                debouncingTimer.Stop();
                 StartRefreshTimer();
             }
 

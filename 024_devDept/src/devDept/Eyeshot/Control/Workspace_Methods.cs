@@ -11,6 +11,7 @@ using System.Collections;
 using System.Linq;
 using System.Drawing.Drawing2D;
 using static devDept.Eyeshot.Environment;
+using Point = System.Drawing.Point;
 using ComputeEntitiesVisibilityParams = devDept.Eyeshot.Environment.ComputeEntitiesVisibilityParams<devDept.Eyeshot.Entities.Entity>;
 
 namespace devDept.Eyeshot.Control
@@ -46,7 +47,7 @@ namespace devDept.Eyeshot.Control
             Viewport vp = (Viewport)drawSceneParams.Viewport;
             return new ReflectionShaderParameters(renderContext, drawSceneParams.ViewFrame, vp.Camera, RenderedDisplaySettings.ShadowMode, RenderedDisplaySettings.RealisticShadowQuality,
                                                        vp.BackgroundInternal, BackfaceSettings, RenderedDisplaySettings.EnvironmentMapping, drawSceneParams.DrawScale / drawSceneParams.ViewportScaleRatio,
-                                                       drawSceneParams.ZoomRect, GetReflectionOption(), RenderedDisplaySettings.PlanarReflectionsIntensity, drawSceneParams.PlanarReflectionsPlane,
+                                                       drawSceneParams.ZoomRect, GetActiveBackColor(), RenderedDisplaySettings.PlanarReflectionsIntensity, drawSceneParams.PlanarReflectionsPlane,
                                                        d, CurrentTransformation ?? new Identity());
         }
 
@@ -873,7 +874,7 @@ namespace devDept.Eyeshot.Control
 
 		private void RestoreMulticolorLighting(ShaderParameters roShP, bool[] originalStatus)
 		{
-			renderContext.SetSceneAmbient(Utility.ColorToFloatArray(ambientColor));
+			renderContext.SetSceneAmbient(Utility.ColorToFloatArray(globalAmbient));
 			renderContext.EndDrawMulticolorWithAmbientAndDiffuse(roShP);
 
 			// Assumes originalStatus has at least as many entries as the active lights.
