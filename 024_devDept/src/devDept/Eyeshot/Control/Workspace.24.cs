@@ -579,6 +579,22 @@ namespace devDept.Eyeshot.Control
             set { suspendSetColorForSelection = value; }
         }
 
+        /// <summary>
+        /// Gets the handle count of the vector view on top of the parent stack when a drawing has
+        /// it out of scope, so its leading handles are skipped; 0 otherwise.
+        /// </summary>
+        private static int GetVectorViewHandleCountIfOutOfScope(DrawEntitiesParams p)
+        {
+            if (p.Workspace is Drawing && p.DrawParams.Parents.Count > 0)
+            {
+                VectorView vectorViewParent = p.DrawParams.Parents.Peek() as VectorView;
+                if (vectorViewParent != null && !vectorViewParent.inScope)
+                    return vectorViewParent.hdlCount;
+            }
+
+            return 0;
+        }
+
         protected virtual void DrawForSelection(DrawEntitiesParams myParams)
         {
             GfxAttributesWire defaultAttributes = (GfxAttributesWire)myParams.DrawParams.Attributes.Clone();

@@ -386,7 +386,7 @@ namespace devDept.Eyeshot.Control
 		/// </summary>
 		public override void InitializeViewports()
 		{
-			CurrentViewportIndex = 0;
+			activeViewportIndex = 0;
 
 			// A default viewport is added only when the collection is empty, so a configured set
 			// of viewports is kept.
@@ -535,7 +535,7 @@ namespace devDept.Eyeshot.Control
 		/// <param name="viewport">The viewport to compile, or null for all of them.</param>
 		public void CompileUserInterfaceElements(Viewport viewport)
 		{
-			if (IsCompileSuspended)
+			if (updatesSuspended)
 			{
 				Logger.Instance.Warn(InstanceId, StringTable.GetString(873631750), null);
 				return;
