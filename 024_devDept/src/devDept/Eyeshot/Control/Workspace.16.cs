@@ -138,8 +138,8 @@ namespace devDept.Eyeshot.Control
 				case actionType.SelectVisibleByPick:
 				case actionType.SelectVisibleByPickDynamic:
 				case actionType.SelectVisibleByPickLabel:
-					// While Manipulator.aeee() is true, selection modes show the default cursor.
-					if (Manipulator.aeee())
+					// While the manipulator is editing, selection modes show the default cursor.
+					if (Manipulator.IsEditing())
 						return cursorType.Default;
 					return cursorType.Pick;
 
@@ -152,7 +152,7 @@ namespace devDept.Eyeshot.Control
 				case actionType.SelectVisibleByPolygon:
 				case actionType.SelectByBoxEnclosed:
 				case actionType.SelectByPolygonEnclosed:
-					if (Manipulator.aeee())
+					if (Manipulator.IsEditing())
 						return cursorType.Default;
 					return cursorType.Cross;
 
@@ -463,7 +463,7 @@ namespace devDept.Eyeshot.Control
 
 			if (e.Button == MouseButtons.Left)
 			{
-				if (Manipulator.aeee() && Manipulator.OnMouseDown(e, vpUnderMouse))
+				if (Manipulator.IsEditing() && Manipulator.OnMouseDown(e, vpUnderMouse))
 					return;
 
 				if (IsDragAction())
@@ -912,7 +912,7 @@ namespace devDept.Eyeshot.Control
 			if (vpUnderMouse.afjy != null)
 				p |= vpUnderMouse.afjy.OnMouseMove(e, vpUnderMouse, c3);
 
-			if (ActionMode != actionType.MagnifyingGlass && Manipulator.aeee() && ActionMode != actionType.Pan && currentAction != actionType.Zoom && currentAction != actionType.Rotate && currentAction != actionType.ZoomWindow)
+			if (ActionMode != actionType.MagnifyingGlass && Manipulator.IsEditing() && ActionMode != actionType.Pan && currentAction != actionType.Zoom && currentAction != actionType.Rotate && currentAction != actionType.ZoomWindow)
 			{
 				if (Manipulator.Dragging)
 					p |= Manipulator.OnDrag(ref LastMousePosition, argsMod.Location, vpUnderMouse);

@@ -47,7 +47,7 @@ namespace devDept.Eyeshot.Control
 			{
 				var eventArgs = new SelectionChangedEventArgs();
 
-				if (!Manipulator.aeee())
+				if (!Manipulator.IsEditing())
 				{
 					bool invert = IsMultiSelectModifier();
 
