@@ -492,15 +492,15 @@ namespace devDept.Eyeshot.Control
 			if (backgroundWorker.IsBusy)
 			{
 				backgroundWorker.CancelAsync();
-				// Blocks until the worker signals that it has finished, so are is not
+				// Blocks until the worker signals that it has finished, so autoResetEvent is not
 				// disposed while the worker may still set it.
-				are.WaitOne();
+				autoResetEvent.WaitOne();
 			}
 
-			if (are != null)
+			if (autoResetEvent != null)
 			{
-				are.Dispose();
-				are = null;
+				autoResetEvent.Dispose();
+				autoResetEvent = null;
 			}
 
 			backgroundWorker.DoWork -= doWorkHandler;
