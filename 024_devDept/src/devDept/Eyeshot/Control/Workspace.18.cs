@@ -569,7 +569,7 @@ namespace devDept.Eyeshot.Control
             // Wireframe never needs it. HiddenLines needs it only when its color method is not
             // ObjectColor; every other mode always needs it.
             return ShadingMode != displayType.Wireframe &&
-                (ShadingMode != displayType.HiddenLines || HiddenLinesOptions.ColorMethod != shadingType.ObjectColor);
+                (ShadingMode != displayType.HiddenLines || HiddenLinesOptions.ColorMethod != hiddenLinesColorMethodType.SingleColor);
         }
 
         /// <summary>

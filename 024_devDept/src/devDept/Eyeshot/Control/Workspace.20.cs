@@ -849,13 +849,22 @@ namespace devDept.Eyeshot.Control
 
         #region activities on mouse event
         /// <summary>
+        /// Restricts the mouse cursor to the rectangle, in client coordinates; an empty rectangle
+        /// frees it.
+        /// </summary>
+        internal void ClipCursor(Rectangle rect)
+        {
+            Cursor.Clip = rect == Rectangle.Empty ? Rectangle.Empty : RectangleToScreen(rect);
+        }
+
+        /// <summary>
         /// Event raised when the user double-clicks on the control.
         /// </summary>
         /// <param name="e"></param>
         protected override void OnDoubleClick(EventArgs e)
 		{
 			// Prevent selection on double click.
-			CancelSelectionBox(Rectangle.Empty);
+			ClipCursor(Rectangle.Empty);
 
             // The event argument is cast to MouseEventArgs only when multi-touch is supported.
             if (MultiTouchHandler != null && MultiTouchHandler.IsSupported())

@@ -839,7 +839,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 	{
 		// Open blocks are closed, keeping the root, before purging, so nothing being edited refers
 		// to blocks the purge removes.
-		ResetOpenBlocks(keepRootBlock: true);
+		ResetOpenBlocks(true);
 		afum.Purge();
 	}
 
