@@ -1180,16 +1180,19 @@ namespace devDept.Eyeshot.Control
             get { return renderContext.RendererVersion; }
         }
 
+        // Frames per second the progressive drawing aims at.
+        private int targetFrameRate;
+
         internal int GetIntegerValue()
         {
-            return fpsTarget;
+            return targetFrameRate;
         }
 
         internal void SetIntegerValue(int a)
         {
             // Changing this count resets the progressive state and then recomputes the frame
             // budget, in that order.
-            fpsTarget = a;
+            targetFrameRate = a;
             ResetProgressiveState();
             UpdateFrameBudget();
         }
