@@ -849,15 +849,6 @@ namespace devDept.Eyeshot.Control
 
         #region activities on mouse event
         /// <summary>
-        /// Restricts the mouse cursor to the rectangle, in client coordinates; an empty rectangle
-        /// frees it.
-        /// </summary>
-        internal void ClipCursor(Rectangle rect)
-        {
-            Cursor.Clip = rect == Rectangle.Empty ? Rectangle.Empty : RectangleToScreen(rect);
-        }
-
-        /// <summary>
         /// Event raised when the user double-clicks on the control.
         /// </summary>
         /// <param name="e"></param>
