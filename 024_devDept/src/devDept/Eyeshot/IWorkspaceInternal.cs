@@ -50,8 +50,8 @@ namespace devDept.Eyeshot
 		bool IsRenderingContextValid();
 		bool IsRenderingContextValid(RenderContextBase renderContext);
 		bool IsRightToLeft();
-		bool IsSelected<T>(bool fromMask, T entityOrBlock, Entity parent);
-		bool ShouldDrawAsSelected<T>(bool fromMask, T entityOrBlock);
+		bool IsSelected<T>(bool fromMask, T entityOrBlock, Entity parent) where T : DrawParams;
+		bool ShouldDrawAsSelected<T>(bool fromMask, T entityOrBlock) where T : DrawParams;
 		bool ShouldDrawDynamicWithHalo(IViewportInternal viewport);
 		bool ShouldDrawStaticWithHalo(IViewportInternal viewport);
 		bool skipMoveTo { get; }
