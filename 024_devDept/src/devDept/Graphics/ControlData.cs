@@ -16,7 +16,7 @@ namespace devDept.Graphics
         private static int instanceCount;
 
         /// <summary>Material of entities that have none, shaded in the mid gray of the default scene.</summary>
-        public static readonly Material DefaultMaterial = new Material("Default", Color.FromArgb(180, 180, 180));
+        public Material DefaultMaterial = new Material("Default", Color.FromArgb(180, 180, 180));
 
         /// <summary>Material written for entities that have none when a scene is exported shaded.</summary>
         public static readonly Material DefaultMaterialShaded = new Material("DefaultShaded", Color.FromArgb(150, 150, 150));
@@ -35,7 +35,7 @@ namespace devDept.Graphics
         public bool askForHwAcc;
         public bool askForAntiAliasing;
         public bool askForLevel9_3;
-        public int antialiasingSamples = 4;
+        public antialiasingSamplesNumberType antialiasingSamples = antialiasingSamplesNumberType.x4;
 
         // What the device gave.
         public bool isHardwareAccelerated;

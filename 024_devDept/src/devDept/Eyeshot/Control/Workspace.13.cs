@@ -429,11 +429,11 @@ namespace devDept.Eyeshot.Control
             double d = max.Z - min.Z;
             // Extents can only be applied with a current rendering context and at least one
             // viewport.
-            if (Context != null)
+            if (renderContext != null)
             {
-                Context.MakeCurrent();
+                renderContext.MakeCurrent();
                 if (Viewports.Count > 0)
-                    GetBoundingBoxSettings().SetXExtents(Context, h, d, w, c, max, GetActiveViewport(), GetLinearUnits());
+                    GetBoundingBoxSettings().SetXExtents(renderContext, h, d, w, c, max, GetActiveViewport(), GetLinearUnits());
             }
 
             CreateRefreshTimer();
@@ -479,7 +479,7 @@ namespace devDept.Eyeshot.Control
 
             // A new renderer sized by the scene diagonal replaces the previous one, so all
             // geometry is collected again from scratch on every call.
-            PrimaryRenderer = new BspRenderer(Context, Entities.BoxSize.Diagonal);
+            PrimaryRenderer = new BspRenderer(renderContext, Entities.BoxSize.Diagonal);
 
             GfxAttributesColorAndMaterial blockAttributes = new GfxAttributesColorAndMaterial(Document.DefaultColor, Layers, this) { EnvironmentIntensity = GetDefaultMaterial().Environment };
 

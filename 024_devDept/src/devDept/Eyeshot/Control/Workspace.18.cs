@@ -511,7 +511,7 @@ namespace devDept.Eyeshot.Control
             {
                 // Returns true on the first viewport whose display mode settings use hardware
                 // shadows, and false when there are no viewports.
-                if (GetDisplayModeSettings(Viewports[i].displayMode).hardwareShadows != shadowType.None)
+                if (GetDisplayModeSettings(Viewports[i].DisplayMode).hardwareShadows != shadowType.None)
                     return true;
             }
 
@@ -580,7 +580,7 @@ namespace devDept.Eyeshot.Control
         {
             foreach (Viewport vp in Viewports)
             {
-                if (vp.displayMode == displayType.HiddenLines)
+                if (vp.DisplayMode == displayType.HiddenLines)
                 {
                     return true;
                 }
@@ -865,7 +865,7 @@ namespace devDept.Eyeshot.Control
                 {
                     Quaternion rotation;
 
-                    if (OrientationMode == orientationType.Scientific)
+                    if (OrientationMode == orientationType.UpAxisY)
                     {
                         rotation = new Quaternion(Vector3D.AxisX, 90);
                     }
@@ -1089,12 +1089,12 @@ namespace devDept.Eyeshot.Control
 
         private bool ShouldSerializeAntiAliasingSamples()
         {
-            return AntiAliasingSamples != antialiasingSamplesNumberType.FourSamples;
+            return AntiAliasingSamples != antialiasingSamplesNumberType.x4;
         }
 
         private void ResetAntiAliasingSamples()
         {
-            AntiAliasingSamples = antialiasingSamplesNumberType.FourSamples;
+            AntiAliasingSamples = antialiasingSamplesNumberType.x4;
         }
 
         /// <summary>
