@@ -7,6 +7,7 @@ using System.Linq;
 
 using devDept.Geometry;
 using devDept.Eyeshot.Entities;
+using Region = devDept.Eyeshot.Entities.Region;
 using static devDept.Eyeshot.Environment;
 
 namespace devDept.Eyeshot.Control

@@ -602,9 +602,9 @@ namespace devDept.Eyeshot.Control
                 MagnifyingGlass.admm(this, e.Location);
             }
             refreshPending = false;
-            // The final repaint is skipped while a camera animation is running or while agap
-            // reports busy.
-            if (!viewport.IsCameraAnimating() && !lassoSelector.vmv())
+            // The final repaint is skipped while a camera animation is running or while the lasso
+            // holds points.
+            if (!viewport.IsCameraAnimating() && !lassoSelector.HasPoints())
             {
                 PaintBackBuffer();
                 SwapBuffers();

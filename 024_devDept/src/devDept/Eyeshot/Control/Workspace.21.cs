@@ -227,7 +227,7 @@ namespace devDept.Eyeshot.Control
 			var selActualType = SelectionFlags.Entity;
 
 			SelectedItem[] selItems;
-			GetSelectedItems(activeViewport, selectionBox, firstOnly, GetActiveEntities(), selActualType, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf, out selItems);
+			GetVisibleEntitiesFromBackBuffer(activeViewport, selectionBox, firstOnly, GetActiveEntities(), selActualType, selectableOnly, false, GetAssemblySelectionType() == assemblySelectionType.Leaf, out selItems);
 
 			var drawing = this as Drawing;
 			if (drawing != null)
@@ -342,7 +342,7 @@ namespace devDept.Eyeshot.Control
 				}
 
 				SelectedItem[] selItems;
-				int[] pickingResults = GetSelectedItems(activeViewport, selectionBox, firstOnly, entities, selActualType, false, false, false, out selItems);
+				int[] pickingResults = GetVisibleEntitiesFromBackBuffer(activeViewport, selectionBox, firstOnly, entities, selActualType, false, false, false, out selItems);
 
 				// For face scope on non-Brep entities, faces are rebuilt from the raw picking
 				// results rather than taken from the returned items.

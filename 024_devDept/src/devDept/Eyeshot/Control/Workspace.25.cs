@@ -1029,14 +1029,14 @@ namespace devDept.Eyeshot.Control
         {
             EnsureViewports();
 
-            if (lassoSelector.IsBusy())
+            if (lassoSelector.HasPoints())
             {
                 throw new EyeshotException(ResourceStrings.BusyActionExceptionText);
             }
 
             SelectedItem[] items = lassoSelector.SelectEntities(this, screenSelectionPolygon, false, null, false, false,
                                                                                selectableOnly, out int[] res, actionType.SelectVisibleByPolygon);
-            lassoSelector.RemoveRedrawActions();
+            lassoSelector.Reset();
 
             return items;
         }
