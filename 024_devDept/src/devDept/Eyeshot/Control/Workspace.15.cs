@@ -363,7 +363,7 @@ namespace devDept.Eyeshot.Control
 					{
 						// The Z range is invalidated only on the first press; repeats of a held
 						// key are already in the navigation set and keep it.
-						if (!KeyTracker.IsDown(e.KeyCode))
+						if (!KeyTracker.IsKeyDown(e.KeyCode))
 							viewport.Camera.InvalidateZRange(true);
 
 						switch (zoomChange)
@@ -392,7 +392,7 @@ namespace devDept.Eyeshot.Control
 
 					if (panChange != NavigationDirection.None)
 					{
-						if (!KeyTracker.IsDown(e.KeyCode))
+						if (!KeyTracker.IsKeyDown(e.KeyCode))
 							viewport.Camera.InvalidateZRange(true);
 
 						switch (panChange)
@@ -429,7 +429,7 @@ namespace devDept.Eyeshot.Control
 						// The rotation center is reset to the viewport middle on a first press or
 						// after the flag was cleared; IsShortcutEnabled then holds it while the
 						// key repeats.
-						if (!KeyTracker.IsDown(e.KeyCode) || !IsShortcutEnabled)
+						if (!KeyTracker.IsKeyDown(e.KeyCode) || !IsShortcutEnabled)
 							viewport.ScreenToViewport(viewport.Size.Width / 2, viewport.Size.Height / 2);
 
 						IsShortcutEnabled = true;
@@ -466,13 +466,13 @@ namespace devDept.Eyeshot.Control
 
 				// The key is recorded after zoom/pan/rotate ran, so their Contains checks above
 				// see only earlier keys.
-				KeyTracker.KeyDown(e.KeyCode, e.Modifiers);
+				KeyTracker.PressKey(e.KeyCode, e.Modifiers);
 
 
 				//Navigation
 				if (!invalidate && IsNavigationKey(e.KeyCode) && !e.Handled && NavigationTimer == null)
 				{
-					viewport.NavigationKeyDown(this, KeyTracker, keyboardMode, 1d);
+					viewport.NavigationKeyDown(this, KeyTracker, InputTracker, 1d);
 					invalidate = true;
 
 					IsNavigationActive = true;
@@ -729,7 +729,7 @@ namespace devDept.Eyeshot.Control
 			}
 
 			// With Ctrl held, zoom and pan keys are input keys; without it, only rotate keys are.
-			if (KeyTracker.IsDown(modifierKeys.Ctrl))
+			if (KeyTracker.IsModifierDown(modifierKeys.Ctrl))
 			{
 				if (GetActiveViewport().Zoom.Enabled)
 				{
@@ -775,7 +775,7 @@ namespace devDept.Eyeshot.Control
 
 
 			// The key is removed so later presses count as first presses.
-			KeyTracker.KeyUp(e.KeyCode, e.Modifiers);
+			KeyTracker.ReleaseKey(e.KeyCode, e.Modifiers);
 			base.OnKeyUp(e);
 		}
 
@@ -818,7 +818,7 @@ namespace devDept.Eyeshot.Control
 				}
 				else
 				{
-					selectedViewport.NavigationKeyDown(this, KeyTracker, keyboardMode, 1);
+					selectedViewport.NavigationKeyDown(this, KeyTracker, InputTracker, 1);
 
 					RedrawCurrent();
 
