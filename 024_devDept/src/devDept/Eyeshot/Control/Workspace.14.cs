@@ -529,7 +529,7 @@ namespace devDept.Eyeshot.Control
 
 		ClippingPlaneBase[] IWorkspaceInternal.clippingPlanes => ClippingPlanes;
 
-		LightSettings[] IWorkspaceInternal.lights => lights;
+		LightSettings[] IWorkspaceInternal.lights => lightSettings;
 
 		void IWorkspaceInternal.FireSelectionChanged(SelectionChangedEventArgs e)
 		{

@@ -1000,7 +1000,7 @@ namespace devDept.Eyeshot.Control
 					SkipSsao = true
 				};
 
-				ahjf.UpdateActiveLights(lights);
+				ahjf.UpdateActiveLights(agaz);
 
 				if (ahjf.ShadersSupported)
 				{

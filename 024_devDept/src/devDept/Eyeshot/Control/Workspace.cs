@@ -538,7 +538,7 @@ namespace devDept.Eyeshot.Control
 		private bool sessionStarted;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal LightSettings[] lights;
+		internal LightSettings[] lightSettings;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal Color globalAmbient;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
