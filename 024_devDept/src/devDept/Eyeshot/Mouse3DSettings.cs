@@ -29,6 +29,11 @@ namespace devDept.Eyeshot
 
         public bool Enabled { get; set; }
 
+        /// <summary>
+        /// Gets or sets when the center of rotation is drawn.
+        /// </summary>
+        public centerOfRotationVisibilityType CenterOfRotationVisibilityMode { get; set; }
+
         public double SpeedFactor { get; set; }
 
         public bool LockHorizon { get; set; }
@@ -36,10 +41,5 @@ namespace devDept.Eyeshot
         public bool SingleAxisFilter { get; set; }
 
         public bool AutoCenterOfRotation { get; set; }
-
-        /// <summary>
-        /// Gets or sets when the center of rotation is drawn.
-        /// </summary>
-        public centerOfRotationVisibilityType CenterOfRotationVisibilityMode { get; set; }
     }
 }
