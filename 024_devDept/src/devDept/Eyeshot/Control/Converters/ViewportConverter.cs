@@ -56,7 +56,7 @@ namespace devDept.Eyeshot.Control.Converters
 				constructorTypes[i] = typeof(Legend[]);
 				// An empty legend array is written as a single hidden legend instead; a null array
 				// passes through unchanged.
-				constructorValues[i++] = ((v.Legends != null) && (v.Legends.Length == 0)) ? new devDept.Eyeshot.Legend[]{ new devDept.Eyeshot.Legend{ Visible = false } } : v.Legends;
+				constructorValues[i++] = ((v.Legends != null) && (v.Legends.Length == 0)) ? new Legend[]{ new Legend{ Visible = false } } : v.Legends;
 
 
 				constructorTypes[i] = typeof(Histogram);
