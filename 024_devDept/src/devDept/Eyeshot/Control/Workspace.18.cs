@@ -126,12 +126,12 @@ namespace devDept.Eyeshot.Control
                 // The old style is detached from this workspace before the new one is attached, so
                 // it no longer refers back here.
                 if (buttonStyle != null)
-                    buttonStyle.parentObject = null;
+                    buttonStyle.workspace = null;
 
                 buttonStyle = value;
 
                 if (buttonStyle != null)
-                    buttonStyle.parentObject = this;
+                    buttonStyle.workspace = this;
 
                 // Toolbars are re-applied only once a render context exists; before that, the
                 // stored style is picked up when the viewports are built.
@@ -145,7 +145,7 @@ namespace devDept.Eyeshot.Control
         internal bool ShouldSerializeButtonStyle()
         {
             // Relies on the button style being non-null.
-            return buttonStyle.ShouldSerialize();
+            return buttonStyle.HasModifiedValues();
         }
 
         internal void ResetButtonStyle()
