@@ -586,7 +586,10 @@ namespace devDept.Eyeshot
 				ConvexHull,
 
 				///<summary>The algorithm uses the convex hull of the projection of the scene onto the 2D plane perpendicular to the camera (in eye-space).</summary>
-				ConvexHull2D
+				ConvexHull2D,
+
+				///<summary>No automatic zoom fit.</summary>
+				None
 		}
 
 		///<summary>Defines the zoom style to apply when using the mouse wheel or the Zoom action. </summary>

@@ -19,6 +19,11 @@ namespace devDept.Eyeshot.Control
         public SketchManager SketchManager { get; }
 
         /// <summary>
+        /// Gets or sets how the view is fitted to the model; <see cref="zoomFitType.None"/> leaves it as it is.
+        /// </summary>
+        public zoomFitType ZoomFitMode { get; set; }
+
+        /// <summary>
         /// The sketch being edited; null when none is.
         /// </summary>
         public SketchEntity CurrentSketch => ((ISketchManager)SketchManager).SketchEntity;
