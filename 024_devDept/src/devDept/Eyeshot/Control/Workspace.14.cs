@@ -529,7 +529,7 @@ namespace devDept.Eyeshot.Control
 
 		ClippingPlaneBase[] IWorkspaceInternal.clippingPlanes => ClippingPlanes;
 
-		LightSettings[] IWorkspaceInternal.lights => lightSettings;
+		LightSettings[] IWorkspaceInternal.lights => lights;
 
 		void IWorkspaceInternal.FireSelectionChanged(SelectionChangedEventArgs e)
 		{

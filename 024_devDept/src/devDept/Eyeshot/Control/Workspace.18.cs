@@ -193,12 +193,12 @@ namespace devDept.Eyeshot.Control
         {
             // Indices 0 to 7 are used by the accessors below, so the lights array must hold at
             // least eight entries.
-            return lightSettings[0];
+            return lights[0];
         }
 
         internal void SetLight0(LightSettings a)
         {
-            lightSettings[0] = a;
+            lights[0] = a;
             ApplyLightChanges();
         }
         
@@ -265,84 +265,84 @@ namespace devDept.Eyeshot.Control
         // LIGHT2
         internal LightSettings GetLight1()
         {
-            return lightSettings[1];
+            return lights[1];
         }
 
         internal void SetLight1(LightSettings a)
         {
-            lightSettings[1] = a;
+            lights[1] = a;
             ApplyLightChanges();
         }
         
         // LIGHT3
         internal LightSettings GetLight2()
         {
-            return lightSettings[2];
+            return lights[2];
         }
 
         internal void SetLight2(LightSettings a)
         {
-            lightSettings[2] = a;
+            lights[2] = a;
             ApplyLightChanges();
         }
         
         // LIGHT4
         internal LightSettings GetLight3()
         {
-            return lightSettings[3];
+            return lights[3];
         }
 
         internal void SetLight3(LightSettings a)
         {
-            lightSettings[3] = a;
+            lights[3] = a;
             ApplyLightChanges();
         }
         
         // LIGHT5
         internal LightSettings GetLight4()
         {
-            return lightSettings[4];
+            return lights[4];
         }
 
         internal void SetLight4(LightSettings a)
         {
-            lightSettings[4] = a;
+            lights[4] = a;
             ApplyLightChanges();
         }
         
         // LIGHT6
         internal LightSettings GetLight5()
         {
-            return lightSettings[5];
+            return lights[5];
         }
 
         internal void SetLight5(LightSettings a)
         {
-            lightSettings[5] = a;
+            lights[5] = a;
             ApplyLightChanges();
         }
         
         // LIGHT7
         internal LightSettings GetLight6()
         {
-            return lightSettings[6];
+            return lights[6];
         }
 
         internal void SetLight6(LightSettings a)
         {
-            lightSettings[6] = a;
+            lights[6] = a;
             ApplyLightChanges();
         }
         
         // LIGHT8
         internal LightSettings GetLight7()
         {
-            return lightSettings[7];
+            return lights[7];
         }
 
         internal void SetLight7(LightSettings a)
         {
-            lightSettings[7] = a;
+            lights[7] = a;
             ApplyLightChanges();
         }
 

@@ -538,7 +538,7 @@ namespace devDept.Eyeshot.Control
 		private bool sessionStarted;
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		internal LightSettings[] lightSettings;
+		internal LightSettings[] lights;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		internal Color globalAmbient;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
