@@ -1180,19 +1180,16 @@ namespace devDept.Eyeshot.Control
             get { return renderContext.RendererVersion; }
         }
 
-        // Frames per second the progressive drawing aims at.
-        private int targetFrameRate;
-
         internal int GetIntegerValue()
         {
-            return targetFrameRate;
+            return fpsTarget;
         }
 
         internal void SetIntegerValue(int a)
         {
             // Changing this count resets the progressive state and then recomputes the frame
             // budget, in that order.
-            targetFrameRate = a;
+            fpsTarget = a;
             ResetProgressiveState();
             UpdateFrameBudget();
         }
