@@ -111,7 +111,7 @@ namespace devDept.Eyeshot.Control
 			if (isDragging)
 			{
 				isDragging = false;
-				agap.Reset();
+				lassoSelector.Reset();
 
 				if (renderContext != null)
 				{
@@ -446,7 +446,7 @@ namespace devDept.Eyeshot.Control
 					// is also discarded, so its points do not carry over into the next selection.
 					isDragging = false;
 					if (IsSelectByPolygonAction())
-						agap.Reset();
+						lassoSelector.Reset();
 				}
 
 				StartZoomPanRotate(argsMod, vpUnderMouse);
@@ -1015,7 +1015,7 @@ namespace devDept.Eyeshot.Control
 					SkipSsao = true
 				};
 
-				renderContext.UpdateActiveLights(agaz);
+				renderContext.UpdateActiveLights(lights);
 
 				if (renderContext.ShadersSupported)
 				{

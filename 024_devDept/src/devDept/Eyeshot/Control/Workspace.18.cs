@@ -126,12 +126,12 @@ namespace devDept.Eyeshot.Control
                 // The old style is detached from this workspace before the new one is attached, so
                 // it no longer refers back here.
                 if (buttonStyle != null)
-                    buttonStyle.parentObject = null;
+                    buttonStyle.workspace = null;
 
                 buttonStyle = value;
 
                 if (buttonStyle != null)
-                    buttonStyle.parentObject = this;
+                    buttonStyle.workspace = this;
 
                 // Toolbars are re-applied only once a render context exists; before that, the
                 // stored style is picked up when the viewports are built.
@@ -145,7 +145,7 @@ namespace devDept.Eyeshot.Control
         internal bool ShouldSerializeButtonStyle()
         {
             // Relies on the button style being non-null.
-            return buttonStyle.ShouldSerialize();
+            return buttonStyle.HasModifiedValues();
         }
 
         internal void ResetButtonStyle()
@@ -159,6 +159,8 @@ namespace devDept.Eyeshot.Control
 
             UpdateScene();
         }
+
+        private bool showCurveDirection;
 
         /// <summary>
         /// <para>If true, curve direction is displayed.</para>
@@ -345,6 +347,8 @@ namespace devDept.Eyeshot.Control
         }
 
         // DEFAULT COLOR
+        private Color defaultColor;
+
         internal Color GetBackgroundColor()
         {
             return defaultColor;
@@ -507,7 +511,7 @@ namespace devDept.Eyeshot.Control
             {
                 // Returns true on the first viewport whose display mode settings use hardware
                 // shadows, and false when there are no viewports.
-                if (GetDisplayModeSettings(Viewports[i].displayMode).hardwareShadows != shadowType.None)
+                if (GetDisplayModeSettings(Viewports[i].DisplayMode).hardwareShadows != shadowType.None)
                     return true;
             }
 
@@ -565,7 +569,7 @@ namespace devDept.Eyeshot.Control
             // Wireframe never needs it. HiddenLines needs it only when its color method is not
             // ObjectColor; every other mode always needs it.
             return ShadingMode != displayType.Wireframe &&
-                (ShadingMode != displayType.HiddenLines || HiddenLinesOptions.ColorMethod != shadingType.ObjectColor);
+                (ShadingMode != displayType.HiddenLines || HiddenLinesOptions.ColorMethod != hiddenLinesColorMethodType.SingleColor);
         }
 
         /// <summary>
@@ -576,7 +580,7 @@ namespace devDept.Eyeshot.Control
         {
             foreach (Viewport vp in Viewports)
             {
-                if (vp.displayMode == displayType.HiddenLines)
+                if (vp.DisplayMode == displayType.HiddenLines)
                 {
                     return true;
                 }
@@ -861,7 +865,7 @@ namespace devDept.Eyeshot.Control
                 {
                     Quaternion rotation;
 
-                    if (OrientationMode == orientationType.Scientific)
+                    if (OrientationMode == orientationType.UpAxisY)
                     {
                         rotation = new Quaternion(Vector3D.AxisX, 90);
                     }
@@ -900,6 +904,8 @@ namespace devDept.Eyeshot.Control
             }
         }
 
+        private bool showFps;
+
         // Visibility of the text string that contains the current fps (frames per second).
         [Category("Workspace"),
         Description("Frame per second rate text visibility status.")]
@@ -927,12 +933,12 @@ namespace devDept.Eyeshot.Control
         // WorldUnits
         internal linearUnitsType GetLinearUnits()
         {
-            return baseRestartLoop.Units;
+            return Document.Units;
         }
 
         internal void SetLinearUnits(linearUnitsType a)
         {
-            baseRestartLoop.Units = a;
+            Document.Units = a;
         }
 
         internal float GetLineWeightScale()
@@ -1083,12 +1089,12 @@ namespace devDept.Eyeshot.Control
 
         private bool ShouldSerializeAntiAliasingSamples()
         {
-            return AntiAliasingSamples != antialiasingSamplesNumberType.FourSamples;
+            return AntiAliasingSamples != antialiasingSamplesNumberType.x4;
         }
 
         private void ResetAntiAliasingSamples()
         {
-            AntiAliasingSamples = antialiasingSamplesNumberType.FourSamples;
+            AntiAliasingSamples = antialiasingSamplesNumberType.x4;
         }
 
         /// <summary>
@@ -1176,14 +1182,14 @@ namespace devDept.Eyeshot.Control
 
         internal int GetIntegerValue()
         {
-            return isInFrustumControlVertices;
+            return fpsTarget;
         }
 
         internal void SetIntegerValue(int a)
         {
             // Changing this count resets the progressive state and then recomputes the frame
             // budget, in that order.
-            isInFrustumControlVertices = a;
+            fpsTarget = a;
             ResetProgressiveState();
             UpdateFrameBudget();
         }
@@ -1200,10 +1206,10 @@ namespace devDept.Eyeshot.Control
         Description("Gets or sets the maximum number of pattern repetitions allowed between two vertices of a curve.")]
         public int MaxPatternRepetitions
         {
-            get { return baseRestartLoop.MaxPatternRepetitions; }
+            get { return Document.MaxPatternRepetitions; }
             set
             {
-                baseRestartLoop.MaxPatternRepetitions = value;
+                Document.MaxPatternRepetitions = value;
             }
         }
 
@@ -1225,10 +1231,10 @@ namespace devDept.Eyeshot.Control
         Description("Gets or sets the maximum number of hatch pattern lines allowed for an Hatch.")]
         public int MaxHatchPatternLines
         {
-            get { return baseRestartLoop.MaxHatchPatternLines; }
+            get { return Document.MaxHatchPatternLines; }
             set
             {
-                baseRestartLoop.MaxHatchPatternLines = value;
+                Document.MaxHatchPatternLines = value;
             }
         }
 

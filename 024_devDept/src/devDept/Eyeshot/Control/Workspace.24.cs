@@ -162,7 +162,7 @@ namespace devDept.Eyeshot.Control
             bool renderSurfaces = selectionMode == SelectionFlags.Entities || depthPeeling;
 
             if (currentAction == actionType.SelectByFloodFill && renderSurfaces)
-                agap.DrawMaskOverlay(renderContext, vp.Size, depthPeeling);
+                lassoSelector.DrawMaskOverlay(renderContext, vp.Size, depthPeeling);
             
             if (renderSurfaces)
                 renderContext.ProcessClippingPlanes(ClippingPlanes, true);
@@ -434,7 +434,7 @@ namespace devDept.Eyeshot.Control
             }
             
             if (currentAction == actionType.SelectByFloodFill)
-                agap.DisableStencilTest(renderContext);
+                lassoSelector.DisableStencilTest(renderContext);
 
             renderContext.DisableClipPlanes();
             

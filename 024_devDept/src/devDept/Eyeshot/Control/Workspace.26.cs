@@ -315,8 +315,8 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		{
 			// Waits for the gate to be signalled, then signals it again so the next waiter is not
 			// blocked, before running the callback.
-			Owner.agce.WaitOne();
-			Owner.agce.Set();
+			Owner.autoResetEvent.WaitOne();
+			Owner.autoResetEvent.Set();
 			Callback();
 		}
 	}
@@ -839,7 +839,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 	{
 		// Open blocks are closed, keeping the root, before purging, so nothing being edited refers
 		// to blocks the purge removes.
-		ResetOpenBlocks(keepRootBlock: true);
+		ResetOpenBlocks(true);
 		afum.Purge();
 	}
 

@@ -501,7 +501,7 @@ namespace devDept.Eyeshot.Control
 
 			FrameTimer.Restart();
 
-			renderContext.UpdateActiveLights(lightSettings);
+			renderContext.UpdateActiveLights(lights);
 
 			if (myParams.Viewport == null)
 				DrawBackground(myParams);

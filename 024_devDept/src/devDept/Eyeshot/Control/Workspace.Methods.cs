@@ -134,7 +134,7 @@ namespace devDept.Eyeshot.Control
 						renderContext.InitializeStates();
 
 						Logger.Instance.Trace(InstanceId, "Updating active lights", null);
-						renderContext.UpdateActiveLights(lightSettings);
+						renderContext.UpdateActiveLights(lights);
 
 						if (!IsDesignMode())
 							RefreshRenderSurfaces();
