@@ -582,13 +582,13 @@ namespace devDept.Eyeshot.Control
 
 			ZoomMenuItem?.Dispose();
 			PanMenuItem?.Dispose();
-			enableMouse3DToolStripMenuItem?.Dispose();
+			Mouse3DMenuItem?.Dispose();
 			AutoCenterMenuItem?.Dispose();
-			none?.Dispose();
-			show?.Dispose();
-			hide?.Dispose();
+			CenterNeverShowMenuItem?.Dispose();
+			CenterAlwaysShowMenuItem?.Dispose();
+			CenterShowWhenActiveMenuItem?.Dispose();
 			cotOptionsMenu?.Dispose();
-			autoCenterOfRotationGL?.Dispose();
+			LockHorizonMenuItem?.Dispose();
 		}
 
 		internal bool IsReady()
