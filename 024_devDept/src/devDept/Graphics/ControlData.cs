@@ -23,13 +23,13 @@ namespace devDept.Graphics
 
         public ControlData()
         {
-            InstanceId = System.Threading.Interlocked.Increment(ref instanceCount);
+            InstanceId = System.Threading.Interlocked.Increment(ref instanceCount).ToString();
             UseShaders = true;
             ShadersHqrMainSwitch = true;
         }
 
-        /// <summary>Number of this control, for the log.</summary>
-        public int InstanceId { get; }
+        /// <summary>Number of this control, as the log names it.</summary>
+        public string InstanceId { get; }
 
         // What the user asked for.
         public bool askForHwAcc;

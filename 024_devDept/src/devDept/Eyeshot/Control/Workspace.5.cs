@@ -716,7 +716,7 @@ namespace devDept.Eyeshot.Control
             HitTestState = new ActionState()
             {
                 ActionModeState = ActionMode,
-                ahex = SetCursorForType(cursorType.Wait),
+                CursorContainerState = SetCursorForType(cursorType.Wait),
             };
 
             ActionMode = actionType.None;
@@ -729,7 +729,7 @@ namespace devDept.Eyeshot.Control
 
         void IWorkspaceInternal.PostSaveOpenFile()
         {
-            SetCursorFromContainer(HitTestState.ahex.Value);
+            SetCursorFromContainer(HitTestState.CursorContainerState.Value);
             ActionMode = HitTestState.ActionModeState.Value;
 
             HitTestState = null;
