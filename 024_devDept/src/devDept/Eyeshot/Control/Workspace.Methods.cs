@@ -102,7 +102,7 @@ namespace devDept.Eyeshot.Control
 									// The continue starts the second pass, which reaches the
 									// OpenGL case. An OpenGL failure or a Direct3D Create()
 									// returning false gets no second attempt.
-									Renderer = rendererType.OpenGL;		// Retry creation in OpenGL (desktop only)
+									renderer = rendererType.OpenGL;		// Retry creation in OpenGL (desktop only); the field, since the property refuses a change once a context exists
 									continue;
 								}
 

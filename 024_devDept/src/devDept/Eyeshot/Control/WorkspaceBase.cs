@@ -23,7 +23,7 @@ namespace devDept.Eyeshot.Control
 
         internal RenderContextBase renderContext;
 
-        private rendererType renderer = rendererType.OpenGL;
+        private protected rendererType renderer = rendererType.OpenGL;
 
         private SizeF scalingLevel;
 
