@@ -818,7 +818,7 @@ namespace devDept.Eyeshot.Control
 			// Size, fonts and element sizes are all multiplied by the same scaling level; for
 			// example, a level of 1.5 turns a 100×80 size into 150×120. Calling this twice scales
 			// twice.
-			Size = UtilityEx.ScaleForDpi(Size, GetScalingLevel());
+			Size = UtilityEx.ScaleSize(Size);
 
 			ApplyScaling();
 		}
@@ -826,19 +826,19 @@ namespace devDept.Eyeshot.Control
 		private void ApplyScaling()
 		{
 			//Changing the global font to scale up
-			Font = UtilityEx.ScaleFontForDpi(Font, false, GetScalingLevel());
+			Font = UtilityEx.ScaleFont(Font, false);
 
 			//Parsing the changes through the individual components
 			foreach (Viewport vp in Viewports)
 				vp.ScaleForDPI();
 
-			Manipulator.Size = UtilityEx.ScaleForDpi(Manipulator.Size, GetScalingLevel());
+			Manipulator.Size = UtilityEx.ScaleSize(Manipulator.Size);
 
-			ButtonStyle.Size = UtilityEx.ScaleForDpi(ButtonStyle.Size, GetScalingLevel());
+			ButtonStyle.Size = UtilityEx.ScaleSize(ButtonStyle.Size);
 
-			MagnifyingGlass.Size = UtilityEx.ScaleForDpi(MagnifyingGlass.Size, GetScalingLevel());
+			MagnifyingGlass.Size = UtilityEx.ScaleSize(MagnifyingGlass.Size);
 
-			PickBoxSize = UtilityEx.ScaleForDpi(PickBoxSize, GetScalingLevel());
+			PickBoxSize = UtilityEx.ScaleInt(PickBoxSize);
 		}
 	}
 	#endregion
