@@ -431,5 +431,12 @@ namespace devDept.Geometry
 			string text = value.ToString("R", CultureInfo.InvariantCulture);
 			return text.IndexOfAny(new[] { '.', 'E' }) < 0 ? text + "." : text;
 		}
+
+		/// <summary>Gets the desktop scaling level against the 96 DPI baseline (1.5 x 1.5 at 144 DPI),
+		/// the one the screen elements are scaled by.</summary>
+		public static SizeF GetScalingLevel()
+		{
+			return ScaleHelper.ScalingLevel;
+		}
 	}
 }
