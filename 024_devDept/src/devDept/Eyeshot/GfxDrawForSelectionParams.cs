@@ -14,7 +14,14 @@ namespace devDept.Eyeshot
         {
         }
 
+        public GfxDrawForSelectionParams(Viewport viewport, BlockKeyedCollection blocks, devDept.Graphics.ShaderParameters shaderParams) : base(viewport, blocks, shaderParams)
+        {
+        }
+
         public bool LeafSelection { get; set; }
+
+        /// <summary>Set for the pass that picks the workspace's own elements rather than the model.</summary>
+        public bool UiElementSelection { get; set; }
 
         public bool InternalSelection { get; set; }
 
