@@ -235,7 +235,7 @@ namespace devDept.Eyeshot.Control
 			// A reference that was not in Entities on entry is taken out again, so the caller's
 			// collection looks as it did before; NoDispose keeps its regenerated data.
 			if (isEntityAdded)
-				Entities.RemoveNoDispose(sel);
+				Entities.RemoveAtNoDispose(Entities.IndexOf(sel));
 
 			return sel;
 		}
