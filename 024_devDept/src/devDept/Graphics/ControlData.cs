@@ -16,26 +16,26 @@ namespace devDept.Graphics
         private static int instanceCount;
 
         /// <summary>Material of entities that have none, shaded in the mid gray of the default scene.</summary>
-        public static readonly Material DefaultMaterial = new Material("Default", Color.FromArgb(180, 180, 180));
+        public Material DefaultMaterial = new Material("Default", Color.FromArgb(180, 180, 180));
 
         /// <summary>Material written for entities that have none when a scene is exported shaded.</summary>
         public static readonly Material DefaultMaterialShaded = new Material("DefaultShaded", Color.FromArgb(150, 150, 150));
 
         public ControlData()
         {
-            InstanceId = System.Threading.Interlocked.Increment(ref instanceCount);
+            InstanceId = System.Threading.Interlocked.Increment(ref instanceCount).ToString();
             UseShaders = true;
             ShadersHqrMainSwitch = true;
         }
 
-        /// <summary>Number of this control, for the log.</summary>
-        public int InstanceId { get; }
+        /// <summary>Number of this control, as the log names it.</summary>
+        public string InstanceId { get; }
 
         // What the user asked for.
         public bool askForHwAcc;
         public bool askForAntiAliasing;
         public bool askForLevel9_3;
-        public int antialiasingSamples = 4;
+        public antialiasingSamplesNumberType antialiasingSamples = antialiasingSamplesNumberType.x4;
 
         // What the device gave.
         public bool isHardwareAccelerated;

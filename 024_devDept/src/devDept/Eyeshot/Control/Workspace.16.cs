@@ -138,7 +138,7 @@ namespace devDept.Eyeshot.Control
 				case actionType.SelectVisibleByPick:
 				case actionType.SelectVisibleByPickDynamic:
 				case actionType.SelectVisibleByPickLabel:
-					// While Manipulator.IsEditing() is true, selection modes show the default cursor.
+					// While the manipulator is editing, selection modes show the default cursor.
 					if (Manipulator.IsEditing())
 						return cursorType.Default;
 					return cursorType.Pick;

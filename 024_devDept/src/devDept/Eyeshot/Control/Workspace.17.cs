@@ -249,7 +249,7 @@ namespace devDept.Eyeshot.Control
             navigationMouse = IsNavigationMouse(e);
             SetMoving((isZoomAction && navigationMouse));
             SetMoving((Moving | (currentAction == actionType.None && viewport.Navigation.IsActivatedBy(InputTracker, KeyTracker))));
-            if (Moving && !viewport.IsCameraAnimating())
+            if (Moving && !viewport.afoh())
             {
                 RaiseCameraMoveBegin(GetActiveViewportIndex());
             }
@@ -257,7 +257,7 @@ namespace devDept.Eyeshot.Control
 
         private bool IsNavigationMouse(System.Windows.Forms.MouseEventArgs e)
         {
-            return (e.Button & MouseButtons.Left) != 0 && InputTracker.gyc(MouseButtons.Left) || MatchesNavigationButtons(e);
+            return (e.Button & MouseButtons.Left) != 0 && InputTracker.AreButtonsDown(MouseButtons.Left) || MatchesNavigationButtons(e);
         }
         private bool MatchesNavigationButtons(System.Windows.Forms.MouseEventArgs e)
         {
@@ -265,15 +265,15 @@ namespace devDept.Eyeshot.Control
             viewport = GetActiveViewport();
             // A binding matches only when its button is in the event, that button is still tracked
             // as held, and the current modifier keys are exactly the ones bound.
-            if ((((int)e.Button & (int)viewport.Zoom.MouseButton.Button) != 0) && ((InputTracker.gyc(viewport.Zoom.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Zoom.MouseButton.ModifierKey)))
+            if ((((int)e.Button & (int)viewport.Zoom.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Zoom.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Zoom.MouseButton.ModifierKey)))
             {
                 return true;
             }
-            else if ((((int)e.Button & (int)viewport.Pan.MouseButton.Button) != 0) && ((InputTracker.gyc(viewport.Pan.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Pan.MouseButton.ModifierKey)))
+            else if ((((int)e.Button & (int)viewport.Pan.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Pan.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Pan.MouseButton.ModifierKey)))
             {
                 return true;
             }
-            else if ((((int)e.Button & (int)viewport.Rotate.MouseButton.Button) != 0) && ((InputTracker.gyc(viewport.Rotate.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Rotate.MouseButton.ModifierKey)))
+            else if ((((int)e.Button & (int)viewport.Rotate.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Rotate.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Rotate.MouseButton.ModifierKey)))
             {
                 return true;
             }
@@ -572,7 +572,7 @@ namespace devDept.Eyeshot.Control
                     SetNavigationActive2(false);
                 }
             }
-            InputTracker.gyf(e.Button);
+            InputTracker.SetButtonsUp(e.Button);
             if (viewport.afjy != null)
             {
                 viewport.afjy.OnMouseUp(e, viewport);
@@ -602,9 +602,9 @@ namespace devDept.Eyeshot.Control
                 MagnifyingGlass.admm(this, e.Location);
             }
             refreshPending = false;
-            // The final repaint is skipped while a camera animation is running or while agap
-            // reports busy.
-            if (!viewport.IsCameraAnimating() && !lassoSelector.vmv())
+            // The final repaint is skipped while a camera animation is running or while the lasso
+            // holds points.
+            if (!viewport.IsCameraAnimating() && !lassoSelector.HasPoints())
             {
                 PaintBackBuffer();
                 SwapBuffers();

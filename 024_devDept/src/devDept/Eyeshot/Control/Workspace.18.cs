@@ -126,12 +126,12 @@ namespace devDept.Eyeshot.Control
                 // The old style is detached from this workspace before the new one is attached, so
                 // it no longer refers back here.
                 if (buttonStyle != null)
-                    buttonStyle.parentObject = null;
+                    buttonStyle.workspace = null;
 
                 buttonStyle = value;
 
                 if (buttonStyle != null)
-                    buttonStyle.parentObject = this;
+                    buttonStyle.workspace = this;
 
                 // Toolbars are re-applied only once a render context exists; before that, the
                 // stored style is picked up when the viewports are built.
@@ -145,7 +145,7 @@ namespace devDept.Eyeshot.Control
         internal bool ShouldSerializeButtonStyle()
         {
             // Relies on the button style being non-null.
-            return buttonStyle.ShouldSerialize();
+            return buttonStyle.HasModifiedValues();
         }
 
         internal void ResetButtonStyle()
@@ -511,7 +511,7 @@ namespace devDept.Eyeshot.Control
             {
                 // Returns true on the first viewport whose display mode settings use hardware
                 // shadows, and false when there are no viewports.
-                if (GetDisplayModeSettings(Viewports[i].displayMode).hardwareShadows != shadowType.None)
+                if (GetDisplayModeSettings(Viewports[i].DisplayMode).hardwareShadows != shadowType.None)
                     return true;
             }
 
@@ -569,7 +569,7 @@ namespace devDept.Eyeshot.Control
             // Wireframe never needs it. HiddenLines needs it only when its color method is not
             // ObjectColor; every other mode always needs it.
             return ShadingMode != displayType.Wireframe &&
-                (ShadingMode != displayType.HiddenLines || HiddenLinesOptions.ColorMethod != shadingType.ObjectColor);
+                (ShadingMode != displayType.HiddenLines || HiddenLinesOptions.ColorMethod != hiddenLinesColorMethodType.SingleColor);
         }
 
         /// <summary>
@@ -580,7 +580,7 @@ namespace devDept.Eyeshot.Control
         {
             foreach (Viewport vp in Viewports)
             {
-                if (vp.displayMode == displayType.HiddenLines)
+                if (vp.DisplayMode == displayType.HiddenLines)
                 {
                     return true;
                 }
@@ -865,7 +865,7 @@ namespace devDept.Eyeshot.Control
                 {
                     Quaternion rotation;
 
-                    if (OrientationMode == orientationType.Scientific)
+                    if (OrientationMode == orientationType.UpAxisY)
                     {
                         rotation = new Quaternion(Vector3D.AxisX, 90);
                     }
@@ -1089,12 +1089,12 @@ namespace devDept.Eyeshot.Control
 
         private bool ShouldSerializeAntiAliasingSamples()
         {
-            return AntiAliasingSamples != antialiasingSamplesNumberType.FourSamples;
+            return AntiAliasingSamples != antialiasingSamplesNumberType.x4;
         }
 
         private void ResetAntiAliasingSamples()
         {
-            AntiAliasingSamples = antialiasingSamplesNumberType.FourSamples;
+            AntiAliasingSamples = antialiasingSamplesNumberType.x4;
         }
 
         /// <summary>

@@ -855,7 +855,7 @@ namespace devDept.Eyeshot.Control
         protected override void OnDoubleClick(EventArgs e)
 		{
 			// Prevent selection on double click.
-			CancelSelectionBox(Rectangle.Empty);
+			ClipCursor(Rectangle.Empty);
 
             // The event argument is cast to MouseEventArgs only when multi-touch is supported.
             if (MultiTouchHandler != null && MultiTouchHandler.IsSupported())

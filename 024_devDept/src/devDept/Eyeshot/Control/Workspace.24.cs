@@ -115,6 +115,15 @@ namespace devDept.Eyeshot.Control
 			return res;
         }
 
+        /// <summary>
+        /// Tells whether a selection pass picks the workspace's own elements (the manipulator, drawn
+        /// from the extra blocks) instead of the model.
+        /// </summary>
+        private static bool IsUiElementSelection(SelectionFlags selectionMode)
+        {
+            return selectionMode == SelectionFlags.Manipulator;
+        }
+
         private void RenderSelectionPass(Viewport vp, IList<Entity> entities, displayType displayMode, SelectionFlags selectionMode, ref Dictionary<int, SelectedItem> idItemsMap,
             bool selectableOnly, bool useUshortColors, bool leafSelection)
         {
@@ -153,7 +162,7 @@ namespace devDept.Eyeshot.Control
             bool renderSurfaces = selectionMode == SelectionFlags.Entities || depthPeeling;
 
             if (currentAction == actionType.SelectByFloodFill && renderSurfaces)
-                lassoSelector.DrawMaskOverlay(GfxRenderer, vp.Size, depthPeeling);
+                lassoSelector.DrawMaskOverlay(renderContext, vp.Size, depthPeeling);
             
             if (renderSurfaces)
                 renderContext.ProcessClippingPlanes(ClippingPlanes, true);
@@ -425,7 +434,7 @@ namespace devDept.Eyeshot.Control
             }
             
             if (currentAction == actionType.SelectByFloodFill)
-                lassoSelector.DisableStencilTest(GfxRenderer);
+                lassoSelector.DisableStencilTest(renderContext);
 
             renderContext.DisableClipPlanes();
             
@@ -568,6 +577,22 @@ namespace devDept.Eyeshot.Control
         {
             get { return suspendSetColorForSelection; }
             set { suspendSetColorForSelection = value; }
+        }
+
+        /// <summary>
+        /// Gets the handle count of the vector view on top of the parent stack when a drawing has
+        /// it out of scope, so its leading handles are skipped; 0 otherwise.
+        /// </summary>
+        private static int GetVectorViewHandleCountIfOutOfScope(DrawEntitiesParams p)
+        {
+            if (p.Workspace is Drawing && p.DrawParams.Parents.Count > 0)
+            {
+                VectorView vectorViewParent = p.DrawParams.Parents.Peek() as VectorView;
+                if (vectorViewParent != null && !vectorViewParent.inScope)
+                    return vectorViewParent.hdlCount;
+            }
+
+            return 0;
         }
 
         protected virtual void DrawForSelection(DrawEntitiesParams myParams)

@@ -50,7 +50,7 @@ namespace devDept.Eyeshot.Control
 					blockName = Utility.GetUnusedBlockName(@"----", Blocks, false);
 				else if (Blocks.Contains(blockName))
 					// a block with the supplied name already exists
-					throw new EyeshotException(EntityUtility.BlockExists);
+					throw new EyeshotException("blockName is already present, please remove the block first if you want to call this method more than once");
 			}
 
 			List<string> usedBlocksNames = new List<string>();
@@ -235,7 +235,7 @@ namespace devDept.Eyeshot.Control
 			// A reference that was not in Entities on entry is taken out again, so the caller's
 			// collection looks as it did before; NoDispose keeps its regenerated data.
 			if (isEntityAdded)
-				Entities.RemoveNoDispose(sel);
+				Entities.RemoveAtNoDispose(Entities.IndexOf(sel));
 
 			return sel;
 		}
@@ -243,9 +243,12 @@ namespace devDept.Eyeshot.Control
 
 		#region Layers
 
+		/// <summary>
+		/// Gets or sets the materials of the document; null when the document has none (a drawing's).
+		/// </summary>
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		[System.ComponentModel.Browsable(false)][DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		internal MaterialKeyedCollection Materials { get => Document.Materials; set => Document.Materials = value; }
+		internal MaterialKeyedCollection Materials { get => (Document as DesignDocument)?.Materials; set => ((DesignDocument)Document).Materials = value; }
 
 		/// <summary>
 		/// Gets the collection of Layers in the document.
@@ -489,15 +492,15 @@ namespace devDept.Eyeshot.Control
 			if (backgroundWorker.IsBusy)
 			{
 				backgroundWorker.CancelAsync();
-				// Blocks until the worker signals that it has finished, so are is not
+				// Blocks until the worker signals that it has finished, so autoResetEvent is not
 				// disposed while the worker may still set it.
-				are.WaitOne();
+				autoResetEvent.WaitOne();
 			}
 
-			if (are != null)
+			if (autoResetEvent != null)
 			{
-				are.Dispose();
-				are = null;
+				autoResetEvent.Dispose();
+				autoResetEvent = null;
 			}
 
 			backgroundWorker.DoWork -= doWorkHandler;
@@ -579,13 +582,13 @@ namespace devDept.Eyeshot.Control
 
 			ZoomMenuItem?.Dispose();
 			PanMenuItem?.Dispose();
-			enableMouse3DToolStripMenuItem?.Dispose();
+			Mouse3DMenuItem?.Dispose();
 			AutoCenterMenuItem?.Dispose();
-			none?.Dispose();
-			show?.Dispose();
-			hide?.Dispose();
+			CenterNeverShowMenuItem?.Dispose();
+			CenterAlwaysShowMenuItem?.Dispose();
+			CenterShowWhenActiveMenuItem?.Dispose();
 			cotOptionsMenu?.Dispose();
-			autoCenterOfRotationGL?.Dispose();
+			LockHorizonMenuItem?.Dispose();
 		}
 
 		internal bool IsReady()
@@ -815,7 +818,7 @@ namespace devDept.Eyeshot.Control
 			// Size, fonts and element sizes are all multiplied by the same scaling level; for
 			// example, a level of 1.5 turns a 100×80 size into 150×120. Calling this twice scales
 			// twice.
-			Size = UtilityEx.ScaleForDpi(Size, GetScalingLevel());
+			Size = UtilityEx.ScaleSize(Size);
 
 			ApplyScaling();
 		}
@@ -823,19 +826,19 @@ namespace devDept.Eyeshot.Control
 		private void ApplyScaling()
 		{
 			//Changing the global font to scale up
-			Font = UtilityEx.ScaleFontForDpi(Font, false, GetScalingLevel());
+			Font = UtilityEx.ScaleFont(Font, false);
 
 			//Parsing the changes through the individual components
 			foreach (Viewport vp in Viewports)
 				vp.ScaleForDPI();
 
-			Manipulator.Size = UtilityEx.ScaleForDpi(Manipulator.Size, GetScalingLevel());
+			Manipulator.Size = UtilityEx.ScaleSize(Manipulator.Size);
 
-			ButtonStyle.Size = UtilityEx.ScaleForDpi(ButtonStyle.Size, GetScalingLevel());
+			ButtonStyle.Size = UtilityEx.ScaleSize(ButtonStyle.Size);
 
-			MagnifyingGlass.Size = UtilityEx.ScaleForDpi(MagnifyingGlass.Size, GetScalingLevel());
+			MagnifyingGlass.Size = UtilityEx.ScaleSize(MagnifyingGlass.Size);
 
-			PickBoxSize = UtilityEx.ScaleForDpi(PickBoxSize, GetScalingLevel());
+			PickBoxSize = UtilityEx.ScaleInt(PickBoxSize);
 		}
 	}
 	#endregion

@@ -501,7 +501,7 @@ namespace devDept.Eyeshot.Control
 
 			FrameTimer.Restart();
 
-			renderContext.UpdateActiveLights(lightSettings);
+			renderContext.UpdateActiveLights(lights);
 
 			if (myParams.Viewport == null)
 				DrawBackground(myParams);
@@ -986,7 +986,7 @@ namespace devDept.Eyeshot.Control
 
 			// A NaN elevation means no floor height could be found, so the default XY plane is
 			// returned unchanged.
-			double elevation = planarShadowRenderer.GetElevation(OrientationMode, null, sceneExtents.Max, sceneExtents.Min, GetDoubleValueOne());
+			double elevation = planarShadowRenderer.GetElevation(OrientationMode, null, boundingBoxSettings.Max, boundingBoxSettings.Min, GetDoubleValueOne());
 
 			if (double.IsNaN(elevation))
 				return plane;

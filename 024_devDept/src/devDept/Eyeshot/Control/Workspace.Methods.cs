@@ -102,7 +102,7 @@ namespace devDept.Eyeshot.Control
 									// The continue starts the second pass, which reaches the
 									// OpenGL case. An OpenGL failure or a Direct3D Create()
 									// returning false gets no second attempt.
-									Renderer = rendererType.OpenGL;		// Retry creation in OpenGL (desktop only)
+									renderer = rendererType.OpenGL;		// Retry creation in OpenGL (desktop only); the field, since the property refuses a change once a context exists
 									continue;
 								}
 
@@ -134,7 +134,7 @@ namespace devDept.Eyeshot.Control
 						renderContext.InitializeStates();
 
 						Logger.Instance.Trace(InstanceId, "Updating active lights", null);
-						renderContext.UpdateActiveLights(lightSettings);
+						renderContext.UpdateActiveLights(lights);
 
 						if (!IsDesignMode())
 							RefreshRenderSurfaces();
@@ -386,7 +386,7 @@ namespace devDept.Eyeshot.Control
 		/// </summary>
 		public override void InitializeViewports()
 		{
-			CurrentViewportIndex = 0;
+			activeViewportIndex = 0;
 
 			// A default viewport is added only when the collection is empty, so a configured set
 			// of viewports is kept.
@@ -535,7 +535,7 @@ namespace devDept.Eyeshot.Control
 		/// <param name="viewport">The viewport to compile, or null for all of them.</param>
 		public void CompileUserInterfaceElements(Viewport viewport)
 		{
-			if (IsCompileSuspended)
+			if (updatesSuspended)
 			{
 				Logger.Instance.Warn(InstanceId, StringTable.GetString(873631750), null);
 				return;
