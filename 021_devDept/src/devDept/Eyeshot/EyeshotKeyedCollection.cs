@@ -27,6 +27,11 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Gets the items by key; empty while the collection has none.
+		/// </summary>
+		internal IDictionary<string, T> BaseDictionary => Dictionary ?? new Dictionary<string, T>(Comparer);
+
+		/// <summary>
 		/// Gets the environment the collection belongs to; null while it belongs to none.
 		/// </summary>
 		internal Environment Environment { get; private set; }
