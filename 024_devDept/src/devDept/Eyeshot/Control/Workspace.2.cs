@@ -565,13 +565,13 @@ namespace devDept.Eyeshot.Control
 
 			show.Click += (o, ea) =>
 			{
-				Mouse3D.CenterOfRotationVisibilityMode = centerOfRotationVisibilityType.On;
+				Mouse3D.CenterOfRotationVisibilityMode = centerOfRotationVisibilityType.AlwaysShow;
 				Invalidate();
 			};
 
 			hide.Click += (o, ea) =>
 			{
-				Mouse3D.CenterOfRotationVisibilityMode = centerOfRotationVisibilityType.Transparent;
+				Mouse3D.CenterOfRotationVisibilityMode = centerOfRotationVisibilityType.ShowOnlyWhenMouseIsActive;
 				Invalidate();
 			};
 
