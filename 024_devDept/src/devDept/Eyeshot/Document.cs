@@ -111,7 +111,7 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Gets or sets the units the model is measured in.
 		/// </summary>
-		public linearUnitsType Units { get; set; } = linearUnitsType.Millimeters;
+		public linearUnitsType Units { get; set; }
 
 		/// <summary>
 		/// Gets or sets the maximum number of line type pattern repetitions between two vertices of a curve.
