@@ -408,6 +408,26 @@ namespace devDept.Graphics
 
 		public abstract shaderType CurrentShader { get; }
 
+		/// <summary>
+		/// Gets the technique of the current shader; null when none is set.
+		/// </summary>
+		public abstract IShaderTechnique CurrentShaderTechnique { get; }
+
+		private IEnvironment currentEnvironment;
+
+		/// <summary>
+		/// Makes <paramref name="environment"/> (null for none) the reflected environment, at the given
+		/// intensity; the previous one is switched off first.
+		/// </summary>
+		public void SetEnvironment(IEnvironment environment, float intensity)
+		{
+			if (currentEnvironment != null && currentEnvironment != environment)
+				currentEnvironment.Disable(this);
+
+			currentEnvironment = environment;
+			environment?.Enable(this, intensity);
+		}
+
 		public abstract void SetShader(shaderType type, ShaderParameters shaderParams, bool force);
 
 		public void SetShader(shaderType type, ShaderParameters shaderParams)
