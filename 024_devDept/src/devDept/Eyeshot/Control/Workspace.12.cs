@@ -679,7 +679,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		}
 		GetBlockCollection().Add(sceneBlock);
 		ParentBlockReference parentReference = new ParentBlockReference(0d, 0d, 0d, blockName, 0d);
-		Layers.CheckAndFixDefaultLayerName(parentReference, null);
+		Layers.CheckAndFixDefaultLayerName(parentReference);
 		if (!isRoot)
 		{
 			CopyAttributesToParent(GetCurrentBlockReferences().Peek(), parentReference);
