@@ -26,7 +26,7 @@ namespace devDept.Eyeshot.Control
 			// Normals are regenerated when missing, because every branch below indexes
 			// mesh.Normals.
 			if (mesh.Normals == null)
-				mesh.Regen(0);
+				mesh.Regen(new RegenParams(0));
 
 
 			switch (mesh.MeshNature)

@@ -475,7 +475,7 @@ namespace devDept.Eyeshot.Control
 		private static Point3D[] GetCurveVertices(double chordalError, ICurve curve)
 		{
 			Entity ent = (Entity)curve;
-			ent.Regen(chordalError);
+			ent.Regen(new RegenParams(chordalError));
 			Point3D[] verts = new Point3D[ent._vertices.Length];
 			Array.Copy(ent._vertices, verts, ent._vertices.Length);
 			// Drops the last vertex because it coincides with the next curve's first vertex. The
