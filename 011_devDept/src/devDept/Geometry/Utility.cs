@@ -94,15 +94,6 @@ namespace devDept.Geometry
 				value = max;
 		}
 
-		/// <summary>
-		/// Gets the screen scaling level against the 96 DPI baseline (144 DPI gives 1.5).
-		/// </summary>
-		public static SizeF GetScalingLevel()
-		{
-			using (System.Drawing.Graphics dc = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
-				return new SizeF(dc.DpiX / 96f, dc.DpiY / 96f);
-		}
-
 		/// <summary>Exchanges two values.</summary>
 		public static void Swap<T>(ref T a, ref T b)
 		{

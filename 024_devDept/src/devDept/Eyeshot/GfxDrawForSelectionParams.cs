@@ -31,9 +31,6 @@ namespace devDept.Eyeshot
         /// <summary>Items drawn for leaf selection by their false-color id; null otherwise.</summary>
         public Dictionary<int, SelectedItem> IdItemsMap { get; set; }
 
-        /// <summary>Whether the pass picks the on-screen UI elements rather than the entities.</summary>
-        public bool UiElementSelection { get; set; }
-
         /// <summary>Whether a block reference above the entities drawn is isolated.</summary>
         public bool ParentIsolated { get; set; }
     }

@@ -8,11 +8,6 @@ namespace devDept.Graphics
 	public abstract partial class RenderContextBase
 	{
 		/// <summary>
-		/// Gets or sets whether shadows are drawn for every light that casts them, not only the first.
-		/// </summary>
-		public static bool MultipleLightsWithShadows { get; set; }
-
-		/// <summary>
 		/// Gets the shader techniques built so far, null until the context has shaders.
 		/// </summary>
 		public Dictionary<shaderType, IShaderTechnique> Shaders { get; protected set; }

@@ -35,12 +35,6 @@ namespace devDept.Graphics
 		/// </summary>
 		private float[] shadowMapSplitPositions = new float[0];
 
-		/// <summary>
-		/// When set, every active light that yields shadows gets a lighting pass of its own, each
-		/// with only that light on; otherwise only the first such light casts shadows.
-		/// </summary>
-		public static bool MultipleLightsWithShadows;
-
 		#region Capabilities
 
 		/// <summary>
@@ -428,11 +422,6 @@ namespace devDept.Graphics
 		#region Shaders
 
 		public abstract shaderType CurrentShader { get; }
-
-		/// <summary>
-		/// Gets the technique of the current shader; null when none is set.
-		/// </summary>
-		public abstract IShaderTechnique CurrentShaderTechnique { get; }
 
 		private IEnvironment currentEnvironment;
 

@@ -135,16 +135,6 @@ namespace devDept.Eyeshot.Entities
             return Color;
         }
 
-        /// <summary>The decimal digits of a non-negative number, most significant first.</summary>
-        internal static int[] GetDigits(int value)
-        {
-            string text = Math.Abs(value).ToString(System.Globalization.CultureInfo.InvariantCulture);
-            int[] digits = new int[text.Length];
-            for (int i = 0; i < text.Length; i++)
-                digits[i] = text[i] - '0';
-            return digits;
-        }
-
         /// <summary>Whether the entity is drawn as a solid, with faces: true for entities that have faces.</summary>
         internal virtual bool IsSolid()
         {
