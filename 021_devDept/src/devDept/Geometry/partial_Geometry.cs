@@ -258,15 +258,15 @@ namespace devDept
 	public static class ImageComparison
 	{
 		/// <summary>
-		/// Defaults: 0.3 transparency, fuchsia for differing pixels, DitherMode.Less.
+		/// Defaults: 0.3 transparency, fuchsia for differing pixels, DitherMode.Normal.
 		/// </summary>
 		public static double CompareImages(Bitmap expectedImage, Bitmap actualImage, out Bitmap diffImage, double pixelTransparency = 0.3)
 		{
-			return CompareImages(expectedImage, actualImage, out diffImage, pixelTransparency, Color.Fuchsia, DitherMode.Less);
+			return CompareImages(expectedImage, actualImage, out diffImage, pixelTransparency, Color.Fuchsia, DitherMode.Normal);
 		}
 		public static double CompareImages(Bitmap expectedImage, Bitmap actualImage, out Bitmap diffImage, double pixelTransparency, Color errorPixelColor)
 		{
-			return CompareImages(expectedImage, actualImage, out diffImage, pixelTransparency, errorPixelColor, DitherMode.Less);
+			return CompareImages(expectedImage, actualImage, out diffImage, pixelTransparency, errorPixelColor, DitherMode.Normal);
 		}
 		/// <summary>
 		/// Returns the differing share reported by the differ; diffImage is set on every call that
