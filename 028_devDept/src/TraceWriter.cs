@@ -9,15 +9,15 @@ internal sealed class TraceWriter
     /// </summary>
     internal static int WriteVectorReport(double[] vector)
     {
-        StreamWriter sw = TraceLog.pjs();
+        StreamWriter sw = ModelExporter.GetOutput();
         if (sw == null)
             return 0;
 
         string itemLine = string.Empty;
 
         string dataString = string.Empty;
-        // pjn starts a record in dataString and returns its handle, which later records refer to.
-        int vectorId = TraceLog.pjn(StringResolver.GetString(-436552530), ref dataString);
+        // BeginRecord starts a record in dataString and returns its handle, which later records refer to.
+        int vectorId = ModelExporter.BeginRecord(StringResolver.GetString(-436552530), ref dataString);
 
         // The three components are formatted with the invariant culture, so the decimal separator
         // does not change with the machine locale. This assumes vector holds at least three
@@ -32,7 +32,7 @@ internal sealed class TraceWriter
         sw.WriteLine(dataString);
 
         string xData = string.Empty;
-        int xDataId = TraceLog.pjn(StringResolver.GetString(-436552588), ref xData);
+        int xDataId = ModelExporter.BeginRecord(StringResolver.GetString(-436552588), ref xData);
         // Each link record writes the handle from the step before, so the order of these blocks
         // must stay the same.
         itemLine = string.Format(StringResolver.GetString(-436552681), vectorId);
@@ -41,28 +41,28 @@ internal sealed class TraceWriter
         sw.WriteLine(xData);
 
         string groupData = string.Empty;
-        int groupId = TraceLog.pjn(StringResolver.GetString(-436552704), ref groupData);
+        int groupId = ModelExporter.BeginRecord(StringResolver.GetString(-436552704), ref groupData);
         itemLine = string.Format(StringResolver.GetString(-436552643), xDataId);
         groupData += itemLine;
         groupData += StringResolver.GetString(-436523877);
         sw.WriteLine(groupData);
 
         string recordData = string.Empty;
-        int recordId = TraceLog.pjn(StringResolver.GetString(-436552663), ref recordData);
+        int recordId = ModelExporter.BeginRecord(StringResolver.GetString(-436552663), ref recordData);
         itemLine = string.Format(StringResolver.GetString(-436552681), groupId);
         recordData += itemLine;
         recordData += StringResolver.GetString(-436523877);
         sw.WriteLine(recordData);
 
         string entryData = string.Empty;
-        int entryId = TraceLog.pjn(StringResolver.GetString(-436558906), ref entryData);
+        int entryId = ModelExporter.BeginRecord(StringResolver.GetString(-436558906), ref entryData);
         itemLine = string.Format(StringResolver.GetString(-436558875), recordId);
         entryData += itemLine;
         entryData += StringResolver.GetString(-436523877);
         sw.WriteLine(entryData);
 
         string listData = string.Empty;
-        int listId = TraceLog.pjn(StringResolver.GetString(-436558960), ref listData);
+        int listId = ModelExporter.BeginRecord(StringResolver.GetString(-436558960), ref listData);
         itemLine = string.Format(StringResolver.GetString(-436552681), entryId);
         listData += itemLine;
         listData += StringResolver.GetString(-436523877);
@@ -70,7 +70,7 @@ internal sealed class TraceWriter
 
         string endOfFile = string.Empty;
         // The final record refers to listId. Its handle is what callers receive.
-        int lastHandle = TraceLog.pjn(StringResolver.GetString(-436558926), ref endOfFile);
+        int lastHandle = ModelExporter.BeginRecord(StringResolver.GetString(-436558926), ref endOfFile);
         itemLine = string.Format(StringResolver.GetString(-436558875), listId);
         endOfFile += itemLine;
         endOfFile += StringResolver.GetString(-436523877);
@@ -85,14 +85,14 @@ internal sealed class TraceWriter
     /// </summary>
     internal static int WriteScaledReport(double[] vector, double scale)
     {
-        StreamWriter sw = TraceLog.pjs();
+        StreamWriter sw = ModelExporter.GetOutput();
         if (sw == null)
             return 0;
 
         string itemLine = string.Empty;
 
         string dataString = string.Empty;
-        int vectorId = TraceLog.pjn(StringResolver.GetString(-436552530), ref dataString);
+        int vectorId = ModelExporter.BeginRecord(StringResolver.GetString(-436552530), ref dataString);
 
         // These components use a different format string from the one used for the scale value
         // below.
@@ -107,10 +107,10 @@ internal sealed class TraceWriter
 
         string typeData = string.Empty;
         // The type record is begun but not written; only its handle is used in the scale record.
-        int typeId = TraceLog.pjn(StringResolver.GetString(-436559015), ref typeData);
+        int typeId = ModelExporter.BeginRecord(StringResolver.GetString(-436559015), ref typeData);
 
         string scaleData = string.Empty;
-        int scaleId = TraceLog.pjn(StringResolver.GetString(-436558994), ref scaleData);
+        int scaleId = ModelExporter.BeginRecord(StringResolver.GetString(-436558994), ref scaleData);
         itemLine = string.Format(StringResolver.GetString(-436559100), typeId,
             scale.ToString(StringResolver.GetString(-436552567), CultureInfo.InvariantCulture.NumberFormat), vectorId);
         scaleData += itemLine;
@@ -118,7 +118,7 @@ internal sealed class TraceWriter
         sw.WriteLine(scaleData);
 
         string endOfFile = string.Empty;
-        int lastHandle = TraceLog.pjn(StringResolver.GetString(-436558926), ref endOfFile);
+        int lastHandle = ModelExporter.BeginRecord(StringResolver.GetString(-436558926), ref endOfFile);
         itemLine = string.Format(StringResolver.GetString(-436558875), scaleId);
         endOfFile += itemLine;
         endOfFile += StringResolver.GetString(-436523877);
@@ -133,14 +133,14 @@ internal sealed class TraceWriter
     /// </summary>
     internal static int WriteLabeledValue(string label, int value)
     {
-        StreamWriter sw = TraceLog.pjs();
+        StreamWriter sw = ModelExporter.GetOutput();
         if (sw == null)
             return 0;
 
         string itemLine = string.Empty;
 
         string data = string.Empty;
-        int entHandle = TraceLog.pjn(StringResolver.GetString(-436559149), ref data);
+        int entHandle = ModelExporter.BeginRecord(StringResolver.GetString(-436559149), ref data);
         itemLine = string.Format(StringResolver.GetString(-436559114), label, value);
         data += itemLine;
         data += StringResolver.GetString(-436523877);
