@@ -33,7 +33,7 @@ internal static class AssemblyResolver
         private static System.Reflection.Assembly LoadAssembly(string assemblyName)
         {
             // An assembly already known to the loader is preferred over a new load.
-            System.Reflection.Assembly exists = AssemblyLoader.cmi(assemblyName);
+            System.Reflection.Assembly exists = AssemblyLoader.LoadAssembly(assemblyName);
             return exists ?? System.Reflection.Assembly.Load(assemblyName);
         }
     }
