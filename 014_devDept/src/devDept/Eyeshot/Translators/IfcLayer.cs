@@ -24,8 +24,8 @@ namespace devDept.Eyeshot.Translators
         {
             // These keys must equal the ones written in GetObjectData, or GetString throws
             // SerializationException.
-            Description = info.GetString(aa.bbz(42053086));
-            Identifier = info.GetString(aa.bbz(42055455));
+            Description = info.GetString(StringTable.GetString(42053086));
+            Identifier = info.GetString(StringTable.GetString(42055455));
         }
 
         protected IfcLayer(IfcLayer another)
@@ -55,8 +55,8 @@ namespace devDept.Eyeshot.Translators
             // The base call stores the Layer fields that the base deserialization constructor
             // reads back.
             base.GetObjectData(info, context);
-            info.AddValue(aa.bbz(42053086), Description);
-            info.AddValue(aa.bbz(42055455), Identifier);
+            info.AddValue(StringTable.GetString(42053086), Description);
+            info.AddValue(StringTable.GetString(42055455), Identifier);
         }
 
         public override object Clone()

@@ -30,15 +30,15 @@ namespace devDept.Eyeshot.Translators
         {
             // Each key must equal the one written in GetObjectData. A missing key makes GetString
             // or GetValue throw SerializationException.
-            GUID = info.GetString(aa.bbz(42274308));
-            Parent = info.GetString(aa.bbz(42274425));
-            Identification = (Dictionary<string, string>)info.GetValue(aa.bbz(42050460), typeof(Dictionary<string, string>));
-            Materials = (Dictionary<string, double>)info.GetValue(aa.bbz(42293864), typeof(Dictionary<string, double>));
-            Properties = (Dictionary<string, Dictionary<string, object>>)info.GetValue(aa.bbz(42009103), typeof(Dictionary<string, Dictionary<string, object>>));
-            Axes = (List<ICurve>)info.GetValue(aa.bbz(42274412), typeof(List<ICurve>));
-            Openings = (List<IfcMesh>)info.GetValue(aa.bbz(42274401), typeof(List<IfcMesh>));
-            GlobalTransformation = (Transformation)info.GetValue(aa.bbz(42274390), typeof(Transformation));
-            LocalTransformation = (Transformation)info.GetValue(aa.bbz(42274747), typeof(Transformation));
+            GUID = info.GetString(StringTable.GetString(42274308));
+            Parent = info.GetString(StringTable.GetString(42274425));
+            Identification = (Dictionary<string, string>)info.GetValue(StringTable.GetString(42050460), typeof(Dictionary<string, string>));
+            Materials = (Dictionary<string, double>)info.GetValue(StringTable.GetString(42293864), typeof(Dictionary<string, double>));
+            Properties = (Dictionary<string, Dictionary<string, object>>)info.GetValue(StringTable.GetString(42009103), typeof(Dictionary<string, Dictionary<string, object>>));
+            Axes = (List<ICurve>)info.GetValue(StringTable.GetString(42274412), typeof(List<ICurve>));
+            Openings = (List<IfcMesh>)info.GetValue(StringTable.GetString(42274401), typeof(List<IfcMesh>));
+            GlobalTransformation = (Transformation)info.GetValue(StringTable.GetString(42274390), typeof(Transformation));
+            LocalTransformation = (Transformation)info.GetValue(StringTable.GetString(42274747), typeof(Transformation));
         }
 
         /// <summary>
@@ -93,15 +93,15 @@ namespace devDept.Eyeshot.Translators
         public override void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
             base.GetObjectData(info, ctxt);
-            info.AddValue(aa.bbz(42274308), GUID);
-            info.AddValue(aa.bbz(42274425), Parent);
-            info.AddValue(aa.bbz(42050460), Identification);
-            info.AddValue(aa.bbz(42293864), Materials);
-            info.AddValue(aa.bbz(42009103), Properties);
-            info.AddValue(aa.bbz(42274412), Axes);
-            info.AddValue(aa.bbz(42274401), Openings);
-            info.AddValue(aa.bbz(42274390), GlobalTransformation);
-            info.AddValue(aa.bbz(42274747), LocalTransformation);
+            info.AddValue(StringTable.GetString(42274308), GUID);
+            info.AddValue(StringTable.GetString(42274425), Parent);
+            info.AddValue(StringTable.GetString(42050460), Identification);
+            info.AddValue(StringTable.GetString(42293864), Materials);
+            info.AddValue(StringTable.GetString(42009103), Properties);
+            info.AddValue(StringTable.GetString(42274412), Axes);
+            info.AddValue(StringTable.GetString(42274401), Openings);
+            info.AddValue(StringTable.GetString(42274390), GlobalTransformation);
+            info.AddValue(StringTable.GetString(42274747), LocalTransformation);
         }
 
 
@@ -117,26 +117,26 @@ namespace devDept.Eyeshot.Translators
         public override string Dump()
         {
             var str = base.Dump();
-            str += aa.bbz(42274717);
-            str += aa.bbz(42274798);
-            str += aa.bbz(42274769) + GUID + aa.bbz(42062469);
+            str += StringTable.GetString(42274717);
+            str += StringTable.GetString(42274798);
+            str += StringTable.GetString(42274769) + GUID + StringTable.GetString(42062469);
 
             foreach (var key in Identification.Keys)
             {
                 string value;
                 // TryGetValue always succeeds here because the key comes from the same dictionary.
                 Identification.TryGetValue(key, out value);
-                str += aa.bbz(42067831) + key + aa.bbz(42065280) + value + aa.bbz(42062469);
+                str += StringTable.GetString(42067831) + key + StringTable.GetString(42065280) + value + StringTable.GetString(42062469);
                 
             }
-            str += aa.bbz(42274759);
+            str += StringTable.GetString(42274759);
             foreach (var key in Materials.Keys)
             {
                 double value;
                 Materials.TryGetValue(key, out value);
                 // The double is concatenated through ToString, so its decimal separator follows
                 // the current thread culture.
-                str += aa.bbz(42067831) + key + aa.bbz(42065280) + value + aa.bbz(42062469);
+                str += StringTable.GetString(42067831) + key + StringTable.GetString(42065280) + value + StringTable.GetString(42062469);
 
             }
             
@@ -144,11 +144,11 @@ namespace devDept.Eyeshot.Translators
             // values print as empty text.
             foreach (var property in Properties)
             {
-                str += aa.bbz(42062469) + property.Key + aa.bbz(42062469);
+                str += StringTable.GetString(42062469) + property.Key + StringTable.GetString(42062469);
                 foreach (var entry in property.Value)
                 {
                     var value = entry.Value != null ? entry.Value.ToString() : string.Empty;
-                    str += aa.bbz(42067831) + entry.Key + aa.bbz(42065280) + value + aa.bbz(42062469);
+                    str += StringTable.GetString(42067831) + entry.Key + StringTable.GetString(42065280) + value + StringTable.GetString(42062469);
                 }
             }
 

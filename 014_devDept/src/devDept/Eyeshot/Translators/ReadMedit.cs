@@ -53,7 +53,7 @@ namespace devDept.Eyeshot.Translators
                 while ((line = tr.ReadLine()) != null)
                 {
                     // Lines beginning with this marker are skipped, whatever their token count.
-                    if (!line.StartsWith(aa.bbz(42025084)))
+                    if (!line.StartsWith(StringTable.GetString(42025084)))
                     {
                         string[] values = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         // The record type comes only from the token count. Three tokens are x y z,
@@ -61,16 +61,16 @@ namespace devDept.Eyeshot.Translators
                         // fourth value.
                         if (values.Length == 3)
                             nodes.Add(new Node(double.Parse(values[0]), double.Parse(values[1]), double.Parse(values[2])));
-                        else if (values.Length == 4 && values[0] != aa.bbz(42065807))
+                        else if (values.Length == 4 && values[0] != StringTable.GetString(42065807))
                             nodes.Add(new Node(double.Parse(values[0]), double.Parse(values[1]), double.Parse(values[2])));
                         else if (values.Length == 5)
                         {
                             // File indices are 1-based, so each is reduced by one. The second and
                             // third nodes are swapped, which reverses the element's orientation.
                             // For example, 1 2 3 4 becomes 0 1 3 2.
-                            if (values[4] == aa.bbz(42065890)) // Tetra
+                            if (values[4] == StringTable.GetString(42065890)) // Tetra
                                 elements.Add(new Tetra4(int.Parse(values[0]) - 1, int.Parse(values[1]) - 1, int.Parse(values[3]) - 1, int.Parse(values[2]) - 1, Material.Aluminium));
-                            else if (values[0] == aa.bbz(42065807))
+                            else if (values[0] == StringTable.GetString(42065807))
                                 elements.Add(new Tetra4(int.Parse(values[1]) - 1, int.Parse(values[2]) - 1, int.Parse(values[3]) - 1, int.Parse(values[4]) - 1, Material.Aluminium));
                         }
                     }
