@@ -33,17 +33,17 @@ namespace devDept.Eyeshot.Translators
         {
             // Keys must match GetObjectData exactly. A missing entry makes GetString or GetValue
             // throw SerializationException.
-            GUID = info.GetString(aa.bbz(42274308));
-            Parent = info.GetString(aa.bbz(42274425));
-            Identification = (Dictionary<string, string>)info.GetValue(aa.bbz(42050460), typeof(Dictionary<string, string>));
-            Materials = (Dictionary<string, double>)info.GetValue(aa.bbz(42293864), typeof(Dictionary<string, double>));
-            Properties = (Dictionary<string, Dictionary<string, object>>)info.GetValue(aa.bbz(42009103), typeof(Dictionary<string, Dictionary<string, object>>));
-            Axes = (List<ICurve>)info.GetValue(aa.bbz(42274412), typeof(List<ICurve>));
+            GUID = info.GetString(StringTable.GetString(42274308));
+            Parent = info.GetString(StringTable.GetString(42274425));
+            Identification = (Dictionary<string, string>)info.GetValue(StringTable.GetString(42050460), typeof(Dictionary<string, string>));
+            Materials = (Dictionary<string, double>)info.GetValue(StringTable.GetString(42293864), typeof(Dictionary<string, double>));
+            Properties = (Dictionary<string, Dictionary<string, object>>)info.GetValue(StringTable.GetString(42009103), typeof(Dictionary<string, Dictionary<string, object>>));
+            Axes = (List<ICurve>)info.GetValue(StringTable.GetString(42274412), typeof(List<ICurve>));
             // Openings are themselves IfcMesh objects, so each one is deserialized through this
             // same constructor.
-            Openings = (List<IfcMesh>)info.GetValue(aa.bbz(42274401), typeof(List<IfcMesh>));
-            GlobalTransformation = (Transformation)info.GetValue(aa.bbz(42274390), typeof(Transformation));
-            LocalTransformation = (Transformation)info.GetValue(aa.bbz(42274747), typeof(Transformation));
+            Openings = (List<IfcMesh>)info.GetValue(StringTable.GetString(42274401), typeof(List<IfcMesh>));
+            GlobalTransformation = (Transformation)info.GetValue(StringTable.GetString(42274390), typeof(Transformation));
+            LocalTransformation = (Transformation)info.GetValue(StringTable.GetString(42274747), typeof(Transformation));
         }
 
         /// <summary>
@@ -101,15 +101,15 @@ namespace devDept.Eyeshot.Translators
             // The base call stores the Mesh data that the base deserialization constructor
             // expects.
             base.GetObjectData(info, ctxt);
-            info.AddValue(aa.bbz(42274308), GUID);
-            info.AddValue(aa.bbz(42274425), Parent);
-            info.AddValue(aa.bbz(42050460), Identification);
-            info.AddValue(aa.bbz(42293864), Materials);
-            info.AddValue(aa.bbz(42009103), Properties);
-            info.AddValue(aa.bbz(42274412), Axes);
-            info.AddValue(aa.bbz(42274401), Openings);
-            info.AddValue(aa.bbz(42274390), GlobalTransformation);
-            info.AddValue(aa.bbz(42274747), LocalTransformation);
+            info.AddValue(StringTable.GetString(42274308), GUID);
+            info.AddValue(StringTable.GetString(42274425), Parent);
+            info.AddValue(StringTable.GetString(42050460), Identification);
+            info.AddValue(StringTable.GetString(42293864), Materials);
+            info.AddValue(StringTable.GetString(42009103), Properties);
+            info.AddValue(StringTable.GetString(42274412), Axes);
+            info.AddValue(StringTable.GetString(42274401), Openings);
+            info.AddValue(StringTable.GetString(42274390), GlobalTransformation);
+            info.AddValue(StringTable.GetString(42274747), LocalTransformation);
         }
 
 
@@ -125,38 +125,38 @@ namespace devDept.Eyeshot.Translators
         public override string Dump()
         {
             var str = base.Dump();
-            str += aa.bbz(42274717);
-            str += aa.bbz(42274798);
-            str += aa.bbz(42274769) + GUID + aa.bbz(42062469);
+            str += StringTable.GetString(42274717);
+            str += StringTable.GetString(42274798);
+            str += StringTable.GetString(42274769) + GUID + StringTable.GetString(42062469);
 
             foreach (var key in Identification.Keys)
             {
                 string value;
                 // Cannot fail, since the key is taken from the same dictionary being enumerated.
                 Identification.TryGetValue(key, out value);
-                str += aa.bbz(42067831) + key + aa.bbz(42065280) + value + aa.bbz(42062469);
+                str += StringTable.GetString(42067831) + key + StringTable.GetString(42065280) + value + StringTable.GetString(42062469);
 
             }
-            str += aa.bbz(42274759);
+            str += StringTable.GetString(42274759);
             foreach (var key in Materials.Keys)
             {
                 double value;
                 Materials.TryGetValue(key, out value);
                 // The double is converted with the current culture, so the dump text can differ
                 // between machines.
-                str += aa.bbz(42067831) + key + aa.bbz(42065280) + value + aa.bbz(42062469);
+                str += StringTable.GetString(42067831) + key + StringTable.GetString(42065280) + value + StringTable.GetString(42062469);
 
             }
             
             foreach (var property in Properties)
             {
-                str += aa.bbz(42062469) + property.Key + aa.bbz(42062469);
+                str += StringTable.GetString(42062469) + property.Key + StringTable.GetString(42062469);
                 foreach (var entry in property.Value)
                 {
                     // Property values are arbitrary objects. Null becomes empty text, and anything
                     // else prints through its own ToString.
                     var value = entry.Value != null ? entry.Value.ToString() : string.Empty;
-                    str += aa.bbz(42067831) + entry.Key + aa.bbz(42065280) + value + aa.bbz(42062469);
+                    str += StringTable.GetString(42067831) + entry.Key + StringTable.GetString(42065280) + value + StringTable.GetString(42062469);
                 }
             }
 
