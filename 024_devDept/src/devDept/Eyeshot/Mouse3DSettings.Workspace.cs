@@ -37,5 +37,14 @@ namespace devDept.Eyeshot
             if (saved != null)
                 workspace.RestoreView(saved);
         }
+
+        /// <summary>
+        /// Whether the device is moving the camera of the workspace now. Before a device is set
+        /// up the workspace has no motion controller, and nothing moves.
+        /// </summary>
+        internal bool IsRotatingCamera()
+        {
+            return workspace != null && workspace.MotionController != null && workspace.MotionController.HasMotionInput();
+        }
     }
 }

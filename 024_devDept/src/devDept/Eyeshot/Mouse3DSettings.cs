@@ -43,15 +43,6 @@ namespace devDept.Eyeshot
         public bool AutoCenterOfRotation { get; set; }
 
         /// <summary>
-        /// Whether the device is moving the camera of the workspace now. Before a device is set
-        /// up the workspace has no motion controller, and nothing moves.
-        /// </summary>
-        internal bool IsRotatingCamera()
-        {
-            return workspace != null && workspace.MotionController != null && workspace.MotionController.HasMotionInput();
-        }
-
-        /// <summary>
         /// Whether any setting differs from the given defaults, so the settings need to be saved.
         /// </summary>
         internal bool ShouldSerialize(Mouse3DSettings defaults)
