@@ -1,6 +1,7 @@
 using System;
 using devDept.Eyeshot;
 using devDept.Eyeshot.MultiTouch;
+using Win32Helper = devDept.Eyeshot.MultiTouch.Win32Helper;
 using devDept.Geometry;
 using Rectangle = System.Drawing.Rectangle;
 using Point = System.Drawing.Point;
@@ -269,6 +270,6 @@ internal sealed class MultiTouchController
             manipulationProcessor = null;
         }
         if (touchHandler != null)
-            Handler.ahiz(touchHandler);
+            Handler.Destroy(touchHandler);
     }
 }

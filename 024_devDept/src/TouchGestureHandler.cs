@@ -1,9 +1,12 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Viewport = devDept.Eyeshot.Viewport;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Control.MultiTouch;
-using devDept.Eyeshot.Control.MultiTouch.Manipulation;
+using devDept.Eyeshot.MultiTouch;
+using devDept.Eyeshot.MultiTouch.Manipulation;
+using Win32Helper = devDept.Eyeshot.MultiTouch.Win32Helper;
 using devDept.Geometry;
 
 /// <summary>
@@ -296,7 +299,7 @@ internal sealed class TouchGestureHandler
         }
         if (_touchHandler != null)
         {
-            Handler.adut(_touchHandler);
+            Handler.Destroy(_touchHandler);
         }
     }
 

@@ -12,6 +12,23 @@ namespace devDept.Eyeshot.MultiTouch.Win32Helper
 		{
 		}
 
+		/// <summary>
+		/// Creates a handler of type T bound to the window, released again when the window is
+		/// destroyed.
+		/// </summary>
+		public static T CreateHandler<T>(IntPtr windowHandle) where T : Handler, new()
+		{
+			T handler = new T();
+			WindowHost host = new WindowHost(handler);
+			host.AssignHandle(windowHandle);
+			DestroyListener<T> listener = new DestroyListener<T>();
+			listener.WindowHandle = windowHandle;
+			listener.Owner = host;
+			host.MessageReceived += listener.OnWindowMessage;
+			handler.Attach(host);
+			return handler;
+		}
+
 		private sealed class DestroyListener<T> where T : Handler
 		{
 			/// <summary>
