@@ -8,6 +8,7 @@ using devDept.Eyeshot;
 using Environment = devDept.Eyeshot.Environment;
 using devDept.Eyeshot.MultiTouch;
 using devDept.Eyeshot.MultiTouch.Manipulation;
+using Win32Helper = devDept.Eyeshot.MultiTouch.Win32Helper;
 
 /// <summary>
 /// Turns raw touch contacts on an Eyeshot environment into camera rotate, pan and zoom, plus
@@ -103,7 +104,7 @@ internal sealed class TouchManipulator
 
     internal bool IsHostVisible() { return parent.IsVisible; }
     internal bool IsMultiTouchActive() { return initialized; }
-    internal bool IsPrimaryContact(devDept.Eyeshot.MultiTouch.TouchEventArgs e) { return e.IsPrimaryContact; }
+    internal bool IsPrimaryContact(devDept.Eyeshot.Control.MultiTouch.TouchEventArgs e) { return e.IsPrimaryContact; }
     internal bool IsPrimaryContact(System.Windows.Input.TouchEventArgs e) { return e.TouchDevice.Id == primaryID; }
     internal bool IsPrimaryContact(int id) { return id == primaryID; }
 
@@ -112,7 +113,7 @@ internal sealed class TouchManipulator
     /// <summary>
     /// Always returns false, so the caller never treats the event as consumed here.
     /// </summary>
-    internal bool OnTouchDown(object sender, devDept.Eyeshot.MultiTouch.TouchEventArgs e)
+    internal bool OnTouchDown(object sender, devDept.Eyeshot.Control.MultiTouch.TouchEventArgs e)
     {
         bool returnValue = false;
         BeginContact(e.Id, IsPrimaryContact(e), e.Location);
@@ -161,7 +162,7 @@ internal sealed class TouchManipulator
             contextMenuTimer.SetContact(isPrimaryContact, location);
         }
     }
-    internal void OnTouchMove(object sender, devDept.Eyeshot.MultiTouch.TouchEventArgs e)
+    internal void OnTouchMove(object sender, devDept.Eyeshot.Control.MultiTouch.TouchEventArgs e)
     {
         // Moves that arrive without a preceding down, or after the last up, are ignored.
         if(!HasActiveContact()) return;
@@ -232,7 +233,7 @@ internal sealed class TouchManipulator
         return ToHostCoordinates(screenLocation);
     }
 
-    internal void OnTouchUp(object sender, devDept.Eyeshot.MultiTouch.TouchEventArgs e)
+    internal void OnTouchUp(object sender, devDept.Eyeshot.Control.MultiTouch.TouchEventArgs e)
     {
         Point location=e.Location;
         int id = e.Id;

@@ -858,7 +858,7 @@ namespace devDept.Eyeshot
         {
             ClipCursor(Rectangle.Empty);
 
-            if (multiTouchController != null && multiTouchController.ApplyMouseEvents())
+            if (multiTouchController != null && multiTouchController.IsMultiTouchReady())
             {
                 // The cast assumes a mouse-raised event; a plain EventArgs makes it throw
                 // InvalidCastException.
@@ -876,7 +876,7 @@ namespace devDept.Eyeshot
         {
             // The click is forwarded only when the input handler accepts mouse events and a
             // handler is registered. The base call always runs.
-            if (multiTouchController != null && multiTouchController.ApplyMouseEvents() && mouseUpHandler != null)
+            if (multiTouchController != null && multiTouchController.IsMultiTouchReady() && mouseUpHandler != null)
                 mouseUpHandler.Invoke(this, e);
 
             base.OnMouseClick(e);

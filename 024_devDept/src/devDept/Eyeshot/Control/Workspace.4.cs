@@ -625,7 +625,7 @@ namespace devDept.Eyeshot.Control
 
 			DetachMouse3DEvents();
 
-			MultiTouchHandler?.DisablePause();
+			MultiTouchHandler?.Dispose();
 		}
 
 
