@@ -628,7 +628,7 @@ namespace devDept.Eyeshot.Control
 
 			DetachMouse3DEvents();
 
-			MultiTouchHandler?.DisablePause();
+			MultiTouchHandler?.Dispose();
 		}
 
 
