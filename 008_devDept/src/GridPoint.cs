@@ -65,8 +65,8 @@ internal struct GridPoint : IEquatable<GridPoint>
 	/// The cast truncates toward zero, so (2.9, -2.9) becomes 2|-2; it is explicit because
 	/// precision is lost.
 	/// </summary>
-	public static explicit operator GridPoint(RenderMode r) => new GridPoint((int) r.X, (int) r.Y);
-	public static implicit operator RenderMode(GridPoint r) => new RenderMode((float) r.X, (float) r.Y);
+	public static explicit operator GridPoint(SharpDX.Vector2 r) => new GridPoint((int) r.X, (int) r.Y);
+	public static implicit operator SharpDX.Vector2(GridPoint r) => new SharpDX.Vector2((float) r.X, (float) r.Y);
 
 	/// <summary>
 	/// Reinterprets the struct's bytes in place, so BoundsRecord must keep two 32-bit integer
