@@ -7,7 +7,7 @@ internal sealed class ShapeElement
     readonly double weight;
     readonly PdfRectangle brush;
     readonly double scale;
-    readonly BlockData font;
+    readonly FormatSpec font;
     readonly PaintMode kind;
     readonly IColorSource primaryFill;
     readonly IColorSource strokeFill;
@@ -21,7 +21,7 @@ internal sealed class ShapeElement
     /// modes the second color. A missing one is replaced by a default and also becomes the primary
     /// fill.
     /// </summary>
-    public ShapeElement(string a, PdfRectangle b, Point2D2 c, Point2D2 d, double e, double f, BlockData g, PaintMode i, IColorSource j, IColorSource l, double m, int n, string p = null)
+    public ShapeElement(string a, PdfRectangle b, Point2D2 c, Point2D2 d, double e, double f, FormatSpec g, PaintMode i, IColorSource j, IColorSource l, double m, int n, string p = null)
     {
         label = a;
         brush = b;
@@ -101,10 +101,10 @@ internal sealed class ShapeElement
     /// </summary>
     public string GetFontName()
     {
-        return GetFont()?.admz();
+        return GetFont()?.GetLabel();
     }
 
-    public BlockData GetFont()
+    public FormatSpec GetFont()
     {
         return font;
     }
