@@ -14,13 +14,13 @@ internal static class ImageDecoder
 
         try
         {
-            collection = ImageFilters.vhj(source.GetView(), collection, source.GetMipLevels(), source.GetWidth(), source.__nb54bfa9fc67f58fdafe20f20());
+            collection = ImageFilters.vhj(source.GetView(), collection, source.GetMipLevels(), source.GetWidth(), source.GetHeight());
             var num = source.GetView().Precision();
             var flag = num == 3;
-            var writer = PixelBuffer.zlk(source.GetWidth(), source.__nb54bfa9fc67f58fdafe20f20(), false);
+            var writer = PixelBuffer.zlk(source.GetWidth(), source.GetHeight(), false);
             // Expected byte count is width × height × components; for example, 10×4 RGB needs 120
             // bytes.
-            var num2 = source.GetWidth() * source.__nb54bfa9fc67f58fdafe20f20() * num;
+            var num2 = source.GetWidth() * source.GetHeight() * num;
             var count = collection.Count;
             // Allows one trailing LF, one trailing CR, or a trailing CR LF after the pixel data;
             // any other length is rejected.
@@ -43,7 +43,7 @@ internal static class ImageDecoder
             if (source.GetView().wjk() == ColorSpaceKind.DeviceCMYK || num == 4)
             {
                 num3 = 0;
-                for (num4 = 0; num4 < source.__nb54bfa9fc67f58fdafe20f20(); num4++)
+                for (num4 = 0; num4 < source.GetHeight(); num4++)
                 {
                     for (num5 = 0; num5 < source.GetWidth(); num5++)
                     {
@@ -61,7 +61,7 @@ internal static class ImageDecoder
             else if (flag)
             {
                 num6 = 0;
-                for (num7 = 0; num7 < source.__nb54bfa9fc67f58fdafe20f20(); num7++)
+                for (num7 = 0; num7 < source.GetHeight(); num7++)
                 {
                     for (num8 = 0; num8 < source.GetWidth(); num8++)
                     {
@@ -74,7 +74,7 @@ internal static class ImageDecoder
                 // Any other component count is read as one grey byte per pixel, repeated into R, G
                 // and B.
                 num9 = 0;
-                for (num10 = 0; num10 < source.__nb54bfa9fc67f58fdafe20f20(); num10++)
+                for (num10 = 0; num10 < source.GetHeight(); num10++)
                 {
                     for (num11 = 0; num11 < source.GetWidth(); num11++)
                     {

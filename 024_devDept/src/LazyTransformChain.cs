@@ -69,7 +69,7 @@ internal sealed class LazyTransformChain : IResourceSource
 		return width;
 	}
 	[System.Runtime.CompilerServices.SpecialName]
-	public int __nb54bfa9fc67f58fdafe20f20()
+	public int GetHeight()
 	{
 		return height;
 	}
@@ -96,7 +96,7 @@ internal sealed class LazyTransformChain : IResourceSource
 	[NonLocalized]
 	public PropertyMap Context => context;
 	[System.Runtime.CompilerServices.SpecialName]
-	public SamplerState __n29dece38145dac10d5c7ce64()
+	public SamplerState GetSamplerState()
 	{
 		return sampler;
 	}

@@ -1,0 +1,7 @@
+/// <summary>
+/// State a resource is sampled with; a ModelState starts at Linear.
+/// </summary>
+internal enum SamplerState
+{
+    Linear
+}
