@@ -19,11 +19,6 @@ internal interface IElementSource : ICountedItem
 	IIndexedValues GetSubset(int index);
 }
 
-internal interface ICountable
-{
-	int Count();
-}
-
 /// <summary>
 /// The overload with a step lets the caller choose the stage or granularity; progress is reported
 /// as a double.
