@@ -272,7 +272,7 @@ internal sealed class Contour : ICloneable
 			num = 1u;
 			num2 = 0u;
 		}
-		while ((long)num < vertices.Count && CrossingMath.TestSegment(num2, num, a, b))
+		while ((long)num < vertices.Count && CrossingMath.TryCandidate(num2, num, a, b))
 		{
 			num2 = num;
 			num++;
