@@ -18,8 +18,8 @@ internal static class DecodeFactory
             throw new System.ArgumentOutOfRangeException(StringTable.plg(-908916452), StringTable.plg(-908916457));
         }
 
-        Expression2? filter = FindEither(dictionary, PdfName.ryw, PdfName.ryn);
-        Expression2? parameters = FindEither(dictionary, PdfName.rwa, PdfName.rxj);
+        Expression2? filter = FindEither(dictionary, PdfName.Filter, PdfName.FilterAbbreviation);
+        Expression2? parameters = FindEither(dictionary, PdfName.DecodeParms, PdfName.DecodeParmsAbbreviation);
         // A single filter name pairs with a single parameter dictionary, and index is ignored. A
         // filter array pairs by position with a parameter array.
         if ((object?)filter is PdfName)

@@ -54,6 +54,17 @@ internal sealed class PdfName : IEquatableLookup<string>, Expression2, IEquatabl
     public static readonly PdfName LeafName = smd("Page");
     public static readonly PdfName BranchName = smd("Pages");
 
+    // Stream filters and their decode parameters, each under its full key and the abbreviation
+    // inline images use.
+    public static readonly PdfName Filter = smd("Filter");
+    public static readonly PdfName FilterAbbreviation = smd("F");
+    public static readonly PdfName DecodeParms = smd("DecodeParms");
+    public static readonly PdfName DecodeParmsAbbreviation = smd("DP");
+
+    public static readonly PdfName Default = smd("Default");
+    public static readonly PdfName Enabled = smd("Enabled");
+    public static readonly PdfName Options = smd("Options");
+
     #endregion
 
     PdfName(string value)
