@@ -16,7 +16,7 @@ internal sealed class ConfiguredEntry : Entity2
 	/// </summary>
 	public override void ProcessChildren(string record, List<Entity2> entities)
 	{
-		string[] fields = record.TrimEnd(';').Split(',', StringSplitOptions.None);
+		string[] fields = record.TrimEnd(';').Split(new[] { ',' }, StringSplitOptions.None);
 		if (tag != 15)
 		{
 			return;

@@ -169,7 +169,7 @@ internal static class MatrixIO
 					{
 						// Keeps only the text after the first '['. A header without '[' makes the
 						// index [1] throw.
-						text = text.Split('[', StringSplitOptions.None)[1];
+						text = text.Split(new[] { '[' }, StringSplitOptions.None)[1];
 					}
 					string[] array;
 					// On the closing line ']' is also a separator, so a value written directly
@@ -243,7 +243,7 @@ internal static class MatrixIO
 					char[] anyOf = new char[2] { '\r', ' ' };
 					if (text.Contains(StringResources.GetString(923207695)))
 					{
-						text = text.Split('[', StringSplitOptions.None)[1];
+						text = text.Split(new[] { '[' }, StringSplitOptions.None)[1];
 					}
 					string[] array;
 					if (text.Contains(StringResources.GetString(923228430)))
