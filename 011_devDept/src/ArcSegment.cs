@@ -64,11 +64,11 @@ internal sealed class ArcSegment : Cutter
         double horizontalLength = new Vector32(direction).Length2D();
         // A vertical move has no planar direction to normalise, and a level move would divide by
         // direction.Z below, so neither is tested.
-        if (NumericHelper.IsNearZero(horizontalLength))
+        if (NumericHelpers.IsNearZero(horizontalLength))
         {
             return hit;
         }
-        if (NumericHelper.IsNearZero(end.Z - start.Z))
+        if (NumericHelpers.IsNearZero(end.Z - start.Z))
         {
             return hit;
         }
@@ -133,11 +133,11 @@ internal sealed class ArcSegment : Cutter
         TorusSurface torus;
         Vector32 planarDirection;
         double horizontalLength = new Vector32(direction).Length2D();
-        if (NumericHelper.IsNearZero(horizontalLength))
+        if (NumericHelpers.IsNearZero(horizontalLength))
         {
             return result;
         }
-        if (NumericHelper.IsNearZero(end.Z - start.Z))
+        if (NumericHelpers.IsNearZero(end.Z - start.Z))
         {
             return result;
         }
@@ -180,7 +180,7 @@ internal sealed class ArcSegment : Cutter
     protected override Tuple<double, double> __ndab616b0bff9b45261c1c6ac(Vector32 start, Vector32 end)
     {
         // A level move skips the solve and takes the depth at start.Y.
-        if (NumericHelper.IsNearZero(start.Z - end.Z))
+        if (NumericHelpers.IsNearZero(start.Z - end.Z))
         {
             return new Tuple<double, double>(0.0, start.Z - GetSurfaceDepth(start.Y));
         }

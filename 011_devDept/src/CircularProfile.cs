@@ -73,7 +73,7 @@ internal sealed class CircularProfile : Cutter
 
 		// A zero-length segment has no direction and would leave c at zero, so it is rejected
 		// early.
-		if (NumericHelper.IsNearZero(DeltaP.Length()))
+		if (NumericHelpers.IsNearZero(DeltaP.Length()))
 			return found;
 
 		// Solves a quadratic in the chain parameter t for where the ball centre line lies at
@@ -124,7 +124,7 @@ internal sealed class CircularProfile : Cutter
 		Vector32 BB2 = chain.End + new Vector32(0, 0, Height);
 		Vector32 DeltaP = end - start;
 
-		if (NumericHelper.IsNearZero(DeltaP.Length()))
+		if (NumericHelpers.IsNearZero(DeltaP.Length()))
 			return found;
 
 		Vector32 M = (BB1 - start).Cross(DeltaP);

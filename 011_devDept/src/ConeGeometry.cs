@@ -39,14 +39,14 @@ internal sealed class ConeGeometry : Cutter
 		bool result = false;
 		Vector32 nrml = Facettmp.GetPositiveNormal();
 		// Vertical facets, whose normal has a near-zero z component, cannot support the cutter.
-		if (NumericHelper.IsNearZero(nrml.xeg))
+		if (NumericHelpers.IsNearZero(nrml.xeg))
 		{
 			return false;
 		}
 
 		Vector32 vertex = new Vector32(Points[Facettmp.V1].X, Points[Facettmp.V1].Y, Points[Facettmp.V1].Z);
 		// On horizontal facets the tip lands at the facet height directly below the point.
-		if (NumericHelper.IsNearZero(nrml.xee) && NumericHelper.IsNearZero(nrml.xef))
+		if (NumericHelpers.IsNearZero(nrml.xee) && NumericHelpers.IsNearZero(nrml.xef))
 		{
 			TaggedPoint Pclip = new TaggedPoint(Pnttmp.xee, Pnttmp.xef, vertex.xeg, FeatureKind.FACET_TIP);
 			return Pnttmp.TryUpdateWithPoints(Pclip.xeg, Pclip, Facettmp, Points);
@@ -137,7 +137,7 @@ internal sealed class ConeGeometry : Cutter
 	{
 		bool result = false;
 		// Horizontal edges cannot be clipped by height.
-		if (NumericHelper.IsNearZero(P2.xeg - P1.xeg))
+		if (NumericHelpers.IsNearZero(P2.xeg - P1.xeg))
 		{
 			return result;
 		}
@@ -151,7 +151,7 @@ internal sealed class ConeGeometry : Cutter
 		double xee;
 		double num14;
 		// Base-edge contact is only tested when the segment has length in xy.
-		if (!NumericHelper.IsNearZero(Segment.Start.xee - Segment.End.xee) || !NumericHelper.IsNearZero(Segment.Start.xef - Segment.End.xef))
+		if (!NumericHelpers.IsNearZero(Segment.Start.xee - Segment.End.xee) || !NumericHelpers.IsNearZero(Segment.Start.xef - Segment.End.xef))
 		{
 			if (highPoint.xev(Segment.Start, Segment.End) <= hkx)
 			{
@@ -209,10 +209,10 @@ internal sealed class ConeGeometry : Cutter
 			double num4 = offset.xem();
 			// Standard circle–circle tests. It skips the case where the circles are the same,
 			// separate, or one contains the other, and the case of a single outer tangency.
-			bool flag = NumericHelper.IsNearZero(num4) && NumericHelper.IsNearZero(Math.Abs(hkx - num18));
+			bool flag = NumericHelpers.IsNearZero(num4) && NumericHelpers.IsNearZero(Math.Abs(hkx - num18));
 			bool flag2 = num4 > hkx + num18;
 			bool flag3 = num4 < Math.Abs(hkx - num18);
-			bool flag4 = NumericHelper.IsNearZero(num4 - (hkx + num18));
+			bool flag4 = NumericHelpers.IsNearZero(num4 - (hkx + num18));
 			if (!(flag || flag2 || flag3 || flag4))
 			{
 				double num5 = (0.0 - num18 * num18 + hkz + num4 * num4) / (2.0 * num4);
@@ -249,7 +249,7 @@ internal sealed class ConeGeometry : Cutter
 	{
 		double segmentParam = 0.0;
 		double num = 0.0;
-		if (NumericHelper.IntersectSegments(Segment.Start, Segment.End, ref segmentParam, tmpPoint, arg2, ref num) && num >= 0.0 && num <= 1.0)
+		if (NumericHelpers.IntersectSegments(Segment.Start, Segment.End, ref segmentParam, tmpPoint, arg2, ref num) && num >= 0.0 && num <= 1.0)
 		{
 			Vector32 direction = Point2 - Point1;
 			TaggedPoint hit = new TaggedPoint(arg3 + num * (arg2 - arg3));

@@ -39,7 +39,7 @@ internal sealed class UnitCirclePoint
     }
     public bool IsUnit()
     {
-        if (NumericHelper.IsNearZero(Cos * Cos + Sin * Sin - 1.0))
+        if (NumericHelpers.IsNearZero(Cos * Cos + Sin * Sin - 1.0))
         {
             return true;
         }

@@ -45,7 +45,7 @@ internal class ValueListEntity : Entity2 {
     /// Reading gives strings only; the original types of the values are not restored.
     /// </summary>
     public override void ProcessChildren(string a, System.Collections.Generic.List<Entity2> b) {
-        string[] c = a.TrimEnd(';').Split(',', System.StringSplitOptions.None);
+        string[] c = a.TrimEnd(';').Split(new[] { ',' }, System.StringSplitOptions.None);
         int d = StringCodec.ParseLengthPrefix(c[1]);
         // The array is capped by the fields present, but the loop runs to d, so a short record
         // throws.

@@ -276,7 +276,7 @@ internal class Vector32
 	public Vector32 ProjectOntoLine2D(Vector32 a, Vector32 b)
 	{
 		// check for a zero-length direction
-		if ((NumericHelper.IsNearZero(b.X) && NumericHelper.IsNearZero(b.Y)))
+		if ((NumericHelpers.IsNearZero(b.X) && NumericHelpers.IsNearZero(b.Y)))
 			return new Vector32(0.0, 0.0, 0.0);
 
 		// b is a direction here as well. A near-zero b returns the origin, not a. The result's Z
@@ -375,7 +375,7 @@ internal class Vector32
 	/// </summary>
 	public bool IsAlongX()
 	{
-		if (NumericHelper.IsNearZero(Y) && NumericHelper.IsNearZero(Z))
+		if (NumericHelpers.IsNearZero(Y) && NumericHelpers.IsNearZero(Z))
 			return true;
 		return false;
 	}
@@ -385,7 +385,7 @@ internal class Vector32
 	/// </summary>
 	public bool IsAlongY()
 	{
-		if (NumericHelper.IsNearZero(X) && NumericHelper.IsNearZero(Z))
+		if (NumericHelpers.IsNearZero(X) && NumericHelpers.IsNearZero(Z))
 			return true;
 		return false;
 	}

@@ -489,7 +489,7 @@ internal sealed class TriangleTree : LevelTriangle
 		double num = bounds.ekj + bounds.eki / 2.0;
 		// A near-zero extent makes a leaf whatever its size. Without this, identical bounds would
 		// recurse forever, because every item lands on one side.
-		if ((long)items.Count <= (long)LeafCapacity || NumericHelper.IsNearZero(bounds.eki))
+		if ((long)items.Count <= (long)LeafCapacity || NumericHelpers.IsNearZero(bounds.eki))
 		{
 			return new TreeNodeBox<LevelTriangle>(bounds.ekh, num, parent, null, null, items, depth);
 		}
