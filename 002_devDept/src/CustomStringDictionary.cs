@@ -19,7 +19,7 @@ public string this[string key]
 {
 get
 {
-return GetValue(key)as string;
+return GetValue(key, null)as string;
 }
 set
 {
