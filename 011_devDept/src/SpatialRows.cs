@@ -30,7 +30,7 @@ internal sealed class SpatialRows
 	{
 		foreach (int[] array in this.Rows)
 		{
-			Array.Reverse<int>(array);
+			Array.Reverse(array);
 		}
 		this.CacheFirstRow();
 	}

@@ -18,6 +18,16 @@ namespace devDept.Geometry
 			ContourList = new List<Polygon2D>(contours);
 		}
 
+		/// <summary>True when the point lies inside an odd number of contours, so a hole inside an outer loop counts as outside.</summary>
+		public bool IsPointInside(Point2D point)
+		{
+			bool inside = false;
+			foreach (Polygon2D contour in ContourList)
+				if (Utility.PointInPolygon(point, contour.Points))
+					inside = !inside;
+			return inside;
+		}
+
 		/// <summary>
 		/// How the box between min and max lies against the region: Over when a contour edge
 		/// crosses the box or a contour lies inside it, On when they only touch (within the

@@ -105,5 +105,15 @@ namespace devDept.Geometry
 					return true;
 			return false;
 		}
+
+		/// <summary>The points where the segment crosses or touches an edge, one for each edge it meets.</summary>
+		public List<Point2D> IntersecWithCrossAndT(Segment2D segment)
+		{
+			List<Point2D> points = new List<Point2D>();
+			foreach (Segment2D edge in Edges())
+				if (Segment2D.IntersectionAndT(edge, segment, out Point2D point))
+					points.Add(point);
+			return points;
+		}
 	}
 }
