@@ -524,7 +524,7 @@ namespace devDept.Geometry
                 {
                     data.Viewport.Camera.GetFrame(out Point3D eye, out Vector3D xAxis, out Vector3D yAxis, out _);
                     var vector = new Plane(point, xAxis, yAxis);
-                    data.Viewport.Camera.ScreenToPlane(new System.Drawing.Point(0, 0), vector, data.Height, data.ViewFrame, out Point3D tempPt);
+                    data.Viewport.Camera.ScreenToPlaneInternal(new System.Drawing.Point(0, 0), vector.Equation, data.Height, data.ViewFrame, out Point3D tempPt);
                     double delta = Vector3D.Subtract(tempPt, point).Length / 100;
                     Vector3D vec31 = Vector3D.Subtract(beforeTransform[0], beforeTransform[1]);
                     vec31.Normalize();
@@ -551,15 +551,15 @@ namespace devDept.Geometry
 
                 // Screen Y is flipped with data.Height because the projected points and the window
                 // pixel rows count from opposite edges.
-                bool if_success_2 = data.Viewport.Camera.ScreenToPlane(new System.Drawing.Point((int)offset2D[0].X, data.Height - (int)offset2D[0].Y), curvePlane, data.Height, data.ViewFrame, out offset3D[0]);
-                bool if_success_3 = data.Viewport.Camera.ScreenToPlane(new System.Drawing.Point((int)offset2D[2].X, data.Height - (int)offset2D[2].Y), curvePlane, data.Height, data.ViewFrame, out offset3D[2]);
+                bool if_success_2 = data.Viewport.Camera.ScreenToPlaneInternal(new System.Drawing.Point((int)offset2D[0].X, data.Height - (int)offset2D[0].Y), curvePlane.Equation, data.Height, data.ViewFrame, out offset3D[0]);
+                bool if_success_3 = data.Viewport.Camera.ScreenToPlaneInternal(new System.Drawing.Point((int)offset2D[2].X, data.Height - (int)offset2D[2].Y), curvePlane.Equation, data.Height, data.ViewFrame, out offset3D[2]);
                 // When the curve plane cannot be hit, for example when it is seen edge on, the leg
                 // ends are placed on the plane through the point facing the camera instead.
                 if (!if_success_2 || !if_success_3)
                 {
                     var viewPlane = new Plane(point, data.Viewport.Camera.ViewNormal);
-                    data.Viewport.Camera.ScreenToPlane(new System.Drawing.Point((int)offset2D[0].X, data.Height - (int)offset2D[0].Y), viewPlane, data.Height, data.ViewFrame, out offset3D[0]);
-                    if_success_3 = data.Viewport.Camera.ScreenToPlane(new System.Drawing.Point((int)offset2D[2].X, data.Height - (int)offset2D[2].Y), viewPlane, data.Height, data.ViewFrame, out offset3D[2]);
+                    data.Viewport.Camera.ScreenToPlaneInternal(new System.Drawing.Point((int)offset2D[0].X, data.Height - (int)offset2D[0].Y), viewPlane.Equation, data.Height, data.ViewFrame, out offset3D[0]);
+                    if_success_3 = data.Viewport.Camera.ScreenToPlaneInternal(new System.Drawing.Point((int)offset2D[2].X, data.Height - (int)offset2D[2].Y), viewPlane.Equation, data.Height, data.ViewFrame, out offset3D[2]);
                 }
                 if (data.Viewport.uoe.CurrentTransformation != null)
                 {

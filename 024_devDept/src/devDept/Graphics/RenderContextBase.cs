@@ -158,6 +158,22 @@ namespace devDept.Graphics
 
 		public abstract void UpdateAntialiasing();
 
+		/// <summary>
+		/// Colour of selected entities drawn without a halo (the default selection colour).
+		/// </summary>
+		public static readonly Color selectionWithoutHaloColor = Color.OrangeRed;
+
+		/// <summary>
+		/// Front and back colours of selected entities drawn with a halo, and with a thick halo.
+		/// </summary>
+		public static readonly Color selectionWithHaloColor = Color.White;
+
+		public static readonly Color selectionWithHaloBackColor = Color.OrangeRed;
+
+		public static readonly Color selectionWithThickHaloColor = Color.White;
+
+		public static readonly Color selectionWithThickHaloBackColor = Color.DarkOrange;
+
 		public abstract bool InitProgDrawCompositing();
 
 		/// <summary>

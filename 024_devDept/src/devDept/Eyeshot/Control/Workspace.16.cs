@@ -427,9 +427,9 @@ namespace devDept.Eyeshot.Control
 					return;
 			}
 
-			if (vpUnderMouse.afjy != null)
+			if (vpUnderMouse.ViewCubeIcon != null)
 			{
-				if (vpUnderMouse.afjy.OnMouseDown(e, vpUnderMouse))
+				if (vpUnderMouse.ViewCubeIcon.OnMouseDown(e, vpUnderMouse))
 					return;
 			}
 
@@ -863,8 +863,8 @@ namespace devDept.Eyeshot.Control
 
 						if (vpUnderMouse.Rotate.Enabled)
 						{
-							if (vpUnderMouse.afjy != null && vpUnderMouse.afjy.Visible && vpUnderMouse.afjy.Dragging)
-								vpUnderMouse.afjy.afhs(e, vpUnderMouse, e.Location, fxDiff, fyDiff);
+							if (vpUnderMouse.ViewCubeIcon != null && vpUnderMouse.ViewCubeIcon.Visible && vpUnderMouse.ViewCubeIcon.Dragging)
+								vpUnderMouse.ViewCubeIcon.afhs(e, vpUnderMouse, e.Location, fxDiff, fyDiff);
 							else
 								vpUnderMouse.RotateCamera(-fxDiff, -fyDiff, false);
 
@@ -909,8 +909,8 @@ namespace devDept.Eyeshot.Control
 				}
 			}
 
-			if (vpUnderMouse.afjy != null)
-				p |= vpUnderMouse.afjy.OnMouseMove(e, vpUnderMouse, c3);
+			if (vpUnderMouse.ViewCubeIcon != null)
+				p |= vpUnderMouse.ViewCubeIcon.OnMouseMove(e, vpUnderMouse, c3);
 
 			if (ActionMode != actionType.MagnifyingGlass && Manipulator.IsEditing() && ActionMode != actionType.Pan && currentAction != actionType.Zoom && currentAction != actionType.Rotate && currentAction != actionType.ZoomWindow)
 			{

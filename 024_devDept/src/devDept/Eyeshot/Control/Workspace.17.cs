@@ -573,9 +573,9 @@ namespace devDept.Eyeshot.Control
                 }
             }
             InputTracker.SetButtonsUp(e.Button);
-            if (viewport.afjy != null)
+            if (viewport.ViewCubeIcon != null)
             {
-                viewport.afjy.OnMouseUp(e, viewport);
+                viewport.ViewCubeIcon.OnMouseUp(e, viewport);
             }
             Manipulator.OnMouseUp(e, viewport);
             // Positions are reset to -1 to mark them unset; the down and last positions are
