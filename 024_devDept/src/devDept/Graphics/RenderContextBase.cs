@@ -35,6 +35,12 @@ namespace devDept.Graphics
 		/// </summary>
 		private float[] shadowMapSplitPositions = new float[0];
 
+		/// <summary>
+		/// When set, every active light that yields shadows gets a lighting pass of its own, each
+		/// with only that light on; otherwise only the first such light casts shadows.
+		/// </summary>
+		public static bool MultipleLightsWithShadows;
+
 		#region Capabilities
 
 		/// <summary>
