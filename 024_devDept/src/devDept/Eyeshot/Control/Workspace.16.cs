@@ -676,7 +676,7 @@ namespace devDept.Eyeshot.Control
 			for (int i = 0; i < Viewports.Count; i++)
 			{
 				if (viewportUnderMouse != i)
-					Viewports[i].aflv(false, false, 0, 1);
+					Viewports[i].SetProjection2D(false, false, 0, 1);
 			}
 
 			if (viewportUnderMouse != -1)
@@ -696,7 +696,7 @@ namespace devDept.Eyeshot.Control
 				}
 
 				SetActiveViewportIndex(viewportUnderMouse);
-				GetActiveViewport().aflv(false, true, 0, 1);
+				GetActiveViewport().SetProjection2D(false, true, 0, 1);
 
 				changed |= Mouse3D.adsb(GetActiveViewport());
 			}
@@ -974,7 +974,7 @@ namespace devDept.Eyeshot.Control
 
 			// The depth range is narrowed to 0 to 0.001 while drawing the highlight, and
 			// afterwards the rest of the scene gets 0.001 to 1.
-			viewport.aflv(true, DrawSceneParams.IsCurrentViewport(this, viewport), 0.001f, 1f);
+			viewport.SetProjection2D(true, DrawSceneParams.IsCurrentViewport(this, viewport), 0.001f, 1f);
 
 			renderContext.SetState(depthStencilStateType.Default, false);
 
@@ -1035,7 +1035,7 @@ namespace devDept.Eyeshot.Control
 				renderContext.DisableClipPlanes();
 			}
 
-			viewport.aflv(true, DrawSceneParams.IsCurrentViewport(this, viewport), 0f, 0.001f);
+			viewport.SetProjection2D(true, DrawSceneParams.IsCurrentViewport(this, viewport), 0f, 0.001f);
 		}
 
 		private void DrawSelectionPass(DrawSceneParams data)
