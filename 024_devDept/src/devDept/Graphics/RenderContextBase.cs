@@ -35,6 +35,12 @@ namespace devDept.Graphics
 		/// </summary>
 		private float[] shadowMapSplitPositions = new float[0];
 
+		/// <summary>
+		/// When set, every active light that yields shadows gets a lighting pass of its own, each
+		/// with only that light on; otherwise only the first such light casts shadows.
+		/// </summary>
+		public static bool MultipleLightsWithShadows;
+
 		#region Capabilities
 
 		/// <summary>
@@ -157,6 +163,22 @@ namespace devDept.Graphics
 		public abstract void ResizeSurfacesForCapture(Size size, bool antialiasing);
 
 		public abstract void UpdateAntialiasing();
+
+		/// <summary>
+		/// Colour of selected entities drawn without a halo (the default selection colour).
+		/// </summary>
+		public static readonly Color selectionWithoutHaloColor = Color.OrangeRed;
+
+		/// <summary>
+		/// Front and back colours of selected entities drawn with a halo, and with a thick halo.
+		/// </summary>
+		public static readonly Color selectionWithHaloColor = Color.White;
+
+		public static readonly Color selectionWithHaloBackColor = Color.OrangeRed;
+
+		public static readonly Color selectionWithThickHaloColor = Color.White;
+
+		public static readonly Color selectionWithThickHaloBackColor = Color.DarkOrange;
 
 		public abstract bool InitProgDrawCompositing();
 
