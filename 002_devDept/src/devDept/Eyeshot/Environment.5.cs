@@ -900,14 +900,14 @@ namespace devDept.Eyeshot
 
             Viewport activeViewport = GetActiveViewport();
 
-            ClosestVerticesFinder closest = new ClosestVerticesFinder(null, this, entType, mousePos, maxDistance * maxDistance,
+            FindClosestVerticesParams closest = new FindClosestVerticesParams(null, this, entType, mousePos, maxDistance * maxDistance,
                 GetControlLocation(), GetRectangle(), activeViewport.Camera, activeViewport.GetViewFrame());            
 
             if ( entToCheck != null )
             {
                 if ( EnsureEntityInEntities(entToCheck) )
                 {
-                    entToCheck.ComputeClosestVertices(closest, 0);
+                    entToCheck.FindClosestVertices(closest, 0);
                 }
             }
             else
@@ -923,7 +923,7 @@ namespace devDept.Eyeshot
 
                         if (ent.IsVisibleAndInFrustum(bs, Layers, AttributeReferenceVisibilityMode))
                         {
-                            ent.ComputeClosestVertices(closest, i);
+                            ent.FindClosestVertices(closest, i);
                         }
                     }
                 }
@@ -939,7 +939,7 @@ namespace devDept.Eyeshot
                         {
                             if (ent.IsVisibleAndInFrustum(bs, Layers, AttributeReferenceVisibilityMode))
                             {
-                                ent.ComputeClosestVertices(closest, i);
+                                ent.FindClosestVertices(closest, i);
                             }
                         }
                     }
@@ -957,7 +957,7 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// Returns the index of the last entity whose ComputeClosestVertex reported a closer
+        /// Returns the index of the last entity whose FindClosestVertex reported a closer
         /// vertex, or -1 when none is found. When a single entity is given, the index is 0 on a hit
         /// and closestVertex stays null on a miss.
         /// </summary>
@@ -972,14 +972,14 @@ namespace devDept.Eyeshot
 
             // As in the collector, the limit is compared in squared units, for example maxDistance
             // 10 gives 100.
-            ClosestVertexFinder finder = new ClosestVertexFinder(CurrentTransformation, this, entType, mousePos, maxDistance * maxDistance,
+            FindClosestVertexParams finder = new FindClosestVertexParams(CurrentTransformation, this, entType, mousePos, maxDistance * maxDistance,
                 GetControlLocation(), GetRectangle(), activeViewport.Camera, activeViewport.GetViewFrame());
 
             if ( entToCheck != null )
             {
                 closestVertex = null;
 
-                if ( EnsureEntityInEntities(entToCheck) && entToCheck.ComputeClosestVertex(finder, 0) )
+                if ( EnsureEntityInEntities(entToCheck) && entToCheck.FindClosestVertex(finder, 0) )
                 {
                     closestVertex = finder.ClosestVertex;
                     entIndex = 0;
@@ -998,7 +998,7 @@ namespace devDept.Eyeshot
                         ent = this.Entities[i];
 
                         if (ent.IsVisibleAndInFrustum(bs, Layers, AttributeReferenceVisibilityMode) &&
-                            ent.ComputeClosestVertex(finder, i))
+                            ent.FindClosestVertex(finder, i))
                         {
                             entIndex = i;
                         }
@@ -1012,7 +1012,7 @@ namespace devDept.Eyeshot
 
                         if ((entType == ent.GetType() || (ent is BlockReference)) &&
                             ent.IsVisibleAndInFrustum(bs, Layers, AttributeReferenceVisibilityMode) &&
-                            ent.ComputeClosestVertex(finder, i))
+                            ent.FindClosestVertex(finder, i))
                         {
                             entIndex = i;
                         }

@@ -26,12 +26,16 @@ namespace devDept.Eyeshot
         /// </summary>
         public TraversalParams(Transformation transformation, Environment environment) : this(transformation, environment?.Blocks)
         {
+            Environment = environment;
         }
 
         /// <summary>Transformation from the current entity's space to the world; null for none.</summary>
         public Transformation Transformation { get; set; }
 
         public BlockKeyedCollection Blocks { get; set; }
+
+        /// <summary>The environment walked; null when the traversal was made from blocks only.</summary>
+        public Environment Environment { get; set; }
 
         /// <summary>Block references entered, the innermost on top.</summary>
         public Stack<BlockReference> Parents { get; set; }

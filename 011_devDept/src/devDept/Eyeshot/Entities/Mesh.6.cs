@@ -38,7 +38,7 @@ namespace devDept.Eyeshot.Entities
 			// The shader is set only for meshes with custom normals that are not selected and not
 			// drawn in a single hidden-line color; the diffuse reset at the end uses the same flag
 			// so both stay paired.
-			bool sdb = useDrawData && !data.Selected && viewportinternal.parent.HiddenLines.ColorMethod != hiddenLinesColorMethodType.SingleColor;
+			bool sdb = useDrawData && !data.Selected && ((IWorkspaceInternal)viewportinternal.parent).HiddenLines.ColorMethod != hiddenLinesColorMethodType.SingleColor;
 			if ( sdb )
 				SetShader( data );
 
@@ -51,7 +51,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			else if ( useDrawData )
 			{
-				if ( data.Selected || viewportinternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.SingleColor )
+				if ( data.Selected || ((IWorkspaceInternal)viewportinternal.parent).HiddenLines.ColorMethod == hiddenLinesColorMethodType.SingleColor )
 				{
 					DrawMeshData( data );
 				}

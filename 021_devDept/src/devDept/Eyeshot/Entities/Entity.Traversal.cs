@@ -432,6 +432,11 @@ namespace devDept.Eyeshot.Entities
             return false;
         }
 
+        /// <summary>Collects the vertices near the picked point in the given shell; the base has none.</summary>
+        internal virtual void FindClosestVertices(FindClosestVerticesParams data, int shellIndex)
+        {
+        }
+
         /// <summary>Clears the selection of the faces; the base has no faces.</summary>
         internal virtual void ClearSelectionFaces(selectionStatusType status)
         {

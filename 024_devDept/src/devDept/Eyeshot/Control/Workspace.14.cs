@@ -31,7 +31,7 @@ namespace devDept.Eyeshot.Control
 
 			switch (mesh.MeshNature)
 			{
-				case Mesh.natureType.FrontSolid:
+				case Mesh.natureType.Plain:
 					AddFlatTriangles(entity, gfxAttribs, parent, isSelected, indexTriangles, mesh);
 					break;
 
@@ -39,7 +39,7 @@ namespace devDept.Eyeshot.Control
 					AddSmoothTriangles(entity, gfxAttribs, parent, isSelected, indexTriangles, mesh);
 					break;
 
-				case Mesh.natureType.PlainFrontAndBack:
+				case Mesh.natureType.RichPlain:
 					if (gfxAttribs.Material == null || gfxAttribs.Material.Texture == null)
 						AddFlatTriangles(entity, gfxAttribs, parent, isSelected, indexTriangles, mesh);
 					else
@@ -56,7 +56,7 @@ namespace devDept.Eyeshot.Control
 					}
 					break;
 
-				case Mesh.natureType.SmoothWithSharpEdges:
+				case Mesh.natureType.RichSmooth:
 					if (gfxAttribs.Material == null || gfxAttribs.Material.Texture == null)
 						AddSmoothTriangles(entity, gfxAttribs, parent, isSelected, indexTriangles, mesh);
 					else
