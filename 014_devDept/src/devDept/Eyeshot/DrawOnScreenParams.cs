@@ -89,4 +89,28 @@ namespace devDept.Eyeshot
 		}
 		
 	}
+
+    /// <summary>
+    /// Class to pass parameters to the methods that draw over a wireframe scene: the camera and
+    /// view frame to project with, the digit images and the context to draw them with.
+    /// </summary>
+	public class DrawOnScreenWireframeParams
+	{
+		public DrawOnScreenWireframeParams(Camera camera, int[] viewFrame, TextureMosaic digitsTexture)
+		{
+			Camera = camera;
+			ViewFrame = viewFrame;
+			DigitsTexture = digitsTexture;
+		}
+
+		public Camera Camera { get; set; }
+
+		/// <summary>X, Y, width and height of the viewport.</summary>
+		public int[] ViewFrame { get; set; }
+
+		/// <summary>The images of the digits 0 to 9, in this order.</summary>
+		public TextureMosaic DigitsTexture { get; set; }
+
+		public RenderContextBase RenderContext { get; set; }
+	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using devDept.Graphics;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -365,6 +366,65 @@ namespace devDept.Eyeshot.Entities
                     break;
             }
             return name != null && lineTypes != null && lineTypes.TryGetValue(name, out LinePattern lineType) ? lineType : null;
+        }
+
+        /// <summary>Draws the index of each vertex beside it, over a wireframe scene: every vertex in the view frame is labelled.</summary>
+        internal virtual void DrawOnScreenWireframe(DrawOnScreenWireframeParams data)
+        {
+            DrawVertexIndices(data, null);
+        }
+
+        /// <summary>Draws the index of each vertex beside it, over a shaded scene: vertices outside the borders or behind the depth read back are skipped.</summary>
+        internal virtual void DrawOnScreen(DrawOnScreenParams data)
+        {
+            DrawVertexIndices(data, data);
+        }
+
+        private void DrawVertexIndices(DrawOnScreenWireframeParams data, DrawOnScreenParams depthData)
+        {
+            if (_vertices == null || data.DigitsTexture == null)
+                return;
+
+            double[] m = data.Camera.GetModelViewProjectionMatrix(false);
+            int[] viewFrame = data.ViewFrame;
+
+            for (int i = 0; i < _vertices.Length; i++)
+            {
+                Point3D v = _vertices[i];
+                double cx = m[0] * v.X + m[4] * v.Y + m[8] * v.Z + m[12];
+                double cy = m[1] * v.X + m[5] * v.Y + m[9] * v.Z + m[13];
+                double cz = m[2] * v.X + m[6] * v.Y + m[10] * v.Z + m[14];
+                double cw = m[3] * v.X + m[7] * v.Y + m[11] * v.Z + m[15];
+
+                if (cw <= 0)
+                    continue;
+
+                // Pixels from the bottom left corner of the view frame, depth from 0 (near) to 1 (far).
+                double x = (cx / cw + 1) / 2 * viewFrame[2];
+                double y = (cy / cw + 1) / 2 * viewFrame[3];
+                double z = (cz / cw + 1) / 2;
+
+                if (x < 0 || y < 0 || x >= viewFrame[2] || y >= viewFrame[3])
+                    continue;
+
+                if (depthData != null)
+                {
+                    if (x < depthData.LeftBorder || x > depthData.RightBorder || y < depthData.BottomBorder || y > depthData.TopBorder)
+                        continue;
+
+                    // The depth read back holds one value per pixel, row by row from the bottom,
+                    // scaled from 0 to Stride; a vertex behind it is hidden.
+                    if (depthData.DepthValues != null && depthData.Stride > 0)
+                    {
+                        double depth = (ushort)depthData.DepthValues[(int)y * viewFrame[2] + (int)x] / (double)depthData.Stride;
+                        if (z > depth + 1e-3)
+                            continue;
+                    }
+                }
+
+                PointF location = new PointF((float)(viewFrame[0] + x), (float)(viewFrame[1] + y));
+                data.DigitsTexture.Draw(data.RenderContext, GetDigits(i), ref location, false);
+            }
         }
     }
 }
