@@ -946,7 +946,7 @@ namespace devDept.Eyeshot
                 }
             }
 
-            return closest.VertexCollection;
+            return closest.ClosestVertices;
         }
 
         public int FindClosestVertex(Point mousePos, double maxDistance, Type entType, out int closestIndex)

@@ -426,15 +426,23 @@ namespace devDept.Eyeshot.Entities
             return _vertices != null && UtilityEx.AllVerticesInScreenPolygon(data, _vertices, _vertices.Length);
         }
 
-        /// <summary>Looks for the vertex closest to the picked point in the given shell; the base has none.</summary>
+        /// <summary>Looks for the vertex closest to the picked point among the vertices; returns whether one closer than any found so far was.</summary>
         internal virtual bool FindClosestVertex(FindClosestVertexParams data, int shellIndex)
         {
-            return false;
+            bool found = false;
+            if (_vertices != null)
+                for (int i = 0; i < _vertices.Length; i++)
+                    found |= data.Check(_vertices[i], i, shellIndex);
+
+            return found;
         }
 
-        /// <summary>Collects the vertices near the picked point in the given shell; the base has none.</summary>
+        /// <summary>Collects the vertices near the picked point.</summary>
         internal virtual void FindClosestVertices(FindClosestVerticesParams data, int shellIndex)
         {
+            if (_vertices != null)
+                for (int i = 0; i < _vertices.Length; i++)
+                    data.Check(_vertices[i], i, shellIndex);
         }
 
         /// <summary>Clears the selection of the faces; the base has no faces.</summary>
