@@ -243,6 +243,19 @@ namespace devDept.Eyeshot.Entities
             return screenSize < data.SmallSize;
         }
 
+        /// <summary>
+        /// Distance from the camera of the viewport to the centre of the bounding box; 0 for an
+        /// entity without a box. Transparent entities are drawn farthest first by it.
+        /// </summary>
+        internal double DistanceFromCamera(Viewport viewport)
+        {
+            if (boxMin == null || boxMax == null)
+                return 0;
+
+            Point3D center = new Point3D((boxMin.X + boxMax.X) / 2, (boxMin.Y + boxMax.Y) / 2, (boxMin.Z + boxMax.Z) / 2);
+            return center.DistanceTo(viewport.Camera.Location);
+        }
+
         /// <summary>Whether the layer the entity is on is visible; an entity whose layer is not in the collection counts as on a visible one.</summary>
         internal bool IsOnVisibleLayer(LayerKeyedCollection layers)
         {

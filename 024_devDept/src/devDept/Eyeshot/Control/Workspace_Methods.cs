@@ -153,7 +153,7 @@ namespace devDept.Eyeshot.Control
 				// comes from a per-viewport metric instead of the cached screen size.
 				IsFpsReady = false;
 				Viewport vp = GetActiveViewport();
-				entList = entList.OrderByDescending(p => p.agbk(vp)).ToList();
+				entList = entList.OrderByDescending(p => p.DistanceFromCamera(vp)).ToList();
 			}
 			else
 				// Drawing Entities big to small
