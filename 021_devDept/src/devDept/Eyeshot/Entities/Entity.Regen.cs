@@ -33,6 +33,17 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// The vertices the entity would have when regenerated with the given chordal deviation,
+        /// made on a copy: the entity itself is left as it is.
+        /// </summary>
+        internal Point3D[] RegenNoChanges(double deviation)
+        {
+            Entity copy = (Entity)Clone();
+            copy.Regen(deviation);
+            return copy.Vertices;
+        }
+
+        /// <summary>
         /// A quick box estimate: the bounding box when it is up to date, else the vertices.
         /// </summary>
         public virtual Point3D[] EstimateBoundingBox(BlockKeyedCollection blocks, LayerKeyedCollection layers)
