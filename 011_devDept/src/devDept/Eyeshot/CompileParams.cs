@@ -41,6 +41,19 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>Initializes a new instance of the <see cref="Eyeshot.CompileParams"/> class.</summary>
+		/// <param name="environment">The environment whose layers, blocks, line types, materials and text styles are compiled with.</param>
+		public CompileParams(Environment environment) : base(environment.renderContext, environment.MaxPatternRepetitions, environment.CompileWires)
+		{
+			this.Layers = environment.Layers;
+			this.Blocks = environment.GetAllBlocks();
+			this.LineTypes = environment.LineTypes;
+			this.Materials = environment.Materials;
+			this.TextStyles = environment.TextStyles;
+			SetFontDefinitions(environment.FontData);
+			this.Legend = null;
+		}
+
+		/// <summary>Initializes a new instance of the <see cref="Eyeshot.CompileParams"/> class.</summary>
 		/// <param name="entity">Entity.</param>
 		/// <param name="workspace">An instance of a workspace such as <see cref="Eyeshot.Workspace" />.</param>
 		public CompileParams(Entity entity, IWorkspace workspace) : this(workspace)
