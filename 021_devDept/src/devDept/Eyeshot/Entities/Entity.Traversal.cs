@@ -243,6 +243,19 @@ namespace devDept.Eyeshot.Entities
             return screenSize < data.SmallSize;
         }
 
+        /// <summary>
+        /// Distance from the camera of the viewport to the centre of the bounding box; 0 for an
+        /// entity without a box. Transparent entities are drawn farthest first by it.
+        /// </summary>
+        internal double DistanceFromCamera(Viewport viewport)
+        {
+            if (boxMin == null || boxMax == null)
+                return 0;
+
+            Point3D center = new Point3D((boxMin.X + boxMax.X) / 2, (boxMin.Y + boxMax.Y) / 2, (boxMin.Z + boxMax.Z) / 2);
+            return center.DistanceTo(viewport.Camera.Location);
+        }
+
         /// <summary>Whether the layer the entity is on is visible; an entity whose layer is not in the collection counts as on a visible one.</summary>
         internal bool IsOnVisibleLayer(LayerKeyedCollection layers)
         {
@@ -426,10 +439,23 @@ namespace devDept.Eyeshot.Entities
             return _vertices != null && UtilityEx.AllVerticesInScreenPolygon(data, _vertices, _vertices.Length);
         }
 
-        /// <summary>Looks for the vertex closest to the picked point in the given shell; the base has none.</summary>
+        /// <summary>Looks for the vertex closest to the picked point among the vertices; returns whether one closer than any found so far was.</summary>
         internal virtual bool FindClosestVertex(FindClosestVertexParams data, int shellIndex)
         {
-            return false;
+            bool found = false;
+            if (_vertices != null)
+                for (int i = 0; i < _vertices.Length; i++)
+                    found |= data.Check(_vertices[i], i, shellIndex);
+
+            return found;
+        }
+
+        /// <summary>Collects the vertices near the picked point.</summary>
+        internal virtual void FindClosestVertices(FindClosestVerticesParams data, int shellIndex)
+        {
+            if (_vertices != null)
+                for (int i = 0; i < _vertices.Length; i++)
+                    data.Check(_vertices[i], i, shellIndex);
         }
 
         /// <summary>Clears the selection of the faces; the base has no faces.</summary>
