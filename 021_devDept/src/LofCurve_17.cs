@@ -532,21 +532,6 @@ internal sealed class ResultArgs : EventArgs
 
 // ***********************************************************************
 
-internal abstract class ModelBase : IDisposable
-{
-    public abstract Transform2 GetTransform();
-	public abstract double GetTolerance();
-	public abstract Coord3 CreateMatrix(double depth);
-
-	protected ModelBase()
-	{
-	}
-
-	public virtual void Dispose()
-	{
-	}
-}
-
 // *********************************************************************************************
 
 internal sealed class MeshLayer
