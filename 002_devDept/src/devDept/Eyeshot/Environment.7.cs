@@ -1317,7 +1317,7 @@ namespace devDept.Eyeshot
                 return new GfxAttributesColor(this);
             }
 
-            protected Material GetMaterial(MaterialKeyedCollection materials, string materialName, Color color,
+            protected internal Material GetMaterial(MaterialKeyedCollection materials, string materialName, Color color,
                 Material defaultMaterial, bool forceGray, Environment env, Entity entity)
             {
                 // A missing or unknown material name falls back to the default material, whose

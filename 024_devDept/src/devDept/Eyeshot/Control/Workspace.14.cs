@@ -242,7 +242,7 @@ namespace devDept.Eyeshot.Control
 							// The attributes are cloned per reference so that propagation from
 							// this block does not leak into sibling entities at the same level.
 							var nestedAttributes = gfxAttribs.Clone() as GfxAttributesWire;
-							nestedAttributes.Propagate(entity, myLayer, Materials);
+							nestedAttributes.ApplyEntityColor(entity, myLayer, Materials);
 							nestedAttributes.PropagateLayer0(entity, myLayer);
 
 							// The reference is pushed before the recursion and popped after it, so
@@ -268,7 +268,7 @@ namespace devDept.Eyeshot.Control
 							// WireGraphicsAttributes is a single shared instance that is
 							// reassigned for each leaf; NestedEntity is given it at construction.
 							WireGraphicsAttributes.Assign(gfxAttribs);
-							WireGraphicsAttributes.Propagate(entity, myLayer, Materials);
+							WireGraphicsAttributes.ApplyEntityColor(entity, myLayer, Materials);
 
 							// A top-level entity (nesting 0) gets a null transformation, so only
 							// entities inside block references carry one.

@@ -467,7 +467,7 @@ namespace devDept.Eyeshot.Control
                 {
                     //Reset our attributes from passed by reference object
                     drawEntitiesParams.DrawParams.Attributes.Assign(valueToReset);
-                    drawEntitiesParams.DrawParams.Attributes.Propagate(ent, drawEntitiesParams.layers[ent.LayerName], ((RenderParams)drawEntitiesParams.DrawParams).materials);
+                    drawEntitiesParams.DrawParams.Attributes.ApplyEntityColor(ent, drawEntitiesParams.layers[ent.LayerName], ((RenderParams)drawEntitiesParams.DrawParams).materials);
 
                     if(ent is BlockReference)
                         solved &= ((BlockReference)ent).DrawTrianglesForShadowMap(drawEntitiesParams);
@@ -503,7 +503,7 @@ namespace devDept.Eyeshot.Control
                 {
                     //Reset our attributes from passed by reference object
                     drawEntitiesParams.DrawParams.Attributes.Assign(valueToReset);
-                    drawEntitiesParams.DrawParams.Attributes.Propagate(ent, drawEntitiesParams.layers[ent.LayerName], ((RenderParams)drawEntitiesParams.DrawParams).materials);
+                    drawEntitiesParams.DrawParams.Attributes.ApplyEntityColor(ent, drawEntitiesParams.layers[ent.LayerName], ((RenderParams)drawEntitiesParams.DrawParams).materials);
 
                     if (ent is BlockReference)
                         ((BlockReference)ent).Draw(drawEntitiesParams, DrawEntitiesForDepthPass);

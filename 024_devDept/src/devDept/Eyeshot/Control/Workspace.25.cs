@@ -98,7 +98,7 @@ namespace devDept.Eyeshot.Control
                 return false;
             }
 
-            wp.Attributes.Propagate(ent, Layers.GetItemFast(ent.LayerName), Materials);
+            wp.Attributes.ApplyEntityColor(ent, Layers.GetItemFast(ent.LayerName), Materials);
 
             float lineWeight = ((GfxAttributesWire)wp.Attributes).LineWeight;
             // In edge filtering, a weight below 1 pixel is raised to 1 so that thin edges still

@@ -1021,7 +1021,7 @@ namespace devDept.Eyeshot.Control
 		private bool PrepareEntityForDraw(DrawEntitiesParams myParams, Entity ent, GfxAttributes originalAttributes, WorkspaceDrawCallback callBack)
 		{
 			myParams.DrawParams.Attributes.Assign(originalAttributes);
-			myParams.DrawParams.Attributes.Propagate(ent, Layers.GetItemFast(ent.LayerName), Materials);
+			myParams.DrawParams.Attributes.ApplyEntityColor(ent, Layers.GetItemFast(ent.LayerName), Materials);
 
 			if (ent is BlockReference br)
 			{
@@ -1039,7 +1039,7 @@ namespace devDept.Eyeshot.Control
 		private bool PrepareWireEntityForDraw(DrawEntitiesParams myParams, Entity ent, GfxAttributesWire originalAttributes, WorkspaceDrawCallback callBack)
 		{
 			myParams.DrawParams.Attributes.Assign(originalAttributes);
-			myParams.DrawParams.Attributes.Propagate(ent, Layers.GetItemFast(ent.LayerName), Materials);
+			myParams.DrawParams.Attributes.ApplyEntityColor(ent, Layers.GetItemFast(ent.LayerName), Materials);
 
 			if (ent is BlockReference br)
 			{

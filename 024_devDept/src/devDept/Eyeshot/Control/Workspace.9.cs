@@ -651,7 +651,7 @@ namespace devDept.Eyeshot.Control
 					// Attributes are reset before each propagation, so layer and material values
 					// from the previous entity never leak into this one.
 					drawEntitiesParams.DrawParams.Attributes.Assign(originalAttributes);
-					drawEntitiesParams.DrawParams.Attributes.Propagate(ent, this.Layers[ent.LayerName], Materials);
+					drawEntitiesParams.DrawParams.Attributes.ApplyEntityColor(ent, this.Layers[ent.LayerName], Materials);
 					
 					if (ent is BlockReference blockRef2)
 					{

@@ -66,11 +66,11 @@ namespace devDept.Eyeshot.Control
 				foreach (BlockReference br in parents.Reverse())
 				{
 					transformation = transformation * br.GetFullTransformation(blocks, null);
-					attributes.Propagate(br, layers.GetItemFast(br.LayerName), materials);
+					attributes.ApplyEntityColor(br, layers.GetItemFast(br.LayerName), materials);
 				}
 
 				parentTransformation = transformation;
-				attributes.Propagate(entity, layers.GetItemFast(entity.LayerName), materials);
+				attributes.ApplyEntityColor(entity, layers.GetItemFast(entity.LayerName), materials);
 
 				CopyAttributes(attributes);
 			}
