@@ -171,15 +171,15 @@ namespace devDept.Eyeshot.Control
                 // from rendering, leaves the changed settings in place.
                 Viewport viewport = _viewport;
                 bool oldAccurateTransparency = design.AccurateTransparency;
-                backfaceColorMethodType oldBackfaceColorMethod = design.Backface.ColorMethod;
-                edgeColorMethodType oldRenderedEdgColorMethod = design.Rendered.EdgeColorMethod;
-                edgeColorMethodType oldShadedEdgColorMethod = design.Shaded.EdgeColorMethod;
-                edgeColorMethodType oldFlatdEdgColorMethod = design.Flat.EdgeColorMethod;
+                backfaceColorMethodType oldBackfaceColorMethod = design.BackfaceSettings.ColorMethod;
+                edgeColorMethodType oldRenderedEdgColorMethod = design.RenderedDisplaySettings.EdgeColorMethod;
+                edgeColorMethodType oldShadedEdgColorMethod = design.ShadedDisplaySettings.EdgeColorMethod;
+                edgeColorMethodType oldFlatdEdgColorMethod = design.FlatDisplaySettings.EdgeColorMethod;
                 edgeColorMethodType oldHiddenLinesEdgColorMethod = design.HiddenLines.EdgeColorMethod;
-                shadowType oldRenderedShadowMode = design.Rendered.ShadowMode;
-                shadowType oldShadedShadowMode = design.Shaded.ShadowMode;
-                silhouettesDrawingType oldRenderedSilhouettes = design.Rendered.SilhouettesDrawingMode;
-                silhouettesDrawingType oldShadedSilhouettes = design.Shaded.SilhouettesDrawingMode;
+                shadowType oldRenderedShadowMode = design.RenderedDisplaySettings.ShadowMode;
+                shadowType oldShadedShadowMode = design.ShadedDisplaySettings.ShadowMode;
+                silhouettesDrawingType oldRenderedSilhouettes = design.RenderedDisplaySettings.SilhouettesDrawingMode;
+                silhouettesDrawingType oldShadedSilhouettes = design.ShadedDisplaySettings.SilhouettesDrawingMode;
                 Camera oldCamera = viewport.Camera;
                 displayType oldDisplayMode = viewport.DisplayMode;
                 backgroundStyleType oldBackgroundStyleMode = viewport.Background.StyleMode;
@@ -222,14 +222,14 @@ namespace devDept.Eyeshot.Control
                 // Print-friendly settings: entity colours for edges, a flat single-colour
                 // background and no auto-hidden labels, so that the picture matches the model
                 // colours on paper.
-                design.Backface.ColorMethod = backfaceColorMethodType.UseDiffusePaint;
+                design.BackfaceSettings.ColorMethod = backfaceColorMethodType.UseDiffusePaint;
                 design.HiddenLines.EdgeColorMethod = edgeColorMethodType.UseEntityColor;
-                design.Flat.EdgeColorMethod = design.Shaded.EdgeColorMethod = design.Rendered.EdgeColorMethod = edgeColorMethodType.UseEntityColor;
+                design.FlatDisplaySettings.EdgeColorMethod = design.ShadedDisplaySettings.EdgeColorMethod = design.RenderedDisplaySettings.EdgeColorMethod = edgeColorMethodType.UseEntityColor;
                 // Ground shadow is drawn only when the view asks for it; in every other case
                 // shadows are turned off for both modes.
-                design.Rendered.ShadowMode = design.Shaded.ShadowMode = view.Shadow ? shadowType.GroundShadow : shadowType.None;
-                design.Rendered.SilhouettesDrawingMode = silhouettesDrawingType.DrawHidden;
-                design.Shaded.SilhouettesDrawingMode = silhouettesDrawingType.None;
+                design.RenderedDisplaySettings.ShadowMode = design.ShadedDisplaySettings.ShadowMode = view.Shadow ? shadowType.GroundShadow : shadowType.None;
+                design.RenderedDisplaySettings.SilhouettesDrawingMode = silhouettesDrawingType.DrawHidden;
+                design.ShadedDisplaySettings.SilhouettesDrawingMode = silhouettesDrawingType.None;
                 viewport.DisplayMode = view.DisplayMode;
                 viewport.Background.StyleMode = backgroundStyleType.SingleColor;
                 viewport.AutoHideLabels = false;
@@ -414,15 +414,15 @@ namespace devDept.Eyeshot.Control
                 block.BasePoint = new Point3D(renderPic.Width / 2, renderPic.Height / 2);
 
                 design.AccurateTransparency = oldAccurateTransparency;
-                design.Backface.ColorMethod = oldBackfaceColorMethod;
-                design.Rendered.EdgeColorMethod = oldRenderedEdgColorMethod;
-                design.Shaded.EdgeColorMethod = oldShadedEdgColorMethod;
-                design.Flat.EdgeColorMethod = oldFlatdEdgColorMethod;
+                design.BackfaceSettings.ColorMethod = oldBackfaceColorMethod;
+                design.RenderedDisplaySettings.EdgeColorMethod = oldRenderedEdgColorMethod;
+                design.ShadedDisplaySettings.EdgeColorMethod = oldShadedEdgColorMethod;
+                design.FlatDisplaySettings.EdgeColorMethod = oldFlatdEdgColorMethod;
                 design.HiddenLines.EdgeColorMethod = oldHiddenLinesEdgColorMethod;
-                design.Rendered.ShadowMode = oldRenderedShadowMode;
-                design.Shaded.ShadowMode = oldShadedShadowMode;
-                design.Rendered.SilhouettesDrawingMode = oldRenderedSilhouettes;
-                design.Shaded.SilhouettesDrawingMode = oldShadedSilhouettes;
+                design.RenderedDisplaySettings.ShadowMode = oldRenderedShadowMode;
+                design.ShadedDisplaySettings.ShadowMode = oldShadedShadowMode;
+                design.RenderedDisplaySettings.SilhouettesDrawingMode = oldRenderedSilhouettes;
+                design.ShadedDisplaySettings.SilhouettesDrawingMode = oldShadedSilhouettes;
                 viewport.Camera = oldCamera;
                 viewport.DisplayMode = oldDisplayMode;
                 viewport.Background.StyleMode = oldBackgroundStyleMode;
