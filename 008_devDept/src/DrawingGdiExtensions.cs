@@ -58,13 +58,13 @@ internal static class DrawingGdiExtensions {
 		System.Drawing.Drawing2D.GraphicsContainer container = graphics.BeginContainer();
 
 		// reset
-		Logger.ResetGraphics(graphics);
+		Logger.ConfigureHighQualityGraphics(graphics);
 
 		// transform
 		if (group.Transform != null) {
 			// An identity transform is skipped so the GDI+ matrix is not touched needlessly.
 			if (!group.Transform.Value.IsIdentity) {
-				graphics.MultiplyTransform(PointConverter.ToDrawing(group.Transform.Value), System.Drawing.Drawing2D.MatrixOrder.Prepend);
+				graphics.MultiplyTransform(PointConverter.ToGdiMatrix(group.Transform.Value), System.Drawing.Drawing2D.MatrixOrder.Prepend);
 			}
 		}
 
@@ -72,11 +72,11 @@ internal static class DrawingGdiExtensions {
 		if (group.ClipGeometry != null) {
 			// Replaces the clip rather than intersecting it; the container restores the previous
 			// clip afterwards.
-			graphics.Clip = new System.Drawing.Region(GeometryConverter.ToGraphicsPath(group.ClipGeometry));
+			graphics.Clip = new System.Drawing.Region(GeometryPathConverter.ToGraphicsPath(group.ClipGeometry));
 		}
 
 		// opacity
-		if (!Logger.IsZero(group.Opacity - 1.0d) && group.Children.Count > 1) {
+		if (!Logger.IsNearZero(group.Opacity - 1.0d) && group.Children.Count > 1) {
 			count = group.Children.Count;
 			System.Windows.Rect[] bounds = new System.Windows.Rect[count];
 			for (index = 0; index < count; index++) {
@@ -101,7 +101,7 @@ internal static class DrawingGdiExtensions {
 			}
 
 			if (overlaps) {
-				Logger.Warn(ResourceStrings.GetString(984663923));
+				Logger.WriteTrace(ResourceStrings.GetString(984663923));
 			}
 		}
 
@@ -116,17 +116,17 @@ internal static class DrawingGdiExtensions {
 		// OpacityMask
 		if (group.OpacityMask != null) {
 			// These effects are not reproduced on GDI+; each one present only logs a warning.
-			Logger.Warn(ResourceStrings.GetString(984663846));
+			Logger.WriteTrace(ResourceStrings.GetString(984663846));
 		}
 
 		// BitmapEffect
 		if (group.BitmapEffect != null) {
-			Logger.Warn(ResourceStrings.GetString(984664062));
+			Logger.WriteTrace(ResourceStrings.GetString(984664062));
 		}
 
 		// GuidelineSet
 		if (group.GuidelineSet != null) {
-			Logger.Warn(ResourceStrings.GetString(984663953));
+			Logger.WriteTrace(ResourceStrings.GetString(984663953));
 		}
 	}
 
@@ -136,10 +136,10 @@ internal static class DrawingGdiExtensions {
 			return;
 		}
 
-		System.Drawing.Drawing2D.GraphicsPath path = GeometryConverter.ToGraphicsPath(drawing.Geometry);
+		System.Drawing.Drawing2D.GraphicsPath path = GeometryPathConverter.ToGraphicsPath(drawing.Geometry);
 		Brush brush = drawing.Brush;
 		if (brush != null) {
-			if (!Logger.IsZero(opacity - 1.0d)) {
+			if (!Logger.IsNearZero(opacity - 1.0d)) {
 				// The brush is cloned before its opacity is scaled, so the shared WPF brush is
 				// never changed; a frozen brush could not be changed anyway. Example: brush
 				// opacity 0.8 under opacity 0.5 draws at 0.4.
@@ -152,7 +152,7 @@ internal static class DrawingGdiExtensions {
 
 		Pen pen = drawing.Pen;
 		if (pen != null) {
-			if (!Logger.IsZero(opacity - 1.0d)) {
+			if (!Logger.IsNearZero(opacity - 1.0d)) {
 				pen = pen.Clone();
 				// The pen is cloned, but the brush it points to may be shared; its opacity is
 				// scaled here.
@@ -170,12 +170,12 @@ internal static class DrawingGdiExtensions {
 
 		Brush brush = drawing.ForegroundBrush;
 		if (geometry != null && brush != null) {
-			if (!Logger.IsZero(opacity - 1.0d)) {
+			if (!Logger.IsNearZero(opacity - 1.0d)) {
 				brush = brush.Clone();
 				brush.Opacity *= opacity;
 			}
 
-			graphics.FillPath(BrushConverter.ToDrawingBrush(brush, geometry.Bounds), GeometryConverter.ToGraphicsPath(geometry));
+			graphics.FillPath(BrushConverter.ToDrawingBrush(brush, geometry.Bounds), GeometryPathConverter.ToGraphicsPath(geometry));
 		}
 	}
 
@@ -193,9 +193,9 @@ internal static class DrawingGdiExtensions {
 			// GDI+ takes three points, for the upper-left, upper-right and lower-left corners of a
 			// parallelogram, in that order.
 			System.Drawing.PointF[] points = new System.Drawing.PointF[] {
-				PointConverter.ToDrawing(rect.TopLeft),
-				PointConverter.ToDrawing(rect.TopRight),
-				PointConverter.ToDrawing(rect.BottomLeft),
+				PointConverter.ToPointF(rect.TopLeft),
+				PointConverter.ToPointF(rect.TopRight),
+				PointConverter.ToPointF(rect.BottomLeft),
 			};
 			graphics.DrawImage(image, points, new System.Drawing.RectangleF(0, 0, image.Width, image.Height), System.Drawing.GraphicsUnit.Pixel, attributes);
 		}
@@ -203,6 +203,6 @@ internal static class DrawingGdiExtensions {
 
 	private static void RenderDrawing(this VideoDrawing drawing, System.Drawing.Graphics graphics, double opacity) {
 		// Video cannot be rasterised here; only its bounds are logged.
-		Logger.Warn(ResourceStrings.GetString(984663976), drawing.Bounds);
+		Logger.WriteTrace(ResourceStrings.GetString(984663976), drawing.Bounds);
 	}
 }

@@ -145,7 +145,7 @@ internal sealed class Logger
 			size = new System.Windows.Size(element.Width, element.Height);
 		}
 		element.Measure(size);
-		element.Arrange(new Rect(default(System.Windows.Point), element.DesiredSize));
+		element.Arrange(new System.Windows.Rect(default(System.Windows.Point), element.DesiredSize));
 		element.UpdateLayout();
 	}
 
@@ -177,13 +177,13 @@ internal sealed class Logger
         DrawingGdiExtensions.RenderDrawing(drawing, graphics, 1.0);
 	}
 
-	internal static Graphics CreateMetafileGraphics(string filePath, Rect bounds)
+	internal static Graphics CreateMetafileGraphics(string filePath, System.Windows.Rect bounds)
 	{
 		// A metafile needs a non-empty frame, so a zero width or height falls back to a 1×1 frame
 		// at the origin.
 		if (bounds.Width == 0.0 || bounds.Height == 0.0)
 		{
-			bounds = new Rect(0.0, 0.0, 1.0, 1.0);
+			bounds = new System.Windows.Rect(0.0, 0.0, 1.0, 1.0);
 		}
 		if (File.Exists(filePath))
 		{
@@ -206,11 +206,11 @@ internal sealed class Logger
 	/// <summary>
 	/// The caller keeps ownership of stream. It is neither rewound nor closed here.
 	/// </summary>
-	internal static Graphics CreateMetafileGraphics(Stream stream, Rect bounds)
+	internal static Graphics CreateMetafileGraphics(Stream stream, System.Windows.Rect bounds)
 	{
 		if (bounds.Width == 0.0 || bounds.Height == 0.0)
 		{
-			bounds = new Rect(0.0, 0.0, 1.0, 1.0);
+			bounds = new System.Windows.Rect(0.0, 0.0, 1.0, 1.0);
 		}
 		using (Graphics graphics = Graphics.FromImage(new Bitmap(1, 1)))
 		{
@@ -423,7 +423,7 @@ internal sealed class Logger
 		return System.Math.Abs(d) < 2E-05;
 	}
 
-	internal static void WriteTrace(string msg, object[] args)
+	internal static void WriteTrace(string msg, params object[] args)
 	{
 	}
 

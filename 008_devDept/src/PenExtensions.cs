@@ -9,7 +9,7 @@ internal static class PenExtensions
     /// <summary>
     /// Converts a WPF pen to a GDI+ pen. Rect b is the area used to map a non-solid brush.
     /// </summary>
-    internal static System.Drawing.Pen ToDrawingPen(this System.Windows.Media.Pen a, Rect b)
+    internal static System.Drawing.Pen ToDrawingPen(this System.Windows.Media.Pen a, System.Windows.Rect b)
     {
         System.Drawing.Pen pen;
         if (a.Brush is SolidColorBrush solidBrush)
@@ -97,31 +97,31 @@ internal static class PenExtensions
         return pen;
     }
 
-    internal static LineJoin ToDrawingLineJoin(this PenLineJoin a)
+    internal static System.Drawing.Drawing2D.LineJoin ToDrawingLineJoin(this PenLineJoin a)
     {
         switch (a)
         {
             case PenLineJoin.Bevel:
-                return LineJoin.Bevel;
+                return System.Drawing.Drawing2D.LineJoin.Bevel;
             case PenLineJoin.Round:
-                return LineJoin.Round;
+                return System.Drawing.Drawing2D.LineJoin.Round;
             default:
-                return LineJoin.Miter;
+                return System.Drawing.Drawing2D.LineJoin.Miter;
         }
     }
 
-    internal static LineCap ToDrawingLineCap(this PenLineCap a)
+    internal static System.Drawing.Drawing2D.LineCap ToDrawingLineCap(this PenLineCap a)
     {
         switch (a)
         {
             case PenLineCap.Square:
-                return LineCap.Square;
+                return System.Drawing.Drawing2D.LineCap.Square;
             case PenLineCap.Round:
-                return LineCap.Round;
+                return System.Drawing.Drawing2D.LineCap.Round;
             case PenLineCap.Triangle:
-                return LineCap.Triangle;
+                return System.Drawing.Drawing2D.LineCap.Triangle;
             default:
-                return LineCap.Flat;
+                return System.Drawing.Drawing2D.LineCap.Flat;
         }
     }
 

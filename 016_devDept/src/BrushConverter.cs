@@ -75,13 +75,13 @@ internal static class BrushConverter
 	/// </summary>
 	internal static System.Drawing.Brush ToDrawingBrush(this System.Windows.Media.DrawingBrush wpfBrush, System.Windows.Rect targetShapeSize)
 	{
-		DrawingHelper.WriteLine(ResourceStrings.GetString(-564535), wpfBrush.GetType(), targetShapeSize);
+		Logger.WriteTrace(ResourceStrings.GetString(-564535), wpfBrush.GetType(), targetShapeSize);
 		return new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(0, 255, 255, 255));
 	}
 
 	internal static System.Drawing.Brush ToDrawingBrush(this System.Windows.Media.VisualBrush wpfBrush, System.Windows.Rect targetShapeSize)
 	{
-		DrawingHelper.WriteLine(ResourceStrings.GetString(-564535), wpfBrush.GetType(), targetShapeSize);
+		Logger.WriteTrace(ResourceStrings.GetString(-564535), wpfBrush.GetType(), targetShapeSize);
 		return new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(0, 255, 255, 255));
 	}
 
@@ -150,21 +150,21 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 				}
 				catch (System.OutOfMemoryException e)
 				{
-					DrawingHelper.WriteLine(ResourceStrings.GetString(-564489), e.Message);
+					Logger.WriteTrace(ResourceStrings.GetString(-564489), e.Message);
 				}
 				catch (System.IO.FileNotFoundException e)
 				{
-					DrawingHelper.WriteLine(ResourceStrings.GetString(-564981), e.Message);
+					Logger.WriteTrace(ResourceStrings.GetString(-564981), e.Message);
 				}
 			}
 			else
 			{
-				DrawingHelper.WriteLine(ResourceStrings.GetString(-564949), uri);
+				Logger.WriteTrace(ResourceStrings.GetString(-564949), uri);
 			}
 		}
 		else
 		{
-			DrawingHelper.WriteLine(ResourceStrings.GetString(-564919), wpfImage);
+			Logger.WriteTrace(ResourceStrings.GetString(-564919), wpfImage);
 		}
 		return null;
 	}
@@ -308,7 +308,7 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 		winFormsBrush.WrapMode = wrapMode;
 		// Appended after the absolute gradient geometry is set, so the brush transform acts on
 		// shape coordinates.
-		winFormsBrush.MultiplyTransform(matrices.brushMatrix.ToMatrix(), System.Drawing.Drawing2D.MatrixOrder.Append);
+		winFormsBrush.MultiplyTransform(matrices.brushMatrix.ToGdiMatrix(), System.Drawing.Drawing2D.MatrixOrder.Append);
 
 		return winFormsBrush;
 	}
@@ -407,7 +407,7 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 		winFormsBrush.CenterPoint = gradientOrigin.ToPointF();
 		winFormsBrush.InterpolationColors = ToColorBlend(wpfBrush);
 		winFormsBrush.WrapMode = wpfBrush.SpreadMethod.ToWrapMode();
-		winFormsBrush.MultiplyTransform(matrices.brushMatrix.ToMatrix(), System.Drawing.Drawing2D.MatrixOrder.Append);
+		winFormsBrush.MultiplyTransform(matrices.brushMatrix.ToGdiMatrix(), System.Drawing.Drawing2D.MatrixOrder.Append);
 
 		return winFormsBrush;
 	}
@@ -445,7 +445,7 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 		// 0.5.
 		winFormsBrush.TranslateTransform((float)relativeOrAbsoluteViewport.X, (float)relativeOrAbsoluteViewport.Y);
 		winFormsBrush.ScaleTransform((float)(relativeOrAbsoluteViewport.Width / relativeOrAbsoluteViewbox.Width), (float)(relativeOrAbsoluteViewport.Height / relativeOrAbsoluteViewbox.Height));
-		winFormsBrush.MultiplyTransform(matrices.brushMatrix.ToMatrix(), System.Drawing.Drawing2D.MatrixOrder.Append);
+		winFormsBrush.MultiplyTransform(matrices.brushMatrix.ToGdiMatrix(), System.Drawing.Drawing2D.MatrixOrder.Append);
 
 		return winFormsBrush;
 	}

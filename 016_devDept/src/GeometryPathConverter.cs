@@ -23,23 +23,23 @@ internal static class GeometryPathConverter
     // handles all of them.
     System.Windows.Media.PathGeometry pathGeometry = System.Windows.Media.PathGeometry.CreateFromGeometry(a); //PathGeometry
     System.Drawing.Drawing2D.GraphicsPath gdiPath = new System.Drawing.Drawing2D.GraphicsPath(); //GraphicsPath
-    gdiPath.FillMode = pathGeometry.FillRule.ToFillMode(); // Set Fill rule
+    gdiPath.FillMode = ToFillMode(pathGeometry.FillRule); // Set Fill rule
 
     //Cycle through each figure in the geometry
     foreach (System.Windows.Media.PathFigure figure in pathGeometry.Figures)
     {
       if (figure.IsFilled == false)
-        DrawingHelper.cys(ResourceStrings.GetString(-565128));
+        Logger.WriteTrace(ResourceStrings.GetString(-565128));
 
       gdiPath.StartFigure();
-      System.Drawing.PointF startpoint = figure.StartPoint.bil();
+      System.Drawing.PointF startpoint = figure.StartPoint.ToPointF();
 
       //Cycle though each segment in the figure
       foreach (System.Windows.Media.PathSegment pathSegment in figure.Segments)
       {
         // Each segment is appended to the path and returns its end point, which becomes the start
         // of the next segment.
-        startpoint = pathSegment.bij(startpoint, gdiPath);
+        startpoint = pathSegment.AppendSegment(startpoint, gdiPath);
       }
 
       //Close the figure if the Geometry figure is closed
@@ -50,7 +50,7 @@ internal static class GeometryPathConverter
     //Apply transforms to the path
     if (pathGeometry.Transform != null)
       if (!pathGeometry.Transform.Value.IsIdentity)
-        gdiPath.Transform(pathGeometry.Transform.Value.bil());
+        gdiPath.Transform(pathGeometry.Transform.Value.ToGdiMatrix());
    
     // The geometry transform was applied once to the whole path after all figures were added, and
     // skipped when it is the identity.

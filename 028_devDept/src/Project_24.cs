@@ -275,15 +275,6 @@ internal interface IBindingRecord
 	FormatInfo GetFormat();
 }
 
-internal interface IStateHolder
-{
-	bool IsActive();
-
-	object GetState();
-
-	void Flush();
-}
-
 internal interface IItemFilter
 {
 	IEnumerable<Item> Filter(IReadOnlyList<Item> items);
