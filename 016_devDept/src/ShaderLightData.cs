@@ -17,19 +17,19 @@ internal struct ShaderLightData
 	public Vector4 ThirdVector;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Vector3 LightPosition;
+	public SharpDX.Vector3 LightPosition;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public float IsEnabled;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Vector3 LightDirection;
+	public SharpDX.Vector3 LightDirection;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public float SpotAngle;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Vector3 AuxiliaryVector;
+	public SharpDX.Vector3 AuxiliaryVector;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public float Intensity;
