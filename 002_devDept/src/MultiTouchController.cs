@@ -53,6 +53,7 @@ internal sealed class MultiTouchController
             manipulationProcessor = new ManipulationProcessor(ProcessorManipulations.ALL);
             touchHandler = Win32Helper.Factory.CreateHandler<TouchHandler>(a.GetWindowHandle());
             touchHandler.ParentWF = a;
+            a.JoinTouchHandler(touchHandler);
             a.AttachMultiTouchHandlers();
             manipulationProcessor.ManipulationDelta += new EventHandler<ManipulationDeltaEventArgs>(OnManipulationDelta);
             manipulationProcessor.PivotRadius = 2.0f;
@@ -94,7 +95,7 @@ internal sealed class MultiTouchController
         if (b)
         {
             primaryTouch.PreviousLocation = new Point(f.X, f.Y);
-            e.akey(f, environment.manipulationGuard, e.Rotate.RotationMode);
+            e.SetRotationCenter(f, environment.manipulationGuard, e.Rotate.RotationMode);
         }
         else
             secondaryTouch.PreviousLocation = new Point(f.X, f.Y);
@@ -246,8 +247,7 @@ internal sealed class MultiTouchController
         // is switched only for this call and then restored.
         if (!primaryTouch.PreviousLocation.IsEmpty)
         {
-            Point tmpPointCopy;
-            environment.GetActiveViewport().akcs(primaryTouch.PreviousLocation, out tmpPointCopy);
+            Point tmpPointCopy = environment.GetActiveViewport().ViewportToScreen(primaryTouch.PreviousLocation);
             actionType act = environment.ActionMode;
             environment.isProcessingAction = true;
             environment.ActionMode = actionType.SelectVisibleByPick;

@@ -291,6 +291,16 @@ namespace devDept.Eyeshot
 			mouseUpHandler -= OnMultiTouchClick;
 		}
 
+		/// <summary>
+		/// Hands the touch handler's contacts to the multi-touch handlers attached above.
+		/// </summary>
+		internal void JoinTouchHandler(devDept.Eyeshot.MultiTouch.TouchHandler handler)
+		{
+			handler.TouchDown += (s, e) => multiTouchDownHandler?.Invoke(s, e);
+			handler.TouchMove += (s, e) => multiTouchMoveHandler?.Invoke(s, e);
+			handler.TouchUp += (s, e) => multiTouchUpHandler?.Invoke(s, e);
+		}
+
 		protected internal virtual void OnMultiTouchDown(object sender, Control.MultiTouch.TouchEventArgs e)
 		{
 			multiTouchController.OnTouchDown(sender, e);
