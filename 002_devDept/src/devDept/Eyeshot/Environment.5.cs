@@ -376,7 +376,7 @@ namespace devDept.Eyeshot
         /// </summary>
         private void SetupViewportForSelection(SelectionPass selectionAction, Viewport activeViewport, ShaderParameters sp)
         {
-            activeViewport.SetViewportMatrix(GetRectangle(), renderContext, true);
+            activeViewport.SetViewportMatrix(ClientRectangle, renderContext, true);
 
             // gets viewframe (and stores it internally for other executions this loop) before computing modelview and actually changing state
             int[] viewFrame = activeViewport.GetViewFrame();
@@ -421,7 +421,7 @@ namespace devDept.Eyeshot
                     break;
 
                 case SelectionPass.LabelSelection:
-                    activeViewport.SetupLabelSelectionMatrices(GetRectangle());
+                    activeViewport.SetupLabelSelectionMatrices(ClientRectangle);
                     break;
             }
         }
@@ -901,7 +901,7 @@ namespace devDept.Eyeshot
             Viewport activeViewport = GetActiveViewport();
 
             FindClosestVerticesParams closest = new FindClosestVerticesParams(null, this, entType, mousePos, maxDistance * maxDistance,
-                GetControlLocation(), GetRectangle(), activeViewport.Camera, activeViewport.GetViewFrame());            
+                ClientSize.Width, ClientSize.Height, activeViewport.Camera, activeViewport.GetViewFrame());            
 
             if ( entToCheck != null )
             {
@@ -973,7 +973,7 @@ namespace devDept.Eyeshot
             // As in the collector, the limit is compared in squared units, for example maxDistance
             // 10 gives 100.
             FindClosestVertexParams finder = new FindClosestVertexParams(CurrentTransformation, this, entType, mousePos, maxDistance * maxDistance,
-                GetControlLocation(), GetRectangle(), activeViewport.Camera, activeViewport.GetViewFrame());
+                ClientSize.Width, ClientSize.Height, activeViewport.Camera, activeViewport.GetViewFrame());
 
             if ( entToCheck != null )
             {
