@@ -1276,7 +1276,7 @@ namespace devDept.Eyeshot
 
                 // layerColor is only set when a layer collection is given and it contains the
                 // default layer's name. Otherwise it keeps its previous or default value.
-                if (layers != null && layers.TryGetValue(Layer.Default.Name, out Layer l))
+                if (layers != null && layers.TryGetValue(Layer.DefaultLayerName, out Layer l))
                 {
                     layerColor = l.Color;
                 }
@@ -1285,7 +1285,7 @@ namespace devDept.Eyeshot
             internal override void ApplyLayer(Entity entity, Layer layer)
             {
                 //Current layer is not the default one
-                if (layer.Name != Layer.Default.Name)
+                if (layer.Name != Layer.DefaultLayerName)
                 {
                     layerColor = layer.Color;
                 }
@@ -1303,7 +1303,7 @@ namespace devDept.Eyeshot
                     // For byLayer, a non-default layer supplies its own color. The default layer
                     // uses layerColor, which Init read from the layer collection or ApplyLayer
                     // last set. Other color methods leave Color unchanged.
-                    Color = layer.Name != Layer.Default.Name ? layer.Color : layerColor;
+                    Color = layer.Name != Layer.DefaultLayerName ? layer.Color : layerColor;
                 }
             }
 

@@ -21,6 +21,11 @@ namespace devDept.Eyeshot
 		/// </summary>
 		internal bool isDirtyForFlattenTree;
 
+		/// <summary>
+		/// Name of the default layer, "0": the one whose colour the environment falls back to.
+		/// </summary>
+		public const string DefaultLayerName = "0";
+
 		public Layer() : this(string.Empty)
 		{
 		}
