@@ -971,7 +971,7 @@ namespace devDept.Eyeshot.Control
         protected float GetScalingLevelRatio()
         {
             // Without a parent viewport, the system scaling level is used.
-            return ParentViewport?.ParentWorkspace.GetScalingLevelRatio() ?? Geometry.UtilityEx.GetScalingLevel().Height;
+            return ParentViewport?.ParentWorkspace.GetScalingLevel().Height ?? Geometry.UtilityEx.GetScalingLevel().Height;
         }
 
         /// <summary>
