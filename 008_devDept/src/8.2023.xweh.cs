@@ -17,7 +17,7 @@ internal static class PointConverter
         // other segment.
         if (!pathSegment.IsStroked)
         {
-            Logger.WriteTrace(ResourceStrings.GetString(984668399), Array.Empty<object>());
+            DrawingHelper.WriteTrace(ResourceStrings.GetString(984668399), Array.Empty<object>());
         }
 
         System.Windows.Media.ArcSegment arc;

@@ -58,7 +58,7 @@ internal static class DrawingGdiExtensions {
 		System.Drawing.Drawing2D.GraphicsContainer container = graphics.BeginContainer();
 
 		// reset
-		Logger.ConfigureHighQualityGraphics(graphics);
+		DrawingHelper.ConfigureHighQualityGraphics(graphics);
 
 		// transform
 		if (group.Transform != null) {
@@ -76,7 +76,7 @@ internal static class DrawingGdiExtensions {
 		}
 
 		// opacity
-		if (!Logger.IsNearZero(group.Opacity - 1.0d) && group.Children.Count > 1) {
+		if (!DrawingHelper.IsNearZero(group.Opacity - 1.0d) && group.Children.Count > 1) {
 			count = group.Children.Count;
 			System.Windows.Rect[] bounds = new System.Windows.Rect[count];
 			for (index = 0; index < count; index++) {
@@ -101,7 +101,7 @@ internal static class DrawingGdiExtensions {
 			}
 
 			if (overlaps) {
-				Logger.WriteTrace(ResourceStrings.GetString(984663923));
+				DrawingHelper.WriteTrace(ResourceStrings.GetString(984663923));
 			}
 		}
 
@@ -116,17 +116,17 @@ internal static class DrawingGdiExtensions {
 		// OpacityMask
 		if (group.OpacityMask != null) {
 			// These effects are not reproduced on GDI+; each one present only logs a warning.
-			Logger.WriteTrace(ResourceStrings.GetString(984663846));
+			DrawingHelper.WriteTrace(ResourceStrings.GetString(984663846));
 		}
 
 		// BitmapEffect
 		if (group.BitmapEffect != null) {
-			Logger.WriteTrace(ResourceStrings.GetString(984664062));
+			DrawingHelper.WriteTrace(ResourceStrings.GetString(984664062));
 		}
 
 		// GuidelineSet
 		if (group.GuidelineSet != null) {
-			Logger.WriteTrace(ResourceStrings.GetString(984663953));
+			DrawingHelper.WriteTrace(ResourceStrings.GetString(984663953));
 		}
 	}
 
@@ -139,7 +139,7 @@ internal static class DrawingGdiExtensions {
 		System.Drawing.Drawing2D.GraphicsPath path = GeometryPathConverter.ToGraphicsPath(drawing.Geometry);
 		Brush brush = drawing.Brush;
 		if (brush != null) {
-			if (!Logger.IsNearZero(opacity - 1.0d)) {
+			if (!DrawingHelper.IsNearZero(opacity - 1.0d)) {
 				// The brush is cloned before its opacity is scaled, so the shared WPF brush is
 				// never changed; a frozen brush could not be changed anyway. Example: brush
 				// opacity 0.8 under opacity 0.5 draws at 0.4.
@@ -152,7 +152,7 @@ internal static class DrawingGdiExtensions {
 
 		Pen pen = drawing.Pen;
 		if (pen != null) {
-			if (!Logger.IsNearZero(opacity - 1.0d)) {
+			if (!DrawingHelper.IsNearZero(opacity - 1.0d)) {
 				pen = pen.Clone();
 				// The pen is cloned, but the brush it points to may be shared; its opacity is
 				// scaled here.
@@ -170,7 +170,7 @@ internal static class DrawingGdiExtensions {
 
 		Brush brush = drawing.ForegroundBrush;
 		if (geometry != null && brush != null) {
-			if (!Logger.IsNearZero(opacity - 1.0d)) {
+			if (!DrawingHelper.IsNearZero(opacity - 1.0d)) {
 				brush = brush.Clone();
 				brush.Opacity *= opacity;
 			}
@@ -203,6 +203,6 @@ internal static class DrawingGdiExtensions {
 
 	private static void RenderDrawing(this VideoDrawing drawing, System.Drawing.Graphics graphics, double opacity) {
 		// Video cannot be rasterised here; only its bounds are logged.
-		Logger.WriteTrace(ResourceStrings.GetString(984663976), drawing.Bounds);
+		DrawingHelper.WriteTrace(ResourceStrings.GetString(984663976), drawing.Bounds);
 	}
 }

@@ -9,7 +9,7 @@ using System.Windows.Markup;
 using  System.Windows.Media;
 using System.Windows.Media.Converters;
 
-internal sealed class Logger
+internal sealed class DrawingHelper
 {
 	[DllImport("user32.dll", EntryPoint = "OpenClipboard")]
 	private static extern bool OpenClipboard(IntPtr hWndNewOwner);

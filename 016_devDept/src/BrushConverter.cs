@@ -75,13 +75,13 @@ internal static class BrushConverter
 	/// </summary>
 	internal static System.Drawing.Brush ToDrawingBrush(this System.Windows.Media.DrawingBrush wpfBrush, System.Windows.Rect targetShapeSize)
 	{
-		Logger.WriteTrace(ResourceStrings.GetString(-564535), wpfBrush.GetType(), targetShapeSize);
+		DrawingHelper.WriteTrace(ResourceStrings.GetString(-564535), wpfBrush.GetType(), targetShapeSize);
 		return new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(0, 255, 255, 255));
 	}
 
 	internal static System.Drawing.Brush ToDrawingBrush(this System.Windows.Media.VisualBrush wpfBrush, System.Windows.Rect targetShapeSize)
 	{
-		Logger.WriteTrace(ResourceStrings.GetString(-564535), wpfBrush.GetType(), targetShapeSize);
+		DrawingHelper.WriteTrace(ResourceStrings.GetString(-564535), wpfBrush.GetType(), targetShapeSize);
 		return new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(0, 255, 255, 255));
 	}
 
@@ -150,21 +150,21 @@ default:								return System.Drawing.Drawing2D.WrapMode.Clamp;
 				}
 				catch (System.OutOfMemoryException e)
 				{
-					Logger.WriteTrace(ResourceStrings.GetString(-564489), e.Message);
+					DrawingHelper.WriteTrace(ResourceStrings.GetString(-564489), e.Message);
 				}
 				catch (System.IO.FileNotFoundException e)
 				{
-					Logger.WriteTrace(ResourceStrings.GetString(-564981), e.Message);
+					DrawingHelper.WriteTrace(ResourceStrings.GetString(-564981), e.Message);
 				}
 			}
 			else
 			{
-				Logger.WriteTrace(ResourceStrings.GetString(-564949), uri);
+				DrawingHelper.WriteTrace(ResourceStrings.GetString(-564949), uri);
 			}
 		}
 		else
 		{
-			Logger.WriteTrace(ResourceStrings.GetString(-564919), wpfImage);
+			DrawingHelper.WriteTrace(ResourceStrings.GetString(-564919), wpfImage);
 		}
 		return null;
 	}

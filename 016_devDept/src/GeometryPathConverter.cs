@@ -29,7 +29,7 @@ internal static class GeometryPathConverter
     foreach (System.Windows.Media.PathFigure figure in pathGeometry.Figures)
     {
       if (figure.IsFilled == false)
-        Logger.WriteTrace(ResourceStrings.GetString(-565128));
+        DrawingHelper.WriteTrace(ResourceStrings.GetString(-565128));
 
       gdiPath.StartFigure();
       System.Drawing.PointF startpoint = figure.StartPoint.ToPointF();
