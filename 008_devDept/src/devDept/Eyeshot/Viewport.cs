@@ -286,7 +286,7 @@ namespace devDept.Eyeshot
             return Camera.GetModelViewProjectionMatrix(false);
         }
 
-        private static Point3D Unproject(double[] inverse, double x, double y, double z)
+        internal static Point3D Unproject(double[] inverse, double x, double y, double z)
         {
             double rx = inverse[0] * x + inverse[4] * y + inverse[8] * z + inverse[12];
             double ry = inverse[1] * x + inverse[5] * y + inverse[9] * z + inverse[13];
@@ -299,7 +299,7 @@ namespace devDept.Eyeshot
         /// Inverts a column-major 4x4 matrix through Transformation (read in row order it is the
         /// transpose, whose inverse read back in row order is the column-major inverse).
         /// </summary>
-        private static double[] Invert(double[] m)
+        internal static double[] Invert(double[] m)
         {
             Transformation t = new Transformation(m);
             t.Invert();

@@ -200,12 +200,8 @@ namespace devDept.Eyeshot
 		/// </summary>
 		internal Point2D WorldToScreen(double x, double y, double z, int[] viewFrame)
 		{
-			double[] m = GetModelViewProjectionMatrix(false);
-			double cx = m[0] * x + m[4] * y + m[8] * z + m[12];
-			double cy = m[1] * x + m[5] * y + m[9] * z + m[13];
-			double cw = m[3] * x + m[7] * y + m[11] * z + m[15];
-
-			return new Point2D(viewFrame[0] + (cx / cw + 1) / 2 * viewFrame[2], viewFrame[1] + (cy / cw + 1) / 2 * viewFrame[3]);
+			ProjectOnWCSMultiThreadSafe(GetModelViewProjectionMatrix(false), viewFrame, x, y, z, out double px, out double py);
+			return new Point2D(px, py);
 		}
 
 		/// <summary>
@@ -217,12 +213,10 @@ namespace devDept.Eyeshot
 			double ndcX = 2.0 * (screenPoint.X - viewFrame[0]) / viewFrame[2] - 1;
 			double ndcY = 2.0 * (height - screenPoint.Y - viewFrame[1]) / viewFrame[3] - 1;
 
-			Transformation t = new Transformation(GetModelViewProjectionMatrix(false));
-			t.Invert();
-			double[] inverse = t.ToArray();
+			double[] inverse = Viewport.Invert(GetModelViewProjectionMatrix(false));
 
-			Point3D near = Unproject(inverse, ndcX, ndcY, -1);
-			Point3D far = Unproject(inverse, ndcX, ndcY, 1);
+			Point3D near = Viewport.Unproject(inverse, ndcX, ndcY, -1);
+			Point3D far = Viewport.Unproject(inverse, ndcX, ndcY, 1);
 			double dx = far.X - near.X, dy = far.Y - near.Y, dz = far.Z - near.Z;
 			double denominator = plane.X * dx + plane.Y * dy + plane.Z * dz;
 
@@ -235,15 +229,6 @@ namespace devDept.Eyeshot
 			double s = -(plane.X * near.X + plane.Y * near.Y + plane.Z * near.Z + plane.D) / denominator;
 			intersection = new Point3D(near.X + s * dx, near.Y + s * dy, near.Z + s * dz);
 			return true;
-		}
-
-		private static Point3D Unproject(double[] inverse, double x, double y, double z)
-		{
-			double rx = inverse[0] * x + inverse[4] * y + inverse[8] * z + inverse[12];
-			double ry = inverse[1] * x + inverse[5] * y + inverse[9] * z + inverse[13];
-			double rz = inverse[2] * x + inverse[6] * y + inverse[10] * z + inverse[14];
-			double rw = inverse[3] * x + inverse[7] * y + inverse[11] * z + inverse[15];
-			return new Point3D(rx / rw, ry / rw, rz / rw);
 		}
 
 		/// <summary>

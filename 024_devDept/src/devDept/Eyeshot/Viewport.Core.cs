@@ -94,15 +94,7 @@ namespace devDept.Eyeshot
         /// </summary>
         public void SetView(viewType view, bool fit, bool animate, int margin = 10, bool selectedOnly = false, int firstView = 0)
         {
-            Quaternion rotation = Camera.ToQuaternion(view);
-            if (rotation == null)
-                return;
-
-            Camera.Rotation = rotation;
-            Camera.UpdateMatrices();
-
-            if (fit)
-                FitScene(selectedOnly, margin, animate);
+            SetRotation(Camera.ToQuaternion(view), fit, animate, margin, selectedOnly);
         }
 
         /// <summary>
@@ -119,7 +111,11 @@ namespace devDept.Eyeshot
         /// </summary>
         public void SetView(Vector3D direction, Vector3D upVector, bool fit, bool animate, int margin = 10, bool selectedOnly = false)
         {
-            Quaternion rotation = Camera.LookingAlong(direction, upVector);
+            SetRotation(Camera.LookingAlong(direction, upVector), fit, animate, margin, selectedOnly);
+        }
+
+        private void SetRotation(Quaternion rotation, bool fit, bool animate, int margin, bool selectedOnly)
+        {
             if (rotation == null)
                 return;
 
@@ -330,8 +326,7 @@ namespace devDept.Eyeshot
         /// </summary>
         public void ZoomFit()
         {
-            if (ParentWorkspace != null)
-                ZoomFit(ParentWorkspace.Entities, false, false, Zoom != null ? Zoom.PerspectiveFitMode : Camera.perspectiveFitType.Quick, false, false, Zoom != null ? Zoom.FitMargin : 10, false, true, false);
+            FitScene(false, Zoom != null ? Zoom.FitMargin : 10, false);
         }
 
         /// <summary>
