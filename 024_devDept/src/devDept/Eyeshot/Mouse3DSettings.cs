@@ -48,7 +48,8 @@ namespace devDept.Eyeshot
         internal bool ShouldSerialize(Mouse3DSettings defaults)
         {
             return Enabled != defaults.Enabled || SpeedFactor != defaults.SpeedFactor || LockHorizon != defaults.LockHorizon ||
-                   SingleAxisFilter != defaults.SingleAxisFilter || AutoCenterOfRotation != defaults.AutoCenterOfRotation;
+                   SingleAxisFilter != defaults.SingleAxisFilter || AutoCenterOfRotation != defaults.AutoCenterOfRotation ||
+                   CenterOfRotationVisibilityMode != defaults.CenterOfRotationVisibilityMode;
         }
     }
 }
