@@ -284,7 +284,7 @@ internal sealed class CollisionTests
         job.Context = item;
         if (job.Context.GetNodeA().TreeSource == null || job.Context.GetNodeB().TreeSource == null)
         {
-            throw new devDept.EyeshotException(StringResources.GetString(923201042));
+            throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(923201042));
         }
 
         // The value is 100 divided by the unit's scale factor; for example, a factor of 2 gives

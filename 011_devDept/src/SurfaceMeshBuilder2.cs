@@ -1172,7 +1172,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
         // The retriangulated polygon must fit in the triangle slots it frees, because
         // ReplaceTriangle only reuses existing indices.
         if (triangles.Length > triIndices.Count)
-            throw new devDept.EyeshotException(StringResources.GetString(923226026));
+            throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(923226026));
         for (int index = 0; index < triangles.Length; ++index)
         {
             devDept.Geometry.IndexTriangle indexTriangle = triangles[index];

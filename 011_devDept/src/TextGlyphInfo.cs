@@ -13,7 +13,7 @@ internal sealed class TextGlyphInfo {
 		// Exactly four corner rows are required. Only the first three columns are read, so fewer
 		// columns throw IndexOutOfRangeException.
 		if (plane.GetLength(0) != 4)
-			throw new devDept.EyeshotException(StringResources.GetString(923207235));
+			throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(923207235));
 		// Flattened row-major, so corner k sits at [3k .. 3k + 2].
 		this.plane = new double[] {
 		                          	plane[0, 0], plane[0, 1], plane[0, 2],

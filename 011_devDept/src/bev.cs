@@ -352,7 +352,7 @@ sealed class LoopbackService {
             return ((IPEndPoint)listener.LocalEndpoint).Port;
         } catch (SocketException ex) {
             devDept.LicenseManager.amod(StringResources.GetString(922879436), TraceLevel.Error, ex, false);
-            throw new devDept.EyeshotException(StringResources.GetString(922904148));
+            throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(922904148));
         } finally {
             listener.Stop();
         }
@@ -387,7 +387,7 @@ sealed class LoopbackService {
             } else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) {
                 Process.Start(StringResources.GetString(922879221), url);
             } else {
-                throw new devDept.EyeshotException(StringResources.GetString(922879210));
+                throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(922879210));
             }
         }
     }

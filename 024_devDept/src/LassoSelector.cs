@@ -106,7 +106,7 @@ internal sealed class LassoSelector
             // When the selection is not applied, the polygon must be closed and consist of at least 3 points.
             if (pc.Count < 3 || pc[0] != pc.Last())
             {
-                throw new devDept.EyeshotException(StringTable.lha(873816710));
+                throw new devDept.Eyeshot.EyeshotException(StringTable.lha(873816710));
             }
         }
 
@@ -188,7 +188,7 @@ internal sealed class LassoSelector
                 }
                 else
                 {
-                    return workspace.ahea(workspace.GetActiveViewport(), rect, workspace.GetActiveEntities(), workspace.ToSelectionScope(workspace.GetSelectionFilter()), optionA, optionB, workspace.GetAssemblySelectionType() == Workspace.assemblySelectionType.Leaf);
+                    return workspace.GeItemsUnderMouseCursor(workspace.GetActiveViewport(), rect, workspace.GetActiveEntities(), workspace.ToSelectionScope(workspace.GetSelectionFilter()), optionA, optionB, workspace.GetAssemblySelectionType() == Workspace.assemblySelectionType.Leaf);
                 }
                 break;
 

@@ -82,7 +82,7 @@ internal sealed class TouchGestureHandler
         {
             _primary.Current = viewportPoint;
             // Only the primary contact sets the rotation anchor.
-            viewport.afre(viewportPoint, _workspace.Manipulator, viewport.Rotate.RotationMode);
+            viewport.SetRotationCenter(viewportPoint, _workspace.Manipulator, viewport.Rotate.RotationMode);
         }
         else
         {
@@ -272,7 +272,7 @@ internal sealed class TouchGestureHandler
         if (!_primary.Current.IsEmpty)
         {
             Point location;
-            _workspace.GetActiveViewport().afot(_primary.Current, out location);
+            location = _workspace.GetActiveViewport().ViewportToScreen(_primary.Current);
             devDept.Eyeshot.actionType previousAction = _workspace.ActionMode;
             _workspace.IsActionPending = true;
             _workspace.ActionMode = (devDept.Eyeshot.actionType)9;

@@ -150,7 +150,7 @@ internal static class MeshExporter
 
         // A mesh with no vertices is rejected rather than written with an empty first section.
         if (meshVerticesCount == 0)
-            throw new devDept.EyeshotException(StringLookup.GetString(1159914193));
+            throw new devDept.Eyeshot.EyeshotException(StringLookup.GetString(1159914193));
 
         // The section order is vertices, colours, indices, normals, texture coordinates, colour
         // block, shininess, opacity, matrix. A stride of 0 is still pushed for each absent
@@ -317,7 +317,7 @@ internal static class MeshExporter
         }
 
         if (meshVerticesCount == 0)
-            throw new devDept.EyeshotException(StringLookup.GetString(1159914193));
+            throw new devDept.Eyeshot.EyeshotException(StringLookup.GetString(1159914193));
 
         mesh.Append(meshVerticesSB);
         strides.Add(meshVerticesCount * 3);

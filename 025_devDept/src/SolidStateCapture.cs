@@ -26,7 +26,7 @@ sealed class SolidStateCapture {
 		// Restore matches portions by index, so the solid must have the same portion count as when
 		// captured.
 		if (portionCount != solid.Portions.Count) {
-			throw new devDept.EyeshotException(StringLookup.GetString(1159818760));
+			throw new devDept.Eyeshot.EyeshotException(StringLookup.GetString(1159818760));
 		}
 		for (int index = 0; index < portionCount; index++) {
 			snapshots[index].SaveTo(solid.Portions[index]);

@@ -404,7 +404,7 @@ internal sealed class EdgeRef {
         case IntersectionKind.Multiple:
             // Neighbouring segments must never produce a multiple result, and this throws if they
             // do.
-            throw new devDept.EyeshotException(StringLookup.GetString(1159851773));
+            throw new devDept.Eyeshot.EyeshotException(StringLookup.GetString(1159851773));
         case IntersectionKind.None:
         case IntersectionKind.Identical:
             break;
@@ -485,7 +485,7 @@ internal sealed class EdgeRef {
             list.Add(new EdgeRef(index, candidate, result.Second));
             break;
         case IntersectionKind.Multiple:
-            throw new devDept.EyeshotException(StringLookup.GetString(1159851773));
+            throw new devDept.Eyeshot.EyeshotException(StringLookup.GetString(1159851773));
         case IntersectionKind.None:
         default:
             return true;

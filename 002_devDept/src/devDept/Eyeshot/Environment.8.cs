@@ -257,6 +257,20 @@ namespace devDept.Eyeshot
             }
         }
 
+        /// <summary>
+        /// Discards every open level and opens the root block as the only one.
+        /// </summary>
+        internal void ResetToRootBlock()
+        {
+            if (OpenBlocks == null)
+                OpenBlocks = new Stack<OpenBlockData>();
+            while (OpenBlocks.Count > 0)
+                OpenBlocks.Pop().Dispose();
+            OpenBlocks.Push(new OpenBlockData(RootBlock));
+            CurrentBlockReference = null;
+            blockTransformation = null;
+        }
+
         #endregion
 
 

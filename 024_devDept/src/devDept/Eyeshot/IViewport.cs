@@ -20,5 +20,7 @@ namespace devDept.Eyeshot
         Point ScreenToViewport(Point screenPoint);
 
         Point ViewportToScreen(Point viewportPoint);
+
+        void AdjustNearAndFarPlanes();
     }
 }
