@@ -254,6 +254,31 @@ namespace devDept.Eyeshot
 			return 0;
 		}
 
+		private void StopRefreshTimer()
+		{
+			redrawTimer?.Stop();
+			isRedrawTimerRunning = false;
+		}
+
+		/// <summary>
+		/// A counter other than the default redraws the scene every refreshCounter milliseconds.
+		/// </summary>
+		private void StartRefreshTimer()
+		{
+			if (refreshCounter == GetDefaultCounter())
+				return;
+
+			if (redrawTimer == null)
+			{
+				redrawTimer = new System.Windows.Forms.Timer();
+				redrawTimer.Tick += RedrawTimer_Tick;
+			}
+
+			redrawTimer.Interval = refreshCounter;
+			redrawTimer.Start();
+			isRedrawTimerRunning = true;
+		}
+
 		#endregion Graphics Info
 
 		#region Performance

@@ -40,5 +40,17 @@ namespace devDept.Eyeshot
         public bool Visible { get; set; }
 
         public double ThicknessFactor { get; set; }
+
+        /// <summary>The machining workspace showing this time line.</summary>
+        internal devDept.Eyeshot.Control.Manufacture ParentEnvironment { get; set; }
+
+        /// <summary>Whether any value differs from the defaults, so the time line is saved.</summary>
+        internal bool ShouldSerialize()
+        {
+            SimulationTimeLine d = new SimulationTimeLine();
+            return ThumbColor != d.ThumbColor || HoveringColor != d.HoveringColor || Color != d.Color ||
+                   CollisionColor != d.CollisionColor || RapidColor != d.RapidColor || DrawScale != d.DrawScale ||
+                   Visible != d.Visible || ThicknessFactor != d.ThicknessFactor;
+        }
     }
 }
