@@ -79,6 +79,14 @@ namespace devDept.Eyeshot {
             }
         }
 
+        /// <summary>
+        /// Gets the root block, the one holding the entities of the model.
+        /// </summary>
+        internal Block GetInnerRootBlock()
+        {
+            return RootBlock;
+        }
+
         internal void AddRootBlock()
         {
             Block root = new Block(Block.acem);

@@ -873,7 +873,7 @@ namespace devDept.Eyeshot
 			Diagnostics2.GetInstance().Check(Diagnostics2.GetContext(), "$UXYS7n,p8", new object[] { this });
 			var vp = GetActiveViewport();
 
-			var planesEquations = vp.GetPlaneEquationsFromScreenSelection(selectionBox, out var selectionPolyLine3D);
+			var planesEquations = vp.CreateFrustumFromScreenRectangle(selectionBox, out var selectionPolyLine3D);
 			// A box that yields no frustum planes returns an empty result instead of testing
 			// entities.
 			if (planesEquations is null)
@@ -929,7 +929,7 @@ namespace devDept.Eyeshot
 			var vp = GetActiveViewport();
 
 			//Camera Frustum creation
-			var planesEquations = vp.GetPlaneEquationsFromScreenSelection(selectionBox, out var selectionPolyLine3D);
+			var planesEquations = vp.CreateFrustumFromScreenRectangle(selectionBox, out var selectionPolyLine3D);
 			if (planesEquations is null)
 				return entities.ToArray();
 

@@ -663,12 +663,12 @@ namespace devDept.Eyeshot
             if (destination.viewports.Count == 0)
                 destination.viewports.Add(new Viewport());
             
-            foreach (LineType lt in LineTypes)
+            foreach (LinePattern lt in LineTypes)
             {
                 // Resources are matched by name; a destination entry with the same name is kept
                 // and the source copy is skipped.
                 if (!destination.LineTypes.Contains(lt.Name))
-                    destination.LineTypes.Add((LineType)lt.Clone());
+                    destination.LineTypes.Add((LinePattern)lt.Clone());
             }
 
             foreach (HatchPattern hp in HatchPatterns)

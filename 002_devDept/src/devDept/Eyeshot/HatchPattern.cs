@@ -7,7 +7,7 @@ namespace devDept.Eyeshot
     /// A named hatch pattern: the pattern lines that, repeated, fill a hatched region.
     /// </summary>
     [Serializable]
-    public class HatchPattern : ICloneable
+    public class HatchPattern : ICloneable, devDept.Graphics.IKeyedCollectionItem<HatchPattern>
     {
         public HatchPattern(string name, IEnumerable<HatchPatternLine> lines)
         {
@@ -18,6 +18,11 @@ namespace devDept.Eyeshot
         public string Name { get; set; }
 
         public List<HatchPatternLine> Lines { get; }
+
+        public string GetKey()
+        {
+            return Name;
+        }
 
         /// <summary>
         /// A copy with its own copies of the lines.

@@ -59,7 +59,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Lifts the buttons left pressed or just released and redraws the environment.
         /// </summary>
-        internal void ReleaseButton(Environment environment)
+        internal void ReleaseButton(System.Windows.Forms.Control environment)
         {
             foreach (ToolBarButton button in Buttons)
             {

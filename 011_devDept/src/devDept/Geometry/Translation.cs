@@ -21,6 +21,23 @@ namespace devDept.Geometry
 			base.Translation(dx, dy, dz);
 		}
 
+		/// <summary>
+		/// Gets the message named <paramref name="name"/> from the library's string table of
+		/// <paramref name="version"/>; where no such table is embedded, the name is the message.
+		/// </summary>
+		internal static string String(string name, string version)
+		{
+			string text = null;
+			try
+			{
+				text = new System.Resources.ResourceManager("devDept.Eyeshot." + version, typeof(Translation).Assembly).GetString(name);
+			}
+			catch (System.Resources.MissingManifestResourceException)
+			{
+			}
+			return text ?? name;
+		}
+
 		/// <summary>Deserialization constructor.</summary>
 		protected Translation(SerializationInfo info, StreamingContext context)
 			: base(info, context)

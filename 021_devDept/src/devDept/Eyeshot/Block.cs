@@ -128,6 +128,45 @@ namespace devDept.Eyeshot
 		/// </summary>
 		public List<List<int>> Groups { get; private set; }
 
+		/// <summary>
+		/// Makes a new group of the selected entities; each gets the index of the new group. With
+		/// no entity selected no group is made.
+		/// </summary>
+		public void GroupSelection()
+		{
+			List<int> group = new List<int>();
+			for (int i = 0; i < Entities.Count; i++)
+			{
+				if (Entities[i].Selected)
+					group.Add(i);
+			}
+
+			if (group.Count == 0)
+				return;
+
+			foreach (int i in group)
+				Entities[i].GroupIndex = Groups.Count;
+
+			Groups.Add(group);
+		}
+
+		/// <summary>
+		/// Dissolves the group <paramref name="groupIndex"/>: its entities belong to no group and
+		/// the groups after it move down one index.
+		/// </summary>
+		public void Ungroup(int groupIndex)
+		{
+			foreach (Entity entity in Entities)
+			{
+				if (entity.GroupIndex == groupIndex)
+					entity.GroupIndex = -1;
+				else if (entity.GroupIndex > groupIndex)
+					entity.GroupIndex--;
+			}
+
+			Groups.RemoveAt(groupIndex);
+		}
+
 		public string GetKey()
 		{
 			return Name;

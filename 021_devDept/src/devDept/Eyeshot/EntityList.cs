@@ -23,6 +23,12 @@ namespace devDept.Eyeshot
 		public Point3D BoxMin { get; private set; }
 
 		/// <summary>
+		/// Center the entities of an open block are drawn around; null when they are drawn where
+		/// they are.
+		/// </summary>
+		internal Point3D blockCenter;
+
+		/// <summary>
 		/// Maximum corner of the box around the entities; null until <see cref="UpdateBoundingBox"/>
 		/// found an entity with a box.
 		/// </summary>
@@ -127,6 +133,43 @@ namespace devDept.Eyeshot
 		public void DeleteSelected()
 		{
 			RemoveAll(ent => ent.Selected);
+		}
+
+		/// <summary>
+		/// Copies of the entities last copied or cut, which Paste adds.
+		/// </summary>
+		private static List<Entity> copiedEntities = new List<Entity>();
+
+		/// <summary>
+		/// Keeps copies of the selected entities for a later paste.
+		/// </summary>
+		public void CopySelection()
+		{
+			List<Entity> copies = new List<Entity>();
+			foreach (Entity ent in baseList)
+			{
+				if (ent.Selected)
+					copies.Add((Entity)ent.Clone());
+			}
+			copiedEntities = copies;
+		}
+
+		/// <summary>
+		/// Copies the selected entities and removes them.
+		/// </summary>
+		public void CutSelection()
+		{
+			CopySelection();
+			DeleteSelected();
+		}
+
+		/// <summary>
+		/// Adds copies of the entities last copied or cut, so they can be pasted again.
+		/// </summary>
+		public void Paste()
+		{
+			foreach (Entity ent in copiedEntities)
+				Add((Entity)ent.Clone());
 		}
 
 		private void MakeWorkspaceContextCurrent()

@@ -41,8 +41,8 @@ namespace devDept.Eyeshot
 
         public double ThicknessFactor { get; set; }
 
-        /// <summary>The machining workspace showing this time line.</summary>
-        internal devDept.Eyeshot.Control.Manufacture ParentEnvironment { get; set; }
+        /// <summary>The machining environment showing this time line.</summary>
+        internal System.Windows.Forms.Control ParentEnvironment { get; set; }
 
         /// <summary>Whether any value differs from the defaults, so the time line is saved.</summary>
         internal bool ShouldSerialize()

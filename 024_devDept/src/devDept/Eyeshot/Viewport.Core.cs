@@ -45,6 +45,12 @@ namespace devDept.Eyeshot
             get { return DisplayMode; }
         }
 
+        /// <summary>
+        /// Multiplier of the screen scaling that gives the size in pixels of the points drawn on
+        /// vertices.
+        /// </summary>
+        internal float ReverseZoomMultiplier { get; set; } = 1;
+
         internal int screenWidth
         {
             get { return Size.Width; }
