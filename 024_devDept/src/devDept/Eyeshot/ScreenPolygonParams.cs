@@ -23,6 +23,25 @@ namespace devDept.Eyeshot
             Environment = environment;
         }
 
+        /// <summary>
+        /// As the constructor above, with the bounds given by two opposite corners in either order
+        /// and the size of the viewport in pixels (which the view frame holds too).
+        /// </summary>
+        public ScreenPolygonParams(int[] viewFrame, double[] modelViewProj, IList<Point2D> screenPolygon, IList<Segment2D> screenSegments, Point2D corner1, Point2D corner2, int screenWidth, int screenHeight, Environment environment, Transformation transformation)
+            : this(screenPolygon, screenSegments, new Point2D(System.Math.Min(corner1.X, corner2.X), System.Math.Min(corner1.Y, corner2.Y)), new Point2D(System.Math.Max(corner1.X, corner2.X), System.Math.Max(corner1.Y, corner2.Y)), modelViewProj, viewFrame, environment)
+        {
+            Transformation = transformation;
+        }
+
+        /// <summary>
+        /// As the constructor above, with the inverse of the world to screen matrix and the
+        /// projection matrix of the viewport (the model view projection given holds both).
+        /// </summary>
+        public ScreenPolygonParams(int[] viewFrame, double[] modelViewProj, IList<Point2D> screenPolygon, IList<Segment2D> screenSegments, Point2D corner1, Point2D corner2, double[] inverseWorldToScreen, double[] projection, Environment environment, Transformation transformation)
+            : this(viewFrame, modelViewProj, screenPolygon, screenSegments, corner1, corner2, viewFrame[2], viewFrame[3], environment, transformation)
+        {
+        }
+
         public IList<Point2D> ScreenPolygon { get; set; }
 
         public IList<Segment2D> ScreenSegments { get; set; }

@@ -51,6 +51,18 @@ namespace devDept.Eyeshot
         /// </summary>
         internal float ReverseZoomMultiplier { get; set; } = 1;
 
+        /// <summary>The inverse of the matrix taking world points to the viewport's clip space.</summary>
+        internal double[] inverseWorldToScreenMatrix
+        {
+            get { return Invert(GetModelViewProjection()); }
+        }
+
+        /// <summary>The projection matrix of the viewport's camera.</summary>
+        internal double[] projectionMatrix
+        {
+            get { return GetProjection(); }
+        }
+
         internal int screenWidth
         {
             get { return Size.Width; }
