@@ -274,7 +274,7 @@ namespace devDept.Eyeshot
                             break;
                     }
 
-                    myParams.GfxParams.Isocurves = RenderSettings.ShowInternalWires;
+                    myParams.GfxParams.Isocurves = RenderedSettings.ShowInternalWires;
                     myParams.selectionCallback = del;
                     DrawShadedForSelection(myParams);
                 }
@@ -775,6 +775,33 @@ namespace devDept.Eyeshot
 
                 selectionChangedHandler(this, e);
             }
+        }
+
+        /// <summary>
+        /// Semi-transparent entities are sorted only with accurate transparency and in a viewport
+        /// that shows their colours: not wireframe, nor hidden lines drawn in a single colour.
+        /// </summary>
+        private bool SemiTransparencyIsActive()
+        {
+            if (AccurateTransparency)
+            {
+                foreach (Viewport vp in viewports)
+                {
+                    if (vp.DisplayMode != displayType.Wireframe &&
+                        (vp.DisplayMode != displayType.HiddenLines || HiddenLines.ColorMethod != hiddenLinesColorMethodType.SingleColor))
+                        return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// The colour the entity shows under its parents: its own, its layer's or its parent's.
+        /// </summary>
+        private static Color GetObjectColor(Entity entity, Stack<BlockReference> parents, LayerKeyedCollection layers, Environment environment)
+        {
+            return entity.GetTextColorInternal(parents, layers, null);
         }
 
         /// <summary>
