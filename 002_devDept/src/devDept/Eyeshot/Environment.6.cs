@@ -1025,6 +1025,18 @@ namespace devDept.Eyeshot
         /// </summary>
         private bool isKeyRotationActive;
 
+        /// <summary>
+        /// The keys held down, so a key that repeats is told from a new press.
+        /// </summary>
+        private readonly PressedKeys pressedKeys = new PressedKeys();
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            pressedKeys.Release(e.KeyCode, e.Modifiers);
+
+            base.OnKeyUp(e);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             if (viewports.Count > 0)
