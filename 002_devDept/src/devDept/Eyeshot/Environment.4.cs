@@ -173,6 +173,17 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Orders the corners of a drag so <paramref name="p1"/> is the top-left one and
+		/// <paramref name="p2"/> the bottom-right one, whichever way the mouse went.
+		/// </summary>
+		private static void PrepareSelectionPoints(ref Point p1, ref Point p2)
+		{
+			Point topLeft = new Point(Math.Min(p1.X, p2.X), Math.Min(p1.Y, p2.Y));
+			p2 = new Point(Math.Max(p1.X, p2.X), Math.Max(p1.Y, p2.Y));
+			p1 = topLeft;
+		}
+
+		/// <summary>
 		/// Process the selection according to a selection polygon.
 		/// </summary>
 		/// <param name="selectionPolygon"></param>

@@ -743,5 +743,24 @@ namespace devDept.Eyeshot
         {
             SetTransform(height, RectangleF.Empty, updateCamera);
         }
+
+        /// <summary>
+        /// Makes <paramref name="renderContext"/> draw on this viewport of the control (over the
+        /// whole depth range) when <paramref name="setViewport"/> is true.
+        /// </summary>
+        internal void SetViewportMatrix(Rectangle clientRectangle, Graphics.RenderContextBase renderContext, bool setViewport)
+        {
+            if (setViewport)
+                renderContext.SetViewport(GetViewFrame(), 0, 1);
+        }
+
+        /// <summary>
+        /// Sets the camera projection and model view of the view frame <paramref name="viewFrame"/>
+        /// on the render context.
+        /// </summary>
+        internal void SetupModelViewProjection(int[] viewFrame)
+        {
+            SetCameraMatrices(viewFrame[3], true);
+        }
     }
 }
