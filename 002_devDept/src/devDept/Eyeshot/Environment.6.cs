@@ -720,6 +720,29 @@ namespace devDept.Eyeshot
 
 
 
+        /// <summary>
+        /// Recomputes the extents of the scene (the overriding box when scene extents are
+        /// overridden, else the box around the entities), then fits the near and far planes to
+        /// them and redraws.
+        /// </summary>
+        public void UpdateBoundingBox()
+        {
+            if (BoundingBox.OverrideSceneExtents)
+            {
+                BoundingBox.SceneBoxMin = BoundingBox.Min;
+                BoundingBox.SceneBoxMax = BoundingBox.Max;
+            }
+            else
+            {
+                Entities.UpdateBoundingBox();
+                BoundingBox.SceneBoxMin = Entities.BoxMin;
+                BoundingBox.SceneBoxMax = Entities.BoxMax;
+            }
+
+            AdjustNearAndFarPlanes();
+            Invalidate();
+        }
+
         #region Purge
 
         /// <summary>
