@@ -42,6 +42,16 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// As the constructor above, for a selection made in the active viewport of
+        /// <paramref name="environment"/>, whose display mode it takes; the viewport size in pixels
+        /// is given as well.
+        /// </summary>
+        public FrustumParams(PlaneEquation[] frustum, Segment3D[] frustumLines, int screenWidth, int screenHeight, IsSmallParams smallParams, int maxPatternRepetitions, Environment environment, Transformation transformation)
+            : this(frustum, frustumLines, environment.GetActiveViewport().DisplayMode, 0, smallParams, maxPatternRepetitions, environment, transformation)
+        {
+        }
+
+        /// <summary>
         /// As the constructor above, for a selection made in a workspace.
         /// </summary>
         public FrustumParams(PlaneEquation[] frustum, Segment3D[] frustumLines, displayType displayMode, float minimumLineWidth, IsSmallParams smallParams, int maxPatternRepetitions, Control.Workspace workspace, Transformation transformation)
