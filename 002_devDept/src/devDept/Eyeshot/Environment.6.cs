@@ -1053,6 +1053,46 @@ namespace devDept.Eyeshot
         /// </summary>
         private readonly PressedKeys pressedKeys = new PressedKeys();
 
+        /// <summary>
+        /// The keyboard navigation started by a navigation key.
+        /// </summary>
+        private readonly NavigationState navigationState = new NavigationState();
+
+        /// <summary>
+        /// Moves the navigated camera one step along the navigation keys held (forward and back
+        /// along the view, left and right, up and down along the camera axes), each step longer
+        /// by the navigation acceleration of the active viewport.
+        /// </summary>
+        private void ContinueNavigation()
+        {
+            Camera camera = navigationState.Camera;
+            if (camera == null)
+                return;
+
+            camera.GetFrame(out _, out Vector3D xAxis, out Vector3D yAxis, out Vector3D zAxis);
+
+            Vector3D step = new Vector3D(0, 0, 0);
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationForward & Keys.KeyCode))
+                step = step - zAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationBackward & Keys.KeyCode))
+                step = step + zAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationRight & Keys.KeyCode))
+                step = step + xAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationLeft & Keys.KeyCode))
+                step = step - xAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationUp & Keys.KeyCode))
+                step = step + yAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationDown & Keys.KeyCode))
+                step = step - yAxis;
+
+            step = step * navigationState.Speed;
+            camera.Move(step.X, step.Y, step.Z);
+            navigationState.Speed += GetActiveViewport().Navigation.Acceleration;
+
+            AdjustNearAndFarPlanes();
+            Invalidate();
+        }
+
         protected override void OnKeyUp(KeyEventArgs e)
         {
             pressedKeys.Release(e.KeyCode, e.Modifiers);
