@@ -755,6 +755,14 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Sets the pixel projection labels are drawn with, so they are picked where they are drawn.
+        /// </summary>
+        internal void SetupLabelSelectionMatrices(Rectangle clientRectangle)
+        {
+            SetPixelProjection(0f, 0.001f);
+        }
+
+        /// <summary>
         /// Sets the camera projection and model view of the view frame <paramref name="viewFrame"/>
         /// on the render context.
         /// </summary>
