@@ -663,12 +663,12 @@ namespace devDept.Eyeshot
             if (destination.viewports.Count == 0)
                 destination.viewports.Add(new Viewport());
             
-            foreach (LineType lt in LineTypes)
+            foreach (LinePattern lt in LineTypes)
             {
                 // Resources are matched by name; a destination entry with the same name is kept
                 // and the source copy is skipped.
                 if (!destination.LineTypes.Contains(lt.Name))
-                    destination.LineTypes.Add((LineType)lt.Clone());
+                    destination.LineTypes.Add((LinePattern)lt.Clone());
             }
 
             foreach (HatchPattern hp in HatchPatterns)
@@ -719,6 +719,29 @@ namespace devDept.Eyeshot
         #endregion
 
 
+
+        /// <summary>
+        /// Recomputes the extents of the scene (the overriding box when scene extents are
+        /// overridden, else the box around the entities), then fits the near and far planes to
+        /// them and redraws.
+        /// </summary>
+        public void UpdateBoundingBox()
+        {
+            if (BoundingBox.OverrideSceneExtents)
+            {
+                BoundingBox.SceneBoxMin = BoundingBox.Min;
+                BoundingBox.SceneBoxMax = BoundingBox.Max;
+            }
+            else
+            {
+                Entities.UpdateBoundingBox();
+                BoundingBox.SceneBoxMin = Entities.BoxMin;
+                BoundingBox.SceneBoxMax = Entities.BoxMax;
+            }
+
+            AdjustNearAndFarPlanes();
+            Invalidate();
+        }
 
         #region Purge
 
@@ -1024,6 +1047,58 @@ namespace devDept.Eyeshot
         /// True while a rotation key keeps rotating, so a repeated key does not move the pivot.
         /// </summary>
         private bool isKeyRotationActive;
+
+        /// <summary>
+        /// The keys held down, so a key that repeats is told from a new press.
+        /// </summary>
+        private readonly PressedKeys pressedKeys = new PressedKeys();
+
+        /// <summary>
+        /// The keyboard navigation started by a navigation key.
+        /// </summary>
+        private readonly NavigationState navigationState = new NavigationState();
+
+        /// <summary>
+        /// Moves the navigated camera one step along the navigation keys held (forward and back
+        /// along the view, left and right, up and down along the camera axes), each step longer
+        /// by the navigation acceleration of the active viewport.
+        /// </summary>
+        private void ContinueNavigation()
+        {
+            Camera camera = navigationState.Camera;
+            if (camera == null)
+                return;
+
+            camera.GetFrame(out _, out Vector3D xAxis, out Vector3D yAxis, out Vector3D zAxis);
+
+            Vector3D step = new Vector3D(0, 0, 0);
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationForward & Keys.KeyCode))
+                step = step - zAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationBackward & Keys.KeyCode))
+                step = step + zAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationRight & Keys.KeyCode))
+                step = step + xAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationLeft & Keys.KeyCode))
+                step = step - xAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationUp & Keys.KeyCode))
+                step = step + yAxis;
+            if (navigationState.Keys.IsPressed(ShortcutKeys.NavigationDown & Keys.KeyCode))
+                step = step - yAxis;
+
+            step = step * navigationState.Speed;
+            camera.Move(step.X, step.Y, step.Z);
+            navigationState.Speed += GetActiveViewport().Navigation.Acceleration;
+
+            AdjustNearAndFarPlanes();
+            Invalidate();
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            pressedKeys.Release(e.KeyCode, e.Modifiers);
+
+            base.OnKeyUp(e);
+        }
 
         protected override void OnKeyDown(KeyEventArgs e)
         {

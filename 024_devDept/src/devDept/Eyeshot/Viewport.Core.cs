@@ -45,6 +45,24 @@ namespace devDept.Eyeshot
             get { return DisplayMode; }
         }
 
+        /// <summary>
+        /// Multiplier of the screen scaling that gives the size in pixels of the points drawn on
+        /// vertices.
+        /// </summary>
+        internal float ReverseZoomMultiplier { get; set; } = 1;
+
+        /// <summary>The inverse of the matrix taking world points to the viewport's clip space.</summary>
+        internal double[] inverseWorldToScreenMatrix
+        {
+            get { return Invert(GetModelViewProjection()); }
+        }
+
+        /// <summary>The projection matrix of the viewport's camera.</summary>
+        internal double[] projectionMatrix
+        {
+            get { return GetProjection(); }
+        }
+
         internal int screenWidth
         {
             get { return Size.Width; }
@@ -724,6 +742,33 @@ namespace devDept.Eyeshot
         internal void SetCameraMatrices(int height, bool updateCamera)
         {
             SetTransform(height, RectangleF.Empty, updateCamera);
+        }
+
+        /// <summary>
+        /// Makes <paramref name="renderContext"/> draw on this viewport of the control (over the
+        /// whole depth range) when <paramref name="setViewport"/> is true.
+        /// </summary>
+        internal void SetViewportMatrix(Rectangle clientRectangle, Graphics.RenderContextBase renderContext, bool setViewport)
+        {
+            if (setViewport)
+                renderContext.SetViewport(GetViewFrame(), 0, 1);
+        }
+
+        /// <summary>
+        /// Sets the pixel projection labels are drawn with, so they are picked where they are drawn.
+        /// </summary>
+        internal void SetupLabelSelectionMatrices(Rectangle clientRectangle)
+        {
+            SetPixelProjection(0f, 0.001f);
+        }
+
+        /// <summary>
+        /// Sets the camera projection and model view of the view frame <paramref name="viewFrame"/>
+        /// on the render context.
+        /// </summary>
+        internal void SetupModelViewProjection(int[] viewFrame)
+        {
+            SetCameraMatrices(viewFrame[3], true);
         }
     }
 }
