@@ -397,6 +397,14 @@ namespace devDept.Eyeshot
             subItemsArray = value;
         }
 
+        /// <summary>
+        /// The sub-item selection of each inner, one array per inner.
+        /// </summary>
+        internal SelectionInfo[][] SubItems
+        {
+            get { return subItemsArray; }
+        }
+
         public void InitSubItemsArray(object[][] inners)
         {
             if (inners != null)

@@ -122,6 +122,11 @@ namespace devDept.Eyeshot.Entities
             set { curveList = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
 
+        /// <summary>
+        /// The per instance selection of the sub-curves, one slot per curve of <see cref="CurveList"/>.
+        /// </summary>
+        internal List<SelectionInfoSubItems> SubCurvesSelectionInfo { get; } = new List<SelectionInfoSubItems>();
+
         /// <inheritdoc/>
         public int EdgeIndex { get; set; }
 

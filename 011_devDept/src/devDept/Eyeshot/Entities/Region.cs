@@ -112,6 +112,11 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// The per instance selection of the contours, one slot per contour of <see cref="ContourList"/>.
+        /// </summary>
+        internal List<SelectionInfoSubItems> SubContoursSelectionInfo { get; } = new List<SelectionInfoSubItems>();
+
+        /// <summary>
         /// The plane of the region.
         /// </summary>
         public Plane Plane

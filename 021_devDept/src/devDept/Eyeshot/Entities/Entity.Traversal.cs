@@ -125,9 +125,10 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>
         /// Clears the given status from the sub items (vertices, edges, faces ...) of an item where
-        /// it is set, and returns the sub items cleared, one <typeparamref name="T"/> each.
+        /// it is set, and returns the sub items cleared, one <typeparamref name="T"/> each; a face
+        /// of an inner shell carries that shell's <paramref name="shellIndex"/>.
         /// </summary>
-        internal static List<SelectedSubItem> ClearChildrenItemsSelection<T>(selectionStatusType status, Stack<BlockReference> parents, ISelectableItem item, SelectionInfo[] subItems) where T : SelectedSubItem, new()
+        internal static List<SelectedSubItem> ClearChildrenItemsSelection<T>(selectionStatusType status, Stack<BlockReference> parents, ISelectableItem item, SelectionInfo[] subItems, int shellIndex = -1) where T : SelectedSubItem, new()
         {
             List<SelectedSubItem> cleared = new List<SelectedSubItem>();
             if (subItems == null)
@@ -140,7 +141,7 @@ namespace devDept.Eyeshot.Entities
 
                 subItems[i].UnsetFlag(status);
                 T subItem = new T();
-                subItem.Init(parents, item, i);
+                subItem.Init(parents, item, i, shellIndex);
                 cleared.Add(subItem);
             }
 
