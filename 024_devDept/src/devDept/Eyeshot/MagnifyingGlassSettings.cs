@@ -28,5 +28,16 @@ namespace devDept.Eyeshot
         public bool ScaleLineWeight { get; set; }
 
         public Point Offset { get; set; }
+
+        /// <summary>
+        /// Set while the mouse is over a toolbar or another overlay: the glass then stands still
+        /// and the plain cursor is shown.
+        /// </summary>
+        internal bool Locked { get; set; }
+
+        internal bool IsLocked()
+        {
+            return Locked;
+        }
     }
 }

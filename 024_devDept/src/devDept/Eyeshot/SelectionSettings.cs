@@ -24,6 +24,16 @@ namespace devDept.Eyeshot
         /// <summary>Factor the line weight of selected entities is multiplied by.</summary>
         public float LineWeightScaleFactor { get; set; }
 
+        /// <summary>
+        /// Gets or sets the colour of the halo next to an item under the mouse (dynamic selection).
+        /// </summary>
+        public Color HaloInnerColorDynamic { get; set; } = GetDefaultColorDynamic();
+
+        /// <summary>
+        /// Gets or sets the colour the dynamic selection halo fades to at its outer edge.
+        /// </summary>
+        public Color HaloOuterColorDynamic { get; set; } = Color.FromArgb(0, GetDefaultColorDynamic());
+
         public static Color GetDefaultColor()
         {
             return Color.Yellow;

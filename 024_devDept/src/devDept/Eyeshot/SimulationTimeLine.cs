@@ -40,5 +40,20 @@ namespace devDept.Eyeshot
         public bool Visible { get; set; }
 
         public double ThicknessFactor { get; set; }
+
+        /// <summary>
+        /// Gets or sets the workspace whose simulation the time line shows.
+        /// </summary>
+        internal Control.Manufacture ParentWorkspace { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether a simulation is being played.
+        /// </summary>
+        internal bool SimulationInProgress { get; set; }
+
+        internal bool IsSimulationInProgress()
+        {
+            return SimulationInProgress;
+        }
     }
 }

@@ -13,6 +13,16 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>The control the viewports belong to.</summary>
-        public object Owner { get; }
+        public object Owner { get; private set; }
+
+        /// <summary>
+        /// Gives the list, and the viewports in it, to the workspace <paramref name="owner"/>.
+        /// </summary>
+        internal void SetOwner(Control.Workspace owner)
+        {
+            Owner = owner;
+            foreach (Viewport viewport in this)
+                viewport.ParentWorkspace = owner;
+        }
     }
 }

@@ -86,6 +86,89 @@ namespace devDept.Eyeshot
         internal Workspace ParentWorkspace { get; set; }
 
         /// <summary>
+        /// Gets or sets the rectangle, in control pixels, the bar was last drawn in; empty until
+        /// it is drawn.
+        /// </summary>
+        internal Rectangle Bounds { get; set; }
+
+        /// <summary>Whether the bar is shown for the work under way.</summary>
+        private bool shown;
+
+        /// <summary>Set once cancelling the work under way was asked for.</summary>
+        private bool cancelRequested;
+
+        /// <summary>What the cancel button calls.</summary>
+        private Action cancel;
+
+        /// <summary>
+        /// Tells whether the control point falls on the bar while it is shown.
+        /// </summary>
+        public bool Contains(Point location)
+        {
+            return shown && Bounds.Contains(location);
+        }
+
+        /// <summary>
+        /// True once cancelling was asked for: the bar then takes no more clicks.
+        /// </summary>
+        internal bool IsDisabled()
+        {
+            return cancelRequested;
+        }
+
+        /// <summary>
+        /// Shows or hides the bar for the work about to start.
+        /// </summary>
+        internal void SetVisibility(bool visible)
+        {
+            shown = visible;
+        }
+
+        /// <summary>
+        /// Sets what the cancel button calls, making the button (a push button named Cancel) if the
+        /// bar has none, and clears an earlier cancel request.
+        /// </summary>
+        internal void SetCancel(Action cancelWork, Font font)
+        {
+            cancel = cancelWork;
+            cancelRequested = false;
+            if (CancelButton == null)
+                CancelButton = new ToolBarButton(null, "Cancel", "Cancel", ToolBarButton.styleType.PushButton, true, true);
+        }
+
+        /// <summary>
+        /// Records that cancelling the work was asked for (true) or clears that (false).
+        /// </summary>
+        internal void AllowCancel(bool requested)
+        {
+            cancelRequested = requested;
+        }
+
+        /// <summary>
+        /// Hands the bar back to <paramref name="control"/> when the work is over: it is hidden
+        /// and forgets the cancel request.
+        /// </summary>
+        internal void SetControl(Workspace control)
+        {
+            ParentWorkspace = control;
+            shown = false;
+            cancelRequested = false;
+        }
+
+        /// <summary>
+        /// A mouse release on the pressed cancel button asks for the work to stop; true when it did.
+        /// </summary>
+        internal bool MouseUp(Workspace workspace, System.Windows.Forms.MouseEventArgs e)
+        {
+            if (CancelButton == null || cancelRequested || !Contains(e.Location) || CancelButton.GetState() != ToolBarButton.ToolBarButtonState.Down)
+                return false;
+
+            CancelButton.SetUpPressed();
+            cancel?.Invoke();
+            return true;
+        }
+
+        /// <summary>
         /// True when any setting differs from the one a new bar has.
         /// </summary>
         internal bool ShouldSerialize()

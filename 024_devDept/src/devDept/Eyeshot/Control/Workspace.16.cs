@@ -214,7 +214,7 @@ namespace devDept.Eyeshot.Control
 		internal void SetNavigationActive(bool value)
 		{
 			IsCursorLocked = value;
-			GetActiveViewport().afrx(IsCursorLocked);
+			GetActiveViewport().SetInteracting(IsCursorLocked);
 		}
 
 		internal override System.IO.Stream CreatePickBoxCursorStream()

@@ -87,7 +87,7 @@ namespace devDept.Eyeshot.Control
                     renderContext.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
                     data.RenderContext.SetLighting(false);
                     renderContext.InitializeCurrentWireColor();
-                    aglm(data, GetDisplayModeSettings(data.Viewport.DisplayMode), false);
+                    DrawEntityWires(data, GetDisplayModeSettings(data.Viewport.DisplayMode), false);
                     break;
                 case selectionFilterType.SelectByFace:
                     if (!useHalo)
@@ -151,7 +151,7 @@ namespace devDept.Eyeshot.Control
                         renderContext.SetState(depthStencilStateType.DepthRead_NoGreaterDepth, false);
                         data.RenderContext.SetLighting(false);
                         renderContext.InitializeCurrentWireColor();
-                        aglm(data, GetDisplayModeSettings(data.Viewport.DisplayMode), false);
+                        DrawEntityWires(data, GetDisplayModeSettings(data.Viewport.DisplayMode), false);
                     }
                     if ((GetSelectionFilter() & selectionFilterType.SelectByEntity) != 0)
                     {
@@ -185,7 +185,7 @@ namespace devDept.Eyeshot.Control
             if (viewport.ToolBars.Count(hitTest.HitTestToolBar) > 0)
                 return true;
 
-            if (viewport.ViewCubeIcon != null && viewport.ViewCubeIcon.afhr(viewport, viewport.GetViewFrame(), e.Location) && viewport.ViewCubeIcon.Contains(e.Location))
+            if (viewport.ViewCubeIcon != null && viewport.ViewCubeIcon.HitTest(viewport, viewport.GetViewFrame(), e.Location) && viewport.ViewCubeIcon.Contains(e.Location))
                 return true;
 
             return ProgressBar.Contains(e.Location);
@@ -198,6 +198,25 @@ namespace devDept.Eyeshot.Control
         {
             Cursor.Clip = rect == Rectangle.Empty ? Rectangle.Empty : RectangleToScreen(rect);
         }
+        /// <summary>
+        /// Draws the wires of the entities of a selection pass, opaque and transparent ones, in the
+        /// colours they have.
+        /// </summary>
+        private void DrawEntityWires(DrawSceneParams data, DisplayModeSettings displayModeSettings, bool applyConstantOffset)
+        {
+            DrawWireEntities(data, displayModeSettings, applyConstantOffset, DrawMode.FinalDraw, null);
+        }
+
+        /// <summary>
+        /// Lets the tooltip of the control show (over a usable toolbar or the progress bar) or
+        /// keeps it from showing.
+        /// </summary>
+        private void EnableToolTip(bool enable)
+        {
+            if (toolTip != null)
+                toolTip.Active = enable;
+        }
+
         private void UpdateOverlayHover(Viewport viewport, Point location)
         {
             ToolBar hitToolBar;
@@ -210,13 +229,13 @@ namespace devDept.Eyeshot.Control
                     break;
                 }
             }
-            if (hitToolBar != null && !hitToolBar.acjz() || ProgressBar.Visible && ProgressBar.aehp() && ProgressBar.Contains(location) && !ProgressBar.acjz())
+            if (hitToolBar != null && !hitToolBar.IsDisabled() || ProgressBar.Visible && ProgressBar.aehp() && ProgressBar.Contains(location) && !ProgressBar.IsDisabled())
             {
-                ahjt(true);
+                EnableToolTip(true);
             }
             else
             {
-                ahjt(false);
+                EnableToolTip(false);
             }
         }
 		protected internal bool Moving
@@ -249,7 +268,7 @@ namespace devDept.Eyeshot.Control
             navigationMouse = IsNavigationMouse(e);
             SetMoving((isZoomAction && navigationMouse));
             SetMoving((Moving | (currentAction == actionType.None && viewport.Navigation.IsActivatedBy(InputTracker, KeyTracker))));
-            if (Moving && !viewport.afoh())
+            if (Moving && !viewport.IsCameraAnimating())
             {
                 RaiseCameraMoveBegin(GetActiveViewportIndex());
             }
@@ -265,15 +284,15 @@ namespace devDept.Eyeshot.Control
             viewport = GetActiveViewport();
             // A binding matches only when its button is in the event, that button is still tracked
             // as held, and the current modifier keys are exactly the ones bound.
-            if ((((int)e.Button & (int)viewport.Zoom.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Zoom.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Zoom.MouseButton.ModifierKey)))
+            if ((((int)e.Button & (int)viewport.Zoom.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown((MouseButtons)viewport.Zoom.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Zoom.MouseButton.ModifierKey)))
             {
                 return true;
             }
-            else if ((((int)e.Button & (int)viewport.Pan.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Pan.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Pan.MouseButton.ModifierKey)))
+            else if ((((int)e.Button & (int)viewport.Pan.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown((MouseButtons)viewport.Pan.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Pan.MouseButton.ModifierKey)))
             {
                 return true;
             }
-            else if ((((int)e.Button & (int)viewport.Rotate.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown(viewport.Rotate.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Rotate.MouseButton.ModifierKey)))
+            else if ((((int)e.Button & (int)viewport.Rotate.MouseButton.Button) != 0) && ((InputTracker.AreButtonsDown((MouseButtons)viewport.Rotate.MouseButton.Button)) && ((int)System.Windows.Forms.Control.ModifierKeys == (int)viewport.Rotate.MouseButton.ModifierKey)))
             {
                 return true;
             }
@@ -523,7 +542,7 @@ namespace devDept.Eyeshot.Control
 		}
         internal bool IsMagnifyingGlassActive()
         {
-            return ActionMode == actionType.MagnifyingGlass && !MagnifyingGlass.admp();
+            return ActionMode == actionType.MagnifyingGlass && !MagnifyingGlass.IsLocked();
         }
         /// <summary>
         /// Returns early when there are no viewports. Toolbars and the progress indicator get the
@@ -550,12 +569,12 @@ namespace devDept.Eyeshot.Control
             {
                 if (ToolBar.Visible)
                 {
-                    handled = handled | ToolBar.aexk(this, e, OnToolBarButtonClicked);
+                    handled = handled | ToolBar.MouseUp(this, e, OnToolBarButtonClicked);
                 }
             }
             if (ProgressIndicator.aehp() || backgroundWorker.IsBusy)
             {
-                handled = handled | ProgressIndicator.aeis(this, e);
+                handled = handled | ProgressIndicator.MouseUp(this, e);
             }
             if (IsNavigationActive2())
             {
@@ -597,7 +616,7 @@ namespace devDept.Eyeshot.Control
             {
                 FinishMoving(GetActiveViewportIndex());
             }
-            if (ActionMode == actionType.MagnifyingGlass && MagnifyingGlass.admp())
+            if (ActionMode == actionType.MagnifyingGlass && MagnifyingGlass.IsLocked())
             {
                 MagnifyingGlass.admm(this, e.Location);
             }
@@ -731,7 +750,7 @@ namespace devDept.Eyeshot.Control
 					needsRepaint = true;
 				}
 			}
-			GetActiveViewport().afrx(false);
+			GetActiveViewport().SetInteracting(false);
             bool cameraRepaint;
 			RaiseCameraMoveEnd(GetActiveViewportIndex(), out cameraRepaint);
 			needsRepaint = needsRepaint | cameraRepaint;
@@ -767,7 +786,7 @@ namespace devDept.Eyeshot.Control
                 // running, a Space input type ends the handler here.
                 if (!debouncingTimer.Enabled)
                 {
-                    GetActiveViewport().afrx(true);
+                    GetActiveViewport().SetInteracting(true);
                 }
                 else if (_mouseInputType == mouseInputType.Space)
                 {
@@ -803,7 +822,7 @@ namespace devDept.Eyeshot.Control
                             break;
                     }
                 }
-                viewport.afnt(GetHeight(), renderContext, true);
+                viewport.SetCameraMatrices(GetHeight(), true);
                 DefaultAction = actionType.None;
                 RedrawCurrent();
                 // The Z range is marked stale because the zoom moved the camera; the near and far
@@ -825,7 +844,7 @@ namespace devDept.Eyeshot.Control
 		}
 		public void AdjustNearAndFarPlanes()
 		{
-			GetActiveViewport().afpe(GetBoundingPoints(GetActiveViewport()));
+			GetActiveViewport().SetNearAndFarPlanes(GetBoundingPoints(GetActiveViewport()));
 		}
 		/// <summary>
 		/// Returns the eight corners of the combined extent of the scene and the temporary
@@ -853,7 +872,7 @@ namespace devDept.Eyeshot.Control
             if (extents.Count > 0)
             {
                 Point3D max;
-                Utility.ComputeBoundingBox<Point3D>(extents, out min, out max);
+                Utility.ComputeBoundingBox(extents, out min, out max);
                 // With planar reflections the lower bound is widened to take in the reflected
                 // maximum, so reflected geometry is not clipped.
                 if (viewport.DisplayMode == displayType.Rendered && RenderedDisplaySettings.PlanarReflections)
@@ -861,11 +880,11 @@ namespace devDept.Eyeshot.Control
                     plane = ComputePlanarReflectionPlane();
                     Point3D reflected;
                     reflected = plane.Reflect(max);
-                    ApplyOrientationBounds(viewport, min, Vector3D.Dot(plane.AxisZ, plane.Origin + plane.DistanceTo(reflected) * plane.AxisZ));
+                    ApplyOrientationBounds(viewport, min, Vector3D.Dot(plane.AxisZ, new Vector3D(plane.Origin + plane.DistanceTo(reflected) * plane.AxisZ)));
                 }
                 else if (ControlData.isHardwareAccelerated && viewport.DisplayMode != displayType.Wireframe)
                 {
-                    ApplyOrientationBounds(viewport, min, planarShadowRenderer.mnb(OrientationMode2, null, min, max, GetDoubleValueOne()));
+                    ApplyOrientationBounds(viewport, min, planarShadowRenderer.GetZPositionBase(OrientationMode2, null, min, max, GetDoubleValueOne()));
                 }
                 points.AddRange(Utility.GetBoundingBoxCorners(min, max));
             }
@@ -929,7 +948,7 @@ namespace devDept.Eyeshot.Control
 		public ViewportList Viewports
 		{
 			get { return viewports; }
-			set { viewports = value; viewports.aftn(this); }
+			set { viewports = value; viewports.SetOwner(this); }
 		}
 		private bool AllowUpdate()
 		{

@@ -329,7 +329,7 @@ namespace devDept.Eyeshot.Control
                     if(RenderContextBase.MultipleLightsWithShadows)
                         renderContext.SetLightStatus(i, true);                   
                     renderContext.EnableShadowMapForSplitNoShaders(split);
-                    TransparentEntitiesHandling(param, firstDraw, RenderedDisplayOptions, param.Entities, transParameters);
+                    DrawEntitiesPass(param, firstDraw, transParameters);
                     // Turn the light off after its pass so the next light's pass is lit by that
                     // light only.
                     renderContext.SetLightStatus(i, false);
@@ -354,7 +354,7 @@ namespace devDept.Eyeshot.Control
             // map is drawn.
             renderContext.ResizeShadowMaps(Size, RenderedDisplaySettings.RealisticShadowQuality, ref force);
             Viewport viewport = (Viewport)param.Viewport;
-            SetupSceneLighting(viewport, false, RectangleF.Empty, CameraEyePosType.Current, true);
+            SetupSceneLighting(viewport, false, RectangleF.Empty, CameraEyePosType.Center, true);
             // Polygon offset is used only when backfaces take the object material, to keep the
             // offset for those faces consistent.
             if (BackfaceOptions.ColorMethod == devDept.Graphics.backfaceColorMethodType.UseObjectMaterial)
@@ -439,7 +439,7 @@ namespace devDept.Eyeshot.Control
             DrawForShadowMapParams drawForMapParam = (DrawForShadowMapParams)param;
             // Visibility is recomputed against the light frustum planes, not against the camera
             // frustum.
-            ComputeEntitiesVisibility(drawForMapParam.computeEntitiesVisibilityParams, new FrustumParams(sides, this, drawForMapParam.drawShadowParams.Blocks), drawForMapParam.drawShadowParams.simplify, drawForMapParam.drawShadowParams.isProgressiveDrawing);
+            ComputeEntitiesVisibility(drawForMapParam.computeEntitiesVisibilityParams, new FrustumParams(Array.ConvertAll(sides, side => new Plane(side)), this, drawForMapParam.drawShadowParams.Blocks), drawForMapParam.drawShadowParams.simplify, drawForMapParam.drawShadowParams.isProgressiveDrawing);
             DrawEntitiesParams parameters = drawForMapParam.drawShadowParams;
             parameters.DrawParams.Attributes = new GfxAttributesRendered(Layers);
             // Start with an empty parent stack and fresh attributes so no block state is carried
@@ -471,7 +471,7 @@ namespace devDept.Eyeshot.Control
 
                     if(ent is BlockReference)
                         solved &= ((BlockReference)ent).DrawTrianglesForShadowMap(drawEntitiesParams);
-                    else if (((GfxAttributesRendered)drawEntitiesParams.DrawParams.Attributes).GetMaterial(Materials, drawEntitiesParams.defaultMaterial).Diffuse.A == 255)//better to disable alpha for shadowmaps
+                    else if (((GfxAttributesRendered)drawEntitiesParams.DrawParams.Attributes).GetRenderMaterial(Materials, drawEntitiesParams.defaultMaterial).Diffuse.A == 255)//better to disable alpha for shadowmaps
                         ent.DrawForShadow((RenderParams)drawEntitiesParams.DrawParams);
                 }
             }
@@ -508,7 +508,7 @@ namespace devDept.Eyeshot.Control
                     if (ent is BlockReference)
                         ((BlockReference)ent).Draw(drawEntitiesParams, DrawEntitiesForDepthPass);
 
-                    else if (((GfxAttributesRendered)drawEntitiesParams.DrawParams.Attributes).GetMaterial(Materials, drawEntitiesParams.defaultMaterial).Diffuse.A < 255)
+                    else if (((GfxAttributesRendered)drawEntitiesParams.DrawParams.Attributes).GetRenderMaterial(Materials, drawEntitiesParams.defaultMaterial).Diffuse.A < 255)
                     {
                         //avoid drawing transparent elements for DepthPass
                     }
@@ -538,7 +538,7 @@ namespace devDept.Eyeshot.Control
                                 bool needToRestoreShaderAndRasterizer = false;
                                 switch (ent.entityNature)
                                 {
-                                    case Entities.entityNatureType.Point:
+                                    case devDept.Eyeshot.Entities.entityNatureType.Point:
                                         // Point and line size changes go on pushed state, which is
                                         // popped after the draw so the size does not leak to the
                                         // next entity.
@@ -547,7 +547,7 @@ namespace devDept.Eyeshot.Control
                                         renderContext.SetPointSize(drawEntitiesParams.DrawParams.Attributes.LineWeight, true, false);
                                         needToRestoreShaderAndRasterizer = true;
                                         break;
-                                    case Entities.entityNatureType.Line3D:
+                                    case devDept.Eyeshot.Entities.entityNatureType.Line3D:
                                         renderContext.PushRasterizerState();
                                         renderContext.PushShader();
                                         renderContext.SetLineSize(drawEntitiesParams.DrawParams.Attributes.LineWeight, true, false);

@@ -36,7 +36,7 @@ namespace devDept.Eyeshot.Control
 			/// The block references the entity is nested in, the innermost on top.
 			/// </summary>
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-			private Stack<BlockReference> parents;
+			internal Stack<BlockReference> parents;
 
 			/// <summary>
 			/// Set when a block reference above the entity is selected, so the entity draws as
