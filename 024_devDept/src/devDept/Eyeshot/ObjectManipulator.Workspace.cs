@@ -14,6 +14,16 @@ namespace devDept.Eyeshot
         internal Viewport ParentViewport { get; set; }
 
         /// <summary>
+        /// A mouse release ends the drag of a handle; true when one was being dragged.
+        /// </summary>
+        internal bool OnMouseUp(System.Windows.Forms.MouseEventArgs e, Viewport viewport)
+        {
+            bool wasDragging = Dragging;
+            Dragging = false;
+            return wasDragging;
+        }
+
+        /// <summary>
         /// Starts editing the entities selected in the owner workspace from the given
         /// transformation and shows the handles.
         /// </summary>

@@ -130,16 +130,6 @@ namespace devDept.Eyeshot
         /// <summary>True while a handle is being dragged.</summary>
         internal bool Dragging { get; set; }
 
-        /// <summary>
-        /// A mouse release ends the drag of a handle; true when one was being dragged.
-        /// </summary>
-        internal bool OnMouseUp(System.Windows.Forms.MouseEventArgs e, Viewport viewport)
-        {
-            bool wasDragging = Dragging;
-            Dragging = false;
-            return wasDragging;
-        }
-
         /// <summary>The entities that make up the handles.</summary>
         internal List<Entity> Entities { get; private set; }
 

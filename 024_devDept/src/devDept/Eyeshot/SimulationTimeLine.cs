@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// The time line bar of a machining simulation: the colors of its thumb, of the thumb under
     /// the mouse, of the bar, of collisions and of rapid moves, and its scale and thickness.
     /// </summary>
-    public class SimulationTimeLine
+    public partial class SimulationTimeLine
     {
         public SimulationTimeLine()
             : this(Color.White, Color.LightSkyBlue, Color.Gray, Color.Red, Color.Orange, 1, true, 1)
@@ -40,11 +40,6 @@ namespace devDept.Eyeshot
         public bool Visible { get; set; }
 
         public double ThicknessFactor { get; set; }
-
-        /// <summary>
-        /// Gets or sets the workspace whose simulation the time line shows.
-        /// </summary>
-        internal Control.Manufacture ParentWorkspace { get; set; }
 
         /// <summary>
         /// Gets or sets whether a simulation is being played.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using devDept.Geometry;
+using devDept.Graphics;
 
 namespace devDept.Eyeshot
 {
@@ -51,6 +52,35 @@ namespace devDept.Eyeshot
 
             Camera.Near = near;
             Camera.Far = far;
+        }
+
+        /// <summary>
+        /// Orbits the camera by the turn that brings <paramref name="from"/> onto
+        /// <paramref name="to"/>, about their common perpendicular; parallel vectors leave it as it is.
+        /// </summary>
+        public void RotateCamera(Vector3D from, Vector3D to, bool animate)
+        {
+            Vector3D axis = Vector3D.Cross(from, to);
+            if (axis.IsZero)
+                return;
+
+            axis.Normalize();
+            RotateCamera(axis, Vector3D.AngleBetween(from, to) * 180 / System.Math.PI, true, animate);
+        }
+
+        private Dictionary<shaderType, IShaderTechnique> reflectionShaders;
+
+        /// <summary>
+        /// Gets the shader techniques the planar reflections of this viewport are drawn with, kept
+        /// apart from the workspace's so that the reflected scene goes without environment mapping;
+        /// the render context makes them, at the workspace's realistic shadow quality, the first
+        /// time they are needed.
+        /// </summary>
+        internal Dictionary<shaderType, IShaderTechnique> GetRenderingQualityShadersWithoutEnvironmentMapping()
+        {
+            if (reflectionShaders == null && RenderContext != null)
+                RenderContext.InitStandardShaders(parent.RenderedDisplaySettings.RealisticShadowQuality, ref reflectionShaders, RenderContext.ActiveLights);
+            return reflectionShaders;
         }
 
         /// <summary>

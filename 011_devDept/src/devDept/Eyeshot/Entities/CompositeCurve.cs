@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Entities
     /// domains of the curves laid end to end, starting at 0.
     /// </summary>
     [Serializable]
-    public class CompositeCurve : Entity, ICurve
+    public partial class CompositeCurve : Entity, ICurve
     {
         private List<ICurve> curveList;
 
@@ -121,11 +121,6 @@ namespace devDept.Eyeshot.Entities
             get { return curveList; }
             set { curveList = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
-
-        /// <summary>
-        /// The per instance selection of the sub-curves, one slot per curve of <see cref="CurveList"/>.
-        /// </summary>
-        internal List<SelectionInfoSubItems> SubCurvesSelectionInfo { get; } = new List<SelectionInfoSubItems>();
 
         /// <inheritdoc/>
         public int EdgeIndex { get; set; }

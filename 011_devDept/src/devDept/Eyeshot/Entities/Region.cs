@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Entities
     /// holes in it.
     /// </summary>
     [Serializable]
-    public class Region : Entity
+    public partial class Region : Entity
     {
         /// <summary>
         /// Number of chords a curved contour is split into to tell inside from outside.
@@ -110,11 +110,6 @@ namespace devDept.Eyeshot.Entities
             get { return contourList; }
             set { contourList = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
-
-        /// <summary>
-        /// The per instance selection of the contours, one slot per contour of <see cref="ContourList"/>.
-        /// </summary>
-        internal List<SelectionInfoSubItems> SubContoursSelectionInfo { get; } = new List<SelectionInfoSubItems>();
 
         /// <summary>
         /// The plane of the region.

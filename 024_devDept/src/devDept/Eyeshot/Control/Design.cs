@@ -1,4 +1,5 @@
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot.Control
 {
@@ -27,6 +28,25 @@ namespace devDept.Eyeshot.Control
         /// The sketch being edited; null when none is.
         /// </summary>
         public SketchEntity CurrentSketch => ((ISketchManager)SketchManager).SketchEntity;
+
+        /// <summary>
+        /// Gets or sets how the viewports are laid out in the control.
+        /// </summary>
+        public viewportLayoutType LayoutMode { get; set; }
+
+        /// <summary>
+        /// Gets or sets the units the model is drawn in.
+        /// </summary>
+        public linearUnitsType Units
+        {
+            get { return GetLinearUnits(); }
+            set { SetLinearUnits(value); }
+        }
+
+        /// <summary>
+        /// Whether work on the entities may run on several threads.
+        /// </summary>
+        internal bool isParallel = true;
 
         /// <summary>
         /// Asks the licence manager for a licence of this workspace type under the serial number

@@ -42,6 +42,16 @@ namespace devDept.Eyeshot.Control
 		}
 
 		/// <summary>
+		/// Gets or sets the progress text shown while the views of the sheets are built.
+		/// </summary>
+		public string ViewBuilderText { get; set; } = "Building view";
+
+		/// <summary>
+		/// Gets or sets the text put after the name of the view being built in the progress text.
+		/// </summary>
+		public string ViewBuilderSuffix { get; set; } = string.Empty;
+
+		/// <summary>
 		/// Asks the licence manager for a licence of this workspace type under the serial number
 		/// the application unlocked with; the licence runtime throws when there is none.
 		/// </summary>

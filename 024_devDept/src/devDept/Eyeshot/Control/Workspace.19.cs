@@ -257,10 +257,10 @@ namespace devDept.Eyeshot.Control
                 }
 
                 if (!renderContext.frustumData.SpotLight)
-                    viewport.SetFrustum(renderContext.GetShadowMapSplitDepth(split), renderContext.GetShadowMapSplitDepth(split+1));
-                else viewport.SetFrustum(0.001f, 1);//min, max depth values
+                    viewport.SetViewport(renderContext.GetShadowMapSplitDepth(split), renderContext.GetShadowMapSplitDepth(split+1));
+                else viewport.SetViewport(0.001f, 1);//min, max depth values
 
-                viewport.Camera.SetupProjection(param.ZoomRect, true, false, param.PlanarReflections, param.CameraEyePos, true);
+                viewport.SetTransform(GetHeight(), param.ZoomRect, true);
 
                 // With one split the visibility computed for the main view still applies. With
                 // more, each sub-frustum needs its own test.
@@ -285,9 +285,9 @@ namespace devDept.Eyeshot.Control
             viewport.Camera.useNearOfFirstShadowSplitForSelected = false;
             viewport.Camera.Near = cameraNear;
             viewport.Camera.Far = cameraFar;
-            viewport.Camera.SetupProjection(param.ZoomRect, true, false, param.PlanarReflections, param.CameraEyePos, true);
+            viewport.SetTransform(GetHeight(), param.ZoomRect, true);
             // The restored frustum spans from the minimum depth to the end of the last split.
-            viewport.SetFrustum(0.001f, renderContext.GetShadowMapSplitDepth(renderContext.NumberOfSplits));
+            viewport.SetViewport(0.001f, renderContext.GetShadowMapSplitDepth(renderContext.NumberOfSplits));
         }
 
         void DrawShadowSplit(DrawSceneParams param, DisplayModeSettings displayModeSettings, bool firstDraw, int split, DrawMode transParameters)
@@ -547,7 +547,7 @@ namespace devDept.Eyeshot.Control
                                         renderContext.SetPointSize(drawEntitiesParams.DrawParams.Attributes.LineWeight, true, false);
                                         needToRestoreShaderAndRasterizer = true;
                                         break;
-                                    case devDept.Eyeshot.Entities.entityNatureType.Line3D:
+                                    case devDept.Eyeshot.Entities.entityNatureType.Wire:
                                         renderContext.PushRasterizerState();
                                         renderContext.PushShader();
                                         renderContext.SetLineSize(drawEntitiesParams.DrawParams.Attributes.LineWeight, true, false);
