@@ -167,11 +167,11 @@ namespace devDept.Eyeshot.Control
             }
             else
             {
-                // Without shader support both scene draws run here. Entities are then marked
+                // Without shader support the scene and then its shadow splits are drawn here. Entities are then marked
                 // visible for sorted batches or progressive drawing, so later passes do not skip
                 // them.
                 DrawScene3(param);
-                DrawScene(param);
+                DrawShadowSplits(param, GetDisplayModeSettings(param.Viewport.DisplayMode));
 
                 if (CanUseSortedBatches(param) || param.isProgressiveDrawing)
                 {
