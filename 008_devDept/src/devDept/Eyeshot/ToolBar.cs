@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// <summary>
     /// A bar of buttons drawn over a viewport, with its place, margin, padding and background.
     /// </summary>
-    public class ToolBar
+    public partial class ToolBar
     {
         /// <summary>
         /// Where the toolbar stands in the viewport.

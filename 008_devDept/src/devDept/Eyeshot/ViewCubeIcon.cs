@@ -7,7 +7,7 @@ namespace devDept.Eyeshot
     /// The view cube drawn in a corner of a viewport: its faces, their texts, colors and images, the
     /// compass ring around it and how a click on it moves the camera.
     /// </summary>
-    public class ViewCubeIcon
+    public partial class ViewCubeIcon
     {
         public ViewCubeIcon(coordinateSystemPositionType position, bool visible, Color highlightColor,
             bool animateCamera, string frontText, string backText, string leftText, string rightText, string topText,

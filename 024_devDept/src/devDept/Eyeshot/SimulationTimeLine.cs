@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// The time line bar of a machining simulation: the colors of its thumb, of the thumb under
     /// the mouse, of the bar, of collisions and of rapid moves, and its scale and thickness.
     /// </summary>
-    public class SimulationTimeLine
+    public partial class SimulationTimeLine
     {
         public SimulationTimeLine()
             : this(Color.White, Color.LightSkyBlue, Color.Gray, Color.Red, Color.Orange, 1, true, 1)
@@ -51,6 +51,16 @@ namespace devDept.Eyeshot
             return ThumbColor != d.ThumbColor || HoveringColor != d.HoveringColor || Color != d.Color ||
                    CollisionColor != d.CollisionColor || RapidColor != d.RapidColor || DrawScale != d.DrawScale ||
                    Visible != d.Visible || ThicknessFactor != d.ThicknessFactor;
+        }
+
+        /// <summary>
+        /// Gets or sets whether a simulation is being played.
+        /// </summary>
+        internal bool SimulationInProgress { get; set; }
+
+        internal bool IsSimulationInProgress()
+        {
+            return SimulationInProgress;
         }
     }
 }

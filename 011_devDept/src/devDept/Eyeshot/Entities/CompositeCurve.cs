@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Entities
     /// domains of the curves laid end to end, starting at 0.
     /// </summary>
     [Serializable]
-    public class CompositeCurve : Entity, ICurve
+    public partial class CompositeCurve : Entity, ICurve
     {
         private List<ICurve> curveList;
 

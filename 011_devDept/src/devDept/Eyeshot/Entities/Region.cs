@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Entities
     /// holes in it.
     /// </summary>
     [Serializable]
-    public class Region : Entity
+    public partial class Region : Entity
     {
         /// <summary>
         /// Number of chords a curved contour is split into to tell inside from outside.

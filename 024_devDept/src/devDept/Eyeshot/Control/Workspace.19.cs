@@ -167,11 +167,11 @@ namespace devDept.Eyeshot.Control
             }
             else
             {
-                // Without shader support both scene draws run here. Entities are then marked
+                // Without shader support the scene and then its shadow splits are drawn here. Entities are then marked
                 // visible for sorted batches or progressive drawing, so later passes do not skip
                 // them.
                 DrawScene3(param);
-                DrawScene(param);
+                DrawShadowSplits(param, GetDisplayModeSettings(param.Viewport.DisplayMode));
 
                 if (CanUseSortedBatches(param) || param.isProgressiveDrawing)
                 {
@@ -257,10 +257,10 @@ namespace devDept.Eyeshot.Control
                 }
 
                 if (!renderContext.frustumData.SpotLight)
-                    viewport.SetFrustum(renderContext.GetShadowMapSplitDepth(split), renderContext.GetShadowMapSplitDepth(split+1));
-                else viewport.SetFrustum(0.001f, 1);//min, max depth values
+                    viewport.SetViewport(renderContext.GetShadowMapSplitDepth(split), renderContext.GetShadowMapSplitDepth(split+1));
+                else viewport.SetViewport(0.001f, 1);//min, max depth values
 
-                viewport.Camera.SetupProjection(param.ZoomRect, true, false, param.PlanarReflections, param.CameraEyePos, true);
+                viewport.SetTransform(GetHeight(), param.ZoomRect, true);
 
                 // With one split the visibility computed for the main view still applies. With
                 // more, each sub-frustum needs its own test.
@@ -285,9 +285,9 @@ namespace devDept.Eyeshot.Control
             viewport.Camera.useNearOfFirstShadowSplitForSelected = false;
             viewport.Camera.Near = cameraNear;
             viewport.Camera.Far = cameraFar;
-            viewport.Camera.SetupProjection(param.ZoomRect, true, false, param.PlanarReflections, param.CameraEyePos, true);
+            viewport.SetTransform(GetHeight(), param.ZoomRect, true);
             // The restored frustum spans from the minimum depth to the end of the last split.
-            viewport.SetFrustum(0.001f, renderContext.GetShadowMapSplitDepth(renderContext.NumberOfSplits));
+            viewport.SetViewport(0.001f, renderContext.GetShadowMapSplitDepth(renderContext.NumberOfSplits));
         }
 
         void DrawShadowSplit(DrawSceneParams param, DisplayModeSettings displayModeSettings, bool firstDraw, int split, DrawMode transParameters)
@@ -329,7 +329,7 @@ namespace devDept.Eyeshot.Control
                     if(RenderContextBase.MultipleLightsWithShadows)
                         renderContext.SetLightStatus(i, true);                   
                     renderContext.EnableShadowMapForSplitNoShaders(split);
-                    TransparentEntitiesHandling(param, firstDraw, RenderedDisplayOptions, param.Entities, transParameters);
+                    DrawEntitiesPass(param, firstDraw, transParameters);
                     // Turn the light off after its pass so the next light's pass is lit by that
                     // light only.
                     renderContext.SetLightStatus(i, false);
@@ -354,7 +354,7 @@ namespace devDept.Eyeshot.Control
             // map is drawn.
             renderContext.ResizeShadowMaps(Size, RenderedDisplaySettings.RealisticShadowQuality, ref force);
             Viewport viewport = (Viewport)param.Viewport;
-            SetupSceneLighting(viewport, false, RectangleF.Empty, CameraEyePosType.Current, true);
+            SetupSceneLighting(viewport, false, RectangleF.Empty, CameraEyePosType.Center, true);
             // Polygon offset is used only when backfaces take the object material, to keep the
             // offset for those faces consistent.
             if (BackfaceOptions.ColorMethod == devDept.Graphics.backfaceColorMethodType.UseObjectMaterial)
@@ -439,7 +439,7 @@ namespace devDept.Eyeshot.Control
             DrawForShadowMapParams drawForMapParam = (DrawForShadowMapParams)param;
             // Visibility is recomputed against the light frustum planes, not against the camera
             // frustum.
-            ComputeEntitiesVisibility(drawForMapParam.computeEntitiesVisibilityParams, new FrustumParams(sides, this, drawForMapParam.drawShadowParams.Blocks), drawForMapParam.drawShadowParams.simplify, drawForMapParam.drawShadowParams.isProgressiveDrawing);
+            ComputeEntitiesVisibility(drawForMapParam.computeEntitiesVisibilityParams, new FrustumParams(Array.ConvertAll(sides, side => new Plane(side)), this, drawForMapParam.drawShadowParams.Blocks), drawForMapParam.drawShadowParams.simplify, drawForMapParam.drawShadowParams.isProgressiveDrawing);
             DrawEntitiesParams parameters = drawForMapParam.drawShadowParams;
             parameters.DrawParams.Attributes = new GfxAttributesRendered(Layers);
             // Start with an empty parent stack and fresh attributes so no block state is carried
@@ -471,7 +471,7 @@ namespace devDept.Eyeshot.Control
 
                     if(ent is BlockReference)
                         solved &= ((BlockReference)ent).DrawTrianglesForShadowMap(drawEntitiesParams);
-                    else if (((GfxAttributesRendered)drawEntitiesParams.DrawParams.Attributes).GetMaterial(Materials, drawEntitiesParams.defaultMaterial).Diffuse.A == 255)//better to disable alpha for shadowmaps
+                    else if (((GfxAttributesRendered)drawEntitiesParams.DrawParams.Attributes).GetRenderMaterial(Materials, drawEntitiesParams.defaultMaterial).Diffuse.A == 255)//better to disable alpha for shadowmaps
                         ent.DrawForShadow((RenderParams)drawEntitiesParams.DrawParams);
                 }
             }
@@ -508,7 +508,7 @@ namespace devDept.Eyeshot.Control
                     if (ent is BlockReference)
                         ((BlockReference)ent).Draw(drawEntitiesParams, DrawEntitiesForDepthPass);
 
-                    else if (((GfxAttributesRendered)drawEntitiesParams.DrawParams.Attributes).GetMaterial(Materials, drawEntitiesParams.defaultMaterial).Diffuse.A < 255)
+                    else if (((GfxAttributesRendered)drawEntitiesParams.DrawParams.Attributes).GetRenderMaterial(Materials, drawEntitiesParams.defaultMaterial).Diffuse.A < 255)
                     {
                         //avoid drawing transparent elements for DepthPass
                     }
@@ -538,7 +538,7 @@ namespace devDept.Eyeshot.Control
                                 bool needToRestoreShaderAndRasterizer = false;
                                 switch (ent.entityNature)
                                 {
-                                    case Entities.entityNatureType.Point:
+                                    case devDept.Eyeshot.Entities.entityNatureType.Point:
                                         // Point and line size changes go on pushed state, which is
                                         // popped after the draw so the size does not leak to the
                                         // next entity.
@@ -547,7 +547,7 @@ namespace devDept.Eyeshot.Control
                                         renderContext.SetPointSize(drawEntitiesParams.DrawParams.Attributes.LineWeight, true, false);
                                         needToRestoreShaderAndRasterizer = true;
                                         break;
-                                    case Entities.entityNatureType.Line3D:
+                                    case devDept.Eyeshot.Entities.entityNatureType.Wire:
                                         renderContext.PushRasterizerState();
                                         renderContext.PushShader();
                                         renderContext.SetLineSize(drawEntitiesParams.DrawParams.Attributes.LineWeight, true, false);
