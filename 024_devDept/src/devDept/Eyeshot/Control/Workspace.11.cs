@@ -686,13 +686,13 @@ namespace devDept.Eyeshot.Control
 			{
 				SetAnaglyphLeftMask();
 
-				myParams.CameraEyePos = CameraEyePosType.LeftEye;
+				myParams.CameraEyePos = CameraEyePosType.Left;
 
 				func(myParams);
 
 				SetAnaglyphRightMask();
 
-				myParams.CameraEyePos = CameraEyePosType.RightEye;
+				myParams.CameraEyePos = CameraEyePosType.Right;
 				
 				func(myParams);
 
@@ -700,7 +700,7 @@ namespace devDept.Eyeshot.Control
 			}
 			else
 			{
-				myParams.CameraEyePos = CameraEyePosType.None;
+				myParams.CameraEyePos = CameraEyePosType.Center;
 
 				func(myParams);
 			}

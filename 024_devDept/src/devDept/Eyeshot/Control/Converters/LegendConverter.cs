@@ -120,7 +120,7 @@ namespace devDept.Eyeshot.Control.Converters
 				types[i] = typeof(Font);
 				args[i++] = le.TextFont;
 
-				types[i] = typeof(Color[]);
+				types[i] = typeof(System.Collections.ObjectModel.ObservableCollection<System.Windows.Media.Brush>);
 				args[i++] = le.ColorTable;
 
 				// -----
@@ -169,7 +169,7 @@ namespace devDept.Eyeshot.Control.Converters
                                 (Color)propertyValues[StringTable.lha(873982636)],
                                 (Font)propertyValues[StringTable.lha(873982826)],
                                 (Font)propertyValues[StringTable.lha(873982810)],
-                                (Color[])propertyValues[StringTable.lha(873982789)],
+                                (System.Collections.ObjectModel.ObservableCollection<System.Windows.Media.Brush>)propertyValues[StringTable.lha(873982789)],
                                 (bool)propertyValues[StringTable.lha(873985742)],
                                 (bool)propertyValues[StringTable.lha(873982906)]);
 			}
