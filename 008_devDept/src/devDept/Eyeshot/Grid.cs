@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Drawing;
 using devDept.Geometry;
+using devDept.Graphics;
 
 namespace devDept.Eyeshot
 {
@@ -96,6 +98,62 @@ namespace devDept.Eyeshot
             Parallel,
             Perspective,
             Parallel_Perspective
+        }
+
+        /// <summary>
+        /// Which grids a drawing pass takes: those on the XY plane, or all of them, walls included.
+        /// </summary>
+        internal enum GridPlane
+        {
+            XY,
+            WallxZ
+        }
+
+        /// <summary>
+        /// Set when an auto-sized grid has to be fitted again to the scene.
+        /// </summary>
+        internal bool Recompute;
+
+        /// <summary>
+        /// Draws the fill, the lines (every <see cref="MajorLinesEvery"/>-th in the major color) and
+        /// the border of the grid on its plane.
+        /// </summary>
+        internal void Draw(RenderContextBase renderContext)
+        {
+            Plane plane = Plane ?? Plane.XY;
+            int countX = (int)System.Math.Floor((Max.X - Min.X) / Step);
+            int countY = (int)System.Math.Floor((Max.Y - Min.Y) / Step);
+
+            if (FillColor.A > 0)
+            {
+                renderContext.SetColorWireframe(FillColor);
+                renderContext.DrawTrianglesFan(new[] { plane.PointAt(Min.X, Min.Y), plane.PointAt(Max.X, Min.Y), plane.PointAt(Max.X, Max.Y), plane.PointAt(Min.X, Max.Y) }, plane.AxisZ);
+            }
+
+            List<Point3D> minor = new List<Point3D>(), major = new List<Point3D>();
+
+            for (int i = 0; i <= countX; i++)
+            {
+                double x = Min.X + i * Step;
+                List<Point3D> target = MajorLinesEvery > 0 && i % MajorLinesEvery == 0 ? major : minor;
+                target.Add(plane.PointAt(x, Min.Y));
+                target.Add(plane.PointAt(x, Max.Y));
+            }
+
+            for (int j = 0; j <= countY; j++)
+            {
+                double y = Min.Y + j * Step;
+                List<Point3D> target = MajorLinesEvery > 0 && j % MajorLinesEvery == 0 ? major : minor;
+                target.Add(plane.PointAt(Min.X, y));
+                target.Add(plane.PointAt(Max.X, y));
+            }
+
+            renderContext.SetColorWireframe(LineColor);
+            renderContext.DrawLines(minor.ToArray());
+            renderContext.SetColorWireframe(MajorLineColor);
+            renderContext.DrawLines(major.ToArray());
+            renderContext.SetColorWireframe(BorderColor);
+            renderContext.DrawLineLoop(new[] { plane.PointAt(Min.X, Min.Y), plane.PointAt(Max.X, Min.Y), plane.PointAt(Max.X, Max.Y), plane.PointAt(Min.X, Max.Y) });
         }
     }
 }

@@ -147,5 +147,10 @@ namespace devDept.Eyeshot
         public Quaternion InitialRotation { get; set; }
 
         public bool ShowShadow { get; set; }
+
+        /// <summary>
+        /// Gets or sets the part of the cube under the mouse, drawn highlighted; null for none.
+        /// </summary>
+        internal object PickedEntity { get; set; }
     }
 }

@@ -28,5 +28,13 @@ namespace devDept.Eyeshot
         public bool ScaleLineWeight { get; set; }
 
         public Point Offset { get; set; }
+
+        /// <summary>
+        /// True when any setting differs from <paramref name="defaults"/>.
+        /// </summary>
+        internal bool ShouldSerialize(MagnifyingGlassSettings defaults)
+        {
+            return Size != defaults.Size || Factor != defaults.Factor || ScaleLineWeight != defaults.ScaleLineWeight || Offset != defaults.Offset;
+        }
     }
 }

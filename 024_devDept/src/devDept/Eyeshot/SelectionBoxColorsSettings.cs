@@ -29,5 +29,13 @@ namespace devDept.Eyeshot
 
         /// <summary>Draws the border inverting what is under it.</summary>
         public bool BorderXOR { get; set; }
+
+        /// <summary>
+        /// True when any color or the XOR border differs from <paramref name="defaults"/>.
+        /// </summary>
+        internal bool ShouldSerialize(SelectionBoxColorsSettings defaults)
+        {
+            return Crossing != defaults.Crossing || Enclosed != defaults.Enclosed || Visible != defaults.Visible || BorderXOR != defaults.BorderXOR;
+        }
     }
 }

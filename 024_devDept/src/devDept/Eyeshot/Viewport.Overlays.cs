@@ -1,10 +1,14 @@
+using System.Collections.Generic;
+using System.Drawing;
 using devDept.Eyeshot.Control;
 using devDept.Geometry;
+using devDept.Graphics;
 
 namespace devDept.Eyeshot
 {
     /// <summary>
-    /// The viewport's histogram and scale bar and its label switches.
+    /// The viewport's histogram and scale bar, its label switches and the drawing steps the
+    /// workspace runs on it: camera set-up, background, grids, reflection textures, clip distances.
     /// </summary>
     public partial class Viewport
     {
@@ -51,6 +55,213 @@ namespace devDept.Eyeshot
             Point3D right = Unproject(inverse, 1, 0, cz / cw);
 
             return Size.Width > 0 ? left.DistanceTo(right) / Size.Width : 0;
+        }
+
+        private Quaternion iconsRotation;
+        private projectionType iconsProjection;
+        private TextureBase backgroundTexture;
+        private TextureBase reflectionTexture;
+        private Dictionary<shaderType, IShaderTechnique> reflectionShaders;
+
+        /// <summary>
+        /// Gets the camera a viewport that has none gets.
+        /// </summary>
+        internal static Camera CreateDefaultCameraForViewport()
+        {
+            return new Camera();
+        }
+
+        /// <summary>
+        /// Hands the camera this viewport; <paramref name="updateMatrices"/> also recomputes its
+        /// model view and its projection for the viewport size.
+        /// </summary>
+        internal void SetupViewportCamera(int height, bool updateMatrices)
+        {
+            Camera.viewport = this;
+
+            if (updateMatrices)
+            {
+                Camera.UpdateMatrices();
+                Camera.ProjectionMatrix = GetProjection();
+            }
+        }
+
+        /// <summary>
+        /// Gets the camera projection for the viewport size.
+        /// </summary>
+        internal double[] GetProjectionMatrix()
+        {
+            return GetProjection();
+        }
+
+        /// <summary>
+        /// Tells whether the camera turned or changed projection since the last call, which the
+        /// on-screen icons (view cube, coordinate system icon) follow.
+        /// </summary>
+        internal bool UpdateIcons()
+        {
+            bool changed = !Equals(Camera.Rotation, iconsRotation) || Camera.ProjectionMode != iconsProjection;
+
+            iconsRotation = Camera.Rotation;
+            iconsProjection = Camera.ProjectionMode;
+
+            return changed;
+        }
+
+        /// <summary>
+        /// Rebuilds the texture of the background image for the current render context.
+        /// </summary>
+        internal void CompileBackground()
+        {
+            backgroundTexture?.Dispose();
+            backgroundTexture = null;
+
+            if (RenderContext != null && Background != null && Background.Image != null)
+                backgroundTexture = RenderContext.CreateTexture2D(new Bitmap(Background.Image));
+        }
+
+        /// <summary>
+        /// Fills the viewport with its background: <paramref name="backColor"/> when it has no
+        /// background settings, else the image or the bottom to top gradient through the
+        /// intermediate color. In the reflection pass (<paramref name="planarReflections"/>) the
+        /// background is laid over at <paramref name="reflectionsIntensity"/>.
+        /// </summary>
+        internal void DrawBackground(RenderContextBase renderContext, int height, RectangleF zoomRect, bool planarReflections, float reflectionsIntensity, Color backColor, bool forSelection)
+        {
+            if (Background == null)
+            {
+                renderContext.ClearColor(backColor);
+                return;
+            }
+
+            SetViewport();
+            SetPixelProjection(0, 1);
+
+            byte alpha = planarReflections ? (byte)(255 * (1 - reflectionsIntensity)) : (byte)255;
+
+            renderContext.PushDepthStencilState();
+            renderContext.SetState(depthStencilStateType.DepthTestOff);
+
+            if (backgroundTexture != null)
+            {
+                renderContext.SetShader(shaderType.Texture2DNoLights);
+                renderContext.DrawQuadWithTextures(backgroundTexture, new float[] { 0, 0, 1, 0, 1, 1, 0, 1 }, alpha, new RectangleF(0, 0, Size.Width, Size.Height));
+            }
+            else
+            {
+                renderContext.SetShader(shaderType.NoLights);
+
+                float middle = (float)(Size.Height * Background.IntermediateColorPosition);
+                renderContext.SetColorWireframe(Color.FromArgb(alpha, Background.BottomColor));
+                renderContext.DrawQuad(new RectangleF(0, 0, Size.Width, middle));
+                renderContext.SetColorWireframe(Color.FromArgb(alpha, Background.TopColor));
+                renderContext.DrawQuad(new RectangleF(0, middle, Size.Width, Size.Height - middle));
+            }
+
+            renderContext.PopDepthStencilState();
+            SetCameraMatrices(height, false);
+        }
+
+        /// <summary>
+        /// Draws the visible grids lying on the XY plane or, for <see cref="Grid.GridPlane.WallxZ"/>,
+        /// all the visible grids.
+        /// </summary>
+        internal void DrawGrid(Grid.GridPlane plane, bool planarReflections, int height)
+        {
+            RenderContextBase renderContext = RenderContext;
+            if (renderContext == null || Grids == null)
+                return;
+
+            renderContext.SetShader(shaderType.NoLights);
+
+            foreach (Grid grid in Grids)
+            {
+                if (grid == null || !grid.Visible || grid.Step <= 0)
+                    continue;
+
+                if (plane == Grid.GridPlane.XY && grid.Plane != null && System.Math.Abs(System.Math.Abs(grid.Plane.AxisZ.Z) - 1) > 1e-9)
+                    continue;
+
+                grid.Draw(renderContext);
+            }
+        }
+
+        /// <summary>
+        /// Sets the near and far planes so that the points (the corners of the scene box) lie
+        /// between them; with no points the planes go back around the target.
+        /// </summary>
+        internal void UpdateGLClipDistances(IList<Point3D> points)
+        {
+            if (points == null || points.Count == 0)
+            {
+                Camera.AdjustNearAndFarPlanes();
+                return;
+            }
+
+            Camera.UpdateMatrices();
+            double[] m = Camera.ModelViewMatrix;
+            double nearest = double.MaxValue, farthest = double.MinValue;
+
+            foreach (Point3D p in points)
+            {
+                // Distance in front of the camera: minus the camera space z.
+                double depth = -(m[2] * p.X + m[6] * p.Y + m[10] * p.Z + m[14]);
+                nearest = System.Math.Min(nearest, depth);
+                farthest = System.Math.Max(farthest, depth);
+            }
+
+            double margin = (farthest - nearest) * 0.01 + 1e-6;
+            double minNear = Camera.Distance * Camera.NearPlaneDistanceFactor;
+
+            Camera.Near = System.Math.Max(nearest - margin, Camera.ProjectionMode == projectionType.Perspective ? minNear : nearest - margin);
+            Camera.Far = System.Math.Max(farthest + margin, Camera.Near + margin);
+        }
+
+        /// <summary>
+        /// Sets the near and far planes around the scene box and the camera matrices on
+        /// <paramref name="renderContext"/>, for the eye <paramref name="eyePos"/>.
+        /// </summary>
+        internal void SetupModelViewMatrix(RenderContextBase renderContext, bool planarReflections, Point3D sceneMin, Point3D sceneMax, int entityCount, int height, Environment.CameraEyePosType eyePos)
+        {
+            if (entityCount > 0 && sceneMin.X <= sceneMax.X)
+            {
+                List<Point3D> corners = new List<Point3D>(8);
+                for (int i = 0; i < 8; i++)
+                    corners.Add(new Point3D((i & 1) == 0 ? sceneMin.X : sceneMax.X, (i & 2) == 0 ? sceneMin.Y : sceneMax.Y, (i & 4) == 0 ? sceneMin.Z : sceneMax.Z));
+
+                UpdateGLClipDistances(corners);
+            }
+
+            SetupViewportCamera(height, true);
+            Camera.SetupModelViewProjection(RectangleF.Empty, true, false, planarReflections, eyePos, false);
+        }
+
+        /// <summary>
+        /// Makes the render targets of the planar reflections for this viewport.
+        /// </summary>
+        internal void CreateReflectionTextures()
+        {
+            CleanUpReflectionTextures();
+
+            if (RenderContext != null && RenderContext.ReflectionsSupported)
+                reflectionTexture = RenderContext.CreateTexture2D();
+        }
+
+        internal void CleanUpReflectionTextures()
+        {
+            reflectionTexture?.Dispose();
+            reflectionTexture = null;
+        }
+
+        /// <summary>
+        /// Hands over the shaders this viewport made for its reflections (Direct3D), for the render
+        /// context to free; the viewport keeps none.
+        /// </summary>
+        internal Dictionary<shaderType, IShaderTechnique> DisposeReflectionShaders()
+        {
+            Dictionary<shaderType, IShaderTechnique> shaders = reflectionShaders;
+            reflectionShaders = null;
+            return shaders;
         }
     }
 }

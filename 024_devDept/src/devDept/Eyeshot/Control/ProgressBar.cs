@@ -119,5 +119,14 @@ namespace devDept.Eyeshot
             ParentEnvironment = null;
             ParentWorkspace = null;
         }
+
+        /// <summary>
+        /// Puts the bar over <paramref name="viewport"/> of <paramref name="workspace"/>.
+        /// </summary>
+        internal void AttachTo(Workspace workspace, Viewport viewport)
+        {
+            ParentWorkspace = workspace;
+            ViewportIndex = workspace.Viewports.IndexOf(viewport);
+        }
     }
 }

@@ -130,5 +130,10 @@ namespace devDept.Eyeshot.Control
         {
             return IsSelectable();
         }
+
+        internal void SetState(ToolBarButtonState value)
+        {
+            state = value;
+        }
     }
 }

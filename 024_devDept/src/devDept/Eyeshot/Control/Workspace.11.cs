@@ -482,7 +482,7 @@ namespace devDept.Eyeshot.Control
 				SetActiveViewportIndex(activeIndex);
 
 				if (Viewports.Count > 0)
-					GetActiveViewport().SetupViewport(true, true, 0f, 1f);
+					GetActiveViewport().SetProjection2D(true, true, 0f, 1f);
 			} 
 			else if (BackgroundProgressValue >= 0)
 			{

@@ -220,16 +220,16 @@ namespace devDept.Eyeshot.Control
                 {
                     // A viewport without a camera gets one here, so the steps below can rely on
                     // Camera being non-null.
-                    viewport.Camera = Viewport.afmh();
+                    viewport.Camera = Viewport.CreateDefaultCameraForViewport();
                 }
 
-                viewport.afns(GetHeight(), true);
+                viewport.SetupViewportCamera(GetHeight(), true);
 
                 // The OR-accumulation makes the later recompile run once if any viewport or the
                 // manipulator moved, not once per viewport.
-                cameraChanged |= viewport.afnz();
+                cameraChanged |= viewport.UpdateIcons();
             }
-            cameraChanged |= Manipulator.aeea();
+            cameraChanged |= Manipulator.UpdateIcons();
 
             if (cameraChanged)
             {
@@ -426,7 +426,7 @@ namespace devDept.Eyeshot.Control
                 refreshPending = true;
             }
 
-            ProgressBar.aeid();
+            ProgressBar.Resize();
 
             ResizeViewports();
 
@@ -451,7 +451,7 @@ namespace devDept.Eyeshot.Control
                 {
                     var viewport = Viewports[i];
 
-                    viewport.afns(GetHeight(), false);
+                    viewport.SetupViewportCamera(GetHeight(), false);
 
                     if (renderContext != null)
                     {
@@ -472,7 +472,7 @@ namespace devDept.Eyeshot.Control
             {
                 if (renderContext != null)
                 {
-                    ProgressBar.aeia();
+                    ProgressBar.EvaluateVisibility();
                     UpdateDesignModeScene();
                 }
             }
@@ -569,13 +569,13 @@ namespace devDept.Eyeshot.Control
         {
             foreach (ToolBar item in viewport.ToolBars)
             {
-                item.__n7842d8be7310a79e3a180c5c(this, viewport);
+                item.AttachTo(this, viewport);
             }
             // The progress indicator lives in one viewport only, chosen by its ViewportIndex. That
             // index must be valid for Viewports, or this throws.
             if (Viewports[ProgressIndicator.ViewportIndex] == viewport)
             {
-                ProgressIndicator.__n7842d8be7310a79e3a180c5c(this, viewport);
+                ProgressIndicator.AttachTo(this, viewport);
             }
         }
 
@@ -672,17 +672,17 @@ namespace devDept.Eyeshot.Control
                     {
                         foreach (ToolBarButton item2 in item.Buttons)
                         {
-                            if (item2.aezc() == ToolBarButton.ToolBarButtonState.Hot)
+                            if (item2.GetState() == ToolBarButton.ToolBarButtonState.Hot)
                             {
-                                item2.aezd(ToolBarButton.ToolBarButtonState.Normal);
+                                item2.SetState(ToolBarButton.ToolBarButtonState.Normal);
                                 needsRepaint = true;
                             }
                         }
                     }
                 }
-                if (ProgressBar != null && ProgressBar.aehp() && ProgressBar.CancelButton.Visible && ProgressIndicator.CancelButton.aezc() == ToolBarButton.ToolBarButtonState.Hot)
+                if (ProgressBar != null && ProgressBar.aehp() && ProgressBar.CancelButton.Visible && ProgressIndicator.CancelButton.GetState() == ToolBarButton.ToolBarButtonState.Hot)
                 {
-                    ProgressIndicator.CancelButton.aezd(ToolBarButton.ToolBarButtonState.Normal);
+                    ProgressIndicator.CancelButton.SetState(ToolBarButton.ToolBarButtonState.Normal);
                     needsRepaint = true;
                 }
             }
@@ -827,7 +827,7 @@ namespace devDept.Eyeshot.Control
 
         private bool ShouldSerializeSelectionBoxColors()
         {
-            return SelectionBoxColors.aenu(CreateDefaultSelectionBoxColors());
+            return SelectionBoxColors.ShouldSerialize(CreateDefaultSelectionBoxColors());
         }
 
         private void ResetSelectionBoxColors()
@@ -896,7 +896,7 @@ namespace devDept.Eyeshot.Control
 
         private bool ShouldSerializeMagnifyingGlass()
         {
-            return MagnifyingGlass.adml(CreateDefaultMagnifyingGlassSettings());
+            return MagnifyingGlass.ShouldSerialize(CreateDefaultMagnifyingGlassSettings());
         }
 
         private void ResetMagnifyingGlass()
@@ -1029,7 +1029,7 @@ namespace devDept.Eyeshot.Control
             {
                 var viewport = Viewports[i];
 
-                viewport.afpu();
+                viewport.CreateReflectionTextures();
             }
         }
 
@@ -1041,7 +1041,7 @@ namespace devDept.Eyeshot.Control
 
             renderContext.MakeCurrent();
 
-            viewport.afpu();
+            viewport.CreateReflectionTextures();
         }
 
         private void FreeCompositingObjects()
@@ -1057,14 +1057,14 @@ namespace devDept.Eyeshot.Control
             {
                 var viewport = Viewports[i];
 
-                viewport.afpv();
+                viewport.CleanUpReflectionTextures();
             }
             // Under Direct3D, the shader list of the first viewport is also cleaned up, so one
             // list serves all viewports.
             if (renderContext.IsDirect3D && Viewports.Count > 0)
             {
                 var viewport = Viewports[0];
-                var shaderList = viewport.afpt();
+                var shaderList = viewport.DisposeReflectionShaders();
                 renderContext.CleanUpShaders(ref shaderList);
             }
             renderContext.CleanUpShaders(ref StandardShaders);
