@@ -33,6 +33,11 @@ namespace devDept.Geometry
 		/// <summary>Length of the box diagonal.</summary>
 		public double Diagonal => Math.Sqrt(X * X + Y * Y + Z * Z);
 
+		/// <summary>
+		/// Gets the largest of the three sizes.
+		/// </summary>
+		public double Max => Math.Max(X, Math.Max(Y, Z));
+
 		/// <summary>The three extents.</summary>
 		public override string ToString()
 		{

@@ -79,5 +79,56 @@ namespace devDept.Eyeshot
 		/// Maximum corner of the scene box the workspace computed last.
 		/// </summary>
 		internal Point3D SceneBoxMax { get; set; }
+
+		/// <summary>
+		/// The size labels of the box (width, height, depth), made by <see cref="SetXExtents"/>.
+		/// </summary>
+		internal string[] SizeLabels { get; private set; }
+
+		/// <summary>
+		/// Writes the size labels of the scene box: its width, height and depth in
+		/// <paramref name="units"/>, or <see cref="NotApplicableText"/> for all three when the
+		/// scene has no entities.
+		/// </summary>
+		internal void SetXExtents(Graphics.RenderContextBase renderContext, double height, double depth, double width, int entityCount, Point3D max, Viewport viewport, linearUnitsType units)
+		{
+			if (entityCount == 0)
+			{
+				SizeLabels = new[] { NotApplicableText, NotApplicableText, NotApplicableText };
+				return;
+			}
+
+			string unit = units == linearUnitsType.Unitless ? "" : " " + units.ToString().ToLowerInvariant();
+			SizeLabels = new[] { width.ToString("0.###") + unit, height.ToString("0.###") + unit, depth.ToString("0.###") + unit };
+		}
+
+		/// <summary>
+		/// Draws the twelve edges of the box from <paramref name="origin"/> to
+		/// <paramref name="size"/>, dashed with <see cref="LinePattern"/>.
+		/// </summary>
+		internal void Draw(Viewport viewport, Graphics.RenderContextBase renderContext, float drawScale, Point3D origin, Point3D size)
+		{
+			Point3D[] c = new Point3D[8];
+			for (int i = 0; i < 8; i++)
+				c[i] = new Point3D(origin.X + ((i & 1) == 0 ? 0 : size.X), origin.Y + ((i & 2) == 0 ? 0 : size.Y), origin.Z + ((i & 4) == 0 ? 0 : size.Z));
+
+			bool dashed = LinePattern != 0xFFFF;
+			if (dashed)
+			{
+				renderContext.SetLineStipple((int)System.Math.Max(1, drawScale), LinePattern, viewport.Camera);
+				renderContext.EnableLineStipple(true);
+			}
+
+			renderContext.SetColorWireframe(viewport.Background != null ? viewport.Background.GetContrastColor() : System.Drawing.Color.Black);
+			renderContext.DrawLines(new[]
+			{
+				c[0], c[1], c[2], c[3], c[4], c[5], c[6], c[7],
+				c[0], c[2], c[1], c[3], c[4], c[6], c[5], c[7],
+				c[0], c[4], c[1], c[5], c[2], c[6], c[3], c[7]
+			});
+
+			if (dashed)
+				renderContext.EnableLineStipple(false);
+		}
 	}
 }

@@ -187,7 +187,7 @@ namespace devDept.Eyeshot.Control
 
 			camera.SetupModelView(true, myParams.PlanarReflections, myParams.CameraEyePos, false);
 
-			if (!myParams.PlanarReflections && !myParams.ZBufferOnly && (GetDisplayModeSettings(vp.DisplayMode).ShadowType == shadowType.Playback)
+			if (!myParams.PlanarReflections && !myParams.ZBufferOnly && (GetDisplayModeSettings(vp.DisplayMode).ShadowMode == shadowType.Playback)
 				&& myParams.Entities.Count > 0 && HasActiveDisplayModes() && IsSceneExtentSignificant())
 			{
 				if (!myParams.isProgressiveDrawing || FpsCounter == 0)
@@ -543,7 +543,7 @@ namespace devDept.Eyeshot.Control
 			if (CanUseSortedBatches(myParams) || myParams.isProgressiveDrawing)
 			{
 				vp.Camera.SetupModelViewProjection(myParams.ZoomRect, true, false, myParams.PlanarReflections, myParams.CameraEyePos, false);
-				myParams.Entities = GetVisibleEntitiesBatch(CreateVisibilityParams(GetViewportIndex(vp), myParams.Entities), new FrustumParams(vp.GetFrustum(myParams.PlanarReflections), true, this), myParams);
+				myParams.Entities = GetVisibleEntitiesBatch(CreateVisibilityParams(GetViewportIndex(vp), myParams.Entities), new FrustumParams(vp.GetFrustum(myParams.PlanarReflections), this), myParams);
 			}
 
 			if (!myParams.ZBufferOnly)
@@ -648,6 +648,15 @@ namespace devDept.Eyeshot.Control
 			vp.Camera.Near = near;
 			vp.Camera.Far = far;
 			Array.Copy(prMatrix, vp.Camera.ProjectionMatrix, 16);
+		}
+
+		/// <summary>
+		/// Draws the entities of <paramref name="myParams"/> (the visible ones) in one final pass
+		/// with the shaders set up.
+		/// </summary>
+		private void DrawObjects(DrawSceneParams myParams, bool fromCamera)
+		{
+			DrawEntitiesPass(myParams, fromCamera, DrawMode.FinalDraw);
 		}
 
 		protected virtual void DrawViewportBackground(DrawSceneParams data)
@@ -1040,7 +1049,7 @@ namespace devDept.Eyeshot.Control
 			{
 				var newBitmap = new Bitmap(max - min, bitmap.Height, bitmap.PixelFormat);
 
-				var graphics = Graphics.FromImage(newBitmap);
+				var graphics = System.Drawing.Graphics.FromImage(newBitmap);
 				// Drawing at -min shifts the kept columns to x = 0 in the narrower bitmap. The old
 				// bitmap is disposed and replaced through the ref parameter, so the caller's
 				// reference changes.
@@ -1123,7 +1132,7 @@ namespace devDept.Eyeshot.Control
 				// The new bitmap keeps the left edge and the pixel format, so only the columns to
 				// the right of max are dropped.
 				var newBitmap = new Bitmap(max, bitmap.Height, bitmap.PixelFormat);
-				var graphics = Graphics.FromImage(newBitmap);
+				var graphics = System.Drawing.Graphics.FromImage(newBitmap);
 				graphics.DrawImage(bitmap, 0, 0);
 
 				graphics.Dispose();
