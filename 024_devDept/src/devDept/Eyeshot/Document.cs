@@ -166,6 +166,16 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Gets the regeneration parameters that suit the scene: a chordal deviation worked out
+		/// from the diagonal of the box of the entities.
+		/// </summary>
+		public RegenParams GetVisualRefinement()
+		{
+			Size3D size = Entities.BoxSize;
+			return new RegenParams(Utility.ComputeTolerance(size != null ? size.Diagonal : 0));
+		}
+
+		/// <summary>
 		/// Computes the box around the entities of the root block again.
 		/// </summary>
 		public void UpdateBoundingBox()

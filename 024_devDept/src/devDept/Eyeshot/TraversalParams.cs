@@ -29,6 +29,28 @@ namespace devDept.Eyeshot
             Environment = environment;
         }
 
+        /// <summary>
+        /// Parameters of a traversal of the blocks of <paramref name="workspace"/>, placed by <paramref name="transformation"/>.
+        /// </summary>
+        public TraversalParams(Control.Workspace workspace, Transformation transformation) : this(transformation, workspace?.GetAllBlocks())
+        {
+            Workspace = workspace;
+        }
+
+        /// <summary>
+        /// Parameters of a traversal of the entities of <paramref name="parent"/>, entered already,
+        /// looking references up in <paramref name="blocks"/>.
+        /// </summary>
+        public TraversalParams(BlockReference parent, BlockKeyedCollection blocks, Control.Workspace workspace) : this((Transformation)null, blocks)
+        {
+            Workspace = workspace;
+            if (parent != null)
+                Parents.Push(parent);
+        }
+
+        /// <summary>The workspace walked; null when the traversal was made otherwise.</summary>
+        public Control.Workspace Workspace { get; set; }
+
         /// <summary>Transformation from the current entity's space to the world; null for none.</summary>
         public Transformation Transformation { get; set; }
 
