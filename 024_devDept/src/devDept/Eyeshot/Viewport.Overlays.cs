@@ -263,5 +263,27 @@ namespace devDept.Eyeshot
             reflectionShaders = null;
             return shaders;
         }
+
+        /// <summary>
+        /// Gets a PNG of <paramref name="size"/> pixels a side showing the scene of this (active)
+        /// viewport, fitted and centered on <paramref name="backgroundColor"/>.
+        /// </summary>
+        internal byte[] GetThumbnailBytes(int size, Color backgroundColor)
+        {
+            double scale = (double)size / System.Math.Max(1, System.Math.Max(Size.Width, Size.Height));
+            Size sceneSize = new Size(System.Math.Max(1, (int)(Size.Width * scale)), System.Math.Max(1, (int)(Size.Height * scale)));
+
+            using (Bitmap scene = ParentWorkspace.RenderToBitmap(sceneSize, false))
+            using (Bitmap thumbnail = new Bitmap(size, size))
+            {
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(thumbnail))
+                {
+                    g.Clear(backgroundColor);
+                    g.DrawImage(scene, (size - sceneSize.Width) / 2, (size - sceneSize.Height) / 2, sceneSize.Width, sceneSize.Height);
+                }
+
+                return thumbnail.ToByteArray();
+            }
+        }
     }
 }

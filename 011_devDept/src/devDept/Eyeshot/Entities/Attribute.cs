@@ -56,6 +56,15 @@ namespace devDept.Eyeshot.Entities
         /// <summary>The default value is taken without asking.</summary>
         public bool Preset { get; set; }
 
+        /// <summary>
+        /// An attribute definition shows only in its block itself: drawn through a block
+        /// reference (<paramref name="parents"/> not empty) the reference's values show instead.
+        /// </summary>
+        internal bool IsHidden(System.Collections.Generic.Stack<BlockReference> parents, Control.Workspace workspace)
+        {
+            return parents != null && parents.Count > 0;
+        }
+
         /// <inheritdoc/>
         public override object Clone()
         {

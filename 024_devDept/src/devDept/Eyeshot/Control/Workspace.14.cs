@@ -160,6 +160,17 @@ namespace devDept.Eyeshot.Control
 			return FlattenTree(GetActiveEntities(), GetAllBlocks(), 0);
 		}
 
+		/// <summary>
+		/// Gathers the visible entities of <paramref name="entities"/>, walking the block references
+		/// down from nesting level <paramref name="nesting"/>, placed in the world.
+		/// </summary>
+		internal List<Entity> FlattenTree(IList<Entity> entities, BlockKeyedCollection blocks, int nesting)
+		{
+			List<Entity> result = new List<Entity>();
+			CollectVisibleEntities(entities, blocks, new Stack<BlockReference>(), new Identity(), new GfxAttributesWire(Document.DefaultColor, Layers), nesting, false, false, false, CurrentBlockReference, result);
+			return result;
+		}
+
 		private IsSmallParams CreateSmallParams(double tol)
 		{
 			int[] viewFrame = GetActiveViewport().GetViewFrame();
@@ -223,7 +234,7 @@ namespace devDept.Eyeshot.Control
 				Stack<BlockReference> parents1 = currBlockReference == null ? parents : MergeParentStack(parents);
 
 				{
-					if (entity is AttributeReferenceData att && !att.IsVisible(parents, Layers, AttributeReferenceVisibilityMode))
+					if (entity is AttributeReference att && !att.IsVisible(parents, Layers, AttributeReferenceVisibilityMode))
 						continue;
 
 					if (entity is Entities.Attribute tempAttribute && tempAttribute.IsHidden(parents, this))
@@ -243,7 +254,7 @@ namespace devDept.Eyeshot.Control
 							// this block does not leak into sibling entities at the same level.
 							var nestedAttributes = gfxAttribs.Clone() as GfxAttributesWire;
 							nestedAttributes.ApplyEntityColor(entity, myLayer, Materials);
-							nestedAttributes.PropagateLayer0(entity, myLayer);
+							nestedAttributes.ApplyLayer(entity, myLayer);
 
 							// The reference is pushed before the recursion and popped after it, so
 							// parents always mirrors the current nesting path; an exception in

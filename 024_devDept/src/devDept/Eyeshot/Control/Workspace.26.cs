@@ -599,6 +599,15 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 			BlockReference = blockReference;
 		}
 
+		/// <summary>
+		/// Marks the reference the scene is drawn through to be compiled again at the next draw.
+		/// </summary>
+		public void InvalidateFastGeometry()
+		{
+			if (ParentSceneBlockReference != null)
+				ParentSceneBlockReference.RegenMode = regenType.CompileOnly;
+		}
+
 		public void Dispose()
 		{
 			((Entity)ParentSceneBlockReference).Dispose();
