@@ -121,6 +121,15 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Tells whether the bar can be shown now: it is visible and the viewport it is placed
+        /// over exists in its workspace.
+        /// </summary>
+        internal bool EvaluateVisibility()
+        {
+            return Visible && ParentWorkspace != null && ViewportIndex >= 0 && ViewportIndex < ParentWorkspace.Viewports.Count;
+        }
+
+        /// <summary>
         /// Puts the bar over <paramref name="viewport"/> of <paramref name="workspace"/>.
         /// </summary>
         internal void AttachTo(Workspace workspace, Viewport viewport)

@@ -201,7 +201,7 @@ namespace devDept.Eyeshot.Control
 						renderContext.ProgDrawCompositingBase.BindTarget(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear);
 					}
 
-					planarShadowRenderer.DrawBase(myParams.RenderContext, OrientationMode, GetDoubleValueTwo(), ComputePlanarReflectionPlane(), null, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax);
+					planarShadowRenderer.DrawPlanarShadow(myParams.RenderContext, OrientationMode, GetDoubleValueTwo(), ComputePlanarReflectionPlane(), null, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax);
 
 					if (CanUseSeparateBuffers(myParams))
 					{
@@ -543,7 +543,7 @@ namespace devDept.Eyeshot.Control
 			if (CanUseSortedBatches(myParams) || myParams.isProgressiveDrawing)
 			{
 				vp.Camera.SetupModelViewProjection(myParams.ZoomRect, true, false, myParams.PlanarReflections, myParams.CameraEyePos, false);
-				myParams.Entities = GetVisibleEntitiesBatch(CreateVisibilityParams(GetViewportIndex(vp), myParams.Entities), new FrustumParams(vp.GetFrustum(myParams.PlanarReflections), this), myParams);
+				myParams.Entities = GetVisibleEntitiesBatch(CreateVisibilityParams(GetViewportIndex(vp), myParams.Entities), new FrustumParams(vp.GetFrustum(myParams.PlanarReflections), this, myParams.Blocks), myParams);
 			}
 
 			if (!myParams.ZBufferOnly)
