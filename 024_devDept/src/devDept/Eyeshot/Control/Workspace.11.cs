@@ -335,6 +335,19 @@ namespace devDept.Eyeshot.Control
 		}
 
 		/// <summary>
+		/// Tells whether <paramref name="entity"/>, drawn through <paramref name="parent"/>, is see-through:
+		/// its material is transparent or, without a material, its colour has alpha below 255.
+		/// </summary>
+		internal static bool IsEntityTransparent(Entity entity, Entity parent, LayerKeyedCollection layers, MaterialKeyedCollection materials, Workspace workspace)
+		{
+			Material material = entity.GetMaterial(parent as BlockReference, layers, materials);
+			if (material != null)
+				return material.IsTransparent();
+
+			return entity.GetColor(parent as BlockReference, layers, workspace?.Document).A < byte.MaxValue;
+		}
+
+		/// <summary>
 		/// Sorts entities according to their distance from camera to enable accurate transparency drawing.
 		/// </summary>
 		/// <param name="viewport">The viewport.</param>
