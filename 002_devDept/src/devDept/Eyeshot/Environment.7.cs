@@ -1343,6 +1343,32 @@ namespace devDept.Eyeshot
             }
 
             /// <summary>
+            /// The workspace's form of the lookup above: the material named, else
+            /// <paramref name="defaultMaterial"/> in <paramref name="color"/>, grayed for
+            /// <paramref name="forceGray"/>; with <paramref name="copyDefault"/> a copy of the
+            /// default material is changed, not the caller's instance.
+            /// </summary>
+            protected internal static Material GetMaterial(MaterialKeyedCollection materials, string materialName, Color color,
+                Material defaultMaterial, bool forceGray, Control.Workspace workspace, Entity entity, bool copyDefault)
+            {
+                Material result = copyDefault ? (Material)defaultMaterial.Clone() : defaultMaterial;
+
+                if (string.IsNullOrEmpty(materialName) || !materials.TryGetValue(materialName, out Material m))
+                {
+                    m = result;
+                    m.Diffuse = color;
+                }
+
+                if (forceGray)
+                {
+                    result.Diffuse = workspace.ComputeNonCurrentEntityColor(entity, m.Diffuse, false);
+                    return result;
+                }
+
+                return m;
+            }
+
+            /// <summary>
             /// When forceGray is set, the given material is ignored and the environment's shared
             /// material defaultMaterial is returned.
             /// </summary>
