@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// <summary>
     /// A bar of buttons drawn over a viewport, with its place, margin, padding and background.
     /// </summary>
-    public class ToolBar
+    public partial class ToolBar
     {
         /// <summary>
         /// Where the toolbar stands in the viewport.
@@ -60,25 +60,6 @@ namespace devDept.Eyeshot
         public ToolBar Owner
         {
             get { return this; }
-        }
-
-        /// <summary>
-        /// Gets the workspace the toolbar is shown in.
-        /// </summary>
-        internal Workspace ParentWorkspace { get; private set; }
-
-        /// <summary>
-        /// Gets the viewport the toolbar is shown in.
-        /// </summary>
-        internal Viewport ParentViewport { get; private set; }
-
-        /// <summary>
-        /// Puts the toolbar in <paramref name="viewport"/> of <paramref name="workspace"/>.
-        /// </summary>
-        internal void AttachTo(Workspace workspace, Viewport viewport)
-        {
-            ParentWorkspace = workspace;
-            ParentViewport = viewport;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// start from and the flags that say how that value is entered and shown.
     /// </summary>
     [Serializable]
-    public class Attribute : Text
+    public partial class Attribute : Text
     {
         /// <summary>
         /// Constructor requiring plane, insertion point, tag, default value and text height.
@@ -55,15 +55,6 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>The default value is taken without asking.</summary>
         public bool Preset { get; set; }
-
-        /// <summary>
-        /// An attribute definition shows only in its block itself: drawn through a block
-        /// reference (<paramref name="parents"/> not empty) the reference's values show instead.
-        /// </summary>
-        internal bool IsHidden(System.Collections.Generic.Stack<BlockReference> parents, Control.Workspace workspace)
-        {
-            return parents != null && parents.Count > 0;
-        }
 
         /// <inheritdoc/>
         public override object Clone()
