@@ -58,11 +58,13 @@ namespace devDept.Eyeshot
 
         /// <summary>
         /// Sets the projection and the model view of the camera on the render context;
-        /// <paramref name="updateMatrices"/> recomputes the model view first.
+        /// <paramref name="updateMatrices"/> recomputes the model view first, except in the
+        /// reflection pass (<paramref name="planarReflections"/>), where the mirrored model view
+        /// <see cref="Reflect"/> made is kept.
         /// </summary>
         internal void SetupModelView(bool updateMatrices, bool planarReflections, Environment.CameraEyePosType eyePos, bool forSelectionBox)
         {
-            if (updateMatrices || ModelViewMatrix == null)
+            if ((updateMatrices && !planarReflections) || ModelViewMatrix == null)
                 UpdateMatrices();
 
             viewport?.ParentWorkspace?.RenderContext?.SetMatrices(ProjectionMatrix, ModelViewMatrix);

@@ -9,7 +9,7 @@ namespace devDept.Eyeshot
     public partial class ObjectManipulator
     {
         private double iconsScale;
-        private Geometry.Quaternion iconsRotation;
+        private double[] iconsRotation;
 
         /// <summary>
         /// Tells whether the camera of the viewport the handles were compiled for zoomed or turned
@@ -23,10 +23,12 @@ namespace devDept.Eyeshot
 
             Camera camera = ParentViewport.Camera;
             double scale = camera.ProjectionMode == projectionType.Perspective ? camera.Distance : camera.Distance / camera.ZoomFactor;
-            bool changed = scale != iconsScale || !Equals(camera.Rotation, iconsRotation);
+            Geometry.Quaternion q = camera.Rotation;
+            double[] rotation = q == null ? null : new[] { q.X, q.Y, q.Z, q.W };
+            bool changed = scale != iconsScale || !Viewport.SameValues(rotation, iconsRotation);
 
             iconsScale = scale;
-            iconsRotation = camera.Rotation;
+            iconsRotation = rotation;
 
             return changed;
         }

@@ -57,7 +57,7 @@ namespace devDept.Eyeshot
             return Size.Width > 0 ? left.DistanceTo(right) / Size.Width : 0;
         }
 
-        private Quaternion iconsRotation;
+        private double[] iconsRotation;
         private projectionType iconsProjection;
         private TextureBase backgroundTexture;
         private TextureBase reflectionTexture;
@@ -100,12 +100,26 @@ namespace devDept.Eyeshot
         /// </summary>
         internal bool UpdateIcons()
         {
-            bool changed = !Equals(Camera.Rotation, iconsRotation) || Camera.ProjectionMode != iconsProjection;
+            Quaternion q = Camera.Rotation;
+            double[] rotation = q == null ? null : new[] { q.X, q.Y, q.Z, q.W };
+            bool changed = !SameValues(rotation, iconsRotation) || Camera.ProjectionMode != iconsProjection;
 
-            iconsRotation = Camera.Rotation;
+            iconsRotation = rotation;
             iconsProjection = Camera.ProjectionMode;
 
             return changed;
+        }
+
+        internal static bool SameValues(double[] a, double[] b)
+        {
+            if (a == null || b == null)
+                return a == b;
+
+            for (int i = 0; i < a.Length; i++)
+                if (a[i] != b[i])
+                    return false;
+
+            return true;
         }
 
         /// <summary>
@@ -122,8 +136,8 @@ namespace devDept.Eyeshot
 
         /// <summary>
         /// Fills the viewport with its background: <paramref name="backColor"/> when it has no
-        /// background settings, else the image or the bottom to top gradient through the
-        /// intermediate color. In the reflection pass (<paramref name="planarReflections"/>) the
+        /// background settings, else the image or two bands, the bottom color up to the
+        /// intermediate color position and the top color above it. In the reflection pass (<paramref name="planarReflections"/>) the
         /// background is laid over at <paramref name="reflectionsIntensity"/>.
         /// </summary>
         internal void DrawBackground(RenderContextBase renderContext, int height, RectangleF zoomRect, bool planarReflections, float reflectionsIntensity, Color backColor, bool forSelection)
