@@ -131,7 +131,14 @@ namespace devDept.Eyeshot
             backgroundTexture = null;
 
             if (RenderContext != null && Background != null && Background.Image != null)
-                backgroundTexture = RenderContext.CreateTexture2D(new Bitmap(Background.Image));
+            {
+                using (Bitmap image = new Bitmap(Background.Image))
+                {
+                    // Texture rows go bottom up, bitmap rows top down.
+                    image.RotateFlip(RotateFlipType.RotateNoneFlipY);
+                    backgroundTexture = RenderContext.CreateTexture2D(image);
+                }
+            }
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
+using devDept.Graphics;
 
 namespace devDept.Eyeshot.Control
 {
@@ -15,19 +13,10 @@ namespace devDept.Eyeshot.Control
 	{
 
 
-		public PauseToolBarButton() : this(DefaultToolTipText, DefaultStyleMode, DefaultToolBarButton.DefaultVisible(), DefaultToolBarButton.DefaultEnabled())
+		public PauseToolBarButton() : this(DefaultToolTipText, DefaultStyleMode, DefaultToolBarButton.GetDefaultVisible(), DefaultToolBarButton.GetDefaultEnabled())
 		{
 		}
 
-
-		static PauseToolBarButton()
-		{
-			// Registering the defaults as dependency property metadata makes an unset Name or
-			// ToolTipText read back as these values, so IsModified compares equal until they are
-			// changed.
-			NameProperty.OverrideMetadata(typeof(PauseToolBarButton), new FrameworkPropertyMetadata(DefaultName));
-			ToolTipTextProperty.OverrideMetadata(typeof(PauseToolBarButton), new FrameworkPropertyMetadata(DefaultToolTipText));
-		}
 
 		public PauseToolBarButton(string toolTipText, styleType style, bool visible, bool enabled) : base(DefaultImage, DefaultName, toolTipText, style, visible, enabled)
 		{
@@ -37,7 +26,7 @@ namespace devDept.Eyeshot.Control
 		/// Null means the button has no stored image; DrawImage always draws a theme-matched icon
 		/// instead.
 		/// </summary>
-		private static ImageSource DefaultImage
+		private static System.Drawing.Image DefaultImage
 		{
 			get { return null; }
 		}
@@ -93,14 +82,14 @@ namespace devDept.Eyeshot.Control
 		}
 
 		[SuppressMessage("System.Diagnostics.CodeAnalysis", "CA1505:AvoidUnmaintainableCodeRule", Justification = "Generated automatically.")]
-		internal override bool IsAvailableInToolBar()
+		internal override bool IsSupported()
 		{
 			// Always true, so this button is offered in every toolbar whatever the viewport state.
 			return true;
 		}
 
 		[SuppressMessage("System.Diagnostics.CodeAnalysis", "CA1505:AvoidUnmaintainableCodeRule", Justification = "Generated automatically.")]
-		internal override bool IsVisibleInToolBar()
+		internal override bool IsSelectable()
 		{
 			return true;
 		}
@@ -111,7 +100,7 @@ namespace devDept.Eyeshot.Control
 			// Image is compared by reference, so any image assigned here, even one equal in
 			// content, counts as a change. The result is true when any of the six properties
 			// differs from its default.
-			return ((object)Image != (object)DefaultImage) || (Name != DefaultName) || (ToolTipText != DefaultToolTipText) || (StyleMode != DefaultStyleMode) || (Visible != DefaultToolBarButton.DefaultVisible()) || (Enabled != DefaultToolBarButton.DefaultEnabled());
+			return ((object)Image != (object)DefaultImage) || (Name != DefaultName) || (ToolTipText != DefaultToolTipText) || (StyleMode != DefaultStyleMode) || (Visible != DefaultToolBarButton.GetDefaultVisible()) || (Enabled != DefaultToolBarButton.GetDefaultEnabled());
 		}
 
 	}

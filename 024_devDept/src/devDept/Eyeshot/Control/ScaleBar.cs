@@ -150,6 +150,8 @@ namespace devDept.Eyeshot.Control
                         using (SolidBrush brush = new SolidBrush(TextColor))
                             g.DrawString(text, font, brush, 0, 0);
 
+                        // Texture rows go bottom up, bitmap rows top down.
+                        bitmap.RotateFlip(RotateFlipType.RotateNoneFlipY);
                         textTexture = renderContext.CreateTexture2D(bitmap);
                     }
                 }
