@@ -20,6 +20,19 @@ namespace devDept.Graphics
 		}
 
 		/// <summary>
+		/// Marks every technique of <paramref name="shaders"/> as not yet updated in this frame, so
+		/// that each takes the per-frame values of <paramref name="shaderParams"/> when next used.
+		/// </summary>
+		public static void UpdateShaders(Dictionary<shaderType, IShaderTechnique> shaders, ShaderParameters shaderParams)
+		{
+			if (shaders == null)
+				return;
+
+			foreach (IShaderTechnique technique in shaders.Values)
+				technique.UpdatedInFrame = false;
+		}
+
+		/// <summary>
 		/// Sets the model view matrix of <paramref name="camera"/>.
 		/// </summary>
 		public void SetModelView(Camera camera)
