@@ -14,6 +14,38 @@ namespace devDept.Eyeshot
     {
         private ScaleBar _scaleBar;
 
+        /// <summary>
+        /// A viewport with every setting given, in the order its designer converter writes them.
+        /// </summary>
+        public Viewport(Point location, Size size, BackgroundSettings background, Camera camera, ToolBar[] toolBars, Legend[] legends, Histogram histogram,
+            displayType displayMode, bool showLabels, bool showVertices, bool showVertexIndices, Grid[] grids, OriginSymbol[] originSymbols, bool sortLabels,
+            RotateSettings rotate, ZoomSettings zoom, PanSettings pan, NavigationSettings navigation, CoordinateSystemIcon coordinateSystemIcon,
+            ViewCubeIcon viewCubeIcon, viewType initialView, ScaleBar scaleBar) : this()
+        {
+            Location = location;
+            Size = size;
+            Background = background;
+            Camera = camera;
+            ToolBars = toolBars;
+            Legends = legends;
+            Histogram = histogram;
+            DisplayMode = displayMode;
+            ShowLabels = showLabels;
+            ShowVertices = showVertices;
+            ShowVertexIndices = showVertexIndices;
+            Grids = grids;
+            OriginSymbols = originSymbols;
+            SortLabels = sortLabels;
+            Rotate = rotate;
+            Zoom = zoom;
+            Pan = pan;
+            Navigation = navigation;
+            CoordinateSystemIcon = coordinateSystemIcon;
+            ViewCubeIcon = viewCubeIcon;
+            InitialView = initialView;
+            ScaleBar = scaleBar;
+        }
+
         public Histogram Histogram { get; set; }
 
         /// <summary>
