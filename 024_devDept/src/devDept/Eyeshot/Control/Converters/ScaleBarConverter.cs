@@ -87,13 +87,13 @@ namespace devDept.Eyeshot.Control.Converters
             // built.
             ScaleBar scaleBar = (ScaleBar)propertyValues![nameof(ScaleBar.Owner)]!;
 
-            // A new ScaleBar is built only when Owner is null; note that BackgroundColor2 is
-            // passed before BackgroundColor1 here, the reverse of ConvertTo.
+            // A new ScaleBar is built only when Owner is null, with the arguments in the order
+            // ConvertTo writes them.
             if (scaleBar == null)
                 scaleBar = new ScaleBar
                 ((bool)propertyValues[nameof(ScaleBar.Visible)]!,
-                      (Color)propertyValues[nameof(ScaleBar.BackgroundColor2)]!,
                       (Color)propertyValues[nameof(ScaleBar.BackgroundColor1)]!,
+                      (Color)propertyValues[nameof(ScaleBar.BackgroundColor2)]!,
                       (Color)propertyValues[nameof(ScaleBar.TextColor)]!,
                       (string)propertyValues[nameof(ScaleBar.FormatString)]!,
                       (bool)propertyValues[nameof(ScaleBar.Lighting)]!,
