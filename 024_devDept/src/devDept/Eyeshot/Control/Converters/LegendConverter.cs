@@ -104,13 +104,13 @@ namespace devDept.Eyeshot.Control.Converters
 				// -----
 
 				types[i] = typeof(Color);
-				args[i++] = le.TextBackgroundColor;
+				args[i++] = devDept.Graphics.RenderContextUtility.ConvertColor(le.TextBackgroundColor);
 
 				types[i] = typeof(Color);
-				args[i++] = le.TitleColor;
+				args[i++] = devDept.Graphics.RenderContextUtility.ConvertColor(le.TitleColor);
 
 				types[i] = typeof(Color);
-				args[i++] = le.TextColor;
+				args[i++] = devDept.Graphics.RenderContextUtility.ConvertColor(le.TextColor);
 
 				// -----
 
@@ -164,9 +164,9 @@ namespace devDept.Eyeshot.Control.Converters
                                 (bool)propertyValues[StringTable.lha(873984434)],
                                 (bool)propertyValues[StringTable.lha(873982756)],
                                 (string)propertyValues[StringTable.lha(873982693)],
-                                (Color)propertyValues[StringTable.lha(873982751)],
-                                (Color)propertyValues[StringTable.lha(873982837)],
-                                (Color)propertyValues[StringTable.lha(873982636)],
+                                devDept.Graphics.RenderContextUtility.ConvertColor((System.Windows.Media.Brush)propertyValues[StringTable.lha(873982751)]),
+                                devDept.Graphics.RenderContextUtility.ConvertColor((System.Windows.Media.Brush)propertyValues[StringTable.lha(873982837)]),
+                                devDept.Graphics.RenderContextUtility.ConvertColor((System.Windows.Media.Brush)propertyValues[StringTable.lha(873982636)]),
                                 (Font)propertyValues[StringTable.lha(873982826)],
                                 (Font)propertyValues[StringTable.lha(873982810)],
                                 (System.Collections.ObjectModel.ObservableCollection<System.Windows.Media.Brush>)propertyValues[StringTable.lha(873982789)],
