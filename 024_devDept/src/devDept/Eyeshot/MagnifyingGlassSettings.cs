@@ -39,5 +39,13 @@ namespace devDept.Eyeshot
         {
             return Locked;
         }
+
+        /// <summary>
+        /// True when any setting differs from <paramref name="defaults"/>.
+        /// </summary>
+        internal bool ShouldSerialize(MagnifyingGlassSettings defaults)
+        {
+            return Size != defaults.Size || Factor != defaults.Factor || ScaleLineWeight != defaults.ScaleLineWeight || Offset != defaults.Offset;
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// start from and the flags that say how that value is entered and shown.
     /// </summary>
     [Serializable]
-    public class Attribute : Text
+    public partial class Attribute : Text
     {
         /// <summary>
         /// Constructor requiring plane, insertion point, tag, default value and text height.

@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// with the flags of the attribute it fills in.
     /// </summary>
     [Serializable]
-    public class AttributeReference : Text
+    public partial class AttributeReference : Text
     {
         /// <summary>
         /// Constructor requiring plane, insertion point, value and text height.

@@ -202,5 +202,23 @@ namespace devDept.Eyeshot
             ParentEnvironment = null;
             ParentWorkspace = null;
         }
+
+        /// <summary>
+        /// Tells whether the bar can be shown now: it is visible and the viewport it is placed
+        /// over exists in its workspace.
+        /// </summary>
+        internal bool EvaluateVisibility()
+        {
+            return Visible && ParentWorkspace != null && ViewportIndex >= 0 && ViewportIndex < ParentWorkspace.Viewports.Count;
+        }
+
+        /// <summary>
+        /// Puts the bar over <paramref name="viewport"/> of <paramref name="workspace"/>.
+        /// </summary>
+        internal void AttachTo(Workspace workspace, Viewport viewport)
+        {
+            ParentWorkspace = workspace;
+            ViewportIndex = workspace.Viewports.IndexOf(viewport);
+        }
     }
 }

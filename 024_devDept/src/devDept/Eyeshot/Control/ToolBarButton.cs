@@ -140,5 +140,10 @@ namespace devDept.Eyeshot.Control
         {
             return IsSelectable();
         }
+
+        internal void SetState(ToolBarButtonState value)
+        {
+            state = value;
+        }
     }
 }

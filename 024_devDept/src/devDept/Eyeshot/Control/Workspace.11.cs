@@ -187,7 +187,7 @@ namespace devDept.Eyeshot.Control
 
 			camera.SetupModelView(true, myParams.PlanarReflections, myParams.CameraEyePos, false);
 
-			if (!myParams.PlanarReflections && !myParams.ZBufferOnly && (GetDisplayModeSettings(vp.DisplayMode).ShadowType == shadowType.Playback)
+			if (!myParams.PlanarReflections && !myParams.ZBufferOnly && (GetDisplayModeSettings(vp.DisplayMode).ShadowMode == shadowType.Playback)
 				&& myParams.Entities.Count > 0 && HasActiveDisplayModes() && IsSceneExtentSignificant())
 			{
 				if (!myParams.isProgressiveDrawing || FpsCounter == 0)
@@ -201,7 +201,7 @@ namespace devDept.Eyeshot.Control
 						renderContext.ProgDrawCompositingBase.BindTarget(ProgDrawCompositingBase.progDrawFrameBuffer.CurrentOnscreenClear);
 					}
 
-					planarShadowRenderer.DrawBase(myParams.RenderContext, OrientationMode, GetDoubleValueTwo(), ComputePlanarReflectionPlane(), null, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax);
+					planarShadowRenderer.DrawPlanarShadow(myParams.RenderContext, OrientationMode, GetDoubleValueTwo(), ComputePlanarReflectionPlane(), null, boundingBoxSettings.SceneBoxMin, boundingBoxSettings.SceneBoxMax);
 
 					if (CanUseSeparateBuffers(myParams))
 					{
@@ -332,6 +332,19 @@ namespace devDept.Eyeshot.Control
 					return true;
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// Tells whether <paramref name="entity"/>, drawn through <paramref name="parent"/>, is see-through:
+		/// its material is transparent or, without a material, its colour has alpha below 255.
+		/// </summary>
+		internal static bool IsEntityTransparent(Entity entity, Entity parent, LayerKeyedCollection layers, MaterialKeyedCollection materials, Workspace workspace)
+		{
+			Material material = entity.GetMaterial(parent as BlockReference, layers, materials);
+			if (material != null)
+				return material.IsTransparent();
+
+			return entity.GetColor(parent as BlockReference, layers, workspace?.Document).A < byte.MaxValue;
 		}
 
 		/// <summary>
@@ -482,7 +495,7 @@ namespace devDept.Eyeshot.Control
 				SetActiveViewportIndex(activeIndex);
 
 				if (Viewports.Count > 0)
-					GetActiveViewport().SetupViewport(true, true, 0f, 1f);
+					GetActiveViewport().SetProjection2D(true, true, 0f, 1f);
 			} 
 			else if (BackgroundProgressValue >= 0)
 			{
@@ -543,7 +556,7 @@ namespace devDept.Eyeshot.Control
 			if (CanUseSortedBatches(myParams) || myParams.isProgressiveDrawing)
 			{
 				vp.Camera.SetupModelViewProjection(myParams.ZoomRect, true, false, myParams.PlanarReflections, myParams.CameraEyePos, false);
-				myParams.Entities = GetVisibleEntitiesBatch(CreateVisibilityParams(GetViewportIndex(vp), myParams.Entities), new FrustumParams(vp.GetFrustum(myParams.PlanarReflections), true, this), myParams);
+				myParams.Entities = GetVisibleEntitiesBatch(CreateVisibilityParams(GetViewportIndex(vp), myParams.Entities), new FrustumParams(vp.GetFrustum(myParams.PlanarReflections), this, myParams.Blocks), myParams);
 			}
 
 			if (!myParams.ZBufferOnly)
@@ -650,6 +663,15 @@ namespace devDept.Eyeshot.Control
 			Array.Copy(prMatrix, vp.Camera.ProjectionMatrix, 16);
 		}
 
+		/// <summary>
+		/// Draws the entities of <paramref name="myParams"/> (the visible ones) in one final pass
+		/// with the shaders set up.
+		/// </summary>
+		private void DrawObjects(DrawSceneParams myParams, bool fromCamera)
+		{
+			DrawEntitiesPass(myParams, fromCamera, DrawMode.FinalDraw);
+		}
+
 		protected virtual void DrawViewportBackground(DrawSceneParams data)
 		{
 			Viewport vp = (Viewport)data.Viewport;
@@ -686,13 +708,13 @@ namespace devDept.Eyeshot.Control
 			{
 				SetAnaglyphLeftMask();
 
-				myParams.CameraEyePos = CameraEyePosType.LeftEye;
+				myParams.CameraEyePos = CameraEyePosType.Left;
 
 				func(myParams);
 
 				SetAnaglyphRightMask();
 
-				myParams.CameraEyePos = CameraEyePosType.RightEye;
+				myParams.CameraEyePos = CameraEyePosType.Right;
 				
 				func(myParams);
 
@@ -700,7 +722,7 @@ namespace devDept.Eyeshot.Control
 			}
 			else
 			{
-				myParams.CameraEyePos = CameraEyePosType.None;
+				myParams.CameraEyePos = CameraEyePosType.Center;
 
 				func(myParams);
 			}
@@ -1040,7 +1062,7 @@ namespace devDept.Eyeshot.Control
 			{
 				var newBitmap = new Bitmap(max - min, bitmap.Height, bitmap.PixelFormat);
 
-				var graphics = Graphics.FromImage(newBitmap);
+				var graphics = System.Drawing.Graphics.FromImage(newBitmap);
 				// Drawing at -min shifts the kept columns to x = 0 in the narrower bitmap. The old
 				// bitmap is disposed and replaced through the ref parameter, so the caller's
 				// reference changes.
@@ -1123,7 +1145,7 @@ namespace devDept.Eyeshot.Control
 				// The new bitmap keeps the left edge and the pixel format, so only the columns to
 				// the right of max are dropped.
 				var newBitmap = new Bitmap(max, bitmap.Height, bitmap.PixelFormat);
-				var graphics = Graphics.FromImage(newBitmap);
+				var graphics = System.Drawing.Graphics.FromImage(newBitmap);
 				graphics.DrawImage(bitmap, 0, 0);
 
 				graphics.Dispose();
