@@ -93,7 +93,6 @@ namespace devDept.Eyeshot
         private projectionType iconsProjection;
         private TextureBase backgroundTexture;
         private TextureBase reflectionTexture;
-        private Dictionary<shaderType, IShaderTechnique> reflectionShaders;
 
         /// <summary>
         /// Gets the camera a viewport that has none gets.
