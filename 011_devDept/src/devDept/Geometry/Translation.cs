@@ -23,7 +23,7 @@ namespace devDept.Geometry
 
 		/// <summary>
 		/// Gets the message named <paramref name="name"/> from the library's string table of
-		/// <paramref name="version"/>; where no such table is embedded, the name is the message.
+		/// <paramref name="version"/>; null where no such table is embedded.
 		/// </summary>
 		internal static string String(string name, string version)
 		{
@@ -35,7 +35,7 @@ namespace devDept.Geometry
 			catch (System.Resources.MissingManifestResourceException)
 			{
 			}
-			return text ?? name;
+			return text;
 		}
 
 		/// <summary>Deserialization constructor.</summary>
