@@ -149,3 +149,64 @@ internal struct WeakString
         Assign(null);
     }
 }
+
+/// <summary>The slot a <see cref="WeakString"/> keeps its shared refs entry in.</summary>
+internal sealed class StringHolder
+{
+    internal StringRefs esl;
+}
+
+/// <summary>Weak references to one string value and the lock guarding its stored data.</summary>
+internal sealed class StringRefs
+{
+    internal WeakReference dfx;
+    internal WeakReference dfy;
+    internal StringLock dfz;
+}
+
+/// <summary>Lock object, stored data and state flags of one refs entry.</summary>
+internal sealed class StringLock
+{
+    internal readonly object eyo = new object();
+    internal byte[] eyp;
+    internal bool eyq;
+    internal bool eyr;
+}
+
+/// <summary>Value of the intern table: the refs entry every holder of an equal string shares.</summary>
+internal sealed class InternEntry
+{
+    internal readonly string value;
+    internal readonly StringRefs dlr;
+    internal readonly StringLock lockObject;
+
+    internal InternEntry(string value, StringRefs refs, StringLock lockObject)
+    {
+        this.value = value;
+        dlr = refs;
+        this.lockObject = lockObject;
+    }
+}
+
+/// <summary>Makes and releases the refs entries of <see cref="WeakString"/>.</summary>
+internal static class StringPool
+{
+    internal static StringRefs eyi(string value)
+    {
+        if (value == null)
+            return null;
+
+        return new StringRefs() { dfz = new StringLock(), dfx = new WeakReference(value), dfy = new WeakReference(value, true) };
+    }
+
+    // The original string is left to the collector; no copy of it is kept.
+    internal static void eyl(string original)
+    {
+    }
+
+    // Rebuilding a string from stored data is not part of this code base.
+    internal static string eyk(byte[] data, bool flag)
+    {
+        throw new NotSupportedException();
+    }
+}

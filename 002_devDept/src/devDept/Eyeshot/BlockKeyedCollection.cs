@@ -87,5 +87,27 @@ namespace devDept.Eyeshot {
             // refers to a contained block.
             acfj(Block.acem);
         }
+
+        /// <summary>
+        /// Frees the graphics resources of the entities of the blocks; the root block keeps its
+        /// own unless <paramref name="freeAll"/> is set.
+        /// </summary>
+        internal void FreeGraphicsResources(bool freeAll)
+        {
+            Block root = RootBlock;
+            foreach (Block block in this)
+            {
+                if (freeAll || block != root)
+                    block.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Releases the drawing resources of the entities of every block.
+        /// </summary>
+        internal void FinalizeSymbolResources()
+        {
+            FreeGraphicsResources(true);
+        }
     }
 }

@@ -263,7 +263,7 @@ namespace devDept.Eyeshot {
         private bool isDesignTimeMode;
 
         internal BoundingBoxSettings BoundingBox;
-        private ButtonSettings buttonStyle;
+        private devDept.Eyeshot.Control.ButtonSettings buttonStyle;
         private bool isButtonHovered;
         internal devDept.Eyeshot.LightSettings[] Lights;
         /// <summary>

@@ -150,7 +150,7 @@ namespace devDept.Eyeshot
 		}
 
 		[Category("Environment - User Interface")]
-		public ButtonSettings ButtonStyle
+		public devDept.Eyeshot.Control.ButtonSettings ButtonStyle
 		{
 			get { return buttonStyle; }
 			set
@@ -744,7 +744,7 @@ namespace devDept.Eyeshot
 				renderContext.MakeCurrent();
 
 				GetBackgroundElement().ReleaseShape();
-				manipulationGuard.FreeResources();
+				manipulationGuard.FreeGraphicsResources();
 				foreach (ClippingPlaneBase cp in ClippingPlanes)
 					((ClippingPlane)cp).Dispose();
 
@@ -1342,7 +1342,7 @@ namespace devDept.Eyeshot
 			else
 				viewport.CompileNavigationSymbol(defaultTexture);
 
-			if (GetBackgroundElement().Visible && GetBackgroundElement().Shape.RegenMode != backFaceRegenModeType.Never)
+			if (GetBackgroundElement().Visible && GetBackgroundElement().Shape.RegenMode != devDept.Eyeshot.Entities.regenType.NotNeeded)
 				GetBackgroundElement().Shape.Regen(renderContext, 1f);
 
 			manipulationGuard.Owner = this;

@@ -396,6 +396,7 @@ namespace devDept.Graphics
         VFragWireframe = 102,
         VectorWithQuadsVerticalGradient = 103,
         Vertices = 104,
+        Simple = 105,
     }
 
     public enum shadowType : int

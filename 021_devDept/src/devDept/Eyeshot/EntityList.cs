@@ -140,6 +140,15 @@ namespace devDept.Eyeshot
 		/// Removes the entity at <paramref name="index"/>; the caller keeps it and its graphics
 		/// resources.
 		/// </summary>
+		/// <summary>
+		/// Marks every entity to be regenerated and compiled again before it is drawn.
+		/// </summary>
+		internal void InitRegen()
+		{
+			foreach (Entity entity in this)
+				entity.RegenMode = regenType.RegenAndCompile;
+		}
+
 		internal void RemoveAtNoDispose(int index)
 		{
 			baseList.RemoveAt(index);

@@ -92,5 +92,26 @@ namespace devDept.Eyeshot
 			if (entity != null)
 				entity.LayerName = layerName;
 		}
+
+		/// <summary>
+		/// Ends a batch of additions: every layer the given entities name is made sure to be in the
+		/// collection, visible as given by <paramref name="visible"/>; nothing happens for null.
+		/// </summary>
+		internal void EndUpdate(IEnumerable<Entity> entities, bool visible)
+		{
+			if (entities == null)
+				return;
+
+			foreach (Entity entity in entities)
+				SelectLayerAccordingToEntityLayerName(entity, visible);
+		}
+
+		/// <summary>
+		/// Releases the drawing resources of the layers; a layer holds none of its own, its
+		/// entities free theirs.
+		/// </summary>
+		internal void FinalizeSymbolResources()
+		{
+		}
 	}
 }

@@ -36,5 +36,30 @@ namespace devDept.Eyeshot
 			foreach (Material material in Items)
 				material.SetTexture(renderContext);
 		}
+
+		/// <summary>
+		/// Makes the textures of every material again in the drawing context of <paramref name="environment"/>.
+		/// </summary>
+		internal void Regen(Environment environment)
+		{
+			if (environment.renderContext == null)
+				return;
+
+			foreach (Material material in Items)
+				material.SetTexture(environment.renderContext);
+		}
+
+		/// <summary>
+		/// Releases the textures of every material.
+		/// </summary>
+		internal void FinalizeSymbolResources()
+		{
+			foreach (Material material in Items)
+			{
+				material.Texture?.Dispose();
+				material.AlphaMap?.Dispose();
+				material.EnvironmentMappingTexture?.Dispose();
+			}
+		}
 	}
 }

@@ -79,5 +79,28 @@ namespace devDept.Eyeshot
 		/// Maximum corner of the scene box the workspace computed last.
 		/// </summary>
 		internal Point3D SceneBoxMax { get; set; }
+
+		/// <summary>
+		/// The label drawing the box and its sizes; null while none is made.
+		/// </summary>
+		internal Control.Labels.Label Shape { get; set; }
+
+		/// <summary>
+		/// Frees the graphics resources of the shape and keeps it, to be compiled again.
+		/// </summary>
+		internal void ReleaseShape()
+		{
+			Shape?.Dispose();
+		}
+
+		/// <summary>
+		/// Frees the shape and lets go of it and of the workspace.
+		/// </summary>
+		public void Dispose()
+		{
+			ReleaseShape();
+			Shape = null;
+			ParentWorkspace = null;
+		}
 	}
 }

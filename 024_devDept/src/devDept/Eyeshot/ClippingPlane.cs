@@ -50,5 +50,14 @@ namespace devDept.Eyeshot
 
         /// <summary>The mesh that caps the section of closed solids the plane cuts; null while there is none.</summary>
         internal devDept.Eyeshot.Entities.Mesh clippingPlaneMesh;
+
+        /// <summary>
+        /// Frees the capping mesh; a new one is made when the plane cuts again.
+        /// </summary>
+        public void Dispose()
+        {
+            clippingPlaneMesh?.Dispose();
+            clippingPlaneMesh = null;
+        }
     }
 }

@@ -28,5 +28,12 @@ namespace devDept.Eyeshot
         public bool ScaleLineWeight { get; set; }
 
         public Point Offset { get; set; }
+
+        /// <summary>
+        /// Releases what the glass holds for drawing; its settings hold no graphics resources of their own.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 }

@@ -13,6 +13,20 @@ namespace devDept.Eyeshot
         /// <summary>The viewport the handles were last compiled for.</summary>
         internal Viewport ParentViewport { get; set; }
 
+        /// <summary>The environment whose selected entities the handles edit.</summary>
+        internal Environment Owner { get; set; }
+
+        /// <summary>
+        /// Gets the handles ready to be drawn in <paramref name="owner"/>: they are compiled again
+        /// before they are next drawn.
+        /// </summary>
+        internal void CompileNavigationSymbol(Environment owner, devDept.Graphics.TextureBase texture)
+        {
+            Owner = owner;
+            foreach (Entity ent in Entities)
+                ent.RegenMode = regenType.CompileOnly;
+        }
+
         /// <summary>
         /// Starts editing the entities selected in the owner workspace from the given
         /// transformation and shows the handles.

@@ -19,5 +19,39 @@ namespace devDept.Graphics
 		{
 			get { return Shaders != null && Shaders.TryGetValue(CurrentShader, out IShaderTechnique technique) ? technique : null; }
 		}
+
+		/// <summary>
+		/// Builds the standard shader techniques for the given shadow quality and lights into <paramref name="shaders"/>.
+		/// </summary>
+		public abstract void InitStandardShaders(realisticShadowQualityType shadowQuality, ref Dictionary<shaderType, IShaderTechnique> shaders, devDept.Eyeshot.LightSettings[] lights);
+
+		/// <summary>
+		/// Builds the shader used to blur shadows and effects.
+		/// </summary>
+		public abstract void InitBlurShader();
+
+		/// <summary>
+		/// Disposes the techniques of <paramref name="shaders"/> and sets it to null.
+		/// </summary>
+		public void CleanUpShaders(ref Dictionary<shaderType, IShaderTechnique> shaders)
+		{
+			if (shaders == null)
+				return;
+
+			foreach (IShaderTechnique technique in shaders.Values)
+				(technique as System.IDisposable)?.Dispose();
+
+			shaders = null;
+		}
+
+		/// <summary>
+		/// Resizes the shadow maps to the control size and quality; <paramref name="resized"/> tells whether they were rebuilt.
+		/// </summary>
+		public abstract void ResizeShadowMaps(System.Drawing.Size size, realisticShadowQualityType shadowQuality, ref bool resized);
+
+		/// <summary>
+		/// Builds the environment map of <paramref name="image"/>, null when there is no image.
+		/// </summary>
+		public abstract IEnvironment CompileEnvironment(System.Drawing.Image image);
 	}
 }

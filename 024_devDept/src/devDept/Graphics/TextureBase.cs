@@ -60,6 +60,14 @@ namespace devDept.Graphics
         {
         }
 
+        /// <summary>
+        /// Releases the graphics memory of the texture.
+        /// </summary>
+        public virtual void FreeResources()
+        {
+            Dispose();
+        }
+
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             info.AddValue("Size", Size);

@@ -166,6 +166,28 @@ namespace devDept.Eyeshot.Control
 		#endregion
 		
 		
+		#region Appearance
+		[System.ComponentModel.Description("The button fill color.")]
+		public System.Drawing.Color Color { get; set; }
+
+		[System.ComponentModel.Description("Whether the button background is drawn.")]
+		public bool Visible { get; set; }
+
+		// False once the style changed and the corner images must be built again.
+		private bool _compiled;
+
+		internal void SetCompiled(bool value)
+		{
+			_compiled = value;
+		}
+
+		internal bool IsCompiled()
+		{
+			return _compiled;
+		}
+		#endregion
+
+
 		#region SerializationMethods
 		internal bool HasModifiedValues()
 		{

@@ -112,6 +112,14 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Redraws the parent environment once its viewports changed size or layout.
+        /// </summary>
+        internal void Resize()
+        {
+            ParentEnvironment?.Invalidate();
+        }
+
+        /// <summary>
         /// Lets go of the environment and workspace the bar belongs to.
         /// </summary>
         public void Dispose()
