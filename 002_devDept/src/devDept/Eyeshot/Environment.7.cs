@@ -191,7 +191,7 @@ namespace devDept.Eyeshot
             /// </summary>
             internal bool IsOverToolBar(ToolBar toolBar)
             {
-                return toolBar.aigm(mouseEventArgs.X, mouseEventArgs.Y);
+                return toolBar.Contains(mouseEventArgs.X, mouseEventArgs.Y);
             }
 
             #endregion
@@ -532,9 +532,9 @@ namespace devDept.Eyeshot
                 RegenParamsForAttributes = new RegenParams(0, environment);
                 CompileParamsForAttributes = new CompileParams(environment);
 
-                // Environment is assigned just before adar is called with the same instance.
+                // Environment is assigned just before SetEnvironment is called with the same instance.
                 Environment = environment;
-                GfxParams.adar(environment);
+                GfxParams.SetEnvironment(environment);
             }
 
             #endregion
@@ -553,9 +553,9 @@ namespace devDept.Eyeshot
             #region Constructors
 
             /// <summary>
-            /// The screen-to-world value comes from the viewport's ajxk, not from a parameter.
+            /// The screen-to-world value comes from the viewport's WorldPerPixel, not from a parameter.
             /// </summary>
-            public DrawEntitiesParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, DrawParams drawParams, GfxAttributes gfxAttributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatusMode, bool planarReflections) : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, viewport.ajxk, entList, drawParams, gfxAttributes, parentSelected, simplify, shaderParams, blockRefTransform, selectionStatusMode, planarReflections)
+            public DrawEntitiesParams(Environment environment, Viewport viewport, float lineWeightFactor, float selectionLineWeightScaleFactor, IList<Entity> entList, DrawParams drawParams, GfxAttributes gfxAttributes, bool parentSelected, bool simplify, ShaderParameters shaderParams, bool drawZBufferOnly, Transformation blockRefTransform, selectionStatusType selectionStatusMode, bool planarReflections) : base(environment, viewport, lineWeightFactor, selectionLineWeightScaleFactor, viewport.WorldPerPixel, entList, drawParams, gfxAttributes, parentSelected, simplify, shaderParams, blockRefTransform, selectionStatusMode, planarReflections)
             {
                 this.drawZBufferOnly = drawZBufferOnly;
             }
@@ -615,7 +615,7 @@ namespace devDept.Eyeshot
                 ShaderParameters shaderParams, Transformation blockRefTransform,
                 DrawForSelectionEntityDelegate drawCallBack, bool selectableOnly = true,
                 bool leafSelection = false, bool internalSelection = false) : base(environment, viewport, 0,
-                selectionLineWeightScaleFactor, viewport.ajxk, entList, new GfxDrawForSelectionParams(environment.ParentStack),
+                selectionLineWeightScaleFactor, viewport.WorldPerPixel, entList, new GfxDrawForSelectionParams(environment.ParentStack),
                 attributes, false, false, shaderParams, blockRefTransform, selectionStatusType.Permanent, false)
             {
                 SelectableOnly = selectableOnly;
@@ -847,7 +847,7 @@ namespace devDept.Eyeshot
 
                     if (value != null)
                     {
-                        environment = viewport.ajxg;
+                        environment = viewport.ParentEnvironment;
                         UpdateViewFrame();
                     }
                     else

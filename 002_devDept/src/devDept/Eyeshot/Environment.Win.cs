@@ -347,6 +347,19 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// A point of a loop rotated into the XY plane that keeps the index of its vertex in the vertex list.
+        /// </summary>
+        internal sealed class MeshVertex : Point2D
+        {
+            internal readonly int Index;
+
+            internal MeshVertex(int index, Point2D point) : base(point.X, point.Y)
+            {
+                Index = index;
+            }
+        }
+
+        /// <summary>
         /// Picks the loop whose interior holds the first vertex of every other loop. The candidate
         /// starts at 0. When a loop's first vertex falls outside it, the next index becomes the
         /// candidate and the scan restarts from loop 0. Returns -1 when no loop passes, and 0 for a
@@ -634,6 +647,22 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Gets a reference to the open block (the root block while none is opened) at its base
+        /// point, in the scene frame of the active camera: fitting it covers all the block holds.
+        /// </summary>
+        internal BlockReference GetRootEntity()
+        {
+            Block b = OpenBlocks.Peek().Block;
+
+            Transformation t = new devDept.Geometry.Translation(b.BasePoint.X, b.BasePoint.Y, b.BasePoint.Z);
+            Transformation sceneInverted = GetActiveViewport().Camera.SceneTransformationInverted;
+            if (sceneInverted != null)
+                t = sceneInverted * t;
+
+            return new ParentBlockReference(t, b.Name) { LayerName = LayerCollection.GetDefaultLayerName(), RegenMode = regenType.RegenAndCompile };
+        }
+
+        /// <summary>
         /// Zooms to fit the leaf entities of the active (enterable) layout block.
         /// </summary>
         public virtual void ZoomFitSelectedLeaves()
@@ -851,6 +880,16 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Occurs when the control is double-tapped while multi-touch is ready.
+        /// </summary>
+        public event MouseEventHandler MultiTouchDoubleClick;
+
+        private void ProcessDoubleClick(MouseEventArgs e)
+        {
+            MultiTouchDoubleClick?.Invoke(this, e);
+        }
+
+        /// <summary>
         /// DoubleClick event function.
         /// </summary>
         /// <param name="e"></param>
@@ -1007,7 +1046,7 @@ namespace devDept.Eyeshot
                 {
                     foreach (var label in viewport.Labels)
                     {
-                        if (label.SelectionInfo.ContainsState.IsFlagSet(status))
+                        if (label.GetSelectionInfoItem().SelectionInfo.IsFlagSet(status))
                             items.Add(new SelectedItem(label));
                         // Every label is deselected, whether or not it was in the given status.
                         label.Selected = false;
@@ -1066,7 +1105,7 @@ namespace devDept.Eyeshot
                 switch (entity)
                 {
                     case Mesh mesh:
-                        CollectFlaggedItems(status, entity, mesh.TrianglesInfo, items);
+                        CollectFlaggedItems(status, entity, mesh.FacesSelectionInfo, items);
                         break;
                 }
 

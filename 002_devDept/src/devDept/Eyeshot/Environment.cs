@@ -127,7 +127,7 @@ namespace devDept.Eyeshot {
         private devDept.Graphics.TextureBase[] secondaryBuffers;
         internal Camera.CameraSharedData CameraRig;
         private string statusText;
-        private devDept.Graphics.EntityGraphicsData entityGraphics;
+        private devDept.Graphics.EntityGraphicsData environmentEntities = new devDept.Graphics.EntityGraphicsData();
 
         private bool isCursorHidden;
         private bool isSelecting;

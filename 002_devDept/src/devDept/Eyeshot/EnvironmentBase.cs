@@ -545,6 +545,38 @@ namespace devDept.Eyeshot
 
 			Invalidate();
 		}
+
+		/// <summary>
+		/// Runs <paramref name="workUnit"/> in the background, with the progress bar over the active
+		/// viewport. Only one unit runs at a time: a call while one is running throws.
+		/// </summary>
+		public void StartWork(WorkUnit workUnit)
+		{
+			if (backgroundWorker.IsBusy)
+				throw new InvalidOperationException();
+
+			if (progressBar != null)
+			{
+				progressBar.ViewportIndex = GetActiveViewportIndex();
+				progressBar.Value = 0;
+			}
+
+			// Stored before the worker starts, so the completed handler always reaches it.
+			currentWorkUnit = workUnit;
+			backgroundWorker.RunWorkerAsync(workUnit);
+		}
+
+		/// <summary>
+		/// Cancels the running work, if any, and waits until the worker has stopped.
+		/// </summary>
+		internal void StopWork()
+		{
+			if (backgroundWorker.IsBusy)
+			{
+				backgroundWorker.CancelAsync();
+				workerStoppedEvent.WaitOne();
+			}
+		}
 #endregion
 #region Blocks
 		/// <summary>
@@ -1195,6 +1227,9 @@ namespace devDept.Eyeshot
 
 			if (!suppressLayoutCheck && viewports.Count == 0)
 				viewports.Add(GetDefaultViewport());
+
+			foreach (Viewport viewport in viewports)
+				viewport.ParentEnvironment = this;
 
 			OnViewportsInitialized();
 		}

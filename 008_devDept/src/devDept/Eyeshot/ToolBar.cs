@@ -61,5 +61,18 @@ namespace devDept.Eyeshot
         {
             get { return this; }
         }
+
+        /// <summary>
+        /// Gets or sets the rectangle, in pixels of the control, the toolbar was last drawn in.
+        /// </summary>
+        internal Rectangle Bounds { get; set; }
+
+        /// <summary>
+        /// Tells whether the point (in pixels of the control) is on the visible toolbar.
+        /// </summary>
+        internal bool Contains(int x, int y)
+        {
+            return Visible && Bounds.Contains(x, y);
+        }
     }
 }

@@ -163,5 +163,14 @@ namespace devDept.Eyeshot
         public Material InsideMaterial { get; set; }
 
         public Material InsideSelectionMaterial { get; set; }
+
+        /// <summary>
+        /// Takes from <paramref name="environment"/> the layers and the selection color the entities are drawn with.
+        /// </summary>
+        internal void SetEnvironment(Environment environment)
+        {
+            Layers = environment.LayerCollection;
+            SelectionColor = environment.SelectionColor;
+        }
     }
 }

@@ -594,11 +594,11 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// Gets the render context of the workspace, null before it has one.
+        /// Gets the render context of the workspace (or environment), null before it has one.
         /// </summary>
         private Graphics.RenderContextBase RenderContext
         {
-            get { return ParentWorkspace != null ? ParentWorkspace.RenderContext : null; }
+            get { return ParentWorkspace != null ? ParentWorkspace.RenderContext : ParentEnvironment?.renderContext; }
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace devDept.Eyeshot.Control
 		
 		#region Appearance
 		[System.ComponentModel.Description("The button fill color.")]
-		public System.Drawing.Color Color { get; set; }
+		public System.Windows.Media.Brush Color { get; set; }
 
 		[System.ComponentModel.Description("Whether the button background is drawn.")]
 		public bool Visible { get; set; }
