@@ -82,6 +82,24 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// The area of the page the printer can print on, in hundredths of an inch, turned with
+        /// the page when it is printed in landscape.
+        /// </summary>
+        internal sealed class PrintAreaHelper
+        {
+            internal PrintAreaHelper(PrintPageEventArgs e)
+            {
+                RectangleF area = e.PageSettings.PrintableArea;
+                if (e.PageSettings.Landscape)
+                    area = new RectangleF(area.Y, area.X, area.Height, area.Width);
+
+                PrintableArea = Rectangle.Truncate(area);
+            }
+
+            internal Rectangle PrintableArea { get; }
+        }
+
+        /// <summary>
         /// Preview draws within the page margins, while real printing uses the printable area that
         /// PrintAreaHelper reports for the printer.
         /// </summary>

@@ -404,6 +404,15 @@ namespace devDept.Eyeshot
 			FontData.Clear();
 		}
 
+		/// <summary>
+		/// Makes the glyph cache the text entities are drawn with, empty, when there is none.
+		/// </summary>
+		internal void InitializeCharDefs()
+		{
+			if (FontData == null)
+				FontData = new FontDataDictionary();
+		}
+
 		internal void DisposeStandardShaders()
 		{
 			renderContext.CleanUpShaders(ref StandardShaders);
