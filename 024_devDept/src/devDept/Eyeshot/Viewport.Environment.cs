@@ -43,6 +43,15 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Frees the graphics resources of the labels of the viewport, before its render context goes.
+        /// </summary>
+        internal void ReleaseKernelResources()
+        {
+            foreach (Control.Labels.Label label in Labels)
+                label.Dispose();
+        }
+
+        /// <summary>
         /// Sets the camera projection and model view for the current size of the viewport.
         /// </summary>
         internal void UpdateViewport()
