@@ -127,7 +127,7 @@ namespace devDept.Eyeshot {
         private devDept.Graphics.TextureBase[] secondaryBuffers;
         internal Camera.CameraSharedData CameraRig;
         private string statusText;
-        private devDept.Graphics.EntityGraphicsData entityGraphics;
+        private devDept.Graphics.EntityGraphicsData environmentEntities = new devDept.Graphics.EntityGraphicsData();
 
         private bool isCursorHidden;
         private bool isSelecting;
@@ -263,7 +263,7 @@ namespace devDept.Eyeshot {
         private bool isDesignTimeMode;
 
         internal BoundingBoxSettings BoundingBox;
-        private ButtonSettings buttonStyle;
+        private devDept.Eyeshot.Control.ButtonSettings buttonStyle;
         private bool isButtonHovered;
         internal devDept.Eyeshot.LightSettings[] Lights;
         /// <summary>

@@ -150,7 +150,7 @@ namespace devDept.Eyeshot
 		}
 
 		[Category("Environment - User Interface")]
-		public ButtonSettings ButtonStyle
+		public devDept.Eyeshot.Control.ButtonSettings ButtonStyle
 		{
 			get { return buttonStyle; }
 			set
@@ -404,6 +404,15 @@ namespace devDept.Eyeshot
 			FontData.Clear();
 		}
 
+		/// <summary>
+		/// Makes the glyph cache the text entities are drawn with, empty, when there is none.
+		/// </summary>
+		internal void InitializeCharDefs()
+		{
+			if (FontData == null)
+				FontData = new FontDataDictionary();
+		}
+
 		internal void DisposeStandardShaders()
 		{
 			renderContext.CleanUpShaders(ref StandardShaders);
@@ -544,6 +553,38 @@ namespace devDept.Eyeshot
 				currentWorkUnit = null;
 
 			Invalidate();
+		}
+
+		/// <summary>
+		/// Runs <paramref name="workUnit"/> in the background, with the progress bar over the active
+		/// viewport. Only one unit runs at a time: a call while one is running throws.
+		/// </summary>
+		public void StartWork(WorkUnit workUnit)
+		{
+			if (backgroundWorker.IsBusy)
+				throw new InvalidOperationException();
+
+			if (progressBar != null)
+			{
+				progressBar.ViewportIndex = GetActiveViewportIndex();
+				progressBar.Value = 0;
+			}
+
+			// Stored before the worker starts, so the completed handler always reaches it.
+			currentWorkUnit = workUnit;
+			backgroundWorker.RunWorkerAsync(workUnit);
+		}
+
+		/// <summary>
+		/// Cancels the running work, if any, and waits until the worker has stopped.
+		/// </summary>
+		internal void StopWork()
+		{
+			if (backgroundWorker.IsBusy)
+			{
+				backgroundWorker.CancelAsync();
+				workerStoppedEvent.WaitOne();
+			}
 		}
 #endregion
 #region Blocks
@@ -744,7 +785,7 @@ namespace devDept.Eyeshot
 				renderContext.MakeCurrent();
 
 				GetBackgroundElement().ReleaseShape();
-				manipulationGuard.FreeResources();
+				manipulationGuard.FreeGraphicsResources();
 				foreach (ClippingPlaneBase cp in ClippingPlanes)
 					((ClippingPlane)cp).Dispose();
 
@@ -1196,6 +1237,9 @@ namespace devDept.Eyeshot
 			if (!suppressLayoutCheck && viewports.Count == 0)
 				viewports.Add(GetDefaultViewport());
 
+			foreach (Viewport viewport in viewports)
+				viewport.ParentEnvironment = this;
+
 			OnViewportsInitialized();
 		}
 
@@ -1342,7 +1386,7 @@ namespace devDept.Eyeshot
 			else
 				viewport.CompileNavigationSymbol(defaultTexture);
 
-			if (GetBackgroundElement().Visible && GetBackgroundElement().Shape.RegenMode != backFaceRegenModeType.Never)
+			if (GetBackgroundElement().Visible && GetBackgroundElement().Shape.RegenMode != devDept.Eyeshot.Entities.regenType.NotNeeded)
 				GetBackgroundElement().Shape.Regen(renderContext, 1f);
 
 			manipulationGuard.Owner = this;

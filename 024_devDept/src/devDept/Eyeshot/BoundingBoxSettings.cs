@@ -130,5 +130,28 @@ namespace devDept.Eyeshot
 			if (dashed)
 				renderContext.EnableLineStipple(false);
 		}
+
+		/// <summary>
+		/// The label drawing the box and its sizes; null while none is made.
+		/// </summary>
+		internal Control.Labels.Label Shape { get; set; }
+
+		/// <summary>
+		/// Frees the graphics resources of the shape and keeps it, to be compiled again.
+		/// </summary>
+		internal void ReleaseShape()
+		{
+			Shape?.Dispose();
+		}
+
+		/// <summary>
+		/// Frees the shape and lets go of it and of the workspace.
+		/// </summary>
+		public void Dispose()
+		{
+			ReleaseShape();
+			Shape = null;
+			ParentWorkspace = null;
+		}
 	}
 }

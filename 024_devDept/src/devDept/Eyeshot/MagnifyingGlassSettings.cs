@@ -47,5 +47,12 @@ namespace devDept.Eyeshot
         {
             return Size != defaults.Size || Factor != defaults.Factor || ScaleLineWeight != defaults.ScaleLineWeight || Offset != defaults.Offset;
         }
+
+        /// <summary>
+        /// Releases what the glass holds for drawing; its settings hold no graphics resources of their own.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 }
