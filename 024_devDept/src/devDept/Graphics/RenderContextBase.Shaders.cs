@@ -31,20 +31,6 @@ namespace devDept.Graphics
 		public abstract void InitBlurShader();
 
 		/// <summary>
-		/// Disposes the techniques of <paramref name="shaders"/> and sets it to null.
-		/// </summary>
-		public void CleanUpShaders(ref Dictionary<shaderType, IShaderTechnique> shaders)
-		{
-			if (shaders == null)
-				return;
-
-			foreach (IShaderTechnique technique in shaders.Values)
-				(technique as System.IDisposable)?.Dispose();
-
-			shaders = null;
-		}
-
-		/// <summary>
 		/// Resizes the shadow maps to the control size and quality; <paramref name="resized"/> tells whether they were rebuilt.
 		/// </summary>
 		public abstract void ResizeShadowMaps(System.Drawing.Size size, realisticShadowQualityType shadowQuality, ref bool resized);
