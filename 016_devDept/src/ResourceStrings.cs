@@ -44,6 +44,33 @@ internal static partial class ResourceStrings
         return ResourceStrings.cache.TryGetValue(obj, out cached) ? cached : ResourceStrings.Decrypt(obj, true);
     }
 
+    /// <summary>
+    /// Message of the selection by polygon refused while a polygon is still being drawn (the
+    /// entry the older workspace throws at the same check).
+    /// </summary>
+    internal static string BusyActionExceptionText
+    {
+        get { return GetString(-580825); }
+    }
+
+    /// <summary>
+    /// Message of the back-buffer pick refused while the view cannot be picked yet (the entry the
+    /// older workspace throws at the start of the same pick).
+    /// </summary>
+    internal static string ExceptionWaitSelectionByPointUntilRestart
+    {
+        get { return GetString(-580710); }
+    }
+
+    /// <summary>
+    /// Message of a selected item or entity that is not in this workspace's entities (the entry
+    /// the older workspace throws from the same two checks).
+    /// </summary>
+    internal static string SelectedEntityNotInList
+    {
+        get { return GetString(-580379); }
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private static string Decrypt(int obj, bool obj_)
     {

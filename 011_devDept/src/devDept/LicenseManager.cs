@@ -50,6 +50,19 @@ namespace devDept
         public static LicenseUsageMode UsageMode => System.ComponentModel.LicenseManager.UsageMode;
 
         /// <summary>
+        /// Whether the validated licence runs in offline mode; false while there is none.
+        /// </summary>
+        public static bool IsOffline
+        {
+            get
+            {
+                bool offline = false;
+                ReadOffline(ref offline);
+                return offline;
+            }
+        }
+
+        /// <summary>
         /// Unlocks type with serialNumber. A null serial number keeps the one given before, so
         /// the library's own Unlock(null) does not drop the application's key.
         /// </summary>
@@ -74,5 +87,7 @@ namespace devDept
         static partial void ReadEdition(ref licenseType edition);
 
         static partial void ReadDaysRemaining(ref int days);
+
+        static partial void ReadOffline(ref bool offline);
     }
 }

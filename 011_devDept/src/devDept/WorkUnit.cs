@@ -162,4 +162,15 @@ namespace devDept
 			return true;
 		}
 	}
+
+	/// <summary>
+	/// What a work reports with its progress besides the percentage: the text to show and
+	/// whether the progress runs continuously (no known end) rather than by steps.
+	/// </summary>
+	internal class WorkUnitUserState
+	{
+		public string Text;
+
+		public bool Continuous;
+	}
 }

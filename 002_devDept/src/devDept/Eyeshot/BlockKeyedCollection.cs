@@ -14,6 +14,20 @@ namespace devDept.Eyeshot {
         }
 
         // Summary:
+        //     Throws when blockName is taken by one of the blocks the workspace keeps beside its
+        //     document (its own block store and its extra blocks), whose names share the
+        //     document's namespace.
+        internal static void CheckBlockName(string blockName, devDept.Eyeshot.Control.Workspace workspace)
+        {
+            BlockKeyedCollection store = workspace.GetBlockCollection();
+            if (store != null && store.Contains(blockName))
+                throw new EyeshotException("The block name \"" + blockName + "\" cannot be added because the block names and layer names must be unique.");
+
+            if (workspace.ExtraBlocks != null && workspace.ExtraBlocks.Contains(blockName))
+                throw new EyeshotException("The block name \"" + blockName + "\" cannot be added because the block names and textstyle names must be unique.");
+        }
+
+        // Summary:
         //     Removes all blocks and resets the root block name used for assembling.
         public override sealed void Clear()
         {

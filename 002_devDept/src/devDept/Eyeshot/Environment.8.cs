@@ -524,7 +524,18 @@ namespace devDept.Eyeshot
             /// <summary>
             /// Center eye position
             /// </summary>
-            Center
+            Center,
+
+            /// <summary>
+            /// Center eye position, with the view seen from the front top, as the screen-space
+            /// overlays (origin symbols, selection overlay) are lit.
+            /// </summary>
+            FrontTop,
+
+            /// <summary>
+            /// The real camera position, or the temporary one while a rotation is going on.
+            /// </summary>
+            RealCameraOrAnotherLocationIfTemporalRotationIsActualized
         }
 
         public delegate void BoundingBoxChangedHandler(object sender);

@@ -70,6 +70,11 @@ namespace devDept.Eyeshot
 
         public Legend[] Legends { get; set; }
 
+        /// <summary>
+        /// Gets or sets the histogram the viewport shows; null for none.
+        /// </summary>
+        public Histogram Histogram { get; set; }
+
         public Grid[] Grids { get; set; }
 
         /// <summary>
@@ -159,6 +164,14 @@ namespace devDept.Eyeshot
         public Point ViewportToScreen(Point viewportPoint)
         {
             return new Point(viewportPoint.X + Location.X, viewportPoint.Y + Location.Y);
+        }
+
+        /// <summary>
+        /// Moves the mouse cursor to the point (x, y) of the viewport.
+        /// </summary>
+        internal void SetCursorPositionProgrammatically(int x, int y)
+        {
+            System.Windows.Forms.Cursor.Position = ParentWorkspace.PointToScreen(ViewportToScreen(new Point(x, y)));
         }
 
         /// <summary>

@@ -13,6 +13,12 @@ namespace devDept.Eyeshot
 	public partial class Camera : ICloneable
 	{
 		/// <summary>
+		/// Size in pixels of the points drawn in the viewport; on-screen drawing keeps half of it
+		/// as margin from the viewport border.
+		/// </summary>
+		public static float ViewportPointSize { get; set; } = 1f;
+
+		/// <summary>
 		/// How a perspective camera fits the scene when zooming to fit.
 		/// </summary>
 		public enum perspectiveFitType

@@ -77,14 +77,14 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Called for each item before it is added or inserted.
 		/// </summary>
-		internal virtual void InsertGeneric(T item, RegenOptions options = null, RegenMode2 mode = default(RegenMode2), int timeLimit = 0)
+		internal virtual void InsertGeneric(T item, RegenOptions options = null, RegenMode mode = default(RegenMode), int timeLimit = 0)
 		{
 		}
 
 		/// <summary>
 		/// Called for a range of items before they are added or inserted.
 		/// </summary>
-		internal virtual void PrepareForAddRange(IList<T> items, RegenOptions options = null, RegenMode2 mode = default(RegenMode2), int timeLimit = 0)
+		internal virtual void PrepareForAddRange(IList<T> items, RegenOptions options = null, RegenMode mode = default(RegenMode), int timeLimit = 0)
 		{
 			foreach (T item in items)
 				InsertGeneric(item, options, mode, timeLimit);
@@ -203,7 +203,7 @@ namespace devDept.Eyeshot
 	/// <summary>
 	/// How the items added to a list are regenerated: at once, or left for the next draw.
 	/// </summary>
-	public enum RegenMode2
+	public enum RegenMode
 	{
 		Immediate,
 		Deferred

@@ -28,5 +28,29 @@ namespace devDept.Eyeshot
         public bool ScaleLineWeight { get; set; }
 
         public Point Offset { get; set; }
+
+        /// <summary>
+        /// Whether the surface read back from the scene changed since the glass last took it.
+        /// </summary>
+        internal bool BufferChanged { get; private set; }
+
+        /// <summary>
+        /// The mouse position, in control coordinates, the glass is centered on.
+        /// </summary>
+        internal Point Location { get; private set; }
+
+        internal void SetBufferChanged(bool changed)
+        {
+            BufferChanged = changed;
+        }
+
+        /// <summary>
+        /// Moves the glass to the mouse position before the workspace draws it again.
+        /// </summary>
+        internal void PerformPreliminaryOperations(Control.Workspace workspace, Point location)
+        {
+            Location = location;
+            workspace.Invalidate();
+        }
     }
 }

@@ -24,6 +24,18 @@ namespace devDept.Eyeshot
         /// <summary>Factor the line weight of selected entities is multiplied by.</summary>
         public float LineWeightScaleFactor { get; set; }
 
+        /// <summary>Color of the inner part of the halo around selected entities.</summary>
+        public Color HaloInnerColor { get; set; } = Color.Yellow;
+
+        /// <summary>Color of the outer part of the halo around selected entities.</summary>
+        public Color HaloOuterColor { get; set; } = Color.FromArgb(128, Color.Yellow);
+
+        /// <summary>Width in pixels of the halo around selected polygons.</summary>
+        public int HaloWidthPolygons { get; set; } = 3;
+
+        /// <summary>Width in pixels of the halo around selected wires.</summary>
+        public int HaloWidthWires { get; set; } = 2;
+
         public static Color GetDefaultColor()
         {
             return Color.Yellow;

@@ -29,6 +29,17 @@ namespace devDept.Eyeshot
             Environment = environment;
         }
 
+        /// <summary>
+        /// Parameters of a traversal of <paramref name="blocks"/> made by <paramref name="workspace"/>, placed by <paramref name="transformation"/>.
+        /// </summary>
+        public TraversalParams(Control.Workspace workspace, BlockKeyedCollection blocks, Transformation transformation) : this(transformation, blocks)
+        {
+            Workspace = workspace;
+        }
+
+        /// <summary>The workspace walked; null when the traversal was not made by one.</summary>
+        public Control.Workspace Workspace { get; set; }
+
         /// <summary>Transformation from the current entity's space to the world; null for none.</summary>
         public Transformation Transformation { get; set; }
 

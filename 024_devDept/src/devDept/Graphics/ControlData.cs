@@ -56,6 +56,12 @@ namespace devDept.Graphics
         /// <summary>Use hardware acceleration even on devices reported as unfit.</summary>
         public bool ForceHardwareAcceleration { get; set; }
 
+        /// <summary>
+        /// Whether the graphics adapter in use is the best one of the machine; set by the back end
+        /// when it picks the adapter.
+        /// </summary>
+        public bool IsBestAdapterAvailable { get; set; }
+
         public bool UseShaders { get; set; }
 
         /// <summary>Master switch of the high quality shaders; turned off when they fail.</summary>

@@ -101,6 +101,15 @@ namespace devDept.Graphics
 
 		public abstract bool DepthForPostProcessingAvailable();
 
+		/// <summary>
+		/// Whether the depth for post-processing is available for a control of the given size: a
+		/// control with no area has none.
+		/// </summary>
+		public bool DepthForPostProcessingAvailable(Size controlSize)
+		{
+			return controlSize.Width > 0 && controlSize.Height > 0 && DepthForPostProcessingAvailable();
+		}
+
 		public abstract bool NeedsToCaptureDepth();
 
 		/// <summary>
@@ -274,6 +283,16 @@ namespace devDept.Graphics
 		public abstract void SetLineSize(float size, bool force = false, bool polygonLineMode = false);
 
 		public abstract void SetPointSize(float size, bool force = false, bool polygonLineMode = false);
+
+		/// <summary>
+		/// Gets the line width set last by <see cref="SetLineSize"/>.
+		/// </summary>
+		public abstract float CurrentLineWidth { get; }
+
+		/// <summary>
+		/// Gets the point size set last by <see cref="SetPointSize"/>.
+		/// </summary>
+		public abstract float CurrentPointSize { get; }
 
 		public abstract void SetupPolygonOffset(bool enable);
 
@@ -504,6 +523,7 @@ namespace devDept.Graphics
 
 		public abstract TextureBase CreateTexture2D(Image image, textureFilteringFunctionType minFilter, textureFilteringFunctionType magFilter, bool mipmaps, bool repeat, bool premultiply, bool flipY);
 
+
 		/// <summary>
 		/// Makes a texture with linear filtering and mipmaps.
 		/// </summary>
@@ -647,6 +667,39 @@ namespace devDept.Graphics
 		public abstract void DrawTriangles2D(Point2D[] vertices);
 
 		public abstract void DrawIndexedTriangles(VBOParamsBase vboParams);
+
+		/// <summary>
+		/// Draws a triangle list: every three vertices make one triangle.
+		/// </summary>
+		public abstract void DrawTriangles(Point3D[] vertices);
+
+		/// <summary>
+		/// Draws the points, each in its own color.
+		/// </summary>
+		public abstract void DrawPointsRGB(PointRGB[] vertices);
+
+		/// <summary>
+		/// Draws one point through the buffered point drawing.
+		/// </summary>
+		public abstract void DrawBufferedPoint(Point3D vertex);
+
+		/// <summary>
+		/// Reads the depth buffer inside the viewFrame (x, y, width, height), row by row, and gives
+		/// the value that stands for the far plane.
+		/// </summary>
+		public abstract short[] ReadDepthValues(int[] viewFrame, out int maxUnsignedShortValue);
+
+		/// <summary>
+		/// Compiles the shaders of the set that are not compiled yet for the current lights and
+		/// shadow quality, and makes sure their lights match the active ones.
+		/// </summary>
+		public abstract void CheckShadersAndLights(Dictionary<shaderType, IShaderTechnique> shaders, realisticShadowQualityType shadowQuality, BackgroundSettings background);
+
+		/// <summary>
+		/// Makes the given shader set the one the next <see cref="SetShader(shaderType, ShaderParameters, bool)"/>
+		/// calls pick from; with force the current shader is set again from the new set.
+		/// </summary>
+		public abstract void SetShaders(Dictionary<shaderType, IShaderTechnique> shaders, bool force, ShaderParameters shaderParams);
 
 		/// <summary>
 		/// Draws the primitives buffered since the last call.

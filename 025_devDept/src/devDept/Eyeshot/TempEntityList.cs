@@ -30,7 +30,7 @@ namespace devDept.Eyeshot
 		internal Point3D globalMin;
 		[System.NonSerialized]
 		internal Point3D globalMax;
-		internal override void InsertGeneric(Entities.Entity ent, RegenOptions options = null, RegenMode2 mode = default(RegenMode2), int timeLimit = 0)
+		internal override void InsertGeneric(Entities.Entity ent, RegenOptions options = null, RegenMode mode = default(RegenMode), int timeLimit = 0)
 		{
 			if (this.aiko() == null) return;
 
@@ -38,7 +38,7 @@ namespace devDept.Eyeshot
 			CombineBoundingBox(ent);
 		}
 
-		internal override void PrepareForAddRange(IList<Entities.Entity> entities, RegenOptions options = null, RegenMode2 mode = default(RegenMode2), int timeLimit = 0)
+		internal override void PrepareForAddRange(IList<Entities.Entity> entities, RegenOptions options = null, RegenMode mode = default(RegenMode), int timeLimit = 0)
 		{
 			if (this.aiko() == null) return;
 

@@ -199,6 +199,26 @@ namespace devDept.Eyeshot.Control
 			_isInvalidated = value;
 		}
 
+		private System.Drawing.SizeF _cornerImagesScaling;
+
+		/// <summary>
+		/// True once the screen scaling differs from the one the corner images were built for
+		/// (the first call counts as a change); null while the border is hidden, when there are no
+		/// corner images to rebuild.
+		/// </summary>
+		internal bool? detectScreenResolutionChangesIfApplicable()
+		{
+			if (!Visible)
+				return null;
+
+			System.Drawing.SizeF scaling = devDept.Geometry.Utility.GetScalingLevel();
+			if (scaling == _cornerImagesScaling)
+				return false;
+
+			_cornerImagesScaling = scaling;
+			return true;
+		}
+
 		internal bool HasNonDefaultValues()
 		{
 			// Colours are compared as ARGB integers after converting the brush back, against a

@@ -1235,6 +1235,33 @@ namespace devDept.Eyeshot.Control
             InternalDrawGdi(control, viewport, 1, 1, null, Point.Empty);
         }
 
+        private Point _drawOffset = Point.Empty;
+
+        /// <summary>
+        /// Legends belong to their viewport and are drawn in it whether it is the current one or not.
+        /// </summary>
+        internal bool ControlOverridesMe(bool isCurrentViewport, bool hasFocus)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Sets where the next <see cref="DrawScaled"/> places the legend: offset is in pixels of
+        /// the image drawn at scale, kept in viewport pixels; reset goes back to no offset.
+        /// </summary>
+        internal void SetDrawOffset(float scale, Point offset, bool reset)
+        {
+            _drawOffset = reset || scale == 0 ? Point.Empty : new Point((int)Math.Round(offset.X / scale), (int)Math.Round(offset.Y / scale));
+        }
+
+        /// <summary>
+        /// Draws the legend at the given scale, shifted by the offset set with <see cref="SetDrawOffset"/>.
+        /// </summary>
+        internal void DrawScaled(Workspace control, Viewport viewport, float scaleFactor, float viewportScaleRatio)
+        {
+            InternalDrawGdi(control, viewport, scaleFactor, viewportScaleRatio, null, _drawOffset);
+        }
+
         /// <summary>
         /// Draws the Legend using the 2D platform in .NET. Useful when the platform does not support the 3D API or when drawing optimization is needed.
         /// </summary>

@@ -16,5 +16,32 @@ namespace devDept.Eyeshot.Entities
 
             return Transformation * new Translation(-basePoint.X, -basePoint.Y, -basePoint.Z);
         }
+
+        /// <summary>
+        /// The full transformation of the reference, placed further by <paramref name="parentTransformation"/>
+        /// when one is given.
+        /// </summary>
+        public Transformation GetFullTransformation(BlockKeyedCollection blocks, Transformation parentTransformation)
+        {
+            Transformation full = GetFullTransformation(blocks);
+
+            return parentTransformation == null ? full : parentTransformation * full;
+        }
+
+        /// <summary>
+        /// While the reference is the one entered for editing: its full transformation composed
+        /// with the ones of the references entered before it (outermost on the left). Null
+        /// before it is entered.
+        /// </summary>
+        public Transformation AccumulatedParentsTransform { get; private set; }
+
+        /// <summary>
+        /// Takes over what the reference entered before it has accumulated, when it is entered
+        /// inside <paramref name="parent"/>; a null parent means it is entered at the root level.
+        /// </summary>
+        internal void PropagateParentAttributes(BlockReference parent, Control.Workspace workspace)
+        {
+            AccumulatedParentsTransform = GetFullTransformation(workspace.Blocks, parent?.AccumulatedParentsTransform);
+        }
     }
 }

@@ -35,7 +35,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 	internal void DrawBitmapAligned(int x, int y, Bitmap bitmap, ContentAlignment align, bool solidBlend, bool flipY)
 	{
 		// The texture lives only for this call and is disposed right after drawing.
-		TextureBase texture = renderContext.CreateTexture2D(bitmap, textureFilteringFunctionType.Nearest, textureFilteringFunctionType.Nearest, flipY: true, solidBlend, repeat: true, forReader: true);
+		TextureBase texture = renderContext.CreateTexture2D(bitmap, textureFilteringFunctionType.Nearest, textureFilteringFunctionType.Nearest, mipmaps: false, repeat: true, premultiply: !solidBlend, flipY: true);
 		DrawTextureAligned(renderContext, texture, x, y, align, flipY, forceSolidBlend: true, out var _);
 		texture.Dispose();
 	}
@@ -145,7 +145,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		// leak into later drawing.
 		renderContext.PushBlendState();
 		renderContext.SetState(blendStateType.SolidCustom);
-		TextureBase texture = renderContext.CreateTexture2D(image, textureFilteringFunctionType.Disabled, textureFilteringFunctionType.Disabled, flipY: true, forceSolidBlend: true, repeat: true, forReader: true);
+		TextureBase texture = renderContext.CreateTexture2D(image, textureFilteringFunctionType.Disabled, textureFilteringFunctionType.Disabled, mipmaps: false, repeat: true, premultiply: false, flipY: true);
 		DrawTexture(texture, x, y, ContentAlignment.BottomLeft, flipY: true);
 		renderContext.PopBlendState();
 		texture.Dispose();

@@ -233,7 +233,7 @@ namespace devDept.Eyeshot.Control
 				if (restoreCamera)
 				{
 					sim.ActiveViewport.DisplayMode= displayType.Shaded;
-					sim.Shaded.ShadowMode = shadowType.None;
+					sim.ShadedDisplaySettings.ShadowMode = shadowType.None;
 
 					// The legend array is created when it is missing or empty, so indexing
 					// Legends[0] below cannot fail.
