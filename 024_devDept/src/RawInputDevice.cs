@@ -269,6 +269,79 @@ internal sealed partial class RawInputDevice
 			Mouse3DButtonEventStart(button, workspace, info, postpone);
 	}
 
+	readonly float[] lastMotion = new float[6];
+
+	/// <summary>
+	/// Reads the raw input report <paramref name="target"/> and hands it on: a HID report of a
+	/// known device (one not known yet makes the devices be enumerated again) with id 1 carries
+	/// the translation (and the rotation too when 12 bytes long), id 2 the rotation, both raised as
+	/// a move of the six values scaled by the workspace's 3D mouse settings; ids 3 and 0x1c carry
+	/// the keys, 0x1d the keys with their paired view raised at once.
+	/// </summary>
+	void ExecuteTask_RAWINPUT_MouseEvent(int nInputCode, IntPtr target, Workspace workspace)
+	{
+		uint headerSize = (uint)Marshal.SizeOf(typeof(RawDeviceListEntry));
+		uint size = 0;
+
+		GetRawInputData(target, RID_INPUT, IntPtr.Zero, ref size, headerSize);
+		if (size == 0)
+			return;
+
+		IntPtr buffer = Marshal.AllocHGlobal((int)size);
+		try
+		{
+			if (GetRawInputData(target, RID_INPUT, buffer, ref size, headerSize) != size)
+				return;
+
+			RawDeviceListEntry header = (RawDeviceListEntry)Marshal.PtrToStructure(buffer, typeof(RawDeviceListEntry));
+			if (header.Type != RIM_TYPEHID)
+				return;
+
+			if (!Devices.Contains(header.DeviceHandle))
+				EnumerateDevices();
+
+			DeviceInfo info = (DeviceInfo)Devices[header.DeviceHandle];
+			RawMouseReport report = (RawMouseReport)Marshal.PtrToStructure(new IntPtr(buffer.ToInt64() + headerSize), typeof(RawMouseReport));
+			// The values follow the report id: the HID size and count (two ints) and the id byte.
+			long values = buffer.ToInt64() + headerSize + 9;
+
+			switch (report.ReportId)
+			{
+				case 1:
+					ReadAxes(values, 0);
+					if (report.Size >= 13)
+						ReadAxes(values + 6, 3);
+					workspace.RaiseMouse3DMove(this, new MoveEventArgs(ApplyMouse3DConfiguration((float[])lastMotion.Clone(), workspace)));
+					break;
+				case 2:
+					ReadAxes(values, 3);
+					workspace.RaiseMouse3DMove(this, new MoveEventArgs(ApplyMouse3DConfiguration((float[])lastMotion.Clone(), workspace)));
+					break;
+				case 3:
+				case 0x1c:
+					RAWINPUT_MouseEvent(buffer, workspace, info, false);
+					break;
+				case 0x1d:
+					RAWINPUT_MouseEvent(buffer, workspace, info, true);
+					break;
+			}
+		}
+		finally
+		{
+			Marshal.FreeHGlobal(buffer);
+		}
+	}
+
+	/// <summary>
+	/// Reads three little-endian 16-bit axis values at <paramref name="address"/> into the last
+	/// motion, from slot <paramref name="first"/> on.
+	/// </summary>
+	void ReadAxes(long address, int first)
+	{
+		for (int i = 0; i < 3; i++)
+			lastMotion[first + i] = Marshal.ReadInt16(new IntPtr(address + 2 * i));
+	}
+
 	/// <summary>
 	/// This method could be called from inside the realizations WndProc method
 	/// </summary>

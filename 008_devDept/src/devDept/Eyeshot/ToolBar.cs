@@ -55,6 +55,14 @@ namespace devDept.Eyeshot
         public double BackgroundBorderWidth { get; set; }
 
         /// <summary>
+        /// Toolbars belong to their viewport and are drawn in it whether it is the current one or not.
+        /// </summary>
+        internal bool ControlOverridesMe(bool isCurrentViewport, bool hasFocus)
+        {
+            return true;
+        }
+
+        /// <summary>
         /// Gets the toolbar itself, which the designer keeps to reuse it.
         /// </summary>
         public ToolBar Owner

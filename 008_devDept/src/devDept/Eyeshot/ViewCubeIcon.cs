@@ -147,5 +147,13 @@ namespace devDept.Eyeshot
         public Quaternion InitialRotation { get; set; }
 
         public bool ShowShadow { get; set; }
+
+        /// <summary>
+        /// The cube belongs to its viewport and is drawn in it whether it is the current one or not.
+        /// </summary>
+        internal bool ControlOverridesMe(bool isCurrentViewport, bool hasFocus)
+        {
+            return true;
+        }
     }
 }

@@ -175,6 +175,83 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Called before <see cref="DrawOverlay"/>, when the on-screen items are drawn over the
+        /// scene; override to draw custom items under the overlay.
+        /// </summary>
+        protected internal virtual void PreDrawOverlay(Workspace.DrawSceneParams data)
+        {
+        }
+
+        /// <summary>
+        /// Called when the on-screen items are drawn over the scene; override to draw custom items.
+        /// </summary>
+        protected internal virtual void DrawOverlay(Workspace.DrawSceneParams data)
+        {
+        }
+
+        /// <summary>
+        /// Called last, after the overlay and the magnifying glass are drawn; override to draw
+        /// custom items on top of everything.
+        /// </summary>
+        protected internal virtual void PostDrawOverlay(Workspace.DrawSceneParams data)
+        {
+        }
+
+        /// <summary>
+        /// Draws the selection rectangle from <paramref name="start"/> to <paramref name="end"/>
+        /// (control points) over <paramref name="viewport"/>, <paramref name="height"/> pixels high: filled
+        /// with the color of the selection kind and bordered with the same color made opaque.
+        /// </summary>
+        internal void DrawSelectionBox(Graphics.RenderContextBase renderContext, Viewport viewport, SelectionBoxColorsSettings colors, int height, actionType action, Point start, Point end)
+        {
+            Point a = viewport.ScreenToViewport(start);
+            Point b = viewport.ScreenToViewport(end);
+            float y1 = height - a.Y, y2 = height - b.Y;
+
+            Color color;
+            if (action == actionType.SelectVisibleByBox)
+                color = colors.Visible;
+            else if (action == actionType.SelectByBoxEnclosed)
+                color = colors.Enclosed;
+            else
+                color = colors.Crossing;
+
+            viewport.SetProjection2D(true, true, 0f, 0.001f);
+
+            renderContext.PushBlendState();
+            renderContext.SetState(Graphics.blendStateType.Blend);
+            renderContext.SetColorWireframe(color, true);
+            renderContext.DrawQuads2D(new float[] { a.X, y1, b.X, y1, b.X, y2, a.X, y2 });
+            renderContext.SetColorWireframe(Color.FromArgb(255, color), true);
+            renderContext.DrawLineStrip(new Point2D[] { new Point2D(a.X, y1), new Point2D(b.X, y1), new Point2D(b.X, y2), new Point2D(a.X, y2), new Point2D(a.X, y1) });
+            renderContext.PopBlendState();
+        }
+
+        /// <summary>
+        /// Makes the render context draw on this viewport (when <paramref name="setViewport"/>) and
+        /// sets its camera matrices for a control <paramref name="height"/> pixels high.
+        /// </summary>
+        internal void InitializeViewportSize(int height, bool setViewport)
+        {
+            if (setViewport)
+                SetViewport();
+
+            SetCameraMatrices(height, true);
+        }
+
+        /// <summary>
+        /// Makes the render context draw on this viewport with identity matrices, so that what is
+        /// drawn next is given in normalized device coordinates.
+        /// </summary>
+        internal void TranslateViewportToId(int height)
+        {
+            double[] identity = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
+
+            SetViewport();
+            RenderContext?.SetMatrices(identity, identity);
+        }
+
+        /// <summary>
         /// Saves the camera, to be put back by <see cref="RestoreView"/>.
         /// </summary>
         public void SaveView(out Camera savedView)

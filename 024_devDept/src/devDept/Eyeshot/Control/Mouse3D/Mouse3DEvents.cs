@@ -57,6 +57,35 @@ namespace devDept.Eyeshot.Control.Mouse3D
     /// </summary>
     public class ButtonEventArgs : EventArgs
     {
+        public ButtonEventArgs()
+        {
+        }
+
+        /// <summary>
+        /// The keys of <paramref name="button"/> pressed on <paramref name="device"/>; the key the
+        /// press stands for is the lowest one down (key n is bit n - 1 of the mask).
+        /// </summary>
+        public ButtonEventArgs(DeviceInfo device, Button button)
+        {
+            Device = device;
+            Button = button;
+
+            for (int bit = 0; bit < 32; bit++)
+            {
+                if ((button.Pressed & (1 << bit)) != 0)
+                {
+                    VirtualKey = (virtualKey)(bit + 1);
+                    break;
+                }
+            }
+        }
+
+        /// <summary>The device the keys belong to; null when it is not known.</summary>
+        public DeviceInfo Device { get; }
+
+        /// <summary>The keys down in the report.</summary>
+        public Button Button { get; }
+
         /// <summary>The key the press stands for.</summary>
         public virtualKey VirtualKey { get; set; } = virtualKey.V3DkNotAssigned;
     }
@@ -72,6 +101,31 @@ namespace devDept.Eyeshot.Control.Mouse3D
         }
 
         public float[] Values { get; }
+    }
+
+    /// <summary>
+    /// A connected 3D mouse: the name and handle the raw input gives it.
+    /// </summary>
+    public class DeviceInfo
+    {
+        public string DeviceName { get; set; }
+
+        public IntPtr DeviceHandle { get; set; }
+    }
+
+    /// <summary>
+    /// The keys down in a button report of a 3D mouse: the four bytes of the report make one
+    /// mask, the first byte holding keys 1 to 8.
+    /// </summary>
+    public class Button
+    {
+        public Button(byte a, byte b, byte c, byte d)
+        {
+            Pressed = a | (b << 8) | (c << 16) | (d << 24);
+        }
+
+        /// <summary>Mask of the keys down; 0 when all are up.</summary>
+        public int Pressed { get; }
     }
 
     public delegate void ButtonEventHandler(object sender, ButtonEventArgs e);
