@@ -36,6 +36,33 @@ namespace devDept.Eyeshot.Entities
         public Transformation AccumulatedParentsTransform { get; private set; }
 
         /// <summary>
+        /// Draws the entities of the block for selection through <paramref name="callBack"/>, placed
+        /// by the reference and with the reference on top of the parents of the draw; the list
+        /// drawn, the parents and the model view are given back afterwards.
+        /// </summary>
+        internal void DrawForSelection(Control.Workspace.DrawEntitiesParams myParams, Control.WorkspaceDrawForSelectionCallback callBack)
+        {
+            Block block;
+            if (myParams.Blocks == null || !myParams.Blocks.TryGetValue(BlockName, out block))
+                return;
+
+            Graphics.RenderContextBase renderContext = myParams.DrawParams.RenderContext;
+            Stack<BlockReference> parents = myParams.DrawParams.Parents;
+            IList<Entity> entities = myParams.entList;
+
+            parents?.Push(this);
+            renderContext.PushModelView();
+            renderContext.MultMatrixModelView(GetFullTransformation(myParams.Blocks));
+            myParams.entList = block.Entities;
+
+            callBack(myParams);
+
+            myParams.entList = entities;
+            renderContext.PopModelView();
+            parents?.Pop();
+        }
+
+        /// <summary>
         /// Takes over what the reference entered before it has accumulated, when it is entered
         /// inside <paramref name="parent"/>; a null parent means it is entered at the root level.
         /// </summary>
