@@ -47,7 +47,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Moves the glass to the mouse position before the workspace draws it again.
         /// </summary>
-        internal void PerformPreliminaryOperations(Control.Workspace workspace, Point location)
+        internal void PerformPreliminaryOperations(System.Windows.Forms.Control workspace, Point location)
         {
             Location = location;
             workspace.Invalidate();
