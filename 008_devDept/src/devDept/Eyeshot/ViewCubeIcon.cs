@@ -153,4 +153,13 @@ namespace devDept.Eyeshot
         /// </summary>
         internal object PickedEntity { get; set; }
     }
+
+        /// <summary>
+        /// The cube belongs to its viewport and is drawn in it whether it is the current one or not.
+        /// </summary>
+        internal bool ControlOverridesMe(bool isCurrentViewport, bool hasFocus)
+        {
+            return true;
+        }
+    }
 }

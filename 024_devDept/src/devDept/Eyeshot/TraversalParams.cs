@@ -38,6 +38,14 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Parameters of a traversal of <paramref name="blocks"/> made by <paramref name="workspace"/>, placed by <paramref name="transformation"/>.
+        /// </summary>
+        public TraversalParams(Control.Workspace workspace, BlockKeyedCollection blocks, Transformation transformation) : this(transformation, blocks)
+        {
+            Workspace = workspace;
+        }
+
+        /// <summary>
         /// Parameters of a traversal of the entities of <paramref name="parent"/>, entered already,
         /// looking references up in <paramref name="blocks"/>.
         /// </summary>

@@ -6,7 +6,7 @@ namespace devDept.Eyeshot.Entities
     /// The block reference that stands for the block the user has entered for editing: the scene
     /// is drawn through it, and callers tell it from ordinary references by its type.
     /// </summary>
-    public class ParentBlockReference : BlockReference
+    public partial class ParentBlockReference : BlockReference
     {
         public ParentBlockReference(Transformation transformation, string blockName)
             : base(transformation, blockName)
