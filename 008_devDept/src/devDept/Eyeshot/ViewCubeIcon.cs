@@ -152,7 +152,6 @@ namespace devDept.Eyeshot
         /// Gets or sets the part of the cube under the mouse, drawn highlighted; null for none.
         /// </summary>
         internal object PickedEntity { get; set; }
-    }
 
         /// <summary>
         /// The cube belongs to its viewport and is drawn in it whether it is the current one or not.

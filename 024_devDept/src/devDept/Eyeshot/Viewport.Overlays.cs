@@ -46,8 +46,6 @@ namespace devDept.Eyeshot
             ScaleBar = scaleBar;
         }
 
-        public Histogram Histogram { get; set; }
-
         /// <summary>
         /// Gets or sets the scale bar drawn on the viewport, null for none.
         /// </summary>

@@ -57,17 +57,6 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
-        /// The full transformation of the reference, placed further by <paramref name="parentTransformation"/>
-        /// when one is given.
-        /// </summary>
-        public Transformation GetFullTransformation(BlockKeyedCollection blocks, Transformation parentTransformation)
-        {
-            Transformation full = GetFullTransformation(blocks);
-
-            return parentTransformation == null ? full : parentTransformation * full;
-        }
-
-        /// <summary>
         /// While the reference is the one entered for editing: its full transformation composed
         /// with the ones of the references entered before it (outermost on the left). Null
         /// before it is entered.
@@ -107,7 +96,8 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         internal void PropagateParentAttributes(BlockReference parent, Control.Workspace workspace)
         {
-            AccumulatedParentsTransform = GetFullTransformation(workspace.Blocks, parent?.AccumulatedParentsTransform);
+            Transformation full = GetFullTransformation(workspace.Blocks);
+            AccumulatedParentsTransform = parent?.AccumulatedParentsTransform == null ? full : parent.AccumulatedParentsTransform * full;
         }
     }
 }

@@ -86,6 +86,34 @@ namespace devDept.Eyeshot
         internal Workspace ParentWorkspace { get; set; }
 
         /// <summary>
+        /// Whether the work reports a progress with no known end, shown running continuously
+        /// rather than by its value.
+        /// </summary>
+        internal bool Continuous { get; private set; }
+
+        private int _refreshedValue = -1;
+        private string _refreshedText;
+
+        internal void SetContinuous(bool continuous)
+        {
+            Continuous = continuous;
+        }
+
+        /// <summary>
+        /// True when the value or the text changed since the last time it answered true, so the
+        /// display shows the new progress at once; a continuous bar always wants the refresh.
+        /// </summary>
+        internal bool ShouldWorkHaveRefereshed()
+        {
+            if (!Continuous && Value == _refreshedValue && Text == _refreshedText)
+                return false;
+
+            _refreshedValue = Value;
+            _refreshedText = Text;
+            return true;
+        }
+
+        /// <summary>
         /// Gets or sets the rectangle, in control pixels, the bar was last drawn in; empty until
         /// it is drawn.
         /// </summary>
@@ -165,33 +193,6 @@ namespace devDept.Eyeshot
 
             CancelButton.SetUpPressed();
             cancel?.Invoke();
-            return true;
-
-        /// <summary>
-        /// Whether the work reports a progress with no known end, shown running continuously
-        /// rather than by its value.
-        /// </summary>
-        internal bool Continuous { get; private set; }
-
-        private int _refreshedValue = -1;
-        private string _refreshedText;
-
-        internal void SetContinuous(bool continuous)
-        {
-            Continuous = continuous;
-        }
-
-        /// <summary>
-        /// True when the value or the text changed since the last time it answered true, so the
-        /// display shows the new progress at once; a continuous bar always wants the refresh.
-        /// </summary>
-        internal bool ShouldWorkHaveRefereshed()
-        {
-            if (!Continuous && Value == _refreshedValue && Text == _refreshedText)
-                return false;
-
-            _refreshedValue = Value;
-            _refreshedText = Text;
             return true;
         }
 

@@ -15,7 +15,9 @@ namespace devDept.Eyeshot.Entities
             if (data.Blocks == null || !data.Blocks.TryGetValue(BlockName, out block))
                 return;
 
-            Transformation placement = GetFullTransformation(data.Blocks, data.Transformation);
+            Transformation placement = GetFullTransformation(data.Blocks);
+            if (data.Transformation != null)
+                placement = data.Transformation * placement;
             Point3D min = new Point3D(double.MaxValue, double.MaxValue, double.MaxValue);
             Point3D max = new Point3D(double.MinValue, double.MinValue, double.MinValue);
             bool any = false;
