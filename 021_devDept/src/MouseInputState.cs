@@ -1,7 +1,7 @@
 using System;
 using devDept.Geometry;
 using MouseButtons = System.Windows.Forms.MouseButtons;
-using Environment = devDept.Eyeshot.Environment;
+using Workspace = devDept.Eyeshot.Control.Workspace;
 
 /// <summary>
 /// Holds the cursor position relative to the control centre, an optional smoothing filter, and
@@ -91,11 +91,11 @@ internal sealed class MouseInputState
         mfMousePositionFilteredAverage[1] = dTmpY / dDenom;
     }
 
-    public void UpdateCursor(Environment environment, System.Drawing.Point point)
+    public void UpdateCursor(Workspace environment, System.Drawing.Point point)
     {
         // The centre is recomputed on every call, so resizes are picked up.
-        mControlWinSavedMousePosition.X = environment.GetWidth() / 2;
-        mControlWinSavedMousePosition.Y = environment.GetHeight() / 2;
+        mControlWinSavedMousePosition.X = environment.Width / 2;
+        mControlWinSavedMousePosition.Y = environment.Height / 2;
 
         // A centring that was put off because the size was unknown is carried out now that the
         // centre is known.
@@ -117,7 +117,7 @@ internal sealed class MouseInputState
         }
     }
 
-    public void CenterCursor(Environment environment)
+    public void CenterCursor(Workspace environment)
     {
         // A zero centre means no size has been recorded yet, so the move is put off to the next
         // UpdateCursor.
@@ -126,13 +126,13 @@ internal sealed class MouseInputState
         else
             savePreviousView = true;
 
-        environment.isSelectionChanged = true;
+        environment.IsSelectionChanged = true;
     }
 
-    private void MoveCursorTo(Environment environment, int x, int y)
+    private void MoveCursorTo(Workspace environment, int x, int y)
     {
         System.Drawing.Point winCoords = new System.Drawing.Point(x, y);
-        System.Windows.Forms.Cursor.Position = environment.PointToScreenControl(winCoords);
+        System.Windows.Forms.Cursor.Position = environment.PointToScreen(winCoords);
         mWinSavedMousePosition.X = x;
         mWinSavedMousePosition.Y = y;
     }

@@ -221,7 +221,7 @@ internal sealed class CameraMotionController
 			Vector3D vB = Vector3D.Cross(vA, v);
 			// The columns are world X, X crossed with the view direction, and the view direction;
 			// pan and rotation are expressed in this frame.
-			Transformation transformation2 = new Transformation(new double[] { vA.X, vB.X, v.X, 0.0, vA.Y, vB.Y, v.Y, 0.0, vA.Z, vB.Z, v.Z, 0.0, 0.0, 0.0, 0.0, 1.0 }, true);
+			Transformation transformation2 = new Transformation(new double[] { vA.X, vB.X, v.X, 0.0, vA.Y, vB.Y, v.Y, 0.0, vA.Z, vB.Z, v.Z, 0.0, 0.0, 0.0, 0.0, 1.0 });
 			double[] numArray = Matrix.Multiply4x(transformation2.Matrix, array);
 			double[] numArray2 = Matrix.Multiply4x(transformation2.Matrix, array2);
 			double num = M3DMotionGetMotionScale();

@@ -159,6 +159,61 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Gets the rotation whose world to camera matrix is the upper 3x3 block of <paramref name="rotation"/>.
+		/// </summary>
+		internal static Quaternion ToQuaternion(Transformation rotation)
+		{
+			return new Quaternion(new double[,]
+			{
+				{ rotation[0, 0], rotation[0, 1], rotation[0, 2] },
+				{ rotation[1, 0], rotation[1, 1], rotation[1, 2] },
+				{ rotation[2, 0], rotation[2, 1], rotation[2, 2] }
+			});
+		}
+
+		/// <summary>
+		/// Gets the camera to world transformation: its columns are the camera axes and its
+		/// translation the camera location; <paramref name="includeSceneTransformation"/> puts the
+		/// inverted scene transformation in front of it.
+		/// </summary>
+		internal Transformation GetCameraTransform(out Point3D location, out Quaternion rotation, out double distance, bool includeSceneTransformation)
+		{
+			location = Location;
+			rotation = Rotation;
+			distance = Distance;
+
+			Rotation.ToMatrixInverse(out double[,] m);
+			Transformation transform = new Transformation(m);
+			transform[0, 3] = location.X;
+			transform[1, 3] = location.Y;
+			transform[2, 3] = location.Z;
+
+			if (includeSceneTransformation && SceneTransformationInverted != null)
+				transform = SceneTransformationInverted * transform;
+
+			return transform;
+		}
+
+		/// <summary>
+		/// Moves the camera to the camera to world transformation <paramref name="cameraTransform"/>
+		/// (as given by <see cref="GetCameraTransform"/>), keeping the distance, so the target
+		/// follows in front of the new location.
+		/// </summary>
+		internal void UpdateTarget(Transformation cameraTransform)
+		{
+			Rotation = new Quaternion(new double[,]
+			{
+				{ cameraTransform[0, 0], cameraTransform[1, 0], cameraTransform[2, 0] },
+				{ cameraTransform[0, 1], cameraTransform[1, 1], cameraTransform[2, 1] },
+				{ cameraTransform[0, 2], cameraTransform[1, 2], cameraTransform[2, 2] }
+			});
+
+			Vector3D n = ViewNormal;
+			Target = new Point3D(cameraTransform[0, 3] + n.X * Distance, cameraTransform[1, 3] + n.Y * Distance, cameraTransform[2, 3] + n.Z * Distance);
+			UpdateMatrices();
+		}
+
+		/// <summary>
 		/// Gets the rotation of a camera looking along <paramref name="direction"/> with
 		/// <paramref name="up"/> pointing up on the screen; null when the two are parallel.
 		/// </summary>

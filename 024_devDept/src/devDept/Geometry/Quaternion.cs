@@ -129,6 +129,16 @@ namespace devDept.Geometry
 			};
 		}
 
+		/// <summary>The 4x4 matrix of the inverse rotation: the transpose of <see cref="ToMatrix"/>.</summary>
+		public void ToMatrixInverse(out double[,] matrix)
+		{
+			ToMatrix(out double[,] m);
+			matrix = new double[4, 4];
+			for (int i = 0; i < 4; i++)
+				for (int j = 0; j < 4; j++)
+					matrix[i, j] = m[j, i];
+		}
+
 		/// <summary>Hamilton product: the rotation b followed by a.</summary>
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{

@@ -13,6 +13,10 @@ namespace devDept.Graphics
         Green = 2,
         Blue = 4,
         Alpha = 8,
-        All = Red | Green | Blue | Alpha
+        All = Red | Green | Blue | Alpha,
+        red = Red,
+        green = Green,
+        blue = Blue,
+        alpha = Alpha
     }
 }

@@ -1567,18 +1567,18 @@ namespace devDept.Eyeshot.Control
             Bitmap bitmap;
 
             if (!Lighting)
-                bitmap = Workspace.RenderTextBitmap(Title, TitleFont, viewport.Background.GetContrastColor(), _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, true, viewport.Background.GetContrastColorInverted(), 0);
+                bitmap = Workspace.CreateTextBitmap(Title, TitleFont, viewport.Background.GetContrastColor(), _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, true, viewport.Background.GetContrastColorInverted(), 0);
             else
-                bitmap = Workspace.RenderTextBitmap(Title, TitleFont, _titleColor, _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+                bitmap = Workspace.CreateTextBitmap(Title, TitleFont, _titleColor, _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
 
             titleTexture = control.RenderContext.CreateTexture2D(bitmap);
             bitmap.Dispose();
 
             // Generates texture for the subtitle.
             if (!Lighting)
-                bitmap = Workspace.RenderTextBitmap(Subtitle, TextFont, viewport.Background.GetContrastColor(), _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, true, viewport.Background.GetContrastColorInverted(), 0);
+                bitmap = Workspace.CreateTextBitmap(Subtitle, TextFont, viewport.Background.GetContrastColor(), _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, true, viewport.Background.GetContrastColorInverted(), 0);
             else
-                bitmap = Workspace.RenderTextBitmap(Subtitle, TextFont, _textColor, _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+                bitmap = Workspace.CreateTextBitmap(Subtitle, TextFont, _textColor, _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
 
             // This is built even for an empty Subtitle, and the draw code skips it in that case.
             subtitleTexture = control.RenderContext.CreateTexture2D(bitmap);
@@ -1600,9 +1600,9 @@ namespace devDept.Eyeshot.Control
             {
                 Bitmap bitmap;
                 if (!Lighting)
-                    bitmap = Workspace.RenderTextBitmap(GetStringValue(i), TextFont, viewport.Background.GetContrastColor(), _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, true, viewport.Background.GetContrastColorInverted(), 0);
+                    bitmap = Workspace.CreateTextBitmap(GetStringValue(i), TextFont, viewport.Background.GetContrastColor(), _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, true, viewport.Background.GetContrastColorInverted(), 0);
                 else
-                    bitmap = Workspace.RenderTextBitmap(GetStringValue(i), TextFont, _textColor, _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
+                    bitmap = Workspace.CreateTextBitmap(GetStringValue(i), TextFont, _textColor, _textBackgroundColor, control.GetControlHandle(), RotateFlipType.Rotate180FlipX, true, false, default(Color), 0);
 
                 var tex = control.RenderContext.CreateTexture2D(bitmap);
                 bitmap.Dispose();

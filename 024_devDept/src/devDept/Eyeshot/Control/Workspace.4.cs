@@ -19,6 +19,36 @@ namespace devDept.Eyeshot.Control
 
 	public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager
 	{
+		#region Font of the overlay elements
+
+		/// <summary>
+		/// The family of the control's font, that a legend with no family of its own uses.
+		/// </summary>
+		internal System.Windows.Media.FontFamily GetEffectiveFontFamily()
+		{
+			return new System.Windows.Media.FontFamily(Font.FontFamily.Name);
+		}
+
+		internal System.Windows.FontStyle GetEffectiveFontStyle()
+		{
+			return Font.Italic ? System.Windows.FontStyles.Italic : System.Windows.FontStyles.Normal;
+		}
+
+		internal System.Windows.FontWeight GetEffectiveFontWeight()
+		{
+			return Font.Bold ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
+		}
+
+		/// <summary>
+		/// The size of the control's font in device independent units (1/96 inch), as the legends read it.
+		/// </summary>
+		internal double GetEffectiveFontSize()
+		{
+			return Font.SizeInPoints * 96 / 72;
+		}
+
+		#endregion
+
 		#region Grouping objects
 
 		internal BlockReference InsertBlockReference(string blockName, BlockReference selection)
