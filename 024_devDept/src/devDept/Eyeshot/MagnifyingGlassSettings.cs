@@ -28,5 +28,33 @@ namespace devDept.Eyeshot
         public bool ScaleLineWeight { get; set; }
 
         public Point Offset { get; set; }
+
+
+        /// <summary>
+        /// Gets whether the glass is hidden, as while the mouse is over a toolbar or another overlay.
+        /// </summary>
+        internal bool Hidden { get; private set; }
+
+        /// <summary>
+        /// Gets the mouse position, in control pixels, the glass is centered on (before <see cref="Offset"/>).
+        /// </summary>
+        internal Point MouseLocation { get; private set; }
+
+        internal void SetHidden(bool hidden)
+        {
+            Hidden = hidden;
+        }
+
+        /// <summary>
+        /// Moves the glass to the mouse position; returns whether it moved, so the scene needs a repaint.
+        /// </summary>
+        internal bool MoveTo(Control.Workspace workspace, Point mouseLocation)
+        {
+            if (MouseLocation == mouseLocation)
+                return false;
+
+            MouseLocation = mouseLocation;
+            return true;
+        }
     }
 }

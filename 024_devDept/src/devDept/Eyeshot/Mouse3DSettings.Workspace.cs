@@ -46,5 +46,47 @@ namespace devDept.Eyeshot
         {
             return workspace != null && workspace.MotionController != null && workspace.MotionController.HasMotionInput();
         }
+    
+        /// <summary>
+        /// Makes the point under the mouse, on the plane through the camera target, the center the
+        /// device rotates about.
+        /// </summary>
+        internal void SetCenterOfRotation(Viewport viewport, System.Windows.Forms.MouseEventArgs e)
+        {
+            if (workspace == null || workspace.MotionController == null)
+                return;
+
+            Geometry.Point3D center = viewport.ScreenToWorld(e.Location);
+            if (center != null)
+                workspace.MotionController.SetRotationCenter(new double[] { center.X, center.Y, center.Z, 1.0 });
+        }
+
+        /// <summary>
+        /// With an automatic center of rotation, the device turns about the target of the camera
+        /// of <paramref name="viewport"/> again, as after the camera was moved by other means.
+        /// </summary>
+        internal void InitializeWheel(Viewport viewport)
+        {
+            if (AutoCenterOfRotation)
+                SetCenterToTarget(viewport);
+        }
+
+        /// <summary>
+        /// The device follows the newly active viewport: it turns about that camera's target.
+        /// Returns whether the center changed.
+        /// </summary>
+        internal bool SetCenterToTarget(Viewport viewport)
+        {
+            if (workspace == null || workspace.MotionController == null)
+                return false;
+
+            Geometry.Point3D target = viewport.Camera.Target;
+            double[] old = workspace.MotionController.GetRotationCenter();
+            if (old != null && old[0] == target.X && old[1] == target.Y && old[2] == target.Z)
+                return false;
+
+            workspace.MotionController.SetRotationCenter(new double[] { target.X, target.Y, target.Z, 1.0 });
+            return true;
+        }
     }
 }

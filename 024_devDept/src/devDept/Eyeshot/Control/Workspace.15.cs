@@ -118,7 +118,7 @@ namespace devDept.Eyeshot.Control
 				workspaceThumbnails.ZoomFit();
 
 				// The scene is captured at 256 pixels; an empty logo color falls back to white.
-				var updateThumbnail = new UpdateThumbnail(file, readMulti.FileSerializer, workspace.ActiveViewport.CaptureScene(256, logoColor.IsEmpty ? Color.White : logoColor));
+				var updateThumbnail = new UpdateThumbnail(file, readMulti.FileSerializer, workspaceThumbnails.ActiveViewport.CaptureScene(256, logoColor.IsEmpty ? Color.White : logoColor));
 				updateThumbnail.DoWork();
 				if (!string.IsNullOrEmpty(updateThumbnail.Log))
 					sbLog.AppendLine(updateThumbnail.Log);
@@ -166,7 +166,7 @@ namespace devDept.Eyeshot.Control
 			// The flipX flag is passed as invalidateZRange by the callers, and here it recenters
 			// on the viewport midpoint, e.g. 400,300 for an 800x600 viewport.
 			if (flipX)
-				viewport.ScreenToViewport(viewport.Size.Width / 2, viewport.Size.Height / 2);
+				viewport.SetRotationCenterToCenterOfProjection(viewport.Size.Width / 2, viewport.Size.Height / 2);
 
 			// Turntable mode rotates through RotateCamera2 with a whole-pixel offset, so the
 			// fraction of amount is dropped; other modes rotate by the exact angle about the
@@ -430,7 +430,7 @@ namespace devDept.Eyeshot.Control
 						// after the flag was cleared; IsShortcutEnabled then holds it while the
 						// key repeats.
 						if (!KeyTracker.IsKeyDown(e.KeyCode) || !IsShortcutEnabled)
-							viewport.ScreenToViewport(viewport.Size.Width / 2, viewport.Size.Height / 2);
+							viewport.SetRotationCenterToCenterOfProjection(viewport.Size.Width / 2, viewport.Size.Height / 2);
 
 						IsShortcutEnabled = true;
 					}

@@ -455,7 +455,7 @@ namespace devDept.Eyeshot.Control
 			if (e.Button == (MouseButtons)vpUnderMouse.Rotate.MouseButton.Button)
 			{
 				this.Mouse3D.AutoCenterOfRotation = false;
-				this.Mouse3D.adsa(vpUnderMouse, e);
+				this.Mouse3D.SetCenterOfRotation(vpUnderMouse, e);
 			}
 
 			UpdateSortedEntities();
@@ -698,7 +698,7 @@ namespace devDept.Eyeshot.Control
 				SetActiveViewportIndex(viewportUnderMouse);
 				GetActiveViewport().SetProjection2D(false, true, 0, 1);
 
-				changed |= Mouse3D.adsb(GetActiveViewport());
+				changed |= Mouse3D.SetCenterToTarget(GetActiveViewport());
 			}
 
 			if (changed)
@@ -804,11 +804,11 @@ namespace devDept.Eyeshot.Control
 						if (ActionMode == actionType.MagnifyingGlass)
 						{
 							if (upBox)
-								MagnifyingGlass.admq(true);
+								MagnifyingGlass.SetHidden(true);
 							else
 							{
-								MagnifyingGlass.admq(false);
-								p |= MagnifyingGlass.admm(this, e.Location);
+								MagnifyingGlass.SetHidden(false);
+								p |= MagnifyingGlass.MoveTo(this, e.Location);
 							}
 						}
 						else if (ActionMode == actionType.SelectVisibleByPickDynamic)
@@ -854,7 +854,7 @@ namespace devDept.Eyeshot.Control
 						if (!f)
 							return;
 
-						vpUnderMouse.afla(this, KeyTracker, InputTracker, 1d);
+						vpUnderMouse.NavigationKeyDown(this, KeyTracker, InputTracker, 1d);
 
 						RedrawCurrent();
 						return;

@@ -457,7 +457,7 @@ namespace devDept.Eyeshot.Control
             }
             Viewports[viewportIndex].SavedViews.Save();
             if (cameraMoveEnd != null) { cameraMoveEnd(this, new CameraMoveEventArgs(viewportIndex)); }
-            needsRepaint = Mouse3D.adsb(Viewports[viewportIndex]);
+            needsRepaint = Mouse3D.SetCenterToTarget(Viewports[viewportIndex]);
             if (AnimationTimer != null && AnimationTimer.Enabled) { AnimationTimer.Stop(); }
             cameraMoveStarted = false;
         }
@@ -599,7 +599,7 @@ namespace devDept.Eyeshot.Control
             }
             if (ActionMode == actionType.MagnifyingGlass && MagnifyingGlass.admp())
             {
-                MagnifyingGlass.admm(this, e.Location);
+                MagnifyingGlass.MoveTo(this, e.Location);
             }
             refreshPending = false;
             // The final repaint is skipped while a camera animation is running or while the lasso

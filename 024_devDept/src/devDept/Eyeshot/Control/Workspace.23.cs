@@ -728,7 +728,7 @@ namespace devDept.Eyeshot.Control
 			global::EventLogger.dje_zEXQB9YZ8RLWFTZRQKG38UE6ZDWGBHHPWNJEN3JA7KGJ9BCF98AP7E26RQZSA_ejd().aifq(global::EventLogger.yxr(), "pLe#J@Uids", new object[] { extractedThis, extractedUIDs });
 
 			Viewport activeViewport = GetActiveViewport();
-			PlaneEquation[] planes = activeViewport.afpi(selectionBox, out Segment3D[] extrusions);
+			PlaneEquation[] planes = activeViewport.CreateFrustumFromScreenRectangle(selectionBox, out Segment3D[] extrusions);
 			// Null planes mean the box gave no usable frustum, and an empty index array is
 			// returned.
 			if (planes == null)
@@ -736,7 +736,7 @@ namespace devDept.Eyeshot.Control
 				return Array.Empty<int>();
 			}
 
-			var fParams = new FrustumParams(planes, extrusions, activeViewport.DisplayMode, activeViewport.afja, null, MaxPatternRepetitions, this, accParentTransform)
+			var fParams = new FrustumParams(planes, extrusions, activeViewport.DisplayMode, activeViewport.MinimumLineWidth, null, MaxPatternRepetitions, this, accParentTransform)
 			{
 				IsLeafSelection = assemblySelection == assemblySelectionType.Leaf,
 				FirstOnly = firstOnly

@@ -333,7 +333,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		{
 			// Updates the viewport with the stored navigation values before redrawing, so the
 			// timer callback sees the refreshed view.
-			TargetViewport.afla(Target, Target.KeyTracker, Target.InputTracker, 1.0);
+			TargetViewport.NavigationKeyDown(Target, Target.KeyTracker, Target.InputTracker, 1.0);
 			Target.RedrawCurrent();
 			if (Target.NavigationTimerCallback != null)
 			{

@@ -690,7 +690,7 @@ namespace devDept.Eyeshot.Control
             {
                 // In zoom-window mode, the magnifier is reset when the pointer leaves, which
                 // always forces a repaint.
-                MagnifyingGlass.admq(true);
+                MagnifyingGlass.SetHidden(true);
                 needsRepaint = true;
             }
             if (needsRepaint && !IsBackgroundBusy)

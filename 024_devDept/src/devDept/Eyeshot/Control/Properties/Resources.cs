@@ -32,7 +32,7 @@ namespace devDept.Eyeshot.Control.Properties
             Bitmap bmp = new Bitmap(39, 39);
 
             using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
-            using (Pen pen = new Pen(color, 3f) { LineJoin = LineJoin.Round })
+            using (Pen pen = new Pen(color, 3f) { LineJoin = System.Drawing.Drawing2D.LineJoin.Round })
             {
                 g.SmoothingMode = SmoothingMode.AntiAlias;
                 g.DrawLines(pen, new[] { new Point(5, 19), new Point(19, 6), new Point(33, 19) });
