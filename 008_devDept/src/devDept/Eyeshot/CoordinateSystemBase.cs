@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Drawing;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace devDept.Eyeshot
 {
@@ -8,6 +10,12 @@ namespace devDept.Eyeshot
     /// </summary>
     public abstract class CoordinateSystemBase
     {
+        /// <summary>
+        /// Gets the entities the icon is drawn with (axes, arrows and labels), on the workspace's
+        /// internal layer.
+        /// </summary>
+        internal List<Entity> Entities { get; } = new List<Entity>();
+
         public Color LabelColorName { get; set; }
 
         public Color LabelColorX { get; set; }

@@ -112,6 +112,49 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Gets or sets whether the bar is on screen now, a work unit running.
+        /// </summary>
+        internal bool Shown { get; set; }
+
+        internal bool IsShown()
+        {
+            return Shown;
+        }
+
+        private bool hovered;
+
+        /// <summary>
+        /// A press on the bar is the bar's: on its enabled cancel button it pushes the button.
+        /// Returns whether the press was on the bar.
+        /// </summary>
+        internal bool OnMouseDown(Workspace workspace, System.Windows.Forms.MouseEventArgs e)
+        {
+            if (!Visible || !Contains(e.Location))
+                return false;
+
+            if (CancelButton != null && CancelButton.Visible && CancelButton.IsSelectable())
+                CancelButton.SetDownPressed();
+
+            return true;
+        }
+
+        /// <summary>
+        /// Follows the mouse over the bar; returns whether the mouse is over it, so the elements
+        /// below take no hover.
+        /// </summary>
+        internal bool OnMouseMove(Workspace workspace, System.Windows.Forms.MouseEventArgs e)
+        {
+            bool over = Visible && Contains(e.Location);
+            if (over != hovered)
+            {
+                hovered = over;
+                workspace.Invalidate();
+            }
+
+            return over;
+        }
+
+        /// <summary>
         /// Lets go of the environment and workspace the bar belongs to.
         /// </summary>
         public void Dispose()

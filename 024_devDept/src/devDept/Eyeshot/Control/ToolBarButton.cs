@@ -121,6 +121,26 @@ namespace devDept.Eyeshot.Control
             state = ToolBarButtonState.Mouseup;
         }
 
+        /// <summary>Whether the button is one of the workspace's own buttons (zoom, pan, rotate ...).</summary>
+        internal bool IsDefaultButton()
+        {
+            return this is DefaultToolBarButton;
+        }
+
+        /// <summary>Releases a toggle button.</summary>
+        internal void ResetToggle()
+        {
+            if (StyleMode == styleType.ToggleButton)
+                Pushed = false;
+        }
+
+        /// <summary>Pushes a toggle button that is not pushed yet.</summary>
+        internal void ToggleOnIfNotSelected()
+        {
+            if (StyleMode == styleType.ToggleButton && !Pushed)
+                Pushed = true;
+        }
+
         internal virtual bool IsSelectable()
         {
             return Enabled && StyleMode != styleType.Separator;

@@ -416,14 +416,14 @@ namespace devDept.Eyeshot.Control
 			{
 				if (tb.Visible) // making sure toolbar is visible.
 				{
-					if (tb.aexj(this, e))
+					if (tb.OnMouseDown(this, e))
 						return;
 				}
 			}
 
-			if (ProgressIndicator.aehp())
+			if (ProgressIndicator.IsShown())
 			{
-				if (ProgressIndicator.aeip(this, e))
+				if (ProgressIndicator.OnMouseDown(this, e))
 					return;
 			}
 
@@ -822,11 +822,11 @@ namespace devDept.Eyeshot.Control
 				foreach (ToolBar tb in vpUnderMouse.ToolBars)
 				{
 					if (tb.Visible) // making sure toolbar is visible.
-						c3 |= tb.__n1e174d5333f36cec88e24c59(this, e);
+						c3 |= tb.OnMouseMove(this, e);
 				}
 
-				if (ProgressIndicator.aehp() || backgroundWorker.IsBusy)
-					c3 |= ProgressIndicator.__n1e174d5333f36cec88e24c59(this, e);
+				if (ProgressIndicator.IsShown() || backgroundWorker.IsBusy)
+					c3 |= ProgressIndicator.OnMouseMove(this, e);
 
 				UpdateOverlayHover(vpUnderMouse, e.Location);
 			}
@@ -864,7 +864,7 @@ namespace devDept.Eyeshot.Control
 						if (vpUnderMouse.Rotate.Enabled)
 						{
 							if (vpUnderMouse.ViewCubeIcon != null && vpUnderMouse.ViewCubeIcon.Visible && vpUnderMouse.ViewCubeIcon.Dragging)
-								vpUnderMouse.ViewCubeIcon.afhs(e, vpUnderMouse, e.Location, fxDiff, fyDiff);
+								vpUnderMouse.ViewCubeIcon.DragRotate(e, vpUnderMouse, e.Location, fxDiff, fyDiff);
 							else
 								vpUnderMouse.RotateCamera(-fxDiff, -fyDiff, false);
 

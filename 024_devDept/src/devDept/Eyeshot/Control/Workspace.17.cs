@@ -210,7 +210,7 @@ namespace devDept.Eyeshot.Control
                     break;
                 }
             }
-            if (hitToolBar != null && !hitToolBar.acjz() || ProgressBar.Visible && ProgressBar.aehp() && ProgressBar.Contains(location) && !ProgressBar.acjz())
+            if (hitToolBar != null && !hitToolBar.acjz() || ProgressBar.Visible && ProgressBar.IsShown() && ProgressBar.Contains(location) && !ProgressBar.acjz())
             {
                 ahjt(true);
             }
@@ -553,7 +553,7 @@ namespace devDept.Eyeshot.Control
                     handled = handled | ToolBar.aexk(this, e, OnToolBarButtonClicked);
                 }
             }
-            if (ProgressIndicator.aehp() || backgroundWorker.IsBusy)
+            if (ProgressIndicator.IsShown() || backgroundWorker.IsBusy)
             {
                 handled = handled | ProgressIndicator.aeis(this, e);
             }

@@ -77,7 +77,7 @@ namespace devDept.Eyeshot.Control
 
 				// creates a new block name if none was supplied
 				if (string.IsNullOrEmpty(blockName))
-					blockName = Utility.GetUnusedBlockName(@"----", Blocks, false);
+					blockName = UtilityEx.GetUnusedBlockName(@"----", Blocks, false);
 				else if (Blocks.Contains(blockName))
 					// a block with the supplied name already exists
 					throw new EyeshotException("blockName is already present, please remove the block first if you want to call this method more than once");

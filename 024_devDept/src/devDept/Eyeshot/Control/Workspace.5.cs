@@ -680,7 +680,7 @@ namespace devDept.Eyeshot.Control
                         }
                     }
                 }
-                if (ProgressBar != null && ProgressBar.aehp() && ProgressBar.CancelButton.Visible && ProgressIndicator.CancelButton.aezc() == ToolBarButton.ToolBarButtonState.Hot)
+                if (ProgressBar != null && ProgressBar.IsShown() && ProgressBar.CancelButton.Visible && ProgressIndicator.CancelButton.aezc() == ToolBarButton.ToolBarButtonState.Hot)
                 {
                     ProgressIndicator.CancelButton.aezd(ToolBarButton.ToolBarButtonState.Normal);
                     needsRepaint = true;
