@@ -524,7 +524,12 @@ namespace devDept.Eyeshot
             /// <summary>
             /// Center eye position
             /// </summary>
-            Center
+            Center,
+
+            /// <summary>
+            /// The eye position the camera already has
+            /// </summary>
+            Keep
         }
 
         public delegate void BoundingBoxChangedHandler(object sender);

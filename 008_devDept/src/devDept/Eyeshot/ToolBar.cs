@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.Windows.Forms;
 using devDept.Eyeshot.Control;
 
 namespace devDept.Eyeshot
@@ -99,14 +98,14 @@ namespace devDept.Eyeshot
         /// <summary>
         /// A left press on an enabled button pushes it. Returns whether the press was on a button.
         /// </summary>
-        internal bool OnMouseDown(Workspace workspace, MouseEventArgs e)
+        internal bool OnMouseDown(Workspace workspace, System.Windows.Forms.MouseEventArgs e)
         {
             int index = GetButtonAt(workspace, e.Location);
             if (index < 0)
                 return false;
 
             ToolBarButton button = Buttons[index];
-            if (e.Button == MouseButtons.Left && button.IsSelectable())
+            if (e.Button == System.Windows.Forms.MouseButtons.Left && button.IsSelectable())
                 button.SetDownPressed();
 
             return true;
@@ -118,7 +117,7 @@ namespace devDept.Eyeshot
         /// Follows the mouse over the buttons, repainting when the button under it changes; returns
         /// whether the mouse is over a button.
         /// </summary>
-        internal bool OnMouseMove(Workspace workspace, MouseEventArgs e)
+        internal bool OnMouseMove(Workspace workspace, System.Windows.Forms.MouseEventArgs e)
         {
             int index = GetButtonAt(workspace, e.Location);
             if (index != hoveredIndex)

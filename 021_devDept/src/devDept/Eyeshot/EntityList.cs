@@ -129,6 +129,19 @@ namespace devDept.Eyeshot
 			RemoveAll(ent => ent.Selected);
 		}
 
+		/// <summary>
+		/// After the drawing context was made again, every entity that was compiled is compiled
+		/// again on the next draw.
+		/// </summary>
+		internal void InitializeGraphicsResources()
+		{
+			foreach (Entity ent in baseList)
+			{
+				if (ent.RegenMode == regenType.NotNeeded)
+					ent.RegenMode = regenType.CompileOnly;
+			}
+		}
+
 		private void MakeWorkspaceContextCurrent()
 		{
 			IWorkspaceInternal workspace = aiko();

@@ -79,5 +79,13 @@ namespace devDept.Eyeshot
 		/// Maximum corner of the scene box the workspace computed last.
 		/// </summary>
 		internal Point3D SceneBoxMax { get; set; }
+
+		/// <summary>
+		/// Releases the graphics of the box shape, as the environment's ReleaseShape does.
+		/// </summary>
+		internal void FreeGraphicsResources()
+		{
+			ReleaseShape();
+		}
 	}
 }

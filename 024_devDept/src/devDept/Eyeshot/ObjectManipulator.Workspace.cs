@@ -28,5 +28,129 @@ namespace devDept.Eyeshot
             foreach (Entity ent in Entities)
                 ent.LayerName = owner.Document.internalElementsLayerName;
         }
+
+        /// <summary>
+        /// The translation handle the mouse took (0, 1, 2 for x, y, z; -1 for none) and the one
+        /// under the mouse.
+        /// </summary>
+        private int draggedAxis = -1;
+        private int hoveredAxis = -1;
+
+        /// <summary>
+        /// Gets the translation handle of the given axis: its part settings, and its ends in control
+        /// pixels, from the manipulator origin to <see cref="Size"/> pixels along the axis.
+        /// </summary>
+        private bool GetAxisOnScreen(Viewport viewport, int axis, out System.Drawing.PointF start, out System.Drawing.PointF end, out double pixelsPerUnit)
+        {
+            start = end = System.Drawing.PointF.Empty;
+            pixelsPerUnit = 0;
+
+            if (transformation == null)
+                return false;
+
+            Point3D origin = transformation * Point3D.Origin;
+            Vector3D direction = transformation * (axis == 0 ? Vector3D.AxisX : axis == 1 ? Vector3D.AxisY : Vector3D.AxisZ);
+            if (!direction.Normalize())
+                return false;
+
+            Point3D a = viewport.WorldToScreen(origin);
+            Point3D b = viewport.WorldToScreen(new Point3D(origin.X + direction.X, origin.Y + direction.Y, origin.Z + direction.Z));
+            pixelsPerUnit = System.Math.Sqrt((b.X - a.X) * (b.X - a.X) + (b.Y - a.Y) * (b.Y - a.Y));
+            if (pixelsPerUnit == 0)
+                return false;
+
+            // Viewport pixels count up from the bottom; control pixels down from the top.
+            System.Drawing.Rectangle r = viewport.GetViewportRectangle();
+            start = new System.Drawing.PointF((float)(r.Left + a.X), (float)(r.Bottom - a.Y));
+            double k = Size / pixelsPerUnit;
+            end = new System.Drawing.PointF((float)(r.Left + a.X + (b.X - a.X) * k), (float)(r.Bottom - a.Y - (b.Y - a.Y) * k));
+            return true;
+        }
+
+        private ObjectManipulatorPartProperties GetTranslatePart(int axis)
+        {
+            return axis == 0 ? TranslateX : axis == 1 ? TranslateY : TranslateZ;
+        }
+
+        /// <summary>
+        /// Gets the selectable translation handle within 5 pixels of <paramref name="location"/>, -1 for none.
+        /// </summary>
+        private int GetAxisAt(Viewport viewport, System.Drawing.Point location)
+        {
+            if (!Visible)
+                return -1;
+
+            for (int axis = 0; axis < 3; axis++)
+            {
+                ObjectManipulatorPartProperties part = GetTranslatePart(axis);
+                if (part != null && (!part.Visible || !part.Selectable))
+                    continue;
+
+                if (!GetAxisOnScreen(viewport, axis, out var start, out var end, out _))
+                    continue;
+
+                double dx = end.X - start.X, dy = end.Y - start.Y;
+                double t = ((location.X - start.X) * dx + (location.Y - start.Y) * dy) / (dx * dx + dy * dy);
+                t = System.Math.Max(0, System.Math.Min(1, t));
+                double px = start.X + t * dx - location.X, py = start.Y + t * dy - location.Y;
+
+                if (px * px + py * py <= 25)
+                    return axis;
+            }
+
+            return -1;
+        }
+
+        /// <summary>
+        /// A left press on a translation handle starts dragging it. Returns whether the press was on a handle.
+        /// </summary>
+        internal bool OnMouseDown(System.Windows.Forms.MouseEventArgs e, Viewport viewport)
+        {
+            draggedAxis = e.Button == System.Windows.Forms.MouseButtons.Left ? GetAxisAt(viewport, e.Location) : -1;
+            Dragging = draggedAxis >= 0;
+            return Dragging;
+        }
+
+        /// <summary>
+        /// Moves the edited entities along the dragged handle by the part of the mouse movement from
+        /// <paramref name="lastLocation"/> that lies along the handle on screen, then makes
+        /// <paramref name="location"/> the last one. Returns whether anything moved.
+        /// </summary>
+        internal bool OnDrag(ref System.Drawing.Point lastLocation, System.Drawing.Point location, Viewport viewport)
+        {
+            if (!Dragging || draggedAxis < 0 || !GetAxisOnScreen(viewport, draggedAxis, out var start, out var end, out double pixelsPerUnit))
+                return false;
+
+            double dx = end.X - start.X, dy = end.Y - start.Y;
+            double length = System.Math.Sqrt(dx * dx + dy * dy);
+            double along = ((location.X - lastLocation.X) * dx + (location.Y - lastLocation.Y) * dy) / length;
+            lastLocation = location;
+
+            if (along == 0)
+                return false;
+
+            double distance = along / pixelsPerUnit;
+            if (TranslationStep > 0)
+                distance = System.Math.Round(distance / TranslationStep) * TranslationStep;
+
+            Vector3D direction = transformation * (draggedAxis == 0 ? Vector3D.AxisX : draggedAxis == 1 ? Vector3D.AxisY : Vector3D.AxisZ);
+            direction.Normalize();
+            TransformBy(new Translation(direction.X * distance, direction.Y * distance, direction.Z * distance));
+            return true;
+        }
+
+        /// <summary>
+        /// Follows the mouse over the handles; <paramref name="overOtherElement"/> means another
+        /// element on top already has the mouse. Returns whether the handle under the mouse changed.
+        /// </summary>
+        internal bool OnMouseHover(Workspace workspace, Viewport viewport, System.Drawing.Point location, bool overOtherElement)
+        {
+            int axis = overOtherElement ? -1 : GetAxisAt(viewport, location);
+            if (axis == hoveredAxis)
+                return false;
+
+            hoveredAxis = axis;
+            return true;
+        }
     }
 }

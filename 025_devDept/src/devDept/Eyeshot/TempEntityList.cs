@@ -128,6 +128,15 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Releases the graphics resources of the entities; they stay in the list.
+		/// </summary>
+		internal void FreeGraphicsResources()
+		{
+			foreach (Entities.Entity ent in baseList)
+				ent.Dispose();
+		}
+
+		/// <summary>
 		/// Unlike Remove, matches by reference and does not dispose the entity.
 		/// </summary>
 		internal bool TryRemoveEntity(devDept.Eyeshot.Entities.Entity entity)

@@ -222,6 +222,14 @@ namespace devDept.Eyeshot.Entities
         }
         #endregion
 
+        #region ClearEdgesSelection(selectionStatusType status)
+        /// <summary>Clears the given selection status of the edges of every instance.</summary>
+        internal void ClearEdgesSelection(selectionStatusType status)
+        {
+            SelectionInfoSubItems.ResetSelection(status, this, EdgesSelectionInfo);
+        }
+        #endregion
+
         #region ClearEdgesSelectionForAllInstances()
         /// <summary>Clears selection of edges for all instances.</summary>
         public void ClearEdgesSelectionForAllInstances()
@@ -267,6 +275,14 @@ namespace devDept.Eyeshot.Entities
                 VerticesSelectionInfo.RemoveAt(vertexIndex);
                 isDirtyForFlattenTree = true;
             }
+        }
+        #endregion
+
+        #region ClearVerticesSelection(selectionStatusType status)
+        /// <summary>Clears the given selection status of the vertices of every instance.</summary>
+        internal void ClearVerticesSelection(selectionStatusType status)
+        {
+            SelectionInfoSubItems.ResetSelection(status, this, VerticesSelectionInfo);
         }
         #endregion
 

@@ -1,3 +1,4 @@
+using System;
 using devDept.Eyeshot.Entities;
 
 namespace devDept.Eyeshot.Control
@@ -27,6 +28,30 @@ namespace devDept.Eyeshot.Control
         /// The sketch being edited; null when none is.
         /// </summary>
         public SketchEntity CurrentSketch => ((ISketchManager)SketchManager).SketchEntity;
+
+        /// <summary>
+        /// Lays the viewports over the control: one fills it, two stand side by side, three or
+        /// more share it in a two by two grid.
+        /// </summary>
+        public void UpdateViewportsSizeAndLocation()
+        {
+            int count = Viewports.Count;
+            if (count == 0)
+                return;
+
+            int columns = count == 1 ? 1 : 2;
+            int rows = count <= 2 ? 1 : 2;
+            int width = ClientSize.Width / columns, height = ClientSize.Height / rows;
+
+            for (int i = 0; i < count; i++)
+            {
+                int column = i % columns, row = Math.Min(i / columns, rows - 1);
+                Viewports[i].Location = new System.Drawing.Point(column * width, row * height);
+                Viewports[i].Size = new System.Drawing.Size(width, height);
+            }
+
+            Invalidate();
+        }
 
         /// <summary>
         /// Asks the licence manager for a licence of this workspace type under the serial number

@@ -917,7 +917,7 @@ namespace devDept.Eyeshot.Control
 				if (Manipulator.Dragging)
 					p |= Manipulator.OnDrag(ref LastMousePosition, argsMod.Location, vpUnderMouse);
 				else
-					p |= Manipulator.aees(this, vpUnderMouse, argsLocation, c3);
+					p |= Manipulator.OnMouseHover(this, vpUnderMouse, argsLocation, c3);
 			}
 
 			if (p)
