@@ -103,10 +103,15 @@ namespace devDept.Eyeshot.Entities
             get { return plane; }
         }
 
-        /// <summary>The point the text is placed by.</summary>
+        /// <summary>The point the text is placed by; setting it moves the text.</summary>
         public Point3D InsertionPoint
         {
             get { return _vertices[0]; }
+            set
+            {
+                Point3D p = _vertices[0];
+                TransformBy(new Translation(value.X - p.X, value.Y - p.Y, value.Z - p.Z));
+            }
         }
 
         /// <summary>

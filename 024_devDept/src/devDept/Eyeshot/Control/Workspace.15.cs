@@ -538,7 +538,7 @@ namespace devDept.Eyeshot.Control
 						AssemblyName assemblyName = assembly.GetName();
 						try
 						{
-							Clipboard.SetText(StringTable.lha(873630572) + assemblyName.Version + Environment.NewLine + StatusText);
+							Clipboard.SetText(StringTable.lha(873630572) + assemblyName.Version + System.Environment.NewLine + StatusText);
 						}
 						catch (Exception)
 						{

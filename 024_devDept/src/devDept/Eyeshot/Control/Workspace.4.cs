@@ -862,9 +862,9 @@ namespace devDept.Eyeshot.Control
 			foreach (Viewport vp in Viewports)
 				vp.ScaleForDPI();
 
-			Manipulator.Size = UtilityEx.ScaleSize(Manipulator.Size);
+			Manipulator.Size = UtilityEx.ScaleForDpi(Manipulator.Size, GetScalingLevel());
 
-			ButtonStyle.Size = UtilityEx.ScaleSize(ButtonStyle.Size);
+			ButtonStyle.Size = UtilityEx.ScaleForDpi(ButtonStyle.Size, GetScalingLevel());
 
 			MagnifyingGlass.Size = UtilityEx.ScaleSize(MagnifyingGlass.Size);
 
