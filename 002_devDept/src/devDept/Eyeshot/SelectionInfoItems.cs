@@ -440,7 +440,7 @@ namespace devDept.Eyeshot
 
     #region SelectedItem
 
-    public class SelectedItem : SelectedItemBase
+    public partial class SelectedItem : SelectedItemBase
     {
         public SelectedItem(Stack<BlockReference> parents) : base(parents)
         { }
@@ -547,6 +547,14 @@ namespace devDept.Eyeshot
         {
             get { return index; }
             set { index = value; }
+        }
+
+        /// <summary>
+        /// Sort key among sub-item kinds, lower first; faces keep 0.
+        /// </summary>
+        protected virtual int SubItemSortPriority
+        {
+            get { return 0; }
         }
 
         public override void Init(Stack<BlockReference> parents, ISelectableItem item, int subItemIndex = -1,
