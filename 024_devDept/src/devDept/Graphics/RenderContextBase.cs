@@ -481,7 +481,7 @@ namespace devDept.Graphics
 		/// </summary>
 		public abstract void LockShaders(bool locked);
 
-		public abstract void GetShaderAndEnable(ShaderParameters shaderParams);
+		public abstract shaderType GetShaderAndEnable(ShaderParameters shaderParams);
 
 		public abstract void UpdateConstantBufferPerFrame(ShaderParameters shaderParams);
 
