@@ -48,7 +48,7 @@ namespace devDept.Eyeshot
         /// <summary>
         /// Moves the glass to the mouse position; returns whether it moved, so the scene needs a repaint.
         /// </summary>
-        internal bool MoveTo(Control.Workspace workspace, Point mouseLocation)
+        internal bool MoveTo(System.Windows.Forms.Control control, Point mouseLocation)
         {
             if (MouseLocation == mouseLocation)
                 return false;

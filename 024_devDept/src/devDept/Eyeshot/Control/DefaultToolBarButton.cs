@@ -24,6 +24,12 @@ namespace devDept.Eyeshot.Control
             return true;
         }
 
+        /// <summary>The workspace's own buttons are default buttons.</summary>
+        internal override bool IsDefaultButton()
+        {
+            return true;
+        }
+
         /// <summary>Whether the button works with the current workspace.</summary>
         internal virtual bool IsSupported()
         {

@@ -122,9 +122,9 @@ namespace devDept.Eyeshot.Control
         }
 
         /// <summary>Whether the button is one of the workspace's own buttons (zoom, pan, rotate ...).</summary>
-        internal bool IsDefaultButton()
+        internal virtual bool IsDefaultButton()
         {
-            return this is DefaultToolBarButton;
+            return false;
         }
 
         /// <summary>Releases a toggle button.</summary>

@@ -416,7 +416,7 @@ namespace devDept.Eyeshot.Control
 			{
 				if (tb.Visible) // making sure toolbar is visible.
 				{
-					if (tb.OnMouseDown(this, e))
+					if (tb.OnMouseDown(vpUnderMouse, e))
 						return;
 				}
 			}
@@ -822,7 +822,7 @@ namespace devDept.Eyeshot.Control
 				foreach (ToolBar tb in vpUnderMouse.ToolBars)
 				{
 					if (tb.Visible) // making sure toolbar is visible.
-						c3 |= tb.OnMouseMove(this, e);
+						c3 |= tb.OnMouseMove(this, vpUnderMouse, e);
 				}
 
 				if (ProgressIndicator.IsShown() || backgroundWorker.IsBusy)
