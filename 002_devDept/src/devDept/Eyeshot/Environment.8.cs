@@ -549,7 +549,12 @@ namespace devDept.Eyeshot
             /// <summary>
             /// The real camera position, or the temporary one while a rotation is going on.
             /// </summary>
-            RealCameraOrAnotherLocationIfTemporalRotationIsActualized
+            RealCameraOrAnotherLocationIfTemporalRotationIsActualized,
+
+            /// <summary>
+            /// The eye position the camera already has
+            /// </summary>
+            Keep
         }
 
         public delegate void BoundingBoxChangedHandler(object sender);

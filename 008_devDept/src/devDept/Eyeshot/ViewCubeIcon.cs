@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Drawing;
 using devDept.Geometry;
+using Entity = devDept.Eyeshot.Entities.Entity;
 
 namespace devDept.Eyeshot
 {
@@ -160,5 +162,31 @@ namespace devDept.Eyeshot
         {
             return true;
         }
+
+        /// <summary>
+        /// Gets the entities the cube is drawn with (faces, edges and corners), on the workspace's
+        /// internal layer.
+        /// </summary>
+        internal List<Entity> Entities { get; } = new List<Entity>();
+
+        private readonly List<Entity> borderEntities = new List<Entity>();
+
+        /// <summary>
+        /// Gets the entities of the outline drawn around the cube and its ring.
+        /// </summary>
+        internal List<Entity> GetBorderEntities()
+        {
+            return borderEntities;
+        }
+
+        /// <summary>
+        /// Gets or sets whether the cube is being dragged with the left button, turning the camera.
+        /// </summary>
+        internal bool Dragging { get; set; }
+
+        /// <summary>
+        /// Gets whether the mouse is over the cube.
+        /// </summary>
+        internal bool Hovered { get; private set; }
     }
 }

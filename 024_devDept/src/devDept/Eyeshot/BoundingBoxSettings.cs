@@ -153,5 +153,13 @@ namespace devDept.Eyeshot
 			Shape = null;
 			ParentWorkspace = null;
 		}
+
+		/// <summary>
+		/// Releases the graphics of the box shape, as the environment's ReleaseShape does.
+		/// </summary>
+		internal void FreeGraphicsResources()
+		{
+			ReleaseShape();
+		}
 	}
 }

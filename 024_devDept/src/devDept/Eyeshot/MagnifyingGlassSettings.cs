@@ -78,5 +78,22 @@ namespace devDept.Eyeshot
             Location = location;
             workspace.Invalidate();
         }
+
+        internal void SetHidden(bool hidden)
+        {
+            Locked = hidden;
+        }
+
+        /// <summary>
+        /// Moves the glass to the mouse position; returns whether it moved, so the scene needs a repaint.
+        /// </summary>
+        internal bool MoveTo(System.Windows.Forms.Control control, Point mouseLocation)
+        {
+            if (Location == mouseLocation)
+                return false;
+
+            Location = mouseLocation;
+            return true;
+        }
     }
 }

@@ -119,9 +119,6 @@ namespace devDept.Eyeshot
         /// </summary>
         internal Rectangle Bounds { get; set; }
 
-        /// <summary>Whether the bar is shown for the work under way.</summary>
-        private bool shown;
-
         /// <summary>Set once cancelling the work under way was asked for.</summary>
         private bool cancelRequested;
 
@@ -133,7 +130,7 @@ namespace devDept.Eyeshot
         /// </summary>
         public bool Contains(Point location)
         {
-            return shown && Bounds.Contains(location);
+            return Shown && Bounds.Contains(location);
         }
 
         /// <summary>
@@ -149,7 +146,7 @@ namespace devDept.Eyeshot
         /// </summary>
         internal void SetVisibility(bool visible)
         {
-            shown = visible;
+            Shown = visible;
         }
 
         /// <summary>
@@ -179,7 +176,7 @@ namespace devDept.Eyeshot
         internal void SetControl(Workspace control)
         {
             ParentWorkspace = control;
-            shown = false;
+            Shown = false;
             cancelRequested = false;
         }
 
@@ -228,6 +225,49 @@ namespace devDept.Eyeshot
         internal void Resize()
         {
             ParentEnvironment?.Invalidate();
+        }
+
+        /// <summary>
+        /// Gets or sets whether the bar is on screen now, a work unit running.
+        /// </summary>
+        internal bool Shown { get; set; }
+
+        internal bool IsShown()
+        {
+            return Shown;
+        }
+
+        private bool hovered;
+
+        /// <summary>
+        /// A press on the bar is the bar's: on its enabled cancel button it pushes the button.
+        /// Returns whether the press was on the bar.
+        /// </summary>
+        internal bool OnMouseDown(Workspace workspace, System.Windows.Forms.MouseEventArgs e)
+        {
+            if (!Visible || !Contains(e.Location))
+                return false;
+
+            if (CancelButton != null && CancelButton.Visible && CancelButton.IsSelectable())
+                CancelButton.SetDownPressed();
+
+            return true;
+        }
+
+        /// <summary>
+        /// Follows the mouse over the bar; returns whether the mouse is over it, so the elements
+        /// below take no hover.
+        /// </summary>
+        internal bool OnMouseMove(Workspace workspace, System.Windows.Forms.MouseEventArgs e)
+        {
+            bool over = Visible && Contains(e.Location);
+            if (over != hovered)
+            {
+                hovered = over;
+                workspace.Invalidate();
+            }
+
+            return over;
         }
 
         /// <summary>

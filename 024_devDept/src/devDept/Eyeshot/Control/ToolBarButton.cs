@@ -131,6 +131,26 @@ namespace devDept.Eyeshot.Control
             state = ToolBarButtonState.Normal;
         }
 
+        /// <summary>Whether the button is one of the workspace's own buttons (zoom, pan, rotate ...).</summary>
+        internal virtual bool IsDefaultButton()
+        {
+            return false;
+        }
+
+        /// <summary>Releases a toggle button.</summary>
+        internal void ResetToggle()
+        {
+            if (StyleMode == styleType.ToggleButton)
+                Pushed = false;
+        }
+
+        /// <summary>Pushes a toggle button that is not pushed yet.</summary>
+        internal void ToggleOnIfNotSelected()
+        {
+            if (StyleMode == styleType.ToggleButton && !Pushed)
+                Pushed = true;
+        }
+
         internal virtual bool IsSelectable()
         {
             return Enabled && StyleMode != styleType.Separator;

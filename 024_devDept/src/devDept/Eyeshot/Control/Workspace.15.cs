@@ -166,7 +166,7 @@ namespace devDept.Eyeshot.Control
 			// The flipX flag is passed as invalidateZRange by the callers, and here it recenters
 			// on the viewport midpoint, e.g. 400,300 for an 800x600 viewport.
 			if (flipX)
-				viewport.ScreenToViewport(viewport.Size.Width / 2, viewport.Size.Height / 2);
+				viewport.SetRotationCenterToCenterOfProjection(viewport.Size.Width / 2, viewport.Size.Height / 2);
 
 			// Turntable mode rotates through RotateCamera2 with a whole-pixel offset, so the
 			// fraction of amount is dropped; other modes rotate by the exact angle about the
@@ -430,7 +430,7 @@ namespace devDept.Eyeshot.Control
 						// after the flag was cleared; IsShortcutEnabled then holds it while the
 						// key repeats.
 						if (!KeyTracker.IsKeyDown(e.KeyCode) || !IsShortcutEnabled)
-							viewport.ScreenToViewport(viewport.Size.Width / 2, viewport.Size.Height / 2);
+							viewport.SetRotationCenterToCenterOfProjection(viewport.Size.Width / 2, viewport.Size.Height / 2);
 
 						IsShortcutEnabled = true;
 					}
@@ -538,7 +538,7 @@ namespace devDept.Eyeshot.Control
 						AssemblyName assemblyName = assembly.GetName();
 						try
 						{
-							Clipboard.SetText(StringTable.lha(873630572) + assemblyName.Version + Environment.NewLine + StatusText);
+							Clipboard.SetText(StringTable.lha(873630572) + assemblyName.Version + System.Environment.NewLine + StatusText);
 						}
 						catch (Exception)
 						{

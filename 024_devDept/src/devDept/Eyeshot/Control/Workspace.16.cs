@@ -416,14 +416,14 @@ namespace devDept.Eyeshot.Control
 			{
 				if (tb.Visible) // making sure toolbar is visible.
 				{
-					if (tb.aexj(this, e))
+					if (tb.OnMouseDown(vpUnderMouse, e))
 						return;
 				}
 			}
 
-			if (ProgressIndicator.aehp())
+			if (ProgressIndicator.IsShown())
 			{
-				if (ProgressIndicator.aeip(this, e))
+				if (ProgressIndicator.OnMouseDown(this, e))
 					return;
 			}
 
@@ -455,7 +455,7 @@ namespace devDept.Eyeshot.Control
 			if (e.Button == (MouseButtons)vpUnderMouse.Rotate.MouseButton.Button)
 			{
 				this.Mouse3D.AutoCenterOfRotation = false;
-				this.Mouse3D.adsa(vpUnderMouse, e);
+				this.Mouse3D.SetCenterOfRotation(vpUnderMouse, e);
 			}
 
 			UpdateSortedEntities();
@@ -698,7 +698,7 @@ namespace devDept.Eyeshot.Control
 				SetActiveViewportIndex(viewportUnderMouse);
 				GetActiveViewport().SetProjection2D(false, true, 0, 1);
 
-				changed |= Mouse3D.adsb(GetActiveViewport());
+				changed |= Mouse3D.SetCenterToTarget(GetActiveViewport());
 			}
 
 			if (changed)
@@ -804,11 +804,11 @@ namespace devDept.Eyeshot.Control
 						if (ActionMode == actionType.MagnifyingGlass)
 						{
 							if (upBox)
-								MagnifyingGlass.admq(true);
+								MagnifyingGlass.SetHidden(true);
 							else
 							{
-								MagnifyingGlass.admq(false);
-								p |= MagnifyingGlass.admm(this, e.Location);
+								MagnifyingGlass.SetHidden(false);
+								p |= MagnifyingGlass.MoveTo(this, e.Location);
 							}
 						}
 						else if (ActionMode == actionType.SelectVisibleByPickDynamic)
@@ -822,11 +822,11 @@ namespace devDept.Eyeshot.Control
 				foreach (ToolBar tb in vpUnderMouse.ToolBars)
 				{
 					if (tb.Visible) // making sure toolbar is visible.
-						c3 |= tb.__n1e174d5333f36cec88e24c59(this, e);
+						c3 |= tb.OnMouseMove(this, vpUnderMouse, e);
 				}
 
-				if (ProgressIndicator.aehp() || backgroundWorker.IsBusy)
-					c3 |= ProgressIndicator.__n1e174d5333f36cec88e24c59(this, e);
+				if (ProgressIndicator.IsShown() || backgroundWorker.IsBusy)
+					c3 |= ProgressIndicator.OnMouseMove(this, e);
 
 				UpdateOverlayHover(vpUnderMouse, e.Location);
 			}
@@ -854,7 +854,7 @@ namespace devDept.Eyeshot.Control
 						if (!f)
 							return;
 
-						vpUnderMouse.afla(this, KeyTracker, InputTracker, 1d);
+						vpUnderMouse.NavigationKeyDown(this, KeyTracker, InputTracker, 1d);
 
 						RedrawCurrent();
 						return;
@@ -864,7 +864,7 @@ namespace devDept.Eyeshot.Control
 						if (vpUnderMouse.Rotate.Enabled)
 						{
 							if (vpUnderMouse.ViewCubeIcon != null && vpUnderMouse.ViewCubeIcon.Visible && vpUnderMouse.ViewCubeIcon.Dragging)
-								vpUnderMouse.ViewCubeIcon.afhs(e, vpUnderMouse, e.Location, fxDiff, fyDiff);
+								vpUnderMouse.ViewCubeIcon.DragRotate(e, vpUnderMouse, e.Location, fxDiff, fyDiff);
 							else
 								vpUnderMouse.RotateCamera(-fxDiff, -fyDiff, false);
 
@@ -917,7 +917,7 @@ namespace devDept.Eyeshot.Control
 				if (Manipulator.Dragging)
 					p |= Manipulator.OnDrag(ref LastMousePosition, argsMod.Location, vpUnderMouse);
 				else
-					p |= Manipulator.aees(this, vpUnderMouse, argsLocation, c3);
+					p |= Manipulator.OnMouseHover(this, vpUnderMouse, argsLocation, c3);
 			}
 
 			if (p)

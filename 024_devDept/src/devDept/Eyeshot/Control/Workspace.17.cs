@@ -229,7 +229,7 @@ namespace devDept.Eyeshot.Control
                     break;
                 }
             }
-            if (hitToolBar != null && !hitToolBar.IsDisabled() || ProgressBar.Visible && ProgressBar.aehp() && ProgressBar.Contains(location) && !ProgressBar.IsDisabled())
+            if (hitToolBar != null && !hitToolBar.IsDisabled() || ProgressBar.Visible && ProgressBar.IsShown() && ProgressBar.Contains(location) && !ProgressBar.IsDisabled())
             {
                 EnableToolTip(true);
             }
@@ -476,7 +476,7 @@ namespace devDept.Eyeshot.Control
             }
             Viewports[viewportIndex].SavedViews.Save();
             if (cameraMoveEnd != null) { cameraMoveEnd(this, new CameraMoveEventArgs(viewportIndex)); }
-            needsRepaint = Mouse3D.adsb(Viewports[viewportIndex]);
+            needsRepaint = Mouse3D.SetCenterToTarget(Viewports[viewportIndex]);
             if (AnimationTimer != null && AnimationTimer.Enabled) { AnimationTimer.Stop(); }
             cameraMoveStarted = false;
         }
@@ -572,7 +572,7 @@ namespace devDept.Eyeshot.Control
                     handled = handled | ToolBar.MouseUp(this, e, OnToolBarButtonClicked);
                 }
             }
-            if (ProgressIndicator.aehp() || backgroundWorker.IsBusy)
+            if (ProgressIndicator.IsShown() || backgroundWorker.IsBusy)
             {
                 handled = handled | ProgressIndicator.MouseUp(this, e);
             }
@@ -618,7 +618,7 @@ namespace devDept.Eyeshot.Control
             }
             if (ActionMode == actionType.MagnifyingGlass && MagnifyingGlass.IsLocked())
             {
-                MagnifyingGlass.admm(this, e.Location);
+                MagnifyingGlass.MoveTo(this, e.Location);
             }
             refreshPending = false;
             // The final repaint is skipped while a camera animation is running or while the lasso

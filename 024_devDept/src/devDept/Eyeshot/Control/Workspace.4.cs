@@ -19,6 +19,36 @@ namespace devDept.Eyeshot.Control
 
 	public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager
 	{
+		#region Font of the overlay elements
+
+		/// <summary>
+		/// The family of the control's font, that a legend with no family of its own uses.
+		/// </summary>
+		internal System.Windows.Media.FontFamily GetEffectiveFontFamily()
+		{
+			return new System.Windows.Media.FontFamily(Font.FontFamily.Name);
+		}
+
+		internal System.Windows.FontStyle GetEffectiveFontStyle()
+		{
+			return Font.Italic ? System.Windows.FontStyles.Italic : System.Windows.FontStyles.Normal;
+		}
+
+		internal System.Windows.FontWeight GetEffectiveFontWeight()
+		{
+			return Font.Bold ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
+		}
+
+		/// <summary>
+		/// The size of the control's font in device independent units (1/96 inch), as the legends read it.
+		/// </summary>
+		internal double GetEffectiveFontSize()
+		{
+			return Font.SizeInPoints * 96 / 72;
+		}
+
+		#endregion
+
 		#region Grouping objects
 
 		internal BlockReference InsertBlockReference(string blockName, BlockReference selection)
@@ -47,7 +77,7 @@ namespace devDept.Eyeshot.Control
 
 				// creates a new block name if none was supplied
 				if (string.IsNullOrEmpty(blockName))
-					blockName = Utility.GetUnusedBlockName(@"----", Blocks, false);
+					blockName = UtilityEx.GetUnusedBlockName(@"----", Blocks, false);
 				else if (Blocks.Contains(blockName))
 					// a block with the supplied name already exists
 					throw new EyeshotException("blockName is already present, please remove the block first if you want to call this method more than once");
@@ -832,9 +862,9 @@ namespace devDept.Eyeshot.Control
 			foreach (Viewport vp in Viewports)
 				vp.ScaleForDPI();
 
-			Manipulator.Size = UtilityEx.ScaleSize(Manipulator.Size);
+			Manipulator.Size = UtilityEx.ScaleForDpi(Manipulator.Size, GetScalingLevel());
 
-			ButtonStyle.Size = UtilityEx.ScaleSize(ButtonStyle.Size);
+			ButtonStyle.Size = UtilityEx.ScaleForDpi(ButtonStyle.Size, GetScalingLevel());
 
 			MagnifyingGlass.Size = UtilityEx.ScaleSize(MagnifyingGlass.Size);
 

@@ -680,7 +680,7 @@ namespace devDept.Eyeshot.Control
                         }
                     }
                 }
-                if (ProgressBar != null && ProgressBar.aehp() && ProgressBar.CancelButton.Visible && ProgressIndicator.CancelButton.GetState() == ToolBarButton.ToolBarButtonState.Hot)
+                if (ProgressBar != null && ProgressBar.IsShown() && ProgressBar.CancelButton.Visible && ProgressIndicator.CancelButton.GetState() == ToolBarButton.ToolBarButtonState.Hot)
                 {
                     ProgressIndicator.CancelButton.SetState(ToolBarButton.ToolBarButtonState.Normal);
                     needsRepaint = true;
@@ -690,7 +690,7 @@ namespace devDept.Eyeshot.Control
             {
                 // In zoom-window mode, the magnifier is reset when the pointer leaves, which
                 // always forces a repaint.
-                MagnifyingGlass.admq(true);
+                MagnifyingGlass.SetHidden(true);
                 needsRepaint = true;
             }
             if (needsRepaint && !IsBackgroundBusy)
