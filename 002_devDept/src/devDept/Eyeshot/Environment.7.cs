@@ -1220,6 +1220,25 @@ namespace devDept.Eyeshot
                 return env.ComputeNonCurrentEntityColor(ent, Color, edge);
             }
 
+            /// <summary>
+            /// The color as a workspace draws it: with <paramref name="forceGray"/> the workspace
+            /// computes the non-current color, for blending when <paramref name="forBlending"/>.
+            /// </summary>
+            internal Color GetColor(bool forceGray, IWorkspaceInternal workspace, Entity ent, bool edge, bool forBlending)
+            {
+                if (!forceGray)
+                {
+                    return Color;
+                }
+
+                return workspace.ComputeNonCurrentEntityColor(ent, Color, edge, forBlending);
+            }
+
+            internal bool IsColorTransparent(bool forceGray, IWorkspaceInternal workspace, Entity ent, bool forBlending)
+            {
+                return !(GetColor(forceGray, workspace, ent, false, forBlending).A == 255);
+            }
+
             #endregion
         }
 
@@ -1335,6 +1354,29 @@ namespace devDept.Eyeshot
                 if (forceGray)
                 {
                     defaultMaterial.Diffuse = env.ComputeNonCurrentEntityColor(entity, m.Diffuse, false);
+
+                    return defaultMaterial;
+                }
+
+                return m;
+            }
+
+            /// <summary>
+            /// The material as a workspace draws it: as the overload for environments, with the
+            /// gray color computed by the workspace, for blending when <paramref name="forBlending"/>.
+            /// </summary>
+            internal static Material GetMaterial(MaterialKeyedCollection materials, string materialName, Color color,
+                Material defaultMaterial, bool forceGray, IWorkspaceInternal workspace, Entity entity, bool forBlending)
+            {
+                if (string.IsNullOrEmpty(materialName) || !materials.TryGetValue(materialName, out Material m))
+                {
+                    m = defaultMaterial;
+                    m.Diffuse = color;
+                }
+
+                if (forceGray)
+                {
+                    defaultMaterial.Diffuse = workspace.ComputeNonCurrentEntityColor(entity, m.Diffuse, false, forBlending);
 
                     return defaultMaterial;
                 }

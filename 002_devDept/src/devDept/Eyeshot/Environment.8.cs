@@ -93,6 +93,19 @@ namespace devDept.Eyeshot
                 return GetMaterial(materials, MaterialName, Color, defaultMaterial, isBlockReferenceSelected, env, ent).IsTransparent();
             }
 
+            /// <summary>
+            /// The material of the entity as a workspace draws it, gray when <paramref name="forceGray"/>.
+            /// </summary>
+            internal Material GetMaterial(MaterialKeyedCollection materials, Material defaultMaterial, bool forceGray, IWorkspaceInternal workspace, Entity ent, bool forBlending = false)
+            {
+                return GetMaterial(materials, MaterialName, Color, defaultMaterial, forceGray, workspace, ent, forBlending);
+            }
+
+            internal bool IsMaterialTransparent(MaterialKeyedCollection materials, Material defaultMaterial, bool forceGray, IWorkspaceInternal workspace, Entity ent, bool forBlending)
+            {
+                return GetMaterial(materials, defaultMaterial, forceGray, workspace, ent, forBlending).IsTransparent();
+            }
+
             #endregion
         }
 

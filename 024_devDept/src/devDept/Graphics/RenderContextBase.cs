@@ -91,6 +91,16 @@ namespace devDept.Graphics
 
 		public abstract bool HasMultiTexture();
 
+		/// <summary>
+		/// Tells whether one framebuffer can be copied (blitted) into another.
+		/// </summary>
+		public abstract bool HasFBBlit();
+
+		/// <summary>
+		/// Tells whether depth and stencil can share one packed buffer.
+		/// </summary>
+		public abstract bool HasPackedDepthStencil();
+
 		public abstract int MaxTextureSize();
 
 		public abstract bool IsValid();
@@ -431,6 +441,21 @@ namespace devDept.Graphics
 
 		public abstract void SetMaterialFrontDiffuse(Color color, bool force);
 
+		/// <summary>
+		/// Sets the current color, which the material takes on as chosen by
+		/// <see cref="ColorMaterialMode"/>.
+		/// </summary>
+		public abstract void SetColorMaterial(Color color, bool force = false);
+
+		/// <summary>
+		/// Sets both the ambient and the diffuse color of the back material.
+		/// </summary>
+		public void SetMaterialBackAmbientAndDiffuse(Color color, bool force = false)
+		{
+			SetMaterialBackAmbient(color, force);
+			SetMaterialBackDiffuse(color, force);
+		}
+
 		public abstract void InitializePreviousColors();
 
 		/// <summary>
@@ -458,6 +483,14 @@ namespace devDept.Graphics
 
 			currentEnvironment = environment;
 			environment?.Enable(this, intensity);
+		}
+
+		/// <summary>
+		/// Switches the reflected environment off.
+		/// </summary>
+		public void CloseEnvironment()
+		{
+			SetEnvironment(null, 0);
 		}
 
 		public abstract void SetShader(shaderType type, ShaderParameters shaderParams, bool force);

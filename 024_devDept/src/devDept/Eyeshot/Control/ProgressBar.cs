@@ -108,6 +108,30 @@ namespace devDept.Eyeshot
         /// </summary>
         internal void workspacePropertyChanged(object sender, EventArgs e)
         {
+            if (!updating)
+                ParentWorkspace?.UpdateScene();
+        }
+
+        /// <summary>
+        /// True between <see cref="BeginUpdate"/> and <see cref="EndUpdate"/>.
+        /// </summary>
+        private bool updating;
+
+        /// <summary>
+        /// Holds back the redraws setting changes ask for, while the workspace rearranges its
+        /// viewports.
+        /// </summary>
+        internal void BeginUpdate()
+        {
+            updating = true;
+        }
+
+        /// <summary>
+        /// Ends <see cref="BeginUpdate"/> and redraws the parent workspace once.
+        /// </summary>
+        internal void EndUpdate()
+        {
+            updating = false;
             ParentWorkspace?.UpdateScene();
         }
 

@@ -499,7 +499,7 @@ namespace devDept.Eyeshot.Control
                 case SelectionFlags.SketchCurves:
                 case SelectionFlags.SketchPoints | SelectionFlags.SketchCurves:
                     {
-                        vp.Camera.SetupModelViewProjection(RectangleF.Empty, true, false, false, CameraEyePosType.WalkingModel, true);
+                        vp.Camera.SetupModelViewProjection(RectangleF.Empty, true, false, false, CameraEyePosType.Center, true);
                     
                         break;
                     }
@@ -512,10 +512,10 @@ namespace devDept.Eyeshot.Control
                         {
                             Viewport = vp,
                             DrawScale = 1f,
-                            CameraEyePos = CameraEyePosType.WalkingModel,
+                            CameraEyePos = CameraEyePosType.Center,
                             RenderContext = renderContext
                         };
-                        Manipulator.PrepareForSelection(drawSceneParams, false);
+                        Manipulator.SetupDrawSceneParams(drawSceneParams, false);
                         Manipulator.DrawForSelection(drawSceneParams, false, false);
                         break;
                     }

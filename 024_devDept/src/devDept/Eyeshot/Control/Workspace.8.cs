@@ -16,7 +16,7 @@ namespace devDept.Eyeshot.Control
 			renderContext.SetShader(shaderType.Points);
 			// The point size follows the viewport height. For example, a ratio of 0.01 at a height
 			// of 800 pixels gives 8-pixel points.
-			renderContext.SetPointSize(viewport.PointSizeRatio * GetScalingLevel().Height, false, false);
+			renderContext.SetPointSize(viewport.ReverseZoomMultiplier * GetScalingLevel().Height, false, false);
 			renderContext.SetState(rasterizerStateType.CCW_PolygonPoint);
 		}
 

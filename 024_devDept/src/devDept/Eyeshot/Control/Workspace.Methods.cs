@@ -186,7 +186,7 @@ namespace devDept.Eyeshot.Control
 						int c;
 						for (c = 0; c < Viewports.Count; c++)
 						{
-							viewports[c].SetHeight(GetHeight(), true);
+							viewports[c].SetCameraMatrices(GetHeight(), true);
 							viewports[c].UpdateBounds();
 						}
 
@@ -322,7 +322,7 @@ namespace devDept.Eyeshot.Control
 			// must be set before this call.
 			if (Renderer == rendererType.Direct3D || (BorderOptions != null && BorderOptions.CornerRadius == 0))
 			{
-				BorderOptions.SetModified(false);
+				BorderOptions.SetInvalidated(false);
 
 				Color color = RenderContextUtility.ConvertColor(BorderOptions.Color);
 
@@ -560,17 +560,17 @@ namespace devDept.Eyeshot.Control
 			if (viewport == null)
 			{
 				for (int i = 0; i < Viewports.Count; i++)
-					Viewports[i].CompileUserInterface(ActiveTexture);
+					Viewports[i].CompileNavigationSymbol(ActiveTexture);
 			}
 			else
-				viewport.CompileUserInterface(ActiveTexture);
+				viewport.CompileNavigationSymbol(ActiveTexture);
 
-			if (GetBoundingBoxSettings().Visible && GetBoundingBoxSettings().BoxEntity.RegenMode != default)
-				GetBoundingBoxSettings().BoxEntity.Regen(renderContext, 1f);
+			if (GetBoundingBoxSettings().Visible && GetBoundingBoxSettings().Shape.RegenMode != default)
+				GetBoundingBoxSettings().Shape.Regen(renderContext, 1f);
 
 			Manipulator.OwnerWorkspace = this;
 			Manipulator.ParentViewport = viewport;
-			Manipulator.CompileGraphics(this, ActiveTexture);
+			Manipulator.CompileNavigationSymbol(this, ActiveTexture);
 
 			CompileEntities(renderContext);
 
