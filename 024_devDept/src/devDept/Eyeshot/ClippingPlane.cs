@@ -50,5 +50,13 @@ namespace devDept.Eyeshot
 
         /// <summary>The mesh that caps the section of closed solids the plane cuts; null while there is none.</summary>
         internal devDept.Eyeshot.Entities.Mesh clippingPlaneMesh;
+
+        /// <summary>
+        /// Puts the cap mesh, when there is one, on the workspace's layer of internal elements.
+        /// </summary>
+        internal void CheckAndFixDefaultLayerName()
+        {
+            LayerKeyedCollection.UpdateEntitiesLayerName(clippingPlaneMesh, workspace.Document.internalElementsLayerName);
+        }
     }
 }

@@ -514,7 +514,10 @@ namespace devDept.Graphics
 		/// </summary>
 		public abstract void LockShaders(bool locked);
 
-		public abstract void GetShaderAndEnable(ShaderParameters shaderParams);
+		/// <summary>
+		/// Picks the shader <paramref name="shaderParams"/> call for, enables it and returns it.
+		/// </summary>
+		public abstract shaderType GetShaderAndEnable(ShaderParameters shaderParams);
 
 		public abstract void UpdateConstantBufferPerFrame(ShaderParameters shaderParams);
 

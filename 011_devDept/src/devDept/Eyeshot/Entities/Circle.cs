@@ -162,6 +162,33 @@ namespace devDept.Eyeshot.Entities
             return radius * Domain.Length;
         }
 
+        /// <summary>
+        /// Points along the circle at even steps of at most about <paramref name="length"/>, both
+        /// ends included; none for a length below 1e-12.
+        /// </summary>
+        public Point3D[] GetPointsByLength(double length)
+        {
+            if (length < 1e-12)
+            {
+                return new Point3D[0];
+            }
+
+            // Arc length grows evenly with the parameter, so even parameter steps give even
+            // lengths. A ratio only a hair above a whole number is rounded down, so no sliver step
+            // is added; a closed circle takes at least three steps.
+            double ratio = Length() / length;
+            int count = (int)Math.Ceiling(ratio);
+            if (count > 1 && ratio - (count - 1) < 1e-9)
+                count--;
+            count = Math.Max(count, IsClosed ? 3 : 1);
+
+            Point3D[] points = new Point3D[count + 1];
+            for (int i = 0; i <= count; i++)
+                points[i] = PointAt(Domain.Low + Domain.Length * i / count);
+
+            return points;
+        }
+
         /// <inheritdoc/>
         public Point3D PointAt(double t)
         {

@@ -511,7 +511,7 @@ namespace devDept.Eyeshot.Control
             {
                 // Returns true on the first viewport whose display mode settings use hardware
                 // shadows, and false when there are no viewports.
-                if (GetDisplayModeSettings(Viewports[i].DisplayMode).hardwareShadows != shadowType.None)
+                if (GetDisplayModeSettings(Viewports[i].DisplayMode).ShadowMode != shadowType.None)
                     return true;
             }
 
@@ -1378,7 +1378,7 @@ namespace devDept.Eyeshot.Control
                     ZoomFit();
                     // Stores the index of the active viewport before the button owner redraws.
                     BackgroundProgressValue = GetActiveViewportIndex();
-                    tabButton.Owner.Redraw(this);
+                    tabButton.Parent.ReleaseButton(this);
                 }
             }
             else if (tabButton is HomeToolBarButton)
@@ -1390,7 +1390,7 @@ namespace devDept.Eyeshot.Control
                     bool animateCamera = GetActiveViewport().ViewCubeIcon != null ? GetActiveViewport().ViewCubeIcon.AnimateCamera : AnimateCamera;
                     SetInitialView(true, animateCamera);
                     BackgroundProgressValue = GetActiveViewportIndex();
-                    tabButton.Owner.Redraw(this);
+                    tabButton.Parent.ReleaseButton(this);
                 }
             }
             else if (tabButton is ShareToolBarButton)
@@ -1398,7 +1398,7 @@ namespace devDept.Eyeshot.Control
                 if (tabButton.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
                 {
                     MessageBox.Show(Messages.ShareToolBarButton10, Messages.ShareToolBarButton11);
-                    tabButton.Owner.Redraw(this);
+                    tabButton.Parent.ReleaseButton(this);
                 }
             }
 
@@ -1413,7 +1413,7 @@ namespace devDept.Eyeshot.Control
                 }
                 else
                 {
-                    tabButton.Owner.Redraw(this);
+                    tabButton.Parent.ReleaseButton(this);
                 }
             }
 

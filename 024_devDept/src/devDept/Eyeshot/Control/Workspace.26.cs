@@ -579,7 +579,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 
 		internal bool HitTestToolBar(ToolBar toolBar)
 		{
-			return toolBar.aexg(ToolBarMouseArgs.X, ToolBarMouseArgs.Y);
+			return toolBar.Contains(ToolBarMouseArgs.Location);
 		}
 	}
 

@@ -692,7 +692,7 @@ namespace devDept.Eyeshot.Control
 			RenderContextBase renderContext;
 			Viewport vp = (Viewport)drawParams.Viewport;
 
-			renderContext = vp.virtualRenderContext.RenderContext;
+			renderContext = RenderContext;
 
             SetCameraProjection(vp.Camera, false);
 

@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Control
 
 				for (int i = 0; i < Viewports.Count; i++)
 				{
-					Viewports[i].OnWorkspaceHandleCreated(e);
+					Viewports[i].CreateRenderContext(e);
 					AddDefaultToolBar(Viewports[i]);
 				}
 				BuildCornerImages();

@@ -46,7 +46,7 @@ namespace devDept.Eyeshot.Control
             float d = (float)drawSceneParams.PlanarReflectionsPlane.DistanceTo(boxMax);
             Viewport vp = (Viewport)drawSceneParams.Viewport;
             return new ReflectionShaderParameters(renderContext, drawSceneParams.ViewFrame, vp.Camera, RenderedDisplaySettings.ShadowMode, RenderedDisplaySettings.RealisticShadowQuality,
-                                                       vp.BackgroundInternal, BackfaceSettings, RenderedDisplaySettings.EnvironmentMapping, drawSceneParams.DrawScale / drawSceneParams.ViewportScaleRatio,
+                                                       vp.Background, BackfaceSettings, RenderedDisplaySettings.EnvironmentMapping, drawSceneParams.DrawScale / drawSceneParams.ViewportScaleRatio,
                                                        drawSceneParams.ZoomRect, GetActiveBackColor(), RenderedDisplaySettings.PlanarReflectionsIntensity, drawSceneParams.PlanarReflectionsPlane,
                                                        d, CurrentTransformation ?? new Identity());
         }
@@ -548,7 +548,7 @@ namespace devDept.Eyeshot.Control
                     ProgDrawCompositingBase.progDrawFrameBuffer.Frozen, 
                     ProgDrawCompositingBase.progDrawFrameBuffer.Deg);
 
-                ((Viewport)drawSceneParams.Viewport).RefreshView(GetHeight(), true);
+                ((Viewport)drawSceneParams.Viewport).SetCameraMatrices(GetHeight(), true);
             }
 
 			if (!renderContext.IsDirect3D)
@@ -774,7 +774,7 @@ namespace devDept.Eyeshot.Control
 							{
 								renderContext.SetLighting(false);
 
-								renderContext.SetShader();
+								renderContext.SetShader(shaderType.NoLights, null, false);
 
 								SetCameraProjection(((Viewport)drawParams.Viewport).Camera, multicolor);
 
@@ -784,7 +784,7 @@ namespace devDept.Eyeshot.Control
 							{
 								renderContext.SetLighting(true);
 
-								ApplyFrontAmbientSelection(drawParams, color, backColor, multicolor);
+								ApplyAmbientDiffuseSelection(drawParams, color, backColor, multicolor);
 
 								SetMaterialShader(name, true, multicolor);
 							}
@@ -792,7 +792,7 @@ namespace devDept.Eyeshot.Control
 							break;
 						case shaderPrimitiveType.Line:
 							renderContext.SetLighting(false);
-							renderContext.SetShader();
+							renderContext.SetShader(shaderType.NoLights, null, false);
 							renderContext.EnableThickLines();
 
 							SetCameraProjection(((Viewport)drawParams.Viewport).Camera, multicolor);
@@ -801,7 +801,7 @@ namespace devDept.Eyeshot.Control
 							break;
 						case shaderPrimitiveType.Pt:
 							renderContext.SetLighting(false);
-							renderContext.SetShader();
+							renderContext.SetShader(shaderType.NoLights, null, false);
 							renderContext.EnableThickPoints();
 
 							SetCameraProjection(((Viewport)drawParams.Viewport).Camera, multicolor);
