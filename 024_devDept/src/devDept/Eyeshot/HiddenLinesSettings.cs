@@ -3,10 +3,10 @@ using System.Drawing;
 namespace devDept.Eyeshot
 {
     /// <summary>
-    /// Settings of the hidden-lines display mode: lighting and coloring of faces, thickness and
+    /// Settings of the hidden-lines display mode, on top of those every display mode has: lighting and coloring of faces, thickness and
     /// color of silhouettes, edges and wires, and how hidden lines are dashed.
     /// </summary>
-    public class HiddenLinesSettings : IHiddenLinesSettings
+    public class HiddenLinesSettings : DisplayModeSettings, IHiddenLinesSettings
     {
         public HiddenLinesSettings()
             : this(false, hiddenLinesColorMethodType.SingleColor, true, edgeColorMethodType.SingleColor, 2f, 1f, 1f, 1f, false, silhouettesDrawingType.LastFrame, false,
@@ -42,14 +42,6 @@ namespace devDept.Eyeshot
 
         public hiddenLinesColorMethodType ColorMethod { get; set; }
 
-        public bool ShowEdges { get; set; }
-
-        public edgeColorMethodType EdgeColorMethod { get; set; }
-
-        public float SilhouetteThickness { get; set; }
-
-        public float EdgeThickness { get; set; }
-
         public float WireThickness { get; set; }
 
         public float DashedHiddenLinesThickness { get; set; }
@@ -57,13 +49,7 @@ namespace devDept.Eyeshot
         /// <summary>Draws the hidden lines dashed instead of leaving them out.</summary>
         public bool DashedHiddenLines { get; set; }
 
-        public silhouettesDrawingType SilhouettesDrawingMode { get; set; }
-
-        public bool ShowInternalWires { get; set; }
-
         public Color SilhouetteColor { get; set; }
-
-        public Color EdgeColor { get; set; }
 
         public Color WireColor { get; set; }
 

@@ -180,7 +180,7 @@ namespace devDept.Eyeshot.Control
 						if (StandardShaders == null)
 							SetupShaders(false);
 
-						InitializeUserInterface();
+						InitializeEntitiesGraphicsData();
 						InitializeGraphics();
 
 						int c;
