@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// <summary>
     /// A bar of buttons drawn over a viewport, with its place, margin, padding and background.
     /// </summary>
-    public class ToolBar
+    public partial class ToolBar
     {
         /// <summary>
         /// Where the toolbar stands in the viewport.
@@ -22,8 +22,6 @@ namespace devDept.Eyeshot
             Visible = visible;
             Buttons = new ToolBarButtonList();
             Buttons.AddRange(buttons);
-            foreach (ToolBarButton button in buttons)
-                button.Parent = this;
             Margin = margin;
             Padding = padding;
             BackgroundColor = backgroundColor;
@@ -37,20 +35,6 @@ namespace devDept.Eyeshot
         public bool Visible { get; set; }
 
         public ToolBarButtonList Buttons { get; set; }
-
-        /// <summary>
-        /// Lifts the buttons left pressed or just released and redraws the workspace.
-        /// </summary>
-        internal void ReleaseButton(Workspace workspace)
-        {
-            foreach (ToolBarButton button in Buttons)
-            {
-                if (button.GetState() == ToolBarButton.ToolBarButtonState.Down || button.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
-                    button.Release();
-            }
-
-            workspace.Invalidate();
-        }
 
         /// <summary>
         /// Gets or sets the distance in pixels from the viewport border.
@@ -69,20 +53,6 @@ namespace devDept.Eyeshot
         public Color BackgroundBorderColor { get; set; }
 
         public double BackgroundBorderWidth { get; set; }
-
-        /// <summary>
-        /// Lifts the buttons left pressed or just released and redraws the environment.
-        /// </summary>
-        internal void ReleaseButton(Environment environment)
-        {
-            foreach (ToolBarButton button in Buttons)
-            {
-                if (button.GetState() == ToolBarButton.ToolBarButtonState.Down || button.GetState() == ToolBarButton.ToolBarButtonState.Mouseup)
-                    button.Release();
-            }
-
-            environment.Invalidate();
-        }
 
         /// <summary>
         /// Gets the toolbar itself, which the designer keeps to reuse it.

@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Entities
     /// domains of the curves laid end to end, starting at 0.
     /// </summary>
     [Serializable]
-    public class CompositeCurve : Entity, ICurve
+    public partial class CompositeCurve : Entity, ICurve
     {
         private List<ICurve> curveList;
 
@@ -121,11 +121,6 @@ namespace devDept.Eyeshot.Entities
             get { return curveList; }
             set { curveList = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
-
-        /// <summary>
-        /// The per instance selection of the sub-curves, one slot per curve of <see cref="CurveList"/>.
-        /// </summary>
-        internal List<SelectionInfoSubItems> SubCurvesSelectionInfo { get; } = new List<SelectionInfoSubItems>();
 
         /// <inheritdoc/>
         public int EdgeIndex { get; set; }
@@ -429,43 +424,6 @@ namespace devDept.Eyeshot.Entities
             foreach (ICurve c in curveList)
                 ((Entity)c).TransformBy(xform);
             base.TransformBy(xform);
-        }
-
-        /// <summary>
-        /// Tells whether any sub-curve is selected in any instance.
-        /// </summary>
-        internal bool IsAnySubCurveSelected()
-        {
-            return SelectionInfoSubItems.IsAnySelected(SubCurvesSelectionInfo);
-        }
-
-        /// <summary>
-        /// Clears the selection of the sub-curves in all instances.
-        /// </summary>
-        internal void ClearSubCurvesSelectionForAllInstances()
-        {
-            if (IsAnySubCurveSelected())
-                isDirtyForFlattenTree = true;
-
-            SubCurvesSelectionInfo.Clear();
-        }
-
-        /// <summary>
-        /// Clears the sub-curves selected with <paramref name="status"/>: a temporary clear only
-        /// drops the highlight and keeps the permanent selection, any other clears it all.
-        /// </summary>
-        internal void ClearSubCurvesSelection(selectionStatusType status)
-        {
-            if (status == selectionStatusType.Temporary)
-            {
-                foreach (SelectionInfoSubItems item in SubCurvesSelectionInfo)
-                    for (int i = 0; i < item.SubItems.Length; i++)
-                        item.SubItems[i].UnsetFlag(status);
-            }
-            else
-                SubCurvesSelectionInfo.Clear();
-
-            isDirtyForFlattenTree = true;
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Entities
     /// holes in it.
     /// </summary>
     [Serializable]
-    public class Region : Entity
+    public partial class Region : Entity
     {
         /// <summary>
         /// Number of chords a curved contour is split into to tell inside from outside.
@@ -112,11 +112,6 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
-        /// The per instance selection of the contours, one slot per contour of <see cref="ContourList"/>.
-        /// </summary>
-        internal List<SelectionInfoSubItems> SubContoursSelectionInfo { get; } = new List<SelectionInfoSubItems>();
-
-        /// <summary>
         /// The plane of the region.
         /// </summary>
         public Plane Plane
@@ -190,43 +185,6 @@ namespace devDept.Eyeshot.Entities
                 ((Entity)c).TransformBy(xform);
             plane.TransformBy(xform);
             base.TransformBy(xform);
-        }
-
-        /// <summary>
-        /// Tells whether any contour is selected in any instance.
-        /// </summary>
-        internal bool IsAnySubContourSelected()
-        {
-            return SelectionInfoSubItems.IsAnySelected(SubContoursSelectionInfo);
-        }
-
-        /// <summary>
-        /// Clears the selection of the contours in all instances.
-        /// </summary>
-        internal void ClearSubContoursSelectionForAllInstances()
-        {
-            if (IsAnySubContourSelected())
-                isDirtyForFlattenTree = true;
-
-            SubContoursSelectionInfo.Clear();
-        }
-
-        /// <summary>
-        /// Clears the contours selected with <paramref name="status"/>: a temporary clear only
-        /// drops the highlight and keeps the permanent selection, any other clears it all.
-        /// </summary>
-        internal void ClearSubContoursSelection(selectionStatusType status)
-        {
-            if (status == selectionStatusType.Temporary)
-            {
-                foreach (SelectionInfoSubItems item in SubContoursSelectionInfo)
-                    for (int i = 0; i < item.SubItems.Length; i++)
-                        item.SubItems[i].UnsetFlag(status);
-            }
-            else
-                SubContoursSelectionInfo.Clear();
-
-            isDirtyForFlattenTree = true;
         }
 
         /// <summary>

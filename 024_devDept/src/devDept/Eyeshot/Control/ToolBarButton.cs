@@ -83,9 +83,6 @@ namespace devDept.Eyeshot.Control
         /// <summary>Whether a toggle button is down.</summary>
         public bool Pushed { get; set; }
 
-        /// <summary>The toolbar holding the button.</summary>
-        internal ToolBar Parent { get; set; }
-
         /// <summary>State the button is drawn in.</summary>
         internal ToolBarButtonState GetState()
         {
@@ -122,13 +119,6 @@ namespace devDept.Eyeshot.Control
             if (state == ToolBarButtonState.Down && StyleMode == styleType.ToggleButton)
                 Pushed = !Pushed;
             state = ToolBarButtonState.Mouseup;
-        }
-
-        /// <summary>Lifts the button: a toggle button is no longer pushed.</summary>
-        internal void Release()
-        {
-            Pushed = false;
-            state = ToolBarButtonState.Normal;
         }
 
         internal virtual bool IsSelectable()

@@ -456,7 +456,7 @@ namespace devDept.Eyeshot.Control
 					Align3D rM = new Align3D(Plane.XY, clippingPlane.Plane);
 
 					renderContext.PushModelView();
-					renderContext.MultMatrixModelView(rM.MatrixAsVectorByColumn);
+					renderContext.MultMatrixModelView(rM);
 					clippingPlane.clippingPlaneMesh.DrawForShadow(renderParameters);
 
 					renderContext.PopModelView();
