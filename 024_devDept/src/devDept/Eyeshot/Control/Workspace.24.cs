@@ -28,7 +28,7 @@ namespace devDept.Eyeshot.Control
                 Transformation res = new Identity();
 
                 foreach (var block in BlockReferenceStack)
-                    res = res * block.GetFullTransformation(Blocks, null);
+                    res = res * block.GetFullTransformation(Blocks);
 
                 return res;
             }
