@@ -4,14 +4,15 @@ using System.Runtime.InteropServices;
 namespace OpenGL
 {
     /// <summary>
-    /// Window calls of the Windows user interface library the render contexts need.
+    /// Calls into the Windows user interface library that the OpenGL set-up needs.
     /// </summary>
-    internal static class Windows
+    public static class Windows
     {
         /// <summary>
         /// Tells whether <paramref name="hWnd"/> is the handle of an existing window.
         /// </summary>
-        [DllImport("user32", EntryPoint = "IsWindow")]
-        internal static extern bool IsWindow(IntPtr hWnd);
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool IsWindow(IntPtr hWnd);
     }
 }

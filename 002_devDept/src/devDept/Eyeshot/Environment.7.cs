@@ -1220,6 +1220,25 @@ namespace devDept.Eyeshot
                 return env.ComputeNonCurrentEntityColor(ent, Color, edge);
             }
 
+            /// <summary>
+            /// The color as a workspace draws it: with <paramref name="forceGray"/> the workspace
+            /// computes the non-current color, for blending when <paramref name="forBlending"/>.
+            /// </summary>
+            internal Color GetColor(bool forceGray, IWorkspaceInternal workspace, Entity ent, bool edge, bool forBlending)
+            {
+                if (!forceGray)
+                {
+                    return Color;
+                }
+
+                return workspace.ComputeNonCurrentEntityColor(ent, Color, edge, forBlending);
+            }
+
+            internal bool IsColorTransparent(bool forceGray, IWorkspaceInternal workspace, Entity ent, bool forBlending)
+            {
+                return !(GetColor(forceGray, workspace, ent, false, forBlending).A == 255);
+            }
+
             #endregion
         }
 
@@ -1343,26 +1362,23 @@ namespace devDept.Eyeshot
             }
 
             /// <summary>
-            /// The workspace's form of the lookup above: the material named, else
-            /// <paramref name="defaultMaterial"/> in <paramref name="color"/>, grayed for
-            /// <paramref name="forceGray"/>; with <paramref name="copyDefault"/> a copy of the
-            /// default material is changed, not the caller's instance.
+            /// The material as a workspace draws it: as the overload for environments, with the
+            /// gray color computed by the workspace, for blending when <paramref name="forBlending"/>.
             /// </summary>
-            protected internal static Material GetMaterial(MaterialKeyedCollection materials, string materialName, Color color,
-                Material defaultMaterial, bool forceGray, Control.Workspace workspace, Entity entity, bool copyDefault)
+            internal static Material GetMaterial(MaterialKeyedCollection materials, string materialName, Color color,
+                Material defaultMaterial, bool forceGray, IWorkspaceInternal workspace, Entity entity, bool forBlending)
             {
-                Material result = copyDefault ? (Material)defaultMaterial.Clone() : defaultMaterial;
-
                 if (string.IsNullOrEmpty(materialName) || !materials.TryGetValue(materialName, out Material m))
                 {
-                    m = result;
+                    m = defaultMaterial;
                     m.Diffuse = color;
                 }
 
                 if (forceGray)
                 {
-                    result.Diffuse = workspace.ComputeNonCurrentEntityColor(entity, m.Diffuse, false);
-                    return result;
+                    defaultMaterial.Diffuse = workspace.ComputeNonCurrentEntityColor(entity, m.Diffuse, false, forBlending);
+
+                    return defaultMaterial;
                 }
 
                 return m;

@@ -59,5 +59,13 @@ namespace devDept.Eyeshot
             clippingPlaneMesh?.Dispose();
             clippingPlaneMesh = null;
         }
+
+        /// <summary>
+        /// Puts the cap mesh, when there is one, on the workspace's layer of internal elements.
+        /// </summary>
+        internal void CheckAndFixDefaultLayerName()
+        {
+            LayerKeyedCollection.UpdateEntitiesLayerName(clippingPlaneMesh, workspace.Document.internalElementsLayerName);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Drawing.Imaging;
 using devDept.Geometry;
 
 namespace devDept.Eyeshot
@@ -149,6 +150,25 @@ namespace devDept.Eyeshot
         internal Bitmap CaptureScene(int size, Color logoColor)
         {
             return ParentWorkspace.RenderToBitmap(new Size(size, size), true);
+        }
+
+        /// <summary>
+        /// Renders the viewport to a bitmap, <paramref name="drawScaleFactor"/> times its size, and
+        /// saves it to <paramref name="filePath"/> in <paramref name="format"/>.
+        /// </summary>
+        internal void WriteToFileRaster(float drawScaleFactor, float lineWeightFactor, string filePath, ImageFormat format, bool drawBackground, bool hdwAcceleration)
+        {
+            using (Bitmap bitmap = RenderToBitmap(drawScaleFactor, lineWeightFactor, drawBackground, hdwAcceleration))
+                bitmap.Save(filePath, format);
+        }
+
+        /// <summary>
+        /// Converts a point in viewport pixels from the bottom left corner (y up) to a point of
+        /// the control (y down).
+        /// </summary>
+        internal Point Port2CtrlRect(Point viewportPoint)
+        {
+            return new Point(Location.X + viewportPoint.X, Location.Y + Size.Height - viewportPoint.Y);
         }
     }
 }
