@@ -1,11 +1,6 @@
 using devDept.Serialization;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
-using devDept.Eyeshot.Entities.Derived;
-using devDept.CompressionLibrary;
-using devDept.Graphics.Utility;
-using devDept.Eyeshot.Entities.Interfaces;
-using devDept.Eyeshot.Collections;
 using devDept.Graphics;
 using System;
 using System.Collections;
@@ -13,7 +8,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Text;
-using Attribute = devDept.Eyeshot.Translators.Attribute;
 
 namespace devDept.Eyeshot.Entities
 {

@@ -1,4 +1,3 @@
-using devDept.Data;
 using devDept.Geometry;
 using devDept.Graphics;
 using MIConvexHull;
@@ -1193,7 +1192,7 @@ namespace devDept.Eyeshot.Entities
 				DrawFacesForSelection(data, innerShell, inner++, ref sel);
 		}
 
-		private void DrawFacesForSelection(DrawForSelectionParams data, Face[] shell, int innerIndex, ref int sel)
+		private void DrawFacesForSelection(GfxDrawForSelectionParams data, Face[] shell, int innerIndex, ref int sel)
 		{
 			for (int j = 0; j < shell.Length; j++)
 			{

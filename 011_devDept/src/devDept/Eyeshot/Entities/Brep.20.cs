@@ -728,7 +728,7 @@ namespace devDept.Eyeshot.Entities
             meshEq.WriteTriangles(tw, key, 0, 0, blocks);
         }
 
-        internal override void __n13a6535dfabfe0c545a018ad(ref int numTexCoordsVertices, TextWriter wri, ref int vertCnt, ref int normCnt, ref int texCoordCnt, TextWriter texCoordWri, LayerKeyedCollection layers, string layerName, MaterialKeyedCollection materials, double toler, double divFromNormal, BlockKeyedCollection blocks, devDept.Geometry.linearUnitsType unitsType)
+        internal override void ExportObj(ref int numTexCoordsVertices, TextWriter wri, ref int vertCnt, ref int normCnt, ref int texCoordCnt, TextWriter texCoordWri, LayerKeyedCollection layers, string layerName, MaterialKeyedCollection materials, double toler, double divFromNormal, BlockKeyedCollection blocks, devDept.Geometry.linearUnitsType unitsType)
         {
             Mesh msh;
             // A texture-mapped mesh is built only when the named material has a texture; otherwise

@@ -13,7 +13,7 @@ namespace devDept.Eyeshot.Entities
     /// Defines a 2D/3D boundary representation entity.
     /// </summary>
     [Serializable]
-    public partial class Brep:Entity, IFace, ICloneable, devDept.Eyeshot.ISelectableSubItems, IFaceSelectable
+    public partial class Brep:Entity, IFace, ICloneable, ISelectableSubItems, IFaceSelectable
     {
 
         double mergeTolerance = 0.001;

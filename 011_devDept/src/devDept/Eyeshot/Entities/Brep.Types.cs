@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+
+namespace devDept.Eyeshot.Entities
+{
+    /// <summary>
+    /// The three boolean operations between two solids.
+    /// </summary>
+    internal enum BooleanOperation2
+    {
+        Union,
+        Intersection,
+        Difference
+    }
+
+    /// <summary>
+    /// Result of the containment test run before a boolean: whether one solid lies wholly inside the other.
+    /// </summary>
+    internal enum BooleanShortcut
+    {
+        None,
+        FirstInsideSecond,
+        SecondInsideFirst
+    }
+
+    /// <summary>
+    /// Old index to new index map made when the null items of an array are removed.
+    /// </summary>
+    internal struct NullMap
+    {
+        private int[] map;
+
+        /// <summary>
+        /// Gets the new index of the item at the given old index (-1 for a removed item).
+        /// </summary>
+        public int this[int oldIndex]
+        {
+            get { return map == null ? oldIndex : map[oldIndex]; }
+        }
+
+        /// <summary>
+        /// Returns a copy of the array without its null items (or those <paramref name="isNull"/> picks) and fills the
+        /// index map; <paramref name="moved"/>, when given, is called with the old and new index of each kept item.
+        /// </summary>
+        public static T[] RemoveNulls<T>(T[] items, Predicate<T> isNull, ref NullMap indexMap, Action<int, int> moved) where T : class
+        {
+            indexMap.map = new int[items.Length];
+            List<T> kept = new List<T>(items.Length);
+            for (int i = 0; i < items.Length; i++)
+            {
+                if (items[i] == null || (isNull != null && isNull(items[i])))
+                {
+                    indexMap.map[i] = -1;
+                    continue;
+                }
+                indexMap.map[i] = kept.Count;
+                moved?.Invoke(i, kept.Count);
+                kept.Add(items[i]);
+            }
+            return kept.ToArray();
+        }
+    }
+}
+
+namespace devDept.Eyeshot
+{
+    /// <summary>
+    /// Identifies the item of an imported or exported file an entity, face or edge was made from.
+    /// </summary>
+    public class TranslationIdentifier
+    {
+        /// <summary>Item number in the file.</summary>
+        public int Id;
+
+        public TranslationIdentifier(int id)
+        {
+            Id = id;
+        }
+    }
+}
+
+namespace devDept.Geometry
+{
+    public partial class Utility
+    {
+        /// <summary>
+        /// How two coincident trimming curves are split against each other.
+        /// </summary>
+        internal enum ctf
+        {
+            intersectWithFirst,
+            intersectWithFirstExtended,
+            scisiIntersectionPerStranieri
+        }
+    }
+}
