@@ -321,7 +321,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			OrientFaces(faceArray, log);
 			// Inner faces are oriented with the same rules as the outer ones.
-			foreach (Face[] inner in abho)
+			foreach (Face[] inner in inners)
 			{
 				OrientFaces(inner, log);
 			}

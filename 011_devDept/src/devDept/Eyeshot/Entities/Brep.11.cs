@@ -654,8 +654,8 @@ namespace devDept.Eyeshot.Entities
 				face.IntersectParametric(curve, list, enableBrepBorder);
 			}
 
-			// Faces held in abho are searched as well as faceArray.
-			foreach (Face[] item in abho)
+			// Faces held in inners are searched as well as faceArray.
+			foreach (Face[] item in inners)
 			{
 				foreach (Face face2 in item)
 				{

@@ -95,7 +95,7 @@ namespace devDept.Eyeshot.Entities
                     for (int k = 0; k < data.Patches[i][j].Length; k++)
                     {
                         Surface surface2 = data.Patches[i][j][k].ReparametrizedSurface;
-                        Face face = ((i == 0) ? faceArray[j] : abho[i - 1][j]);
+                        Face face = ((i == 0) ? faceArray[j] : inners[i - 1][j]);
                         if (surface2.geo == null)
                         {
                             surface2.BuildAnalyticSurface();

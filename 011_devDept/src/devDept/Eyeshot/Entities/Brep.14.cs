@@ -126,7 +126,7 @@ namespace devDept.Eyeshot.Entities
             var commonTrimmingCurvesTrimCurves2 = new List<ICurve>();
 
             // The patch arrays are indexed as [group][face][loop]. Group 0 is faceArray, and group
-            // g > 0 is abho[g - 1].
+            // g > 0 is inners[g - 1].
             for (int rGr1 = 0; rGr1 < args.LeftPatches.GetLength(0); rGr1++)
             {
                 for (int fGr1 = 0; fGr1 < args.LeftPatches[rGr1].GetLength(0); fGr1++)
@@ -137,7 +137,7 @@ namespace devDept.Eyeshot.Entities
 
                         var face1 = rGr1 == 0
                             ? args.LeftBrep.faceArray[fGr1]
-                            : args.LeftBrep.abho[rGr1 - 1][fGr1];
+                            : args.LeftBrep.inners[rGr1 - 1][fGr1];
 
                         for (int rGr2 = 0; rGr2 < args.RightPatches.GetLength(0); rGr2++)
                         {

@@ -1079,11 +1079,11 @@ namespace devDept.Eyeshot.Entities
 			if (edgeReferenceA.ShellIndex == 0)
 				faceArray = resFaces.ToArray();
 			else
-				abho[edgeReferenceA.ShellIndex - 1] = resFaces.ToArray();
+				inners[edgeReferenceA.ShellIndex - 1] = resFaces.ToArray();
 
 			// The parent and ownership tables are rebuilt after the arrays are replaced, because
 			// the indices stored in them are out of date.
-			ClearTopologyFlags(_vertices, edgeItems, faceArray, abho, true);
+			ClearTopologyFlags(_vertices, edgeItems, faceArray, inners, true);
 			RebuildVertexParents();
 			AssignEdgeOwnership(true);
 			Reindex(null, null, 0, null);

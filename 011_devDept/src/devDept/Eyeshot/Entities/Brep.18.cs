@@ -678,12 +678,12 @@ namespace devDept.Eyeshot.Entities
 
 			sb.AppendLine(StringResources.GetString(923175724) + edgeItems.Length);
 			// Shell count is inner shells plus one for the outer shell.
-			sb.AppendLine(StringResources.GetString(923175699) + (abho.Length + 1));
+			sb.AppendLine(StringResources.GetString(923175699) + (inners.Length + 1));
 			sb.AppendLine(StringResources.GetString(923175673) + faceArray.Length);
 
-			for (int i = 0; i < abho.Length; i++)
+			for (int i = 0; i < inners.Length; i++)
 			{
-				Face[] innerFaces = abho[i];
+				Face[] innerFaces = inners[i];
 				sb.AppendLine(StringResources.GetString(923175627) + (i + 1) +
 							  StringResources.GetString(923175593) + innerFaces.Length);
 			}
@@ -806,7 +806,7 @@ namespace devDept.Eyeshot.Entities
 			quads.AddRange(TessellateFaces(faceArray, Mesh.natureType.Plain));
 
 			// Inner shells
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				quads.AddRange(TessellateFaces(innerShell, Mesh.natureType.Plain));
 
 			return quads.ToArray();
@@ -868,7 +868,7 @@ namespace devDept.Eyeshot.Entities
 			CollectVertexCoords(faceArray, allVertices);
 
 			// Inner shells
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				CollectVertexCoords(innerShell, allVertices);
 
 			verticesCoords = allVertices;
@@ -908,7 +908,7 @@ namespace devDept.Eyeshot.Entities
 				data, ref boxMin, ref boxMax, dataTransformationIsNullOrIdentity, ref firstTime);
 
 			// Inner shells
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				ExpandBoundingBox(innerShell,
 					data, ref boxMin, ref boxMax, dataTransformationIsNullOrIdentity, ref firstTime);
 
@@ -961,7 +961,7 @@ namespace devDept.Eyeshot.Entities
 			ComputeFacesOffsetOnCameraAxes(faceArray, data);
 
 			// Inner shells
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				ComputeFacesOffsetOnCameraAxes(innerShell, data);
 		}
 
@@ -1029,7 +1029,7 @@ namespace devDept.Eyeshot.Entities
 				}
 			}
 
-			foreach (Face[] innerFaces in abho)
+			foreach (Face[] innerFaces in inners)
 			{
 				foreach (Face item in innerFaces)
 				{
@@ -1188,7 +1188,7 @@ namespace devDept.Eyeshot.Entities
 			// the shell-index overloads of GetFaceSelection and SetFaceSelection use.
 			DrawFacesForSelection(data, faceArray, inner++, ref sel);
 
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				DrawFacesForSelection(data, innerShell, inner++, ref sel);
 		}
 

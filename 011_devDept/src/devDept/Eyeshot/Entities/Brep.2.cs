@@ -33,7 +33,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] bs = Difference(this, extruded);
             if (bs != null)
             {
-                SetTopology(bs[0]._vertices, bs[0].edgeItems, bs[0].faceArray, bs[0].abho);
+                SetTopology(bs[0]._vertices, bs[0].edgeItems, bs[0].faceArray, bs[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -54,7 +54,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] bs = Difference(this, extruded);
             if (bs != null)
             {
-                SetTopology(bs[0]._vertices, bs[0].edgeItems, bs[0].faceArray, bs[0].abho);
+                SetTopology(bs[0]._vertices, bs[0].edgeItems, bs[0].faceArray, bs[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -75,7 +75,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Union(this, bn);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -97,7 +97,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Union(this, bn);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -118,7 +118,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Union(this, bn);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -140,7 +140,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Union(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -161,7 +161,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Union(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -182,7 +182,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Union(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -202,7 +202,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Intersection(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -224,7 +224,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Intersection(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -244,7 +244,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Intersection(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -266,7 +266,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Intersection(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -299,7 +299,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] bs = Difference(this, extruded);
             if (bs is {Length: > 0})
             {
-                SetTopology(bs[0]._vertices, bs[0].edgeItems, bs[0].faceArray, bs[0].abho);
+                SetTopology(bs[0]._vertices, bs[0].edgeItems, bs[0].faceArray, bs[0].inners);
                 // The first piece replaces this brep's topology. Any other pieces of a split solid
                 // are returned in leftOvers. Otherwise leftOvers stays null.
                 if (bs.Length > 1)
@@ -333,7 +333,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Union(this, bn);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -357,7 +357,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Union(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -381,7 +381,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Intersection(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -405,7 +405,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Intersection(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -429,7 +429,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Difference(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -453,7 +453,7 @@ namespace devDept.Eyeshot.Entities
             Brep[] results = Difference(this, extruded);
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }
@@ -475,7 +475,7 @@ namespace devDept.Eyeshot.Entities
 
             if (results != null)
             {
-                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].abho);
+                SetTopology(results[0]._vertices, results[0].edgeItems, results[0].faceArray, results[0].inners);
                 RegenMode = regenType.RegenAndCompile;
                 return true;
             }

@@ -36,7 +36,7 @@ namespace devDept.Eyeshot.Entities
 
             if (includeInners)
             {
-                foreach (Brep.Face[] innerFaces in abho)
+                foreach (Brep.Face[] innerFaces in inners)
                 {
                     AddFaceCandidates(innerFaces, lists, skipInwardPrimitives, boxVector);
                 }
@@ -257,7 +257,7 @@ namespace devDept.Eyeshot.Entities
             AppendSilhouetteMeshes(faceArray, meshes, Mesh.natureType.PlasticGlossy, this,
                 silh, null, linearUnitsType.None, null);
 
-            foreach (Brep.Face[] innerFaces in abho)
+            foreach (Brep.Face[] innerFaces in inners)
             {
                 AppendSilhouetteMeshes(innerFaces, meshes, Mesh.natureType.PlasticGlossy, this,
                 silh, null, linearUnitsType.None, null);
@@ -306,9 +306,9 @@ namespace devDept.Eyeshot.Entities
             List<FastMesh> meshes = new List<FastMesh>(faceArray.Length);
             AppendSilhouetteTessellations(faceArray, meshes);
 
-            for (int i = 0; i < abho.Length; i++)
+            for (int i = 0; i < inners.Length; i++)
             {
-                AppendSilhouetteTessellations(abho[i], meshes);
+                AppendSilhouetteTessellations(inners[i], meshes);
             }
 
             if (meshes.Count == 0)
@@ -630,7 +630,7 @@ namespace devDept.Eyeshot.Entities
             {
                 RegenFaces(Faces, this, dxfOutPutParams);
 
-                for (int sh = 0; sh < abho.Length; sh++)
+                for (int sh = 0; sh < inners.Length; sh++)
                 {
                     RegenFaces(Inners[sh], this, dxfOutPutParams);
                 }
@@ -783,7 +783,7 @@ namespace devDept.Eyeshot.Entities
 
             DrawFaceNormals(faceArray, data, length);
 
-            foreach (Brep.Face[] innerFaces in abho)
+            foreach (Brep.Face[] innerFaces in inners)
             {
                 DrawFaceNormals(innerFaces, data, length);
             }
@@ -808,7 +808,7 @@ namespace devDept.Eyeshot.Entities
             List<Mesh> allMeshesList = new List<Mesh>();
             allMeshesList.AddRange(TessellateFaces(faceArray, Mesh.natureType.Smooth));
 
-            foreach (Brep.Face[] innerFaces in abho)
+            foreach (Brep.Face[] innerFaces in inners)
             {
                 allMeshesList.AddRange(TessellateFaces(innerFaces, Mesh.natureType.Smooth));
             }
@@ -1077,10 +1077,10 @@ namespace devDept.Eyeshot.Entities
 
             CollectClosestTriangles(faceArray, transf, seg, 0, closestP);
 
-            for (int i = 0; i < abho.Length; i++)
+            for (int i = 0; i < inners.Length; i++)
             {
                 // Shell index 0 is the outer faces and inner shell i is reported as i + 1.
-                CollectClosestTriangles(abho[i], transf, seg, i + 1, closestP);
+                CollectClosestTriangles(inners[i], transf, seg, i + 1, closestP);
             }
 
             return closestP.Values;
@@ -1109,9 +1109,9 @@ namespace devDept.Eyeshot.Entities
         {
             CollectClosestVertices(data, faceArray, 0, shellIndex);
 
-            for (int i = 0; i < abho.Length; i++)
+            for (int i = 0; i < inners.Length; i++)
             {
-                CollectClosestVertices(data, abho[i], i + 1, shellIndex);
+                CollectClosestVertices(data, inners[i], i + 1, shellIndex);
             }
         }
 
@@ -1120,11 +1120,11 @@ namespace devDept.Eyeshot.Entities
         {
             bool result = FindClosestVertexInFaces(data, faceArray, 0, shellIndex);
 
-            for (int i = 0; i < abho.Length; i++)
+            for (int i = 0; i < inners.Length; i++)
             {
                 // The |= makes sure every shell is searched; data.ClosestVertex keeps the tags of
                 // the last face that reported a hit.
-                result |= FindClosestVertexInFaces(data, abho[i], i + 1, shellIndex);
+                result |= FindClosestVertexInFaces(data, inners[i], i + 1, shellIndex);
             }
 
             return result;

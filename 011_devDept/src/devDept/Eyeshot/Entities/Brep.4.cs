@@ -24,19 +24,19 @@ namespace devDept.Eyeshot.Entities
 			int nRemovedCurves = 0;
 
 			// One removed-face counter per shell: slot 0 counts the main face array and slot k
-			// counts abho[k-1]. The returned total is the sum of these counters.
-			int[] faceRemovedList = new int[clone.abho.GetLength(0) + 1];
+			// counts inners[k-1]. The returned total is the sum of these counters.
+			int[] faceRemovedList = new int[clone.inners.GetLength(0) + 1];
 
 			// Per-shell map from a removed face index to the index of the face it was merged into.
 			// Every slot starts at -1, and Reindex follows these links when an edge still points
 			// at a face that was nulled.
-			faces = new int[clone.abho.Length + 1][];
+			faces = new int[clone.inners.Length + 1][];
 			for (i = 0; i < faces.Length; i++)
 			{
 				if (i == 0)
 					faces[i] = new int[clone.faceArray.Length];
 				else
-					faces[i] = new int[clone.abho[i - 1].Length];
+					faces[i] = new int[clone.inners[i - 1].Length];
 				for (j = 0; j < faces[i].Length; j++)
 				{
 					faces[i][j] = -1;
@@ -50,9 +50,9 @@ namespace devDept.Eyeshot.Entities
 					}
 					else
 					{
-						CopyParametricSurfaces(abho[i - 1][j], clone.abho[i - 1][j], false, null, 0d);
-						clone.abho[i - 1][j].HasBooleanPlane = abho[i - 1][j].HasBooleanPlane;
-						clone.abho[i - 1][j].BooleanPlane = (Plane)abho[i - 1][j].BooleanPlane?.Clone();
+						CopyParametricSurfaces(inners[i - 1][j], clone.inners[i - 1][j], false, null, 0d);
+						clone.inners[i - 1][j].HasBooleanPlane = inners[i - 1][j].HasBooleanPlane;
+						clone.inners[i - 1][j].BooleanPlane = (Plane)inners[i - 1][j].BooleanPlane?.Clone();
 					}
 				}
 			}
@@ -67,7 +67,7 @@ namespace devDept.Eyeshot.Entities
 				// An edge already consumed as part of an earlier merge is skipped. CheckSmoothJoin
 				// decides whether its two parent faces can be merged and reports whether the shell
 				// would need re-sorting.
-				if (!curveDone[i] && edge.CheckSmoothJoin(clone.faceArray, out bool shellHasToBeSorted, clone.abho))
+				if (!curveDone[i] && edge.CheckSmoothJoin(clone.faceArray, out bool shellHasToBeSorted, clone.inners))
 				{
 					var secondFace = clone.faceArray[edge.Parents[0]];
 
@@ -90,8 +90,8 @@ namespace devDept.Eyeshot.Entities
 					// absorbed and nulled. Both faces are resolved inside the edge's own shell.
 					int secondHasParent1Index = edge.Parents[0];
 					int secondHasParent2Index = edge.Parents[1];
-					Face firstFace = edge.ShellIndex == 0 ? clone.faceArray[secondHasParent1Index] : clone.abho[edge.ShellIndex - 1][secondHasParent1Index];
-					Face secondFace2 = edge.ShellIndex == 0 ? clone.faceArray[secondHasParent2Index] : clone.abho[edge.ShellIndex - 1][secondHasParent2Index];
+					Face firstFace = edge.ShellIndex == 0 ? clone.faceArray[secondHasParent1Index] : clone.inners[edge.ShellIndex - 1][secondHasParent1Index];
+					Face secondFace2 = edge.ShellIndex == 0 ? clone.faceArray[secondHasParent2Index] : clone.inners[edge.ShellIndex - 1][secondHasParent2Index];
 
 					if (firstFace != null)
 					{
@@ -214,7 +214,7 @@ namespace devDept.Eyeshot.Entities
 							if (edge.ShellIndex == 0)
 								clone.faceArray[secondHasParent2Index] = null;
 							else
-								clone.abho[edge.ShellIndex - 1][secondHasParent2Index] = null;
+								clone.inners[edge.ShellIndex - 1][secondHasParent2Index] = null;
 							faceRemovedList[edge.ShellIndex]++;
 						}
 						// Records the redirect so edges that still reference the absorbed face can
@@ -236,7 +236,7 @@ namespace devDept.Eyeshot.Entities
 			this._vertices = clone.Vertices;
 			this.edgeItems = clone.Edges;
 			this.faceArray = clone.Faces;
-			this.abho = clone.abho;
+			this.inners = clone.inners;
 			RegenMode = regenType.RegenAndCompile;
 
 			// Returns the number of faces removed across every shell.
@@ -300,7 +300,7 @@ namespace devDept.Eyeshot.Entities
 				for (int j = 0; j < boundariesList[boundariesMemIndex].Parents.Length; j++)
 				{
 					int shellInd = boundariesList[boundariesMemIndex].ShellIndex;
-					Face f = shellInd == 0 ? faceArray[boundariesList[boundariesMemIndex].Parents[j]] : abho[shellInd - 1][boundariesList[boundariesMemIndex].Parents[j]];
+					Face f = shellInd == 0 ? faceArray[boundariesList[boundariesMemIndex].Parents[j]] : inners[shellInd - 1][boundariesList[boundariesMemIndex].Parents[j]];
 					if (faces != null)
 					{
 						// Follows the merge redirects until a live face is reached. This can chain
@@ -308,13 +308,13 @@ namespace devDept.Eyeshot.Entities
 						while (f == null)
 						{
 							boundariesList[boundariesMemIndex].Parents[j] = faces[boundariesList[boundariesMemIndex].ShellIndex][boundariesList[boundariesMemIndex].Parents[j]];
-							f = shellInd == 0 ? faceArray[boundariesList[boundariesMemIndex].Parents[j]] : abho[shellInd - 1][boundariesList[boundariesMemIndex].Parents[j]];
+							f = shellInd == 0 ? faceArray[boundariesList[boundariesMemIndex].Parents[j]] : inners[shellInd - 1][boundariesList[boundariesMemIndex].Parents[j]];
 						}
 					}
 					// edgeItems[i] is the same object as the list entry, so this reads the parents
 					// that were just redirected.
 					int indF = edgeItems[i].Parents[j];
-					f = shellInd == 0 ? faceArray[indF] : abho[shellInd - 1][indF];
+					f = shellInd == 0 ? faceArray[indF] : inners[shellInd - 1][indF];
 					f.ReplaceCurveIndex(i, boundariesMemIndex, false);
 				}
 			}
@@ -348,26 +348,26 @@ namespace devDept.Eyeshot.Entities
 				}
 			}
 
-			Face[][] surfLstNew = new Face[abho.Length][];
+			Face[][] surfLstNew = new Face[inners.Length][];
 
 			for (int shellInd = 0; shellInd < surfLstNew.Length; shellInd++)
 			{
 				facesMemIndex = 0;
-				List<Face> surfSHLList = new List<Face>(abho[shellInd].Length);
-				for (i = 0; i < abho[shellInd].Length; i++)
+				List<Face> surfSHLList = new List<Face>(inners[shellInd].Length);
+				for (i = 0; i < inners[shellInd].Length; i++)
 				{
-					if (abho[shellInd][i] != null)
+					if (inners[shellInd][i] != null)
 					{
-						surfSHLList.Add(abho[shellInd][i]);
+						surfSHLList.Add(inners[shellInd][i]);
 						//if the shift in the pointers is different than 0
 						if (facesMemIndex != i)
 						{
 							// Shift the indexes of the boundaries belonging to the face
-							for (int j = 0; j < abho[shellInd][i].Loops.Length; j++)
+							for (int j = 0; j < inners[shellInd][i].Loops.Length; j++)
 							{
-								for (int curveIndexInLoop = 0; curveIndexInLoop < abho[shellInd][i].Loops[j].Segments.Length; curveIndexInLoop++)
+								for (int curveIndexInLoop = 0; curveIndexInLoop < inners[shellInd][i].Loops[j].Segments.Length; curveIndexInLoop++)
 								{
-									boundariesList[abho[shellInd][i].Loops[j].Segments[curveIndexInLoop].CurveIndex].RemapParent(i, facesMemIndex);
+									boundariesList[inners[shellInd][i].Loops[j].Segments[curveIndexInLoop].CurveIndex].RemapParent(i, facesMemIndex);
 								}
 							}
 						}
@@ -1002,7 +1002,7 @@ namespace devDept.Eyeshot.Entities
 				f = edgeItems[shellInd];
 				for (shellInd = 0; shellInd < f.Parents.Length; shellInd++)
 				{
-					face = f.ShellIndex == 0 ? faceArray[f.Parents[shellInd]] : abho[f.ShellIndex - 1][f.Parents[shellInd]];
+					face = f.ShellIndex == 0 ? faceArray[f.Parents[shellInd]] : inners[f.ShellIndex - 1][f.Parents[shellInd]];
 					face.SetParametric(null);
 					face.wasModified = true;
 					for (shellMemberIndex = 0; shellMemberIndex < face.Loops.Length; shellMemberIndex++)

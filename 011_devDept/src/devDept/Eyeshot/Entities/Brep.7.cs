@@ -41,7 +41,7 @@ namespace devDept.Eyeshot.Entities
             _vertices = vertices;
             edgeItems = edges;
             faceArray = faces;
-            abho = inners;
+            inners = inners;
             RegenMode = regenType.RegenAndCompile;
         }
 
@@ -85,11 +85,11 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Face[][] Inners
         {
-            get { return abho; }
+            get { return inners; }
 
             set
             {
-                abho = value;
+                inners = value;
 
                 RebuildVertexParents();
                 AssignEdgeOwnership(false);

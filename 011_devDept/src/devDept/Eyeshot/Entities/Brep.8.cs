@@ -159,13 +159,13 @@ namespace devDept.Eyeshot.Entities
 					// Slot 0 holds the outer shell and slot k+1 holds inner shell k. The parent
 					// face index is relative to a single shell, so the edge passes if any shell's
 					// face at that index uses it.
-					bool[] tempIsValid = new bool[1 + abho.Length];
+					bool[] tempIsValid = new bool[1 + inners.Length];
 
 					tempIsValid[0] = EdgeUsedByFace(i, j, edgeItems, faceArray);
 
-					for (int k = 0; k < abho.Length; k++)
+					for (int k = 0; k < inners.Length; k++)
 					{
-						Face[] innerShell = abho[k];
+						Face[] innerShell = inners[k];
 						tempIsValid[k + 1] = EdgeUsedByFace(i, j, edgeItems, innerShell);
 					}
 
@@ -445,9 +445,9 @@ namespace devDept.Eyeshot.Entities
 			AssignEdgeOwnershipForFaces(0, faceArray, fullTessellation);
 
 			// Inner shells
-			for (int k = 0; k < abho.Length; k++)
+			for (int k = 0; k < inners.Length; k++)
 			{
-				Face[] innerShell = abho[k];
+				Face[] innerShell = inners[k];
 				AssignEdgeOwnershipForFaces(k + 1, innerShell, fullTessellation);
 			}
 		}
@@ -621,13 +621,13 @@ namespace devDept.Eyeshot.Entities
 			{
 				TransformFacesNonUniform(faceArray, xform);
 
-				foreach (Face[] innerShell in abho) TransformFacesNonUniform(innerShell, xform);
+				foreach (Face[] innerShell in inners) TransformFacesNonUniform(innerShell, xform);
 			}
 			else
 			{
 				TransformFacesUniform(faceArray, xform, RegenMode != regenType.RegenAndCompile);
 
-				foreach (Face[] innerShell in abho) TransformFacesUniform(innerShell, xform, RegenMode != regenType.RegenAndCompile);
+				foreach (Face[] innerShell in inners) TransformFacesUniform(innerShell, xform, RegenMode != regenType.RegenAndCompile);
 			}
 
 			// A uniform scale keeps curve types, so every edge curve is transformed in place. The
@@ -668,7 +668,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				FlipNurbsSenses(faceArray);
 
-				foreach (Face[] innerShell in abho) FlipNurbsSenses(innerShell);
+				foreach (Face[] innerShell in inners) FlipNurbsSenses(innerShell);
 			}
 
 			if (edgesAreNotCurves == true && convexHullMesh != null)
@@ -766,7 +766,7 @@ namespace devDept.Eyeshot.Entities
 							toBeChecked.Add(f);
 				}
 
-				foreach (Face[] faces in abho)
+				foreach (Face[] faces in inners)
 				{
 					foreach (Face f in faces)
 					{
@@ -779,7 +779,7 @@ namespace devDept.Eyeshot.Entities
 			else
 			{
 				toBeChecked.AddRange(faceArray);
-				foreach (Face[] faces in abho)
+				foreach (Face[] faces in inners)
 					toBeChecked.AddRange(faces);
 			}
 
@@ -803,7 +803,7 @@ namespace devDept.Eyeshot.Entities
 
 			TessellateFaces(faceArray, data.Deviation, data.Angle);
 
-			foreach (Face[] faces in abho) TessellateFaces(faces, data.Deviation, data.Angle);
+			foreach (Face[] faces in inners) TessellateFaces(faces, data.Deviation, data.Angle);
 
 			// set selection info dirty. Will be recreated in RegenForSelection
 			FacesSelectionInfo.Clear();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -21,6 +22,50 @@ namespace devDept.Eyeshot.Entities
         None,
         FirstInsideSecond,
         SecondInsideFirst
+    }
+
+    public partial class Brep
+    {
+        /// <summary>
+        /// Clears visit marks, split status and tangent-face caches before a new split. Parents are
+        /// cleared too when resetParents is set.
+        /// </summary>
+        internal static void ClearTopologyFlags(Point3D[] vertices, Edge[] edges, Face[] faces, Face[][] inners, bool resetParents)
+        {
+            for (int k = 0; k < vertices.Length; k++)
+            {
+                ((Vertex)vertices[k]).Visited = false;
+
+                if (resetParents)
+                    ((Vertex)vertices[k]).Parents = null;
+            }
+
+            for (int g = 0; g < edges.Length; g++)
+            {
+                edges[g].Visited = false;
+                edges[g].SplitStatus = SplitEdgeStatus.NotAssigned;
+
+                if (resetParents)
+                    edges[g].Parents = null;
+            }
+
+            for (int h = 0; h < faces.Length; h++)
+            {
+                faces[h].Visited = false;
+                faces[h].tangentFacesIndices = null;
+                faces[h].tangentFacesType = null;
+            }
+
+            for (int f = 0; f < inners.Length; f++)
+            {
+                for (int i = 0; i < inners[f].Length; i++)
+                {
+                    inners[f][i].Visited = false;
+                    inners[f][i].tangentFacesIndices = null;
+                    inners[f][i].tangentFacesType = null;
+                }
+            }
+        }
     }
 
     /// <summary>

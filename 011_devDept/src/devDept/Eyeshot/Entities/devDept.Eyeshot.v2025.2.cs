@@ -85,7 +85,7 @@ namespace devDept.Eyeshot.Entities {
             }
         }
 
-        protected internal override void DrawForSelection(devDept.Eyeshot.Environment.DrawForSelectionParams data) {
+        protected internal override void DrawForSelection(devDept.Eyeshot.GfxDrawForSelectionParams data) {
             DrawWireAndCurvature(data);
         }
 
@@ -210,7 +210,7 @@ namespace devDept.Eyeshot.Entities {
             return new Entity2[] { record };
         }
 
-        internal override void __n13a6535dfabfe0c545a018ad(ref int a, System.IO.TextWriter b, ref int c, ref int d, ref int e, System.IO.TextWriter f, devDept.Eyeshot.LayerKeyedCollection g, string h, devDept.Eyeshot.MaterialKeyedCollection i, double j, double k, devDept.Eyeshot.BlockKeyedCollection l, devDept.Geometry.linearUnitsType m) {
+        internal override void ExportObj(ref int a, System.IO.TextWriter b, ref int c, ref int d, ref int e, System.IO.TextWriter f, devDept.Eyeshot.LayerKeyedCollection g, string h, devDept.Eyeshot.MaterialKeyedCollection i, double j, double k, devDept.Eyeshot.BlockKeyedCollection l, devDept.Geometry.linearUnitsType m) {
             WriteObjAsLines(ref a, b, ref c, ref d, ref e, f, g, h, i, j, k, l);
         }
 
