@@ -97,22 +97,22 @@ namespace devDept.Eyeshot.Entities
 							// When the stored end point already has parameters on this trim
 							// curve's surface, they are reused. Otherwise the 3D point is inverted
 							// onto the surface within bool_intersection_tolerance.
-							if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.afgf))
+							if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
 							{
 								pX0 = new Point3D(curve2AddStartPoint.u, curve2AddStartPoint.v);
 							}
 							else
 							{
-								curve21.afgf.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pX0);
+								curve21.OwnerSurface.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pX0);
 							}
 
-							if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.afgf))
+							if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
 							{
 								pX1 = new Point3D(curve2AddStartPoint.s, curve2AddStartPoint.t);
 							}
 							else
 							{
-								curve31.afgf.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pX1);
+								curve31.OwnerSurface.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pX1);
 							}
 
 
@@ -138,22 +138,22 @@ namespace devDept.Eyeshot.Entities
 						{
 							tempPoints1.Add(curve.EndPoint);
 
-							if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.afgf))
+							if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
 							{
 								pX0 = new Point3D(curve2AddEndPoint.u, curve2AddEndPoint.v);
 							}
 							else
 							{
-								curve21.afgf.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pX0);
+								curve21.OwnerSurface.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pX0);
 							}
 
-							if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.afgf))
+							if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
 							{
 								pX1 = new Point3D(curve2AddEndPoint.s, curve2AddEndPoint.t);
 							}
 							else
 							{
-								curve31.afgf.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pX1);
+								curve31.OwnerSurface.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pX1);
 							}
 
 							tempPoints21.Add(new Point3D(pX0.X, pX0.Y));
@@ -178,22 +178,22 @@ namespace devDept.Eyeshot.Entities
 						{
 							tempPoints.Add(curve1.StartPoint);
 
-							if (curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve2.afgf))
+							if (curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve2.OwnerSurface))
 							{
 								pY0 = new Point3D(curve21AddStartPoint.u, curve21AddStartPoint.v);
 							}
 							else
 							{
-								curve2.afgf.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pY0);
+								curve2.OwnerSurface.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pY0);
 							}
 
-							if (!curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve3.afgf))
+							if (!curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve3.OwnerSurface))
 							{
 								pY1 = new Point3D(curve21AddStartPoint.s, curve21AddStartPoint.t);
 							}
 							else
 							{
-								curve3.afgf.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pY1);
+								curve3.OwnerSurface.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pY1);
 							}
 
 
@@ -214,22 +214,22 @@ namespace devDept.Eyeshot.Entities
 						{
 							tempPoints.Add(curve1.EndPoint);
 
-							if (curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve2.afgf))
+							if (curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve2.OwnerSurface))
 							{
 								pY0 = new Point3D(curve21AddEndPoint.u, curve21AddEndPoint.v);
 							}
 							else
 							{
-								curve2.afgf.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pY0);
+								curve2.OwnerSurface.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pY0);
 							}
 
-							if (!curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve3.afgf))
+							if (!curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve3.OwnerSurface))
 							{
 								pY1 = new Point3D(curve21AddEndPoint.s, curve21AddEndPoint.t);
 							}
 							else
 							{
-								curve3.afgf.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pY1);
+								curve3.OwnerSurface.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pY1);
 							}
 
 							tempPoints2.Add(new Point3D(pY0.X, pY0.Y));
@@ -262,22 +262,22 @@ namespace devDept.Eyeshot.Entities
 
 							tempPoints.Add(curve1.StartPoint);
 
-							if (curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve2.afgf))
+							if (curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve2.OwnerSurface))
 							{
 								pZ0 = new Point3D(curve21AddStartPoint.u, curve21AddStartPoint.v);
 							}
 							else
 							{
-								curve2.afgf.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pZ0);
+								curve2.OwnerSurface.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pZ0);
 							}
 
-							if (!curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve3.afgf))
+							if (!curve21AddStartPoint.alor && ReferenceEquals(curve21AddStartPoint.startPointCurveOwner, curve3.OwnerSurface))
 							{
 								pZ1 = new Point3D(curve21AddStartPoint.s, curve21AddStartPoint.t);
 							}
 							else
 							{
-								curve3.afgf.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pZ1);
+								curve3.OwnerSurface.PointInversion(curve1.StartPoint, bool_intersection_tolerance, out pZ1);
 							}
 
 							tempPoints2.Add(new Point3D(pZ0.X, pZ0.Y));
@@ -294,22 +294,22 @@ namespace devDept.Eyeshot.Entities
 							{
 								tempPoints1.Add(curve.EndPoint);
 
-								if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.afgf))
+								if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
 								{
 									pZ0 = new Point3D(curve2AddEndPoint.u, curve2AddEndPoint.v);
 								}
 								else
 								{
-									curve21.afgf.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pZ0);
+									curve21.OwnerSurface.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pZ0);
 								}
 
-								if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.afgf))
+								if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
 								{
 									pZ1 = new Point3D(curve2AddEndPoint.s, curve2AddEndPoint.t);
 								}
 								else
 								{
-									curve31.afgf.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pZ1);
+									curve31.OwnerSurface.PointInversion(curve.EndPoint, bool_intersection_tolerance, out pZ1);
 								}
 
 								tempPoints21.Add(new Point3D(pZ0.X, pZ0.Y));
@@ -336,22 +336,22 @@ namespace devDept.Eyeshot.Entities
 							{
 								tempPoints.Add(curve1.EndPoint);
 
-								if (curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve2.afgf))
+								if (curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve2.OwnerSurface))
 								{
 									pZ00 = new Point3D(curve21AddEndPoint.u, curve21AddEndPoint.v);
 								}
 								else
 								{
-									curve2.afgf.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pZ00);
+									curve2.OwnerSurface.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pZ00);
 								}
 
-								if (!curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve3.afgf))
+								if (!curve21AddEndPoint.alor && ReferenceEquals(curve21AddEndPoint.startPointCurveOwner, curve3.OwnerSurface))
 								{
 									pZ01 = new Point3D(curve21AddEndPoint.s, curve21AddEndPoint.t);
 								}
 								else
 								{
-									curve3.afgf.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pZ01);
+									curve3.OwnerSurface.PointInversion(curve1.EndPoint, bool_intersection_tolerance, out pZ01);
 								}
 
 								tempPoints2.Add(new Point3D(pZ00.X, pZ00.Y));
@@ -367,22 +367,22 @@ namespace devDept.Eyeshot.Entities
 								{
 									tempPoints1.Add(curve.StartPoint);
 
-									if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.afgf))
+									if (curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve21.OwnerSurface))
 									{
 										pZ00 = new Point3D(curve2AddStartPoint.u, curve2AddStartPoint.v);
 									}
 									else
 									{
-										curve21.afgf.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pZ00);
+										curve21.OwnerSurface.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pZ00);
 									}
 
-									if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.afgf))
+									if (!curve2AddEndPoint.alor && ReferenceEquals(curve2AddEndPoint.startPointCurveOwner, curve31.OwnerSurface))
 									{
 										pZ01 = new Point3D(curve2AddStartPoint.s, curve2AddStartPoint.t);
 									}
 									else
 									{
-										curve31.afgf.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pZ01);
+										curve31.OwnerSurface.PointInversion(curve.StartPoint, bool_intersection_tolerance, out pZ01);
 									}
 
 									tempPoints21.Add(new Point3D(pZ00.X, pZ00.Y));
@@ -430,7 +430,7 @@ namespace devDept.Eyeshot.Entities
 					curvePieces2[0] = ((Curve)curvePieces2[0]).CreateTrimCurve(curvePieces[0]);
 					TrimCurve first2 = (TrimCurve)curvePieces2[0];
 
-					first2.afgf = curve2.afgf;
+					first2.OwnerSurface = curve2.OwnerSurface;
 					first2.afgj = curve2.afgj;
 					// The first piece keeps the original start record. Its new end takes curve21's
 					// start record, where the overlap begins.
@@ -441,7 +441,7 @@ namespace devDept.Eyeshot.Entities
 					curvePieces3[0] = ((Curve)curvePieces3[0]).CreateTrimCurve(curvePieces[0]);
 					TrimCurve first3 = (TrimCurve)curvePieces3[0];
 
-					first3.afgf = curve3.afgf;
+					first3.OwnerSurface = curve3.OwnerSurface;
 					first3.afgj = curve3.afgj;
 					first3.acds = curve2AddStartPoint;
 					first3.EndInitialPoint = curve21AddStartPoint;
@@ -467,7 +467,7 @@ namespace devDept.Eyeshot.Entities
 					curvePieces2[last] = ((Curve)curvePieces2[last]).CreateTrimCurve(curvePieces[last]);
 					TrimCurve last2 = (TrimCurve)curvePieces2[last];
 
-					last2.afgf = curve2.afgf;
+					last2.OwnerSurface = curve2.OwnerSurface;
 					last2.afgj = curve2.afgj;
 					last2.EndInitialPoint = curve2AddEndPoint;
 					last2.acds = curve21AddEndPoint;
@@ -476,7 +476,7 @@ namespace devDept.Eyeshot.Entities
 					curvePieces3[last] = ((Curve)curvePieces3[last]).CreateTrimCurve(curvePieces[last]);
 					TrimCurve last3 = (TrimCurve)curvePieces3[last];
 
-					last3.afgf = curve3.afgf;
+					last3.OwnerSurface = curve3.OwnerSurface;
 					last3.afgj = curve3.afgj;
 					last3.EndInitialPoint = curve2AddEndPoint;
 					last3.acds = curve21AddEndPoint;
@@ -520,7 +520,7 @@ namespace devDept.Eyeshot.Entities
 					// Apply to trimming curves
 					curvePieces21[0] = ((Curve)curvePieces21[0]).CreateTrimCurve(curvePieces1[0]);
 					TrimCurve first21 = (TrimCurve)curvePieces21[0];
-					first21.afgf = curve21.afgf;
+					first21.OwnerSurface = curve21.OwnerSurface;
 					first21.afgj = curve21.afgj;
 					first21.EndInitialPoint = curve2AddStartPoint;
 					first21.acds = curve21AddStartPoint;
@@ -528,7 +528,7 @@ namespace devDept.Eyeshot.Entities
 
 					curvePieces31[0] = ((Curve)curvePieces31[0]).CreateTrimCurve(curvePieces1[0]);
 					TrimCurve first31 = (TrimCurve)curvePieces31[0];
-					first31.afgf = curve31.afgf;
+					first31.OwnerSurface = curve31.OwnerSurface;
 					first31.afgj = curve31.afgj;
 					first31.EndInitialPoint = curve2AddStartPoint;
 					first31.acds = curve21AddStartPoint;
@@ -553,7 +553,7 @@ namespace devDept.Eyeshot.Entities
 					curvePieces21[last] = ((Curve)curvePieces21[last]).CreateTrimCurve(curvePieces1[last]);
 					TrimCurve last21 = (TrimCurve)curvePieces21[last];
 
-					last21.afgf = curve21.afgf;
+					last21.OwnerSurface = curve21.OwnerSurface;
 					last21.afgj = curve21.afgj;
 					last21.EndInitialPoint = curve21AddEndPoint;
 					last21.acds = curve2AddEndPoint;
@@ -562,7 +562,7 @@ namespace devDept.Eyeshot.Entities
 					curvePieces31[last] = ((Curve)curvePieces31[last]).CreateTrimCurve(curvePieces1[last]);
 					TrimCurve last31 = (TrimCurve)curvePieces31[last];
 
-					last31.afgf = curve31.afgf;
+					last31.OwnerSurface = curve31.OwnerSurface;
 					last31.afgj = curve31.afgj;
 					last31.EndInitialPoint = curve21AddEndPoint;
 					last31.acds = curve2AddEndPoint;
@@ -613,7 +613,7 @@ namespace devDept.Eyeshot.Entities
 
 				targetFace.IsBooleanResult = sourceFace.IsBooleanResult;
 				targetFace.isFlagged = sourceFace.isFlagged;
-				targetFace.abze = sourceFace.abze;
+				targetFace.adjacentFaces = sourceFace.adjacentFaces;
 				targetFace.continuityList = sourceFace.continuityList;
 				targetFace.HasBooleanPlane = sourceFace.HasBooleanPlane;
 				targetFace.BooleanPlane = sourceFace.BooleanPlane;

@@ -216,7 +216,7 @@ namespace devDept.Eyeshot.Entities
                                 trimCurve2.OwnerSurface = data.TargetSurface;
                                 // The key records the patch that owns this trim: face j, loop k,
                                 // and the curve's position in the result as the shell slot.
-                                trimCurve.Key = new FaceKey
+                                trimCurve.ContourInfo = new FaceKey
                                 {
                                     FaceIndex = j,
                                     LoopIndex = k,

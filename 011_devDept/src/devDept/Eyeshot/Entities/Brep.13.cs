@@ -305,7 +305,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			for (int i = 0; i < edge.Parents.Length; i++)
 			{
-				List<int> list = Faces[edge.Parents[i]].abze;
+				List<int> list = Faces[edge.Parents[i]].adjacentFaces;
 				if (list != null)
 				{
 					for (int j = 0; j < list.Count; j++)

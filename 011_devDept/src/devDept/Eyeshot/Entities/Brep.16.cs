@@ -313,7 +313,7 @@ namespace devDept.Eyeshot.Entities
 				{
 					if (f0.continuityList[i1] == Face.FaceRelation.Removed) continue;
 
-					int i2 = f0.BooleanOriginalIndex[i1];
+					int i2 = f0.adjacentFaces[i1];
 
 					Face f1 = brep1.Faces[i2];
 

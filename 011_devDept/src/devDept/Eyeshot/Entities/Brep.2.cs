@@ -699,7 +699,7 @@ namespace devDept.Eyeshot.Entities
         {
             // check if point is on ... then take the min(vertex.ftol curve.length/100)
             double ftol = solid.RebuildTolerance;
-            foreach (Loop loop in solid.Faces[trimCurve.faceOwner.FaceIndex].Loops)
+            foreach (Loop loop in solid.Faces[trimCurve.ContourInfo.FaceIndex].Loops)
             {
                 foreach (OrientedEdge o in loop.Segments)
                 {
@@ -714,7 +714,7 @@ namespace devDept.Eyeshot.Entities
             // The break below leaves only the inner segment loop, so later loops can still
             // overwrite vertInx. A result of -1 means no edge accepted the vertex.
             int vertInx = -1;
-            foreach (Loop item in solid.Faces[trimCurve.faceOwner.FaceIndex].Loops)
+            foreach (Loop item in solid.Faces[trimCurve.ContourInfo.FaceIndex].Loops)
             {
                 foreach (OrientedEdge o in item.Segments)
                 {
@@ -834,7 +834,7 @@ namespace devDept.Eyeshot.Entities
                 splittedEdge.StartPointIndex = startPointIndex;
                 splittedEdge.EndPointIndex = endPointIndex;
 
-                splittedEdge.src = EdgeKind.StartLeftOver;
+                splittedEdge.Kind = EdgeKind.StartLeftOver;
 
                 // An endpoint index of -1 marks a missing vertex, and such a leftover piece is
                 // dropped.
@@ -859,7 +859,7 @@ namespace devDept.Eyeshot.Entities
                 splittedEdge.StartPointIndex = startPointIndex;
                 splittedEdge.EndPointIndex = endPointIndex;
 
-                splittedEdge.src = EdgeKind.Split;
+                splittedEdge.Kind = EdgeKind.Split;
 
                 edges.Add(splittedEdge);
             }
@@ -876,7 +876,7 @@ namespace devDept.Eyeshot.Entities
                 splittedEdge.StartPointIndex = startPointIndex;
                 splittedEdge.EndPointIndex = endPointIndex;
 
-                splittedEdge.src = EdgeKind.EndLeftOver;
+                splittedEdge.Kind = EdgeKind.EndLeftOver;
 
                 if (endPointIndex != -1)
                 {

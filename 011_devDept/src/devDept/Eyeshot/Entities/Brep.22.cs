@@ -66,7 +66,15 @@ namespace devDept.Eyeshot.Entities
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 			internal bool IsChecked = false;
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-			internal EdgeKind Components;
+			internal EdgeKind Kind;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal bool Visited;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal SplitEdgeStatus SplitStatus;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal bool Modified;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal bool isShared;
 
 			/// <summary>
 			/// Initializes a new instance of the Edge class.
@@ -663,6 +671,30 @@ namespace devDept.Eyeshot.Entities
 			internal List<int> CachedParallelFacesIndexes;
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 			internal List<FaceRelation> continuityList;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal List<int> adjacentFaces;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal List<int> CoincidentFaces;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal List<int> Innerloops;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal List<int> approxactCoincidentWithPatternSurface;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal List<int> tangentFacesIndices;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal List<tangentType> tangentFacesType;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal bool Visited;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal bool TrimmingModified;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal bool parametricDirty;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal bool isUntrimmed;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal bool wasModified;
+			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+			internal FastMesh drawTessellation;
 
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 			internal bool EmptyParametric = true;

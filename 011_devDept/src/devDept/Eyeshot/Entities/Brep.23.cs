@@ -440,7 +440,7 @@ namespace devDept.Eyeshot.Entities
             public void Draw(DrawParams data, float textureLength)
             {
                 // Draws the alternate mesh abyp when it is set, otherwise the tessellation.
-                DrawMesh(data, this.abyp ?? this.Tessellation, textureLength);
+                DrawMesh(data, this.drawTessellation ?? this.Tessellation, textureLength);
             }
 
             /// <summary>
@@ -456,7 +456,7 @@ namespace devDept.Eyeshot.Entities
 
                 SetEntityColorForFace(a, Color.Value);
 
-                this.DrawMesh(a, this.abyp ?? this.Tessellation, 1f);
+                this.DrawMesh(a, this.drawTessellation ?? this.Tessellation, 1f);
 
                 a.RenderContext.SetColorWireframe(oldWireColor, false);
                 a.RenderContext.SetMaterialFrontDiffuse(oldFrontDiffuse, false);

@@ -677,8 +677,8 @@ namespace devDept.Eyeshot.Entities
                 var trimCurve = (TrimCurve)faces1[i];
                 var trimCurve2 = (TrimCurve)faces2[i];
 
-                var surfA = a.Faces[trimCurve.faceKey.FaceIndex].Parametric[trimCurve.faceKey.LoopIndex];
-                var surfB = b.Faces[trimCurve2.faceKey.FaceIndex].Parametric[trimCurve2.faceKey.LoopIndex];
+                var surfA = a.Faces[trimCurve.ContourInfo.FaceIndex].Parametric[trimCurve.ContourInfo.LoopIndex];
+                var surfB = b.Faces[trimCurve2.ContourInfo.FaceIndex].Parametric[trimCurve2.ContourInfo.LoopIndex];
 
                 // Classification uses reparametrized copies of the surfaces, so the faces' own
                 // surfaces are left as they are.
@@ -712,7 +712,7 @@ namespace devDept.Eyeshot.Entities
 
                 // Faces with adjacency on both sides are skipped by the co-tangent test; only
                 // unlinked planar pairs the curve does not really cross are flagged.
-                bool isPlanarCase = a.Faces[trimCurve.faceKey.FaceIndex].adjacentFaces != null && b.Faces[trimCurve2.faceKey.FaceIndex].adjacentFaces != null;
+                bool isPlanarCase = a.Faces[trimCurve.ContourInfo.FaceIndex].adjacentFaces != null && b.Faces[trimCurve2.ContourInfo.FaceIndex].adjacentFaces != null;
                 if (p1 != null && !surfA.IntersectsPlane(p1.Plane, trimCurve) && !isPlanarCase)
                 {
                     isCoTangent1 = true;
@@ -780,7 +780,7 @@ namespace devDept.Eyeshot.Entities
                 }
                 else
                 {
-                    if (trimCurve2.faceTopology != Face.FaceRelation.Outside && trimCurve2.faceTopology != Face.FaceRelation.Adjacent && b.Faces[trimCurve2.faceKey.FaceIndex].adjacentFaces != null)
+                    if (trimCurve2.faceTopology != Face.FaceRelation.Outside && trimCurve2.faceTopology != Face.FaceRelation.Adjacent && b.Faces[trimCurve2.ContourInfo.FaceIndex].adjacentFaces != null)
                     {
                         // For faces of b touching a, the status from a's side decides whether b's
                         // trim is kept: a false status drops it in unions or non-IO contact, a
@@ -805,7 +805,7 @@ namespace devDept.Eyeshot.Entities
 
                     // The mirror rule for a's trim, with the union test reversed.
                     if (trimCurve.faceTopology != Face.FaceRelation.Outside && trimCurve.faceTopology != Face.FaceRelation.Adjacent
-                        && a.Faces[trimCurve.faceKey.FaceIndex].adjacentFaces != null)
+                        && a.Faces[trimCurve.ContourInfo.FaceIndex].adjacentFaces != null)
                     {
                         if (!trimCurve2IsIO || operation != BooleanOperation2.Union)
                         {
@@ -910,7 +910,7 @@ namespace devDept.Eyeshot.Entities
 
                     if (inAdd)
                     {
-                        int sid = trimCurve.faceKey.FaceIndex;
+                        int sid = trimCurve.ContourInfo.FaceIndex;
 
                         if (!surfaceToIntersectionMap1.ContainsKey(sid))
                         {
@@ -922,7 +922,7 @@ namespace devDept.Eyeshot.Entities
 
                     if (outAdd)
                     {
-                        int sid = trimCurve2.faceKey.FaceIndex;
+                        int sid = trimCurve2.ContourInfo.FaceIndex;
 
                         if (!surfaceToIntersectionMap2.ContainsKey(sid))
                         {

@@ -27,6 +27,68 @@ namespace devDept.Eyeshot.Entities
     public partial class Brep
     {
         /// <summary>
+        /// How a face meets a neighbouring face along a shared edge.
+        /// </summary>
+        public partial class Face
+        {
+            internal enum tangentType { none, coplanar, coplanarOpposite, coincident, coincidentOpposite, tangent };
+        }
+
+        /// <summary>
+        /// Classifies each piece of an edge when faces are split. NotAssigned is explicitly zero,
+        /// so a default-initialized status means the piece has not been classified yet.
+        /// </summary>
+        internal enum SplitEdgeStatus
+        {
+            /// <summary>
+            /// Default condition
+            /// </summary>
+            NotAssigned=0,
+
+            /// <summary>
+            /// The whole edge is to be included in the inner or outer loop
+            /// </summary>
+            Included,
+
+            /// <summary>
+            /// The whole edge is only partly kept. It must be split and trimmed before its pieces
+            /// can join a loop, unlike Included or Discarded, which keep or drop the edge as a
+            /// whole.
+            /// </summary>
+            NeedToTrim,
+
+            /// <summary>
+            /// The whole edge must not be included in any loop
+            /// </summary>
+            Discarded,
+
+            /// <summary>
+            /// Split edge is starting from edge vertex of the source edge
+            /// </summary>
+            StartFromVertex,
+
+            /// <summary>
+            /// Split edge is ending to edge vertex of the source edge
+            /// </summary>
+            EndToVertex,
+
+            /// <summary>
+            /// Split edge is included by both boundaries. It is at the intersection.
+            /// </summary>
+            OnBothEdges,
+
+            /// <summary>
+            /// Split edge is a new edge connecting two split points
+            /// </summary>
+            NewEdge,
+
+            /// <summary>
+            /// Middle sub-edges are discarded.
+            /// </summary>
+            MiddleSubEdge,
+        }
+
+        /// <summary>
         /// Clears visit marks, split status and tangent-face caches before a new split. Parents are
         /// cleared too when resetParents is set.
         /// </summary>

@@ -22,6 +22,12 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Set once the trim was matched to a face edge.</summary>
 		internal bool afgk;
 
+		/// <summary>Surface whose parameter space the trim lies in.</summary>
+		internal Surface OwnerSurface;
+
+		/// <summary>Indices of the faces on either side of the trim.</summary>
+		internal int[] BoundingFaces;
+
 		internal TrimCurve()
 		{
 		}
@@ -32,6 +38,8 @@ namespace devDept.Eyeshot.Entities
 			Index = another.Index;
 			afgj = another.afgj;
 			afgk = another.afgk;
+			OwnerSurface = another.OwnerSurface;
+			BoundingFaces = another.BoundingFaces;
 		}
 
 		/// <summary>Face and loop the trim was made for, under the name most callers use.</summary>

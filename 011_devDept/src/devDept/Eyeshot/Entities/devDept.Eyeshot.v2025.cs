@@ -102,14 +102,14 @@ namespace devDept.Eyeshot.Entities {
         /// inner loop in any linked face of second. A face with no links returns false.
         /// </summary>
         private static bool HasCoincidentNeighborEdges(Eyeshot.Entities.Brep first, Eyeshot.Entities.Brep second, Eyeshot.Entities.Brep.Face face) {
-            if (face.linkedFaces == null) {
+            if (face.adjacentFaces == null) {
                 return false;
             }
             bool found = false;
             foreach (Brep.OrientedEdge segment in face.Loops[0].Segments) {
                 Eyeshot.Entities.ICurve curve = segment.GetOrientedCurve(first.Edges);
-                for (int i = 0; i < face.linkedFaces.Count; i++) {
-                    Brep.Face other = second.Faces[face.linkedFaces[i]];
+                for (int i = 0; i < face.adjacentFaces.Count; i++) {
+                    Brep.Face other = second.Faces[face.adjacentFaces[i]];
                     // j starts at 1 so only inner loops of the linked face are searched. Loop 0 is
                     // the outer boundary.
                     for (int j = 1; j < other.Loops.Length; j++) {
@@ -134,7 +134,7 @@ namespace devDept.Eyeshot.Entities {
         /// centre, parallel axes and nearly equal radii.
         /// </summary>
         private static bool HasCoincidentCircles(Eyeshot.Entities.Brep first, Eyeshot.Entities.Brep second, Eyeshot.Entities.Brep.Face face) {
-            if (face.linkedFaces == null) {
+            if (face.adjacentFaces == null) {
                 return false;
             }
             // With fewer than two loops the face has no inner loop to compare.
@@ -144,8 +144,8 @@ namespace devDept.Eyeshot.Entities {
             for (int i = 1; i < face.Loops.Length; i++) {
                 foreach (Brep.OrientedEdge segment in face.Loops[i].Segments) {
                     Eyeshot.Entities.ICurve curve = segment.GetOrientedCurve(first.Edges);
-                    for (int j = 0; j < face.linkedFaces.Count; j++) {
-                        foreach (Brep.OrientedEdge other in second.Faces[face.linkedFaces[j]].Loops[0].GetForwardSegments()) {
+                    for (int j = 0; j < face.adjacentFaces.Count; j++) {
+                        foreach (Brep.OrientedEdge other in second.Faces[face.adjacentFaces[j]].Loops[0].GetForwardSegments()) {
                             bool reversed;
                             if (devDept.Geometry.Utility.CompareCurves(second.Edges[other.CurveIndex].Curve, curve, out reversed, 1d) == 0) {
                                 return true;
@@ -254,17 +254,17 @@ namespace devDept.Eyeshot.Entities {
                 Brep.Loop loop = face.Loops[i];
                 for (int j = 0; j < loop.Segments.Length; j++) {
                     Brep.Edge edge = first.Edges[loop.Segments[j].CurveIndex];
-                    if (edge.kind != Brep.EdgeKind.Coincident && edge.kind != Brep.EdgeKind.Unaffected) {
+                    if (edge.Kind != Brep.EdgeKind.Coincident && edge.Kind != Brep.EdgeKind.Unaffected) {
                         return false;
                     }
                 }
             }
             Brep.Edge firstEdge = first.Edges[face.Loops[0].Segments[0].CurveIndex];
-            // Past the edge check, face.linkedFaces must be non-null.
-            int[] linked = face.linkedFaces.ToArray();
+            // Past the edge check, face.adjacentFaces must be non-null.
+            int[] linked = face.adjacentFaces.ToArray();
             bool found = false;
             for (int i = 0; i < linked.Length; i++) {
-                // continuityList is read by the same index as linkedFaces; the link methods below
+                // continuityList is read by the same index as adjacentFaces; the link methods below
                 // keep the two lists aligned.
                 if (face.continuityList[i] != Brep.Face.FaceRelation.Opposite && face.continuityList[i] != Brep.Face.FaceRelation.CoincidentOpposite) {
                     adjacent = second.Faces[linked[i]];
@@ -290,7 +290,7 @@ namespace devDept.Eyeshot.Entities {
 
         /// <summary>
         /// Links every face pair whose coincidence test succeeds, recording the indices on both
-        /// sides. Each linkedFaces entry is paired with its relation at the same position in
+        /// sides. Each adjacentFaces entry is paired with its relation at the same position in
         /// continuityList. Only faces of second are marked IsBooleanResult. Returns the number of
         /// linked pairs.
         /// </summary>
@@ -300,18 +300,18 @@ namespace devDept.Eyeshot.Entities {
                 for (int j = 0; j < second.Faces.Length; j++) {
                     Brep.Face.FaceRelation relation;
                     if (first.Faces[i].TryGetCoincidentType(second.Faces[j], out relation, checkOrientation)) {
-                        if (first.Faces[i].linkedFaces == null) {
-                            first.Faces[i].linkedFaces = new System.Collections.Generic.List<int>() { j };
+                        if (first.Faces[i].adjacentFaces == null) {
+                            first.Faces[i].adjacentFaces = new System.Collections.Generic.List<int>() { j };
                             first.Faces[i].continuityList = new System.Collections.Generic.List<Brep.Face.FaceRelation>() { relation };
                         } else {
-                            first.Faces[i].linkedFaces.Add(j);
+                            first.Faces[i].adjacentFaces.Add(j);
                             first.Faces[i].continuityList.Add(relation);
                         }
-                        if (second.Faces[j].linkedFaces == null) {
-                            second.Faces[j].linkedFaces = new System.Collections.Generic.List<int>() { i };
+                        if (second.Faces[j].adjacentFaces == null) {
+                            second.Faces[j].adjacentFaces = new System.Collections.Generic.List<int>() { i };
                             second.Faces[j].continuityList = new System.Collections.Generic.List<Brep.Face.FaceRelation>() { relation };
                         } else {
-                            second.Faces[j].linkedFaces.Add(i);
+                            second.Faces[j].adjacentFaces.Add(i);
                             second.Faces[j].continuityList.Add(relation);
                         }
                         second.Faces[j].IsBooleanResult = true;
@@ -334,20 +334,20 @@ namespace devDept.Eyeshot.Entities {
             for (int i = 0; i < first.Faces.Length; i++) {
                 for (int j = 0; j < second.Faces.Length; j++) {
                     Brep.Face.FaceRelation relation = first.Faces[i].GetCoincidenceType(second.Faces[j]);
-                    if (first.Faces[i].linkedFaces == null || !first.Faces[i].linkedFaces.Contains(j)) {
+                    if (first.Faces[i].adjacentFaces == null || !first.Faces[i].adjacentFaces.Contains(j)) {
                         if (relation != Brep.Face.FaceRelation.None) {
-                            if (first.Faces[i].linkedFaces == null) {
-                                first.Faces[i].linkedFaces = new System.Collections.Generic.List<int>() { j };
+                            if (first.Faces[i].adjacentFaces == null) {
+                                first.Faces[i].adjacentFaces = new System.Collections.Generic.List<int>() { j };
                                 first.Faces[i].continuityList = new System.Collections.Generic.List<Brep.Face.FaceRelation>() { relation };
                             } else {
-                                first.Faces[i].linkedFaces.Add(j);
+                                first.Faces[i].adjacentFaces.Add(j);
                                 first.Faces[i].continuityList.Add(relation);
                             }
-                            if (second.Faces[j].linkedFaces == null) {
-                                second.Faces[j].linkedFaces = new System.Collections.Generic.List<int>() { i };
+                            if (second.Faces[j].adjacentFaces == null) {
+                                second.Faces[j].adjacentFaces = new System.Collections.Generic.List<int>() { i };
                                 second.Faces[j].continuityList = new System.Collections.Generic.List<Brep.Face.FaceRelation>() { relation };
                             } else {
-                                second.Faces[j].linkedFaces.Add(i);
+                                second.Faces[j].adjacentFaces.Add(i);
                                 second.Faces[j].continuityList.Add(relation);
                             }
                             second.Faces[j].IsBooleanResult = true;
@@ -420,7 +420,7 @@ namespace devDept.Eyeshot.Entities {
                     newIndex = newVertices.Count;
                     newVertices.Add(vertex);
                 }
-                edge.kind = Brep.EdgeKind.Split;
+                edge.Kind = Brep.EdgeKind.Split;
                 // Unless keepFaces is set, the one or two parent faces are flagged for rebuilding.
                 if (!keepFaces) {
                     faceArray[edge.Parents[0]].isFlagged = true;
@@ -536,7 +536,7 @@ namespace devDept.Eyeshot.Entities {
                                             Brep.Edge edge = Edges[segment.CurveIndex];
                                             // An edge the boolean left untouched, and shared with
                                             // another face, pulls that neighbour face in whole.
-                                            if (edge.kind == Brep.EdgeKind.Unaffected || edge.kind == Brep.EdgeKind.None) {
+                                            if (edge.Kind == Brep.EdgeKind.Unaffected || edge.Kind == Brep.EdgeKind.None) {
                                                 if (edge.Parents.Length > 1) {
                                                     int neighbor = edge.Parents[0] == faceIndex ? edge.Parents[1] : edge.Parents[0];
                                                     if (!AddOrientedFace(neighbor, newFaces, faceCurves, true, newVertices, vertexMap, intersectionEdges, edgeMap, keepFaces)) {
@@ -616,7 +616,7 @@ namespace devDept.Eyeshot.Entities {
                             // OnBoundary and shared. It also maps the edge to the curve's edge;
                             // the first mapping for an edge is kept.
                             if (boundaryEdge != -1 && curves[i].EdgeIndex != -1) {
-                                edgeItems[boundaryEdge].kind = Brep.EdgeKind.OnBoundary;
+                                edgeItems[boundaryEdge].Kind = Brep.EdgeKind.OnBoundary;
                                 edgeItems[boundaryEdge].isShared = true;
                                 if (!edgeMap.ContainsKey(boundaryEdge)) {
                                     edgeMap.Add(boundaryEdge, curves[i].EdgeIndex);
