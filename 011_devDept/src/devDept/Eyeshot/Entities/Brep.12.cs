@@ -444,9 +444,9 @@ namespace devDept.Eyeshot.Entities
             {
                 InitialPoint initialPoint = (InitialPoint)points[i];
                 bool flag = true;
-                if (initialPoint.edgeIndex > -1)
+                if (initialPoint.EdgeIndex > -1)
                 {
-                    Edge edge = Edges[initialPoint.edgeIndex];
+                    Edge edge = Edges[initialPoint.EdgeIndex];
                     // flag is true for points with no edge, and for points on an edge whose two
                     // parents are the same face, such as a seam.
                     flag = edge.Parents.Length > 1 && edge.Parents[0] == edge.Parents[1];
@@ -457,13 +457,13 @@ namespace devDept.Eyeshot.Entities
                 bool flag2 = (direction.HasValue ? direction.Value : (!initialPoint.isoDirOfTrim));
                 // Only a point's first visit classifies it. Later visits are treated as on the
                 // boundary.
-                if (!initialPoint.completed)
+                if (!initialPoint.Processed)
                 {
                     bool onBoundary = flag2
                         ? Surface.ClassifyAlongU(initialPoint, surf, tsurface, approxCrvLen) == PointClassification.OnBoundary
                         : Surface.ClassifyAlongV(initialPoint, surf, tsurface, approxCrvLen) == PointClassification.OnBoundary;
                     Surface.TraceInitialPoint(initialPoint, surf, tsurface, list, approxCrvLen, flag2, onBoundary, flag);
-                    initialPoint.completed = true;
+                    initialPoint.Processed = true;
                 }
                 else
                 {
@@ -484,12 +484,12 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         private void PropagateInitialPoint(InitialPoint point, Point3D location, Surface surface, Dictionary<FaceKey, List<Point3D>> pointsByFace, bool onFirstSurface, int faceIndex)
         {
-            if (Edges[point.edgeIndex].Parents.Length < 2)
+            if (Edges[point.EdgeIndex].Parents.Length < 2)
             {
                 return;
             }
 
-            Edge edge = Edges[point.edgeIndex];
+            Edge edge = Edges[point.EdgeIndex];
             int otherFace = faceIndex == edge.Parents[0] ? edge.Parents[1] : edge.Parents[0];
 
             Point3D boxMin, boxMax;
@@ -517,7 +517,7 @@ namespace devDept.Eyeshot.Entities
 
                 foreach (InitialPoint candidate in pair.Value)
                 {
-                    if (candidate.edgeIndex == point.edgeIndex && candidate.DistanceTo(location) < tolerance && !candidate.completed)
+                    if (candidate.EdgeIndex == point.EdgeIndex && candidate.DistanceTo(location) < tolerance && !candidate.Processed)
                     {
                         match = candidate;
                         found = true;
@@ -533,7 +533,7 @@ namespace devDept.Eyeshot.Entities
 
             Surface owner = match.startPointCurveOwner;
             owner.Project(point, out double u, out double v);
-            match.completed = true;
+            match.Processed = true;
             Vector3D[,] ownerDerivatives = owner.Evaluate(u, v, 1);
             Vector3D ownerDu = ownerDerivatives[1, 0];
             Vector3D ownerDv = ownerDerivatives[0, 1];

@@ -49,15 +49,15 @@ namespace devDept.Eyeshot.Entities
                 // inner face array.
                 if (sia != null)
                 {
-                    for (int i = 0; i < innersCache.Length; i++)
-                        DrawFacesForSelection(data, innersCache[i], sia.SubItems[i]);
+                    for (int i = 0; i < inners.Length; i++)
+                        DrawFacesForSelection(data, inners[i], sia.SubItems[i]);
                 }
                 else if (data.SelectionStatus != selectionStatusType.Temporary && !data.IsDrawingForHalo)
                 {
                     SetEntityColorForSelection(data);
 
-                    for (int i = 0; i < innersCache.Length; i++)
-                        DrawFaces(data, innersCache[i]);
+                    for (int i = 0; i < inners.Length; i++)
+                        DrawFaces(data, inners[i]);
                 }
             }
             else
@@ -159,9 +159,9 @@ namespace devDept.Eyeshot.Entities
             {
                 DrawFaces(data, faceArray);
 
-                for (int i = 0; i < innersCache.Length; i++)
+                for (int i = 0; i < inners.Length; i++)
                 {
-                    DrawFaces(data, innersCache[i]);
+                    DrawFaces(data, inners[i]);
                 }
             }
             else
@@ -956,9 +956,9 @@ namespace devDept.Eyeshot.Entities
                 AppendSilhouetteMeshes(faceArray, meshArray, meshNature, this, false, materials, blockUnits, actualColor);
 
                 // Loop Inners
-                for (int i = 0; i < innersCache.Length; i++)
+                for (int i = 0; i < inners.Length; i++)
                 {
-                    AppendSilhouetteMeshes(innersCache[i], meshArray, meshNature, this, false, materials, blockUnits, actualColor);
+                    AppendSilhouetteMeshes(inners[i], meshArray, meshNature, this, false, materials, blockUnits, actualColor);
                 }
 
                 // If the first face yields no mesh, the result is null even when later faces did

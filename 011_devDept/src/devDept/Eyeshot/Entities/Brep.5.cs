@@ -24,8 +24,8 @@ namespace devDept.Eyeshot.Entities
             // A zero tolerance means the default of 0.001.
             if (tolerance == 0) tolerance = 0.001;
 
-            if (baseRadius < Utility.Zero || height < Utility.Zero)
-                throw (new EyeshotException("A radius or height is too small. The dimensions of the primitive must be bigger than " + Utility.Zero));
+            if (baseRadius < Utility.ZeroTolerance || height < Utility.ZeroTolerance)
+                throw (new EyeshotException("A radius or height is too small. The dimensions of the primitive must be bigger than " + Utility.ZeroTolerance));
 
             // Equal radii within 1e-12 give a cylinder, which avoids a zero half-angle cone.
             if (Math.Abs(baseRadius-topRadius)<1e-12)
@@ -117,15 +117,15 @@ namespace devDept.Eyeshot.Entities
         {
             if (tolerance == 0) tolerance = 0.001;
 
-            if (baseRadius < Utility.Zero || height < Utility.Zero)
-                throw (new EyeshotException("A radius or height is too small. The dimensions of the primitive must be bigger than " + Utility.Zero));
+            if (baseRadius < Utility.ZeroTolerance || height < Utility.ZeroTolerance)
+                throw (new EyeshotException("A radius or height is too small. The dimensions of the primitive must be bigger than " + Utility.ZeroTolerance));
 
             double deltaRadius = baseRadius - baseInnerRadius;
                 // An inner radius must be given at both ends or at neither, unless the top is a
                 // point; an inner radius larger than its outer one is rejected.
                 if (topRadius < topInnerRadius || baseRadius < baseInnerRadius ||
                 (topRadius != 0 && (baseInnerRadius == 0) != (topInnerRadius == 0)) ||
-                deltaRadius < Utility.Zero)
+                deltaRadius < Utility.ZeroTolerance)
                 throw (new EyeshotException("One of the radii is not passed correctly"));
 
             ICurve[] boundaries;
@@ -234,8 +234,8 @@ namespace devDept.Eyeshot.Entities
         {
             if (tolerance == 0) tolerance = 0.001;
 
-            if (radius < Utility.Zero)
-                throw (new EyeshotException("A radius or height is too small. The dimensions of the primitive must be bigger than " + Utility.Zero));
+            if (radius < Utility.ZeroTolerance)
+                throw (new EyeshotException("A radius or height is too small. The dimensions of the primitive must be bigger than " + Utility.ZeroTolerance));
 
             Point3D[] vertices = new Point3D[] { new Vertex(0, 0, -radius), new Vertex(0, 0, radius) };
 
@@ -277,8 +277,8 @@ namespace devDept.Eyeshot.Entities
         {
             if (tolerance == 0) tolerance = 0.001;
 
-            if (majorRadius < Utility.Zero || minorRadius < Utility.Zero)
-                throw (new EyeshotException("A radius or height is too small. The dimensions of the primitive must be bigger than " + Utility.Zero));
+            if (majorRadius < Utility.ZeroTolerance || minorRadius < Utility.ZeroTolerance)
+                throw (new EyeshotException("A radius or height is too small. The dimensions of the primitive must be bigger than " + Utility.ZeroTolerance));
 
             // One vertex on the outer equator is shared by the outer circle and the tube circle,
             // both closed edges.

@@ -26,6 +26,15 @@ namespace devDept.Eyeshot.Entities
 
     public partial class Brep
     {
+        /// <summary>Corners of the box last computed in the entity's own coordinates (null until computed).</summary>
+        internal Point3D localMin, localMax;
+
+        /// <summary>When set, faces are drawn in the entity color, ignoring their own color and material.</summary>
+        internal bool onlyEverUseEntityColor;
+
+        /// <summary>Raised while the face graphics are being compiled.</summary>
+        internal bool Compiling;
+
         /// <summary>
         /// How a face meets a neighbouring face along a shared edge.
         /// </summary>
@@ -190,6 +199,12 @@ namespace devDept.Geometry
 {
     public partial class Utility
     {
+        /// <summary>Smallest distance (squared) told apart from zero in the trim and sweep code (as in 028's copy of the tangent tolerance).</summary>
+        internal const double also = 1e-9;
+
+        /// <summary>Relative tolerance, a factor of a length or of the model tolerance (as in 028's copy of the tangent tolerance).</summary>
+        internal const double alsn = 1e-6;
+
         /// <summary>
         /// How two coincident trimming curves are split against each other.
         /// </summary>

@@ -83,5 +83,8 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>The simple curves this curve is made of (itself for a simple curve).</summary>
         ICurve[] GetIndividualCurves();
+
+        /// <summary>Makes a copy of the curve.</summary>
+        object Clone();
     }
 }

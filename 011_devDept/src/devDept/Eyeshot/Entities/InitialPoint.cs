@@ -25,6 +25,22 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public bool OnTangentEdge;
 
+		/// <summary>
+		/// Whether the point lies on the boundary of a face.
+		/// </summary>
+		internal bool onFaceBoundary;
+
+		/// <summary>
+		/// Classification code the intersection tracer gives the point (negative codes mark points to skip).
+		/// </summary>
+		internal int Status;
+
+		/// <summary>
+		/// Surface whose trim curve the point starts, and whether that is the first surface of the pair.
+		/// </summary>
+		internal Surface startPointCurveOwner;
+		internal bool alor;
+
 		public InitialPoint(double x, double y, double z, double u, double v, double s, double t) : base(x, y, z)
 		{
 			this.u = u;
