@@ -220,7 +220,7 @@ namespace devDept.Eyeshot.Entities
                                 {
                                     FaceIndex = j,
                                     LoopIndex = k,
-                                    ShellIndex = l2
+                                    GroupIndex = l2
                                 };
                                 // Both trims carry the same pair of initial points. Each point
                                 // holds the 3D location plus the (u,v) on the face and the (s,t)
@@ -266,13 +266,13 @@ namespace devDept.Eyeshot.Entities
                     KeyValuePair<FaceKey, List<Point3D>> keyValuePair = data.InitialPoints[m2];
                     List<Point3D> value = keyValuePair.Value;
                     FaceKey key = keyValuePair.Key;
-                    Surface s3 = data.Patches[key.ShellIndex][key.FaceIndex][key.LoopIndex].ReparametrizedSurface;
+                    Surface s3 = data.Patches[key.GroupIndex][key.FaceIndex][key.LoopIndex].ReparametrizedSurface;
                     s3.ControlBoundingBox(out var boxMin3, out var boxMax3);
                     data.IntersectionCurves[m2] = new List<ICurve>();
                     data.TrimCurves1[m2] = new List<ICurve>();
                     data.TrimCurves2[m2] = new List<ICurve>();
                     double diagonal = Utility.IntersectionBox(boxMin3, boxMax3, data.BoxMin, data.BoxMax, out var _, out var _).Diagonal;
-                    Face face2 = ((key.ShellIndex == 0) ? faceArray[key.FaceIndex] : Inners[key.ShellIndex - 1][key.FaceIndex]);
+                    Face face2 = ((key.GroupIndex == 0) ? faceArray[key.FaceIndex] : Inners[key.GroupIndex - 1][key.FaceIndex]);
                     Plane plane2 = null;
                     // The planarity test runs at most once per face. HasBooleanPlane is set even
                     // when the face is not planar, which caches a negative result as a null

@@ -132,7 +132,7 @@ namespace devDept.Eyeshot.Entities
 							{
 								FaceIndex = parent,
 								LoopIndex = patchIndex,
-								abtd = edge.ShellIndex
+								GroupIndex = edge.ShellIndex
 							};
 							// The match ends all three loops, so only the first matching trim of
 							// the first matching patch is used.
@@ -171,7 +171,7 @@ namespace devDept.Eyeshot.Entities
 					{
 						FaceIndex = faceIndex,
 						LoopIndex = loopIndex,
-						abtd = shellIndex
+						GroupIndex = shellIndex
 					};
 				}
 				else
@@ -332,7 +332,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			FaceKey key = new FaceKey
 			{
-				abtd = edge.ShellIndex,
+				GroupIndex = edge.ShellIndex,
 				FaceIndex = edge.Parents[parentIndex],
 				LoopIndex = loopIndex
 			};
@@ -496,7 +496,7 @@ namespace devDept.Eyeshot.Entities
 			Point3D boxMin;
 			Point3D boxMax;
 			// A cached box is reused only when the solid needs no regeneration.
-			if (solidF.localMin != null && solidF.localMax != null && solidF.RegenMode == regenType.None)
+			if (solidF.localMin != null && solidF.localMax != null && solidF.RegenMode == regenType.NotNeeded)
 			{
 				boxMin = solidF.BoxMin;
 				boxMax = solidF.BoxMax;
@@ -509,7 +509,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			Point3D boxMin2;
 			Point3D boxMax2;
-			if (solidG.localMin != null && solidG.localMax != null && solidG.RegenMode == regenType.None)
+			if (solidG.localMin != null && solidG.localMax != null && solidG.RegenMode == regenType.NotNeeded)
 			{
 				boxMin2 = solidG.BoxMin;
 				boxMax2 = solidG.BoxMax;

@@ -47,7 +47,7 @@ namespace devDept.Eyeshot.Entities
             // If the brep already has a local box and needs no regeneration, the cached box is
             // used and the rebuild is put off until the convex hull test below. This avoids a full
             // rebuild for pairs that turn out not to touch.
-            if (args.LeftBrep.localMin != null && args.LeftBrep.localMax != null && args.LeftBrep.RegenMode == regenType.None)
+            if (args.LeftBrep.localMin != null && args.LeftBrep.localMax != null && args.LeftBrep.RegenMode == regenType.NotNeeded)
             {
                 bMin1 = args.LeftBrep.BoxMin;
                 bMax1 = args.LeftBrep.BoxMax;
@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             Point3D bMin2, bMax2;
-            if (args.RightBrep.localMin != null && args.RightBrep.localMax != null && args.RightBrep.RegenMode == regenType.None)
+            if (args.RightBrep.localMin != null && args.RightBrep.localMax != null && args.RightBrep.RegenMode == regenType.NotNeeded)
             {
                 bMin2 = args.RightBrep.BoxMin;
                 bMax2 = args.RightBrep.BoxMax;

@@ -632,7 +632,7 @@ namespace devDept.Eyeshot.Entities
         #region DrawSilhouettes(DrawSilhouettesParams data)
         protected internal override void DrawSilhouettes(DrawSilhouettesParams data)
         {
-            if (Mesh.ShouldSkipWireframe(data, SelectionMode) || RegenMode != regenType.None)
+            if (Mesh.ShouldSkipWireframe(data, SelectionMode) || RegenMode != regenType.NotNeeded)
                 return;
 
             // SkipBorderEdges is changed only for this call and restored afterwards, because data

@@ -24,6 +24,27 @@ namespace devDept.Eyeshot.Entities
         SecondInsideFirst
     }
 
+    public abstract partial class Entity
+    {
+        /// <summary>Identifies the item of an imported file this entity was made from (null when not imported).</summary>
+        public TranslationIdentifier TranslationID { get; set; }
+
+        /// <summary>Raised while the entity graphics are being compiled.</summary>
+        internal bool Compiling;
+    }
+
+    public partial class Curve
+    {
+        /// <summary>Graphics data of the curvature graph.</summary>
+        internal devDept.Graphics.EntityGraphicsData acea;
+
+        /// <summary>Whether the curvature graph is shown (ShowCurvature).</summary>
+        private bool aceb;
+
+        /// <summary>Scale of the curvature graph; zero draws none.</summary>
+        internal float acec;
+    }
+
     public partial class Brep
     {
         /// <summary>Corners of the box last computed in the entity's own coordinates (null until computed).</summary>
@@ -31,9 +52,6 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>When set, faces are drawn in the entity color, ignoring their own color and material.</summary>
         internal bool onlyEverUseEntityColor;
-
-        /// <summary>Raised while the face graphics are being compiled.</summary>
-        internal bool Compiling;
 
         /// <summary>
         /// How a face meets a neighbouring face along a shared edge.
@@ -188,9 +206,17 @@ namespace devDept.Eyeshot
         /// <summary>Item number in the file.</summary>
         public int Id;
 
+        /// <summary>Name of the item in the file.</summary>
+        public string Name;
+
         public TranslationIdentifier(int id)
         {
             Id = id;
+        }
+
+        public TranslationIdentifier(string name)
+        {
+            Name = name;
         }
     }
 }

@@ -560,7 +560,7 @@ namespace devDept.Eyeshot.Entities
             // geometry.
             if (localMin != Point3D.MaxValue && localMin != Point3D.MinValue &&
                 localMax != Point3D.MaxValue && localMax != Point3D.MinValue &&
-                localMin != null && localMax != null && RegenMode == regenType.None)
+                localMin != null && localMax != null && RegenMode == regenType.NotNeeded)
             {
                 boxMin = BoxMin;
                 boxMax = BoxMax;

@@ -902,11 +902,11 @@ namespace devDept.Eyeshot.Entities
             {
                 // Disposes any previous mesh before building a new one. Returns false when no mesh
                 // could be built.
-                abyp?.Dispose();
+                drawTessellation?.Dispose();
 
-                abyp = BuildSimplifiedMesh();
+                drawTessellation = BuildSimplifiedMesh();
 
-                return abyp != null;
+                return drawTessellation != null;
             }
         }
     }
