@@ -230,17 +230,17 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public List<SelectionInfoSubItems> FacesSelectionInfo
 		{
-			get { return abhr; }
+			get { return selectedFaces; }
 		}
 
 		internal List<SelectionInfoSubItemsArray> InnerFacesSelectionInfo
 		{
-			get { return abhs; }
+			get { return hoveredFaces; }
 		}
 
 		internal List<SelectionInfoSubItems> EdgesSelectionInfo
 		{
-			get { return abht; }
+			get { return selectedLoops; }
 		}
 
 		internal List<SelectionInfoSubItems> VerticesSelectionInfo

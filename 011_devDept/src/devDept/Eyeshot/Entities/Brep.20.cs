@@ -458,7 +458,7 @@ namespace devDept.Eyeshot.Entities
         {
             get
             {
-                return abia;
+                return silhouettesDrawingMode;
             }
             set
             {
@@ -466,7 +466,7 @@ namespace devDept.Eyeshot.Entities
                 // rebuilt for the new mode.
                 bool drawingModeDifferent = SilhouettesDrawingMode != value;
 
-                abia = value;
+                silhouettesDrawingMode = value;
 
                 if (drawingModeDifferent)
                 {

@@ -317,8 +317,8 @@ namespace devDept.Eyeshot.Entities
             /// </summary>
             public float TextureScaleV
             {
-                get { return abyw; }
-                set { abyw = value; }
+                get { return scaleCacheV; }
+                set { scaleCacheV = value; }
             }
 
             /// <summary>
@@ -326,8 +326,8 @@ namespace devDept.Eyeshot.Entities
             /// </summary>
             public float TextureOffsetU
             {
-                get { return abyx; }
-                set { abyx = value; }
+                get { return offsetCacheU; }
+                set { offsetCacheU = value; }
             }
 
             /// <summary>
@@ -335,8 +335,8 @@ namespace devDept.Eyeshot.Entities
             /// </summary>
             public float TextureOffsetV
             {
-                get { return abyy; }
-                set { abyy = value; }
+                get { return offsetCacheV; }
+                set { offsetCacheV = value; }
             }
 
             /// <summary>
@@ -344,8 +344,8 @@ namespace devDept.Eyeshot.Entities
             /// </summary>
             public float TextureRotationAngle
             {
-                get { return abyz; }
-                set { abyz = value; }
+                get { return rotationCache; }
+                set { rotationCache = value; }
             }
 
             /// <summary>

@@ -712,7 +712,7 @@ namespace devDept.Eyeshot.Entities
 			info.AddValue("Edges", edgeItems);
 			info.AddValue("Faces", faceArray);
 			info.AddValue("Inners", inners);
-			info.AddValue("silhType", silhType);
+			info.AddValue("silhType", silhouettesDrawingMode);
 		}
 
 
