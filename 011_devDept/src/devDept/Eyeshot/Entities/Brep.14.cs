@@ -372,17 +372,17 @@ namespace devDept.Eyeshot.Entities
                                                     // Each trim curve is tagged with the face, loop and
                                                     // group it belongs to, so later steps can find its
                                                     // parametric surface.
-                                                    trimCrvU.ParametrizeTC = new FaceKey { FaceIndex = fGr1, LoopIndex = i1, GroupIndex = rGr1 };
-                                                    trimCrvV.ParametrizeTC = new FaceKey { FaceIndex = fGr2, LoopIndex = i2, GroupIndex = rGr2 };
+                                                    trimCrvU.ContourInfo = new FaceKey { FaceIndex = fGr1, LoopIndex = i1, GroupIndex = rGr1 };
+                                                    trimCrvV.ContourInfo = new FaceKey { FaceIndex = fGr2, LoopIndex = i2, GroupIndex = rGr2 };
 
                                                     // Both trim curves carry the same start and end
                                                     // records: the 3D point plus the UV positions on
                                                     // each surface. This lets them be matched to each
                                                     // other later.
-                                                    trimCrvU.InitialPoint = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
+                                                    trimCrvU.acds = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
                                                     trimCrvU.EndInitialPoint = new InitialPoint(intCrv.EndPoint.X, intCrv.EndPoint.Y, intCrv.EndPoint.Z, trimCrvU.EndPoint.X, trimCrvU.EndPoint.Y, trimCrvV.EndPoint.X, trimCrvV.EndPoint.Y);
 
-                                                    trimCrvV.InitialPoint = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
+                                                    trimCrvV.acds = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
                                                     trimCrvV.EndInitialPoint = new InitialPoint(intCrv.EndPoint.X, intCrv.EndPoint.Y, intCrv.EndPoint.Z, trimCrvU.EndPoint.X, trimCrvU.EndPoint.Y, trimCrvV.EndPoint.X, trimCrvV.EndPoint.Y);
 
                                                     bool trim2IsIntersected = false;
@@ -496,8 +496,8 @@ namespace devDept.Eyeshot.Entities
                 ((Entity)((TrimCurve)commonTrimmingCurvesTrimCurves1[i2]).Edge).TransformBy(tAnimO);
                 ((Entity)((TrimCurve)commonTrimmingCurvesTrimCurves2[i2]).Edge).TransformBy(tAnimO);
 
-                ((TrimCurve)commonTrimmingCurvesTrimCurves1[i2]).boundingCurveOfSurface.TransformBy(tAnimO);
-                ((TrimCurve)commonTrimmingCurvesTrimCurves2[i2]).boundingCurveOfSurface.TransformBy(tAnimO);
+                ((TrimCurve)commonTrimmingCurvesTrimCurves1[i2]).OwnerSurface.TransformBy(tAnimO);
+                ((TrimCurve)commonTrimmingCurvesTrimCurves2[i2]).OwnerSurface.TransformBy(tAnimO);
             }
 
             allIntCrvs.AddRange(commonIntCrvsList);
@@ -607,8 +607,8 @@ namespace devDept.Eyeshot.Entities
                                 {
                                     if (f.Innerloops[j] == f2)
                                     {
-                                        animCrv1.semiCylinder = f.continuityList[j];
-                                        animCrv2.semiCylinder = f.continuityList[j];
+                                        animCrv1.faceTopology = f.continuityList[j];
+                                        animCrv2.faceTopology = f.continuityList[j];
                                         animCrv1.BoundingFaces = new int[2] { parents[i], f2 };
                                         animCrv2.BoundingFaces = new int[2] { parents[i], f2 };
 

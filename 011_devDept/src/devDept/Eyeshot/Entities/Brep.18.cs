@@ -702,7 +702,7 @@ namespace devDept.Eyeshot.Entities
 
 			// Area, volume and mass are computed only when no regeneration is pending; otherwise a
 			// notice is printed and they stay NaN.
-			if (regenState == regenType.RegenAndCompile)
+			if (RegenMode == regenType.RegenAndCompile)
 			{
 				sb.AppendLine("*********************");
 				sb.AppendLine(StringResources.GetString(923175552));
@@ -1118,7 +1118,7 @@ namespace devDept.Eyeshot.Entities
 
 			// Marking the state as not needing regeneration happens last, after every buffer and
 			// the edge wireframe have been compiled.
-			regenState = regenType.NotNeeded;
+			RegenMode = regenType.NotNeeded;
 		}
 
 		/// <summary>

@@ -755,7 +755,7 @@ namespace devDept.Eyeshot.Entities
             msh.NormalAveragingMode = Mesh.normalAveragingType.AveragedByAngle;
             msh.UpdateNormals();
             msh.CopyAttributes(this);
-            msh.__n13a6535dfabfe0c545a018ad(ref numTexCoordsVertices, wri, ref vertCnt, ref normCnt, ref texCoordCnt, texCoordWri, layers, layerName,
+            msh.ExportObj(ref numTexCoordsVertices, wri, ref vertCnt, ref normCnt, ref texCoordCnt, texCoordWri, layers, layerName,
                                       materials, toler, divFromNormal, blocks, unitsType);
         }
 

@@ -28,6 +28,9 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Indices of the faces on either side of the trim.</summary>
 		internal int[] BoundingFaces;
 
+		/// <summary>Set on trims added only to close a loop, that lie on no real edge.</summary>
+		internal bool isAuxiliary;
+
 		internal TrimCurve()
 		{
 		}
@@ -40,6 +43,7 @@ namespace devDept.Eyeshot.Entities
 			afgk = another.afgk;
 			OwnerSurface = another.OwnerSurface;
 			BoundingFaces = another.BoundingFaces;
+			isAuxiliary = another.isAuxiliary;
 		}
 
 		/// <summary>Face and loop the trim was made for, under the name most callers use.</summary>
