@@ -95,7 +95,7 @@ namespace devDept.Eyeshot.Entities
                     for (int k = 0; k < data.Patches[i][j].Length; k++)
                     {
                         Surface surface2 = data.Patches[i][j][k].ReparametrizedSurface;
-                        Face face = ((i == 0) ? faceArray[j] : abho[i - 1][j]);
+                        Face face = ((i == 0) ? faceArray[j] : inners[i - 1][j]);
                         if (surface2.geo == null)
                         {
                             surface2.BuildAnalyticSurface();
@@ -216,18 +216,18 @@ namespace devDept.Eyeshot.Entities
                                 trimCurve2.OwnerSurface = data.TargetSurface;
                                 // The key records the patch that owns this trim: face j, loop k,
                                 // and the curve's position in the result as the shell slot.
-                                trimCurve.Key = new FaceKey
+                                trimCurve.ContourInfo = new FaceKey
                                 {
                                     FaceIndex = j,
                                     LoopIndex = k,
-                                    ShellIndex = l2
+                                    GroupIndex = l2
                                 };
                                 // Both trims carry the same pair of initial points. Each point
                                 // holds the 3D location plus the (u,v) on the face and the (s,t)
                                 // on the target, so either side can be matched to the other later.
-                                trimCurve.StartInitialPoint = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
+                                trimCurve.acds = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
                                 trimCurve.EndInitialPoint = new InitialPoint(curve.EndPoint.X, curve.EndPoint.Y, curve.EndPoint.Z, trimCurve.EndPoint.X, trimCurve.EndPoint.Y, trimCurve2.EndPoint.X, trimCurve2.EndPoint.Y);
-                                trimCurve2.StartInitialPoint = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
+                                trimCurve2.acds = new InitialPoint(curve.StartPoint.X, curve.StartPoint.Y, curve.StartPoint.Z, trimCurve.StartPoint.X, trimCurve.StartPoint.Y, trimCurve2.StartPoint.X, trimCurve2.StartPoint.Y);
                                 trimCurve2.EndInitialPoint = new InitialPoint(curve.EndPoint.X, curve.EndPoint.Y, curve.EndPoint.Z, trimCurve.EndPoint.X, trimCurve.EndPoint.Y, trimCurve2.EndPoint.X, trimCurve2.EndPoint.Y);
                                 LinkTrimCurves(surface2, j, -1, trimCurve, trimCurve2);
                                 list.Add(curve);
@@ -266,13 +266,13 @@ namespace devDept.Eyeshot.Entities
                     KeyValuePair<FaceKey, List<Point3D>> keyValuePair = data.InitialPoints[m2];
                     List<Point3D> value = keyValuePair.Value;
                     FaceKey key = keyValuePair.Key;
-                    Surface s3 = data.Patches[key.ShellIndex][key.FaceIndex][key.LoopIndex].ReparametrizedSurface;
+                    Surface s3 = data.Patches[key.GroupIndex][key.FaceIndex][key.LoopIndex].ReparametrizedSurface;
                     s3.ControlBoundingBox(out var boxMin3, out var boxMax3);
                     data.IntersectionCurves[m2] = new List<ICurve>();
                     data.TrimCurves1[m2] = new List<ICurve>();
                     data.TrimCurves2[m2] = new List<ICurve>();
                     double diagonal = Utility.IntersectionBox(boxMin3, boxMax3, data.BoxMin, data.BoxMax, out var _, out var _).Diagonal;
-                    Face face2 = ((key.ShellIndex == 0) ? faceArray[key.FaceIndex] : Inners[key.ShellIndex - 1][key.FaceIndex]);
+                    Face face2 = ((key.GroupIndex == 0) ? faceArray[key.FaceIndex] : Inners[key.GroupIndex - 1][key.FaceIndex]);
                     Plane plane2 = null;
                     // The planarity test runs at most once per face. HasBooleanPlane is set even
                     // when the face is not planar, which caches a negative result as a null
@@ -444,9 +444,9 @@ namespace devDept.Eyeshot.Entities
             {
                 InitialPoint initialPoint = (InitialPoint)points[i];
                 bool flag = true;
-                if (initialPoint.edgeIndex > -1)
+                if (initialPoint.EdgeIndex > -1)
                 {
-                    Edge edge = Edges[initialPoint.edgeIndex];
+                    Edge edge = Edges[initialPoint.EdgeIndex];
                     // flag is true for points with no edge, and for points on an edge whose two
                     // parents are the same face, such as a seam.
                     flag = edge.Parents.Length > 1 && edge.Parents[0] == edge.Parents[1];
@@ -457,13 +457,13 @@ namespace devDept.Eyeshot.Entities
                 bool flag2 = (direction.HasValue ? direction.Value : (!initialPoint.isoDirOfTrim));
                 // Only a point's first visit classifies it. Later visits are treated as on the
                 // boundary.
-                if (!initialPoint.completed)
+                if (!initialPoint.Processed)
                 {
                     bool onBoundary = flag2
                         ? Surface.ClassifyAlongU(initialPoint, surf, tsurface, approxCrvLen) == PointClassification.OnBoundary
                         : Surface.ClassifyAlongV(initialPoint, surf, tsurface, approxCrvLen) == PointClassification.OnBoundary;
                     Surface.TraceInitialPoint(initialPoint, surf, tsurface, list, approxCrvLen, flag2, onBoundary, flag);
-                    initialPoint.completed = true;
+                    initialPoint.Processed = true;
                 }
                 else
                 {
@@ -484,18 +484,18 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         private void PropagateInitialPoint(InitialPoint point, Point3D location, Surface surface, Dictionary<FaceKey, List<Point3D>> pointsByFace, bool onFirstSurface, int faceIndex)
         {
-            if (Edges[point.edgeIndex].Parents.Length < 2)
+            if (Edges[point.EdgeIndex].Parents.Length < 2)
             {
                 return;
             }
 
-            Edge edge = Edges[point.edgeIndex];
+            Edge edge = Edges[point.EdgeIndex];
             int otherFace = faceIndex == edge.Parents[0] ? edge.Parents[1] : edge.Parents[0];
 
             Point3D boxMin, boxMax;
-            if (point.ownerSurface != null)
+            if (point.startPointCurveOwner != null)
             {
-                point.ownerSurface.ControlBoundingBox(out boxMin, out boxMax);
+                point.startPointCurveOwner.ControlBoundingBox(out boxMin, out boxMax);
             }
             else
             {
@@ -517,7 +517,7 @@ namespace devDept.Eyeshot.Entities
 
                 foreach (InitialPoint candidate in pair.Value)
                 {
-                    if (candidate.edgeIndex == point.edgeIndex && candidate.DistanceTo(location) < tolerance && !candidate.completed)
+                    if (candidate.EdgeIndex == point.EdgeIndex && candidate.DistanceTo(location) < tolerance && !candidate.Processed)
                     {
                         match = candidate;
                         found = true;
@@ -533,7 +533,7 @@ namespace devDept.Eyeshot.Entities
 
             Surface owner = match.startPointCurveOwner;
             owner.Project(point, out double u, out double v);
-            match.completed = true;
+            match.Processed = true;
             Vector3D[,] ownerDerivatives = owner.Evaluate(u, v, 1);
             Vector3D ownerDu = ownerDerivatives[1, 0];
             Vector3D ownerDv = ownerDerivatives[0, 1];

@@ -47,7 +47,7 @@ namespace devDept.Eyeshot.Entities
             // If the brep already has a local box and needs no regeneration, the cached box is
             // used and the rebuild is put off until the convex hull test below. This avoids a full
             // rebuild for pairs that turn out not to touch.
-            if (args.LeftBrep.localMin != null && args.LeftBrep.localMax != null && args.LeftBrep.RegenMode == regenType.None)
+            if (args.LeftBrep.localMin != null && args.LeftBrep.localMax != null && args.LeftBrep.RegenMode == regenType.NotNeeded)
             {
                 bMin1 = args.LeftBrep.BoxMin;
                 bMax1 = args.LeftBrep.BoxMax;
@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             Point3D bMin2, bMax2;
-            if (args.RightBrep.localMin != null && args.RightBrep.localMax != null && args.RightBrep.RegenMode == regenType.None)
+            if (args.RightBrep.localMin != null && args.RightBrep.localMax != null && args.RightBrep.RegenMode == regenType.NotNeeded)
             {
                 bMin2 = args.RightBrep.BoxMin;
                 bMax2 = args.RightBrep.BoxMax;
@@ -126,7 +126,7 @@ namespace devDept.Eyeshot.Entities
             var commonTrimmingCurvesTrimCurves2 = new List<ICurve>();
 
             // The patch arrays are indexed as [group][face][loop]. Group 0 is faceArray, and group
-            // g > 0 is abho[g - 1].
+            // g > 0 is inners[g - 1].
             for (int rGr1 = 0; rGr1 < args.LeftPatches.GetLength(0); rGr1++)
             {
                 for (int fGr1 = 0; fGr1 < args.LeftPatches[rGr1].GetLength(0); fGr1++)
@@ -137,7 +137,7 @@ namespace devDept.Eyeshot.Entities
 
                         var face1 = rGr1 == 0
                             ? args.LeftBrep.faceArray[fGr1]
-                            : args.LeftBrep.abho[rGr1 - 1][fGr1];
+                            : args.LeftBrep.inners[rGr1 - 1][fGr1];
 
                         for (int rGr2 = 0; rGr2 < args.RightPatches.GetLength(0); rGr2++)
                         {
@@ -372,17 +372,17 @@ namespace devDept.Eyeshot.Entities
                                                     // Each trim curve is tagged with the face, loop and
                                                     // group it belongs to, so later steps can find its
                                                     // parametric surface.
-                                                    trimCrvU.ParametrizeTC = new FaceKey { FaceIndex = fGr1, LoopIndex = i1, GroupIndex = rGr1 };
-                                                    trimCrvV.ParametrizeTC = new FaceKey { FaceIndex = fGr2, LoopIndex = i2, GroupIndex = rGr2 };
+                                                    trimCrvU.ContourInfo = new FaceKey { FaceIndex = fGr1, LoopIndex = i1, GroupIndex = rGr1 };
+                                                    trimCrvV.ContourInfo = new FaceKey { FaceIndex = fGr2, LoopIndex = i2, GroupIndex = rGr2 };
 
                                                     // Both trim curves carry the same start and end
                                                     // records: the 3D point plus the UV positions on
                                                     // each surface. This lets them be matched to each
                                                     // other later.
-                                                    trimCrvU.InitialPoint = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
+                                                    trimCrvU.acds = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
                                                     trimCrvU.EndInitialPoint = new InitialPoint(intCrv.EndPoint.X, intCrv.EndPoint.Y, intCrv.EndPoint.Z, trimCrvU.EndPoint.X, trimCrvU.EndPoint.Y, trimCrvV.EndPoint.X, trimCrvV.EndPoint.Y);
 
-                                                    trimCrvV.InitialPoint = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
+                                                    trimCrvV.acds = new InitialPoint(intCrv.StartPoint.X, intCrv.StartPoint.Y, intCrv.StartPoint.Z, trimCrvU.StartPoint.X, trimCrvU.StartPoint.Y, trimCrvV.StartPoint.X, trimCrvV.StartPoint.Y);
                                                     trimCrvV.EndInitialPoint = new InitialPoint(intCrv.EndPoint.X, intCrv.EndPoint.Y, intCrv.EndPoint.Z, trimCrvU.EndPoint.X, trimCrvU.EndPoint.Y, trimCrvV.EndPoint.X, trimCrvV.EndPoint.Y);
 
                                                     bool trim2IsIntersected = false;
@@ -496,8 +496,8 @@ namespace devDept.Eyeshot.Entities
                 ((Entity)((TrimCurve)commonTrimmingCurvesTrimCurves1[i2]).Edge).TransformBy(tAnimO);
                 ((Entity)((TrimCurve)commonTrimmingCurvesTrimCurves2[i2]).Edge).TransformBy(tAnimO);
 
-                ((TrimCurve)commonTrimmingCurvesTrimCurves1[i2]).boundingCurveOfSurface.TransformBy(tAnimO);
-                ((TrimCurve)commonTrimmingCurvesTrimCurves2[i2]).boundingCurveOfSurface.TransformBy(tAnimO);
+                ((TrimCurve)commonTrimmingCurvesTrimCurves1[i2]).OwnerSurface.TransformBy(tAnimO);
+                ((TrimCurve)commonTrimmingCurvesTrimCurves2[i2]).OwnerSurface.TransformBy(tAnimO);
             }
 
             allIntCrvs.AddRange(commonIntCrvsList);
@@ -607,8 +607,8 @@ namespace devDept.Eyeshot.Entities
                                 {
                                     if (f.Innerloops[j] == f2)
                                     {
-                                        animCrv1.semiCylinder = f.continuityList[j];
-                                        animCrv2.semiCylinder = f.continuityList[j];
+                                        animCrv1.faceTopology = f.continuityList[j];
+                                        animCrv2.faceTopology = f.continuityList[j];
                                         animCrv1.BoundingFaces = new int[2] { parents[i], f2 };
                                         animCrv2.BoundingFaces = new int[2] { parents[i], f2 };
 

@@ -1,4 +1,3 @@
-using devDept.Data;
 using devDept.Geometry;
 using devDept.Graphics;
 using MIConvexHull;
@@ -231,17 +230,17 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public List<SelectionInfoSubItems> FacesSelectionInfo
 		{
-			get { return abhr; }
+			get { return selectedFaces; }
 		}
 
 		internal List<SelectionInfoSubItemsArray> InnerFacesSelectionInfo
 		{
-			get { return abhs; }
+			get { return hoveredFaces; }
 		}
 
 		internal List<SelectionInfoSubItems> EdgesSelectionInfo
 		{
-			get { return abht; }
+			get { return selectedLoops; }
 		}
 
 		internal List<SelectionInfoSubItems> VerticesSelectionInfo
@@ -679,12 +678,12 @@ namespace devDept.Eyeshot.Entities
 
 			sb.AppendLine(StringResources.GetString(923175724) + edgeItems.Length);
 			// Shell count is inner shells plus one for the outer shell.
-			sb.AppendLine(StringResources.GetString(923175699) + (abho.Length + 1));
+			sb.AppendLine(StringResources.GetString(923175699) + (inners.Length + 1));
 			sb.AppendLine(StringResources.GetString(923175673) + faceArray.Length);
 
-			for (int i = 0; i < abho.Length; i++)
+			for (int i = 0; i < inners.Length; i++)
 			{
-				Face[] innerFaces = abho[i];
+				Face[] innerFaces = inners[i];
 				sb.AppendLine(StringResources.GetString(923175627) + (i + 1) +
 							  StringResources.GetString(923175593) + innerFaces.Length);
 			}
@@ -703,7 +702,7 @@ namespace devDept.Eyeshot.Entities
 
 			// Area, volume and mass are computed only when no regeneration is pending; otherwise a
 			// notice is printed and they stay NaN.
-			if (regenState == regenType.RegenAndCompile)
+			if (RegenMode == regenType.RegenAndCompile)
 			{
 				sb.AppendLine("*********************");
 				sb.AppendLine(StringResources.GetString(923175552));
@@ -807,7 +806,7 @@ namespace devDept.Eyeshot.Entities
 			quads.AddRange(TessellateFaces(faceArray, Mesh.natureType.Plain));
 
 			// Inner shells
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				quads.AddRange(TessellateFaces(innerShell, Mesh.natureType.Plain));
 
 			return quads.ToArray();
@@ -869,7 +868,7 @@ namespace devDept.Eyeshot.Entities
 			CollectVertexCoords(faceArray, allVertices);
 
 			// Inner shells
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				CollectVertexCoords(innerShell, allVertices);
 
 			verticesCoords = allVertices;
@@ -909,7 +908,7 @@ namespace devDept.Eyeshot.Entities
 				data, ref boxMin, ref boxMax, dataTransformationIsNullOrIdentity, ref firstTime);
 
 			// Inner shells
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				ExpandBoundingBox(innerShell,
 					data, ref boxMin, ref boxMax, dataTransformationIsNullOrIdentity, ref firstTime);
 
@@ -962,7 +961,7 @@ namespace devDept.Eyeshot.Entities
 			ComputeFacesOffsetOnCameraAxes(faceArray, data);
 
 			// Inner shells
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				ComputeFacesOffsetOnCameraAxes(innerShell, data);
 		}
 
@@ -1030,7 +1029,7 @@ namespace devDept.Eyeshot.Entities
 				}
 			}
 
-			foreach (Face[] innerFaces in abho)
+			foreach (Face[] innerFaces in inners)
 			{
 				foreach (Face item in innerFaces)
 				{
@@ -1119,7 +1118,7 @@ namespace devDept.Eyeshot.Entities
 
 			// Marking the state as not needing regeneration happens last, after every buffer and
 			// the edge wireframe have been compiled.
-			regenState = regenType.NotNeeded;
+			RegenMode = regenType.NotNeeded;
 		}
 
 		/// <summary>
@@ -1189,11 +1188,11 @@ namespace devDept.Eyeshot.Entities
 			// the shell-index overloads of GetFaceSelection and SetFaceSelection use.
 			DrawFacesForSelection(data, faceArray, inner++, ref sel);
 
-			foreach (Face[] innerShell in abho)
+			foreach (Face[] innerShell in inners)
 				DrawFacesForSelection(data, innerShell, inner++, ref sel);
 		}
 
-		private void DrawFacesForSelection(DrawForSelectionParams data, Face[] shell, int innerIndex, ref int sel)
+		private void DrawFacesForSelection(GfxDrawForSelectionParams data, Face[] shell, int innerIndex, ref int sel)
 		{
 			for (int j = 0; j < shell.Length; j++)
 			{

@@ -5,17 +5,14 @@ using devDept.Serialization;
 using devDept.Geometry;
 using devDept.Graphics;
 using System.Collections.Generic;
-using devDept.Eyeshot.Entities.Adapters;
 using devDept.Eyeshot.Translators;
 using devDept.Eyeshot.Control;
-using devDept.Eyeshot.Entities.Path;
 using devDept.Eyeshot.Meshing;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices.ComTypes;
 using System.Xml.Linq;
 using Svg;
-using System.Diagnostics.Metrics;
 using System.Text;
 using System.Reflection.Emit;
 using System.Linq;
@@ -52,15 +49,15 @@ namespace devDept.Eyeshot.Entities
                 // inner face array.
                 if (sia != null)
                 {
-                    for (int i = 0; i < innersCache.Length; i++)
-                        DrawFacesForSelection(data, innersCache[i], sia.SubItems[i]);
+                    for (int i = 0; i < inners.Length; i++)
+                        DrawFacesForSelection(data, inners[i], sia.SubItems[i]);
                 }
                 else if (data.SelectionStatus != selectionStatusType.Temporary && !data.IsDrawingForHalo)
                 {
                     SetEntityColorForSelection(data);
 
-                    for (int i = 0; i < innersCache.Length; i++)
-                        DrawFaces(data, innersCache[i]);
+                    for (int i = 0; i < inners.Length; i++)
+                        DrawFaces(data, inners[i]);
                 }
             }
             else
@@ -162,9 +159,9 @@ namespace devDept.Eyeshot.Entities
             {
                 DrawFaces(data, faceArray);
 
-                for (int i = 0; i < innersCache.Length; i++)
+                for (int i = 0; i < inners.Length; i++)
                 {
-                    DrawFaces(data, innersCache[i]);
+                    DrawFaces(data, inners[i]);
                 }
             }
             else
@@ -651,7 +648,7 @@ namespace devDept.Eyeshot.Entities
         #region DrawSilhouettes(DrawSilhouettesParams data)
         protected internal override void DrawSilhouettes(DrawSilhouettesParams data)
         {
-            if (Mesh.ShouldSkipWireframe(data, SelectionMode) || RegenMode != regenType.None)
+            if (Mesh.ShouldSkipWireframe(data, SelectionMode) || RegenMode != regenType.NotNeeded)
                 return;
 
             // SkipBorderEdges is changed only for this call and restored afterwards, because data
@@ -975,9 +972,9 @@ namespace devDept.Eyeshot.Entities
                 AppendSilhouetteMeshes(faceArray, meshArray, meshNature, this, false, materials, blockUnits, actualColor);
 
                 // Loop Inners
-                for (int i = 0; i < innersCache.Length; i++)
+                for (int i = 0; i < inners.Length; i++)
                 {
-                    AppendSilhouetteMeshes(innersCache[i], meshArray, meshNature, this, false, materials, blockUnits, actualColor);
+                    AppendSilhouetteMeshes(inners[i], meshArray, meshNature, this, false, materials, blockUnits, actualColor);
                 }
 
                 // If the first face yields no mesh, the result is null even when later faces did

@@ -13,7 +13,7 @@ namespace devDept.Eyeshot.Entities
     /// Defines a 2D/3D boundary representation entity.
     /// </summary>
     [Serializable]
-    public partial class Brep:Entity, IFace, ICloneable, devDept.Eyeshot.ISelectableSubItems, IFaceSelectable
+    public partial class Brep:Entity, IFace, ICloneable, ISelectableSubItems, IFaceSelectable
     {
 
         double mergeTolerance = 0.001;
@@ -560,7 +560,7 @@ namespace devDept.Eyeshot.Entities
             // geometry.
             if (localMin != Point3D.MaxValue && localMin != Point3D.MinValue &&
                 localMax != Point3D.MaxValue && localMax != Point3D.MinValue &&
-                localMin != null && localMax != null && RegenMode == regenType.None)
+                localMin != null && localMax != null && RegenMode == regenType.NotNeeded)
             {
                 boxMin = BoxMin;
                 boxMax = BoxMax;
