@@ -150,6 +150,14 @@ namespace devDept
 		}
 
 		/// <summary>
+		/// Reports the work as complete (100%) with the given text.
+		/// </summary>
+		public void UpdateProgressTo100(string text, BackgroundWorker worker, params string[] args)
+		{
+			UpdateProgress(1, 1, text, worker, true, args);
+		}
+
+		/// <summary>
 		/// Reports the progress as <see cref="UpdateProgress"/> does and returns false when the work
 		/// must stop because cancellation was asked.
 		/// </summary>

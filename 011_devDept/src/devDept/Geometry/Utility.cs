@@ -139,7 +139,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>True when the point lies inside the polygon (even-odd rule; the closing edge is implied).</summary>
-		public static bool PointInPolygon(Point2D point, IList<Point2D> polygon)
+		public static bool PointInPolygon<T>(Point2D point, IList<T> polygon) where T : Point2D
 		{
 			bool inside = false;
 			int n = polygon.Count;
@@ -276,6 +276,29 @@ namespace devDept.Geometry
 				count += AddSharedEdge(edges, t.V1, t.V2, i) + AddSharedEdge(edges, t.V2, t.V3, i) + AddSharedEdge(edges, t.V3, t.V1, i);
 			}
 			return count;
+		}
+
+		/// <summary>
+		/// The distinct edges of triangles given as rows of three vertex indices, one row per edge:
+		/// smaller vertex, larger vertex, first triangle using it (Mum), second one (Dad, -1 if none).
+		/// </summary>
+		public static int[,] GetEdgesWithoutDuplicates(int[,] triangles, int vertexCount, out LinkedList<SharedEdge>[] edges)
+		{
+			IndexTriangle[] tris = new IndexTriangle[triangles.GetLength(0)];
+			for (int i = 0; i < tris.Length; i++)
+				tris[i] = new IndexTriangle(triangles[i, 0], triangles[i, 1], triangles[i, 2]);
+
+			int[,] result = new int[GetEdgesWithoutDuplicates(tris, vertexCount, out edges), 4];
+			int k = 0;
+			for (int i = 0; i < edges.Length; i++)
+				foreach (SharedEdge e in edges[i])
+				{
+					result[k, 0] = i;
+					result[k, 1] = e.V2;
+					result[k, 2] = e.Mum;
+					result[k++, 3] = e.Dad;
+				}
+			return result;
 		}
 
 		/// <summary>The distinct edges of the triangles, each from its smaller to its larger vertex index.</summary>

@@ -201,7 +201,7 @@ namespace devDept.Eyeshot.Triangulation
         {
             // Builds the initial triangulation; its own outputs are replaced by the refined and
             // smoothed result below.
-            base.Triangulate(out Point3D[] vertices, out IndexTriangle[] initialTriangles);
+            base.Triangulate(out Point3D[] initialVertices, out IndexTriangle[] initialTriangles);
 
             // if no triangles...
             if (triangles.First == null)
@@ -228,9 +228,9 @@ namespace devDept.Eyeshot.Triangulation
             }
 
             // make inputs to be returned
-            ecVertices = new Point3D[verticesWithInfo.Count];
-            for (int i = 0; i < verticesWithInfo.Count; i++)
-                ecVertices[i] = verticesWithInfo[i].coords;
+            ecVertices = new Point3D[vertices.Count];
+            for (int i = 0; i < vertices.Count; i++)
+                ecVertices[i] = vertices[i].Position;
             ecTriangles = new IndexTriangle[triangles.Count];
             int counter = 0;
             LinkedListNode<DelaunayTriangle> node = triangles.First;
@@ -249,7 +249,7 @@ namespace devDept.Eyeshot.Triangulation
             {
                 // build a list of connected triangles for each vertex
                 // For triangles[] create a vertex-base adjacency list
-                LinkedList<DelaunayTriangle>[] pList = new LinkedList<DelaunayTriangle>[verticesWithInfo.Count];
+                LinkedList<DelaunayTriangle>[] pList = new LinkedList<DelaunayTriangle>[vertices.Count];
                 for (int i = 0; i < pList.Length; i++)
                     pList[i] = new LinkedList<DelaunayTriangle>();
 
@@ -263,8 +263,8 @@ namespace devDept.Eyeshot.Triangulation
                 double area, totX, totY, sumOfWeights;
                 int vertexCount;
                 double progress;
-                MeshVertex vertex;
-                MeshVertex p1, p2;
+                TriangulationVertex vertex;
+                TriangulationVertex p1, p2;
                 Point2D localCentroid = new Point2D();
 
                 // smooth inner points using Laplacian or area centroid weighted method
@@ -273,7 +273,7 @@ namespace devDept.Eyeshot.Triangulation
                 {
                     // Only vertices added after boundaryVertexCount move; the first
                     // boundaryVertexCount vertices stay fixed so the outline keeps its shape.
-                    for (vertexCount = boundaryVertexCount; vertexCount < verticesWithInfo.Count; vertexCount++)
+                    for (vertexCount = boundaryVertexCount; vertexCount < vertices.Count; vertexCount++)
                     {
                         totX = 0;
                         totY = 0;
@@ -284,9 +284,9 @@ namespace devDept.Eyeshot.Triangulation
                             int v1 = triangle.V1;
                             int v2 = triangle.V2;
                             int v3 = triangle.V3;
-                            vertex = verticesWithInfo[v1];
-                            p1 = verticesWithInfo[v2];
-                            p2 = verticesWithInfo[v3];
+                            vertex = vertices[v1];
+                            p1 = vertices[v2];
+                            p2 = vertices[v3];
                             switch (smoothingMode)
                             {
                                 case mesherSmoothingType.Laplacian:
@@ -294,20 +294,20 @@ namespace devDept.Eyeshot.Triangulation
                                     // two triangles is counted once per triangle.
                                     if (v1 != vertexCount)
                                     {
-                                        totX += vertex.coords.X;
-                                        totY += vertex.coords.Y;
+                                        totX += vertex.Position.X;
+                                        totY += vertex.Position.Y;
                                         sumOfWeights += 1;
                                     }
                                     if (v2 != vertexCount)
                                     {
-                                        totX += p1.coords.X;
-                                        totY += p1.coords.Y;
+                                        totX += p1.Position.X;
+                                        totY += p1.Position.Y;
                                         sumOfWeights += 1;
                                     }
                                     if (v3 != vertexCount)
                                     {
-                                        totX += p2.coords.X;
-                                        totY += p2.coords.Y;
+                                        totX += p2.Position.X;
+                                        totY += p2.Position.Y;
                                         sumOfWeights += 1;
                                     }
 
@@ -318,9 +318,9 @@ namespace devDept.Eyeshot.Triangulation
                                 // i.e. twice per triangle.
                                 case mesherSmoothingType.AreaCentroidWeighted:
 
-                                    localCentroid.X = (vertex.coords.X + p1.coords.X + p2.coords.X) / 3;
-                                    localCentroid.Y = (vertex.coords.Y + p1.coords.Y + p2.coords.Y) / 3;
-                                    area = Triangle.Area2D(vertex.coords.X, vertex.coords.Y, p1.coords.X, p1.coords.Y, p2.coords.X, p2.coords.Y);
+                                    localCentroid.X = (vertex.Position.X + p1.Position.X + p2.Position.X) / 3;
+                                    localCentroid.Y = (vertex.Position.Y + p1.Position.Y + p2.Position.Y) / 3;
+                                    area = Triangle.Area2D(vertex.Position.X, vertex.Position.Y, p1.Position.X, p1.Position.Y, p2.Position.X, p2.Position.Y);
 
                                     if (v1 != vertexCount)
                                     {
@@ -347,12 +347,12 @@ namespace devDept.Eyeshot.Triangulation
 
                         // Updated in place, so later vertices in the same pass already see the
                         // moved positions. A vertex with no triangles divides by zero here.
-                        verticesWithInfo[vertexCount].coords.X = totX / sumOfWeights;
-                        verticesWithInfo[vertexCount].coords.Y = totY / sumOfWeights;
+                        vertices[vertexCount].Position.X = totX / sumOfWeights;
+                        vertices[vertexCount].Position.Y = totY / sumOfWeights;
                     
                         // Percent of movable vertices done in this pass; e.g. 100 boundary and 300
                         // total vertices, at index 200, gives 50.
-                        progress = 100f * (vertexCount - boundaryVertexCount) / (verticesWithInfo.Count - boundaryVertexCount);
+                        progress = 100f * (vertexCount - boundaryVertexCount) / (vertices.Count - boundaryVertexCount);
                         int newPercentage = (int)progress;
                         // Reports only when the whole percentage rises, keeping at most about 100
                         // reports per pass.
@@ -380,10 +380,10 @@ namespace devDept.Eyeshot.Triangulation
             int numRefinements = 0;
             List<IndexLine> currentBoundaryEdges;
 
-            int oldVertexCounter = verticesWithInfo.Count;
+            int oldVertexCounter = vertices.Count;
             // Fixed before any refinement point is added, so every point added by the loop counts
             // as movable.
-            boundaryVertexCount = verticesWithInfo.Count;
+            boundaryVertexCount = vertices.Count;
 
             string message;
 
@@ -405,21 +405,21 @@ namespace devDept.Eyeshot.Triangulation
 
                 // Label shows the round number, starting at 1.
                 message = TriangulatingText + (numRefinements + 1).ToString();
-                if (!ProcessTriangulation(oldVertexCounter, verticesWithInfo.Count, message, false, worker, e))
+                if (!ProcessTriangulation(oldVertexCounter, vertices.Count, message, false, worker, e))
                     return false;
 
                 UpdateProgressTo100(message, worker);
                 ++numRefinements;
-                oldVertexCounter = verticesWithInfo.Count;
+                oldVertexCounter = vertices.Count;
             } while (addedCount > 0);
 
             return true;
         }
 
-        private MeshVertex[] GetPointsInsideEdge(IndexLine current)
+        private TriangulationVertex[] GetPointsInsideEdge(IndexLine current)
         {
-            Point3D p1 = verticesWithInfo[current.V1].coords;
-            Point3D p2 = verticesWithInfo[current.V2].coords;
+            Point3D p1 = vertices[current.V1].Position;
+            Point3D p2 = vertices[current.V2].Position;
             double a = Point2D.Distance(p1, p2);
             // Number of segments to split the edge into. Example: a length of 2.6 with elementSize
             // 1 gives 2, and 2.6/2 = 1.3 is not over 1.5, so it stays 2 and one interior point is
@@ -431,9 +431,9 @@ namespace devDept.Eyeshot.Triangulation
             if (a / np > elementSize * 1.5)
                 ++np;
 
-            MeshVertex[] newVertices = new MeshVertex[np - 1];
+            TriangulationVertex[] newVertices = new TriangulationVertex[np - 1];
             for (int k = 1; k < np; k++)
-                newVertices[k - 1] = new MeshVertex(new Point3D(p1.X + (k * (p2.X - p1.X)) / np, p1.Y + (k * (p2.Y - p1.Y)) / np), brMin, brRange, gridSize);
+                newVertices[k - 1] = new TriangulationVertex(new Point3D(p1.X + (k * (p2.X - p1.X)) / np, p1.Y + (k * (p2.Y - p1.Y)) / np), brMin, brRange, gridSize);
             return newVertices;
         }
 
@@ -468,7 +468,7 @@ namespace devDept.Eyeshot.Triangulation
             }
 
             LinkedList<SharedEdge>[] edgeList;
-            int[,] data = Utility.GetEdgesWithoutDuplicates(triangleList, verticesWithInfo.Count, out edgeList);
+            int[,] data = Utility.GetEdgesWithoutDuplicates(triangleList, vertices.Count, out edgeList);
 
             int numEdges = data.GetLength(0);
             for (int i = 0; i < numEdges; i++)
@@ -486,22 +486,22 @@ namespace devDept.Eyeshot.Triangulation
 
         protected virtual void AddPointsAlongEdge(IndexLine current, ref int addedCount)
         {
-            MeshVertex[] vpis = GetPointsInsideEdge(current);
+            TriangulationVertex[] vpis = GetPointsInsideEdge(current);
             List<Point3D> newVertices = new List<Point3D>();
 
-            foreach (MeshVertex verti in vpis)
+            foreach (TriangulationVertex verti in vpis)
             {
                 double dMin = double.MaxValue;
                 // Points already added next to either end of this edge; new points closer than
                 // elementSize to any of them are skipped so rounds don't pile points together.
-                LinkedList<Point3D> temporaryList1 = verticesWithInfo[current.V1].boundaryIntersections;
-                LinkedList<Point3D> temporaryList2 = verticesWithInfo[current.V2].boundaryIntersections;
+                LinkedList<Point3D> temporaryList1 = vertices[current.V1].PointChain;
+                LinkedList<Point3D> temporaryList2 = vertices[current.V2].PointChain;
 
                 if (temporaryList1 != null)
                 {
                     foreach (Point3D pointi in temporaryList1)
                     {
-                        FindMin(pointi, verti.coords, ref dMin);
+                        FindMin(pointi, verti.Position, ref dMin);
                     }
                 }
 
@@ -509,7 +509,7 @@ namespace devDept.Eyeshot.Triangulation
                 {
                     foreach (Point3D pointi in temporaryList2)
                     {
-                        FindMin(pointi, verti.coords, ref dMin);
+                        FindMin(pointi, verti.Position, ref dMin);
                     }
                 }
                 
@@ -517,11 +517,11 @@ namespace devDept.Eyeshot.Triangulation
                 // earlier points dMin is MaxValue and the point is always added.
                 if (Math.Sqrt(dMin) > elementSize)
                 {
-                    verticesWithInfo.Add(verti);
+                    vertices.Add(verti);
                     // Every new vertex also needs an adjacency entry so the two lists keep the
                     // same indices.
                     adjacency.Add(new LinkedList<LinkedListNode<DelaunayTriangle>>());
-                    newVertices.Add(verti.coords);
+                    newVertices.Add(verti.Position);
                     ++addedCount;
                 }
             }
@@ -530,13 +530,13 @@ namespace devDept.Eyeshot.Triangulation
             // against each other.
             foreach (Point3D point in newVertices)
             {
-                if (verticesWithInfo[current.V1].boundaryIntersections == null)
-                    verticesWithInfo[current.V1].boundaryIntersections = new LinkedList<Point3D>();
-                verticesWithInfo[current.V1].boundaryIntersections.AddLast(point);
+                if (vertices[current.V1].PointChain == null)
+                    vertices[current.V1].PointChain = new LinkedList<Point3D>();
+                vertices[current.V1].PointChain.AddLast(point);
 
-                if (verticesWithInfo[current.V2].boundaryIntersections == null)
-                    verticesWithInfo[current.V2].boundaryIntersections = new LinkedList<Point3D>();
-                verticesWithInfo[current.V2].boundaryIntersections.AddLast(point);
+                if (vertices[current.V2].PointChain == null)
+                    vertices[current.V2].PointChain = new LinkedList<Point3D>();
+                vertices[current.V2].PointChain.AddLast(point);
             }
         }
 

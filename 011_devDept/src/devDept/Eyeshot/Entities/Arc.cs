@@ -112,6 +112,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// True when the arc spans a full turn.
+        /// </summary>
+        public bool IsCircle
+        {
+            get { return Math.Abs(AngleInRadians) >= 2 * Math.PI - 1e-10; }
+        }
+
+        /// <summary>
         /// The point halfway along the arc.
         /// </summary>
         public Point3D MidPoint

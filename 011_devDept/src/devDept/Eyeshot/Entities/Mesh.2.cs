@@ -256,6 +256,49 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Tells if all vertices lie within tol of one plane or of one line. The plane is given when
+		/// the mesh is flat but not linear, null otherwise.
+		/// </summary>
+		public bool IsFlatOrLinear(double tol, out Plane plane)
+		{
+			plane = null;
+			if (_vertices == null || _vertices.Length == 0)
+				return true;
+
+			Point3D p0 = _vertices[0], p1 = p0, p2 = p0;
+			foreach (Point3D v in _vertices)
+				if (p0.DistanceTo(v) > p0.DistanceTo(p1))
+					p1 = v;
+
+			if (p0.DistanceTo(p1) <= tol)
+				return true;
+
+			Vector3D dir = new Vector3D(p0, p1);
+			dir.Normalize();
+			double farthest = 0;
+			foreach (Point3D v in _vertices)
+			{
+				double d = Vector3D.Cross(new Vector3D(p0, v), dir).Length;
+				if (d > farthest)
+				{
+					farthest = d;
+					p2 = v;
+				}
+			}
+
+			if (farthest <= tol)
+				return true;
+
+			Plane candidate = new Plane(p0, p1, p2);
+			foreach (Point3D v in _vertices)
+				if (Math.Abs(candidate.DistanceTo(v)) > tol)
+					return false;
+
+			plane = candidate;
+			return true;
+		}
+
+		/// <summary>
 		/// Computes the mesh area.
 		/// </summary>
 		/// <param name="centroid">The area centroid.</param>

@@ -335,6 +335,26 @@ namespace devDept.Eyeshot.Entities
 			DrawMeshData( data );
 		}
 
+		/// <summary>
+		/// Length the normals are drawn with: a fiftieth of the bounding box diagonal, worked out
+		/// once and kept until the geometry or the box changes.
+		/// </summary>
+		protected internal double GetNormalLength()
+		{
+			if ( helperSize == null )
+				helperSize = BoxMin != null && BoxMax != null ? BoxMin.DistanceTo( BoxMax ) / 50 : 1;
+
+			return helperSize.Value;
+		}
+
+		/// <summary>
+		/// The box was set from outside: the normal length taken from it is worked out again.
+		/// </summary>
+		internal override void UpdateBoundingBoxSphere()
+		{
+			helperSize = null;
+		}
+
 		protected internal override void DrawNormals( DrawParams data )
 		{
 			double normalLength = GetNormalLength();

@@ -648,6 +648,9 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		public IndexLine[] Lines;
 
 		public int Index;
+
+		/// <summary>Hatch pattern type the displaced edges are drawn with.</summary>
+		public int Mode;
 	}
 
 	internal sealed class EdgeIndexAndV2Comparer : IComparer<EdgeRecord>

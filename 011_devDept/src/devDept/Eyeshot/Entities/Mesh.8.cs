@@ -26,7 +26,12 @@ namespace devDept.Eyeshot.Entities
             /// <summary>
             /// Uses angle averaging to determine sharp edges. Since it checks the angle between faces, it's slower to regen.
             /// </summary>
-            AveragedByAngle
+            AveragedByAngle,
+
+            /// <summary>
+            /// Each triangle takes its own face normal; nothing is averaged.
+            /// </summary>
+            PerTriangle
         }
 
         /// <summary>
@@ -98,7 +103,12 @@ namespace devDept.Eyeshot.Entities
             /// <summary>
             /// All faces of this Mesh are colored according with related lighting (both Mesh.colors array and vertex colors are use).
             /// </summary>
-            RichSmooth
+            RichSmooth,
+
+            /// <summary>
+            /// No nature of its own: a mesh of this nature can be merged with a mesh of any nature.
+            /// </summary>
+            UseWinsAttributes
         }
         #endregion
 

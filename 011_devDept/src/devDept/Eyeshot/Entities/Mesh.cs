@@ -38,6 +38,11 @@ namespace devDept.Eyeshot.Entities
         internal int[,] AdjacencyCounts;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private bool IsCompiled;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private EdgeData2 cachedEdgeData;
+        /// <summary>Length the normals are drawn with, taken from the bounding box; null until worked out.</summary>
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private double? helperSize;
 
         protected internal EntityGraphicsData drawEdgesData;
         protected internal EntityGraphicsData drawSelectedData;

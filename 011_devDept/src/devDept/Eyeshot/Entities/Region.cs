@@ -112,6 +112,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// True when the region has contours besides the outer one.
+        /// </summary>
+        public bool HasHoles
+        {
+            get { return contourList != null && contourList.Count > 1; }
+        }
+
+        /// <summary>
         /// The plane of the region.
         /// </summary>
         public Plane Plane

@@ -557,6 +557,9 @@ namespace devDept.Eyeshot.Entities
                         case normalAveragingType.AveragedByAngle:
                             ComputeSmoothNormals();
                             break;
+                        case normalAveragingType.PerTriangle:
+                            cachedNormals = ComputeFaceNormals(_vertices, TriangleIndices);
+                            break;
                         default:
                             break;
                     }

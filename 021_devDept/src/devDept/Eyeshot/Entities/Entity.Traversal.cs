@@ -282,6 +282,15 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Called after boxMin/boxMax were set from outside. The box's sphere (centre and radius) is
+        /// worked out from the box where it is used; entities keeping sizes taken from the box drop
+        /// them here.
+        /// </summary>
+        internal virtual void UpdateBoundingBoxSphere()
+        {
+        }
+
+        /// <summary>
         /// Recomputes the bounding box; with a traversal that carries a transformation, the box
         /// of the entity placed by it.
         /// </summary>

@@ -308,7 +308,7 @@ namespace devDept.Eyeshot.Triangulation
 		{
 			Mesh m = new Mesh();
 
-			m._meshNature = this.OutputType;
+			m.nature = this.OutputType;
 			// This reads vertices[0], so it throws when the buffer is empty.
 			if (UtilityEx.CreateMeshPoint(OutputType, 0.0, 0.0, 0.0) is PointRGB && !(vertices[0].Position is PointRGB))
 				throw new EyeshotException(@"TriangulationType.NodalPointRGBColor can be used in this method only with ConstrainedVertexRGB[]");

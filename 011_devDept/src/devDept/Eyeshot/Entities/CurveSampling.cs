@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot.Entities
+{
+    /// <summary>
+    /// Splits any curve into points about a given length apart (meshers and offsetting use it on
+    /// the contours of a region).
+    /// </summary>
+    public static class CurveSampling
+    {
+        /// <summary>
+        /// Points along the curve, evenly stepped over its domain so that consecutive points are
+        /// no more than about length apart; both end points are included. A closed curve gives at
+        /// least three spans, an open curve shorter than length gives its two end points. The step
+        /// is even in arc length for curves parametrized by length or angle (lines, arcs, circles).
+        /// </summary>
+        public static Point3D[] GetPointsByLength(this ICurve curve, double length)
+        {
+            if (length < 1e-12)
+                return new Point3D[0];
+
+            double ratio = curve.Length() / length;
+            int truncated = (int)Math.Truncate(ratio);
+            // A ratio only a hair above a whole number is rounded down, so no sliver span is added.
+            int count = ratio - truncated < length * 1e-6 ? truncated : (int)Math.Ceiling(ratio);
+
+            if (curve.IsClosed && count < 3)
+                count = 3;
+            else if (count < 1)
+                count = 1;
+
+            Interval domain = curve.Domain;
+            Point3D[] points = new Point3D[count + 1];
+            points[0] = curve.StartPoint;
+            for (int i = 1; i < count; i++)
+                points[i] = curve.PointAt(domain.t0 + domain.Length * i / count);
+            points[count] = curve.EndPoint;
+
+            return points;
+        }
+
+        /// <summary>
+        /// Like <see cref="GetPointsByLength"/>, but each simple curve (each straight segment of a
+        /// polyline) is split on its own, so every corner of the curve is among the points; the
+        /// shared point where two pieces meet is given once.
+        /// </summary>
+        public static Point3D[] GetPointsByLengthPerSegment(this ICurve curve, double length)
+        {
+            IList<ICurve> pieces = curve is LinearPath lp ? (IList<ICurve>)lp.ConvertToLines() : curve.GetIndividualCurves();
+
+            if (pieces.Count == 1 && pieces[0] == curve)
+                return GetPointsByLength(curve, length);
+
+            List<Point3D> points = new List<Point3D>();
+            foreach (ICurve piece in pieces)
+            {
+                Point3D[] piecePoints = GetPointsByLength(piece, length);
+                for (int i = points.Count == 0 ? 0 : 1; i < piecePoints.Length; i++)
+                    points.Add(piecePoints[i]);
+            }
+
+            return points.ToArray();
+        }
+    }
+}
