@@ -748,6 +748,73 @@ namespace devDept.Geometry
 
             return ciTangentus.ToArray();
         }
+
+        /// <summary>
+        /// Circles of the given radius, in the plane of c1, tangent to both circles: from outside
+        /// of both when enclosing is false, enclosing both when it is true. Returns how many were
+        /// found (0 to 2); scaleLength is the largest of the radii and the distance of the centres.
+        /// </summary>
+        private static int CalculateTangentCircles(Circle c1, Circle c2, double radius, bool enclosing, out Circle[] circles, out double scaleLength)
+        {
+            circles = new Circle[2];
+
+            Vector3D u = new Vector3D(c1.Center, c2.Center);
+            double d = u.Length;
+            scaleLength = Math.Max(Math.Max(radius, d), Math.Max(c1.Radius, c2.Radius));
+            double toler = scaleLength * 0.000001;
+
+            if (d <= toler)
+                return 0;
+
+            // The wanted centre is at d1 from c1's centre and at d2 from c2's.
+            double d1 = enclosing ? radius - c1.Radius : radius + c1.Radius;
+            double d2 = enclosing ? radius - c2.Radius : radius + c2.Radius;
+            if (d1 < 0 || d2 < 0)
+                return 0;
+
+            u.Normalize();
+            Vector3D v = Vector3D.Cross(c1.Plane.AxisZ, u);
+            v.Normalize();
+
+            double a = (d1 * d1 - d2 * d2 + d * d) / (2 * d);
+            double h2 = d1 * d1 - a * a;
+            if (h2 < -toler * scaleLength)
+                return 0;
+
+            double h = h2 > 0 ? Math.Sqrt(h2) : 0;
+            Point3D foot = c1.Center + a * u;
+
+            circles[0] = new Circle(c1.Plane, foot + h * v, radius);
+            if (h <= toler)
+                return 1;
+
+            circles[1] = new Circle(c1.Plane, foot - h * v, radius);
+            return 2;
+        }
+
+        /// <summary>
+        /// Tells if the points where the tangent circle touches c1 and c2 lie on them; only the
+        /// arcs among them are checked, a full circle is touched anywhere.
+        /// </summary>
+        private static bool AreTangentPointsOnCurves(Circle c1, Circle c2, Circle tangent, bool c1IsArc, bool c2IsArc, double toler)
+        {
+            return (!c1IsArc || TouchPoint(c1, tangent).IsOnCurve(c1, toler)) && (!c2IsArc || TouchPoint(c2, tangent).IsOnCurve(c2, toler));
+        }
+
+        /// <summary>
+        /// The point where the tangent circle touches the circle: on the line of their centres, on
+        /// the side of the circle that lies at the tangent circle's radius from its centre.
+        /// </summary>
+        private static Point3D TouchPoint(Circle circle, Circle tangent)
+        {
+            Vector3D dir = new Vector3D(circle.Center, tangent.Center);
+            dir.Normalize();
+
+            Point3D near = circle.Center + circle.Radius * dir;
+            Point3D far = circle.Center - circle.Radius * dir;
+
+            return Math.Abs(near.DistanceTo(tangent.Center) - tangent.Radius) <= Math.Abs(far.DistanceTo(tangent.Center) - tangent.Radius) ? near : far;
+        }
     }
 
     #endregion

@@ -631,6 +631,44 @@ namespace devDept.Graphics
 
 		public abstract void DrawTrianglesPlanar(Point3D[] vertices, IndexTriangle[] triangles, Vector3D normal);
 
+		/// <summary>Draws the vertices taken three by three as triangles, all with one normal.</summary>
+		public void DrawTriangles(Point3D[] vertices, Vector3D normal)
+		{
+			DrawTrianglesPlanar(vertices, SequentialTriangles(vertices.Length), normal);
+		}
+
+		/// <summary>
+		/// Draws smooth triangles, textured when texture coordinates are given. With no triangles the
+		/// vertices are taken three by three.
+		/// </summary>
+		public void DrawTriangles(Point3D[] vertices, Vector3D[] normals, IndexTriangle[] triangles, PointF[] textureCoords)
+		{
+			if (triangles == null)
+				triangles = SequentialTriangles(vertices.Length);
+
+			if (textureCoords != null)
+				DrawRichSmoothTriangles(triangles, vertices, normals, textureCoords);
+			else
+				DrawSmoothTriangles(triangles, vertices, normals);
+		}
+
+		/// <summary>Draws planar triangles given as a flat list of vertex indices, three per triangle.</summary>
+		public void DrawTrianglesPlanar(Point3D[] vertices, int[] triangles, Vector3D normal)
+		{
+			IndexTriangle[] tris = new IndexTriangle[triangles.Length / 3];
+			for (int i = 0; i < tris.Length; i++)
+				tris[i] = new IndexTriangle(triangles[3 * i], triangles[3 * i + 1], triangles[3 * i + 2]);
+			DrawTrianglesPlanar(vertices, tris, normal);
+		}
+
+		private static IndexTriangle[] SequentialTriangles(int vertexCount)
+		{
+			IndexTriangle[] triangles = new IndexTriangle[vertexCount / 3];
+			for (int i = 0; i < triangles.Length; i++)
+				triangles[i] = new IndexTriangle(3 * i, 3 * i + 1, 3 * i + 2);
+			return triangles;
+		}
+
 		public abstract void DrawTrianglesPartialWithMaterialColor(Point3D[] vertices, Vector3D[] normals, bool end);
 
 		public abstract void DrawTrianglesPartialWithTexture(Point3D[] vertices, Vector3D[] normals, PointF[] textureCoords, bool end);

@@ -5,10 +5,10 @@ using devDept.Geometry;
 namespace devDept.Eyeshot.Entities
 {
     /// <summary>
-    /// Splits any curve into points about a given length apart (meshers and offsetting use it on
-    /// the contours of a region).
+    /// Methods for any curve: points about a given length apart (meshers and offsetting use them on
+    /// the contours of a region) and splitting at a parameter.
     /// </summary>
-    public static class CurveSampling
+    public static class CurveExtensions
     {
         /// <summary>
         /// Points along the curve, evenly stepped over its domain so that consecutive points are
@@ -62,6 +62,20 @@ namespace devDept.Eyeshot.Entities
             }
 
             return points.ToArray();
+        }
+
+        /// <summary>
+        /// Splits the curve at parameter t into the part before it and the part after it. Returns
+        /// false when t is not strictly inside the domain or a part cannot be made.
+        /// </summary>
+        public static bool SplitAt(this ICurve curve, double t, out ICurve lower, out ICurve upper)
+        {
+            lower = upper = null;
+            Interval domain = curve.Domain;
+            if (!domain.Includes(t, false))
+                return false;
+
+            return curve.SubCurve(domain.t0, t, out lower) && curve.SubCurve(t, domain.t1, out upper);
         }
     }
 }
