@@ -25,7 +25,7 @@ namespace devDept.Graphics
 
 		#region overridden public functions
 
-		public abstract void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false);
+		public abstract override void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false);
 
 		#endregion
 
@@ -62,7 +62,7 @@ namespace devDept.Graphics
 				bitmapImage.Dispose();
 		}
 
-		public override void Load(RenderContextBase renderContext, IDisposable bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
+		public void Load(RenderContextBase renderContext, IDisposable bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false)
 		{
 			Load(renderContext, (Bitmap)bitmap, minFunc, magFunc, anisotropicFiltering, repeatX, repeatY, checkPowerOfTwo, enlargeIfSizeNotSupported);
 		}
@@ -115,6 +115,38 @@ namespace devDept.Graphics
 
 			// Reached when nothing changed or the resize threw.
 			result = bitmap;
+		}
+
+		/// <summary>
+		/// Rounds size up to a power of two, no larger than the biggest texture the context takes.
+		/// Returns true when the size changed.
+		/// </summary>
+		internal static bool MakePowerOfTwoBigger(RenderContextBase renderContext, ref int size)
+		{
+			int max = renderContext.MaxTextureSize();
+			int p = 1;
+			while (p < size && p < max)
+				p <<= 1;
+
+			bool changed = p != size;
+			size = p;
+			return changed;
+		}
+
+		/// <summary>
+		/// Rounds size down to a power of two, no larger than the biggest texture the context takes.
+		/// Returns true when the size changed.
+		/// </summary>
+		internal static bool MakePowerOfTwoSmaller(RenderContextBase renderContext, ref int size)
+		{
+			int max = renderContext.MaxTextureSize();
+			int p = 1;
+			while (p * 2 <= size && p * 2 <= max)
+				p <<= 1;
+
+			bool changed = p != size;
+			size = p;
+			return changed;
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
 
 namespace devDept.Geometry
 {
@@ -160,6 +161,56 @@ namespace devDept.Geometry
 				samples.Add(points[i]);
 			samples.Add(points[points.Count - 1]);
 			return samples.ToArray();
+		}
+
+		/// <summary>
+		/// The segment is moved into the mesh's local frame by the inverse transform, and each hit
+		/// is moved back. Hits are keyed by distance from the original P0, so two hits at exactly
+		/// the same distance keep only the later triangle.
+		/// </summary>
+		public static SortedList<double, HitTriangle> FindClosestTriangle(Transformation transf, Segment3D seg, IList<Point3D> vertices, IList<IndexTriangle> triangles)
+		{
+			int i;
+			Transformation invertedTransf;
+			IndexTriangle triangle;
+			SortedList<double, HitTriangle> intersectingPoints;
+
+			intersectingPoints = new SortedList<double, HitTriangle>();
+
+			var flagTransform = (transf != null && !transf.IsIdentity());
+			var ls = seg;
+
+			if (flagTransform)
+			{
+				invertedTransf = (Transformation)transf.Clone();
+				invertedTransf.Invert();
+				Point3D p0 = (Point3D)seg.P0.Clone();
+				p0.TransformBy(invertedTransf);
+				Point3D p1 = (Point3D)seg.P1.Clone();
+				p1.TransformBy(invertedTransf);
+				ls = new Segment3D(p0, p1);
+			}
+
+			for (i = 0; i < triangles.Count; i++)
+			{
+				triangle = (IndexTriangle)triangles[i];
+
+				Point3D intersPoint;
+
+				var v1 = vertices[triangle.V1];
+				var v2 = vertices[triangle.V2];
+				var v3 = vertices[triangle.V3];
+
+
+				if (ls.IntersectWith(v1, v2, v3, false, out intersPoint, out _, out _))
+				{
+					if (flagTransform)
+						intersPoint.TransformBy(transf);
+					intersectingPoints[Point3D.Distance(intersPoint, seg.P0)] = new HitTriangle(intersPoint, i, 0, -1);
+				}
+			}
+
+			return intersectingPoints;
 		}
 
 		/// <summary>

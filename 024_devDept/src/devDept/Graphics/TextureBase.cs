@@ -33,7 +33,7 @@ namespace devDept.Graphics
         /// <summary>
         /// Size of the texture in texels (a power of two where the context needs it).
         /// </summary>
-        public Size Size { get; protected set; }
+        public Size Size { get; protected internal set; }
 
         /// <summary>
         /// Size of the bitmap the texture was loaded from.
