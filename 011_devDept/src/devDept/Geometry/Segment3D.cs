@@ -91,6 +91,38 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>
+		/// Tells if the ray from P0 (direction given by its per-axis inverse invDir, with sign[i] 1
+		/// where that inverse is negative) crosses the box between ray parameters t0 and t1
+		/// (slab test).
+		/// </summary>
+		internal bool IntersectWithInternal(int[] sign, Point3D boxMin, Point3D boxMax, Vector3D invDir, double t0, double t1)
+		{
+			Point3D[] bounds = { boxMin, boxMax };
+
+			double tmin = (bounds[sign[0]].X - P0.X) * invDir.X;
+			double tmax = (bounds[1 - sign[0]].X - P0.X) * invDir.X;
+			double tymin = (bounds[sign[1]].Y - P0.Y) * invDir.Y;
+			double tymax = (bounds[1 - sign[1]].Y - P0.Y) * invDir.Y;
+			if (tmin > tymax || tymin > tmax)
+				return false;
+			if (tymin > tmin)
+				tmin = tymin;
+			if (tymax < tmax)
+				tmax = tymax;
+
+			double tzmin = (bounds[sign[2]].Z - P0.Z) * invDir.Z;
+			double tzmax = (bounds[1 - sign[2]].Z - P0.Z) * invDir.Z;
+			if (tmin > tzmax || tzmin > tmax)
+				return false;
+			if (tzmin > tmin)
+				tmin = tzmin;
+			if (tzmax < tmax)
+				tmax = tzmax;
+
+			return tmin < t1 && tmax > t0;
+		}
+
+		/// <summary>
 		/// Intersection with the triangle p1 p2 p3, from P0 on: up to P1, or beyond it when extend
 		/// is true. u and v are the barycentric weights of p2 and p3 at the hit.
 		/// </summary>

@@ -148,9 +148,9 @@ namespace devDept.Eyeshot
             {
                 foreach (int index in octant.indexOfTriangles)
                 {
-                    IndexTriangle[] tris = ((Mesh)nxt).Triangles;
+                    IndexTriangle[] tris = ((Mesh)entity).Triangles;
                     Point3D intersection;
-                    if (seg.IntersectWith(nxt.Vertices[tris[index].V1], nxt.Vertices[tris[index].V2], nxt.Vertices[tris[index].V3], out intersection))
+                    if (seg.IntersectWith(entity.Vertices[tris[index].V1], entity.Vertices[tris[index].V2], entity.Vertices[tris[index].V3], false, out intersection, out _, out _))
                     {
                         // The distance is measured in mesh space, from the untransformed segment
                         // start.
@@ -202,7 +202,7 @@ namespace devDept.Eyeshot
             parent.indexOfTriangles.ExceptWith(sharedTri);
 
             currTriAnalized++;
-            UpdateProgress(currTriAnalized, triangleCountTotal, OctreeStrings.RemoveIntersections, worker, false);
+            UpdateProgress(currTriAnalized, triangleCountTotal, StringResolver.Lookup(965891243), worker, false);
 
             if (!parent.HasChildren)
                 return;
@@ -250,7 +250,7 @@ namespace devDept.Eyeshot
                 {
                     // Progress counts triangles in leaves that stop splitting.
                     trCount += parent.children[i].indexOfTriangles.Count;
-                    UpdateProgress(trCount, this.triangleCount, OctreeStrings.CreateOctree, worker, false);
+                    UpdateProgress(trCount, this.triangleCount, StringResolver.Lookup(965891208), worker, false);
                 }
             }
         }

@@ -113,9 +113,9 @@ namespace devDept.Eyeshot
         /// </summary>
         protected internal override bool IsElemInsideNode(int elemIndex)
         {
-            IndexTriangle[] tri = ((Mesh)(root.scn)).Triangles;
+            IndexTriangle[] tri = ((Mesh)(root.entity)).Triangles;
 
-            return IsPointInside(root.scn.Vertices[tri[elemIndex].V1]) && IsPointInside(root.scn.Vertices[tri[elemIndex].V2]) && IsPointInside(root.scn.Vertices[tri[elemIndex].V3]);
+            return IsPointInside(root.entity.Vertices[tri[elemIndex].V1]) && IsPointInside(root.entity.Vertices[tri[elemIndex].V2]) && IsPointInside(root.entity.Vertices[tri[elemIndex].V3]);
         }
 
         /// <summary>
