@@ -284,6 +284,30 @@ namespace devDept.Eyeshot.Entities
         {
         }
 
+        /// <summary>
+        /// Sets the colour the selected faces of an entity are drawn with: the selection material
+        /// in the selection colour, or the plain selection colour when there is no material.
+        /// </summary>
+        internal static void SetSelectionColorForSelection(DrawParams data)
+        {
+            if (data.SelectionMaterial != null)
+                data.RenderContext.SetMaterial(data.SelectionMaterial, data.SelectionColor, true);
+            else
+                data.RenderContext.SetMaterialFrontAmbientAndDiffuse(data.SelectionColor, true);
+        }
+
+        /// <summary>
+        /// Sets the colour the unselected faces of a partly selected entity are drawn with: the
+        /// entity's own (inside) material, or the inside colour when there is no material.
+        /// </summary>
+        internal static void SetEntityColorForSelection(DrawParams data)
+        {
+            if (data.InsideMaterial != null)
+                data.RenderContext.SetMaterial(data.InsideMaterial, data.InsideColor, false);
+            else
+                data.RenderContext.SetMaterialFrontAmbientAndDiffuse(data.InsideColor, true);
+        }
+
         /// <summary>Lets an entity change the shader settings before it is drawn.</summary>
         protected internal virtual void SetShader(DrawParams data)
         {
