@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections;
 using System.Drawing;
 using devDept.Geometry;
@@ -202,6 +203,21 @@ namespace devDept.Eyeshot
 		{
 			ProjectOnWCSMultiThreadSafe(GetModelViewProjectionMatrix(false), viewFrame, x, y, z, out double px, out double py);
 			return new Point2D(px, py);
+		}
+
+		/// <summary>
+		/// Projects world points to pixels of <paramref name="viewFrame"/>, as the single-point
+		/// form does; Z of the results is 0.
+		/// </summary>
+		internal Point3D[] WorldToScreen(IList<Point3D> points, int[] viewFrame)
+		{
+			Point3D[] result = new Point3D[points.Count];
+			for (int i = 0; i < result.Length; i++)
+			{
+				Point2D p = WorldToScreen(points[i].X, points[i].Y, points[i].Z, viewFrame);
+				result[i] = new Point3D(p.X, p.Y, 0);
+			}
+			return result;
 		}
 
 		/// <summary>

@@ -593,6 +593,14 @@ namespace devDept.Graphics
 
 		public abstract void DrawLineStrip(Point2D[] vertices);
 
+		/// <summary>Draws count vertices from start on as a line strip.</summary>
+		public void DrawLineStrip(Point3D[] vertices, int start, int count)
+		{
+			Point3D[] strip = new Point3D[count];
+			Array.Copy(vertices, start, strip, 0, count);
+			DrawLineStrip(strip);
+		}
+
 		public abstract void DrawLineLoop(Point3D[] vertices);
 
 		public abstract void DrawLines2D(float[] vertices);

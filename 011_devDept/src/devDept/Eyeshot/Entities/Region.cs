@@ -50,6 +50,13 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Constructor requiring a single contour and its plane.
+        /// </summary>
+        public Region(ICurve contour, Plane plane) : this(contour, plane, false)
+        {
+        }
+
+        /// <summary>
         /// Constructor requiring a single contour and its plane. With orient set, the contour is
         /// turned counter-clockwise about the plane normal.
         /// </summary>
