@@ -29,12 +29,31 @@ namespace devDept.Graphics
 
 		#endregion
 
+		#region properties
+
+		/// <summary>
+		/// The texture image as PNG bytes, null when no image is assigned.
+		/// </summary>
+		public byte[] Bitmap { get; protected set; }
+
+		/// <summary>
+		/// Opaque color of the image's first pixel (black without an image).
+		/// </summary>
+		public Color FirstPixelColor { get; protected set; }
+
+		#endregion
+
 		#region private and protected methods
 
 		internal void AssignImage(System.Windows.Media.ImageSource img)
 		{
 			var bitmap = RenderContextUtility.ConvertImage(img);
 			AssignImage(bitmap, true);
+		}
+
+		private void SetImage(byte[] image)
+		{
+			Bitmap = image;
 		}
 
 		internal void AssignImage(Image bitmap, bool disposeBitmap)

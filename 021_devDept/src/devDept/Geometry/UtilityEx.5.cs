@@ -925,7 +925,7 @@ namespace devDept.Geometry
 
 					for (int i = 0; i < dstBar.Triangles.Length; i++)
 					{
-						dstBar.Triangles[i] = (IndexTriangle)((IndexLine)srcBar.Triangles[i]).Clone();
+						dstBar.Triangles[i] = (IndexTriangle)srcBar.Triangles[i].Clone();
 					}
 				}
 			}
@@ -952,7 +952,7 @@ namespace devDept.Geometry
 
 					for (int i = 0; i < dstJoint.Triangles.Length; i++)
 					{
-						dstJoint.Triangles[i] = (IndexTriangle)((IndexLine)srcJoint.Triangles[i]).Clone();
+						dstJoint.Triangles[i] = (IndexTriangle)srcJoint.Triangles[i].Clone();
 					}
 				}
 			}
@@ -977,7 +977,7 @@ namespace devDept.Geometry
 
 					for (int i = 0; i < dstRegion.Triangles.Length; i++)
 					{
-						dstRegion.Triangles[i] = (IndexTriangle)((IndexLine)srcRegion.Triangles[i]).Clone();
+						dstRegion.Triangles[i] = (IndexTriangle)srcRegion.Triangles[i].Clone();
 					}
 				}
 			}

@@ -679,6 +679,31 @@ namespace devDept.Geometry
         }
 
         /// <summary>
+        /// Encodes the image as PNG bytes, the form textures keep their image in.
+        /// </summary>
+        internal static byte[] ConvertImageToBytes(Bitmap image)
+        {
+            if (image == null)
+                return null;
+
+            using (var stream = new System.IO.MemoryStream())
+            {
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Decodes bytes written by <see cref="ConvertImageToBytes"/> into a new bitmap the caller disposes.
+        /// </summary>
+        internal static Bitmap ConvertBytesToImage(byte[] bytes)
+        {
+            using (var stream = new System.IO.MemoryStream(bytes))
+            using (var image = Image.FromStream(stream))
+                return new Bitmap(image);
+        }
+
+        /// <summary>
         /// Scales the vector size by the current monitor DPI settings.
         /// </summary>
         internal static Size ScaleSize(Size size)

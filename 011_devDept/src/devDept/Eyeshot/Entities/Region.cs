@@ -69,7 +69,15 @@ namespace devDept.Eyeshot.Entities
         /// first contour). With orient set, the outer boundary is turned counter-clockwise about
         /// the plane normal and the holes clockwise.
         /// </summary>
-        public Region(IList<ICurve> contours, Plane plane, bool orient) : base(entityNatureType.Polygon)
+        public Region(IList<ICurve> contours, Plane plane, bool orient) : this(contours, plane, orient, false)
+        {
+        }
+
+        /// <summary>
+        /// As above; with keepVertices set, a contour turned around keeps its tessellated
+        /// vertices (in reverse order) instead of waiting for regeneration.
+        /// </summary>
+        public Region(IList<ICurve> contours, Plane plane, bool orient, bool keepVertices) : base(entityNatureType.Polygon)
         {
             contourList = new List<ICurve>(contours);
             if (plane == null && contourList.Count > 0)
@@ -82,7 +90,15 @@ namespace devDept.Eyeshot.Entities
                 {
                     bool counterClockwise = SignedArea(Sample(contourList[i])) > 0;
                     if (counterClockwise != (i == 0))
+                    {
+                        Point3D[] vertices = (Point3D[])((Entity)contourList[i]).Vertices?.Clone();
                         contourList[i].Reverse();
+                        if (keepVertices && vertices != null)
+                        {
+                            Array.Reverse(vertices);
+                            ((Entity)contourList[i]).Vertices = vertices;
+                        }
+                    }
                 }
             }
 
@@ -117,6 +133,11 @@ namespace devDept.Eyeshot.Entities
             get { return contourList; }
             set { contourList = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }
         }
+
+        /// <summary>
+        /// Triangles of the region's tessellation, indices into its vertices; null until tessellated.
+        /// </summary>
+        public IndexTriangle[] Triangles { get; set; }
 
         /// <summary>
         /// True when the region has contours besides the outer one.

@@ -26,7 +26,7 @@ namespace devDept.Eyeshot.Entities
             mesh.SetNature(meshNature, edgeStyleType.Sharp);
             try
             {
-                if (Utility.Triangulate(cleanedVertices, cleanedHoles, false, true, out Point2D[] flatVertices, out IndexTriangle[] flatTriangles))
+                if (UtilityEx.Triangulate(cleanedVertices, cleanedHoles, false, out Point2D[] flatVertices, out IndexTriangle[] flatTriangles))
                 {
                     mesh.SetFlatGeometry(flatVertices, flatTriangles);
                     TransformPoints(myPlane, mesh._vertices, mesh._vertices.Length);

@@ -21,6 +21,13 @@ namespace devDept.Eyeshot.Entities
         protected internal Point3D[] _vertices;
 
         /// <summary>
+        /// Copies of the vertices, the reference point and the pick point in the space the entity
+        /// is drawn in, for entities drawn away from their model data; null when not used.
+        /// </summary>
+        internal Point3D[] renderVertices;
+        internal Point3D renderData, pickData;
+
+        /// <summary>
         /// What kind of geometry the entity currently stands for (a wire, a polygon, ...).
         /// </summary>
         protected internal entityNatureType entityNature;
