@@ -16,6 +16,34 @@ namespace devDept.Eyeshot
 		{
 		}
 
+		[NonSerialized]
+		private Stack<BlockReference> parents;
+
+		/// <summary>
+		/// The block references entered, the innermost on top.
+		/// </summary>
+		public Stack<BlockReference> Parents => parents ?? (parents = new Stack<BlockReference>());
+
+		/// <summary>
+		/// The innermost block reference entered; null at the root.
+		/// </summary>
+		public BlockReference CurrentBlockReference => Parents.Count > 0 ? Parents.Peek() : null;
+
+		/// <summary>
+		/// Enters the block reference, or leaves every entered one when it is null; then updates
+		/// the bounding box if asked.
+		/// </summary>
+		public void SetCurrent(BlockReference blockReference, bool updateBoundingBox = true)
+		{
+			if (blockReference == null)
+				Parents.Clear();
+			else
+				Parents.Push(blockReference);
+
+			if (updateBoundingBox)
+				UpdateBoundingBox();
+		}
+
 		/// <summary>
 		/// Minimum corner of the box around the entities; null until <see cref="UpdateBoundingBox"/>
 		/// found an entity with a box.

@@ -517,7 +517,7 @@ namespace devDept.Geometry
                 {
                     if (entity is BlockReference)
                     {
-                        ((BlockReference)entity).oku(data, out var boundingBox, out var boundingBox2);
+                        ((BlockReference)entity).GetBlockBoundingBox(data, out var boundingBox, out var boundingBox2);
                         // The block reference box is used only when min X does not exceed max X,
                         // so an empty, inverted box adds nothing.
                         if (((Point2D)boundingBox).X <= ((Point2D)boundingBox2).X)

@@ -561,11 +561,11 @@ namespace devDept.Geometry
                     data.Viewport.Camera.ScreenToPlaneInternal(new System.Drawing.Point((int)offset2D[0].X, data.Height - (int)offset2D[0].Y), viewPlane.Equation, data.Height, data.ViewFrame, out offset3D[0]);
                     if_success_3 = data.Viewport.Camera.ScreenToPlaneInternal(new System.Drawing.Point((int)offset2D[2].X, data.Height - (int)offset2D[2].Y), viewPlane.Equation, data.Height, data.ViewFrame, out offset3D[2]);
                 }
-                if (data.Viewport.uoe.CurrentTransformation != null)
+                if (data.Viewport.ParentWorkspace.CurrentTransformation != null)
                 {
                     for (int i = 0; i < offset3D.Length; i++)
                     {
-                        offset3D[i] = data.Viewport.uoe.pso() * offset3D[i];
+                        offset3D[i] = data.Viewport.ParentWorkspace.GetInverseCurrentTransformation() * offset3D[i];
                     }
                 }
                 // Draws the strip leg end, tip, leg end. offset3D[1] is the transformed tip.
@@ -867,7 +867,7 @@ namespace devDept.Geometry
             return false;
         }
 
-        internal static bool IsBlockLike(Entity entity) => (entity.oql()) || entity is BlockReference;
+        internal static bool IsBlockLike(Entity entity) => (entity.IsSolid()) || entity is BlockReference;
 
         /// <summary>Entities made of faces (meshes, solids), drawn lit.</summary>
         internal static bool IsSolid(Entity entity) => entity is IFace;
