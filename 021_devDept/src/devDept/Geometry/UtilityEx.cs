@@ -679,6 +679,31 @@ namespace devDept.Geometry
         }
 
         /// <summary>
+        /// Returns volume times density and gives the density back, converted to the requested mass
+        /// units per cubic linear unit. The length factor is cubed because density is per volume.
+        /// With no material, the density is 1 kilogram per cubic meter.
+        /// </summary>
+        internal static double ComputeMass(Material material, String documentUnit, massUnitsType massUnits, linearUnitsType linearUnits, double volume, out double density)
+        {
+            double num;
+            if (material == null)
+            {
+                num = 1;
+                density = num * Utility.GetMassUnitsConversionFactor(massUnitsType.Kilograms, massUnits);
+                double linearUnitsConversionFactor = Utility.GetLinearUnitsConversionFactor(linearUnitsType.Meters, linearUnits);
+                // For example, if a meter converts to 1000 millimeters, a density of 1 kg per
+                // cubic meter becomes 1 divided by 1e9 kg per cubic millimeter.
+                density = density / (linearUnitsConversionFactor * linearUnitsConversionFactor * linearUnitsConversionFactor);
+                return volume * density;
+            }
+            num = material.Density;
+            density = num * Utility.GetMassUnitsConversionFactor(material.MassUnits, massUnits);
+            double linearUnitsConversionFactor1 = Utility.GetLinearUnitsConversionFactor(material.LinearUnits, linearUnits);
+            density = density / (linearUnitsConversionFactor1 * linearUnitsConversionFactor1 * linearUnitsConversionFactor1);
+            return volume * density;
+        }
+
+        /// <summary>
         /// Encodes the image as PNG bytes, the form textures keep their image in.
         /// </summary>
         internal static byte[] ConvertImageToBytes(Bitmap image)

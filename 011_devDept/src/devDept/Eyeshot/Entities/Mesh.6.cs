@@ -288,7 +288,7 @@ namespace devDept.Eyeshot.Entities
 				}
 			}
 
-			renderContext.DrawTriangles( verticesCoords, normals, null, false );
+			renderContext.DrawTriangles( verticesCoords, normals, null, (System.Drawing.PointF[])null );
 		}
 
 		#region DrawForSelection

@@ -156,7 +156,7 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 					// equal colours in different groups get different material names.
 					if (!list2.Contains(color))
 					{
-						new Material(string.Empty, color).WriteObj(StringResources.GetString(923181920) + objGroupsCounter + StringResources.GetString(923181906) + color.Name, mtlFileSw, null, null);
+						new Material(string.Empty, color).WriteObj(StringResources.GetString(923181920) + objGroupsCounter + StringResources.GetString(923181906) + color.Name, mtlFileSw, null);
 						list2.Add(color);
 					}
 					objFileSw.WriteLine(StringResources.GetString(923181889) + objGroupsCounter + StringResources.GetString(923181906) + color.Name);
@@ -191,7 +191,7 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 				{
 					if (!list.Contains(color2))
 					{
-						new Material(string.Empty, color2).WriteObj(StringResources.GetString(923181920) + objGroupsCounter + StringResources.GetString(923181906) + color2.Name, mtlFileSw, null, null);
+						new Material(string.Empty, color2).WriteObj(StringResources.GetString(923181920) + objGroupsCounter + StringResources.GetString(923181906) + color2.Name, mtlFileSw, null);
 						list.Add(color2);
 					}
 					objFileSw.WriteLine(StringResources.GetString(923181889) + objGroupsCounter + StringResources.GetString(923181906) + color2.Name);
