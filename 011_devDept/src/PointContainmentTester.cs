@@ -148,23 +148,23 @@ internal class PointContainmentTester
 
 	/// <summary>
 	/// Skips triangles lying entirely on one side of the probe point across either of the two axes
-	/// perpendicular to the probe direction. In All mode every triangle is tested.
+	/// perpendicular to the probe direction. With no axis (Undefined) every triangle is tested.
 	/// </summary>
 	private bool SpansProbe(devDept.Geometry.Point3D p1, devDept.Geometry.Point3D p2, devDept.Geometry.Point3D p3, double x, double y, double z, devDept.Geometry.Utility.ProbeMode mode)
 	{
 		bool outside = false;
 		switch (mode)
 		{
-		case devDept.Geometry.Utility.ProbeMode.AlongX:
+		case devDept.Geometry.Utility.ProbeMode.X:
 			outside = ((p1.Z > z && p2.Z > z && p3.Z > z) || (p1.Y > y && p2.Y > y && p3.Y > y) || (p1.Z < z && p2.Z < z && p3.Z < z) || (p1.Y < y && p2.Y < y && p3.Y < y));
 			break;
-		case devDept.Geometry.Utility.ProbeMode.AlongY:
+		case devDept.Geometry.Utility.ProbeMode.Y:
 			outside = ((p1.Z > z && p2.Z > z && p3.Z > z) || (p1.X > x && p2.X > x && p3.X > x) || (p1.Z < z && p2.Z < z && p3.Z < z) || (p1.X < x && p2.X < x && p3.X < x));
 			break;
-		case devDept.Geometry.Utility.ProbeMode.AlongZ:
+		case devDept.Geometry.Utility.ProbeMode.Z:
 			outside = ((p1.Y > y && p2.Y > y && p3.Y > y) || (p1.X > x && p2.X > x && p3.X > x) || (p1.Y < y && p2.Y < y && p3.Y < y) || (p1.X < x && p2.X < x && p3.X < x));
 			break;
-		case devDept.Geometry.Utility.ProbeMode.All:
+		case devDept.Geometry.Utility.ProbeMode.Undefined:
 			break;
 		}
 		bool result;

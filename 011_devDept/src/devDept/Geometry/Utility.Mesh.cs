@@ -10,6 +10,36 @@ namespace devDept.Geometry
 	/// </summary>
 	public partial class Utility
 	{
+		/// <summary>
+		/// The segment through the point along the probe axis (X when undefined), turned by angle
+		/// towards the next axis (X towards Y, Y towards Z, Z towards X), reaching out of the box
+		/// boxMin-boxMax on both sides of the point.
+		/// </summary>
+		internal static Segment3D CalculateCuttingPlaneLine(Point3D point, ProbeMode axis, Point3D boxMin, Point3D boxMax, double angle)
+		{
+			Vector3D direction, side;
+			switch (axis)
+			{
+				case ProbeMode.Y:
+					direction = Vector3D.AxisY;
+					side = Vector3D.AxisZ;
+					break;
+				case ProbeMode.Z:
+					direction = Vector3D.AxisZ;
+					side = Vector3D.AxisX;
+					break;
+				default:
+					direction = Vector3D.AxisX;
+					side = Vector3D.AxisY;
+					break;
+			}
+
+			Vector3D d = System.Math.Cos(angle) * direction + System.Math.Sin(angle) * side;
+			// The farthest box corner is never farther than the distance to boxMin plus the diagonal.
+			double length = point.DistanceTo(boxMin) + boxMin.DistanceTo(boxMax);
+			return new Segment3D(point - length * d, point + length * d);
+		}
+
 		/// <summary>Creates a vertex on the XY plane of the point type the mesh nature needs.</summary>
 		public static Point3D CreateVertex(Mesh.natureType meshNature, double x, double y)
 		{

@@ -157,8 +157,8 @@ namespace devDept.Eyeshot.Entities
             int j;
             int count = 0;
             Segment3D[] cast = new Segment3D[4];
-            Segment3D cutSegment = Utility.CalculateCuttingPlaneLine(point, type, point, point, 0.0);
-            Segment3D cutSegmentNoIsland = Utility.CalculateCuttingPlaneLine(point, type, point, point, Utility.DegToRad(10));
+            Segment3D cutSegment = Utility.CalculateCuttingPlaneLine(point, type, BoxMin, BoxMax, 0.0);
+            Segment3D cutSegmentNoIsland = Utility.CalculateCuttingPlaneLine(point, type, BoxMin, BoxMax, Utility.DegToRad(10));
             cast[0] = new Segment3D(point, cutSegment.P1);
             cast[1] = new Segment3D(point, cutSegment.P0);
             cast[2] = new Segment3D(point, cutSegmentNoIsland.P1);
@@ -331,7 +331,7 @@ namespace devDept.Eyeshot.Entities
             if (closedMesh && sect != null)
             {
                 // Trim Linear path section segments, and rebuild Planar islands
-                Utility.TrimCoincidentLinearPathSegmentToBuildClosedPaths(sect, out int[] island, out int[][] ins, 1.0, plane);
+                UtilityEx.FindLoopIndices(sect, out int[] island, out int[][] ins, 1.0, plane);
                 Mesh[] pIslands = new Mesh[island.Length];
                 
                 //Create planar geometry of the island to cover the inside of the planar section
