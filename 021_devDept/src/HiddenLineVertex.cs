@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using static devDept.Eyeshot.HiddenLinesView;
 using devDept.Geometry;
 
 /// <summary>
@@ -46,11 +45,11 @@ internal sealed class HiddenLineVertex : IVertex
 		this.IsMarked = false;
 	}
 
-	public HiddenLineVertex(int Tag, long X, long Y, bcn ViewX)
+	public HiddenLineVertex(int Tag, long X, long Y, IntegerGrid ViewX)
 	{
 		double X2;
 		double Y2;
-		ViewX.rqq(X, Y, out X2, out Y2);
+		ViewX.ScaleToWorld(X, Y, out X2, out Y2);
 		this.ScreenX = X;
 		this.ScreenY = Y;
 		this.Position = new Point2D(X2, Y2);

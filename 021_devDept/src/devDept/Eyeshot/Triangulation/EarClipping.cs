@@ -66,7 +66,7 @@ namespace devDept.Eyeshot.Triangulation
             create(outerArray, innerArray, false);
         }
 
-        internal EarClipping(List<IntPoint> outer, List<List<IntPoint>> inner, HiddenLinesView.BoundsGrid fastModeEngine)
+        internal EarClipping(List<IntPoint> outer, List<List<IntPoint>> inner, IntegerGrid fastModeEngine)
         {
             int i, j, k;
 
@@ -154,12 +154,12 @@ namespace devDept.Eyeshot.Triangulation
         private void create(IList<HiddenLineVertex> outer, IList<IList<HiddenLineVertex>> inner, bool invertYCoord)
         {
             //Initialize fast mode 3d engine
-            HiddenLinesView.BoundsGrid fastModeEngine = initFastModeEngine(outer, inner);
+            IntegerGrid fastModeEngine = initFastModeEngine(outer, inner);
 
             create(outer, inner, invertYCoord, fastModeEngine);
         }
 
-        private void create(IList<HiddenLineVertex> outer, IList<IList<HiddenLineVertex>> inner, bool invertYCoord, HiddenLinesView.BoundsGrid fastModeEngine)
+        private void create(IList<HiddenLineVertex> outer, IList<IList<HiddenLineVertex>> inner, bool invertYCoord, IntegerGrid fastModeEngine)
         {
             if (inner != null && inner.Count > 0)
             {
@@ -188,14 +188,14 @@ namespace devDept.Eyeshot.Triangulation
         /// </summary>
         /// <param name="contour">First contour.</param>
         /// <param name="inner">Inner contours.</param>
-        private HiddenLinesView.BoundsGrid initFastModeEngine(IList<HiddenLineVertex> contour, IList<IList<HiddenLineVertex>> inner)
+        private IntegerGrid initFastModeEngine(IList<HiddenLineVertex> contour, IList<IList<HiddenLineVertex>> inner)
         {
             //Compute max and min
             Point2D min = Point2D.MaxValue;
             Point2D max = Point2D.MinValue;
             Utility.UpdateMinMax<HiddenLineVertex>(new Identity(), contour, contour.Count, min, max);
 
-            HiddenLinesView.BoundsGrid fastModeEngine = new HiddenLinesView.BoundsGrid(524288, min, max);
+            IntegerGrid fastModeEngine = new IntegerGrid(524288, min, max);
 
             //Process first contour
             processContour(fastModeEngine, contour);
@@ -215,7 +215,7 @@ namespace devDept.Eyeshot.Triangulation
         /// </summary>
         /// <param name="fastModeEngine">Engine to process the points.</param>
         /// <param name="contour">Contour.</param>
-        private bool processContour(HiddenLinesView.BoundsGrid fastModeEngine, IList<HiddenLineVertex> contour)
+        private bool processContour(IntegerGrid fastModeEngine, IList<HiddenLineVertex> contour)
         {
             bool retVal = true;
 
@@ -224,13 +224,13 @@ namespace devDept.Eyeshot.Triangulation
                 HiddenLineVertex p1 = contour[i];
 
                 //Screen points
-                fastModeEngine.ToScreen(p1.Position.X, p1.Position.Y, out p1.ScreenX, out p1.ScreenY);
+                fastModeEngine.ScaleToGrid(p1.Position.X, p1.Position.Y, out p1.ScreenX, out p1.ScreenY);
             }
 
             return retVal;
         }
 
-        private LinkedList<HiddenLineVertex> earClip(IList<HiddenLineVertex> outer, IList<IList<HiddenLineVertex>> inner, bool invertYCoord, HiddenLinesView.BoundsGrid fastModeEngine)
+        private LinkedList<HiddenLineVertex> earClip(IList<HiddenLineVertex> outer, IList<IList<HiddenLineVertex>> inner, bool invertYCoord, IntegerGrid fastModeEngine)
         {
             outlineRing = new LinkedList<HiddenLineVertex>();
 
@@ -272,10 +272,10 @@ namespace devDept.Eyeshot.Triangulation
             }
 
             // Compute the diagonal of the screen bounds.
-            Point maxPnt = fastModeEngine.GetMaxValues();
-            double widthScre = maxPnt.X - fastModeEngine.GetMinValues().X;
-            maxPnt = fastModeEngine.GetMaxValues();
-            double heightScre = maxPnt.Y - fastModeEngine.GetMinValues().Y;
+            Point maxPnt = fastModeEngine.GridMax;
+            double widthScre = maxPnt.X - fastModeEngine.GridMin.X;
+            maxPnt = fastModeEngine.GridMax;
+            double heightScre = maxPnt.Y - fastModeEngine.GridMin.Y;
             double maxScree = (new Size2D(widthScre, heightScre)).Diagonal;
 
             if (inner != null)
@@ -301,7 +301,7 @@ namespace devDept.Eyeshot.Triangulation
                     double ay = Rede.ScreenX;
                     double ax = Rede.ScreenY;
 
-                    maxPnt = fastModeEngine.GetMaxValues();
+                    maxPnt = fastModeEngine.GridMax;
                     Segment2D scan = new Segment2D(ay, ax, maxPnt.X, Rede.ScreenY);
 
                     //Intersect with each segment of the boundary				
@@ -1077,6 +1077,24 @@ namespace devDept.Eyeshot.Triangulation
         }
 
         #endregion
+
+        /// <summary>
+        /// A hole with its extreme vertex: the vertex, its index in the hole's vertex list and the
+        /// hole's index in the list of holes.
+        /// </summary>
+        private sealed class HoleEntry
+        {
+            internal readonly int vertexArrayIndex;
+            internal readonly int vertexListIndex;
+            internal readonly HiddenLineVertex vertex;
+
+            internal HoleEntry(int vertexArrayIndex, int vertexListIndex, HiddenLineVertex vertex)
+            {
+                this.vertexArrayIndex = vertexArrayIndex;
+                this.vertexListIndex = vertexListIndex;
+                this.vertex = vertex;
+            }
+        }
 
         private sealed class HoleComparer : IComparer<HoleEntry>
         {
