@@ -11,6 +11,51 @@ namespace devDept.Geometry
 	public partial class Utility
 	{
 		/// <summary>
+		/// Barycentric point-in-triangle test in 2D; points on the border count as inside.
+		/// </summary>
+		internal static bool PointInTriangle(double x, double y, double x1, double y1, double x2, double y2, double x3, double y3)
+		{
+			double v0x = x3 - x1, v0y = y3 - y1;
+			double v1x = x2 - x1, v1y = y2 - y1;
+			double v2x = x - x1, v2y = y - y1;
+
+			double dot00 = v0x * v0x + v0y * v0y;
+			double dot01 = v0x * v1x + v0y * v1y;
+			double dot02 = v0x * v2x + v0y * v2y;
+			double dot11 = v1x * v1x + v1y * v1y;
+			double dot12 = v1x * v2x + v1y * v2y;
+
+			double invDenom = 1 / (dot00 * dot11 - dot01 * dot01);
+			double u = (dot11 * dot02 - dot01 * dot12) * invDenom;
+			double v = (dot00 * dot12 - dot01 * dot02) * invDenom;
+
+			return u >= 0 && v >= 0 && u + v <= 1;
+		}
+
+		/// <summary>
+		/// Takes the edge v1-v2 out of the edge lists, where each edge is kept under its smaller
+		/// vertex index with V2 the larger one, and returns it; null when it is not there.
+		/// </summary>
+		internal static SharedEdge RemoveEdge(int v1, int v2, LinkedList<SharedEdge>[] edges)
+		{
+			GetMinMax(v1, v2, out int min, out int max);
+			LinkedList<SharedEdge> list = edges[min];
+			if (list == null)
+				return null;
+
+			for (LinkedListNode<SharedEdge> node = list.First; node != null; node = node.Next)
+			{
+				if (node.Value.V2 == max)
+				{
+					list.Remove(node);
+					return node.Value;
+				}
+			}
+
+			return null;
+		}
+
+		/// <summary>
 		/// The segment through the point along the probe axis (X when undefined), turned by angle
 		/// towards the next axis (X towards Y, Y towards Z, Z towards X), reaching out of the box
 		/// boxMin-boxMax on both sides of the point.

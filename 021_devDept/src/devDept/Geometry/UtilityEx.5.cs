@@ -27,7 +27,7 @@ namespace devDept.Geometry
 		/// Turns the outer loop counter-clockwise and the inner loops clockwise, reversing the
 		/// lists in place where needed.
 		/// </summary>
-		static void CheckDir(IList<Point2D> outerLoop, IList<IList<Point2D>> innerLoops)
+		internal static void CheckDir(IList<Point2D> outerLoop, IList<IList<Point2D>> innerLoops)
 		{
 			if (SignedArea(outerLoop) < 0)
 				ReverseInPlace(outerLoop);

@@ -196,7 +196,9 @@ namespace devDept.Eyeshot.Triangulation
 				#region INITIAL TRIANGULATION - EAR-CLIPPING
 				triangles = new LinkedList<DelaunayTriangle>();
 				// Compute a first triangulation using ear clipping
-				EarClipping ecTriangulator = new EarClipping(outerVertices, innerVertices.ToArray(), false);
+				// The ear clipper takes the same vertices in its own vertex type (tag, point and grid position).
+				Func<TriangulationVertex[], HiddenLineVertex[]> toEarClipping = loop => loop.Select(v => new HiddenLineVertex(v.SourceIndex, v.Position, v.ScreenX, v.ScreenY)).ToArray();
+				EarClipping ecTriangulator = new EarClipping(toEarClipping(outerVertices), innerVertices.Select(toEarClipping).ToArray(), false);
 
 				Point2D[] ecVertices;
 				IndexTriangle[] ecTriangles;

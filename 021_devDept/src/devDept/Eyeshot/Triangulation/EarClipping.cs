@@ -57,7 +57,7 @@ namespace devDept.Eyeshot.Triangulation
                 throw new ArgumentException(StringResolver.Lookup(965901642), StringResolver.Lookup(965901605));
             }
 
-            if (checkDir) Utility.CheckDir<Point2D>(outerLoop, innerLoops);
+            if (checkDir) UtilityEx.CheckDir(outerLoop, innerLoops);
 
             HiddenLineVertex[] outerArray;
             HiddenLineVertex[][] innerArray;
@@ -193,7 +193,14 @@ namespace devDept.Eyeshot.Triangulation
             //Compute max and min
             Point2D min = Point2D.MaxValue;
             Point2D max = Point2D.MinValue;
-            Utility.UpdateMinMax<HiddenLineVertex>(new Identity(), contour, contour.Count, min, max);
+            foreach (HiddenLineVertex vertex in contour)
+            {
+                Point2D p = vertex.Position;
+                if (p.X < min.X) min.X = p.X;
+                if (p.X > max.X) max.X = p.X;
+                if (p.Y < min.Y) min.Y = p.Y;
+                if (p.Y > max.Y) max.Y = p.Y;
+            }
 
             IntegerGrid fastModeEngine = new IntegerGrid(524288, min, max);
 
@@ -272,7 +279,7 @@ namespace devDept.Eyeshot.Triangulation
             }
 
             // Compute the diagonal of the screen bounds.
-            Point maxPnt = fastModeEngine.GridMax;
+            System.Drawing.Point maxPnt = fastModeEngine.GridMax;
             double widthScre = maxPnt.X - fastModeEngine.GridMin.X;
             maxPnt = fastModeEngine.GridMax;
             double heightScre = maxPnt.Y - fastModeEngine.GridMin.Y;
@@ -402,7 +409,7 @@ namespace devDept.Eyeshot.Triangulation
                             // 400 grid the diagonal is 500, so the tolerance is 0.5.
                             segmentIntersectionType mode = Segment2D.Intersection(scan, seg, out pt, out pt1, maxScree * 0.001);
 
-                            if (mode == segmentIntersectionType.Intersecting || mode == segmentIntersectionType.False)
+                            if (mode == segmentIntersectionType.Cross || mode == segmentIntersectionType.Touch)
                             {
                                 double distX = pt.X - Rede.ScreenX;
                                 if (distX > 0)
@@ -815,7 +822,7 @@ namespace devDept.Eyeshot.Triangulation
 
             IndexTriangle[] ecTriangles = EarClipTriangles(mesh.Vertices);
 
-            mesh._triangles = new IndexTriangle[ecTriangles.Length];
+            mesh.TriangleIndices = new IndexTriangle[ecTriangles.Length];
             for (int j = 0; j < ecTriangles.Length; j++)
             {
                 IndexTriangle triangle = ecTriangles[j];
