@@ -298,11 +298,11 @@ namespace devDept.Eyeshot
                 return MakeFace(pln, loops[0], inner, vertexList);
             }
 
-            // Here FindOuterLoopIndex finds the outer loop. Each MeshVertex keeps its vertexList
+            // Here FindOuterLoopIndex finds the outer loop. Each HiddenLineVertex keeps its vertexList
             // index beside its planar point.
-            BuildLoopsInPlane(pln, loops, vertexList, out MeshVertex[] g0, out MeshVertex[][] iArr);
+            BuildLoopsInPlane(pln, loops, vertexList, out HiddenLineVertex[] g0, out HiddenLineVertex[][] iArr);
 
-            UtilityEx.Triangulate(g0, iArr, false, out Point2D[] verts, out IndexTriangle[] trs);
+            UtilityEx.TriangulateLoops(g0, iArr, false, out Point2D[] verts, out IndexTriangle[] trs);
 
             return trs;
         }
@@ -312,7 +312,7 @@ namespace devDept.Eyeshot
         /// iArr stays null when there is only one loop, and the inner loops keep their original
         /// order.
         /// </summary>
-        static void BuildLoopsInPlane(Plane pln, IList<IList<int>> loops, IList<Point3D> vertexList, out MeshVertex[] g0, out MeshVertex[][] iArr)
+        static void BuildLoopsInPlane(Plane pln, IList<IList<int>> loops, IList<Point3D> vertexList, out HiddenLineVertex[] g0, out HiddenLineVertex[][] iArr)
         {
             int j;
 
@@ -321,14 +321,14 @@ namespace devDept.Eyeshot
             var T = new Transformation();
             T.Rotation(pln.Origin, pln.AxisX, pln.AxisY, pln.AxisZ, lcs.Origin, lcs.AxisX, lcs.AxisY, lcs.AxisZ);
 
-            var vertexLoops = new MeshVertex[loops.Count][];
+            var vertexLoops = new HiddenLineVertex[loops.Count][];
             // Converts the loops vertexes in xy plane
             for (int i = 0; i < loops.Count; i++)
             {
-                vertexLoops[i] = new MeshVertex[loops[i].Count];
+                vertexLoops[i] = new HiddenLineVertex[loops[i].Count];
 
                 for (j = 0; j < loops[i].Count; ++j)
-                    vertexLoops[i][j] = new MeshVertex(loops[i][j], (Point2D)(T * vertexList[loops[i][j]]));
+                    vertexLoops[i][j] = new HiddenLineVertex(loops[i][j], (Point2D)(T * vertexList[loops[i][j]]));
             }
 
             int i0 = FindOuterLoopIndex(vertexLoops);
@@ -337,7 +337,7 @@ namespace devDept.Eyeshot
             iArr = null;
             if (vertexLoops.Length > 1)
             {
-                iArr = new MeshVertex[vertexLoops.Length - 1][];
+                iArr = new HiddenLineVertex[vertexLoops.Length - 1][];
                 int c = 0;
                 for (int i = 0; i < vertexLoops.Length; i++)
 
@@ -353,7 +353,7 @@ namespace devDept.Eyeshot
         /// single loop. Only one vertex per loop is tested, so a loop that crosses the candidate
         /// can still pass.
         /// </summary>
-        static int FindOuterLoopIndex(IList<MeshVertex[]> vertexLoops)
+        static int FindOuterLoopIndex(IList<HiddenLineVertex[]> vertexLoops)
         {
             var iIA = 0;
             var iCnt = vertexLoops.Count;
@@ -385,7 +385,7 @@ namespace devDept.Eyeshot
         /// the point (1,1), only the edge at x=2 lies to the right, so cross is 1 and the point is
         /// inside. Points exactly on an edge may go either way.
         /// </summary>
-        static bool IsPointInsideLoop(MeshVertex pkt, MeshVertex[] loop)
+        static bool IsPointInsideLoop(HiddenLineVertex pkt, HiddenLineVertex[] loop)
         {
             var pt = pkt.ToArray();
 
