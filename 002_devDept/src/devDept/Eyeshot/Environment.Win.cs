@@ -1066,7 +1066,7 @@ namespace devDept.Eyeshot
                 switch (entity)
                 {
                     case Mesh mesh:
-                        CollectFlaggedItems(status, entity, mesh.TrianglesInfo, items);
+                        CollectFlaggedItems(status, entity, mesh.FacesSelectionInfo, items);
                         break;
                 }
 
