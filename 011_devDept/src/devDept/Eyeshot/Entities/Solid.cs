@@ -22,6 +22,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         protected Solid(Solid another) : base(another)
         {
+            UseInnerColors = another.UseInnerColors;
             foreach (Portion portion in another._portions)
                 _portions.Add((Portion)portion.Clone());
         }
@@ -33,6 +34,21 @@ namespace devDept.Eyeshot.Entities
         {
             get { return _portions; }
         }
+
+        /// <summary>
+        /// When true each portion is drawn with its own colour and material rather than the solid's.
+        /// </summary>
+        public bool UseInnerColors { get; set; }
+
+        /// <summary>
+        /// The faces of the solid that can be selected one by one; null when none were defined.
+        /// </summary>
+        public Mesh.FaceCollection Faces { get; set; }
+
+        /// <summary>
+        /// Selection state of the faces, one entry per block reference path the solid is reached through.
+        /// </summary>
+        internal List<SelectionInfoSubItems> FacesSelectionInfo { get; } = new List<SelectionInfoSubItems>();
 
         /// <inheritdoc/>
         public override object Clone()
