@@ -483,6 +483,12 @@ namespace devDept.Graphics
 
 		public abstract void GetShaderAndEnable(ShaderParameters shaderParams);
 
+		/// <summary>
+		/// Sets the transformation of the block reference being drawn (a column-major 4x4 matrix,
+		/// as <see cref="ShaderParameters.BlockRefTansformMatrix"/>) on the current shader.
+		/// </summary>
+		public abstract void SetBlockRefTransform(float[] matrix);
+
 		public abstract void UpdateConstantBufferPerFrame(ShaderParameters shaderParams);
 
 		public abstract void UpdateConstantBufferPerObject();
