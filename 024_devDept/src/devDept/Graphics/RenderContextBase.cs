@@ -694,6 +694,11 @@ namespace devDept.Graphics
 
 		public abstract void DrawIndexLinesWithDisplacement(IndexLine[] lines, Point3D[] vertices, double offset, bool strip);
 
+		/// <summary>
+		/// As above, drawn with the given hatch pattern type.
+		/// </summary>
+		public abstract void DrawIndexLinesWithDisplacement(IndexLine[] lines, Point3D[] vertices, double offset, int hatchMode, bool strip);
+
 		public abstract void DrawLine(Point2D start, Point2D end);
 
 		public abstract void DrawTriangles2D(Point2D[] vertices);

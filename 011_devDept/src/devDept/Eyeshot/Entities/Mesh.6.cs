@@ -99,7 +99,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			else if ( useDrawData )
 			{
-				if ( data.viewportInternal.parent.Backface.ColorMethod == backfaceColorMethodType.SingleColor )
+				if ( data.viewportInternal.parent.BackfaceSettings.ColorMethod == backfaceColorMethodType.SingleColor )
 				{
 					data.RenderContext.ColorMaterialMode = colorMaterialType.FrontFaceAmbient;
 					data.RenderContext.Draw( drawData );
