@@ -160,19 +160,6 @@ namespace devDept.Eyeshot.Entities
         public virtual string MaterialName { get; set; }
 
         /// <summary>
-        /// The material the entity is rendered with: the layer's when the colour comes from the
-        /// layer, else the entity's own; defaultMaterial when the collection has no such material.
-        /// </summary>
-        internal Material GetMaterial(MaterialKeyedCollection materials, LayerKeyedCollection layers, Material defaultMaterial = null)
-        {
-            string name = MaterialName;
-            if (ColorMethod == colorMethodType.byLayer && layers != null && LayerName != null && layers.TryGetValue(LayerName, out Layer layer))
-                name = layer.MaterialName;
-
-            return materials != null && name != null && materials.TryGetValue(name, out Material material) ? material : defaultMaterial;
-        }
-
-        /// <summary>
         /// Whether the entity is drawn.
         /// </summary>
         public bool Visible { get; set; }
