@@ -27,7 +27,7 @@ namespace devDept.Geometry
 		/// Turns the outer loop counter-clockwise and the inner loops clockwise, reversing the
 		/// lists in place where needed.
 		/// </summary>
-		static void CheckDir(IList<Point2D> outerLoop, IList<IList<Point2D>> innerLoops)
+		internal static void CheckDir(IList<Point2D> outerLoop, IList<IList<Point2D>> innerLoops)
 		{
 			if (SignedArea(outerLoop) < 0)
 				ReverseInPlace(outerLoop);
@@ -925,7 +925,7 @@ namespace devDept.Geometry
 
 					for (int i = 0; i < dstBar.Triangles.Length; i++)
 					{
-						dstBar.Triangles[i] = (IndexTriangle)((IndexLine)srcBar.Triangles[i]).Clone();
+						dstBar.Triangles[i] = (IndexTriangle)srcBar.Triangles[i].Clone();
 					}
 				}
 			}
@@ -952,7 +952,7 @@ namespace devDept.Geometry
 
 					for (int i = 0; i < dstJoint.Triangles.Length; i++)
 					{
-						dstJoint.Triangles[i] = (IndexTriangle)((IndexLine)srcJoint.Triangles[i]).Clone();
+						dstJoint.Triangles[i] = (IndexTriangle)srcJoint.Triangles[i].Clone();
 					}
 				}
 			}
@@ -977,7 +977,7 @@ namespace devDept.Geometry
 
 					for (int i = 0; i < dstRegion.Triangles.Length; i++)
 					{
-						dstRegion.Triangles[i] = (IndexTriangle)((IndexLine)srcRegion.Triangles[i]).Clone();
+						dstRegion.Triangles[i] = (IndexTriangle)srcRegion.Triangles[i].Clone();
 					}
 				}
 			}

@@ -538,6 +538,12 @@ namespace devDept.Graphics
 		/// </summary>
 		public abstract shaderType GetShaderAndEnable(ShaderParameters shaderParams);
 
+		/// <summary>
+		/// Sets the transformation of the block reference being drawn (a column-major 4x4 matrix,
+		/// as <see cref="ShaderParameters.BlockRefTansformMatrix"/>) on the current shader.
+		/// </summary>
+		public abstract void SetBlockRefTransform(float[] matrix);
+
 		public abstract void UpdateConstantBufferPerFrame(ShaderParameters shaderParams);
 
 		public abstract void UpdateConstantBufferPerObject();
@@ -649,6 +655,14 @@ namespace devDept.Graphics
 
 		public abstract void DrawLineStrip(Point2D[] vertices);
 
+		/// <summary>Draws count vertices from start on as a line strip.</summary>
+		public void DrawLineStrip(Point3D[] vertices, int start, int count)
+		{
+			Point3D[] strip = new Point3D[count];
+			Array.Copy(vertices, start, strip, 0, count);
+			DrawLineStrip(strip);
+		}
+
 		public abstract void DrawLineLoop(Point3D[] vertices);
 
 		public abstract void DrawLines2D(float[] vertices);
@@ -687,6 +701,44 @@ namespace devDept.Graphics
 
 		public abstract void DrawTrianglesPlanar(Point3D[] vertices, IndexTriangle[] triangles, Vector3D normal);
 
+		/// <summary>Draws the vertices taken three by three as triangles, all with one normal.</summary>
+		public void DrawTriangles(Point3D[] vertices, Vector3D normal)
+		{
+			DrawTrianglesPlanar(vertices, SequentialTriangles(vertices.Length), normal);
+		}
+
+		/// <summary>
+		/// Draws smooth triangles, textured when texture coordinates are given. With no triangles the
+		/// vertices are taken three by three.
+		/// </summary>
+		public void DrawTriangles(Point3D[] vertices, Vector3D[] normals, IndexTriangle[] triangles, PointF[] textureCoords)
+		{
+			if (triangles == null)
+				triangles = SequentialTriangles(vertices.Length);
+
+			if (textureCoords != null)
+				DrawRichSmoothTriangles(triangles, vertices, normals, textureCoords);
+			else
+				DrawSmoothTriangles(triangles, vertices, normals);
+		}
+
+		/// <summary>Draws planar triangles given as a flat list of vertex indices, three per triangle.</summary>
+		public void DrawTrianglesPlanar(Point3D[] vertices, int[] triangles, Vector3D normal)
+		{
+			IndexTriangle[] tris = new IndexTriangle[triangles.Length / 3];
+			for (int i = 0; i < tris.Length; i++)
+				tris[i] = new IndexTriangle(triangles[3 * i], triangles[3 * i + 1], triangles[3 * i + 2]);
+			DrawTrianglesPlanar(vertices, tris, normal);
+		}
+
+		private static IndexTriangle[] SequentialTriangles(int vertexCount)
+		{
+			IndexTriangle[] triangles = new IndexTriangle[vertexCount / 3];
+			for (int i = 0; i < triangles.Length; i++)
+				triangles[i] = new IndexTriangle(3 * i, 3 * i + 1, 3 * i + 2);
+			return triangles;
+		}
+
 		public abstract void DrawTrianglesPartialWithMaterialColor(Point3D[] vertices, Vector3D[] normals, bool end);
 
 		public abstract void DrawTrianglesPartialWithTexture(Point3D[] vertices, Vector3D[] normals, PointF[] textureCoords, bool end);
@@ -697,6 +749,11 @@ namespace devDept.Graphics
 		public abstract void DrawLinesWithDisplacement(Point3D[] vertices, double offset, bool strip);
 
 		public abstract void DrawIndexLinesWithDisplacement(IndexLine[] lines, Point3D[] vertices, double offset, bool strip);
+
+		/// <summary>
+		/// As above, drawn with the given hatch pattern type.
+		/// </summary>
+		public abstract void DrawIndexLinesWithDisplacement(IndexLine[] lines, Point3D[] vertices, double offset, int hatchMode, bool strip);
 
 		public abstract void DrawLine(Point2D start, Point2D end);
 

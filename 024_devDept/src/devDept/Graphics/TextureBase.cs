@@ -33,7 +33,7 @@ namespace devDept.Graphics
         /// <summary>
         /// Size of the texture in texels (a power of two where the context needs it).
         /// </summary>
-        public Size Size { get; protected set; }
+        public Size Size { get; protected internal set; }
 
         /// <summary>
         /// Size of the bitmap the texture was loaded from.
@@ -55,6 +55,11 @@ namespace devDept.Graphics
         protected abstract void EnableTexture(RenderContextBase renderContext, textureUnitType textureUnit);
 
         public abstract void Unbind();
+
+        /// <summary>
+        /// Releases the graphics resources the texture holds in its render context.
+        /// </summary>
+        public abstract void FreeResources();
 
         public virtual void Dispose()
         {

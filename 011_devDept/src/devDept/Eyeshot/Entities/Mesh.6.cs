@@ -99,7 +99,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			else if ( useDrawData )
 			{
-				if ( data.viewportInternal.parent.Backface.ColorMethod == backfaceColorMethodType.SingleColor )
+				if ( data.viewportInternal.parent.BackfaceSettings.ColorMethod == backfaceColorMethodType.SingleColor )
 				{
 					data.RenderContext.ColorMaterialMode = colorMaterialType.FrontFaceAmbient;
 					data.RenderContext.Draw( drawData );
@@ -288,7 +288,7 @@ namespace devDept.Eyeshot.Entities
 				}
 			}
 
-			renderContext.DrawTriangles( verticesCoords, normals, null, false );
+			renderContext.DrawTriangles( verticesCoords, normals, null, (System.Drawing.PointF[])null );
 		}
 
 		#region DrawForSelection
@@ -333,6 +333,26 @@ namespace devDept.Eyeshot.Entities
 		protected internal override void DrawForShadow( RenderParams data )
 		{
 			DrawMeshData( data );
+		}
+
+		/// <summary>
+		/// Length the normals are drawn with: a fiftieth of the bounding box diagonal, worked out
+		/// once and kept until the geometry or the box changes.
+		/// </summary>
+		protected internal double GetNormalLength()
+		{
+			if ( helperSize == null )
+				helperSize = BoxMin != null && BoxMax != null ? BoxMin.DistanceTo( BoxMax ) / 50 : 1;
+
+			return helperSize.Value;
+		}
+
+		/// <summary>
+		/// The box was set from outside: the normal length taken from it is worked out again.
+		/// </summary>
+		internal override void UpdateBoundingBoxSphere()
+		{
+			helperSize = null;
 		}
 
 		protected internal override void DrawNormals( DrawParams data )

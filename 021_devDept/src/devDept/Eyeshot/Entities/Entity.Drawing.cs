@@ -136,6 +136,19 @@ namespace devDept.Eyeshot.Entities
             return Color;
         }
 
+        /// <summary>
+        /// The material the entity is rendered with: the layer's when the colour comes from the
+        /// layer, else the entity's own; defaultMaterial when the collection has no such material.
+        /// </summary>
+        internal Material GetMaterial(MaterialKeyedCollection materials, LayerKeyedCollection layers, Material defaultMaterial = null)
+        {
+            string name = MaterialName;
+            if (ColorMethod == colorMethodType.byLayer && layers != null && LayerName != null && layers.TryGetValue(LayerName, out Layer layer))
+                name = layer.MaterialName;
+
+            return materials != null && name != null && materials.TryGetValue(name, out Material material) ? material : defaultMaterial;
+        }
+
         /// <summary>Whether the entity is drawn as a solid, with faces: true for entities that have faces.</summary>
         internal virtual bool IsSolid()
         {
@@ -282,6 +295,30 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Draws the selected vertices, for entities whose vertices can be selected.</summary>
         protected internal virtual void DrawSelectedVertices(DrawParams data)
         {
+        }
+
+        /// <summary>
+        /// Sets the colour the selected faces of an entity are drawn with: the selection material
+        /// in the selection colour, or the plain selection colour when there is no material.
+        /// </summary>
+        internal static void SetSelectionColorForSelection(DrawParams data)
+        {
+            if (data.SelectionMaterial != null)
+                data.RenderContext.SetMaterial(data.SelectionMaterial, data.SelectionColor, true);
+            else
+                data.RenderContext.SetMaterialFrontAmbientAndDiffuse(data.SelectionColor, true);
+        }
+
+        /// <summary>
+        /// Sets the colour the unselected faces of a partly selected entity are drawn with: the
+        /// entity's own (inside) material, or the inside colour when there is no material.
+        /// </summary>
+        internal static void SetEntityColorForSelection(DrawParams data)
+        {
+            if (data.InsideMaterial != null)
+                data.RenderContext.SetMaterial(data.InsideMaterial, data.InsideColor, false);
+            else
+                data.RenderContext.SetMaterialFrontAmbientAndDiffuse(data.InsideColor, true);
         }
 
         /// <summary>Lets an entity change the shader settings before it is drawn.</summary>

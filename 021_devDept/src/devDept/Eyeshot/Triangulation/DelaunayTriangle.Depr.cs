@@ -196,7 +196,9 @@ namespace devDept.Eyeshot.Triangulation
 				#region INITIAL TRIANGULATION - EAR-CLIPPING
 				triangles = new LinkedList<DelaunayTriangle>();
 				// Compute a first triangulation using ear clipping
-				EarClipping ecTriangulator = new EarClipping(outerVertices, innerVertices.ToArray(), false);
+				// The ear clipper takes the same vertices in its own vertex type (tag, point and grid position).
+				Func<TriangulationVertex[], HiddenLineVertex[]> toEarClipping = loop => loop.Select(v => new HiddenLineVertex(v.SourceIndex, v.Position, v.ScreenX, v.ScreenY)).ToArray();
+				EarClipping ecTriangulator = new EarClipping(toEarClipping(outerVertices), innerVertices.Select(toEarClipping).ToArray(), false);
 
 				Point2D[] ecVertices;
 				IndexTriangle[] ecTriangles;
@@ -308,7 +310,7 @@ namespace devDept.Eyeshot.Triangulation
 		{
 			Mesh m = new Mesh();
 
-			m._meshNature = this.OutputType;
+			m.nature = this.OutputType;
 			// This reads vertices[0], so it throws when the buffer is empty.
 			if (UtilityEx.CreateMeshPoint(OutputType, 0.0, 0.0, 0.0) is PointRGB && !(vertices[0].Position is PointRGB))
 				throw new EyeshotException(@"TriangulationType.NodalPointRGBColor can be used in this method only with ConstrainedVertexRGB[]");
