@@ -56,11 +56,6 @@ namespace devDept.Graphics
 
         public abstract void Unbind();
 
-        /// <summary>
-        /// Releases the graphics resources the texture holds in its render context.
-        /// </summary>
-        public abstract void FreeResources();
-
         public virtual void Dispose()
         {
         }
