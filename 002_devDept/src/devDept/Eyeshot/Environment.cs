@@ -53,7 +53,7 @@ namespace devDept.Eyeshot {
         bool isInitialized;
 
         private Mouse3DSettings mouse3DSettings;
-        internal Mouse3DDevice RenderState;
+        internal RawInputDevice RenderState;
         internal bool IsRenderStateDirty;
         private devDept.Eyeshot.Control.Mouse3D.ButtonEventHandler mouse3DButtonDownHandler;
         private devDept.Eyeshot.Control.Mouse3D.ButtonEventHandler mouse3DButtonUpHandler;
@@ -263,7 +263,7 @@ namespace devDept.Eyeshot {
         private bool isDesignTimeMode;
 
         internal BoundingBoxSettings BoundingBox;
-        private ButtonSettings buttonStyle;
+        private devDept.Eyeshot.Control.ButtonSettings buttonStyle;
         private bool isButtonHovered;
         internal devDept.Eyeshot.LightSettings[] Lights;
         /// <summary>
@@ -275,7 +275,7 @@ namespace devDept.Eyeshot {
         private double farClipDistance;
         internal devDept.Graphics.ClippingPlaneBase[] ClippingPlanes;
         internal PlanarShadowRenderer DisplayOptions;
-        private BorderSettings borderSettings;
+        private devDept.Eyeshot.Control.BorderSettings borderSettings;
         internal devDept.Graphics.BackfaceSettings Backface;
         internal Color SelectionColor;
         private Color hoverColor;

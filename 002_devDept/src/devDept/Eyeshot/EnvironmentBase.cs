@@ -150,7 +150,7 @@ namespace devDept.Eyeshot
 		}
 
 		[Category("Environment - User Interface")]
-		public ButtonSettings ButtonStyle
+		public devDept.Eyeshot.Control.ButtonSettings ButtonStyle
 		{
 			get { return buttonStyle; }
 			set
