@@ -15,7 +15,7 @@ internal sealed class ExportTraversalParams : devDept.Eyeshot.TraversalParams {
     public System.Collections.Generic.Dictionary<devDept.Eyeshot.Material, int> materialIndex;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     internal devDept.Eyeshot.Environment.GfxAttributesRendered attributes = new devDept.Eyeshot.Environment.GfxAttributesRendered();
-    public ExportTraversalParams(System.Text.StringBuilder output, devDept.Geometry.Transformation transformation, devDept.Eyeshot.LayerKeyedCollection layers, devDept.Eyeshot.MaterialKeyedCollection materials, double tolerance, double scaleFactor, devDept.Eyeshot.BlockKeyedCollection blocks, System.Collections.Generic.Dictionary<devDept.Eyeshot.Material, int> materialIndex) : base(blocks, transformation) {
+    public ExportTraversalParams(System.Text.StringBuilder output, devDept.Geometry.Transformation transformation, devDept.Eyeshot.LayerKeyedCollection layers, devDept.Eyeshot.MaterialKeyedCollection materials, double tolerance, double scaleFactor, devDept.Eyeshot.BlockKeyedCollection blocks, System.Collections.Generic.Dictionary<devDept.Eyeshot.Material, int> materialIndex) : base(transformation, blocks) {
         this.output = output;
         this.layers = layers;
         this.materials = materials;

@@ -150,7 +150,7 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
         }
     }
 
-    internal void DrawBase(RenderContextBase renderContext, orientationType oppositeOrientation, double boundingBoxWidth, Plane plane, Transformation localTransf, Point3D boundingBoxMin, Point3D boundingBoxMax)
+    internal void DrawPlanarShadow(RenderContextBase renderContext, orientationType oppositeOrientation, double boundingBoxWidth, Plane plane, Transformation localTransf, Point3D boundingBoxMin, Point3D boundingBoxMax)
     {
         Draw(renderContext, boundingBoxWidth, plane, localTransf, boundingBoxMin, boundingBoxMax);
     }

@@ -986,7 +986,7 @@ namespace devDept.Eyeshot.Control
 
 			// A NaN elevation means no floor height could be found, so the default XY plane is
 			// returned unchanged.
-			double elevation = planarShadowRenderer.GetElevation(OrientationMode, null, boundingBoxSettings.Max, boundingBoxSettings.Min, GetDoubleValueOne());
+			double elevation = planarShadowRenderer.GetZPositionBase(OrientationMode, null, boundingBoxSettings.Max, boundingBoxSettings.Min, GetDoubleValueOne());
 
 			if (double.IsNaN(elevation))
 				return plane;
