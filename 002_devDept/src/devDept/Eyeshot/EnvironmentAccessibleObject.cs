@@ -10,13 +10,13 @@ namespace devDept.Eyeshot
     public class EnvironmentAccessibleObject : System.Windows.Forms.Control.ControlAccessibleObject, Accessibility.IAccessible
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private EnvironmentAccessibilityHelper accessibilityHelper;
+        private ViewportAutomationBridge accessibilityHelper;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private string environmentName;
 
         public EnvironmentAccessibleObject( Environment environment ) : base( environment )
         {
-            accessibilityHelper = new EnvironmentAccessibilityHelper(environment);
+            accessibilityHelper = new ViewportAutomationBridge(environment);
             // The name is captured once here, so renaming the control later does not change what
             // accessibility clients read.
             environmentName = environment.Name;
@@ -24,8 +24,8 @@ namespace devDept.Eyeshot
 
         public override string Value
         {
-            get { return accessibilityHelper.GetValue(); }
-            set { accessibilityHelper.SetValue(value); }
+            get { return accessibilityHelper.GetStatus(); }
+            set { accessibilityHelper.ExecuteAction(value); }
         }
 
         public override string Name
