@@ -124,13 +124,13 @@ internal sealed class PlanarShadowRenderer: PlanarShadowBase
 	        // The depth-stencil state is pushed here and popped after drawing, so the caller's
 	        // state comes back unchanged.
 	        rc.PushDepthStencilState();
-	        rc.SetState(depthStencilStateType.DepthStencilDefault);
-	        rc.SetState(rasterizerStateType.RasterizerCullBack);
+	        rc.SetState(depthStencilStateType.Default);
+	        rc.SetState(rasterizerStateType.CCW_PolygonFill_CullFaceBack_NoPolygonOffset);
 	        // Additive blending lets overlapping shadow triangles build up in the shadow target.
-	        workspace.renderContext.SetState(blendStateType.AdditiveBlend);
+	        workspace.renderContext.SetState(blendStateType.Blend_SrcOne_DstOne);
 	        workspace.renderContext.SetLighting(false);
 	        rc.SetColorWireframe(Color.Black);
-	        rc.SetShader(shaderType.ShadowMap);
+	        rc.SetShader(shaderType.NoLights);
 
 	        var viewport = workspace.GetActiveViewport();
 	        var drawParams = new RenderParams(viewport, workspace.GetAllBlocks()) {

@@ -1135,7 +1135,7 @@ namespace devDept.Eyeshot
 
 			buttonStyle.SetCompiled(false);
 
-			Color openglColor = devDept.Graphics.RenderContextUtility.ConvertColor(buttonStyle.Color);
+			Color openglColor = devDept.Graphics.RenderContextUtility.ConvertColor(buttonStyle.HighlightColor);
 			int r = buttonStyle.CornerRadius;
 
 			if (buttonStyle.Visible)

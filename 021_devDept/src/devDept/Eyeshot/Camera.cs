@@ -276,6 +276,28 @@ namespace devDept.Eyeshot
 			return m;
 		}
 
+		/// <summary>
+		/// Gets the view matrix of an eye at <paramref name="eye"/> looking at <paramref name="target"/>, column-major like <see cref="myOrtho"/>.
+		/// </summary>
+		internal static double[] LookAtInternal(Point3D eye, Point3D target, Vector3D up)
+		{
+			Vector3D f = new Vector3D(target.X - eye.X, target.Y - eye.Y, target.Z - eye.Z);
+			f.Normalize();
+			Vector3D s = Vector3D.Cross(f, up);
+			s.Normalize();
+			Vector3D u = Vector3D.Cross(s, f);
+
+			double[] m = new double[16];
+			m[0] = s.X; m[4] = s.Y; m[8] = s.Z;
+			m[1] = u.X; m[5] = u.Y; m[9] = u.Z;
+			m[2] = -f.X; m[6] = -f.Y; m[10] = -f.Z;
+			m[12] = -(s.X * eye.X + s.Y * eye.Y + s.Z * eye.Z);
+			m[13] = -(u.X * eye.X + u.Y * eye.Y + u.Z * eye.Z);
+			m[14] = f.X * eye.X + f.Y * eye.Y + f.Z * eye.Z;
+			m[15] = 1;
+			return m;
+		}
+
 		public virtual object Clone()
 		{
 			Camera copy = (Camera)MemberwiseClone();
