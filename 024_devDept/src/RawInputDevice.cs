@@ -282,6 +282,69 @@ internal sealed partial class RawInputDevice
 			ExecuteTask_RAWINPUT_MouseEvent(nInputCode, target, workspace);
 	}
 
+	void ExecuteTask_RAWINPUT_MouseEvent(int nInputCode, IntPtr target, Workspace workspace)
+	{
+		int headerSize = Marshal.SizeOf(typeof(RawDeviceListEntry));
+		uint size = 0;
+
+		// A first call without a buffer only reports the size of the whole input.
+		GetRawInputData(target, RID_INPUT, IntPtr.Zero, ref size, Convert.ToUInt32(headerSize));
+		if (size == 0)
+			return;
+
+		IntPtr buffer = Marshal.AllocHGlobal((int)size);
+
+		try
+		{
+			if (GetRawInputData(target, RID_INPUT, buffer, ref size, Convert.ToUInt32(headerSize)) != size)
+				return;
+
+			RawDeviceListEntry header = (RawDeviceListEntry)Marshal.PtrToStructure(buffer, typeof(RawDeviceListEntry));
+
+			if (header.Type != RIM_TYPEHID)
+				return;
+
+			// A device plugged in after the last enumeration is picked up here.
+			if (!Devices.Contains(header.DeviceHandle))
+				EnumerateDevices();
+
+			DeviceInfo info = (DeviceInfo)Devices[header.DeviceHandle];
+			if (info == null)
+				return;
+
+			RawReportHeader report = (RawReportHeader)Marshal.PtrToStructure(new IntPtr(buffer.ToInt64() + headerSize), typeof(RawReportHeader));
+
+			// The axes follow the report id as 16-bit values.
+			int data = headerSize + (int)Marshal.OffsetOf(typeof(RawReportHeader), "ReportId") + 1;
+			float[] values = new float[6];
+
+			switch (report.ReportId)
+			{
+				case 0x01: // translation; a 13-byte report carries the rotation too
+					int axes = report.Kind >= 13 ? 6 : 3;
+					for (int i = 0; i < axes; i++)
+						values[i] = Marshal.ReadInt16(buffer, data + 2 * i);
+					workspace.RaiseMouse3DMove(this, new MoveEventArgs(ApplyMouse3DConfiguration(values, workspace)));
+					break;
+				case 0x02: // rotation
+					for (int i = 0; i < 3; i++)
+						values[3 + i] = Marshal.ReadInt16(buffer, data + 2 * i);
+					workspace.RaiseMouse3DMove(this, new MoveEventArgs(ApplyMouse3DConfiguration(values, workspace)));
+					break;
+				case 0x1c:
+					RAWINPUT_MouseEvent(buffer, workspace, info, false);
+					break;
+				case 0x1d:
+					RAWINPUT_MouseEvent(buffer, workspace, info, true);
+					break;
+			}
+		}
+		finally
+		{
+			Marshal.FreeHGlobal(buffer);
+		}
+	}
+
 	// Platform Invoke
 
 	[DllImport("user32.dll", PreserveSig = true, SetLastError = true)]

@@ -57,6 +57,29 @@ namespace devDept.Eyeshot.Control.Mouse3D
     /// </summary>
     public class ButtonEventArgs : EventArgs
     {
+        public ButtonEventArgs(DeviceInfo device, Button button)
+        {
+            Device = device;
+            Button = button;
+
+            // Bit n of the report stands for key n + 1; with no bit set (a release) the key stays
+            // not assigned.
+            for (int i = 0; i < 32; i++)
+            {
+                if ((button.Pressed & (1 << i)) != 0)
+                {
+                    VirtualKey = (virtualKey)(i + 1);
+                    break;
+                }
+            }
+        }
+
+        /// <summary>The device the key belongs to.</summary>
+        public DeviceInfo Device { get; }
+
+        /// <summary>The key state the device reported.</summary>
+        public Button Button { get; }
+
         /// <summary>The key the press stands for.</summary>
         public virtualKey VirtualKey { get; set; } = virtualKey.V3DkNotAssigned;
     }
@@ -72,6 +95,30 @@ namespace devDept.Eyeshot.Control.Mouse3D
         }
 
         public float[] Values { get; }
+    }
+
+    /// <summary>
+    /// A connected 3D mouse.
+    /// </summary>
+    public class DeviceInfo
+    {
+        public string DeviceName;
+
+        public IntPtr DeviceHandle;
+    }
+
+    /// <summary>
+    /// The key state of a 3D mouse report: one bit per key, from the four bytes of the report.
+    /// </summary>
+    public class Button
+    {
+        public Button(byte first, byte second, byte third, byte fourth)
+        {
+            Pressed = first | (second << 8) | (third << 16) | (fourth << 24);
+        }
+
+        /// <summary>Keys down; 0 when all are up.</summary>
+        public int Pressed { get; }
     }
 
     public delegate void ButtonEventHandler(object sender, ButtonEventArgs e);
