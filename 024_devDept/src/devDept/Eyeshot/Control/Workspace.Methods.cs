@@ -322,7 +322,7 @@ namespace devDept.Eyeshot.Control
 			// must be set before this call.
 			if (Renderer == rendererType.Direct3D || (BorderOptions != null && BorderOptions.CornerRadius == 0))
 			{
-				BorderOptions.SetModified(false);
+				BorderOptions.SetInvalidated(false);
 
 				Color color = RenderContextUtility.ConvertColor(BorderOptions.Color);
 
