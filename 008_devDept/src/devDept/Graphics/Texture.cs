@@ -25,11 +25,63 @@ namespace devDept.Graphics
 
 		#region overridden public functions
 
-		public abstract void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false);
+		public abstract override void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false);
 
 		#endregion
 
+		#region properties
+		/// <summary>
+		/// The image the texture was made from, encoded as bytes; null when there is none.
+		/// </summary>
+		public byte[] Bitmap { get; protected set; }
+
+		/// <summary>
+		/// Colour of the image's first pixel, opaque; black when there is no image.
+		/// </summary>
+		public Color FirstPixelColor { get; protected set; }
+		#endregion
+
 		#region private and protected methods
+
+		private protected void SetImage(byte[] image)
+		{
+			Bitmap = image;
+		}
+
+		/// <summary>
+		/// Brings size up to the next power of two, at most the context's largest texture; true when it changed.
+		/// </summary>
+		internal static bool MakePowerOfTwoBigger(RenderContextBase renderContext, ref int size)
+		{
+			int value = 1;
+			while (value < size)
+				value <<= 1;
+
+			return SetPowerOfTwo(renderContext, ref size, value);
+		}
+
+		/// <summary>
+		/// Brings size down to the previous power of two, at most the context's largest texture; true when it changed.
+		/// </summary>
+		internal static bool MakePowerOfTwoSmaller(RenderContextBase renderContext, ref int size)
+		{
+			int value = 1;
+			while (value * 2 <= size)
+				value <<= 1;
+
+			return SetPowerOfTwo(renderContext, ref size, value);
+		}
+
+		private static bool SetPowerOfTwo(RenderContextBase renderContext, ref int size, int value)
+		{
+			int max = renderContext.MaxTextureSize();
+			if (max > 0 && value > max)
+				value = max;
+
+			bool changed = value != size;
+			size = value;
+			return changed;
+		}
 
 		internal void AssignImage(System.Windows.Media.ImageSource img)
 		{

@@ -33,7 +33,7 @@ namespace devDept.Graphics
         /// <summary>
         /// Size of the texture in texels (a power of two where the context needs it).
         /// </summary>
-        public Size Size { get; protected set; }
+        public Size Size { get; protected internal set; }
 
         /// <summary>
         /// Size of the bitmap the texture was loaded from.
@@ -41,6 +41,8 @@ namespace devDept.Graphics
         public Size BitmapSize { get; protected set; }
 
         public abstract void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false);
+
+        public abstract void Load(RenderContextBase renderContext, IDisposable bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false);
 
         public abstract void AllocateMemory(RenderContextBase context, bool renderTarget, int width, int height, textureFilteringFunctionType minFilter, textureFilteringFunctionType magFilter, bool repeatS, bool repeatT, IntPtr pixels, bool multisample);
 
