@@ -42,6 +42,8 @@ namespace devDept.Graphics
 
         public abstract void Load(RenderContextBase renderContext, Bitmap bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false);
 
+        public abstract void Load(RenderContextBase renderContext, IDisposable bitmap, textureFilteringFunctionType minFunc, textureFilteringFunctionType magFunc = textureFilteringFunctionType.Linear, bool anisotropicFiltering = true, bool repeatX = true, bool repeatY = true, bool checkPowerOfTwo = true, bool enlargeIfSizeNotSupported = false);
+
         public abstract void AllocateMemory(RenderContextBase context, bool renderTarget, int width, int height, textureFilteringFunctionType minFilter, textureFilteringFunctionType magFilter, bool repeatS, bool repeatT, IntPtr pixels, bool multisample);
 
         /// <summary>
@@ -55,6 +57,11 @@ namespace devDept.Graphics
         protected abstract void EnableTexture(RenderContextBase renderContext, textureUnitType textureUnit);
 
         public abstract void Unbind();
+
+        /// <summary>
+        /// Frees the texture's graphics resources.
+        /// </summary>
+        public abstract void FreeResources();
 
         public virtual void Dispose()
         {
