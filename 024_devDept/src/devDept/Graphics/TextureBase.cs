@@ -58,11 +58,6 @@ namespace devDept.Graphics
 
         public abstract void Unbind();
 
-        /// <summary>
-        /// Frees the texture's graphics resources.
-        /// </summary>
-        public abstract void FreeResources();
-
         public virtual void Dispose()
         {
         }
