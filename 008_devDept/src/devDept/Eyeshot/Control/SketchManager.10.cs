@@ -65,7 +65,7 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         EllipticalArc SketchEllipticalArc(EllipticalArc oldEllipticalArc, Geometry.ConstraintSolver.SketchEllipse sEllipse, Geometry.Point3D startPoint, Geometry.Point3D endPoint)
         {
-            Geometry.ConstraintSolver.Entities.SketchEllipticalArc arc = this.SketchEntity.Sketch.AddEllipticalArc(sEllipse, this.SketchPlane.Project(startPoint), this.SketchPlane.Project(endPoint));
+            Geometry.ConstraintSolver.SketchEllipticalArc arc = this.SketchEntity.Sketch.AddEllipticalArc(sEllipse, this.SketchPlane.Project(startPoint), this.SketchPlane.Project(endPoint));
             this.CreatePoint(arc.StartPoint, this.design.Entities);
             this.CreatePoint(arc.EndPoint, this.design.Entities);
             this.AddSketchEntity(arc, oldEllipticalArc, this.design.Entities);
@@ -78,14 +78,14 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         void SketchEllipticalArc(EllipticalArc oldEllipticalArc, Geometry.ConstraintSolver.SketchEllipse sEllipse, Geometry.ConstraintSolver.SketchPoint startPoint, Geometry.Point3D endPoint)
         {
-            Geometry.ConstraintSolver.Entities.SketchEllipticalArc arc = this.SketchEntity.Sketch.AddEllipticalArc(sEllipse, startPoint, this.SketchPlane.Project(endPoint));
+            Geometry.ConstraintSolver.SketchEllipticalArc arc = this.SketchEntity.Sketch.AddEllipticalArc(sEllipse, startPoint, this.SketchPlane.Project(endPoint));
             this.CreatePoint(arc.EndPoint, this.design.Entities);
             this.AddSketchEntity(arc, oldEllipticalArc, this.design.Entities);
         }
 
         void SketchEllipticalArc(EllipticalArc oldEllipticalArc, Geometry.ConstraintSolver.SketchEllipse sEllipse, Geometry.Point3D startPoint, Geometry.Point3D endPoint, Geometry.ConstraintSolver.SketchPoint centerPoint)
         {
-            Geometry.ConstraintSolver.Entities.SketchEllipticalArc arc = this.SketchEntity.Sketch.AddEllipticalArc(sEllipse, this.SketchPlane.Project(startPoint), this.SketchPlane.Project(endPoint), centerPoint);
+            Geometry.ConstraintSolver.SketchEllipticalArc arc = this.SketchEntity.Sketch.AddEllipticalArc(sEllipse, this.SketchPlane.Project(startPoint), this.SketchPlane.Project(endPoint), centerPoint);
             this.CreatePoint(arc.StartPoint, this.design.Entities);
             this.CreatePoint(arc.Center, this.design.Entities);
             this.AddSketchEntity(arc, oldEllipticalArc, this.design.Entities);
@@ -168,7 +168,7 @@ namespace devDept.Eyeshot.Control
             if (arcDomainIsEmpty && arcDomainIsFull)
                 return false;
 
-            Geometry.ConstraintSolver.Entities.SketchEllipticalArc sketchElltFromAssociatedItem = null;
+            Geometry.ConstraintSolver.SketchEllipticalArc sketchElltFromAssociatedItem = null;
 
             // The lookup result is only read when isSketchEntity is true. For other entities it
             // may stay null.
@@ -180,7 +180,7 @@ namespace devDept.Eyeshot.Control
                 if (sketchCurve == null)
                     return false;
 
-                sketchElltFromAssociatedItem = sketchCurve as Geometry.ConstraintSolver.Entities.SketchEllipticalArc;
+                sketchElltFromAssociatedItem = sketchCurve as Geometry.ConstraintSolver.SketchEllipticalArc;
             }
 
             // Exactly one end of the cut touches the domain boundary, so one shortened arc remains
@@ -271,12 +271,12 @@ namespace devDept.Eyeshot.Control
                         // arc1 reuses the original start SketchPoint, so it stays connected to
                         // whatever was attached there. Only its new end point gets a point entity.
                         this.SketchEllipticalArc(arc1, sketchElltFromAssociatedItem, sketchElltFromAssociatedItem.StartPoint, arc1.EndPoint);
-                        Geometry.ConstraintSolver.Entities.SketchEllipticalArc firstArc = (this.GetSketchCurve(arc1) as Geometry.ConstraintSolver.Entities.SketchEllipticalArc);
+                        Geometry.ConstraintSolver.SketchEllipticalArc firstArc = (this.GetSketchCurve(arc1) as Geometry.ConstraintSolver.SketchEllipticalArc);
 
                         // arc2 is given the original end SketchPoint for the same reason. Only its
                         // start and center get new point entities.
                         this.SketchEllipticalArc(arc2, sketchElltFromAssociatedItem, arc2.Center, arc2.StartPoint, sketchElltFromAssociatedItem.EndPoint);
-                        Geometry.ConstraintSolver.Entities.SketchEllipticalArc secondArc = (this.GetSketchCurve(arc2) as Geometry.ConstraintSolver.Entities.SketchEllipticalArc);
+                        Geometry.ConstraintSolver.SketchEllipticalArc secondArc = (this.GetSketchCurve(arc2) as Geometry.ConstraintSolver.SketchEllipticalArc);
 
                         // A fixer is the entity that bounded the cut. The new free end is either
                         // joined to an existing attach point at that spot or constrained to lie on
@@ -357,7 +357,7 @@ namespace devDept.Eyeshot.Control
                     // The new sketch arc lies on the existing solver ellipse, so it inherits that
                     // ellipse's center and radii constraints.
                     SketchEllipticalArc(oldEntity, sketchEllipse, a.PointAt(endPointDomainHigh), a.PointAt(startPointDomainLow));
-                    Geometry.ConstraintSolver.Entities.SketchEllipticalArc sArc = (this.GetSketchCurve(oldEntity) as Geometry.ConstraintSolver.Entities.SketchEllipticalArc);
+                    Geometry.ConstraintSolver.SketchEllipticalArc sArc = (this.GetSketchCurve(oldEntity) as Geometry.ConstraintSolver.SketchEllipticalArc);
 
                     if (beforeArcFixer != null)
                     {

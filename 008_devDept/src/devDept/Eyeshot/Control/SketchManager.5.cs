@@ -1,8 +1,7 @@
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.EntityList;
+using static devDept.Eyeshot.EntityList;
 using devDept.Geometry;
 using devDept.Geometry.ConstraintSolver;
-using devDept.Geometry.ConstraintSolver.Entities;
 using System.Collections.Generic;
 using System.Linq;
 
