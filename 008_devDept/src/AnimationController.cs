@@ -10,7 +10,7 @@ internal sealed class AnimationController
     {
         this.sketch = sketch;
     }
-    internal void BeginDrag( Point2D point ,SketchCurve[] curves )
+    internal void ApplyRigidTransformationToVertices( Point2D point ,SketchCurve[] curves )
     {
         // An empty curve array starts no drag and leaves lastPoint unchanged.
         if (curves.Length < 1)
@@ -21,14 +21,14 @@ internal sealed class AnimationController
         lastPoint = point;
         sketch.DragStart(curves);
     }
-    internal void Drag( Point2D point )
+    internal void TranslateBy( Point2D point )
     {
         // The sketch receives the offset from the previous point, e.g. moving from (2,3) to (5,1)
         // passes (3,-2).
         sketch.Drag(point.X - lastPoint.X, point.Y - lastPoint.Y);
         lastPoint = point;
     }
-    internal void EndDrag( )
+    internal void EnsureBezierKnotsConsistency( )
     {
         sketch.DragEnd();
     }

@@ -172,7 +172,7 @@ namespace devDept.Eyeshot.Control
 
             // The lookup result is only read when isSketchEntity is true. For other entities it
             // may stay null.
-            this.amks.TryGetBySecond(a, out Geometry.ConstraintSolver.SketchCurve sketchCurve);
+            this.sketch_curve_dictionary.TryGetBySecond(a, out Geometry.ConstraintSolver.SketchCurve sketchCurve);
 
             if (isSketchEntity)
             {
@@ -336,7 +336,7 @@ namespace devDept.Eyeshot.Control
 
             if (isSketchEntity)
             {
-                this.amks.TryGetBySecond(a, out Geometry.ConstraintSolver.SketchCurve sketchCurve);
+                this.sketch_curve_dictionary.TryGetBySecond(a, out Geometry.ConstraintSolver.SketchCurve sketchCurve);
                 sketchEllipse = sketchCurve as Geometry.ConstraintSolver.SketchEllipse;
             }
 
@@ -411,7 +411,7 @@ namespace devDept.Eyeshot.Control
 
             if (isSketchEntity)
             {
-                this.amks.TryGetBySecond(a, out Geometry.ConstraintSolver.SketchCurve sketchCurve);
+                this.sketch_curve_dictionary.TryGetBySecond(a, out Geometry.ConstraintSolver.SketchCurve sketchCurve);
                 sketchCircle = sketchCurve as Geometry.ConstraintSolver.SketchCircle;
             }
 
@@ -500,7 +500,7 @@ namespace devDept.Eyeshot.Control
 
             if (isSketchEntity)
             {
-                this.amks.TryGetBySecond(a, out Geometry.ConstraintSolver.SketchCurve sk);
+                this.sketch_curve_dictionary.TryGetBySecond(a, out Geometry.ConstraintSolver.SketchCurve sk);
                 sketchCurve = sk;
                 // A sketch entity without a solver curve cannot be trimmed inside the sketch, so
                 // the trim is refused rather than only changing the geometry.

@@ -31,7 +31,7 @@ namespace devDept.Eyeshot.Control
 			{
 				// Sketch mode needs the matching sketch arc; with none the trim is refused before
 				// anything changes.
-				amks.TryGetBySecond(arc, out var sk);
+				sketch_curve_dictionary.TryGetBySecond(arc, out var sk);
 				if (sk == null)
 					return false;
 				aSketch = sk as SketchArc;
@@ -190,7 +190,7 @@ namespace devDept.Eyeshot.Control
 				if (!IsSketchEntity(entity) || IsConstruction(entity))
 					return false;
 
-				amks.TryGetBySecond(entity, out sketchCurve);
+				sketch_curve_dictionary.TryGetBySecond(entity, out sketchCurve);
 				if (sketchCurve == null)
 					return false;
 
@@ -236,7 +236,7 @@ namespace devDept.Eyeshot.Control
 			if (entity is devDept.Eyeshot.Entities.Point || !IsSketchEntity(entity) || IsConstruction(entity))
 				return false;
 
-			amks.TryGetBySecond(entity, out SketchCurve sketchCurve);
+			sketch_curve_dictionary.TryGetBySecond(entity, out SketchCurve sketchCurve);
 			if (sketchCurve == null)
 				return false;
 
@@ -341,7 +341,7 @@ namespace devDept.Eyeshot.Control
 			SketchSpline sketchSpline = null;
 			if (trimSketch)
 			{
-				amks.TryGetBySecond(curve, out SketchCurve sk);
+				sketch_curve_dictionary.TryGetBySecond(curve, out SketchCurve sk);
 				sketchSpline = sk as SketchSpline;
 			}
 

@@ -32,11 +32,11 @@ namespace devDept.Eyeshot.Control {
 			if (!creatingFromFace) {
 				if (SketchEntity.BoxSize.Max > 0) {
 					// Skipping points keeps lone vertices from widening the fit area.
-					return amll.Entities.ToList().GetRange(amlk, amll.Entities.Count - amlk).Where((Entity a) => !(a is PT)).ToArray();
+					return sketchBlock.Entities.ToList().GetRange(counter, sketchBlock.Entities.Count - counter).Where((Entity a) => !(a is PT)).ToArray();
 				}
 				return new Entity[0];
 			}
-			Entity[] entities = amll.Entities.ToArray();
+			Entity[] entities = sketchBlock.Entities.ToArray();
 			bool hasParent = SketchEntity.Parent != null;
 			if (ZoomFitMode == zoomFitType.Block || !hasParent) {
 				return entities;
@@ -116,9 +116,9 @@ namespace devDept.Eyeshot.Control {
 		/// Enables the selection of the edges of the 3d planar faces.
 		/// </summary>
 		public void EnableEdgeSelection() {
-			for (int i = 0; i < amlk; i++) {
-				if (amll.Entities[i] is Brep) {
-					amll.Entities[i].Selectable = true;
+			for (int i = 0; i < counter; i++) {
+				if (sketchBlock.Entities[i] is Brep) {
+					sketchBlock.Entities[i].Selectable = true;
 				}
 			}
 		}
@@ -130,9 +130,9 @@ namespace devDept.Eyeshot.Control {
 		/// Disables the selection of the edges of the 3d planar faces.
 		/// </summary>
 		public void DisableEdgeSelection() {
-			for (int i = 0; i < amlk; i++) {
-				if (amll.Entities[i] is Brep) {
-					amll.Entities[i].Selectable = false;
+			for (int i = 0; i < counter; i++) {
+				if (sketchBlock.Entities[i] is Brep) {
+					sketchBlock.Entities[i].Selectable = false;
 				}
 			}
 		}
@@ -157,10 +157,10 @@ namespace devDept.Eyeshot.Control {
 			viewport = design.ActiveViewport;
 			// Everything at or past this count is a temporary display entity added for editing;
 			// Exit removes that range, and GetZoomFitEntities and edge selection split on it.
-			amlk = design.Entities.Count;
-			amll = design.CurrentBlock;
+			counter = design.Entities.Count;
+			sketchBlock = design.CurrentBlock;
 			SetSketchEntity(sketchEntity);
-			amll.sketchEntity = sketchEntity;
+			sketchBlock.sketchEntity = sketchEntity;
 			constructionLineType = new LinePattern(Utility.GetUnusedLineTypeName(ResourceStrings.GetString(984984586), design.LineTypes, true), SketchEntity.constructionCurvesPattern, null);
 			if (!design.LineTypes.Contains(constructionLineType)) {
 				design.LineTypes.Add(constructionLineType);
@@ -168,8 +168,8 @@ namespace devDept.Eyeshot.Control {
 			// Records which pre-existing entities were selectable so that Exit restores exactly
 			// those, after every one of them has been made unselectable during editing.
 			selectedEntityIndexes = new List<int>();
-			for (int i = 0; i < amll.Entities.Count; i++) {
-				Entity entity = amll.Entities[i];
+			for (int i = 0; i < sketchBlock.Entities.Count; i++) {
+				Entity entity = sketchBlock.Entities[i];
 				if (entity.Selectable) {
 					selectedEntityIndexes.Add(i);
 					entity.Selectable = false;
@@ -246,15 +246,15 @@ namespace devDept.Eyeshot.Control {
 			selectedFaceIndex = -1;
 			// The camera and grid are restored before the temporary entities are removed.
 			RefreshView(RotateToPlane);
-			// Removing from amlk onward drops every display entity added while editing; anything
+			// Removing from counter onward drops every display entity added while editing; anything
 			// inserted below that index during editing would shift the saved selectable indexes.
-			amll.Entities.RemoveRange(amlk, amll.Entities.Count - amlk);
+			sketchBlock.Entities.RemoveRange(counter, sketchBlock.Entities.Count - counter);
 			foreach (int item in selectedEntityIndexes) {
-				amll.Entities[item].Selectable = true;
+				sketchBlock.Entities[item].Selectable = true;
 			}
 			if (SketchEntity != null) {
 				if (exitMode == exitType.DeleteSketch) {
-					amll.Entities.Remove(SketchEntity);
+					sketchBlock.Entities.Remove(SketchEntity);
 				}
 				else if (exitMode == exitType.DiscardChanges) {
 					// Puts back the clone taken on entry; CompileOnly recompiles the display
@@ -267,8 +267,8 @@ namespace devDept.Eyeshot.Control {
 				}
 				design.Entities.Regen();
 				SetSketchEntity(null);
-				amll.sketchEntity = null;
-				amll = null;
+				sketchBlock.sketchEntity = null;
+				sketchBlock = null;
 			}
 			if (constructionLineType != null) {
 				design.LineTypes.TryRemove(constructionLineType);
@@ -286,7 +286,7 @@ namespace devDept.Eyeshot.Control {
 			// has been cleared.
 			animationTimer?.Dispose();
 			animationTimer = null;
-			amlo = false;
+			internalFlag = false;
 			cachedPolylines = null;
 			cachedTriangles = null;
 		}
@@ -310,7 +310,7 @@ namespace devDept.Eyeshot.Control {
 		}
 
 		/// <summary>
-		/// Every display entity goes through here so that the amks map from sketch curve to entity
+		/// Every display entity goes through here so that the sketch_curve_dictionary map from sketch curve to entity
 		/// stays one-to-one; the lookups below throw when a pair is missing.
 		/// </summary>
 		private void AddSketchEntity(SketchCurve sketchCurve, Entity entity, EntityList entities) {
@@ -320,7 +320,7 @@ namespace devDept.Eyeshot.Control {
 				entity.LineTypeMethod = colorMethodType.byEntity;
 			}
 			entities.Add(entity);
-			amks.Add(sketchCurve, entity);
+			sketch_curve_dictionary.Add(sketchCurve, entity);
 		}
 
 		private void AddSketchCurve(SketchCurve c, Entity e, EntityList entities) {
@@ -350,7 +350,7 @@ namespace devDept.Eyeshot.Control {
 		}
 
 		private SketchCurve GetSketchCurve(Entity entity) {
-			if (!amks.TryGetBySecond(entity, out var value)) {
+			if (!sketch_curve_dictionary.TryGetBySecond(entity, out var value)) {
 				throw new EyeshotException(GetExceptionMessage());
 			}
 
@@ -358,7 +358,7 @@ namespace devDept.Eyeshot.Control {
 		}
 
 		private Entity GetEntity(SketchCurve sketchCurve) {
-			if (!amks.TryGetByFirst(sketchCurve, out var value)) {
+			if (!sketch_curve_dictionary.TryGetByFirst(sketchCurve, out var value)) {
 				throw new EyeshotException(GetExceptionMessage());
 			}
 
@@ -390,7 +390,7 @@ namespace devDept.Eyeshot.Control {
 		public void DisplayConstraintEntities(StackedLabel label) {
 			if (label.sketchConstraint != null) {
 				foreach (SketchCurve key in label.sketchConstraint.GetEntities()) {
-					if (amks.TryGetByFirst(key, out var value)) {
+					if (sketch_curve_dictionary.TryGetByFirst(key, out var value)) {
 						// A clone is drawn as a temporary entity so the real display entity keeps
 						// its attributes; the alignment takes it from the sketch plane to the
 						// drawing plane, where the view shows it.
@@ -433,7 +433,7 @@ namespace devDept.Eyeshot.Control {
 		/// <param name="entity">Entity to check.</param>
 		/// <returns>True if entity is used in sketch edit mode.</returns>
 		public bool IsSketchEntity(Entity entity) {
-			return amks.TryGetBySecond(entity, out var _);
+			return sketch_curve_dictionary.TryGetBySecond(entity, out var _);
 		}
 
 		/// <summary>
@@ -442,7 +442,7 @@ namespace devDept.Eyeshot.Control {
 		/// <param name="entity">Entity to check.</param>
 		/// <returns>True if entity is a sketch construction entity. False otherwise.</returns>
 		public bool IsConstruction(Entity entity) {
-			if (amks.TryGetBySecond(entity, out var value)) {
+			if (sketch_curve_dictionary.TryGetBySecond(entity, out var value)) {
 				return value.Construction;
 			}
 
@@ -476,7 +476,7 @@ namespace devDept.Eyeshot.Control {
 		public void SetConstruction(Entity entity, bool status) {
 			// The construction line type is applied even when the entity is not in the sketch map;
 			// SetAttributes then gets a null curve.
-			amks.TryGetBySecond(entity, out var sketchCurve);
+			sketch_curve_dictionary.TryGetBySecond(entity, out var sketchCurve);
 			if (sketchCurve != null) {
 				sketchCurve.Construction = status;
 			}
@@ -643,7 +643,7 @@ namespace devDept.Eyeshot.Control {
 		{
 			// Fill is drawn only when region conversion is on and both flags are set, which
 			// implies cachedPolylines and cachedTriangles are filled.
-			if (convertRegions && amlo && amls)
+			if (convertRegions && internalFlag && solvedWithoutRedundancy)
 			{
 				DrawTriangles(data);
 			}

@@ -156,7 +156,7 @@ namespace devDept.Eyeshot.Control
 					FixEntity(entity as Entity, true);
 
 				// Copies the display attributes only for curves registered as sketch curves.
-				if (amks.TryGetBySecond(entity as Entity, out GConstraint.SketchCurve sketchCurve))
+				if (sketch_curve_dictionary.TryGetBySecond(entity as Entity, out GConstraint.SketchCurve sketchCurve))
 					SketchEntity.SetAttributes(SketchEntity, entity as Entity, sketchCurve);
 			}
 
@@ -686,7 +686,7 @@ namespace devDept.Eyeshot.Control
 			{
 				if (entity is Point point)
 				{
-					if (amks.TryGetBySecond(point, out GConstraint.SketchCurve sketchCurve))
+					if (sketch_curve_dictionary.TryGetBySecond(point, out GConstraint.SketchCurve sketchCurve))
 					{
 						if (sketchCurve.ParentCurve == null)
 						{

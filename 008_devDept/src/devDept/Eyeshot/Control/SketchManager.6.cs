@@ -246,13 +246,13 @@ namespace devDept.Eyeshot.Control
             }
             // Faces that are null or invalid are skipped, so this can be false even when tracing
             // returned faces.
-            amlo = cachedPolylines.Count > 0;
+            internalFlag = cachedPolylines.Count > 0;
          }
          else
          {
             cachedPolylines = null;
             cachedTriangles = null;
-            amlo = false;
+            internalFlag = false;
          }
       }
 
@@ -268,7 +268,7 @@ namespace devDept.Eyeshot.Control
          {
             // This flag is set only for a full success with no redundant constraints; a partial
             // result that is not Failure still returns true below.
-            amls = solveResult == solveFailureType.Success && SketchEntity.Sketch.GetRedundantConstraints().Count() == 0;
+            solvedWithoutRedundancy = solveResult == solveFailureType.Success && SketchEntity.Sketch.GetRedundantConstraints().Count() == 0;
 
             if (solveResult == solveFailureType.Failure)
             {
@@ -329,10 +329,10 @@ namespace devDept.Eyeshot.Control
       /// </summary>
       public void ClearHistory()
       {
-         amlt.Dispose();
+         streamPool.Dispose();
          // Disposing and recreating the pool drops both undo and redo history, with room for 100
          // buffered snapshots.
-         amlt = new BufferedStreamPool<Stream>(100);
+         streamPool = new BufferedStreamPool<Stream>(100);
       }
 
       /// <summary>
@@ -340,7 +340,7 @@ namespace devDept.Eyeshot.Control
       /// </summary>
       private void SaveSnapshot()
       {
-         amlt.Push(interactionState.SerializeSketch(SketchEntity.Sketch));
+         streamPool.Push(interactionState.SerializeSketch(SketchEntity.Sketch));
       }
 
       /// <summary>
@@ -372,12 +372,12 @@ namespace devDept.Eyeshot.Control
       private void ClearSketchEntities()
       {
          // Remove all curves and constraints.
-         amks.Clear();
+         sketch_curve_dictionary.Clear();
          constraintVisualMap.Clear();
          SketchEntity.Sketch.Clear();
 
          // Remove entities.
-         design.Entities.RemoveRange(amlk, design.Entities.Count - amlk);
+         design.Entities.RemoveRange(counter, design.Entities.Count - counter);
       }
 
       /// <summary>
@@ -390,8 +390,8 @@ namespace devDept.Eyeshot.Control
 
          // Drops the current snapshot, then restores the one below it, so the history must hold at
          // least two snapshots for Peek to yield an earlier state.
-         amlt.Pop();
-         RestoreSketch(amlt.Peek());
+         streamPool.Pop();
+         RestoreSketch(streamPool.Peek());
 
          TryRebuildRegions();
          RefreshEntities();
@@ -416,8 +416,8 @@ namespace devDept.Eyeshot.Control
 
          // Moves forward to a previously undone snapshot; Peek then returns that snapshot, which
          // is the one restored.
-         amlt.Advance();
-         RestoreSketch(amlt.Peek());
+         streamPool.Advance();
+         RestoreSketch(streamPool.Peek());
 
          TryRebuildRegions();
          RefreshEntities();
@@ -429,18 +429,18 @@ namespace devDept.Eyeshot.Control
       /// </summary>
       public void ResetRedoCount()
       {
-         amlt.ResetAdvanceCount();
+         streamPool.ResetAdvanceCount();
       }
 
       /// <summary>
       /// Determines whether an undo operation is currently available.
       /// </summary>
-      public bool UndoReady { get { return amlt.IsRetriable(); } }
+      public bool UndoReady { get { return streamPool.IsRetriable(); } }
 
       /// <summary>
       /// Determines whether a redo operation is currently available.
       /// </summary>
-      public bool RedoReady { get { return amlt.IsAdvancable(); } }
+      public bool RedoReady { get { return streamPool.IsAdvancable(); } }
 
       private void RefreshEntities()
       {
@@ -450,9 +450,9 @@ namespace devDept.Eyeshot.Control
          for (var i = 0; i < design.Entities.Count; i++)
          {
             var curEnt = design.Entities[i];
-            // Uses a strict comparison, so the entity at index amlk itself is not marked for
+            // Uses a strict comparison, so the entity at index counter itself is not marked for
             // regeneration; only entities after it are.
-            if (i > amlk)
+            if (i > counter)
                curEnt.RegenMode = regenType.RegenAndCompile;
          }
       }
@@ -467,7 +467,7 @@ namespace devDept.Eyeshot.Control
             Entity ent;
             // The lookup result is not checked, so every solver curve is expected to have a mapped
             // entity here.
-            amks.TryGetByFirst(curve, out ent);
+            sketch_curve_dictionary.TryGetByFirst(curve, out ent);
             SketchEntity.SetAttributes(SketchEntity, ent, curve);
             curve.Synch((ICurve) ent, SketchPlane);
             ent.RegenMode = regenType.RegenAndCompile;

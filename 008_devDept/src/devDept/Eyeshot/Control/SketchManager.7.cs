@@ -355,7 +355,7 @@ namespace devDept.Eyeshot.Control
 			if (data.SketchEntities.ContainsKey(e))
 				return;
 
-			if (entitiesMap.TryGetBySecond(e, out var sketchEntity))
+			if (sketch_curve_dictionary.TryGetBySecond(e, out var sketchEntity))
 				data.SketchEntities.Add(e, sketchEntity);
 
 			// A Point entity has no vertices of its own, so recursion stops at points.
@@ -573,7 +573,7 @@ namespace devDept.Eyeshot.Control
 				if (typeof(Circle) == type || entity is Dimension)
 				{
 					SetDragging(true);
-					entityToDrag = entities[0];
+					trackedEntity = entities[0];
 					return;
 				}
 			}
@@ -597,7 +597,7 @@ namespace devDept.Eyeshot.Control
 				return;
 			}
 
-			var circle = entityToDrag as Circle;
+			var circle = trackedEntity as Circle;
 			if (circle != null)
 			{
 				var tag = Map<SketchCircle>(circle);
@@ -607,7 +607,7 @@ namespace devDept.Eyeshot.Control
 				return;
 			}
 			
-			var dimension = entityToDrag as Dimension;
+			var dimension = trackedEntity as Dimension;
 			if(dimension != null)
 			{
 				// The dimension line follows the cursor mapped onto the sketch plane. The
@@ -627,12 +627,12 @@ namespace devDept.Eyeshot.Control
 			if (!Dragging)
 			{
 				SetDragging(false);
-				entityToDrag = null;
+				trackedEntity = null;
 				return;
 			}
 
 			SetDragging(false);
-			entityToDrag = null;
+			trackedEntity = null;
 
 			animationState.EnsureBezierKnotsConsistency();
 
@@ -645,14 +645,14 @@ namespace devDept.Eyeshot.Control
 		private void RemoveSketchEntity(Entity e)
 		{
 			// An entity that is not part of the sketch is ignored.
-			if (!entitiesMap.TryGetBySecond(e, out var sketchEntity))
+			if (!sketch_curve_dictionary.TryGetBySecond(e, out var sketchEntity))
 				return;
 
 			// Constraints are deleted while the sketch entity is still mapped, before it is
 			// unmapped and removed.
 			DeleteCurveConstraints(sketchEntity);
 
-			entitiesMap.RemoveByFirst(sketchEntity);
+			sketch_curve_dictionary.RemoveByFirst(sketchEntity);
 			design.Entities.Remove(e);
 		}
 

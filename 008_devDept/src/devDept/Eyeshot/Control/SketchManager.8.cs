@@ -17,11 +17,11 @@ namespace devDept.Eyeshot.Control
 
         /// <summary>
         /// Removes a drawn entity together with everything tied to it through its solver curve.
-        /// Returns false, doing nothing, when the entity has no solver curve in scMap.
+        /// Returns false, doing nothing, when the entity has no solver curve in sketch_curve_dictionary.
         /// </summary>
         private bool RemoveEntityAndDependents(Entity entity, bool allowDeleteLinkedEntity)
         {
-            if (scMap.TryGetBySecond(entity, out var value))
+            if (sketch_curve_dictionary.TryGetBySecond(entity, out var value))
             {
                 // A point that belongs to a curve cannot be removed on its own; the whole parent
                 // curve is deleted instead, and that call's result is returned.
@@ -125,7 +125,7 @@ namespace devDept.Eyeshot.Control
         /// </summary>
         private void ResetSketchState()
         {
-            scMap.Clear();
+            sketch_curve_dictionary.Clear();
             constraintVisualMap.Clear();
             ClearHistory();
         }

@@ -31,6 +31,7 @@ namespace devDept.Eyeshot.Control
 		List<int> selectedEntityIndexes;
 		devDept.Geometry.ConstraintSolver.Sketch constraintSketch;
 		bool internalFlag;
+		bool solvedWithoutRedundancy;
 		List<Point3D[]> cachedPolylines;
 		List<IndexTriangle[]> cachedTriangles;
 		internal int editedEntityIndex;
@@ -527,7 +528,7 @@ namespace devDept.Eyeshot.Control
 			IList<Entity> fitEntities = GetZoomFitEntities();
 			int margin = 0;
 
-			bool hasEntities = (fitEntities == null ? 0 : fitEntities.Count(DelegateCache.excludeSketchAndPoint ?? (DelegateCache.excludeSketchAndPoint = new DelegateCache().IsNotSketchOrPoint))) > 0;
+			bool hasEntities = (fitEntities == null ? 0 : fitEntities.Count(e => !IsSketchEntity(e) && !(e is devDept.Eyeshot.Entities.Point))) > 0;
 
 			if(Fit && hasEntities)
 			{

@@ -251,6 +251,9 @@ namespace devDept.Geometry.ConstraintSolver
             Y.SetValue(y);
         }
 
+        /// <summary>The point in the coordinates of the sketch plane.</summary>
+        public Point2D PlanePosition => new Point2D(X.GetValue(), Y.GetValue());
+
         /// <summary>The point on the sketch's work plane (on XY when it has no sketch).</summary>
         public Point3D Position
         {

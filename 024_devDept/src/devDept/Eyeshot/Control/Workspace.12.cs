@@ -569,7 +569,7 @@ public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceI
 		CloseToRootLevel(updateBoundingBox, false);
 		if (this is Design design && design.CurrentSketch != null)
 		{
-			design.CurrentSketch.Exit(true, null);
+			design.SketchManager.Exit(false);
 		}
 	}
 

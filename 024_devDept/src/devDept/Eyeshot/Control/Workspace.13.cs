@@ -150,7 +150,7 @@ namespace devDept.Eyeshot.Control
             // regenerated to reflect it.
             if (this is Design && ((Design)this).CurrentSketch != null)
             {
-                ((Design)this).CurrentSketch.Exit(true, null);
+                ((Design)this).SketchManager.Exit(false);
                 this.OpenBlock.Entities.Regen(null);
             }
 

@@ -909,7 +909,7 @@ namespace devDept.Eyeshot.Control
 		private void DrawSketchOverlay(DrawSceneParams myParams)
 		{
 			if (this is Design ds && ds.CurrentSketch != null)
-				ds.CurrentSketch.DrawOverlay(myParams);
+				ds.SketchManager.DrawOverlay(myParams);
 		}
 		private bool CanUseStencilPasses()
 		{
