@@ -28,6 +28,20 @@ namespace devDept.Eyeshot.Control
 			return firstToSecond.TryGetValue(first, out second);
 		}
 
+		public bool TryGetBySecond(TSecond second, out TFirst first)
+		{
+			return secondToFirst.TryGetValue(second, out first);
+		}
+
+		public void RemoveByFirst(TFirst first)
+		{
+			if (firstToSecond.TryGetValue(first, out TSecond second))
+			{
+				firstToSecond.Remove(first);
+				secondToFirst.Remove(second);
+			}
+		}
+
 		public void RemoveBySecond(TSecond second)
 		{
 			if (secondToFirst.TryGetValue(second, out TFirst first))

@@ -39,6 +39,11 @@ namespace devDept.Eyeshot
 		/// </summary>
 		internal bool regenerated;
 
+		/// <summary>
+		/// The sketch being edited in this block, or null.
+		/// </summary>
+		internal SketchEntity sketchEntity;
+
 		public Block(string name) : this(name, Point3D.Origin)
 		{
 		}

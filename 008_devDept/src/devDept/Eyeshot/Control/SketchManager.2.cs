@@ -376,6 +376,16 @@ namespace devDept.Eyeshot.Control {
 		}
 
 		/// <summary>
+		/// The sketch curve of a display entity; throws like <see cref="Map{T}(SketchCurve)"/>.
+		/// </summary>
+		public T Map<T>(Entity ent) where T : SketchCurve {
+			if (GetSketchCurve(ent) is T result) {
+				return result;
+			}
+			throw new EyeshotException(GetExceptionMessage());
+		}
+
+		/// <summary>
 		/// Unlike GetEntity this returns null for an unmapped constraint, so RedundantConstraints
 		/// may yield null items.
 		/// </summary>

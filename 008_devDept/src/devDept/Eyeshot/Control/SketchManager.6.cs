@@ -185,7 +185,7 @@ namespace devDept.Eyeshot.Control
          if (!IsSketchEntity(entity))
             return null;
          // Returns null rather than an empty array when the entity is not part of the sketch.
-         return GetSketchCurve(entity).Constraints;
+         return GetSketchCurve(entity).Constraints.ToArray();
       }
 
       /// <summary>
@@ -340,7 +340,7 @@ namespace devDept.Eyeshot.Control
       /// </summary>
       private void SaveSnapshot()
       {
-         streamPool.Push(interactionState.SerializeSketch(SketchEntity.Sketch));
+         streamPool.Write(interactionState.SerializeSketch(SketchEntity.Sketch));
       }
 
       /// <summary>
@@ -389,9 +389,9 @@ namespace devDept.Eyeshot.Control
             return;
 
          // Drops the current snapshot, then restores the one below it, so the history must hold at
-         // least two snapshots for Peek to yield an earlier state.
-         streamPool.Pop();
-         RestoreSketch(streamPool.Peek());
+         // least two snapshots for ReadPrevious to yield an earlier state.
+         streamPool.StepBack();
+         RestoreSketch(streamPool.ReadPrevious());
 
          TryRebuildRegions();
          RefreshEntities();
@@ -414,10 +414,10 @@ namespace devDept.Eyeshot.Control
             throw new EyeshotException(ResourceStrings.GetString(984984878));
          }
 
-         // Moves forward to a previously undone snapshot; Peek then returns that snapshot, which
+         // Moves forward to a previously undone snapshot; ReadPrevious then returns that snapshot, which
          // is the one restored.
-         streamPool.Advance();
-         RestoreSketch(streamPool.Peek());
+         streamPool.StepForward();
+         RestoreSketch(streamPool.ReadPrevious());
 
          TryRebuildRegions();
          RefreshEntities();
@@ -429,18 +429,18 @@ namespace devDept.Eyeshot.Control
       /// </summary>
       public void ResetRedoCount()
       {
-         streamPool.ResetAdvanceCount();
+         streamPool.ResetFilled();
       }
 
       /// <summary>
       /// Determines whether an undo operation is currently available.
       /// </summary>
-      public bool UndoReady { get { return streamPool.IsRetriable(); } }
+      public bool UndoReady { get { return streamPool.HasOffset(); } }
 
       /// <summary>
       /// Determines whether a redo operation is currently available.
       /// </summary>
-      public bool RedoReady { get { return streamPool.IsAdvancable(); } }
+      public bool RedoReady { get { return streamPool.HasItems(); } }
 
       private void RefreshEntities()
       {

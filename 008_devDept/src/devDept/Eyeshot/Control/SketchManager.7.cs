@@ -377,13 +377,13 @@ namespace devDept.Eyeshot.Control
 			// paste lands one PasteOffset away.
 			editedEntityIndex = removeEntitiesAfterwards ? -1 : 0; // the entities are moved at the same place
 
-			var counter = block.Entities.Count;
+			var counter = sketchBlock.Entities.Count;
 
 			var removedEntities = new List<Entity>();
 
 			for (var i = 0; i < counter; i++)
 			{
-				var e = block.Entities[i];
+				var e = sketchBlock.Entities[i];
 
 				// Points held by a Fixed constraint are not copied.
 				if (e.Selected && IsSketchEntity(e) && !HasPointConstraints(e))

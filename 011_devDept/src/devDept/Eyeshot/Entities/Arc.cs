@@ -31,6 +31,21 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Constructor requiring plane and centre, start and end point in plane coordinates; the arc runs
+        /// counterclockwise from start to end, with the radius of the start point.
+        /// </summary>
+        public Arc(Plane plane, Point2D center, Point2D start, Point2D end) : this(plane, center, center.DistanceTo(start), Math.Atan2(start.Y - center.Y, start.X - center.X), ArcEndAngle(center, start, end))
+        {
+        }
+
+        private static double ArcEndAngle(Point2D center, Point2D start, Point2D end)
+        {
+            double startAngle = Math.Atan2(start.Y - center.Y, start.X - center.X);
+            double endAngle = Math.Atan2(end.Y - center.Y, end.X - center.X);
+            return endAngle <= startAngle ? endAngle + 2 * Math.PI : endAngle;
+        }
+
+        /// <summary>
         /// Constructor requiring plane, centre, radius and the angle swept from the plane X axis.
         /// </summary>
         public Arc(Plane plane, Point3D center, double radius, double angleInRadians) : this(plane, center, radius, 0, angleInRadians)

@@ -85,6 +85,9 @@ namespace devDept.Geometry.ConstraintSolver
             return entityLink.GetPartnerValue();
         }
 
+        /// <summary>The points of the curve (its ends, centre or control points).</summary>
+        public IEnumerable<SketchPoint> Vertices => EnumeratePoints();
+
         /// <summary>The points the solver walks from this curve.</summary>
         internal virtual IEnumerable<SketchPoint> EnumeratePoints()
         {
@@ -251,6 +254,14 @@ namespace devDept.Geometry.ConstraintSolver
             Y.SetValue(y);
         }
 
+        /// <summary>Moves the point to the projection of p on the sketch's work plane.</summary>
+        internal void SetPosition(Point3D p)
+        {
+            SketchModel model = GetDocument();
+            Point2D q = model != null ? model.WorkPlane.Project(p) : new Point2D(p.X, p.Y);
+            SetPosition(q.X, q.Y);
+        }
+
         /// <summary>The point in the coordinates of the sketch plane.</summary>
         public Point2D PlanePosition => new Point2D(X.GetValue(), Y.GetValue());
 
@@ -262,6 +273,7 @@ namespace devDept.Geometry.ConstraintSolver
                 SketchModel model = GetDocument();
                 return model != null ? model.WorkPlane.PointAt(X.GetValue(), Y.GetValue()) : new Point3D(X.GetValue(), Y.GetValue(), 0);
             }
+            set { SetPosition(value); }
         }
 
         internal ExpVector ToExpVector()

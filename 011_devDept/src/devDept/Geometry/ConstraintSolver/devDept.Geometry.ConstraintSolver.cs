@@ -8,6 +8,8 @@ namespace devDept.Geometry.ConstraintSolver
 		/// <exclude />
 		DidntConverge,
 		/// <exclude />
-		Redundant
+		Redundant,
+		/// <exclude />
+		Failure
 	}
 }
