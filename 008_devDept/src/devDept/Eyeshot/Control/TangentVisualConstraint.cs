@@ -14,7 +14,7 @@ namespace devDept.Eyeshot.Control
 	/// </summary>
 	public class TangentVisualConstraint : VisualConstraint
 	{
-		public TangentVisualConstraint(Viewport viewport, StackedLabel[] constraintLabels, TangentConstraint tangentConstrain) : base(viewport, constraintLabels, tangentConstrain)
+		internal TangentVisualConstraint(Viewport viewport, StackedLabel[] constraintLabels, TangentConstraint tangentConstrain) : base(viewport, constraintLabels, tangentConstrain)
 		{
 		}
 	}
