@@ -130,4 +130,44 @@ namespace devDept.Eyeshot.Control
 		{
 		}
 	}
+
+	/// <summary>
+	/// Curves of equal length or radius, shown by a label on each.
+	/// </summary>
+	public class EqualVisualConstraint : VisualConstraint
+	{
+		public EqualVisualConstraint(Viewport viewport, StackedLabel[] constraintLabels, Constraint equalConstraint) : base(viewport, constraintLabels, equalConstraint)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Curves mirrored about an axis, shown by a label on the axis and on each curve.
+	/// </summary>
+	public class MirrorVisualConstraint : VisualConstraint
+	{
+		public MirrorVisualConstraint(Viewport viewport, StackedLabel[] constraintLabels, Constraint mirrorConstraint) : base(viewport, constraintLabels, mirrorConstraint)
+		{
+		}
+	}
+
+	/// <summary>
+	/// A point at the middle of a curve, shown by a label on the point.
+	/// </summary>
+	public class MidPointVisualConstraint : PointAtVisualConstraint
+	{
+		public MidPointVisualConstraint(Viewport viewport, StackedLabel[] constraintLabels, PointAtConstraint midPointConstraint) : base(viewport, constraintLabels, midPointConstraint)
+		{
+		}
+	}
+
+	/// <summary>
+	/// The distance between two parallel lines, shown by a linear dimension.
+	/// </summary>
+	public class LinesDistanceVisualConstraint : ValueVisualConstraint
+	{
+		public LinesDistanceVisualConstraint(Viewport viewport, Dimension constraintDimension, ValueConstraint linesDistanceConstraint) : base(viewport, constraintDimension, linesDistanceConstraint)
+		{
+		}
+	}
 }
