@@ -137,9 +137,11 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// Rebuilds the display entities of the sketch from its curves.
+		/// Rebuilds the display entities of the sketch from its curves, in sketch order (the order editing pairs them back with the curves in).
 		/// </summary>
-		internal void RegenInternal(RegenParams data, EntityList entities)
+		/// <param name="data">When not null, the new entities are regenerated with it.</param>
+		/// <param name="displayed">The entities shown while editing; they leave with the editor, so the sketch makes its own.</param>
+		internal void RegenInternal(RegenParams data, IList<Entity> displayed)
 		{
 			pointList.Clear();
 			curveList.Clear();
@@ -149,6 +151,8 @@ namespace devDept.Eyeshot.Entities
 				if (entity == null)
 					continue;
 				SetAttributes(this, entity, sketchCurve);
+				if (data != null)
+					entity.Regen(data);
 				if (sketchCurve is SketchPoint)
 					pointList.Add(entity);
 				else
