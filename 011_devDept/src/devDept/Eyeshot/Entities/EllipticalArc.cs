@@ -72,7 +72,7 @@ namespace devDept.Eyeshot.Entities
             endParam = another.endParam;
         }
 
-        private void SetDomain(double start, double end)
+        internal void SetDomain(double start, double end)
         {
             startParam = start;
             while (end < start)

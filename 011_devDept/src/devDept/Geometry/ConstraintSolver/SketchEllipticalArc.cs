@@ -189,11 +189,11 @@ namespace devDept.Geometry.ConstraintSolver
             // A near-zero domain is widened to the domain tolerance so the entity never ends up
             // with an empty parameter interval.
             if (eArc.Domain.Length < 1e-12)
-                eArc.Domain = new Interval(eArc.Domain.t0, eArc.Domain.t0 + Utility.DomainTolerance);
+                eArc.SetDomain(eArc.Domain.t0, eArc.Domain.t0 + Utility.DomainTolerance);
 
             // The existing entity is updated in place rather than replaced, which keeps the entity
             // it is linked to.
-            entity.Domain = eArc.Domain;
+            entity.SetDomain(eArc.Domain.t0, eArc.Domain.t1);
             entity.Plane = plane;
             entity.RadiusX = eArc.RadiusX;
             entity.RadiusY = eArc.RadiusY;
