@@ -213,7 +213,7 @@ namespace devDept.Eyeshot.Control
                         // The arc is built only to compute the shortened domain, which is copied
                         // back so the original entity keeps its identity and attributes.
                         var clonedEntity = new EllipticalArc(a.Plane, a.Center, a.RadiusX, a.RadiusY, a.PointAt(endPointDomainHigh), a.EndPoint, false);
-                        (a as Ellipse).Domain = (clonedEntity as Ellipse).Domain;
+                        a.SetDomain(clonedEntity.Domain.t0, clonedEntity.Domain.t1);
                     }
                 }
                 else
@@ -234,7 +234,7 @@ namespace devDept.Eyeshot.Control
                     else
                     {
                         var clonedEntity = new EllipticalArc(a.Plane, a.Center, a.RadiusX, a.RadiusY, a.StartPoint, a.PointAt(startPointDomainLow), false);
-                        (a as Ellipse).Domain = (clonedEntity as Ellipse).Domain;
+                        a.SetDomain(clonedEntity.Domain.t0, clonedEntity.Domain.t1);
                     }
                 }
 
@@ -309,7 +309,7 @@ namespace devDept.Eyeshot.Control
                         // Outside the sketch, the original entity becomes the first piece by
                         // taking arc1's domain. arc2 inherits its attributes and is reported
                         // through addedEntities.
-                        a.Domain = arc1.Domain;
+                        a.SetDomain(arc1.Domain.t0, arc1.Domain.t1);
                         arc2.CopyAttributes(a);
                         addedEntities.Add(arc2);
                     }

@@ -61,7 +61,7 @@ namespace devDept.Eyeshot.Control
 					else
 					{
 						arc1 = new Arc(arc.Plane, arc.Plane.Origin, arc.Radius, arc.PointAt(t2), arc.EndPoint);
-						arc.Domain = arc1.Domain;
+						arc.SetAngles(arc1.Domain.t0, arc1.Domain.t1);
 					}
 				}
 				else
@@ -84,7 +84,7 @@ namespace devDept.Eyeshot.Control
 					{
 						var a = new Arc(arc.Plane, arc.Plane.Origin, arc.Radius, arc.StartPoint, arc.PointAt(t1));
 
-						arc.Domain = a.Domain;
+						arc.SetAngles(a.Domain.t0, a.Domain.t1);
 					}
 				}
 
@@ -151,7 +151,7 @@ namespace devDept.Eyeshot.Control
 				{
 					// Outside sketch mode the original arc is kept as the first piece and the
 					// second is a new entity with the same attributes.
-					arc.Domain = a1.Domain;
+					arc.SetAngles(a1.Domain.t0, a1.Domain.t1);
 					a2.CopyAttributes(arc);
 					allEntities.Add(a2);
 				}

@@ -93,7 +93,7 @@ namespace devDept.Eyeshot.Entities
             endAngle = another.endAngle;
         }
 
-        private void SetAngles(double start, double end)
+        internal void SetAngles(double start, double end)
         {
             startAngle = start;
             while (end < start)
