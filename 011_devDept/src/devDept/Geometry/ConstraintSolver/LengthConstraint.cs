@@ -13,6 +13,10 @@ namespace devDept.Geometry.ConstraintSolver
         {
         }
 
+        internal LengthConstraint(SketchModel sketch) : base(sketch)
+        {
+        }
+
         /// <summary>Holds the line at its current length.</summary>
         internal LengthConstraint(SketchModel sketch, SketchLine line) : base(sketch, line)
         {
@@ -26,6 +30,11 @@ namespace devDept.Geometry.ConstraintSolver
         public override object Clone()
         {
             return new LengthConstraint(this);
+        }
+
+        public override devDept.Serialization.SketchItemSurrogate ConvertToSurrogate()
+        {
+            return new devDept.Serialization.LengthConstraintSurrogate(this);
         }
     }
 }
