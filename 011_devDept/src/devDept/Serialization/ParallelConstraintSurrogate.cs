@@ -1,0 +1,9 @@
+using devDept.Geometry.ConstraintSolver;
+
+namespace devDept.Serialization
+{
+	public class ParallelConstraintSurrogate : ConstraintSurrogate
+	{
+		public ParallelConstraintSurrogate(ParallelConstraint constraint) : base(constraint) { }
+	}
+}
