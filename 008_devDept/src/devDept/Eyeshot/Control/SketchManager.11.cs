@@ -31,7 +31,7 @@ namespace devDept.Eyeshot.Control
 			{
 				// Sketch mode needs the matching sketch arc; with none the trim is refused before
 				// anything changes.
-				amks.TryGetBySecond(arc, out var sk);
+				sketch_curve_dictionary.TryGetBySecond(arc, out var sk);
 				if (sk == null)
 					return false;
 				aSketch = sk as SketchArc;
@@ -61,7 +61,7 @@ namespace devDept.Eyeshot.Control
 					else
 					{
 						arc1 = new Arc(arc.Plane, arc.Plane.Origin, arc.Radius, arc.PointAt(t2), arc.EndPoint);
-						arc.Domain = arc1.Domain;
+						arc.SetAngles(arc1.Domain.t0, arc1.Domain.t1);
 					}
 				}
 				else
@@ -84,7 +84,7 @@ namespace devDept.Eyeshot.Control
 					{
 						var a = new Arc(arc.Plane, arc.Plane.Origin, arc.Radius, arc.StartPoint, arc.PointAt(t1));
 
-						arc.Domain = a.Domain;
+						arc.SetAngles(a.Domain.t0, a.Domain.t1);
 					}
 				}
 
@@ -151,7 +151,7 @@ namespace devDept.Eyeshot.Control
 				{
 					// Outside sketch mode the original arc is kept as the first piece and the
 					// second is a new entity with the same attributes.
-					arc.Domain = a1.Domain;
+					arc.SetAngles(a1.Domain.t0, a1.Domain.t1);
 					a2.CopyAttributes(arc);
 					allEntities.Add(a2);
 				}
@@ -190,7 +190,7 @@ namespace devDept.Eyeshot.Control
 				if (!IsSketchEntity(entity) || IsConstruction(entity))
 					return false;
 
-				amks.TryGetBySecond(entity, out sketchCurve);
+				sketch_curve_dictionary.TryGetBySecond(entity, out sketchCurve);
 				if (sketchCurve == null)
 					return false;
 
@@ -236,7 +236,7 @@ namespace devDept.Eyeshot.Control
 			if (entity is devDept.Eyeshot.Entities.Point || !IsSketchEntity(entity) || IsConstruction(entity))
 				return false;
 
-			amks.TryGetBySecond(entity, out SketchCurve sketchCurve);
+			sketch_curve_dictionary.TryGetBySecond(entity, out SketchCurve sketchCurve);
 			if (sketchCurve == null)
 				return false;
 
@@ -341,7 +341,7 @@ namespace devDept.Eyeshot.Control
 			SketchSpline sketchSpline = null;
 			if (trimSketch)
 			{
-				amks.TryGetBySecond(curve, out SketchCurve sk);
+				sketch_curve_dictionary.TryGetBySecond(curve, out SketchCurve sk);
 				sketchSpline = sk as SketchSpline;
 			}
 
