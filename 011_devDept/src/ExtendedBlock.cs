@@ -2,13 +2,14 @@ using System;
 using System.Runtime.Serialization;
 using devDept.Eyeshot;
 using devDept.Geometry;
+using devDept.Graphics;
 using devDept.Serialization;
 
 /// <summary>
 /// A Block subclass whose copy, clone and surrogate all keep the ExtendedBlock type.
 /// </summary>
 [Serializable]
-internal sealed class ExtendedBlock : Block, IReadWriteDataEx, IDataEx, IWriteDataEx, IKeyedCollectionDisposableItem<ExtendedBlock>, IKeyedCollectionItem<ExtendedBlock>, INotifyKeyChanged, ICloneable, IEquatable<ExtendedBlock>, IDisposable
+internal sealed class ExtendedBlock : Block, IKeyedCollectionDisposableItem<ExtendedBlock>, IKeyedCollectionItem<ExtendedBlock>, ICloneable, IEquatable<ExtendedBlock>, IDisposable
 {
 	internal ExtendedBlock(string name, Point3D basePoint) : base(name, basePoint)
 	{

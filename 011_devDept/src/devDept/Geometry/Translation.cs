@@ -9,6 +9,12 @@ namespace devDept.Geometry
 	[Serializable]
 	public class Translation : Transformation
 	{
+		/// <summary>Texts of the messages the geometry helpers raise.</summary>
+		internal static class Language
+		{
+			internal const string CurveMustBePlanar = "The profile curve must be closed and planar.";
+		}
+
 		/// <summary>Creates a translation by a vector.</summary>
 		public Translation(Vector3D delta)
 		{

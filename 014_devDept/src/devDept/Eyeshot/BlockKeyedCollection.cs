@@ -167,7 +167,7 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// Block names share a namespace with the sets returned by TempBlocks and ExternalBlocks; a
+        /// Block names share a namespace with the layer names and the text style names; a
         /// match in either throws. With no environment nothing is checked.
         /// </summary>
         private void CheckIfBlockNameExistsInLayersOrTextStylesNames(string blockName)
@@ -175,10 +175,10 @@ namespace devDept.Eyeshot
             if (Environment == null)
                 return;
 
-            if (Environment.TempBlocks().Contains(blockName))
+            if (Environment.Layers.Contains(blockName))
                 throw new EyeshotException("The block name \"" + blockName + "\" cannot be added because the block names and layer names must be unique.");
 
-            if (Environment.ExternalBlocks().Contains(blockName))
+            if (Environment.TextStyles.Contains(blockName))
                 throw new EyeshotException("The block name \"" + blockName + "\" cannot be added because the block names and textstyle names must be unique.");
         }
 
@@ -419,7 +419,7 @@ namespace devDept.Eyeshot
             {
                 // Entities in temporary blocks are removed but never disposed, and those blocks
                 // are not reported as modified.
-                foreach (Block bl in Environment.TempBlocks())
+                foreach (Block bl in Environment.GetSecondaryBlocks())
                 {
                     IList<Entity> col = bl.Entities;
 

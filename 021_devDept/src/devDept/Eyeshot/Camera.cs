@@ -227,6 +227,19 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Gets a projection matrix kept as the camera keeps its own (16 values column after column) as a transformation.
+		/// </summary>
+		internal Transformation ntb(double[] projection)
+		{
+			double[,] m = new double[4, 4];
+			for (int col = 0; col < 4; col++)
+				for (int row = 0; row < 4; row++)
+					m[row, col] = projection[col * 4 + row];
+
+			return new Transformation(m);
+		}
+
+		/// <summary>
 		/// Gets projection times model view; <paramref name="transpose"/> gives it row-major.
 		/// </summary>
 		public double[] GetModelViewProjectionMatrix(bool transpose)

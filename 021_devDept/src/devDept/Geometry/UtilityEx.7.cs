@@ -747,6 +747,20 @@ namespace devDept.Geometry
             }
 
             return ciTangentus.ToArray();
+
+            // The arc of the tangent circle from its contact point with c1 (found as the one with
+            // c2 above) to the given contact point with c2; flip runs it the other way round.
+            void CreateTrimmedArc(Point3D secondPoint, Circle circle, out Arc arc, bool reverse)
+            {
+                Vector3D dir = new Vector3D(circle.Center.Clone() as Point3D, c1.Center.Clone() as Point3D);
+                dir.Normalize();
+
+                if (c1.Radius > circle.Radius && c1.Radius > circle.Center.DistanceTo(c1.Center))
+                    dir.Negate();
+
+                Point3D firstPoint = circle.Center + circle.Radius * dir;
+                arc = new Arc(circle.Plane, circle.Center, circle.Radius, firstPoint, secondPoint, reverse);
+            }
         }
 
         /// <summary>

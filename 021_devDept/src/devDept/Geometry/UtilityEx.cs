@@ -26,6 +26,8 @@ namespace devDept.Geometry
 
         private static string NotClosedProfileMessage = Translation.Language.CurveMustBePlanar;
 
+        private static string _setGraphics = "Error while resizing image.";
+
         private static bool IsLocked = false;
 
         private static int PendingCount = 0;

@@ -408,6 +408,19 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		return new Element2[1] { lw };
 	}
 
+	/// <summary>
+	/// Gives the exported element the colour (red, green and blue from 0 to 1) and adds it to the
+	/// elements of the entity's layer; a layer not in the dictionary gets nothing.
+	/// </summary>
+	private void AssignColors(Element2 element, Color color, Dictionary<string, List<Element2>> elementsByLayer)
+	{
+		element.Coordinates = new double[3] { color.R / 255.0, color.G / 255.0, color.B / 255.0 };
+		if (elementsByLayer.TryGetValue(LayerName, out List<Element2> elements))
+		{
+			elements.Add(element);
+		}
+	}
+
 	private selectionFilterType _selectionMode = selectionFilterType.Entity;
 
 	/// <summary>

@@ -199,6 +199,8 @@ namespace devDept.Eyeshot.Entities
         protected internal Mesh(MeshSurrogate surrogate) : this(surrogate.GetMeshNature(), surrogate.GetEdgeStyle()) { }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]internal static string serializationKey = StringResources.GetString(923182660);
+        /// <summary>Message of the error raised for an open profile (a hidden string, read on use).</summary>
+        internal static string LookupKey => StringResolver.Lookup(965881170);
         public Mesh(SerializationInfo info, StreamingContext ctxt) : base(info, ctxt)
         {
             boxMin = (Point3D)info.GetValue(StringResources.GetString(923182822), typeof(Point3D));
