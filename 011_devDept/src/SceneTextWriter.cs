@@ -667,9 +667,17 @@ internal static class SceneTextWriter
 		string extension = System.IO.Path.GetExtension(fullPath).Replace(".", string.Empty);
 		byte[] data = System.Array.Empty<byte>();
 
-		Utility.LoadBitmapImageData(fullPath);
+		data = Utility.LoadBitmapImageData(fullPath);
 
 		return getImageDataString(data, extension);
+	}
+
+	/// <summary>
+	/// The image is written as PNG bytes (see UtilityEx.ConvertImageToBytes).
+	/// </summary>
+	public static string ToDataUri(Image image, string extension)
+	{
+		return ToDataUri(UtilityEx.ConvertImageToBytes(image), extension);
 	}
 
 	/// <summary>

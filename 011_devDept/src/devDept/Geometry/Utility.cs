@@ -458,5 +458,39 @@ namespace devDept.Geometry
 		{
 			return ScaleHelper.ScalingLevel;
 		}
+
+		/// <summary>
+		/// Reads the bytes of an image file as they are stored.
+		/// </summary>
+		internal static byte[] LoadBitmapImageData(string fileName)
+		{
+			return System.IO.File.ReadAllBytes(fileName);
+		}
+
+		/// <summary>
+		/// Gets the file extension of the image format the bytes start with (png, jpg, gif, bmp or tiff); null when unknown.
+		/// </summary>
+		internal static string GetImageFormat(byte[] image)
+		{
+			if (image == null || image.Length < 4)
+				return null;
+
+			if (image[0] == 0x89 && image[1] == 0x50 && image[2] == 0x4E && image[3] == 0x47)
+				return "png";
+
+			if (image[0] == 0xFF && image[1] == 0xD8)
+				return "jpg";
+
+			if (image[0] == 0x47 && image[1] == 0x49 && image[2] == 0x46)
+				return "gif";
+
+			if (image[0] == 0x42 && image[1] == 0x4D)
+				return "bmp";
+
+			if ((image[0] == 0x49 && image[1] == 0x49) || (image[0] == 0x4D && image[1] == 0x4D))
+				return "tiff";
+
+			return null;
+		}
 	}
 }
