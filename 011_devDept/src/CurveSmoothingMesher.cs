@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Meshing;
+using devDept.Eyeshot.Triangulation;
 using devDept.Geometry;
 
 /// <summary>
@@ -9,7 +10,7 @@ using devDept.Geometry;
 /// curve parameter from StartSize to EndSize. The points are then adjusted and smoothed, and Points
 /// holds them in the caller's curve direction.
 /// </summary>
-sealed class CurveSmoothingMesher : Mesher
+public class CurveMesher : Mesher
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     ICurve curve;
@@ -23,7 +24,7 @@ sealed class CurveSmoothingMesher : Mesher
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     public Point3D[] Points;
 
-    public CurveSmoothingMesher(ICurve source, SizesOnCurve sizesOnCurve)
+    public CurveMesher(ICurve source, SizesOnCurve sizesOnCurve) : base(0, mesherSmoothingType.AreaCentroidWeighted, 1)
     {
         curve = source ?? throw new ArgumentNullException(StringResources.GetString(923230946));
         sizes = sizesOnCurve ?? throw new ArgumentNullException(StringResources.GetString(923230935));
@@ -47,10 +48,27 @@ sealed class CurveSmoothingMesher : Mesher
     }
 
     /// <summary>
+    /// Sizes going linearly from startSize at the curve start to endSize at its end.
+    /// </summary>
+    public CurveMesher(ICurve source, double startSize, double endSize) : this(source, new SizesOnCurve(startSize, endSize))
+    {
+    }
+
+    /// <summary>
+    /// The point of the curve at the parameter, with the curve tangent there.
+    /// </summary>
+    internal static PointTangent GetPointAtParam(ICurve curve, double parameter)
+    {
+        Point3D point = curve.PointAt(parameter);
+        Vector3D tangent = curve.TangentAt(parameter);
+        return new PointTangent(point.X, point.Y, point.Z, tangent.X, tangent.Y, tangent.Z);
+    }
+
+    /// <summary>
     /// Smoothing's share of the progress scale, next to placement's 1. For example, 10 passes give
     /// 0.2, so progress runs up to 1.2.
     /// </summary>
-    double SmoothingWeight() => this.SmoothingPasses / 50.0;
+    double SmoothingWeight() => this.smoothingPasses / 50.0;
 
     /// <summary>
     /// Returns the sign of the first nonzero component; a zero vector yields false.
@@ -65,14 +83,14 @@ sealed class CurveSmoothingMesher : Mesher
 
     public override void DoWork(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs args)
     {
-        Points = SampleCurvePoints(worker, args);
+        Points = Mesh(worker, args);
     }
 
     /// <summary>
     /// With two or fewer points, redistribution and smoothing are skipped. A cancelled run returns
     /// an empty array.
     /// </summary>
-    public Point3D[] SampleCurvePoints(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs args)
+    public Point3D[] Mesh(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs args)
     {
         OffsetPoint[] points = PlacePoints(worker);
         if (points.Length > 2)
@@ -86,7 +104,7 @@ sealed class CurveSmoothingMesher : Mesher
         for (int index = 0; index < points.Length; index++)
         {
             // YOffset holds the curve parameter and XOffset the arc length from the start.
-            samples[index] = CurveMesher.aglp(curve, points[index].YOffset);
+            samples[index] = GetPointAtParam(curve, points[index].YOffset);
         }
 
         // A closed curve with fewer than four points is resampled at 0, 1/3, 2/3 and 1 of its
@@ -98,7 +116,7 @@ sealed class CurveSmoothingMesher : Mesher
             {
                 Interval domain = curve.Domain;
                 double parameter = domain.ParameterAt(index / 3.0);
-                samples[index] = CurveMesher.aglp(curve, parameter);
+                samples[index] = GetPointAtParam(curve, parameter);
             }
         }
 
@@ -166,7 +184,7 @@ sealed class CurveSmoothingMesher : Mesher
 
             // pick as next one the one closest to the desired spacing
             current = new OffsetPoint(curve.PointAt(parameter), length, parameter);
-            UpdateProgress(length / totalLength, 1 + SmoothingWeight(), MeshingText, worker, false);
+            UpdateProgress(length / totalLength, 1 + SmoothingWeight(), TriangulatingText, worker, false);
         }
         points.Add(last); // add last solution
         return points.ToArray();
@@ -187,7 +205,7 @@ sealed class CurveSmoothingMesher : Mesher
         double length, parameter;
 
         double totalLength = this.curve.Length();
-        for (passes = SmoothingPasses, pass = 0; pass < passes; pass++)
+        for (passes = smoothingPasses, pass = 0; pass < passes; pass++)
         {
             text = SmoothingText + StringResources.GetString(923148023) + (pass + 1).ToString();
             progress = pass;
