@@ -9,10 +9,10 @@ namespace devDept.Geometry
 	[Serializable]
 	public class Translation : Transformation
 	{
-		/// <summary>Texts of the messages the geometry helpers raise.</summary>
+		/// <summary>Messages the geometry helpers raise, from the library's string table (null where it is not embedded).</summary>
 		internal static class Language
 		{
-			internal const string CurveMustBePlanar = "The profile curve must be closed and planar.";
+			internal static readonly string CurveMustBePlanar = String("CurveMustBePlanar", "v2021");
 		}
 
 		/// <summary>Creates a translation by a vector.</summary>
