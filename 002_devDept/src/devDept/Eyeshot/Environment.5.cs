@@ -481,6 +481,22 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// The index the selection pass starts at: inside a vector view of a drawing that is out of
+        /// scope, its first hdlCount entities (the hidden-line handles) are skipped; otherwise 0.
+        /// </summary>
+        private static int GetStartIndex<T>(DrawForSelectionParams<T> myParams) where T : Entity
+        {
+            if (myParams.Environment is Drawings && myParams.GfxParams.Parents.Count > 0)
+            {
+                VectorView vector = myParams.GfxParams.Parents.Peek() as VectorView;
+                if (vector != null && !vector.inScope)
+                    return vector.hdlCount;
+            }
+
+            return 0;
+        }
+
+        /// <summary>
         /// Draws the list in false colours. FalseColorIndex is advanced once per top-level entity,
         /// or once per entity in leaf selection, so colour ids follow the order of the entities.
         /// </summary>

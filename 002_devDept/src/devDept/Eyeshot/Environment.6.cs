@@ -752,7 +752,7 @@ namespace devDept.Eyeshot
         {
             // The current block context is reset before the collections are rebuilt, so nothing
             // stays bound to a block that may be removed.
-            SetCurrent(null, true);
+            ClearCurrentBlockReferences(true);
 
             LayerKeyedCollection layers;
             BlockKeyedCollection blocks;
@@ -876,7 +876,7 @@ namespace devDept.Eyeshot
             // Near and far planes follow the new camera so geometry is not clipped.
             AdjustNearAndFarPlanes();
 
-            UpdateCursor(GetActiveViewportIndex());
+            RaiseCameraChanged(GetActiveViewportIndex());
         }
 
 

@@ -284,6 +284,74 @@ namespace devDept.Eyeshot
             blockTransformation = null;
         }
 
+        /// <summary>
+        /// Leaves every current block reference of the open block, innermost first.
+        /// </summary>
+        internal void ClearCurrentBlockReferences(bool updateBoundingBox)
+        {
+            var currentBlockReferences = OpenBlocks.Peek().CurrentBlockReferencesData;
+            while (currentBlockReferences.Count > 0)
+                currentBlockReferences.Pop().Dispose();
+
+            CurrentBlockReference = null;
+            blockTransformation = null;
+
+            if (updateBoundingBox)
+                UpdateBoundingBox();
+        }
+
+        /// <summary>
+        /// Closes every open block down to the root, leaving the current block references of each
+        /// level and going back to the camera of the level below. With clearRoot the root level is
+        /// discarded too; clearing the blocks opens a new one.
+        /// </summary>
+        private void FreeGraphicsResources(bool updateBoundingBox, bool clearRoot)
+        {
+            if (OpenBlocks != null)
+            {
+                while (OpenBlocks.Count > 1)
+                {
+                    ClearCurrentBlockReferences(false);
+                    OpenBlocks.Pop().Dispose();
+                    // The camera of a level is null until the level is left once.
+                    if (OpenBlocks.Peek().Camera != null && viewports.Count > 0)
+                        GetActiveViewport().RestoreView(OpenBlocks.Peek().Camera);
+                }
+
+                if (OpenBlocks.Count == 1)
+                {
+                    ClearCurrentBlockReferences(false);
+                    if (clearRoot)
+                        OpenBlocks.Pop().Dispose();
+                }
+            }
+
+            if (updateBoundingBox)
+                UpdateBoundingBox();
+        }
+
+        /// <summary>
+        /// Disposes the simplified entities drawn while the camera moves and the entity snapshot.
+        /// </summary>
+        private void ResetInternalState()
+        {
+            if (HighlightedEntities != null)
+            {
+                foreach (Entity ent in HighlightedEntities)
+                    ent.Dispose();
+
+                HighlightedEntities = null;
+            }
+
+            if (EntityArray != null)
+            {
+                foreach (Entity ent in EntityArray)
+                    ent.Dispose();
+
+                EntityArray = new Entity[0];
+            }
+        }
+
         #endregion
 
 

@@ -385,6 +385,22 @@ namespace devDept.Eyeshot
 			controlData.errorInPaint = true;
 		}
 
+		/// <summary>
+		/// Sets whether the paint failed; clearing it also drops the message and the graphics data
+		/// kept with the error.
+		/// </summary>
+		private void SetErrorInPaint(bool error)
+		{
+			controlData.errorInPaint = error;
+			if (!error)
+			{
+				hasRendererError = false;
+				rendererErrorMessage = null;
+				if (renderContext != null)
+					renderContext.GraphicsDataWithError = null;
+			}
+		}
+
 		internal bool HasVendorInformationString()
 		{
 			return !string.IsNullOrEmpty(RendererVendor);
@@ -665,8 +681,8 @@ namespace devDept.Eyeshot
 			if (LayerCollection != null) LayerCollection.EndUpdate(null, false);
 			if (Materials != null) Materials.Clear();
 			if (TempEntities != null) TempEntities.Clear();
-			if (temporaryLabels != null) temporaryLabels.Clear();
-			if (imageCache != null) imageCache.FreeResources(false);
+			if (lineTypes != null) lineTypes.Clear();
+			if (textStyles != null) textStyles.Clear();
 			if (defaultTexture != null) defaultTexture.Dispose();
 
 			for (int i = 0; i < viewports.Count; i++)
@@ -903,9 +919,9 @@ namespace devDept.Eyeshot
 			ResetInternalState();
 
 			for (int i = 0; i < viewports.Count; i++)
-				viewports[i].ClearLayerStyles();
+				viewports[i].DisableGrid();
 
-			ResetActiveLayer(false);
+			SetErrorInPaint(false);
 
 		}
 
@@ -1101,8 +1117,8 @@ namespace devDept.Eyeshot
 					selectionChangedArgs = new SelectionChangedEventArgs(this);
 				}
 			}
-			sceneState = new SceneState();
-			viewState = new ViewState();
+			keyState = new ModifierKeyState();
+			mouseState = new MouseInputState();
 
 			cameraChangedTimer = new System.Timers.Timer(CameraChangedFrequency);
 			cameraChangedTimer.Elapsed += CameraChangedTimer_Elapsed;
@@ -1114,6 +1130,9 @@ namespace devDept.Eyeshot
 			ShowWarnings();
 			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595312));
 		}
+
+		private ModifierKeyState keyState;
+		private MouseInputState mouseState;
 
 		private void StartTracker()
 		{
@@ -1479,6 +1498,19 @@ namespace devDept.Eyeshot
 				bmp[i].Dispose();
 		}
 #endif
+		/// <summary>
+		/// Compiles the arrow head the environment entities are drawn with.
+		/// </summary>
+		private sealed class CompileCallbackHelper
+		{
+			public RenderContextBase renderContext;
+
+			internal void DrawEntity(RenderContextBase rc, object data)
+			{
+				renderContext.DrawLineStrip(new Point3D[] { new Point3D(-6.0, -3.0), new Point3D(0.0, 0.0), new Point3D(-6.0, 3.0) });
+			}
+		}
+
 		internal virtual void CompileEnvironmentEntities(RenderContextBase rc)
 		{
 			CompileCallbackHelper T = new CompileCallbackHelper();

@@ -806,6 +806,85 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Called as the control gets its window: the background texture made on a render context
+        /// before is gone with it, and is built again when the navigation symbols are compiled.
+        /// </summary>
+        internal void CreateRenderContext(EventArgs e)
+        {
+            backgroundTexture = null;
+        }
+
+        /// <summary>
+        /// Builds the graphics of the viewport on the current render context: the background
+        /// texture. The icons are drawn without compiled graphics, so <paramref name="texture"/>
+        /// (the control's default texture) is not needed by them.
+        /// </summary>
+        internal void CompileNavigationSymbol(Graphics.TextureBase texture)
+        {
+            CompileBackground();
+        }
+
+        /// <summary>
+        /// Sets the view frame of the viewport on <paramref name="renderContext"/> and its camera
+        /// matrices, for a control <paramref name="height"/> pixels high.
+        /// </summary>
+        internal void InitViewCube(int height, Graphics.RenderContextBase renderContext, bool updateCamera)
+        {
+            SetViewportMatrix(GetViewportRectangle(), renderContext, true);
+            SetCameraMatrices(height, updateCamera);
+        }
+
+        /// <summary>
+        /// Brings the on-screen icons up to the camera.
+        /// </summary>
+        internal void UpdateViewCube()
+        {
+            UpdateIcons();
+        }
+
+        /// <summary>
+        /// Fits the near and far planes of the camera to the box of <paramref name="entities"/>
+        /// (only the selected ones with <paramref name="selectedOnly"/>, only the visible ones with
+        /// <paramref name="visibleOnly"/>); with <paramref name="overrideSceneExtents"/> the box of
+        /// the bounding box settings stands for the scene's.
+        /// </summary>
+        internal void UpdateExtents(IList<Entity> entities, bool selectedOnly, bool visibleOnly, bool overrideSceneExtents)
+        {
+            Point3D min = null, max = null;
+
+            if (overrideSceneExtents && ParentEnvironment != null)
+            {
+                min = ParentEnvironment.BoundingBox.Min;
+                max = ParentEnvironment.BoundingBox.Max;
+            }
+            else
+            {
+                foreach (Entity entity in entities)
+                {
+                    if (selectedOnly && !entity.Selected || visibleOnly && !entity.Visible || entity.BoxMin == null || entity.BoxMax == null)
+                        continue;
+
+                    min = min == null ? entity.BoxMin : new Point3D(Math.Min(min.X, entity.BoxMin.X), Math.Min(min.Y, entity.BoxMin.Y), Math.Min(min.Z, entity.BoxMin.Z));
+                    max = max == null ? entity.BoxMax : new Point3D(Math.Max(max.X, entity.BoxMax.X), Math.Max(max.Y, entity.BoxMax.Y), Math.Max(max.Z, entity.BoxMax.Z));
+                }
+            }
+
+            if (min == null || max == null)
+            {
+                SetNearAndFarPlanes(null);
+                return;
+            }
+
+            var corners = new List<Point3D>(8);
+            foreach (double x in new[] { min.X, max.X })
+                foreach (double y in new[] { min.Y, max.Y })
+                    foreach (double z in new[] { min.Z, max.Z })
+                        corners.Add(new Point3D(x, y, z));
+
+            SetNearAndFarPlanes(corners);
+        }
+
+        /// <summary>
         /// Frees the graphics resources of the labels of the viewport, before its render context goes.
         /// </summary>
         internal void ReleaseKernelResources()

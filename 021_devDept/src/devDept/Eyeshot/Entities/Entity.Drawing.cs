@@ -112,6 +112,18 @@ namespace devDept.Eyeshot.Entities
             return GetPrimitiveTypeForFlat(data);
         }
 
+        /// <summary>Whether the entity has no shader of its own for its standard attributes: a block reference draws its block's entities, each with its own.</summary>
+        internal virtual bool ShaderForStandardAttributesIsNotSet()
+        {
+            return this is BlockReference;
+        }
+
+        /// <summary>The primitive the entity draws its standard attributes with: as in flat display mode.</summary>
+        internal virtual shaderPrimitiveType ShaderForStandardAttributes(DrawParams data)
+        {
+            return GetPrimitiveTypeForFlat(data);
+        }
+
         /// <summary>
         /// The colour a text is drawn in: the entity colour, the layer colour or the colour of the
         /// block reference above, as <see cref="ColorMethod"/> says.
