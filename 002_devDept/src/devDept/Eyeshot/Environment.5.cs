@@ -187,7 +187,7 @@ namespace devDept.Eyeshot
             if (currentDisplayMode == displayType.Wireframe && neededForSelection)
                 renderContext.SetState(rasterizerStateType.CullNoneSolidFill);
             else
-                SetMeshRasterizerState(GetCullingMode(activeViewport.DisplayMode), false);
+                UpdateRasterizerState(GetDisplayModeSettings(activeViewport.DisplayMode), false);
 
             if (selectionAction == SelectionPass.LabelSelection)
             {
@@ -209,13 +209,13 @@ namespace devDept.Eyeshot
                     cevParamsT = GetComputeEntitiesVisibilityParams(GetViewportIndex(activeViewport), entList);
 
                     if (contourSelectable)
-                        SilhouetteAndContourDrawRoutine_Selection(cevParamsT, false);
+                        ComputeEntitiesVisibility(cevParamsT, false);
                     else
-                        SilhouetteAndContourDrawRoutineNotSelectable_Selection(cevParamsT, false);
+                        ComputeVisibilityByViewport(cevParamsT, false);
                 }
 
                 if (selectionAction == SelectionPass.SelectByWindow)
-                    FillComputationBuffers(activeViewport);
+                    SetupPointRendering(activeViewport);
 
                 renderContext.SetColorWireframe(Color.White, false);
 
@@ -250,27 +250,27 @@ namespace devDept.Eyeshot
                 if (selectionAction == SelectionPass.LabelSelection || selectionAction == SelectionPass.SelectVisibleByLasso || selectionAction == SelectionPass.ManipulatorSelection)
                     currentDisplayMode = displayType.Shaded;
 
-                // The contour buffer is fed from depth/stencil around the draw. It is enabled here
-                // and turned off after the draw with the false argument.
+                // The store passes draw with the selection projection, switched on here and back
+                // after the draw with the false argument.
                 if (highlightAndStore)
-                    SetupContourBufferFromDepthStencil(activeViewport.Camera, true);
+                    SetCameraProjection(activeViewport.Camera, true);
 
                 if (currentDisplayMode == displayType.Wireframe)
                 {
                     switch (selectionAction)
                     {
                         case SelectionPass.SelectVisibleByWindow:
-                            del = DrawForSelectionEntity;
+                            del = DrawForSelectionEdgesCallback;
                             break;
                         case SelectionPass.SelectByWindow:
                             // For SelectByWindow the shaders are locked, so the per-entity shader
                             // changes made while drawing have no effect. They are unlocked after
                             // drawing on every non-label path.
                             renderContext.LockShaders(true);
-                            del = DrawForSelectionEntityNoColor;
+                            del = DrawForSelectionVerticesCallback;
                             break;
                         default:
-                            del = DrawForSelectionEntityNoColorAndNoMesh;
+                            del = DrawForSelectionWireframeCallback;
                             break;
                     }
 
@@ -283,19 +283,19 @@ namespace devDept.Eyeshot
                     switch (selectionAction)
                     {
                         case SelectionPass.SelectVisibleByBox:
-                            del = DrawForSelectionEntityWithColor;
+                            del = DrawForSelectionFacesCallback;
                             break;
                         case SelectionPass.SelectVisibleByWindow:
-                            del = DrawForSelectionEntity;
+                            del = DrawForSelectionEdgesCallback;
                             break;
                         case SelectionPass.SelectByWindow:
                             {
-                                del = DrawForSelectionEntityNoColor;
+                                del = DrawForSelectionVerticesCallback;
                                 renderContext.LockShaders(true);
                                 break;
                             }
                         default:
-                            del = DrawForSelectionEntityWithColorNoMesh;
+                            del = DrawForSelectionCallback;
                             break;
                     }
 
@@ -320,7 +320,7 @@ namespace devDept.Eyeshot
                 }
 
                 if (highlightAndStore)
-                    SetupContourBufferFromDepthStencil(activeViewport.Camera, false);
+                    SetCameraProjection(activeViewport.Camera, false);
 
                 Layers[0].Locked = lockLayer0;
                 // The map is read back from the params after drawing, because the callbacks fill
@@ -478,6 +478,15 @@ namespace devDept.Eyeshot
             {
                 suspendSelectionColor = value;
             }
+        }
+
+        /// <summary>
+        /// Switches the camera to the projection the store passes draw with, and back to the
+        /// normal one.
+        /// </summary>
+        private void SetCameraProjection(Camera camera, bool selected)
+        {
+            camera.SetProjectionMatrixType(selected ? Camera.projectionMatrixType.Vector : Camera.projectionMatrixType.Normal);
         }
 
         /// <summary>
