@@ -1275,6 +1275,17 @@ namespace devDept.Eyeshot
 			}
 		}
 
+		// Marks every limitStep-th column of the middle row of the image in the colour opposite to
+		// the fill, so the steps of the limit show under the text.
+		private static void DrawLimitStepPoints(Bitmap image, Color fillColor, int limitStep)
+		{
+			Color pointColor = Color.FromArgb(255, 255 - fillColor.R, 255 - fillColor.G, 255 - fillColor.B);
+			int y = image.Height / 2;
+
+			for (int x = 0; x < image.Width; x += limitStep)
+				image.SetPixel(x, y, pointColor);
+		}
+
 		#endregion helper methods used by Winform and WPF text drawing
 	}
 }

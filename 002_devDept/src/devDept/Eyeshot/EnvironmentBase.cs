@@ -673,7 +673,7 @@ namespace devDept.Eyeshot
 			CancelPendingOperations(true);
 			PrintDocument.PrintPage -= DrawPrintPage;
 			GetBackgroundElement().Dispose();
-			RingBuffer.GetInstance().ReleaseObject(this);
+			BackgroundTraversal.GetInstance().Release(this);
 			FreeGraphicsResources(false, true);
 			ClearBlocks(false);
 			ResetInternalState();
@@ -903,7 +903,7 @@ namespace devDept.Eyeshot
 			StopWork();
 
 			// unregister this view from ring buffer updates
-			RingBuffer.GetInstance().ReleaseObject(this);
+			BackgroundTraversal.GetInstance().Release(this);
 
 			FreeGraphicsResources(false, true);
 			ClearBlocks(true);
@@ -1156,6 +1156,22 @@ namespace devDept.Eyeshot
 			}
 		}
 #endif
+
+		/// <summary>
+		/// Sizes the surfaces the render context draws into to the control: the shadow maps and
+		/// the surfaces the scene is captured on.
+		/// </summary>
+		private void UpdateBackgroundStyle()
+		{
+			if (renderContext == null)
+				return;
+
+			ResizeShadowMaps();
+
+			// Capture surfaces are never made with a zero size.
+			if (GetClientWidth() > 0 && GetClientHeight() > 0)
+				renderContext.ResizeSurfacesForCapture(Size, AntiAliasing);
+		}
 
 		private void ResizeShadowMaps()
 		{
@@ -1656,6 +1672,33 @@ namespace devDept.Eyeshot
 				PaintExceptionIfAny(g);
 			}
 			g.Flush();
+		}
+#endif
+#if (WINFORMS)
+		/// <summary>
+		/// Draws the border of the control and its rounded corner images over the error panel; a
+		/// control docked to Fill gets neither.
+		/// </summary>
+		private void PaintExceptionIfAny(System.Drawing.Graphics g)
+		{
+			if (Dock == DockStyle.Fill)
+				return;
+
+			int r = buttonStyle.CornerRadius;
+
+			if (buttonStyle.Visible)
+			{
+				using (Pen pen = new Pen(devDept.Graphics.RenderContextUtility.ConvertColor(buttonStyle.HighlightColor)))
+					g.DrawRectangle(pen, 0, 0, GetClientWidth() - 1, GetClientHeight() - 1);
+			}
+
+			if (r > 0)
+			{
+				if (cornerUpperLeft != null) g.DrawImage(cornerUpperLeft, 0, 0);
+				if (cornerUpperRight != null) g.DrawImage(cornerUpperRight, GetClientWidth() - r, 0);
+				if (cornerLowerRight != null) g.DrawImage(cornerLowerRight, GetClientWidth() - r, GetClientHeight() - r);
+				if (cornerLowerLeft != null) g.DrawImage(cornerLowerLeft, 0, GetClientHeight() - r);
+			}
 		}
 #endif
 #endregion
