@@ -62,6 +62,13 @@ namespace devDept.Eyeshot
 			get { return controlData == null ? null : controlData.InstanceId.ToString(); }
 		}
 
+		/// <summary>
+		/// Gets or sets the settings of the simplified drawing used while the scene is too complex
+		/// to draw in full during navigation.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public TurboSettings Turbo { get; set; } = new TurboSettings();
+
 		internal int GetActiveViewportIndex()
 		{
 			return activeViewportIndex;
