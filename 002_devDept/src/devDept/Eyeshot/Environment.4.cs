@@ -72,7 +72,7 @@ namespace devDept.Eyeshot
 						{
 							// The selection buffer is refreshed before the polygon test, so
 							// visible-only picks read the current frame.
-							SelectionBufferUpdate(invert, vp, eventArgs, false);
+							CollectDeselectedItems(invert, vp, eventArgs, false);
 
 							switch (currentAction)
 							{
@@ -98,7 +98,7 @@ namespace devDept.Eyeshot
 					}
 					else
 					{
-						SelectionBufferUpdate(invert, vp, eventArgs, false);
+						CollectDeselectedItems(invert, vp, eventArgs, false);
 
 						// With no entities the buffer is still updated, but no box pick runs and
 						// no event is raised.
@@ -418,6 +418,16 @@ namespace devDept.Eyeshot
 				if (selectedItem.Item is IFaceSelectable faceSelectable && faceSelectable.IsAnyFaceSelected() == false)
 					faceSelectable.ClearFacesSelectionForAllInstances();
 			}
+		}
+
+		/// <summary>
+		/// The angle between adjacent triangle normals up to which a picked face of a mesh grows.
+		/// </summary>
+		private double faceSelectionTolerance = 0.5;
+
+		internal double GetFaceSelectionTolerance()
+		{
+			return faceSelectionTolerance;
 		}
 
 		private void RefreshSelectedFaces(Viewport vp, List<SelectedItem> addedItems)
