@@ -62,6 +62,13 @@ namespace devDept.Eyeshot
 			get { return controlData == null ? null : controlData.InstanceId.ToString(); }
 		}
 
+		/// <summary>
+		/// Gets or sets the settings of the simplified drawing used while the scene is too complex
+		/// to draw in full during navigation.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public TurboSettings Turbo { get; set; } = new TurboSettings();
+
 		internal int GetActiveViewportIndex()
 		{
 			return activeViewportIndex;
@@ -385,6 +392,22 @@ namespace devDept.Eyeshot
 			controlData.errorInPaint = true;
 		}
 
+		/// <summary>
+		/// Sets whether the paint failed; clearing it also drops the message and the graphics data
+		/// kept with the error.
+		/// </summary>
+		private void SetErrorInPaint(bool error)
+		{
+			controlData.errorInPaint = error;
+			if (!error)
+			{
+				hasRendererError = false;
+				rendererErrorMessage = null;
+				if (renderContext != null)
+					renderContext.GraphicsDataWithError = null;
+			}
+		}
+
 		internal bool HasVendorInformationString()
 		{
 			return !string.IsNullOrEmpty(RendererVendor);
@@ -657,7 +680,7 @@ namespace devDept.Eyeshot
 			CancelPendingOperations(true);
 			PrintDocument.PrintPage -= DrawPrintPage;
 			GetBackgroundElement().Dispose();
-			RingBuffer.GetInstance().ReleaseObject(this);
+			BackgroundTraversal.GetInstance().Release(this);
 			FreeGraphicsResources(false, true);
 			ClearBlocks(false);
 			ResetInternalState();
@@ -665,8 +688,8 @@ namespace devDept.Eyeshot
 			if (LayerCollection != null) LayerCollection.EndUpdate(null, false);
 			if (Materials != null) Materials.Clear();
 			if (TempEntities != null) TempEntities.Clear();
-			if (temporaryLabels != null) temporaryLabels.Clear();
-			if (imageCache != null) imageCache.FreeResources(false);
+			if (lineTypes != null) lineTypes.Clear();
+			if (textStyles != null) textStyles.Clear();
 			if (defaultTexture != null) defaultTexture.Dispose();
 
 			for (int i = 0; i < viewports.Count; i++)
@@ -887,7 +910,7 @@ namespace devDept.Eyeshot
 			StopWork();
 
 			// unregister this view from ring buffer updates
-			RingBuffer.GetInstance().ReleaseObject(this);
+			BackgroundTraversal.GetInstance().Release(this);
 
 			FreeGraphicsResources(false, true);
 			ClearBlocks(true);
@@ -903,9 +926,9 @@ namespace devDept.Eyeshot
 			ResetInternalState();
 
 			for (int i = 0; i < viewports.Count; i++)
-				viewports[i].ClearLayerStyles();
+				viewports[i].DisableGrid();
 
-			ResetActiveLayer(false);
+			SetErrorInPaint(false);
 
 		}
 
@@ -1101,8 +1124,8 @@ namespace devDept.Eyeshot
 					selectionChangedArgs = new SelectionChangedEventArgs(this);
 				}
 			}
-			sceneState = new SceneState();
-			viewState = new ViewState();
+			keyState = new ModifierKeyState();
+			mouseState = new MouseInputState();
 
 			cameraChangedTimer = new System.Timers.Timer(CameraChangedFrequency);
 			cameraChangedTimer.Elapsed += CameraChangedTimer_Elapsed;
@@ -1114,6 +1137,9 @@ namespace devDept.Eyeshot
 			ShowWarnings();
 			Logger.Instance.Trace(InstanceId, StringTable.GetString(-908595312));
 		}
+
+		private ModifierKeyState keyState;
+		private MouseInputState mouseState;
 
 		private void StartTracker()
 		{
@@ -1137,6 +1163,22 @@ namespace devDept.Eyeshot
 			}
 		}
 #endif
+
+		/// <summary>
+		/// Sizes the surfaces the render context draws into to the control: the shadow maps and
+		/// the surfaces the scene is captured on.
+		/// </summary>
+		private void UpdateBackgroundStyle()
+		{
+			if (renderContext == null)
+				return;
+
+			ResizeShadowMaps();
+
+			// Capture surfaces are never made with a zero size.
+			if (GetClientWidth() > 0 && GetClientHeight() > 0)
+				renderContext.ResizeSurfacesForCapture(Size, AntiAliasing);
+		}
 
 		private void ResizeShadowMaps()
 		{
@@ -1479,6 +1521,19 @@ namespace devDept.Eyeshot
 				bmp[i].Dispose();
 		}
 #endif
+		/// <summary>
+		/// Compiles the arrow head the environment entities are drawn with.
+		/// </summary>
+		private sealed class CompileCallbackHelper
+		{
+			public RenderContextBase renderContext;
+
+			internal void DrawEntity(RenderContextBase rc, object data)
+			{
+				renderContext.DrawLineStrip(new Point3D[] { new Point3D(-6.0, -3.0), new Point3D(0.0, 0.0), new Point3D(-6.0, 3.0) });
+			}
+		}
+
 		internal virtual void CompileEnvironmentEntities(RenderContextBase rc)
 		{
 			CompileCallbackHelper T = new CompileCallbackHelper();
@@ -1624,6 +1679,33 @@ namespace devDept.Eyeshot
 				PaintExceptionIfAny(g);
 			}
 			g.Flush();
+		}
+#endif
+#if (WINFORMS)
+		/// <summary>
+		/// Draws the border of the control and its rounded corner images over the error panel; a
+		/// control docked to Fill gets neither.
+		/// </summary>
+		private void PaintExceptionIfAny(System.Drawing.Graphics g)
+		{
+			if (Dock == DockStyle.Fill)
+				return;
+
+			int r = buttonStyle.CornerRadius;
+
+			if (buttonStyle.Visible)
+			{
+				using (Pen pen = new Pen(devDept.Graphics.RenderContextUtility.ConvertColor(buttonStyle.HighlightColor)))
+					g.DrawRectangle(pen, 0, 0, GetClientWidth() - 1, GetClientHeight() - 1);
+			}
+
+			if (r > 0)
+			{
+				if (cornerUpperLeft != null) g.DrawImage(cornerUpperLeft, 0, 0);
+				if (cornerUpperRight != null) g.DrawImage(cornerUpperRight, GetClientWidth() - r, 0);
+				if (cornerLowerRight != null) g.DrawImage(cornerLowerRight, GetClientWidth() - r, GetClientHeight() - r);
+				if (cornerLowerLeft != null) g.DrawImage(cornerLowerLeft, 0, GetClientHeight() - r);
+			}
 		}
 #endif
 #endregion
