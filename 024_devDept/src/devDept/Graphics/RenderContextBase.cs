@@ -567,6 +567,19 @@ namespace devDept.Graphics
 
 
 		/// <summary>
+		/// Makes a one-dimensional texture of the colors (a row one pixel high, lowest value first).
+		/// </summary>
+		public TextureBase CreateTexture1D(Color[] colors, textureFilteringFunctionType minFilter, textureFilteringFunctionType magFilter, bool mipmaps, bool repeat)
+		{
+			using (var bmp = new Bitmap(colors.Length, 1))
+			{
+				for (int i = 0; i < colors.Length; i++)
+					bmp.SetPixel(i, 0, colors[i]);
+				return CreateTexture2D(bmp, minFilter, magFilter, mipmaps, repeat, false, false);
+			}
+		}
+
+		/// <summary>
 		/// Makes a texture with linear filtering and mipmaps.
 		/// </summary>
 		public TextureBase CreateTexture2D(Bitmap bitmap)

@@ -38,6 +38,22 @@ namespace devDept.Eyeshot.Fem
 			rotationRestraints[2] = z;
 		}
 
+		/// <summary>Rotations about X, Y and Z of the first solution: the last three unknowns of
+		/// a 3D beam node; a 2D beam node has only Rz, its last unknown.</summary>
+		public double Rx { get { return Rotation(0); } }
+
+		public double Ry { get { return Rotation(1); } }
+
+		public double Rz { get { return Rotation(2); } }
+
+		private double Rotation(int axis)
+		{
+			double[] u = Unknowns[0];
+			if (u.Length >= 6)
+				return u[3 + axis];
+			return axis == 2 ? u[u.Length - 1] : 0;
+		}
+
 		public override object Clone()
 		{
 			return new NodeBeam(this);

@@ -471,7 +471,7 @@ namespace devDept.Eyeshot.Fem
 			}
 
 			List<Element> quads = new List<Element>();
-			quads.AddRange(fm.QuadMesh);
+			quads.AddRange(fm.Elements);
 
 			int width = r + 1;
 			// The grid nodes start at the old vertex count. For example, with r = 2 and s = 1,

@@ -475,7 +475,7 @@ namespace devDept.Eyeshot.Fem
 
             
             var elems = new List<Element>();
-            elems.AddRange(fm.acuk);
+            elems.AddRange(fm.Elements);
 
             var l = new Segment3D(fm.Vertices[Connection[0]], fm.Vertices[Connection[1]]);
             var l2 = new Segment3D(fm.Vertices[Connection[1]], fm.Vertices[Connection[2]]);

@@ -30,6 +30,13 @@ namespace devDept.Eyeshot.Fem
 			elFaces = new[] { new Face(new byte[] { 0, 1, 2, 3, 4, 5 }) };
 		}
 
+		/// <summary>
+		/// Corner, mid-side, corner, mid-side, corner, mid-side node indices, counterclockwise.
+		/// </summary>
+		public Tria6(int n1, int n2, int n3, int n4, int n5, int n6, Material mat) : this(new[] { n1, n2, n3, n4, n5, n6 }, mat)
+		{
+		}
+
 		protected Tria6(Tria6 another) : base(another) { }
 
 		public override object Clone()

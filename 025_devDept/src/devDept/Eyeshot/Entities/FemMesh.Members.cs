@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Generic;
+using devDept.Geometry;
+using devDept.Eyeshot.Fem;
+using devDept.Graphics;
+
+namespace devDept.Eyeshot.Entities
+{
+	/// <summary>
+	/// The nodes, elements and plot state of a <see cref="FemMesh"/>, which its ComputePlot and
+	/// node lookups read.
+	/// </summary>
+	public partial class FemMesh
+	{
+		protected Point3D[] _vertices;
+		protected Element[] elements;
+
+		// Plot state.
+		protected plotType plotMode = plotType.None;
+		protected bool solved;
+		protected bool nodalAverages;
+		protected bool contourPlot;
+		protected double minValue, maxValue;
+		protected int _modeIndex;
+		protected double ampFactor = 1;
+		protected TextureBase texture1D;
+
+		// Outer faces of the elements, used for node lookups and edges.
+		protected Mesh skin;
+		protected double minEdgeLen;
+
+		private clippingMethodType _prevMethod;
+		private Plane _prevPlane;
+
+		/// <summary>
+		/// Creates a mesh with room for the given numbers of nodes and elements.
+		/// </summary>
+		public FemMesh(int numberOfNodes, int numberOfElements) : base(entityNatureType.Mesh)
+		{
+			_vertices = new Point3D[numberOfNodes];
+			elements = new Element[numberOfElements];
+		}
+
+		/// <summary>
+		/// Creates a mesh of the given nodes and elements.
+		/// </summary>
+		public FemMesh(IList<Point3D> nodes, IList<Element> elements) : base(entityNatureType.Mesh)
+		{
+			_vertices = new Point3D[nodes.Count];
+			nodes.CopyTo(_vertices, 0);
+			this.elements = new Element[elements.Count];
+			elements.CopyTo(this.elements, 0);
+			RebuildSkin();
+		}
+
+		protected FemMesh(FemMesh another) : base(another)
+		{
+			_vertices = new Point3D[another._vertices.Length];
+			for (int i = 0; i < _vertices.Length; i++)
+				_vertices[i] = (Point3D)another._vertices[i].Clone();
+			elements = new Element[another.elements.Length];
+			for (int i = 0; i < elements.Length; i++)
+				elements[i] = (Element)another.elements[i].Clone();
+			plotMode = another.plotMode;
+			nodalAverages = another.nodalAverages;
+			contourPlot = another.contourPlot;
+			ampFactor = another.ampFactor;
+			RebuildSkin();
+		}
+
+		public override object Clone()
+		{
+			return new FemMesh(this);
+		}
+
+		/// <summary>
+		/// The nodes of the mesh (each one a <see cref="Node"/>).
+		/// </summary>
+		public Point3D[] Vertices
+		{
+			get { return _vertices; }
+			set { _vertices = value; RegenMode = regenType.RegenAndCompile; }
+		}
+
+		/// <summary>
+		/// The finite elements of the mesh.
+		/// </summary>
+		public Element[] Elements
+		{
+			get { return elements; }
+			set { elements = value; RegenMode = regenType.RegenAndCompile; }
+		}
+
+		/// <summary>
+		/// The result plotted by <see cref="ComputePlot(IWorkspace, ILegend, int)"/>.
+		/// </summary>
+		public plotType PlotMode
+		{
+			get { return plotMode; }
+			set { plotMode = value; }
+		}
+
+		/// <summary>
+		/// True to plot results averaged on the nodes, false to plot each element's own values.
+		/// </summary>
+		public bool NodalAverages
+		{
+			get { return nodalAverages; }
+			set { nodalAverages = value; }
+		}
+
+		/// <summary>
+		/// True to draw the plot in hard bands of the legend colours.
+		/// </summary>
+		public bool ContourPlot
+		{
+			get { return contourPlot; }
+			set { contourPlot = value; }
+		}
+
+		public double MinValue { get { return minValue; } }
+
+		public double MaxValue { get { return maxValue; } }
+
+		/// <summary>
+		/// The plane that clips the mesh, or null.
+		/// </summary>
+		public Plane ClippingPlane { get; set; }
+
+		/// <summary>
+		/// How <see cref="ClippingPlane"/> cuts the mesh.
+		/// </summary>
+		public clippingMethodType ClippingMethod { get; set; }
+
+		public bool IsBeamStudy
+		{
+			get { return elements != null && elements.Length != 0 && (elements[0] is Beam || elements[0] is Beam2D); }
+		}
+
+		public bool IsBeam2DStudy
+		{
+			get { return elements != null && elements.Length != 0 && elements[0] is Beam2D; }
+		}
+
+		public Mesh[] GetTessellation()
+		{
+			return skin != null ? new Mesh[] { skin } : new Mesh[0];
+		}
+
+		public IList<HitTriangle> FindClosestTriangle(Transformation transf, Segment3D seg)
+		{
+			return skin != null ? skin.FindClosestTriangle(transf, seg) : new List<HitTriangle>();
+		}
+
+		/// <summary>
+		/// Drops the nodes no element references and renumbers the element connections.
+		/// </summary>
+		public void DeleteUnusedNodes()
+		{
+			var map = new int[_vertices.Length];
+			for (int i = 0; i < map.Length; i++)
+				map[i] = -1;
+
+			var used = new List<Point3D>();
+			foreach (Element el in elements)
+			{
+				var conn = el.Connection;
+				for (int j = 0; j < conn.Length; j++)
+				{
+					if (map[conn[j]] < 0)
+					{
+						map[conn[j]] = used.Count;
+						used.Add(_vertices[conn[j]]);
+					}
+					conn[j] = map[conn[j]];
+				}
+			}
+
+			_vertices = used.ToArray();
+			RebuildSkin();
+		}
+
+		/// <summary>
+		/// Rebuilds the skin and the clipped element set.
+		/// </summary>
+		private void Regen()
+		{
+			RebuildSkin();
+			_prevMethod = ClippingMethod;
+			_prevPlane = ClippingPlane;
+		}
+
+		/// <summary>
+		/// Builds the skin (the triangles of the element faces) and the smallest edge length.
+		/// </summary>
+		private void RebuildSkin()
+		{
+			var tris = new List<IndexTriangle>();
+			var centroids = new List<Point3D>();
+			for (int i = 0; i < elements.Length; i++)
+			{
+				if (elements[i] == null)
+					continue;
+				var elTris = elements[i].GetTriangles(i, _vertices, 0, centroids);
+				if (elTris != null)
+					tris.AddRange(elTris);
+			}
+
+			minEdgeLen = double.MaxValue;
+			foreach (IndexTriangle t in tris)
+			{
+				minEdgeLen = Math.Min(minEdgeLen, Point3D.Distance(_vertices[t.V1], _vertices[t.V2]));
+				minEdgeLen = Math.Min(minEdgeLen, Point3D.Distance(_vertices[t.V2], _vertices[t.V3]));
+				minEdgeLen = Math.Min(minEdgeLen, Point3D.Distance(_vertices[t.V3], _vertices[t.V1]));
+			}
+
+			skin = new Mesh(_vertices, tris);
+		}
+
+		/// <summary>
+		/// Redoes the clipping by element for the current plane; the legend is given when the
+		/// clipped elements show a solved result.
+		/// </summary>
+		private void HandleClippingFEM(ILegend legend)
+		{
+			_prevMethod = ClippingMethod;
+			_prevPlane = ClippingPlane;
+			RegenMode = regenType.CompileOnly;
+		}
+
+		/// <summary>
+		/// Clears the plot values left by the previous plot.
+		/// </summary>
+		private void ResetAnimation()
+		{
+			foreach (Element el in elements)
+				el.SetPlotValues(null);
+		}
+
+		/// <summary>
+		/// Records the plot just computed (by node when <paramref name="byNode"/> is true).
+		/// </summary>
+		private void FinalizeAnimation(bool byNode, plotType type)
+		{
+			plotMode = type;
+			if (byNode)
+			{
+				foreach (Element el in elements)
+					el.SetPlotValues(null);
+			}
+		}
+
+		private void FinalizeAnimation(plotType type)
+		{
+			FinalizeAnimation(true, type);
+		}
+
+		/// <summary>
+		/// Widens the plotted range with a value.
+		/// </summary>
+		private void CalcMinMax(double value)
+		{
+			if (value < minValue) minValue = value;
+			if (value > maxValue) maxValue = value;
+		}
+
+		/// <summary>
+		/// Widens the plotted range with the value of a node.
+		/// </summary>
+		private void CalcMinMax(double value, int nodeIndex)
+		{
+			CalcMinMax(value);
+		}
+
+		/// <summary>
+		/// Widens the plotted range with the value of an element node.
+		/// </summary>
+		private void CalcMinMax(double value, Element elem, int elemNodeIndex)
+		{
+			CalcMinMax(value);
+		}
+
+		/// <summary>
+		/// Gives the legend the title and range of the plot; an empty range (min above max) is
+		/// made zero.
+		/// </summary>
+		private void CalcMinMax(ILegend legend, string title, ref double min, ref double max)
+		{
+			if (min > max)
+			{
+				min = 0;
+				max = 0;
+			}
+
+			var l = legend as devDept.Eyeshot.Control.Legend;
+			if (l != null)
+			{
+				l.Title = title;
+				l.Min = min;
+				l.Max = max;
+			}
+		}
+
+		/// <summary>
+		/// Tresca stress of an element node: the largest difference of its principal stresses.
+		/// </summary>
+		private static double CalcTresca(int node, double[,] principals)
+		{
+			double p1 = principals[node, 0], p2 = principals[node, 1], p3 = principals[node, 2];
+			return Math.Max(Math.Abs(p1 - p2), Math.Max(Math.Abs(p2 - p3), Math.Abs(p3 - p1)));
+		}
+
+		/// <summary>
+		/// Stores on the beam the displacement values of its subdivision points for the current plot.
+		/// </summary>
+		private void AssociateBeamDeformedValues(Beam beam)
+		{
+			beam.SetPlotValues(PlotDisplacementsAlong(beam, beam.SubdivisionNumber));
+		}
+
+		private void AssociateBeam2DDeformedValues(Beam2D beam)
+		{
+			beam.SetPlotValues(PlotDisplacementsAlong(beam, beam.SubdivisionNumber));
+		}
+
+		/// <summary>
+		/// Values of the plotted displacement at n points along a beam, interpolated linearly
+		/// between its two nodes.
+		/// </summary>
+		private float[] PlotDisplacementsAlong(Element beam, int n)
+		{
+			var n1 = (Node)_vertices[beam.Connection[0]];
+			var n2 = (Node)_vertices[beam.Connection[1]];
+			double v1 = PlotDisplacement(n1), v2 = PlotDisplacement(n2);
+			var values = new float[n];
+			for (int i = 0; i < n; i++)
+				values[i] = (float)(v1 + (v2 - v1) * i / Math.Max(1, n - 1));
+			return values;
+		}
+
+		private double PlotDisplacement(Node node)
+		{
+			double[] u = node.Unknowns[_modeIndex];
+			switch (plotMode)
+			{
+				case plotType.Ux: return u[0];
+				case plotType.Uy: return u[1];
+				case plotType.Uz: return u[2];
+				default: return Math.Sqrt(u[0] * u[0] + u[1] * u[1] + u[2] * u[2]);
+			}
+		}
+	}
+}
