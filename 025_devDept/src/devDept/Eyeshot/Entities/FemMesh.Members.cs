@@ -12,8 +12,8 @@ namespace devDept.Eyeshot.Entities
 	/// </summary>
 	public partial class FemMesh
 	{
-		protected Point3D[] _vertices;
-		protected Element[] elements;
+		protected internal Point3D[] _vertices;
+		protected internal Element[] elements;
 
 		// Plot state.
 		protected plotType plotMode = plotType.None;
@@ -131,6 +131,22 @@ namespace devDept.Eyeshot.Entities
 		/// How <see cref="ClippingPlane"/> cuts the mesh.
 		/// </summary>
 		public clippingMethodType ClippingMethod { get; set; }
+
+		/// <summary>
+		/// Number of dimensions of the elements (2 or 3).
+		/// </summary>
+		public int NumberOfDimensions
+		{
+			get { return elements[0].NumberOfDimensions; }
+		}
+
+		/// <summary>
+		/// Number of degrees of freedom of each node.
+		/// </summary>
+		public int NumberOfDegreesOfFreedom
+		{
+			get { return elements[0].NumberOfDofPerNode; }
+		}
 
 		public bool IsBeamStudy
 		{
