@@ -24,6 +24,11 @@ namespace devDept.Eyeshot.Translators
 		// passed in belongs to the caller and stays open.
 		private bool ownsStream;
 
+		/// <summary>
+		/// Messages of the errors met while reading.
+		/// </summary>
+		protected System.Text.StringBuilder errorLog = new System.Text.StringBuilder();
+
 		protected ReadFileAsync(Stream stream)
 		{
 			this.stream = stream;

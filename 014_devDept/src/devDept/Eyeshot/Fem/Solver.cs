@@ -81,7 +81,7 @@ namespace devDept.Eyeshot.Fem
             // owns equations 12, 13 and 14.
             for (int j = 0; j <= maxNodeNum; j++)
             {
-                Node node = (Node)femMesh.Nodes[j];
+                Node node = (Node)femMesh.Vertices[j];
 
                 if (node.Restrained)
                 {
@@ -227,7 +227,7 @@ namespace devDept.Eyeshot.Fem
                 if (equations[i].Restrained)
                 {
                     // Reactions are kept per node, indexed by the local DOF component.
-                    Node n = (Node)femMesh.Nodes[i / numberOfDegreesOfFreedom];
+                    Node n = (Node)femMesh.Vertices[i / numberOfDegreesOfFreedom];
 
                     if (n.Reactions == null)
                     {

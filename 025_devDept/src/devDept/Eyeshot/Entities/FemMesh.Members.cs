@@ -29,6 +29,10 @@ namespace devDept.Eyeshot.Entities
 		protected Mesh skin;
 		protected double minEdgeLen;
 
+		// Outcome of the last iterative solution.
+		internal bool _converged;
+		internal int _iterations;
+
 		private clippingMethodType _prevMethod;
 		private Plane _prevPlane;
 
