@@ -25,9 +25,10 @@ namespace devDept.Eyeshot.Entities
 		protected double ampFactor = 1;
 		protected TextureBase texture1D;
 
-		// Outer faces of the elements, used for node lookups and edges.
-		protected Mesh skin;
-		protected double minEdgeLen;
+		// Triangles of the element faces and the smallest of their edges, built on first use
+		// after the nodes or elements change.
+		private Mesh _skin;
+		private double _minEdgeLen;
 
 		// Outcome of the last iterative solution.
 		internal bool _converged;
@@ -54,7 +55,6 @@ namespace devDept.Eyeshot.Entities
 			nodes.CopyTo(_vertices, 0);
 			this.elements = new Element[elements.Count];
 			elements.CopyTo(this.elements, 0);
-			RebuildSkin();
 		}
 
 		protected FemMesh(FemMesh another) : base(another)
@@ -69,7 +69,6 @@ namespace devDept.Eyeshot.Entities
 			nodalAverages = another.nodalAverages;
 			contourPlot = another.contourPlot;
 			ampFactor = another.ampFactor;
-			RebuildSkin();
 		}
 
 		public override object Clone()
@@ -83,7 +82,7 @@ namespace devDept.Eyeshot.Entities
 		public Point3D[] Vertices
 		{
 			get { return _vertices; }
-			set { _vertices = value; RegenMode = regenType.RegenAndCompile; }
+			set { _vertices = value; _skin = null; RegenMode = regenType.RegenAndCompile; }
 		}
 
 		/// <summary>
@@ -92,7 +91,7 @@ namespace devDept.Eyeshot.Entities
 		public Element[] Elements
 		{
 			get { return elements; }
-			set { elements = value; RegenMode = regenType.RegenAndCompile; }
+			set { elements = value; _skin = null; RegenMode = regenType.RegenAndCompile; }
 		}
 
 		/// <summary>
@@ -164,12 +163,12 @@ namespace devDept.Eyeshot.Entities
 
 		public Mesh[] GetTessellation()
 		{
-			return skin != null ? new Mesh[] { skin } : new Mesh[0];
+			return new Mesh[] { skin };
 		}
 
 		public IList<HitTriangle> FindClosestTriangle(Transformation transf, Segment3D seg)
 		{
-			return skin != null ? skin.FindClosestTriangle(transf, seg) : new List<HitTriangle>();
+			return skin.FindClosestTriangle(transf, seg);
 		}
 
 		/// <summary>
@@ -197,7 +196,7 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			_vertices = used.ToArray();
-			RebuildSkin();
+			_skin = null;
 		}
 
 		/// <summary>
@@ -205,9 +204,29 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		private void Regen()
 		{
-			RebuildSkin();
+			_skin = null;
 			_prevMethod = ClippingMethod;
 			_prevPlane = ClippingPlane;
+		}
+
+		protected Mesh skin
+		{
+			get
+			{
+				if (_skin == null)
+					RebuildSkin();
+				return _skin;
+			}
+		}
+
+		protected double minEdgeLen
+		{
+			get
+			{
+				if (_skin == null)
+					RebuildSkin();
+				return _minEdgeLen;
+			}
 		}
 
 		/// <summary>
@@ -216,25 +235,24 @@ namespace devDept.Eyeshot.Entities
 		private void RebuildSkin()
 		{
 			var tris = new List<IndexTriangle>();
-			var centroids = new List<Point3D>();
 			for (int i = 0; i < elements.Length; i++)
 			{
 				if (elements[i] == null)
 					continue;
-				var elTris = elements[i].GetTriangles(i, _vertices, 0, centroids);
+				var elTris = elements[i].GetTriangles(i, _vertices, 0, null);
 				if (elTris != null)
 					tris.AddRange(elTris);
 			}
 
-			minEdgeLen = double.MaxValue;
+			_minEdgeLen = double.MaxValue;
 			foreach (IndexTriangle t in tris)
 			{
-				minEdgeLen = Math.Min(minEdgeLen, Point3D.Distance(_vertices[t.V1], _vertices[t.V2]));
-				minEdgeLen = Math.Min(minEdgeLen, Point3D.Distance(_vertices[t.V2], _vertices[t.V3]));
-				minEdgeLen = Math.Min(minEdgeLen, Point3D.Distance(_vertices[t.V3], _vertices[t.V1]));
+				_minEdgeLen = Math.Min(_minEdgeLen, Point3D.Distance(_vertices[t.V1], _vertices[t.V2]));
+				_minEdgeLen = Math.Min(_minEdgeLen, Point3D.Distance(_vertices[t.V2], _vertices[t.V3]));
+				_minEdgeLen = Math.Min(_minEdgeLen, Point3D.Distance(_vertices[t.V3], _vertices[t.V1]));
 			}
 
-			skin = new Mesh(_vertices, tris);
+			_skin = new Mesh(_vertices, tris);
 		}
 
 		/// <summary>
@@ -248,11 +266,17 @@ namespace devDept.Eyeshot.Entities
 			RegenMode = regenType.CompileOnly;
 		}
 
+		// The plot the last ComputePlot finished: its type and whether its values sit on the
+		// nodes (true) or on the element nodes (false).
+		private plotType _animationPlot = plotType.None;
+		private bool _animationByNode;
+
 		/// <summary>
 		/// Clears the plot values left by the previous plot.
 		/// </summary>
 		private void ResetAnimation()
 		{
+			_animationPlot = plotType.None;
 			foreach (Element el in elements)
 				el.SetPlotValues(null);
 		}
@@ -262,12 +286,8 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		private void FinalizeAnimation(bool byNode, plotType type)
 		{
-			plotMode = type;
-			if (byNode)
-			{
-				foreach (Element el in elements)
-					el.SetPlotValues(null);
-			}
+			_animationPlot = type;
+			_animationByNode = byNode;
 		}
 
 		private void FinalizeAnimation(plotType type)
