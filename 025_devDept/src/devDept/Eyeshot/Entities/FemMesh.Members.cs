@@ -22,7 +22,6 @@ namespace devDept.Eyeshot.Entities
 		protected bool contourPlot;
 		protected double minValue, maxValue;
 		protected int _modeIndex;
-		protected double ampFactor = 1;
 		protected TextureBase texture1D;
 
 		// Triangles of the element faces and the smallest of their edges, built on first use
@@ -68,7 +67,6 @@ namespace devDept.Eyeshot.Entities
 			plotMode = another.plotMode;
 			nodalAverages = another.nodalAverages;
 			contourPlot = another.contourPlot;
-			ampFactor = another.ampFactor;
 		}
 
 		public override object Clone()
@@ -120,10 +118,6 @@ namespace devDept.Eyeshot.Entities
 			get { return contourPlot; }
 			set { contourPlot = value; }
 		}
-
-		public double MinValue { get { return minValue; } }
-
-		public double MaxValue { get { return maxValue; } }
 
 		/// <summary>
 		/// The plane that clips the mesh, or null.
