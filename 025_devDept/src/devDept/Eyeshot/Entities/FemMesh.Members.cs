@@ -345,42 +345,46 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// Stores on the beam the displacement values of its subdivision points for the current plot.
+		/// Stores on the beam the plotted displacement (Ux, Uy, Uz or its length) at its
+		/// subdivision points, along its deformed shape.
 		/// </summary>
 		private void AssociateBeamDeformedValues(Beam beam)
 		{
-			beam.SetPlotValues(PlotDisplacementsAlong(beam, beam.SubdivisionNumber));
+			beam.GetLocalAxes(_vertices, out var x, out var v, out var w, out double length);
+			int n = beam.SubdivisionNumber;
+			var values = new float[n];
+			for (int i = 0; i < n; i++)
+			{
+				double[] d = beam.CalcDisplacementsAlongTheBeam(_vertices, length * i / (n - 1), _modeIndex);
+				values[i] = (float)PlotDisplacement(x * d[0] + v * d[1] + w * d[2]);
+			}
+			beam.SetPlotValues(values);
 		}
 
 		private void AssociateBeam2DDeformedValues(Beam2D beam)
 		{
-			beam.SetPlotValues(PlotDisplacementsAlong(beam, beam.SubdivisionNumber));
-		}
-
-		/// <summary>
-		/// Values of the plotted displacement at n points along a beam, interpolated linearly
-		/// between its two nodes.
-		/// </summary>
-		private float[] PlotDisplacementsAlong(Element beam, int n)
-		{
-			var n1 = (Node)_vertices[beam.Connection[0]];
-			var n2 = (Node)_vertices[beam.Connection[1]];
-			double v1 = PlotDisplacement(n1), v2 = PlotDisplacement(n2);
+			var x = new Vector3D(_vertices[beam.Connection[0]], _vertices[beam.Connection[1]]);
+			double length = x.Length;
+			x.Normalize();
+			var y = new Vector3D(-x.Y, x.X, 0);
+			int n = beam.SubdivisionNumber;
 			var values = new float[n];
 			for (int i = 0; i < n; i++)
-				values[i] = (float)(v1 + (v2 - v1) * i / Math.Max(1, n - 1));
-			return values;
+			{
+				double[] d = beam.CalcDisplacementsAlongTheBeam(_vertices, length * i / (n - 1), _modeIndex);
+				values[i] = (float)PlotDisplacement(x * d[0] + y * d[1]);
+			}
+			beam.SetPlotValues(values);
 		}
 
-		private double PlotDisplacement(Node node)
+		private double PlotDisplacement(Vector3D u)
 		{
-			double[] u = node.Unknowns[_modeIndex];
 			switch (plotMode)
 			{
-				case plotType.Ux: return u[0];
-				case plotType.Uy: return u[1];
-				case plotType.Uz: return u[2];
-				default: return Math.Sqrt(u[0] * u[0] + u[1] * u[1] + u[2] * u[2]);
+				case plotType.Ux: return u.X;
+				case plotType.Uy: return u.Y;
+				case plotType.Uz: return u.Z;
+				default: return u.Length;
 			}
 		}
 	}

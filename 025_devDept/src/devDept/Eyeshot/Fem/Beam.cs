@@ -68,6 +68,23 @@ namespace devDept.Eyeshot.Fem
 			return local;
 		}
 
+		/// <summary>
+		/// Displacement at distance t from the first node, in local axes (along X, V and W): linear
+		/// along the axis, cubic (Hermite) across it.
+		/// </summary>
+		public double[] CalcDisplacementsAlongTheBeam(Point3D[] nodes, double t, int mode = 0)
+		{
+			double[] loc = CalcDeformedLocalUnknowns(nodes, mode, out double l);
+			double s = t / l, s2 = s * s, s3 = s2 * s;
+			double n1 = 1 - 3 * s2 + 2 * s3, n2 = l * (s - 2 * s2 + s3), n3 = 3 * s2 - 2 * s3, n4 = l * (s3 - s2);
+			return new[]
+			{
+				(1 - s) * loc[0] + s * loc[6],
+				n1 * loc[1] + n2 * loc[5] + n3 * loc[7] + n4 * loc[11],
+				n1 * loc[2] - n2 * loc[4] + n3 * loc[8] - n4 * loc[10]
+			};
+		}
+
 		/// <summary>Axial force: E A times the axial strain (constant along the beam).</summary>
 		public double LocalAxisForce(double[] loc, double x, double l, double l2, double l3, double sectionArea)
 		{

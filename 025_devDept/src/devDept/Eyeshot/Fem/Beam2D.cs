@@ -30,16 +30,31 @@ namespace devDept.Eyeshot.Fem
 		/// Unknowns of the first solution in local axes (axial, transverse, rotation of each node)
 		/// and the beam length.
 		/// </summary>
-		private double[] LocalUnknowns(Point3D[] vertices, out double length)
+		private double[] LocalUnknowns(Point3D[] vertices, out double length, int mode = 0)
 		{
 			var axis = new Vector3D(vertices[Connection[0]], vertices[Connection[1]]);
 			length = axis.Length;
 			double c = axis.X / length, s = axis.Y / length;
-			double[] u = GetDisplacements(vertices);
+			double[] u = GetDisplacements(vertices, mode);
 			return new[]
 			{
 				c * u[0] + s * u[1], -s * u[0] + c * u[1], u[2],
 				c * u[3] + s * u[4], -s * u[3] + c * u[4], u[5]
+			};
+		}
+
+		/// <summary>
+		/// Displacement at distance t from the first node, in local axes (along the beam and across
+		/// it, in the XY plane): linear along the axis, cubic (Hermite) across it.
+		/// </summary>
+		public double[] CalcDisplacementsAlongTheBeam(Point3D[] nodes, double t, int mode = 0)
+		{
+			double[] loc = LocalUnknowns(nodes, out double l, mode);
+			double s = t / l, s2 = s * s, s3 = s2 * s;
+			return new[]
+			{
+				(1 - s) * loc[0] + s * loc[3],
+				(1 - 3 * s2 + 2 * s3) * loc[1] + l * (s - 2 * s2 + s3) * loc[2] + (3 * s2 - 2 * s3) * loc[4] + l * (s3 - s2) * loc[5]
 			};
 		}
 
