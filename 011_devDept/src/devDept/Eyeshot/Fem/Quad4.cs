@@ -489,7 +489,7 @@ namespace devDept.Eyeshot.Fem
 			}
 
 			fm.Vertices = vertices.ToArray();
-			// fm.Elements is replaced by fm.QuadMesh plus the new grid quads.
+			// fm.Elements is replaced by its previous elements plus the new grid quads.
 			fm.Elements = quads.ToArray();
 		}
 
