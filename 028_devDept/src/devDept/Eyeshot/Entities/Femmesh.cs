@@ -10,17 +10,6 @@ namespace devDept.Eyeshot.Entities
 	#region FemMesh
 	public partial class FemMesh : Entity, IFace
 	{
-		internal Fem.Element[] elements;
-
-		/// <summary>
-		/// Gets or sets the finite elements of the mesh (their node indices point into <see cref="Entity.Vertices"/>).
-		/// </summary>
-		public Fem.Element[] Elements
-		{
-			get { return elements; }
-			set { elements = value; }
-		}
-
 		/// <summary>
 		/// Get the nodes associated to a Brep.Face.
 		/// </summary>
