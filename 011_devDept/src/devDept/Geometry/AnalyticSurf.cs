@@ -93,18 +93,18 @@ namespace devDept.Geometry
 		public ICurve Directrix;
 
 		/// <summary>Direction and length of the move.</summary>
-		public Vector3D Direction;
+		public Vector3D Generatrix;
 
 		public TabulatedSurf(ICurve directrix, Vector3D direction, int index) : base(index)
 		{
 			Directrix = directrix;
-			Direction = direction;
+			Generatrix = direction;
 		}
 
 		/// <inheritdoc />
 		public override object Clone()
 		{
-			return new TabulatedSurf(Directrix == null ? null : (ICurve)((Entity)Directrix).Clone(), (Vector3D)Direction.Clone(), Index);
+			return new TabulatedSurf(Directrix == null ? null : (ICurve)((Entity)Directrix).Clone(), (Vector3D)Generatrix.Clone(), Index);
 		}
 	}
 

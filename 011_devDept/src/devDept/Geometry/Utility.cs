@@ -29,6 +29,9 @@ namespace devDept.Geometry
 		/// <summary>Values smaller than this count as zero.</summary>
 		public const double ZeroTolerance = 1e-12;
 
+		/// <summary>Tolerance of 1e-9.</summary>
+		public const double TOL9 = 1e-9;
+
 		/// <summary>The shortest parameter domain a curve is given.</summary>
 		public const double DomainTolerance = 1e-9;
 

@@ -132,6 +132,17 @@ namespace devDept.Eyeshot
             SetRotation(Camera.LookingAlong(direction, upVector), fit, animate, margin, selectedOnly);
         }
 
+        /// <summary>
+        /// Looks along <paramref name="direction"/> with <paramref name="upVector"/> up; <paramref name="fit"/> zooms to <paramref name="entities"/>.
+        /// </summary>
+        public void SetView(Vector3D direction, Vector3D upVector, bool fit, bool animate, int margin, bool selectedOnly, IList<Entity> entities)
+        {
+            SetRotation(Camera.LookingAlong(direction, upVector), false, animate, margin, selectedOnly);
+
+            if (fit && entities != null)
+                ZoomFit(entities, selectedOnly, false, Zoom != null ? Zoom.PerspectiveFitMode : Camera.perspectiveFitType.Quick, false, false, margin, animate, true, false);
+        }
+
         private void SetRotation(Quaternion rotation, bool fit, bool animate, int margin, bool selectedOnly)
         {
             if (rotation == null)

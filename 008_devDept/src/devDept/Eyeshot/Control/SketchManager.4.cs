@@ -59,8 +59,8 @@ namespace devDept.Eyeshot.Control
 		public Point[] AddEllipse(Ellipse ellipse)
 		{
 			Point2D center = SketchPlane.Project(ellipse.Center);
-			Vector2D majorAxis = SketchPlane.Project(((devDept.Eyeshot.Entities.PlanarEntity)ellipse).Plane.AxisX);
-			Vector2D minorAxis = SketchPlane.Project(((devDept.Eyeshot.Entities.PlanarEntity)ellipse).Plane.AxisY);
+			Vector2D majorAxis = SketchEntity.Sketch.ProjectAxis(ellipse.Plane.AxisX);
+			Vector2D minorAxis = SketchEntity.Sketch.ProjectAxis(ellipse.Plane.AxisY);
 
 			GConstraint.SketchEllipse sketchEllipse = SketchEntity.Sketch.AddEllipse(center.X, center.Y, ellipse.RadiusX, ellipse.RadiusY, majorAxis, minorAxis);
 

@@ -20,8 +20,8 @@ namespace devDept.Eyeshot.Control
 		Camera savedCamera;
 		Plane savedGridPlane;
 		Point2D savedGridMax;
-		System.Windows.Media.Brush savedAxisXBrush;
-		System.Windows.Media.Brush savedAxisYBrush;
+		System.Drawing.Color savedAxisXBrush;
+		System.Drawing.Color savedAxisYBrush;
 		bool savedGridLighting;
 		int fitMargin;
 		zoomFitType zoomFitMode;
@@ -412,8 +412,8 @@ namespace devDept.Eyeshot.Control
 			savedGridLighting = design.ActiveViewport.Grid.Lighting;
 
 			design.ActiveViewport.Grid.Plane = SketchEntity.Plane.Clone() as Plane;
-			design.ActiveViewport.Grid.ColorAxisX = System.Windows.Media.Brushes.Red;
-			design.ActiveViewport.Grid.ColorAxisY = System.Windows.Media.Brushes.Green;
+			design.ActiveViewport.Grid.ColorAxisX = System.Drawing.Color.Red;
+			design.ActiveViewport.Grid.ColorAxisY = System.Drawing.Color.Green;
 			design.ActiveViewport.Grid.Lighting = true;
 
 			if(design.CurrentTransformation != null)
@@ -427,7 +427,7 @@ namespace devDept.Eyeshot.Control
 
 				if(SketchEntity.Parent.BoxMin == null)
 				{
-					SketchEntity.Parent.Regen(design.GetVisualRefinementDeviation());
+					SketchEntity.Parent.Regen(design.GetVisualRefinement());
 				}
 
 				design.ActiveViewport.Grid.Max = new Point2D(SketchEntity.Parent.BoxSize.Max, SketchEntity.Parent.BoxSize.Max);

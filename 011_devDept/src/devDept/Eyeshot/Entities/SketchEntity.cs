@@ -32,6 +32,12 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>The display entity of each sketch curve that is not a point, in sketch order.</summary>
 		internal List<Entity> curveList = new List<Entity>();
 
+		/// <summary>A sketch entity showing the given sketch, on its plane.</summary>
+		public SketchEntity(Sketch sketch) : this(sketch.SketchPlane)
+		{
+			Sketch = sketch;
+		}
+
 		/// <summary>
 		/// Creates an empty sketch on the given plane.
 		/// </summary>

@@ -262,6 +262,13 @@ namespace devDept.Geometry.ConstraintSolver
             SetPosition(q.X, q.Y);
         }
 
+        /// <summary>Moves the point to the origin of the sketch plane and fixes it there.</summary>
+        public void FixToOrigin(out PointFixedConstraint fix)
+        {
+            SetPosition(0, 0);
+            fix = new PointFixedConstraint(GetDocument(), this);
+        }
+
         /// <summary>The point in the coordinates of the sketch plane.</summary>
         public Point2D PlanePosition => new Point2D(X.GetValue(), Y.GetValue());
 
