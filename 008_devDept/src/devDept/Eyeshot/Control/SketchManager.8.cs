@@ -151,7 +151,7 @@ namespace devDept.Eyeshot.Control
         {
             var lengthConstraint = value >= 0.0 ? SketchEntity.Sketch.AddConstraintLength(GetSketchCurve(line), value) : SketchEntity.Sketch.AddConstraintLength(GetSketchCurve(line));
             lengthConstraint.Reference = reference;
-            UtilityEx.apry(SketchPlane, line, out var axisEqPlane1);
+            UtilityEx.GetDimensionPlaneFromSketchLine(SketchPlane, line, out var axisEqPlane1);
             // Without a given position, the dimension line sits one label height off the line's
             // midpoint along the plane's Y axis.
             var p1 = dimLinePos == null ? line.MidPoint + GetLabelHeight() * axisEqPlane1.AxisY : SketchPlane.PointAt(dimLinePos);

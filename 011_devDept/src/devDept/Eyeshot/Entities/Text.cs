@@ -83,6 +83,7 @@ namespace devDept.Eyeshot.Entities
             Height = another.Height;
             Alignment = another.Alignment;
             StyleName = another.StyleName;
+            WidthFactor = another.WidthFactor;
         }
 
         /// <summary>The text shown.</summary>
@@ -93,6 +94,9 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>Which point of the text box the insertion point stands for.</summary>
         public alignmentType Alignment { get; set; }
+
+        /// <summary>Width of the characters relative to their height (1 keeps the font's own width).</summary>
+        public double WidthFactor { get; set; } = 1;
 
         /// <summary>Name of the text style; empty for the default one.</summary>
         public string StyleName { get; set; }

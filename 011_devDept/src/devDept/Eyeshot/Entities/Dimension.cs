@@ -1,0 +1,146 @@
+using System;
+using System.Globalization;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot.Entities
+{
+    /// <summary>
+    /// The base of the dimension entities: the measured value written at the dimension line
+    /// position, with the two extension lines starting at the measured points.
+    /// </summary>
+    [Serializable]
+    public abstract class Dimension : Text
+    {
+        private Point3D extLine1, extLine2, dimLinePosition;
+
+        protected Dimension(Plane plane, Point3D extLine1, Point3D extLine2, Point3D dimLinePosition, double textHeight)
+            : base(plane, dimLinePosition, string.Empty, textHeight, alignmentType.BottomCenter)
+        {
+            this.extLine1 = (Point3D)extLine1.Clone();
+            this.extLine2 = (Point3D)extLine2.Clone();
+            this.dimLinePosition = (Point3D)dimLinePosition.Clone();
+        }
+
+        protected Dimension(Dimension another) : base(another)
+        {
+            extLine1 = (Point3D)another.extLine1.Clone();
+            extLine2 = (Point3D)another.extLine2.Clone();
+            dimLinePosition = (Point3D)another.dimLinePosition.Clone();
+        }
+
+        /// <summary>Start of the first extension line (the first measured point).</summary>
+        public Point3D ExtLine1
+        {
+            get { return extLine1; }
+            set { extLine1 = value; }
+        }
+
+        /// <summary>Start of the second extension line (the second measured point).</summary>
+        public Point3D ExtLine2
+        {
+            get { return extLine2; }
+            set { extLine2 = value; }
+        }
+
+        /// <summary>Where the dimension line and its text are placed.</summary>
+        public Point3D DimLinePosition
+        {
+            get { return dimLinePosition; }
+            set { dimLinePosition = value; }
+        }
+
+        /// <summary>The measured value.</summary>
+        public abstract double Value { get; }
+
+        /// <summary>Writes the measured value as the text.</summary>
+        protected void UpdateText()
+        {
+            TextString = Value.ToString("0.###", CultureInfo.InvariantCulture);
+        }
+
+        public override void TransformBy(Transformation xform)
+        {
+            base.TransformBy(xform);
+            extLine1.TransformBy(xform);
+            extLine2.TransformBy(xform);
+            dimLinePosition.TransformBy(xform);
+        }
+    }
+
+    /// <summary>The distance of two points measured along the X axis of the dimension plane.</summary>
+    [Serializable]
+    public class LinearDim : Dimension
+    {
+        public LinearDim(Plane plane, Point3D extLine1, Point3D extLine2, Point3D dimLinePosition, double textHeight)
+            : base(plane, extLine1, extLine2, dimLinePosition, textHeight)
+        {
+            UpdateText();
+        }
+
+        protected LinearDim(LinearDim another) : base(another)
+        {
+        }
+
+        public override double Value => Math.Abs(Vector3D.Dot(new Vector3D(ExtLine1, ExtLine2), Plane.AxisX));
+
+        public override object Clone()
+        {
+            return new LinearDim(this);
+        }
+    }
+
+    /// <summary>The radius of a circle or arc, measured from the center towards a point on the curve.</summary>
+    [Serializable]
+    public class RadialDim : Dimension
+    {
+        public RadialDim(Circle circle, Point3D dimLinePosition, double textHeight)
+            : base(circle.Plane, circle.Center, PointOnCircle(circle, dimLinePosition, 1), dimLinePosition, textHeight)
+        {
+            UpdateText();
+        }
+
+        protected RadialDim(RadialDim another) : base(another)
+        {
+        }
+
+        public override double Value => Point3D.Distance(ExtLine1, ExtLine2);
+
+        /// <summary>
+        /// The point of the circle in the direction of position from the center (side 1) or
+        /// opposite to it (side -1).
+        /// </summary>
+        internal static Point3D PointOnCircle(Circle circle, Point3D position, int side)
+        {
+            Vector3D direction = new Vector3D(circle.Center, position);
+            direction.Normalize();
+            return circle.Center + side * circle.Radius * direction;
+        }
+
+        public override object Clone()
+        {
+            return new RadialDim(this);
+        }
+    }
+
+    /// <summary>The diameter of a circle, measured across it through the center.</summary>
+    [Serializable]
+    public class DiametricDim : Dimension
+    {
+        public DiametricDim(Circle circle, Point3D dimLinePosition, double textHeight)
+            : base(circle.Plane, RadialDim.PointOnCircle(circle, dimLinePosition, -1), RadialDim.PointOnCircle(circle, dimLinePosition, 1), dimLinePosition, textHeight)
+        {
+            UpdateText();
+        }
+
+        protected DiametricDim(DiametricDim another) : base(another)
+        {
+        }
+
+        public override double Value => Point3D.Distance(ExtLine1, ExtLine2);
+
+        public override object Clone()
+        {
+            return new DiametricDim(this);
+        }
+    }
+}
