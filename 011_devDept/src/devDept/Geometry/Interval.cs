@@ -43,6 +43,9 @@ namespace devDept.Geometry
 		/// <summary>True when t1 is greater than t0.</summary>
 		public bool IsIncreasing => t1 > t0;
 
+		/// <summary>True when the interval spans a full turn (2 pi), within the domain tolerance.</summary>
+		public bool IsTwoPI => Math.Abs(Math.Abs(Length) - 2 * Math.PI) <= Utility.DomainTolerance;
+
 		/// <summary>True when t1 is smaller than t0.</summary>
 		public bool IsDecreasing => t1 < t0;
 

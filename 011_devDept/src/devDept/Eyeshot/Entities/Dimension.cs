@@ -19,6 +19,7 @@ namespace devDept.Eyeshot.Entities
             this.extLine1 = (Point3D)extLine1.Clone();
             this.extLine2 = (Point3D)extLine2.Clone();
             this.dimLinePosition = (Point3D)dimLinePosition.Clone();
+            ArrowheadSize = textHeight;
         }
 
         protected Dimension(Dimension another) : base(another)
@@ -26,6 +27,7 @@ namespace devDept.Eyeshot.Entities
             extLine1 = (Point3D)another.extLine1.Clone();
             extLine2 = (Point3D)another.extLine2.Clone();
             dimLinePosition = (Point3D)another.dimLinePosition.Clone();
+            ArrowheadSize = another.ArrowheadSize;
         }
 
         /// <summary>Start of the first extension line (the first measured point).</summary>
@@ -48,6 +50,9 @@ namespace devDept.Eyeshot.Entities
             get { return dimLinePosition; }
             set { dimLinePosition = value; }
         }
+
+        /// <summary>Size of the arrowheads at the ends of the dimension line.</summary>
+        public double ArrowheadSize { get; set; }
 
         /// <summary>The measured value.</summary>
         public abstract double Value { get; }
@@ -96,14 +101,19 @@ namespace devDept.Eyeshot.Entities
         public RadialDim(Circle circle, Point3D dimLinePosition, double textHeight)
             : base(circle.Plane, circle.Center, PointOnCircle(circle, dimLinePosition, 1), dimLinePosition, textHeight)
         {
+            Radius = circle.Radius;
             UpdateText();
         }
 
         protected RadialDim(RadialDim another) : base(another)
         {
+            Radius = another.Radius;
         }
 
-        public override double Value => Point3D.Distance(ExtLine1, ExtLine2);
+        /// <summary>The radius measured.</summary>
+        public double Radius { get; set; }
+
+        public override double Value => Radius;
 
         /// <summary>
         /// The point of the circle in the direction of position from the center (side 1) or
@@ -129,14 +139,19 @@ namespace devDept.Eyeshot.Entities
         public DiametricDim(Circle circle, Point3D dimLinePosition, double textHeight)
             : base(circle.Plane, RadialDim.PointOnCircle(circle, dimLinePosition, -1), RadialDim.PointOnCircle(circle, dimLinePosition, 1), dimLinePosition, textHeight)
         {
+            Radius = circle.Radius;
             UpdateText();
         }
 
         protected DiametricDim(DiametricDim another) : base(another)
         {
+            Radius = another.Radius;
         }
 
-        public override double Value => Point3D.Distance(ExtLine1, ExtLine2);
+        /// <summary>The radius of the circle measured.</summary>
+        public double Radius { get; set; }
+
+        public override double Value => 2 * Radius;
 
         public override object Clone()
         {

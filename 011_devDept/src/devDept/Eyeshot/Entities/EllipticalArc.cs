@@ -90,6 +90,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// The angles the arc starts and ends at (its parameters, in radians).
+        /// </summary>
+        public Interval Angle
+        {
+            get { return new Interval(startParam, endParam); }
+        }
+
+        /// <summary>
         /// Closed only when it sweeps a full turn.
         /// </summary>
         public override bool IsClosed

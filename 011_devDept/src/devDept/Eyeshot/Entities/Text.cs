@@ -105,6 +105,7 @@ namespace devDept.Eyeshot.Entities
         public Plane Plane
         {
             get { return plane; }
+            set { plane = value; }
         }
 
         /// <summary>The point the text is placed by; setting it moves the text.</summary>

@@ -200,6 +200,66 @@ namespace devDept.Geometry.ConstraintSolver
             return polygon;
         }
 
+        /// <summary>Holds the circle or arc at its current radius.</summary>
+        public RadiusConstraint AddConstraintRadius(SketchCurve circle)
+        {
+            return new RadiusConstraint(model, circle);
+        }
+
+        /// <summary>Gives the circle or arc the radius value.</summary>
+        public RadiusConstraint AddConstraintRadius(SketchCurve circle, double value)
+        {
+            RadiusConstraint constraint = AddConstraintRadius(circle);
+            constraint.SetValue(value);
+            return constraint;
+        }
+
+        /// <summary>Holds the circle at its current diameter.</summary>
+        public DiameterConstraint AddConstraintDiameter(SketchCurve circle)
+        {
+            return new DiameterConstraint(model, circle);
+        }
+
+        /// <summary>Gives the circle the diameter value.</summary>
+        public DiameterConstraint AddConstraintDiameter(SketchCurve circle, double value)
+        {
+            DiameterConstraint constraint = AddConstraintDiameter(circle);
+            constraint.SetValue(value);
+            return constraint;
+        }
+
+        public HorizontalConstraint AddConstraintHorizontal(SketchLine line)
+        {
+            return new HorizontalConstraint(model, line);
+        }
+
+        public HorizontalConstraint AddConstraintHorizontal(SketchPoint point1, SketchPoint point2)
+        {
+            return new HorizontalConstraint(model, point1, point2);
+        }
+
+        public VerticalConstraint AddConstraintVertical(SketchLine line)
+        {
+            return new VerticalConstraint(model, line);
+        }
+
+        public VerticalConstraint AddConstraintVertical(SketchPoint point1, SketchPoint point2)
+        {
+            return new VerticalConstraint(model, point1, point2);
+        }
+
+        /// <summary>Keeps the two curves tangent.</summary>
+        internal TangentConstraint AddConstraintTangent(SketchCurve curve1, SketchCurve curve2)
+        {
+            return new TangentConstraint(model, curve1, curve2);
+        }
+
+        /// <summary>Keeps curve2 the mirror image of curve1 across the axis line.</summary>
+        public MirrorConstraint AddMirrorConstraint(SketchCurve curve1, SketchCurve curve2, SketchLine axis)
+        {
+            return new MirrorConstraint(model, curve1, curve2, axis);
+        }
+
         #endregion
     }
 }
