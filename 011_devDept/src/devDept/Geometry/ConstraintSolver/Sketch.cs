@@ -130,6 +130,29 @@ namespace devDept.Geometry.ConstraintSolver
                 curve.TransformBy(transformation);
         }
 
+        /// <summary>Starts moving the given curves rigidly: their points are the ones Drag moves.</summary>
+        public void DragStart(SketchCurve[] curves)
+        {
+            draggedPoints = curves.SelectMany(c => c is SketchPoint point ? new[] { point } : c.Vertices).Distinct().ToArray();
+        }
+
+        /// <summary>Moves the points of the dragged curves by x and y along the sketch axes.</summary>
+        public void Drag(double x, double y)
+        {
+            Translation translation = new Translation(x, y, 0);
+            foreach (SketchPoint point in draggedPoints)
+                point.TransformBy(translation);
+        }
+
+        /// <summary>Ends the drag.</summary>
+        public void DragEnd()
+        {
+            draggedPoints = null;
+        }
+
+        [NonSerialized]
+        private SketchPoint[] draggedPoints;
+
         #endregion
 
         #region Constraints
