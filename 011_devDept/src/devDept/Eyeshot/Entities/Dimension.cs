@@ -16,6 +16,8 @@ namespace devDept.Eyeshot.Entities
         protected Dimension(Plane plane, Point3D extLine1, Point3D extLine2, Point3D dimLinePosition, double textHeight)
             : base(plane, dimLinePosition, string.Empty, textHeight, alignmentType.BottomCenter)
         {
+            // the dimension keeps the plane it is measured in (a text's plane starts at its insertion point)
+            Plane = (Plane)plane.Clone();
             this.extLine1 = (Point3D)extLine1.Clone();
             this.extLine2 = (Point3D)extLine2.Clone();
             this.dimLinePosition = (Point3D)dimLinePosition.Clone();
