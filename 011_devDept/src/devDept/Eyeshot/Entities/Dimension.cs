@@ -67,7 +67,10 @@ namespace devDept.Eyeshot.Entities
 
         public override void TransformBy(Transformation xform)
         {
+            // the text height follows the plane's Y axis; the plane origin is not the insertion point here
+            Vector3D up = xform * (Plane.AxisY * Height);
             base.TransformBy(xform);
+            Height = up.Length;
             extLine1.TransformBy(xform);
             extLine2.TransformBy(xform);
             dimLinePosition.TransformBy(xform);
