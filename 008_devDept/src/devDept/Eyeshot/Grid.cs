@@ -115,6 +115,17 @@ namespace devDept.Eyeshot
         internal bool Recompute;
 
         /// <summary>
+        /// Puts the grid again on the ground plane of the up axis <paramref name="orientation"/>
+        /// (XY with Z up, ZX with Y up) after the orientation of the workspace changed, and has an
+        /// auto-sized grid fitted again to the scene.
+        /// </summary>
+        internal void Compile(Viewport viewport, CompileParams data, RegenParams regenParams, orientationType orientation)
+        {
+            Plane = orientation == orientationType.UpAxisY ? Plane.ZX : Plane.XY;
+            Recompute = true;
+        }
+
+        /// <summary>
         /// Draws the fill, the lines (every <see cref="MajorLinesEvery"/>-th in the major color) and
         /// the border of the grid on its plane.
         /// </summary>

@@ -8,6 +8,45 @@ namespace devDept.Geometry
 	/// </summary>
 	public partial class Utility
 	{
+		/// <summary>Gets the side quad <paramref name="slice"/> of a tube of <paramref name="slices"/> slices around
+		/// the segment from <paramref name="start"/> to <paramref name="end"/>: p0 and p1 on the start section at
+		/// the slice's first and second angle, p2 and p3 on the end section at the same angles, with their outward
+		/// normals. The triangles p0-p1-p2 and p1-p3-p2 face outwards. When <paramref name="vertices"/> holds the
+		/// start section then the end section (2 * slices points) its points are used, else the points are
+		/// computed at <paramref name="radius"/> from the axis.</summary>
+		public static void GetSliceVerticesAndNormals(int slice, double radius, int slices, Point3D start, Point3D end, IList<Point3D> vertices,
+			out Point3D p0, out Point3D p1, out Point3D p2, out Point3D p3, out Vector3D n0, out Vector3D n1, out Vector3D n2, out Vector3D n3)
+		{
+			Vector3D axis = new Vector3D(start, end);
+			axis.Normalize();
+			Transformation.AutocadOCS(axis, out Vector3D u, out Vector3D v);
+
+			int next = (slice + 1) % slices;
+			n0 = Radial(u, v, 2 * Math.PI * slice / slices);
+			n1 = Radial(u, v, 2 * Math.PI * next / slices);
+			n2 = n0;
+			n3 = n1;
+
+			if (vertices != null && vertices.Count >= 2 * slices)
+			{
+				p0 = vertices[slice];
+				p1 = vertices[next];
+				p2 = vertices[slices + slice];
+				p3 = vertices[slices + next];
+				return;
+			}
+
+			p0 = new Point3D(start.X + radius * n0.X, start.Y + radius * n0.Y, start.Z + radius * n0.Z);
+			p1 = new Point3D(start.X + radius * n1.X, start.Y + radius * n1.Y, start.Z + radius * n1.Z);
+			p2 = new Point3D(end.X + radius * n0.X, end.Y + radius * n0.Y, end.Z + radius * n0.Z);
+			p3 = new Point3D(end.X + radius * n1.X, end.Y + radius * n1.Y, end.Z + radius * n1.Z);
+		}
+
+		private static Vector3D Radial(Vector3D u, Vector3D v, double angle)
+		{
+			return new Vector3D(Math.Cos(angle) * u.X + Math.Sin(angle) * v.X, Math.Cos(angle) * u.Y + Math.Sin(angle) * v.Y, Math.Cos(angle) * u.Z + Math.Sin(angle) * v.Z);
+		}
+
 		/// <summary>True when the profile has at least three points and its last point repeats its first.</summary>
 		public static bool IsClosedProfile(IList<Point3D> points)
 		{

@@ -28,6 +28,17 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Gets the handles ready to be drawn in the workspace <paramref name="owner"/>: they are
+        /// compiled again before they are next drawn.
+        /// </summary>
+        internal void CompileNavigationSymbol(Workspace owner, devDept.Graphics.TextureBase texture)
+        {
+            OwnerWorkspace = owner;
+            foreach (Entity ent in Entities)
+                ent.RegenMode = regenType.CompileOnly;
+        }
+
+        /// <summary>
         /// A mouse release ends the drag of a handle; true when one was being dragged.
         /// </summary>
         internal bool OnMouseUp(System.Windows.Forms.MouseEventArgs e, Viewport viewport)

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using devDept.Geometry;
@@ -169,6 +171,108 @@ namespace devDept.Eyeshot
         internal Point Port2CtrlRect(Point viewportPoint)
         {
             return new Point(Location.X + viewportPoint.X, Location.Y + Size.Height - viewportPoint.Y);
+        }
+
+        /// <summary>
+        /// Renders the viewport into a bitmap <paramref name="drawScaleFactor"/> times its size.
+        /// </summary>
+        internal Bitmap RenderToBitmap(float drawScaleFactor, float lineWeightFactor, bool drawBackground, bool hdwAcceleration)
+        {
+            return RenderToBitmap(new Size((int)(Size.Width * drawScaleFactor), (int)(Size.Height * drawScaleFactor)), lineWeightFactor, drawBackground, hdwAcceleration);
+        }
+
+        /// <summary>
+        /// Renders the part <paramref name="rectangle"/> of the viewport (its pixels, from the top
+        /// left corner) into a bitmap <paramref name="drawScaleFactor"/> times its size.
+        /// </summary>
+        internal Bitmap RenderToBitmap(RectangleF rectangle, float drawScaleFactor, float lineWeightFactor, bool drawBackground, bool hdwAcceleration)
+        {
+            return RenderToBitmap(rectangle, new Size((int)(rectangle.Width * drawScaleFactor), (int)(rectangle.Height * drawScaleFactor)), lineWeightFactor, drawBackground, hdwAcceleration, false);
+        }
+
+        /// <summary>
+        /// Renders the part <paramref name="rectangle"/> of the viewport (the whole viewport when it
+        /// is empty) into a bitmap of <paramref name="bitmapSize"/>.
+        /// </summary>
+        internal Bitmap RenderToBitmap(RectangleF rectangle, Size bitmapSize, float lineWeightFactor, bool drawBackground, bool hdwAcceleration, bool flipY)
+        {
+            if (rectangle.IsEmpty)
+                rectangle = new RectangleF(0, 0, Size.Width, Size.Height);
+
+            Bitmap result = new Bitmap(bitmapSize.Width, bitmapSize.Height);
+            using (Bitmap whole = RenderToBitmap(Size, lineWeightFactor, drawBackground, hdwAcceleration))
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(result))
+                g.DrawImage(whole, new RectangleF(0, 0, bitmapSize.Width, bitmapSize.Height), rectangle, GraphicsUnit.Pixel);
+
+            if (flipY)
+                result.RotateFlip(RotateFlipType.RotateNoneFlipY);
+
+            return result;
+        }
+
+        /// <summary>
+        /// Renders the part <paramref name="rectangle"/> of the viewport and loads it into
+        /// <paramref name="texture"/>, for drawing elsewhere.
+        /// </summary>
+        internal void StartDrawToBufferExternalTextureWithRect(Graphics.TextureBase texture, Rectangle rectangle, float lineWeightFactor, bool hdwAcceleration, bool drawBackground, bool flipY)
+        {
+            using (Bitmap bitmap = RenderToBitmap(rectangle, rectangle.Size, lineWeightFactor, drawBackground, hdwAcceleration, flipY))
+                texture.Load(RenderContext, bitmap, Graphics.textureFilteringFunctionType.Linear, Graphics.textureFilteringFunctionType.Linear, false, false, false, false);
+        }
+
+        /// <summary>
+        /// The manipulator whose handles the text selection pass draws in false colors; null while
+        /// there is none, and then that pass draws nothing.
+        /// </summary>
+        internal ObjectManipulator ScreenToWorldMap { get; set; }
+
+        // The false colors on screen when the front layer of vertices was captured, 32 bit BGRA rows.
+        private byte[] frontLayerColors;
+        private Rectangle frontLayerRectangle;
+
+        /// <summary>
+        /// Reads the false colors the viewport shows now, the part of it inside a control
+        /// <paramref name="height"/> pixels high, for <see cref="GetVisibleFalseColors"/>.
+        /// </summary>
+        internal void CaptureFalseColors(int height)
+        {
+            frontLayerRectangle = new Rectangle(Location, new Size(Size.Width, Math.Max(0, Math.Min(Size.Height, height - Location.Y))));
+            frontLayerColors = Camera.ZBufferData.CaptureBackbuffer(RenderContext, this, Id, null, false, null, false, null, frontLayerRectangle, false, out _, out _, false);
+        }
+
+        /// <summary>
+        /// Gets the items of the last selection image of viewport <paramref name="viewportIndex"/>
+        /// whose false colors were on screen at the last <see cref="CaptureFalseColors"/>, only the
+        /// selectable ones when <paramref name="selectableOnly"/>.
+        /// </summary>
+        internal Dictionary<int, SelectedItem> GetVisibleFalseColors(int viewportIndex, bool selectableOnly)
+        {
+            Dictionary<int, SelectedItem> visible = new Dictionary<int, SelectedItem>();
+            Viewport vp = ParentWorkspace != null && viewportIndex < ParentWorkspace.Viewports.Count ? ParentWorkspace.Viewports[viewportIndex] : this;
+            System.Collections.IDictionary map = vp.Camera.ZBufferData.SelectionImage.IdItemsMap;
+            if (frontLayerColors == null || map == null)
+                return visible;
+
+            int[] ids = RenderContext.GetEntityIndicesFromBmp(new Rectangle(Point.Empty, frontLayerRectangle.Size), false, frontLayerColors, 4, frontLayerRectangle.Width * 4);
+            if (ids == null)
+                return visible;
+
+            foreach (int id in ids)
+            {
+                if (map[id] is SelectedItem item && (!selectableOnly || !(item.Item is Entities.Entity ent) || ent.Selectable))
+                    visible[id] = item;
+            }
+
+            return visible;
+        }
+
+        /// <summary>
+        /// Puts the near and far planes of the camera around its target again, after the camera
+        /// matrices were set.
+        /// </summary>
+        internal void UpdateBounds()
+        {
+            Camera.AdjustNearAndFarPlanes();
         }
     }
 }

@@ -131,5 +131,25 @@ namespace devDept.Eyeshot.Entities
         {
             return new Text(this);
         }
+
+        /// <summary>
+        /// Splits <paramref name="text"/> into the characters whose glyphs drawing it needs (a
+        /// surrogate pair or a base character with its combining marks stays one token); for
+        /// <paramref name="formatted"/> text the line breaks and other control characters, which
+        /// are not drawn, give no token.
+        /// </summary>
+        internal static string[] GetTokens(string text, bool formatted)
+        {
+            var tokens = new System.Collections.Generic.List<string>();
+            var elements = System.Globalization.StringInfo.GetTextElementEnumerator(text);
+            while (elements.MoveNext())
+            {
+                string token = elements.GetTextElement();
+                if (formatted && char.IsControl(token[0]))
+                    continue;
+                tokens.Add(token);
+            }
+            return tokens.ToArray();
+        }
     }
 }

@@ -429,10 +429,10 @@ namespace devDept.Eyeshot.Control
 				return;
 			}
 
-			// Disposes the timer before creating it again, so a second call does not leave two
-			// timers running.
-			disposeTimerMouse3D();
-			initializeTimerMouse3D();
+			// Stops the refresh timer the device moves restart, and makes it when there is none
+			// yet, so a second call does not leave two timers running.
+			debouncingTimer?.Stop();
+			CreateRefreshTimer();
 
 			MessageRouterField.EnumerateDevices();
 
@@ -599,7 +599,7 @@ namespace devDept.Eyeshot.Control
 
 		private void DetachMouse3DEvents()
 		{
-			disposeTimerMouse3D();
+			debouncingTimer?.Stop();
 			Mouse3DMove -= OnMouse3DMove;
 			Mouse3DButtonDown -= OnMouse3DButtonDown;
 			Mouse3DButtonUp -= OnMouse3DButtonUp;
