@@ -63,6 +63,25 @@ namespace devDept.Eyeshot
 
 		private static readonly HdlCurve[] none = new HdlCurve[0];
 
+		/// <summary>
+		/// Builds ahead of a hidden-lines draw the silhouette edges each mesh otherwise makes on its
+		/// first silhouette draw, for <paramref name="entities"/> and the entities of the blocks
+		/// (from <see cref="PreProcessSilhouettesParams.Blocks"/>) their block references show.
+		/// </summary>
+		internal static void PreProcessSilhouettesForDraw(IList<Entity> entities, PreProcessSilhouettesParams data)
+		{
+			foreach (Entity ent in entities)
+			{
+				if (ent is BlockReference br)
+				{
+					if (data.Blocks != null && data.Blocks.TryGetValue(br.BlockName, out Block block))
+						PreProcessSilhouettesForDraw(block.Entities, data);
+				}
+				else if (ent is Mesh mesh && !mesh.LightWeight && mesh.silhouetteEdges == null)
+					mesh.silhouetteEdges = Utility.GetEdgesWithoutDuplicates(mesh.Triangles, mesh.Vertices.Length);
+			}
+		}
+
 		public HiddenLinesView(HiddenLinesViewSettings settings)
 		{
 			HdlViewSettings = settings;

@@ -57,6 +57,65 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Finds the portion holding triangle <paramref name="triangleIndex"/> of the solid (the
+        /// triangles of the portions one after the other), and the index of the portion's first
+        /// triangle; null when the index is past the last triangle.
+        /// </summary>
+        private Portion FindPortion(int triangleIndex, out int offset)
+        {
+            offset = 0;
+            foreach (Portion portion in _portions)
+            {
+                int count = portion.Triangles == null ? 0 : portion.Triangles.Length;
+                if (triangleIndex < offset + count)
+                    return portion;
+                offset += count;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the indices (in the solid's numbering) of the triangles of the face holding the
+        /// given triangle, found on its portion.
+        /// </summary>
+        /// <param name="triangleIndex">The starting triangle.</param>
+        /// <param name="adjacentNormalAngle">Maximum angle between the normals of adjacent triangles of the same face.</param>
+        public List<int> GetFaceTriangles(int triangleIndex, double adjacentNormalAngle)
+        {
+            Portion portion = FindPortion(triangleIndex, out int offset);
+            if (portion == null)
+                return new List<int>();
+
+            List<int> triangles = portion.GetFaceTriangles(triangleIndex - offset, adjacentNormalAngle);
+            for (int i = 0; i < triangles.Count; i++)
+                triangles[i] += offset;
+            return triangles;
+        }
+
+        /// <summary>
+        /// Compiles the graphics data of the selected face <paramref name="faceData"/>, whose
+        /// triangles (in the solid's numbering) lie on one portion.
+        /// </summary>
+        public void CompileSelectedFace(Graphics.RenderContextBase renderContext, Mesh.FaceElement faceData)
+        {
+            if (faceData.Triangles.Count == 0)
+                return;
+
+            Portion portion = FindPortion(faceData.Triangles[0], out int offset);
+            if (portion == null)
+                return;
+
+            List<int> local = new List<int>(faceData.Triangles.Count);
+            foreach (int t in faceData.Triangles)
+                local.Add(t - offset);
+
+            if (faceData.graphicsData == null)
+                faceData.graphicsData = renderContext.CreateEntityGraphicsData(faceData);
+
+            renderContext.Compile(faceData.graphicsData, portion.DrawFace, local);
+        }
+
+        /// <summary>
         /// One piece of a solid: a mesh whose vertex array can hold spare slots after the vertices in use.
         /// </summary>
         public class Portion : Mesh
