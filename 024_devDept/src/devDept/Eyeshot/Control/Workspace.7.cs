@@ -213,6 +213,89 @@ namespace devDept.Eyeshot.Control
         }
 
         /// <summary>
+        /// The attributes of the hidden-lines display: wires in the wire color of the hidden-lines
+        /// settings, faces in their polygon color.
+        /// </summary>
+        private GfxAttributesHDLWiresSingleColor GetHiddenLinesWireAttributes()
+        {
+            return new GfxAttributesHDLWiresSingleColor(HiddenLinesOptions.WireColor, HiddenLinesOptions.PolygonColor, Layers);
+        }
+
+        /// <summary>
+        /// Draws the wires of the scene entities of the hidden-lines display, in the dashed
+        /// hidden-lines color and thickness for the <paramref name="hidden"/> pass, in the wire
+        /// color and thickness otherwise.
+        /// </summary>
+        private void DrawHiddenLinesWires(DrawSceneParams sceneParams, DisplayModeSettings settings, bool hidden)
+        {
+            GfxAttributesHDLWiresSingleColor attributes = GetHiddenLinesWireAttributes();
+            if (hidden)
+                attributes.WireColor = HiddenLinesOptions.DashedHiddenLinesColor;
+
+            float thickness = hidden ? HiddenLinesOptions.DashedHiddenLinesThickness : HiddenLinesOptions.WireThickness;
+            renderContext.SetLineSize(thickness * sceneParams.LineWeightFactor, false, false);
+
+            var dp = new RenderParams(sceneParams.Viewport, sceneParams.Blocks, sceneParams.ShaderParams)
+            {
+                LineWeightFactor = 1,
+                Attributes = attributes,
+                ParentSelected = false,
+                SelectionStatus = sceneParams.SelectionStatus,
+                PlanarReflections = sceneParams.PlanarReflections
+            };
+
+            DrawHiddenLinesWireEntities(new DrawEntitiesParams(this, sceneParams.Entities, dp, sceneParams.Simplify));
+        }
+
+        private void DrawHiddenLinesWireEntities(DrawEntitiesParams myParams)
+        {
+            var prevAttributes = (GfxAttributesHDLWiresSingleColor)myParams.DrawParams.Attributes.Clone();
+            var stack = GetFullParents(myParams.DrawParams);
+            bool selectionFound = false;
+
+            for (int i = 0; i < myParams.entList.Count; i++)
+            {
+                Entity ent = myParams.entList[i];
+
+                if (!ent.IsVisibleAndInFrustum(stack, Layers, AttributeReferenceVisibilityMode))
+                    continue;
+
+                // ent can be changed by call
+                if (!TryPrepareEntity(myParams, prevAttributes, ref ent, ref selectionFound, DrawHiddenLinesWireEntities))
+                    continue;
+
+                DrawWireframeEntity(myParams, selectionFound, ent, prevAttributes.GetWireColor(myParams.DrawParams.ForceGray, this, ent));
+            }
+
+            EndBufferedLines();
+        }
+
+        /// <summary>
+        /// Draws the silhouettes of the scene entities of the hidden-lines display, in the dashed
+        /// hidden-lines color keeping the hidden segments for the <paramref name="hidden"/> pass,
+        /// in the silhouette color otherwise, <see cref="DisplayModeSettings.SilhouetteThickness"/> thick.
+        /// </summary>
+        private void DrawSilhouettesEntities(DrawSceneParams sceneParams, DisplayModeSettings settings, bool hidden)
+        {
+            var dp = new DrawSilhouettesParams(null)
+            {
+                Viewport = sceneParams.Viewport,
+                Blocks = sceneParams.Blocks,
+                ShaderParams = sceneParams.ShaderParams,
+                RenderContext = renderContext,
+                LineWeightFactor = sceneParams.LineWeightFactor,
+                Attributes = new GfxAttributes(hidden ? HiddenLinesOptions.DashedHiddenLinesColor : HiddenLinesOptions.SilhouetteColor),
+                ParentSelected = false,
+                SelectionStatus = sceneParams.SelectionStatus,
+                PlanarReflections = sceneParams.PlanarReflections,
+                SilhoThickness = settings.SilhouetteThickness * sceneParams.LineWeightFactor,
+                KeepHiddenSegments = hidden
+            };
+
+            DrawSilhouetteEntities(new DrawEntitiesParams(this, sceneParams.Entities, dp, sceneParams.Simplify));
+        }
+
+        /// <summary>
         /// Hidden-lines rendering selects colour callbacks by lighting, back-face method and
         /// hidden-lines colour method. It draws opaque entities, then transparent ones, then
         /// optional dashed hidden wires. The entity list order is restored after each stage.
