@@ -70,7 +70,7 @@ namespace devDept.Eyeshot.Control
 			// entities exist, the entity is not attribute reference data and no block reference is
 			// being edited. In every other case visibility is computed again against the parent
 			// stack, layers and attribute reference mode.
-			if (!simplify || HiddenEntities == null || ent is AttributeReferenceData || CurrentBlockReference != null)
+			if (!simplify || HiddenEntities == null || ent is AttributeReference || CurrentBlockReference != null)
 				return ent.IsVisibleAndInFrustum(stack, Layers, AttributeReferenceVisibilityMode);
 
 			return ent.visibleAndInFrustum;
