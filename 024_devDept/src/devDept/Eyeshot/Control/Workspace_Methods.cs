@@ -383,6 +383,139 @@ namespace devDept.Eyeshot.Control
 			DrawEntitiesPass(drawSceneParams, fromCamera, whatToDraw, GetDisplayModeSettings(drawSceneParams.Viewport.DisplayMode));
 		}
 
+		/// <summary>Draws the entities in the display mode of the viewport: the clipping plane caps
+		/// first, then the pass of the mode.</summary>
+		/// <param name="drawSceneParams">Scene params.</param>
+		/// <param name="fromCamera">Draw to camera framebuffer.</param>
+		/// <param name="whatToDraw">What type of entities to draw.</param>
+		/// <param name="displayModeSettings">The settings of the display mode.</param>
+		internal void DrawEntitiesPass(DrawSceneParams drawSceneParams, bool fromCamera, DrawMode whatToDraw, DisplayModeSettings displayModeSettings)
+		{
+			DrawClippingPlaneCaps(drawSceneParams);
+
+			// Points are drawn four times the line weight.
+			renderContext.SetPointSize(4f * drawSceneParams.LineWeightFactor, false, false);
+			renderContext.SetLineSize(drawSceneParams.LineWeightFactor, false, false);
+			renderContext.InitializeCurrentWireColor();
+			renderContext.SetState(depthStencilStateType.DepthTestLess);
+			renderContext.PushRasterizerState();
+
+			switch (((Viewport)drawSceneParams.Viewport).EffectiveDisplayMode)
+			{
+				case displayType.Wireframe:
+					DrawShadedEntities(drawSceneParams, whatToDraw, CreateGfxAttributes<GfxAttributesWire>());
+					break;
+				case displayType.Flat:
+					DrawBackfaceEntities(drawSceneParams, displayModeSettings, fromCamera, whatToDraw, CreateGfxAttributes<GfxAttributesMaterialFlat>());
+					break;
+				case displayType.Shaded:
+					DrawWireEntities(drawSceneParams, displayModeSettings, fromCamera, whatToDraw, CreateGfxAttributes<GfxAttributesWire>());
+					break;
+				case displayType.Rendered:
+					DrawWireEntities(drawSceneParams, displayModeSettings, fromCamera, whatToDraw, CreateGfxAttributes<GfxAttributesRendered>());
+					break;
+				case displayType.HiddenLines:
+					DrawHiddenLines(drawSceneParams, whatToDraw, displayModeSettings, drawSceneParams.Entities);
+					break;
+			}
+
+			renderContext.PopRasterizerState();
+		}
+
+		/// <summary>
+		/// Draws the edges of the entities when the display mode shows them, in the edge color (or
+		/// the entity color with <see cref="edgeColorMethodType.EntityColor"/>), the dashed hidden
+		/// ones in the dashed hidden-lines thickness.
+		/// </summary>
+		private void DrawSceneEntities(DrawSceneParams drawSceneParams, DisplayModeSettings displayModeSettings, bool dashed)
+		{
+			renderContext.SetLighting(false);
+			renderContext.InitializeCurrentWireColor();
+
+			if (drawSceneParams.PlanarReflections || !displayModeSettings.ShowEdges)
+				return;
+
+			float thickness = dashed ? HiddenLinesOptions.DashedHiddenLinesThickness : displayModeSettings.EdgeThickness;
+			var dp = new DrawEdgesParams(thickness * drawSceneParams.LineWeightFactor)
+			{
+				Viewport = drawSceneParams.Viewport,
+				Blocks = drawSceneParams.Blocks,
+				ShaderParams = drawSceneParams.ShaderParams,
+				RenderContext = renderContext,
+				LineWeightFactor = drawSceneParams.LineWeightFactor,
+				Attributes = displayModeSettings.EdgeColorMethod == edgeColorMethodType.EntityColor ? CreateGfxAttributes<GfxAttributesWire>() : new GfxAttributes(displayModeSettings.EdgeColor),
+				ParentSelected = false,
+				SelectionStatus = drawSceneParams.SelectionStatus,
+				PlanarReflections = drawSceneParams.PlanarReflections
+			};
+
+			DrawEdgeEntities(new DrawEntitiesParams(this, drawSceneParams.Entities, dp, drawSceneParams.Simplify));
+		}
+
+		private void DrawEdgeEntities(DrawEntitiesParams drawEntitiesParams)
+		{
+			GfxAttributes originalAttributes = (GfxAttributes)drawEntitiesParams.DrawParams.Attributes.Clone();
+			Stack<BlockReference> blockReferenceList = GetFullParents(drawEntitiesParams.DrawParams);
+
+			for (int i = 0; i < drawEntitiesParams.entList.Count; i++)
+			{
+				Entity ent = drawEntitiesParams.entList[i];
+				if (!IsEntityDrawable(drawEntitiesParams.simplify, ent, blockReferenceList))
+					continue;
+
+				drawEntitiesParams.DrawParams.Attributes.Assign(originalAttributes);
+				drawEntitiesParams.DrawParams.Attributes.ApplyEntityColor(ent, Layers[ent.LayerName], Materials);
+
+				if (ent is BlockReference blockRef)
+				{
+					blockRef.Draw(drawEntitiesParams, DrawEdgeEntities);
+					continue;
+				}
+
+				UpdateForceGray(drawEntitiesParams.DrawParams, ent);
+				bool selected = ResolveSelectionState(IsSelectedForDraw(drawEntitiesParams.DrawParams.ParentSelected, drawEntitiesParams.DrawParams, ent), drawEntitiesParams.DrawParams);
+				drawEntitiesParams.DrawParams.Selected = selected;
+
+				if (ApplyFrozenFilter(ent, drawEntitiesParams) || IsSketchMismatch(ent, drawEntitiesParams))
+					continue;
+
+				ent.SetLineWeightForEdges(drawEntitiesParams.DrawParams);
+				SetCameraProjection(drawEntitiesParams.DrawParams.Viewport.Camera, selected);
+				ApplyWireframeSelection(drawEntitiesParams.DrawParams,
+					drawEntitiesParams.DrawParams.Attributes.GetColor(drawEntitiesParams.DrawParams.ForceGray, this, ent, true, drawEntitiesParams.shouldUseSeparateBuffers),
+					drawEntitiesParams.DrawParams.WireSelectionColor,
+					selected);
+
+				ent.DrawEdges(drawEntitiesParams.DrawParams);
+			}
+
+			EndBufferedLines();
+		}
+
+		/// <summary>
+		/// Draws the silhouettes of the entities, in the edge color darkened as the silhouette
+		/// compositing does, <see cref="DisplayModeSettings.SilhouetteThickness"/> thick.
+		/// </summary>
+		private void DrawSceneEdges(DrawSceneParams drawSceneParams, DisplayModeSettings displayModeSettings, bool dashed)
+		{
+			var dp = new DrawSilhouettesParams(null)
+			{
+				Viewport = drawSceneParams.Viewport,
+				Blocks = drawSceneParams.Blocks,
+				ShaderParams = drawSceneParams.ShaderParams,
+				RenderContext = renderContext,
+				LineWeightFactor = drawSceneParams.LineWeightFactor,
+				Attributes = new GfxAttributes(ScaleColor(displayModeSettings.EdgeColor, 0.8)),
+				ParentSelected = false,
+				SelectionStatus = drawSceneParams.SelectionStatus,
+				PlanarReflections = drawSceneParams.PlanarReflections,
+				SilhoThickness = displayModeSettings.SilhouetteThickness * drawSceneParams.LineWeightFactor,
+				KeepHiddenSegments = dashed
+			};
+
+			DrawSilhouetteEntities(new DrawEntitiesParams(this, drawSceneParams.Entities, dp, drawSceneParams.Simplify));
+		}
+
 		private void DrawClippingPlaneCaps(DrawSceneParams drawSceneParams)
 		{
 			if (drawSceneParams.PlanarReflections || drawSceneParams.ObjectManipulatorDrawPreview)
