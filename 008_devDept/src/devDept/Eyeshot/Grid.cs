@@ -9,7 +9,7 @@ namespace devDept.Eyeshot
     /// The grid of a viewport: a rectangle of lines on a plane, with its step, its major lines and
     /// colors, optionally sized and stepped to fit the view.
     /// </summary>
-    public class Grid
+    public partial class Grid
     {
         public Grid(Point2D min, Point2D max, double step, Plane plane, Color lineColor, Color colorAxisX, Color colorAxisY,
             bool autoSize, bool visible, bool alwaysBehind, bool autoStep, int minNumberOfLines, int maxNumberOfLines,
@@ -113,17 +113,6 @@ namespace devDept.Eyeshot
         /// Set when an auto-sized grid has to be fitted again to the scene.
         /// </summary>
         internal bool Recompute;
-
-        /// <summary>
-        /// Puts the grid again on the ground plane of the up axis <paramref name="orientation"/>
-        /// (XY with Z up, ZX with Y up) after the orientation of the workspace changed, and has an
-        /// auto-sized grid fitted again to the scene.
-        /// </summary>
-        internal void Compile(Viewport viewport, CompileParams data, RegenParams regenParams, orientationType orientation)
-        {
-            Plane = orientation == orientationType.UpAxisY ? Plane.ZX : Plane.XY;
-            Recompute = true;
-        }
 
         /// <summary>
         /// Draws the fill, the lines (every <see cref="MajorLinesEvery"/>-th in the major color) and

@@ -424,16 +424,6 @@ namespace devDept.Graphics
 		}
 
 		/// <summary>
-		/// Sets the material of the next primitives of the entity drawn with <paramref name="data"/>,
-		/// noting on <paramref name="data"/> whether it is drawn as selected.
-		/// </summary>
-		public void SetMaterial(Material material, bool selected, Eyeshot.DrawParams data)
-		{
-			data.Selected = selected;
-			SetMaterial(material, material.Diffuse, false);
-		}
-
-		/// <summary>
 		/// Sets the color of the next lines and points.
 		/// </summary>
 		public void SetColorWireframe(Color color, bool force)

@@ -1058,4 +1058,17 @@ namespace devDept.Eyeshot.Control
             renderContext.SetState(rasterizerStateType.SolidPoints, false);
         }
     }
+
+    internal static class RenderContextMaterialExtensions
+    {
+        /// <summary>
+        /// Sets the material of the next primitives of the entity drawn with <paramref name="data"/>,
+        /// noting on <paramref name="data"/> whether it is drawn as selected.
+        /// </summary>
+        internal static void SetMaterial(this RenderContextBase renderContext, Material material, bool selected, DrawParams data)
+        {
+            data.Selected = selected;
+            renderContext.SetMaterial(material, material.Diffuse, false);
+        }
+    }
 }
