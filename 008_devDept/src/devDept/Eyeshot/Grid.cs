@@ -9,7 +9,7 @@ namespace devDept.Eyeshot
     /// The grid of a viewport: a rectangle of lines on a plane, with its step, its major lines and
     /// colors, optionally sized and stepped to fit the view.
     /// </summary>
-    public class Grid
+    public partial class Grid
     {
         public Grid(Point2D min, Point2D max, double step, Plane plane, Color lineColor, Color colorAxisX, Color colorAxisY,
             bool autoSize, bool visible, bool alwaysBehind, bool autoStep, int minNumberOfLines, int maxNumberOfLines,
