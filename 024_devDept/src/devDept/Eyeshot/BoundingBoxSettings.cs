@@ -161,5 +161,66 @@ namespace devDept.Eyeshot
 		{
 			ReleaseShape();
 		}
-	}
+	
+		/// <summary>
+		/// Where the size labels go, in pixels of the viewport frame (y up): the middles of the
+		/// box edges along X, Y and Z from its min corner; null for a label behind the camera.
+		/// </summary>
+		private System.Drawing.PointF?[] labelPositions;
+
+		/// <summary>
+		/// Projects the middles of the box edges along X, Y and Z (from the min corner of the
+		/// scene box, or of <see cref="Min"/>/<see cref="Max"/> when they override it) with the
+		/// column-major <paramref name="modelViewProjection"/> on the frame { x, y, width, height }.
+		/// </summary>
+		internal void ComputeLabelPosition(Graphics.RenderContextBase renderContext, double[] modelViewProjection, int[] viewFrame)
+		{
+			Point3D min = OverrideSceneExtents ? Min : SceneBoxMin;
+			Point3D max = OverrideSceneExtents ? Max : SceneBoxMax;
+			labelPositions = new System.Drawing.PointF?[3];
+			if (min == null || max == null)
+				return;
+
+			Point3D[] middles =
+			{
+				new Point3D((min.X + max.X) / 2, min.Y, min.Z),
+				new Point3D(min.X, (min.Y + max.Y) / 2, min.Z),
+				new Point3D(min.X, min.Y, (min.Z + max.Z) / 2)
+			};
+
+			double[] m = modelViewProjection;
+			for (int i = 0; i < 3; i++)
+			{
+				Point3D p = middles[i];
+				double x = m[0] * p.X + m[4] * p.Y + m[8] * p.Z + m[12];
+				double y = m[1] * p.X + m[5] * p.Y + m[9] * p.Z + m[13];
+				double w = m[3] * p.X + m[7] * p.Y + m[11] * p.Z + m[15];
+				if (w <= 0)
+					continue;
+
+				labelPositions[i] = new System.Drawing.PointF((float)((x / w + 1) / 2 * viewFrame[2]), (float)((y / w + 1) / 2 * viewFrame[3]));
+			}
+		}
+
+		/// <summary>
+		/// Draws the size labels made by <see cref="SetXExtents"/> at the positions found by
+		/// <see cref="ComputeLabelPosition"/>, in <see cref="LabelsFont"/> (Tahoma when none).
+		/// </summary>
+		internal void DrawLabel(Control.Workspace.DrawSceneParams data)
+		{
+			if (SizeLabels == null || labelPositions == null)
+				return;
+
+			Viewport viewport = (Viewport)data.Viewport;
+			System.Drawing.Color color = viewport.Background != null ? viewport.Background.GetContrastColor() : System.Drawing.Color.Black;
+			using (System.Drawing.Font font = new System.Drawing.Font(string.IsNullOrEmpty(LabelsFont) ? "Tahoma" : LabelsFont, 9f))
+			{
+				for (int i = 0; i < 3; i++)
+				{
+					if (labelPositions[i] is System.Drawing.PointF p)
+						OverlayImage.DrawText(data.RenderContext, SizeLabels[i], font, color, data.DrawScale, p.X, p.Y);
+				}
+			}
+		}
+}
 }

@@ -88,5 +88,34 @@ namespace devDept.Eyeshot
             workspace.MotionController.SetRotationCenter(new double[] { target.X, target.Y, target.Z, 1.0 });
             return true;
         }
-    }
+    
+        /// <summary>
+        /// The entities made see-through while the device moves the camera, with the color each
+        /// had before.
+        /// </summary>
+        private readonly System.Collections.Generic.Dictionary<Entities.Entity, System.Drawing.Color> fadedEntities = new System.Collections.Generic.Dictionary<Entities.Entity, System.Drawing.Color>();
+
+        /// <summary>
+        /// Tells whether some entities are still drawn see-through for the device.
+        /// </summary>
+        internal bool is3DMouseSelectedEntitiesVisible()
+        {
+            return fadedEntities.Count > 0;
+        }
+
+        /// <summary>
+        /// Gives the faded <paramref name="entities"/> (all of them when null) their color back.
+        /// </summary>
+        internal void Reset3DMouseSelectedEntitiesOpacity(System.Collections.Generic.IList<Entities.Entity> entities)
+        {
+            foreach (Entities.Entity entity in entities ?? new System.Collections.Generic.List<Entities.Entity>(fadedEntities.Keys))
+            {
+                if (fadedEntities.TryGetValue(entity, out System.Drawing.Color color))
+                {
+                    entity.Color = color;
+                    fadedEntities.Remove(entity);
+                }
+            }
+        }
+}
 }

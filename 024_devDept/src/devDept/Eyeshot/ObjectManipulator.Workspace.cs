@@ -176,5 +176,93 @@ namespace devDept.Eyeshot
             hoveredAxis = axis;
             return true;
         }
-    }
+    
+        /// <summary>
+        /// The ends of the translation handles in viewport pixels (y up), made by <see cref="Prepare"/>;
+        /// null for a handle not drawn.
+        /// </summary>
+        private readonly Point3D[][] handlesOnViewport = new Point3D[3][];
+
+        /// <summary>
+        /// Where the transformation label goes, in viewport pixels (y up), set by
+        /// <see cref="ComputeLabelPosition"/>.
+        /// </summary>
+        private System.Drawing.PointF labelPosition;
+
+        /// <summary>
+        /// Projects the visible translation handles on the viewport of <paramref name="data"/>;
+        /// while dragging with <see cref="ShowDraggedItemOnly"/> only the dragged one.
+        /// </summary>
+        internal void Prepare(Workspace.DrawSceneParams data)
+        {
+            Viewport viewport = (Viewport)data.Viewport;
+            System.Drawing.Rectangle r = viewport.GetViewportRectangle();
+
+            for (int axis = 0; axis < 3; axis++)
+            {
+                handlesOnViewport[axis] = null;
+
+                ObjectManipulatorPartProperties part = GetTranslatePart(axis);
+                if (part != null && !part.Visible || Dragging && ShowDraggedItemOnly && axis != draggedAxis)
+                    continue;
+
+                if (!GetAxisOnScreen(viewport, axis, out var start, out var end, out _))
+                    continue;
+
+                handlesOnViewport[axis] = new[] { new Point3D(start.X - r.Left, r.Bottom - start.Y, 0), new Point3D(end.X - r.Left, r.Bottom - end.Y, 0) };
+            }
+        }
+
+        /// <summary>
+        /// Draws the handles found by <see cref="Prepare"/> in their part colors, the hovered or
+        /// dragged one in the selection color of the workspace.
+        /// </summary>
+        internal void DrawInternal(Workspace.DrawSceneParams data)
+        {
+            Graphics.RenderContextBase renderContext = data.RenderContext;
+            Viewport viewport = (Viewport)data.Viewport;
+
+            renderContext.PushMatrices();
+            viewport.SetPixelProjection(0f, 0.001f);
+            renderContext.SetShader(Graphics.shaderType.NoLights);
+            renderContext.SetLineSize(3f * data.DrawScale, false, false);
+
+            for (int axis = 0; axis < 3; axis++)
+            {
+                if (handlesOnViewport[axis] == null)
+                    continue;
+
+                ObjectManipulatorPartProperties part = GetTranslatePart(axis);
+                bool active = axis == draggedAxis || axis == hoveredAxis;
+                System.Drawing.Color color = active && data.Workspace != null ? data.Workspace.Selection.Color : part != null ? part.Color : System.Drawing.Color.Black;
+                renderContext.SetColorWireframe(color);
+                renderContext.DrawLines(handlesOnViewport[axis]);
+            }
+
+            renderContext.SetLineSize(1f, false, false);
+            renderContext.PopMatrices();
+        }
+
+        /// <summary>
+        /// Turns the label position from normalized device coordinates (as <see cref="GetLabelPosition"/>
+        /// gives it) into pixels of the viewport frame { x, y, width, height }.
+        /// </summary>
+        internal void ComputeLabelPosition(Graphics.RenderContextBase renderContext, double[] ndcPosition, int[] viewFrame)
+        {
+            labelPosition = new System.Drawing.PointF((float)((ndcPosition[0] + 1) / 2 * viewFrame[2]), (float)((ndcPosition[1] + 1) / 2 * viewFrame[3]));
+        }
+
+        /// <summary>
+        /// Draws the move of the handles' origin, as "X, Y, Z", at the label position.
+        /// </summary>
+        internal void DrawLabel(Workspace.DrawSceneParams data)
+        {
+            if (transformation == null || LabelFont == null)
+                return;
+
+            Point3D move = transformation * Point3D.Origin;
+            string text = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.###}, {1:0.###}, {2:0.###}", move.X, move.Y, move.Z);
+            OverlayImage.DrawText(data.RenderContext, text, LabelFont, TransformationLabelTextColor, data.DrawScale, labelPosition.X, labelPosition.Y);
+        }
+}
 }

@@ -320,5 +320,55 @@ namespace devDept.Eyeshot
             ParentWorkspace = workspace;
             ViewportIndex = workspace.Viewports.IndexOf(viewport);
         }
-    }
+    
+        /// <summary>
+        /// Tells whether the bar is drawn in the scene: the workspace it belongs to takes touch
+        /// input.
+        /// </summary>
+        internal bool TouchModeEnabled()
+        {
+            return ParentWorkspace?.MultiTouch != null && ParentWorkspace.MultiTouch.Enabled;
+        }
+
+        /// <summary>
+        /// Draws the bar, while shown, across the bottom of its viewport: the background in
+        /// <see cref="TextBackgroundColor"/>, the done part (<see cref="Value"/> percent) in
+        /// <see cref="Color"/>, and the text with the percentage when <see cref="ShowPercentText"/>;
+        /// keeps the rectangle it covers in <see cref="Bounds"/>.
+        /// </summary>
+        internal void Draw(Workspace.DrawSceneParams data)
+        {
+            if (!Shown || !EvaluateVisibility())
+                return;
+
+            Viewport viewport = (Viewport)data.Viewport;
+            Graphics.RenderContextBase renderContext = data.RenderContext;
+            float scale = (float)(DrawScale * data.DrawScale);
+            float height = (float)(8 * scale * ThicknessFactor);
+            float width = (float)(viewport.Size.Width * 0.5 * LengthFactor);
+            float x = (viewport.Size.Width - width) / 2, y = 16 * scale;
+            float done = width * Math.Max(0, Math.Min(100, Value)) / 100f;
+
+            Rectangle r = viewport.GetViewportRectangle();
+            Bounds = new Rectangle((int)(r.Left + x), (int)(r.Bottom - y - height), (int)width, (int)height);
+
+            renderContext.PushMatrices();
+            viewport.SetPixelProjection(0f, 0.001f);
+            renderContext.SetShader(Graphics.shaderType.NoLights);
+            if (TextBackgroundColor.A > 0)
+            {
+                renderContext.SetColorWireframe(TextBackgroundColor);
+                renderContext.DrawQuad(new RectangleF(x, y, width, height));
+            }
+            renderContext.SetColorWireframe(Color);
+            renderContext.DrawQuad(new RectangleF(x, y, done, height));
+            renderContext.DrawLineLoop(new[] { new Geometry.Point3D(x, y, 0), new Geometry.Point3D(x + width, y, 0), new Geometry.Point3D(x + width, y + height, 0), new Geometry.Point3D(x, y + height, 0) });
+
+            string text = ShowPercentText ? (string.IsNullOrEmpty(Text) ? "" : Text + " ") + Value + "%" : Text;
+            using (Font font = new Font("Tahoma", 9f))
+                OverlayImage.DrawText(renderContext, text, font, TextColor, scale, x, y + height + 2);
+
+            renderContext.PopMatrices();
+        }
+}
 }

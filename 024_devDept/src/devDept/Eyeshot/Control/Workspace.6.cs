@@ -906,6 +906,10 @@ namespace devDept.Eyeshot.Control
 
 			toolbarEntities.Clear();
 		}
+		/// <summary>
+		/// Entities drawn for the toolbars during a frame; emptied when the frame's overlay is done.
+		/// </summary>
+		private readonly List<Entity> toolbarEntities = new List<Entity>();
 		private void DrawSketchOverlay(DrawSceneParams myParams)
 		{
 			if (this is Design ds && ds.CurrentSketch != null)
@@ -1038,15 +1042,15 @@ namespace devDept.Eyeshot.Control
 			bool useShaderForPlanarReflection = false;
 			if (renderContext.ShadersSupported)
 			{
-				if (viewport.CheckAndCreateAmbientShadersReflection() == null)
-                    viewport.CreateAmbientShadersReflection();
+				if (viewport.GetRenderingQualityShadersWithoutEnvironmentMapping() == null)
+                    viewport.GetRenderingQualityShadersWithoutEnvironmentMapping();
 
 				if (UseShaders)
-                    renderContext.CheckShadersAndLights(viewport.CheckAndCreateAmbientShadersReflection(), RenderedDisplaySettings.RealisticShadowQuality, GetActiveViewport().Background);	
+                    renderContext.CheckShadersAndLights(viewport.GetRenderingQualityShadersWithoutEnvironmentMapping(), RenderedDisplaySettings.RealisticShadowQuality, GetActiveViewport().Background);	
 
 				useShaderForPlanarReflection = true;
 				renderContext.PushShader();
-				renderContext.SetShaders(viewport.CheckAndCreateAmbientShadersReflection(), true, null);
+				renderContext.SetShaders(viewport.GetRenderingQualityShadersWithoutEnvironmentMapping(), true, null);
 			}
 
 			myParams.PlanarReflections = true;
@@ -1078,7 +1082,7 @@ namespace devDept.Eyeshot.Control
 			{
 				renderContext.SetState(blendStateType.Blend, false);
 				bool[] st_faded = devDept.Geometry.Utility.TurnOffClippingPlanes(ClippingPlanes, renderContext, -1);
-				viewport.DrawReflection(renderContext, GetHeight(), myParams.ZoomRect, true, RenderedDisplaySettings.PlanarReflectionsIntensity, this.GetActiveBackColor(), false);
+				viewport.DrawBackground(renderContext, GetHeight(), myParams.ZoomRect, true, RenderedDisplaySettings.PlanarReflectionsIntensity, this.GetActiveBackColor(), false);
 				devDept.Geometry.Utility.RestoreClippingPlanesStatus(ClippingPlanes, renderContext, st_faded);
 
 				renderContext.SetState(blendStateType.NoBlend, false);
