@@ -129,5 +129,26 @@ namespace devDept.Eyeshot
 
             renderContext.PopMatrices();
         }
-    }
+    
+        /// <summary>
+        /// Gives this viewport (a clone) origin symbols of its own, copies of those of the active
+        /// viewport of <paramref name="workspace"/>, so that showing or hiding them here leaves the
+        /// workspace's as they are.
+        /// </summary>
+        internal void SetOriginSymbol(Control.Workspace workspace)
+        {
+            Viewport source = workspace.ActiveViewport;
+            OriginSymbol[] sources = source.OriginSymbols ?? new OriginSymbol[0];
+            OriginSymbols = System.Array.ConvertAll(sources, CopyOf);
+
+            int index = System.Array.IndexOf(sources, source.OriginSymbol);
+            OriginSymbol = index >= 0 ? OriginSymbols[index] : source.OriginSymbol != null ? CopyOf(source.OriginSymbol) : null;
+        }
+
+        private static OriginSymbol CopyOf(OriginSymbol o)
+        {
+            return new OriginSymbol(o.Size, o.StyleMode, o.LabelFont, o.LabelFillColor, o.XAxisLabelTextColor, o.YAxisLabelTextColor, o.ZAxisLabelTextColor,
+                o.XText, o.YText, o.ZText, o.JustifyText, o.Visible, o.Transformation, o.Lighting);
+        }
+}
 }
