@@ -11,6 +11,7 @@ using System.Linq;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
 using Viewport = devDept.Eyeshot.Viewport;
+using View = devDept.Eyeshot.Entities.View;
 
 namespace devDept.Eyeshot.Control
 {
