@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// <summary>
     /// The icon of the coordinate system axes drawn in a corner of a viewport.
     /// </summary>
-    public class CoordinateSystemIcon : CoordinateSystemBase
+    public partial class CoordinateSystemIcon : CoordinateSystemBase
     {
         public CoordinateSystemIcon(Font labelFont, Color labelColorName, Color labelColorX, Color labelColorY, Color labelColorZ,
             Color arrowColorX, Color arrowColorY, Color arrowColorZ,

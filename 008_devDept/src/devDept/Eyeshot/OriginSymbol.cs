@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// <summary>
     /// The symbol drawn at the world origin: its axes, their label texts and colors.
     /// </summary>
-    public class OriginSymbol : CoordinateSystemBase
+    public partial class OriginSymbol : CoordinateSystemBase
     {
         public OriginSymbol(int size, originSymbolStyleType styleMode, Font labelFont, Color labelFillColor,
             Color xAxisLabelTextColor, Color yAxisLabelTextColor, Color zAxisLabelTextColor,

@@ -6,7 +6,7 @@ namespace devDept.Eyeshot
     /// The magnifying glass: its size in pixels, the magnification, whether line weights are
     /// magnified too and its offset from the mouse.
     /// </summary>
-    public class MagnifyingGlassSettings
+    public partial class MagnifyingGlassSettings
     {
         public MagnifyingGlassSettings()
             : this(new Size(200, 200), 2, false, new Point(0, 0))

@@ -7,7 +7,7 @@ namespace devDept.Eyeshot.Entities
     /// A single line of text lying in a plane, placed by its insertion point and alignment.
     /// </summary>
     [Serializable]
-    public class Text : Entity
+    public partial class Text : Entity
     {
         /// <summary>
         /// Which point of the text box the insertion point stands for.
