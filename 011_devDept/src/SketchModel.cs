@@ -10,19 +10,21 @@ using devDept;
 using devDept.Geometry;
 using devDept.Geometry.ConstraintSolver;
 
+namespace devDept.Geometry.ConstraintSolver;
+
 #region Sketch
 
 /// <summary>
 /// Class representing a Sketch.
 /// </summary>
 [Serializable]
-internal sealed class SketchModel : SketchBase
+public sealed partial class Sketch : SketchBase
 {
 	#region Constructors
 	/// <summary>
 	/// Default constructor.
 	/// </summary>
-	public SketchModel()
+	public Sketch()
 		: base()
 	{
 	}
@@ -31,7 +33,7 @@ internal sealed class SketchModel : SketchBase
 	/// Copy constructor.
 	/// </summary>
 	/// <param name="original">Original object.</param>
-	protected SketchModel(SketchModel original)
+	protected Sketch(Sketch original)
 		: base(original)
 	{
 		// Maps each original constraint to its single clone, so a constraint shared by several
@@ -122,7 +124,7 @@ internal sealed class SketchModel : SketchBase
 	/// </summary>
 	/// <param name="info">Serialization information.</param>
 	/// <param name="context">Streaming context.</param>
-	protected SketchModel(SerializationInfo info, StreamingContext context) : base(info, context)
+	protected Sketch(SerializationInfo info, StreamingContext context) : base(info, context)
 	{
 		// The "constraintRefs" key holds IdAliases. The key name has to stay in step with
 		// GetObjectData.
@@ -441,7 +443,7 @@ internal sealed class SketchModel : SketchBase
 	public int RedundantIndex, RedundantCount;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public IVectorSet AuxiliaryData;
+	internal IVectorSet AuxiliaryData;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	public bool HasChanges;
@@ -467,7 +469,7 @@ internal sealed class SketchModel : SketchBase
 		// The cache has to exist before the copy constructor runs, because GetCachedParam indexes
 		// it by the current thread and throws when the entry is absent.
 		paramsRefs[Thread.CurrentThread.ManagedThreadId] = new Dictionary<Param, Param>();
-		SketchModel clone = new SketchModel(this);
+		Sketch clone = new Sketch(this);
 		paramsRefs[Thread.CurrentThread.ManagedThreadId].Clear();
 		// Removing the entry keeps the static dictionary from growing with every thread id that
 		// ever cloned.

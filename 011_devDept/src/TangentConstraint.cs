@@ -26,14 +26,14 @@ internal sealed class TangentConstraint : ValueConstraint
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private TangentSide side;
 
-    internal TangentConstraint(SketchModel model) : base(model) { }
+    internal TangentConstraint(Sketch model) : base(model) { }
 
     private TangentConstraint(TangentConstraint another) : base(another)
     {
         SetSide(another.GetSide());
     }
 
-    internal TangentConstraint(SketchModel model, SketchCurve first, SketchCurve second)
+    internal TangentConstraint(Sketch model, SketchCurve first, SketchCurve second)
         : base(model)
     {
         AddEntity(first);

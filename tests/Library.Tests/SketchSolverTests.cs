@@ -9,7 +9,7 @@ namespace Library.Tests
 	// not in this repository, so these tests stop short of Solve and check the equations it is given.
 	public class SketchSolverTests
 	{
-		private static SketchLine Line(SketchModel sketch, double x0, double y0, double x1, double y1)
+		private static SketchLine Line(Sketch sketch, double x0, double y0, double x1, double y1)
 		{
 			SketchLine line = new SketchLine(sketch);
 			line.StartPoint.SetPosition(x0, y0);
@@ -25,7 +25,7 @@ namespace Library.Tests
 		[Fact]
 		public void DistanceBetweenPointsStartsAtTheirDistance()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine line = Line(sketch, 0, 0, 3, 4);
 			PointsDistanceConstraint distance = new PointsDistanceConstraint(sketch, line.StartPoint, line.EndPoint);
 
@@ -42,7 +42,7 @@ namespace Library.Tests
 		[Fact]
 		public void PerpendicularTakesTheSideTheLinesStandOn()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine a = Line(sketch, 0, 0, 2, 0);
 			SketchLine down = Line(sketch, 0, 0, -0.2, -1);
 			SketchLine up = Line(sketch, 0, 0, 0.2, 1);
@@ -58,7 +58,7 @@ namespace Library.Tests
 		[Fact]
 		public void DrawnEntityKnowsItsSketchCurve()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine line = Line(sketch, 0, 0, 1, 0);
 			line.Construction = true;
 			devDept.Eyeshot.Entities.Line drawn = new devDept.Eyeshot.Entities.Line(0, 0, 0, 1, 0, 0);
@@ -76,7 +76,7 @@ namespace Library.Tests
 		[Fact]
 		public void ReadingMakesItemsByTheirWrittenKind()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 
 			SketchCurve line = SketchCurve.FromId("SketchLine", sketch);
 			Constraint tangent = Constraint.FromId(typeof(TangentConstraint).FullName, sketch);
@@ -94,7 +94,7 @@ namespace Library.Tests
 		[Fact]
 		public void DestroyingACurveTakesItsConstraintsAlong()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine a = Line(sketch, 0, 0, 1, 0);
 			SketchLine b = Line(sketch, 0, 1, 1, 2);
 			PerpendicularConstraint perpendicular = new PerpendicularConstraint(sketch, a, b);
@@ -111,11 +111,11 @@ namespace Library.Tests
 		[Fact]
 		public void ClonedSketchConstrainsItsOwnCurves()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine line = Line(sketch, 0, 0, 3, 4);
 			new PointsDistanceConstraint(sketch, line.StartPoint, line.EndPoint);
 
-			SketchModel copy = (SketchModel)sketch.Clone();
+			Sketch copy = (Sketch)sketch.Clone();
 			SketchLine copiedLine = copy.GetCurves().OfType<SketchLine>().Single();
 			PointsDistanceConstraint copiedDistance = copy.GetConstraints().OfType<PointsDistanceConstraint>().Single();
 			copiedLine.EndPoint.SetPosition(6, 8);

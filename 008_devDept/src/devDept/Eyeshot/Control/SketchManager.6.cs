@@ -374,7 +374,7 @@ namespace devDept.Eyeshot.Control
          // Remove all curves and constraints.
          sketch_curve_dictionary.Clear();
          constraintVisualMap.Clear();
-         SketchEntity.Sketch.Clear();
+         SketchEntity.Sketch.ClearAll();
 
          // Remove entities.
          design.Entities.RemoveRange(counter, design.Entities.Count - counter);

@@ -15,14 +15,14 @@ namespace devDept.Geometry.ConstraintSolver
 		{
 		}
 
-		internal DiameterConstraint(SketchModel p)
+		internal DiameterConstraint(Sketch p)
 			: base(p)
 		{
 		}
 		/// <summary>
 		/// Binds the constraint to curve c within the given context.
 		/// </summary>
-		internal DiameterConstraint(SketchModel p, SketchCurve c)
+		internal DiameterConstraint(Sketch p, SketchCurve c)
 			: base(p, c)
 		{
 		}

@@ -7,12 +7,12 @@ namespace devDept.Geometry.ConstraintSolver
     [Serializable]
     public class CollinearPointsConstraint : HVConstraint
     {
-        internal CollinearPointsConstraint(SketchModel manager)
+        internal CollinearPointsConstraint(Sketch manager)
             : base(manager)
         {
         }
 
-        internal CollinearPointsConstraint(SketchModel manager, SketchCurve curve1, SketchCurve curve2, SketchCurve curve3)
+        internal CollinearPointsConstraint(Sketch manager, SketchCurve curve1, SketchCurve curve2, SketchCurve curve3)
             : base(manager)
         {
             // The order of these calls sets the indices that EvaluateAt uses, so curve3 is read

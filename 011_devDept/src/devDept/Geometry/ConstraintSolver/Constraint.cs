@@ -35,7 +35,7 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         /// <summary>The new constraint is added to the sketch it is made in.</summary>
-        internal Constraint(SketchModel model) : base(model)
+        internal Constraint(Sketch model) : base(model)
         {
             if (model != null)
                 model.AddConstraint(this);
@@ -87,7 +87,7 @@ namespace devDept.Geometry.ConstraintSolver
         internal SketchCurve GetEntity(int i)
         {
             SketchCurve curve = entities[i];
-            SketchModel model = GetDocument();
+            Sketch model = GetDocument();
             if (curve != null && model != null && !ReferenceEquals(curve.GetDocument(), model))
             {
                 SketchCurve own = model.FindCurve(curve.GetId());
@@ -229,7 +229,7 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         /// <summary>A constraint of the given type name (as WriteXml writes it; kinds outside this namespace by full name), made in model.</summary>
-        internal static Constraint FromId(string type, SketchModel model)
+        internal static Constraint FromId(string type, Sketch model)
         {
             Type constraintType = typeof(Constraint).Assembly.GetType(typeof(Constraint).Namespace + "." + type) ?? typeof(Constraint).Assembly.GetType(type, true);
             return (Constraint)Activator.CreateInstance(constraintType, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, new object[] { model }, null);
@@ -259,7 +259,7 @@ namespace devDept.Geometry.ConstraintSolver
             Enum variant = GetEnumValue();
             if (variant != null && node.Attributes["variant"] != null)
                 SetEnumValue((Enum)Enum.Parse(variant.GetType(), node.Attributes["variant"].Value));
-            SketchModel model = GetDocument();
+            Sketch model = GetDocument();
             foreach (XmlNode child in node.ChildNodes)
             {
                 if (child.Name != "entity")
@@ -302,7 +302,7 @@ namespace devDept.Geometry.ConstraintSolver
             isReferenceSet = another.isReferenceSet;
         }
 
-        internal ValueConstraint(SketchModel model) : base(model)
+        internal ValueConstraint(Sketch model) : base(model)
         {
         }
 
@@ -380,7 +380,7 @@ namespace devDept.Geometry.ConstraintSolver
         {
         }
 
-        internal HVConstraint(SketchModel model) : base(model)
+        internal HVConstraint(Sketch model) : base(model)
         {
         }
 

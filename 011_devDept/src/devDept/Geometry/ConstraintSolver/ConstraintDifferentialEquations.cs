@@ -9,11 +9,11 @@ namespace devDept.Geometry.ConstraintSolver
     {
         protected CoincidentConstraint(CoincidentConstraint another) : base(another) {}
 
-        internal CoincidentConstraint(SketchModel a) : base(a) { }
+        internal CoincidentConstraint(Sketch a) : base(a) { }
         /// <summary>
         /// The curve order fixes which point becomes FirstPoint and which becomes SecondPoint.
         /// </summary>
-        internal CoincidentConstraint(SketchModel a, SketchCurve b, SketchCurve c) : base(a)
+        internal CoincidentConstraint(Sketch a, SketchCurve b, SketchCurve c) : base(a)
         {
             base.AddEntity(b);
             base.AddEntity(c);
@@ -81,8 +81,8 @@ namespace devDept.Geometry.ConstraintSolver
     {
         protected CollinearConstraint(CollinearConstraint another) : base(another) {}
 
-        internal CollinearConstraint(SketchModel a) : base(a) { }
-        internal CollinearConstraint(SketchModel a, SketchCurve b, SketchCurve c)
+        internal CollinearConstraint(Sketch a) : base(a) { }
+        internal CollinearConstraint(Sketch a, SketchCurve b, SketchCurve c)
             : base(a)
         {
             base.AddEntity(b);

@@ -27,11 +27,11 @@ namespace devDept.Geometry.ConstraintSolver
 		/// <summary>
 		/// Creates a constraint with no curve; curve 0 must be added before the radius is read.
 		/// </summary>
-		internal RadiusConstraint(SketchModel s) : base(s)
+		internal RadiusConstraint(Sketch s) : base(s)
 		{
 		}
 
-		internal RadiusConstraint(SketchModel s, SketchCurve cr) : base(s)
+		internal RadiusConstraint(Sketch s, SketchCurve cr) : base(s)
 		{
 			// The curve must be added before Init, since the radius term is read from curve 0.
 			AddEntity(cr);

@@ -19,13 +19,13 @@ namespace devDept.Geometry.ConstraintSolver
 			SetSecondMeasure(another.GetSecondMeasure());
 		}
 
-		internal EqualConstraint(SketchModel context)
+		internal EqualConstraint(Sketch context)
 			: base(context)
 		{
 			isReferenceSet = true;
 		}
 
-		internal EqualConstraint(SketchModel context, SketchCurve sketchCurve1, SketchCurve sketchCurve2)
+		internal EqualConstraint(Sketch context, SketchCurve sketchCurve1, SketchCurve sketchCurve2)
 			: base(context)
 		{
 			AddEntity(sketchCurve1);

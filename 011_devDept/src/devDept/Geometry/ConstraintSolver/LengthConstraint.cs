@@ -13,12 +13,12 @@ namespace devDept.Geometry.ConstraintSolver
         {
         }
 
-        internal LengthConstraint(SketchModel sketch) : base(sketch)
+        internal LengthConstraint(Sketch sketch) : base(sketch)
         {
         }
 
         /// <summary>Holds the line at its current length.</summary>
-        internal LengthConstraint(SketchModel sketch, SketchLine line) : base(sketch, line)
+        internal LengthConstraint(Sketch sketch, SketchLine line) : base(sketch, line)
         {
             SetCurrentValue();
         }

@@ -14,11 +14,11 @@ namespace devDept.Geometry.ConstraintSolver
         {
         }
 
-        internal ParallelConstraint(SketchModel model) : base(model)
+        internal ParallelConstraint(Sketch model) : base(model)
         {
         }
 
-        internal ParallelConstraint(SketchModel model, SketchCurve item1, SketchCurve item2) : base(model)
+        internal ParallelConstraint(Sketch model, SketchCurve item1, SketchCurve item2) : base(model)
         {
             AddEntity(item1);
             AddEntity(item2);

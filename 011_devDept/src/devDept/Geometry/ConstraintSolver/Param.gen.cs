@@ -90,7 +90,7 @@ namespace devDept.Geometry.ConstraintSolver
 
         public Param ToContext()
         {
-            return SketchModel.GetCachedParam(this);
+            return Sketch.GetCachedParam(this);
         }
 
         /// <summary>

@@ -22,11 +22,11 @@ namespace devDept.Geometry.ConstraintSolver
             SetHandedness(another.GetHandedness());
         }
 
-        internal PerpendicularConstraint(SketchModel model) : base(model)
+        internal PerpendicularConstraint(Sketch model) : base(model)
         {
         }
 
-        internal PerpendicularConstraint(SketchModel model, SketchCurve item1, SketchCurve item2) : base(model)
+        internal PerpendicularConstraint(Sketch model, SketchCurve item1, SketchCurve item2) : base(model)
         {
             AddEntity(item1);
             AddEntity(item2);

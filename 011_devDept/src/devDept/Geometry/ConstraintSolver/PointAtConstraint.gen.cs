@@ -10,7 +10,7 @@ namespace devDept.Geometry.ConstraintSolver
     {
         protected PointAtConstraint(PointOnConstraint another) : base(another) { }
 
-        internal PointAtConstraint(SketchModel model) : base(model)
+        internal PointAtConstraint(Sketch model) : base(model)
         {
         }
 
@@ -18,7 +18,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// The base is told Reference is false, and the given value is stored as the boundary angle
         /// the point must sit at.
         /// </summary>
-        internal PointAtConstraint(SketchModel model, SketchCurve item1, SketchCurve item2, double value) : base(model, item1, item2, false)
+        internal PointAtConstraint(Sketch model, SketchCurve item1, SketchCurve item2, double value) : base(model, item1, item2, false)
         {
             SetValue(value);
         }

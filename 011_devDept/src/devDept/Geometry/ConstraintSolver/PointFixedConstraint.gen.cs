@@ -27,7 +27,7 @@ namespace devDept.Geometry.ConstraintSolver
             YCoordinate = (Scalar)another.YCoordinate.Clone();
         }
 
-        internal PointFixedConstraint(SketchModel model) : base(model)
+        internal PointFixedConstraint(Sketch model) : base(model)
         {
         }
 
@@ -35,7 +35,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// The fixed coordinates are taken from the point's position at creation time, so the point
         /// stays where it was.
         /// </summary>
-        internal PointFixedConstraint(SketchModel model, SketchPoint item) : base(model)
+        internal PointFixedConstraint(Sketch model, SketchPoint item) : base(model)
         {
             X = new Scalar(item.X.GetValue());
             YCoordinate = new Scalar(item.Y.GetValue());

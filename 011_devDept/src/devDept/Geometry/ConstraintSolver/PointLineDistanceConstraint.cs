@@ -26,11 +26,11 @@ namespace devDept.Geometry.ConstraintSolver {
 
         #region Constructors
 
-        internal PointLineDistanceConstraint (SketchModel sketch) : base(sketch) {
+        internal PointLineDistanceConstraint (Sketch sketch) : base(sketch) {
             
         }
 
-        internal PointLineDistanceConstraint (SketchModel sketch, SketchCurve entity1, SketchCurve entity2) : base(sketch) {
+        internal PointLineDistanceConstraint (Sketch sketch, SketchCurve entity1, SketchCurve entity2) : base(sketch) {
             this.AddEntity(entity1);
             this.AddEntity(entity2);
             // New constraints start at a distance of 1 until the value is changed.

@@ -18,12 +18,12 @@ namespace devDept.Geometry.ConstraintSolver {
         }
 
         internal
-        PointOnConstraint (SketchModel sketch) : base(sketch) {
+        PointOnConstraint (Sketch sketch) : base(sketch) {
             isReferenceSet = true;
         }
 
         internal
-        PointOnConstraint (SketchModel sketch, SketchCurve point2d, SketchCurve curve2d, bool reference = true) : base(sketch) {
+        PointOnConstraint (Sketch sketch, SketchCurve point2d, SketchCurve curve2d, bool reference = true) : base(sketch) {
             // The Reference setter stores true for any argument, so this constraint is always a
             // reference.
             Reference = reference;

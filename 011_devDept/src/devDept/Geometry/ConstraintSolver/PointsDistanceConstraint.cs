@@ -24,11 +24,11 @@ namespace devDept.Geometry.ConstraintSolver {
 
         #region Constructors
 
-        internal PointsDistanceConstraint (SketchModel sketch) : base(sketch) {
+        internal PointsDistanceConstraint (Sketch sketch) : base(sketch) {
 
         }
 
-        internal PointsDistanceConstraint (SketchModel sketch, SketchCurve entity1, SketchCurve entity2) : base(sketch) {
+        internal PointsDistanceConstraint (Sketch sketch, SketchCurve entity1, SketchCurve entity2) : base(sketch) {
             this.AddEntity(entity1);
             this.AddEntity(entity2);
             SetCurrentValue();
@@ -39,7 +39,7 @@ namespace devDept.Geometry.ConstraintSolver {
         /// Single-entity form, for the length of one line; unlike the two-entity form it sets no
         /// value here.
         /// </summary>
-        internal PointsDistanceConstraint (SketchModel sketch, SketchCurve entity1) : base(sketch) {
+        internal PointsDistanceConstraint (Sketch sketch, SketchCurve entity1) : base(sketch) {
             this.AddEntity(entity1);
             SetDescription();
         }

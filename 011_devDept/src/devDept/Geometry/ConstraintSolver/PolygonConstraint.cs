@@ -13,7 +13,7 @@ namespace devDept.Geometry.ConstraintSolver {
     class PolygonConstraint : Constraint {
 
         internal
-        PolygonConstraint (SketchModel sketch) : base(sketch) {
+        PolygonConstraint (Sketch sketch) : base(sketch) {
 
         }
 
@@ -21,7 +21,7 @@ namespace devDept.Geometry.ConstraintSolver {
         /// Entity layout: the n lines in order, then the center point last.
         /// </summary>
         internal
-        PolygonConstraint (SketchModel sketch, SketchLine[] lines, SketchPoint center = null) : base(sketch) {
+        PolygonConstraint (Sketch sketch, SketchLine[] lines, SketchPoint center = null) : base(sketch) {
             SketchCurve[] entities = lines;
             PopulatePolygon(entities, lines.Length, center);
         }

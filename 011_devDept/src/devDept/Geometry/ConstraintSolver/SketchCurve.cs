@@ -33,7 +33,7 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         /// <summary>The new curve is added to the sketch it is made in.</summary>
-        internal SketchCurve(SketchModel model) : base(model)
+        internal SketchCurve(Sketch model) : base(model)
         {
             if (model != null)
                 model.AddCurve(this);
@@ -183,7 +183,7 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         /// <summary>A curve of the given type name (as WriteXml writes it), made in model.</summary>
-        internal static SketchCurve FromId(string type, SketchModel model)
+        internal static SketchCurve FromId(string type, Sketch model)
         {
             Type curveType = typeof(SketchCurve).Assembly.GetType(typeof(SketchCurve).Namespace + "." + type, true);
             return (SketchCurve)Activator.CreateInstance(curveType, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new object[] { model }, null);
@@ -238,7 +238,7 @@ namespace devDept.Geometry.ConstraintSolver
             Y = another.Y.ToContext();
         }
 
-        internal SketchPoint(SketchModel model) : base(model)
+        internal SketchPoint(Sketch model) : base(model)
         {
         }
 
@@ -257,7 +257,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// <summary>Moves the point to the projection of p on the sketch's work plane.</summary>
         internal void SetPosition(Point3D p)
         {
-            SketchModel model = GetDocument();
+            Sketch model = GetDocument();
             Point2D q = model != null ? model.WorkPlane.Project(p) : new Point2D(p.X, p.Y);
             SetPosition(q.X, q.Y);
         }
@@ -270,7 +270,7 @@ namespace devDept.Geometry.ConstraintSolver
         {
             get
             {
-                SketchModel model = GetDocument();
+                Sketch model = GetDocument();
                 return model != null ? model.WorkPlane.PointAt(X.GetValue(), Y.GetValue()) : new Point3D(X.GetValue(), Y.GetValue(), 0);
             }
             set { SetPosition(value); }
@@ -352,13 +352,13 @@ namespace devDept.Geometry.ConstraintSolver
             endPoint = AddChild((SketchPoint)another.endPoint.Clone());
         }
 
-        internal SketchLine(SketchModel model) : base(model)
+        internal SketchLine(Sketch model) : base(model)
         {
             startPoint = AddChild(new SketchPoint(model));
             endPoint = AddChild(new SketchPoint(model));
         }
 
-        internal SketchLine(SketchModel model, SketchPoint start, SketchPoint end) : base(model)
+        internal SketchLine(Sketch model, SketchPoint start, SketchPoint end) : base(model)
         {
             startPoint = AddChild(start);
             endPoint = AddChild(end);
@@ -434,7 +434,7 @@ namespace devDept.Geometry.ConstraintSolver
             radius = another.radius.ToContext();
         }
 
-        internal SketchCircle(SketchModel model) : base(model)
+        internal SketchCircle(Sketch model) : base(model)
         {
             center = AddChild(new SketchPoint(model));
         }
@@ -540,11 +540,18 @@ namespace devDept.Geometry.ConstraintSolver
             endPoint = AddChild((SketchPoint)another.endPoint.Clone());
         }
 
-        internal SketchArc(SketchModel model) : base(model)
+        internal SketchArc(Sketch model) : base(model)
         {
             center = AddChild(new SketchPoint(model));
             startPoint = AddChild(new SketchPoint(model));
             endPoint = AddChild(new SketchPoint(model));
+        }
+
+        internal SketchArc(Sketch model, SketchPoint center, SketchPoint start, SketchPoint end) : base(model)
+        {
+            this.center = AddChild(center);
+            startPoint = AddChild(start);
+            endPoint = AddChild(end);
         }
 
         protected SketchArc(SerializationInfo info, StreamingContext context) : base(info, context)

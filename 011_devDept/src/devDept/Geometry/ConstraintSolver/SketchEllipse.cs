@@ -27,7 +27,7 @@ namespace devDept.Geometry.ConstraintSolver {
             radiusY = another.radiusY.ToContext();
             basis = another.basis.Clone() as ExpBasis2d;
         }
-        internal SketchEllipse(SketchModel sketch) : base(sketch) {
+        internal SketchEllipse(Sketch sketch) : base(sketch) {
             center = AddChild(new SketchPoint(sketch));
             basis.SetOrigin(center.X, center.Y);
         }
@@ -35,7 +35,7 @@ namespace devDept.Geometry.ConstraintSolver {
         /// Unlike the other constructor, this one does not bind the basis origin; EvaluateAt binds
         /// it later.
         /// </summary>
-        internal SketchEllipse(SketchModel sketch, SketchPoint that) : base(sketch) {
+        internal SketchEllipse(Sketch sketch, SketchPoint that) : base(sketch) {
             center = AddChild(that);
         }
         #endregion

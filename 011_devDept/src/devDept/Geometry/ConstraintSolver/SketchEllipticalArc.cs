@@ -7,13 +7,13 @@ namespace devDept.Geometry.ConstraintSolver
     {
 		#region Constructors
 
-        internal SketchEllipticalArc(SketchModel problem) : base(problem)
+        internal SketchEllipticalArc(Sketch problem) : base(problem)
         {
             StartSketchPoint = AddChild<SketchPoint>(new SketchPoint(problem));
             EndSketchPoint = AddChild<SketchPoint>(new SketchPoint(problem));
         }
 
-        internal SketchEllipticalArc(SketchModel problem, SketchPoint center, Point2D start, Point2D end) : base(problem, center)
+        internal SketchEllipticalArc(Sketch problem, SketchPoint center, Point2D start, Point2D end) : base(problem, center)
         {
             StartSketchPoint = AddChild<SketchPoint>(new SketchPoint(problem));
             EndSketchPoint = AddChild<SketchPoint>(new SketchPoint(problem));
@@ -25,7 +25,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// The given start point is used as a child as-is, so it can be shared with other items,
         /// while the end point is created new.
         /// </summary>
-        internal SketchEllipticalArc(SketchModel problem, SketchPoint center, SketchPoint start, Point2D end) : base(problem, center)
+        internal SketchEllipticalArc(Sketch problem, SketchPoint center, SketchPoint start, Point2D end) : base(problem, center)
         {
             StartSketchPoint = AddChild<SketchPoint>(start);
             EndSketchPoint = AddChild<SketchPoint>(new SketchPoint(problem));
@@ -36,7 +36,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// The base gets no centre point here, so the position is applied to the centre point the
         /// base creates.
         /// </summary>
-        internal SketchEllipticalArc(SketchModel problem, Point2D center, Point2D start, SketchPoint end) : base(problem)
+        internal SketchEllipticalArc(Sketch problem, Point2D center, Point2D start, SketchPoint end) : base(problem)
         {
             StartSketchPoint = AddChild<SketchPoint>(new SketchPoint(problem));
             EndSketchPoint = AddChild<SketchPoint>(end);

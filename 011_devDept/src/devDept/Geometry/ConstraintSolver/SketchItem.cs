@@ -9,7 +9,7 @@ namespace devDept.Geometry.ConstraintSolver
         internal LinkedPair<SketchItem, Eyeshot.Entities.Entity> entityLink;
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private SketchModel document;
+        private Sketch document;
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private bool isDestroyed;
@@ -37,7 +37,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// <summary>
         /// With a null model the item has no document and no id is assigned.
         /// </summary>
-        internal SketchItem(SketchModel model) {
+        internal SketchItem(Sketch model) {
 
             if (model != null)
             {
@@ -50,7 +50,7 @@ namespace devDept.Geometry.ConstraintSolver
 		protected SketchItem(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) {
             // The owning document is saved with the item and restored here, so serializing an item
             // also writes its document.
-            SetDocument((SketchModel)info.GetValue(StringResources.GetString(922894929), typeof(SketchModel)));
+            SetDocument((Sketch)info.GetValue(StringResources.GetString(922894929), typeof(Sketch)));
             CreateEntityLink();
         }
 
@@ -61,11 +61,11 @@ namespace devDept.Geometry.ConstraintSolver
             entityLink = new LinkedPair<SketchItem, Eyeshot.Entities.Entity>(this);
         }
 
-        internal virtual SketchModel GetDocument() {
+        internal virtual Sketch GetDocument() {
             return this.document;
         }
 
-        internal virtual void SetDocument(SketchModel model) {
+        internal virtual void SetDocument(Sketch model) {
             this.document = model;
         }
 

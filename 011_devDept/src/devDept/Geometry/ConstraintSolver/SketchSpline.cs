@@ -20,7 +20,7 @@ namespace devDept.Geometry.ConstraintSolver
             controlPoints = another.controlPoints.Select(p => AddChild((SketchPoint)p.Clone())).ToArray();
         }
 
-        internal SketchSpline(SketchModel model, SketchPoint[] points) : base(model)
+        internal SketchSpline(Sketch model, SketchPoint[] points) : base(model)
         {
             controlPoints = points.Select(AddChild).ToArray();
         }

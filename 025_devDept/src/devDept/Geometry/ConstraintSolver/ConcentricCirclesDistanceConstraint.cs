@@ -11,13 +11,13 @@ namespace devDept.Geometry.ConstraintSolver {
 
         internal hvOrientation? orientation;
 
-        internal ConcentricCirclesDistanceConstraint(SketchModel doc) : base(doc) {
+        internal ConcentricCirclesDistanceConstraint(Sketch doc) : base(doc) {
         }
 
         protected ConcentricCirclesDistanceConstraint(ConcentricCirclesDistanceConstraint another) : base(another) {
         }
 
-        internal ConcentricCirclesDistanceConstraint(SketchModel doc, SketchCurve c1, SketchCurve c2) : base(doc) {
+        internal ConcentricCirclesDistanceConstraint(Sketch doc, SketchCurve c1, SketchCurve c2) : base(doc) {
             
             AddEntity(c1);
             AddEntity(c2);

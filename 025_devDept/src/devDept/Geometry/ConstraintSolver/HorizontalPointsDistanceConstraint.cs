@@ -17,11 +17,11 @@ namespace devDept.Geometry.ConstraintSolver
 		{
 		}
 
-		internal HorizontalPointsDistanceConstraint(SketchModel sketch) : base(sketch)
+		internal HorizontalPointsDistanceConstraint(Sketch sketch) : base(sketch)
 		{
 		}
 
-		internal HorizontalPointsDistanceConstraint(SketchModel sketch, SketchCurve curveA, SketchCurve curveB) : base(sketch)
+		internal HorizontalPointsDistanceConstraint(Sketch sketch, SketchCurve curveA, SketchCurve curveB) : base(sketch)
 		{
 			AddEntity(curveA);
 			AddEntity(curveB);

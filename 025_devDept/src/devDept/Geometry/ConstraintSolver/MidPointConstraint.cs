@@ -20,18 +20,18 @@ namespace devDept.Geometry.ConstraintSolver
         /// <summary>
         /// Class constructor
         /// </summary>
-        /// <param name="a">Parent <see cref="SketchModel"/> object</param>
-        internal MidPointConstraint( SketchModel a ) : base( a )
+        /// <param name="a">Parent <see cref="Sketch"/> object</param>
+        internal MidPointConstraint( Sketch a ) : base( a )
         {
         }
 
         /// <summary>
         /// Initializing constructor
         /// </summary>
-        /// <param name="a">Parent <see cref="SketchModel"/> object</param>
+        /// <param name="a">Parent <see cref="Sketch"/> object</param>
         /// <param name="b">The point that lies on the given curve</param>
         /// <param name="c">The curve on which the given point must lie on</param>
-        internal MidPointConstraint( SketchModel a, SketchCurve b, SketchCurve c )
+        internal MidPointConstraint( Sketch a, SketchCurve b, SketchCurve c )
             : base( a, b, c, 0.5 )
         {
         }

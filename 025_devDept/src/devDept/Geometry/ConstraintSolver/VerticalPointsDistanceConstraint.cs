@@ -17,11 +17,11 @@ namespace devDept.Geometry.ConstraintSolver
 		{
 		}
 
-		internal VerticalPointsDistanceConstraint(SketchModel sketch) : base(sketch)
+		internal VerticalPointsDistanceConstraint(Sketch sketch) : base(sketch)
 		{
 		}
 
-		internal VerticalPointsDistanceConstraint(SketchModel sketch, SketchCurve curveA, SketchCurve curveB) : base(sketch)
+		internal VerticalPointsDistanceConstraint(Sketch sketch, SketchCurve curveA, SketchCurve curveB) : base(sketch)
 		{
 			AddEntity(curveA);
 			AddEntity(curveB);
