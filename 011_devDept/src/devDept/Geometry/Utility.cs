@@ -32,6 +32,12 @@ namespace devDept.Geometry
 		/// <summary>The shortest parameter domain a curve is given.</summary>
 		public const double DomainTolerance = 1e-9;
 
+		/// <summary>A tolerance of a thousandth.</summary>
+		public const double TOL3 = 1e-3;
+
+		/// <summary>A tolerance of a millionth.</summary>
+		public const double TOL6 = 1e-6;
+
 		/// <summary>Parses a number written with the invariant culture.</summary>
 		public static double DoubleParse(string s)
 		{

@@ -13,9 +13,20 @@ namespace devDept.Eyeshot
 		/// </summary>
 		public class DataForCopyAndPaste
 		{
-			public Dictionary<Entity, SketchItem> SketchEntities { get; } = new Dictionary<Entity, SketchItem>();
+			public Dictionary<Entity, SketchCurve> SketchEntities { get; } = new Dictionary<Entity, SketchCurve>();
 
 			public Dictionary<Constraint, int[]> Constraints { get; } = new Dictionary<Constraint, int[]>();
+		}
+
+		/// <summary>
+		/// Records what a copied entity needs in the destination: its layer goes to includeLayers
+		/// unless that layer is excluded.
+		/// </summary>
+		internal static void FillCollectionToCopy(Entity e, HashSet<string> includeLayers, HashSet<string> excludeLayers,
+			HashSet<string> includeGroups, HashSet<string> excludeGroups, HashSet<string> exceptionSet)
+		{
+			if (e.LayerName != null && !excludeLayers.Contains(e.LayerName))
+				includeLayers.Add(e.LayerName);
 		}
 	}
 }

@@ -79,10 +79,56 @@ namespace devDept.Geometry.ConstraintSolver
             return child;
         }
 
-        /// <summary>The entity drawn for this curve, or null.</summary>
+        /// <summary>The entity drawn for this curve (the one being synchronized, while Synch runs), or null.</summary>
         internal Eyeshot.Entities.Entity GetEntity()
         {
-            return entityLink.GetPartnerValue();
+            return synchTarget ?? entityLink.GetPartnerValue();
+        }
+
+        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        [NonSerialized]
+        private Eyeshot.Entities.Entity synchTarget;
+
+        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        private List<SketchCurve> linkedCurves = new List<SketchCurve>();
+
+        /// <summary>Writes the solved geometry of this curve to the given entity, drawn on the sketch plane.</summary>
+        public void Synch(Eyeshot.Entities.ICurve curve, Plane plane)
+        {
+            synchTarget = (Eyeshot.Entities.Entity)curve;
+            try
+            {
+                ApplyToEntity();
+            }
+            finally
+            {
+                synchTarget = null;
+            }
+        }
+
+        /// <summary>Unbinds the curve from every constraint it lists.</summary>
+        public void ClearConstraints()
+        {
+            constraints.Clear();
+        }
+
+        /// <summary>The curves linked to this one.</summary>
+        public SketchCurve[] GetLinkedCurves()
+        {
+            return linkedCurves.ToArray();
+        }
+
+        /// <summary>Links curve to this one (once).</summary>
+        public void AddLinkedCurve(SketchCurve curve)
+        {
+            if (!linkedCurves.Contains(curve))
+                linkedCurves.Add(curve);
+        }
+
+        /// <summary>Unlinks curve; false when it was not linked.</summary>
+        public bool DeleteLinkedCurve(SketchCurve curve)
+        {
+            return linkedCurves.Remove(curve);
         }
 
         /// <summary>The points of the curve (its ends, centre or control points).</summary>
