@@ -228,6 +228,9 @@ namespace devDept.Graphics
 
 		#region States
 
+		/// <summary>The blend state set last; the SetState implementations record it here.</summary>
+		public blendStateType CurrentBlendState { get; protected set; }
+
 		public abstract void SetState(blendStateType state);
 
 		public abstract void SetState(blendStateType state, bool force);

@@ -660,7 +660,7 @@ namespace devDept.Eyeshot.Control
 
         public bool IsValid(Geometry.ConstraintSolver.Constraint constraint)
         {
-            return this.SketchEntity.Sketch.IsValid(constraint);
+            return this.SketchEntity.Sketch.IsConstraintIndependent(constraint);
         }
     }
 }

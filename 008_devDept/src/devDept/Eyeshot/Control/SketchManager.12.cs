@@ -13,6 +13,19 @@ namespace devDept.Eyeshot.Control
 	/// </summary>
 	public sealed partial class SketchManager : ISketchManager
 	{
+		/// <summary>Tells how this library was compiled.</summary>
+		static class BuildInfo
+		{
+			internal static bool IsDebugBuild()
+			{
+#if DEBUG
+				return true;
+#else
+				return false;
+#endif
+			}
+		}
+
 		#region Events
 
 		public delegate void SketchCurveDeletedEventHandler(object source, SketchCurveDeletedEventArgs e);
@@ -86,7 +99,7 @@ namespace devDept.Eyeshot.Control
 					if (sketchOnly && (!IsSketchEntity(e) || IsConstruction(e)))
 						continue;
 
-					if (e.IsVisible(design.ActiveViewportIndex, design.Layers) == false)
+					if (e.IsVisible(design.Layers) == false)
 						continue;
 
 					ICurve iCurve = (ICurve)e;

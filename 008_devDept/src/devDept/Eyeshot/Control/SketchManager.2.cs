@@ -49,7 +49,7 @@ namespace devDept.Eyeshot.Control {
 				if (faceEntity != null) {
 					// The outline is built on the fly, so it needs a regen before it has display
 					// data to frame.
-					faceEntity.Regen(design.GetVisualRefinementDeviation());
+					faceEntity.Regen(design.Document.GetVisualRefinement());
 					entities = new Entity[] { faceEntity };
 				}
 				return entities;
@@ -100,7 +100,7 @@ namespace devDept.Eyeshot.Control {
 			// put back, so the user's preference survives.
 			bool animateCamera = design.AnimateCamera;
 			design.AnimateCamera = AnimateCamera;
-			if (design.Camera != null) {
+			if (design.ActiveViewport.Camera != null) {
 				design.ActiveViewport.Camera.ProjectionMode = savedProjection;
 			}
 			// The projection mode is set first so the view is restored under the projection saved
@@ -271,7 +271,7 @@ namespace devDept.Eyeshot.Control {
 				sketchBlock = null;
 			}
 			if (constructionLineType != null) {
-				design.LineTypes.TryRemove(constructionLineType);
+				design.LineTypes.Remove(constructionLineType);
 				constructionLineType = null;
 			}
 			if (viewport != null) {
@@ -406,7 +406,7 @@ namespace devDept.Eyeshot.Control {
 						// drawing plane, where the view shows it.
 						Entity entity = value.Clone() as Entity;
 						entity.TransformBy(new Align3D(SketchPlane, DrawingPlane));
-						entity.Regen(new RegenParams(design.Entities));
+						entity.Regen(design.Document.GetVisualRefinement());
 						entity.LineWeight = (entity is PT) ? PointsThickness : CurvesThickness;
 						entity.LineWeightMethod = colorMethodType.byEntity;
 						design.TempEntities.Add(entity, HoveringColor);
@@ -649,7 +649,7 @@ namespace devDept.Eyeshot.Control {
 		#endregion
 
 		#region InternalOverlayDraw
-		public void DrawOverlay(DrawSceneParams data)
+		public void DrawOverlay(Workspace.DrawSceneParams data)
 		{
 			// Fill is drawn only when region conversion is on and both flags are set, which
 			// implies cachedPolylines and cachedTriangles are filled.
@@ -662,7 +662,7 @@ namespace devDept.Eyeshot.Control {
 		/// <summary>
 		/// Draws solid filled Z axis oriented overlay.
 		/// </summary>
-		private void DrawTriangles(DrawSceneParams data)
+		private void DrawTriangles(Workspace.DrawSceneParams data)
 		{
 			blendStateType currentBlendState = data.RenderContext.CurrentBlendState;
 			Color currentWireColor = data.RenderContext.CurrentWireColor;

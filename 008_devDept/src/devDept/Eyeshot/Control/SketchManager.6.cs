@@ -240,7 +240,7 @@ namespace devDept.Eyeshot.Control
                // line up with the transformed sketch entities.
                if (design.CurrentTransformation != null)
                   face.TransformBy(design.CurrentTransformation);
-               face.Regen(design.GetVisualRefinementDeviation());
+               face.Regen(design.Document.GetVisualRefinement());
                cachedTriangles.Add(face.Triangles);
                cachedPolylines.Add(face.Vertices);
             }

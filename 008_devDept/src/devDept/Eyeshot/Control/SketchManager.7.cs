@@ -461,7 +461,7 @@ namespace devDept.Eyeshot.Control
 		{
 			// "fixed" point
 			var pt = GetSketchCurve(e) as SketchPoint;
-			if (pt != null && SketchEntity.Sketch.Constraints.Any(cstr => cstr is Fixed fixCstr && fixCstr.Vertices.Contains(pt)))
+			if (pt != null && SketchEntity.Sketch.Constraints.Any(cstr => cstr is PointFixedConstraint fixCstr && fixCstr.Point == pt))
 				return true;
 
 			return false;

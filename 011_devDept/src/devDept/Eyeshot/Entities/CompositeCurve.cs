@@ -417,6 +417,18 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// The simple curves of the chain as entities (nested composites opened up).
+        /// </summary>
+        public Entity[] Explode()
+        {
+            ICurve[] curves = GetIndividualCurves();
+            Entity[] entities = new Entity[curves.Length];
+            for (int i = 0; i < curves.Length; i++)
+                entities[i] = (Entity)curves[i];
+            return entities;
+        }
+
+        /// <summary>
         /// Transforms every curve of the chain.
         /// </summary>
         public override void TransformBy(Transformation xform)

@@ -300,6 +300,7 @@ namespace devDept.Geometry.ConstraintSolver
             valueParam = another.valueParam.ToContext();
             reference = another.reference;
             isReferenceSet = another.isReferenceSet;
+            DimPos = another.DimPos;
         }
 
         internal ValueConstraint(Sketch model) : base(model)
@@ -312,6 +313,9 @@ namespace devDept.Geometry.ConstraintSolver
             reference = info.GetBoolean("reference");
             isReferenceSet = true;
         }
+
+        /// <summary>Where the dimension line of the constraint's dimension is placed.</summary>
+        public Point3D DimPos { get; set; }
 
         /// <summary>A reference constraint measures: its value follows the curves instead of moving them.</summary>
         public virtual bool Reference
