@@ -33,9 +33,9 @@ namespace devDept.Geometry.ConstraintSolver
 
 		internal RadiusConstraint(Sketch s, SketchCurve cr) : base(s)
 		{
-			// The curve must be added before Init, since the radius term is read from curve 0.
+			// The curve must be added before SetCurrentValue, since the radius term is read from curve 0.
 			AddEntity(cr);
-			Init();
+			SetCurrentValue();
 		}
 
 		/// <summary>
@@ -95,36 +95,6 @@ namespace devDept.Geometry.ConstraintSolver
 			result.SetValue(valueParam.GetValue());
 			return result;
 		}
-	}
-
-	#endregion
-
-	#region RevolvedConstraintData
-
-	internal class RevolvedConstraintData : PlanarConstraintData
-	{
-		public devDept.Eyeshot.Entities.Curve Generatrix;
-
-		public RevolvedConstraintData(Geometry.ConstraintSolver.RevolvedSurf rev, bool sense, Stack<Eyeshot.Entities.BlockReference> parents) :
-			base(new PlanarSurf(rev.Plane), sense, parents)
-		{
-			// The profile curve is saved in NURBS form; only the revolved surface's plane goes to
-			// the base data.
-			Generatrix = rev.Generatrix.GetNurbsForm();
-		}
-
-#nullable restore
-		protected internal RevolvedConstraintData(RevolvedConstraintDataSurrogate surrogate) : base(surrogate)
-		{
-			Generatrix = surrogate.Generatrix;
-		}
-#nullable disable
-
-		public override devDept.Serialization.ConstraintDataSurrogate ConvertToSurrogate()
-		{
-			return new RevolvedConstraintDataSurrogate(this);
-		}
-
 	}
 
 	#endregion
