@@ -125,5 +125,40 @@ namespace Library.Tests
 			Assert.Equal(0, Residual(sketch.GetConstraints().Single()), 12);
 			Assert.Equal(4, line.EndPoint.Y.GetValue());
 		}
+
+		[Fact]
+		public void RectangleIsAClosedChainItsConstraintsAlreadyHold()
+		{
+			Sketch sketch = new Sketch(devDept.Geometry.Plane.XY);
+			SketchLine[] sides = sketch.AddRectangle(1, 1, 4, 2, 0, false, true).Cast<SketchLine>().ToArray();
+
+			Assert.Equal(4, sides.Length);
+			for (int i = 0; i < 4; i++)
+				Assert.Same(sides[i].EndPoint, sides[(i + 1) % 4].StartPoint);
+			Assert.Equal(-1, sides[0].StartPoint.PlanePosition.X, 12);
+			Assert.Equal(0, sides[0].StartPoint.PlanePosition.Y, 12);
+			Assert.Equal(3, sides[2].StartPoint.PlanePosition.X, 12);
+			Assert.Equal(2, sides[2].StartPoint.PlanePosition.Y, 12);
+			// two pairs of parallel sides, a right angle and the two lengths
+			Assert.Equal(5, sketch.Constraints.Length);
+			Assert.All(sketch.Constraints, c => Assert.Equal(0, Residual(c), 9));
+		}
+
+		[Fact]
+		public void MirrorHoldsOnlyForTheImageAcrossTheAxis()
+		{
+			Sketch sketch = new Sketch(devDept.Geometry.Plane.XY);
+			SketchLine axis = Line(sketch, 0, -5, 0, 5);
+			SketchLine left = Line(sketch, -1, 0, -3, 2);
+			SketchLine right = Line(sketch, 1, 0, 3, 2);
+			MirrorConstraint mirror = new MirrorConstraint(sketch, left, right, axis);
+
+			Assert.Equal(0, Residual(mirror), 12);
+
+			// moved away from the axis: still at right angles to it, but no longer halved by it
+			right.StartPoint.SetPosition(2, 0);
+			right.EndPoint.SetPosition(4, 2);
+			Assert.True(Residual(mirror) > 1);
+		}
 	}
 }
