@@ -45,6 +45,48 @@ namespace devDept.Geometry.ConstraintSolver
             return free;
         }
 
+        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        [NonSerialized]
+        SketchCurve[] dragged;
+
+        /// <summary>Starts dragging the given curves.</summary>
+        public void DragStart(SketchCurve[] curves)
+        {
+            dragged = curves;
+        }
+
+        /// <summary>
+        /// Moves the points of the dragged curves by (dx, dy) on the plane and solves the rest of the
+        /// sketch around them, the dragged points held where they were put.
+        /// </summary>
+        public void Drag(double dx, double dy)
+        {
+            if (dragged == null)
+                return;
+            SketchPoint[] points = dragged.SelectMany(c => c is SketchPoint p ? new[] { p } : c.Vertices).Distinct().ToArray();
+            bool[] wasFixed = points.Select(p => p.Fixed).ToArray();
+            foreach (SketchPoint point in points)
+            {
+                point.SetPosition(point.X.GetValue() + dx, point.Y.GetValue() + dy);
+                point.Fixed = true;
+            }
+            try
+            {
+                Solve();
+            }
+            finally
+            {
+                for (int i = 0; i < points.Length; i++)
+                    points[i].Fixed = wasFixed[i];
+            }
+        }
+
+        /// <summary>Ends the drag.</summary>
+        public void DragEnd()
+        {
+            dragged = null;
+        }
+
         /// <summary>Brings a curve (and its points) made elsewhere into this sketch.</summary>
         public void AddEntity(SketchCurve curve)
         {
