@@ -9,7 +9,7 @@ namespace Library.Tests
 	// not in this repository, so these tests stop short of Solve and check the equations it is given.
 	public class SketchSolverTests
 	{
-		private static SketchLine Line(SketchModel sketch, double x0, double y0, double x1, double y1)
+		private static SketchLine Line(Sketch sketch, double x0, double y0, double x1, double y1)
 		{
 			SketchLine line = new SketchLine(sketch);
 			line.StartPoint.SetPosition(x0, y0);
@@ -25,7 +25,7 @@ namespace Library.Tests
 		[Fact]
 		public void DistanceBetweenPointsStartsAtTheirDistance()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine line = Line(sketch, 0, 0, 3, 4);
 			PointsDistanceConstraint distance = new PointsDistanceConstraint(sketch, line.StartPoint, line.EndPoint);
 
@@ -42,7 +42,7 @@ namespace Library.Tests
 		[Fact]
 		public void PerpendicularTakesTheSideTheLinesStandOn()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine a = Line(sketch, 0, 0, 2, 0);
 			SketchLine down = Line(sketch, 0, 0, -0.2, -1);
 			SketchLine up = Line(sketch, 0, 0, 0.2, 1);
@@ -58,7 +58,7 @@ namespace Library.Tests
 		[Fact]
 		public void DrawnEntityKnowsItsSketchCurve()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine line = Line(sketch, 0, 0, 1, 0);
 			line.Construction = true;
 			devDept.Eyeshot.Entities.Line drawn = new devDept.Eyeshot.Entities.Line(0, 0, 0, 1, 0, 0);
@@ -76,7 +76,7 @@ namespace Library.Tests
 		[Fact]
 		public void ReadingMakesItemsByTheirWrittenKind()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 
 			SketchCurve line = SketchCurve.FromId("SketchLine", sketch);
 			Constraint tangent = Constraint.FromId(typeof(TangentConstraint).FullName, sketch);
@@ -94,7 +94,7 @@ namespace Library.Tests
 		[Fact]
 		public void DestroyingACurveTakesItsConstraintsAlong()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine a = Line(sketch, 0, 0, 1, 0);
 			SketchLine b = Line(sketch, 0, 1, 1, 2);
 			PerpendicularConstraint perpendicular = new PerpendicularConstraint(sketch, a, b);
@@ -111,11 +111,11 @@ namespace Library.Tests
 		[Fact]
 		public void ClonedSketchConstrainsItsOwnCurves()
 		{
-			SketchModel sketch = new SketchModel();
+			Sketch sketch = new Sketch();
 			SketchLine line = Line(sketch, 0, 0, 3, 4);
 			new PointsDistanceConstraint(sketch, line.StartPoint, line.EndPoint);
 
-			SketchModel copy = (SketchModel)sketch.Clone();
+			Sketch copy = (Sketch)sketch.Clone();
 			SketchLine copiedLine = copy.GetCurves().OfType<SketchLine>().Single();
 			PointsDistanceConstraint copiedDistance = copy.GetConstraints().OfType<PointsDistanceConstraint>().Single();
 			copiedLine.EndPoint.SetPosition(6, 8);
@@ -124,6 +124,56 @@ namespace Library.Tests
 			Assert.Equal(5, Residual(copiedDistance), 12);
 			Assert.Equal(0, Residual(sketch.GetConstraints().Single()), 12);
 			Assert.Equal(4, line.EndPoint.Y.GetValue());
+		}
+
+		[Fact]
+		public void RectangleIsAClosedChainItsConstraintsAlreadyHold()
+		{
+			Sketch sketch = new Sketch(devDept.Geometry.Plane.XY);
+			SketchLine[] sides = sketch.AddRectangle(1, 1, 4, 2, 0, false, true).Cast<SketchLine>().ToArray();
+
+			Assert.Equal(4, sides.Length);
+			for (int i = 0; i < 4; i++)
+				Assert.Same(sides[i].EndPoint, sides[(i + 1) % 4].StartPoint);
+			Assert.Equal(-1, sides[0].StartPoint.PlanePosition.X, 12);
+			Assert.Equal(0, sides[0].StartPoint.PlanePosition.Y, 12);
+			Assert.Equal(3, sides[2].StartPoint.PlanePosition.X, 12);
+			Assert.Equal(2, sides[2].StartPoint.PlanePosition.Y, 12);
+			// two pairs of parallel sides, a right angle and the two lengths
+			Assert.Equal(5, sketch.Constraints.Length);
+			Assert.All(sketch.Constraints, c => Assert.Equal(0, Residual(c), 9));
+		}
+
+		[Fact]
+		public void MirrorHoldsOnlyForTheImageAcrossTheAxis()
+		{
+			Sketch sketch = new Sketch(devDept.Geometry.Plane.XY);
+			SketchLine axis = Line(sketch, 0, -5, 0, 5);
+			SketchLine left = Line(sketch, -1, 0, -3, 2);
+			SketchLine right = Line(sketch, 1, 0, 3, 2);
+			MirrorConstraint mirror = new MirrorConstraint(sketch, left, right, axis);
+
+			Assert.Equal(0, Residual(mirror), 12);
+
+			// moved away from the axis: still at right angles to it, but no longer halved by it
+			right.StartPoint.SetPosition(2, 0);
+			right.EndPoint.SetPosition(4, 2);
+			Assert.True(Residual(mirror) > 1);
+		}
+
+		[Fact]
+		public void AngleIsMeasuredFromTheFirstLineToTheSecond()
+		{
+			Sketch sketch = new Sketch(devDept.Geometry.Plane.XY);
+			SketchLine first = Line(sketch, 0, 0, 1, 0);
+			SketchLine second = Line(sketch, 0, 0, 0, 2);
+
+			Assert.Equal(Math.PI / 2, new AngleConstraint(sketch, first, second).GetValue(), 12);
+			AngleConstraint back = new AngleConstraint(sketch, second, first);
+			Assert.Equal(-Math.PI / 2, back.GetValue(), 12);
+
+			second.EndPoint.SetPosition(-1, -1);
+			Assert.Equal(5 * Math.PI / 4, Residual(back), 12);
 		}
 	}
 }

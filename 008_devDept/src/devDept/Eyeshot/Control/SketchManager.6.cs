@@ -240,7 +240,7 @@ namespace devDept.Eyeshot.Control
                // line up with the transformed sketch entities.
                if (design.CurrentTransformation != null)
                   face.TransformBy(design.CurrentTransformation);
-               face.Regen(design.GetVisualRefinementDeviation());
+               face.Regen(design.Document.GetVisualRefinement());
                cachedTriangles.Add(face.Triangles);
                cachedPolylines.Add(face.Vertices);
             }
@@ -374,7 +374,7 @@ namespace devDept.Eyeshot.Control
          // Remove all curves and constraints.
          sketch_curve_dictionary.Clear();
          constraintVisualMap.Clear();
-         SketchEntity.Sketch.Clear();
+         SketchEntity.Sketch.ClearAll();
 
          // Remove entities.
          design.Entities.RemoveRange(counter, design.Entities.Count - counter);

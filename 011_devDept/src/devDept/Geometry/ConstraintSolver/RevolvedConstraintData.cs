@@ -1,7 +1,10 @@
 #nullable enable
 
+using devDept.Geometry.ConstraintSolver;
 using devDept.Serialization;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
+
 
 namespace devDept.Geometry.ConstraintSolver
 {

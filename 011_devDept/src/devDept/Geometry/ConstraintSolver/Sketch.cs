@@ -1,288 +1,238 @@
 using System;
 using System.Linq;
-using devDept.Eyeshot.Entities;
 
 namespace devDept.Geometry.ConstraintSolver
 {
     /// <summary>
-    /// A sketch as the editor and the modelling methods see it: the curves and constraints of one
-    /// solver model, lying on a plane.
+    /// The building side of a sketch: curves made on its plane from plane coordinates (or from points
+    /// already in the sketch, which are then shared), the ready-made shapes, and solving.
     /// </summary>
-    [Serializable]
-    public partial class Sketch
+    public sealed partial class Sketch
     {
-        internal SketchModel model = new SketchModel();
-
-        /// <summary>A new empty sketch on the given plane.</summary>
+        /// <summary>An empty sketch on the given plane.</summary>
         public Sketch(Plane plane)
         {
-            model.WorkPlane = plane;
+            WorkPlane = plane;
         }
 
         /// <summary>The plane the sketch lies on.</summary>
-        public Plane SketchPlane => model.WorkPlane;
-
-        /// <summary>All the curves of the sketch, points of other curves included.</summary>
-        public SketchCurve[] Entities => model.GetCurves().ToArray();
-
-        /// <summary>All the constraints of the sketch.</summary>
-        public Constraint[] Constraints => model.GetConstraints().ToArray();
-
-        #region Curves
-
-        /// <summary>A circle of the given center (on the sketch plane) and radius.</summary>
-        public SketchCircle AddCircle(Point2D center, double radius, bool isFixed, bool construction)
+        public Plane SketchPlane
         {
-            SketchCircle circle = new SketchCircle(model) { Fixed = isFixed, Construction = construction };
-            circle.Center.SetPosition(center.X, center.Y);
-            circle.Radius = radius;
-            return circle;
+            get { return WorkPlane; }
+            set { WorkPlane = value; }
         }
 
-        /// <summary>An ellipse of the given center and radii whose axes run along majorAxis and minorAxis.</summary>
-        public SketchEllipse AddEllipse(double centerX, double centerY, double radiusX, double radiusY, Vector2D majorAxis, Vector2D minorAxis)
+        /// <summary>The curves and points of the sketch.</summary>
+        public SketchCurve[] Entities => GetCurves().ToArray();
+
+        /// <summary>The constraints of the sketch.</summary>
+        public Constraint[] Constraints => GetConstraints().ToArray();
+
+        /// <summary>Solves the whole sketch.</summary>
+        public solveFailureType Solve()
         {
-            SketchEllipse ellipse = new SketchEllipse(model);
-            ellipse.Center.SetPosition(centerX, centerY);
-            SetAxes(ellipse, majorAxis, minorAxis);
-            ellipse.RadiusX = radiusX;
-            ellipse.RadiusY = radiusY;
-            return ellipse;
+            return CheckItemSolvability(null);
         }
 
-        /// <summary>The ellipse projected on the sketch plane.</summary>
-        public SketchEllipse ProjectEllipse(Ellipse ellipse)
+        /// <summary>The degrees of freedom the constraints leave to the sketch.</summary>
+        public int DOF()
         {
-            Point2D center = SketchPlane.Project(ellipse.Center);
-            return AddEllipse(center.X, center.Y, ellipse.RadiusX, ellipse.RadiusY, ProjectAxis(ellipse.Plane.AxisX), ProjectAxis(ellipse.Plane.AxisY));
+            ConstraintSystemSolver solver = new ConstraintSystemSolver();
+            CollectSolveItems(solver, null, null);
+            solver.Solve();
+            int free;
+            solver.GetRedundancy(out free);
+            return free;
         }
 
-        /// <summary>The elliptical arc projected on the sketch plane.</summary>
-        public SketchEllipse ProjectEllipticalArc(EllipticalArc arc)
+        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        [NonSerialized]
+        SketchCurve[] dragged;
+
+        /// <summary>Starts dragging the given curves.</summary>
+        public void DragStart(SketchCurve[] curves)
         {
-            Point2D center = SketchPlane.Project(arc.Center);
-            SketchPoint centerPoint = new SketchPoint(model);
-            centerPoint.SetPosition(center.X, center.Y);
-            SketchEllipticalArc ellipticalArc = new SketchEllipticalArc(model, centerPoint, SketchPlane.Project(arc.StartPoint), SketchPlane.Project(arc.EndPoint));
-            SetAxes(ellipticalArc, ProjectAxis(arc.Plane.AxisX), ProjectAxis(arc.Plane.AxisY));
-            ellipticalArc.RadiusX = arc.RadiusX;
-            ellipticalArc.RadiusY = arc.RadiusY;
-            return ellipticalArc;
-        }
-
-        /// <summary>The direction in the coordinates of the sketch plane.</summary>
-        internal Vector2D ProjectAxis(Vector3D direction)
-        {
-            return new Vector2D(Vector3D.Dot(direction, SketchPlane.AxisX), Vector3D.Dot(direction, SketchPlane.AxisY));
-        }
-
-        private static void SetAxes(SketchEllipse ellipse, Vector2D majorAxis, Vector2D minorAxis)
-        {
-            Vector2D ex = (Vector2D)majorAxis.Clone();
-            Vector2D ey = (Vector2D)minorAxis.Clone();
-            ex.Normalize();
-            ey.Normalize();
-            ellipse.basis.Ex = new ExpBasis2d.ParamVector(ex.X, ex.Y);
-            ellipse.basis.Ey = new ExpBasis2d.ParamVector(ey.X, ey.Y);
-        }
-
-        #endregion
-
-        #region Transformations
-
-        /// <summary>Moves every curve by x and y along the sketch axes.</summary>
-        public void Translate(double x, double y)
-        {
-            TransformBy(new Translation(x, y, 0));
-        }
-
-        /// <summary>Turns every curve by angle (radians) about center.</summary>
-        public void Rotate(Point2D center, double angle)
-        {
-            TransformBy(new Rotation(angle, Vector3D.AxisZ, new Point3D(center.X, center.Y, 0)));
-        }
-
-        /// <summary>Scales every curve about fixedPoint.</summary>
-        public void Scale(Point2D fixedPoint, double factorX, double factorY)
-        {
-            Point3D center = new Point3D(fixedPoint.X, fixedPoint.Y, 0);
-            TransformBy(new Translation(center.X, center.Y, 0) * new Scaling(factorX, factorY, 1) * new Translation(-center.X, -center.Y, 0));
-        }
-
-        /// <summary>Mirrors every curve across the sketch's Y axis (the ZY plane).</summary>
-        public void Mirror()
-        {
-            TransformBy(new devDept.Geometry.Mirror(Plane.YZ));
+            dragged = curves;
         }
 
         /// <summary>
-        /// A mirror reverses the direction curves run in, so a point held at a parameter of its
-        /// curve no longer stands where the constraint says.
+        /// Moves the points of the dragged curves by (dx, dy) on the plane and solves the rest of the
+        /// sketch around them, the dragged points held where they were put.
         /// </summary>
-        public bool NeedDeleteConstraintAfterMirror(Constraint constraint)
+        public void Drag(double dx, double dy)
         {
-            return constraint is PointAtConstraint;
-        }
-
-        private void TransformBy(Transformation transformation)
-        {
-            foreach (SketchCurve curve in model.GetCurves())
-                curve.TransformBy(transformation);
-        }
-
-        /// <summary>Starts moving the given curves rigidly: their points are the ones Drag moves.</summary>
-        public void DragStart(SketchCurve[] curves)
-        {
-            draggedPoints = curves.SelectMany(c => c is SketchPoint point ? new[] { point } : c.Vertices).Distinct().ToArray();
-        }
-
-        /// <summary>Moves the points of the dragged curves by x and y along the sketch axes.</summary>
-        public void Drag(double x, double y)
-        {
-            Translation translation = new Translation(x, y, 0);
-            foreach (SketchPoint point in draggedPoints)
-                point.TransformBy(translation);
+            if (dragged == null)
+                return;
+            SketchPoint[] points = dragged.SelectMany(c => c is SketchPoint p ? new[] { p } : c.Vertices).Distinct().ToArray();
+            bool[] wasFixed = points.Select(p => p.Fixed).ToArray();
+            foreach (SketchPoint point in points)
+            {
+                point.SetPosition(point.X.GetValue() + dx, point.Y.GetValue() + dy);
+                point.Fixed = true;
+            }
+            try
+            {
+                Solve();
+            }
+            finally
+            {
+                for (int i = 0; i < points.Length; i++)
+                    points[i].Fixed = wasFixed[i];
+            }
         }
 
         /// <summary>Ends the drag.</summary>
         public void DragEnd()
         {
-            draggedPoints = null;
+            dragged = null;
         }
 
-        [NonSerialized]
-        private SketchPoint[] draggedPoints;
-
-        #endregion
-
-        #region Constraints
-
-        /// <summary>Holds the line at its current length.</summary>
-        public LengthConstraint AddConstraintLength(SketchCurve line)
+        /// <summary>Brings a curve (and its points) made elsewhere into this sketch.</summary>
+        public void AddEntity(SketchCurve curve)
         {
-            return new LengthConstraint(model, (SketchLine)line);
+            curve.SetDocument(this);
+            AddCurve(curve);
+            foreach (SketchCurve subCurve in curve.SubCurves)
+            {
+                subCurve.SetDocument(this);
+                AddCurve(subCurve);
+            }
         }
 
-        /// <summary>Makes the line as long as value.</summary>
-        public LengthConstraint AddConstraintLength(SketchCurve line, double value)
+        SketchPoint NewPoint(double x, double y)
         {
-            LengthConstraint constraint = AddConstraintLength(line);
-            constraint.SetValue(value);
-            return constraint;
+            SketchPoint point = new SketchPoint(this);
+            point.SetPosition(x, y);
+            return point;
         }
 
-        /// <summary>Puts the two points at the same place.</summary>
-        public CoincidentConstraint AddConstraintJoin(SketchPoint point1, SketchPoint point2)
+        SketchPoint NewPoint(Point2D p) => NewPoint(p.X, p.Y);
+
+        /// <summary>A point at the projection of p on the sketch plane.</summary>
+        public SketchPoint AddPoint3D(Point3D p)
         {
-            return new CoincidentConstraint(model, point1, point2);
+            SketchPoint point = new SketchPoint(this);
+            point.SetPosition(p);
+            return point;
         }
 
-        /// <summary>Keeps the point on the curve.</summary>
-        internal PointOnConstraint AddConstraintPointOn(SketchPoint point, SketchCurve curve)
+        public SketchLine AddLine(SketchPoint start, Point2D end) => new SketchLine(this, start, NewPoint(end));
+
+        public SketchLine AddLine(Point2D start, SketchPoint end) => new SketchLine(this, NewPoint(start), end);
+
+        SketchLine AddLine(SketchPoint start, SketchPoint end) => new SketchLine(this, start, end);
+
+        /// <summary>The counterclockwise arc about center from start to end.</summary>
+        public SketchArc AddArc(Point2D center, Point2D start, Point2D end) => new SketchArc(this, NewPoint(center), NewPoint(start), NewPoint(end));
+
+        public SketchArc AddArc(SketchPoint center, Point2D start, Point2D end) => new SketchArc(this, center, NewPoint(start), NewPoint(end));
+
+        public SketchArc AddArc(SketchPoint center, SketchPoint start, Point2D end) => new SketchArc(this, center, start, NewPoint(end));
+
+        public SketchArc AddArc(Point2D start, Point2D end, SketchPoint center) => new SketchArc(this, center, NewPoint(start), NewPoint(end));
+
+        /// <summary>
+        /// A closed chain through the points, each line sharing its end point with the next one's start.
+        /// </summary>
+        SketchLine[] AddClosedLines(Point2D[] vertices)
         {
-            return new PointOnConstraint(model, point, curve);
+            SketchPoint[] points = vertices.Select(NewPoint).ToArray();
+            SketchLine[] lines = new SketchLine[points.Length];
+            for (int i = 0; i < points.Length; i++)
+                lines[i] = AddLine(points[i], points[(i + 1) % points.Length]);
+            return lines;
         }
 
-        public ParallelConstraint AddConstraintParallel(SketchCurve line1, SketchCurve line2)
+        static Point2D Polar(double x, double y, double radius, double angle)
         {
-            return new ParallelConstraint(model, line1, line2);
+            return new Point2D(x + radius * Math.Cos(angle), y + radius * Math.Sin(angle));
         }
 
-        public PerpendicularConstraint AddConstraintPerpendicular(SketchCurve line1, SketchCurve line2)
+        /// <summary>
+        /// A regular polygon of numOfVertices sides inscribed in the circle of the given radius; the first
+        /// vertex is at angle. The lines are held together by a polygon constraint about the centre point.
+        /// </summary>
+        public SketchCurve[] AddPolygon(Point2D center, int numOfVertices, double radius, double angle, out SketchPoint centerPoint)
         {
-            return new PerpendicularConstraint(model, line1, line2);
+            Point2D[] vertices = new Point2D[numOfVertices];
+            for (int i = 0; i < numOfVertices; i++)
+                vertices[i] = Polar(center.X, center.Y, radius, angle + 2 * Math.PI * i / numOfVertices);
+            SketchLine[] lines = AddClosedLines(vertices);
+            centerPoint = NewPoint(center);
+            new PolygonConstraint(this, lines, centerPoint);
+            return lines;
         }
 
-        public EqualConstraint AddConstraintEqualRadius(SketchCircle circle1, SketchCircle circle2)
+        /// <summary>
+        /// A rectangle of width along the direction at angle and height across it, centred at (x, y)
+        /// (or with its first corner there when fromCorner is true). Opposite sides are parallel and
+        /// the first two perpendicular; with lengthConstraints the first two sides keep their lengths.
+        /// </summary>
+        public SketchCurve[] AddRectangle(double x, double y, double width, double height, double angle, bool fromCorner, bool lengthConstraints)
         {
-            return new EqualConstraint(model, circle1, circle2);
+            Vector2D u = new Vector2D(Math.Cos(angle), Math.Sin(angle));
+            Vector2D v = new Vector2D(-u.Y, u.X);
+            Point2D corner = fromCorner ? new Point2D(x, y) : new Point2D(x - (u.X * width + v.X * height) / 2, y - (u.Y * width + v.Y * height) / 2);
+            Point2D[] vertices =
+            {
+                corner,
+                new Point2D(corner.X + u.X * width, corner.Y + u.Y * width),
+                new Point2D(corner.X + u.X * width + v.X * height, corner.Y + u.Y * width + v.Y * height),
+                new Point2D(corner.X + v.X * height, corner.Y + v.Y * height)
+            };
+            SketchLine[] lines = AddClosedLines(vertices);
+            new ParallelConstraint(this, lines[0], lines[2]);
+            new ParallelConstraint(this, lines[1], lines[3]);
+            new PerpendicularConstraint(this, lines[0], lines[1]);
+            if (lengthConstraints)
+            {
+                new LengthConstraint(this, lines[0]);
+                new LengthConstraint(this, lines[1]);
+            }
+            return lines;
         }
 
-        public EqualConstraint AddConstraintEqualLength(SketchCurve curve1, SketchCurve curve2)
+        /// <summary>
+        /// A straight slot centred at (x, y): two half circles of the given radius whose centres lie length
+        /// apart along the direction at angle, joined by two parallel lines. The ends keep equal radii.
+        /// </summary>
+        public SketchCurve[] AddSlot(double x, double y, double length, double radius, double angle)
         {
-            return new EqualConstraint(model, curve1, curve2);
+            Point2D c1 = Polar(x, y, length / 2, angle + Math.PI);
+            Point2D c2 = Polar(x, y, length / 2, angle);
+            double side = angle + Math.PI / 2;
+            SketchPoint a = NewPoint(Polar(c2.X, c2.Y, radius, side - Math.PI));
+            SketchPoint b = NewPoint(Polar(c2.X, c2.Y, radius, side));
+            SketchPoint c = NewPoint(Polar(c1.X, c1.Y, radius, side));
+            SketchPoint d = NewPoint(Polar(c1.X, c1.Y, radius, side - Math.PI));
+            SketchArc arc1 = new SketchArc(this, NewPoint(c2), a, b);
+            SketchLine line1 = AddLine(b, c);
+            SketchArc arc2 = new SketchArc(this, NewPoint(c1), c, d);
+            SketchLine line2 = AddLine(d, a);
+            new ParallelConstraint(this, line1, line2);
+            new EqualConstraint(this, arc1, arc2);
+            return new SketchCurve[] { arc1, line1, arc2, line2 };
         }
 
-        /// <summary>Keeps the three points on one line.</summary>
-        public CollinearPointsConstraint AddConstraintCollinear(SketchPoint point1, SketchPoint point2, SketchPoint point3)
+        /// <summary>
+        /// A slot bent along the circle of the given radius about (x, y), from startAngle through
+        /// deltaAngle (counterclockwise): an outer and an inner arc slotRadius off the circle, closed by
+        /// two half circles of radius slotRadius.
+        /// </summary>
+        public SketchArc[] AddCircularSlot(double x, double y, double startAngle, double deltaAngle, double radius, double slotRadius)
         {
-            return new CollinearPointsConstraint(model, point1, point2, point3);
+            double endAngle = startAngle + deltaAngle;
+            SketchPoint center = NewPoint(x, y);
+            SketchPoint outerStart = NewPoint(Polar(x, y, radius + slotRadius, startAngle));
+            SketchPoint outerEnd = NewPoint(Polar(x, y, radius + slotRadius, endAngle));
+            SketchPoint innerStart = NewPoint(Polar(x, y, radius - slotRadius, startAngle));
+            SketchPoint innerEnd = NewPoint(Polar(x, y, radius - slotRadius, endAngle));
+            SketchArc outer = new SketchArc(this, center, outerStart, outerEnd);
+            SketchArc endCap = new SketchArc(this, NewPoint(Polar(x, y, radius, endAngle)), outerEnd, innerEnd);
+            SketchArc inner = new SketchArc(this, center, innerStart, innerEnd);
+            SketchArc startCap = new SketchArc(this, NewPoint(Polar(x, y, radius, startAngle)), innerStart, outerStart);
+            new EqualConstraint(this, endCap, startCap);
+            return new[] { outer, endCap, inner, startCap };
         }
-
-        /// <summary>Keeps the two lines on one line.</summary>
-        public CollinearConstraint AddConstraintCollinear(SketchCurve line1, SketchCurve line2)
-        {
-            return new CollinearConstraint(model, line1, line2);
-        }
-
-        /// <summary>Makes the lines a regular polygon; center is the point the constraint adds in its middle.</summary>
-        public PolygonConstraint AddConstraintPolygon(SketchLine[] lines, out SketchPoint center)
-        {
-            PolygonConstraint polygon = new PolygonConstraint(model, lines);
-            center = polygon.Center;
-            return polygon;
-        }
-
-        /// <summary>Holds the circle or arc at its current radius.</summary>
-        public RadiusConstraint AddConstraintRadius(SketchCurve circle)
-        {
-            return new RadiusConstraint(model, circle);
-        }
-
-        /// <summary>Gives the circle or arc the radius value.</summary>
-        public RadiusConstraint AddConstraintRadius(SketchCurve circle, double value)
-        {
-            RadiusConstraint constraint = AddConstraintRadius(circle);
-            constraint.SetValue(value);
-            return constraint;
-        }
-
-        /// <summary>Holds the circle at its current diameter.</summary>
-        public DiameterConstraint AddConstraintDiameter(SketchCurve circle)
-        {
-            return new DiameterConstraint(model, circle);
-        }
-
-        /// <summary>Gives the circle the diameter value.</summary>
-        public DiameterConstraint AddConstraintDiameter(SketchCurve circle, double value)
-        {
-            DiameterConstraint constraint = AddConstraintDiameter(circle);
-            constraint.SetValue(value);
-            return constraint;
-        }
-
-        public HorizontalConstraint AddConstraintHorizontal(SketchLine line)
-        {
-            return new HorizontalConstraint(model, line);
-        }
-
-        public HorizontalConstraint AddConstraintHorizontal(SketchPoint point1, SketchPoint point2)
-        {
-            return new HorizontalConstraint(model, point1, point2);
-        }
-
-        public VerticalConstraint AddConstraintVertical(SketchLine line)
-        {
-            return new VerticalConstraint(model, line);
-        }
-
-        public VerticalConstraint AddConstraintVertical(SketchPoint point1, SketchPoint point2)
-        {
-            return new VerticalConstraint(model, point1, point2);
-        }
-
-        /// <summary>Keeps the two curves tangent.</summary>
-        internal TangentConstraint AddConstraintTangent(SketchCurve curve1, SketchCurve curve2)
-        {
-            return new TangentConstraint(model, curve1, curve2);
-        }
-
-        /// <summary>Keeps curve2 the mirror image of curve1 across the axis line.</summary>
-        public MirrorConstraint AddMirrorConstraint(SketchCurve curve1, SketchCurve curve2, SketchLine axis)
-        {
-            return new MirrorConstraint(model, curve1, curve2, axis);
-        }
-
-        #endregion
     }
 }

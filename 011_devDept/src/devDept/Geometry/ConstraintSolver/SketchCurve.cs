@@ -33,7 +33,7 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         /// <summary>The new curve is added to the sketch it is made in.</summary>
-        internal SketchCurve(SketchModel model) : base(model)
+        internal SketchCurve(Sketch model) : base(model)
         {
             if (model != null)
                 model.AddCurve(this);
@@ -79,10 +79,56 @@ namespace devDept.Geometry.ConstraintSolver
             return child;
         }
 
-        /// <summary>The entity drawn for this curve, or null.</summary>
+        /// <summary>The entity drawn for this curve (the one being synchronized, while Synch runs), or null.</summary>
         internal Eyeshot.Entities.Entity GetEntity()
         {
-            return entityLink.GetPartnerValue();
+            return synchTarget ?? entityLink.GetPartnerValue();
+        }
+
+        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        [NonSerialized]
+        private Eyeshot.Entities.Entity synchTarget;
+
+        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        private List<SketchCurve> linkedCurves = new List<SketchCurve>();
+
+        /// <summary>Writes the solved geometry of this curve to the given entity, drawn on the sketch plane.</summary>
+        public void Synch(Eyeshot.Entities.ICurve curve, Plane plane)
+        {
+            synchTarget = (Eyeshot.Entities.Entity)curve;
+            try
+            {
+                ApplyToEntity();
+            }
+            finally
+            {
+                synchTarget = null;
+            }
+        }
+
+        /// <summary>Unbinds the curve from every constraint it lists.</summary>
+        public void ClearConstraints()
+        {
+            constraints.Clear();
+        }
+
+        /// <summary>The curves linked to this one.</summary>
+        public SketchCurve[] GetLinkedCurves()
+        {
+            return linkedCurves.ToArray();
+        }
+
+        /// <summary>Links curve to this one (once).</summary>
+        public void AddLinkedCurve(SketchCurve curve)
+        {
+            if (!linkedCurves.Contains(curve))
+                linkedCurves.Add(curve);
+        }
+
+        /// <summary>Unlinks curve; false when it was not linked.</summary>
+        public bool DeleteLinkedCurve(SketchCurve curve)
+        {
+            return linkedCurves.Remove(curve);
         }
 
         /// <summary>The points of the curve (its ends, centre or control points).</summary>
@@ -183,7 +229,7 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         /// <summary>A curve of the given type name (as WriteXml writes it), made in model.</summary>
-        internal static SketchCurve FromId(string type, SketchModel model)
+        internal static SketchCurve FromId(string type, Sketch model)
         {
             Type curveType = typeof(SketchCurve).Assembly.GetType(typeof(SketchCurve).Namespace + "." + type, true);
             return (SketchCurve)Activator.CreateInstance(curveType, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new object[] { model }, null);
@@ -238,7 +284,7 @@ namespace devDept.Geometry.ConstraintSolver
             Y = another.Y.ToContext();
         }
 
-        internal SketchPoint(SketchModel model) : base(model)
+        internal SketchPoint(Sketch model) : base(model)
         {
         }
 
@@ -257,7 +303,7 @@ namespace devDept.Geometry.ConstraintSolver
         /// <summary>Moves the point to the projection of p on the sketch's work plane.</summary>
         internal void SetPosition(Point3D p)
         {
-            SketchModel model = GetDocument();
+            Sketch model = GetDocument();
             Point2D q = model != null ? model.WorkPlane.Project(p) : new Point2D(p.X, p.Y);
             SetPosition(q.X, q.Y);
         }
@@ -277,7 +323,7 @@ namespace devDept.Geometry.ConstraintSolver
         {
             get
             {
-                SketchModel model = GetDocument();
+                Sketch model = GetDocument();
                 return model != null ? model.WorkPlane.PointAt(X.GetValue(), Y.GetValue()) : new Point3D(X.GetValue(), Y.GetValue(), 0);
             }
             set { SetPosition(value); }
@@ -359,13 +405,13 @@ namespace devDept.Geometry.ConstraintSolver
             endPoint = AddChild((SketchPoint)another.endPoint.Clone());
         }
 
-        internal SketchLine(SketchModel model) : base(model)
+        internal SketchLine(Sketch model) : base(model)
         {
             startPoint = AddChild(new SketchPoint(model));
             endPoint = AddChild(new SketchPoint(model));
         }
 
-        internal SketchLine(SketchModel model, SketchPoint start, SketchPoint end) : base(model)
+        internal SketchLine(Sketch model, SketchPoint start, SketchPoint end) : base(model)
         {
             startPoint = AddChild(start);
             endPoint = AddChild(end);
@@ -441,7 +487,7 @@ namespace devDept.Geometry.ConstraintSolver
             radius = another.radius.ToContext();
         }
 
-        internal SketchCircle(SketchModel model) : base(model)
+        internal SketchCircle(Sketch model) : base(model)
         {
             center = AddChild(new SketchPoint(model));
         }
@@ -547,11 +593,18 @@ namespace devDept.Geometry.ConstraintSolver
             endPoint = AddChild((SketchPoint)another.endPoint.Clone());
         }
 
-        internal SketchArc(SketchModel model) : base(model)
+        internal SketchArc(Sketch model) : base(model)
         {
             center = AddChild(new SketchPoint(model));
             startPoint = AddChild(new SketchPoint(model));
             endPoint = AddChild(new SketchPoint(model));
+        }
+
+        internal SketchArc(Sketch model, SketchPoint center, SketchPoint start, SketchPoint end) : base(model)
+        {
+            this.center = AddChild(center);
+            startPoint = AddChild(start);
+            endPoint = AddChild(end);
         }
 
         protected SketchArc(SerializationInfo info, StreamingContext context) : base(info, context)
