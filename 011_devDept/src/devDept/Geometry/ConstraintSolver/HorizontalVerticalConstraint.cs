@@ -11,12 +11,12 @@ namespace devDept.Geometry.ConstraintSolver
     [Serializable]
     public abstract class AxisAlignedConstraint : HVConstraint
     {
-        internal AxisAlignedConstraint(SketchModel model, SketchLine line) : base(model)
+        internal AxisAlignedConstraint(Sketch model, SketchLine line) : base(model)
         {
             AddEntity(line);
         }
 
-        internal AxisAlignedConstraint(SketchModel model, SketchPoint point1, SketchPoint point2) : base(model)
+        internal AxisAlignedConstraint(Sketch model, SketchPoint point1, SketchPoint point2) : base(model)
         {
             AddEntity(point1);
             AddEntity(point2);
@@ -50,11 +50,11 @@ namespace devDept.Geometry.ConstraintSolver
     [Serializable]
     public class HorizontalConstraint : AxisAlignedConstraint
     {
-        internal HorizontalConstraint(SketchModel model, SketchLine line) : base(model, line)
+        internal HorizontalConstraint(Sketch model, SketchLine line) : base(model, line)
         {
         }
 
-        internal HorizontalConstraint(SketchModel model, SketchPoint point1, SketchPoint point2) : base(model, point1, point2)
+        internal HorizontalConstraint(Sketch model, SketchPoint point1, SketchPoint point2) : base(model, point1, point2)
         {
         }
 
@@ -82,11 +82,11 @@ namespace devDept.Geometry.ConstraintSolver
     [Serializable]
     public class VerticalConstraint : AxisAlignedConstraint
     {
-        internal VerticalConstraint(SketchModel model, SketchLine line) : base(model, line)
+        internal VerticalConstraint(Sketch model, SketchLine line) : base(model, line)
         {
         }
 
-        internal VerticalConstraint(SketchModel model, SketchPoint point1, SketchPoint point2) : base(model, point1, point2)
+        internal VerticalConstraint(Sketch model, SketchPoint point1, SketchPoint point2) : base(model, point1, point2)
         {
         }
 
@@ -118,7 +118,7 @@ namespace devDept.Geometry.ConstraintSolver
     [Serializable]
     public class MirrorConstraint : Constraint
     {
-        internal MirrorConstraint(SketchModel model, SketchCurve curve1, SketchCurve curve2, SketchLine axis) : base(model)
+        internal MirrorConstraint(Sketch model, SketchCurve curve1, SketchCurve curve2, SketchLine axis) : base(model)
         {
             AddEntity(curve1);
             AddEntity(curve2);
