@@ -206,7 +206,7 @@ namespace devDept.Eyeshot.Control
 			// The plane point is moved into the current transformation so it matches the entity's
 			// coordinates.
 			if (design.CurrentTransformation != null)
-				planePoint.TransformBy(design.aorc());
+				planePoint.TransformBy(design.GetInverseCurrentTransformation());
 
 			var intersections = new Dictionary<Entity, Point3D[]>();
 
@@ -250,7 +250,7 @@ namespace devDept.Eyeshot.Control
 		private bool TrimCurveSegments(bool trimSketch, bool trimPreview, ICurve curve, Point3D pickPoint, Entity entity, SketchCurve sketchCurve,
 			Dictionary<Entity, Point3D[]> intersections, List<Entity> allEntities, List<Entity> previewEntities)
 		{
-			if (!bll.ynn() && curve is Ellipse)
+			if (!BuildInfo.IsDebugBuild() && curve is Ellipse)
 				return false;
 
 			curve.ClosestPointTo(pickPoint, out double pickParam);

@@ -60,6 +60,9 @@ namespace devDept.Geometry.ConstraintSolver
             set { description = value; }
         }
 
+        /// <summary>Whether the sketch editor shows the constraint (a dimension or label); hidden ones get none.</summary>
+        public bool Visible { get; set; } = true;
+
         /// <summary>Names the constraint after its kind and id, e.g. "PointsDistance 12".</summary>
         internal void SetDefaultName()
         {
@@ -387,6 +390,9 @@ namespace devDept.Geometry.ConstraintSolver
         protected HVConstraint(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
+
+        /// <summary>True for a horizontal constraint, false for a vertical one.</summary>
+        public bool IsHorizontal { get; internal set; }
 
         /// <summary>The i-th bound curve as a point expression in frame.</summary>
         internal virtual ExpVector EvaluateAt(int i, IVectorSet frame)

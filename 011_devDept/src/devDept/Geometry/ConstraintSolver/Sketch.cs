@@ -1,0 +1,112 @@
+using System.Linq;
+
+namespace devDept.Geometry.ConstraintSolver
+{
+    /// <summary>
+    /// The constraint sketch the sketch editor works on: it adds curves and constraints to the solver model
+    /// underneath, where each new item registers itself.
+    /// </summary>
+    public partial class Sketch
+    {
+        /// <summary>The solver model that holds the curves and constraints of the sketch.</summary>
+        internal SketchModel Model { get; } = new SketchModel();
+
+        /// <summary>The curves of the sketch.</summary>
+        public SketchCurve[] Entities => Model.GetCurves().ToArray();
+
+        /// <summary>The constraints of the sketch.</summary>
+        public Constraint[] Constraints => Model.GetConstraints().ToArray();
+
+        /// <summary>The plane the sketch coordinates are measured on.</summary>
+        public Plane SketchPlane
+        {
+            get { return Model.WorkPlane; }
+            set { Model.WorkPlane = value; }
+        }
+
+        /// <summary>Rows minus rank of the last solvability check: above zero the sketch is over-constrained.</summary>
+        public int RankExcess => Model.RedundantCount;
+
+        /// <summary>Adds a point at the given sketch coordinates.</summary>
+        public SketchPoint AddPoint(Point2D point)
+        {
+            SketchPoint sketchPoint = new SketchPoint(Model);
+            sketchPoint.SetPosition(point.X, point.Y);
+            return sketchPoint;
+        }
+
+        /// <summary>Adds a Bézier segment through new sketch points at the given control points.</summary>
+        public SketchSpline AddSpline(Point2D[] controlPoints)
+        {
+            return new SketchSpline(Model, controlPoints.Select(AddPoint).ToArray());
+        }
+
+        /// <summary>Distance between two points, kept at the current distance.</summary>
+        public PointsDistanceConstraint AddConstraintDistance(SketchPoint p1, SketchPoint p2)
+        {
+            return new PointsDistanceConstraint(Model, p1, p2);
+        }
+
+        public PointsDistanceConstraint AddConstraintDistance(SketchPoint p1, SketchPoint p2, double value)
+        {
+            return WithValue(AddConstraintDistance(p1, p2), value);
+        }
+
+        /// <summary>Distance of a point from a line (1 until a value is given).</summary>
+        public PointLineDistanceConstraint AddConstraintDistance(SketchPoint point, SketchLine line)
+        {
+            return new PointLineDistanceConstraint(Model, point, line);
+        }
+
+        public PointLineDistanceConstraint AddConstraintDistance(SketchPoint point, SketchLine line, double value)
+        {
+            return WithValue(AddConstraintDistance(point, line), value);
+        }
+
+        /// <summary>Horizontal distance between two points, kept at the current one.</summary>
+        public HorizontalPointsDistanceConstraint AddHorizontalConstraintDistance(SketchPoint p1, SketchPoint p2)
+        {
+            return new HorizontalPointsDistanceConstraint(Model, p1, p2);
+        }
+
+        public HorizontalPointsDistanceConstraint AddHorizontalConstraintDistance(SketchPoint p1, SketchPoint p2, double value)
+        {
+            return WithValue(AddHorizontalConstraintDistance(p1, p2), value);
+        }
+
+        /// <summary>Vertical distance between two points, kept at the current one.</summary>
+        public VerticalPointsDistanceConstraint AddVerticalConstraintDistance(SketchPoint p1, SketchPoint p2)
+        {
+            return new VerticalPointsDistanceConstraint(Model, p1, p2);
+        }
+
+        public VerticalPointsDistanceConstraint AddVerticalConstraintDistance(SketchPoint p1, SketchPoint p2, double value)
+        {
+            return WithValue(AddVerticalConstraintDistance(p1, p2), value);
+        }
+
+        /// <summary>Distance between the rims of two concentric circles, kept at the current one.</summary>
+        public ConcentricCirclesDistanceConstraint AddConstraintConcentricDistance(SketchCircle c1, SketchCircle c2)
+        {
+            return new ConcentricCirclesDistanceConstraint(Model, c1, c2);
+        }
+
+        /// <summary>Keeps the point on the curve at the given parameter.</summary>
+        public PointAtConstraint AddConstraintPointAt(SketchPoint point, SketchCurve curve, double value)
+        {
+            return new PointAtConstraint(Model, point, curve, value);
+        }
+
+        /// <summary>Keeps the point at the middle of the curve.</summary>
+        public MidPointConstraint AddConstraintMidPoint(SketchPoint point, SketchCurve curve)
+        {
+            return new MidPointConstraint(Model, point, curve);
+        }
+
+        private static T WithValue<T>(T constraint, double value) where T : ValueConstraint
+        {
+            constraint.SetValue(value);
+            return constraint;
+        }
+    }
+}
