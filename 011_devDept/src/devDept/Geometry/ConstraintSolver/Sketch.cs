@@ -103,6 +103,61 @@ namespace devDept.Geometry.ConstraintSolver
             return new MidPointConstraint(Model, point, curve);
         }
 
+        /// <summary>Angle at the middle point from the first point to the third, kept at the current one.</summary>
+        public AngleConstraint AddConstraintAngle(SketchPoint p1, SketchPoint center, SketchPoint p3)
+        {
+            return new AngleConstraint(Model, new SketchCurve[] { p1, center, p3 });
+        }
+
+        public AngleConstraint AddConstraintAngle(SketchPoint p1, SketchPoint center, SketchPoint p3, double value)
+        {
+            return WithValue(AddConstraintAngle(p1, center, p3), value);
+        }
+
+        /// <summary>Sweep angle of an arc.</summary>
+        public AngleConstraint AddConstraintAngle(SketchArc arc)
+        {
+            return new AngleConstraint(Model, arc);
+        }
+
+        public AngleConstraint AddConstraintAngle(SketchArc arc, double value)
+        {
+            return WithValue(AddConstraintAngle(arc), value);
+        }
+
+        /// <summary>
+        /// Angle between two lines, in the one of the four angles they make that holds quadrantPoint (sketch
+        /// coordinates), kept at the current one.
+        /// </summary>
+        public AngleConstraint AddConstraintAngle(SketchLine line1, SketchLine line2, Point2D quadrantPoint)
+        {
+            AngleConstraint constraint = new AngleConstraint(Model, line1, line2);
+            // The legs point from the lines' crossing towards the quadrant point. Reversing both
+            // legs gives the same angle, so only whether their senses along the lines agree
+            // matters: when they do, the constraint measures the supplementary angle.
+            Point2D s1 = line1.StartPoint.PlanePosition, e1 = line1.EndPoint.PlanePosition;
+            Point2D s2 = line2.StartPoint.PlanePosition, e2 = line2.EndPoint.PlanePosition;
+            double d1x = e1.X - s1.X, d1y = e1.Y - s1.Y, d2x = e2.X - s2.X, d2y = e2.Y - s2.Y;
+            double cross = d1x * d2y - d1y * d2x;
+            double cx = s1.X, cy = s1.Y;
+            if (cross != 0)
+            {
+                double t = ((s2.X - s1.X) * d2y - (s2.Y - s1.Y) * d2x) / cross;
+                cx = s1.X + t * d1x;
+                cy = s1.Y + t * d1y;
+            }
+            bool sense1 = d1x * (quadrantPoint.X - cx) + d1y * (quadrantPoint.Y - cy) > 0;
+            bool sense2 = d2x * (quadrantPoint.X - cx) + d2y * (quadrantPoint.Y - cy) > 0;
+            constraint.SetSupplementary(sense1 == sense2);
+            constraint.SetCurrentValue();
+            return constraint;
+        }
+
+        public AngleConstraint AddConstraintAngle(SketchLine line1, SketchLine line2, Point2D quadrantPoint, double value)
+        {
+            return WithValue(AddConstraintAngle(line1, line2, quadrantPoint), value);
+        }
+
         private static T WithValue<T>(T constraint, double value) where T : ValueConstraint
         {
             constraint.SetValue(value);

@@ -1,11 +1,8 @@
-using devDept.Graphics;
-using devDept.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml;
-using System.Xml.Linq;
 
 namespace devDept.Geometry.ConstraintSolver {
     /// <summary>
@@ -23,32 +20,34 @@ namespace devDept.Geometry.ConstraintSolver {
             
         }
 
-        internal AngleConstraint(SketchInternal doc) : base(doc) { }
+        internal AngleConstraint(SketchModel doc) : base(doc) { }
 
-        internal AngleConstraint(SketchInternal doc, SketchCurve[] curves) : base(doc) {
+        internal AngleConstraint(SketchModel doc, SketchCurve[] curves) : base(doc) {
             
             foreach (var c in curves) {
-                Add(c);
+                AddEntity(c);
             }
             
-            Initialize();
+            SetCurrentValue();
+            SetDescription();
         }
 
-        internal AngleConstraint(SketchInternal doc, SketchCurve curve) : base(doc) {
+        internal AngleConstraint(SketchModel doc, SketchCurve curve) : base(doc) {
             
-            Add(curve);
+            AddEntity(curve);
             // A single arc starts with a target of π/4 instead of the value Initialize would
             // otherwise use.
-            value.SetValue(Math.PI / 4);
-            Initialize();
+            valueParam.SetValue(Math.PI / 4);
+            SetDescription();
         }
 
-        internal AngleConstraint(SketchInternal doc, SketchCurve c1, SketchCurve c2) : base(doc) {
+        internal AngleConstraint(SketchModel doc, SketchCurve c1, SketchCurve c2) : base(doc) {
             
-            Add(c1);
-            Add(c2);
+            AddEntity(c1);
+            AddEntity(c2);
 
-            Initialize();
+            SetCurrentValue();
+            SetDescription();
         }
 
         protected AngleConstraint(SerializationInfo info, StreamingContext context) : base(info, context) {
@@ -75,35 +74,38 @@ namespace devDept.Geometry.ConstraintSolver {
             
             // With no sketch, or one that reports no change, only the flag flips and the value is
             // kept.
-            if (SketchInternal == null || SketchInternal.HasChanged() == false) {
+            if (GetDocument() == null || GetDocument().HasChanges == false) {
                 return;
             }
 
-            if (this.Contains<SketchArc>(1)) {
+            if (Is<SketchArc>(1)) {
                 
                 // for angle constraints on an arc
-                value.SetValue(2 * Math.PI - value.GetValue());
+                valueParam.SetValue(2 * Math.PI - valueParam.GetValue());
             }
             else {
 
                 // Moves the value by π towards the opposite sign, e.g. π/3 becomes -2π/3 and -π/3
                 // becomes 2π/3; zero stays zero.
-                value.SetValue(-Math.Sign(value.GetValue()) * Math.PI + value.GetValue());
+                valueParam.SetValue(-Math.Sign(valueParam.GetValue()) * Math.PI + valueParam.GetValue());
             }
         }
 
-        internal override IEnumerable<Exp> EnumerateResiduals() {
+        internal override IEnumerable<Scalar> GetResiduals() {
 
-            var arcConstraint = Contains<SketchArc>(1);
-            var pts = GetExpEndPoints(SketchInternal.plane);
+            var arcConstraint = Is<SketchArc>(1);
+            var pts = GetExpEndPoints(GetDocument().AuxiliaryData);
             var v0 = pts[0] - pts[1];
             var v1 = pts[3] - pts[2];
 
             // The residual is zero when the measured angle equals the target; the legs run from
             // pts[1] to pts[0] and from pts[2] to pts[3].
-            yield return (SketchInternal.is3d
-                ? ConstraintExpressions.Angle3D(v0, v1)
-                : ConstraintExpressions.Angle2D(v0, v1, arcConstraint)) - value;
+            // The angle is the signed one from v0 to v1 in the sketch plane (atan2 of cross and
+            // dot); the sweep of an arc runs from 0 to 2π.
+            Scalar angle = Scalar.Atan2(v0.x * v1.y - v0.y * v1.x, v0.x * v1.x + v0.y * v1.y);
+            if (arcConstraint && angle.Evaluate() < 0)
+                angle = angle + 2 * Math.PI;
+            yield return angle - (Scalar)valueParam;
         }
 
         /// <summary>
@@ -111,27 +113,27 @@ namespace devDept.Geometry.ConstraintSolver {
         /// Returns two coincident vertices if the angle constraint is applied to an arc.
         /// </summary>
         /// <param name="plane">Frame of the sketch the endpoints are expressed in</param>
-        Vector3D[] GetTransformedEndPoints(IGeometryFrame plane) {
+        Vector3D[] GetTransformedEndPoints(IVectorSet plane) {
 
-            return GetExpEndPoints(plane).Select(v => v.AsVector()).ToArray();
+            return GetExpEndPoints(plane).Select(v => v.ToVector3D()).ToArray();
         }
 
         Vector3D[] GetTransformedEndPoints() {
 
-            return GetTransformedEndPoints(SketchInternal.plane);
+            return GetTransformedEndPoints(GetDocument().AuxiliaryData);
         }
 
-        ExpVector[] GetExpEndPoints(IGeometryFrame plane) {
+        ExpVector[] GetExpEndPoints(IVectorSet plane) {
 
             var ptArray = new ExpVector[4];
 
-            if (Contains<SketchPoint>(4)) {
+            if (Is<SketchPoint>(4)) {
                 
                 for (int i = 0; i < 4; i++) {
 
-                    var pt = this.Get<SketchPoint>(i);
+                    var pt = GetEntity<SketchPoint>(i);
 
-                    ptArray[i] = pt.ToExpVector(0, plane);
+                    ptArray[i] = CurveEvaluator.VectorAtIndex(pt, 0, plane);
                 }
 
                 if (IsSupplementary())
@@ -139,19 +141,19 @@ namespace devDept.Geometry.ConstraintSolver {
                     Utility.Swap(ref ptArray[2], ref ptArray[3]);
                 }
             }
-            else if (Contains<SketchPoint>(3)) {
+            else if (Is<SketchPoint>(3)) {
 
-                var pt = Get<SketchPoint>(0);
-                ptArray[0] = pt.ToExpVector(0, plane);
+                var pt = GetEntity<SketchPoint>(0);
+                ptArray[0] = CurveEvaluator.VectorAtIndex(pt, 0, plane);
 
-                pt = Get<SketchPoint>(1);
-                ptArray[1] = pt.ToExpVector(0, plane);
+                pt = GetEntity<SketchPoint>(1);
+                ptArray[1] = CurveEvaluator.VectorAtIndex(pt, 0, plane);
 
                 // With three points the middle one is the shared vertex of both legs.
                 ptArray[2] = ptArray[1];
 
-                pt = Get<SketchPoint>(2);
-                ptArray[3] = pt.ToExpVector(0, plane);
+                pt = GetEntity<SketchPoint>(2);
+                ptArray[3] = CurveEvaluator.VectorAtIndex(pt, 0, plane);
 
                 if (IsSupplementary()) {
                     // Swapping the ends of the second leg reverses its direction, which measures
@@ -164,37 +166,37 @@ namespace devDept.Geometry.ConstraintSolver {
                 SketchCurve c;
 
                 // angle constraint with 2 lines
-                if (Contains<SketchLine>(2)) {
+                if (Is<SketchLine>(2)) {
 
                     // first line
-                    c = Get<SketchLine>(0);
+                    c = GetEntity<SketchLine>(0);
 
-                    ptArray[0] = c.ToExpVector(0, plane);
-                    ptArray[1] = c.ToExpVector(1, plane);
+                    ptArray[0] = CurveEvaluator.VectorAtIndex(c, 0, plane);
+                    ptArray[1] = CurveEvaluator.VectorAtIndex(c, 1, plane);
 
                     // second line
-                    c = Get<SketchLine>(1);
+                    c = GetEntity<SketchLine>(1);
                     
-                    ptArray[2] = c.ToExpVector(0, plane);
-                    ptArray[3] = c.ToExpVector(1, plane);
+                    ptArray[2] = CurveEvaluator.VectorAtIndex(c, 0, plane);
+                    ptArray[3] = CurveEvaluator.VectorAtIndex(c, 1, plane);
 
                     if (IsSupplementary()) {
                         Utility.Swap(ref ptArray[2], ref ptArray[3]);
                     }
                 }
                 // angle constraint with 1 arc (the arc is the legs of the angle)
-                else if (Contains<SketchArc>(1)) {
+                else if (Is<SketchArc>(1)) {
 
-                    c = Get<SketchArc>(0);
+                    c = GetEntity<SketchArc>(0);
 
-                    ptArray[0] = c.ToExpVector(0, plane);
-                    ptArray[1] = c.ToExpVector(2, plane);
+                    ptArray[0] = CurveEvaluator.VectorAtIndex(c, 0, plane);
+                    ptArray[1] = CurveEvaluator.VectorAtIndex(c, 2, plane);
 
                     // these lines should stay before the supplementary change because in case of an arc 
                     // we want the lower and upper end points
 
-                    ptArray[2] = c.ToExpVector(2, plane);
-                    ptArray[3] = c.ToExpVector(1, plane);
+                    ptArray[2] = CurveEvaluator.VectorAtIndex(c, 2, plane);
+                    ptArray[3] = CurveEvaluator.VectorAtIndex(c, 1, plane);
 
                     if (IsSupplementary()) {
                         // Swapping both legs measures the arc from its other end, the rest of the
@@ -212,7 +214,7 @@ namespace devDept.Geometry.ConstraintSolver {
         /// <summary>
         /// Returns the alignment from the XY plane to the frame of the angle.
         /// </summary>
-        private protected override Transformation ComputeAlignment() {
+        private protected override Transformation BuildTransformation() {
 
             var pts = GetTransformedEndPoints();
 
@@ -228,8 +230,8 @@ namespace devDept.Geometry.ConstraintSolver {
 
                 p = pts[1];
 
-                if (SketchInternal.plane != null) {
-                    normal = SketchInternal.plane.GetYAxis();
+                if (GetDocument().AuxiliaryData != null) {
+                    normal = GetDocument().AuxiliaryData.AxisY;
 
                     normal.Negate();
                 }
@@ -294,12 +296,12 @@ namespace devDept.Geometry.ConstraintSolver {
             var original = new Plane(new Point3D(p.ToArray()), perp, v);
 
             // Applies the user's rotation of the dimension on top of the computed frame.
-            original.TransformBy(VectorMath.QuaternionToMatrix(GetModifier()));
-
             return new Align3D(Plane.XY, original);
         }
 
-        private protected override void ReadXml(XmlNode node) {
+        private protected override void ReadXmlAttributes(XmlNode node) {
+
+            base.ReadXmlAttributes(node);
 
             // A missing attribute keeps the current flag, and the value is not converted here.
             var suppAttr = node.Attributes["Supplementary"];
@@ -308,13 +310,11 @@ namespace devDept.Geometry.ConstraintSolver {
             }
         }
 
-        private protected override void WriteXml(XmlTextWriter writer) {
+        private protected override void WriteXmlAttributes(XmlTextWriter writer) {
+
+            base.WriteXmlAttributes(writer);
 
             writer.WriteAttributeString("Supplementary", supplementary_.ToString());
-        }
-
-        public override SketchItemSurrogate ConvertToSurrogate() {
-            return new Serialization.AngleConstraintSurrogate(this);
         }
 
         #region ISerializable Members
@@ -334,7 +334,7 @@ namespace devDept.Geometry.ConstraintSolver {
 
         internal override Constraint CreateConstraint(SketchCurve c, SketchCurve clone = null) {
             
-            var squareEdgeConstraint = new AngleConstraint(SketchInternal, c, clone);
+            var squareEdgeConstraint = new AngleConstraint(GetDocument(), c, clone);
             
             return squareEdgeConstraint;
         }
