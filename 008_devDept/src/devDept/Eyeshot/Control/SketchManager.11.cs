@@ -564,7 +564,7 @@ namespace devDept.Eyeshot.Control
 		{
 			var matcher = new TangentConstraintMatcher();
 			matcher.spline = spline;
-			matcher.amri = param;
+			matcher.param = param;
 
 			Constraint firstTangent = spline.Constraints.Where(matcher.MatchesFirstTangent).FirstOrDefault();
 			Constraint secondTangent = spline.Constraints.Where(matcher.MatchesSecondTangent).FirstOrDefault();
@@ -574,6 +574,31 @@ namespace devDept.Eyeshot.Control
 
 			if (secondTangent != null)
 				DeleteVisualConstraintFor(secondTangent);
+		}
+
+		/// <summary>
+		/// Picks the tangent constraints of a spline at one of its ends (param 0 the start, 1 the
+		/// end): those whose other curve has an end point there, with the spline as first or as
+		/// second curve.
+		/// </summary>
+		private sealed class TangentConstraintMatcher
+		{
+			public SketchSpline spline;
+			public double param;
+
+			public bool MatchesFirstTangent(Constraint c) => Matches(c, 0);
+
+			public bool MatchesSecondTangent(Constraint c) => Matches(c, 1);
+
+			private bool Matches(Constraint c, int splineIndex)
+			{
+				if (!(c is TangentConstraint) || c.GetEntities().Length != 2 || c.GetEntity(splineIndex) != spline)
+					return false;
+
+				Point3D end = spline.PointAt(param);
+				return c.GetEntity(1 - splineIndex) is ISketchCurve other &&
+					(other.StartPoint.Position.DistanceTo(end) <= Utility.ZeroTolerance || other.EndPoint.Position.DistanceTo(end) <= Utility.ZeroTolerance);
+			}
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 
 namespace devDept.Geometry.ConstraintSolver
@@ -36,7 +37,7 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         /// <summary>Adds a Bézier segment through new sketch points at the given control points.</summary>
-        public SketchSpline AddSpline(Point2D[] controlPoints)
+        public SketchSpline AddSpline(IEnumerable<Point2D> controlPoints)
         {
             return new SketchSpline(Model, controlPoints.Select(AddPoint).ToArray());
         }
@@ -61,6 +62,17 @@ namespace devDept.Geometry.ConstraintSolver
         public PointLineDistanceConstraint AddConstraintDistance(SketchPoint point, SketchLine line, double value)
         {
             return WithValue(AddConstraintDistance(point, line), value);
+        }
+
+        /// <summary>Distance between two parallel lines, kept at the current one.</summary>
+        public LinesDistanceConstraint AddConstraintDistance(SketchLine line1, SketchLine line2)
+        {
+            return new LinesDistanceConstraint(Model, line1, line2);
+        }
+
+        public LinesDistanceConstraint AddConstraintDistance(SketchLine line1, SketchLine line2, double value)
+        {
+            return WithValue(AddConstraintDistance(line1, line2), value);
         }
 
         /// <summary>Horizontal distance between two points, kept at the current one.</summary>
