@@ -35,7 +35,8 @@ namespace devDept.Geometry.ConstraintSolver
 		{
 			// The curve must be added before Init, since the radius term is read from curve 0.
 			AddEntity(cr);
-			Init();
+			SetCurrentValue();
+			SetDescription();
 		}
 
 		/// <summary>
@@ -99,34 +100,5 @@ namespace devDept.Geometry.ConstraintSolver
 
 	#endregion
 
-	#region RevolvedConstraintData
-
-	internal class RevolvedConstraintData : PlanarConstraintData
-	{
-		public devDept.Eyeshot.Entities.Curve Generatrix;
-
-		public RevolvedConstraintData(Geometry.ConstraintSolver.RevolvedSurf rev, bool sense, Stack<Eyeshot.Entities.BlockReference> parents) :
-			base(new PlanarSurf(rev.Plane), sense, parents)
-		{
-			// The profile curve is saved in NURBS form; only the revolved surface's plane goes to
-			// the base data.
-			Generatrix = rev.Generatrix.GetNurbsForm();
-		}
-
-#nullable restore
-		protected internal RevolvedConstraintData(RevolvedConstraintDataSurrogate surrogate) : base(surrogate)
-		{
-			Generatrix = surrogate.Generatrix;
-		}
-#nullable disable
-
-		public override devDept.Serialization.ConstraintDataSurrogate ConvertToSurrogate()
-		{
-			return new RevolvedConstraintDataSurrogate(this);
-		}
-
-	}
-
-	#endregion
 
 }

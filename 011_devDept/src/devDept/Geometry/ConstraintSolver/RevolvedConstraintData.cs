@@ -1,0 +1,36 @@
+#nullable enable
+using devDept.Serialization;
+using System.Collections.Generic;
+
+namespace devDept.Geometry.ConstraintSolver
+{
+	#region RevolvedConstraintData
+
+	internal class RevolvedConstraintData : PlanarConstraintData
+	{
+		public devDept.Eyeshot.Entities.Curve Generatrix;
+
+		public RevolvedConstraintData(Geometry.ConstraintSolver.RevolvedSurf rev, bool sense, Stack<Eyeshot.Entities.BlockReference> parents) :
+			base(new PlanarSurf(rev.Plane), sense, parents)
+		{
+			// The profile curve is saved in NURBS form; only the revolved surface's plane goes to
+			// the base data.
+			Generatrix = rev.Generatrix.GetNurbsForm();
+		}
+
+#nullable restore
+		protected internal RevolvedConstraintData(RevolvedConstraintDataSurrogate surrogate) : base(surrogate)
+		{
+			Generatrix = surrogate.Generatrix;
+		}
+#nullable disable
+
+		public override devDept.Serialization.ConstraintDataSurrogate ConvertToSurrogate()
+		{
+			return new RevolvedConstraintDataSurrogate(this);
+		}
+
+	}
+
+	#endregion
+}
