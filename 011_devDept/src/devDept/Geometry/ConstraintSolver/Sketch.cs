@@ -12,6 +12,12 @@ namespace devDept.Geometry.ConstraintSolver
         /// <summary>The solver model that holds the curves and constraints of the sketch.</summary>
         internal SketchModel Model { get; } = new SketchModel();
 
+        /// <summary>An empty sketch on the given plane.</summary>
+        public Sketch(Plane plane)
+        {
+            SketchPlane = plane;
+        }
+
         /// <summary>The curves of the sketch.</summary>
         public SketchCurve[] Entities => Model.GetCurves().ToArray();
 
