@@ -35,8 +35,7 @@ namespace devDept.Geometry.ConstraintSolver {
         internal AngleConstraint(SketchModel doc, SketchCurve curve) : base(doc) {
             
             AddEntity(curve);
-            // A single arc starts with a target of π/4 instead of the value Initialize would
-            // otherwise use.
+            // A single arc starts with a target of π/4 instead of its current sweep.
             valueParam.SetValue(Math.PI / 4);
             SetDescription();
         }
