@@ -127,22 +127,29 @@ namespace devDept.Geometry.ConstraintSolver
         public AngleConstraint AddConstraintAngle(SketchLine line1, SketchLine line2, Point2D quadrantPoint)
         {
             AngleConstraint constraint = new AngleConstraint(model, line1, line2);
-            // The legs point from the lines' crossing towards the quadrant point. Reversing both
-            // legs gives the same angle, so only whether their senses along the lines agree
-            // matters: when they do, the constraint measures the supplementary angle.
+            // The legs run from the lines' crossing along the senses of the lines whose combination
+            // holds quadrantPoint (its coordinates in the lines' directions). Reversing both legs
+            // gives the same angle, so only whether the two senses agree matters: when they do,
+            // the constraint measures the supplementary angle.
             Point2D s1 = line1.StartPoint.PlanePosition, e1 = line1.EndPoint.PlanePosition;
             Point2D s2 = line2.StartPoint.PlanePosition, e2 = line2.EndPoint.PlanePosition;
             double d1x = e1.X - s1.X, d1y = e1.Y - s1.Y, d2x = e2.X - s2.X, d2y = e2.Y - s2.Y;
             double cross = d1x * d2y - d1y * d2x;
-            double cx = s1.X, cy = s1.Y;
+            double qx = quadrantPoint.X - s1.X, qy = quadrantPoint.Y - s1.Y;
+            bool sense1, sense2;
             if (cross != 0)
             {
                 double t = ((s2.X - s1.X) * d2y - (s2.Y - s1.Y) * d2x) / cross;
-                cx = s1.X + t * d1x;
-                cy = s1.Y + t * d1y;
+                qx -= t * d1x;
+                qy -= t * d1y;
+                sense1 = (qx * d2y - qy * d2x) / cross > 0;
+                sense2 = (d1x * qy - d1y * qx) / cross > 0;
             }
-            bool sense1 = d1x * (quadrantPoint.X - cx) + d1y * (quadrantPoint.Y - cy) > 0;
-            bool sense2 = d2x * (quadrantPoint.X - cx) + d2y * (quadrantPoint.Y - cy) > 0;
+            else
+            {
+                sense1 = d1x * qx + d1y * qy > 0;
+                sense2 = d2x * qx + d2y * qy > 0;
+            }
             constraint.SetSupplementary(sense1 == sense2);
             constraint.SetCurrentValue();
             return constraint;
