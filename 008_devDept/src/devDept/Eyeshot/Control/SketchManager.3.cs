@@ -78,7 +78,7 @@ namespace devDept.Eyeshot.Control
 					CreateLinePointDimension(Map<Line>(sketchCurve2), point1.Position, out Plane dimPlane, out Point3D startPos, out Point3D endPos);
 					LinearDim linearDim =
 						new LinearDim(dimPlane, startPos, endPos,
-							dimPos ?? Point2D.MidPoint(startPos, endPos) + GetLabelHeight() * dimPlane.AxisY, TextHeight);
+							dimPos ?? Point3D.MidPoint(startPos, endPos) + GetLabelHeight() * dimPlane.AxisY, TextHeight);
 					visualConstraint = new PointLineDistanceVisualConstraint(viewport, linearDim, pointLineDist);
 					dimension = linearDim;
 				}
@@ -122,7 +122,7 @@ namespace devDept.Eyeshot.Control
 					CreatePointDimension(point3.Position, point4.Position, out var dimPlane, out var startPos, out var endPos);
 					LinearDim linearDim =
 						new LinearDim(dimPlane, startPos, endPos,
-							dimPos ?? Point2D.MidPoint(startPos, endPos) + GetLabelHeight() * dimPlane.AxisY, TextHeight);
+							dimPos ?? Point3D.MidPoint(startPos, endPos) + GetLabelHeight() * dimPlane.AxisY, TextHeight);
 					visualConstraint = new PointsDistanceVisualConstraint(viewport, linearDim, pointsDistanceConstraint);
 					dimension = linearDim;
 				}
@@ -166,7 +166,7 @@ namespace devDept.Eyeshot.Control
 						CreateCircleDimension(circle3, circle4, out var dimPlane, out Point3D startPos, out Point3D endPos);
 						LinearDim linearDim =
 							new LinearDim(dimPlane, startPos, endPos,
-								dimPos ?? Point2D.MidPoint(startPos, endPos) + GetLabelHeight() * dimPlane.AxisY,
+								dimPos ?? Point3D.MidPoint(startPos, endPos) + GetLabelHeight() * dimPlane.AxisY,
 								TextHeight);
 						visualConstraint = new ConcentricCirclesDistanceVisualConstraint(viewport, linearDim, cCIrclesDstC);
 						dimension = linearDim;
