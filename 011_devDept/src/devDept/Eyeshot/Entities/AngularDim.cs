@@ -42,6 +42,23 @@ namespace devDept.Eyeshot.Entities
             }
         }
 
+        /// <summary>
+        /// The arc the dimension line runs along: centred at the plane origin, through the dimension line
+        /// position, from the first extension line's direction to the second's.
+        /// </summary>
+        public Arc UnderlyingArc
+        {
+            get
+            {
+                Point2D a = Plane.Project(ExtLine1), position = Plane.Project(DimLinePosition);
+                double radius = Math.Sqrt(position.X * position.X + position.Y * position.Y);
+                if (radius == 0)
+                    radius = Math.Sqrt(a.X * a.X + a.Y * a.Y);
+                double start = Math.Atan2(a.Y, a.X);
+                return new Arc(Plane, Plane.Origin, radius, start, start + Utility.DegToRad(Value));
+            }
+        }
+
         /// <summary>The plane's axes with the origin at the lines' crossing (at the first line's start when they are parallel).</summary>
         private static Plane LegsPlane(Plane plane, Line line1, Line line2)
         {
