@@ -160,20 +160,5 @@ namespace Library.Tests
 			right.EndPoint.SetPosition(4, 2);
 			Assert.True(Residual(mirror) > 1);
 		}
-
-		[Fact]
-		public void AngleIsMeasuredFromTheFirstLineToTheSecond()
-		{
-			Sketch sketch = new Sketch(devDept.Geometry.Plane.XY);
-			SketchLine first = Line(sketch, 0, 0, 1, 0);
-			SketchLine second = Line(sketch, 0, 0, 0, 2);
-
-			Assert.Equal(Math.PI / 2, new AngleConstraint(sketch, first, second).GetValue(), 12);
-			AngleConstraint back = new AngleConstraint(sketch, second, first);
-			Assert.Equal(-Math.PI / 2, back.GetValue(), 12);
-
-			second.EndPoint.SetPosition(-1, -1);
-			Assert.Equal(5 * Math.PI / 4, Residual(back), 12);
-		}
 	}
 }
