@@ -230,6 +230,28 @@ namespace devDept.Eyeshot
         /// </summary>
         internal void DrawInternal(Workspace.DrawSceneParams data)
         {
+            DrawHandles(data, true);
+        }
+
+        /// <summary>
+        /// Draws the handles for the selection pass, all in the color the pass has set, so that
+        /// the pixels read back tell whether the manipulator is under the mouse. With
+        /// <paramref name="prepare"/> the handles are projected first (see <see cref="Prepare"/>);
+        /// with <paramref name="drawLabel"/> the transformation label is drawn too.
+        /// </summary>
+        internal void DrawForSelection(Workspace.DrawSceneParams data, bool prepare, bool drawLabel)
+        {
+            if (prepare)
+                Prepare(data);
+
+            DrawHandles(data, false);
+
+            if (drawLabel)
+                DrawLabel(data);
+        }
+
+        private void DrawHandles(Workspace.DrawSceneParams data, bool colored)
+        {
             Graphics.RenderContextBase renderContext = data.RenderContext;
             Viewport viewport = (Viewport)data.Viewport;
 
@@ -243,10 +265,14 @@ namespace devDept.Eyeshot
                 if (handlesOnViewport[axis] == null)
                     continue;
 
-                ObjectManipulatorPartProperties part = GetTranslatePart(axis);
-                bool active = axis == draggedAxis || axis == hoveredAxis;
-                System.Drawing.Color color = active && data.Workspace != null ? data.Workspace.Selection.Color : part != null ? part.Color : System.Drawing.Color.Black;
-                renderContext.SetColorWireframe(color);
+                if (colored)
+                {
+                    ObjectManipulatorPartProperties part = GetTranslatePart(axis);
+                    bool active = axis == draggedAxis || axis == hoveredAxis;
+                    System.Drawing.Color color = active && data.Workspace != null ? data.Workspace.Selection.Color : part != null ? part.Color : System.Drawing.Color.Black;
+                    renderContext.SetColorWireframe(color);
+                }
+
                 renderContext.DrawLines(handlesOnViewport[axis]);
             }
 

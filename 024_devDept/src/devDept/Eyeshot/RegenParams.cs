@@ -24,6 +24,15 @@ namespace devDept.Eyeshot
             Angle = angle;
         }
 
+        /// <summary>
+        /// Regeneration parameters that suit <paramref name="entities"/>: a chordal deviation worked
+        /// out from the diagonal of their box.
+        /// </summary>
+        public RegenParams(EntityList entities)
+            : this(devDept.Geometry.Utility.ComputeTolerance(entities.BoxSize != null ? entities.BoxSize.Diagonal : 0))
+        {
+        }
+
         public RegenParams(double deviation, Environment environment)
         {
             Deviation = deviation;

@@ -219,14 +219,6 @@ namespace devDept.Eyeshot.Entities
         }
         #endregion
 
-        #region ClearEdgesSelection(selectionStatusType status)
-        /// <summary>Clears the given selection status of the edges of every instance.</summary>
-        internal void ClearEdgesSelection(selectionStatusType status)
-        {
-            SelectionInfoSubItems.ResetSelection(status, this, EdgesSelectionInfo);
-        }
-        #endregion
-
         #region ClearEdgesSelectionForAllInstances()
         /// <summary>Clears selection of edges for all instances.</summary>
         public void ClearEdgesSelectionForAllInstances()
@@ -272,14 +264,6 @@ namespace devDept.Eyeshot.Entities
                 VerticesSelectionInfo.RemoveAt(vertexIndex);
                 isDirtyForFlattenTree = true;
             }
-        }
-        #endregion
-
-        #region ClearVerticesSelection(selectionStatusType status)
-        /// <summary>Clears the given selection status of the vertices of every instance.</summary>
-        internal void ClearVerticesSelection(selectionStatusType status)
-        {
-            SelectionInfoSubItems.ResetSelection(status, this, VerticesSelectionInfo);
         }
         #endregion
 

@@ -650,7 +650,7 @@ namespace devDept.Eyeshot.Control
 				// changes the camera in place.
 				Array.Copy(vp.Camera.ProjectionMatrix, prMatrix, 16);
 
-				Manipulator.Prepare(vp, myParams.ZoomRect, myParams.CameraEyePos);
+				Manipulator.Prepare(myParams);
 
 				InvokeWithStereoPasses(new DrawCallback(Manipulator.RenderDevTimeVisualization), myParams);
 			}
