@@ -21,4 +21,14 @@ namespace devDept.Eyeshot.Control.Labels
 			BuildImage(scale);
 		}
 	}
+
+	public partial class StackedLabel
+	{
+		/// <summary>
+		/// A constraint label shows the image it was given; there is nothing to build.
+		/// </summary>
+		public override void Regen(RenderContextBase context, float scale)
+		{
+		}
+	}
 }

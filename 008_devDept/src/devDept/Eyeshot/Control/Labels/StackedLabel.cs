@@ -11,7 +11,7 @@ namespace devDept.Eyeshot.Control.Labels
 	/// are stacked: each has a level, raised once for every earlier label there, and is drawn that
 	/// many image heights above the anchor.
 	/// </summary>
-	public class StackedLabel : Label
+	public partial class StackedLabel : Label
 	{
 		/// <summary>The constraint shown.</summary>
 		public Constraint sketchConstraint;
