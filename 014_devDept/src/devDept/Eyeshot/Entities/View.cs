@@ -108,6 +108,22 @@ namespace devDept.Eyeshot.Entities
         {
         }
 
+        /// <summary>
+        /// How many of the first entities of the view's block are its hidden-line segments.
+        /// </summary>
+        internal int hdlCount;
+
+        /// <summary>
+        /// Whether the view is the one being worked in; outside it its hidden-line segments are
+        /// skipped by selection.
+        /// </summary>
+        internal bool inScope;
+
+        /// <summary>
+        /// Indices of the hidden-line segments selected one by one.
+        /// </summary>
+        internal readonly List<int> selectedHdlSegments = new List<int>();
+
         public override object Clone()
         {
             return new VectorView(this);
