@@ -30,6 +30,7 @@ namespace devDept.Eyeshot.Entities
             extLine2 = (Point3D)another.extLine2.Clone();
             dimLinePosition = (Point3D)another.dimLinePosition.Clone();
             ArrowheadSize = another.ArrowheadSize;
+            textOverride = another.textOverride;
         }
 
         /// <summary>Start of the first extension line (the first measured point).</summary>
@@ -59,10 +60,23 @@ namespace devDept.Eyeshot.Entities
         /// <summary>The measured value.</summary>
         public abstract double Value { get; }
 
-        /// <summary>Writes the measured value as the text.</summary>
+        private string textOverride;
+
+        /// <summary>Text written in place of the measured value; null or empty shows the value.</summary>
+        public string TextOverride
+        {
+            get { return textOverride; }
+            set
+            {
+                textOverride = value;
+                UpdateText();
+            }
+        }
+
+        /// <summary>Writes the measured value (or the override) as the text.</summary>
         protected void UpdateText()
         {
-            TextString = Value.ToString("0.###", CultureInfo.InvariantCulture);
+            TextString = string.IsNullOrEmpty(textOverride) ? Value.ToString("0.###", CultureInfo.InvariantCulture) : textOverride;
         }
 
         public override void TransformBy(Transformation xform)

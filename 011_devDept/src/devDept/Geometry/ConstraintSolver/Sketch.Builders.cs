@@ -21,6 +21,12 @@ namespace devDept.Geometry.ConstraintSolver
             return circle;
         }
 
+        /// <summary>A line between two new points on the sketch plane.</summary>
+        public SketchLine AddLine(Point2D start, Point2D end, bool isFixed, bool construction)
+        {
+            return new SketchLine(this, NewPoint(start), NewPoint(end)) { Fixed = isFixed, Construction = construction };
+        }
+
         /// <summary>An ellipse of the given center and radii whose axes run along majorAxis and minorAxis.</summary>
         public SketchEllipse AddEllipse(double centerX, double centerY, double radiusX, double radiusY, Vector2D majorAxis, Vector2D minorAxis)
         {
