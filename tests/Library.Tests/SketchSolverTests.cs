@@ -164,8 +164,9 @@ namespace Library.Tests
 		[Fact]
 		public void AngleIsMeasuredFromTheFirstLineToTheSecond()
 		{
+			// the legs run back along the first line from its end and along the second from its start
 			Sketch sketch = new Sketch(devDept.Geometry.Plane.XY);
-			SketchLine first = Line(sketch, 0, 0, 1, 0);
+			SketchLine first = Line(sketch, 1, 0, 0, 0);
 			SketchLine second = Line(sketch, 0, 0, 0, 2);
 
 			Assert.Equal(Math.PI / 2, new AngleConstraint(sketch, first, second).GetValue(), 12);
