@@ -38,6 +38,12 @@ namespace devDept.Eyeshot
 		private string hiddenWiresLayerName;
 		private HiddenLinesViewSettings hiddenLinesViewSettings;
 		private HiddenLinesView hiddenLinesView;
+		/// <summary>The document of the 3D design the views are built from.</summary>
+		private protected Document _designDoc;
+		/// <summary>The camera of the view being built, set by <see cref="InitializeCameraAndUpdateView"/>.</summary>
+		private protected Camera _camera;
+		/// <summary>The size of the viewport the views are built in.</summary>
+		private protected Size _viewportSize;
 
 		#endregion
 		
@@ -81,6 +87,27 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Creates a new instance of ViewBuilder class for a collection of views, from the documents of the design and of the drawing.
+		/// </summary>
+		public ViewBuilder(Document design, Document drawing, bool changedOnly = false) : this((Design)design.workspace, (Drawing)drawing.workspace, changedOnly)
+		{
+		}
+
+		/// <summary>
+		/// Creates a new instance of ViewBuilder class for a single view, from the documents of the design and of the drawing.
+		/// </summary>
+		public ViewBuilder(Document design, Document drawing, View view, Sheet sheet) : this((Design)design.workspace, (Drawing)drawing.workspace, view, sheet)
+		{
+		}
+
+		/// <summary>
+		/// Creates a new instance of ViewBuilder class for a collection of views, from the documents of the design and of the drawing.
+		/// </summary>
+		internal ViewBuilder(Document design, Document drawing, Dictionary<Sheet, IList<View>> sw) : this((Design)design.workspace, (Drawing)drawing.workspace, sw)
+		{
+		}
+
+		/// <summary>
 		/// Creates a new instance of ViewBuilder class for a single view.
 		/// </summary>
 		internal ViewBuilder(Design m, Drawing dr, View v, Sheet s) : this(m, dr, new Dictionary<Sheet, IList<View>>() {{s, new List<View>() {v}}})
@@ -103,6 +130,7 @@ namespace devDept.Eyeshot
 		#region Sets Properties
 
 			mainModel = m;
+			_designDoc = m.Document;
 			mainModelUnits = m.Units;
 
 			selectedViewport = mainModel.ActiveViewport;
@@ -115,6 +143,7 @@ namespace devDept.Eyeshot
 			// for the built views to be orthogonal.
 			// PerspectiveCamera mode can only be used with a Viewport not for a single View.
 			viewportModel2d.ForceOrthogonalCamera(mainModel);	
+			_viewportSize = viewportModel2d.Size;
 
 			SheetsViews = sw;
 
@@ -249,7 +278,7 @@ namespace devDept.Eyeshot
 			RasterView rasterView = view as RasterView;
 			
 			if (rasterView != null)
-				return buildViewRaster(rasterView, sheet);
+				return RebuildBlockRaster(rasterView, sheet);
 
 			return buildViewVector((VectorView) view, sheet, worker, doWorkEventArgs);
 		}
@@ -268,10 +297,7 @@ namespace devDept.Eyeshot
 				{
 					// Sets the temporary viewport settings based on the settings stored in the view.
 
-					viewportModel2d.Camera = (Camera) view.Camera.Clone();
-
-					if (view.WindowCenter == null)
-						setScreenWithWorldConversion2DAlgorithm(view, sheet, viewportModel2d);
+					InitializeCameraAndUpdateView(view, sheet);
 
 					// if window is set, set size of virtual viewport accordingly
 					if (!view.Window.IsEmpty)
@@ -322,6 +348,27 @@ namespace devDept.Eyeshot
 			);
 
 			return retBlock;
+		}
+
+		/// <summary>
+		/// Sets <see cref="_camera"/> from the view's camera (turned by <see cref="ApplyOrientationModeRotation"/>) on the
+		/// building viewport and, where the view has no window center yet, works out its window from the sheet.
+		/// </summary>
+		private protected void InitializeCameraAndUpdateView(View view, Sheet sheet)
+		{
+			_camera = (Camera) view.Camera.Clone();
+			ApplyOrientationModeRotation(_camera);
+			viewportModel2d.Camera = _camera;
+
+			if (view.WindowCenter == null)
+				setScreenWithWorldConversion2DAlgorithm(view, sheet, viewportModel2d);
+		}
+
+		/// <summary>
+		/// Turns the camera to the orientation mode of the design; the base class leaves it as it is.
+		/// </summary>
+		private protected virtual void ApplyOrientationModeRotation(Camera camera)
+		{
 		}
 
 		/// <summary>
@@ -634,7 +681,7 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Converts a "RasterView" instance to a "Block" instance.
 		/// </summary>
-		private Block buildViewRaster(RasterView view, Sheet sheet)
+		private protected virtual Block RebuildBlockRaster(RasterView view, Sheet sheet)
 		{
 			Block block = new Block(view.BlockName);
 
@@ -644,7 +691,7 @@ namespace devDept.Eyeshot
 					// Throws on the dispatcher before any model or viewport state is changed, so
 					// nothing needs restoring in this case.
 					if (mainModel.Entities.Count == 0)
-						throw new EyeshotException("Nothing to display: the model is empty.");
+						throw new EyeshotException(ViewBuilderException.DesignDocIsEmpty);
 						
 					Viewport vportOrig = mainModel.Viewports[selectedViewport];
 
@@ -925,6 +972,14 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Adds the bulding blocks to the Drawing object
 		/// </summary>
+		public void AddTo(Document drawing)
+		{
+			AddToDrawings((Drawing)drawing.workspace);
+		}
+
+		/// <summary>
+		/// Adds the bulding blocks to the Drawing object
+		/// </summary>
 		public void AddToDrawings(Drawing drawings)
 		{
 			drawings.renderContext.MakeCurrent();
@@ -1001,11 +1056,19 @@ namespace devDept.Eyeshot
 		}
 		#region IDisposable
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			viewportModel2d?.Dispose();
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Messages of the exceptions thrown while views are built.
+		/// </summary>
+		internal static class ViewBuilderException
+		{
+			internal const string DesignDocIsEmpty = "Nothing to display: the model is empty.";
+		}
 	}
 }
