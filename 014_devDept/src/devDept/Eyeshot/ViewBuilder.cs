@@ -133,7 +133,7 @@ namespace devDept.Eyeshot
 			_designDoc = m.Document;
 			mainModelUnits = m.Units;
 
-			selectedViewport = mainModel.ActiveViewport;
+			selectedViewport = mainModel.Viewports.IndexOf(mainModel.ActiveViewport);
 
 			// Work on a clone of the active viewport so camera, size and target changes made while
 			// building vector views never touch what the user sees.
@@ -430,7 +430,8 @@ namespace devDept.Eyeshot
 				vpPlaneAtCenter = new Plane(frameOrigin, dirUp, dirRight);
 
 				// get screen plane's center and distance
-				Point screenCenter = new Point((int)(view.Window.X + origWidth / 2f), (int)(view.Window.Y + origHeight / 2f));
+				// The view's window is kept as a size centered on the viewport.
+				System.Drawing.Point screenCenter = new System.Drawing.Point((int)(viewportModel2D.Size.Width / 2F), (int)(viewportModel2D.Size.Height / 2F));
 				Point3D winCenter;
 				viewportModel2D.ScreenToPlane(screenCenter, vpPlaneAtCenter, out winCenter);
 				view.WindowCenter = winCenter;
@@ -450,7 +451,7 @@ namespace devDept.Eyeshot
 					view.Window.Height
 				);
 
-				view.Window = newWin;
+				view.Window = newWin.Size;
 				#endregion
 
 				#region Computes width and height values
@@ -646,9 +647,9 @@ namespace devDept.Eyeshot
 
 				Line line = new Line(Plane.XY, seg.P0 * conversionFactor, seg.P1 * conversionFactor)
 				{
-					ColorMethod = (colorMethodType) colorMethodByAttributeType.byLayer,
-					LineTypeMethod = (colorMethodType) colorMethodByAttributeType.byLayer,
-					LineWeightMethod = (colorMethodType) colorMethodByAttributeType.byLayer,
+					ColorMethod = colorMethodType.byLayer,
+					LineTypeMethod = colorMethodType.byLayer,
+					LineWeightMethod = colorMethodType.byLayer,
 					LayerName = layerName,
 					LineTypeScale = lineTypeScale
 				};
@@ -669,9 +670,9 @@ namespace devDept.Eyeshot
 				// Meshes are scaled in place, so the list returned by the hidden-line view is
 				// modified, not copied.
 				mesh.Scale(conversionFactor);
-				mesh.ColorMethod = (colorMethodType) colorMethodByAttributeType.byLayer;
-				mesh.LineTypeMethod = (colorMethodType) colorMethodByAttributeType.byLayer;
-				mesh.LineWeightMethod = (colorMethodType) colorMethodByAttributeType.byLayer;
+				mesh.ColorMethod = colorMethodType.byLayer;
+				mesh.LineTypeMethod = colorMethodType.byLayer;
+				mesh.LineWeightMethod = colorMethodType.byLayer;
 				mesh.LayerName = layerName;
 			}
 
@@ -697,15 +698,15 @@ namespace devDept.Eyeshot
 
 					//Save main model rendering settings (and set up new ones)
 					bool accurateTransparency = mainModel.AccurateTransparency;
-					backfaceColorMethodType bfc = mainModel.Backface.ColorMethod;
+					backfaceColorMethodType bfc = mainModel.BackfaceSettings.ColorMethod;
 
-					edgeColorMethodType rendEdgeColor = mainModel.Rendered.EdgeColorMethod;
-					edgeColorMethodType shadedEdgeColor = mainModel.Shaded.EdgeColorMethod;
-					edgeColorMethodType flatEdgeColor = mainModel.Flat.EdgeColorMethod;
+					edgeColorMethodType rendEdgeColor = mainModel.RenderedDisplaySettings.EdgeColorMethod;
+					edgeColorMethodType shadedEdgeColor = mainModel.ShadedDisplaySettings.EdgeColorMethod;
+					edgeColorMethodType flatEdgeColor = mainModel.FlatDisplaySettings.EdgeColorMethod;
 					edgeColorMethodType hlEdgeColor = mainModel.HiddenLines.EdgeColorMethod;
 				
-					shadowType rendShadowMode = mainModel.Rendered.ShadowMode;
-					shadowType shadedShadowMode = mainModel.Shaded.ShadowMode;
+					shadowType rendShadowMode = mainModel.RenderedDisplaySettings.ShadowMode;
+					shadowType shadedShadowMode = mainModel.ShadedDisplaySettings.ShadowMode;
 
 					//Save viewport parameters
 					Camera originalCam = vportOrig.Camera;
@@ -719,8 +720,8 @@ namespace devDept.Eyeshot
 					// same units the Size setter expects.
 					Size originalViewerSize = new Size((int)(mainModel.Size.Width/workingSurface.Width), (int)(mainModel.Size.Height / workingSurface.Height));
 
-					double originalWidth = mainModel.Width;
-					double originalHeight = mainModel.Height;
+					int originalWidth = mainModel.Width;
+					int originalHeight = mainModel.Height;
 
 
 					//hide symbols
@@ -729,10 +730,10 @@ namespace devDept.Eyeshot
 					bool? csOrigValue = vportOrig.CoordinateSystemIcon?.Visible;
 
 					#region Hides grids, toolbars and legends
-					int gridsNo = vportOrig.Grids.Count;
-					int toolBarsNo = vportOrig.ToolBars.Count;
+					int gridsNo = vportOrig.Grids.Length;
+					int toolBarsNo = vportOrig.ToolBars.Length;
 					// Legends may be null, in which case none are hidden or restored.
-					int legendsNo = vportOrig.Legends?.Count ?? 0;
+					int legendsNo = vportOrig.Legends?.Length ?? 0;
 				
 
 					bool[] gridsOrigVisibility = new bool[gridsNo];
@@ -763,19 +764,19 @@ namespace devDept.Eyeshot
 
 					//Sets main model rendering settings to draw the picture
 					mainModel.AccurateTransparency = false;
-					mainModel.Backface.ColorMethod = backfaceColorMethodType.useEntityColor;
+					mainModel.BackfaceSettings.ColorMethod = backfaceColorMethodType.useEntityColor;
 
-					mainModel.Rendered.EdgeColorMethod = 
-						mainModel.Shaded.EdgeColorMethod = 
-						mainModel.Flat.EdgeColorMethod = 
+					mainModel.RenderedDisplaySettings.EdgeColorMethod = 
+						mainModel.ShadedDisplaySettings.EdgeColorMethod = 
+						mainModel.FlatDisplaySettings.EdgeColorMethod = 
 						mainModel.HiddenLines.EdgeColorMethod = edgeColorMethodType.noEdge;
                     
-					mainModel.Rendered.ShadowMode = mainModel.Shaded.ShadowMode = view.Shadow? shadowType.dynamic : shadowType.noShadow;
+					mainModel.RenderedDisplaySettings.ShadowMode = mainModel.ShadedDisplaySettings.ShadowMode = view.Shadow? shadowType.GroundShadow : shadowType.None;
 
 					//Sets viewport parameters to draw the picture
 					vportOrig.Camera = (Camera)view.Camera.Clone();
 					vportOrig.DisplayMode = view.DisplayMode;
-					vportOrig.Background.StyleMode = backgroundStyleType.Plain;
+					vportOrig.Background.StyleMode = backgroundStyleType.SingleColor;
 					vportOrig.AutoHideLabels = false;
                     
 					if(vportOrig.OriginSymbol != null) 
@@ -801,10 +802,10 @@ namespace devDept.Eyeshot
 
 					if (view.Window.IsEmpty)
 					{
-						mainModel.Camera.ZoomFit(vportOrig.ComputeViewFrame(mainModel.Size.Height), mainModel.Entities, mainModel, false, false, false);
+						vportOrig.Camera.ZoomFit(vportOrig.ComputeViewFrame(mainModel.Size.Height), mainModel.Entities, mainModel, false, false, false);
 
-						Point3D a = mainModel.Camera.WS2Pmin;
-						Point3D b = mainModel.Camera.WS2Pmax;
+						Point3D a = vportOrig.Camera.WS2Pmin;
+						Point3D b = vportOrig.Camera.WS2Pmax;
 						viewWidth = (b.X - a.X) * dpiMultiplier;
 						viewHeight = (b.Y - a.Y) * dpiMultiplier;
 					}
@@ -872,7 +873,7 @@ namespace devDept.Eyeshot
 					try
 					{
 						// Renders the image and creates a Picture from it.
-						Bitmap bmp = mainModel.RenderToBitmap(RectangleF.Empty, new Size(renderBitmapWidth, renderBitmapHeight), view.Scale, false, true);
+						Bitmap bmp = mainModel.RenderToBitmap(RectangleF.Empty, new Size(renderBitmapWidth, renderBitmapHeight), (float)view.Scale, false, true);
 						picture = new Picture(Plane.XY, viewWidth, viewHeight, bmp, false);
 					}
 					catch (Exception)
@@ -913,15 +914,15 @@ namespace devDept.Eyeshot
 					//Restore original properties/state
 
 					mainModel.AccurateTransparency = accurateTransparency;
-					mainModel.Backface.ColorMethod = bfc;
+					mainModel.BackfaceSettings.ColorMethod = bfc;
 
-					mainModel.Rendered.EdgeColorMethod = rendEdgeColor;
-					mainModel.Shaded.EdgeColorMethod = shadedEdgeColor;
-					mainModel.Flat.EdgeColorMethod = flatEdgeColor;
+					mainModel.RenderedDisplaySettings.EdgeColorMethod = rendEdgeColor;
+					mainModel.ShadedDisplaySettings.EdgeColorMethod = shadedEdgeColor;
+					mainModel.FlatDisplaySettings.EdgeColorMethod = flatEdgeColor;
 					mainModel.HiddenLines.EdgeColorMethod = hlEdgeColor;
 
-					mainModel.Rendered.ShadowMode = rendShadowMode;
-					mainModel.Shaded.ShadowMode = shadedShadowMode;
+					mainModel.RenderedDisplaySettings.ShadowMode = rendShadowMode;
+					mainModel.ShadedDisplaySettings.ShadowMode = shadedShadowMode;
 	                
 					mainModel.Size = originalViewerSize;
 					mainModel.Width = originalWidth;
