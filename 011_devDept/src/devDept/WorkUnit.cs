@@ -158,6 +158,24 @@ namespace devDept
 		}
 
 		/// <summary>
+		/// Tells the worker the work runs with no known end: the indicator shows <paramref name="text"/> and animates continuously.
+		/// </summary>
+		public void StartContinuousAnimation(string text, BackgroundWorker worker)
+		{
+			if (worker != null && worker.WorkerReportsProgress)
+				worker.ReportProgress(0, new WorkUnitUserState { Text = text, Continuous = true });
+		}
+
+		/// <summary>
+		/// Ends the continuous animation started by <see cref="StartContinuousAnimation"/>, reporting the work as complete.
+		/// </summary>
+		public void StopContinuousAnimation(BackgroundWorker worker)
+		{
+			if (worker != null && worker.WorkerReportsProgress)
+				worker.ReportProgress(100, new WorkUnitUserState { Continuous = false });
+		}
+
+		/// <summary>
 		/// Reports the progress as <see cref="UpdateProgress"/> does and returns false when the work
 		/// must stop because cancellation was asked.
 		/// </summary>

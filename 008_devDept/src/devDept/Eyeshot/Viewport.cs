@@ -143,6 +143,15 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
+        /// Gets the viewport rectangle as { x, y, width, height } with y measured from the bottom of a control
+        /// <paramref name="height"/> pixels high.
+        /// </summary>
+        internal int[] GetNormalizedSize(int height)
+        {
+            return new int[] { Location.X, height - Location.Y - Size.Height, Size.Width, Size.Height };
+        }
+
+        /// <summary>
         /// Tells whether the control point <paramref name="screenPoint"/> falls in the viewport.
         /// </summary>
         public bool Contains(Point screenPoint)

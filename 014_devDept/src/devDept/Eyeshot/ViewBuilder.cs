@@ -511,7 +511,7 @@ namespace devDept.Eyeshot
 					// Screen Y grows downward while the window rectangle uses the viewport height
 					// minus Y, so ptA (top-left) becomes the origin and the height is ptA.Y minus
 					// ptB.Y.
-					view.Window = new RectangleF(new PointF((float)ptA.X, (float)(viewportModel2D.Size.Height - ptA.Y)), new SizeF((float)(ptB.X - ptA.X), (float)(ptA.Y - ptB.Y)));
+					view.Window = new SizeF((float)(ptB.X - ptA.X), (float)(ptA.Y - ptB.Y));
 				}
 				else
 					setScreenWithWorldConversion2DAlgorithm0(view, sheet, viewportModel2D);
@@ -527,13 +527,13 @@ namespace devDept.Eyeshot
 		private void setScreenWithWorldConversion2DAlgorithm0(View view, Sheet sheet, Viewport viewportModel2D)
 		{
 			// refreshes model bounding box and camera position
-			viewportModel2D.Camera.ZoomFit(viewportModel2D.ComputeViewFrame(mainModel.Size.Height), mainModel.Entities, mainModel, false , false, false);
+			viewportModel2D.Camera.UpdateBoundingBox(viewportModel2D.GetNormalizedSize(mainModel.Size.Height), mainModel.Entities, mainModel.Document, false , false, false);
 
 			// uses the computed bounding box and camera position
 			// for computing the view window size
 			// and the view's scale
-			Point3D boxMin = viewportModel2D.Camera.WS2Pmin;
-			Point3D boxMax = viewportModel2D.Camera.WS2Pmax;
+			Point3D boxMin = viewportModel2D.Camera.projectedMin;
+			Point3D boxMax = viewportModel2D.Camera.projectedMax;
 
 			// Enlarges both extents by 10%, so a 50-unit wide fitted box at Scale 1 and factor 1
 			// yields Width 55.
@@ -802,10 +802,10 @@ namespace devDept.Eyeshot
 
 					if (view.Window.IsEmpty)
 					{
-						vportOrig.Camera.ZoomFit(vportOrig.ComputeViewFrame(mainModel.Size.Height), mainModel.Entities, mainModel, false, false, false);
+						vportOrig.Camera.UpdateBoundingBox(vportOrig.GetNormalizedSize(mainModel.Size.Height), mainModel.Entities, mainModel.Document, false, false, false);
 
-						Point3D a = vportOrig.Camera.WS2Pmin;
-						Point3D b = vportOrig.Camera.WS2Pmax;
+						Point3D a = vportOrig.Camera.projectedMin;
+						Point3D b = vportOrig.Camera.projectedMax;
 						viewWidth = (b.X - a.X) * dpiMultiplier;
 						viewHeight = (b.Y - a.Y) * dpiMultiplier;
 					}

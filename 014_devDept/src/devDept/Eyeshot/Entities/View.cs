@@ -88,6 +88,11 @@ namespace devDept.Eyeshot.Entities
         public Point3D WindowCenter { get; set; }
 
         /// <summary>
+        /// Gets or sets whether the view must be built again; the view builder clears it when it builds the view.
+        /// </summary>
+        public bool Dirty { get; set; }
+
+        /// <summary>
         /// Gets the design entities left out of the view, each with the block references it is
         /// reached through (empty for a top-level entity).
         /// </summary>
