@@ -433,7 +433,7 @@ namespace devDept.Eyeshot
 				// The view's window is kept as a size centered on the viewport.
 				System.Drawing.Point screenCenter = new System.Drawing.Point((int)(viewportModel2D.Size.Width / 2F), (int)(viewportModel2D.Size.Height / 2F));
 				Point3D winCenter;
-				viewportModel2D.ScreenToPlane(screenCenter, vpPlaneAtCenter, out winCenter);
+				viewportModel2D.ScreenToPlane(screenCenter, vpPlaneAtCenter.Equation, out winCenter);
 				view.WindowCenter = winCenter;
 
 				// The size of the view in screen space.

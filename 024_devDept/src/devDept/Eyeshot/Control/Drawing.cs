@@ -52,6 +52,26 @@ namespace devDept.Eyeshot.Control
 		public string ViewBuilderSuffix { get; set; } = string.Empty;
 
 		/// <summary>
+		/// Gets or sets the names of the layers the built vector views put their visible and hidden silhouettes, edges and wires on.
+		/// </summary>
+		public string SilhouettesLayerName { get; set; } = "Silhouettes";
+
+		/// <inheritdoc cref="SilhouettesLayerName"/>
+		public string EdgesLayerName { get; set; } = "Edges";
+
+		/// <inheritdoc cref="SilhouettesLayerName"/>
+		public string WiresLayerName { get; set; } = "Wires";
+
+		/// <inheritdoc cref="SilhouettesLayerName"/>
+		public string HiddenSilhouettesLayerName { get; set; } = "HiddenSilhouettes";
+
+		/// <inheritdoc cref="SilhouettesLayerName"/>
+		public string HiddenEdgesLayerName { get; set; } = "HiddenEdges";
+
+		/// <inheritdoc cref="SilhouettesLayerName"/>
+		public string HiddenWiresLayerName { get; set; } = "HiddenWires";
+
+		/// <summary>
 		/// Asks the licence manager for a licence of this workspace type under the serial number
 		/// the application unlocked with; the licence runtime throws when there is none.
 		/// </summary>

@@ -365,7 +365,7 @@ namespace devDept.Eyeshot.Control
                         (float)view.Scale,
                         false,
                         true,
-                        useBoundingBox: false);
+                        flipY: false);
                     renderPic = new Picture(Plane.XY, vSize.X, vSize.Y, renderBitmap.ToByteArray(), false);
                     ResetEntitiesVisibility(entitiesVisibility);
 
