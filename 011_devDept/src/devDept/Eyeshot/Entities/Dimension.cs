@@ -75,6 +75,47 @@ namespace devDept.Eyeshot.Entities
             extLine2.TransformBy(xform);
             dimLinePosition.TransformBy(xform);
         }
+
+        /// <summary>
+        /// The triangles of the dimension text, three corners each, for drawing it filled.
+        /// </summary>
+        internal Point3D[][] GetTriangles(double tolerance, Control.Workspace workspace)
+        {
+            var triangles = new System.Collections.Generic.List<Point3D[]>();
+
+            foreach (Mesh m in ConvertToMesh(workspace, true))
+                foreach (IndexTriangle t in m.Triangles)
+                    triangles.Add(new[] { (Point3D)m.Vertices[t.V1].Clone(), (Point3D)m.Vertices[t.V2].Clone(), (Point3D)m.Vertices[t.V3].Clone() });
+
+            return triangles.ToArray();
+        }
+
+        /// <summary>
+        /// The lines of the dimension as point pairs in <paramref name="lines"/> (the extension lines only with
+        /// <paramref name="includeExtensionLines"/>), and each line on its own in <paramref name="segments"/>.
+        /// </summary>
+        internal void GetLines(double tolerance, Control.Workspace workspace, bool includeExtensionLines, out Point3D[] lines, out Point3D[][] segments)
+        {
+            var pairs = new System.Collections.Generic.List<Point3D[]>();
+            AddLines(pairs, includeExtensionLines);
+
+            lines = new Point3D[pairs.Count * 2];
+            for (int i = 0; i < pairs.Count; i++)
+            {
+                lines[2 * i] = pairs[i][0];
+                lines[2 * i + 1] = pairs[i][1];
+            }
+
+            segments = pairs.ToArray();
+        }
+
+        /// <summary>
+        /// Adds the lines of the dimension: here the one from the first measured point to the dimension line position.
+        /// </summary>
+        protected virtual void AddLines(System.Collections.Generic.List<Point3D[]> pairs, bool includeExtensionLines)
+        {
+            pairs.Add(new[] { (Point3D)extLine1.Clone(), (Point3D)dimLinePosition.Clone() });
+        }
     }
 
     /// <summary>The distance of two points measured along the X axis of the dimension plane.</summary>
@@ -92,6 +133,24 @@ namespace devDept.Eyeshot.Entities
         }
 
         public override double Value => Math.Abs(Vector3D.Dot(new Vector3D(ExtLine1, ExtLine2), Plane.AxisX));
+
+        /// <summary>
+        /// Adds the dimension line, along the X axis of the plane through the dimension line position, and the
+        /// extension lines from the measured points to it.
+        /// </summary>
+        protected override void AddLines(System.Collections.Generic.List<Point3D[]> pairs, bool includeExtensionLines)
+        {
+            Point3D foot1 = DimLinePosition + Vector3D.Dot(new Vector3D(DimLinePosition, ExtLine1), Plane.AxisX) * Plane.AxisX;
+            Point3D foot2 = DimLinePosition + Vector3D.Dot(new Vector3D(DimLinePosition, ExtLine2), Plane.AxisX) * Plane.AxisX;
+
+            if (includeExtensionLines)
+            {
+                pairs.Add(new[] { (Point3D)ExtLine1.Clone(), foot1 });
+                pairs.Add(new[] { (Point3D)ExtLine2.Clone(), foot2 });
+            }
+
+            pairs.Add(new[] { foot1, foot2 });
+        }
 
         public override object Clone()
         {
