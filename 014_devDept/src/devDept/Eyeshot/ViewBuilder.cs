@@ -570,7 +570,7 @@ namespace devDept.Eyeshot
 			float lineTypeScale = (float)Utility.GetLinearUnitsConversionFactor(linearUnitsType.Millimeters, sheet.Units);
 
 			// Adds silhouettes.
-			IList<Segment2D> silhouettes = hiddenLinesViewSettings.GetSilhouettes();
+			IList<Segment2D> silhouettes = toSegments(hiddenLinesView.Silhouettes);
 			if (silhouettes != null && silhouettes.Count > 0)
 				blockAddSegments2D(block, silhouettes, totalConversionFactor, lineTypeScale, silhouettesLayerName);
 
@@ -578,7 +578,7 @@ namespace devDept.Eyeshot
 			if (!justOneView && !UpdateProgressAndCheckCancelled(currentViewIndex, totalViews, buildingViewName, worker, doWorkEventArgs, false))
 				return null;
 
-			IList<Segment2D> edges = hiddenLinesViewSettings.GetEdges();
+			IList<Segment2D> edges = toSegments(hiddenLinesView.Edges);
 			if (edges != null && edges.Count > 0)
 				blockAddSegments2D(block, edges, totalConversionFactor, lineTypeScale, edgesLayerName);
 
@@ -586,7 +586,7 @@ namespace devDept.Eyeshot
 			if (!justOneView && !UpdateProgressAndCheckCancelled(currentViewIndex, totalViews, buildingViewName, worker, doWorkEventArgs, false))
 				return null;
 
-			IList<Segment2D> wires = hiddenLinesViewSettings.GetWires();
+			IList<Segment2D> wires = toSegments(hiddenLinesView.Wires);
 			if (wires != null && wires.Count > 0)
 				blockAddSegments2D(block, wires, totalConversionFactor, lineTypeScale, wiresLayerName);
 
@@ -602,7 +602,7 @@ namespace devDept.Eyeshot
 			if (view.HiddenSegments)
 			{
 				// Adds hidden silhouettes.
-				IList<Segment2D> hiddenSilhouettes = hiddenLinesViewSettings.GetHiddenSilhouettes();
+				IList<Segment2D> hiddenSilhouettes = toSegments(hiddenLinesView.HiddenSilhouettes);
 				if (hiddenSilhouettes != null && hiddenSilhouettes.Count > 0)
 					blockAddSegments2D(block, hiddenSilhouettes, totalConversionFactor, lineTypeScale, hiddenSilhouettesLayerName);
 
@@ -610,7 +610,7 @@ namespace devDept.Eyeshot
 				if (!justOneView && !UpdateProgressAndCheckCancelled(currentViewIndex, totalViews, buildingViewName, worker, doWorkEventArgs, false))
 					return null;
 
-				IList<Segment2D> hiddenEdges = hiddenLinesViewSettings.GetHiddenEdges();
+				IList<Segment2D> hiddenEdges = toSegments(hiddenLinesView.HiddenEdges);
 				if (hiddenEdges != null && hiddenEdges.Count > 0)
 					blockAddSegments2D(block, hiddenEdges, totalConversionFactor, lineTypeScale, hiddenEdgesLayerName);
 
@@ -618,7 +618,7 @@ namespace devDept.Eyeshot
 				if (!justOneView && !UpdateProgressAndCheckCancelled(currentViewIndex, totalViews, buildingViewName, worker, doWorkEventArgs, false))
 					return null;
 
-				IList<Segment2D> hiddenWires = hiddenLinesViewSettings.GetHiddenWires();
+				IList<Segment2D> hiddenWires = toSegments(hiddenLinesView.HiddenWires);
 				if (hiddenWires != null && hiddenWires.Count > 0)
 					blockAddSegments2D(block, hiddenWires, totalConversionFactor, lineTypeScale, hiddenWiresLayerName);
 
@@ -658,6 +658,21 @@ namespace devDept.Eyeshot
 			}
 
 			block.Entities.AddRange(segs);
+		}
+
+		/// <summary>
+		/// The segments of the polylines the hidden lines view computed, one for each pair of consecutive vertices.
+		/// </summary>
+		private static IList<Segment2D> toSegments(HiddenLinesView.HdlCurve[] curves)
+		{
+			List<Segment2D> segments = new List<Segment2D>();
+
+			if (curves != null)
+				foreach (HiddenLinesView.HdlLinearPath path in curves.OfType<HiddenLinesView.HdlLinearPath>())
+					for (int i = 1; i < path.Vertices.Length; i++)
+						segments.Add(new Segment2D(path.Vertices[i - 1], path.Vertices[i]));
+
+			return segments;
 		}
 
 		/// <summary>
