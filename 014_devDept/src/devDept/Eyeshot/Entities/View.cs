@@ -111,7 +111,13 @@ namespace devDept.Eyeshot.Entities
 
         public VectorView(VectorView another) : base(another)
         {
+            HiddenSegments = another.HiddenSegments;
         }
+
+        /// <summary>
+        /// Gets or sets whether the hidden parts of edges, silhouettes and wires are drawn too (on their own layers).
+        /// </summary>
+        public bool HiddenSegments { get; set; }
 
         public override object Clone()
         {
