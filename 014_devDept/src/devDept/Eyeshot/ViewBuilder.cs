@@ -142,7 +142,7 @@ namespace devDept.Eyeshot
 			// If viewport camera is set in PerspectiveCamera mode it has to be set to orthogonal mode
 			// for the built views to be orthogonal.
 			// PerspectiveCamera mode can only be used with a Viewport not for a single View.
-			viewportModel2d.ForceOrthogonalCamera(mainModel);	
+			viewportModel2d.Camera.ProjectionMode = projectionType.Orthographic;
 			_viewportSize = viewportModel2d.Size;
 
 			SheetsViews = sw;
@@ -313,7 +313,7 @@ namespace devDept.Eyeshot
 					if (view.Window.IsEmpty)
 						hiddenLinesViewSettings = new HiddenLinesViewSettings(viewportModel2d, mainModel);
 					else
-						hiddenLinesViewSettings = new HiddenLinesViewSettings(viewportModel2d, mainModel, mainModel.Entities.SortedEntities, new RectangleF(0, 0, viewportModel2d.Size.Width, viewportModel2d.Size.Height));
+						hiddenLinesViewSettings = new HiddenLinesViewSettings(viewportModel2d, mainModel, mainModel.Entities, new RectangleF(0, 0, viewportModel2d.Size.Width, viewportModel2d.Size.Height));
 
 					// sets custom viewport for view generation
 					hiddenLinesViewSettings.KeepHiddenSegments = view.HiddenSegments;
@@ -402,7 +402,7 @@ namespace devDept.Eyeshot
 						viewportLayoutType layoutMode = mainModel.LayoutMode;
 						mainModel.LayoutMode = viewportLayoutType.Stacked;
 						mainModel.Viewports.Add(viewportModel2D);
-						viewportModel2D.ZoomFit(0);
+						viewportModel2D.ZoomFit(mainModel.Entities, false, false, Camera.perspectiveFitType.Quick, false, false, 0, false, false, false);
 						mainModel.Viewports.Remove(viewportModel2D);
 						mainModel.LayoutMode = layoutMode;
 					}
