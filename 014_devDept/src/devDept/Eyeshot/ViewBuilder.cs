@@ -806,7 +806,7 @@ namespace devDept.Eyeshot
                  
 					// Projection is set before the window is computed, because screen and world
 					// conversions in it depend on the camera just assigned.
-					vportOrig.SetCameraProjection(mainModel.Size.Height, null, false);
+					vportOrig.SetTransform(mainModel.Size.Height, RectangleF.Empty, false);
 
 					if (view.WindowCenter == null)
 						setScreenWithWorldConversion2DAlgorithm(view, sheet, vportOrig);
