@@ -6,55 +6,6 @@ namespace devDept.Eyeshot
 	public partial class Camera
 	{
 		/// <summary>
-		/// Lower corner of the extents last measured by <see cref="UpdateBoundingBox"/>, in camera coordinates (x right, y up, z back).
-		/// </summary>
-		internal Point3D projectedMin;
-
-		/// <summary>
-		/// Upper corner of the extents last measured by <see cref="UpdateBoundingBox"/>, in camera coordinates (x right, y up, z back).
-		/// </summary>
-		internal Point3D projectedMax;
-
-		/// <summary>
-		/// Measures the visible entities (only the selected ones with <paramref name="selectedOnly"/>) along the camera axes
-		/// and stores the extents in <see cref="projectedMin"/> and <see cref="projectedMax"/>.
-		/// </summary>
-		internal void UpdateBoundingBox(int[] viewFrame, System.Collections.Generic.IList<Entities.Entity> entities, Document document, bool selectedOnly, bool animate, bool entitiesOnly)
-		{
-			GetFrame(out Point3D origin, out Vector3D xAxis, out Vector3D yAxis, out Vector3D zAxis);
-
-			double[] min = { double.MaxValue, double.MaxValue, double.MaxValue };
-			double[] max = { double.MinValue, double.MinValue, double.MinValue };
-
-			foreach (Entities.Entity ent in entities)
-			{
-				if (!ent.Visible || (selectedOnly && !ent.Selected) || ent.BoxMin == null || ent.BoxMax == null)
-					continue;
-
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3D v = new Vector3D(origin, new Point3D((i & 1) == 0 ? ent.BoxMin.X : ent.BoxMax.X, (i & 2) == 0 ? ent.BoxMin.Y : ent.BoxMax.Y, (i & 4) == 0 ? ent.BoxMin.Z : ent.BoxMax.Z));
-					double[] c = { Vector3D.Dot(v, xAxis), Vector3D.Dot(v, yAxis), Vector3D.Dot(v, zAxis) };
-					for (int k = 0; k < 3; k++)
-					{
-						if (c[k] < min[k]) min[k] = c[k];
-						if (c[k] > max[k]) max[k] = c[k];
-					}
-				}
-			}
-
-			if (min[0] > max[0])
-			{
-				projectedMin = new Point3D();
-				projectedMax = new Point3D();
-				return;
-			}
-
-			projectedMin = new Point3D(min[0], min[1], min[2]);
-			projectedMax = new Point3D(max[0], max[1], max[2]);
-		}
-
-		/// <summary>
 		/// Projects a world point with a column-major model-view-projection matrix on the view frame
 		/// (x, y, width, height): sx and sy in pixels, sz the depth from 0 (near) to 1 (far). Reads
 		/// only its arguments, so threads may call it at once.
