@@ -554,9 +554,9 @@ namespace devDept.Eyeshot
 			// Creates the definitive view.
 			Block block = new Block(view.BlockName);
 
-			// Gets the the info scale value used to convert the screen points coming from the hidden lines view
-			// generation from screen space into info space.
-			double inverseScaleFactor = hiddenLinesViewSettings.ViewToWorldConversion();
+			// The hidden lines view gives its points in world units along the camera axes, so no
+			// conversion from screen space is needed.
+			double inverseScaleFactor = 1;
 
 			// calculate unit conversion factor between screen space and the planes used by the views
 			double dpiMultiplier = Utility.GetLinearUnitsConversionFactor(mainModelUnits, sheet.Units);
