@@ -38,6 +38,12 @@ namespace devDept.Eyeshot
 		private string hiddenWiresLayerName;
 		private HiddenLinesViewSettings hiddenLinesViewSettings;
 		private HiddenLinesView hiddenLinesView;
+		/// <summary>The document of the 3D design the views are built from.</summary>
+		private protected Document _designDoc;
+		/// <summary>The camera of the view being built, set by <see cref="InitializeCameraAndUpdateView"/>.</summary>
+		private protected Camera _camera;
+		/// <summary>The size of the viewport the views are built in.</summary>
+		private protected Size _viewportSize;
 
 		#endregion
 		
@@ -81,6 +87,27 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Creates a new instance of ViewBuilder class for a collection of views, from the documents of the design and of the drawing.
+		/// </summary>
+		public ViewBuilder(Document design, Document drawing, bool changedOnly = false) : this((Design)design.workspace, (Drawing)drawing.workspace, changedOnly)
+		{
+		}
+
+		/// <summary>
+		/// Creates a new instance of ViewBuilder class for a single view, from the documents of the design and of the drawing.
+		/// </summary>
+		public ViewBuilder(Document design, Document drawing, View view, Sheet sheet) : this((Design)design.workspace, (Drawing)drawing.workspace, view, sheet)
+		{
+		}
+
+		/// <summary>
+		/// Creates a new instance of ViewBuilder class for a collection of views, from the documents of the design and of the drawing.
+		/// </summary>
+		internal ViewBuilder(Document design, Document drawing, Dictionary<Sheet, IList<View>> sw) : this((Design)design.workspace, (Drawing)drawing.workspace, sw)
+		{
+		}
+
+		/// <summary>
 		/// Creates a new instance of ViewBuilder class for a single view.
 		/// </summary>
 		internal ViewBuilder(Design m, Drawing dr, View v, Sheet s) : this(m, dr, new Dictionary<Sheet, IList<View>>() {{s, new List<View>() {v}}})
@@ -103,9 +130,10 @@ namespace devDept.Eyeshot
 		#region Sets Properties
 
 			mainModel = m;
+			_designDoc = m.Document;
 			mainModelUnits = m.Units;
 
-			selectedViewport = mainModel.ActiveViewport;
+			selectedViewport = mainModel.Viewports.IndexOf(mainModel.ActiveViewport);
 
 			// Work on a clone of the active viewport so camera, size and target changes made while
 			// building vector views never touch what the user sees.
@@ -114,7 +142,8 @@ namespace devDept.Eyeshot
 			// If viewport camera is set in PerspectiveCamera mode it has to be set to orthogonal mode
 			// for the built views to be orthogonal.
 			// PerspectiveCamera mode can only be used with a Viewport not for a single View.
-			viewportModel2d.ForceOrthogonalCamera(mainModel);	
+			viewportModel2d.Camera.ProjectionMode = projectionType.Orthographic;
+			_viewportSize = viewportModel2d.Size;
 
 			SheetsViews = sw;
 
@@ -249,7 +278,7 @@ namespace devDept.Eyeshot
 			RasterView rasterView = view as RasterView;
 			
 			if (rasterView != null)
-				return buildViewRaster(rasterView, sheet);
+				return RebuildBlockRaster(rasterView, sheet);
 
 			return buildViewVector((VectorView) view, sheet, worker, doWorkEventArgs);
 		}
@@ -268,10 +297,7 @@ namespace devDept.Eyeshot
 				{
 					// Sets the temporary viewport settings based on the settings stored in the view.
 
-					viewportModel2d.Camera = (Camera) view.Camera.Clone();
-
-					if (view.WindowCenter == null)
-						setScreenWithWorldConversion2DAlgorithm(view, sheet, viewportModel2d);
+					InitializeCameraAndUpdateView(view, sheet);
 
 					// if window is set, set size of virtual viewport accordingly
 					if (!view.Window.IsEmpty)
@@ -287,7 +313,7 @@ namespace devDept.Eyeshot
 					if (view.Window.IsEmpty)
 						hiddenLinesViewSettings = new HiddenLinesViewSettings(viewportModel2d, mainModel);
 					else
-						hiddenLinesViewSettings = new HiddenLinesViewSettings(viewportModel2d, mainModel, mainModel.Entities.SortedEntities, new RectangleF(0, 0, viewportModel2d.Size.Width, viewportModel2d.Size.Height));
+						hiddenLinesViewSettings = new HiddenLinesViewSettings(viewportModel2d, mainModel, mainModel.Entities, new RectangleF(0, 0, viewportModel2d.Size.Width, viewportModel2d.Size.Height));
 
 					// sets custom viewport for view generation
 					hiddenLinesViewSettings.KeepHiddenSegments = view.HiddenSegments;
@@ -325,6 +351,27 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Sets <see cref="_camera"/> from the view's camera (turned by <see cref="ApplyOrientationModeRotation"/>) on the
+		/// building viewport and, where the view has no window center yet, works out its window from the sheet.
+		/// </summary>
+		private protected void InitializeCameraAndUpdateView(View view, Sheet sheet)
+		{
+			_camera = (Camera) view.Camera.Clone();
+			ApplyOrientationModeRotation(_camera);
+			viewportModel2d.Camera = _camera;
+
+			if (view.WindowCenter == null)
+				setScreenWithWorldConversion2DAlgorithm(view, sheet, viewportModel2d);
+		}
+
+		/// <summary>
+		/// Turns the camera to the orientation mode of the design; the base class leaves it as it is.
+		/// </summary>
+		private protected virtual void ApplyOrientationModeRotation(Camera camera)
+		{
+		}
+
+		/// <summary>
 		/// Calculate the view scale in view space.
 		/// </summary>
 		private void setScreenWithWorldConversion2DAlgorithm(View view, Sheet sheet, Viewport viewportModel2D)
@@ -355,7 +402,7 @@ namespace devDept.Eyeshot
 						viewportLayoutType layoutMode = mainModel.LayoutMode;
 						mainModel.LayoutMode = viewportLayoutType.Stacked;
 						mainModel.Viewports.Add(viewportModel2D);
-						viewportModel2D.ZoomFit(0);
+						viewportModel2D.ZoomFit(mainModel.Entities, false, false, Camera.perspectiveFitType.Quick, false, false, 0, false, false, false);
 						mainModel.Viewports.Remove(viewportModel2D);
 						mainModel.LayoutMode = layoutMode;
 					}
@@ -383,9 +430,10 @@ namespace devDept.Eyeshot
 				vpPlaneAtCenter = new Plane(frameOrigin, dirUp, dirRight);
 
 				// get screen plane's center and distance
-				Point screenCenter = new Point((int)(view.Window.X + origWidth / 2f), (int)(view.Window.Y + origHeight / 2f));
+				// The view's window is kept as a size centered on the viewport.
+				System.Drawing.Point screenCenter = new System.Drawing.Point((int)(viewportModel2D.Size.Width / 2F), (int)(viewportModel2D.Size.Height / 2F));
 				Point3D winCenter;
-				viewportModel2D.ScreenToPlane(screenCenter, vpPlaneAtCenter, out winCenter);
+				viewportModel2D.ScreenToPlane(screenCenter, vpPlaneAtCenter.Equation, out winCenter);
 				view.WindowCenter = winCenter;
 
 				// The size of the view in screen space.
@@ -403,7 +451,7 @@ namespace devDept.Eyeshot
 					view.Window.Height
 				);
 
-				view.Window = newWin;
+				view.Window = newWin.Size;
 				#endregion
 
 				#region Computes width and height values
@@ -463,7 +511,7 @@ namespace devDept.Eyeshot
 					// Screen Y grows downward while the window rectangle uses the viewport height
 					// minus Y, so ptA (top-left) becomes the origin and the height is ptA.Y minus
 					// ptB.Y.
-					view.Window = new RectangleF(new PointF((float)ptA.X, (float)(viewportModel2D.Size.Height - ptA.Y)), new SizeF((float)(ptB.X - ptA.X), (float)(ptA.Y - ptB.Y)));
+					view.Window = new SizeF((float)(ptB.X - ptA.X), (float)(ptA.Y - ptB.Y));
 				}
 				else
 					setScreenWithWorldConversion2DAlgorithm0(view, sheet, viewportModel2D);
@@ -479,13 +527,13 @@ namespace devDept.Eyeshot
 		private void setScreenWithWorldConversion2DAlgorithm0(View view, Sheet sheet, Viewport viewportModel2D)
 		{
 			// refreshes model bounding box and camera position
-			viewportModel2D.Camera.ZoomFit(viewportModel2D.ComputeViewFrame(mainModel.Size.Height), mainModel.Entities, mainModel, false , false, false);
+			viewportModel2D.Camera.UpdateBoundingBox(viewportModel2D.GetNormalizedSize(mainModel.Size.Height), mainModel.Entities, mainModel.Document, false , false, false);
 
 			// uses the computed bounding box and camera position
 			// for computing the view window size
 			// and the view's scale
-			Point3D boxMin = viewportModel2D.Camera.WS2Pmin;
-			Point3D boxMax = viewportModel2D.Camera.WS2Pmax;
+			Point3D boxMin = viewportModel2D.Camera.projectedMin;
+			Point3D boxMax = viewportModel2D.Camera.projectedMax;
 
 			// Enlarges both extents by 10%, so a 50-unit wide fitted box at Scale 1 and factor 1
 			// yields Width 55.
@@ -506,9 +554,9 @@ namespace devDept.Eyeshot
 			// Creates the definitive view.
 			Block block = new Block(view.BlockName);
 
-			// Gets the the info scale value used to convert the screen points coming from the hidden lines view
-			// generation from screen space into info space.
-			double inverseScaleFactor = hiddenLinesViewSettings.ViewToWorldConversion();
+			// The hidden lines view gives its points in world units along the camera axes, so no
+			// conversion from screen space is needed.
+			double inverseScaleFactor = 1;
 
 			// calculate unit conversion factor between screen space and the planes used by the views
 			double dpiMultiplier = Utility.GetLinearUnitsConversionFactor(mainModelUnits, sheet.Units);
@@ -522,7 +570,7 @@ namespace devDept.Eyeshot
 			float lineTypeScale = (float)Utility.GetLinearUnitsConversionFactor(linearUnitsType.Millimeters, sheet.Units);
 
 			// Adds silhouettes.
-			IList<Segment2D> silhouettes = hiddenLinesViewSettings.GetSilhouettes();
+			IList<Segment2D> silhouettes = toSegments(hiddenLinesView.Silhouettes);
 			if (silhouettes != null && silhouettes.Count > 0)
 				blockAddSegments2D(block, silhouettes, totalConversionFactor, lineTypeScale, silhouettesLayerName);
 
@@ -530,7 +578,7 @@ namespace devDept.Eyeshot
 			if (!justOneView && !UpdateProgressAndCheckCancelled(currentViewIndex, totalViews, buildingViewName, worker, doWorkEventArgs, false))
 				return null;
 
-			IList<Segment2D> edges = hiddenLinesViewSettings.GetEdges();
+			IList<Segment2D> edges = toSegments(hiddenLinesView.Edges);
 			if (edges != null && edges.Count > 0)
 				blockAddSegments2D(block, edges, totalConversionFactor, lineTypeScale, edgesLayerName);
 
@@ -538,7 +586,7 @@ namespace devDept.Eyeshot
 			if (!justOneView && !UpdateProgressAndCheckCancelled(currentViewIndex, totalViews, buildingViewName, worker, doWorkEventArgs, false))
 				return null;
 
-			IList<Segment2D> wires = hiddenLinesViewSettings.GetWires();
+			IList<Segment2D> wires = toSegments(hiddenLinesView.Wires);
 			if (wires != null && wires.Count > 0)
 				blockAddSegments2D(block, wires, totalConversionFactor, lineTypeScale, wiresLayerName);
 
@@ -554,7 +602,7 @@ namespace devDept.Eyeshot
 			if (view.HiddenSegments)
 			{
 				// Adds hidden silhouettes.
-				IList<Segment2D> hiddenSilhouettes = hiddenLinesViewSettings.GetHiddenSilhouettes();
+				IList<Segment2D> hiddenSilhouettes = toSegments(hiddenLinesView.HiddenSilhouettes);
 				if (hiddenSilhouettes != null && hiddenSilhouettes.Count > 0)
 					blockAddSegments2D(block, hiddenSilhouettes, totalConversionFactor, lineTypeScale, hiddenSilhouettesLayerName);
 
@@ -562,7 +610,7 @@ namespace devDept.Eyeshot
 				if (!justOneView && !UpdateProgressAndCheckCancelled(currentViewIndex, totalViews, buildingViewName, worker, doWorkEventArgs, false))
 					return null;
 
-				IList<Segment2D> hiddenEdges = hiddenLinesViewSettings.GetHiddenEdges();
+				IList<Segment2D> hiddenEdges = toSegments(hiddenLinesView.HiddenEdges);
 				if (hiddenEdges != null && hiddenEdges.Count > 0)
 					blockAddSegments2D(block, hiddenEdges, totalConversionFactor, lineTypeScale, hiddenEdgesLayerName);
 
@@ -570,7 +618,7 @@ namespace devDept.Eyeshot
 				if (!justOneView && !UpdateProgressAndCheckCancelled(currentViewIndex, totalViews, buildingViewName, worker, doWorkEventArgs, false))
 					return null;
 
-				IList<Segment2D> hiddenWires = hiddenLinesViewSettings.GetHiddenWires();
+				IList<Segment2D> hiddenWires = toSegments(hiddenLinesView.HiddenWires);
 				if (hiddenWires != null && hiddenWires.Count > 0)
 					blockAddSegments2D(block, hiddenWires, totalConversionFactor, lineTypeScale, hiddenWiresLayerName);
 
@@ -599,9 +647,9 @@ namespace devDept.Eyeshot
 
 				Line line = new Line(Plane.XY, seg.P0 * conversionFactor, seg.P1 * conversionFactor)
 				{
-					ColorMethod = (colorMethodType) colorMethodByAttributeType.byLayer,
-					LineTypeMethod = (colorMethodType) colorMethodByAttributeType.byLayer,
-					LineWeightMethod = (colorMethodType) colorMethodByAttributeType.byLayer,
+					ColorMethod = colorMethodType.byLayer,
+					LineTypeMethod = colorMethodType.byLayer,
+					LineWeightMethod = colorMethodType.byLayer,
 					LayerName = layerName,
 					LineTypeScale = lineTypeScale
 				};
@@ -610,6 +658,21 @@ namespace devDept.Eyeshot
 			}
 
 			block.Entities.AddRange(segs);
+		}
+
+		/// <summary>
+		/// The segments of the polylines the hidden lines view computed, one for each pair of consecutive vertices.
+		/// </summary>
+		private static IList<Segment2D> toSegments(HiddenLinesView.HdlCurve[] curves)
+		{
+			List<Segment2D> segments = new List<Segment2D>();
+
+			if (curves != null)
+				foreach (HiddenLinesView.HdlLinearPath path in curves.OfType<HiddenLinesView.HdlLinearPath>())
+					for (int i = 1; i < path.Vertices.Length; i++)
+						segments.Add(new Segment2D(path.Vertices[i - 1], path.Vertices[i]));
+
+			return segments;
 		}
 
 		/// <summary>
@@ -622,9 +685,9 @@ namespace devDept.Eyeshot
 				// Meshes are scaled in place, so the list returned by the hidden-line view is
 				// modified, not copied.
 				mesh.Scale(conversionFactor);
-				mesh.ColorMethod = (colorMethodType) colorMethodByAttributeType.byLayer;
-				mesh.LineTypeMethod = (colorMethodType) colorMethodByAttributeType.byLayer;
-				mesh.LineWeightMethod = (colorMethodType) colorMethodByAttributeType.byLayer;
+				mesh.ColorMethod = colorMethodType.byLayer;
+				mesh.LineTypeMethod = colorMethodType.byLayer;
+				mesh.LineWeightMethod = colorMethodType.byLayer;
 				mesh.LayerName = layerName;
 			}
 
@@ -634,7 +697,7 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Converts a "RasterView" instance to a "Block" instance.
 		/// </summary>
-		private Block buildViewRaster(RasterView view, Sheet sheet)
+		private protected virtual Block RebuildBlockRaster(RasterView view, Sheet sheet)
 		{
 			Block block = new Block(view.BlockName);
 
@@ -644,21 +707,21 @@ namespace devDept.Eyeshot
 					// Throws on the dispatcher before any model or viewport state is changed, so
 					// nothing needs restoring in this case.
 					if (mainModel.Entities.Count == 0)
-						throw new EyeshotException("Nothing to display: the model is empty.");
+						throw new EyeshotException(ViewBuilderException.DesignDocIsEmpty);
 						
 					Viewport vportOrig = mainModel.Viewports[selectedViewport];
 
 					//Save main model rendering settings (and set up new ones)
 					bool accurateTransparency = mainModel.AccurateTransparency;
-					backfaceColorMethodType bfc = mainModel.Backface.ColorMethod;
+					backfaceColorMethodType bfc = mainModel.BackfaceSettings.ColorMethod;
 
-					edgeColorMethodType rendEdgeColor = mainModel.Rendered.EdgeColorMethod;
-					edgeColorMethodType shadedEdgeColor = mainModel.Shaded.EdgeColorMethod;
-					edgeColorMethodType flatEdgeColor = mainModel.Flat.EdgeColorMethod;
+					edgeColorMethodType rendEdgeColor = mainModel.RenderedDisplaySettings.EdgeColorMethod;
+					edgeColorMethodType shadedEdgeColor = mainModel.ShadedDisplaySettings.EdgeColorMethod;
+					edgeColorMethodType flatEdgeColor = mainModel.FlatDisplaySettings.EdgeColorMethod;
 					edgeColorMethodType hlEdgeColor = mainModel.HiddenLines.EdgeColorMethod;
 				
-					shadowType rendShadowMode = mainModel.Rendered.ShadowMode;
-					shadowType shadedShadowMode = mainModel.Shaded.ShadowMode;
+					shadowType rendShadowMode = mainModel.RenderedDisplaySettings.ShadowMode;
+					shadowType shadedShadowMode = mainModel.ShadedDisplaySettings.ShadowMode;
 
 					//Save viewport parameters
 					Camera originalCam = vportOrig.Camera;
@@ -672,8 +735,8 @@ namespace devDept.Eyeshot
 					// same units the Size setter expects.
 					Size originalViewerSize = new Size((int)(mainModel.Size.Width/workingSurface.Width), (int)(mainModel.Size.Height / workingSurface.Height));
 
-					double originalWidth = mainModel.Width;
-					double originalHeight = mainModel.Height;
+					int originalWidth = mainModel.Width;
+					int originalHeight = mainModel.Height;
 
 
 					//hide symbols
@@ -682,10 +745,10 @@ namespace devDept.Eyeshot
 					bool? csOrigValue = vportOrig.CoordinateSystemIcon?.Visible;
 
 					#region Hides grids, toolbars and legends
-					int gridsNo = vportOrig.Grids.Count;
-					int toolBarsNo = vportOrig.ToolBars.Count;
+					int gridsNo = vportOrig.Grids.Length;
+					int toolBarsNo = vportOrig.ToolBars.Length;
 					// Legends may be null, in which case none are hidden or restored.
-					int legendsNo = vportOrig.Legends?.Count ?? 0;
+					int legendsNo = vportOrig.Legends?.Length ?? 0;
 				
 
 					bool[] gridsOrigVisibility = new bool[gridsNo];
@@ -716,19 +779,19 @@ namespace devDept.Eyeshot
 
 					//Sets main model rendering settings to draw the picture
 					mainModel.AccurateTransparency = false;
-					mainModel.Backface.ColorMethod = backfaceColorMethodType.useEntityColor;
+					mainModel.BackfaceSettings.ColorMethod = backfaceColorMethodType.useEntityColor;
 
-					mainModel.Rendered.EdgeColorMethod = 
-						mainModel.Shaded.EdgeColorMethod = 
-						mainModel.Flat.EdgeColorMethod = 
+					mainModel.RenderedDisplaySettings.EdgeColorMethod = 
+						mainModel.ShadedDisplaySettings.EdgeColorMethod = 
+						mainModel.FlatDisplaySettings.EdgeColorMethod = 
 						mainModel.HiddenLines.EdgeColorMethod = edgeColorMethodType.noEdge;
                     
-					mainModel.Rendered.ShadowMode = mainModel.Shaded.ShadowMode = view.Shadow? shadowType.dynamic : shadowType.noShadow;
+					mainModel.RenderedDisplaySettings.ShadowMode = mainModel.ShadedDisplaySettings.ShadowMode = view.Shadow? shadowType.GroundShadow : shadowType.None;
 
 					//Sets viewport parameters to draw the picture
 					vportOrig.Camera = (Camera)view.Camera.Clone();
 					vportOrig.DisplayMode = view.DisplayMode;
-					vportOrig.Background.StyleMode = backgroundStyleType.Plain;
+					vportOrig.Background.StyleMode = backgroundStyleType.SingleColor;
 					vportOrig.AutoHideLabels = false;
                     
 					if(vportOrig.OriginSymbol != null) 
@@ -743,7 +806,7 @@ namespace devDept.Eyeshot
                  
 					// Projection is set before the window is computed, because screen and world
 					// conversions in it depend on the camera just assigned.
-					vportOrig.SetCameraProjection(mainModel.Size.Height, null, false);
+					vportOrig.SetTransform(mainModel.Size.Height, RectangleF.Empty, false);
 
 					if (view.WindowCenter == null)
 						setScreenWithWorldConversion2DAlgorithm(view, sheet, vportOrig);
@@ -754,10 +817,10 @@ namespace devDept.Eyeshot
 
 					if (view.Window.IsEmpty)
 					{
-						mainModel.Camera.ZoomFit(vportOrig.ComputeViewFrame(mainModel.Size.Height), mainModel.Entities, mainModel, false, false, false);
+						vportOrig.Camera.UpdateBoundingBox(vportOrig.GetNormalizedSize(mainModel.Size.Height), mainModel.Entities, mainModel.Document, false, false, false);
 
-						Point3D a = mainModel.Camera.WS2Pmin;
-						Point3D b = mainModel.Camera.WS2Pmax;
+						Point3D a = vportOrig.Camera.projectedMin;
+						Point3D b = vportOrig.Camera.projectedMax;
 						viewWidth = (b.X - a.X) * dpiMultiplier;
 						viewHeight = (b.Y - a.Y) * dpiMultiplier;
 					}
@@ -825,7 +888,7 @@ namespace devDept.Eyeshot
 					try
 					{
 						// Renders the image and creates a Picture from it.
-						Bitmap bmp = mainModel.RenderToBitmap(RectangleF.Empty, new Size(renderBitmapWidth, renderBitmapHeight), view.Scale, false, true);
+						Bitmap bmp = mainModel.RenderToBitmap(RectangleF.Empty, new Size(renderBitmapWidth, renderBitmapHeight), (float)view.Scale, false, true);
 						picture = new Picture(Plane.XY, viewWidth, viewHeight, bmp, false);
 					}
 					catch (Exception)
@@ -866,15 +929,15 @@ namespace devDept.Eyeshot
 					//Restore original properties/state
 
 					mainModel.AccurateTransparency = accurateTransparency;
-					mainModel.Backface.ColorMethod = bfc;
+					mainModel.BackfaceSettings.ColorMethod = bfc;
 
-					mainModel.Rendered.EdgeColorMethod = rendEdgeColor;
-					mainModel.Shaded.EdgeColorMethod = shadedEdgeColor;
-					mainModel.Flat.EdgeColorMethod = flatEdgeColor;
+					mainModel.RenderedDisplaySettings.EdgeColorMethod = rendEdgeColor;
+					mainModel.ShadedDisplaySettings.EdgeColorMethod = shadedEdgeColor;
+					mainModel.FlatDisplaySettings.EdgeColorMethod = flatEdgeColor;
 					mainModel.HiddenLines.EdgeColorMethod = hlEdgeColor;
 
-					mainModel.Rendered.ShadowMode = rendShadowMode;
-					mainModel.Shaded.ShadowMode = shadedShadowMode;
+					mainModel.RenderedDisplaySettings.ShadowMode = rendShadowMode;
+					mainModel.ShadedDisplaySettings.ShadowMode = shadedShadowMode;
 	                
 					mainModel.Size = originalViewerSize;
 					mainModel.Width = originalWidth;
@@ -920,6 +983,14 @@ namespace devDept.Eyeshot
 			);
 
 			return block;
+		}
+
+		/// <summary>
+		/// Adds the bulding blocks to the Drawing object
+		/// </summary>
+		public void AddTo(Document drawing)
+		{
+			AddToDrawings((Drawing)drawing.workspace);
 		}
 
 		/// <summary>
@@ -1001,11 +1072,19 @@ namespace devDept.Eyeshot
 		}
 		#region IDisposable
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			viewportModel2d?.Dispose();
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Messages of the exceptions thrown while views are built.
+		/// </summary>
+		internal static class ViewBuilderException
+		{
+			internal const string DesignDocIsEmpty = "Nothing to display: the model is empty.";
+		}
 	}
 }

@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Entities
     /// position, with the two extension lines starting at the measured points.
     /// </summary>
     [Serializable]
-    public abstract class Dimension : Text
+    public abstract partial class Dimension : Text
     {
         private Point3D extLine1, extLine2, dimLinePosition;
 
@@ -89,6 +89,14 @@ namespace devDept.Eyeshot.Entities
             extLine2.TransformBy(xform);
             dimLinePosition.TransformBy(xform);
         }
+
+        /// <summary>
+        /// Adds the lines of the dimension: here the one from the first measured point to the dimension line position.
+        /// </summary>
+        protected virtual void AddLines(System.Collections.Generic.List<Point3D[]> pairs, bool includeExtensionLines)
+        {
+            pairs.Add(new[] { (Point3D)extLine1.Clone(), (Point3D)dimLinePosition.Clone() });
+        }
     }
 
     /// <summary>The distance of two points measured along the X axis of the dimension plane.</summary>
@@ -106,6 +114,24 @@ namespace devDept.Eyeshot.Entities
         }
 
         public override double Value => Math.Abs(Vector3D.Dot(new Vector3D(ExtLine1, ExtLine2), Plane.AxisX));
+
+        /// <summary>
+        /// Adds the dimension line, along the X axis of the plane through the dimension line position, and the
+        /// extension lines from the measured points to it.
+        /// </summary>
+        protected override void AddLines(System.Collections.Generic.List<Point3D[]> pairs, bool includeExtensionLines)
+        {
+            Point3D foot1 = DimLinePosition + Vector3D.Dot(new Vector3D(DimLinePosition, ExtLine1), Plane.AxisX) * Plane.AxisX;
+            Point3D foot2 = DimLinePosition + Vector3D.Dot(new Vector3D(DimLinePosition, ExtLine2), Plane.AxisX) * Plane.AxisX;
+
+            if (includeExtensionLines)
+            {
+                pairs.Add(new[] { (Point3D)ExtLine1.Clone(), foot1 });
+                pairs.Add(new[] { (Point3D)ExtLine2.Clone(), foot2 });
+            }
+
+            pairs.Add(new[] { foot1, foot2 });
+        }
 
         public override object Clone()
         {

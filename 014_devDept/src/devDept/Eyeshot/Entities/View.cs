@@ -88,6 +88,11 @@ namespace devDept.Eyeshot.Entities
         public Point3D WindowCenter { get; set; }
 
         /// <summary>
+        /// Gets or sets whether the view must be built again; the view builder clears it when it builds the view.
+        /// </summary>
+        public bool Dirty { get; set; }
+
+        /// <summary>
         /// Gets the design entities left out of the view, each with the block references it is
         /// reached through (empty for a top-level entity).
         /// </summary>
@@ -106,6 +111,7 @@ namespace devDept.Eyeshot.Entities
 
         public VectorView(VectorView another) : base(another)
         {
+            HiddenSegments = another.HiddenSegments;
         }
 
         /// <summary>
@@ -123,6 +129,11 @@ namespace devDept.Eyeshot.Entities
         /// Indices of the hidden-line segments selected one by one.
         /// </summary>
         internal readonly List<int> selectedHdlSegments = new List<int>();
+
+        /// <summary>
+        /// Gets or sets whether the hidden parts of edges, silhouettes and wires are drawn too (on their own layers).
+        /// </summary>
+        public bool HiddenSegments { get; set; }
 
         public override object Clone()
         {
