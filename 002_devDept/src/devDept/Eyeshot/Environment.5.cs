@@ -409,7 +409,7 @@ namespace devDept.Eyeshot
 
                 case SelectionPass.ManipulatorSelection:
                     manipulationGuard.UpdateScreenToWorld(activeViewport, viewFrame);
-                    DrawSceneParams drawSceneParams = new DrawSceneParams()
+                    var drawSceneParams = new devDept.Eyeshot.Control.Workspace.DrawSceneParams()
                     {
                         Viewport = activeViewport,
                         DrawScale = 1f,

@@ -48,6 +48,9 @@ namespace devDept.Eyeshot
 
         public Environment Environment { get; set; }
 
+        /// <summary>The document of the workspace the entity is regenerated for.</summary>
+        public Document Document { get; set; }
+
         public RenderContextBase RenderContext { get; set; }
     }
 }

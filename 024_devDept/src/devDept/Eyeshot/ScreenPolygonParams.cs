@@ -10,9 +10,10 @@ namespace devDept.Eyeshot
     /// What a test of entities against a selection polygon drawn on screen carries: the polygon and
     /// its segments in screen coordinates, their bounds, and the projection of the entity's space.
     /// </summary>
-    public class ScreenPolygonParams
+    public class ScreenPolygonParams : FrustumParams
     {
         public ScreenPolygonParams(IList<Point2D> screenPolygon, IList<Segment2D> screenSegments, Point2D min, Point2D max, double[] modelViewProj, int[] viewFrame, Environment environment)
+            : base(null, environment)
         {
             ScreenPolygon = screenPolygon;
             ScreenSegments = screenSegments;
@@ -20,7 +21,6 @@ namespace devDept.Eyeshot
             Max = max;
             ModelViewProj = modelViewProj;
             ViewFrame = viewFrame;
-            Environment = environment;
         }
 
         /// <summary>
@@ -42,6 +42,15 @@ namespace devDept.Eyeshot
         {
         }
 
+        /// <summary>
+        /// As the constructor above, for a selection made in a workspace.
+        /// </summary>
+        public ScreenPolygonParams(int[] viewFrame, double[] modelViewProj, IList<Point2D> screenPolygon, IList<Segment2D> screenSegments, Point2D corner1, Point2D corner2, int screenWidth, int screenHeight, Control.Workspace workspace, Transformation transformation)
+            : this(viewFrame, modelViewProj, screenPolygon, screenSegments, corner1, corner2, screenWidth, screenHeight, (Environment)null, transformation)
+        {
+            Workspace = workspace;
+        }
+
         public IList<Point2D> ScreenPolygon { get; set; }
 
         public IList<Segment2D> ScreenSegments { get; set; }
@@ -53,29 +62,5 @@ namespace devDept.Eyeshot
         public double[] ModelViewProj { get; set; }
 
         public int[] ViewFrame { get; set; }
-
-        public Environment Environment { get; set; }
-
-        public Transformation Transformation { get; set; }
-
-        public RenderContextBase RenderContext { get; set; }
-
-        public IsSmallParams SmallParams { get; set; }
-
-        public bool ForceSkipLeafAdd { get; set; }
-
-        public bool Selected { get; set; }
-
-        /// <summary>Whether the entities are picked one by one inside the block references (leaf selection).</summary>
-        public bool IsLeafSelection { get; set; }
-
-        /// <summary>Whether the search stops at the first entity found.</summary>
-        public bool FirstOnly { get; set; }
-
-        /// <summary>The block references above the entities tested.</summary>
-        public Stack<BlockReference> Parents { get; set; } = new Stack<BlockReference>();
-
-        /// <summary>The items picked one by one in leaf selection.</summary>
-        public List<SelectedItem> LeafSelectionInfo { get; set; } = new List<SelectedItem>();
     }
 }

@@ -38,7 +38,7 @@ namespace devDept.Eyeshot.Control
 						RadialDim radialDim = new RadialDim(arc, dimPos ?? arc.MidPoint, TextHeight);
 						// The radial dimension is regenerated at once, before its visual wrapper
 						// is built.
-						radialDim.Regen(new RegenParams(0, design));
+						radialDim.Regen(new RegenParams(0) { Document = design.Document });
 						visualConstraint = new DiameterVisualConstraint(viewport, radialDim,
 							(RadiusConstraint)valueConstraint);
 						dimension = radialDim;
