@@ -73,6 +73,18 @@ namespace devDept.Geometry
 			return a < b ? -1 : 1;
 		}
 
+		/// <summary>0 when the values differ by no more than <see cref="ZeroTolerance"/>, else -1 or 1 as above.</summary>
+		public static int Compare(double a, double b)
+		{
+			return Compare(ZeroTolerance, a, b);
+		}
+
+		/// <summary>True when an iteration step (a distance along the curve) is within the tolerance, so the iteration has settled.</summary>
+		public static bool ParametersDontChangeSignificantly(double step, double tolerance)
+		{
+			return Math.Abs(step) <= tolerance;
+		}
+
 		/// <summary>-1, 0 or 1 as a is less than, equal to or greater than b, exactly.</summary>
 		public static int CompareWithoutTolerance(double a, double b)
 		{

@@ -484,11 +484,11 @@ namespace devDept.Eyeshot.Entities {
 		static double StepIntersectionParameter(Curve curve1, Curve curve2, double u, ref double prevSi, ref int i, ref int j) {
 
 
-			u = curve1.Domain.ParameterAt(knots[i]);
+			u = curve1.Domain.ParameterAt(curve1.knots[i]);
 			i++;
 
 			if (i > j + 2) {
-				prevSi = curve2.Domain.ParameterAt(knots[j]); j++;
+				prevSi = curve2.Domain.ParameterAt(curve2.knots[j]); j++;
 			}
 
 			return u;

@@ -1004,7 +1004,7 @@ namespace devDept.Eyeshot.Entities
                 Size3D tBox = temp.ControlBoundingBox();
                 // The tolerance for knot removal scales with the control polygon's box diagonal,
                 // so the cleanup does not depend on the model's units.
-                temp.RemoveKnots(tBox.Diagonal * devDept.Geometry.Utility.alsm);
+                temp.RemoveKnots(tBox.Diagonal * devDept.Geometry.Utility.TOL6);
             }
             temp.__n10defc5cf4f05e8170adec4d();
             return temp;

@@ -119,8 +119,8 @@ namespace devDept.Eyeshot.Entities
 			rightV.Normalize();
 
 			// For unit vectors the dot product is 1 only when they point the same way, so a
-			// deviation above Utility.alsm counts as a direction break.
-			if (Math.Abs(Vector3D.Dot(leftV, rightV) - 1.0) > Utility.alsm)
+			// deviation above Utility.TOL6 counts as a direction break.
+			if (Math.Abs(Vector3D.Dot(leftV, rightV) - 1.0) > Utility.TOL6)
 				return true;
 
 			// The speed check compares the larger modulus with the smaller; for example leftN 2

@@ -685,7 +685,7 @@ namespace devDept.Eyeshot.Entities
 				// Find the center
 				devDept.Geometry.Point3D center;
 				double radius;
-				if (!this.TryGetControlPlane(out Plane plane, out center, out radius) || !this.IsInPlane(plane, Utility.alsm))
+				if (!this.TryGetControlPlane(out Plane plane, out center, out radius) || !this.IsInPlane(plane, Utility.TOL6))
 				{
 					return false;
 				}

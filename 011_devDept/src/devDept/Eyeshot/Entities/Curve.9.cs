@@ -598,7 +598,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			// The threshold is relative to the control polygon length, so the test does not depend
 			// on scale.
-			double zeroApprox = Utility.alsm * ControlLength();
+			double zeroApprox = Utility.TOL6 * ControlLength();
 
 			// Remove from the NURBS curve the pairs of adjacent control points, at the end, that are too close.
 			int cmax;
