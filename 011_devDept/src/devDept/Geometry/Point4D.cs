@@ -39,6 +39,9 @@ namespace devDept.Geometry
 		/// <summary>The 3D point (X/W, Y/W, Z/W).</summary>
 		public Point3D Euclid => new Point3D(X / W, Y / W, Z / W);
 
+		/// <summary>The largest absolute coordinate of the 3D point, a measure of its size.</summary>
+		public double MaximumCoordinate => Math.Max(Math.Abs(X / W), Math.Max(Math.Abs(Y / W), Math.Abs(Z / W)));
+
 		/// <summary>Distance between two homogeneous points in 4D.</summary>
 		public static double Distance(Point4D p1, Point4D p2)
 		{

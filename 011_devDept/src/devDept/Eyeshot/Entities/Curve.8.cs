@@ -279,6 +279,51 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Inserts the knot value u up to r times, never raising its multiplicity above the degree;
+		/// the shape of the curve does not change. Returns how many copies were inserted.
+		/// </summary>
+		internal int InsertKnot(double u, int r)
+		{
+			int p = adkc;
+			KnotVectorExtender.FindSpanMult(adkd, u, p, out int k, out int s);
+			r = Math.Min(r, p - s);
+			if (r <= 0)
+				return 0;
+
+			int np = acdr.Length - 1;
+			double[] UQ = new double[adkd.Length + r];
+			Point4D[] Qw = new Point4D[acdr.Length + r];
+
+			for (int i = 0; i <= k; i++) UQ[i] = adkd[i];
+			for (int i = 1; i <= r; i++) UQ[k + i] = u;
+			for (int i = k + 1; i < adkd.Length; i++) UQ[i + r] = adkd[i];
+
+			for (int i = 0; i <= k - p; i++) Qw[i] = acdr[i];
+			for (int i = k - s; i <= np; i++) Qw[i + r] = acdr[i];
+
+			Point4D[] Rw = new Point4D[p - s + 1];
+			for (int i = 0; i <= p - s; i++) Rw[i] = acdr[k - p + i];
+
+			int L = 0;
+			for (int j = 1; j <= r; j++)
+			{
+				L = k - p + j;
+				for (int i = 0; i <= p - j - s; i++)
+				{
+					double alpha = (u - adkd[L + i]) / (adkd[i + k + 1] - adkd[L + i]);
+					Rw[i] = alpha * Rw[i + 1] + (1.0 - alpha) * Rw[i];
+				}
+				Qw[L] = Rw[0];
+				Qw[k + r - j - s] = Rw[p - j - s];
+			}
+			for (int i = L + 1; i < k - s; i++) Qw[i] = Rw[i - L];
+
+			adkd = UQ;
+			acdr = Qw;
+			return r;
+		}
+
+		/// <summary>
 		/// Inserts a knot value that is not included in the current knot vector and returns the knot vector index
 		/// where the value is inserted. The new curve has a control point more than the original one.
 		/// </summary>
@@ -318,7 +363,7 @@ namespace devDept.Eyeshot.Entities
 				{
 					double u = seg.Project(ctrlPoint);
 
-					double dist = ctrlPoint.DistanceTo(seg);
+					double dist = ctrlPoint.DistanceTo(seg.PointAt(seg.ClosestPointTo(ctrlPoint)));
 
 					// Include punti agli estremi
 					if (u > -1e-9 && u < 1 + 1e-9 && dist < minDist)

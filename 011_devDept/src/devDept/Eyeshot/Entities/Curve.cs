@@ -909,7 +909,7 @@ namespace devDept.Eyeshot.Entities
 
 			for (i = st + 1; i < en; i++)
 			{
-				if (Q1[i].DistanceTo(l) > error)
+				if (Q1[i].DistanceTo(l.PointAt(l.ClosestPointTo(Q1[i]))) > error)
 				return false;
 			}
 

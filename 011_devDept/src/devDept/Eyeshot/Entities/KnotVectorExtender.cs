@@ -203,6 +203,42 @@ namespace devDept.Eyeshot.Entities
 			return false;
 		}
 
+		/// <summary>
+		/// Whether the knots suit a curve of the degree with count control points: count + degree + 1
+		/// knots, none smaller than the one before. What is wrong goes to log.
+		/// </summary>
+		internal static bool IsValid(double[] knots, int degree, int count, System.Text.StringBuilder log)
+		{
+			if (knots.Length != count + degree + 1)
+			{
+				log?.AppendLine($"Knot count {knots.Length} does not match {count} control points of degree {degree}");
+				return false;
+			}
+			return IsValid(knots, degree, log);
+		}
+
+		/// <summary>
+		/// Whether the knots are at least 2 * (degree + 1) and none smaller than the one before.
+		/// What is wrong goes to log.
+		/// </summary>
+		internal static bool IsValid(double[] knots, int degree, System.Text.StringBuilder log)
+		{
+			if (degree < 1 || knots.Length < 2 * (degree + 1))
+			{
+				log?.AppendLine($"Too few knots ({knots.Length}) for degree {degree}");
+				return false;
+			}
+			for (int i = 1; i < knots.Length; i++)
+			{
+				if (knots[i] < knots[i - 1])
+				{
+					log?.AppendLine($"Knot {i} is smaller than the one before");
+					return false;
+				}
+			}
+			return true;
+		}
+
 		/// <summary>How many times the knot at index appears in the knot vector.</summary>
 		internal static int Multiplicity(double[] knots, int index)
 		{

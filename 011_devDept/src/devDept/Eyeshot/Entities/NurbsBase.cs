@@ -89,6 +89,14 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Brings u into the range of the knots (first to last knot).
+		/// </summary>
+		internal static void Clamp(ref double u, double[] knots, double domainLength)
+		{
+			u = Math.Max(knots[0], Math.Min(knots[knots.Length - 1], u));
+		}
+
+		/// <summary>
 		/// The binomial coefficient n over k.
 		/// </summary>
 		public static double Binomial(int n, int k)
