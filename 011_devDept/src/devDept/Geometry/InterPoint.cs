@@ -24,6 +24,9 @@ namespace devDept.Geometry
 		/// <summary>True when the objects are tangent at the point.</summary>
 		public bool IsTangent;
 
+		/// <summary>The common tangent direction when <see cref="IsTangent"/> is true.</summary>
+		public Vector3D Tangent;
+
 		/// <summary>Creates an intersection point from its coordinates and parameters.</summary>
 		public InterPoint(double x, double y, double z, double u, double v, double s, double t) : base(x, y, z)
 		{

@@ -85,6 +85,23 @@ namespace devDept.Geometry
 			return Math.Abs(step) <= tolerance;
 		}
 
+		/// <summary>
+		/// Solves a11 x + a12 y = b1, a21 x + a22 y = b2 by Cramer's rule. Returns the rank of the
+		/// matrix: 2 when x and y are found; 1 or 0 (x and y left 0) when det is within ZeroTolerance.
+		/// </summary>
+		public static int Solve2x2(double a11, double a12, double a21, double a22, double b1, double b2, out double x, out double y, out double det)
+		{
+			det = a11 * a22 - a12 * a21;
+			if (Math.Abs(det) <= ZeroTolerance)
+			{
+				x = y = 0;
+				return a11 == 0 && a12 == 0 && a21 == 0 && a22 == 0 ? 0 : 1;
+			}
+			x = (b1 * a22 - a12 * b2) / det;
+			y = (a11 * b2 - b1 * a21) / det;
+			return 2;
+		}
+
 		/// <summary>-1, 0 or 1 as a is less than, equal to or greater than b, exactly.</summary>
 		public static int CompareWithoutTolerance(double a, double b)
 		{

@@ -740,7 +740,7 @@ namespace devDept.Eyeshot.Entities
 			ret.Append(IsClosed ? "; is closed" : "; is open");
 			ret.Append(IsRational ? "; is rational" : "; is non-rational");
 			ret.Append(" non-rational");
-			ret.Append(Environment.NewLine);
+			ret.Append(System.Environment.NewLine);
 
 			// Checking flatness
 			bool isPlanar = IsPlanar(Utility.also, out _);

@@ -863,7 +863,7 @@ namespace devDept.Eyeshot.Entities
 					surface = new CylindricalSurface(2, knotVector, adkc, knots, ControlPoints, directrix, startX, plane);
 				else
 				{
-					Utility.Intersect3DLines(axisPoint, axis, line.StartPoint, line.Tangent, out _, out _, out var apex);
+					Utility.Intersect3DLines(axisPoint, axis, line.StartPoint, line.StartTangent, out _, out _, out var apex);
 
 					// The ConicalSurface constructor requires that Origin point is the smallest radius.
 					if (endX > startX)

@@ -37,8 +37,8 @@ namespace devDept.Eyeshot.Entities
 			if (flip2)
 				l2.Reverse();
 
-			dir1 = l1.Tangent;
-			dir2 = l2.Tangent;
+			dir1 = l1.StartTangent;
+			dir2 = l2.StartTangent;
 			pl = new Plane(l1_.StartPoint, n);
 
 			//Step 1

@@ -27,7 +27,7 @@ namespace devDept.Eyeshot.Entities {
                 // trim. Any further crossings are ignored.
                 devDept.Geometry.InterPoint first = (devDept.Geometry.InterPoint)intersections[0];
                 TrimAt(first.u, flipSide);
-                RegenMode = devDept.Eyeshot.regenType.RegenAndCompile;
+                RegenMode = devDept.Eyeshot.Entities.regenType.RegenAndCompile;
                 return true;
             }
             return false;
@@ -101,7 +101,7 @@ namespace devDept.Eyeshot.Entities {
                 data.RenderContext.Compile(acea, new devDept.Graphics.DrawEntityCallBack(DrawCurvature), data);
             }
             Compiling = false;
-            RegenMode = devDept.Eyeshot.regenType.NotNeeded;
+            RegenMode = devDept.Eyeshot.Entities.regenType.NotNeeded;
         }
 
         protected void DrawCurvature(devDept.Graphics.RenderContextBase renderContext, object myParams) {
