@@ -60,6 +60,14 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Constructor requiring the centre and the start and end points: the arc lies in the plane
+        /// of the three points and turns from start towards end the short way (less than half a turn).
+        /// </summary>
+        public Arc(Point3D center, Point3D start, Point3D end) : this(new Plane(center, start, end), center, center.DistanceTo(start), start, end, false)
+        {
+        }
+
+        /// <summary>
         /// Constructor requiring plane, centre, radius and the start and end points; the angles
         /// are those of the points around the centre.
         /// </summary>

@@ -92,6 +92,27 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Sets the entity box to the box of the control polygon.
+		/// </summary>
+		internal void UpdatePolygonBox()
+		{
+			ControlBoundingBox(out boxMin, out boxMax);
+		}
+
+		/// <summary>
+		/// Cosine of the turn of the control polygon at control point k: the dot product of the unit
+		/// legs from k - 1 to k and from k to k + 1 (1 when they go straight on).
+		/// </summary>
+		static double angleDot(Point4D[] pts, int k)
+		{
+			Vector3D before = Vector3D.Subtract(pts[k].Euclid, pts[k - 1].Euclid);
+			Vector3D after = Vector3D.Subtract(pts[k + 1].Euclid, pts[k].Euclid);
+			before.Normalize();
+			after.Normalize();
+			return Vector3D.Dot(before, after);
+		}
+
+		/// <summary>
 		/// Returns true if the curve has a discontinuity.
 		/// </summary>
 		/// <param name="i">The Knot index at which to check the 0-1 continuity</param>
