@@ -102,6 +102,13 @@ namespace devDept.Geometry
 			return 2;
 		}
 
+		/// <summary>The angle of the vector (x, y) from the X axis, counter-clockwise, in [0, 2 pi).</summary>
+		public static double ArcTanProblem(double x, double y)
+		{
+			double angle = Math.Atan2(y, x);
+			return angle < 0 ? angle + 2 * Math.PI : angle;
+		}
+
 		/// <summary>-1, 0 or 1 as a is less than, equal to or greater than b, exactly.</summary>
 		public static int CompareWithoutTolerance(double a, double b)
 		{

@@ -785,7 +785,7 @@ namespace devDept.Eyeshot.Entities
                                 before = new Line(previous.Euclid, (Point3D)current);
 
                             Line after = new Line((Point3D)current, other.Euclid);
-                            if (previous != null && !Line.AreCollinear(before, after))
+                            if (previous != null && !Segment3D.AreCollinear(new Segment3D(before.StartPoint, before.EndPoint), new Segment3D(after.StartPoint, after.EndPoint)))
                             {
                                 for (f = i + 1; f <= j; f++)
                                     kept.Add(acdr[f]);

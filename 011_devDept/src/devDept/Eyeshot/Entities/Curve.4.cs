@@ -324,9 +324,9 @@ namespace devDept.Eyeshot.Entities
 
                 // If the line cannot fix a plane within tol, it retries with zero tolerance so
                 // that a plane is still produced.
-                if (!line.InPlane(out plane, tol))
+                if (!line.IsPlanar(tol, out plane))
                 {
-                    line.InPlane(out plane, 0d);
+                    line.IsPlanar(0d, out plane);
                 }
 
                 planar = true;
