@@ -603,7 +603,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             Curve copy = (Curve)Clone();
-            copy.Regen(new RegenParams(deviation, angle, (Document)null));
+            copy.Regen(new RegenParams(deviation, angle));
             return copy.ConvertToLinearPath(0d, 0d);
         }
 

@@ -89,6 +89,58 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Least-squares solution x of A x = b (A with at least as many rows as columns) by Householder
+		/// QR. Throws an ArithmeticException when the columns of A are dependent.
+		/// </summary>
+		internal static double[] SolveLinearSystemQR(double[,] A, double[] b)
+		{
+			int m = A.GetLength(0), n = A.GetLength(1);
+			double[,] R = (double[,])A.Clone();
+			double[] y = (double[])b.Clone();
+
+			for (int k = 0; k < n; k++)
+			{
+				double norm = 0;
+				for (int i = k; i < m; i++) norm += R[i, k] * R[i, k];
+				norm = Math.Sqrt(norm);
+				if (norm < 1e-300)
+					throw new ArithmeticException("Dependent columns.");
+
+				double alpha = R[k, k] > 0 ? -norm : norm;
+				double[] v = new double[m];
+				for (int i = k; i < m; i++) v[i] = R[i, k];
+				v[k] -= alpha;
+				double vv = 0;
+				for (int i = k; i < m; i++) vv += v[i] * v[i];
+				if (vv == 0)
+					continue;
+
+				for (int j = k; j < n; j++)
+				{
+					double dot = 0;
+					for (int i = k; i < m; i++) dot += v[i] * R[i, j];
+					double f = 2 * dot / vv;
+					for (int i = k; i < m; i++) R[i, j] -= f * v[i];
+				}
+				double dy = 0;
+				for (int i = k; i < m; i++) dy += v[i] * y[i];
+				double fy = 2 * dy / vv;
+				for (int i = k; i < m; i++) y[i] -= fy * v[i];
+			}
+
+			double[] x = new double[n];
+			for (int k = n - 1; k >= 0; k--)
+			{
+				double sum = y[k];
+				for (int j = k + 1; j < n; j++) sum -= R[k, j] * x[j];
+				if (Math.Abs(R[k, k]) < 1e-300)
+					throw new ArithmeticException("Dependent columns.");
+				x[k] = sum / R[k, k];
+			}
+			return x;
+		}
+
+		/// <summary>
 		/// Brings u into the range of the knots (first to last knot).
 		/// </summary>
 		internal static void Clamp(ref double u, double[] knots, double domainLength)
