@@ -273,7 +273,7 @@ namespace devDept.Eyeshot.Entities
             else
             {
                 double[,] eqsD = BuildCoefficientMatrix(eqs, 1, 1, count - 2, n - 2);
-                if (!adlb(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(eqsD), eqsD), ref cp))
+                if (!LinearSystemSolve(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(eqsD), eqsD), ref cp))
                     return false;
             }
 
@@ -372,7 +372,7 @@ namespace devDept.Eyeshot.Entities
             else
             {
                 double[,] eqsD = BuildCoefficientMatrix(eqs, 1, 1, count - 2, n - 2);
-                if (!adlb(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(eqsD), eqsD), ref cp))
+                if (!LinearSystemSolve(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(eqsD), eqsD), ref cp))
                     return false;
             }
 

@@ -1011,7 +1011,7 @@ namespace devDept.Eyeshot.Entities
 
 			// If the system cannot be solved, the method returns false; the curve has already been
 			// resized and has new knots.
-			if (!NurbsBase.adlb(A, ref mD))
+			if (!NurbsBase.LinearSystemSolve(A, ref mD))
 				return false;
 
 			for (j = 0; j < num_unknowns; ++j)

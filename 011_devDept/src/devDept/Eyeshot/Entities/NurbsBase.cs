@@ -89,6 +89,49 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Solves the square system A X = B for every column of B by Gaussian elimination with
+		/// partial pivoting; B is replaced by X. False (B left as it was) when A is singular.
+		/// </summary>
+		internal static bool LinearSystemSolve(double[,] A, ref double[,] B)
+		{
+			int n = A.GetLength(0), cols = B.GetLength(1);
+			double[,] a = (double[,])A.Clone();
+			double[,] x = (double[,])B.Clone();
+
+			for (int k = 0; k < n; k++)
+			{
+				int pivot = k;
+				for (int i = k + 1; i < n; i++)
+					if (Math.Abs(a[i, k]) > Math.Abs(a[pivot, k])) pivot = i;
+				if (Math.Abs(a[pivot, k]) < 1e-300)
+					return false;
+				if (pivot != k)
+				{
+					for (int j = 0; j < n; j++) { double t = a[k, j]; a[k, j] = a[pivot, j]; a[pivot, j] = t; }
+					for (int j = 0; j < cols; j++) { double t = x[k, j]; x[k, j] = x[pivot, j]; x[pivot, j] = t; }
+				}
+				for (int i = k + 1; i < n; i++)
+				{
+					double f = a[i, k] / a[k, k];
+					if (f == 0) continue;
+					for (int j = k; j < n; j++) a[i, j] -= f * a[k, j];
+					for (int j = 0; j < cols; j++) x[i, j] -= f * x[k, j];
+				}
+			}
+			for (int k = n - 1; k >= 0; k--)
+			{
+				for (int j = 0; j < cols; j++)
+				{
+					double sum = x[k, j];
+					for (int i = k + 1; i < n; i++) sum -= a[k, i] * x[i, j];
+					x[k, j] = sum / a[k, k];
+				}
+			}
+			B = x;
+			return true;
+		}
+
+		/// <summary>
 		/// Least-squares solution x of A x = b (A with at least as many rows as columns) by Householder
 		/// QR. Throws an ArithmeticException when the columns of A are dependent.
 		/// </summary>
