@@ -132,6 +132,27 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Solves A X = B for a band matrix kept by rows: band[r, lower + c - r] is the entry of row r,
+		/// column c, with lower entries left and upper entries right of the diagonal. B is replaced by
+		/// X; false when the matrix is singular.
+		/// </summary>
+		internal static bool adlc(double[,] band, ref double[,] B, int lower, int upper)
+		{
+			int n = band.GetLength(0);
+			double[,] full = new double[n, n];
+			for (int r = 0; r < n; r++)
+			{
+				for (int j = 0; j <= lower + upper && j < band.GetLength(1); j++)
+				{
+					int c = r + j - lower;
+					if (c >= 0 && c < n)
+						full[r, c] = band[r, j];
+				}
+			}
+			return LinearSystemSolve(full, ref B);
+		}
+
+		/// <summary>
 		/// Least-squares solution x of A x = b (A with at least as many rows as columns) by Householder
 		/// QR. Throws an ArithmeticException when the columns of A are dependent.
 		/// </summary>
