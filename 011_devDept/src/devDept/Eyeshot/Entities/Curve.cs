@@ -758,7 +758,7 @@ namespace devDept.Eyeshot.Entities
 					B[4] = 2 * u1 * u * VcSut.Y;
 					B[5] = 2 * u1 * u * VcSut.Z;
 
-					double[] Alal = NurbsBase.LeastSquare2(A, B);
+					double[] Alal = NurbsBase.SolveLinearSystemQR(A, B);
 
 					double Al = Alal[0];
 					double Be = Alal[1];

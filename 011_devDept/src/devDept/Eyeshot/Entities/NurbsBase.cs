@@ -153,6 +153,20 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// The count of distinct values in a knot vector (each run of equal knots counted once).
+		/// </summary>
+		internal static int KnotLength(double[] knots)
+		{
+			int count = knots.Length > 0 ? 1 : 0;
+			for (int i = 1; i < knots.Length; i++)
+			{
+				if (knots[i] != knots[i - 1])
+					count++;
+			}
+			return count;
+		}
+
+		/// <summary>
 		/// Least-squares solution x of A x = b (A with at least as many rows as columns) by Householder
 		/// QR. Throws an ArithmeticException when the columns of A are dependent.
 		/// </summary>
