@@ -73,6 +73,42 @@ namespace devDept.Geometry
 			return a < b ? -1 : 1;
 		}
 
+		/// <summary>0 when the values differ by no more than <see cref="ZeroTolerance"/>, else -1 or 1 as above.</summary>
+		public static int Compare(double a, double b)
+		{
+			return Compare(ZeroTolerance, a, b);
+		}
+
+		/// <summary>True when an iteration step (a distance along the curve) is within the tolerance, so the iteration has settled.</summary>
+		public static bool ParametersDontChangeSignificantly(double step, double tolerance)
+		{
+			return Math.Abs(step) <= tolerance;
+		}
+
+		/// <summary>
+		/// Solves a11 x + a12 y = b1, a21 x + a22 y = b2 by Cramer's rule. Returns the rank of the
+		/// matrix: 2 when x and y are found; 1 or 0 (x and y left 0) when det is within ZeroTolerance.
+		/// </summary>
+		public static int Solve2x2(double a11, double a12, double a21, double a22, double b1, double b2, out double x, out double y, out double det)
+		{
+			det = a11 * a22 - a12 * a21;
+			if (Math.Abs(det) <= ZeroTolerance)
+			{
+				x = y = 0;
+				return a11 == 0 && a12 == 0 && a21 == 0 && a22 == 0 ? 0 : 1;
+			}
+			x = (b1 * a22 - a12 * b2) / det;
+			y = (a11 * b2 - b1 * a21) / det;
+			return 2;
+		}
+
+		/// <summary>The angle of the vector (x, y) from the X axis, counter-clockwise, in [0, 2 pi).</summary>
+		public static double ArcTanProblem(double x, double y)
+		{
+			double angle = Math.Atan2(y, x);
+			return angle < 0 ? angle + 2 * Math.PI : angle;
+		}
+
 		/// <summary>-1, 0 or 1 as a is less than, equal to or greater than b, exactly.</summary>
 		public static int CompareWithoutTolerance(double a, double b)
 		{

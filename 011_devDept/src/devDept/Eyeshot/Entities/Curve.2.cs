@@ -273,7 +273,7 @@ namespace devDept.Eyeshot.Entities
             else
             {
                 double[,] eqsD = BuildCoefficientMatrix(eqs, 1, 1, count - 2, n - 2);
-                if (!adlb(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(eqsD), eqsD), ref cp))
+                if (!LinearSystemSolve(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(eqsD), eqsD), ref cp))
                     return false;
             }
 
@@ -372,7 +372,7 @@ namespace devDept.Eyeshot.Entities
             else
             {
                 double[,] eqsD = BuildCoefficientMatrix(eqs, 1, 1, count - 2, n - 2);
-                if (!adlb(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(eqsD), eqsD), ref cp))
+                if (!LinearSystemSolve(Geometry.Matrix.Multiply(Geometry.Matrix.Transpose(eqsD), eqsD), ref cp))
                     return false;
             }
 
@@ -785,7 +785,7 @@ namespace devDept.Eyeshot.Entities
                                 before = new Line(previous.Euclid, (Point3D)current);
 
                             Line after = new Line((Point3D)current, other.Euclid);
-                            if (previous != null && !Line.AreCollinear(before, after))
+                            if (previous != null && !Segment3D.AreCollinear(new Segment3D(before.StartPoint, before.EndPoint), new Segment3D(after.StartPoint, after.EndPoint)))
                             {
                                 for (f = i + 1; f <= j; f++)
                                     kept.Add(acdr[f]);
@@ -1004,7 +1004,7 @@ namespace devDept.Eyeshot.Entities
                 Size3D tBox = temp.ControlBoundingBox();
                 // The tolerance for knot removal scales with the control polygon's box diagonal,
                 // so the cleanup does not depend on the model's units.
-                temp.RemoveKnots(tBox.Diagonal * devDept.Geometry.Utility.alsm);
+                temp.RemoveKnots(tBox.Diagonal * devDept.Geometry.Utility.TOL6);
             }
             temp.__n10defc5cf4f05e8170adec4d();
             return temp;

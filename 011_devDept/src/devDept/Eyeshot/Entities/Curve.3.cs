@@ -92,6 +92,27 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Sets the entity box to the box of the control polygon.
+		/// </summary>
+		internal void UpdatePolygonBox()
+		{
+			ControlBoundingBox(out boxMin, out boxMax);
+		}
+
+		/// <summary>
+		/// Cosine of the turn of the control polygon at control point k: the dot product of the unit
+		/// legs from k - 1 to k and from k to k + 1 (1 when they go straight on).
+		/// </summary>
+		static double angleDot(Point4D[] pts, int k)
+		{
+			Vector3D before = Vector3D.Subtract(pts[k].Euclid, pts[k - 1].Euclid);
+			Vector3D after = Vector3D.Subtract(pts[k + 1].Euclid, pts[k].Euclid);
+			before.Normalize();
+			after.Normalize();
+			return Vector3D.Dot(before, after);
+		}
+
+		/// <summary>
 		/// Returns true if the curve has a discontinuity.
 		/// </summary>
 		/// <param name="i">The Knot index at which to check the 0-1 continuity</param>
@@ -119,8 +140,8 @@ namespace devDept.Eyeshot.Entities
 			rightV.Normalize();
 
 			// For unit vectors the dot product is 1 only when they point the same way, so a
-			// deviation above Utility.alsm counts as a direction break.
-			if (Math.Abs(Vector3D.Dot(leftV, rightV) - 1.0) > Utility.alsm)
+			// deviation above Utility.TOL6 counts as a direction break.
+			if (Math.Abs(Vector3D.Dot(leftV, rightV) - 1.0) > Utility.TOL6)
 				return true;
 
 			// The speed check compares the larger modulus with the smaller; for example leftN 2
@@ -740,7 +761,7 @@ namespace devDept.Eyeshot.Entities
 			ret.Append(IsClosed ? "; is closed" : "; is open");
 			ret.Append(IsRational ? "; is rational" : "; is non-rational");
 			ret.Append(" non-rational");
-			ret.Append(Environment.NewLine);
+			ret.Append(System.Environment.NewLine);
 
 			// Checking flatness
 			bool isPlanar = IsPlanar(Utility.also, out _);

@@ -324,9 +324,9 @@ namespace devDept.Eyeshot.Entities
 
                 // If the line cannot fix a plane within tol, it retries with zero tolerance so
                 // that a plane is still produced.
-                if (!line.InPlane(out plane, tol))
+                if (!line.IsPlanar(tol, out plane))
                 {
-                    line.InPlane(out plane, 0d);
+                    line.IsPlanar(0d, out plane);
                 }
 
                 planar = true;
@@ -603,7 +603,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             Curve copy = (Curve)Clone();
-            copy.Regen(new RegenParams(deviation, angle, (Document)null));
+            copy.Regen(new RegenParams(deviation, angle));
             return copy.ConvertToLinearPath(0d, 0d);
         }
 

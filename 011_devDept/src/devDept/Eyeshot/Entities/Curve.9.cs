@@ -598,7 +598,7 @@ namespace devDept.Eyeshot.Entities
 		{
 			// The threshold is relative to the control polygon length, so the test does not depend
 			// on scale.
-			double zeroApprox = Utility.alsm * ControlLength();
+			double zeroApprox = Utility.TOL6 * ControlLength();
 
 			// Remove from the NURBS curve the pairs of adjacent control points, at the end, that are too close.
 			int cmax;
@@ -1011,7 +1011,7 @@ namespace devDept.Eyeshot.Entities
 
 			// If the system cannot be solved, the method returns false; the curve has already been
 			// resized and has new knots.
-			if (!NurbsBase.adlb(A, ref mD))
+			if (!NurbsBase.LinearSystemSolve(A, ref mD))
 				return false;
 
 			for (j = 0; j < num_unknowns; ++j)

@@ -758,7 +758,7 @@ namespace devDept.Eyeshot.Entities
 					B[4] = 2 * u1 * u * VcSut.Y;
 					B[5] = 2 * u1 * u * VcSut.Z;
 
-					double[] Alal = NurbsBase.LeastSquare2(A, B);
+					double[] Alal = NurbsBase.SolveLinearSystemQR(A, B);
 
 					double Al = Alal[0];
 					double Be = Alal[1];
@@ -909,7 +909,7 @@ namespace devDept.Eyeshot.Entities
 
 			for (i = st + 1; i < en; i++)
 			{
-				if (Q1[i].DistanceTo(l) > error)
+				if (Q1[i].DistanceTo(l.PointAt(l.ClosestPointTo(Q1[i]))) > error)
 				return false;
 			}
 

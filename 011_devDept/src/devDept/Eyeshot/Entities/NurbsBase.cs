@@ -89,6 +89,144 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
+		/// Solves the square system A X = B for every column of B by Gaussian elimination with
+		/// partial pivoting; B is replaced by X. False (B left as it was) when A is singular.
+		/// </summary>
+		internal static bool LinearSystemSolve(double[,] A, ref double[,] B)
+		{
+			int n = A.GetLength(0), cols = B.GetLength(1);
+			double[,] a = (double[,])A.Clone();
+			double[,] x = (double[,])B.Clone();
+
+			for (int k = 0; k < n; k++)
+			{
+				int pivot = k;
+				for (int i = k + 1; i < n; i++)
+					if (Math.Abs(a[i, k]) > Math.Abs(a[pivot, k])) pivot = i;
+				if (Math.Abs(a[pivot, k]) < 1e-300)
+					return false;
+				if (pivot != k)
+				{
+					for (int j = 0; j < n; j++) { double t = a[k, j]; a[k, j] = a[pivot, j]; a[pivot, j] = t; }
+					for (int j = 0; j < cols; j++) { double t = x[k, j]; x[k, j] = x[pivot, j]; x[pivot, j] = t; }
+				}
+				for (int i = k + 1; i < n; i++)
+				{
+					double f = a[i, k] / a[k, k];
+					if (f == 0) continue;
+					for (int j = k; j < n; j++) a[i, j] -= f * a[k, j];
+					for (int j = 0; j < cols; j++) x[i, j] -= f * x[k, j];
+				}
+			}
+			for (int k = n - 1; k >= 0; k--)
+			{
+				for (int j = 0; j < cols; j++)
+				{
+					double sum = x[k, j];
+					for (int i = k + 1; i < n; i++) sum -= a[k, i] * x[i, j];
+					x[k, j] = sum / a[k, k];
+				}
+			}
+			B = x;
+			return true;
+		}
+
+		/// <summary>
+		/// Solves A X = B for a band matrix kept by rows: band[r, lower + c - r] is the entry of row r,
+		/// column c, with lower entries left and upper entries right of the diagonal. B is replaced by
+		/// X; false when the matrix is singular.
+		/// </summary>
+		internal static bool adlc(double[,] band, ref double[,] B, int lower, int upper)
+		{
+			int n = band.GetLength(0);
+			double[,] full = new double[n, n];
+			for (int r = 0; r < n; r++)
+			{
+				for (int j = 0; j <= lower + upper && j < band.GetLength(1); j++)
+				{
+					int c = r + j - lower;
+					if (c >= 0 && c < n)
+						full[r, c] = band[r, j];
+				}
+			}
+			return LinearSystemSolve(full, ref B);
+		}
+
+		/// <summary>
+		/// The count of distinct values in a knot vector (each run of equal knots counted once).
+		/// </summary>
+		internal static int KnotLength(double[] knots)
+		{
+			int count = knots.Length > 0 ? 1 : 0;
+			for (int i = 1; i < knots.Length; i++)
+			{
+				if (knots[i] != knots[i - 1])
+					count++;
+			}
+			return count;
+		}
+
+		/// <summary>
+		/// Least-squares solution x of A x = b (A with at least as many rows as columns) by Householder
+		/// QR. Throws an ArithmeticException when the columns of A are dependent.
+		/// </summary>
+		internal static double[] SolveLinearSystemQR(double[,] A, double[] b)
+		{
+			int m = A.GetLength(0), n = A.GetLength(1);
+			double[,] R = (double[,])A.Clone();
+			double[] y = (double[])b.Clone();
+
+			for (int k = 0; k < n; k++)
+			{
+				double norm = 0;
+				for (int i = k; i < m; i++) norm += R[i, k] * R[i, k];
+				norm = Math.Sqrt(norm);
+				if (norm < 1e-300)
+					throw new ArithmeticException("Dependent columns.");
+
+				double alpha = R[k, k] > 0 ? -norm : norm;
+				double[] v = new double[m];
+				for (int i = k; i < m; i++) v[i] = R[i, k];
+				v[k] -= alpha;
+				double vv = 0;
+				for (int i = k; i < m; i++) vv += v[i] * v[i];
+				if (vv == 0)
+					continue;
+
+				for (int j = k; j < n; j++)
+				{
+					double dot = 0;
+					for (int i = k; i < m; i++) dot += v[i] * R[i, j];
+					double f = 2 * dot / vv;
+					for (int i = k; i < m; i++) R[i, j] -= f * v[i];
+				}
+				double dy = 0;
+				for (int i = k; i < m; i++) dy += v[i] * y[i];
+				double fy = 2 * dy / vv;
+				for (int i = k; i < m; i++) y[i] -= fy * v[i];
+			}
+
+			double[] x = new double[n];
+			for (int k = n - 1; k >= 0; k--)
+			{
+				double sum = y[k];
+				for (int j = k + 1; j < n; j++) sum -= R[k, j] * x[j];
+				if (Math.Abs(R[k, k]) < 1e-300)
+					throw new ArithmeticException("Dependent columns.");
+				x[k] = sum / R[k, k];
+			}
+			return x;
+		}
+
+		/// <summary>
+		/// Brings u into the range of the knots (first to last knot).
+		/// </summary>
+		internal static void Clamp(ref double u, double[] knots, double domainLength)
+		{
+			u = Math.Max(knots[0], Math.Min(knots[knots.Length - 1], u));
+		}
+
+		/// <summary>
 		/// The binomial coefficient n over k.
 		/// </summary>
 		public static double Binomial(int n, int k)
