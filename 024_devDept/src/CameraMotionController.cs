@@ -293,11 +293,7 @@ internal sealed class CameraMotionController
 
 		private Transformation M3DMotionGetCameraTransform()
 		{
-			workspace.GetActiveViewport().Camera.Rotation.ToMatrixInverse(out double[,] doubleArray);
-			Point3D location = workspace.GetActiveViewport().Camera.Location;
-			return new Transformation(doubleArray) { 
-				[0, 3] = location.X, [1, 3] = location.Y, [2, 3] = location.Z, [3, 3] = (double)1
-			};
+			return workspace.GetActiveViewport().Camera.GetCameraTransform(out _, out _, out _, false);
 		}
 
 		/// <summary>

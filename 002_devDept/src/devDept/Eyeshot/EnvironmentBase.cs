@@ -231,7 +231,7 @@ namespace devDept.Eyeshot
 		{
 			for (int i = 0; i < viewports.Count; i++)
 			{
-				if (new Rectangle(viewports[i].Location, viewports[i].Size).Contains(mousePos))
+				if (viewports[i].Contains(mousePos))
 				{
 					SetActiveViewportIndex(i);
 					return i;

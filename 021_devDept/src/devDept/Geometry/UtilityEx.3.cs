@@ -604,9 +604,7 @@ namespace devDept.Geometry
             double maxDiagonal = -1;
             for (int i = 0; i < loops.Count; i++)
             {
-                Point3D min = Point3D.MaxValue, max = Point3D.MinValue;
-                foreach (Point3D p in loops[i])
-                    Utility.UpdateMinMaxQuick(p, min, max);
+                Utility.ComputeBoundingBox(loops[i], out Point3D min, out Point3D max);
                 double diagonal = min.DistanceTo(max);
                 if (diagonal > maxDiagonal)
                 {
@@ -870,7 +868,7 @@ namespace devDept.Geometry
         internal static bool IsBlockLike(Entity entity) => (entity.IsSolid()) || entity is BlockReference;
 
         /// <summary>Entities made of faces (meshes, solids), drawn lit.</summary>
-        internal static bool IsSolid(Entity entity) => entity is IFace;
+        internal static bool IsSolid(Entity entity) => entity.IsSolid();
 
         internal static bool IsCurve(Entity entity) => entity is ICurve;
 

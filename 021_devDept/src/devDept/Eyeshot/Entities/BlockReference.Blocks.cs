@@ -13,9 +13,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public Transformation GetFullTransformation(BlockKeyedCollection blocks)
         {
-            Point3D basePoint = blocks[BlockName].BasePoint;
-
-            return Transformation * new Translation(-basePoint.X, -basePoint.Y, -basePoint.Z);
+            return GetFullTransformation(blocks, null);
         }
 
         /// <summary>

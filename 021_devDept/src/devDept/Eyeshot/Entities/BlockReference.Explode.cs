@@ -30,10 +30,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         internal Transformation GetFullTransformation(BlockKeyedCollection blocks, Block definition)
         {
-            if (definition == null)
-                return GetFullTransformation(blocks);
-
-            Point3D basePoint = definition.BasePoint;
+            Point3D basePoint = (definition ?? blocks[BlockName]).BasePoint;
             return Transformation * new Translation(-basePoint.X, -basePoint.Y, -basePoint.Z);
         }
 

@@ -272,13 +272,10 @@ namespace devDept.Eyeshot.Entities
         /// <summary>The eight corners of the bounding box, placed by the transformation when one is given.</summary>
         private Point3D[] GetBoxCorners(Transformation xform)
         {
-            Point3D[] corners = new Point3D[8];
-            for (int i = 0; i < 8; i++)
-            {
-                corners[i] = new Point3D((i & 1) == 0 ? boxMin.X : boxMax.X, (i & 2) == 0 ? boxMin.Y : boxMax.Y, (i & 4) == 0 ? boxMin.Z : boxMax.Z);
-                if (xform != null)
+            Point3D[] corners = Utility.GetBoundingBoxCorners(boxMin, boxMax);
+            if (xform != null)
+                for (int i = 0; i < 8; i++)
                     corners[i] = xform * corners[i];
-            }
             return corners;
         }
 
