@@ -396,7 +396,7 @@ namespace devDept.Geometry.ConstraintSolver
         }
 
         /// <summary>True for a horizontal constraint, false for a vertical one.</summary>
-        public bool IsHorizontal { get; internal set; }
+        public bool IsHorizontal => this is HorizontalConstraint;
 
         /// <summary>The i-th bound curve as a point expression in frame.</summary>
         internal virtual ExpVector EvaluateAt(int i, IVectorSet frame)
