@@ -58,12 +58,6 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public partial class Face
         {
-            /// <summary>The analytic surface the face lies on.</summary>
-            public AnalyticSurf Surface;
-
-            /// <summary>True when the face normal agrees with the surface normal.</summary>
-            public bool Sense;
-
             internal enum tangentType { none, coplanar, coplanarOpposite, coincident, coincidentOpposite, tangent };
         }
 
