@@ -455,7 +455,7 @@ namespace devDept.Eyeshot
 				#endregion
 
 				#region Computes width and height values
-				double systemScalingLevel = viewportModel2D.Camera.getScalingLevel(mainModel.renderContext, viewportModel2D.GetViewFrame());
+				double systemScalingLevel = viewportModel2D.GetWorldSizeOfPixel();
 
 				// calculate unit conversion factor between screen space and the planes used by the views
 				double dpiMultiplier = Utility.GetLinearUnitsConversionFactor(mainModel.Units, sheet.Units);
@@ -784,7 +784,7 @@ namespace devDept.Eyeshot
 					mainModel.RenderedDisplaySettings.EdgeColorMethod = 
 						mainModel.ShadedDisplaySettings.EdgeColorMethod = 
 						mainModel.FlatDisplaySettings.EdgeColorMethod = 
-						mainModel.HiddenLines.EdgeColorMethod = edgeColorMethodType.noEdge;
+						mainModel.HiddenLines.EdgeColorMethod = edgeColorMethodType.UseEntityColor;
                     
 					mainModel.RenderedDisplaySettings.ShadowMode = mainModel.ShadedDisplaySettings.ShadowMode = view.Shadow? shadowType.GroundShadow : shadowType.None;
 

@@ -11,7 +11,7 @@ namespace devDept.Eyeshot
 	/// viewport: the visible parts of mesh edges, mesh silhouettes and curve wires, as 2D paths in
 	/// the view plane (x along the camera right axis, y along its up axis).
 	/// </summary>
-	public class HiddenLinesView : WorkUnit
+	public partial class HiddenLinesView : WorkUnit
 	{
 		/// <summary>
 		/// A computed 2D curve and the entity it comes from.
@@ -186,13 +186,17 @@ namespace devDept.Eyeshot
 			double minX = double.MaxValue, minY = double.MaxValue, minZ = double.MaxValue;
 			double maxX = double.MinValue, maxY = double.MinValue, maxZ = double.MinValue;
 
+			// An exploded view hides no line.
+			bool hides = !(settings is HiddenLinesViewSettingsEx ex && ex.hdlViewMode == hiddenLinesViewType.ExplodedLines);
+
 			foreach (Entity ent in settings.Entities)
 			{
 				if (ent == null || !ent.Visible)
 					continue;
 
+				// A transparent mesh hides nothing unless the settings ignore transparency.
 				if (ent is Mesh mesh)
-					CollectMesh(mesh, proj, occluders, segments);
+					CollectMesh(mesh, proj, hides && (settings.IgnoreTransparency || mesh.Color.A == 255) ? occluders : new List<Occluder>(), segments);
 				else if (ent is ICurve)
 					CollectCurve(ent, segments);
 			}

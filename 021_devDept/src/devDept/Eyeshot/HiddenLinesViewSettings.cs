@@ -64,5 +64,25 @@ namespace devDept.Eyeshot
 		/// Gets or sets whether the hidden parts of the lines are kept too (in the Hidden* arrays).
 		/// </summary>
 		public bool KeepHiddenSegments { get; set; }
+
+		/// <summary>
+		/// Gets or sets whether regions are given as filled areas (<see cref="HiddenLinesView.GetFilledAreas"/>).
+		/// </summary>
+		public bool FillRegions { get; set; }
+
+		/// <summary>
+		/// Gets or sets whether texts are given as filled areas.
+		/// </summary>
+		public bool FillTexts { get; set; }
+
+		/// <summary>
+		/// Gets or sets the accuracy filled texts are drawn with.
+		/// </summary>
+		public double FontAccuracy { get; set; }
+
+		/// <summary>
+		/// Gets or sets whether transparent meshes hide the lines behind them as opaque ones do.
+		/// </summary>
+		public bool IgnoreTransparency { get; set; }
 	}
 }

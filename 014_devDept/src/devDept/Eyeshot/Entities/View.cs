@@ -97,6 +97,15 @@ namespace devDept.Eyeshot.Entities
         /// reached through (empty for a top-level entity).
         /// </summary>
         public List<Tuple<Stack<BlockReference>, Entity>> EntitiesToHide { get; private set; } = new List<Tuple<Stack<BlockReference>, Entity>>();
+
+        /// <summary>
+        /// Whether the design must be fitted in the viewport before the view is framed: the view's
+        /// camera has no target of its own (it still looks at the origin a new camera looks at).
+        /// </summary>
+        internal bool NeedsZoomFit()
+        {
+            return Camera.Target == null || Camera.Target.Equals(Point3D.Origin);
+        }
     }
 
     /// <summary>
@@ -112,6 +121,10 @@ namespace devDept.Eyeshot.Entities
         public VectorView(VectorView another) : base(another)
         {
             HiddenSegments = another.HiddenSegments;
+            FillRegions = another.FillRegions;
+            FillTexts = another.FillTexts;
+            FontAccuracy = another.FontAccuracy;
+            IgnoreTransparency = another.IgnoreTransparency;
         }
 
         /// <summary>
@@ -134,6 +147,26 @@ namespace devDept.Eyeshot.Entities
         /// Gets or sets whether the hidden parts of edges, silhouettes and wires are drawn too (on their own layers).
         /// </summary>
         public bool HiddenSegments { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether regions are drawn filled in the view.
+        /// </summary>
+        public bool FillRegions { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether texts are drawn filled in the view.
+        /// </summary>
+        public bool FillTexts { get; set; }
+
+        /// <summary>
+        /// Gets or sets the accuracy filled texts are drawn with.
+        /// </summary>
+        public double FontAccuracy { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether transparent meshes hide what is behind them as opaque ones do.
+        /// </summary>
+        public bool IgnoreTransparency { get; set; }
 
         public override object Clone()
         {

@@ -20,6 +20,7 @@ using static devDept.Eyeshot.Environment;
 namespace devDept.Eyeshot.Control;
 using Cursor = System.Windows.Forms.Cursor;
 using PaperSize = System.Drawing.Printing.PaperSize;
+using LineCap = System.Drawing.Drawing2D.LineCap;
 
 public abstract partial class Workspace : WorkspaceBase, IWorkspace, IWorkspaceInternal, ISupportWorkManager
 {

@@ -473,7 +473,7 @@ namespace devDept.Eyeshot.Control
 				Entities = entityList,
 				Blocks = GetAllBlocks(),
 				RenderContext = renderContext,
-				Simplify = IsMovingOrDragging(),
+				Simplify = IsMovingOrDragging() || IsRendering,
 				isSketchActive = this is Design ds && ds.CurrentSketch != null
 			};
 

@@ -180,6 +180,8 @@ namespace devDept.Eyeshot.Control
 		private EntityGraphicsData EntityGraphics;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private protected bool IsRenderingEnabled;
+		/// <summary>Whether the scene is drawn simplified, as while the camera moves; a view builder clears it before it renders a view's picture.</summary>
+		internal bool IsRendering;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private bool IsMouseCaptured;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
