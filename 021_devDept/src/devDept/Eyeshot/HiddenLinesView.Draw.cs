@@ -40,7 +40,7 @@ namespace devDept.Eyeshot
 		/// <paramref name="target"/> (y grows downward on the graphics). The hidden lines are drawn
 		/// first, when the settings keep them, so that the visible ones lie on top.
 		/// </summary>
-		internal void DrawLines(System.Drawing.Graphics graphics, HiddenLinesViewSettingsEx settings, RectangleF target, float scale)
+		internal void DrawLines(System.Drawing.Graphics graphics, HiddenLinesViewSettings settings, RectangleF target, float scale)
 		{
 			if (!GetLinesBounds(out double minX, out double minY, out double maxX, out double maxY))
 				return;

@@ -84,5 +84,23 @@ namespace devDept.Eyeshot
 		/// Gets or sets whether transparent meshes hide the lines behind them as opaque ones do.
 		/// </summary>
 		public bool IgnoreTransparency { get; set; }
+
+		/// <summary>Gets or sets the pen of the visible mesh edges.</summary>
+		public Pen PenEdge { get; set; } = new Pen(Color.Black, 1);
+
+		/// <summary>Gets or sets the pen of the visible silhouettes.</summary>
+		public Pen PenSilhouette { get; set; } = new Pen(Color.Black, 2);
+
+		/// <summary>Gets or sets the pen of the visible curves.</summary>
+		public Pen PenWire { get; set; } = new Pen(Color.Black, 1);
+
+		/// <summary>Gets or sets the pen of the hidden mesh edges.</summary>
+		public Pen PenHiddenEdge { get; set; } = new Pen(Color.Gray, 1) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash };
+
+		/// <summary>Gets or sets the pen of the hidden silhouettes.</summary>
+		public Pen PenHiddenSilhouette { get; set; } = new Pen(Color.Gray, 1) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash };
+
+		/// <summary>Gets or sets the pen of the hidden curves.</summary>
+		public Pen PenHiddenWire { get; set; } = new Pen(Color.Gray, 1) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash };
 	}
 }

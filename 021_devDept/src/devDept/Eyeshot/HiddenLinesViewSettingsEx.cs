@@ -24,7 +24,7 @@ namespace devDept.Eyeshot
 	}
 
 	/// <summary>
-	/// The settings of a hidden-lines view drawn with pens, for a file, the clipboard or paper.
+	/// The settings of a hidden-lines view made for a file, the clipboard or paper: how it is made and the size of the viewport.
 	/// </summary>
 	public class HiddenLinesViewSettingsEx : HiddenLinesViewSettings
 	{
@@ -56,23 +56,5 @@ namespace devDept.Eyeshot
 		/// Gets the size of the viewport when the settings were made, in pixels.
 		/// </summary>
 		public Size ViewportSize { get; private set; }
-
-		/// <summary>Gets or sets the pen of the visible mesh edges.</summary>
-		public Pen PenEdge { get; set; } = new Pen(Color.Black, 1);
-
-		/// <summary>Gets or sets the pen of the visible silhouettes.</summary>
-		public Pen PenSilhouette { get; set; } = new Pen(Color.Black, 2);
-
-		/// <summary>Gets or sets the pen of the visible curves.</summary>
-		public Pen PenWire { get; set; } = new Pen(Color.Black, 1);
-
-		/// <summary>Gets or sets the pen of the hidden mesh edges.</summary>
-		public Pen PenHiddenEdge { get; set; } = new Pen(Color.Gray, 1) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash };
-
-		/// <summary>Gets or sets the pen of the hidden silhouettes.</summary>
-		public Pen PenHiddenSilhouette { get; set; } = new Pen(Color.Gray, 1) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash };
-
-		/// <summary>Gets or sets the pen of the hidden curves.</summary>
-		public Pen PenHiddenWire { get; set; } = new Pen(Color.Gray, 1) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash };
 	}
 }

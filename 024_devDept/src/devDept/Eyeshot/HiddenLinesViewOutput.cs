@@ -145,7 +145,7 @@ namespace devDept.Eyeshot
 
 			SmoothingMode smoothing = e.Graphics.SmoothingMode;
 			e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
-			DrawLines(e.Graphics, (HiddenLinesViewSettingsEx)HdlViewSettings, PrintRect, scale);
+			DrawLines(e.Graphics, HdlViewSettings, PrintRect, scale);
 			e.Graphics.SmoothingMode = smoothing;
 		}
 
