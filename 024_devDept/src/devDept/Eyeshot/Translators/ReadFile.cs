@@ -15,16 +15,13 @@ namespace devDept.Eyeshot.Translators
 		/// <summary>
 		/// A reader of <paramref name="stream"/>; <paramref name="content"/> tells what the stream holds.
 		/// </summary>
+		/// <param name="stream">The stream read.</param>
+		/// <param name="async">Whether the reader runs on the workspace's work manager; the callers run it at once.</param>
+		/// <param name="content">What the stream holds.</param>
 		public ReadFile(Stream stream, bool async, contentType content) : base(stream)
 		{
-			Async = async;
 			Content = content;
 		}
-
-		/// <summary>
-		/// Gets whether the reader was made to run on the workspace's work manager.
-		/// </summary>
-		public bool Async { get; private set; }
 
 		/// <summary>
 		/// Gets what the stream holds.
