@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using devDept.Geometry;
+
+namespace devDept.Eyeshot.Entities
+{
+	public partial class Surface
+	{
+		/// <summary>Trimming loops in the (u, v) plane; null until set or first asked for.</summary>
+		private Region trimming;
+
+		/// <summary>Box of the trimming loops stored by <see cref="RefreshTrimming"/>; null when not known.</summary>
+		private Point3D[] trimmingBox;
+
+		/// <summary>
+		/// The trimming loops of the surface in its (u, v) parameter plane, outer loop first, each
+		/// made of <see cref="TrimCurve"/> pieces carrying the 3D edge they follow. A surface never
+		/// trimmed is bounded by its whole domain.
+		/// </summary>
+		public Region Trimming
+		{
+			get
+			{
+				if (trimming == null)
+					Untrim();
+				return trimming;
+			}
+			set
+			{
+				trimming = value;
+				trimmingBox = null;
+			}
+		}
+
+		/// <summary>
+		/// The box of the trimming loops in the parameter plane, as its min and max corners (z = 0).
+		/// </summary>
+		public Point3D[] TrimmingBounds
+		{
+			get
+			{
+				double uMin = double.MaxValue, vMin = double.MaxValue, uMax = double.MinValue, vMax = double.MinValue;
+				foreach (ICurve contour in Trimming.ContourList)
+				{
+					foreach (ICurve c in contour.GetIndividualCurves())
+					{
+						Point3D[] points = c is Curve nurbs ? ControlPointsOf(nurbs) : new[] { c.StartPoint, c.EndPoint };
+						foreach (Point3D p in points)
+						{
+							uMin = Math.Min(uMin, p.X);
+							uMax = Math.Max(uMax, p.X);
+							vMin = Math.Min(vMin, p.Y);
+							vMax = Math.Max(vMax, p.Y);
+						}
+					}
+				}
+				if (uMin > uMax)
+				{
+					Interval du = DomainU, dv = DomainV;
+					return new[] { new Point3D(du.Low, dv.Low, 0), new Point3D(du.High, dv.High, 0) };
+				}
+				return new[] { new Point3D(uMin, vMin, 0), new Point3D(uMax, vMax, 0) };
+			}
+		}
+
+		/// <summary>The Euclidean control points of a curve, which hold the curve in their hull.</summary>
+		private static Point3D[] ControlPointsOf(Curve curve)
+		{
+			Point4D[] cps = curve.ControlPoints;
+			Point3D[] points = new Point3D[cps.Length];
+			for (int i = 0; i < cps.Length; i++)
+				points[i] = cps[i].Euclid;
+			return points;
+		}
+
+		/// <summary>
+		/// Stores the box of the trimming loops of a surface whose trimming was just set, and has its
+		/// tessellation made again.
+		/// </summary>
+		public static void RefreshTrimming(Surface surface, Point3D[] bounds)
+		{
+			surface.trimmingBox = new[] { (Point3D)bounds[0].Clone(), (Point3D)bounds[1].Clone() };
+			surface.RegenMode = regenType.RegenAndCompile;
+		}
+
+		/// <summary>The size of the box of the trimming loops in the parameter plane.</summary>
+		public Size3D GetTrimmingBoxSize()
+		{
+			Point3D[] box = trimmingBox ?? TrimmingBounds;
+			return new Size3D(box[0], box[1]);
+		}
+
+		/// <summary>
+		/// Drops the trimming: the surface is bounded again by its domain rectangle, run
+		/// counter-clockwise (v low, u high, v high, u low), each side with its boundary curve.
+		/// </summary>
+		public void Untrim()
+		{
+			Interval du = DomainU, dv = DomainV;
+			Point3D[] corners =
+			{
+				new Point3D(du.Low, dv.Low, 0), new Point3D(du.High, dv.Low, 0),
+				new Point3D(du.High, dv.High, 0), new Point3D(du.Low, dv.High, 0)
+			};
+			ICurve[] edges = { BoundaryCurve(false, false), BoundaryCurve(true, true), BoundaryCurve(false, true), BoundaryCurve(true, false) };
+			List<ICurve> sides = new List<ICurve>(4);
+			for (int i = 0; i < 4; i++)
+			{
+				ICurve edge = edges[i];
+				// The top and left sides run against their boundary curves' direction.
+				if (i >= 2)
+					edge.Reverse();
+				TrimCurve side = new Curve(1, corners[i], corners[(i + 1) % 4]).CreateTrimCurve(edge, i);
+				side.OwnerSurface = this;
+				sides.Add(side);
+			}
+			trimming = new Region(new ICurve[] { new CompositeCurve(sides) }, Plane.XY);
+			trimmingBox = null;
+		}
+
+		/// <summary>
+		/// A boundary curve of the surface, exact: the first or last row of control points with the
+		/// knots of that direction. alongV false gives the curve along U at v low (high false) or
+		/// v high; true the curve along V at u low or u high.
+		/// </summary>
+		private Curve BoundaryCurve(bool alongV, bool high)
+		{
+			int count = alongV ? aexd() : aexc();
+			Point4D[] cps = new Point4D[count];
+			for (int k = 0; k < count; k++)
+			{
+				Point4D p = alongV ? aejc[high ? aexa() : 0, k] : aejc[k, high ? aexb() : 0];
+				cps[k] = (Point4D)p.Clone();
+			}
+			return alongV ? new Curve(aejd, (double[])aejb.Clone(), cps) : new Curve(degree, (double[])adkd.Clone(), cps);
+		}
+
+		/// <summary>
+		/// True when every control point lies within tol of one plane (the plane of the largest
+		/// triangle of control points, which is given back); then the whole surface lies on it.
+		/// </summary>
+		public bool IsPlanar(double tol, out Plane plane)
+		{
+			plane = null;
+			List<Point3D> points = new List<Point3D>(aejc.Length);
+			foreach (Point4D cp in aejc)
+				points.Add(cp.Euclid);
+
+			int step = Math.Max(1, points.Count / 64);
+			Point3D first = points[0];
+			int bestI = -1, bestJ = -1;
+			double maxArea = 0;
+			for (int i = 1; i < points.Count; i += step)
+			{
+				Vector3D a = new Vector3D(first, points[i]);
+				for (int j = i + 1; j < points.Count; j += step)
+				{
+					double area = Vector3D.Cross(a, new Vector3D(first, points[j])).Length;
+					if (area > maxArea)
+					{
+						maxArea = area;
+						bestI = i;
+						bestJ = j;
+					}
+				}
+			}
+			if (bestI < 0 || maxArea <= tol * tol)
+				return false;
+
+			Vector3D normal = Vector3D.Cross(new Vector3D(first, points[bestI]), new Vector3D(first, points[bestJ]));
+			normal.Normalize();
+			Plane candidate = new Plane(first, normal);
+			foreach (Point3D p in points)
+			{
+				if (Math.Abs(candidate.DistanceTo(p)) > tol)
+					return false;
+			}
+			plane = candidate;
+			return true;
+		}
+
+		/// <summary>
+		/// A bilinear planar surface on plane covering the box (min, max) seen along the plane normal,
+		/// that knows its plane.
+		/// </summary>
+		public static PlanarSurface CreatePlanarSurface(Plane plane, Point3D min, Point3D max)
+		{
+			Surface s = CreateTrimmedSurface(plane, min, max);
+			return new PlanarSurface(s.degree, s.adkd, s.aejd, s.aejb, s.aejc, (Plane)plane.Clone());
+		}
+
+		/// <summary>The ruled surface between two curves, taken in their NURBS form.</summary>
+		public static Surface Ruled(ICurve first, ICurve second)
+		{
+			return Ruled(first as Curve ?? first.GetNurbsForm(), second as Curve ?? second.GetNurbsForm());
+		}
+
+		/// <summary>Moves the control points of a surface by a vector.</summary>
+		public static void TranslateSurface(Surface surface, Vector3D delta)
+		{
+			Translation move = new Translation(delta);
+			foreach (Point4D cp in surface.aejc)
+				cp.TransformBy(move);
+		}
+	}
+}
