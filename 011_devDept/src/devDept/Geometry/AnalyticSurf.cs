@@ -8,7 +8,7 @@ namespace devDept.Geometry
 	/// kind (cylinder, cone, sphere, torus, revolution, extrusion) or a NURBS surface.
 	/// </summary>
 	[Serializable]
-	public abstract class AnalyticSurf : ICloneable
+	public abstract partial class AnalyticSurf : ICloneable
 	{
 		/// <summary>Number of the surface in the model it belongs to.</summary>
 		public int Index { get; set; }
