@@ -534,7 +534,7 @@ namespace devDept.Eyeshot.Entities
 					loops[j] = new Loop(oneLoopEdges, true);
 				}
 				// create new face
-				var newFaceIntr = new Face(localActivationSurface.ToFaceSurface(), loops, true, null, null);
+				var newFaceIntr = new Face(localActivationSurface.ToAnalyticSurf(), loops, true, null, null);
 				var surfNewIntr = (Surface)surfRepr.__baseProperty.Clone();
 				// The region's trimming is mapped back to the original surface parametrisation
 				// before it is set on the face.

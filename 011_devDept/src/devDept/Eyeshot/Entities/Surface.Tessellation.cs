@@ -8,6 +8,9 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Grid steps a side of the tessellation given by <see cref="GetTessellation"/>.</summary>
 		private const int TessellationSteps = 16;
 
+		/// <summary>Triangles of the surface tessellation, indices into its vertices; null until tessellated.</summary>
+		public IndexTriangle[] Triangles { get; set; }
+
 		/// <summary>
 		/// A tessellation of the whole domain on an even grid: the vertices are
 		/// <see cref="PointUv"/>s carrying their (u, v), two triangles a cell, and one loop of lines
