@@ -55,5 +55,32 @@ namespace devDept.Eyeshot.Entities
 			}
 			return new Curve(1, points);
 		}
+
+		/// <summary>
+		/// True when a curve, moved by transformation (when not null), is inside the frustum or
+		/// crosses it: its tessellation, or 64 chords when it has none, is clipped by the planes.
+		/// </summary>
+		internal static bool SplineCurveIntersectFrustum(Plane[] frustum, Transformation transformation, Entity curve)
+		{
+			Point3D[] points = curve.Vertices;
+			if (points == null || points.Length < 2)
+			{
+				ICurve c = (ICurve)curve;
+				Interval domain = c.Domain;
+				points = new Point3D[65];
+				for (int i = 0; i <= 64; i++)
+					points[i] = c.PointAt(domain.ParameterAt(i / 64.0));
+			}
+			Point3D previous = null;
+			foreach (Point3D vertex in points)
+			{
+				Point3D p = transformation != null ? transformation * vertex : vertex;
+				// A chord is tested as a triangle with two equal corners.
+				if (previous != null && UtilityEx.InsideOrCrossingFrustum(previous, p, p, frustum))
+					return true;
+				previous = p;
+			}
+			return false;
+		}
 	}
 }
