@@ -61,6 +61,7 @@ namespace devDept.Eyeshot.Entities
 					for (int j = 0; j < aejc.GetLength(1); j++)
 						aejc[i, j] = (Point4D)another.aejc[i, j].Clone();
 			}
+			trimming = (Region)another.trimming?.Clone();
 		}
 
 		/// <summary>Degree in the U direction.</summary>
@@ -220,8 +221,8 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// Makes a copy of surface whose knot vectors run over [0, 1] in both directions, and gives
-		/// back the domains they ran over before.
+		/// Makes a copy of surface whose knot vectors (and trimming loops) run over [0, 1] in both
+		/// directions, and gives back the domains they ran over before.
 		/// </summary>
 		public static void Reparametrize(Surface surface, out Interval domainU, out Interval domainV, out Surface reparametrized)
 		{
@@ -230,6 +231,13 @@ namespace devDept.Eyeshot.Entities
 			reparametrized = (Surface)surface.Clone();
 			Normalize(reparametrized.adkd, domainU);
 			Normalize(reparametrized.aejb, domainV);
+			// The trimming loops go along with the parameter square (the XY plane of the region stays).
+			if (reparametrized.trimming != null)
+			{
+				Transformation map = new Scaling(1.0 / domainU.Length, 1.0 / domainV.Length, 1) * new Translation(-domainU.t0, -domainV.t0, 0);
+				foreach (ICurve contour in reparametrized.trimming.ContourList)
+					((Entity)contour).TransformBy(map);
+			}
 		}
 
 		private static void Normalize(double[] knots, Interval domain)
