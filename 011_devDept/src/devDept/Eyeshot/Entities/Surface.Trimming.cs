@@ -202,5 +202,51 @@ namespace devDept.Eyeshot.Entities
 			foreach (Point4D cp in surface.aejc)
 				cp.TransformBy(move);
 		}
+
+		/// <summary>
+		/// A copy of the surface trimmed to the rectangle of its domain whose points fall in the box
+		/// (min, max) grown by tolerance, found on a 32 x 32 grid and padded by one grid step; the
+		/// sides are lifted onto the surface within tolerance. A copy as it is when no grid point
+		/// falls in the box.
+		/// </summary>
+		public Surface ClipToBox(Point3D min, Point3D max, double tolerance)
+		{
+			const int n = 32;
+			Interval du = DomainU, dv = DomainV;
+			int iMin = n + 1, iMax = -1, jMin = n + 1, jMax = -1;
+			for (int i = 0; i <= n; i++)
+			{
+				for (int j = 0; j <= n; j++)
+				{
+					Point3D p = PointAt(du.ParameterAt((double)i / n), dv.ParameterAt((double)j / n));
+					if (p.X < min.X - tolerance || p.Y < min.Y - tolerance || p.Z < min.Z - tolerance ||
+						p.X > max.X + tolerance || p.Y > max.Y + tolerance || p.Z > max.Z + tolerance)
+						continue;
+					iMin = Math.Min(iMin, i);
+					iMax = Math.Max(iMax, i);
+					jMin = Math.Min(jMin, j);
+					jMax = Math.Max(jMax, j);
+				}
+			}
+
+			Surface clipped = (Surface)Clone();
+			if (iMax < 0)
+				return clipped;
+
+			double u0 = du.ParameterAt(Math.Max(0, iMin - 1) / (double)n), u1 = du.ParameterAt(Math.Min(n, iMax + 1) / (double)n);
+			double v0 = dv.ParameterAt(Math.Max(0, jMin - 1) / (double)n), v1 = dv.ParameterAt(Math.Min(n, jMax + 1) / (double)n);
+			Point3D[] corners = { new Point3D(u0, v0, 0), new Point3D(u1, v0, 0), new Point3D(u1, v1, 0), new Point3D(u0, v1, 0) };
+			List<ICurve> sides = new List<ICurve>(4);
+			for (int i = 0; i < 4; i++)
+			{
+				Curve uv = new Curve(1, corners[i], corners[(i + 1) % 4]);
+				TrimCurve side = uv.CreateTrimCurve(null, i);
+				side.Edge = clipped.LiftCurve(side, tolerance);
+				side.OwnerSurface = clipped;
+				sides.Add(side);
+			}
+			clipped.Trimming = new Region(new ICurve[] { new CompositeCurve(sides) }, Plane.XY);
+			return clipped;
+		}
 	}
 }
