@@ -248,5 +248,44 @@ namespace devDept.Eyeshot.Entities
 			clipped.Trimming = new Region(new ICurve[] { new CompositeCurve(sides) }, Plane.XY);
 			return clipped;
 		}
+
+		/// <summary>
+		/// Gives target the trimming of source, a copy of it reparametrized onto [0, 1] x [0, 1]
+		/// (possibly with U and V exchanged, or with U reversed), mapped back onto the domains
+		/// domainU and domainV of target. The loops are turned round when one flip alone changed
+		/// their sense.
+		/// </summary>
+		public static void AssignTrimming(Surface target, Interval domainU, Interval domainV, bool transposed, Surface source, bool reversed)
+		{
+			List<ICurve> contours = new List<ICurve>(source.Trimming.ContourList.Count);
+			foreach (ICurve contour in source.Trimming.ContourList)
+			{
+				ICurve copy = (ICurve)((Entity)contour).Clone();
+				foreach (ICurve piece in copy.GetIndividualCurves())
+				{
+					if (!(piece is Curve nurbs))
+						continue;
+					foreach (Point4D cp in nurbs.ControlPoints)
+					{
+						// Affine maps act on the homogeneous coordinates: x' = a x + b gives X' = a X + b W.
+						double x = reversed ? cp.W - cp.X : cp.X, y = cp.Y;
+						if (transposed)
+						{
+							double t = x;
+							x = y;
+							y = t;
+						}
+						cp.X = domainU.t0 * cp.W + domainU.Length * x;
+						cp.Y = domainV.t0 * cp.W + domainV.Length * y;
+					}
+					if (piece is TrimCurve trim)
+						trim.OwnerSurface = target;
+				}
+				if (transposed != reversed)
+					copy.Reverse();
+				contours.Add(copy);
+			}
+			target.Trimming = new Region(contours, Plane.XY);
+		}
 	}
 }
