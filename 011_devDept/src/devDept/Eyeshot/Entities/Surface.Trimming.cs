@@ -6,9 +6,6 @@ namespace devDept.Eyeshot.Entities
 {
 	public partial class Surface
 	{
-		/// <summary>Trimming loops in the (u, v) plane; null until set or first asked for.</summary>
-		private Region trimming;
-
 		/// <summary>Box of the trimming loops stored by <see cref="RefreshTrimming"/>; null when not known.</summary>
 		private Point3D[] trimmingBox;
 

@@ -20,6 +20,9 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Weighted control points, [U index, V index].</summary>
 		internal Point4D[,] aejc;
 
+		/// <summary>Trimming loops in the (u, v) plane; null until set or first asked for.</summary>
+		private Region trimming;
+
 		/// <summary>
 		/// A surface together with its copy whose domains are [0, 1] in both directions, and the
 		/// domains the copy was mapped from.
