@@ -255,5 +255,34 @@ namespace devDept.Eyeshot.Entities
 			}
 			return false;
 		}
+
+		/// <summary>
+		/// Seeds on the crossing of two surfaces one of which is planar: the middle point of each
+		/// branch of the crossing found by <see cref="IntersectPlanar"/>, given by its place and its
+		/// (u, v) on first. None when neither surface is planar within tolerance or both lie on
+		/// one plane.
+		/// </summary>
+		public static List<PointUv> GetIntersectionCurvePointsBetweenPlanarAndNonPlanar(Surface first, Surface second, double tolerance)
+		{
+			List<PointUv> seeds = new List<PointUv>();
+			ICurve[] onFirst;
+			bool noCurves;
+			if (second.IsPlanar(tolerance, out Plane plane))
+				noCurves = IntersectPlanar(first, second, plane, false, tolerance, out onFirst, out _);
+			else if (first.IsPlanar(tolerance, out plane))
+				noCurves = IntersectPlanar(second, first, plane, false, tolerance, out _, out onFirst);
+			else
+				return seeds;
+			if (noCurves)
+				return seeds;
+
+			foreach (ICurve trim in onFirst)
+			{
+				Point3D uv = trim.PointAt(trim.Domain.Mid);
+				Point3D p = first.PointAt(uv.X, uv.Y);
+				seeds.Add(new PointUv(p.X, p.Y, p.Z, uv.X, uv.Y));
+			}
+			return seeds;
+		}
 	}
 }
