@@ -63,6 +63,27 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         bool TrimAt(double t, bool flipSide);
 
+        /// <summary>
+        /// Trims the curve at the point of it closest to the given point, keeping the part before
+        /// it (or after it when flipSide is true).
+        /// </summary>
+        bool TrimBy(Point3D limit, bool flipSide);
+
+        /// <summary>The exact NURBS form of the curve, over the same domain.</summary>
+        Curve GetNurbsForm();
+
+        /// <summary>
+        /// The points where this curve meets another one (InterPoints holding the parameters on
+        /// both curves), with gaps up to maxGap taken as meeting.
+        /// </summary>
+        Point3D[] IntersectWith(ICurve other, double maxGap = 0.0, bool computeParameters = true);
+
+        /// <summary>The parameter at the given arc length from the start; false when outside the curve.</summary>
+        bool GetParamFromLength(double length, out double t);
+
+        /// <summary>Like <see cref="GetParamFromLength(double, out double)"/>, with the curve length given.</summary>
+        bool GetParamFromLength(double length, double curveLength, out double t);
+
         /// <summary>Tells if the curve lies in a plane and gives that plane.</summary>
         bool IsPlanar(double tol, out Plane plane);
 

@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// the length of the segment at the end point.
     /// </summary>
     [Serializable]
-    public class Line : Entity, ICurve
+    public partial class Line : Entity, ICurve
     {
         /// <summary>
         /// Constructor requiring the two end points. The points are used as they are, not copied.

@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Entities
     /// the first vertex; it is closed when the last vertex repeats the first.
     /// </summary>
     [Serializable]
-    public class LinearPath : Entity, ICurve
+    public partial class LinearPath : Entity, ICurve
     {
         /// <summary>
         /// Constructor requiring the vertices. The points are used as they are, not copied.

@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// shrunk to a point (a contour's degenerate end), whose domain is [0, 0].
     /// </summary>
     [Serializable]
-    public class Point : Entity, ICurve
+    public partial class Point : Entity, ICurve
     {
         /// <summary>
         /// Constructor requiring the position. The point is used as it is, not copied.
