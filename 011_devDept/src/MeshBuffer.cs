@@ -107,7 +107,7 @@ internal sealed class MeshBuffer
 		{
 			// Compacting does not touch Edges, whose indices can therefore go stale unless
 			// dropEdges is set.
-			MeshBuffer.Compact(ref this.Vertices, ref this.Polygons, null, Utility.alzp(size.Diagonal));
+			MeshBuffer.Compact(ref this.Vertices, ref this.Polygons, null, Utility.ComputeTolerance(size.Diagonal));
 		}
 		if (dropEdges)
 		{

@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// X axis towards its Y axis; the domain of a full circle is [0, 2π].
     /// </summary>
     [Serializable]
-    public partial class Circle : Entity, ICurve
+    public partial class Circle : PlanarEntity, ICurve
     {
         /// <summary>
         /// Plane of the circle; its origin is the centre.
@@ -73,7 +73,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// The plane of the circle; its origin is the centre.
         /// </summary>
-        public Plane Plane
+        public override Plane Plane
         {
             get { return plane; }
             set { plane = value; UpdateBoundingBox(); RegenMode = regenType.RegenAndCompile; }

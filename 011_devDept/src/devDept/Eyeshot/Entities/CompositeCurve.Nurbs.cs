@@ -25,7 +25,7 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public Point3D[] IntersectWith(ICurve other, double maxGap = 0.0, bool computeParameters = true)
         {
-            return Utility.Intersection(this, other, maxGap, computeParameters);
+            return CurveIntersection.Intersect(this, other, maxGap, computeParameters);
         }
 
         /// <inheritdoc/>

@@ -943,7 +943,7 @@ namespace devDept.Eyeshot.Entities
 			if (curvesToJoin.Count <= 0)
 				return null;
 
-			List<ICurve> curvesToJoinMerged = Utility.CleanDuplicates(curvesToJoin).ToList();
+			List<ICurve> curvesToJoinMerged = UtilityEx.CleanDuplicates(curvesToJoin).ToList();
 			List<List<ICurve>> joined = new List<List<ICurve>>();
 
 			for (int i = 0; i < curvesToJoinMerged.Count; i++)
@@ -1001,7 +1001,7 @@ namespace devDept.Eyeshot.Entities
 			for (int i = 0; i < ret.Length; i++)
 			{
 				// Each chain that was joined end to start becomes one output curve.
-				ret[i] = Utility.SmartAdd(joined[i], false);
+				ret[i] = UtilityEx.SmartAdd(joined[i], false);
 			}
 
 			return ret;

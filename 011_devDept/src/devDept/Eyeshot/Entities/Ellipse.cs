@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Entities
     /// centre + RadiusX cos(t) X + RadiusY sin(t) Y; the domain is [0, 2π].
     /// </summary>
     [Serializable]
-    public partial class Ellipse : Entity, ICurve
+    public partial class Ellipse : PlanarEntity, ICurve
     {
         /// <summary>
         /// Number of steps used to integrate the length and to start the search of the closest
@@ -73,7 +73,7 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>The plane of the ellipse; its origin is the centre.</summary>
-        public Plane Plane
+        public override Plane Plane
         {
             get { return plane; }
             set { plane = value; }
