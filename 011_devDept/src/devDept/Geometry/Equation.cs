@@ -5,7 +5,7 @@ namespace devDept.Geometry
 	/// <summary>
 	/// One row of a sparse coefficients matrix: the nonzero coefficients with their column positions.
 	/// </summary>
-	public class Equation
+	public partial class Equation
 	{
 		/// <summary>
 		/// Coefficients of the row, in the order they were added.

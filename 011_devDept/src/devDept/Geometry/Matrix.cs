@@ -5,7 +5,7 @@ namespace devDept.Geometry
 	/// <summary>
 	/// Products, transposes and inverses of matrices stored as two-dimensional arrays [row, column].
 	/// </summary>
-	public static class Matrix
+	public static partial class Matrix
 	{
 		/// <summary>The product a b.</summary>
 		public static double[,] Multiply(double[,] a, double[,] b)

@@ -22,7 +22,7 @@ namespace devDept.Eyeshot.Entities {
 
         public override string ToString() {
             return string.Format(
-                ResourceLookup.GetString(923180855),
+                StringResources.GetString(923180855),
                 (object)Axis.X, (object)Axis.Y, (object)Axis.Z,
                 (object)HalfAngle, (object)Utility.RadToDeg(HalfAngle));
         }

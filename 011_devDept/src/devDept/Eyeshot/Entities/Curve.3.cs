@@ -294,7 +294,7 @@ namespace devDept.Eyeshot.Entities
 					if (acdr[i].Euclid.DistanceTo(acdr[i + 1].Euclid) / mn > 1.0e-12)
 					{
 						all_close = false;
-						_vertices = CurveSampler.ztw(this, data.Deviation, data.Angle);
+						_vertices = CurveSampler.SampleCurvePoints(this, data.Deviation, data.Angle);
 						break;
 					}
 				}
@@ -850,7 +850,7 @@ namespace devDept.Eyeshot.Entities
 				}
 				else
 				{
-					Point3D[] list3d = CurveSampler.ztw(offSubs[i].GetNurbsForm(), 0, Math.PI);
+					Point3D[] list3d = CurveSampler.SampleCurvePoints(offSubs[i].GetNurbsForm(), 0, Math.PI);
 					CollectValidSegments(amount, epsLc, list3d.Select(pt => pt.X).ToArray(), offSubs[i], curvesToJoinAll, planeNormal, new Region[] { }, new SegmentCallback(RequiresSubdivision));
 				}
 			}

@@ -7,7 +7,7 @@ namespace devDept.Eyeshot.Entities
 	/// and 5); the plain ones also extend double[]. Spans are counted as in the book: span i holds the parameters in
 	/// [knots[i], knots[i + 1]).
 	/// </summary>
-	internal static class KnotVectorExtender
+	internal static partial class KnotVectorExtender
 	{
 		/// <summary>
 		/// The span index of u, for n the index of the last control point and p the degree

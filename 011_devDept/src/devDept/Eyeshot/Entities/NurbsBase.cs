@@ -10,7 +10,7 @@ namespace devDept.Eyeshot.Entities
 	/// B-spline and Bezier helpers they share.
 	/// </summary>
 	[Serializable]
-	public abstract class NurbsBase : Entity
+	public abstract partial class NurbsBase : Entity
 	{
 		/// <summary>
 		/// Cholesky factor of the symmetric n x n matrix a: lower * lower^T = a. Where a pivot is not

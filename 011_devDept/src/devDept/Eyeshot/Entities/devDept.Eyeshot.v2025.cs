@@ -644,7 +644,7 @@ namespace devDept.Eyeshot.Entities {
                             // Splitting requires every trim curve longer than mergeTolerance to
                             // carry an edge index; otherwise an exception is thrown.
                             if (trim.EdgeIndex == -1 && trim.Edge.Length() > mergeTolerance) {
-                                throw new EyeshotException(ResourceLookup.GetString(923179046));
+                                throw new EyeshotException(StringResources.GetString(923179046));
                             }
                         }
                     }
