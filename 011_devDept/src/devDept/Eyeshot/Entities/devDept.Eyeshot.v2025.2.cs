@@ -126,7 +126,7 @@ namespace devDept.Eyeshot.Entities {
 
         protected internal override void DrawDirection(devDept.Eyeshot.DrawParams data) {
             // The arrow sits at the end point and points along the end tangent.
-            devDept.Geometry.UtilityEx.DrawArrowOnView(data, EndTangent, EndPoint);
+            devDept.Geometry.UtilityEx.DrawArrowOnView((devDept.Eyeshot.DrawDirectionParams)data, EndTangent, EndPoint);
         }
 
         internal override void DrawControlPolygon(devDept.Graphics.RenderContextBase renderContext) {
