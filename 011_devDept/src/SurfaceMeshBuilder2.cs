@@ -896,7 +896,7 @@ internal sealed partial class SurfaceMeshBuilder2 : GridAccessor
       out devDept.Geometry.IndexTriangle[] cleanIndices,
       out devDept.Geometry.Point3D[] cleanVertices)
     {
-        double minLength = devDept.Geometry.Utility.alzp<devDept.Geometry.Point3D>((IList<devDept.Geometry.Point3D>)vertices);
+        double minLength = devDept.Geometry.Utility.ComputeTolerance((IList<devDept.Geometry.Point3D>)vertices);
         devDept.Eyeshot.MeshEditor meshEditor = new devDept.Eyeshot.MeshEditor(vertices, indices);
         bool flag = false;
         while (!flag)

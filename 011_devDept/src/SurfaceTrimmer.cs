@@ -828,7 +828,7 @@ internal sealed class SurfaceTrimmer
 				IList<List<ICurve>> loopResult = Utility.alwc(newTrim, tol * 1.1, true, false);
 				foreach (List<ICurve> realClosedLoop in loopResult)
 				{
-					tempNewTrim.Add(Utility.SmartAdd(realClosedLoop, false));
+					tempNewTrim.Add(UtilityEx.SmartAdd(realClosedLoop, false));
 				}
 			}
 		}
@@ -2634,7 +2634,7 @@ internal sealed class SurfaceTrimmer
 		List<ICurve> vals = new List<ICurve>();
 		foreach (List<ICurve> a in t2)
 		{
-			vals.Add(Utility.SmartAdd(a, false));
+			vals.Add(UtilityEx.SmartAdd(a, false));
 		}
 		return vals.ToArray();
 	}

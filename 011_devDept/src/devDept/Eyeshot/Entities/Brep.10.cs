@@ -679,7 +679,7 @@ namespace devDept.Eyeshot.Entities
 			int num;
 			// The curve is sampled and the tangent change between consecutive samples is added up
 			// as a signed angle around the surface normal.
-			Point3D[] array = CurveSampler.ztw(nurbsForm, 0.0, Math.PI / 2.0);
+			Point3D[] array = CurveSampler.SampleCurvePoints(nurbsForm, 0.0, Math.PI / 2.0);
 			turn = 0.0;
 			Vector3D vector = nurbsForm.StartTangent;
 			Vector3D vector5;

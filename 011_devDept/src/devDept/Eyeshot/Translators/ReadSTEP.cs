@@ -2628,7 +2628,7 @@ namespace devDept.Eyeshot.Translators
 			}
 
 			// The edge pieces are joined into one boundary curve.
-			return Utility.SmartAdd(outer, false);
+			return UtilityEx.SmartAdd(outer, false);
 		}
 
 		private static ICurve ParseTrimmedCurve(GeometryEntry entry, angularUnitsType unit, bool simplify, StringBuilder log, bool isEdge)
