@@ -59,10 +59,13 @@ namespace devDept.Geometry
 			return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>True when the two values differ by no more than the tolerance.</summary>
-		public static bool AreEqual(double a, double b, double tolerance = 1e-12)
+		/// <summary>
+		/// True when the two values differ by no more than <see cref="ZeroTolerance"/> times the
+		/// magnitude they are measured against (a domain length, a box diagonal, 2π for angles).
+		/// </summary>
+		public static bool AreEqual(double a, double b, double magnitude = 1)
 		{
-			return Math.Abs(a - b) <= tolerance;
+			return Math.Abs(a - b) <= ZeroTolerance * Math.Abs(magnitude);
 		}
 
 		/// <summary>0 when the values differ by no more than the tolerance, else -1 when a &lt; b and 1 when a &gt; b.</summary>

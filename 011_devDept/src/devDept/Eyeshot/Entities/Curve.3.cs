@@ -249,8 +249,8 @@ namespace devDept.Eyeshot.Entities
 
 		internal void ClampEnds(bool startAt, bool endAt)
 		{
-			// Clamping both ends fails when the first and last inner knots coincide, using the
-			// domain length as the tolerance, because the result would have zero length.
+			// Clamping both ends fails when the first and last inner knots coincide (compared
+			// against the domain length), because the result would have zero length.
 			if (startAt &&
 				endAt &&
 				Utility.AreEqual(

@@ -631,8 +631,7 @@ namespace devDept.Eyeshot.Entities
                 throw new EyeshotException(StringResources.GetString(923199076));
             }
 
-            // This treats any draft within a full turn of zero as no draft. Given the check above,
-            // that means every allowed angle takes the plain extrusion path.
+            // A draft of zero (compared against a full turn) takes the plain extrusion path.
             if (Utility.AreEqual(0d, draftAngleInRadians, 6.283185307179586))
             {
                 Surface[] surfaces = ExtrudeAsSurfaces(amount);
