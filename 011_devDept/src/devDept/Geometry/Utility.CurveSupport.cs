@@ -31,12 +31,6 @@ namespace devDept.Geometry
 			return distance <= Math.Max(tolerance, epsilon);
 		}
 
-		/// <summary>True when a is equal to b within a billionth of the given length (a domain length, say).</summary>
-		internal static bool alun(double a, double b, double length)
-		{
-			return Math.Abs(a - b) <= DomainTolerance * Math.Abs(length);
-		}
-
 		/// <summary>The box of the first count control points, in Cartesian coordinates (weights divided out).</summary>
 		internal static void alvt(Point4D[] controlPoints, int count, out Point3D min, out Point3D max)
 		{

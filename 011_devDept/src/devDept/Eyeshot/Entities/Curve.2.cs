@@ -1257,7 +1257,7 @@ namespace devDept.Eyeshot.Entities
                 return false;
 
             ICurve cTemp;
-            if (uStart > Domain.Low && (!Geometry.Utility.alun(uStart, Domain.Low, Domain.Length)))
+            if (uStart > Domain.Low && (!Geometry.Utility.AreEqual(uStart, Domain.Low, Domain.Length)))
             {
                 // Only the upper part of the first split is kept. The second split is then applied
                 // to that part, whose domain still uses the original parameters.
@@ -1267,7 +1267,7 @@ namespace devDept.Eyeshot.Entities
             else
                 cTemp = this;
 
-            if (uEnd < Domain.High && (!Geometry.Utility.alun(uEnd, Domain.High, Domain.Length)))
+            if (uEnd < Domain.High && (!Geometry.Utility.AreEqual(uEnd, Domain.High, Domain.Length)))
             {
                 if (!((Curve)cTemp).SplitAt(uEnd, out ICurve clTemp, out ICurve _))
                     return false;

@@ -9,21 +9,20 @@ namespace devDept.Eyeshot.Entities
     internal static class CurveLength
     {
         /// <summary>
-        /// Lengths at the start or at the full length (within a billionth of it) map to the domain
-        /// ends; lengths outside the curve give false with t at the start; any other length goes
-        /// through toParam.
+        /// The rule of <see cref="Curve.GetParamFromLength(double, double, out double)"/>: lengths
+        /// at the start or at the full length map to the domain ends; lengths outside the curve
+        /// give false with t at the start; any other length goes through toParam.
         /// </summary>
         internal static bool ParamFromLength(ICurve curve, double length, double curveLength, out double t, Func<double, double> toParam)
         {
             Interval domain = curve.Domain;
-            double tol = 1e-9 * Math.Abs(curveLength);
-            if (Math.Abs(length) <= tol)
+            if (Utility.AreEqual(length, 0.0, curveLength))
             {
                 t = domain.Low;
                 return true;
             }
 
-            if (Math.Abs(length - curveLength) <= tol)
+            if (Utility.AreEqual(length, curveLength, curveLength))
             {
                 t = domain.High;
                 return true;
