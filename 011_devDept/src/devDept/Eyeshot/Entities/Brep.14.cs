@@ -756,7 +756,7 @@ namespace devDept.Eyeshot.Entities
 
                                         Line l = new Line(UV.U, ints1.DomainV.Low, UV.U, ints1.DomainV.High);
                                         var crv = l.GetNurbsForm();
-                                        animCrv = crv.ConvertToTrimCurve(ints1.IsocurveV(UV.U));
+                                        animCrv = crv.CreateTrimCurve(ints1.IsocurveV(UV.U));
 
                                         pts = l1.IntersectCurveWithSurface(animCrv.Edge, ints2, null, diag, animCrv, ints1, null, null, null);
 
@@ -769,7 +769,7 @@ namespace devDept.Eyeshot.Entities
                                         {
                                             Line l2 = new Line(ints1.DomainU.Low, UV.V, ints1.DomainU.High, UV.V);
                                             var crv2 = l2.GetNurbsForm();
-                                            animCrv = crv2.ConvertToTrimCurve(ints1.IsocurveU(UV.V));
+                                            animCrv = crv2.CreateTrimCurve(ints1.IsocurveU(UV.V));
 
                                             pts = l1.IntersectCurveWithSurface(animCrv.Edge, ints2, null, diag, animCrv, ints1, null, null, null);
                                         }

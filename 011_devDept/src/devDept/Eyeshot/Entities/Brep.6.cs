@@ -42,7 +42,7 @@ namespace devDept.Eyeshot.Entities
 
 			Segment3D axV = new Segment3D(center, center + axis);
 			double arcLength;
-			Vector3D radial = curve.GetNurbsForm().GetRadialDirection(axV, out arcLength);
+			Vector3D radial = curve.GetNurbsForm().ComputeMaxDeviationDirection(axV, out arcLength);
 			Vector3D cross = Vector3D.Cross(axis, radial);
 			Point3D ccP = curve.StartPoint.ProjectTo(axV);
 			double d1 = Point3D.Distance(ccP, curve.StartPoint);
