@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// Methods for any curve: points about a given length apart (meshers and offsetting use them on
     /// the contours of a region) and splitting at a parameter.
     /// </summary>
-    public static class CurveExtensions
+    public static partial class CurveExtensions
     {
         /// <summary>
         /// Points along the curve, evenly stepped over its domain so that consecutive points are

@@ -69,15 +69,6 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         bool TrimBy(Point3D limit, bool flipSide);
 
-        /// <summary>The exact NURBS form of the curve, over the same domain.</summary>
-        Curve GetNurbsForm();
-
-        /// <summary>
-        /// The points where this curve meets another one (InterPoints holding the parameters on
-        /// both curves), with gaps up to maxGap taken as meeting.
-        /// </summary>
-        Point3D[] IntersectWith(ICurve other, double maxGap = 0.0, bool computeParameters = true);
-
         /// <summary>The parameter at the given arc length from the start; false when outside the curve.</summary>
         bool GetParamFromLength(double length, out double t);
 

@@ -1,31 +1,15 @@
 using System;
 using devDept.Geometry;
-using Utility = devDept.Geometry.Utility;
 
 namespace devDept.Eyeshot.Entities
 {
     public partial class CompositeCurve
     {
-        /// <summary>
-        /// The chain as one NURBS curve: the NURBS forms of its curves joined end to start, each
-        /// over its own stretch of the composite domain.
-        /// </summary>
-        public Curve GetNurbsForm()
-        {
-            return Curve.Merge(curveList, false);
-        }
-
         /// <inheritdoc/>
         public bool TrimBy(Point3D limit, bool flipSide)
         {
             ClosestPointTo(limit, out double t);
             return TrimAt(t, flipSide);
-        }
-
-        /// <inheritdoc/>
-        public Point3D[] IntersectWith(ICurve other, double maxGap = 0.0, bool computeParameters = true)
-        {
-            return CurveIntersection.Intersect(this, other, maxGap, computeParameters);
         }
 
         /// <inheritdoc/>

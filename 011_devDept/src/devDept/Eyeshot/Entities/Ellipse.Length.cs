@@ -1,32 +1,15 @@
 using System;
 using devDept.Geometry;
-using Utility = devDept.Geometry.Utility;
 
 namespace devDept.Eyeshot.Entities
 {
     public partial class Ellipse
     {
-        /// <summary>
-        /// The ellipse or elliptical arc as an exact rational quadratic NURBS curve over the same
-        /// domain: the affine image of the circle's form.
-        /// </summary>
-        public Curve GetNurbsForm()
-        {
-            Interval domain = Domain;
-            return CurveLength.ConicArc(plane, radiusX, radiusY, domain.t0, domain.t1);
-        }
-
         /// <inheritdoc/>
         public bool TrimBy(Point3D limit, bool flipSide)
         {
             ClosestPointTo(limit, out double t);
             return TrimAt(t, flipSide);
-        }
-
-        /// <inheritdoc/>
-        public Point3D[] IntersectWith(ICurve other, double maxGap = 0.0, bool computeParameters = true)
-        {
-            return CurveIntersection.Intersect(this, other, maxGap, computeParameters);
         }
 
         /// <inheritdoc/>
