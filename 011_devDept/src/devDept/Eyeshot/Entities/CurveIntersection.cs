@@ -17,8 +17,8 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         internal static Point3D[] Intersect(ICurve first, ICurve second, double maxGap, bool computeParameters)
         {
-            Curve n1 = first as Curve ?? first.GetNurbsForm();
-            Curve n2 = second as Curve ?? second.GetNurbsForm();
+            Curve n1 = first.GetNurbsForm();
+            Curve n2 = second.GetNurbsForm();
 
             n1.ControlBoundingBox(out Point3D min1, out Point3D max1);
             n2.ControlBoundingBox(out Point3D min2, out Point3D max2);
