@@ -249,8 +249,8 @@ namespace devDept.Eyeshot.Entities
 
 		internal void ClampEnds(bool startAt, bool endAt)
 		{
-			// Clamping both ends fails when the first and last inner knots coincide, using the
-			// domain length as the tolerance, because the result would have zero length.
+			// Clamping both ends fails when the first and last inner knots coincide (compared
+			// against the domain length), because the result would have zero length.
 			if (startAt &&
 				endAt &&
 				Utility.AreEqual(
@@ -294,7 +294,7 @@ namespace devDept.Eyeshot.Entities
 					if (acdr[i].Euclid.DistanceTo(acdr[i + 1].Euclid) / mn > 1.0e-12)
 					{
 						all_close = false;
-						_vertices = CurveSampler.ztw(this, data.Deviation, data.Angle);
+						_vertices = CurveSampler.SampleCurvePoints(this, data.Deviation, data.Angle);
 						break;
 					}
 				}
@@ -850,7 +850,7 @@ namespace devDept.Eyeshot.Entities
 				}
 				else
 				{
-					Point3D[] list3d = CurveSampler.ztw(offSubs[i].GetNurbsForm(), 0, Math.PI);
+					Point3D[] list3d = CurveSampler.SampleCurvePoints(offSubs[i].GetNurbsForm(), 0, Math.PI);
 					CollectValidSegments(amount, epsLc, list3d.Select(pt => pt.X).ToArray(), offSubs[i], curvesToJoinAll, planeNormal, new Region[] { }, new SegmentCallback(RequiresSubdivision));
 				}
 			}
@@ -943,7 +943,7 @@ namespace devDept.Eyeshot.Entities
 			if (curvesToJoin.Count <= 0)
 				return null;
 
-			List<ICurve> curvesToJoinMerged = Utility.CleanDuplicates(curvesToJoin).ToList();
+			List<ICurve> curvesToJoinMerged = UtilityEx.CleanDuplicates(curvesToJoin).ToList();
 			List<List<ICurve>> joined = new List<List<ICurve>>();
 
 			for (int i = 0; i < curvesToJoinMerged.Count; i++)
@@ -1001,7 +1001,7 @@ namespace devDept.Eyeshot.Entities
 			for (int i = 0; i < ret.Length; i++)
 			{
 				// Each chain that was joined end to start becomes one output curve.
-				ret[i] = Utility.SmartAdd(joined[i], false);
+				ret[i] = UtilityEx.SmartAdd(joined[i], false);
 			}
 
 			return ret;
