@@ -8,7 +8,7 @@ namespace devDept.Geometry
 	/// kind (cylinder, cone, sphere, torus, revolution, extrusion) or a NURBS surface.
 	/// </summary>
 	[Serializable]
-	public abstract class AnalyticSurf : ICloneable
+	public abstract partial class AnalyticSurf : ICloneable
 	{
 		/// <summary>Number of the surface in the model it belongs to.</summary>
 		public int Index { get; set; }
@@ -24,7 +24,7 @@ namespace devDept.Geometry
 
 	/// <summary>A plane.</summary>
 	[Serializable]
-	public class PlanarSurf : AnalyticSurf
+	public partial class PlanarSurf : AnalyticSurf
 	{
 		/// <summary>The plane; for the kinds derived from it, the frame they are placed in.</summary>
 		public Plane Plane;
@@ -54,7 +54,7 @@ namespace devDept.Geometry
 
 	/// <summary>A curve (the generatrix) revolved about the Z axis of the frame.</summary>
 	[Serializable]
-	public class RevolvedSurf : PlanarSurf
+	public partial class RevolvedSurf : PlanarSurf
 	{
 		/// <summary>The revolved curve.</summary>
 		public ICurve Generatrix;
@@ -87,7 +87,7 @@ namespace devDept.Geometry
 
 	/// <summary>A curve moved along a direction.</summary>
 	[Serializable]
-	public class TabulatedSurf : AnalyticSurf
+	public partial class TabulatedSurf : AnalyticSurf
 	{
 		/// <summary>The moved curve.</summary>
 		public ICurve Directrix;
@@ -110,7 +110,7 @@ namespace devDept.Geometry
 
 	/// <summary>A cylinder about the Z axis of the frame.</summary>
 	[Serializable]
-	public class CylindricalSurf : PlanarSurf
+	public partial class CylindricalSurf : PlanarSurf
 	{
 		/// <summary>Radius; for a cone, the one at the frame origin.</summary>
 		public double Radius;
@@ -133,7 +133,7 @@ namespace devDept.Geometry
 
 	/// <summary>A cone about the Z axis of the frame.</summary>
 	[Serializable]
-	public class ConicalSurf : CylindricalSurf
+	public partial class ConicalSurf : CylindricalSurf
 	{
 		/// <summary>Half-angle of the cone, in radians.</summary>
 		public double HalfAngle;
@@ -156,7 +156,7 @@ namespace devDept.Geometry
 
 	/// <summary>A sphere centred on the frame origin, its poles on the Z axis.</summary>
 	[Serializable]
-	public class SphericalSurf : CylindricalSurf
+	public partial class SphericalSurf : CylindricalSurf
 	{
 		public SphericalSurf(Plane plane, double radius, int index) : base(plane, radius, index)
 		{
@@ -175,7 +175,7 @@ namespace devDept.Geometry
 
 	/// <summary>A torus about the Z axis of the frame.</summary>
 	[Serializable]
-	public class ToroidalSurf : PlanarSurf
+	public partial class ToroidalSurf : PlanarSurf
 	{
 		/// <summary>Distance of the tube centre from the axis.</summary>
 		public double MajorRadius;
@@ -202,7 +202,7 @@ namespace devDept.Geometry
 
 	/// <summary>A NURBS surface given by its degrees, knot vectors and control points.</summary>
 	[Serializable]
-	public class NurbsSurf : AnalyticSurf
+	public partial class NurbsSurf : AnalyticSurf
 	{
 		public int DegreeU;
 		public double[] KnotVectorU;

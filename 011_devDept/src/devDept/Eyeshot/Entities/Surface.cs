@@ -24,7 +24,7 @@ namespace devDept.Eyeshot.Entities
 		/// A surface together with its copy whose domains are [0, 1] in both directions, and the
 		/// domains the copy was mapped from.
 		/// </summary>
-		public struct ReparamState
+		public partial struct ReparamState
 		{
 			public Surface OriginalSurface;
 			public Surface ReparametrizedSurface;
@@ -32,6 +32,9 @@ namespace devDept.Eyeshot.Entities
 			public Interval VInterval;
 			public bool transposed;
 			public bool reversed;
+
+			/// <summary>The analytic form of the face the surface belongs to.</summary>
+			public AnalyticSurf AnalyticSurface;
 		}
 
 		/// <summary>
@@ -110,48 +113,12 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>
-		/// Finds the parameters (u, v) of the surface point nearest to p: the nearest point of a
-		/// 16 x 16 grid over the domain, refined by Gauss-Newton steps on finite-difference
-		/// derivatives, kept inside the domain. True when that point is within tol of p.
+		/// Finds the parameters (u, v) of the surface point nearest to p (<see cref="PointInversion(Point3D, double, out double, out double)"/>).
+		/// True when that point is within tol of p.
 		/// </summary>
 		public bool Project(Point3D p, double tol, bool flag, out double u, out double v)
 		{
-			Interval du = DomainU, dv = DomainV;
-			const int n = 16;
-			u = du.Low;
-			v = dv.Low;
-			double best = double.MaxValue;
-			for (int i = 0; i <= n; i++)
-			{
-				for (int j = 0; j <= n; j++)
-				{
-					double su = du.Low + (du.High - du.Low) * i / n, sv = dv.Low + (dv.High - dv.Low) * j / n;
-					double d = Point3D.DistanceSquared(PointAt(su, sv), p);
-					if (d < best) { best = d; u = su; v = sv; }
-				}
-			}
-
-			double h = 1e-6 * Math.Max(du.High - du.Low, dv.High - dv.Low);
-			for (int it = 0; it < 30; it++)
-			{
-				Point3D s = PointAt(u, v);
-				double u0 = Math.Max(u - h, du.Low), u1 = Math.Min(u + h, du.High), v0 = Math.Max(v - h, dv.Low), v1 = Math.Min(v + h, dv.High);
-				Vector3D su = new Vector3D(PointAt(u0, v), PointAt(u1, v)) / (u1 - u0);
-				Vector3D sv = new Vector3D(PointAt(u, v0), PointAt(u, v1)) / (v1 - v0);
-				Vector3D r = new Vector3D(p, s);
-				double a11 = Vector3D.Dot(su, su), a12 = Vector3D.Dot(su, sv), a22 = Vector3D.Dot(sv, sv);
-				double b1 = -Vector3D.Dot(r, su), b2 = -Vector3D.Dot(r, sv);
-				double det = a11 * a22 - a12 * a12;
-				if (Math.Abs(det) < 1e-20)
-					break;
-				double stepU = (b1 * a22 - b2 * a12) / det, stepV = (a11 * b2 - a12 * b1) / det;
-				u = Math.Max(du.Low, Math.Min(du.High, u + stepU));
-				v = Math.Max(dv.Low, Math.Min(dv.High, v + stepV));
-				if (Math.Abs(stepU) < h && Math.Abs(stepV) < h)
-					break;
-			}
-
-			return Point3D.Distance(PointAt(u, v), p) <= tol;
+			return PointInversion(p, tol, out u, out v);
 		}
 
 		/// <summary>
