@@ -1,4 +1,5 @@
 using System;
+using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 
 namespace devDept.Geometry
