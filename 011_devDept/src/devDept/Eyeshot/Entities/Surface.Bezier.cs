@@ -9,6 +9,40 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>The cone holding every normal of the surface, set by <see cref="aesp"/>; null when none is known.</summary>
 		internal BoundingCone aejm;
 
+		/// <summary>The control points and their box, set by <see cref="aenj"/>; null until then.</summary>
+		internal ControlHull aeiz;
+
+		/// <summary>The control points of a surface, whose convex hull holds it, and their box.</summary>
+		internal sealed class ControlHull
+		{
+			private readonly Point3D[] points;
+			private readonly Point3D min, max;
+
+			internal ControlHull(Point3D[] points)
+			{
+				this.points = points;
+				Utility.ComputeBoundingBox(points, out min, out max);
+			}
+
+			/// <summary>The points; center is the middle of their box, min and max its corners.</summary>
+			internal Point3D[] aeso(out Point3D center, out Point3D boxMin, out Point3D boxMax)
+			{
+				center = new Point3D((min.X + max.X) / 2, (min.Y + max.Y) / 2, (min.Z + max.Z) / 2);
+				boxMin = min;
+				boxMax = max;
+				return points;
+			}
+		}
+
+		/// <summary>Sets <see cref="aeiz"/> from the control points.</summary>
+		internal void aenj()
+		{
+			List<Point3D> points = new List<Point3D>(aejc.Length);
+			foreach (Point4D cp in aejc)
+				points.Add(cp.Euclid);
+			aeiz = new ControlHull(points.ToArray());
+		}
+
 		/// <summary>
 		/// The surface cut at all its inner knots into Bezier patches (The NURBS Book, A5.7 by
 		/// repeated knot insertion), [U piece, V piece], each on its own part of the domain.
