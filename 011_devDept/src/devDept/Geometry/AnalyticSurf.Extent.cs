@@ -7,6 +7,9 @@ namespace devDept.Geometry
 {
 	public abstract partial class AnalyticSurf
 	{
+		/// <summary>Number given to the surface when the model is written out.</summary>
+		public TranslationIdentifier TranslationID { get; set; }
+
 		/// <summary>
 		/// Where the edges of the parameter rectangle (V start, V end, U start, U end) shrink to a
 		/// point, and whether that point is a pole the surface passes smoothly through.
@@ -153,6 +156,19 @@ namespace devDept.Geometry
 
 	public partial class NurbsSurf
 	{
+		/// <summary>Seam 0 at the start of U when closed along U, seam 1 at the start of V when closed along V.</summary>
+		internal override int SeamCount => 2;
+
+		internal override bool IsOnSeam(Point3D point, int index, double tolerance)
+		{
+			Surface surface = ToSurface();
+			if (index == 0 ? !surface.IsClosedU : !surface.IsClosedV)
+				return false;
+			Curve seam = index == 0 ? surface.IsocurveV(surface.DomainU.t0) : surface.IsocurveU(surface.DomainV.t0);
+			seam.ClosestPointTo(point, out double t);
+			return Point3D.Distance(seam.PointAt(t), point) <= tolerance;
+		}
+
 		/// <summary>Each edge of the control grid whose points all coincide.</summary>
 		internal override bool FindCollapsedEdges(Point3D[] points, bool[] poles)
 		{

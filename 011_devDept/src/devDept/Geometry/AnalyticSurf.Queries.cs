@@ -1,14 +1,10 @@
 using System;
-using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 
 namespace devDept.Geometry
 {
 	public abstract partial class AnalyticSurf
 	{
-		/// <summary>Number given to the surface when the model is written out.</summary>
-		public TranslationIdentifier TranslationID { get; set; }
-
 		/// <summary>Moves, turns or scales the surface.</summary>
 		public abstract void TransformBy(Transformation xform);
 
@@ -437,19 +433,6 @@ namespace devDept.Geometry
 				Surface surface = ToSurface();
 				return surface.IsClosedU || surface.IsClosedV;
 			}
-		}
-
-		/// <summary>Seam 0 at the start of U when closed along U, seam 1 at the start of V when closed along V.</summary>
-		internal override int SeamCount => 2;
-
-		internal override bool IsOnSeam(Point3D point, int index, double tolerance)
-		{
-			Surface surface = ToSurface();
-			if (index == 0 ? !surface.IsClosedU : !surface.IsClosedV)
-				return false;
-			Curve seam = index == 0 ? surface.IsocurveV(surface.DomainU.t0) : surface.IsocurveU(surface.DomainV.t0);
-			seam.ClosestPointTo(point, out double t);
-			return Point3D.Distance(seam.PointAt(t), point) <= tolerance;
 		}
 
 		/// <inheritdoc />
