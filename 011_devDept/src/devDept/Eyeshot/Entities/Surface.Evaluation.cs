@@ -175,6 +175,37 @@ namespace devDept.Eyeshot.Entities
 			PointInversion(point, 0, out s, out t);
 		}
 
+		/// <summary>The parameters (u, v) of the surface point nearest to point.</summary>
+		public void Project(Point3D point, out double u, out double v)
+		{
+			PointInversion(point, 0, out u, out v);
+		}
+
+		/// <summary>The parameters (uv.X, uv.Y) of the surface point nearest to point.</summary>
+		public void Project(Point3D point, out Point2D uv)
+		{
+			PointInversion(point, 0, out uv);
+		}
+
+		/// <summary>The point at (u, v), the first derivatives there and the unit normal.</summary>
+		public void PointAt(double u, double v, out Point3D point, out Vector3D derivativeU, out Vector3D derivativeV, out Vector3D normal)
+		{
+			Vector3D[,] ders = Evaluate(u, v, 1);
+			point = new Point3D(ders[0, 0].X, ders[0, 0].Y, ders[0, 0].Z);
+			derivativeU = ders[1, 0];
+			derivativeV = ders[0, 1];
+			normal = Vector3D.Cross(derivativeU, derivativeV);
+			normal.Normalize();
+		}
+
+		/// <summary>The box of the control points grown by offset on every side.</summary>
+		public void ControlBoundingBox(double offset, out Point3D min, out Point3D max)
+		{
+			ControlBoundingBox(out min, out max);
+			min = new Point3D(min.X - offset, min.Y - offset, min.Z - offset);
+			max = new Point3D(max.X + offset, max.Y + offset, max.Z + offset);
+		}
+
 		/// <summary>True when point lies on the surface within tolerance.</summary>
 		public bool ContainsPoint(Point3D point, double tolerance)
 		{

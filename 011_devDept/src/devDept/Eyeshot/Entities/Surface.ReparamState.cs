@@ -20,6 +20,9 @@ namespace devDept.Eyeshot.Entities
 			/// <inheritdoc cref="Original"/>
 			[UnscopedRef] internal ref Surface afbj => ref OriginalSurface;
 
+			/// <inheritdoc cref="Original"/>
+			[UnscopedRef] internal ref Surface source => ref OriginalSurface;
+
 			/// <summary>The copy on [0, 1] x [0, 1] (<see cref="ReparametrizedSurface"/>).</summary>
 			[UnscopedRef] public ref Surface Reparametrized => ref ReparametrizedSurface;
 
@@ -28,6 +31,9 @@ namespace devDept.Eyeshot.Entities
 
 			/// <inheritdoc cref="Reparametrized"/>
 			[UnscopedRef] internal ref Surface afbk => ref ReparametrizedSurface;
+
+			/// <inheritdoc cref="Reparametrized"/>
+			[UnscopedRef] internal ref Surface normalized => ref ReparametrizedSurface;
 
 			/// <summary>The U domain the copy was mapped from (<see cref="UInterval"/>).</summary>
 			[UnscopedRef] public ref Interval Δ1 => ref UInterval;
@@ -38,6 +44,9 @@ namespace devDept.Eyeshot.Entities
 			/// <inheritdoc cref="Δ1"/>
 			[UnscopedRef] internal ref Interval afbl => ref UInterval;
 
+			/// <inheritdoc cref="Δ1"/>
+			[UnscopedRef] internal ref Interval domainU => ref UInterval;
+
 			/// <summary>The V domain the copy was mapped from (<see cref="VInterval"/>).</summary>
 			[UnscopedRef] public ref Interval Δ2 => ref VInterval;
 
@@ -46,6 +55,9 @@ namespace devDept.Eyeshot.Entities
 
 			/// <inheritdoc cref="Δ2"/>
 			[UnscopedRef] internal ref Interval afbm => ref VInterval;
+
+			/// <inheritdoc cref="Δ2"/>
+			[UnscopedRef] internal ref Interval domainV => ref VInterval;
 
 			/// <summary>Whether U and V were exchanged (<see cref="transposed"/>).</summary>
 			[UnscopedRef] public ref bool __crvTransform => ref transposed;
