@@ -76,5 +76,26 @@ namespace Library.Tests
 			Assert.False(s.IsClosedU);
 			Assert.False(s.IsClosedV);
 		}
+
+		[Fact]
+		public void EnlargeCarriesTheSurfaceOnPastItsEnds()
+		{
+			Surface s = QuarterCylinder();
+			Point3D inside = s.PointAt(0.3, 0.6);
+			s.Enlarge(0.25);
+
+			Assert.Equal(-0.25, s.DomainU.t0, 12);
+			Assert.Equal(1.25, s.DomainU.t1, 12);
+			Assert.Equal(-0.25, s.DomainV.t0, 12);
+			Assert.True(Point3D.Distance(inside, s.PointAt(0.3, 0.6)) < 1e-12);
+
+			// The arc goes on round the same circle, the lines along Z go on straight.
+			foreach (double u in new[] { -0.25, -0.1, 1.1, 1.25 })
+			{
+				Point3D p = s.PointAt(u, 1.25);
+				Assert.Equal(2, Math.Sqrt(p.X * p.X + p.Y * p.Y), 9);
+				Assert.Equal(3.75, p.Z, 9);
+			}
+		}
 	}
 }
