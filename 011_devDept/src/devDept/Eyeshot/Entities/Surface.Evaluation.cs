@@ -103,7 +103,7 @@ namespace devDept.Eyeshot.Entities
 
 		/// <summary>
 		/// Finds the parameters (u, v) of the surface point nearest to p: the nearest point of a
-		/// grid over the domain (two samples a control point in each direction, at least 16),
+		/// grid over the domain (two samples a control point in each direction, 16 to 32),
 		/// refined by Newton steps on the true derivatives (The NURBS Book, 6.1). Steps that
 		/// leave the domain are wrapped on a closed direction and clamped on an open one. True
 		/// when the point found is within tol of p.
@@ -111,7 +111,7 @@ namespace devDept.Eyeshot.Entities
 		public bool PointInversion(Point3D p, double tol, out double u, out double v)
 		{
 			Interval domU = DomainU, domV = DomainV;
-			int nu = Math.Min(64, Math.Max(16, 2 * aexc())), nv = Math.Min(64, Math.Max(16, 2 * aexd()));
+			int nu = Math.Min(32, Math.Max(16, 2 * aexc())), nv = Math.Min(32, Math.Max(16, 2 * aexd()));
 			u = domU.t0;
 			v = domV.t0;
 			double best = double.MaxValue;
