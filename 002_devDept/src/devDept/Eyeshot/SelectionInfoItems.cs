@@ -426,6 +426,28 @@ namespace devDept.Eyeshot
             InitSubItemsArray(subItemsArray);
         }
 
+        /// <summary>
+        /// Selects or unselects the sub-item at index of the inner shellIndex - 1 (shell 0 is the owner's own list);
+        /// the owner's selection mode follows as in SelectionInfoSubItems.SetSubItemSelected.
+        /// </summary>
+        internal static void SetNestedSubItemSelected<T>(selectionFilterType filter, int shellIndex, int index, bool select, ISelectableSubItems owner, T[][] inners, List<SelectionInfoSubItemsArray> selectionInfo, Stack<BlockReference> parents) where T : class
+        {
+            if (inners == null || shellIndex < 1 || shellIndex > inners.Length)
+                throw new ArgumentOutOfRangeException(nameof(shellIndex));
+
+            if (index < 0 || index >= inners[shellIndex - 1].Length)
+                throw new ArgumentOutOfRangeException(nameof(index));
+
+            SelectionInfoSubItemsArray info = FindInstanceOrCreate(parents, (ISelectableItem)owner, null, selectionInfo, -1, inners);
+
+            info.SubItems[shellIndex - 1][index].SetSelected(select);
+
+            if (info.SubItems.Any(SelectionInfoSubItems.IsAnySelected))
+                owner.SelectionMode = filter;
+            else if (owner.SelectionMode == filter)
+                owner.SelectionMode = selectionFilterType.Entity;
+        }
+
         internal static bool HasFlagSet(SelectionInfo[][] this_, selectionStatusType flag)
         {
             if (this_ == null)

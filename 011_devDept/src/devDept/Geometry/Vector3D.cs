@@ -117,6 +117,28 @@ namespace devDept.Geometry
 			Z = -Z;
 		}
 
+		/// <summary>
+		/// Makes the vector perpendicular to v in place by removing its part along v; when it runs along v,
+		/// it becomes a perpendicular of v taken from the world axes.
+		/// </summary>
+		public void PerpendicularTo(Vector3D v)
+		{
+			double vv = v.X * v.X + v.Y * v.Y + v.Z * v.Z;
+			if (vv == 0)
+				return;
+			double k = (X * v.X + Y * v.Y + Z * v.Z) / vv;
+			X -= k * v.X;
+			Y -= k * v.Y;
+			Z -= k * v.Z;
+			if (X * X + Y * Y + Z * Z > 1e-24 * vv)
+				return;
+			Vector3D other = Math.Abs(v.X) < Math.Abs(v.Y) ? AxisX : AxisY;
+			Vector3D perp = Cross(v, other);
+			X = perp.X;
+			Y = perp.Y;
+			Z = perp.Z;
+		}
+
 		/// <summary>Transforms the vector in place, without the translation part.</summary>
 		public override void TransformBy(Transformation transformation)
 		{

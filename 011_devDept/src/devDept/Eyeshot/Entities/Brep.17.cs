@@ -76,13 +76,12 @@ namespace devDept.Eyeshot.Entities
 					bool isOpen = (trims[i].EdgeIndex == -2 ? true : false);
 					if (trims[i].EdgeIndex != -1 && !isOpen && edgeFaceMap.ContainsKey(trims[i].EdgeIndex) && edgeFaceMap[trims[i].EdgeIndex] != -1)
 					{
-						Brep.EdgePairFilter pairFilter = new Brep.EdgePairFilter();
-						pairFilter.EdgePair = new Tuple<int, int>(edgeFaceMap[trims[i].EdgeIndex], edgeIndex);
+						Tuple<int, int> edgePair = new Tuple<int, int>(edgeFaceMap[trims[i].EdgeIndex], edgeIndex);
 						// Each (face, edge) pair is queued only once, so each edge is inserted
 						// into a face's loops only once.
-						if (!pendingPairs.Exists(new Predicate<Tuple<int, int>>(pairFilter.MatchesPair)))
+						if (!pendingPairs.Exists((Tuple<int, int> t) => t.Item1 == edgePair.Item1 && t.Item2 == edgePair.Item2))
 						{
-							pendingPairs.Add(pairFilter.EdgePair);
+							pendingPairs.Add(edgePair);
 						}
 					}
 				}
@@ -295,9 +294,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			List<Surface> firstResults = new List<Surface>();
 			List<Surface> secondResults = new List<Surface>();
-			// The filter delegate is created once and stored in SurfaceCache.CachedSurface for
-			// later calls.
-			ssiFailureType failure = Surface.IntersectAndTrim(new List<Surface>() { target }, new List<Surface>() { surface }, tolerance, flip, false, true, false, firstResults, secondResults, Brep.SurfaceCache.CachedSurface ?? (Brep.SurfaceCache.CachedSurface = new Surface.TrimCurveFilter(Brep.RemoveBoundaryCurves)));
+			ssiFailureType failure = Surface.IntersectAndTrim(new List<Surface>() { target }, new List<Surface>() { surface }, tolerance, flip, false, true, false, firstResults, secondResults, Brep.RemoveBoundaryCurves);
 			if (failure != ssiFailureType.Success && failure != ssiFailureType.BoundaryProcessingFailed)
 			{
 				target.Untrim();

@@ -523,7 +523,7 @@ namespace devDept.Eyeshot.Entities
 					selected |= SelectionInfoSubItems.IsAnySelected(selInfo.SubItems, status);
 
 				if (InnerFacesSelectionInfo.Count > 0 && SelectionInfoItem.TryFindItemIn(parents, this, InnerFacesSelectionInfo, out SelectionInfoSubItemsArray selInfoArr))
-					selected |= SelectionInfoSubItemsArray.AnyRowFlagSet(selInfoArr.SubItems, status);
+					selected |= SelectionInfoSubItemsArray.HasFlagSet(selInfoArr.SubItems, status);
 			}
 
 			if ((SelectionMode & selectionFilterType.Edge) != 0 &&

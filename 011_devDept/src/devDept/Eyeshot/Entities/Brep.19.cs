@@ -327,7 +327,7 @@ namespace devDept.Eyeshot.Entities
 
         protected internal override void DrawHiddenLines(DrawParams data)
         {
-            if (data.viewportInternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.ObjectColor)
+            if (data.viewportInternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.EntityColor)
             {
                 // The flag is set only around the base call so faces ignore their own material or
                 // color just while hidden lines are drawn in object color; it must be reset
@@ -342,7 +342,7 @@ namespace devDept.Eyeshot.Entities
 
         protected internal override void DrawHiddenLinesFast(DrawParams data)
         {
-            if (data.viewportInternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.ObjectColor)
+            if (data.viewportInternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.EntityColor)
             {
                 onlyEverUseEntityColor = true;
                 base.DrawHiddenLinesFast(data);
@@ -520,9 +520,9 @@ namespace devDept.Eyeshot.Entities
             if (sii != null)
             {
                 // When a selection status is given, only the vertices carrying that flag are
-                // drawn, as highlighted points; with Undefined every vertex is drawn, split into
+                // drawn, as highlighted points; with None every vertex is drawn, split into
                 // selected and unselected.
-                if (data.SelectionStatus != selectionStatusType.Undefined)
+                if (data.SelectionStatus != selectionStatusType.None)
                 {
                     if (!data.ForceGray && data.Selected)
                     {
@@ -537,7 +537,7 @@ namespace devDept.Eyeshot.Entities
                 {
                     for (int i = 0; i < Vertices.Length; i++)
                     {
-                        if (sii.SubItems[i]._selectionStatus != selectionStatusType.Undefined)
+                        if (sii.SubItems[i].flags != selectionStatusType.None)
                             insideVertices.Add(Vertices[i]);
                         else
                             outsideVertices.Add(Vertices[i]);

@@ -126,7 +126,7 @@ namespace devDept.Eyeshot.Entities
                     }
                     else
                     {
-                        Mesh msh = face.ConvertToMesh(Mesh.natureType.PlasticGlossy, this, false, 1, null);
+                        Mesh msh = face.ConvertToMesh(Mesh.natureType.Smooth, this, false, 1, null);
 
                         AssignEdgeVisibility(face, msh);
                         lists.Add(new MeshBuffer(msh));
@@ -145,7 +145,7 @@ namespace devDept.Eyeshot.Entities
                     }
                 }
 
-                Mesh mesh = face.ConvertToMesh(Mesh.natureType.PlasticGlossy, this, false, 1, null);
+                Mesh mesh = face.ConvertToMesh(Mesh.natureType.Smooth, this, false, 1, null);
 
                 // Faces whose tessellation has no triangles are left out.
                 if (mesh.Triangles.Length > 0)
@@ -254,18 +254,18 @@ namespace devDept.Eyeshot.Entities
         {
             List<Mesh> meshes = new List<Mesh>(faceArray.Length);
 
-            AppendSilhouetteMeshes(faceArray, meshes, Mesh.natureType.PlasticGlossy, this,
-                silh, null, linearUnitsType.None, null);
+            AppendSilhouetteMeshes(faceArray, meshes, Mesh.natureType.Smooth, this,
+                silh, null, linearUnitsType.Unitless, null);
 
             foreach (Brep.Face[] innerFaces in inners)
             {
-                AppendSilhouetteMeshes(innerFaces, meshes, Mesh.natureType.PlasticGlossy, this,
-                silh, null, linearUnitsType.None, null);
+                AppendSilhouetteMeshes(innerFaces, meshes, Mesh.natureType.Smooth, this,
+                silh, null, linearUnitsType.Unitless, null);
             }
 
             if (meshes.Count == 0)
             {
-                return new Mesh(0, 0, Mesh.natureType.PlasticGlossy);
+                return new Mesh(0, 0, Mesh.natureType.Smooth);
             }
 
             try
@@ -293,7 +293,7 @@ namespace devDept.Eyeshot.Entities
             }
             catch (Exception)
             {
-                return new Mesh(0, 0, Mesh.natureType.PlasticGlossy);
+                return new Mesh(0, 0, Mesh.natureType.Smooth);
             }
         }
         
@@ -682,7 +682,7 @@ namespace devDept.Eyeshot.Entities
 
                     Point3D[] vertices = face.Tessellation.GetPoints();
                     IndexTriangle[] triangles = face.Tessellation.GetTriangles();
-                    var curMesh = Utility.CopyData(vertices, triangles, Mesh.natureType.Mapped, face.TextureOffsetU, face.TextureScaleU, face.TextureOffsetV,
+                    var curMesh = Utility.CopyData(vertices, triangles, Mesh.natureType.RichSmooth, face.TextureOffsetU, face.TextureScaleU, face.TextureOffsetV,
                         face.TextureScaleV, face.TextureRotationAngle, e, face.Color, false, face.MaterialName, null);
 
                     // A face colour overrides the per-vertex colours: every vertex becomes a
@@ -714,16 +714,16 @@ namespace devDept.Eyeshot.Entities
 
         internal override double[,] ToDoubleMatrix(double tol, double devFromNormal, BlockKeyedCollection blocks)
         {
-            // The mesh is built with PlasticFlat nature and the final argument set to true, the
+            // The mesh is built with Plain nature and the final argument set to true, the
             // same call WriteBlockData uses.
-            Mesh meshEq = ConvertToMesh(tol, devFromNormal, Mesh.natureType.PlasticFlat, true);
+            Mesh meshEq = ConvertToMesh(tol, devFromNormal, Mesh.natureType.Plain, true);
             return meshEq.BuildTriangleCoordinates(0, 0, blocks);
         }
 
         // Local control routines
         internal override void WriteBlockData(TextWriter tw, int key, double tol, double divFromNormal, BlockKeyedCollection blocks)
         {
-            Mesh meshEq = ConvertToMesh(tol, divFromNormal, Mesh.natureType.PlasticFlat, true);
+            Mesh meshEq = ConvertToMesh(tol, divFromNormal, Mesh.natureType.Plain, true);
             meshEq.Regen(0);
             meshEq.WriteTriangles(tw, key, 0, 0, blocks);
         }
@@ -739,17 +739,17 @@ namespace devDept.Eyeshot.Entities
                 // be supplied whenever MaterialName is set.
                 if (materials[MaterialName].Texture != null)
                 {
-                    msh = ConvertToMesh(toler, divFromNormal, Mesh.natureType.Mapped, true, 0, materials, unitsType);
+                    msh = ConvertToMesh(toler, divFromNormal, Mesh.natureType.RichSmooth, true, 0, materials, unitsType);
                 }
                 else
                 {
-                    msh = ConvertToMesh(toler, divFromNormal, Mesh.natureType.PlasticFlat, true);
+                    msh = ConvertToMesh(toler, divFromNormal, Mesh.natureType.Plain, true);
                 }
             }
             else // use solid color
             {
-                msh = ConvertToMesh(toler, divFromNormal, Mesh.natureType.PlasticFlatNoMaterial, true, 0,
-                                    null, linearUnitsType.None, GetColor(layers));
+                msh = ConvertToMesh(toler, divFromNormal, Mesh.natureType.ColorPlain, true, 0,
+                                    null, linearUnitsType.Unitless, GetColor(layers));
             }
             // Normals are rebuilt, averaged by angle, before the mesh is written.
             msh.NormalAveragingMode = Mesh.normalAveragingType.AveragedByAngle;

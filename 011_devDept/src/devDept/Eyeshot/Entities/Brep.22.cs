@@ -536,7 +536,7 @@ namespace devDept.Eyeshot.Entities
 				
 				if (edgeCurve.IsPlanar(chordLength * Utility.Sqrt2, out var plane))
 				{
-					var discr = Utility.Tessellate(edgeCurve); // Tessellate edge curve
+					var discr = Utility.Tessellate(edgeCurve, chordLength); // Tessellate edge curve
 
 					var Puv = new Point2D[discr.Length];
 
@@ -556,7 +556,7 @@ namespace devDept.Eyeshot.Entities
 
 					// Only the convex hull of the scaled points is triangulated, so concave parts
 					// of the curve are filled in.
-					Utility.Triangulate(Utility.ConvexHull2D(Puv).Vertices, null, true, false, out var pts2, out var triangles);
+					UtilityEx.Triangulate(UtilityEx.ConvexHull2D(Puv).Vertices, null, true, out var pts2, out var triangles);
 
 					var pts3 = new Point3D[pts2.Length];
 					for (var i = 0; i < pts2.Length; i++)
@@ -566,7 +566,7 @@ namespace devDept.Eyeshot.Entities
 				}
 				else
 				{
-					var discr = Utility.Tessellate(edgeCurve); // Tessellate edge curve
+					var discr = Utility.Tessellate(edgeCurve, chordLength); // Tessellate edge curve
 
 					var pO = Utility.GetBarycenter(discr);
 
@@ -579,7 +579,7 @@ namespace devDept.Eyeshot.Entities
 						discr[k] = pO + dirv * (1 + chordLength * Utility.Sqrt2);
 					}
 
-					return Utility.ConvexHull(discr, chordLength, false, true);
+					return UtilityEx.ConvexHull(discr, chordLength, false, true);
 				}
 				
 			} // end TessellateToMesh
@@ -978,7 +978,7 @@ namespace devDept.Eyeshot.Entities
 					var areaCenter = new Point3D();
 					var volumeCenter = new Point3D();
 
-					const Mesh.natureType nt = Mesh.natureType.Plastic;
+					const Mesh.natureType nt = Mesh.natureType.Smooth;
 					const bool dbs = false;
 					const float lm = 1f;
 					Color? col = null;

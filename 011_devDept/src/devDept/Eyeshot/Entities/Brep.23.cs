@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.Serialization;
+using devDept.Graphics;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -515,7 +516,7 @@ namespace devDept.Eyeshot.Entities
             {
                 if (m.TextureCoordsArray != null)
                 {
-                    IWorkspaceInternal p = ((IViewportInternal)a.Viewport).parent;
+                    IWorkspaceInternal p = (IWorkspaceInternal)((IViewportInternal)a.Viewport).parent;
 
                     VBOParamsTexture data = new VBOParamsTexture()
                     {

@@ -108,6 +108,9 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public int EdgeIndex { get; set; }
 
+        /// <inheritdoc/>
+        public bool FromBooleanIntersection { get; set; }
+
         /// <summary>
         /// The angular domain: [0, 2π] for a circle.
         /// </summary>

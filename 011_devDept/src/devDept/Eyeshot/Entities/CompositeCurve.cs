@@ -126,6 +126,9 @@ namespace devDept.Eyeshot.Entities
         public int EdgeIndex { get; set; }
 
         /// <inheritdoc/>
+        public bool FromBooleanIntersection { get; set; }
+
+        /// <inheritdoc/>
         public Point3D StartPoint
         {
             get { return curveList[0].StartPoint; }

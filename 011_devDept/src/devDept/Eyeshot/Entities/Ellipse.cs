@@ -102,6 +102,9 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public int EdgeIndex { get; set; }
 
+        /// <inheritdoc/>
+        public bool FromBooleanIntersection { get; set; }
+
         /// <summary>
         /// The parameter domain: [0, 2π] for a full ellipse.
         /// </summary>

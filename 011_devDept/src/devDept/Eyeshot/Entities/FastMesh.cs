@@ -28,6 +28,9 @@ namespace devDept.Eyeshot.Entities
         /// <summary>True when the arrays are expected to change after creation.</summary>
         public bool Dynamic;
 
+        /// <summary>Extents of the points in the owner's own space, kept by the owner once computed.</summary>
+        internal Point3D localMin, localMax;
+
         public FastMesh(float[] points, int[] triangles, float[] normals, bool dynamic)
         {
             PointArray = points;
@@ -187,6 +190,20 @@ namespace devDept.Eyeshot.Entities
             for (int i = 0; i < result.Length; i++)
                 result[i] = new Point3D(PointArray[3 * i], PointArray[3 * i + 1], PointArray[3 * i + 2]);
             return result;
+        }
+
+        /// <summary>
+        /// A Mesh of the given nature with these points and triangles; the mesh is already tessellated, so
+        /// deviation and angle are not used. With weld, coincident points are merged.
+        /// </summary>
+        public Mesh ConvertToMesh(double deviation, double angle, Mesh.natureType nature, bool weld)
+        {
+            Mesh mesh = new Mesh(nature);
+            mesh.Vertices = GetPoints();
+            mesh.Triangles = GetTriangles();
+            if (weld)
+                mesh.WeldQuadratic(0);
+            return mesh;
         }
 
         /// <summary>The triangles as IndexTriangle; an unindexed mesh gives one per three points.</summary>

@@ -33,6 +33,9 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Index of the edge this curve stands for in a solid, -1 when it stands for none.</summary>
         int EdgeIndex { get; set; }
 
+        /// <summary>True when the curve was made by the intersection of a boolean operation.</summary>
+        bool FromBooleanIntersection { get; set; }
+
         /// <summary>The length of the curve.</summary>
         double Length();
 

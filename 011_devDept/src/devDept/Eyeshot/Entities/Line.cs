@@ -87,6 +87,9 @@ namespace devDept.Eyeshot.Entities
         public int EdgeIndex { get; set; }
 
         /// <inheritdoc/>
+        public bool FromBooleanIntersection { get; set; }
+
+        /// <inheritdoc/>
         public Vector3D StartTangent
         {
             get { return UnitDirection(); }

@@ -63,6 +63,9 @@ namespace devDept.Eyeshot.Entities
         /// <inheritdoc/>
         public int EdgeIndex { get; set; }
 
+        /// <inheritdoc/>
+        public bool FromBooleanIntersection { get; set; }
+
         /// <summary>The position.</summary>
         public Point3D StartPoint
         {
