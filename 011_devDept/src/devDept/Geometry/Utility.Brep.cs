@@ -76,13 +76,12 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>
-		/// A segment through point along axis, turned by angle (radians) about an axis perpendicular to it,
+		/// A segment through point along the world axis, turned by angle (radians) about an axis perpendicular to it,
 		/// long enough in both directions to leave the box from boxMin to boxMax.
 		/// </summary>
-		internal static Segment3D GetRaySegment(Point3D point, Vector3D axis, Point3D boxMin, Point3D boxMax, double angle)
+		internal static Segment3D GetRaySegment(Point3D point, ProbeMode axis, Point3D boxMin, Point3D boxMax, double angle)
 		{
-			Vector3D dir = (Vector3D)axis.Clone();
-			dir.Normalize();
+			Vector3D dir = axis == ProbeMode.X ? Vector3D.AxisX : axis == ProbeMode.Y ? Vector3D.AxisY : Vector3D.AxisZ;
 			if (angle != 0)
 			{
 				Vector3D perp = Vector3D.Cross(dir, Vector3D.AxisZ);
@@ -124,6 +123,38 @@ namespace devDept.Geometry
 		{
 			curve.ClosestPointTo(point, out t);
 			return Point3D.Distance(curve.PointAt(t), point) <= tol;
+		}
+
+		/// <summary>
+		/// The 3x3 matrix that maps texture coordinates (u, v, 1): scaled by scaleU and scaleV, turned by rotation
+		/// (radians) and moved by offsetU and offsetV.
+		/// </summary>
+		internal static float[,] GetTransformationMatrix(float scaleU, float scaleV, float offsetU, float offsetV, float rotation)
+		{
+			float cos = (float)Math.Cos(rotation);
+			float sin = (float)Math.Sin(rotation);
+			return new float[,]
+			{
+				{ scaleU * cos, -scaleV * sin, offsetU },
+				{ scaleU * sin, scaleV * cos, offsetV },
+				{ 0, 0, 1 }
+			};
+		}
+
+		/// <summary>
+		/// Reverses the curve; with keepVertices the tessellation it already has is kept, in the new order.
+		/// </summary>
+		internal static void InvertIfNurbsCurve(ICurve curve, bool keepVertices)
+		{
+			Entity entity = (Entity)curve;
+			Point3D[] vertices = keepVertices ? entity.Vertices : null;
+			curve.Reverse();
+			if (vertices != null)
+			{
+				vertices = (Point3D[])vertices.Clone();
+				Array.Reverse(vertices);
+				entity.Vertices = vertices;
+			}
 		}
 
 		/// <summary>

@@ -793,7 +793,7 @@ namespace devDept.Eyeshot.Entities
 			Point3D centroid;
 			// Mass is derived from the tessellated volume and the material density converted into
 			// the requested units.
-			return Utility.CalculateMass(material, MaterialName, massUnits, linearUnits, GetVolume(out centroid), out convertedDensity);
+			return UtilityEx.ComputeMass(material, MaterialName, massUnits, linearUnits, GetVolume(out centroid), out convertedDensity);
 		}
 
 		Mesh[] GetFaceMeshes()

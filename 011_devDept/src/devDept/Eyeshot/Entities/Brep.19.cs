@@ -376,13 +376,13 @@ namespace devDept.Eyeshot.Entities
                     previousAmbient = data.RenderContext.CurrentMaterial.Ambient;
                     SetEntityColorForFace(data, overrideColor.Value);
                 }
-                data.RenderContext.Draw(graphicsData, primitiveType.TriangleList);
+                data.RenderContext.Draw(graphicsData);
                 if (overrideColor.HasValue)
                 {
                     data.RenderContext.SetColorWireframe(previousWireColor.Value);
-                    data.RenderContext.SetMaterialFrontDiffuse(previousFrontDiffuse.Value);
+                    data.RenderContext.SetMaterialFrontDiffuse(previousFrontDiffuse.Value, false);
                     data.RenderContext.SetMaterialBackDiffuse(previousBackDiffuse.Value);
-                    data.RenderContext.SetMaterialFrontAmbient(previousAmbient.Value);
+                    data.RenderContext.SetMaterialFrontAmbient(previousAmbient.Value, false);
                 }
             }
         }
@@ -391,7 +391,7 @@ namespace devDept.Eyeshot.Entities
             foreach ((EntityGraphicsData graphicsData, Color? overrideColor) in graphicsBuffers)
             {
                 if (!graphicsData.IsValid()) continue;
-                data.RenderContext.Draw(graphicsData, primitiveType.Undefined);
+                data.RenderContext.Draw(graphicsData);
             }
         }
 
@@ -430,7 +430,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         protected internal override void DrawWireframe(DrawParams data)
         {
-            if (!data.viewportInternal.parent.Wireframe.ShowEdges)
+            if (!((IWorkspaceInternal)data.viewportInternal.parent).Wireframe.ShowEdges)
             {
                 RenderContextBase renderContext = data.RenderContext;
                 // Alpha is forced to 255 so edges stay opaque even when the current wire color is
@@ -448,7 +448,7 @@ namespace devDept.Eyeshot.Entities
             if (data.ForceGray == false && data.ParentSelected == false && data.Selected && SelectionMode != selectionFilterType.Entity)
                 DrawSelectedEdges(data);
             else
-                data.RenderContext.Draw(graphicsData, primitiveType.Undefined);
+                data.RenderContext.Draw(graphicsData);
         }
 
         void DrawSelectedEdges(DrawParams data)
@@ -619,13 +619,13 @@ namespace devDept.Eyeshot.Entities
 
             // Any mode other than Default draws silhouettes with the edge thickness instead of the
             // silhouette thickness.
-            if (SilhouettesDrawingMode is not silhouetteDrawingModeType.Default)
+            if (SilhouettesDrawingMode is not silhouettesDrawingType.Standard)
                 weigth = data.EdgeThickness;
 
             if (data.Selected && FlagsHelper.IsSet(SelectionMode, selectionFilterType.Entity))
                 weigth *= data.SelectionLineWeightScaleFactor;
 
-            SetSilhouettesLineWidth(data, weigth);
+            SetLineWeight(data.RenderContext, weigth);
         }
         #endregion SetLineWeightForSilhouettes
 
@@ -639,7 +639,7 @@ namespace devDept.Eyeshot.Entities
             // is shared with other entities.
             var storeSkipBorderEdges = data.SkipBorderEdges;
 
-            if (SilhouettesDrawingMode is not silhouetteDrawingModeType.Default)
+            if (SilhouettesDrawingMode is not silhouettesDrawingType.Standard)
                 data.SkipBorderEdges = true;
 
             HiddenLinesView.DrawSilhouetteEdges(this, data);

@@ -965,10 +965,10 @@ namespace devDept.Eyeshot.Entities
 					sb.AppendLine("Color " + Color);
 
 				if (FaceData != null)
-					sb.AppendLine($"-User data-----------"+Environment.NewLine+$"  {FaceData.ToString()}");
+					sb.AppendLine($"-User data-----------"+System.Environment.NewLine+$"  {FaceData.ToString()}");
 
 				if (materialName != null)
-					sb.AppendLine($"-Materials------------"+Environment.NewLine+$"  {materialName}");
+					sb.AppendLine($"-Materials------------"+System.Environment.NewLine+$"  {materialName}");
 
 				if (Tessellation != null)
 				{

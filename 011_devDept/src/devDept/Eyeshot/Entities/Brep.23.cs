@@ -42,7 +42,7 @@ namespace devDept.Eyeshot.Entities
             {
                 if (this.Tessellation == null)
                 {
-                    throw new EyeshotException(EyeshotText.Tessellation);
+                    throw new EyeshotException(Geometry.Utility.Tr(nameof(Tessellation)));
                 }
 
                 Mesh m = new Mesh(0, 0, meshNature);
@@ -61,10 +61,10 @@ namespace devDept.Eyeshot.Entities
                         // point.
                         m.WeldAtReferenceCenter(false, this.Surface is Geometry.ConicalSurf || this.Surface is Geometry.SphericalSurf, false);
 
-                        // Clearing both adjacency caches and rebuilding the edges is needed
-                        // because welding changed the vertex indices they referred to.
+                        // Clearing the adjacency cache and rebuilding the edges is needed
+                        // because welding changed the vertex indices they referred to (a Mesh
+                        // keeps no quad adjacency).
                         m.AdjacencyCounts = null; // To update triangle adjacency.
-                        m.polygonAdjacency = null;  // To update quad adjacency.
                         m.ComputeEdges();           // To update edges.
                     }
 
@@ -98,7 +98,7 @@ namespace devDept.Eyeshot.Entities
 
                         if (keepVertices)
                         {
-                            curve = (ICurve)Geometry.Utility.Clone(entity);
+                            curve = (ICurve)entity.CloneWithTessellation();
                         }
                         else
                         {
@@ -358,7 +358,7 @@ namespace devDept.Eyeshot.Entities
             {
                 if (this.Parametric == null)
                 {
-                    throw new EyeshotException(EyeshotText.Tessellation);
+                    throw new EyeshotException(Geometry.Utility.Tr(nameof(Tessellation)));
                 }
 
                 int n = Parametric.Length;

@@ -291,8 +291,8 @@ namespace devDept.Eyeshot.Entities
 			devDept.Geometry.booleanFailureType result;
 			Dictionary<int, List<int>> EdgeIndexByVertices = new Dictionary<int, List<int>>();
 			List<int> facesToFill = new List<int>();
-			List<Edge> thisEdges = Edges.Select(x => x.Clone()).ToList(); // copy of all edges from the Brep to be subdivided
-			List<Point3D> thisVertices = Vertices.Select(x => x.Clone()).ToList();
+			List<Edge> thisEdges = Edges.Select(x => (Edge)x.Clone()).ToList(); // copy of all edges from the Brep to be subdivided
+			List<Point3D> thisVertices = Vertices.Select(x => (Point3D)x.Clone()).ToList();
 
 			var inverseAssociation_newEdgesToParentEdges = new Dictionary<int, int>();
 			var inverseAssociation_newToParentAssociation = new Dictionary<int, int>();

@@ -7,6 +7,8 @@ using devDept.Geometry;
 
 namespace devDept.Eyeshot.Entities
 {
+    using booleanFailureType = devDept.Geometry.booleanFailureType;
+
     public partial class Brep : Entity
     {
         public partial class Face : ISerializable, ICloneable
