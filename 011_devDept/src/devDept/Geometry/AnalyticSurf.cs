@@ -175,7 +175,7 @@ namespace devDept.Geometry
 
 	/// <summary>A torus about the Z axis of the frame.</summary>
 	[Serializable]
-	public class ToroidalSurf : PlanarSurf
+	public partial class ToroidalSurf : PlanarSurf
 	{
 		/// <summary>Distance of the tube centre from the axis.</summary>
 		public double MajorRadius;
@@ -202,7 +202,7 @@ namespace devDept.Geometry
 
 	/// <summary>A NURBS surface given by its degrees, knot vectors and control points.</summary>
 	[Serializable]
-	public class NurbsSurf : AnalyticSurf
+	public partial class NurbsSurf : AnalyticSurf
 	{
 		public int DegreeU;
 		public double[] KnotVectorU;

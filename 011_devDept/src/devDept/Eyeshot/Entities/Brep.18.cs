@@ -1000,8 +1000,6 @@ namespace devDept.Eyeshot.Entities
 		{
 			InitGraphicsData(data.RenderContext);
 
-			InitDrawTessellation();
-
 			foreach (Edge item in Edges)
 			{
 				((Entity)item.Curve).Compile(data);

@@ -462,17 +462,9 @@ namespace devDept.Eyeshot.Entities
             }
             set
             {
-                // The two cached values are cleared only when the mode really changes, so they are
-                // rebuilt for the new mode.
-                bool drawingModeDifferent = SilhouettesDrawingMode != value;
-
+                // The silhouette meshes are built from the faces on each request, so the new mode
+                // holds from the next one.
                 silhouettesDrawingMode = value;
-
-                if (drawingModeDifferent)
-                {
-                    acqn = null;
-                    acqo = null;
-                }
             }
         }
         #endregion
@@ -682,7 +674,7 @@ namespace devDept.Eyeshot.Entities
 
                     Point3D[] vertices = face.Tessellation.GetPoints();
                     IndexTriangle[] triangles = face.Tessellation.GetTriangles();
-                    var curMesh = Utility.CopyData(vertices, triangles, Mesh.natureType.RichSmooth, face.TextureOffsetU, face.TextureScaleU, face.TextureOffsetV,
+                    var curMesh = Utility.tessellationToMesh(vertices, triangles, Mesh.natureType.RichSmooth, face.TextureOffsetU, face.TextureScaleU, face.TextureOffsetV,
                         face.TextureScaleV, face.TextureRotationAngle, e, face.Color, false, face.MaterialName, null);
 
                     // A face colour overrides the per-vertex colours: every vertex becomes a
@@ -899,7 +891,7 @@ namespace devDept.Eyeshot.Entities
 
                     for (int j = 0; j < tmpCrv.Vertices.Length - 1; j++)
                     {
-                        if (Utility.SegmentIntersectScreenPolygon(tmpCrv.Vertices[j], tmpCrv.Vertices[j + 1], data))
+                        if (UtilityEx.IsSegmentInScreenPolygon(tmpCrv.Vertices[j], tmpCrv.Vertices[j + 1], data))
                         {
                             data.ForceSkipLeafAdd = false;
                             AddSelectedItemLeaf(data);
@@ -916,7 +908,7 @@ namespace devDept.Eyeshot.Entities
 
                     for (int j = 0; j < tmpCrv.Vertices.Length - 1; j++)
                     {
-                        if (Utility.SegmentIntersectScreenPolygon(data.Transformation * tmpCrv.Vertices[j], data.Transformation * tmpCrv.Vertices[j + 1], data))
+                        if (UtilityEx.IsSegmentInScreenPolygon(data.Transformation * tmpCrv.Vertices[j], data.Transformation * tmpCrv.Vertices[j + 1], data))
                         {
                             data.ForceSkipLeafAdd = false;
                             AddSelectedItemLeaf(data);

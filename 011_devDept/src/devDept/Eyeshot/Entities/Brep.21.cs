@@ -296,7 +296,7 @@ namespace devDept.Eyeshot.Entities {
 
               Text t2 = new Text(Plane.XY, trimcurve.PointAt(trimcurve.Domain.Mid), trimcurve.EdgeIndex.ToString(), s1 / 20, Text.alignmentType.MiddleCenter);
               // The text is regenerated here so that BoxSize is valid for the offset that follows.
-              t2.Regen(new RegenParams(0.1, document));
+              t2.Regen(new RegenParams(0.1) { Document = document });
 
               // Rotating the mid-point tangent by PI/2 about Z gives the in-plane normal. The edge
               // label is pushed off the curve by its own largest box dimension, to the side that

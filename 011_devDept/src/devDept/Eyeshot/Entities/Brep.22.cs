@@ -16,6 +16,14 @@ namespace devDept.Eyeshot.Entities
 	{
 		private sealed partial class RevolveAddSketchState
 		{
+			// Start and sweep angle, axis and center of the revolution, and the solid whose merge
+			// tolerance the revolved regions take.
+			internal double Angle;
+			internal double EndAngle;
+			internal Vector3D abya;
+			internal Point3D abyb;
+			internal Brep abyc;
+
 			internal Brep Revolve(Region region)
 			{
 				return region.RevolveAsBrep(Angle, EndAngle, abya, abyb, abyc.mergeTolerance);
@@ -992,7 +1000,7 @@ namespace devDept.Eyeshot.Entities
 
 					sb.AppendLine();
 					sb.AppendLine();
-					sb.AppendLine("***"+Translation.TranslationProperties.geometricalProperties+"***");
+					sb.AppendLine("***" + Utility.Tr("geometricalProperties") + "***");
 					sb.AppendLine("-Data----------------");
 					sb.AppendLine("Units " + linearUnits.ToString().ToLower());
 					sb.AppendLine("Mass " + massUnits.ToString().ToLower());

@@ -140,7 +140,7 @@ namespace devDept.Eyeshot.Entities
 				// Reversing the traversal order alone is not enough: each edge must also flip its
 				// Sense so the start and end vertices still chain, e.g. [(3,true),(7,false)]
 				// becomes [(7,true),(3,false)].
-				OrientedEdge[] newSegments = Segments.Reverse().ToArray();
+				OrientedEdge[] newSegments = Enumerable.Reverse(Segments).ToArray();
 
 				for (int edge = 0; edge < newSegments.Length; edge++)
 					// inverse of the oriented edge is not the opposite edge, but the sense is reversed, as below.
@@ -763,7 +763,7 @@ namespace devDept.Eyeshot.Entities
 
 				if (plane == null)
 				{
-					throw new EyeshotException(Config.EyeshotSpecificConvertErrorMessage("018"));
+					throw new EyeshotException(Utility.Tr("018"));
 				}
 
 				// The origin is moved to the projection of the world origin onto the plane, so it

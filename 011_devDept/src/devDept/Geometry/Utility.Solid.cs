@@ -158,6 +158,33 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>
+		/// A mesh of the given nature on the tessellation of a face, with the face's material and color (the
+		/// parent's color when the face has none) and, unless skipEdges, its edges. The texture offsets, scales
+		/// and rotation place the face's texture; the points carry no texture coordinates, so they are not used
+		/// here.
+		/// </summary>
+		internal static Mesh tessellationToMesh(Point3D[] points, IndexTriangle[] triangles, Mesh.natureType nature, float textureOffsetU, float textureScaleU,
+			float textureOffsetV, float textureScaleV, float textureRotationAngle, Entity parent, Color? color, bool skipEdges, string materialName, Color? parentColor)
+		{
+			Mesh mesh = new Mesh(nature);
+			mesh.Vertices = points;
+			mesh.Triangles = triangles;
+			mesh.MaterialName = materialName;
+
+			Color? meshColor = color ?? parentColor;
+			if (meshColor.HasValue)
+			{
+				mesh.Color = meshColor.Value;
+				mesh.ColorMethod = colorMethodType.byEntity;
+			}
+
+			if (!skipEdges)
+				mesh.ComputeEdges();
+
+			return mesh;
+		}
+
+		/// <summary>
 		/// The points of the curve tessellated with the given chordal deviation; the curve itself is not changed.
 		/// </summary>
 		internal static Point3D[] Tessellate(ICurve curve, double deviation)
