@@ -1141,7 +1141,7 @@ namespace devDept.Eyeshot
                     return materialName;
                 }
 
-                protected set
+                protected internal set
                 {
                     materialName = value;
                 }

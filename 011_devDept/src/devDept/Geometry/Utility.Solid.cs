@@ -119,6 +119,40 @@ namespace devDept.Geometry
 			return -1;
 		}
 
+		/// <summary>
+		/// How the second curve overlaps the first: Identical on the same path, intersectWithFirst when the first
+		/// lies along a part of the second, intersectWithFirstExtended when the second lies along a part of the
+		/// first, scisiIntersectionPerStranieri when each has one end on the other, Conjunct otherwise.
+		/// </summary>
+		internal static ctf coincidenceTest(ICurve first, ICurve second)
+		{
+			double tol = TOL6 * Math.Max(1, Math.Max(first.Length(), second.Length()));
+
+			bool firstStartOn = LiesOn(second, first.StartPoint, tol, out _);
+			bool firstEndOn = LiesOn(second, first.EndPoint, tol, out _);
+			bool secondStartOn = LiesOn(first, second.StartPoint, tol, out _);
+			bool secondEndOn = LiesOn(first, second.EndPoint, tol, out _);
+			bool firstMidOn = LiesOn(second, first.PointAt(first.Domain.Mid), tol, out _);
+			bool secondMidOn = LiesOn(first, second.PointAt(second.Domain.Mid), tol, out _);
+
+			if (firstStartOn && firstEndOn && secondStartOn && secondEndOn)
+				return firstMidOn && secondMidOn ? ctf.Identical : ctf.Conjunct;
+
+			if (firstStartOn && firstEndOn && firstMidOn)
+				return ctf.intersectWithFirst;
+
+			if (secondStartOn && secondEndOn && secondMidOn)
+				return ctf.intersectWithFirstExtended;
+
+			// One end of each on the other: an overlap when those two ends are apart, a touch when they meet.
+			Point3D firstEnd = firstStartOn ? first.StartPoint : firstEndOn ? first.EndPoint : null;
+			Point3D secondEnd = secondStartOn ? second.StartPoint : secondEndOn ? second.EndPoint : null;
+			if (firstEnd != null && secondEnd != null && Point3D.Distance(firstEnd, secondEnd) > tol)
+				return ctf.scisiIntersectionPerStranieri;
+
+			return ctf.Conjunct;
+		}
+
 		private static bool LiesOn(ICurve curve, Point3D point, double tol, out double t)
 		{
 			curve.ClosestPointTo(point, out t);

@@ -3,6 +3,9 @@ namespace devDept.Eyeshot
     /// <summary>The display mode settings a workspace hands to the library's drawing code.</summary>
     internal interface IDisplayModeSettings
     {
+        /// <summary>Whether the edges of faces are drawn.</summary>
+        bool ShowEdges { get; }
+
         /// <summary>Whether the inner wires of faces are shown.</summary>
         bool ShowInternalWires { get; }
     }

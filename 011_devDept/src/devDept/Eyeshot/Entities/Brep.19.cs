@@ -209,7 +209,7 @@ namespace devDept.Eyeshot.Entities
         {
             // The returned value is the position of this instance's record in EdgesSelectionInfo,
             // not an edge index; removing it drops the selection of every edge for that instance.
-            int edgeIndex = SelectedItemBase.FindItemInSelectedItemsCollection(new SelectionInfoSubItems(parents, this), EdgesSelectionInfo);
+            int edgeIndex = SelectedItemBase.IndexOfItem(new SelectionInfoSubItems(parents, this), EdgesSelectionInfo);
 
             if (edgeIndex >= 0)
             {
@@ -257,7 +257,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Clears selection of vertices for the item found in parents.</summary>
         public void ClearVerticesSelection(Stack<BlockReference> parents)
         {
-            int vertexIndex = SelectedItemBase.FindItemInSelectedItemsCollection(new SelectionInfoSubItems(parents, this), VerticesSelectionInfo);
+            int vertexIndex = SelectedItemBase.IndexOfItem(new SelectionInfoSubItems(parents, this), VerticesSelectionInfo);
 
             if (vertexIndex >= 0)
             {

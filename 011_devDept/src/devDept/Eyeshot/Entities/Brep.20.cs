@@ -741,7 +741,7 @@ namespace devDept.Eyeshot.Entities
             else // use solid color
             {
                 msh = ConvertToMesh(toler, divFromNormal, Mesh.natureType.ColorPlain, true, 0,
-                                    null, linearUnitsType.Unitless, GetColor(layers));
+                                    null, linearUnitsType.Unitless, GetColor(null, layers, null));
             }
             // Normals are rebuilt, averaged by angle, before the mesh is written.
             msh.NormalAveragingMode = Mesh.normalAveragingType.AveragedByAngle;

@@ -848,7 +848,7 @@ namespace devDept.Eyeshot.Entities
                         Region faceTrim = f.Parametric[0].Trimming;
 
                         // the point is not on the edge of the curve (inside or on it)
-                        if (faceTrim.IsPointInside(projPoint) && !faceTrim.IsPointOnContour(new Geometry.Point3D(projPoint.X, projPoint.Y, 0), tol))
+                        if (faceTrim.IsPointInside(new Geometry.Point3D(projPoint.X, projPoint.Y, 0)) && !faceTrim.IsPointOnContour(new Geometry.Point3D(projPoint.X, projPoint.Y, 0), tol))
                         {
                             coincidentContours = true;
 
@@ -967,7 +967,7 @@ namespace devDept.Eyeshot.Entities
                 foreach (Geometry.Point2D p in points)
                 {
                     // the point is not on the edge of the curve (inside or on it)
-                    if (faceTrim.IsPointInside(p) && !faceTrim.IsPointOnContour(new Geometry.Point3D(p.X, p.Y), tol))
+                    if (faceTrim.IsPointInside(new Geometry.Point3D(p.X, p.Y)) && !faceTrim.IsPointOnContour(new Geometry.Point3D(p.X, p.Y), tol))
                     {
                         coincidentContours = true;
 

@@ -238,7 +238,11 @@ namespace devDept.Geometry
         {
             intersectWithFirst,
             intersectWithFirstExtended,
-            scisiIntersectionPerStranieri
+            scisiIntersectionPerStranieri,
+            /// <summary>The two curves run over the same path (nothing to split).</summary>
+            Identical,
+            /// <summary>The two curves share no stretch of path (at most an end point).</summary>
+            Conjunct
         }
     }
 }

@@ -437,7 +437,7 @@ namespace devDept.Eyeshot.Entities
 			if (!localActivationSurface.IsClosedU && !localActivationSurface.IsClosedV ||
 				!localActivationSurface.splitPeriodicSurfacesByPeriod(curvesActed, true, surfBase) && surfBase.Count == 0)
 			{
-				var regions = Utility.DetectRegionsFromContours(Utility.GetConnectedCurves(curvesActed, rebuildTolerance), rebuildTolerance, Plane.XY, false);
+				var regions = UtilityEx.DetectRegionsFromContours(Utility.GetConnectedCurves(curvesActed, rebuildTolerance), rebuildTolerance, Plane.XY, false);
 				if (regions.Length != 0)
 				{
 					surfBase = new List<Surface>(regions.Length);
@@ -795,7 +795,7 @@ namespace devDept.Eyeshot.Entities
 				srcPts[u] = localMin;
 				srcPts[u + trns.Count] = localMax;
 			}
-			Utility.BoundingBox(srcPts, out Point3D boxMin, out Point3D boxMax);
+			ComputeBoundingBox(srcPts, out Point3D boxMin, out Point3D boxMax);
 			var coverPlaneTolerance = new Size3D(boxMin, boxMax).Diagonal * Utility.nonUniformTolerance;
 
 			if (trns.Count <= 1) return true;
@@ -824,7 +824,7 @@ namespace devDept.Eyeshot.Entities
 				var nn = Utility.coincidenceTest(og, io);
 
 				// Identical curves are both moved to the output and the next reference is taken.
-				if (nn == Utility.Coincidence.Identical)
+				if (nn == Utility.ctf.Identical)
 				{
 					vtrns.Add(og);
 					vtg.Add(pg);
@@ -853,7 +853,7 @@ namespace devDept.Eyeshot.Entities
 						xg = tpEmit[0]; tpEmit.RemoveAt(0);
 					}
 				}
-				else if (nn == Utility.Coincidence.Conjunct && tarIndex < trns.Count - 1)
+				else if (nn == Utility.ctf.Conjunct && tarIndex < trns.Count - 1)
 				{
 					tarIndex++;
 				}
@@ -866,7 +866,7 @@ namespace devDept.Eyeshot.Entities
 						tp.RemoveAt(tarIndex);
 						tarIndex = 0;
 					}
-					else if (nn != Utility.Coincidence.Conjunct)
+					else if (nn != Utility.ctf.Conjunct)
 					{
 						trns.AddRange(vtrns);
 						tg.AddRange(vtg);
