@@ -178,7 +178,7 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>Diagonalizes the symmetric matrix a by rotations; the eigenvectors end in the columns of v.</summary>
-		private static void Jacobi(double[,] a, double[,] v)
+		internal static void Jacobi(double[,] a, double[,] v)
 		{
 			for (int sweep = 0; sweep < 50; sweep++)
 			{

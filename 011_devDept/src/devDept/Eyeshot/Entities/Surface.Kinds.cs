@@ -157,7 +157,7 @@ namespace devDept.Eyeshot.Entities
 
 	/// <summary>Revolved surface of an arc whose centre is off the axis.</summary>
 	[Serializable]
-	public class ToroidalSurface : RevolvedSurface
+	public partial class ToroidalSurface : RevolvedSurface
 	{
 		/// <summary>Distance of the arc centre from the axis.</summary>
 		public double MajorRadius;
