@@ -437,7 +437,7 @@ namespace devDept.Eyeshot.Entities
 			if (!localActivationSurface.IsClosedU && !localActivationSurface.IsClosedV ||
 				!localActivationSurface.splitPeriodicSurfacesByPeriod(curvesActed, true, surfBase) && surfBase.Count == 0)
 			{
-				var regions = UtilityEx.DetectRegionsFromContours(Utility.GetConnectedCurves(curvesActed, rebuildTolerance), rebuildTolerance, Plane.XY, false);
+				var regions = Utility.DetectRegionsFromContours(Utility.GetConnectedCurves(curvesActed, rebuildTolerance), rebuildTolerance, Plane.XY, false);
 				if (regions.Length != 0)
 				{
 					surfBase = new List<Surface>(regions.Length);
