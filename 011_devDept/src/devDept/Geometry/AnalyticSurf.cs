@@ -133,7 +133,7 @@ namespace devDept.Geometry
 
 	/// <summary>A cone about the Z axis of the frame.</summary>
 	[Serializable]
-	public class ConicalSurf : CylindricalSurf
+	public partial class ConicalSurf : CylindricalSurf
 	{
 		/// <summary>Half-angle of the cone, in radians.</summary>
 		public double HalfAngle;
