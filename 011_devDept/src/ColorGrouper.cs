@@ -18,13 +18,13 @@ internal sealed class ColorGrouper
 
     public void AddToGroup(ColorItem item)
     {
-        string key = item.Attributes.Color != null ? item.Attributes.Color.ToString() : StringResources.GetString(923200425);
+        string key = item.SourceFace.Color != null ? item.SourceFace.Color.ToString() : StringResources.GetString(923200425);
         if (!groupIndex.ContainsKey(key))
         {
             // The stored index is the group's position in Groups, so groups must never be removed
             // or reordered.
             groupIndex[key] = Groups.Count;
-            Color? color = item.Attributes.Color ?? default(Color?);
+            Color? color = item.SourceFace.Color ?? default(Color?);
             Color? groupColor = color;
             Groups.Add(new ValueTuple<List<ColorItem>, Color?>(new List<ColorItem>(), groupColor));
         }

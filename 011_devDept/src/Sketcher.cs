@@ -342,7 +342,7 @@ internal sealed class TriangleMeshBuilder
 		int textureCount = -1;
 		for (int n = 0; n < count; n++)
 		{
-			FastMesh mesh = source[n].Mesh;
+			FastMesh mesh = source[n].SourceMesh;
 			pointOffsets[n] = pointCount;
 			triangleOffsets[n] = triangleCount;
 			normalOffsets[n] = normalCount;
@@ -369,8 +369,8 @@ internal sealed class TriangleMeshBuilder
 		{
 			ColorItem item = source[v];
 
-			float[] points = item.Mesh.PointArray;
-			float[] itemNormals = item.Mesh.NormalArray ?? new float[] { };
+			float[] points = item.SourceMesh.PointArray;
+			float[] itemNormals = item.SourceMesh.NormalArray ?? new float[] { };
 
 			int pointLength = points.Length;
 			int pointOffset = pointOffsets[v];
@@ -379,12 +379,12 @@ internal sealed class TriangleMeshBuilder
 			Array.Copy(points, 0, allVertices, pointOffset, pointLength);
 			Array.Copy(itemNormals, 0, allNormals, normalOffset, normalLength);
 
-			if (textureCount != -1 && item.Mesh.TextureCoordsArray != null)
+			if (textureCount != -1 && item.SourceMesh.TextureCoordsArray != null)
 			{
-				float[] coords = item.Mesh.TextureCoordsArray;
+				float[] coords = item.SourceMesh.TextureCoordsArray;
 
-				float scaleU = item.Material.TextureScaleU;
-				float scaleV = item.Material.TextureScaleV;
+				float scaleU = item.SourceFace.TextureScaleU;
+				float scaleV = item.SourceFace.TextureScaleV;
 				if (textureScale != null)
 				{
 					// A global texture scale divides the per-material scale; a value of 2 halves
@@ -393,7 +393,7 @@ internal sealed class TriangleMeshBuilder
 					scaleV /= textureScale.Value;
 				}
 
-				float[,] transform = Utility.GetTransformationMatrix(scaleU, scaleV, item.Material.TextureOffsetU, item.Material.TextureOffsetV, item.Material.TextureRotationAngle);
+				float[,] transform = Utility.GetTransformationMatrix(scaleU, scaleV, item.SourceFace.TextureOffsetU, item.SourceFace.TextureOffsetV, item.SourceFace.TextureRotationAngle);
 				int c = 0;
 				while (c < coords.Length)
 				{
@@ -404,7 +404,7 @@ internal sealed class TriangleMeshBuilder
 				}
 			}
 
-			triangles = item.Mesh.TriangleArray;
+			triangles = item.SourceMesh.TriangleArray;
 
 			int triangleLength = triangles.Length;
 			// Points are stored as x,y,z floats, so a float offset of 30 is a vertex offset of 10;
