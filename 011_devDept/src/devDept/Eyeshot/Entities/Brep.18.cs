@@ -523,7 +523,7 @@ namespace devDept.Eyeshot.Entities
 					selected |= SelectionInfoSubItems.IsAnySelected(selInfo.SubItems, status);
 
 				if (InnerFacesSelectionInfo.Count > 0 && SelectionInfoItem.TryFindItemIn(parents, this, InnerFacesSelectionInfo, out SelectionInfoSubItemsArray selInfoArr))
-					selected |= SelectionInfoSubItemsArray.AnyRowFlagSet(selInfoArr.SubItems, status);
+					selected |= SelectionInfoSubItemsArray.HasFlagSet(selInfoArr.SubItems, status);
 			}
 
 			if ((SelectionMode & selectionFilterType.Edge) != 0 &&
@@ -793,7 +793,7 @@ namespace devDept.Eyeshot.Entities
 			Point3D centroid;
 			// Mass is derived from the tessellated volume and the material density converted into
 			// the requested units.
-			return Utility.CalculateMass(material, MaterialName, massUnits, linearUnits, GetVolume(out centroid), out convertedDensity);
+			return UtilityEx.ComputeMass(material, MaterialName, massUnits, linearUnits, GetVolume(out centroid), out convertedDensity);
 		}
 
 		Mesh[] GetFaceMeshes()
@@ -999,8 +999,6 @@ namespace devDept.Eyeshot.Entities
 		public override void Compile(CompileParams data)
 		{
 			InitGraphicsData(data.RenderContext);
-
-			InitDrawTessellation();
 
 			foreach (Edge item in Edges)
 			{

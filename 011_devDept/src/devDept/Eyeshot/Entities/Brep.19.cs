@@ -209,7 +209,7 @@ namespace devDept.Eyeshot.Entities
         {
             // The returned value is the position of this instance's record in EdgesSelectionInfo,
             // not an edge index; removing it drops the selection of every edge for that instance.
-            int edgeIndex = SelectedItemBase.FindItemInSelectedItemsCollection(new SelectionInfoSubItems(parents, this), EdgesSelectionInfo);
+            int edgeIndex = SelectedItemBase.IndexOfItem(new SelectionInfoSubItems(parents, this), EdgesSelectionInfo);
 
             if (edgeIndex >= 0)
             {
@@ -257,7 +257,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Clears selection of vertices for the item found in parents.</summary>
         public void ClearVerticesSelection(Stack<BlockReference> parents)
         {
-            int vertexIndex = SelectedItemBase.FindItemInSelectedItemsCollection(new SelectionInfoSubItems(parents, this), VerticesSelectionInfo);
+            int vertexIndex = SelectedItemBase.IndexOfItem(new SelectionInfoSubItems(parents, this), VerticesSelectionInfo);
 
             if (vertexIndex >= 0)
             {
@@ -327,7 +327,7 @@ namespace devDept.Eyeshot.Entities
 
         protected internal override void DrawHiddenLines(DrawParams data)
         {
-            if (data.viewportInternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.ObjectColor)
+            if (data.viewportInternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.EntityColor)
             {
                 // The flag is set only around the base call so faces ignore their own material or
                 // color just while hidden lines are drawn in object color; it must be reset
@@ -342,7 +342,7 @@ namespace devDept.Eyeshot.Entities
 
         protected internal override void DrawHiddenLinesFast(DrawParams data)
         {
-            if (data.viewportInternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.ObjectColor)
+            if (data.viewportInternal.parent.HiddenLines.ColorMethod == hiddenLinesColorMethodType.EntityColor)
             {
                 onlyEverUseEntityColor = true;
                 base.DrawHiddenLinesFast(data);
@@ -376,13 +376,13 @@ namespace devDept.Eyeshot.Entities
                     previousAmbient = data.RenderContext.CurrentMaterial.Ambient;
                     SetEntityColorForFace(data, overrideColor.Value);
                 }
-                data.RenderContext.Draw(graphicsData, primitiveType.TriangleList);
+                data.RenderContext.Draw(graphicsData);
                 if (overrideColor.HasValue)
                 {
                     data.RenderContext.SetColorWireframe(previousWireColor.Value);
-                    data.RenderContext.SetMaterialFrontDiffuse(previousFrontDiffuse.Value);
+                    data.RenderContext.SetMaterialFrontDiffuse(previousFrontDiffuse.Value, false);
                     data.RenderContext.SetMaterialBackDiffuse(previousBackDiffuse.Value);
-                    data.RenderContext.SetMaterialFrontAmbient(previousAmbient.Value);
+                    data.RenderContext.SetMaterialFrontAmbient(previousAmbient.Value, false);
                 }
             }
         }
@@ -391,7 +391,7 @@ namespace devDept.Eyeshot.Entities
             foreach ((EntityGraphicsData graphicsData, Color? overrideColor) in graphicsBuffers)
             {
                 if (!graphicsData.IsValid()) continue;
-                data.RenderContext.Draw(graphicsData, primitiveType.Undefined);
+                data.RenderContext.Draw(graphicsData);
             }
         }
 
@@ -430,7 +430,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         protected internal override void DrawWireframe(DrawParams data)
         {
-            if (!data.viewportInternal.parent.Wireframe.ShowEdges)
+            if (!((IWorkspaceInternal)data.viewportInternal.parent).Wireframe.ShowEdges)
             {
                 RenderContextBase renderContext = data.RenderContext;
                 // Alpha is forced to 255 so edges stay opaque even when the current wire color is
@@ -448,7 +448,7 @@ namespace devDept.Eyeshot.Entities
             if (data.ForceGray == false && data.ParentSelected == false && data.Selected && SelectionMode != selectionFilterType.Entity)
                 DrawSelectedEdges(data);
             else
-                data.RenderContext.Draw(graphicsData, primitiveType.Undefined);
+                data.RenderContext.Draw(graphicsData);
         }
 
         void DrawSelectedEdges(DrawParams data)
@@ -520,9 +520,9 @@ namespace devDept.Eyeshot.Entities
             if (sii != null)
             {
                 // When a selection status is given, only the vertices carrying that flag are
-                // drawn, as highlighted points; with Undefined every vertex is drawn, split into
+                // drawn, as highlighted points; with None every vertex is drawn, split into
                 // selected and unselected.
-                if (data.SelectionStatus != selectionStatusType.Undefined)
+                if (data.SelectionStatus != selectionStatusType.None)
                 {
                     if (!data.ForceGray && data.Selected)
                     {
@@ -537,7 +537,7 @@ namespace devDept.Eyeshot.Entities
                 {
                     for (int i = 0; i < Vertices.Length; i++)
                     {
-                        if (sii.SubItems[i]._selectionStatus != selectionStatusType.Undefined)
+                        if (sii.SubItems[i].flags != selectionStatusType.None)
                             insideVertices.Add(Vertices[i]);
                         else
                             outsideVertices.Add(Vertices[i]);
@@ -619,13 +619,13 @@ namespace devDept.Eyeshot.Entities
 
             // Any mode other than Default draws silhouettes with the edge thickness instead of the
             // silhouette thickness.
-            if (SilhouettesDrawingMode is not silhouetteDrawingModeType.Default)
+            if (SilhouettesDrawingMode is not silhouettesDrawingType.Standard)
                 weigth = data.EdgeThickness;
 
             if (data.Selected && FlagsHelper.IsSet(SelectionMode, selectionFilterType.Entity))
                 weigth *= data.SelectionLineWeightScaleFactor;
 
-            SetSilhouettesLineWidth(data, weigth);
+            SetLineWeight(data.RenderContext, weigth);
         }
         #endregion SetLineWeightForSilhouettes
 
@@ -639,7 +639,7 @@ namespace devDept.Eyeshot.Entities
             // is shared with other entities.
             var storeSkipBorderEdges = data.SkipBorderEdges;
 
-            if (SilhouettesDrawingMode is not silhouetteDrawingModeType.Default)
+            if (SilhouettesDrawingMode is not silhouettesDrawingType.Standard)
                 data.SkipBorderEdges = true;
 
             HiddenLinesView.DrawSilhouetteEdges(this, data);

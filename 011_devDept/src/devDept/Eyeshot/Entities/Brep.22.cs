@@ -16,6 +16,14 @@ namespace devDept.Eyeshot.Entities
 	{
 		private sealed partial class RevolveAddSketchState
 		{
+			// Start and sweep angle, axis and center of the revolution, and the solid whose merge
+			// tolerance the revolved regions take.
+			internal double Angle;
+			internal double EndAngle;
+			internal Vector3D abya;
+			internal Point3D abyb;
+			internal Brep abyc;
+
 			internal Brep Revolve(Region region)
 			{
 				return region.RevolveAsBrep(Angle, EndAngle, abya, abyb, abyc.mergeTolerance);
@@ -536,7 +544,7 @@ namespace devDept.Eyeshot.Entities
 				
 				if (edgeCurve.IsPlanar(chordLength * Utility.Sqrt2, out var plane))
 				{
-					var discr = Utility.Tessellate(edgeCurve); // Tessellate edge curve
+					var discr = Utility.Tessellate(edgeCurve, chordLength); // Tessellate edge curve
 
 					var Puv = new Point2D[discr.Length];
 
@@ -556,7 +564,7 @@ namespace devDept.Eyeshot.Entities
 
 					// Only the convex hull of the scaled points is triangulated, so concave parts
 					// of the curve are filled in.
-					Utility.Triangulate(Utility.ConvexHull2D(Puv).Vertices, null, true, false, out var pts2, out var triangles);
+					UtilityEx.Triangulate(UtilityEx.ConvexHull2D(Puv).Vertices, null, true, out var pts2, out var triangles);
 
 					var pts3 = new Point3D[pts2.Length];
 					for (var i = 0; i < pts2.Length; i++)
@@ -566,7 +574,7 @@ namespace devDept.Eyeshot.Entities
 				}
 				else
 				{
-					var discr = Utility.Tessellate(edgeCurve); // Tessellate edge curve
+					var discr = Utility.Tessellate(edgeCurve, chordLength); // Tessellate edge curve
 
 					var pO = Utility.GetBarycenter(discr);
 
@@ -579,7 +587,7 @@ namespace devDept.Eyeshot.Entities
 						discr[k] = pO + dirv * (1 + chordLength * Utility.Sqrt2);
 					}
 
-					return Utility.ConvexHull(discr, chordLength, false, true);
+					return UtilityEx.ConvexHull(discr, chordLength, false, true);
 				}
 				
 			} // end TessellateToMesh
@@ -965,10 +973,10 @@ namespace devDept.Eyeshot.Entities
 					sb.AppendLine("Color " + Color);
 
 				if (FaceData != null)
-					sb.AppendLine($"-User data-----------"+Environment.NewLine+$"  {FaceData.ToString()}");
+					sb.AppendLine($"-User data-----------"+System.Environment.NewLine+$"  {FaceData.ToString()}");
 
 				if (materialName != null)
-					sb.AppendLine($"-Materials------------"+Environment.NewLine+$"  {materialName}");
+					sb.AppendLine($"-Materials------------"+System.Environment.NewLine+$"  {materialName}");
 
 				if (Tessellation != null)
 				{
@@ -978,7 +986,7 @@ namespace devDept.Eyeshot.Entities
 					var areaCenter = new Point3D();
 					var volumeCenter = new Point3D();
 
-					const Mesh.natureType nt = Mesh.natureType.Plastic;
+					const Mesh.natureType nt = Mesh.natureType.Smooth;
 					const bool dbs = false;
 					const float lm = 1f;
 					Color? col = null;
@@ -992,7 +1000,7 @@ namespace devDept.Eyeshot.Entities
 
 					sb.AppendLine();
 					sb.AppendLine();
-					sb.AppendLine("***"+Translation.TranslationProperties.geometricalProperties+"***");
+					sb.AppendLine("***" + Utility.Tr("geometricalProperties") + "***");
 					sb.AppendLine("-Data----------------");
 					sb.AppendLine("Units " + linearUnits.ToString().ToLower());
 					sb.AppendLine("Mass " + massUnits.ToString().ToLower());

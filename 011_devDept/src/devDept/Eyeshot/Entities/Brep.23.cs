@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.Serialization;
+using devDept.Graphics;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -41,7 +42,7 @@ namespace devDept.Eyeshot.Entities
             {
                 if (this.Tessellation == null)
                 {
-                    throw new EyeshotException(EyeshotText.Tessellation);
+                    throw new EyeshotException(Geometry.Utility.Tr(nameof(Tessellation)));
                 }
 
                 Mesh m = new Mesh(0, 0, meshNature);
@@ -60,10 +61,10 @@ namespace devDept.Eyeshot.Entities
                         // point.
                         m.WeldAtReferenceCenter(false, this.Surface is Geometry.ConicalSurf || this.Surface is Geometry.SphericalSurf, false);
 
-                        // Clearing both adjacency caches and rebuilding the edges is needed
-                        // because welding changed the vertex indices they referred to.
+                        // Clearing the adjacency cache and rebuilding the edges is needed
+                        // because welding changed the vertex indices they referred to (a Mesh
+                        // keeps no quad adjacency).
                         m.AdjacencyCounts = null; // To update triangle adjacency.
-                        m.polygonAdjacency = null;  // To update quad adjacency.
                         m.ComputeEdges();           // To update edges.
                     }
 
@@ -97,7 +98,7 @@ namespace devDept.Eyeshot.Entities
 
                         if (keepVertices)
                         {
-                            curve = (ICurve)Geometry.Utility.Clone(entity);
+                            curve = (ICurve)entity.CloneWithTessellation();
                         }
                         else
                         {
@@ -357,7 +358,7 @@ namespace devDept.Eyeshot.Entities
             {
                 if (this.Parametric == null)
                 {
-                    throw new EyeshotException(EyeshotText.Tessellation);
+                    throw new EyeshotException(Geometry.Utility.Tr(nameof(Tessellation)));
                 }
 
                 int n = Parametric.Length;
@@ -515,7 +516,7 @@ namespace devDept.Eyeshot.Entities
             {
                 if (m.TextureCoordsArray != null)
                 {
-                    IWorkspaceInternal p = ((IViewportInternal)a.Viewport).parent;
+                    IWorkspaceInternal p = (IWorkspaceInternal)((IViewportInternal)a.Viewport).parent;
 
                     VBOParamsTexture data = new VBOParamsTexture()
                     {
@@ -847,7 +848,7 @@ namespace devDept.Eyeshot.Entities
                         Region faceTrim = f.Parametric[0].Trimming;
 
                         // the point is not on the edge of the curve (inside or on it)
-                        if (faceTrim.IsPointInside(projPoint) && !faceTrim.IsPointOnContour(new Geometry.Point3D(projPoint.X, projPoint.Y, 0), tol))
+                        if (faceTrim.IsPointInside(new Geometry.Point3D(projPoint.X, projPoint.Y, 0)) && !faceTrim.IsPointOnContour(new Geometry.Point3D(projPoint.X, projPoint.Y, 0), tol))
                         {
                             coincidentContours = true;
 
@@ -966,7 +967,7 @@ namespace devDept.Eyeshot.Entities
                 foreach (Geometry.Point2D p in points)
                 {
                     // the point is not on the edge of the curve (inside or on it)
-                    if (faceTrim.IsPointInside(p) && !faceTrim.IsPointOnContour(new Geometry.Point3D(p.X, p.Y), tol))
+                    if (faceTrim.IsPointInside(new Geometry.Point3D(p.X, p.Y)) && !faceTrim.IsPointOnContour(new Geometry.Point3D(p.X, p.Y), tol))
                     {
                         coincidentContours = true;
 

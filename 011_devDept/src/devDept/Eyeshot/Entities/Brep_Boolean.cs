@@ -291,8 +291,8 @@ namespace devDept.Eyeshot.Entities
 			devDept.Geometry.booleanFailureType result;
 			Dictionary<int, List<int>> EdgeIndexByVertices = new Dictionary<int, List<int>>();
 			List<int> facesToFill = new List<int>();
-			List<Edge> thisEdges = Edges.Select(x => x.Clone()).ToList(); // copy of all edges from the Brep to be subdivided
-			List<Point3D> thisVertices = Vertices.Select(x => x.Clone()).ToList();
+			List<Edge> thisEdges = Edges.Select(x => (Edge)x.Clone()).ToList(); // copy of all edges from the Brep to be subdivided
+			List<Point3D> thisVertices = Vertices.Select(x => (Point3D)x.Clone()).ToList();
 
 			var inverseAssociation_newEdgesToParentEdges = new Dictionary<int, int>();
 			var inverseAssociation_newToParentAssociation = new Dictionary<int, int>();
@@ -795,7 +795,7 @@ namespace devDept.Eyeshot.Entities
 				srcPts[u] = localMin;
 				srcPts[u + trns.Count] = localMax;
 			}
-			Utility.BoundingBox(srcPts, out Point3D boxMin, out Point3D boxMax);
+			ComputeBoundingBox(srcPts, out Point3D boxMin, out Point3D boxMax);
 			var coverPlaneTolerance = new Size3D(boxMin, boxMax).Diagonal * Utility.nonUniformTolerance;
 
 			if (trns.Count <= 1) return true;
@@ -824,7 +824,7 @@ namespace devDept.Eyeshot.Entities
 				var nn = Utility.coincidenceTest(og, io);
 
 				// Identical curves are both moved to the output and the next reference is taken.
-				if (nn == Utility.Coincidence.Identical)
+				if (nn == Utility.ctf.Identical)
 				{
 					vtrns.Add(og);
 					vtg.Add(pg);
@@ -853,7 +853,7 @@ namespace devDept.Eyeshot.Entities
 						xg = tpEmit[0]; tpEmit.RemoveAt(0);
 					}
 				}
-				else if (nn == Utility.Coincidence.Conjunct && tarIndex < trns.Count - 1)
+				else if (nn == Utility.ctf.Conjunct && tarIndex < trns.Count - 1)
 				{
 					tarIndex++;
 				}
@@ -866,7 +866,7 @@ namespace devDept.Eyeshot.Entities
 						tp.RemoveAt(tarIndex);
 						tarIndex = 0;
 					}
-					else if (nn != Utility.Coincidence.Conjunct)
+					else if (nn != Utility.ctf.Conjunct)
 					{
 						trns.AddRange(vtrns);
 						tg.AddRange(vtg);

@@ -7,6 +7,8 @@ using devDept.Geometry;
 
 namespace devDept.Eyeshot.Entities
 {
+    using booleanFailureType = devDept.Geometry.booleanFailureType;
+
     public partial class Brep : Entity
     {
         public partial class Face : ISerializable, ICloneable
@@ -496,7 +498,7 @@ namespace devDept.Eyeshot.Entities
                             if (!trim.FromBooleanIntersection)
                                 continue;
 
-                            trim.SourceFace = new FaceKey { FaceIndex = faceIndex };
+                            trim.ContourInfo = new FaceKey { FaceIndex = faceIndex };
                             ICurve edgeCurve = trim.Edge;
                             Point3D start = edgeCurve.StartPoint;
                             Point3D end = edgeCurve.EndPoint;

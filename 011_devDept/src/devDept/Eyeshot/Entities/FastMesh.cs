@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// indices per triangle (null when the points are listed triangle by triangle), x, y, z per
     /// normal, and optionally u, v per point or r, g, b per point.
     /// </summary>
-    public class FastMesh : Entity
+    public partial class FastMesh : Entity
     {
         /// <summary>Point coordinates, x, y, z per point.</summary>
         public float[] PointArray;
@@ -27,6 +27,9 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>True when the arrays are expected to change after creation.</summary>
         public bool Dynamic;
+
+        /// <summary>Extents of the points in the owner's own space, kept by the owner once computed.</summary>
+        internal Point3D localMin, localMax;
 
         public FastMesh(float[] points, int[] triangles, float[] normals, bool dynamic)
         {
