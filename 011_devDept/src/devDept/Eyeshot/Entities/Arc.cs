@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// to the end angle (radians, measured from the plane X axis).
     /// </summary>
     [Serializable]
-    public class Arc : Circle
+    public partial class Arc : Circle
     {
         private double startAngle;
         private double endAngle;

@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Entities
                 {
 					if (!(face.Surface is ToroidalSurf ts && IsTorusOutsideBox(ts, boxMin, boxMax)))
                     {
-						if (!(face.Surface is RevolvedSurf rs && !devDept.Geometry.Utility.IsLine(rs.Generatrix)))
+						if (!(face.Surface is RevolvedSurf rs && !devDept.Geometry.UtilityEx.IsLine(rs.Generatrix)))
                         {
 							if (!(face.Surface is NurbsSurf ns && ns.DegreeU > 1 && ns.DegreeV > 1))
                             {
@@ -70,7 +70,7 @@ namespace devDept.Eyeshot.Entities
 					}
 				}
 
-				ICurve[] orientedTrimLoops = face.GetOrientedTrimLoops(edgeItems, keepIndividualCurves: true);
+				ICurve[] orientedTrimLoops = face.GetOrientedTrimLoops(edgeItems, true);
 				Surface cutter;
 				// The untrimmed surface is tested first; if its control box fits, no trimmed part
 				// can leave the box either and the face is skipped.
@@ -141,7 +141,7 @@ namespace devDept.Eyeshot.Entities
 
 							for (int i = 0; i < array3.Length; i++)
 							{
-								((TrimCurve)array3[i]).Edge.GetTightBBox(out var vector6, out var vector7);
+								((TrimCurve)array3[i]).Edge.GetNurbsForm().GetTightBBox(out var vector6, out var vector7);
 
 								ExpandBox(ref boxMin, ref boxMax, vector6, vector7);
 							}
@@ -363,7 +363,7 @@ namespace devDept.Eyeshot.Entities
 								Array.Reverse(array);
 								foreach (ICurve item in array)
 								{
-									Utility.alvm(item, keepPosition: false);
+									Utility.InvertIfNurbsCurve(item, false);
 								}
 							}
 
@@ -378,10 +378,10 @@ namespace devDept.Eyeshot.Entities
 						}
 					}
 
-					ICurve[] orientedTrimLoops = face.GetOrientedTrimLoops(edgeItems, keepIndividualCurves: true);
+					ICurve[] orientedTrimLoops = face.GetOrientedTrimLoops(edgeItems, true);
 					if (orientedTrimLoops.Length != 0)
 					{
-						bool flag = Utility.alup(orientedTrimLoops[0], ((PlanarSurf)face.Surface).Plane);
+						bool flag = UtilityEx.IsCurveClockwiseOnPlane(((PlanarSurf)face.Surface).Plane, orientedTrimLoops[0]);
 
 						// The outer loop and the face sense must agree; when they do not, the face
 						// sense is flipped and its cached parametric surfaces are dropped so they
@@ -397,7 +397,7 @@ namespace devDept.Eyeshot.Entities
 						// a hole that agrees with it gets its loop sense flipped.
 						for (int l = 1; l < orientedTrimLoops.Length; l++)
 						{
-							bool flag2 = Utility.alup(orientedTrimLoops[l], ((PlanarSurf)face.Surface).Plane);
+							bool flag2 = UtilityEx.IsCurveClockwiseOnPlane(((PlanarSurf)face.Surface).Plane, orientedTrimLoops[l]);
 
 							if ((!flag2 && face.Sense) || (flag2 && !face.Sense))
 							{
@@ -409,7 +409,7 @@ namespace devDept.Eyeshot.Entities
 				}
 				else if (!(face.Surface is ToroidalSurf) && !(face.Surface is SphericalSurf) && !IsPoleCap(face))
 				{
-					ICurve[] orientedTrimLoops2 = face.GetOrientedTrimLoops(edgeItems, keepIndividualCurves: true);
+					ICurve[] orientedTrimLoops2 = face.GetOrientedTrimLoops(edgeItems, true);
 					// Curved faces are checked only when they have a single trim loop.
 					if (orientedTrimLoops2.Length == 1)
 					{
@@ -491,7 +491,7 @@ namespace devDept.Eyeshot.Entities
 							Curve nurbsForm2 = edge4.GetNurbsForm();
 							// Curves are split at their discontinuities so that each kink is
 							// counted as a join angle instead of being lost inside a curve.
-							ICurve[] array4 = nurbsForm2.SplitAtDiscontinuities(deepSplit: true);
+							ICurve[] array4 = nurbsForm2.SplitAtDiscontinuities(true);
 							ICurve[] array5 = array4;
 							int k = 0;
 
@@ -594,7 +594,7 @@ namespace devDept.Eyeshot.Entities
 					// An arc whose sweep changes by more than ten percent after extending to its
 					// vertices is put back, because the projection has most likely picked a point
 					// on the wrong part of the circle.
-					double ratio = arc.Angle.Length / original.Angle.Length;
+					double ratio = arc.Domain.Length / original.Domain.Length;
 
 					if (ratio > 1.1 || ratio < 0.9)
 					{
@@ -604,7 +604,7 @@ namespace devDept.Eyeshot.Entities
 				else if (curve is Curve curve2)
 				{
 					curve2.RemoveStartEndNearbyControlPoints();
-					curve2.acim(3.1101767270538954);
+					curve2.RemoveStartEndFoldedControlPoints(3.1101767270538954);
 
 					// The first control point is moved onto the start vertex; with more than three
 					// control points its neighbour is moved by the same amount so the tangent
@@ -679,7 +679,7 @@ namespace devDept.Eyeshot.Entities
 			int num;
 			// The curve is sampled and the tangent change between consecutive samples is added up
 			// as a signed angle around the surface normal.
-			Point3D[] array = CurveSampler.ztw(nurbsForm, 0.0, Math.PI / 2.0);
+			Point3D[] array = CurveSampler.SampleCurvePoints(nurbsForm, 0.0, Math.PI / 2.0);
 			turn = 0.0;
 			Vector3D vector = nurbsForm.StartTangent;
 			Vector3D vector5;
@@ -791,7 +791,7 @@ namespace devDept.Eyeshot.Entities
 				return surface.Normal(point, out dirU, out dirV);
 			}
 
-			return ((NurbsSurf)surface).alpp(point, nurbsSurface, out dirU, out dirV);
+			return NormalOnNurbsCopy(point, nurbsSurface, out dirU, out dirV);
 		}
 
 		private void CopyTrimmedSurfaces(Brep target)
@@ -918,7 +918,7 @@ namespace devDept.Eyeshot.Entities
 				plane.Flip();
 			}
 
-			booleanFailureType booleanFailureType = brep.IntersectWithSurface(plane, null, out leftOvers, IsClosed, capColor);
+			booleanFailureType booleanFailureType = (devDept.Eyeshot.booleanFailureType)brep.IntersectWithSurface(plane, null, out leftOvers, IsClosed, capColor);
 			if (booleanFailureType == booleanFailureType.Success)
 			{
 				foreach (Brep brep2 in leftOvers)
@@ -959,7 +959,7 @@ namespace devDept.Eyeshot.Entities
 				v = null;
 			}
 
-			booleanFailureType booleanFailureType = brep.IntersectWithSurface(null, clone, out leftOvers, true, v);
+			booleanFailureType booleanFailureType = (devDept.Eyeshot.booleanFailureType)brep.IntersectWithSurface(null, clone, out leftOvers, true, v);
 			if (booleanFailureType == booleanFailureType.Success)
 			{
 				RegenMode = regenType.RegenAndCompile;

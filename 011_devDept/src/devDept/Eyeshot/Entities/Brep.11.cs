@@ -410,9 +410,9 @@ namespace devDept.Eyeshot.Entities
 
 				// The split uses the original x, not the clone that may have been reversed.
 				// Projection and pairing were done on the clone.
-				x.SplitBy(tempPoints, out curvePieces);
-				curve2.SplitBy(tempPoints2, out curvePieces2);
-				curve3.SplitBy(tempPoints3, out curvePieces3);
+				Utility.SplitByPoints(x, tempPoints, out curvePieces);
+				Utility.SplitByPoints(curve2, tempPoints2, out curvePieces2);
+				Utility.SplitByPoints(curve3, tempPoints3, out curvePieces3);
 
 				// A curve and its two trim curves must give the same number of pieces. Otherwise
 				// the pieces could not be paired across the three lists, and the whole split is
@@ -502,9 +502,9 @@ namespace devDept.Eyeshot.Entities
 				ICurve[] curvePieces21 = null;
 				ICurve[] curvePieces31 = null;
 
-				x1.SplitBy(tempPoints1, out curvePieces1);
-				curve21.SplitBy(tempPoints21, out curvePieces21);
-				curve31.SplitBy(tempPoints31, out curvePieces31);
+				Utility.SplitByPoints(x1, tempPoints1, out curvePieces1);
+				Utility.SplitByPoints(curve21, tempPoints21, out curvePieces21);
+				Utility.SplitByPoints(curve31, tempPoints31, out curvePieces31);
 
 				// This applies the same piece-count rule to x1 and its trim curves.
 				if (curvePieces21.Length == 0 || curvePieces21.Length != curvePieces1.Length || curvePieces31.Length != curvePieces1.Length)

@@ -140,7 +140,7 @@ namespace devDept.Eyeshot.Entities
                         // The tolerance scales with the overlap of the two control boxes. For
                         // example, an overlap diagonal of 10 gives a tolerance of 10 times
                         // BoxToleranceFactor.
-                        double tolerance = Utility.IntersectionBox(boxMin, boxMax, boxMin2, boxMax2, out var _, out var _).Diagonal * Utility.BoxToleranceFactor;
+                        double tolerance = Utility.IntersectionBox(boxMin, boxMax, boxMin2, boxMax2, out var _, out var _).Diagonal * Utility.alsn;
                         if (surface4 is PlanarSurface)
                         {
                             nullable = Surface.IntersectPlanar(surface2, surface4, plane, invertTrimmingCurves: false, tolerance, out array, out array2);
@@ -283,7 +283,7 @@ namespace devDept.Eyeshot.Entities
                     }
                     else
                     {
-                        if (s3.IsPlanar(diagonal * Utility.RelativeTolerance, out plane2))
+                        if (s3.IsPlanar(diagonal * Utility.alsn, out plane2))
                         {
                             face2.BooleanPlane = plane2;
                         }
@@ -380,7 +380,7 @@ namespace devDept.Eyeshot.Entities
                 secondTrims = list10.ToArray();
             }
 
-            List<List<ICurve>> list11 = Utility.GroupConnectedCurves(list8, mergeTolerance, false, false);
+            List<List<ICurve>> list11 = UtilityEx.ChainCurves(list8, mergeTolerance, false, false);
             ICurve[] array3 = new ICurve[list11.Count];
             for (int n5 = 0; n5 < list11.Count; n5++)
             {
@@ -426,7 +426,7 @@ namespace devDept.Eyeshot.Entities
                 Vector3D vector3D2 = Vector3D.Cross(vector3D, v);
                 vector3D2.Normalize();
                 curve.StartTangent.Normalize();
-                result = Vector3D.Dot(vector3D2, curve.StartTangent) < Utility.RelativeTolerance;
+                result = Vector3D.Dot(vector3D2, curve.StartTangent) < Utility.alsn;
             }
 
             return result;
@@ -504,7 +504,7 @@ namespace devDept.Eyeshot.Entities
 
             // Points count as the same when closer than the owner box diagonal times
             // RelativeTolerance.
-            double tolerance = new Size3D(boxMin, boxMax).Diagonal * Utility.RelativeTolerance;
+            double tolerance = new Size3D(boxMin, boxMax).Diagonal * Utility.alsn;
 
             bool found = false;
             InitialPoint match = null;
@@ -532,7 +532,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             Surface owner = match.startPointCurveOwner;
-            owner.Project(point, out double u, out double v);
+            owner.Project(point, Utility.alsn, false, out double u, out double v);
             match.Processed = true;
             Vector3D[,] ownerDerivatives = owner.Evaluate(u, v, 1);
             Vector3D ownerDu = ownerDerivatives[1, 0];
@@ -582,7 +582,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             double diagonal = new Size3D(boxMin, boxMax).Diagonal;
-            double planarTolerance = diagonal * Utility.RelativeTolerance;
+            double planarTolerance = diagonal * Utility.alsn;
             if (faceIndex > -1)
             {
                 Face face = other.Faces[faceIndex];
@@ -766,7 +766,7 @@ namespace devDept.Eyeshot.Entities
                 }
 
                 firstSurface.ControlBoundingBox(out _, out _);
-                edgeCurve.GetApproximatedBoundingBox(out Point3D curveMin, out Point3D curveMax);
+                edgeCurve.GetNurbsForm().GetApproximatedBoundingBox(out Point3D curveMin, out Point3D curveMax);
                 bool overlap = Utility.DoOverlapOrTouchWithIntersectionBox(curveMin, curveMax, boxMin, boxMax, out Size3D overlapSize);
                 Point3D[] points = new Point3D[0];
                 if (overlap)

@@ -344,9 +344,9 @@ namespace devDept.Eyeshot.Entities
 			foreach (Point3D point in points)
 			{
 				InitialPoint initialPoint = (InitialPoint)point.Clone();
-				initialPoint.aloq = curveIndex;
+				initialPoint.trimCurveIndex = curveIndex;
 				initialPoint.alor = flag;
-				initialPoint.alom = trimCurve;
+				initialPoint.trimCurve = trimCurve;
 				initialPoint.startPointCurveOwner = owner;
 				list.Add(initialPoint);
 			}
@@ -542,7 +542,7 @@ namespace devDept.Eyeshot.Entities
 				}
 				solidG.ComputeConvexHull();
 			}
-			if (!Utility.DoOverlapOrTouch(solidF.ConvexHull, solidG.ConvexHull))
+			if (!UtilityEx.DoOverlapOrTouch(solidF.ConvexHull, solidG.ConvexHull))
 			{
 				return false;
 			}
@@ -576,7 +576,7 @@ namespace devDept.Eyeshot.Entities
 				if (solidF.Faces[i].Parametric != null && solidF.Faces[i].Parametric.Length != 0 && (array[i] = solidF.Faces[i].Parametric[0].aesm(ignoreComplexSurfaces)) != null)
 				{
 					solidF.Faces[i].HasBooleanPlane = true;
-					solidF.Faces[i].BooleanPlane = array[i].jiu;
+					solidF.Faces[i].BooleanPlane = array[i].plane;
 				}
 			}
 			for (int j = 0; j < num3; j++)
@@ -584,7 +584,7 @@ namespace devDept.Eyeshot.Entities
 				if (solidG.Faces[j].Parametric != null && solidG.Faces[j].Parametric.Length != 0 && (array2[j] = solidG.Faces[j].Parametric[0].aesm(ignoreComplexSurfaces)) != null)
 				{
 					solidG.Faces[j].HasBooleanPlane = true;
-					solidG.Faces[j].BooleanPlane = array2[j].jiu;
+					solidG.Faces[j].BooleanPlane = array2[j].plane;
 				}
 			}
 			HashSet<Tuple<int, int>> separateFacePairs = new HashSet<Tuple<int, int>>();

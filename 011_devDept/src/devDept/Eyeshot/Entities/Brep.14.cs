@@ -87,7 +87,7 @@ namespace devDept.Eyeshot.Entities
 
             // The convex hull test happens before the tolerance rebuild below, so that pairs which
             // don't touch never pay for a rebuild.
-            if (!Utility.DoOverlapOrTouch(args.LeftBrep.ConvexHull, args.RightBrep.ConvexHull))
+            if (!UtilityEx.DoOverlapOrTouch(args.LeftBrep.ConvexHull, args.RightBrep.ConvexHull))
                 return Geometry.ssiFailureType.DontTouch;
 
             //Rebuilding must be done after TouchConvexHull!!!
@@ -556,7 +556,7 @@ namespace devDept.Eyeshot.Entities
 
                 // Connected curves are chained with a tenth of the shared tolerance. If nothing
                 // chains, the unmerged list is returned instead.
-                commonIntCrvs = Utility.GetConnectedCurves(allIntCrvs, args.Tolerance / 10);
+                commonIntCrvs = UtilityEx.GetConnectedCurves(allIntCrvs, args.Tolerance / 10);
                 if (commonIntCrvs.Length == 0)
                     commonIntCrvs = allIntCrvs.ToArray();
 
@@ -796,7 +796,7 @@ namespace devDept.Eyeshot.Entities
                                             // with the overlap box diagonal used as the duplicate
                                             // distance.
                                             foreach (Point3D pt in imagePoints)
-                                                isValid |= Utility.Unsafe_AddUniquePoint(pt, resultTotPts[cdf], delta.Diagonal);
+                                                isValid |= Utility.AddUniquePoint(pt, resultTotPts[cdf], delta.Diagonal);
                                         }
                                     }
                                 }
@@ -821,7 +821,7 @@ namespace devDept.Eyeshot.Entities
             {
                 Point3D revolvedSrfCenter = ((RevolvedSurface)ints1).Center;
                 TabulatedSurface tabulated = ints2 as TabulatedSurface;
-                if (tabulated != null && Utility.IsLine(tabulated.Directrix))
+                if (tabulated != null && UtilityEx.IsLine(tabulated.Directrix))
                 {
                     Vector3D l1Direction = (Vector3D)tabulated.Directrix.StartTangent.Clone();
                     l1Direction.Normalize();
@@ -851,7 +851,7 @@ namespace devDept.Eyeshot.Entities
             {
                 Point3D revolvedSrfCenter = ((RevolvedSurface)ints2).Center;
                 TabulatedSurface tabulated = ints1 as TabulatedSurface;
-                if (tabulated != null && Utility.IsLine(tabulated.Directrix))
+                if (tabulated != null && UtilityEx.IsLine(tabulated.Directrix))
                 {
                     Vector3D l1Direction = (Vector3D)tabulated.Directrix.StartTangent.Clone();
                     l1Direction.Normalize();

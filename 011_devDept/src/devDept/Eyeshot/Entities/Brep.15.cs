@@ -64,15 +64,15 @@ namespace devDept.Eyeshot.Entities
 
             // The profile and each hole are prepared against the path before the path is split
             // into segments.
-            Utility.alvk(profile, path, tolerance, capped, true);
+            UtilityEx.ValidateProfileCurve(profile, path, tolerance, capped);
 
             if (holes != null)
                 foreach (ICurve hole in holes)
-                    Utility.alvk(hole, path, tolerance, capped, true);
+                    UtilityEx.ValidateProfileCurve(hole, path, tolerance, capped);
 
-            Utility.aluy(path, tolerance, true, out segments, false);
+            UtilityEx.FlattenToCurves(path, tolerance, true, out segments, false);
 
-            // The profile and holes are cloned, because aluw repositions these working copies from
+            // The profile and holes are cloned, because AlignEntityToSweep repositions these working copies from
             // segment to segment.
             profileCopy = (ICurve)profile.Clone();
 
@@ -147,9 +147,9 @@ namespace devDept.Eyeshot.Entities
 
                         if (holeCopies != null)
                             for (int j = 0; j < holeCopies.Length; j++)
-                                Utility.aluw(holeCopies[j], composite.CurveList[i], next, ref profilePlane, method, false);
+                                UtilityEx.AlignEntityToSweep(holeCopies[j], composite.CurveList[i], next, ref profilePlane, method, false);
 
-                        Utility.aluw(profileCopy, composite.CurveList[i], next, ref profilePlane, method, true);
+                        UtilityEx.AlignEntityToSweep(profileCopy, composite.CurveList[i], next, ref profilePlane, method, true);
                     }
                 }
                 else {
@@ -159,9 +159,9 @@ namespace devDept.Eyeshot.Entities
 
                     if (holeCopies != null)
                         for (int j = 0; j < holeCopies.Length; j++)
-                            Utility.aluw(holeCopies[j], segment, next, ref profilePlane, method, false);
+                            UtilityEx.AlignEntityToSweep(holeCopies[j], segment, next, ref profilePlane, method, false);
 
-                    Utility.aluw(profileCopy, segment, next, ref profilePlane, method, true);
+                    UtilityEx.AlignEntityToSweep(profileCopy, segment, next, ref profilePlane, method, true);
                 }
 
                 if (built != null && built.Length != 0)
@@ -206,7 +206,7 @@ namespace devDept.Eyeshot.Entities
             int index, holeIndex, firstHoleFace, faceIndex;
             double planarTolerance;
 
-            Utility.aluy(path, tolerance, true, out segments, keepClosed);
+            UtilityEx.FlattenToCurves(path, tolerance, true, out segments, keepClosed);
 
             profileCopy = (ICurve)profile.Clone();
 
@@ -314,8 +314,8 @@ namespace devDept.Eyeshot.Entities
             Face[] faces;
 
             Arc arc = (Arc)segments[index];
-            profileSize = Utility.alux(profile);
-            Utility.alvc(segments, index, profile, holes, profileSize / 2d, out startLine, out endLine, out planes[0], out planes[1], out sweptProfile, out sweptHoles, pathClosed);
+            profileSize = UtilityEx.GetScaledLength(profile);
+            UtilityEx.SplitLineEnds(segments, index, profile, holes, profileSize / 2d, out startLine, out endLine, out planes[0], out planes[1], out sweptProfile, out sweptHoles, pathClosed);
             first = null;
 
             // With no joint planes on either side, the arc is revolved whole, and the result is
@@ -340,7 +340,7 @@ namespace devDept.Eyeshot.Entities
             else {
                 // Otherwise the arc is split at its mid parameter. Each half is swept with a
                 // straight lead-in or lead-out line when a miter plane exists at that end.
-                Utility.alva(profile, holes, arc.AngleInRadians / 2.0, arc, out sweptProfile, out sweptHoles);
+                UtilityEx.RotateCurveCopies(profile, holes, arc.AngleInRadians / 2.0, arc, out sweptProfile, out sweptHoles);
 
                 firstArc = new Arc(arc.Plane, arc.Center, arc.Radius, arc.Domain.Mid, arc.Domain.Low);
                 firstPath = new CompositeCurve((ICurve)firstArc);
@@ -419,7 +419,7 @@ namespace devDept.Eyeshot.Entities
             Face[] firstFaces, secondFaces;
             ICurve curve;
             IList<ICurve> profileHoles;
-            Utility.aluz(segments, index, profile, holes, tolerance, out firstArc, out secondArc, out planes[0], out planes[1], out curve, out profileHoles, pathClosed, false);
+            UtilityEx.TrimArcAtCutPlanes(segments, index, profile, holes, tolerance, out firstArc, out secondArc, out planes[0], out planes[1], out curve, out profileHoles, pathClosed, false);
             // The revolution is closed into a solid when a second half exists or when merging or
             // capping is requested.
             closeRevolution = secondArc != null | merge | capped;
@@ -490,11 +490,11 @@ namespace devDept.Eyeshot.Entities
                 // A leading line that has a miter plane is removed from the middle run and swept
                 // on its own, so the joint can be trimmed separately.
                 if (composite.CurveList[0] is Line) {
-                    double size = Utility.alux(sweptProfile);
+                    double size = UtilityEx.GetScaledLength(sweptProfile);
                     Line startLine, endLine;
                     ICurve newProfile;
                     IList<ICurve> newHoles;
-                    Utility.alvc(segments, index, sweptProfile, sweptHoles, size, out startLine, out endLine, out planes[0], out Plane _, out newProfile, out newHoles, pathClosed);
+                    UtilityEx.SplitLineEnds(segments, index, sweptProfile, sweptHoles, size, out startLine, out endLine, out planes[0], out Plane _, out newProfile, out newHoles, pathClosed);
                     // startLine and endLine are used only for their outer end points, so joinLine
                     // spans the full extended length from one to the other.
                     Line joinLine = new Line(startLine.StartPoint, endLine.EndPoint);
@@ -507,11 +507,11 @@ namespace devDept.Eyeshot.Entities
                     sweptHoles = newHoles != null ? newHoles.ToArray() : null;
                 }
                 else if (composite.CurveList[0] is Arc) {
-                    double size = Utility.alux(sweptProfile);
+                    double size = UtilityEx.GetScaledLength(sweptProfile);
                     Line startLine;
                     ICurve newProfile;
                     IList<ICurve> newHoles;
-                    Utility.alvc(segments, index, sweptProfile, sweptHoles, size, out startLine, out Line _, out planes[0], out Plane _, out newProfile, out newHoles, pathClosed);
+                    UtilityEx.SplitLineEnds(segments, index, sweptProfile, sweptHoles, size, out startLine, out Line _, out planes[0], out Plane _, out newProfile, out newHoles, pathClosed);
                     if (planes[0] != null) {
                         // A leading arc is split at its mid parameter. The lead-in line joined to
                         // the first half becomes the start piece, and the middle run keeps the
@@ -532,22 +532,22 @@ namespace devDept.Eyeshot.Entities
 
                 lastIndex = composite.CurveList.Count - 1;
                 if (composite.CurveList[lastIndex] is Line) {
-                    double size = Utility.alux(sweptProfile);
+                    double size = UtilityEx.GetScaledLength(sweptProfile);
                     // When the first line was removed, the middle list is shifted by one, so its
                     // last item corresponds to one segment further on in the original segments.
                     segmentIndex = firstRemoved ? index + lastIndex + 1 : index + lastIndex;
                     Line startLine, endLine;
-                    Utility.alvc(segments, segmentIndex, sweptProfile, sweptHoles, size, out startLine, out endLine, out Plane _, out planes[1], out ICurve _, out IList<ICurve> _, pathClosed);
+                    UtilityEx.SplitLineEnds(segments, segmentIndex, sweptProfile, sweptHoles, size, out startLine, out endLine, out Plane _, out planes[1], out ICurve _, out IList<ICurve> _, pathClosed);
                     if (planes[1] != null) {
                         endPiece = new Line(startLine.StartPoint, endLine.EndPoint);
                         composite.CurveList.RemoveAt(lastIndex);
                     }
                 }
                 else if (composite.CurveList[lastIndex] is Arc) {
-                    double size = Utility.alux(sweptProfile);
+                    double size = UtilityEx.GetScaledLength(sweptProfile);
                     segmentIndex = firstRemoved ? index + lastIndex + 1 : index + lastIndex;
                     Line endLine;
-                    Utility.alvc(segments, segmentIndex, sweptProfile, sweptHoles, size, out Line _, out endLine, out Plane _, out planes[1], out ICurve _, out IList<ICurve> _, middlePath.IsClosed);
+                    UtilityEx.SplitLineEnds(segments, segmentIndex, sweptProfile, sweptHoles, size, out Line _, out endLine, out Plane _, out planes[1], out ICurve _, out IList<ICurve> _, middlePath.IsClosed);
                     if (planes[1] != null) {
                         lastArc = (Arc)segments[segmentIndex];
                         endPath = new CompositeCurve((ICurve)new Arc(lastArc.Plane, lastArc.Center, lastArc.Radius, lastArc.Domain.Mid, lastArc.Domain.t1));
@@ -576,9 +576,9 @@ namespace devDept.Eyeshot.Entities
                     ICurve firstCurve = middlePath.GetIndividualCurves()[0];
                     if (sweptHoles != null) {
                         for (int i = 0; i < sweptHoles.Length; ++i)
-                            Utility.aluw(sweptHoles[i], startPiece, firstCurve, ref profilePlane, method, false);
+                            UtilityEx.AlignEntityToSweep(sweptHoles[i], startPiece, firstCurve, ref profilePlane, method, false);
                     }
-                    Utility.aluw(sweptProfile, startPiece, firstCurve, ref profilePlane, method, true);
+                    UtilityEx.AlignEntityToSweep(sweptProfile, startPiece, firstCurve, ref profilePlane, method, true);
                 }
                 middle = BuildSweepBrep(middlePath, sweptProfile, sweptHoles, tolerance, true, method, true);
             }
@@ -597,9 +597,9 @@ namespace devDept.Eyeshot.Entities
                             next = endPiece;
                         if (sweptHoles != null) {
                             for (int j = 0; j < sweptHoles.Length; ++j)
-                                Utility.aluw(sweptHoles[j], middleCurves[i], next, ref profilePlane, method, false);
+                                UtilityEx.AlignEntityToSweep(sweptHoles[j], middleCurves[i], next, ref profilePlane, method, false);
                         }
-                        Utility.aluw(sweptProfile, middleCurves[i], next, ref profilePlane, method, true);
+                        UtilityEx.AlignEntityToSweep(sweptProfile, middleCurves[i], next, ref profilePlane, method, true);
                     }
                 }
                 end = BuildSweepBrep(endPiece, sweptProfile, sweptHoles, tolerance, true, method, true);
@@ -667,12 +667,12 @@ namespace devDept.Eyeshot.Entities
 
         private static Brep BuildLineSweep(ICurve[] segments, int index, ICurve profile, IList<ICurve> holes, double tolerance, bool capped, bool pathClosed, bool merge) {
             Plane[] planes = new Plane[2];
-            double profileSize = Utility.alux(profile);
+            double profileSize = UtilityEx.GetScaledLength(profile);
             Line startLine;
             Line endLine;
             ICurve sweptProfile;
             IList<ICurve> sweptHoles;
-            Utility.alvc(segments, index, profile, holes, profileSize, out startLine, out endLine, out planes[0], out planes[1], out sweptProfile, out sweptHoles, pathClosed);
+            UtilityEx.SplitLineEnds(segments, index, profile, holes, profileSize, out startLine, out endLine, out planes[0], out planes[1], out sweptProfile, out sweptHoles, pathClosed);
             // The extrusion vector runs from the start of the extended start line to the end of
             // the extended end line, so the body is long enough for both miter planes to cut it.
             Brep brep = ExtrudeCurves(sweptProfile, sweptHoles, new Vector3D(startLine.StartPoint, endLine.EndPoint), false, capped || pathClosed & merge, tolerance);
@@ -695,7 +695,7 @@ namespace devDept.Eyeshot.Entities
                     plane = planes[index];
                     if (!(plane == null)) {
                         Brep[] pieces;
-                        if (brep.IntersectWithSurface(plane, null, out pieces, solid, default(Color?)) != booleanFailureType.Success)
+                        if (brep.IntersectWithSurface(plane, null, out pieces, solid, default(Color?)) != devDept.Geometry.booleanFailureType.Success)
                             return false;
                     }
                 }

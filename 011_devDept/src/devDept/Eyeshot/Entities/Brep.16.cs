@@ -204,7 +204,7 @@ namespace devDept.Eyeshot.Entities
 					bool isRailOrthogonal = false;
 					bool isSecondPlaneCoincident = false;
 
-					if (Utility.IsLine(plusProfiles[i]))
+					if (UtilityEx.IsLine(plusProfiles[i]))
 					{
 						Vector3D railDir = plusProfiles[i].StartTangent;
 						isRailOrthogonal = Vector3D.AreOrthogonal(railDir, crs.Axis) && Vector3D.AreParallel(railDir, secondPlaneAxis);

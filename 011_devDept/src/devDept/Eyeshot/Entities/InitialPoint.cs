@@ -41,6 +41,17 @@ namespace devDept.Eyeshot.Entities
 		internal Surface startPointCurveOwner;
 		internal bool alor;
 
+		/// <summary>
+		/// Index of the trim curve the point was found on, and that trim curve.
+		/// </summary>
+		internal int trimCurveIndex;
+		internal TrimCurve trimCurve;
+
+		/// <summary>
+		/// Whether the trim the point lies on runs along V, so that the branch is traced along V unless the caller says otherwise.
+		/// </summary>
+		internal bool isoDirOfTrim;
+
 		public InitialPoint(double x, double y, double z, double u, double v, double s, double t) : base(x, y, z)
 		{
 			this.u = u;
