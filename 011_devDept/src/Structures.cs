@@ -71,19 +71,6 @@ internal struct ReferencePair
 	public SplitRegion Secondary;
 }
 
-internal struct SurfaceBlendData
-{
-	public devDept.Eyeshot.Entities.Surface StartSurface;
-	public devDept.Eyeshot.Entities.Surface EndSurface;
-	public devDept.Geometry.PointTangent[] Points;
-	public double StartParam;
-	public double EndParam;
-	public devDept.Eyeshot.Entities.Surface LeftSurface;
-	public devDept.Eyeshot.Entities.Surface RightSurface;
-	public devDept.Eyeshot.Entities.Curve Guide;
-	public devDept.Eyeshot.Entities.Surface.BlendMode Mode;
-}
-
 internal struct CountTriple
 {
 	public int FirstCount;

@@ -15,7 +15,13 @@ namespace devDept.Geometry
 		/// <summary>True when the two axis aligned boxes overlap or touch.</summary>
 		public static bool DoOverlapOrTouch(Point3D min1, Point3D max1, Point3D min2, Point3D max2)
 		{
-			return DoOverlapOrTouch(min1.X, max1.X, min2.X, max2.X, 0) && DoOverlapOrTouch(min1.Y, max1.Y, min2.Y, max2.Y, 0) && DoOverlapOrTouch(min1.Z, max1.Z, min2.Z, max2.Z, 0);
+			return DoOverlapOrTouch(min1, max1, min2, max2, 0);
+		}
+
+		/// <summary>True when the two axis aligned boxes overlap or are within tolerance of touching.</summary>
+		public static bool DoOverlapOrTouch(Point3D min1, Point3D max1, Point3D min2, Point3D max2, double tolerance)
+		{
+			return DoOverlapOrTouch(min1.X, max1.X, min2.X, max2.X, tolerance) && DoOverlapOrTouch(min1.Y, max1.Y, min2.Y, max2.Y, tolerance) && DoOverlapOrTouch(min1.Z, max1.Z, min2.Z, max2.Z, tolerance);
 		}
 
 		/// <summary>True when the two boxes overlap or touch; size is the size of their common box.</summary>

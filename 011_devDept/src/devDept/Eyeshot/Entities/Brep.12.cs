@@ -76,7 +76,7 @@ namespace devDept.Eyeshot.Entities
 
             // The early exit needs both tests to fail: the padded box test and the convex hull
             // test. Touching boxes alone still lead into the full search.
-            if (!Utility.DoOverlapOrTouch(pmin, pmax, data.BoxMin, data.BoxMax, size.Diagonal) && !Utility.DoOverlapOrTouch(ConvexHull, data.TargetSurface.ConvexHull))
+            if (!Utility.DoOverlapOrTouch(pmin, pmax, data.BoxMin, data.BoxMax, size.Diagonal) && !UtilityEx.DoOverlapOrTouch(ConvexHull, data.TargetSurface.ConvexHull))
             {
                 return new ICurve[0];
             }

@@ -195,7 +195,7 @@ namespace devDept.Eyeshot.Entities
                                     // order keep intC1 tied to the left surface.
                                     if (UV_SurfaceT is PlanarSurface)
                                     {
-                                        areIntersecting = Surface.Intersect
+                                        areIntersecting = Surface.IntersectPlanar
                                         (
                                               UV_Surface
                                             , UV_SurfaceT
@@ -207,7 +207,7 @@ namespace devDept.Eyeshot.Entities
                                         );
 
                                         if (!areIntersecting)
-                                            Surface.Intersect
+                                            AddDirectTrims
                                             (
                                                   UV_Surface
                                                 , UV_SurfaceT
@@ -223,7 +223,7 @@ namespace devDept.Eyeshot.Entities
                                     {
                                         if (UV_Surface is PlanarSurface)
                                         {
-                                            areIntersecting = Surface.Intersect
+                                            areIntersecting = Surface.IntersectPlanar
                                             (
                                                   UV_SurfaceT
                                                 , UV_Surface
@@ -235,7 +235,7 @@ namespace devDept.Eyeshot.Entities
                                             );
 
                                             if (!areIntersecting)
-                                                Surface.Intersect
+                                                AddDirectTrims
                                                 (
                                                       UV_Surface
                                                     , UV_SurfaceT
@@ -262,7 +262,7 @@ namespace devDept.Eyeshot.Entities
                                         {
                                             // TabulatedSurface /TabulatedSurface intersection
 
-                                            areIntersecting = Surface.Intersect
+                                            areIntersecting = Surface.IntersectPlanar
                                             (
                                                   TG_planeB
                                                 , TG_plane
@@ -274,7 +274,7 @@ namespace devDept.Eyeshot.Entities
                                             );
 
                                             if (!areIntersecting)
-                                                Surface.Intersect
+                                                AddDirectTrims
                                                 (
                                                       UV_Surface
                                                     , UV_SurfaceT
@@ -291,7 +291,7 @@ namespace devDept.Eyeshot.Entities
                                             if (isPlane)
                                             {
                                                 // TabulatedSurface/Surface Intersection
-                                                areIntersecting = Surface.Intersect
+                                                areIntersecting = Surface.IntersectPlanar
                                                 (
                                                       UV_SurfaceT
                                                     , TG_plane
@@ -303,7 +303,7 @@ namespace devDept.Eyeshot.Entities
                                                 );
 
                                                 if (!areIntersecting)
-                                                    Surface.Intersect
+                                                    AddDirectTrims
                                                     (
                                                           UV_Surface
                                                         , UV_SurfaceT
@@ -320,7 +320,7 @@ namespace devDept.Eyeshot.Entities
                                                 if (isPlaneT)
                                                 {
                                                     // Surface/TabulatedSurface intersection
-                                                    areIntersecting = Surface.Intersect
+                                                    areIntersecting = Surface.IntersectPlanar
                                                     (
                                                           UV_Surface
                                                         , TG_planeB
@@ -332,7 +332,7 @@ namespace devDept.Eyeshot.Entities
                                                     );
 
                                                     if (!areIntersecting)
-                                                        Surface.Intersect
+                                                        AddDirectTrims
                                                         (
                                                               UV_Surface
                                                             , UV_SurfaceT
@@ -519,8 +519,8 @@ namespace devDept.Eyeshot.Entities
                             ((Entity)((TrimCurve)args.TrimmedRight[e][i3]).Edge).TransformBy(tAnimO);
                             ((Entity)((TrimCurve)args.ExtraCurves[e][i3]).Edge).TransformBy(tAnimO);
 
-                            ((TrimCurve)args.TrimmedRight[e][i3]).boundingCurveOfSurface.TransformBy(tAnimO);
-                            ((TrimCurve)args.ExtraCurves[e][i3]).boundingCurveOfSurface.TransformBy(tAnimO);
+                            ((TrimCurve)args.TrimmedRight[e][i3]).OwnerSurface.TransformBy(tAnimO);
+                            ((TrimCurve)args.ExtraCurves[e][i3]).OwnerSurface.TransformBy(tAnimO);
                         }
 
                         allIntCrvs.Add(args.TrimmedLeft[e][i3]);

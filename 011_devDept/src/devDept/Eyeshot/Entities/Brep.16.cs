@@ -238,7 +238,7 @@ namespace devDept.Eyeshot.Entities
 					else
 					{
 						RevolvedSurface temp = ((RevolvedSurface) (srf[i]));
-						srf_i = new RevolvedSurf((Point3D) temp.Center.Clone(), (Vector3D) temp.Axis.Clone(), (Vector3D) temp.SeamPlane.AxisX.Clone(), (ICurve) temp.Generatrix.Clone(), 0);
+						srf_i = new RevolvedSurf((Point3D) temp.Center.Clone(), (Vector3D) temp.Axis.Clone(), (Vector3D) temp.Plane.AxisX.Clone(), (ICurve) temp.Generatrix.Clone(), 0);
 						faceSense = false;
 					}
 				}
