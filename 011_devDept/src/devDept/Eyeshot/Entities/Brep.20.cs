@@ -116,7 +116,7 @@ namespace devDept.Eyeshot.Entities
                     // Tabulated faces with a straight directrix are built from their trimmed
                     // boundary; curved ones are tessellated and their edges are classified against
                     // the trim curves.
-                    if (Utility.IsLine(t.Directrix))
+                    if (UtilityEx.IsLine(t.Directrix))
                     {
                         MeshBuffer tmpList = face.BuildTrimmedBody(edgeItems);
                         if (tmpList != null)

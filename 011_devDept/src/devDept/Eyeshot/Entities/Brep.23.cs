@@ -275,7 +275,7 @@ namespace devDept.Eyeshot.Entities
                         {
                             Geometry.TabulatedSurf tabulatedSurf = this.Surface as Geometry.TabulatedSurf;
 
-                            if (tabulatedSurf != null && Geometry.Utility.IsLine(tabulatedSurf.Directrix))
+                            if (tabulatedSurf != null && Geometry.UtilityEx.IsLine(tabulatedSurf.Directrix))
                             {
                                 // The plane runs along the straight directrix and the generatrix.
                                 // Its X axis is flipped for a reversed face so that the normal
@@ -659,7 +659,7 @@ namespace devDept.Eyeshot.Entities
 
                             // A tabulated surface is flat when its directrix is a line, or is
                             // planar with a normal orthogonal to the extrusion direction.
-                            if (Geometry.Utility.IsLine(tabulatedSurf.Directrix) || (tabulatedSurf.Directrix.IsPlanar(Geometry.Utility.tol, out Geometry.Plane p2) && Geometry.Vector3D.AreOrthogonal(p2.AxisZ, generatrix)))
+                            if (Geometry.UtilityEx.IsLine(tabulatedSurf.Directrix) || (tabulatedSurf.Directrix.IsPlanar(Geometry.Utility.tol, out Geometry.Plane p2) && Geometry.Vector3D.AreOrthogonal(p2.AxisZ, generatrix)))
                             {
                                 double multiplier = this.Sense ? 1 : -1;
 
@@ -671,7 +671,7 @@ namespace devDept.Eyeshot.Entities
                             // A revolved surface is flat when a straight generatrix is
                             // perpendicular to the axis, or when a planar generatrix lies in a
                             // plane parallel to the axis, as with a disc.
-                            if ((Geometry.Utility.IsLine(rs.Generatrix) && Geometry.Vector3D.AreOrthogonal(rs.Plane.AxisZ, rs.Generatrix.StartTangent)) || (rs.Generatrix.IsPlanar(Geometry.Utility.tol, out Geometry.Plane p1) && Geometry.Vector3D.AreParallel(rs.Plane.AxisZ, p1.AxisZ)))
+                            if ((Geometry.UtilityEx.IsLine(rs.Generatrix) && Geometry.Vector3D.AreOrthogonal(rs.Plane.AxisZ, rs.Generatrix.StartTangent)) || (rs.Generatrix.IsPlanar(Geometry.Utility.tol, out Geometry.Plane p1) && Geometry.Vector3D.AreParallel(rs.Plane.AxisZ, p1.AxisZ)))
                             {
                                 double multiplier = this.Sense ? 1 : -1;
 

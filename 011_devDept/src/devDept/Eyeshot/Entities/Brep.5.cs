@@ -610,7 +610,7 @@ namespace devDept.Eyeshot.Entities
 
                 vertices.AddRange(((Entity) segment).EstimateBoundingBox(null, null));
 
-                if (Utility.IsLine(segment))
+                if (UtilityEx.IsLine(segment))
                 {
                     var p1 = segment.StartPoint.ProjectTo(new Segment3D(revCenter, revCenter + revAxisV));
                     var p2 = segment.EndPoint.ProjectTo(new Segment3D(revCenter, revCenter + revAxisV));

@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Entities
 			bool isRichting = false;
 			mergeStart = false;
 
-			if (devDept.Geometry.Utility.IsLine(curve))
+			if (devDept.Geometry.UtilityEx.IsLine(curve))
 			{
 				Vector3D cAxis = curve.StartTangent;
 				isRichting = Vector3D.AreOrthogonal(cAxis, axis) && Vector3D.AreParallel(cAxis, radial);
@@ -202,7 +202,7 @@ namespace devDept.Eyeshot.Entities
 				if (surfaceArray.Length > 0)
 				{
 					if (surfaceArray[0] is RevolvedSurface revS)
-						crvSurface = new RevolvedSurf((Point3D)revS.Center.Clone(), (Vector3D)revS.Axis.Clone(), (Vector3D)revS.SeamPlane.AxisX.Clone(), (ICurve)revS.Generatrix.Clone(), 0);
+						crvSurface = new RevolvedSurf((Point3D)revS.Center.Clone(), (Vector3D)revS.Axis.Clone(), (Vector3D)revS.Plane.AxisX.Clone(), (ICurve)revS.Generatrix.Clone(), 0);
 					else
 						crvSurface = surfaceArray[0].GetAnalyticSurface();
 				}

@@ -630,7 +630,7 @@ namespace devDept.Eyeshot.Entities
             int i, k;
 
             ICurve[] explodedCurves;
-            Utility.aluy(curve, 0d, false, out explodedCurves, false);
+            UtilityEx.FlattenToCurves(curve, 0d, false, out explodedCurves, false);
 
             int arrayLength = explodedCurves.Length;
             int vectorSize;

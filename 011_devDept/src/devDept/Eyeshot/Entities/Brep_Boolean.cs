@@ -437,7 +437,7 @@ namespace devDept.Eyeshot.Entities
 			if (!localActivationSurface.IsClosedU && !localActivationSurface.IsClosedV ||
 				!localActivationSurface.splitPeriodicSurfacesByPeriod(curvesActed, true, surfBase) && surfBase.Count == 0)
 			{
-				var regions = Utility.DetectRegionsFromContours(Utility.GetConnectedCurves(curvesActed, rebuildTolerance), rebuildTolerance, Plane.XY, false);
+				var regions = Utility.DetectRegionsFromContours(UtilityEx.GetConnectedCurves(curvesActed, rebuildTolerance), rebuildTolerance, Plane.XY, false);
 				if (regions.Length != 0)
 				{
 					surfBase = new List<Surface>(regions.Length);
@@ -791,7 +791,7 @@ namespace devDept.Eyeshot.Entities
 			var srcPts = new Point3D[trns.Count * 2];
 			for (int u = 0; u < trns.Count; u++)
 			{
-				trns[u].GetApproximatedBoundingBox(out Point3D localMin, out Point3D localMax);
+				trns[u].GetNurbsForm().GetApproximatedBoundingBox(out Point3D localMin, out Point3D localMax);
 				srcPts[u] = localMin;
 				srcPts[u + trns.Count] = localMax;
 			}

@@ -417,7 +417,7 @@ namespace devDept.Eyeshot.Entities
                         {
                             // For a closed curve, the plane may be flipped, which makes its normal
                             // depend on the loop's winding.
-                            if (Utility.alup(this, candidate))
+                            if (UtilityEx.IsCurveClockwiseOnPlane(candidate, this))
                             {
                                 candidate.Flip();
                             }
