@@ -72,6 +72,23 @@ namespace devDept.Geometry
 			return outer;
 		}
 
+		/// <summary>
+		/// True when the closed loop runs clockwise seen from the side the plane normal points to:
+		/// each of its curves is sampled at eight steps and the samples are projected on the plane.
+		/// </summary>
+		internal static bool IsLoopClockwise(ICurve loop, Plane plane)
+		{
+			const int steps = 8;
+			List<Point2D> polygon = new List<Point2D>();
+			foreach (ICurve curve in loop.GetIndividualCurves())
+			{
+				Interval domain = curve.Domain;
+				for (int i = 0; i < steps; i++)
+					polygon.Add(plane.Project(curve.PointAt(domain.ParameterAt((double)i / steps))));
+			}
+			return IsOrientedClockwise(polygon.ToArray());
+		}
+
 		/// <summary>True for a surface that is flat within a millionth of its control box.</summary>
 		internal static bool IsPlanar(Surface surface)
 		{

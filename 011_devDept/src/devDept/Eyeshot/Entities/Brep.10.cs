@@ -381,7 +381,7 @@ namespace devDept.Eyeshot.Entities
 					ICurve[] orientedTrimLoops = face.GetOrientedTrimLoops(edgeItems, true);
 					if (orientedTrimLoops.Length != 0)
 					{
-						bool flag = UtilityEx.IsCurveClockwiseOnPlane(((PlanarSurf)face.Surface).Plane, orientedTrimLoops[0]);
+						bool flag = Utility.IsLoopClockwise(orientedTrimLoops[0], ((PlanarSurf)face.Surface).Plane);
 
 						// The outer loop and the face sense must agree; when they do not, the face
 						// sense is flipped and its cached parametric surfaces are dropped so they
@@ -397,7 +397,7 @@ namespace devDept.Eyeshot.Entities
 						// a hole that agrees with it gets its loop sense flipped.
 						for (int l = 1; l < orientedTrimLoops.Length; l++)
 						{
-							bool flag2 = UtilityEx.IsCurveClockwiseOnPlane(((PlanarSurf)face.Surface).Plane, orientedTrimLoops[l]);
+							bool flag2 = Utility.IsLoopClockwise(orientedTrimLoops[l], ((PlanarSurf)face.Surface).Plane);
 
 							if ((!flag2 && face.Sense) || (flag2 && !face.Sense))
 							{

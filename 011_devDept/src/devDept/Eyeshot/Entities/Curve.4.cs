@@ -417,7 +417,7 @@ namespace devDept.Eyeshot.Entities
                         {
                             // For a closed curve, the plane may be flipped, which makes its normal
                             // depend on the loop's winding.
-                            if (UtilityEx.IsCurveClockwiseOnPlane(candidate, this))
+                            if (Utility.IsLoopClockwise(this, candidate))
                             {
                                 candidate.Flip();
                             }
