@@ -160,7 +160,8 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// Adds the trim pairs of a direct (planar) intersection to the two lists: each trim is
         /// mapped back by the inverse of the transformation its surface was intersected in (none
-        /// when null) and given its surface as owner.
+        /// when null) and given a copy of its surface as owner (callers move each owner once per
+        /// trim).
         /// </summary>
         private static void AddDirectTrims(Surface first, Surface second, List<ICurve> firstTrims, List<ICurve> secondTrims, Transformation firstTransform, Transformation secondTransform, ICurve[] trims1, ICurve[] trims2)
         {
@@ -182,8 +183,8 @@ namespace devDept.Eyeshot.Entities
                 if (back2 != null)
                     trim2.TransformBy(back2);
 
-                trim1.OwnerSurface = first;
-                trim2.OwnerSurface = second;
+                trim1.OwnerSurface = (Surface)first.Clone();
+                trim2.OwnerSurface = (Surface)second.Clone();
                 firstTrims.Add(trim1);
                 secondTrims.Add(trim2);
             }

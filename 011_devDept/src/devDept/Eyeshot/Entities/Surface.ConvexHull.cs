@@ -15,7 +15,7 @@ namespace devDept.Eyeshot.Entities
 			foreach (Point4D controlPoint in aejc)
 				points.Add(controlPoint.Euclid);
 
-			ConvexHull = Utility.ConvexHull(points, 0d, false, true);
+			ConvexHull = UtilityEx.ConvexHull(points, 0d, false, true);
 		}
 	}
 }

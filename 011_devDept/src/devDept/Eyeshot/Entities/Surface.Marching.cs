@@ -12,7 +12,8 @@ namespace devDept.Eyeshot.Entities
 		/// each seed not yet passed the crossing is followed both ways along the cross product of
 		/// the normals, every step put back on both surfaces, until a domain boundary is met or
 		/// the branch closes. Each branch gives a polyline 3D curve (FromBooleanIntersection) and
-		/// the matching trims in the (u, v) of each surface, added to firstTrims and secondTrims
+		/// the matching trims in the (u, v) of each surface (each with its own copy of the edge and
+		/// of its surface as owner), added to firstTrims and secondTrims
 		/// when withTrims is set (else the 3D curves go to firstTrims). tangents holds the points
 		/// of each branch with its direction; firstParam and secondParam the largest parameter
 		/// step taken on each surface. False when a step could not be put back on both surfaces.
@@ -96,10 +97,12 @@ namespace devDept.Eyeshot.Entities
 				}
 
 				MarchPoint start = branch[0], end = branch[branch.Count - 1];
+				// Each trim gets its own edge and owner surface, since callers move each of them once
+				// per trim.
 				TrimCurve trim1 = new Curve(1, uv).CreateTrimCurve(edge);
-				TrimCurve trim2 = new Curve(1, st).CreateTrimCurve(edge);
-				trim1.OwnerSurface = first;
-				trim2.OwnerSurface = second;
+				TrimCurve trim2 = new Curve(1, st).CreateTrimCurve((ICurve)edge.Clone());
+				trim1.OwnerSurface = (Surface)first.Clone();
+				trim2.OwnerSurface = (Surface)second.Clone();
 				foreach (TrimCurve trim in new[] { trim1, trim2 })
 				{
 					trim.acds = new InitialPoint(start.Point.X, start.Point.Y, start.Point.Z, start.U, start.V, start.S, start.T);
