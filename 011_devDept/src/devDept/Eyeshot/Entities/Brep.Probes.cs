@@ -35,7 +35,7 @@ namespace devDept.Eyeshot.Entities
     }
 
     /// <summary>Where a seed point of a surface intersection lies with respect to the face it is on.</summary>
-    internal enum PointClassification
+    public enum PointClassification
     {
         Inside,
         OnBoundary,
