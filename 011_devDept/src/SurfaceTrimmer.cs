@@ -1175,7 +1175,7 @@ internal sealed class SurfaceTrimmer
 			// Iso-parametric projection is tried on a torus only for planar curves whose plane is
 			// parallel to the seam plane's Y axis, or that lie on a principal circle. Everything
 			// else is inverted point by point.
-			if (Vector3D.AreParallel(planar.Plane.AxisZ, ((RevolvedSurface)surface).SeamPlane.AxisY) || IsOnPrincipalCircle(crv))
+			if (Vector3D.AreParallel(planar.Plane.AxisZ, ((RevolvedSurface)surface).Plane.AxisY) || IsOnPrincipalCircle(crv))
 			{
 				if (TryIsoParametricProjection(crv, minRadius, out uvPts))
 				{
@@ -1203,7 +1203,7 @@ internal sealed class SurfaceTrimmer
 
 	bool TryProjectOnRevolved(ICurve crv, double minRadius, out PointTangent[] uvPts)
 	{
-		if (crv is Circle && IsCircleAroundAxis(crv) || Utility.IsLine(crv) && IsAxialLine(crv))
+		if (crv is Circle && IsCircleAroundAxis(crv) || UtilityEx.IsLine(crv) && IsAxialLine(crv))
 		{
 			if (TryIsoParametricProjection(crv, minRadius, out uvPts))
 			{
@@ -1211,7 +1211,7 @@ internal sealed class SurfaceTrimmer
 			}
 		}
 
-		bool isLine = Utility.IsLine(crv);
+		bool isLine = UtilityEx.IsLine(crv);
 		Entity entity = (Entity)crv;
 		uvPts = new PointTangent[entity.Vertices.Length];
 		if (!TryInvertVertices(ref entity._vertices, crv, minRadius, ref uvPts))
@@ -1262,7 +1262,7 @@ internal sealed class SurfaceTrimmer
 	/// </summary>
 	bool IsAxialLine(ICurve crv)
 	{
-		if (Utility.IsLine(crv) && surface is CylindricalSurface cylinder)
+		if (UtilityEx.IsLine(crv) && surface is CylindricalSurface cylinder)
 		{
 			Segment3D axis = new Segment3D(cylinder.Center, cylinder.Center + cylinder.Axis);
 			Point3D start = crv.StartPoint;
@@ -1369,7 +1369,7 @@ internal sealed class SurfaceTrimmer
 
 		if (count == 2)
 		{
-			if (Utility.IsLine(crv))
+			if (UtilityEx.IsLine(crv))
 			{
 				if (surface is RevolvedSurface revolved)
 				{
@@ -1611,7 +1611,7 @@ internal sealed class SurfaceTrimmer
 			Point2D reference;
 			// Two samples of a curved entity use its midpoint to choose the seam side, because the
 			// previous point alone cannot show which way the curve runs.
-			if (i == 1 && count == 2 && !Utility.IsLine(crv))
+			if (i == 1 && count == 2 && !UtilityEx.IsLine(crv))
 			{
 				Point3D mid = crv.PointAt(crv.Domain.ParameterAt(0.5));
 				surface.PointInversion(mid, minRadius, out double midU, out double midV);
@@ -1669,7 +1669,7 @@ internal sealed class SurfaceTrimmer
 		// smaller V of the two samples, and other circles take the larger one.
 		if (crv is Circle circle && surface is ToroidalSurface torus)
 		{
-			Plane seamPlane = new Plane(torus.SeamPlane.Origin, torus.SeamPlane.AxisX, torus.SeamPlane.AxisZ);
+			Plane seamPlane = new Plane(torus.Plane.Origin, torus.Plane.AxisX, torus.Plane.AxisZ);
 			if (Vector3D.AreParallel(seamPlane.AxisZ, circle.Plane.AxisZ))
 			{
 				double outerRadius = torus.MajorRadius + torus.MinorRadius;
@@ -1697,7 +1697,7 @@ internal sealed class SurfaceTrimmer
 		{
 			lineOnClosedSurface = true;
 		}
-		else if ((surface.IsClosedU || surface.IsClosedV) && Utility.IsLine(crv))
+		else if ((surface.IsClosedU || surface.IsClosedV) && UtilityEx.IsLine(crv))
 		{
 			lineOnClosedSurface = surface.adkc == 1 || surface.aejd == 1;
 		}
@@ -2431,7 +2431,7 @@ internal sealed class SurfaceTrimmer
 
 		for (int i = 0; i < loop.Count; i++)
 		{
-			loop[i].GetTightBBox(out Point3D min, out _);
+			loop[i].GetNurbsForm().GetTightBBox(out Point3D min, out _);
 
 			if (min.X < minX)
 			{
@@ -2440,7 +2440,7 @@ internal sealed class SurfaceTrimmer
 			}
 		}
 
-		return Utility.alup(loop[index], Plane.XY);
+		return Utility.IsLoopClockwise(loop[index], Plane.XY);
 	}
 
 	/// <summary>

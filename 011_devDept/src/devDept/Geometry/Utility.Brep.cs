@@ -73,8 +73,9 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>
-		/// True when the closed loop runs clockwise seen from the side the plane normal points to:
-		/// each of its curves is sampled at eight steps and the samples are projected on the plane.
+		/// True when the loop (or a single curve, closed by its chord) runs clockwise seen from the
+		/// side the plane normal points to: each of its curves is sampled at eight steps and the
+		/// samples are projected on the plane.
 		/// </summary>
 		internal static bool IsLoopClockwise(ICurve loop, Plane plane)
 		{
@@ -86,6 +87,8 @@ namespace devDept.Geometry
 				for (int i = 0; i < steps; i++)
 					polygon.Add(plane.Project(curve.PointAt(domain.ParameterAt((double)i / steps))));
 			}
+			if (!loop.IsClosed)
+				polygon.Add(plane.Project(loop.EndPoint));
 			return IsOrientedClockwise(polygon.ToArray());
 		}
 

@@ -776,7 +776,7 @@ namespace devDept.Eyeshot.Entities
                     // scale from, so the curve's own diagonal is used instead.
                     double intersectionTolerance = overlapSize.Diagonal > mergeTolerance ? overlapSize.Diagonal : curveDiagonal;
                     surface.geo.ComputeConvexHull();
-                    if (!Utility.DoOverlapOrTouch(Edge.TessellateToMesh(edgeCurve, curveDiagonal), surface.geo.ConvexHull) || IsCircleOnAxisSurface(surface, edgeCurve, intersectionTolerance * mergeTolerance))
+                    if (!UtilityEx.DoOverlapOrTouch(Edge.TessellateToMesh(edgeCurve, curveDiagonal), surface.geo.ConvexHull) || IsCircleOnAxisSurface(surface, edgeCurve, intersectionTolerance * mergeTolerance))
                     {
                         continue;
                     }
