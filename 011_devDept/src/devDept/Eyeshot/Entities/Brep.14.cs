@@ -87,7 +87,7 @@ namespace devDept.Eyeshot.Entities
 
             // The convex hull test happens before the tolerance rebuild below, so that pairs which
             // don't touch never pay for a rebuild.
-            if (!Utility.DoOverlapOrTouch(args.LeftBrep.ConvexHull, args.RightBrep.ConvexHull))
+            if (!UtilityEx.DoOverlapOrTouch(args.LeftBrep.ConvexHull, args.RightBrep.ConvexHull))
                 return Geometry.ssiFailureType.DontTouch;
 
             //Rebuilding must be done after TouchConvexHull!!!
@@ -195,7 +195,7 @@ namespace devDept.Eyeshot.Entities
                                     // order keep intC1 tied to the left surface.
                                     if (UV_SurfaceT is PlanarSurface)
                                     {
-                                        areIntersecting = Surface.Intersect
+                                        areIntersecting = Surface.IntersectPlanar
                                         (
                                               UV_Surface
                                             , UV_SurfaceT
@@ -207,7 +207,7 @@ namespace devDept.Eyeshot.Entities
                                         );
 
                                         if (!areIntersecting)
-                                            Surface.Intersect
+                                            AddDirectTrims
                                             (
                                                   UV_Surface
                                                 , UV_SurfaceT
@@ -223,7 +223,7 @@ namespace devDept.Eyeshot.Entities
                                     {
                                         if (UV_Surface is PlanarSurface)
                                         {
-                                            areIntersecting = Surface.Intersect
+                                            areIntersecting = Surface.IntersectPlanar
                                             (
                                                   UV_SurfaceT
                                                 , UV_Surface
@@ -235,7 +235,7 @@ namespace devDept.Eyeshot.Entities
                                             );
 
                                             if (!areIntersecting)
-                                                Surface.Intersect
+                                                AddDirectTrims
                                                 (
                                                       UV_Surface
                                                     , UV_SurfaceT
@@ -262,7 +262,7 @@ namespace devDept.Eyeshot.Entities
                                         {
                                             // TabulatedSurface /TabulatedSurface intersection
 
-                                            areIntersecting = Surface.Intersect
+                                            areIntersecting = Surface.IntersectPlanar
                                             (
                                                   TG_planeB
                                                 , TG_plane
@@ -274,7 +274,7 @@ namespace devDept.Eyeshot.Entities
                                             );
 
                                             if (!areIntersecting)
-                                                Surface.Intersect
+                                                AddDirectTrims
                                                 (
                                                       UV_Surface
                                                     , UV_SurfaceT
@@ -291,7 +291,7 @@ namespace devDept.Eyeshot.Entities
                                             if (isPlane)
                                             {
                                                 // TabulatedSurface/Surface Intersection
-                                                areIntersecting = Surface.Intersect
+                                                areIntersecting = Surface.IntersectPlanar
                                                 (
                                                       UV_SurfaceT
                                                     , TG_plane
@@ -303,7 +303,7 @@ namespace devDept.Eyeshot.Entities
                                                 );
 
                                                 if (!areIntersecting)
-                                                    Surface.Intersect
+                                                    AddDirectTrims
                                                     (
                                                           UV_Surface
                                                         , UV_SurfaceT
@@ -320,7 +320,7 @@ namespace devDept.Eyeshot.Entities
                                                 if (isPlaneT)
                                                 {
                                                     // Surface/TabulatedSurface intersection
-                                                    areIntersecting = Surface.Intersect
+                                                    areIntersecting = Surface.IntersectPlanar
                                                     (
                                                           UV_Surface
                                                         , TG_planeB
@@ -332,7 +332,7 @@ namespace devDept.Eyeshot.Entities
                                                     );
 
                                                     if (!areIntersecting)
-                                                        Surface.Intersect
+                                                        AddDirectTrims
                                                         (
                                                               UV_Surface
                                                             , UV_SurfaceT
@@ -519,8 +519,8 @@ namespace devDept.Eyeshot.Entities
                             ((Entity)((TrimCurve)args.TrimmedRight[e][i3]).Edge).TransformBy(tAnimO);
                             ((Entity)((TrimCurve)args.ExtraCurves[e][i3]).Edge).TransformBy(tAnimO);
 
-                            ((TrimCurve)args.TrimmedRight[e][i3]).boundingCurveOfSurface.TransformBy(tAnimO);
-                            ((TrimCurve)args.ExtraCurves[e][i3]).boundingCurveOfSurface.TransformBy(tAnimO);
+                            ((TrimCurve)args.TrimmedRight[e][i3]).OwnerSurface.TransformBy(tAnimO);
+                            ((TrimCurve)args.ExtraCurves[e][i3]).OwnerSurface.TransformBy(tAnimO);
                         }
 
                         allIntCrvs.Add(args.TrimmedLeft[e][i3]);
@@ -556,7 +556,7 @@ namespace devDept.Eyeshot.Entities
 
                 // Connected curves are chained with a tenth of the shared tolerance. If nothing
                 // chains, the unmerged list is returned instead.
-                commonIntCrvs = Utility.GetConnectedCurves(allIntCrvs, args.Tolerance / 10);
+                commonIntCrvs = UtilityEx.GetConnectedCurves(allIntCrvs, args.Tolerance / 10);
                 if (commonIntCrvs.Length == 0)
                     commonIntCrvs = allIntCrvs.ToArray();
 
@@ -796,7 +796,7 @@ namespace devDept.Eyeshot.Entities
                                             // with the overlap box diagonal used as the duplicate
                                             // distance.
                                             foreach (Point3D pt in imagePoints)
-                                                isValid |= Utility.Unsafe_AddUniquePoint(pt, resultTotPts[cdf], delta.Diagonal);
+                                                isValid |= Utility.AddUniquePoint(pt, resultTotPts[cdf], delta.Diagonal);
                                         }
                                     }
                                 }
@@ -821,7 +821,7 @@ namespace devDept.Eyeshot.Entities
             {
                 Point3D revolvedSrfCenter = ((RevolvedSurface)ints1).Center;
                 TabulatedSurface tabulated = ints2 as TabulatedSurface;
-                if (tabulated != null && Utility.IsLine(tabulated.Directrix))
+                if (tabulated != null && UtilityEx.IsLine(tabulated.Directrix))
                 {
                     Vector3D l1Direction = (Vector3D)tabulated.Directrix.StartTangent.Clone();
                     l1Direction.Normalize();
@@ -851,7 +851,7 @@ namespace devDept.Eyeshot.Entities
             {
                 Point3D revolvedSrfCenter = ((RevolvedSurface)ints2).Center;
                 TabulatedSurface tabulated = ints1 as TabulatedSurface;
-                if (tabulated != null && Utility.IsLine(tabulated.Directrix))
+                if (tabulated != null && UtilityEx.IsLine(tabulated.Directrix))
                 {
                     Vector3D l1Direction = (Vector3D)tabulated.Directrix.StartTangent.Clone();
                     l1Direction.Normalize();
