@@ -704,7 +704,7 @@ namespace devDept.Eyeshot.Entities
                 foreach (OrientedEdge o in loop.Segments)
                 {
                     Edge e = allEdges[o.CurveIndex];
-                    if (((Point3D)u).IsOnCurve(e.Curve, Utility.alsn, out _, out _))
+                    if (((Point3D)u).IsOnCurve(e.Curve, Utility.alsn))
                     {
                         ftol = Math.Min(ftol, e.Curve.Length() / 100);
                     }

@@ -52,7 +52,7 @@ namespace devDept.Eyeshot.Entities
                 }
                 else
                 {
-                    throw new EyeshotException(ResourceLookup.GetString(923179114));
+                    throw new EyeshotException(StringResources.GetString(923179114));
                 }
             }
 

@@ -416,7 +416,7 @@ namespace devDept.Eyeshot.Entities
 						{
 							c.Project(pNurbsStart, out t);
 							intervl = c.Domain;
-							if (intervl.ContainsParameter(t) && Math.Abs(pNurbsStart.DistanceTo(c.PointAt(t))) < 1e-12)
+							if (intervl.Includes(t) && Math.Abs(pNurbsStart.DistanceTo(c.PointAt(t))) < 1e-12)
 							{
 								edgeStartFound = true;
 							}
@@ -426,7 +426,7 @@ namespace devDept.Eyeshot.Entities
 						{
 							c.Project(pNurbsEnd, out t);
 							intervl = c.Domain;
-							if (intervl.ContainsParameter(t) && Math.Abs(pNurbsEnd.DistanceTo(c.PointAt(t))) < 1e-12)
+							if (intervl.Includes(t) && Math.Abs(pNurbsEnd.DistanceTo(c.PointAt(t))) < 1e-12)
 							{
 								edgeEndFound = true;
 							}
@@ -914,14 +914,14 @@ namespace devDept.Eyeshot.Entities
 						// If both ends meet the same vertex, the merged arc closes and its domain
 						// is widened to a full turn.
 						if (i2 == edges)
-							((Arc)crv).Domain = new Interval(crv.Domain.t0, Math.PI * 2 + crv.Domain.t0);
+							((Arc)crv).SetAngles(crv.Domain.t0, Math.PI * 2 + crv.Domain.t0);
 					}
 					else if (edgeItems[shellMemberIndex3].Curve is EllipticalArc)
 					{
 						elliptArc = (EllipticalArc)edgeItems[shellMemberIndex3].Curve;
 						crv = new EllipticalArc(elliptArc.Plane, elliptArc.Center, elliptArc.RadiusX, elliptArc.RadiusY, this._vertices[i2], this._vertices[edges], false);
 						if (i2 == edges)
-							((EllipticalArc)crv).Domain = new Interval(crv.Domain.t0, Math.PI * 2 + crv.Domain.t0);
+							((EllipticalArc)crv).SetDomain(crv.Domain.t0, Math.PI * 2 + crv.Domain.t0);
 					}
 					else
 					{
@@ -958,7 +958,7 @@ namespace devDept.Eyeshot.Entities
 						else
 						{
 							List<ICurve> boundariesListTemp = new List<ICurve> { crv3, baseCurve };
-							Utility.SortAndOrient(boundariesListTemp);
+							UtilityEx.SortAndOrient(boundariesListTemp);
 							crv = Curve.Merge(boundariesListTemp);
 							// Orients the merged curve so it starts at vertex i2.
 							nDFR1 = Point3D.DistanceSquared(crv.StartPoint, _vertices[i2]);

@@ -640,7 +640,7 @@ namespace devDept.Eyeshot.Entities
             // remaining pieces are sorted and oriented again.
             if (curve.IsClosed && linesOnRevoluteAxis > 0)
             {
-                Utility.SortAndOrient(discretizedCurveList, distance);
+                UtilityEx.SortAndOrient(discretizedCurveList, distance);
             }
 
             return (linesOnRevoluteAxis > 0);

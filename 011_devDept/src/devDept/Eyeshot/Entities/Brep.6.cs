@@ -244,10 +244,10 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			if (bottom.Trimming.ContourList.Count != top.Trimming.ContourList.Count)
-				throw new EyeshotException(devDept.Localization.GetStringByKey(Strings.inAtLeastOneTheSelectSurfaceDoNot));
+				throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("inAtLeastOneTheSelectSurfaceDoNot", devDept.Eyeshot.Control.Localization.UsedCulture));
 
 			if (bottom.IsClosedU != top.IsClosedU || bottom.IsClosedV != top.IsClosedV)
-				throw new EyeshotException(devDept.Localization.GetStringByKey(Strings.surfacesNeedToBeClosedInTheSameWay));
+				throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("surfacesNeedToBeClosedInTheSameWay", devDept.Eyeshot.Control.Localization.UsedCulture));
 
 			// Obtaining surfaces contours
 			#region Obtaining surfaces contours
@@ -263,7 +263,7 @@ namespace devDept.Eyeshot.Entities
 			List<ICurve> topContourCurves = new List<ICurve>(bottomContour.Length);
 
 			if (bottomContour.Length != topContour.Length)
-				throw new EyeshotException(devDept.Localization.GetStringByKey(Strings.topAndBottomOuterContourMustHaveTheSameNumberOfEntities));
+				throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("topAndBottomOuterContourMustHaveTheSameNumberOfEntities", devDept.Eyeshot.Control.Localization.UsedCulture));
 
 			List<ICurve[]> bInnerContours = new List<ICurve[]>(bottom.Trimming.ContourList.Count - 1);
 			List<ICurve[]> tInnerContours = new List<ICurve[]>(top.Trimming.ContourList.Count - 1);
@@ -300,7 +300,7 @@ namespace devDept.Eyeshot.Entities
 							if (Utility.AreEqual(currU, bottom.DomainU.High, bottom.DomainU.Length))
 							{
 								if (!Utility.AreEqual(topContour[i].StartPoint.X, top.DomainU.High, top.DomainU.Length) || !Utility.AreEqual(topContour[i].StartPoint.Y, topContour[selectedStart[bCV]].EndPoint.Y, top.DomainV.Length))
-									throw new EyeshotException(devDept.Localization.GetStringByKey(Strings.contourCurvesDoNotMatch));
+									throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("contourCurvesDoNotMatch", devDept.Eyeshot.Control.Localization.UsedCulture));
 
 								vertCoincidence.Add(selectedStart[bCV], i);
 								selectedStart.Remove(bCV);
@@ -315,7 +315,7 @@ namespace devDept.Eyeshot.Entities
 							if (Utility.AreEqual(currU, bottom.DomainU.Low, bottom.DomainU.Length))
 							{
 								if (!Utility.AreEqual(topContour[i].StartPoint.X, top.DomainU.Low, top.DomainU.Length) || !Utility.AreEqual(topContour[i].StartPoint.Y, topContour[selectedStart[bCV]].EndPoint.Y, top.DomainV.Length))
-									throw new EyeshotException(devDept.Localization.GetStringByKey(Strings.contourCurvesDoNotMatch));
+									throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("contourCurvesDoNotMatch", devDept.Eyeshot.Control.Localization.UsedCulture));
 
 								vertCoincidence.Add(i, selectedStart[bCV]);
 								selectedStart.Remove(bCV);
@@ -347,7 +347,7 @@ namespace devDept.Eyeshot.Entities
 							if (Utility.AreEqual(currV, bottom.DomainV.High, bottom.DomainV.Length))
 							{
 								if (!Utility.AreEqual(topContour[i].StartPoint.Y, top.DomainV.High, top.DomainV.Length) || !Utility.AreEqual(topContour[i].StartPoint.X, topContour[selectedStart[bEnd]].EndPoint.X, top.DomainU.Length))
-									throw new EyeshotException(devDept.Localization.GetStringByKey(Strings.contourCurvesDoNotMatch));
+									throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("contourCurvesDoNotMatch", devDept.Eyeshot.Control.Localization.UsedCulture));
 
 								vertCoincidence.Add(selectedStart[bEnd], i);
 								selectedStart.Remove(bEnd);
@@ -362,7 +362,7 @@ namespace devDept.Eyeshot.Entities
 							if (Utility.AreEqual(currV, bottom.DomainV.Low, bottom.DomainV.Length))
 							{
 								if (!Utility.AreEqual(topContour[i].StartPoint.Y, top.DomainV.Low, top.DomainV.Length) || !Utility.AreEqual(topContour[i].StartPoint.X, topContour[selectedStart[bEnd]].EndPoint.X, top.DomainU.Length))
-									throw new EyeshotException(devDept.Localization.GetStringByKey(Strings.contourCurvesDoNotMatch));
+									throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("contourCurvesDoNotMatch", devDept.Eyeshot.Control.Localization.UsedCulture));
 
 								vertCoincidence.Add(i, selectedStart[bEnd]);
 								selectedStart.Remove(bEnd);
@@ -391,7 +391,7 @@ namespace devDept.Eyeshot.Entities
 					tInnerContours.Add(new ICurve[tInnerCurves.Length]);
 
 					if (bInnerCurves.Length != tInnerCurves.Length)
-						throw new EyeshotException(devDept.Localization.GetStringByKey(Strings.topAndBottomInnerContoursNumMustBeTheSame));
+						throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("topAndBottomInnerContoursNumMustBeTheSame", devDept.Eyeshot.Control.Localization.UsedCulture));
 
 					for (int j = 0; j < bInnerCurves.Length; j++)
 					{

@@ -812,7 +812,7 @@ namespace devDept.Eyeshot.Entities
 			VerticesSelectionInfo.Clear();
 
 			// To properly use selection it must also update the box min and max
-			UpdateBoundingBox(new TraversalParams(data.Document, new Identity()));
+			UpdateBoundingBox(new TraversalParams(new Identity(), data.Document?.Blocks));
 
 			RegenMode = regenType.CompileOnly;
 		}
@@ -837,7 +837,7 @@ namespace devDept.Eyeshot.Entities
 				Surface untrimmedSurface = face.Surface.GetUntrimmed(trimCurves, face.Sense, out Surface trimmedSurface);
 
 				if (face.Tessellation != null)
-					acro(new Entity[] { face.Tessellation });
+					RecursiveClearEntityReferences(new Entity[] { face.Tessellation });
 
 				Surface[] tessSurfs = Surface.aevq(untrimmedSurface, trimCurves, deviation, angle, null, null);
 				// When NeedsSphereSplit reports a problem, tessellation is redone on the trimmed

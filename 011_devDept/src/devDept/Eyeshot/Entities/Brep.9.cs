@@ -183,7 +183,7 @@ namespace devDept.Eyeshot.Entities
 				if (c.Curve is Line asLine)
 					c.Curve = asLine.GetNurbsForm();
 
-				var verts = ( factory == null ? new CurveMesher(c.Curve, edgesSizes[i], null) : factory.CreateCurveMesher(c.Curve, edgesSizes[i])).Mesh(null, null);
+				var verts = ( factory == null ? new CurveMesher(c.Curve, edgesSizes[i]) : factory.CreateCurveMesher(c.Curve, edgesSizes[i])).Mesh(null, null);
 
 				InsertMidVertex(i, c.Curve, ref verts);
 

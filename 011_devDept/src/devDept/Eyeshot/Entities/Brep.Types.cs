@@ -59,6 +59,12 @@ namespace devDept.Eyeshot.Entities
         public partial class Face
         {
             internal enum tangentType { none, coplanar, coplanarOpposite, coincident, coincidentOpposite, tangent };
+
+            /// <summary>Index of the parametric piece the face stands for; a face split into pieces passes it on.</summary>
+            internal int activeIndex;
+
+            /// <summary>Trimming data of the face, shared by reference with the faces copied from it.</summary>
+            internal object trimInfo;
         }
 
         /// <summary>

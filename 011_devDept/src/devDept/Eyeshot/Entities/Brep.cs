@@ -399,7 +399,7 @@ namespace devDept.Eyeshot.Entities
             // from the first turn. For example, 7 copies at 1 rad sweep 7 rad, which is more than
             // 2π (about 6.283) and throws.
             if (angleInRadians * num > 2 * Math.PI)
-                throw new EyeshotException(devDept.LocalizationResources.Strings.BrepExcMoreThanOnePolarPatterns);
+                throw new EyeshotException(devDept.Eyeshot.Control.Localization.GetString("BrepExcMoreThanOnePolarPatterns", devDept.Eyeshot.Control.Localization.UsedCulture));
 
             var solidRegion = region.ExtrudeAsBrep(extrInterval, amount, tolerance);
             ClearTopologyFlags(solidRegion.Vertices, solidRegion.Edges, solidRegion.Faces, new Face[0][], true);

@@ -37,7 +37,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         protected internal Point3D boxMin, boxMax;
 
-        private regenType regenMode = regenType.RegenAndCompile;
+        protected internal regenType _regenMode = regenType.RegenAndCompile;
 
         /// <summary>
         /// Default constructor. Colour, line type and line weight are taken from the layer.
@@ -79,7 +79,7 @@ namespace devDept.Eyeshot.Entities
             entityNature = another.entityNature;
             boxMin = another.boxMin == null ? null : (Point3D)another.boxMin.Clone();
             boxMax = another.boxMax == null ? null : (Point3D)another.boxMax.Clone();
-            regenMode = another.regenMode;
+            _regenMode = another._regenMode;
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace devDept.Eyeshot.Entities
         protected Entity(Entity another, bool keepTessellation) : this(another)
         {
             if (!keepTessellation)
-                regenMode = regenType.RegenAndCompile;
+                _regenMode = regenType.RegenAndCompile;
         }
 
         /// <summary>
@@ -211,8 +211,8 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         public virtual regenType RegenMode
         {
-            get { return regenMode; }
-            set { regenMode = value; }
+            get { return _regenMode; }
+            set { _regenMode = value; }
         }
 
         /// <summary>
