@@ -863,7 +863,9 @@ namespace devDept.Eyeshot.Entities
 					s.aexr(deviation, angle, null, 0, null);
 					// The texture scale comes from the last surface in the loop. For a face split
 					// into several surfaces, the earlier scales are overwritten.
-					Surface.Reparametrize(s, out textureScaleU, out textureScaleV, out _);
+					Surface.Reparametrize(s, out Interval domainU, out Interval domainV, out _);
+					textureScaleU = domainU.Length;
+					textureScaleV = domainV.Length;
 
 					if (m == null)
 						m = new Mesh(s.Vertices, s.Triangles);

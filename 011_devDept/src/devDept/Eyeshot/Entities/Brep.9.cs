@@ -513,7 +513,7 @@ namespace devDept.Eyeshot.Entities
 		/// <returns></returns>
 		public Solid ConvertToSolid(double deviation = 0, double angle = 0)
 		{
-			var mesh = ConvertToMesh(deviation, angle, Mesh.natureType.VolumeLipMesh, true);
+			var mesh = ConvertToMesh(deviation, angle, Mesh.natureType.RichSmooth, true);
 
 			var solid = mesh.ConvertToSolid();
 			return solid;

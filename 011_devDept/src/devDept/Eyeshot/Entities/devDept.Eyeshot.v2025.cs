@@ -75,7 +75,7 @@ namespace devDept.Eyeshot.Entities {
             // Convex hulls are used when both exist. Otherwise the test falls back to boxes built
             // from the surface control points.
             if (first.ConvexHull != null && second.ConvexHull != null) {
-                overlap = devDept.Geometry.Utility.DoOverlapOrTouch(first.ConvexHull, second.ConvexHull);
+                overlap = devDept.Geometry.UtilityEx.DoOverlapOrTouch(first.ConvexHull, second.ConvexHull);
             } else {
                 devDept.Geometry.Point3D firstMin, firstMax;
                 first.GetBoundingBox(out firstMin, out firstMax, true);
@@ -381,7 +381,7 @@ namespace devDept.Eyeshot.Entities {
                     corners.Add(surface.nurbsSurface.localMax);
                 }
             }
-            devDept.Geometry.Utility.ComputeBoundingBox<devDept.Geometry.Point3D>(corners.ToArray(), out min, out max);
+            devDept.Geometry.Utility.ComputeBoundingBox(corners.ToArray(), out min, out max);
         }
 
         /// <summary>
@@ -644,7 +644,7 @@ namespace devDept.Eyeshot.Entities {
                             // Splitting requires every trim curve longer than mergeTolerance to
                             // carry an edge index; otherwise an exception is thrown.
                             if (trim.EdgeIndex == -1 && trim.Edge.Length() > mergeTolerance) {
-                                throw new EyeshotException(ResourceLookup.GetString(923179046));
+                                throw new EyeshotException(StringResources.GetString(923179046));
                             }
                         }
                     }
@@ -695,7 +695,7 @@ namespace devDept.Eyeshot.Entities {
                         Brep.Face face = (Brep.Face)brep.Faces[queue[c]].Clone();
                         if (brep.Faces[queue[c]].Parametric != null) {
                             face.SetParametric((Eyeshot.Entities.Surface[])brep.Faces[queue[c]].Parametric.Clone());
-                            face.surfaceData = brep.Faces[queue[c]].surfaceData;
+                            face.trimInfo = brep.Faces[queue[c]].trimInfo;
                         }
                         for (int s = 0; s < face.Loops.Length; s++) {
                             Brep.Loop loop = face.Loops[s];
