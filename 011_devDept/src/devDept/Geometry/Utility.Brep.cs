@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 using devDept.Eyeshot.Entities;
 
 namespace devDept.Geometry
@@ -114,6 +116,165 @@ namespace devDept.Geometry
 			xAxis.Normalize();
 			Vector3D yAxis = Vector3D.Cross(arc.Plane.AxisZ, xAxis);
 			return new Circle(new Plane(arc.Center, xAxis, yAxis), arc.Center, arc.Radius);
+		}
+		/// <summary>
+		/// Splits the edges that cross the seam of a closed face surface (cylinder, cone, sphere, torus,
+		/// revolved surface) at the crossing points, so every edge of such a face stays on one side of the
+		/// seam. The new pieces are put in the loops of every face that uses the edge, in the loop's order.
+		/// </summary>
+		/// <param name="brep">The brep, changed in place.</param>
+		/// <param name="log">Where edges that cannot be split are told; can be null.</param>
+		internal static void SplitEdgeOnSurfaceSeams(Brep brep, StringBuilder log)
+		{
+			List<Point3D> vertices = new List<Point3D>(brep.Vertices);
+			List<Brep.Edge> edges = new List<Brep.Edge>(brep.Edges);
+			// pieces[i] lists the edges edge i was split into, in the edge's direction.
+			Dictionary<int, int[]> pieces = new Dictionary<int, int[]>();
+			double tolerance = brep.RebuildTolerance;
+
+			IEnumerable<Brep.Face> faces = brep.Faces.Concat(brep.Inners.SelectMany(shell => shell));
+			foreach (Brep.Face face in faces)
+			{
+				if (!(face.Surface is CylindricalSurf || face.Surface is ToroidalSurf || face.Surface is RevolvedSurf))
+					continue;
+
+				Plane frame = ((PlanarSurf)face.Surface).Plane;
+				foreach (Brep.Loop loop in face.Loops)
+				{
+					foreach (Brep.OrientedEdge segment in loop.Segments)
+					{
+						int edgeIndex = segment.CurveIndex;
+						if (pieces.ContainsKey(edgeIndex))
+							continue;
+
+						Brep.Edge edge = edges[edgeIndex];
+						List<double> crossings = SeamCrossings(edge.Curve, frame, tolerance);
+						if (crossings.Count == 0)
+							continue;
+
+						List<int> split = new List<int>(crossings.Count + 1);
+						int start = edge.StartPointIndex;
+						double t0 = edge.Curve.Domain.Low;
+						for (int k = 0; k <= crossings.Count; k++)
+						{
+							double t1 = k < crossings.Count ? crossings[k] : edge.Curve.Domain.High;
+							int end = edge.EndPointIndex;
+							if (k < crossings.Count)
+							{
+								Point3D p = edge.Curve.PointAt(t1);
+								end = vertices.Count;
+								vertices.Add(new Brep.Vertex(p.X, p.Y, p.Z));
+							}
+
+							if (!edge.Curve.SubCurve(t0, t1, out ICurve sub))
+							{
+								if (log != null)
+									log.AppendLine($"Brep edge #{edgeIndex} crosses a surface seam but could not be split there.");
+								split = null;
+								break;
+							}
+
+							Brep.Edge piece = (Brep.Edge)edge.Clone();
+							piece.Curve = sub;
+							piece.StartPointIndex = start;
+							piece.EndPointIndex = end;
+							piece.Parents = null;
+							if (k == 0)
+							{
+								edges[edgeIndex] = piece;
+								split.Add(edgeIndex);
+							}
+							else
+							{
+								split.Add(edges.Count);
+								edges.Add(piece);
+							}
+							start = end;
+							t0 = t1;
+						}
+
+						if (split == null)
+						{
+							edges[edgeIndex] = edge;
+							continue;
+						}
+						pieces.Add(edgeIndex, split.ToArray());
+					}
+				}
+			}
+
+			if (pieces.Count == 0)
+				return;
+
+			foreach (Brep.Face face in brep.Faces.Concat(brep.Inners.SelectMany(shell => shell)))
+			{
+				foreach (Brep.Loop loop in face.Loops)
+				{
+					List<Brep.OrientedEdge> segments = new List<Brep.OrientedEdge>(loop.Segments.Length);
+					foreach (Brep.OrientedEdge segment in loop.Segments)
+					{
+						if (!pieces.TryGetValue(segment.CurveIndex, out int[] split))
+						{
+							segments.Add(segment);
+							continue;
+						}
+						// A reversed segment runs the pieces from the last one back.
+						for (int k = 0; k < split.Length; k++)
+							segments.Add(new Brep.OrientedEdge(split[segment.Sense ? k : split.Length - 1 - k], segment.Sense));
+					}
+					loop.Segments = segments.ToArray();
+				}
+			}
+
+			brep.Edges = edges.ToArray();
+			brep.Vertices = vertices.ToArray();
+		}
+
+		/// <summary>
+		/// The parameters, increasing and away from the curve ends, where the curve passes through the
+		/// seam half-plane of the frame (its X axis side of the plane through its Z and X axes).
+		/// </summary>
+		private static List<double> SeamCrossings(ICurve curve, Plane frame, double tolerance)
+		{
+			const int samples = 64;
+			List<double> result = new List<double>();
+			Interval domain = curve.Domain;
+			double Side(double t) => Vector3D.Dot(new Vector3D(frame.Origin, curve.PointAt(t)), frame.AxisY);
+			double Ahead(double t) => Vector3D.Dot(new Vector3D(frame.Origin, curve.PointAt(t)), frame.AxisX);
+
+			double ta = domain.Low;
+			double ya = Side(ta);
+			for (int k = 1; k <= samples; k++)
+			{
+				double tb = domain.Low + domain.Length * k / samples;
+				double yb = Side(tb);
+				// Only a clear change of side counts; a curve lying on the seam plane crosses nothing.
+				if (Math.Abs(ya) > tolerance && Math.Abs(yb) > tolerance && Math.Sign(ya) != Math.Sign(yb))
+				{
+					double lo = ta, hi = tb, ylo = ya;
+					for (int i = 0; i < 60 && hi - lo > 1e-14 * Math.Max(1, Math.Abs(domain.Length)); i++)
+					{
+						double mid = (lo + hi) / 2;
+						double ym = Side(mid);
+						if (Math.Sign(ym) == Math.Sign(ylo))
+						{
+							lo = mid;
+							ylo = ym;
+						}
+						else
+						{
+							hi = mid;
+						}
+					}
+					double t = (lo + hi) / 2;
+					Point3D p = curve.PointAt(t);
+					if (Ahead(t) > 0 && p.DistanceTo(curve.StartPoint) > tolerance && p.DistanceTo(curve.EndPoint) > tolerance)
+						result.Add(t);
+				}
+				ta = tb;
+				ya = yb;
+			}
+			return result;
 		}
 	}
 }

@@ -41,7 +41,7 @@ namespace devDept.Eyeshot.Entities
             _vertices = vertices;
             edgeItems = edges;
             faceArray = faces;
-            inners = inners;
+            this.inners = inners;
             RegenMode = regenType.RegenAndCompile;
         }
 
