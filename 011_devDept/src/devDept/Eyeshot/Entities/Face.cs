@@ -496,7 +496,7 @@ namespace devDept.Eyeshot.Entities
                             if (!trim.FromBooleanIntersection)
                                 continue;
 
-                            trim.SourceFace = new FaceKey { FaceIndex = faceIndex };
+                            trim.ContourInfo = new FaceKey { FaceIndex = faceIndex };
                             ICurve edgeCurve = trim.Edge;
                             Point3D start = edgeCurve.StartPoint;
                             Point3D end = edgeCurve.EndPoint;

@@ -170,13 +170,13 @@ namespace devDept.Eyeshot.Entities {
             // Zero is rejected because elsewhere a scale of zero means no curvature graph is
             // compiled or drawn.
             if (scaleFactor == 0f) {
-                throw new System.ArgumentException(ResourceLookup.kbh(923173324), ResourceLookup.kbh(923173302));
+                throw new System.ArgumentException(StringResources.GetString(923173324), StringResources.GetString(923173302));
             }
             // The scale is stored before the vertex check, so it stays changed even if that check
             // throws.
             acec = scaleFactor;
             if (Vertices == null) {
-                throw new EyeshotException(ResourceLookup.kbh(923173291));
+                throw new EyeshotException(StringResources.GetString(923173291));
             }
             for (int i = 0; i < Vertices.Length; i++) {
                 devDept.Geometry.PointTangentU vertex = (devDept.Geometry.PointTangentU)Vertices[i];
