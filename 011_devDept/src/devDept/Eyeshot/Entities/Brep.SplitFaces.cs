@@ -307,7 +307,7 @@ namespace devDept.Eyeshot.Entities
 
         /// <summary>
         /// Recursively floods from faceIndex across shared edges. It stops, returning true, at
-        /// faces that are being split or are already visited. With keep set, each reached face is
+        /// faces that are being split, are already visited, or have edges to split. With keep set, each reached face is
         /// cloned into newFaces with remapped edges; otherwise faces and edges are only marked.
         /// Returns false if a face would fall on both sides of the cut.
         /// </summary>
@@ -315,7 +315,8 @@ namespace devDept.Eyeshot.Entities
             int faceIndex, List<Face> newFaces, Dictionary<int, List<ICurve>> facesToSplit, bool keep, List<Point3D> newVertices, Dictionary<int, int> vertexMap,
             List<Edge> newEdges, Dictionary<int, int> edgeMap, bool flip)
         {
-            if (facesToSplit.ContainsKey(faceIndex) || faceArray[faceIndex].Visited)
+            // Faces flagged because one of their edges was split are rebuilt by the split, not copied.
+            if (facesToSplit.ContainsKey(faceIndex) || faceArray[faceIndex].Visited || faceArray[faceIndex].isFlagged)
                 return true;
 
             SplitEdgeStatus status = keep ? SplitEdgeStatus.Included : SplitEdgeStatus.Discarded;
