@@ -228,12 +228,5 @@ namespace devDept.Geometry
 					controlPoints[i, j] = (Point4D)ControlPoints[i, j].Clone();
 			return new NurbsSurf(DegreeU, (double[])KnotVectorU.Clone(), DegreeV, (double[])KnotVectorV.Clone(), controlPoints, Index);
 		}
-
-		/// <summary>Transforms the control points in place.</summary>
-		public void TransformBy(Transformation xform)
-		{
-			foreach (Point4D cp in ControlPoints)
-				cp.TransformBy(xform);
-		}
 	}
 }

@@ -705,7 +705,7 @@ namespace devDept.Eyeshot.Entities
                 {
                     p1 = (PlanarSurface)surfB;
                 }
-                else if (surfB is TabulatedSurface surfB3 && surfB3.TryGetPlanar(out PlanarSurface pa))
+                else if (surfB is TabulatedSurface surfB3 && surfB3.TryGetPlanarProfile(out PlanarSurface pa, out _))
                 {
                     p1 = pa;
                 }
@@ -723,7 +723,7 @@ namespace devDept.Eyeshot.Entities
                 {
                     p2 = (PlanarSurface)surfA;
                 }
-                else if (surfA is TabulatedSurface suf4 && suf4.TryGetPlanar(out PlanarSurface paa))
+                else if (surfA is TabulatedSurface suf4 && suf4.TryGetPlanarProfile(out PlanarSurface paa, out _))
                 {
                     p2 = paa;
                 }

@@ -202,7 +202,7 @@ namespace devDept.Eyeshot.Entities
 				if (surfaceArray.Length > 0)
 				{
 					if (surfaceArray[0] is RevolvedSurface revS)
-						crvSurface = new RevolvedSurf((Point3D)revS.Center.Clone(), (Vector3D)revS.Axis.Clone(), (Vector3D)revS.SeamPlane.AxisX.Clone(), (ICurve)revS.Generatrix.Clone(), 0);
+						crvSurface = new RevolvedSurf((Point3D)revS.Center.Clone(), (Vector3D)revS.Axis.Clone(), (Vector3D)revS.Plane.AxisX.Clone(), (ICurve)revS.Generatrix.Clone(), 0);
 					else
 						crvSurface = surfaceArray[0].GetAnalyticSurface();
 				}

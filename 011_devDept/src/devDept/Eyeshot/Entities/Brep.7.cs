@@ -448,7 +448,7 @@ namespace devDept.Eyeshot.Entities
             SphericalSurface s = srfs as SphericalSurface;
             if (s != null && !(surface is RevolvedSurf))
             {
-                if (s.Generatrix is Arc && Vector3D.AreOpposite(((Arc)s.Generatrix).Plane.AxisZ, s.SeamPlane.AxisZ))
+                if (s.Generatrix is Arc && Vector3D.AreOpposite(((Arc)s.Generatrix).Plane.AxisZ, s.Plane.AxisZ))
                 {
                     flip = !flip;
                 }

@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Entities
     /// X axis towards its Y axis; the domain of a full circle is [0, 2π].
     /// </summary>
     [Serializable]
-    public class Circle : Entity, ICurve, PlanarEntity
+    public class Circle : Entity, ICurve
     {
         /// <summary>
         /// Plane of the circle; its origin is the centre.

@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Entities
     /// centre + RadiusX cos(t) X + RadiusY sin(t) Y; the domain is [0, 2π].
     /// </summary>
     [Serializable]
-    public class Ellipse : Entity, ICurve, PlanarEntity
+    public class Ellipse : Entity, ICurve
     {
         /// <summary>
         /// Number of steps used to integrate the length and to start the search of the closest

@@ -66,9 +66,6 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Direction of the axis: the plane Z axis.</summary>
 		public Vector3D Axis => Plane.AxisZ;
 
-		/// <summary>The frame, whose X axis points where the seam is (as the analytic revolved surface's).</summary>
-		public Plane SeamPlane => Plane;
-
 		/// <inheritdoc />
 		public override object Clone()
 		{

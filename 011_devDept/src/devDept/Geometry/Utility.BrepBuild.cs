@@ -23,14 +23,6 @@ namespace devDept.Geometry
 		/// <summary>Distance within which a point counts as lying on a curve.</summary>
 		internal const double SnapTolerance = 1e-6;
 
-		/// <summary>True when the two boxes overlap or touch (on every axis).</summary>
-		internal static bool DoOverlapOrTouch(Point3D firstMin, Point3D firstMax, Point3D secondMin, Point3D secondMax)
-		{
-			return DoOverlapOrTouch(firstMin.X, firstMax.X, secondMin.X, secondMax.X, 0) &&
-				   DoOverlapOrTouch(firstMin.Y, firstMax.Y, secondMin.Y, secondMax.Y, 0) &&
-				   DoOverlapOrTouch(firstMin.Z, firstMax.Z, secondMin.Z, secondMax.Z, 0);
-		}
-
 		/// <summary>
 		/// Whether a profile lying in a plane through the revolution axis runs clockwise, seen in the frame whose
 		/// X axis points from the axis to the profile and whose Y axis is the revolution axis.
