@@ -217,8 +217,7 @@ namespace devDept.Eyeshot.Entities
             foreach (int index in edgeIndices)
             {
                 Edge candidate = oldEdges[index];
-                bool reversed = false;
-                if (Utility.CompareCurves(candidate.Curve, trim.Edge, tolerance, ref reversed) == 0)
+                if (Utility.CompareCurves(candidate.Curve, trim.Edge, out _, tolerance) == 0)
                 {
                     edge = candidate;
                     edgeIndex = index;
@@ -293,10 +292,9 @@ namespace devDept.Eyeshot.Entities
         {
             for (int index = 0; index < edges.Count; index++)
             {
-                bool reversed = false;
                 if ((edges[index].StartPointIndex == edge.StartPointIndex && edges[index].EndPointIndex == edge.EndPointIndex ||
                      edges[index].StartPointIndex == edge.EndPointIndex && edges[index].EndPointIndex == edge.StartPointIndex) &&
-                    Utility.CompareCurves(edges[index].Curve, edge.Curve, tolerance, ref reversed) == 0)
+                    Utility.CompareCurves(edges[index].Curve, edge.Curve, out _, tolerance) == 0)
                 {
                     return index;
                 }
