@@ -144,53 +144,61 @@ namespace devDept.Geometry
 						if (crossings.Count == 0)
 							continue;
 
-						List<int> split = new List<int>(crossings.Count + 1);
-						int start = edge.StartPointIndex;
+						// The pieces are made first; the brep changes only when every piece could be made.
+						List<Brep.Edge> made = new List<Brep.Edge>(crossings.Count + 1);
+						List<Point3D> points = new List<Point3D>(crossings.Count);
 						double t0 = edge.Curve.Domain.Low;
 						for (int k = 0; k <= crossings.Count; k++)
 						{
 							double t1 = k < crossings.Count ? crossings[k] : edge.Curve.Domain.High;
-							int end = edge.EndPointIndex;
-							if (k < crossings.Count)
-							{
-								Point3D p = edge.Curve.PointAt(t1);
-								end = vertices.Count;
-								vertices.Add(new Brep.Vertex(p.X, p.Y, p.Z));
-							}
-
 							if (!edge.Curve.SubCurve(t0, t1, out ICurve sub))
 							{
-								if (log != null)
-									log.AppendLine($"Brep edge #{edgeIndex} crosses a surface seam but could not be split there.");
-								split = null;
+								made = null;
 								break;
 							}
-
 							Brep.Edge piece = (Brep.Edge)edge.Clone();
 							piece.Curve = sub;
-							piece.StartPointIndex = start;
-							piece.EndPointIndex = end;
 							piece.Parents = null;
-							if (k == 0)
-							{
-								edges[edgeIndex] = piece;
-								split.Add(edgeIndex);
-							}
-							else
-							{
-								split.Add(edges.Count);
-								edges.Add(piece);
-							}
-							start = end;
+							made.Add(piece);
+							if (k < crossings.Count)
+								points.Add(edge.Curve.PointAt(t1));
 							t0 = t1;
 						}
 
-						if (split == null)
+						if (made == null)
 						{
-							edges[edgeIndex] = edge;
+							if (log != null)
+								log.AppendLine($"Brep edge #{edgeIndex} crosses a surface seam but could not be split there.");
 							continue;
 						}
-						pieces.Add(edgeIndex, split.ToArray());
+
+						// Piece k runs from vertex k to vertex k + 1: the edge's own ends first and last, the
+						// seam points between them.
+						int[] split = new int[made.Count];
+						int start = edge.StartPointIndex;
+						for (int k = 0; k < made.Count; k++)
+						{
+							int end = edge.EndPointIndex;
+							if (k < points.Count)
+							{
+								end = vertices.Count;
+								vertices.Add(new Brep.Vertex(points[k].X, points[k].Y, points[k].Z));
+							}
+							made[k].StartPointIndex = start;
+							made[k].EndPointIndex = end;
+							if (k == 0)
+							{
+								edges[edgeIndex] = made[k];
+								split[k] = edgeIndex;
+							}
+							else
+							{
+								split[k] = edges.Count;
+								edges.Add(made[k]);
+							}
+							start = end;
+						}
+						pieces.Add(edgeIndex, split);
 					}
 				}
 			}
