@@ -183,7 +183,7 @@ namespace devDept.Eyeshot.Entities
 				if (c.Curve is Line asLine)
 					c.Curve = asLine.GetNurbsForm();
 
-				var verts = ( factory == null ? new CurveMesher(c.Curve, edgesSizes[i], null) : factory.CreateCurveMesher(c.Curve, edgesSizes[i])).Mesh(null, null);
+				var verts = ( factory == null ? new CurveMesher(c.Curve, edgesSizes[i]) : factory.CreateCurveMesher(c.Curve, edgesSizes[i])).Mesh(null, null);
 
 				InsertMidVertex(i, c.Curve, ref verts);
 
@@ -513,7 +513,7 @@ namespace devDept.Eyeshot.Entities
 		/// <returns></returns>
 		public Solid ConvertToSolid(double deviation = 0, double angle = 0)
 		{
-			var mesh = ConvertToMesh(deviation, angle, Mesh.natureType.VolumeLipMesh, true);
+			var mesh = ConvertToMesh(deviation, angle, Mesh.natureType.RichSmooth, true);
 
 			var solid = mesh.ConvertToSolid();
 			return solid;
