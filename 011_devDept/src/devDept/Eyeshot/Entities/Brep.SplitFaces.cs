@@ -208,7 +208,7 @@ namespace devDept.Eyeshot.Entities
         /// edge and edgeIndex are updated on any match, even when the candidate's status leaves the
         /// result at -1.
         /// </summary>
-        private int FindMatchingEdge(
+        internal int FindMatchingEdge(
             TrimCurve trim, List<int> edgeIndices, Dictionary<int, int> edgeMap, List<Edge> oldEdges, List<Edge> newEdges,
             List<Point3D> newVertices, Dictionary<int, int> vertexMap, double tolerance,
             ref int edgeIndex, ref Edge edge)
