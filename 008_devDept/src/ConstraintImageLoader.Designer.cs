@@ -2,7 +2,7 @@ using System.Drawing;
 
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
-internal sealed class ConstraintImageLoader {
+internal sealed partial class ConstraintImageLoader {
     
     private static global::System.Resources.ResourceManager resourceMan;
     

@@ -580,9 +580,7 @@ namespace devDept.Eyeshot
 		internal void SetSimulationTimeLine(SimulationTimeLine value)
 		{
 			simulationTimeLine = value;
-			// The cast requires this environment to be a Manufacture. Any other type throws
-			// InvalidCastException.
-			simulationTimeLine.ParentEnvironment = (Manufacture)this;
+			simulationTimeLine.ParentEnvironment = this;
 		}
 
 		private bool IsTimeLineModified()
@@ -593,7 +591,7 @@ namespace devDept.Eyeshot
 		private void ResetSimulationTimeLine()
 		{
 			this.simulationTimeLine = new SimulationTimeLine();
-			this.simulationTimeLine.ParentEnvironment = (Manufacture)this;
+			this.simulationTimeLine.ParentEnvironment = this;
 			this.UpdateEnvironment();
 		}
 
