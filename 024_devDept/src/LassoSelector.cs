@@ -403,6 +403,22 @@ internal sealed class LassoSelector
     }
 
 
+    /// <summary>
+    /// Writes the lasso into the stencil of the viewport's control for the selection pass that
+    /// draws <paramref name="data"/>, so only what the lasso encloses is drawn after it; with
+    /// <paramref name="disableStencilTest"/> the stencil test is turned off again at once.
+    /// </summary>
+    internal void DrawLasso(devDept.Eyeshot.Environment.DrawSceneParams data, bool polygonOutline, bool disableStencilTest)
+    {
+        Viewport viewport = data.Viewport;
+        Size clientSize = viewport.ParentEnvironment != null ? viewport.ParentEnvironment.ClientSize : viewport.Size;
+
+        DrawMaskOverlay(data.RenderContext, clientSize, polygonOutline);
+
+        if (disableStencilTest)
+            DisableStencilTest(data.RenderContext);
+    }
+
     public void DisableStencilTest(RenderContextBase renderContext)
     {
         renderContext.SetState(depthStencilStateType.WithoutStencilWriteDepthTest, false);
