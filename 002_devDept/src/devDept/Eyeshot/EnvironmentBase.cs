@@ -1038,7 +1038,7 @@ namespace devDept.Eyeshot
 					switch (Renderer)
 					{
 						case rendererType.OpenGL:
-							renderContext = new OglRenderContext(Size, controlData);
+							renderContext = new HeadlessOglRenderContext(Size, controlData);
 							rcOk = renderContext.Create();
 							if (rcOk)
 								((OglRenderContext)renderContext).OpenglSetup(controlData);

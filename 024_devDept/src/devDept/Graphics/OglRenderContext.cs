@@ -13,5 +13,11 @@ namespace devDept.Graphics
 
 		/// <summary>The space-separated names of the enabled OpenGL extensions.</summary>
 		public string OpenglExtensions { get; protected set; } = string.Empty;
+
+		/// <summary>
+		/// Reads, once the context is created, what the driver of <paramref name="controlData"/>'s
+		/// window supports: the shading language version and the extensions.
+		/// </summary>
+		public abstract void OpenglSetup(ControlData controlData);
 	}
 }

@@ -79,7 +79,7 @@ namespace devDept.Eyeshot.Control
 						switch (Renderer)
 						{
 							case rendererType.OpenGL:
-								renderContext = new OglRenderContext(Size, ControlData);
+								renderContext = new HeadlessOglRenderContext(Size, ControlData);
 								created = renderContext.Create();
 								if (created)
 									((OglRenderContext)renderContext).OpenglSetup(ControlData);
