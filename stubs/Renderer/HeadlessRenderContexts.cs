@@ -24,6 +24,12 @@ namespace devDept.Graphics
 		{
 		}
 
+		/// <summary>Runs the scene's draw code; with no device nothing is drawn, so the target keeps its pixels.</summary>
+		public override void DrawOnTextureOrBitmap(TextureBase texture, TextureBase secondTexture, BitmapData bitmapData, int stride, bool antiAliasingAvailable, bool antiAliasing, int samples, int width, int height, drawSceneFuncDelegate drawSceneFunc, object state, bool swapBuffers, int bpp, bool lastFlag)
+		{
+			drawSceneFunc?.Invoke(state);
+		}
+
 		public override void InitDynamicSelectionCompositing() { }
 		public override void InitStaticSelectionCompositing() { }
 		public override void InitAoCompositing(bool hbao) { }
@@ -218,6 +224,12 @@ namespace devDept.Graphics
 	{
 		public D3DRenderContextWF(Size size, ControlData controlData)
 		{
+		}
+
+		/// <summary>Runs the scene's draw code; with no device nothing is drawn, so the target keeps its pixels.</summary>
+		public override void DrawOnTextureOrBitmap(TextureBase texture, TextureBase secondTexture, BitmapData bitmapData, int stride, bool antiAliasingAvailable, bool antiAliasing, int samples, int width, int height, drawSceneFuncDelegate drawSceneFunc, object state, bool swapBuffers, int bpp, bool lastFlag)
+		{
+			drawSceneFunc?.Invoke(state);
 		}
 
 		public override void InitDynamicSelectionCompositing() { }

@@ -4,7 +4,7 @@ namespace devDept.Eyeshot.Control
 	/// The workspace for 2D drawings: the model is laid out on sheets, one of them shown at a
 	/// time.
 	/// </summary>
-	public class Drawing : Workspace
+	public partial class Drawing : Workspace
 	{
 		public Drawing()
 		{

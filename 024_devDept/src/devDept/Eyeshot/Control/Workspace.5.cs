@@ -317,7 +317,7 @@ namespace devDept.Eyeshot.Control
                 sceneParams.UpdateViewFrame();
             }
 
-            ((devDept.Graphics.RenderContext)renderContext).DrawOnTextureOrBitmap(targetTexture, null, bitmapData, stride, IsAntiAliasingAvailable, AskForAntiAliasing, ControlData.RealAntialiasingSamples, width, height, drawSceneFunc, sceneParams, swapBuffers, sceneParams.Bpp, false);
+            renderContext.DrawOnTextureOrBitmap(targetTexture, null, bitmapData, stride, IsAntiAliasingAvailable, AskForAntiAliasing, ControlData.RealAntialiasingSamples, width, height, drawSceneFunc, sceneParams, swapBuffers, sceneParams.Bpp, false);
             if (viewport != null)
             {
                 // Restores the location saved above, so the temporary alignment never outlives the
