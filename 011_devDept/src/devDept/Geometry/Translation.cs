@@ -15,6 +15,15 @@ namespace devDept.Geometry
 			internal static readonly string CurveMustBePlanar = String("CurveMustBePlanar", "v2021");
 		}
 
+		/// <summary>Messages the environment raises, from the same string table (null where it is not embedded).</summary>
+		internal static class TranslationString
+		{
+			internal static readonly string PrintingProblem = String("PrintingProblem", "v2021");
+			internal static readonly string OrderCurves = String("OrderCurves", "v2021");
+			internal static readonly string OrderCurvesNullElement = String("OrderCurvesNullElement", "v2021");
+			internal static readonly string Curve = String("Curve", "v2021");
+		}
+
 		/// <summary>Creates a translation by a vector.</summary>
 		public Translation(Vector3D delta)
 		{
