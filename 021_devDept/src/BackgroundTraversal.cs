@@ -45,7 +45,7 @@ internal sealed class BackgroundTraversal
 	{
 		try
 		{
-			devDept.Eyeshot.Environment model = (Model)obj1;
+			devDept.Eyeshot.Environment model = (devDept.Eyeshot.Environment)obj1;
 
 			// Release clears data, so a worker that starts after Release returns without walking
 			// the model.
