@@ -66,12 +66,12 @@ namespace devDept.Eyeshot
             HiddenLinesOnPaper.PrintRect = new RectangleF(area.Left, area.Top, area.Width, area.Height);
 
             // Setting circular LineCaps
-            HiddenLinesOnPaper.HdlViewSettings.PenEdge.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);
-            HiddenLinesOnPaper.HdlViewSettings.PenSilhouette.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);
-            HiddenLinesOnPaper.HdlViewSettings.PenWire.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);
-            HiddenLinesOnPaper.HdlViewSettings.PenHiddenEdge.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);
-            HiddenLinesOnPaper.HdlViewSettings.PenHiddenSilhouette.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);
-            HiddenLinesOnPaper.HdlViewSettings.PenHiddenWire.SetLineCap(LineCap.Round, LineCap.Round, DashCap.Round);
+            HiddenLinesOnPaper.HdlViewSettings.PenEdge.SetLineCap(System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.LineCap.Round, DashCap.Round);
+            HiddenLinesOnPaper.HdlViewSettings.PenSilhouette.SetLineCap(System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.LineCap.Round, DashCap.Round);
+            HiddenLinesOnPaper.HdlViewSettings.PenWire.SetLineCap(System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.LineCap.Round, DashCap.Round);
+            HiddenLinesOnPaper.HdlViewSettings.PenHiddenEdge.SetLineCap(System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.LineCap.Round, DashCap.Round);
+            HiddenLinesOnPaper.HdlViewSettings.PenHiddenSilhouette.SetLineCap(System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.LineCap.Round, DashCap.Round);
+            HiddenLinesOnPaper.HdlViewSettings.PenHiddenWire.SetLineCap(System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.LineCap.Round, DashCap.Round);
 
             // Print must come after the line caps above, since it draws with those pens.
             HiddenLinesOnPaper.Print(e);

@@ -9,7 +9,7 @@ namespace devDept.Eyeshot
 	/// What a <see cref="HiddenLinesView"/> computes: the viewport whose camera looks at the scene,
 	/// the workspace that owns it and the entities to draw.
 	/// </summary>
-	public class HiddenLinesViewSettings
+	public partial class HiddenLinesViewSettings
 	{
 		/// <summary>
 		/// Kind of a computed line.
