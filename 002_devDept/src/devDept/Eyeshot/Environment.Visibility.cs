@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Drawing;
 using devDept.Eyeshot.Entities;
 
 namespace devDept.Eyeshot
@@ -19,6 +21,19 @@ namespace devDept.Eyeshot
         internal void ComputeVisibilityByViewport<T>(ComputeEntitiesVisibilityParams<T> visibilityParams, bool planarReflections) where T : Entity
         {
             UpdateEntitiesVisibility(visibilityParams, new FrustumParams(viewports[visibilityParams.viewportIndex].GetFrustum(planarReflections), this));
+        }
+
+        /// <summary>
+        /// Draws <paramref name="entities"/> (items inside blocks come wrapped with their parents)
+        /// in the sub-item pass of the current selection filter and keeps the picture as the
+        /// viewport's inner selection image, which the following edge and vertex picks read.
+        /// </summary>
+        private void UpdateSelectionBufferForVisibleOnlyOnEntities(Viewport viewport, List<Entity> entities)
+        {
+            Dictionary<int, SelectedItem> items = null;
+            DrawForSelectionPass(viewport, entities, viewport.DisplayMode, ToSubItemKind(GetSelectionFilterType()), ref items, true, false, false);
+
+            viewport.Camera.ZBufferData.CaptureBackbuffer(renderContext, viewport, GetActiveViewportIndex(), InstanceId, true, items, true, viewport.Camera.GetModelViewProjectionMatrix(false), new Rectangle(viewport.Location, viewport.Size), false, out int stride, out int bpp, true);
         }
     }
 }
