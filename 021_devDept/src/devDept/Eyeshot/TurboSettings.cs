@@ -61,14 +61,6 @@ namespace devDept.Eyeshot
 
         #endregion
 
-        /// <summary>
-        /// Runs the given work on a thread-pool thread, off the caller's thread.
-        /// </summary>
-        internal void QueueWorkItem(System.Threading.WaitCallback work)
-        {
-            System.Threading.ThreadPool.QueueUserWorkItem(work);
-        }
-
         internal void AddDelayChangedHandler(EventHandler en)
         {
              EventHandler ing;
