@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Fixed-size ring with one cursor; Push overwrites the oldest slot once the ring is full. Capacity
+/// Fixed-size ring with one cursor; Write overwrites the oldest slot once the ring is full. Capacity
 /// must be above zero, or the modulo divides by zero.
 /// </summary>
 internal class CircularBuffer<T0> : IDisposable
@@ -16,10 +16,10 @@ internal class CircularBuffer<T0> : IDisposable
         this.items = new T0[capacity];
     }
 
-    public virtual void Push(T0 item)
+    public virtual void Write(T0 item)
     {
         this.items[this.position] = item;
-        // The cursor points at the next free slot, e.g. with capacity 3, three pushes bring it
+        // The cursor points at the next free slot, e.g. with capacity 3, three writes bring it
         // back to 0.
         this.position = ((this.position + 1) % this.items.Length);
     }
@@ -32,18 +32,18 @@ internal class CircularBuffer<T0> : IDisposable
 
     public virtual T0 StepForward()
     {
-        // StepForward moves the cursor first and reads afterward, unlike Push, which writes and
+        // StepForward moves the cursor first and reads afterward, unlike Write, which writes and
         // then moves.
         this.position = ((this.items.Length + this.position + 1) % this.items.Length);
         return this.items[this.position];
     }
 
-    public void SetPrevious(T0 item)
+    public void OverwritePrevious(T0 item)
     {
         this.items[this.PreviousIndex()] = item;
     }
 
-    public virtual T0 PeekPrevious()
+    public virtual T0 ReadPrevious()
     {
         return this.items[this.PreviousIndex()];
     }

@@ -7,19 +7,6 @@ using devDept.Geometry;
 using System.Text;
 using Point3D = devDept.Geometry.Point3D;
 
-internal sealed class OffsetPoint : Point3D
-{
-	public readonly double XOffset;
-
-	public readonly double YOffset;
-
-	public OffsetPoint(Point3D vPnt, double x1 = 0, double y1 = 0) : base(vPnt)
-	{
-		XOffset = x1;
-		YOffset = y1;
-	}
-}
-
 internal sealed class Record
 {
 	public Vector33 primary;
