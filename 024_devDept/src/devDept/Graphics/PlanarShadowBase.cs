@@ -33,12 +33,18 @@ namespace devDept.Graphics
 		private TextureBase shadowTexture;
 
 		/// <summary>
+		/// Set between <see cref="PreCreatePlanarShadows"/> and <see cref="EndDraw"/>, while the matrices the pass replaced are pushed.
+		/// </summary>
+		private bool matricesPushed;
+
+		/// <summary>
 		/// Gives the subclass the square of the current target to draw the shadow into, with a cleared depth.
 		/// </summary>
 		protected void PreCreatePlanarShadows(RenderContextBase renderContext)
 		{
 			renderContext.PushProjection();
 			renderContext.PushModelView();
+			matricesPushed = true;
 			renderContext.SetViewport(new int[] { 0, 0, ShadowSize, ShadowSize }, 0, 1);
 			renderContext.ClearDepthStencil(true);
 		}
@@ -66,8 +72,12 @@ namespace devDept.Graphics
 		/// </summary>
 		protected void EndDraw(RenderContextBase renderContext)
 		{
+			if (!matricesPushed)
+				return;
+
 			renderContext.PopModelView();
 			renderContext.PopProjection();
+			matricesPushed = false;
 		}
 
 		/// <summary>
