@@ -9,7 +9,7 @@ using System.Windows.Media;
 /// returns the segment's end point, and the caller passes it in as the start point of the next
 /// segment.
 /// </summary>
-internal static class PointConverter
+internal static partial class PointConverter
 {
     internal static System.Drawing.PointF AppendSegment(this System.Windows.Media.PathSegment pathSegment, System.Drawing.PointF startPoint, System.Drawing.Drawing2D.GraphicsPath gp)
     {

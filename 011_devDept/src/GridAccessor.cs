@@ -3,7 +3,7 @@ using devDept.Geometry;
 /// <summary>
 /// Reads control-point grids by row or by column through one index order.
 /// </summary>
-internal class GridAccessor
+internal partial class GridAccessor
 {
     public GridAccessor()
     {
