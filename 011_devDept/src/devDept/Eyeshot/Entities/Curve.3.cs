@@ -851,7 +851,7 @@ namespace devDept.Eyeshot.Entities
 				else
 				{
 					Point3D[] list3d = CurveSampler.SampleCurvePoints(offSubs[i].GetNurbsForm(), 0, Math.PI);
-					CollectValidSegments(amount, epsLc, list3d.Select(pt => pt.X).ToArray(), offSubs[i], curvesToJoinAll, planeNormal, new Region[] { }, new SegmentCallback(RequiresSubdivision));
+					CollectValidSegments(amount, epsLc, list3d.Select(pt => ((PointTangentU)pt).U).ToArray(), offSubs[i], curvesToJoinAll, planeNormal, new Region[] { }, new SegmentCallback(RequiresSubdivision));
 				}
 			}
 
