@@ -648,63 +648,6 @@ namespace devDept.Eyeshot.Entities
         #endregion DrawSilhouettes
 
 
-        internal ModelWriter CreateTranslationData(Color faceColor)
-        {
-            var entity = new ModelWriter();
-            if (TranslationID is object && !string.IsNullOrEmpty(TranslationID.Name))
-                entity.Tag = WriteSTEP.SanitizeName(TranslationID.Name);
-
-            // Each vertex's position in Vertices becomes its index, and edges refer to those
-            // indices through StartPointIndex and EndPointIndex.
-            for (int i = 0; i < Vertices.Length; i++)
-            {
-                var point = Vertices[i];
-                entity.Entities.Add(new HomogeneousPoint(point.X, point.Y, point.Z, 1.0, i));
-            }
-
-            for (int i = 0; i < Edges.Length; i++)
-            {
-                var edge = Edges[i];
-                var newEdge = new GeometryEntry(TrimCurve.CreateFrom(edge.Curve).Target, i, edge.StartPointIndex, edge.EndPointIndex);
-                if (edge.TranslationID is object && !string.IsNullOrEmpty(edge.TranslationID.Name))
-                    newEdge.SetLabel(WriteSTEP.SanitizeName(edge.TranslationID.Name));
-
-                entity.Edges.Add(newEdge);
-            }
-
-            // faceIndex runs on through the outer faces and then each inner array, so exported
-            // faces are numbered once across the whole solid.
-            int faceIndex = 0;
-            var brepLoopCollect = BuildFaceEntities(Faces, entity, ref faceIndex);
-            entity.RootNode.AddItems(brepLoopCollect);
-
-            entity.Nodes = new List<FaceData>();
-            foreach (var faces in Inners)
-            {
-                brepLoopCollect = BuildFaceEntities(faces, entity, ref faceIndex);
-                var brepLoopIn = new FaceData();
-                brepLoopIn.AddItems(brepLoopCollect);
-                entity.Nodes.Add(brepLoopIn);
-            }
-
-            entity.Coordinates = Geometry.Utility.ColorToDoubleArray(faceColor);
-
-            return entity;
-        }
-
-        internal override Element2[] GetTranslationEntities(Color color, Dictionary<string, List<Element2>> translatedHatches, linearUnitsType linearUnits)
-        {
-            ModelBuilder stepEntities = new ModelBuilder();
-            stepEntities.SetName(StringResources.GetString(923179190));
-            stepEntities.LinearUnits = linearUnits;
-
-            stepEntities.GetBodies().Add(CreateTranslationData(color));
-
-            AddTranslationAttributes(stepEntities, color, translatedHatches);
-
-            return new Element2[] { stepEntities };
-        }
-
         internal bool TryTessellateWithoutProgress(SizesOnCurve[] sizes, VolumeMesher volMesher, BackgroundWorker bw, DoWorkEventArgs e, string log, StringBuilder b, out Point3D[] vertices, out IndexTriangle[] triangles, out int[] subdomains)
         {
             // Tessellation runs on a rebuilt clone, so this Brep's own geometry stays untouched.

@@ -371,43 +371,6 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		return UtilityEx.ComputeMass(material, MaterialName, massUnits, linearUnits, GetVolume(out zeroCenter), out convertedDensity);
 	}
 
-	internal override Element2[] BuildTrianglePlanes(Color defaultColor, Dictionary<string, List<Element2>> dict, linearUnitsType linearUnits)
-	{
-		int count = Triangles.Length;
-		ReportTable lw = new ReportTable();
-		for (int i = 0; i < count; i++)
-		{
-			IndexTriangle indexTriangle = Triangles[i];
-			Point3D origin = Vertices[indexTriangle.V1];
-			Point3D point3D = Vertices[indexTriangle.V2];
-			Point3D point3D2 = Vertices[indexTriangle.V3];
-			Vector3D axisZ = new Vector3D(origin, point3D, point3D2);
-			// Degenerate triangles with a zero normal are skipped, so the row count can be lower
-			// than the triangle count.
-			if (axisZ.IsZero)
-			{
-				continue;
-			}
-			// The plane axis is the negated triangle normal, which reverses the orientation
-			// implied by the V1, V2, V3 winding.
-			axisZ.Negate();
-			Plane plane = new Plane(origin, axisZ);
-			List<List<CartesianPointData>> list = new List<List<CartesianPointData>>();
-			list.Add(new List<CartesianPointData>
-			{
-				new CartesianPointData(origin.ToArray()),
-				new CartesianPointData(point3D.ToArray()),
-				new CartesianPointData(point3D2.ToArray())
-			});
-			ModelWrapper modelWrapper = new ModelWrapper();
-			modelWrapper.SetTruss(plane.Origin.ToArray(), plane.AxisZ.ToArray());
-			modelWrapper.SetNodeGroups(list);
-			lw.rows.Add(modelWrapper);
-		}
-		AssignColors(lw, defaultColor, dict);
-		return new Element2[1] { lw };
-	}
-
 	/// <summary>
 	/// Gives the exported element the colour (red, green and blue from 0 to 1) and adds it to the
 	/// elements of the entity's layer; a layer not in the dictionary gets nothing.
