@@ -246,7 +246,7 @@ internal sealed class SurfaceTrimmer
 			Point3D[] pathPoints = v;
 			if (k <= 2 || !new LinearPath(pathPoints).IsLinear(Utility.alsn, out Segment3D _))
 			{
-				Utility.BoundingRect(v, out Point2D min, out Point2D max);
+				Utility.ComputeBoundingRect(v, out Point2D min, out Point2D max);
 				// The fitting tolerance is 1e-5 of the UV bounding-box diagonal. For example, a
 				// diagonal of 2 gives 2e-5.
 				double tolerance = Point2D.Distance(min, max) * 0.00001;
@@ -452,13 +452,13 @@ internal sealed class SurfaceTrimmer
 	{
 		if (!c2.IsLine)
 		{
-			Transformation movement = new Translation(Vector2D.Subtract(c1.acdr.Last(), c2.acdr.First()));
+			Transformation movement = new Translation(new Vector3D(c2.acdr.First(), c1.acdr.Last()));
 			c2.acdr.First().TransformBy(movement);
 			c2.Vertices.First().TransformBy(movement);
 		}
 		else if (!c1.IsLine)
 		{
-			Transformation movement = new Translation(Vector2D.Subtract(c2.acdr.First(), c1.acdr.Last()));
+			Transformation movement = new Translation(new Vector3D(c1.acdr.Last(), c2.acdr.First()));
 			c1.acdr.Last().TransformBy(movement);
 			c1.Vertices.Last().TransformBy(movement);
 		}
@@ -825,10 +825,10 @@ internal sealed class SurfaceTrimmer
 
 			if (newTrim.Count > 0)
 			{
-				IList<List<ICurve>> loopResult = Utility.alwc(newTrim, tol * 1.1, true, false);
+				IList<List<ICurve>> loopResult = UtilityEx.ChainCurves(newTrim, tol * 1.1, true, false);
 				foreach (List<ICurve> realClosedLoop in loopResult)
 				{
-					tempNewTrim.Add(UtilityEx.SmartAdd(realClosedLoop, false));
+					tempNewTrim.Add(Utility.SmartAdd(realClosedLoop, false));
 				}
 			}
 		}
@@ -1116,7 +1116,7 @@ internal sealed class SurfaceTrimmer
 		const int tries = 12;
 		for (int i = 0; i < tries; i++)
 		{
-			vals = Utility.alwc(boundaries, currentTol, true, joinFlag);
+			vals = UtilityEx.ChainCurves(boundaries, currentTol, true, joinFlag);
 
 			int currentGood = 0;
 			foreach (List<ICurve> sub in vals)
@@ -1160,7 +1160,7 @@ internal sealed class SurfaceTrimmer
 			return TryProjectOnSphere(crv, minRadius, out uvPts);
 		}
 
-		if (surface.aejq || surface.aejr || surface is RevolvedSurface)
+		if (surface.IsClosedU || surface.IsClosedV || surface is RevolvedSurface)
 		{
 			return TryProjectOnRevolved(crv, minRadius, out uvPts);
 		}
@@ -1175,7 +1175,7 @@ internal sealed class SurfaceTrimmer
 			// Iso-parametric projection is tried on a torus only for planar curves whose plane is
 			// parallel to the seam plane's Y axis, or that lie on a principal circle. Everything
 			// else is inverted point by point.
-			if (Vector3D.AreParallel(planar.Plane.AxisZ, ((RevolvedSurface)surface).SeamPlane.AxisY) || IsOnPrincipalCircle(crv))
+			if (Vector3D.AreParallel(planar.Plane.AxisZ, ((RevolvedSurface)surface).Plane.AxisY) || IsOnPrincipalCircle(crv))
 			{
 				if (TryIsoParametricProjection(crv, minRadius, out uvPts))
 				{
@@ -1203,7 +1203,7 @@ internal sealed class SurfaceTrimmer
 
 	bool TryProjectOnRevolved(ICurve crv, double minRadius, out PointTangent[] uvPts)
 	{
-		if (crv is Circle && IsCircleAroundAxis(crv) || Utility.IsLine(crv) && IsAxialLine(crv))
+		if (crv is Circle && IsCircleAroundAxis(crv) || UtilityEx.IsLine(crv) && IsAxialLine(crv))
 		{
 			if (TryIsoParametricProjection(crv, minRadius, out uvPts))
 			{
@@ -1211,7 +1211,7 @@ internal sealed class SurfaceTrimmer
 			}
 		}
 
-		bool isLine = Utility.IsLine(crv);
+		bool isLine = UtilityEx.IsLine(crv);
 		Entity entity = (Entity)crv;
 		uvPts = new PointTangent[entity.Vertices.Length];
 		if (!TryInvertVertices(ref entity._vertices, crv, minRadius, ref uvPts))
@@ -1262,7 +1262,7 @@ internal sealed class SurfaceTrimmer
 	/// </summary>
 	bool IsAxialLine(ICurve crv)
 	{
-		if (Utility.IsLine(crv) && surface is CylindricalSurface cylinder)
+		if (UtilityEx.IsLine(crv) && surface is CylindricalSurface cylinder)
 		{
 			Segment3D axis = new Segment3D(cylinder.Center, cylinder.Center + cylinder.Axis);
 			Point3D start = crv.StartPoint;
@@ -1300,7 +1300,7 @@ internal sealed class SurfaceTrimmer
 
 		if (surface is TabulatedSurface tabulated)
 		{
-			Vector3D direction = (Vector3D)tabulated.Generatrix.Clone();
+			Vector3D direction = (Vector3D)tabulated.Direction.Clone();
 			direction.Normalize();
 			if (Vector3D.AreParallel(circle.Plane.AxisZ, direction))
 			{
@@ -1369,7 +1369,7 @@ internal sealed class SurfaceTrimmer
 
 		if (count == 2)
 		{
-			if (Utility.IsLine(crv))
+			if (UtilityEx.IsLine(crv))
 			{
 				if (surface is RevolvedSurface revolved)
 				{
@@ -1538,7 +1538,7 @@ internal sealed class SurfaceTrimmer
 				// The direction check starts at the third point, or for aejq/aejr surfaces only
 				// between the fourth point and the third from the end. A step turning more than
 				// about 53 degrees (dot below 0.6) counts as a reversal.
-				if (i > 1 && !surface.aejq && !surface.aejr || i > 2 && i < count - 2 && (surface.aejq || surface.aejr))
+				if (i > 1 && !surface.IsClosedU && !surface.IsClosedV || i > 2 && i < count - 2 && (surface.IsClosedU || surface.IsClosedV))
 				{
 					if (dir.IsZero || Vector2D.Dot(previousDir, dir) < 0.6)
 					{
@@ -1578,16 +1578,16 @@ internal sealed class SurfaceTrimmer
 	{
 		uvPt = null;
 
-		if (surface.PointInversion(point, minRadius, out Point2D uv, out Vector2D tangent))
+		if (surface.PointInversion(point, minRadius, out double u, out double v, out Vector2D tangent))
 		{
 			if (tangent != null)
 			{
 				tangent.Normalize();
-				uvPt = new PointTangent(uv.X, uv.Y, 0, tangent.X, tangent.Y, 0);
+				uvPt = new PointTangent(u, v, 0, tangent.X, tangent.Y, 0);
 			}
 			else
 			{
-				uvPt = new PointTangent(uv.X, uv.Y, 0);
+				uvPt = new PointTangent(u, v, 0);
 			}
 
 			return true;
@@ -1611,7 +1611,7 @@ internal sealed class SurfaceTrimmer
 			Point2D reference;
 			// Two samples of a curved entity use its midpoint to choose the seam side, because the
 			// previous point alone cannot show which way the curve runs.
-			if (i == 1 && count == 2 && !Utility.IsLine(crv))
+			if (i == 1 && count == 2 && !UtilityEx.IsLine(crv))
 			{
 				Point3D mid = crv.PointAt(crv.Domain.ParameterAt(0.5));
 				surface.PointInversion(mid, minRadius, out double midU, out double midV);
@@ -1624,12 +1624,12 @@ internal sealed class SurfaceTrimmer
 
 			// A value at the low limit is moved to the high limit when the reference lies in the
 			// upper half of the domain.
-			if (surface.aejr && surface.aewh(v, surface.DomainV.Low) && reference.Y > surface.DomainV.Mid)
+			if (surface.IsClosedV && surface.aewh(v, surface.DomainV.Low) && reference.Y > surface.DomainV.Mid)
 			{
 				uvPts[i].Y = surface.DomainV.High;
 			}
 
-			if (surface.aejq && surface.aewg(u, surface.DomainU.Low) && reference.X > surface.DomainU.Mid)
+			if (surface.IsClosedU && surface.aewg(u, surface.DomainU.Low) && reference.X > surface.DomainU.Mid)
 			{
 				uvPts[i].X = surface.DomainU.High;
 			}
@@ -1637,7 +1637,7 @@ internal sealed class SurfaceTrimmer
 
 		// For two points at the same V, tangents that disagree with the U order mean the curve
 		// wraps the seam. The end sitting on the limit is moved to the other limit.
-		if (uvPts.Length == 2 && surface.aejq && Math.Abs(uvPts[0].Y - uvPts[1].Y) < 1e-12)
+		if (uvPts.Length == 2 && surface.IsClosedU && Math.Abs(uvPts[0].Y - uvPts[1].Y) < 1e-12)
 		{
 			if (uvPts[0].Tx < 0 && uvPts[1].Tx < 0 && uvPts[0].X < uvPts[1].X)
 			{
@@ -1669,7 +1669,7 @@ internal sealed class SurfaceTrimmer
 		// smaller V of the two samples, and other circles take the larger one.
 		if (crv is Circle circle && surface is ToroidalSurface torus)
 		{
-			Plane seamPlane = new Plane(torus.SeamPlane.Origin, torus.SeamPlane.AxisX, torus.SeamPlane.AxisZ);
+			Plane seamPlane = new Plane(torus.Plane.Origin, torus.Plane.AxisX, torus.Plane.AxisZ);
 			if (Vector3D.AreParallel(seamPlane.AxisZ, circle.Plane.AxisZ))
 			{
 				double outerRadius = torus.MajorRadius + torus.MinorRadius;
@@ -1697,7 +1697,7 @@ internal sealed class SurfaceTrimmer
 		{
 			lineOnClosedSurface = true;
 		}
-		else if ((surface.IsClosedU || surface.IsClosedV) && Utility.IsLine(crv))
+		else if ((surface.IsClosedU || surface.IsClosedV) && UtilityEx.IsLine(crv))
 		{
 			lineOnClosedSurface = surface.adkc == 1 || surface.aejd == 1;
 		}
@@ -1742,7 +1742,7 @@ internal sealed class SurfaceTrimmer
 				surface.PointInversion(crv.StartPoint, minRadius, out u1, out v1);
 				surface.PointInversion(crv.EndPoint, minRadius, out u2, out v2);
 
-				if (surface.aejr)
+				if (surface.IsClosedV)
 				{
 					PointTangent start = new PointTangent(u1, v1, 0);
 					PointTangent end = new PointTangent(u2, v2, 0);
@@ -1762,7 +1762,7 @@ internal sealed class SurfaceTrimmer
 			surface.PointInversion(crv.StartPoint, minRadius, out u1, out v1);
 			surface.PointInversion(crv.EndPoint, minRadius, out u2, out v2);
 
-			if (surface.aejq)
+			if (surface.IsClosedU)
 			{
 				PointTangent start = new PointTangent(u1, v1, 0);
 				PointTangent end = new PointTangent(u2, v2, 0);
@@ -1855,24 +1855,24 @@ internal sealed class SurfaceTrimmer
 		{
 			if (Math.Abs(end.X - domainU.Low) < Math.Abs(start.X - domainU.High))
 			{
-				if (Utility.alul(end.X, domainU.Low, domainU.Length) && start.X > end.X)
+				if (Utility.aluk(end.X, domainU.Low, domainU.Length) && start.X > end.X)
 				{
 					end.X = domainU.High;
 				}
 			}
-			else if (Utility.alul(start.X, domainU.High, domainU.Length) && start.X > end.X)
+			else if (Utility.aluk(start.X, domainU.High, domainU.Length) && start.X > end.X)
 			{
 				start.X = domainU.Low;
 			}
 		}
 		else if (Math.Abs(start.X - domainU.Low) < Math.Abs(end.X - domainU.High))
 		{
-			if (Utility.alul(start.X, domainU.Low, domainU.Length) && end.X > start.X)
+			if (Utility.aluk(start.X, domainU.Low, domainU.Length) && end.X > start.X)
 			{
 				start.X = domainU.High;
 			}
 		}
-		else if (Utility.alul(end.X, domainU.High, domainU.Length) && end.X > start.X)
+		else if (Utility.aluk(end.X, domainU.High, domainU.Length) && end.X > start.X)
 		{
 			end.X = domainU.Low;
 		}
@@ -1886,24 +1886,24 @@ internal sealed class SurfaceTrimmer
 		{
 			if (Math.Abs(end.Y - domainV.Low) < Math.Abs(start.Y - domainV.High))
 			{
-				if (Utility.alul(end.Y, domainV.Low, domainV.Length) && start.Y > end.Y)
+				if (Utility.aluk(end.Y, domainV.Low, domainV.Length) && start.Y > end.Y)
 				{
 					end.Y = domainV.High;
 				}
 			}
-			else if (Utility.alul(start.Y, domainV.High, domainV.Length) && start.Y > end.Y)
+			else if (Utility.aluk(start.Y, domainV.High, domainV.Length) && start.Y > end.Y)
 			{
 				start.Y = domainV.Low;
 			}
 		}
 		else if (Math.Abs(start.Y - domainV.Low) < Math.Abs(end.Y - domainV.High))
 		{
-			if (Utility.alul(start.Y, domainV.Low, domainV.Length) && end.Y > start.Y)
+			if (Utility.aluk(start.Y, domainV.Low, domainV.Length) && end.Y > start.Y)
 			{
 				start.Y = domainV.High;
 			}
 		}
-		else if (Utility.alul(end.Y, domainV.High, domainV.Length) && end.Y > start.Y)
+		else if (Utility.aluk(end.Y, domainV.High, domainV.Length) && end.Y > start.Y)
 		{
 			end.Y = domainV.Low;
 		}
@@ -1987,12 +1987,12 @@ internal sealed class SurfaceTrimmer
 	/// </summary>
 	void AdjustSeamEnds(PointTangent[] uvPts, int count)
 	{
-		if (surface.aejr)
+		if (surface.IsClosedV)
 		{
 			AdjustSeamEndsV(uvPts, count);
 		}
 
-		if (surface.aejq)
+		if (surface.IsClosedU)
 		{
 			AdjustSeamEndsU(uvPts, count);
 		}
@@ -2102,7 +2102,7 @@ internal sealed class SurfaceTrimmer
 			{
 				// Lemon tori are excluded. A surface without loops is kept whole only when it has
 				// no holes or the leftmost hole has the orientation alup accepts.
-				if (!(surface is ToroidalSurface torus) || torus.Type != torusType.Lemon)
+				if (!(surface is ToroidalSurface torus) || ToroidalSurface.IdentifyType(torus.MajorRadius, torus.MinorRadius) != torusType.Lemon)
 				{
 					if (holes.Count == 0 || IsLeftmostOriented(holes))
 					{
@@ -2431,7 +2431,7 @@ internal sealed class SurfaceTrimmer
 
 		for (int i = 0; i < loop.Count; i++)
 		{
-			loop[i].GetTightBBox(out Point3D min, out _);
+			loop[i].GetNurbsForm().GetTightBBox(out Point3D min, out _);
 
 			if (min.X < minX)
 			{
@@ -2440,7 +2440,7 @@ internal sealed class SurfaceTrimmer
 			}
 		}
 
-		return Utility.alup(loop[index], Plane.XY);
+		return Utility.IsLoopClockwise(loop[index], Plane.XY);
 	}
 
 	/// <summary>
@@ -2630,11 +2630,11 @@ internal sealed class SurfaceTrimmer
 
 	ICurve[] JoinContours(IList<ICurve> boundaries, double tol)
 	{
-		IList<List<ICurve>> t2 = Utility.alwc(boundaries, tol, true, false);
+		IList<List<ICurve>> t2 = UtilityEx.ChainCurves(boundaries, tol, true, false);
 		List<ICurve> vals = new List<ICurve>();
 		foreach (List<ICurve> a in t2)
 		{
-			vals.Add(UtilityEx.SmartAdd(a, false));
+			vals.Add(Utility.SmartAdd(a, false));
 		}
 		return vals.ToArray();
 	}
@@ -2735,10 +2735,12 @@ internal sealed class SurfaceTrimmer
 					// A boundary is reused as the 3D edge only if the points at a third and two
 					// thirds of the line project inside its 1%–99% span, in increasing order, and
 					// within tol. Otherwise the line is lifted onto the surface.
-					Point3D onlyOnXY = srf.Evaluate(splitLine.PointAt(splitLine.Domain.ParameterAt(0.3333333333333333d)));
+					Point3D uvA = splitLine.PointAt(splitLine.Domain.ParameterAt(0.3333333333333333d));
+					Point3D onlyOnXY = srf.PointAt(uvA.X, uvA.Y);
 					boundary.Project(onlyOnXY, out double a);
 
-					Point3D y1 = srf.Evaluate(splitLine.PointAt(splitLine.Domain.ParameterAt(0.6666666666666666d)));
+					Point3D uvB = splitLine.PointAt(splitLine.Domain.ParameterAt(0.6666666666666666d));
+					Point3D y1 = srf.PointAt(uvB.X, uvB.Y);
 					boundary.Project(y1, out double d);
 
 					//param reading, ignore this intersection curve if it starts with a point
@@ -2914,7 +2916,7 @@ internal sealed class SurfaceTrimmer
 	{
 		// The result is never below Utility.alsn, so a perfectly closed loop still gets a usable
 		// tolerance.
-		double val = Utility.GetMaxGap(loop, threeDim);
+		double val = UtilityEx.GetMaxGap(loop, threeDim);
 
 		if (val < Utility.alsn)
 		{

@@ -115,6 +115,12 @@ namespace devDept.Geometry
 			return Distance(this, other);
 		}
 
+		/// <summary>Distance from this point to the closest point of a segment.</summary>
+		public double DistanceTo(Segment3D segment)
+		{
+			return Distance(this, segment.PointAt(segment.ClosestPointTo(this)));
+		}
+
 		/// <summary>True when the point is within tolerance of the curve (of its closest point on it).</summary>
 		public bool IsOnCurve(devDept.Eyeshot.Entities.ICurve curve, double tolerance)
 		{

@@ -22,6 +22,13 @@ namespace devDept.Geometry
 		{
 		}
 
+		/// <summary>Creates a point of the XY plane with its tangent in that plane.</summary>
+		public PointTangent(double x, double y, double tx, double ty) : base(x, y, 0)
+		{
+			Tx = tx;
+			Ty = ty;
+		}
+
 		/// <summary>Creates a point with its tangent.</summary>
 		public PointTangent(double x, double y, double z, double tx, double ty, double tz) : base(x, y, z)
 		{

@@ -43,6 +43,14 @@ namespace devDept.Geometry
 		/// <summary>The vector P1 - P0.</summary>
 		public Vector2D Direction => new Vector2D(P0, P1);
 
+		/// <summary>The unit vector from P0 towards P1 (zero for a point).</summary>
+		public Vector2D Tan()
+		{
+			Vector2D tangent = Direction;
+			tangent.Normalize();
+			return tangent;
+		}
+
 		/// <summary>The point at parameter t (0 at P0, 1 at P1).</summary>
 		public Point2D PointAt(double t)
 		{

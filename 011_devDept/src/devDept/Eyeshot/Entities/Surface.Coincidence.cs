@@ -27,6 +27,9 @@ namespace devDept.Eyeshot.Entities
 			return true;
 		}
 
+		/// <summary>The planar profile of a tabulated surface, as <see cref="TryGetPlanarProfile"/> gives it.</summary>
+		internal bool ObtainTabulatedSrfGoodPlane(out PlanarSurface planar, out Transformation transformation) => TryGetPlanarProfile(out planar, out transformation);
+
 		/// <summary>
 		/// How two trimmed patches lying on one plane share it, from points on the 3D edges of
 		/// their trimming loops: Equal when each lies within the other, In when the first lies

@@ -27,7 +27,7 @@ namespace devDept.Eyeshot.Entities
 		/// between its mapped points stay within tol of the mapped midpoints, as a polyline curve of
 		/// degree 1 through the mapped points.
 		/// </summary>
-		public ICurve LiftCurve(TrimCurve trim, double tol)
+		public ICurve LiftCurve(ICurve trim, double tol)
 		{
 			Interval domain = trim.Domain;
 			List<Point3D> points = null;

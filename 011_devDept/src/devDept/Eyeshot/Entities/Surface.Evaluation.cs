@@ -131,6 +131,18 @@ namespace devDept.Eyeshot.Entities
 				}
 			}
 
+			RefineInversion(p, ref u, ref v, true);
+			return Point3D.Distance(PointAt(u, v), p) <= tol;
+		}
+
+		/// <summary>
+		/// Newton steps on the true derivatives (The NURBS Book, 6.1) from (u, v) towards the
+		/// surface point nearest to p; with fit, steps that leave the domain are wrapped on a
+		/// closed direction and clamped on an open one. False when a singular point stopped them.
+		/// </summary>
+		private bool RefineInversion(Point3D p, ref double u, ref double v, bool fit)
+		{
+			Interval domU = DomainU, domV = DomainV;
 			bool closedU = IsClosedU, closedV = IsClosedV;
 			double paramTol = 1e-12 * Math.Max(domU.Length, domV.Length);
 			for (int it = 0; it < 50; it++)
@@ -143,17 +155,16 @@ namespace devDept.Eyeshot.Entities
 				double j22 = Vector3D.Dot(s[0, 1], s[0, 1]) + Vector3D.Dot(r, s[0, 2]);
 				double det = j11 * j22 - j12 * j12;
 				if (Math.Abs(det) < 1e-300)
-					break;
+					return false;
 				double stepU = -(f * j22 - g * j12) / det, stepV = -(j11 * g - j12 * f) / det;
-				double nextU = Fit(u + stepU, domU, closedU), nextV = Fit(v + stepV, domV, closedV);
+				double nextU = fit ? Fit(u + stepU, domU, closedU) : u + stepU, nextV = fit ? Fit(v + stepV, domV, closedV) : v + stepV;
 				double moved = (s[1, 0] * (nextU - u) + s[0, 1] * (nextV - v)).Length;
 				u = nextU;
 				v = nextV;
 				if (moved < 1e-12 || Math.Abs(stepU) + Math.Abs(stepV) < paramTol)
 					break;
 			}
-
-			return Point3D.Distance(PointAt(u, v), p) <= tol;
+			return true;
 		}
 
 		/// <summary>A parameter brought back into the domain: wrapped when closed, else clamped.</summary>

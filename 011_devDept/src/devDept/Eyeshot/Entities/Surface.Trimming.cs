@@ -93,6 +93,13 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public void Untrim()
 		{
+			trimming = DomainRegion();
+			trimmingBox = null;
+		}
+
+		/// <summary>The domain rectangle as trimming region, as <see cref="Untrim"/> sets it.</summary>
+		private Region DomainRegion()
+		{
 			Interval du = DomainU, dv = DomainV;
 			Point3D[] corners =
 			{
@@ -111,8 +118,7 @@ namespace devDept.Eyeshot.Entities
 				side.OwnerSurface = this;
 				sides.Add(side);
 			}
-			trimming = new Region(new ICurve[] { new CompositeCurve(sides) }, Plane.XY);
-			trimmingBox = null;
+			return new Region(new ICurve[] { new CompositeCurve(sides) }, Plane.XY);
 		}
 
 		/// <summary>
