@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using devDept.Eyeshot.Entities;
 
 namespace devDept.Geometry
 {
@@ -28,6 +29,18 @@ namespace devDept.Geometry
 			Vector3D normal = Vector3D.Cross(direction, Math.Abs(direction.Z) < 0.9 * direction.Length ? Vector3D.AxisZ : Vector3D.AxisX);
 			normal.Normalize();
 			return new Plane(points[0], normal);
+		}
+
+		/// <summary>The curves that are not (the same objects as) any of excluded, in their order.</summary>
+		internal static ICurve[] alxp(ICurve[] curves, IList<ICurve> excluded)
+		{
+			List<ICurve> kept = new List<ICurve>(curves.Length);
+			foreach (ICurve curve in curves)
+			{
+				if (!excluded.Contains(curve))
+					kept.Add(curve);
+			}
+			return kept.ToArray();
 		}
 
 		/// <summary>True when the angular domain spans a full turn, within <see cref="alsn"/> of it.</summary>
