@@ -497,7 +497,7 @@ namespace devDept.Eyeshot.Entities
 				// No edges with wireframe mode
 				return;
 
-			HiddenLinesView.agdt( this, data );
+			HiddenLinesView.DrawSilhouetteEdges( this, data );
 		}
 
 		#region ApplyMaterial - RemoveMaterial

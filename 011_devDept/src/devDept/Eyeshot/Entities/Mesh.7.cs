@@ -305,7 +305,7 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		// Lightweight meshes yield no silhouette data, so callers must accept null.
 		if (!LightWeight)
 		{
-			return HiddenLinesView.BuildSilhouetteData(this, sharedParams.Parents, Vertices, Triangles, Edges, IsClosed, 0d);
+			return HiddenLinesView.CreateSilhoWireData(this, sharedParams.Parents, Vertices, Triangles, Edges, IsClosed, 0d);
 		}
 		return null;
 	}
