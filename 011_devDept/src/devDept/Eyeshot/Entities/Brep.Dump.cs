@@ -6,10 +6,10 @@ namespace devDept.Eyeshot.Entities
     public partial class Brep
     {
         /// <summary>
-        /// Appends the geometrical properties of the solid to a dump, in the form Face.Dump writes those of a
-        /// face; values not computed are NaN.
+        /// Appends the geometrical properties of the solid (or of a mesh, for Mesh.Dump) to a dump, in the
+        /// form Face.Dump writes those of a face; values not computed are NaN.
         /// </summary>
-        private static StringBuilder AddDumpItems(StringBuilder sb, double area, Point3D centroidArea, double volume, Point3D centroidVolume, double mass, double convertedDensity,
+        internal static StringBuilder AddDumpItems(StringBuilder sb, double area, Point3D centroidArea, double volume, Point3D centroidVolume, double mass, double convertedDensity,
             linearUnitsType linearUnits, massUnitsType massUnits, MaterialKeyedCollection materials, LayerKeyedCollection layers)
         {
             string units = linearUnits.ToString().ToLower();

@@ -354,7 +354,7 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		Point3D areaCenter;
 		Point3D volumeCenter;
 		double convertedDensity;
-		return AppendPhysicalProperties(stringBuilder, GetArea(out areaCenter), areaCenter, GetVolume(out volumeCenter), volumeCenter, GetMass(GetMaterial(materials, layers, null), linearUnits, massUnits, out convertedDensity), convertedDensity, linearUnits, massUnits, materials, layers).ToString();
+		return Brep.AddDumpItems(stringBuilder, GetArea(out areaCenter), areaCenter, GetVolume(out volumeCenter), volumeCenter, GetMass(GetMaterial(materials, layers, null), linearUnits, massUnits, out convertedDensity), convertedDensity, linearUnits, massUnits, materials, layers).ToString();
 	}
 
 	/// <summary>
