@@ -305,7 +305,7 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		// Lightweight meshes yield no silhouette data, so callers must accept null.
 		if (!LightWeight)
 		{
-			return HiddenLinesView.BuildSilhouetteData(this, sharedParams.Parents, Vertices, Triangles, Edges, IsClosed, 0d);
+			return HiddenLinesView.CreateSilhoWireData(this, sharedParams.Parents, Vertices, Triangles, Edges, IsClosed, 0d);
 		}
 		return null;
 	}
@@ -354,7 +354,7 @@ public partial class Mesh : Entity, IFace, ICloneable, IFaceSelectable, ISelecta
 		Point3D areaCenter;
 		Point3D volumeCenter;
 		double convertedDensity;
-		return AppendPhysicalProperties(stringBuilder, GetArea(out areaCenter), areaCenter, GetVolume(out volumeCenter), volumeCenter, GetMass(GetMaterial(materials, layers, null), linearUnits, massUnits, out convertedDensity), convertedDensity, linearUnits, massUnits, materials, layers).ToString();
+		return Brep.AddDumpItems(stringBuilder, GetArea(out areaCenter), areaCenter, GetVolume(out volumeCenter), volumeCenter, GetMass(GetMaterial(materials, layers, null), linearUnits, massUnits, out convertedDensity), convertedDensity, linearUnits, massUnits, materials, layers).ToString();
 	}
 
 	/// <summary>
