@@ -828,7 +828,7 @@ internal sealed class SurfaceTrimmer
 				IList<List<ICurve>> loopResult = UtilityEx.ChainCurves(newTrim, tol * 1.1, true, false);
 				foreach (List<ICurve> realClosedLoop in loopResult)
 				{
-					tempNewTrim.Add(Utility.SmartAdd(realClosedLoop, false));
+					tempNewTrim.Add(UtilityEx.SmartAdd(realClosedLoop, false));
 				}
 			}
 		}
@@ -1061,7 +1061,7 @@ internal sealed class SurfaceTrimmer
 				Vector3D temp = boundaries[0].StartTangent;
 
 				//sort the boundaries by startpoint
-				Utility.SortAndOrient(boundaries, true, false, 0);
+				UtilityEx.SortAndOrient(boundaries, true, false, 0);
 				Vector3D end = boundaries[0].StartTangent;
 
 				//check if it was ccw and if so invert
@@ -2634,7 +2634,7 @@ internal sealed class SurfaceTrimmer
 		List<ICurve> vals = new List<ICurve>();
 		foreach (List<ICurve> a in t2)
 		{
-			vals.Add(Utility.SmartAdd(a, false));
+			vals.Add(UtilityEx.SmartAdd(a, false));
 		}
 		return vals.ToArray();
 	}
