@@ -3,8 +3,8 @@ namespace devDept.Eyeshot
 	public abstract partial class Environment : EnvironmentBase
 	{
 		// The steps below stand where the other versions of this control call into the protector's
-		// interpreter for hidden bodies (the report or licence timer, its stop, the debugger-check timer,
-		// the licence-changed notice). Their bodies are not in this code base: each hands on to EventLogger,
+		// interpreter for hidden bodies (the report or license timer, its stop, the debugger-check timer,
+		// the license-changed notice). Their bodies are not in this code base: each hands on to EventLogger,
 		// which decodes nothing and throws, so a job that reaches one stops there.
 
 		private void ShowWarnings() => RunHiddenStep(nameof(ShowWarnings));

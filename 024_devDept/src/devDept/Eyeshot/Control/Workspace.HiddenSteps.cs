@@ -3,7 +3,7 @@ namespace devDept.Eyeshot.Control
 	public abstract partial class Workspace
 	{
 		// These stand where the other versions of this control call into the protector's interpreter for
-		// hidden bodies (a licence service at construction, and the licence object that picks the watermark
+		// hidden bodies (a license service at construction, and the license object that picks the watermark
 		// drawn on the scene). Their bodies are not in this code base: each hands on to EventLogger, which
 		// decodes nothing and throws, so a job that reaches one stops there.
 
@@ -12,9 +12,9 @@ namespace devDept.Eyeshot.Control
 			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), nameof(LogDebugMessage), new object[] { this });
 		}
 
-		private readonly HiddenLicenceObject splashLogo = new HiddenLicenceObject();
+		private readonly HiddenLicenseObject splashLogo = new HiddenLicenseObject();
 
-		private sealed class HiddenLicenceObject
+		private sealed class HiddenLicenseObject
 		{
 			internal bool IsFullLogoPresent()
 			{
