@@ -908,7 +908,7 @@ namespace devDept.Eyeshot.Entities
                     candidatePoints[i] = baricenter + diagonal * (1 + mergeTolerance);
                 }
 
-                convexHullMesh = Utility.ConvexHull(candidatePoints, 0d, false, true);
+                convexHullMesh = UtilityEx.ConvexHull(candidatePoints, 0d, false, true);
             }
         }
 

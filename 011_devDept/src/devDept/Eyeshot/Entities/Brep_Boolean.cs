@@ -437,7 +437,7 @@ namespace devDept.Eyeshot.Entities
 			if (!localActivationSurface.IsClosedU && !localActivationSurface.IsClosedV ||
 				!localActivationSurface.splitPeriodicSurfacesByPeriod(curvesActed, true, surfBase) && surfBase.Count == 0)
 			{
-				var regions = Utility.DetectRegionsFromContours(UtilityEx.GetConnectedCurves(curvesActed, rebuildTolerance), rebuildTolerance, Plane.XY, false);
+				var regions = UtilityEx.DetectRegionsFromContours(UtilityEx.GetConnectedCurves(curvesActed, rebuildTolerance), rebuildTolerance, Plane.XY, false);
 				if (regions.Length != 0)
 				{
 					surfBase = new List<Surface>(regions.Length);

@@ -392,7 +392,7 @@ namespace devDept.Eyeshot.Entities
                     // spans the whole surface.
                     working.ControlBoundingBox(out Point3D min, out Point3D max);
 
-                    Surface cutter = Entities.Surface.CreatePlanarPatch(pln, min, max);
+                    Surface cutter = Entities.Surface.CreateTrimmedSurface(pln, min, max);
                     Entities.Surface.Reparametrize(cutter, out _, out _, out Surface cutterWorking);
 
                     List<ICurve> intersections = new List<ICurve>();
@@ -453,7 +453,7 @@ namespace devDept.Eyeshot.Entities
                 {
                     // A curve that runs along the existing trimming only marks that boundary edge
                     // as OnIntersection. It does not cut the face.
-                    if (working.LiesOnTrimming(curves[i], out bool _, out int boundaryEdge, false, false))
+                    if (working.IsCurveOnContour(curves[i], out bool _, out int boundaryEdge, false, false))
                     {
                         if (boundaryEdge != -1)
                             parent.Edges[boundaryEdge].Kind = EdgeKind.OnIntersection;

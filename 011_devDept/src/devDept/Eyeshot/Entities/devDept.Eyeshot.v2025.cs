@@ -611,7 +611,7 @@ namespace devDept.Eyeshot.Entities {
                     if (!(((Eyeshot.Entities.TrimCurve)curves[i]).isAuxiliary & hasRegular)) {
                         bool outside;
                         int boundaryEdge;
-                        if (state.normalized.IsOnTrimBoundary(curves[i], out outside, out boundaryEdge, false, false)) {
+                        if (state.normalized.IsCurveOnContour(curves[i], out outside, out boundaryEdge, false, false)) {
                             // A curve lying on the trim boundary marks that boundary edge
                             // OnBoundary and shared. It also maps the edge to the curve's edge;
                             // the first mapping for an edge is kept.
@@ -658,7 +658,7 @@ namespace devDept.Eyeshot.Entities {
             pieces.Add(state.normalized);
             for (int i = 0; i < pieces.Count; i++) {
                 Eyeshot.Entities.Surface restored = (Eyeshot.Entities.Surface)state.source.Clone();
-                Eyeshot.Entities.Surface.RestoreParametrization(restored, state.domainU, state.domainV, state.transposed, pieces[i], state.reversed);
+                Eyeshot.Entities.Surface.AssignTrimming(restored, state.domainU, state.domainV, state.transposed, pieces[i], state.reversed);
                 pieces[i] = restored;
             }
             return result;
