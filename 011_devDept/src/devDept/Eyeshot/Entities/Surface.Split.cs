@@ -226,12 +226,9 @@ namespace devDept.Eyeshot.Entities
 			List<Surface> result = new List<Surface>();
 			for (int f = 0; f < faces.Count; f++)
 			{
-				bool alongCurve = false;
-				foreach (int h in faces[f])
-					alongCurve |= edges[h / 2].Source >= firstCut && h % 2 == 0;
-				if (!alongCurve || !original.IsPointInside(InsidePoint(facePolygons[f], tol)))
+				if (!original.IsPointInside(InsidePoint(facePolygons[f], tol)))
 					continue;
-				List<ICurve> loops = new List<ICurve> { Loop(sources, edges, faces[f]) };
+				List<List<int>> cycles = new List<List<int>> { faces[f] };
 				for (int o = 0; o < outlines.Count; o++)
 				{
 					Point2D probe = outlinePolygons[o][0];
@@ -242,9 +239,22 @@ namespace devDept.Eyeshot.Entities
 					for (int g = 0; g < faces.Count && !inSmaller; g++)
 						inSmaller = g != f && Inside(facePolygons[g], probe) && !OnPolygon(facePolygons[g], probe, tol) && Inside(facePolygons[f], facePolygons[g][0]) && !OnPolygon(facePolygons[f], facePolygons[g][0], tol);
 					if (!inSmaller)
-						loops.Add(Loop(sources, edges, outlines[o]));
+						cycles.Add(outlines[o]);
 				}
+				// A piece on the left of a curve runs along it in its sense, on its outer loop or on a hole.
+				bool alongCurve = false;
+				foreach (List<int> cycle in cycles)
+					foreach (int h in cycle)
+						alongCurve |= edges[h / 2].Source >= firstCut && h % 2 == 0;
+				if (!alongCurve)
+					continue;
+				List<ICurve> loops = new List<ICurve>(cycles.Count);
+				foreach (List<int> cycle in cycles)
+					loops.Add(Loop(sources, edges, cycle));
 				Surface piece = result.Count == 0 ? this : (Surface)Clone();
+				foreach (ICurve loop in loops)
+					foreach (ICurve trim in loop.GetIndividualCurves())
+						((TrimCurve)trim).OwnerSurface = piece;
 				piece.Trimming = new Region(loops, Plane.XY);
 				result.Add(piece);
 			}
@@ -434,7 +444,6 @@ namespace devDept.Eyeshot.Entities
 			}
 			TrimCurve piece = ((Curve)nurbs.Clone()).CreateTrimCurve(null);
 			piece.Edge = edge ?? LiftCurve(piece, GetControlBoxSize().Diagonal * 1e-5);
-			piece.OwnerSurface = this;
 			piece.EdgeIndex = source.EdgeIndex;
 			piece.FromBooleanIntersection = source.FromBooleanIntersection;
 			if (from != null)
