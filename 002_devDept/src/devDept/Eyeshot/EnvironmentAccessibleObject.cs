@@ -14,7 +14,7 @@ namespace devDept.Eyeshot
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private string environmentName;
 
-        public EnvironmentAccessibleObject( Environment environment ) : base( environment )
+        public EnvironmentAccessibleObject( Control.Workspace environment ) : base( environment )
         {
             accessibilityHelper = new ViewportAutomationBridge(environment);
             // The name is captured once here, so renaming the control later does not change what

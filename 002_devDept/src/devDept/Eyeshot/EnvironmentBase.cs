@@ -792,7 +792,7 @@ namespace devDept.Eyeshot
 				redrawTimer = null;
 			}
 
-			Turbo.QueueWorkItem(ReleaseTurboResources);
+			Turbo.RemoveDelayChangedHandler(ReleaseTurboResources);
 			releaseKernelObjectsPool();
 			multiTouchController?.ReleaseResources();
 		}

@@ -1074,7 +1074,7 @@ namespace devDept.Eyeshot.Control
 				{
 					//Restores the default viewport action mode (when possible)
 					if (!workspace.IsNavigationActive2())
-						workspace.defaultActions.RestoreAll();
+						workspace.lassoSelector.Reset();
 				}
 			}
 		}
