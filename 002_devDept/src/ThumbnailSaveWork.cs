@@ -74,10 +74,10 @@ internal sealed class ThumbnailSaveWork : devDept.WorkUnit, IDisposable
         {
             if (serializer != null && !string.IsNullOrEmpty(serializer.Log))
             {
-                log.AppendLine(serializer.Log);
+                AppendToLog(serializer.Log);
             }
 
-            log.AppendLine(error.Message);
+            AppendToLog(error.Message);
             throw new EyeshotException(error.Message);
         }
         finally

@@ -24,6 +24,14 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
+		/// A reader of the file <paramref name="fileName"/>, opened when it is read.
+		/// </summary>
+		protected ReadFile(string fileName, bool async, contentType content) : base(fileName)
+		{
+			Content = content;
+		}
+
+		/// <summary>
 		/// Gets what the stream holds.
 		/// </summary>
 		public contentType Content { get; private set; }
