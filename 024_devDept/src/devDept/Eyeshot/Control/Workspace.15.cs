@@ -118,7 +118,7 @@ namespace devDept.Eyeshot.Control
 				workspaceThumbnails.ZoomFit();
 
 				// The scene is captured at 256 pixels; an empty logo color falls back to white.
-				var updateThumbnail = new UpdateThumbnail(file, readMulti.FileSerializer, workspace.ActiveViewport.CaptureScene(256, logoColor.IsEmpty ? Color.White : logoColor));
+				var updateThumbnail = new ThumbnailSaveWork(file, readMulti.FileSerializer, workspace.ActiveViewport.CaptureScene(256, logoColor.IsEmpty ? Color.White : logoColor));
 				updateThumbnail.DoWork();
 				if (!string.IsNullOrEmpty(updateThumbnail.Log))
 					sbLog.AppendLine(updateThumbnail.Log);
@@ -1074,7 +1074,7 @@ namespace devDept.Eyeshot.Control
 				{
 					//Restores the default viewport action mode (when possible)
 					if (!workspace.IsNavigationActive2())
-						workspace.defaultActions.RestoreAll();
+						workspace.lassoSelector.Reset();
 				}
 			}
 		}
