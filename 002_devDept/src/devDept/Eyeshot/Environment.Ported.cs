@@ -148,5 +148,19 @@ namespace devDept.Eyeshot
 		}
 
 		#endregion
+
+		#region Turbo
+
+		/// <summary>
+		/// The turbo delay handler (021's OnTurboTimerTick): with turbo on, the redraw timer waits the detailed
+		/// drawing delay, 300 ms when that is zero.
+		/// </summary>
+		private void ReleaseTurboResources(object sender, EventArgs e)
+		{
+			if (Turbo.Enabled)
+				redrawTimer.Interval = Turbo.DetailedDrawingDelay == 0 ? 300 : Turbo.DetailedDrawingDelay;
+		}
+
+		#endregion
 	}
 }

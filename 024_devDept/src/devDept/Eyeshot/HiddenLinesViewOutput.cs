@@ -17,23 +17,23 @@ namespace devDept.Eyeshot
 		/// <summary>
 		/// Initializes a new instance of HiddenLinesViewOnClipboard.
 		/// </summary>
-		public HiddenLinesViewOnClipboard(HiddenLinesViewSettingsEx viewSettings) : this(viewSettings, 1.0)
+		public HiddenLinesViewOnClipboard(HiddenLinesViewSettings viewSettings) : this(viewSettings, 1.0)
 		{
 		}
 
 		/// <summary>
 		/// Initializes a new instance of HiddenLinesViewOnClipboard.
 		/// </summary>
-		/// <param name="viewSettings">HiddenLinesViewSettingsEx object</param>
+		/// <param name="viewSettings">HiddenLinesViewSettings object</param>
 		/// <param name="scale">A value that multiplies the size of the viewport</param>
-		public HiddenLinesViewOnClipboard(HiddenLinesViewSettingsEx viewSettings, double scale) : this(viewSettings, null, scale)
+		public HiddenLinesViewOnClipboard(HiddenLinesViewSettings viewSettings, double scale) : this(viewSettings, null, scale)
 		{
 		}
 
 		/// <summary>
 		/// Initializes a new instance that writes to <paramref name="filename"/>, or to the clipboard when it is null.
 		/// </summary>
-		protected HiddenLinesViewOnClipboard(HiddenLinesViewSettingsEx viewSettings, string filename, double scale) : base(viewSettings)
+		protected HiddenLinesViewOnClipboard(HiddenLinesViewSettings viewSettings, string filename, double scale) : base(viewSettings)
 		{
 			Scale = (float)scale;
 			FileName = filename;
@@ -66,12 +66,15 @@ namespace devDept.Eyeshot
 		/// </summary>
 		protected internal void SaveFile(string filename)
 		{
-			HiddenLinesViewSettingsEx settings = (HiddenLinesViewSettingsEx)HdlViewSettings;
-			float width = Math.Max(1, settings.ViewportSize.Width * Scale);
-			float height = Math.Max(1, settings.ViewportSize.Height * Scale);
+			HiddenLinesViewSettings settings = HdlViewSettings;
+			HiddenLinesViewSettingsEx settingsEx = settings as HiddenLinesViewSettingsEx;
+			Size viewportSize = settingsEx != null ? settingsEx.ViewportSize : settings.Viewport.Size;
+			float width = Math.Max(1, viewportSize.Width * Scale);
+			float height = Math.Max(1, viewportSize.Height * Scale);
 
+			// Settings made without a view mode (the Environment's) fit the lines like the shaded mode.
 			float scale = 0;
-			if (settings.hdlViewMode != hiddenLinesViewType.Shading)
+			if (settingsEx != null && settingsEx.hdlViewMode != hiddenLinesViewType.Shading)
 			{
 				double pixel = settings.Viewport.GetWorldSizeOfPixel();
 				if (pixel > 0)
