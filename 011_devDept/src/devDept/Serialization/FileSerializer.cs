@@ -9,7 +9,7 @@ namespace devDept.Serialization
 	/// Base of the protobuf serializers: holds a type model that a subclass fills in
 	/// <see cref="FillModel"/>, and writes and reads length-prefixed items with it.
 	/// </summary>
-	public abstract class FileSerializer
+	public abstract partial class FileSerializer
 	{
 		private RuntimeTypeModel model;
 		private bool compiled;
