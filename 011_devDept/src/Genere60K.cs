@@ -43,29 +43,8 @@ internal sealed class CrossSectionBuilder : LayoutBase
 /// <summary>
 /// Mesh triangle that carries an extra integer id, kept through copy and surrogate conversion.
 /// </summary>
-internal sealed class ExtendedIndexTriangle : IndexTriangle
+internal sealed partial class ExtendedIndexTriangle
 {
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private readonly int customId;
-
-    public ExtendedIndexTriangle(int customId, int vert1, int vert2, int vert3) : base(vert1, vert2, vert3)
-    {
-        this.customId = customId;
-    }
-
-    /// <summary>
-    /// Copy constructor; the id has to be taken from the source, or copies lose their tag.
-    /// </summary>
-    protected ExtendedIndexTriangle(ExtendedIndexTriangle source) : base(source)
-    {
-        customId = source.GetTriangleId();
-    }
-
-    public int GetTriangleId()
-    {
-        return customId;
-    }
-
     /// <summary>
     /// Uses its own surrogate type so that the id is serialized along with the vertex indices.
     /// </summary>

@@ -94,7 +94,6 @@ namespace devDept.Eyeshot {
         private Environment.BoundingBoxChangedHandler boundingBoxChangedHandler;
         internal System.Threading.Timer loadTimer;
         internal IList<Environment> LinkedEnvironments;
-        internal ProductLicense CameraParameters;
         internal double ViewportLeft;
         internal double ViewportTop;
         internal double ViewportWidth;

@@ -575,11 +575,6 @@ namespace devDept.Eyeshot.Control
         }
 
         #region Workspace
-        protected override AccessibleObject CreateAccessibilityInstance()
-        {
-            return new EnvironmentAccessibleObject(this);
-        }
-
         /// <summary>Executes a the background work unit.</summary>
         public void DoWork(WorkUnit workUnit)
         {

@@ -1,0 +1,7 @@
+namespace devDept.Eyeshot {
+
+    public abstract partial class Environment : EnvironmentBase
+    {
+        internal ProductLicense CameraParameters;
+    }
+}
