@@ -31,6 +31,11 @@ namespace devDept.Geometry
 			V3 = v3;
 		}
 
+		/// <summary>Creates a copy of another triangle's indices.</summary>
+		protected IndexTriangle(IndexTriangle another) : this(another.V1, another.V2, another.V3)
+		{
+		}
+
 		/// <summary>The three indices.</summary>
 		public int[] ToArray()
 		{
