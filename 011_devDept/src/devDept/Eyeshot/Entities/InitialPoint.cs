@@ -52,6 +52,11 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		internal bool isoDirOfTrim;
 
+		/// <summary>
+		/// Direction of the crossing at the point (set with its parameters from the point matched across an edge); null when not known.
+		/// </summary>
+		internal Vector3D Tangent;
+
 		public InitialPoint(double x, double y, double z, double u, double v, double s, double t) : base(x, y, z)
 		{
 			this.u = u;
