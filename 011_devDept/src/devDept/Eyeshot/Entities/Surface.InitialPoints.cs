@@ -107,7 +107,7 @@ namespace devDept.Eyeshot.Entities
 				for (int i = 0; i < 30; i++)
 				{
 					onSurf = surf.PointAt(u, v);
-					tsurface.RefineInversion(onSurf, ref s, ref t, false);
+					tsurface.RefineInversion(onSurf, ref s, ref t, true);
 					Vector3D gap = new Vector3D(onSurf, tsurface.PointAt(s, t));
 					if (gap.Length <= tol)
 						break;
@@ -128,7 +128,7 @@ namespace devDept.Eyeshot.Entities
 			}
 			else
 			{
-				tsurface.RefineInversion(onSurf, ref s, ref t, false);
+				tsurface.RefineInversion(onSurf, ref s, ref t, true);
 			}
 
 			point.u = u;
@@ -185,11 +185,11 @@ namespace devDept.Eyeshot.Entities
 
 		/// <summary>
 		/// Adds the traced seeds to pointsSorted. With orderByGeometryPos they are ordered along
-		/// the chord of the two seeds farthest apart, measured from origin (the shift of the
-		/// working frame); seeds closer than a millionth of approxCrvLen to one already added are
-		/// left out.
+		/// the chord of the two seeds farthest apart (offset, the shift of the working frame,
+		/// moves them all alike and so leaves the order as it is); seeds closer than a millionth
+		/// of approxCrvLen to one already added are left out.
 		/// </summary>
-		internal static void SortInitialPoints(Surface surf, Surface tsurface, double approxCrvLen, List<Point3D> points, Vector3D origin, bool orderByGeometryPos, ref List<Point3D> pointsSorted)
+		internal static void SortInitialPoints(Surface surf, Surface tsurface, double approxCrvLen, List<Point3D> points, Vector3D offset, bool orderByGeometryPos, ref List<Point3D> pointsSorted)
 		{
 			if (pointsSorted == null)
 				pointsSorted = new List<Point3D>(points.Count);
@@ -214,11 +214,11 @@ namespace devDept.Eyeshot.Entities
 				}
 
 				Vector3D chord = new Vector3D(a, b);
-				Point3D from = origin == null ? Point3D.Origin : new Point3D(-origin.X, -origin.Y, -origin.Z);
+				// Keys are measured from the seed a; any other origin would shift them all alike.
 				// A stable sort, so seeds at one position keep their order.
 				List<KeyValuePair<double, Point3D>> keyed = new List<KeyValuePair<double, Point3D>>(ordered.Count);
 				foreach (Point3D p in ordered)
-					keyed.Add(new KeyValuePair<double, Point3D>(Vector3D.Dot(new Vector3D(from, p), chord), p));
+					keyed.Add(new KeyValuePair<double, Point3D>(Vector3D.Dot(new Vector3D(a, p), chord), p));
 				ordered.Clear();
 				foreach (KeyValuePair<double, Point3D> pair in System.Linq.Enumerable.OrderBy(keyed, k => k.Key))
 					ordered.Add(pair.Value);

@@ -24,8 +24,8 @@ namespace devDept.Eyeshot.Entities
 			{
 				ICurve copy = (ICurve)((Entity)curve).Clone();
 				Point3D mid = copy.PointAt(copy.Domain.Mid);
-				double shiftU = IsClosedU ? -Math.Floor((mid.X - du.Low) / du.Length) * du.Length : 0;
-				double shiftV = IsClosedV ? -Math.Floor((mid.Y - dv.Low) / dv.Length) * dv.Length : 0;
+				double shiftU = IsClosedU ? PeriodShift(mid.X, du, gap) : 0;
+				double shiftV = IsClosedV ? PeriodShift(mid.Y, dv, gap) : 0;
 				if (shiftU != 0 || shiftV != 0)
 					((Entity)copy).Translate(shiftU, shiftV, 0);
 				contours.Add(copy);
@@ -61,6 +61,14 @@ namespace devDept.Eyeshot.Entities
 			Trimming = regions[0];
 			RefreshTrimming(this, TrimmingBounds);
 			return true;
+		}
+
+		/// <summary>The whole periods that bring value into the domain; none when it lies within gap of it (a curve on the seam stays where it is).</summary>
+		private static double PeriodShift(double value, Interval domain, double gap)
+		{
+			if (value >= domain.Low - gap && value <= domain.High + gap)
+				return 0;
+			return -Math.Floor((value - domain.Low) / domain.Length) * domain.Length;
 		}
 
 		/// <summary>
