@@ -1,0 +1,38 @@
+using System;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using Xunit;
+
+namespace Library.Tests
+{
+	public class CoreJobTests
+	{
+		[Fact]
+		public void ConeSolidHasSideBaseAndTopOnSharedCircles()
+		{
+			Brep cone = Brep.CreateCone(2, 1, 3);
+			Assert.Equal(3, cone.Faces.Length);
+			Assert.Equal(3, cone.Edges.Length);
+			Assert.Equal(2, cone.Vertices.Length);
+
+			// A cone whose top radius is zero ends in its apex: two faces.
+			Assert.Equal(2, Brep.CreateCone(2, 0, 3).Faces.Length);
+			Assert.Throws<devDept.Eyeshot.EyeshotException>(() => Brep.CreateCone(0, 1, 3));
+		}
+
+		[Fact]
+		public void CubicSplineInterpolationPassesThroughItsPoints()
+		{
+			Point3D[] points = { new Point3D(0, 0, 0), new Point3D(1, 2, 0), new Point3D(3, 1, 0), new Point3D(4, 3, 0) };
+			Curve spline = Curve.CubicSplineInterpolation(points);
+			Assert.Equal(3, spline.Degree);
+			foreach (Point3D p in points)
+			{
+				spline.ClosestPointTo(p, out double t);
+				Assert.True(spline.PointAt(t).DistanceTo(p) < 1e-9);
+			}
+			Assert.True(spline.StartPoint.DistanceTo(points[0]) < 1e-12);
+			Assert.True(spline.EndPoint.DistanceTo(points[3]) < 1e-12);
+		}
+	}
+}
