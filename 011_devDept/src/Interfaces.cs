@@ -29,23 +29,6 @@ internal interface IProgressiveLoader
 	void Load(IBodyModel model, int step, IProgress<double> progress);
 }
 
-internal interface IGeometryProvider
-{
-	ICurveKeyAccessor GetGeometry();
-}
-
-internal interface ISurfaceKeyAccessor
-{
-	ChunkData GetHandle();
-	void SetHandle(ChunkData value);
-}
-
-internal interface ICurveKeyAccessor
-{
-	ChannelData GetKey();
-	void SetKey(ChannelData value);
-}
-
 internal interface IPathChecker
 {
 	bool IsValid(string path);
