@@ -33,7 +33,7 @@ internal sealed class BandwidthReorderer
 		int finalBandwidth = ComputeBandwidth(perm, inversePerm);
 		if (MessageQueue.IsEnabled())
 		{
-			MessageQueue.GetInstance().Write(string.Format(StringResources.GetString(923197321), initialBandwidth, finalBandwidth));
+			MessageQueue.GetInstance().AddEntry(string.Format(StringResources.GetString(923197321), initialBandwidth, finalBandwidth));
 		}
 		FixVerticesShift(xadj, shiftDown: false);
 		// inversePerm[node] is the node's new position.

@@ -97,6 +97,6 @@ internal sealed class Body
 
 	public override string ToString()
 	{
-		return string.Format(StringResources.GetString(923196739), Index, Block.hsm);
+		return string.Format(StringResources.GetString(923196739), Index, Block.Id);
 	}
 }

@@ -16,7 +16,7 @@ internal sealed class EdgeSplitter
     private ValidationOptions options;
     private VisibilityTracer tracer;
     private List<GraphNode2> markedCells;
-    private IEntityCollection<Message> messages;
+    private IEntityCollection<LogMessage> messages;
 
     public EdgeSplitter(ContourData contourData, ConstraintSet constraints)
     {
@@ -437,7 +437,7 @@ internal sealed class EdgeSplitter
             mlocn.RotatePreviousTwin();
             if (mlocn.Cell.level == -1)
             {
-                messages.ReportError("Catastrophic failure in impl_mb.move.", "move[1]");
+                messages.Rename("Catastrophic failure in impl_mb.move.", "move[1]");
                 throw new Exception("Catastrophic failure in impl_mb.move.");
             }
 
@@ -455,7 +455,7 @@ internal sealed class EdgeSplitter
             mlocn.TwinThenNext();
             if (mlocn.Cell.level == -1)
             {
-                messages.ReportError("Catastrophic failure in impl_mb.move.", "move[2]");
+                messages.Rename("Catastrophic failure in impl_mb.move.", "move[2]");
                 throw new Exception("Catastrophic failure in impl_mb.move.");
             }
 
@@ -502,7 +502,7 @@ internal sealed class EdgeSplitter
         // Parallel lines have no crossing and throw.
         if (determinant == 0d)
         {
-            messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.lintersect[4].", "lintersect");
+            messages.Rename("Catastrophic failure in Dom_CdIeU4_3.lintersect[4].", "lintersect");
             throw new Exception("Catastrophic failure in Dom_CdIeU4_3.lintersect[4].");
         }
 
@@ -516,7 +516,7 @@ internal sealed class EdgeSplitter
         data.Vertices.Add(q.hashValue, q);
         if (data.InsertVertex(q, ref mlocn, ref edge, false, false) != InsertResult.Successful)
         {
-            messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].", "lintersect");
+            messages.Rename("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].", "lintersect");
             throw new Exception("Catastrophic failure in Dom_CdIeU4_3.lintersect[5].");
         }
         q.tag = mlocn;
@@ -550,7 +550,7 @@ internal sealed class EdgeSplitter
         else
             if ((s.X != r.X) || (s.Y != r.Y))
             {
-                messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.lintersect[6].", "lintersect");
+                messages.Rename("Catastrophic failure in Dom_CdIeU4_3.lintersect[6].", "lintersect");
                 throw new Exception("Catastrophic failure in Dom_CdIeU4_3.lintersect[6].");
             }
     }
@@ -768,7 +768,7 @@ internal sealed class EdgeSplitter
             startl.MoveToTwin();
             if (tracer.ComputeVisibility(p1, ref startl) != LocateResult.OnVertex)
             {
-                messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.", "insert_vertices[2]");
+                messages.Rename("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.", "insert_vertices[2]");
                 throw new Exception("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.");
             }
         }
@@ -791,7 +791,7 @@ internal sealed class EdgeSplitter
             chstl.MoveToTwin();
             if (tracer.ComputeVisibility(p2, ref chstl) != LocateResult.OnVertex)
             {
-                messages.ReportError("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.", "insert_vertices[1]");
+                messages.Rename("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.", "insert_vertices[1]");
                 throw new Exception("Catastrophic failure in Dom_CdIeU4_3.insert_vertices.");
             }
         }

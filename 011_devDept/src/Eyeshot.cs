@@ -434,7 +434,7 @@ internal static class MeshValidator
 		Edge3 edge = default(Edge3);
 		Edge3 twin = default(Edge3);
 		Edge3 back = default(Edge3);
-		IEntityCollection<Message> log = MessageQueue.GetInstance();
+		IEntityCollection<LogMessage> log = MessageQueue.GetInstance();
 		bool previousFlag = ValidationOptions.GetGlobalFlag();
 		ValidationOptions.SetGlobalFlag(false);
 		int errors = 0;
@@ -519,7 +519,7 @@ internal static class MeshValidator
 		Edge3 edge = default(Edge3);
 		Edge3 twin = default(Edge3);
 		CursorState attribute = default(CursorState);
-		IEntityCollection<Message> log = MessageQueue.GetInstance();
+		IEntityCollection<LogMessage> log = MessageQueue.GetInstance();
 		bool previousFlag = ValidationOptions.GetGlobalFlag();
 		ValidationOptions.SetGlobalFlag(false);
 		int errors = 0;

@@ -5,7 +5,7 @@ using System;
 /// <summary>
 /// Immutable metadata record; the creation time is fixed when the object is constructed.
 /// </summary>
-internal sealed class Message : IEntityMetadata {
+internal sealed class LogMessage : IEntityMetadata {
     private DateTime createdAt;
     private EntityIdentity identity;
     private String name;
@@ -14,12 +14,12 @@ internal sealed class Message : IEntityMetadata {
     /// <summary>
     /// The description defaults to the empty string.
     /// </summary>
-    public Message (
+    public LogMessage (
         EntityIdentity identity,
         String name) : this (identity, name, String.Empty) {
     }
 
-    public Message (
+    public LogMessage (
         EntityIdentity identity,
         String name,
         String description) {

@@ -5,9 +5,9 @@ using System.Runtime.CompilerServices;
 /// Process-wide message list reached through GetInstance; the private constructor means only one
 /// instance exists.
 /// </summary>
-sealed class MessageQueue : IEntityCollection<Message>
+sealed class MessageQueue : IEntityCollection<LogMessage>
 {
-    private List<Message> messages = new List<Message>();
+    private List<LogMessage> messages = new List<LogMessage>();
 
     private static readonly MessageQueue instance = new MessageQueue();
 
@@ -34,13 +34,13 @@ sealed class MessageQueue : IEntityCollection<Message>
             value;
     }
 
-    public static IEntityCollection<Message> GetInstance()
+    public static IEntityCollection<LogMessage> GetInstance()
     {
         return
             MessageQueue.instance;
     }
 
-    public void Add(Message message)
+    public void Add(LogMessage message)
     {
         this.messages.Add(
             message);
@@ -54,7 +54,7 @@ sealed class MessageQueue : IEntityCollection<Message>
     public void AddEntry(string name)
     {
         this.messages.Add(
-            new Message(
+            new LogMessage(
                 EntityIdentity.Added,
                 name));
     }
@@ -62,7 +62,7 @@ sealed class MessageQueue : IEntityCollection<Message>
     public void MoveEntry(string source, string target)
     {
         this.messages.Add(
-            new Message(
+            new LogMessage(
                 EntityIdentity.Moved,
                 source,
                 target));
@@ -71,14 +71,14 @@ sealed class MessageQueue : IEntityCollection<Message>
     public void Rename(string source, string target)
     {
         this.messages.Add(
-            new Message(
+            new LogMessage(
                 EntityIdentity.Renamed,
                 source,
                 target));
     }
 
     [SpecialName]
-    public IList<Message> Items()
+    public IList<LogMessage> Items()
     {
         return this.messages;
     }

@@ -183,7 +183,7 @@ internal sealed class ModelNode2
 		int j = count - 1;
 
 		for (int i = 0; i < count; i++) {
-			if (NodeFactory.fnh(polygon[j], polygon[i], point, tolerance)) {
+			if (NodeFactory.IsOnSegment(polygon[j], polygon[i], point, tolerance)) {
 				return true;
 			}
 			j = i;

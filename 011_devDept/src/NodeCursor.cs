@@ -59,13 +59,13 @@ internal sealed class NodeCursor
     public System.Collections.Generic.IEnumerable<Body> EnumerateChildren()
     {
         Body current = GetFirst();
-        int startId = current.ujo();
+        int startId = current.GetIndex();
         do
         {
             yield return current;
-            current = current.ujy();
+            current = current.GetNext();
         }
-        while (current.ujo() != startId);
+        while (current.GetIndex() != startId);
     }
     public override string ToString()
     {

@@ -12,7 +12,7 @@ internal static class ProfileValidator
   {
     int num = 0;
     int num2 = 0;
-    IEntityCollection<Message> messages = MessageQueue.GetInstance();
+    IEntityCollection<LogMessage> messages = MessageQueue.GetInstance();
     List<TaggedPlanePoint> list = mesh.GetElements();
     int count = list.Count;
     // At least three points are needed; fewer is reported and fails at once.
@@ -75,7 +75,7 @@ internal static class ProfileValidator
 
   public static bool HasAdjacentDuplicates(IDocumentModel mesh)
   {
-    IEntityCollection<Message> messages = MessageQueue.GetInstance();
+    IEntityCollection<LogMessage> messages = MessageQueue.GetInstance();
     int repeatedVertices = 0;
     TaggedPlanePoint[] vertices = mesh.GetElements().ToArray();
     // Sorting brings equal points next to each other, so one linear pass finds every repeat.
@@ -100,7 +100,7 @@ internal static class ProfileValidator
     PlanePoint ptA, ptB;
     int repeatedPoint = 0;
     int cur = 0;
-    IEntityCollection<Message> messages = MessageQueue.GetInstance();
+    IEntityCollection<LogMessage> messages = MessageQueue.GetInstance();
     ptA = null;
     ptB = null;
     _ = mesh.GetElements().Count;
@@ -145,7 +145,7 @@ internal static class ProfileValidator
   {
     int badIndexFound = 0;
     int i = 0;
-    IEntityCollection<Message> messages = MessageQueue.GetInstance();
+    IEntityCollection<LogMessage> messages = MessageQueue.GetInstance();
     foreach (IElementSource edge in mesh.GetViews())
     {
       TaggedPlanePoint new0 = edge.GetVertex(0);

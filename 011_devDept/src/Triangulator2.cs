@@ -107,7 +107,7 @@ internal sealed class Triangulator2 : IBodyFactory {
             // Every remaining site coincides with the first one, so no second distinct site exists
             // to start the sweep.
             if (count == 0) {
-                MessageQueue.GetInstance().ReportError(StringResources.GetString(923149855), StringResources.GetString(923149815));
+                MessageQueue.GetInstance().Rename(StringResources.GetString(923149855), StringResources.GetString(923149815));
                 throw new Exception(StringResources.GetString(923149855));
             }
             

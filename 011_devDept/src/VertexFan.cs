@@ -29,14 +29,14 @@ using System.Diagnostics;
         {
             Body current = GetEdge();
 
-			int startVertexA = current.ujo();
+			int startVertexA = current.GetIndex();
 
 			do
             {
                 yield return current;
-				current = current.ujw().ujy();
+				current = current.GetPrevious().GetNext();
 
-			} while (current.ujo() != startVertexA);
+			} while (current.GetIndex() != startVertexA);
         }
         public override string ToString()
         {
