@@ -98,10 +98,10 @@ internal sealed class ContourMesher : IDrawableNode
         // to the next node.
         foreach (GraphNode2 node in this.contour.Cells)
         {
-            edge.Node = node;
-            projected = this.geometry.Project(edge.GetOrigin(), edge.GetDestination(), edge.GetApex(), ref first, ref second);
-            projected.Id = node.Index;
-            this.points[node.Index] = projected;
+            edge.Cell = node;
+            projected = this.geometry.Project(edge.GetNextVertex(), edge.GetPreviousVertex(), edge.GetVertex(), ref first, ref second);
+            projected.Id = node.Id;
+            this.points[node.Id] = projected;
         }
     }
 
@@ -121,46 +121,46 @@ internal sealed class ContourMesher : IDrawableNode
         // Visited is cleared first so that an earlier run does not block this fill.
         foreach (GraphNode2 node in this.contour.Cells)
         {
-            node.Visited = false;
+            node.isMarked = false;
         }
         foreach (Contour2 item in this.contour.Contours.Values)
         {
             pending = new Stack<GraphNode2>();
-            cursor.Contour = item;
-            cursor.Position = 0;
-            cursor.GetEdge(ref edge);
-            if (edge.Node.Index != -1 && !edge.Node.Visited)
+            cursor.Edge = item;
+            cursor.Side = 0;
+            cursor.LoadNeighborData(ref edge);
+            if (edge.Cell.Id != -1 && !edge.Cell.isMarked)
             {
-                pending.Push(edge.Node);
+                pending.Push(edge.Cell);
             }
-            cursor.Advance();
-            cursor.GetEdge(ref edge);
-            if (edge.Node.Index != -1 && !edge.Node.Visited)
+            cursor.Flip();
+            cursor.LoadNeighborData(ref edge);
+            if (edge.Cell.Id != -1 && !edge.Cell.isMarked)
             {
-                pending.Push(edge.Node);
+                pending.Push(edge.Cell);
             }
             while (pending.Count > 0)
             {
-                edge.Node = pending.Pop();
-                edge.Index = 0;
+                edge.Cell = pending.Pop();
+                edge.Edge = 0;
                 if (this.IntersectsNode(ref edge, ref cursor))
                 {
-                    edge.Node.Visited = true;
+                    edge.Cell.isMarked = true;
                     // Add throws on a duplicate key. The Visited check before a push, plus the
                     // setting here, keeps each node from being added twice within a contour.
-                    this.contourByNode.Add(edge.Node.Key, cursor.Contour);
-                    edge.Index = 0;
-                    while (edge.Index < 3)
+                    this.contourByNode.Add(edge.Cell.Id, cursor.Edge);
+                    edge.Edge = 0;
+                    while (edge.Edge < 3)
                     {
-                        edge.Symmetric(ref neighbor);
-                        neighbor.GetCursor(ref neighborCursor);
+                        edge.MoveToTwin(ref neighbor);
+                        neighbor.GetAttribute(ref neighborCursor);
                         // The fill never steps into a neighbor that has its own contour (Id other
                         // than -1) or into an outside node (Index -1).
-                        if (neighbor.Node.Index != -1 && !neighbor.Node.Visited && neighborCursor.Contour.Id == -1)
+                        if (neighbor.Cell.Id != -1 && !neighbor.Cell.isMarked && neighborCursor.Edge.hashValue == -1)
                         {
-                            pending.Push(neighbor.Node);
+                            pending.Push(neighbor.Cell);
                         }
-                        edge.Index++;
+                        edge.Edge++;
                     }
                 }
             }
@@ -175,12 +175,12 @@ internal sealed class ContourMesher : IDrawableNode
     {
         TaggedPlanePoint lineStart, lineEnd;
         PlanePoint center;
-        TaggedPlanePoint origin = edge.GetOrigin();
-        TaggedPlanePoint destination = edge.GetDestination();
-        TaggedPlanePoint apex = edge.GetApex();
-        lineStart = cursor.GetStart();
-        lineEnd = cursor.GetEnd();
-        center = this.points[edge.Node.Index];
+        TaggedPlanePoint origin = edge.GetNextVertex();
+        TaggedPlanePoint destination = edge.GetPreviousVertex();
+        TaggedPlanePoint apex = edge.GetVertex();
+        lineStart = cursor.GetFaceVertex();
+        lineEnd = cursor.GetOppositeFaceVertex();
+        center = this.points[edge.Cell.Id];
         PlanePoint intersection;
         if (this.TryIntersect(lineStart, lineEnd, center, origin, out intersection, true))
         {
@@ -225,25 +225,25 @@ internal sealed class ContourMesher : IDrawableNode
         vertex.tag.CopyTo(ref start);
         // The walk must begin at an edge whose origin is this vertex. Otherwise the ring it goes
         // around belongs to another point.
-        if ((PlanePoint)start.GetOrigin() != (PlanePoint)vertex)
+        if ((PlanePoint)start.GetNextVertex() != (PlanePoint)vertex)
         {
             throw new Exception(StringResources.GetString(923196610));
         }
         start.CopyTo(ref edge);
-        start.Next(ref next);
+        start.RotateNext(ref next);
         do
         {
-            current = this.points[edge.Node.Index];
-            following = this.points[next.Node.Index];
+            current = this.points[edge.Cell.Id];
+            following = this.points[next.Cell.Id];
             // An unmarked node is kept as an outline point. A step that enters or leaves a marked
             // area adds the crossing with that contour.
-            if (!edge.Node.Visited)
+            if (!edge.Cell.isMarked)
             {
                 children.Add(current);
-                if (next.Node.Visited)
+                if (next.Cell.isMarked)
                 {
-                    nextCursor.Contour = this.contourByNode[next.Node.Key];
-                    if (this.TryIntersect(nextCursor.GetStart(), nextCursor.GetEnd(), current, following, out point, true))
+                    nextCursor.Edge = this.contourByNode[next.Cell.Id];
+                    if (this.TryIntersect(nextCursor.GetFaceVertex(), nextCursor.GetOppositeFaceVertex(), current, following, out point, true))
                     {
                         this.AddExtraPoint(point, baseCount, children);
                     }
@@ -251,26 +251,26 @@ internal sealed class ContourMesher : IDrawableNode
             }
             else
             {
-                edgeCursor.Contour = this.contourByNode[edge.Node.Key];
-                if (!next.Node.Visited)
+                edgeCursor.Edge = this.contourByNode[edge.Cell.Id];
+                if (!next.Cell.isMarked)
                 {
-                    if (this.TryIntersect(edgeCursor.GetStart(), edgeCursor.GetEnd(), current, following, out point, true))
+                    if (this.TryIntersect(edgeCursor.GetFaceVertex(), edgeCursor.GetOppositeFaceVertex(), current, following, out point, true))
                     {
                         this.AddExtraPoint(point, baseCount, children);
                     }
                 }
                 else
                 {
-                    nextCursor.Contour = this.contourByNode[next.Node.Key];
+                    nextCursor.Edge = this.contourByNode[next.Cell.Id];
                     // When two neighboring marked nodes belong to different contours, both contour
                     // lines are tested against the step.
-                    if (!edgeCursor.Matches(nextCursor))
+                    if (!edgeCursor.IsSame(nextCursor))
                     {
-                        if (this.TryIntersect(edgeCursor.GetStart(), edgeCursor.GetEnd(), current, following, out point, true))
+                        if (this.TryIntersect(edgeCursor.GetFaceVertex(), edgeCursor.GetOppositeFaceVertex(), current, following, out point, true))
                         {
                             this.AddExtraPoint(point, baseCount, children);
                         }
-                        if (this.TryIntersect(nextCursor.GetStart(), nextCursor.GetEnd(), current, following, out point, true))
+                        if (this.TryIntersect(nextCursor.GetFaceVertex(), nextCursor.GetOppositeFaceVertex(), current, following, out point, true))
                         {
                             this.AddExtraPoint(point, baseCount, children);
                         }
@@ -278,9 +278,9 @@ internal sealed class ContourMesher : IDrawableNode
                 }
             }
             next.CopyTo(ref edge);
-            next.Next();
+            next.RotateNext();
         }
-        while (!edge.SameAs(start));
+        while (!edge.IsSameEdge(start));
         section.AddChildren(children);
     }
 
@@ -306,59 +306,59 @@ internal sealed class ContourMesher : IDrawableNode
         baseCount = this.contour.Cells.Count;
         children = new List<PlanePoint>();
         vertex.tag.CopyTo(ref start);
-        if ((PlanePoint)start.GetOrigin() != (PlanePoint)vertex)
+        if ((PlanePoint)start.GetNextVertex() != (PlanePoint)vertex)
         {
             throw new Exception(StringResources.GetString(923196566));
         }
         start.CopyTo(ref edge);
-        start.Next(ref next);
-        start.Rotate(ref around);
+        start.RotateNext(ref next);
+        start.RotatePreviousTwin(ref around);
         // The walk rotates around the vertex until it meets the hull (Index -1) or comes back to
         // the start, so an open fan begins at its boundary edge.
-        if (around.Node.Index != -1)
+        if (around.Cell.Id != -1)
         {
-            while (around.Node.Index != -1 && !around.SameAs(start))
+            while (around.Cell.Id != -1 && !around.IsSameEdge(start))
             {
                 around.CopyTo(ref edge);
-                around.Rotate();
+                around.RotatePreviousTwin();
             }
             edge.CopyTo(ref start);
-            edge.Next(ref next);
+            edge.RotateNext(ref next);
         }
         // On the hull the vertex itself is added to the outline, which closes the open fan.
-        if (around.Node.Index == -1)
+        if (around.Cell.Id == -1)
         {
             point = new PlanePoint(vertex.X, vertex.Y);
             this.AddExtraPoint(point, baseCount, children);
         }
-        origin = edge.GetOrigin();
-        destination = edge.GetDestination();
+        origin = edge.GetNextVertex();
+        destination = edge.GetPreviousVertex();
         point = new PlanePoint((origin.X + destination.X) / 2d, (origin.Y + destination.Y) / 2d);
         this.AddExtraPoint(point, baseCount, children);
         do
         {
-            current = this.points[edge.Node.Index];
+            current = this.points[edge.Cell.Id];
             // A hull neighbor ends the open fan with the midpoint toward the apex.
-            if (next.Node.Index == -1)
+            if (next.Cell.Id == -1)
             {
-                if (!edge.Node.Visited)
+                if (!edge.Cell.isMarked)
                 {
                     children.Add(current);
                 }
-                origin = edge.GetOrigin();
-                apex = edge.GetApex();
+                origin = edge.GetNextVertex();
+                apex = edge.GetVertex();
                 point = new PlanePoint((origin.X + apex.X) / 2d, (origin.Y + apex.Y) / 2d);
                 this.AddExtraPoint(point, baseCount, children);
                 break;
             }
-            following = this.points[next.Node.Index];
-            if (!edge.Node.Visited)
+            following = this.points[next.Cell.Id];
+            if (!edge.Cell.isMarked)
             {
                 children.Add(current);
-                if (next.Node.Visited)
+                if (next.Cell.isMarked)
                 {
-                    nextCursor.Contour = this.contourByNode[next.Node.Key];
-                    if (this.TryIntersect(nextCursor.GetStart(), nextCursor.GetEnd(), current, following, out point, true))
+                    nextCursor.Edge = this.contourByNode[next.Cell.Id];
+                    if (this.TryIntersect(nextCursor.GetFaceVertex(), nextCursor.GetOppositeFaceVertex(), current, following, out point, true))
                     {
                         this.AddExtraPoint(point, baseCount, children);
                     }
@@ -366,13 +366,13 @@ internal sealed class ContourMesher : IDrawableNode
             }
             else
             {
-                edgeCursor.Contour = this.contourByNode[edge.Node.Key];
-                lineStart = edgeCursor.GetStart();
-                lineEnd = edgeCursor.GetEnd();
-                if (!next.Node.Visited)
+                edgeCursor.Edge = this.contourByNode[edge.Cell.Id];
+                lineStart = edgeCursor.GetFaceVertex();
+                lineEnd = edgeCursor.GetOppositeFaceVertex();
+                if (!next.Cell.isMarked)
                 {
-                    destination = edge.GetDestination();
-                    apex = edge.GetApex();
+                    destination = edge.GetPreviousVertex();
+                    apex = edge.GetVertex();
                     midpoint = new PlanePoint((destination.X + apex.X) / 2d, (destination.Y + apex.Y) / 2d);
                     // This test is unbounded, so the crossing may lie beyond the contour segment's
                     // end points.
@@ -387,14 +387,14 @@ internal sealed class ContourMesher : IDrawableNode
                 }
                 else
                 {
-                    nextCursor.Contour = this.contourByNode[next.Node.Key];
-                    if (!edgeCursor.Matches(nextCursor))
+                    nextCursor.Edge = this.contourByNode[next.Cell.Id];
+                    if (!edgeCursor.IsSame(nextCursor))
                     {
                         if (this.TryIntersect(lineStart, lineEnd, current, following, out point, true))
                         {
                             this.AddExtraPoint(point, baseCount, children);
                         }
-                        if (this.TryIntersect(nextCursor.GetStart(), nextCursor.GetEnd(), current, following, out point, true))
+                        if (this.TryIntersect(nextCursor.GetFaceVertex(), nextCursor.GetOppositeFaceVertex(), current, following, out point, true))
                         {
                             this.AddExtraPoint(point, baseCount, children);
                         }
@@ -413,9 +413,9 @@ internal sealed class ContourMesher : IDrawableNode
                 }
             }
             next.CopyTo(ref edge);
-            next.Next();
+            next.RotateNext();
         }
-        while (!edge.SameAs(start));
+        while (!edge.IsSameEdge(start));
         section.AddChildren(children);
     }
 
