@@ -67,10 +67,10 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		v = 0d;
 		foreach (GraphNode2 vertex in contour.Cells)
 		{
-			edge.Node = vertex;
-			point = projector.Project(edge.SiteA(), edge.SiteB(), edge.SiteC(), ref u, ref v);
-			point.Id = vertex.Index;
-			points[vertex.Index] = point;
+			edge.Cell = vertex;
+			point = projector.Project(edge.GetNextVertex(), edge.GetPreviousVertex(), edge.GetVertex(), ref u, ref v);
+			point.Id = vertex.Id;
+			points[vertex.Id] = point;
 			bounds.Extend(point);
 		}
 		// Bounds grow by a tenth of the larger side on each axis, e.g. a 50 by 20 box grows by 5
@@ -98,51 +98,51 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		// still begins on a real edge.
 		region.tag.CopyTo(ref start);
 		start.CopyTo(ref current);
-		start.GetNext(ref next);
-		if (next.Node.Index == -1)
+		start.RotatePreviousTwin(ref next);
+		if (next.Cell.Id == -1)
 		{
-			start.GetPrevious(ref previous);
-			if (previous.Node.Index != -1)
+			start.TwinThenNext(ref previous);
+			if (previous.Cell.Id != -1)
 			{
 				start.CopyTo(ref next);
-				start.MovePrevious();
+				start.TwinThenNext();
 				start.CopyTo(ref current);
 			}
 		}
 
 		// Walks forward around the region; reaching the start again means the outline is closed
 		// and complete.
-		while (next.Node.Index != -1)
+		while (next.Cell.Id != -1)
 		{
-			ring.Add(points[current.Node.Index]);
-			section.RegisterChild(current.Node.Index, sections[current.SiteC().Id]);
-			if (next.SameAs(start))
+			ring.Add(points[current.Cell.Id]);
+			section.RegisterChild(current.Cell.Id, sections[current.GetVertex().Id]);
+			if (next.IsSameEdge(start))
 			{
 				section.AddChildren(ring);
 				return;
 			}
 			next.CopyTo(ref current);
-			next.MoveNext();
+			next.RotatePreviousTwin();
 		}
 
 		// Open region: the ring is finished with boundary points at both open ends and marked not
 		// expanded.
 		section.SetExpanded(false);
 		vertexCount = contour.Cells.Count;
-		current.GetTwin(ref next);
-		next.GetCursor(ref cursor);
-		key = cursor.Entry.Id;
-		ring.Add(points[current.Node.Index]);
-		section.RegisterChild(current.Node.Index, sections[current.SiteC().Id]);
+		current.RotatePrevious(ref next);
+		next.GetAttribute(ref cursor);
+		key = cursor.Edge.hashValue;
+		ring.Add(points[current.Cell.Id]);
+		section.RegisterChild(current.Cell.Id, sections[current.GetVertex().Id]);
 		// Boundary points are shared per cursor entry id so two neighbouring regions reuse the
 		// same point and index.
 		if (!boundaryPoints.TryGetValue(key, out boundaryPoint))
 		{
-			first = current.SiteA();
-			third = current.SiteC();
+			first = current.GetNextVertex();
+			third = current.GetVertex();
 			// Direction is the edge normal (first.Y - third.Y, third.X - first.X), pointing away
 			// from the open side.
-			boundaryPoint = NodeFactory.CreateBoundaryPoint(bounds, points[current.Node.Index], first.Y - third.Y, third.X - first.X);
+			boundaryPoint = NodeFactory.CreateBoundaryPoint(bounds, points[current.Cell.Id], first.Y - third.Y, third.X - first.X);
 			boundaryPoint.Id = vertexCount + extraCount;
 			points[vertexCount + extraCount] = boundaryPoint;
 			extraCount++;
@@ -153,29 +153,29 @@ internal sealed class EdgeGraphBuilder : IDrawableNode
 		ring.Reverse();
 
 		start.CopyTo(ref current);
-		current.GetPrevious(ref previous);
-		while (previous.Node.Index != -1)
+		current.TwinThenNext(ref previous);
+		while (previous.Cell.Id != -1)
 		{
-			ring.Add(points[previous.Node.Index]);
-			section.RegisterChild(previous.Node.Index, sections[previous.SiteC().Id]);
+			ring.Add(points[previous.Cell.Id]);
+			section.RegisterChild(previous.Cell.Id, sections[previous.GetVertex().Id]);
 			previous.CopyTo(ref current);
-			previous.MovePrevious();
+			previous.TwinThenNext();
 		}
 
-		current.GetCursor(ref cursor);
-		key = cursor.Entry.Id;
+		current.GetAttribute(ref cursor);
+		key = cursor.Edge.hashValue;
 		if (!boundaryPoints.TryGetValue(key, out boundaryPoint))
 		{
-			first = current.SiteA();
-			second = current.SiteB();
-			boundaryPoint = NodeFactory.CreateBoundaryPoint(bounds, points[current.Node.Index], second.Y - first.Y, first.X - second.X);
+			first = current.GetNextVertex();
+			second = current.GetPreviousVertex();
+			boundaryPoint = NodeFactory.CreateBoundaryPoint(bounds, points[current.Cell.Id], second.Y - first.Y, first.X - second.X);
 			boundaryPoint.Id = vertexCount + extraCount;
 			boundaryPoints.Add(key, boundaryPoint);
 			points[vertexCount + extraCount] = boundaryPoint;
 			extraCount++;
 		}
 		ring.Add(boundaryPoint);
-		section.RegisterChild(boundaryPoint.Id, sections[current.SiteB().Id]);
+		section.RegisterChild(boundaryPoint.Id, sections[current.GetPreviousVertex().Id]);
 		ring.Reverse();
 		section.AddChildren(ring);
 	}

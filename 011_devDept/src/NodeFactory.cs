@@ -20,4 +20,15 @@ internal static class NodeFactory
 		double ex = start.X + t * dx - point.X, ey = start.Y + t * dy - point.Y;
 		return ex * ex + ey * ey <= tolerance * tolerance;
 	}
+
+	/// <summary>
+	/// Where the ray from point along (dx, dy) leaves bounds; point is taken to lie inside bounds.
+	/// </summary>
+	public static PlanePoint CreateBoundaryPoint(BoundingBox2D bounds, PlanePoint point, double dx, double dy)
+	{
+		double tx = dx > 0.0 ? (bounds.GetMaxX() - point.X) / dx : dx < 0.0 ? (bounds.GetMinX() - point.X) / dx : double.PositiveInfinity;
+		double ty = dy > 0.0 ? (bounds.GetMaxY() - point.Y) / dy : dy < 0.0 ? (bounds.GetMinY() - point.Y) / dy : double.PositiveInfinity;
+		double t = Math.Min(tx, ty);
+		return new PlanePoint(point.X + t * dx, point.Y + t * dy);
+	}
 }
