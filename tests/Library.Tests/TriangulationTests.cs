@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using devDept.Eyeshot.v2025;
+using Xunit;
+
+namespace Library.Tests
+{
+	public class TriangulationTests
+	{
+		private static ContourData Square()
+		{
+			var points = new List<TaggedPlanePoint>
+			{
+				new TaggedPlanePoint(0, 0), new TaggedPlanePoint(2, 0),
+				new TaggedPlanePoint(2, 2), new TaggedPlanePoint(0, 2), new TaggedPlanePoint(0.5, 1.5)
+			};
+			var constraints = new ConstraintSet();
+			var data = (ContourData)new Triangulator2().Create(points, constraints);
+			data.SetRefiner(new TriangulationRefiner(data, constraints));
+			return data;
+		}
+
+		private static double Area(GraphNode2 cell)
+		{
+			PlanePoint a = cell.elements[0], b = cell.elements[1], c = cell.elements[2];
+			return Math.Abs((b.X - a.X) * (c.Y - a.Y) - (c.X - a.X) * (b.Y - a.Y)) / 2.0;
+		}
+
+		[Fact]
+		public void RefinementKeepsTheSquareAndBoundsEveryCellArea()
+		{
+			ContourData data = Square();
+			List<GraphNode2> before = data.GetShells().ToList();
+			Assert.Equal(4, before.Count);
+			Assert.Equal(4.0, before.Sum(Area), 9);
+
+			var options = new ScanOptions();
+			options.SetOffset(0.25);
+			data.Rescan(options, false);
+
+			List<GraphNode2> after = data.GetShells().ToList();
+			Assert.True(after.Count >= 16, "cells: " + after.Count);
+			Assert.Equal(4.0, after.Sum(Area), 9);
+			Assert.All(after, cell => Assert.True(Area(cell) <= 0.25 + 1e-12));
+
+			// A smallest-angle bound on top ends too and keeps the square whole.
+			options.SetScale(20.0);
+			data.Rescan(options, false);
+			Assert.Equal(4.0, data.GetShells().Sum(Area), 9);
+		}
+
+		[Fact]
+		public void RefinementStopsAtTheLimitAndWithoutOptions()
+		{
+			ContourData data = Square();
+			data.Rescan(null, false);
+			Assert.Equal(4, data.GetShells().Count);
+
+			var options = new ScanOptions();
+			options.SetOffset(0.01);
+			options.SetLimit(3);
+			data.Rescan(options, false);
+			Assert.Equal(5 + 3, data.GetElements().Count);
+		}
+	}
+}
