@@ -230,7 +230,7 @@ internal sealed class ContourMesher : IDrawableNode
             throw new Exception(StringResources.GetString(923196610));
         }
         start.CopyTo(ref edge);
-        start.RotateNext(ref next);
+        start.RotatePreviousTwin(ref next);
         do
         {
             current = this.points[edge.Cell.Id];
@@ -278,7 +278,7 @@ internal sealed class ContourMesher : IDrawableNode
                 }
             }
             next.CopyTo(ref edge);
-            next.RotateNext();
+            next.RotatePreviousTwin();
         }
         while (!edge.IsSameEdge(start));
         section.AddChildren(children);
@@ -311,8 +311,8 @@ internal sealed class ContourMesher : IDrawableNode
             throw new Exception(StringResources.GetString(923196566));
         }
         start.CopyTo(ref edge);
-        start.RotateNext(ref next);
-        start.RotatePreviousTwin(ref around);
+        start.RotatePreviousTwin(ref next);
+        start.TwinThenNext(ref around);
         // The walk rotates around the vertex until it meets the hull (Index -1) or comes back to
         // the start, so an open fan begins at its boundary edge.
         if (around.Cell.Id != -1)
@@ -320,10 +320,10 @@ internal sealed class ContourMesher : IDrawableNode
             while (around.Cell.Id != -1 && !around.IsSameEdge(start))
             {
                 around.CopyTo(ref edge);
-                around.RotatePreviousTwin();
+                around.TwinThenNext();
             }
             edge.CopyTo(ref start);
-            edge.RotateNext(ref next);
+            edge.RotatePreviousTwin(ref next);
         }
         // On the hull the vertex itself is added to the outline, which closes the open fan.
         if (around.Cell.Id == -1)
@@ -413,7 +413,7 @@ internal sealed class ContourMesher : IDrawableNode
                 }
             }
             next.CopyTo(ref edge);
-            next.RotateNext();
+            next.RotatePreviousTwin();
         }
         while (!edge.IsSameEdge(start));
         section.AddChildren(children);
