@@ -447,11 +447,7 @@ namespace devDept.Geometry
 		{
 			Surface surface = ToSurface();
 			surface.PointInversion(point, 0, out double u, out double v);
-			Vector3D[,] ders = surface.Evaluate(u, v, 1);
-			dirU = ders[1, 0];
-			dirV = ders[0, 1];
-			Vector3D normal = Vector3D.Cross(dirU, dirV);
-			normal.Normalize();
+			surface.PointAt(u, v, out Point3D _, out dirU, out dirV, out Vector3D normal);
 			return normal;
 		}
 	}

@@ -218,11 +218,7 @@ namespace devDept.Geometry
 		/// <summary>Reverses the V direction of a surface: its knots and its control point columns.</summary>
 		private static void ReverseV(Surface surface)
 		{
-			double[] knots = surface.KnotVectorV;
-			double low = knots[0], high = knots[knots.Length - 1];
-			Array.Reverse(knots);
-			for (int i = 0; i < knots.Length; i++)
-				knots[i] = low + high - knots[i];
+			KnotVectorExtender.Reverse(surface.KnotVectorV);
 			Point4D[,] cps = surface.ControlPoints;
 			int n = cps.GetLength(1);
 			for (int i = 0; i < cps.GetLength(0); i++)

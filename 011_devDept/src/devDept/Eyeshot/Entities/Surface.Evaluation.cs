@@ -67,14 +67,6 @@ namespace devDept.Eyeshot.Entities
 			return skl;
 		}
 
-		private static double Binomial(int n, int k)
-		{
-			double r = 1;
-			for (int i = 1; i <= k; i++)
-				r = r * (n - k + i) / i;
-			return r;
-		}
-
 		/// <summary>The unit normal at (u, v): the cross product of the first derivatives.</summary>
 		public Vector3D NormalAt(double u, double v)
 		{

@@ -163,16 +163,8 @@ namespace devDept.Eyeshot.Entities
 			}
 
 			// Knots by averaging (The NURBS Book, 9.8).
-			double[] knotsV = new double[k + q + 1];
-			for (int i = 0; i <= q; i++)
-				knotsV[knotsV.Length - 1 - i] = 1;
-			for (int j = 1; j < k - q; j++)
-			{
-				double sum = 0;
-				for (int i = j; i < j + q; i++)
-					sum += v[i];
-				knotsV[j + q] = sum / q;
-			}
+			double[] knotsV = null;
+			NurbsBase.adko(v, q, ref knotsV);
 
 			// The interpolation matrix, the same for every column.
 			double[,] a = new double[k, k];

@@ -37,6 +37,7 @@ namespace devDept.Eyeshot.Entities
 			double tol = GetControlBoxSize().Diagonal * 1e-3;
 			Interval domain = curve.Domain;
 			Interval du = DomainU, dv = DomainV;
+			bool closedU = IsClosedU, closedV = IsClosedV;
 			List<Point3D> uv = null;
 			for (int n = 8; n <= 1024; n *= 2)
 			{
@@ -50,7 +51,7 @@ namespace devDept.Eyeshot.Entities
 					if (i > 0)
 					{
 						Point3D last = uv[i - 1];
-						if (IsClosedU && Math.Abs(q.X - last.X) > du.Length / 2 || IsClosedV && Math.Abs(q.Y - last.Y) > dv.Length / 2)
+						if (closedU && Math.Abs(q.X - last.X) > du.Length / 2 || closedV && Math.Abs(q.Y - last.Y) > dv.Length / 2)
 							return false;
 						if (within)
 						{
