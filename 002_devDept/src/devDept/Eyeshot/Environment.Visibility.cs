@@ -16,11 +16,11 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// Marks the entities by the viewport's own frustum only, for passes without contours.
+        /// The same marking as <see cref="ComputeEntitiesVisibility{T}"/>, under the name the passes without contours call.
         /// </summary>
         internal void ComputeVisibilityByViewport<T>(ComputeEntitiesVisibilityParams<T> visibilityParams, bool planarReflections) where T : Entity
         {
-            UpdateEntitiesVisibility(visibilityParams, new FrustumParams(viewports[visibilityParams.viewportIndex].GetFrustum(planarReflections), this));
+            ComputeEntitiesVisibility(visibilityParams, planarReflections);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
+using devDept.Eyeshot;
 
 namespace devDept.Geometry
 {
@@ -11,14 +10,7 @@ namespace devDept.Geometry
 		/// </summary>
 		public static byte[] ConvertImageToBytes(Image image)
 		{
-			if (image == null)
-				return null;
-
-			using (var stream = new MemoryStream())
-			{
-				image.Save(stream, ImageFormat.Png);
-				return stream.ToArray();
-			}
+			return image?.ToByteArray();
 		}
 	}
 }

@@ -556,24 +556,6 @@ namespace devDept.Geometry
             return Utility.PointInPolygon(new Point2D(sx, sy), cameraSP);
         }
 
-        /// <summary>
-        /// Plane of a linear dimension for a line drawn on sketchPlane: X along the line, Y in the sketch plane
-        /// beside it. A line facing the same way as the sketch normal is measured from its end point, as the
-        /// point dimensions of the sketch editor are.
-        /// </summary>
-        internal static void GetPlaneForPlanarEntity(Plane sketchPlane, Line line, out Plane plane)
-        {
-            Point3D origin = line.StartPoint;
-            Vector3D vec = new Vector3D(line.StartPoint, line.EndPoint);
-            vec.Normalize();
-            if (TestIfLinesNormalAreFacingTheSameDirection(sketchPlane, line))
-            {
-                vec *= -1;
-                origin = line.EndPoint;
-            }
-            plane = new Plane(origin, vec, Vector3D.Cross(sketchPlane.AxisZ, vec));
-        }
-
         internal static bool IsCurveClockwiseOnPlane(Plane cameraPlane, ICurve curve)
         {
             Plane frontPlane = Plane.XY;
@@ -721,21 +703,6 @@ namespace devDept.Geometry
             double linearUnitsConversionFactor1 = Utility.GetLinearUnitsConversionFactor(material.LinearUnits, linearUnits);
             density = density / (linearUnitsConversionFactor1 * linearUnitsConversionFactor1 * linearUnitsConversionFactor1);
             return volume * density;
-        }
-
-        /// <summary>
-        /// Encodes the image as PNG bytes, the form textures keep their image in.
-        /// </summary>
-        internal static byte[] ConvertImageToBytes(Bitmap image)
-        {
-            if (image == null)
-                return null;
-
-            using (var stream = new System.IO.MemoryStream())
-            {
-                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                return stream.ToArray();
-            }
         }
 
         /// <summary>

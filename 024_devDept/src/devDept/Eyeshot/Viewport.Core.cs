@@ -886,13 +886,7 @@ namespace devDept.Eyeshot
                 return;
             }
 
-            var corners = new List<Point3D>(8);
-            foreach (double x in new[] { min.X, max.X })
-                foreach (double y in new[] { min.Y, max.Y })
-                    foreach (double z in new[] { min.Z, max.Z })
-                        corners.Add(new Point3D(x, y, z));
-
-            SetNearAndFarPlanes(corners);
+            SetNearAndFarPlanes(Utility.GetBoundingBoxCorners(min, max));
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace devDept.Eyeshot.Control
 				}
 				else if (entity1 is Line line1 && valueConstraint is LengthConstraint lengthConstraint)
 				{
-					Geometry.UtilityEx.GetPlaneForPlanarEntity(SketchPlane, line1, out Plane dimPlane);
+					Geometry.UtilityEx.GetDimensionPlaneFromSketchLine(SketchPlane, line1, out Plane dimPlane);
 					LinearDim linearDim = new LinearDim(dimPlane, line1.StartPoint, line1.EndPoint,
 						dimPos ?? line1.MidPoint + GetLabelHeight() * dimPlane.AxisY, TextHeight);
 					visualConstraint = new LengthVisualConstraint(viewport, linearDim, lengthConstraint);
