@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using devDept.Geometry;
 using devDept.Geometry.ConstraintSolver;
 using Xunit;
@@ -10,18 +9,9 @@ namespace Library.Tests
 	// its equation measures how far they have moved from it (Solve itself stops at hidden strings).
 	public class SketchAngleTests
 	{
-		private static SketchLine Line(Sketch sketch, double x0, double y0, double x1, double y1)
-		{
-			SketchLine line = new SketchLine(sketch);
-			line.StartPoint.SetPosition(x0, y0);
-			line.EndPoint.SetPosition(x1, y1);
-			return line;
-		}
+		private static SketchLine Line(Sketch sketch, double x0, double y0, double x1, double y1) => SketchSolverTests.Line(sketch, x0, y0, x1, y1);
 
-		private static double Residual(Constraint constraint)
-		{
-			return constraint.GetResiduals().Sum(r => Math.Abs(r.Evaluate()));
-		}
+		private static double Residual(Constraint constraint) => SketchSolverTests.Residual(constraint);
 
 		[Fact]
 		public void ThreePointAngleStartsAtTheAngleAtTheMiddlePoint()

@@ -9,7 +9,7 @@ namespace Library.Tests
 	// not in this repository, so these tests stop short of Solve and check the equations it is given.
 	public class SketchSolverTests
 	{
-		private static SketchLine Line(Sketch sketch, double x0, double y0, double x1, double y1)
+		internal static SketchLine Line(Sketch sketch, double x0, double y0, double x1, double y1)
 		{
 			SketchLine line = new SketchLine(sketch);
 			line.StartPoint.SetPosition(x0, y0);
@@ -17,7 +17,7 @@ namespace Library.Tests
 			return line;
 		}
 
-		private static double Residual(Constraint constraint)
+		internal static double Residual(Constraint constraint)
 		{
 			return constraint.GetResiduals().Sum(r => Math.Abs(r.Evaluate()));
 		}

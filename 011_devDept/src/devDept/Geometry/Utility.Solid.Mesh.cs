@@ -14,7 +14,7 @@ namespace devDept.Geometry
 		/// lies along a part of the second, intersectWithFirstExtended when the second lies along a part of the
 		/// first, scisiIntersectionPerStranieri when each has one end on the other, Conjunct otherwise.
 		/// </summary>
-		internal static ctf coincidenceTest(ICurve first, ICurve second)
+		internal static Coincidence coincidenceTest(ICurve first, ICurve second)
 		{
 			double tol = TOL6 * Math.Max(1, Math.Max(first.Length(), second.Length()));
 
@@ -26,21 +26,21 @@ namespace devDept.Geometry
 			bool secondMidOn = PointLiesOnCurve(first, second.PointAt(second.Domain.Mid), tol, out _);
 
 			if (firstStartOn && firstEndOn && secondStartOn && secondEndOn)
-				return firstMidOn && secondMidOn ? ctf.Identical : ctf.Conjunct;
+				return firstMidOn && secondMidOn ? Coincidence.Identical : Coincidence.Conjunct;
 
 			if (firstStartOn && firstEndOn && firstMidOn)
-				return ctf.intersectWithFirst;
+				return Coincidence.intersectWithFirst;
 
 			if (secondStartOn && secondEndOn && secondMidOn)
-				return ctf.intersectWithFirstExtended;
+				return Coincidence.intersectWithFirstExtended;
 
 			// One end of each on the other: an overlap when those two ends are apart, a touch when they meet.
 			Point3D firstEnd = firstStartOn ? first.StartPoint : firstEndOn ? first.EndPoint : null;
 			Point3D secondEnd = secondStartOn ? second.StartPoint : secondEndOn ? second.EndPoint : null;
 			if (firstEnd != null && secondEnd != null && Point3D.Distance(firstEnd, secondEnd) > tol)
-				return ctf.scisiIntersectionPerStranieri;
+				return Coincidence.scisiIntersectionPerStranieri;
 
-			return ctf.Conjunct;
+			return Coincidence.Conjunct;
 		}
 
 		/// <summary>

@@ -57,7 +57,7 @@ namespace devDept.Eyeshot.Entities
 			{
 				// Reverse wrt type
 
-				if (o == Utility.ctf.intersectWithFirst)
+				if (o == Utility.Coincidence.intersectWithFirst)
 				{
 					curve.Reverse();
 				}
@@ -77,7 +77,7 @@ namespace devDept.Eyeshot.Entities
 
 			// In intersectWithFirst, the ends of curve are tested against curve1, so only x1 and
 			// its trim curves can be split.
-			if (o == Utility.ctf.intersectWithFirst)
+			if (o == Utility.Coincidence.intersectWithFirst)
 			{
 
 				// Find internal intersections
@@ -163,7 +163,7 @@ namespace devDept.Eyeshot.Entities
 					}
 				}
 			}
-			else if (o == Utility.ctf.intersectWithFirstExtended)
+			else if (o == Utility.Coincidence.intersectWithFirstExtended)
 			{
 
 				// Find internal intersections
@@ -239,7 +239,7 @@ namespace devDept.Eyeshot.Entities
 					}
 				}
 			}
-			else if (o == Utility.ctf.scisiIntersectionPerStranieri)
+			else if (o == Utility.Coincidence.scisiIntersectionPerStranieri)
 			{
 				// Find internal intersections
 

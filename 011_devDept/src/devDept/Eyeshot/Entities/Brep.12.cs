@@ -283,7 +283,7 @@ namespace devDept.Eyeshot.Entities
                     }
                     else
                     {
-                        if (s3.IsPlanar(diagonal * Utility.alsn, out plane2))
+                        if (s3.IsPlanar(diagonal * Utility.RelativeTolerance, out plane2))
                         {
                             face2.BooleanPlane = plane2;
                         }
@@ -426,7 +426,7 @@ namespace devDept.Eyeshot.Entities
                 Vector3D vector3D2 = Vector3D.Cross(vector3D, v);
                 vector3D2.Normalize();
                 curve.StartTangent.Normalize();
-                result = Vector3D.Dot(vector3D2, curve.StartTangent) < Utility.alsn;
+                result = Vector3D.Dot(vector3D2, curve.StartTangent) < Utility.RelativeTolerance;
             }
 
             return result;
@@ -504,7 +504,7 @@ namespace devDept.Eyeshot.Entities
 
             // Points count as the same when closer than the owner box diagonal times
             // RelativeTolerance.
-            double tolerance = new Size3D(boxMin, boxMax).Diagonal * Utility.alsn;
+            double tolerance = new Size3D(boxMin, boxMax).Diagonal * Utility.RelativeTolerance;
 
             bool found = false;
             InitialPoint match = null;
@@ -582,7 +582,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             double diagonal = new Size3D(boxMin, boxMax).Diagonal;
-            double planarTolerance = diagonal * Utility.alsn;
+            double planarTolerance = diagonal * Utility.RelativeTolerance;
             if (faceIndex > -1)
             {
                 Face face = other.Faces[faceIndex];

@@ -844,7 +844,7 @@ namespace devDept.Eyeshot.Entities
 			face.GetLoopsControlBoundingBox(edgeList, out var boxMin, out var boxMax);
 			// The tolerance is relative to the size of the loops; for example, a diagonal of 100
 			// times RelativeTolerance.
-			var tol = new Size3D(boxMin, boxMax).Diagonal * Utility.alsn;
+			var tol = new Size3D(boxMin, boxMax).Diagonal * Utility.RelativeTolerance;
 
 			Loop[] newloops;
 			bool fwd;

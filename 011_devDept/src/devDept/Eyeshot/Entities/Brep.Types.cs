@@ -240,7 +240,7 @@ namespace devDept.Geometry
         /// <summary>
         /// How two coincident trimming curves are split against each other.
         /// </summary>
-        internal enum ctf
+        internal enum Coincidence
         {
             intersectWithFirst,
             intersectWithFirstExtended,

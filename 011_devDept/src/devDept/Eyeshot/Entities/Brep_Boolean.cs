@@ -824,7 +824,7 @@ namespace devDept.Eyeshot.Entities
 				var nn = Utility.coincidenceTest(og, io);
 
 				// Identical curves are both moved to the output and the next reference is taken.
-				if (nn == Utility.ctf.Identical)
+				if (nn == Utility.Coincidence.Identical)
 				{
 					vtrns.Add(og);
 					vtg.Add(pg);
@@ -853,7 +853,7 @@ namespace devDept.Eyeshot.Entities
 						xg = tpEmit[0]; tpEmit.RemoveAt(0);
 					}
 				}
-				else if (nn == Utility.ctf.Conjunct && tarIndex < trns.Count - 1)
+				else if (nn == Utility.Coincidence.Conjunct && tarIndex < trns.Count - 1)
 				{
 					tarIndex++;
 				}
@@ -866,7 +866,7 @@ namespace devDept.Eyeshot.Entities
 						tp.RemoveAt(tarIndex);
 						tarIndex = 0;
 					}
-					else if (nn != Utility.ctf.Conjunct)
+					else if (nn != Utility.Coincidence.Conjunct)
 					{
 						trns.AddRange(vtrns);
 						tg.AddRange(vtg);

@@ -363,7 +363,7 @@ namespace devDept.Eyeshot.Entities
 				{
 					double u = seg.Project(ctrlPoint);
 
-					double dist = ctrlPoint.DistanceTo(seg.PointAt(seg.ClosestPointTo(ctrlPoint)));
+					double dist = ctrlPoint.DistanceTo(seg);
 
 					// Include punti agli estremi
 					if (u > -1e-9 && u < 1 + 1e-9 && dist < minDist)
