@@ -20,7 +20,7 @@ namespace devDept.Eyeshot.Entities
 		/// false for an unknown mode or when a curve and its trim curves split into different piece
 		/// counts. A curve that isn't split is added unchanged.
 		/// </summary>
-		internal static bool SplitTrimCurves(ICurve x, ICurve y, ICurve z, ICurve x1, ICurve y1, ICurve z1, List<ICurve> axes, List<ICurve> ayes, List<ICurve> azes, Utility.ctf o, double toler, double bool_intersection_tolerance)
+		internal static bool SplitTrimCurves(ICurve x, ICurve y, ICurve z, ICurve x1, ICurve y1, ICurve z1, List<ICurve> axes, List<ICurve> ayes, List<ICurve> azes, Utility.Coincidence o, double toler, double bool_intersection_tolerance)
 		{
 			// The order of the first 6 parameters is important: the first curve with its two trimming curves
 			// and the second curve with its two trimming curves are split separately.
