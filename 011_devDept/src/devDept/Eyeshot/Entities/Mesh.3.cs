@@ -1088,7 +1088,7 @@ namespace devDept.Eyeshot.Entities
             {
                 // If the first point is on the negative side or within tolerance of the plane, the
                 // second point moves to the intersection. Otherwise the first point moves.
-                if (distance < 0 || Utility.AreEqual(distance, 0, tolerance))
+                if (distance < 0 || Math.Abs(distance) <= tolerance)
                     points[second] = intersection;
                 else
                     points[first] = intersection;
