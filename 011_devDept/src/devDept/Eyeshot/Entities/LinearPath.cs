@@ -43,6 +43,15 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Serialization constructor: the vertices are read back by <see cref="Entity"/>.
+        /// </summary>
+        public LinearPath(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+        {
+            EdgeIndex = -1;
+            UpdateBoundingBox();
+        }
+
+        /// <summary>
         /// Copy constructor.
         /// </summary>
         public LinearPath(LinearPath another) : base(another)

@@ -45,6 +45,26 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Serialization constructor: reads back what <see cref="GetObjectData"/> wrote.
+        /// </summary>
+        public BlockReference(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+        {
+            transformation = (Transformation)info.GetValue("Transformation", typeof(Transformation));
+            BlockName = info.GetString("BlockName");
+            foreach (KeyValuePair<string, AttributeReference> pair in (Dictionary<string, AttributeReference>)info.GetValue("Attributes", typeof(Dictionary<string, AttributeReference>)))
+                Attributes.Add(pair.Key, pair.Value);
+        }
+
+        /// <inheritdoc/>
+        public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext ctxt)
+        {
+            base.GetObjectData(info, ctxt);
+            info.AddValue("Transformation", transformation, typeof(Transformation));
+            info.AddValue("BlockName", BlockName);
+            info.AddValue("Attributes", new Dictionary<string, AttributeReference>(Attributes), typeof(Dictionary<string, AttributeReference>));
+        }
+
+        /// <summary>
         /// Copy constructor.
         /// </summary>
         public BlockReference(BlockReference another) : base(another)
