@@ -361,7 +361,7 @@ namespace devDept.Eyeshot.Fem
 			// Each slice rotates by angle / slices. Because every slice starts from the previous
 			// slice's nodes, the rotations add up to the full angle. With slices <= 0 the loop
 			// never runs and nothing is added.
-			Rotation rot = new Rotation(angle/slices,axis,center);
+			devDept.Geometry.Rotation rot = new devDept.Geometry.Rotation(angle/slices,axis,center);
 
 			for (int i = 1; i <= slices; i++)
 			{

@@ -366,7 +366,7 @@ namespace devDept.Eyeshot.Fem
 
             // Each slice turns by an equal step. Example: angle π/2 with 3 slices gives π/6 per
             // slice and three Penta6 elements.
-            var rot = new Rotation(angle / slices, axis, center);
+            var rot = new devDept.Geometry.Rotation(angle / slices, axis, center);
 			for (int i = 1; i <= slices;i++)
 			{
 			    // Taken before the three clones are appended, so they get indices c, c+1 and c+2.

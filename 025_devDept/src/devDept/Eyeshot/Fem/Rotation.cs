@@ -11,7 +11,7 @@ namespace devDept.Eyeshot.Fem
 	/// Used to apply a rotation.
 	/// </summary>
 	[Serializable()]
-	class Rotation
+	public class Rotation
 	{
 		double[,] matrix;
 		protected internal Rotation(double[,] matrix)
