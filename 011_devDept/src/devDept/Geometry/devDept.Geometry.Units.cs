@@ -315,6 +315,14 @@ namespace devDept.Geometry
 		/// 
 		/// </summary>
 		All = 2097151,
+		/// <summary>
+		/// No units: the translator writes no lengths in units.
+		/// </summary>
+		None = 0,
+		/// <summary>
+		/// Any units: the file has none of its own.
+		/// </summary>
+		Any = All,
 	}
 
 	/// <summary>

@@ -103,7 +103,7 @@ namespace devDept.Eyeshot.Translators
 
 		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
-			LicenseService.GetInstance().Check(LicenseService.GetProductCode(), "", null);
+			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "", null);
 			DoWorkOld(worker, doWorkEventArgs);
 		}
 		
@@ -139,7 +139,7 @@ namespace devDept.Eyeshot.Translators
 			Point3D insertionPoint;
 			var block = GetFastPointCloudAsBlock(formatTypeValue, out insertionPoint, blockName);
 			environment.Blocks.Add(block);
-			environment.Entities.Add(new BlockReference(insertionPoint, block.Name, 0), layerIndex);
+			environment.Entities.Add(new BlockReference(insertionPoint, block.Name, 0), environment.Layers[layerIndex].Name);
 		}
 
 		[Obsolete("Use the method that accepts the layer name instead.")]
@@ -149,7 +149,7 @@ namespace devDept.Eyeshot.Translators
 			Point3D insertionPoint;
 			var block = GetFastPointCloudAsBlock(formatTypeValue, out insertionPoint, blockName);
 			environment.Blocks.Add(block);
-			environment.Entities.Add(new BlockReference(insertionPoint, block.Name, 0), layerIndex, color);
+			environment.Entities.Add(new BlockReference(insertionPoint, block.Name, 0), environment.Layers[layerIndex].Name, color);
 		}
 
 		private void DoWorkOld(BackgroundWorker worker, DoWorkEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -14,14 +15,45 @@ namespace devDept.Eyeshot.Entities
             PointArray = pointArray;
         }
 
+        /// <summary>
+        /// Constructor requiring the coordinates and the colors of the points.
+        /// </summary>
+        public FastPointCloud(float[] pointArray, byte[] colorArray) : this(pointArray)
+        {
+            ColorArray = colorArray;
+        }
+
         /// <summary>Copy constructor.</summary>
         public FastPointCloud(FastPointCloud another) : base(another)
         {
             PointArray = (float[])another.PointArray.Clone();
+            ColorArray = (byte[])another.ColorArray?.Clone();
         }
 
         /// <summary>The coordinates, three for each point.</summary>
         public float[] PointArray { get; set; }
+
+        /// <summary>The colors of the points, as many bytes for each point as the reader gave.</summary>
+        public byte[] ColorArray { get; set; }
+
+        /// <summary>
+        /// The smallest coordinates of the points: the lower corner of the bounding box, set by a
+        /// reader that found it while reading.
+        /// </summary>
+        public Point3D MinValues
+        {
+            get { return boxMin; }
+            set { boxMin = value; }
+        }
+
+        /// <summary>
+        /// The largest coordinates of the points: the upper corner of the bounding box.
+        /// </summary>
+        public Point3D MaxValues
+        {
+            get { return boxMax; }
+            set { boxMax = value; }
+        }
 
         public override object Clone()
         {
