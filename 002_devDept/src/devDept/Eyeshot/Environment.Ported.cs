@@ -162,5 +162,48 @@ namespace devDept.Eyeshot
 		}
 
 		#endregion
+
+		#region Translators
+
+		/// <summary>
+		/// The linear units of the drawing: those of the current block (014's GetUnits).
+		/// </summary>
+		internal devDept.Geometry.linearUnitsType GetUnits()
+		{
+			return CurrentBlock.Units;
+		}
+
+		/// <summary>
+		/// The materials of the environment (014's GetMaterials).
+		/// </summary>
+		internal MaterialKeyedCollection GetMaterials()
+		{
+			return Materials;
+		}
+
+		/// <summary>
+		/// Gets the Eyeshot edition (021's GetAssembly).
+		/// </summary>
+		public static System.Reflection.Assembly GetAssembly(out string product, out string title, out string company, out Version version, out string edition)
+		{
+			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetAssembly(typeof(Environment));
+			System.Reflection.AssemblyName assemblyName = assembly.GetName();
+
+			version = assemblyName.Version;
+			product = ((System.Reflection.AssemblyProductAttribute)System.Attribute.GetCustomAttribute(assembly, typeof(System.Reflection.AssemblyProductAttribute))).Product;
+			title = ((System.Reflection.AssemblyTitleAttribute)System.Attribute.GetCustomAttribute(assembly, typeof(System.Reflection.AssemblyTitleAttribute))).Title;
+			title = title.Replace(StringResolver.Lookup(965883255), string.Empty);
+			company = ((System.Reflection.AssemblyCompanyAttribute)System.Attribute.GetCustomAttribute(assembly, typeof(System.Reflection.AssemblyCompanyAttribute))).Company;
+			edition = GetProductKey();
+
+			return assembly;
+		}
+
+		private static string GetProductKey()
+		{
+			return StringResolver.Lookup(965882005);
+		}
+
+		#endregion
 	}
 }

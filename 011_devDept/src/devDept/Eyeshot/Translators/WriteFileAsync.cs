@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot.Translators
 {
@@ -13,17 +15,38 @@ namespace devDept.Eyeshot.Translators
 	{
 		private Stream stream;
 		private readonly string filePath;
+		private IDisposable writer;
+
+		/// <summary>
+		/// What is written, taken from <see cref="WriteParams"/> when made: the entities (only the
+		/// selected ones when <see cref="selectedOnly"/> is set, once <see cref="InitializeDoWork"/>
+		/// ran), the blocks and the layers.
+		/// </summary>
+		protected IList<Entity> entities;
+		protected BlockKeyedCollection blocks;
+		protected LayerKeyedCollection layers;
+		protected bool selectedOnly;
 
 		protected WriteFileAsync(WriteParams writeParams, Stream stream)
 		{
 			WriteParams = writeParams;
 			this.stream = stream;
+			ReadParams();
 		}
 
 		protected WriteFileAsync(WriteParams writeParams, string filePath)
 		{
 			WriteParams = writeParams;
 			this.filePath = filePath;
+			ReadParams();
+		}
+
+		private void ReadParams()
+		{
+			entities = WriteParams.Entities;
+			blocks = WriteParams.Blocks;
+			layers = WriteParams.Layers;
+			selectedOnly = WriteParams.SelectedOnly;
 		}
 
 		protected WriteFileAsync(IList<Entity> entList, IEnumerable<Layer> layerList, IDictionary<string, Block> blockDict, Stream stream)
@@ -90,6 +113,49 @@ namespace devDept.Eyeshot.Translators
 		protected virtual void InitLayers(LayerKeyedCollection layerCollection)
 		{
 			WriteParams.Layers = layerCollection;
+			layers = layerCollection;
+		}
+
+		/// <summary>
+		/// Called first by a subclass's DoWork: <see cref="entities"/> becomes the list of the
+		/// entities to write, the selected ones only when <see cref="selectedOnly"/> is set.
+		/// </summary>
+		protected void InitializeDoWork()
+		{
+			entities = GetEntities();
+		}
+
+		/// <summary>
+		/// Keeps the writer the subclass writes through, so that <see cref="CloseStream"/> flushes and
+		/// closes it together with the stream or file under it.
+		/// </summary>
+		protected void SetWriter(IDisposable writer)
+		{
+			this.writer = writer;
+		}
+
+		/// <summary>
+		/// The box of the entities to write, from their bounding boxes; both corners are the origin
+		/// when no entity has a box.
+		/// </summary>
+		protected void ComputeBoundingBox(out Point3D min, out Point3D max)
+		{
+			min = Point3D.MaxValue;
+			max = Point3D.MinValue;
+			bool found = false;
+			foreach (Entity e in GetEntities())
+				if (e.BoxMin != null && e.BoxMax != null)
+				{
+					Utility.UpdateMinMaxQuick(e.BoxMin, min, max);
+					Utility.UpdateMinMaxQuick(e.BoxMax, min, max);
+					found = true;
+				}
+
+			if (!found)
+			{
+				min = new Point3D();
+				max = new Point3D();
+			}
 		}
 
 		/// <summary>
@@ -98,7 +164,7 @@ namespace devDept.Eyeshot.Translators
 		/// </summary>
 		protected IList<Entity> GetEntities()
 		{
-			if (!WriteParams.SelectedOnly)
+			if (!selectedOnly)
 				return WriteParams.Entities;
 
 			List<Entity> selected = new List<Entity>();
@@ -113,6 +179,17 @@ namespace devDept.Eyeshot.Translators
 		/// </summary>
 		protected void CloseStream()
 		{
+			if (writer != null)
+			{
+				if (writer is TextWriter textWriter)
+					textWriter.Flush();
+				else if (writer is BinaryWriter binaryWriter)
+					binaryWriter.Flush();
+				writer.Dispose();
+				writer = null;
+				stream = null;
+			}
+
 			if (stream != null)
 			{
 				stream.Flush();

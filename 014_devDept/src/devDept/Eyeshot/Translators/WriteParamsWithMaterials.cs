@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Translators.Interop;
 using devDept.Geometry;
 using devDept.Graphics;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Translators.Interop;
 using devDept.Geometry;
 
 namespace devDept.Eyeshot.Translators {

@@ -134,7 +134,7 @@ namespace devDept.Eyeshot.Translators
 
 								// Each element line ends with a trailing comma before the line
 								// break, and "#End" goes on its own line after the list.
-								tw.Write(Environment.NewLine); 
+								tw.Write(System.Environment.NewLine); 
 							}
 							tw.WriteLine("#End");
 						}
