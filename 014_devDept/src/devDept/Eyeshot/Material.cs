@@ -69,6 +69,29 @@ namespace devDept.Eyeshot
             MassUnits = massUnitsType.Kilograms;
         }
 
+        /// <summary>
+        /// Copy constructor: copies the settings; textures belong to one drawing context, so the copy makes its own.
+        /// </summary>
+        protected Material(Material another) : this(another.Name, another.Ambient, another.Diffuse, another.Specular, another.Shininess, another.Environment)
+        {
+            Description = another.Description;
+            WireColor = another.WireColor;
+            TextureImage = another.TextureImage;
+            AlphaMapImage = another.AlphaMapImage;
+            EnvironmentMappingImage = another.EnvironmentMappingImage;
+            TextureLength = another.TextureLength;
+            TextureImageOverExposure = another.TextureImageOverExposure;
+            LinearUnits = another.LinearUnits;
+            MassUnits = another.MassUnits;
+            Density = another.Density;
+            Young = another.Young;
+            Poisson = another.Poisson;
+            YieldStrength = another.YieldStrength;
+            CoeffOfThermalExp = another.CoeffOfThermalExp;
+            ElementType = another.ElementType;
+            ElementThickness = another.ElementThickness;
+        }
+
         public string Name { get; set; }
 
         public string Description { get; set; }

@@ -21,6 +21,9 @@ namespace devDept.Eyeshot.Fem
 		/// <summary>Twist angle at the first and at the second node.</summary>
 		public double[] TwistAngle = new double[2];
 
+		/// <summary>Outline of the section at the first node, set by the beam material's ComputeBeamVertices.</summary>
+		internal devDept.Geometry.Point3D[] beamVerts;
+
 		protected Beam(int connection0, int connection1, Material mat) : base(2, 3, 6, 0, mat)
 		{
 			Connection = new[] { connection0, connection1 };

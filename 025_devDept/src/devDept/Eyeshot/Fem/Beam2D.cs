@@ -15,6 +15,9 @@ namespace devDept.Eyeshot.Fem
 		/// <summary>Number of points along the beam where plot values are taken (both ends included).</summary>
 		public int SubdivisionNumber = 10;
 
+		/// <summary>Outline of the section at the first node, set by the beam material's ComputeBeamVertices.</summary>
+		internal devDept.Geometry.Point3D[] beamVerts;
+
 		protected Beam2D(int connection0, int connection1, Material mat) : base(2, 2, 3, 0, mat)
 		{
 			Connection = new[] { connection0, connection1 };

@@ -36,7 +36,7 @@ namespace devDept.Eyeshot.Fem
         public MaterialBeamI(Color diffuse, double young, double poisson, double yield, double density, double coeffOfThermExp, double width, double height, double flange, double web) :
             this(String.Format(@"Material_{0}", MaterialBeam.airv++), diffuse, young, poisson, yield, density, coeffOfThermExp, width, height, flange, web) { }
 
-        public MaterialBeamI(Graphics.Material mat, double width, double height, double flange, double web) : 
+        public MaterialBeamI(Material mat, double width, double height, double flange, double web) : 
             base(mat, new double[] { width, height, flange, web })
         {            
             Flange = flange;
@@ -93,7 +93,7 @@ namespace devDept.Eyeshot.Fem
 
             // The section is symmetric about both axes, so the centroid is at mid-height and the
             // largest half-extent is the larger of w/2 and h/2 (100 in the example).
-            aral = aral = Math.Max(w / 2, h / 2);
+            anyu = anyu = Math.Max(w / 2, h / 2);
         }
 
         public override object Clone()
@@ -145,7 +145,7 @@ namespace devDept.Eyeshot.Fem
 
             // This throws InvalidCastException if the element is neither a Beam nor a Beam2D.
             if(el is Beam)
-                ((Beam)el).aimh = b;
+                ((Beam)el).beamVerts = b;
             else
                 ((Beam2D)el).beamVerts = b;
         }
@@ -302,7 +302,7 @@ namespace devDept.Eyeshot.Fem
         public MaterialBeamSquare(string name, Color diffuse, double young, double poisson, double yield, double density, double coeffOfThermExp, double sideLen) : 
         base(name, diffuse, young, poisson, yield, density, coeffOfThermExp){ Side = sideLen; ComputeSquareSection(sideLen); }
 
-        public MaterialBeamSquare(Graphics.Material mat, double sideLen) : 
+        public MaterialBeamSquare(Material mat, double sideLen) : 
         base(mat.Name, mat.Diffuse, mat.Young, mat.Poisson, mat.YieldStrength, mat.Density, mat.CoeffOfThermalExp) { Side = sideLen; ComputeSquareSection(sideLen); }
 
         #region CLONE METHODS
@@ -334,7 +334,7 @@ namespace devDept.Eyeshot.Fem
              TorsionK = 0.140625 * a2;
 
             // Half the side is the largest distance from the centroid along either principal axis.
-            aral = a / 2;
+            anyu = a / 2;
 
         }
 
@@ -366,7 +366,7 @@ namespace devDept.Eyeshot.Fem
 
 
 
-        public MaterialBeamT(Graphics.Material mat, double width, double height, double flange, double web) : 
+        public MaterialBeamT(Material mat, double width, double height, double flange, double web) : 
             base(mat, width, height, flange, web) { }
        
         #region CLONE METHODS
@@ -419,7 +419,7 @@ namespace devDept.Eyeshot.Fem
             // above it, or the web bottom, xg below it. For the example, max(33.09, 86.91) =
             // 86.91, which beats w/2 = 50.
             double wmax = Math.Max(h - xg, xg);
-            aral = Math.Max(wmax, w / 2);
+            anyu = Math.Max(wmax, w / 2);
         }
 
 
@@ -473,7 +473,7 @@ namespace devDept.Eyeshot.Fem
             b[3] = b[4] + v * hi;
 
             if(el is Beam)
-                ((Beam)el).aimh = b;
+                ((Beam)el).beamVerts = b;
             else
                 ((Beam2D)el).beamVerts = b;
         }
