@@ -9,12 +9,8 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using devDept.Eyeshot.Control.Labels;
-using View = devDept.Graphics.View;
 using devDept.Serialization;
-using devDept.Eyeshot.Heidi;
 using devDept.Eyeshot.Control;
-using devDept.Eyeshot.Entities.Features;
-using ResourceStrings;
 
 namespace devDept.Eyeshot
 {
