@@ -182,6 +182,14 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// The material of the entities without one of their own (014's GetDefaultMaterial).
+		/// </summary>
+		internal Material GetDefaultMaterial()
+		{
+			return controlData.DefaultMaterial;
+		}
+
+		/// <summary>
 		/// Gets the Eyeshot edition (021's GetAssembly).
 		/// </summary>
 		public static System.Reflection.Assembly GetAssembly(out string product, out string title, out string company, out Version version, out string edition)

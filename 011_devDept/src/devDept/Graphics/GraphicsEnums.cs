@@ -135,6 +135,8 @@ namespace devDept.Graphics
         Directional = 0,
         Point = 1,
         Spot = 2,
+        /// <summary>A light that moves with the camera, which casts no shadows.</summary>
+        Headlamp = 3,
     }
 
     public enum orientationType : int

@@ -17,7 +17,7 @@ namespace devDept.Eyeshot
         /// Allows setting a material for the entities without a material of its own. 
         /// </summary>
         public Material defaultMaterial;
-        public BoundingBox boundingBox;
+        public BoundingBoxSettings boundingBox;
         public bool animating;
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace devDept.Eyeshot
         /// falls back to Identity.
         /// </summary>
         public DrawEntitiesShadowParams(Environment environment, Viewport viewport,
-            IList<Entity> entList, Point3D entMin, Point3D entMax, bool simplify, ShaderParameters shaderParams, LightSettings[] lights, bool shaders, bool animating, selectionStatusType selectionStatus) : base(environment, viewport, 0, 1, entList,  new Environment.GfxAttributesRendered(environment.Layers), false, simplify, shaderParams, false, environment.Entities.CurrentTransformation ?? new Identity(), selectionStatus, false)
+            IList<Entity> entList, Point3D entMin, Point3D entMax, bool simplify, ShaderParameters shaderParams, LightSettings[] lights, bool shaders, bool animating, selectionStatusType selectionStatus) : base(environment, viewport, 0, 1, entList,  new Environment.GfxAttributesRendered(environment.Layers), false, simplify, shaderParams, false, environment.CurrentTransformation ?? new Identity(), selectionStatus, false)
         {
             // Set after base construction, so it overrides whatever the base constructor assigned.
             this.GfxParams.ForceGray = false;
@@ -37,7 +37,7 @@ namespace devDept.Eyeshot
             this.maxDrawTime = this.maxDrawTime;
             this.animating = animating;
             this.defaultMaterial = environment.GetDefaultMaterial();
-            this.boundingBox = environment.GetBoundingBox();
+            this.boundingBox = environment.BoundingBox;
         }
 
         /// <summary>
