@@ -38,6 +38,11 @@ namespace devDept.Eyeshot.Entities
 			base.TransformBy(xform);
 		}
 
+		public override devDept.Serialization.EntitySurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.PlanarSurfaceSurrogate(this);
+		}
+
 		/// <inheritdoc />
 		public override object Clone()
 		{

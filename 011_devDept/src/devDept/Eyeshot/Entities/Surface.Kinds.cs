@@ -66,6 +66,11 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Direction of the axis: the plane Z axis.</summary>
 		public Vector3D Axis => Plane.AxisZ;
 
+		public override devDept.Serialization.EntitySurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.RevolvedSurfaceSurrogate(this);
+		}
+
 		/// <inheritdoc />
 		public override object Clone()
 		{
@@ -146,6 +151,11 @@ namespace devDept.Eyeshot.Entities
 		protected SphericalSurface(SphericalSurface another) : base(another)
 		{
 			Radius = another.Radius;
+		}
+
+		public override devDept.Serialization.EntitySurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.SphericalSurfaceSurrogate(this);
 		}
 
 		/// <inheritdoc />

@@ -184,6 +184,11 @@ namespace devDept.Eyeshot.Entities
 			base.TransformBy(xform);
 		}
 
+		public override devDept.Serialization.EntitySurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.SurfaceSurrogate(this);
+		}
+
 		/// <inheritdoc />
 		public override object Clone()
 		{
