@@ -85,7 +85,7 @@ public class TPlanificador
     private void CriaModelo()
     {
         Viewport viewport = new Viewport();
-        viewport.Camera.ProjectionMode = devDept.Graphics.projectionType.Orthographic;
+        viewport.Camera.ProjectionMode = devDept.Eyeshot.projectionType.Orthographic;
         viewport.Camera.ZoomFactor = 1;
         modelo = new Design();
         modelo.CreateControl();
@@ -110,7 +110,7 @@ public class TPlanificador
     }
 
     /// <summary>
-    /// A mesh survives only when CutBy returns something other than Nothing; meshes whose cut
+    /// A mesh survives only when the plane cuts it (CutBy returns something other than NotIntersecting); meshes whose cut
     /// throws are dropped from the model.
     /// </summary>
     private void AplicaCorte(Plane planoDeCorte)
@@ -122,7 +122,7 @@ public class TPlanificador
             {
                 try
                 {
-                    if (mesh.CutBy(planoDeCorte) != booleanFailureType.Nothing)
+                    if (mesh.CutBy(planoDeCorte) != devDept.Eyeshot.booleanFailureType.NotIntersecting)
                     {
                         ePersistidos.Add(mesh);
                     }
