@@ -10,6 +10,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
+using ToolBarButton = devDept.Eyeshot.Control.ToolBarButton;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Converters;
 using devDept.Eyeshot.Control.Converters;

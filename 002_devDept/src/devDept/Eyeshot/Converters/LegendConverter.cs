@@ -5,6 +5,7 @@ using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
+using Legend = devDept.Eyeshot.Control.Legend;
 
 namespace devDept.Eyeshot.Converters
 {
@@ -72,7 +73,7 @@ namespace devDept.Eyeshot.Converters
 				argsVal[i++] = l.TitleFont;
 				argsType[i] = typeof(Font); 
 				argsVal[i++] = l.TextFont;
-				argsType[i] = typeof(Color[]); 
+				argsType[i] = typeof(System.Collections.ObjectModel.ObservableCollection<System.Windows.Media.Brush>); 
 				argsVal[i++] = l.ColorTable;
 				argsType[i] = typeof(bool); 
 				argsVal[i++] = l.Lighting;
@@ -109,7 +110,7 @@ namespace devDept.Eyeshot.Converters
 					(Color)propertyValues["TextColor"],
 					(Font)propertyValues["TitleFont"],
 					(Font)propertyValues["TextFont"],
-					(Color[])propertyValues["ColorTable"],
+					(System.Collections.ObjectModel.ObservableCollection<System.Windows.Media.Brush>)propertyValues["ColorTable"],
 					(bool)propertyValues["Lighting"],
 					(bool)propertyValues["AlignValuesVerticalMiddle"]);
 
