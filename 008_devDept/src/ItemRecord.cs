@@ -31,12 +31,12 @@ internal sealed class ItemRecord
     private readonly decimal offset;
     private readonly decimal step;
     private readonly decimal margin;
-    private readonly DisplayMode mode;
+    private readonly DoublePair2 mode;
     private readonly decimal baseline;
     private readonly decimal ceiling;
     private readonly IReadOnlyDictionary<string, Binding> lookup;
 
-    public ItemRecord(decimal total, IReadOnlyList<string> tags, int kind, string code, string label, string title, string notes, PdfRectangle unit, string source, string target, string owner, int startIndex, int endIndex, string region, int rank, bool isActive, ViewBounds2 window, bool isVisible, decimal minimum, decimal maximum, decimal tolerance, decimal scale, decimal offset, decimal step, decimal margin, DisplayMode mode, decimal baseline, decimal ceiling, IReadOnlyDictionary<string, Binding> lookup)
+    public ItemRecord(decimal total, IReadOnlyList<string> tags, int kind, string code, string label, string title, string notes, PdfRectangle unit, string source, string target, string owner, int startIndex, int endIndex, string region, int rank, bool isActive, ViewBounds2 window, bool isVisible, decimal minimum, decimal maximum, decimal tolerance, decimal scale, decimal offset, decimal step, decimal margin, DoublePair2 mode, decimal baseline, decimal ceiling, IReadOnlyDictionary<string, Binding> lookup)
     {
         this.total = total;
         this.tags = tags;
@@ -121,7 +121,7 @@ internal sealed class ItemRecord
 
     public decimal Margin() => margin;
 
-    public DisplayMode Mode() => mode;
+    public DoublePair2 Mode() => mode;
 
     public decimal Baseline() => baseline;
 

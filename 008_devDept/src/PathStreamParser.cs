@@ -30,7 +30,7 @@ internal static class PathStreamParser
         {
             throw new DateRangeException(ResourceStrings.GetString(984686930));
         }
-        cwa builder = new cwa(ReadDecimal(reader, buffer));
+        PageBuilder builder = new PageBuilder(ReadDecimal(reader, buffer));
         // ReadToken returns the end marker once the reader is exhausted, so a stream with no
         // explicit end marker still finishes this loop.
         while ((token = ReadToken(reader, buffer)) != ResourceStrings.GetString(984687608))
@@ -42,115 +42,115 @@ internal static class PathStreamParser
             }
             if (token == ResourceStrings.GetString(984686852))
             {
-                builder.ahvs().Add(ReadString(reader, buffer));
+                builder.GetNames().Add(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687042))
             {
-                builder.ahvv(ReadString(reader, buffer));
+                builder.SetTitle(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687072))
             {
-                builder.ahvx(ReadString(reader, buffer));
+                builder.SetAuthor(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687031))
             {
-                builder.ahvz(ReadString(reader, buffer));
+                builder.SetSubject(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687168))
             {
-                builder.ahwb(ReadString(reader, buffer));
+                builder.SetKeywords(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687210))
             {
-                builder.ahwd(ReadDecimal(reader, buffer));
+                builder.SetScale(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687124))
             {
-                builder.ahwf(ReadBoolean(reader, buffer));
+                builder.SetLocked(ReadBoolean(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687091))
             {
                 // C# evaluates arguments left to right, so the four doubles are taken in stream
                 // order.
-                builder.ahxu(ReadDouble(reader, buffer), ReadDouble(reader, buffer), ReadDouble(reader, buffer), ReadDouble(reader, buffer));
+                builder.SetMediaBox(ReadDouble(reader, buffer), ReadDouble(reader, buffer), ReadDouble(reader, buffer), ReadDouble(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687154))
             {
-                builder.ahwj(ReadDecimal(reader, buffer));
+                builder.SetOffsetX(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687322))
             {
-                builder.ahwl(ReadDecimal(reader, buffer));
+                builder.SetOffsetY(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984686906))
             {
-                builder.ahwn(ReadString(reader, buffer));
+                builder.SetCreator(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687223))
             {
-                builder.ahwp(ReadString(reader, buffer));
+                builder.SetProducer(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687357))
             {
-                builder.ahwr(ReadString(reader, buffer));
+                builder.SetLanguage(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687336))
             {
                 // The cast truncates toward zero, so 2.9 becomes 2; a value outside the int range
                 // throws OverflowException.
-                builder.ahwt((int)ReadDecimal(reader, buffer));
+                builder.SetPageCount((int)ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687105))
             {
-                builder.ahwv(ReadString(reader, buffer));
+                builder.SetVersion(ReadString(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984686888))
             {
-                builder.ahxl((int)ReadDecimal(reader, buffer));
+                builder.SetRotation((int)ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687014))
             {
-                builder.ahxp((int)ReadDecimal(reader, buffer));
+                builder.SetFirstPage((int)ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687185))
             {
-                builder.ahwx(ReadBoolean(reader, buffer));
+                builder.SetEnabled(ReadBoolean(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687232))
             {
-                builder.ahwz(ReadDecimal(reader, buffer));
+                builder.SetBleedLeft(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687070))
             {
-                builder.ahxb(ReadDecimal(reader, buffer));
+                builder.SetBleedTop(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984686993))
             {
-                builder.ahxd(ReadDecimal(reader, buffer));
+                builder.SetBleedRight(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687280))
             {
-                builder.ahxf(ReadDecimal(reader, buffer));
+                builder.SetBleedBottom(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687440))
             {
-                builder.ahxh(ReadDecimal(reader, buffer));
+                builder.SetTrimWidth(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687428))
             {
-                builder.ahxj(ReadDecimal(reader, buffer));
+                builder.SetTrimHeight(ReadDecimal(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687264))
             {
-                builder.ahxv(ReadDouble(reader, buffer), ReadDouble(reader, buffer));
+                builder.SetPageSize(ReadDouble(reader, buffer), ReadDouble(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687052))
             {
-                builder.ahxw(ReadDouble(reader, buffer), ReadDouble(reader, buffer));
+                builder.SetOrigin(ReadDouble(reader, buffer), ReadDouble(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984686982))
             {
-                builder.ahxt(ReadBoolean(reader, buffer));
+                builder.SetEncrypted(ReadBoolean(reader, buffer));
             }
             else if (token == ResourceStrings.GetString(984687480))
             {
@@ -160,7 +160,7 @@ internal static class PathStreamParser
                 for (int i = 0; i < count; i++)
                 {
                     Binding item = ReadBinding(reader, buffer);
-                    builder.ahvt().Add(item);
+                    builder.GetItems().Add(item);
                 }
                 string end = ReadToken(reader, buffer);
                 // A missing or wrong closing keyword after the bindings fails the whole read
@@ -173,7 +173,7 @@ internal static class PathStreamParser
         }
         // The record is built only after the end marker, so a failure part way through leaves no
         // partial record.
-        return builder.ahxx();
+        return builder.Build();
     }
 
     private static decimal ReadDecimal(ByteReader reader, StringBuilder buffer)
@@ -256,7 +256,7 @@ internal static class PathStreamParser
         // A binding line is a ';'-separated list of entries. Each entry is a key followed by
         // space-separated fields, and empty pieces are dropped.
         string[] entries = ReadString(reader, buffer).Split(entrySeparators, StringSplitOptions.RemoveEmptyEntries);
-        brh builder = new brh();
+        FrameBuilder builder = new FrameBuilder();
         foreach (string entry in entries)
         {
             string[] fields = entry.Split(fieldSeparators, StringSplitOptions.RemoveEmptyEntries);
@@ -266,59 +266,59 @@ internal static class PathStreamParser
             if (key == "C")
             {
                 int value = int.Parse(fields[1], CultureInfo.InvariantCulture);
-                builder.zoi(value);
+                builder.SetIndex(value);
             }
             else if (key == ResourceStrings.GetString(984687690))
             {
                 // Same setter as the "C" key, but the value is read as hexadecimal without a "0x"
                 // prefix.
                 int value = int.Parse(fields[1], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-                builder.zoi(value);
+                builder.SetIndex(value);
             }
             else if (key == ResourceStrings.GetString(984687741))
             {
-                builder.zok(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetFirstX(double.Parse(fields[1], CultureInfo.InvariantCulture));
             }
             else if (key == ResourceStrings.GetString(984687632))
             {
-                builder.zoo(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetSecondX(double.Parse(fields[1], CultureInfo.InvariantCulture));
             }
             else if (key == ResourceStrings.GetString(984687676))
             {
-                builder.zos(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetThirdX(double.Parse(fields[1], CultureInfo.InvariantCulture));
             }
             else if (key == ResourceStrings.GetString(984687732))
             {
-                builder.zom(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetFirstY(double.Parse(fields[1], CultureInfo.InvariantCulture));
             }
             else if (key == ResourceStrings.GetString(984687626))
             {
-                builder.zoq(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetSecondY(double.Parse(fields[1], CultureInfo.InvariantCulture));
             }
             else if (key == ResourceStrings.GetString(984687670))
             {
-                builder.zou(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetThirdY(double.Parse(fields[1], CultureInfo.InvariantCulture));
             }
             else if (key == "W")
             {
                 // Paired form that sets the same two values as the two single keys; whichever
                 // entry comes later wins.
-                builder.zok(double.Parse(fields[1], CultureInfo.InvariantCulture));
-                builder.zom(double.Parse(fields[2], CultureInfo.InvariantCulture));
+                builder.SetFirstX(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetFirstY(double.Parse(fields[2], CultureInfo.InvariantCulture));
             }
             else if (key == ResourceStrings.GetString(984687727))
             {
-                builder.zoo(double.Parse(fields[1], CultureInfo.InvariantCulture));
-                builder.zoq(double.Parse(fields[2], CultureInfo.InvariantCulture));
+                builder.SetSecondX(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetSecondY(double.Parse(fields[2], CultureInfo.InvariantCulture));
             }
             else if (key == ResourceStrings.GetString(984687718))
             {
-                builder.zos(double.Parse(fields[1], CultureInfo.InvariantCulture));
-                builder.zou(double.Parse(fields[2], CultureInfo.InvariantCulture));
+                builder.SetThirdX(double.Parse(fields[1], CultureInfo.InvariantCulture));
+                builder.SetThirdY(double.Parse(fields[2], CultureInfo.InvariantCulture));
             }
             else if (key == ResourceStrings.GetString(984687641))
             {
-                builder.zoy(new ViewBounds2(double.Parse(fields[1], CultureInfo.InvariantCulture), double.Parse(fields[2], CultureInfo.InvariantCulture)));
+                builder.SetFourth(new ViewBounds2(double.Parse(fields[1], CultureInfo.InvariantCulture), double.Parse(fields[2], CultureInfo.InvariantCulture)));
             }
             else if (key == "N")
             {
@@ -333,16 +333,16 @@ internal static class PathStreamParser
                         interned = name;
                         internedNames[name] = interned;
                     }
-                    builder.zow(interned);
+                    builder.SetName(interned);
                 }
             }
             else if (key == "B")
             {
-                builder.zpa(new PdfRectangle(double.Parse(fields[1], CultureInfo.InvariantCulture), double.Parse(fields[2], CultureInfo.InvariantCulture), double.Parse(fields[3], CultureInfo.InvariantCulture), double.Parse(fields[4], CultureInfo.InvariantCulture)));
+                builder.SetOwner(new PdfRectangle(double.Parse(fields[1], CultureInfo.InvariantCulture), double.Parse(fields[2], CultureInfo.InvariantCulture), double.Parse(fields[3], CultureInfo.InvariantCulture), double.Parse(fields[4], CultureInfo.InvariantCulture)));
             }
             else if (key == "L")
             {
-                builder.zpc(new QualifiedName(fields[1], fields[2]));
+                builder.SetContext(new QualifiedName(fields[1], fields[2]));
             }
             else
             {
@@ -351,6 +351,6 @@ internal static class PathStreamParser
                 throw new DateRangeException(ResourceStrings.GetString(984687656) + fields[0] + ResourceStrings.GetString(984687812));
             }
         }
-        return builder.zpd();
+        return builder.Build();
     }
 }
