@@ -18,8 +18,8 @@ internal class ExtendedRecord : FontHeaderExtended {
     /// The two extra fields are written after everything the base writes, in big-endian order, so
     /// the record grows by exactly 8 bytes over the base layout.
     /// </summary>
-    public override void Serialize(System.IO.Stream stream) {
-        base.Serialize(stream);
+    public override void Write(System.IO.Stream stream) {
+        base.Write(stream);
         StreamWriteExtensions.WriteUInt32BigEndian(stream, GetExtraValue1());
         StreamWriteExtensions.WriteUInt32BigEndian(stream, GetExtraValue2());
     }

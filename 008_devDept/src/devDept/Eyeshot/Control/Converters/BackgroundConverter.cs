@@ -51,9 +51,9 @@ namespace devDept.Eyeshot.Control.Converters
 				properties[3] = val.TopColor;
 				types[4] = typeof(double);
 				properties[4] = val.IntermediateColorPosition;
-				types[5] = typeof(Media.ImageSource);
+				types[5] = typeof(Image);
 				properties[5] = val.Image;
-				types[6] = typeof(colorThemeType);
+				types[6] = typeof(devDept.Graphics.colorThemeType);
 				properties[6] = val.ColorTheme;
 				types[7] = typeof(double);
 				properties[7] = val.ColorThemeTransparency;
@@ -86,8 +86,8 @@ namespace devDept.Eyeshot.Control.Converters
 				(Color)propertyValues["IntermediateColor"],
 				(Color)propertyValues["TopColor"],
 				(double)propertyValues["IntermediateColorPosition"],
-				(Media.ImageSource)propertyValues["Image"],
-				(colorThemeType)propertyValues["ColorTheme"],
+				(Image)propertyValues["Image"],
+				(devDept.Graphics.colorThemeType)propertyValues["ColorTheme"],
 				(double)propertyValues["ColorThemeTransparency"]);
 		}
 	}
