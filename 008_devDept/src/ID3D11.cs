@@ -38,11 +38,6 @@ internal interface IItemProcessor
     int GetProcessedCount();
 }
 
-internal interface ISequenceConverter
-{
-    IReadOnlyList<ResourceRecord> MapToList(IEnumerable<ResourceSource> sources);
-}
-
 /// <summary>
 /// Combines two colour values into a four-component float vector.
 /// </summary>
