@@ -6,18 +6,18 @@ internal static class QuadTransformer
 	/// </summary>
 	public static PdfRectangle TransformQuad(Catalog first, Catalog second, Catalog third, PdfRectangle quad)
 	{
-		Point2D2 corner1 = quad.TopLeft;
-		Point2D2 corner2 = quad.TopRight;
-		Point2D2 corner3 = quad.BottomLeft;
-		Point2D2 corner4 = quad.BottomRight;
-		double x1 = corner1.GetX();
-		double y1 = corner1.GetY();
-		double x2 = corner2.GetX();
-		double y2 = corner2.GetY();
-		double x3 = corner3.GetX();
-		double y3 = corner3.GetY();
-		double x4 = corner4.GetX();
-		double y4 = corner4.GetY();
+		Point2 corner1 = quad.TopLeft;
+		Point2 corner2 = quad.TopRight;
+		Point2 corner3 = quad.BottomLeft;
+		Point2 corner4 = quad.BottomRight;
+		double x1 = corner1.X;
+		double y1 = corner1.Y;
+		double x2 = corner2.X;
+		double y2 = corner2.Y;
+		double x3 = corner3.X;
+		double y3 = corner3.Y;
+		double x4 = corner4.X;
+		double y4 = corner4.Y;
 		Catalog[] transforms = { first, second, third };
 		foreach (Catalog transform in transforms)
 		{
@@ -26,7 +26,7 @@ internal static class QuadTransformer
 			ApplyTransform(transform, ref x3, ref y3);
 			ApplyTransform(transform, ref x4, ref y4);
 		}
-		return new PdfRectangle(new Point2D2(x1, y1), new Point2D2(x2, y2), new Point2D2(x3, y3), new Point2D2(x4, y4));
+		return new PdfRectangle(new Point2(x1, y1), new Point2(x2, y2), new Point2(x3, y3), new Point2(x4, y4));
 	}
 
 	private static void ApplyTransform(Catalog transform, ref double x, ref double y)
