@@ -8,7 +8,7 @@ internal static class ArrayReferenceResolver
     /// </summary>
     private static bool TryResolveArray(PropertyMap map, IModelRepository repository, IBlobCompiler compiler, out ReadOnlyCommandList array)
     {
-        Expression2 value = ItemLookupExtensions.FindItem(map, InternedString.nas, InternedString.nbh);
+        Expression2 value = ItemLookupExtensions.FindItem(map, InternedString.Key97, InternedString.Key112);
         ReadOnlyCommandList resolved;
         InternedString reference;
         // A direct array wins. The repository is consulted only when the item is not an array but

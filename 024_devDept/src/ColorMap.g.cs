@@ -37,9 +37,9 @@ sealed partial class RecordFactory
 	{
 		InternedString type =
 			ItemLookupExtensions.FindKey(dictionary,
-			InternedString.nqa);
+			InternedString.Key493);
 
-		if (!InternedString.nfb.nrv
+		if (!InternedString.Key209.EqualsKey
 			(type)) { throw new DataFormatException(
 				string.Format(StringTable.lha(873968274),
 			type)); }
@@ -57,7 +57,7 @@ sealed partial class RecordFactory
 		BigEndianShortTable cidMap;
 		NumericObject number;
 		if (ByteSequenceMerger.irt<NumericObject>(dictionary,
-			InternedString.nde, compiler, out number))
+			InternedString.Key161, compiler, out number))
 		{
 
 			defaultWidth =
@@ -71,11 +71,11 @@ sealed partial class RecordFactory
 			settings = ColorSpace.ptk(descriptor, compiler);
 		}
 		resolver = CreateResolver(settings);
-		baseName = ItemLookupExtensions.FindKey(dictionary, InternedString.myi);
+		baseName = ItemLookupExtensions.FindKey(dictionary, InternedString.Key35);
 		encoding = ReadEncoding(dictionary);
-		subtype = ItemLookupExtensions.FindKey(dictionary, InternedString.nou);
+		subtype = ItemLookupExtensions.FindKey(dictionary, InternedString.Key461);
 
-		if (InternedString.mzy.nrv(subtype))
+		if (InternedString.Key77.EqualsKey(subtype))
 		{
 			return new BitmapElement(resolver,
 				type,
@@ -88,7 +88,7 @@ sealed partial class RecordFactory
 				defaultWidth
 				);
 		}
-		if (InternedString.naa.nrv(subtype))
+		if (InternedString.Key79.EqualsKey(subtype))
 		{
 			cidMap = ReadCidMap(dictionary);
 			return new ScaledGlyphSource(type,
@@ -113,7 +113,7 @@ sealed partial class RecordFactory
 		Dictionary<int, GlyphOutline> outlines = new();
 		DoublePair defaults;
 
-		if (dictionary.TryGet(InternedString.ndf, out Expression2 defaultEntry) &&
+		if (dictionary.TryGet(InternedString.Key162, out Expression2 defaultEntry) &&
 			defaultEntry is ReadOnlyCommandList defaultArray)
 		{
 			double x = ((NumericObject)defaultArray.GetValue()[0]).ToDouble();
@@ -125,7 +125,7 @@ sealed partial class RecordFactory
 			defaults = DoublePair.Default;
 		}
 
-		if (dictionary.TryGet(InternedString.nrc, out Expression2 widthsEntry) &&
+		if (dictionary.TryGet(InternedString.Key521, out Expression2 widthsEntry) &&
 			widthsEntry is ReadOnlyCommandList entries)
 		{
 			for (int entry = 0; entry < entries.GetValue().Count; entry++)
@@ -168,7 +168,7 @@ sealed partial class RecordFactory
 	{
 		Expression2 entry;
 		if (
-		!dictionary.TryGet(InternedString.nac, out entry))
+		!dictionary.TryGet(InternedString.Key81, out entry))
 		{
 			return new BigEndianShortTable();
 		}

@@ -40,27 +40,27 @@ internal static class ColorSpaceFamilyLookup
 
         // The first match wins. Gray, RGB, CMYK and Indexed also accept a second spelling from the
         // string table; the other kinds match only their interned name.
-        if (name.GetValue() == InternedString.ncb.GetValue() || name.GetValue() == StringTable.GetString(873913532))
+        if (name.GetValue() == InternedString.Key132.GetValue() || name.GetValue() == StringTable.GetString(873913532))
             kind = ColorSpaceKind.DeviceGray;
-        else if (name.GetValue() == InternedString.ncd.GetValue() || name.GetValue() == StringTable.GetString(873887493))
+        else if (name.GetValue() == InternedString.Key134.GetValue() || name.GetValue() == StringTable.GetString(873887493))
             kind = ColorSpaceKind.DeviceRGB;
-        else if (name.GetValue() == InternedString.nca.GetValue() || name.GetValue() == StringTable.GetString(873887603))
+        else if (name.GetValue() == InternedString.Key131.GetValue() || name.GetValue() == StringTable.GetString(873887603))
             kind = ColorSpaceKind.DeviceCMYK;
-        else if (name.GetValue() == InternedString.mzj.GetValue())
+        else if (name.GetValue() == InternedString.Key62.GetValue())
             kind = ColorSpaceKind.CalGray;
-        else if (name.GetValue() == InternedString.mzk.GetValue())
+        else if (name.GetValue() == InternedString.Key63.GetValue())
             kind = ColorSpaceKind.CalRGB;
-        else if (name.GetValue() == InternedString.nhq.GetValue())
+        else if (name.GetValue() == InternedString.Key276.GetValue())
             kind = ColorSpaceKind.Lab;
-        else if (name.GetValue() == InternedString.ngk.GetValue())
+        else if (name.GetValue() == InternedString.Key244.GetValue())
             kind = ColorSpaceKind.ICCBased;
-        else if (name.GetValue() == InternedString.ngy.GetValue() || name.GetValue() == StringTable.GetString(873913508))
+        else if (name.GetValue() == InternedString.Key258.GetValue() || name.GetValue() == StringTable.GetString(873913508))
             kind = ColorSpaceKind.Indexed;
-        else if (name.GetValue() == InternedString.nlm.GetValue())
+        else if (name.GetValue() == InternedString.Key376.GetValue())
             kind = ColorSpaceKind.Pattern;
-        else if (name.GetValue() == InternedString.nnl.GetValue())
+        else if (name.GetValue() == InternedString.Key427.GetValue())
             kind = ColorSpaceKind.Separation;
-        else if (name.GetValue() == InternedString.ncc.GetValue())
+        else if (name.GetValue() == InternedString.Key133.GetValue())
             kind = ColorSpaceKind.DeviceN;
         else
             return false;
@@ -77,27 +77,27 @@ internal static class ColorSpaceFamilyLookup
         switch (kind)
         {
             case ColorSpaceKind.DeviceGray:
-                return InternedString.ncb;
+                return InternedString.Key132;
             case ColorSpaceKind.DeviceRGB:
-                return InternedString.ncd;
+                return InternedString.Key134;
             case ColorSpaceKind.DeviceCMYK:
-                return InternedString.nca;
+                return InternedString.Key131;
             case ColorSpaceKind.CalGray:
-                return InternedString.mzj;
+                return InternedString.Key62;
             case ColorSpaceKind.CalRGB:
-                return InternedString.mzk;
+                return InternedString.Key63;
             case ColorSpaceKind.Lab:
-                return InternedString.nhq;
+                return InternedString.Key276;
             case ColorSpaceKind.ICCBased:
-                return InternedString.ngk;
+                return InternedString.Key244;
             case ColorSpaceKind.Indexed:
-                return InternedString.ngy;
+                return InternedString.Key258;
             case ColorSpaceKind.Pattern:
-                return InternedString.nlm;
+                return InternedString.Key376;
             case ColorSpaceKind.Separation:
-                return InternedString.nnl;
+                return InternedString.Key427;
             case ColorSpaceKind.DeviceN:
-                return InternedString.ncc;
+                return InternedString.Key133;
             default:
                 throw new ArgumentException(string.Format(StringTable.GetString(873887521), kind));
         }

@@ -16,7 +16,7 @@ internal class ComFactoryWrapper : SharpDX.ComObject
 	{
 		nint handle;
 		// Returns null when the native instance cannot be created.
-		if (!ComInterop.khu<ComFactoryWrapper>(out handle))
+		if (!ComInterop.TryCreateInstance<ComFactoryWrapper>(out handle))
 		{
 			return null;
 		}

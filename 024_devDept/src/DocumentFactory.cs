@@ -10,9 +10,9 @@ internal static class DocumentFactory
 		byte[] data = BlobFactory.DecodeBytes(EmbeddedResourceReader.ReadEmbeddedResource());
 		var streamValue = new CachedValue(new PropertyMap(new Dictionary<InternedString, Expression2>
 		{
-			{ InternedString.nia, new NumericObject((decimal)data.Length) },
-			{ InternedString.njp, new NumericObject(3m) },
-			{ InternedString.nel, InternedString.nez }
+			{ InternedString.Key286, new NumericObject((decimal)data.Length) },
+			{ InternedString.Key327, new NumericObject(3m) },
+			{ InternedString.Key194, InternedString.Key207 }
 		}), data);
 		// The caller wraps the stream object, for example to register it and return a reference to
 		// it.
@@ -21,13 +21,13 @@ internal static class DocumentFactory
 		{
 			new PropertyMap(new Dictionary<InternedString, Expression2>
 			{
-				{ InternedString.nqa, InternedString.nkx },
-				{ InternedString.nnh, InternedString.nga },
-				{ InternedString.nkv, defaultText },
-				{ InternedString.nkw, defaultText },
-				{ InternedString.nmu, new EncodedText(StringTable.lha(873972360), EncodedText.TextEncoding.Literal) },
-				{ InternedString.ngz, defaultText },
-				{ InternedString.nby, wrapped }
+				{ InternedString.Key493, InternedString.Key361 },
+				{ InternedString.Key423, InternedString.Key234 },
+				{ InternedString.Key359, defaultText },
+				{ InternedString.Key360, defaultText },
+				{ InternedString.Key410, new EncodedText(StringTable.lha(873972360), EncodedText.TextEncoding.Literal) },
+				{ InternedString.Key259, defaultText },
+				{ InternedString.Key129, wrapped }
 			})
 		});
 	}

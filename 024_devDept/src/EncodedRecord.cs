@@ -124,24 +124,24 @@ internal sealed class EncodedRecord
         }
         InternedString firstKey, secondKey;
         PropertyMap attributes, source;
-        if (!Container().TryGetAs<PropertyMap>(InternedString.mzs, out source))
+        if (!Container().TryGetAs<PropertyMap>(InternedString.Key71, out source))
         {
             return false;
         }
         attributes = source;
         InternedString foundFirst;
         // A missing key falls back to ngn, which later skips the lookup check for that key.
-        firstKey = Container().TryGetAs<InternedString>(InternedString.noj, out foundFirst) ? foundFirst : InternedString.ngn;
+        firstKey = Container().TryGetAs<InternedString>(InternedString.Key451, out foundFirst) ? foundFirst : InternedString.Key247;
         InternedString foundSecond;
-        secondKey = Container().TryGetAs<InternedString>(InternedString.nok, out foundSecond) ? foundSecond : InternedString.ngn;
+        secondKey = Container().TryGetAs<InternedString>(InternedString.Key452, out foundSecond) ? foundSecond : InternedString.Key247;
         Expression2 value;
         // A key that is present but absent from the attribute map is an error and throws instead
         // of returning false.
-        if (firstKey != InternedString.ngn && !attributes.TryGet(firstKey, out value))
+        if (firstKey != InternedString.Key247 && !attributes.TryGet(firstKey, out value))
         {
             throw new bfb(string.Format(StringTable.lha(873915494), firstKey, source));
         }
-        if (secondKey != InternedString.ngn && !attributes.TryGet(secondKey, out value))
+        if (secondKey != InternedString.Key247 && !attributes.TryGet(secondKey, out value))
         {
             throw new bfb(string.Format(StringTable.lha(873915554), secondKey, source));
         }

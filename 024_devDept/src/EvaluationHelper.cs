@@ -9,9 +9,9 @@ internal static class EvaluationHelper
     /// </summary>
     public static void RecordEvaluation(Dictionary<InternedString, Expression2> entries, Func<Expression2, KeyWrapper> wrap, PdfDocument.DocumentInfo info, ChannelLayout layout, decimal version)
     {
-        entries[InternedString.nky] = (Expression2)DocumentFactory.CreateDocument(wrap);
+        entries[InternedString.Key362] = (Expression2)DocumentFactory.CreateDocument(wrap);
         CachedValue report = XmlReportBuilder.CreateXmlReport(info, version, layout);
         KeyWrapper wrapper = wrap((Expression2)report);
-        entries[InternedString.njf] = (Expression2)wrapper;
+        entries[InternedString.Key317] = (Expression2)wrapper;
     }
 }

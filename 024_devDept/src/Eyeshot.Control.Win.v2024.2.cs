@@ -988,7 +988,7 @@ sealed class PageStyleResolver {
     }
     static PageStyle ResolveStyle(PropertyMap map, InternedString name) {
         // The ngn name resolves to PageStyle.utp() without reading the map.
-        if (name == InternedString.ngn) {
+        if (name == InternedString.Key247) {
             return PageStyle.utp();
         }
         PropertyMap entry;
@@ -997,37 +997,37 @@ sealed class PageStyleResolver {
         }
         InternedString type;
         // A type entry is optional, but when present it must be nbg or nbf.
-        if (entry.TryGetAs<InternedString>(InternedString.nqa, out type) && type != InternedString.nbg && type != InternedString.nbf) {
+        if (entry.TryGetAs<InternedString>(InternedString.Key493, out type) && type != InternedString.Key111 && type != InternedString.Key110) {
             throw new ReadException(string.Format(StringTable.GetString(873916344), type, name, entry));
         }
         InternedString kindValue;
         // A missing mzt entry counts as njx, the Default kind. Any other unlisted value throws.
-        InternedString kindName = entry.TryGetAs<InternedString>(InternedString.mzt, out kindValue) ? kindValue : InternedString.njx;
+        InternedString kindName = entry.TryGetAs<InternedString>(InternedString.Key72, out kindValue) ? kindValue : InternedString.Key335;
         PageStyle.bfk kind;
-        if (kindName == InternedString.njx) {
+        if (kindName == InternedString.Key335) {
             kind = PageStyle.bfk.Default;
-        } else if (kindName == InternedString.nqq) {
+        } else if (kindName == InternedString.Key509) {
             kind = PageStyle.bfk.Alternate;
-        } else if (kindName == InternedString.mxf) {
+        } else if (kindName == InternedString.Key6) {
             kind = PageStyle.bfk.Extended;
-        } else if (kindName == InternedString.mxg) {
+        } else if (kindName == InternedString.Key7) {
             kind = PageStyle.bfk.Custom;
         } else {
             throw new ReadException(string.Format(StringTable.GetString(873916415), kindValue, entry));
         }
         InternedString variantValue;
-        InternedString variantName = entry.TryGetAs<InternedString>(InternedString.myc, out variantValue) ? variantValue : InternedString.ncs;
+        InternedString variantName = entry.TryGetAs<InternedString>(InternedString.Key29, out variantValue) ? variantValue : InternedString.Key149;
         PageStyle.bfl variant;
-        if (variantName == InternedString.ncs) {
+        if (variantName == InternedString.Key149) {
             variant = PageStyle.bfl.Default;
-        } else if (variantName == InternedString.ndj) {
+        } else if (variantName == InternedString.Key166) {
             variant = PageStyle.bfl.Alternate;
         } else {
             throw new ReadException(string.Format(StringTable.GetString(873915444), variantName, entry));
         }
         NumericObject number;
         // A missing nia number gives value 0.
-        int value = entry.TryGetAs<NumericObject>(InternedString.nia, out number) ? number.ToInt() : 0;
+        int value = entry.TryGetAs<NumericObject>(InternedString.Key286, out number) ? number.ToInt() : 0;
         return new PageStyle(kind, variant, value);
     }
 }

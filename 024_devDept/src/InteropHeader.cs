@@ -28,5 +28,5 @@ internal struct InteropHeader
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]
-    public ComInterface2 Owner;
+    public SharpDX.Result Owner;
 }

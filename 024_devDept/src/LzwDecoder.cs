@@ -21,17 +21,17 @@ internal sealed class LzwDecoder : IDataTransform
     public byte[] Transform(IReadOnlyList<byte> data, PropertyMap parameters, int index)
     {
         PropertyMap decodeParams = ParamFactory.FindElement(parameters, index);
-        int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.nlv, -1);
-        int earlyChange = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.ndh, 1);
+        int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key385, -1);
+        int earlyChange = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key164, 1);
 
         // Predictor values of 1 or less mean the decoded bytes are returned unchanged.
         if (predictor > 1)
         {
             byte[] decoded = LZWDecompress(data, earlyChange == 1);
             // The number of colors is capped at 32 before it is passed to the predictor.
-            int colors = Math.Min(ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.nar, 1), 32);
-            int bitsPerComponent = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.myp, 8);
-            int columns = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.nat, 1);
+            int colors = Math.Min(ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key96, 1), 32);
+            int bitsPerComponent = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key42, 8);
+            int columns = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key98, 1);
             return PredictorApplier.kdx(decoded, predictor, colors, bitsPerComponent, columns);
         }
 

@@ -36,4 +36,13 @@ internal sealed partial class NativeHandle8 : ComFactoryWrapper
 	{
 		return QueryReference();
 	}
+
+	/// <summary>
+	/// IsLeakTrackingEnabledForThread, the seventh slot of the interface's table (after IUnknown's
+	/// three, ReportLiveObjects and the enable/disable pair).
+	/// </summary>
+	private unsafe NativeBool QueryReference()
+	{
+		return ((delegate* unmanaged[Stdcall]<IntPtr, NativeBool>)(*(void***)NativePointer)[6])(NativePointer);
+	}
 }

@@ -162,29 +162,29 @@ internal sealed class NestedBuilderStack
 		{
 			// An index of -1 means the properties held no numeric index.
 			int index = -1;
-			if (ByteSequenceMerger.irt<NumericObject>(this.properties, InternedString.njb, compiler, out NumericObject indexValue))
+			if (ByteSequenceMerger.irt<NumericObject>(this.properties, InternedString.Key313, compiler, out NumericObject indexValue))
 			{
 				index = indexValue.ToInt();
 			}
-			string firstText = this.GetText(InternedString.nhr, compiler);
-			string secondText = this.GetText(InternedString.mxa, compiler);
-			string thirdText = this.GetText(InternedString.mxl, compiler);
-			string fourthText = this.GetText(InternedString.ndg, compiler);
+			string firstText = this.GetText(InternedString.Key277, compiler);
+			string secondText = this.GetText(InternedString.Key1, compiler);
+			string thirdText = this.GetText(InternedString.Key12, compiler);
+			string fourthText = this.GetText(InternedString.Key163, compiler);
 			// Only scopes with this one name become page elements with kind, extra texts, bounds
 			// and references; every other name becomes a plain outline node.
-			if (this.name != InternedString.mxu)
+			if (this.name != InternedString.Key21)
 			{
 				return new OutlineNode(index, this.name, this.properties, firstText, secondText, thirdText, fourthText, false, this.GetChildren(), this.shapes, this.annotations, this.modifiers, this.frameIndex);
 			}
 			PageElement.ElementKind kind = PageElement.ElementKind.Unknown;
-			if (ByteSequenceMerger.irt<IValueProvider<string>>(this.properties, InternedString.nqa, compiler, out IValueProvider<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.GetValue(), true, out PageElement.ElementKind parsedKind))
+			if (ByteSequenceMerger.irt<IValueProvider<string>>(this.properties, InternedString.Key493, compiler, out IValueProvider<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.GetValue(), true, out PageElement.ElementKind parsedKind))
 			{
 				kind = parsedKind;
 			}
-			string fifthText = this.GetText(InternedString.nou, compiler);
-			string sixthText = this.GetText(InternedString.nka, compiler);
+			string fifthText = this.GetText(InternedString.Key461, compiler);
+			string sixthText = this.GetText(InternedString.Key338, compiler);
 			RotatedRectangle? bounds = null;
-			if (ByteSequenceMerger.irt<ReadOnlyCommandList>(this.properties, InternedString.myk, compiler, out ReadOnlyCommandList boundsArray))
+			if (ByteSequenceMerger.irt<ReadOnlyCommandList>(this.properties, InternedString.Key37, compiler, out ReadOnlyCommandList boundsArray))
 			{
 				NumericObject first = null;
 				NumericObject second = null;
@@ -213,7 +213,7 @@ internal sealed class NestedBuilderStack
 				}
 			}
 			List<InternedString> references = new List<InternedString>();
-			if (this.properties.TryGetAs<ReadOnlyCommandList>(InternedString.myb, out ReadOnlyCommandList referenceArray))
+			if (this.properties.TryGetAs<ReadOnlyCommandList>(InternedString.Key28, out ReadOnlyCommandList referenceArray))
 			{
 				foreach (Expression2 item in referenceArray.GetValue())
 				{

@@ -79,22 +79,22 @@ internal sealed class PageElement : OutlineNode
 
     public bool HasFlagOne()
     {
-        return this.ContainsFlag(InternedString.npm);
+        return this.ContainsFlag(InternedString.Key479);
     }
 
     public bool HasFlagTwo()
     {
-        return this.ContainsFlag(InternedString.myy);
+        return this.ContainsFlag(InternedString.Key51);
     }
 
     public bool HasFlagThree()
     {
-        return this.ContainsFlag(InternedString.nhy);
+        return this.ContainsFlag(InternedString.Key284);
     }
 
     public bool HasFlagFour()
     {
-        return this.ContainsFlag(InternedString.nmz);
+        return this.ContainsFlag(InternedString.Key415);
     }
 
     private bool ContainsFlag(InternedString flagToSearch)

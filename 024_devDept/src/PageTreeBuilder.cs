@@ -21,7 +21,7 @@ internal sealed partial class PageTreeBuilder
         var geometries = new Dictionary<int, NodeGraph>();
         CollectGeometries(root, geometries);
 
-        var geometryCount = ItemLookupExtensions.GetIntOrDefault(properties, InternedString.naz, 0);
+        var geometryCount = ItemLookupExtensions.GetIntOrDefault(properties, InternedString.Key104, 0);
         // A mismatch is only logged; the resolver is still built from the IDs actually found.
         if (geometryCount != geometries.Count)
         {
@@ -38,7 +38,7 @@ internal sealed partial class PageTreeBuilder
     private static bool ValidateGeometry(PropertyMap properties, PageKey expectedParent, bool isRoot, IBlobCompiler compiler, bool lenient)
     {
         var isEmpty = false;
-        if (!ByteSequenceMerger.irt(properties, InternedString.nqa, compiler, out InternedString kind))
+        if (!ByteSequenceMerger.irt(properties, InternedString.Key493, compiler, out InternedString kind))
         {
             if (!lenient)
             {
@@ -47,16 +47,16 @@ internal sealed partial class PageTreeBuilder
 
             // Without the first entry, an element counts as empty only when the array entry is
             // absent too.
-            if (!ByteSequenceMerger.irt(properties, InternedString.nho, compiler, out ReadOnlyCommandList _))
+            if (!ByteSequenceMerger.irt(properties, InternedString.Key274, compiler, out ReadOnlyCommandList _))
             {
                 isEmpty = true;
             }
         }
         else
         {
-            isEmpty = kind.nrv(InternedString.nlb);
+            isEmpty = kind.EqualsKey(InternedString.Key365);
             if (!isEmpty &&
-                !kind.nrv(InternedString.nlf))
+                !kind.EqualsKey(InternedString.Key369))
             {
                 if (!lenient)
                 {
@@ -69,7 +69,7 @@ internal sealed partial class PageTreeBuilder
         if (!lenient &&
             !isRoot)
         {
-            if (!ByteSequenceMerger.irt(properties, InternedString.nlj, compiler, out KeyWrapper parent))
+            if (!ByteSequenceMerger.irt(properties, InternedString.Key373, compiler, out KeyWrapper parent))
             {
                 throw new ParseException($"Geometry element ({properties}) has a missing parent transformation");
             }

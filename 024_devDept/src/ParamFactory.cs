@@ -20,8 +20,8 @@ internal static class ParamFactory
         {
             throw new ArgumentOutOfRangeException(StringTable.GetString(873864742), StringTable.GetString(873864749));
         }
-        Expression2 kind = ItemLookupExtensions.FindItem(map, InternedString.nel, InternedString.nec);
-        Expression2 value = ItemLookupExtensions.FindItem(map, InternedString.nbp, InternedString.ncy);
+        Expression2 kind = ItemLookupExtensions.FindItem(map, InternedString.Key194, InternedString.Key185);
+        Expression2 value = ItemLookupExtensions.FindItem(map, InternedString.Key120, InternedString.Key155);
         // When kind is a name, the single dictionary is returned and index is ignored.
         if (kind is InternedString)
         {

@@ -19,8 +19,8 @@ internal static class PayloadWriter
 	{
 		using (var memStream = new MemoryStream())
 		{
-			encoder.__nbe7971179e183db403eab336(InternedString.nab, memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nmb, memStream);
+			encoder.__nbe7971179e183db403eab336(InternedString.Key80, memStream);
+			encoder.__nbe7971179e183db403eab336(InternedString.Key391, memStream);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873972575), true);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873584), false);
 			StreamWriterExtensions.WriteTerminator(memStream);
@@ -31,24 +31,24 @@ internal static class PayloadWriter
 			StreamWriterExtensions.WriteTerminator(memStream);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873972658), false);
 			StreamWriterExtensions.WriteTerminator(memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nae, memStream);
+			encoder.__nbe7971179e183db403eab336(InternedString.Key83, memStream);
 			var dataDef = new PropertyMap(
 				new Dictionary<InternedString, Expression2>
 				{
-					{InternedString.nmt, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.Literal)},
-					{InternedString.nks, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.Literal)},
-					{InternedString.nov, new NumericObject(decimal.Zero)}
+					{InternedString.Key409, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.Literal)},
+					{InternedString.Key356, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.Literal)},
+					{InternedString.Key462, new NumericObject(decimal.Zero)}
 				});
 
 			encoder.__nbe7971179e183db403eab336(dataDef, memStream);
 			StreamWriterExtensions.WriteSeparator(memStream);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873482), false);
 			StreamWriterExtensions.WriteTerminator(memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nak, memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nru(StringTable.lha(873972648)), memStream);
+			encoder.__nbe7971179e183db403eab336(InternedString.Key89, memStream);
+			encoder.__nbe7971179e183db403eab336(InternedString.Key539(StringTable.lha(873972648)), memStream);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873482), false);
 			StreamWriterExtensions.WriteTerminator(memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.nal, memStream);
+			encoder.__nbe7971179e183db403eab336(InternedString.Key90, memStream);
 			StreamWriterExtensions.WriteNamedDecimal(memStream, new decimal(2), StringTable.lha(873873482));
 			StreamWriterExtensions.WriteNamedDecimal(memStream, decimal.One, StringTable.lha(873969770));
 			// These two bounds declare the code range 00 to FF, which matches the byte values

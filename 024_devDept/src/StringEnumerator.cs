@@ -24,10 +24,10 @@ sealed class StringEnumerator : System.Collections.Generic.IEnumerator<string>, 
         int expectedNumFetched = 0;
         // Fetches one string at a time. Current is null after a failed fetch.
         int hr = this.enumString.Next(1, oneString, new System.IntPtr(&expectedNumFetched));
-        ComInterface2 okCode = ComInterface2.Success;
+        SharpDX.Result okCode = SharpDX.Result.Ok;
         // Only the exact success code continues the loop. Any other code, including end of data,
         // stops it.
-        bool success = hr == okCode.GetCode();
+        bool success = hr == okCode.Code;
         this.current = success ? oneString[0] : null;
         return success;
     }

@@ -29,16 +29,16 @@ sealed class CcittImageDecoder : IDataTransform
 		byte[] buffer;
 
 		int columns = ItemLookupExtensions.GetIntOrDefault(
-			 decodeParameters, InternedString.nat, 1728
+			 decodeParameters, InternedString.Key98, 1728
 			);
 
 		rows = ItemLookupExtensions.GetIntOrDefault(
-			decodeParameters, InternedString.nnd, 0
+			decodeParameters, InternedString.Key419, 0
 			);
 
 		height = ItemLookupExtensions.GetIntOrDefault(
-			parameters, InternedString.ngd,
-			InternedString.ngb, 0
+			parameters, InternedString.Key237,
+			InternedString.Key235, 0
 			);
 
 		if (rows > 0 && height > 0)
@@ -54,12 +54,12 @@ sealed class CcittImageDecoder : IDataTransform
 		}
 		int k = ItemLookupExtensions.GetIntOrDefault(
 		decodeParameters,
-		InternedString.nhm, 0
+		InternedString.Key272, 0
 		);
 
 		bool byteAligned = ItemLookupExtensions.GetBool(
 			decodeParameters,
-			InternedString.ndo,
+			InternedString.Key171,
 			false);
 		FaxEncoding encoding =
 			 GetEncoding(data,
@@ -94,7 +94,7 @@ sealed class CcittImageDecoder : IDataTransform
 			ReadAll(decoder, buffer);
 
 			if (!ItemLookupExtensions.GetBool(decodeParameters,
-				InternedString.myt, false))
+				InternedString.Key46, false))
 			{
 				Invert(buffer);
 			}

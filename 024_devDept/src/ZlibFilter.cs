@@ -21,7 +21,7 @@ internal sealed class ZlibFilter : IDataTransform
 			throw new global::System.ArgumentNullException(StringTable.lha(873864997));
 		}
 		PropertyMap decodeParameters = ParamFactory.FindElement(parameters, generation);
-		int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.nlv, -1);
+		int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key385, -1);
 		byte[] array = data.ToArray();
 		byte[] array2;
 		try
@@ -34,9 +34,9 @@ internal sealed class ZlibFilter : IDataTransform
 				return array2;
 			}
 			// Each setting has a default: 1, 8 and 1, and the first one is capped at 32.
-			int imageRow = global::System.Math.Min(ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.nar, 1), 32);
-			int imageColumn = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.myp, 8);
-			int defaultColumnAddition = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.nat, 1);
+			int imageRow = global::System.Math.Min(ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key96, 1), 32);
+			int imageColumn = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key42, 8);
+			int defaultColumnAddition = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key98, 1);
 			return PredictorApplier.kdx(array2, predictor, imageRow, imageColumn, defaultColumnAddition);
 		}
 		catch
