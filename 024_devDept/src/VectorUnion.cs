@@ -9,7 +9,7 @@ internal struct VectorUnion
 {
 	[FieldOffset(0)]
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Vector4 Vector;
+	public SharpDX.Vector4 Vector;
 
 	[FieldOffset(0)]
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]

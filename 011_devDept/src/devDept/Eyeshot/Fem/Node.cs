@@ -8,7 +8,7 @@ namespace devDept.Eyeshot.Fem
 	/// put on it and the results (displacements, reactions, stresses) the solver leaves on it.
 	/// </summary>
 	[Serializable]
-	public class Node : Point3D
+	public class Node : PointWithDisplacement
 	{
 		/// <summary>Restrained translations along X, Y and Z.</summary>
 		public bool[] restraints = new bool[3];
@@ -110,6 +110,21 @@ namespace devDept.Eyeshot.Fem
 
 			double[] u = Unknowns[mode];
 			return new Point3D(X + ampFactor * u[0], Y + ampFactor * u[1], u.Length > 2 ? Z + ampFactor * u[2] : Z);
+		}
+
+		public override float DisplacementX(double ampFactor, int mode)
+		{
+			return (float)Deformed(mode, ampFactor).X;
+		}
+
+		public override float DisplacementY(double ampFactor, int mode)
+		{
+			return (float)Deformed(mode, ampFactor).Y;
+		}
+
+		public override float DisplacementZ(double ampFactor, int mode)
+		{
+			return (float)Deformed(mode, ampFactor).Z;
 		}
 
 		/// <summary>Clears the results of a previous analysis.</summary>
