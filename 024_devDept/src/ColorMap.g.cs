@@ -37,9 +37,9 @@ sealed partial class RecordFactory
 	{
 		InternedString type =
 			ItemLookupExtensions.FindKey(dictionary,
-			InternedString.Key493);
+			InternedString.Key495);
 
-		if (!InternedString.Key209.EqualsKey
+		if (!InternedString.Key210.EqualsKey
 			(type)) { throw new DataFormatException(
 				string.Format(StringTable.lha(873968274),
 			type)); }
@@ -73,7 +73,7 @@ sealed partial class RecordFactory
 		resolver = CreateResolver(settings);
 		baseName = ItemLookupExtensions.FindKey(dictionary, InternedString.Key35);
 		encoding = ReadEncoding(dictionary);
-		subtype = ItemLookupExtensions.FindKey(dictionary, InternedString.Key461);
+		subtype = ItemLookupExtensions.FindKey(dictionary, InternedString.Key463);
 
 		if (InternedString.Key77.EqualsKey(subtype))
 		{
@@ -125,7 +125,7 @@ sealed partial class RecordFactory
 			defaults = DoublePair.Default;
 		}
 
-		if (dictionary.TryGet(InternedString.Key521, out Expression2 widthsEntry) &&
+		if (dictionary.TryGet(InternedString.Key523, out Expression2 widthsEntry) &&
 			widthsEntry is ReadOnlyCommandList entries)
 		{
 			for (int entry = 0; entry < entries.GetValue().Count; entry++)

@@ -50,15 +50,15 @@ internal static class ColorSpaceFamilyLookup
             kind = ColorSpaceKind.CalGray;
         else if (name.GetValue() == InternedString.Key63.GetValue())
             kind = ColorSpaceKind.CalRGB;
-        else if (name.GetValue() == InternedString.Key276.GetValue())
+        else if (name.GetValue() == InternedString.Key277.GetValue())
             kind = ColorSpaceKind.Lab;
-        else if (name.GetValue() == InternedString.Key244.GetValue())
+        else if (name.GetValue() == InternedString.Key245.GetValue())
             kind = ColorSpaceKind.ICCBased;
-        else if (name.GetValue() == InternedString.Key258.GetValue() || name.GetValue() == StringTable.GetString(873913508))
+        else if (name.GetValue() == InternedString.Key259.GetValue() || name.GetValue() == StringTable.GetString(873913508))
             kind = ColorSpaceKind.Indexed;
-        else if (name.GetValue() == InternedString.Key376.GetValue())
+        else if (name.GetValue() == InternedString.Key377.GetValue())
             kind = ColorSpaceKind.Pattern;
-        else if (name.GetValue() == InternedString.Key427.GetValue())
+        else if (name.GetValue() == InternedString.Key428.GetValue())
             kind = ColorSpaceKind.Separation;
         else if (name.GetValue() == InternedString.Key133.GetValue())
             kind = ColorSpaceKind.DeviceN;
@@ -87,15 +87,15 @@ internal static class ColorSpaceFamilyLookup
             case ColorSpaceKind.CalRGB:
                 return InternedString.Key63;
             case ColorSpaceKind.Lab:
-                return InternedString.Key276;
+                return InternedString.Key277;
             case ColorSpaceKind.ICCBased:
-                return InternedString.Key244;
+                return InternedString.Key245;
             case ColorSpaceKind.Indexed:
-                return InternedString.Key258;
+                return InternedString.Key259;
             case ColorSpaceKind.Pattern:
-                return InternedString.Key376;
+                return InternedString.Key377;
             case ColorSpaceKind.Separation:
-                return InternedString.Key427;
+                return InternedString.Key428;
             case ColorSpaceKind.DeviceN:
                 return InternedString.Key133;
             default:

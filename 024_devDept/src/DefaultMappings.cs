@@ -8,14 +8,14 @@ internal static class DefaultMappings
 	public static void Populate(Dictionary<InternedString, Expression2> dictionaries)
 	{
 		PropertyMap baseMap = CreateBaseMap();
-		dictionaries[InternedString.Key456] = baseMap;
-		PropertyMap valueMap = new PropertyMap(new Dictionary<InternedString, Expression2> { { InternedString.Key306, DefaultValueFactory.kzw() } });
-		dictionaries[InternedString.Key307] = valueMap;
+		dictionaries[InternedString.Key457] = baseMap;
+		PropertyMap valueMap = new PropertyMap(new Dictionary<InternedString, Expression2> { { InternedString.Key307, DefaultValueFactory.kzw() } });
+		dictionaries[InternedString.Key308] = valueMap;
 	}
 
 	private static PropertyMap CreateBaseMap()
 	{
 		// The base map refers to its own key name as its value.
-		return new PropertyMap(new Dictionary<InternedString, Expression2> { { InternedString.Key493, InternedString.Key456 } });
+		return new PropertyMap(new Dictionary<InternedString, Expression2> { { InternedString.Key495, InternedString.Key457 } });
 	}
 }

@@ -10,9 +10,9 @@ internal static class DocumentFactory
 		byte[] data = BlobFactory.DecodeBytes(EmbeddedResourceReader.ReadEmbeddedResource());
 		var streamValue = new CachedValue(new PropertyMap(new Dictionary<InternedString, Expression2>
 		{
-			{ InternedString.Key286, new NumericObject((decimal)data.Length) },
-			{ InternedString.Key327, new NumericObject(3m) },
-			{ InternedString.Key194, InternedString.Key207 }
+			{ InternedString.Key287, new NumericObject((decimal)data.Length) },
+			{ InternedString.Key328, new NumericObject(3m) },
+			{ InternedString.Key194, InternedString.Key208 }
 		}), data);
 		// The caller wraps the stream object, for example to register it and return a reference to
 		// it.
@@ -21,12 +21,12 @@ internal static class DocumentFactory
 		{
 			new PropertyMap(new Dictionary<InternedString, Expression2>
 			{
-				{ InternedString.Key493, InternedString.Key361 },
-				{ InternedString.Key423, InternedString.Key234 },
-				{ InternedString.Key359, defaultText },
+				{ InternedString.Key495, InternedString.Key362 },
+				{ InternedString.Key424, InternedString.Key235 },
 				{ InternedString.Key360, defaultText },
-				{ InternedString.Key410, new EncodedText(StringTable.lha(873972360), EncodedText.TextEncoding.Literal) },
-				{ InternedString.Key259, defaultText },
+				{ InternedString.Key361, defaultText },
+				{ InternedString.Key411, new EncodedText(StringTable.lha(873972360), EncodedText.TextEncoding.Literal) },
+				{ InternedString.Key260, defaultText },
 				{ InternedString.Key129, wrapped }
 			})
 		});

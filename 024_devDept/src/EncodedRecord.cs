@@ -131,17 +131,17 @@ internal sealed class EncodedRecord
         attributes = source;
         InternedString foundFirst;
         // A missing key falls back to ngn, which later skips the lookup check for that key.
-        firstKey = Container().TryGetAs<InternedString>(InternedString.Key451, out foundFirst) ? foundFirst : InternedString.Key247;
+        firstKey = Container().TryGetAs<InternedString>(InternedString.Key452, out foundFirst) ? foundFirst : InternedString.Key248;
         InternedString foundSecond;
-        secondKey = Container().TryGetAs<InternedString>(InternedString.Key452, out foundSecond) ? foundSecond : InternedString.Key247;
+        secondKey = Container().TryGetAs<InternedString>(InternedString.Key453, out foundSecond) ? foundSecond : InternedString.Key248;
         Expression2 value;
         // A key that is present but absent from the attribute map is an error and throws instead
         // of returning false.
-        if (firstKey != InternedString.Key247 && !attributes.TryGet(firstKey, out value))
+        if (firstKey != InternedString.Key248 && !attributes.TryGet(firstKey, out value))
         {
             throw new bfb(string.Format(StringTable.lha(873915494), firstKey, source));
         }
-        if (secondKey != InternedString.Key247 && !attributes.TryGet(secondKey, out value))
+        if (secondKey != InternedString.Key248 && !attributes.TryGet(secondKey, out value))
         {
             throw new bfb(string.Format(StringTable.lha(873915554), secondKey, source));
         }

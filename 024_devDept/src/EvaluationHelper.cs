@@ -9,9 +9,9 @@ internal static class EvaluationHelper
     /// </summary>
     public static void RecordEvaluation(Dictionary<InternedString, Expression2> entries, Func<Expression2, KeyWrapper> wrap, PdfDocument.DocumentInfo info, ChannelLayout layout, decimal version)
     {
-        entries[InternedString.Key362] = (Expression2)DocumentFactory.CreateDocument(wrap);
+        entries[InternedString.Key363] = (Expression2)DocumentFactory.CreateDocument(wrap);
         CachedValue report = XmlReportBuilder.CreateXmlReport(info, version, layout);
         KeyWrapper wrapper = wrap((Expression2)report);
-        entries[InternedString.Key317] = (Expression2)wrapper;
+        entries[InternedString.Key318] = (Expression2)wrapper;
     }
 }

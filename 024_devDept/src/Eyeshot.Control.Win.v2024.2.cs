@@ -988,7 +988,7 @@ sealed class PageStyleResolver {
     }
     static PageStyle ResolveStyle(PropertyMap map, InternedString name) {
         // The ngn name resolves to PageStyle.utp() without reading the map.
-        if (name == InternedString.Key247) {
+        if (name == InternedString.Key248) {
             return PageStyle.utp();
         }
         PropertyMap entry;
@@ -997,16 +997,16 @@ sealed class PageStyleResolver {
         }
         InternedString type;
         // A type entry is optional, but when present it must be nbg or nbf.
-        if (entry.TryGetAs<InternedString>(InternedString.Key493, out type) && type != InternedString.Key111 && type != InternedString.Key110) {
+        if (entry.TryGetAs<InternedString>(InternedString.Key495, out type) && type != InternedString.Key111 && type != InternedString.Key110) {
             throw new ReadException(string.Format(StringTable.GetString(873916344), type, name, entry));
         }
         InternedString kindValue;
         // A missing mzt entry counts as njx, the Default kind. Any other unlisted value throws.
-        InternedString kindName = entry.TryGetAs<InternedString>(InternedString.Key72, out kindValue) ? kindValue : InternedString.Key335;
+        InternedString kindName = entry.TryGetAs<InternedString>(InternedString.Key72, out kindValue) ? kindValue : InternedString.Key336;
         PageStyle.bfk kind;
-        if (kindName == InternedString.Key335) {
+        if (kindName == InternedString.Key336) {
             kind = PageStyle.bfk.Default;
-        } else if (kindName == InternedString.Key509) {
+        } else if (kindName == InternedString.Key511) {
             kind = PageStyle.bfk.Alternate;
         } else if (kindName == InternedString.Key6) {
             kind = PageStyle.bfk.Extended;
@@ -1027,7 +1027,7 @@ sealed class PageStyleResolver {
         }
         NumericObject number;
         // A missing nia number gives value 0.
-        int value = entry.TryGetAs<NumericObject>(InternedString.Key286, out number) ? number.ToInt() : 0;
+        int value = entry.TryGetAs<NumericObject>(InternedString.Key287, out number) ? number.ToInt() : 0;
         return new PageStyle(kind, variant, value);
     }
 }

@@ -166,7 +166,7 @@ internal sealed class GlyphRun : IDisposable
 		profile = null;
 
 		// Returns false, with profile left null, when no cached value is present.
-		if (!ByteSequenceMerger.TryGetAs<CachedValue>(Builder.ajdm.ajex, InternedString.Key317, _compiler, out CachedValue value))
+		if (!ByteSequenceMerger.TryGetAs<CachedValue>(Builder.ajdm.ajex, InternedString.Key318, _compiler, out CachedValue value))
 			return false;
 
 		profile = new IccProfile(value, _itemProvider, _compiler);

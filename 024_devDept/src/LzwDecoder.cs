@@ -21,7 +21,7 @@ internal sealed class LzwDecoder : IDataTransform
     public byte[] Transform(IReadOnlyList<byte> data, PropertyMap parameters, int index)
     {
         PropertyMap decodeParams = ParamFactory.FindElement(parameters, index);
-        int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key385, -1);
+        int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key386, -1);
         int earlyChange = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key164, 1);
 
         // Predictor values of 1 or less mean the decoded bytes are returned unchanged.

@@ -162,11 +162,11 @@ internal sealed class NestedBuilderStack
 		{
 			// An index of -1 means the properties held no numeric index.
 			int index = -1;
-			if (ByteSequenceMerger.irt<NumericObject>(this.properties, InternedString.Key313, compiler, out NumericObject indexValue))
+			if (ByteSequenceMerger.irt<NumericObject>(this.properties, InternedString.Key314, compiler, out NumericObject indexValue))
 			{
 				index = indexValue.ToInt();
 			}
-			string firstText = this.GetText(InternedString.Key277, compiler);
+			string firstText = this.GetText(InternedString.Key278, compiler);
 			string secondText = this.GetText(InternedString.Key1, compiler);
 			string thirdText = this.GetText(InternedString.Key12, compiler);
 			string fourthText = this.GetText(InternedString.Key163, compiler);
@@ -177,12 +177,12 @@ internal sealed class NestedBuilderStack
 				return new OutlineNode(index, this.name, this.properties, firstText, secondText, thirdText, fourthText, false, this.GetChildren(), this.shapes, this.annotations, this.modifiers, this.frameIndex);
 			}
 			PageElement.ElementKind kind = PageElement.ElementKind.Unknown;
-			if (ByteSequenceMerger.irt<IValueProvider<string>>(this.properties, InternedString.Key493, compiler, out IValueProvider<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.GetValue(), true, out PageElement.ElementKind parsedKind))
+			if (ByteSequenceMerger.irt<IValueProvider<string>>(this.properties, InternedString.Key495, compiler, out IValueProvider<string> kindValue) && Enum.TryParse<PageElement.ElementKind>(kindValue.GetValue(), true, out PageElement.ElementKind parsedKind))
 			{
 				kind = parsedKind;
 			}
-			string fifthText = this.GetText(InternedString.Key461, compiler);
-			string sixthText = this.GetText(InternedString.Key338, compiler);
+			string fifthText = this.GetText(InternedString.Key463, compiler);
+			string sixthText = this.GetText(InternedString.Key339, compiler);
 			RotatedRectangle? bounds = null;
 			if (ByteSequenceMerger.irt<ReadOnlyCommandList>(this.properties, InternedString.Key37, compiler, out ReadOnlyCommandList boundsArray))
 			{

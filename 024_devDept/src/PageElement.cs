@@ -79,7 +79,7 @@ internal sealed class PageElement : OutlineNode
 
     public bool HasFlagOne()
     {
-        return this.ContainsFlag(InternedString.Key479);
+        return this.ContainsFlag(InternedString.Key481);
     }
 
     public bool HasFlagTwo()
@@ -89,12 +89,12 @@ internal sealed class PageElement : OutlineNode
 
     public bool HasFlagThree()
     {
-        return this.ContainsFlag(InternedString.Key284);
+        return this.ContainsFlag(InternedString.Key285);
     }
 
     public bool HasFlagFour()
     {
-        return this.ContainsFlag(InternedString.Key415);
+        return this.ContainsFlag(InternedString.Key416);
     }
 
     private bool ContainsFlag(InternedString flagToSearch)

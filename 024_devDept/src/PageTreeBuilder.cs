@@ -38,7 +38,7 @@ internal sealed partial class PageTreeBuilder
     private static bool ValidateGeometry(PropertyMap properties, PageKey expectedParent, bool isRoot, IBlobCompiler compiler, bool lenient)
     {
         var isEmpty = false;
-        if (!ByteSequenceMerger.irt(properties, InternedString.Key493, compiler, out InternedString kind))
+        if (!ByteSequenceMerger.irt(properties, InternedString.Key495, compiler, out InternedString kind))
         {
             if (!lenient)
             {
@@ -47,16 +47,16 @@ internal sealed partial class PageTreeBuilder
 
             // Without the first entry, an element counts as empty only when the array entry is
             // absent too.
-            if (!ByteSequenceMerger.irt(properties, InternedString.Key274, compiler, out ReadOnlyCommandList _))
+            if (!ByteSequenceMerger.irt(properties, InternedString.Key275, compiler, out ReadOnlyCommandList _))
             {
                 isEmpty = true;
             }
         }
         else
         {
-            isEmpty = kind.EqualsKey(InternedString.Key365);
+            isEmpty = kind.EqualsKey(InternedString.Key366);
             if (!isEmpty &&
-                !kind.EqualsKey(InternedString.Key369))
+                !kind.EqualsKey(InternedString.Key370))
             {
                 if (!lenient)
                 {
@@ -69,7 +69,7 @@ internal sealed partial class PageTreeBuilder
         if (!lenient &&
             !isRoot)
         {
-            if (!ByteSequenceMerger.irt(properties, InternedString.Key373, compiler, out KeyWrapper parent))
+            if (!ByteSequenceMerger.irt(properties, InternedString.Key374, compiler, out KeyWrapper parent))
             {
                 throw new ParseException($"Geometry element ({properties}) has a missing parent transformation");
             }

@@ -12,7 +12,7 @@ internal static class ParameterResolvers {
   }
 
   public static int ResolveSecondCount( PropertyMap map ) {
-    if ( map.TryGet( InternedString.Key279, out Expression2 value ) && value is NumericObject number ) {
+    if ( map.TryGet( InternedString.Key280, out Expression2 value ) && value is NumericObject number ) {
       return number.ToInt();
     }
 
@@ -24,7 +24,7 @@ internal static class ParameterResolvers {
   /// color-space work.
   /// </summary>
   public static RenderSettings ResolveRelated( IBlobCompiler compiler, PropertyMap map ) {
-    if ( !ByteSequenceMerger.irt<PropertyMap>( map, InternedString.Key211, compiler, out PropertyMap related ) ) {
+    if ( !ByteSequenceMerger.irt<PropertyMap>( map, InternedString.Key212, compiler, out PropertyMap related ) ) {
       throw new DataFormatException( string.Format( StringTable.lha( 873971527 ), ( object ) map ) );
     }
 

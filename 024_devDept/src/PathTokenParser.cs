@@ -45,7 +45,7 @@ internal sealed class PathTokenParser : IValueReader
         }
 
         // The leading '/' is left out; a lone '/' yields an empty name.
-        value = InternedString.Key539(text.ToString());
+        value = InternedString.Intern(text.ToString());
         return true;
     }
 

@@ -20,7 +20,7 @@ internal static class PayloadWriter
 		using (var memStream = new MemoryStream())
 		{
 			encoder.__nbe7971179e183db403eab336(InternedString.Key80, memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.Key391, memStream);
+			encoder.__nbe7971179e183db403eab336(InternedString.Key392, memStream);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873972575), true);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873584), false);
 			StreamWriterExtensions.WriteTerminator(memStream);
@@ -35,9 +35,9 @@ internal static class PayloadWriter
 			var dataDef = new PropertyMap(
 				new Dictionary<InternedString, Expression2>
 				{
-					{InternedString.Key409, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.Literal)},
-					{InternedString.Key356, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.Literal)},
-					{InternedString.Key462, new NumericObject(decimal.Zero)}
+					{InternedString.Key410, new EncodedText(StringTable.lha(873968545), EncodedText.TextEncoding.Literal)},
+					{InternedString.Key357, new EncodedText(StringTable.lha(873972642), EncodedText.TextEncoding.Literal)},
+					{InternedString.Key464, new NumericObject(decimal.Zero)}
 				});
 
 			encoder.__nbe7971179e183db403eab336(dataDef, memStream);
@@ -45,7 +45,7 @@ internal static class PayloadWriter
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873482), false);
 			StreamWriterExtensions.WriteTerminator(memStream);
 			encoder.__nbe7971179e183db403eab336(InternedString.Key89, memStream);
-			encoder.__nbe7971179e183db403eab336(InternedString.Key539(StringTable.lha(873972648)), memStream);
+			encoder.__nbe7971179e183db403eab336(InternedString.Intern(StringTable.lha(873972648)), memStream);
 			StreamWriterExtensions.WriteText(memStream, StringTable.lha(873873482), false);
 			StreamWriterExtensions.WriteTerminator(memStream);
 			encoder.__nbe7971179e183db403eab336(InternedString.Key90, memStream);

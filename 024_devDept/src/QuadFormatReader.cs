@@ -17,11 +17,11 @@ internal sealed class QuadFormatReader : ICursorFactory
     private InternedString GetName(PropertyMap map)
     {
         InternedString name;
-        if (ByteSequenceMerger.irt<InternedString>(map, InternedString.Key328, _compiler, out name))
+        if (ByteSequenceMerger.irt<InternedString>(map, InternedString.Key329, _compiler, out name))
         {
             return name;
         }
-        return InternedString.Key497;
+        return InternedString.Key499;
     }
 
     /// <summary>
@@ -31,7 +31,7 @@ internal sealed class QuadFormatReader : ICursorFactory
     private static RotatedRectangle ReadRectangle(PropertyMap map)
     {
         Expression2 value;
-        if (!map.TryGet(InternedString.Key210, out value))
+        if (!map.TryGet(InternedString.Key211, out value))
         {
             throw new DataFormatException(string.Format(StringTable.lha(873967780), map));
         }

@@ -52,7 +52,7 @@ internal sealed class SubsetFontScanner : ITextScanner
 		bno usedCharacters = new bno(glyphCodes.Keys.ToList());
 		CachedValue fontFile = BlobFactory.CreateBlob(PackageSerializer.Serialize(fontBytes.ToArray(), usedCharacters));
 		KeyWrapper fontFileReference = context.__nbe7971179e183db403eab336((Expression2)fontFile);
-		InternedString baseFont = InternedString.Key539(fontData.aahm().juh().vku());
+		InternedString baseFont = InternedString.Intern(fontData.aahm().juh().vku());
 		PostTable postTable = fontData.aahm().jui();
 		brg horizontalHeader = fontData.aahm().jud();
 		RotatedRectangle boundingBox = fontData.aahm().jub().eyt();
@@ -61,16 +61,16 @@ internal sealed class SubsetFontScanner : ITextScanner
 		decimal scale = 1000m / (decimal)fontData.aahm().jub().eyq();
 		Dictionary<InternedString, Expression2> descriptor = new Dictionary<InternedString, Expression2>
 		{
-			{ InternedString.Key493, InternedString.Key211 },
-			{ InternedString.Key217, baseFont },
-			{ InternedString.Key206, new NumericObject(4m) },
-			{ InternedString.Key210, CreateBoundingBoxArray(boundingBox, scale) },
-			{ InternedString.Key266, new NumericObject((decimal)postTable.GetItalicAngle()) },
+			{ InternedString.Key495, InternedString.Key212 },
+			{ InternedString.Key218, baseFont },
+			{ InternedString.Key207, new NumericObject(4m) },
+			{ InternedString.Key211, CreateBoundingBoxArray(boundingBox, scale) },
+			{ InternedString.Key267, new NumericObject((decimal)postTable.GetItalicAngle()) },
 			{ InternedString.Key23, new NumericObject(decimal.Round((decimal)horizontalHeader.xha() * scale, 2)) },
 			{ InternedString.Key127, new NumericObject(decimal.Round((decimal)horizontalHeader.xhb() * scale, 2)) },
 			{ InternedString.Key65, new NumericObject(90m) },
-			{ InternedString.Key450, new NumericObject(90m) },
-			{ InternedString.Key214, fontFileReference }
+			{ InternedString.Key451, new NumericObject(90m) },
+			{ InternedString.Key215, fontFileReference }
 		};
 		FontHeaderRecord header = fontData.aahm().jul();
 		if (header == null)
@@ -81,10 +81,10 @@ internal sealed class SubsetFontScanner : ITextScanner
 		if (record != null)
 		{
 			descriptor[InternedString.Key65] = new NumericObject((decimal)record.GetShortTwo());
-			descriptor[InternedString.Key529] = new NumericObject((decimal)record.GetShortOne());
+			descriptor[InternedString.Key531] = new NumericObject((decimal)record.GetShortOne());
 		}
 		// This value is 13 percent of the scaled box width, overwriting the default 90 set above.
-		descriptor[InternedString.Key450] = new NumericObject((decimal)boundingBox.Width() * scale * 0.13m);
+		descriptor[InternedString.Key451] = new NumericObject((decimal)boundingBox.Width() * scale * 0.13m);
 		int lastCode = 0;
 		List<NumericObject> widths = new List<NumericObject> { NumericObject.krk };
 		// Widths are appended in dictionary order, which matches code order only because codes are
@@ -106,14 +106,14 @@ internal sealed class SubsetFontScanner : ITextScanner
 		KeyWrapper toUnicodeReference = context.__nbe7971179e183db403eab336((Expression2)toUnicode);
 		PropertyMap font = new PropertyMap(new Dictionary<InternedString, Expression2>
 		{
-			{ InternedString.Key493, InternedString.Key209 },
-			{ InternedString.Key461, InternedString.Key489 },
+			{ InternedString.Key495, InternedString.Key210 },
+			{ InternedString.Key463, InternedString.Key491 },
 			{ InternedString.Key35, baseFont },
-			{ InternedString.Key211, descriptorReference },
+			{ InternedString.Key212, descriptorReference },
 			{ InternedString.Key196, new NumericObject(0m) },
-			{ InternedString.Key279, new NumericObject((decimal)lastCode) },
-			{ InternedString.Key526, new ReadOnlyCommandList(widths) },
-			{ InternedString.Key480, toUnicodeReference }
+			{ InternedString.Key280, new NumericObject((decimal)lastCode) },
+			{ InternedString.Key528, new ReadOnlyCommandList(widths) },
+			{ InternedString.Key482, toUnicodeReference }
 		});
 		// A given state is passed through so the font is written under that existing reference.
 		if (state != null)

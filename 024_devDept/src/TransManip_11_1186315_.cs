@@ -16,7 +16,7 @@ internal sealed class ComponentTriple
 		}
 		Expression2 value;
 		ReadOnlyCommandList components = null;
-		if (properties.TryGet(InternedString.Key520, out value))
+		if (properties.TryGet(InternedString.Key522, out value))
 		{
 			components = value as ReadOnlyCommandList;
 		}

@@ -33,12 +33,12 @@ sealed class CcittImageDecoder : IDataTransform
 			);
 
 		rows = ItemLookupExtensions.GetIntOrDefault(
-			decodeParameters, InternedString.Key419, 0
+			decodeParameters, InternedString.Key420, 0
 			);
 
 		height = ItemLookupExtensions.GetIntOrDefault(
-			parameters, InternedString.Key237,
-			InternedString.Key235, 0
+			parameters, InternedString.Key238,
+			InternedString.Key236, 0
 			);
 
 		if (rows > 0 && height > 0)
@@ -54,7 +54,7 @@ sealed class CcittImageDecoder : IDataTransform
 		}
 		int k = ItemLookupExtensions.GetIntOrDefault(
 		decodeParameters,
-		InternedString.Key272, 0
+		InternedString.Key273, 0
 		);
 
 		bool byteAligned = ItemLookupExtensions.GetBool(

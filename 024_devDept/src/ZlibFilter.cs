@@ -21,7 +21,7 @@ internal sealed class ZlibFilter : IDataTransform
 			throw new global::System.ArgumentNullException(StringTable.lha(873864997));
 		}
 		PropertyMap decodeParameters = ParamFactory.FindElement(parameters, generation);
-		int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key385, -1);
+		int predictor = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key386, -1);
 		byte[] array = data.ToArray();
 		byte[] array2;
 		try

@@ -23,6 +23,9 @@ namespace devDept.Geometry
 		/// <summary>V texture coordinate.</summary>
 		public double V;
 
+		/// <summary>Index into the colour map the vertex is drawn with (curvature display).</summary>
+		public int ColorIndex;
+
 		/// <summary>Creates a vertex with texture coordinates and a zero normal.</summary>
 		public PointNormalUv(double x, double y, double z, double u, double v) : base(x, y, z)
 		{

@@ -19,9 +19,9 @@ namespace devDept.Graphics
 		/// <summary>
 		/// Maps each 0..255 channel to 0..1. For example, 128 becomes about 0.502.
 		/// </summary>
-		internal static FloatArrayBuffer ToFloatColor(Color controlColor)
+		internal static SharpDX.Mathematics.Interop.RawColor4 ToFloatColor(Color controlColor)
 		{
-			return new FloatArrayBuffer((float)(controlColor.R)/0xFF,
+			return new SharpDX.Mathematics.Interop.RawColor4((float)(controlColor.R)/0xFF,
 				(float)(controlColor.G)/0xFF,
 				(float)(controlColor.B)/0xFF,
 				(float)(controlColor.A)/0xFF);
@@ -30,15 +30,15 @@ namespace devDept.Graphics
 		/// <summary>
 		/// With no alpha argument the colour is opaque (alpha 1).
 		/// </summary>
-		internal static FloatArrayBuffer ToFloatColor(byte r, byte g, byte b)
+		internal static SharpDX.Mathematics.Interop.RawColor4 ToFloatColor(byte r, byte g, byte b)
 		{
-			return new FloatArrayBuffer((float)(r)/0xFF,
+			return new SharpDX.Mathematics.Interop.RawColor4((float)(r)/0xFF,
 				(float)(g)/0xFF,
 				(float)(b)/0xFF, 1);
 		}
-		internal static FloatArrayBuffer ToFloatColor(byte r, byte g, byte b, byte a)
+		internal static SharpDX.Mathematics.Interop.RawColor4 ToFloatColor(byte r, byte g, byte b, byte a)
 		{
-			return new FloatArrayBuffer((float)(r)/0xFF,
+			return new SharpDX.Mathematics.Interop.RawColor4((float)(r)/0xFF,
 				(float)(g)/0xFF,
 				(float)(b)/0xFF,
 				(float)(a)/0xFF);
@@ -235,7 +235,7 @@ namespace devDept.Graphics
 			float[] data = new float[count*3*(3 + 3 + 2)];
 
 			// The same UV transform is built once and used for every vertex.
-			transform = UtilityEx.ahnu(scaleU, scaleV, offsetU, offsetV, rotateUV);
+			transform = Utility.GetTransformationMatrix(scaleU, scaleV, offsetU, offsetV, rotateUV);
 
 			for (i = 0; i < count; i++)
 			{
@@ -279,7 +279,7 @@ namespace devDept.Graphics
 			{
 				data = new float[count * 3 * (3 + 3 + 2)];
 
-				transform = UtilityEx.ahnu(scaleU, scaleV, offsetU, offsetV, rotateUV);
+				transform = Utility.GetTransformationMatrix(scaleU, scaleV, offsetU, offsetV, rotateUV);
 
 				for (i = 0; i < triangles.Count; i++)
 				{
@@ -770,7 +770,7 @@ namespace devDept.Graphics
 			data[index++] = rgba.B;
 			data[index++] = rgba.A;
 		}
-		internal static void AppendRgba(float[] data, FloatArrayBuffer color, ref int index)
+		internal static void AppendRgba(float[] data, SharpDX.Mathematics.Interop.RawColor4 color, ref int index)
 		{
 			data[index++] = color.R;
 			data[index++] = color.G;
@@ -1066,7 +1066,7 @@ namespace devDept.Graphics
 		/// <param name="value">Handle value to convert from.</param>
 		/// <returns>Resultant ulong.</returns>
 		[CLSCompliant(false)]
-		internal static ulong GetHandleValue(BoxedValue value)
+		internal static ulong GetHandleValue(IntPtr value)
 		{
 			// IntPtr.Size is 8 in a 64-bit process. Converting through long keeps all 64 bits.
 			if (IntPtr.Size == 8)
