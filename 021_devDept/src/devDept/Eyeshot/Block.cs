@@ -253,5 +253,38 @@ namespace devDept.Eyeshot
 		{
 			return Name;
 		}
+
+		/// <summary>
+		/// Adds the block to an exchange file as a subfigure definition: the export items of its visible
+		/// entities on visible layers, numbered and marked as its dependents, then the definition itself,
+		/// numbered last.
+		/// </summary>
+		internal void AddAsSubFigure(string name, int depth, IList<Entity2> items, LayerKeyedCollection layers, BlockKeyedCollection blocks, ref int counter)
+		{
+			List<Entity2> members = new List<Entity2>();
+			List<Entity2> collected = new List<Entity2>();
+			foreach (Entity entity in Entities)
+			{
+				if (!entity.Visible || !layers.TryGetValue(entity.LayerName, out Layer layer) || !layer.Visible)
+					continue;
+
+				int count = collected.Count;
+				entity.__n1dfac15bed0ca3ee737ef352(collected, blocks, ref counter);
+				// the entity's own record is collected after its children
+				if (collected.Count > count)
+				{
+					Entity2 member = collected[collected.Count - 1];
+					member.SetName(StringResources.GetString(923229361));
+					members.Add(member);
+				}
+			}
+
+			Entity2 definition = new SubfigureDefinition(depth, name, members.ToArray(), Layer.DefaultLayerName);
+			definition.AssignNumber(ref counter);
+
+			foreach (Entity2 item in collected)
+				items.Add(item);
+			items.Add(definition);
+		}
 	}
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
-using entity = devDept.Eyeshot.Iges.Entity;
+using entity = Entity2;
 
 namespace devDept.Eyeshot.Translators
 {
@@ -60,7 +60,7 @@ namespace devDept.Eyeshot.Translators
 	/// </example>
 	public class WriteIGES : WriteFileAsyncWithUnits
 	{
-		private IgesStreamWriter igesWriter;
+		private ExchangeFileSectionWriter igesWriter;
 		/// <summary>
 		/// Kept so the writer's progress handler can report progress and detect cancellation.
 		/// </summary>
@@ -205,10 +205,10 @@ namespace devDept.Eyeshot.Translators
         /// Writes the IGES document; throws an exception if the export units are not supported.
         /// </summary>
         /// <exception cref="EyeshotException">The export units are not supported.</exception>
-        protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+        public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			// Runs before the output is opened, so a failed check creates no file.
-			ProductGuard.GetInstance().Validate(ProductGuard.GetProductInfo(), "779Wk0L.ul", null);
+			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "779Wk0L.ul", null);
 
 			// Unsupported units are rejected before anything is written.
 			if (!SupportedLinearUnitsType.HasFlag(Geometry.Utility.GetSupportedLinearUnits(units)))
@@ -264,8 +264,8 @@ namespace devDept.Eyeshot.Translators
 				Array.Sort(deltas);
 				double maxDeltaCoordinates = deltas[5];
 
-				igesWriter = new IgesStreamWriter(tw);
-				igesWriter.ProgressChanged += IgesWriterProgressChanged;
+				igesWriter = new ExchangeFileSectionWriter(tw);
+				igesWriter.AddProgressListener(IgesWriterProgressChanged);
 
 				List<entity> igesEntities;
 
@@ -284,11 +284,11 @@ namespace devDept.Eyeshot.Translators
 					{
 						Layer lyr = layers[i];
 						LayerLevel cl = new LayerLevel(i, lyr.Name, lyr.Color);
-						cl.CreateChildren(ref dataII, lyr.Name);
-						cl.AssignID(ref dataII);
+						cl.Prepare(ref dataII, lyr.Name);
+						cl.AssignNumber(ref dataII);
 						// Set after AssignID, so the level id is the layer's list index.
-						cl.levelID = i;
-						cl.AddToTheList(igesEntities);
+						cl.baseIndex = i;
+						cl.CollectInto(igesEntities);
 					}
 
 					Dictionary<string, int> blockNamesToDEIds = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
@@ -319,7 +319,7 @@ namespace devDept.Eyeshot.Translators
 							// layer is hidden, are skipped without notice.
 							if (layers.TryGetValue(entity.LayerName, out Layer lyr) && lyr.Visible)
 							{
-								entity.AddAsForEntFigDef(igesEntities, blocks, ref dataII);
+								entity.__n1dfac15bed0ca3ee737ef352(igesEntities, blocks, ref dataII);
 							}
 						}
 
@@ -338,21 +338,21 @@ namespace devDept.Eyeshot.Translators
                     {
 						// The default layer always maps to level 0, whatever its position in the
 						// list. Other layers use their list index, as in the first pass.
-						if (igesEntities[i].layerName == Layer.defaultLayerName)
-							igesEntities[i].levelID = 0;
+						if (igesEntities[i].suffix == Layer.DefaultLayerName)
+							igesEntities[i].baseIndex = 0;
 						else
-							igesEntities[i].levelID = layers.IndexOf(layers[igesEntities[i].layerName]);
+							igesEntities[i].baseIndex = layers.IndexOf(layers[igesEntities[i].suffix]);
 					}
 
 					// Building of the parameter string
 					foreach (entity ent in igesEntities)
-						ent.BuildParameterString(blockNamesToDEIds);
+						ent.WriteFlagEntry(blockNamesToDEIds);
 
 					// The counter restarts at 1 for a second numbering pass in list order. The
 					// list must not be reordered or extended after this.
 					dataII = 1; // current index - this is progressive
 					foreach (entity igsEntity in igesEntities)
-						igsEntity.CalculateParameterLineCount(ref dataII);
+						igsEntity.AssignStartIndex(ref dataII);
 
 				}
 
@@ -361,7 +361,7 @@ namespace devDept.Eyeshot.Translators
 				Environment.GetAssembly(out _, out _, out _, out Version version, out _);
 				// Version Major.Minor.Build
 				string preprocessorVersion = version.Major + StringResolver.GetString(-436497163) + version.Minor + StringResolver.GetString(-436497163) + version.Build;
-				igesWriter.WriteIges(igesEntities, FileName, author, organization, originatingSystem, preprocessorVersion, this.units, maxDeltaCoordinates);
+				igesWriter.WriteReport(igesEntities, FileName, author, organization, originatingSystem, preprocessorVersion, this.units, maxDeltaCoordinates);
 
 				UpdateProgressTo100(WritingText, backgroundWorker);
 
@@ -398,12 +398,12 @@ namespace devDept.Eyeshot.Translators
 			return max;
 		}
 
-		private void IgesWriterProgressChanged(object sender, ProgressChangedEventArgs e)
+		private void IgesWriterProgressChanged(object sender, WorkUnit.ProgressChangedEventArgs e)
 		{
 			// Cancellation is passed to the writer through its Cancel flag rather than by throwing
 			// here.
-			if (!UpdateProgressAndCheckCancelled(e.ProgressPercentage, 100, WritingText, worker, doWorkEventArgs))
-				igesWriter.Cancel = true;
+			if (!UpdateProgressAndCheckCancelled(e.Progress, 100, WritingText, worker, doWorkEventArgs))
+				igesWriter.AbortRequested = true;
 		}
 
 		/// <summary>
