@@ -54,6 +54,18 @@ namespace devDept.Eyeshot
         {
         }
 
+        /// <summary>
+        /// A material of the analysis: its name, color and mechanical values.
+        /// </summary>
+        public Material(string name, Color diffuse, double young, double poisson, double yield, double density, double coeffOfThermExp) : this(name, diffuse)
+        {
+            Young = young;
+            Poisson = poisson;
+            YieldStrength = yield;
+            Density = density;
+            CoeffOfThermalExp = coeffOfThermExp;
+        }
+
         public Material(string name, Color ambient, Color diffuse, Color specular, float shininess, float environment)
         {
             Name = name;

@@ -37,8 +37,8 @@ namespace devDept.Eyeshot.Translators
         {
             foreach (Material material in Materials)
             {
-                if (!environment.Materials2.Contains(material.Name))
-                    environment.Materials2.Add(material);
+                if (!environment.GetMaterials().Contains(material.Name))
+                    environment.GetMaterials().Add(material);
             }
         }
 
