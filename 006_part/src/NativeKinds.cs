@@ -8,3 +8,4 @@ internal sealed class QeElement { }
 internal sealed class RowSource { }
 internal sealed class ReportSection { }
 internal sealed class TextRun { }
+internal sealed class ImageBuffer { }
