@@ -43,4 +43,29 @@ internal static class CharUtil
         reader.Seek(start);
         return found;
     }
+
+    /// <summary>
+    /// Reads the rest of the line after the reader's current byte: it moves on byte by byte
+    /// (CanSeek moves to the next byte, ReadByte gives the current one) up to a carriage return or
+    /// line feed, and returns the bytes before it as text. A line feed right after a carriage
+    /// return is taken too.
+    /// </summary>
+    public static string uwq(IStreamReader reader)
+    {
+        var text = new System.Text.StringBuilder();
+        while (reader.CanSeek())
+        {
+            byte b = reader.ReadByte();
+            if (b == 10)
+                break;
+            if (b == 13)
+            {
+                if (reader.PeekByte() == 10)
+                    reader.CanSeek();
+                break;
+            }
+            text.Append((char)b);
+        }
+        return text.ToString();
+    }
 }
