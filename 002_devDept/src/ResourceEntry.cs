@@ -44,10 +44,10 @@ internal sealed class ResourceEntry
 	}
 
 	/// <summary>
-	/// Calls kja on the owner, which the constructor ensures is never null.
+	/// Calls GetDictionary on the owner, which the constructor ensures is never null.
 	/// </summary>
 	public override string ToString()
 	{
-		return string.Format("Titleblock {0}, Type DWG {1}", GetName(), GetOwner().kja());
+		return string.Format("Titleblock {0}, Type DWG {1}", GetName(), GetOwner().GetDictionary());
 	}
 }
