@@ -164,7 +164,7 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>Gets the supported units for the WriteOBJ.</summary>
-		public static new supportedLinearUnitsType SupportedLinearUnitsType { get { return supportedLinearUnitsType.Unitless | supportedLinearUnitsType.Inches | supportedLinearUnitsType.Feet | supportedLinearUnitsType.Miles | supportedLinearUnitsType.Millimeters | supportedLinearUnitsType.Centimeters | supportedLinearUnitsType.Meters | supportedLinearUnitsType.Kilometers | supportedLinearUnitsType.Microinches | supportedLinearUnitsType.Mils | supportedLinearUnitsType.Yards | supportedLinearUnitsType.Angstroms | supportedLinearUnitsType.Nanometers | supportedLinearUnitsType.Microns | supportedLinearUnitsType.Decimeters | supportedLinearUnitsType.Decameters | supportedLinearUnitsType.Hectometers | supportedLinearUnitsType.Gigameters | supportedLinearUnitsType.AstronomicalUnits | supportedLinearUnitsType.LightYears | supportedLinearUnitsType.Parsecs; } }
+		public static new supportedLinearUnitsType SupportedLinearUnitsType { get { return supportedLinearUnitsType.Unitless | supportedLinearUnitsType.Inches | supportedLinearUnitsType.Feet | supportedLinearUnitsType.Miles | supportedLinearUnitsType.Millimeters | supportedLinearUnitsType.Centimeters | supportedLinearUnitsType.Meters | supportedLinearUnitsType.Kilometers | supportedLinearUnitsType.Microinches | supportedLinearUnitsType.Mils | supportedLinearUnitsType.Yards | supportedLinearUnitsType.Angstroms | supportedLinearUnitsType.Nanometers | supportedLinearUnitsType.Microns | supportedLinearUnitsType.Decimeters | supportedLinearUnitsType.Decameters | supportedLinearUnitsType.Hectometers | supportedLinearUnitsType.Gigameters | supportedLinearUnitsType.Astronomical | supportedLinearUnitsType.LightYears | supportedLinearUnitsType.Parsecs; } }
 
         private void AddMaterials(IDictionary<string, Material> matDict)
         {
@@ -279,7 +279,7 @@ namespace devDept.Eyeshot.Translators
                                         me.Regen(Deviation);
                                 }
 
-                                ent.ToOBJ(ref count, objStreamWriter, ref indicesOffset, ref normalsOffset, ref textureOffset, mtllibStreamWriter, layers, outputPath, materials, Deviation, Angle, blocks, (rb != null) ? rb.Units : units);
+                                ent.ExportObj(ref count, objStreamWriter, ref indicesOffset, ref normalsOffset, ref textureOffset, mtllibStreamWriter, layers, outputPath, materials, Deviation, Angle, blocks, (rb != null) ? rb.Units : units);
                                 count++;
                             }
                         }
