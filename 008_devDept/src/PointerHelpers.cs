@@ -11,7 +11,7 @@ internal sealed class PointerHelpers
         return (TCAST[])(object)source;
     }
 
-    [Tag("SharpDX.ModuleInit")]
+    [SharpDX.Tag("SharpDX.ModuleInit")]
     public static void Initialize()
     {
     }
