@@ -36,18 +36,6 @@ internal struct PixelPair
 
 	public int Y;
 }
-internal struct RecordBounds
-{
-	public int Left;
-
-	public int Top;
-
-	public int Right;
-
-	public int Bottom;
-
-	public BoundsRecord Record;
-}
 /// <summary>
 /// Values start at 1, so a zero-initialized field matches no named member.
 /// </summary>
@@ -75,19 +63,6 @@ internal enum LineCapStyle
 	Round,
 
 	ProjectingSquare
-}
-[ProxyType(typeof(DelegateMarshaller))]
-internal interface IStreamTransform : IComCallback, IDisposable
-{
-	/// <summary>
-	/// The returned stream stands in for the one passed, for the given mode and name.
-	/// </summary>
-	System.IO.Stream Transform(StreamMode mode, string name, System.IO.Stream stream);
-
-	/// <summary>
-	/// Receives a stream so that work on it can be completed.
-	/// </summary>
-	void Finish(System.IO.Stream stream);
 }
 /// <summary>
 /// Members take 0 to 3 in declaration order, so inserting or reordering them changes stored values.
@@ -276,40 +251,6 @@ internal enum DistortionMode : byte
 
 	ConstantSpacingFasterTiling
 }
-internal struct ResourceRefs
-{
-	public RawBool Primary;
-
-	public RawBool Secondary;
-
-	public RawBool Tertiary;
-
-	public MapRef Map;
-
-	public ViewInfo Reference;
-
-	public RawBool Source;
-
-	public RawBool Target;
-
-	public RawBool Extra;
-}
-internal struct GlyphMetrics2
-{
-	public int Index;
-
-	public int Width;
-
-	public int Height;
-
-	public long Offset;
-
-	public long Length;
-
-	public DataBlob Data;
-
-	public int Flags;
-}
 /// <summary>
 /// Explicit layout: every field sits at a fixed byte offset, so members at the same offset share
 /// storage and writing one overwrites the others.
@@ -441,31 +382,6 @@ internal enum CompressionMethod : byte
 {
 	DeflateWithSlidingWindow
 }
-internal interface IReader
-{
-	ComponentTypes ReadHeader();
-
-	bool ReadFlag();
-
-	decimal ReadDecimal();
-
-	BlockData ReadBlock();
-
-	/// <summary>
-	/// Returns an index and reports the consumed length through the out parameter.
-	/// </summary>
-	int ReadIndex(ByteReader reader, out int length);
-
-	bool TryReadName(int index, out string name);
-
-	WeightedItem ReadEntry(int index);
-
-	Catalog ReadTable();
-
-	bool TryReadList(int index, out IReadOnlyList<ContentElement> items);
-
-	bool TryReadRange(int index, out IReadOnlyList<ContentElement> items);
-}
 internal interface IWriter
 {
 	void WriteItem(Expression2 item, System.IO.Stream stream);
@@ -505,29 +421,6 @@ internal struct ImageRef
 	public Brush2 Brush;
 
 	public int Flags;
-}
-/// <summary>
-/// Handle, Pointer and Address alias the same pointer-sized slot at offset 4, so they always read
-/// the same value.
-/// </summary>
-[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit)]
-internal struct NativeUnion
-{
-	/// <summary>
-	/// Value starts at offset 0 while the pointer slot starts at 4, so any Value wider than four
-	/// bytes overlaps the pointer.
-	/// </summary>
-	[System.Runtime.InteropServices.FieldOffset(0)]
-	public NativeValue Value;
-
-	[System.Runtime.InteropServices.FieldOffset(4)]
-	public IntPtr Handle;
-
-	[System.Runtime.InteropServices.FieldOffset(4)]
-	public IntPtr Pointer;
-
-	[System.Runtime.InteropServices.FieldOffset(4)]
-	public IntPtr Address;
 }
 internal struct NativeHandleRef
 {
