@@ -56,7 +56,7 @@ namespace devDept.Eyeshot.Translators
 		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			var dummy = true;
-			EncryptionHelper.CheckLicense(LocalPassKey.Get(), nameof(ReadSTL), new object[] { dummy });
+			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), nameof(ReadSTL), new object[] { dummy });
 
 			ReadData(worker, doWorkEventArgs);
 
@@ -247,7 +247,7 @@ namespace devDept.Eyeshot.Translators
 		{
 			if (compact)
 			{
-				Utility.TrianglesToIndexedTriangles(triangles, out var vertices, out var indexTriangles, meshType);
+				UtilityEx.BuildCleanTriangles(triangles, out var vertices, out var indexTriangles, meshType);
 				currentMesh.Vertices = vertices;
 				currentMesh.Triangles = indexTriangles;
 			}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
@@ -18,12 +19,15 @@ namespace devDept.Eyeshot.Translators
 		{
 			WriteParams = writeParams;
 			this.stream = stream;
+			selectedOnly = writeParams.SelectedOnly;
 		}
 
 		protected WriteFileAsync(WriteParams writeParams, string filePath)
 		{
 			WriteParams = writeParams;
 			this.filePath = filePath;
+			selectedOnly = writeParams.SelectedOnly;
+			writeFileCloseStream = true;
 		}
 
 		protected WriteFileAsync(IList<Entity> entList, IEnumerable<Layer> layerList, IDictionary<string, Block> blockDict, Stream stream)
@@ -85,6 +89,79 @@ namespace devDept.Eyeshot.Translators
 		public string WritingText { get; set; }
 
 		/// <summary>
+		/// True to write only the selected entities.
+		/// </summary>
+		protected bool selectedOnly;
+
+		/// <summary>
+		/// True when the writer opened the file itself (no stream was given), so it closes what it opened.
+		/// </summary>
+		protected bool writeFileCloseStream;
+
+		/// <summary>
+		/// The writer the subclass writes through; flushed (and closed with its file) by <see cref="CloseStream"/>.
+		/// </summary>
+		private IDisposable writer;
+
+		/// <summary>
+		/// Gets the blocks the written entities reference.
+		/// </summary>
+		protected BlockKeyedCollection blocks
+		{
+			get { return WriteParams.Blocks; }
+		}
+
+		/// <summary>
+		/// Gets the layers of the written entities.
+		/// </summary>
+		protected LayerKeyedCollection layers
+		{
+			get { return WriteParams.Layers; }
+		}
+
+		/// <summary>
+		/// Gets or sets the chordal deviation used to tessellate the entities written as triangles.
+		/// </summary>
+		public double Deviation { get; set; } = 0.1;
+
+		/// <summary>
+		/// Gets or sets the angular tolerance, in radians, used to tessellate the entities written as triangles.
+		/// </summary>
+		public double Angle { get; set; } = Math.PI / 6;
+
+		/// <summary>
+		/// Takes the settings of <see cref="WriteParams"/>; the constructors that take them call it.
+		/// </summary>
+		protected virtual void Initialize()
+		{
+			selectedOnly = WriteParams.SelectedOnly;
+		}
+
+		/// <summary>
+		/// Registers the writer the subclass writes through, so that <see cref="CloseStream"/> flushes it.
+		/// </summary>
+		protected void SetWriter(IDisposable writer)
+		{
+			this.writer = writer;
+		}
+
+		/// <summary>
+		/// Tells whether the entity is shown: visible itself and on a visible layer (an entity whose
+		/// layer is not in <see cref="layers"/> counts as shown). <paramref name="layer"/> is its layer, when found.
+		/// </summary>
+		protected bool IsVisible(Entity entity, out Layer layer)
+		{
+			layer = null;
+			if (!entity.Visible)
+				return false;
+
+			if (layers != null && entity.LayerName != null && layers.TryGetValue(entity.LayerName, out layer))
+				return layer.Visible;
+
+			return true;
+		}
+
+		/// <summary>
 		/// Takes the layers of the obsolete constructors.
 		/// </summary>
 		protected virtual void InitLayers(LayerKeyedCollection layerCollection)
@@ -98,7 +175,7 @@ namespace devDept.Eyeshot.Translators
 		/// </summary>
 		protected IList<Entity> GetEntities()
 		{
-			if (!WriteParams.SelectedOnly)
+			if (!selectedOnly)
 				return WriteParams.Entities;
 
 			List<Entity> selected = new List<Entity>();
@@ -109,16 +186,23 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
-		/// Flushes and closes the stream written, whether given or opened by the subclass.
+		/// Flushes the writer registered with <see cref="SetWriter"/> and the stream written; what the writer
+		/// opened itself (a file) is closed, a stream the caller gave stays open.
 		/// </summary>
 		protected void CloseStream()
 		{
+			if (writer is TextWriter textWriter)
+				textWriter.Flush();
+			else if (writer is BinaryWriter binaryWriter)
+				binaryWriter.Flush();
+
 			if (stream != null)
-			{
 				stream.Flush();
-				stream.Dispose();
-				stream = null;
-			}
+
+			if (writeFileCloseStream && writer != null)
+				writer.Dispose();
+
+			writer = null;
 		}
 
 		protected void UpdateProgressTo100(string text, BackgroundWorker worker)

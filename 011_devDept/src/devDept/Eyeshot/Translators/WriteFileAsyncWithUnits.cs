@@ -31,8 +31,42 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
+		/// The units the file is written in.
+		/// </summary>
+		protected linearUnitsType units;
+
+		/// <summary>
+		/// The header of the file: who wrote it, for which organization, with which system.
+		/// </summary>
+		protected string author = string.Empty;
+
+		protected string organization = string.Empty;
+
+		protected string originatingSystem = string.Empty;
+
+		/// <summary>
 		/// Gets or sets the units the file is written in.
 		/// </summary>
-		public linearUnitsType Units { get; set; }
+		public linearUnitsType Units
+		{
+			get { return units; }
+			set { units = value; }
+		}
+
+		/// <summary>
+		/// Takes the units and the header of <see cref="WriteParamsWithUnits"/>, when the parameters carry them.
+		/// </summary>
+		protected override void Initialize()
+		{
+			base.Initialize();
+
+			if (WriteParams is WriteParamsWithUnits withUnits)
+			{
+				units = withUnits.Units;
+				author = withUnits.Author;
+				organization = withUnits.Organization;
+				originatingSystem = withUnits.OriginatingSystem;
+			}
+		}
 	}
 }

@@ -124,7 +124,7 @@ namespace devDept.Eyeshot.Translators
 
         public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
-            ResourceHelper.GetDispatcher().Invoke(ResourceHelper.GetResourceStream(), "0>bQ@a2Z)Z", new object[] { (byte)4, this, true });
+            EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "0>bQ@a2Z)Z", new object[] { (byte)4, this, true });
 
             WriteBulkData(worker, doWorkEventArgs);
         }

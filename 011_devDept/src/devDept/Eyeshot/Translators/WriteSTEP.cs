@@ -233,7 +233,7 @@ namespace devDept.Eyeshot.Translators
 		/// <param name="worker">A reference to a backgroundworker for asyncronous operation.</param>
 		/// <param name="doWorkEventArgs">A reference to a doWorkEventArgs for asyncronous operation.</param>
         public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
-		{ ResourceHelper.GetInstance().Verify(ResourceHelper.GetResourceStream(), "0>bQ@a2Z)Z", new object[] { (byte)3, this, true });
+		{ EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "0>bQ@a2Z)Z", new object[] { (byte)3, this, true });
 			// Units are checked before any stream is opened, so an unsupported unit throws without
 			// creating or truncating the output file.
 			if (SupportedLinearUnitsType.HasFlag(Utility.GetSupportedLinearUnits(units)) == false)

@@ -263,7 +263,7 @@ namespace devDept.Eyeshot.Translators
 		/// <param name="worker">A reference to a backgroundworker for asyncronous operation.</param>
 		/// <param name="doWorkEventArgs">A reference to a doWorkEventArgs for asyncronous operation.</param>
         public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
-		{ ResourceHelper.GetInstance().Verify(ResourceHelper.GetResourceStream(), "/&K-<a2Z)U", new object[] { true }); try {
+		{ EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "/&K-<a2Z)U", new object[] { true }); try {
 			// Every exception from either path is logged and rethrown as EyeshotException, and the
 			// stream is closed in all cases.
 			if (ascii)

@@ -9,8 +9,14 @@ namespace devDept.Eyeshot.Translators
 {
 	public class WriteParamsWithMaterials : WriteParamsWithUnits
 	{
-        public WriteParamsWithMaterials(Environment env, bool selectedOnly = false) : this(layers: env.Layers, blocks: env.Blocks, materials: env.Materials2, units: env.GetLinearUnits(), selectedOnly: selectedOnly)
+        public WriteParamsWithMaterials(Environment env, bool selectedOnly = false) : this(layers: env.Layers, blocks: env.Blocks, materials: env.Materials, units: env.CurrentBlock.Units, selectedOnly: selectedOnly)
         { }
+
+        public WriteParamsWithMaterials(Document document, bool selectedOnly = false, bool openBlockOnly = false) : base(document, selectedOnly, openBlockOnly)
+        {
+            if (document is DesignDocument designDocument)
+                Materials = designDocument.Materials;
+        }
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
         MaterialKeyedCollection __materials = new MaterialKeyedCollection();
