@@ -54,6 +54,19 @@ namespace devDept.Eyeshot
         {
         }
 
+        /// <summary>
+        /// A structural material of the given color: Young modulus, Poisson ratio, yield strength, density and
+        /// coefficient of thermal expansion.
+        /// </summary>
+        public Material(string name, Color color, double young, double poisson, double yieldStrength, double density, double coeffOfThermalExp) : this(name, color)
+        {
+            Young = young;
+            Poisson = poisson;
+            YieldStrength = yieldStrength;
+            Density = density;
+            CoeffOfThermalExp = coeffOfThermalExp;
+        }
+
         public Material(string name, Color ambient, Color diffuse, Color specular, float shininess, float environment)
         {
             Name = name;

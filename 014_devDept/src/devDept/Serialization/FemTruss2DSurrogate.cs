@@ -5,7 +5,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Fem;
 namespace devDept.Serialization
 {
-    public class FemTruss2DSurrogate:FemElement2DSurrogate
+    public class FemTruss2DSurrogate:FemElementSurrogate
     {
 
         private double m_secArea;
@@ -27,7 +27,7 @@ namespace devDept.Serialization
             }
         }
 
-        public FemTruss2DSurrogate(Truss2D truss2D):base(truss2D)
+        public FemTruss2DSurrogate(Truss truss2D):base(truss2D)
         {
         }
 
@@ -35,7 +35,7 @@ namespace devDept.Serialization
         {
             // Only Connection[0] and Connection[1] are used, so Connection needs at least two
             // entries. Section area is a constructor argument.
-            Truss2D truss2D = new Truss2D(Connection[0], Connection[1], Material, SecArea);
+            Truss truss2D = new Truss(Connection[0], Connection[1], Material, SecArea);
             CopyDataToObject(truss2D);
             return truss2D;
 
@@ -43,7 +43,7 @@ namespace devDept.Serialization
 
         protected override void CopyDataFromObject(Element element)
         {
-            Truss2D truss2D = element as Truss2D;
+            Truss truss2D = element as Truss;
             // The as-cast expects a Truss2D; any other element makes truss2D null here.
             SecArea = truss2D.secArea;
             base.CopyDataFromObject(element);

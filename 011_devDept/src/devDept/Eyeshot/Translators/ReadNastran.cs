@@ -50,7 +50,7 @@ namespace devDept.Eyeshot.Translators
 
 		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{ 
-			Mdt.AddData( MdtAdm.TublasData.CS(), 4, this, true );
+			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), nameof(ReadNastran), new object[] { 4, this, true });
 			DoWorkInternal( worker, doWorkEventArgs );
 		}
 

@@ -222,8 +222,8 @@ namespace devDept.Eyeshot.Translators
                         // Loads are collected here and written only after every mesh has been
                         // processed. This keeps them in a separate section at the end of the file,
                         // while still pointing at the global node id the node has at this moment.
-                        if (nod.Loaded)
-                            loads.Add($"{StringResources.GetString(923257476)}{counter}{StringResources.GetString(923257461)}{FormatNumber(nod.Load[0])}{Separator}{FormatNumber(nod.Load[1])}{Separator}{FormatNumber(nod.Load[2])}");
+                        if (nod.Force[0] != 0 || nod.Force[1] != 0 || nod.Force[2] != 0)
+                            loads.Add($"{StringResources.GetString(923257476)}{counter}{StringResources.GetString(923257461)}{FormatNumber(nod.Force[0])}{Separator}{FormatNumber(nod.Force[1])}{Separator}{FormatNumber(nod.Force[2])}");
 
                         counter++;
                     }

@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Translators
     /// <summary>
     /// ReadFileAsync supporting Materials.
     /// </summary>
-    public class ReadFileAsyncWithMaterials : ReadFileAsync
+    public abstract class ReadFileAsyncWithMaterials : ReadFileAsync
     {
         protected MaterialKeyedCollection materials;
 
@@ -37,8 +37,8 @@ namespace devDept.Eyeshot.Translators
         {
             foreach (Material material in Materials)
             {
-                if (!environment.Materials2.Contains(material.Name))
-                    environment.Materials2.Add(material);
+                if (!environment.Materials.Contains(material.Name))
+                    environment.Materials.Add(material);
             }
         }
 
