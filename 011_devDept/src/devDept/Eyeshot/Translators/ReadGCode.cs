@@ -591,7 +591,7 @@ namespace devDept.Eyeshot.Translators
 				if (direction < 0)
 					devDept.Geometry.Utility.Swap(ref startParam, ref endParam);
 
-				arc.Domain = new Interval(startParam, endParam);
+				arc.SetAngles(startParam, endParam);
 
 				// Reversing if needed.
 				if (direction < 0)
