@@ -10,14 +10,14 @@ internal sealed class BrepEntityRecord : Entity2 {
 	public int[] Indices;
 	public bool[] vertexIndexesFlip;
 
-	private PointCloud UmodelsTable;
+	private PointCloudRecord UmodelsTable;
 	private CompositeEntity UverticesArrays;
 	private FaceEntity2[][] modelVertices;
 	
 	public BrepEntityRecord(int blockIndex, int nEntityDataindex, int propertyListIndex, int blockForPropertyListIndex, bool fillMode, bool hidden, int geometryLayerIndex)
 		: base (blockIndex, nEntityDataindex, propertyListIndex, blockForPropertyListIndex, fillMode, hidden, geometryLayerIndex) {
 	}
-	public BrepEntityRecord(PointCloud modelsTable, CompositeEntity verticesArrays, FaceEntity2[][] modelVertices, bool fillMode, string uniqueId, System.Drawing.Color color)
+	public BrepEntityRecord(PointCloudRecord modelsTable, CompositeEntity verticesArrays, FaceEntity2[][] modelVertices, bool fillMode, string uniqueId, System.Drawing.Color color)
 		: base (StringResources.GetString(923233388), fillMode, uniqueId, color) {
 		this.UmodelsTable = modelsTable;
 		this.UverticesArrays = verticesArrays;

@@ -7,11 +7,11 @@ using devDept.Geometry;
 /// A point cloud is written as a count followed by x,y,z triples in a comma-separated record ending
 /// with ';'.
 /// </summary>
-internal sealed class PointCloud : Entity2
+internal sealed class PointCloudRecord : Entity2
 {
     public Point3D[] points;
 
-    public PointCloud(Point3D[] a, string b)
+    public PointCloudRecord(Point3D[] a, string b)
       : base(StringResources.GetString(923234295), visible: false, b, Color.Black)
     {
         this.points = a;
@@ -20,7 +20,7 @@ internal sealed class PointCloud : Entity2
         this.tag = (short) 1;
     }
 
-    public PointCloud(int a, int b)
+    public PointCloudRecord(int a, int b)
       : base(a, 0, 0, 0, true, false, b)
     {
     }

@@ -516,7 +516,7 @@ internal sealed class DrawingFileReader:LoaderBase {
                                   entity=new RecordParser(sequenceNumber,color,level,transformIndex,false,visible,form);
                                 break;
                             case 502:
-                                  entity=new PointCloud(sequenceNumber,form);
+                                  entity=new PointCloudRecord(sequenceNumber,form);
                                 break;
                             case 504:
                                   entity=new CompositeEntity(sequenceNumber,form);

@@ -43,7 +43,7 @@ namespace devDept
 		/// Last percentage sent to the worker; -1 before the first one, so the first report is always sent.
 		/// </summary>
 		private int lastProgress = -1;
-		private readonly StringBuilder log = new StringBuilder();
+		protected readonly StringBuilder log = new StringBuilder();
 
 		/// <summary>
 		/// Gets or sets the time the last run took, in milliseconds.

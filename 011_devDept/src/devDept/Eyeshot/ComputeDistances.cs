@@ -175,7 +175,8 @@ namespace devDept.Eyeshot
 					// surface is always evaluated, because result[i] starts at double.MaxValue.
 					if (sortedDistances[h] <= result[i] + delta)
 					{
-						cs[correspondingIndexes[h]].ClosestPointTo(p, out Point3D final);
+						cs[correspondingIndexes[h]].ClosestPointTo(p, out double u, out double v);
+						Point3D final = cs[correspondingIndexes[h]].PointAt(u, v);
 						currDistance = Point3D.Distance(p, final);
 
 						if (currDistance < result[i])

@@ -69,7 +69,7 @@ namespace devDept.Eyeshot
 						if (srf.BoxMin != null)
 							b = new Point3D[] { srf.BoxMin, srf.BoxMax };
 						else
-							b = srf.EstimateBoundingBox();
+							b = srf.EstimateBoundingBox(null, null);
 						bBoxes.AddRange(b);
 					}
 				}

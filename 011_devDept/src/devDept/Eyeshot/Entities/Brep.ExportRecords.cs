@@ -67,16 +67,16 @@ namespace devDept.Eyeshot.Entities
 
         internal override Entity2[] CreateEntities()
         {
-            PointCloud aiBrep;
+            PointCloudRecord aiBrep;
             CompositeEntity aiEdges;
             FaceEntity2[][] aiFaces;
             SplitEntityParts(out aiBrep, out aiEdges, out aiFaces);
             return new Entity2[] { new BrepEntityRecord(aiBrep, aiEdges, aiFaces, ColorMethod == colorMethodType.byEntity, LayerName, Color) };
         }
 
-        private void SplitEntityParts(out PointCloud aiBrep, out CompositeEntity aiEdges, out FaceEntity2[][] analyticFaces)
+        private void SplitEntityParts(out PointCloudRecord aiBrep, out CompositeEntity aiEdges, out FaceEntity2[][] analyticFaces)
         {
-            aiBrep = new PointCloud(Vertices, LayerName);
+            aiBrep = new PointCloudRecord(Vertices, LayerName);
 
             aiEdges = CreateEdgeBlock();
 

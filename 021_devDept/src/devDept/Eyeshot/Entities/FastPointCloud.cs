@@ -27,5 +27,14 @@ namespace devDept.Eyeshot.Entities
         {
             return new FastPointCloud(this);
         }
+
+        /// <summary>The same points as a <see cref="PointCloud"/>, one <see cref="devDept.Geometry.Point3D"/> for each coordinate triple.</summary>
+        public PointCloud ConvertToPointCloud()
+        {
+            var points = new devDept.Geometry.Point3D[PointArray.Length / 3];
+            for (int i = 0; i < points.Length; i++)
+                points[i] = new devDept.Geometry.Point3D(PointArray[3 * i], PointArray[3 * i + 1], PointArray[3 * i + 2]);
+            return new PointCloud(points);
+        }
     }
 }
