@@ -236,6 +236,28 @@ namespace devDept.Geometry
 			return 0;
 		}
 
+		/// <summary>
+		/// Ratio of the linear tolerance to the size (diagonal) it is taken from, when a control net is
+		/// tested for edges shrunk to a point.
+		/// </summary>
+		internal const double MinDiagonalToGridSizeRatio = TOL6;
+
+		/// <summary>The box of the Euclidean points of the first la by lb control points of a surface net.</summary>
+		internal static void GetPointExtents(Point4D[,] net, int la, int lb, out Point3D min, out Point3D max)
+		{
+			min = new Point3D(double.MaxValue, double.MaxValue, double.MaxValue);
+			max = new Point3D(double.MinValue, double.MinValue, double.MinValue);
+			for (int i = 0; i < la; i++)
+			{
+				for (int j = 0; j < lb; j++)
+				{
+					Point3D p = net[i, j].Euclid;
+					min.X = Math.Min(min.X, p.X); min.Y = Math.Min(min.Y, p.Y); min.Z = Math.Min(min.Z, p.Z);
+					max.X = Math.Max(max.X, p.X); max.Y = Math.Max(max.Y, p.Y); max.Z = Math.Max(max.Z, p.Z);
+				}
+			}
+		}
+
 		/// <summary>Parses an IGES number, whose exponent may be written with D.</summary>
 		public static double DoubleParseIges(string s)
 		{

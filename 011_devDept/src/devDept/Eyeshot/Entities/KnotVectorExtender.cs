@@ -1,4 +1,5 @@
 using System;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot.Entities
 {
@@ -9,6 +10,24 @@ namespace devDept.Eyeshot.Entities
 	/// </summary>
 	internal static partial class KnotVectorExtender
 	{
+		/// <summary>
+		/// The number of control points along one direction of a surface net: along the second
+		/// index when alongSecond, else along the first.
+		/// </summary>
+		internal static int Num(Point4D[,] net, bool alongSecond)
+		{
+			return net.GetLength(alongSecond ? 1 : 0);
+		}
+
+		/// <summary>
+		/// The i-th control point of row n of a surface net, the row running along the second index
+		/// (net[n, i]) when alongSecond, else along the first (net[i, n]).
+		/// </summary>
+		internal static Point4D Get(Point4D[,] net, int i, int n, bool alongSecond)
+		{
+			return alongSecond ? net[n, i] : net[i, n];
+		}
+
 		/// <summary>
 		/// The span index of u, for n the index of the last control point and p the degree
 		/// (A2.1). The end of the domain falls in the last non-empty span.
