@@ -33,8 +33,8 @@ internal sealed class MateGraph
 
     internal void IndexMate(Mate mate)
     {
-        BlockReference b1 = mate.mcs1.Component;
-        BlockReference b2 = mate.mcs2.Component;
+        BlockReference b1 = mate.Data1.Component;
+        BlockReference b2 = mate.Data2.Component;
 
         if (!MatesByComponent.ContainsKey(b1))
         {
@@ -74,13 +74,13 @@ internal sealed class MateGraph
         {
             BlockReference n;
 
-            if (mbr == blockMatesRec.ElementAt(i).mcs2.Component)
+            if (mbr == blockMatesRec.ElementAt(i).Data2.Component)
             {
-                n = blockMatesRec.ElementAt(i).mcs1.Component;
+                n = blockMatesRec.ElementAt(i).Data1.Component;
             }
             else
             {
-                n = blockMatesRec.ElementAt(i).mcs2.Component;
+                n = blockMatesRec.ElementAt(i).Data2.Component;
             }
 
             Mate m = blockMatesRec.ElementAt(i);

@@ -49,7 +49,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -59,7 +59,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -69,7 +69,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -85,7 +85,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -95,7 +95,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -105,7 +105,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -120,7 +120,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -130,7 +130,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -140,7 +140,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }
@@ -155,7 +155,7 @@ namespace devDept.Geometry.ConstraintSolver
                                 ExpVector v1 = Component1.GetTransformationVariables().Transform(data1.AxisZ);
                                 ExpVector v2 = Component2.GetTransformationVariables().Transform(data2.AxisZ);
 
-                                Equations.Add(ExpVector.Dot(v1, v2));
+                                ScalarEquations.Add(ExpVector.Dot(v1, v2));
 
                                 break;
                             }

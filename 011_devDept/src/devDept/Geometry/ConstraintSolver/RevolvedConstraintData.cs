@@ -2,6 +2,7 @@
 
 using devDept.Geometry.ConstraintSolver;
 using devDept.Serialization;
+using devDept.Eyeshot.Entities;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
@@ -14,7 +15,7 @@ namespace devDept.Geometry.ConstraintSolver
 	{
 		public devDept.Eyeshot.Entities.Curve Generatrix;
 
-		public RevolvedConstraintData(Geometry.ConstraintSolver.RevolvedSurf rev, bool sense, Stack<Eyeshot.Entities.BlockReference> parents) :
+		public RevolvedConstraintData(RevolvedSurf rev, bool sense, Stack<Eyeshot.Entities.BlockReference> parents) :
 			base(new PlanarSurf(rev.Plane), sense, parents)
 		{
 			// The profile curve is saved in NURBS form; only the revolved surface's plane goes to
