@@ -89,9 +89,11 @@ namespace devDept.Serialization
         }
     }
 
-    /// <summary>A cylindrical face's copy.</summary>
-    internal class CylindricalConstraintDataSurrogate : PlanarConstraintDataSurrogate
+    /// <summary>A cylindrical face's copy: also its axis.</summary>
+    internal class CylindricalConstraintDataSurrogate : ConstraintDataSurrogate
     {
+        public Vector3D AxisZ;
+
         public CylindricalConstraintDataSurrogate(CylindricalConstraintData data) : base(data)
         {
         }
@@ -100,11 +102,19 @@ namespace devDept.Serialization
         {
             return new CylindricalConstraintData(this);
         }
+
+        protected override void CopyDataFromObject(ConstraintData data)
+        {
+            base.CopyDataFromObject(data);
+            AxisZ = ((CylindricalConstraintData)data).AxisZ;
+        }
     }
 
-    /// <summary>A toroidal face's copy.</summary>
-    internal class ToroidalConstraintDataSurrogate : PlanarConstraintDataSurrogate
+    /// <summary>A toroidal face's copy: also its axis.</summary>
+    internal class ToroidalConstraintDataSurrogate : ConstraintDataSurrogate
     {
+        public Vector3D AxisZ;
+
         public ToroidalConstraintDataSurrogate(ToroidalConstraintData data) : base(data)
         {
         }
@@ -112,6 +122,12 @@ namespace devDept.Serialization
         protected override ConstraintData ConvertToObject()
         {
             return new ToroidalConstraintData(this);
+        }
+
+        protected override void CopyDataFromObject(ConstraintData data)
+        {
+            base.CopyDataFromObject(data);
+            AxisZ = ((ToroidalConstraintData)data).AxisZ;
         }
     }
 }
