@@ -31,4 +31,6 @@ internal sealed class EventLogger
 	internal object Fire(Stream source, string key, object[] args) => Invoke(source, key, args);
 
 	internal object aifq(Stream source, string key, object[] args) => Invoke(source, key, args);
+
+	internal object aibv(Stream source, string key, object[] args) => Invoke(source, key, args);
 }

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using devDept;
 using devDept.Diagnostic;
 using devDept.Eyeshot;
+using LicenseManager = devDept.LicenseManager;
 
 
 internal static class PlatformMethods
@@ -77,7 +78,7 @@ internal static class PlatformMethods
     internal static bool ValidateFlag(bool flag, out bool result)
     {
         object[] args = new object[2] { flag, false };
-        CngKeyHost host = EventLogger.dje_zEXQB9YZ8RLWFTZRQKG38UE6ZDWGBHHPWNJEN3JA7KGJ9BCF98AP7E26RQZSA_ejd();
+        EventLogger host = EventLogger.dje_zEXQB9YZ8RLWFTZRQKG38UE6ZDWGBHHPWNJEN3JA7KGJ9BCF98AP7E26RQZSA_ejd();
         Stream stream = EventLogger.yxr();
         try
         {

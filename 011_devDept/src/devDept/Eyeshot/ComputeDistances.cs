@@ -27,7 +27,7 @@ namespace devDept.Eyeshot
 		/// </summary>
 		ComputeDistances()
 		{
-			RuntimeHelper.RequireLicense((byte)3, this);
+			PlatformMethods.RequireLicense((byte)3, this);
 		}
 		/// <summary>Initializes a new instance of the Eyeshot.ComputeDistances class.</summary>
 		/// <returns>An instance of the Eyeshot.ComputeDistances class.</returns>
