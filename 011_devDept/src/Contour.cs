@@ -294,7 +294,7 @@ internal sealed class Contour : ICloneable
 			num = 1u;
 			num2 = 0u;
 		}
-		while ((long)num < vertices.Count && Link2.CollectSegment(a, b, c, d, e, f, g, num2, num, h, i))
+		while ((long)num < vertices.Count && Link2.CollectIntersections(a, b, c, d, e, f, g, num2, num, h, i))
 		{
 			num2 = num;
 			num++;

@@ -730,6 +730,18 @@ internal sealed class AngleMath
 		}
 		return index + 1u;
 	}
+	/// <summary>
+	/// The index after index on the contour, wrapping past the last vertex to 0 whether the contour
+	/// is closed or not: the start of the segment that ends there.
+	/// </summary>
+	public static uint WrapIndex(uint index, Contour contour)
+	{
+		if (index == contour.VertexCount() - 1u)
+		{
+			return 0u;
+		}
+		return index + 1u;
+	}
 	public static uint PreviousIndex(uint index, Contour contour)
 	{
 		if (!contour.IsClosed() && index == 0u)

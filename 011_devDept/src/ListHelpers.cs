@@ -208,19 +208,19 @@ internal sealed class ListHelpers
     public static bool IsPairMarked(HashSet<Tuple<uint, uint>> pairs, List<Link2> links, uint index, Contour first_contour, Contour second_contour)
     {
         Link2 link = links[(int)index];
-        if (!pairs.Contains(new Tuple<uint, uint>(link.FirstIndex, link.SecondIndex)))
+        if (!pairs.Contains(new Tuple<uint, uint>(link.firstIndex, link.secondIndex)))
         {
             return false;
         }
         // A pair matches only when it is in the set and the link position equals the origin of the
         // segment on either contour. Both link indices are wrapped onto their contour first.
-        Vector2 first_origin = first_contour[AngleMath.WrapIndex(link.FirstIndex, first_contour)].GetOrigin();
-        if (Vector2.AreEqual(link.Position, first_origin))
+        Vector2 first_origin = first_contour[AngleMath.WrapIndex(link.firstIndex, first_contour)].GetOrigin();
+        if (Vector2.AreEqual(link.Point, first_origin))
         {
             return true;
         }
-        Vector2 second_origin = second_contour[AngleMath.WrapIndex(link.SecondIndex, second_contour)].GetOrigin();
-        return Vector2.AreEqual(link.Position, second_origin);
+        Vector2 second_origin = second_contour[AngleMath.WrapIndex(link.secondIndex, second_contour)].GetOrigin();
+        return Vector2.AreEqual(link.Point, second_origin);
     }
     // End of Methods find
 
