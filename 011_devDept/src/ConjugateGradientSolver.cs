@@ -1,6 +1,7 @@
 using devDept;
 using devDept.Geometry;
 using devDept.Graphics;
+using devDept.Eyeshot;
 using devDept.Serialization;
 using System;
 using System.Collections.Generic;
@@ -48,7 +49,7 @@ internal sealed class ConjugateGradientSolver
         double[] residual = new double[size];
         double[] direction = new double[size];
         double bestProgress = 0.0;
-        int cpuCount = devDept.Geometry.Utility.GetCpuCount(size, out int[] firstRows, out int[] lastRows);
+        int cpuCount = devDept.Geometry.UtilityEx.GetCpuCount(size, out int[] firstRows, out int[] lastRows);
         double[][] partials = new double[cpuCount][];
         for (int index = 0; index < partials.Length; ++index)
         {
@@ -120,7 +121,7 @@ internal sealed class ConjugateGradientSolver
             inverseDiagonal[index] = 1.0 / diagonal;
         }
         double bestProgress = 0.0;
-        int cpuCount = devDept.Geometry.Utility.GetCpuCount(size, out int[] firstRows, out int[] lastRows);
+        int cpuCount = devDept.Geometry.UtilityEx.GetCpuCount(size, out int[] firstRows, out int[] lastRows);
         double[][] partials = new double[cpuCount][];
         for (int index = 0; index < partials.Length; ++index)
         {

@@ -2,7 +2,7 @@ using System;
 using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Entities.Solid;
+using static devDept.Eyeshot.Entities.Solid;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,6 +1,7 @@
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using System;
+using System.Linq;
 
 /// <summary>
 /// Maps world coordinates onto an integer grid centred on zero, with the longest axis spanning
@@ -112,7 +113,7 @@ internal sealed class GridTransform
 	/// </summary>
 	public void ConvertSolidToGrid(Solid solidNew)
 	{
-		Solid.Portion[] portions = solidNew.Portions;
+		Solid.Portion[] portions = solidNew.Portions.ToArray();
 		foreach (Solid.Portion portion in portions)
 		{
 			Point3D[] vertices = portion.Vertices;
@@ -130,7 +131,7 @@ internal sealed class GridTransform
 
 	public void ConvertSolidToWorld(Solid solidNew)
 	{
-		Solid.Portion[] portions = solidNew.Portions;
+		Solid.Portion[] portions = solidNew.Portions.ToArray();
 		foreach (Solid.Portion portion in portions)
 		{
 			Point3D[] vertices = portion.Vertices;

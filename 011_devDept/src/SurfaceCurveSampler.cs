@@ -47,7 +47,7 @@ internal sealed class SurfaceCurveSampler
                 {
                     p = curve.Evaluate(t2);
                     _2Dpointlist.Add(p);
-                    _3Dpointlist.Add(surface.Evaluate(p));
+                    _3Dpointlist.Add(surface.PointAt(p.X, p.Y));
                 }
             }
             tt = nt;                
@@ -71,14 +71,14 @@ internal sealed class SurfaceCurveSampler
             _2Dpoints[1] = curve.Evaluate(curveDomain.Low + (1 * (curveDomain.High - curveDomain.Low)) / 4);
             _2Dpoints[2] = curve.Evaluate(curveDomain.Low + (2 * (curveDomain.High - curveDomain.Low)) / 4);
             _2Dpoints[3] = curve.Evaluate(curveDomain.Low + (3 * (curveDomain.High - curveDomain.Low)) / 4);
-            renderedVertices[0] = surface.Evaluate(_2Dpoints[0]);
-            renderedVertices[1] = surface.Evaluate(_2Dpoints[1]);
-            renderedVertices[2] = surface.Evaluate(_2Dpoints[2]);
-            renderedVertices[3] = surface.Evaluate(_2Dpoints[3]);
+            renderedVertices[0] = surface.PointAt(_2Dpoints[0].X, _2Dpoints[0].Y);
+            renderedVertices[1] = surface.PointAt(_2Dpoints[1].X, _2Dpoints[1].Y);
+            renderedVertices[2] = surface.PointAt(_2Dpoints[2].X, _2Dpoints[2].Y);
+            renderedVertices[3] = surface.PointAt(_2Dpoints[3].X, _2Dpoints[3].Y);
             if (closedLoop)
             {
                 _2Dpoints[4] = curve.Evaluate(curveDomain.High);
-                renderedVertices[4] = surface.Evaluate(_2Dpoints[4]);
+                renderedVertices[4] = surface.PointAt(_2Dpoints[4].X, _2Dpoints[4].Y);
             }
         }
         else if (_2Dpointlist.Count < 3 && (surface.DegreeU > 1 || surface.DegreeV > 1))
@@ -96,12 +96,12 @@ internal sealed class SurfaceCurveSampler
             }
             _2Dpoints[0] = curve.Evaluate(curveDomain.Low);
             _2Dpoints[1] = curve.Evaluate(curveDomain.Low + (1 * (curveDomain.High - curveDomain.Low)) / 2);
-            renderedVertices[0] = surface.Evaluate(_2Dpoints[0]);
-            renderedVertices[1] = surface.Evaluate(_2Dpoints[1]);
+            renderedVertices[0] = surface.PointAt(_2Dpoints[0].X, _2Dpoints[0].Y);
+            renderedVertices[1] = surface.PointAt(_2Dpoints[1].X, _2Dpoints[1].Y);
             if (closedLoop)
             {
                 _2Dpoints[2] = curve.Evaluate(curveDomain.High);
-                renderedVertices[2] = surface.Evaluate(_2Dpoints[2]);
+                renderedVertices[2] = surface.PointAt(_2Dpoints[2].X, _2Dpoints[2].Y);
             }
         }
         else
@@ -257,7 +257,7 @@ internal sealed class SurfaceCurveSampler
         if (newPoint.Y > surface.DomainV.High)
             newPoint.Y = surface.DomainV.High;
 
-        return surface.Evaluate(newPoint);
+        return surface.PointAt(newPoint.X, newPoint.Y);
     }
 
     public static List<ICurve> ClipIsocurve(PolyRegion2D trimRegion, Segment2D curve2D, ICurve iCurve, Surface surface, Comparison<Point2D> sweepLineComparison)
@@ -273,7 +273,7 @@ internal sealed class SurfaceCurveSampler
                 ICurve curveSubCurve;
                 // Pieces flagged as inside are cut from the 3D isocurve between the surface points
                 // of their ends; a piece that SubCurve cannot produce is dropped.
-                iCurve.SubCurve(surface.Evaluate(seg.Item1.P0), surface.Evaluate(seg.Item1.P1), out curveSubCurve);
+                iCurve.SubCurve(surface.PointAt(seg.Item1.P0.X, seg.Item1.P0.Y), surface.PointAt(seg.Item1.P1.X, seg.Item1.P1.Y), out curveSubCurve);
                 if (curveSubCurve != null)
                     iCurveList.Add(curveSubCurve);
             }

@@ -237,6 +237,16 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>
+		/// Makes endAngle follow startAngle counterclockwise: 2π is added until it is greater, so the
+		/// sweep endAngle - startAngle lies in (0, 2π]; equal angles give a whole turn.
+		/// </summary>
+		public static void FixEndAngle(double startAngle, ref double endAngle)
+		{
+			while (endAngle <= startAngle)
+				endAngle += 2 * Math.PI;
+		}
+
+		/// <summary>
 		/// Ratio of the linear tolerance to the size (diagonal) it is taken from, when a control net is
 		/// tested for edges shrunk to a point.
 		/// </summary>
