@@ -317,18 +317,6 @@ internal sealed class Placeholder
 {
 }
 
-internal sealed class FillPanel : ThemedUserControl
-{
-    public FillPanel() : base((LicenseItem)null)
-    {
-        Dock = DockStyle.Fill;
-    }
-
-    protected internal override void OnNotSupported()
-    {
-    }
-}
-
 internal sealed class DataElement
 {
     private int valueLength;

@@ -23,5 +23,15 @@ namespace devDept.Eyeshot
 			entity.ColorMethod = colorMethodType.byEntity;
 			Add(entity, layerName);
 		}
+
+		/// <summary>
+		/// Adds the entity with its own color, on the layer it names.
+		/// </summary>
+		public void Add(Entity entity, Color color)
+		{
+			entity.Color = color;
+			entity.ColorMethod = colorMethodType.byEntity;
+			Add(entity);
+		}
 	}
 }

@@ -73,6 +73,14 @@ namespace devDept.Eyeshot
 			return new Sheet(this, true);
 		}
 
+		/// <summary>
+		/// The sheet's serializable copy, which keeps the paper size and angle projection.
+		/// </summary>
+		public new virtual devDept.Serialization.SheetSurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.SheetSurrogate(this);
+		}
+
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
 			base.GetObjectData(info, context);
