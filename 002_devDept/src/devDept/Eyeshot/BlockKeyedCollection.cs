@@ -28,6 +28,34 @@ namespace devDept.Eyeshot {
         }
 
         // Summary:
+        //     Set while a reader moves many blocks in at once (TakeOffline .. BringOnline); a
+        //     reader that finds it set leaves bringing the collection back to the one that set it.
+        internal bool isOffline;
+
+        internal void TakeOffline()
+        {
+            isOffline = true;
+        }
+
+        // Summary:
+        //     Ends a bulk load; with regen set, the entities of every block are regenerated now.
+        internal void BringOnline(bool regen)
+        {
+            isOffline = false;
+            if (regen)
+                foreach (Block block in this.Items)
+                    block.Entities.Regen();
+        }
+
+        // Summary:
+        //     Puts block at index, its entities regenerated at once.
+        internal void Replace(int index, Block block, RegenOptions ro)
+        {
+            this[index] = block;
+            block.Entities.Regen();
+        }
+
+        // Summary:
         //     Removes all blocks and resets the root block name used for assembling.
         public override sealed void Clear()
         {

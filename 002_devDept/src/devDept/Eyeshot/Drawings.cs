@@ -11,6 +11,11 @@ namespace devDept.Eyeshot
     public class Drawings : Environment
     {
         /// <summary>
+        /// Gets the sheets of the drawings.
+        /// </summary>
+        public SheetKeyedCollection Sheets { get; } = new SheetKeyedCollection();
+
+        /// <summary>
         /// Gets or sets the sheet being shown; null when there is none.
         /// </summary>
         public Sheet ActiveSheet { get; set; }

@@ -579,6 +579,14 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Gets whether the environment is doing some background work.
+		/// </summary>
+		public bool IsBusy
+		{
+			get { return backgroundWorker.IsBusy; }
+		}
+
+		/// <summary>
 		/// Runs <paramref name="workUnit"/> in the background, with the progress bar over the active
 		/// viewport. Only one unit runs at a time: a call while one is running throws.
 		/// </summary>

@@ -110,6 +110,15 @@ namespace devDept.Eyeshot
 			baseList.Add(item);
 		}
 
+		/// <summary>
+		/// Adds the item, regenerated as <paramref name="options"/> tell.
+		/// </summary>
+		public void Add(T item, RegenOptions options)
+		{
+			InsertGeneric(item, options);
+			baseList.Add(item);
+		}
+
 		public virtual void AddRange(IEnumerable<T> collection)
 		{
 			List<T> items = new List<T>(collection);

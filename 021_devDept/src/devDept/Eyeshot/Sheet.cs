@@ -9,7 +9,7 @@ namespace devDept.Eyeshot
 	/// width and height, in the block's units.
 	/// </summary>
 	[Serializable]
-	public class Sheet : Block
+	public class Sheet : Block, devDept.Graphics.IKeyedCollectionDisposableItem<Sheet>
 	{
 		public Sheet(linearUnitsType units, double width, double height, string name) : this(units, width, height, name, angleProjectionType.First)
 		{

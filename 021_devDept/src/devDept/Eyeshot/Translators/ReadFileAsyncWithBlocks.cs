@@ -52,7 +52,7 @@ namespace devDept.Eyeshot.Translators
         {
             if (Blocks.HasRootBlock())
             {
-                foreach (Entity entity in Blocks.GetRootBlock().Entities)
+                foreach (Entity entity in Blocks.RootBlock.Entities)
                 {
                     entity.Rotate(angleInRadians, Vector3D.AxisX);
                 }
@@ -81,11 +81,11 @@ namespace devDept.Eyeshot.Translators
                 {
                     if (ro != null)
                     {
-                        environment.Blocks.Replace(environment.Blocks.IndexOf(environment.RootBlock), Blocks.GetRootBlock(), ro);
+                        environment.Blocks.Replace(environment.Blocks.IndexOf(environment.RootBlock), Blocks.RootBlock, ro);
                         return;
                     }
 
-                    environment.Blocks[environment.Blocks.IndexOf(environment.RootBlock)] = Blocks.GetRootBlock();
+                    environment.Blocks[environment.Blocks.IndexOf(environment.RootBlock)] = Blocks.RootBlock;
                     return;
                 }
 

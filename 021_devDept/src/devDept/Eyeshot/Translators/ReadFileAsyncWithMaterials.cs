@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Translators
     /// <summary>
     /// ReadFileAsync supporting Materials.
     /// </summary>
-    public class ReadFileAsyncWithMaterials : ReadFileAsync
+    public abstract class ReadFileAsyncWithMaterials : ReadFileAsync
     {
         protected MaterialKeyedCollection materials;
 
