@@ -105,6 +105,11 @@ namespace devDept.Eyeshot {
         private BlockKeyedCollection blockBackup;
         private BlockKeyedCollection blockSnapshot;
         internal MaterialKeyedCollection Materials;
+        /// <summary>
+        /// The materials of the environment, under the name the translators and params read.
+        /// </summary>
+        public MaterialKeyedCollection Materials2 { get { return Materials; } set { Materials = value; } }
+        internal devDept.Geometry.linearUnitsType GetLinearUnits() => CurrentBlock.Units;
         internal LayerKeyedCollection LayerCollection;
         internal string FileName;
         private LineTypeKeyedCollection lineTypes;
