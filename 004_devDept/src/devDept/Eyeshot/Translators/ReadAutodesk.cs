@@ -320,7 +320,7 @@ namespace devDept.Eyeshot.Translators
             base.AddToScene(environment, color);
         }
 
-        public override void AddToDrawings(Drawing drawings)
+        public override void AddToDrawings(Drawings drawings)
         {
             drawings.AttributeReferenceVisibilityMode = AttributeReferenceVisibilityMode;
             

@@ -16,7 +16,7 @@ namespace devDept.Eyeshot.Translators
 		/// <summary>
 		/// Constructs writing parameters for the database format.
 		/// </summary>
-		public WriteDatabaseParams(Environment model, Drawing drawings, bool selectedOnly = false)
+		public WriteDatabaseParams(Environment model, Drawings drawings, bool selectedOnly = false)
 			: base(model, drawings, selectedOnly)
 		{
 			// The model's attribute visibility mode is the starting value. Setting the property
@@ -27,7 +27,7 @@ namespace devDept.Eyeshot.Translators
 		/// <summary>
 		/// Constructs writing parameters for the database format.
 		/// </summary>
-		public WriteDatabaseParams(Drawing drawings, bool selectedOnly = false)
+		public WriteDatabaseParams(Drawings drawings, bool selectedOnly = false)
 			: base(drawings, null, selectedOnly)
 		{
 			// The drawings object must be an Environment, because it is cast to one to read its
@@ -38,7 +38,7 @@ namespace devDept.Eyeshot.Translators
 		/// <summary>
 		/// Constructs writing parameters for the database format.
 		/// </summary>
-		public WriteDatabaseParams(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null, MaterialKeyedCollection materials = null, TextStyleKeyedCollection textStyles = null, LineTypeKeyedCollection lineTypes = null, linearUnitsType units = linearUnitsType.Meters, bool selectedOnly = false, Drawing drawings = null)
+		public WriteDatabaseParams(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null, MaterialKeyedCollection materials = null, TextStyleKeyedCollection textStyles = null, LineTypeKeyedCollection lineTypes = null, linearUnitsType units = linearUnitsType.Meters, bool selectedOnly = false, Drawings drawings = null)
 			: base(entities, layers, blocks, materials, textStyles, lineTypes, units, selectedOnly, drawings)
 		{
 		}

@@ -10,21 +10,21 @@ namespace devDept.Eyeshot.Translators
 {
 	public class WriteParamsWithDrawings : WriteParamsWithTextStyles
 	{
-		public WriteParamsWithDrawings(Environment model, Drawing drawings, bool selectedOnly = false) : base(model, selectedOnly)
+		public WriteParamsWithDrawings(Environment model, Drawings drawings, bool selectedOnly = false) : base(model, selectedOnly)
 		{
 			Drawings = drawings;
 		}
 
-		public WriteParamsWithDrawings(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null, MaterialKeyedCollection materials = null, TextStyleKeyedCollection textStyles = null, LineTypeKeyedCollection lineTypes = null, linearUnitsType units = linearUnitsType.Millimeters, bool selectedOnly = false, Drawing drawings = null) : base(entities,
+		public WriteParamsWithDrawings(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null, MaterialKeyedCollection materials = null, TextStyleKeyedCollection textStyles = null, LineTypeKeyedCollection lineTypes = null, linearUnitsType units = linearUnitsType.Millimeters, bool selectedOnly = false, Drawings drawings = null) : base(entities,
 			layers, blocks, materials, textStyles, lineTypes, units, selectedOnly)
 		{
 			Drawings = drawings;
 		}
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		Drawing __drawings;
+		Drawings __drawings;
 
-		public Drawing Drawings
+		public Drawings Drawings
         {
             get { return __drawings; }
             set { __drawings = value; }
