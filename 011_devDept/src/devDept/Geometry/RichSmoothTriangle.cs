@@ -22,6 +22,11 @@ namespace devDept.Geometry
 		{
 		}
 
+		/// <summary>Creates a triangle whose normal and texture coordinate indices are its vertex indices.</summary>
+		public RichSmoothTriangle(int v1, int v2, int v3) : this(v1, v2, v3, v1, v2, v3, v1, v2, v3)
+		{
+		}
+
 		/// <summary>Creates a triangle from vertex, normal and texture coordinate indices.</summary>
 		public RichSmoothTriangle(int v1, int v2, int v3, int n1, int n2, int n3, int t1, int t2, int t3) : base(v1, v2, v3, n1, n2, n3)
 		{

@@ -53,7 +53,7 @@ namespace devDept.Eyeshot.Translators
 
 		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
-			EmbeddedResources.GetSharedSource().dji(EmbeddedResources.GetResourceStream(), "", null);
+			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "", null);
 			OpenStream(Stream, worker, doWorkEventArgs);
 		}
 
@@ -115,9 +115,9 @@ namespace devDept.Eyeshot.Translators
 					UpdateProgressTo100(ParsingText, worker);
 
 					Entities = _entities.ToArray();
-				}
 
-				Result = result;
+					Result = result;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -431,7 +431,7 @@ namespace devDept.Eyeshot.Translators
 				else
 				{
 					tempBagItem.BlockName = name;
-					tempBagItem.BlockContent = new Block();
+					tempBagItem.BlockContent = new Block(name);
 					_entities.Add(meshObj);
 					tempBagItem.BlockContent.Entities.Add(meshObj);
 					blockReferenceBag.Add(name, tempBagItem);
@@ -456,7 +456,7 @@ namespace devDept.Eyeshot.Translators
 				}
 
 				Material mat = null;
-				if (Materials.CheckItemKey(tempMatBag.GetMaterialName(), false))
+				if (Materials.Contains(tempMatBag.GetMaterialName()))
 				{
 					mat = Materials[tempMatBag.GetMaterialName()];
 				}
@@ -500,7 +500,7 @@ namespace devDept.Eyeshot.Translators
 					else
 					{
 						tempBagItem.BlockName = name;
-						tempBagItem.BlockContent = new Block();
+						tempBagItem.BlockContent = new Block(name);
 						_entities.Add(meshObj);
 						tempBagItem.BlockContent.Entities.Add(meshObj);
 						blockReferenceBag.Add(name, tempBagItem);
