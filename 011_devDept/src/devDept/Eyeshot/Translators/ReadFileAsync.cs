@@ -88,6 +88,29 @@ namespace devDept.Eyeshot.Translators
 		public string ParsingText { get; set; }
 
 		/// <summary>
+		/// Gets or sets the progress text shown while the entities are built from the content parsed.
+		/// </summary>
+		public string ParsingEntitiesText { get; set; }
+
+		/// <summary>
+		/// Gets the folder of the file read, where the files it refers to are looked for; null
+		/// when reading from a stream.
+		/// </summary>
+		protected string Path
+		{
+			get { return fileName == null ? null : System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(fileName)); }
+		}
+
+		/// <summary>
+		/// Gets whether the reader opened its stream itself and so closes it, with the other
+		/// streams it opened, in <see cref="CloseStream"/>.
+		/// </summary>
+		protected bool readFileCloseStream
+		{
+			get { return ownsStream; }
+		}
+
+		/// <summary>
 		/// Gets the units this reader can convert to.
 		/// </summary>
 		public abstract supportedLinearUnitsType SupportedLinearUnitsType { get; }

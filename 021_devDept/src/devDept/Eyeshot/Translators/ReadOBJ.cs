@@ -93,7 +93,7 @@ namespace devDept.Eyeshot.Translators
         /// <param name="fileName"></param>
         /// <param name="plain">True to load only model geometry and not colors.</param>
         public ReadOBJ(string fileName, bool plain)
-            : this(fileName, plain, Mesh.edgeStyleType.Feature)
+            : this(fileName, plain, Mesh.edgeStyleType.Sharp)
         {
         }
 
@@ -112,7 +112,7 @@ namespace devDept.Eyeshot.Translators
         /// </summary>
         /// <param name="fileName"></param>
         public ReadOBJ(string fileName)
-            : this(fileName, false, Mesh.edgeStyleType.Feature)
+            : this(fileName, false, Mesh.edgeStyleType.Sharp)
         {
         }
         #endregion
@@ -196,7 +196,7 @@ namespace devDept.Eyeshot.Translators
         
         public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
-            CreateLayerIfNotExistent(0, "", null);
+            EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "", null);
             Import(worker, doWorkEventArgs);
         }
 
@@ -1260,7 +1260,7 @@ namespace devDept.Eyeshot.Translators
 
                     Mesh mesh = new Mesh(nature);
                     mesh.EdgeStyle = edgeStyle;
-                    mesh._triangles = group.Triangles.ToArray();
+                    mesh.TriangleIndices = group.Triangles.ToArray();
                     mesh.MaterialName = group.MaterialName;
                     mesh.ImportVertexData(vertices, groupTextureCoords, groupNormals, group.VertexIndices.Count, group.NormalIndices.Count, group.TextureIndices.Count);
 
