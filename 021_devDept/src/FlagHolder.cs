@@ -1,0 +1,62 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Text;
+using System.IO.Compression;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization.Formatters;
+using System.Security;
+using System.Security.Cryptography;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml.Schema;
+using System.Security.Permissions;
+using System.Net.NetworkInformation;
+using System.Security.Cryptography.X509Certificates;
+using System.Runtime.Versioning;
+using System.Threading;
+using System.Xml.Serialization;
+using System.Windows.Forms.Design;
+using devDept.Geometry;
+using devDept.Graphics;
+using System.Xml.Linq;
+using devDept.Graphics.Shaders;
+
+internal interface FlagHolder: ILicensable, ILicense
+{
+	bool get_IsReady();
+	DocumentItem get_Document();
+	bool get_IsEnabled();
+	void set_IsEnabled(bool p0);
+	bool get_IsExpiring();
+	void set_IsExpiring(bool p0);
+	string get_LicenseKey();
+	void set_LicenseKey(string p0);
+	ZaltaVex.Licensing.v5.CodeAlgorithm get_Algorithm();
+	void set_Algorithm(ZaltaVex.Licensing.v5.CodeAlgorithm p0);
+	bool get_IsOffline();
+	void set_IsOffline(bool p0);
+	bool get_IsTrial();
+	void set_IsTrial(bool p0);
+	int get_Step();
+	void set_Step(int p0);
+	int get_Counter();
+	void set_Counter(int p0);
+	int get_Remaining();
+	int get_Limit();
+	bool TryLoadCounter(LicenseValidator2 p0, string p1, int p2);
+	bool TryActivate(LicenseValidator2 p0, string p1);
+	ZaltaVex.Licensing.v5.ValidationResult Validate(LicenseValidator2 p0, bool p1);
+	BackgroundTask BeginValidate(LicenseValidator2 p0, bool p1, System.EventHandler p2);
+	[EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
+	void LoadState(LicenseRequest p0, int p1);
+	string GetMessage(LicenseValidator2 p0);
+	void GetCounts(LicenseValidator2 p0, out int p1, out int p2, out int p3);
+	int ComputeFallback();
+}
