@@ -94,18 +94,18 @@ internal sealed class CmapTable : IDescribable, IStreamWriter
     public void Write(Stream stream)
     {
         var position = stream.Position;
-        BinaryHelper.lcu(stream, GetPlatformId());
-        BinaryHelper.lcu(stream, GetSubtables().Count);
+        BinaryHelper.WriteUInt16BigEndianSigned(stream, GetPlatformId());
+        BinaryHelper.WriteUInt16BigEndianSigned(stream, GetSubtables().Count);
         var array = new long[GetSubtables().Count];
         for (int i = 0; i < GetSubtables().Count; i++)
         {
             var subtable = GetSubtables()[i];
-            BinaryHelper.lcu(stream, (ushort)subtable.__n3a2a3a7867e13ccda44e76c5());
-            BinaryHelper.lcu(stream, subtable.GetVersion());
+            BinaryHelper.WriteUInt16BigEndianSigned(stream, (ushort)subtable.__n3a2a3a7867e13ccda44e76c5());
+            BinaryHelper.WriteUInt16BigEndianSigned(stream, subtable.GetVersion());
             // Remembers where the 32-bit offset goes so it can be patched once the subtable's real
             // position is known.
             array[i] = stream.Position;
-            BinaryHelper.lct(stream, 0u);
+            BinaryHelper.WriteUInt16BigEndian(stream, 0u);
         }
 
         var array2 = new long[GetSubtables().Count];
@@ -128,7 +128,7 @@ internal sealed class CmapTable : IDescribable, IStreamWriter
         {
             var position3 = array2[k];
             stream.Seek(array[k], SeekOrigin.Begin);
-            BinaryHelper.lct(stream, position3);
+            BinaryHelper.WriteUInt16BigEndian(stream, position3);
         }
 
         stream.Seek(position2, SeekOrigin.Begin);

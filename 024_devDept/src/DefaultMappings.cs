@@ -9,7 +9,7 @@ internal static class DefaultMappings
 	{
 		PropertyMap baseMap = CreateBaseMap();
 		dictionaries[InternedString.Key457] = baseMap;
-		PropertyMap valueMap = new PropertyMap(new Dictionary<InternedString, Expression2> { { InternedString.Key307, DefaultValueFactory.kzw() } });
+		PropertyMap valueMap = new PropertyMap(new Dictionary<InternedString, Expression2> { { InternedString.Key307, DefaultValueFactory.GetTrue() } });
 		dictionaries[InternedString.Key308] = valueMap;
 	}
 

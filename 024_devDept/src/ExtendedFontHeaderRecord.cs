@@ -30,7 +30,7 @@ internal sealed class ExtendedFontHeaderRecord : BinaryRecord
 		// The base fields are written first and the two trailers last, giving the same prefix as a
 		// base record.
 		base.Write(stream);
-		BinaryHelper.lcu(stream, GetTrailerA());
-		BinaryHelper.lcu(stream, GetTrailerB());
+		BinaryHelper.WriteUInt16BigEndianSigned(stream, GetTrailerA());
+		BinaryHelper.WriteUInt16BigEndianSigned(stream, GetTrailerB());
 	}
 }

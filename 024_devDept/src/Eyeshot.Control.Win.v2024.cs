@@ -159,11 +159,11 @@ internal class BinaryRecord : azu
     {
         base.Write(stream);
 
-        BinaryHelper.lcv(stream, GetShortOne());
-        BinaryHelper.lcv(stream, GetShortTwo());
-        BinaryHelper.lcu(stream, GetUshortOne());
-        BinaryHelper.lcu(stream, GetUshortTwo());
-        BinaryHelper.lcu(stream, GetUshortThree());
+        BinaryHelper.WriteInt16BigEndian(stream, GetShortOne());
+        BinaryHelper.WriteInt16BigEndian(stream, GetShortTwo());
+        BinaryHelper.WriteUInt16BigEndianSigned(stream, GetUshortOne());
+        BinaryHelper.WriteUInt16BigEndianSigned(stream, GetUshortTwo());
+        BinaryHelper.WriteUInt16BigEndianSigned(stream, GetUshortThree());
     }
 }
 

@@ -157,31 +157,31 @@ internal class FontHeaderRecord : IDescribable, IStreamWriter
 	}
 	public virtual void Write(System.IO.Stream stream)
 	{
-		BinaryHelper.lcu(stream, GetVersion());
-		BinaryHelper.lcv(stream, GetRevision());
-		BinaryHelper.lcu(stream, GetReserved());
-		BinaryHelper.lcu(stream, GetFlags());
+		BinaryHelper.WriteUInt16BigEndian(stream, GetVersion());
+		BinaryHelper.WriteInt32BigEndian(stream, GetRevision());
+		BinaryHelper.WriteUInt16BigEndian(stream, GetReserved());
+		BinaryHelper.WriteUInt16BigEndian(stream, GetFlags());
 		// Alignment is a ushort but goes through the same writer as the signed fields, so its bits
 		// are emitted through that overload rather than the one used for version and flags.
-		BinaryHelper.lcv(stream, GetAlignment());
-		BinaryHelper.lcv(stream, GetAscent());
-		BinaryHelper.lcv(stream, GetDescent());
-		BinaryHelper.lcv(stream, GetLeadingGap());
-		BinaryHelper.lcv(stream, GetTrailingGap());
-		BinaryHelper.lcv(stream, GetMinOffset());
-		BinaryHelper.lcv(stream, GetMaxOffset());
-		BinaryHelper.lcv(stream, GetShift());
-		BinaryHelper.lcv(stream, GetSkew());
-		BinaryHelper.lcv(stream, GetTilt());
-		BinaryHelper.lcv(stream, GetBias());
-		BinaryHelper.lcv(stream, GetScale());
+		BinaryHelper.WriteInt32BigEndian(stream, GetAlignment());
+		BinaryHelper.WriteInt32BigEndian(stream, GetAscent());
+		BinaryHelper.WriteInt32BigEndian(stream, GetDescent());
+		BinaryHelper.WriteInt32BigEndian(stream, GetLeadingGap());
+		BinaryHelper.WriteInt32BigEndian(stream, GetTrailingGap());
+		BinaryHelper.WriteInt32BigEndian(stream, GetMinOffset());
+		BinaryHelper.WriteInt32BigEndian(stream, GetMaxOffset());
+		BinaryHelper.WriteInt32BigEndian(stream, GetShift());
+		BinaryHelper.WriteInt32BigEndian(stream, GetSkew());
+		BinaryHelper.WriteInt32BigEndian(stream, GetTilt());
+		BinaryHelper.WriteInt32BigEndian(stream, GetBias());
+		BinaryHelper.WriteInt32BigEndian(stream, GetScale());
 		// Writes the payload bytes raw with no length prefix, so a reader must already know the
 		// payload size.
 		stream.Write(GetPayload().ToArray(), 0, GetPayload().Count);
 		// Each code is written in turn with no count written first; an empty list writes nothing.
 		for (int i = 0; i < GetCodes().Count; i++)
 		{
-			BinaryHelper.lct(stream, GetCodes()[i]);
+			BinaryHelper.WriteUInt32BigEndian(stream, GetCodes()[i]);
 		}
 		// Each label char is cast to a single byte, so chars above 255 lose their high bits and
 		// the label carries no length or terminator.
@@ -191,8 +191,8 @@ internal class FontHeaderRecord : IDescribable, IStreamWriter
 		}
 		// The three extra values always come last; subclasses append after them by calling this
 		// method first.
-		BinaryHelper.lcu(stream, GetExtra1());
-		BinaryHelper.lcu(stream, GetExtra2());
-		BinaryHelper.lcu(stream, GetExtra3());
+		BinaryHelper.WriteUInt16BigEndian(stream, GetExtra1());
+		BinaryHelper.WriteUInt16BigEndian(stream, GetExtra2());
+		BinaryHelper.WriteUInt16BigEndian(stream, GetExtra3());
 	}
 }

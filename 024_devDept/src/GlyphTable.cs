@@ -68,13 +68,13 @@ internal sealed class GlyphTable : IDescribable, IStreamWriter
         for (int i = 0; i < this.GetItems().Count; ++i)
         {
             GlyphEntry2 entry = this.GetItems()[i];
-            BinaryHelper.lcu(stream, entry.aacs());
-            BinaryHelper.lcv(stream, entry.aact());
+            BinaryHelper.WriteUInt16BigEndianSigned(stream, entry.aacs());
+            BinaryHelper.WriteInt16BigEndian(stream, entry.aact());
         }
         for (int i = 0; i < this.GetCodes().Count; ++i)
         {
             short code = this.GetCodes()[i];
-            BinaryHelper.lcv(stream, code);
+            BinaryHelper.WriteInt16BigEndian(stream, code);
         }
     }
 }

@@ -32,7 +32,7 @@ internal sealed class LzwDecoder : IDataTransform
             int colors = Math.Min(ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key96, 1), 32);
             int bitsPerComponent = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key42, 8);
             int columns = ItemLookupExtensions.GetIntOrDefault(decodeParams, InternedString.Key98, 1);
-            return PredictorApplier.kdx(decoded, predictor, colors, bitsPerComponent, columns);
+            return PredictorApplier.Unfilter(decoded, predictor, colors, bitsPerComponent, columns);
         }
 
         // An early-change value of 1 makes the code width grow one entry sooner than any other

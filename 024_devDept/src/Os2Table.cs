@@ -96,10 +96,10 @@ internal class Os2Table : FontHeaderRecord
     public override void Write(System.IO.Stream stream)
     {
         base.Write(stream);
-        BinaryHelper.lcv(stream, this.TypoAscender());
-        BinaryHelper.lcv(stream, this.TypoDescender());
-        BinaryHelper.lcv(stream, this.TypoLineGap());
-        BinaryHelper.lcu(stream, this.WinAscent());
-        BinaryHelper.lcu(stream, this.WinDescent());
+        BinaryHelper.WriteInt32BigEndian(stream, this.TypoAscender());
+        BinaryHelper.WriteInt32BigEndian(stream, this.TypoDescender());
+        BinaryHelper.WriteInt32BigEndian(stream, this.TypoLineGap());
+        BinaryHelper.WriteUInt16BigEndian(stream, this.WinAscent());
+        BinaryHelper.WriteUInt16BigEndian(stream, this.WinDescent());
     }
 }

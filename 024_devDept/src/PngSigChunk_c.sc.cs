@@ -55,9 +55,9 @@ internal struct FourCcChunk : IStreamWriter
         for (int i = 0; i < GetTag().Length; ++i)
             outstm.WriteByte((byte)GetTag()[i]);
         // Written in the order first, second, third, which ToString below does not follow.
-        BinaryHelper.lct(outstm, GetFirstValue());
-        BinaryHelper.lct(outstm, GetSecondValue());
-        BinaryHelper.lct(outstm, GetThirdValue());
+        BinaryHelper.WriteUInt32BigEndian(outstm, GetFirstValue());
+        BinaryHelper.WriteUInt32BigEndian(outstm, GetSecondValue());
+        BinaryHelper.WriteUInt32BigEndian(outstm, GetThirdValue());
     }
     public override string ToString()
     {

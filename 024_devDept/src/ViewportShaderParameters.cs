@@ -1,5 +1,6 @@
 using System.Drawing;
 using devDept.Eyeshot.Control;
+using devDept.Eyeshot;
 using devDept.Graphics;
 
 internal sealed class ViewportShaderParameters : ShaderParameters
@@ -13,7 +14,7 @@ internal sealed class ViewportShaderParameters : ShaderParameters
     /// <summary>
     /// Uses the identity transformation when there is no current transformation.
     /// </summary>
-    public ViewportShaderParameters(Viewport viewport, float screenScale, RectangleF viewportRectangle) : base(viewport.afiw.renderContext, viewport.GetViewFrame(), viewport.Camera, viewport.afiw.ajof.ShadowMode, viewport.afiw.ajof.RealisticShadowQuality, viewport.Background, viewport.afiw.ajob, viewport.afiw.ajof.EnvironmentMapping, screenScale, viewportRectangle, viewport.afiw.CurrentTransformation ?? new devDept.Geometry.Identity())
+    public ViewportShaderParameters(Viewport viewport, float screenScale, RectangleF viewportRectangle) : base(viewport.parent.renderContext, viewport.GetViewFrame(), viewport.Camera, viewport.parent.RenderedDisplayOptions.ShadowMode, viewport.parent.RenderedDisplayOptions.RealisticShadowQuality, viewport.Background, viewport.parent.BackfaceOptions, viewport.parent.RenderedDisplayOptions.EnvironmentMapping, screenScale, viewportRectangle, viewport.parent.CurrentTransformation ?? new devDept.Geometry.Identity())
     {
     }
 }

@@ -58,11 +58,11 @@ internal sealed class WordTokenParser : IValueReader
         switch (word)
         {
             case "pi":
-                value = DefaultValueFactory.kzw();
+                value = DefaultValueFactory.GetTrue();
                 break;
 
             case "nan":
-                value = DefaultValueFactory.kzx();
+                value = DefaultValueFactory.GetFalse();
                 break;
 
             case "epsilon":

@@ -37,7 +37,7 @@ internal sealed class ZlibFilter : IDataTransform
 			int imageRow = global::System.Math.Min(ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key96, 1), 32);
 			int imageColumn = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key42, 8);
 			int defaultColumnAddition = ItemLookupExtensions.GetIntOrDefault(decodeParameters, InternedString.Key98, 1);
-			return PredictorApplier.kdx(array2, predictor, imageRow, imageColumn, defaultColumnAddition);
+			return PredictorApplier.Unfilter(array2, predictor, imageRow, imageColumn, defaultColumnAddition);
 		}
 		catch
 		{

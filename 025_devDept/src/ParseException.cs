@@ -8,4 +8,8 @@ internal sealed class ParseException : Exception
 	public ParseException(string message) : base(message)
 	{
 	}
+
+	public ParseException(string message, Exception innerException) : base(message, innerException)
+	{
+	}
 }
