@@ -6,4 +6,5 @@ internal sealed class BlockReader
     public bool smj;
     public bool smk;
     public ValueSnapshot smn;
+    public ColorSample smr;
 }

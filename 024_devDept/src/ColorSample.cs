@@ -1,7 +1,7 @@
 internal struct ColorSample : ICommandSink
 {
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Float4Block Tint;
+	public SharpDX.Vector2 Tint;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public uint Argb;

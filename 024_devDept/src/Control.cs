@@ -9,19 +9,19 @@ using devDept.Geometry;
 internal struct ViewportState2 : ICommandSink
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer FirstSlot;
+    public SharpDX.Vector4 FirstSlot;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer SecondSlot;
+    public SharpDX.Vector4 SecondSlot;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer ThirdSlot;
+    public SharpDX.Vector4 ThirdSlot;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer FourthSlot;
+    public SharpDX.Vector4 FourthSlot;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer FifthSlot;
+    public SharpDX.Vector4 FifthSlot;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer SixthSlot;
+    public SharpDX.Vector4 SixthSlot;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer PlaneFlags;
+    public SharpDX.Vector4 PlaneFlags;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public float HasBorder;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -68,11 +68,11 @@ internal struct ViewportState2 : ICommandSink
 internal struct ControlStateBlock : ICommandSink
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Float2Block Header;
+    public SharpDX.Matrix Header;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Float4Block Primary;
+    public SharpDX.Vector2 Primary;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Float4Block Secondary;
+    public SharpDX.Vector2 Secondary;
 
     #region ICommandSink Members
 

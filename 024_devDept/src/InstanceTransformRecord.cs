@@ -10,31 +10,31 @@ internal struct InstanceTransformRecord
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]
-    public FloatArrayBuffer Position;
+    public SharpDX.Vector4 Position;
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]
-    public FloatArrayBuffer Offset;
+    public SharpDX.Vector4 Offset;
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]
-    public Float4Block Direction;
+    public SharpDX.Vector2 Direction;
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]
-    public Float4Block Tangent;
+    public SharpDX.Vector2 Tangent;
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]
-    public Float4Block Normal;
+    public SharpDX.Vector2 Normal;
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]
-    public Float4Block Bitangent;
+    public SharpDX.Vector2 Bitangent;
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]
-    public FloatArrayBuffer Anchor;
+    public SharpDX.Vector4 Anchor;
     [
         DebuggerBrowsable(DebuggerBrowsableState.Never)
     ]

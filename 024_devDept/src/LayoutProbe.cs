@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 internal struct LayoutProbe : ISegmentSink
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public Float2Block Payload;
+    public SharpDX.Matrix Payload;
 
     public int GetOrder()
     {

@@ -4,7 +4,7 @@ internal struct PayloadHeader : ISegmentSink
 	private Bounds2 _bounds;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Float2Block Origin;
+	public SharpDX.Matrix Origin;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	public ClipRegion Clip;

@@ -10,7 +10,7 @@ internal struct QuadMeshCommand : ICommandSink
     public MeshData ThirdSegment;
     public MeshData FourthSegment;
     public ViewportState2 Viewport;
-    public FloatArrayBuffer Trailer;
+    public SharpDX.Vector4 Trailer;
 
     public int GetPriority()
     {

@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 internal struct StateBlob : ISegmentSink
 {
-    public Float2Block Payload;
+    public SharpDX.Matrix Payload;
 
     /// <summary>
     /// Returns the marshaled size of the struct, so the order changes whenever the fields change.

@@ -13,7 +13,7 @@ internal struct Wrapper<T0> : ISegmentSink where T0 : struct, ISegmentSink
 	public T0 inner;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public Float2Block lastSnapshot;
+	public SharpDX.Matrix lastSnapshot;
 
 	public void Accept(FloatSource name)
 	{

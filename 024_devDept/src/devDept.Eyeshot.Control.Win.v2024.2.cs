@@ -3,21 +3,21 @@ using System.Runtime.InteropServices;
 
 struct SilhouetteConstants : ICommandSink
 {
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float2Block Position;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Matrix Position;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float2Block Scale;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Matrix Scale;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float4Block BaseColor;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 BaseColor;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Opacity;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Depth;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float4Block Tint;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 Tint;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float4Block Highlight;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 Highlight;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float4Block OutlineColor;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 OutlineColor;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Width;
 
@@ -43,31 +43,31 @@ struct SilhouetteConstants : ICommandSink
 
 struct TileGrid : ICommandSink
 {
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell1;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell1;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell2;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell2;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell3;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell3;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell4;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell4;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell5;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell5;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell6;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell6;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell7;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell7;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell8;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell8;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell9;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell9;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Cell10;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Cell10;
 
     [System.Runtime.CompilerServices.SpecialName]
     public int GetPriority()
     {
-        // The size covers all ten FloatArrayBuffer fields, so it grows or shrinks with
-        // FloatArrayBuffer's own marshalled size.
+        // The size covers all ten SharpDX.Vector4 fields, so it grows or shrinks with
+        // SharpDX.Vector4's own marshalled size.
         return System.Runtime.InteropServices.Marshal.SizeOf<TileGrid>(this);
     }
 
@@ -80,14 +80,14 @@ struct TileGrid : ICommandSink
 
 struct Bounds2 : ISegmentSink
 {
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float2Block Minimum;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Matrix Minimum;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float2Block Maximum;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Matrix Maximum;
 
     [System.Runtime.CompilerServices.SpecialName]
     public int GetOrder()
     {
-        // With two Float2Block fields this is twice the marshalled size of Float2Block.
+        // With two SharpDX.Matrix fields this is twice the marshalled size of SharpDX.Matrix.
         return System.Runtime.InteropServices.Marshal.SizeOf<Bounds2>(this);
     }
 
@@ -108,7 +108,7 @@ struct SpriteInfo : ISegmentSink
     /// </summary>
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private Bounds2 bounds;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Offset;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Offset;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float SizeX;
 
@@ -131,7 +131,7 @@ struct SpriteInfo : ISegmentSink
         bounds.Accept(a);
 
         // Offset is rebuilt from the source on every call, replacing any earlier buffer.
-        Offset = new FloatArrayBuffer(a.egl().aisw());
+        Offset = new SharpDX.Vector4(a.egl().aisw());
         SizeX = a.efz;
         SizeY = a.ega;
         Flags = a.egc;
@@ -141,13 +141,13 @@ struct SpriteInfo : ISegmentSink
 
 struct MeshData
 {
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Normals;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Normals;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Vertices;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Vertices;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Uvs;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Uvs;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatVector3 Matrix;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector3 Matrix;
 
     /// <summary>
     /// Kept as a float rather than a bool so it can sit in the block as 1 or 0.
@@ -155,11 +155,11 @@ struct MeshData
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float IsEnabled;
 
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatVector3 Pivot;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector3 Pivot;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float ScaleFactor;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatVector3 Offset;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector3 Offset;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public float Phase;
 
@@ -170,7 +170,7 @@ struct MeshData
     /// <summary>
     /// Private trailing field that is never written; it adds its size to the end of the block.
     /// </summary>
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private Float4Block padding;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] private SharpDX.Vector2 padding;
 
     /// <summary>
     /// Sets IsEnabled from a. When a is false the method returns at once, so the three buffers keep
@@ -190,28 +190,28 @@ struct MeshData
         // replaced only as a set.
         if (b != null)
         {
-            Vertices = new FloatArrayBuffer(b);
-            // c and d are wrapped without their own null check, so whatever FloatArrayBuffer does
+            Vertices = new SharpDX.Vector4(b);
+            // c and d are wrapped without their own null check, so whatever SharpDX.Vector4 does
             // with null applies to them.
-            Normals = new FloatArrayBuffer(c);
-            Uvs = new FloatArrayBuffer(d);
+            Normals = new SharpDX.Vector4(c);
+            Uvs = new SharpDX.Vector4(d);
         }
     }
 }
 
 struct LayerConfig : ICommandSink
 {
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float4Block Albedo;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 Albedo;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public Float4Block Specular;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector2 Specular;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Lights;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Lights;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Shadows;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Shadows;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Colors;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Colors;
 
-    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public FloatArrayBuffer Samples;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public SharpDX.Vector4 Samples;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)] public int Columns;
 

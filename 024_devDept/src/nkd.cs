@@ -7,7 +7,7 @@ using System.Diagnostics;
 internal struct StyleBlock
 {
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-    public Float4Block Color;
+    public SharpDX.Vector2 Color;
 
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
     public float Thickness;
@@ -16,26 +16,26 @@ internal struct StyleBlock
     public float Opacity;
 
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-    public Float2Block Left;
+    public SharpDX.Matrix Left;
 
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-    public Float2Block Top;
+    public SharpDX.Matrix Top;
 
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-    public Float2Block Right;
+    public SharpDX.Matrix Right;
 
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-    public Float2Block Bottom;
+    public SharpDX.Matrix Bottom;
 
     /// <summary>
     /// The three buffer fields come last and follow the fixed-size floats.
     /// </summary>
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer Fill;
+    public SharpDX.Vector4 Fill;
 
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer Stroke;
+    public SharpDX.Vector4 Stroke;
 
     [DebuggerBrowsable (DebuggerBrowsableState.Never)]
-    public FloatArrayBuffer Shadow;
+    public SharpDX.Vector4 Shadow;
 }
