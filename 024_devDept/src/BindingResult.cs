@@ -14,8 +14,8 @@ internal abstract class BindingResult
     private ColorSpaceKind activeConfiguration;
     public abstract int ChannelCount();
     internal abstract int Precision();
-    public abstract IPointSource ToPointSource(double[] components);
-    internal abstract double[] ApplyCurve(double[] components);
+    public abstract IPointSource ToPointSource(params double[] components);
+    internal abstract double[] ApplyCurve(params double[] components);
     public abstract IPointSource CreateState();
     internal abstract IReadOnlyList<byte> TransformBytes(IReadOnlyList<byte> bytes);
 

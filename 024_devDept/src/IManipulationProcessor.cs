@@ -15,7 +15,7 @@ internal interface IManipulationProcessor : System.Runtime.InteropServices.ComTy
     /// <summary>
     /// Each property accessor counts as its own COM slot, get before set.
     /// </summary>
-    ManipulationModes SupportedManipulations
+    devDept.Eyeshot.MultiTouch.Manipulation.ProcessorManipulations SupportedManipulations
     {
         [
             MethodImpl(MethodImplOptions.InternalCall) // Mark de internal call for the interface methods
