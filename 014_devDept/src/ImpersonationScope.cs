@@ -28,4 +28,13 @@ internal sealed class ImpersonationScope : IDisposable
         // Also true when retained is set with no impersonation context.
         return this.Impersonation != null || this.retained;
     }
+
+    /// <summary>
+    /// Elevation takes the administrator prompt, which this library has no form for: the scope
+    /// stays as it is and reports whether an impersonation is already in force.
+    /// </summary>
+    public bool TryElevate()
+    {
+        return IsActive();
+    }
 }

@@ -872,7 +872,7 @@ internal sealed class ActivationLicense : License
       string originalKey = null;
       string stored;
       bool transient = false;
-      ActivationState state;
+      ImpersonationScope state;
       bool originalTransient = GetKeyStore().IsTransient();
       publicKey = session.GetEncodedPublicKey();
       HookUnload();
@@ -1080,7 +1080,7 @@ internal sealed class ActivationLicense : License
 
    internal bool CheckValidity( LicenseSession session )
       {
-      using( ActivationState state = AcquireActivation( session ) )
+      using( ImpersonationScope state = AcquireActivation( session ) )
          {
          if( state == null ) return true;
 
@@ -1097,9 +1097,9 @@ internal sealed class ActivationLicense : License
       return false;
       }
 
-   private ActivationState AcquireActivation( LicenseSession session )
+   private ImpersonationScope AcquireActivation( LicenseSession session )
       {
-      ActivationState state = new ActivationState();
+      ImpersonationScope state = new ImpersonationScope();
       if( PlatformInfo.IsWindows() && protectionLevel != ProtectionLevel.None )
          {
          if( protectionLevel == ProtectionLevel.Always || !SecurityConfig.IsReservedFlag() )

@@ -77,6 +77,16 @@ internal abstract class AttributedElement : LicenseComponent2, AttributeMap, ILi
 		}
 	}
 
+	string ILicensed.GetName() { return Name; }
+
+	void ILicensed.SetName(string value) { Name = value; }
+
+	bool ILicensed.IsEnabled() { return IsFlagged; }
+
+	void ILicensed.SetEnabled(bool value) { IsFlagged = value; }
+
+	ObservableStringDictionary AttributeMap.GetLicense() { return Attributes; }
+
 	protected override bool WriteSpecificContent(XmlWriter writer, SaveOptions options)
 	{
 		ActivationLicense license = __ndf16adff007036d6955e7272();

@@ -1,7 +1,5 @@
 internal delegate void RenderCallback(devDept.Graphics.RenderContextBase context, devDept.Graphics.VBOParams parameters);
 
-internal delegate void EntityDrawCallback(devDept.Eyeshot.DrawParams data, devDept.Eyeshot.Entities.Entity entity, bool selected, devDept.Eyeshot.Environment.GfxAttributesWire attributes);
-
 /// <summary>
 /// firstValidation lets the callback distinguish the first validation from later ones.
 /// </summary>

@@ -53,38 +53,6 @@ internal interface ICreator
     Document2 Create(DataSource2 source, FlagState flags);
 }
 
-internal interface ILicenseSummary
-{
-    Hashtable GetProperties();
-    string GetTitle();
-    ActivationLicense GetActivationLicense();
-    string GetProductName();
-    string GetCompany();
-    ObservableStringDictionary GetStatus();
-    bool IsActivated();
-    bool IsTrial();
-    string GetOwner();
-    string GetEmail();
-    string GetKey();
-    Version GetVersion();
-    string GetHardwareId();
-    bool IsExpired();
-    DateTime GetExpiration();
-    string GetChecksum();
-}
-
-internal interface IResetter
-{
-    void ResetTo(LicenseSession session, int value);
-}
-
-internal interface IIndexedValue
-{
-    ChangeNotifier GetMode();
-    int GetIndex();
-    void SetIndex(int index);
-}
-
 internal interface IGeometryOps
 {
     /// <summary>

@@ -1353,7 +1353,7 @@ internal sealed class LicenseCache : LicenseProvider
                 {
                     foreach (LicenseComponent2 component in attrList)
                     {
-                        if (((ILicensed)component).IsFlagged())
+                        if (((ILicensed)component).IsEnabled())
                         {
                             context.Acknowledge(true);
                             if (!license.GetAllowSave())

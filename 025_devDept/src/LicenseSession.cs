@@ -1021,7 +1021,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
     public object ResolveHandler(ILicensed licensed, string key)
     {
         AttributeMap map = licensed as AttributeMap;
-        string typeName = map == null ? licensed.Name() : map.Attributes()[key];
+        string typeName = map == null ? licensed.GetName() : map.GetLicense()[key];
         if (typeName == null)
         {
             return null;

@@ -125,6 +125,16 @@ internal sealed class SecureCharBuffer : BufferBase, IDisposable
         this.storage.Clear();
     }
 
+    int BufferBase.GetPosition() { return Length(); }
+
+    void BufferBase.ReadByteAt(int a, out byte b) { GetByte(a, out b); }
+
+    void BufferBase.WriteByteAt(int a, ref byte b) { SetByte(a, ref b); }
+
+    void BufferBase.Commit() { Clear(); }
+
+    BufferBase BufferBase.Slice() { return Clone(); }
+
     /// <summary>
     /// The storage is set to null here, so any member called after Dispose fails.
     /// </summary>

@@ -71,24 +71,6 @@ private System.Security.Cryptography.ICryptoTransform CreateTransform(byte[] rgb
     throw new System.NotSupportedException();
 }
 }
-internal sealed class PayloadEventArgs : System.EventArgs {
-[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-private LicenseSession payload;
-[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-private LicenseComponent2 result;
-public LicenseSession GetPayload() {
-	return payload;
-}
-public void SetPayload(LicenseSession value) {
-	payload = value;
-}
-public LicenseComponent2 GetResult() {
-	return result;
-}
-public void SetResult(LicenseComponent2 value) {
-	result = value;
-}
-}
 internal sealed class DocumentFileHandler : IDataSourceFile, IValidator, IDocumentLoader {
 public DocumentFileHandler() {
 }

@@ -1,0 +1,6 @@
+internal interface IIndexedValue
+{
+    ChangeNotifier GetMode();
+    int GetIndex();
+    void SetIndex(int index);
+}

@@ -1,0 +1,4 @@
+internal interface IResetter
+{
+    void ResetTo(LicenseSession session, int value);
+}
