@@ -1059,7 +1059,7 @@ internal sealed class ActivationLicense : License
                {
                LicenseComponent2 component = GetLicenses().GetAtFlatIndex( data[i + 3] >> 3 );
                if( !( component is CountHolder ) ) return session.ReportError( StringLookup.GetString( 1159774769 ), this );
-               if( !( (CountHolder)component ).ValidateCode( session, serial, i ) ) return session.ReportError( StringLookup.GetString( 1159774769 ), this );
+               if( !( (CountHolder)component ).ApplyCode( session, serial, i ) ) return session.ReportError( StringLookup.GetString( 1159774769 ), this );
                }
             }
          }
@@ -2229,7 +2229,7 @@ internal sealed class ActivationLicense : License
                                              cg.ReportError( StringLookup.GetString(1159781349), this );
                                              if( cg.GetLicenseSettings().IsMultiUserMode() )
                                                 {
-                                                cg.ReportError( new LicenseError( StringLookup.GetString(1159780875), this, null, ErrorSeverity.Low ) );
+                                                cg.ReportError( new ExceptionInformation( StringLookup.GetString(1159780875), this, null, ErrorSeverity.Low ) );
                                                 }
                                              else return null;
                                           }

@@ -8,40 +8,36 @@ using ZaltaVex.Licensing.v5;
 /// </summary>
 internal interface CountHolder : INamed, IIndexedValue
 {
-  bool IsValid();
-  ActivationLicense GetLicense();
-  bool IsTrial();
-  void SetTrial(bool value);
-  bool IsActivated();
-  void SetActivated(bool value);
-  string GetProductName();
-  void SetProductName(string value);
-  CodeAlgorithm GetAlgorithm();
-  void SetAlgorithm(CodeAlgorithm value);
-  bool IsOffline();
-  void SetOffline(bool value);
-  bool IsLocked();
-  void SetLocked(bool value);
-  int GetMaxUsers();
-  void SetMaxUsers(int value);
-  int GetGraceDays();
-  void SetGraceDays(int value);
-  int GetUserCount();
-  int GetFlags();
-  bool VerifyKey(LicenseSession session, string key, int index);
-  bool VerifyKey(LicenseSession session, string key);
-  ValidationResult CheckStatus(LicenseSession session, bool force);
+  /// <summary>
+  /// The members are those its one implementor, LicenseFeatureBase, holds: the enabled and
+  /// activated states, the code algorithm, the step, and the stored count with its base and
+  /// maximum.
+  /// </summary>
+  bool IsLive { get; }
+  ActivationLicense Owner { get; }
+  bool IsEnabled();
+  void SetEnabled(bool value);
+  bool IsActivated { get; set; }
+  CodeAlgorithm CodeAlgorithm { get; set; }
+  bool IsLocked { get; set; }
+  int Step { get; set; }
+  int BuildNumber { get; set; }
+  int MaxBuildNumber { get; }
+  int BaseBuildNumber { get; }
+  bool ApplyCode(LicenseSession session, string associationId, int offset);
+  bool TryLoadValue(LicenseSession session, string associationId);
+  ValidationResult Validate(LicenseSession session, bool reportErrors);
   /// <summary>
   /// Activation runs through the returned worker, and completion is signalled through the supplied
   /// handler.
   /// </summary>
-  ValidationWorker BeginActivation(LicenseSession session, bool force, EventHandler completed);
+  ValidationWorker CreateValidationTask(LicenseSession session, bool reportErrors, EventHandler callback);
   [EditorBrowsable(EditorBrowsableState.Advanced)]
-  void ApplySettings(ObservableStringDictionary settings, int index);
-  string GetActivationCode(LicenseSession session);
+  void ApplyBuildParameters(ObservableStringDictionary parameterList, int baseBuildNo);
+  string GetProductKey(LicenseSession session);
   /// <summary>
   /// Version parts come back as out parameters, so all three are assigned on return.
   /// </summary>
-  void GetVersionParts(LicenseSession session, out int major, out int minor, out int build);
-  int GetStatusCode();
+  void GetValues(LicenseSession session, out int currentBaseBuildNumber, out int buildNumber, out int defaultBuildNumber);
+  int ComputeDefault();
 }

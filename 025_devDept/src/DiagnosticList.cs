@@ -12,18 +12,18 @@ internal sealed class DiagnosticList : ContainerBase
     {
     }
 
-    public DiagnosticList(params DiagnosticMessage[] array)
+    public DiagnosticList(params ExceptionInformation[] array)
     {
         AddMessages(array);
     }
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public DiagnosticMessage this[int index]
+    public ExceptionInformation this[int index]
     {
         get
         {
-            // Items that are not a DiagnosticMessage come back as null.
-            return AsList()[index] as DiagnosticMessage;
+            // Items that are not a ExceptionInformation come back as null.
+            return AsList()[index] as ExceptionInformation;
         }
         set
         {
@@ -31,14 +31,14 @@ internal sealed class DiagnosticList : ContainerBase
         }
     }
 
-    public int AddMessage(DiagnosticMessage error)
+    public int AddMessage(ExceptionInformation error)
     {
         return AsList().Add(error);
     }
 
-    public DiagnosticMessage AddMessage(string message, object entity, Exception exception, ErrorSeverity severity, params object[] args)
+    public ExceptionInformation AddMessage(string message, object entity, Exception exception, ErrorSeverity severity, params object[] args)
     {
-        DiagnosticMessage diagnosticMessage = new DiagnosticMessage(message, entity, exception, severity, args);
+        ExceptionInformation diagnosticMessage = new ExceptionInformation(message, entity, exception, severity, args);
         AddMessage(diagnosticMessage);
         return diagnosticMessage;
     }
@@ -47,29 +47,29 @@ internal sealed class DiagnosticList : ContainerBase
     /// Messages added with NotSet severity are never picked by FindMessageText, which matches only
     /// High, Normal and Low.
     /// </summary>
-    public DiagnosticMessage AddMessage(string message, object entity, params object[] data)
+    public ExceptionInformation AddMessage(string message, object entity, params object[] data)
     {
         return AddMessage(message, entity, null, ErrorSeverity.NotSet, data);
     }
 
-    public DiagnosticMessage AddMessage(string message, params object[] data)
+    public ExceptionInformation AddMessage(string message, params object[] data)
     {
         return AddMessage(message, null, null, ErrorSeverity.NotSet, data);
     }
 
-    public DiagnosticMessage AddMessage(string message, object entity, Exception exception, params object[] data)
+    public ExceptionInformation AddMessage(string message, object entity, Exception exception, params object[] data)
     {
         return AddMessage(message, entity, exception, ErrorSeverity.NotSet, data);
     }
 
-    public void AddMessages(params DiagnosticMessage[] errors)
+    public void AddMessages(params ExceptionInformation[] errors)
     {
         // A null array adds nothing and does not throw.
         if (errors == null)
         {
             return;
         }
-        foreach (DiagnosticMessage error in errors)
+        foreach (ExceptionInformation error in errors)
         {
             AddMessage(error);
         }
@@ -81,33 +81,33 @@ internal sealed class DiagnosticList : ContainerBase
         {
             return;
         }
-        foreach (DiagnosticMessage item in (IEnumerable)diagnosticList)
+        foreach (ExceptionInformation item in (IEnumerable)diagnosticList)
         {
             AddMessage(item);
         }
     }
 
-    public void InsertMessage(int index, DiagnosticMessage item)
+    public void InsertMessage(int index, ExceptionInformation item)
     {
         AsList().Insert(index, item);
     }
 
-    public void RemoveMessage(DiagnosticMessage value)
+    public void RemoveMessage(ExceptionInformation value)
     {
         AsList().Remove(value);
     }
 
-    public void CopyMessagesTo(DiagnosticMessage[] array, int arrayIndex)
+    public void CopyMessagesTo(ExceptionInformation[] array, int arrayIndex)
     {
         AsList().CopyTo(array, arrayIndex);
     }
 
-    public int IndexOfMessage(DiagnosticMessage item)
+    public int IndexOfMessage(ExceptionInformation item)
     {
         return AsList().IndexOf(item);
     }
 
-    public bool ContainsMessage(DiagnosticMessage item)
+    public bool ContainsMessage(ExceptionInformation item)
     {
         return AsList().Contains(item);
     }
@@ -147,7 +147,7 @@ internal sealed class DiagnosticList : ContainerBase
     {
         return FindBySeverity(ErrorSeverity.High, fromEnd: true, null)
             ?? FindBySeverity(ErrorSeverity.Normal, fromEnd: true, null)
-            ?? FindBySeverity(ErrorSeverity.Low, fromEnd: false, (DiagnosticMessage data) => data.GetCode() != StringLookup.GetString(1159734493) && data.GetCode() != StringLookup.GetString(1159734150) && data.GetCode() != StringLookup.GetString(1159735339) && data.GetCode() != StringLookup.GetString(1159775110) && data.GetCode() != StringLookup.GetString(1159735456))
+            ?? FindBySeverity(ErrorSeverity.Low, fromEnd: false, (ExceptionInformation data) => data.GetCode() != StringLookup.GetString(1159734493) && data.GetCode() != StringLookup.GetString(1159734150) && data.GetCode() != StringLookup.GetString(1159735339) && data.GetCode() != StringLookup.GetString(1159775110) && data.GetCode() != StringLookup.GetString(1159735456))
             ?? format;
     }
 
@@ -159,12 +159,12 @@ internal sealed class DiagnosticList : ContainerBase
     {
         if (test == null)
         {
-            test = (DiagnosticMessage data) => true;
+            test = (ExceptionInformation data) => true;
         }
         int i = (fromEnd ? (Count - 1) : 0);
         while ((fromEnd && i >= 0) || (!fromEnd && i < Count))
         {
-            DiagnosticMessage diagnosticMessage = this[i];
+            ExceptionInformation diagnosticMessage = this[i];
             if (test(diagnosticMessage))
             {
                 bool flag = false;
@@ -181,7 +181,7 @@ internal sealed class DiagnosticList : ContainerBase
                 }
                 // Inner messages are checked even when the outer severity differs. In that case
                 // the inner text is returned without the outer text.
-                foreach (DiagnosticMessage item in (IEnumerable)diagnosticMessage.GetInnerMessages())
+                foreach (ExceptionInformation item in (IEnumerable)diagnosticMessage.GetInnerMessages())
                 {
                     if (test(item) && item.GetSeverity() == severity)
                     {
@@ -198,5 +198,5 @@ internal sealed class DiagnosticList : ContainerBase
         return null;
     }
 
-    private delegate bool MessageFilter(DiagnosticMessage message);
+    private delegate bool MessageFilter(ExceptionInformation message);
 }

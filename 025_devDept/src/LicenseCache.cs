@@ -526,7 +526,7 @@ internal sealed class LicenseCache : LicenseProvider
             !SecurityConfig.IsReservedFlag())
         {
             LicenseValidationWorker worker = new LicenseValidationWorker(instance, type, state, runtimeContext, stackTrace, validator, args);
-            worker.Run();
+            worker.RunAndWait();
             if (worker.GetFailure() != null)
                 throw worker.GetFailure();
             return worker.GetResult();
@@ -810,7 +810,7 @@ internal sealed class LicenseCache : LicenseProvider
         {
             // The error is built in advance but reported only when validation of the licenses
             // fails.
-            LicenseError failure = new LicenseError(StringLookup.GetString(1159734874), license, null,
+            ExceptionInformation failure = new ExceptionInformation(StringLookup.GetString(1159734874), license, null,
                 ErrorSeverity.High, new object[0]);
             if (!license.IsDisposed())
                 ((IEventSource)license).Clear2();
@@ -1206,9 +1206,9 @@ internal sealed class LicenseCache : LicenseProvider
                 continue;
             context.SetCurrentComponent(null);
             LicenseCheckState result = context.ValidateObject(license);
-            if (result != LicenseCheckState.Accepted)
+            if (result != LicenseCheckState.Valid)
             {
-                if (result == LicenseCheckState.ReferenceNameMatchesValidationAssembly)
+                if (result == LicenseCheckState.Mismatch)
                 {
                     context.ReportError(StringLookup.GetString(1159734452), license, null, ErrorSeverity.High,
                         new object[] { license.GetInstanceId(), license.GetDocument().GetDisplayName() });
@@ -1295,9 +1295,9 @@ internal sealed class LicenseCache : LicenseProvider
             if (!alreadyChecked)
             {
                 LicenseCheckState result = context.ValidateObject(license);
-                if (result != LicenseCheckState.Accepted)
+                if (result != LicenseCheckState.Valid)
                 {
-                    if (result == LicenseCheckState.ReferenceNameMatchesValidationAssembly)
+                    if (result == LicenseCheckState.Mismatch)
                     {
                         context.ReportError(StringLookup.GetString(1159734452), license, null, ErrorSeverity.High,
                             new object[] { license.GetInstanceId(), license.GetDocument().GetDisplayName() });
@@ -1733,7 +1733,7 @@ internal sealed class LicenseCache : LicenseProvider
                     {
                         // Each waiting session gets up to 10000 ms (10 s) to finish its
                         // validations before the license is disposed.
-                        session.WaitForValidations(10000, new LicenseError(StringLookup.GetString(1159733768), null, null,
+                        session.WaitForValidations(10000, new ExceptionInformation(StringLookup.GetString(1159733768), null, null,
                             ErrorSeverity.Low, new object[] { }), null);
                     }
                 }
@@ -1918,7 +1918,7 @@ internal sealed class LicenseCache : LicenseProvider
         }
     }
 
-    private sealed class LicenseValidationWorker : LicenseRequestBase
+    private sealed class LicenseValidationWorker : ThreadWorker
     {
         private object instance;
         private Type type;
@@ -1933,7 +1933,6 @@ internal sealed class LicenseCache : LicenseProvider
         public LicenseValidationWorker(object instance, Type type, ActivationState2 state, LicenseContext runtimeContext,
             StackTrace stackTrace, LicenseValidator validator, object[] args)
         {
-            RequiresSta = true;
             this.instance = instance;
             this.type = type;
             this.state = state;
@@ -1941,10 +1940,10 @@ internal sealed class LicenseCache : LicenseProvider
             this.stackTrace = stackTrace;
             this.args = args;
             this.validator = validator;
-            SetBlocking(true);
+            SetThrowOnError(true);
         }
 
-        protected override void ExecuteRequest()
+        protected override void Execute()
         {
             try
             {

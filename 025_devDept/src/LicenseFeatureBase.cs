@@ -62,6 +62,11 @@ internal abstract class LicenseFeatureBase : AttributedElement, CountHolder, INa
 		}
 	}
 
+	public bool IsEnabled()
+	{
+		return _enabled;
+	}
+
 	public void SetEnabled(bool value)
 	{
 		EnsureWritable();

@@ -1595,7 +1595,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 					sb.Append(text);
 					sb.Append(' ');
 				}
-				sb.Append(holder.Describe(session));
+				sb.Append(holder.GetProductKey(session));
 			}
 			sb.Append(Formatter.Format(StringLookup.GetString(1159765182), new object[0]));
 		}

@@ -22,7 +22,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
     internal ActivationLicense SelectedComponent;
     internal LicenseDocument ActiveDocument;
     internal bool IsReady;
-    LicenseError summaryError;
+    ExceptionInformation summaryError;
     readonly byte[] machineId;
     readonly byte[] publicKey;
     readonly byte[] primaryKey;
@@ -45,7 +45,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
     ActivationState2 settings;
     LicenseProfile profile;
     string assemblyName;
-    LicenseError lastValidationError;
+    ExceptionInformation lastValidationError;
     ActivationLicense currentComponent;
     ActivationLicense fallbackComponent;
     bool paused;
@@ -547,7 +547,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         return errorLog;
     }
 
-    public LicenseError GetLastValidationError()
+    public ExceptionInformation GetLastValidationError()
     {
         return lastValidationError;
     }
@@ -1060,7 +1060,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
     public ValidationResult ReportError(string code, object source, Exception exception, ErrorSeverity severity, object[] args)
     {
-        return ReportError(new LicenseError(code, source, exception, severity, args));
+        return ReportError(new ExceptionInformation(code, source, exception, severity, args));
     }
 
     public ValidationResult ReportError(string code, object source, object[] args)
@@ -1068,7 +1068,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         return ReportError(code, source, null, ErrorSeverity.Normal, args);
     }
 
-    public ValidationResult ReportError(LicenseError error)
+    public ValidationResult ReportError(ExceptionInformation error)
     {
         EnsureSummaryError(error);
         WriteLog(string.Format(StringLookup.GetString(1159737149), error.ToString()), Array.Empty<object>());
@@ -1084,7 +1084,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         return ValidationResult.Invalid;
     }
 
-    void EnsureSummaryError(LicenseError error)
+    void EnsureSummaryError(ExceptionInformation error)
     {
         if (summaryError == null)
         {
@@ -1102,11 +1102,11 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 }
                 if (license.isMonitored && !HasWorkers())
                 {
-                    summaryError = new LicenseError(StringLookup.GetString(1159737154), license, null, ErrorSeverity.Low, new object[] { license, location });
+                    summaryError = new ExceptionInformation(StringLookup.GetString(1159737154), license, null, ErrorSeverity.Low, new object[] { license, location });
                 }
                 else
                 {
-                    summaryError = new LicenseError(StringLookup.GetString(1159737185), license, null, ErrorSeverity.Derived, new object[] { license, location });
+                    summaryError = new ExceptionInformation(StringLookup.GetString(1159737185), license, null, ErrorSeverity.Derived, new object[] { license, location });
                 }
                 errorLog.Add(summaryError);
             }
@@ -1147,7 +1147,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         return ReportFailure(code, source, null, ErrorSeverity.Normal, onlyWhenDiagnostics, args);
     }
 
-    public static ValidationResult ReportFailure(LicenseError error, bool onlyWhenDiagnostics)
+    public static ValidationResult ReportFailure(ExceptionInformation error, bool onlyWhenDiagnostics)
     {
         lock (LicenseCache.SyncRoot)
         {
@@ -1260,7 +1260,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         }
     }
 
-    internal void WaitForValidations(int timeout, LicenseError error, IValidatableComponent current)
+    internal void WaitForValidations(int timeout, ExceptionInformation error, IValidatableComponent current)
     {
         if (!CallerGuard.IsCallingAssemblyAllowed())
         {
@@ -1919,12 +1919,12 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
     public string BuildKeyCode(CountHolder holder)
     {
-        byte[] bytes = BitConverter.GetBytes(Math.Max(holder.GetCurrentCount(), holder.GetInitialCount()));
+        byte[] bytes = BitConverter.GetBytes(Math.Max(holder.BuildNumber, holder.BaseBuildNumber));
         byte mask = 0x55;
         bytes[1] ^= mask;
         bytes[2] ^= mask;
         bytes[3] ^= mask;
-        return ArgumentGuard.Encode(bytes, holder.GetLicense().GetKeyStore().GetAlphabet());
+        return ArgumentGuard.Encode(bytes, holder.Owner.GetKeyStore().GetAlphabet());
     }
 
     public bool IsOutOfRange(CountHolder holder)
@@ -1932,7 +1932,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         int low;
         int high;
         int value;
-        holder.GetRange(this, out low, out high, out value);
+        holder.GetValues(this, out low, out high, out value);
         return value < low || value > high;
     }
 

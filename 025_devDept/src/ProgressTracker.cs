@@ -74,7 +74,7 @@ internal sealed class ProgressTracker
 	/// </summary>
 	public bool MoveNext()
 	{
-		if (position >= ((CountHolder)limit).GetMaximum())
+		if (position >= ((CountHolder)limit).MaxBuildNumber)
 		{
 			OnLimitReached(EventArgs.Empty);
 			return false;
@@ -108,7 +108,7 @@ internal sealed class ProgressTracker
 	public bool IsAtPosition(int target)
 	{
 		// A target of -1 means compare against the limit's maximum.
-		return position >= ((target != -1) ? target : ((CountHolder)limit).GetMaximum());
+		return position >= ((target != -1) ? target : ((CountHolder)limit).MaxBuildNumber);
 	}
 
 	internal void SetOwner(UsageLimit limit)

@@ -56,16 +56,16 @@ internal sealed class UsageLimit : LicenseFeatureBase
 
     public int GetCount()
     {
-        return ((CountHolder)this).__nb9f91bd25d7a096281376ef0();
+        return ((CountHolder)this).BuildNumber;
     }
 
     public void SetCount(int value)
     {
         EnsureWritable();
         if (value < 0) throw new ArgumentOutOfRangeException(StringLookup.GetString(1159728772), value, Formatter.yli(StringLookup.GetString(1159740006), new object[] { StringLookup.GetString(1159728772), 0 }));
-        if (((CountHolder)this).__nb9f91bd25d7a096281376ef0() != value)
+        if (((CountHolder)this).BuildNumber != value)
         {
-            ((CountHolder)this).__na0cba372c8f11d7d13a318f2(value);
+            ((CountHolder)this).BuildNumber = value;
             NotifyPropertyChanged(StringLookup.GetString(1159728772));
         }
     }
@@ -370,7 +370,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
         // Callers other than ProgressTracker or the subtype check get the raw holder value instead
         // of the stored cumulative count.
         if (!CallerGuard.IsCallerOfType(typeof(ProgressTracker)) && !CallerGuard.IsCallerSubtype())
-            return ((CountHolder)this).__na136340647d2d45a4baed813();
+            return ((CountHolder)this).MaxBuildNumber;
 
         // A stored value is returned only in Cumulative mode. Every other mode yields 0.
         if (m_counterType == CounterMode.Cumulative)
@@ -387,7 +387,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
         // Callers other than ProgressTracker cannot push the count below the holder value. For
         // example, with a holder value of 5, setting 3 stores 5.
         if (CallerGuard.IsCallerOfType(typeof(ProgressTracker)) == false)
-            value = Math.Max(value, ((CountHolder)this).__na136340647d2d45a4baed813());
+            value = Math.Max(value, ((CountHolder)this).MaxBuildNumber);
 
         // Outside Cumulative mode the value is dropped and nothing is stored.
         if (m_counterType == CounterMode.Cumulative)
@@ -399,8 +399,8 @@ internal sealed class UsageLimit : LicenseFeatureBase
         // Called for its side effect of creating the tracker. The result is discarded.
         ComputeDefault();
 
-        int used = ((CountHolder)this).__nf960c470f066f2625498a7bf();
-        int all = ((CountHolder)this).__nb9f91bd25d7a096281376ef0();
+        int used = ((CountHolder)this).BaseBuildNumber;
+        int all = ((CountHolder)this).BuildNumber;
         // The first value is all minus the tracker position, clamped at 0. The second is all minus
         // used, with no clamp. For example, all 10, position 3 and used 4 give 7 and 6, while
         // position 12 gives 0.
@@ -516,12 +516,12 @@ internal class FeatureSet : LicenseFeatureBase
 
     public FlagBits GetFlagBits()
     {
-        return (FlagBits)((CountHolder)this).__nb9f91bd25d7a096281376ef0();
+        return (FlagBits)((CountHolder)this).BuildNumber;
     }
 
     public void SetFlagBits(FlagBits value)
     {
-        ((CountHolder)this).__na0cba372c8f11d7d13a318f2((int)value);
+        ((CountHolder)this).BuildNumber = (int)value;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
