@@ -793,6 +793,14 @@ namespace devDept.Graphics
 		public abstract void DrawBufferedPoint(Point3D vertex);
 
 		/// <summary>
+		/// Draws one segment from start to end, as a two-vertex line list.
+		/// </summary>
+		public virtual void DrawBufferedLine(Point3D start, Point3D end)
+		{
+			DrawLines(new Point3D[] { start, end });
+		}
+
+		/// <summary>
 		/// Reads the depth buffer inside the viewFrame (x, y, width, height), row by row, and gives
 		/// the value that stands for the far plane.
 		/// </summary>

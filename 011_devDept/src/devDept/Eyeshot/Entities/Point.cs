@@ -45,6 +45,13 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Deserialization constructor: the vertices and the other entity data are read by Entity's.
+        /// </summary>
+        protected Point(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+        {
+        }
+
+        /// <summary>
         /// Where the point is.
         /// </summary>
         public Point3D Position

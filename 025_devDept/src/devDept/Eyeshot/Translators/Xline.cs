@@ -17,7 +17,7 @@ namespace devDept.Eyeshot.Translators
         #region Constructors
 
         // Copy constructor
-        protected Xline(Xline another, bool keepTessellation = false) : base(another, keepTessellation)
+        protected Xline(Xline another, bool keepTessellation = false) : base(another)
         {
             _direction = (Vector3D)another._direction.Clone();                
         }
@@ -106,7 +106,7 @@ namespace devDept.Eyeshot.Translators
 
         protected internal override bool ComputeBoundingBox(TraversalParams data, out Point3D boxMin, out Point3D boxMax)
         {
-            return ComputeBoundingBox(data, new Point3D[] { StartPoint, EndPoint }, out boxMin, out boxMax);
+            return ComputeBoundingBox(new Point3D[] { StartPoint, EndPoint }, out boxMin, out boxMax);
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace devDept.Eyeshot.Translators
         {
             if (!Direction.IsZero)
             {
-                Utility.DrawArrowOnView(data, Direction, EndPoint);
+                UtilityEx.DrawArrowOnView((DrawDirectionParams)data, Direction, EndPoint);
             }
         }
 
