@@ -16,11 +16,6 @@ namespace devDept.Eyeshot.Translators
             
         }
 
-        public WriteParams(Document document, bool selectedOnly = false, bool openBlockOnly = false) : this(layers: document.Layers, blocks: document.Blocks, selectedOnly: selectedOnly)
-        {
-            Block openBlock = openBlockOnly && document.workspace != null && document.workspace.OpenParents.Count > 0 ? document.workspace.OpenParents.Peek() : null;
-            Entities = openBlock != null ? (IList<Entity>)openBlock.Entities : document.Entities;
-        }
         
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private IList<Entity> __entities = new List<Entity>();
