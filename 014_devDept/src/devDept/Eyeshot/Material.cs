@@ -55,15 +55,16 @@ namespace devDept.Eyeshot
         }
 
         /// <summary>
-        /// A material of the analysis: its name, color and mechanical values.
+        /// A structural material of the given color: Young modulus, Poisson ratio, yield strength, density and
+        /// coefficient of thermal expansion.
         /// </summary>
-        public Material(string name, Color diffuse, double young, double poisson, double yield, double density, double coeffOfThermExp) : this(name, diffuse)
+        public Material(string name, Color color, double young, double poisson, double yieldStrength, double density, double coeffOfThermalExp) : this(name, color)
         {
             Young = young;
             Poisson = poisson;
-            YieldStrength = yield;
+            YieldStrength = yieldStrength;
             Density = density;
-            CoeffOfThermalExp = coeffOfThermExp;
+            CoeffOfThermalExp = coeffOfThermalExp;
         }
 
         public Material(string name, Color ambient, Color diffuse, Color specular, float shininess, float environment)

@@ -18,7 +18,7 @@ namespace devDept.Eyeshot.Translators
 		private IDisposable writer;
 
 		/// <summary>
-		/// What is written, taken from <see cref="WriteParams"/> when made: the entities (only the
+		/// What is written, taken from <see cref="WriteParams"/> by <see cref="Initialize"/>: the entities (only the
 		/// selected ones when <see cref="selectedOnly"/> is set, once <see cref="InitializeDoWork"/>
 		/// ran), the blocks and the layers.
 		/// </summary>
@@ -27,26 +27,24 @@ namespace devDept.Eyeshot.Translators
 		protected LayerKeyedCollection layers;
 		protected bool selectedOnly;
 
+		/// <summary>
+		/// True when the writer opened the file itself (no stream was given), so it closes what it opened.
+		/// </summary>
+		protected bool writeFileCloseStream;
+
 		protected WriteFileAsync(WriteParams writeParams, Stream stream)
 		{
 			WriteParams = writeParams;
 			this.stream = stream;
-			ReadParams();
+			Initialize();
 		}
 
 		protected WriteFileAsync(WriteParams writeParams, string filePath)
 		{
 			WriteParams = writeParams;
 			this.filePath = filePath;
-			ReadParams();
-		}
-
-		private void ReadParams()
-		{
-			entities = WriteParams.Entities;
-			blocks = WriteParams.Blocks;
-			layers = WriteParams.Layers;
-			selectedOnly = WriteParams.SelectedOnly;
+			writeFileCloseStream = true;
+			Initialize();
 		}
 
 		protected WriteFileAsync(IList<Entity> entList, IEnumerable<Layer> layerList, IDictionary<string, Block> blockDict, Stream stream)
@@ -108,6 +106,43 @@ namespace devDept.Eyeshot.Translators
 		public string WritingText { get; set; }
 
 		/// <summary>
+		/// Gets or sets the chordal deviation used to tessellate the entities written as triangles.
+		/// </summary>
+		public double Deviation { get; set; } = 0.1;
+
+		/// <summary>
+		/// Gets or sets the angular tolerance, in radians, used to tessellate the entities written as triangles.
+		/// </summary>
+		public double Angle { get; set; } = Math.PI / 6;
+
+		/// <summary>
+		/// Takes what is written and the settings from <see cref="WriteParams"/>; the constructors call it.
+		/// </summary>
+		protected virtual void Initialize()
+		{
+			entities = WriteParams.Entities;
+			blocks = WriteParams.Blocks;
+			layers = WriteParams.Layers;
+			selectedOnly = WriteParams.SelectedOnly;
+		}
+
+		/// <summary>
+		/// Tells whether the entity is shown: visible itself and on a visible layer (an entity whose
+		/// layer is not in <see cref="layers"/> counts as shown). <paramref name="layer"/> is its layer, when found.
+		/// </summary>
+		protected bool IsVisible(Entity entity, out Layer layer)
+		{
+			layer = null;
+			if (!entity.Visible)
+				return false;
+
+			if (layers != null && entity.LayerName != null && layers.TryGetValue(entity.LayerName, out layer))
+				return layer.Visible;
+
+			return true;
+		}
+
+		/// <summary>
 		/// Takes the layers of the obsolete constructors.
 		/// </summary>
 		protected virtual void InitLayers(LayerKeyedCollection layerCollection)
@@ -126,8 +161,8 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
-		/// Keeps the writer the subclass writes through, so that <see cref="CloseStream"/> flushes and
-		/// closes it together with the stream or file under it.
+		/// Keeps the writer the subclass writes through, so that <see cref="CloseStream"/> flushes it
+		/// (and closes it with the file it opened).
 		/// </summary>
 		protected void SetWriter(IDisposable writer)
 		{
@@ -175,27 +210,23 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
-		/// Flushes and closes the stream written, whether given or opened by the subclass.
+		/// Flushes the writer registered with <see cref="SetWriter"/> and the stream written; what the writer
+		/// opened itself (a file) is closed, a stream the caller gave stays open.
 		/// </summary>
 		protected void CloseStream()
 		{
-			if (writer != null)
-			{
-				if (writer is TextWriter textWriter)
-					textWriter.Flush();
-				else if (writer is BinaryWriter binaryWriter)
-					binaryWriter.Flush();
-				writer.Dispose();
-				writer = null;
-				stream = null;
-			}
+			if (writer is TextWriter textWriter)
+				textWriter.Flush();
+			else if (writer is BinaryWriter binaryWriter)
+				binaryWriter.Flush();
 
 			if (stream != null)
-			{
 				stream.Flush();
-				stream.Dispose();
-				stream = null;
-			}
+
+			if (writeFileCloseStream && writer != null)
+				writer.Dispose();
+
+			writer = null;
 		}
 
 		protected void UpdateProgressTo100(string text, BackgroundWorker worker)

@@ -37,8 +37,8 @@ namespace devDept.Eyeshot.Translators
         {
             foreach (Material material in Materials)
             {
-                if (!environment.GetMaterials().Contains(material.Name))
-                    environment.GetMaterials().Add(material);
+                if (!environment.Materials.Contains(material.Name))
+                    environment.Materials.Add(material);
             }
         }
 
