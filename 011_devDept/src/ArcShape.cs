@@ -96,4 +96,26 @@ internal sealed class ArcShape : GridEntity
 		// Adjusts the end angle relative to the start so the sweep is consistent.
 		Utility.FixEndAngle(startAngle, ref endAngle);
 	}
+
+	/// <summary>
+	/// The arc, counterclockwise from the start to the end point about the center, on the plane at
+	/// the center's height; a full circle when the two points coincide.
+	/// </summary>
+	public override devDept.Eyeshot.Entities.Entity CreateEntity(List<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, bool simplify)
+	{
+		Point3D center = new Point3D(centerX, centerY, centerZ);
+		double radius = Math.Sqrt((startX - centerX) * (startX - centerX) + (startY - centerY) * (startY - centerY));
+		double startAngle = Math.Atan2(startY - centerY, startX - centerX);
+		double endAngle = Math.Atan2(endY - centerY, endX - centerX);
+		devDept.Eyeshot.Entities.Entity entity;
+		if (Math.Abs(startX - endX) < 1e-12 && Math.Abs(startY - endY) < 1e-12)
+			entity = new devDept.Eyeshot.Entities.Circle(center, radius);
+		else
+		{
+			if (endAngle <= startAngle)
+				endAngle += 2 * Math.PI;
+			entity = new devDept.Eyeshot.Entities.Arc(center, radius, startAngle, endAngle);
+		}
+		return Placed(entity, entities);
+	}
 }

@@ -347,6 +347,32 @@ internal class Entity2
     public virtual void ProcessChildren(string prefix, List<Entity2> nodeList)
     {
     }
+    /// <summary>
+    /// The label of the record, read from the second directory line of an exchange file.
+    /// </summary>
+    public string Label
+    {
+        get { return label; }
+        set { label = value; }
+    }
+    /// <summary>
+    /// The entity the record stands for, once the file is read; none for records that are only
+    /// data of others (colors, properties, matrices ...).
+    /// </summary>
+    public virtual devDept.Eyeshot.Entities.Entity CreateEntity(List<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, bool simplify)
+    {
+        return null;
+    }
+    /// <summary>
+    /// Places the entity made from the record by the transformation matrix record its directory
+    /// entry points to, if any.
+    /// </summary>
+    protected devDept.Eyeshot.Entities.Entity Placed(devDept.Eyeshot.Entities.Entity entity, List<Entity2> entities)
+    {
+        if (entity != null && extent > 0 && extent / 2 < entities.Count && entities[extent / 2] is TransformationRecord record)
+            entity.TransformBy(record.GetTransformation());
+        return entity;
+    }
     #region Static members
     public static Color ColorFromIndex(int col)
     {

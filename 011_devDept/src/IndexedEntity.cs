@@ -72,4 +72,22 @@ internal sealed class IndexedEntity : Entity2
 			children.Add(entity);
 		}
 	}
+
+	/// <summary>
+	/// The composite curve of the curves the record lists; the members that make no curve are left out.
+	/// </summary>
+	public override devDept.Eyeshot.Entities.Entity CreateEntity(List<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, bool simplify)
+	{
+		List<devDept.Eyeshot.Entities.ICurve> curves = new List<devDept.Eyeshot.Entities.ICurve>();
+		foreach (int index in ElementIndices ?? new int[0])
+		{
+			if (index / 2 >= entities.Count)
+				continue;
+			if (entities[index / 2].CreateEntity(entities, blocks, simplify) is devDept.Eyeshot.Entities.ICurve curve)
+				curves.Add(curve);
+		}
+		if (curves.Count == 0)
+			return null;
+		return Placed(new devDept.Eyeshot.Entities.CompositeCurve(curves), entities);
+	}
 }

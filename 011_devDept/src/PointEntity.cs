@@ -50,4 +50,6 @@ internal sealed class PointEntity : Entity2
         else
             this.position = Point3D.Origin;
     }
+
+    public override devDept.Eyeshot.Entities.Entity CreateEntity(List<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, bool simplify) => Placed(new devDept.Eyeshot.Entities.Point(position), entities);
 }

@@ -74,4 +74,12 @@ internal sealed class PolygonEntity : Entity2
         this.AppendFloat(this.Points[index].Y, ',');
         this.AppendFloat(this.Points[index].Z, ';');
     }
+
+    /// <summary>The polyline through the points of the record.</summary>
+    public override devDept.Eyeshot.Entities.Entity CreateEntity(List<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, bool simplify)
+    {
+        if (Points == null || Points.Length < 2)
+            return null;
+        return Placed(new devDept.Eyeshot.Entities.LinearPath(Points), entities);
+    }
 }

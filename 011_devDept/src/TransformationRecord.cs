@@ -126,4 +126,29 @@ internal sealed class TransformationRecord : Entity2
 
         return new TransformationRecord(tr1, suffix);
     }
+
+    /// <summary>
+    /// Takes the uniform scale out of the matrix: the rotation part is divided by the length of its
+    /// first column, which is given back as factor; the translation is kept.
+    /// </summary>
+    internal TransformationRecord rfz(out double factor) {
+        factor = System.Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[1, 0] * matrix[1, 0] + matrix[2, 0] * matrix[2, 0]);
+        if (factor > 0 && factor != 1)
+            for (int r = 0; r < 3; r++)
+                for (int c = 0; c < 3; c++)
+                    matrix[r, c] /= factor;
+        if (factor == 0)
+            factor = 1;
+        return this;
+    }
+
+    /// <summary>The transformation of the record's matrix (its last row 0, 0, 0, 1).</summary>
+    internal devDept.Geometry.Transformation GetTransformation() {
+        double[,] m = new double[4, 4];
+        for (int r = 0; r < 3; r++)
+            for (int c = 0; c < 4; c++)
+                m[r, c] = matrix[r, c];
+        m[3, 3] = 1;
+        return new devDept.Geometry.Transformation(m);
+    }
 }

@@ -45,7 +45,7 @@ internal sealed class TransformedSection : GridEntity
 		AddCopy(ref number);
 		double factor;
 		// The child section takes the transform and reports the scale factor that is written out.
-		atu section = new atu(transform, name).rfz(out factor);
+		TransformationRecord section = new TransformationRecord(transform, name).rfz(out factor);
 		scale = factor;
 		section.Prepare(ref number, name);
 		// extent records the numbering reached after the child's own expansion.
@@ -79,12 +79,23 @@ internal sealed class TransformedSection : GridEntity
 	public override void WriteSection(TextWriter writer, ref int recordIndex)
 	{
 		int number = 0;
-		if (xdz != null)
+		if (transform != null)
 		{
 			// Chooses the second child when a copy was added, otherwise the first.
 			number = (hasCopies ? children[1].GetNumber() : children[0].GetNumber());
 		}
 		WriteRecords(writer, startIndex, 0, 0, 0, number, 0, recordIndex, 0, 0);
 		recordIndex += 2;
+	}
+
+	/// <summary>
+	/// A reference to the block read from the subfigure definition the record points to (named by
+	/// that definition's entry number), moved by the record's translation and scaled by its factor.
+	/// </summary>
+	public override devDept.Eyeshot.Entities.Entity CreateEntity(List<Entity2> entities, devDept.Eyeshot.BlockKeyedCollection blocks, bool simplify)
+	{
+		string blockName = kind.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		Transformation transformation = new Translation(paramA, paramB, paramC) * new Scaling(scale);
+		return Placed(new devDept.Eyeshot.Entities.BlockReference(transformation, blockName), entities);
 	}
 }

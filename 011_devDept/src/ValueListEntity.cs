@@ -54,4 +54,24 @@ internal class ValueListEntity : Entity2 {
             Values[i] = Entity2.StripHeaderPrefix(c[2 + i]);
         }
     }
+
+    /// <summary>
+    /// The layer a level function property (form 3) names: its description, the value after the
+    /// function code at valueIndex (or that value alone), with the color of the record's color
+    /// definition when it points to one.
+    /// </summary>
+    public devDept.Eyeshot.Layer CreateLayer(System.Collections.Generic.List<Entity2> entities, int valueIndex) {
+        if (Values == null || Values.Length <= valueIndex)
+            return null;
+        string name = System.Convert.ToString(Values.Length > valueIndex + 1 ? Values[valueIndex + 1] : Values[valueIndex], System.Globalization.CultureInfo.InvariantCulture);
+        if (string.IsNullOrEmpty(name))
+            return null;
+        System.Drawing.Color color = System.Drawing.Color.Black;
+        int colorNumber = GetPosition();
+        if (colorNumber < 0 && -colorNumber / 2 < entities.Count && entities[-colorNumber / 2] is ColorElement colorElement)
+            color = colorElement.Color;
+        else if (colorNumber > 0)
+            color = ColorFromIndex(colorNumber);
+        return new devDept.Eyeshot.Layer(name, color, true);
+    }
 }

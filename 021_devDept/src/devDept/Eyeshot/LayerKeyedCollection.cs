@@ -25,6 +25,17 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
+		/// Whether a layer other than the default one is in the collection.
+		/// </summary>
+		public bool AtLeastOneExplicitLayer()
+		{
+			foreach (Layer layer in this)
+				if (!string.Equals(layer.Name, Layer.DefaultLayerName, StringComparison.OrdinalIgnoreCase))
+					return true;
+			return false;
+		}
+
+		/// <summary>
 		/// Gets the name of the default layer, the first one; empty when there is no layer.
 		/// </summary>
 		public string GetDefaultLayerName()

@@ -44,6 +44,15 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
+		/// Throws when the reader was made with neither a file path nor a stream to read.
+		/// </summary>
+		protected void AssertFilePathIsSet()
+		{
+			if (stream == null && string.IsNullOrEmpty(fileName))
+				throw new EyeshotException("The reader has no file path or stream to read.");
+		}
+
+		/// <summary>
 		/// Gets the path of the file read, or null when reading from a stream.
 		/// </summary>
 		public string FileName

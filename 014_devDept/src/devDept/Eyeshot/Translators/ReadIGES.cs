@@ -107,7 +107,7 @@ namespace devDept.Eyeshot.Translators
                 sr = new StreamReader(Stream, Encoding.ASCII);
                 entityCounter = 0;
                 modelSpaceScale = 1.0;
-                List<Attributes> dataEntities = new List<Attributes>();
+                List<Entity2> dataEntities = new List<Entity2>();
 
                 Units = linearUnitsType.Undefined;
 
@@ -202,7 +202,7 @@ namespace devDept.Eyeshot.Translators
 
 								int entityType = toInt(line.Substring(5, 3));
 
-								Attributes attributes = createAttributes(entityType, sequence, colorNumber, levelNumber, matrixPtr, visible, formNumber);
+								Entity2 attributes = createAttributes(entityType, sequence, colorNumber, levelNumber, matrixPtr, visible, formNumber);
 								attributes.Label = label;
 								dataEntities.Add(attributes);
 								break;
@@ -211,7 +211,7 @@ namespace devDept.Eyeshot.Translators
 							{
 								// Columns 65-72 of a parameter line hold the pointer back to its
 								// directory entry. With odd pointers, e.g. 7 / 2 = 3, this lands
-								// on the fourth Attributes added, which holds only while every 'D'
+								// on the fourth Entity2 added, which holds only while every 'D'
 								// entry was appended in order.
 								int dePointer = toInt(line.Substring(64, 8));
 								StringBuilder parameters = new StringBuilder(1000);
@@ -237,7 +237,7 @@ namespace devDept.Eyeshot.Translators
 								// Entities are parsed as soon as their parameter text is complete,
 								// so ParseParameters can only rely on directory entries, not on
 								// other entities' parsed data, unless those appeared earlier.
-								dataEntities[dePointer / 2].ParseParameters(parameters.ToString(), dataEntities);
+								dataEntities[dePointer / 2].ProcessChildren(parameters.ToString(), dataEntities);
 								break;
 							}
 
@@ -265,12 +265,12 @@ namespace devDept.Eyeshot.Translators
 
 				for (int i = 0; i < dataEntities.Count; i++)
 				{
-					Attributes de = dataEntities[i];
+					Entity2 de = dataEntities[i];
 					// Form 3 of the associativity entity defines levels; those become named layers
 					// first so later entities can bind to them.
-					if (de is Associativity && ((Associativity)de).FormNumber == 3)
+					if (de is ValueListEntity && de.GetTag() == 3)
 					{
-						Layer l = ((Associativity)de).CreateLayer(dataEntities, 0);
+						Layer l = ((ValueListEntity)de).CreateLayer(dataEntities, 0);
 						if (l != null && !Layers.Contains(l))
 						{
 							Layers.Add(l);
@@ -285,32 +285,32 @@ namespace devDept.Eyeshot.Translators
                 {
                     for (int i = 0; i < dataEntities.Count; i++)
                     {
-                        Attributes a = dataEntities[i];
-                        if (a.Visible && !(a is ColorDefinition) && !(a is Associativity) && !(a is GroupOfEntities) && !(a is SingleInstance))
+                        Entity2 a = dataEntities[i];
+                        if (a.GetVisible() && !(a is ColorElement) && !(a is ValueListEntity) && !(a is TransformationRecord) && !(a is SubfigureDefinition))
                         {
                             System.Drawing.Color color;
-                            if (a.ColorNumber<0)
+                            if (a.GetPosition()<0)
                             {
                                 color = System.Drawing.Color.Black;
                                 // A negative color number is a negated directory pointer to a
                                 // color definition; e.g. -5 indexes dataEntities[2]. Any other
                                 // entity there leaves black.
-                                if (dataEntities[-a.ColorNumber / 2] is ColorDefinition)
+                                if (dataEntities[-a.GetPosition() / 2] is ColorElement)
                                 {
-                                    color = ((ColorDefinition)dataEntities[-a.ColorNumber / 2]).Color;
+                                    color = ((ColorElement)dataEntities[-a.GetPosition() / 2]).Color;
                                 }
                             }
                             else
                             {
-                                color = intToColor(a.ColorNumber);
+                                color = intToColor(a.GetPosition());
                             }
-                            if (!a.ShowInGeneralList && a.LayerNumber != -1)
+                            if (!a.GetMarked() && a.GetOffset() != -1)
                             {
                                 // Layers.Contains is called with a fresh Layer, so it relies on
                                 // Layer equality by name.
-                                if (!Layers.Contains(new Layer(a.LayerNumber.ToString())))
+                                if (!Layers.Contains(new Layer(a.GetOffset().ToString())))
                                 {
-                                    Layer l = new Layer(a.LayerNumber.ToString(), color, true);
+                                    Layer l = new Layer(a.GetOffset().ToString(), color, true);
                                     Layers.Add(l);
                                 }
                             }
@@ -322,9 +322,9 @@ namespace devDept.Eyeshot.Translators
 
                 #region entity refs
                 int refEntitiesCount = 0;
-                foreach (Attributes a in dataEntities)
+                foreach (Entity2 a in dataEntities)
                 {
-                    if (a is SingleInstance)
+                    if (a is SubfigureDefinition)
                     {
                         refEntitiesCount++;
                     }
@@ -334,28 +334,28 @@ namespace devDept.Eyeshot.Translators
                 // one references it.
                 for (int k = dataEntities.Count - 1; k > -1; k--)
                 {
-                    Attributes entity = dataEntities[k];
-                    if (entity is SingleInstance)
+                    Entity2 entity = dataEntities[k];
+                    if (entity is SubfigureDefinition)
                     {
-                        SingleInstance iRef = (SingleInstance)entity;
+                        SubfigureDefinition iRef = (SubfigureDefinition)entity;
                         // Blocks are keyed by the directory pointer text; the file's own name is
                         // kept in OriginalBlockName and may be restored by
                         // checkForDuplicateBlockNames.
-                        Block block = new Block(iRef.PtrDescriptor.ToString(CultureInfo.InvariantCulture));
-                        block.OriginalBlockName = iRef.BlockName;
+                        Block block = new Block(iRef.GetDepth().ToString(CultureInfo.InvariantCulture));
+                        block.OriginalBlockName = iRef.GetFigureName();
 
-                        for (int j = 0; j < iRef.CommaSeparatedPtrOfEntltyOrSLOfEntities.Count; j++)
+                        for (int j = 0; j < iRef.GetMemberPointers().Length; j++)
                         {
                             // Member pointers use the same odd-pointer / 2 indexing as directory
                             // references.
-                            Attributes b = dataEntities[iRef.CommaSeparatedPtrOfEntltyOrSLOfEntities[j] / 2];
-                            if (!b.ShowInGeneralList)
+                            Entity2 b = dataEntities[iRef.GetMemberPointers()[j] / 2];
+                            if (!b.GetMarked())
                             {
                                 Entity e = b.CreateEntity(dataEntities, Blocks, simplify);
                                 if (e != null)
                                 {
                                     copyCommonAttributes(b, e, dataEntities);
-                                    e.EntityData = b.PtrDescriptor;
+                                    e.EntityData = b.GetDepth();
                                     e.Visible = true;
                                     block.Units = this.Units;
                                     block.Entities.Add(e);
@@ -385,13 +385,13 @@ namespace devDept.Eyeshot.Translators
                 // Entities are created for all records first and filtered afterwards, because
                 // CreateEntity may set Dependent or ShowInGeneralList on other records while
                 // building composites.
-                List<Tuple<Attributes, Entity>> listForUpdatingEntityData = new List<Tuple<Attributes, Entity>>(dataEntities.Count);
+                List<Tuple<Entity2, Entity>> listForUpdatingEntityData = new List<Tuple<Entity2, Entity>>(dataEntities.Count);
                 int dataEntityCount = dataEntities.Count;
                 for (int i = 0; i < dataEntityCount; i++)
                 {
-                    Attributes a = dataEntities[i];
+                    Entity2 a = dataEntities[i];
 
-                    if (!(a is ColorDefinition) && !(a is Associativity) && !(a is GroupOfEntities) && !(a is SingleInstance))
+                    if (!(a is ColorElement) && !(a is ValueListEntity) && !(a is TransformationRecord) && !(a is SubfigureDefinition))
                     {
                         Entity e = a.CreateEntity(dataEntities, Blocks, simplify);
 
@@ -402,7 +402,7 @@ namespace devDept.Eyeshot.Translators
 
                         copyCommonAttributes(a, e, dataEntities);
 
-                        listForUpdatingEntityData.Add(new Tuple<Attributes, Entity>(a, e));
+                        listForUpdatingEntityData.Add(new Tuple<Entity2, Entity>(a, e));
                     }
 
                     // On cancel the loop breaks, but the collected entities are still processed
@@ -415,18 +415,18 @@ namespace devDept.Eyeshot.Translators
                 }
                 UpdateProgressTo100(ParsingEntitiesText, worker);
                 
-                foreach (Tuple<Attributes, Entity> tuple in listForUpdatingEntityData)
+                foreach (Tuple<Entity2, Entity> tuple in listForUpdatingEntityData)
                 {
-                    Attributes a = tuple.Item1;
+                    Entity2 a = tuple.Item1;
 
                     // Only independent, top-level entities are returned; the others live inside
                     // composites or blocks.
-                    if (!a.Dependent && !a.ShowInGeneralList)
+                    if (!a.GetLocked() && !a.GetMarked())
                     {
                         Entity e = tuple.Item2;
                         // EntityData carries the directory pointer and label so callers can map
                         // entities back to IGES records.
-                        e.EntityData = new KeyValuePair<int, string>(a.PtrDescriptor, a.Label);
+                        e.EntityData = new KeyValuePair<int, string>(a.GetDepth(), a.Label);
                         e.Visible = true;
                         entityCollection.Add(e);
                     }
@@ -544,53 +544,53 @@ namespace devDept.Eyeshot.Translators
         #endregion
 
         #region createAttributes
-        private static Attributes createAttributes(int entityType, int sequence, int colorNumber, int levelNumber, int matrixPtr, bool visible, int formNumber)
+        private static Entity2 createAttributes(int entityType, int sequence, int colorNumber, int levelNumber, int matrixPtr, bool visible, int formNumber)
         {
             switch (entityType)
             {
-                case 100: return new IgesCircularArc(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 102: return new IgesCompositeCurve(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 104: return new IgesConicArc(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 106: return new IgesCopiousData(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 108: return new IgesPlane(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 110: return new IgesLine(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 112: return new IgesParametricSplineCurve(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 114: return new IgesParametricSplineSurface(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 116: return new IgesPoint(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 118: return new IgesRuledSurface(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 120: return new IgesSurfaceOfRevolution(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 122: return new IgesTabulatedCylinder(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 124: return new GroupOfEntities(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 126: return new IgesRationalBSplineCurve(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 128: return new IgesRationalBSplineSurface(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 140: return new IgesOffsetSurface(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 141: return new IgesBoundary(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 142: return new IgesCurveOnParametricSurface(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 143: return new IgesBoundedSurface(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 144: return new IgesTrimmedSurface(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 212: return new IgesGeneralNote(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 308: return new SingleInstance(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 314: return new ColorDefinition(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 402: return new IgesAssociativityInstance(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 406: return new Associativity(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 408: return new IgesSingularSubfigureInstance(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 410: return new IgesView(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 502: return new IgesVertexList(sequence, formNumber);
-                case 504: return new IgesEdgeList(sequence, formNumber);
-                case 508: return new IgesLoop(sequence, formNumber);
-                case 510: return new IgesFace(sequence, formNumber);
-                case 514: return new IgesShell(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 186: return new IgesManifoldSolid(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
-                case 190: return new IgesPlaneSurface(sequence, formNumber);
-                case 192: return new IgesCylindricalSurface(sequence, formNumber);
-                case 194: return new IgesConicalSurface(sequence, formNumber);
-                case 196: return new IgesSphericalSurface(sequence, formNumber);
-                case 198: return new IgesToroidalSurface(sequence, formNumber);
-                case 123: return new IgesDirection(sequence, formNumber);
+                case 100: return new ArcShape(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 102: return new IndexedEntity(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 104: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 106: return new PolygonEntity(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 108: return new PlaneEntity(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 110: return new SegmentRecord(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 112: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 114: return new NurbsSurfaceData(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 116: return new PointEntity(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 118: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 120: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 122: return new LocatedElement(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 124: return new TransformationRecord(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 126: return new NurbsCurveEntity(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 128: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 140: return new Vector3DItem(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 141: return new BoundaryCurveGroup(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 142: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 143: return new IndexListElement(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 144: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 212: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 308: return new SubfigureDefinition(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 314: return new ColorElement(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 402: return new ConfiguredEntry(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 406: return new ValueListEntity(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 408: return new TransformedSection(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 410: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 502: return new PointCloudRecord(sequence, formNumber);
+                case 504: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 508: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 510: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 514: return new devDept.Eyeshot.v2025.ElementBlock(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 186: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 190: return new PlaneSectionNode(sequence, formNumber);
+                case 192: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 194: return new Entity2(sequence, colorNumber, levelNumber, matrixPtr, false, visible, formNumber);
+                case 196: return new SphereEntity(sequence, formNumber);
+                case 198: return new TorusEntity(sequence, formNumber);
+                case 123: return new AxisNode(sequence, formNumber);
                 default:
                     // Unknown entity types still get a placeholder so directory indices stay
                     // aligned with sequence numbers.
-                    return new Attributes(IgesStrings.DefaultEntityName, colorMethodType.byEntity, IgesStrings.DefaultLayerName, System.Drawing.Color.Black);
+                    return new Entity2(IgesStrings.DefaultEntityName, false, IgesStrings.DefaultLayerName, System.Drawing.Color.Black);
             }
         }
         #endregion
@@ -698,36 +698,36 @@ namespace devDept.Eyeshot.Translators
         /// Colour precedence: a color-definition pointer or a palette number sets the entity color;
         /// if it is 0 or matches the layer color, the entity follows its layer.
         /// </summary>
-        private void copyCommonAttributes(Attributes iges, Entity eyeshot, List<Attributes> attribList)
+        private void copyCommonAttributes(Entity2 iges, Entity eyeshot, List<Entity2> attribList)
         {
             Color cl = System.Drawing.Color.Black;
 
-            eyeshot.Visible = iges.Visible;
+            eyeshot.Visible = iges.GetVisible();
 
             //"Label associated with entity" is ignored.
-            if (iges.ColorNumber < 0)
+            if (iges.GetPosition() < 0)
             {
-                if(attribList[-iges.ColorNumber /2] is ColorDefinition)
+                if(attribList[-iges.GetPosition() /2] is ColorElement)
                 {
-                    cl = ((ColorDefinition)attribList[-iges.ColorNumber /2]).Color;
+                    cl = ((ColorElement)attribList[-iges.GetPosition() /2]).Color;
                 }
             }
-            else if (iges.ColorNumber > 0)
+            else if (iges.GetPosition() > 0)
             {
-                cl = intToColor(iges.ColorNumber);
+                cl = intToColor(iges.GetPosition());
             }
 
             eyeshot.Color = cl;
 
-            string layerName = iges.LayerNumber.ToString();
+            string layerName = iges.GetOffset().ToString();
             int layerIndex = Layers.IndexOf(new Layer(layerName));
             if (layerIndex != -1)
             {
                 eyeshot.LayerName = formatLayerName(layerName);
             }
-            else if (iges.LayerNumber > 0 && Layers.Count > iges.LayerNumber - 1)
+            else if (iges.GetOffset() > 0 && Layers.Count > iges.GetOffset() - 1)
             {
-                layerName = Layers[iges.LayerNumber - 1].Name;
+                layerName = Layers[iges.GetOffset() - 1].Name;
                 layerIndex = Layers.IndexOf(new Layer(layerName));
                 if (layerIndex != -1)
                 {
@@ -752,7 +752,7 @@ namespace devDept.Eyeshot.Translators
                     lineColor = Layers[eyeshot.LayerName].Color;
             }
 
-            if (iges.ColorNumber==0 || (lineColor.R == cl.R && lineColor.G == cl.G && lineColor.B == cl.B))
+            if (iges.GetPosition()==0 || (lineColor.R == cl.R && lineColor.G == cl.G && lineColor.B == cl.B))
             {
                 eyeshot.ColorMethod = colorMethodType.byLayer;
             }
