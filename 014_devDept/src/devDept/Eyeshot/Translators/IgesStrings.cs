@@ -1,8 +1,8 @@
 namespace devDept.Eyeshot.Translators
 {
 	/// <summary>
-	/// The fixed texts of the exchange-file reader: the field markers of the format (as 021's reader of
-	/// the same files has them) and the names it gives to what the file leaves unnamed.
+	/// The fixed texts of the exchange-file reader: the field markers of the format and the names it
+	/// gives to what the file leaves unnamed (those as 021's reader of the same files has them).
 	/// </summary>
 	internal static class IgesStrings
 	{
@@ -13,10 +13,10 @@ namespace devDept.Eyeshot.Translators
 		internal const string UndefinedMatrixField = "       0";
 
 		/// <summary>The marker of a counted (Hollerith) string of the global section.</summary>
-		internal const string HollerithMarker = "16H";
+		internal const string HollerithMarker = "H";
 
-		/// <summary>What joins back the pieces of a counted string split at its commas.</summary>
-		internal const string FieldSeparator = ", ";
+		/// <summary>The parameter delimiter, which joins back the pieces of a counted string split at its commas.</summary>
+		internal const string FieldSeparator = ",";
 
 		/// <summary>Name of the records of unsupported kinds.</summary>
 		internal const string DefaultEntityName = "System entity";
