@@ -229,16 +229,6 @@ internal sealed class Triangulator
 		}
 	}
 }
-internal sealed class TriangulationSample
-{
-	public RootKind bounds;
-
-	public double lower;
-
-	public double upper;
-
-	public Vector2 samples = new Vector2(2);
-}
 internal sealed class MeshBuilder : IBodyFactory
 {
 	private IPointGeometry geometry;

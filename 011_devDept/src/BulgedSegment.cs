@@ -107,7 +107,7 @@ internal sealed class BulgedSegment
 	/// </summary>
 	public bool IsStraight()
 	{
-		return Math.Abs(bulge) < AngleMath.Epsilon;
+		return Math.Abs(bulge) < AngleMath.LinearTolerance;
 	}
 
 	public bool IsClockwise()

@@ -402,7 +402,7 @@ internal sealed class Contour : ICloneable
 			Vector2 top = new Vector2(arc.Center.GetX(), arc.Center.GetY() + arc.Radius);
 			// When the start point lies straight above or below the centre, whether the arc bulges
 			// left or right depends only on the vertical order and the turning direction.
-			if (AngleMath.AreClose(current.GetOriginX(), arc.Center.GetX()))
+			if (AngleMath.AreEqual(current.GetOriginX(), arc.Center.GetX()))
 			{
 				if ((current.GetOriginY() > next.GetOriginY()) ^ current.IsClockwise())
 				{
@@ -413,7 +413,7 @@ internal sealed class Contour : ICloneable
 					box.MaxX = right.GetX();
 				}
 			}
-			else if (AngleMath.AreClose(current.GetOriginY(), arc.Center.GetY()))
+			else if (AngleMath.AreEqual(current.GetOriginY(), arc.Center.GetY()))
 			{
 				if ((current.GetOriginX() > next.GetOriginX()) ^ current.IsCounterClockwise())
 				{
@@ -554,8 +554,8 @@ internal sealed class Contour : ICloneable
 		Vector2 d
 	)
 	{
-		AngleMath.AreClose(a.GetX(), b.Center.GetX());
-		AngleMath.AreClose(a.GetY(), b.Center.GetY());
+		AngleMath.AreEqual(a.GetX(), b.Center.GetX());
+		AngleMath.AreEqual(a.GetY(), b.Center.GetY());
 		if (PlanarOps.IsLeftOf(b.Center, c, a))
 		{
 			if (PlanarOps.IsLeftOf(b.Center, d, a))
@@ -704,7 +704,7 @@ internal sealed class Contour : ICloneable
 		{
 			curve.IsPlanar(0.0001, out Plane plane);
 			bool flipped = plane.AxisZ.Z < 0.0;
-			double squaredTolerance = AngleMath.Epsilon * AngleMath.Epsilon;
+			double squaredTolerance = AngleMath.LinearTolerance * AngleMath.LinearTolerance;
 			bool startMatches = Point3D.DistanceSquared(new Point3D(a.GetOrigin().GetX(), a.GetOrigin().GetY()), controlPoints[0].Euclid) < squaredTolerance;
 			bool endMatches = Point3D.DistanceSquared(new Point3D(b.GetOrigin().GetX(), b.GetOrigin().GetY()), controlPoints[last].Euclid) < squaredTolerance;
 			Vector2 start = startMatches ? a.GetOrigin() : new Vector2(controlPoints[0].X, controlPoints[0].Y);
@@ -959,7 +959,7 @@ internal sealed class Contour : ICloneable
 		BulgedSegment b
 	)
 	{
-		double tolerance = AngleMath.Epsilon;
+		double tolerance = AngleMath.LinearTolerance;
 		if (a.VertexCount() == 0)
 		{
 			a.AddVertex(b);
@@ -1087,7 +1087,7 @@ internal sealed class Contour : ICloneable
 		}
 		double num = PlanarOps.DirectionAngle(arc.Center, p.GetOrigin());
 		double b2 = PlanarOps.DirectionAngle(arc.Center, p2.GetOrigin());
-		double num2 = Math.Abs(AngleMath.AngleDifference(num, b2));
+		double num2 = Math.Abs(AngleMath.AngleDelta(num, b2));
 		c = Math.Abs(c);
 		// Step angle where the sagitta equals c: 2·acos(1 - c/r). Example: r = 10 and c = 0.1 give
 		// about 0.283 rad, so a half circle takes 12 steps.

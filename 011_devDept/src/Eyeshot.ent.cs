@@ -977,7 +977,7 @@ internal sealed class ContourBoolean {
 		vertices.RemoveAt(contour.Vertices().Count - 1);
 		contour.SetVertices(vertices);
 		result.Add(new Contour());
-		AngleMath.TransferTo(ref contour, result, result.Count - 1);
+		AngleMath.SwapAt(ref contour, result, result.Count - 1);
 		return true;
 	}
 

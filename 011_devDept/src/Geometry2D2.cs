@@ -20,7 +20,7 @@ internal sealed class Geometry2D2
         Vector2 offset = Vector2.Subtract(start1, start2);
         // Non-parallel case: cross products give both parameters; the 1E-08 slack lets hits at an
         // endpoint count as on the segment.
-        if (Math.Abs(cross) > AngleMath.guw)
+        if (Math.Abs(cross) > AngleMath.LinearTolerance)
         {
             result.lower = PlanarOps.CrossProduct(direction2, offset) / cross;
             result.upper = PlanarOps.CrossProduct(direction1, offset) / cross;
@@ -28,16 +28,16 @@ internal sealed class Geometry2D2
             // Parameters outside [0,1] mean the infinite lines cross but the segments do not, so
             // Extended rather than None.
             if (result.lower + 1E-08 < 0.0 || result.lower > 1.00000001 || result.upper + 1E-08 < 0.0 || result.upper > 1.00000001)
-                result.bounds = RootKind.Extended;
+                result.bounds = RootKind.Parallel;
             else
-                result.bounds = RootKind.Single;
+                result.bounds = RootKind.Point;
         }
         else
         {
             double cross1 = PlanarOps.CrossProduct(direction1, offset);
             double cross2 = PlanarOps.CrossProduct(direction2, offset);
             // Parallel but offset from each other: no common point.
-            if (Math.Abs(cross1) > AngleMath.guw || Math.Abs(cross2) > AngleMath.guw)
+            if (Math.Abs(cross1) > AngleMath.LinearTolerance || Math.Abs(cross2) > AngleMath.LinearTolerance)
             {
                 result.bounds = RootKind.None;
             }
@@ -52,7 +52,7 @@ internal sealed class Geometry2D2
                     if (Vector2.AreEqual(start1, start2))
                     {
                         result.samples = start1;
-                        result.bounds = RootKind.Single;
+                        result.bounds = RootKind.Point;
                     }
                     else
                     {
@@ -63,7 +63,7 @@ internal sealed class Geometry2D2
                 {
                     if (IsPointOnSegment(start1, start2, end2))
                     {
-                        result.bounds = RootKind.Single;
+                        result.bounds = RootKind.Point;
                         result.samples = start1;
                     }
                     else
@@ -75,7 +75,7 @@ internal sealed class Geometry2D2
                 {
                     if (IsPointOnSegment(start2, start1, end1))
                     {
-                        result.bounds = RootKind.Single;
+                        result.bounds = RootKind.Point;
                         result.samples = start2;
                     }
                     else
@@ -88,7 +88,7 @@ internal sealed class Geometry2D2
                     // Both collinear segments are projected onto the second one's dominant axis to
                     // avoid dividing by a near-zero component.
                     Vector2 endOffset = Vector2.Subtract(end1, start2);
-                    if (Math.Abs(direction2.GetX()) < AngleMath.guw)
+                    if (Math.Abs(direction2.GetX()) < AngleMath.LinearTolerance)
                     {
                         result.lower = offset.GetY() / direction2.GetY();
                         result.upper = endOffset.GetY() / direction2.GetY();
@@ -101,7 +101,7 @@ internal sealed class Geometry2D2
                     // After this the interval runs from lower to upper.
                     if (result.lower > result.upper)
                     {
-                        AngleMath.gvf(result);
+                        AngleMath.SwapEndpoints(result);
                     }
                     if (result.lower > 1.00000001 || result.upper + 1E-08 < 0.0)
                     {
@@ -115,7 +115,7 @@ internal sealed class Geometry2D2
                         result.upper = Math.Min(result.upper, 1.0);
                         if (Math.Abs(result.upper - result.lower) < 1E-08)
                         {
-                            result.bounds = RootKind.Single;
+                            result.bounds = RootKind.Point;
                             result.samples = Vector2.Add(start2, Vector2.Scale(direction2, result.lower));
                         }
                         else
@@ -135,12 +135,12 @@ internal sealed class Geometry2D2
     public static bool IsPointOnSegment(Vector2 point, Vector2 start, Vector2 end)
     {
         Tuple<double, double> range;
-        if (AngleMath.guz(start.GetX(), end.GetX()))
+        if (AngleMath.AreEqual(start.GetX(), end.GetX()))
         {
-            range = AngleMath.gve(start.GetY(), end.GetY());
-            return AngleMath.gvd(range.Item1, point.GetY(), range.Item2);
+            range = AngleMath.OrderPair(start.GetY(), end.GetY());
+            return AngleMath.IsInRange(range.Item1, point.GetY(), range.Item2);
         }
-        range = AngleMath.gve(start.GetX(), end.GetX());
-        return AngleMath.gvd(range.Item1, point.GetX(), range.Item2);
+        range = AngleMath.OrderPair(start.GetX(), end.GetX());
+        return AngleMath.IsInRange(range.Item1, point.GetX(), range.Item2);
     }
 }

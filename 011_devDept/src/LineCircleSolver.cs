@@ -43,7 +43,7 @@ internal sealed class LineCircleSolver
 		{
 			double val2 = x - x2;
 			double val3 = num - num3;
-			if (AngleMath.guz(val2 * val2 + val3 * val3, R * R))
+			if (AngleMath.AreEqual(val2 * val2 + val3 * val3, R * R))
 			{
 				result.aaau = 1;
 				result.aaav = 0.0;
@@ -73,7 +73,7 @@ internal sealed class LineCircleSolver
 			else
 			{
 				result.aaau = 2;
-				var (num13, num14) = AngleMath.gva(num9, num10, val4, num11);
+				var (num13, num14) = AngleMath.SolveQuadratic(num9, num10, val4, num11);
 				result.aaav = (num13 - x) / num2;
 				result.aaaw = (num14 - x) / num2;
 			}

@@ -501,7 +501,7 @@ internal sealed class OffsetBuilder
 			uint segmentIndex = pair2.Key;
 			List<Candidate> candidates = pair2.Value;
 			BulgedSegment segment2 = contour[(int)segmentIndex];
-			uint nextIndex = AngleMath.gvb(segmentIndex, contour);
+			uint nextIndex = AngleMath.NextIndex(segmentIndex, contour);
 			BulgedSegment nextSegment = contour[(int)nextIndex];
 			if (candidates.Count != 1)
 			{
@@ -566,7 +566,7 @@ internal sealed class OffsetBuilder
 					{
 						Vector2 hitPoint = hits[0].point;
 						BulgedSegment hitSegment = new BulgedSegment(hitPoint, 0.0);
-						uint followingIndex = AngleMath.gvb(walkIndex, contour);
+						uint followingIndex = AngleMath.NextIndex(walkIndex, contour);
 						// When the crossing sits on the next vertex, the new end vertex copies
 						// that vertex's flags. Otherwise it copies the bridge tail's flags.
 						if (Vector2.AreEqual(hitSegment.GetOrigin(), contour[(int)followingIndex].GetOrigin()))
@@ -590,7 +590,7 @@ internal sealed class OffsetBuilder
 						bridge.endSide = hits[0].sourceIndex;
 						break;
 					}
-					walkIndex = AngleMath.gvb(walkIndex, contour);
+					walkIndex = AngleMath.NextIndex(walkIndex, contour);
 					continue;
 				}
 				break;

@@ -666,7 +666,7 @@ internal static class RegionBoolean
 				int index = list2.Count - 1;
 				// On a closed composite the last vertex can repeat the first one; it is dropped so
 				// that the closing segment is not counted twice.
-				if (Vector2.AreEqualWithTolerance(list2[0].GetOrigin(), list2[index].GetOrigin(), AngleMath.guw))
+				if (Vector2.AreEqualWithTolerance(list2[0].GetOrigin(), list2[index].GetOrigin(), AngleMath.LinearTolerance))
 				{
 					list2.RemoveAt(index);
 				}
@@ -789,7 +789,7 @@ internal static class RegionBoolean
 		}
 		Vector2 center = new ArcGeometry(arc.Radius, ToVector2(arc.Center.AsVector)).Center;
 		double endAngle = PlanarOps.DirectionAngle(center, ToVector2(arc.EndPoint.AsVector));
-		double sweep = AngleMath.gvi(PlanarOps.DirectionAngle(center, ToVector2(arc.StartPoint.AsVector)), endAngle);
+		double sweep = AngleMath.AngleDelta(PlanarOps.DirectionAngle(center, ToVector2(arc.StartPoint.AsVector)), endAngle);
 		// The bulge is tan(sweep/4). For example, a quarter arc gives tan(π/8) ≈ 0.414. Values
 		// below 1e-5 are treated as straight, and the sign is flipped for arcs whose plane faces
 		// −Z.

@@ -155,7 +155,7 @@ internal class Vector2
     public static bool AreEqual(Vector2 a, Vector2 b)
     {
         for (uint i = 0; i < Size; ++i)
-            if (!AngleMath.AreNearlyEqual(a.values[(int)i], b.values[(int)i]))
+            if (!AngleMath.AreEqual(a.values[(int)i], b.values[(int)i]))
                 return false;
         return true;
     }
@@ -163,7 +163,7 @@ internal class Vector2
     public static bool AreEqualWithTolerance(Vector2 a, Vector2 b, double c)
     {
         for (uint i = 0; i < Size; ++i)
-            if (!AngleMath.AreNearlyEqual(a.values[(int)i], b.values[(int)i], c))
+            if (!AngleMath.AreWithin(a.values[(int)i], b.values[(int)i], c))
                 return false;
         return true;
     }

@@ -196,11 +196,6 @@ internal sealed class SylvesterSolver
         work[1 + workBase] = workspace;
     }
 }
-internal sealed class EdgePair
-{
-    public BulgedSegment PrimaryBuffer = new BulgedSegment();
-    public BulgedSegment SecondaryBuffer = new BulgedSegment();
-}
 internal sealed class InstanceNode : GraphNode
 {
     private VectorRecord vector;

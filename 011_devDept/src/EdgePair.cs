@@ -1,0 +1,7 @@
+using System;
+
+internal sealed class EdgePair
+{
+    public BulgedSegment PrimaryBuffer = new BulgedSegment();
+    public BulgedSegment SecondaryBuffer = new BulgedSegment();
+}
