@@ -20,6 +20,15 @@ namespace devDept.Eyeshot.Translators {
 		/// <summary>
 		/// Parameters for writing with units.
 		/// </summary>
+		/// <param name="environment">Environment to be written.</param>
+		/// <param name="selectedOnly">If true, writes only selected entities.</param>
+		public WriteParamsWithUnits(Environment environment, bool selectedOnly = false) : base(environment, selectedOnly) {
+			Units = environment.GetLinearUnits();
+		}
+
+		/// <summary>
+		/// Parameters for writing with units.
+		/// </summary>
 		/// <param name="document">Document to be written.</param>
 		/// <param name="selectedOnly">If true, writes only selected entities.</param>
 		/// <param name="openBlockOnly">If true, writes only the open block entities instead of the document main entities.</param>
