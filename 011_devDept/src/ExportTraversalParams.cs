@@ -32,11 +32,15 @@ internal sealed class ExportTraversalParams : devDept.Eyeshot.TraversalParams {
     /// <summary>
     /// A named material is looked up in the collection. Otherwise the shaded default is used.
     /// </summary>
+    /// <summary>
+    /// The material of what has none of its own; the shaded default when not set.
+    /// </summary>
+    internal devDept.Eyeshot.Material DefaultMaterial;
     public devDept.Eyeshot.Material GetMaterial() {
         if (!string.IsNullOrEmpty(attributes.MaterialName)) {
             return materials[attributes.MaterialName];
         }
-        return devDept.Graphics.ControlData.DefaultMaterialShaded;
+        return DefaultMaterial ?? devDept.Graphics.ControlData.DefaultMaterialShaded;
     }
     public System.Drawing.Color GetColor() {
         if (!string.IsNullOrEmpty(attributes.MaterialName)) {

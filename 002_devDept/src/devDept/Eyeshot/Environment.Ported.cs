@@ -207,6 +207,32 @@ namespace devDept.Eyeshot
 			return assembly;
 		}
 
+		/// <summary>
+		/// The product title and version, with the company and the suffix when asked (014's
+		/// GetAboutText); the WebGL writer puts it in the scene it writes.
+		/// </summary>
+		internal static string BuildVersionText(bool withCompany, bool withSuffix)
+		{
+			string title;
+			string company;
+			string edition;
+			System.Version version;
+			string product;
+			GetAssembly(out product, out title, out company, out version, out edition);
+
+			title = title.Replace(StringTable.cyu(1541965619), string.Empty);
+			string text = string.Format(StringTable.cyu(1542152343), title, version);
+			if (withCompany && !string.IsNullOrEmpty(company))
+			{
+				text = string.Format(StringTable.cyu(1541965602), text, company);
+			}
+			if (withSuffix)
+			{
+				text += StringTable.cyu(1541965777);
+			}
+			return text;
+		}
+
 		private static string GetProductKey()
 		{
 			return StringResolver.Lookup(965882005);

@@ -46,6 +46,12 @@ namespace devDept.Eyeshot
         /// <summary>Largest angle between neighbouring tessellation facets, in radians.</summary>
         public double Angle { get; set; }
 
+        /// <summary>Gets or sets whether texts are left as they are (the WebGL writer skips them).</summary>
+        public bool SkipTexts { get; set; }
+
+        /// <summary>Gets or sets the blocks the regenerated block references refer to.</summary>
+        public BlockKeyedCollection Blocks { get; set; }
+
         public Environment Environment { get; set; }
 
         /// <summary>The document of the workspace the entity is regenerated for.</summary>

@@ -232,7 +232,7 @@ namespace devDept.Eyeshot.Translators
 
         public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
         {
-            Diagnostics2.GetInstance().Trace(Diagnostics2.GetCaller(), "", null);
+            EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "", null);
             try
             {
                 exportToWebGL(worker, doWorkEventArgs);
@@ -298,7 +298,7 @@ namespace devDept.Eyeshot.Translators
             Point3D max;
             bool someEntityIsInvisible;
 
-            UtilityEx.computeBoundingBox(regeneratedEntities, layers, out min, out max, out someEntityIsInvisible);
+            UtilityEx.GetVisibleBounds(regeneratedEntities, layers, out min, out max, out someEntityIsInvisible);
             if (entCount == 0 || someEntityIsInvisible)
             {
                 log.AppendLine(WriteWebGLResource.ThereAreNoVisibleEntities);
@@ -317,9 +317,9 @@ namespace devDept.Eyeshot.Translators
             HTMLScene.Append(string.Format(WriteWebGLResource.JsonComment,
                 Environment.BuildVersionText(true, true)));
 
-            RenderTraversalParams compiler = new RenderTraversalParams(HTMLScene,
-                transformation, layers, materials, defaultMaterial, Deviation, Angle, blocks);
-            Environment.GfxAttributesRendered gfxAttr = (Environment.GfxAttributesRendered)compiler.Attributes.Clone();
+            ExportTraversalParams compiler = new ExportTraversalParams(HTMLScene,
+                transformation, layers, materials, Deviation, Angle, blocks, new Dictionary<Material, int>()) { DefaultMaterial = defaultMaterial };
+            Environment.GfxAttributesRendered gfxAttr = (Environment.GfxAttributesRendered)compiler.attributes.Clone();
 
             if (layers.Count > 0)
             {
@@ -337,13 +337,13 @@ namespace devDept.Eyeshot.Translators
 
                         if (layers.TryGetValue(ent.LayerName, out Layer layer) && layer.Visible)
                         {
-                            compiler.Attributes.Assign(gfxAttr);
-                            compiler.Attributes.UpdateGfxAttributesForEntity((Entity)ent, layer, materials);
+                            compiler.attributes.Assign(gfxAttr);
+                            compiler.attributes.ApplyEntityColor((Entity)ent, layer, materials);
 
                             try
                             {
                                 HTMLScene.Append(System.Environment.NewLine);
-                                ent.ToBrowserCode(compiler);
+                                ent.SerializeGeometry(compiler);
                             }
                             catch (Exception ex)
                             {
