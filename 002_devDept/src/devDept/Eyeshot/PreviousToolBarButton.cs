@@ -1,18 +1,19 @@
 namespace devDept.Eyeshot
 {
 	using System.ComponentModel;
+	using devDept.Eyeshot.Control;
 
 	/// <summary>
 	/// Represents standard Previous button of toolbar.
 	/// </summary>
-	[TypeConverter(typeof(Converters.DefaultToolBarButtonConverter<PreviousToolBarButton>))]
+	[TypeConverter(typeof(Control.Converters.DefaultToolBarButtonConverter<PreviousToolBarButton>))]
 	public sealed class PreviousToolBarButton : DefaultToolBarButton
 	{
 		/// <summary>
 		/// Initializes a new instance of the PreviousToolBarButton class.
 		/// </summary>
 		public PreviousToolBarButton()
-			: this(DefaultToolTipText(), DefaultStyle(), DefaultVisible, DefaultEnabled)
+			: this(DefaultToolTipText(), DefaultStyle(), GetDefaultVisible(), GetDefaultEnabled())
 		{
 		}
 
@@ -65,7 +66,7 @@ namespace devDept.Eyeshot
 		/// <param name="g">Drawing surface used to draw this instance.</param>
 		protected override void DrawImage(System.Drawing.Graphics g, Environment environment, int x, int y, int width, int height)
 		{
-			var vp = environment.ActiveViewport;
+			var vp = environment.GetActiveViewport();
 
 			switch (vp.Background.ColorTheme)
 			{
@@ -97,8 +98,8 @@ namespace devDept.Eyeshot
 				Name != DefaultName() ||
 				ToolTipText != DefaultToolTipText() ||
 				StyleMode != DefaultStyle() ||
-				Visible != DefaultVisible ||
-				Enabled != DefaultEnabled)
+				Visible != GetDefaultVisible() ||
+				Enabled != GetDefaultEnabled())
 				return true;
 
 			return false;

@@ -43,6 +43,19 @@ namespace devDept.Eyeshot.Control
                 DrawImage(g, Image, x, y, width, height);
         }
 
+        /// <summary>Draws the button's icon in the given rectangle of a toolbar of an Environment.</summary>
+        protected virtual void DrawImage(System.Drawing.Graphics g, Environment environment, int x, int y, int width, int height)
+        {
+            if (Image != null)
+                DrawImage(g, Image, x, y, width, height);
+        }
+
+        /// <summary>Whether the button moves the view (previous, next and the like); none of the base buttons does.</summary>
+        internal virtual bool IsNavigationButton()
+        {
+            return false;
+        }
+
         protected void DrawImage(System.Drawing.Graphics g, Image image, int x, int y, int width, int height)
         {
             g.DrawImage(image, x, y, width, height);

@@ -57,6 +57,9 @@ namespace devDept.Eyeshot.Control
         }
 
         /// <summary>Image drawn in the normal state.</summary>
+        /// <summary>Whether the button is left out of the property grid's button list.</summary>
+        internal bool excludeFromPropertyGrid;
+
         public Image Image { get; set; }
 
         /// <summary>Image drawn while pressed.</summary>
