@@ -25,7 +25,7 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
-		/// Adds the entity on its own layer, with its own color.
+		/// Adds the entity with its own color, on the layer it names.
 		/// </summary>
 		public void Add(Entity entity, Color color)
 		{
