@@ -11,7 +11,7 @@ namespace devDept.Eyeshot.Translators
 {
     public class WriteParams
     {
-        public WriteParams(Environment environment, bool selectedOnly = false) : this(layers: environment.Layers, blocks: environment.Blocks, selectedOnly: selectedOnly)
+        public WriteParams(Environment environment, bool selectedOnly = false) : this(entities: environment.Entities, layers: environment.Layers, blocks: environment.Blocks, selectedOnly: selectedOnly)
         {
             
         }

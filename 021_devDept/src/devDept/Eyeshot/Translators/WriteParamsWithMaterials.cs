@@ -9,7 +9,7 @@ namespace devDept.Eyeshot.Translators
 {
 	public class WriteParamsWithMaterials : WriteParamsWithUnits
 	{
-        public WriteParamsWithMaterials(Environment env, bool selectedOnly = false) : this(layers: env.Layers, blocks: env.Blocks, materials: env.Materials, units: env.CurrentBlock.Units, selectedOnly: selectedOnly)
+        public WriteParamsWithMaterials(Environment env, bool selectedOnly = false) : this(entities: env.Entities, layers: env.Layers, blocks: env.Blocks, materials: env.Materials, units: env.CurrentBlock.Units, selectedOnly: selectedOnly)
         { }
 
         public WriteParamsWithMaterials(Document document, bool selectedOnly = false, bool openBlockOnly = false) : base(document, selectedOnly, openBlockOnly)
