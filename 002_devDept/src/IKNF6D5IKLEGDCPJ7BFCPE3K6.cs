@@ -11,13 +11,6 @@ using System.Xml;
 using ZaltaVex.Licensing.v5;
 using devDept.Geometry;
 
-[AttributeUsage(AttributeTargets.Parameter)]
-internal sealed class ParameterTagAttribute : Attribute {
-	
-	public ParameterTagAttribute () {
-	}
-}
-
 /// <summary>
 /// Node with a required, non-null name. A null name fails at construction rather than at
 /// formatting.

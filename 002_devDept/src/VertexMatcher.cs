@@ -147,13 +147,3 @@ internal sealed partial class PairBuilder : IRowConverter
     }
 }
 
-/// <summary>
-/// Marker attribute for methods; it carries no data.
-/// </summary>
-[AttributeUsage(AttributeTargets.Method)]
-internal sealed class MethodTagAttribute : Attribute
-{
-    public MethodTagAttribute()
-    {
-    }
-}

@@ -1,0 +1,8 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Parameter)]
+internal sealed class ParameterTagAttribute : Attribute {
+	
+	public ParameterTagAttribute () {
+	}
+}
