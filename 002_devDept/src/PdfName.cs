@@ -65,6 +65,19 @@ internal sealed class PdfName : IEquatableLookup<string>, Expression2, IEquatabl
     public static readonly PdfName Enabled = smd("Enabled");
     public static readonly PdfName Options = smd("Options");
 
+    // Colour space names (the callers' names for them follow the names' alphabetical order).
+    public static readonly PdfName rtu = smd("CalGray");
+    public static readonly PdfName rtv = smd("CalRGB");
+    public static readonly PdfName rwl = smd("DeviceCMYK");
+    public static readonly PdfName rwm = smd("DeviceGray");
+    public static readonly PdfName rwn = smd("DeviceN");
+    public static readonly PdfName rwo = smd("DeviceRGB");
+    public static readonly PdfName sat = smd("ICCBased");
+    public static readonly PdfName sbh = smd("Indexed");
+    public static readonly PdfName sby = smd("Lab");
+    public static readonly PdfName sfw = smd("Pattern");
+    public static readonly PdfName shv = smd("Separation");
+
     #endregion
 
     PdfName(string value)
