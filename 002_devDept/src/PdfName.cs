@@ -78,6 +78,16 @@ internal sealed class PdfName : IEquatableLookup<string>, Expression2, IEquatabl
     public static readonly PdfName sfw = smd("Pattern");
     public static readonly PdfName shv = smd("Separation");
 
+    // CMap names (the callers' names again follow the names' alphabetical order).
+    public static readonly PdfName rum = smd("CIDInit");
+    public static readonly PdfName rup = smd("CIDSystemInfo");
+    public static readonly PdfName ruv = smd("CMapName");
+    public static readonly PdfName ruw = smd("CMapType");
+    public static readonly PdfName sfc = smd("Ordering");
+    public static readonly PdfName sgl = smd("ProcSet");
+    public static readonly PdfName shd = smd("Registry");
+    public static readonly PdfName sje = smd("Supplement");
+
     #endregion
 
     PdfName(string value)
