@@ -21,13 +21,13 @@ internal static class DxgiNative
 
 	public unsafe static void CreateFactory(Guid riid, out IntPtr factory)
 	{
-		ResourceOwner result;
+		SharpDX.Result result;
 		// The out parameter is pinned so the native call can write the interface pointer into it.
 		fixed (IntPtr* ptr = &factory)
 		{
-			result = (ResourceOwner)CreateDXGIFactory1((void*)(&riid), (void*)ptr);
+			result = (SharpDX.Result)CreateDXGIFactory1((void*)(&riid), (void*)ptr);
 		}
-		result.adpg();
+		result.CheckError();
 	}
 
 	/// <summary>
@@ -36,11 +36,11 @@ internal static class DxgiNative
 	/// </summary>
 	public unsafe static void CreateFactoryWithFlags(int flags, Guid riid, out IntPtr factory)
 	{
-		ResourceOwner result;
+		SharpDX.Result result;
 		fixed (IntPtr* ptr = &factory)
 		{
-			result = (ResourceOwner)CreateDXGIFactory2(flags, (void*)(&riid), (void*)ptr);
+			result = (SharpDX.Result)CreateDXGIFactory2(flags, (void*)(&riid), (void*)ptr);
 		}
-		result.adpg();
+		result.CheckError();
 	}
 }
