@@ -50,25 +50,25 @@ internal static class TypeHelpers {
     /// Walks from the outermost modifier inward, so the innermost one ends on top of the stack;
     /// ApplyTypeModifiers pops in that order to rebuild the type.
     /// </summary>
-    public static Stack<GenericArgument> GetTypeModifiers(Type type) {
-        Stack<GenericArgument> modifiers = new Stack<GenericArgument>();
+    public static Stack<GenericArgumentScope> GetTypeModifiers(Type type) {
+        Stack<GenericArgumentScope> modifiers = new Stack<GenericArgumentScope>();
         Type current = type;
         while (true) {
             if (current.IsArray) {
-                // fhl 1 marks an array and fhm carries its rank, for example 2 for int[,].
-                modifiers.Push(new GenericArgument() {
-                    fhl = 1,
-                    fhm = current.GetArrayRank()
+                // Value1 1 marks an array and Value2 carries its rank, for example 2 for int[,].
+                modifiers.Push(new GenericArgumentScope() {
+                    Value1 = 1,
+                    Value2 = current.GetArrayRank()
                 });
             } else if (current.IsByRef) {
-                // fhl 0 marks a by-ref modifier.
-                modifiers.Push(new GenericArgument() {
-                    fhl = 0
+                // Value1 0 marks a by-ref modifier.
+                modifiers.Push(new GenericArgumentScope() {
+                    Value1 = 0
                 });
             } else if (current.IsPointer) {
-                // fhl 2 marks a pointer modifier.
-                modifiers.Push(new GenericArgument() {
-                    fhl = 2
+                // Value1 2 marks a pointer modifier.
+                modifiers.Push(new GenericArgumentScope() {
+                    Value1 = 2
                 });
             } else {
                 break;
@@ -82,25 +82,25 @@ internal static class TypeHelpers {
     /// Reads modifier suffixes from the end of a type name, pushing them so the stack matches the
     /// order GetTypeModifiers produces for the same type.
     /// </summary>
-    public static Stack<GenericArgument> ParseTypeModifiers(string typeName) {
+    public static Stack<GenericArgumentScope> ParseTypeModifiers(string typeName) {
         string remaining = typeName;
         int index;
-        Stack<GenericArgument> modifiers = new Stack<GenericArgument>();
+        Stack<GenericArgumentScope> modifiers = new Stack<GenericArgumentScope>();
         while (true) {
             if (remaining.EndsWith(ResourceStrings.GetString(984719871), StringComparison.Ordinal)) {
-                modifiers.Push(new GenericArgument() {
-                    fhl = 0
+                modifiers.Push(new GenericArgumentScope() {
+                    Value1 = 0
                 });
                 // These suffixes are one character long, so one character is trimmed.
                 remaining = remaining.Substring(0, remaining.Length - 1);
             } else if (remaining.EndsWith(ResourceStrings.GetString(984719863), StringComparison.Ordinal)) {
-                modifiers.Push(new GenericArgument() {
-                    fhl = 2
+                modifiers.Push(new GenericArgumentScope() {
+                    Value1 = 2
                 });
                 remaining = remaining.Substring(0, remaining.Length - 1);
             } else if (remaining.EndsWith(ResourceStrings.GetString(984719855), StringComparison.Ordinal)) {
-                modifiers.Push(new GenericArgument() {
-                    fhl = 1, fhm = 1
+                modifiers.Push(new GenericArgumentScope() {
+                    Value1 = 1, Value2 = 1
                 });
                 // A single-rank array suffix is two characters long.
                 remaining = remaining.Substring(0, remaining.Length - 2);
@@ -128,8 +128,8 @@ internal static class TypeHelpers {
                     throw new InvalidOperationException(ResourceStrings.GetString(984719759));
                 }
                 remaining = remaining.Substring(0, openIndex);
-                modifiers.Push(new GenericArgument() {
-                    fhl = 1, fhm = rank
+                modifiers.Push(new GenericArgumentScope() {
+                    Value1 = 1, Value2 = rank
                 });
             } else {
                 break;
@@ -141,20 +141,20 @@ internal static class TypeHelpers {
     /// <summary>
     /// Consumes the stack, which is empty on return; pass a copy if it is needed again.
     /// </summary>
-    public static Type ApplyTypeModifiers(Type type, Stack<GenericArgument> modifiers) {
+    public static Type ApplyTypeModifiers(Type type, Stack<GenericArgumentScope> modifiers) {
         Type result = type;
 
         while (modifiers.Count > 0) {
-            GenericArgument modifier = modifiers.Pop();
+            GenericArgumentScope modifier = modifiers.Pop();
 
-            switch (modifier.fhl) {
+            switch (modifier.Value1) {
             case 1:
                 // Rank 1 uses MakeArrayType() because MakeArrayType(1) yields a multidimensional
                 // rank-1 type, not a vector.
-                if (modifier.fhm == 1) {
+                if (modifier.Value2 == 1) {
                     result = result.MakeArrayType();
                 } else {
-                    result = result.MakeArrayType(modifier.fhm);
+                    result = result.MakeArrayType(modifier.Value2);
                 }
 
                 break;

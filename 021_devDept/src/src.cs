@@ -455,14 +455,6 @@ internal interface ByteCollection: IDisposable
 	ByteCollection CreateEmpty();
 }
 
-internal struct GenericArgumentScope
-{
-	[DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
-	public int Value1;
-
-	[DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
-	public int Value2;
-}
 
 internal struct Handle
 {
