@@ -327,31 +327,6 @@ internal partial class NativeHandle4 : NativeHandleBase
     }
 }
 
-[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
-internal sealed class LabelAttribute4 : Attribute
-{
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string label;
-
-    public LabelAttribute4([Preserve] string label)
-    {
-        Label = label;
-    }
-
-    [Preserve]
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public string Label
-    {
-        get
-        {
-            return label;
-        }
-        private set
-        {
-            label = value;
-        }
-    }
-}
 
 internal sealed class WeightedItem
 {
