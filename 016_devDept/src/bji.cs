@@ -347,13 +347,6 @@ internal sealed class DesignSnapshot
     }
 }
 
-internal sealed class BackgroundSettings2
-{
-    public string StyleMode { get; set; }
-    public string BottomColor { get; set; }
-    public string TopColor { get; set; }
-}
-
 #endregion
 
 #region LabelFactory Class

@@ -200,21 +200,6 @@ internal static class FunctionParser
         }
     }
 
-internal sealed class CharSequenceBuffer
-    {
-    private readonly IReadOnlyList<char> characters;
-
-    public CharSequenceBuffer(IReadOnlyList<char> characters)
-        {
-        this.characters = characters;
-        }
-
-    public IReadOnlyList<char> GetCharacters()
-        {
-        return characters;
-        }
-    }
-
 internal sealed class CompiledResult
     {
     private readonly byte[] bytes;

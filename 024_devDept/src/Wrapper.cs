@@ -30,18 +30,3 @@ internal struct Wrapper<T0> : ISegmentSink where T0 : struct, ISegmentSink
 		return Marshal.SizeOf<Wrapper<T0>>(this);
 	}
 }
-
-/// <summary>
-/// A module may carry this only once.
-/// </summary>
-[AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
-internal sealed class ModuleVersionAttribute: Attribute
-{
-	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	public readonly int version;
-
-	public ModuleVersionAttribute(int version)
-	{
-		this.version = version;
-	}
-}

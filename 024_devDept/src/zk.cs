@@ -4,34 +4,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-internal struct Location
-{
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public nint Handle;
-
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public int Index;
-
-    #region Constructor
-
-    public Location(nint buffer, int length)
-    {
-        Handle = buffer;
-        Index = length;
-    }
-
-    #endregion
-}
-
-internal sealed class BufferedListView : ListView
-{
-    public BufferedListView()
-    {
-        // Double buffering paints off-screen first, which avoids flicker when the list redraws.
-        this.DoubleBuffered = true;
-    }
-}
-
 [Guid("3015A308-DCBD-47aa-A747-192486D14D4A")]
 internal sealed partial class ComPointerWrapper : NativeObject2
 {
