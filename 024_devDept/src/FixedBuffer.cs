@@ -19,6 +19,28 @@ internal struct FixedBuffer
 	{
 	}
 
+	/// <summary>Takes the sixteen bytes of the native layout into the buffer.</summary>
+	internal unsafe void ReadFrom(ref FixedBufferLayout a)
+	{
+		byte[] bytes = GetBytes();
+		fixed (byte* p = &a.Byte0)
+		{
+			for (int i = 0; i < 16; i++)
+				bytes[i] = p[i];
+		}
+	}
+
+	/// <summary>Writes the buffer's sixteen bytes into the native layout.</summary>
+	internal unsafe void WriteTo(ref FixedBufferLayout a)
+	{
+		byte[] bytes = GetBytes();
+		fixed (byte* p = &a.Byte0)
+		{
+			for (int i = 0; i < 16; i++)
+				p[i] = bytes[i];
+		}
+	}
+
 	/// <summary>
 	/// Sixteen single-byte fields laid out in order, matching the 16-byte size of the buffer above.
 	/// </summary>

@@ -11,13 +11,13 @@ internal struct HeaderCodec {
 		Header.CopyFrom(ref data.Header);
 	}
 	internal void ReadFrom(ref HeaderCodec.HeaderData data) {
-		Header.aafj(ref data.Header);
+		Header.ReadFrom(ref data.Header);
 		Identifier = data.Identifier;
 		Pointer = data.Pointer;
 		Length = data.Length;
 	}
 	internal void WriteTo(ref HeaderCodec.HeaderData data) {
-		Header.aafk(ref data.Header);
+		Header.WriteTo(ref data.Header);
 		data.Identifier = Identifier;
 		data.Pointer = Pointer;
 		data.Length = Length;

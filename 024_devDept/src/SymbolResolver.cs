@@ -4,14 +4,14 @@ internal static class SymbolResolver {
     /// false when neither resolves.
     /// </summary>
     public static bool TryResolveSymbol(InternedString name, IModelRepository repository, out ColorSpaceKind kind) {
-        if (ColorSpaceFamilyLookup.sah(name, out kind))
+        if (ColorSpaceFamilyLookup.TryGetColorSpace(name, out kind))
             return true;
 
         ParsedResult result;
         if (!repository.TryGetOptions(name, out result))
             return false;
 
-        if (ColorSpaceFamilyLookup.sah(result.Primary(), out kind))
+        if (ColorSpaceFamilyLookup.TryGetColorSpace(result.Primary(), out kind))
             return true;
 
         return false;

@@ -18,7 +18,7 @@ internal sealed class TileKey : PatternBase, IEquatable<TileKey>
     private readonly IReadOnlyList<byte> data;
 
     public TileKey(TransformMatrix matrix, PropertyMap properties, CachedValue source, ColorMode style, TilingMode format, RotatedRectangle bounds, double scale, double offset, PropertyMap color, IReadOnlyList<byte> data)
-        : base(FillStyle.Tiling, source.GetKey(), properties, matrix)
+        : base(FillStyle.Tiling, source.GetDictionary(), properties, matrix)
     {
         this.source = source;
         this.style = style;
