@@ -84,7 +84,7 @@ internal sealed class LengthPrefixedStream : Stream
     /// </summary>
     public void WriteInt32(int value)
     {
-        IntWriter.abbk(this.inner, value);
+        BinaryHelper.WriteUInt32BigEndian(this.inner, unchecked((uint)value));
     }
 
     public override int Read(byte[] data, int offset, int count)
@@ -116,6 +116,6 @@ internal sealed class LengthPrefixedStream : Stream
     public void FlushPrefixed()
     {
         int checksum = (int)Crc32.Compute(this.buffer);
-        IntWriter.abbk(this.inner, checksum);
+        BinaryHelper.WriteUInt32BigEndian(this.inner, unchecked((uint)checksum));
     }
 }
