@@ -13,7 +13,7 @@ internal sealed class CalRgbColorSpace : BindingResult
         [AllowNull] System.Collections.Generic.IReadOnlyList<double> blackPoint,
         [AllowNull] System.Collections.Generic.IReadOnlyList<double> gamma,
         [AllowNull] System.Collections.Generic.IReadOnlyList<double> matrix)
-        : base(kk.CalRGB)
+        : base(ColorSpaceKind.CalRGB)
     {
         this.whitePoint = whitePoint ?? throw new System.ArgumentNullException(StringTable.lha(873887395));
         if (this.WhitePoint().Count != 3)
