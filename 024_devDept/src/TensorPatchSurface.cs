@@ -43,8 +43,8 @@ internal sealed class TensorPatchSurface : ColorTransformBase
         return weights;
     }
 
-    public override Brush3[] GetTransforms
+    public override Brush3[] GetTransforms()
     {
-        get { return transforms; }
+        return transforms;
     }
 }
