@@ -20,7 +20,7 @@ internal sealed class ReadOnlyCommandList : IValueProvider<System.Collections.Ge
         for (int c = 0; c < a.Count; c++)
         {
             Expression2 d = a[c];
-            if (c >= 2 && d == Identifier2.aidn)
+            if (c >= 2 && d == Identifier2.KnownIdentifier14)
             {
                 NumericObject e = a[c - 1] as NumericObject;
                 if (e != null)
@@ -31,7 +31,7 @@ internal sealed class ReadOnlyCommandList : IValueProvider<System.Collections.Ge
                         // Both numbers were already appended in earlier passes, so they are
                         // removed before the combined node replaces them.
                         b.RemoveRange(b.Count - 2, 2);
-                        b.Add(new FontCollection(new NodeKey(f.oha(), e.ogz())));
+                        b.Add(new FontCollection(new NodeKey(f.ToLong(), e.ToInt())));
                         continue;
                     }
                 }

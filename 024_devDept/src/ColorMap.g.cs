@@ -268,10 +268,6 @@ struct SlotEntry
 	public void SetIndex(int value)
 	{ index = value; }
 }
-[AttributeUsage(
-	AttributeTargets.Parameter |
-	AttributeTargets.Field |
-	AttributeTargets.Property)]
 sealed class PageLayout
 {
 	internal readonly ResourceTable resources; internal readonly IBlobCompiler context;

@@ -6,6 +6,10 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 
+[AttributeUsage(
+	AttributeTargets.Parameter |
+	AttributeTargets.Field |
+	AttributeTargets.Property)]
 sealed class KeyedBindingAttribute : Attribute
 {
 	[DebuggerBrowsable(
