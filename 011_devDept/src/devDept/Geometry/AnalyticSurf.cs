@@ -20,12 +20,6 @@ namespace devDept.Geometry
 
 		/// <inheritdoc />
 		public abstract object Clone();
-
-		/// <summary>The serialization surrogate of the surface; the kinds that have one return it.</summary>
-		public virtual devDept.Serialization.AnalyticSurfSurrogate ConvertToSurrogate()
-		{
-			return null;
-		}
 	}
 
 	/// <summary>A plane.</summary>
