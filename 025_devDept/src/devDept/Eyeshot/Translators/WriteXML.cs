@@ -8,7 +8,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using devDept.Geometry;
-using devDept.Eyeshot.Translators.XML;
+
 using Layer = devDept.Eyeshot.Layer;
 
 namespace devDept.Eyeshot.Translators
@@ -66,7 +66,7 @@ namespace devDept.Eyeshot.Translators
 		public WriteXML(WriteParamsWithUnits writeParams, string filePath)
 			: base(writeParams, filePath)
 		{
-			PostInit();
+			Initialize();
 		}
 
 		/// <summary>
@@ -77,7 +77,7 @@ namespace devDept.Eyeshot.Translators
 		public WriteXML(WriteParamsWithUnits writeParams, Stream stream)
 			: base(writeParams, stream)
 		{
-			PostInit();
+			Initialize();
 		}
 
 		/// <summary></summary>
@@ -102,7 +102,7 @@ namespace devDept.Eyeshot.Translators
 			// Since this method is called from BackgroundWorker, we assumed to be in async mode.
 			bool async = true;
 			object[] args = new object[] { async };
-			Bootstrap.wxy().dqj(Bootstrap.wxw(), "", args);
+			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "", args);
 
 			DoWork_Internal(worker, doWorkEventArgs);
 		}
@@ -132,14 +132,15 @@ namespace devDept.Eyeshot.Translators
 				SetWriter(textWriter);
 
 				textWriter.WriteStartDocument();
-				textWriter.WriteComment($"This file was created by devDept EyeShot Release: {LicenseManager.aova(out var companyName, out var key, true, true)}");
+				Environment.GetAssembly(out _, out _, out _, out Version version, out _);
+				textWriter.WriteComment($"This file was created by devDept EyeShot Release: {version}");
 
 				textWriter.WriteStartElement("Model");
 
 				var layers = new XElement("Layers");
 				foreach (var layer in this.layers)
 				{
-					layers.Add(layer.ReadXml());
+					layers.Add(layer.GetXElement());
 				}
 
 				layers.WriteTo(textWriter);
@@ -151,7 +152,7 @@ namespace devDept.Eyeshot.Translators
 				for (int i = 0; i < this.blocks.Count; i++)
 				{
 					Block block = this.blocks[i];
-					blocks.Add(block.block_ReadXml(block.Name, log));
+					blocks.Add(block.GetXElement(block.Name, log));
 
 					if (false == UpdateProgressAndCheckCancelled(i, blocksCount, ComposingBlocksText, worker, doWorkEventArgs))
 						return;
