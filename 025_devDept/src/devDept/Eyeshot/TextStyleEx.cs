@@ -22,6 +22,12 @@ namespace devDept.Eyeshot
 			XRefName = another.XRefName;
 		}
 
+		/// <summary>
+		/// Name of the style in the externally referenced drawing it comes from; null for a style of
+		/// the drawing itself.
+		/// </summary>
+		public string XRefName { get; internal set; }
+
 		#region Serialization
 		/// <summary>
 		/// The cross-reference name is read under the same key that GetObjectData writes, so the
