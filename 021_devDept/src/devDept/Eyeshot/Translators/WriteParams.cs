@@ -26,6 +26,22 @@ namespace devDept.Eyeshot.Translators
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private LayerKeyedCollection __layers = new LayerKeyedCollection();
 
+        /// <summary>
+        /// Parameters for writing the document's entities or, with openBlockOnly, those of the
+        /// block its workspace has open (the root block's when none is open or there is no
+        /// workspace).
+        /// </summary>
+        public WriteParams(Document document, bool selectedOnly = false, bool openBlockOnly = false)
+            : this(openBlockOnly ? OpenBlockEntities(document) : document.Entities, document.Layers, document.Blocks, selectedOnly)
+        {
+        }
+
+        private static IList<Entity> OpenBlockEntities(Document document)
+        {
+            BlockReference current = document.workspace == null ? null : document.workspace.CurrentBlockReference;
+            return current == null ? document.Entities : document.Blocks[current.BlockName].Entities;
+        }
+
         public WriteParams(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null,
             bool selectedOnly = false)
         {
