@@ -56,21 +56,21 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		public WriteGLTF(Document document, string filePath, bool selectedOnly = false, bool binary = true)
-			: base(document, filePath, selectedOnly)
+			: base(new WriteParamsWithUnits(document, selectedOnly), filePath)
 		{
 			SetMaterials(document);
 			isBinary = binary;
 		}
 
 		public WriteGLTF(Document document, Stream stream, bool selectedOnly = false)
-			: base(document, stream, selectedOnly)
+			: base(new WriteParamsWithUnits(document, selectedOnly), stream)
 		{
 			SetMaterials(document);
 			isBinary = true;
 		}
 
 		public WriteGLTF(Document document, string filePath, double deviation, bool selectedOnly = false, bool binary = true)
-			: base(document, filePath, selectedOnly)
+			: base(new WriteParamsWithUnits(document, selectedOnly), filePath)
 		{
 			SetMaterials(document);
 			Deviation = deviation;
@@ -78,7 +78,7 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		public WriteGLTF(Document document, Stream stream, double deviation, bool selectedOnly = false)
-			: base(document, stream, selectedOnly)
+			: base(new WriteParamsWithUnits(document, selectedOnly), stream)
 		{
 			SetMaterials(document);
 			Deviation = deviation;
@@ -134,6 +134,16 @@ namespace devDept.Eyeshot.Translators
 			Prepare(ref materialCollection);
 		}
 
+		/// <summary>
+		/// Gives the writer a collection to look materials up in: an empty one when the parameters
+		/// carry none.
+		/// </summary>
+		private static void Prepare(ref MaterialKeyedCollection materials)
+		{
+			if (materials == null)
+				materials = new MaterialKeyedCollection();
+		}
+
 		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			bool flag = true;
@@ -142,7 +152,7 @@ namespace devDept.Eyeshot.Translators
 			{
 				flag
 			};
-			Bootstrap.GetInstance().Invoke(Bootstrap.GetHandle(), "", array);
+			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "", array);
 			WriteModel(worker, doWorkEventArgs);
 		}
 
@@ -158,7 +168,7 @@ namespace devDept.Eyeshot.Translators
 				SceneBuilder sceneBuilder = new SceneBuilder();
 				IList<Entity> entities = GetEntities();
 				Dictionary<string, IMeshBuilder<MaterialBuilder>[]> meshes = new Dictionary<string, IMeshBuilder<MaterialBuilder>[]>();
-				string text = blocks.hasRootBlock ? blocks.RootBlockName : StringLookup.GetString(1159774641);
+				string text = blocks.HasRootBlock() ? blocks.RootBlockName : StringLookup.GetString(1159774641);
 				NodeBuilder nodeBuilder = new NodeBuilder(text)
 				{
 					WorldMatrix = new Matrix4x4(1f, 0f, 0f, 0f, 0f, 0f, -1f, 0f, 0f, 1f, 0f, 0f, 0f, 0f, 0f, 1f)
