@@ -52,7 +52,7 @@ internal class ShellTriangle : IndexTriangle
 		var above = new List<Vector3D2>();
 		for (var i = 0; i < 3; i++)
 		{
-			var index = base[i];
+			var index = ToArray()[i];
 			var item = new Vector3D2(vertices[index].X, vertices[index].Y, vertices[index].Z);
 			// A vertex exactly at z counts as below, so every vertex falls on exactly one side and
 			// the two lists always total three.
