@@ -37,6 +37,12 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
+		/// Name of the block in the externally referenced drawing it comes from; null for a block of
+		/// the drawing itself.
+		/// </summary>
+		public string XRefName { get; internal set; }
+
+		/// <summary>
 		/// True when the external file of a referenced block was found on reading.
 		/// </summary>
 		public bool IsResolved { get; internal set; }
