@@ -18,6 +18,18 @@ namespace devDept.Eyeshot.Translators
 				TextStyles = env.TextStyles;
 		}
 
+        /// <summary>
+        /// Parameters for writing the document, with its text styles and line types.
+        /// </summary>
+        public WriteParamsWithTextStyles(Document document, bool selectedOnly = false, bool openBlockOnly = false) : base(document, selectedOnly, openBlockOnly)
+        {
+            if (document.LineTypes != null)
+                LineTypes = document.LineTypes;
+
+            if (document.TextStyles != null)
+                TextStyles = document.TextStyles;
+        }
+
         public WriteParamsWithTextStyles(IList<Entity> entities = null, LayerKeyedCollection layers = null, BlockKeyedCollection blocks = null, MaterialKeyedCollection materials = null, TextStyleKeyedCollection textStyles = null, LineTypeKeyedCollection lineTypes = null, linearUnitsType units = linearUnitsType.Millimeters, bool selectedOnly = false) : base(entities,
             layers, blocks, materials, units, selectedOnly)
         {
