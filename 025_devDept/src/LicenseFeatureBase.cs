@@ -514,7 +514,7 @@ internal abstract class LicenseFeatureBase : AttributedElement, CountHolder, INa
 							return ValidationResult.Retry;
 						}
 
-						CountHolder builder = validationData.GetLicenseFile().GetComponents().Find(GetIdentifier()) as CountHolder;
+						CountHolder builder = validationData.GetLicense().GetComponents().Find(GetIdentifier()) as CountHolder;
 						if (builder != null)
 						{
 							session.LogMessage(StringLookup.GetString(1159785661), new object[0]);
@@ -524,7 +524,7 @@ internal abstract class LicenseFeatureBase : AttributedElement, CountHolder, INa
 							// the lock do not see a partial update.
 							lock (LicenseCache.ContextLock)
 							{
-								validationData.GetLicenseFile().SetCommitted(true);
+								validationData.GetLicense().SetCommitted(true);
 
 								if (CommitBuild(builder.BuildNumber, true))
 								{
@@ -544,7 +544,7 @@ internal abstract class LicenseFeatureBase : AttributedElement, CountHolder, INa
 						{
 							// The returned file has no matching component, so the whole document
 							// is applied instead.
-							return session.ApplyDocument(validationData.GetLicenseFile().GetDocument(), validationData.GetLicenseFile().GetLocation());
+							return session.ApplyDocument(validationData.GetLicense().GetDocument(), validationData.GetLicense().GetLocation());
 						}
 					}
 

@@ -863,9 +863,9 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				{
 					string serverUrl = (string)obj;
 					FeatureResult response = session.SendLicenseRequest(StringLookup.GetString(1159765852), serverUrl, this, null, parameters, false);
-					if (response.IsSuccessful())
+					if (response.IsSuccess())
 					{
-						if (response.RequiresRetry())
+						if (response.ShouldRetry())
 						{
 							return ValidationResult.Retry;
 						}
@@ -1106,7 +1106,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 					{
 						response
 					});
-					if (response.IsSuccessful())
+					if (response.IsSuccess())
 					{
 						return ValidationResult.Valid;
 					}
