@@ -191,17 +191,6 @@ internal sealed class DiffuseBinding : ISurfaceKeyAccessor
 	}
 }
 
-internal sealed class Keyframe
-{
-	public MaterialDesc Transform;
-	public Vector33 Position;
-	public double Time;
-
-	public Keyframe()
-	{
-	}
-}
-
 /// <summary>
 /// Because this is a struct, SetHandle and field writes on a copy (a local, a returned value or a
 /// collection element copy) leave the original's handle and fields unchanged.
