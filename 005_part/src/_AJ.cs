@@ -669,11 +669,6 @@ public int Samples;
 public ColorFormat Format;
 public UsageFlags Usage;
 }
-internal struct TimeRange
-{
-public long Start;
-public long End;
-}
 internal struct CommandRecord
 {
 public CommandKind Command;

@@ -289,7 +289,7 @@
         public  CameraRig Iota;
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public  Transform Kappa;
+        public  ChannelTransform Kappa;
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         public  Cursor2 Lambda;

@@ -442,31 +442,3 @@ internal static class MeshUtilities2
 		}
 	}
 }
-internal sealed class ProcessingContext : ISurfaceKeyAccessor
-{
-	private ChunkData handle;
-	public uint vertexCount;
-	public uint edgeCount;
-	public uint faceCount;
-	public uint startIndex;
-	public uint endIndex;
-	public uint stride;
-	public uint offset;
-	public uint length;
-	public uint capacity;
-	public uint version;
-	public Frame2 buffer;
-	public ProcessingContext()
-	{
-	}
-	[SpecialName]
-	public ChunkData GetHandle()
-	{
-		return handle;
-	}
-	[SpecialName]
-	public void SetHandle(ChunkData value)
-	{
-		handle = value;
-	}
-}

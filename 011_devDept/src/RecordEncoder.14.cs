@@ -240,7 +240,7 @@ internal sealed partial class RecordEncoder
         WriteContext local = new WriteContext();
         WriteContext parent = context;
         Emitter.BeginTableRecord(context, source, recordName, objectType, local, parent);
-        Label label = source.Entries.Value.Table.Section73;
+        LabelRecord label = source.Entries.Value.Table.Section73;
         Emitter.WriteSubclassMarker(StringResources.GetString(922918595), context);
         Emitter.WriteBitShort(StringResources.GetString(922894074), label.Index, context, 70);
         Emitter.WriteString(StringResources.GetString(923145239), label.Text, context, 300);

@@ -71,7 +71,7 @@ internal sealed partial class RecordEncoder {
         WriteContext saved = new WriteContext(context);
         WriteContext current = context;
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
-        Transform transform = record.Entries.Key.Slots.Kappa;
+        ChannelTransform transform = record.Entries.Key.Slots.Kappa;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913051), context);
         Emitter.WriteSubclassMarker(StringResources.GetString(922913034), context);
         if (ServiceResolver.IsVersionUpTo(FormatVersion.Release13, context)) {

@@ -197,7 +197,7 @@ internal sealed partial class RecordEncoder
         WriteContext buffer = new WriteContext();
         WriteContext target = context;
         BlockEncoder.OpenSession(context, buffer, target, document, name);
-        Label label = document.Entries.Value.Table.Section73;
+        LabelRecord label = document.Entries.Value.Table.Section73;
         BlockEncoder.WriteUInt16Alt(context, label.Index, StringResources.GetString(922894110), 70);
         BlockEncoder.WriteStringTo(context, label.Text, target, 300);
         BlockEncoder.WriteDoubleAlt(context, label.OffsetX, StringResources.GetString(922894092), 140);

@@ -323,7 +323,7 @@ internal sealed partial class RecordEncoder
 		WriteContext record = new WriteContext(context);
 		WriteContext target = context;
 		ServiceResolver.BeginRecord(context, document, name, objectType, record, ref target);
-		Label label = document.Entries.Value.Table.Section73;
+		LabelRecord label = document.Entries.Value.Table.Section73;
 		// PrepareLabel runs before the first field, so anything it changes on the context or the
 		// document applies to every write below.
 		FeatureFlags.PrepareLabel(context, document);

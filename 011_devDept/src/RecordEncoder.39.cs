@@ -9,7 +9,7 @@ internal sealed partial class RecordEncoder {
         WriteContext  start = new WriteContext();
         WriteContext  active = context;
         BlockEncoder.ProcessWithPreamble( context, start, active, obj, name );
-        Transform item = obj.Entries.Key.Slots.Kappa;
+        ChannelTransform item = obj.Entries.Key.Slots.Kappa;
         // Releases below 13 write each optional field only when its bit is set in the entity's
         // options: 1 for Rotation (40), 2 for Skew (41), 4 for Angle (50), 8 for Code (70).
         if ( CodeTables.IsBelowLimit ( FormatVersion.Release13, context ) ) {

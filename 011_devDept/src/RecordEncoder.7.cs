@@ -4,7 +4,7 @@ internal sealed partial class RecordEncoder {
         WriteContext handleContext = new WriteContext(context);
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
-        Transform obj = record.Entries.Key.Slots.Kappa;
+        ChannelTransform obj = record.Entries.Key.Slots.Kappa;
         if (ServiceResolver.IsBeforeVersion(FormatVersion.Release13, context))
         {
             ServiceResolver.ReadPoint3DRaw(ref obj.Pivot, context, 10);

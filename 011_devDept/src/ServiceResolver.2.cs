@@ -377,7 +377,7 @@ internal sealed partial class ServiceResolver
             {
                 if (b.Slots.Transform == null)
                 {
-                    b.Slots.Transform = new Transform();
+                    b.Slots.Transform = new ChannelTransform();
                     b.Slots.Transform.WriteParent(b);
                 }
                 return b.Slots.Transform;

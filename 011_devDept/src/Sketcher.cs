@@ -277,13 +277,4 @@ internal sealed class SplitRegion {
 #endregion //SplitRegion
 
 #region ElementRecord3
-internal sealed class ElementRecord3 {
-	public HeaderRecord Owner;
-	public Frame2 Descriptor;
-	public ushort Index;
-	public string Label;
-
-	public ElementRecord3() {
-	}
-}
 #endregion //ElementRecord3

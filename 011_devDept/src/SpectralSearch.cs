@@ -253,11 +253,3 @@ internal sealed class SpectralSearch
     }
 }
 
-internal class TaggedSpan
-{
-    public char Tag;
-    public Vector33 Start;
-    public Vector33 End;
-    public double Length;
-    public TaggedSpan() { }
-}

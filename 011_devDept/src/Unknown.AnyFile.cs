@@ -350,12 +350,6 @@ internal sealed class TriangularSystemSolver {
         work[1 + workBase] = optimalWork;
     }
 }
-internal sealed class SectionTable {
-    public uint count;
-    public VpElement[] entries;
-    public SectionTable() {
-    }
-}
 internal sealed class DocumentSummaryInfo : ISurfaceKeyAccessor {
     private ChunkData handle;
     public ushort version;
@@ -400,13 +394,6 @@ internal sealed class LinkRecord : ISurfaceKeyAccessor {
     }
     public void SetHandle(ChunkData value) {
         handle = value;
-    }
-}
-internal sealed class CharRecord {
-    public DiffuseBinding header;
-    public char marker;
-    public Frame2 trailer;
-    public CharRecord() {
     }
 }
 internal sealed class SolverAdapter {

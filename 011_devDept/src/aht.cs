@@ -130,20 +130,6 @@ internal sealed class FileHeader {
 
 }
 
-internal sealed class ChunkInfo {
-
-	public TextBuffer Origin;
-
-	public Frame2 Bounds;
-
-	public uint StartIndex;
-
-	public uint Length;
-
-	public ChunkInfo() {
-	}
-
-}
 
 internal sealed class UnitsReport {
 

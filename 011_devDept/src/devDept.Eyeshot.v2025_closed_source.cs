@@ -103,7 +103,7 @@ internal struct ValueSample : ISurfaceKeyAccessor
   }
 }
 
-internal sealed class Transform
+internal sealed class ChannelTransform
 {
   private ChannelData parent;
   public char Code;
@@ -182,16 +182,6 @@ internal sealed class Segment3 : ICurveKeyAccessor
   }
 }
 
-internal sealed class BoundaryNode : Boundary
-{
-  public Frame2 Root;
-  public Vector33 Extent;
-  public double[] Values;
-  /// <summary>
-  /// Matrix is created at construction, so it is not null unless it is overwritten.
-  /// </summary>
-  public TextStyle2 Matrix = new TextStyle2();
-}
 
 internal sealed class Command2 : ICurveKeyAccessor
 {
@@ -262,7 +252,7 @@ internal sealed class Wrapper : ISurfaceKeyAccessor
   }
 }
 
-internal sealed class Label : ISurfaceKeyAccessor
+internal sealed class LabelRecord : ISurfaceKeyAccessor
 {
   private ChunkData handle;
   public ushort Index;

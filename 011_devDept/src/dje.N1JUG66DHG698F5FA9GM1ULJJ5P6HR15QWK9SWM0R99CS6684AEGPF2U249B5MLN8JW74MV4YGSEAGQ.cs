@@ -1,7 +1,7 @@
 /// <summary>
 /// Same shape as Bone, but the ChannelData is reached through GetHandle and SetHandle instead.
 /// </summary>
-internal sealed class Joint
+internal sealed class SkeletonJoint
 {
 	private ChannelData handle;
 
@@ -29,7 +29,7 @@ internal sealed class Joint
 		handle = value;
 	}
 
-	public Joint()
+	public SkeletonJoint()
 	{
 	}
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Same fields as Joint; the ChannelData here is named socket and reached through GetSocket and
+/// Same fields as SkeletonJoint; the ChannelData here is named socket and reached through GetSocket and
 /// SetSocket.
 /// </summary>
 internal sealed class Bone

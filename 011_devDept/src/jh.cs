@@ -599,22 +599,6 @@ internal sealed class SurfaceFitter
     }
 }
 
-internal sealed class RangeBounds2
-{
-    public uint LowerIndex;
-
-    public uint UpperIndex;
-
-    public uint LowerStep;
-
-    public uint UpperStep;
-
-    public ShaderBundle Kind;
-
-    public RangeBounds2()
-    {
-    }
-}
 
 internal sealed class ValidVertexFilter : ElementFilter
 {

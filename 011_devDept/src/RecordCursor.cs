@@ -2,7 +2,7 @@
 /// A struct like OptionalValue: SetHandle on a copy leaves the original unchanged, so Data,
 /// Revision and the handle must be written where the value is stored.
 /// </summary>
-internal struct Cursor : ISurfaceKeyAccessor
+internal struct RecordCursor : ISurfaceKeyAccessor
 {
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private ChunkData handle;

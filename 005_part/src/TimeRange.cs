@@ -1,0 +1,5 @@
+internal struct TimeRange
+{
+public long Start;
+public long End;
+}

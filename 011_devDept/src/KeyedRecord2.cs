@@ -1,0 +1,21 @@
+/// <summary>
+/// The Sigma slot of a ChannelData record: it carries only the key of the channel that owns it.
+/// </summary>
+internal sealed class KeyedRecord2 : ICurveKeyAccessor
+{
+    private ChannelData key;
+
+    public KeyedRecord2()
+    {
+    }
+
+    public ChannelData GetKey()
+    {
+        return key;
+    }
+
+    public void SetKey(ChannelData value)
+    {
+        key = value;
+    }
+}
