@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using ClipperLib;
 
 /// <summary>
 /// Offsets open and closed paths by a given distance, shaping the corners and the open ends.
@@ -10,17 +11,17 @@ internal sealed class PathOffsetter
 	/// <summary>
 	/// Paths produced by the last offset operation.
 	/// </summary>
-	private List<List<ContextInfo>> outputPaths;
+	private List<List<IntPoint>> outputPaths;
 
 	/// <summary>
 	/// The path currently being offset.
 	/// </summary>
-	private List<ContextInfo> sourcePath;
+	private List<IntPoint> sourcePath;
 
 	/// <summary>
 	/// The offset path currently being built.
 	/// </summary>
-	private List<ContextInfo> destPath;
+	private List<IntPoint> destPath;
 
 	/// <summary>
 	/// Unit normals of the segments of the path currently being offset.
@@ -65,7 +66,7 @@ internal sealed class PathOffsetter
 	/// <summary>
 	/// Path index and vertex index of the lowest vertex among the closed polygons; a negative path index means none.
 	/// </summary>
-	private ContextInfo lowest;
+	private IntPoint lowest;
 
 	/// <summary>
 	/// Maximum distance allowed between an approximated arc and the true arc.
@@ -90,7 +91,7 @@ internal sealed class PathOffsetter
 		SetArcTolerance(arcTolerance);
 		// A negative path index marks that no closed polygon has been added yet; AddPath and
 		// FixOrientations both test for it.
-		lowest.pnc = -1;
+		lowest.X = -1;
 	}
 
 	/// <summary>
@@ -134,8 +135,8 @@ internal sealed class PathOffsetter
 	/// </summary>
 	public void Clear3()
 	{
-		polyNodes.vcy().Clear();
-		lowest.pnc = -1;
+		polyNodes.Childs.Clear();
+		lowest.X = -1;
 	}
 
 	/// <summary>
@@ -154,7 +155,7 @@ internal sealed class PathOffsetter
 	/// <param name="path">Vertices of the path.</param>
 	/// <param name="joinType">Join type.</param>
 	/// <param name="endType">End type.</param>
-	public void AddPath(List<ContextInfo> path, JoinType joinType, EndType endType)
+	public void AddPath(List<IntPoint> path, JoinType joinType, EndType endType)
 	{
 		int highIndex = path.Count - 1;
 		// An empty path is ignored.
@@ -162,16 +163,16 @@ internal sealed class PathOffsetter
 			return;
 
 		var node = new PolyNode();
-		node.vco = joinType;
-		node.vcp = endType;
+		node.JoinType = joinType;
+		node.EndType = endType;
 
 		// remove last vertexes that match first vertex of closed paths
 		if (endType == EndType.ClosedLine || endType == EndType.ClosedPolygon)
 			while (highIndex > 0 && path[0] == path[highIndex])
 				highIndex--;
 
-		node.vcm.Capacity = highIndex + 1;
-		node.vcm.Add(path[0]);
+		node.Contour.Capacity = highIndex + 1;
+		node.Contour.Add(path[0]);
 
 		int last = 0;
 		int lowestIndex = 0;
@@ -180,11 +181,11 @@ internal sealed class PathOffsetter
 			// Only a vertex equal to the last kept one is dropped, so repeats that are not
 			// adjacent stay. The lowest vertex is the one with the greatest pnd, and ties go to
 			// the smaller pnc; its index refers to the deduplicated list, not to path.
-			if (node.vcm[last] != path[i])
+			if (node.Contour[last] != path[i])
 			{
 				last++;
-				node.vcm.Add(path[i]);
-				if (path[i].pnd > node.vcm[lowestIndex].pnd || path[i].pnd == node.vcm[lowestIndex].pnd && path[i].pnc < node.vcm[lowestIndex].pnc)
+				node.Contour.Add(path[i]);
+				if (path[i].Y > node.Contour[lowestIndex].Y || path[i].Y == node.Contour[lowestIndex].Y && path[i].X < node.Contour[lowestIndex].X)
 					lowestIndex = last;
 			}
 		}
@@ -193,23 +194,23 @@ internal sealed class PathOffsetter
 		if (endType == EndType.ClosedPolygon && last < 2)
 			return;
 
-		this.polyNodes.vcv(node);
+		this.polyNodes.AddChild(node);
 
 		if (endType != EndType.ClosedPolygon)
 			return;
 
 		// The node was just added, so its index is vct() - 1; lowest keeps the extreme vertex over
 		// all closed polygons added so far.
-		if (this.lowest.pnc < 0)
-			this.lowest = new ContextInfo(polyNodes.vct() - 1, lowestIndex);
+		if (this.lowest.X < 0)
+			this.lowest = new IntPoint(polyNodes.ChildCount - 1, lowestIndex);
 		else
 		{
-			var vtxMax = polyNodes.vcy()[(int)lowest.pnc].vcm[(int)lowest.pnd];
+			var vtxMax = polyNodes.Childs[(int)lowest.X].Contour[(int)lowest.Y];
 
-			if (node.vcm[lowestIndex].pnd > vtxMax.pnd ||
-			    node.vcm[lowestIndex].pnd == vtxMax.pnd &&
-			    node.vcm[lowestIndex].pnc < vtxMax.pnc)
-				this.lowest = new ContextInfo(polyNodes.vct() - 1, lowestIndex);
+			if (node.Contour[lowestIndex].Y > vtxMax.Y ||
+			    node.Contour[lowestIndex].Y == vtxMax.Y &&
+			    node.Contour[lowestIndex].X < vtxMax.X)
+				this.lowest = new IntPoint(polyNodes.ChildCount - 1, lowestIndex);
 		}
 	}
 
@@ -219,7 +220,7 @@ internal sealed class PathOffsetter
 	/// <param name="paths">Paths to add.</param>
 	/// <param name="joinType">Join type.</param>
 	/// <param name="endType">End type.</param>
-	public void AddPaths(List<List<ContextInfo>> paths, JoinType joinType, EndType endType)
+	public void AddPaths(List<List<IntPoint>> paths, JoinType joinType, EndType endType)
 	{
 		foreach (var v in paths)
 			AddPath(v, joinType, endType);
@@ -233,22 +234,22 @@ internal sealed class PathOffsetter
 		// When the polygon holding the lowest vertex fails Clipper.vsc, every closed polygon is
 		// reversed, along with each closed line that passes vsc. Otherwise only closed lines that
 		// fail vsc are reversed.
-		if (lowest.pnc >= 0 && !Clipper.vsc(polyNodes.vcy()[(int)lowest.pnc].vcm))
+		if (lowest.X >= 0 && !Clipper.Orientation(polyNodes.Childs[(int)lowest.X].Contour))
 		{
-			for (int i = 0; i < polyNodes.vct(); i++)
+			for (int i = 0; i < polyNodes.ChildCount; i++)
 			{
-				var node = polyNodes.vcy()[i];
-				if (node.vcp == EndType.ClosedPolygon || node.vcp == EndType.ClosedLine && Clipper.vsc(node.vcm))
-					node.vcm.Reverse();
+				var node = polyNodes.Childs[i];
+				if (node.EndType == EndType.ClosedPolygon || node.EndType == EndType.ClosedLine && Clipper.Orientation(node.Contour))
+					node.Contour.Reverse();
 			}
 		}
 		else
 		{
-			for (int i = 0; i < polyNodes.vct(); i++)
+			for (int i = 0; i < polyNodes.ChildCount; i++)
 			{
-				var node = polyNodes.vcy()[i];
-				if (node.vcp == EndType.ClosedLine && !Clipper.vsc(node.vcm))
-					node.vcm.Reverse();
+				var node = polyNodes.Childs[i];
+				if (node.EndType == EndType.ClosedLine && !Clipper.Orientation(node.Contour))
+					node.Contour.Reverse();
 			}
 		}
 	}
@@ -259,12 +260,12 @@ internal sealed class PathOffsetter
 	/// <param name="a"></param>
 	/// <param name="b"></param>
 	/// <returns></returns>
-	internal static PointD GetUnitNormal(ContextInfo a, ContextInfo b)
+	internal static PointD GetUnitNormal(IntPoint a, IntPoint b)
 	{
 		// Returns (dy, -dx) divided by the length. From (0,0) to (3,4) this gives (0.8, -0.6);
 		// coincident points give the zero vector.
-		double c = b.pnc - a.pnc;
-		double d = b.pnd - a.pnd;
+		double c = b.X - a.X;
+		double d = b.Y - a.Y;
 
 		if (c == 0.0 && d == 0.0)
 			return default(PointD);
@@ -281,18 +282,18 @@ internal sealed class PathOffsetter
 	/// <param name="delta">Offset distance.</param>
 	private void DoOffset(double delta)
 	{
-		this.outputPaths = new List<List<ContextInfo>>();
+		this.outputPaths = new List<List<IntPoint>>();
 		this.delta = delta;
 		// When tip accepts delta, closed polygons are passed through unchanged and all other path
 		// types are dropped.
-		if (ClipperHelpers.tip(delta))
+		if (Clipper.NearZero(delta))
 		{
-			this.outputPaths.Capacity = this.polyNodes.vct();
-			for (int i = 0; i < polyNodes.vct(); i++)
+			this.outputPaths.Capacity = this.polyNodes.ChildCount;
+			for (int i = 0; i < polyNodes.ChildCount; i++)
 			{
-				var node = polyNodes.vcy()[i];
-				if (node.vcp == EndType.ClosedPolygon)
-					this.outputPaths.Add(node.vcm);
+				var node = polyNodes.Childs[i];
+				if (node.EndType == EndType.ClosedPolygon)
+					this.outputPaths.Add(node.Contour);
 			}
 
 			return;
@@ -341,35 +342,35 @@ internal sealed class PathOffsetter
 			this.sin = -this.sin;
 		}
 
-		this.outputPaths.Capacity = this.polyNodes.vct() * 2;
+		this.outputPaths.Capacity = this.polyNodes.ChildCount * 2;
 
-		for (int n = 0; n < polyNodes.vct(); n++)
+		for (int n = 0; n < polyNodes.ChildCount; n++)
 		{
-			var node = polyNodes.vcy()[n];
-			this.sourcePath = node.vcm;
+			var node = polyNodes.Childs[n];
+			this.sourcePath = node.Contour;
 
 			int len = this.sourcePath.Count;
 			// For a non-positive delta, only closed polygons with at least three vertices are
 			// offset.
-			if (len == 0 || delta <= 0.0 && (len < 3 || node.vcp != EndType.ClosedPolygon))
+			if (len == 0 || delta <= 0.0 && (len < 3 || node.EndType != EndType.ClosedPolygon))
 				continue;
 
-			this.destPath = new List<ContextInfo>();
+			this.destPath = new List<IntPoint>();
 
 			// A single point becomes a circle of floor(steps) vertices (14 when steps is 14.02)
 			// for a round join. Any other join gives a square of side 2·delta, with corners
 			// (-1,-1), (1,-1), (1,1), (-1,1) times delta.
 			if (len == 1)
 			{
-				if (node.vco == JoinType.Round)
+				if (node.JoinType == JoinType.Round)
 				{
 					double x = 1.0;
 					double y = 0.0;
 					for (int j = 1; j <= steps; j++)
 					{
-						destPath.Add(new ContextInfo(
-							RoundToLong(this.sourcePath[0].pnc + x * delta),
-							RoundToLong(this.sourcePath[0].pnd + y * delta)));
+						destPath.Add(new IntPoint(
+							RoundToLong(this.sourcePath[0].X + x * delta),
+							RoundToLong(this.sourcePath[0].Y + y * delta)));
 						double previousX = x;
 						x = x * cos - sin * y;
 						y = previousX * sin + y * cos;
@@ -381,9 +382,9 @@ internal sealed class PathOffsetter
 					double y = -1.0;
 					for (int j = 0; j < 4; j++)
 					{
-						destPath.Add(new ContextInfo(
-							RoundToLong(this.sourcePath[0].pnc + x * delta),
-							RoundToLong(this.sourcePath[0].pnd + y * delta)));
+						destPath.Add(new IntPoint(
+							RoundToLong(this.sourcePath[0].X + x * delta),
+							RoundToLong(this.sourcePath[0].Y + y * delta)));
 						if (x < 0.0)
 						{
 							x = 1.0;
@@ -413,8 +414,8 @@ internal sealed class PathOffsetter
 
 			// normals[j] belongs to segment j→j+1. Open paths copy the last normal so that the end
 			// vertex also has one.
-			if (node.vcp == EndType.ClosedLine ||
-			    node.vcp == EndType.ClosedPolygon)
+			if (node.EndType == EndType.ClosedLine ||
+			    node.EndType == EndType.ClosedPolygon)
 			{
 				this.normals.Add(GetUnitNormal(this.sourcePath[len - 1], this.sourcePath[0]));
 			}
@@ -423,28 +424,28 @@ internal sealed class PathOffsetter
 				this.normals.Add(new PointD(this.normals[len - 2]));
 			}
 
-			if (node.vcp == EndType.ClosedPolygon)
+			if (node.EndType == EndType.ClosedPolygon)
 			{
 				// k starts at the last vertex, so the first vertex is joined across the closing
 				// segment.
 				int k = len - 1;
 				for (int j = 0; j < len; j++)
 				{
-					this.OffsetPoint(j, ref k, node.vco);
+					this.OffsetPoint(j, ref k, node.JoinType);
 				}
 
 				this.outputPaths.Add(this.destPath);
 			}
-			else if (node.vcp == EndType.ClosedLine)
+			else if (node.EndType == EndType.ClosedLine)
 			{
 				int k = len - 1;
 				for (int j = 0; j < len; j++)
 				{
-					this.OffsetPoint(j, ref k, node.vco);
+					this.OffsetPoint(j, ref k, node.JoinType);
 				}
 
 				this.outputPaths.Add(this.destPath);
-				this.destPath = new List<ContextInfo>();
+				this.destPath = new List<IntPoint>();
 
 				// reverse the normals
 				var lastNormal = this.normals[len - 1];
@@ -461,7 +462,7 @@ internal sealed class PathOffsetter
 
 				for (int j = len - 1; j >= 0; j--)
 				{
-					this.OffsetPoint(j, ref k, node.vco);
+					this.OffsetPoint(j, ref k, node.JoinType);
 				}
 
 				this.outputPaths.Add(this.destPath);
@@ -473,18 +474,18 @@ internal sealed class PathOffsetter
 				int k = 0;
 				for (int j = 1; j < len - 1; j++)
 				{
-					this.OffsetPoint(j, ref k, node.vco);
+					this.OffsetPoint(j, ref k, node.JoinType);
 				}
 
-				if (node.vcp == EndType.OpenButt)
+				if (node.EndType == EndType.OpenButt)
 				{
 					int last = len - 1;
-					this.destPath.Add(new ContextInfo(
-						RoundToLong(this.sourcePath[last].pnc + this.normals[last].X * delta),
-						RoundToLong(this.sourcePath[last].pnd + this.normals[last].Y * delta)));
-					this.destPath.Add(new ContextInfo(
-						RoundToLong(this.sourcePath[last].pnc - this.normals[last].X * delta),
-						RoundToLong(this.sourcePath[last].pnd - this.normals[last].Y * delta)));
+					this.destPath.Add(new IntPoint(
+						RoundToLong(this.sourcePath[last].X + this.normals[last].X * delta),
+						RoundToLong(this.sourcePath[last].Y + this.normals[last].Y * delta)));
+					this.destPath.Add(new IntPoint(
+						RoundToLong(this.sourcePath[last].X - this.normals[last].X * delta),
+						RoundToLong(this.sourcePath[last].Y - this.normals[last].Y * delta)));
 				}
 				else
 				{
@@ -495,7 +496,7 @@ internal sealed class PathOffsetter
 					// a half circle.
 					this.normals[last] = new PointD(-this.normals[last].X, -this.normals[last].Y);
 
-					if (node.vcp == EndType.OpenSquare)
+					if (node.EndType == EndType.OpenSquare)
 					{
 						this.DoSquare(last, k);
 					}
@@ -517,23 +518,23 @@ internal sealed class PathOffsetter
 				k = len - 1;
 				for (int j = k - 1; j > 0; j--)
 				{
-					this.OffsetPoint(j, ref k, node.vco);
+					this.OffsetPoint(j, ref k, node.JoinType);
 				}
 
-				if (node.vcp == EndType.OpenButt)
+				if (node.EndType == EndType.OpenButt)
 				{
-					this.destPath.Add(new ContextInfo(
-						RoundToLong(this.sourcePath[0].pnc - this.normals[0].X * delta),
-						RoundToLong(this.sourcePath[0].pnd - this.normals[0].Y * delta)));
-					this.destPath.Add(new ContextInfo(
-						RoundToLong(this.sourcePath[0].pnc + this.normals[0].X * delta),
-						RoundToLong(this.sourcePath[0].pnd + this.normals[0].Y * delta)));
+					this.destPath.Add(new IntPoint(
+						RoundToLong(this.sourcePath[0].X - this.normals[0].X * delta),
+						RoundToLong(this.sourcePath[0].Y - this.normals[0].Y * delta)));
+					this.destPath.Add(new IntPoint(
+						RoundToLong(this.sourcePath[0].X + this.normals[0].X * delta),
+						RoundToLong(this.sourcePath[0].Y + this.normals[0].Y * delta)));
 				}
 				else
 				{
 					k = 1;
 					this.sinA = 0.0;
-					if (node.vcp == EndType.OpenSquare)
+					if (node.EndType == EndType.OpenSquare)
 					{
 						this.DoSquare(0, 1);
 					}
@@ -554,32 +555,32 @@ internal sealed class PathOffsetter
 	/// <param name="solution">Receives the offset paths.</param>
 	/// <param name="delta">Offset distance.</param>
 	/// <returns></returns>
-	public void Execute(ref List<List<ContextInfo>> solution, double delta)
+	public void Execute(ref List<List<IntPoint>> solution, double delta)
 	{
 		solution.Clear();
 		FixOrientations();
 		DoOffset(delta);
 
 		var clipper = new Clipper(0);
-		clipper.tjf(this.outputPaths, axf.Subject, true);
+		clipper.AddPaths(this.outputPaths, PolyType.Subject, true);
 		if (delta > 0.0)
 		{
-			clipper.vpu(cgs.Union, solution, wo.Positive, wo.Positive);
+			clipper.Execute(ClipType.Union, solution, PolyFillType.Positive, PolyFillType.Positive);
 		}
 		else
 		{
 			// For a negative offset, a rectangle 10 units outside the bounds is added and the
 			// result is taken with Negative fill. RemoveAt(0) relies on that rectangle coming
 			// first in the result.
-			var bounds = ClipperHelpers.tjm(this.outputPaths);
-			var outer = new List<ContextInfo>(4);
-			outer.Add(new ContextInfo(bounds.MinX - 10, bounds.MaxY + 10));
-			outer.Add(new ContextInfo(bounds.MaxX + 10, bounds.MaxY + 10));
-			outer.Add(new ContextInfo(bounds.MaxX + 10, bounds.MinY - 10));
-			outer.Add(new ContextInfo(bounds.MinX - 10, bounds.MinY - 10));
-			clipper.tje(outer, axf.Subject, true);
-			clipper.vpq(true);
-			clipper.vpu(cgs.Union, solution, wo.Negative, wo.Negative);
+			var bounds = Clipper.GetBounds(this.outputPaths);
+			var outer = new List<IntPoint>(4);
+			outer.Add(new IntPoint(bounds.MinX - 10, bounds.MaxY + 10));
+			outer.Add(new IntPoint(bounds.MaxX + 10, bounds.MaxY + 10));
+			outer.Add(new IntPoint(bounds.MaxX + 10, bounds.MinY - 10));
+			outer.Add(new IntPoint(bounds.MinX - 10, bounds.MinY - 10));
+			clipper.AddPath(outer, PolyType.Subject, true);
+			clipper.ReverseSolution = true;
+			clipper.Execute(ClipType.Union, solution, PolyFillType.Negative, PolyFillType.Negative);
 			if (solution.Count > 0)
 			{
 				solution.RemoveAt(0);
@@ -594,44 +595,44 @@ internal sealed class PathOffsetter
 	/// <param name="delta">Offset distance.</param>
 	public void Execute(ref PolyTree solution, double delta)
 	{
-		solution.ptu();
+		solution.Clear();
 		FixOrientations();
 		DoOffset(delta);
 
 		var clipper = new Clipper(0);
-		clipper.tjf(this.outputPaths, axf.Subject, true);
+		clipper.AddPaths(this.outputPaths, PolyType.Subject, true);
 		if (delta > 0.0)
 		{
-			clipper.vpu(cgs.Union, solution, wo.Positive, wo.Positive);
+			clipper.Execute(ClipType.Union, solution, PolyFillType.Positive, PolyFillType.Positive);
 		}
 		else
 		{
-			var bounds = ClipperHelpers.tjm(this.outputPaths);
-			var outer = new List<ContextInfo>(4);
-			outer.Add(new ContextInfo(bounds.MinX - 10, bounds.MaxY + 10));
-			outer.Add(new ContextInfo(bounds.MaxX + 10, bounds.MaxY + 10));
-			outer.Add(new ContextInfo(bounds.MaxX + 10, bounds.MinY - 10));
-			outer.Add(new ContextInfo(bounds.MinX - 10, bounds.MinY - 10));
-			clipper.tje(outer, axf.Subject, true);
-			clipper.vpq(true);
-			clipper.vpu(cgs.Union, solution, wo.Negative, wo.Negative);
+			var bounds = Clipper.GetBounds(this.outputPaths);
+			var outer = new List<IntPoint>(4);
+			outer.Add(new IntPoint(bounds.MinX - 10, bounds.MaxY + 10));
+			outer.Add(new IntPoint(bounds.MaxX + 10, bounds.MaxY + 10));
+			outer.Add(new IntPoint(bounds.MaxX + 10, bounds.MinY - 10));
+			outer.Add(new IntPoint(bounds.MinX - 10, bounds.MinY - 10));
+			clipper.AddPath(outer, PolyType.Subject, true);
+			clipper.ReverseSolution = true;
+			clipper.Execute(ClipType.Union, solution, PolyFillType.Negative, PolyFillType.Negative);
 			// If the only top node is the surrounding rectangle, its children become top-level
 			// nodes and are reparented to solution; otherwise the result is emptied.
-			if (solution.vct() == 1 && solution.vcy()[0].vct() > 0)
+			if (solution.ChildCount == 1 && solution.Childs[0].ChildCount > 0)
 			{
 				// drop the outer rectangle and move its children up
-				var outerNode = solution.vcy()[0];
-				solution.vcy().Capacity = outerNode.vct();
-				solution.vcy()[0] = outerNode.vcy()[0];
-				solution.vcy()[0].vcl = solution;
-				for (int g = 1; g < outerNode.vct(); g++)
+				var outerNode = solution.Childs[0];
+				solution.Childs.Capacity = outerNode.ChildCount;
+				solution.Childs[0] = outerNode.Childs[0];
+				solution.Childs[0].Parent = solution;
+				for (int g = 1; g < outerNode.ChildCount; g++)
 				{
-					solution.vcv(outerNode.vcy()[g]);
+					solution.AddChild(outerNode.Childs[g]);
 				}
 			}
 			else
 			{
-				solution.ptu();
+				solution.Clear();
 			}
 		}
 	}
@@ -652,9 +653,9 @@ internal sealed class PathOffsetter
 			double cosA = this.normals[previous].X * this.normals[index].X + this.normals[index].Y * this.normals[previous].Y;
 			if (cosA > 0.0)
 			{
-				this.destPath.Add(new ContextInfo(
-					RoundToLong(this.sourcePath[index].pnc + this.normals[previous].X * this.delta),
-					RoundToLong(this.sourcePath[index].pnd + this.normals[previous].Y * this.delta)));
+				this.destPath.Add(new IntPoint(
+					RoundToLong(this.sourcePath[index].X + this.normals[previous].X * this.delta),
+					RoundToLong(this.sourcePath[index].Y + this.normals[previous].Y * this.delta)));
 				return;
 			}
 		}
@@ -675,13 +676,13 @@ internal sealed class PathOffsetter
 		// the next offset, leaving the small loop for the union in Execute.
 		if (this.sinA * this.delta < 0.0)
 		{
-			this.destPath.Add(new ContextInfo(
-				RoundToLong(this.sourcePath[index].pnc + this.normals[previous].X * this.delta),
-				RoundToLong(this.sourcePath[index].pnd + this.normals[previous].Y * this.delta)));
+			this.destPath.Add(new IntPoint(
+				RoundToLong(this.sourcePath[index].X + this.normals[previous].X * this.delta),
+				RoundToLong(this.sourcePath[index].Y + this.normals[previous].Y * this.delta)));
 			this.destPath.Add(this.sourcePath[index]);
-			this.destPath.Add(new ContextInfo(
-				RoundToLong(this.sourcePath[index].pnc + this.normals[index].X * this.delta),
-				RoundToLong(this.sourcePath[index].pnd + this.normals[index].Y * this.delta)));
+			this.destPath.Add(new IntPoint(
+				RoundToLong(this.sourcePath[index].X + this.normals[index].X * this.delta),
+				RoundToLong(this.sourcePath[index].Y + this.normals[index].Y * this.delta)));
 		}
 		else
 		{
@@ -722,21 +723,21 @@ internal sealed class PathOffsetter
 		// 0.414.
 		double num = Math.Tan(Math.Atan2(this.sinA,
 			                  this.normals[k].X * this.normals[j].X + this.normals[k].Y * this.normals[j].Y) / 4.0);
-		this.destPath.Add(new ContextInfo(
-			RoundToLong(this.sourcePath[j].pnc + this.delta * (this.normals[k].X - this.normals[k].Y * num)),
-			RoundToLong(this.sourcePath[j].pnd + this.delta * (this.normals[k].Y + this.normals[k].X * num))));
-		this.destPath.Add(new ContextInfo(
-			RoundToLong(this.sourcePath[j].pnc + this.delta * (this.normals[j].X + this.normals[j].Y * num)),
-			RoundToLong(this.sourcePath[j].pnd + this.delta * (this.normals[j].Y - this.normals[j].X * num))));
+		this.destPath.Add(new IntPoint(
+			RoundToLong(this.sourcePath[j].X + this.delta * (this.normals[k].X - this.normals[k].Y * num)),
+			RoundToLong(this.sourcePath[j].Y + this.delta * (this.normals[k].Y + this.normals[k].X * num))));
+		this.destPath.Add(new IntPoint(
+			RoundToLong(this.sourcePath[j].X + this.delta * (this.normals[j].X + this.normals[j].Y * num)),
+			RoundToLong(this.sourcePath[j].Y + this.delta * (this.normals[j].Y - this.normals[j].X * num))));
 	}
 
 	internal void DoMiter(int j, int k, double r)
 	{
 		double num = this.delta / r;
 
-		this.destPath.Add(new ContextInfo(
-			RoundToLong(this.sourcePath[j].pnc + (this.normals[k].X + this.normals[j].X) * num),
-			RoundToLong(this.sourcePath[j].pnd + (this.normals[k].Y + this.normals[j].Y) * num)));
+		this.destPath.Add(new IntPoint(
+			RoundToLong(this.sourcePath[j].X + (this.normals[k].X + this.normals[j].X) * num),
+			RoundToLong(this.sourcePath[j].Y + (this.normals[k].Y + this.normals[j].Y) * num)));
 	}
 
 	internal void DoRound(int j, int k)
@@ -750,16 +751,16 @@ internal sealed class PathOffsetter
 		double y = this.normals[k].Y;
 		for (int i = 0; i < num; i++)
 		{
-			this.destPath.Add(new ContextInfo(
-				RoundToLong(this.sourcePath[j].pnc + x * this.delta),
-				RoundToLong(this.sourcePath[j].pnd + y * this.delta)));
+			this.destPath.Add(new IntPoint(
+				RoundToLong(this.sourcePath[j].X + x * this.delta),
+				RoundToLong(this.sourcePath[j].Y + y * this.delta)));
 			double previousX = x;
 			x = x * this.cos - this.sin * y;
 			y = previousX * this.sin + y * this.cos;
 		}
 
-		this.destPath.Add(new ContextInfo(
-			RoundToLong(this.sourcePath[j].pnc + this.normals[j].X * this.delta),
-			RoundToLong(this.sourcePath[j].pnd + this.normals[j].Y * this.delta)));
+		this.destPath.Add(new IntPoint(
+			RoundToLong(this.sourcePath[j].X + this.normals[j].X * this.delta),
+			RoundToLong(this.sourcePath[j].Y + this.normals[j].Y * this.delta)));
 	}
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Double-precision 2D point. The constructor taking a SinglePoint widens its components without
+/// Double-precision 2D point. The constructor taking an IntPoint widens its components without
 /// any loss.
 /// </summary>
 internal struct PointD
@@ -20,7 +20,7 @@ internal struct PointD
 	{
 	}
 
-	public PointD(SinglePoint point) : this((double)point.X, (double)point.Y)
+	public PointD(ClipperLib.IntPoint point) : this((double)point.X, (double)point.Y)
 	{
 	}
 }

@@ -15,6 +15,26 @@ namespace ClipperLib
             Y = y;
         }
 
+        public static bool operator ==(IntPoint a, IntPoint b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(IntPoint a, IntPoint b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is IntPoint p && this == p;
+        }
+
+        public override int GetHashCode()
+        {
+            return X.GetHashCode() * 31 + Y.GetHashCode();
+        }
+
         public static implicit operator Point64(IntPoint p)
         {
             return new Point64(p.X, p.Y);

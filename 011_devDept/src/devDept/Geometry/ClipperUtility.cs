@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ClipperLib;
 
 namespace devDept.Geometry
 {
@@ -10,18 +11,18 @@ namespace devDept.Geometry
 	/// </summary>
 	public class ClipperUtility
 	{
-		ClipperEngine clipper;
-		List<List<ClipperPoint>> subj;
+		PathOffsetter clipper;
+		List<List<IntPoint>> subj;
 		
 		public ClipperUtility(double miterLimit = 2, double arcTolerance = 0.25) 
 		{
-			clipper = new ClipperEngine(miterLimit, arcTolerance);
-			subj = new List<List<ClipperPoint>>();
+			clipper = new PathOffsetter(miterLimit, arcTolerance);
+			subj = new List<List<IntPoint>>();
 		}
 
-		void AddSubjectPaths(List<List<ClipperPoint>> polys)
+		void AddSubjectPaths(List<List<IntPoint>> polys)
 		{
-			clipper.AddPaths(polys, ClipType.Union, FillType.EvenOdd);
+			clipper.AddPaths(polys, JoinType.Round, EndType.ClosedPolygon);
 		}
 
 		/// <summary>
@@ -34,20 +35,20 @@ namespace devDept.Geometry
 			Outlines.OutlineGenerator rc = new Outlines.OutlineGenerator(stroke, grid);
 
 			// Capacity is an upper bound, since repeated grid vertices are dropped below.
-			List<ClipperPoint> n = new List<ClipperPoint>(rc.GetVertices().Count);
+			List<IntPoint> n = new List<IntPoint>(rc.GetVertices().Count);
 
 			LinkedListNode<Outlines.OutlineNode> v = rc.GetVertices().First;
 
-			ClipperPoint prev;
+			IntPoint prev;
 
 			while (v != null)
 			{
-				prev = new ClipperPoint((long)v.Value.GridX, (long)v.Value.GridY);
+				prev = new IntPoint((long)v.Value.GridX, (long)v.Value.GridY);
 
 				n.Add(prev);
 				// Skips consecutive vertices that snap to the same grid cell, so the path never
 				// holds repeated adjacent points.
-				while (v != null && v.Value.GridX == prev.Major && v.Value.GridY == prev.Minor)
+				while (v != null && v.Value.GridX == prev.X && v.Value.GridY == prev.Y)
 					v = v.Next;
 			}
 
@@ -72,7 +73,7 @@ namespace devDept.Geometry
 			double x, y;
 			Point3D[] pts;
 
-			List<List<ClipperPoint>> poly = new List<List<ClipperPoint>>();
+			List<List<IntPoint>> poly = new List<List<IntPoint>>();
 
 			clipper.Execute(ref poly, delta);
 
@@ -82,7 +83,7 @@ namespace devDept.Geometry
 
 			for (i = 0; i < cont; i++)
 			{
-				List<ClipperPoint> pn = poly[i];
+				List<IntPoint> pn = poly[i];
 
 				s = pn.Count;
 
@@ -91,8 +92,8 @@ namespace devDept.Geometry
 
 				for ( j = 0; j < s; j++)
 				{
-					ClipperPoint p = pn[j];
-					grid.ScaleToWorld((int)p.Major, (int)p.Minor, out x, out y);
+					IntPoint p = pn[j];
+					grid.ScaleToWorld((int)p.X, (int)p.Y, out x, out y);
 					pts[j] = new Point3D(x, y, zh);
 				}
 				
@@ -109,7 +110,7 @@ namespace devDept.Geometry
 
 			// Clears the gathered contours so the next AddContour and Execute sequence begins from
 			// an empty set.
-			subj = new List<List<ClipperPoint>>(); //reset sibj path
+			subj = new List<List<IntPoint>>(); //reset sibj path
 
 			return res;
 		}
@@ -126,7 +127,7 @@ namespace devDept.Geometry
 			int x, y;
 			List<Point2D> ret;
 
-			HashSet<ClipperPoint> h = new HashSet<ClipperPoint>();
+			HashSet<IntPoint> h = new HashSet<IntPoint>();
 			
 			s = intersectionPoints.Count;
 			ret = new  List<Point2D>();
@@ -140,7 +141,7 @@ namespace devDept.Geometry
 
 				// The first point reaching a cell is kept; later points in that cell are dropped
 				// along with their plotValue.
-				if (h.Add(new ClipperPoint(x, y)))
+				if (h.Add(new IntPoint(x, y)))
 				{
 
 					double xWorld, yWorld;
