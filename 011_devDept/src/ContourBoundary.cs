@@ -23,7 +23,7 @@ internal sealed class ContourBoundary : ToolpathBase
 	{
 	}
 
-	internal override bool CheckSegment(PathSegment segment, cutDirectionType direction, double tol = 0.000001)
+	internal override bool IntersectWorkpiece(PathSegment segment, cutDirectionType direction, double tol = 0.000001)
 	{
 		// The required side of the outline flips with its winding: a clockwise outline and
 		// conventional cutting each invert the expected inside test, so both together cancel out.
@@ -46,7 +46,7 @@ internal sealed class ContourBoundary : ToolpathBase
 				return false;
 			}
 		}
-		return base.CheckSegment(segment, direction, tol);
+		return base.IntersectWorkpiece(segment, direction, tol);
 	}
 
 	public override object Clone()

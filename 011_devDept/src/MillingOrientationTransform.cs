@@ -1,6 +1,7 @@
 using devDept.Eyeshot;
 using devDept.Eyeshot.Milling;
 using devDept.Geometry;
+using static devDept.Eyeshot.Entities.Toolpath;
 
 /// <summary>
 /// Places a milling tool at a path point, rotated about Z to follow the cut and mirrored in XZ for
@@ -20,7 +21,7 @@ internal sealed class MillingOrientationTransform : Transformation
     public MillingOrientationTransform(LeadPass pass, cutDirectionType cutDirection)
     {
         Motion motion = pass.jar[0];
-        double angle = motion.__ndb8dbe82266b45d862457cbb().Angle;
+        double angle = motion.GetStartDirection().Angle;
         this.ApplyOrientation(angle, cutDirection, motion.StartPoint);
     }
 

@@ -17,7 +17,7 @@ internal sealed class PocketToolPath : ToolpathBase
     public PocketToolPath(Point3D[] cutterDir, Point3D[][] holesPts, bool grips)
         : base(cutterDir)
     {
-        if (!Machining.ahac(cutterDir))
+        if (!Machining.IsClosed(cutterDir))
         {
             throw new Exception(StringResources.GetString(923208503));
         }
@@ -44,7 +44,7 @@ internal sealed class PocketToolPath : ToolpathBase
     /// Returns false as soon as the cutter's points intersect any hole outline within precision,
     /// true otherwise; with no holes it is always true.
     /// </summary>
-    internal override bool __n1bb7f34b63fa680c8571bdec(PathSegment cutter, cutDirectionType direction, double precision = 1E-06)
+    internal override bool IntersectWorkpiece(PathSegment cutter, cutDirectionType direction, double precision = 1E-06)
     {
         Point3D[][] array = holesPoints;
         foreach (Point3D[] points in array)

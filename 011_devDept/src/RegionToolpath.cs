@@ -6,6 +6,7 @@ using System.Linq;
 using devDept;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Milling;
+using devDept.Eyeshot;
 using devDept.Geometry;
 
 internal sealed class RegionToolpath
@@ -62,8 +63,8 @@ internal sealed class RegionToolpath
 				ICurve curve = outers[i];
 				nodes[i] = new ContourNode
 				{
-					wfg = new List<int>(),
-					wfh = (LinearPath)curve
+					Parents = new List<int>(),
+					Path = (LinearPath)curve
 				};
 				// Each outer loop lists the other outer loops that contain its start point;
 				// reversing the list makes the most recently tested container the first candidate.
@@ -75,19 +76,19 @@ internal sealed class RegionToolpath
 						bool isInside = Utility.PointInPolygon(curve.StartPoint, ((LinearPath)outers[k]).Vertices);
 						if (isInside)
 						{
-							nodes[i].wfg.Add(k);
+							nodes[i].Parents.Add(k);
 						}
 					}
 				}
-				nodes[i].wfg.Reverse();
+				nodes[i].Parents.Reverse();
 			}
 			for (int i = 0; i < lastHole + 1; i++)
 			{
 				ICurve hole = holes[i];
 				nodes[i + (lastOuter + 1)] = new ContourNode
 				{
-					wfg = new List<int>(),
-					wfh = (LinearPath)hole
+					Parents = new List<int>(),
+					Path = (LinearPath)hole
 				};
 				for (int k = 0; k < lastHole + 1; k++)
 				{
@@ -97,11 +98,11 @@ internal sealed class RegionToolpath
 						bool isInside = Utility.PointInPolygon(holes[k].StartPoint, ((LinearPath)hole)._vertices);
 						if (isInside)
 						{
-							nodes[i + (lastOuter + 1)].wfg.Add(k + (lastOuter + 1));
+							nodes[i + (lastOuter + 1)].Parents.Add(k + (lastOuter + 1));
 						}
 					}
 				}
-				nodes[i + (lastOuter + 1)].wfg.Reverse();
+				nodes[i + (lastOuter + 1)].Parents.Reverse();
 			}
 			List<Point3D> points = new List<Point3D>();
 			List<RegionToolpath.ContourRing> rings = new List<RegionToolpath.ContourRing>();
@@ -111,34 +112,34 @@ internal sealed class RegionToolpath
 			for (int index = nodes.Length - 1; index >= 0; index--)
 			{
 				ContourNode node = nodes[index];
-				bool visited = node.wfi;
+				bool visited = node.Visited;
 				if (!visited)
 				{
-					node.wfi = true;
-					points.AddRange(node.wfh.Vertices);
+					node.Visited = true;
+					points.AddRange(node.Path.Vertices);
 					int depth = 0;
 					int current = index;
 					for (;;)
 					{
-						bool hasNoChild = node.wfg.Count <= 0;
+						bool hasNoChild = node.Parents.Count <= 0;
 						if (hasNoChild)
 						{
 							break;
 						}
-						int next = node.wfg[0];
-						bool childVisited = nodes[next].wfi;
+						int next = node.Parents[0];
+						bool childVisited = nodes[next].Visited;
 						if (childVisited)
 						{
 							break;
 						}
 						// Stops the chain when the link to the next loop would cross another
 						// contour; the remaining loops start their own rings.
-						bool cannotBridge = !RegionToolpath.TryBridgeInto(points, nodes[next].wfh, Enumerable.ToList<ICurve>(Enumerable.Select<ContourNode, ICurve>(nodes, (ContourNode x) => x.wfh)), current, next);
+						bool cannotBridge = !RegionToolpath.TryBridgeInto(points, nodes[next].Path, Enumerable.ToList<ICurve>(Enumerable.Select<ContourNode, ICurve>(nodes, (ContourNode x) => x.Path)), current, next);
 						if (cannotBridge)
 						{
 							break;
 						}
-						nodes[next].wfi = true;
+						nodes[next].Visited = true;
 						node = nodes[next];
 						current = next;
 						depth++;
@@ -245,7 +246,7 @@ internal sealed class RegionToolpath
 			try
 			{
 				IntegerGrid grid;
-				ICurve[] raw = region.adrg(-distance, stepOver / 100.0, out grid);
+				ICurve[] raw = region.OffsetOnGrid(-distance, stepOver / 100.0, out grid);
 				ICurve[] array = new ICurve[raw.Length];
 				for (int j = 0; j < raw.Length; j++)
 				{
@@ -283,7 +284,7 @@ internal sealed class RegionToolpath
 			pass++;
 			if (reportsProgress)
 			{
-				Region[] regions = Utility.DetectRegionsFromContours(offsetCurves, 0.0, Plane.XY, false);
+				Region[] regions = UtilityEx.DetectRegionsFromContours(offsetCurves, 0.0, Plane.XY, false);
 				double area = 0.0;
 				foreach (Region part in regions)
 				{
@@ -343,14 +344,14 @@ internal sealed class RegionToolpath
 		Point2D entry = new Segment2D(vertices[closestSegment], vertices[closestSegment + 1]).PointAt(bestParameter);
 		// An entry point within tolerance of a vertex reuses that vertex instead of inserting a
 		// near-duplicate.
-		bool atStart = Point2D.Distance(entry, vertices[closestSegment]) < Utility.alsn;
+		bool atStart = Point2D.Distance(entry, vertices[closestSegment]) < Utility.TOL6;
 		if (atStart)
 		{
 			startIndex = closestSegment;
 		}
 		else
 		{
-			bool atEnd = Point2D.Distance(entry, vertices[RegionToolpath.NextIndex(closestSegment, vertices.Length)]) < Utility.alsn;
+			bool atEnd = Point2D.Distance(entry, vertices[RegionToolpath.NextIndex(closestSegment, vertices.Length)]) < Utility.TOL6;
 			if (atEnd)
 			{
 				startIndex = closestSegment + 1;
@@ -419,7 +420,7 @@ internal sealed class RegionToolpath
 		foreach (ICurve curve in curves)
 		{
 			Polygon2D polygon2D = new Polygon2D(((LinearPath)curve).Vertices);
-			bool intersects = polygon2D.IntersectWith(segment);
+			bool intersects = polygon2D.Intersect(segment);
 			if (intersects)
 			{
 				return true;

@@ -5,8 +5,9 @@ using System.Linq;
 using System.Text;
 using devDept;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Entities.Toolpath;
+using static devDept.Eyeshot.Entities.Toolpath;
 using devDept.Eyeshot.Milling;
+using devDept.Eyeshot;
 using devDept.Geometry;
 
 /// <summary>
@@ -106,7 +107,7 @@ internal abstract class ToolpathBase : ICloneable
             if (current == Vertices.Length - 1)
                 continue;
 
-            LinearMotion motion = new LinearMotion((Point3D)Vertices[current].Clone(), Vertices[next], motionType.Cutting, feedRate, plungeRate, string.Empty);
+            LinearMotion motion = new LinearMotion((Point3D)Vertices[current].Clone(), Vertices[next], motionType.G01, feedRate, plungeRate, string.Empty);
             motion.Approach = approachType.None;
             res.Add(motion);
         }

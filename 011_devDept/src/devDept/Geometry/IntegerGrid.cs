@@ -23,6 +23,11 @@ namespace devDept.Geometry
         }
 
         /// <summary>
+        /// Grid cells per world unit.
+        /// </summary>
+        public double Scale => scale;
+
+        /// <summary>
         /// Grid coordinates of the box minimum.
         /// </summary>
         public System.Drawing.Point GridMin { get; }

@@ -18,6 +18,46 @@ namespace devDept.Geometry
 			ContourList = new List<Polygon2D>(contours);
 		}
 
+		/// <summary>
+		/// Creates the region of the contours of a region entity, in its XY: curves are divided
+		/// within the tolerance and angle.
+		/// </summary>
+		public PolyRegion2D(Eyeshot.Entities.Region region, double tolerance, double angle)
+		{
+			ContourList = new List<Polygon2D>(region.ContourList.Count);
+			foreach (Eyeshot.Entities.ICurve c in region.ContourList)
+			{
+				Eyeshot.Entities.Entity e = (Eyeshot.Entities.Entity)c;
+				Point3D[] vertices = e is Eyeshot.Entities.LinearPath ? e.Vertices : null;
+				if (vertices == null)
+				{
+					e = (Eyeshot.Entities.Entity)e.Clone();
+					e.Regen(new Eyeshot.RegenParams(tolerance, angle));
+					vertices = e.Vertices;
+				}
+				Point2D[] points = new Point2D[vertices.Length];
+				for (int i = 0; i < points.Length; i++)
+					points[i] = new Point2D(vertices[i].X, vertices[i].Y);
+				ContourList.Add(new Polygon2D(points));
+			}
+		}
+
+		/// <summary>
+		/// A region entity of the contours laid on a plane (their X and Y as plane coordinates).
+		/// </summary>
+		public Eyeshot.Entities.Region ToRegion(Plane plane)
+		{
+			List<Eyeshot.Entities.ICurve> curves = new List<Eyeshot.Entities.ICurve>(ContourList.Count);
+			foreach (Polygon2D contour in ContourList)
+			{
+				List<Point2D> points = new List<Point2D>(contour.Points);
+				if (points.Count > 0 && points[0].DistanceTo(points[points.Count - 1]) > 1e-12)
+					points.Add((Point2D)points[0].Clone());
+				curves.Add(new Eyeshot.Entities.LinearPath(plane, points));
+			}
+			return new Eyeshot.Entities.Region(curves, plane);
+		}
+
 		/// <summary>True when the point lies inside an odd number of contours, so a hole inside an outer loop counts as outside.</summary>
 		public bool IsPointInside(Point2D point)
 		{

@@ -72,7 +72,7 @@ namespace devDept.Eyeshot.Milling
 			Ramp = null;
 		}
 
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 				Point2D startingPointWithOffset = (Point2D)startingPoint.Clone();
 				Point2D endingPointWithOffset = (Point2D)endingPoint.Clone();
@@ -81,50 +81,50 @@ namespace devDept.Eyeshot.Milling
 				endingPointWithOffset.X += RadialStockToLeave;
 				endingPointWithOffset.Y += RadialStockToLeave;
 
-				MachiningRegionBase[][] cameForeachPass = new[] { GenerateRasterToolPaths(startingPointWithOffset, endingPointWithOffset,
+				ToolpathBase[][] cameForeachPass = new[] { GenerateRasterToolPaths(startingPointWithOffset, endingPointWithOffset,
 																						  angleInRadians, stepOver, zHeight, CutDirectionMode, 0) };
 
-				PostProcessingStepTransformToSetupCSandCall((IList<MachiningRegionBase[]>)cameForeachPass, log,false,verticalLeadIn, null);
+				SetComputedMillingPasses((IList<ToolpathBase[]>)cameForeachPass, log,false,verticalLeadIn, null);
 		}
 
-		internal static MachiningRegionBase[] GenerateRasterToolPaths(Point2D startingPoint, Point2D endingPoint, double angleInRadians, double stepOver, double zHeight, cutDirectionType cutDirectionType, double offsetForThin)
+		internal static ToolpathBase[] GenerateRasterToolPaths(Point2D startingPoint, Point2D endingPoint, double angleInRadians, double stepOver, double zHeight, cutDirectionType cutDirectionType, double offsetForThin)
 		{
 			Entities.Region reg = new Entities.Region(new LinearPath(startingPoint,
 															 endingPoint));
 			reg.Regen(0);
 			if (offsetForThin != 0)
-				reg = uex.DetectRegionsFromContours(reg.QuickOffset(offsetForThin, 0), 0, null, false)[0];
+				reg = uex.DetectRegionsFromContours(reg.QuickOffset(offsetForThin, 0.0), 0, null, false)[0];
 
-			List<ProcessingPipeline> parallelLinesWithLinkMoves = GetInternalToolpaths(reg, angleInRadians, stepOver, reg.BoxMin, reg.BoxMax); 
+			List<IList<Line>> parallelLinesWithLinkMoves = ParallelLinesBetweenPointsRepeating(reg, angleInRadians, stepOver, reg.BoxMin, reg.BoxMax); 
 
-			MachiningRegionBase[] toolpaths = new MachiningRegionBase[parallelLinesWithLinkMoves.Count];
+			ToolpathBase[] toolpaths = new ToolpathBase[parallelLinesWithLinkMoves.Count];
 			Point3D[] wholePathLine;
 			for (int i = 0; i < parallelLinesWithLinkMoves.Count; i++)
 			{
-				wholePathLine = new Point3D[parallelLinesWithLinkMoves[i].Steps.Count * 2];
+				wholePathLine = new Point3D[parallelLinesWithLinkMoves[i].Count * 2];
 				if (cutDirectionType == cutDirectionType.Conventional || (cutDirectionType == cutDirectionType.Mixed && i % 2 == 1))
-					for (int j = (parallelLinesWithLinkMoves[i].Steps.Count - 1); j >= 0; j--)
-						foreach (MeasuredShape matCombination in parallelLinesWithLinkMoves[i].Steps)
+					for (int j = (parallelLinesWithLinkMoves[i].Count - 1); j >= 0; j--)
+						foreach (Line matCombination in parallelLinesWithLinkMoves[i])
 						{
-							wholePathLine[1] = new Point3D(matCombination.metrics.Start.X, matCombination.metrics.Start.Y, zHeight);
-							wholePathLine[0] = new Point3D(matCombination.metrics.End.X, matCombination.metrics.End.Y, zHeight);
+							wholePathLine[1] = new Point3D(matCombination.StartPoint.X, matCombination.StartPoint.Y, zHeight);
+							wholePathLine[0] = new Point3D(matCombination.EndPoint.X, matCombination.EndPoint.Y, zHeight);
 						}
 				else
-					for (int j = 0; j < parallelLinesWithLinkMoves[i].Steps.Count; j++)
-						foreach (MeasuredShape matCombination in parallelLinesWithLinkMoves[i].Steps)
+					for (int j = 0; j < parallelLinesWithLinkMoves[i].Count; j++)
+						foreach (Line matCombination in parallelLinesWithLinkMoves[i])
 						{
-							wholePathLine[0] = new Point3D(matCombination.metrics.Start.X, matCombination.metrics.Start.Y, zHeight);
-							wholePathLine[1] = new Point3D(matCombination.metrics.End.X, matCombination.metrics.End.Y, zHeight);
+							wholePathLine[0] = new Point3D(matCombination.StartPoint.X, matCombination.StartPoint.Y, zHeight);
+							wholePathLine[1] = new Point3D(matCombination.EndPoint.X, matCombination.EndPoint.Y, zHeight);
 						}
-				toolpaths[i] = new ClosedPathValidator(wholePathLine, false);
+				toolpaths[i] = new ClosedPointChain(wholePathLine, false);
 			}
 
 			if(cutDirectionType == cutDirectionType.Mixed)
 			{
 				List<Point3D> wholePathLines = new List<Point3D>(toolpaths.Length*2);
 				foreach (var line in toolpaths)
-					wholePathLines.AddRange(line.CutPaths);
-				return new MachiningRegionBase[] { new ClosedPathValidator(wholePathLines.ToArray(), false) };
+					wholePathLines.AddRange(line.Vertices);
+				return new ToolpathBase[] { new ClosedPointChain(wholePathLines.ToArray(), false) };
 			}
 			else	
 				return toolpaths;

@@ -87,6 +87,33 @@ namespace devDept.Eyeshot.Milling
 			// No need for this anymore
 			geo = null;
 		}
+		/// <summary>
+		/// Gets or sets whether the machining side of the curves is flipped (inside for closed
+		/// loops, left for open ones).
+		/// </summary>
+		public bool Flip { get; set; }
+
+		/// <summary>
+		/// The tessellated curves in the frame the transformation takes them to, as polylines in its
+		/// XY.
+		/// </summary>
+		public Point2D[][] GetPolylines(Transformation transformation)
+		{
+			Point2D[][] result = new Point2D[inputCurveVertices.Length][];
+			for (int i = 0; i < result.Length; i++)
+			{
+				result[i] = new Point2D[inputCurveVertices[i].Length];
+				for (int j = 0; j < result[i].Length; j++)
+				{
+					Point3D p = inputCurveVertices[i][j] as Point3D ?? new Point3D(inputCurveVertices[i][j].X, inputCurveVertices[i][j].Y, 0);
+					if (transformation != null)
+						p = transformation * p;
+					result[i][j] = new Point2D(p.X, p.Y);
+				}
+			}
+			return result;
+		}
+
 		public override string ToString()
 		{
 			return string.Format("Geometry ({0})", inputCurveVertices.Length);

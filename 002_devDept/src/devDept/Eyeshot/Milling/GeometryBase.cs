@@ -62,5 +62,50 @@ namespace devDept.Eyeshot.Milling
 		{
 
 		}
+
+		/// <summary>
+		/// The corner of the box of the tessellation, in the frame the transformation takes it to,
+		/// with the lowest coordinates.
+		/// </summary>
+		public Point3D GetBoxMin(Transformation transformation)
+		{
+			GetBox(transformation, out Point3D min, out Point3D _);
+			return min;
+		}
+
+		/// <summary>
+		/// The corner of the box of the tessellation, in the frame the transformation takes it to,
+		/// with the highest coordinates.
+		/// </summary>
+		public Point3D GetBoxMax(Transformation transformation)
+		{
+			GetBox(transformation, out Point3D _, out Point3D max);
+			return max;
+		}
+
+		private void GetBox(Transformation transformation, out Point3D min, out Point3D max)
+		{
+			min = Point3D.MaxValue;
+			max = Point3D.MinValue;
+			bool any = false;
+			if (tessObjectList != null)
+				foreach (Entity e in tessObjectList)
+				{
+					if (e.Vertices == null)
+						continue;
+					foreach (Point3D v in e.Vertices)
+					{
+						Point3D p = transformation != null ? transformation * v : v;
+						min = new Point3D(System.Math.Min(min.X, p.X), System.Math.Min(min.Y, p.Y), System.Math.Min(min.Z, p.Z));
+						max = new Point3D(System.Math.Max(max.X, p.X), System.Math.Max(max.Y, p.Y), System.Math.Max(max.Z, p.Z));
+						any = true;
+					}
+				}
+			if (!any)
+			{
+				min = (Point3D)boxMin.Clone();
+				max = (Point3D)boxMax.Clone();
+			}
+		}
 	}
 }

@@ -15,17 +15,17 @@ namespace devDept.Eyeshot.Milling
 			base.Init(cutDirection);
 		}
 
-		internal virtual bool TryComputeLeadPoints(IList<MachiningRegionBase> parallelLines1, int toolLinesIndex, int idx, bool knownCutDirection, out Point3D[] interPoints)
+		internal virtual bool TryComputeLeadPoints(IList<ToolpathBase> parallelLines1, int toolLinesIndex, int idx, bool knownCutDirection, out Point3D[] interPoints)
 		{
 			var toolLine = parallelLines1[toolLinesIndex];
-			Point3D[] madeLeadIn = GetLeadShapeConsideringCutDirection(toolLine.CutPaths, idx, knownCutDirection, true);
+			Point3D[] madeLeadIn = GetLeadShapeConsideringCutDirection(toolLine.Vertices, idx, knownCutDirection, true);
 			interPoints = null;
 			if (!ThereAreNotCrashingPointsAlongTheLead(parallelLines1, toolLine, madeLeadIn))
 					return false;
 
 			interPoints = InterPoints == null
 					? madeLeadIn
-					: GetLeadShapeConsideringCutDirection(toolLine.CutPaths, idx, knownCutDirection, false);
+					: GetLeadShapeConsideringCutDirection(toolLine.Vertices, idx, knownCutDirection, false);
 			return true;
 		}
 	}

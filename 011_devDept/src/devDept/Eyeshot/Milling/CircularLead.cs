@@ -2,6 +2,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using System;
 using System.Diagnostics;
+using static devDept.Eyeshot.Entities.Toolpath;
 
 namespace devDept.Eyeshot.Milling
 {
@@ -30,20 +31,20 @@ namespace devDept.Eyeshot.Milling
         /// </summary>
         /// <param name="tolerance">Tolerance.</param>
         /// <param name="leadIn">True for a lead-in, false for a lead-out.</param>
-        public override void Init(double tolerance, bool leadIn)
+        public override void Init(cutDirectionType cutDirection, double tolerance, bool leadIn)
         {
             CircularMotion motion;
             // A lead-in runs from π to 1.5π and ends at the origin. A lead-out runs from 1.5π to
             // 2π and starts there, so both join the path at the same point.
             if (leadIn)
-                motion = new CircularMotion(center, radius, new Interval(Math.PI, 1.5 * Math.PI), motionType.Feed, 0, 0, string.Empty) { Approach = approachType.Lead };
+                motion = new CircularMotion(center, radius, new Interval(Math.PI, 1.5 * Math.PI), motionType.G01, 0, 0, string.Empty) { Approach = approachType.Lead };
             else
-                motion = new CircularMotion(center, radius, new Interval(1.5 * Math.PI, 2 * Math.PI), motionType.Feed, 0, 0, string.Empty) { Approach = approachType.Lead };
+                motion = new CircularMotion(center, radius, new Interval(1.5 * Math.PI, 2 * Math.PI), motionType.G01, 0, 0, string.Empty) { Approach = approachType.Lead };
 
             // Motions has to be set before base.Init runs, so the base initialisation works on
             // this arc.
             Motions = new Motion[] { motion };
-            base.Init(tolerance, leadIn);
+            base.Init(cutDirection, tolerance, leadIn);
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]

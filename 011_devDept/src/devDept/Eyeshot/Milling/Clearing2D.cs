@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using devDept.Geometry;
+using devDept.Eyeshot.v2025;
 using devDept.Serialization;
 
 namespace devDept.Eyeshot.Milling
@@ -65,21 +66,21 @@ namespace devDept.Eyeshot.Milling
             double rightLimit = zRange.High;
             // The top of the stepping range is the higher of zRange.High and the stock top, so
             // passes start above any stock that sits above the requested range.
-            double[] steps = ComputeStepsZ(leftLimitOrig, Math.Max(rightLimit, stock.RangeZ.Max), stepDown, tolerance);
+            double[] steps = ComputeStepsZ(leftLimitOrig, Math.Max(rightLimit, stock.RangeZ.High), stepDown, tolerance);
 
             Region outerRegion;
             bool cutDirClockwise;
 
-            outerRegion = GetOuterRegion(cutter, stock, geometry.GetBoxMin(alignment), geometry.GetBoxMax(alignment), tolerance);
+            outerRegion = GetOuterRegion(cutter, stock, geometry.GetBoxMin(transformMatrix), geometry.GetBoxMax(transformMatrix), tolerance);
 
             // Any mode other than Conventional, including climb, cuts clockwise.
             cutDirClockwise = CutDirectionMode != cutDirectionType.Conventional;
 
-            var tessellatedLoops = ((Geometry2D)geometry).GetPolylines(alignment);
+            var tessellatedLoops = ((Geometry2D)geometry).GetPolylines(transformMatrix);
             List<ToolpathBase> computeOffsets = new List<ToolpathBase>(tessellatedLoops.Length);
             // The offset distance is the cutter radius plus the radial stock to leave. For
             // example, a 10 diameter cutter with 0.5 stock gives 5.5.
-            computeOffsets.AddRange(PocketPlanner.Compute(Tuple.Create(0.0, tessellatedLoops),
+            computeOffsets.AddRange(PocketPlanner.CreateOffsetToolPaths(Tuple.Create(0.0, tessellatedLoops),
                  outerRegion.BoxMin, outerRegion.BoxMax, cutter.Diameter / 2 + RadialStockToLeave, stepOver, 0, outerRegion, false, cutDirClockwise, out var outerCircularRegions));
 
             // Circular regions returned by the planner get their own toolpaths, cut in the
@@ -96,14 +97,14 @@ namespace devDept.Eyeshot.Milling
             {
                 // The same 2D offsets are reused at every depth. Each step only places them at
                 // steps[i].
-                passes[i] = GetPassesAtZ(computeOffsets, steps[i]);
+                passes[i] = Transpose(computeOffsets, steps[i]);
 
                 // Cancelling returns before AddMotions, so a cancelled run adds no motions.
                 if (!UpdateProgressAndCheckCancelled(i, steps.Length, ComputingPassesText, worker, doWorkEventArgs))
                     return;
             }
 
-            AddMotions(passes, log);
+            SetComputedMillingPasses(passes, log, true);
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using devDept.Eyeshot.v2025;
 
 namespace devDept.Eyeshot.Milling
 {
@@ -83,10 +84,10 @@ namespace devDept.Eyeshot.Milling
             if (waterlinesData == null)
                 return;
 
-            // The stock is moved into the alignment frame before the outer region is built, so it
+            // The stock is moved into the transformMatrix frame before the outer region is built, so it
             // matches the aligned geometry box.
-            Region transformedStock = GetTransformedBoundary(stock, alignment);
-            outerRegion = GetOuterRegion(cutter, transformedStock, geometry.GetBoxMin(alignment), geometry.GetBoxMax(alignment), tolerance);
+            Region transformedStock = GetTransformedBoundary(stock, transformMatrix);
+            outerRegion = GetOuterRegion(cutter, transformedStock, geometry.GetBoxMin(transformMatrix), geometry.GetBoxMax(transformMatrix), tolerance);
 
 
             ComputingPassesText = StringResources.GetString(923209735);
@@ -104,7 +105,7 @@ namespace devDept.Eyeshot.Milling
                 // region.
                 if (waterline.Item2.Length > 0)
                 {
-                    clearing = PocketPlanner.Compute(waterline, cutter, outerRegion, waterlinesPolyRegion, outerRegion.BoxMin, outerRegion.BoxMax,
+                    clearing = PocketPlanner.CreatePocketToolPaths(waterline, cutter, outerRegion, waterlinesPolyRegion, outerRegion.BoxMin, outerRegion.BoxMax,
                         stepOver, 0, z, tolerance, cutDirClockwise, ComputingPassesText, this, worker, doWorkEventArgs);
                     computeOffsets.Add(clearing);
                 }
@@ -113,11 +114,11 @@ namespace devDept.Eyeshot.Milling
                     // A level with no waterlines is skipped unless it is at or above the geometry
                     // top, within tolerance. Only the level at the top, or above it, gets a full
                     // facing pass.
-                    if (!AreEqualZ(z, geometry.GetBoxMax(alignment).Z, tolerance) && z <= geometry.GetBoxMax(alignment).Z)
+                    if (!AreEqualZ(z, geometry.GetBoxMax(transformMatrix).Z, tolerance) && z <= geometry.GetBoxMax(transformMatrix).Z)
                         continue;
 
                     // offset from entire extents of outerRegion when no waterlines at this Z level
-                    clearing = Face2D.CreateParallelPassesData(outerRegion.BoxMin, outerRegion.BoxMax,
+                    clearing = Face2D.GenerateRasterToolPaths(outerRegion.BoxMin, outerRegion.BoxMax,
                        0, stepOver, z, CutDirectionMode, BoundaryOffset);
                     computeOffsets.Add(clearing);
                 }
@@ -126,7 +127,7 @@ namespace devDept.Eyeshot.Milling
                 if (!UpdateProgressAndCheckCancelled(index, waterlinesData.Length, ComputingPassesText, worker, doWorkEventArgs))
                     return;
             }
-            AddMotions(computeOffsets.ToArray(), log);
+            SetComputedMillingPasses(computeOffsets.ToArray(), log, true);
         }
     }
 }

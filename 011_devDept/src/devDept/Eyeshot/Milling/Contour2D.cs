@@ -65,7 +65,7 @@ namespace devDept.Eyeshot.Milling
             // Depth steps stay within zRange only. Unlike the clearing operations, the stock is
             // not taken into account.
             double[] steps = ComputeStepsZ(zRange.Low, zRange.High, stepDown, tolerance);
-            Point2D[][] geometryLoops = ((Geometry2D)geometry).GetPolylines(alignment);
+            Point2D[][] geometryLoops = ((Geometry2D)geometry).GetPolylines(transformMatrix);
             int edges = geometryLoops.Length;
             bool cutDirClockwise;
             cutDirClockwise = CutDirectionMode != cutDirectionType.Conventional;
@@ -126,7 +126,7 @@ namespace devDept.Eyeshot.Milling
                             Point3D v = e.Vertices[i];
                             offsetApproxPoints[i] = new Point3D(v.X, v.Y, steps[sIndex]);
                         }
-                        if (!IsOpenChain(offsetApproxPoints))
+                        if (!IsClosed(offsetApproxPoints))
                             computeOffsets[eIndex][sIndex] = new ClosedPointChain(offsetApproxPoints, true);
                         else
                             computeOffsets[eIndex][sIndex] = new ContourBoundary(offsetApproxPoints);
@@ -154,7 +154,7 @@ namespace devDept.Eyeshot.Milling
                                 Point3D v = e.Vertices[i];
                                 offsetApproxPoints[i] = new Point3D(v.X, v.Y, steps[sIndex]);
                             }
-                            if (!IsOpenChain(offsetApproxPoints))
+                            if (!IsClosed(offsetApproxPoints))
                                 computeOffsets[sIndex][eIndex] = new ClosedPointChain(offsetApproxPoints, true);
                             else
                                 computeOffsets[sIndex][eIndex] = new ContourBoundary(offsetApproxPoints);
@@ -166,7 +166,7 @@ namespace devDept.Eyeshot.Milling
                 }
             }
 
-            AddMotions(computeOffsets, log, orderByDepth, flipped: ((Geometry2D)geometry).Flip);
+            SetComputedMillingPasses(computeOffsets, log, orderByDepth, flipped: ((Geometry2D)geometry).Flip);
         }
 
 		/// <summary>
@@ -202,9 +202,9 @@ namespace devDept.Eyeshot.Milling
                 {
                     // compute inflated point to plane where was computed (initial transform moved to origin and ence to offset of radius)
                     Point2D ePointTransformed = (Point2D)ePoint.Clone();
-                    // Entry points are given in part coordinates. They are moved by the alignment
+                    // Entry points are given in part coordinates. They are moved by the transformMatrix
                     // so they can be compared with the aligned contour.
-                    ePointTransformed.TransformBy(alignment.Transformation);
+                    ePointTransformed.TransformBy(transformMatrix);
 
                     // This searches every segment of the closed contour, over all entry points,
                     // for the single position closest to any entry point.
@@ -230,7 +230,7 @@ namespace devDept.Eyeshot.Milling
                     // If the closest point falls strictly inside a segment, a vertex is inserted
                     // there. That vertex becomes the new start.
                     Segment2D seg = new Segment2D((Point2D)ent[j].Vertices[minSegFound], (Point2D)ent[j].Vertices[minSegFound + 1]);
-                    if (Utility.Compare(Utility.InternalEpsilon, minParamOnSeg, 0) != 0 && Utility.Compare(Utility.InternalEpsilon, minParamOnSeg, 1) != 0)
+                    if (Utility.Compare(Utility.Epsilon, minParamOnSeg, 0) != 0 && Utility.Compare(Utility.Epsilon, minParamOnSeg, 1) != 0)
                     {
                         var vertices = ent[j].Vertices.ToList();
                         Point2D ipt = seg.PointAt(minParamOnSeg);
@@ -244,7 +244,7 @@ namespace devDept.Eyeshot.Milling
                         // A hit at the segment's end uses the next vertex as the start. A hit at
                         // its beginning uses the current vertex.
                         minSegFound +=
-                            Utility.Compare(Utility.InternalEpsilon, minParamOnSeg, 0) != 0 ? 1 : 0;
+                            Utility.Compare(Utility.Epsilon, minParamOnSeg, 0) != 0 ? 1 : 0;
                     }
                     // The duplicated closing vertex is dropped before rotating. The array is then
                     // rotated minSegFound times, and the closing vertex is appended again so the

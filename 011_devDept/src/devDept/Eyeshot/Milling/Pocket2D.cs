@@ -78,7 +78,7 @@ namespace devDept.Eyeshot.Milling
             {
                 var workArea = rawPasses[i].ToRegion(Plane.XY);
                 // Built at Z 0; Transpose moves each copy to its depth afterwards.
-                millingPasses.Add(RegionToolpath.BuildToolPaths(workArea, FilterColinearPoints(workArea.ContourList, Tolerance), cutter, stepOver, 0, 0, false,
+                millingPasses.Add(RegionToolpath.BuildToolPaths(workArea, ApproximateContours(workArea.ContourList, Tolerance), cutter, stepOver, 0, 0, false,
                     CutDirectionMode == cutDirectionType.Conventional, StringResources.GetString(923209735), this, worker, doWorkEventArgs));
             }
 

@@ -101,7 +101,7 @@ namespace devDept.Eyeshot.Milling
                     // so no transposing is needed afterwards.
                     var regionWorkArea = workArea.ToRegion(new Plane(new Point3D(0, 0, ptPlane2DPair.Item1), Vector3D.AxisX, Vector3D.AxisY));
                     // Passes stay in waterline order, with no depth-ordering option here.
-                    millingPasses.Add(RegionToolpath.BuildToolPaths(regionWorkArea, FilterColinearPoints(regionWorkArea.ContourList, Tolerance), cutter, stepOver, 0, ptPlane2DPair.Item1, true,
+                    millingPasses.Add(RegionToolpath.BuildToolPaths(regionWorkArea, ApproximateContours(regionWorkArea.ContourList, Tolerance), cutter, stepOver, 0, ptPlane2DPair.Item1, true,
                         CutDirectionMode == cutDirectionType.Conventional, StringResources.GetString(923209735), this, worker, doWorkEventArgs));
                 }
             }

@@ -25,6 +25,11 @@ namespace devDept.Eyeshot.Milling
 		}
 
 		/// <summary>
+		/// Gets or sets the raw material; null when not known.
+		/// </summary>
+		public Stock Stock { get; set; }
+
+		/// <summary>
 		/// Gets or sets the units of the geometry.
 		/// </summary>
 		public linearUnitsType Units { get; set; }

@@ -37,7 +37,7 @@ internal sealed class PocketPlanner
 				{
 					array[i] = new LinearPath(Plane.XY, machiningAreaResult.Item2[i]);
 				}
-				Region[] array2 = Utility.DetectRegionsFromContours(array, 0.0, Plane.XY, false);
+				Region[] array2 = UtilityEx.DetectRegionsFromContours(array, 0.0, Plane.XY, false);
 				PolyRegion2D[] array3 = new PolyRegion2D[array2.Length - 1 + 1];
 				int num3 = 0;
 				int num4 = array2.Length - 1;
@@ -47,7 +47,7 @@ internal sealed class PocketPlanner
 				}
 				// Regions come from ahak over the excluding area and the regions detected from the
 				// contours.
-				PolyRegion2D[] polyRegion2D = Enumerable.ToArray(Machining.ahak(excludingArea, array3));
+				PolyRegion2D[] polyRegion2D = Enumerable.ToArray(Machining.IntersectWithBoundary(excludingArea, array3));
 				regions = new Region[polyRegion2D.Length - 1 + 1];
 				int num5 = 0;
 				int num6 = polyRegion2D.Length - 1;
@@ -63,7 +63,7 @@ internal sealed class PocketPlanner
 		{
 			Region region = array4[l];
 			// Each region gets its own offsets and toolpaths, appended after any produced above.
-			Point3D[][] offsets = Machining.ahae(region.ContourList, overlapPercentage);
+			Point3D[][] offsets = Machining.ApproximateContours(region.ContourList, overlapPercentage);
 			IEnumerable<ToolpathBase> collection2 = RegionToolpath.BuildToolPaths(region, offsets, endMillDataForCalcs, zMinimumValue, toolDiameter, effectiveToolHeight, true, !climb, outputFile, workUnit, backgroundWorker, doWorkEventArgs);
 			list.AddRange(collection2);
 		}
@@ -75,7 +75,7 @@ internal sealed class PocketPlanner
 	{
 		IntegerGrid integerGrid = new IntegerGrid(524288, machiningAreaMinimumCorner, machiningAreaMaximumCorner);
 		int num = machiningAreaResult.Item2.Length;
-		double num4 = integerGrid.alpe();
+		double num4 = integerGrid.Scale;
 		checked
 		{
 			ContourNode[] array = new ContourNode[num - 1 + 1];
@@ -128,7 +128,7 @@ internal sealed class PocketPlanner
 				}
 			}
 			// Contours with a parent become the excluding regions returned to the caller.
-			excludingRegions = Utility.DetectRegionsFromContours(list2, 0.0, Plane.XY, false);
+			excludingRegions = UtilityEx.DetectRegionsFromContours(list2, 0.0, Plane.XY, false);
 			int w = 0;
 			int length;
 			Point3D[][] array3;
@@ -157,7 +157,7 @@ internal sealed class PocketPlanner
 				Point3D[][] array5 = array4;
 				foreach (Point3D[] path in array5)
 				{
-					Point3D[][] array6 = SegmentSplitter.SplitPolylineByRegion(path, machiningArea);
+					Point3D[][] array6 = global::SegmentSplitter.SplitPolylineByRegion(path, machiningArea);
 					Point3D[][] array7 = array6;
 					foreach (Point3D[] array8 in array7)
 					{
@@ -167,7 +167,7 @@ internal sealed class PocketPlanner
 							// Every split piece is flattened to the cut height in place.
 							point3D.Z = cutHeight;
 						}
-						if (Machining.ahad(array8))
+						if (Machining.IsClosed(array8))
 						{
 							list5.Add(new PocketToolPath(array6[0], Machining.AddZ(machiningAreaResult.Item2, machiningAreaResult.Item1), true));
 						}
@@ -192,7 +192,7 @@ internal sealed class PocketPlanner
 				PocketToolPath[] array12 = array11;
 				foreach (PocketToolPath pocketToolPath in array12)
 				{
-					pocketToolPath.ggy = array10;
+					pocketToolPath.holesPoints = array10;
 				}
 			}
 			return list3.ToArray();
