@@ -16,7 +16,7 @@ internal sealed class ClosedPointChain : ToolpathBase
 	: base(pointCoords)
 	{
 		// An invalid point list throws before restrict1 is stored.
-		if(IsClosed(pointCoords)) 
+		if(IsClosed(pointCoords) || IsSelfIntersecting(pointCoords)) 
 		{
 			throw new Exception(StringResources.GetString(923208541)); 
 		}

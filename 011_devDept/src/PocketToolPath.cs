@@ -17,7 +17,7 @@ internal sealed class PocketToolPath : ToolpathBase
     public PocketToolPath(Point3D[] cutterDir, Point3D[][] holesPts, bool grips)
         : base(cutterDir)
     {
-        if (!Machining.IsClosed(cutterDir))
+        if (!Machining.IsSelfIntersecting(cutterDir))
         {
             throw new Exception(StringResources.GetString(923208503));
         }

@@ -413,6 +413,26 @@ namespace devDept.Eyeshot.Milling
 		}
 
 		/// <summary>
+		/// True when the chain comes back to a point it has passed (a closed loop, or loops chained
+		/// together); consecutive repeated points do not count.
+		/// </summary>
+		internal static bool IsSelfIntersecting(Point3D[] points)
+		{
+			HashSet<Tuple<long, long, long>> seen = new HashSet<Tuple<long, long, long>>();
+			Tuple<long, long, long> previous = null;
+			foreach (Point3D p in points)
+			{
+				var key = Tuple.Create((long)Math.Round(p.X * 1e6), (long)Math.Round(p.Y * 1e6), (long)Math.Round(p.Z * 1e6));
+				if (previous != null && previous.Equals(key))
+					continue;
+				if (!seen.Add(key))
+					return true;
+				previous = key;
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// True when two heights differ less than the tolerance.
 		/// </summary>
 		protected static bool AreEqualZ(double z1, double z2, double tolerance)
@@ -465,7 +485,8 @@ namespace devDept.Eyeshot.Milling
 		}
 
 		/// <summary>
-		/// Parallel lines across a region at an angle, stepOver apart, cut to the region: for each
+		/// Parallel lines across a region at an angle, stepOver apart (the first half a step in from
+		/// its edge), cut to the region: for each
 		/// line, its pieces inside the region, in order along it. The ends of the pieces are
 		/// <see cref="MachiningPoint"/>s.
 		/// </summary>
@@ -481,20 +502,29 @@ namespace devDept.Eyeshot.Milling
 				polygons.Add(new Polygon2D(e.Vertices));
 			}
 
-			// lines along u = (cos a, sin a), stepping along v = (-sin a, cos a)
+			// lines along u = (cos a, sin a), stepOver apart along v = (-sin a, cos a), the first
+			// half a step in from the region
 			Vector2D u = new Vector2D(Math.Cos(angle), Math.Sin(angle));
 			Vector2D v = new Vector2D(-u.Y, u.X);
-			Point2D center = Point2D.MidPoint(boxMin, boxMax);
-			double halfDiagonal = Point2D.Distance(boxMin, boxMax) / 2 + stepOver;
+			double vMin = double.MaxValue, vMax = double.MinValue, uMin = double.MaxValue, uMax = double.MinValue;
+			foreach (Polygon2D polygon in polygons)
+				foreach (Point2D p in polygon.Points)
+				{
+					double pu = p.X * u.X + p.Y * u.Y, pv = p.X * v.X + p.Y * v.Y;
+					vMin = Math.Min(vMin, pv);
+					vMax = Math.Max(vMax, pv);
+					uMin = Math.Min(uMin, pu);
+					uMax = Math.Max(uMax, pu);
+				}
 			double z = region.Plane.Origin.Z;
 
 			List<IList<Line>> lines = new List<IList<Line>>();
-			int count = stepOver > 0 ? (int)Math.Floor(2 * halfDiagonal / stepOver) : 0;
-			for (int i = 0; i <= count; i++)
+			if (stepOver <= 0 || vMin > vMax)
+				return lines;
+			for (double offset = vMin + stepOver / 2; offset < vMax; offset += stepOver)
 			{
-				double offset = -halfDiagonal + i * stepOver;
-				Point2D a = new Point2D(center.X + offset * v.X - halfDiagonal * u.X, center.Y + offset * v.Y - halfDiagonal * u.Y);
-				Point2D b = new Point2D(center.X + offset * v.X + halfDiagonal * u.X, center.Y + offset * v.Y + halfDiagonal * u.Y);
+				Point2D a = new Point2D(offset * v.X + (uMin - 1) * u.X, offset * v.Y + (uMin - 1) * u.Y);
+				Point2D b = new Point2D(offset * v.X + (uMax + 1) * u.X, offset * v.Y + (uMax + 1) * u.Y);
 				Segment2D[] inside = SegmentSplitter.GetInsideSegments(new Segment2D(a, b), polygons);
 				if (inside.Length == 0)
 					continue;
@@ -653,20 +683,22 @@ namespace devDept.Eyeshot.Milling
 
 		/// <summary>
 		/// The lead placed at the vertex of the pass, on the side the pass accepts (the one of the cut
-		/// direction first); null when the pass accepts neither.
+		/// direction first); null when the pass accepts neither. The pass is asked about a lead placed
+		/// for one direction with the other one (the direction the cutter comes from), within 1e-6.
 		/// </summary>
 		private PathSegment PlaceLead(LeadBase lead, ToolpathBase pass, int index, bool forward, cutDirectionType direction, double radius)
 		{
 			if (lead.Motions == null || lead.Motions.Length == 0 || pass.Vertices.Length < 2)
 				return null;
 
+			cutDirectionType other = direction == cutDirectionType.Conventional ? cutDirectionType.Climb : cutDirectionType.Conventional;
+
 			PathSegment placed = new PathSegment(lead, pass, index, forward, 0, 0, direction);
-			if (pass.IntersectWorkpiece(placed, direction, radius))
+			if (pass.IntersectWorkpiece(placed, other, 1e-6))
 				return placed;
 
-			cutDirectionType other = direction == cutDirectionType.Conventional ? cutDirectionType.Climb : cutDirectionType.Conventional;
 			placed = new PathSegment(lead, pass, index, forward, 0, 0, other);
-			if (pass.IntersectWorkpiece(placed, other, radius))
+			if (pass.IntersectWorkpiece(placed, direction, 1e-6))
 				return placed;
 
 			return null;
