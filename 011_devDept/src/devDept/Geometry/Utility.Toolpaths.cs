@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace devDept.Geometry
@@ -48,6 +49,27 @@ namespace devDept.Geometry
 				if (Intersection2D(second, new Segment2D(first[i], first[i + 1]), includeTouching))
 					return true;
 			return false;
+		}
+
+		/// <summary>
+		/// How far a curve leaving p0 along d0 and reaching p1 along d1 strays from the chord
+		/// p0-p1, taken as the distance from the chord of the corner where the two tangent lines
+		/// (nearly) meet; the parameter is where along the chord (0 to 1) that corner lies. Zero,
+		/// at the middle, when the tangents are parallel.
+		/// </summary>
+		public static double GetDeviation(Point3D p0, Vector3D d0, Point3D p1, Vector3D d1, out double parameter)
+		{
+			parameter = 0.5;
+			Vector3D chord = new Vector3D(p0, p1);
+			double length2 = chord.X * chord.X + chord.Y * chord.Y + chord.Z * chord.Z;
+			if (length2 == 0)
+				return 0;
+			if (Intersect3DLines(p0, d0, p1, d1, out double _, out double _, out Point3D corner) != 0 || corner == null)
+				return 0;
+			double t = ((corner.X - p0.X) * chord.X + (corner.Y - p0.Y) * chord.Y + (corner.Z - p0.Z) * chord.Z) / length2;
+			parameter = Math.Max(0, Math.Min(1, t));
+			Point3D foot = new Point3D(p0.X + parameter * chord.X, p0.Y + parameter * chord.Y, p0.Z + parameter * chord.Z);
+			return Point3D.Distance(corner, foot);
 		}
 
 		private static bool Intersect(Segment2D a, Segment2D b, bool includeTouching)

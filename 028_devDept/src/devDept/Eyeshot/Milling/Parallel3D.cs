@@ -35,7 +35,7 @@ namespace devDept.Eyeshot.Milling
 			pocketRamp=null;
 			Ramp=null;
 			// With BoxMax.Z 50 and a box height of 40, the range top is 54.
-			zRange = new Interval(setup.Geometry.BoxMin.Z, setup.Geometry.BoxMax.Z + ((Point3D)setup.Geometry.BoxSize).Z * 0.1); //zRange is default to a little over the box (a rule of thumb arbitrary value).
+			zRange = new Interval(setup.Geometry.BoxMin.Z, setup.Geometry.BoxMax.Z + setup.Geometry.BoxSize.Z * 0.1); //zRange is default to a little over the box (a rule of thumb arbitrary value).
 			EstimateSafetyHeights(null);
 
 			// Links shorter than one cutter diameter are followed without retracting.
@@ -111,7 +111,7 @@ namespace devDept.Eyeshot.Milling
 		protected double angle;
 		double verticalLeadAmount_;
 
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
+		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			//Suddivido i percorsi in regioni del modello.
 			Region[] actualRegions;
@@ -133,7 +133,7 @@ namespace devDept.Eyeshot.Milling
 
 			bool isBoundary = boundary != null;
 
-			List<MillingPath[]> shell = new List<MillingPath[]>();
+			List<ToolpathBase[]> shell = new List<ToolpathBase[]>();
 			int j;
 
 			for (int i = 0; i < regionsPaths.Length; i++)
@@ -206,7 +206,7 @@ namespace devDept.Eyeshot.Milling
 
 				// Join alternating paths
 				List<Point3D> currentPath = new List<Point3D>();
-				List<MillingPath> currentShell = new List<MillingPath>();
+				List<ToolpathBase> currentShell = new List<ToolpathBase>();
 
 				for (int k = 0; k < paths.Length; k++)
 				{
@@ -221,7 +221,7 @@ namespace devDept.Eyeshot.Milling
 						currentPath.AddRange(paths[k].Item2.Skip(1));
 					else
 					{
-						currentShell.Add(new PolylinePass(currentPath.ToArray(), false));
+						currentShell.Add(new ClosedPointChain(currentPath.ToArray(), false));
 						currentPath.Clear();
 					}
 				}
@@ -232,7 +232,7 @@ namespace devDept.Eyeshot.Milling
 			if (shell != null)
 			{
 				// Passes from all regions are flattened into one group.
-				GenerateToolpath(new[] { shell.SelectMany(a => a).ToArray() }, log, false, verticalLeadAmount_, null);
+				SetComputedMillingPasses(new[] { shell.SelectMany(a => a).ToArray() }, log, false, verticalLeadAmount_, null);
 			}
 		}
 
@@ -244,12 +244,12 @@ namespace devDept.Eyeshot.Milling
 
 			//Calcolo delle regioni.
 			Region[] regions = null;
-			var toolpathBoundary = GetTransformedBoundary(boundary, geometry);
+			var toolpathBoundary = GetTransformedBoundary(boundary, transformMatrix);
 
 			// Without a boundary, ContactOnly widens the rectangle by the cutter radius so contact
 			// near the box edges is still reached. This offset is not used when a boundary exists.
 			if (ContactOnly && toolpathBoundary == null)
-				offset = CreateMachiningContext().GetCutterDiameter() / 2d;
+				offset = CreateMachiningContext().GetMinBound() / 2d;
 
 			if (toolpathBoundary != null)
 				regions = UtilityEx.DetectRegionsFromContours(toolpathBoundary.QuickOffset(BoundaryOffset, tolerance), tolerance);
@@ -312,11 +312,11 @@ namespace devDept.Eyeshot.Milling
 
 		Point3D[][][] DoWorkParallel2(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs, Region actualRegion)
 		{
-			BoundingBox box = new BoundingBox(geometry.BoxMin.X, geometry.BoxMax.X, geometry.BoxMin.Y, geometry.BoxMax.Y, 0, 0);
+			BoundingBox3 box = new BoundingBox3(geometry.BoxMin.X, geometry.BoxMax.X, geometry.BoxMin.Y, geometry.BoxMax.Y, 0, 0);
 			if (actualRegion != null)
 			{
 				actualRegion.Regen(Tolerance);
-				box = new BoundingBox(actualRegion.BoxMin.X, actualRegion.BoxMax.X, actualRegion.BoxMin.Y, actualRegion.BoxMax.Y,0,0);
+				box = new BoundingBox3(actualRegion.BoxMin.X, actualRegion.BoxMax.X, actualRegion.BoxMin.Y, actualRegion.BoxMax.Y,0,0);
 			}
 			else
 				throw new EyeshotException("CheckCollision method requires a valid Region.");
@@ -329,7 +329,7 @@ namespace devDept.Eyeshot.Milling
 			int _currentPass = 0;
 			int currentPassCount = lineList.Count;
 
-			MachiningContext eml = CreateMachiningContext();
+			TriangleHitTester eml = CreateMachiningContext();
 			double pa = GetSampling();
 			bool returnValue = true;
 
@@ -356,7 +356,7 @@ namespace devDept.Eyeshot.Milling
 					foreach (Line l in lineList[ii])
 					{
 						Slice segment = new Slice();
-						segment.Add(new Segment2D(new Coord3(l.StartPoint.X, l.StartPoint.Y), new Coord3(l.EndPoint.X, l.EndPoint.Y)));
+						segment.Add(new Segment2D(new Point2D(l.StartPoint.X, l.StartPoint.Y), new Point2D(l.EndPoint.X, l.EndPoint.Y)));
 						newPasses = ApproxPass(engine, segment, stopwatch);
 						// The casts throw unless the line endpoints are MachiningPoint instances.
 						AddStartEnd((MachiningPoint)l.StartPoint, (MachiningPoint)l.EndPoint, newPasses);
@@ -402,12 +402,12 @@ namespace devDept.Eyeshot.Milling
 
 		bool ApproxOpenContourBoundaries(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs, Tuple<Point3D[], Point3D[]>[] paths, Region actualRegion)
 		{
-			BoundingBox box = new BoundingBox(actualRegion.BoxMin.X, actualRegion.BoxMax.X, actualRegion.BoxMin.Y, actualRegion.BoxMax.Y, 0, 0);
+			BoundingBox3 box = new BoundingBox3(actualRegion.BoxMin.X, actualRegion.BoxMax.X, actualRegion.BoxMin.Y, actualRegion.BoxMax.Y, 0, 0);
 
 			int _currentPass = 0;
 			int currentPassCount = paths.Length;
 
-			MachiningContext eml = CreateMachiningContext();
+			TriangleHitTester eml = CreateMachiningContext();
 			double pa = GetSampling();
 			bool returnValue = true;
 			
@@ -433,7 +433,7 @@ namespace devDept.Eyeshot.Milling
 					for (int j = 0; j < paths[ii].Item2.Length - 1; j++)
 					{
 						Slice segment = new Slice();
-						segment.Add(new Segment2D(new Coord3(paths[ii].Item2[j].X, paths[ii].Item2[j].Y), new Coord3(paths[ii].Item2[j + 1].X, paths[ii].Item2[j + 1].Y)));
+						segment.Add(new Segment2D(new Point2D(paths[ii].Item2[j].X, paths[ii].Item2[j].Y), new Point2D(paths[ii].Item2[j + 1].X, paths[ii].Item2[j + 1].Y)));
 						newPasses = ApproxPass(engine, segment, stopwatch);
 
 						// A reprojected link segment is accepted only as a single piece whose ends
@@ -480,7 +480,7 @@ namespace devDept.Eyeshot.Milling
 			return true;
 		}
 
-		private MillingPath[][] JoinNearbyPaths(MillingPath[][] paths, MachiningContext context, double sampling, BoundingBox box)
+		private ToolpathBase[][] JoinNearbyPaths(ToolpathBase[][] paths, TriangleHitTester context, double sampling, BoundingBox3 box)
 		{
 			Stopwatch stopwatch = new Stopwatch();
 			ContourSolver engine = new ContourSolver();
@@ -489,17 +489,17 @@ namespace devDept.Eyeshot.Milling
 			engine.SetContext(context);
 			engine.SetSampling(sampling);
 
-			List<MillingPath[]> joined = new List<MillingPath[]>();
-			MillingPath previous = null;
+			List<ToolpathBase[]> joined = new List<ToolpathBase[]>();
+			ToolpathBase previous = null;
 
 			for (int i = 0; i < paths.Length; i++)
 			{
-				MillingPath[] current = paths[i];
+				ToolpathBase[] current = paths[i];
 
 				if (current.Length != 0 && previous != null)
 				{
-					Point3D end = previous.Points.Last();
-					Point3D start = current.First().Points.First();
+					Point3D end = previous.Vertices.Last();
+					Point3D start = current.First().Vertices.First();
 
 					// The first pass of a group is appended to the previous group's last pass when
 					// it starts within StayDownDistance. With a boundary, the projected link's
@@ -507,22 +507,22 @@ namespace devDept.Eyeshot.Milling
 					if (start.DistanceTo(end) < StayDownDistance)
 					{
 						Slice segment = new Slice();
-						segment.Add(new Segment2D(new Coord3(end.X, end.Y, 0), new Coord3(start.X, start.Y, 0)));
+						segment.Add(new Segment2D(new Point2D(end.X, end.Y), new Point2D(start.X, start.Y)));
 
 						int count;
 						if (boundary != null)
 						{
 							Point3D[][] link = ApproxPass(engine, segment, stopwatch);
-							count = previous.Points.Length;
-							// Points is resized in place, so the previous MillingPath object
+							count = previous.Vertices.Length;
+							// Points is resized in place, so the previous ToolpathBase object
 							// itself is extended.
-							Array.Resize(ref previous.Points, previous.Points.Length + link.First().Length - 2);
-							Array.Copy(link.First(), 1, previous.Points, count, link.First().Length - 2);
+							Array.Resize(ref previous.Vertices, previous.Vertices.Length + link.First().Length - 2);
+							Array.Copy(link.First(), 1, previous.Vertices, count, link.First().Length - 2);
 						}
 
-						count = previous.Points.Length;
-						Array.Resize(ref previous.Points, previous.Points.Length + current.First().Points.Length);
-						Array.Copy(current.First().Points, 0, previous.Points, count, current.First().Points.Length);
+						count = previous.Vertices.Length;
+						Array.Resize(ref previous.Vertices, previous.Vertices.Length + current.First().Vertices.Length);
+						Array.Copy(current.First().Vertices, 0, previous.Vertices, count, current.First().Vertices.Length);
 						current = current.Skip(1).ToArray();
 					}
 				}
@@ -571,9 +571,9 @@ namespace devDept.Eyeshot.Milling
 			}
 		}
 
-		private MillingPath[] ToMillingPaths(Point3D[][] passes, int index)
+		private ToolpathBase[] ToMillingPaths(Point3D[][] passes, int index)
 		{
-			MillingPath[] result = new MillingPath[passes.Length];
+			ToolpathBase[] result = new ToolpathBase[passes.Length];
 
 			switch (CutDirectionMode)
 			{
@@ -606,7 +606,7 @@ namespace devDept.Eyeshot.Milling
 						break;
 				}
 
-				result[i] = new PolylinePass(points, false);
+				result[i] = new ClosedPointChain(points, false);
 			}
 
 			return result;
@@ -616,26 +616,26 @@ namespace devDept.Eyeshot.Milling
 		{
 			List<Point3D[]> paths = new List<Point3D[]>();
 
-			foreach (List<ContourPoint> points in engine.GetContours())
+			foreach (List<TrackedPoint> points in engine.GetContours())
 			{
 				if (points.Count == 0)
 					return new Point3D[0][];
 
-				List<List<ContourPoint>> groups = new List<List<ContourPoint>>();
+				List<List<TrackedPoint>> groups = new List<List<TrackedPoint>>();
 
 				if (points.Count < 2)
 					return ToPointArrays(points, groups);
 
 				// Extends the contour on both sides to evaluate the first and last points
 				Point3D before = ExtendBeyond(points[1], points[0]);
-				points.Insert(0, new ContourPoint(before.X, before.Y, before.Z));
+				points.Insert(0, new TrackedPoint(before.X, before.Y, before.Z));
 				int count = points.Count;
 				Point3D after = ExtendBeyond(points[count - 2], points[count - 1]);
-				points.Add(new ContourPoint(after.X, after.Y, after.Z));
+				points.Add(new TrackedPoint(after.X, after.Y, after.Z));
 
 				// Added points are merged back in order with a comparer anchored on the extended
 				// start point.
-				IComparer<ContourPoint> comparer = new ContourPointComparer(new ContourPoint(points[0]));
+				IComparer<TrackedPoint> comparer = new ContourPointComparer(new TrackedPoint(points[0]));
 				int sharpCorners;
 				double deviation;
 
@@ -645,7 +645,7 @@ namespace devDept.Eyeshot.Milling
 				do
 				{
 					sharpCorners = 0;
-					List<ContourPoint> added = new List<ContourPoint>();
+					List<TrackedPoint> added = new List<TrackedPoint>();
 					AddRefinementPoints(points, added, ref sharpCorners);
 					engine.ProjectPoints(added);
 					points.AddRange(added);
@@ -653,15 +653,15 @@ namespace devDept.Eyeshot.Milling
 					deviation = MaxDeviation(points);
 				} while (deviation > tolerance || sharpCorners > 0);
 
-				List<ContourPoint> trimmed = points.Skip(1).ToList();
-				List<ContourPoint> inner = trimmed.Take(trimmed.Count - 1).ToList();
+				List<TrackedPoint> trimmed = points.Skip(1).ToList();
+				List<TrackedPoint> inner = trimmed.Take(trimmed.Count - 1).ToList();
 				paths.AddRange(ToPointArrays(inner, groups));
 			}
 
 			return paths.ToArray();
 		}
 
-		private double AddRefinementPoints(List<ContourPoint> points, List<ContourPoint> added, ref int sharpCorners)
+		private double AddRefinementPoints(List<TrackedPoint> points, List<TrackedPoint> added, ref int sharpCorners)
 		{
 			double deviation = 0;
 			double z = Math.Max(geometry.BoxMin.Z, zRange.Low);
@@ -670,29 +670,29 @@ namespace devDept.Eyeshot.Milling
 			// added. Five points adds the two midpoints. Neither case counts sharp corners.
 			if (points.Count == 4)
 			{
-				ContourPoint p1 = points[1];
-				ContourPoint p2 = points[2];
+				TrackedPoint p1 = points[1];
+				TrackedPoint p2 = points[2];
 				Segment3D segment = new Segment3D(p1.X, p1.Y, p1.Z, p2.X, p2.Y, p2.Z);
-				added.Add(new ContourPoint(segment.MidPoint.X, segment.MidPoint.Y, z));
+				added.Add(new TrackedPoint(segment.MidPoint.X, segment.MidPoint.Y, z));
 			}
 			else if (points.Count == 5)
 			{
-				ContourPoint p1 = points[1];
-				ContourPoint p2 = points[2];
-				ContourPoint p3 = points[3];
+				TrackedPoint p1 = points[1];
+				TrackedPoint p2 = points[2];
+				TrackedPoint p3 = points[3];
 				Segment3D first = new Segment3D(p1.X, p1.Y, p1.Z, p2.X, p2.Y, p2.Z);
 				Segment3D second = new Segment3D(p2.X, p2.Y, p2.Z, p3.X, p3.Y, p3.Z);
-				added.Add(new ContourPoint(first.MidPoint.X, first.MidPoint.Y, z));
-				added.Add(new ContourPoint(second.MidPoint.X, second.MidPoint.Y, z));
+				added.Add(new TrackedPoint(first.MidPoint.X, first.MidPoint.Y, z));
+				added.Add(new TrackedPoint(second.MidPoint.X, second.MidPoint.Y, z));
 			}
 			else
 			{
 				for (int i = 0; i < points.Count - 3; i++)
 				{
-					ContourPoint p0 = points[i];
-					ContourPoint p1 = points[i + 1];
-					ContourPoint p2 = points[i + 2];
-					ContourPoint p3 = points[i + 3];
+					TrackedPoint p0 = points[i];
+					TrackedPoint p1 = points[i + 1];
+					TrackedPoint p2 = points[i + 2];
+					TrackedPoint p3 = points[i + 3];
 					Segment3D previous = new Segment3D(p0.X, p0.Y, p0.Z, p1.X, p1.Y, p1.Z);
 					Segment3D current = new Segment3D(p1.X, p1.Y, p1.Z, p2.X, p2.Y, p2.Z);
 					Segment3D next = new Segment3D(p2.X, p2.Y, p2.Z, p3.X, p3.Y, p3.Z);
@@ -703,16 +703,16 @@ namespace devDept.Eyeshot.Milling
 			return deviation;
 		}
 
-		private double MaxDeviation(IList<ContourPoint> points)
+		private double MaxDeviation(IList<TrackedPoint> points)
 		{
 			double deviation = 0;
 
 			for (int i = 0; i < points.Count - 3; i++)
 			{
-				ContourPoint p0 = points[i];
-				ContourPoint p1 = points[i + 1];
-				ContourPoint p2 = points[i + 2];
-				ContourPoint p3 = points[i + 3];
+				TrackedPoint p0 = points[i];
+				TrackedPoint p1 = points[i + 1];
+				TrackedPoint p2 = points[i + 2];
+				TrackedPoint p3 = points[i + 3];
 				Segment3D previous = new Segment3D(p0.X, p0.Y, p0.Z, p1.X, p1.Y, p1.Z);
 				Segment3D current = new Segment3D(p1.X, p1.Y, p1.Z, p2.X, p2.Y, p2.Z);
 				Segment3D next = new Segment3D(p2.X, p2.Y, p2.Z, p3.X, p3.Y, p3.Z);
@@ -722,7 +722,7 @@ namespace devDept.Eyeshot.Milling
 			return deviation;
 		}
 
-		private Point3D[][] ToPointArrays(List<ContourPoint> points, List<List<ContourPoint>> groups)
+		private Point3D[][] ToPointArrays(List<TrackedPoint> points, List<List<TrackedPoint>> groups)
 		{
 			groups.Add(points);
 
@@ -730,21 +730,21 @@ namespace devDept.Eyeshot.Milling
 			if (ContactOnly)
 			{
 				groups.Clear();
-				List<ContourPoint> run = new List<ContourPoint>();
+				List<TrackedPoint> run = new List<TrackedPoint>();
 
 				for (int i = 0; i < points.Count; i++)
 				{
-					ContourPoint point = points[i];
+					TrackedPoint point = points[i];
 
 					// With ContactOnly, points without contact split the contour into runs and are
 					// dropped; the pattern contact, contact, none, contact yields runs of 2 and 1
 					// points.
-					if (point.Contact.Kind != TopologyKind.NONE)
+					if (point.normal.Style != TopologyKind.NONE)
 						run.Add(point);
 					else if (run.Count > 0)
 					{
 						groups.Add(run);
-						run = new List<ContourPoint>();
+						run = new List<TrackedPoint>();
 					}
 				}
 
@@ -754,7 +754,7 @@ namespace devDept.Eyeshot.Milling
 
 			List<Point3D[]> result = new List<Point3D[]>(groups.Count);
 
-			foreach (List<ContourPoint> group in groups)
+			foreach (List<TrackedPoint> group in groups)
 			{
 				Point3D[] array = new Point3D[group.Count];
 
@@ -770,7 +770,7 @@ namespace devDept.Eyeshot.Milling
 			return result.ToArray();
 		}
 
-		private static Point3D ExtendBeyond(ContourPoint from, ContourPoint to)
+		private static Point3D ExtendBeyond(TrackedPoint from, TrackedPoint to)
 		{
 			Point3D start = new Point3D(from.X, from.Y, from.Z);
 			Point3D end = new Point3D(to.X, to.Y, to.Z);
@@ -783,7 +783,7 @@ namespace devDept.Eyeshot.Milling
 			return result;
 		}
 
-		private void CheckDeviation(Segment3D previous, Segment3D current, Segment3D next, List<ContourPoint> added, ref double maxDeviation, ref int sharpCorners)
+		private void CheckDeviation(Segment3D previous, Segment3D current, Segment3D next, List<TrackedPoint> added, ref double maxDeviation, ref int sharpCorners)
 		{
 			double dx = current.P1.X - current.P0.X;
 			double dy = current.P1.Y - current.P0.Y;
@@ -819,7 +819,7 @@ namespace devDept.Eyeshot.Milling
 					sharpCorners = sharpCorners + 1;
 
 				if (deviation > tolerance || sharp)
-					added.Add(new ContourPoint(current.MidPoint.X, current.MidPoint.Y, zRange.Low));
+					added.Add(new TrackedPoint(current.MidPoint.X, current.MidPoint.Y, zRange.Low));
 			}
 		}
 
@@ -851,9 +851,9 @@ namespace devDept.Eyeshot.Milling
 			}
 		}
 
-		private static Interval BoxZRange(Geometry3D geometry, double zLow)
+		private static Interval BoxZRange(GeometryBase geometry, double zLow)
 		{
-			return new Interval(zLow, geometry.BoxMax.Z + ((Point3D)geometry.BoxSize).Z * 0.1);
+			return new Interval(zLow, geometry.BoxMax.Z + geometry.BoxSize.Z * 0.1);
 		}
 	}
 }
