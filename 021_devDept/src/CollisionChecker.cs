@@ -27,7 +27,7 @@ internal sealed class CollisionChecker
     /// </summary>
     internal static Mesh MergeFaceMeshes(Entity entity)
     {
-        Mesh[] meshes = ((IFace)entity).GetPolygonMeshes();
+        Mesh[] meshes = ((IFace)entity).GetTessellation();
         Mesh result;
 
         if (meshes.Length > 1)
@@ -64,6 +64,51 @@ internal sealed class CollisionChecker
         }
         else
             result = meshes[0];
+
+        return result;
+    }
+
+    /// <summary>
+    /// Makes the two entities of one kind for the triangle checks: each face entity (a Brep, a
+    /// mesh of any nature ...) becomes a plain mesh of its merged faces, welded or not; other
+    /// entities are left as they are.
+    /// </summary>
+    internal static void SetMonochromatic(ref Entity first, ref Entity second, bool weld)
+    {
+        first = ToPlainMesh(first, weld);
+        second = ToPlainMesh(second, weld);
+    }
+
+    private static Entity ToPlainMesh(Entity entity, bool weld)
+    {
+        if (!(entity is IFace))
+            return entity;
+
+        Mesh mesh = MergeFaceMeshes(entity);
+        return mesh.MeshNature == Mesh.natureType.Plain ? mesh : mesh.ConvertToMesh(0, 0, Mesh.natureType.Plain, weld);
+    }
+
+    /// <summary>
+    /// Triangle against triangle check of two meshes as they are placed: true when they cross (or,
+    /// with <paramref name="coincidenceAsCollision"/>, touch) or one closed mesh holds a vertex of
+    /// the other; the points found are given as Point entities. Other entities can't be checked:
+    /// the log says so.
+    /// </summary>
+    internal static bool CheckAccurateIntersection(Entity first, Entity second, bool coincidenceAsCollision, out List<Entity> intersectionData, out string log)
+    {
+        intersectionData = null;
+        log = string.Empty;
+
+        Mesh firstMesh = first as Mesh, secondMesh = second as Mesh;
+        if (firstMesh == null || secondMesh == null)
+        {
+            log = "Accurate collision check between entities of type " + first.GetType() + " and " + second.GetType() + " can't be computed.";
+            return false;
+        }
+
+        bool result = UtilityEx.CheckMeshOverlap(firstMesh, secondMesh, coincidenceAsCollision, out List<Point3D> points);
+        if (points.Count > 0)
+            intersectionData = points.Select(p => (Entity)new devDept.Eyeshot.Entities.Point(p, 4f)).ToList();
 
         return result;
     }
@@ -214,7 +259,7 @@ internal sealed class CollisionChecker
         #region Update progress variables
 
         // This is the share of the 100% progress range given to each work item.
-        double factor = 100d / ((CollisionDetection)workItem.GetWorkUnit()).nwg;
+        double factor = 100d / ((CollisionDetection)workItem.GetWorkUnit()).progressMax;
         #endregion
 
         #region Update quad structure
@@ -228,8 +273,8 @@ internal sealed class CollisionChecker
 
         // The caches are indexed by vertex and shared by every parallel pair check, so their size
         // is the whole vertex count of each root mesh.
-        double[][] firstCache = new double[workItem.GetPrimaryNode().root.svq.Vertices.Length][];
-        double[][] secondCache = new double[workItem.GetSecondaryNode().root.svq.Vertices.Length][];
+        double[][] firstCache = new double[workItem.GetPrimaryNode().root.entity.Vertices.Length][];
+        double[][] secondCache = new double[workItem.GetSecondaryNode().root.entity.Vertices.Length][];
 
         //Update quad structure
         UpdateQuadStructure(workItem, root1, root2, ref firstNodes, ref secondNodes);
@@ -258,7 +303,7 @@ internal sealed class CollisionChecker
         });
 
         //Last progress update (in case for loop is completed)
-        ReportProgress(workItem, true, workItem.GetPrimaryNode().root.svp + workItem.GetSecondaryNode().root.svp, workItem.GetPrimaryNode().root.svp + workItem.GetSecondaryNode().root.svp);
+        ReportProgress(workItem, true, workItem.GetPrimaryNode().root.triangleCount + workItem.GetSecondaryNode().root.triangleCount, workItem.GetPrimaryNode().root.triangleCount + workItem.GetSecondaryNode().root.triangleCount);
         // IsCompleted is false only when loop.Stop() ran, so a loop that finishes without stopping
         // never reports a collision.
         if (!result.IsCompleted)
@@ -279,7 +324,7 @@ internal sealed class CollisionChecker
         int i = 0;
 
         // Nodes without elements have nothing to test.
-        if (first.Item1.svl.Count > 0 && second.Item1.svl.Count > 0)
+        if (first.Item1.indexOfTriangles.Count > 0 && second.Item1.indexOfTriangles.Count > 0)
         {
             i = 0;
             var matrix2Inverse = (Transformation)first.Item2.AccumulatedTransformation.Clone();
@@ -287,12 +332,12 @@ internal sealed class CollisionChecker
             // m12 maps the second object's local coordinates into the first object's local frame.
             // The first triangle's cached coordinates can then be used without any transform.
             var m12 = matrix2Inverse * second.Item2.AccumulatedTransformation;
-            foreach (int index1 in first.Item1.svl)
+            foreach (int index1 in first.Item1.indexOfTriangles)
             {
                 i++;
 
-                Point3D[] vertices1 = first.Item1.root.svq.Vertices;
-                IndexTriangle temp1 = ((Mesh)first.Item1.root.svq).Triangles[index1];
+                Point3D[] vertices1 = first.Item1.root.entity.Vertices;
+                IndexTriangle temp1 = ((Mesh)first.Item1.root.entity).Triangles[index1];
 
                 // The cache holds each vertex as a double array, filled on first use. Later pairs
                 // that share the vertex reuse the same array.
@@ -310,15 +355,15 @@ internal sealed class CollisionChecker
                 double[] t0b = firstCache[temp1.V3];
 
                 //check for timeout
-                foreach (int index2 in second.Item1.svl)
+                foreach (int index2 in second.Item1.indexOfTriangles)
                 {
                     // A true result here means the user cancelled, not that a collision was found.
                     // IsCompleted has been set so callers can tell the two apart.
                     if (ReportProgress(workItem, true, progressStep, i))
                         return true;
 
-                    Point3D[] vertices2 = second.Item1.root.svq.Vertices;
-                    IndexTriangle temp2 = ((Mesh)second.Item1.root.svq).Triangles[index2];
+                    Point3D[] vertices2 = second.Item1.root.entity.Vertices;
+                    IndexTriangle temp2 = ((Mesh)second.Item1.root.entity).Triangles[index2];
 
                     if (secondCache[temp2.V1] == null)
                         secondCache[temp2.V1] = vertices2[temp2.V1].ToArray();
@@ -341,7 +386,7 @@ internal sealed class CollisionChecker
                     UtilityMacros.TRANSFORM(ref s0b, m12);
 
                     bool cop = false;
-                    if (Utility.TriangleTriangleIntersection(t0, t0a, t0b, s0, s0a, s0b, out cop))
+                    if (TriangleIntersector.TestTriangleOverlap(t0, t0a, t0b, s0, s0a, s0b, out cop) != 0)
                     {
                         // A coplanar contact counts only when touching is enabled. Otherwise the
                         // search goes on to the next triangle.
@@ -361,7 +406,7 @@ internal sealed class CollisionChecker
     {
         #region Update progress variables
 
-        double progressStep = 100d / ((CollisionDetection2D)workItem.GetWorkUnit()).nwg;
+        double progressStep = 100d / ((CollisionDetection2D)workItem.GetWorkUnit()).progressMax;
         #endregion
 
         #region Update quad structure
@@ -393,7 +438,7 @@ internal sealed class CollisionChecker
         });
 
         //Last progress update (in case for loop is completed)
-        ReportProgress(workItem, true, workItem.GetPrimaryNode().root.svp + workItem.GetSecondaryNode().root.svp, workItem.GetPrimaryNode().root.svp + workItem.GetSecondaryNode().root.svp);
+        ReportProgress(workItem, true, workItem.GetPrimaryNode().root.triangleCount + workItem.GetSecondaryNode().root.triangleCount, workItem.GetPrimaryNode().root.triangleCount + workItem.GetSecondaryNode().root.triangleCount);
         if (!result.IsCompleted)
         {
             foreach (bool collision in collided)
@@ -409,7 +454,7 @@ internal sealed class CollisionChecker
 
     private static bool CheckNodePair2D(QuadTreeWorkItem workItem, Tuple<QuadEntityDataNode, OrientedBoundingRect> first, Tuple<QuadEntityDataNode, OrientedBoundingRect> second, double progressStep)
     {
-        if (first.Item1.svl.Count > 0 && second.Item1.svl.Count > 0)
+        if (first.Item1.indexOfTriangles.Count > 0 && second.Item1.indexOfTriangles.Count > 0)
         {
             // This builds a separate work item for each pair so that roles can be swapped without
             // touching the shared item.
@@ -421,8 +466,8 @@ internal sealed class CollisionChecker
             pairItem.SetSecondaryBounds(second.Item2);
 
 
-            bool firstIsMesh = first.Item1.root.svq is Mesh;
-            bool secondIsMesh = second.Item1.root.svq is Mesh;
+            bool firstIsMesh = first.Item1.root.entity is Mesh;
+            bool secondIsMesh = second.Item1.root.entity is Mesh;
             if (firstIsMesh && secondIsMesh)
             {
                 if (CheckMeshMesh(pairItem, progressStep))
@@ -474,19 +519,19 @@ internal sealed class CollisionChecker
         inverse.Invert();
         var matrix21 = inverse * workItem.GetSecondaryBounds().AccumulatedTransformation;
         // i counts outer elements and sets how far progress advances on each report.
-        foreach (int iv in workItem.GetPrimaryNode().svl)
+        foreach (int iv in workItem.GetPrimaryNode().indexOfTriangles)
         {
             i++;
-            var vertices = workItem.GetPrimaryNode().root.svq.Vertices;
+            var vertices = workItem.GetPrimaryNode().root.entity.Vertices;
             var points1 = vertices;
-            var temp1 = ((Mesh)workItem.GetPrimaryNode().root.svq).Triangles[iv];
+            var temp1 = ((Mesh)workItem.GetPrimaryNode().root.entity).Triangles[iv];
             // The first vertex is repeated at the end so the polygon is closed.
             var p1s = new Point2D[] { ((Point3D)points1[temp1.V1]), ((Point3D)points1[temp1.V2]), ((Point3D)points1[temp1.V3]), ((Point3D)points1[temp1.V1]) };
-            foreach (int iv2 in workItem.GetSecondaryNode().svl)
+            foreach (int iv2 in workItem.GetSecondaryNode().indexOfTriangles)
             {
-                vertices = workItem.GetSecondaryNode().root.svq.Vertices;
+                vertices = workItem.GetSecondaryNode().root.entity.Vertices;
                 var points2 = vertices;
-                var temp2 = ((Mesh)workItem.GetSecondaryNode().root.svq).Triangles[iv2];
+                var temp2 = ((Mesh)workItem.GetSecondaryNode().root.entity).Triangles[iv2];
                 var p2s = new Point2D[] { (Point3D)points2[temp2.V1].Clone(), (Point3D)points2[temp2.V2].Clone(), (Point3D)points2[temp2.V3].Clone(), (Point3D)points2[temp2.V1].Clone() };
                 p2s[0].TransformBy(matrix21);
                 p2s[1].TransformBy(matrix21);
@@ -510,16 +555,16 @@ internal sealed class CollisionChecker
         var inverse = (Transformation)workItem.GetPrimaryBounds().AccumulatedTransformation.Clone();
         inverse.Invert();
         var matrix21 = inverse * workItem.GetSecondaryBounds().AccumulatedTransformation;
-        foreach (int iv in workItem.GetPrimaryNode().svl)
+        foreach (int iv in workItem.GetPrimaryNode().indexOfTriangles)
         {
             i++;
-            var vertices = workItem.GetPrimaryNode().root.svq.Vertices;
+            var vertices = workItem.GetPrimaryNode().root.entity.Vertices;
             var points1 = vertices;
-            var temp1 = ((Mesh)workItem.GetPrimaryNode().root.svq).Triangles[iv];
+            var temp1 = ((Mesh)workItem.GetPrimaryNode().root.entity).Triangles[iv];
             var p1s = new Point2D[] { (Point3D)points1[temp1.V1], (Point3D)points1[temp1.V2], (Point3D)points1[temp1.V3], (Point3D)points1[temp1.V1] };
-            foreach (int iv2 in workItem.GetSecondaryNode().svl)
+            foreach (int iv2 in workItem.GetSecondaryNode().indexOfTriangles)
             {
-                vertices = workItem.GetSecondaryNode().root.svq.Vertices;
+                vertices = workItem.GetSecondaryNode().root.entity.Vertices;
                 var points2 = vertices;
                 // svl holds segment start indices: segment iv2 runs from vertex iv2 to vertex iv2
                 // + 1.
@@ -545,17 +590,17 @@ internal sealed class CollisionChecker
         var inverse = (Transformation)workItem.GetPrimaryBounds().AccumulatedTransformation.Clone();
         inverse.Invert();
         var matrix21 = inverse * workItem.GetSecondaryBounds().AccumulatedTransformation;
-        foreach (int iv in workItem.GetPrimaryNode().svl)
+        foreach (int iv in workItem.GetPrimaryNode().indexOfTriangles)
         {
             i++;
             // Each primary segment runs from vertex iv to the next vertex.
             int iv2 = iv + 1;
-            var vertices = workItem.GetPrimaryNode().root.svq.Vertices;
+            var vertices = workItem.GetPrimaryNode().root.entity.Vertices;
             var points1 = vertices;
             var p1s = new Point2D[] { ((Point3D)points1[iv]), ((Point3D)points1[iv2]) };
-            foreach (int iv2b in workItem.GetSecondaryNode().svl)
+            foreach (int iv2b in workItem.GetSecondaryNode().indexOfTriangles)
             {
-                vertices = workItem.GetSecondaryNode().root.svq.Vertices;
+                vertices = workItem.GetSecondaryNode().root.entity.Vertices;
                 var points2 = vertices;
                 int iv2a = iv2b + 1;
                 var p2s = new Point2D[] { (Point3D)points2[iv2b].Clone(), (Point3D)points2[iv2a].Clone() };
@@ -655,7 +700,7 @@ internal sealed class CollisionChecker
     /// </summary>
     protected static bool ReportProgress(QuadTreeWorkItem workItem, bool check, double progressStep, int count)
     {
-        double surface2total = workItem.GetPrimaryNode().root.svp + workItem.GetSecondaryNode().root.svp;
+        double surface2total = workItem.GetPrimaryNode().root.triangleCount + workItem.GetSecondaryNode().root.triangleCount;
         // The result is truncated, so the level only advances once x reaches 1. For example, count
         // 10, total 200 and step 5 give (1000 / 200) * 5 / 200 = 0.125, which adds 0.
         double x = ((count * 100) / surface2total ) * progressStep / surface2total;
@@ -664,21 +709,21 @@ internal sealed class CollisionChecker
         workItem.SetLevel(workItem.GetLevel() + (int)x);
 
         int newValue = workItem.GetLevel() * 100;
-        int maximum = ((CollisionDetection2D)workItem.GetWorkUnit()).nwg * 100;
+        int maximum = ((CollisionDetection2D)workItem.GetWorkUnit()).progressMax * 100;
 
         // The value is capped at 99% of the maximum, so the bar never shows completion while
         // checks are still running.
         if (newValue >= maximum)
-            newValue = ((CollisionDetection2D)workItem.GetWorkUnit()).nwg * 99;
+            newValue = ((CollisionDetection2D)workItem.GetWorkUnit()).progressMax * 99;
         #endregion
 
-        if (check && !workItem.GetWorkUnit().UpdateProgressAndCheckCancelled(newValue, maximum, CollisionDetection2D.octreeCollisionText, workItem.GetWorker(), workItem.GetWorkArgs(), false))
+        if (check && !workItem.GetWorkUnit().UpdateProgressAndCheckCancelled(newValue, maximum, CollisionDetection.octreeCollisionText, workItem.GetWorker(), workItem.GetWorkArgs(), false))
         {
             workItem.SetIsCompleted(true);
             return true;
         }
         else
-            workItem.GetWorkUnit().UpdateProgress(newValue, maximum, CollisionDetection2D.octreeCollisionText, workItem.GetWorker(), false);
+            workItem.GetWorkUnit().UpdateProgress(newValue, maximum, CollisionDetection.octreeCollisionText, workItem.GetWorker(), false);
 
         return false;
     }

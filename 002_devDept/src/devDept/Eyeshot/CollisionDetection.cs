@@ -58,7 +58,7 @@ namespace devDept.Eyeshot
             }
             else
             {
-                return CollisionHelper.GetSubdivisionEntity(entity);
+                return CollisionChecker.MergeFaceMeshes(entity);
             }
         }
 
@@ -88,7 +88,7 @@ namespace devDept.Eyeshot
             // Every call counts one progress step, including each recursive call for a block
             // member. A false from the progress update ends the check with no collision reported.
             currentProgress++;
-            CollisionHelper.GetMaxVal(currentProgress, ref progressMax);
+            CollisionChecker.RaiseProgressThreshold(currentProgress, ref progressMax);
             if (!UpdateProgressAndCheckCancelled(currentProgress, progressMax, CollisionDetection.octreeCollisionText, worker, doWorkEventArgs))
                 return false;
             bool result = false;
@@ -117,7 +117,7 @@ namespace devDept.Eyeshot
                 var obb2 = new Geometry.OrientedBoundingBox((Point3D)minBox2, (maxBox2 - minBox2).X, (maxBox2 - minBox2).Y, ((Point3D)maxBox2 - (Point3D)minBox2).Z);
                 obb2.AccumulateTransformation(ent2.OrientedBounding == null ? new Geometry.Identity() : ent2.OrientedBounding.AccumulatedTransformation ?? new Geometry.Identity());
 
-                if (CollisionHelper.CheckSubdivisionTree(new QuadCollisionTask((Geometry.OrientedBoundingBox)obb1, (QuadEntityDataNode)octree1.Root, obb2, (QuadEntityDataNode)octree2.Root, currentProgress, CoincidenceAsCollision, this, worker, doWorkEventArgs)))
+                if (CollisionChecker.HasOctreeCollision(new QuadTreeWorkItem((Geometry.OrientedBoundingBox)obb1, (QuadEntityDataNode)octree1.Root, obb2, (QuadEntityDataNode)octree2.Root, currentProgress, CoincidenceAsCollision, this, worker, doWorkEventArgs)))
                 {
                     // A CollisionTupleItem in EntityData marks a block member. Its pair is
                     // recorded by the caller through FillCollidedTuple, so only a pair of two
@@ -258,7 +258,7 @@ namespace devDept.Eyeshot
         {
             intersectionData = null;
             currentProgress++;
-            CollisionHelper.GetMaxVal(currentProgress, ref progressMax);
+            CollisionChecker.RaiseProgressThreshold(currentProgress, ref progressMax);
             if (!UpdateProgressAndCheckCancelled(currentProgress, progressMax, CollisionDetection2D.obbCollisionText, worker, doWorkEventArgs))
                 return false;
             bool result = false;
@@ -292,7 +292,7 @@ namespace devDept.Eyeshot
                     // transforming them leaves the originals unchanged.
                     Entity clonedEnt1 = ((ent1 is Bar || ent1 is Joint) ? ent1.ConvertToMesh(null, false, false, false)[0] : ent1.Clone() as Entity);
                     Entity clonedEnt2 = ((ent2 is Bar || ent2 is Joint) ? ent2.ConvertToMesh(null, false, false, false)[0] : ent2.Clone() as Entity);
-                    CollisionHelper.SetMonochromatic(ref clonedEnt1, ref clonedEnt2, false);
+                    CollisionChecker.SetMonochromatic(ref clonedEnt1, ref clonedEnt2, false);
                     //if rotation present
                     if (!info1)
                         clonedEnt1.TransformBy(ent1.OrientedBounding.AccumulatedTransformation);
@@ -346,7 +346,7 @@ namespace devDept.Eyeshot
                             if (tr.IsScaled)
                             {
                                 nestedBref.TransformBy(tr);
-                                if (nestedBref.OrientedBounding.IsDirty)
+                                if (nestedBref.OrientedBounding.ShouldComputeBox)
                                     nestedBref.UpdateOrientedBoundingBox(new TraversalParams((Geometry.Transformation)null, blocks));
                             }
                             else
@@ -376,7 +376,7 @@ namespace devDept.Eyeshot
                             if (tr.IsScaled && !tr.IsScaleFactorUniform())
                             {
                                 tempEnt1.TransformBy(tr);
-                                if (tempEnt1.OrientedBounding.IsDirty)
+                                if (tempEnt1.OrientedBounding.ShouldComputeBox)
                                 {
                                     // A mesh has already been transformed, so its box is
                                     // recomputed with no further transformation. Other entities
@@ -424,7 +424,7 @@ namespace devDept.Eyeshot
         {
             // The local log shadows the field. The helper's text is appended to this instance's
             // log.
-            bool b = CollisionHelper.CheckAccurateIntersection(ent1, ent2, CoincidenceAsCollision, out intersectionData, out var log);
+            bool b = CollisionChecker.CheckAccurateIntersection(ent1, ent2, CoincidenceAsCollision, out intersectionData, out var log);
             this.log.AppendLine(log);
             return b;
         }
@@ -442,7 +442,7 @@ namespace devDept.Eyeshot
             // leave the inputs unchanged.
             Entity clonedEnt1 = ((ent1 is Bar || ent1 is Joint) ? ent1.ConvertToMesh(null, false, false, false)[0] : ent1.Clone() as Entity);
             Entity clonedEnt2 = ((ent2 is Bar || ent2 is Joint) ? ent2.ConvertToMesh(null, false, false, false)[0] : ent2.Clone() as Entity);
-            CollisionHelper.SetMonochromatic(ref clonedEnt1, ref clonedEnt2, true);
+            CollisionChecker.SetMonochromatic(ref clonedEnt1, ref clonedEnt2, true);
 
             var tr2present = !((t2 == null) || (t2 is devDept.Geometry.Identity));
             if (tr1present)
@@ -461,9 +461,9 @@ namespace devDept.Eyeshot
                 // The mesh overload is used when either mesh is closed. Otherwise the test runs on
                 // the raw vertex and triangle arrays.
                 if (m1.IsClosed || m2clone.IsClosed)
-                    tempRes = devDept.Geometry.UtilityEx.TrianglesIntersection(m1, m2clone, true, out intPoints);
+                    tempRes = devDept.Geometry.UtilityEx.CheckMeshOverlap(m1, m2clone, true, out intPoints);
                 else
-                    tempRes = devDept.Geometry.UtilityEx.TrianglesIntersection(m1.Vertices, m2clone.Vertices, m1.Triangles, m2clone.Triangles, true, ref intPoints);
+                    tempRes = devDept.Geometry.UtilityEx.CheckTriangleOverlap(m1.Vertices, m2clone.Vertices, m1.Triangles, m2clone.Triangles, true, ref intPoints);
                 if (intPoints.Count > 0)
                 {
                     intersectionData = new List<Entity>(intPoints.Count);
@@ -507,9 +507,9 @@ namespace devDept.Eyeshot
             List<devDept.Geometry.Point3D> intPoints = new List<devDept.Geometry.Point3D>();
             bool result2;
             if (m1.IsClosed || m2.IsClosed)
-                result2 = devDept.Geometry.UtilityEx.TrianglesIntersection(m1, m2, true, out intPoints);
+                result2 = devDept.Geometry.UtilityEx.CheckMeshOverlap(m1, m2, true, out intPoints);
             else
-                result2 = devDept.Geometry.UtilityEx.TrianglesIntersection(m1.Vertices, m2.Vertices, m1.Triangles, m2.Triangles, true, ref intPoints);
+                result2 = devDept.Geometry.UtilityEx.CheckTriangleOverlap(m1.Vertices, m2.Vertices, m1.Triangles, m2.Triangles, true, ref intPoints);
             if (intPoints.Count > 0)
             {
                 intersectionData = new List<Entity>(intPoints.Count);

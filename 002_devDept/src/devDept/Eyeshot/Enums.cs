@@ -111,6 +111,22 @@ namespace devDept.Eyeshot
 				Success
 		}
 
+		///<summary>Specifies how <see cref="CollisionDetection"/> tells whether two entities collide.</summary>
+		public enum collisionCheckType
+		{
+				///<summary>The oriented bounding boxes of the entities overlap.</summary>
+				OB,
+
+				///<summary>The oriented bounding boxes overlap and then the triangles of the entities intersect.</summary>
+				Accurate,
+
+				///<summary>The triangles of the entities intersect, found through their octrees.</summary>
+				SubdivisionTree,
+
+				///<summary>The oriented bounding boxes overlap and then the triangles intersect, found through the octrees.</summary>
+				OBWithSubdivisionTree
+		}
+
 		/// <summary>
 		/// Explicit values run from 0 to 6. The first three match displayType by name and number
 		/// (Wireframe 0, Shaded 1, Rendered 2), so a numeric cast between the two types keeps those

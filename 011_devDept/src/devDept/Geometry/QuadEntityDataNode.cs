@@ -59,6 +59,15 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>
+		/// Sets the corners of the node's box.
+		/// </summary>
+		public void SetBoundingBox(Point2D min, Point2D max)
+		{
+			localMin = min;
+			localMax = max;
+		}
+
+		/// <summary>
 		/// Splits the node's box among new children.
 		/// </summary>
 		protected internal abstract void createChildren();

@@ -56,6 +56,14 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>
+		/// Gets the entity whose elements the tree holds (for an octree, the mesh of its triangles).
+		/// </summary>
+		public Entity Entity
+		{
+			get { return entity; }
+		}
+
+		/// <summary>
 		/// Builds the tree without progress reporting.
 		/// </summary>
 		public void DoWork()

@@ -63,6 +63,15 @@ namespace devDept.Eyeshot.Entities
         public Transformation AccumulatedParentsTransform { get; private set; }
 
         /// <summary>
+        /// Gives a copy of a nested reference the full placement composed for it down to the world,
+        /// read back through <see cref="AccumulatedParentsTransform"/>.
+        /// </summary>
+        internal void AccumulateTransformation(Transformation transformation)
+        {
+            AccumulatedParentsTransform = transformation;
+        }
+
+        /// <summary>
         /// Draws the entities of the block for selection through <paramref name="callBack"/>, placed
         /// by the reference and with the reference on top of the parents of the draw; the list
         /// drawn, the parents and the model view are given back afterwards.

@@ -447,6 +447,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             RegenMode = regenType.RegenAndCompile;
+            OrientedBounding?.TransformBy(xform);
 
             if (!ComputeBoundingBox(out Point3D min, out Point3D max) && boxMin != null && boxMax != null)
             {
