@@ -111,10 +111,10 @@ namespace devDept.Geometry
 		}
 
 		/// <summary>The <paramref name="count"/> edges held in per-vertex edge lists, as rows (list vertex index,
-		/// <see cref="SharedEdge.V2"/>).</summary>
+		/// <see cref="SharedEdge.V2"/>, <see cref="SharedEdge.Mum"/>, <see cref="SharedEdge.Dad"/>).</summary>
 		public static int[,] GetUniqueEdges(IList<LinkedList<SharedEdge>> edges, int count)
 		{
-			int[,] result = new int[count, 2];
+			int[,] result = new int[count, 4];
 			int k = 0;
 			for (int i = 0; i < edges.Count && k < count; i++)
 			{
@@ -125,6 +125,8 @@ namespace devDept.Geometry
 				{
 					result[k, 0] = i;
 					result[k, 1] = e.V2;
+					result[k, 2] = e.Mum;
+					result[k, 3] = e.Dad;
 					if (++k == count)
 						break;
 				}
