@@ -3,7 +3,7 @@ using System.Linq;
 
 internal sealed class DicomTagSet
 {
-    private readonly Dictionary<string, StringTriplet> dictionary = new Dictionary<string, StringTriplet>();
+    private readonly Dictionary<string, CacheEntry> dictionary = new Dictionary<string, CacheEntry>();
 
     public DicomTagSet()
     {
@@ -16,7 +16,7 @@ internal sealed class DicomTagSet
         foreach (AssemblyDescriptor item in EntryRegistry.GetEntries().Where(ad => ad.GetName().Equals(diagnosticId)).Where(ad => ad.GetVersion().Equals(ownerType)))
         {
             string text = string.Format(StringResolver.Lookup(966123240), item.GetVersion(), ownerMember, item.GetCulture());
-            dictionary[text] = new StringTriplet(text, item.GetPublicKey(), item.GetHashAlgorithm());
+            dictionary[text] = new CacheEntry(text, item.GetPublicKey(), item.GetHashAlgorithm());
         }
     }
 

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
-using devDept.Eyeshot.Control.Dicom;
+using devDept.Eyeshot.Dicom;
 
 
 internal sealed class DicomReader
@@ -75,7 +75,7 @@ internal sealed class DicomReader
             oddStart = true;
         }
 
-        TagDictionary privateTags = new TagDictionary();
+        DicomTagSet privateTags = new DicomTagSet();
         while (reader.BaseStream.Position < end)
         {
             DocumentMetadata element = ReadElement(privateTags);
@@ -84,7 +84,7 @@ internal sealed class DicomReader
                 continue;
             }
 
-            if (element.GetTitle().Equals(DicomDictionary.acqo(131088u)))
+            if (element.GetTitle().Equals(DicomDictionary.FormatTag(131088u)))
             {
                 transferSyntax = element.GetKeywords();
                 if (transferSyntax.IndexOf(StringTable.lha(873980093)) > -1 || transferSyntax.IndexOf(StringTable.lha(873980073)) > -1)
@@ -100,14 +100,14 @@ internal sealed class DicomReader
 
             if (element.GetTitle().Equals(StringTable.lha(873801231)))
             {
-                privateTags.gyk();
+                privateTags.Clear();
             }
 
             if (element.GetFormatMajor() % 2 == 1 && element.GetFormatMinor() <= 255)
             {
                 string group = element.GetFormatMajor().ToString(StringTable.lha(873801341));
                 string elementNumber = element.GetFormatMinor().ToString(StringTable.lha(873801322));
-                privateTags.gyj(group, elementNumber, element.GetKeywords().Trim());
+                privateTags.Register(group, elementNumber, element.GetKeywords().Trim());
             }
 
             XElement xElement = new XElement(StringTable.lha(873980163));
@@ -138,7 +138,7 @@ internal sealed class DicomReader
         }
     }
 
-    private DocumentMetadata ReadElement(TagDictionary privateTags)
+    private DocumentMetadata ReadElement(DicomTagSet privateTags)
     {
         DocumentMetadata result = new DocumentMetadata();
         ushort group = ReadUInt16(ByteOrder.LittleEndian);
@@ -404,7 +404,7 @@ internal sealed class DicomReader
 
         element.SetSortKey(num);
         element.SetSizeBytes(reader.BaseStream.Position);
-        switch (DicomDictionary.acqn(element.GetTitle()))
+        switch (DicomDictionary.ParseTag(element.GetTitle()))
         {
             case 131088u:
             case 524384u:
@@ -499,7 +499,7 @@ internal sealed class DicomReader
         return result;
     }
 
-    private string GetVr(ushort group, ushort elementNumber, string tag, TagDictionary privateTags, VrMode vrMode)
+    private string GetVr(ushort group, ushort elementNumber, string tag, DicomTagSet privateTags, VrMode vrMode)
     {
         if (tag.Equals(StringTable.lha(873801231)))
         {
@@ -536,13 +536,13 @@ internal sealed class DicomReader
 
         if (group % 2 == 1)
         {
-            return privateTags.gyl(tag);
+            return privateTags.GetPrimary(tag);
         }
 
         return StringTable.lha(873800076);
     }
 
-    private string GetElementName(ushort group, ushort elementNumber, string tag, TagDictionary privateTags)
+    private string GetElementName(ushort group, ushort elementNumber, string tag, DicomTagSet privateTags)
     {
         if (tag.Equals(StringTable.lha(873801231)))
         {
@@ -571,7 +571,7 @@ internal sealed class DicomReader
 
         if (group % 2 == 1)
         {
-            return privateTags.gym(tag);
+            return privateTags.GetSecondary(tag);
         }
 
         return StringTable.lha(873980087);
@@ -583,7 +583,7 @@ internal sealed class DicomReader
         reader.Read(array, 0, 2);
         if (byteOrder == ByteOrder.BigEndian)
         {
-            array = array.Reverse().ToArray();
+            array = Enumerable.Reverse(array).ToArray();
         }
 
         return BitConverter.ToUInt16(array, 0);
@@ -595,7 +595,7 @@ internal sealed class DicomReader
         reader.Read(array, 0, 4);
         if (byteOrder == ByteOrder.BigEndian)
         {
-            array = array.Reverse().ToArray();
+            array = Enumerable.Reverse(array).ToArray();
         }
 
         return BitConverter.ToUInt32(array, 0);
@@ -607,7 +607,7 @@ internal sealed class DicomReader
         reader.Read(array, 0, 2);
         if (byteOrder == ByteOrder.BigEndian)
         {
-            array = array.Reverse().ToArray();
+            array = Enumerable.Reverse(array).ToArray();
         }
 
         return BitConverter.ToUInt16(array, 0);
@@ -619,7 +619,7 @@ internal sealed class DicomReader
         reader.Read(array, 0, 2);
         if (byteOrder == ByteOrder.BigEndian)
         {
-            array = array.Reverse().ToArray();
+            array = Enumerable.Reverse(array).ToArray();
         }
 
         return BitConverter.ToInt16(array, 0);
@@ -631,7 +631,7 @@ internal sealed class DicomReader
         reader.Read(array, 0, 4);
         if (byteOrder == ByteOrder.BigEndian)
         {
-            array = array.Reverse().ToArray();
+            array = Enumerable.Reverse(array).ToArray();
         }
 
         return BitConverter.ToUInt32(array, 0);
@@ -643,7 +643,7 @@ internal sealed class DicomReader
         reader.Read(array, 0, 4);
         if (byteOrder == ByteOrder.BigEndian)
         {
-            array = array.Reverse().ToArray();
+            array = Enumerable.Reverse(array).ToArray();
         }
 
         return BitConverter.ToInt32(array, 0);
@@ -655,7 +655,7 @@ internal sealed class DicomReader
         reader.Read(array, 0, 4);
         if (byteOrder == ByteOrder.BigEndian)
         {
-            array = array.Reverse().ToArray();
+            array = Enumerable.Reverse(array).ToArray();
         }
 
         return BitConverter.ToSingle(array, 0);
@@ -667,7 +667,7 @@ internal sealed class DicomReader
         reader.Read(array, 0, 8);
         if (byteOrder == ByteOrder.BigEndian)
         {
-            array = array.Reverse().ToArray();
+            array = Enumerable.Reverse(array).ToArray();
         }
 
         return BitConverter.ToDouble(array, 0);

@@ -2,17 +2,17 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
-using devDept.Eyeshot.Control.Dicom;
+using devDept.Eyeshot.Dicom;
 
 /// <summary>
-/// The uint overloads convert the tag with DicomDictionary.acqo and pass it to the string
+/// The uint overloads convert the tag with DicomDictionary.FormatTag and pass it to the string
 /// overloads.
 /// </summary>
 internal sealed class DicomXmlLookup
 {
     internal static string FindAttributeValue(XDocument xmlDocument, uint dicomTag)
     {
-        return FindAttributeValue(xmlDocument, DicomDictionary.acqo(dicomTag));
+        return FindAttributeValue(xmlDocument, DicomDictionary.FormatTag(dicomTag));
     }
 
     internal static string FindAttributeValue(XDocument xmlDocument, string dicomTag)
@@ -35,7 +35,7 @@ internal sealed class DicomXmlLookup
 
     internal static bool ContainsTag(XDocument xmlDocument, uint dicomTag)
     {
-        return ContainsTag(xmlDocument, DicomDictionary.acqo(dicomTag));
+        return ContainsTag(xmlDocument, DicomDictionary.FormatTag(dicomTag));
     }
 
     internal static bool ContainsTag(XDocument xmlDocument, string dicomTag)
@@ -53,7 +53,7 @@ internal sealed class DicomXmlLookup
 
     internal static int GetInt(XDocument xmlDocument, uint dicomTag, int defaultValue)
     {
-        return GetInt(xmlDocument, DicomDictionary.acqo(dicomTag), defaultValue);
+        return GetInt(xmlDocument, DicomDictionary.FormatTag(dicomTag), defaultValue);
     }
 
     internal static int GetInt(XDocument xmlDocument, string dicomTag, int defaultValue)
@@ -73,7 +73,7 @@ internal sealed class DicomXmlLookup
 
     internal static double GetDouble(XDocument xmlDocument, uint dicomTag, double defaultValue)
     {
-        return GetDouble(xmlDocument, DicomDictionary.acqo(dicomTag), defaultValue);
+        return GetDouble(xmlDocument, DicomDictionary.FormatTag(dicomTag), defaultValue);
     }
 
     internal static double GetDouble(XDocument xmlDocument, string dicomTag, double defaultValue)
@@ -90,7 +90,7 @@ internal sealed class DicomXmlLookup
 
     internal static float GetFloat(XDocument xmlDocument, uint dicomTag, float defaultValue)
     {
-        return GetFloat(xmlDocument, DicomDictionary.acqo(dicomTag), defaultValue);
+        return GetFloat(xmlDocument, DicomDictionary.FormatTag(dicomTag), defaultValue);
     }
 
     internal static float GetFloat(XDocument xmlDocument, string dicomTag, float defaultValue)
