@@ -9,7 +9,7 @@ namespace devDept.Eyeshot
 	/// width and height, in the block's units.
 	/// </summary>
 	[Serializable]
-	public class Sheet : Block
+	public class Sheet : Block, devDept.Graphics.IKeyedCollectionDisposableItem<Sheet>
 	{
 		public Sheet(linearUnitsType units, double width, double height, string name) : this(units, width, height, name, angleProjectionType.First)
 		{
@@ -71,6 +71,14 @@ namespace devDept.Eyeshot
 		public virtual object CloneWithTessellation()
 		{
 			return new Sheet(this, true);
+		}
+
+		/// <summary>
+		/// The sheet's serializable copy, which keeps the paper size and angle projection.
+		/// </summary>
+		public new virtual devDept.Serialization.SheetSurrogate ConvertToSurrogate()
+		{
+			return new devDept.Serialization.SheetSurrogate(this);
 		}
 
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot.Translators
 {
@@ -14,20 +15,36 @@ namespace devDept.Eyeshot.Translators
 	{
 		private Stream stream;
 		private readonly string filePath;
+		private IDisposable writer;
+
+		/// <summary>
+		/// What is written, taken from <see cref="WriteParams"/> by <see cref="Initialize"/>: the entities (only the
+		/// selected ones when <see cref="selectedOnly"/> is set, once <see cref="InitializeDoWork"/>
+		/// ran), the blocks and the layers.
+		/// </summary>
+		protected IList<Entity> entities;
+		protected BlockKeyedCollection blocks;
+		protected LayerKeyedCollection layers;
+		protected bool selectedOnly;
+
+		/// <summary>
+		/// True when the writer opened the file itself (no stream was given), so it closes what it opened.
+		/// </summary>
+		protected bool writeFileCloseStream;
 
 		protected WriteFileAsync(WriteParams writeParams, Stream stream)
 		{
 			WriteParams = writeParams;
 			this.stream = stream;
-			selectedOnly = writeParams.SelectedOnly;
+			Initialize();
 		}
 
 		protected WriteFileAsync(WriteParams writeParams, string filePath)
 		{
 			WriteParams = writeParams;
 			this.filePath = filePath;
-			selectedOnly = writeParams.SelectedOnly;
 			writeFileCloseStream = true;
+			Initialize();
 		}
 
 		protected WriteFileAsync(IList<Entity> entList, IEnumerable<Layer> layerList, IDictionary<string, Block> blockDict, Stream stream)
@@ -89,37 +106,6 @@ namespace devDept.Eyeshot.Translators
 		public string WritingText { get; set; }
 
 		/// <summary>
-		/// True to write only the selected entities.
-		/// </summary>
-		protected bool selectedOnly;
-
-		/// <summary>
-		/// True when the writer opened the file itself (no stream was given), so it closes what it opened.
-		/// </summary>
-		protected bool writeFileCloseStream;
-
-		/// <summary>
-		/// The writer the subclass writes through; flushed (and closed with its file) by <see cref="CloseStream"/>.
-		/// </summary>
-		private IDisposable writer;
-
-		/// <summary>
-		/// Gets the blocks the written entities reference.
-		/// </summary>
-		protected BlockKeyedCollection blocks
-		{
-			get { return WriteParams.Blocks; }
-		}
-
-		/// <summary>
-		/// Gets the layers of the written entities.
-		/// </summary>
-		protected LayerKeyedCollection layers
-		{
-			get { return WriteParams.Layers; }
-		}
-
-		/// <summary>
 		/// Gets or sets the chordal deviation used to tessellate the entities written as triangles.
 		/// </summary>
 		public double Deviation { get; set; } = 0.1;
@@ -130,19 +116,14 @@ namespace devDept.Eyeshot.Translators
 		public double Angle { get; set; } = Math.PI / 6;
 
 		/// <summary>
-		/// Takes the settings of <see cref="WriteParams"/>; the constructors that take them call it.
+		/// Takes what is written and the settings from <see cref="WriteParams"/>; the constructors call it.
 		/// </summary>
 		protected virtual void Initialize()
 		{
+			entities = WriteParams.Entities;
+			blocks = WriteParams.Blocks;
+			layers = WriteParams.Layers;
 			selectedOnly = WriteParams.SelectedOnly;
-		}
-
-		/// <summary>
-		/// Registers the writer the subclass writes through, so that <see cref="CloseStream"/> flushes it.
-		/// </summary>
-		protected void SetWriter(IDisposable writer)
-		{
-			this.writer = writer;
 		}
 
 		/// <summary>
@@ -167,6 +148,49 @@ namespace devDept.Eyeshot.Translators
 		protected virtual void InitLayers(LayerKeyedCollection layerCollection)
 		{
 			WriteParams.Layers = layerCollection;
+			layers = layerCollection;
+		}
+
+		/// <summary>
+		/// Called first by a subclass's DoWork: <see cref="entities"/> becomes the list of the
+		/// entities to write, the selected ones only when <see cref="selectedOnly"/> is set.
+		/// </summary>
+		protected void InitializeDoWork()
+		{
+			entities = GetEntities();
+		}
+
+		/// <summary>
+		/// Keeps the writer the subclass writes through, so that <see cref="CloseStream"/> flushes it
+		/// (and closes it with the file it opened).
+		/// </summary>
+		protected void SetWriter(IDisposable writer)
+		{
+			this.writer = writer;
+		}
+
+		/// <summary>
+		/// The box of the entities to write, from their bounding boxes; both corners are the origin
+		/// when no entity has a box.
+		/// </summary>
+		protected void ComputeBoundingBox(out Point3D min, out Point3D max)
+		{
+			min = Point3D.MaxValue;
+			max = Point3D.MinValue;
+			bool found = false;
+			foreach (Entity e in GetEntities())
+				if (e.BoxMin != null && e.BoxMax != null)
+				{
+					Utility.UpdateMinMaxQuick(e.BoxMin, min, max);
+					Utility.UpdateMinMaxQuick(e.BoxMax, min, max);
+					found = true;
+				}
+
+			if (!found)
+			{
+				min = new Point3D();
+				max = new Point3D();
+			}
 		}
 
 		/// <summary>
