@@ -13,7 +13,6 @@ internal sealed partial class ServiceResolver
     public static int CheckArrayBounds(ref VpElement[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
-
         // A negative remainder means the read position is already past the end, so no count can be
         // valid.
         if (qsp(d, e) < 0)
@@ -23,8 +22,6 @@ internal sealed partial class ServiceResolver
                 a = null;
             return 64;
         }
-
-
 
         // A count is accepted only if count times per-element size fits in what qsp reports for
         // the remaining data. A negative remainder was already rejected above. On failure the
@@ -43,7 +40,6 @@ internal sealed partial class ServiceResolver
     public static int CheckArrayBounds(ref AqxElement[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
-
         if (qsp(d, e) < 0)
         {
             b = 0;
@@ -51,8 +47,6 @@ internal sealed partial class ServiceResolver
                 a = null;
             return 64;
         }
-
-
 
         if (b * c > qsp(d, e))
         {
@@ -67,7 +61,6 @@ internal sealed partial class ServiceResolver
     public static int CheckArrayBounds(ref SectionTable[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
-
         if (qsp(d, e) < 0)
         {
             b = 0;
@@ -75,9 +68,6 @@ internal sealed partial class ServiceResolver
                 a = null;
             return 64;
         }
-
-
-
 
         if (b * c > qsp(d, e))
         {
@@ -92,7 +82,6 @@ internal sealed partial class ServiceResolver
     public static int CheckArrayBounds(ref BqzElement[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
-
         if (qsp(d, e) < 0)
         {
             b = 0;
@@ -100,9 +89,6 @@ internal sealed partial class ServiceResolver
                 a = null;
             return 64;
         }
-
-
-
 
         if (b * c > qsp(d, e))
         {
@@ -117,7 +103,6 @@ internal sealed partial class ServiceResolver
     public static int CheckArrayBounds(ref uint[] a, ref uint b, int c, WriteContext d, ObjectRecord e)
     {
 
-
         if (qsp(d, e) < 0)
         {
             b = 0;
@@ -125,9 +110,6 @@ internal sealed partial class ServiceResolver
                 a = null;
             return 64;
         }
-
-
-
 
         if (b * c > qsp(d, e))
         {
@@ -149,9 +131,6 @@ internal sealed partial class ServiceResolver
             return 64;
         }
 
-
-
-
         if (b * c > qsp(d, e))
         {
             b = 0;
@@ -169,7 +148,6 @@ internal sealed partial class ServiceResolver
     public static int CheckArrayBounds(ref FeatureRecord[] a, ref ushort b, int c, WriteContext d, ObjectRecord e)
     {
 
-
         if (qsp(d, e) < 0)
         {
             b = 0;
@@ -177,9 +155,6 @@ internal sealed partial class ServiceResolver
                 a = null;
             return 64;
         }
-
-
-
 
         if (b * c > qsp(d, e))
         {
@@ -234,7 +209,6 @@ internal sealed partial class ServiceResolver
 
         dat.vwm = sav_version;
     }
-
 
     public static char LookupChar(string inHex)
     {
@@ -321,7 +295,6 @@ internal sealed partial class ServiceResolver
         ReadUIntArray(dat, ref value, UNUSED_Varname, (int)value_count, preR2007FileSize, lastversion);
     }
 
-
     public static void ReadUIntArray(WriteContext dat, ref uint[] value, string UNUSED_Varname, int value_count, ObjectRecord preR2007FileSize, int lastversion)
     {
         if (value_count > 0)
@@ -380,7 +353,6 @@ internal sealed partial class ServiceResolver
 
             }
 
-
             for (uint index = 0; index < value_count; ++index)
             {
                 // Unlike the uint overload, errors from ReadPoint3DWrapper are not checked here.
@@ -410,7 +382,6 @@ internal sealed partial class ServiceResolver
     public static void DoNothing()
     {
     }
-
 
     public static int ReadCommonData(WriteContext inptr, uint preR2007FileSize)
     {
@@ -487,7 +458,6 @@ internal sealed partial class ServiceResolver
         return 0;
     }
 
-
     public static void ReadSubItems(WriteContext dat, FontFile section_id, ObjectRecord preR2007EncryptionFlag, ref Frame2[] section_pages, uint page_count, int encoding, int lastversion)
     {
         // Oversized page counts return silently, with section_pages left unchanged.
@@ -511,7 +481,6 @@ internal sealed partial class ServiceResolver
         }
     }
 
-
     public static void ReadIndexed(uint size_decomp, int encoding, WriteContext dat, ObjectRecord preR2007FileSize, Frame2[] decomp)
     {
         qso(size_decomp, encoding, dat, preR2007FileSize, decomp);
@@ -528,20 +497,6 @@ internal sealed partial class ServiceResolver
         ReadBitDouble(ref dst.dje_zUAQ3FUNS_ejd, src.dje_zUAQ3FUNS_ejd, dat, lastversion + 10);
         ReadBitDouble(ref dst.Z, src.Z, dat, lastversion + 20);
     }
-
-}
-
-class IndexList
-{
-    public IndexList(int a, System.Collections.Generic.IList<int> b)
-    {
-    }
-
-    public static IndexList Read(ParameterBlock block)
-    {
-        return new IndexList(block.GetSource().sjh(), IndexReader.ReadMaskedIndices(block, ElementKind.yng));
-    }
-
 
 }
 

@@ -411,17 +411,6 @@ internal sealed class RandomFactory
 	}
 }
 
-internal sealed class GeometryLookup
-{
-	public GeometryLookup(int value)
-	{
-	}
-	public static GeometryLookup Create(ParameterBlock block)
-	{
-		return new GeometryLookup(block.GetSource().GetCount());
-	}
-}
-
 internal static class MeshValidator
 {
 	private static StrategyFactory predicates = StrategyFactory.Create();

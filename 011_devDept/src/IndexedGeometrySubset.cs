@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 internal sealed class IndexedGeometrySubset
 {
-	private brj vertexSource;
+	private InterleavedCoords vertexSource;
 
 	private CoordinateBuilder coordinateSource;
 
@@ -10,7 +10,7 @@ internal sealed class IndexedGeometrySubset
 
 	private System.Collections.Generic.IList<int> indices;
 
-	public IndexedGeometrySubset(brj vertices, CoordinateBuilder coordinates, anz extra, CoordinateNormalizer points, System.Collections.Generic.IList<int> indices)
+	public IndexedGeometrySubset(InterleavedCoords vertices, CoordinateBuilder coordinates, IndexedBlock2 extra, CoordinateNormalizer points, System.Collections.Generic.IList<int> indices)
 	{
 		this.vertexSource = vertices;
 		this.coordinateSource = coordinates;
@@ -24,7 +24,7 @@ internal sealed class IndexedGeometrySubset
 	/// </summary>
 	public System.Collections.Generic.IList<double> GetFilteredVertices()
 	{
-		System.Collections.Generic.IList<double> source = this.vertexSource.__n8bbc3091782c5f1fd5cae413();
+		System.Collections.Generic.IList<double> source = this.vertexSource.Interleave();
 		System.Collections.Generic.IList<double> filtered = new System.Collections.Generic.List<double>();
 		// Output keeps the order of the index list and repeats entries for duplicate indices; an
 		// empty index list gives an empty list, never null.
@@ -39,7 +39,7 @@ internal sealed class IndexedGeometrySubset
 
 	public System.Collections.Generic.IList<double> GetFilteredCoordinates()
 	{
-		System.Collections.Generic.IList<double> source = this.coordinateSource.__n74dba1892ffda80c3b721bc4();
+		System.Collections.Generic.IList<double> source = this.coordinateSource.GetCoordinates();
 		System.Collections.Generic.IList<double> filtered = new System.Collections.Generic.List<double>();
 		foreach (int index in this.indices)
 		{
@@ -78,18 +78,18 @@ internal sealed class IndexedGeometrySubset
 	/// </summary>
 	public static IndexedGeometrySubset Create(ParameterBlock source, int hasExtra, int hasPoints, int hasCoordinates)
 	{
-		brj vertices = brj.xfj(source);
+		InterleavedCoords vertices = InterleavedCoords.FromModel(source);
 		IndexedGeometrySubset result;
 		if (hasCoordinates != 0)
 		{
 			CoordinateBuilder coordinates = CoordinateBuilder.FromSource(source);
 			// Indices are decoded last in each branch, after every optional channel has been read
 			// from the same source.
-			result = new IndexedGeometrySubset(vertices, coordinates, (hasExtra != 0) ? anz.pio(source) : null, (hasPoints != 0) ? CoordinateNormalizer.Read(source) : null, ChannelDecoder.Decode(source, ElementKind.Indices));
+			result = new IndexedGeometrySubset(vertices, coordinates, (hasExtra != 0) ? IndexedBlock2.Read(source) : null, (hasPoints != 0) ? CoordinateNormalizer.Read(source) : null, ChannelDecoder.Decode(source, ElementKind.Indices));
 		}
 		else
 		{
-			result = new IndexedGeometrySubset(vertices, null, (hasExtra != 0) ? anz.pio(source) : null, (hasPoints != 0) ? CoordinateNormalizer.Read(source) : null, ChannelDecoder.Decode(source, ElementKind.Indices));
+			result = new IndexedGeometrySubset(vertices, null, (hasExtra != 0) ? IndexedBlock2.Read(source) : null, (hasPoints != 0) ? CoordinateNormalizer.Read(source) : null, ChannelDecoder.Decode(source, ElementKind.Indices));
 		}
 		return result;
 	}

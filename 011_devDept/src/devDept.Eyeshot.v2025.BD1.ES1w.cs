@@ -371,13 +371,6 @@ internal sealed class IndexLineWithId : IndexLine
     }
 }
 
-internal sealed class CellContext : ShapeSelector
-{
-    internal CellContext(CommandNode commandNode, Dictionary<int, Element2> elements, ref int id, bool selectVertexes) : base(commandNode, elements, ref id, selectVertexes)
-    {
-    }
-}
-
 internal sealed class RangeBounds3
 {
     public double Minimum;

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using devDept;
+using devDept.Geometry;
+
+internal sealed class SparseSystem {
+    private IList<IList<int>> groups;
+
+    private IList<int> rowIndices;
+
+    private IList<int> columnIndices;
+
+    private IList<int> nodeIndices;
+
+    private IList<IList<int>> blockGroups;
+
+    private IList<int> blockRows;
+
+    private IList<int> blockColumns;
+
+    private long[] offsets;
+
+    private IList<int> markers;
+
+    private IList<int> levels;
+
+    private SystemHeader header;
+
+    public SparseSystem(IList<IList<int>> groups, IList<int> rowIndices, IList<int> columnIndices, IList<int> nodeIndices, IList<IList<int>> blockGroups, IList<int> blockRows, IList<int> blockColumns, long[] offsets, IList<int> markers, IList<int> levels, long size, SystemHeader header) {
+        this.groups = groups;
+        this.rowIndices = rowIndices;
+        this.columnIndices = columnIndices;
+        this.nodeIndices = nodeIndices;
+        this.blockGroups = blockGroups;
+        this.blockRows = blockRows;
+        this.blockColumns = blockColumns;
+        this.offsets = offsets;
+        this.markers = markers;
+        this.levels = levels;
+        this.header = header;
+    }
+
+    public IList<IList<int>> Assemble() {
+        SystemAssembler assembler = new SystemAssembler();
+        assembler.Load(rowIndices, groups, columnIndices, nodeIndices, blockGroups, blockRows, blockColumns, offsets, markers, levels);
+        return assembler.Build();
+    }
+
+    public SystemHeader GetHeader() {
+        return header;
+    }
+
+    /// <summary>
+    /// Fields are read in a fixed order, namely eight index lists, the row, column and node lists,
+    /// eight more lists, the block lists, offsets, markers, levels, size and header. Reordering any
+    /// read misaligns every field that follows.
+    /// </summary>
+    public static SparseSystem ReadFrom(ParameterBlock block) {
+        int num;
+        int num2;
+        ByteBuffer buffer = block.GetSource();
+        IList<IList<int>> list;
+        list = new List<IList<int>>();
+        for (num = 0; num < 8; num++) {
+            list.Add(IndexReader.ReadMappedIndices(block, ElementKind.Int32));
+        }
+
+        IList<int> rowIndices = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        IList<int> columnIndices = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        // Node indices and markers are stored as bytes, while the other lists are stored as 32-bit
+        // values.
+        IList<int> nodeIndices = IndexReader.ReadMappedIndices(block, ElementKind.Byte);
+        IList<IList<int>> list3;
+        list3 = new List<IList<int>>();
+        for (num2 = 0; num2 < 8; num2++) {
+            list3.Add(IndexReader.ReadMappedIndices(block, ElementKind.Int32));
+        }
+
+        IList<int> blockRows = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        IList<int> blockColumns = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        long[] offsets = buffer.ReadLongArray();
+        IList<int> markers = IndexReader.ReadMappedIndices(block, ElementKind.Byte);
+        IList<int> levels = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
+        // The size is read only to move the stream past it; the constructor does not keep it.
+        long size = buffer.ReadAlignedUInt();
+        SystemHeader header = SystemHeader.Read(block);
+        return new SparseSystem(list, rowIndices, columnIndices, nodeIndices, list3, blockRows, blockColumns, offsets, markers, levels, size, header);
+    }
+}
