@@ -99,22 +99,6 @@ internal sealed class IndexPair
 	}
 }
 
-internal sealed class ZpPair
-{
-	public ZpPair(SampleHeader first, SampleHeader second)
-	{
-
-	}
-
-	/// <summary>
-	/// Both headers come from the same source in order; the first read becomes the first header.
-	/// </summary>
-	public static ZpPair FromSource(ParameterBlock source)
-	{
-		return new ZpPair(SampleHeader.ReadHeader(source), SampleHeader.ReadHeader(source));
-	}
-}
-
 /// <summary>
 /// Scene node that carries four colour-like component arrays plus two scalars read from a versioned
 /// stream.
