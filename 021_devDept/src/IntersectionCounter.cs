@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using devDept.Geometry;
-using devDept.Geometry.UtilityEx;
+using static devDept.Geometry.UtilityEx;
 
 /// <summary>
 /// Computes whether a point is inside or outside a mesh.

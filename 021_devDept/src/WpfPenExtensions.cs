@@ -114,24 +114,24 @@ internal static class WpfPenExtensions
         return LineJoin.Miter;
     }
 
-    internal static LineCap ToGdiLineCap(this PenLineCap lineCap)
+    internal static System.Drawing.Drawing2D.LineCap ToGdiLineCap(this PenLineCap lineCap)
     {
         switch (lineCap)
         {
             case PenLineCap.Square:
                 {
-                    return LineCap.Square;
+                    return System.Drawing.Drawing2D.LineCap.Square;
                 }
             case PenLineCap.Round:
                 {
-                    return LineCap.Round;
+                    return System.Drawing.Drawing2D.LineCap.Round;
                 }
             case PenLineCap.Triangle:
                 {
-                    return LineCap.Triangle;
+                    return System.Drawing.Drawing2D.LineCap.Triangle;
                 }
         }
-        return LineCap.Flat;
+        return System.Drawing.Drawing2D.LineCap.Flat;
     }
 
     internal static DashCap ToGdiDashCap(this PenLineCap lineCap)
