@@ -8,9 +8,9 @@ internal sealed class PositionedItem : ElementBase2
 
 	public Point3D Position;
 
-	private EntityBase content;
+	private ElementBase2 content;
 
-	public PositionedItem(EntityBase content, Point3D position, string layerName)
+	public PositionedItem(ElementBase2 content, Point3D position, string layerName)
 		: base(StringResolver.Lookup(966157161), false, layerName, Color.Black)
 	{
 		this.content = content;
@@ -21,7 +21,7 @@ internal sealed class PositionedItem : ElementBase2
 		this.EntityLabel = StringResolver.Lookup(965893645);
 	}
 
-	public PositionedItem(EntityBase content, Point3D position, bool selected, string layerName, Color color)
+	public PositionedItem(ElementBase2 content, Point3D position, bool selected, string layerName, Color color)
 		: base(StringResolver.Lookup(966157161), selected, layerName, color)
 	{
 		this.content = content;
