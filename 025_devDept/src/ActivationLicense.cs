@@ -872,7 +872,7 @@ internal sealed class ActivationLicense : License
       string originalKey = null;
       string stored;
       bool transient = false;
-      ActivationState state;
+      ImpersonationScope state;
       bool originalTransient = GetKeyStore().IsTransient();
       publicKey = session.GetEncodedPublicKey();
       HookUnload();
@@ -1059,7 +1059,7 @@ internal sealed class ActivationLicense : License
                {
                LicenseComponent2 component = GetLicenses().GetAtFlatIndex( data[i + 3] >> 3 );
                if( !( component is CountHolder ) ) return session.ReportError( StringLookup.GetString( 1159774769 ), this );
-               if( !( (CountHolder)component ).ValidateCode( session, serial, i ) ) return session.ReportError( StringLookup.GetString( 1159774769 ), this );
+               if( !( (CountHolder)component ).ApplyCode( session, serial, i ) ) return session.ReportError( StringLookup.GetString( 1159774769 ), this );
                }
             }
          }
@@ -1080,7 +1080,7 @@ internal sealed class ActivationLicense : License
 
    internal bool CheckValidity( LicenseSession session )
       {
-      using( ActivationState state = AcquireActivation( session ) )
+      using( ImpersonationScope state = AcquireActivation( session ) )
          {
          if( state == null ) return true;
 
@@ -1097,9 +1097,9 @@ internal sealed class ActivationLicense : License
       return false;
       }
 
-   private ActivationState AcquireActivation( LicenseSession session )
+   private ImpersonationScope AcquireActivation( LicenseSession session )
       {
-      ActivationState state = new ActivationState();
+      ImpersonationScope state = new ImpersonationScope();
       if( PlatformInfo.IsWindows() && protectionLevel != ProtectionLevel.None )
          {
          if( protectionLevel == ProtectionLevel.Always || !SecurityConfig.IsReservedFlag() )
@@ -2229,7 +2229,7 @@ internal sealed class ActivationLicense : License
                                              cg.ReportError( StringLookup.GetString(1159781349), this );
                                              if( cg.GetLicenseSettings().IsMultiUserMode() )
                                                 {
-                                                cg.ReportError( new LicenseError( StringLookup.GetString(1159780875), this, null, ErrorSeverity.Low ) );
+                                                cg.ReportError( new ExceptionInformation( StringLookup.GetString(1159780875), this, null, ErrorSeverity.Low ) );
                                                 }
                                              else return null;
                                           }

@@ -54,6 +54,19 @@ namespace devDept.Eyeshot
         {
         }
 
+        /// <summary>
+        /// A structural material of the given color: Young modulus, Poisson ratio, yield strength, density and
+        /// coefficient of thermal expansion.
+        /// </summary>
+        public Material(string name, Color color, double young, double poisson, double yieldStrength, double density, double coeffOfThermalExp) : this(name, color)
+        {
+            Young = young;
+            Poisson = poisson;
+            YieldStrength = yieldStrength;
+            Density = density;
+            CoeffOfThermalExp = coeffOfThermalExp;
+        }
+
         public Material(string name, Color ambient, Color diffuse, Color specular, float shininess, float environment)
         {
             Name = name;
@@ -67,6 +80,29 @@ namespace devDept.Eyeshot
             TextureImageOverExposure = 1f;
             LinearUnits = linearUnitsType.Millimeters;
             MassUnits = massUnitsType.Kilograms;
+        }
+
+        /// <summary>
+        /// Copy constructor: copies the settings; textures belong to one drawing context, so the copy makes its own.
+        /// </summary>
+        protected Material(Material another) : this(another.Name, another.Ambient, another.Diffuse, another.Specular, another.Shininess, another.Environment)
+        {
+            Description = another.Description;
+            WireColor = another.WireColor;
+            TextureImage = another.TextureImage;
+            AlphaMapImage = another.AlphaMapImage;
+            EnvironmentMappingImage = another.EnvironmentMappingImage;
+            TextureLength = another.TextureLength;
+            TextureImageOverExposure = another.TextureImageOverExposure;
+            LinearUnits = another.LinearUnits;
+            MassUnits = another.MassUnits;
+            Density = another.Density;
+            Young = another.Young;
+            Poisson = another.Poisson;
+            YieldStrength = another.YieldStrength;
+            CoeffOfThermalExp = another.CoeffOfThermalExp;
+            ElementType = another.ElementType;
+            ElementThickness = another.ElementThickness;
         }
 
         public string Name { get; set; }

@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 
 namespace devDept.Eyeshot.Translators
 {
@@ -13,17 +15,36 @@ namespace devDept.Eyeshot.Translators
 	{
 		private Stream stream;
 		private readonly string filePath;
+		private IDisposable writer;
+
+		/// <summary>
+		/// What is written, taken from <see cref="WriteParams"/> by <see cref="Initialize"/>: the entities (only the
+		/// selected ones when <see cref="selectedOnly"/> is set, once <see cref="InitializeDoWork"/>
+		/// ran), the blocks and the layers.
+		/// </summary>
+		protected IList<Entity> entities;
+		protected BlockKeyedCollection blocks;
+		protected LayerKeyedCollection layers;
+		protected bool selectedOnly;
+
+		/// <summary>
+		/// True when the writer opened the file itself (no stream was given), so it closes what it opened.
+		/// </summary>
+		protected bool writeFileCloseStream;
 
 		protected WriteFileAsync(WriteParams writeParams, Stream stream)
 		{
 			WriteParams = writeParams;
 			this.stream = stream;
+			Initialize();
 		}
 
 		protected WriteFileAsync(WriteParams writeParams, string filePath)
 		{
 			WriteParams = writeParams;
 			this.filePath = filePath;
+			writeFileCloseStream = true;
+			Initialize();
 		}
 
 		protected WriteFileAsync(IList<Entity> entList, IEnumerable<Layer> layerList, IDictionary<string, Block> blockDict, Stream stream)
@@ -85,11 +106,91 @@ namespace devDept.Eyeshot.Translators
 		public string WritingText { get; set; }
 
 		/// <summary>
+		/// Gets or sets the chordal deviation used to tessellate the entities written as triangles.
+		/// </summary>
+		public double Deviation { get; set; } = 0.1;
+
+		/// <summary>
+		/// Gets or sets the angular tolerance, in radians, used to tessellate the entities written as triangles.
+		/// </summary>
+		public double Angle { get; set; } = Math.PI / 6;
+
+		/// <summary>
+		/// Takes what is written and the settings from <see cref="WriteParams"/>; the constructors call it.
+		/// </summary>
+		protected virtual void Initialize()
+		{
+			entities = WriteParams.Entities;
+			blocks = WriteParams.Blocks;
+			layers = WriteParams.Layers;
+			selectedOnly = WriteParams.SelectedOnly;
+		}
+
+		/// <summary>
+		/// Tells whether the entity is shown: visible itself and on a visible layer (an entity whose
+		/// layer is not in <see cref="layers"/> counts as shown). <paramref name="layer"/> is its layer, when found.
+		/// </summary>
+		protected bool IsVisible(Entity entity, out Layer layer)
+		{
+			layer = null;
+			if (!entity.Visible)
+				return false;
+
+			if (layers != null && entity.LayerName != null && layers.TryGetValue(entity.LayerName, out layer))
+				return layer.Visible;
+
+			return true;
+		}
+
+		/// <summary>
 		/// Takes the layers of the obsolete constructors.
 		/// </summary>
 		protected virtual void InitLayers(LayerKeyedCollection layerCollection)
 		{
 			WriteParams.Layers = layerCollection;
+			layers = layerCollection;
+		}
+
+		/// <summary>
+		/// Called first by a subclass's DoWork: <see cref="entities"/> becomes the list of the
+		/// entities to write, the selected ones only when <see cref="selectedOnly"/> is set.
+		/// </summary>
+		protected void InitializeDoWork()
+		{
+			entities = GetEntities();
+		}
+
+		/// <summary>
+		/// Keeps the writer the subclass writes through, so that <see cref="CloseStream"/> flushes it
+		/// (and closes it with the file it opened).
+		/// </summary>
+		protected void SetWriter(IDisposable writer)
+		{
+			this.writer = writer;
+		}
+
+		/// <summary>
+		/// The box of the entities to write, from their bounding boxes; both corners are the origin
+		/// when no entity has a box.
+		/// </summary>
+		protected void ComputeBoundingBox(out Point3D min, out Point3D max)
+		{
+			min = Point3D.MaxValue;
+			max = Point3D.MinValue;
+			bool found = false;
+			foreach (Entity e in GetEntities())
+				if (e.BoxMin != null && e.BoxMax != null)
+				{
+					Utility.UpdateMinMaxQuick(e.BoxMin, min, max);
+					Utility.UpdateMinMaxQuick(e.BoxMax, min, max);
+					found = true;
+				}
+
+			if (!found)
+			{
+				min = new Point3D();
+				max = new Point3D();
+			}
 		}
 
 		/// <summary>
@@ -98,7 +199,7 @@ namespace devDept.Eyeshot.Translators
 		/// </summary>
 		protected IList<Entity> GetEntities()
 		{
-			if (!WriteParams.SelectedOnly)
+			if (!selectedOnly)
 				return WriteParams.Entities;
 
 			List<Entity> selected = new List<Entity>();
@@ -109,16 +210,23 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
-		/// Flushes and closes the stream written, whether given or opened by the subclass.
+		/// Flushes the writer registered with <see cref="SetWriter"/> and the stream written; what the writer
+		/// opened itself (a file) is closed, a stream the caller gave stays open.
 		/// </summary>
 		protected void CloseStream()
 		{
+			if (writer is TextWriter textWriter)
+				textWriter.Flush();
+			else if (writer is BinaryWriter binaryWriter)
+				binaryWriter.Flush();
+
 			if (stream != null)
-			{
 				stream.Flush();
-				stream.Dispose();
-				stream = null;
-			}
+
+			if (writeFileCloseStream && writer != null)
+				writer.Dispose();
+
+			writer = null;
 		}
 
 		protected void UpdateProgressTo100(string text, BackgroundWorker worker)
