@@ -1447,7 +1447,7 @@ internal sealed partial class EntityExporter
     /// Puts the chord point on the circle in the direction of the text position. For example, text
     /// at (0, 7) with distance 10 gives chord (0, 10), or (0, 5) when the distance is a diameter.
     /// </summary>
-    private static void GetRadialDimPoints(RadialDim e, bool useDiameter, out Point3D chordPnt, out Point3D txtPosition)
+    private static void GetRadialDimPoints(Dimension e, bool useDiameter, out Point3D chordPnt, out Point3D txtPosition)
     {
         if (e.Vertices == null)
             e.Regen(new RegenParams(0, null));
@@ -1464,7 +1464,7 @@ internal sealed partial class EntityExporter
         // The angle is kept in [0, 2π).
         if (alpha < 0) alpha += 2 * Math.PI;
 
-        double dist = e.Distance;
+        double dist = e.Value;
         if (useDiameter) dist /= 2.0;
 
         double calculatedX = dist * Math.Cos(alpha);

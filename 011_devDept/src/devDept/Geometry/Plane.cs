@@ -135,6 +135,13 @@ namespace devDept.Geometry
 			return new Point3D(Origin.X + u * AxisX.X + v * AxisY.X, Origin.Y + u * AxisX.Y + v * AxisY.Y, Origin.Z + u * AxisX.Z + v * AxisY.Z);
 		}
 
+		/// <summary>The 3D point at the given plane coordinates, <paramref name="w"/> along the normal (AxisZ).</summary>
+		public Point3D PointAt(double u, double v, double w)
+		{
+			Point3D p = PointAt(u, v);
+			return new Point3D(p.X + w * AxisZ.X, p.Y + w * AxisZ.Y, p.Z + w * AxisZ.Z);
+		}
+
 		/// <summary>The 3D point at the given plane coordinates.</summary>
 		public Point3D PointAt(Point2D point)
 		{

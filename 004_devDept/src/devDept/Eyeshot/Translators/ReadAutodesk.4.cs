@@ -33,11 +33,11 @@ namespace devDept.Eyeshot.Translators
 			OdDbMText.AttachmentPoint ap = WriteDatabase.GetAttachmentPoint(e.horizontalMode(), e.verticalMode());
 			Text.alignmentType al = WriteDatabase.GetAlignment(ap);
 
-			Plane pl = CreateOcsPlane(OdVectorToP3D(e.normal()));
+			Plane pl = CreateOcsPlane(VectorToCoordinates(e.normal()));
 			// The rotation is applied about the OCS Z axis through the origin, leaving the plane's
 			// normal unchanged.
 			pl.Rotate(e.rotation(), pl.AxisZ, Point3D.Origin);
-			Point3D pt = new Point3D(OdPointToArray(e.position()));
+			Point3D pt = new Point3D(ToCoordinates3d(e.position()));
 
 			// Baseline-left, aligned and fit text anchor at position. Every other justification
 			// anchors at the alignment point.
@@ -48,7 +48,7 @@ namespace devDept.Eyeshot.Translators
 				case OdDbMText.AttachmentPoint.kBaseFit:
 					break;
 				default:
-					pt = new Point3D(OdPointToArray(e.alignmentPoint()));
+					pt = new Point3D(ToCoordinates3d(e.alignmentPoint()));
 					break;
 			}
 
@@ -84,9 +84,9 @@ namespace devDept.Eyeshot.Translators
 			OdDbMText.AttachmentPoint ap = WriteDatabase.GetAttachmentPoint(ad.horizontalMode(), ad.verticalMode());
 			Text.alignmentType al = WriteDatabase.GetAlignment(ap);
 
-			Plane pl = CreateOcsPlane(OdVectorToP3D(ad.normal()));
+			Plane pl = CreateOcsPlane(VectorToCoordinates(ad.normal()));
 			pl.Rotate(ad.rotation(), pl.AxisZ, Point3D.Origin);
-			double[] pt = OdPointToArray(ad.position());
+			double[] pt = ToCoordinates3d(ad.position());
 
 			switch (ap)
 			{
@@ -95,7 +95,7 @@ namespace devDept.Eyeshot.Translators
 				case OdDbMText.AttachmentPoint.kBaseFit:
 					break;
 				default:
-					pt = OdPointToArray(ad.alignmentPoint());
+					pt = ToCoordinates3d(ad.alignmentPoint());
 					break;
 			}
 
@@ -136,14 +136,14 @@ namespace devDept.Eyeshot.Translators
 
 			// A supplied dcsPlane takes priority over the entity's own OCS plane.
 			if (pl == null)
-				pl = CreateOcsPlane(OdVectorToP3D(cp.normal()));
+				pl = CreateOcsPlane(VectorToCoordinates(cp.normal()));
 
 			ICurve c = ConvertBulgedCurve(cp, entType, (int)cp.numVerts(), pl, cp.hasBulges(), blockData);
 
 			// if thickness != 0 return the extrusion.
 			if (cp.thickness() != 0 && ExtrudeByThickness)
 			{
-				Vector3D normal = new Vector3D(OdVectorToP3D(cp.normal()));
+				Vector3D normal = new Vector3D(VectorToCoordinates(cp.normal()));
 				double chordTol = GetChordTol(e);
 
 				Surface[] res = c.ExtrudeAsSurface(normal * cp.thickness());
@@ -168,7 +168,7 @@ namespace devDept.Eyeshot.Translators
 		/// </summary>
 		private Entity ConvertStraight2dPolyline(OdDb2dPolyline e, int numberOfVertex, ReadEntityData blockData)
 		{
-			Plane pl = CreateOcsPlane(OdVectorToP3D(e.normal()));
+			Plane pl = CreateOcsPlane(VectorToCoordinates(e.normal()));
 
 			int cont = 0;
 			bool hasBulges = HasBulges(e, ref cont);
@@ -189,7 +189,7 @@ namespace devDept.Eyeshot.Translators
 				{
 					cont++;
 					// Z comes from the polyline elevation, not from the vertex.
-					ptl.Add(pl.PointAt(CleanValue(x.position().x), CleanValue(x.position().y), CleanValue(e.elevation())));//important use original elevation
+					ptl.Add(pl.PointAt(ClampCoordinate(x.position().x), ClampCoordinate(x.position().y), ClampCoordinate(e.elevation())));//important use original elevation
 				}
 
 				vertexIterator.step();
@@ -242,7 +242,7 @@ namespace devDept.Eyeshot.Translators
 		{
 			OdDb2dPolyline cp = e as OdDb2dPolyline;
 
-			Plane pl = CreateOcsPlane(OdVectorToP3D(cp.normal()));
+			Plane pl = CreateOcsPlane(VectorToCoordinates(cp.normal()));
 			bool hasBulges = false;
 			int cont = 0;
 
@@ -271,7 +271,7 @@ namespace devDept.Eyeshot.Translators
 			// if thickness != 0 return the extrusion.
 			if (cp.thickness() != 0 && ExtrudeByThickness)
 			{
-				Vector3D normal = new Vector3D(OdVectorToP3D(cp.normal()));
+				Vector3D normal = new Vector3D(VectorToCoordinates(cp.normal()));
 				double chordTol = GetChordTol(e);
 
 				Surface[] res = c.ExtrudeAsSurface(normal * cp.thickness());
@@ -300,7 +300,7 @@ namespace devDept.Eyeshot.Translators
 
 			OdGeExtents3d bounds = new OdGeExtents3d();
 			e.getGeomExtents(bounds);
-			double maxLength = Point3D.Distance(OdPointToPoint3D(bounds.minPoint()), OdPointToPoint3D(bounds.maxPoint()));
+			double maxLength = Point3D.Distance(ToPoint3D(bounds.minPoint()), ToPoint3D(bounds.maxPoint()));
 
 			if (!hasBulges)
 			{
@@ -320,7 +320,7 @@ namespace devDept.Eyeshot.Translators
 						OdGePoint2d p0 = new OdGePoint2d();
 						p.getPointAt((uint)(i % numberOfVertex), p0);
 						// The polyline elevation is used as Z for every vertex.
-						ptl.Add(pl.PointAt(CleanValue(p0.x), CleanValue(p0.y), CleanValue(p.elevation())));//important use original elevation
+						ptl.Add(pl.PointAt(ClampCoordinate(p0.x), ClampCoordinate(p0.y), ClampCoordinate(p.elevation())));//important use original elevation
 					}
 
 					#endregion
@@ -346,7 +346,7 @@ namespace devDept.Eyeshot.Translators
 								// width wins over the default.
 								globWidth = x.startWidth();
 
-								ptl.Add(pl.PointAt(CleanValue(x.position().x), CleanValue(x.position().y), CleanValue(p.elevation())));//important use original elevation
+								ptl.Add(pl.PointAt(ClampCoordinate(x.position().x), ClampCoordinate(x.position().y), ClampCoordinate(p.elevation())));//important use original elevation
 							}
 						}
 						vertexIterator.step();
@@ -428,13 +428,13 @@ namespace devDept.Eyeshot.Translators
 				{
 					if (entType == 2)
 					{
-						p1 = new Point2D(OdPointToArray(points2D[i]));
-						p2 = new Point2D(OdPointToArray(points2D[(i + 1) % numberOfVertex]));
+						p1 = new Point2D(ToCoordinates3d(points2D[i]));
+						p2 = new Point2D(ToCoordinates3d(points2D[(i + 1) % numberOfVertex]));
 					}
 					else
 					{
-						p1 = new Point2D(OdPointToArray(points3D[i]));
-						p2 = new Point2D(OdPointToArray(points3D[(i + 1) % numberOfVertex]));
+						p1 = new Point2D(ToCoordinates3d(points3D[i]));
+						p2 = new Point2D(ToCoordinates3d(points3D[(i + 1) % numberOfVertex]));
 					}
 
 					if (Point2D.AreEqual(p1, p2, maxLength))
@@ -445,7 +445,7 @@ namespace devDept.Eyeshot.Translators
 					if (bulge == 0)
 					{
 						#region Line
-						Line lin = new Line(pl.PointAt(CleanValue(p1.X), CleanValue(p1.Y), CleanValue(elevation)), pl.PointAt(CleanValue(p2.X), CleanValue(p2.Y), CleanValue(elevation)));
+						Line lin = new Line(pl.PointAt(ClampCoordinate(p1.X), ClampCoordinate(p1.Y), ClampCoordinate(elevation)), pl.PointAt(ClampCoordinate(p2.X), ClampCoordinate(p2.Y), ClampCoordinate(elevation)));
 						curveList.Add(lin);
 						#endregion
 					}
@@ -485,7 +485,7 @@ namespace devDept.Eyeshot.Translators
 						// dropped without any replacement.
 						if (Math.Abs(radius) > 1e-12 && Math.Abs(totalAngle) > 1e-12)
 						{
-							Arc arc1 = new Arc(pl, pl.PointAt(CleanValue(tmpCtr.X), CleanValue(tmpCtr.Y), CleanValue(elevation)), Math.Abs(radius), param1, param1 + totalAngle);
+							Arc arc1 = new Arc(pl, pl.PointAt(ClampCoordinate(tmpCtr.X), ClampCoordinate(tmpCtr.Y), ClampCoordinate(elevation)), Math.Abs(radius), param1, param1 + totalAngle);
 							curveList.Add(arc1);
 						}
 						#endregion
@@ -524,7 +524,7 @@ namespace devDept.Eyeshot.Translators
 					if (t2 is OdDb3dPolylineVertex)
 					{
 						OdGePoint3d pos = ((OdDb3dPolylineVertex)t2).position();
-						ptl.Add(new Point3D(OdPointToArray(pos)));
+						ptl.Add(new Point3D(ToCoordinates3d(pos)));
 					}
 				}
 				vertexIterator.step();
@@ -708,7 +708,7 @@ namespace devDept.Eyeshot.Translators
 			{
 				OdGePoint3d p = new OdGePoint3d();
 				cp.getVertexAt(i, p);
-				vertices[i] = new Point3D(OdPointToArray(p));
+				vertices[i] = new Point3D(ToCoordinates3d(p));
 			}
 
 			// A triangle face stores its third vertex twice, in slots 2 and 3.
@@ -764,7 +764,7 @@ namespace devDept.Eyeshot.Translators
 					if (t2 is OdDbPolyFaceMeshVertex)
 					{
 						OdGePoint3d pos = (t2 as OdDbPolyFaceMeshVertex).position();
-						vertexList.Add(new Point3D(OdPointToArray(pos)));
+						vertexList.Add(new Point3D(ToCoordinates3d(pos)));
 					}
 					else if (t2 is OdDbFaceRecord)
 					{

@@ -332,11 +332,11 @@ namespace devDept.Eyeshot.Translators
                         cone.Assign(inSurface);
                         inverse = !cone.isOuterNormal();
 
-                        Vector3D axisOfSym = ToVector3D(cone.axisOfSymmetry());
-                        Vector3D refAxis = ToVector3D(cone.refAxis()); 
+                        Vector3D axisOfSym = VectorToVector3D(cone.axisOfSymmetry());
+                        Vector3D refAxis = VectorToVector3D(cone.refAxis()); 
                         Point3D baseCenter = ToPoint3D(cone.baseCenter());
 
-                        double tempDist = new Plane(baseCenter, refAxis, Vector3D.Cross(axisOfSym, refAxis)).DistanceTo(new Point3D(ToPointCoords(cone.apex())));
+                        double tempDist = new Plane(baseCenter, refAxis, Vector3D.Cross(axisOfSym, refAxis)).DistanceTo(new Point3D(ToCoordinates3d(cone.apex())));
                         double tempAngle = cone.halfAngle();
 
                         // The axis is flipped when the apex's signed distance from the base plane
@@ -360,7 +360,7 @@ namespace devDept.Eyeshot.Translators
                         cyl.Assign(inSurface);
                         inverse = !cyl.isOuterNormal();
 
-                        return new CylindricalSurf(ToPoint3D(cyl.origin()), ToVector3D(cyl.axisOfSymmetry()), ToVector3D(cyl.refAxis()),
+                        return new CylindricalSurf(ToPoint3D(cyl.origin()), VectorToVector3D(cyl.axisOfSymmetry()), VectorToVector3D(cyl.refAxis()),
                             cyl.radius(), surfaceIndex);
                     }
 
@@ -370,14 +370,14 @@ namespace devDept.Eyeshot.Translators
                         ecyl.Assign(inSurface);
                         inverse = !ecyl.isOuterNormal();
 
-                        Plane pln = new Plane(ToPoint3D(ecyl.origin()), ToVector3D(ecyl.majorAxis()), ToVector3D(ecyl.minorAxis()));
+                        Plane pln = new Plane(ToPoint3D(ecyl.origin()), VectorToVector3D(ecyl.majorAxis()), VectorToVector3D(ecyl.minorAxis()));
                         ecyl.getAngles(out double startAngle, out double endAngle);
                         Entities.EllipticalArc ecurve = new Entities.EllipticalArc(pln, pln.Origin, ecyl.majorRadius(),
                             ecyl.minorRadius(), startAngle, endAngle);
 
                         // The elliptic section is swept along the cylinder axis. The final 0 is
                         // passed in place of surfaceIndex.
-                        return new TabulatedSurf(ecurve, ToVector3D(ecyl.axisOfSymmetry()), 0);
+                        return new TabulatedSurf(ecurve, VectorToVector3D(ecyl.axisOfSymmetry()), 0);
                     }
                     case OdGe.EntityId.kEllipCone:
                     {
@@ -403,7 +403,7 @@ namespace devDept.Eyeshot.Translators
                         OdGePlane pln = new OdGePlane();
                         pln.Assign(inSurface);
 
-                        Plane plane = new Plane(ToPoint3D(pln.pointOnPlane()), ToVector3D(pln.normal()));
+                        Plane plane = new Plane(ToPoint3D(pln.pointOnPlane()), VectorToVector3D(pln.normal()));
 
                         return new PlanarSurf(plane.Origin, plane.AxisZ, plane.AxisX, surfaceIndex);
                     }
@@ -414,8 +414,8 @@ namespace devDept.Eyeshot.Translators
                         sphere.Assign(inSurface);
                         inverse = !sphere.isOuterNormal();
 
-                        return new SphericalSurf(ToPoint3D(sphere.center()), ToVector3D(sphere.northAxis()),
-                            ToVector3D(sphere.refAxis()), sphere.radius(), surfaceIndex);
+                        return new SphericalSurf(ToPoint3D(sphere.center()), VectorToVector3D(sphere.northAxis()),
+                            VectorToVector3D(sphere.refAxis()), sphere.radius(), surfaceIndex);
                     }
 
                     case OdGe.EntityId.kTorus:
@@ -426,8 +426,8 @@ namespace devDept.Eyeshot.Translators
 
                         // The minor radius is passed as its absolute value, so a negative minor
                         // radius still gives a valid tube.
-                        return new ToroidalSurf(ToPoint3D(tor.center()), ToVector3D(tor.axisOfSymmetry()),
-                            ToVector3D(tor.refAxis()), tor.majorRadius(), Math.Abs(tor.minorRadius()), surfaceIndex);
+                        return new ToroidalSurf(ToPoint3D(tor.center()), VectorToVector3D(tor.axisOfSymmetry()),
+                            VectorToVector3D(tor.refAxis()), tor.majorRadius(), Math.Abs(tor.minorRadius()), surfaceIndex);
                     }
                     default:
                     {
@@ -524,9 +524,9 @@ namespace devDept.Eyeshot.Translators
                     {
                         OdGeEllipCylinder ellCylinder = new OdGeEllipCylinder(); ellCylinder.Assign(srf);
 
-                        Plane plane = new Plane(new Point3D(ToPointCoords(ellCylinder.origin()))
-                            , new Vector3D(ToVectorCoords(ellCylinder.majorAxis()))
-                            , new Vector3D(ToVectorCoords(ellCylinder.minorAxis())));
+                        Plane plane = new Plane(new Point3D(ToCoordinates3d(ellCylinder.origin()))
+                            , new Vector3D(VectorToCoordinates(ellCylinder.majorAxis()))
+                            , new Vector3D(VectorToCoordinates(ellCylinder.minorAxis())));
 
                         Entities.Ellipse curve = new Entities.Ellipse(plane, Point2D.Origin, ellCylinder.majorRadius(), ellCylinder.minorRadius());
 
@@ -546,9 +546,9 @@ namespace devDept.Eyeshot.Translators
                     {
                         OdGeEllipCone ellCone = new OdGeEllipCone(); ellCone.Assign(srf);
 
-                        Plane plane = new Plane(new Point3D(ToPointCoords(ellCone.baseCenter()))
-                            , new Vector3D(ToVectorCoords(ellCone.majorAxis()))
-                            , new Vector3D(ToVectorCoords(ellCone.minorAxis())));
+                        Plane plane = new Plane(new Point3D(ToCoordinates3d(ellCone.baseCenter()))
+                            , new Vector3D(VectorToCoordinates(ellCone.majorAxis()))
+                            , new Vector3D(VectorToCoordinates(ellCone.minorAxis())));
 
                         Entities.Ellipse curve = new Entities.Ellipse(plane, Point2D.Origin, ellCone.majorRadius(), ellCone.minorRadius());
 
@@ -595,7 +595,7 @@ namespace devDept.Eyeshot.Translators
             // surface (true) gives false, so the surface is not reversed.
             inverse = !(tor.isOuterNormal() == inverse);
 
-            return new ToroidalSurf(new Point3D(ToPointCoords(tor.center())), new Vector3D(ToVectorCoords(tor.axisOfSymmetry())), new Vector3D(ToVectorCoords(tor.refAxis())), tor.majorRadius(), tor.minorRadius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
+            return new ToroidalSurf(new Point3D(ToCoordinates3d(tor.center())), new Vector3D(VectorToCoordinates(tor.axisOfSymmetry())), new Vector3D(VectorToCoordinates(tor.refAxis())), tor.majorRadius(), tor.minorRadius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
 
         private Entities.Surface[] GetConeSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
@@ -608,12 +608,12 @@ namespace devDept.Eyeshot.Translators
             // flag and the face orientation disagree.
             inverse = !(cone.isOuterNormal() == inverse);
 
-            axisOfSym = new Vector3D(ToVectorCoords(cone.axisOfSymmetry()));
-            refAxis = new Vector3D(ToVectorCoords(cone.refAxis()));
+            axisOfSym = new Vector3D(VectorToCoordinates(cone.axisOfSymmetry()));
+            refAxis = new Vector3D(VectorToCoordinates(cone.refAxis()));
 
-            Point3D baseCenter = new Point3D(ToPointCoords(cone.baseCenter()));
+            Point3D baseCenter = new Point3D(ToCoordinates3d(cone.baseCenter()));
 
-            tempDist = new Plane(baseCenter, refAxis, Vector3D.Cross(axisOfSym, refAxis)).DistanceTo(new Point3D(ToPointCoords(cone.apex())));
+            tempDist = new Plane(baseCenter, refAxis, Vector3D.Cross(axisOfSym, refAxis)).DistanceTo(new Point3D(ToCoordinates3d(cone.apex())));
             tempAngle = cone.halfAngle();
 
             // This is the same apex-side rule as in ConvertAnalyticSurface. The two places must
@@ -635,7 +635,7 @@ namespace devDept.Eyeshot.Translators
             // Reverse only when the sphere's outer-normal flag and the face orientation disagree.
             inverse = !(sph.isOuterNormal() == inverse);
 
-            return new SphericalSurf(new Point3D(ToPointCoords(sph.center())), new Vector3D(ToVectorCoords(sph.northAxis())), new Vector3D(ToVectorCoords(sph.refAxis())), Math.Abs(sph.radius()), 0).GetSurface(trimmingCurves.ToArray(), inverse);
+            return new SphericalSurf(new Point3D(ToCoordinates3d(sph.center())), new Vector3D(VectorToCoordinates(sph.northAxis())), new Vector3D(VectorToCoordinates(sph.refAxis())), Math.Abs(sph.radius()), 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
 
         private Entities.Surface[] GetPlaneSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
@@ -653,13 +653,13 @@ namespace devDept.Eyeshot.Translators
             // the outer index is already 0, the swap does nothing.
             ICurve outComposite = trimmingCurves[0]; trimmingCurves[0] = trimmingCurves[outIndex]; trimmingCurves[outIndex] = outComposite;
 
-            Vector3D v31 = new Vector3D(ToVectorCoords(rv1));
-            Vector3D v32 = new Vector3D(ToVectorCoords(rv2));
+            Vector3D v31 = new Vector3D(VectorToCoordinates(rv1));
+            Vector3D v32 = new Vector3D(VectorToCoordinates(rv2));
             Vector3D v3 = Vector3D.Cross(v31, v32);
 
             // Planes use isNormalReversed instead of an outer-normal flag. The surface is flipped
             // when the reversed-normal flag equals the face orientation.
-            return new PlanarSurf(new Point3D(ToPointCoords(rp)), v3, v31, 0).GetSurface(trimmingCurves.ToArray(), pln.isNormalReversed() == inverse);
+            return new PlanarSurf(new Point3D(ToCoordinates3d(rp)), v3, v31, 0).GetSurface(trimmingCurves.ToArray(), pln.isNormalReversed() == inverse);
         }
 
         private Entities.Surface[] GetCylinderSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
@@ -670,10 +670,10 @@ namespace devDept.Eyeshot.Translators
             // disagree.
             inverse = !(cyl.isOuterNormal() == inverse);
 
-            Vector3D axisOfSym = new Vector3D(ToVectorCoords(cyl.axisOfSymmetry()));
-            Vector3D refAxis = new Vector3D(ToVectorCoords(cyl.refAxis()));
+            Vector3D axisOfSym = new Vector3D(VectorToCoordinates(cyl.axisOfSymmetry()));
+            Vector3D refAxis = new Vector3D(VectorToCoordinates(cyl.refAxis()));
 
-            return new CylindricalSurf(new Point3D(ToPointCoords(cyl.origin())), axisOfSym, refAxis, cyl.radius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
+            return new CylindricalSurf(new Point3D(ToCoordinates3d(cyl.origin())), axisOfSym, refAxis, cyl.radius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
     }
 }

@@ -514,7 +514,7 @@ namespace devDept.Eyeshot.Translators
 		private Entity ReadPoint(Teigha.TD.OdDbEntity/*dotLiquid*/ e, ReadEntityData data)
 		{
 			var myPnt = e as Teigha.TD.OdDbPoint;
-			double[] p = TransformPoint(myPnt.position());
+			double[] p = ToCoordinates3d(myPnt.position());
 			var point = new Point(p[0], p[1], p[2]);
 
 			ApplyEntityProperties(point, myPnt, data);
@@ -524,8 +524,8 @@ namespace devDept.Eyeshot.Translators
 		private Entity ReadLine(Teigha.TD.OdDbEntity/*dotLiquid*/ e, ReadEntityData data)
 		{
 			var myLine = e as Teigha.TD.OdDbLine;
-			double[] p0 = TransformPoint(myLine.startPoint());
-			double[] p1 = TransformPoint(myLine.endPoint());
+			double[] p0 = ToCoordinates3d(myLine.startPoint());
+			double[] p1 = ToCoordinates3d(myLine.endPoint());
 			var line = new Line(p0[0], p0[1], p0[2], p1[0], p1[1], p1[2]);
 
 			double thickness = myLine.thickness();
@@ -538,7 +538,7 @@ namespace devDept.Eyeshot.Translators
 			}
 			else
 			{
-				var normal = new Vector3D(TransformVectorFrom3dTo2d(myLine.normal()));
+				var normal = new Vector3D(VectorToCoordinates(myLine.normal()));
 				Entity extrusion;
 				double scale = ComputeScale(e);
 
@@ -554,8 +554,8 @@ namespace devDept.Eyeshot.Translators
 		{
 			var x = e as Teigha.TD.OdDbXline;
 
-			double[] p = TransformPoint(x.basePoint());
-			double[] n = TransformVectorFrom3dTo2d(x.unitDir());
+			double[] p = ToCoordinates3d(x.basePoint());
+			double[] n = VectorToCoordinates(x.unitDir());
 
 			var xline = new Xline(new Point3D(p), new Vector3D(n));
 
@@ -566,7 +566,7 @@ namespace devDept.Eyeshot.Translators
 		private Entity ReadArc(Teigha.TD.OdDbEntity/*dotLiquid*/ e, ReadEntityData data)
 		{
 			var myArc = e as Teigha.TD.OdDbArc;
-			Plane p = CreateOcsPlane(TransformVectorFrom3dTo2d(myArc.normal()));
+			Plane p = CreateOcsPlane(VectorToCoordinates(myArc.normal()));
 
 			double end = myArc.endAngle();
 			// FixEndAngle is applied so that the end angle is given relative to the start angle.
@@ -578,7 +578,7 @@ namespace devDept.Eyeshot.Translators
 			// Arcs with radius 1e-12 or less are dropped and return null.
 			if (myArc.radius() > 1e-12)
 			{
-				arc = new Arc(p, new Point3D(TransformPoint(myArc.center())), myArc.radius(), myArc.startAngle(), end);
+				arc = new Arc(p, new Point3D(ToCoordinates3d(myArc.center())), myArc.radius(), myArc.startAngle(), end);
 
 				var thickness = myArc.thickness();
 				if ((thickness == 0) || !ExtrudeByThickness) // arc without thickness
@@ -605,11 +605,11 @@ namespace devDept.Eyeshot.Translators
 		{
 			var myCircle = e as Teigha.TD.OdDbCircle;
 
-			Plane plane = CreateOcsPlane(TransformVectorFrom3dTo2d(myCircle.normal()));
+			Plane plane = CreateOcsPlane(VectorToCoordinates(myCircle.normal()));
 
 			if (myCircle.radius() > 1e-12)
 			{
-				var circle = new Circle(plane, new Point3D(TransformPoint(myCircle.center())), myCircle.radius());
+				var circle = new Circle(plane, new Point3D(ToCoordinates3d(myCircle.center())), myCircle.radius());
 
 				double thickness = myCircle.thickness();
 				if ((thickness == 0) || !ExtrudeByThickness) // circle without thickness
@@ -636,10 +636,10 @@ namespace devDept.Eyeshot.Translators
 
 			var ocsAxisX = new Vector3D();
 			var ocsAxisY = new Vector3D();
-			Transformation.AutocadOCS(new Vector3D(TransformVectorFrom3dTo2d(myEllipse.normal())), out ocsAxisX, out ocsAxisY);
+			Transformation.AutocadOCS(new Vector3D(VectorToCoordinates(myEllipse.normal())), out ocsAxisX, out ocsAxisY);
 
-			Vector3D majorAxis = new Vector3D(TransformVectorFrom3dTo2d(myEllipse.majorAxis()));
-			Vector3D minorAxis = new Vector3D(TransformVectorFrom3dTo2d(myEllipse.minorAxis()));
+			Vector3D majorAxis = new Vector3D(VectorToCoordinates(myEllipse.majorAxis()));
+			Vector3D minorAxis = new Vector3D(VectorToCoordinates(myEllipse.minorAxis()));
 
 			// The plane axes come straight from the ellipse's major and minor axes. The OCS axes
 			// computed above are not used.
@@ -657,7 +657,7 @@ namespace devDept.Eyeshot.Translators
 			// An ellipse with either radius at 1e-12 or less is dropped.
 			if (majorRadius > 1e-12 && minorRadius > 1e-12)
 			{
-				var ellipseArc = new EllipticalArc(plane, new Point3D(TransformPoint(myEllipse.center())),
+				var ellipseArc = new EllipticalArc(plane, new Point3D(ToCoordinates3d(myEllipse.center())),
 												   majorRadius, minorRadius, startAngle, endAngle);
 				ApplyEntityProperties(ellipseArc, myEllipse, data);
 				return ellipseArc;
@@ -676,10 +676,10 @@ namespace devDept.Eyeshot.Translators
 			Teigha.TD.OdDbMText.AttachmentPoint attachment = WriteDatabase.GetAttachmentPoint(ot.horizontalMode(), ot.verticalMode());
 			Text.alignmentType alignment = WriteDatabase.GetAlignment(attachment);
 
-			Plane plane = CreateOcsPlane(TransformVectorFrom3dTo2d(ot.normal()));
+			Plane plane = CreateOcsPlane(VectorToCoordinates(ot.normal()));
 			plane.Rotate(ot.rotation(), plane.AxisZ, Point3D.Origin);
 
-			double[] position = TransformPoint(ot.position());
+			double[] position = ToCoordinates3d(ot.position());
 
 			// Baseline-left, aligned and fit text are placed at position(). Every other alignment
 			// is placed at alignmentPoint().
@@ -691,7 +691,7 @@ namespace devDept.Eyeshot.Translators
 					break;
 
 				default:
-					position = TransformPoint(ot.alignmentPoint());
+					position = ToCoordinates3d(ot.alignmentPoint());
 					break;
 			}
 

@@ -31,6 +31,7 @@ namespace devDept.Eyeshot.Entities
             dimLinePosition = (Point3D)another.dimLinePosition.Clone();
             ArrowheadSize = another.ArrowheadSize;
             textOverride = another.textOverride;
+            CopyStyle(another);
         }
 
         /// <summary>Start of the first extension line (the first measured point).</summary>

@@ -84,6 +84,8 @@ namespace devDept.Eyeshot.Entities
             Alignment = another.Alignment;
             StyleName = another.StyleName;
             WidthFactor = another.WidthFactor;
+            Backward = another.Backward;
+            UpsideDown = another.UpsideDown;
         }
 
         /// <summary>The text shown.</summary>

@@ -24,7 +24,19 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// Arrowhead turned 45 deg so that arrowhead and tail arrows are oblique strokes.
 		/// </summary>
-		Oblique
+		Oblique,
+		/// <summary>
+		/// No arrowhead.
+		/// </summary>
+		None,
+		/// <summary>
+		/// Closed, filled triangle.
+		/// </summary>
+		ClosedFilled,
+		/// <summary>
+		/// The arrowhead a dimension style gives when it names none: the plain arrow.
+		/// </summary>
+		Default = Arrow
 	};
 
 	/// <exclude />
