@@ -2,6 +2,7 @@ using System;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using devDept.Eyeshot.Translators;
 using Teigha.Core;
 using Teigha.TD;
 using DbWriteContext = devDept.Eyeshot.Translators.WriteDatabase.WriteContext;
@@ -58,6 +59,60 @@ internal static class EntityConversions
     internal static OdGeMatrix3d ToOdGeMatrix3d(Region e)
     {
         return ToOdGeMatrix3d(e.Plane);
+    }
+
+    internal static OdGeMatrix3d ToOdGeMatrix3d(Leader e)
+    {
+        return ToOdGeMatrix3d(e.Plane);
+    }
+
+    #endregion
+
+    #region Dimension styles
+
+    /// <summary>
+    /// The style values a dimension is drawn with: its dimension style record with the
+    /// dimension's own overrides applied. The caller disposes the record.
+    /// </summary>
+    internal static OdDbDimStyleTableRecord GetBlockTableRecordDimStyle(Dimension e, OdDbDimension dim)
+    {
+        OdDbDimStyleTableRecord style = OdDbDimStyleTableRecord.createObject();
+        dim.getDimstyleData(style);
+        return style;
+    }
+
+    /// <summary>
+    /// Writes the dimension's own style values as overrides of the written dimension: text
+    /// height and style, arrowhead size and linear scale.
+    /// </summary>
+    internal static void SetDimStyle(Dimension e, OdDbDimension dim, DbWriteContext data)
+    {
+        dim.setDimtxt(e.Height);
+        dim.setDimasz(e.ArrowheadSize);
+        dim.setDimlfac(e.LinearScale);
+
+        OdDbObjectId textStyleId;
+        if (data.TextStyles.TryGetValue(string.IsNullOrEmpty(e.StyleName) ? "Standard" : e.StyleName, out textStyleId))
+            dim.setDimtxsty(textStyleId);
+    }
+
+    /// <summary>
+    /// Sets the arrowheads of the dimension line: one block for both ends when they are the same,
+    /// separate blocks otherwise.
+    /// </summary>
+    internal static void WriteLinearDimArrowhead(OdDbDimension dim, arrowheadType left, arrowheadType right)
+    {
+        if (left == right)
+        {
+            dim.setDimsah(false);
+            dim.setDimblk(ReadAutodesk.GetArrowheadBlockId(left));
+        }
+        else
+        {
+            dim.setDimsah(true);
+            dim.setDimblk1(ReadAutodesk.GetArrowheadBlockId(left));
+            dim.setDimblk2(ReadAutodesk.GetArrowheadBlockId(right));
+        }
     }
 
     static OdGeVector3d ToOdVector3d(Vector3D v)

@@ -220,6 +220,8 @@ namespace Teigha.Core
     }
     public class OdGeCurve2d : Teigha.Core.OdGeEntity2d
     {
+        public dynamic copy(params object[] args) { throw StandIn.Missing("OdGeCurve2d.copy"); }
+
         public OdGeCurve2d(params object[] args) : base(args) { }
         public static dynamic getCPtr(params object[] args) { throw StandIn.Missing("OdGeCurve2d.getCPtr"); }
     }
@@ -563,6 +565,19 @@ namespace Teigha.PRC
 
 namespace Teigha.TD
 {
+    /// <summary>The toolkit's database module entry points (initialisation of the toolkit).</summary>
+    public static class TD_Db
+    {
+        public static dynamic odInitialize(params object[] args) { throw StandIn.Missing("TD_Db.odInitialize"); }
+        public static dynamic odUninitialize(params object[] args) { throw StandIn.Missing("TD_Db.odUninitialize"); }
+    }
+    /// <summary>The toolkit's helper entry points.</summary>
+    public static class Helpers
+    {
+        public static dynamic odUninit(params object[] args) { throw StandIn.Missing("Helpers.odUninit"); }
+    }
+    /// <summary>Direction the rows of a table run in.</summary>
+    public enum FlowDirection { kTtoB, kBtoT }
     public class PdfExportModule : Teigha.Core.OdRxModule
     {
         public PdfExportModule(params object[] args) : base(args) { }
@@ -864,6 +879,10 @@ namespace Teigha.TD
     }
     public class OdDbDatabase : Teigha.Core.OdRxObject
     {
+        public dynamic getVisualStyleDictionaryId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getVisualStyleDictionaryId"); }
+
+        public dynamic appServices(params object[] args) { throw StandIn.Missing("OdDbDatabase.appServices"); }
+
         public OdDbDatabase(params object[] args) : base(args) { }
         public dynamic setComments(params object[] args) { throw StandIn.Missing("OdDbDatabase.setComments"); }
         public dynamic purge(params object[] args) { throw StandIn.Missing("OdDbDatabase.purge"); }
@@ -922,6 +941,24 @@ namespace Teigha.TD
     }
     public class OdDbDimStyleTableRecord : Teigha.TD.OdDbSymbolTableRecord
     {
+        public dynamic dimse2(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimse2"); }
+
+        public dynamic dimse1(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimse1"); }
+
+        public dynamic dimlfac(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimlfac"); }
+
+        public dynamic dimexo(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimexo"); }
+
+        public dynamic dimexe(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimexe"); }
+
+        public dynamic dimdec(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimdec"); }
+
+        public dynamic dimblk2(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimblk2"); }
+
+        public dynamic dimblk(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimblk"); }
+
+        public dynamic dimadec(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimadec"); }
+
         public OdDbDimStyleTableRecord(params object[] args) : base(args) { }
         public static dynamic createObject(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.createObject"); }
         public dynamic dimblk1(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimblk1"); }
@@ -937,6 +974,15 @@ namespace Teigha.TD
         public dynamic isUsingDefaultTextPosition(params object[] args) { throw StandIn.Missing("OdDbDimension.isUsingDefaultTextPosition"); }
         public dynamic recomputeDimBlock(params object[] args) { throw StandIn.Missing("OdDbDimension.recomputeDimBlock"); }
         public dynamic textPosition(params object[] args) { throw StandIn.Missing("OdDbDimension.textPosition"); }
+        public dynamic getDimstyleData(params object[] args) { throw StandIn.Missing("OdDbDimension.getDimstyleData"); }
+        public dynamic setDimtxt(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimtxt"); }
+        public dynamic setDimasz(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimasz"); }
+        public dynamic setDimlfac(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimlfac"); }
+        public dynamic setDimtxsty(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimtxsty"); }
+        public dynamic setDimsah(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimsah"); }
+        public dynamic setDimblk(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimblk"); }
+        public dynamic setDimblk1(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimblk1"); }
+        public dynamic setDimblk2(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimblk2"); }
     }
     public class OdDbDynBlockReference : StandIn
     {
@@ -1536,6 +1582,10 @@ namespace Teigha.TD
     }
     public class OdDbTextStyleTable : Teigha.TD.OdDbSymbolTable
     {
+        public dynamic getAt(params object[] args) { throw StandIn.Missing("OdDbTextStyleTable.getAt"); }
+
+        public dynamic add(params object[] args) { throw StandIn.Missing("OdDbTextStyleTable.add"); }
+
         public OdDbTextStyleTable(params object[] args) : base(args) { }
         public dynamic newIterator(params object[] args) { throw StandIn.Missing("OdDbTextStyleTable.newIterator"); }
     }
@@ -1629,6 +1679,8 @@ namespace Teigha.TD
     }
     public class OdDwfImportModule : StandIn
     {
+        public dynamic create(params object[] args) { throw StandIn.Missing("OdDwfImportModule.create"); }
+
         public OdDwfImportModule(params object[] args) : base(args) { }
     }
     public class OdResBuf : StandIn

@@ -22,6 +22,14 @@ namespace devDept.Eyeshot
 			XRefName = another.XRefName;
 		}
 
+		/// <summary>Name of the external reference the style came from; empty for the drawing's own.</summary>
+		public string XRefName { get; private set; }
+
+		public void SetXrefName(string name)
+		{
+			XRefName = name;
+		}
+
 		#region Serialization
 		/// <summary>
 		/// The cross-reference name is read under the same key that GetObjectData writes, so the

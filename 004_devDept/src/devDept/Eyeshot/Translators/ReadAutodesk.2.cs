@@ -501,7 +501,7 @@ namespace devDept.Eyeshot.Translators
 			block.Description = blockTableRecord.comments();
 			block.Units = WriteDatabase.ConvertAcadUnitType(blockTableRecord.blockInsertUnits());
 			if (blockTableRecord.isAnonymous())
-				block.BlockSource = blockSourceType.Anonymous;
+				block.BlockSource = autodeskSourceType.Anonymous;
 
 			block._exportMode = blockTableRecord.xrefStatus() == Teigha.TD.XrefStatus.kXrfNotAnXref ? 
 								WriteAutodesk.blockExportType.Internal : 

@@ -517,7 +517,7 @@ namespace devDept.Eyeshot.Translators
             var imagePath = imageDef.sourceFileName();
             if (!File.Exists(imagePath))
             {
-                imagePath = Path.GetFileName(imagePath);
+                imagePath = System.IO.Path.GetFileName(imagePath);
                 if (!File.Exists(imagePath))
                     return null;
             }
@@ -725,6 +725,14 @@ namespace devDept.Eyeshot.Translators
                 ApplyEntityProperties(mesh, e, data);
                 return mesh;
             }
+        }
+
+        /// <summary>
+        /// A multiline becomes a block of its exploded geometry (its parallel lines and caps).
+        /// </summary>
+        private IList<Entities.Entity> ReadMLine(OdDbEntity e, ReadEntityData data)
+        {
+            return new List<Entities.Entity> { ExplodeToBlockReference(data, e, "MLine", e.explodeGeometry, true) };
         }
 
         private IList<Entities.Entity> ReadMInsertBlock(OdDbEntity e, ReadEntityData data)

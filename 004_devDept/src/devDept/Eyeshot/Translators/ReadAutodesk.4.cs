@@ -144,7 +144,7 @@ namespace devDept.Eyeshot.Translators
 			if (cp.thickness() != 0 && ExtrudeByThickness)
 			{
 				Vector3D normal = new Vector3D(VectorToCoordinates(cp.normal()));
-				double chordTol = GetChordTol(e);
+				double chordTol = GetEntityTolerance(e);
 
 				Surface[] res = c.ExtrudeAsSurface(normal * cp.thickness());
 
@@ -272,7 +272,7 @@ namespace devDept.Eyeshot.Translators
 			if (cp.thickness() != 0 && ExtrudeByThickness)
 			{
 				Vector3D normal = new Vector3D(VectorToCoordinates(cp.normal()));
-				double chordTol = GetChordTol(e);
+				double chordTol = GetEntityTolerance(e);
 
 				Surface[] res = c.ExtrudeAsSurface(normal * cp.thickness());
 
@@ -554,7 +554,7 @@ namespace devDept.Eyeshot.Translators
 					for (int i = 0; i < ptl.Count; i++)
 						contolPoints[i] = new Point4D(ptl[i].X, ptl[i].Y, ptl[i].Z);
 
-					Entity curve1 = new CurveEx(degree, knots, contolPoints);
+					Entity curve1 = new Curve(degree, knots, contolPoints);
 					ApplyEntityProperties(curve1, ply, blockData);
 					return curve1;
 
@@ -574,13 +574,13 @@ namespace devDept.Eyeshot.Translators
 					for (int i = 0; i < ptl.Count; i++)
 						contolPoints[i] = new Point4D(ptl[i].X, ptl[i].Y, ptl[i].Z);
 
-					Entity curve2 = new CurveEx(degree, knots, contolPoints);
+					Entity curve2 = new Curve(degree, knots, contolPoints);
 					ApplyEntityProperties(curve2, ply, blockData);
 					return curve2;
 			}
 
 			// Plain (non-spline) 3D polylines become straight segments.
-			LinearPathEx lpe = new LinearPathEx(ptl);
+			LinearPath lpe = new LinearPath(ptl);
 			ApplyEntityProperties(lpe, ply, blockData);
 			return lpe;
 		}

@@ -493,6 +493,15 @@ namespace devDept.Eyeshot.Translators
             return res;
         }
 
+        /// <summary>
+        /// The name of the arrowhead block a dimension style takes for the arrowhead; the style
+        /// resolves it to the block of the drawing. Default gives an empty name, the style's own.
+        /// </summary>
+        internal static string GetArrowheadBlockId(arrowheadType v)
+        {
+            return ArrowheadTypeName(v);
+        }
+
         static Point3D ComputeDimensionLinePoint(Plane dimplane, Point3D xLine, Point3D to, Point3D textPos)
         {
             var horizontalOnDimPlane = new Segment3D(xLine, xLine + dimplane.AxisY);

@@ -153,7 +153,7 @@ namespace devDept.Eyeshot.Translators
             {
                 OdGePoint3d gePoint = new OdGePoint3d();
                 solid.getPointAt(k, gePoint);
-                mesh.Vertices[k] = new Point3D(ly(gePoint));
+                mesh.Vertices[k] = new Point3D(ToCoordinates3d(gePoint));
             }
 
             Point3D[] distinctPoints;
@@ -161,13 +161,13 @@ namespace devDept.Eyeshot.Translators
             // go on to build a mesh.
             if (TryRemoveDuplicatePoints(mesh.Vertices, out distinctPoints) && distinctPoints.Length == 2)
             {
-                errorLog.AppendLine(String.Format("Solid has only two different vertices. Converted to line {0}.", ka(entity)));
+                errorLog.AppendLine(String.Format("Solid has only two different vertices. Converted to line {0}.", GetHandleString(entity)));
                 Line line = new Line(distinctPoints[0], distinctPoints[1]);
                 ApplyEntityProperties(line, solid, data);
                 return line;
             }
 
-            Vector3D normal = new Vector3D(lz(solid.normal()));
+            Vector3D normal = new Vector3D(VectorToCoordinates(solid.normal()));
 
             Plane plane = new Plane(mesh.Vertices[0], normal);
             int vertexCount = mesh.Vertices.Length;
@@ -239,7 +239,7 @@ namespace devDept.Eyeshot.Translators
                     if (solid.thickness() > 0.0 || !this.ExtrudeByThickness)
                     {
                         // The tessellation tolerance depends on the entity.
-                        double tolerance = jw(entity);
+                        double tolerance = GetEntityTolerance(entity);
                         Point3D[] point3DArray =
                             new Point3D[] { mesh.Vertices[0], mesh.Vertices[1], mesh.Vertices[3], mesh.Vertices[2],
                                             mesh.Vertices[0] };
@@ -668,7 +668,7 @@ namespace devDept.Eyeshot.Translators
 
                             List<ICurve> verticesLoop = new List<ICurve>();
                             // The first collected curve is assumed to exist.
-                            CollectLoopCurves(odBrFace, verticesLoop, Simplify, errorLog, ka(entity));
+                            CollectLoopCurves(odBrFace, verticesLoop, Simplify, errorLog, GetHandleString(entity));
 
                             // When the first loop is open, all trimming curves are dropped, so the
                             // face converts untrimmed.
@@ -833,7 +833,7 @@ namespace devDept.Eyeshot.Translators
                     OdGeLineSeg3d line = new OdGeLineSeg3d();
                     line.Assign(geCurve);
 
-                    return new Line(mb(line.startPoint()), mb(line.endPoint()));
+                    return new Line(ToPoint3D(line.startPoint()), ToPoint3D(line.endPoint()));
                 }
                 case OdGe.EntityId.kEllipArc3d:
                 {
@@ -843,7 +843,7 @@ namespace devDept.Eyeshot.Translators
                     OdGePlane oGePlane = new OdGePlane();
                     ellipse.getPlane(oGePlane);
 
-                    EllipticalArc elliptical = new EllipticalArc(mc(oGePlane), mb(ellipse.center()), ellipse.majorRadius(), ellipse.minorRadius(), ellipse.startAng(), ellipse.endAng());
+                    EllipticalArc elliptical = new EllipticalArc(ToPlane(oGePlane), ToPoint3D(ellipse.center()), ellipse.majorRadius(), ellipse.minorRadius(), ellipse.startAng(), ellipse.endAng());
                     ICurve cur = elliptical;
                     // A circular elliptical arc becomes an Arc only when simplify is set.
                     if (simplify && elliptical.IsCircle)
@@ -863,7 +863,7 @@ namespace devDept.Eyeshot.Translators
 
                     for (int i = 0; i < points.Length; ++i)
                     {
-                        var cp = ly(nurb.controlPointAt(i));
+                        var cp = ToCoordinates3d(nurb.controlPointAt(i));
                         var weight = isRational ? nurb.weightAt(i) : 1.0;
                         // Control points are stored multiplied by their weight, which is the
                         // homogeneous form. For example, (1,2,0) with weight 2 becomes (2,4,0,2).
@@ -895,7 +895,7 @@ namespace devDept.Eyeshot.Translators
                     if (geCurve.hasStartPoint(start) && geCurve.hasEndPoint(end))
                     {
                         ICurve subCurve;
-                        if (retCurve.SubCurve(new Point3D(ly(start)), new Point3D(ly(end)), out subCurve))
+                        if (retCurve.SubCurve(new Point3D(ToCoordinates3d(start)), new Point3D(ToCoordinates3d(end)), out subCurve))
                             retCurve = subCurve;
                     }
 

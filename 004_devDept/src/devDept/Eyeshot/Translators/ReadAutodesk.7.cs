@@ -14,7 +14,7 @@ namespace devDept.Eyeshot.Translators
     {
         private Entity ImportBrepEntity(OdDbEntity inEsg, ReadEntityData rec)
         {
-            string blockName = MapBlockName(inEsg);
+            string blockName = GetHandleString(inEsg);
 
             // The block name must match the one used for the block reference below.
             BlockEx block = new BlockEx("Autodesk_MPolygon_" + blockName);

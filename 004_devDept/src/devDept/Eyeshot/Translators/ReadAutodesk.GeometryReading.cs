@@ -54,7 +54,7 @@ namespace devDept.Eyeshot.Translators
 								{
 									var curves = new List<ICurve>();
 
-									if (CollectLoopCurves(face, curves, Simplify, errorLog, GetHandle(e)))
+									if (CollectLoopCurves(face, curves, Simplify, errorLog, GetHandleString(e)))
 									{
 										for (int i = 0; i < curves.Count; i++)
 										{
@@ -136,10 +136,10 @@ namespace devDept.Eyeshot.Translators
 					// been read.
 					List<Entity>/*dotLiquid*/ entities = ReadExplodedEntities(objects, data);
 
-					string bName = nameLabel + "$0" + GetHandle(e);
+					string bName = nameLabel + "$0" + GetHandleString(e);
 
 					var block = new BlockEx(bName);
-					block.BlockSource = blockSourceType.Exploded;
+					block.BlockSource = autodeskSourceType.Exploded;
 
 					block.Entities.AddRange(entities);
 					data.importedBlocks.Add(block);
@@ -250,7 +250,7 @@ namespace devDept.Eyeshot.Translators
 
 			// Loop coordinates are 2D in this plane; hatchPlane.PointAt lifts them into 3D.
 			hatch.getPlane(opPlane, out myPlanarity);
-			hatchPlane = ConvertGePlane(opPlane);
+			hatchPlane = ToPlane(opPlane);
 
 			// Loop for each boundary loop
 			for (int i = 0; i < hatch.numLoops(); i++)
@@ -341,7 +341,7 @@ namespace devDept.Eyeshot.Translators
 											&& Point3D.Distance(curve.StartPoint, line.StartPoint) < 1e-12
 											&& Point3D.Distance(curve.EndPoint, line.EndPoint) < 1e-12)
 										{
-											errorLog.AppendLine($@"Hatch-association {GetHandle(hatch)} -> {ge2d} failed (border element multiplied). Border is skipped.");
+											errorLog.AppendLine($@"Hatch-association {GetHandleString(hatch)} -> {ge2d} failed (border element multiplied). Border is skipped.");
 											return null; // Eliminate multiple boundaries
 										}
 									}
@@ -469,7 +469,7 @@ namespace devDept.Eyeshot.Translators
 									break;
 
 								default:
-									errorLog.AppendLine($@"Hatch-association {GetHandle(hatch)} -> {ge2d} failed (type currently not supported). Border is skipped.");
+									errorLog.AppendLine($@"Hatch-association {GetHandleString(hatch)} -> {ge2d} failed (type currently not supported). Border is skipped.");
 									return null;
 							}
 						}
@@ -540,10 +540,10 @@ namespace devDept.Eyeshot.Translators
 			{
 				var normal = new Vector3D(VectorToCoordinates(myLine.normal()));
 				Entity extrusion;
-				double scale = ComputeScale(e);
+				double scale = GetEntityTolerance(e);
 
 				// The extrusion vector is the normal times the thickness. Scale comes from
-				// ComputeScale(e).
+				// GetEntityTolerance(e).
 				extrusion = line.ExtrudeAsSurface(normal * thickness, 0, scale)[0];
 				ApplyEntityProperties(extrusion, myLine, data);
 				return extrusion;
@@ -590,7 +590,7 @@ namespace devDept.Eyeshot.Translators
 				{
 					// The scale result is discarded here, and the extrusion uses only the normal
 					// times the thickness.
-					ComputeScale(e);
+					GetEntityTolerance(e);
 
 					extrusion = arc.ExtrudeAsSurface(arc.Plane.AxisZ * thickness)[0];
 					ApplyEntityProperties(extrusion, myArc, data);
@@ -619,7 +619,7 @@ namespace devDept.Eyeshot.Translators
 				}
 				else
 				{
-					ComputeScale(e);
+					GetEntityTolerance(e);
 
 					Entity extrusion = circle.ExtrudeAsSurface(circle.Plane.AxisZ * thickness)[0];
 					ApplyEntityProperties(extrusion, myCircle, data);

@@ -284,7 +284,7 @@ namespace devDept.Eyeshot.Translators
             FillTextStyles(environment);
             FillLineTypes(environment);
             // Materials are copied only into Model environments.
-            if (environment is Design m)
+            if (environment is Environment m)
             {
                 FillMaterials(m);
             }
@@ -343,7 +343,7 @@ namespace devDept.Eyeshot.Translators
             }
         }
  
-        public void FillMaterials(Design environment)
+        public void FillMaterials(Environment environment)
         {
             CopyMissingItems(Materials, environment.Materials);
         }
@@ -513,7 +513,7 @@ namespace devDept.Eyeshot.Translators
                 {
                     //Load block if loaded due to block reference, but is not anonymous,
                     //but still don't load it if it'anonymous and the block reference was not found to avoid pollution.
-                    if (blockToAdd.BlockSource != blockSourceType.Anonymous || blocksReferenceFailedToLoad.Contains(blockToAdd.Name))
+                    if (blockToAdd.BlockSource != autodeskSourceType.Anonymous || blocksReferenceFailedToLoad.Contains(blockToAdd.Name))
                         Blocks.Add(blockToAdd);
                 }
             }

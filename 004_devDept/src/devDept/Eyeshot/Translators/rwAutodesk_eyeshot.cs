@@ -101,9 +101,9 @@ namespace devDept.Eyeshot.Translators
                 if (layer.Name != global::StringResolver.GetString(-328814139))
                 {
                     if (string.IsNullOrEmpty(layer.XRefName))
-                        layer.gy(blockName);
+                        layer.SetXrefName(blockName);
                     else
-                        layer.gy(prefix + layer.XRefName);
+                        layer.SetXrefName(prefix + layer.XRefName);
 
                     string newName = prefix + layer.Name;
                     // Add throws on duplicate layer names, so layer names must be unique under
@@ -144,9 +144,9 @@ namespace devDept.Eyeshot.Translators
                 // A block with no xref name of its own is tied to the new xref name; a nested xref
                 // keeps its own name, prefixed.
                 if (string.IsNullOrEmpty(blockEx.XRefName))
-                    blockEx.hg(blockName);
+                    blockEx.SetXrefName(blockName);
                 else
-                    blockEx.hg(prefix + blockEx.XRefName);
+                    blockEx.SetXrefName(prefix + blockEx.XRefName);
             }
 
             base.TextStyles = RebuildKeyedCollection<TextStyleKeyedCollection, TextStyle>(base.TextStyles, blockName, prefix, out nameMap);
@@ -166,7 +166,7 @@ namespace devDept.Eyeshot.Translators
 
             // Moves the renamed layers, blocks and styles into the environment. It must come after
             // every rename, or environment names would not match the entity references.
-            iu(environment);
+            PrepareScene(environment);
             base.FillLayers(environment);
             base.FillBlocks(environment);
 
@@ -237,14 +237,14 @@ namespace devDept.Eyeshot.Translators
 
                 // The check runs after the item has already been renamed and added to the result,
                 // so a failing item leaves its key changed in the source collection.
-                if (!(item is global::XRefKeyedItem))
+                if (!(item is devDept.Eyeshot.IReadWriteDataEx))
                     throw new EyeshotException(global::StringResolver.GetString(-328814168));
 
-                global::XRefKeyedItem xrefItem = (global::XRefKeyedItem)(object)item;
+                devDept.Eyeshot.IReadWriteDataEx xrefItem = (devDept.Eyeshot.IReadWriteDataEx)(object)item;
                 if (string.IsNullOrEmpty(xrefItem.XRefName))
-                    xrefItem.__n206b2627659ebb0ae03fac6d(blockName);
+                    xrefItem.SetXrefName(blockName);
                 else
-                    xrefItem.__n206b2627659ebb0ae03fac6d(string.Concat(prefix, xrefItem.XRefName));
+                    xrefItem.SetXrefName(string.Concat(prefix, xrefItem.XRefName));
             }
             return result;
         }

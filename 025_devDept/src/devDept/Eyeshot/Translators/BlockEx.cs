@@ -23,6 +23,9 @@ namespace devDept.Eyeshot.Translators
 		{
 			_exportMode = another._exportMode;
 			IsResolved = another.IsResolved;
+			XRefName = another.XRefName;
+			_xRefPath = another._xRefPath;
+			BlockSource = another.BlockSource;
 		}
 
 		internal Translators.WriteAutodesk.blockExportType _exportMode;
@@ -40,6 +43,25 @@ namespace devDept.Eyeshot.Translators
 		/// True when the external file of a referenced block was found on reading.
 		/// </summary>
 		public bool IsResolved { get; internal set; }
+
+		/// <summary>Name of the external reference the block came from; empty for the drawing's own.</summary>
+		public string XRefName { get; private set; }
+
+		public void SetXrefName(string name)
+		{
+			XRefName = name;
+		}
+
+		/// <summary>Path of the file of an external reference block, as the drawing names it.</summary>
+		internal string _xRefPath;
+
+		public string XRefPath
+		{
+			get { return _xRefPath; }
+		}
+
+		/// <summary>Whether the block was in the file, anonymous, or made by exploding an entity.</summary>
+		public autodeskSourceType BlockSource { get; set; }
 
 		#region Serialization
 
