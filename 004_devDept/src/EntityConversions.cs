@@ -66,6 +66,11 @@ internal static class EntityConversions
         return ToOdGeMatrix3d(e.Plane);
     }
 
+    internal static OdGeMatrix3d ToOdGeMatrix3d(Table e)
+    {
+        return ToOdGeMatrix3d(e.Plane);
+    }
+
     #endregion
 
     #region Dimension styles

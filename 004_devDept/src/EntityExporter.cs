@@ -1522,7 +1522,7 @@ internal sealed partial class EntityExporter
             dwgTable.setPosition(OdGePoint3d.kOrigin);
             dwgTable.transformBy(EntityConversions.ToOdGeMatrix3d(e));
 
-            dwgTable.setFlowDirection(e.Direction == Table.flowDirection.Horizontal ? FlowDirection.kTtoB : FlowDirection.kBtoT);
+            dwgTable.setFlowDirection(e.Direction == Table.flowDirection.Down ? FlowDirection.kTtoB : FlowDirection.kBtoT);
 
             int row, col;
             for (uint rows = 0; rows < e.RowsNum; rows++)
@@ -2401,7 +2401,7 @@ internal sealed partial class EntityExporter
 
             ReplaceNames(tempEntities, ref subBlockBlocks, subBlockLayers, ref subBlockTextStyles, ref subBlockLinePatterns, subRenameBlocks, subRenameLayers, subRenameTextStyles, subRenameLineTypes);
 
-            WriteAutodesk wd = new WriteAutodesk(xrefDwg, version, description, unitsFactor, exportHiddenLines, false, lineWeightUnitsType.OneHundredths, false);
+            WriteAutodesk wd = new WriteAutodesk(xrefDwg, version, description, unitsFactor, exportHiddenLines, false, lineWeightUnitsType.Default, false);
             wd.SetBlocks(blocks);
             try
             {

@@ -396,8 +396,8 @@ namespace Teigha.Core
     {
         public OdGePoint2d(params object[] args) : base(args) { }
         public static OdGePoint2d operator *(OdGePoint2d a, double b) { throw StandIn.Missing("OdGePoint2d operator *"); }
-        public dynamic x { get => Get("x"); set => Set("x", value); }
-        public dynamic y { get => Get("y"); set => Set("y", value); }
+        public double x { get => (double)(Get("x") ?? 0.0); set => Set("x", value); }
+        public double y { get => (double)(Get("y") ?? 0.0); set => Set("y", value); }
     }
     public class OdGePoint2dArray : List<OdGePoint2d>
     {
@@ -407,9 +407,9 @@ namespace Teigha.Core
     {
         public OdGePoint3d(params object[] args) : base(args) { }
         public static dynamic kOrigin { get; set; }
-        public dynamic x { get => Get("x"); set => Set("x", value); }
-        public dynamic y { get => Get("y"); set => Set("y", value); }
-        public dynamic z { get => Get("z"); set => Set("z", value); }
+        public double x { get => (double)(Get("x") ?? 0.0); set => Set("x", value); }
+        public double y { get => (double)(Get("y") ?? 0.0); set => Set("y", value); }
+        public double z { get => (double)(Get("z") ?? 0.0); set => Set("z", value); }
     }
     public class OdGePoint3dArray : List<OdGePoint3d>
     {
@@ -455,9 +455,9 @@ namespace Teigha.Core
         public OdGeVector3d(params object[] args) : base(args) { }
         public static dynamic kZAxis { get; set; }
         public dynamic length(params object[] args) { throw StandIn.Missing("OdGeVector3d.length"); }
-        public dynamic x { get => Get("x"); set => Set("x", value); }
-        public dynamic y { get => Get("y"); set => Set("y", value); }
-        public dynamic z { get => Get("z"); set => Set("z", value); }
+        public double x { get => (double)(Get("x") ?? 0.0); set => Set("x", value); }
+        public double y { get => (double)(Get("y") ?? 0.0); set => Set("y", value); }
+        public double z { get => (double)(Get("z") ?? 0.0); set => Set("z", value); }
     }
     public class OdGiMaterialColor : StandIn
     {
@@ -565,6 +565,15 @@ namespace Teigha.PRC
 
 namespace Teigha.TD
 {
+    /// <summary>
+    /// The toolkit's module loader set-up: made once before the toolkit is used, it puts the
+    /// toolkit's modules where the toolkit loads them from. The toolkit is not present, so there is
+    /// nothing to put.
+    /// </summary>
+    public class ModuleCopyHelper : StandIn
+    {
+        public ModuleCopyHelper(params object[] args) : base(args) { }
+    }
     /// <summary>The toolkit's database module entry points (initialisation of the toolkit).</summary>
     public static class TD_Db
     {
@@ -1096,6 +1105,7 @@ namespace Teigha.TD
     }
     public class OdDbHostAppServices : StandIn
     {
+        public dynamic readFile(params object[] args) { throw StandIn.Missing("OdDbHostAppServices.readFile"); }
         public OdDbHostAppServices(params object[] args) : base(args) { }
         public dynamic brepBuilder(params object[] args) { throw StandIn.Missing("OdDbHostAppServices.brepBuilder"); }
     }

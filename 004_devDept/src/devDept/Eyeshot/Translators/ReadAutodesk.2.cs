@@ -513,10 +513,10 @@ namespace devDept.Eyeshot.Translators
 				// An xref whose file name was already loaded, or any xref when
 				// SkipExternalReferences is set, returns here. Such a block is never added to
 				// importedBlocks.
-				if (loadedFileNames.Contains(Path.GetFileName(blockTableRecord.pathName())) || SkipExternalReferences)
+				if (loadedFileNames.Contains(System.IO.Path.GetFileName(blockTableRecord.pathName())) || SkipExternalReferences)
 					return;
 
-				loadedFileNames.Add(Path.GetFileName(blockTableRecord.pathName()));
+				loadedFileNames.Add(System.IO.Path.GetFileName(blockTableRecord.pathName()));
 
 				Teigha.TD.OdDbObjectIdArray blockIds = new Teigha.TD.OdDbObjectIdArray();
 				blockIds.Add(blockTableRecord.objectId());
@@ -528,7 +528,7 @@ namespace devDept.Eyeshot.Translators
 
 				if (blockTableRecord.xrefStatus() != Teigha.TD.XrefStatus.kXrfResolved && SearchFolders != null)
 				{
-					string filename = Path.GetFileName(blockTableRecord.pathName());
+					string filename = System.IO.Path.GetFileName(blockTableRecord.pathName());
 					// Folders are tried in order and the first one that resolves wins. If none
 					// resolves, pathName is left pointing at the last folder tried.
 					for (int i = 0; i < SearchFolders.Count; i++)

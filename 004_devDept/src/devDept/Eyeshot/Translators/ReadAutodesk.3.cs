@@ -18,11 +18,11 @@ namespace devDept.Eyeshot.Translators
 {
     public partial class ReadAutodesk : ReadFileAsyncWithDrawings
     {
-        protected virtual IEnumerable<Entities.Entity> ReadEntity(OdDbEntity acadEnt, ReadEntityData data)
+        protected virtual IEnumerable<devDept.Eyeshot.Entities.Entity> ReadEntity(OdDbEntity acadEnt, ReadEntityData data)
         {
-            Entities.Entity entityToAdd;
-            List<Entities.Entity> explodedEntities = new List<Entities.Entity>();
-            List<Entities.Entity> explodedEntitiesSurface = null;
+            devDept.Eyeshot.Entities.Entity entityToAdd;
+            List<devDept.Eyeshot.Entities.Entity> explodedEntities = new List<devDept.Eyeshot.Entities.Entity>();
+            List<devDept.Eyeshot.Entities.Entity> explodedEntitiesSurface = null;
 
             entityToAdd = null;
 
@@ -174,7 +174,7 @@ namespace devDept.Eyeshot.Translators
                 }
                 else if (acadEnt is OdDbHatch)
                 {
-                    if (data.hatchImportMode != HatchImportMode.None)
+                    if (data.hatchImportMode != hatchImportType.Skip)
                         explodedEntitiesSurface = ReadHatch(acadEnt, data);
                 }
                 else if (acadEnt is OdDbProxyEntity)
@@ -251,7 +251,7 @@ namespace devDept.Eyeshot.Translators
             return explodedEntities;
         }
 
-        private Entities.Entity CreateOle2Frame(OdDbEntity e, ReadEntityData data)
+        private devDept.Eyeshot.Entities.Entity CreateOle2Frame(OdDbEntity e, ReadEntityData data)
         {
             OdDbOle2Frame ole = e as OdDbOle2Frame;
 
@@ -261,10 +261,10 @@ namespace devDept.Eyeshot.Translators
             Plane plane = Plane.XY;
             plane.Origin = new Point3D(ToCoordinates3d(r.lowLeft));
 
-            return new Ole2Frame(plane, ole.wcsWidth(), ole.wcsHeight());
+            return new devDept.Eyeshot.Entities.Ole2Frame(plane, ole.wcsWidth(), ole.wcsHeight());
         }
 
-        private Entities.Entity CreateTable(OdDbEntity e, ReadEntityData data)
+        private devDept.Eyeshot.Entities.Entity CreateTable(OdDbEntity e, ReadEntityData data)
         {
             OdDbTable table = (OdDbTable)e;
 
@@ -276,9 +276,9 @@ namespace devDept.Eyeshot.Translators
             Point3D tmpOrigin = new Point3D(ToCoordinates3d(((OdDbBlockReference)table).position()));
             pl.Origin = tmpOrigin;
 
-            Entities.Table.flowDirection columnFlow = table.flowDirection() == FlowDirection.kBtoT
-                ? Entities.Table.flowDirection.Up
-                : Entities.Table.flowDirection.Down;
+            devDept.Eyeshot.Entities.Table.flowDirection columnFlow = table.flowDirection() == FlowDirection.kBtoT
+                ? devDept.Eyeshot.Entities.Table.flowDirection.Up
+                : devDept.Eyeshot.Entities.Table.flowDirection.Down;
 
             int rows = (int)table.numRows();
             int cols = (int)table.numColumns();
@@ -294,7 +294,7 @@ namespace devDept.Eyeshot.Translators
             {
                 colWidths[col] = table.columnWidth(col);
             }
-            Entities.Table item = new Entities.Table(pl, rows, cols, rowHeights, colWidths, table.height(), columnFlow);
+            devDept.Eyeshot.Entities.Table item = new devDept.Eyeshot.Entities.Table(pl, rows, cols, rowHeights, colWidths, table.height(), columnFlow);
 
             item.HorzCellMargin = (table.horzCellMargin());
             item.VertCellMargin = (table.vertCellMargin());
@@ -343,7 +343,7 @@ namespace devDept.Eyeshot.Translators
             return e.handle().ToString();
         }
 
-        private void ReadExtrudedSurface(OdDbEntity e, ReadEntityData data, ref List<Entities.Entity> explodedEntitiesSurface, ref Entities.Entity entityToAdd)
+        private void ReadExtrudedSurface(OdDbEntity e, ReadEntityData data, ref List<devDept.Eyeshot.Entities.Entity> explodedEntitiesSurface, ref devDept.Eyeshot.Entities.Entity entityToAdd)
         {
             var extrudedSurface = (OdDbExtrudedSurface)e;
 
@@ -366,20 +366,20 @@ namespace devDept.Eyeshot.Translators
             {
                 OdDbSweepOptions sOptions = new OdDbSweepOptions();
                 extrudedSurface.getSweepOptions(sOptions);
-                explodedEntitiesSurface = new List<Entities.Entity>(sweepEntity.ExtrudeAsSurface(direction, sOptions.draftAngle(), size));
+                explodedEntitiesSurface = new List<devDept.Eyeshot.Entities.Entity>(devDept.Eyeshot.Entities.CurveExtrusion.ExtrudeAsSurface(sweepEntity, direction, (double)sOptions.draftAngle(), size));
             }
             else
             {
-                entityToAdd = sweepEntity.ExtrudeAsMesh(direction, size, Entities.Mesh.natureType.Smooth);
+                entityToAdd = devDept.Eyeshot.Entities.CurveExtrusion.ExtrudeAsMesh(sweepEntity, direction, size, devDept.Eyeshot.Entities.Mesh.natureType.Smooth);
             }
         }
 
-        private List<Entities.Entity> ReadViewport(OdDbEntity e, ReadEntityData data)
+        private List<devDept.Eyeshot.Entities.Entity> ReadViewport(OdDbEntity e, ReadEntityData data)
         {
             //Skip if it's viewport 1 (main view).
             if (data.overallVportId.Equals(e.objectId())) return null;
 
-            List<Entities.Entity> explodedEntitiesSurface = new List<Entities.Entity>();
+            List<devDept.Eyeshot.Entities.Entity> explodedEntitiesSurface = new List<devDept.Eyeshot.Entities.Entity>();
 
             var viewport = (OdDbViewport)e;
 
@@ -457,7 +457,7 @@ namespace devDept.Eyeshot.Translators
             return explodedEntitiesSurface;
         }
 
-        private Entities.Entity ReadMultilineText(OdDbEntity e, ReadEntityData data)
+        private devDept.Eyeshot.Entities.Entity ReadMultilineText(OdDbEntity e, ReadEntityData data)
         {
             OdDbMText acadMtext = (OdDbMText)e;
 
@@ -472,7 +472,7 @@ namespace devDept.Eyeshot.Translators
 
             double[] origin = ToCoordinates3d(acadMtext.location());
             double lineSpaceDistance = acadMtext.lineSpacingFactor() * textHeight * 5.0 / 3.0;
-            Entities.Text.alignmentType alignment = WriteDatabase.GetAlignment(acadMtext.attachment());
+            devDept.Eyeshot.Entities.Text.alignmentType alignment = WriteDatabase.GetAlignment(acadMtext.attachment());
             var rot = acadMtext.rotation();
             Point3D position = new Point3D(origin);
 
@@ -485,7 +485,7 @@ namespace devDept.Eyeshot.Translators
             var style = OdDbTextStyleTableRecord.cast(acadMtext.textStyle().openObject(OpenMode.kForRead, false)).getName();
 
 
-            Entities.MultilineText item = new Entities.MultilineText(pl, position, CleanTextFormatting(substrings[0]), acadMtext.width(), textHeight, lineSpaceDistance, alignment, style != "Standard" ? style : string.Empty);
+            devDept.Eyeshot.Entities.MultilineText item = new devDept.Eyeshot.Entities.MultilineText(pl, position, CleanTextFormatting(substrings[0]), acadMtext.width(), textHeight, lineSpaceDistance, alignment, style != "Standard" ? style : string.Empty);
             item.RectHeight = acadMtext.height();
             item.Contents = acadMtext.contents();
             if (widthFactors != null) item.WidthFactors = widthFactors;
@@ -494,10 +494,10 @@ namespace devDept.Eyeshot.Translators
             return item.TextString.Trim().Length > 0 ? item : null;
         }
 
-        private Entities.Entity ReadRasterImage(OdDbEntity e, ReadEntityData data, StringBuilder errorLog)
+        private devDept.Eyeshot.Entities.Entity ReadRasterImage(OdDbEntity e, ReadEntityData data, StringBuilder errorLog)
         {
             OdDbRasterImage asRaster = e as OdDbRasterImage;
-            Entities.Picture raster;
+            devDept.Eyeshot.Entities.Picture raster;
             System.Drawing.Image img = null;
 
             OdDbObjectId imageDefId = asRaster.imageDefId();
@@ -530,8 +530,8 @@ namespace devDept.Eyeshot.Translators
 
             asRaster.getOrientation(position, normal, rotation);
 
-            raster = new Entities.Picture(new Plane(new Point3D(ToCoordinates3d(position)), new Vector3D(VectorToCoordinates(normal)), new Vector3D(VectorToCoordinates(rotation))), normal.length(), rotation.length(), img, false);
-            raster.Lighted = false;
+            raster = new devDept.Eyeshot.Entities.Picture(new Plane(new Point3D(ToCoordinates3d(position)), new Vector3D(VectorToCoordinates(normal)), new Vector3D(VectorToCoordinates(rotation))), normal.length(), rotation.length(), img, false);
+            raster.Lighting = false;
             ApplyEntityProperties(raster, asRaster, data);
             if (HasTransparentPixels((System.Drawing.Bitmap)img))
                 raster.Color = System.Drawing.Color.FromArgb(254, raster.Color);
@@ -553,11 +553,11 @@ namespace devDept.Eyeshot.Translators
             return false;
         }
 
-        private static IEnumerable<Entities.Entity> AppendBlockEntities(OdDbEntity e, List<Entities.Entity> explodedEntities, IList<Entities.Entity> readExplodedEnts)
+        private static IEnumerable<devDept.Eyeshot.Entities.Entity> AppendBlockEntities(OdDbEntity e, List<devDept.Eyeshot.Entities.Entity> explodedEntities, IList<devDept.Eyeshot.Entities.Entity> readExplodedEnts)
         {
             if (readExplodedEnts != null && readExplodedEnts.Count > 0)
             {
-                foreach (Entities.Entity item in readExplodedEnts)
+                foreach (devDept.Eyeshot.Entities.Entity item in readExplodedEnts)
                 {
                     item.EntityData = GetHandleString(e);
                 }
@@ -568,7 +568,7 @@ namespace devDept.Eyeshot.Translators
             return explodedEntities;
         }
 
-        private Entities.Entity ReadSubDMesh(OdDbEntity e, ReadEntityData data)
+        private devDept.Eyeshot.Entities.Entity ReadSubDMesh(OdDbEntity e, ReadEntityData data)
         {
             OdDbSubDMesh subD = (OdDbSubDMesh)e;
             
@@ -660,7 +660,7 @@ namespace devDept.Eyeshot.Translators
                     }
                 }
 
-                Entities.Mesh msh = new Entities.Mesh(points, indexTriangleList);
+                devDept.Eyeshot.Entities.Mesh msh = new devDept.Eyeshot.Entities.Mesh(points, indexTriangleList);
                 #endregion
 
                 #region Texture
@@ -720,7 +720,7 @@ namespace devDept.Eyeshot.Translators
                     }
                 }
 
-                var mesh = new Entities.Mesh(points, indexTriangleList);
+                var mesh = new devDept.Eyeshot.Entities.Mesh(points, indexTriangleList);
                 #endregion
                 ApplyEntityProperties(mesh, e, data);
                 return mesh;
@@ -730,19 +730,19 @@ namespace devDept.Eyeshot.Translators
         /// <summary>
         /// A multiline becomes a block of its exploded geometry (its parallel lines and caps).
         /// </summary>
-        private IList<Entities.Entity> ReadMLine(OdDbEntity e, ReadEntityData data)
+        private IList<devDept.Eyeshot.Entities.Entity> ReadMLine(OdDbEntity e, ReadEntityData data)
         {
-            return new List<Entities.Entity> { ExplodeToBlockReference(data, e, "MLine", e.explodeGeometry, true) };
+            return new List<devDept.Eyeshot.Entities.Entity> { ExplodeToBlockReference(data, e, "MLine", e.explodeGeometry, true) };
         }
 
-        private IList<Entities.Entity> ReadMInsertBlock(OdDbEntity e, ReadEntityData data)
+        private IList<devDept.Eyeshot.Entities.Entity> ReadMInsertBlock(OdDbEntity e, ReadEntityData data)
         {
             OdDbMInsertBlock asMInsert = (OdDbMInsertBlock)e;
-            IList<Entities.Entity> lst = new List<Entities.Entity>(asMInsert.rows() * asMInsert.columns());
+            IList<devDept.Eyeshot.Entities.Entity> lst = new List<devDept.Eyeshot.Entities.Entity>(asMInsert.rows() * asMInsert.columns());
             
             Plane pl = CreateOcsPlane(VectorToCoordinates(asMInsert.normal()));
 
-            Entities.Entity toCopy = ConvertBlockReference(e, data);
+            devDept.Eyeshot.Entities.Entity toCopy = ConvertBlockReference(e, data);
             
             Vector3D colSpacing = new Vector3D(((Point2D)(pl.AxisX * asMInsert.columnSpacing())).ToArray());
             Vector3D rowSpacing = new Vector3D(((Point2D)(pl.AxisY * asMInsert.rowSpacing())).ToArray());
@@ -751,7 +751,7 @@ namespace devDept.Eyeshot.Translators
             {
                 for (int c = 0; c < asMInsert.columns(); c++)
                 {
-                    Entities.Entity newModelItem = (Entities.Entity)toCopy.Clone();
+                    devDept.Eyeshot.Entities.Entity newModelItem = (devDept.Eyeshot.Entities.Entity)toCopy.Clone();
                     Vector3D position = new Vector3D(((Point2D)(rowSpacing * r + colSpacing * c)).ToArray());
                     newModelItem.Translate(position);
                     lst.Add(newModelItem);

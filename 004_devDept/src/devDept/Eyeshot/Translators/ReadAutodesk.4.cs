@@ -146,7 +146,7 @@ namespace devDept.Eyeshot.Translators
 				Vector3D normal = new Vector3D(VectorToCoordinates(cp.normal()));
 				double chordTol = GetEntityTolerance(e);
 
-				Surface[] res = c.ExtrudeAsSurface(normal * cp.thickness());
+				Surface[] res = c.ExtrudeAsSurface(normal * (double)cp.thickness());
 
 				Entity tmp;
 				// A single surface is kept as is. Any other result count falls back to a smooth
@@ -154,7 +154,7 @@ namespace devDept.Eyeshot.Translators
 				if (res.Length == 1)
 					tmp = res[0];
 				else
-					tmp = c.ExtrudeAsMesh(normal * cp.thickness(), chordTol, Eyeshot.Entities.Mesh.natureType.Smooth);
+					tmp = c.ExtrudeAsMesh(normal * (double)cp.thickness(), chordTol, Eyeshot.Entities.Mesh.natureType.Smooth);
 
 				ApplyEntityProperties(tmp, cp, blockData);
 				return tmp;
@@ -274,13 +274,13 @@ namespace devDept.Eyeshot.Translators
 				Vector3D normal = new Vector3D(VectorToCoordinates(cp.normal()));
 				double chordTol = GetEntityTolerance(e);
 
-				Surface[] res = c.ExtrudeAsSurface(normal * cp.thickness());
+				Surface[] res = c.ExtrudeAsSurface(normal * (double)cp.thickness());
 
 				Entity tmp;
 				if (res.Length == 1)
 					tmp = res[0];
 				else
-					tmp = c.ExtrudeAsMesh(normal * cp.thickness(), chordTol, Eyeshot.Entities.Mesh.natureType.Smooth);
+					tmp = c.ExtrudeAsMesh(normal * (double)cp.thickness(), chordTol, Eyeshot.Entities.Mesh.natureType.Smooth);
 
 				ApplyEntityProperties(tmp, cp, blockData);
 				return tmp;
@@ -547,7 +547,7 @@ namespace devDept.Eyeshot.Translators
 					else
 						degree = 2;
 
-					double[] knots = Entities.NurbsBase.UniformKnotVector(degree, numOfVertices);
+					double[] knots = devDept.Eyeshot.Entities.NurbsBase.UniformKnotVector(degree, numOfVertices);
 
 					Point4D[] contolPoints = new Point4D[numOfVertices];
 
@@ -567,7 +567,7 @@ namespace devDept.Eyeshot.Translators
 					else
 						degree = 3;
 
-					knots = Entities.NurbsBase.UniformKnotVector(degree, numOfVertices);
+					knots = devDept.Eyeshot.Entities.NurbsBase.UniformKnotVector(degree, numOfVertices);
 
 					contolPoints = new Point4D[numOfVertices];
 

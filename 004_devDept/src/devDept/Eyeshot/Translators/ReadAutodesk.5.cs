@@ -13,14 +13,14 @@ namespace devDept.Eyeshot.Translators
     /// </summary>
     public partial class ReadAutodesk : ReadFileAsyncWithDrawings
     {
-        Entities.Entity ConvertPolygonMesh(OdDbEntity e, ReadEntityData context)
+        devDept.Eyeshot.Entities.Entity ConvertPolygonMesh(OdDbEntity e, ReadEntityData context)
         {
             var polyMesh = e as OdDbPolygonMesh;
 
             var m = polyMesh.mSize();
             var n = polyMesh.nSize();
 
-            var resMesh = new Entities.Mesh();
+            var resMesh = new devDept.Eyeshot.Entities.Mesh();
 
             var rM = m;
             var rN = n;
@@ -72,7 +72,7 @@ namespace devDept.Eyeshot.Translators
             return resMesh;
         }
 
-        Entities.Entity ConvertBlockReference(OdDbEntity e, ReadEntityData context)
+        devDept.Eyeshot.Entities.Entity ConvertBlockReference(OdDbEntity e, ReadEntityData context)
         {
             var bRef = e as OdDbBlockReference;
 
@@ -707,7 +707,7 @@ namespace devDept.Eyeshot.Translators
             return res;
         }
 
-        internal void ApplyEntityProperties(Entities.Entity e, OdDbEntity attDef, ReadEntityData context)
+        internal void ApplyEntityProperties(devDept.Eyeshot.Entities.Entity e, OdDbEntity attDef, ReadEntityData context)
         {
             // The source entity is wrapped so that the shared property-copy overload can be used.
             var asAtt = new EntityProperties(attDef);

@@ -30,7 +30,7 @@ namespace devDept.Eyeshot.Translators
             }
             else if (properties.GetLineWeight() == OdDb.LineWeight.kLnWtByBlock)
             {
-                entity.LineWeightMethod = colorMethodType.byBlock;
+                entity.LineWeightMethod = colorMethodType.byParent;
             }
             else
             {
@@ -42,7 +42,7 @@ namespace devDept.Eyeshot.Translators
 
             if (properties.GetColor().isByBlock())
             {
-                entity.ColorMethod = colorMethodType.byBlock;
+                entity.ColorMethod = colorMethodType.byParent;
             }
             else if (properties.GetColor().isByLayer())
             {
@@ -62,7 +62,7 @@ namespace devDept.Eyeshot.Translators
             string linetype = properties.GetLinetype().ToUpper();
             if (linetype == StringResolver.GetString(-328815449))
             {
-                entity.LineTypeMethod = colorMethodType.byBlock;
+                entity.LineTypeMethod = colorMethodType.byParent;
             }
             else if (linetype == StringResolver.GetString(-328815447))
             {
@@ -243,8 +243,8 @@ namespace devDept.Eyeshot.Translators
                         Point3D[] point3DArray =
                             new Point3D[] { mesh.Vertices[0], mesh.Vertices[1], mesh.Vertices[3], mesh.Vertices[2],
                                             mesh.Vertices[0] };
-                        Entities.Region region = new Entities.Region(new LinearPath(point3DArray), plane);
-                        mesh = region.ExtrudeAsMesh(solid.thickness(), tolerance, Mesh.natureType.ColorPlain);
+                        devDept.Eyeshot.Entities.Region region = new devDept.Eyeshot.Entities.Region(new LinearPath(point3DArray), plane);
+                        mesh = region.ExtrudeAsMesh((double)solid.thickness(), tolerance, Mesh.natureType.ColorPlain);
                     }
                     else
                     {

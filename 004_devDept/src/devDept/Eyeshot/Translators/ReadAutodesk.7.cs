@@ -436,7 +436,7 @@ namespace devDept.Eyeshot.Translators
                 }
         }
         
-        private Entities.Surface[] ToNurbsSurfaces(OdGeNurbSurface nurb, List<ICurve> trimmingCurves)
+        private devDept.Eyeshot.Entities.Surface[] ToNurbsSurfaces(OdGeNurbSurface nurb, List<ICurve> trimmingCurves)
         {
             return ToNurbsSurf(nurb).GetSurface(trimmingCurves.ToArray(), false);
         }
@@ -489,7 +489,7 @@ namespace devDept.Eyeshot.Translators
             return new NurbsSurf(uDeg, uv, vDeg, vv, pCntrPnts, 0);
         }
 
-        private Entities.Surface[] GetFaceSurfaces(OdBrFace inFace, List<ICurve> trimmingCurves)
+        private devDept.Eyeshot.Entities.Surface[] GetFaceSurfaces(OdBrFace inFace, List<ICurve> trimmingCurves)
         {
             OdGeExternalBoundedSurface exS = new OdGeExternalBoundedSurface(); exS.Assign(inFace.getSurface());
             OdGeSurface srf = exS.getBaseSurfaceEx();
@@ -536,7 +536,7 @@ namespace devDept.Eyeshot.Translators
                         // height interval's length and is then shifted up to the interval's lower
                         // bound. For an interval of [2, 7], the result is an extrusion of 5
                         // starting at 2.
-                        Entities.Surface[] array = curve.ExtrudeAsSurface(plane.AxisZ * heigth.length());
+                        devDept.Eyeshot.Entities.Surface[] array = curve.ExtrudeAsSurface(plane.AxisZ * (double)heigth.length());
                         foreach (var item in array)
                             item.Translate(plane.AxisZ * heigth.lowerBound());
 
@@ -562,10 +562,10 @@ namespace devDept.Eyeshot.Translators
                         // Each is moved to its bound, and the ruled surface joins them.
                         Curve curve2 = (Curve) curve.Offset(cons, plane.AxisZ);
 
-                        ((Entities.Entity) curve).Translate(plane.AxisZ * heigth.lowerBound());
-                        ((Entities.Entity)curve2).Translate(plane.AxisZ * heigth.upperBound());
+                        ((devDept.Eyeshot.Entities.Entity) curve).Translate(plane.AxisZ * heigth.lowerBound());
+                        ((devDept.Eyeshot.Entities.Entity)curve2).Translate(plane.AxisZ * heigth.upperBound());
 
-                        return new Entities.Surface[] { Entities.Surface.Ruled(curve, curve2) };
+                        return new devDept.Eyeshot.Entities.Surface[] { devDept.Eyeshot.Entities.Surface.Ruled(curve, curve2) };
                     }
                 case OdGe.EntityId.kNurbSurface:
                     {
@@ -585,7 +585,7 @@ namespace devDept.Eyeshot.Translators
             }
         }
 
-        private Entities.Surface[] GetTorusSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetTorusSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             OdGeTorus tor = new OdGeTorus();
             tor.Assign(surface);
@@ -598,7 +598,7 @@ namespace devDept.Eyeshot.Translators
             return new ToroidalSurf(new Point3D(ToCoordinates3d(tor.center())), new Vector3D(VectorToCoordinates(tor.axisOfSymmetry())), new Vector3D(VectorToCoordinates(tor.refAxis())), tor.majorRadius(), tor.minorRadius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
 
-        private Entities.Surface[] GetConeSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetConeSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             Vector3D axisOfSym, refAxis; double tempDist, tempAngle;
             OdGeCone cone = new OdGeCone();
@@ -627,7 +627,7 @@ namespace devDept.Eyeshot.Translators
             return new ConicalSurf(baseCenter, axisOfSym, refAxis, cone.baseRadius(), tempAngle, 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
 
-        private Entities.Surface[] GetSphereSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetSphereSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             OdGeSphere sph = new OdGeSphere();
             sph.Assign(surface);
@@ -638,7 +638,7 @@ namespace devDept.Eyeshot.Translators
             return new SphericalSurf(new Point3D(ToCoordinates3d(sph.center())), new Vector3D(VectorToCoordinates(sph.northAxis())), new Vector3D(VectorToCoordinates(sph.refAxis())), Math.Abs(sph.radius()), 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
 
-        private Entities.Surface[] GetPlaneSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetPlaneSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             OdGePlane pln = new OdGePlane(); pln.Assign(surface);
 
@@ -662,7 +662,7 @@ namespace devDept.Eyeshot.Translators
             return new PlanarSurf(new Point3D(ToCoordinates3d(rp)), v3, v31, 0).GetSurface(trimmingCurves.ToArray(), pln.isNormalReversed() == inverse);
         }
 
-        private Entities.Surface[] GetCylinderSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetCylinderSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             OdGeCylinder cyl = new OdGeCylinder(); cyl.Assign(surface);
 

@@ -580,7 +580,7 @@ namespace devDept.Eyeshot.Translators
 			{
 				arc = new Arc(p, new Point3D(ToCoordinates3d(myArc.center())), myArc.radius(), myArc.startAngle(), end);
 
-				var thickness = myArc.thickness();
+				double thickness = myArc.thickness();
 				if ((thickness == 0) || !ExtrudeByThickness) // arc without thickness
 				{
 					ApplyEntityProperties(arc, myArc, data);

@@ -138,7 +138,7 @@ namespace devDept.Eyeshot.Translators
         {
             get { return HatchImportMode == hatchImportType.Skip; }
             // false maps to NotTransparent, so reading the property back gives true only for Skip.
-            set { HatchImportMode = value ? hatchImportType.Skip : hatchImportType.NotTransparent; }
+            set { HatchImportMode = value ? hatchImportType.Skip : hatchImportType.ByPatternName; }
         }
 
         /// <summary>
@@ -365,6 +365,34 @@ namespace devDept.Eyeshot.Translators
 				Directory.SetCurrentDirectory(currentPath);
 			}
 		}
+
+        /// <summary>
+        /// Opens the drawing of <paramref name="stream"/> in the toolkit (through a temporary copy,
+        /// as the toolkit reads files) and reads its content with <see cref="LoadDatabase"/>.
+        /// </summary>
+        private void ReadFile(Stream stream, out Entity[] entities, out linearUnitsType fileUnits, out BlockReference[] failedToLoad, out Point3D min, out Point3D max, BackgroundWorker worker, DoWorkEventArgs e)
+        {
+            InitializeServices();
+            min = null;
+            max = null;
+            string tempFile = System.IO.Path.GetTempFileName();
+            try
+            {
+                using (FileStream copy = File.Create(tempFile))
+                    stream.CopyTo(copy);
+
+                ExHostAppServices hostApp = new ExHostAppServices();
+                using (OdDbDatabase db = hostApp.readFile(tempFile, true, false, FileShareMode.kShareDenyNo, Password ?? string.Empty))
+                {
+                    fileUnits = WriteDatabase.ConvertAcadUnitType(db.getINSUNITS());
+                    LoadDatabase(out entities, out failedToLoad, ref min, ref max, worker, e, db);
+                }
+            }
+            finally
+            {
+                File.Delete(tempFile);
+            }
+        }
 
         protected virtual bool buildDefaultDrawing
         {

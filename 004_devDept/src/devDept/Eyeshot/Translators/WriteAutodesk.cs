@@ -80,7 +80,7 @@ namespace devDept.Eyeshot.Translators
 			if (((WriteDatabaseParams)WriteParams).Purge)
 				db.purge();
 
-			SaveType saveType = FileName != null && string.Equals(Path.GetExtension(FileName), ".dxf", StringComparison.OrdinalIgnoreCase) ? SaveType.kDxf : SaveType.kDwg;
+			SaveType saveType = FileName != null && string.Equals(System.IO.Path.GetExtension(FileName), ".dxf", StringComparison.OrdinalIgnoreCase) ? SaveType.kDxf : SaveType.kDwg;
 
 			if (Stream != null)
 			{

@@ -442,7 +442,7 @@ namespace devDept.Eyeshot.Translators
 				Model = model;
 				Blocks = blocks ?? new BlockKeyedCollection();
 				Units = model.Units;
-				TempDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+				TempDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Path.GetRandomFileName());
 			}
 
 			/// <summary>The record the entities are appended to: model space or the block being written.</summary>

@@ -73,7 +73,7 @@ namespace devDept.Eyeshot.Translators
 		/// Defaults to Inch. Under the unit summary below, a stored weight of 25 in Inch units
 		/// means 0.25 inch.
 		/// </summary>
-		private lineWeightUnitsType lineWeightUnits = lineWeightUnitsType.Inch;
+		private lineWeightUnitsType lineWeightUnits = lineWeightUnitsType.Inches;
 		/// <summary>
 		/// MilliInches is 0.0254 mm  Inch is 0.01 Inch
 		/// </summary>
