@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using devDept.Eyeshot;
+using devDept.Eyeshot.Entities;
+using devDept.Eyeshot.Translators;
+using devDept.Geometry;
+using Xunit;
+
+namespace Library.Tests
+{
+	public class TranslatorTests : IDisposable
+	{
+		readonly string folder = Path.Combine(Path.GetTempPath(), "translators-" + Guid.NewGuid().ToString("N"));
+
+		public TranslatorTests()
+		{
+			Directory.CreateDirectory(folder);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(folder, true);
+		}
+
+		string WriteText(string name, string text)
+		{
+			string path = Path.Combine(folder, name);
+			File.WriteAllText(path, text, Encoding.ASCII);
+			return path;
+		}
+
+		// The run's first line hands a hidden step to EventLogger, whose body this code base does not hold.
+		static void AssertStopsAtHiddenStep(Action run)
+		{
+			NotSupportedException ex = Assert.Throws<NotSupportedException>(run);
+			Assert.Equal("EventLogger", new StackTrace(ex).GetFrame(0).GetMethod().DeclaringType.Name);
+		}
+
+		// A hidden string's lookup finds no resource stream to read its entry from: it stops with a
+		// NullReferenceException inside the lookup class.
+		static void AssertHiddenString(Exception stop, string lookup)
+		{
+			Assert.IsType<NullReferenceException>(stop);
+			Assert.Contains(new StackTrace(stop).GetFrames(), f => f.GetMethod().DeclaringType.FullName.Split('+')[0] == lookup);
+		}
+
+		static WriteParamsWithMaterials LineOnLayer(string layerName)
+		{
+			Line line = new Line(0, 0, 0, 10, 0, 0) { LayerName = layerName };
+			LayerKeyedCollection layers = new LayerKeyedCollection { new Layer(layerName, Color.Red, true) };
+			return new WriteParamsWithMaterials(new List<Entity> { line }, layers, new BlockKeyedCollection(), new MaterialKeyedCollection(), linearUnitsType.Millimeters);
+		}
+
+		[Fact]
+		public void ReadStlStopsAtItsHiddenStep()
+		{
+			string path = WriteText("tri.stl", "solid t\n facet normal 0 0 1\n  outer loop\n   vertex 0 0 0\n   vertex 1 0 0\n   vertex 0 1 0\n  endloop\n endfacet\nendsolid t\n");
+			AssertStopsAtHiddenStep(() => new ReadSTL(path).DoWork());
+		}
+
+		[Fact]
+		public void WriteStlStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.stl");
+			AssertStopsAtHiddenStep(() => new WriteSTL(LineOnLayer("0"), path, true).DoWork());
+		}
+
+		[Fact]
+		public void ReadNastranStopsAtItsHiddenStep()
+		{
+			string path = WriteText("bar.nas", "GRID    1               0.      0.      0.\nGRID    2               1.      0.      0.\nENDDATA\n");
+			AssertStopsAtHiddenStep(() => new ReadNastran(path).DoWork());
+		}
+
+		[Fact]
+		public void WriteNastranStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.nas");
+			AssertStopsAtHiddenStep(() => new WriteNastran(LineOnLayer("0"), path).DoWork());
+		}
+
+		[Fact]
+		public void ReadObjStopsAtItsHiddenStep()
+		{
+			WriteText("tri.mtl", "newmtl red\nKd 1 0 0\n");
+			string path = WriteText("tri.obj", "mtllib tri.mtl\nv 0 0 0\nv 1 0 0\nv 0 1 0\nusemtl red\nf 1 2 3\n");
+			AssertStopsAtHiddenStep(() => new ReadOBJ(path).DoWork());
+		}
+
+		[Fact]
+		public void WriteObjWritesTheHeaderAndTheLayerMaterial()
+		{
+			string path = Path.Combine(folder, "shapes.obj");
+			new WriteOBJ(LineOnLayer("Walls"), path).DoWork();
+
+			string obj = File.ReadAllText(path);
+			Assert.Contains("#Unit:              Millimeters", obj);
+			Assert.Contains("mtllib shapes.mtl", obj);
+			Assert.Contains("# Entity index 0", obj);
+			string mtl = File.ReadAllText(Path.Combine(folder, "shapes.mtl"));
+			Assert.Contains("newmtl ByLayerWalls", mtl);
+			Assert.Contains("Kd 1 0 0", mtl);
+		}
+
+		[Fact]
+		public void Read3dsStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "empty.3ds");
+			// A main chunk (0x4D4D) of six bytes: its header only.
+			File.WriteAllBytes(path, new byte[] { 0x4D, 0x4D, 6, 0, 0, 0 });
+			AssertStopsAtHiddenStep(() => new Read3DS(path).DoWork());
+		}
+
+		[Fact]
+		public void WriteWebGLStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.html");
+			AssertStopsAtHiddenStep(() => new WriteWebGL(LineOnLayer("0"), new Material("m", Color.Gray), path).DoWork());
+		}
+
+		[Fact]
+		public void WriteIgesStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.igs");
+			AssertStopsAtHiddenStep(() => new WriteIGES(LineOnLayer("0"), path).DoWork());
+		}
+
+		static string IgesLine(string data, char section, int sequence)
+		{
+			return data.PadRight(72) + section + sequence.ToString().PadLeft(7) + "\n";
+		}
+
+		[Fact]
+		public void ReadIgesStopsAtItsBaseTypeInitializer()
+		{
+			string global = "1H,,1H;,4Htest,8Htest.igs,4Htest,4Htest,32,38,6,308,15,4Htest,1.0,2,2HMM,1,0.01;";
+			string text = IgesLine("one line", 'S', 1)
+				+ IgesLine(global, 'G', 1)
+				+ IgesLine("     110       1       0       0       0       0       0       000000000", 'D', 1)
+				+ IgesLine("     110       0       0       1       0                    LINE       0", 'D', 2)
+				+ IgesLine("110,0.,0.,0.,10.,0.,0.;".PadRight(64) + "       1", 'P', 1)
+				+ IgesLine("S      1G      1D      2P      1", 'T', 1);
+			string path = WriteText("line.igs", text);
+
+			// ReadFileAsyncWithBlocksAndLayers keeps a hidden string in a static field, so the
+			// reader stops as it is made, before its file is opened.
+			TypeInitializationException stop = Assert.Throws<TypeInitializationException>(() => new ReadIGES(path));
+			Assert.Equal(typeof(ReadFileAsyncWithBlocksAndLayers).FullName, stop.TypeName);
+			AssertHiddenString(stop.InnerException, "StringResources");
+		}
+
+		[Fact]
+		public void ReadLasStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "empty.las");
+			File.WriteAllBytes(path, Encoding.ASCII.GetBytes("LASF"));
+			AssertStopsAtHiddenStep(() => new ReadLAS(path).DoWork());
+		}
+
+		[Fact]
+		public void ReadMeditStopsAtAHiddenString()
+		{
+			string path = WriteText("tet.mesh", "MeshVersionFormatted 1\nVertices\n4\n0 0 0 0\n1 0 0 0\n0 1 0 0\n0 0 1 0\nTetrahedra\n1\n1 2 3 4 0\nEnd\n");
+			MeditLog reader = new MeditLog(path);
+			reader.DoWork();
+
+			// Each line is first matched against a hidden StringTable marker; the reader logs the
+			// lookup's failure and builds no mesh.
+			Assert.Null(reader.Entities);
+			Assert.StartsWith("Object reference not set to an instance of an object", reader.Errors);
+		}
+
+		// The reader keeps its errors in the protected log of ReadFileAsync.
+		class MeditLog : ReadMedit
+		{
+			public MeditLog(string path) : base(path) { }
+			public string Errors => errorLog.ToString();
+		}
+
+		[Fact]
+		public void WriteAscWritesOnePointPerLine()
+		{
+			string path = Path.Combine(folder, "cloud.asc");
+			FastPointCloud cloud = new FastPointCloud(new float[] { 1, 2, 3, 4.5f, 5, 6 });
+			new WriteASC(cloud, path).DoWork();
+			Assert.Equal(new[] { "1 2 3", "4.5 5 6" }, File.ReadAllLines(path));
+		}
+
+		[Fact]
+		public void LibraryExeStopsAtItsFirstLineAHiddenString()
+		{
+			// ConsoleRunner.Main, the exe's start, prints its menu from StringLookup first.
+			System.Reflection.MethodInfo main = typeof(ReadSTL).Assembly.EntryPoint;
+			Assert.Equal("ConsoleRunner", main.DeclaringType.Name);
+			var stop = Assert.Throws<System.Reflection.TargetInvocationException>(() => main.Invoke(null, new object[] { new[] { Path.Combine(folder, "in.dwg"), Path.Combine(folder, "out.dxf") } }));
+			AssertHiddenString(stop.InnerException, "StringLookup");
+		}
+	}
+}
