@@ -22,11 +22,13 @@ namespace devDept.Eyeshot
 			XRefName = another.XRefName;
 		}
 
-		/// <summary>
-		/// Name of the style in the externally referenced drawing it comes from; null for a style of
-		/// the drawing itself.
-		/// </summary>
-		public string XRefName { get; internal set; }
+		/// <summary>Name of the external reference the style came from; empty for the drawing's own.</summary>
+		public string XRefName { get; private set; }
+
+		public void SetXrefName(string name)
+		{
+			XRefName = name;
+		}
 
 		#region Serialization
 		/// <summary>
