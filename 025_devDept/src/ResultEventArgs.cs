@@ -5,7 +5,7 @@ internal sealed class ResultEventArgs : System.EventArgs
 	/// <summary>
 	/// The context-only constructor leaves the licenses null and handled false.
 	/// </summary>
-	public ResultEventArgs(ActivationLicense primary, LicenseSession context, LicenseSource secondary)
+	public ResultEventArgs(ActivationLicense primary, LicenseSession context, ExceptionInformation secondary)
 	{
 		this.context = context;
 		this.primary = primary;
@@ -27,7 +27,7 @@ internal sealed class ResultEventArgs : System.EventArgs
 		return this.context;
 	}
 
-	public LicenseSource GetSecondary()
+	public ExceptionInformation GetSecondary()
 	{
 		return this.secondary;
 	}
@@ -47,6 +47,6 @@ internal sealed class ResultEventArgs : System.EventArgs
 
 	private ActivationLicense primary;
 	private LicenseSession context;
-	private LicenseSource secondary;
+	private ExceptionInformation secondary;
 	private bool handled;
 }
