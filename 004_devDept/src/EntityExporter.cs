@@ -302,7 +302,7 @@ internal sealed partial class EntityExporter
     /// </summary>
     public static void WriteArc(Arc e, DbWriteContext data)
     {
-        if (e.AngleInDegrees > 359.999999)
+        if (Utility.RadToDeg(e.Domain.Length) > 359.999999)
         {
             Circle circle = new Circle(e.Plane, e.Center, e.Radius);
             circle.CopyAttributes(e);
@@ -343,6 +343,24 @@ internal sealed partial class EntityExporter
     /// The DWG ellipse needs a start angle in [0, 2π] and a span of no more than 2π. For example, a
     /// start of -0.5 and an end of 1.0 become 5.783 and 7.283, which keeps the span at 1.5.
     /// </summary>
+    /// <summary>
+    /// The polar angles, from the X axis of the ellipse, of the points at parameters t0 and t1 of
+    /// an ellipse of radii rx, ry: the end follows the start by as much as the arc turns, a whole
+    /// turn for a full ellipse.
+    /// </summary>
+    private static void GetIntervalOfAngles(double rx, double ry, double t0, double t1, out double startAngle, out double endAngle)
+    {
+        startAngle = Math.Atan2(ry * Math.Sin(t0), rx * Math.Cos(t0));
+        if (t1 - t0 >= 2 * Math.PI - 1e-12)
+        {
+            endAngle = startAngle + 2 * Math.PI;
+            return;
+        }
+        endAngle = Math.Atan2(ry * Math.Sin(t1), rx * Math.Cos(t1));
+        while (endAngle <= startAngle)
+            endAngle += 2 * Math.PI;
+    }
+
     public static void WriteEllipticalArc(EllipticalArc e, DbWriteContext data)
     {
         OdGeVector3d major; double ratio; double shift;
@@ -352,7 +370,7 @@ internal sealed partial class EntityExporter
         double endAngle;
         // The shift from GetEllipseAxes is added to the domain so that parameters measured from
         // the X axis still match when the Y axis is the major one.
-        EllipticalArc.GetIntervalOfAngles(e.RadiusX, e.RadiusY, e.Domain.t0 + shift, e.Domain.t1 + shift,
+        GetIntervalOfAngles(e.RadiusX, e.RadiusY, e.Domain.t0 + shift, e.Domain.t1 + shift,
             out startAngle, out endAngle);
 
         // Both ends move by the same amount, so the span is never changed by this normalization.
@@ -2145,7 +2163,7 @@ internal sealed partial class EntityExporter
             Line line = tabulated.Directrix as Line;
             // A tabulated line is a plane spanned by the line tangent and the extrusion direction.
             if (line != null)
-                return ToOdPlane(new Plane(line.StartPoint, line.Tangent, direction));
+                return ToOdPlane(new Plane(line.StartPoint, line.TangentAt(line.Domain.t0), direction));
 
             parametric = true;
             return ToOdNurbSurface(face.Parametric, out genericSurface);
@@ -2291,7 +2309,7 @@ internal sealed partial class EntityExporter
             return;
         }
 
-        OdRxObject output = CreateOdModeler(e.ConvertToBrep(0.0), data);
+        OdRxObject output = CreateOdModeler(e.ConvertToBrep(), data);
         if (output != null)
         {
             OdDbSurface dwgSurface = OdDbSurface.createObject();
@@ -2420,7 +2438,7 @@ internal sealed partial class EntityExporter
 
     private static void ReplaceNames(List<Entity> entities, ref BlockKeyedCollection blocks, IList<Layer> layers, ref TextStyleKeyedCollection textStyles, ref LineTypeKeyedCollection lineTypes, Dictionary<string, string> blockNames, Dictionary<string, string> layerNames, Dictionary<string, string> textStyleNames, Dictionary<string, string> lineTypeNames)
     {
-        EntityList.ReplaceBlockNames(blockNames, entities, ref blocks);
+        devDept.Eyeshot.EntityList.ReplaceBlockNames(blockNames, entities, ref blocks);
         RemapNames<LayerKeyedCollection, Layer>(layerNames, entities, blocks, new NameMapper(ReadAutodesk.RemapEntityLayers));
         RemapNames<TextStyleKeyedCollection, TextStyle>(textStyleNames, entities, blocks, new NameMapper(ReadAutodesk.RemapEntityTextStyles), ref textStyles);
         RemapNames<LineTypeKeyedCollection, LinePattern>(lineTypeNames, entities, blocks, new NameMapper(ReadAutodesk.RemapEntityLineTypes), ref lineTypes);
@@ -2481,6 +2499,29 @@ internal sealed partial class EntityExporter
                     mapper(names, block.Entities);
             }
         }
+    }
+
+    /// <summary>
+    /// Renames as <see cref="RemapNames{T, Q}(Dictionary{string, string}, IList{Entity}, BlockKeyedCollection, NameMapper)"/>
+    /// does, and also the items of <paramref name="collection"/> the map names; collection takes a
+    /// collection of the renamed items.
+    /// </summary>
+    private static void RemapNames<T, Q>(Dictionary<string, string> names, IList<Entity> entities, BlockKeyedCollection blocks, NameMapper mapper, ref T collection) where T : EyeshotKeyedCollection<Q>, new() where Q : IKeyedCollectionItem<Q>
+    {
+        RemapNames<T, Q>(names, entities, blocks, mapper);
+
+        if (collection == null)
+            return;
+
+        T renamed = new T();
+        foreach (Q item in collection)
+        {
+            string newName;
+            if (names.TryGetValue(item.GetKey(), out newName))
+                item.SetKey(newName);
+            renamed.Add(item);
+        }
+        collection = renamed;
     }
 
     /// <summary>

@@ -302,6 +302,7 @@ namespace Teigha.Core
     }
     public class OdGeEntity2d : StandIn
     {
+        public dynamic type(params object[] args) { throw StandIn.Missing("OdGeEntity2d.type"); }
         public OdGeEntity2d(params object[] args) : base(args) { }
         public static dynamic getCPtr(params object[] args) { throw StandIn.Missing("OdGeEntity2d.getCPtr"); }
     }
@@ -614,7 +615,7 @@ namespace Teigha.TD
         public ExHostAppServices(params object[] args) : base(args) { }
         public dynamic createDatabase(params object[] args) { throw StandIn.Missing("ExHostAppServices.createDatabase"); }
     }
-    public class EdgeArray : List<object>
+    public class EdgeArray : List<Teigha.Core.OdGeCurve2d>
     {
         public EdgeArray(params object[] args) { }
     }

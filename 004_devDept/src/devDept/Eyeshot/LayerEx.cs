@@ -24,5 +24,11 @@ namespace devDept.Eyeshot
 		{
 			XRefName = name;
 		}
+
+		/// <summary>Puts <paramref name="prefix"/> before the name of the external reference.</summary>
+		public void AddXrefPrefix(string prefix)
+		{
+			SetXrefName(prefix + XRefName);
+		}
 	}
 }

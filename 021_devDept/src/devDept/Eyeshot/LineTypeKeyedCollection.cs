@@ -9,6 +9,17 @@ namespace devDept.Eyeshot
 	[Serializable]
 	public class LineTypeKeyedCollection : EyeshotKeyedCollection<LinePattern>
 	{
+		/// <summary>
+		/// Tells whether <paramref name="name"/> is one of the line type names a drawing reserves
+		/// (ByLayer, ByBlock, Continuous), which are not line types of their own.
+		/// </summary>
+		public static bool IsReservedName(string name)
+		{
+			return string.Equals(name, "ByLayer", StringComparison.OrdinalIgnoreCase)
+				|| string.Equals(name, "ByBlock", StringComparison.OrdinalIgnoreCase)
+				|| string.Equals(name, "Continuous", StringComparison.OrdinalIgnoreCase);
+		}
+
 		public LineTypeKeyedCollection() : base(StringComparer.OrdinalIgnoreCase)
 		{
 		}

@@ -42,8 +42,16 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Whether the leader of a radius stops at the text.</summary>
 		public bool TrimLeader { get; set; }
 
+		/// <summary>Text written before the measured value.</summary>
+		public string TextPrefix { get; set; }
+
+		/// <summary>Text written after the measured value.</summary>
+		public string TextSuffix { get; set; }
+
 		private void CopyStyle(Dimension another)
 		{
+			TextPrefix = another.TextPrefix;
+			TextSuffix = another.TextSuffix;
 			Precision = another.Precision;
 			LinearScale = another.LinearScale;
 			ExtLineOffset = another.ExtLineOffset;

@@ -341,7 +341,7 @@ namespace devDept.Eyeshot.Translators
 			#endregion
 
 			// The font file name is used only when no typeface is set.
-			TextStyleEx tStyle = new TextStyleEx(styleRecord.getName(), typeFace, fontStyle, styleRecord.xScale(), String.IsNullOrEmpty(typeFace) ? styleRecord.fileName() : null);
+			TextStyleEx tStyle = new TextStyleEx(styleRecord.getName(), typeFace, (devDept.Eyeshot.fontStyle)fontStyle, styleRecord.xScale(), String.IsNullOrEmpty(typeFace) ? styleRecord.fileName() : null);
 			tStyle.SetXrefName(filename);
 			return tStyle;
 		}
@@ -464,7 +464,7 @@ namespace devDept.Eyeshot.Translators
 
 						if (res == Teigha.Core.OdResult.eOk)
 						{
-							Utility.UpdateMinMaxSlow(new Point3D(ToCoordinates3d(extents.minPoint())), min, max);
+							Utility.UpdateMinMaxQuick(new Point3D(ToCoordinates3d(extents.minPoint())), min, max);
 							Utility.UpdateMinMaxQuick(new Point3D(ToCoordinates3d(extents.maxPoint())), min, max);
 						}
 						else if (res == Teigha.Core.OdResult.eEmptySet || res == Teigha.Core.OdResult.eNotApplicable)
@@ -603,7 +603,7 @@ namespace devDept.Eyeshot.Translators
 				#region exportMode other cases
 				// currentBlock is saved and restored because ReadBlockEntity adds to
 				// readEntityData.currentBlock, and reading may nest into other definitions.
-				BlockEx currentBlock = readEntityData.currentBlock;
+				BlockEx currentBlock = (BlockEx)readEntityData.currentBlock;
 				readEntityData.currentBlock = block;
 
 				Teigha.TD.OdDbObjectIterator iterator = blockTableRecord.newIterator();

@@ -428,8 +428,8 @@ namespace devDept.Eyeshot.Translators
 				{
 					if (entType == 2)
 					{
-						p1 = new Point2D(ToCoordinates3d(points2D[i]));
-						p2 = new Point2D(ToCoordinates3d(points2D[(i + 1) % numberOfVertex]));
+						p1 = new Point2D(ToCoordinates2d(points2D[i]));
+						p2 = new Point2D(ToCoordinates2d(points2D[(i + 1) % numberOfVertex]));
 					}
 					else
 					{

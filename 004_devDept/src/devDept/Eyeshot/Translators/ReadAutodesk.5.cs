@@ -520,7 +520,7 @@ namespace devDept.Eyeshot.Translators
             {
                 // A default-positioned dimension whose text position is exactly (0,0,0) is treated
                 // as never computed. Rebuilding the block yields a real text position.
-                if (Array.TrueForAll(textPos, x => x == 0.0))
+                if (Array.TrueForAll((double[])textPos, x => x == 0.0))
                 {
                     dim.recomputeDimBlock(true);
                 }

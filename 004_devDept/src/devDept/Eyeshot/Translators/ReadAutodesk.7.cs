@@ -304,7 +304,7 @@ namespace devDept.Eyeshot.Translators
 
             // Outer faces form the main shell. The value 0.001 is the tolerance the Brep is built
             // with.
-            Brep brep = new Brep(vertices.ToArray(), edges.ToArray(), faces.ToArray(), null, false, 0.001);
+            Brep brep = new Brep(vertices.ToArray(), edges.ToArray(), faces.ToArray(), null, 0.001);
             if (inners.Count > 0)
             {
                 var innerFaces = new Entities.Brep.Face[inners.Count][];
@@ -314,7 +314,7 @@ namespace devDept.Eyeshot.Translators
             }
             
             // Seams are split only after Inners are assigned, so inner shells are included.
-            UtilityEx.SplitEdgeOnSurfaceSeams(brep);
+            UtilityEx.SplitEdgeOnSurfaceSeams(brep, errorLog);
 
             return brep;
         }
@@ -560,7 +560,7 @@ namespace devDept.Eyeshot.Translators
 
                         // The offset ellipse is the top section and the original is the bottom.
                         // Each is moved to its bound, and the ruled surface joins them.
-                        Curve curve2 = (Curve) curve.Offset(cons, plane.AxisZ);
+                        Curve curve2 = (Curve) curve.GetNurbsForm().Offset(cons, plane.AxisZ)[0];
 
                         ((devDept.Eyeshot.Entities.Entity) curve).Translate(plane.AxisZ * heigth.lowerBound());
                         ((devDept.Eyeshot.Entities.Entity)curve2).Translate(plane.AxisZ * heigth.upperBound());

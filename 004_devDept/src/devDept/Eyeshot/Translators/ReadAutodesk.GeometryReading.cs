@@ -100,7 +100,7 @@ namespace devDept.Eyeshot.Translators
 				if (r.Entities.Count > 1)
 				{
 					data.importedBlocks.Add(r);
-					var br = new BlockReferenceEx(0, 0, 0, r.BlockName, 1, 1, 1, 0);
+					var br = new BlockReferenceEx(0, 0, 0, r.Name, 1, 1, 1, 0);
 					ApplyEntityProperties(br, e, data);
 					return br;
 				}
@@ -407,7 +407,7 @@ namespace devDept.Eyeshot.Translators
 									}
 									else
 									{
-										aux.Add(new EllipticalArc(ep, center, ell.majorRadius(), ell.minorRadius(), ell.startAng(), ell.endAng()));
+										aux.Add(new EllipticalArc(ep, ep.PointAt(center), ell.majorRadius(), ell.minorRadius(), ell.startAng(), ell.endAng()));
 									}
 									break;
 
@@ -450,7 +450,7 @@ namespace devDept.Eyeshot.Translators
 									// The knots and control points are passed through
 									// ReduceNurbsData before the curve is built, using the knot
 									// vector's own tolerance.
-									ReduceNurbsData(spl.degree(), knots, controlPoints, spl.knots().tolerance(), out var knotVector, out var transformedControlPoints);
+									ReduceNurbsData(spl.degree(), knots, controlPoints, spl.knots().tolerance(), out List<double> knotVector, out List<Point4D> transformedControlPoints);
 
 									Curve sr;
 									try

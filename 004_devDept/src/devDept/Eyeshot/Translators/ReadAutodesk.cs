@@ -548,7 +548,7 @@ namespace devDept.Eyeshot.Translators
             return true;
         }
 
-        private void ApplyAttributeTransforms<T>(List<Entity> entities, BlockKeyedCollection<T> parsedObjects) where T : Block, devDept.Graphics.IKeyedCollectionDisposableItem<T>
+        private void ApplyAttributeTransforms<T>(IList<Entity> entities, BlockKeyedCollection<T> parsedObjects) where T : Block, devDept.Graphics.IKeyedCollectionDisposableItem<T>
         {
             //compute full transformations for attribute references
             for (int i = 0; i < entities.Count; i++)
@@ -610,7 +610,7 @@ namespace devDept.Eyeshot.Translators
         /// Collects block references which weren't initially loaded (those that are dependent on external dwg's or themself(blocks that block themself - eg. AUTODESK_$MODEL_SPACE))
         /// and removes them from the entity list.
         /// </summary>
-        private void CollectBlockReferences(Dictionary<string, string> layBlockNames, BlockExKeyedCollection parsedObjects, List<Entity> entities, List<BlockReference> unresolvedReferences, HashSet<string> blocksReferenceFailedToLoad)
+        private void CollectBlockReferences(Dictionary<string, string> layBlockNames, BlockExKeyedCollection parsedObjects, IList<Entity> entities, List<BlockReference> unresolvedReferences, HashSet<string> blocksReferenceFailedToLoad)
         {
             for (int i = 0; i < entities.Count; i++)
             {

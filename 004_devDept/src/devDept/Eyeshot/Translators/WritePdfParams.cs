@@ -16,7 +16,7 @@ namespace devDept.Eyeshot.Translators
 		///<summary>
 		///Constructs PDF parameter with default paper size and view rectangle.
 		///</summary>
-		public WritePdfParams(Design model) : this(model, new Size(842, 595), new Rectangle(10, 10, 822, 575))
+		public WritePdfParams(Environment model) : this(model, new Size(842, 595), new Rectangle(10, 10, 822, 575))
 		{
 		}
 
@@ -26,14 +26,14 @@ namespace devDept.Eyeshot.Translators
 		///<param name="model">The model.</param>
 		///<param name="paperSize">Param for PaperSize.</param>
 		///<param name="viewRect">Param for ViewRect.</param>
-		public WritePdfParams(Design model, Size paperSize, Rectangle viewRect)
+		public WritePdfParams(Environment model, Size paperSize, Rectangle viewRect)
 			: base(model)
 		{
 			PaperSize = paperSize;
 			ViewRect = viewRect;
 		    // Only the top color of the model background is copied. Any other background color is
 		    // not carried into the export.
-		    BackGroundColor = model.Background.TopColor;
+		    BackGroundColor = model.GetActiveViewport().Background.TopColor;
 		}
 
 		private Size paperSize;

@@ -15,7 +15,7 @@ namespace devDept.Eyeshot.Translators
 		/// Constructs the PRC writing parameters.
 		/// </summary>
 		/// <param name="model">The model to export.</param>
-		public WritePrcParams(Design model) : base(model, null)
+		public WritePrcParams(Environment model) : base(model, null)
 		{
 		}
 

@@ -177,8 +177,8 @@ namespace devDept.Eyeshot.Translators
             environment.Blocks.Add(xrefBlock);
 
             base.Entities = null;
-            Layers.Clear(false);
-            base.TextStyles.Clear(false);
+            Layers.Clear();
+            base.TextStyles.Clear();
             base.Blocks.Clear();
 
             // The returned reference is translated by the negated base point. For example,

@@ -26,6 +26,15 @@ namespace devDept.Eyeshot.Entities
         {
         }
 
+        /// <summary>
+        /// The angle at <paramref name="center"/> from <paramref name="start"/> to <paramref name="end"/>,
+        /// measured in <paramref name="plane"/> (its origin is moved to the center).
+        /// </summary>
+        public AngularDim(Plane plane, Point3D center, Point3D start, Point3D end, Point3D dimLinePosition, double textHeight)
+            : this(new Plane(center, plane.AxisX, plane.AxisY), start, end, dimLinePosition, textHeight)
+        {
+        }
+
         protected AngularDim(AngularDim another) : base(another)
         {
         }
@@ -46,6 +55,15 @@ namespace devDept.Eyeshot.Entities
         /// The arc the dimension line runs along: centred at the plane origin, through the dimension line
         /// position, from the first extension line's direction to the second's.
         /// </summary>
+        /// <summary>The radius of the dimension arc.</summary>
+        public double Radius => UnderlyingArc.Radius;
+
+        /// <summary>The angle, in radians in the plane, where the dimension arc starts.</summary>
+        public double StartAngle => UnderlyingArc.Domain.t0;
+
+        /// <summary>The angle, in radians in the plane, where the dimension arc ends.</summary>
+        public double EndAngle => UnderlyingArc.Domain.t1;
+
         public Arc UnderlyingArc
         {
             get

@@ -57,6 +57,7 @@ namespace devDept.Eyeshot.Entities
         public LinearPath(LinearPath another) : base(another)
         {
             EdgeIndex = another.EdgeIndex;
+            GlobalWidth = another.GlobalWidth;
         }
 
         private static Point3D[] ToArray(IList<Point3D> points)

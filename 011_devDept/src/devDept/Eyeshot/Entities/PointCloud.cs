@@ -9,6 +9,18 @@ namespace devDept.Eyeshot.Entities
     [Serializable]
     public class PointCloud : Entity
     {
+        /// <summary>How the points are colored.</summary>
+        public enum natureType
+        {
+            /// <summary>All points take the entity color.</summary>
+            Uniform,
+            /// <summary>Each point has its own color (PointRGB vertices).</summary>
+            Rainbow
+        }
+
+        /// <summary>Gets or sets how the points are colored.</summary>
+        public natureType Nature { get; set; }
+
         public PointCloud(Point3D[] points)
         {
             _vertices = points;
@@ -17,6 +29,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>Copy constructor: the base copies the points.</summary>
         public PointCloud(PointCloud another) : base(another)
         {
+            Nature = another.Nature;
         }
 
         public override object Clone()

@@ -126,6 +126,22 @@ namespace devDept.Eyeshot.Entities
             internal int vertexCount;
 
             /// <summary>
+            /// Cuts the vertex array to the vertices in use, and gives the array it had so it can be
+            /// put back.
+            /// </summary>
+            internal Point3D[] PackVertices()
+            {
+                Point3D[] all = Vertices;
+                if (all != null && vertexCount < all.Length)
+                {
+                    Point3D[] used = new Point3D[vertexCount];
+                    System.Array.Copy(all, used, vertexCount);
+                    Vertices = used;
+                }
+                return all;
+            }
+
+            /// <summary>
             /// Creates an empty portion.
             /// </summary>
             public Portion()

@@ -35,6 +35,15 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// The same, with the block looked up in a collection of blocks of type <typeparamref name="T"/>.
+        /// </summary>
+        internal Transformation GetFullTransformation<T>(BlockKeyedCollection<T> blocks, Block definition) where T : Block, devDept.Graphics.IKeyedCollectionDisposableItem<T>
+        {
+            Point3D basePoint = (definition ?? blocks[BlockName]).BasePoint;
+            return Transformation * new Translation(-basePoint.X, -basePoint.Y, -basePoint.Z);
+        }
+
+        /// <summary>
         /// Explodes the reference: gives the entities of its block (copies with
         /// <paramref name="cloneEntities"/>, placed by the reference when <paramref name="transform"/>)
         /// and, in <paramref name="childAttributes"/>, the drawing attributes of each: those of the

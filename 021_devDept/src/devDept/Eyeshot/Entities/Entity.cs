@@ -524,6 +524,14 @@ namespace devDept.Eyeshot.Entities
             TransformBy(new Scaling(fixedPoint, factor));
         }
 
+        /// <summary>
+        /// Scales the entity about the given point by a factor along each axis.
+        /// </summary>
+        public void Scale(Point3D fixedPoint, double sx, double sy, double sz)
+        {
+            TransformBy(new Translation(fixedPoint.X, fixedPoint.Y, fixedPoint.Z) * new Scaling(sx, sy, sz) * new Translation(-fixedPoint.X, -fixedPoint.Y, -fixedPoint.Z));
+        }
+
         #endregion
 
         #region Colour
