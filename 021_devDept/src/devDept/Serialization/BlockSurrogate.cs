@@ -89,7 +89,7 @@ namespace devDept.Serialization
 	}
 
 	/// <summary>
-	/// Surrogate of the extended blocks, read back as an ExtendedBlock so the type is kept.
+	/// Surrogate of the extended blocks, read back as a BlockEx so the type is kept.
 	/// </summary>
 	public class BlockExSurrogate : BlockSurrogate
 	{
@@ -99,7 +99,9 @@ namespace devDept.Serialization
 
 		protected override Block ConvertToObject()
 		{
-			ExtendedBlock block = new ExtendedBlock(Name, BasePoint);
+#pragma warning disable 618
+			devDept.Eyeshot.Translators.BlockEx block = new devDept.Eyeshot.Translators.BlockEx(Name, BasePoint);
+#pragma warning restore 618
 			CopyDataTo(block);
 			return block;
 		}
