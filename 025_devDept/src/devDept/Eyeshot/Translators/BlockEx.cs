@@ -50,9 +50,6 @@ namespace devDept.Eyeshot.Translators
 		/// </summary>
 		public bool IsResolved { get; internal set; }
 
-		/// <summary>Name of the external reference the block came from; empty for the drawing's own.</summary>
-		public string XRefName { get; private set; }
-
 		public void SetXrefName(string name)
 		{
 			XRefName = name;
