@@ -118,7 +118,7 @@ namespace devDept.Eyeshot.Entities
         /// <summary>
         /// One piece of a solid: a mesh whose vertex array can hold spare slots after the vertices in use.
         /// </summary>
-        public class Portion : Mesh
+        public partial class Portion : Mesh
         {
             /// <summary>
             /// Number of vertices in use at the start of the vertex array.

@@ -82,7 +82,7 @@ namespace devDept.Eyeshot.Translators
 		/// </summary>
 		public override supportedLinearUnitsType SupportedLinearUnitsType
 		{
-			get { return supportedLinearUnitsType.SupportsAllUnits; }
+			get { return supportedLinearUnitsType.All; }
 		}
 
 		/// <see cref="ReadFileAsync.DoWork(BackgroundWorker, DoWorkEventArgs)"/>
@@ -548,7 +548,7 @@ namespace devDept.Eyeshot.Translators
 					}
 				}
 				if (!Layers.Contains("0"))
-					Layers.Add("0");
+					Layers.Add(new Layer("0"));
 				br.LayerName = "0";
 				readBlocks.Add(br);
 			}
@@ -617,7 +617,7 @@ namespace devDept.Eyeshot.Translators
 						cont.ContainedElements.Add(br.GUID);
 				}
 				if (!Layers.Contains("0"))
-					Layers.Add("0");
+					Layers.Add(new Layer("0"));
 				br.LayerName = "0";
 				readBlocks.Add(br);
 			}
@@ -1242,14 +1242,14 @@ namespace devDept.Eyeshot.Translators
 				if (picked != null)
 				{
 					picked.EntityData = item.Index;
-					if (picked.LayerName.Equals( Layer.Default ))
+					if (picked.LayerName.Equals( Layer.DefaultLayerName ))
 					{
 						if (rep.LayerAssignments.Count > 0)
 							set(picked, rep.LayerAssignments[0]);
 						else
 						{
 							if (!Layers.Contains("0"))
-								Layers.Add("0");
+								Layers.Add(new Layer("0"));
 							picked.LayerName = "0";
 						}
 					}
@@ -1427,7 +1427,7 @@ namespace devDept.Eyeshot.Translators
 						if(e != null)
 						{
 							e.EntityData = map.MappedRepresentation.Index;
-							e.LayerName = Layer.Default;
+							e.LayerName = Layer.DefaultLayerName;
 							Plane from = getPlane((IfcPlacement)map.MappingOrigin);
 							Align3D align = new Align3D(Plane.XY, from);
 							e.TransformBy(align);
@@ -1666,7 +1666,8 @@ namespace devDept.Eyeshot.Translators
 				Point3D p1 = getCartesianPoint(il.Pnt);
 				IfcVector iv = il.Dir;
 				Vector3D dir = new Vector3D(iv.Orientation.DirectionRatioX, iv.Orientation.DirectionRatioY, iv.Orientation.DirectionRatioZ);
-				dir.Length = iv.Magnitude;
+				dir.Normalize();
+				dir = dir * (double)iv.Magnitude;
 				Point3D p2 = p1 + dir;
 				output = new Line(p1, p2);
 			}
@@ -1731,11 +1732,13 @@ namespace devDept.Eyeshot.Translators
 					{
 						Point3D p1 = getCartesianPoint(ic.IfcCartesianPoint1);
 						Point3D p2 = getCartesianPoint(ic.IfcCartesianPoint2);
+						basis.ClosestPointTo(p1, out double t1);
+						basis.ClosestPointTo(p2, out double t2);
 						if (ic.SenseAgreement)
-							basis.SubCurve(p1, p2, out output);
+							basis.SubCurve(t1, t2, out output);
 						else
 						{
-							basis.SubCurve(p2, p1, out output);
+							basis.SubCurve(t2, t1, out output);
 							output.Reverse();
 						}
 						if(basis is Line)
