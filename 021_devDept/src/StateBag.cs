@@ -20,7 +20,7 @@ internal abstract class StateBag : IFreezable, IXmlPersistable
 	/// <param name="element"></param>
 	/// <param name="context"></param>
 	/// <returns></returns>
-	internal abstract bool WriteXml(System.Xml.XmlWriter element, SerializationContext context);
+	internal abstract bool WriteXml(System.Xml.XmlWriter element, IXmlContext context);
 
 	/// <summary>
 	/// Reads the object from XML.
@@ -177,7 +177,7 @@ internal abstract class StateBag : IFreezable, IXmlPersistable
 	}
 
 	#region Serialization members
-	bool IXmlPersistable.WriteXml(System.Xml.XmlWriter element, SerializationContext context)
+	bool IXmlPersistable.WriteXml(System.Xml.XmlWriter element, IXmlContext context)
 	{
 		return this.WriteXml(element, context);
 	}
