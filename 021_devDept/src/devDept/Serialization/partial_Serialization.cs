@@ -71,7 +71,7 @@ namespace devDept.Serialization
 
 	public class AttributeReferenceDataSurrogate : AttributeBaseSurrogate
 	{
-		internal AttributeReferenceDataSurrogate(AttributeReferenceData attributeReferenceData)
+		internal AttributeReferenceDataSurrogate(AttributeReference attributeReferenceData)
 			: base(attributeReferenceData)
 		{
 		}
@@ -79,7 +79,7 @@ namespace devDept.Serialization
 		//CONVERT SURROGATE TO REAL OBJECT
 		protected override Entity ConvertToObject()
 		{
-			var attributeReferenceData = new AttributeReferenceData(Plane, Plane.Origin, TextString, Height);
+			var attributeReferenceData = new AttributeReference(Plane, Plane.Origin, TextString, Height);
 			CopyDataToObject(attributeReferenceData);
 			return attributeReferenceData;
 		}

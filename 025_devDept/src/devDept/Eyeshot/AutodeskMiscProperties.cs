@@ -29,5 +29,11 @@ namespace devDept.Eyeshot
 
         /// <summary>Extended data, as group code and value pairs.</summary>
         public List<KeyValuePair<short, object>> XData { get; set; }
+
+        /// <summary>The surrogate that serializes these properties.</summary>
+        internal Serialization.AutodeskMiscPropertiesSurrogate ConvertToSurrogate()
+        {
+            return new Serialization.AutodeskMiscPropertiesSurrogate(this);
+        }
     }
 }
