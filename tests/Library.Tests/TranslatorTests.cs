@@ -191,6 +191,20 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void WriteXmlStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.xml");
+			AssertStopsAtHiddenStep(() => new WriteXML(LineOnLayer("0"), path).DoWork());
+		}
+
+		[Fact]
+		public void WriteGltfStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.glb");
+			AssertStopsAtHiddenStep(() => new WriteGLTF(LineOnLayer("0"), path).DoWork());
+		}
+
+		[Fact]
 		public void LibraryExeStopsAtItsFirstLineAHiddenString()
 		{
 			// ConsoleRunner.Main, the exe's start, prints its menu from StringLookup first.
