@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Threading;
+using devDept;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;
@@ -203,6 +206,81 @@ namespace Library.Tests
 			string path = Path.Combine(folder, "out.glb");
 			AssertStopsAtHiddenStep(() => new WriteGLTF(LineOnLayer("0"), path).DoWork());
 		}
+
+		[Fact]
+		public void WriteObjRunAsAWorkUnitWritesWhatItsDoWorkWrites()
+		{
+			string path = Path.Combine(folder, "shapes.obj");
+			new WriteOBJ(LineOnLayer("Walls"), path).DoWork();
+			string direct = File.ReadAllText(path);
+			File.Delete(path);
+
+			// As a workspace runs it: on a worker that reports progress and takes cancellation.
+			BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+			worker.DoWork += (sender, e) => ((WorkUnit)e.Argument).DoWork((BackgroundWorker)sender, e);
+			RunWorkerCompletedEventArgs completed = null;
+			ManualResetEventSlim done = new ManualResetEventSlim();
+			worker.RunWorkerCompleted += (sender, e) => { completed = e; done.Set(); };
+			worker.RunWorkerAsync(new WriteOBJ(LineOnLayer("Walls"), path));
+
+			Assert.True(done.Wait(30000));
+			Assert.Null(completed.Error);
+			Assert.False(completed.Cancelled);
+			Assert.Equal(direct, File.ReadAllText(path));
+		}
+
+		[Fact]
+		public void ReadAutodeskStopsAtItsBaseTypeInitializer()
+		{
+			string path = WriteText("line.dxf", "0\nSECTION\n2\nENTITIES\n0\nLINE\n8\n0\n10\n0\n20\n0\n30\n0\n11\n1\n21\n0\n31\n0\n0\nENDSEC\n0\nEOF\n");
+
+			// Like ReadIGES, the DWG/DXF reader derives from ReadFileAsyncWithBlocksAndLayers and stops
+			// as it is made, before the toolkit stand-in opens its file.
+			TypeInitializationException stop = Assert.Throws<TypeInitializationException>(() => new ReadAutodesk(path));
+			Assert.Equal(typeof(ReadFileAsyncWithBlocksAndLayers).FullName, stop.TypeName);
+			AssertHiddenString(stop.InnerException, "StringResources");
+		}
+
+		[Fact]
+		public void WriteAutodeskStopsAtTheToolkitActivationsHiddenString()
+		{
+			string path = Path.Combine(folder, "out.dxf");
+			Line line = new Line(0, 0, 0, 10, 0, 0) { LayerName = "0" };
+			WriteDatabaseParams model = new WriteDatabaseParams(new List<Entity> { line }, new LayerKeyedCollection { new Layer("0", Color.Red, true) }, units: linearUnitsType.Millimeters);
+
+			// The toolkit's services are started first: the activation they are given is a hidden string.
+			NotSupportedException stop = Assert.Throws<NotSupportedException>(() => new WriteAutodesk(model, path).DoWork());
+			StackFrame[] frames = new StackTrace(stop).GetFrames();
+			Assert.Equal("StringResolver", frames[0].GetMethod().DeclaringType.Name);
+			Assert.Contains(frames, f => f.GetMethod().DeclaringType.Name == "ServicesInitializer");
+			Assert.False(File.Exists(path));
+		}
+
+		[Fact]
+		public void WritePdfAndWritePrcStopAtTheEnvironmentTheirParametersRead()
+		{
+			// Their parameters are made only from an Environment, whose border settings are a WPF
+			// element: Mono has no PresentationFramework, so the Environment type does not load. A
+			// type that fails to load stays failed, so this runs in a domain of its own.
+			foreach (CrossAppDomainDelegate make in new CrossAppDomainDelegate[] { MakeWritePdf, MakeWritePrc })
+			{
+				AppDomain domain = AppDomain.CreateDomain("params", null, AppDomain.CurrentDomain.SetupInformation);
+				try
+				{
+					Exception stop = Assert.ThrowsAny<Exception>(() => domain.DoCallBack(make));
+					Assert.Contains("devDept.Eyeshot.Environment:borderSettings", stop.Message);
+					Assert.Contains("PresentationFramework", stop.Message);
+				}
+				finally
+				{
+					AppDomain.Unload(domain);
+				}
+			}
+		}
+
+		static void MakeWritePdf() { new WritePDF(new WritePdfParams(null), "out.pdf"); }
+
+		static void MakeWritePrc() { new WritePRC(new WritePrcParams(null), "out.prc"); }
 
 		[Fact]
 		public void LibraryExeStopsAtItsFirstLineAHiddenString()
