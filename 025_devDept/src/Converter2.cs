@@ -37,11 +37,15 @@ internal sealed class Converter2
     }
 
     /// <summary>
-    /// Reads the file at path into state, as Convert does.
+    /// Writes state to the file at path (CommandLine.Run's output, args[0]), as ConsoleRunner's first
+    /// choice writes its output through FieldWriter.
     /// </summary>
     public void nib(string path, DecodeState state)
     {
-        Convert(path, state);
+        StreamCursor cursor = new StreamCursor();
+        cursor.LeftNode = cursor.RightNode = state.Tree.Head;
+        using (RunOptions.OutputWriter = new StreamWriter(path, false))
+            FieldWriter.Write(cursor, state);
     }
 
     /// <summary>
