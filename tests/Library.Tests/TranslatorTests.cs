@@ -241,46 +241,62 @@ namespace Library.Tests
 			AssertHiddenString(stop.InnerException, "StringResources");
 		}
 
+		// Under Mono a type that failed to load (one with a WPF field, such as Viewport or Environment) stays
+		// failed in its domain, and so does every type with a field of it: a run that needs such a type, or
+		// fails one, goes in a domain of its own.
+		static string[] InOwnDomain(Func<string, string[]> run, string folder)
+		{
+			AppDomain domain = AppDomain.CreateDomain("own", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				return ((DomainRunner)domain.CreateInstanceAndUnwrap(typeof(DomainRunner).Assembly.FullName, typeof(DomainRunner).FullName)).Run(run, folder);
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
+		class DomainRunner : MarshalByRefObject
+		{
+			public string[] Run(Func<string, string[]> run, string folder) => run(folder);
+		}
+
 		[Fact]
 		public void WriteAutodeskStopsAtTheToolkitActivationsHiddenString()
 		{
-			string path = Path.Combine(folder, "out.dxf");
+			// The toolkit's services are started first: the activation they are given is a hidden string.
+			string[] frames = InOwnDomain(WriteAutodeskStop, folder);
+			Assert.Equal("StringResolver", frames[0]);
+			Assert.Contains("ServicesInitializer", frames);
+			Assert.False(File.Exists(Path.Combine(folder, "out.dxf")));
+		}
+
+		// WriteDatabaseParams holds a Viewport field.
+		static string[] WriteAutodeskStop(string folder)
+		{
 			Line line = new Line(0, 0, 0, 10, 0, 0) { LayerName = "0" };
 			WriteDatabaseParams model = new WriteDatabaseParams(new List<Entity> { line }, new LayerKeyedCollection { new Layer("0", Color.Red, true) }, units: linearUnitsType.Millimeters);
-
-			// The toolkit's services are started first: the activation they are given is a hidden string.
-			NotSupportedException stop = Assert.Throws<NotSupportedException>(() => new WriteAutodesk(model, path).DoWork());
-			StackFrame[] frames = new StackTrace(stop).GetFrames();
-			Assert.Equal("StringResolver", frames[0].GetMethod().DeclaringType.Name);
-			Assert.Contains(frames, f => f.GetMethod().DeclaringType.Name == "ServicesInitializer");
-			Assert.False(File.Exists(path));
+			NotSupportedException stop = Assert.Throws<NotSupportedException>(() => new WriteAutodesk(model, Path.Combine(folder, "out.dxf")).DoWork());
+			return Array.ConvertAll(new StackTrace(stop).GetFrames(), f => f.GetMethod().DeclaringType.Name);
 		}
 
 		[Fact]
 		public void WritePdfAndWritePrcStopAtTheEnvironmentTheirParametersRead()
 		{
 			// Their parameters are made only from an Environment, whose border settings are a WPF
-			// element: Mono has no PresentationFramework, so the Environment type does not load. A
-			// type that fails to load stays failed, so this runs in a domain of its own.
-			foreach (CrossAppDomainDelegate make in new CrossAppDomainDelegate[] { MakeWritePdf, MakeWritePrc })
+			// element: Mono has no PresentationFramework, so the Environment type does not load.
+			foreach (Func<string, string[]> make in new Func<string, string[]>[] { WritePdfStop, WritePrcStop })
 			{
-				AppDomain domain = AppDomain.CreateDomain("params", null, AppDomain.CurrentDomain.SetupInformation);
-				try
-				{
-					Exception stop = Assert.ThrowsAny<Exception>(() => domain.DoCallBack(make));
-					Assert.Contains("devDept.Eyeshot.Environment:borderSettings", stop.Message);
-					Assert.Contains("PresentationFramework", stop.Message);
-				}
-				finally
-				{
-					AppDomain.Unload(domain);
-				}
+				string stop = InOwnDomain(make, folder)[0];
+				Assert.Contains("devDept.Eyeshot.Environment:borderSettings", stop);
+				Assert.Contains("PresentationFramework", stop);
 			}
 		}
 
-		static void MakeWritePdf() { new WritePDF(new WritePdfParams(null), "out.pdf"); }
+		static string[] WritePdfStop(string folder) => new[] { Assert.ThrowsAny<Exception>(() => new WritePDF(new WritePdfParams(null), Path.Combine(folder, "out.pdf"))).Message };
 
-		static void MakeWritePrc() { new WritePRC(new WritePrcParams(null), "out.prc"); }
+		static string[] WritePrcStop(string folder) => new[] { Assert.ThrowsAny<Exception>(() => new WritePRC(new WritePrcParams(null), Path.Combine(folder, "out.prc"))).Message };
 
 		[Fact]
 		public void LibraryExeStopsAtItsFirstLineAHiddenString()
