@@ -114,14 +114,19 @@ namespace Library.Tests
 		[Fact]
 		public void HiddenLinesViewOnFileStopsAtTheViewportsWpfTypes()
 		{
-			List<Entity> entities = new List<Entity> { new Line(0, 0, 0, 10, 0, 0), new Line(0, 5, 0, 10, 5, 0) };
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".emf");
 
 			// The viewport holds WPF legends (FrameworkElements): Mono, which has no WPF, cannot load it.
-			TypeLoadException stop = Assert.Throws<TypeLoadException>(() => ExportHiddenLines(entities, path));
-			Assert.Contains("devDept.Eyeshot.Viewport", stop.Message);
-			Assert.Contains("PresentationFramework", stop.Message);
+			string stop = TranslatorTests.InOwnDomain(HiddenLinesStop, path)[0];
+			Assert.Contains("devDept.Eyeshot.Viewport", stop);
+			Assert.Contains("PresentationFramework", stop);
 			Assert.False(File.Exists(path));
+		}
+
+		static string[] HiddenLinesStop(string path)
+		{
+			List<Entity> entities = new List<Entity> { new Line(0, 0, 0, 10, 0, 0), new Line(0, 5, 0, 10, 5, 0) };
+			return new[] { Assert.Throws<TypeLoadException>(() => ExportHiddenLines(entities, path)).Message };
 		}
 
 		[Fact]

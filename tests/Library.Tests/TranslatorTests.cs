@@ -244,7 +244,7 @@ namespace Library.Tests
 		// Under Mono a type that failed to load (one with a WPF field, such as Viewport or Environment) stays
 		// failed in its domain, and so does every type with a field of it: a run that needs such a type, or
 		// fails one, goes in a domain of its own.
-		static string[] InOwnDomain(Func<string, string[]> run, string folder)
+		internal static string[] InOwnDomain(Func<string, string[]> run, string folder)
 		{
 			AppDomain domain = AppDomain.CreateDomain("own", null, AppDomain.CurrentDomain.SetupInformation);
 			try
