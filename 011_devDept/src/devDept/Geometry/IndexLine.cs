@@ -52,6 +52,18 @@ namespace devDept.Geometry
 			return MemberwiseClone();
 		}
 
+		/// <summary>True for a line with the same start and end indices (the reverse line is another
+		/// line): the triangulators find an edge in their outline lists by a new line of its indices.</summary>
+		public override bool Equals(object obj)
+		{
+			return obj is IndexLine other && other.V1 == V1 && other.V2 == V2;
+		}
+
+		public override int GetHashCode()
+		{
+			return V1 * 31 + V2;
+		}
+
 		/// <summary>The two indices.</summary>
 		public override string ToString()
 		{

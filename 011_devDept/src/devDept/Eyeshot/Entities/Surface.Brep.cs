@@ -33,7 +33,7 @@ namespace devDept.Eyeshot.Entities
 				if (vertexOf[i] < 0)
 				{
 					vertexOf[i] = vertices.Count;
-					vertices.Add(corners[i]);
+					vertices.Add(new Brep.Vertex(corners[i].X, corners[i].Y, corners[i].Z));
 				}
 			}
 
@@ -119,7 +119,7 @@ namespace devDept.Eyeshot.Entities
 			int index = vertices.FindIndex(p => Point3D.Distance(p, point) <= tolerance);
 			if (index >= 0)
 				return index;
-			vertices.Add(point);
+			vertices.Add(new Brep.Vertex(point.X, point.Y, point.Z));
 			return vertices.Count - 1;
 		}
 

@@ -199,6 +199,11 @@ namespace devDept.Eyeshot.Fem
                         P[nelem * j + i] = e.load[j];
                 }
 
+                // The loads now stand in P: cleared as the iterative Solver does once they are assembled,
+                // so the nodal forces PreProcessing adds are not counted again by a later run.
+                foreach (Element e in femMesh.Elements)
+                    e.CleanRestraintsAndLoads();
+
                 int[] NOR = new int[nelem];
                 for (i = 1; i <= nelem; i++)
                     NOR[i - 1] = i;
