@@ -467,9 +467,11 @@ namespace devDept.Eyeshot
 				switch (coincidence)
 				{
 					case Curve.CoincidenceResult.Coincident:
+					case Curve.CoincidenceResult.SplineIdentical:
 					case Curve.CoincidenceResult.SpatialOverlap:
 						return true;
 					case Curve.CoincidenceResult.Mirrored:
+					case Curve.CoincidenceResult.SplineIdenticalOpposite:
 					case Curve.CoincidenceResult.MirroredSpatialOverlap:
 						return true;
 				}
@@ -578,9 +580,11 @@ namespace devDept.Eyeshot
 				switch (coincidence)
 				{
 					case Curve.CoincidenceResult.Coincident:
+					case Curve.CoincidenceResult.SplineIdentical:
 					case Curve.CoincidenceResult.SpatialOverlap:
 						return true;
 					case Curve.CoincidenceResult.Mirrored:
+					case Curve.CoincidenceResult.SplineIdenticalOpposite:
 					case Curve.CoincidenceResult.MirroredSpatialOverlap:
 						flip = true;
 						return true;
