@@ -138,7 +138,7 @@ namespace devDept.Eyeshot.Translators
         {
             get { return HatchImportMode == hatchImportType.Skip; }
             // false maps to NotTransparent, so reading the property back gives true only for Skip.
-            set { HatchImportMode = value ? hatchImportType.Skip : hatchImportType.NotTransparent; }
+            set { HatchImportMode = value ? hatchImportType.Skip : hatchImportType.ByPatternName; }
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace devDept.Eyeshot.Translators
             FillTextStyles(environment);
             FillLineTypes(environment);
             // Materials are copied only into Model environments.
-            if (environment is Design m)
+            if (environment is Environment m)
             {
                 FillMaterials(m);
             }
@@ -343,7 +343,7 @@ namespace devDept.Eyeshot.Translators
             }
         }
  
-        public void FillMaterials(Design environment)
+        public void FillMaterials(Environment environment)
         {
             CopyMissingItems(Materials, environment.Materials);
         }
@@ -365,6 +365,34 @@ namespace devDept.Eyeshot.Translators
 				Directory.SetCurrentDirectory(currentPath);
 			}
 		}
+
+        /// <summary>
+        /// Opens the drawing of <paramref name="stream"/> in the toolkit (through a temporary copy,
+        /// as the toolkit reads files) and reads its content with <see cref="LoadDatabase"/>.
+        /// </summary>
+        private void ReadFile(Stream stream, out Entity[] entities, out linearUnitsType fileUnits, out BlockReference[] failedToLoad, out Point3D min, out Point3D max, BackgroundWorker worker, DoWorkEventArgs e)
+        {
+            InitializeServices();
+            min = null;
+            max = null;
+            string tempFile = System.IO.Path.GetTempFileName();
+            try
+            {
+                using (FileStream copy = File.Create(tempFile))
+                    stream.CopyTo(copy);
+
+                ExHostAppServices hostApp = new ExHostAppServices();
+                using (OdDbDatabase db = hostApp.readFile(tempFile, true, false, FileShareMode.kShareDenyNo, Password ?? string.Empty))
+                {
+                    fileUnits = WriteDatabase.ConvertAcadUnitType(db.getINSUNITS());
+                    LoadDatabase(out entities, out failedToLoad, ref min, ref max, worker, e, db);
+                }
+            }
+            finally
+            {
+                File.Delete(tempFile);
+            }
+        }
 
         protected virtual bool buildDefaultDrawing
         {
@@ -513,14 +541,14 @@ namespace devDept.Eyeshot.Translators
                 {
                     //Load block if loaded due to block reference, but is not anonymous,
                     //but still don't load it if it'anonymous and the block reference was not found to avoid pollution.
-                    if (blockToAdd.BlockSource != blockSourceType.Anonymous || blocksReferenceFailedToLoad.Contains(blockToAdd.Name))
+                    if (blockToAdd.BlockSource != autodeskSourceType.Anonymous || blocksReferenceFailedToLoad.Contains(blockToAdd.Name))
                         Blocks.Add(blockToAdd);
                 }
             }
             return true;
         }
 
-        private void ApplyAttributeTransforms<T>(List<Entity> entities, BlockKeyedCollection<T> parsedObjects) where T : Block, devDept.Graphics.IKeyedCollectionDisposableItem<T>
+        private void ApplyAttributeTransforms<T>(IList<Entity> entities, BlockKeyedCollection<T> parsedObjects) where T : Block, devDept.Graphics.IKeyedCollectionDisposableItem<T>
         {
             //compute full transformations for attribute references
             for (int i = 0; i < entities.Count; i++)
@@ -582,7 +610,7 @@ namespace devDept.Eyeshot.Translators
         /// Collects block references which weren't initially loaded (those that are dependent on external dwg's or themself(blocks that block themself - eg. AUTODESK_$MODEL_SPACE))
         /// and removes them from the entity list.
         /// </summary>
-        private void CollectBlockReferences(Dictionary<string, string> layBlockNames, BlockExKeyedCollection parsedObjects, List<Entity> entities, List<BlockReference> unresolvedReferences, HashSet<string> blocksReferenceFailedToLoad)
+        private void CollectBlockReferences(Dictionary<string, string> layBlockNames, BlockExKeyedCollection parsedObjects, IList<Entity> entities, List<BlockReference> unresolvedReferences, HashSet<string> blocksReferenceFailedToLoad)
         {
             for (int i = 0; i < entities.Count; i++)
             {

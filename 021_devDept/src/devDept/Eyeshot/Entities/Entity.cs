@@ -447,6 +447,7 @@ namespace devDept.Eyeshot.Entities
             }
 
             RegenMode = regenType.RegenAndCompile;
+            OrientedBounding?.TransformBy(xform);
 
             if (!ComputeBoundingBox(out Point3D min, out Point3D max) && boxMin != null && boxMax != null)
             {
@@ -522,6 +523,14 @@ namespace devDept.Eyeshot.Entities
         public void Scale(Point3D fixedPoint, double factor)
         {
             TransformBy(new Scaling(fixedPoint, factor));
+        }
+
+        /// <summary>
+        /// Scales the entity about the given point by a factor along each axis.
+        /// </summary>
+        public void Scale(Point3D fixedPoint, double sx, double sy, double sz)
+        {
+            TransformBy(new Translation(fixedPoint.X, fixedPoint.Y, fixedPoint.Z) * new Scaling(sx, sy, sz) * new Translation(-fixedPoint.X, -fixedPoint.Y, -fixedPoint.Z));
         }
 
         #endregion
