@@ -1,6 +1,6 @@
 using System;
 
-internal sealed class SectionProfile2 : LayoutBase
+internal sealed class SectionProfile2 : CompositeProfile
 {
     public SectionProfile2() { }
     /// <summary>
@@ -10,15 +10,15 @@ internal sealed class SectionProfile2 : LayoutBase
     public SectionProfile2(double tipDiameter, double shankDiameter, double angle)
     {
         double coneEnd, tipOffset, start;
-        Cutter tip = new Cylinder(tipDiameter, 1.0);
-        Cutter cone = new ConeGeometry(shankDiameter, angle, 10.0);
-        Cutter shank = new Cylinder(shankDiameter, 20.0);
+        TriangleHitTester tip = new CircularArcProfile(tipDiameter, 1.0);
+        TriangleHitTester cone = new ConeSurface(shankDiameter, angle, 10.0);
+        TriangleHitTester shank = new CircularArcProfile(shankDiameter, 20.0);
         tipOffset = -(tipDiameter / 2.0) / System.Math.Tan(angle);
         start = 0.0;
         coneEnd = shankDiameter / 2.0 / System.Math.Tan(angle) + tipOffset;
         AddChild(tip, tipDiameter / 2.0, start, 0.0);
         AddChild(cone, shankDiameter / 2.0, coneEnd, tipOffset);
         AddChild(shank, shankDiameter / 2.0, shankDiameter / 2.0 / System.Math.Tan(angle) + 20.0, coneEnd);
-        hky = start + coneEnd + 10.0;
+        Radius3 = start + coneEnd + 10.0;
     }
 }
