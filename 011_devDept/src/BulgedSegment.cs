@@ -220,7 +220,7 @@ internal sealed class BulgedSegment
 				if (inflections != null && inflections.Length != 0)
 				{
 					List<ICurve> parts = new List<ICurve>();
-					if (devDept.Geometry.Utility.SplitAtParameters(piece, inflections, parts))
+					if (devDept.Geometry.Utility.Split(piece, inflections, parts))
 					{
 						result.AddRange(parts);
 					}

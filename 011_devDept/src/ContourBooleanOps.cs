@@ -80,7 +80,7 @@ internal sealed partial class ContourBooleanOps
     /// Both inputs are made counter-clockwise first. Their vertex objects are saved and put back
     /// with their flags cleared, so the inputs carry no inserted crossings afterwards.
     /// </summary>
-    private static IList<Contour> RunBoolean(Contour a, Contour b, IntegerGrid c, BooleanOperation d, double e, out ResultKind f)
+    private static IList<Contour> RunBoolean(Contour a, Contour b, IntegerGrid c, BooleanOperation2 d, double e, out ResultKind f)
     {
         a.EnsureCounterClockwise();
         b.EnsureCounterClockwise();
@@ -144,24 +144,24 @@ internal sealed partial class ContourBooleanOps
 
     internal static IList<Contour> ComputeUnion(Contour a, Contour b, IntegerGrid c, double d, out ResultKind e)
     {
-        return RunBoolean(a, b, c, BooleanOperation.Difference, d, out e);
+        return RunBoolean(a, b, c, BooleanOperation2.Difference, d, out e);
     }
 
     internal static IList<Contour> ComputeIntersection(Contour a, Contour b, IntegerGrid c, double d, out ResultKind e)
     {
-        return RunBoolean(a, b, c, BooleanOperation.Intersection, d, out e);
+        return RunBoolean(a, b, c, BooleanOperation2.Intersection, d, out e);
     }
 
     internal static IList<Contour> ComputeDifference(Contour a, Contour b, IntegerGrid c, double d)
     {
         ResultKind e;
-        return RunBoolean(a, b, c, BooleanOperation.Union, d, out e);
+        return RunBoolean(a, b, c, BooleanOperation2.Union, d, out e);
     }
 
     /// <summary>
     /// Outlines are mapped back to curves. Curves flagged as overlapping get an entity data marker.
     /// </summary>
-    internal static IList<ICurve> ClipCurvesToRegions(IList<ICurve> a, Plane b, IList<ICurve> c, BooleanOperation d, out bool e, out ResultState f)
+    internal static IList<ICurve> ClipCurvesToRegions(IList<ICurve> a, Plane b, IList<ICurve> c, BooleanOperation2 d, out bool e, out ResultState f)
     {
         IList<Contour> g = BuildContours(a, b, c, d, out e, out double h, out List<Contour> i, out f);
         List<ICurve> j = new List<ICurve>();
@@ -186,7 +186,7 @@ internal sealed partial class ContourBooleanOps
         return j;
     }
 
-    internal static IList<Contour> BuildContours(IList<ICurve> a, Plane b, IList<ICurve> c, BooleanOperation d, out bool e, out double f, out List<Contour> g, out ResultState h)
+    internal static IList<Contour> BuildContours(IList<ICurve> a, Plane b, IList<ICurve> c, BooleanOperation2 d, out bool e, out double f, out List<Contour> g, out ResultState h)
     {
         List<Contour> l = new List<Contour>();
         Transformation n = new Identity();
@@ -278,7 +278,7 @@ internal sealed partial class ContourBooleanOps
     /// later rays start left of every vertex. Sides are computed next, then crossings are inserted
     /// and traced. Identical and contained cases return early.
     /// </summary>
-    private static IList<Contour> BooleanTwoContours(Contour a, Contour b, BooleanOperation c, IntegerGrid d, double e, out ResultKind f)
+    private static IList<Contour> BooleanTwoContours(Contour a, Contour b, BooleanOperation2 c, IntegerGrid d, double e, out ResultKind f)
     {
         List<Contour> i = new List<Contour>();
         if (TryHandleIdentical(c, a, b, i, out f))
@@ -296,8 +296,8 @@ internal sealed partial class ContourBooleanOps
 
         // Intersection nudges b toward the inside of a. The other operations nudge it outward. For
         // a, only union nudges outward.
-        bool m = c != BooleanOperation.Intersection;
-        bool p2 = c != BooleanOperation.Difference && c != BooleanOperation.Intersection;
+        bool m = c != BooleanOperation2.Intersection;
+        bool p2 = c != BooleanOperation2.Difference && c != BooleanOperation2.Intersection;
 
         b.SplitByContour(a, d.GridMin, true, m);
         ExpandGridMin(d, b);
@@ -339,7 +339,7 @@ internal sealed partial class ContourBooleanOps
                 break;
             }
 
-            if (c == BooleanOperation.Difference && g.Value.IsIntersection)
+            if (c == BooleanOperation2.Difference && g.Value.IsIntersection)
             {
                 g = AdvanceDifferenceStart(a, b, d, g);
                 if (g.Value.IsVisited)
@@ -348,7 +348,7 @@ internal sealed partial class ContourBooleanOps
                 }
             }
 
-            if (g.Value.GetCachedInside() && c == BooleanOperation.Difference)
+            if (g.Value.GetCachedInside() && c == BooleanOperation2.Difference)
             {
                 break;
             }
@@ -361,9 +361,9 @@ internal sealed partial class ContourBooleanOps
             {
                 switch (c)
                 {
-                    case BooleanOperation.Union: TraceUnion(h, j, k, ref g, ref q); break;
-                    case BooleanOperation.Intersection: TraceIntersection(h, j, k, ref g, ref q); break;
-                    case BooleanOperation.Difference: TraceDifference(h, j, k, ref g, ref q); break;
+                    case BooleanOperation2.Union: TraceUnion(h, j, k, ref g, ref q); break;
+                    case BooleanOperation2.Intersection: TraceIntersection(h, j, k, ref g, ref q); break;
+                    case BooleanOperation2.Difference: TraceDifference(h, j, k, ref g, ref q); break;
                     default: break;
                 }
 
@@ -389,7 +389,7 @@ internal sealed partial class ContourBooleanOps
                         h.ReverseOrder();
                     }
 
-                    if (c == BooleanOperation.Difference)
+                    if (c == BooleanOperation2.Difference)
                     {
                         // A difference outline can touch itself. It is cut into separate loops at
                         // vertices repeated exactly in 3D.
@@ -554,7 +554,7 @@ internal sealed partial class ContourBooleanOps
                         f = true;
                     }
 
-                    CloseContour(BooleanOperation.Intersection, k, r, d);
+                    CloseContour(BooleanOperation2.Intersection, k, r, d);
                     Contour.RemoveShortEdges(r, d);
                     p.Add(k);
                 }
@@ -1548,7 +1548,7 @@ internal sealed partial class ContourBooleanOps
         return d;
     }
 
-    private static void CloseContour(BooleanOperation a, Contour b, LinkedList<ContourVertex> c, double d)
+    private static void CloseContour(BooleanOperation2 a, Contour b, LinkedList<ContourVertex> c, double d)
     {
         ContourVertex e = c.First.Value;
         ContourVertex f = c.Last.Value;
@@ -1841,7 +1841,7 @@ internal sealed partial class ContourBooleanOps
     /// continues from c's second node because the last node repeats the first. Difference of
     /// identical outlines is empty. Union and intersection return b.
     /// </summary>
-    private static bool TryHandleIdentical(BooleanOperation a, Contour b, Contour c, List<Contour> d, out ResultKind e)
+    private static bool TryHandleIdentical(BooleanOperation2 a, Contour b, Contour c, List<Contour> d, out ResultKind e)
     {
         e = ResultKind.Disjoint;
         if (b.GetVertices().Count != c.GetVertices().Count)
@@ -1889,14 +1889,14 @@ internal sealed partial class ContourBooleanOps
 
         if (i)
         {
-            if (a == BooleanOperation.Intersection || a == BooleanOperation.Union)
+            if (a == BooleanOperation2.Intersection || a == BooleanOperation2.Union)
             {
                 d.Add(b);
                 e = ResultKind.SimpleUnion;
                 return true;
             }
 
-            if (a == BooleanOperation.Difference)
+            if (a == BooleanOperation2.Difference)
             {
                 e = ResultKind.SimpleUnion;
                 return true;
@@ -1911,7 +1911,7 @@ internal sealed partial class ContourBooleanOps
     /// whenever d received a result. Difference with a wholly inside b returns true and leaves the
     /// list empty.
     /// </summary>
-    private static bool TryHandleContainment(BooleanOperation a, Contour b, Contour c, List<Contour> d, out ResultKind e)
+    private static bool TryHandleContainment(BooleanOperation2 a, Contour b, Contour c, List<Contour> d, out ResultKind e)
     {
         bool f = b.IsAllOnSide();
         bool g = b.HasCrossing();
@@ -1919,7 +1919,7 @@ internal sealed partial class ContourBooleanOps
 
         switch (a)
         {
-            case BooleanOperation.Union:
+            case BooleanOperation2.Union:
                 if (f)
                 {
                     d.Add(b);
@@ -1937,7 +1937,7 @@ internal sealed partial class ContourBooleanOps
 
                 break;
 
-            case BooleanOperation.Intersection:
+            case BooleanOperation2.Intersection:
                 if (f)
                 {
                     d.Add(c);
@@ -1956,7 +1956,7 @@ internal sealed partial class ContourBooleanOps
 
                 break;
 
-            case BooleanOperation.Difference:
+            case BooleanOperation2.Difference:
                 if (f)
                 {
                     return true;
@@ -2495,14 +2495,14 @@ internal sealed partial class ContourBooleanOps
         /// as visited. For union, d asks the caller to reverse the traced outline when the start is
         /// a leaving intersection.
         /// </summary>
-        public static LinkedListNode<ContourVertex> FindNextCandidate(LinkedListNode<ContourVertex> a, BooleanOperation b, bool c, out bool d)
+        public static LinkedListNode<ContourVertex> FindNextCandidate(LinkedListNode<ContourVertex> a, BooleanOperation2 b, bool c, out bool d)
         {
             LinkedListNode<ContourVertex> e = a;
             d = false;
 
             switch (b)
             {
-                case BooleanOperation.Intersection:
+                case BooleanOperation2.Intersection:
                     if (c)
                     {
                         while (e != null && (e.Value.GetCachedInside() || e.Value.IsIntersection || e.Value.IsVisited))
@@ -2522,7 +2522,7 @@ internal sealed partial class ContourBooleanOps
 
                     break;
 
-                case BooleanOperation.Union:
+                case BooleanOperation2.Union:
                     while (e != null && (!e.Value.IsIntersection || e.Value.IsVisited))
                     {
                         e = Utility.CircularNext(e);
@@ -2532,7 +2532,7 @@ internal sealed partial class ContourBooleanOps
                     d = !e.Value.IsEntering;
                     break;
 
-                case BooleanOperation.Difference:
+                case BooleanOperation2.Difference:
                     while (e != null && (e.Value.GetCachedInside() || e.Value.IsVisited))
                     {
                         e = Utility.CircularNext(e);
@@ -2812,7 +2812,7 @@ internal sealed partial class ContourBooleanOps
         /// Where an intersection and a plain vertex sit at the same grid point, the plain one is
         /// dropped and its AltEdge goes to the intersection.
         /// </summary>
-        internal void RemoveDuplicateVertices(BooleanOperation a)
+        internal void RemoveDuplicateVertices(BooleanOperation2 a)
         {
             for (LinkedListNode<ContourVertex> b = GetVertices().First; b != null; b = b.Next)
             {
