@@ -220,6 +220,8 @@ namespace Teigha.Core
     }
     public class OdGeCurve2d : Teigha.Core.OdGeEntity2d
     {
+        public dynamic copy(params object[] args) { throw StandIn.Missing("OdGeCurve2d.copy"); }
+
         public OdGeCurve2d(params object[] args) : base(args) { }
         public static dynamic getCPtr(params object[] args) { throw StandIn.Missing("OdGeCurve2d.getCPtr"); }
     }
@@ -300,6 +302,7 @@ namespace Teigha.Core
     }
     public class OdGeEntity2d : StandIn
     {
+        public dynamic type(params object[] args) { throw StandIn.Missing("OdGeEntity2d.type"); }
         public OdGeEntity2d(params object[] args) : base(args) { }
         public static dynamic getCPtr(params object[] args) { throw StandIn.Missing("OdGeEntity2d.getCPtr"); }
     }
@@ -394,8 +397,8 @@ namespace Teigha.Core
     {
         public OdGePoint2d(params object[] args) : base(args) { }
         public static OdGePoint2d operator *(OdGePoint2d a, double b) { throw StandIn.Missing("OdGePoint2d operator *"); }
-        public dynamic x { get => Get("x"); set => Set("x", value); }
-        public dynamic y { get => Get("y"); set => Set("y", value); }
+        public double x { get => (double)(Get("x") ?? 0.0); set => Set("x", value); }
+        public double y { get => (double)(Get("y") ?? 0.0); set => Set("y", value); }
     }
     public class OdGePoint2dArray : List<OdGePoint2d>
     {
@@ -405,9 +408,9 @@ namespace Teigha.Core
     {
         public OdGePoint3d(params object[] args) : base(args) { }
         public static dynamic kOrigin { get; set; }
-        public dynamic x { get => Get("x"); set => Set("x", value); }
-        public dynamic y { get => Get("y"); set => Set("y", value); }
-        public dynamic z { get => Get("z"); set => Set("z", value); }
+        public double x { get => (double)(Get("x") ?? 0.0); set => Set("x", value); }
+        public double y { get => (double)(Get("y") ?? 0.0); set => Set("y", value); }
+        public double z { get => (double)(Get("z") ?? 0.0); set => Set("z", value); }
     }
     public class OdGePoint3dArray : List<OdGePoint3d>
     {
@@ -453,9 +456,9 @@ namespace Teigha.Core
         public OdGeVector3d(params object[] args) : base(args) { }
         public static dynamic kZAxis { get; set; }
         public dynamic length(params object[] args) { throw StandIn.Missing("OdGeVector3d.length"); }
-        public dynamic x { get => Get("x"); set => Set("x", value); }
-        public dynamic y { get => Get("y"); set => Set("y", value); }
-        public dynamic z { get => Get("z"); set => Set("z", value); }
+        public double x { get => (double)(Get("x") ?? 0.0); set => Set("x", value); }
+        public double y { get => (double)(Get("y") ?? 0.0); set => Set("y", value); }
+        public double z { get => (double)(Get("z") ?? 0.0); set => Set("z", value); }
     }
     public class OdGiMaterialColor : StandIn
     {
@@ -563,6 +566,28 @@ namespace Teigha.PRC
 
 namespace Teigha.TD
 {
+    /// <summary>
+    /// The toolkit's module loader set-up: made once before the toolkit is used, it puts the
+    /// toolkit's modules where the toolkit loads them from. The toolkit is not present, so there is
+    /// nothing to put.
+    /// </summary>
+    public class ModuleCopyHelper : StandIn
+    {
+        public ModuleCopyHelper(params object[] args) : base(args) { }
+    }
+    /// <summary>The toolkit's database module entry points (initialisation of the toolkit).</summary>
+    public static class TD_Db
+    {
+        public static dynamic odInitialize(params object[] args) { throw StandIn.Missing("TD_Db.odInitialize"); }
+        public static dynamic odUninitialize(params object[] args) { throw StandIn.Missing("TD_Db.odUninitialize"); }
+    }
+    /// <summary>The toolkit's helper entry points.</summary>
+    public static class Helpers
+    {
+        public static dynamic odUninit(params object[] args) { throw StandIn.Missing("Helpers.odUninit"); }
+    }
+    /// <summary>Direction the rows of a table run in.</summary>
+    public enum FlowDirection { kTtoB, kBtoT }
     public class PdfExportModule : Teigha.Core.OdRxModule
     {
         public PdfExportModule(params object[] args) : base(args) { }
@@ -590,7 +615,7 @@ namespace Teigha.TD
         public ExHostAppServices(params object[] args) : base(args) { }
         public dynamic createDatabase(params object[] args) { throw StandIn.Missing("ExHostAppServices.createDatabase"); }
     }
-    public class EdgeArray : List<object>
+    public class EdgeArray : List<Teigha.Core.OdGeCurve2d>
     {
         public EdgeArray(params object[] args) { }
     }
@@ -864,6 +889,10 @@ namespace Teigha.TD
     }
     public class OdDbDatabase : Teigha.Core.OdRxObject
     {
+        public dynamic getVisualStyleDictionaryId(params object[] args) { throw StandIn.Missing("OdDbDatabase.getVisualStyleDictionaryId"); }
+
+        public dynamic appServices(params object[] args) { throw StandIn.Missing("OdDbDatabase.appServices"); }
+
         public OdDbDatabase(params object[] args) : base(args) { }
         public dynamic setComments(params object[] args) { throw StandIn.Missing("OdDbDatabase.setComments"); }
         public dynamic purge(params object[] args) { throw StandIn.Missing("OdDbDatabase.purge"); }
@@ -922,6 +951,24 @@ namespace Teigha.TD
     }
     public class OdDbDimStyleTableRecord : Teigha.TD.OdDbSymbolTableRecord
     {
+        public dynamic dimse2(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimse2"); }
+
+        public dynamic dimse1(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimse1"); }
+
+        public dynamic dimlfac(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimlfac"); }
+
+        public dynamic dimexo(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimexo"); }
+
+        public dynamic dimexe(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimexe"); }
+
+        public dynamic dimdec(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimdec"); }
+
+        public dynamic dimblk2(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimblk2"); }
+
+        public dynamic dimblk(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimblk"); }
+
+        public dynamic dimadec(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimadec"); }
+
         public OdDbDimStyleTableRecord(params object[] args) : base(args) { }
         public static dynamic createObject(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.createObject"); }
         public dynamic dimblk1(params object[] args) { throw StandIn.Missing("OdDbDimStyleTableRecord.dimblk1"); }
@@ -937,6 +984,15 @@ namespace Teigha.TD
         public dynamic isUsingDefaultTextPosition(params object[] args) { throw StandIn.Missing("OdDbDimension.isUsingDefaultTextPosition"); }
         public dynamic recomputeDimBlock(params object[] args) { throw StandIn.Missing("OdDbDimension.recomputeDimBlock"); }
         public dynamic textPosition(params object[] args) { throw StandIn.Missing("OdDbDimension.textPosition"); }
+        public dynamic getDimstyleData(params object[] args) { throw StandIn.Missing("OdDbDimension.getDimstyleData"); }
+        public dynamic setDimtxt(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimtxt"); }
+        public dynamic setDimasz(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimasz"); }
+        public dynamic setDimlfac(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimlfac"); }
+        public dynamic setDimtxsty(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimtxsty"); }
+        public dynamic setDimsah(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimsah"); }
+        public dynamic setDimblk(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimblk"); }
+        public dynamic setDimblk1(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimblk1"); }
+        public dynamic setDimblk2(params object[] args) { throw StandIn.Missing("OdDbDimension.setDimblk2"); }
     }
     public class OdDbDynBlockReference : StandIn
     {
@@ -1050,6 +1106,7 @@ namespace Teigha.TD
     }
     public class OdDbHostAppServices : StandIn
     {
+        public dynamic readFile(params object[] args) { throw StandIn.Missing("OdDbHostAppServices.readFile"); }
         public OdDbHostAppServices(params object[] args) : base(args) { }
         public dynamic brepBuilder(params object[] args) { throw StandIn.Missing("OdDbHostAppServices.brepBuilder"); }
     }
@@ -1536,6 +1593,10 @@ namespace Teigha.TD
     }
     public class OdDbTextStyleTable : Teigha.TD.OdDbSymbolTable
     {
+        public dynamic getAt(params object[] args) { throw StandIn.Missing("OdDbTextStyleTable.getAt"); }
+
+        public dynamic add(params object[] args) { throw StandIn.Missing("OdDbTextStyleTable.add"); }
+
         public OdDbTextStyleTable(params object[] args) : base(args) { }
         public dynamic newIterator(params object[] args) { throw StandIn.Missing("OdDbTextStyleTable.newIterator"); }
     }
@@ -1629,6 +1690,8 @@ namespace Teigha.TD
     }
     public class OdDwfImportModule : StandIn
     {
+        public dynamic create(params object[] args) { throw StandIn.Missing("OdDwfImportModule.create"); }
+
         public OdDwfImportModule(params object[] args) : base(args) { }
     }
     public class OdResBuf : StandIn

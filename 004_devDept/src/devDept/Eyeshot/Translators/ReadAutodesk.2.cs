@@ -341,7 +341,7 @@ namespace devDept.Eyeshot.Translators
 			#endregion
 
 			// The font file name is used only when no typeface is set.
-			TextStyleEx tStyle = new TextStyleEx(styleRecord.getName(), typeFace, fontStyle, styleRecord.xScale(), String.IsNullOrEmpty(typeFace) ? styleRecord.fileName() : null);
+			TextStyleEx tStyle = new TextStyleEx(styleRecord.getName(), typeFace, (devDept.Eyeshot.fontStyle)fontStyle, styleRecord.xScale(), String.IsNullOrEmpty(typeFace) ? styleRecord.fileName() : null);
 			tStyle.SetXrefName(filename);
 			return tStyle;
 		}
@@ -464,7 +464,7 @@ namespace devDept.Eyeshot.Translators
 
 						if (res == Teigha.Core.OdResult.eOk)
 						{
-							Utility.UpdateMinMaxSlow(new Point3D(ToCoordinates3d(extents.minPoint())), min, max);
+							Utility.UpdateMinMaxQuick(new Point3D(ToCoordinates3d(extents.minPoint())), min, max);
 							Utility.UpdateMinMaxQuick(new Point3D(ToCoordinates3d(extents.maxPoint())), min, max);
 						}
 						else if (res == Teigha.Core.OdResult.eEmptySet || res == Teigha.Core.OdResult.eNotApplicable)
@@ -501,7 +501,7 @@ namespace devDept.Eyeshot.Translators
 			block.Description = blockTableRecord.comments();
 			block.Units = WriteDatabase.ConvertAcadUnitType(blockTableRecord.blockInsertUnits());
 			if (blockTableRecord.isAnonymous())
-				block.BlockSource = blockSourceType.Anonymous;
+				block.BlockSource = autodeskSourceType.Anonymous;
 
 			block._exportMode = blockTableRecord.xrefStatus() == Teigha.TD.XrefStatus.kXrfNotAnXref ? 
 								WriteAutodesk.blockExportType.Internal : 
@@ -513,10 +513,10 @@ namespace devDept.Eyeshot.Translators
 				// An xref whose file name was already loaded, or any xref when
 				// SkipExternalReferences is set, returns here. Such a block is never added to
 				// importedBlocks.
-				if (loadedFileNames.Contains(Path.GetFileName(blockTableRecord.pathName())) || SkipExternalReferences)
+				if (loadedFileNames.Contains(System.IO.Path.GetFileName(blockTableRecord.pathName())) || SkipExternalReferences)
 					return;
 
-				loadedFileNames.Add(Path.GetFileName(blockTableRecord.pathName()));
+				loadedFileNames.Add(System.IO.Path.GetFileName(blockTableRecord.pathName()));
 
 				Teigha.TD.OdDbObjectIdArray blockIds = new Teigha.TD.OdDbObjectIdArray();
 				blockIds.Add(blockTableRecord.objectId());
@@ -528,7 +528,7 @@ namespace devDept.Eyeshot.Translators
 
 				if (blockTableRecord.xrefStatus() != Teigha.TD.XrefStatus.kXrfResolved && SearchFolders != null)
 				{
-					string filename = Path.GetFileName(blockTableRecord.pathName());
+					string filename = System.IO.Path.GetFileName(blockTableRecord.pathName());
 					// Folders are tried in order and the first one that resolves wins. If none
 					// resolves, pathName is left pointing at the last folder tried.
 					for (int i = 0; i < SearchFolders.Count; i++)
@@ -603,7 +603,7 @@ namespace devDept.Eyeshot.Translators
 				#region exportMode other cases
 				// currentBlock is saved and restored because ReadBlockEntity adds to
 				// readEntityData.currentBlock, and reading may nest into other definitions.
-				BlockEx currentBlock = readEntityData.currentBlock;
+				BlockEx currentBlock = (BlockEx)readEntityData.currentBlock;
 				readEntityData.currentBlock = block;
 
 				Teigha.TD.OdDbObjectIterator iterator = blockTableRecord.newIterator();
