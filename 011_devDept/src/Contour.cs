@@ -621,7 +621,7 @@ internal sealed class Contour : ICloneable
 	)
 	{
 		double maxX = double.MinValue;
-		foreach (Point4D item in a.GetFlatCurve().rawControlPoints)
+		foreach (Point4D item in a.GetFlatCurve().ControlPoints)
 		{
 			Point3D euclid = item.Euclid;
 			if (euclid.X > maxX)
@@ -647,7 +647,7 @@ internal sealed class Contour : ICloneable
 		double curveDiagonal = new Size3D(min, max).Diagonal;
 		double lineDiagonal = new Size3D(lineMin, lineMax).Diagonal;
 		double diagonal = Math.Min(curveDiagonal, lineDiagonal);
-		Point3D[] intersections = Utility.IntersectCurves(curve, line.GetNurbsForm(), 1E-08, diagonal, true, 0.0, null);
+		Point3D[] intersections = Utility.altz(curve, line.GetNurbsForm(), 1E-08, diagonal, true, 0.0, null);
 		double tolerance = 1E-06;
 		bool atEnd = false;
 		bool atStart = false;
@@ -872,14 +872,14 @@ internal sealed class Contour : ICloneable
 			for (uint j = 0u; j < contour.VertexCount() - 1u; j++)
 			{
 				Bounds4 box = CurveGeometry.ComputeBoundingBox(contour.vertices[(int)j], contour.vertices[(int)j + 1]);
-				array[i].AddBounds(box.MinX, box.MinY, box.MaxX, box.MaxY);
+				array[i].AddBox(box.MinX, box.MinY, box.MaxX, box.MaxY);
 			}
 			if (contour.IsLoop())
 			{
 				Bounds4 box2 = CurveGeometry.ComputeBoundingBox(contour.TailVertex(), contour.vertices[0]);
-				array[i].AddBounds(box2.MinX, box2.MinY, box2.MaxX, box2.MaxY);
+				array[i].AddBox(box2.MinX, box2.MinY, box2.MaxX, box2.MaxY);
 			}
-			array[i].Complete();
+			array[i].Build();
 		}
 		return array;
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using devDept;
+using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 
@@ -604,11 +605,11 @@ internal sealed class CurveGeometry
       foreach (IntersectionResult intersection in found)
       {
         if (intersection.ConfigBlock == IntersectionStatus.Point)
-          Utility.aluj(new Point3D(intersection.FirstPointQueue.GetX(), intersection.FirstPointQueue.GetY()), points, tolerance);
+          Utility.AddUniquePoint(new Point3D(intersection.FirstPointQueue.GetX(), intersection.FirstPointQueue.GetY()), points, tolerance);
         else if (intersection.ConfigBlock == IntersectionStatus.TwoPoints)
         {
-          Utility.aluj(new Point3D(intersection.FirstPointQueue.GetX(), intersection.FirstPointQueue.GetY()), points, tolerance);
-          Utility.aluj(new Point3D(intersection.SecondPointQueue.GetX(), intersection.SecondPointQueue.GetY()), points, tolerance);
+          Utility.AddUniquePoint(new Point3D(intersection.FirstPointQueue.GetX(), intersection.FirstPointQueue.GetY()), points, tolerance);
+          Utility.AddUniquePoint(new Point3D(intersection.SecondPointQueue.GetX(), intersection.SecondPointQueue.GetY()), points, tolerance);
         }
         else
           throw new EyeshotException(StringResources.GetString(923196154));
@@ -693,7 +694,7 @@ internal sealed class CurveGeometry
         foreach (Point3D pt in point3DArray)
         {
           double dblEpsilon = Math.Max(nurbsForm1.ControlBoundingBox().Diagonal, nurbsForm2.ControlBoundingBox().Diagonal);
-          Utility.aluj(pt, point3DList, dblEpsilon);
+          Utility.AddUniquePoint(pt, point3DList, dblEpsilon);
         }
         point3DArray = point3DList.ToArray();
         int length = point3DArray.Length;

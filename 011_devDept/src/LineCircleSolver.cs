@@ -7,8 +7,8 @@ internal sealed class LineCircleSolver
 	}
 
 	/// <summary>
-	/// Solves the line through Pnt and Qnt against the circle of radius R at Cnt. aaau holds the
-	/// number of hits, and aaav and aaaw hold line parameters, where 0 is Pnt and 1 is Qnt.
+	/// Solves the line through Pnt and Qnt against the circle of radius R at Cnt. Index holds the
+	/// number of hits, and Offset and Weight hold line parameters, where 0 is Pnt and 1 is Qnt.
 	/// </summary>
 	public static LineCircleResult IntersectLineCircle(Vector2 Pnt, Vector2 Qnt, double R, Vector2 Cnt)
 	{
@@ -45,12 +45,12 @@ internal sealed class LineCircleSolver
 			double val3 = num - num3;
 			if (AngleMath.AreEqual(val2 * val2 + val3 * val3, R * R))
 			{
-				result.aaau = 1;
-				result.aaav = 0.0;
+				result.Index = 1;
+				result.Offset = 0.0;
 			}
 			else
 			{
-				result.aaau = 0;
+				result.Index = 0;
 			}
 		}
 		else
@@ -60,22 +60,22 @@ internal sealed class LineCircleSolver
 			double num11 = num10 * num10 - 4.0 * num9 * val4;
 			if (Math.Abs(num11) < 1E-08)
 			{
-				result.aaau = 1;
+				result.Index = 1;
 				double num12 = (0.0 - num10) / (2.0 * num9);
 				// Turns the root x back into a parameter along the segment. For example, a root at
 				// x=3 with Pnt.x=1 and dx=4 gives 0.5.
-				result.aaav = (num12 - x) / num2;
+				result.Offset = (num12 - x) / num2;
 			}
 			else if (num11 < 0.0)
 			{
-				result.aaau = 0;
+				result.Index = 0;
 			}
 			else
 			{
-				result.aaau = 2;
+				result.Index = 2;
 				var (num13, num14) = AngleMath.SolveQuadratic(num9, num10, val4, num11);
-				result.aaav = (num13 - x) / num2;
-				result.aaaw = (num14 - x) / num2;
+				result.Offset = (num13 - x) / num2;
+				result.Weight = (num14 - x) / num2;
 			}
 		}
 

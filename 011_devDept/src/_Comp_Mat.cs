@@ -814,13 +814,6 @@ internal sealed class SplineSolver
     }
 }
 
-internal sealed class LineCircleResult
-{
-    public int Index;
-    public double Offset;
-    public double Weight;
-}
-
 internal sealed class Collector
 {
     /// <summary>

@@ -41,6 +41,9 @@ namespace devDept.Geometry
 		/// <summary>A tolerance of a millionth.</summary>
 		public const double TOL6 = 1e-6;
 
+		/// <summary>Chordal tolerance the 2D outline code regenerates a free-form piece with before using its polyline.</summary>
+		internal const double RegenTolerance = TOL3;
+
 		/// <summary>Parses a number written with the invariant culture.</summary>
 		public static double DoubleParse(string s)
 		{

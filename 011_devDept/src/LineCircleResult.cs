@@ -1,0 +1,6 @@
+internal sealed class LineCircleResult
+{
+    public int Index;
+    public double Offset;
+    public double Weight;
+}
