@@ -4,7 +4,7 @@ internal sealed class PartDataReader
 {
 	private SparseSystem data;
 
-	public PartDataReader(PartHeader header, int version, SparseSystem data)
+	public PartDataReader(Dimensions header, int version, SparseSystem data)
 	{
 		this.data = data;
 	}
@@ -20,7 +20,7 @@ internal sealed class PartDataReader
 	public static PartDataReader Load(ParameterBlock block, bool flag)
 	{
 		ByteBuffer buffer = block.GetSource();
-		PartHeader header = PartHeader.ReadFrom(block);
+		Dimensions header = Dimensions.ReadDimensions(block);
 		int version = buffer.ReadAlignedShort();
 		if (version != 1 && version != 2)
 			throw new ArgumentException(StringResources.Resolve(923153188) + version.ToString());

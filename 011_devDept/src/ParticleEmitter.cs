@@ -159,37 +159,6 @@ internal sealed class ShaderBundle {
     public LinkHolder Body;
 }
 
-internal sealed class MaterialGroup {
-    public uint Revision;
-    public HeaderRecord2[] Materials;
-    public uint Textures;
-    public ModuleRecord[] Bindings;
-    public uint Flags;
-    public Frame2[] Entries;
-}
-
-internal sealed class ColorPalette {
-    private ChannelData owner;
-    public char Selected;
-    /// <summary>
-    /// Always starts with four zeroed entries. Code that indexes up to 3 relies on this length, so
-    /// replacing the array with a shorter one breaks that indexing.
-    /// </summary>
-    public ushort[] Channels = new ushort[4];
-
-    /// <summary>
-    /// Returns the stored reference itself, not a copy, so changes made through it are visible to
-    /// every holder of that reference.
-    /// </summary>
-    public ChannelData GetOwner() {
-        return owner;
-    }
-
-    public void SetOwner(ChannelData value) {
-        owner = value;
-    }
-}
-
 internal sealed class RenderStateRecord : ISurfaceKeyAccessor {
     private ChunkData handle;
     public uint Blend;
@@ -213,34 +182,6 @@ internal sealed class ChunkHashTable {
     public UlongPair[] Chunks;
     public uint Offset;
     public uint Length;
-}
-
-internal sealed class CameraRig : ICurveKeyAccessor {
-    private ChannelData key;
-    public Vector33 Eye;
-    public char Mode;
-    public Vector33 Target;
-    public double Fov;
-    public Vector33 Up;
-    public char Axis;
-    public uint Flags;
-    public ushort Width;
-    public ushort Height;
-    public double Near;
-    public double Far;
-    public Frame2 Position;
-    public Frame2 Look;
-    public Frame2 Right;
-    public Frame2[] Planes;
-    public Frame2 Pivot;
-
-    public ChannelData GetKey() {
-        return key;
-    }
-
-    public void SetKey(ChannelData value) {
-        key = value;
-    }
 }
 
 internal sealed class SoundProfile : ISurfaceKeyAccessor {
@@ -308,18 +249,6 @@ internal struct ItemReference : ISurfaceKeyAccessor {
 
     public void SetHandle(ChunkData value) {
         handle = value;
-    }
-}
-
-internal sealed class OverlayCanvas : ICurveKeyAccessor {
-    private ChannelData key;
-
-    public ChannelData GetKey() {
-        return key;
-    }
-
-    public void SetKey(ChannelData value) {
-        key = value;
     }
 }
 

@@ -97,7 +97,6 @@ internal sealed class SpectralSearch
         ds.Clear();
         faceIn.wyz(vs, p);
 
-
         CollectCandidates(x, p, faceIn, mshIn, candidates);
         ArrayFiller.iwn(candidates.GetStartIndex(), candidates.GetEndIndex(), candidates);
         // The entry whose index equals vs is left out, so the point is never reported as its own
@@ -253,11 +252,3 @@ internal sealed class SpectralSearch
     }
 }
 
-internal class TaggedSpan
-{
-    public char Tag;
-    public Vector33 Start;
-    public Vector33 End;
-    public double Length;
-    public TaggedSpan() { }
-}

@@ -19,12 +19,6 @@ internal struct SlotQuintet
 	public int Slot4;
 }
 
-internal struct UlongPair
-{
-	public ulong FirstId;
-	public ulong SecondId;
-}
-
 /// <summary>
 /// Holds managed strings, so it cannot be copied as a blittable block like the sequential native
 /// structs.
@@ -119,40 +113,12 @@ internal struct IndexedSelection
 	public HiddenLineWireData Owner;
 }
 
-internal struct BoundaryRecord
-{
-	public Anchor Origin;
-	public double Tolerance;
-	public Vector33 Primary;
-	public Vector33 Secondary;
-}
-
 internal struct SectionTableEntry
 {
 	public string Name;
 	public uint Size;
 	public uint Offset;
 	public uint Flags;
-}
-
-/// <summary>
-/// Count fields sit beside their arrays; keep each count equal to its array length when filling the
-/// struct.
-/// </summary>
-internal struct HeaderBlock2
-{
-	public ushort Version;
-	public uint Length;
-	public Frame2 Head;
-	public Frame2 Tail;
-	public uint Flags;
-	public uint Depth;
-	public uint Stride;
-	public CharRecord[] Features;
-	public uint CellCount;
-	public Frame2[] Cells;
-	public uint Index;
-	public Frame2[] Neighbors;
 }
 
 /// <summary>
@@ -171,9 +137,3 @@ internal struct FrameTable
 	public string Label;
 }
 
-internal struct ScaledSample
-{
-	public uint Minimum;
-	public uint Maximum;
-	public double Scale;
-}

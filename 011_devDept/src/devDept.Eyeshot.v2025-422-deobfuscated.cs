@@ -609,12 +609,6 @@ internal sealed class RecordParser : Entity2
         }
     }
 }
-internal class UnimplementedValueProvider : ElementBase
-{
-    public UnimplementedValueProvider()
-    {
-    }
-}
 internal sealed class AdaptiveSubdivisionSampler : ToolpathCommand
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]

@@ -4,33 +4,6 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-/// <summary>
-/// The key is reached only through GetKey and SetKey, so it can be read and set through
-/// ICurveKeyAccessor.
-/// </summary>
-internal sealed class LayoutBlock : ICurveKeyAccessor
-{
-  private ChannelData key;
-  public Vector33 Anchor;
-  public char Symbol;
-  public Vector33 Extent;
-  public double Scale;
-  public Vector33 Offset;
-  public char Marker;
-  public uint Flags;
-  public Frame2 Left;
-  public Frame2 Right;
-  public Frame2 Top;
-  public Frame2[] Children;
-  public Frame2 Bottom;
-  public ChannelData GetKey() => key;
-  public void SetKey(
-    ChannelData a)
-  {
-    this.key = a;
-  }
-}
-
 internal sealed class BufferRecord2
 {
   public short Tag;
@@ -47,81 +20,6 @@ internal sealed class BufferRecord2
     public char[] PrimaryChars;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public char[] SecondaryChars;
-  }
-}
-
-/// <summary>
-/// This is a struct, so SetHandle changes only the copy it is called on. A copy taken from a
-/// collection or a return value keeps its old handle.
-/// </summary>
-internal struct Sample2 : ISurfaceKeyAccessor
-{
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  private ChunkData handle;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public Palette Tint;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public uint Weight;
-
-  /// <summary>
-  /// Marked readonly so the handle can be read from a readonly instance or an in parameter without
-  /// a defensive copy.
-  /// </summary>
-  public readonly ChunkData GetHandle()
-  {
-    return this.handle;
-  }
-
-  public void SetHandle(
-    ChunkData a)
-  {
-    this.handle = a;
-  }
-}
-
-/// <summary>
-/// This is a value type, so SetHandle has the same copy-only effect as in Sample2.
-/// </summary>
-internal struct ValueSample : ISurfaceKeyAccessor
-{
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  private ChunkData handle;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public Palette Tint;
-  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-  public uint Count;
-
-  public readonly ChunkData GetHandle()
-  {
-    return this.handle;
-  }
-
-  public void SetHandle(
-    ChunkData a)
-  {
-    this.handle = a;
-  }
-}
-
-internal sealed class Transform
-{
-  private ChannelData parent;
-  public char Code;
-  public Vector33 Pivot;
-  public double Rotation;
-  public double Skew;
-  public uint Layer;
-  public double Width;
-  public double Height;
-
-  public ChannelData ReadParent()
-  {
-    return this.parent;
-  }
-
-  public void WriteParent(ChannelData a)
-  {
-    this.parent = a;
   }
 }
 
@@ -164,24 +62,6 @@ internal struct SampleHeader2 : ISurfaceKeyAccessor
   }
 }
 
-internal sealed class Segment3 : ICurveKeyAccessor
-{
-  private ChannelData key;
-  public char Tag;
-  public Vector33 Start;
-  public Vector33 End;
-  public double Length;
-  public Vector33 Offset;
-
-  public ChannelData GetKey() => this.key;
-
-  public void SetKey(
-    ChannelData a)
-  {
-    this.key = a;
-  }
-}
-
 internal sealed class BoundaryNode : Boundary
 {
   public Frame2 Root;
@@ -191,93 +71,6 @@ internal sealed class BoundaryNode : Boundary
   /// Matrix is created at construction, so it is not null unless it is overwritten.
   /// </summary>
   public TextStyle2 Matrix = new TextStyle2();
-}
-
-internal sealed class Command2 : ICurveKeyAccessor
-{
-  private ChannelData key;
-  public uint Id;
-  public Vector33 Origin;
-  public Vector33 Output;
-  public Vector33 Target;
-  public Point2D3 Glyph;
-  public ushort Priority;
-  public char Key;
-  public char Modifier;
-  public char Shift;
-  public char Alt;
-  public char Ctrl;
-  public ushort Mode;
-  public uint Hash;
-  public Point2D3[] Glyphs;
-  public Frame2 Head;
-  public Frame2 Tail;
-
-  public ChannelData GetKey() => this.key;
-
-  public void SetKey(ChannelData a)
-  {
-    this.key = a;
-  }
-}
-
-internal sealed class ColorMap : IRecord
-{
-  public ushort Red;
-  public ushort Green;
-  public ushort Blue;
-  public ushort Alpha;
-  public ushort Hue;
-  public ushort Saturation;
-}
-
-internal sealed class Sentinel : RecordBase
-{
-}
-
-/// <summary>
-/// Sequential layout keeps the fields in the declared order for any marshalling of this class.
-/// </summary>
-[StructLayout(LayoutKind.Sequential)]
-internal sealed class Archive
-{
-  public uint Version;
-  public IndexRange[] Ranges;
-  public uint SectionCount;
-  public Fragment[] Fragments;
-  public uint Size;
-  public string Title;
-}
-
-internal sealed class Wrapper : ISurfaceKeyAccessor
-{
-  private ChunkData handle;
-
-  public ChunkData GetHandle() => this.handle;
-
-  public void SetHandle(
-    ChunkData a)
-  {
-    this.handle = a;
-  }
-}
-
-internal sealed class Label : ISurfaceKeyAccessor
-{
-  private ChunkData handle;
-  public ushort Index;
-  public string Text;
-  public double OffsetX;
-  public double OffsetY;
-  public char Prefix;
-
-  public ChunkData GetHandle() => this.handle;
-
-  public void SetHandle(
-    ChunkData a)
-  {
-    this.handle = a;
-  }
 }
 
 internal sealed class Checkpoint
@@ -373,32 +166,6 @@ internal sealed class StyleRecord : ISurfaceKeyAccessor
   public void SetHandle(ChunkData a)
   {
     this.handle = a;
-  }
-}
-
-internal sealed class Curve2 : ICurveKeyAccessor
-{
-  private ChannelData key;
-  public ushort Degree;
-  public double Tension;
-  public double Bias;
-  public double Length;
-  public Vector33 Offset;
-  public uint Count;
-  public Point2D3[] Glyphs;
-  public uint Resolution;
-  public double[] Knots;
-  public uint Order;
-  public uint[] Indices;
-  public uint Total;
-  public Interval2[] Stops;
-
-  public ChannelData GetKey() => this.key;
-
-  public void SetKey(
-    ChannelData a)
-  {
-    this.key = a;
   }
 }
 

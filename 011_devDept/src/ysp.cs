@@ -34,29 +34,6 @@ internal sealed class MeshRecord
 }
 
 /// <summary>
-/// Sequential layout keeps these fields in declaration order for interop, so reordering, inserting
-/// or removing a field changes how this class maps onto unmanaged memory.
-/// </summary>
-[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential)]
-internal sealed class BinaryHeader
-{
-    public uint Signature;
-    public uint FormatVersion;
-    public uint HeaderSize;
-    public uint RecordCount;
-    public string Title;
-    public double UnitScale;
-    public double Tolerance;
-    public uint Flags;
-    /// <summary>
-    /// Header starts as a new instance, while Frame is left at its default value.
-    /// </summary>
-    public TextStyle2 Header = new TextStyle2();
-    public Frame2 Frame;
-    public double Weight;
-}
-
-/// <summary>
 /// Because this is a struct, the handle kept by SetHandle lives in the copy it was called on; a
 /// copy taken earlier keeps its old handle.
 /// </summary>
@@ -104,37 +81,3 @@ internal struct SurfaceEntry : ISurfaceKeyAccessor
     }
 }
 
-/// <summary>
-/// GroupCount is stored apart from Subgroups and is not checked against its length.
-/// </summary>
-internal sealed class ModelGroup
-{
-    public uint GroupCount;
-    public BqzElement[] Subgroups;
-}
-
-internal sealed class CharPair : IRecord
-{
-    public char FirstChar;
-    public char SecondChar;
-}
-
-/// <summary>
-/// Class form of a handle holder, so every reference shares the one handle set by SetHandle.
-/// </summary>
-internal sealed class SceneNode2 : ISurfaceKeyAccessor
-{
-    private ChunkData handle;
-    public uint ChildCount;
-    public TextNode[] Children;
-
-    public ChunkData GetHandle()
-    {
-        return handle;
-    }
-
-    public void SetHandle(ChunkData value)
-    {
-        handle = value;
-    }
-}

@@ -44,7 +44,7 @@ namespace devDept.Eyeshot.Translators {
             object[] arguments = null;
             arguments = new object[1];
             arguments[0] = enabled;
-            ResourceHelper.GetInvoker().InvokeMethod(ResourceHelper.GetResourceStream(), "/&K-<a2Z)U", arguments);
+            EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "/&K-<a2Z)U", arguments);
             this.worker = worker;
             this.doWorkArgs = doWorkEventArgs;
             ReadFile(worker, doWorkEventArgs);

@@ -1,0 +1,7 @@
+using System;
+
+internal sealed class CharPair : IRecord
+{
+    public char FirstChar;
+    public char SecondChar;
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+internal struct ScaledSample
+{
+	public uint Minimum;
+	public uint Maximum;
+	public double Scale;
+}

@@ -1,0 +1,6 @@
+internal sealed class SectionTable {
+    public uint count;
+    public VpElement[] entries;
+    public SectionTable() {
+    }
+}

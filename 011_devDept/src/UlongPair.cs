@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+internal struct UlongPair
+{
+	public ulong FirstId;
+	public ulong SecondId;
+}
