@@ -62,17 +62,6 @@ internal struct SampleHeader2 : ISurfaceKeyAccessor
   }
 }
 
-internal sealed class BoundaryNode : Boundary
-{
-  public Frame2 Root;
-  public Vector33 Extent;
-  public double[] Values;
-  /// <summary>
-  /// Matrix is created at construction, so it is not null unless it is overwritten.
-  /// </summary>
-  public TextStyle2 Matrix = new TextStyle2();
-}
-
 internal sealed class Checkpoint
 {
   public byte Revision;

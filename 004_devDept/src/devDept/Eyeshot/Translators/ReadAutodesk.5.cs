@@ -13,14 +13,14 @@ namespace devDept.Eyeshot.Translators
     /// </summary>
     public partial class ReadAutodesk : ReadFileAsyncWithDrawings
     {
-        Entities.Entity ConvertPolygonMesh(OdDbEntity e, ReadEntityData context)
+        devDept.Eyeshot.Entities.Entity ConvertPolygonMesh(OdDbEntity e, ReadEntityData context)
         {
             var polyMesh = e as OdDbPolygonMesh;
 
             var m = polyMesh.mSize();
             var n = polyMesh.nSize();
 
-            var resMesh = new Entities.Mesh();
+            var resMesh = new devDept.Eyeshot.Entities.Mesh();
 
             var rM = m;
             var rN = n;
@@ -72,7 +72,7 @@ namespace devDept.Eyeshot.Translators
             return resMesh;
         }
 
-        Entities.Entity ConvertBlockReference(OdDbEntity e, ReadEntityData context)
+        devDept.Eyeshot.Entities.Entity ConvertBlockReference(OdDbEntity e, ReadEntityData context)
         {
             var bRef = e as OdDbBlockReference;
 
@@ -493,6 +493,15 @@ namespace devDept.Eyeshot.Translators
             return res;
         }
 
+        /// <summary>
+        /// The name of the arrowhead block a dimension style takes for the arrowhead; the style
+        /// resolves it to the block of the drawing. Default gives an empty name, the style's own.
+        /// </summary>
+        internal static string GetArrowheadBlockId(arrowheadType v)
+        {
+            return ArrowheadTypeName(v);
+        }
+
         static Point3D ComputeDimensionLinePoint(Plane dimplane, Point3D xLine, Point3D to, Point3D textPos)
         {
             var horizontalOnDimPlane = new Segment3D(xLine, xLine + dimplane.AxisY);
@@ -511,7 +520,7 @@ namespace devDept.Eyeshot.Translators
             {
                 // A default-positioned dimension whose text position is exactly (0,0,0) is treated
                 // as never computed. Rebuilding the block yields a real text position.
-                if (Array.TrueForAll(textPos, x => x == 0.0))
+                if (Array.TrueForAll((double[])textPos, x => x == 0.0))
                 {
                     dim.recomputeDimBlock(true);
                 }
@@ -698,7 +707,7 @@ namespace devDept.Eyeshot.Translators
             return res;
         }
 
-        internal void ApplyEntityProperties(Entities.Entity e, OdDbEntity attDef, ReadEntityData context)
+        internal void ApplyEntityProperties(devDept.Eyeshot.Entities.Entity e, OdDbEntity attDef, ReadEntityData context)
         {
             // The source entity is wrapped so that the shared property-copy overload can be used.
             var asAtt = new EntityProperties(attDef);

@@ -14,7 +14,7 @@ namespace devDept.Eyeshot.Translators
     {
         private Entity ImportBrepEntity(OdDbEntity inEsg, ReadEntityData rec)
         {
-            string blockName = MapBlockName(inEsg);
+            string blockName = GetHandleString(inEsg);
 
             // The block name must match the one used for the block reference below.
             BlockEx block = new BlockEx("Autodesk_MPolygon_" + blockName);
@@ -304,7 +304,7 @@ namespace devDept.Eyeshot.Translators
 
             // Outer faces form the main shell. The value 0.001 is the tolerance the Brep is built
             // with.
-            Brep brep = new Brep(vertices.ToArray(), edges.ToArray(), faces.ToArray(), null, false, 0.001);
+            Brep brep = new Brep(vertices.ToArray(), edges.ToArray(), faces.ToArray(), null, 0.001);
             if (inners.Count > 0)
             {
                 var innerFaces = new Entities.Brep.Face[inners.Count][];
@@ -314,7 +314,7 @@ namespace devDept.Eyeshot.Translators
             }
             
             // Seams are split only after Inners are assigned, so inner shells are included.
-            UtilityEx.SplitEdgeOnSurfaceSeams(brep);
+            UtilityEx.SplitEdgeOnSurfaceSeams(brep, errorLog);
 
             return brep;
         }
@@ -332,11 +332,11 @@ namespace devDept.Eyeshot.Translators
                         cone.Assign(inSurface);
                         inverse = !cone.isOuterNormal();
 
-                        Vector3D axisOfSym = ToVector3D(cone.axisOfSymmetry());
-                        Vector3D refAxis = ToVector3D(cone.refAxis()); 
+                        Vector3D axisOfSym = VectorToVector3D(cone.axisOfSymmetry());
+                        Vector3D refAxis = VectorToVector3D(cone.refAxis()); 
                         Point3D baseCenter = ToPoint3D(cone.baseCenter());
 
-                        double tempDist = new Plane(baseCenter, refAxis, Vector3D.Cross(axisOfSym, refAxis)).DistanceTo(new Point3D(ToPointCoords(cone.apex())));
+                        double tempDist = new Plane(baseCenter, refAxis, Vector3D.Cross(axisOfSym, refAxis)).DistanceTo(new Point3D(ToCoordinates3d(cone.apex())));
                         double tempAngle = cone.halfAngle();
 
                         // The axis is flipped when the apex's signed distance from the base plane
@@ -360,7 +360,7 @@ namespace devDept.Eyeshot.Translators
                         cyl.Assign(inSurface);
                         inverse = !cyl.isOuterNormal();
 
-                        return new CylindricalSurf(ToPoint3D(cyl.origin()), ToVector3D(cyl.axisOfSymmetry()), ToVector3D(cyl.refAxis()),
+                        return new CylindricalSurf(ToPoint3D(cyl.origin()), VectorToVector3D(cyl.axisOfSymmetry()), VectorToVector3D(cyl.refAxis()),
                             cyl.radius(), surfaceIndex);
                     }
 
@@ -370,14 +370,14 @@ namespace devDept.Eyeshot.Translators
                         ecyl.Assign(inSurface);
                         inverse = !ecyl.isOuterNormal();
 
-                        Plane pln = new Plane(ToPoint3D(ecyl.origin()), ToVector3D(ecyl.majorAxis()), ToVector3D(ecyl.minorAxis()));
+                        Plane pln = new Plane(ToPoint3D(ecyl.origin()), VectorToVector3D(ecyl.majorAxis()), VectorToVector3D(ecyl.minorAxis()));
                         ecyl.getAngles(out double startAngle, out double endAngle);
                         Entities.EllipticalArc ecurve = new Entities.EllipticalArc(pln, pln.Origin, ecyl.majorRadius(),
                             ecyl.minorRadius(), startAngle, endAngle);
 
                         // The elliptic section is swept along the cylinder axis. The final 0 is
                         // passed in place of surfaceIndex.
-                        return new TabulatedSurf(ecurve, ToVector3D(ecyl.axisOfSymmetry()), 0);
+                        return new TabulatedSurf(ecurve, VectorToVector3D(ecyl.axisOfSymmetry()), 0);
                     }
                     case OdGe.EntityId.kEllipCone:
                     {
@@ -403,7 +403,7 @@ namespace devDept.Eyeshot.Translators
                         OdGePlane pln = new OdGePlane();
                         pln.Assign(inSurface);
 
-                        Plane plane = new Plane(ToPoint3D(pln.pointOnPlane()), ToVector3D(pln.normal()));
+                        Plane plane = new Plane(ToPoint3D(pln.pointOnPlane()), VectorToVector3D(pln.normal()));
 
                         return new PlanarSurf(plane.Origin, plane.AxisZ, plane.AxisX, surfaceIndex);
                     }
@@ -414,8 +414,8 @@ namespace devDept.Eyeshot.Translators
                         sphere.Assign(inSurface);
                         inverse = !sphere.isOuterNormal();
 
-                        return new SphericalSurf(ToPoint3D(sphere.center()), ToVector3D(sphere.northAxis()),
-                            ToVector3D(sphere.refAxis()), sphere.radius(), surfaceIndex);
+                        return new SphericalSurf(ToPoint3D(sphere.center()), VectorToVector3D(sphere.northAxis()),
+                            VectorToVector3D(sphere.refAxis()), sphere.radius(), surfaceIndex);
                     }
 
                     case OdGe.EntityId.kTorus:
@@ -426,8 +426,8 @@ namespace devDept.Eyeshot.Translators
 
                         // The minor radius is passed as its absolute value, so a negative minor
                         // radius still gives a valid tube.
-                        return new ToroidalSurf(ToPoint3D(tor.center()), ToVector3D(tor.axisOfSymmetry()),
-                            ToVector3D(tor.refAxis()), tor.majorRadius(), Math.Abs(tor.minorRadius()), surfaceIndex);
+                        return new ToroidalSurf(ToPoint3D(tor.center()), VectorToVector3D(tor.axisOfSymmetry()),
+                            VectorToVector3D(tor.refAxis()), tor.majorRadius(), Math.Abs(tor.minorRadius()), surfaceIndex);
                     }
                     default:
                     {
@@ -436,7 +436,7 @@ namespace devDept.Eyeshot.Translators
                 }
         }
         
-        private Entities.Surface[] ToNurbsSurfaces(OdGeNurbSurface nurb, List<ICurve> trimmingCurves)
+        private devDept.Eyeshot.Entities.Surface[] ToNurbsSurfaces(OdGeNurbSurface nurb, List<ICurve> trimmingCurves)
         {
             return ToNurbsSurf(nurb).GetSurface(trimmingCurves.ToArray(), false);
         }
@@ -489,7 +489,7 @@ namespace devDept.Eyeshot.Translators
             return new NurbsSurf(uDeg, uv, vDeg, vv, pCntrPnts, 0);
         }
 
-        private Entities.Surface[] GetFaceSurfaces(OdBrFace inFace, List<ICurve> trimmingCurves)
+        private devDept.Eyeshot.Entities.Surface[] GetFaceSurfaces(OdBrFace inFace, List<ICurve> trimmingCurves)
         {
             OdGeExternalBoundedSurface exS = new OdGeExternalBoundedSurface(); exS.Assign(inFace.getSurface());
             OdGeSurface srf = exS.getBaseSurfaceEx();
@@ -524,9 +524,9 @@ namespace devDept.Eyeshot.Translators
                     {
                         OdGeEllipCylinder ellCylinder = new OdGeEllipCylinder(); ellCylinder.Assign(srf);
 
-                        Plane plane = new Plane(new Point3D(ToPointCoords(ellCylinder.origin()))
-                            , new Vector3D(ToVectorCoords(ellCylinder.majorAxis()))
-                            , new Vector3D(ToVectorCoords(ellCylinder.minorAxis())));
+                        Plane plane = new Plane(new Point3D(ToCoordinates3d(ellCylinder.origin()))
+                            , new Vector3D(VectorToCoordinates(ellCylinder.majorAxis()))
+                            , new Vector3D(VectorToCoordinates(ellCylinder.minorAxis())));
 
                         Entities.Ellipse curve = new Entities.Ellipse(plane, Point2D.Origin, ellCylinder.majorRadius(), ellCylinder.minorRadius());
 
@@ -536,7 +536,7 @@ namespace devDept.Eyeshot.Translators
                         // height interval's length and is then shifted up to the interval's lower
                         // bound. For an interval of [2, 7], the result is an extrusion of 5
                         // starting at 2.
-                        Entities.Surface[] array = curve.ExtrudeAsSurface(plane.AxisZ * heigth.length());
+                        devDept.Eyeshot.Entities.Surface[] array = curve.ExtrudeAsSurface(plane.AxisZ * (double)heigth.length());
                         foreach (var item in array)
                             item.Translate(plane.AxisZ * heigth.lowerBound());
 
@@ -546,9 +546,9 @@ namespace devDept.Eyeshot.Translators
                     {
                         OdGeEllipCone ellCone = new OdGeEllipCone(); ellCone.Assign(srf);
 
-                        Plane plane = new Plane(new Point3D(ToPointCoords(ellCone.baseCenter()))
-                            , new Vector3D(ToVectorCoords(ellCone.majorAxis()))
-                            , new Vector3D(ToVectorCoords(ellCone.minorAxis())));
+                        Plane plane = new Plane(new Point3D(ToCoordinates3d(ellCone.baseCenter()))
+                            , new Vector3D(VectorToCoordinates(ellCone.majorAxis()))
+                            , new Vector3D(VectorToCoordinates(ellCone.minorAxis())));
 
                         Entities.Ellipse curve = new Entities.Ellipse(plane, Point2D.Origin, ellCone.majorRadius(), ellCone.minorRadius());
 
@@ -560,12 +560,12 @@ namespace devDept.Eyeshot.Translators
 
                         // The offset ellipse is the top section and the original is the bottom.
                         // Each is moved to its bound, and the ruled surface joins them.
-                        Curve curve2 = (Curve) curve.Offset(cons, plane.AxisZ);
+                        Curve curve2 = (Curve) curve.GetNurbsForm().Offset(cons, plane.AxisZ)[0];
 
-                        ((Entities.Entity) curve).Translate(plane.AxisZ * heigth.lowerBound());
-                        ((Entities.Entity)curve2).Translate(plane.AxisZ * heigth.upperBound());
+                        ((devDept.Eyeshot.Entities.Entity) curve).Translate(plane.AxisZ * heigth.lowerBound());
+                        ((devDept.Eyeshot.Entities.Entity)curve2).Translate(plane.AxisZ * heigth.upperBound());
 
-                        return new Entities.Surface[] { Entities.Surface.Ruled(curve, curve2) };
+                        return new devDept.Eyeshot.Entities.Surface[] { devDept.Eyeshot.Entities.Surface.Ruled(curve, curve2) };
                     }
                 case OdGe.EntityId.kNurbSurface:
                     {
@@ -585,7 +585,7 @@ namespace devDept.Eyeshot.Translators
             }
         }
 
-        private Entities.Surface[] GetTorusSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetTorusSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             OdGeTorus tor = new OdGeTorus();
             tor.Assign(surface);
@@ -595,10 +595,10 @@ namespace devDept.Eyeshot.Translators
             // surface (true) gives false, so the surface is not reversed.
             inverse = !(tor.isOuterNormal() == inverse);
 
-            return new ToroidalSurf(new Point3D(ToPointCoords(tor.center())), new Vector3D(ToVectorCoords(tor.axisOfSymmetry())), new Vector3D(ToVectorCoords(tor.refAxis())), tor.majorRadius(), tor.minorRadius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
+            return new ToroidalSurf(new Point3D(ToCoordinates3d(tor.center())), new Vector3D(VectorToCoordinates(tor.axisOfSymmetry())), new Vector3D(VectorToCoordinates(tor.refAxis())), tor.majorRadius(), tor.minorRadius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
 
-        private Entities.Surface[] GetConeSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetConeSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             Vector3D axisOfSym, refAxis; double tempDist, tempAngle;
             OdGeCone cone = new OdGeCone();
@@ -608,12 +608,12 @@ namespace devDept.Eyeshot.Translators
             // flag and the face orientation disagree.
             inverse = !(cone.isOuterNormal() == inverse);
 
-            axisOfSym = new Vector3D(ToVectorCoords(cone.axisOfSymmetry()));
-            refAxis = new Vector3D(ToVectorCoords(cone.refAxis()));
+            axisOfSym = new Vector3D(VectorToCoordinates(cone.axisOfSymmetry()));
+            refAxis = new Vector3D(VectorToCoordinates(cone.refAxis()));
 
-            Point3D baseCenter = new Point3D(ToPointCoords(cone.baseCenter()));
+            Point3D baseCenter = new Point3D(ToCoordinates3d(cone.baseCenter()));
 
-            tempDist = new Plane(baseCenter, refAxis, Vector3D.Cross(axisOfSym, refAxis)).DistanceTo(new Point3D(ToPointCoords(cone.apex())));
+            tempDist = new Plane(baseCenter, refAxis, Vector3D.Cross(axisOfSym, refAxis)).DistanceTo(new Point3D(ToCoordinates3d(cone.apex())));
             tempAngle = cone.halfAngle();
 
             // This is the same apex-side rule as in ConvertAnalyticSurface. The two places must
@@ -627,7 +627,7 @@ namespace devDept.Eyeshot.Translators
             return new ConicalSurf(baseCenter, axisOfSym, refAxis, cone.baseRadius(), tempAngle, 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
 
-        private Entities.Surface[] GetSphereSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetSphereSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             OdGeSphere sph = new OdGeSphere();
             sph.Assign(surface);
@@ -635,10 +635,10 @@ namespace devDept.Eyeshot.Translators
             // Reverse only when the sphere's outer-normal flag and the face orientation disagree.
             inverse = !(sph.isOuterNormal() == inverse);
 
-            return new SphericalSurf(new Point3D(ToPointCoords(sph.center())), new Vector3D(ToVectorCoords(sph.northAxis())), new Vector3D(ToVectorCoords(sph.refAxis())), Math.Abs(sph.radius()), 0).GetSurface(trimmingCurves.ToArray(), inverse);
+            return new SphericalSurf(new Point3D(ToCoordinates3d(sph.center())), new Vector3D(VectorToCoordinates(sph.northAxis())), new Vector3D(VectorToCoordinates(sph.refAxis())), Math.Abs(sph.radius()), 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
 
-        private Entities.Surface[] GetPlaneSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetPlaneSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             OdGePlane pln = new OdGePlane(); pln.Assign(surface);
 
@@ -653,16 +653,16 @@ namespace devDept.Eyeshot.Translators
             // the outer index is already 0, the swap does nothing.
             ICurve outComposite = trimmingCurves[0]; trimmingCurves[0] = trimmingCurves[outIndex]; trimmingCurves[outIndex] = outComposite;
 
-            Vector3D v31 = new Vector3D(ToVectorCoords(rv1));
-            Vector3D v32 = new Vector3D(ToVectorCoords(rv2));
+            Vector3D v31 = new Vector3D(VectorToCoordinates(rv1));
+            Vector3D v32 = new Vector3D(VectorToCoordinates(rv2));
             Vector3D v3 = Vector3D.Cross(v31, v32);
 
             // Planes use isNormalReversed instead of an outer-normal flag. The surface is flipped
             // when the reversed-normal flag equals the face orientation.
-            return new PlanarSurf(new Point3D(ToPointCoords(rp)), v3, v31, 0).GetSurface(trimmingCurves.ToArray(), pln.isNormalReversed() == inverse);
+            return new PlanarSurf(new Point3D(ToCoordinates3d(rp)), v3, v31, 0).GetSurface(trimmingCurves.ToArray(), pln.isNormalReversed() == inverse);
         }
 
-        private Entities.Surface[] GetCylinderSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
+        private devDept.Eyeshot.Entities.Surface[] GetCylinderSurfaces(OdGeSurface surface, List<ICurve> trimmingCurves, bool inverse)
         {
             OdGeCylinder cyl = new OdGeCylinder(); cyl.Assign(surface);
 
@@ -670,10 +670,10 @@ namespace devDept.Eyeshot.Translators
             // disagree.
             inverse = !(cyl.isOuterNormal() == inverse);
 
-            Vector3D axisOfSym = new Vector3D(ToVectorCoords(cyl.axisOfSymmetry()));
-            Vector3D refAxis = new Vector3D(ToVectorCoords(cyl.refAxis()));
+            Vector3D axisOfSym = new Vector3D(VectorToCoordinates(cyl.axisOfSymmetry()));
+            Vector3D refAxis = new Vector3D(VectorToCoordinates(cyl.refAxis()));
 
-            return new CylindricalSurf(new Point3D(ToPointCoords(cyl.origin())), axisOfSym, refAxis, cyl.radius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
+            return new CylindricalSurf(new Point3D(ToCoordinates3d(cyl.origin())), axisOfSym, refAxis, cyl.radius(), 0).GetSurface(trimmingCurves.ToArray(), inverse);
         }
     }
 }

@@ -23,6 +23,9 @@ namespace devDept.Eyeshot.Translators
 		{
 			_exportMode = another._exportMode;
 			IsResolved = another.IsResolved;
+			XRefName = another.XRefName;
+			_xRefPath = another._xRefPath;
+			BlockSource = another.BlockSource;
 		}
 
 		internal Translators.WriteAutodesk.blockExportType _exportMode;
@@ -37,9 +40,31 @@ namespace devDept.Eyeshot.Translators
 		}
 
 		/// <summary>
+		/// Name of the block in the externally referenced drawing it comes from; null for a block of
+		/// the drawing itself.
+		/// </summary>
+		public string XRefName { get; internal set; }
+
+		/// <summary>
 		/// True when the external file of a referenced block was found on reading.
 		/// </summary>
 		public bool IsResolved { get; internal set; }
+
+		public void SetXrefName(string name)
+		{
+			XRefName = name;
+		}
+
+		/// <summary>Path of the file of an external reference block, as the drawing names it.</summary>
+		internal string _xRefPath;
+
+		public string XRefPath
+		{
+			get { return _xRefPath; }
+		}
+
+		/// <summary>Whether the block was in the file, anonymous, or made by exploding an entity.</summary>
+		public autodeskSourceType BlockSource { get; set; }
 
 		#region Serialization
 

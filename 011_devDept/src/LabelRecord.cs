@@ -4,7 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-internal sealed class Label : ISurfaceKeyAccessor
+internal sealed class LabelRecord : ISurfaceKeyAccessor
 {
   private ChunkData handle;
   public ushort Index;

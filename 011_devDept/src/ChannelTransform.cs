@@ -4,7 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-internal sealed class Transform
+internal sealed class ChannelTransform
 {
   private ChannelData parent;
   public char Code;
