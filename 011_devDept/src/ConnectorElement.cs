@@ -55,13 +55,13 @@ internal sealed class ConnectorElement : Element2
 			if (firstArray != null)
 			{
 				SourceArray = firstArray;
-				base.Label = SourceArray.xrc;
+				base.Label = SourceArray.Name;
 				return;
 			}
 			if (secondArray != null)
 			{
 				SourceArray = secondArray;
-				base.Label = SourceArray.xrc;
+				base.Label = SourceArray.Name;
 			}
 		}
 	}

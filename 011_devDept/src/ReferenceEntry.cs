@@ -38,7 +38,7 @@ internal sealed class ReferenceEntry : Element2
         {
             if (Reference != null)
             {
-                Label = Reference.Label;
+                Label = Reference.Name;
             }
         }
     }

@@ -129,13 +129,13 @@ internal class ShapeSelector : Element2
 		else if (infinitySymbol != null)
 		{
 			// An unknown name leaves the channels at -1 but still keeps the name.
-			if (!TryGetNamedColor(ref singleton, infinitySymbol.xrc))
+			if (!TryGetNamedColor(ref singleton, infinitySymbol.Name))
 			{
 				singleton[0] = -1.0;
 				singleton[1] = -1.0;
 				singleton[2] = -1.0;
 			}
-			george = infinitySymbol.xrc;
+			george = infinitySymbol.Name;
 		}
 
 		return true;
