@@ -52,7 +52,7 @@ internal sealed class PathHelper
 			select i).ToArray());
 	}
 }
-internal static class ResourceLoader
+internal static partial class ResourceLoader
 {
 	public static string InvokeLookup(string name)
 	{

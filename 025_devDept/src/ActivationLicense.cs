@@ -470,7 +470,7 @@ internal sealed class ActivationLicense : License
             }
          }
 
-      if( (bool)Bootstrap.GetDispatcher().Invoke( Bootstrap.GetToken(), "", new object[] { key } ) )
+      if( (bool)EventLogger.GetInstance().Invoke( EventLogger.GetTarget(), "", new object[] { key } ) )
          {
          masked = string.Format( StringLookup.GetString( 1159775696 ), key.Substring( 0, 16 ) );
          if( !string.IsNullOrEmpty( original ) ) return original.Replace( segment, masked );

@@ -132,7 +132,7 @@ abstract class LicenseGuard : IDisposable {
         get {
             object[] a = new object[1];
             a[0] = this;
-            return (bool)Bootstrap.wxy().dtu(Bootstrap.wxw(), "n3B?-779Ws", a);
+            return (bool)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "n3B?-779Ws", a);
         }
     }
 
@@ -152,7 +152,7 @@ abstract class LicenseGuard : IDisposable {
         get {
             object[] a = new object[1];
             a[0] = this;
-            return (bool)Bootstrap.wxy().dtu(Bootstrap.wxw(), ":d@B7779Wt", a);
+            return (bool)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), ":d@B7779Wt", a);
         }
     }
 
@@ -173,7 +173,7 @@ abstract class LicenseGuard : IDisposable {
     private protected virtual void OnDisposing() {
         object[] a = new object[1];
         a[0] = this;
-        Bootstrap.wxy().dqj(Bootstrap.wxw(), "&3rTL779Wj", a);
+        EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "&3rTL779Wj", a);
     }
 
     internal void ExportReport(out string a, string b, string c, string d, bool e, bool f) {
@@ -185,10 +185,10 @@ abstract class LicenseGuard : IDisposable {
         g[4] = d;
         g[5] = e;
         g[6] = f;
-        MethodInvoker h = Bootstrap.wxy();
-        Stream i = Bootstrap.wxw();
+        EventLogger h = EventLogger.GetInstance();
+        Stream i = EventLogger.GetTarget();
         try {
-            h.dqj(i, "", g);
+            h.Invoke(i, "", g);
         } finally {
             a = (string)g[1];
         }
@@ -253,10 +253,10 @@ abstract class LicenseGuard : IDisposable {
         c[0] = this;
         c[1] = a;
         c[2] = null;
-        MethodInvoker d = Bootstrap.wxy();
-        Stream e = Bootstrap.wxw();
+        EventLogger d = EventLogger.GetInstance();
+        Stream e = EventLogger.GetTarget();
         try {
-            return (bool)d.dtu(e, "Qp=#*779Yc", c);
+            return (bool)d.Invoke(e, "Qp=#*779Yc", c);
         } finally {
             b = (bool?)c[2];
         }
@@ -267,10 +267,10 @@ abstract class LicenseGuard : IDisposable {
         c[0] = this;
         c[1] = a;
         c[2] = null;
-        MethodInvoker d = Bootstrap.wxy();
-        Stream e = Bootstrap.wxw();
+        EventLogger d = EventLogger.GetInstance();
+        Stream e = EventLogger.GetTarget();
         try {
-            d.dqj(e, "", c);
+            d.Invoke(e, "", c);
         } finally {
             b = (string)c[2];
         }
@@ -281,10 +281,10 @@ abstract class LicenseGuard : IDisposable {
         c[0] = this;
         c[1] = a;
         c[2] = null;
-        MethodInvoker d = Bootstrap.wxy();
-        Stream e = Bootstrap.wxw();
+        EventLogger d = EventLogger.GetInstance();
+        Stream e = EventLogger.GetTarget();
         try {
-            return (bool)d.dtu(e, ";F!T9779Y^", c);
+            return (bool)d.Invoke(e, ";F!T9779Y^", c);
         } finally {
             b = (string)c[2];
         }
@@ -293,13 +293,13 @@ abstract class LicenseGuard : IDisposable {
     void ReportFailure() {
         object[] a = new object[1];
         a[0] = this;
-        Bootstrap.wxy().dqj(Bootstrap.wxw(), "nN]H.779Wu", a);
+        EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "nN]H.779Wu", a);
     }
 
     internal double[] ComputeWeights() {
         object[] a = new object[1];
         a[0] = this;
-        return (double[])Bootstrap.wxy().dtu(Bootstrap.wxw(), "S3TG.779Y^", a);
+        return (double[])EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "S3TG.779Y^", a);
     }
 
     public void Dispose() {

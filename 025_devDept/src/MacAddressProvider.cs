@@ -6,7 +6,7 @@ internal sealed class MacAddressProvider
 {
   public static string GetMacAddress()
   {
-    return (string)Bootstrap.wxy().dtu(Bootstrap.wxw(), "", null);
+    return (string)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "", null);
   }
 
   private static string FindMacAddress()

@@ -115,7 +115,7 @@ internal static class ProtectedStringCodec
     #region Methods
     private static byte[] GetKeyMaterial()
     {
-        return (byte[])Bootstrap.wxy().dtu(Bootstrap.wxw(), "=[5>@779XM", null);
+        return (byte[])EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "=[5>@779XM", null);
     }
     #endregion
 }

@@ -1,6 +1,6 @@
 using System.IO;
 
-internal static class ResourceLoader
+internal static partial class ResourceLoader
 {
 	/// <summary>
 	/// Reflective call through the bootstrap invoker; found is read back from the argument array
@@ -13,8 +13,8 @@ internal static class ResourceLoader
 		args[0] = name;
 		args[1] = found;
 
-		MethodInvoker invoker = Bootstrap.GetInvoker();
-		Stream stream = Bootstrap.GetStream();
+		EventLogger invoker = EventLogger.GetInstance();
+		Stream stream = EventLogger.GetTarget();
 
 		try
 		{
