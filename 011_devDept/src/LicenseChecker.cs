@@ -232,67 +232,67 @@ internal sealed class LicenseChecker
 	internal double[] LoadWeights()
 	{
 		object[] args = new object[] { this };
-		return (double[])ResourceHelper.GetCacheSlots().Evaluate(ResourceHelper.GetResourceStream(), "J&9%;a2Z(U", args);
+		return (double[])EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "J&9%;a2Z(U", args);
 	}
 
 	internal void SaveWeights()
 	{
 		object[] args = new object[] { this };
-		ResourceHelper.GetCacheSlots().Execute(ResourceHelper.GetResourceStream(), "f##8=a2Z(@", args);
+		EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "f##8=a2Z(@", args);
 	}
 
 	internal Task DelayAsync(TimeSpan delay)
 	{
 		object[] args = new object[] { this, delay };
-		return (Task)ResourceHelper.GetCacheSlots().Evaluate(ResourceHelper.GetResourceStream(), "J&9%;a2Z(P", args);
+		return (Task)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "J&9%;a2Z(P", args);
 	}
 
 	private Task SendAsync(ActivationMode mode, TimeSpan delay)
 	{
 		object[] args = new object[] { this, mode, delay };
-		return (Task)ResourceHelper.GetCacheSlots().Evaluate(ResourceHelper.GetResourceStream(), "4i5%Na2Z(^", args);
+		return (Task)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "4i5%Na2Z(^", args);
 	}
 
 	private Task ReadAsync(HttpResponseMessage response, ActivationMode mode)
 	{
 		object[] args = new object[] { this, response, mode };
-		return (Task)ResourceHelper.GetCacheSlots().Evaluate(ResourceHelper.GetResourceStream(), "p;=_^a2Z*D", args);
+		return (Task)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "p;=_^a2Z*D", args);
 	}
 
 	internal Task<HttpResponseMessage> PostAsync(string url, object content, TimeSpan timeout)
 	{
 		object[] args = new object[] { this, url, content, timeout };
-		return (Task<HttpResponseMessage>)ResourceHelper.GetCacheSlots().Evaluate(ResourceHelper.GetResourceStream(), "`P]O-a2Z*I", args);
+		return (Task<HttpResponseMessage>)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "`P]O-a2Z*I", args);
 	}
 
 	internal Task FetchAsync()
 	{
 		object[] args = new object[] { this };
-		return (Task)ResourceHelper.GetCacheSlots().Evaluate(ResourceHelper.GetResourceStream(), "7DlsWa2Z*\\", args);
+		return (Task)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "7DlsWa2Z*\\", args);
 	}
 
 	internal Task PollAsync()
 	{
 		object[] args = new object[] { this };
-		return (Task)ResourceHelper.GetCacheSlots().Evaluate(ResourceHelper.GetResourceStream(), "ahts1a2Z*d", args);
+		return (Task)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "ahts1a2Z*d", args);
 	}
 
 	internal Task<(bool, string)> ValidateAsync()
 	{
 		object[] args = new object[] { this };
-		return (Task<(bool, string)>)ResourceHelper.GetCacheSlots().Evaluate(ResourceHelper.GetResourceStream(), ".Ds!;a2Z*j", args);
+		return (Task<(bool, string)>)EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), ".Ds!;a2Z*j", args);
 	}
 
 	internal void ApplyUpdates()
 	{
 		object[] args = new object[] { this };
-		ResourceHelper.GetCacheSlots().Execute(ResourceHelper.GetResourceStream(), "YJS,ka2Z(A", args);
+		EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "YJS,ka2Z(A", args);
 	}
 
 	internal void ResetState()
 	{
 		object[] args = new object[] { this };
-		ResourceHelper.GetCacheSlots().Execute(ResourceHelper.GetResourceStream(), "M8I*Ea2Z(C", args);
+		EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "M8I*Ea2Z(C", args);
 	}
 
 	/// <summary>
@@ -301,11 +301,11 @@ internal sealed class LicenseChecker
 	internal bool TryProcess(bool setValue, out bool value)
 	{
 		object[] args = new object[] { this, setValue, false };
-		var cache = ResourceHelper.GetCacheSlots();
-		var stream = ResourceHelper.GetResourceStream();
+		var cache = EventLogger.GetInstance();
+		var stream = EventLogger.GetTarget();
 		try
 		{
-			return (bool)cache.Evaluate(stream, "5f1@Qa2Z*L", args);
+			return (bool)cache.Invoke(stream, "5f1@Qa2Z*L", args);
 		}
 		finally
 		{

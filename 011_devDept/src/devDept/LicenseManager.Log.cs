@@ -13,5 +13,17 @@ namespace devDept
         {
             Eyeshot.Control.Workspace.LogByLevel(message, level, exception, null);
         }
+
+        /// <summary>
+        /// Tells the licence manager of a licence violation: the message goes to the log, and is
+        /// thrown as a licence exception when throwException is set (LicenseChecker throws its own).
+        /// </summary>
+        internal static void SignalLicenseException(string message, TraceLevel level, Exception exception, bool throwException)
+        {
+            Log(message, level, exception);
+
+            if (throwException)
+                throw new System.ComponentModel.LicenseException(typeof(LicenseManager), null, message, exception);
+        }
     }
 }
