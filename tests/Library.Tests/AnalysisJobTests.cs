@@ -52,7 +52,7 @@ namespace Library.Tests
 			try
 			{
 				// The reader's transfer syntax starts as a hidden string: it stops as it is made.
-				AssertHiddenString(Record.Exception(() => new DicomReader(path).ReadDocument()), "StringTable");
+				AssertHiddenString(Xunit.Record.Exception(() => new DicomReader(path).ReadDocument()), "StringTable");
 
 				// The name of the file's transfer syntax: the table is made of hidden strings.
 				TypeInitializationException stop = Assert.Throws<TypeInitializationException>(() => TransferSyntaxDictionary.GetTransferSyntaxName("1.2.840.10008.1.2.1"));
@@ -137,7 +137,7 @@ namespace Library.Tests
 			sides[2].StartPoint.SetPosition(3.5, 2.5);
 			Assert.True(sketch.Constraints.Sum(SketchSolverTests.Residual) > 0.1);
 
-			Exception stop = Record.Exception(() => sketch.Solve());
+			Exception stop = Xunit.Record.Exception(() => sketch.Solve());
 
 			AssertHiddenString(stop, "StringResources");
 			Assert.Contains(new StackTrace(stop).GetFrames(), f => f.GetMethod().DeclaringType.Name == "ConstraintSystemSolver" && f.GetMethod().Name == "Solve");
