@@ -11,7 +11,7 @@ internal sealed class MacAddressProvider
 
   private static string FindMacAddress()
   {
-    string[] array = (from a in LicenseInfo.xgc()
+    string[] array = (from a in SystemInfo.NetworkInterfaces()
       where MacAddressProvider.IsPhysicalAdapter(a)
       select a).FirstOrDefault();
     if (array == null)
