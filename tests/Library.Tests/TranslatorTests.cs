@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Threading;
+using devDept;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;
@@ -189,6 +192,111 @@ namespace Library.Tests
 			new WriteASC(cloud, path).DoWork();
 			Assert.Equal(new[] { "1 2 3", "4.5 5 6" }, File.ReadAllLines(path));
 		}
+
+		[Fact]
+		public void WriteXmlStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.xml");
+			AssertStopsAtHiddenStep(() => new WriteXML(LineOnLayer("0"), path).DoWork());
+		}
+
+		[Fact]
+		public void WriteGltfStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.glb");
+			AssertStopsAtHiddenStep(() => new WriteGLTF(LineOnLayer("0"), path).DoWork());
+		}
+
+		[Fact]
+		public void WriteObjRunAsAWorkUnitWritesWhatItsDoWorkWrites()
+		{
+			string path = Path.Combine(folder, "shapes.obj");
+			new WriteOBJ(LineOnLayer("Walls"), path).DoWork();
+			string direct = File.ReadAllText(path);
+			File.Delete(path);
+
+			// As a workspace runs it: on a worker that reports progress and takes cancellation.
+			BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+			worker.DoWork += (sender, e) => ((WorkUnit)e.Argument).DoWork((BackgroundWorker)sender, e);
+			RunWorkerCompletedEventArgs completed = null;
+			ManualResetEventSlim done = new ManualResetEventSlim();
+			worker.RunWorkerCompleted += (sender, e) => { completed = e; done.Set(); };
+			worker.RunWorkerAsync(new WriteOBJ(LineOnLayer("Walls"), path));
+
+			Assert.True(done.Wait(30000));
+			Assert.Null(completed.Error);
+			Assert.False(completed.Cancelled);
+			Assert.Equal(direct, File.ReadAllText(path));
+		}
+
+		[Fact]
+		public void ReadAutodeskStopsAtItsBaseTypeInitializer()
+		{
+			string path = WriteText("line.dxf", "0\nSECTION\n2\nENTITIES\n0\nLINE\n8\n0\n10\n0\n20\n0\n30\n0\n11\n1\n21\n0\n31\n0\n0\nENDSEC\n0\nEOF\n");
+
+			// Like ReadIGES, the DWG/DXF reader derives from ReadFileAsyncWithBlocksAndLayers and stops
+			// as it is made, before the toolkit stand-in opens its file.
+			TypeInitializationException stop = Assert.Throws<TypeInitializationException>(() => new ReadAutodesk(path));
+			Assert.Equal(typeof(ReadFileAsyncWithBlocksAndLayers).FullName, stop.TypeName);
+			AssertHiddenString(stop.InnerException, "StringResources");
+		}
+
+		// Under Mono a type that failed to load (one with a WPF field, such as Viewport or Environment) stays
+		// failed in its domain, and so does every type with a field of it: a run that needs such a type, or
+		// fails one, goes in a domain of its own.
+		internal static string[] InOwnDomain(Func<string, string[]> run, string folder)
+		{
+			AppDomain domain = AppDomain.CreateDomain("own", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				return ((DomainRunner)domain.CreateInstanceAndUnwrap(typeof(DomainRunner).Assembly.FullName, typeof(DomainRunner).FullName)).Run(run, folder);
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
+		class DomainRunner : MarshalByRefObject
+		{
+			public string[] Run(Func<string, string[]> run, string folder) => run(folder);
+		}
+
+		[Fact]
+		public void WriteAutodeskStopsAtTheToolkitActivationsHiddenString()
+		{
+			// The toolkit's services are started first: the activation they are given is a hidden string.
+			string[] frames = InOwnDomain(WriteAutodeskStop, folder);
+			Assert.Equal("StringResolver", frames[0]);
+			Assert.Contains("ServicesInitializer", frames);
+			Assert.False(File.Exists(Path.Combine(folder, "out.dxf")));
+		}
+
+		// WriteDatabaseParams holds a Viewport field.
+		static string[] WriteAutodeskStop(string folder)
+		{
+			Line line = new Line(0, 0, 0, 10, 0, 0) { LayerName = "0" };
+			WriteDatabaseParams model = new WriteDatabaseParams(new List<Entity> { line }, new LayerKeyedCollection { new Layer("0", Color.Red, true) }, units: linearUnitsType.Millimeters);
+			NotSupportedException stop = Assert.Throws<NotSupportedException>(() => new WriteAutodesk(model, Path.Combine(folder, "out.dxf")).DoWork());
+			return Array.ConvertAll(new StackTrace(stop).GetFrames(), f => f.GetMethod().DeclaringType.Name);
+		}
+
+		[Fact]
+		public void WritePdfAndWritePrcStopAtTheEnvironmentTheirParametersRead()
+		{
+			// Their parameters are made only from an Environment, whose border settings are a WPF
+			// element: Mono has no PresentationFramework, so the Environment type does not load.
+			foreach (Func<string, string[]> make in new Func<string, string[]>[] { WritePdfStop, WritePrcStop })
+			{
+				string stop = InOwnDomain(make, folder)[0];
+				Assert.Contains("devDept.Eyeshot.Environment:borderSettings", stop);
+				Assert.Contains("PresentationFramework", stop);
+			}
+		}
+
+		static string[] WritePdfStop(string folder) => new[] { Assert.ThrowsAny<Exception>(() => new WritePDF(new WritePdfParams(null), Path.Combine(folder, "out.pdf"))).Message };
+
+		static string[] WritePrcStop(string folder) => new[] { Assert.ThrowsAny<Exception>(() => new WritePRC(new WritePrcParams(null), Path.Combine(folder, "out.prc"))).Message };
 
 		[Fact]
 		public void LibraryExeStopsAtItsFirstLineAHiddenString()
