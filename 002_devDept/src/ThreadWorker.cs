@@ -57,7 +57,7 @@ internal abstract class ThreadWorker
             catch
             {
                 // Only the first exception is logged when the retry also fails.
-                ErrorLogger.gdu(ex);
+                ErrorLogger.Log(ex);
             }
         }
         finally
