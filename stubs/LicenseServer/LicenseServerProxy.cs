@@ -1,3 +1,4 @@
+// Stand-in for the licence server (see stubs/README.md): no server is reached, every request is refused.
 using System;
 using System.Net;
 using System.Threading.Tasks;
