@@ -61,7 +61,7 @@ internal sealed class MatrixMultiplier {
         // first letter alone.
         trans = trans.Substring(0, 1);
         info = 0;
-        if (!matcher.Matches(trans, StringResources.GetString(923160896)) && !matcher.Matches(trans, StringResources.GetString(923160620)) && !matcher.Matches(trans, StringResources.GetString(923160612))) {
+        if (!matcher.IsSameInitial(trans, StringResources.GetString(923160896)) && !matcher.IsSameInitial(trans, StringResources.GetString(923160620)) && !matcher.IsSameInitial(trans, StringResources.GetString(923160612))) {
             info = 1;
         } else if (rows < 0) {
             info = 2;
@@ -85,7 +85,7 @@ internal sealed class MatrixMultiplier {
         }
         // The first mode is the non-transposed one: x runs over the columns and y over the rows.
         // The other modes swap the two lengths.
-        if (matcher.Matches(trans, StringResources.GetString(923160896))) {
+        if (matcher.IsSameInitial(trans, StringResources.GetString(923160896))) {
             lengthX = columns;
             lengthY = rows;
         } else {
@@ -141,7 +141,7 @@ internal sealed class MatrixMultiplier {
         if (alpha == 0d) {
             return;
         }
-        if (matcher.Matches(trans, StringResources.GetString(923160896))) {
+        if (matcher.IsSameInitial(trans, StringResources.GetString(923160896))) {
             jx = startX;
             // With unit result stride the inner loop indexes result directly. Otherwise it steps
             // iy from startY.
@@ -262,8 +262,8 @@ internal sealed class ItemPools : IMeshBuilder {
     public Body BuildPath(VertexFan vertex, NodeCursor node) {
         Body body;
         if (bodyPool.TryPop(out body)) {
-            body.Vertex = vertex;
-            body.Node = node;
+            body.Block = vertex;
+            body.Entity = node;
             body.Next = null;
             body.Previous = null;
             // A reused body becomes the node's first body when the node has none yet.

@@ -64,7 +64,7 @@ internal sealed class ParseNode : Element2
             this.Visited = false;
             this.Kind = ParseState2.Resolved;
             return;
-        case ParseState2.Resolved:
+        case ParseState2.Parsed:
             break;
         // Only Revisit leaves Visited true; every other state clears it at the top.
         case ParseState2.Resolved:

@@ -46,4 +46,16 @@ internal sealed class SourceContext : ArchiveNode
 	{
 		dataOffset = offset;
 	}
+
+	/// <summary>The prototype describing one record (set by AddItem).</summary>
+	public ArchiveNode tiw()
+	{
+		return prototype;
+	}
+
+	/// <summary>The logical offset where the records start (set by SetInstanceRef).</summary>
+	public ulong tiv()
+	{
+		return dataOffset;
+	}
 }
