@@ -15,7 +15,7 @@ class LevelTriangle : IndexTriangle
     public Vector32 Normal = new Vector32();
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public BoundingBox Bounds = new BoundingBox();
+    public Bounds32 Bounds = new Bounds32();
 
     public LevelTriangle() : base()
     {
@@ -47,7 +47,7 @@ class LevelTriangle : IndexTriangle
     {
         // Strict bounds reject levels that touch only a vertex or lie outside, so every remaining
         // case has vertices on both sides and no denominator below is zero.
-        if (level <= Bounds.pzb.xeg || level >= Bounds.pza.xeg)
+        if (level <= Bounds.Min.Z || level >= Bounds.Max.Z)
         {
             return false;
         }
@@ -56,11 +56,11 @@ class LevelTriangle : IndexTriangle
         List<Vector32> above = new List<Vector32>();
         for (int corner = 0; corner < 3; corner++)
         {
-            int index = this[corner];
+            int index = ToArray()[corner];
             Vector32 vertex = new Vector32(vertices[index].X, vertices[index].Y, vertices[index].Z);
             // A vertex exactly on the level counts as below, so each corner lands in exactly one
             // list.
-            if (vertex.xeg <= level)
+            if (vertex.Z <= level)
             {
                 below.Add(vertex);
             }
@@ -74,8 +74,8 @@ class LevelTriangle : IndexTriangle
         // With above z=10, below z=0 and the level at 4, t = (4-10)/(0-10) = 0.6.
         if (below.Count == 2)
         {
-            double t1 = (level - above[0].xeg) / (below[0].xeg - above[0].xeg);
-            double t2 = (level - above[0].xeg) / (below[1].xeg - above[0].xeg);
+            double t1 = (level - above[0].Z) / (below[0].Z - above[0].Z);
+            double t2 = (level - above[0].Z) / (below[1].Z - above[0].Z);
             start = above[0] + t1 * (below[0] - above[0]);
             end = above[0] + t2 * (below[1] - above[0]);
             return true;
@@ -85,8 +85,8 @@ class LevelTriangle : IndexTriangle
         // vertex.
         if (below.Count == 1)
         {
-            double t1 = (level - above[0].xeg) / (below[0].xeg - above[0].xeg);
-            double t2 = (level - above[1].xeg) / (below[0].xeg - above[1].xeg);
+            double t1 = (level - above[0].Z) / (below[0].Z - above[0].Z);
+            double t2 = (level - above[1].Z) / (below[0].Z - above[1].Z);
             start = above[0] + t1 * (below[0] - above[0]);
             end = above[1] + t2 * (below[0] - above[1]);
             return true;
@@ -100,7 +100,7 @@ class LevelTriangle : IndexTriangle
     /// </summary>
     public Vector32 GetPositiveNormal()
     {
-        return new Vector32(Normal.xeg < 0.0 ? -1.0 * Normal : Normal);
+        return new Vector32(Normal.Z < 0.0 ? -1.0 * Normal : Normal);
     }
 
     /// <summary>
@@ -111,9 +111,9 @@ class LevelTriangle : IndexTriangle
     {
         Vector32 edge1 = first - second;
         Vector32 edge2 = first - third;
-        Vector32 cross = edge1.xei(edge2);
-        cross.xek();
-        Normal = new Vector32(cross.xee, cross.xef, cross.xeg);
+        Vector32 cross = edge1.Cross(edge2);
+        cross.Normalize();
+        Normal = new Vector32(cross.X, cross.Y, cross.Z);
     }
 
     /// <summary>
@@ -122,8 +122,8 @@ class LevelTriangle : IndexTriangle
     /// </summary>
     protected void UpdateBounds(Vector32 first, Vector32 second, Vector32 third)
     {
-        Bounds.pzg();
-        Bounds.pzi(first, second, third);
+        Bounds.Reset();
+        Bounds.Include(first, second, third);
     }
 
 }

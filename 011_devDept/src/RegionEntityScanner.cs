@@ -51,7 +51,7 @@ internal sealed class RegionEntityScanner : ToolpathCommand
         int count = 0;
         foreach (LevelTriangle item in Index.QueryCircle(Geometry2, point))
         {
-            if (Geometry2.hle(item.Bounds.pzb, item.Bounds.pza, minX, maxX, minY, maxY) && point.CanImprove(item))
+            if (Geometry2.hle(item.Bounds.Min, item.Bounds.Max, minX, maxX, minY, maxY) && point.CanImprove(item))
             {
                 Geometry2.hlh(point, item, null);
                 count++;

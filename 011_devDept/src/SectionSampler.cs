@@ -19,7 +19,7 @@ internal sealed class SectionSampler : IDisposable
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	protected List<Vector32> samplePoints = new List<Vector32>();
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	protected BoundingBox limits = new BoundingBox();
+	protected Bounds32 limits = new Bounds32();
 	public SectionSampler()
 	{
 	}
@@ -43,8 +43,8 @@ internal sealed class SectionSampler : IDisposable
 		Vector32 direction = startPoint.Perpendicular2D();
 		direction.Normalize2D();
 		// Projects both box corners onto the direction; the swap leaves num as the larger bound.
-		double num = (limits.pza - basePoint).Dot(direction);
-		double num2 = (limits.pzb - basePoint).Dot(direction);
+		double num = (limits.Max - basePoint).Dot(direction);
+		double num2 = (limits.Min - basePoint).Dot(direction);
 		if (num < num2)
 		{
 			double num3 = num;
@@ -79,7 +79,7 @@ internal sealed class SectionSampler : IDisposable
 	{
 		inputPoints.Add(point);
 		// The box grows with every input point and bounds the next GenerateSamples.
-		limits.pzh(point);
+		limits.Include(point);
 	}
 	public override string ToString()
 	{

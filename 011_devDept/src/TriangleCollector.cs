@@ -7,11 +7,11 @@ sealed class TriangleCollector : System.IDisposable
     public System.Collections.Generic.LinkedList<LevelTriangle> faces = new System.Collections.Generic.LinkedList<LevelTriangle>();
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    public BoundingBox bounds;
+    public Bounds32 bounds;
 
     public TriangleCollector()
     {
-        this.bounds = new BoundingBox();
+        this.bounds = new Bounds32();
     }
 
     public void Dispose()

@@ -316,7 +316,7 @@ internal class Vector32
 	public bool IsInsideTriangle(LevelTriangle t, Point3D[] vertices)
 	{
 		// Bounding box test (much faster than using the barycentric method alone):
-		if (X < t.Bounds.pzb.X || X > t.Bounds.pza.X || Y < t.Bounds.pzb.Y || Y > t.Bounds.pza.Y || Z < t.Bounds.pzb.Z || Z > t.Bounds.pza.Z)
+		if (X < t.Bounds.Min.X || X > t.Bounds.Max.X || Y < t.Bounds.Min.Y || Y > t.Bounds.Max.Y || Z < t.Bounds.Min.Z || Z > t.Bounds.Max.Z)
 			return false;
 
 

@@ -279,10 +279,10 @@ internal class ParallelGridBuilder : ToolpathCommand
         // The margin widens the scene bounds on every side so that grid lines fully cross the
         // outer geometry.
         double margin = this.mua.hlb();
-        double minX = this.mub.hsj.pzb.xee - margin;
-        double maxX = this.mub.hsj.pza.xee + margin;
-        double minY = this.mub.hsj.pzb.xef - margin;
-        double maxY = this.mub.hsj.pza.xef + margin;
+        double minX = this.mub.hsj.Min.xee - margin;
+        double maxX = this.mub.hsj.Max.xee + margin;
+        double minY = this.mub.hsj.Min.xef - margin;
+        double maxY = this.mub.hsj.Max.xef + margin;
         // Truncation means the grid never has more intervals than the nominal spacing allows.
         // GenerateSteps then stretches the step so the last line lands on the max bound.
         int stepsX = (int)((maxX - minX) / this.mtx);
