@@ -24,18 +24,18 @@ using System;
 
 		public CircularArc(Vector32 start, Vector32 end, Vector32 center, bool clockwise)
         {
-			StartPoint.xfd(start);
-			EndPoint.xfd(end);
-			CenterPoint.xfd(center);
+			StartPoint.Assign(start);
+			EndPoint.Assign(end);
+			CenterPoint.Assign(center);
 			IsClockwise = clockwise;
 			UpdateLength();
 		}
 
 		public CircularArc(CircularArc arc)
         {
-			StartPoint.xfd(arc.StartPoint);
-			EndPoint.xfd(arc.EndPoint);
-			CenterPoint.xfd(arc.CenterPoint);
+			StartPoint.Assign(arc.StartPoint);
+			EndPoint.Assign(arc.EndPoint);
+			CenterPoint.Assign(arc.CenterPoint);
 			IsClockwise = arc.IsClockwise;
 			UpdateLength();
 		}
@@ -65,7 +65,7 @@ using System;
 			if (!IsClockwise)
 				num = -num;
 			Vector32 result = StartPoint - CenterPoint;
-			result.xeq(num / radius);
+			result.Rotate2D(num / radius);
 			result += CenterPoint;
 			return result;
 		}
@@ -78,7 +78,7 @@ using System;
 		public double ComputeAngle(Vector32 v1, Vector32 v2, bool c)
         {
 			int num = c ? 1 : -1;
-			double num2 = v1.xeh(v2);
+			double num2 = v1.Dot(v2);
 			if (num2 > 0.9999999999)
 				return 0.0;
 			if (num2 < -0.9999999999)
@@ -89,7 +89,7 @@ using System;
 				if (num2 > 1.0)
 					num2 = 1.0;
 				num2 = Math.Acos(num2);
-				double num3 = v1.xee * v2.xef - v1.xef * v2.xee;
+				double num3 = v1.X * v2.Y - v1.Y * v2.X;
 				if ((double)num * num3 < 0.0)
 					num2 = Math.PI * 2.0 - num2;
 			}
@@ -98,11 +98,11 @@ using System;
 
 		private void UpdateLength()
         {
-			Vector32 v = (StartPoint - CenterPoint).xeo();
-			Vector32 v2 = (EndPoint - CenterPoint).xeo();
-			radius = v.xem();
-			v.xek();
-			v2.xek();
+			Vector32 v = (StartPoint - CenterPoint).Perpendicular2D();
+			Vector32 v2 = (EndPoint - CenterPoint).Perpendicular2D();
+			radius = v.Length2D();
+			v.Normalize();
+			v2.Normalize();
 			arcLength = Math.Abs(ComputeAngle(v, v2, IsClockwise)) * radius;
 		}
 	}

@@ -7,17 +7,17 @@ internal sealed class PointSegment
     }
     public PointSegment(Vector32 startPoint, Vector32 endPoint)
     {
-        start.xfd(startPoint);
-        end.xfd(endPoint);
+        start.Assign(startPoint);
+        end.Assign(endPoint);
     }
     public PointSegment(PointSegment other)
     {
-        start.xfd(other.start);
-        end.xfd(other.end);
+        start.Assign(other.start);
+        end.Assign(other.end);
     }
     public double Length()
     {
-        return (end - start).xem();
+        return (end - start).Length2D();
     }
     public Vector32 PointAt(double parameter)
     {
@@ -31,8 +31,8 @@ internal sealed class PointSegment
     public Vector32 ClosestPoint(Vector32 point)
     {
         Vector32 direction = end - start;
-        direction.xek();
-        double projection = (point - start).xeh(direction);
+        direction.Normalize();
+        double projection = (point - start).Dot(direction);
         return start + direction * projection;
     }
 }

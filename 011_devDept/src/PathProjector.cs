@@ -30,7 +30,7 @@ internal class PathProjector
 		Best = new UnitCirclePoint();
 		Center = new Vector32();
 		Origin = new Vector32();
-		Center.xfd(center);
+		Center.Assign(center);
 		ScaleX = scaleX;
 		ScaleY = scaleY;
 		Ratio = ScaleX / ScaleY;
@@ -39,7 +39,7 @@ internal class PathProjector
 	}
 	public virtual Vector32 PointAt(UnitCirclePoint point)
 	{
-		return new Vector32(Center.xee + ScaleX * point.Cos, Center.xef + ScaleY * point.Sin, Center.xeg);
+		return new Vector32(Center.X + ScaleX * point.Cos, Center.Y + ScaleY * point.Sin, Center.Z);
 	}
 	/// <summary>
 	/// Returns the ellipse point pushed Offset along its normal. The normal (b·cos, a·sin) is the
@@ -48,8 +48,8 @@ internal class PathProjector
 	/// </summary>
 	public virtual (double, double, double) ProjectPoint(double cos, double sin)
 	{
-		double g = Center.xee + ScaleX * cos;
-		double y = Center.xef + ScaleY * sin;
+		double g = Center.X + ScaleX * cos;
+		double y = Center.Y + ScaleY * sin;
 		double normalX = ScaleY * cos;
 		double normalY = ScaleX * sin;
 		double length = Math.Sqrt(normalX * normalX + normalY * normalY);
@@ -65,7 +65,7 @@ internal class PathProjector
 	public virtual Vector32 ComputeNormal(UnitCirclePoint point)
 	{
 		Vector32 normal = new Vector32(ScaleY * point.Cos, ScaleX * point.Sin);
-		normal.xen();
+		normal.Normalize2D();
 		return normal;
 	}
 	/// <summary>
@@ -149,8 +149,8 @@ internal class PathProjector
 	{
 		// Branch 1 uses Current's offset point, any other value uses Mirror's; t is undefined if
 		// direction has no x part.
-		double shift = 0.0 - ((branch == 1) ? CurrentProjected() : MirrorProjected()).xee;
-		double t = (Center.xee + shift - point.xee) / direction.xee;
+		double shift = 0.0 - ((branch == 1) ? CurrentProjected() : MirrorProjected()).X;
+		double t = (Center.X + shift - point.X) / direction.X;
 		return point + t * direction;
 	}
 	/// <summary>
@@ -161,15 +161,15 @@ internal class PathProjector
 	{
 		Vector32 first = Intersect(point, direction, 1);
 		Vector32 second = Intersect(point, direction, 2);
-		if (first.xeg >= second.xeg)
+		if (first.Z >= second.Z)
 		{
 			Best.CopyFrom(Current);
-			Center.xfd(first);
+			Center.Assign(first);
 		}
 		else
 		{
 			Best.CopyFrom(Mirror);
-			Center.xfd(second);
+			Center.Assign(second);
 		}
 	}
 	public Vector32 GetBestWorld()
@@ -204,7 +204,7 @@ internal class PathProjector
 	}
 	public void SetCenter(Vector32 value)
 	{
-		Center.xfd(value);
+		Center.Assign(value);
 	}
 	public void SetOffset(double value)
 	{
@@ -216,6 +216,6 @@ internal class PathProjector
 	}
 	public double GetCenterZ()
 	{
-		return Center.xeg;
+		return Center.Z;
 	}
 }

@@ -44,10 +44,10 @@ internal sealed class RegionEntityScanner : ToolpathCommand
         FoundCount = 0;
         double margin = Geometry2.hlc();
         // The box is the point ± margin on each axis; e.g. x 5 with margin 2 gives 3 to 7.
-        double minX = point.xee - margin;
-        double maxX = point.xee + margin;
-        double minY = point.xef - margin;
-        double maxY = point.xef + margin;
+        double minX = point.X - margin;
+        double maxX = point.X + margin;
+        double minY = point.Y - margin;
+        double maxY = point.Y + margin;
         int count = 0;
         foreach (LevelTriangle item in Index.QueryCircle(Geometry2, point))
         {

@@ -38,7 +38,7 @@ internal sealed class TaggedPoint : Vector32
     /// Copies the components and the tag from another tagged point.
     /// </summary>
     public TaggedPoint(TaggedPoint other)
-        : base(other.xee, other.xef, other.xeg)
+        : base(other.X, other.Y, other.Z)
     {
         Tag = other.Tag;
     }
@@ -49,15 +49,15 @@ internal sealed class TaggedPoint : Vector32
     /// </summary>
     public TaggedPoint CopyFrom(TaggedPoint other)
     {
-        xee = other.xee;
-        xef = other.xef;
-        xeg = other.xeg;
+        X = other.X;
+        Y = other.Y;
+        Z = other.Z;
         Tag = other.Tag;
         return this;
     }
 
     public override string ToString()
     {
-        return StringResources.GetString(922952992) + xee + StringResources.GetString(923163397) + xef + StringResources.GetString(923163397) + xeg + StringResources.GetString(922952982) + Tag + StringResources.GetString(923163380);
+        return StringResources.GetString(922952992) + X + StringResources.GetString(923163397) + Y + StringResources.GetString(923163397) + Z + StringResources.GetString(922952982) + Tag + StringResources.GetString(923163380);
     }
 }

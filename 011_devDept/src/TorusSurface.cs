@@ -14,13 +14,13 @@ internal sealed class TorusSurface : PathProjector
 
 	public TorusSurface(Vector32 center, double scaleX, double scaleY, double offset, Vector32 u, Vector32 v)
 	{
-		Center.xfd(center);
+		Center.Assign(center);
 		ScaleX = scaleX;
 		ScaleY = scaleY;
 		Ratio = ScaleX / ScaleY;
 		Offset = offset;
-		axisU.xfd(u);
-		axisV.xfd(v);
+		axisU.Assign(u);
+		axisV.Assign(v);
 	}
 
 	public override Vector32 ComputeNormal(UnitCirclePoint angle)
@@ -28,7 +28,7 @@ internal sealed class TorusSurface : PathProjector
 		// The normal of an ellipse with semi-axes a and b at angle t is (b·cos, a·sin), which is
 		// why each scale is crossed with the other axis.
 		Vector32 normal = angle.Cos * ScaleY * axisU + angle.Sin * ScaleX * axisV;
-		normal.xek();
+		normal.Normalize();
 		return normal;
 	}
 
@@ -36,9 +36,9 @@ internal sealed class TorusSurface : PathProjector
 	{
 		double u = ScaleX * angle.Cos;
 		double v = ScaleY * angle.Sin;
-		double x = Center.xee + u * axisU.xee + v * axisV.xee;
-		double y = Center.xef + u * axisU.xef + v * axisV.xef;
-		double z = Center.xeg + u * axisU.xeg + v * axisV.xeg;
+		double x = Center.X + u * axisU.X + v * axisV.X;
+		double y = Center.Y + u * axisU.Y + v * axisV.Y;
+		double z = Center.Z + u * axisU.Z + v * axisV.Z;
 		return new Vector32(x, y, z);
 	}
 
@@ -46,15 +46,15 @@ internal sealed class TorusSurface : PathProjector
 	{
 		double u = ScaleX * cos;
 		double v = ScaleY * sin;
-		double x = Center.xee + u * axisU.xee + v * axisV.xee;
-		double y = Center.xef + u * axisU.xef + v * axisV.xef;
-		double z = Center.xeg + u * axisU.xeg + v * axisV.xeg;
+		double x = Center.X + u * axisU.X + v * axisV.X;
+		double y = Center.Y + u * axisU.Y + v * axisV.Y;
+		double z = Center.Z + u * axisU.Z + v * axisV.Z;
 
 		double normalU = cos * ScaleY;
 		double normalV = sin * ScaleX;
-		double nx = normalU * axisU.xee + normalV * axisV.xee;
-		double ny = normalU * axisU.xef + normalV * axisV.xef;
-		double nz = normalU * axisU.xeg + normalV * axisV.xeg;
+		double nx = normalU * axisU.X + normalV * axisV.X;
+		double ny = normalU * axisU.Y + normalV * axisV.Y;
+		double nz = normalU * axisU.Z + normalV * axisV.Z;
 		double length = Math.Sqrt(nx * nx + ny * ny + nz * nz);
 		if (length != 0d)
 		{
@@ -89,30 +89,30 @@ internal sealed class TorusSurface : PathProjector
 		}
 
 		(double x, double y, double z) = ProjectPoint(cos, sin);
-		double dx = Origin.xee - x;
-		double dy = Origin.xef - y;
-		double dz = Origin.xeg - z;
-		return dx * direction.xee + dy * direction.xef + dz * direction.xeg;
+		double dx = Origin.X - x;
+		double dy = Origin.Y - y;
+		double dz = Origin.Z - z;
+		return dx * direction.X + dy * direction.Y + dz * direction.Z;
 	}
 
 	public bool TryFindIntersections(SegmentChain ray)
 	{
-		direction.xfd(ray.Direction.xeo());
-		Origin.xfd(ray.Start);
+		direction.Assign(ray.Direction.Perpendicular2D());
+		Origin.Assign(ray.Start);
 
 		// For a ray parallel to one axis, sine is the point where that coordinate of the ellipse
 		// is at its extreme. The four sign combinations then serve as probes to bracket the roots.
 		double sine = 0d;
-		if (ray.Start.xef == ray.End.xef)
+		if (ray.Start.Y == ray.End.Y)
 		{
-			double scaledV = ScaleY * axisV.xef;
-			double scaledU = ScaleX * axisU.xef;
+			double scaledV = ScaleY * axisV.Y;
+			double scaledU = ScaleX * axisU.Y;
 			sine = Math.Sqrt(scaledV * scaledV / (scaledU * scaledU + scaledV * scaledV));
 		}
-		else if (ray.Start.xee == ray.End.xee)
+		else if (ray.Start.X == ray.End.X)
 		{
-			double scaledV = ScaleY * axisV.xee;
-			double scaledU = ScaleX * axisU.xee;
+			double scaledV = ScaleY * axisV.X;
+			double scaledU = ScaleX * axisU.X;
 			sine = Math.Sqrt(scaledV * scaledV / (scaledU * scaledU + scaledV * scaledV));
 		}
 

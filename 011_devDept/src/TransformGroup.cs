@@ -117,15 +117,15 @@ internal class TransformGroup : ToolpathCommand
             // With neither flag set, the point keeps its default coordinates.
             if (ConstrainX)
             {
-                point.xee = 0.0;
-                point.xef = chain.Start.xef;
-                point.xeg = chain.Start.xeg;
+                point.X = 0.0;
+                point.Y = chain.Start.Y;
+                point.Z = chain.Start.Z;
             }
             else if (ConstrainY)
             {
-                point.xee = chain.Start.xee;
-                point.xef = 0.0;
-                point.xeg = chain.Start.xeg;
+                point.X = chain.Start.X;
+                point.Y = 0.0;
+                point.Z = chain.Start.Z;
             }
             foreach (LevelTriangle triangle in muc.QueryCircle(mua, point))
             {
@@ -150,15 +150,15 @@ internal class TransformGroup : ToolpathCommand
             IncumbentPoint point = new IncumbentPoint();
             if (ConstrainX)
             {
-                point.xee = 0.0;
-                point.xef = Items[index].Start.xef;
-                point.xeg = Items[index].Start.xeg;
+                point.X = 0.0;
+                point.Y = Items[index].Start.Y;
+                point.Z = Items[index].Start.Z;
             }
             else if (ConstrainY)
             {
-                point.xee = Items[index].Start.xee;
-                point.xef = 0.0;
-                point.xeg = Items[index].Start.xeg;
+                point.X = Items[index].Start.X;
+                point.Y = 0.0;
+                point.Z = Items[index].Start.Z;
             }
             foreach (LevelTriangle triangle in muc.QueryCircle(mua, point))
             {

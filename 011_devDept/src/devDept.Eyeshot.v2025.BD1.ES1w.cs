@@ -279,10 +279,10 @@ internal class ParallelGridBuilder : ToolpathCommand
         // The margin widens the scene bounds on every side so that grid lines fully cross the
         // outer geometry.
         double margin = this.mua.hlb();
-        double minX = this.mub.hsj.Min.xee - margin;
-        double maxX = this.mub.hsj.Max.xee + margin;
-        double minY = this.mub.hsj.Min.xef - margin;
-        double maxY = this.mub.hsj.Max.xef + margin;
+        double minX = this.mub.hsj.Min.X - margin;
+        double maxX = this.mub.hsj.Max.X + margin;
+        double minY = this.mub.hsj.Min.Y - margin;
+        double maxY = this.mub.hsj.Max.Y + margin;
         // Truncation means the grid never has more intervals than the nominal spacing allows.
         // GenerateSteps then stretches the step so the last line lands on the max bound.
         int stepsX = (int)((maxX - minX) / this.mtx);

@@ -350,7 +350,7 @@ internal sealed class TriangleTree : LevelTriangle
 	public LinkedList<LevelTriangle> QueryCircle(Cutter cutter, IncumbentPoint point)
 	{
 		double num = cutter.hlc();
-		BoundingBox box = new BoundingBox(point.xee - num, point.xee + num, point.xef - num, point.xef + num, point.xeg, point.xeg + cutter.hld());
+		BoundingBox box = new BoundingBox(point.X - num, point.X + num, point.Y - num, point.Y + num, point.Z, point.Z + cutter.hld());
 		return Query(box);
 	}
 

@@ -71,10 +71,10 @@ internal sealed class Cylinder : Cutter
 		var v2 = new Vector32();
 		// The vertex-cylinder checks use the triangle's crossing points at the node's start level;
 		// both points are forced onto that level before testing.
-		if (edge.ClipByLevel(ref v1, ref v2, node.Start.xeg, edgeVertices))
+		if (edge.ClipByLevel(ref v1, ref v2, node.Start.Z, edgeVertices))
 		{
-			v1.xeg = node.Start.xeg;
-			v2.xeg = node.Start.xeg;
+			v1.Z = node.Start.Z;
+			v2.Z = node.Start.Z;
 			// check vertex 1 cylinder
 			if (hlk(node, curve, v1, FeatureKind.VERTEX_CYL))
 			{
@@ -99,9 +99,9 @@ internal sealed class Cylinder : Cutter
 			var vertex = new Vector32(v.X, v.Y, v.Z);
 			// Only vertices whose xef lies in [lowBound, highBound] are tested; the clipped level
 			// points are always tested.
-			if (vertex.xef >= lowBound)
+			if (vertex.Y >= lowBound)
 			{
-				if (vertex.xef <= highBound)
+				if (vertex.Y <= highBound)
 				{
 					if (hlk(node, curve, vertex, FeatureKind.VERTEX))
 					{
@@ -114,10 +114,10 @@ internal sealed class Cylinder : Cutter
 		// check the two vertetex cylinders
 		var v1 = new Vector32();
 		var v2 = new Vector32();
-		if (edge.ClipByLevel(ref v1, ref v2, node.Start.xeg, edgeVertices))
+		if (edge.ClipByLevel(ref v1, ref v2, node.Start.Z, edgeVertices))
 		{
-			v1.xeg = node.Start.xeg;
-			v2.xeg = node.Start.xeg;
+			v1.Z = node.Start.Z;
+			v2.Z = node.Start.Z;
 			// check vertex 1 cylinder
 			if (hlk(node, curve, v1, FeatureKind.VERTEX_CYL))
 			{
@@ -140,9 +140,9 @@ internal sealed class Cylinder : Cutter
 			// check vertex
 			var v = edgeVertices[edge[i]];
 			var vertex = new Vector32(v.X, v.Y, v.Z);
-			if (vertex.xee >= loX)
+			if (vertex.X >= loX)
 			{
-				if (vertex.xee <= hiX)
+				if (vertex.X <= hiX)
 				{
 					if (hlk(node, curve, vertex, FeatureKind.VERTEX))
 					{
@@ -155,10 +155,10 @@ internal sealed class Cylinder : Cutter
 		// check the two vertetex cylinders
 		var v1 = new Vector32();
 		var v2 = new Vector32();
-		if (edge.ClipByLevel(ref v1, ref v2, node.Start.xeg, edgeVertices))
+		if (edge.ClipByLevel(ref v1, ref v2, node.Start.Z, edgeVertices))
 		{
-			v1.xeg = node.Start.xeg;
-			v2.xeg = node.Start.xeg;
+			v1.Z = node.Start.Z;
+			v2.Z = node.Start.Z;
 			// check vertex 1 cylinder
 			if (hlk(node, curve, v1, FeatureKind.VERTEX_CYL))
 			{
@@ -177,27 +177,27 @@ internal sealed class Cylinder : Cutter
 	{
 		// This is the half-chord of the circle at height xef; it is NaN when |xef| is greater than
 		// the radius.
-		double rady = Math.Sqrt(hkz - (pos.xef * pos.xef));
+		double rady = Math.Sqrt(hkz - (pos.Y * pos.Y));
 
-		Vector32 pit = new Vector32(rady, pos.xef, 0);
-		Vector32 mit = new Vector32(-rady, pos.xef, 0);
+		Vector32 pit = new Vector32(rady, pos.Y, 0);
+		Vector32 mit = new Vector32(-rady, pos.Y, 0);
 
 		Vector32 med = dir - pos;
 
-		pit.xep(pos, med);
-		mit.xep(pos, med);
+		pit.InterpolateZ(pos, med);
+		mit.InterpolateZ(pos, med);
 
 		double outmin, outmax;
 
-		if (pit.xeg > mit.xeg)
+		if (pit.Z > mit.Z)
 		{
-			outmin = pit.xee;
-			outmax = pit.xeg;
+			outmin = pit.X;
+			outmax = pit.Z;
 		}
 		else
 		{
-			outmin = mit.xee;
-			outmax = mit.xeg;
+			outmin = mit.X;
+			outmax = mit.Z;
 		}
 
 		return new Tuple<double, double>(outmin, outmax);
