@@ -81,7 +81,7 @@ namespace devDept.Eyeshot.Translators
 		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			// The count is passed to Init, which sets up the reporting phases.
-			Init(3, worker, doWorkEventArgs);
+			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "0>bQ@a2Z)Z", new object[] { (byte)3, this, true });
 
 			postWorker = worker;
 			postDoWorkEventArgs = doWorkEventArgs;

@@ -272,7 +272,7 @@ namespace devDept.Eyeshot.Translators
 			// The exporter writes through the same StreamWriter that SetWriter registered, so
 			// CloseStream in the finally block releases it.
 			stepFile = new StepExporter(FilePath, streamWriter);
-			stepFile.AddProgressChangedHandler(StepFile_ProgressChanged);
+			stepFile.AddProgressListener(StepFile_ProgressChanged);
 
 			var stepBlocks = new List<ModelBuilder>();
 
@@ -334,7 +334,7 @@ namespace devDept.Eyeshot.Translators
 					}
 				}
 
-				stepFile.WriteBlocksAssemblies(stepBlocks);
+				stepFile.SetModelBuilders(stepBlocks);
 			}
 			else
 			{
@@ -372,7 +372,7 @@ namespace devDept.Eyeshot.Translators
 
 				// stepBlocks is always empty in this branch. The call is kept so the exporter
 				// receives an assembly list in both paths.
-				stepFile.WriteBlocksAssemblies(stepBlocks);
+				stepFile.SetModelBuilders(stepBlocks);
 
 				var stepProductLayers = new List<EntityGroup>();
 
@@ -386,7 +386,7 @@ namespace devDept.Eyeshot.Translators
 					}
 				}
 
-				stepFile.WriteProductLayers(stepProductLayers);
+				stepFile.SetEntityGroups(stepProductLayers);
 			}
 
 			LicenseManager.GetProductInfo(out _, out _, out _, out Version version, out _, out _);
@@ -415,7 +415,7 @@ namespace devDept.Eyeshot.Translators
 			// When the user cancels, setting CancellationPending makes the exporter stop at its
 			// next check. The callback does not throw.
 			if (!UpdateProgressAndCheckCancelled(e.Progress, 100, WritingText, bw, dowea))
-				stepFile.CancellationPending = true; // interrupts WriteSTEP
+				stepFile.AbortRequested = true; // interrupts WriteSTEP
 		}
 
 		/// <summary>
