@@ -397,7 +397,7 @@ internal sealed class ImportSession : LoaderBase
 
     private bool ProcessNode(GraphNode node, NamedTransformGroup group, ByteBuffer buffer, ParameterBlock reader)
     {
-        if (Cancelled)
+        if (AbortRequested)
         {
             return false;
         }
@@ -957,11 +957,11 @@ internal sealed class ImportSession : LoaderBase
                 {
                     MeshSet dir = section.GetPayload().GetMeshSet();
 
-                    MeshRange tf = dir.GetRange();
+                    MeshRange tf = dir.GetPrimary();
 
                     if (tf == null)
                     {
-                        tf = dir.GetFallback().GetRange();
+                        tf = dir.GetSecondary().GetBaseData();
                     }
 
                     IList<double> point3DList2 = null;
@@ -1125,7 +1125,7 @@ internal sealed class ImportSession : LoaderBase
 
     public List<string[]> GetWarnings()
     {
-        return collector.GetWarnings();
+        return collector.GetSummary();
     }
 
     public void ReportProgress(int count)
@@ -1141,7 +1141,7 @@ internal sealed class ImportSession : LoaderBase
         if (bytesSinceProgress[currentFilePath] > fileSizes[currentFilePath] / 100)
         {
             bytesSinceProgress[currentFilePath] = bytesSinceProgress[currentFilePath] - (fileSizes[currentFilePath] / 100);
-            OnProgress(bytesRead[currentFilePath], fileSizes[currentFilePath]);
+            ReportProgress(bytesRead[currentFilePath], fileSizes[currentFilePath]);
         }
     }
 

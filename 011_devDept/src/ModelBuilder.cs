@@ -1106,7 +1106,7 @@ internal sealed class ModelBuilder : Element2
             if (parsed.Target is BoundaryProvider)
             {
                 List<bool> flags = new List<bool>();
-                ((BoundaryProvider)parsed.Target).rfq(out ElementShape[] shapes, ref flags);
+                ((BoundaryProvider)parsed.Target).CollectEntities(out ElementShape[] shapes, ref flags);
                 foreach (ElementShape shape in shapes)
                 {
                     // Shapes with no sma are dropped without trace and do not add to the member's

@@ -65,7 +65,7 @@ internal sealed class Packet
                 // These two bytes are skipped so that the mesh set is read from the correct
                 // position.
                 buffer.ReadAlignedBytes(2);
-                meshSet = MeshSet.Read(block, deferred);
+                meshSet = MeshSet.Create(block, deferred);
             }
 
             return new Packet(version, length, meshSet, trailer);

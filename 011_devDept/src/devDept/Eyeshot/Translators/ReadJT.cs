@@ -56,7 +56,7 @@ namespace devDept.Eyeshot.Translators {
                 this.StartContinuousAnimation(this.ReadingText, worker);
                 // With the stream constructor FilePath is null, so a resource string is passed as
                 // the name instead.
-                bool loaded = this.session.Load(this.Stream, (this.FilePath ?? StringResources.GetString(923261641)));
+                bool loaded = this.session.Load(this.Stream, (((ReadFileAsync)this).FileName ?? StringResources.GetString(923261641)));
                 // Reader messages are logged even when loading fails; each message is a pair
                 // joined by a separator.
                 foreach (string[] message in this.session.GetMessages()) {
@@ -68,7 +68,7 @@ namespace devDept.Eyeshot.Translators {
                     // All blocks are added before the root is set, because the root is chosen by a
                     // block name.
                     AddBlocks(this.session.GetGroups().Values.ToArray());
-                    this.Blocks.SetRootBlock(this.session.GetRoot().GetName());
+                    this.Blocks.SetRootBlock(this.session.GetRootDefinition().GetName());
                     this.Result = true;
                 }
             }
