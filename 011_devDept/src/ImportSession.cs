@@ -150,7 +150,7 @@ internal sealed class ImportSession : LoaderBase
 
             IndexedBlock oTag = IndexedBlock.Read(reader);
             string ss = oTag.GetPayload().ToString();
-            reader.SetNode(oTag.GetNode());
+            reader.SetNode(oTag.GetElementKind());
 
             ChunkHeader val = ChunkHeader.Read(reader, true);
             string sectionName = val.SectionInfo().ToString();
@@ -452,7 +452,7 @@ internal sealed class ImportSession : LoaderBase
 
                 bool val2 = false;
 
-                foreach (KeyValuePair<ICountable, ICountable> thisTag in node.GetAttributes())
+                foreach (KeyValuePair<ICountable, ICountable> thisTag in node.GetMappings())
                 {
                     if (thisTag.Value is EntityRecord2)
                     {
@@ -767,7 +767,7 @@ internal sealed class ImportSession : LoaderBase
 
         if (node != null)
         {
-            foreach (ICountable key in node.GetAttributes().Keys)
+            foreach (ICountable key in node.GetMappings().Keys)
             {
                 if (key is LicenseSnapshot l)
                 {
@@ -777,7 +777,7 @@ internal sealed class ImportSession : LoaderBase
                     {
                         if (_layerName == null || _layerName.Equals(StringResources.Resolve(923162260)))
                         {
-                            _layerName = ((LicenseSnapshot)node.GetAttributes()[key]).GetSourceName();
+                            _layerName = ((LicenseSnapshot)node.GetMappings()[key]).GetSourceName();
 
                             int index = _layerName.IndexOf(StringResources.Resolve(923154235), StringComparison.Ordinal);
 
@@ -795,7 +795,7 @@ internal sealed class ImportSession : LoaderBase
                     }
                     else if (attributeType.Equals(StringResources.Resolve(923154212)))
                     {
-                        _layerName = ((LicenseSnapshot)node.GetAttributes()[key]).GetSourceName();
+                        _layerName = ((LicenseSnapshot)node.GetMappings()[key]).GetSourceName();
                     }
                 }
             }

@@ -40,7 +40,7 @@ internal sealed class InstanceNode : GraphNode
     {
         InstanceNode clone = new InstanceNode(this.vector.Clone(), this.length);
         clone.SetDependencies(this.GetDependencies());
-        clone.SetAttributes(this.GetAttributes());
+        clone.SetMappings(this.GetMappings());
         clone.SetParent(parent);
         foreach (GraphNode current in this.GetChildren())
         {

@@ -40,7 +40,7 @@ internal sealed class ShapeNode : GraphNode
 		// Dependencies and attributes are set before children are added, so each child is cloned
 		// against a fully set-up parent.
 		ret.SetDependencies(GetDependencies());
-		ret.SetAttributes(GetAttributes());
+		ret.SetMappings(GetMappings());
 		ret.SetParent(entDest);
 		foreach (GraphNode item in GetChildren())
 			ret.AddChild(item.CloneWith(ret));

@@ -82,7 +82,7 @@ internal sealed class ShapeNode2 : GraphNode
 	{
 		ShapeNode2 clone = new ShapeNode2(shape.CloneWith(), mode, flags, Codec.Copy(firstComponents), Codec.Copy(colorComponents), Codec.Copy(thirdComponents), Codec.Copy(fourthComponents), primaryValue, secondaryValue);
 		clone.SetDependencies(GetDependencies());
-		clone.SetAttributes(GetAttributes());
+		clone.SetMappings(GetMappings());
 		clone.SetParent(parent);
 		foreach (GraphNode child in GetChildren())
 		{

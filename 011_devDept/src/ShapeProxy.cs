@@ -40,7 +40,7 @@ internal sealed class ShapeProxy : GraphNode
         // its parent.
         var newStruct = new ShapeNode(this.block.Clone(), this.dimensionMode, this.tolerance, this.userData);
         newStruct.SetDependencies(this.GetDependencies());
-        newStruct.SetAttributes(this.GetAttributes());
+        newStruct.SetMappings(this.GetMappings());
         newStruct.SetParent(storage);
         foreach (var bufStruct2 in this.GetChildren())
         {
