@@ -81,7 +81,7 @@ namespace devDept.Eyeshot.Translators
 		public override void DoWork(BackgroundWorker worker, DoWorkEventArgs doWorkEventArgs)
 		{
 			// The count is passed to Init, which sets up the reporting phases.
-			EventLogger.GetInstance().Invoke(EventLogger.GetTarget(), "0>bQ@a2Z)Z", new object[] { (byte)3, this, true });
+			Init(3, worker, doWorkEventArgs);
 
 			postWorker = worker;
 			postDoWorkEventArgs = doWorkEventArgs;
