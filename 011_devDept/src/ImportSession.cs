@@ -360,7 +360,7 @@ internal sealed class ImportSession : LoaderBase
             }
         }
 
-        IntMapCodec reactorLinks = recordMap.Find(handle);
+        IntMapCodec reactorLinks = recordMap.get(handle);
         if (reactorLinks != null)
         {
             foreach (KeyValuePair<int, int> reactorLink in reactorLinks.Entries())
@@ -558,8 +558,8 @@ internal sealed class ImportSession : LoaderBase
                     string newFile = null;
                     try
                     {
-                        ReadOnlySpan<char> tempFilePath = currentFile[..currentFile.LastIndexOf(StringResources.Resolve(923154426), StringComparison.Ordinal)];
-                        currentFile = string.Concat(tempFilePath, [Path.DirectorySeparatorChar], model.GetName());
+                        string tempFilePath = currentFile[..currentFile.LastIndexOf(StringResources.Resolve(923154426), StringComparison.Ordinal)];
+                        currentFile = string.Concat(tempFilePath, Path.DirectorySeparatorChar.ToString(), model.GetName());
                         newFile = currentFile;
                     }
                     catch (Exception)
@@ -818,7 +818,7 @@ internal sealed class ImportSession : LoaderBase
                 {
                     MatrixBlock nurbCurve = element.GetTail();
 
-                    IList<double> point3DList2 = nurbCurve.Offsets();
+                    IList<double> point3DList2 = nurbCurve.Values();
                     IList<float> colorList = nurbCurve.Scales();
                     IList<int> islandList = nurbCurve.Indices();
                     IList<double> nk1 = nurbCurve.Weights();
@@ -965,20 +965,20 @@ internal sealed class ImportSession : LoaderBase
                     }
 
                     IList<double> point3DList2 = null;
-                    if (tf.GetColorSource() != null)
+                    if (tf.GetBodyLeaf() != null)
                     {
-                        point3DList2 = tf.GetColorSource().GetThirdValues();
+                        point3DList2 = tf.GetBodyLeaf().GetValues();
                     }
 
-                    IList<int> indexTriangleList1_1 = tf.GetIndices();
-                    IList<int> integerCollection2 = tf.GetOffsets();
+                    IList<int> indexTriangleList1_1 = tf.GetColumnIndices();
+                    IList<int> integerCollection2 = tf.GetRowIndices();
 
-                    if (tf.GetVertexSource() == null)
+                    if (tf.GetDataBlock() == null)
                     {
                         return;
                     }
 
-                    IList<double> doubleList1 = tf.GetVertexSource().GetFirstValues();
+                    IList<double> doubleList1 = tf.GetDataBlock().GetValues();
 
                     if (point3DList2 == null)
                     {

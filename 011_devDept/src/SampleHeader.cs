@@ -40,7 +40,7 @@ internal sealed class SampleHeader
         // value.
         if (bitCount < 0 || bitCount > 32)
         {
-            buffer.owner.ReportWarning(StringResources.GetString(923154606), StringResources.GetString(923152260) + bitCount.ToString());
+            buffer.owner.AddMessage(StringResources.GetString(923154606), StringResources.GetString(923152260) + bitCount.ToString());
         }
 
         return new SampleHeader(gain, offset, bitCount);

@@ -11,6 +11,17 @@ namespace devDept.Geometry
 	public partial class Utility
 	{
 		/// <summary>
+		/// Packed x, y, z triples to points; a trailing partial triple is dropped.
+		/// </summary>
+		internal static Point3D[] DoublesToPointArray3D(double[] values)
+		{
+			Point3D[] points = new Point3D[values.Length / 3];
+			for (int i = 0; i < points.Length; i++)
+				points[i] = new Point3D(values[i * 3], values[i * 3 + 1], values[i * 3 + 2]);
+			return points;
+		}
+
+		/// <summary>
 		/// Barycentric point-in-triangle test in 2D; points on the border count as inside.
 		/// </summary>
 		internal static bool PointInTriangle(double x, double y, double x1, double y1, double x2, double y2, double x3, double y3)
