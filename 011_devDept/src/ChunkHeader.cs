@@ -53,7 +53,7 @@ internal sealed class ChunkHeader
 	public static ChunkHeader Read(ParameterBlock parameters, bool allowCompressed)
 	{
 		ByteBuffer source = parameters.GetSource();
-		if (!parameters.__ncacd59651c126e953aa5a065().fbl() || !allowCompressed)
+		if (!parameters.GetNode().IsLinear() || !allowCompressed)
 		{
 			return new ChunkHeader(source.ReadAlignedInt(), Identifier.Read(parameters), source.ReadAlignedByte(), source);
 		}

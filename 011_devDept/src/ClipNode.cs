@@ -16,6 +16,6 @@ internal sealed class ClipNode : ICountable
     }
     public static ClipNode FromSource(ParameterBlock block)
     {
-        return new ClipNode(VersionedHeader.Read(block), block.GetSource().GetValue());
+        return new ClipNode(VersionedHeader.Read(block), block.GetSource().ReadAlignedFloat());
     }
 }

@@ -22,7 +22,7 @@ internal sealed class CoordinateNormalizer
 
 	public IList<float> GetPoints()
 	{
-		float[] xRange = values.GetXRange();
+		float[] xRange = values.GetFirstCoords();
 		float xSpan = xRange[1] - xRange[0];
 		float xMin = xValues.Min();
 		// Maps the smallest integer to the low end of the range and the largest to the high end;
@@ -31,13 +31,13 @@ internal sealed class CoordinateNormalizer
 		float xScale = xSpan / (xValues.Max() - xMin);
 		float xOffset = xRange[0] - xScale * xMin;
 
-		float[] yRange = values.GetYRange();
+		float[] yRange = values.GetSecondCoords();
 		float ySpan = yRange[1] - yRange[0];
 		float yMin = yValues.Min();
 		float yScale = ySpan / (yValues.Max() - yMin);
 		float yOffset = yRange[0] - yScale * yMin;
 
-		float[] zRange = values.GetZRange();
+		float[] zRange = values.GetThirdCoords();
 		float zSpan = zRange[1] - zRange[0];
 		float zMin = zValues.Min();
 		float zScale = zSpan / (zValues.Max() - zMin);

@@ -33,13 +33,13 @@ internal sealed class ElementReader
 	{
 		if (block.GetScale() >= 9.0)
 		{
-			ExtendedHeader extendedHeader = ExtendedHeader.pjb(block);
+			ExtendedHeader extendedHeader = ExtendedHeader.Read(block);
 			MeshBuffersV2 buffers = MeshBuffersV2.Create(block, true, false, false);
-			int count = block.GetSource().sji();
+			int count = block.GetSource().ReadAlignedInt();
 			return new ElementReader(extendedHeader, buffers, count);
 		}
 		Packet packet = Packet.ReadPacket(block, true, false, false);
-		int num = block.GetSource().sji();
+		int num = block.GetSource().ReadAlignedInt();
 		// The failure message ends with the count that was read.
 		if (num != 1)
 		{

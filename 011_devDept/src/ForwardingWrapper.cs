@@ -15,26 +15,26 @@ internal sealed class ForwardingWrapper : GraphNode
     [System.Runtime.CompilerServices.SpecialName]
     public override int Count()
     {
-        return descriptor.Count();
+        return descriptor.GetOrder();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     public override int[] GetShape()
     {
-        return descriptor.GetShape();
+        return descriptor.GetIndices();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
     public override int[] GetStrides()
     {
-        return descriptor.GetStrides();
+        return descriptor.GetOffsets();
     }
 
     public override GraphNode CloneWith( GraphNode parent )
     {
-        ForwardingWrapper tmp = new ForwardingWrapper( descriptor.CloneWith() );
+        ForwardingWrapper tmp = new ForwardingWrapper( descriptor.Clone() );
         tmp.SetDependencies(GetDependencies());
-        tmp.SetMetadata(GetMetadata());
+        tmp.SetMappings(GetMappings());
         tmp.SetParent(parent);
 
         foreach( var child in GetChildren() )

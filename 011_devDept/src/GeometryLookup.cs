@@ -11,6 +11,6 @@ internal sealed class GeometryLookup
 	}
 	public static GeometryLookup Create(ParameterBlock block)
 	{
-		return new GeometryLookup(block.GetSource().GetCount());
+		return new GeometryLookup(block.GetSource().ReadAlignedInt());
 	}
 }

@@ -13,6 +13,6 @@ class HandleWrapper : ICountable
 
     public static HandleWrapper Read(ParameterBlock a)
     {
-        return new HandleWrapper(VersionedHeader.Read(a), a.GetSource().sjh());
+        return new HandleWrapper(VersionedHeader.Read(a), a.GetSource().ReadAlignedInt());
     }
 }

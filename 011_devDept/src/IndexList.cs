@@ -10,7 +10,7 @@ class IndexList
 
     public static IndexList Read(ParameterBlock block)
     {
-        return new IndexList(block.GetSource().sjh(), IndexReader.ReadMaskedIndices(block, ElementKind.yng));
+        return new IndexList(block.GetSource().ReadAlignedInt(), IndexReader.ReadMaskedIndices(block, ElementKind.yng));
     }
 
 

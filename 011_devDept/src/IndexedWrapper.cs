@@ -6,18 +6,18 @@ internal sealed class IndexedWrapper {
         this.index = index;
     }
     public int GetDimension() {
-        return descriptor.GetDimension();
+        return descriptor.GetOrder();
     }
     public int[] GetShape() {
-        return descriptor.GetShape();
+        return descriptor.GetIndices();
     }
     public int[] GetStrides() {
-        return descriptor.GetStrides();
+        return descriptor.GetOffsets();
     }
     public IndexedWrapper Clone() {
         return new IndexedWrapper(descriptor.Clone(), index);
     }
     public static IndexedWrapper FromSource(ParameterBlock source) {
-        return new IndexedWrapper(ArrayDescriptor.Create(source), source.GetSource().GetIndex());
+        return new IndexedWrapper(ArrayDescriptor.Read(source), source.GetSource().ReadAlignedInt());
     }
 }

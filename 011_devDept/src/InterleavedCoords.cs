@@ -31,9 +31,9 @@ internal sealed class InterleavedCoords
 	{
 		IList<double> FaceLoops;
 
-		IList<double> dirFLoopCurrX = Codec.Dequantize(this.currentIndices, header.GetFirstCoords(), header.__nc6fedd0d691b526427c6d4ba());
-		IList<double> dirFLoopNextX = Codec.Dequantize(this.nextIndices, header.GetSecondCoords(), header.__nc6fedd0d691b526427c6d4ba());
-		IList<double> dirFLoopPrevX = Codec.Dequantize(this.previousIndices, header.GetThirdCoords(), header.__nc6fedd0d691b526427c6d4ba());
+		IList<double> dirFLoopCurrX = Codec.Dequantize(this.currentIndices, header.GetFirstCoords(), header.GetCount());
+		IList<double> dirFLoopNextX = Codec.Dequantize(this.nextIndices, header.GetSecondCoords(), header.GetCount());
+		IList<double> dirFLoopPrevX = Codec.Dequantize(this.previousIndices, header.GetThirdCoords(), header.GetCount());
 
 		FaceLoops = new List<double>();
 
@@ -51,7 +51,7 @@ internal sealed class InterleavedCoords
 	{
 		TriangleVertices header = TriangleVertices.Create(reader);
 
-		int numVertices = reader.GetSource().sjh();
+		int numVertices = reader.GetSource().ReadAlignedInt();
 
 		// C# evaluates arguments left to right, so the first channel decoded becomes
 		// currentIndices, then nextIndices, then previousIndices.

@@ -26,6 +26,6 @@ internal sealed class LicenseSnapshot : ICountable
     /// </summary>
     public static LicenseSnapshot FromRequest(ParameterBlock omObj)
     {
-        return new LicenseSnapshot(VersionedHeader.Read(omObj), omObj.GetSource().siy());
+        return new LicenseSnapshot(VersionedHeader.Read(omObj), omObj.GetSource().ReadString());
     }
 }

@@ -22,15 +22,15 @@ internal sealed class ModelNode : GraphNode {
     }
 
     public override int Count() {
-        return descriptor.__n7ba2b0b6aa1c156d19c26807();
+        return descriptor.GetOrder();
     }
 
     public override int[] GetShape() {
-        return descriptor.__n2beb0e77f48f9a2d877d1d6e();
+        return descriptor.GetIndices();
     }
 
     public override int[] GetStrides() {
-        return descriptor.__nf9c51bfb465b52ce70785f8b();
+        return descriptor.GetOffsets();
     }
 
     public string GetName() {
@@ -38,11 +38,11 @@ internal sealed class ModelNode : GraphNode {
     }
 
     public override GraphNode CloneWith(GraphNode parent) {
-        ModelNode clone = new ModelNode(descriptor.__nd411438cb279954ce1f57ca2(), flags, name, Codec.Copy(matrix), scale, Codec.Copy(firstPair), Codec.Copy(secondPair), Codec.Copy(thirdPair), Codec.Copy(extraMatrix));
+        ModelNode clone = new ModelNode(descriptor.Clone(), flags, name, Codec.Copy(matrix), scale, Codec.Copy(firstPair), Codec.Copy(secondPair), Codec.Copy(thirdPair), Codec.Copy(extraMatrix));
         clone.SetDependencies(GetDependencies());
-        clone.__n003764cfeacd6104e9086361(__nadde2a13a737439ad35409eb());
-        clone.__n660c11a203f6d9dc850feeca(parent);
-        foreach (GraphNode child in __n26a10fe0dceac3296ebf6991()) {
+        clone.SetMappings(GetMappings());
+        clone.SetParent(parent);
+        foreach (GraphNode child in GetChildren()) {
             clone.AddChild(child.CloneWith(clone));
         }
         return clone;
@@ -52,7 +52,7 @@ internal sealed class ModelNode : GraphNode {
         ByteBuffer buffer = block.GetSource();
         int flags;
         float[][] extraMatrix;
-        ArrayDescriptor descriptor = ArrayDescriptor.uwo(block);
+        ArrayDescriptor descriptor = ArrayDescriptor.Read(block);
         flags = buffer.ReadAlignedInt();
         string name = buffer.ReadString();
         float[][] matrix = buffer.ReadFloatMatrix();

@@ -34,7 +34,7 @@ internal sealed class ShapeNode2 : GraphNode
 
 	public override int Count()
 	{
-		return shape.Count();
+		return shape.GetKind();
 	}
 
 	public override int[] GetShape()
@@ -80,7 +80,7 @@ internal sealed class ShapeNode2 : GraphNode
 	/// </summary>
 	public override GraphNode CloneWith(GraphNode parent)
 	{
-		ShapeNode2 clone = new ShapeNode2(shape.CloneWith(), mode, flags, Codec.Copy(firstComponents), Codec.Copy(colorComponents), Codec.Copy(thirdComponents), Codec.Copy(fourthComponents), primaryValue, secondaryValue);
+		ShapeNode2 clone = new ShapeNode2(shape.Copy(), mode, flags, Codec.Copy(firstComponents), Codec.Copy(colorComponents), Codec.Copy(thirdComponents), Codec.Copy(fourthComponents), primaryValue, secondaryValue);
 		clone.SetDependencies(GetDependencies());
 		clone.SetMappings(GetMappings());
 		clone.SetParent(parent);
@@ -106,7 +106,7 @@ internal sealed class ShapeNode2 : GraphNode
 		{
 			mode = buffer.ReadAlignedShort();
 			if (mode != 1 && mode != 2)
-				throw new ArgumentException($"{StringResources.GetString(923153188)}{mode}{StringResources.GetString(923152572)}{shape.Count()}");
+				throw new ArgumentException($"{StringResources.GetString(923153188)}{mode}{StringResources.GetString(923152572)}{shape.GetKind()}");
 		}
 
 		int flags = buffer.ReadAlignedUShort();

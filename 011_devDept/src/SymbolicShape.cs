@@ -34,7 +34,7 @@ internal sealed class SymbolicShape
         int version;
         ulong header;
         int j;
-        MeshRange range = MeshRange.vrt(block, option);
+        MeshRange range = MeshRange.ReadRecord(block, option);
         version = buffer.ReadAlignedShort();
         if (version != 1)
         {

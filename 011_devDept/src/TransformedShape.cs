@@ -15,7 +15,7 @@ internal sealed class TransformedShape : GraphNode {
 	}
 
 	public override int Count() {
-		return this.shape.Count();
+		return this.shape.GetKind();
 	}
 
 	public override int[] GetShape() {
@@ -31,12 +31,12 @@ internal sealed class TransformedShape : GraphNode {
 	}
 
 	public override GraphNode CloneWith(GraphNode a) {
-		TransformedShape b = new TransformedShape(this.shape.CloneWith(), this.version, (devDept.Geometry.Transformation)this.transformation.Clone());
+		TransformedShape b = new TransformedShape(this.shape.Copy(), this.version, (devDept.Geometry.Transformation)this.transformation.Clone());
 		b.SetDependencies(this.GetDependencies());
-		b.__n003764cfeacd6104e9086361(this.__nadde2a13a737439ad35409eb());
-		b.__n660c11a203f6d9dc850feeca(a);
+		b.SetMappings(this.GetMappings());
+		b.SetParent(a);
 
-		foreach (GraphNode c in this.__n26a10fe0dceac3296ebf6991()) {
+		foreach (GraphNode c in this.GetChildren()) {
 			b.AddChild(c.CloneWith(b));
 		}
 
@@ -46,7 +46,7 @@ internal sealed class TransformedShape : GraphNode {
 	public static TransformedShape Read(ParameterBlock a, int b) {
 		ByteBuffer h = a.GetSource();
 		int i = h.GetPosition();
-		ShapeInfo j = ShapeInfo.gnf(a);
+		ShapeInfo j = ShapeInfo.Read(a);
 		int k = -1;
 
 		// The version short is present only when the scale is at least 9.5; otherwise k stays -1
@@ -104,7 +104,7 @@ internal sealed class TransformedShape : GraphNode {
 
 		// Element g of the file array becomes row g%4, column g/4 of the transformation, so the
 		// sixteen values are stored column by column; flag bit 15 maps to element 0.
-		devDept.Geometry.Transformation bd = new devDept.Geometry.Transformation(new System.Double[] {m[0], m[4], m[8], m[12], m[1], m[5], m[9], m[13], m[2], m[6], m[10], m[14], m[3], m[7], m[11], m[15]}, true);
+		devDept.Geometry.Transformation bd = new devDept.Geometry.Transformation(new System.Double[] {m[0], m[4], m[8], m[12], m[1], m[5], m[9], m[13], m[2], m[6], m[10], m[14], m[3], m[7], m[11], m[15]});
 		return new TransformedShape(j, k, bd);
 	}
 

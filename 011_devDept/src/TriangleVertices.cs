@@ -49,9 +49,9 @@ internal sealed class TriangleVertices
     /// </summary>
     public int GetCount()
     {
-        int length = this.first.__nc6fedd0d691b526427c6d4ba();
-        int num1 = this.second.__nc6fedd0d691b526427c6d4ba();
-        int num2 = this.third.__nc6fedd0d691b526427c6d4ba();
+        int length = this.first.GetBitCount();
+        int num1 = this.second.GetBitCount();
+        int num2 = this.third.GetBitCount();
         if (length != num1 || length != num2)
             throw new ArgumentException(StringResources.GetString(923152398));
         return length;

@@ -17,7 +17,7 @@ internal sealed class TripletData {
         IList<IList<int>> lowParts = new List<IList<int>>();
         IList<IList<int>> combined = new List<IList<int>>();
         IList<double> values = new List<double>();
-        int bits = vertices.GetQuantizationBits();
+        int bits = vertices.GetCount();
         if (bits == 0) {
             for (int channel = 0; channel < channelCount; channel++) {
                 IList<int> high = IndexReader.ReadMappedIndices(block, ElementKind.Value);

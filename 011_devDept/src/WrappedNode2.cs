@@ -40,8 +40,8 @@ sealed class WrappedNode2 :
         WrappedNode2 copy = new WrappedNode2(block.Clone());
         copy.SetDependencies(
             GetDependencies());
-        copy.SetTag(
-            GetTag());
+        copy.SetMappings(
+            GetMappings());
         copy.SetParent(parent);
         foreach (GraphNode child in GetChildren())
         {
