@@ -47,7 +47,7 @@ internal sealed class MatrixBlock
             return dataSet.GetValues();
         }
 
-        return subset.GetValues();
+        return subset.GetFilteredCoordinates();
     }
 
     public IList<float> Scales()

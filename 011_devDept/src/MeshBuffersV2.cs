@@ -37,12 +37,12 @@ internal sealed class MeshBuffersV2
 		MeshRange range = GetMeshRange();
 		if (range != null)
 		{
-			return range.__n15e8e3f6e98139a553d32905().__n8bbc3091782c5f1fd5cae413();
+			return range.GetDataBlock().GetValues();
 		}
 		SystemHeader header = GetSystemHeader();
 		if (header != null)
 		{
-			return header.__n15e8e3f6e98139a553d32905().__n8bbc3091782c5f1fd5cae413();
+			return header.GetShapeData().GetValues();
 		}
 		return null;
 	}
@@ -52,12 +52,12 @@ internal sealed class MeshBuffersV2
 		MeshRange range = GetMeshRange();
 		if (range != null)
 		{
-			return range.__nc509f0b74921cf021f0e523c().__n74dba1892ffda80c3b721bc4();
+			return range.GetSecondaryBlock().GetCoordinates();
 		}
 		SystemHeader header = GetSystemHeader();
 		if (header != null)
 		{
-			return header.__nc509f0b74921cf021f0e523c().__n74dba1892ffda80c3b721bc4();
+			return header.GetStyleData().GetCoordinates();
 		}
 		return null;
 	}
@@ -67,17 +67,17 @@ internal sealed class MeshBuffersV2
 		MeshRange range = GetMeshRange();
 		if (range != null)
 		{
-			return range.__n55c18c686caacc13100cf901().__n9036275096275e97cc375f70();
+			return range.GetBodyLeaf().GetValues();
 		}
 		SystemHeader header = GetSystemHeader();
 		if (header != null)
 		{
 			// Unlike the first two accessors, the header path here checks the intermediate leaf
 			// for null.
-			BodyLeaf leaf = header.__n55c18c686caacc13100cf901();
+			BodyLeaf leaf = header.GetBodyLeaf();
 			if (leaf != null)
 			{
-				return leaf.__n9036275096275e97cc375f70();
+				return leaf.GetValues();
 			}
 		}
 		return null;
@@ -85,19 +85,19 @@ internal sealed class MeshBuffersV2
 
 	private MeshRange GetMeshRange()
 	{
-		MeshSet meshSet = packet.__n66aa1241c104f20204effcef();
+		MeshSet meshSet = packet.GetMeshSet();
 		if (meshSet == null)
 		{
 			return null;
 		}
-		MeshRange range = meshSet.__n8d6bdcde669917ddd1ec5d86();
+		MeshRange range = meshSet.GetPrimary();
 		if (range != null)
 		{
 			return range;
 		}
 		// Falls back to a nested set's range when the top level has none. That nested set is not
 		// checked for null.
-		return meshSet.__n58c7fd6d8f8797802d8302aa().__n8d6bdcde669917ddd1ec5d86();
+		return meshSet.GetSecondary().GetBaseData();
 	}
 
 	private SparseSystem GetSparseSystem()
@@ -122,6 +122,6 @@ internal sealed class MeshBuffersV2
 
 	public static MeshBuffersV2 Create(ParameterBlock parameters, bool first, bool second, bool third)
 	{
-		return new MeshBuffersV2(GeometryLookup.guf(parameters), Packet.ReadPacket(parameters, first, second, third));
+		return new MeshBuffersV2(GeometryLookup.Create(parameters), Packet.ReadPacket(parameters, first, second, third));
 	}
 }

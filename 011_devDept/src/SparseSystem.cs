@@ -45,7 +45,7 @@ internal sealed class SparseSystem {
 
     public IList<IList<int>> Assemble() {
         SystemAssembler assembler = new SystemAssembler();
-        assembler.Load(rowIndices, groups, columnIndices, nodeIndices, blockGroups, blockRows, blockColumns, offsets, markers, levels);
+        assembler.SetData(rowIndices, groups, columnIndices, nodeIndices, blockGroups, blockRows, blockColumns, offsets, markers, levels);
         return assembler.Build();
     }
 
