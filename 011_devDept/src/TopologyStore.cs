@@ -39,7 +39,7 @@ internal sealed class TopologyStore
 
 	public int GetNodeSection(int node)
 	{
-		return nodes[node].sec;
+		return nodes[node].matchCount;
 	}
 
 	public int GetGroupIndex(int group)
@@ -49,7 +49,7 @@ internal sealed class TopologyStore
 
 	public int GetNodeLink(int node, int slot)
 	{
-		return nodeLinks[nodes[node].sed + slot];
+		return nodeLinks[nodes[node].matchIndex + slot];
 	}
 
 	public int GetGroupLink(int group, int slot)
@@ -84,16 +84,16 @@ internal sealed class TopologyStore
 	{
 		MatchState state = new MatchState();
 		nodes.Add(state);
-		if (state.sec != linkCount)
+		if (state.matchCount != linkCount)
 		{
-			state.sec = linkCount;
-			state.see = extent;
-			state.sed = nodeLinks.Count;
-			while (state.sed + linkCount > nodeLinks.Count)
+			state.matchCount = linkCount;
+			state.candidateCount = extent;
+			state.matchIndex = nodeLinks.Count;
+			while (state.matchIndex + linkCount > nodeLinks.Count)
 			{
 				nodeLinks.Add(0);
 			}
-			for (int i = state.sed; i < state.sed + linkCount; i++)
+			for (int i = state.matchIndex; i < state.matchIndex + linkCount; i++)
 			{
 				nodeLinks[i] = -1;
 			}
@@ -103,12 +103,12 @@ internal sealed class TopologyStore
 
 	public void SetNodeAnchor(int node, int anchor)
 	{
-		nodes[node].sef = anchor;
+		nodes[node].candidateIndex = anchor;
 	}
 
 	public void SetNodeExtent(int node, int extent)
 	{
-		nodes[node].see = extent;
+		nodes[node].candidateCount = extent;
 	}
 
 	public int GetNodeAnchor(int node)
@@ -117,7 +117,7 @@ internal sealed class TopologyStore
 		// An out-of-range node gives -1 here and 0 in GetNodeExtent.
 		if (node >= 0 && node < nodes.Count)
 		{
-			result = nodes[node].sef;
+			result = nodes[node].candidateIndex;
 		}
 		return result;
 	}
@@ -222,7 +222,7 @@ internal sealed class TopologyStore
 	public bool SetNodeLink(int node, int slot, int value)
 	{
 		MatchState state = nodes[node];
-		nodeLinks[state.sed + slot] = value;
+		nodeLinks[state.matchIndex + slot] = value;
 		return true;
 	}
 
@@ -256,9 +256,9 @@ internal sealed class TopologyStore
 	public int FindNodeLinkIndex(int node, int value)
 	{
 		MatchState state = nodes[node];
-		for (int i = 0; i < state.sec; i++)
+		for (int i = 0; i < state.matchCount; i++)
 		{
-			if (nodeLinks[i + state.sed] == value)
+			if (nodeLinks[i + state.matchIndex] == value)
 			{
 				return i;
 			}
@@ -271,7 +271,7 @@ internal sealed class TopologyStore
 		int result = 0;
 		if (node >= 0 && node < nodes.Count)
 		{
-			result = nodes[node].see;
+			result = nodes[node].candidateCount;
 		}
 		return result;
 	}
