@@ -32,7 +32,7 @@ internal sealed class CodingBlockSet
 		for (int i = 0; i < layers[layer].Count; i++)
 		{
 			ChunkEntry entry = layers[layer][i];
-			total += entry.__n79cc2031e41907a065922e79();
+			total += entry.GetSecond();
 		}
 		return total;
 	}
@@ -55,15 +55,15 @@ internal sealed class CodingBlockSet
 			int fourthWidth = -1;
 			int extraValue = -1;
 			BitReader reader = new BitReader(buffer);
-			reader.__n84a394d50a1dafe8b1f8631c(buffer.GetPosition() << 3);
-			reader.__nba008c0f07877624966ade60(ByteBuffer.ByteOrder.BigEndian);
+			reader.SetBitPosition(buffer.GetPosition() << 3);
+			reader.SetBitOrder(ByteBuffer.ByteOrder.BigEndian);
 			List<ChunkEntry>[] array = new List<ChunkEntry>[layerCount];
 			for (int i = 0; i < layerCount; i++)
 			{
 				array[i] = new List<ChunkEntry>();
 				// The 32-bit count is read as unsigned and rejected above int.MaxValue, so the
 				// loop counter cannot overflow.
-				long entryCount = Codec.ToUnsignedLong(reader.__nbcd2dba6b9fdbd07e669d4b8(32));
+				long entryCount = Codec.ToUnsignedLong(reader.ReadBits(32));
 				if (entryCount > int.MaxValue)
 				{
 					throw new ArgumentException("Invalid coding block entry count: " + entryCount);
@@ -72,35 +72,35 @@ internal sealed class CodingBlockSet
 				// with thirdWidth fixed at 0 and extraValue carried over from layer 0.
 				if (i == 0)
 				{
-					firstWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
-					secondWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
-					thirdWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
-					fourthWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
-					extraValue = reader.__nbcd2dba6b9fdbd07e669d4b8(32);
+					firstWidth = reader.ReadBits(6);
+					secondWidth = reader.ReadBits(6);
+					thirdWidth = reader.ReadBits(6);
+					fourthWidth = reader.ReadBits(6);
+					extraValue = reader.ReadBits(32);
 				}
 				else
 				{
-					firstWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
-					secondWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
+					firstWidth = reader.ReadBits(6);
+					secondWidth = reader.ReadBits(6);
 					thirdWidth = 0;
-					fourthWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
+					fourthWidth = reader.ReadBits(6);
 				}
 				for (int j = 0; j < entryCount; j++)
 				{
-					ChunkEntry entry = ChunkEntry.wuo(reader, firstWidth, secondWidth, thirdWidth, fourthWidth, extraValue);
+					ChunkEntry entry = ChunkEntry.Create(reader, firstWidth, secondWidth, thirdWidth, fourthWidth, extraValue);
 					if (i == 0)
 					{
 						// Layer 0 records a width per key, and each later entry must name a key
 						// already seen, or the block is rejected.
-						widths[entry.__nb636708df81474a0db37313a()] = entry.__nee8ae2157c1304870e147ec2();
+						widths[entry.GetFirst()] = entry.GetThird();
 					}
 					else
 					{
-						if (!widths.TryGetValue(entry.__nb636708df81474a0db37313a(), out int width))
+						if (!widths.TryGetValue(entry.GetFirst(), out int width))
 						{
-							throw new ArgumentException("Invalid coding block reference: " + entry.__nb636708df81474a0db37313a());
+							throw new ArgumentException("Invalid coding block reference: " + entry.GetFirst());
 						}
-						entry.__n0bda89fbaad5861160814f4f(width);
+						entry.SetThird(width);
 					}
 					array[i].Add(entry);
 				}
@@ -108,40 +108,40 @@ internal sealed class CodingBlockSet
 			// The bit position is rounded up to a byte boundary and the buffer is advanced to
 			// match, so byte reading picks up right after the block. For example, bit 83 skips 5
 			// bits to reach 88, that is byte 11.
-			int remainder = (int)reader.__n052d96fe9e91c28139c4c127() % 8;
+			int remainder = (int)reader.GetBitPosition() % 8;
 			if (remainder > 0)
 			{
-				reader.__nbcd2dba6b9fdbd07e669d4b8(8 - remainder);
+				reader.ReadBits(8 - remainder);
 			}
-			int skip = (int)((reader.__n052d96fe9e91c28139c4c127() >> 3) - buffer.GetPosition());
+			int skip = (int)((reader.GetBitPosition() >> 3) - buffer.GetPosition());
 			buffer.Align(skip);
 			buffer.SetPosition(buffer.GetPosition() + skip);
 			return new CodingBlockSet(array);
 		}
 		BitReader singleReader = new BitReader(buffer);
-		singleReader.__n84a394d50a1dafe8b1f8631c(buffer.GetPosition() << 3);
-		singleReader.__nba008c0f07877624966ade60(ByteBuffer.ByteOrder.BigEndian);
-		int count = singleReader.__nbcd2dba6b9fdbd07e669d4b8(16);
-		int widthA = singleReader.__nbcd2dba6b9fdbd07e669d4b8(6);
-		int widthB = singleReader.__nbcd2dba6b9fdbd07e669d4b8(6);
-		int widthC = singleReader.__nbcd2dba6b9fdbd07e669d4b8(6);
-		int extra = singleReader.__nbcd2dba6b9fdbd07e669d4b8(32);
+		singleReader.SetBitPosition(buffer.GetPosition() << 3);
+		singleReader.SetBitOrder(ByteBuffer.ByteOrder.BigEndian);
+		int count = singleReader.ReadBits(16);
+		int widthA = singleReader.ReadBits(6);
+		int widthB = singleReader.ReadBits(6);
+		int widthC = singleReader.ReadBits(6);
+		int extra = singleReader.ReadBits(32);
 		List<ChunkEntry>[] singleLayer = new List<ChunkEntry>[1];
 		for (int k = 0; k < singleLayer.Length; k++)
 		{
 			singleLayer[k] = new List<ChunkEntry>();
 			for (int l = 0; l < count; l++)
 			{
-				ChunkEntry item = ChunkEntry.wuo(singleReader, widthA, widthB, widthC, -1, extra);
+				ChunkEntry item = ChunkEntry.Create(singleReader, widthA, widthB, widthC, -1, extra);
 				singleLayer[k].Add(item);
 			}
 		}
-		int padding = (int)singleReader.__n052d96fe9e91c28139c4c127() % 8;
+		int padding = (int)singleReader.GetBitPosition() % 8;
 		if (padding > 0)
 		{
-			singleReader.__nbcd2dba6b9fdbd07e669d4b8(8 - padding);
+			singleReader.ReadBits(8 - padding);
 		}
-		int advance = (int)((singleReader.__n052d96fe9e91c28139c4c127() >> 3) - buffer.GetPosition());
+		int advance = (int)((singleReader.GetBitPosition() >> 3) - buffer.GetPosition());
 		buffer.Align(advance);
 		buffer.SetPosition(buffer.GetPosition() + advance);
 		return new CodingBlockSet(singleLayer);

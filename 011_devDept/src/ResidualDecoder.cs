@@ -11,12 +11,12 @@ internal sealed class ResidualDecoder
 	/// </summary>
 	public static IList<int> ReadAdaptiveSequence(BitBlock block)
 	{
-		BitReader reader = block.__n5406de4603e0dba10cc13c01();
+		BitReader reader = block.GetReader();
 		List<int> list = new List<int>();
 		int width = 0;
-		while (reader.__ncc239ce0822a0f330024f6aa() - reader.__n052d96fe9e91c28139c4c127() > 0)
+		while (reader.GetBitLength() - reader.GetBitPosition() > 0)
 		{
-			if (reader.__nbcd2dba6b9fdbd07e669d4b8(1) == 0)
+			if (reader.ReadBits(1) == 0)
 			{
 				int value = -1;
 				if (width == 0)
@@ -25,7 +25,7 @@ internal sealed class ResidualDecoder
 				}
 				else
 				{
-					value = reader.__nbcd2dba6b9fdbd07e669d4b8(width);
+					value = reader.ReadBits(width);
 					// Sign-extends the width-bit field: for width 4, the bits 1111 become -1.
 					value <<= 32 - width;
 					value >>= 32 - width;
@@ -34,7 +34,7 @@ internal sealed class ResidualDecoder
 			}
 			else
 			{
-				int direction = reader.__nbcd2dba6b9fdbd07e669d4b8(1);
+				int direction = reader.ReadBits(1);
 				do
 				{
 					if (direction == 1)
@@ -46,7 +46,7 @@ internal sealed class ResidualDecoder
 						width -= 2;
 					}
 				}
-				while (reader.__nbcd2dba6b9fdbd07e669d4b8(1) == direction);
+				while (reader.ReadBits(1) == direction);
 				int adjusted = -1;
 				if (width == 0)
 				{
@@ -54,7 +54,7 @@ internal sealed class ResidualDecoder
 				}
 				else
 				{
-					adjusted = reader.__nbcd2dba6b9fdbd07e669d4b8(width);
+					adjusted = reader.ReadBits(width);
 					adjusted <<= 32 - width;
 					adjusted >>= 32 - width;
 				}
@@ -65,23 +65,23 @@ internal sealed class ResidualDecoder
 	}
 	public static IList<int> ReadPackedValues(BitBlock block)
 	{
-		BitReader reader = block.__n5406de4603e0dba10cc13c01();
+		BitReader reader = block.GetReader();
 		List<int> list = new List<int>();
-		int expectedCount = block.__na435c5faea256bd83748ce7d();
-		int endPosition = block.__n9d966e002affeb04bd8b33b9();
+		int expectedCount = block.GetFallbackValue();
+		int endPosition = block.GetBitLength();
 		// Flag 0 selects fixed-width offsets from a minimum; flag 1 selects run-length groups with
 		// delta-coded widths.
-		if (reader.__nbcd2dba6b9fdbd07e669d4b8(1) == 0)
+		if (reader.ReadBits(1) == 0)
 		{
-			int minWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
-			int maxWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(6);
-			int minimum = reader.__nbd78160e775a3e8d098b6c16(minWidth);
-			int valueWidth = BitsRequired(reader.__nbd78160e775a3e8d098b6c16(maxWidth) - minimum);
+			int minWidth = reader.ReadBits(6);
+			int maxWidth = reader.ReadBits(6);
+			int minimum = reader.ReadSignedBits(minWidth);
+			int valueWidth = BitsRequired(reader.ReadSignedBits(maxWidth) - minimum);
 			// The loop keeps going until both the end position and the count are reached, and
 			// overshooting the count is an error.
-			while (reader.__n052d96fe9e91c28139c4c127() < endPosition || list.Count < expectedCount)
+			while (reader.GetBitPosition() < endPosition || list.Count < expectedCount)
 			{
-				int item = reader.__nbcd2dba6b9fdbd07e669d4b8(valueWidth);
+				int item = reader.ReadBits(valueWidth);
 				item += minimum;
 				list.Add(item);
 				if (list.Count > expectedCount)
@@ -92,9 +92,9 @@ internal sealed class ResidualDecoder
 		}
 		else
 		{
-			int baseValue = reader.__nbd78160e775a3e8d098b6c16(32);
-			int stepWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(3);
-			int runWidth = reader.__nbcd2dba6b9fdbd07e669d4b8(3);
+			int baseValue = reader.ReadSignedBits(32);
+			int stepWidth = reader.ReadBits(3);
+			int runWidth = reader.ReadBits(3);
 			// A step equal to either extreme of its signed range means more adjustment follows.
 			// For stepWidth 3 those are -4 and 3.
 			int lowEscape = -(1 << stepWidth - 1);
@@ -106,24 +106,24 @@ internal sealed class ResidualDecoder
 				int step;
 				do
 				{
-					step = reader.__nbd78160e775a3e8d098b6c16(stepWidth);
+					step = reader.ReadSignedBits(stepWidth);
 					valueWidth += step;
 				}
 				while (step == lowEscape || step == highEscape);
-				int runLength = reader.__nbcd2dba6b9fdbd07e669d4b8(runWidth);
+				int runLength = reader.ReadBits(runWidth);
 				for (int i = produced; i < produced + runLength; i++)
 				{
-					list.Add(reader.__nbd78160e775a3e8d098b6c16(valueWidth) + baseValue);
+					list.Add(reader.ReadSignedBits(valueWidth) + baseValue);
 				}
 				produced += runLength;
-				if (reader.__n052d96fe9e91c28139c4c127() > endPosition)
+				if (reader.GetBitPosition() > endPosition)
 				{
 					throw new ArgumentException(StringResources.GetString(923153711));
 				}
 			}
 		}
 		// Both formats must finish exactly at the end position with exactly the expected count.
-		if (reader.__n052d96fe9e91c28139c4c127() != endPosition || list.Count != expectedCount)
+		if (reader.GetBitPosition() != endPosition || list.Count != expectedCount)
 		{
 			throw new ArgumentException(StringResources.GetString(923153711));
 		}
