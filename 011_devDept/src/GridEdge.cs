@@ -21,7 +21,7 @@ internal sealed class GridEdge
 		if (orientation == AxisKind.U)
 		{
 			this.StartEndpoint.SouthEast = this.EndEndpoint;
-			this.EndEndpoint.req = this.StartEndpoint;
+			this.EndEndpoint.SouthWest = this.StartEndpoint;
 			return;
 		}
 		this.StartEndpoint.NorthWest = this.EndEndpoint;
@@ -57,7 +57,7 @@ internal sealed class GridEdge
 			this.LowerChild.Marked = this.Marked;
 			this.UpperChild.Marked = this.Marked;
 			// Only the new split node copies Marked into rem.
-			this.LowerChild.EndEndpoint.rem = this.Marked;
+			this.LowerChild.EndEndpoint.left = this.Marked;
 			return;
 		}
 	}

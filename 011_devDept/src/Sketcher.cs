@@ -44,9 +44,9 @@ internal sealed class SplitRegion {
 		FirstInterval = first;
 		SecondInterval = second;
 		BottomEdge = new GridEdge(first, second.High, AxisKind.U, null, null);
-		RightEdge = new GridEdge(second, first.High, AxisKind.V, null, BottomEdge.EndNode);
-		TopEdge = new GridEdge(first, second.Low, AxisKind.U, null, RightEdge.StartNode);
-		LeftEdge = new GridEdge(second, first.Low, AxisKind.V, TopEdge.StartNode, BottomEdge.StartNode);
+		RightEdge = new GridEdge(second, first.High, AxisKind.V, null, BottomEdge.EndEndpoint);
+		TopEdge = new GridEdge(first, second.Low, AxisKind.U, null, RightEdge.StartEndpoint);
+		LeftEdge = new GridEdge(second, first.Low, AxisKind.V, TopEdge.StartEndpoint, BottomEdge.StartEndpoint);
 	}
 
 	public bool IsLeaf() {
@@ -72,7 +72,7 @@ internal sealed class SplitRegion {
 
 		SplitDirection = direction;
 		if (SplitDirection == AxisKind.U) {
-			if (Math.Abs(value - FirstInterval.Min) <= eps || Math.Abs(FirstInterval.Max - value) <= eps)
+			if (Math.Abs(value - FirstInterval.Low) <= eps || Math.Abs(FirstInterval.High - value) <= eps)
 				throw new ArgumentException(StringResources.Resolve(922909352));
 
 			GridEdge bottomLeft, bottomRight;
@@ -84,11 +84,11 @@ internal sealed class SplitRegion {
 			GridEdge middle;
 			// The middle edge runs from the node created on the top edge to the one created on the
 			// bottom edge, so both children reference the same corner nodes.
-			middle = new GridEdge(LeftEdge.Range, value, AxisKind.V, topLeft.EndNode, bottomLeft.EndNode);
+			middle = new GridEdge(LeftEdge.Span, value, AxisKind.V, topLeft.EndEndpoint, bottomLeft.EndEndpoint);
 			Left = new SplitRegion(new Interval(FirstInterval.Low, value), SecondInterval, bottomLeft, middle, topLeft, LeftEdge);
 			Right = new SplitRegion(new Interval(value, FirstInterval.High), SecondInterval, bottomRight, RightEdge, topRight, middle);
 		} else {
-			if (Math.Abs(value - SecondInterval.Min) <= eps || Math.Abs(SecondInterval.Max - value) <= eps)
+			if (Math.Abs(value - SecondInterval.Low) <= eps || Math.Abs(SecondInterval.High - value) <= eps)
 				throw new ArgumentException(StringResources.Resolve(922909352));
 
 			GridEdge leftLower, leftUpper;
@@ -98,7 +98,7 @@ internal sealed class SplitRegion {
 			RightEdge.Split(value, out rightLower, out rightUpper);
 
 			GridEdge middle;
-			middle = new GridEdge(TopEdge.Range, value, AxisKind.U, leftLower.EndNode, rightLower.EndNode);
+			middle = new GridEdge(TopEdge.Span, value, AxisKind.U, leftLower.EndEndpoint, rightLower.EndEndpoint);
 			Left = new SplitRegion(FirstInterval, new Interval(SecondInterval.Low, value), middle, rightLower, TopEdge, leftLower);
 			Right = new SplitRegion(FirstInterval, new Interval(value, SecondInterval.High), BottomEdge, rightUpper, middle, leftUpper);
 		}
@@ -136,10 +136,10 @@ internal sealed class SplitRegion {
 	/// </summary>
 	public QuadNode2[] GetBoundarySegments() {
 		List<QuadNode2> list = new List<QuadNode2>();
-		list.AddRange(BottomEdge.GetPoints(false, false));
-		list.AddRange(RightEdge.GetPoints(true, true));
-		list.AddRange(TopEdge.GetPoints(true, true));
-		list.AddRange(LeftEdge.GetPoints(true, false));
+		list.AddRange(BottomEdge.CollectEndpoints(false, false));
+		list.AddRange(RightEdge.CollectEndpoints(true, true));
+		list.AddRange(TopEdge.CollectEndpoints(true, true));
+		list.AddRange(LeftEdge.CollectEndpoints(true, false));
 
 		return list.ToArray();
 	}
@@ -181,22 +181,22 @@ internal sealed class SplitRegion {
 
 		if (region.SplitDirection == AxisKind.U) {
 			GetEdgeVertices(region.Left, edges);
-			edges.AddRange(region.Left.RightEdge.GetSegments());
+			edges.AddRange(region.Left.RightEdge.GetLeaves());
 			GetEdgeVertices(region.Right, edges);
 		} else {
 			GetEdgeVertices(region.Left, edges);
-			edges.AddRange(region.Left.BottomEdge.GetSegments());
+			edges.AddRange(region.Left.BottomEdge.GetLeaves());
 			GetEdgeVertices(region.Right, edges);
 		}
 	}
 
 	public GridEdge[] GetEdgeVertices() {
 		List<GridEdge> list = new List<GridEdge>();
-		list.AddRange(LeftEdge.GetSegments());
-		list.AddRange(TopEdge.GetSegments());
+		list.AddRange(LeftEdge.GetLeaves());
+		list.AddRange(TopEdge.GetLeaves());
 		GetEdgeVertices(this, list);
-		list.AddRange(RightEdge.GetSegments());
-		list.AddRange(BottomEdge.GetSegments());
+		list.AddRange(RightEdge.GetLeaves());
+		list.AddRange(BottomEdge.GetLeaves());
 
 		return list.ToArray();
 	}
@@ -207,7 +207,7 @@ internal sealed class SplitRegion {
 
 		// Each inner node adds the points of its dividing edge without the last one, so the end
 		// node shared with a neighbouring edge is not repeated.
-		QuadNode2[] pts = (region.SplitDirection == AxisKind.V) ? region.Left.BottomEdge.GetPoints(true, false) : region.Left.RightEdge.GetPoints(true, false);
+		QuadNode2[] pts = (region.SplitDirection == AxisKind.V) ? region.Left.BottomEdge.CollectEndpoints(true, false) : region.Left.RightEdge.CollectEndpoints(true, false);
 
 		points.AddRange(pts.Take(pts.Length - 1));
 
@@ -217,10 +217,10 @@ internal sealed class SplitRegion {
 
 	public QuadNode2[] GetTrimmedSegments() {
 		List<QuadNode2> list = new List<QuadNode2>();
-		list.AddRange(BottomEdge.GetPoints(false, false));
-		list.AddRange(RightEdge.GetPoints(true, true));
-		list.AddRange(TopEdge.GetPoints(true, true));
-		list.AddRange(LeftEdge.GetPoints(true, false));
+		list.AddRange(BottomEdge.CollectEndpoints(false, false));
+		list.AddRange(RightEdge.CollectEndpoints(true, true));
+		list.AddRange(TopEdge.CollectEndpoints(true, true));
+		list.AddRange(LeftEdge.CollectEndpoints(true, false));
 		// Drops the final boundary point, which closes the loop back onto the first.
 		list.RemoveAt(list.Count - 1);
 
