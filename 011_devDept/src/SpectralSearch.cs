@@ -97,7 +97,6 @@ internal sealed class SpectralSearch
         ds.Clear();
         faceIn.wyz(vs, p);
 
-
         CollectCandidates(x, p, faceIn, mshIn, candidates);
         ArrayFiller.iwn(candidates.GetStartIndex(), candidates.GetEndIndex(), candidates);
         // The entry whose index equals vs is left out, so the point is never reported as its own
