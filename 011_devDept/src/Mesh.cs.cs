@@ -35,7 +35,7 @@ internal sealed class PathHelper
 		{
 			if (Exception)
 			{
-				throw new EyeshotException(StringResources.GetString(923205952) + path);
+				throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(923205952) + path);
 			}
 			success = false;
 		}
