@@ -27,8 +27,8 @@ internal sealed class DistanceComparer : IComparer<ParamHit>
 	/// </summary>
 	public int Compare(ParamHit x, ParamHit y)
 	{
-		double first = SquaredDistance(x.point, reference);
-		double second = SquaredDistance(y.point, reference);
+		double first = SquaredDistance(x.Buffer, reference);
+		double second = SquaredDistance(y.Buffer, reference);
 		if (first < second)
 		{
 			return -1;
