@@ -12,7 +12,7 @@ internal static class GeometryChecks
 		uint width = geomInfo.GetWidth();
 		uint pitch = geomInfo.GetPitch();
 		uint offset = geomInfo.GetBaseOffset();
-		bool result = width == ElementShapeTable.GetNodeCount(elementType);
+		bool result = width == ElementShapeTable.GetMaxNodes(elementType);
 		// The outer loop stops at the first failing row; each row starts pitch entries after the
 		// one before.
 		for (uint row = 0u; result && row < height; row++, offset += pitch)
