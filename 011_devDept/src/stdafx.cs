@@ -196,7 +196,6 @@ internal sealed class SylvesterSolver
         work[1 + workBase] = workspace;
     }
 }
-}
 internal sealed class FaceEntity2 : Entity2
 {
     public int RootId;
