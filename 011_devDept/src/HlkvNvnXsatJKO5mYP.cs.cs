@@ -15,5 +15,3 @@ internal sealed class ElementRecord2
 	{
 	}
 }
-	}
-}
