@@ -283,7 +283,7 @@ internal sealed class BandSolver2
         }
         else
         {
-            lowerSolver.lgz(wantSchur, wantVectors, order, low, high, ref matrix, matrixOffset, leadingDim, ref realParts, realOffset, ref imagParts, imagOffset, low, high, ref vectors, vectorOffset, vectorLeadingDim, ref info);
+            lowerSolver.ComputeSchurForm(wantSchur, wantVectors, order, low, high, ref matrix, matrixOffset, leadingDim, ref realParts, realOffset, ref imagParts, imagOffset, low, high, ref vectors, vectorOffset, vectorLeadingDim, ref info);
             if (info > 0)
             {
                 unconverged =  info;
