@@ -45,10 +45,10 @@ internal sealed class CoordinateBuilder
         ByteBuffer buffer = source.GetSource();
         int format = buffer.ReadAlignedByte();
         int count = buffer.ReadAlignedInt();
-        IList<int> first = ChannelDecoder.DecodeMasked(source, ElementKind.Default);
-        IList<int> second = ChannelDecoder.DecodeMasked(source, ElementKind.Default);
-        IList<int> third = ChannelDecoder.DecodeMasked(source, ElementKind.Default);
-        IList<int> fourth = ChannelDecoder.DecodeMasked(source, ElementKind.Default);
+        IList<int> first = IndexReader.ReadMaskedIndices(source, ElementKind.Default);
+        IList<int> second = IndexReader.ReadMaskedIndices(source, ElementKind.Default);
+        IList<int> third = IndexReader.ReadMaskedIndices(source, ElementKind.Default);
+        IList<int> fourth = IndexReader.ReadMaskedIndices(source, ElementKind.Default);
         return new CoordinateBuilder(format, count, first, second, third, fourth);
     }
 }

@@ -90,16 +90,16 @@ internal sealed class CoordinateNormalizer
 		// used on the result.
 		if (mode == 0)
 		{
-			packedValues = ChannelDecoder.DecodeMasked(block, ElementKind.Packed);
+			packedValues = IndexReader.ReadMaskedIndices(block, ElementKind.Packed);
 		}
 		else
 		{
 			// The four channels come from the block in this order, so the reads must not be
 			// reordered.
-			xValues = ChannelDecoder.DecodeMasked(block, ElementKind.Integer);
-			yValues = ChannelDecoder.DecodeMasked(block, ElementKind.Integer);
-			zValues = ChannelDecoder.DecodeMasked(block, ElementKind.Integer);
-			extraValues = ChannelDecoder.DecodeMasked(block, ElementKind.Integer);
+			xValues = IndexReader.ReadMaskedIndices(block, ElementKind.Integer);
+			yValues = IndexReader.ReadMaskedIndices(block, ElementKind.Integer);
+			zValues = IndexReader.ReadMaskedIndices(block, ElementKind.Integer);
+			extraValues = IndexReader.ReadMaskedIndices(block, ElementKind.Integer);
 		}
 
 		return new CoordinateNormalizer(values, first, second, xValues, yValues, zValues, extraValues, packedValues);

@@ -15,8 +15,8 @@ internal sealed class IndexedBlock2
 		{
 			throw new ArgumentException(StringResources.GetString(923152307) + num.ToString());
 		}
-		IList<int> materialFaces = ChannelDecoder.DecodeMasked(execReader, ElementKind.TriangleList);
-		IList<int> materialVertices = ChannelDecoder.DecodeMasked(execReader, ElementKind.TriangleList);
+		IList<int> materialFaces = IndexReader.ReadMaskedIndices(execReader, ElementKind.TriangleList);
+		IList<int> materialVertices = IndexReader.ReadMaskedIndices(execReader, ElementKind.TriangleList);
 		return new IndexedBlock2(materialValue, num, materialFaces, materialVertices);
 	}
 }

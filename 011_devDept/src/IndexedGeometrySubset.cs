@@ -85,11 +85,11 @@ internal sealed class IndexedGeometrySubset
 			CoordinateBuilder coordinates = CoordinateBuilder.FromSource(source);
 			// Indices are decoded last in each branch, after every optional channel has been read
 			// from the same source.
-			result = new IndexedGeometrySubset(vertices, coordinates, (hasExtra != 0) ? IndexedBlock2.Read(source) : null, (hasPoints != 0) ? CoordinateNormalizer.Read(source) : null, ChannelDecoder.Decode(source, ElementKind.Indices));
+			result = new IndexedGeometrySubset(vertices, coordinates, (hasExtra != 0) ? IndexedBlock2.Read(source) : null, (hasPoints != 0) ? CoordinateNormalizer.Read(source) : null, IndexReader.ReadMappedIndices(source, ElementKind.Indices));
 		}
 		else
 		{
-			result = new IndexedGeometrySubset(vertices, null, (hasExtra != 0) ? IndexedBlock2.Read(source) : null, (hasPoints != 0) ? CoordinateNormalizer.Read(source) : null, ChannelDecoder.Decode(source, ElementKind.Indices));
+			result = new IndexedGeometrySubset(vertices, null, (hasExtra != 0) ? IndexedBlock2.Read(source) : null, (hasPoints != 0) ? CoordinateNormalizer.Read(source) : null, IndexReader.ReadMappedIndices(source, ElementKind.Indices));
 		}
 		return result;
 	}

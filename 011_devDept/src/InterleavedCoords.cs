@@ -55,7 +55,7 @@ internal sealed class InterleavedCoords
 
 		// C# evaluates arguments left to right, so the first channel decoded becomes
 		// currentIndices, then nextIndices, then previousIndices.
-		return new InterleavedCoords(header, numVertices, ChannelDecoder.Decode(reader, ElementKind.TYPE_INT32), ChannelDecoder.Decode(reader, ElementKind.TYPE_INT32), ChannelDecoder.Decode(reader, ElementKind.TYPE_INT32));
+		return new InterleavedCoords(header, numVertices, IndexReader.ReadMappedIndices(reader, ElementKind.TYPE_INT32), IndexReader.ReadMappedIndices(reader, ElementKind.TYPE_INT32), IndexReader.ReadMappedIndices(reader, ElementKind.TYPE_INT32));
 	}
 
 }

@@ -91,7 +91,7 @@ internal sealed class MatrixBlock
         }
 
         header = QuadrupleInt.ReadFrom(block);
-        IList<int> indices = ChannelDecoder.Decode(block, ElementKind.Index);
+        IList<int> indices = IndexReader.ReadMappedIndices(block, ElementKind.Index);
         dataSet = null;
         subset = null;
         // A first header value of zero selects the full data set layout. Any other value selects
