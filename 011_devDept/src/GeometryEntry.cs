@@ -1011,7 +1011,7 @@ internal sealed class GeometryEntry : Element2
 	/// the null-checked cases. The Wrapped, Function, Dimension, Direction and Call cases instead
 	/// throw on a mismatch.
 	/// </summary>
-	private int WriteTarget(StepExporter exporter)
+	internal int WriteTarget(StepExporter exporter)
 	{
 		int targetId = 0;
 		switch (this.GetKind())
