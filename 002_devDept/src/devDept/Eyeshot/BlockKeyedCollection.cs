@@ -32,6 +32,15 @@ namespace devDept.Eyeshot {
         //     reader that finds it set leaves bringing the collection back to the one that set it.
         internal bool isOffline;
 
+        // Summary:
+        //     Whether block is the root block, the one that holds the document's top-level
+        //     entities: a writer composes it from the top-level entities it exports (already
+        //     filtered) rather than from the block's own list.
+        internal bool IsVisibleAdded(Block block)
+        {
+            return HasRootBlock() && AreEqualStrings(block.Name, RootBlockName);
+        }
+
         internal void TakeOffline()
         {
             isOffline = true;

@@ -86,6 +86,11 @@ namespace devDept.Eyeshot
 		public bool Locked { get; set; }
 
 		/// <summary>
+		/// Gets or sets whether the file writers export the entities of the layer; true by default.
+		/// </summary>
+		public bool Exportable { get; set; } = true;
+
+		/// <summary>
 		/// Gets or sets the line weight of the entities whose line weight method is by layer.
 		/// </summary>
 		public float LineWeight { get; set; }

@@ -104,7 +104,7 @@ namespace devDept.Geometry
 		/// Returns the names of all blocks referenced directly or through nested references,
 		/// matched ignoring case; an empty entity list gives an empty set.
 		/// </summary>
-		public static HashSet<string> GetReferencedBlocksNames(IList<Entity> entities, Dictionary<string, Block> blocks, Dictionary<string, Block> parentBlocks = null)
+		public static HashSet<string> GetReferencedBlocksNames(IList<Entity> entities, IDictionary<string, Block> blocks, Dictionary<string, Block> parentBlocks = null)
 		{
 			var blockNames = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
 			CollectBlockNames(blocks, blockNames, entities, parentBlocks);
@@ -112,7 +112,7 @@ namespace devDept.Geometry
 			return blockNames;
 		}
 
-		private static void CollectBlockNames(Dictionary<string, Block> blocks, HashSet<string> blockNames, IList<Entity> entList, Dictionary<string, Block> parentBlocks)
+		private static void CollectBlockNames(IDictionary<string, Block> blocks, HashSet<string> blockNames, IList<Entity> entList, Dictionary<string, Block> parentBlocks)
 		{
 			foreach (var ent in entList)
 			{
@@ -126,7 +126,7 @@ namespace devDept.Geometry
 			}
 		}
 
-		private static void CollectNestedBlockNames(Dictionary<string, Block> blocks, BlockReference br, HashSet<string> blockNames, Dictionary<string, Block> parentBlocks)
+		private static void CollectNestedBlockNames(IDictionary<string, Block> blocks, BlockReference br, HashSet<string> blockNames, Dictionary<string, Block> parentBlocks)
 		{
 			Block brActiveBlock;
             // A name missing from blocks is looked up in parentBlocks only when that dictionary is

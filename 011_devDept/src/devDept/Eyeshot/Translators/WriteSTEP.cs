@@ -280,7 +280,7 @@ namespace devDept.Eyeshot.Translators
 			// selection. Both branches below start from this list.
 			var visibleAndSelectedEntities = GetEntities().Where(entityFilter).ToList();
 
-			var referencedBlocks = Utility.GetReferencedBlocksNames(visibleAndSelectedEntities, blocks.BaseDictionary);
+			var referencedBlocks = UtilityEx.GetReferencedBlocksNames(visibleAndSelectedEntities, blocks.BaseDictionary);
 
 			// Despite its name, this flag means "at least one block is referenced". When it is
 			// true, the output is block assemblies; otherwise it is layer groups of triangles.
@@ -363,7 +363,7 @@ namespace devDept.Eyeshot.Translators
 								if (layers.TryGetValue(ent.LayerName, out var layer))
 								{
 									if (layer.Visible)
-										ent.BuildTrianglePlanes(ent.GetColor(layers), stepLayers, units);
+										ent.BuildTrianglePlanes(ent.GetColor(null, layers, null), stepLayers, units);
 								}
 							}
 						}
@@ -478,7 +478,7 @@ namespace devDept.Eyeshot.Translators
 				{
 					// The color is resolved through the layers, so entities that take their color
 					// from the layer get the layer color.
-					var color = item.GetColor(layers);
+					var color = item.GetColor(null, layers, null);
 
 					switch (item)
 					{
@@ -546,7 +546,7 @@ namespace devDept.Eyeshot.Translators
 		bool entityFilter(Entity entity)
 		{
 			// Entities on layers not present in the collection are excluded rather than throwing.
-			return layers.CheckItemKey(entity.LayerName) && layers[entity.LayerName].Exportable && (!selectedOnly || entity.Selected);
+			return layers.TryGetValue(entity.LayerName, out _) && layers[entity.LayerName].Exportable && (!selectedOnly || entity.Selected);
 		}
 		#endregion Methods
 
