@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using devDept.Geometry;
 
 /// <summary>
-/// STEP entity that references a placement with two radii and a flag telling which of the two
-/// self-intersecting sheets is meant (the degenerate torus that ModelKind.HingedBeam names).
-/// Read and written like <see cref="BeamElement"/>, with the flag as a fourth field.
+/// STEP entity that references a placement with two values and a flag: 021's ReferenceRecord
+/// (021_devDept/src/ReferenceRecord.cs) on this part's Element2, with the same fields, parsing
+/// and written line.
 /// </summary>
 internal sealed class HingedBeam : Element2
 {
@@ -17,16 +18,18 @@ internal sealed class HingedBeam : Element2
 
     internal HingedBeam(int _id, string _keyword, string _body, Dictionary<int, Element2> _entities, ref int _counter, bool _flag) : base(_id, _keyword, _body, _entities, ref _counter, _flag)
     {
-        // An id of -1 means no placement has been parsed yet.
         placementId = -1;
         Width = 0.0;
         Depth = 0.0;
-        IsHinged = false;
         Placement = null;
+        IsHinged = false;
         Reset(_entities, _flag);
     }
 
-    public HingedBeam(PlacementEntity _placement, double _width, double _depth, bool _isHinged)
+    /// <summary>
+    /// Used when exporting. No entity table or parsed text is set here.
+    /// </summary>
+    internal HingedBeam(PlacementEntity _placement, double _width, double _depth, bool _isHinged)
     {
         Placement = _placement;
         Width = _width;
@@ -41,35 +44,48 @@ internal sealed class HingedBeam : Element2
         {
             case ParseState2.Unparsed:
                 {
-                    // The leading and inner characters are dropped as BeamElement drops them.
-                    string text = Text;
-                    int index = text.IndexOf(StringResources.GetString(923163388));
-                    while (index > -1)
+                    string tmp, key;
+                    int indx;
+                    string str = Text;
+                    indx = str.IndexOf(StringResolver.Lookup(966134208));
+                    while (indx > -1)
                     {
-                        text = text.Remove(0, 1);
-                        index = text.IndexOf(StringResources.GetString(923163388));
+                        str = str.Remove(0, 1);
+                        indx = str.IndexOf(StringResolver.Lookup(966134208));
                     }
-                    index = text.IndexOf(StringResources.GetString(923163380));
-                    while (index > -1)
+                    indx = str.IndexOf(StringResolver.Lookup(966134232));
+                    while (indx > -1)
                     {
-                        text = text.Remove(index, 1);
-                        index = text.IndexOf(StringResources.GetString(923163380));
+                        str = str.Remove(indx, 1);
+                        indx = str.IndexOf(StringResolver.Lookup(966134232));
                     }
-                    // Fields are read in order: placement, first radius, second radius, flag.
-                    string field = string.Empty;
-                    StepValueHelper.SplitTopLevelComma(ref text, ref field);
-                    field = field.Trim().Remove(0, 1);
+                    key = string.Empty;
+                    StepValueHelper.SplitTopLevelComma(ref str, ref key);
+                    key = key.Trim();
+                    // The first character of the field is a prefix; an unparsable id becomes -1.
+                    key = key.Remove(0, 1);
                     int id;
-                    placementId = int.TryParse(field, out id) ? id : -1;
-                    field = string.Empty;
-                    StepValueHelper.SplitTopLevelComma(ref text, ref field);
-                    Width = Utility.DoubleParse(field.Trim());
-                    field = string.Empty;
-                    StepValueHelper.SplitTopLevelComma(ref text, ref field);
-                    Depth = Utility.DoubleParse(field.Trim());
-                    field = string.Empty;
-                    StepValueHelper.SplitTopLevelComma(ref text, ref field);
-                    IsHinged = field.Trim() == ".T.";
+                    if (int.TryParse(key, out id))
+                        placementId = id;
+                    else
+                        placementId = -1;
+
+                    tmp = string.Empty;
+                    StepValueHelper.SplitTopLevelComma(ref str, ref tmp);
+                    tmp = tmp.Trim();
+                    Width = Utility.DoubleParse(tmp);
+
+                    tmp = string.Empty;
+                    StepValueHelper.SplitTopLevelComma(ref str, ref tmp);
+                    tmp = tmp.Trim();
+                    Depth = Utility.DoubleParse(tmp);
+
+                    // The fourth field is compared with the same text WriteBeam writes for the
+                    // flag, so the value round-trips.
+                    StepValueHelper.SplitTopLevelComma(ref str, ref key);
+                    key = key.Trim();
+                    IsHinged = key == StringResolver.Lookup(966188656);
+
                     Visited = false;
                     Kind = ParseState2.Parsed;
                 }
@@ -88,17 +104,29 @@ internal sealed class HingedBeam : Element2
         }
     }
 
-    /// <summary>
-    /// Writes this entity under the keyword the reader knows it by, after numbering it; the
-    /// placement is written next, so it appears earlier in the file.
-    /// </summary>
-    internal int WriteBeam(StepExporter _in)
+    internal int WriteBeam(StepExporter exporter)
     {
-        string line = string.Empty;
-        int id = _in.WriteEntity(StringResources.GetString(923170949) + "('',", ref line);
-        int placement = Placement.WriteEntity(_in);
-        line += String.Format("#{0},{1},{2},{3});", placement, StepTranslator.ExtensionMethodsStep.ToStringStep(Width), StepTranslator.ExtensionMethodsStep.ToStringStep(Depth), IsHinged ? ".T." : ".F.");
-        _in.GetWriter().WriteLine(line);
-        return id;
+        int r = 0;
+        if (this != null)
+        {
+            string flag;
+            if (IsHinged)
+                flag = StringResolver.Lookup(966188656);
+            else
+                flag = StringResolver.Lookup(966188646);
+
+            string str = string.Empty;
+            r = exporter.WriteEntity(StringResolver.Lookup(966212704), ref str);
+            // The placement is written first so its id is available for this record.
+            int placementRef = Placement.WriteEntity(exporter);
+            string sEntity = string.Format(StringResolver.Lookup(966212678), new object[] {
+                placementRef,
+                Width.ToString(StringResolver.Lookup(966133613), CultureInfo.InvariantCulture.NumberFormat),
+                Depth.ToString(StringResolver.Lookup(966133613), CultureInfo.InvariantCulture.NumberFormat),
+                flag });
+            str = str + sEntity;
+            exporter.GetWriter().WriteLine(str);
+        }
+        return r;
     }
 }
