@@ -241,6 +241,16 @@ namespace Library.Tests
 			AssertHiddenString(stop.InnerException, "StringResources");
 		}
 
+		[Fact]
+		public void ReadIfcStopsAtItsBaseTypeInitializer()
+		{
+			string path = WriteText("wall.ifc", "ISO-10303-21;\nHEADER;\nFILE_SCHEMA(('IFC2X3'));\nENDSEC;\nDATA;\n#1=IFCWALL('0001',$,'Wall',$,$,$,$,$);\nENDSEC;\nEND-ISO-10303-21;\n");
+
+			// Its base is ReadIGES's and ReadAutodesk's: the reader stops as it is made, before the IFC toolkit's stand-in.
+			TypeInitializationException stop = Assert.Throws<TypeInitializationException>(() => new ReadIFC(path));
+			Assert.Equal(typeof(ReadFileAsyncWithBlocksAndLayers).FullName, stop.TypeName);
+		}
+
 		// Under Mono a type that failed to load (one with a WPF field, such as Viewport or Environment) stays
 		// failed in its domain, and so does every type with a field of it: a run that needs such a type, or
 		// fails one, goes in a domain of its own.
