@@ -5,7 +5,7 @@ using devDept.Geometry;
 
 internal class ShapeSelector : Element2
 {
-	private System.Collections.Generic.List<aug> allNodes;
+	private System.Collections.Generic.List<ReferenceLink5> allNodes;
 	private Element2 theorizedIt;
 	private List<int> einsteinA;
 	private double[] defAlpha;
@@ -35,14 +35,14 @@ internal class ShapeSelector : Element2
 			theorizedIt = i;
 		}
 
-		allNodes = new List<aug>();
+		allNodes = new List<ReferenceLink5>();
 
 		foreach (var k in einsteinA)
 		{
 			i = Element2.Find(k, idToAssemblyDictionary);
 			if (i != null)
 			{
-				aug e = i as aug;
+				ReferenceLink5 e = i as ReferenceLink5;
 				allNodes.Add(e);
 			}
 		}
@@ -85,33 +85,33 @@ internal class ShapeSelector : Element2
 	private bool ReadColor(double[] singleton, ref string george, bool astronomer,
 		Dictionary<int, Element2> dictionaryPerson)
 	{
-		aug vvc = allNodes[0];
+		ReferenceLink5 vvc = allNodes[0];
 		vvc.Reset(dictionaryPerson, astronomer);
 
 		CoordinateElement generalKan = null;
 		ArrayNode infinitySymbol = null;
 
-		if (vvc.rkg != null && vvc.rkg.lsk.ekf != null)
+		if (vvc.firstTarget != null && vvc.firstTarget.TargetGroup.target != null)
 		{
-			if (vvc.rkg.lsk.ekf.xcj != null)
+			if (vvc.firstTarget.TargetGroup.target.Primary != null)
 			{
-				generalKan = vvc.rkg.lsk.ekf.xcj.jau.yrh;
-				infinitySymbol = vvc.rkg.lsk.ekf.xcj.jau.yri;
+				generalKan = vvc.firstTarget.TargetGroup.target.Primary.Entry.Node;
+				infinitySymbol = vvc.firstTarget.TargetGroup.target.Primary.Entry.Reference;
 			}
-			else if (vvc.rkg.lsk.ekf.xck != null)
+			else if (vvc.firstTarget.TargetGroup.target.Secondary != null)
 			{
-				generalKan = vvc.rkg.lsk.ekf.xck.yrh;
-				infinitySymbol = vvc.rkg.lsk.ekf.xck.yri;
+				generalKan = vvc.firstTarget.TargetGroup.target.Secondary.Node;
+				infinitySymbol = vvc.firstTarget.TargetGroup.target.Secondary.Reference;
 			}
 		}
-		else if (vvc.rkh != null)
+		else if (vvc.secondTarget != null)
 		{
-			generalKan = vvc.rkh.lbw;
-			infinitySymbol = vvc.rkh.lbx;
+			generalKan = vvc.secondTarget.SourceScalar;
+			infinitySymbol = vvc.secondTarget.SourceArray;
 		}
-		else if (vvc.rki != null)
+		else if (vvc.thirdTarget != null)
 		{
-			generalKan = vvc.rki.oqf;
+			generalKan = vvc.thirdTarget.linkedVector;
 		}
 
 		if (generalKan != null)

@@ -224,6 +224,12 @@ namespace devDept.Eyeshot
         {
             Name = name;
         }
+
+        public TranslationIdentifier(int id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
     }
 }
 

@@ -78,6 +78,16 @@ namespace devDept.Eyeshot.Entities
 			return Mesh(surface, loops, chordalError, angularTolerance, meshSizes, rejected);
 		}
 
+		/// <summary>
+		/// Trims a surface by the 3D loops of a face read from a file, as <see cref="Mesh"/> does with
+		/// no tessellation tolerances: one trimmed copy per outer contour; the trims left out go to
+		/// rejected when it is not null.
+		/// </summary>
+		public static Surface[] DropLoops(Surface surface, IList<ICurve> loops, List<ICurve> rejected)
+		{
+			return Mesh(surface, new List<ICurve>(loops).ToArray(), 0, 0, null, rejected);
+		}
+
 		/// <summary>Twice the signed area a contour of the parameter plane encloses, from 16 samples a piece: positive counter-clockwise.</summary>
 		private static double SignedArea(ICurve contour)
 		{

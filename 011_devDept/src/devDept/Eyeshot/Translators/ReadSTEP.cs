@@ -102,7 +102,7 @@ namespace devDept.Eyeshot.Translators
 				List<Entity> entList = new List<Entity>();
 
 				stepLoader = new StepModelLoader();
-				stepLoader.StatusUpdateRequired += new WorkUnit.ProgressChangedEventHandler(stepParser_StatusUpdateRequired);
+				stepLoader.AddProgressListener(new WorkUnit.ProgressChangedEventHandler(stepParser_StatusUpdateRequired));
 
 				taskElapsedTime.Start();
 				StringCollection sl = ReadFileInStringCollection();
@@ -450,7 +450,7 @@ namespace devDept.Eyeshot.Translators
 			// can stop early.
 			if (!UpdateProgressAndCheckCancelled(e.Progress, 100, ReadingText, postWorker, postDoWorkEventArgs, false))
 			{
-				stepLoader.CancelRequested = true;
+				stepLoader.AbortRequested = true;
 			}
 		}
 
@@ -568,7 +568,7 @@ namespace devDept.Eyeshot.Translators
 				if (color != null)
 				{
 					ent.ColorMethod = colorMethodType.byEntity;
-					ent.Color = Utility.DoubleArrayToColor(color);
+					ent.Color = ConvertColor(color);
 				}
 
 				// Layer names are set only outside blocks and only for items with a context.
@@ -1046,7 +1046,7 @@ namespace devDept.Eyeshot.Translators
 
 					if (item.Coordinates[0] != -1)
 					{
-						face.Color = Utility.DoubleArrayToColor(item.Coordinates);
+						face.Color = ConvertColor(item.Coordinates);
 						coloredCount++;
 					}
 
@@ -1747,7 +1747,7 @@ namespace devDept.Eyeshot.Translators
 			item.TryGetSpring(ref center, ref radius, ref axis, ref refDir);
 			FixAxes(axis, refDir);
 
-			return new SphericalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), radius, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new SphericalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), radius, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static SphericalSurf ParseSphericalSurf(ModelWrapper item, IList<ICurve> boundaries, bool simplify, StringBuilder log)
@@ -1788,7 +1788,7 @@ namespace devDept.Eyeshot.Translators
 
 			item.TryGetBeam(ref center, ref majorRadius, ref minorRadius, ref axis, ref refDir);
 
-			return new ToroidalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), majorRadius, minorRadius, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new ToroidalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), majorRadius, minorRadius, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static AnalyticSurf ParseToroidalSurf(ModelWrapper item, IList<ICurve> boundaries, bool simplify, StringBuilder log)
@@ -1867,10 +1867,10 @@ namespace devDept.Eyeshot.Translators
 			// case is built as a sphere of the minor radius instead.
 			if (majorRadius != minorRadius)
 			{
-				return CreateDegenerateTorus(center, refDir, axis, majorRadius, minorRadius, selectOuter).GetSurface(boundaries, !item.GetOutputFlag());
+				return CreateDegenerateTorus(center, refDir, axis, majorRadius, minorRadius, selectOuter).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 			}
 
-			return new SphericalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), minorRadius, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new SphericalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), minorRadius, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static AnalyticSurf CreateDegenerateTorus(double[] center, double[] refDir, double[] axis, double majorRadius, double minorRadius, bool selectOuter)
@@ -1931,7 +1931,7 @@ namespace devDept.Eyeshot.Translators
 
 			item.TryGetCable(ref location, ref radius, ref xDir, ref zDir);
 
-			return new CylindricalSurf(new Point3D(location), new Vector3D(zDir), new Vector3D(xDir), radius, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new CylindricalSurf(new Point3D(location), new Vector3D(zDir), new Vector3D(xDir), radius, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static CylindricalSurf ParseCylindricalSurf(ModelWrapper item, IList<ICurve> boundaries, bool simplify, StringBuilder log)
@@ -1966,7 +1966,7 @@ namespace devDept.Eyeshot.Translators
 				radius = AdjustConeRadius(boundaries, new Vector3D(axis), angle, ref origin);
 			}
 
-			return new ConicalSurf(origin, new Vector3D(axis), new Vector3D(refDir), radius, angle, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new ConicalSurf(origin, new Vector3D(axis), new Vector3D(refDir), radius, angle, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static ConicalSurf ParseConicalSurf(ModelWrapper item, IList<ICurve> boundaries, angularUnitsType unit, bool simplify, StringBuilder log)
@@ -2053,7 +2053,7 @@ namespace devDept.Eyeshot.Translators
 				curves.AddRange(boundaries);
 			}
 
-			return new PlanarSurf(new Point3D(location), new Vector3D(zDir), new Vector3D(xDir), item.GetKemIndex()).GetSurface(curves, !item.GetOutputFlag());
+			return new PlanarSurf(new Point3D(location), new Vector3D(zDir), new Vector3D(xDir), item.GetKemIndex()).GetSurface(curves.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static PlanarSurf ParsePlanarSurf(ModelWrapper item, IList<ICurve> boundaries, bool simplify, StringBuilder log)
@@ -2188,7 +2188,7 @@ namespace devDept.Eyeshot.Translators
 				// A straight profile parallel to the axis would revolve into a cylinder of
 				// arbitrary length. It is clipped to the extent of the boundaries along the axis,
 				// plus a 10% margin at each end.
-				if (Utility.IsLine(profile) && Vector3D.AreParallel(profile.StartTangent, plane.AxisZ))
+				if (UtilityEx.IsLine(profile) && Vector3D.AreParallel(profile.StartTangent, plane.AxisZ))
 				{
 					PlanarSurf.GetProjectionRange(plane, boundaries, out Interval range);
 
@@ -2594,7 +2594,7 @@ namespace devDept.Eyeshot.Translators
 
 			bool sense = true;
 
-			Surface baseSurface = ParseAnalyticSurface(unit, basis, boundaries, simplify, log, ref sense).GetUntrimmed(boundaries, distance > 0, out Surface _);
+			Surface baseSurface = ParseAnalyticSurface(unit, basis, boundaries, simplify, log, ref sense).GetUntrimmed(boundaries.ToArray(), distance > 0, out Surface _);
 			double tolerance = baseSurface.ControlBoundingBox().Diagonal * Utility.OffsetTolerance;
 
 			// This variant fixes the side through the untrimmed surface's orientation (distance >
@@ -3042,7 +3042,7 @@ namespace devDept.Eyeshot.Translators
 		{
 			// The failure is logged with the curve's source index, and the untrimmed curve is
 			// kept.
-			log.AppendLine(StringResources.GetString(923259034) + ((Entity)curve).TranslationID.Index.ToString());
+			log.AppendLine(StringResources.GetString(923259034) + ((Entity)curve).TranslationID.Id.ToString());
 		}
 
 		private static ICurve TrimHyperbola(GeometryEntry entry, Point3D start, Point3D end, ICurve curve)
