@@ -77,5 +77,16 @@ namespace devDept.Eyeshot.Entities
 
             return curve.SubCurve(domain.t0, t, out lower) && curve.SubCurve(t, domain.t1, out upper);
         }
+
+        /// <summary>
+        /// The part of the curve between the points of it closest to <paramref name="startPt"/> and
+        /// <paramref name="endPt"/>, as <see cref="Curve.SubCurve(Point3D, Point3D, out ICurve)"/> does for a NURBS curve.
+        /// </summary>
+        public static bool SubCurve(this ICurve curve, Point3D startPt, Point3D endPt, out ICurve sub)
+        {
+            curve.ClosestPointTo(startPt, out double uStart);
+            curve.ClosestPointTo(endPt, out double uEnd);
+            return curve.SubCurve(uStart, uEnd, out sub);
+        }
     }
 }

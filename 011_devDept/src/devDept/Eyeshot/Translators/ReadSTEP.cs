@@ -329,7 +329,7 @@ namespace devDept.Eyeshot.Translators
 					{
 						// With a root block, top-level entities go inside it and the entity list
 						// stays empty, so nothing is inserted twice.
-						if (Blocks.hasRootBlock)
+						if (Blocks.HasRootBlock())
 						{
 							Blocks.RootBlock.Entities.AddRange(entList);
 							Entities = new Entity[] { };
@@ -492,7 +492,7 @@ namespace devDept.Eyeshot.Translators
 			{
 				double[] coordinates = point.GetPoint();
 
-				ent = new Point(coordinates[0], coordinates[1], coordinates[2], 4f);
+				ent = new Point(new Point3D(coordinates[0], coordinates[1], coordinates[2]), 4f);
 
 				if (point.Coordinates != null)
 				{
@@ -2564,12 +2564,12 @@ namespace devDept.Eyeshot.Translators
 				Point3D start = composite.CurveList[0].StartPoint;
 
 				// The projection tolerance is a tenth of the offset distance.
-				offset.Project(start, Math.Abs(distance) / 10, false, out Point2D uv);
+				offset.Project(start, Math.Abs(distance) / 10, false, out double u, out double v);
 
 				// After offsetting, the first boundary point is projected onto the result. If it
 				// lies more than 1.5 times |distance| away, the offset went to the wrong side and
 				// is redone with the opposite sign.
-				if (offset.PointAt(uv).DistanceTo(start) > 3 * Math.Abs(distance) / 2)
+				if (offset.PointAt(u, v).DistanceTo(start) > 3 * Math.Abs(distance) / 2)
 				{
 					baseSurface.Offset(-distance, tolerance, out offset);
 				}
@@ -2696,8 +2696,8 @@ namespace devDept.Eyeshot.Translators
 						if (basis.Target is GeometryRecord record)
 						{
 							double[] location = record.Segment.Location.GetPoint();
-							Vector3D xAxis = new Vector3D(record.Segment.RefDirection.Ratios);
-							Vector3D yAxis = Vector3D.Cross(new Vector3D(record.Segment.Axis.Ratios), xAxis);
+							Vector3D xAxis = new Vector3D(record.Segment.RefDirection.components);
+							Vector3D yAxis = Vector3D.Cross(new Vector3D(record.Segment.Axis.components), xAxis);
 							double focal = record.Weight;
 
 							Plane plane = new Plane(new Point3D(location[0], location[1], location[2]), new Vector3D(yAxis.X, yAxis.Y, yAxis.Z), new Vector3D(xAxis.X, xAxis.Y, xAxis.Z));
@@ -2760,7 +2760,7 @@ namespace devDept.Eyeshot.Translators
 
 							if (curve is Ellipse ellipse)
 							{
-								curve = new EllipticalArc(ellipse.Plane, ellipse.Plane.Origin, ellipse.RadiusX, ellipse.RadiusY, startParam, endParam, true);
+								curve = new EllipticalArc(ellipse.Plane, ellipse.Plane.Origin, ellipse.RadiusX, ellipse.RadiusY, startParam, endParam);
 								((Entity)curve).TranslationID = ellipse.TranslationID;
 							}
 							else if (curve.SubCurve(startParam, endParam, out trimmed))
@@ -3088,12 +3088,12 @@ namespace devDept.Eyeshot.Translators
 
 			double[] location = hyperbola.body.Location.GetPoint();
 
-			Vector3D xDir = new Vector3D(hyperbola.body.RefDirection.Ratios);
+			Vector3D xDir = new Vector3D(hyperbola.body.RefDirection.components);
 			// The reference direction is negated because the point formula subtracts a cosh t *
 			// xDir. Together these place the branch on the positive reference side.
 			xDir.Negate();
 
-			Vector3D yDir = Vector3D.Cross(new Vector3D(hyperbola.body.Axis.Ratios), xDir);
+			Vector3D yDir = Vector3D.Cross(new Vector3D(hyperbola.body.Axis.components), xDir);
 
 			double semiAxis = hyperbola.scale;
 			double semiImagAxis = hyperbola.offset;

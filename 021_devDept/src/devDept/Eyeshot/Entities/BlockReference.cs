@@ -23,6 +23,18 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>
+        /// Constructor for a reference placed in a block (or model) drawn in <paramref name="units"/>:
+        /// when the block <paramref name="blockName"/> of <paramref name="blocks"/> is drawn in other
+        /// units, it is first scaled to them, then placed by the transformation.
+        /// </summary>
+        public BlockReference(Transformation transformation, string blockName, linearUnitsType units, BlockKeyedCollection blocks)
+            : this(blocks != null && blocks.Contains(blockName) && Utility.GetLinearUnitsConversionFactor(blocks[blockName].Units, units) != 1
+                ? (transformation ?? new Identity()) * new Scaling(Utility.GetLinearUnitsConversionFactor(blocks[blockName].Units, units))
+                : transformation, blockName)
+        {
+        }
+
+        /// <summary>
         /// Constructor requiring the block name; the block is placed as it is.
         /// </summary>
         public BlockReference(string blockName) : this(new Identity(), blockName)
