@@ -763,9 +763,9 @@ namespace devDept.Eyeshot.Translators
 
 			// Faces come from the body's root node, then its vertices list, and only if both are
 			// empty from the shape.
-			if (body.RootNode.GetFaces().Count > 0 || body.GetVertices().Count > 0)
+			if (body.RootNode.GetMarkers().Count > 0 || body.GetVertices().Count > 0)
 			{
-				faceItems = body.RootNode.GetFaces().Count > 0 ? body.RootNode.GetFaces() : body.GetVertices();
+				faceItems = body.RootNode.GetMarkers().Count > 0 ? body.RootNode.GetMarkers() : body.GetVertices();
 			}
 			else
 			{
@@ -781,7 +781,7 @@ namespace devDept.Eyeshot.Translators
 			{
 				FaceData node = body.Nodes[i];
 				Color shellColor = Color.Empty;
-				innerFaces[i] = CreateFaces(node.GetFaces(), ref shellColor);
+				innerFaces[i] = CreateFaces(node.GetMarkers(), ref shellColor);
 			}
 
 			Brep.Edge[] edges = new Brep.Edge[body.GetVertexMap().Count];
@@ -854,7 +854,7 @@ namespace devDept.Eyeshot.Translators
 
 			for (int i = 0; i < innerFaces.Length; i++)
 			{
-				AssignFaceSurfaces(i + 1, body.Nodes[i].GetFaces(), innerFaces[i], unit, edges, simplify, log);
+				AssignFaceSurfaces(i + 1, body.Nodes[i].GetMarkers(), innerFaces[i], unit, edges, simplify, log);
 			}
 
 			// Edges referenced by no loop, including those in degenerate loops removed earlier,
@@ -1366,7 +1366,7 @@ namespace devDept.Eyeshot.Translators
 
 				List<IndexTriangle> triangles = new List<IndexTriangle>();
 
-				foreach (MeshEntity sub in tri.GetSubsets())
+				foreach (MeshEntity sub in tri.GetControlPoints())
 				{
 					int[] map = new int[sub.GetVertices().Length];
 
@@ -1401,7 +1401,7 @@ namespace devDept.Eyeshot.Translators
 			}
 			else if (curve is StepTessellation tessellation)
 			{
-				foreach (MeshEntity sub in tessellation.GetSubsets())
+				foreach (MeshEntity sub in tessellation.GetControlPoints())
 				{
 					// Subsets of this tessellation kind become separate meshes without
 					// deduplication.
@@ -2140,7 +2140,7 @@ namespace devDept.Eyeshot.Translators
 				Utility.AlignRevolutionProfile(origin, axis, ref profile, out Vector3D xAxis, out Segment3D _);
 				FixRevolutionProfile(new Plane(origin, xAxis, axis), ref profile);
 
-				Surface surface = profile.RevolveAsSurface(0, 2 * Math.PI, axis, origin)[0];
+				Surface surface = profile.GetNurbsForm().RevolveAsSurface(0, 2 * Math.PI, axis, origin)[0];
 				surface.TranslationID = new TranslationIdentifier(item.GetKemIndex(), item.Tag);
 
 				if (!item.GetOutputFlag())
