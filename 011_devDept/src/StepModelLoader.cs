@@ -454,7 +454,7 @@ internal sealed class StepModelLoader : LoaderBase
 		// Placement-based assembly data takes priority: when it is present, models are built only
 		// from parse nodes and only if reference groups or element links exist, and the direct
 		// build is never used.
-		if (targetObjects.Count((TargetObject target) => target.wgi() != null) > 0 || elementLinks.Count > 0 || pairedEntities.Count > 0)
+		if (targetObjects.Count((TargetObject target) => target.GetGroup() != null) > 0 || elementLinks.Count > 0 || pairedEntities.Count > 0)
 		{
 			if (referenceGroups.Count > 0 || elementLinks.Count > 0)
 			{
@@ -492,7 +492,7 @@ internal sealed class StepModelLoader : LoaderBase
 					}
 					foreach (Body2 body in bodies)
 					{
-						if (body == null || body.xdn == null || item3.Id != body.xdn.Id)
+						if (body == null || body.ShapeNode == null || item3.Id != body.ShapeNode.Id)
 						{
 							continue;
 						}
@@ -513,7 +513,7 @@ internal sealed class StepModelLoader : LoaderBase
 					}
 					foreach (Body2 body2 in bodies)
 					{
-						if (body2 == null || body2.xdp == null || item5.Id != body2.xdp.Id)
+						if (body2 == null || body2.ThemeNode == null || item5.Id != body2.ThemeNode.Id)
 						{
 							continue;
 						}
@@ -657,7 +657,7 @@ internal sealed class StepModelLoader : LoaderBase
 				{
 					continue;
 				}
-				IndexPairRecord record = section.xdo;
+				IndexPairRecord record = section.ModelNode;
 				if (record == null)
 				{
 					continue;
@@ -672,11 +672,11 @@ internal sealed class StepModelLoader : LoaderBase
 				{
 					// A match on wge means reversed. A match on wgg means not reversed. Whichever
 					// comes first in target order decides the result.
-					if (pTarget.wge() == num)
+					if (pTarget.GetGroupId() == num)
 					{
 						return true;
 					}
-					if (pTarget.wgg() == num)
+					if (pTarget.GetAttributeId() == num)
 					{
 						return result;
 					}
@@ -698,14 +698,14 @@ internal sealed class StepModelLoader : LoaderBase
 			{
 				// For an entity with a Body, only a matching xdn together with a non-null Group
 				// gives a result; a Body with no match never falls through to the Anchor check.
-				if (pShapeRepresentation.Body.xdn == null || pShapeRepresentation.Body.xdn.Id != pEntityLabel || pShapeRepresentation.Group == null)
+				if (pShapeRepresentation.Body.ShapeNode == null || pShapeRepresentation.Body.ShapeNode.Id != pEntityLabel || pShapeRepresentation.Group == null)
 				{
 					continue;
 				}
 				result = pShapeRepresentation.Group.Id;
 				break;
 			}
-			if (pShapeRepresentation.Anchor != null && pShapeRepresentation.Anchor.eow != null && pShapeRepresentation.Anchor.eow.whg != null && pShapeRepresentation.Anchor.eow.whg.xdn != null && pShapeRepresentation.Anchor.eow.whg.xdn.Id == pEntityLabel)
+			if (pShapeRepresentation.Anchor != null && pShapeRepresentation.Anchor.target != null && pShapeRepresentation.Anchor.target.whg != null && pShapeRepresentation.Anchor.target.whg.ShapeNode != null && pShapeRepresentation.Anchor.target.whg.ShapeNode.Id == pEntityLabel)
 			{
 				result = pShapeRepresentation.Group.Id;
 				break;
@@ -724,7 +724,7 @@ internal sealed class StepModelLoader : LoaderBase
 				Body2 section = item.targetSection;
 				if (section != null)
 				{
-					IndexPairRecord record = section.xdo;
+					IndexPairRecord record = section.ModelNode;
 					if (record != null && record.secondItem != null && a == record.secondItem.Id)
 					{
 						result = true;
@@ -1023,12 +1023,12 @@ internal sealed class StepModelLoader : LoaderBase
 					{
 						info.SetDescription(RegisterCoordinateSystem(info));
 					}
-					double[] targetLocation = link.targetRef.tgd.pta();
-					double[] targetAxis = link.targetRef.tge.wbx;
-					double[] targetDirection = link.targetRef.tgf.wbx;
-					double[] sourceLocation = owner.firstReference.tgd.pta();
-					double[] sourceAxis = owner.firstReference.tge.wbx;
-					double[] sourceDirection = owner.firstReference.tgf.wbx;
+					double[] targetLocation = link.targetRef.Location.GetPoint();
+					double[] targetAxis = link.targetRef.Axis.components;
+					double[] targetDirection = link.targetRef.RefDirection.components;
+					double[] sourceLocation = owner.firstReference.Location.GetPoint();
+					double[] sourceAxis = owner.firstReference.Axis.components;
+					double[] sourceDirection = owner.firstReference.RefDirection.components;
 					info.SetCoefficients(targetLocation, targetAxis, targetDirection, sourceLocation, sourceAxis, sourceDirection);
 					proxy.Groups.Add(info);
 					instances.Add(info);
@@ -1055,14 +1055,14 @@ internal sealed class StepModelLoader : LoaderBase
 				foreach (ModelBuilder proxy in proxies)
 				{
 					int modelId = modelIdsByName[proxy.GetName()];
-					if (target.wgg() != modelId)
+					if (target.GetAttributeId() != modelId)
 					{
 						continue;
 					}
 					CoordinateSystemInfo info = new CoordinateSystemInfo();
 					int nodeId = -1;
-					info.Name = FindModelName(target.wge(), shapeEntities, ref nodeId);
-					info.Id = target.wge();
+					info.Name = FindModelName(target.GetGroupId(), shapeEntities, ref nodeId);
+					info.Id = target.GetGroupId();
 					info.Code = proxy.Level;
 					// The link name falls back to the instance's model name when blank.
 					info.SetDescription(GetLinkName(target.Id));
@@ -1075,12 +1075,12 @@ internal sealed class StepModelLoader : LoaderBase
 						// Registration can throw on a name clash; the catch below then logs it and
 						// skips this instance, so it is never added to the proxy groups.
 						info.SetDescription(RegisterCoordinateSystem(info));
-						double[] firstLocation = target.wgk().rdr.tgd.pta();
-						double[] firstAxis = target.wgk().rdr.tge.wbx;
-						double[] firstDirection = target.wgk().rdr.tgf.wbx;
-						double[] secondLocation = target.wgk().rds.tgd.pta();
-						double[] secondAxis = target.wgk().rds.tge.wbx;
-						double[] secondDirection = target.wgk().rds.tgf.wbx;
+						double[] firstLocation = target.GetPaired().FirstReference.Location.GetPoint();
+						double[] firstAxis = target.GetPaired().FirstReference.Axis.components;
+						double[] firstDirection = target.GetPaired().FirstReference.RefDirection.components;
+						double[] secondLocation = target.GetPaired().SecondReference.Location.GetPoint();
+						double[] secondAxis = target.GetPaired().SecondReference.Axis.components;
+						double[] secondDirection = target.GetPaired().SecondReference.RefDirection.components;
 						info.SetCoefficients(firstLocation, firstAxis, firstDirection, secondLocation, secondAxis, secondDirection);
 						proxy.Groups.Add(info);
 						instances.Add(info);
@@ -1108,20 +1108,20 @@ internal sealed class StepModelLoader : LoaderBase
 			foreach (ModelBuilder proxy2 in proxies)
 			{
 				int modelId2 = modelIdsByName[proxy2.GetName()];
-				if (target2.wge() != modelId2)
+				if (target2.GetGroupId() != modelId2)
 				{
 					continue;
 				}
 				CoordinateSystemInfo info2 = new CoordinateSystemInfo();
 				int nodeId2 = -1;
-				info2.Name = FindModelName(target2.wgg(), shapeEntities, ref nodeId2);
+				info2.Name = FindModelName(target2.GetAttributeId(), shapeEntities, ref nodeId2);
 				// In the reversed direction, a child with no resolvable model name is skipped, not
 				// added.
 				if (string.IsNullOrEmpty(info2.Name))
 				{
 					continue;
 				}
-				info2.Id = target2.wgg();
+				info2.Id = target2.GetAttributeId();
 				info2.Code = nodeId2;
 				info2.SetDescription(GetLinkName(target2.Id));
 				if (info2.GetDescription().Trim() == string.Empty)
@@ -1131,12 +1131,12 @@ internal sealed class StepModelLoader : LoaderBase
 				// This branch has no try block, so a registration failure here propagates out of
 				// ResolveRelations.
 				info2.SetDescription(RegisterCoordinateSystem(info2));
-				double[] firstLocation2 = target2.wgk().rdr.tgd.pta();
-				double[] firstAxis2 = target2.wgk().rdr.tge.wbx;
-				double[] firstDirection2 = target2.wgk().rdr.tgf.wbx;
-				double[] secondLocation2 = target2.wgk().rds.tgd.pta();
-				double[] secondAxis2 = target2.wgk().rds.tge.wbx;
-				double[] secondDirection2 = target2.wgk().rds.tgf.wbx;
+				double[] firstLocation2 = target2.GetPaired().FirstReference.Location.GetPoint();
+				double[] firstAxis2 = target2.GetPaired().FirstReference.Axis.components;
+				double[] firstDirection2 = target2.GetPaired().FirstReference.RefDirection.components;
+				double[] secondLocation2 = target2.GetPaired().SecondReference.Location.GetPoint();
+				double[] secondAxis2 = target2.GetPaired().SecondReference.Axis.components;
+				double[] secondDirection2 = target2.GetPaired().SecondReference.RefDirection.components;
 				// The two placements are passed in swapped order compared with the non-reversed
 				// branch, which matches parent and child being swapped by wge/wgg.
 				info2.SetCoefficients(secondLocation2, secondAxis2, secondDirection2, firstLocation2, firstAxis2, firstDirection2);
@@ -1196,8 +1196,8 @@ internal sealed class StepModelLoader : LoaderBase
 			{
 				continue;
 			}
-			PairReference pair = body.xdn;
-			EntityReferenceStep step = body.xdp;
+			PairReference pair = body.ShapeNode;
+			EntityReferenceStep step = body.ThemeNode;
 			// An xdn path takes priority; if its resolver or node is missing, the entity is
 			// skipped without trying xdp.
 			if (pair != null)
@@ -1466,9 +1466,9 @@ internal sealed class StepModelLoader : LoaderBase
 			if (target != null && target.Id == id)
 			{
 				Body2 section = item.targetSection;
-				if (section != null && section.xdo != null)
+				if (section != null && section.ModelNode != null)
 				{
-					result = section.xdo.GetName();
+					result = section.ModelNode.GetName();
 					break;
 				}
 			}
