@@ -538,7 +538,7 @@ internal sealed class StepModelLoader : LoaderBase
 		if (pShapeRepresentation.Material != null)
 		{
 			pEntityLabel = pShapeRepresentation.Material.Id;
-			ReadLinearUnits(pShapeRepresentation.Material.utt, ref pUnits);
+			ReadLinearUnits(pShapeRepresentation.Material.RootObject, ref pUnits);
 		}
 		else if (pShapeRepresentation.Group != null)
 		{
@@ -572,23 +572,23 @@ internal sealed class StepModelLoader : LoaderBase
 
 	private void ReadLinearUnits(Element2 pShapeRepresentationItem, ref linearUnitsType pUnits)
 	{
-		if (!(pShapeRepresentationItem is bcx context))
+		if (!(pShapeRepresentationItem is CommandGroup context))
 		{
 			return;
 		}
-		List<Element2> forwardItems = context.trv;
+		List<Element2> forwardItems = context.Children;
 		if (forwardItems.Count <= 0)
 		{
 			return;
 		}
 		foreach (Element2 item in forwardItems)
 		{
-			if (!(item is caw unitContext))
+			if (!(item is ElementGroup unitContext))
 			{
 				continue;
 			}
 			List<ContainerNode> nodes = new List<ContainerNode>();
-			unitContext.aaea(ref nodes);
+			unitContext.GetElements(ref nodes);
 			if (nodes.Count <= 0)
 			{
 				continue;
@@ -996,7 +996,7 @@ internal sealed class StepModelLoader : LoaderBase
 		foreach (SingleEntity shape in shapeEntities)
 		{
 			Attribute2 material = shape.Material;
-			if (material == null || material.uud.Count <= 0)
+			if (material == null || material.Surfaces.Count <= 0)
 			{
 				continue;
 			}
@@ -1007,7 +1007,7 @@ internal sealed class StepModelLoader : LoaderBase
 				{
 					continue;
 				}
-				foreach (ElementLink link in material.uud)
+				foreach (ElementLink link in material.Surfaces)
 				{
 					CoordinateSystemInfo info = new CoordinateSystemInfo();
 					PairedLink owner = link.ownerRef;
@@ -1304,37 +1304,37 @@ internal sealed class StepModelLoader : LoaderBase
 		ReferenceGroup2 referenceGroup2 = rootEntity as ReferenceGroup2;
 		if (attribute != null || listReference != null || referenceGroup != null || linked != null || referenceGroup2 != null)
 		{
-			bcx context = null;
+			CommandGroup context = null;
 			if (attribute != null)
 			{
 				GetHeader().SetMetadataValue8(attribute.Tag);
-				context = attribute.utt as bcx;
+				context = attribute.RootObject as CommandGroup;
 			}
 			else if (listReference != null)
 			{
 				GetHeader().SetMetadataValue8(listReference.Tag);
-				context = listReference.Parent as bcx;
+				context = listReference.Parent as CommandGroup;
 			}
 			else if (referenceGroup != null)
 			{
 				GetHeader().SetMetadataValue8(referenceGroup.Tag);
-				context = referenceGroup.Root as bcx;
+				context = referenceGroup.Root as CommandGroup;
 			}
 			else if (linked != null)
 			{
 				GetHeader().SetMetadataValue8(linked.Tag);
-				context = linked.Owner as bcx;
+				context = linked.Owner as CommandGroup;
 			}
 			else if (referenceGroup2 != null)
 			{
 				GetHeader().SetMetadataValue8(referenceGroup2.Tag);
-				context = referenceGroup2.ReferenceTarget as bcx;
+				context = referenceGroup2.ReferenceTarget as CommandGroup;
 			}
 			if (context == null)
 			{
 				return;
 			}
-			List<Element2> items = context.trv;
+			List<Element2> items = context.Children;
 			if (items != null)
 			{
 				// With more than two items in the root context, the third is read as the unit
@@ -1358,10 +1358,10 @@ internal sealed class StepModelLoader : LoaderBase
 	{
 		if (item != null)
 		{
-			if (item is caw unitContext)
+			if (item is ElementGroup unitContext)
 			{
 				unitContexts = new List<ContainerNode>();
-				unitContext.aaea(ref unitContexts);
+				unitContext.GetElements(ref unitContexts);
 			}
 			ApplyUnits();
 		}
