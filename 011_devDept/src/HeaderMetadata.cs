@@ -16,26 +16,26 @@ internal sealed class HeaderMetadata {
     /// </summary>
     internal HeaderMetadata(System.Collections.Generic.List<MetadataEntry> entries) {
         foreach (MetadataEntry entry in entries) {
-            if (entry.Key == StringResources.GetString(923171861)) {
-                SetMetadataValue1(entry.Value);
+            if (entry.title == StringResources.GetString(923171861)) {
+                SetMetadataValue1(entry.description);
             }
-            if (entry.Key == StringResources.GetString(923171848)) {
-                SetMetadataValue2(entry.Value);
+            if (entry.title == StringResources.GetString(923171848)) {
+                SetMetadataValue2(entry.description);
             }
-            if (entry.Key == StringResources.GetString(923171809)) {
-                SetMetadataValue3(entry.Value);
+            if (entry.title == StringResources.GetString(923171809)) {
+                SetMetadataValue3(entry.description);
             }
-            if (entry.Key == StringResources.GetString(923171656)) {
-                SetMetadataValue4(entry.Value);
+            if (entry.title == StringResources.GetString(923171656)) {
+                SetMetadataValue4(entry.description);
             }
-            if (entry.Key == StringResources.GetString(923171716)) {
-                SetMetadataValue5(entry.Value);
+            if (entry.title == StringResources.GetString(923171716)) {
+                SetMetadataValue5(entry.description);
             }
-            if (entry.Key == StringResources.GetString(923171787)) {
-                SetMetadataValue6(entry.Value);
+            if (entry.title == StringResources.GetString(923171787)) {
+                SetMetadataValue6(entry.description);
             }
-            if (entry.Key == StringResources.GetString(923171752)) {
-                SetMetadataValue7(entry.Value);
+            if (entry.title == StringResources.GetString(923171752)) {
+                SetMetadataValue7(entry.description);
             }
         }
     }

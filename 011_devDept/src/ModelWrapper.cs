@@ -439,7 +439,7 @@ internal sealed class ModelWrapper : Element2
 		a = new GeometryEntry(binding._target);
 		if (binding._binding != null)
 		{
-			b = binding._binding.Point.ToArray();
+			b = binding._binding.Point.GetPoint();
 			c = binding._binding.Direction.components;
 		}
 		return true;

@@ -26,17 +26,17 @@ internal sealed class ReferenceLink5 : Element2
 		if (target is GroupReference)
 		{
 			firstTarget = (GroupReference)target;
-			firstTarget.ResolveReferences(elements, flag);
+			firstTarget.Reset(elements, flag);
 		}
 		else if (target is ConnectorElement)
 		{
 			secondTarget = (ConnectorElement)target;
-			secondTarget.ResolveReferences(elements, flag);
+			secondTarget.Reset(elements, flag);
 		}
 		else if (target is ReferenceLink4)
 		{
 			thirdTarget = (ReferenceLink4)target;
-			thirdTarget.ResolveReferences(elements, flag);
+			thirdTarget.Reset(elements, flag);
 		}
 	}
 }

@@ -28,6 +28,6 @@ internal sealed class ReferenceNode4 : Element2
             return;
         this.target = element as ReferenceLink6;
         // Recursing here means the target's own links are resolved before this returns.
-        this.target.Link(elements, flag);
+        this.target.Reset(elements, flag);
     }
 }

@@ -277,7 +277,7 @@ internal sealed class StepModelLoader : LoaderBase
 				continue;
 			}
 			// The first group decides; a curve group with no groups throws here.
-			if (curveGroup.Groups[0].hqw.Count > 0)
+			if (curveGroup.Groups[0].entries.Count > 0)
 			{
 				ModelBuilder.AddFaceItems(builder, curveGroup, Log);
 				foreach (ModelWriter body in builder.Bodies)
@@ -558,7 +558,7 @@ internal sealed class StepModelLoader : LoaderBase
 		else if (pShapeRepresentation.Joint != null)
 		{
 			pEntityLabel = pShapeRepresentation.Joint.Id;
-			ReadLinearUnits(pShapeRepresentation.Joint.uyr, ref pUnits);
+			ReadLinearUnits(pShapeRepresentation.Joint.Parent, ref pUnits);
 		}
 		else if (pShapeRepresentation.Support != null)
 		{
@@ -1411,7 +1411,7 @@ internal sealed class StepModelLoader : LoaderBase
 		{
 			// Every entity resolves its references first; shape selectors then resolve a second
 			// time, so that they see entities already resolved in the first pass.
-			item.Value.__nb464eeaca81469f30bbeacf5(entities, parseFlag);
+			item.Value.Reset(entities, parseFlag);
 			if (item.Value is ShapeSelector)
 			{
 				selectorIds.Add(item.Key);
@@ -1419,7 +1419,7 @@ internal sealed class StepModelLoader : LoaderBase
 		}
 		foreach (int id in selectorIds)
 		{
-			((ShapeSelector)entities[id]).__nb464eeaca81469f30bbeacf5(entities, parseFlag);
+			((ShapeSelector)entities[id]).Reset(entities, parseFlag);
 		}
 	}
 
@@ -1440,7 +1440,7 @@ internal sealed class StepModelLoader : LoaderBase
 				continue;
 			}
 			// Products come from hqx, while CollectPlacements checks hqw on the same first group.
-			if (curveGroup.Groups[0].hqx.Count > 0)
+			if (curveGroup.Groups[0].links.Count > 0)
 			{
 				ModelBuilder builder = new ModelBuilder();
 				ModelBuilder.AddFaceItems(builder, curveGroup, Log);
