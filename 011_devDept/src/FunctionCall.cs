@@ -210,7 +210,7 @@ internal sealed class FunctionCall : Element2
 			}
 			else if (element is BeamElement)
 			{
-				int item = (element as BeamElement).unc(exporter);
+				int item = (element as BeamElement).WriteEntity(exporter);
 				list.Add(item);
 			}
 			else if (element is PointLoad)

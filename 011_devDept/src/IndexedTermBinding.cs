@@ -130,7 +130,7 @@ internal sealed class IndexedTermBinding : Element2
         }
         else if (_target is FunctionCell)
         {
-            targetId = (_target as FunctionCell).WriteCell(exporter, false);
+            targetId = (_target as FunctionCell).Export(exporter, false);
         }
         else if (_target is DirectionEntity)
         {
@@ -146,7 +146,7 @@ internal sealed class IndexedTermBinding : Element2
         }
         else if (_target is ArrayCell)
         {
-            targetId = (_target as ArrayCell).Write(exporter);
+            targetId = (_target as ArrayCell).WriteDimension(exporter);
         }
         int bindingId = _binding.WriteEntity(exporter);
         string ext = string.Empty;

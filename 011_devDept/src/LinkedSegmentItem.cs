@@ -136,7 +136,7 @@ internal sealed class LinkedSegmentItem : Element2
 		}
 		else if (this.StartTarget is BeamElement)
 		{
-			value = (this.StartTarget as BeamElement).unc(exporter);
+			value = (this.StartTarget as BeamElement).WriteEntity(exporter);
 		}
 		else if (this.StartTarget is PointLoad)
 		{

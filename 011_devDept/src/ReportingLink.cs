@@ -102,7 +102,7 @@ internal sealed class ReportingLink : Element2
 		}
 		else if (entity is BeamElement)
 		{
-			entityValue = (entity as BeamElement).WriteElement(exporter);
+			entityValue = (entity as BeamElement).WriteEntity(exporter);
 		}
 		else if (entity is PointLoad)
 		{

@@ -258,7 +258,7 @@ internal sealed class SpectralSeries : Element2
 
         for( int i = 0, count = children.Count; i < count; i++ )
         {
-            int objectId = CartesianPointData.Write( children[ i ].GetData(), db );
+            int objectId = CartesianPointData.Write( children[ i ].GetPoint(), db );
 
             profilesIds.Add( objectId );
         }

@@ -358,7 +358,7 @@ internal sealed class WeightedGroupRecord : Element2
 		{
 			List<int> indices = new List<int>();
 			for (int k = 0; k < pointsCount; k++)
-				indices.Add(CartesianPointData.Export(faces[i][k].GetPoint(), writer));
+				indices.Add(CartesianPointData.Write(faces[i][k].GetPoint(), writer));
 			indicesArr.Add(indices);
 		}
 
