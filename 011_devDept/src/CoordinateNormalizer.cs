@@ -22,7 +22,7 @@ internal sealed class CoordinateNormalizer
 
 	public IList<float> GetPoints()
 	{
-		float[] xRange = values.GetXRange();
+		float[] xRange = values.GetFirstCoords();
 		float xSpan = xRange[1] - xRange[0];
 		float xMin = xValues.Min();
 		// Maps the smallest integer to the low end of the range and the largest to the high end;
@@ -31,13 +31,13 @@ internal sealed class CoordinateNormalizer
 		float xScale = xSpan / (xValues.Max() - xMin);
 		float xOffset = xRange[0] - xScale * xMin;
 
-		float[] yRange = values.GetYRange();
+		float[] yRange = values.GetSecondCoords();
 		float ySpan = yRange[1] - yRange[0];
 		float yMin = yValues.Min();
 		float yScale = ySpan / (yValues.Max() - yMin);
 		float yOffset = yRange[0] - yScale * yMin;
 
-		float[] zRange = values.GetZRange();
+		float[] zRange = values.GetThirdCoords();
 		float zSpan = zRange[1] - zRange[0];
 		float zMin = zValues.Min();
 		float zScale = zSpan / (zValues.Max() - zMin);
@@ -90,16 +90,16 @@ internal sealed class CoordinateNormalizer
 		// used on the result.
 		if (mode == 0)
 		{
-			packedValues = ChannelDecoder.DecodeMasked(block, ElementKind.Packed);
+			packedValues = IndexReader.ReadMaskedIndices(block, ElementKind.Packed);
 		}
 		else
 		{
 			// The four channels come from the block in this order, so the reads must not be
 			// reordered.
-			xValues = ChannelDecoder.DecodeMasked(block, ElementKind.Integer);
-			yValues = ChannelDecoder.DecodeMasked(block, ElementKind.Integer);
-			zValues = ChannelDecoder.DecodeMasked(block, ElementKind.Integer);
-			extraValues = ChannelDecoder.DecodeMasked(block, ElementKind.Integer);
+			xValues = IndexReader.ReadMaskedIndices(block, ElementKind.Integer);
+			yValues = IndexReader.ReadMaskedIndices(block, ElementKind.Integer);
+			zValues = IndexReader.ReadMaskedIndices(block, ElementKind.Integer);
+			extraValues = IndexReader.ReadMaskedIndices(block, ElementKind.Integer);
 		}
 
 		return new CoordinateNormalizer(values, first, second, xValues, yValues, zValues, extraValues, packedValues);

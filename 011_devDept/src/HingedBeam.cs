@@ -1,22 +1,28 @@
+using System;
 using System.Collections.Generic;
 using devDept.Geometry;
 
 /// <summary>
-/// STEP entity that references a placement with two radii and a flag telling which part of the
-/// shape is kept; read like <see cref="BeamElement"/>, with the flag as a fourth field.
+/// STEP entity that references a placement with two radii and a flag telling which of the two
+/// self-intersecting sheets is meant (the degenerate torus that ModelKind.HingedBeam names).
+/// Read and written like <see cref="BeamElement"/>, with the flag as a fourth field.
 /// </summary>
 internal sealed class HingedBeam : Element2
 {
     private int placementId;
-    internal PlacementEntity Placement;
     internal double Width;
     internal double Depth;
     internal bool IsHinged;
+    internal PlacementEntity Placement;
 
     internal HingedBeam(int _id, string _keyword, string _body, Dictionary<int, Element2> _entities, ref int _counter, bool _flag) : base(_id, _keyword, _body, _entities, ref _counter, _flag)
     {
         // An id of -1 means no placement has been parsed yet.
         placementId = -1;
+        Width = 0.0;
+        Depth = 0.0;
+        IsHinged = false;
+        Placement = null;
         Reset(_entities, _flag);
     }
 
@@ -35,18 +41,19 @@ internal sealed class HingedBeam : Element2
         {
             case ParseState2.Unparsed:
                 {
+                    // The leading and inner characters are dropped as BeamElement drops them.
                     string text = Text;
-                    int i = text.IndexOf(StringResources.GetString(923163388));
-                    while (i > -1)
+                    int index = text.IndexOf(StringResources.GetString(923163388));
+                    while (index > -1)
                     {
                         text = text.Remove(0, 1);
-                        i = text.IndexOf(StringResources.GetString(923163388));
+                        index = text.IndexOf(StringResources.GetString(923163388));
                     }
-                    i = text.IndexOf(StringResources.GetString(923163380));
-                    while (i > -1)
+                    index = text.IndexOf(StringResources.GetString(923163380));
+                    while (index > -1)
                     {
-                        text = text.Remove(i, 1);
-                        i = text.IndexOf(StringResources.GetString(923163380));
+                        text = text.Remove(index, 1);
+                        index = text.IndexOf(StringResources.GetString(923163380));
                     }
                     // Fields are read in order: placement, first radius, second radius, flag.
                     string field = string.Empty;
@@ -62,7 +69,8 @@ internal sealed class HingedBeam : Element2
                     Depth = Utility.DoubleParse(field.Trim());
                     field = string.Empty;
                     StepValueHelper.SplitTopLevelComma(ref text, ref field);
-                    IsHinged = field.Trim().ToUpperInvariant() == ".T.";
+                    IsHinged = field.Trim() == ".T.";
+                    Visited = false;
                     Kind = ParseState2.Parsed;
                 }
                 break;
@@ -78,5 +86,19 @@ internal sealed class HingedBeam : Element2
                 Visited = true;
                 break;
         }
+    }
+
+    /// <summary>
+    /// Writes this entity under the keyword the reader knows it by, after numbering it; the
+    /// placement is written next, so it appears earlier in the file.
+    /// </summary>
+    internal int WriteBeam(StepExporter _in)
+    {
+        string line = string.Empty;
+        int id = _in.WriteEntity(StringResources.GetString(923170949) + "('',", ref line);
+        int placement = Placement.WriteEntity(_in);
+        line += String.Format("#{0},{1},{2},{3});", placement, StepTranslator.ExtensionMethodsStep.ToStringStep(Width), StepTranslator.ExtensionMethodsStep.ToStringStep(Depth), IsHinged ? ".T." : ".F.");
+        _in.GetWriter().WriteLine(line);
+        return id;
     }
 }
