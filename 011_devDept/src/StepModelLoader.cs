@@ -277,7 +277,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 				continue;
 			}
 			// The first group decides; a curve group with no groups throws here.
-			if (curveGroup.Groups[0].hqw.Count > 0)
+			if (curveGroup.Groups[0].entries.Count > 0)
 			{
 				ModelBuilder.AddFaceItems(builder, curveGroup, Log);
 				foreach (ModelWriter body in builder.Bodies)
@@ -454,7 +454,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 		// Placement-based assembly data takes priority: when it is present, models are built only
 		// from parse nodes and only if reference groups or element links exist, and the direct
 		// build is never used.
-		if (targetObjects.Count((TargetObject target) => target.wgi() != null) > 0 || elementLinks.Count > 0 || pairedEntities.Count > 0)
+		if (targetObjects.Count((TargetObject target) => target.GetGroup() != null) > 0 || elementLinks.Count > 0 || pairedEntities.Count > 0)
 		{
 			if (referenceGroups.Count > 0 || elementLinks.Count > 0)
 			{
@@ -492,7 +492,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 					}
 					foreach (Body2 body in bodies)
 					{
-						if (body == null || body.xdn == null || item3.Id != body.xdn.Id)
+						if (body == null || body.ShapeNode == null || item3.Id != body.ShapeNode.Id)
 						{
 							continue;
 						}
@@ -513,7 +513,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 					}
 					foreach (Body2 body2 in bodies)
 					{
-						if (body2 == null || body2.xdp == null || item5.Id != body2.xdp.Id)
+						if (body2 == null || body2.ThemeNode == null || item5.Id != body2.ThemeNode.Id)
 						{
 							continue;
 						}
@@ -538,7 +538,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 		if (pShapeRepresentation.Material != null)
 		{
 			pEntityLabel = pShapeRepresentation.Material.Id;
-			ReadLinearUnits(pShapeRepresentation.Material.utt, ref pUnits);
+			ReadLinearUnits(pShapeRepresentation.Material.RootObject, ref pUnits);
 		}
 		else if (pShapeRepresentation.Group != null)
 		{
@@ -558,7 +558,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 		else if (pShapeRepresentation.Joint != null)
 		{
 			pEntityLabel = pShapeRepresentation.Joint.Id;
-			ReadLinearUnits(pShapeRepresentation.Joint.uyr, ref pUnits);
+			ReadLinearUnits(pShapeRepresentation.Joint.Parent, ref pUnits);
 		}
 		else if (pShapeRepresentation.Support != null)
 		{
@@ -572,23 +572,23 @@ internal sealed partial class StepModelLoader : LoaderBase
 
 	private void ReadLinearUnits(Element2 pShapeRepresentationItem, ref linearUnitsType pUnits)
 	{
-		if (!(pShapeRepresentationItem is bcx context))
+		if (!(pShapeRepresentationItem is CommandGroup context))
 		{
 			return;
 		}
-		List<Element2> forwardItems = context.trv;
+		List<Element2> forwardItems = context.Children;
 		if (forwardItems.Count <= 0)
 		{
 			return;
 		}
 		foreach (Element2 item in forwardItems)
 		{
-			if (!(item is caw unitContext))
+			if (!(item is ElementGroup unitContext))
 			{
 				continue;
 			}
 			List<ContainerNode> nodes = new List<ContainerNode>();
-			unitContext.aaea(ref nodes);
+			unitContext.GetElements(ref nodes);
 			if (nodes.Count <= 0)
 			{
 				continue;
@@ -657,7 +657,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 				{
 					continue;
 				}
-				IndexPairRecord record = section.xdo;
+				IndexPairRecord record = section.ModelNode;
 				if (record == null)
 				{
 					continue;
@@ -672,11 +672,11 @@ internal sealed partial class StepModelLoader : LoaderBase
 				{
 					// A match on wge means reversed. A match on wgg means not reversed. Whichever
 					// comes first in target order decides the result.
-					if (pTarget.wge() == num)
+					if (pTarget.GetGroupId() == num)
 					{
 						return true;
 					}
-					if (pTarget.wgg() == num)
+					if (pTarget.GetAttributeId() == num)
 					{
 						return result;
 					}
@@ -698,14 +698,14 @@ internal sealed partial class StepModelLoader : LoaderBase
 			{
 				// For an entity with a Body, only a matching xdn together with a non-null Group
 				// gives a result; a Body with no match never falls through to the Anchor check.
-				if (pShapeRepresentation.Body.xdn == null || pShapeRepresentation.Body.xdn.Id != pEntityLabel || pShapeRepresentation.Group == null)
+				if (pShapeRepresentation.Body.ShapeNode == null || pShapeRepresentation.Body.ShapeNode.Id != pEntityLabel || pShapeRepresentation.Group == null)
 				{
 					continue;
 				}
 				result = pShapeRepresentation.Group.Id;
 				break;
 			}
-			if (pShapeRepresentation.Anchor != null && pShapeRepresentation.Anchor.eow != null && pShapeRepresentation.Anchor.eow.whg != null && pShapeRepresentation.Anchor.eow.whg.xdn != null && pShapeRepresentation.Anchor.eow.whg.xdn.Id == pEntityLabel)
+			if (pShapeRepresentation.Anchor != null && pShapeRepresentation.Anchor.target != null && pShapeRepresentation.Anchor.target.whg != null && pShapeRepresentation.Anchor.target.whg.ShapeNode != null && pShapeRepresentation.Anchor.target.whg.ShapeNode.Id == pEntityLabel)
 			{
 				result = pShapeRepresentation.Group.Id;
 				break;
@@ -724,7 +724,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 				Body2 section = item.targetSection;
 				if (section != null)
 				{
-					IndexPairRecord record = section.xdo;
+					IndexPairRecord record = section.ModelNode;
 					if (record != null && record.secondItem != null && a == record.secondItem.Id)
 					{
 						result = true;
@@ -917,7 +917,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 		foreach (SingleEntity shape in shapeEntities)
 		{
 			Attribute2 material = shape.Material;
-			if (material == null || material.uud.Count <= 0)
+			if (material == null || material.Surfaces.Count <= 0)
 			{
 				continue;
 			}
@@ -928,7 +928,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 				{
 					continue;
 				}
-				foreach (ElementLink link in material.uud)
+				foreach (ElementLink link in material.Surfaces)
 				{
 					CoordinateSystemInfo info = new CoordinateSystemInfo();
 					PairedLink owner = link.ownerRef;
@@ -944,12 +944,12 @@ internal sealed partial class StepModelLoader : LoaderBase
 					{
 						info.SetDescription(RegisterCoordinateSystem(info));
 					}
-					double[] targetLocation = link.targetRef.tgd.pta();
-					double[] targetAxis = link.targetRef.tge.wbx;
-					double[] targetDirection = link.targetRef.tgf.wbx;
-					double[] sourceLocation = owner.firstReference.tgd.pta();
-					double[] sourceAxis = owner.firstReference.tge.wbx;
-					double[] sourceDirection = owner.firstReference.tgf.wbx;
+					double[] targetLocation = link.targetRef.Location.GetPoint();
+					double[] targetAxis = link.targetRef.Axis.components;
+					double[] targetDirection = link.targetRef.RefDirection.components;
+					double[] sourceLocation = owner.firstReference.Location.GetPoint();
+					double[] sourceAxis = owner.firstReference.Axis.components;
+					double[] sourceDirection = owner.firstReference.RefDirection.components;
 					info.SetCoefficients(targetLocation, targetAxis, targetDirection, sourceLocation, sourceAxis, sourceDirection);
 					proxy.Groups.Add(info);
 					instances.Add(info);
@@ -976,14 +976,14 @@ internal sealed partial class StepModelLoader : LoaderBase
 				foreach (ModelBuilder proxy in proxies)
 				{
 					int modelId = modelIdsByName[proxy.GetName()];
-					if (target.wgg() != modelId)
+					if (target.GetAttributeId() != modelId)
 					{
 						continue;
 					}
 					CoordinateSystemInfo info = new CoordinateSystemInfo();
 					int nodeId = -1;
-					info.Name = FindModelName(target.wge(), shapeEntities, ref nodeId);
-					info.Id = target.wge();
+					info.Name = FindModelName(target.GetGroupId(), shapeEntities, ref nodeId);
+					info.Id = target.GetGroupId();
 					info.Code = proxy.Level;
 					// The link name falls back to the instance's model name when blank.
 					info.SetDescription(GetLinkName(target.Id));
@@ -996,12 +996,12 @@ internal sealed partial class StepModelLoader : LoaderBase
 						// Registration can throw on a name clash; the catch below then logs it and
 						// skips this instance, so it is never added to the proxy groups.
 						info.SetDescription(RegisterCoordinateSystem(info));
-						double[] firstLocation = target.wgk().rdr.tgd.pta();
-						double[] firstAxis = target.wgk().rdr.tge.wbx;
-						double[] firstDirection = target.wgk().rdr.tgf.wbx;
-						double[] secondLocation = target.wgk().rds.tgd.pta();
-						double[] secondAxis = target.wgk().rds.tge.wbx;
-						double[] secondDirection = target.wgk().rds.tgf.wbx;
+						double[] firstLocation = target.GetPaired().FirstReference.Location.GetPoint();
+						double[] firstAxis = target.GetPaired().FirstReference.Axis.components;
+						double[] firstDirection = target.GetPaired().FirstReference.RefDirection.components;
+						double[] secondLocation = target.GetPaired().SecondReference.Location.GetPoint();
+						double[] secondAxis = target.GetPaired().SecondReference.Axis.components;
+						double[] secondDirection = target.GetPaired().SecondReference.RefDirection.components;
 						info.SetCoefficients(firstLocation, firstAxis, firstDirection, secondLocation, secondAxis, secondDirection);
 						proxy.Groups.Add(info);
 						instances.Add(info);
@@ -1029,20 +1029,20 @@ internal sealed partial class StepModelLoader : LoaderBase
 			foreach (ModelBuilder proxy2 in proxies)
 			{
 				int modelId2 = modelIdsByName[proxy2.GetName()];
-				if (target2.wge() != modelId2)
+				if (target2.GetGroupId() != modelId2)
 				{
 					continue;
 				}
 				CoordinateSystemInfo info2 = new CoordinateSystemInfo();
 				int nodeId2 = -1;
-				info2.Name = FindModelName(target2.wgg(), shapeEntities, ref nodeId2);
+				info2.Name = FindModelName(target2.GetAttributeId(), shapeEntities, ref nodeId2);
 				// In the reversed direction, a child with no resolvable model name is skipped, not
 				// added.
 				if (string.IsNullOrEmpty(info2.Name))
 				{
 					continue;
 				}
-				info2.Id = target2.wgg();
+				info2.Id = target2.GetAttributeId();
 				info2.Code = nodeId2;
 				info2.SetDescription(GetLinkName(target2.Id));
 				if (info2.GetDescription().Trim() == string.Empty)
@@ -1052,12 +1052,12 @@ internal sealed partial class StepModelLoader : LoaderBase
 				// This branch has no try block, so a registration failure here propagates out of
 				// ResolveRelations.
 				info2.SetDescription(RegisterCoordinateSystem(info2));
-				double[] firstLocation2 = target2.wgk().rdr.tgd.pta();
-				double[] firstAxis2 = target2.wgk().rdr.tge.wbx;
-				double[] firstDirection2 = target2.wgk().rdr.tgf.wbx;
-				double[] secondLocation2 = target2.wgk().rds.tgd.pta();
-				double[] secondAxis2 = target2.wgk().rds.tge.wbx;
-				double[] secondDirection2 = target2.wgk().rds.tgf.wbx;
+				double[] firstLocation2 = target2.GetPaired().FirstReference.Location.GetPoint();
+				double[] firstAxis2 = target2.GetPaired().FirstReference.Axis.components;
+				double[] firstDirection2 = target2.GetPaired().FirstReference.RefDirection.components;
+				double[] secondLocation2 = target2.GetPaired().SecondReference.Location.GetPoint();
+				double[] secondAxis2 = target2.GetPaired().SecondReference.Axis.components;
+				double[] secondDirection2 = target2.GetPaired().SecondReference.RefDirection.components;
 				// The two placements are passed in swapped order compared with the non-reversed
 				// branch, which matches parent and child being swapped by wge/wgg.
 				info2.SetCoefficients(secondLocation2, secondAxis2, secondDirection2, firstLocation2, firstAxis2, firstDirection2);
@@ -1117,8 +1117,8 @@ internal sealed partial class StepModelLoader : LoaderBase
 			{
 				continue;
 			}
-			PairReference pair = body.xdn;
-			EntityReferenceStep step = body.xdp;
+			PairReference pair = body.ShapeNode;
+			EntityReferenceStep step = body.ThemeNode;
 			// An xdn path takes priority; if its resolver or node is missing, the entity is
 			// skipped without trying xdp.
 			if (pair != null)
@@ -1225,37 +1225,37 @@ internal sealed partial class StepModelLoader : LoaderBase
 		ReferenceGroup2 referenceGroup2 = rootEntity as ReferenceGroup2;
 		if (attribute != null || listReference != null || referenceGroup != null || linked != null || referenceGroup2 != null)
 		{
-			bcx context = null;
+			CommandGroup context = null;
 			if (attribute != null)
 			{
 				GetHeader().SetMetadataValue8(attribute.Tag);
-				context = attribute.utt as bcx;
+				context = attribute.RootObject as CommandGroup;
 			}
 			else if (listReference != null)
 			{
 				GetHeader().SetMetadataValue8(listReference.Tag);
-				context = listReference.Parent as bcx;
+				context = listReference.Parent as CommandGroup;
 			}
 			else if (referenceGroup != null)
 			{
 				GetHeader().SetMetadataValue8(referenceGroup.Tag);
-				context = referenceGroup.Root as bcx;
+				context = referenceGroup.Root as CommandGroup;
 			}
 			else if (linked != null)
 			{
 				GetHeader().SetMetadataValue8(linked.Tag);
-				context = linked.Owner as bcx;
+				context = linked.Owner as CommandGroup;
 			}
 			else if (referenceGroup2 != null)
 			{
 				GetHeader().SetMetadataValue8(referenceGroup2.Tag);
-				context = referenceGroup2.ReferenceTarget as bcx;
+				context = referenceGroup2.ReferenceTarget as CommandGroup;
 			}
 			if (context == null)
 			{
 				return;
 			}
-			List<Element2> items = context.trv;
+			List<Element2> items = context.Children;
 			if (items != null)
 			{
 				// With more than two items in the root context, the third is read as the unit
@@ -1279,10 +1279,10 @@ internal sealed partial class StepModelLoader : LoaderBase
 	{
 		if (item != null)
 		{
-			if (item is caw unitContext)
+			if (item is ElementGroup unitContext)
 			{
 				unitContexts = new List<ContainerNode>();
-				unitContext.aaea(ref unitContexts);
+				unitContext.GetElements(ref unitContexts);
 			}
 			ApplyUnits();
 		}
@@ -1332,7 +1332,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 		{
 			// Every entity resolves its references first; shape selectors then resolve a second
 			// time, so that they see entities already resolved in the first pass.
-			item.Value.__nb464eeaca81469f30bbeacf5(entities, parseFlag);
+			item.Value.Reset(entities, parseFlag);
 			if (item.Value is ShapeSelector)
 			{
 				selectorIds.Add(item.Key);
@@ -1340,7 +1340,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 		}
 		foreach (int id in selectorIds)
 		{
-			((ShapeSelector)entities[id]).__nb464eeaca81469f30bbeacf5(entities, parseFlag);
+			((ShapeSelector)entities[id]).Reset(entities, parseFlag);
 		}
 	}
 
@@ -1361,7 +1361,7 @@ internal sealed partial class StepModelLoader : LoaderBase
 				continue;
 			}
 			// Products come from hqx, while CollectPlacements checks hqw on the same first group.
-			if (curveGroup.Groups[0].hqx.Count > 0)
+			if (curveGroup.Groups[0].links.Count > 0)
 			{
 				ModelBuilder builder = new ModelBuilder();
 				ModelBuilder.AddFaceItems(builder, curveGroup, Log);
@@ -1387,9 +1387,9 @@ internal sealed partial class StepModelLoader : LoaderBase
 			if (target != null && target.Id == id)
 			{
 				Body2 section = item.targetSection;
-				if (section != null && section.xdo != null)
+				if (section != null && section.ModelNode != null)
 				{
-					result = section.xdo.GetName();
+					result = section.ModelNode.GetName();
 					break;
 				}
 			}

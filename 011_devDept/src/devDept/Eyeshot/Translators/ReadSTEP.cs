@@ -102,7 +102,7 @@ namespace devDept.Eyeshot.Translators
 				List<Entity> entList = new List<Entity>();
 
 				stepLoader = new StepModelLoader();
-				stepLoader.StatusUpdateRequired += new WorkUnit.ProgressChangedEventHandler(stepParser_StatusUpdateRequired);
+				stepLoader.AddProgressListener(new WorkUnit.ProgressChangedEventHandler(stepParser_StatusUpdateRequired));
 
 				taskElapsedTime.Start();
 				StringCollection sl = ReadFileInStringCollection();
@@ -329,7 +329,7 @@ namespace devDept.Eyeshot.Translators
 					{
 						// With a root block, top-level entities go inside it and the entity list
 						// stays empty, so nothing is inserted twice.
-						if (Blocks.hasRootBlock)
+						if (Blocks.HasRootBlock())
 						{
 							Blocks.RootBlock.Entities.AddRange(entList);
 							Entities = new Entity[] { };
@@ -450,7 +450,7 @@ namespace devDept.Eyeshot.Translators
 			// can stop early.
 			if (!UpdateProgressAndCheckCancelled(e.Progress, 100, ReadingText, postWorker, postDoWorkEventArgs, false))
 			{
-				stepLoader.CancelRequested = true;
+				stepLoader.AbortRequested = true;
 			}
 		}
 
@@ -492,7 +492,7 @@ namespace devDept.Eyeshot.Translators
 			{
 				double[] coordinates = point.GetPoint();
 
-				ent = new Point(coordinates[0], coordinates[1], coordinates[2], 4f);
+				ent = new Point(new Point3D(coordinates[0], coordinates[1], coordinates[2]), 4f);
 
 				if (point.Coordinates != null)
 				{
@@ -568,7 +568,7 @@ namespace devDept.Eyeshot.Translators
 				if (color != null)
 				{
 					ent.ColorMethod = colorMethodType.byEntity;
-					ent.Color = Utility.DoubleArrayToColor(color);
+					ent.Color = ConvertColor(color);
 				}
 
 				// Layer names are set only outside blocks and only for items with a context.
@@ -763,9 +763,9 @@ namespace devDept.Eyeshot.Translators
 
 			// Faces come from the body's root node, then its vertices list, and only if both are
 			// empty from the shape.
-			if (body.RootNode.GetFaces().Count > 0 || body.GetVertices().Count > 0)
+			if (body.RootNode.GetMarkers().Count > 0 || body.GetVertices().Count > 0)
 			{
-				faceItems = body.RootNode.GetFaces().Count > 0 ? body.RootNode.GetFaces() : body.GetVertices();
+				faceItems = body.RootNode.GetMarkers().Count > 0 ? body.RootNode.GetMarkers() : body.GetVertices();
 			}
 			else
 			{
@@ -781,7 +781,7 @@ namespace devDept.Eyeshot.Translators
 			{
 				FaceData node = body.Nodes[i];
 				Color shellColor = Color.Empty;
-				innerFaces[i] = CreateFaces(node.GetFaces(), ref shellColor);
+				innerFaces[i] = CreateFaces(node.GetMarkers(), ref shellColor);
 			}
 
 			Brep.Edge[] edges = new Brep.Edge[body.GetVertexMap().Count];
@@ -854,7 +854,7 @@ namespace devDept.Eyeshot.Translators
 
 			for (int i = 0; i < innerFaces.Length; i++)
 			{
-				AssignFaceSurfaces(i + 1, body.Nodes[i].GetFaces(), innerFaces[i], unit, edges, simplify, log);
+				AssignFaceSurfaces(i + 1, body.Nodes[i].GetMarkers(), innerFaces[i], unit, edges, simplify, log);
 			}
 
 			// Edges referenced by no loop, including those in degenerate loops removed earlier,
@@ -1046,7 +1046,7 @@ namespace devDept.Eyeshot.Translators
 
 					if (item.Coordinates[0] != -1)
 					{
-						face.Color = Utility.DoubleArrayToColor(item.Coordinates);
+						face.Color = ConvertColor(item.Coordinates);
 						coloredCount++;
 					}
 
@@ -1366,7 +1366,7 @@ namespace devDept.Eyeshot.Translators
 
 				List<IndexTriangle> triangles = new List<IndexTriangle>();
 
-				foreach (MeshEntity sub in tri.GetSubsets())
+				foreach (MeshEntity sub in tri.GetControlPoints())
 				{
 					int[] map = new int[sub.GetVertices().Length];
 
@@ -1401,7 +1401,7 @@ namespace devDept.Eyeshot.Translators
 			}
 			else if (curve is StepTessellation tessellation)
 			{
-				foreach (MeshEntity sub in tessellation.GetSubsets())
+				foreach (MeshEntity sub in tessellation.GetControlPoints())
 				{
 					// Subsets of this tessellation kind become separate meshes without
 					// deduplication.
@@ -1747,7 +1747,7 @@ namespace devDept.Eyeshot.Translators
 			item.TryGetSpring(ref center, ref radius, ref axis, ref refDir);
 			FixAxes(axis, refDir);
 
-			return new SphericalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), radius, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new SphericalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), radius, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static SphericalSurf ParseSphericalSurf(ModelWrapper item, IList<ICurve> boundaries, bool simplify, StringBuilder log)
@@ -1788,7 +1788,7 @@ namespace devDept.Eyeshot.Translators
 
 			item.TryGetBeam(ref center, ref majorRadius, ref minorRadius, ref axis, ref refDir);
 
-			return new ToroidalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), majorRadius, minorRadius, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new ToroidalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), majorRadius, minorRadius, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static AnalyticSurf ParseToroidalSurf(ModelWrapper item, IList<ICurve> boundaries, bool simplify, StringBuilder log)
@@ -1867,10 +1867,10 @@ namespace devDept.Eyeshot.Translators
 			// case is built as a sphere of the minor radius instead.
 			if (majorRadius != minorRadius)
 			{
-				return CreateDegenerateTorus(center, refDir, axis, majorRadius, minorRadius, selectOuter).GetSurface(boundaries, !item.GetOutputFlag());
+				return CreateDegenerateTorus(center, refDir, axis, majorRadius, minorRadius, selectOuter).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 			}
 
-			return new SphericalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), minorRadius, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new SphericalSurf(new Point3D(center), new Vector3D(axis), new Vector3D(refDir), minorRadius, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static AnalyticSurf CreateDegenerateTorus(double[] center, double[] refDir, double[] axis, double majorRadius, double minorRadius, bool selectOuter)
@@ -1931,7 +1931,7 @@ namespace devDept.Eyeshot.Translators
 
 			item.TryGetCable(ref location, ref radius, ref xDir, ref zDir);
 
-			return new CylindricalSurf(new Point3D(location), new Vector3D(zDir), new Vector3D(xDir), radius, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new CylindricalSurf(new Point3D(location), new Vector3D(zDir), new Vector3D(xDir), radius, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static CylindricalSurf ParseCylindricalSurf(ModelWrapper item, IList<ICurve> boundaries, bool simplify, StringBuilder log)
@@ -1966,7 +1966,7 @@ namespace devDept.Eyeshot.Translators
 				radius = AdjustConeRadius(boundaries, new Vector3D(axis), angle, ref origin);
 			}
 
-			return new ConicalSurf(origin, new Vector3D(axis), new Vector3D(refDir), radius, angle, item.GetKemIndex()).GetSurface(boundaries, !item.GetOutputFlag());
+			return new ConicalSurf(origin, new Vector3D(axis), new Vector3D(refDir), radius, angle, item.GetKemIndex()).GetSurface(boundaries.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static ConicalSurf ParseConicalSurf(ModelWrapper item, IList<ICurve> boundaries, angularUnitsType unit, bool simplify, StringBuilder log)
@@ -2053,7 +2053,7 @@ namespace devDept.Eyeshot.Translators
 				curves.AddRange(boundaries);
 			}
 
-			return new PlanarSurf(new Point3D(location), new Vector3D(zDir), new Vector3D(xDir), item.GetKemIndex()).GetSurface(curves, !item.GetOutputFlag());
+			return new PlanarSurf(new Point3D(location), new Vector3D(zDir), new Vector3D(xDir), item.GetKemIndex()).GetSurface(curves.ToArray(), !item.GetOutputFlag());
 		}
 
 		private static PlanarSurf ParsePlanarSurf(ModelWrapper item, IList<ICurve> boundaries, bool simplify, StringBuilder log)
@@ -2140,7 +2140,7 @@ namespace devDept.Eyeshot.Translators
 				Utility.AlignRevolutionProfile(origin, axis, ref profile, out Vector3D xAxis, out Segment3D _);
 				FixRevolutionProfile(new Plane(origin, xAxis, axis), ref profile);
 
-				Surface surface = profile.RevolveAsSurface(0, 2 * Math.PI, axis, origin)[0];
+				Surface surface = profile.GetNurbsForm().RevolveAsSurface(0, 2 * Math.PI, axis, origin)[0];
 				surface.TranslationID = new TranslationIdentifier(item.GetKemIndex(), item.Tag);
 
 				if (!item.GetOutputFlag())
@@ -2188,7 +2188,7 @@ namespace devDept.Eyeshot.Translators
 				// A straight profile parallel to the axis would revolve into a cylinder of
 				// arbitrary length. It is clipped to the extent of the boundaries along the axis,
 				// plus a 10% margin at each end.
-				if (Utility.IsLine(profile) && Vector3D.AreParallel(profile.StartTangent, plane.AxisZ))
+				if (UtilityEx.IsLine(profile) && Vector3D.AreParallel(profile.StartTangent, plane.AxisZ))
 				{
 					PlanarSurf.GetProjectionRange(plane, boundaries, out Interval range);
 
@@ -2564,12 +2564,12 @@ namespace devDept.Eyeshot.Translators
 				Point3D start = composite.CurveList[0].StartPoint;
 
 				// The projection tolerance is a tenth of the offset distance.
-				offset.Project(start, Math.Abs(distance) / 10, false, out Point2D uv);
+				offset.Project(start, Math.Abs(distance) / 10, false, out double u, out double v);
 
 				// After offsetting, the first boundary point is projected onto the result. If it
 				// lies more than 1.5 times |distance| away, the offset went to the wrong side and
 				// is redone with the opposite sign.
-				if (offset.PointAt(uv).DistanceTo(start) > 3 * Math.Abs(distance) / 2)
+				if (offset.PointAt(u, v).DistanceTo(start) > 3 * Math.Abs(distance) / 2)
 				{
 					baseSurface.Offset(-distance, tolerance, out offset);
 				}
@@ -2594,7 +2594,7 @@ namespace devDept.Eyeshot.Translators
 
 			bool sense = true;
 
-			Surface baseSurface = ParseAnalyticSurface(unit, basis, boundaries, simplify, log, ref sense).GetUntrimmed(boundaries, distance > 0, out Surface _);
+			Surface baseSurface = ParseAnalyticSurface(unit, basis, boundaries, simplify, log, ref sense).GetUntrimmed(boundaries.ToArray(), distance > 0, out Surface _);
 			double tolerance = baseSurface.ControlBoundingBox().Diagonal * Utility.OffsetTolerance;
 
 			// This variant fixes the side through the untrimmed surface's orientation (distance >
@@ -2696,8 +2696,8 @@ namespace devDept.Eyeshot.Translators
 						if (basis.Target is GeometryRecord record)
 						{
 							double[] location = record.Segment.Location.GetPoint();
-							Vector3D xAxis = new Vector3D(record.Segment.RefDirection.Ratios);
-							Vector3D yAxis = Vector3D.Cross(new Vector3D(record.Segment.Axis.Ratios), xAxis);
+							Vector3D xAxis = new Vector3D(record.Segment.RefDirection.components);
+							Vector3D yAxis = Vector3D.Cross(new Vector3D(record.Segment.Axis.components), xAxis);
 							double focal = record.Weight;
 
 							Plane plane = new Plane(new Point3D(location[0], location[1], location[2]), new Vector3D(yAxis.X, yAxis.Y, yAxis.Z), new Vector3D(xAxis.X, xAxis.Y, xAxis.Z));
@@ -2760,7 +2760,7 @@ namespace devDept.Eyeshot.Translators
 
 							if (curve is Ellipse ellipse)
 							{
-								curve = new EllipticalArc(ellipse.Plane, ellipse.Plane.Origin, ellipse.RadiusX, ellipse.RadiusY, startParam, endParam, true);
+								curve = new EllipticalArc(ellipse.Plane, ellipse.Plane.Origin, ellipse.RadiusX, ellipse.RadiusY, startParam, endParam);
 								((Entity)curve).TranslationID = ellipse.TranslationID;
 							}
 							else if (curve.SubCurve(startParam, endParam, out trimmed))
@@ -3042,7 +3042,7 @@ namespace devDept.Eyeshot.Translators
 		{
 			// The failure is logged with the curve's source index, and the untrimmed curve is
 			// kept.
-			log.AppendLine(StringResources.GetString(923259034) + ((Entity)curve).TranslationID.Index.ToString());
+			log.AppendLine(StringResources.GetString(923259034) + ((Entity)curve).TranslationID.Id.ToString());
 		}
 
 		private static ICurve TrimHyperbola(GeometryEntry entry, Point3D start, Point3D end, ICurve curve)
@@ -3088,12 +3088,12 @@ namespace devDept.Eyeshot.Translators
 
 			double[] location = hyperbola.body.Location.GetPoint();
 
-			Vector3D xDir = new Vector3D(hyperbola.body.RefDirection.Ratios);
+			Vector3D xDir = new Vector3D(hyperbola.body.RefDirection.components);
 			// The reference direction is negated because the point formula subtracts a cosh t *
 			// xDir. Together these place the branch on the positive reference side.
 			xDir.Negate();
 
-			Vector3D yDir = Vector3D.Cross(new Vector3D(hyperbola.body.Axis.Ratios), xDir);
+			Vector3D yDir = Vector3D.Cross(new Vector3D(hyperbola.body.Axis.components), xDir);
 
 			double semiAxis = hyperbola.scale;
 			double semiImagAxis = hyperbola.offset;
