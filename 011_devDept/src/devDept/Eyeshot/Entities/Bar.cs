@@ -74,5 +74,16 @@ namespace devDept.Eyeshot.Entities
         {
             return new Bar(this);
         }
+
+        /// <summary>
+        /// The side of the bar as a surface: the circle of <see cref="Radius"/> around
+        /// <see cref="StartPoint"/>, square to the axis, swept to <see cref="EndPoint"/>.
+        /// </summary>
+        public Surface ConvertToSurface()
+        {
+            Vector3D axis = new Vector3D(StartPoint, EndPoint);
+            Circle section = new Circle(new Plane(StartPoint, axis), StartPoint, Radius);
+            return section.ExtrudeAsSurface(axis)[0];
+        }
     }
 }

@@ -77,5 +77,28 @@ namespace devDept.Eyeshot.Entities
         {
             return new Joint(this);
         }
+
+        /// <summary>
+        /// The joint as the sphere its vertices lie on: centred at their mean, with their mean
+        /// distance from it as radius (a half circle revolved about the vertical through the centre).
+        /// </summary>
+        public Surface ConvertToSurface()
+        {
+            double x = 0, y = 0, z = 0;
+            foreach (Point3D p in _vertices)
+            {
+                x += p.X;
+                y += p.Y;
+                z += p.Z;
+            }
+            Point3D center = new Point3D(x / _vertices.Length, y / _vertices.Length, z / _vertices.Length);
+            double radius = 0;
+            foreach (Point3D p in _vertices)
+                radius += p.DistanceTo(center);
+            radius /= _vertices.Length;
+
+            Arc meridian = new Arc(new Plane(center, Vector3D.AxisX, Vector3D.AxisZ), center, radius, -Math.PI / 2, Math.PI / 2);
+            return meridian.GetNurbsForm().RevolveAsSurface(0, 2 * Math.PI, Vector3D.AxisZ, center)[0];
+        }
     }
 }

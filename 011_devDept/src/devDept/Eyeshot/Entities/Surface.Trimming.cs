@@ -290,5 +290,33 @@ namespace devDept.Eyeshot.Entities
 			}
 			target.Trimming = new Region(contours, Plane.XY);
 		}
+
+		/// <summary>
+		/// The surface split into one surface for each region of its trimming: a surface whose
+		/// trimming holds several outer loops (with their holes) gives a trimmed copy for each; one
+		/// region gives the surface itself.
+		/// </summary>
+		public static Surface[] GetIndividualSurfaces(Surface surface)
+		{
+			List<ICurve> contours = surface.Trimming.ContourList;
+			if (contours.Count < 2)
+				return new[] { surface };
+
+			Interval du = surface.DomainU, dv = surface.DomainV;
+			double gap = Math.Sqrt(du.Length * du.Length + dv.Length * dv.Length) * 1e-6;
+			Region[] regions = UtilityEx.DetectRegionsFromContours(contours, gap, Plane.XY, true);
+			if (regions.Length < 2)
+				return new[] { surface };
+
+			Surface[] result = new Surface[regions.Length];
+			for (int i = 0; i < regions.Length; i++)
+			{
+				Surface copy = (Surface)surface.Clone();
+				copy.Trimming = regions[i];
+				RefreshTrimming(copy, copy.TrimmingBounds);
+				result[i] = copy;
+			}
+			return result;
+		}
 	}
 }

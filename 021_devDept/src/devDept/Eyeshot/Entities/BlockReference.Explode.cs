@@ -98,5 +98,36 @@ namespace devDept.Eyeshot.Entities
             childAttributes = resultAttributes.ToArray();
             return result.ToArray();
         }
+
+        /// <summary>
+        /// The entities of the block, placed by the reference: copies when <paramref name="cloneEntities"/>
+        /// (moved by the reference's transformation and base point), the block's own entities
+        /// otherwise. With <paramref name="includeAttributeReferences"/> the reference's attribute
+        /// references come too; with <paramref name="recursive"/> nested references are exploded in
+        /// their turn. Entities on <paramref name="layers"/> are not looked at: colors stay as set.
+        /// </summary>
+        public Entity[] Explode(BlockKeyedCollection blocks, bool cloneEntities = true, bool includeAttributeReferences = false, LayerKeyedCollection layers = null, bool recursive = false)
+        {
+            Transformation placement = GetFullTransformation(blocks, null);
+            List<Entity> sources = new List<Entity>(GetEntities(blocks, null));
+            if (includeAttributeReferences)
+                sources.AddRange(Attributes.Values);
+
+            List<Entity> result = new List<Entity>();
+            foreach (Entity source in sources)
+            {
+                Entity entity = cloneEntities ? (Entity)source.Clone() : source;
+                if (cloneEntities && !(source is AttributeReference))
+                    entity.TransformBy(placement);
+
+                if (recursive && entity is BlockReference nested)
+                {
+                    result.AddRange(nested.Explode(blocks, cloneEntities, includeAttributeReferences, layers, true));
+                    continue;
+                }
+                result.Add(entity);
+            }
+            return result.ToArray();
+        }
     }
 }
