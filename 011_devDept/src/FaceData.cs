@@ -48,4 +48,10 @@ internal sealed class FaceData
     {
         this.markers = value;
     }
+
+    /// <summary>Adds the faces to the markers.</summary>
+    public void AddItems(List<ModelWrapper> items)
+    {
+        this.markers.AddRange(items);
+    }
 }

@@ -41,6 +41,18 @@ namespace devDept.Eyeshot.Entities
 	[Serializable]
 	public class RevolvedSurface : Surface
 	{
+		/// <summary>
+		/// The writer's surface of revolution: the generatrix turned about the axis through
+		/// origin, facing the given sense.
+		/// </summary>
+		internal static ModelWrapper SetAsContinuousSurface(ICurve generatrix, Point3D origin, Vector3D axis, bool sense)
+		{
+			ModelWrapper surface = new ModelWrapper();
+			surface.SetLoadCase(TrimCurve.CreateFrom(generatrix), new[] { origin.X, origin.Y, origin.Z }, new[] { axis.X, axis.Y, axis.Z });
+			surface.AssignOutputFlag(sense);
+			return surface;
+		}
+
 		/// <summary>The revolved curve.</summary>
 		public ICurve Generatrix;
 

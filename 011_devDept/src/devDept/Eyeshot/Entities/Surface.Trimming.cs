@@ -318,5 +318,32 @@ namespace devDept.Eyeshot.Entities
 			}
 			return result;
 		}
+
+		/// <summary>
+		/// Adds the trim curves to the writer's surface as one more group of its boundary, every
+		/// curve kept in its own sense; nothing when there are none.
+		/// </summary>
+		internal static void AddTrimCurves(ICurve[] trimCurves, ModelWrapper surface)
+		{
+			if (trimCurves == null || trimCurves.Length == 0)
+				return;
+
+			if (surface.Results == null)
+			{
+				surface.Results = new List<List<GeometryEntry>>();
+				surface.FlagGroups = new List<List<bool>>();
+				surface.ElementFlags = new List<bool>();
+			}
+			List<GeometryEntry> group = new List<GeometryEntry>();
+			List<bool> senses = new List<bool>();
+			foreach (ICurve curve in trimCurves)
+			{
+				group.Add(TrimCurve.CreateFrom(curve));
+				senses.Add(true);
+			}
+			surface.Results.Add(group);
+			surface.FlagGroups.Add(senses);
+			surface.ElementFlags.Add(true);
+		}
 	}
 }

@@ -58,5 +58,37 @@ namespace devDept.Eyeshot.Entities
 		{
 			return new TrimCurve(this);
 		}
+
+		/// <summary>
+		/// The writer's entry for a curve, as a B-spline record of its NURBS form: rational curves
+		/// with their weights, others with the plain control points (each written with W as a
+		/// fourth value).
+		/// </summary>
+		internal static GeometryEntry CreateFrom(ICurve curve)
+		{
+			Curve nurbs = curve.GetNurbsForm();
+			Element2 element;
+			if (nurbs.IsRational)
+			{
+				System.Collections.Generic.List<HomogeneousPoint> weightedPoints = new System.Collections.Generic.List<HomogeneousPoint>();
+				foreach (Point4D controlPoint in nurbs.ControlPoints)
+					weightedPoints.Add(new HomogeneousPoint(controlPoint.X / controlPoint.W, controlPoint.Y / controlPoint.W, controlPoint.Z / controlPoint.W, controlPoint.W));
+				element = new CurveRecord(nurbs.Degree, new System.Collections.Generic.List<double>(nurbs.KnotVector), weightedPoints);
+			}
+			else
+			{
+				System.Collections.Generic.List<CartesianPointData> points = new System.Collections.Generic.List<CartesianPointData>();
+				foreach (Point4D controlPoint in nurbs.ControlPoints)
+					points.Add(new CartesianPointData(new double[] { controlPoint.X / controlPoint.W, controlPoint.Y / controlPoint.W, controlPoint.Z / controlPoint.W, controlPoint.W }));
+				element = new SpectralSeries(nurbs.Degree, new System.Collections.Generic.List<double>(nurbs.KnotVector), points);
+			}
+			return new GeometryEntry(element);
+		}
+
+		/// <summary>The writer's entry for the base curve of a surface (see <see cref="CreateFrom"/>).</summary>
+		internal static GeometryEntry GetCurveParams(ICurve curve)
+		{
+			return CreateFrom(curve);
+		}
 	}
 }
