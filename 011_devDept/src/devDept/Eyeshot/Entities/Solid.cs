@@ -166,5 +166,14 @@ namespace devDept.Eyeshot.Entities
                 return new Portion(this);
             }
         }
+
+        /// <summary>
+        /// The triangle planes of the solid for export: those of the one mesh of its portions,
+        /// which carries the solid's attributes.
+        /// </summary>
+        internal override Element2[] BuildTrianglePlanes(System.Drawing.Color defaultColor, Dictionary<string, List<Element2>> dict, linearUnitsType linearUnits)
+        {
+            return ConvertToMesh(false).BuildTrianglePlanes(defaultColor, dict, linearUnits);
+        }
     }
 }
