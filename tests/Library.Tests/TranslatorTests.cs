@@ -309,6 +309,14 @@ namespace Library.Tests
 		static string[] WritePrcStop(string folder) => new[] { Assert.ThrowsAny<Exception>(() => new WritePRC(new WritePrcParams(null), Path.Combine(folder, "out.prc"))).Message };
 
 		[Fact]
+		public void WriteStepStopsAtItsHiddenStep()
+		{
+			string path = Path.Combine(folder, "out.stp");
+			AssertStopsAtHiddenStep(() => new WriteSTEP(LineOnLayer("0"), path).DoWork());
+			Assert.False(File.Exists(path));
+		}
+
+		[Fact]
 		public void LibraryExeStopsAtItsFirstLineAHiddenString()
 		{
 			// ConsoleRunner.Main, the exe's start, prints its menu from StringLookup first.
