@@ -294,13 +294,14 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>
 		/// The surface split into one surface for each region of its trimming: a surface whose
 		/// trimming holds several outer loops (with their holes) gives a trimmed copy for each; one
-		/// region gives the surface itself.
+		/// region, or a surface never trimmed, gives the surface itself.
 		/// </summary>
 		public static Surface[] GetIndividualSurfaces(Surface surface)
 		{
-			List<ICurve> contours = surface.Trimming.ContourList;
-			if (contours.Count < 2)
+			// The field, not Trimming: reading Trimming would untrim a surface never trimmed.
+			if (surface.trimming == null || surface.trimming.ContourList.Count < 2)
 				return new[] { surface };
+			List<ICurve> contours = surface.trimming.ContourList;
 
 			Interval du = surface.DomainU, dv = surface.DomainV;
 			double gap = Math.Sqrt(du.Length * du.Length + dv.Length * dv.Length) * 1e-6;
