@@ -131,7 +131,7 @@ internal sealed class EntityIntersector
 		}, new List<Surface>
 		{
 			a
-		}, Math.Min(a.ComputeBoxSize().Diagonal, b.ComputeBoxSize().Diagonal) / 1000.0, useAdvancedIntersection);
+		}, Math.Min(a.GetControlBoxSize().Diagonal, b.GetControlBoxSize().Diagonal) / 1000.0, useAdvancedIntersection);
 	}
 
 	private static bool IntersectMeshes(Mesh a, Mesh b, bool calculateEntities, out List<Entity> entities, out string furtherInfos)
@@ -197,9 +197,9 @@ internal sealed class EntityIntersector
 		if (b is Region)
 		{
 			Region region = (Region)b;
-			for (int j = 0; j < region.Loops.Count; j++)
+			for (int j = 0; j < region.ContourList.Count; j++)
 			{
-				Point3D[] array2 = region.Loops[j].IntersectWith(a, 0.0, true);
+				Point3D[] array2 = region.ContourList[j].IntersectWith(a, 0.0, true);
 				if (array2.Length != 0)
 				{
 					entities = new List<Entity>(array2.Length);
@@ -347,7 +347,7 @@ internal sealed class EntityIntersector
 		{
 			Surface s = a as Surface;
 			// Tolerance is based only on b: one thousandth of its box diagonal.
-			var status = s.IntersectWith((Surface)b, ((Surface)b).ComputeBoxSize().Diagonal / 1000, out ICurve[] splitCurves);              // try to fit the SSI
+			var status = s.IntersectWith((Surface)b, ((Surface)b).GetControlBoxSize().Diagonal / 1000, out ICurve[] splitCurves);              // try to fit the SSI
 			if (splitCurves != null)
 			{
 				entities = splitCurves.Select(c => (Entity)c).ToList();
