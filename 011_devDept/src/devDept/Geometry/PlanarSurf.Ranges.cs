@@ -15,16 +15,7 @@ namespace devDept.Geometry
 		/// </summary>
 		internal static void GetProjectionRange(Plane plane, IList<ICurve> boundaries, out Interval range)
 		{
-			Vector3D normal = plane.AxisZ;
-			double low = double.MaxValue;
-			double high = double.MinValue;
-
-			foreach (Point3D p in SamplePoints(boundaries))
-			{
-				double t = Vector3D.Dot(new Vector3D(plane.Origin, p), normal);
-				low = Math.Min(low, t);
-				high = Math.Max(high, t);
-			}
+			GetSpan(boundaries, plane.Origin, plane.AxisZ, 1, out double low, out double high);
 
 			range = low <= high ? new Interval(low, high) : new Interval(0, 0);
 		}
@@ -48,30 +39,34 @@ namespace devDept.Geometry
 			projectionDirection = direction * (1 / Math.Sqrt(lengthSquared));
 			Point3D reference = profile.StartPoint;
 
-			double boundaryLow = double.MaxValue, boundaryHigh = double.MinValue;
-			foreach (Point3D p in SamplePoints(boundaries))
-			{
-				double s = Vector3D.Dot(new Vector3D(reference, p), direction) / lengthSquared;
-				boundaryLow = Math.Min(boundaryLow, s);
-				boundaryHigh = Math.Max(boundaryHigh, s);
-			}
+			GetSpan(boundaries, reference, direction, lengthSquared, out double boundaryLow, out double boundaryHigh);
 
 			if (boundaryLow > boundaryHigh)
 				return false;
 
 			// A boundary point c(u) + s * direction measures s plus the profile's own spread along
 			// the direction, so the span is widened by that spread.
-			double profileLow = double.MaxValue, profileHigh = double.MinValue;
-			foreach (Point3D p in SamplePoints(new ICurve[] { profile }))
-			{
-				double s = Vector3D.Dot(new Vector3D(reference, p), direction) / lengthSquared;
-				profileLow = Math.Min(profileLow, s);
-				profileHigh = Math.Max(profileHigh, s);
-			}
+			GetSpan(new ICurve[] { profile }, reference, direction, lengthSquared, out double profileLow, out double profileHigh);
 
 			range = new Interval(boundaryLow - profileHigh, boundaryHigh - profileLow);
 
 			return range.Length > 0;
+		}
+
+		/// <summary>
+		/// Lowest and highest measure of the curves' sample points along the axis from the origin,
+		/// divided by divisor; low above high when there are no points.
+		/// </summary>
+		private static void GetSpan(IList<ICurve> curves, Point3D origin, Vector3D axis, double divisor, out double low, out double high)
+		{
+			low = double.MaxValue;
+			high = double.MinValue;
+			foreach (Point3D p in SamplePoints(curves))
+			{
+				double t = Vector3D.Dot(new Vector3D(origin, p), axis) / divisor;
+				low = Math.Min(low, t);
+				high = Math.Max(high, t);
+			}
 		}
 
 		private static IEnumerable<Point3D> SamplePoints(IList<ICurve> curves)
