@@ -9,10 +9,8 @@ namespace devDept.Eyeshot.Fem
 	[Serializable]
 	public abstract class Joint2D : Element
 	{
-		protected Joint2D(int connection0, int connection1, Material mat) : base(2, 2, 3, 0, mat)
+		protected Joint2D(int connection0, int connection1, Material mat) : this(connection0, connection1, 2, 3, mat)
 		{
-			Connection = new[] { connection0, connection1 };
-			elEdges = new[] { new Edge(new byte[] { 0, 1 }) };
 		}
 
 		/// <summary>
