@@ -44,6 +44,7 @@ namespace devDept.Eyeshot.Milling
 			boxMin = Point3D.MaxValue;
 			boxMax = Point3D.MinValue;
 
+			bool transform = pathTransformation != null && !pathTransformation.IsIdentity();
 			foreach (Mesh mesh in geo)
 			{
 				tessObjectList.Add(mesh);
@@ -52,10 +53,8 @@ namespace devDept.Eyeshot.Milling
 					Point3D[] corners = { mesh.Vertices[t.V1], mesh.Vertices[t.V2], mesh.Vertices[t.V3] };
 					for (int i = 0; i < 3; i++)
 					{
-						Point3D p = pathTransformation == null || pathTransformation.IsIdentity() ? (Point3D)corners[i].Clone() : pathTransformation * corners[i];
-						corners[i] = p;
-						boxMin = new Point3D(System.Math.Min(boxMin.X, p.X), System.Math.Min(boxMin.Y, p.Y), System.Math.Min(boxMin.Z, p.Z));
-						boxMax = new Point3D(System.Math.Max(boxMax.X, p.X), System.Math.Max(boxMax.Y, p.Y), System.Math.Max(boxMax.Z, p.Z));
+						corners[i] = transform ? pathTransformation * corners[i] : (Point3D)corners[i].Clone();
+						Utility.UpdateMinMaxQuick(corners[i], boxMin, boxMax);
 					}
 					inputTriangles.Add(corners);
 				}
