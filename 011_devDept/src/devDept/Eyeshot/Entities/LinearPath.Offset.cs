@@ -63,12 +63,7 @@ namespace devDept.Eyeshot.Entities
         /// </summary>
         private static Point2D Join(Point2D a0, Point2D a1, Point2D b0, Point2D b1)
         {
-            double d1x = a1.X - a0.X, d1y = a1.Y - a0.Y, d2x = b1.X - b0.X, d2y = b1.Y - b0.Y;
-            double den = d1x * d2y - d1y * d2x;
-            if (Math.Abs(den) <= 1e-12 * Math.Sqrt((d1x * d1x + d1y * d1y) * (d2x * d2x + d2y * d2y)))
-                return Point2D.MidPoint(a1, b0);
-            double t = ((b0.X - a0.X) * d2y - (b0.Y - a0.Y) * d2x) / den;
-            return new Point2D(a0.X + t * d1x, a0.Y + t * d1y);
+            return Segment2D.IntersectionLine(new Segment2D(a0, a1), new Segment2D(b0, b1), out Point2D crossing) ? crossing : Point2D.MidPoint(a1, b0);
         }
 
         /// <summary>
