@@ -78,10 +78,7 @@ namespace devDept.Eyeshot.Entities
                 return new LinearPath(new Point3D(radius, 0, Math.Max(height, 0)), new Point3D(radius, 0, 0));
 
             double sweep = height / drop;
-            double step = Math.PI / 8;
-            if (tolerance > 0 && tolerance < radius)
-                step = Math.Min(step, 2 * Math.Acos(1 - tolerance / radius));
-            int n = Math.Max(1, (int)Math.Ceiling(sweep / step));
+            int n = Utility.NumberOfSegments(radius, sweep, tolerance, Math.PI / 8);
             double sign = reverseTwist ? 1 : -1;
             Point3D[] points = new Point3D[n + 1];
             for (int i = 0; i <= n; i++)
