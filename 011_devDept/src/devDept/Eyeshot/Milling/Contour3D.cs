@@ -214,12 +214,7 @@ namespace devDept.Eyeshot.Milling
 			double scale = GetScale();
 			Clipper clipper = new Clipper();
 			foreach (Polygon2D contour in area.ContourList)
-			{
-				List<IntPoint> path = new List<IntPoint>(contour.Points.Length);
-				foreach (Point2D p in contour.Points)
-					path.Add(new IntPoint((long)Math.Round(p.X * scale), (long)Math.Round(p.Y * scale)));
-				clipper.AddPath(path, PolyType.Subject, true);
-			}
+				clipper.AddPath(ToIntPath(contour.Points, scale), PolyType.Subject, true);
 			clipper.AddPaths(blocked, PolyType.Clip, true);
 			List<List<IntPoint>> solution = new List<List<IntPoint>>();
 			clipper.Execute(operation, solution, PolyFillType.EvenOdd, PolyFillType.EvenOdd);
@@ -227,13 +222,8 @@ namespace devDept.Eyeshot.Milling
 			List<Point2D[]> loops = new List<Point2D[]>(solution.Count);
 			foreach (List<IntPoint> path in solution)
 			{
-				if (path.Count < 3)
-					continue;
-				Point2D[] loop = new Point2D[path.Count + 1];
-				for (int i = 0; i < path.Count; i++)
-					loop[i] = new Point2D(path[i].X / scale, path[i].Y / scale);
-				loop[path.Count] = (Point2D)loop[0].Clone();
-				loops.Add(loop);
+				if (path.Count >= 3)
+					loops.Add(ToLoop(path, scale));
 			}
 			return loops.ToArray();
 		}

@@ -765,7 +765,7 @@ namespace devDept.Eyeshot.Milling
 			return 1e9 / max;
 		}
 
-		private static List<IntPoint> ToIntPath(IList<Point2D> loop, double scale)
+		protected static List<IntPoint> ToIntPath(IList<Point2D> loop, double scale)
 		{
 			List<IntPoint> path = new List<IntPoint>(loop.Count);
 			foreach (Point2D p in loop)
@@ -775,11 +775,19 @@ namespace devDept.Eyeshot.Milling
 
 		private static Polygon2D ToPolygon(List<IntPoint> path, double scale)
 		{
+			return new Polygon2D(ToLoop(path, scale));
+		}
+
+		/// <summary>
+		/// The points of a Clipper path, back from the grid, first point repeated at the end.
+		/// </summary>
+		protected static Point2D[] ToLoop(List<IntPoint> path, double scale)
+		{
 			Point2D[] points = new Point2D[path.Count + 1];
 			for (int i = 0; i < path.Count; i++)
 				points[i] = new Point2D(path[i].X / scale, path[i].Y / scale);
 			points[path.Count] = (Point2D)points[0].Clone();
-			return new Polygon2D(points);
+			return points;
 		}
 
 		#endregion
