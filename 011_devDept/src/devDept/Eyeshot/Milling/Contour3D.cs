@@ -54,12 +54,13 @@ namespace devDept.Eyeshot.Milling
 		{
 			double[] levels = GetLevels();
 			PolyRegion2D area = GetWaterlineArea(setup?.Stock, out PolyRegion2D _);
+			double scale = GetScale();
 			List<ToolpathBase[]> passes = new List<ToolpathBase[]>(levels.Length);
 			bool reverse = CutDirectionMode != cutDirectionType.Conventional;
 			for (int i = 0; i < levels.Length; i++)
 			{
 				List<ToolpathBase> level = new List<ToolpathBase>();
-				foreach (Point2D[] loop in ToLoops(GetBlockedArea(levels[i]), area, ClipType.Intersection))
+				foreach (Point2D[] loop in ToLoops(GetBlockedArea(levels[i], scale), area, ClipType.Intersection, scale))
 				{
 					Point3D[] points = Machining.AddZ(new[] { loop }, levels[i])[0];
 					if (reverse)
@@ -84,14 +85,15 @@ namespace devDept.Eyeshot.Milling
 		{
 			double[] levels = GetLevels();
 			PolyRegion2D area = GetWaterlineArea(stock, out boundaryRegion);
+			double scale = GetScale();
 
 			Tuple<double, Point2D[][]>[] result = new Tuple<double, Point2D[][]>[levels.Length];
 			for (int i = 0; i < levels.Length; i++)
 			{
-				List<List<IntPoint>> blocked = GetBlockedArea(levels[i]);
-				Point2D[][] loops = ToLoops(blocked, area, ClipType.Intersection).Length == 0
+				List<List<IntPoint>> blocked = GetBlockedArea(levels[i], scale);
+				Point2D[][] loops = ToLoops(blocked, area, ClipType.Intersection, scale).Length == 0
 					? new Point2D[0][]
-					: ToLoops(blocked, area, ClipType.Difference);
+					: ToLoops(blocked, area, ClipType.Difference, scale);
 				result[i] = Tuple.Create(levels[i], loops);
 
 				if (!UpdateProgressAndCheckCancelled(i, levels.Length, ComputingPassesText, worker, doWorkEventArgs))
@@ -129,10 +131,9 @@ namespace devDept.Eyeshot.Milling
 		/// Where the cutter tip cannot be at the height: the part above it (the triangles cut there,
 		/// seen from above) grown by the cutter radius, on the Clipper grid.
 		/// </summary>
-		private List<List<IntPoint>> GetBlockedArea(double z)
+		private List<List<IntPoint>> GetBlockedArea(double z, double scale)
 		{
 			double radius = cutter.Diameter / 2 + RadialStockToLeave;
-			double scale = GetScale();
 			double above = z + Math.Max(tolerance / 100, 1e-9);
 			PathOffsetter offsetter = new PathOffsetter(2, tolerance * scale);
 
@@ -209,9 +210,8 @@ namespace devDept.Eyeshot.Milling
 		/// The closed contours (first point repeated at the end) of the area minus (or intersected
 		/// with) the blocked region.
 		/// </summary>
-		private Point2D[][] ToLoops(List<List<IntPoint>> blocked, PolyRegion2D area, ClipType operation)
+		private Point2D[][] ToLoops(List<List<IntPoint>> blocked, PolyRegion2D area, ClipType operation, double scale)
 		{
-			double scale = GetScale();
 			Clipper clipper = new Clipper();
 			foreach (Polygon2D contour in area.ContourList)
 				clipper.AddPath(ToIntPath(contour.Points, scale), PolyType.Subject, true);
