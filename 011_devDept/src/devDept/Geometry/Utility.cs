@@ -331,19 +331,7 @@ namespace devDept.Geometry
 		/// <summary>The points without those equal (within the tolerance, in X, Y and Z for 3D points) to the one before.</summary>
 		public static T[] RemoveDuplicates<T>(IList<T> points, double tolerance = 0) where T : Point2D
 		{
-			List<T> result = new List<T>(points.Count);
-			foreach (T p in points)
-			{
-				if (result.Count > 0)
-				{
-					T last = result[result.Count - 1];
-					bool same = last is Point3D a && p is Point3D b ? Point3D.AreEqual(a, b, tolerance) : Point2D.AreEqual(last, p, tolerance);
-					if (same)
-						continue;
-				}
-				result.Add(p);
-			}
-			return result.ToArray();
+			return RemoveDuplicates(points, out IList<int> _, tolerance);
 		}
 
 		/// <summary>
