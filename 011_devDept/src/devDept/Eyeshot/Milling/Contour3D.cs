@@ -118,12 +118,10 @@ namespace devDept.Eyeshot.Milling
 			if (boundaryRegion != null)
 				return boundaryRegion;
 			Point3D min = geometry.GetBoxMin(transformMatrix), max = geometry.GetBoxMax(transformMatrix);
-			Region outer = GetOuterRegion(cutter, stock, min, max, tolerance);
-			if (stock == null)
-			{
-				double r = cutter.Diameter / 2;
-				outer = Region.CreateRectangle(min.X - r, min.Y - r, max.X - min.X + 2 * r, max.Y - min.Y + 2 * r, 0, false);
-			}
+			double r = cutter.Diameter / 2;
+			Region outer = stock != null
+				? GetOuterRegion(cutter, stock, min, max, tolerance)
+				: Region.CreateRectangle(min.X - r, min.Y - r, max.X - min.X + 2 * r, max.Y - min.Y + 2 * r, 0, false);
 			return new PolyRegion2D(outer, tolerance, Math.PI / 6);
 		}
 
