@@ -54,12 +54,13 @@ namespace devDept.Eyeshot.Milling
 		{
 			double[] levels = GetLevels();
 			PolyRegion2D area = GetWaterlineArea(setup?.Stock, out PolyRegion2D _);
+			double scale = GetScale();
 			List<ToolpathBase[]> passes = new List<ToolpathBase[]>(levels.Length);
 			bool reverse = CutDirectionMode != cutDirectionType.Conventional;
 			for (int i = 0; i < levels.Length; i++)
 			{
 				List<ToolpathBase> level = new List<ToolpathBase>();
-				foreach (Point2D[] loop in ToLoops(GetBlockedArea(levels[i]), area, ClipType.Intersection))
+				foreach (Point2D[] loop in ToLoops(GetBlockedArea(levels[i], scale), area, ClipType.Intersection, scale))
 				{
 					Point3D[] points = Machining.AddZ(new[] { loop }, levels[i])[0];
 					if (reverse)
@@ -84,14 +85,15 @@ namespace devDept.Eyeshot.Milling
 		{
 			double[] levels = GetLevels();
 			PolyRegion2D area = GetWaterlineArea(stock, out boundaryRegion);
+			double scale = GetScale();
 
 			Tuple<double, Point2D[][]>[] result = new Tuple<double, Point2D[][]>[levels.Length];
 			for (int i = 0; i < levels.Length; i++)
 			{
-				List<List<IntPoint>> blocked = GetBlockedArea(levels[i]);
-				Point2D[][] loops = ToLoops(blocked, area, ClipType.Intersection).Length == 0
+				List<List<IntPoint>> blocked = GetBlockedArea(levels[i], scale);
+				Point2D[][] loops = ToLoops(blocked, area, ClipType.Intersection, scale).Length == 0
 					? new Point2D[0][]
-					: ToLoops(blocked, area, ClipType.Difference);
+					: ToLoops(blocked, area, ClipType.Difference, scale);
 				result[i] = Tuple.Create(levels[i], loops);
 
 				if (!UpdateProgressAndCheckCancelled(i, levels.Length, ComputingPassesText, worker, doWorkEventArgs))
@@ -116,12 +118,10 @@ namespace devDept.Eyeshot.Milling
 			if (boundaryRegion != null)
 				return boundaryRegion;
 			Point3D min = geometry.GetBoxMin(transformMatrix), max = geometry.GetBoxMax(transformMatrix);
-			Region outer = GetOuterRegion(cutter, stock, min, max, tolerance);
-			if (stock == null)
-			{
-				double r = cutter.Diameter / 2;
-				outer = Region.CreateRectangle(min.X - r, min.Y - r, max.X - min.X + 2 * r, max.Y - min.Y + 2 * r, 0, false);
-			}
+			double r = cutter.Diameter / 2;
+			Region outer = stock != null
+				? GetOuterRegion(cutter, stock, min, max, tolerance)
+				: Region.CreateRectangle(min.X - r, min.Y - r, max.X - min.X + 2 * r, max.Y - min.Y + 2 * r, 0, false);
 			return new PolyRegion2D(outer, tolerance, Math.PI / 6);
 		}
 
@@ -129,10 +129,9 @@ namespace devDept.Eyeshot.Milling
 		/// Where the cutter tip cannot be at the height: the part above it (the triangles cut there,
 		/// seen from above) grown by the cutter radius, on the Clipper grid.
 		/// </summary>
-		private List<List<IntPoint>> GetBlockedArea(double z)
+		private List<List<IntPoint>> GetBlockedArea(double z, double scale)
 		{
 			double radius = cutter.Diameter / 2 + RadialStockToLeave;
-			double scale = GetScale();
 			double above = z + Math.Max(tolerance / 100, 1e-9);
 			PathOffsetter offsetter = new PathOffsetter(2, tolerance * scale);
 
@@ -209,17 +208,11 @@ namespace devDept.Eyeshot.Milling
 		/// The closed contours (first point repeated at the end) of the area minus (or intersected
 		/// with) the blocked region.
 		/// </summary>
-		private Point2D[][] ToLoops(List<List<IntPoint>> blocked, PolyRegion2D area, ClipType operation)
+		private Point2D[][] ToLoops(List<List<IntPoint>> blocked, PolyRegion2D area, ClipType operation, double scale)
 		{
-			double scale = GetScale();
 			Clipper clipper = new Clipper();
 			foreach (Polygon2D contour in area.ContourList)
-			{
-				List<IntPoint> path = new List<IntPoint>(contour.Points.Length);
-				foreach (Point2D p in contour.Points)
-					path.Add(new IntPoint((long)Math.Round(p.X * scale), (long)Math.Round(p.Y * scale)));
-				clipper.AddPath(path, PolyType.Subject, true);
-			}
+				clipper.AddPath(ToIntPath(contour.Points, scale), PolyType.Subject, true);
 			clipper.AddPaths(blocked, PolyType.Clip, true);
 			List<List<IntPoint>> solution = new List<List<IntPoint>>();
 			clipper.Execute(operation, solution, PolyFillType.EvenOdd, PolyFillType.EvenOdd);
@@ -227,13 +220,8 @@ namespace devDept.Eyeshot.Milling
 			List<Point2D[]> loops = new List<Point2D[]>(solution.Count);
 			foreach (List<IntPoint> path in solution)
 			{
-				if (path.Count < 3)
-					continue;
-				Point2D[] loop = new Point2D[path.Count + 1];
-				for (int i = 0; i < path.Count; i++)
-					loop[i] = new Point2D(path[i].X / scale, path[i].Y / scale);
-				loop[path.Count] = (Point2D)loop[0].Clone();
-				loops.Add(loop);
+				if (path.Count >= 3)
+					loops.Add(ToLoop(path, scale));
 			}
 			return loops.ToArray();
 		}
