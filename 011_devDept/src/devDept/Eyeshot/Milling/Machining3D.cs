@@ -75,11 +75,8 @@ namespace devDept.Eyeshot.Milling
 
 		private static double DistanceToSegment(Point3D p, Point3D a, Point3D b)
 		{
-			double dx = b.X - a.X, dy = b.Y - a.Y, dz = b.Z - a.Z;
-			double len2 = dx * dx + dy * dy + dz * dz;
-			double t = len2 > 0 ? ((p.X - a.X) * dx + (p.Y - a.Y) * dy + (p.Z - a.Z) * dz) / len2 : 0;
-			t = Math.Max(0, Math.Min(1, t));
-			return Point3D.Distance(p, new Point3D(a.X + t * dx, a.Y + t * dy, a.Z + t * dz));
+			Segment3D s = new Segment3D(a, b);
+			return Point3D.Distance(p, s.PointAt(s.ClosestPointTo(p)));
 		}
 
 		/// <summary>
