@@ -146,15 +146,24 @@ namespace devDept.Eyeshot.Milling
 		internal static double DropCutter(TriangleHitTester hitTester, IList<Triangle2> triangles, double x, double y, double minZ)
 		{
 			TrackedPoint point = new TrackedPoint(x, y, minZ);
+			DropCutter(hitTester, triangles, point);
+			return point.Z;
+		}
+
+		/// <summary>
+		/// Raises the point until the cutter touches the triangles near it (its Z, and its normal
+		/// the contact).
+		/// </summary>
+		internal static void DropCutter(TriangleHitTester hitTester, IList<Triangle2> triangles, TrackedPoint point)
+		{
 			double radius = hitTester.GetTolerance();
 			foreach (Triangle2 t in triangles)
 			{
-				if (t.Owner.Max.X < x - radius || t.Owner.Min.X > x + radius || t.Owner.Max.Y < y - radius || t.Owner.Min.Y > y + radius)
+				if (t.Owner.Max.X < point.X - radius || t.Owner.Min.X > point.X + radius || t.Owner.Max.Y < point.Y - radius || t.Owner.Min.Y > point.Y + radius)
 					continue;
 				if (point.IsBelowMinimum(t))
 					hitTester.TestHit(point, t);
 			}
-			return point.Z;
 		}
 	}
 }

@@ -89,18 +89,11 @@ namespace devDept.Eyeshot.Milling
 		public void ProjectPoints(List<TrackedPoint> points)
 		{
 			IList<Triangle2> candidates = GetTriangles();
-			double radius = cutter.GetTolerance();
 			foreach (TrackedPoint point in points)
 			{
 				if (point.Z < minimumZ)
 					point.Z = minimumZ;
-				foreach (Triangle2 t in candidates)
-				{
-					if (t.Owner.Max.X < point.X - radius || t.Owner.Min.X > point.X + radius || t.Owner.Max.Y < point.Y - radius || t.Owner.Min.Y > point.Y + radius)
-						continue;
-					if (point.IsBelowMinimum(t))
-						cutter.TestHit(point, t);
-				}
+				Machining3D.DropCutter(cutter, candidates, point);
 			}
 		}
 
