@@ -895,10 +895,7 @@ namespace devDept.Eyeshot.Translators
                     if (geCurve.hasStartPoint(start) && geCurve.hasEndPoint(end))
                     {
                         ICurve subCurve;
-                        double t0, t1;
-                        retCurve.ClosestPointTo(new Point3D(ToCoordinates3d(start)), out t0);
-                        retCurve.ClosestPointTo(new Point3D(ToCoordinates3d(end)), out t1);
-                        if (retCurve.SubCurve(t0, t1, out subCurve))
+                        if (retCurve.SubCurve(new Point3D(ToCoordinates3d(start)), new Point3D(ToCoordinates3d(end)), out subCurve))
                             retCurve = subCurve;
                     }
 
