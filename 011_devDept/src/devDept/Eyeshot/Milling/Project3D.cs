@@ -54,12 +54,12 @@ namespace devDept.Eyeshot.Milling
 			double step = sampling > 0 ? sampling : GetSampling();
 
 			List<Point3D> projected = new List<Point3D>();
+			Point3D q = null;
 			for (int i = 0; i < points.Length; i++)
 			{
 				Point3D p = transformMatrix * points[i];
 				if (i > 0)
 				{
-					Point3D q = transformMatrix * points[i - 1];
 					int n = Math.Max(1, (int)Math.Ceiling(Point2D.Distance(q, p) / step));
 					for (int k = 1; k < n; k++)
 					{
@@ -68,6 +68,7 @@ namespace devDept.Eyeshot.Milling
 					}
 				}
 				projected.Add(Drop(hitTester, triangles, p.X, p.Y));
+				q = p;
 
 				if (!UpdateProgressAndCheckCancelled(i, points.Length, ComputingPassesText, worker, doWorkEventArgs))
 					return;
