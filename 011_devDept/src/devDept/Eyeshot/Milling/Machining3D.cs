@@ -75,11 +75,8 @@ namespace devDept.Eyeshot.Milling
 
 		private static double DistanceToSegment(Point3D p, Point3D a, Point3D b)
 		{
-			double dx = b.X - a.X, dy = b.Y - a.Y, dz = b.Z - a.Z;
-			double len2 = dx * dx + dy * dy + dz * dz;
-			double t = len2 > 0 ? ((p.X - a.X) * dx + (p.Y - a.Y) * dy + (p.Z - a.Z) * dz) / len2 : 0;
-			t = Math.Max(0, Math.Min(1, t));
-			return Point3D.Distance(p, new Point3D(a.X + t * dx, a.Y + t * dy, a.Z + t * dz));
+			Segment3D s = new Segment3D(a, b);
+			return Point3D.Distance(p, s.PointAt(s.ClosestPointTo(p)));
 		}
 
 		/// <summary>
@@ -149,15 +146,24 @@ namespace devDept.Eyeshot.Milling
 		internal static double DropCutter(TriangleHitTester hitTester, IList<Triangle2> triangles, double x, double y, double minZ)
 		{
 			TrackedPoint point = new TrackedPoint(x, y, minZ);
+			DropCutter(hitTester, triangles, point);
+			return point.Z;
+		}
+
+		/// <summary>
+		/// Raises the point until the cutter touches the triangles near it (its Z, and its normal
+		/// the contact).
+		/// </summary>
+		internal static void DropCutter(TriangleHitTester hitTester, IList<Triangle2> triangles, TrackedPoint point)
+		{
 			double radius = hitTester.GetTolerance();
 			foreach (Triangle2 t in triangles)
 			{
-				if (t.Owner.Max.X < x - radius || t.Owner.Min.X > x + radius || t.Owner.Max.Y < y - radius || t.Owner.Min.Y > y + radius)
+				if (t.Owner.Max.X < point.X - radius || t.Owner.Min.X > point.X + radius || t.Owner.Max.Y < point.Y - radius || t.Owner.Min.Y > point.Y + radius)
 					continue;
 				if (point.IsBelowMinimum(t))
 					hitTester.TestHit(point, t);
 			}
-			return point.Z;
 		}
 	}
 }
