@@ -40,7 +40,7 @@ internal sealed partial class ArgumentDecoder {
                     // From Release2007 on, strings are kept as chars with the font's code page and
                     // cost length+3 bytes; for example "ABCD" adds 7. Older formats store a
                     // converted form that costs 2 bytes per char plus 2, so "ABCD" adds 10.
-                    if (ServiceResolver.qrl(FormatVersion.Release2007, context)) {
+                    if (ServiceResolver.IsBefore(FormatVersion.Release2007, context)) {
                         node.Details.dje_z3ATBC6UD_ejd.dje_zYLX5XQB7B844ST2_ejd = 0u;
                         node.Details.dje_z3ATBC6UD_ejd.dje_zXMCUPPUX_ejd.dje_zXJ9ANHQK_ejd = text.ToCharArray();
                         node.Details.dje_z3ATBC6UD_ejd.dje_z9TNPURPVUR7EZT8JDZFWZ_ejd = font.CharMap.dje_z9TNPURPVUR7EZT8JDZFWZ_ejd;

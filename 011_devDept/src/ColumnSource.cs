@@ -47,7 +47,7 @@ internal abstract class ColumnSource
         // their own scale and offset.
         case ValueKind.Interval:
             interval = node as IntervalValue;
-            intervalBits = node.GetArchive().zpg(interval.GetMinimum(), interval.GetMaximum());
+            intervalBits = node.GetArchive().FloorLog2(interval.GetMinimum(), interval.GetMaximum());
             if (intervalBits == 0)
             {
                 // With no bits, only the minimum is passed on; no maximum is needed.
@@ -68,7 +68,7 @@ internal abstract class ColumnSource
             return new SampleUnpacker<ulong>(false, width, attributes[0], interval.GetMinimum(), interval.GetMaximum(), 1d, 0d, baseOffset, StringResources.GetString(922957907));
         case ValueKind.ScaledInterval:
             scaledRange = node as ScaledRange;
-            scaledBits = node.GetArchive().zpg(scaledRange.GetMinIndex(), scaledRange.GetMaxIndex());
+            scaledBits = node.GetArchive().FloorLog2(scaledRange.GetMinIndex(), scaledRange.GetMaxIndex());
             if (scaledBits == 0)
             {
                 return new StubEntity(true, width, attributes[0], scaledRange.GetMinIndex(), scaledRange.GetScale(), scaledRange.GetOffset(), baseOffset);

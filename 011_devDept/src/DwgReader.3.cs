@@ -76,7 +76,7 @@ internal sealed partial class DwgReader
                 // separately, then length bytes. Earlier releases store a 16-bit length followed
                 // by that many 16-bit characters.
                 case (int)ResultValueKind.String:
-                    if (ServiceResolver.qrl(FormatVersion.Release2007, context))
+                    if (ServiceResolver.IsBefore(FormatVersion.Release2007, context))
                     {
                         length = PrimitiveReader.rlr(context);
                         node.Details.dje_z3ATBC6UD_ejd.dje_z9TNPURPVUR7EZT8JDZFWZ_ejd = PrimitiveReader.rll(context);

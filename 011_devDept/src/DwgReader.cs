@@ -81,26 +81,26 @@ internal sealed partial class DwgReader
 			context.vwl = (file.CharMap.dje_zSSJR9MXT_ejd = context.vwm);
 		}
 		context.vwg = 11L;
-		if (ServiceResolver.qrl(FormatVersion.Release13, context))
+		if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
 		{
 			Console.WriteLine(StringResources.GetString(922942385));
 		}
 		FeatureFlags.ufx = true;
 		FlagSwitches.EnableSecondFlags = true;
 		FlagSwitches.ApplyFlags();
-		if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2000, context))
+		if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, context))
 		{
 			result = ReadSectionTable(ref context, file);
 		}
-		else if (ServiceResolver.qrn(FormatVersion.Release2004, context))
+		else if (ServiceResolver.IsAbove(FormatVersion.Release2004, context))
 		{
 			result = ReadCompressedSections(ref context, file);
 		}
-		else if (ServiceResolver.qrn(FormatVersion.Release2007, context))
+		else if (ServiceResolver.IsAbove(FormatVersion.Release2007, context))
 		{
 			result = olz(ref context, file);
 		}
-		else if (ServiceResolver.qro(FormatVersion.Release2010, context))
+		else if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
 		{
 			Dispatcher3.yer(file);
 			result = ReadCompressedSections(ref context, file);
@@ -346,10 +346,10 @@ internal sealed partial class DwgReader
 				file.CharMap.dje_zWLRBMA6XE3PMFGA_ejd = 4u;
 				Array.Resize(ref file.CharMap.dje_zYF7NGZR6_ejd, (int)file.CharMap.dje_zWLRBMA6XE3PMFGA_ejd);
 			}
-			if (ServiceResolver.qrp(FormatVersion.Release2000, context))
+			if (ServiceResolver.IsAtMost(FormatVersion.Release2000, context))
 			{
 				PrimitiveReader.rmm(context);
-				ServiceResolver.qrn(FormatVersion.Release14, context);
+				ServiceResolver.IsAbove(FormatVersion.Release14, context);
 			}
 			PrimitiveReader.rmk(context, CodeTables.GetKeyBytes(CodeTables.KeyIndex.SecondHeaderEnd));
 		}

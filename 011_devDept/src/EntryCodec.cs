@@ -4,7 +4,7 @@ internal sealed class EntryCodec {
     public static int ReadEntry(WriteContext reader,WriteContext stringStream,WriteContext handleStream,ChannelData entry,SectionInfo section,FontFile font){
         int status=0;
         ushort flagBits;
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release13,reader)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release13,reader)){
             entry.DescriptionFlag=PrimitiveReader.ReadBit(reader);
             if(entry.DescriptionFlag!=0){
                 if(FlagSwitches.EnableSecondFlags&&(section.Metadata is not null)&&section.Metadata.EntryCount!=0)entry.ExtendedFlag='\u0001';
@@ -12,8 +12,8 @@ internal sealed class EntryCodec {
                     entry.ExtendedFlag=PrimitiveReader.ReadBit(reader);
                     entry.Timestamp=PrimitiveReader.ReadBitLongLong(reader);
                 }else{
-                    if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release2007,reader))ServiceResolver.ReadNamedValue(reader,StringResources.GetString(922893828), ref entry.Timestamp,0);
-                    if(ServiceResolver.IsVersionFrom(FormatVersion.Release2010,reader))entry.Timestamp=PrimitiveReader.ReadBitLongLong(reader);
+                    if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release2007,reader))ServiceResolver.ReadNamedValue(reader,StringResources.GetString(922893828), ref entry.Timestamp,0);
+                    if(ServiceResolver.IsAtLeast(FormatVersion.Release2010,reader))entry.Timestamp=PrimitiveReader.ReadBitLongLong(reader);
                 }
                 bool withinSection=false, withinStream=false;
                 // The text offset is accepted if it falls inside the section's sequence count or,
@@ -28,7 +28,7 @@ internal sealed class EntryCodec {
                 else if(!FlagSwitches.OptionFive)status|=64;
             }
         }
-        if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release14,reader)){
+        if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release14,reader)){
             if(FlagSwitches.EnableSecondFlags)section.Revision=PrimitiveReader.ReadRawLong(reader);
             if(FlagSwitches.OptionFour)PrimitiveReader.SeekBits(reader,section.Revision);
             if(FlagSwitches.EnableSecondFlags){
@@ -45,7 +45,7 @@ internal sealed class EntryCodec {
         }
         entry.Mode=PrimitiveReader.ReadRawChar(reader);
         entry.ReactorCount=PrimitiveReader.ReadBitLong(reader);
-        if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release14,reader)){
+        if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release14,reader)){
             entry.NoLinksFlag=PrimitiveReader.ReadBit(reader);
             // Inside this branch NoLinksFlag is always non-zero, so the conditional always yields
             // 0 and PlotStyleFlag is set to 0.
@@ -53,9 +53,9 @@ internal sealed class EntryCodec {
         }
         // Releases from 2004 carry the missing-xdictionary bit while earlier releases carry the
         // legacy bit, so exactly one of these two bits is read for any release.
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2004,reader))entry.XDictionaryMissing=PrimitiveReader.ReadBit(reader);
-        if(ServiceResolver.IsVersionBefore(FormatVersion.Release2004,reader))entry.LegacyFlag=PrimitiveReader.ReadBit(reader);
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2013,reader)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2004,reader))entry.XDictionaryMissing=PrimitiveReader.ReadBit(reader);
+        if(ServiceResolver.IsBefore(FormatVersion.Release2004,reader))entry.LegacyFlag=PrimitiveReader.ReadBit(reader);
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2013,reader)){
             entry.BinaryDataFlag=PrimitiveReader.ReadBit(reader);
             // A frame is created and appended only when the binary-data bit is set and the factory
             // accepts the section; otherwise the bit is kept without side effects.
@@ -64,7 +64,7 @@ internal sealed class EntryCodec {
                 TextUtilities.AppendItem(section.Owner,ref font.Descent,font.Glyphs,frame);
             }
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2004,reader)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2004,reader)){
             if(!FlagSwitches.EnableFirstFlags){
                 if(FeatureFlags.IsPassive()){
                     // In passive mode the checksum is read only while it differs from 256, so a
@@ -108,16 +108,16 @@ internal sealed class EntryCodec {
         // Weight is read as a ranged double only outside passive mode; in passive mode its current
         // value stays.
         if(!FeatureFlags.IsPassive())ServiceResolver.ReadRangedDouble(ref entry.Weight,48,reader);
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2000,reader)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,reader)){
             entry.PlotStyleFlag=PrimitiveReader.ReadRawChar(reader);
             entry.PlotStyleMode=PrimitiveReader.ReadRawChar(reader);
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2007,reader)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2007,reader)){
             entry.MaterialFlag=PrimitiveReader.ReadRawChar(reader);
             if(FeatureFlags.IsPassive()&&entry.MaterialFlag!=0)ServiceResolver.ReadReference(reader,0,font,section,ref entry.MaterialReference,0);
             entry.ShadowFlags=PrimitiveReader.ReadRawByte(reader);
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2010,reader)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2010,reader)){
             entry.FullVisualStyle=PrimitiveReader.ReadBit(reader);
             entry.FaceVisualStyle=PrimitiveReader.ReadBit(reader);
             entry.EdgeVisualStyle=PrimitiveReader.ReadBit(reader);
@@ -129,7 +129,7 @@ internal sealed class EntryCodec {
         }else entry.Visibility=PrimitiveReader.ReadBitShort(reader);
         // OptionOne drops the line-weight byte, and it also drops the code read in the bit-32
         // branch, so both sides of the stream must agree on the switch.
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2000,reader)&&!FlagSwitches.OptionOne)entry.LineWeight=PrimitiveReader.ReadRawByte(reader);
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,reader)&&!FlagSwitches.OptionOne)entry.LineWeight=PrimitiveReader.ReadRawByte(reader);
         return status;
     }
     /// <summary>
@@ -138,7 +138,7 @@ internal sealed class EntryCodec {
     /// </summary>
     public static int WriteEntry(WriteContext writer,WriteContext stringStream,ChannelData entry,SectionInfo section,FontFile font){
         int status=0;
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release13,writer)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release13,writer)){
             Emitter.EmitBit(StringResources.GetString(922928659),entry.DescriptionFlag,writer);
             if(entry.DescriptionFlag!=0){
                 // 160 is the flag argument passed with the 64-bit offset emits below.
@@ -150,8 +150,8 @@ internal sealed class EntryCodec {
                     Emitter.EmitBit(StringResources.GetString(922928638),entry.ExtendedFlag,writer);
                     Emitter.EmitBitLongLong(StringResources.GetString(922928615),entry.Timestamp,writer,descriptionFlags);
                 }else{
-                    if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release2007,writer))Emitter.EmitValue(StringResources.GetString(922928615),entry.Timestamp,writer,StringResources.GetString(922893828));
-                    if(ServiceResolver.IsVersionFrom(FormatVersion.Release2010,writer))Emitter.EmitBitLongLong(StringResources.GetString(922928615),entry.Timestamp,writer,descriptionFlags);
+                    if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release2007,writer))Emitter.EmitValue(StringResources.GetString(922928615),entry.Timestamp,writer,StringResources.GetString(922893828));
+                    if(ServiceResolver.IsAtLeast(FormatVersion.Release2010,writer))Emitter.EmitBitLongLong(StringResources.GetString(922928615),entry.Timestamp,writer,descriptionFlags);
                 }
                 bool inRange=false;
                 // The range test prefers the section's sequence count when a section is given and
@@ -165,7 +165,7 @@ internal sealed class EntryCodec {
                 else if(!FlagSwitches.OptionFive)status|=64;
             }
         }
-        if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release14,writer)){
+        if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release14,writer)){
             if(FlagSwitches.EnableSecondFlags)section.Revision=PrimitiveReader.ReadRawLong(writer);
             if(FlagSwitches.OptionFour)PrimitiveReader.SeekBits(writer,section.Revision);
             if(FlagSwitches.EnableSecondFlags){
@@ -179,16 +179,16 @@ internal sealed class EntryCodec {
         }
         Emitter.EmitRawChar(StringResources.GetString(922928582),entry.Mode,writer);
         Emitter.EmitBitLong(StringResources.GetString(922928568),entry.ReactorCount,writer);
-        if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release14,writer)){
+        if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release14,writer)){
             Emitter.EmitBit(StringResources.GetString(922928549),entry.NoLinksFlag,writer);
             if(FlagSwitches.EnableSecondFlags&&entry.NoLinksFlag!=0)entry.PlotStyleFlag=(char)(entry.NoLinksFlag!=0?0:3);
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2004,writer))Emitter.EmitBit(StringResources.GetString(922928531),entry.XDictionaryMissing,writer);
-        if(ServiceResolver.IsVersionBefore(FormatVersion.Release2004,writer))Emitter.EmitBit(StringResources.GetString(922928509),entry.LegacyFlag,writer);
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2013,writer)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2004,writer))Emitter.EmitBit(StringResources.GetString(922928531),entry.XDictionaryMissing,writer);
+        if(ServiceResolver.IsBefore(FormatVersion.Release2004,writer))Emitter.EmitBit(StringResources.GetString(922928509),entry.LegacyFlag,writer);
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2013,writer)){
             Emitter.EmitBit(StringResources.GetString(922928495),entry.BinaryDataFlag,writer);
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2004,writer)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2004,writer)){
             // With EnableFirstFlags the whole settings block is written by one call, replacing the
             // field-by-field layout that follows.
             if(FlagSwitches.EnableFirstFlags)Emitter.EmitSettings(writer,StringResources.GetString(922883704),entry.Settings,0);
@@ -220,16 +220,16 @@ internal sealed class EntryCodec {
             }
         }else Emitter.EmitSettings(writer,StringResources.GetString(922883704),entry.Settings,62);
         if(!FeatureFlags.IsPassive())Emitter.EmitDouble(writer,StringResources.GetString(922928346),entry.Weight,48);
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2000,writer)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,writer)){
             Emitter.EmitRawChar(StringResources.GetString(922928328),entry.PlotStyleFlag,writer);
             Emitter.EmitRawChar(StringResources.GetString(922928310),entry.PlotStyleMode,writer);
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2007,writer)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2007,writer)){
             Emitter.EmitRawChar(StringResources.GetString(922928288),entry.MaterialFlag,writer);
             if(FeatureFlags.IsPassive()&&entry.MaterialFlag!=0)ServiceResolver.ReadReference(writer,0,font,section,ref entry.MaterialReference,0);
             Emitter.EmitRawByte(StringResources.GetString(922928267),entry.ShadowFlags,writer,284);
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2010,writer)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2010,writer)){
             Emitter.EmitBit(StringResources.GetString(922928248),entry.FullVisualStyle,writer);
             Emitter.EmitBit(StringResources.GetString(922928221),entry.FaceVisualStyle,writer);
             Emitter.EmitBit(StringResources.GetString(922928194),entry.EdgeVisualStyle,writer);
@@ -237,7 +237,7 @@ internal sealed class EntryCodec {
         if(FeatureFlags.IsPassive()){
             if(entry.Visibility!=0)entry.Visibility=PrimitiveReader.ReadBitShort(writer);
         }else Emitter.EmitBitShort(StringResources.GetString(922928167),entry.Visibility,writer,60);
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2000,writer)&&!FlagSwitches.OptionOne)Emitter.EmitRawByte(StringResources.GetString(922928151),entry.LineWeight,writer,370);
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,writer)&&!FlagSwitches.OptionOne)Emitter.EmitRawByte(StringResources.GetString(922928151),entry.LineWeight,writer,370);
         return status;
     }
     /// <summary>
@@ -246,7 +246,7 @@ internal sealed class EntryCodec {
     /// </summary>
     public static int PrintEntry(WriteContext context,WriteContext stringStream,WriteContext handleStream,ChannelData entry,SectionInfo section,FontFile font){
         int status=0;
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release13,context)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release13,context)){
             BlockEncoder.WriteCharAlt(context,entry.DescriptionFlag,StringResources.GetString(923160805));
             if(entry.DescriptionFlag!=0){
                 int descriptionFlags=160;
@@ -257,8 +257,8 @@ internal sealed class EntryCodec {
                     if(FlagSwitches.EnableSecondFlags)entry.ExtendedFlag='\u0001';
                 }
                 if(!FlagSwitches.EnableFirstFlags&&!FlagSwitches.EnableThirdFlags){
-                    if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release2007,context))BlockEncoder.WriteObjectCore(context,entry.Timestamp,StringResources.GetString(922893828),descriptionFlags);
-                    if(ServiceResolver.IsVersionFrom(FormatVersion.Release2010,context))BlockEncoder.WriteUInt64(context,entry.Timestamp,StringResources.GetString(922928138),descriptionFlags);
+                    if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release2007,context))BlockEncoder.WriteObjectCore(context,entry.Timestamp,StringResources.GetString(922893828),descriptionFlags);
+                    if(ServiceResolver.IsAtLeast(FormatVersion.Release2010,context))BlockEncoder.WriteUInt64(context,entry.Timestamp,StringResources.GetString(922928138),descriptionFlags);
                 }
                 // The offset must be non-negative and below the fixed bound 210210 before its text
                 // is traced.
@@ -266,7 +266,7 @@ internal sealed class EntryCodec {
                 else if(!FlagSwitches.OptionFive)return status|=64;
             }
         }
-        if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release14,context)){
+        if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release14,context)){
             if(FlagSwitches.EnableSecondFlags)section.Revision=PrimitiveReader.ReadRawLong(context);
             if(FlagSwitches.OptionFour)PrimitiveReader.SeekBits(context,section.Revision);
             // Unlike the reader and writer, this bound check runs regardless of EnableSecondFlags.
@@ -277,14 +277,14 @@ internal sealed class EntryCodec {
         }
         BlockEncoder.LogCharacter(context,entry.Mode,StringResources.GetString(922928128));
         BlockEncoder.WriteUInt32Alt(context,entry.ReactorCount,StringResources.GetString(922894101));
-        if(ServiceResolver.IsVersionBetween(FormatVersion.Release13,FormatVersion.Release14,context)){
+        if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release14,context)){
             BlockEncoder.WriteCharAlt(context,entry.NoLinksFlag,StringResources.GetString(923160805));
             if(FlagSwitches.EnableSecondFlags&&entry.NoLinksFlag!=0)entry.PlotStyleFlag=(char)(entry.NoLinksFlag!=0?0:3);
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2004,context))BlockEncoder.WriteCharAlt(context,entry.XDictionaryMissing,StringResources.GetString(923160805));
-        if(ServiceResolver.IsVersionBefore(FormatVersion.Release2004,context))BlockEncoder.WriteCharAlt(context,entry.LegacyFlag,StringResources.GetString(923160805));
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2013,context))BlockEncoder.WriteCharAlt(context,entry.BinaryDataFlag,StringResources.GetString(923160805));
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2004,context)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2004,context))BlockEncoder.WriteCharAlt(context,entry.XDictionaryMissing,StringResources.GetString(923160805));
+        if(ServiceResolver.IsBefore(FormatVersion.Release2004,context))BlockEncoder.WriteCharAlt(context,entry.LegacyFlag,StringResources.GetString(923160805));
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2013,context))BlockEncoder.WriteCharAlt(context,entry.BinaryDataFlag,StringResources.GetString(923160805));
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2004,context)){
             if(!FlagSwitches.EnableFirstFlags){
                 if(FeatureFlags.IsPassive()){
                     if(entry.Settings.Checksum!=256)entry.Settings.Checksum=(short)PrimitiveReader.ReadBitShort(context);
@@ -315,16 +315,16 @@ internal sealed class EntryCodec {
             // traced as a double.
             if(entry.Weight!=1)ServiceResolver.ReadRangedDouble(ref entry.Weight,48,context);
         }else BlockEncoder.WriteDoubleAlt(context,entry.Weight,StringResources.GetString(922894092));
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2000,context)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)){
             BlockEncoder.LogCharacter(context,entry.PlotStyleFlag,StringResources.GetString(922928128));
             BlockEncoder.LogCharacter(context,entry.PlotStyleMode,StringResources.GetString(922928128));
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2007,context)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2007,context)){
             BlockEncoder.LogCharacter(context,entry.MaterialFlag,StringResources.GetString(922928128));
             if(FeatureFlags.IsPassive()&&entry.MaterialFlag!=0)ServiceResolver.ReadReference(context,0,font,section,ref entry.MaterialReference,0);
             BlockEncoder.WriteChar(context,entry.ShadowFlags,StringResources.GetString(922894083),284);
         }
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2010,context)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2010,context)){
             BlockEncoder.WriteCharAlt(context,entry.FullVisualStyle,StringResources.GetString(923160805));
             BlockEncoder.WriteCharAlt(context,entry.FaceVisualStyle,StringResources.GetString(923160805));
             BlockEncoder.WriteCharAlt(context,entry.EdgeVisualStyle,StringResources.GetString(923160805));
@@ -332,7 +332,7 @@ internal sealed class EntryCodec {
         if(FeatureFlags.IsPassive()){
             if(entry.Visibility!=0)entry.Visibility=PrimitiveReader.ReadBitShort(context);
         }else BlockEncoder.WriteUInt16Alt(context,entry.Visibility,StringResources.GetString(922894110),60);
-        if(ServiceResolver.IsVersionFrom(FormatVersion.Release2000,context)&&!FlagSwitches.OptionOne)BlockEncoder.WriteChar(context,entry.LineWeight,StringResources.GetString(922894083),370);
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)&&!FlagSwitches.OptionOne)BlockEncoder.WriteChar(context,entry.LineWeight,StringResources.GetString(922894083),370);
         return status;
     }
 }

@@ -52,7 +52,7 @@ internal sealed class FeatureFlags
 
 	public static bool HasEntityFlag(FormatVersion version, WriteContext writer)
 	{
-		return ServiceResolver.qro(version, writer);
+		return ServiceResolver.IsAtLeast(version, writer);
 	}
 
 	public static bool HasObjectFlag(FormatVersion version, WriteContext writer)
@@ -62,7 +62,7 @@ internal sealed class FeatureFlags
 
 	public static bool HasEntityFlagPair(FormatVersion first, FormatVersion second, WriteContext writer)
 	{
-		return ServiceResolver.qrm(first, second, writer);
+		return ServiceResolver.IsBetween(first, second, writer);
 	}
 
 	public static bool CanSkipEntity()
@@ -251,12 +251,12 @@ internal sealed class FeatureFlags
 	{
 		// The two version tests are independent, so one source can both copy its buffer bounds and
 		// run the three header calls.
-		if (ServiceResolver.qrl(FormatVersion.Release2007, source))
+		if (ServiceResolver.IsBefore(FormatVersion.Release2007, source))
 		{
 			target.BufferEnd = source.BufferEnd;
 			target.FirstChar = source.FirstChar;
 		}
-		if (ServiceResolver.qro(FormatVersion.Release13, source))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release13, source))
 		{
 			ServiceResolver.qsm(target, 4, font, obj, ref frame, 0);
 			ServiceResolver.qsn(4, obj, target, font);
@@ -271,7 +271,7 @@ internal sealed class FeatureFlags
 	/// </summary>
 	public static void ReadEntityData(ObjectRecord obj, WriteContext reader, WriteContext handleReader, WriteContext stringReader, FontFile font, ref ExtendedItem item)
 	{
-		if (ServiceResolver.qrl(FormatVersion.Release13, reader))
+		if (ServiceResolver.IsBefore(FormatVersion.Release13, reader))
 		{
 			// Layers read Code16 as a typed ushort. Other objects read it through a generic read
 			// and narrow it to ushort.
@@ -289,7 +289,7 @@ internal sealed class FeatureFlags
 		else
 		{
 			ServiceResolver.qrv(reader, ref item.Note, obj, stringReader, 0);
-			if (ServiceResolver.qrp(FormatVersion.Release2004, reader))
+			if (ServiceResolver.IsAtMost(FormatVersion.Release2004, reader))
 			{
 				ServiceResolver.ReadCharCode(reader, ref item.Kind, 0);
 				ServiceResolver.ReadUShortField(reader, ref item.Code16b, 0);
@@ -322,7 +322,7 @@ internal sealed class FeatureFlags
 	/// </summary>
 	public static void WriteEntityData(ObjectRecord obj, WriteContext writer, WriteContext handleWriter, FontFile font, ref ExtendedItem item)
 	{
-		if (ServiceResolver.qrl(FormatVersion.Release13, writer))
+		if (ServiceResolver.IsBefore(FormatVersion.Release13, writer))
 		{
 			if (obj.Kind == ObjectType.DWG_TYPE_LAYER)
 			{
@@ -338,7 +338,7 @@ internal sealed class FeatureFlags
 		else
 		{
 			Emitter.mnr(StringResources.GetString(923145239), item.Note, writer, 2);
-			if (ServiceResolver.qrp(FormatVersion.Release2004, writer))
+			if (ServiceResolver.IsAtMost(FormatVersion.Release2004, writer))
 			{
 				Emitter.mok(StringResources.GetString(922894063), item.Kind, writer, 0);
 				Emitter.mog(StringResources.GetString(922894045), item.Code16b, writer, 0);
@@ -367,7 +367,7 @@ internal sealed class FeatureFlags
 	/// </summary>
 	public static void WriteEntityDataText(ObjectRecord obj, WriteContext writer, WriteContext handleWriter, FontFile font, ref ExtendedItem item)
 	{
-		if (ServiceResolver.qrl(FormatVersion.Release13, writer))
+		if (ServiceResolver.IsBefore(FormatVersion.Release13, writer))
 		{
 			if (obj.Kind == ObjectType.DWG_TYPE_LAYER)
 			{
@@ -383,7 +383,7 @@ internal sealed class FeatureFlags
 		else
 		{
 			BlockEncoder.WriteStringTo(writer, item.Note, null, 2);
-			if (ServiceResolver.qrp(FormatVersion.Release2004, writer))
+			if (ServiceResolver.IsAtMost(FormatVersion.Release2004, writer))
 			{
 				BlockEncoder.WriteCharAlt(writer, item.Kind, StringResources.GetString(923160805), 0);
 				BlockEncoder.WriteUInt16Alt(writer, item.Code16b, StringResources.GetString(922894110), 0);
@@ -445,7 +445,7 @@ internal sealed class FeatureFlags
 
 	public static void ReadStringValue(ref string text, int length, WriteContext reader, int code)
 	{
-		if (ServiceResolver.qro(FormatVersion.Release13, reader))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release13, reader))
 		{
 			text = null;
 		}

@@ -11,14 +11,14 @@ internal sealed partial class Placeholder3
     {
         // Only targets at or above the Release2013 level get this first setting, so it comes
         // before everything else only for those releases.
-        if (ServiceResolver.qro(FormatVersion.Release2013, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context))
         {
             Emitter.moj(StringResources.GetString(922975827), header.dje_zDASHC2KPL8TPYGH5CKPU8Z6YZYKXYEVPES_ejd, context, 160);
         }
         // The block applies from Release13 up. When FeatureFlags.ugl() is true, four header fields
         // are overwritten with fixed defaults before they are written. The change is made on the
         // header itself, so the caller sees the new values after the method returns.
-        if (ServiceResolver.qro(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             if (FeatureFlags.ugl())
             {
@@ -36,10 +36,10 @@ internal sealed partial class Placeholder3
             Emitter.mpr(context, StringResources.GetString(922974549), header.dje_zY4FCK9KXBPHTX9J9MEAXF_ejd, 0);
             Emitter.mpr(context, StringResources.GetString(922974463), header.Real04, 0);
         }
-        // qrm takes a lower and an upper release, so these text settings are written only for
+        // IsBetween takes a lower and an upper release, so these text settings are written only for
         // targets inside that window. For Release2007 and later the same four values are written
         // again near the end through mnr.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2004, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2004, context))
         {
             // The default text replaces the stored value only when FeatureFlags.ugm() is true, and
             // it has to be set before the mnt call that writes it.
@@ -54,7 +54,7 @@ internal sealed partial class Placeholder3
         }
         // Under FeatureFlags.ugm() the header value is forced to 24 before it is written, so the
         // stored value never reaches the file in that case.
-        if (ServiceResolver.qro(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             if (FeatureFlags.ugm())
             {
@@ -65,28 +65,28 @@ internal sealed partial class Placeholder3
         }
         // This setting applies only from Release13 through Release14. Later releases drop it, so
         // it is not emitted for them.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.mog(StringResources.GetString(922974703), header.UShort02, context, 0);
         }
         // This frame value is written only in the Release13–Release2000 window, with 5 and 0 as
         // its trailing arguments.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2000, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, context))
         {
             Emitter.mna(context, header.FrameSlot01, StringResources.GetString(922890633), 5, 0);
         }
-        if (ServiceResolver.qro(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             Emitter.mok(StringResources.GetString(922961059), header.Char03, context, 70);
             Emitter.mok(StringResources.GetString(922960938), header.Char04, context, 70);
         }
         // Several single settings such as this one are limited to Release13–Release14. They sit
         // between unconditional writes so that older files keep their position in the sequence.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.mok(StringResources.GetString(922960951), header.Char05, context, 70);
         }
-        if (ServiceResolver.qro(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             Emitter.mok(StringResources.GetString(922976254), header.dje_zCTEJF22GMNVW3GBNG42S5_ejd, context, 70);
             Emitter.mok(StringResources.GetString(922960060), header.Char07, context, 70);
@@ -96,13 +96,13 @@ internal sealed partial class Placeholder3
             Emitter.mok(StringResources.GetString(922976186), header.Char11, context, 70);
             Emitter.mok(StringResources.GetString(922960431), header.Char12, context, 70);
         }
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.mok(StringResources.GetString(922961607), header.Char13, context, 70);
         }
         // This is written only for Release2004 and later, and with 0 rather than the 70 used by
         // its neighbours.
-        if (ServiceResolver.qro(FormatVersion.Release2004, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
         {
             Emitter.mok(StringResources.GetString(922974686), header.Char14, context, 0);
         }
@@ -113,7 +113,7 @@ internal sealed partial class Placeholder3
         Emitter.mok(StringResources.GetString(922975641), header.Char18, context, 70);
         // The result of FeatureFlags.ugl() is thrown away here. The call stays for whatever it
         // does when invoked, and removing it could change that behaviour.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             FeatureFlags.ugl();
             Emitter.mok(StringResources.GetString(922961646), header.Char19, context, 70);
@@ -121,31 +121,31 @@ internal sealed partial class Placeholder3
         }
         Emitter.mok(StringResources.GetString(922960143), header.Char21, context, 70);
         Emitter.mok(StringResources.GetString(922974832), header.dje_zW5MPX3FNSTCGUL2ZUENG2_ejd, context, 70);
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.mok(StringResources.GetString(922974848), header.Char23, context, 0);
         }
         Emitter.mok(StringResources.GetString(922975348), header.Char24, context, 70);
         Emitter.mok(StringResources.GetString(922959914), header.Char25, context, 70);
         Emitter.mok(StringResources.GetString(922974898), header.Char26, context, 70);
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.mok(StringResources.GetString(922961294), header.dje_zTETYKD9VB3ULBPA_ejd, context, 70);
         }
         Emitter.mok(StringResources.GetString(922960925), header.Char28, context, 70);
         Emitter.mok(StringResources.GetString(922959988), header.Char29, context, 70);
         Emitter.mog(StringResources.GetString(922976206), header.UShort04, context, 70);
-        // qrp is used instead of qro. Its exact meaning is not visible in this method, but it
+        // IsAtMost is used instead of IsAtLeast. Its exact meaning is not visible in this method, but it
         // gates several settings against Release14, often the same ones surrounding unconditional
         // writes.
-        if (ServiceResolver.qrp(FormatVersion.Release14, context))
+        if (ServiceResolver.IsAtMost(FormatVersion.Release14, context))
         {
             // This is another ugl() call whose result is ignored. It is kept in case the call
             // itself matters.
             FeatureFlags.ugl();
             Emitter.mog(StringResources.GetString(922960910), header.dje_zSADE6WEC6U6FUPNKEU8CA_ejd, context, 70);
         }
-        if (ServiceResolver.qro(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             FeatureFlags.ugl();
             Emitter.mog(StringResources.GetString(922975278), header.UShort07, context, 70);
@@ -154,23 +154,23 @@ internal sealed partial class Placeholder3
         Emitter.mog(StringResources.GetString(922960216), header.UShort09, context, 70);
         Emitter.mog(StringResources.GetString(922961633), header.UShort10, context, 70);
         Emitter.mog(StringResources.GetString(922961620), header.UShort11, context, 70);
-        if (ServiceResolver.qrp(FormatVersion.Release14, context))
+        if (ServiceResolver.IsAtMost(FormatVersion.Release14, context))
         {
             Emitter.mog(StringResources.GetString(922960044), header.UShort12, context, 70);
         }
         Emitter.mog(StringResources.GetString(922961660), header.UShort13, context, 70);
-        if (ServiceResolver.qrp(FormatVersion.Release14, context))
+        if (ServiceResolver.IsAtMost(FormatVersion.Release14, context))
         {
             Emitter.mog(StringResources.GetString(922961334), header.UShort14, context, 70);
         }
         Emitter.mog(StringResources.GetString(922960031), header.UShort15, context, 70);
-        if (ServiceResolver.qrp(FormatVersion.Release14, context))
+        if (ServiceResolver.IsAtMost(FormatVersion.Release14, context))
         {
             Emitter.mog(StringResources.GetString(922959945), header.UShort16, context, 70);
         }
         // There are three unsigned integer settings for Release2004 and later, each written with 0
         // as its last argument.
-        if (ServiceResolver.qro(FormatVersion.Release2004, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
         {
             Emitter.moh(StringResources.GetString(922974669), header.UInt06, context, 0);
             Emitter.moh(StringResources.GetString(922974652), header.UInt07, context, 0);
@@ -222,18 +222,18 @@ internal sealed partial class Placeholder3
         Emitter.mpr(context, StringResources.GetString(922960804), header.Real23, 40);
         Emitter.mpr(context, StringResources.GetString(922961364), header.dje_zGEFU6ECGYX9MEE7YATCTC_ejd, 40);
         Emitter.mpr(context, StringResources.GetString(922961539), header.Real25, 40);
-        // qrl gates on Release2007 from the other side of qro, so this text is written here only
+        // IsBefore gates on Release2007 from the other side of IsAtLeast, so this text is written here only
         // for the older targets. For newer ones the same value is written through mnr in the final
         // block.
-        if (ServiceResolver.qrl(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsBefore(FormatVersion.Release2007, context))
         {
             Emitter.mnt(StringResources.GetString(922960154), header.Text05, context, 1);
         }
         Emitter.mpk(context, StringResources.GetString(922975459), header.SegmentA, 40);
         Emitter.mpk(context, StringResources.GetString(922975426), header.SegmentB, 40);
         // The return value of this check is not used.
-        ServiceResolver.qro(FormatVersion.Release13, context);
-        if (ServiceResolver.qro(FormatVersion.Release2004, context))
+        ServiceResolver.IsAtLeast(FormatVersion.Release13, context);
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
         {
             Emitter.moh(StringResources.GetString(922974600), header.UInt10, context, 0);
             Emitter.moh(StringResources.GetString(922974583), header.UInt11, context, 0);
@@ -261,13 +261,13 @@ internal sealed partial class Placeholder3
         Emitter.mna(context, header.FrameF, StringResources.GetString(922890665), 5, 2);
         Emitter.mna(context, header.FrameG, StringResources.GetString(922961349), 5, 2);
         // This real value is written with 0 and only from Release2000 onward.
-        if (ServiceResolver.qro(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             Emitter.mpr(context, StringResources.GetString(922976120), header.Real26, 0);
         }
         // This group of header, block and frame values is written for Release13 and later. It
         // mixes mne, mnl and mpr, and their relative order has to be kept.
-        if (ServiceResolver.qro(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             Emitter.mne(context, header.HeaderA, StringResources.GetString(922959929), 10);
             Emitter.mne(context, header.HeaderB, StringResources.GetString(922959959), 10);
@@ -317,10 +317,10 @@ internal sealed partial class Placeholder3
             Emitter.mne(context, header.HeaderX, StringResources.GetString(922975128), 10);
             Emitter.mne(context, header.dje_z8Q3QUAT4SQ6UDYA7ZKW6F_ejd, StringResources.GetString(922975163), 10);
             Emitter.mne(context, header.HeaderZ, StringResources.GetString(922975199), 10);
-            // The Text06 and Text07 settings are written here only for releases that pass qrl for
+            // The Text06 and Text07 settings are written here only for releases that pass IsBefore for
             // Release2007. They are written again, still through mnt, in the Release13–Release14
             // block, and through mnr for Release2007 and later.
-            if (ServiceResolver.qrl(FormatVersion.Release2007, context))
+            if (ServiceResolver.IsBefore(FormatVersion.Release2007, context))
             {
                 Emitter.mnt(StringResources.GetString(922911715), header.Text06, context, 1);
                 Emitter.mnt(StringResources.GetString(922911701), header.Text07, context, 1);
@@ -330,7 +330,7 @@ internal sealed partial class Placeholder3
         // Several of them are written again in the Release2000-and-later blocks below, in a
         // different order and sometimes through mog instead of mob. The two ranges differ, so a
         // setting is written only once for a given release.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.mok(StringResources.GetString(922912332), header.Char30, context, 70);
             Emitter.mok(StringResources.GetString(922912319), header.Char31, context, 70);
@@ -378,7 +378,7 @@ internal sealed partial class Placeholder3
         Emitter.mpr(context, StringResources.GetString(922911834), header.Real39, 40);
         // These values exist only from Release2007 on and must stay after the unconditional
         // Real31–Real39 run.
-        if (ServiceResolver.qro(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             Emitter.mpr(context, StringResources.GetString(922911549), header.Real40, 40);
             Emitter.mpr(context, StringResources.GetString(922911536), header.Real41, 40);
@@ -388,7 +388,7 @@ internal sealed partial class Placeholder3
         // For Release2000 and later, this block writes Char30–Char35 with the same keys as the
         // Release13–Release14 block above. It also writes dje_zCSS35X53NDK2PL2_ejd and UShort44
         // through mog instead of mob.
-        if (ServiceResolver.qro(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             Emitter.mok(StringResources.GetString(922912332), header.Char30, context, 70);
             Emitter.mok(StringResources.GetString(922912319), header.Char31, context, 70);
@@ -400,7 +400,7 @@ internal sealed partial class Placeholder3
             Emitter.mog(StringResources.GetString(922912173), header.UShort44, context, 70);
             Emitter.mog(StringResources.GetString(922911487), header.UShort59, context, 70);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             Emitter.mog(StringResources.GetString(922911473), header.dje_zSQHA5GMRXWC8SYG5W67ES_ejd, context, 70);
         }
@@ -412,7 +412,7 @@ internal sealed partial class Placeholder3
         Emitter.mpr(context, StringResources.GetString(922911755), header.dje_z7S2BLYQW8FXLUBA_ejd, 40);
         Emitter.mpr(context, StringResources.GetString(922911742), header.Real48, 40);
         Emitter.mpr(context, StringResources.GetString(922911728), header.dje_zCM4R55J44G3ENGA_ejd, 40);
-        // FeatureFlags.ugk takes a release range like qrm, so this is another versioned window.
+        // FeatureFlags.ugk takes a release range like IsBetween, so this is another versioned window.
         if (FeatureFlags.ugk(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.mnt(StringResources.GetString(922911715), header.Text06, context, 1);
@@ -425,7 +425,7 @@ internal sealed partial class Placeholder3
         // These are the Release2000-and-later positions for Real50, Char36–Char40 and UShort43.
         // Several of them share keys with the Release13–Release14 block above, so only one of the
         // two positions is taken for a given release.
-        if (ServiceResolver.qro(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             Emitter.mpr(context, StringResources.GetString(922911457), header.Real50, 40);
             Emitter.mok(StringResources.GetString(922912254), header.Char36, context, 70);
@@ -443,7 +443,7 @@ internal sealed partial class Placeholder3
         // UShort53–UShort57, UShort45, UShort46 and the others are written here in a different
         // order. UShort69 and UShort70 reuse the keys that UShort49 and UShort50 use in the
         // Release13–Release14 block.
-        if (ServiceResolver.qro(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             Emitter.mog(StringResources.GetString(922911441), header.UShort64, context, 70);
             Emitter.mog(StringResources.GetString(922911995), header.UShort54, context, 70);
@@ -465,12 +465,12 @@ internal sealed partial class Placeholder3
             Emitter.mok(StringResources.GetString(922912093), header.Char43, context, 70);
             Emitter.mog(StringResources.GetString(922911369), header.UShort71, context, 70);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             Emitter.mok(StringResources.GetString(922911339), header.Char44, context, 70);
         }
         // Char45, Real51 and Real52 exist only from Release2010.
-        if (ServiceResolver.qro(FormatVersion.Release2010, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             Emitter.mok(StringResources.GetString(922911324), header.Char45, context, 70);
             Emitter.mpr(context, StringResources.GetString(922911302), header.Real51, 40);
@@ -478,7 +478,7 @@ internal sealed partial class Placeholder3
         }
         // This is FrameN's position for Release2000 and later, followed by four frames that pass 1
         // as their last argument.
-        if (ServiceResolver.qro(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             Emitter.mna(context, header.FrameN, StringResources.GetString(922911354), 5, 7);
             Emitter.mna(context, header.FrameO, StringResources.GetString(922911218), 5, 1);
@@ -486,7 +486,7 @@ internal sealed partial class Placeholder3
             Emitter.mna(context, header.FrameQ, StringResources.GetString(922911189), 5, 1);
             Emitter.mna(context, header.FrameR, StringResources.GetString(922911175), 5, 1);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             Emitter.mna(context, header.FrameS, StringResources.GetString(922911161), 5, 6);
             Emitter.mna(context, header.FrameT, StringResources.GetString(922911146), 5, 6);
@@ -494,7 +494,7 @@ internal sealed partial class Placeholder3
         }
         // These two short values are written through FeatureFlags.uha instead of an Emitter
         // method, but with the same argument shape as mog.
-        if (ServiceResolver.qro(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             FeatureFlags.uha(StringResources.GetString(922911244), header.Short01, context, 70);
             FeatureFlags.uha(StringResources.GetString(922911231), header.Short02, context, 70);
@@ -512,7 +512,7 @@ internal sealed partial class Placeholder3
         Emitter.mna(context, header.FrameAD, StringResources.GetString(922941862), 3, 0);
         // This single frame is limited to Release13–Release2000. Keep it between FrameAD and
         // FrameAF.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2000, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, context))
         {
             Emitter.mna(context, header.dje_zJD7SHRU978WM2G8VHJ8BC_ejd, StringResources.GetString(922941832), 3, 0);
         }
@@ -521,12 +521,12 @@ internal sealed partial class Placeholder3
         Emitter.mna(context, header.FrameAH, StringResources.GetString(922941808), 5, 0);
         // The ugm() result is discarded here again. The call stays ahead of the writes in this
         // block.
-        if (ServiceResolver.qro(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             FeatureFlags.ugm();
             Emitter.mog(StringResources.GetString(922975262), header.UShort72, context, 70);
             Emitter.mog(StringResources.GetString(922975244), header.UShort73, context, 70);
-            if (ServiceResolver.qrl(FormatVersion.Release2007, context))
+            if (ServiceResolver.IsBefore(FormatVersion.Release2007, context))
             {
                 Emitter.mnt(StringResources.GetString(922960680), header.dje_z95VVPUY2HAKM7DZFN7TKSRKT9L9A_ejd, context, 1);
                 Emitter.mnt(StringResources.GetString(922975559), header.Text16, context, 1);
@@ -535,22 +535,22 @@ internal sealed partial class Placeholder3
             Emitter.mna(context, header.FrameAJ, StringResources.GetString(922961166), 5, 0);
             Emitter.mna(context, header.FrameAK, StringResources.GetString(922961136), 5, 0);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2004, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
         {
             Emitter.mna(context, header.FrameAL, StringResources.GetString(922961192), 5, 0);
             Emitter.mna(context, header.FrameAM, StringResources.GetString(922961266), 5, 0);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             Emitter.mna(context, header.FrameAN, StringResources.GetString(922961105), 5, 0);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2013, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context))
         {
             Emitter.mna(context, header.FrameAP, StringResources.GetString(922974531), 5, 0);
         }
         // UInt13 is written through FeatureFlags.ugz. The local num reads FeatureFlags.ufx but is
         // never used afterwards.
-        if (ServiceResolver.qro(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             FeatureFlags.ugz(StringResources.GetString(922960736), header.UInt13, context, 70);
             var num = FeatureFlags.ufx;
@@ -563,7 +563,7 @@ internal sealed partial class Placeholder3
             {
                 Emitter.mna(context, header.FrameAQ, StringResources.GetString(922961321), 5, 0);
             }
-            if (ServiceResolver.qrl(FormatVersion.Release2007, context))
+            if (ServiceResolver.IsBefore(FormatVersion.Release2007, context))
             {
                 // These two texts use 2 here, but they are written again with 1 in the mnr block
                 // for Release2007 and later.
@@ -573,7 +573,7 @@ internal sealed partial class Placeholder3
         }
         // moe is used for character settings with codes 280 or 290, which differ from the 70 used
         // by mok. Keep each code with its own setting.
-        if (ServiceResolver.qro(FormatVersion.Release2004, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
         {
             Emitter.moe(StringResources.GetString(922975656), header.Char53, context, 280);
             Emitter.moe(StringResources.GetString(922960660), header.Char54, context, 280);
@@ -585,7 +585,7 @@ internal sealed partial class Placeholder3
             Emitter.mog(StringResources.GetString(922960568), header.UShort77, context, 280);
             Emitter.moe(StringResources.GetString(922960092), header.Char59, context, 280);
             Emitter.moe(StringResources.GetString(922960544), header.Char60, context, 280);
-            if (ServiceResolver.qrl(FormatVersion.Release2007, context))
+            if (ServiceResolver.IsBefore(FormatVersion.Release2007, context))
             {
                 Emitter.mnt(StringResources.GetString(922976224), header.Text19, context, 1);
             }
@@ -598,7 +598,7 @@ internal sealed partial class Placeholder3
         Emitter.mna(context, header.FrameAV, StringResources.GetString(922960252), 5, 0);
         // This is the Release2007-and-later block. It starts with another ugl() call whose result
         // is discarded.
-        if (ServiceResolver.qro(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             FeatureFlags.ugl();
             Emitter.mok(StringResources.GetString(922961592), header.Char61, context, 290);
@@ -642,7 +642,7 @@ internal sealed partial class Placeholder3
         }
         // There are four short settings for Release13 and later, all written with 0. They come
         // after the Release2007 block.
-        if (ServiceResolver.qro(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             Emitter.mog(StringResources.GetString(922974445), header.UShort79, context, 0);
             Emitter.mog(StringResources.GetString(922974428), header.UShort80, context, 0);
@@ -663,7 +663,7 @@ internal sealed partial class Placeholder3
             Emitter.mnr(StringResources.GetString(922911715), header.Text06, context, 1);
             Emitter.mnr(StringResources.GetString(922911701), header.Text07, context, 1);
             // Text13 and Text14 are written only for Release2010 and later, with 70.
-            if (ServiceResolver.qro(FormatVersion.Release2010, context))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
             {
                 Emitter.mnr(StringResources.GetString(922911286), header.Text13, context, 70);
                 Emitter.mnr(StringResources.GetString(922911257), header.Text14, context, 70);

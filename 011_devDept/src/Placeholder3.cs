@@ -10,9 +10,9 @@ internal sealed partial class Placeholder3 {
     // method and is passed as is to every handle and string read.
     ObjectRecord owner = (ObjectRecord) null;
     // In Release20132 this value is assigned directly, ahead of every other header field.
-    if (ServiceResolver.qro(FormatVersion.Release2013, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context))
       file.VerticalData.dje_zDASHC2KPL8TPYGH5CKPU8Z6YZYKXYEVPES_ejd = PrimitiveReader.rmu(context);
-    if (ServiceResolver.qro(FormatVersion.Release13, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
       // When CanSkipEntity() is true, these fields are seeded before the reads below. Each is
       // passed by ref, so the seeded value is what the reader starts from, and it stays if the
       // reader does not assign the field.
@@ -27,7 +27,7 @@ internal sealed partial class Placeholder3 {
       ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zY4FCK9KXBPHTX9J9MEAXF_ejd, 0, context);
       ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_z2K7JGUJGZQY8VKGNZM7HX_ejd, 0, context);
     }
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2004, context)) {
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2004, context)) {
       // The default string is set only when IsLayerExcluded() is true, and only for the first of
       // the four text fields. The other three keep whatever they held.
       if (FeatureFlags.IsLayerExcluded())
@@ -41,23 +41,23 @@ internal sealed partial class Placeholder3 {
     // field is read again and the stream advances whether or not the block above ran.
     if (FeatureFlags.CanWriteStyles())
       ServiceResolver.ReadTextValue(ref file.VerticalData.dje_zZXY25G2NHN6NUBA_ejd, 0, context);
-    if (ServiceResolver.qro(FormatVersion.Release13, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
       if (FeatureFlags.IsLayerExcluded())
         file.VerticalData.dje_z63XH9D78BWL4TZQ_ejd = 24U;
       ServiceResolver.ReadUIntValue(context, ref file.VerticalData.dje_z63XH9D78BWL4TZQ_ejd, 0);
       ServiceResolver.ReadUIntValue(context, ref file.VerticalData.dje_zPJHHEKX9DB5SWV2_ejd, 0);
     }
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_z7425EAX8AHGJCPZ_ejd, 0);
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2000, context))
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, context))
       ServiceResolver.qsm(context, 5, file, owner, ref file.VerticalData.dje_zE2DTD8Y2SW37QD333YYQZ_ejd, 0);
-    if (ServiceResolver.qro(FormatVersion.Release13, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zUMVGHKFH2LHWBWA_ejd, 70);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zPX9SV4RH7AEVQVZ_ejd, 70);
     }
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zDPAZD5J7JLUJHP2_ejd, 70);
-    if (ServiceResolver.qro(FormatVersion.Release13, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zCTEJF22GMNVW3GBNG42S5_ejd, 70);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zPGRPSMKRGCSZ4NV6ZGN4R_ejd, 70);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zS4A63RRGC67R83RZ2E9VS_ejd, 70);
@@ -66,15 +66,15 @@ internal sealed partial class Placeholder3 {
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zXVVA3B5JS2LGZLH9LNUBW_ejd, 70);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zPFSL4RWZDVQKKR9NVHA64_ejd, 70);
     }
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zW4XNMRKNJRVDU3N29DMPR_ejd, 70);
-    if (ServiceResolver.qro(FormatVersion.Release2004, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zSK6WX77L493SYE2_ejd, 0);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zE2T6X8H779TLT2MRWS7AX_ejd, 70);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zW786KMDCC3GHSUZ_ejd, 70);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zFJH2H46NCVCHV9Q_ejd, 70);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zYP8RL59ES95QV8J3BN8G4_ejd, 70);
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context)) {
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context)) {
       // Three fields are seeded, but only the first two are read in this span. The third keeps the
       // seeded value unless something else assigns it.
       if (FeatureFlags.CanSkipEntity()) {
@@ -87,25 +87,25 @@ internal sealed partial class Placeholder3 {
     }
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_z9PTVY5JPA5EGJGWXTNQBZ_ejd, 70);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zW5MPX3FNSTCGUL2ZUENG2_ejd, 70);
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zCMFX963QYWV4JEZ7XWMDS_ejd, 0);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_z7N82GMN3JUK5D9MKSSB6Q_ejd, 70);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_z7MWRKX7KW79AVZLSU32F2_ejd, 70);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zBUJ5ZTYULYYV42DVJFJ5S_ejd, 70);
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zTETYKD9VB3ULBPA_ejd, 70);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zSVBXKVDP8J4U3C66X7EMQ_ejd, 70);
     ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zV54JFFK6LB3WXL5WCTJU5_ejd, 70);
     ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zDFVSUZH89FYB84PP4VSGSZQZF8QA_ejd, 70);
-    // Present only where qrp(Release142) passes. When it fails, the next ushort read takes this
+    // Present only where IsAtMost(Release142) passes. When it fails, the next ushort read takes this
     // position.
-    if (ServiceResolver.qrp(FormatVersion.Release14, context)) {
+    if (ServiceResolver.IsAtMost(FormatVersion.Release14, context)) {
       // Seeded with 2 only when CanSkipEntity() is true. The ref read below starts from it.
       if (FeatureFlags.CanSkipEntity())
         file.VerticalData.dje_zSADE6WEC6U6FUPNKEU8CA_ejd = 2;
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zSADE6WEC6U6FUPNKEU8CA_ejd, 70);
     }
-    if (ServiceResolver.qro(FormatVersion.Release13, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
       // Seeded with 3020 only when CanSkipEntity() is true. The ref read below starts from it.
       if (FeatureFlags.CanSkipEntity())
         file.VerticalData.dje_z4ZD84BCSPSBK328XTAYYW_ejd = (ushort) 3020;
@@ -115,17 +115,17 @@ internal sealed partial class Placeholder3 {
     ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_z52P3Z37GUM5GSD2_ejd, 70);
     ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zUFZGBRPQR8UP7TZ_ejd, 70);
     ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zNF6MMWLWZA4EMZ2_ejd, 70);
-    // Each of these qrp(Release142) reads sits between unconditional ushort reads. Dropping one
+    // Each of these IsAtMost(Release142) reads sits between unconditional ushort reads. Dropping one
     // moves every later ushort by one.
-    if (ServiceResolver.qrp(FormatVersion.Release14, context))
+    if (ServiceResolver.IsAtMost(FormatVersion.Release14, context))
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_z22RZAWSMEWBTW6Z_ejd, 70);
     ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zSAX98GXCCN97PVQ_ejd, 70);
-    if (ServiceResolver.qrp(FormatVersion.Release14, context))
+    if (ServiceResolver.IsAtMost(FormatVersion.Release14, context))
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zR6CW3FJFWVPLNGA_ejd, 70);
     ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zFGTSTKNM83YEX4Z_ejd, 70);
-    if (ServiceResolver.qrp(FormatVersion.Release14, context))
+    if (ServiceResolver.IsAtMost(FormatVersion.Release14, context))
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_z3ZUGE3BSWCFBRJB53VTAZ_ejd, 70);
-    if (ServiceResolver.qro(FormatVersion.Release2004, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context)) {
       ServiceResolver.ReadUIntValue(context, ref file.VerticalData.dje_z6BW67AJPHMAV8CZ_ejd, 0);
       ServiceResolver.ReadUIntValue(context, ref file.VerticalData.dje_zVYYXUDHLHYF3BGA_ejd, 0);
       ServiceResolver.ReadUIntValue(context, ref file.VerticalData.dje_zEQSFAE8DU5QSBSA_ejd, 0);
@@ -177,14 +177,14 @@ internal sealed partial class Placeholder3 {
     ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zL6HNM5P5DXUZRNJDL36YD_ejd, 40, context);
     ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zGEFU6ECGYX9MEE7YATCTC_ejd, 40, context);
     ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zVTV6XZLJ8EBPJCFPAJ25R_ejd, 40, context);
-    // qrl(Release20072) gates the inline copy of this text. The same field is taken from the
+    // IsBefore(Release20072) gates the inline copy of this text. The same field is taken from the
     // string area in the block at the end.
-    if (ServiceResolver.qrl(FormatVersion.Release2007, context))
+    if (ServiceResolver.IsBefore(FormatVersion.Release2007, context))
       ServiceResolver.ReadTextValue(ref file.VerticalData.dje_zX9M28PX6_ejd, 1, context);
     ServiceResolver.ReadVector3(context, 40, ref file.VerticalData.dje_z49VZDS48HRDQ8CLDGCYTC_ejd);
     ServiceResolver.ReadVector3(context, 40, ref file.VerticalData.dje_zLQ8EDWH7P6GHQPZED6N6E_ejd);
-    ServiceResolver.qro(FormatVersion.Release13, context);
-    if (ServiceResolver.qro(FormatVersion.Release2004, context)) {
+    ServiceResolver.IsAtLeast(FormatVersion.Release13, context);
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context)) {
       ServiceResolver.ReadUIntValue(context, ref file.VerticalData.dje_zT44VL3YHYVTUWKZ_ejd, 0);
       ServiceResolver.ReadUIntValue(context, ref file.VerticalData.dje_zK48HLYTWUHLZCSZ_ejd, 0);
       ServiceResolver.ReadUIntValue(context, ref file.VerticalData.dje_zAN8VHCJ9NTB8RCZ_ejd, 0);
@@ -204,9 +204,9 @@ internal sealed partial class Placeholder3 {
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zL2VR29A73TVNH23STQ9N4_ejd, 0);
     ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zY5DBC7WULBGDSJ7F5S2VV_ejd, 2);
     ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zHWXHFF4PTD9SDLP2WHGSZ_ejd, 2);
-    if (ServiceResolver.qro(FormatVersion.Release2000, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
       ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_z7CTNHAAJBLZ9H5WKSQ6YW_ejd, 40, context);
-    if (ServiceResolver.qro(FormatVersion.Release13, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
       ServiceResolver.ReadPoint3DChecked(ref file.VerticalData.dje_zY4TLFAMXPG3MN8K7D55FD_ejd, 10, context);
       ServiceResolver.ReadPoint3DChecked(ref file.VerticalData.dje_zP4GSP8CF2J4QYU2_ejd, 10, context);
       ServiceResolver.ReadPoint3DChecked(ref file.VerticalData.dje_zGSSUB2257PSVZYZ_ejd, 10, context);
@@ -256,7 +256,7 @@ internal sealed partial class Placeholder3 {
       ServiceResolver.ReadPoint3DChecked(ref file.VerticalData.dje_z687P56R3CTE9FDVH5PKDR_ejd, 10, context);
       // Inline copies of two text fields. The string-area block at the end fills the same fields
       // when HasEntityFlag(Release20072) is true.
-      if (ServiceResolver.qrl(FormatVersion.Release2007, context)) {
+      if (ServiceResolver.IsBefore(FormatVersion.Release2007, context)) {
         ServiceResolver.ReadTextValue(ref file.VerticalData.dje_zFPU6YL5SWYVKBK2_ejd, 1, context);
         ServiceResolver.ReadTextValue(ref file.VerticalData.dje_z4AH9JUHSZ65WYFLZRCH74_ejd, 1, context);
       }
@@ -264,7 +264,7 @@ internal sealed partial class Placeholder3 {
     // In this span these fields are read with ReadCharCode and qru. The Release20002 blocks
     // further down read many of the same fields again, several with ReadUShortField, so where a
     // field sits and how wide it is depend on the release.
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context)) {
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context)) {
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zLRPJW5LKY4RZQPZ_ejd, 70);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zB68GHD2Y2EVUSRA_ejd, 70);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zUHUHKJELUN4GQQZ_ejd, 70);
@@ -308,7 +308,7 @@ internal sealed partial class Placeholder3 {
     ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zNRKPFSEXWX38AT2_ejd, 40, context);
     ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_z2T4CDGU9MH78XD2_ejd, 40, context);
     ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zT6LW6G8PZW939NQ_ejd, 40, context);
-    if (ServiceResolver.qro(FormatVersion.Release2007, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context)) {
       ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zFFYU2MWSKA69KPA_ejd, 40, context);
       ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zJDJSQZ3E2Y2UBBRZ63NNE_ejd, 40, context);
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zVDVKBPT27VERHFKUY6YFR_ejd, 70);
@@ -316,7 +316,7 @@ internal sealed partial class Placeholder3 {
     }
     // Same fields as the first part of the Release132 to Release142 span above, followed by three
     // ushort reads of fields that span took through qru or ReadUShortField.
-    if (ServiceResolver.qro(FormatVersion.Release2000, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zLRPJW5LKY4RZQPZ_ejd, 70);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zB68GHD2Y2EVUSRA_ejd, 70);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zUHUHKJELUN4GQQZ_ejd, 70);
@@ -327,7 +327,7 @@ internal sealed partial class Placeholder3 {
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zDDYD2GRAXBZ54XA_ejd, 70);
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zLA3QGNEH5FDU39Q_ejd, 70);
     }
-    if (ServiceResolver.qro(FormatVersion.Release2007, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zSQHA5GMRXWC8SYG5W67ES_ejd, 70);
     ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zPW23SRZM6F9SY42_ejd, 40, context);
     ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zDBMR4BDA47PKTUA_ejd, 40, context);
@@ -348,7 +348,7 @@ internal sealed partial class Placeholder3 {
     }
     // One field read here with ReadUShortField and code 40 was read through qru in the Release132
     // to Release142 span. The rest are char codes, in that span's order.
-    if (ServiceResolver.qro(FormatVersion.Release2000, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
       ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_z8MJ7UFXDSEZ8DKSM7VYN4_ejd, 40, context);
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_z4LEVKJF3U7U4D2Q_ejd, 70);
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_z62XATMHHSQMS5VZ_ejd, 40);
@@ -362,7 +362,7 @@ internal sealed partial class Placeholder3 {
     ServiceResolver.qsh(context, context, file.VerticalData.dje_z53DE4QGS95N85RQ_ejd, 70);
     // Most of these fields were read in the Release132 to Release142 span in a different order,
     // several of them through qru. The order here must stay as it is for this release group.
-    if (ServiceResolver.qro(FormatVersion.Release2000, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zXH2MY4JX44NUZZZ_ejd, 70);
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zUCAQQMY6PJQ27KQ_ejd, 70);
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zMG6L5MYTB4AQEE2_ejd, 70);
@@ -383,28 +383,28 @@ internal sealed partial class Placeholder3 {
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zQYH2TT36FWLPUE2_ejd, 70);
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zM7HR9ADXCWJP4EKV7PKVC_ejd, 70);
     }
-    if (ServiceResolver.qro(FormatVersion.Release2007, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zW88Z49EKE827X88EJRURV_ejd, 70);
-    if (ServiceResolver.qro(FormatVersion.Release2010, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
       ServiceResolver.ReadCharCode(context, ref file.VerticalData.dje_zTQYLF2NYJLKMEPMCRDHS4GFUAF4Q_ejd, 70);
       ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zDNCBMLQZMZDV76RQXP2E2_ejd, 40, context);
       ServiceResolver.ReadRangedDouble(ref file.VerticalData.dje_zPCQEL274ZW9YWSZ_ejd, 40, context);
     }
-    if (ServiceResolver.qro(FormatVersion.Release2000, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zZF7G5H9CFTRU63U952RP5_ejd, 7);
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zD2E3VKENSWDWDDGZEWBU5_ejd, 1);
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zSJEAYV7B6EFNRJ2_ejd, 1);
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zA8FYKGE47C87KPZ_ejd, 1);
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zTAP9Q7TT7ZSKFT2_ejd, 1);
     }
-    if (ServiceResolver.qro(FormatVersion.Release2007, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context)) {
       // Three handles present only where this Release20072 gate passes. They follow the
       // Release20002 handles in handleContext.
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zPEJYU2VBY9UU7XKPU7U7V_ejd, 6);
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zB2BWXBDHSUJPYQMZZ7RXX_ejd, 6);
       ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_z7RCXJ5EP54TFB2Y9LFYS5_ejd, 6);
     }
-    if (ServiceResolver.qro(FormatVersion.Release2000, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
       ServiceResolver.ReadShortDirect(ref file.VerticalData.dje_zLZTMSMHRHFNYJ4A_ejd, 70, context);
       ServiceResolver.ReadShortDirect(ref file.VerticalData.dje_zJB7SYJ9TLHDTNGA_ejd, 70, context);
     }
@@ -421,12 +421,12 @@ internal sealed partial class Placeholder3 {
     ServiceResolver.qsk(handleContext, 3, file, owner, ref file.VerticalData.dje_zA2MY288N2M9JWZBMXZBAF9XYK5PA_ejd, 0);
     // In this span this handle is read from context while its neighbours come from handleContext,
     // so handleContext does not advance here.
-    if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2000, context))
+    if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, context))
       ServiceResolver.qsk(context, 3, file, owner, ref file.VerticalData.dje_zJD7SHRU978WM2G8VHJ8BC_ejd, 0);
     ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zXKB532WAKSUSVYY8NFRST2FBN7WJDYTZG2_ejd, 0);
     ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zCM64MB3EDZCT3R3DNQEXEKEKYH5K8JM79Z3RGMFQPRWT4QZ_ejd, 0);
     ServiceResolver.qsk(handleContext, 5, file, owner, ref file.VerticalData.dje_zHMUBXN88KDLX82DGAEUHY55LYFQRMBR65A_ejd, 0);
-    if (ServiceResolver.qro(FormatVersion.Release2000, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
       // The two ushort reads below start from these values when IsLayerExcluded() is true.
       if (FeatureFlags.IsLayerExcluded()) {
         file.VerticalData.dje_zUBEBZ5AAK4RKKH29RQQSD_ejd = 1;
@@ -434,9 +434,9 @@ internal sealed partial class Placeholder3 {
       }
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zUBEBZ5AAK4RKKH29RQQSD_ejd, 70);
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zKFWHKYJZB2CKJ7LL9ZE9S_ejd, 70);
-      // Inline only where qrl(Release20072) passes. Both fields are read again from the string
+      // Inline only where IsBefore(Release20072) passes. Both fields are read again from the string
       // area at the end.
-      if (ServiceResolver.qrl(FormatVersion.Release2007, context)) {
+      if (ServiceResolver.IsBefore(FormatVersion.Release2007, context)) {
         ServiceResolver.ReadTextValue(ref file.VerticalData.dje_z95VVPUY2HAKM7DZFN7TKSRKT9L9A_ejd, 1, context);
         ServiceResolver.ReadTextValue(ref file.VerticalData.dje_z7FTJAX6V8AHMQ7G55SMW5_ejd, 1, context);
       }
@@ -446,15 +446,15 @@ internal sealed partial class Placeholder3 {
     }
     // Handle reads that get more numerous with later releases, each group behind its own gate in
     // ascending release order.
-    if (ServiceResolver.qro(FormatVersion.Release2004, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context)) {
       ServiceResolver.qsm(handleContext, 5, file, owner, ref file.VerticalData.dje_zH8D3MCRMBGPFM89XJWAF7LV4FTHQ_ejd, 0);
       ServiceResolver.qsm(handleContext, 5, file, owner, ref file.VerticalData.dje_zJRMX75EQV7RX9DC8LLX3FZMQSH3Q_ejd, 0);
     }
-    if (ServiceResolver.qro(FormatVersion.Release2007, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
       ServiceResolver.qsm(handleContext, 5, file, owner, ref file.VerticalData.dje_z6CFSKV78JG9F3ZPB7N7R6MVGDSHGXJZW83PMBQT8_ejd, 0);
-    if (ServiceResolver.qro(FormatVersion.Release2013, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context))
       ServiceResolver.qsm(handleContext, 5, file, owner, ref file.VerticalData.dje_zYMWQD57TDJ5YNQZ_ejd, 0);
-    if (ServiceResolver.qro(FormatVersion.Release2000, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
       ServiceResolver.ReadUIntRaw(context, ref file.VerticalData.dje_zXSM4J3HR_ejd, 0);
       // The raw value is always kept whole. Only when FeatureFlags.TraceEnabled is set is it also
       // split into separate fields. Mask 31 keeps bits 0 to 4, a number from 0 to 31, so
@@ -481,12 +481,12 @@ internal sealed partial class Placeholder3 {
         ServiceResolver.qsm(context, 5, file, owner, ref file.VerticalData.dje_z8PC2ML3ZGTF3682_ejd, 0);
       // Read inline with code 2. The string-area block at the end reads the same two fields with
       // 1.
-      if (ServiceResolver.qrl(FormatVersion.Release2007, context)) {
+      if (ServiceResolver.IsBefore(FormatVersion.Release2007, context)) {
         ServiceResolver.ReadTextValue(ref file.VerticalData.dje_zZLTUTSQKEGS9EGF7MQASVCNKAK9Q_ejd, 2, context);
         ServiceResolver.ReadTextValue(ref file.VerticalData.dje_zYPL2XPEMSAT6HN2ZFLN5C_ejd, 2, context);
       }
     }
-    if (ServiceResolver.qro(FormatVersion.Release2004, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context)) {
       ServiceResolver.ReadCharValue(context, ref file.VerticalData.dje_zCD6EBLKC2LVNJ7LCQ22FZ_ejd, 280);
       ServiceResolver.ReadCharValue(context, ref file.VerticalData.dje_zYXF86B62B9G8ZL67UZ77E_ejd, 280);
       ServiceResolver.ReadCharValue(context, ref file.VerticalData.dje_zPD693VEGFCVG4Y65D8QVS_ejd, 280);
@@ -497,9 +497,9 @@ internal sealed partial class Placeholder3 {
       ServiceResolver.ReadUShortField(context, ref file.VerticalData.dje_zQ8FJFE3ERGPGKUBN4UDXDME363VYX9R3K2_ejd, 70);
       ServiceResolver.ReadCharValue(context, ref file.VerticalData.dje_z7Q6357U3E5R4RGPG5K474_ejd, 280);
       ServiceResolver.ReadCharValue(context, ref file.VerticalData.dje_zSAXZ9RTAP9QUHWZX6RCQSZLR3FZDQPJEYZ_ejd, 290);
-      // Inline copy only where qrl(Release20072) passes. The string-area block reads this field
+      // Inline copy only where IsBefore(Release20072) passes. The string-area block reads this field
       // last.
-      if (ServiceResolver.qrl(FormatVersion.Release2007, context))
+      if (ServiceResolver.IsBefore(FormatVersion.Release2007, context))
         ServiceResolver.ReadTextValue(ref file.VerticalData.dje_z9324QJ97LUYEUQX25BB7R_ejd, 1, context);
     }
     ServiceResolver.qsm(handleContext, 5, file, owner, ref file.VerticalData.dje_zT9V8YW9RYATZXUL3F6SKXNNJQSSQ_ejd, 0);
@@ -510,7 +510,7 @@ internal sealed partial class Placeholder3 {
     // In this release group these values follow one another with no gaps in between. They are
     // plain doubles, shorts and flags taken from PrimitiveReader, then a qsh call, then three
     // handles from handleContext, then two more values.
-    if (ServiceResolver.qro(FormatVersion.Release2007, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context)) {
       if (FeatureFlags.CanSkipEntity()) {
         file.VerticalData.dje_z5VV32QKHBX4NUEZQJ68KF_ejd = 2.0;
         file.VerticalData.dje_zZPEPQ8SE7ZSMQ8PXSXTH5_ejd = 50.0;
@@ -573,7 +573,7 @@ internal sealed partial class Placeholder3 {
     }
     // Four values read straight from context with rma. In releases that also have the Release20072
     // block, they come right after its last value.
-    if (ServiceResolver.qro(FormatVersion.Release13, context)) {
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
       file.VerticalData.dje_z6PZE2X25TCVC9VZ_ejd = PrimitiveReader.rma(context);
       file.VerticalData.dje_zF37L85AWS5984DZ_ejd = PrimitiveReader.rma(context);
       file.VerticalData.dje_zUNDE7WPJKJRFAGZ_ejd = PrimitiveReader.rma(context);
@@ -585,7 +585,7 @@ internal sealed partial class Placeholder3 {
       // between the two so that context is handed back afterwards.
       WriteContext savedContext = ServiceResolver.qry(ref context, stringContext);
       // These are the same text fields that earlier blocks read inline with ReadTextValue, behind
-      // qrl(Release20072) or the Release132 to Release142 checks. Here they are gated by
+      // IsBefore(Release20072) or the Release132 to Release142 checks. Here they are gated by
       // HasEntityFlag(Release20072), and each is read in this fixed order.
       ServiceResolver.qrv(context, ref file.VerticalData.dje_zZXY25G2NHN6NUBA_ejd, owner, stringContext, 0);
       ServiceResolver.qrv(context, ref file.VerticalData.dje_zP662LYZC56VZSCA_ejd, owner, stringContext, 0);
@@ -596,7 +596,7 @@ internal sealed partial class Placeholder3 {
       ServiceResolver.qrv(context, ref file.VerticalData.dje_z4AH9JUHSZ65WYFLZRCH74_ejd, owner, stringContext, 1);
       // These two strings are read nowhere else in this method, so in the releases this gate
       // admits they exist only in the string area.
-      if (ServiceResolver.qro(FormatVersion.Release2010, context)) {
+      if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
         ServiceResolver.qrv(context, ref file.VerticalData.dje_z9MJ3X8Q5SWBNBEEED8T7D_ejd, owner, stringContext, 70);
         ServiceResolver.qrv(context, ref file.VerticalData.dje_zWNDZG2FTMRTEPCZ_ejd, owner, stringContext, 70);
       }

@@ -21,18 +21,18 @@ internal sealed partial class RecordEncoder {
         FeatureFlags.uho(chFile, app);
         // Release 2010 and later take this short path. It reads a few header values and then hands
         // the table body to WriteBody instead of reading it inline.
-        if (ServiceResolver.qro(FormatVersion.Release2010, chFile)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, chFile)) {
             ServiceResolver.ReadCharValue(chFile, ref table.Symbol, 0);
             ServiceResolver.qsk(chFile2, 5, pFile, app, ref table.Envelope.dje_z2VX7ZK945WB9Z9BRBAW9W_ejd, 342);
             ServiceResolver.ReadUIntValue(chFile, ref table.Bank, 0);
-            // This check nests inside the Release 2010 branch and uses qrn rather than qro, so
-            // Channel is read only when qrn also holds for 2010.
-            if (ServiceResolver.qrn(FormatVersion.Release2010, chFile)) {
+            // This check nests inside the Release 2010 branch and uses IsAbove rather than IsAtLeast, so
+            // Channel is read only when IsAbove also holds for 2010.
+            if (ServiceResolver.IsAbove(FormatVersion.Release2010, chFile)) {
                 ServiceResolver.ReadCharCode(chFile, ref table.Channel, 0);
             }
-            // Program is read only when qrn holds for Release 2013. The two qrn checks are
+            // Program is read only when IsAbove holds for Release 2013. The two IsAbove checks are
             // separate, so a file can take either read without the other.
-            if (ServiceResolver.qrn(FormatVersion.Release2013, chFile)) {
+            if (ServiceResolver.IsAbove(FormatVersion.Release2013, chFile)) {
                 ServiceResolver.ReadUIntValue(chFile, ref table.Program, 0);
             }
             WriteBody(chFile, chFile2, chOut, app, pFile, table);
@@ -42,7 +42,7 @@ internal sealed partial class RecordEncoder {
             ServiceResolver.ReadPoint3DChecked(ref table.Attack, 10, chFile);
             // The scale point is read directly only for files in the Release 13 to 14 range. For
             // Release 2000 and later it comes from the Trigger code below.
-            if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, chFile)) {
+            if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, chFile)) {
                 ServiceResolver.ReadPoint3D(ref table.dje_zUABT8SZK_ejd, 41, chFile);
             }
             _ = FeatureFlags.ugb;
@@ -51,7 +51,7 @@ internal sealed partial class RecordEncoder {
             // and the other two are read as bit doubles defaulting to it. With 1, the first is 1.0
             // and the other two are read defaulting to 1.0. With 2, one value is read and copied
             // to all three. With 3, all three are 1.0.
-            if (FeatureFlags.ufz && ServiceResolver.qro(FormatVersion.Release2000, chFile)) {
+            if (FeatureFlags.ufz && ServiceResolver.IsAtLeast(FormatVersion.Release2000, chFile)) {
                 ServiceResolver.ReadCharFlag(chFile, ref table.Trigger, 0);
                 char trigger = table.Trigger;
                 if (trigger != '\0') {
@@ -95,7 +95,7 @@ internal sealed partial class RecordEncoder {
             ServiceResolver.ReadDoubleWrapper(ref table.Velocity, 50, chFile);
             ServiceResolver.ReadPoint3DChecked(ref table.Sustain, 210, chFile);
             ServiceResolver.ReadCharCode(chFile, ref table.Mute, 66);
-            if (ServiceResolver.qro(FormatVersion.Release2004, chFile)) {
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, chFile)) {
                 ServiceResolver.ReadUIntValue(chFile, ref table.dje_z6PH35QKLU72JWREL7CCVV_ejd, 0);
                 // uhl is given a cap of 10000 for this count. When it reports non-zero the count
                 // is zeroed and the read stops with 64, before the count is used to size the
@@ -108,12 +108,12 @@ internal sealed partial class RecordEncoder {
             ServiceResolver.qsk(chFile2, 5, pFile, app, ref table.Source, 2);
             // Target and Route are present only in the Release 13 to 2000 range and only when Mute
             // is non-zero. This check must keep both conditions.
-            if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2000, chFile) &&
+            if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, chFile) &&
                 table.Mute != 0) {
                 ServiceResolver.qsk(chFile2, 4, pFile, app, ref table.Target, 0);
                 ServiceResolver.qsk(chFile2, 4, pFile, app, ref table.Route, 0);
             }
-            if (ServiceResolver.qro(FormatVersion.Release2004, chFile)) {
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, chFile)) {
                 if (!FlagSwitches.EnableFirstFlags) {
                     _ = FlagSwitches.OptionOne;
                 }
@@ -555,7 +555,7 @@ internal sealed partial class RecordEncoder {
             // Release 2010 and later, after either branch.
             ServiceResolver.ReadVersion13Data(chFile, app);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2010, chFile)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, chFile)) {
             ServiceResolver.ReadUShortField(chFile, ref table.dje_zAFSE9A2FZ6BTDHA_ejd, 0);
             ServiceResolver.ReadPoint3DChecked(ref table.Anchor, 11, chFile);
             ServiceResolver.ReadUIntValue(chFile, ref table.dje_zZC8QAVE6X2XKJYZQNTS5C_ejd, 0);

@@ -20,7 +20,7 @@ internal sealed partial class RecordEncoder
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
         DelimitedElement tblHeader = version.Entries.Value.Table.Section19;
         Emitter.mog(StringResources.GetString(922893196), tblHeader.otj.juu, dwgReader, 70);
-        if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, dwgReader))
         {
             Emitter.mme(StringResources.GetString(922938639), dwgReader);
             FeatureFlags.uhd(StringResources.GetString(922938615), tblHeader.Delimiter, dwgReader, 71);
@@ -39,7 +39,7 @@ internal sealed partial class RecordEncoder
         if (FlagSwitches.OptionOne)
         {
             Emitter.mme(StringResources.GetString(922938575), dwgReader);
-            if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, dwgReader))
             {
                 // A zero value is left out entirely rather than written with group code 280.
                 if (tblHeader.dje_z489DEPL6Q9K2JT9W2GQ8W_ejd != 0)
@@ -52,9 +52,9 @@ internal sealed partial class RecordEncoder
         else
         {
             Emitter.moh(StringResources.GetString(922938521), tblHeader.dje_zV7CWTFXRTQFS9G8U7QUMQ_ejd, dwgReader, 0);
-            if (ServiceResolver.qro(FormatVersion.R_13c3, dwgReader))
+            if (ServiceResolver.IsAtLeast(FormatVersion.R_13c3, dwgReader))
             {
-                if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
+                if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, dwgReader))
                 {
                     if (FeatureFlags.ugl())
                     {
@@ -114,7 +114,7 @@ internal sealed partial class RecordEncoder
         if (FeatureFlags.ugf())
         {
             Emitter.mme(StringResources.GetString(922938575), dwgReader);
-            if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, dwgReader))
             {
                 // As in the name table, a zero value is skipped rather than written.
                 if (tblHeader.dje_z489DEPL6Q9K2JT9W2GQ8W_ejd != 0)
@@ -127,11 +127,11 @@ internal sealed partial class RecordEncoder
         else
         {
             Emitter.moh(StringResources.GetString(922938521), tblHeader.dje_zV7CWTFXRTQFS9G8U7QUMQ_ejd, dwgReader, 0);
-            if (ServiceResolver.qrn(FormatVersion.Release14, dwgReader))
+            if (ServiceResolver.IsAbove(FormatVersion.Release14, dwgReader))
             {
                 Emitter.mof(StringResources.GetString(922938464), tblHeader.Sequence, dwgReader, 0);
             }
-            if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, dwgReader))
             {
                 if (FeatureFlags.ugl())
                 {
@@ -191,7 +191,7 @@ internal sealed partial class RecordEncoder
         ConfigBlock2 tblHeader = version.Entries.Value.Table.Section04;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
         // These colour and style values are written only for releases before Release13.
-        if (ServiceResolver.qrl(FormatVersion.Release13, dwgReader))
+        if (ServiceResolver.IsBefore(FormatVersion.Release13, dwgReader))
         {
             // Offset is narrowed to ushort before being written with group code 62.
             Emitter.moc(StringResources.GetString(922938430), (ushort)tblHeader.Offset, dwgReader, 62);
@@ -200,7 +200,7 @@ internal sealed partial class RecordEncoder
         }
         // From Release13 through Release14 the four chars are written separately. From Release2000
         // on they are instead derived from the packed Flags word below.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, dwgReader))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, dwgReader))
         {
             Emitter.mok(StringResources.GetString(922938400), tblHeader.Marker, dwgReader, 0);
             Emitter.mok(StringResources.GetString(922938387), tblHeader.Tag, dwgReader, 0);
@@ -209,7 +209,7 @@ internal sealed partial class RecordEncoder
         }
         // Flags must be written before the fields below are split out of it, since each derived
         // value reads the same word.
-        if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, dwgReader))
         {
             FeatureFlags.ugw(StringResources.GetString(922938344), tblHeader.Flags, dwgReader, 0);
             tblHeader.Marker = (char)(tblHeader.Flags & 1);
@@ -229,7 +229,7 @@ internal sealed partial class RecordEncoder
             }
         }
         Emitter.mmx(dwgReader, StringResources.GetString(922883704), tblHeader.Settings, 62);
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, dwgReader))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, dwgReader))
         {
             _ = FeatureFlags.ufx;
             // Flags are rebuilt with Marker in bit 0, Suffix shifted by 1, Kind shifted by 2, and
@@ -240,18 +240,18 @@ internal sealed partial class RecordEncoder
             // The same packed value goes into tqo.oxo as well, so both copies carry the same bits.
             tblHeader.tqo.oxo |= (ushort)(tblHeader.Marker | (tblHeader.Suffix << 1) | (tblHeader.Kind << 2) | ((((tblHeader.Settings.Checksum < 0) ? 1 : 0) == 0) ? 0 : 32));
         }
-        if (ServiceResolver.qro(FormatVersion.Release2000, dwgReader))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, dwgReader))
         {
             // Each handle below depends on the release: 390 from Release2000, 347 from
             // Release2007, and 348 from Release2013. Group code 6 is always written.
             Emitter.mna(dwgReader, tblHeader.Origin, StringResources.GetString(922928011), 5, 390);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2007, dwgReader))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, dwgReader))
         {
             Emitter.mna(dwgReader, tblHeader.Minimum, StringResources.GetString(923260752), 5, 347);
         }
         Emitter.mna(dwgReader, tblHeader.Maximum, StringResources.GetString(922928072), 5, 6);
-        if (ServiceResolver.qro(FormatVersion.Release2013, dwgReader))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, dwgReader))
         {
             Emitter.mna(dwgReader, tblHeader.Scale, StringResources.GetString(922938332), 5, 348);
         }
@@ -265,7 +265,7 @@ internal sealed partial class RecordEncoder
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
         MeasurementSet tblHeader = version.Entries.Value.Table.Section06;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
-        if (ServiceResolver.qro(FormatVersion.Release13, dwgReader))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, dwgReader))
         {
             Emitter.mok(StringResources.GetString(922938314), tblHeader.Unit, dwgReader, 0);
             Emitter.mok(StringResources.GetString(922938299), tblHeader.Axis, dwgReader, 0);
@@ -276,7 +276,7 @@ internal sealed partial class RecordEncoder
                 tblHeader.tqo.oxo |= System.Convert.ToUInt16(((tblHeader.Axis != 0) ? 4 : 0) + ((tblHeader.Unit != 0) ? 1 : 0));
             }
         }
-        if (ServiceResolver.qrl(FormatVersion.Release13, dwgReader))
+        if (ServiceResolver.IsBefore(FormatVersion.Release13, dwgReader))
         {
             Emitter.mpp(dwgReader, StringResources.GetString(922938281), tblHeader.Minimum, 40);
             Emitter.mpp(dwgReader, StringResources.GetString(922938265), tblHeader.Maximum, 41);
@@ -306,7 +306,7 @@ internal sealed partial class RecordEncoder
                 // An empty label skips the copy and the search entirely.
                 if (tblHeader.Label != string.Empty)
                 {
-                    if (ServiceResolver.qro(FormatVersion.Release2007, dwgReader))
+                    if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, dwgReader))
                     {
                         // From Release2007 on, the label passes through rmw before copying.
                         // Earlier releases copy it as is.
@@ -336,7 +336,7 @@ internal sealed partial class RecordEncoder
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
         FlagRecord tblHeader = version.Entries.Value.Table.Section18;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
-        if (ServiceResolver.qro(FormatVersion.Release13, dwgReader))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, dwgReader))
         {
             if (FeatureFlags.ugf())
             {
@@ -361,7 +361,7 @@ internal sealed partial class RecordEncoder
         Emitter.mlt(dwgReader, version, metaName, parent, docOutput, regWriter);
         WaveData tblHeader = version.Entries.Value.Table.Section08;
         FeatureFlags.uhi(version, dwgReader, docOutput, dep, ref tblHeader.tqo);
-        if (ServiceResolver.qrl(FormatVersion.Release13, dwgReader))
+        if (ServiceResolver.IsBefore(FormatVersion.Release13, dwgReader))
         {
             // Before Release13 the value goes through ugv with a limit of 48. Later releases write
             // it plainly, followed by Duration.
@@ -430,7 +430,7 @@ internal sealed partial class RecordEncoder
                     {
                         tblHeader.Clips[i].rkk.dje_z77XS6RD37CVM38GECEV55_ejd = System.Convert.ToChar(1);
                     }
-                    if (ServiceResolver.qrl(FormatVersion.Release13, dwgReader))
+                    if (ServiceResolver.IsBefore(FormatVersion.Release13, dwgReader))
                     {
                         // Before Release13, each clip's rkl is added to a running total kept in
                         // rkk.
@@ -442,7 +442,7 @@ internal sealed partial class RecordEncoder
             Emitter.mop(StringResources.GetString(922943019), dwgReader);
         }
         // Description is capped at 256 here. On the other path the cap is 512.
-        if (ServiceResolver.qrp(FormatVersion.Release2004, dwgReader))
+        if (ServiceResolver.IsAtMost(FormatVersion.Release2004, dwgReader))
         {
             if (FeatureFlags.ugb)
             {

@@ -112,11 +112,11 @@ internal sealed partial class RecordEncoder
                 Emitter.WriteReal(context, StringResources.GetString(922935506), state.Mana, 44);
                 Emitter.WriteShortValue(StringResources.GetString(922935488), state.KeyUp, context, 71);
                 // KeyDown with group code 281 exists only from Release 2000 on.
-                if (ServiceResolver.IsSince(FormatVersion.Release2000, context))
+                if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
                 {
                     Emitter.WriteInt16(StringResources.GetString(922918851), state.KeyDown, context, 281);
                 }
-                if (ServiceResolver.IsSince(FormatVersion.Release2007, context))
+                if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
                 {
                     // The defaults are assigned to the record before the writes below, so KeyLeft
                     // (292), KeyRight (282) and the colour checksum go out with these values
@@ -133,7 +133,7 @@ internal sealed partial class RecordEncoder
                     }
                     // From 2007 on, the handles are written in the order Bounds (332), Area (348),
                     // then Region (361). Keep this order if fields are added.
-                    if (ServiceResolver.IsSince(FormatVersion.Release2007, context))
+                    if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
                     {
                         Emitter.WriteHandle(context, state.Bounds, StringResources.GetString(922918823), 4, 332);
                         Emitter.WriteHandle(context, state.Area, StringResources.GetString(922938332), 5, 348);
@@ -170,7 +170,7 @@ internal sealed partial class RecordEncoder
                 Emitter.WritePoint2D(context, state.Exit, StringResources.GetString(922918883), 14);
                 // From Release 2000 on, the visibility flag, the tint, the UCS origin and axis
                 // points (110 to 112), the elapsed value and Lives are appended after Exit.
-                if (ServiceResolver.IsSince(FormatVersion.Release2000, context))
+                if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
                 {
                     Emitter.WriteByte(StringResources.GetString(922918720), state.Hidden, context, 0);
                     Emitter.WriteByte(StringResources.GetString(922918700), state.Tint, context, 65);
@@ -181,7 +181,7 @@ internal sealed partial class RecordEncoder
                     Emitter.WriteBitShort(StringResources.GetString(922936375), state.Lives, context, 79);
                 }
                 // Brightness (60) and Credits (61) go last, and only from 2007 on.
-                if (ServiceResolver.IsSince(FormatVersion.Release2007, context))
+                if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
                 {
                     Emitter.WriteBitShort(StringResources.GetString(922918647), state.Brightness, context, 60);
                     Emitter.WriteBitShort(StringResources.GetString(922918630), state.Credits, context, 61);
@@ -263,7 +263,7 @@ internal sealed partial class RecordEncoder
         Emitter.WriteSubclassMarker(StringResources.GetString(922918521), context);
         // From 2010 on, Left is written with group code 179 and may be forced to 2 first. Before
         // 2010 it is written with code 0, and only when optional fields are on.
-        if (ServiceResolver.IsSince(FormatVersion.Release2010, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             if (FeatureFlags.NeedsDefaults())
             {
@@ -326,14 +326,14 @@ internal sealed partial class RecordEncoder
         Emitter.WriteReal(context, StringResources.GetString(922917896), style.Tolerance, 143);
         // Steps (271), Repeat (273) and Phase (272) are written in this order, which is not
         // ascending by group code.
-        if (ServiceResolver.IsSince(FormatVersion.Release2010, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             Emitter.WriteBitShort(StringResources.GetString(922917879), style.Steps, context, 271);
             Emitter.WriteBitShort(StringResources.GetString(922917862), style.Repeat, context, 273);
             Emitter.WriteBitShort(StringResources.GetString(922917845), style.Phase, context, 272);
         }
         // Tag with code 298 exists only from 2013 on and is the last field of the record.
-        if (ServiceResolver.IsSince(FormatVersion.Release2013, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context))
         {
             Emitter.WriteByte(StringResources.GetString(922917825), style.Tag, context, 298);
         }

@@ -32,7 +32,7 @@ internal sealed partial class RecordEncoder {
         // The result of this version check is discarded. Only the FeatureFlags.ugf() condition
         // decides whether it runs at all.
         if (FeatureFlags.ugf())
-            ServiceResolver.qro(FormatVersion.Release2007, context);
+            ServiceResolver.IsAtLeast(FormatVersion.Release2007, context);
         WritePrefixedValue(context, StringResources.GetString(922942696),
             parameters.dje_zNXDPJNWUAGAPW2FJCS2J5_ejd,
             76,
@@ -72,7 +72,7 @@ internal sealed partial class RecordEncoder {
             9, 274, 275, 276, 147);
         // The entries tagged 148, 149, 468, 93, 94 and 282 are written only when the context
         // targets Release2007 or later.
-        if (ServiceResolver.qro(FormatVersion.Release2007, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context)) {
             FeatureFlags.uhb(StringResources.GetString(922917555), parameters.dje_zBZQSKT6DKKYFK355F9GTRDFBYCDQ_ejd, context, 148);
             FeatureFlags.uhb(StringResources.GetString(922917536), parameters.dje_zQ3WGHYJNE2H6ECYGP6TWANU7Y2GA_ejd, context,
                 149);
@@ -105,10 +105,10 @@ internal sealed partial class RecordEncoder {
         FontMetrics metrics = document.Entries.Value
                 .Entries.dje_zVHRWHQ7AJXB3XXFJ2A6VE_ejd;
         Emitter.mme(StringResources.GetString(922917437), context);
-        // Defaults are filled in only when ServiceResolver.qrp holds for Release2007 and
+        // Defaults are filled in only when ServiceResolver.IsAtMost holds for Release2007 and
         // FeatureFlags.ufx is set. They overwrite whatever the record held, so the fields after
         // this point are written from these constants and not from the document.
-        if (ServiceResolver.qrp(FormatVersion.Release2007, context) && FeatureFlags.ufx) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release2007, context) && FeatureFlags.ufx) {
             metrics.Ratio = 1.0d;
             metrics.Threshold = 1.0d;
             metrics.Extra = 1U;
@@ -119,7 +119,7 @@ internal sealed partial class RecordEncoder {
             // This inner block runs only when the outer default condition also holds. With both
             // checks passing, every field from Symbol to Serial becomes 1; Symbol is the character
             // with code 1, not the digit '1'.
-            if (ServiceResolver.qro(FormatVersion.Release2010, context)) {
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
                 metrics.Symbol = '\u0001';
                 metrics.Ceiling = 1;
                 metrics.Stride = 1;
@@ -138,10 +138,10 @@ internal sealed partial class RecordEncoder {
         Emitter.moh(StringResources.GetString(922917415), metrics.dje_z2ZZEFLVEB9Q7N8A_ejd,
             context,
             70);
-        // Here the writer picks its layout with ServiceResolver.qrl on Release2010, while the
-        // block further down uses ServiceResolver.qro on the same release. When both checks pass,
+        // Here the writer picks its layout with ServiceResolver.IsBefore on Release2010, while the
+        // block further down uses ServiceResolver.IsAtLeast on the same release. When both checks pass,
         // Ascent, Style, Ratio and the other shared fields appear twice in the output.
-        if (ServiceResolver.qrl(FormatVersion.Release2010, context)) {
+        if (ServiceResolver.IsBefore(FormatVersion.Release2010, context)) {
             Emitter.moh(StringResources.GetString(922917398), metrics.Ascent,
                 context,
                 71);
@@ -241,9 +241,9 @@ internal sealed partial class RecordEncoder {
             Emitter.moh(StringResources.GetString(922916761),
                 metrics.Salt,
                 context, 173);
-            // Radius is written only for Release2007 and later, and only inside the qrl block, so
+            // Radius is written only for Release2007 and later, and only inside the IsBefore block, so
             // both release checks have to pass.
-            if (ServiceResolver.qro(FormatVersion.Release2007, context))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
                 Emitter.mpr(context, StringResources.GetString(922916735), metrics.Radius,
                     45);
             Emitter.mok(StringResources.GetString(922916719),
@@ -254,13 +254,13 @@ internal sealed partial class RecordEncoder {
         // From Release2010 on, the fields are written as pairs. Each value goes out with its own
         // code, followed by a companion value under code 176 (mog). Reordering one entry breaks
         // the pairing, because the reader sees only the sequence.
-        if (ServiceResolver.qro(FormatVersion.Release2010, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
             if (FeatureFlags.ufy)
                 metrics.Height = 2;
             Emitter.mog(StringResources.GetString(922916699), metrics.Height,
                 context,
                 177);
-            // Symbol appears here under code 291. The earlier write in the qrl block uses code 0,
+            // Symbol appears here under code 291. The earlier write in the IsBefore block uses code 0,
             // so the value can be emitted under two different codes.
             Emitter.mok(StringResources.GetString(922916719),
                 metrics.Symbol,
@@ -345,7 +345,7 @@ internal sealed partial class RecordEncoder {
                     context,
                     176);
                 // Ratio is written again here with no range check. A value outside ±360 could only
-                // reach this point if the qrl block had been skipped.
+                // reach this point if the IsBefore block had been skipped.
                 Emitter.mpr(context, StringResources.GetString(922917125), metrics.Ratio,
                     42);
                 Emitter.mog(StringResources.GetString(922916319),
@@ -451,7 +451,7 @@ internal sealed partial class RecordEncoder {
         // The Release2013 fields follow the same rhythm: a value under its own code, then a
         // companion under 176. Most values use 290 for mok and some for moh, 40 for doubles, 90
         // for ints and 62 for the mmx slots.
-        if (ServiceResolver.qro(FormatVersion.Release2013, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context)) {
             FeatureFlags.ugf();
             Emitter.mok(StringResources.GetString(922915900),
                 metrics.Sign,

@@ -12,7 +12,7 @@ internal sealed partial class RecordEncoder {
         Emitter.BeginRecord(context, record, name, objectType, saved, current);
         Keyframe keyframe = record.Entries.Key.Slots.Omicron;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913173), context);
-        if (ServiceResolver.IsVersionUpTo(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, context)) {
             // Each bit (1, 2, 4, 8) of the object's flags gates one legacy field independently, so
             // any subset of the four may appear.
             if (FeatureFlags.TestBit(record.Entries.Key, 1) != 0) {
@@ -30,7 +30,7 @@ internal sealed partial class RecordEncoder {
         }
         // The newer layout writes Flags and Index unconditionally, while Time, Value, Thickness
         // and Tension depend on HasOptionalFields.
-        if (ServiceResolver.IsVersionFrom(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
             FeatureFlags.IsEnabled();
             FeatureFlags.WriteVersionedInt16(StringResources.GetString(922894074), keyframe.Flags, context, 70);
             FeatureFlags.WriteVersionedInt16(StringResources.GetString(922913134), keyframe.Index, context, 75);
@@ -44,7 +44,7 @@ internal sealed partial class RecordEncoder {
             Emitter.WriteExtrusion(StringResources.GetString(922939241), keyframe.Extrusion, context, 210);
             // ReferenceCount is only written from Release2004, and it sizes the reference list
             // written further down.
-            if (ServiceResolver.IsVersionFrom(FormatVersion.Release2004, context)) {
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context)) {
                 Emitter.WriteInt32(StringResources.GetString(922937778), keyframe.ReferenceCount, context, 0);
             }
         }
@@ -74,7 +74,7 @@ internal sealed partial class RecordEncoder {
         ChannelTransform transform = record.Entries.Key.Slots.Kappa;
         Emitter.WriteSubclassMarker(StringResources.GetString(922913051), context);
         Emitter.WriteSubclassMarker(StringResources.GetString(922913034), context);
-        if (ServiceResolver.IsVersionUpTo(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, context)) {
             Emitter.WriteLegacyPoint(context, transform.Pivot, StringResources.GetString(922913015), 10);
             if (FeatureFlags.TestBit(record.Entries.Key, 1) != 0) {
                 Emitter.WriteLegacyDouble(context, StringResources.GetString(922913152), transform.Rotation, 40);
@@ -89,7 +89,7 @@ internal sealed partial class RecordEncoder {
                 Emitter.WriteInt16(StringResources.GetString(922894074), transform.Code, context, 70);
             }
         }
-        if (ServiceResolver.IsVersionFrom(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
             Emitter.WriteInt16(StringResources.GetString(922894074), transform.Code, context, 0);
             Emitter.WritePoint(context, transform.Pivot, StringResources.GetString(922913015), 10);
             // Rotation and Skew are emitted here only for a nonzero Code.
@@ -121,7 +121,7 @@ internal sealed partial class RecordEncoder {
                 Emitter.WriteDouble(context, StringResources.GetString(922912985), transform.Width, 42);
             }
             // The Layer field exists only from Release2010 on.
-            if (ServiceResolver.IsVersionFrom(FormatVersion.Release2010, context)) {
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
                 Emitter.WriteInt32(StringResources.GetString(922910511), transform.Layer, context, 91);
             }
             if (!FeatureFlags.IsEnabled()) {
@@ -176,7 +176,7 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteInt16(StringResources.GetString(922894074), charPair.SecondChar, context, 0);
         // Same version gating as in the main record: count from Release2004, then owner and parent
         // references, then the reference list.
-        if (ServiceResolver.IsVersionFrom(FormatVersion.Release2004, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context)) {
             Emitter.WriteInt32(StringResources.GetString(922937778), charPair.ReferenceCount, context, 0);
         }
         if (FeatureFlags.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release2000, context)) {
@@ -262,7 +262,7 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteSubclassMarker(StringResources.GetString(922912638), context);
         Emitter.WriteInt32(StringResources.GetString(922912621), (int)fontData.MinorVersion, context, 0);
         // This branch only adjusts values on read; nothing is emitted for these versions here.
-        if (ServiceResolver.IsVersionBefore(FormatVersion.Release2013, context)) {
+        if (ServiceResolver.IsBefore(FormatVersion.Release2013, context)) {
             if (FeatureFlags.IsReading) {
                 ushort version = fontData.MinorVersion;
                 // Streams before Release2013 carry no FileSize, so on read it is derived from
@@ -277,7 +277,7 @@ internal sealed partial class RecordEncoder {
             }
         }
         // FileSize and TableCount are present in the stream only from Release2013 on.
-        if (ServiceResolver.IsVersionFrom(FormatVersion.Release2013, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context)) {
             Emitter.WriteInt32(StringResources.GetString(922912606), fontData.FileSize, context, 0);
             Emitter.WriteInt32(StringResources.GetString(922912588), fontData.TableCount, context, 0);
         }

@@ -30,7 +30,7 @@ internal sealed partial class RecordEncoder
         // Release13 and later write the full field set with the plain encoders. saveHandle and
         // saveHandleRef split the handle fields into two kinds under tags 71 to 76, 170 to 175,
         // 281, 282, 288 and 270 to 275.
-        if (ServiceResolver.isVersionFrom(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             Emitter.saveHandle(StringResources.GetString(922912332), block.LeftBracket, context, 71);
             Emitter.saveHandle(StringResources.GetString(922912319), block.RightBracket, context, 72);
@@ -94,7 +94,7 @@ internal sealed partial class RecordEncoder
         // carry BodyStyle, CaptionStyle and FooterStyle as type bytes, where the first group put
         // Retries, Delay and Interval under the same tags. A reader has to choose the meaning of
         // those tags by release.
-        if (ServiceResolver.isVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.saveHandleDwg(StringResources.GetString(922912332), block.LeftBracket, context, 71);
             Emitter.saveHandleDwg(StringResources.GetString(922912319), block.RightBracket, context, 72);
@@ -180,7 +180,7 @@ internal sealed partial class RecordEncoder
 
         // Gamma, Exposure, Samples and TitleStyle (tags 49, 50, 69, 70) are written only for
         // releases after 2007.
-        if (ServiceResolver.isVersionAfter(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAbove(FormatVersion.Release2007, context))
         {
             Emitter.saveDoubleDwg(context, StringResources.GetString(922911549), block.Gamma, 49);
             Emitter.saveDoubleDwg(context, StringResources.GetString(922911536), block.Exposure, 50);
@@ -189,7 +189,7 @@ internal sealed partial class RecordEncoder
         }
         // For releases after 2000, the first six handles and tags 77 to 79 are written again, here
         // as Dwg handles and bang values.
-        if (ServiceResolver.isVersionAfter(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAbove(FormatVersion.Release2000, context))
         {
             Emitter.saveHandleDwg(StringResources.GetString(922912332), block.LeftBracket, context, 71);
             Emitter.saveHandleDwg(StringResources.GetString(922912319), block.RightBracket, context, 72);
@@ -204,7 +204,7 @@ internal sealed partial class RecordEncoder
             Emitter.saveBangDwg(StringResources.GetString(922911487), (ushort)block.Mode, context, 79);
         }
 
-        if (ServiceResolver.isVersionAfter(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAbove(FormatVersion.Release2007, context))
         {
             // DifferenceCount is narrowed to ushort the same way, and is written only for releases
             // after 2007.
@@ -260,7 +260,7 @@ internal sealed partial class RecordEncoder
             Emitter.StandardDrawExtend(context, block.PrimaryRef, StringResources.GetString(922911354), 5, 340);
         }
 
-        if (ServiceResolver.isVersionAfter(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAbove(FormatVersion.Release2007, context))
         {
             // Layer goes out under tag 290, and only for releases after 2007.
             Emitter.saveHandleDwg(StringResources.GetString(922911339), block.Layer, context, 290);
@@ -293,7 +293,7 @@ internal sealed partial class RecordEncoder
             block.ExtractInfo.DictionaryHandle = block.Grade;
             // This keeps the second PrimaryRef write limited to releases before 14. The 2000 group
             // above already covers later releases.
-            if (ServiceResolver.isVersionBefore(FormatVersion.Release14, context))
+            if (ServiceResolver.IsBefore(FormatVersion.Release14, context))
             {
                 Emitter.StandardDrawExtend(context, block.PrimaryRef, StringResources.GetString(922911354), 5, 340);
             }
@@ -339,7 +339,7 @@ internal sealed partial class RecordEncoder
         Emitter.saveStringToBw(StringResources.GetString(922911116), context);
         // Releases before 9 write Start and End as ints. Later releases write them as bang bytes
         // under the same tags 13 and 14.
-        if (ServiceResolver.isVersionBefore(FormatVersion.R_9, context))
+        if (ServiceResolver.IsBefore(FormatVersion.R_9, context))
         {
             Emitter.saveIntToBw(context, segment.Start, StringResources.GetString(922911089), 13);
             Emitter.saveIntToBw(context, segment.End, StringResources.GetString(922911073), 14);
@@ -357,7 +357,7 @@ internal sealed partial class RecordEncoder
         // Before Release12, curvature comes before length and length carries tag 52. From
         // Release12 on, length comes first with tag 0 and curvature keeps tag 50. Swapping these
         // would break readers of either layout.
-        if (ServiceResolver.isVersionBefore(FormatVersion.R_12, context))
+        if (ServiceResolver.IsBefore(FormatVersion.R_12, context))
         {
             Emitter.saveDoubleDwg(context, StringResources.GetString(922911044), segment.Curvature, 50);
             Emitter.saveDoubleDwg(context, StringResources.GetString(922938246), segment.Length, 52);

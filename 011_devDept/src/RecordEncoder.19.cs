@@ -138,7 +138,7 @@ internal sealed partial class RecordEncoder {
         WriteCommonHeader(context, node, segment.Source);
         Emitter.WriteSubclass(StringResources.GetString(922911116), context);
         // R_9 and earlier store the endpoints as 2D points; later versions store them as 3D.
-        if (ServiceResolver.IsVersionAtMost(FormatVersion.R_9, context)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.R_9, context)) {
             Emitter.WritePoint2D(context, segment.Start, StringResources.GetString(922911089), 13);
             Emitter.WritePoint2D(context, segment.Finish, StringResources.GetString(922911073), 14);
         } else {
@@ -165,10 +165,10 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteVector(context, camera.Eye, StringResources.GetString(922926886), 10);
         // Release13 and Release14 always write Scale. From Release2000 on it is written only under
         // the flags below. Both flags can be on, which writes Scale twice.
-        if (ServiceResolver.IsVersionInRange(FormatVersion.Release13, FormatVersion.Release14, context)) {
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context)) {
             Emitter.WriteScale(context, camera.Scale, StringResources.GetString(922938009), 41);
         }
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2000, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
             if (FeatureFlags.WriteExtendedData) {
                 Emitter.WriteMode(StringResources.GetString(922926873), camera.Mode, context, 0);
                 Emitter.WriteScale(context, camera.Scale, StringResources.GetString(922938009), 41);
@@ -191,7 +191,7 @@ internal sealed partial class RecordEncoder {
         // PlaneCount is written only when Axis is nonzero and the version is Release2004 or later,
         // the same condition as the Planes array below. The array length is taken from this count,
         // so the two must stay in step.
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2004, context) && camera.Axis != 0) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context) && camera.Axis != 0) {
             Emitter.WriteCount(StringResources.GetString(922937778), camera.PlaneCount, context, 0);
         }
         Emitter.WriteInt32(StringResources.GetString(922926838), camera.Width, context, 70);
@@ -230,7 +230,7 @@ internal sealed partial class RecordEncoder {
         ServiceResolver.RequireVersion(FormatVersion.Release13, context);
         // Release13 and Release14 write every field unconditionally, with no Key mask; Release2000
         // and later use the masked layout below.
-        if (ServiceResolver.IsVersionInRange(FormatVersion.Release13, FormatVersion.Release14, context)) {
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context)) {
             // Scale and Origin are left out of binary output for these releases.
             if (!FeatureFlags.IsBinary()) {
                 Emitter.WriteDouble(context, StringResources.GetString(922938951), emitter.Scale, 30);
@@ -305,7 +305,7 @@ internal sealed partial class RecordEncoder {
         // first-subclass fields.
         Emitter.WriteSubclass(StringResources.GetString(922926616), context);
         FeatureFlags.IsBinary();
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
             Emitter.WriteInt16(StringResources.GetString(922891860), emitter.Code, context, 0);
         }
         if (FeatureFlags.SupportsVersion(FormatVersion.Version2018, context)) {
@@ -328,10 +328,10 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteText(StringResources.GetString(922926451), emitter.Name, context, 0);
         Emitter.WriteInt32(StringResources.GetString(922926441), emitter.Index, context, 0);
         Emitter.WriteInt16(StringResources.GetString(922892940), emitter.Mode, context, 70);
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2007, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context)) {
             Emitter.WriteEnumValue(StringResources.GetString(922926422), emitter.Shape, context, 70);
         }
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
             Emitter.WriteInt16(StringResources.GetString(922926397), emitter.Variant, context, 0);
         }
         Emitter.WriteText(StringResources.GetString(922926370), emitter.Caption, context, 0);

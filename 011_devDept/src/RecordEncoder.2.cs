@@ -27,7 +27,7 @@ internal sealed partial class RecordEncoder
 		ServiceResolver.ReadPoint2D(ref layout.Extents.WindowMax, context);
 		// Up to Release2000 the plot view is stored by name. The handle is only looked up from
 		// that name when name resolution is on.
-		if (ServiceResolver.IsVersionAtMost(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtMost(FormatVersion.Release2000, context))
 		{
 			_ = FeatureFlags.LegacyMode;
 			ServiceResolver.ReadTextEntry(context, ref layout.Extents.ViewName, record, stringContext, 0);
@@ -79,13 +79,13 @@ internal sealed partial class RecordEncoder
 		ServiceResolver.ReadRangedDouble(ref layout.Extents.ScaleFactor, 147, context);
 		ServiceResolver.ReadPoint2D(ref layout.Extents.ImageOrigin, context);
 		// Shade fields exist only from 2004 on. The shade handle exists only from 2007 on.
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2004, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
 			layout.Extents.ShadeMode = PrimitiveReader.ReadBitShort(context);
 			layout.Extents.ShadeResolution = PrimitiveReader.ReadBitShort(context);
 			layout.Extents.ShadeDpi = PrimitiveReader.ReadBitShort(context);
 		}
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			ServiceResolver.ReadHandleReference(handleContext, 4, file, record, ref layout.Extents.ShadeHandle, 333);
 		}
@@ -104,7 +104,7 @@ internal sealed partial class RecordEncoder
 		layout.Level = PrimitiveReader.ReadBitShort(context);
 		ServiceResolver.ReadPoint3DWrapper(ref layout.Tolerance, 0, context);
 		ServiceResolver.ReadPoint3DWrapper(ref layout.Limit, 0, context);
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2004, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
 			ServiceResolver.ReadUIntValue(context, ref layout.Flags, 0);
 			// Flags is used below as the number of anchor handles to read. A value the check
@@ -123,7 +123,7 @@ internal sealed partial class RecordEncoder
 		ServiceResolver.ReadHandleReference(handleContext, 4, file, record, ref layout.Corner, 331);
 		ServiceResolver.ReadHandleReference(handleContext, 5, file, record, ref layout.Offset, 346);
 		ServiceResolver.ReadHandleReference(handleContext, 5, file, record, ref layout.Size, 345);
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2004, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
 			// Runs only on 2004 and later, where Flags was read and checked above. Casting it to
 			// int is in range because rejected values already returned.
@@ -145,7 +145,7 @@ internal sealed partial class RecordEncoder
 		FeatureFlags.Prepare(context, record);
 		// Up to 2007 the entry is a fixed set of scalar fields. Later versions use a start and end
 		// cell layout.
-		if (ServiceResolver.IsVersionAtMost(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtMost(FormatVersion.Release2007, context))
 		{
 			ServiceResolver.ReadTextEntry(context, ref entry.Label, record, stringContext, 0);
 			ServiceResolver.ReadUShortField(context, ref entry.Level, 70);
@@ -187,7 +187,7 @@ internal sealed partial class RecordEncoder
 				ServiceResolver.ReadTextEntry(context, ref entry.End.Label, record, stringContext, 0);
 			}
 		}
-		if (ServiceResolver.IsVersionAtMost(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtMost(FormatVersion.Release2007, context))
 		{
 			// Old versions always carry exactly three items, and each item has six sections.
 			entry.Stride = 3u;

@@ -295,7 +295,7 @@ internal sealed partial class RecordEncoder
 		FaceRecord face = record.Entries.Key.Slots.Face;
 		Emitter.WriteSubclass(StringResources.GetString(922924205), context);
 
-		if (ServiceResolver.IsInRange(FormatVersion.Release13, FormatVersion.Release14, context))
+		if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
 		{
 			Emitter.WritePoint(context, face.Anchor, StringResources.GetString(922924190), 10);
 			Emitter.WritePoint(context, face.Pivot, StringResources.GetString(922924176), 11);
@@ -461,7 +461,7 @@ internal sealed partial class RecordEncoder
 		{
 			Emitter.WriteInt32(StringResources.GetString(922937778), colorMap.HandleCount, context, 0);
 		}
-		if (ServiceResolver.IsInRange(FormatVersion.Release13, FormatVersion.Release2000, context))
+		if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, context))
 		{
 			Emitter.WriteHandle(context, colorMap.FirstHandle, StringResources.GetString(922913101), 4, 0);
 			Emitter.WriteHandle(context, colorMap.SecondHandle, StringResources.GetString(922913082), 4, 0);

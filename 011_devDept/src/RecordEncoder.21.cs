@@ -77,7 +77,7 @@ internal sealed partial class RecordEncoder
 		Emitter.moe(StringResources.GetString(922918735), node.Style, context, 282);
 		Emitter.moe(StringResources.GetString(922923529), node.Marker, context, 283);
 		Emitter.mna(context, node.Focus, StringResources.GetString(922923518), 3, 360);
-		if (ServiceResolver.qro(FormatVersion.Release2010, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
 		{
 			Emitter.mok(StringResources.GetString(922923496), node.Symbol, context, 0);
 		}
@@ -97,7 +97,7 @@ internal sealed partial class RecordEncoder
 		Emitter.mrb(context, StringResources.GetString(922923434), node.Segments, node.Timestamp, 14);
 		if (FeatureFlags.ugf())
 		{
-			ServiceResolver.qro(FormatVersion.Release2010, context);
+			ServiceResolver.IsAtLeast(FormatVersion.Release2010, context);
 		}
 		return Emitter.mly(result);
 	}
@@ -181,7 +181,7 @@ internal sealed partial class RecordEncoder
 		Emitter.mme(StringResources.GetString(922923277), context);
 		// Up to Release13 the insertion point and sizes use the older emitters and an extra
 		// group-68 value is written; later releases use the other emitters and omit it.
-		if (ServiceResolver.qrl(FormatVersion.Release13, context))
+		if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
 		{
 			Emitter.mne(context, entry.Created, StringResources.GetString(923214571), 10);
 			Emitter.mpp(context, StringResources.GetString(923149032), entry.Length, 40);
@@ -195,7 +195,7 @@ internal sealed partial class RecordEncoder
 			Emitter.mpr(context, StringResources.GetString(923149020), entry.Height, 41);
 		}
 		FeatureFlags.ugf();
-		if (ServiceResolver.qro(FormatVersion.Release2000, context) && !FeatureFlags.ugf())
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context) && !FeatureFlags.ugf())
 		{
 			Emitter.mnf(context, entry.Sent, StringResources.GetString(922935592), 17);
 			Emitter.mnf(context, entry.Received, StringResources.GetString(922935574), 16);
@@ -219,12 +219,12 @@ internal sealed partial class RecordEncoder
 			Emitter.mnl(context, entry.Tertiary, StringResources.GetString(922918883), 14);
 			Emitter.mnl(context, entry.Quaternary, StringResources.GetString(922935360), 15);
 			Emitter.mog(StringResources.GetString(922935422), entry.Sequence, context, 72);
-			if (ServiceResolver.qro(FormatVersion.Release2007, context))
+			if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 			{
 				Emitter.mog(StringResources.GetString(922918630), entry.Step, context, 61);
 			}
 		}
-		if (ServiceResolver.qro(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
 			// This count is written before the child handles and is reused as the number of
 			// Children to emit, so it must match the Children list.
@@ -241,14 +241,14 @@ internal sealed partial class RecordEncoder
 				Emitter.mnf(context, entry.dje_z4XHAR4W233S4G6Z_ejd, StringResources.GetString(922918661), 112);
 				Emitter.mpr(context, StringResources.GetString(922936395), entry.Cost, 146);
 				Emitter.mog(StringResources.GetString(922936375), entry.Hops, context, 79);
-				if (ServiceResolver.qro(FormatVersion.Release2004, context))
+				if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 				{
 					Emitter.mog(StringResources.GetString(922923167), entry.Legs, context, 170);
 				}
 			}
 		}
 		FeatureFlags.ugf();
-		if (ServiceResolver.qro(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			Emitter.mok(StringResources.GetString(922918806), entry.Tag, context, 292);
 			Emitter.moe(StringResources.GetString(922923146), entry.Kind, context, 282);
@@ -258,32 +258,32 @@ internal sealed partial class RecordEncoder
 		}
 		// Parent goes before the children for Release13 through Release14 and after them from
 		// Release2000 on, so each release sees it exactly once in its own place.
-		if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, context))
+		if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
 		{
 			Emitter.mna(context, entry.Parent, StringResources.GetString(922923118), 5, 0);
 		}
 		// Both Release2000 checks take different branches: the first writes children with handle
 		// code 5 and the second, for Release2004 on, with code 4; each is followed by Owner.
-		if (ServiceResolver.qrn(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAbove(FormatVersion.Release2000, context))
 		{
 			Emitter.mmd(entry.Children, StringResources.GetString(922923092), context, (int)entry.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 5, 0);
 			Emitter.mna(context, entry.Owner, StringResources.GetString(922923072), 5, 340);
 		}
-		if (ServiceResolver.qro(FormatVersion.Release2004, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
 			Emitter.mmd(entry.Children, StringResources.GetString(922923092), context, (int)entry.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 4, 0);
 			Emitter.mna(context, entry.Owner, StringResources.GetString(922923072), 5, 340);
 		}
-		if (ServiceResolver.qrn(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAbove(FormatVersion.Release2000, context))
 		{
 			Emitter.mna(context, entry.Parent, StringResources.GetString(922923118), 5, 0);
 		}
-		if (ServiceResolver.qro(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
 			Emitter.mna(context, entry.Reviewer, StringResources.GetString(922936254), 5, 345);
 			Emitter.mna(context, entry.Approver, StringResources.GetString(922936269), 5, 346);
 		}
-		if (ServiceResolver.qro(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			// Release2007 adds four handles, two with code 4 and distinct group numbers, after the
 			// reviewer and approver handles.
@@ -306,7 +306,7 @@ internal sealed partial class RecordEncoder
 		WriteContext original = context;
 		ServiceResolver.qtc(context, record, name, objectType, copy, ref original);
 		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.Key.Slots.dje_z6DMJ5DVV98S93FQ_ejd;
-		if (ServiceResolver.qro(FormatVersion.Release13, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
 		{
 			ServiceResolver.ReadPoint3DChecked(ref style.Reference, 10, context);
 			ServiceResolver.ReadRangedDouble(ref style.dje_zUABT8SZK_ejd, 40, context);
@@ -367,7 +367,7 @@ internal sealed partial class RecordEncoder
 		Emitter.mlw(context, record, name, objectType, copy, original);
 		dje_zPBLM3XAK8VEQ87SEBB54U4WG2VXWVMCS4W_ejd style = record.Entries.Key.Slots.dje_z6DMJ5DVV98S93FQ_ejd;
 		Emitter.mme(StringResources.GetString(922923036), context);
-		if (ServiceResolver.qro(FormatVersion.Release13, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
 		{
 			Emitter.mnf(context, style.Reference, StringResources.GetString(922926886), 10);
 			Emitter.mpr(context, StringResources.GetString(922938009), style.dje_zUABT8SZK_ejd, 40);

@@ -81,7 +81,7 @@ internal sealed partial class RecordEncoder
         // Files below Release13 use the older sequence-driven layout. Release13 and later use the
         // fixed layout in the else branch, where every field is always present apart from the
         // ratio and the extended block.
-        if (ServiceResolver.IsBelow(FormatVersion.Release13, context))
+        if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
         {
             ServiceResolver.ReadBoundedDouble(record, context, ref light.Red, 40);
             // Older records choose their fields by sequence number. Sequence 58 alone carries
@@ -240,7 +240,7 @@ internal sealed partial class RecordEncoder
         Emitter.BeginEntry(context, record, name, objectType, handleContext, stringContext);
         LightSource light = record.Entries.Value.Table.Section10;
         FeatureFlags.DumpCommon(record, context, handleContext, file, ref light.Header);
-        if (ServiceResolver.IsBelow(FormatVersion.Release13, context))
+        if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
         {
             Emitter.PrintDouble(context, StringResources.GetString(922935640), light.Red, 40);
             if (record.Sequence == 58)

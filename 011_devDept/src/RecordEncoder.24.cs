@@ -37,7 +37,7 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteSubclassMarker(StringResources.GetString(922919313), context);
         // Older formats use raw and bit encodings. Direction and elevation are written only when
         // header bits 1 and 2 are set.
-        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, trajectory.Origin, StringResources.GetString(923214571), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(922924627), trajectory.Duration, 40);
             if (FeatureFlags.MaskFlagsA(record.Entries.Key, 1) != 0) {
@@ -73,7 +73,7 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteSubclassMarker(StringResources.GetString(922926729), context);
         // In older formats, the optional fields are gated by header flag bits instead of a flag
         // byte.
-        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, glyph.Outline, StringResources.GetString(922926886), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(923149020), glyph.Midline, 40);
             Emitter.WriteText(StringResources.GetString(922922517), glyph.Name, context, 1);
@@ -128,7 +128,7 @@ internal sealed partial class RecordEncoder {
             if ((letter & 64) == 0) Emitter.WriteShort(StringResources.GetString(922926675), glyph.Weight, context, 72);
             if ((letter & 128) == 0) Emitter.WriteShort(StringResources.GetString(922926653), glyph.Flags, context, 74);
         }
-        if (ServiceResolver.IsFrom(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context)) {
             // In legacy mode the hash is cleared first, so the handle below is written with a null
             // value.
             if (FeatureFlags.IsVersionLegacy()) glyph.Hash = null;
@@ -150,12 +150,12 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteSubclassMarker(StringResources.GetString(922922765), context);
         // With this option, the marker goes out early, and only when it is nonzero.
         if (FlagSwitches.OptionOne && layout.Marker != 0) Emitter.WriteBool(StringResources.GetString(922926856), layout.Marker, context, 66);
-        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, layout.Anchor, StringResources.GetString(922926886), 10);
         } else Emitter.WritePoint(context, layout.Anchor, StringResources.GetString(922926886), 10);
         // In this range the scale is written whole, with no symbol.
         if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context)) Emitter.WriteScale(context, layout.Factors, StringResources.GetString(922938009), 41);
-        if (ServiceResolver.IsFrom(FormatVersion.Release2000, context)) {
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context)) {
             if (FeatureFlags.StrictMode) {
                 Emitter.WriteBitPair(StringResources.GetString(922926873), layout.Symbol, context, 0);
                 Emitter.WriteScale(context, layout.Factors, StringResources.GetString(922938009), 41);
@@ -215,7 +215,7 @@ internal sealed partial class RecordEncoder {
             }
         }
         // Older formats end with Scale only. Newer ones add the offset and the marker.
-        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, context)) {
             Emitter.WriteBitDouble(context, StringResources.GetString(922937997), layout.Scale, 50);
         } else {
             Emitter.WriteRawDouble(context, StringResources.GetString(922937997), layout.Scale, 50);
@@ -223,7 +223,7 @@ internal sealed partial class RecordEncoder {
             Emitter.WriteBool(StringResources.GetString(922926856), layout.Marker, context, 0);
         }
         // This count is written only from Release20042 on and only when the marker is set.
-        if (ServiceResolver.IsFrom(FormatVersion.Release2004, context) && layout.Marker != 0) Emitter.WriteLong(StringResources.GetString(922937778), layout.ChildCount, context, 0);
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context) && layout.Marker != 0) Emitter.WriteLong(StringResources.GetString(922937778), layout.ChildCount, context, 0);
         Emitter.WriteHandle(handleContext, layout.Left, StringResources.GetString(922936310), 5, 0);
         // Right and Top are written only in this version range and only with the marker set. Later
         // versions carry the children as a list instead.
@@ -250,7 +250,7 @@ internal sealed partial class RecordEncoder {
         Emitter.WriteCommonData(context, record, name, objectType, handleContext, dataContext);
         OffsetData offset = record.Entries.Key.Slots.Rho;
         Emitter.WriteSubclassMarker(StringResources.GetString(922919313), context);
-        if (ServiceResolver.IsUpTo(FormatVersion.Release13, context)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, context)) {
             Emitter.WriteRawPoint(context, offset.Origin, StringResources.GetString(923214571), 10);
             Emitter.WriteBitDouble(context, StringResources.GetString(922924627), offset.OffsetX, 40);
             Emitter.WriteBitDouble(context, StringResources.GetString(922937908), offset.ScaleX, 50);

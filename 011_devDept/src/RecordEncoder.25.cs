@@ -16,13 +16,13 @@ internal sealed partial class RecordEncoder
             Emitter.WriteVector(context, measurement.Left, StringResources.GetString(922938051), 5, 7);
         }
         Emitter.WriteSection(StringResources.GetString(922926729), context);
-        if (ServiceResolver.IsVersion(FormatVersion.Release13, context))
+        if (ServiceResolver.IsExactly(FormatVersion.Release13, context))
         {
             System.Console.WriteLine(StringResources.GetString(922939025));
         }
         // Release13 and Release14 write every measurement field unconditionally, with no Prefix
         // mask.
-        if (ServiceResolver.IsInRange(FormatVersion.Release13, FormatVersion.Release14, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
         {
             Emitter.WriteScaled(context, StringResources.GetString(922938951), measurement.Weight, 30);
             Emitter.WriteDouble(context, measurement.Start, StringResources.GetString(922926886), 10);
@@ -92,7 +92,7 @@ internal sealed partial class RecordEncoder
             }
         }
         Emitter.WriteSection(StringResources.GetString(922919225), context);
-        if (ServiceResolver.IsFrom(FormatVersion.Release2010, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             // Release2010 writes the suffix with group code 280; every later release writes it
             // with code 0.
@@ -121,7 +121,7 @@ internal sealed partial class RecordEncoder
         Emitter.WriteString(StringResources.GetString(922926451), measurement.Tag, context, 2);
         Emitter.WriteShort(StringResources.GetString(922926441), measurement.Rank, context, 73);
         Emitter.WriteChar(StringResources.GetString(922892940), measurement.Marker, context, 70);
-        if (ServiceResolver.IsFrom(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             Emitter.WriteSymbol(StringResources.GetString(922926422), measurement.Symbol, context, 0);
         }
@@ -293,7 +293,7 @@ internal sealed partial class RecordEncoder
         BlockEncoder.OpenSession(context, session, owner, record, path);
         DelimitedElement delimited = record.Entries.Value.Table.Section19;
         BlockEncoder.WriteUInt16Alt(context, delimited.Common.Count, StringResources.GetString(922894110), 70);
-        if (ServiceResolver.IsFrom(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             // The Delimiter count is written only from Release2000 on, yet the Parts array below
             // is always sized by it.
@@ -366,7 +366,7 @@ internal sealed partial class RecordEncoder
         ArrayContainer arrays = record.Entries.Value.Table.Section56;
         if (FeatureFlags.IsEnabled())
         {
-            if (ServiceResolver.IsFrom(FormatVersion.Release2000, context))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
             {
                 if (arrays.Handle != 0)
                 {
@@ -428,7 +428,7 @@ internal sealed partial class RecordEncoder
         // PrepareConfig takes config.State by reference and may update it before any field is
         // written.
         FeatureFlags.PrepareConfig(record, context, session, font, ref config.State);
-        if (ServiceResolver.IsVersion(FormatVersion.Release13, context))
+        if (ServiceResolver.IsExactly(FormatVersion.Release13, context))
         {
             // Release13 alone writes Offset, truncated to 16 bits, followed by Length.
             BlockEncoder.WriteUInt16(context, (ushort)config.Offset, StringResources.GetString(922893993), 62);
@@ -444,7 +444,7 @@ internal sealed partial class RecordEncoder
             BlockEncoder.WriteCharAlt(context, config.Suffix, StringResources.GetString(923160805), 0);
             BlockEncoder.WriteCharAlt(context, config.Kind, StringResources.GetString(923160805), 0);
         }
-        if (ServiceResolver.IsFrom(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             FeatureFlags.WriteFlags(context, config.Flags, StringResources.GetString(922893993), 0);
             // From Release2000 on, the packed Flags word is the source and the per-bit fields are
@@ -493,7 +493,7 @@ internal sealed partial class RecordEncoder
             config.State.Flags |= (ushort)(config.Marker | config.Suffix << 1 | config.Kind << 2 | (config.Settings.Checksum < 0 ? 32 : 0));
         }
         BlockEncoder.EnsureDiagnostics(context, session, owner, record, font);
-        if (ServiceResolver.IsFrom(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             BlockEncoder.WriteRecordForward(context, config.Origin, StringResources.GetString(922938653), 5, 390);
         }

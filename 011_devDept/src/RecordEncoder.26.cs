@@ -187,7 +187,7 @@ internal sealed partial class RecordEncoder
 		}
 		// This Release2000 check goes through ServiceResolver, while neighbouring blocks use
 		// FeatureFlags. The block must still stay between codes 70 and 90 to keep the order.
-		if (ServiceResolver.Supports(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
 			BlockEncoder.WriteCharField(context, style.LeftBracket, StringResources.GetString(923160805), 71);
 			BlockEncoder.WriteCharField(context, style.RightBracket, StringResources.GetString(923160805), 72);
@@ -278,7 +278,7 @@ internal sealed partial class RecordEncoder
 			BlockEncoder.WriteDoubleAlt(context, style.Energy, StringResources.GetString(922894092), 0);
 			BlockEncoder.WriteStringTo(context, style.Suffix, output, 0);
 		}
-		if (ServiceResolver.Supports(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
 			// Sign and Offset go through WriteBoxed with codes 371 and 372.
 			BlockEncoder.WriteBoxed(context, style.Sign, StringResources.GetString(922894110), 371);
@@ -286,7 +286,7 @@ internal sealed partial class RecordEncoder
 		}
 		// Grade is written, then ORed into the header flags after the header was already emitted
 		// at line 18. The change affects the style object, not this block's header.
-		if (ServiceResolver.Supports(FormatVersion.Release13, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
 		{
 			BlockEncoder.WriteCharAlt(context, style.Grade, StringResources.GetString(923160805), 0);
 			style.Header.Flags |= style.Grade;

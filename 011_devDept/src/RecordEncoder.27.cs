@@ -55,7 +55,7 @@ internal sealed partial class RecordEncoder
             BlockEncoder.WriteUInt16(context, state.Score, (StringResources.GetString(922893993)), 78);
             // KeyDown exists only from Release2000 on, so older outputs leave out group 281
             // entirely.
-            if (ServiceResolver.MeetsVersion(FormatVersion.Release2000, context))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
             {
                 BlockEncoder.WriteChar(context, state.KeyDown, (StringResources.GetString(922894083)), 281);
             }
@@ -253,7 +253,7 @@ internal sealed partial class RecordEncoder
         // In text mode, Priority is written before the capacity for Release2000 and later.
         if (FeatureFlags.IsStreamMode())
         {
-            if (ServiceResolver.MeetsVersion(FormatVersion.Release2000, context))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
             {
                 BlockEncoder.WriteUInt16Alt(context, table.Priority, (StringResources.GetString(922894110)), 280);
             }
@@ -284,7 +284,7 @@ internal sealed partial class RecordEncoder
 
         // Priority is written after the chunk body unless OptionOne is set, and then only for
         // Release2000 and later.
-        if (!FlagSwitches.OptionOne && ServiceResolver.MeetsVersion(FormatVersion.Release2000, context))
+        if (!FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             BlockEncoder.WriteUInt16Alt(context, table.Priority, (StringResources.GetString(922894110)), 280);
         }

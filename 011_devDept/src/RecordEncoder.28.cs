@@ -128,7 +128,7 @@ internal sealed partial class RecordEncoder
         }
         // Release 2007 and later write level, rank and value range; older releases write
         // separator, offsets, owner and end markers instead.
-        if (ServiceResolver.Supports(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             BlockEncoder.WriteStringTo(context, symbol.Label, target, 3);
             BlockEncoder.WriteUInt16Alt(context, symbol.Level, StringResources.GetString(922894110), 70);
@@ -149,7 +149,7 @@ internal sealed partial class RecordEncoder
             FeatureFlags.WriteNamed(StringResources.GetString(922917448), symbol.End.First, context, 90);
             FeatureFlags.WriteNamed(StringResources.GetString(922917448), symbol.End.Last, context, 91);
         }
-        if (ServiceResolver.Supports(FormatVersion.Release2007, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
         {
             // Stride is fixed at 3 before the items are written, whatever it held before.
             symbol.Stride = 3u;

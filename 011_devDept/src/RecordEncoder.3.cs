@@ -23,7 +23,7 @@ internal sealed partial class RecordEncoder
 		// This block runs only on an exact match with Release13. The next block tests a range that
 		// starts at Release13, so a file that satisfies both checks receives both sets of fields,
 		// this one first.
-		if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
+		if (ServiceResolver.IsExactly(FormatVersion.Release13, context))
 		{
 			ServiceResolver.ReadCharValue(context, ref section.LeftBracket, 71);
 			ServiceResolver.ReadCharValue(context, ref section.RightBracket, 72);
@@ -86,7 +86,7 @@ internal sealed partial class RecordEncoder
 		// These are the same fields as the block above, with character codes and unsigned shorts
 		// in place of character values and typed shorts. This block also adds three handle
 		// references that go to target rather than to the record.
-		if (ServiceResolver.MatchesVersionRange(FormatVersion.Release13, FormatVersion.Release14, context))
+		if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
 		{
 			ServiceResolver.ReadCharCode(context, ref section.LeftBracket, 71);
 			ServiceResolver.ReadCharCode(context, ref section.RightBracket, 72);
@@ -168,7 +168,7 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadRangedDouble(ref section.Far, 47, context);
 			ServiceResolver.ReadRangedDouble(ref section.Aspect, 48, context);
 		}
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			ServiceResolver.ReadRangedDouble(ref section.Gamma, 49, context);
 			ServiceResolver.ReadRangedDouble(ref section.Exposure, 50, context);
@@ -177,7 +177,7 @@ internal sealed partial class RecordEncoder
 		}
 		// For these releases Columns and RowHeight are written as unsigned shorts under tags 77
 		// and 78. The exact-Release13 branch writes them through ReadNamedShort instead.
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
 			ServiceResolver.ReadCharCode(context, ref section.LeftBracket, 71);
 			ServiceResolver.ReadCharCode(context, ref section.RightBracket, 72);
@@ -193,7 +193,7 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadUShortField(context, ref modeCode, 79);
 			section.Mode = (char)modeCode;
 		}
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			// The alignment is handled the same way as the mode: it round-trips through a 16-bit
 			// unsigned code, so codes from 0 to 65535 keep their value.
@@ -245,7 +245,7 @@ internal sealed partial class RecordEncoder
 			// kept.
 			ServiceResolver.WriteObjectReference(record, 5, font, document, ref section.PrimaryRef, 0);
 		}
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			ServiceResolver.ReadCharCode(context, ref section.Layer, 290);
 		}
@@ -259,13 +259,13 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadRangedDouble(ref section.Energy, 0, context);
 			ServiceResolver.WriteTextField(context, ref section.Suffix, document, target, 0);
 		}
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
 			// Sign and Offset are written as plain shorts, with no name argument.
 			ServiceResolver.ReadShortDirect(ref section.Sign, 371, context);
 			ServiceResolver.ReadShortDirect(ref section.Offset, 372, context);
 		}
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release13, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
 		{
 			// The grade is written at this point, after the release-specific fields, and then
 			// copied back into the common block. The common block was already written at 17, so
@@ -275,7 +275,7 @@ internal sealed partial class RecordEncoder
 			// The end marker follows the grade, so any field added after this line lands past the
 			// marker.
 			ServiceResolver.WriteEndMarker(context, document);
-			if (ServiceResolver.IsVersionAfter(FormatVersion.Release14, context))
+			if (ServiceResolver.IsAbove(FormatVersion.Release14, context))
 			{
 				ServiceResolver.WriteObjectReference(record, 5, font, document, ref section.PrimaryRef, 0);
 			}
@@ -331,14 +331,14 @@ internal sealed partial class RecordEncoder
 		// The text under tag 300 is written only on an exact Release2007 match. The block at 290
 		// writes the same text again as a text field for Release2007 and later, so a Release2007
 		// file carries it twice.
-		if (ServiceResolver.MatchesVersion(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsExactly(FormatVersion.Release2007, context))
 		{
 			ServiceResolver.ReadTextValue(ref label.Text, 300, context);
 		}
 		ServiceResolver.ReadRangedDouble(ref label.OffsetX, 140, context);
 		ServiceResolver.ReadRangedDouble(ref label.OffsetY, 141, context);
 		ServiceResolver.ReadCharCode(context, ref label.Prefix, 290);
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			// With the legacy terminator, target is set back to the caller's context, which
 			// discards whatever BeginRecord chose. The document terminator is also set to the

@@ -226,7 +226,7 @@ internal sealed partial class RecordEncoder
 		BlockEncoder.ProcessWithPreamble(bufferIn, dataPackage, bufferOut, propertyData, signature);
 		ShipmentRecord local;
 		local = propertyData.Entries.Key.Slots.Spans;
-		if (ServiceResolver.qrl(FormatVersion.Release13, bufferIn))
+		if (ServiceResolver.IsBefore(FormatVersion.Release13, bufferIn))
 		{
 			BlockEncoder.DumpTripleWithCount(bufferIn, local.Created, 10);
 			BlockEncoder.WriteDouble(bufferIn, local.Length, StringResources.GetString(922927708), 40);
@@ -240,7 +240,7 @@ internal sealed partial class RecordEncoder
 			BlockEncoder.WriteDoubleAlt(bufferIn, local.Height, StringResources.GetString(922894092), 41);
 		}
 		bep.ugf();
-		if ( ServiceResolver.qro(FormatVersion.Release2000, bufferIn) && !bep.ugf() )
+		if ( ServiceResolver.IsAtLeast(FormatVersion.Release2000, bufferIn) && !bep.ugf() )
 		{
 			BlockEncoder.WriteTriple(bufferIn, local.Sent, 17);
 			BlockEncoder.WriteTriple(bufferIn, local.Received, 16);
@@ -269,7 +269,7 @@ internal sealed partial class RecordEncoder
 				BlockEncoder.WriteUInt16Alt(bufferIn, local.Step, StringResources.GetString(922894110), 61);
 			}
 		}
-		if ( ServiceResolver.qro(FormatVersion.Release2000, bufferIn) )
+		if ( ServiceResolver.IsAtLeast(FormatVersion.Release2000, bufferIn) )
 		{
 			// This count (code 0) is also used below as the length of the Children array, so it
 			// must match the number of children.
@@ -303,12 +303,12 @@ internal sealed partial class RecordEncoder
 		}
 		BlockEncoder.ReportIfDiagnostic(bufferIn, dataPackage, bufferOut, propertyData, internalData, returnedValue);
 		// For Release13 to Release14 the parent handle precedes the others; for the releases
-		// checked by qrn it is written after Owner instead.
-		if ( ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release14, bufferIn) )
+		// checked by IsAbove it is written after Owner instead.
+		if ( ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, bufferIn) )
 		{
 			BlockEncoder.WriteRecordForward(bufferIn, local.Parent, StringResources.GetString(922923118), 5, 0);
 		}
-		if ( ServiceResolver.qrn(FormatVersion.Release2000, bufferIn) )
+		if ( ServiceResolver.IsAbove(FormatVersion.Release2000, bufferIn) )
 		{
 			BlockEncoder.WriteRecordArrayForward(bufferIn, local.Children, (int)local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 5, 341);
 			BlockEncoder.WriteRecordForward(bufferIn, local.Owner, StringResources.GetString(922923072), 5, 340);
@@ -320,11 +320,11 @@ internal sealed partial class RecordEncoder
 			BlockEncoder.WriteRecordArrayForward(dataPackage, local.Children, (int)local.dje_z6DLD77ANPAPHYUP345GEUZYC2QLA_ejd, 4, 341);
 			BlockEncoder.WriteRecordForward(bufferIn, local.Owner, StringResources.GetString(922923072), 5, 340);
 		}
-		if ( ServiceResolver.qrn(FormatVersion.Release2000, bufferIn) )
+		if ( ServiceResolver.IsAbove(FormatVersion.Release2000, bufferIn) )
 		{
 			BlockEncoder.WriteRecordForward(bufferIn, local.Parent, StringResources.GetString(922923118), 5, 0);
 		}
-		if ( ServiceResolver.qro(FormatVersion.Release2000, bufferIn) )
+		if ( ServiceResolver.IsAtLeast(FormatVersion.Release2000, bufferIn) )
 		{
 			BlockEncoder.WriteRecordForward(bufferIn, local.Reviewer, StringResources.GetString(922936254), 5, 345);
 			BlockEncoder.WriteRecordForward(bufferIn, local.Approver, StringResources.GetString(922936269), 5, 346);

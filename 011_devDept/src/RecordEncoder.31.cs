@@ -27,7 +27,7 @@ internal sealed partial class RecordEncoder
 
         // Release13 exactly takes the pair form of the anchor. Every other release writes the
         // envelope form.
-        if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
+        if (ServiceResolver.IsExactly(FormatVersion.Release13, context))
         {
             BlockEncoder.WriteHeaderPair(context, entry.Anchor, 10);
         }
@@ -135,7 +135,7 @@ internal sealed partial class RecordEncoder
 
         // Release13 writes only the scale. Other releases also write the offset under code 210 and
         // the marker.
-        if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
+        if (ServiceResolver.IsExactly(FormatVersion.Release13, context))
         {
             BlockEncoder.WriteDouble(context, entry.Scale, StringResources.GetString(922927708), 50);
         }
@@ -192,7 +192,7 @@ internal sealed partial class RecordEncoder
         OffsetData entry = table.Entries.Key.Slots.Rho;
         // Release13 writes the origin as a pair. Its Z value is written separately under code 38,
         // and only when flag 2 of the current entry is set.
-        if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
+        if (ServiceResolver.IsExactly(FormatVersion.Release13, context))
         {
             BlockEncoder.WriteHeaderPair(context, entry.Origin, 10);
             BlockEncoder.WriteDouble(context, entry.OffsetX, StringResources.GetString(922927708), 40);

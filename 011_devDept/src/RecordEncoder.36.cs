@@ -110,7 +110,7 @@ internal sealed partial class RecordEncoder
 		// Up to release 2000, Genre is stored as text and Origin is found from that name. Later
 		// releases store Origin as a handle, and Genre is filled back in from it when link names
 		// are enabled and no text was read.
-		if (ServiceResolver.IsUpToVersion(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtMost(FormatVersion.Release2000, context))
 		{
 			ServiceResolver.ReadText(context, ref Header.Genre, info, context3, 0);
 			if (FeatureFlags.LinkNames)
@@ -159,13 +159,13 @@ internal sealed partial class RecordEncoder
 		Header.Codec = PrimitiveReader.ReadUInt16(context);
 		ServiceResolver.ReadRangedDouble(ref Header.Duration, 147, context);
 		ServiceResolver.ReadPoint2D(ref Header.Envelope, context);
-		if (ServiceResolver.IsFromVersion(FormatVersion.Release2004, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
 			Header.Bank = PrimitiveReader.ReadUInt16(context);
 			Header.Group = PrimitiveReader.ReadUInt16(context);
 			Header.Mixer = PrimitiveReader.ReadUInt16(context);
 		}
-		if (ServiceResolver.IsFromVersion(FormatVersion.Release2007, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 		{
 			ServiceResolver.ReadHandle(context2, 4, file, info, ref Header.Emitter, 333);
 		}
@@ -204,7 +204,7 @@ internal sealed partial class RecordEncoder
 		Emitter.WritePoint2D(context, h.ReleaseCurve, StringResources.GetString(922964668), 140);
 		// This mirrors the version split in EmitHeader, but nothing is written for Origin in
 		// extended mode, where the reader takes Genre as text.
-		if (ServiceResolver.IsUpToVersion(FormatVersion.Release2000, context))
+		if (ServiceResolver.IsAtMost(FormatVersion.Release2000, context))
 		{
 			Emitter.WriteText(StringResources.GetString(922964647), h.Genre, context, 6);
 		}
@@ -226,7 +226,7 @@ internal sealed partial class RecordEncoder
 		Emitter.WriteUInt16(StringResources.GetString(922964610), h.Codec, context, 0x4B);
 		Emitter.WriteDouble(context, StringResources.GetString(922964589), h.Duration, 147);
 		Emitter.WritePoint2D(context, h.Envelope, StringResources.GetString(922964566), 0x94);
-		if (ServiceResolver.IsFromVersion(FormatVersion.Release2004, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
 		{
 			Emitter.WriteUInt16(StringResources.GetString(922964541), h.Bank, context, 0x4C);
 			Emitter.WriteUInt16(StringResources.GetString(922964520), h.Group, context, 0x4D);
@@ -402,7 +402,7 @@ internal sealed partial class RecordEncoder
 		ServiceResolver.BeginRecord(context, info, name, objectType, context2, ref context3);
 		LinkSegment Header = info.Entries.Value.Table.Section15;
 		FeatureFlags.ReadCommon(info, context, context2, context3, file, ref Header.Common);
-		if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
+		if (ServiceResolver.IsExactly(FormatVersion.Release13, context))
 		{
 			ServiceResolver.ReadShortValue(context, ref Header.Weight, 0);
 			ServiceResolver.ReadShortValue(context, ref Header.Cost, 0);
@@ -427,7 +427,7 @@ internal sealed partial class RecordEncoder
 		Emitter.BeginRecord(context, info, name, objectType, context2, context3);
 		LinkSegment Header = info.Entries.Value.Table.Section15;
 		FeatureFlags.WriteCommon(info, context, context2, file, ref Header.Common);
-		if (ServiceResolver.MatchesVersion(FormatVersion.Release13, context))
+		if (ServiceResolver.IsExactly(FormatVersion.Release13, context))
 		{
 			Emitter.WriteInt16(StringResources.GetString(922964385), Header.Weight, context, 0);
 			Emitter.WriteInt16(StringResources.GetString(922964358), Header.Cost, context, 0);

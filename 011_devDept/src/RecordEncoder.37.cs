@@ -106,7 +106,7 @@ internal sealed partial class RecordEncoder
         FeatureFlags.IsSuppressed();
         // From Release2010 on, a Code byte is written. A value over 10 makes the method stop with
         // 64 and reset Code to zero, leaving the record partly written.
-        if (ServiceResolver.SupportsVersion(FormatVersion.Release2010, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             BlockEncoder.WriteChar(context, emitter.Code, StringResources.GetString(922894083), 0);
             if (FeatureFlags.ExceedsLimit(emitter.Code, 10) != 0)
@@ -231,7 +231,7 @@ internal sealed partial class RecordEncoder
                 return 64;
             }
             // Release13 and Release14 write every vertex in full.
-            if (ServiceResolver.IsInRange(FormatVersion.Release13, FormatVersion.Release14, context))
+            if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context))
             {
                 for (int i = 0; i < curve.Count; i++)
                 {
@@ -286,7 +286,7 @@ internal sealed partial class RecordEncoder
         WriteContext target = context;
         BlockEncoder.ProcessWithPreamble(context, buffer, target, record, name);
         SectionTableData table = record.Entries.Key.Slots.SectionTable;
-        if (!FlagSwitches.OptionOne && ServiceResolver.SupportsVersion(FormatVersion.Release2004, context))
+        if (!FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
         {
             // Chunk data is written only from Release2004 on, and only when OptionOne is not set.
             // Its status is combined into the status passed to the report.
@@ -392,7 +392,7 @@ internal sealed partial class RecordEncoder
                             // Fit points are written only when Entries is null. Since the control
                             // point loop above reads Entries, this applies only when ControlCount
                             // is 0.
-                            if (table.Layers[i].Commands[j].Entries == null && ServiceResolver.SupportsVersion(FormatVersion.Release2013, context))
+                            if (table.Layers[i].Commands[j].Entries == null && ServiceResolver.IsAtLeast(FormatVersion.Release2013, context))
                             {
                                 BlockEncoder.WriteObjectAlt2(context, table.Layers[i].Commands[j].FitCount, StringResources.GetString(922894101), 97);
                                 BlockEncoder.WriteHandleArray(context, record, table.Layers[i].Commands[j].FitPoints, table.Layers[i].Commands[j].FitCount, 11);

@@ -6,7 +6,7 @@ internal sealed partial class RecordEncoder {
 		HeaderRecord memento = model.Entries.Value.Table.Header;
 		// From Release2010 on, a version field is written ahead of the header fields; 10 and newer
 		// change the layout below.
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context)) {
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
 			// Under ForceLatest the version is set to 2 before it is written, which also turns on
 			// the Kind field further down.
 			if (FeatureFlags.ForceLatest()) {
@@ -81,14 +81,14 @@ internal sealed partial class RecordEncoder {
 		ServiceResolver.ReadRangedDouble(ref memento.Tolerance, 143, context);
 		// The Steps, Repeat and Phase fields exist only from Release2010; note Repeat (273) is
 		// written before Phase (272).
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context)) {
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context)) {
 			ServiceResolver.ReadUShortField(context, ref memento.Steps, 271);
 			ServiceResolver.ReadUShortField(context, ref memento.Repeat, 273);
 			ServiceResolver.ReadUShortField(context, ref memento.Phase, 272);
 		}
 
 		// Tag is a Release2013 addition and comes last, after every Release2010 field.
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2013, context)) {
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context)) {
 			ServiceResolver.ReadCharCode(context, ref memento.Tag, 298);
 		}
 
@@ -191,7 +191,7 @@ internal sealed partial class RecordEncoder {
 		WriteLayerBlock(context, checkSum, ceHeader, ref ceHeader.FogRange, model, 42, 72, 3, 73, 74, 75, 43);
 		// This version check's result is discarded, so it adds no field.
 		if (FeatureFlags.IsCompatible()) {
-			ServiceResolver.IsVersionAtLeast(FormatVersion.Release2007, context);
+			ServiceResolver.IsAtLeast(FormatVersion.Release2007, context);
 		}
 
 		WriteScalingPair(context, ref ceHeader.SpecularLight, 76, 45, 92);
@@ -212,7 +212,7 @@ internal sealed partial class RecordEncoder {
 		ServiceResolver.ReadRangedDouble(ref ceHeader.EmissionScale, 145, context);
 		WriteLayerBlock(context, checkSum, ceHeader, ref ceHeader.OcclusionRange, model, 146, 273, 9, 274, 275, 276, 147);
 		// The blend values and the two layer ids are written only from Release2007.
-		if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2007, context)) {
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context)) {
 			ServiceResolver.ReadDoubleWrapper(ref ceHeader.BlendFactor, 148, context);
 			ServiceResolver.ReadDoubleWrapper(ref ceHeader.BlendBias, 149, context);
 			ServiceResolver.ReadDoubleWrapper(ref ceHeader.BlendLimit, 468, context);

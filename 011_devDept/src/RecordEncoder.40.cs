@@ -340,7 +340,7 @@ internal sealed partial class RecordEncoder
       }
     }
     // The closing diagnostics step runs only at R13+, so older output ends after the geometry.
-    if (ServiceResolver.IsVersionAtOrAbove(FormatVersion.Release13, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
       BlockEncoder.EnsureDiagnostics(context, buffer, target, document, fontFile);
     return 0;
   }
@@ -498,7 +498,7 @@ internal sealed partial class RecordEncoder
     // This entry is also read, not written. Length is read under code 71; from R2000 on, Options
     // follows under code 72.
     ServiceResolver.ReadUShortField(context, ref record.Length, (ushort) 71);
-    if (ServiceResolver.IsVersionAtOrAbove(FormatVersion.Release2000, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
     {
       ServiceResolver.ReadUShortField(context, ref record.Options, (ushort) 72);
       // In the alternate order, Code is read early under code 73. At R2000+ line 452 reads Code
@@ -513,7 +513,7 @@ internal sealed partial class RecordEncoder
     // final Code read.
     if (FlagSwitches.EnableSecondFlags)
       CopyTrailingBytes(record);
-    if (ServiceResolver.IsVersionAtOrAbove(FormatVersion.Release2000, context))
+    if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
       ServiceResolver.ReadCharValue(context, ref record.Code, (ushort) 0);
     ServiceResolver.ReadVersion13Data(context, document);
     return 0;

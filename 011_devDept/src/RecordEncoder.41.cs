@@ -17,7 +17,7 @@ internal sealed partial class RecordEncoder
         NamedEntry2 entry = document.Entries.Key.Slots.Pads;
         Emitter.WriteHeading(StringResources.GetString(922963613), context);
         Emitter.WriteUInt16(StringResources.GetString(922896368), entry.Length, context, 72);
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             Emitter.WriteUInt16(StringResources.GetString(922917448), entry.Revision, context, 72);
             if (FeatureFlags.IsExtendedEnabled())
@@ -33,7 +33,7 @@ internal sealed partial class RecordEncoder
         }
         // The length passed for the name is the Id, not the name's own length.
         Emitter.WriteText(context, entry.Name, (int)entry.Id, StringResources.GetString(923162703), 310);
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             Emitter.WriteFlag(StringResources.GetString(922963593), entry.StatusFlag, context, 0);
         }
@@ -76,7 +76,7 @@ internal sealed partial class RecordEncoder
         {
             CopyTrailingBytes(entry);
         }
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
         {
             BlockEncoder.LogObject(context, entry.StatusFlag, StringResources.GetString(922894083), 0);
         }
@@ -155,7 +155,7 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadReference(sectionContext, 5, font, document, ref command.Tail, 360);
         // Ctrl exists only from Release2010; older streams have no such field, and reading it
         // there would shift every field after it.
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             ServiceResolver.ReadCharCode(context, ref command.Ctrl, 0);
         }
@@ -177,7 +177,7 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadItemArray(context, document, ref command.Glyphs, command.Hash, 14);
         // With extended mode on, Ctrl is read a second time after the glyph list, to match the
         // writers that emit it at both places.
-        if (FeatureFlags.IsExtendedEnabled() && ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context))
+        if (FeatureFlags.IsExtendedEnabled() && ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             ServiceResolver.ReadCharCode(context, ref command.Ctrl, 0);
         }
@@ -206,7 +206,7 @@ internal sealed partial class RecordEncoder
         Emitter.WriteChar(StringResources.GetString(922918735), command.Shift, context, 282);
         Emitter.WriteChar(StringResources.GetString(922923529), command.Alt, context, 283);
         Emitter.WriteReference(sectionContext, command.Tail, StringResources.GetString(922923518), 5, 360);
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             Emitter.WriteChar(StringResources.GetString(922923496), command.Ctrl, context, 0);
         }
@@ -223,7 +223,7 @@ internal sealed partial class RecordEncoder
         }
         FeatureFlags.CheckLimit(command.Hash, 5000);
         Emitter.WriteItems(context, StringResources.GetString(922923434), command.Glyphs, command.Hash, 14);
-        if (FeatureFlags.IsExtendedEnabled() && ServiceResolver.IsVersionAtLeast(FormatVersion.Release2010, context))
+        if (FeatureFlags.IsExtendedEnabled() && ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
         {
             Emitter.WriteChar(StringResources.GetString(922923496), command.Ctrl, context, 0);
         }

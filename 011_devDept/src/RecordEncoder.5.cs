@@ -15,10 +15,10 @@ internal sealed partial class RecordEncoder
 		ServiceResolver.qtb(context, source, name, objectType, start, ref current);
 		FontMetrics metrics = source.Entries.Value.Table.Section79;
 		FeatureFlags.uho(context, source);
-		// Defaults are seeded only for releases the qrp check selects and only when ufx is set, so
+		// Defaults are seeded only for releases the IsAtMost check selects and only when ufx is set, so
 		// any field the active branch below does not handle keeps these values instead of stale
 		// ones.
-		if (ServiceResolver.qrp(FormatVersion.Release2007, context) && FeatureFlags.ufx)
+		if (ServiceResolver.IsAtMost(FormatVersion.Release2007, context) && FeatureFlags.ufx)
 		{
 			metrics.Ratio = 1d;
 			metrics.Threshold = 1d;
@@ -27,9 +27,9 @@ internal sealed partial class RecordEncoder
 			metrics.Budget = 6u;
 			metrics.Delta = 2;
 			metrics.Frame = 1u;
-			// The one-valued symbol and unit fields are seeded only when the qro check for
+			// The one-valued symbol and unit fields are seeded only when the IsAtLeast check for
 			// Release2010 also holds, the condition that selects the interleaved layout below.
-			if (ServiceResolver.qro(FormatVersion.Release2010, context))
+			if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
 			{
 				metrics.Symbol = '\u0001';
 				metrics.Ceiling = 1;
@@ -46,7 +46,7 @@ internal sealed partial class RecordEncoder
 		ServiceResolver.ReadUIntValue(context, ref metrics.dje_z2ZZEFLVEB9Q7N8A_ejd, 70);
 		// Older layout: every field uses a single group code. The order of calls is the stream
 		// order, so moving a line breaks compatibility with files of these releases.
-		if (ServiceResolver.qrl(FormatVersion.Release2010, context))
+		if (ServiceResolver.IsBefore(FormatVersion.Release2010, context))
 		{
 			ServiceResolver.ReadUIntValue(context, ref metrics.Ascent, 71);
 			ServiceResolver.ReadUIntValue(context, ref metrics.dje_z3QYPNVLEUARU842RK5HCQGMN9FATV3XECZ_ejd, 72);
@@ -110,7 +110,7 @@ internal sealed partial class RecordEncoder
 			}
 			ServiceResolver.ReadUIntValue(context, ref metrics.Salt, 173);
 			FeatureFlags.ugf();
-			if (ServiceResolver.qro(FormatVersion.Release2007, context))
+			if (ServiceResolver.IsAtLeast(FormatVersion.Release2007, context))
 			{
 				ServiceResolver.ReadRangedDouble(ref metrics.Radius, 45, context);
 			}
@@ -118,7 +118,7 @@ internal sealed partial class RecordEncoder
 		}
 		// Newer layout: almost every value is followed by a companion field under group code 176,
 		// so value and companion must stay paired and in this order.
-		if (ServiceResolver.qro(FormatVersion.Release2010, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
 		{
 			// A zero Height is replaced by 2 only when ufy is set, and only before Height itself
 			// is handled, so a nonzero stored height is kept.
@@ -212,7 +212,7 @@ internal sealed partial class RecordEncoder
 		}
 		// Extra fields for Release2013 and later, again paired with group code 176 companions;
 		// when ufx is set, Slot is first set to 58.
-		if (ServiceResolver.qro(FormatVersion.Release2013, context))
+		if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context))
 		{
 			FeatureFlags.ugf();
 			if (FeatureFlags.ufx)
@@ -312,7 +312,7 @@ internal sealed partial class RecordEncoder
 		table = source.Entries.Value.Table.dje_zPLM966C3W5NSMMZ_ejd;
 		// Priority appears before or after Capacity depending on the flags; the second site is
 		// skipped when OptionOne is set.
-		if (FeatureFlags.ugf() && ServiceResolver.qro(FormatVersion.Release2000, context))
+		if (FeatureFlags.ugf() && ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
 			ServiceResolver.ReadUShortField(context, ref table.Priority, 280);
 		}
@@ -336,7 +336,7 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadUIntValue(context, ref table.Capacity, 0);
 			ServiceResolver.ResolveObjectReference(context, table, ref table.Stats, table.Capacity);
 		}
-		if (!FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release2000, context))
+		if (!FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release2000, context))
 		{
 			ServiceResolver.ReadUShortField(context, ref table.Priority, 280);
 		}

@@ -163,7 +163,7 @@ internal sealed partial class RecordEncoder {
         WriteContext g = c;
         ServiceResolver.BeginEntity(c, b, a, e, f, ref g);
         Segment3 h = b.Entries.Key.Slots.Upsilon;
-        if (ServiceResolver.IsVersionOrBelow(FormatVersion.Release13, c)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, c)) {
             if (FeatureFlags.TestBits(b.Entries.Key, 4) != 0) {
                 ServiceResolver.ReadPointFull(ref h.Start, c, 10);
             } else {
@@ -291,7 +291,7 @@ internal sealed partial class RecordEncoder {
         WriteContext g = c;
         ServiceResolver.BeginEntity(c, b, a, e, f, ref g);
         Keyframe h = b.Entries.Key.Slots.Omicron;
-        if (ServiceResolver.IsVersionOrBelow(FormatVersion.Release13, c)) {
+        if (ServiceResolver.IsAtMost(FormatVersion.Release13, c)) {
             if (FeatureFlags.HasFlag(b.Entries.Key, 1) != 0) {
                 ServiceResolver.ReadLabeledShort(c, StringResources.GetString(922894083), ref h.Flags, 70);
             }

@@ -5,7 +5,7 @@ internal sealed partial class RecordEncoder {
         WriteContext objectContext = context;
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
         ChannelTransform obj = record.Entries.Key.Slots.Kappa;
-        if (ServiceResolver.IsBeforeVersion(FormatVersion.Release13, context))
+        if (ServiceResolver.IsBefore(FormatVersion.Release13, context))
         {
             ServiceResolver.ReadPoint3DRaw(ref obj.Pivot, context, 10);
             if (FeatureFlags.TestFlag(record.Entries.Key, 1) != 0)
@@ -25,7 +25,7 @@ internal sealed partial class RecordEncoder {
                 ServiceResolver.ReadCharValue(context, ref obj.Code, 70);
             }
         }
-        if (ServiceResolver.IsFromVersion(FormatVersion.Release13, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, context))
         {
             ServiceResolver.ReadCharValue(context, ref obj.Code, 0);
             ServiceResolver.ReadPoint3DChecked(ref obj.Pivot, 10, context);
@@ -52,7 +52,7 @@ internal sealed partial class RecordEncoder {
             {
                 ServiceResolver.ReadRangedDouble(ref obj.Width, 42, context);
             }
-            if (ServiceResolver.IsFromVersion(FormatVersion.Release2010, context))
+            if (ServiceResolver.IsAtLeast(FormatVersion.Release2010, context))
             {
                 ServiceResolver.ReadUIntDelegate(context, ref obj.Layer, 91);
             }
@@ -90,7 +90,7 @@ internal sealed partial class RecordEncoder {
         }
         FeatureFlags.ReadCharField(context, ref obj.FirstChar, 75);
         ServiceResolver.ReadCharValue(context, ref obj.SecondChar, 0);
-        if (ServiceResolver.IsFromVersion(FormatVersion.Release2004, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
         {
             ServiceResolver.ReadUIntValue(context, ref obj.HandleCount, 0);
         }
@@ -196,7 +196,7 @@ internal sealed partial class RecordEncoder {
         ServiceResolver.BeginObject(context, record, name, objectType, handleContext, ref objectContext);
         FontFile2 obj = record.Entries.Key.Slots.Shifts;
         ServiceResolver.ReadUShortValue(context, ref obj.MinorVersion, 0);
-        if (ServiceResolver.IsUpToVersion(FormatVersion.Release2013, context))
+        if (ServiceResolver.IsAtMost(FormatVersion.Release2013, context))
         {
             if (FeatureFlags.IsDecoding)
             {
@@ -210,7 +210,7 @@ internal sealed partial class RecordEncoder {
                 }
             }
         }
-        if (ServiceResolver.IsFromVersion(FormatVersion.Release2013, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, context))
         {
             ServiceResolver.ReadUIntValue(context, ref obj.FileSize, 0);
             ServiceResolver.ReadUIntValue(context, ref obj.TableCount, 0);
@@ -299,7 +299,7 @@ internal sealed partial class RecordEncoder {
         Segment5 obj = record.Entries.Key.Slots.Chi;
         WriteCommonData(context, objectContext, record, obj.Extent);
         _ = FeatureFlags.IsJsonMode;
-        if (ServiceResolver.IsUpToVersion(FormatVersion.R_9, context))
+        if (ServiceResolver.IsAtMost(FormatVersion.R_9, context))
         {
             ServiceResolver.ReadPoint3DRaw(ref obj.Start, context, 13);
             ServiceResolver.ReadPoint3DRaw(ref obj.End, context, 14);
@@ -310,7 +310,7 @@ internal sealed partial class RecordEncoder {
             ServiceResolver.ReadPoint3DChecked(ref obj.End, 14, context);
         }
         ServiceResolver.ReadPoint3DChecked(ref obj.Extent.Normal, 0, context);
-        if (ServiceResolver.IsUpToVersion(FormatVersion.R_12, context))
+        if (ServiceResolver.IsAtMost(FormatVersion.R_12, context))
         {
             ServiceResolver.ReadDoubleWrapper(ref obj.Curvature, 50, context);
             ServiceResolver.ReadDoubleWrapper(ref obj.Length, 52, context);

@@ -39,7 +39,7 @@ internal sealed partial class RecordEncoder
         Segment4 segment = document.Entries.Key.Slots.Psi;
         RecordEncoder.ReadCommonData(context, textContext, document, segment.Source);
         _ = FeatureFlags.LegacyMode;
-        bool isEarlyRelease = ServiceResolver.IsVersionAtMost(FormatVersion.R_9, context);
+        bool isEarlyRelease = ServiceResolver.IsAtMost(FormatVersion.R_9, context);
         if (isEarlyRelease)
         {
             ServiceResolver.ReadRawPoint(ref segment.Start, context, 13);
@@ -72,12 +72,12 @@ internal sealed partial class RecordEncoder
         CameraRig camera = document.Entries.Key.Slots.Iota;
         _ = FlagSwitches.OptionOne;
         ServiceResolver.ReadPoint3DWrapper(ref camera.Eye, 10, context);
-        bool isRelease13Or14 = ServiceResolver.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context);
+        bool isRelease13Or14 = ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context);
         if (isRelease13Or14)
         {
             ServiceResolver.ReadPoint3D(ref camera.Scale, 41, context);
         }
-        bool isRelease2000 = ServiceResolver.IsVersionFrom(FormatVersion.Release2000, context);
+        bool isRelease2000 = ServiceResolver.IsAtLeast(FormatVersion.Release2000, context);
         if (isRelease2000)
         {
             _ = FeatureFlags.LegacyMode;
@@ -127,7 +127,7 @@ internal sealed partial class RecordEncoder
             ServiceResolver.ReadPoint3DWrapper(ref camera.Up, 0, context);
         }
         ServiceResolver.ReadCharCode(context, ref camera.Axis, 0);
-        if (ServiceResolver.IsVersionFrom(FormatVersion.Release2004, context))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, context))
         {
             // The plane count exists only when the axis code is nonzero. The count then sizes the
             // handle list read further down, so the two reads must stay paired under the same
@@ -182,8 +182,8 @@ internal sealed partial class RecordEncoder
         WriteContext textContext = context;
         ServiceResolver.BeginObject(context, document, name, objectType, handleContext, ref textContext);
         ParticleEmitter emitter = document.Entries.Key.Slots.Delta;
-        ServiceResolver.IsVersionAfter(FormatVersion.Release13, context);
-        bool isRelease13Or14 = ServiceResolver.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context);
+        ServiceResolver.IsAbove(FormatVersion.Release13, context);
+        bool isRelease13Or14 = ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context);
         if (isRelease13Or14)
         {
             if (!FeatureFlags.ShouldSkip())
@@ -272,7 +272,7 @@ internal sealed partial class RecordEncoder
             FeatureFlags.ShouldSkip();
         }
         FeatureFlags.ShouldSkip();
-        bool isRelease2010 = ServiceResolver.IsVersionFrom(FormatVersion.Release2010, context);
+        bool isRelease2010 = ServiceResolver.IsAtLeast(FormatVersion.Release2010, context);
         if (isRelease2010)
         {
             ServiceResolver.ReadCharValue(context, ref emitter.Code, 0);
@@ -309,12 +309,12 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadText(context, ref emitter.Name, document, textContext, 0);
         ServiceResolver.ReadUShortField(context, ref emitter.Index, 0);
         ServiceResolver.ReadCharValue(context, ref emitter.Mode, 70);
-        bool isRelease2007 = ServiceResolver.IsVersionFrom(FormatVersion.Release2007, context);
+        bool isRelease2007 = ServiceResolver.IsAtLeast(FormatVersion.Release2007, context);
         if (isRelease2007)
         {
             ServiceResolver.ReadCharCode(context, ref emitter.Shape, 70);
         }
-        bool hasVariant = ServiceResolver.IsVersionFrom(FormatVersion.Release2010, context);
+        bool hasVariant = ServiceResolver.IsAtLeast(FormatVersion.Release2010, context);
         if (hasVariant)
         {
             ServiceResolver.ReadCharValue(context, ref emitter.Variant, 0);
@@ -351,7 +351,7 @@ internal sealed partial class RecordEncoder
         if (!FeatureFlags.ShouldSkip())
         {
             ServiceResolver.ReadRangedDouble(ref order.Tax, 41, context);
-            bool isRelease2007 = ServiceResolver.IsVersionFrom(FormatVersion.Release2007, context);
+            bool isRelease2007 = ServiceResolver.IsAtLeast(FormatVersion.Release2007, context);
             if (isRelease2007)
             {
                 ServiceResolver.ReadRangedDouble(ref order.Discount, 46, context);
@@ -364,14 +364,14 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadRangedDouble(ref order.Total, 0, context);
         ServiceResolver.ReadText(context, ref order.Memo, document, textContext, 1);
         FeatureFlags.ReadOwnerHandle(handleContext, 5, font, document, ref order.Courier, 7);
-        bool isRelease2000 = ServiceResolver.IsVersionFrom(FormatVersion.Release2000, context);
+        bool isRelease2000 = ServiceResolver.IsAtLeast(FormatVersion.Release2000, context);
         if (isRelease2000)
         {
             ServiceResolver.ReadUShortField(context, ref order.Sequence, 73);
             ServiceResolver.ReadRangedDouble(ref order.Margin, 44, context);
             ServiceResolver.ReadCharCode(context, ref order.Grade, 0);
         }
-        bool isRelease2004 = ServiceResolver.IsVersionFrom(FormatVersion.Release2004, context);
+        bool isRelease2004 = ServiceResolver.IsAtLeast(FormatVersion.Release2004, context);
         if (isRelease2004)
         {
             ServiceResolver.ReadUIntDelegate(context, ref order.Batch, 90);
@@ -386,7 +386,7 @@ internal sealed partial class RecordEncoder
                 ServiceResolver.ReadUIntValue(context, ref order.Serial, 441);
             }
         }
-        bool isRelease2018 = ServiceResolver.IsVersionFrom(FormatVersion.Version2018, context);
+        bool isRelease2018 = ServiceResolver.IsAtLeast(FormatVersion.Version2018, context);
         if (isRelease2018)
         {
             ServiceResolver.ReadCharCode(context, ref order.Tier, 0);
@@ -482,12 +482,12 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadPoint3DWrapper(ref stroke.Pivot, 212, context);
         // Apex is present from Release14 through Release2007. Radius below is present only for
         // Release13 to Release14.
-        bool hasApex = ServiceResolver.IsVersionBetween(FormatVersion.Release14, FormatVersion.Release2007, context);
+        bool hasApex = ServiceResolver.IsBetween(FormatVersion.Release14, FormatVersion.Release2007, context);
         if (hasApex)
         {
             ServiceResolver.ReadPoint3DWrapper(ref stroke.Apex, 0, context);
         }
-        bool hasRadius = ServiceResolver.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context);
+        bool hasRadius = ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context);
         if (hasRadius)
         {
             ServiceResolver.ReadRangedDouble(ref stroke.Radius, 0, context);
@@ -500,7 +500,7 @@ internal sealed partial class RecordEncoder
         // Release13 to Release14 store Hue and Shade inside this block. Release2000 and later
         // store them again further down. Both write the same fields, but no single release takes
         // both branches.
-        bool isRelease13Or14 = ServiceResolver.IsVersionBetween(FormatVersion.Release13, FormatVersion.Release14, context);
+        bool isRelease13Or14 = ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release14, context);
         if (isRelease13Or14)
         {
             ServiceResolver.ReadRangedDouble(ref stroke.Limit, 0, context);
@@ -516,7 +516,7 @@ internal sealed partial class RecordEncoder
         {
             ServiceResolver.ReadCharCode(context, ref stroke.Tint, 75);
         }
-        bool isRelease2000 = ServiceResolver.IsVersionFrom(FormatVersion.Release2000, context);
+        bool isRelease2000 = ServiceResolver.IsAtLeast(FormatVersion.Release2000, context);
         if (isRelease2000)
         {
             ServiceResolver.ReadCharCode(context, ref stroke.Hue, 0);
@@ -525,7 +525,7 @@ internal sealed partial class RecordEncoder
         ServiceResolver.ReadVersion13Data(context, document);
         // The primary handle exists only from Release13 on. The secondary handle is always read
         // after it.
-        bool isRelease13 = ServiceResolver.IsVersionFrom(FormatVersion.Release13, context);
+        bool isRelease13 = ServiceResolver.IsAtLeast(FormatVersion.Release13, context);
         if (isRelease13)
         {
             ServiceResolver.ReadHandle(handleContext, 2, font, document, ref stroke.Primary, 340);

@@ -138,7 +138,7 @@ public static int EncodeBlockJ(string name,RecordStream stream,WriteContext cont
     record.Base.Count=PrimitiveReader.ReadShort(context);
     // Releases before Release20002 carry no delimiter, so Delimiter keeps its prior value. That
     // value still sizes the Parts array read below.
-    if(ServiceResolver.SinceVersion(FormatVersion.Release2000,context)){
+    if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)){
         record.Delimiter=PrimitiveReader.ReadInt(context);
     }
     FeatureFlags.CopyObjectHeader(stream,context,dataContext,file,ref stream.Entries.Records.ObjectHeader);
@@ -158,7 +158,7 @@ public static int EncodeImageStringsA(string name,RecordStream stream,WriteConte
     // With OptionOne set, the count is not read here. The existing Count drives the loop further
     // down.
     if(FlagSwitches.OptionOne){
-    if(ServiceResolver.SinceVersion(FormatVersion.Release2000,context)){
+    if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)){
         if(record.Options!=0){
             record.Options=PrimitiveReader.ReadInt(context);
         }
@@ -166,8 +166,8 @@ public static int EncodeImageStringsA(string name,RecordStream stream,WriteConte
     }
     }else{
         record.Count=PrimitiveReader.ReadCount(context);
-        if(ServiceResolver.SinceVersion(FormatVersion.R_13c3,context)){
-        if(ServiceResolver.SinceVersion(FormatVersion.Release2000,context)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.R_13c3,context)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)){
             if(FeatureFlags.CanSkipEntity()){
                 record.Priority=System.Convert.ToUInt16(record.Options&65535);
             }
@@ -218,7 +218,7 @@ public static int EncodeImageStringsB(string name,RecordStream stream,WriteConte
     ServiceResolver.BeginRecord(context,stream,name,objectType,dataContext,ref textContext);
     record=stream.Entries.Records.Entries.Arrays;
     if(FlagSwitches.OptionOne){
-    if(ServiceResolver.SinceVersion(FormatVersion.Release2000,context)){
+    if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)){
         if(record.Options!=0){
             record.Options=PrimitiveReader.ReadInt(context);
         }
@@ -227,10 +227,10 @@ public static int EncodeImageStringsB(string name,RecordStream stream,WriteConte
     }else{
         record.Count=PrimitiveReader.ReadCount(context);
         // Sequence exists only up to Release142. Code and Options exist only from Release20002.
-        if(ServiceResolver.UntilVersion(FormatVersion.Release14,context)){
+        if(ServiceResolver.IsAtMost(FormatVersion.Release14,context)){
             record.Sequence=PrimitiveReader.ReadUnsigned(context);
         }
-        if(ServiceResolver.SinceVersion(FormatVersion.Release2000,context)){
+        if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)){
             if(FeatureFlags.CanSkipEntity()){
                 record.Code=System.Convert.ToUInt16(record.Sequence&65535);
             }
@@ -285,7 +285,7 @@ public static int EncodeTextHeaderA(string name,RecordStream stream,WriteContext
     ServiceResolver.BeginRecord(context,stream,name,objectType,dataContext,ref textContext);
     ConfigBlock2 record=stream.Entries.Records.Entries.Config;
     FeatureFlags.ReadEntityData(stream,context,dataContext,textContext,file,ref record.Header);
-    if(ServiceResolver.BeforeVersion(FormatVersion.Release13,context)){
+    if(ServiceResolver.IsBefore(FormatVersion.Release13,context)){
         // The cast keeps the low 16 bits of the signed value.
         record.Offset=(short)PrimitiveReader.ReadSigned(context);
         record.Length=PrimitiveReader.ReadSigned(context);
@@ -302,7 +302,7 @@ public static int EncodeTextHeaderA(string name,RecordStream stream,WriteContext
             record.Kind=(char)(record.Header.Flags&4);
         }
     }
-    if(ServiceResolver.BetweenVersions(FormatVersion.Release13,FormatVersion.Release14,context)){
+    if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release14,context)){
         // From Release132 up to Release142, the four values are separate chars in this order:
         // Marker, Tag, Suffix, Kind.
         record.Marker=PrimitiveReader.ReadChar(context);
@@ -310,7 +310,7 @@ public static int EncodeTextHeaderA(string name,RecordStream stream,WriteContext
         record.Suffix=PrimitiveReader.ReadChar(context);
         record.Kind=PrimitiveReader.ReadChar(context);
     }
-    if(ServiceResolver.SinceVersion(FormatVersion.Release2000,context)){
+    if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)){
         int
             checksum=record.Flags;
         ServiceResolver.Accumulate(ref checksum,record.Flags);
@@ -331,23 +331,23 @@ public static int EncodeTextHeaderA(string name,RecordStream stream,WriteContext
     }
     // Settings must be read before the fold-back below, because it tests Settings.Checksum.
     ServiceResolver.ReadSettings(context,textContext,record.Settings,0);
-    if(ServiceResolver.BetweenVersions(FormatVersion.Release13,FormatVersion.Release14,context)){
+    if(ServiceResolver.IsBetween(FormatVersion.Release13,FormatVersion.Release14,context)){
         // This packs the chars read for Release132 to Release142 back into bits 0 to 2, adding 32
         // when the checksum is negative. Marker 1, Suffix 1, Kind 0 and checksum -5 give 35.
         record.Flags|=(ushort)(record.Marker|record.Suffix<<1|record.Kind<<2|(record.Settings.Checksum<0?32:0));
         record.Header.Flags|=(ushort)(record.Marker|record.Suffix<<1|record.Kind<<2|(record.Settings.Checksum<0?32:0));
     }
     ServiceResolver.FinishData(context,stream);
-    if(ServiceResolver.SinceVersion(FormatVersion.Release2000,context)){
+    if(ServiceResolver.IsAtLeast(FormatVersion.Release2000,context)){
         // These trailing references depend on the release: Origin from Release20002, Minimum from
         // Release20072, Maximum always, Scale from Release20132. This order must match the stream.
         ServiceResolver.ReadReference(dataContext,5,file,stream,ref record.Origin,0);
     }
-    if(ServiceResolver.SinceVersion(FormatVersion.Release2007,context)){
+    if(ServiceResolver.IsAtLeast(FormatVersion.Release2007,context)){
         ServiceResolver.ReadReference(dataContext,5,file,stream,ref record.Minimum,0);
     }
     ServiceResolver.ReadReference(dataContext,5,file,stream,ref record.Maximum,0);
-    if(ServiceResolver.SinceVersion(FormatVersion.Release2013,context)){
+    if(ServiceResolver.IsAtLeast(FormatVersion.Release2013,context)){
         ServiceResolver.ReadReference(dataContext,5,file,stream,ref record.Scale,0);
     }
     return ServiceResolver.EndRecord(context,dataContext,context,stream,0);
@@ -359,7 +359,7 @@ public static int EncodeTextHeaderB(string name,RecordStream stream,WriteContext
     ServiceResolver.BeginRecord(context,stream,name,objectType,dataContext,ref textContext);
     MeasurementSet record=stream.Entries.Records.Entries.Measurements;
     FeatureFlags.ReadEntityData(stream,context,dataContext,textContext,file,ref record.Header);
-    if(ServiceResolver.SinceVersion(FormatVersion.Release13,context)){
+    if(ServiceResolver.IsAtLeast(FormatVersion.Release13,context)){
         // From Release132, Unit and Axis are read first as char codes, in that order.
         ServiceResolver.ReadCharCode(context,ref record.Unit,0);
         ServiceResolver.ReadCharCode(context,ref record.Axis,0);
@@ -368,7 +368,7 @@ public static int EncodeTextHeaderB(string name,RecordStream stream,WriteContext
             record.Header.Flags|=System.Convert.ToUInt16((record.Axis!=0?4:0)+(record.Unit!=0?1:0));
         }
     }
-    if(ServiceResolver.BeforeVersion(FormatVersion.Release13,context)){
+    if(ServiceResolver.IsBefore(FormatVersion.Release13,context)){
         // Before Release132 these fields are read in bounded form. The group codes 40, 41, 50, 71
         // and 42 give the field order.
         ServiceResolver.ReadBoundedDouble(stream,context,ref record.Minimum,40);
@@ -395,7 +395,7 @@ public static int EncodeTextHeaderB(string name,RecordStream stream,WriteContext
                 buffer=new char[256];
             if(record.Label!=string.Empty){
                 // From Release20072 the label is decoded before it is copied.
-                if(ServiceResolver.SinceVersion(FormatVersion.Release2007,context)){
+                if(ServiceResolver.IsAtLeast(FormatVersion.Release2007,context)){
                     DwgReader.CopyToChars(PrimitiveReader.DecodeText(record.Label).ToCharArray(),buffer,255);
                 }else{
                     DwgReader.CopyToChars(record.Label.ToCharArray(),buffer,255);

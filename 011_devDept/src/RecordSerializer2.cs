@@ -41,7 +41,7 @@ internal sealed class RecordSerializer2
       FontFile.Header header)
     {
         // The sequence field is present only for versions from Release13 to Release2000.
-        if (ServiceResolver.qrm(FormatVersion.Release13, FormatVersion.Release2000, context))
+        if (ServiceResolver.IsBetween(FormatVersion.Release13, FormatVersion.Release2000, context))
             ServiceResolver.ReadUInt32Checked(context, ref font.LookupData.Sequence, StringResources.GetString(922893828), 0);
         ServiceResolver.ReadUIntValue(context, ref font.LookupData.Timestamp, 0);
         // The identifier is always 11 characters and the array is sized before the read fills it.
@@ -52,7 +52,7 @@ internal sealed class RecordSerializer2
         ServiceResolver.ReadUShortField(context, ref font.LookupData.TableOffset, 0);
         ServiceResolver.ReadShortValue(context, ref font.LookupData.Adjustment, 0);
         ServiceResolver.ReadUShortField(context, ref font.LookupData.KerningCount, 0);
-        if (ServiceResolver.qrp(FormatVersion.Release2000, context))
+        if (ServiceResolver.IsAtMost(FormatVersion.Release2000, context))
         {
             font.LookupData.KerningEntries = new List<FontFile.KerningEntry>(6);
             // The entry count comes from the header argument rather than the count just read into
@@ -85,7 +85,7 @@ internal sealed class RecordSerializer2
         ServiceResolver.ReadShortValue(context, ref header.Reserved, 0);
         // The checksum is present only for versions from Release14 to Release2000; other versions
         // end after the reserved field.
-        if (!ServiceResolver.qrm(FormatVersion.Release14, FormatVersion.Release2000, context))
+        if (!ServiceResolver.IsBetween(FormatVersion.Release14, FormatVersion.Release2000, context))
             return;
         ServiceResolver.ReadUInt64Checked(context, ref header.Checksum, 0);
     }
@@ -99,7 +99,7 @@ internal sealed class RecordSerializer2
       FontFile font,
       FontFile.Header header)
     {
-        if (!ServiceResolver.qrp(FormatVersion.Release2007, context))
+        if (!ServiceResolver.IsAtMost(FormatVersion.Release2007, context))
             return 0;
         Emitter.mof(StringResources.GetString(922893222), header.Sequence, context, 0);
         Emitter.moh(StringResources.GetString(922944806), header.Timestamp, context, 0);

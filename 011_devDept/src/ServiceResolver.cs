@@ -2,20 +2,20 @@ using System;
 
 internal sealed partial class ServiceResolver
 {
-  public static int ReadObjectRecord(DwgObjectData imp, string currType, ObjectType entType)
+  public static int ReadObjectRecord(ObjectRecord imp, string currType, ObjectType entType)
   {
-    imp.Entries.Current = new ChannelData();
-    object tmp = Resolve(currType, imp.Entries.Current);
+    imp.Entries.Key = new ChannelData();
+    object tmp = Resolve(currType, imp.Entries.Key);
     imp.Owner.Flags += 1;
-    imp.Supertype = default;
-    if (imp.FixedType == 0)
+    imp.Info = default;
+    if (imp.Kind == 0)
     {
-      imp.FixedType = entType;
+      imp.Kind = entType;
     }
 
     if (imp.Length == 0)
     {
-      if ((int)imp.FixedType < 83)
+      if ((int)imp.Kind < 83)
       {
         imp.Length = (int)entType;
       }
@@ -65,20 +65,20 @@ internal sealed partial class ServiceResolver
     ICurveKeyAccessor tmpobj = tmp as ICurveKeyAccessor;
     if (tmpobj != null)
     {
-      tmpobj.Assign(imp.Entries.Current);
+      tmpobj.Assign(imp.Entries.Key);
     }
 
     return 0;
   }
 
-  public static int DispatchRecordRead(WriteContext _dat, WriteContext hdlstart, WriteContext endpos, DwgObjectData imp, string currType)
+  public static int DispatchRecordRead(WriteContext _dat, WriteContext hdlstart, WriteContext endpos, ObjectRecord imp, string currType)
   {
     int loops = 0;
     FontFile src = imp.Owner;
-    ChannelData dst = imp.Entries.Current;
+    ChannelData dst = imp.Entries.Key;
     dst.Header = src;
     dst.Identifier = imp.Checksum;
-    if (qro(FormatVersion.Release13, _dat))
+    if (IsAtLeast(FormatVersion.Release13, _dat))
     {
       loops = DwgReader.ReadHandleStream(_dat, hdlstart, endpos, dst);
     }
@@ -90,7 +90,7 @@ internal sealed partial class ServiceResolver
     return loops;
   }
 
-  public static void ReadStringArray(WriteContext _dat, DwgObjectData imp, ref string[] strings, string f, uint size, int micro)
+  public static void ReadStringArray(WriteContext _dat, ObjectRecord imp, ref string[] strings, string f, uint size, int micro)
   {
     if (size > 0)
     {
@@ -103,7 +103,7 @@ internal sealed partial class ServiceResolver
       qso(size, rlen, _dat, imp, strings);
       for (uint i = 0; i < size; i++)
       {
-        if (qrl(FormatVersion.Release2007, _dat))
+        if (IsBefore(FormatVersion.Release2007, _dat))
         {
           strings[i] = PrimitiveReader.ReadText(_dat);
         }
@@ -206,9 +206,9 @@ internal sealed partial class ServiceResolver
     valptr = (short)tmp;
   }
 
-  public static void ReadStringField(WriteContext _dat, DwgObjectData imp, uint hsize, ref string valptr, int micro)
+  public static void ReadStringField(WriteContext _dat, ObjectRecord imp, uint hsize, ref string valptr, int micro)
   {
-    if (qro(FormatVersion.Release13, _dat))
+    if (IsAtLeast(FormatVersion.Release13, _dat))
     {
       valptr = null;
       qsc((object)StringResources.GetString(922927653), hsize.ToString(), System.Convert.ToInt32(valptr), _dat, imp);
@@ -217,9 +217,9 @@ internal sealed partial class ServiceResolver
     valptr = PrimitiveReader.ReadFixedText(_dat, hsize);
   }
 
-  public static void ReadStringFallback(WriteContext _dat, DwgObjectData imp, uint hsize, ref string valptr, int micro)
+  public static void ReadStringFallback(WriteContext _dat, ObjectRecord imp, uint hsize, ref string valptr, int micro)
   {
-    if (qro(FormatVersion.Release13, _dat))
+    if (IsAtLeast(FormatVersion.Release13, _dat))
     {
       valptr = null;
       qsc((object)StringResources.GetString(922927653), hsize.ToString(), System.Convert.ToInt32(valptr), _dat, imp);
@@ -228,7 +228,7 @@ internal sealed partial class ServiceResolver
     valptr = PrimitiveReader.ReadFixedText(_dat, hsize);
   }
 
-  public static int ReadBoundedDouble(DwgObjectData imp, WriteContext _dat, ref double valptr, int micro)
+  public static int ReadBoundedDouble(ObjectRecord imp, WriteContext _dat, ref double valptr, int micro)
   {
     valptr = PrimitiveReader.ReadRawDouble(_dat);
     if (PrimitiveReader.IsOutOfBounds(valptr))
@@ -387,7 +387,7 @@ internal sealed partial class ServiceResolver
     ReadTypedField(_dat, ref valptr, StringResources.GetString(922894110), 0);
   }
 
-  public static void ReadRecordArray(ChannelData dst, int __PRETTY_FUNCTION__, WriteContext _dat, DwgObjectData imp, FontFile src)
+  public static void ReadRecordArray(ChannelData dst, int __PRETTY_FUNCTION__, WriteContext _dat, ObjectRecord imp, FontFile src)
   {
     if (dst.AlternateCount > 0)
     {
@@ -400,9 +400,9 @@ internal sealed partial class ServiceResolver
     }
   }
 
-  public static void ReadRecordOptional(ChannelData dst, int __PRETTY_FUNCTION__, WriteContext _dat, DwgObjectData imp, FontFile src)
+  public static void ReadRecordOptional(ChannelData dst, int __PRETTY_FUNCTION__, WriteContext _dat, ObjectRecord imp, FontFile src)
   {
-    if (qro(FormatVersion.Release2004, _dat))
+    if (IsAtLeast(FormatVersion.Release2004, _dat))
     {
       if (dst.XDictionaryMissing == 0)
       {
@@ -410,7 +410,7 @@ internal sealed partial class ServiceResolver
         return;
       }
     }
-    else if (qro(FormatVersion.Release13, _dat))
+    else if (IsAtLeast(FormatVersion.Release13, _dat))
     {
       qsm(_dat, __PRETTY_FUNCTION__, src, imp, ref dst.XDictionaryHandle, 0);
     }
@@ -447,14 +447,14 @@ internal sealed partial class ServiceResolver
     valptr = PrimitiveReader.ReadRawByte(_dat);
   }
 
-  public static void ReadStringRecord(WriteContext _dat, ref string valptr, int micro, WriteContext dat, DwgObjectData imp)
+  public static void ReadStringRecord(WriteContext _dat, ref string valptr, int micro, WriteContext dat, ObjectRecord imp)
   {
     qrv(_dat, ref valptr, imp, dat, 0);
   }
 
-  public static void ReadVersion13Data(WriteContext _dat, DwgObjectData imp)
+  public static void ReadVersion13Data(WriteContext _dat, ObjectRecord imp)
   {
-    if (qro(FormatVersion.Release13, _dat))
+    if (IsAtLeast(FormatVersion.Release13, _dat))
     {
       qsf(_dat, imp);
     }
@@ -501,7 +501,7 @@ internal sealed partial class ServiceResolver
     handleOffset = DwgReader.ReadRecords(_dat, imp, i);
   }
 
-  public static void ReadRecordElement(int micro, DwgObjectData imp, WriteContext _dat, FontFile src, ref Frame2 val, int fmtDoubleField, int fmtIntField)
+  public static void ReadRecordElement(int micro, ObjectRecord imp, WriteContext _dat, FontFile src, ref Frame2 val, int fmtDoubleField, int fmtIntField)
   {
     qsr(_dat, micro, src, imp, ref val, fmtDoubleField, 0);
   }
