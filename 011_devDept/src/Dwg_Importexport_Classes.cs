@@ -396,18 +396,6 @@ internal sealed partial class PathOptimizer
     }
 }
 
-internal sealed class VertexRef
-{
-    protected internal BufferPool Vertex;
-    protected internal uint Id;
-
-    protected internal VertexRef(BufferPool vertex, uint id)
-    {
-        this.Vertex = vertex;
-        this.Id = id;
-    }
-}
-
 internal sealed class SettingsLoader
 {
 }
