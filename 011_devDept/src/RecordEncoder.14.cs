@@ -189,7 +189,7 @@ internal sealed partial class RecordEncoder
             }
             // This check sits outside both branches, so the Zone (345) and Extent (346) handles
             // follow whichever branch ran. The check uses FeatureFlags.IsAtLeast rather than
-            // ServiceResolver.IsSince.
+            // ServiceResolver.IsAtLeast.
             if (FeatureFlags.IsAtLeast(FormatVersion.Release2000, context))
             {
                 Emitter.WriteHandle(context, state.Zone, StringResources.GetString(922936254), 5, 345);

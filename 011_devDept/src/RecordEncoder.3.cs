@@ -152,7 +152,7 @@ internal sealed partial class RecordEncoder
 			ServiceResolver.ReadTextValue(ref section.Comment, 7, context);
 		}
 		// This block and the ones at 179, 224, 247 and 254 test the release through
-		// FeatureFlags.SupportsVersion, while the others use ServiceResolver.IsVersionAtLeast.
+		// FeatureFlags.SupportsVersion, while the others use ServiceResolver.IsAtLeast.
 		// Keep each block with its own check, because the two helpers are separate.
 		if (FeatureFlags.SupportsVersion(FormatVersion.Release2000, context))
 		{
