@@ -90,7 +90,7 @@ internal abstract class ColumnSource
             RangedOperand operand = node as RangedOperand;
             return new SampleReader(width, attributes[0], operand.ReadClampMode(), baseOffset);
         case ValueKind.Scalar:
-            return new ScalarResult(width, attributes[0], baseOffset);
+            return new LengthPrefixedStringBlock(width, attributes[0], baseOffset);
         default:
             // Any other kind has no reader here.
             throw new Exception();
