@@ -12,7 +12,7 @@ internal sealed class DicomFrameSerializer
     {
         // Only from Release2004 on, and only while the feature flag is active, the three times and
         // the hyperlink base are first seeded from b's vertical data.
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2004, a) && FeatureFlags.IsActive())
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, a) && FeatureFlags.IsActive())
         {
             c.EditingTime = b.VerticalData.EditingTime;
             c.CreatedDate = b.VerticalData.CreatedDate;
@@ -80,7 +80,7 @@ internal sealed class DicomFrameSerializer
 
     public static int WriteFrame(WriteContext a, FontFile.FontMetadata b)
     {
-        if (ServiceResolver.IsVersionAtLeast(FormatVersion.Release2004, a))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, a))
         {
             FeatureFlags.IsActive();
         }

@@ -23,19 +23,19 @@ internal sealed class BufferExchange
             P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
             return 64;
         }
-        // These fields exist only from the given format version on, and qro checks the version of
+        // These fields exist only from the given format version on, and IsAtLeast checks the version of
         // vlars.
-        if (ServiceResolver.qro(FormatVersion.Release2004, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, vlars))
         {
             P_VARS.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd = PrimitiveReader.rmc(vlars);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2013, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, vlars))
         {
             P_VARS.Entries.Value.dje_zPXW28W2PHNPJX5JYA46ND_ejd = PrimitiveReader.rmc(vlars);
         }
         // OptionOne decides whether the entries 3 and 4 are handled here, before the early return,
         // or at the end in the reverse order 4 then 3. Reader and writers must agree on this.
-        if (FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             ServiceResolver.qss(vlars, 3, QL, P_VARS, ref P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd);
             ServiceResolver.qsn(4, P_VARS, vlars, QL);
@@ -46,11 +46,11 @@ internal sealed class BufferExchange
         {
             return 0;
         }
-        if (ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             ServiceResolver.qsm(qPt, 4, QL, P_VARS, ref P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd, 0);
         }
-        if (!FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (!FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             ServiceResolver.qsn(4, P_VARS, qPt, QL);
             ServiceResolver.qss(qPt, 3, QL, P_VARS, ref P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd);
@@ -70,15 +70,15 @@ internal sealed class BufferExchange
             P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
             return 64;
         }
-        if (ServiceResolver.qro(FormatVersion.Release2004, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, vlars))
         {
             Emitter.mok(StringResources.GetString(922928531), P_VARS.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd, vlars, 0);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2013, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, vlars))
         {
             Emitter.mok(StringResources.GetString(922928495), P_VARS.Entries.Value.dje_zPXW28W2PHNPJX5JYA46ND_ejd, vlars, 0);
         }
-        if (FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             Emitter.mnp(vlars, P_VARS, 3);
             Emitter.mno(vlars, P_VARS, 4);
@@ -87,11 +87,11 @@ internal sealed class BufferExchange
         {
             return 0;
         }
-        if (ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             Emitter.mna(vlars, P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd, StringResources.GetString(922928119), 4, 330);
         }
-        if (!FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (!FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             Emitter.mno(vlars, P_VARS, 4);
             Emitter.mnp(vlars, P_VARS, 3);
@@ -111,15 +111,15 @@ internal sealed class BufferExchange
             P_VARS.Entries.Value.dje_z9VHXJLSPF4HL47B329VRZ_ejd = 0u;
             return 64;
         }
-        if (ServiceResolver.qro(FormatVersion.Release2004, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2004, vlars))
         {
             BlockEncoder.WriteCharAlt(vlars, P_VARS.Entries.Value.dje_zEHTWN5D7KVBHJYBCL5C5S_ejd, StringResources.GetString(923160805), 0);
         }
-        if (ServiceResolver.qro(FormatVersion.Release2013, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release2013, vlars))
         {
             BlockEncoder.WriteCharAlt(vlars, P_VARS.Entries.Value.dje_zPXW28W2PHNPJX5JYA46ND_ejd, StringResources.GetString(923160805), 0);
         }
-        if (FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             BlockEncoder.EmitVersionTag(P_VARS, vlars, 3);
             BlockEncoder.EmitNameEntries(P_VARS, vlars, 4);
@@ -128,11 +128,11 @@ internal sealed class BufferExchange
         {
             return 0;
         }
-        if (ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             BlockEncoder.WriteRecordForward(vlars, P_VARS.Entries.Value.dje_zA4G538L2WHTL9W27XSLN4_ejd, StringResources.GetString(922928119), 4, 330);
         }
-        if (!FlagSwitches.OptionOne && ServiceResolver.qro(FormatVersion.Release13, vlars))
+        if (!FlagSwitches.OptionOne && ServiceResolver.IsAtLeast(FormatVersion.Release13, vlars))
         {
             BlockEncoder.EmitNameEntries(P_VARS, vlars, 4);
             BlockEncoder.EmitVersionTag(P_VARS, vlars, 3);
