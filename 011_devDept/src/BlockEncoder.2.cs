@@ -174,7 +174,7 @@ internal sealed partial class BlockEncoder
                                 // Some names resolve from dje_z9253YRCD_ejd rather than Records;
                                 // those values belong to the ChannelData that InitializeSession
                                 // replaces.
-                                return document.Entries.Key.Slots.dje_zGCE6NY9M_ejd;
+                                return document.Entries.Key.Slots.Epsilon;
                             }
                             break;
                         case 'L':
@@ -238,7 +238,7 @@ internal sealed partial class BlockEncoder
                         case 'E':
                             if (name == StringResources.GetString(922891175))
                             {
-                                return document.Entries.Key.Slots.dje_zA2H5QQR9L4YCHZZ_ejd;
+                                return document.Entries.Key.Slots.Zeta;
                             }
                             break;
                         case 'L':
@@ -274,7 +274,7 @@ internal sealed partial class BlockEncoder
                         case 'E':
                             if (name == StringResources.GetString(923171466))
                             {
-                                return document.Entries.Key.Slots.dje_zAJQP8LNUFDAYRGZ_ejd;
+                                return document.Entries.Key.Slots.Holds;
                             }
                             break;
                         case 'X':
@@ -292,13 +292,13 @@ internal sealed partial class BlockEncoder
                         case 'L':
                             if (name == StringResources.GetString(923171562))
                             {
-                                return document.Entries.Key.Slots.dje_z3USXHQDQ_ejd;
+                                return document.Entries.Key.Slots.Upsilon;
                             }
                             break;
                         case 'T':
                             if (name == StringResources.GetString(922892495))
                             {
-                                return document.Entries.Key.Slots.dje_zJVN6AZW8_ejd;
+                                return document.Entries.Key.Slots.Beta;
                             }
                             break;
                     }
@@ -310,13 +310,13 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922892484))
                             {
-                                return document.Entries.Key.Slots.dje_zZ3KQKUQK_ejd;
+                                return document.Entries.Key.Slots.Rho;
                             }
                             break;
                         case 'R':
                             if (name == StringResources.GetString(922893932))
                             {
-                                return document.Entries.Key.Slots.dje_zUMDM7UQB_ejd;
+                                return document.Entries.Key.Slots.Marks;
                             }
                             break;
                     }

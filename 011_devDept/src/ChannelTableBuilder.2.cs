@@ -39,7 +39,7 @@ internal sealed partial class ChannelTableBuilder
 					break;
 				case 5:
 					if (instance_name == StringResources.GetString(922890700)) return dwg.Entries.Value.Table.Section18;
-					if (instance_name == StringResources.GetString(922891187)) return dwg.Entries.Key.Slots.dje_zGCE6NY9M_ejd;
+					if (instance_name == StringResources.GetString(922891187)) return dwg.Entries.Key.Slots.Epsilon;
 					if (instance_name == StringResources.GetString(922890822)) return dwg.Entries.Value.Table.Section08;
 					if (instance_name == StringResources.GetString(922893891)) return dwg.Entries.Value.Table.Section04;
 					if (instance_name == StringResources.GetString(923140784)) return dwg.Entries.Key.Slots.Gains;
@@ -51,7 +51,7 @@ internal sealed partial class ChannelTableBuilder
 				case 6:
 					if (instance_name == StringResources.GetString(922891200)) return dwg.Entries.Key.Slots.Delta;
 					if (instance_name == StringResources.GetString(923171479)) return dwg.Entries.Key.Slots.Tau;
-					if (instance_name == StringResources.GetString(922891175)) return dwg.Entries.Key.Slots.dje_zA2H5QQR9L4YCHZZ_ejd;
+					if (instance_name == StringResources.GetString(922891175)) return dwg.Entries.Key.Slots.Zeta;
 					if (instance_name == StringResources.GetString(922890497)) return dwg.Entries.Value.Table.dje_zS64NGBEM_ejd;
 					break;
 				case 20:
@@ -59,16 +59,16 @@ internal sealed partial class ChannelTableBuilder
 					if (instance_name == StringResources.GetString(922927135)) return dwg.Entries.Value.Table.dje_zFZXH6TM36H8CZJY8B763J9BBRLYA_ejd;
 					break;
 				case 7:
-					if (instance_name == StringResources.GetString(923171466)) return dwg.Entries.Key.Slots.dje_zAJQP8LNUFDAYRGZ_ejd;
+					if (instance_name == StringResources.GetString(923171466)) return dwg.Entries.Key.Slots.Holds;
 					if (instance_name == StringResources.GetString(922890547)) return dwg.Entries.Value.Table.dje_zPLM966C3W5NSMMZ_ejd;
 					break;
 				case 4:
-					if (instance_name == StringResources.GetString(923171562)) return dwg.Entries.Key.Slots.dje_z3USXHQDQ_ejd;
-					if (instance_name == StringResources.GetString(922892495)) return dwg.Entries.Key.Slots.dje_zJVN6AZW8_ejd;
+					if (instance_name == StringResources.GetString(923171562)) return dwg.Entries.Key.Slots.Upsilon;
+					if (instance_name == StringResources.GetString(922892495)) return dwg.Entries.Key.Slots.Beta;
 					break;
 				case 3:
-					if (instance_name == StringResources.GetString(922892484)) return dwg.Entries.Key.Slots.dje_zZ3KQKUQK_ejd;
-					if (instance_name == StringResources.GetString(922893932)) return dwg.Entries.Key.Slots.dje_zUMDM7UQB_ejd;
+					if (instance_name == StringResources.GetString(922892484)) return dwg.Entries.Key.Slots.Rho;
+					if (instance_name == StringResources.GetString(922893932)) return dwg.Entries.Key.Slots.Marks;
 					break;
 				case 16:
 					if (instance_name == StringResources.GetString(922890688)) return dwg.Entries.Value.Table.Section19;

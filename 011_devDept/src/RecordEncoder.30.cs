@@ -57,7 +57,7 @@ internal sealed partial class RecordEncoder
 		WriteContext bufferOut = bufferIn;
 		BlockEncoder.ProcessWithPreamble(bufferIn, dataPackage, bufferOut, propertyData, signature);
 		GlyphInfo local;
-		local = propertyData.Entries.Key.Slots.dje_zJVN6AZW8_ejd;
+		local = propertyData.Entries.Key.Slots.Beta;
 		if ( bep.ugf() )
 		{
 			BlockEncoder.WriteRecordForward(bufferIn, local.Hash, StringResources.GetString(922938051), 5, 7);

@@ -19,15 +19,15 @@ internal sealed partial class ServiceResolver
                 // The null test is the only marker of "not created yet". Setting a slot back to
                 // null makes the next call build and link a new record; the old instance is not
                 // touched.
-                if (b.Slots.LabelHolder == null)
+                if (b.Slots.Epsilon == null)
                 {
                     // The new object is stored in the slot before it is linked. If the linking
                     // call throws, the slot keeps a record that was never linked, and later calls
                     // return it without retrying the link.
-                    b.Slots.LabelHolder = new LabelHolder();
-                    b.Slots.LabelHolder.Attach(b);
+                    b.Slots.Epsilon = new LabelHolder();
+                    b.Slots.Epsilon.Attach(b);
                 }
-                return b.Slots.LabelHolder;
+                return b.Slots.Epsilon;
             }
             if (a == StringResources.GetString(922892104))
             {
@@ -43,39 +43,39 @@ internal sealed partial class ServiceResolver
                 // This record and a few others are linked through a differently named method
                 // (SetOwner, SetHandle, SetValue, SetSocket, WriteParent, SetTarget, SetLink), but
                 // the order is the same: store first, then link to b.
-                if (b.Slots.LayoutNode == null)
+                if (b.Slots.Profiles == null)
                 {
-                    b.Slots.LayoutNode = new LayoutNode();
-                    b.Slots.LayoutNode.SetOwner(b);
+                    b.Slots.Profiles = new LayoutNode();
+                    b.Slots.Profiles.SetOwner(b);
                 }
-                return b.Slots.LayoutNode;
+                return b.Slots.Profiles;
             }
             if (a == StringResources.GetString(922890945))
             {
-                if (b.Slots.Sprite == null)
+                if (b.Slots.Trims == null)
                 {
-                    b.Slots.Sprite = new Sprite();
-                    b.Slots.Sprite.Attach(b);
+                    b.Slots.Trims = new Sprite();
+                    b.Slots.Trims.Attach(b);
                 }
-                return b.Slots.Sprite;
+                return b.Slots.Trims;
             }
             if (a == StringResources.GetString(922892129))
             {
-                if (b.Slots.OrderRecord == null)
+                if (b.Slots.Slopes == null)
                 {
-                    b.Slots.OrderRecord = new OrderRecord();
-                    b.Slots.OrderRecord.Attach(b);
+                    b.Slots.Slopes = new OrderRecord();
+                    b.Slots.Slopes.Attach(b);
                 }
-                return b.Slots.OrderRecord;
+                return b.Slots.Slopes;
             }
             if (a == StringResources.GetString(923140784))
             {
-                if (b.Slots.Light == null)
+                if (b.Slots.Gains == null)
                 {
-                    b.Slots.Light = new Light();
-                    b.Slots.Light.Attach(b);
+                    b.Slots.Gains = new Light();
+                    b.Slots.Gains.Attach(b);
                 }
-                return b.Slots.Light;
+                return b.Slots.Gains;
             }
             if (a == StringResources.GetString(923184255))
             {
@@ -109,12 +109,12 @@ internal sealed partial class ServiceResolver
             }
             if (a == StringResources.GetString(923195592))
             {
-                if (b.Slots.Bone == null)
+                if (b.Slots.Steps == null)
                 {
-                    b.Slots.Bone = new Bone();
-                    b.Slots.Bone.SetSocket(b);
+                    b.Slots.Steps = new Bone();
+                    b.Slots.Steps.SetSocket(b);
                 }
-                return b.Slots.Bone;
+                return b.Slots.Steps;
             }
             if (a == StringResources.GetString(922891005))
             {
@@ -127,21 +127,21 @@ internal sealed partial class ServiceResolver
             }
             if (a == StringResources.GetString(922892117))
             {
-                if (b.Slots.StrokeStyle == null)
+                if (b.Slots.Curves == null)
                 {
-                    b.Slots.StrokeStyle = new StrokeStyle();
-                    b.Slots.StrokeStyle.Attach(b);
+                    b.Slots.Curves = new StrokeStyle();
+                    b.Slots.Curves.Attach(b);
                 }
-                return b.Slots.StrokeStyle;
+                return b.Slots.Curves;
             }
             if (a == StringResources.GetString(922891175))
             {
-                if (b.Slots.OverlayCanvas == null)
+                if (b.Slots.Zeta == null)
                 {
-                    b.Slots.OverlayCanvas = new OverlayCanvas();
-                    b.Slots.OverlayCanvas.Attach(b);
+                    b.Slots.Zeta = new OverlayCanvas();
+                    b.Slots.Zeta.Attach(b);
                 }
-                return b.Slots.OverlayCanvas;
+                return b.Slots.Zeta;
             }
             if (a == StringResources.GetString(922891056))
             {
@@ -174,30 +174,30 @@ internal sealed partial class ServiceResolver
             }
             if (a == StringResources.GetString(923171479))
             {
-                if (b.Slots.Trajectory == null)
+                if (b.Slots.Tau == null)
                 {
-                    b.Slots.Trajectory = new Trajectory();
-                    b.Slots.Trajectory.Attach(b);
+                    b.Slots.Tau = new Trajectory();
+                    b.Slots.Tau.Attach(b);
                 }
-                return b.Slots.Trajectory;
+                return b.Slots.Tau;
             }
             if (a == StringResources.GetString(922892367))
             {
-                if (b.Slots.LayoutBlock == null)
+                if (b.Slots.Theta == null)
                 {
-                    b.Slots.LayoutBlock = new LayoutBlock();
-                    b.Slots.LayoutBlock.Attach(b);
+                    b.Slots.Theta = new LayoutBlock();
+                    b.Slots.Theta.Attach(b);
                 }
-                return b.Slots.LayoutBlock;
+                return b.Slots.Theta;
             }
             if (a == StringResources.GetString(922891200))
             {
-                if (b.Slots.ParticleEmitter == null)
+                if (b.Slots.Delta == null)
                 {
-                    b.Slots.ParticleEmitter = new ParticleEmitter();
-                    b.Slots.ParticleEmitter.Attach(b);
+                    b.Slots.Delta = new ParticleEmitter();
+                    b.Slots.Delta.Attach(b);
                 }
-                return b.Slots.ParticleEmitter;
+                return b.Slots.Delta;
             }
             if (a == StringResources.GetString(922891213))
             {
@@ -210,66 +210,66 @@ internal sealed partial class ServiceResolver
             }
             if (a == StringResources.GetString(923171562))
             {
-                if (b.Slots.Segment3 == null)
+                if (b.Slots.Upsilon == null)
                 {
-                    b.Slots.Segment3 = new Segment3();
-                    b.Slots.Segment3.Attach(b);
+                    b.Slots.Upsilon = new Segment3();
+                    b.Slots.Upsilon.Attach(b);
                 }
-                return b.Slots.Segment3;
+                return b.Slots.Upsilon;
             }
             if (a == StringResources.GetString(922886298))
             {
-                if (b.Slots.MeshData == null)
+                if (b.Slots.Paths == null)
                 {
-                    b.Slots.MeshData = new MeshData();
-                    b.Slots.MeshData.Attach(b);
+                    b.Slots.Paths = new MeshData();
+                    b.Slots.Paths.Attach(b);
                 }
-                return b.Slots.MeshData;
+                return b.Slots.Paths;
             }
             if (a == StringResources.GetString(922892495))
             {
-                if (b.Slots.GlyphInfo == null)
+                if (b.Slots.Beta == null)
                 {
-                    b.Slots.GlyphInfo = new GlyphInfo();
-                    b.Slots.GlyphInfo.Attach(b);
+                    b.Slots.Beta = new GlyphInfo();
+                    b.Slots.Beta.Attach(b);
                 }
-                return b.Slots.GlyphInfo;
+                return b.Slots.Beta;
             }
             if (a == StringResources.GetString(922892484))
             {
-                if (b.Slots.OffsetData == null)
+                if (b.Slots.Rho == null)
                 {
-                    b.Slots.OffsetData = new OffsetData();
-                    b.Slots.OffsetData.Attach(b);
+                    b.Slots.Rho = new OffsetData();
+                    b.Slots.Rho.Attach(b);
                 }
-                return b.Slots.OffsetData;
+                return b.Slots.Rho;
             }
             if (a == StringResources.GetString(922893932))
             {
-                if (b.Slots.ScoreRecord == null)
+                if (b.Slots.Marks == null)
                 {
-                    b.Slots.ScoreRecord = new ScoreRecord();
-                    b.Slots.ScoreRecord.Attach(b);
+                    b.Slots.Marks = new ScoreRecord();
+                    b.Slots.Marks.Attach(b);
                 }
-                return b.Slots.ScoreRecord;
+                return b.Slots.Marks;
             }
             if (a == StringResources.GetString(923171466))
             {
-                if (b.Slots.MotionData == null)
+                if (b.Slots.Holds == null)
                 {
-                    b.Slots.MotionData = new MotionData();
-                    b.Slots.MotionData.Attach(b);
+                    b.Slots.Holds = new MotionData();
+                    b.Slots.Holds.Attach(b);
                 }
-                return b.Slots.MotionData;
+                return b.Slots.Holds;
             }
             if (a == StringResources.GetString(922892354))
             {
-                if (b.Slots.CameraRig == null)
+                if (b.Slots.Iota == null)
                 {
-                    b.Slots.CameraRig = new CameraRig();
-                    b.Slots.CameraRig.Attach(b);
+                    b.Slots.Iota = new CameraRig();
+                    b.Slots.Iota.Attach(b);
                 }
-                return b.Slots.CameraRig;
+                return b.Slots.Iota;
             }
             if (a == StringResources.GetString(922934082))
             {
@@ -284,23 +284,23 @@ internal sealed partial class ServiceResolver
             {
                 // Frame is assigned before Attach runs, so Attach already sees a non-null Frame.
                 // Keep this order if Attach reads it.
-                if (b.Slots.Keyframe == null)
+                if (b.Slots.Omicron == null)
                 {
-                    b.Slots.Keyframe = new Keyframe();
-                    b.Slots.Keyframe.Frame = new Frame2();
-                    b.Slots.Keyframe.Attach(b);
+                    b.Slots.Omicron = new Keyframe();
+                    b.Slots.Omicron.Frame = new Frame2();
+                    b.Slots.Omicron.Attach(b);
                 }
-                return b.Slots.Keyframe;
+                return b.Slots.Omicron;
             }
             // CharPair is created without being linked to b, the only cached record here with no
             // link call, so it holds no reference back to the document data.
             if (a == StringResources.GetString(922892439))
             {
-                if (b.Slots.CharPair == null)
+                if (b.Slots.Pi == null)
                 {
-                    b.Slots.CharPair = new CharPair();
+                    b.Slots.Pi = new CharPair();
                 }
-                return b.Slots.CharPair;
+                return b.Slots.Pi;
             }
             if (a == StringResources.GetString(922935290))
             {
@@ -313,21 +313,21 @@ internal sealed partial class ServiceResolver
             }
             if (a == StringResources.GetString(922930602))
             {
-                if (b.Slots.ItemLink == null)
+                if (b.Slots.Routes == null)
                 {
-                    b.Slots.ItemLink = new ItemLink();
-                    b.Slots.ItemLink.Attach(b);
+                    b.Slots.Routes = new ItemLink();
+                    b.Slots.Routes.Attach(b);
                 }
-                return b.Slots.ItemLink;
+                return b.Slots.Routes;
             }
             if (a == StringResources.GetString(922891117))
             {
-                if (b.Slots.Link == null)
+                if (b.Slots.Mu == null)
                 {
-                    b.Slots.Link = new Link();
-                    b.Slots.Link.SetOwner(b);
+                    b.Slots.Mu = new Link();
+                    b.Slots.Mu.SetOwner(b);
                 }
-                return b.Slots.Link;
+                return b.Slots.Mu;
             }
             if (a == StringResources.GetString(922892316))
             {
@@ -335,13 +335,13 @@ internal sealed partial class ServiceResolver
                 // MaterialDesc, not to the outer object; the outer record itself is never
                 // attached. The nested object is created on first request only, so replacing it
                 // later stays the caller's business.
-                if (b.Slots.QuadPoints == null)
+                if (b.Slots.Sample == null)
                 {
-                    b.Slots.QuadPoints = new QuadPoints();
-                    b.Slots.QuadPoints.Origin = new MaterialDesc();
-                    b.Slots.QuadPoints.Origin.Attach(b);
+                    b.Slots.Sample = new QuadPoints();
+                    b.Slots.Sample.Origin = new MaterialDesc();
+                    b.Slots.Sample.Origin.Attach(b);
                 }
-                return b.Slots.QuadPoints;
+                return b.Slots.Sample;
             }
             if (a == StringResources.GetString(922892293))
             {
@@ -355,13 +355,13 @@ internal sealed partial class ServiceResolver
             }
             if (a == StringResources.GetString(922892222))
             {
-                if (b.Slots.Segment5 == null)
+                if (b.Slots.Chi == null)
                 {
-                    b.Slots.Segment5 = new Segment5();
-                    b.Slots.Segment5.Extent = new MaterialDesc();
-                    b.Slots.Segment5.Extent.Attach(b);
+                    b.Slots.Chi = new Segment5();
+                    b.Slots.Chi.Extent = new MaterialDesc();
+                    b.Slots.Chi.Extent.Attach(b);
                 }
-                return b.Slots.Segment5;
+                return b.Slots.Chi;
             }
             if (a == StringResources.GetString(922892245))
             {
@@ -432,31 +432,31 @@ internal sealed partial class ServiceResolver
             }
             if (a == StringResources.GetString(922892400))
             {
-                if (b.Slots.ColorMap == null)
+                if (b.Slots.Colors == null)
                 {
-                    b.Slots.ColorMap = new ColorMap();
-                    b.Slots.ColorMap.Attach(b);
+                    b.Slots.Colors = new ColorMap();
+                    b.Slots.Colors.Attach(b);
                 }
-                return b.Slots.ColorMap;
+                return b.Slots.Colors;
             }
             if (a == StringResources.GetString(922892340))
             {
-                if (b.Slots.Segment4 == null)
+                if (b.Slots.Psi == null)
                 {
-                    b.Slots.Segment4 = new Segment4();
-                    b.Slots.Segment4.Source = new MaterialDesc();
-                    b.Slots.Segment4.Source.Attach(b);
+                    b.Slots.Psi = new Segment4();
+                    b.Slots.Psi.Source = new MaterialDesc();
+                    b.Slots.Psi.Source.Attach(b);
                 }
-                return b.Slots.Segment4;
+                return b.Slots.Psi;
             }
             if (a == StringResources.GetString(922891080))
             {
-                if (b.Slots.ColorPalette == null)
+                if (b.Slots.Xi == null)
                 {
-                    b.Slots.ColorPalette = new ColorPalette();
-                    b.Slots.ColorPalette.SetOwner(b);
+                    b.Slots.Xi = new ColorPalette();
+                    b.Slots.Xi.SetOwner(b);
                 }
-                return b.Slots.ColorPalette;
+                return b.Slots.Xi;
             }
             // Unlike every other key, these two keys never cache anything: each call returns a
             // fresh ProfileBlock that is not stored in b.Slots and not linked to b. Callers that
@@ -477,30 +477,30 @@ internal sealed partial class ServiceResolver
             }
             if (a == StringResources.GetString(922892421))
             {
-                if (b.Slots.PointTriple == null)
+                if (b.Slots.Filters == null)
                 {
-                    b.Slots.PointTriple = new PointTriple();
-                    b.Slots.PointTriple.Attach(b);
+                    b.Slots.Filters = new PointTriple();
+                    b.Slots.Filters.Attach(b);
                 }
-                return b.Slots.PointTriple;
+                return b.Slots.Filters;
             }
             if (a == StringResources.GetString(922891099))
             {
-                if (b.Slots.ReferenceHolder == null)
+                if (b.Slots.Nu == null)
                 {
-                    b.Slots.ReferenceHolder = new ReferenceHolder();
-                    b.Slots.ReferenceHolder.SetTarget(b);
+                    b.Slots.Nu = new ReferenceHolder();
+                    b.Slots.Nu.SetTarget(b);
                 }
-                return b.Slots.ReferenceHolder;
+                return b.Slots.Nu;
             }
             if (a == StringResources.GetString(922892160))
             {
-                if (b.Slots.ShipmentRecord == null)
+                if (b.Slots.Spans == null)
                 {
-                    b.Slots.ShipmentRecord = new ShipmentRecord();
-                    b.Slots.ShipmentRecord.SetLink(b);
+                    b.Slots.Spans = new ShipmentRecord();
+                    b.Slots.Spans.SetLink(b);
                 }
-                return b.Slots.ShipmentRecord;
+                return b.Slots.Spans;
             }
         }
         // Reached for a null key or any key not matched above. Both the message and the parameter
