@@ -110,7 +110,7 @@ internal sealed partial class ArgumentDecoder {
                     node.Details.dje_zFZ4J2CSJ_ejd = new double[3]
                     {
                         value4.X,
-                        value4.dje_zUAQ3FUNS_ejd,
+                        value4.Y,
                         value4.Z
                     };
                     size += 24u;

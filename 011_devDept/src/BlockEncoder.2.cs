@@ -580,8 +580,8 @@ internal sealed partial class BlockEncoder
     public static void WriteHeaderPair(WriteContext output, Vector33 vector, int groupCode)
     {
         PrimitiveReader.rog(output, vector.X);
-        PrimitiveReader.rog(output, vector.dje_zUAQ3FUNS_ejd);
-        Log2.LogWriter3.Write(StringResources.GetString(922968628), vector.X, vector.dje_zUAQ3FUNS_ejd, groupCode);
+        PrimitiveReader.rog(output, vector.Y);
+        Log2.LogWriter3.Write(StringResources.GetString(922968628), vector.X, vector.Y, groupCode);
     }
 
     public static void WriteEnvelope(WriteContext output, Vector33 vector, int groupCode)

@@ -104,9 +104,9 @@ internal sealed partial class BlockEncoder
         int count)
     {
         PrimitiveReader.rog(context, vector.X);
-        PrimitiveReader.rog(context, vector.dje_zUAQ3FUNS_ejd);
+        PrimitiveReader.rog(context, vector.Y);
         PrimitiveReader.rog(context, vector.Z);
-        Log2.LogWriter3.WriteLine(StringResources.GetString(922949979), new object[] { vector.X, vector.dje_zUAQ3FUNS_ejd, vector.Z, count });
+        Log2.LogWriter3.WriteLine(StringResources.GetString(922949979), new object[] { vector.X, vector.Y, vector.Z, count });
     }
 
     /// <summary>
@@ -136,8 +136,8 @@ internal sealed partial class BlockEncoder
     public static void DumpPairWithCount(WriteContext context, Vector2d vector, int count)
     {
         PrimitiveReader.rok(context, vector.X);
-        PrimitiveReader.rok(context, vector.dje_zUAQ3FUNS_ejd);
-        Log2.LogWriter3.WriteLine(StringResources.GetString(922949905), (object)vector.X, (object)vector.dje_zUAQ3FUNS_ejd, (object)count);
+        PrimitiveReader.rok(context, vector.Y);
+        Log2.LogWriter3.WriteLine(StringResources.GetString(922949905), (object)vector.X, (object)vector.Y, (object)count);
     }
 
     public static void ForwardDumpPair(WriteContext context, Vector2d vector, int count)
@@ -148,8 +148,8 @@ internal sealed partial class BlockEncoder
     public static void PrintPairWithCount(WriteContext context, Vector2d vector, int count)
     {
         PrimitiveReader.rog(context, vector.X);
-        PrimitiveReader.rog(context, vector.dje_zUAQ3FUNS_ejd);
-        Log2.LogWriter3.Write(StringResources.GetString(922968628), (object)vector.X, (object)vector.dje_zUAQ3FUNS_ejd, (object)count);
+        PrimitiveReader.rog(context, vector.Y);
+        Log2.LogWriter3.Write(StringResources.GetString(922968628), (object)vector.X, (object)vector.Y, (object)count);
     }
 
     public static void ForwardStringDump(WriteContext context, Frame2 frame, string text, int index, int line)
@@ -609,7 +609,7 @@ internal sealed partial class BlockEncoder
 
     public static void WriteTripleRecord(WriteContext context, Vector33 vector, int line)
     {
-        PrimitiveReader.rou(context, vector.X, vector.dje_zUAQ3FUNS_ejd, vector.Z);
+        PrimitiveReader.rou(context, vector.X, vector.Y, vector.Z);
     }
 
     /// <summary>
@@ -619,24 +619,24 @@ internal sealed partial class BlockEncoder
     public static void ComparePairs(WriteContext context, Vector2d point, double referenceX, double referenceY, int line)
     {
         char codeX = ComputeCharResult(context, point.X, referenceX, line);
-        char codeY = ComputeCharResult(context, point.dje_zUAQ3FUNS_ejd, referenceY, line + 10);
+        char codeY = ComputeCharResult(context, point.Y, referenceY, line + 10);
         if (codeX == '\u0003' && codeY == '\u0003')
         {
-            Log2.LogWriter3.Write(StringResources.GetString(922949333), (object)point.X, (object)point.dje_zUAQ3FUNS_ejd, (object)line);
+            Log2.LogWriter3.Write(StringResources.GetString(922949333), (object)point.X, (object)point.Y, (object)line);
             return;
         }
-        Log2.LogWriter3.Write(StringResources.GetString(922949301), new object[] { point.X, point.dje_zUAQ3FUNS_ejd, codeX.ToString(), codeY.ToString(), line });
+        Log2.LogWriter3.Write(StringResources.GetString(922949301), new object[] { point.X, point.Y, codeX.ToString(), codeY.ToString(), line });
     }
 
     public static void ComparePairs(WriteContext context, Point2D3 point, double referenceX, double referenceY, int line)
     {
         char codeX = ComputeCharResult(context, point.X, referenceX, line);
-        char codeY = ComputeCharResult(context, point.dje_zUAQ3FUNS_ejd, referenceY, line + 10);
+        char codeY = ComputeCharResult(context, point.Y, referenceY, line + 10);
         if (codeX == '\u0003' && codeY == '\u0003')
         {
-            Log2.LogWriter3.Write(StringResources.GetString(922949333), (object)point.X, (object)point.dje_zUAQ3FUNS_ejd, (object)line);
+            Log2.LogWriter3.Write(StringResources.GetString(922949333), (object)point.X, (object)point.Y, (object)line);
             return;
         }
-        Log2.LogWriter3.Write(StringResources.GetString(922949301), new object[] { point.X, point.dje_zUAQ3FUNS_ejd, codeX.ToString(), codeY.ToString(), line });
+        Log2.LogWriter3.Write(StringResources.GetString(922949301), new object[] { point.X, point.Y, codeX.ToString(), codeY.ToString(), line });
     }
 }

@@ -8,7 +8,7 @@ internal sealed partial class BlockEncoder
         // The three axes go out with codes code, code + 10 and code + 20; e.g. code 10 gives 10,
         // 20 and 30, so a caller's base code must leave room for both offsets.
         ComputeCharResult(context, first.X, second.X, code);
-        ComputeCharResult(context, first.dje_zUAQ3FUNS_ejd, second.dje_zUAQ3FUNS_ejd, code + 10);
+        ComputeCharResult(context, first.Y, second.Y, code + 10);
         ComputeCharResult(context, first.Z, second.Z, code + 20);
         // The log line is written after all three components, so it appears only once every axis
         // has been emitted, and it shows only the first triple.
@@ -17,7 +17,7 @@ internal sealed partial class BlockEncoder
             "(:text-string \"",
             "\" . ",
             first.X,
-            first.dje_zUAQ3FUNS_ejd,
+            first.Y,
             first.Z,
             StringResources.GetString(922949242),
             code,

@@ -287,8 +287,8 @@ internal sealed partial class ChannelTableBuilder
 	public static void WriteRange(WriteContext dat, Vector33 rcvr, int base_0)
 	{
 		PrimitiveReader.rog(dat, rcvr.X);
-		PrimitiveReader.rog(dat, rcvr.dje_zUAQ3FUNS_ejd);
-		Log2.LogWriter3.Write(StringResources.GetString(922968628), rcvr.X, rcvr.dje_zUAQ3FUNS_ejd, base_0);
+		PrimitiveReader.rog(dat, rcvr.Y);
+		Log2.LogWriter3.Write(StringResources.GetString(922968628), rcvr.X, rcvr.Y, base_0);
 	}
 
 	public static void WriteRangeForward(WriteContext dat, Vector33 rcvr, int base_0)

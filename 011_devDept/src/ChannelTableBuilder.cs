@@ -644,12 +644,12 @@ internal sealed partial class ChannelTableBuilder
         PrimitiveReader.rok(context, vector.X);
         // Components are written in X, middle, Z order; a reader must take them back in that same
         // order.
-        PrimitiveReader.rok(context, vector.dje_zUAQ3FUNS_ejd);
+        PrimitiveReader.rok(context, vector.Y);
         PrimitiveReader.rok(context, vector.Z);
         Log2.LogWriter3.Write(StringResources.GetString(922968704), new object[]
         {
             vector.X,
-            vector.dje_zUAQ3FUNS_ejd,
+            vector.Y,
             vector.Z,
             offset
         });
@@ -661,12 +661,12 @@ internal sealed partial class ChannelTableBuilder
     public static void WriteTripleAlt(WriteContext context, Vector33 vector, int offset)
     {
         PrimitiveReader.rok(context, vector.X);
-        PrimitiveReader.rok(context, vector.dje_zUAQ3FUNS_ejd);
+        PrimitiveReader.rok(context, vector.Y);
         PrimitiveReader.rok(context, vector.Z);
         Log2.LogWriter3.Write(StringResources.GetString(922968667), new object[]
         {
             vector.X,
-            vector.dje_zUAQ3FUNS_ejd,
+            vector.Y,
             vector.Z,
             offset
         });
@@ -680,8 +680,8 @@ internal sealed partial class ChannelTableBuilder
         // This uses the same writer as the "D"-family tag in WriteDouble, not the one used for 3D
         // points.
         PrimitiveReader.rog(context, point.X);
-        PrimitiveReader.rog(context, point.dje_zUAQ3FUNS_ejd);
-        Log2.LogWriter3.Write(StringResources.GetString(922968628), point.X, point.dje_zUAQ3FUNS_ejd, offset);
+        PrimitiveReader.rog(context, point.Y);
+        Log2.LogWriter3.Write(StringResources.GetString(922968628), point.X, point.Y, offset);
     }
 
     /// <summary>
