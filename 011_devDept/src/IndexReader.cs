@@ -89,7 +89,7 @@ internal sealed class IndexReader {
                 result = ResidualDecoder.ReadPackedValues(bitBlock);
                 break;
             case 3:
-                result = DeltaDecoder.lji(bitBlock);
+                result = DeltaDecoder.Decode(bitBlock);
                 break;
         }
         if (result.Count != count) {

@@ -73,10 +73,10 @@ internal sealed class PointCloudData
 			yValues = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
 			zValues = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
 			keys = IndexReader.ReadMappedIndices(block, ElementKind.Int32);
-			PointDecoder decoder = new PointDecoder(precision);
+			CoordinateDecoder decoder = new CoordinateDecoder(precision);
 			for (int c = 0; c < keys.Count; c++)
 			{
-				Point3D point = decoder.Decode(xValues[c], yValues[c], zValues[c], keys[c]);
+				Point3D point = decoder.ToPoint(xValues[c], yValues[c], zValues[c], keys[c]);
 				coordinates.Add(point.X);
 				coordinates.Add(point.Y);
 				coordinates.Add(point.Z);

@@ -18,8 +18,8 @@ internal sealed class PositionIndex
             endPositions.Add(new System.Collections.Generic.SortedList<int, int>());
             for (int entry = 0; entry < blocks.GetLayerSize(layer); entry++)
             {
-                ChunkEntry chunk = blocks.__nba3a18105e53814e91a0bcaf(layer, entry);
-                position += chunk.__n79cc2031e41907a065922e79();
+                ChunkEntry chunk = blocks.GetEntry(layer, entry);
+                position += chunk.GetSecond();
                 // Stored under the last position the chunk covers. Example: sizes 3 and 2 give the
                 // keys 2 and 4.
                 endPositions[layer][position - 1] = entry;
@@ -77,8 +77,8 @@ internal sealed class PositionIndex
         {
             endPosition = FindCeiling(ends.Keys, position);
             entryIndex = ends[endPosition];
-            chunk = blocks.__nba3a18105e53814e91a0bcaf(layer, entryIndex);
-            range[0] = endPosition + 1 - chunk.__n79cc2031e41907a065922e79();
+            chunk = blocks.GetEntry(layer, entryIndex);
+            range[0] = endPosition + 1 - chunk.GetSecond();
             range[1] = endPosition + 1;
             range[2] = totals[layer];
         }

@@ -12,7 +12,7 @@ internal sealed class StorageProxy
     }
     public int Rank()
     {
-        return this.store.Rank();
+        return this.store.NodeCount();
     }
     public int GroupCount()
     {
@@ -20,7 +20,7 @@ internal sealed class StorageProxy
     }
     public int Width()
     {
-        return this.store.Width();
+        return this.store.EdgeCount();
     }
     /// <summary>
     /// Height is the store's pattern count.
@@ -39,7 +39,7 @@ internal sealed class StorageProxy
     }
     public int ColumnEnd(int index)
     {
-        return this.store.GetNodeEnd(index);
+        return this.store.GetNodeExtent(index);
     }
     public int GetSection(int index)
     {
@@ -51,7 +51,7 @@ internal sealed class StorageProxy
     }
     public int GetOffset(int row, int column)
     {
-        return this.store.GetNodeOffset(row, column);
+        return this.store.FindGroupEdge(row, column);
     }
     public int RowStart(int index)
     {
@@ -67,6 +67,6 @@ internal sealed class StorageProxy
     }
     public int GetRowOffset(int row, int column)
     {
-        return this.store.GetNodeOffset(row, column);
+        return this.store.FindGroupEdge(row, column);
     }
 }

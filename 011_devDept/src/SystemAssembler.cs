@@ -82,7 +82,7 @@ internal sealed class SystemAssembler {
                 for (int innerIndex = 0; innerIndex < path.RowEnd (item); innerIndex++) {
                     int pathVertex = path.GetRowIndex (item, innerIndex);
                     intList.Add (pathVertex);
-                    int num4 = path.__nbb931413d724385d9ddea74e (item, pathVertex);
+                    int num4 = path.GetRowOffset (item, pathVertex);
                     intList1.Add (num4);
                 }
             }
@@ -197,7 +197,7 @@ internal sealed class SystemAssembler {
             int num5 = model.GetNodeLink (indice, index);
             if (model.IsGroupActive (num5)) {
                 num2++;
-                num3 += model.__n77d034ee6ccab908ed555cce (num5);
+                num3 += model.GetGroupIndex (num5);
             }
         }
         int num6 = 0;
