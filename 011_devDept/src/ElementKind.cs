@@ -17,7 +17,6 @@ internal enum ElementKind
 
     // Quantized code lists (coordinates, normals, colours, texture coordinates) and counts.
     Default = Lag1,
-    Int32 = Lag1,
     Integer = Lag1,
     Value = Lag1,
     TYPE_INT32 = Lag1,
@@ -27,6 +26,9 @@ internal enum ElementKind
     // Primitive list offsets grow steadily; vertex data indices run along triangle strips.
     Index = Stride1,
     Indices = StripIndex,
-    // Raw bit patterns (packed words, the high and low halves of lossless floats) are not predicted.
-    Packed = Null
+    // Raw bit patterns (packed words, the high and low halves of lossless floats, read under the
+    // same name as the normal codes beside them) and the topology coder's symbols, whose own
+    // contexts model the values, are not predicted.
+    Packed = Null,
+    Int32 = Null
 }
