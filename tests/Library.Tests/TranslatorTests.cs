@@ -149,11 +149,24 @@ namespace Library.Tests
 				+ IgesLine("S      1G      1D      2P      1", 'T', 1);
 			string path = WriteText("line.igs", text);
 
-			// ReadFileAsyncWithBlocksAndLayers keeps a hidden string in a static field, so the
-			// reader stops as it is made, before its file is opened.
-			TypeInitializationException stop = Assert.Throws<TypeInitializationException>(() => new ReadIGES(path));
+			AssertStopsAtBlocksAndLayersInitializer(() => new ReadIGES(path));
+		}
+
+		// ReadFileAsyncWithBlocksAndLayers keeps a hidden string in a static field, so a reader on it
+		// stops as it is made, before its file is opened.
+		static void AssertStopsAtBlocksAndLayersInitializer(Action make)
+		{
+			TypeInitializationException stop = Assert.Throws<TypeInitializationException>(make);
 			Assert.Equal(typeof(ReadFileAsyncWithBlocksAndLayers).FullName, stop.TypeName);
 			AssertHiddenString(stop.InnerException, "StringResources");
+		}
+
+		[Fact]
+		public void ReadJtStopsAtItsBaseTypeInitializer()
+		{
+			string path = Path.Combine(folder, "empty.jt");
+			File.WriteAllBytes(path, Encoding.ASCII.GetBytes("Version 9.5 JT".PadRight(75) + " \n\r\n "));
+			AssertStopsAtBlocksAndLayersInitializer(() => new ReadJT(path));
 		}
 
 		[Fact]
