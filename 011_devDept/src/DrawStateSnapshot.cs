@@ -5,7 +5,7 @@ using System.Collections.Generic;
 internal sealed class DrawStateSnapshot {
     public devDept.Geometry.Transformation SavedTransform;
     public IList<devDept.Eyeshot.Entities.Entity> SavedEntities;
-    public devDept.Eyeshot.GfxAttributes SavedAttributes;
+    public devDept.Eyeshot.Environment.GfxAttributes SavedAttributes;
     public bool SavedParentSelected;
     public bool SavedParentIsolated;
     public bool SavedParentForceGray;
@@ -18,7 +18,7 @@ internal sealed class DrawStateSnapshot {
         this.SavedTransform = a.DrawParams.Transformation;
         this.SavedEntities = a.entList;
         // Attributes are cloned so later changes to the live attributes do not alter the snapshot.
-        this.SavedAttributes = (devDept.Eyeshot.GfxAttributes)a.DrawParams.Attributes.Clone();
+        this.SavedAttributes = (devDept.Eyeshot.Environment.GfxAttributes)a.DrawParams.Attributes.Clone();
         this.SavedParentSelected = a.DrawParams.ParentSelected;
         this.SavedParentIsolated = a.DrawParams.ParentIsolated;
         this.SavedParentForceGray = a.DrawParams.ParentForceGray;

@@ -13,19 +13,19 @@ internal sealed class SketchTrimmer
 {
     private const double Tolerance = 1e-12;
 
-    private readonly IDesign _design;
+    private readonly devDept.Eyeshot.Control.Design _design;
     private readonly SketchEntity _sketch;
     private readonly bool _previewOnly;
     private readonly Plane _plane;
 
-    public SketchTrimmer(IDesign design, Plane plane, bool previewOnly)
+    public SketchTrimmer(devDept.Eyeshot.Control.Design design, Plane plane, bool previewOnly)
     {
         _design = design;
         _plane = plane;
         _previewOnly = previewOnly;
     }
 
-    public SketchTrimmer(IDesign design, SketchEntity sketch, bool previewOnly = false)
+    public SketchTrimmer(devDept.Eyeshot.Control.Design design, SketchEntity sketch, bool previewOnly = false)
         : this(design, sketch.DrawingPlane, previewOnly)
     {
         _sketch = sketch;
