@@ -13,7 +13,7 @@ internal sealed class DrawStateSnapshot {
     public bool SavedSimplify;
     public float SavedScreenToWorld;
     public bool SavedInScope;
-    public DrawStateSnapshot(devDept.Eyeshot.Environment.DrawEntitiesParams a) {
+    public DrawStateSnapshot(devDept.Eyeshot.Control.Workspace.DrawEntitiesParams a) {
         SavedInScope = a.InScope;
         this.SavedTransform = a.DrawParams.Transformation;
         this.SavedEntities = a.entList;
@@ -31,7 +31,7 @@ internal sealed class DrawStateSnapshot {
     /// Restore puts back the cloned attributes object itself, so another Restore of the same
     /// snapshot shares it.
     /// </summary>
-    public void Restore(devDept.Eyeshot.Environment.DrawEntitiesParams a) {
+    public void Restore(devDept.Eyeshot.Control.Workspace.DrawEntitiesParams a) {
         a.InScope = SavedInScope;
         a.DrawParams.Transformation = SavedTransform;
         a.DrawParams.ParentSelected = SavedParentSelected;
