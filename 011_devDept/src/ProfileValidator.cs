@@ -49,8 +49,8 @@ internal static class ProfileValidator
         messages.MoveEntry(string.Format(StringResources.GetString(923197121), num2), StringResources.GetString(923197225));
         return false;
       }
-      TaggedPlanePoint first = item.GetVertex(0);
-      TaggedPlanePoint second = item.GetVertex(1);
+      TaggedPlanePoint first = item.GetPoint(0);
+      TaggedPlanePoint second = item.GetPoint(1);
       // An edge whose two ends have the same coordinates has zero length and is reported.
       if (first.X == second.X && first.Y == second.Y)
       {
@@ -79,7 +79,7 @@ internal static class ProfileValidator
     int repeatedVertices = 0;
     TaggedPlanePoint[] vertices = mesh.GetElements().ToArray();
     // Sorting brings equal points next to each other, so one linear pass finds every repeat.
-    SortHelper.Sort(vertices, 57113);
+    PartialQuickSorter.Sort(vertices, 57113);
     for (int i = 1; i < vertices.Length; i++)
     {
       if ((PlanePoint)vertices[i - 1] == (PlanePoint)vertices[i])
@@ -108,8 +108,8 @@ internal static class ProfileValidator
     {
       PlanePoint prevA = ptA;
       PlanePoint prevB = ptB;
-      ptA = edge.GetVertex(0);
-      ptB = edge.GetVertex(1);
+      ptA = edge.GetPoint(0);
+      ptB = edge.GetPoint(1);
       if (!(ptA == ptB) && !(prevA == prevB))
       {
         if (prevA != (PlanePoint)null && prevB != (PlanePoint)null && ptA == prevB && ptB != (PlanePoint)null && IsWithinAngle(prevA, ptA, ptB, angleTolerance))
@@ -148,8 +148,8 @@ internal static class ProfileValidator
     IEntityCollection<LogMessage> messages = MessageQueue.GetInstance();
     foreach (IElementSource edge in mesh.GetViews())
     {
-      TaggedPlanePoint new0 = edge.GetVertex(0);
-      TaggedPlanePoint new1 = edge.GetVertex(1);
+      TaggedPlanePoint new0 = edge.GetPoint(0);
+      TaggedPlanePoint new1 = edge.GetPoint(1);
       // A valid index lies in the range 0 to numVertices-1.
       if (new0.Id < 0 || new0.Id >= numVertices)
       {
