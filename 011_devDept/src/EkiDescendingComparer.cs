@@ -10,11 +10,11 @@ internal sealed class EkiDescendingComparer : IComparer<NodeBounds>
     }
     public int Compare(NodeBounds left, NodeBounds right)
     {
-        if (left.eki < right.eki)
+        if (left.X < right.X)
         {
             return 1;
         }
-        if (left.eki > right.eki)
+        if (left.X > right.X)
         {
             return -1;
         }

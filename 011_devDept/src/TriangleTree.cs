@@ -82,10 +82,10 @@ internal sealed class TriangleTree : LevelTriangle
 		}
 		NodeBounds bounds = ComputeBounds(items);
 		// For example a lower edge of 2 with extent 6 gives a split value of 5.
-		double num = bounds.ekj + bounds.eki / 2.0;
+		double num = bounds.ekj + bounds.X / 2.0;
 		// A near-zero extent makes a leaf whatever its size. Without this, identical bounds would
 		// recurse forever, because every item lands on one side.
-		if ((long)items.Count <= (long)LeafCapacity || NumericHelpers.IsNearZero(bounds.eki))
+		if ((long)items.Count <= (long)LeafCapacity || NumericHelpers.IsNearZero(bounds.X))
 		{
 			return new TreeNodeBox<LevelTriangle>(bounds.ekh, num, parent, null, null, items, depth);
 		}
@@ -165,7 +165,7 @@ internal sealed class TriangleTree : LevelTriangle
 		NodeBounds bounds = new NodeBounds(Dimensions[0], list[Dimensions[0]] - list2[Dimensions[0]], list2[Dimensions[0]]);
 		for (int l = 1; l < Dimensions.Count; l++)
 		{
-			if (list[Dimensions[l]] - list2[Dimensions[l]] > bounds.eki)
+			if (list[Dimensions[l]] - list2[Dimensions[l]] > bounds.X)
 			{
 				bounds = new NodeBounds(Dimensions[l], list[Dimensions[l]] - list2[Dimensions[l]], list2[Dimensions[l]]);
 			}
