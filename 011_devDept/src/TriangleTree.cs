@@ -82,18 +82,18 @@ internal sealed class TriangleTree : LevelTriangle
 		}
 		NodeBounds bounds = ComputeBounds(items);
 		// For example a lower edge of 2 with extent 6 gives a split value of 5.
-		double num = bounds.ekj + bounds.X / 2.0;
+		double num = bounds.Y + bounds.X / 2.0;
 		// A near-zero extent makes a leaf whatever its size. Without this, identical bounds would
 		// recurse forever, because every item lands on one side.
 		if ((long)items.Count <= (long)LeafCapacity || NumericHelpers.IsNearZero(bounds.X))
 		{
-			return new TreeNodeBox<LevelTriangle>(bounds.ekh, num, parent, null, null, items, depth);
+			return new TreeNodeBox<LevelTriangle>(bounds.Index, num, parent, null, null, items, depth);
 		}
 		LinkedList<LevelTriangle> linkedList = new LinkedList<LevelTriangle>();
 		LinkedList<LevelTriangle> linkedList2 = new LinkedList<LevelTriangle>();
 		foreach (LevelTriangle item in items)
 		{
-			if (item.Bounds[(uint)bounds.ekh] > num)
+			if (item.Bounds[(uint)bounds.Index] > num)
 			{
 				linkedList2.AddLast(item);
 			}
@@ -102,7 +102,7 @@ internal sealed class TriangleTree : LevelTriangle
 				linkedList.AddLast(item);
 			}
 		}
-		TreeNodeBox<LevelTriangle> node = new TreeNodeBox<LevelTriangle>(bounds.ekh, num, parent, null, null, null, depth);
+		TreeNodeBox<LevelTriangle> node = new TreeNodeBox<LevelTriangle>(bounds.Index, num, parent, null, null, null, depth);
 		if (linkedList2.Count > 0)
 		{
 			node.zue = BuildNode(linkedList2, depth + 1, node);
