@@ -5,7 +5,7 @@ using System.Collections.Generic;
 internal sealed class DrawStateSnapshot {
     public devDept.Geometry.Transformation SavedTransform;
     public IList<devDept.Eyeshot.Entities.Entity> SavedEntities;
-    public devDept.Eyeshot.GfxAttributes SavedAttributes;
+    public devDept.Eyeshot.Environment.GfxAttributes SavedAttributes;
     public bool SavedParentSelected;
     public bool SavedParentIsolated;
     public bool SavedParentForceGray;
@@ -13,12 +13,12 @@ internal sealed class DrawStateSnapshot {
     public bool SavedSimplify;
     public float SavedScreenToWorld;
     public bool SavedInScope;
-    public DrawStateSnapshot(devDept.Eyeshot.Environment.DrawEntitiesParams a) {
+    public DrawStateSnapshot(devDept.Eyeshot.Control.Workspace.DrawEntitiesParams a) {
         SavedInScope = a.InScope;
         this.SavedTransform = a.DrawParams.Transformation;
         this.SavedEntities = a.entList;
         // Attributes are cloned so later changes to the live attributes do not alter the snapshot.
-        this.SavedAttributes = (devDept.Eyeshot.GfxAttributes)a.DrawParams.Attributes.Clone();
+        this.SavedAttributes = (devDept.Eyeshot.Environment.GfxAttributes)a.DrawParams.Attributes.Clone();
         this.SavedParentSelected = a.DrawParams.ParentSelected;
         this.SavedParentIsolated = a.DrawParams.ParentIsolated;
         this.SavedParentForceGray = a.DrawParams.ParentForceGray;
@@ -31,7 +31,7 @@ internal sealed class DrawStateSnapshot {
     /// Restore puts back the cloned attributes object itself, so another Restore of the same
     /// snapshot shares it.
     /// </summary>
-    public void Restore(devDept.Eyeshot.Environment.DrawEntitiesParams a) {
+    public void Restore(devDept.Eyeshot.Control.Workspace.DrawEntitiesParams a) {
         a.InScope = SavedInScope;
         a.DrawParams.Transformation = SavedTransform;
         a.DrawParams.ParentSelected = SavedParentSelected;
