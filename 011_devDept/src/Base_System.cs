@@ -5,7 +5,7 @@ internal sealed class Triangulator
 {
 	public static int TryTriangulate(Geometry2 geometry, PixelGrid cells, PixelGrid neighbors, UIntVector owners, IDoubleVector data, UIntVector targets, bool skipExisting)
 	{
-		uint count = geometry.rij();
+		uint count = geometry.GetColumns();
 		// An empty target list succeeds before any argument is checked. Negative codes name the
 		// first failed check; both neighbour checks share -3.
 		if (targets.IsEmpty())
@@ -56,7 +56,7 @@ internal sealed class Triangulator
 
 	private static void Transfer(Geometry2 geometry, PixelGrid cells, PixelGrid neighbors, UIntVector owners, BoundedWork values, UIntVector targets, bool skipExisting)
 	{
-		uint count = geometry.rij();
+		uint count = geometry.GetColumns();
 		SelectionIndex index = new SelectionIndex(geometry, cells, neighbors, owners);
 		Sample sample = new Sample();
 		double[] point = new double[3];

@@ -131,9 +131,9 @@ internal sealed class BitStore : PixelGrid
 	{
 		UIntVector result = new UIntVector(this.GetHeight() + this.freeIndices.GetLength());
 		uint end = result.GetBaseOffset() + this.GetHeight();
-		ArrayFiller.iwo(result, 0U, end);
-		ArrayFiller.ivv(this.freeIndices.GetBaseOffset(), this.freeIndices.GetEndOffset(), this.freeIndices, end, result.GetLength(), result);
-		ArrayFiller.iwn(end, this.freeIndices.GetLength(), result);
+		ArrayFiller.FillSequential(result, 0U, end);
+		ArrayFiller.CopyRange(this.freeIndices.GetBaseOffset(), this.freeIndices.GetEndOffset(), this.freeIndices, end, result.GetLength(), result);
+		ArrayFiller.Sort(end, end + this.freeIndices.GetLength(), result);
 		end = ArrayFiller.ivw(result.GetBaseOffset(), end, result, end, end + this.freeIndices.GetLength(), result);
 		result.Resize(end - result.GetBaseOffset());
 		return result;
@@ -160,7 +160,7 @@ internal sealed class BitStore : PixelGrid
 		map.ResizeFill(height, uint.MaxValue);
 		if (freeCount == 0U)
 		{
-			ArrayFiller.iwo(map, 0U, map.GetLength());
+			ArrayFiller.FillSequential(map, 0U, map.GetLength());
 			return height;
 		}
 		if (freeCount == height)
@@ -168,7 +168,7 @@ internal sealed class BitStore : PixelGrid
 			this.Clear();
 			return 0U;
 		}
-		ArrayFiller.iwn(this.freeIndices.GetBaseOffset(), this.freeIndices.GetEndOffset(), this.freeIndices);
+		ArrayFiller.Sort(this.freeIndices.GetBaseOffset(), this.freeIndices.GetEndOffset(), this.freeIndices);
 		// Sentinel: read is always below it, so freePosition never runs past the end.
 		this.freeIndices.__n607235384b93e35e0e296f46(uint.MaxValue);
 		freePosition = this.freeIndices.GetBaseOffset();

@@ -825,11 +825,11 @@ internal sealed class BloomFilterSet : SelectionIndex
 
         if (inserted)
         {
-            ArrayFiller.iwc((PixelGrid)points, (int)slot + 1, (int)slot + 1 + (int)count, index);
+            ArrayFiller.Find((PixelGrid)points, (int)slot + 1, (int)slot + 1 + (int)count, index);
             count++;
             points.SetAt(slot, count);
             points.SetAt(slot + count, index);
-            ArrayFiller.iwn(slot + 1, count, (UIntVector)points);
+            ArrayFiller.Sort(slot + 1, slot + 1 + count, (UIntVector)points);
         }
         return inserted;
     }
@@ -839,7 +839,7 @@ internal sealed class BloomFilterSet : SelectionIndex
         uint slot = points.RowOffset(node);
         uint count = points.GetValueAt(slot);
         // True unless the search returns the one-past-the-end position slot + 1 + count.
-        return ArrayFiller.iwc((PixelGrid)points, (int)slot + 1, (int)slot + 1 + (int)count, index) != slot + 1 + count;
+        return ArrayFiller.Find((PixelGrid)points, (int)slot + 1, (int)slot + 1 + (int)count, index) != slot + 1 + count;
     }
 
     private bool leaf_erase(uint node, uint index)

@@ -13,7 +13,7 @@ internal sealed class BoundaryAssembler : SolverBase3
 	/// </summary>
 	public bool Compute(Geometry2 mesh, PixelGrid faces, PixelGrid edges, IDoubleVector values)
 	{
-		uint nodeCount = mesh.rij();
+		uint nodeCount = mesh.GetColumns();
 		UIntVector counts = new UIntVector(nodeCount, 0u);
 		int status = 0;
 
@@ -53,7 +53,7 @@ internal sealed class BoundaryAssembler : SolverBase3
 
 	public static bool ComputeChecked(Geometry2 mesh, TriangleEdgeOptimizer optimizer, IDoubleVector values)
 	{
-		uint nodeCount = mesh.rij();
+		uint nodeCount = mesh.GetColumns();
 		UIntVector counts = new UIntVector(nodeCount, 0u);
 
 		values.jil(nodeCount, 0d);

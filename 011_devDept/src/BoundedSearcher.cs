@@ -33,7 +33,7 @@ internal sealed class BoundedSearcher : SearchBase
     /// </summary>
     public bool TrySearch(double[] point, ref uint cell, Sample sample)
     {
-        bool blnValid = this.TryFind(point, ref cell, sample);
+        bool blnValid = this.TrySolve(point, ref cell, sample);
 
         if (!blnValid && fallback != null)
         {
@@ -60,7 +60,7 @@ internal sealed class BoundedSearcher : SearchBase
     /// </summary>
     public bool TryLocate(double[] point, ref uint cell)
     {
-        GetIndex().TryPickDefault(point, ref cell, 1e-12, false, criteria);
+        GetTree().TryPickDefault(point, ref cell, 1e-12, false, criteria);
 
         return !(cell == uint.MaxValue);
     }
@@ -134,7 +134,7 @@ internal sealed class BoundedSearcher : SearchBase
 
     private bool CurveVertex(double[] point, uint cell)
     {
-        return GetIndex().HasIntersection(point, cell, 1e-12);
+        return GetTree().HasIntersection(point, cell, 1e-12);
     }
 
     private bool TryPointsDistance(double[] p, double[] q, double threshold)
@@ -292,9 +292,9 @@ internal sealed class BoundedSearcher : SearchBase
 
     private bool IterSurfaceProjection(double[] pInit, double[] qInit, uint cell, double gamma)
     {
-        SelectionIndex index = GetIndex();
+        SelectionIndex index = GetTree();
         PixelGrid neighbors = index.GetSecondaryStore();
-        DomainGraph.TagView tags = GetGraph().GetTagView();
+        DomainGraph.TagView tags = GetConstraints();
 
         double tolerance = 1e-12;
         double[] direction = new double[3];

@@ -120,9 +120,9 @@ internal sealed class Context2 : Geometry2
     {
         UIntVector result = new UIntVector(GetColumns() + freeList.GetLength());
         uint position = result.GetBaseOffset() + GetColumns();
-        ArrayFiller.iwo(result, 0u, position);
-        ArrayFiller.ivv(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList, position, result.GetLength(), result);
-        ArrayFiller.iwn(position, freeList.GetLength(), result);
+        ArrayFiller.FillSequential(result, 0u, position);
+        ArrayFiller.CopyRange(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList, position, result.GetLength(), result);
+        ArrayFiller.Sort(position, position + freeList.GetLength(), result);
         position = ArrayFiller.ivw(result.GetBaseOffset(), position, result, position, position + freeList.GetLength(), result);
         result.Resize(position - result.GetBaseOffset());
         return result;
@@ -148,7 +148,7 @@ internal sealed class Context2 : Geometry2
         // records keep their places and the full count is returned.
         if (freeCount == 0u)
         {
-            ArrayFiller.iwo(mapping, 0u, mapping.GetLength());
+            ArrayFiller.FillSequential(mapping, 0u, mapping.GetLength());
             return count;
         }
         // Every slot is freed, so the pool empties and every mapping stays MaxValue.
@@ -160,7 +160,7 @@ internal sealed class Context2 : Geometry2
         // The walk below expects freeList in ascending order with each index once. The MaxValue
         // sentinel keeps freePosition from running past the end, since every source index compares
         // below it.
-        ArrayFiller.iwn(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList);
+        ArrayFiller.Sort(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList);
         freeList.Add(global::System.UInt32.MaxValue);
         freePosition = freeList.GetBaseOffset();
         mapPosition = mapping.GetBaseOffset();

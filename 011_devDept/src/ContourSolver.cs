@@ -370,7 +370,7 @@ internal sealed class ContourSolver
 	public void BuildCache(UIntVector vertexLabels, uint order)
 	{
 		Scratch.Clear();
-		ArrayFiller.ivv(vertexLabels.GetBaseOffset(), vertexLabels.GetEndOffset(), vertexLabels, Scratch.GetBaseOffset(), Scratch);
+		ArrayFiller.CopyRange(vertexLabels.GetBaseOffset(), vertexLabels.GetEndOffset(), vertexLabels, Scratch.GetBaseOffset(), Scratch);
 		Model.ywv(Scratch, order, OffsetsA, OffsetsB);
 		UseCache = true;
 	}
@@ -406,7 +406,7 @@ internal sealed class ContourSolver
 
 			// A CSR-style lookup: OffsetsA[num] to OffsetsA[num+1] spans this position's
 			// neighbours in OffsetsB.
-			ArrayFiller.ivv(OffsetsB.GetBaseOffset() + OffsetsA.GetValueAt(num), OffsetsB.GetBaseOffset() + OffsetsA.GetValueAt(num + 1), OffsetsB, vertexLabels.GetBaseOffset(), vertexLabels);
+			ArrayFiller.CopyRange(OffsetsB.GetBaseOffset() + OffsetsA.GetValueAt(num), OffsetsB.GetBaseOffset() + OffsetsA.GetValueAt(num + 1), OffsetsB, vertexLabels.GetBaseOffset(), vertexLabels);
 		}
 	}
 }

@@ -297,21 +297,6 @@ internal sealed class ResultRecord2
 	public string Label;
 }
 
-internal class ElementFilter
-{
-	public ElementFilter()
-	{
-	}
-
-	/// <summary>
-	/// Accepts every id; subclasses narrow it by overriding.
-	/// </summary>
-	public virtual bool Accepts(uint id)
-	{
-		return true;
-	}
-}
-
 /// <summary>
 /// Read-only list holding exactly one item. Every mutator throws NotSupportedException, and any
 /// index other than 0 throws IndexOutOfRangeException.

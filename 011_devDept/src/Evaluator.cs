@@ -62,11 +62,11 @@ internal sealed class Evaluator
 		maxCount = Math.Min(maxCount, result.GetLength());
 		if (4 * maxCount < result.GetLength() && result.GetLength() > 64)
 		{
-			ArrayFiller.iwn(result.GetBaseOffset(), result.GetEndOffset(), result, comparer.Keys);
+			ArrayFiller.Sort(result.GetBaseOffset(), result.GetEndOffset(), result, comparer.Keys);
 		}
 		else
 		{
-			ArrayFiller.iwn(result.GetBaseOffset(), result.GetEndOffset(), result, comparer.Keys);
+			ArrayFiller.Sort(result.GetBaseOffset(), result.GetEndOffset(), result, comparer.Keys);
 		}
 		result.Resize(maxCount);
 	}
@@ -194,6 +194,6 @@ internal sealed class Evaluator
 	public void ExpandAll(UIntVector values)
 	{
 		IndexComparer comparer = new IndexComparer(mesh.yvf());
-		ArrayFiller.iwn(values.GetBaseOffset(), values.GetEndOffset(), values, comparer.Keys);
+		ArrayFiller.Sort(values.GetBaseOffset(), values.GetEndOffset(), values, comparer.Keys);
 	}
 }

@@ -29,10 +29,10 @@ internal sealed class FieldAccumulator
         if (grid.IsEmpty())
             return true;
         this.cells.EnsureCapacity(geometry.ril(), 1U);
-        if (!this.cells.ResizeFill(geometry.rij(), new Cell(0.0f, 0.0f)))
+        if (!this.cells.ResizeFill(geometry.GetColumns(), new Cell(0.0f, 0.0f)))
             return false;
         // Sets every cell to zero again in case the resize kept old entries.
-        for (uint index = 0; index < geometry.rij(); ++index)
+        for (uint index = 0; index < geometry.GetColumns(); ++index)
             this.cells.SetItem(index, new Cell(0.0f, 0.0f));
         for (uint row = 0; row < height; ++row)
         {

@@ -36,7 +36,7 @@ internal sealed class IndexPredicate : UIntHashSet {
 
     public override void Clear () {
         uint num = 1;
-        ArrayFiller.ivp<uint> (ref step, ref num);
+        ArrayFiller.Swap<uint>(ref step, ref num);
         // The test guarantees stamp + num ≤ uint.MaxValue. On wrap the stamp restarts at 1 and all
         // marks are zeroed, so stale marks cannot match.
         if (stamp < uint.MaxValue - num + 1) {

@@ -71,6 +71,6 @@ internal sealed class IndexedBuffer
     {
         System.Tuple<uint, uint> cPointFirstIndex = new System.Tuple<uint, uint>(0, 0);
         UIntVector arrControlPoints = Lookup(iMaster, ref cPointFirstIndex);
-        ArrayFiller.Copy(cPointFirstIndex.Item1, cPointFirstIndex.Item2, arrControlPoints, arrMaster.GetBaseOffset(), arrMaster);
+        ArrayFiller.CopyRange(cPointFirstIndex.Item1, cPointFirstIndex.Item2, arrControlPoints, arrMaster.GetBaseOffset(), arrMaster);
     }
 }

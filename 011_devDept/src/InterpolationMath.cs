@@ -26,7 +26,7 @@ internal class InterpolationMath
     public static double ArcLengthFactor(double a, double b)
     {
         if (a > b)
-            ArrayFiller.ivp<double>(ref a, ref b);
+            ArrayFiller.Swap<double>(ref a, ref b);
 
         // a must be nonzero after the swap. Below a ratio of 0.1 a series replaces
         // ratio/log(1+ratio), which loses precision near 0. For example, a=1, b=3 gives ratio 2

@@ -57,7 +57,7 @@ internal static class MatrixAlgorithms
 		{
 			return 0;
 		}
-		if (!curve.IsEmpty() && curve.GetDimension() != 3u)
+		if (!curve.IsEmpty() && curve.GetRows() != 3u)
 		{
 			return -1;
 		}
@@ -71,7 +71,7 @@ internal static class MatrixAlgorithms
 		{
 			// On failure, the curve is shrunk back to its original count, which discards the
 			// points appended before the failing call.
-			curve.Resize(curve.GetDimension(), count);
+			curve.Resize(curve.GetRows(), count);
 		}
 		return result;
 	}
@@ -93,7 +93,7 @@ internal static class MatrixAlgorithms
 		{
 			return 0;
 		}
-		if (!curve.IsEmpty() && curve.GetDimension() != 3u)
+		if (!curve.IsEmpty() && curve.GetRows() != 3u)
 		{
 			return -1;
 		}
@@ -116,7 +116,7 @@ internal static class MatrixAlgorithms
 	/// </summary>
 	public static int SolveBounded(Geometry2 c, UIntVector init, IDoubleVector tol, IDoubleVector prev, bool closed, uint maxIterations, uint historySize, double minTBoundary, double maxTBoundary, UIntVector result, IDoubleVector errors, IDoubleVector derivs)
 	{
-		uint dim = c.GetDimension();
+		uint dim = c.GetRows();
 		uint num = init.GetLength();
 		UIntVector result2 = new UIntVector();
 		IDoubleVector errors2 = new IDoubleVector();
@@ -188,7 +188,7 @@ internal static class MatrixAlgorithms
 
 	public static int Resample(Geometry2 geometry, UIntVector sourceIndices, IDoubleVector sourceParameters, UIntVector targetIndices, IDoubleVector targetParameters)
 	{
-		uint dim = geometry.GetDimension();
+		uint dim = geometry.GetRows();
 		uint count = targetIndices.GetLength();
 		uint targetOffset = targetIndices.GetBaseOffset();
 		uint sourceOffset = sourceParameters.GetBaseOffset();
@@ -294,7 +294,7 @@ internal static class MatrixAlgorithms
 	public static int LinkPaths(Geometry2 curve, UIntVector pars, IDoubleVector tolerance, bool angular, UIntVector qrange)
 	{
 		uint pointCount = curve.GetCount();
-		uint dim = curve.GetDimension();
+		uint dim = curve.GetRows();
 		uint count = pars.GetLength();
 		uint previousLength = qrange.GetLength();
 		IDoubleVector derivs = new IDoubleVector();
@@ -352,7 +352,7 @@ internal static class MatrixAlgorithms
 	public static int ComputeCurvatureWeights(Geometry2 c, UIntVector init, IDoubleVector prev)
 	{
 		uint pointCount = c.GetCount();
-		uint dim = c.GetDimension();
+		uint dim = c.GetRows();
 		uint num = init.GetLength();
 		uint offset = init.GetBaseOffset();
 		double[] array = new double[3];

@@ -7,8 +7,8 @@ internal static class MatrixKernels
 {
     public static bool MultiplyBlocks(Geometry2 source, Geometry2 target)
     {
-        uint sourceRows = source.rij();
-        uint targetRows = target.rij();
+        uint sourceRows = source.GetColumns();
+        uint targetRows = target.GetColumns();
         uint sourcePitch = source.rik();
         uint columns = Math.Max(source.rii(), target.rii());
         uint sourceOffset = source.jhy();
@@ -87,7 +87,7 @@ internal static class MatrixKernels
     public static bool MultiplyIndexed(Geometry2 source, UIntVector indices, Geometry2 target)
     {
         uint count = indices.GetLength();
-        uint targetRows = target.rij();
+        uint targetRows = target.GetColumns();
         uint columns = Math.Max(source.rii(), target.rii());
 
         // The result of the growth request is ignored here; only the resize result decides

@@ -453,12 +453,12 @@ internal sealed class MeshCleaner
                     if (num2 != num5 && !Model.IsNodeFlagged(val3))
                     {
                         ExtractLocalPatch(val3, a, val2, val4);
-                        ArrayFiller.ivv(val2.GetBaseOffset(), val2.GetEndOffset(), val2, val.GetBaseOffset(), val);
+                        ArrayFiller.CopyRange(val2.GetBaseOffset(), val2.GetEndOffset(), val2, val.GetBaseOffset(), val);
                     }
                     num2++;
                 }
-                ArrayFiller.iwn(val.GetBaseOffset(), val.GetEndOffset(), val);
-                val.Resize(ArrayFiller.iwi(val.GetBaseOffset(), val.GetEndOffset(), val) - val.GetBaseOffset());
+                ArrayFiller.Sort(val.GetBaseOffset(), val.GetEndOffset(), val);
+                val.Resize(ArrayFiller.Unique(val.GetBaseOffset(), val.GetEndOffset(), val) - val.GetBaseOffset());
                 if (IsRemovable(val) && ComputeCostDelta(val, a) < 0.0)
                 {
                     num += DeactivateRegion(val, a);
@@ -625,15 +625,15 @@ internal sealed class MeshCleaner
         // Treats the cells in c as already inactive. They move from the active patch into the
         // inactive list, which is then re-sorted and deduplicated.
         num3 = MeshUtilities2.MergeSorted(val.GetBaseOffset(), val.GetEndOffset(), val, c.GetBaseOffset(), c.GetEndOffset(), c);
-        ArrayFiller.ivv(val.GetBaseOffset(), num3, val, val2.GetBaseOffset(), val2);
-        ArrayFiller.ivx(val.GetBaseOffset(), num3, val.GetEndOffset(), val);
+        ArrayFiller.CopyRange(val.GetBaseOffset(), num3, val, val2.GetBaseOffset(), val2);
+        ArrayFiller.Rotate(val.GetBaseOffset(), num3, val.GetEndOffset(), val);
         val.Resize(val.GetEndOffset() - num3);
         if (val.IsEmpty() || val2.IsEmpty())
         {
             return;
         }
-        ArrayFiller.iwn(val2.GetBaseOffset(), val2.GetEndOffset(), val2);
-        val2.Resize(ArrayFiller.iwi(val2.GetBaseOffset(), val2.GetEndOffset(), val2) - val2.GetBaseOffset());
+        ArrayFiller.Sort(val2.GetBaseOffset(), val2.GetEndOffset(), val2);
+        val2.Resize(ArrayFiller.Unique(val2.GetBaseOffset(), val2.GetEndOffset(), val2) - val2.GetBaseOffset());
         num3 = val.GetBaseOffset();
         while (num3 != val.GetEndOffset())
         {
@@ -753,8 +753,8 @@ internal sealed class MeshCleaner
             num++;
         }
         c.Resize(num2 - c.GetBaseOffset());
-        ArrayFiller.iwn(c.GetBaseOffset(), c.GetEndOffset(), c);
-        ArrayFiller.iwn(d.GetBaseOffset(), d.GetEndOffset(), d);
+        ArrayFiller.Sort(c.GetBaseOffset(), c.GetEndOffset(), c);
+        ArrayFiller.Sort(d.GetBaseOffset(), d.GetEndOffset(), d);
     }
 
     public void CollectBoundaryFaces(List<bool> a, List<Triangle4> b)

@@ -132,7 +132,7 @@ internal static class MeshHelpers
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
 	            uint count = TetraElement.GetNodeCount(start);
-	            position = ArrayFiller.AppendRange(start, start + count, (UIntVector)grid, position, target);
+	            position = ArrayFiller.CopyRange(start, start + count, (UIntVector)grid, position, target);
 	        }
 	    }
 	    return position;
@@ -146,7 +146,7 @@ internal static class MeshHelpers
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
 	            uint count = segment.NodeLimit(start);
-	            position = ArrayFiller.AppendRange(start, start + count, (UIntVector)grid, position, target);
+	            position = ArrayFiller.CopyRange(start, start + count, (UIntVector)grid, position, target);
 	        }
 	    }
 	    return position;
@@ -160,7 +160,7 @@ internal static class MeshHelpers
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
 	            uint count = triangle.CountSides(start);
-	            position = ArrayFiller.AppendRange(start, start + count, (UIntVector)grid, position, target);
+	            position = ArrayFiller.CopyRange(start, start + count, (UIntVector)grid, position, target);
 	        }
 	    }
 	    return position;
@@ -224,7 +224,7 @@ internal static class MeshHelpers
 	/// </summary>
 	public static void ComputeAverageField(Geometry2 geometry, uint start, uint[] nodes, double[] result)
 	{
-	    uint dimension = geometry.GetDimension();
+	    uint dimension = geometry.GetRows();
 	    uint count = TetraElement.GetNodeCount(start);
 	    uint target = 0;
 	    VectorMath.Fill(0, result);
@@ -285,7 +285,7 @@ internal static class MeshHelpers
 	
 	public static void UpdateBoundsRange(Geometry2 geometry, uint first, uint last, UIntVector nodes, double[] minimum, double[] maximum)
 	{
-	    uint dimension = geometry.GetDimension();
+	    uint dimension = geometry.GetRows();
 	    for (; first != last; first++)
 	    {
 	        UpdateMinMax(geometry.OffsetOf(nodes.GetValueAt(first)), geometry, minimum, maximum, dimension);

@@ -48,7 +48,7 @@ internal static class MeshOperations {
 
         // Two-dimensional points are widened to three components filled with zero, so the
         // three-component kernels below can be used on every vertex.
-        if (inputMesh.GetDimension() < 3)
+        if (inputMesh.GetRows() < 3)
             inputMesh.Resize(3, inputMesh.GetCount(), 0.0);
 
         uint vertDim = inputMesh.GetPitch();
@@ -97,7 +97,7 @@ internal static class MeshOperations {
         if (VectorMath.Contains(target, 0.0))
             return 0;
 
-        if (inputMesh.GetDimension() < 3)
+        if (inputMesh.GetRows() < 3)
             inputMesh.Resize(3, inputMesh.GetCount(), 0.0);
 
         uint vertDim = inputMesh.GetPitch();
@@ -153,7 +153,7 @@ internal static class MeshOperations {
         if (maskUnmask.IsEmpty())
             return 0;
 
-        if (inputMesh.GetDimension() < 3)
+        if (inputMesh.GetRows() < 3)
             inputMesh.Resize(3, inputMesh.GetCount(), 0.0);
 
         vertDim = inputMesh.GetPitch();
@@ -233,7 +233,7 @@ internal static class MeshOperations {
     /// </summary>
     public static int ComputeComponents(Geometry2 geometry, PixelGrid rows, PixelGrid otherRows, UIntVector labels, double tolerance, uint mode) {
         uint count = geometry.GetCount();
-        uint dim = geometry.GetDimension();
+        uint dim = geometry.GetRows();
 
         labels.Clear();
 
@@ -477,7 +477,7 @@ internal static class MeshOperations {
         uint kept, position;
         uint sourceOffset, targetOffset;
         uint count = geometry.GetCount();
-        uint dim = geometry.GetDimension();
+        uint dim = geometry.GetRows();
         uint pitch = geometry.GetPitch();
         List<bool> used = new List<bool>();
 
@@ -595,7 +595,7 @@ internal static class MeshOperations {
         bool inside;
         uint count = geometry.GetCount();
         // Only the first three coordinates are used for the side test.
-        uint dim = Math.Min(geometry.GetDimension(), 3u);
+        uint dim = Math.Min(geometry.GetRows(), 3u);
         uint width = rows.GetWidth();
         uint pitch = rows.GetPitch();
         uint height = rows.GetHeight();

@@ -215,8 +215,8 @@ internal sealed class MeshReconstructor {
                     foreach (uint dirtyNode in DirtyNodes) {
                         solver.ComputeNeighborhood(dirtyNode, ChangedNodes, ref changed, uint.MaxValue);
                     }
-                    ArrayFiller.iwn(ChangedNodes.GetBaseOffset(), ChangedNodes.GetEndOffset(), ChangedNodes);
-                    ChangedNodes.Resize(ArrayFiller.iwi(ChangedNodes.GetBaseOffset(), ChangedNodes.GetEndOffset(), ChangedNodes) - ChangedNodes.GetBaseOffset());
+                    ArrayFiller.Sort(ChangedNodes.GetBaseOffset(), ChangedNodes.GetEndOffset(), ChangedNodes);
+                    ChangedNodes.Resize(ArrayFiller.Unique(ChangedNodes.GetBaseOffset(), ChangedNodes.GetEndOffset(), ChangedNodes) - ChangedNodes.GetBaseOffset());
                 }
                 solver.ComputeMinScore(ChangedNodes.GetBaseOffset(), ChangedNodes.GetEndOffset(), ChangedNodes);
             }
@@ -476,7 +476,7 @@ internal sealed class MeshReconstructor {
     protected void BuildSeeds(PathSolver solver, Geometry2 points, BoundedWork values, double distance) {
         UIntVector order, neighbors;
         uint count, index, step, position, size;
-        uint pointCount = points.rij();
+        uint pointCount = points.GetColumns();
         double[] center, best;
         Sample centerValue, bestValue;
         double bestScore;
@@ -507,7 +507,7 @@ internal sealed class MeshReconstructor {
         keptValues.jik(pointCount, 1u);
         neighbors.Reserve(64u, 1u);
         weights.jik(64u, 1u);
-        ArrayFiller.iwo(order, 0u, order.GetLength());
+        ArrayFiller.FillSequential(order, 0u, order.GetLength());
         MeshElementUtils.uti(order, Labeler);
         nearest.IsVisited(order.GetLength());
         count = nearest.InsertPoint(order.GetBaseOffset(), order.GetEndOffset(), order);
@@ -645,7 +645,7 @@ internal sealed class MeshReconstructor {
             second = edge.NodeAt(1u);
             if (!(length < minimum) && solver.TryGetEdgeLabel(edge)) {
                 if (first > second) {
-                    ArrayFiller.ivp<uint>(ref first, ref second);
+                    ArrayFiller.Swap<uint>(ref first, ref second);
                 }
                 ordered.Add(new Candidate(-length, first, second));
             }
@@ -659,7 +659,7 @@ internal sealed class MeshReconstructor {
             second = ordered[index].ink;
             values.wzg((Geometry2)context, first, second, -length, false, 2u, perEdge, edgePoints, edgeValues);
             if (!solver.IsActivePathInitial()) {
-                for (pointIndex = 0u; pointIndex < edgePoints.rij(); pointIndex++) {
+                for (pointIndex = 0u; pointIndex < edgePoints.GetColumns(); pointIndex++) {
                     point = new double[(int)dimension];
                     ArrayOps.zzb(point, edgePoints.rif(pointIndex));
                     if (path.TrySearch(point, sample)) {
@@ -685,7 +685,7 @@ internal sealed class MeshReconstructor {
         BoundedWork solverValues = solver.GetValues();
         BoundedSearcher path;
         BloomFilterSet regions;
-        uint count = points.rij();
+        uint count = points.GetColumns();
         path = solver.GetActivePath();
         SelectionIndex tree = solver.GetTree();
         regions = solver.GetRegions();
@@ -733,7 +733,7 @@ internal sealed class MeshReconstructor {
         double[] point;
         Sample sample;
         uint node;
-        uint limit = Math.Min(count, points.rij());
+        uint limit = Math.Min(count, points.GetColumns());
         dimension = (uint)Sizes.Dimension;
         point = new double[(int)dimension];
         sample = new Sample();

@@ -235,7 +235,7 @@ internal sealed class MeshSolver
 						awing = d.RowOffset(nbr);
 						// len is the local index of the shared face within the neighbour's row.
 						// Together with nbr it gives the encoded face nbr*4+len.
-						uint len = (uint)ArrayFiller.iwc((PixelGrid)d, Convert.ToInt32(awing),
+						uint len = (uint)ArrayFiller.Find((PixelGrid)d, Convert.ToInt32(awing),
 							Convert.ToInt32(awing) +
 							Convert.ToInt32(MeshConstants.NBR_NODES), wing2.GetValueAt(iter)) - awing;
 						awing2 = nbr * ll4 + len;
@@ -243,7 +243,7 @@ internal sealed class MeshSolver
 						cdi = awing2;
 						// The face is added only if it is not already in the tertiary list,
 						// because a search that reaches the end means it was not found.
-						if (ArrayFiller.iwc(cd1, Convert.ToInt32(cd1.GetBaseOffset()),
+						if (ArrayFiller.Find(cd1, Convert.ToInt32(cd1.GetBaseOffset()),
 							Convert.ToInt32(cd1.GetEndOffset()), cdi)
 							== cd1.GetEndOffset())
 						{
@@ -416,7 +416,7 @@ internal sealed class MeshSolver
 							double	qq;
 
 							x = d.RowOffset(j);
-							len = Convert.ToUInt32(ArrayFiller.iwc((PixelGrid)d,
+							len = Convert.ToUInt32(ArrayFiller.Find((PixelGrid)d,
 								Convert.ToInt32(x),
 								Convert.ToInt32(x + NBR_FACES), i) - x);
 

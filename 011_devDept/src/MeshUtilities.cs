@@ -759,13 +759,13 @@ internal static class MeshUtilities
 		if (result == 0)
 		{
 			// One connectivity row per three points read.
-			if (!connectivity.Resize(3, points.rij() / 3))
+			if (!connectivity.Resize(3, points.GetColumns() / 3))
 			{
 				result = -199;
 			}
 			else
 			{
-				ArrayFiller.iwo(connectivity, 0, connectivity.GetLength());
+				ArrayFiller.FillSequential(connectivity, 0, connectivity.GetLength());
 			}
 		}
 
@@ -875,13 +875,13 @@ internal static class MeshUtilities
 		}
 		if (result == 0)
 		{
-			if (!connectivity.Resize(3, points.rij() / 3))
+			if (!connectivity.Resize(3, points.GetColumns() / 3))
 			{
 				result = -199;
 			}
 			else
 			{
-				ArrayFiller.iwo(connectivity, 0, connectivity.GetLength());
+				ArrayFiller.FillSequential(connectivity, 0, connectivity.GetLength());
 			}
 		}
 
@@ -1055,7 +1055,7 @@ internal static class MeshUtilities
 		IDoubleVector qualities)
 	{
 
-		uint pointCount = points.rij();
+		uint pointCount = points.GetColumns();
 		uint elementCount = connectivity.GetHeight();
 		int result = 0;
 

@@ -447,7 +447,7 @@ internal sealed class PathSearch
 	/// </summary>
 	public static int BuildClusters(Geometry2 geometry, UIntVector sources, UIntVector targets, UIntVector parents, double radius, NearestNeighborIndex index, BoundedRandom random, double[] template)
 	{
-		uint pointCount = geometry.rij();
+		uint pointCount = geometry.GetColumns();
 		double radiusSquared = radius * radius;
 		UIntVector ranks = new UIntVector();
 		UIntVector found = new UIntVector();
@@ -468,7 +468,7 @@ internal sealed class PathSearch
 		// The targets are inserted into the index in a random order, which avoids a badly skewed
 		// index when the input is sorted.
 		parents.Resize(targets.GetLength());
-		ArrayFiller.iwo(parents, 0u, parents.GetLength());
+		ArrayFiller.FillSequential(parents, 0u, parents.GetLength());
 		MeshElementUtils.uti(parents, random);
 
 		for (i = parents.GetBaseOffset(); i != parents.GetEndOffset(); i++)
@@ -479,7 +479,7 @@ internal sealed class PathSearch
 
 		parents.Clear();
 		parents.Resize(pointCount);
-		ArrayFiller.iwo(parents, 0u, pointCount);
+		ArrayFiller.FillSequential(parents, 0u, pointCount);
 
 		ranks.ResizeFill(pointCount, uint.MaxValue);
 		end = targets.GetEndOffset();

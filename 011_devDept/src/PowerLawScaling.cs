@@ -129,7 +129,7 @@ internal sealed class PowerLawScaling : SolverBase2
 
 		MeshHelpers.VisitIndexedNodes(grid, result, new TetraElement());
 		// Sorts the nodes and then drops duplicates, so each node counts once in the statistics.
-		ArrayFiller.iwn(result.GetBaseOffset(), result.GetEndOffset(), result);
-		result.Resize(ArrayFiller.iwi(result.GetBaseOffset(), result.GetEndOffset(), result) - result.GetBaseOffset());
+		ArrayFiller.Sort(result.GetBaseOffset(), result.GetEndOffset(), result);
+		result.Resize(ArrayFiller.Unique(result.GetBaseOffset(), result.GetEndOffset(), result) - result.GetBaseOffset());
 	}
 }

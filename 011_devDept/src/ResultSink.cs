@@ -116,7 +116,7 @@ internal sealed class ResultSink
 		counts.ResizeFill(binEdges.GetLength() - 1, 0);
 		edges.AppendFrom(binEdges);
 	
-		ArrayFiller.iwn(edges.GetStartIndex(), edges.GetEnd(), edges);
+		ArrayFiller.Sort(edges.GetStartIndex(), edges.GetEnd(), edges);
 	}
 	/// <summary>
     /// Dataset clear

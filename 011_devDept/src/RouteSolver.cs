@@ -30,7 +30,7 @@ internal sealed class RouteSolver
     {
         uint count = geometry.GetCount();
         int status = 0;
-        if (geometry.GetDimension() != 2U && geometry.GetDimension() != 3U)
+        if (geometry.GetRows() != 2U && geometry.GetRows() != 3U)
         {
             return -1;
         }
@@ -41,13 +41,13 @@ internal sealed class RouteSolver
         }
 
         Reset();
-        if (geometry.GetDimension() == 2U)
+        if (geometry.GetRows() == 2U)
         {
             NearestNeighborIndex index2D = new NearestNeighborIndex(geometry, 2U);
             index2D.IsVisited(indices.GetLength());
             geometry2D = geometry;
         }
-        else if (geometry.GetDimension() == 3U)
+        else if (geometry.GetRows() == 3U)
         {
             NearestNeighborIndex index3D = new NearestNeighborIndex(geometry, 3U);
             index3D.IsVisited(indices.GetLength());

@@ -16,7 +16,7 @@ internal sealed class ScratchSet : UIntVector
     {
         uint length = upper - lower;
         Reserve(length, 1);
-        ArrayFiller.CopyRange(upper, lower, source, GetBaseOffset(), this);
+        ArrayFiller.CopyRange(lower, upper, source, GetBaseOffset(), this);
     }
 
     public override void Clear()

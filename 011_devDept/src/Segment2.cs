@@ -113,7 +113,7 @@ internal sealed class Segment2 : ElementBase
 	/// </summary>
 	public void Sort()
 	{
-		ArrayFiller.ivp(0u, 1u, this.Nodes);
+		ArrayFiller.Swap(0u, 1u, this.Nodes);
 	}
 
 	public bool HasDistinctNodes()
@@ -539,7 +539,7 @@ internal sealed class Segment2 : ElementBase
 			Segment2.ClosestPointOnSegment(start1, end1, end2, ref parameter2);
 			if (parameter1 > parameter2)
 			{
-				ArrayFiller.ivp<double>(ref parameter1, ref parameter2);
+				ArrayFiller.Swap<double>(ref parameter1, ref parameter2);
 			}
 			overlapping = (parameter1 < 1.0 - parameterTolerance1 && parameter2 > parameterTolerance1 && parameter2 - parameter1 > parameterTolerance1);
 			Segment2.Interpolate(parameter1, start1, end1, point);
@@ -671,11 +671,11 @@ internal sealed class Segment2 : ElementBase
 			uint rightSecond = right[1];
 			if (leftFirst > leftSecond)
 			{
-				ArrayFiller.ivp(leftFirst, leftSecond, left);
+				ArrayFiller.Swap(0u, 1u, left);
 			}
 			if (rightFirst > rightSecond)
 			{
-				ArrayFiller.ivp(rightFirst, rightSecond, right);
+				ArrayFiller.Swap(0u, 1u, right);
 			}
 			if (leftFirst < rightFirst || (leftFirst == rightFirst && leftSecond < rightSecond))
 			{

@@ -18,10 +18,10 @@ internal static class SolverDispatch
         marks = new UIntVector();
         result = 0;
         // Returns -199 when either node-sized buffer cannot be resized.
-        if (marks.Resize(geometry.rij()) && order.Resize(geometry.rij()))
+        if (marks.Resize(geometry.GetColumns()) && order.Resize(geometry.GetColumns()))
         {
             VectorMath.Fill(inverted ? 0u : uint.MaxValue, marks);
-            ArrayFiller.iwo(order, 0u, order.GetEndOffset());
+            ArrayFiller.FillSequential(order, 0u, order.GetEndOffset());
             // The adjacency is built from the structure, so a negative result from either build is
             // returned as is.
             result = SparseGraphAlgorithms.BuildGraphStructure(grid, structureStarts, structureIndices, true);
@@ -51,7 +51,7 @@ internal static class SolverDispatch
     public static int ExecuteChecked(Geometry2 geometry, PixelGrid grid, Cm2ElementType elementType, UIntVector seeds, bool inverted, int limit, double tolerance, IDoubleVector values)
     {
         uint dimension = geometry.rii();
-        uint nodeCount = geometry.rij();
+        uint nodeCount = geometry.GetColumns();
         int result = 0;
         if (grid.IsEmpty())
         {
@@ -107,7 +107,7 @@ internal static class SolverDispatch
         uint dimension = geometry.rii();
         DimensionTag tag2;
         DimensionTag tag3;
-        uint nodeCount = geometry.rij();
+        uint nodeCount = geometry.GetColumns();
         int result = 0;
         if (grid.IsEmpty())
         {

@@ -22,7 +22,7 @@ internal static class SolverKernels
         uint multiple = (uint)(evenCount ? 2 : 1);
         length = VectorMath.Length(direction);
         next = count;
-        if (geometry.GetDimension() != direction.Length)
+        if (geometry.GetRows() != direction.Length)
         {
             return -1;
         }
@@ -58,7 +58,7 @@ internal static class SolverKernels
             steps = Math.Max(steps, 1U);
         }
 
-        if (!geometry.Resize(geometry.GetDimension(), count + steps, 1U))
+        if (!geometry.Resize(geometry.GetRows(), count + steps, 1U))
         {
             return -199;
         }
@@ -119,7 +119,7 @@ internal static class SolverKernels
         origin = new double[3];
         point = new double[3];
         next = count;
-        if (geometry.GetDimension() != 3U)
+        if (geometry.GetRows() != 3U)
         {
             return -1;
         }
@@ -155,7 +155,7 @@ internal static class SolverKernels
             steps = Math.Max(steps, 1U);
         }
 
-        if (!geometry.Resize(geometry.GetDimension(), count + steps, 1U) || !indices.Reserve(indices.GetLength() + steps + 1U, 1U))
+        if (!geometry.Resize(geometry.GetRows(), count + steps, 1U) || !indices.Reserve(indices.GetLength() + steps + 1U, 1U))
         {
             return -199;
         }
@@ -264,7 +264,7 @@ internal static class SolverKernels
         resultWeights.Clear();
         MatrixKernels.MultiplyIndexed(geometry, indices, working);
         identity.Resize(count);
-        ArrayFiller.FillSequence(identity, 0U, identity.GetEndOffset());
+        ArrayFiller.FillSequential(identity, 0U, identity.GetEndOffset());
         mapping.TryCopyFrom(identity);
         workValues.CopyFrom(values);
         workWeights.CopyFrom(weights);
@@ -284,7 +284,7 @@ internal static class SolverKernels
             // The mapping covers the solved interior points plus the two original endpoints, which
             // are pinned at positions 0 and count - 1.
             mapping.Resize(result.GetCount() + 2U);
-            ArrayFiller.FillSequence(mapping, count - 1U, mapping.GetEndOffset());
+            ArrayFiller.FillSequential(mapping, count - 1U, mapping.GetEndOffset());
             mapping.SetAt(0U, 0U);
             mapping.SetAt(mapping.GetEndOffset() - 1U, count - 1U);
             // The values and weights keep their first entry, take the solved interior values, and
@@ -319,7 +319,7 @@ internal static class SolverKernels
         geometry.CopyFrom(result);
         // The final indices number new points from originalCount - 1 onward, with the original
         // first and last indices kept at the ends.
-        ArrayFiller.FillSequence(mapping, originalCount - 1U, mapping.GetEndOffset());
+        ArrayFiller.FillSequential(mapping, originalCount - 1U, mapping.GetEndOffset());
         mapping.SetAt(mapping.GetBaseOffset(), indices.First());
         mapping.SetAt(mapping.GetEndOffset() - 1U, indices.Last());
 

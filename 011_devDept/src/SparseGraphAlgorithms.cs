@@ -154,7 +154,7 @@ internal static partial class SparseGraphAlgorithms
             }
         }
 
-        ArrayFiller.iwo(rowStarts, 0u, rowStarts.GetLength());
+        ArrayFiller.FillSequential(rowStarts, 0u, rowStarts.GetLength());
         VectorMath.Scale(width, rowStarts);
         return ComputeNodeOrdering(rowStarts, values, offsets, adjacency, fresh);
     }
@@ -298,7 +298,7 @@ internal static partial class SparseGraphAlgorithms
             }
         }
 
-        ArrayFiller.iwo(rowStarts, 0u, rowStarts.GetLength());
+        ArrayFiller.FillSequential(rowStarts, 0u, rowStarts.GetLength());
         VectorMath.Scale(width, rowStarts);
         return BuildAdjacency(rowStarts, values, nodeStarts, nodeElements, offsets, adjacency);
     }

@@ -1,4 +1,4 @@
-internal sealed class SpectralSearch
+internal sealed partial class SpectralSearch
 {
     uint dimension;
     double tolerance;
@@ -98,7 +98,7 @@ internal sealed class SpectralSearch
         faceIn.wyz(vs, p);
 
         CollectCandidates(x, p, faceIn, mshIn, candidates);
-        ArrayFiller.iwn(candidates.GetStartIndex(), candidates.GetEndIndex(), candidates);
+        ArrayFiller.Sort(candidates.GetStartIndex(), candidates.GetEndIndex(), candidates);
         // The entry whose index equals vs is left out, so the point is never reported as its own
         // neighbour.
         for (var i = candidates.GetStartIndex(); i != candidates.GetEndIndex(); i++)
@@ -239,16 +239,5 @@ internal sealed class SpectralSearch
         VectorKernels.DiffAll(x, vet, p1);
     }
 
-    internal sealed class CandidateEntry
-    {
-        public System.Tuple<double, uint> Candidate;
-        public CandidateEntry()
-        {
-        }
-        public CandidateEntry(System.Tuple<double, uint> yq1)
-        {
-            Candidate = yq1;
-        }
-    }
 }
 

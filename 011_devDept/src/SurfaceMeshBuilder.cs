@@ -90,7 +90,7 @@ using System.Collections.Generic;
 		/// </summary>
 		public static int SweepVertices(Dictionary<uint, uint> vertexMap, double[] D, uint levels, double n1, double n2, Geometry2 outMesh)
         {
-			uint num = outMesh.rij();
+			uint num = outMesh.GetColumns();
 			uint num2 = Convert.ToUInt32(vertexMap.Count);
 			uint num3 = num + levels * num2;
 			// Empty maps and zero levels return success with no change, and the check comes before
@@ -128,7 +128,7 @@ using System.Collections.Generic;
 		/// </summary>
 		public static int SweepFrames(Dictionary<uint, uint> vertexMap, double[] T1, double[] d, uint levels, double n1, double n2, Geometry2 outMesh)
         {
-			uint V1 = outMesh.rij();
+			uint V1 = outMesh.GetColumns();
 			uint count = Convert.ToUInt32(vertexMap.Count);
 			uint num3 = V1 + levels * count;
 

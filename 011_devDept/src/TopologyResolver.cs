@@ -44,8 +44,8 @@ internal sealed class TopologyResolver {
             previousLength = merged.GetLength ();
             builder.yuo (patch, merged.GetBaseOffset (), merged);
             end = merged.GetBaseOffset () + previousLength;
-            ArrayFiller.iwn (end, merged.GetEndOffset () - end, merged);
-            merged.Resize (ArrayFiller.iwi (end, merged.GetEndOffset (), merged) - end);
+            ArrayFiller.Sort(end, merged.GetEndOffset (), merged);
+            merged.Resize (ArrayFiller.Unique(end, merged.GetEndOffset (), merged) - end);
             end = builder.yty (end, merged.GetEndOffset (), merged, true);
             merged.Resize (end - merged.GetBaseOffset ());
         }
@@ -73,8 +73,8 @@ internal sealed class TopologyResolver {
         solver = new RouteSolver ();
         // Fixed seed 1.
         random = new BoundedRandom (1u);
-        ArrayFiller.iwn (merged.GetBaseOffset (), merged.GetEndOffset (), merged);
-        merged.Resize (ArrayFiller.iwi (merged.GetBaseOffset (), merged.GetEndOffset (), merged) - merged.GetBaseOffset ());
+        ArrayFiller.Sort(merged.GetBaseOffset (), merged.GetEndOffset (), merged);
+        merged.Resize (ArrayFiller.Unique(merged.GetBaseOffset (), merged.GetEndOffset (), merged) - merged.GetBaseOffset ());
         MeshElementUtils.uti (merged, random);
         solver.Initialize (context, merged);
         index = 0;

@@ -195,7 +195,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     public void SwapFirstLast()
     {
         // Exchanging nodes 0 and 2 reverses the orientation.
-        ArrayFiller.ivp(0u, 2u, Nodes);
+        ArrayFiller.Swap(0u, 2u, Nodes);
     }
 
     /// <summary>Rotates the nodes by one.</summary>
@@ -203,8 +203,8 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     {
         // Two swaps give a cyclic shift that keeps the orientation. For example, (a,b,c) becomes
         // (b,a,c) and then (b,c,a).
-        ArrayFiller.ivp(0u, 1u, Nodes);
-        ArrayFiller.ivp(1u, 2u, Nodes);
+        ArrayFiller.Swap(0u, 1u, Nodes);
+        ArrayFiller.Swap(1u, 2u, Nodes);
     }
 
     /// <summary>Checks if the three nodes are distinct.</summary>
@@ -806,11 +806,11 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         // Three compare-and-swap steps sort b >= c >= d. For example, lengths (3, 5, 4) become (5,
         // 3, 4), then (5, 4, 3), and the last step leaves them unchanged.
         if (b < c)
-            ArrayFiller.ivp(ref b, ref c);
+            ArrayFiller.Swap(ref b, ref c);
         if (c < d)
-            ArrayFiller.ivp(ref c, ref d);
+            ArrayFiller.Swap(ref c, ref d);
         if (b < c)
-            ArrayFiller.ivp(ref b, ref c);
+            ArrayFiller.Swap(ref b, ref c);
         return val;
     }
 
@@ -857,7 +857,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
 
         // Sort distance
         if (VectorKernels.DistSquaredPair(a, d, c, d) < VectorKernels.DistSquaredPair(a, d, b, d))
-            ArrayFiller.ivp(ref b, ref c);
+            ArrayFiller.Swap(ref b, ref c);
 
         VectorKernels.DiffPair(c, d, b, d, 0u, vectA);
         VectorKernels.DiffPair(a, d, b, d, 0u, vectB);
@@ -887,7 +887,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         double[] vectB = new double[3];
         // Sort distance
         if (VectorKernels.DistSquaredTriple(a, d, c, d) < VectorKernels.DistSquaredTriple(a, d, b, d))
-            ArrayFiller.ivp(ref b, ref c);
+            ArrayFiller.Swap(ref b, ref c);
 
         VectorKernels.DiffTriple(c, d, b, d, 0u, vectA);
         VectorKernels.DiffTriple(a, d, b, d, 0u, vectB);

@@ -191,7 +191,7 @@ internal class PathSolver : DomainGraph
 
 	public uint ActivateNodes(uint start)
 	{
-		var totT = Points.rij();
+		var totT = Points.GetColumns();
 		uint n = 0;
 
 		// Visits indices from start to the point count and activates those whose label is
@@ -286,7 +286,7 @@ internal class PathSolver : DomainGraph
 
 		// An empty point set leaves the minimum at double.MaxValue. A zero maximum extent means
 		// all points coincide.
-		if (s == double.MaxValue || ArrayFiller.ivu(s) == false || maxBBoxLength == 0)
+		if (s == double.MaxValue || ArrayFiller.IsFinite(s) == false || maxBBoxLength == 0)
 		{
 			return false;
 		}
@@ -320,7 +320,7 @@ internal class PathSolver : DomainGraph
 		// Old-to-new index map. Points never reinserted keep uint.MaxValue, and labelled points in
 		// u map to their reinserted index.
 		oldInd2NewInd.ResizeFill(
-			Points.rij(),
+			Points.GetColumns(),
 			uint.MaxValue
 		);
 		for (i = u.GetBaseOffset(); i != u.GetEndOffset(); i++)
@@ -413,7 +413,7 @@ internal class PathSolver : DomainGraph
 		// before any state changes.
 		if (
 			avgBBoxSize == double.MaxValue ||
-			ArrayFiller.ivu(avgBBoxSize) == false
+			ArrayFiller.IsFinite(avgBBoxSize) == false
 		)
 		{
 			myprogr.rhn(StringResources.GetString(922885961), StringResources.GetString(922885944));
@@ -489,7 +489,7 @@ internal class PathSolver : DomainGraph
 			// loop stops once a round makes no progress.
 			do
 			{
-				ArrayFiller.ivp(ref spanDir, ref distSeg);
+				ArrayFiller.Swap(ref spanDir, ref distSeg);
 				spanDir.Clear();
 				ExpandRange(
 					distSeg.GetBaseOffset(),

@@ -393,7 +393,7 @@ internal static class MeshOperations2
     internal static int ValidateAndCut(Geometry2 vertices, PixelGrid elements, PixelGrid neighbors, UIntVector nodeElements, PixelGrid facets, UIntVector fixedNodes, bool cutPositive, bool cutNegative, Cm2ElementType elementType)
     {
         uint elementCount = elements.GetHeight();
-        uint vertexCount = vertices.rij();
+        uint vertexCount = vertices.GetColumns();
         bool isEmpty = elements.IsEmpty() || facets.IsEmpty();
         int result;
         if (isEmpty)
@@ -469,7 +469,7 @@ internal static class MeshOperations2
     {
         uint elementCount = elements.GetHeight();
         uint facetCount = facets.GetHeight();
-        uint vertexCount = vertices.rij();
+        uint vertexCount = vertices.GetColumns();
         uint newVertexCount = vertexCount;
         HashSet<uint> nodes = new HashSet<uint>();
         UIntHashSet visited = new UIntHashSet();
@@ -546,7 +546,7 @@ internal static class MeshOperations2
                     // never leaves a partial connectivity.
                     elements.AssignFrom(newElements);
                 }
-                result = (int)(vertices.rij() - vertexCount);
+                result = (int)(vertices.GetColumns() - vertexCount);
             }
         }
         return result;
@@ -702,7 +702,7 @@ internal static class MeshOperations2
     private static void DuplicateNode(Geometry2 vertices, PixelGrid newElements, UIntVector sideElements, uint node)
     {
         // The new vertex takes the next index and copies the original node's coordinates.
-        uint newVertex = vertices.rij();
+        uint newVertex = vertices.GetColumns();
         double[] coordinates = ArrayOps.zzd(vertices.rif(node), vertices, 3U);
         ArrayMath.TrySetVector(coordinates, vertices);
         uint position = sideElements.GetBaseOffset();
@@ -727,7 +727,7 @@ internal static class MeshOperations2
     internal static int TetrahedralizeWithConstraints(Geometry2 vertices, PixelGrid elements, uint nodesPerEdge, uint nodesPerQuad, uint nodesPerTriangle, uint nodesInHexa, uint nodesInWedge, uint nodesInPyramid, uint nodesInTetra, PixelGrid quads, PixelGrid triangles, PixelGrid edges, WorkUnit reportProgress, BackgroundWorker bw, DoWorkEventArgs e, string s)
     {
         uint elementCount = elements.GetHeight();
-        uint vertexCount = vertices.rij();
+        uint vertexCount = vertices.GetColumns();
         uint dimension = vertices.rii();
         bool isEmpty = elementCount == 0U;
         int result;
@@ -953,7 +953,7 @@ internal static class MeshOperations2
         uint? value = edgeMap.TryGetEdgeValue(edge);
         // Value is read without a check, so every tetra edge must already be in the map or this
         // throws.
-        ArrayFiller.iwo(position, position + nodesPerEdge, elements, value.Value);
+        ArrayFiller.Fill(position, position + nodesPerEdge, elements, value.Value);
         bool reversed = nodesPerEdge > 1U && Segment2.SegmentMatcher.MatchSegments(edge, edge) == -1;
         if (reversed)
         {

@@ -205,7 +205,7 @@ namespace devDept.Geometry
             UIntVector indTris, actEdges, addEdges;
             // Node count taken before meshing; it is used later as the boundary between original
             // and new nodes and as the refinement budget offset.
-            uint n1 = a.gwt.rij();							// original nbr of nodes
+            uint n1 = a.gwt.GetColumns();							// original nbr of nodes
             // Renumbering only happens when state reuse is enabled and refinement (gvt) is
             // requested.
             bool enf_para = reuseState && (Options.gvt == true);
@@ -524,7 +524,7 @@ namespace devDept.Geometry
 
 			SetStepMessage(0u, "FRONT");
 
-			uint n1 = a.gwt.rij();
+			uint n1 = a.gwt.GetColumns();
 
 			w = new Stopwatch();
 
@@ -682,7 +682,7 @@ namespace devDept.Geometry
 			// set local variables
 			Stopwatch w = new Stopwatch();
 
-			uint n1 = a.gwt.rij();			// original nbr of nodes
+			uint n1 = a.gwt.GetColumns();			// original nbr of nodes
 			// The stopwatch is never reset, so gyf includes the time already counted in gyd.
 			w.Start();
 
@@ -845,7 +845,7 @@ namespace devDept.Geometry
 
             Values.__n3375b946e7ca7a186fa9e75c();
 
-            if (!Values.wyx(Points.rij()))
+            if (!Values.wyx(Points.GetColumns()))
             {
                 StackTrace st = new StackTrace(true);
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
@@ -901,7 +901,7 @@ namespace devDept.Geometry
 
             // n2n is filled as an index sequence and merged with the discarded ids, then used to
             // pick the rows of gwu for the reduced catalog. This assumes activeBedges is sorted.
-            ArrayFiller.iwo(n2n, 0u, n2n.GetLength());
+            ArrayFiller.FillSequential(n2n, 0u, n2n.GetLength());
             n2n.Resize(MeshUtilities2.MergeUnique(n2n.GetBaseOffset(), n2n.GetEndOffset(), n2n, activeBedges.GetBaseOffset(), activeBedges.GetEndOffset(),
                 activeBedges) - n2n.GetBaseOffset());
 
@@ -909,7 +909,7 @@ namespace devDept.Geometry
 
 		    n2n.Resize(a.gwv.GetHeight());
 
-            ArrayFiller.iwo(n2n, 0u, n2n.GetLength());
+            ArrayFiller.FillSequential(n2n, 0u, n2n.GetLength());
             n2n.Resize(MeshUtilities2.MergeUnique(n2n.GetBaseOffset(), n2n.GetEndOffset(), n2n, activeBndedges.GetBaseOffset(), activeBndedges.GetEndOffset(),
                 activeBndedges) - n2n.GetBaseOffset());
 
@@ -937,7 +937,7 @@ namespace devDept.Geometry
 
 		    Values.__n3375b946e7ca7a186fa9e75c();
 
-		    if (!Values.wyx(Points.rij()))
+		    if (!Values.wyx(Points.GetColumns()))
 		    {
 			    // something is wrong, out of memory
 			    StackTrace st = new StackTrace(true);
@@ -994,8 +994,8 @@ namespace devDept.Geometry
 
             while (e < nelems)
 		    {
-                ArrayFiller.ivp(Adjacency.GetValueAt(index + 1u),
-                    Adjacency.GetValueAt(index + 2u), Adjacency);
+                ArrayFiller.Swap(index + 1u,
+                    index + 2u, Adjacency);
 			    e++;
 			    index += 4u;
 		    }
@@ -1004,8 +1004,8 @@ namespace devDept.Geometry
 
 		    while (e < nelems)
 		    {
-                ArrayFiller.ivp(AdjacencyOrder.GetValueAt(index1 + 1u),
-                    AdjacencyOrder.GetValueAt(index1 + 2u), AdjacencyOrder);
+                ArrayFiller.Swap(index1 + 1u,
+                    index1 + 2u, AdjacencyOrder);
 			    e++;
 			    index1 += 4u;
 		    }
@@ -1274,7 +1274,7 @@ namespace devDept.Geometry
 			    {
 				    var node = actVert.GetValueAt(v);
 				    ComputeNeighborhood2(node, n2nTri, ref CreateDesignEdges, uint.MaxValue);
-				    ArrayFiller.ivv(n2nTri.GetBaseOffset(), n2nTri.GetEndOffset(), n2nTri, actTri.GetBaseOffset(), actTri);
+				    ArrayFiller.CopyRange(n2nTri.GetBaseOffset(), n2nTri.GetEndOffset(), n2nTri, actTri.GetBaseOffset(), actTri);
 			    }
 
                 Counter.__n194012e62472de45b560ea8c();
@@ -2193,7 +2193,7 @@ namespace devDept.Geometry
                 var Free_Mesh_Nodes_ = b - n1e;
 
                 // order again new node array
-                ArrayFiller.ivx(c.GetBaseOffset(), c.GetBaseOffset() + n1e, c.GetEndOffset(), c);
+                ArrayFiller.Rotate(c.GetBaseOffset(), c.GetBaseOffset() + n1e, c.GetEndOffset(), c);
 
                 n1e = 0u;
                 for (e = 0u; e < b; e++)

@@ -4,7 +4,7 @@ using System;
 /// Locates a point in the mesh through the selection index and interpolates the samples of the four
 /// corners of the containing cell.
 /// </summary>
-internal sealed class PathSolver2
+internal class SearchBase
 {
 
     private BoundedWork samples;
@@ -13,7 +13,7 @@ internal sealed class PathSolver2
     private DomainGraph.TagView constraints;
     private Criteria criteria = new Criteria(new BoundedRandom(1U), Convert.ToUInt32(TetraElement.TetraTopology.NBR_BOUNDARIES));
 
-    public PathSolver2(BoundedWork samples, SelectionIndex tree, DomainGraph.TagView constraints)
+    public SearchBase(BoundedWork samples, SelectionIndex tree, DomainGraph.TagView constraints)
     {
         this.samples = samples;
         this.tree = tree;
