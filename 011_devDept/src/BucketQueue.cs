@@ -11,8 +11,8 @@ internal sealed class BucketQueue
     private const int buc_Q3_min = 2047;
     private const int buc_Q3_min2 = 2048;
 
-    private QueueItem[] firstInBin;
-    private QueueItem[] lastInBin;
+    private EdgeEntry[] firstInBin;
+    private EdgeEntry[] lastInBin;
     private int[] nextBin;
 
     private int topBin;
@@ -20,8 +20,8 @@ internal sealed class BucketQueue
 
     public BucketQueue()
     {
-        firstInBin = new QueueItem[buc_Num];
-        lastInBin = new QueueItem[buc_Num];
+        firstInBin = new EdgeEntry[buc_Num];
+        lastInBin = new EdgeEntry[buc_Num];
         nextBin = new int[buc_Num];
 
         topBin = -1;
@@ -37,7 +37,7 @@ internal sealed class BucketQueue
     /// <summary>
     /// Enqueues an element in the bin chosen from the base-2 logarithm of its weight.
     /// </summary>
-    public void Enqueue(QueueItem item)
+    public void Enqueue(EdgeEntry item)
     {
 
         count++;
@@ -130,7 +130,7 @@ internal sealed class BucketQueue
 
     public void Enqueue(ref Edge3 owner, double weight, TaggedPlanePoint parent, TaggedPlanePoint left, TaggedPlanePoint right)
     {
-        var item = new QueueItem();
+        var item = new EdgeEntry();
         item.Owner = owner;
         item.Weight = weight;
         item.Parent = parent;
@@ -142,7 +142,7 @@ internal sealed class BucketQueue
     /// <summary>
     /// Dequeues and returns the first element of the highest nonempty bin.
     /// </summary>
-    public QueueItem Dequeue()
+    public EdgeEntry Dequeue()
     {
         // An empty queue returns null and leaves count unchanged.
         if (topBin < 0)
@@ -152,7 +152,7 @@ internal sealed class BucketQueue
 
         count--;
 
-        QueueItem item;
+        EdgeEntry item;
         item = firstInBin[topBin];
         firstInBin[topBin] = item.Sibling;
         // Removing the last element also leaves firstInBin null, because Sibling was null. Enqueue

@@ -2,29 +2,29 @@ internal static class GeometryExtensions
 {
 	public static IBodyModel Build(this IDocumentModel model)
 	{
-		return new ShapeBuilder().Run(model, null, null);
+		return new ShapeBuilder().BuildMesh(model, null, null);
 	}
 
 	public static IBodyModel Build(this IDocumentModel model, BuildOptions options)
 	{
-		return new ShapeBuilder().Run(model, options, null);
+		return new ShapeBuilder().BuildMesh(model, options, null);
 	}
 
 	public static IBodyModel Build(this IDocumentModel model, ScanOptions scan)
 	{
-		return new ShapeBuilder().Run(model, null, scan);
+		return new ShapeBuilder().BuildMesh(model, null, scan);
 	}
 
 	public static IBodyModel Build(this IDocumentModel model, BuildOptions options, ScanOptions scan)
 	{
-		return new ShapeBuilder().Run(model, options, scan);
+		return new ShapeBuilder().BuildMesh(model, options, scan);
 	}
 
 	public static IBodyModel Build(this IDocumentModel model, BuildOptions options, ScanOptions scan, IBodyFactory factory)
 	{
 		// Only this overload takes a custom body factory; the others use the default builder and
 		// pass null for options they leave out.
-		return new ShapeBuilder(factory).Run(model, options, scan);
+		return new ShapeBuilder(factory).BuildMesh(model, options, scan);
 	}
 
 	public static bool ContainsPoint(this IIndexedValues tri, PlanePoint pt)
@@ -33,11 +33,11 @@ internal static class GeometryExtensions
 	}
 	public static bool ContainsPoint(this IIndexedValues tri, double x, double y)
 	{
-		var a = tri.GetVertex(0);
+		var a = tri.GetPoint(0);
 
 		PlanePoint v0, v1;
-		var b = tri.GetVertex(1);
-		var c = tri.GetVertex(2);
+		var b = tri.GetPoint(1);
+		var c = tri.GetPoint(2);
 
 		v0 = new PlanePoint(b.GetX() - a.GetX(), b.GetY() - a.GetY());
 		v1 = new PlanePoint(c.GetX() - a.GetX(), c.GetY() - a.GetY());
@@ -68,7 +68,7 @@ internal static class GeometryExtensions
 		var vs = new BoundingBox2D();
 
 		for (int i = 0; i < 3; i++)
-			vs.Extend(tri.GetVertex(i));
+			vs.Extend(tri.GetPoint(i));
 		return vs;
 	}
 

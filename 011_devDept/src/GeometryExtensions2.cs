@@ -17,9 +17,9 @@ internal static class GeometryExtensions2
 	/// </summary>
 	public static void AssignFrom(this Point4D vName, scoped in HomogeneousValue v)
 	{
-		vName.X = v.ikh;
-		vName.Y = v.iki;
-		vName.Z = v.ikj;
-		vName.W = v.ikk;
+		vName.X = v.X;
+		vName.Y = v.Y;
+		vName.Z = v.Z;
+		vName.W = v.W;
 	}
 }

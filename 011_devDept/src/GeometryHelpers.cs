@@ -6,7 +6,7 @@ using static devDept.Eyeshot.Entities.Solid;
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed class Utility3D : devDept.Geometry.Utility
+internal sealed partial class Utility3D : devDept.Geometry.Utility
 {
 	public static Transformation AlignToPoint(Transformation tr, Point3D center)
 	{
@@ -391,13 +391,6 @@ internal sealed class Utility3D : devDept.Geometry.Utility
 		}
 
 		return det;
-	}
-
-	public static double Determinant3(double[,] mat)
-	{
-		double result = mat[0, 0] * ((mat[1, 1] * mat[2, 2]) - (mat[2, 1] * mat[1, 2])) - mat[0, 1] * ((mat[1, 0] * mat[2, 2]) - (mat[2, 0] * mat[1, 2])) + mat[0, 2] * ((mat[1, 0] * mat[2, 1]) - (mat[2, 0] * mat[1, 1]));
-
-		return result;
 	}
 
 	private static void GetMinor(double[,] mat, ref double[,] mats, int r, int c)

@@ -125,12 +125,12 @@ sealed partial class QuadricCurve : GridEntity
     /// </summary>
     public BodyType ClassifyConic()
     {
-        double s_uppLeftDet = global::devDept.Geometry.Matrix.Determinant3(new[,]{
+        double s_uppLeftDet = Utility3D.Determinant3(new[,]{
                                         {coefA, coefB/2, coefD/2},
                                         {coefB/2, coefC, coefE/2},
                                         {coefD/2, coefE/2, coefF}
                                     });
-        double s_minQDet = global::devDept.Geometry.Matrix.Determinant2(new[,]{
+        double s_minQDet = Utility3D.Determinant2(new[,]{
                                         {coefA, coefB/2},
                                         {coefB/2, coefC}
                                     });
@@ -158,7 +158,7 @@ sealed partial class QuadricCurve : GridEntity
     public override void WriteSection(global::System.IO.TextWriter tw, ref int entitySequenceNumber)
     {
         int flags = 0;
-        if (linkedBodyNodes != null)
+        if (children != null)
         {
             if (hasCopies)
             {
