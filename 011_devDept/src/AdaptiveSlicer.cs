@@ -111,7 +111,7 @@ internal sealed class AdaptiveSlicer : ParallelGridBuilder
 		MaxY = entity.Box.Max.Y + 2 * TimeSource.Epsilon();
 		
 		PointSegment boundingBox = new PointSegment(new Vector32(MinX, MinY, ZLevel), new Vector32(MaxX, MaxY, ZLevel));
-		ValueSource surface = new SegmentSource(boundingBox);
+		ModelBase surface = new SegmentSource(boundingBox);
 		
 		// The two tasks write to separate lists and separate curve samplers, so they share only
 		// the read-only bounds and surface.
@@ -148,7 +148,7 @@ internal sealed class AdaptiveSlicer : ParallelGridBuilder
 		Task.WaitAll(new Task[] { t1, t2 });
 	}
 
-	protected void SubdivideUpper(ValueSource surface, double u0, double u1, SegmentChain plane0, SegmentChain plane1, Point3D[] points)
+	protected void SubdivideUpper(ModelBase surface, double u0, double u1, SegmentChain plane0, SegmentChain plane1, Point3D[] points)
 	{
 		SegmentChain plane;
 		double uM = u0 + (u1 - u0) / 2;
@@ -184,7 +184,7 @@ internal sealed class AdaptiveSlicer : ParallelGridBuilder
 		}
 	}
 
-	protected void SubdivideLower(ValueSource surface, double v0, double v1, SegmentChain plane0, SegmentChain plane1, Point3D[] points)
+	protected void SubdivideLower(ModelBase surface, double v0, double v1, SegmentChain plane0, SegmentChain plane1, Point3D[] points)
 	{
 		SegmentChain plane;
 		double vM = v0 + (v1 - v0) / 2;

@@ -28,7 +28,7 @@ internal sealed class CrossingResolver : OptimizationPass
 		double otherTo;
 		foreach (SegmentChain chain in HorizontalChains)
 		{
-			foreach (Edge2 edge in chain.Pieces)
+			foreach (Boundary edge in chain.Pieces)
 			{
 				from = chain.PointAt(edge.StartParameter).X;
 				to = chain.PointAt(edge.EndParameter).X;
@@ -50,7 +50,7 @@ internal sealed class CrossingResolver : OptimizationPass
 					{
 						if (from < other.Start.X && other.Start.X < to)
 						{
-							foreach (Edge2 otherEdge in other.Pieces)
+							foreach (Boundary otherEdge in other.Pieces)
 							{
 								double otherFrom = other.PointAt(otherEdge.StartParameter).Y;
 								otherTo = other.PointAt(otherEdge.EndParameter).Y;
@@ -93,7 +93,7 @@ internal sealed class CrossingResolver : OptimizationPass
 		}
 	}
 
-	protected PortLists CreateNode(Vector32 point, Edge2 edge, double parameter)
+	protected PortLists CreateNode(Vector32 point, Boundary edge, double parameter)
 	{
 		PortLists node = Graph.AddVertex();
 		Graph[node].Position = point;
@@ -107,7 +107,7 @@ internal sealed class CrossingResolver : OptimizationPass
 	/// Inserts a crossing vertex, replacing two half-edge pairs with four, and relinks next and
 	/// previous so each face loop runs through the new vertex.
 	/// </summary>
-	protected void SplitEdge(Vector32 point, PortLists firstStart, PortLists firstEnd, PortLists secondStart, PortLists secondEnd, Edge2 firstEdge, Edge2 secondEdge)
+	protected void SplitEdge(Vector32 point, PortLists firstStart, PortLists firstEnd, PortLists secondStart, PortLists secondEnd, Boundary firstEdge, Boundary secondEdge)
 	{
 		PortLists node = Graph.AddVertex();
 		Graph[node].Position = point;
@@ -232,7 +232,7 @@ internal sealed class CrossingResolver : OptimizationPass
 	/// Returns the split pair around the probe parameter as (upper, lower); both null if none lies
 	/// above it.
 	/// </summary>
-	protected Tuple<PortLists, PortLists> FindNeighbors(Tuple<PortLists, double> probe, Edge2 edge)
+	protected Tuple<PortLists, PortLists> FindNeighbors(Tuple<PortLists, double> probe, Boundary edge)
 	{
 		int index;
 		Tuple<PortLists, double> last;

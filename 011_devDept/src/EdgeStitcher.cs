@@ -22,7 +22,7 @@ internal sealed class EdgeStitcher : OptimizationPass
 
 		foreach (SegmentChain horizontal in horizontalChains)
 		{
-			List<Edge2>.Enumerator piece = horizontal.Pieces.GetEnumerator();
+			List<Boundary>.Enumerator piece = horizontal.Pieces.GetEnumerator();
 			while (piece.MoveNext())
 			{
 				if (piece.Current.Crossings.Count > 1)
@@ -60,7 +60,7 @@ internal sealed class EdgeStitcher : OptimizationPass
 						int gap = currentIndex - previousIndex;
 						if (gap > 1)
 						{
-							List<Edge2>.Enumerator edge = FindEdgeAgainst(horizontal, afterPrevious);
+							List<Boundary>.Enumerator edge = FindEdgeAgainst(horizontal, afterPrevious);
 							TryAddEdgeSegment(horizontal, afterPrevious, piece, edge, EdgeKind.Bridge);
 							if (gap > 2)
 							{
@@ -76,7 +76,7 @@ internal sealed class EdgeStitcher : OptimizationPass
 
 		foreach (SegmentChain vertical in verticalChains)
 		{
-			List<Edge2>.Enumerator piece = vertical.Pieces.GetEnumerator();
+			List<Boundary>.Enumerator piece = vertical.Pieces.GetEnumerator();
 			while (piece.MoveNext())
 			{
 				if (piece.Current.Crossings.Count > 1)
@@ -108,7 +108,7 @@ internal sealed class EdgeStitcher : OptimizationPass
 						int gap = currentIndex - previousIndex;
 						if (gap > 1)
 						{
-							List<Edge2>.Enumerator edge = FindEdgeAgainstReverse(afterPrevious, vertical);
+							List<Boundary>.Enumerator edge = FindEdgeAgainstReverse(afterPrevious, vertical);
 							TryAddEdgeSegment(afterPrevious, vertical, edge, piece, EdgeKind.Bridge);
 							if (gap > 2)
 							{
@@ -130,14 +130,14 @@ internal sealed class EdgeStitcher : OptimizationPass
 		List<SegmentChain>.Enumerator horizontal = horizontalChains.GetEnumerator();
 		while (horizontal.MoveNext())
 		{
-			List<Edge2>.Enumerator piece = horizontal.Current.Pieces.GetEnumerator();
+			List<Boundary>.Enumerator piece = horizontal.Current.Pieces.GetEnumerator();
 			while (piece.MoveNext())
 			{
 				int index = -1;
 				List<SegmentChain>.Enumerator vertical = verticalChains.GetEnumerator();
 				vertical.MoveNext();
 				index++;
-				List<Edge2>.Enumerator match = vertical.Current.Pieces.GetEnumerator();
+				List<Boundary>.Enumerator match = vertical.Current.Pieces.GetEnumerator();
 				bool found = TryMatchByX(vertical.Current, ref match, piece.Current, horizontal.Current);
 				// Linear scan for the first vertical chain whose X is inside this piece; if it
 				// ends with index equal to Count, no match was found.
@@ -198,14 +198,14 @@ internal sealed class EdgeStitcher : OptimizationPass
 		List<SegmentChain>.Enumerator vertical = verticalChains.GetEnumerator();
 		while (vertical.MoveNext())
 		{
-			List<Edge2>.Enumerator piece = vertical.Current.Pieces.GetEnumerator();
+			List<Boundary>.Enumerator piece = vertical.Current.Pieces.GetEnumerator();
 			while (piece.MoveNext())
 			{
 				int index = -1;
 				List<SegmentChain>.Enumerator horizontal = horizontalChains.GetEnumerator();
 				horizontal.MoveNext();
 				index++;
-				List<Edge2>.Enumerator match = horizontal.Current.Pieces.GetEnumerator();
+				List<Boundary>.Enumerator match = horizontal.Current.Pieces.GetEnumerator();
 				bool found = TryMatchByY(horizontal.Current, ref match, piece.Current, vertical.Current);
 				while (index < horizontalChains.Count && !found)
 				{
@@ -277,13 +277,13 @@ internal sealed class EdgeStitcher : OptimizationPass
 		}
 	}
 
-	protected bool TryMatchByX(SegmentChain candidate, ref List<Edge2>.Enumerator match, Edge2 piece, SegmentChain chain)
+	protected bool TryMatchByX(SegmentChain candidate, ref List<Boundary>.Enumerator match, Boundary piece, SegmentChain chain)
 	{
 		// Needs the piece to run from low to high X and the candidate piece from low to high Y;
 		// pieces pointing the other way never match.
 		if (candidate.Start.X >= chain.PointAt(piece.StartParam).X && candidate.Start.X <= chain.PointAt(piece.EndParam).X)
 		{
-			List<Edge2>.Enumerator edge = candidate.Pieces.GetEnumerator();
+			List<Boundary>.Enumerator edge = candidate.Pieces.GetEnumerator();
 			while (edge.MoveNext())
 			{
 				if (candidate.PointAt(edge.Current.StartParam).Y <= chain.Start.Y && candidate.PointAt(edge.Current.EndParam).Y >= chain.Start.Y)
@@ -297,11 +297,11 @@ internal sealed class EdgeStitcher : OptimizationPass
 		return false;
 	}
 
-	protected bool TryMatchByY(SegmentChain candidate, ref List<Edge2>.Enumerator match, Edge2 piece, SegmentChain chain)
+	protected bool TryMatchByY(SegmentChain candidate, ref List<Boundary>.Enumerator match, Boundary piece, SegmentChain chain)
 	{
 		if (candidate.Start.Y >= chain.PointAt(piece.StartParam).Y && candidate.Start.Y <= chain.PointAt(piece.EndParam).Y)
 		{
-			List<Edge2>.Enumerator edge = candidate.Pieces.GetEnumerator();
+			List<Boundary>.Enumerator edge = candidate.Pieces.GetEnumerator();
 			while (edge.MoveNext())
 			{
 				if (candidate.PointAt(edge.Current.StartParam).X <= chain.Start.X && candidate.PointAt(edge.Current.EndParam).X >= chain.Start.X)
@@ -315,10 +315,10 @@ internal sealed class EdgeStitcher : OptimizationPass
 		return false;
 	}
 
-	protected List<Edge2>.Enumerator FindEdgeAgainst(SegmentChain horizontal, SegmentChain vertical)
+	protected List<Boundary>.Enumerator FindEdgeAgainst(SegmentChain horizontal, SegmentChain vertical)
 	{
-		List<Edge2>.Enumerator match = horizontal.Pieces.GetEnumerator();
-		List<Edge2>.Enumerator edge = vertical.Pieces.GetEnumerator();
+		List<Boundary>.Enumerator match = horizontal.Pieces.GetEnumerator();
+		List<Boundary>.Enumerator edge = vertical.Pieces.GetEnumerator();
 		edge.MoveNext();
 		// Stops on the first vertical piece that matches; when none does, the enumerator has moved
 		// past the end.
@@ -327,17 +327,17 @@ internal sealed class EdgeStitcher : OptimizationPass
 		return edge;
 	}
 
-	protected List<Edge2>.Enumerator FindEdgeAgainstReverse(SegmentChain horizontal, SegmentChain vertical)
+	protected List<Boundary>.Enumerator FindEdgeAgainstReverse(SegmentChain horizontal, SegmentChain vertical)
 	{
-		List<Edge2>.Enumerator match = vertical.Pieces.GetEnumerator();
-		List<Edge2>.Enumerator edge = horizontal.Pieces.GetEnumerator();
+		List<Boundary>.Enumerator match = vertical.Pieces.GetEnumerator();
+		List<Boundary>.Enumerator edge = horizontal.Pieces.GetEnumerator();
 		edge.MoveNext();
 		for (int i = 0; i < horizontal.Pieces.Count && !TryMatchByX(vertical, ref match, edge.Current, horizontal); i++)
 			edge.MoveNext();
 		return edge;
 	}
 
-	protected PortLists RegisterEndpoint(Vector32 position, Edge2 piece, double parameter)
+	protected PortLists RegisterEndpoint(Vector32 position, Boundary piece, double parameter)
 	{
 		PortLists node = graph.AddNode();
 		graph[node].Position = position;
@@ -347,7 +347,7 @@ internal sealed class EdgeStitcher : OptimizationPass
 		return node;
 	}
 
-	protected bool TryAddEdgeSegment(SegmentChain horizontal, SegmentChain vertical, List<Edge2>.Enumerator horizontalPiece, List<Edge2>.Enumerator verticalPiece, EdgeKind kind)
+	protected bool TryAddEdgeSegment(SegmentChain horizontal, SegmentChain vertical, List<Boundary>.Enumerator horizontalPiece, List<Boundary>.Enumerator verticalPiece, EdgeKind kind)
 	{
 		// Returns false without changing anything if this vertical piece already lists the
 		// horizontal chain as a crossing.
@@ -446,7 +446,7 @@ internal sealed class EdgeStitcher : OptimizationPass
 		}
 	}
 
-	protected Tuple<PortLists, PortLists> PickBoundaryPair(Tuple<PortLists, double> start, Edge2 piece, bool fromPivot)
+	protected Tuple<PortLists, PortLists> PickBoundaryPair(Tuple<PortLists, double> start, Boundary piece, bool fromPivot)
 	{
 		// First() and Last() throw unless the piece holds a node at or past start and nodes on
 		// both sides of the pivot; endpoints registered earlier make sure they exist.

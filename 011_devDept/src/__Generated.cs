@@ -194,7 +194,7 @@ internal class SegmentChain : IDisposable {
     public Vector32 Direction = new Vector32();
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public List<Edge2> Pieces = new List<Edge2>();
+    public List<Boundary> Pieces = new List<Boundary>();
 
     public SegmentChain() {
         Pieces.Clear();
@@ -221,7 +221,7 @@ internal class SegmentChain : IDisposable {
     /// inside an existing one is dropped. A piece that touches none of them is added as is, and
     /// otherwise every piece it touches is merged with it into one covering piece.
     /// </summary>
-    public void AddPiece(Edge2 piece) {
+    public void AddPiece(Boundary piece) {
         if (piece.IsEmpty()) {
             return;
         }
@@ -241,9 +241,9 @@ internal class SegmentChain : IDisposable {
         }
 
         List<int> list = new List<int>();
-        List<Edge2> list2 = new List<Edge2>();
+        List<Boundary> list2 = new List<Boundary>();
         int num = -1;
-        List<Edge2>.Enumerator enumerator = Pieces.GetEnumerator();
+        List<Boundary>.Enumerator enumerator = Pieces.GetEnumerator();
         while (enumerator.MoveNext()) {
             num++;
             if (!enumerator.Current.IsDisjoint(piece)) {
@@ -261,8 +261,8 @@ internal class SegmentChain : IDisposable {
         list2.Add(piece);
         // The merged piece starts empty and is widened by each member's start and end together
         // with their tags, so the result spans the union of the overlapping pieces.
-        Edge2 merged = new Edge2();
-        foreach (Edge2 item in list2) {
+        Boundary merged = new Boundary();
+        foreach (Boundary item in list2) {
             merged.ExtendEnd(item.EndParameter, item.EndTag);
             merged.ExtendStart(item.StartParameter, item.StartTag);
         }
@@ -270,8 +270,8 @@ internal class SegmentChain : IDisposable {
         Pieces.Add(merged);
     }
 
-    public bool OverlapsAnyPiece(Edge2 piece) {
-        foreach (Edge2 item in Pieces) {
+    public bool OverlapsAnyPiece(Boundary piece) {
+        foreach (Boundary item in Pieces) {
             if (piece.IsWithin(item)) {
                 return true;
             }
@@ -283,9 +283,9 @@ internal class SegmentChain : IDisposable {
     /// <summary>
     /// Despite the name, this returns true only when the piece is disjoint from every stored piece.
     /// </summary>
-    public bool IsContainedInAllPieces(Edge2 piece) {
+    public bool IsContainedInAllPieces(Boundary piece) {
         bool result = true;
-        foreach (Edge2 item in Pieces) {
+        foreach (Boundary item in Pieces) {
             if (!piece.IsDisjoint(item)) {
                 result = false;
             }
@@ -318,7 +318,7 @@ internal class SegmentChain : IDisposable {
 
     public void CountPieces() {
         int count = 0;
-        foreach (Edge2 item in Pieces) {
+        foreach (Boundary item in Pieces) {
             count++;
         }
     }
