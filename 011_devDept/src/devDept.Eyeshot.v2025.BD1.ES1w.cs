@@ -371,23 +371,6 @@ internal sealed class IndexLineWithId : IndexLine
     }
 }
 
-internal sealed class RangeBounds3
-{
-    public double Minimum;
-
-    public double Maximum;
-
-    public RangeBounds3()
-    {
-    }
-
-    public void SetRange(double minimum, double maximum)
-    {
-        this.Minimum = minimum;
-        this.Maximum = maximum;
-    }
-}
-
 internal static class MeshOperations2
 {
     internal static int ValidateAndCut(Geometry2 vertices, PixelGrid elements, PixelGrid neighbors, UIntVector nodeElements, PixelGrid facets, UIntVector fixedNodes, bool cutPositive, bool cutNegative, Cm2ElementType elementType)
