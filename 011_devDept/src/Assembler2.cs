@@ -84,14 +84,14 @@ internal sealed class Assembler2
 					{
 						this.workspace.CopyVector(n, c, j + ldc + cShift, ldc, ref work, 1 + j * ldwork + workShift, 1);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), n, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), n, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
 					// The trailing products run only when c has rows past the first k. When m
 					// equals k, only the leading block is touched.
 					if (m > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160564), StringResources.GetString(923160699), n, k, m - k, 1.0, c, k + 1 + ldc + cShift, ldc, v, k + 1 + ldv + vShift, ldv, 1.0, ref work, workOffset, ldwork);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), transT, StringResources.GetString(923160579), n, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), transT, StringResources.GetString(923160579), n, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
 					if (m > k)
 					{
 						// The trailing m-k rows of c are updated here, before the next mvq call
@@ -99,7 +99,7 @@ internal sealed class Assembler2
 						// applied.
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160564), m - k, n, k, -1.0, v, k + 1 + ldv + vShift, ldv, work, workOffset, ldwork, 1.0, ref c, k + 1 + ldc + cShift, ldc);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), n, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), n, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
 					// The subtraction is transposed because column j of work came from row j of c.
 					for (j = 1; j <= k; j++)
 					{
@@ -119,17 +119,17 @@ internal sealed class Assembler2
 					{
 						this.workspace.CopyVector(m, c, 1 + j * ldc + cShift, 1, ref work, 1 + j * ldwork + workShift, 1);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), m, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), m, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
 					if (n > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), m, k, n - k, 1.0, c, 1 + (k + 1) * ldc + cShift, ldc, v, k + 1 + ldv + vShift, ldv, 1.0, ref work, workOffset, ldwork);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), trans, StringResources.GetString(923160579), m, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), trans, StringResources.GetString(923160579), m, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
 					if (n > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160564), m, n - k, k, -1.0, work, workOffset, ldwork, v, k + 1 + ldv + vShift, ldv, 1.0, ref c, 1 + (k + 1) * ldc + cShift, ldc);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), m, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), m, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
 					for (j = 1; j <= k; j++)
 					{
 						cColumnA = j * ldc + cShift;
@@ -153,19 +153,19 @@ internal sealed class Assembler2
 					{
 						this.workspace.CopyVector(n, c, m - k + j + ldc + cShift, ldc, ref work, 1 + j * ldwork + workShift, 1);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160631), n, k, 1.0, v, m - k + 1 + ldv + vShift, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160631), n, k, 1.0, v, m - k + 1 + ldv + vShift, ldv, ref work, workOffset, ldwork);
 					if (m > k)
 					{
 						// Here the leading m-k rows of c and of v form the trailing product,
 						// starting at cOffset and vOffset.
 						this.builder.MultiplyMatrices(StringResources.GetString(923160564), StringResources.GetString(923160699), n, k, m - k, 1.0, c, cOffset, ldc, v, vOffset, ldv, 1.0, ref work, workOffset, ldwork);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), transT, StringResources.GetString(923160579), n, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), transT, StringResources.GetString(923160579), n, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
 					if (m > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160564), m - k, n, k, -1.0, v, vOffset, ldv, work, workOffset, ldwork, 1.0, ref c, cOffset, ldc);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160631), n, k, 1.0, v, m - k + 1 + ldv + vShift, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160631), n, k, 1.0, v, m - k + 1 + ldv + vShift, ldv, ref work, workOffset, ldwork);
 					for (j = 1; j <= k; j++)
 					{
 						workColumn = j * ldwork + workShift;
@@ -184,17 +184,17 @@ internal sealed class Assembler2
 					{
 						this.workspace.CopyVector(m, c, 1 + (n - k + j) * ldc + cShift, 1, ref work, 1 + j * ldwork + workShift, 1);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160631), m, k, 1.0, v, n - k + 1 + ldv + vShift, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160631), m, k, 1.0, v, n - k + 1 + ldv + vShift, ldv, ref work, workOffset, ldwork);
 					if (n > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), m, k, n - k, 1.0, c, cOffset, ldc, v, vOffset, ldv, 1.0, ref work, workOffset, ldwork);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), trans, StringResources.GetString(923160579), m, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), trans, StringResources.GetString(923160579), m, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
 					if (n > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160564), m, n - k, k, -1.0, work, workOffset, ldwork, v, vOffset, ldv, 1.0, ref c, cOffset, ldc);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160631), m, k, 1.0, v, n - k + 1 + ldv + vShift, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160631), m, k, 1.0, v, n - k + 1 + ldv + vShift, ldv, ref work, workOffset, ldwork);
 					for (j = 1; j <= k; j++)
 					{
 						cColumnB = (n - k + j) * ldc + cShift;
@@ -217,17 +217,17 @@ internal sealed class Assembler2
 					{
 						this.workspace.CopyVector(n, c, j + ldc + cShift, ldc, ref work, 1 + j * ldwork + workShift, 1);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160631), n, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160631), n, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
 					if (m > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160564), StringResources.GetString(923160564), n, k, m - k, 1.0, c, k + 1 + ldc + cShift, ldc, v, 1 + (k + 1) * ldv + vShift, ldv, 1.0, ref work, workOffset, ldwork);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), transT, StringResources.GetString(923160579), n, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), transT, StringResources.GetString(923160579), n, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
 					if (m > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160564), StringResources.GetString(923160564), m - k, n, k, -1.0, v, 1 + (k + 1) * ldv + vShift, ldv, work, workOffset, ldwork, 1.0, ref c, k + 1 + ldc + cShift, ldc);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160631), n, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160631), n, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
 					for (j = 1; j <= k; j++)
 					{
 						workColumn = j * ldwork + workShift;
@@ -244,17 +244,17 @@ internal sealed class Assembler2
 					{
 						this.workspace.CopyVector(m, c, 1 + j * ldc + cShift, 1, ref work, 1 + j * ldwork + workShift, 1);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160631), m, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923160631), m, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
 					if (n > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160564), m, k, n - k, 1.0, c, 1 + (k + 1) * ldc + cShift, ldc, v, 1 + (k + 1) * ldv + vShift, ldv, 1.0, ref work, workOffset, ldwork);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), trans, StringResources.GetString(923160579), m, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), trans, StringResources.GetString(923160579), m, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
 					if (n > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), m, n - k, k, -1.0, work, workOffset, ldwork, v, 1 + (k + 1) * ldv + vShift, ldv, 1.0, ref c, 1 + (k + 1) * ldc + cShift, ldc);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160631), m, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160591), StringResources.GetString(923160699), StringResources.GetString(923160631), m, k, 1.0, v, vOffset, ldv, ref work, workOffset, ldwork);
 					for (j = 1; j <= k; j++)
 					{
 						cColumnA = j * ldc + cShift;
@@ -276,17 +276,17 @@ internal sealed class Assembler2
 						this.workspace.CopyVector(n, c, m - k + j + ldc + cShift, ldc, ref work, 1 + j * ldwork + workShift, 1);
 					}
 					// The block of v starts at column m-k+1, matching the last k rows of c.
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), n, k, 1.0, v, 1 + (m - k + 1) * ldv + vShift, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), n, k, 1.0, v, 1 + (m - k + 1) * ldv + vShift, ldv, ref work, workOffset, ldwork);
 					if (m > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160564), StringResources.GetString(923160564), n, k, m - k, 1.0, c, cOffset, ldc, v, vOffset, ldv, 1.0, ref work, workOffset, ldwork);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), transT, StringResources.GetString(923160579), n, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), transT, StringResources.GetString(923160579), n, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
 					if (m > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160564), StringResources.GetString(923160564), m - k, n, k, -1.0, v, vOffset, ldv, work, workOffset, ldwork, 1.0, ref c, cOffset, ldc);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), n, k, 1.0, v, 1 + (m - k + 1) * ldv + vShift, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), n, k, 1.0, v, 1 + (m - k + 1) * ldv + vShift, ldv, ref work, workOffset, ldwork);
 					for (j = 1; j <= k; j++)
 					{
 						workColumn = j * ldwork + workShift;
@@ -303,17 +303,17 @@ internal sealed class Assembler2
 					{
 						this.workspace.CopyVector(m, c, 1 + (n - k + j) * ldc + cShift, 1, ref work, 1 + j * ldwork + workShift, 1);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), m, k, 1.0, v, 1 + (n - k + 1) * ldv + vShift, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923160631), m, k, 1.0, v, 1 + (n - k + 1) * ldv + vShift, ldv, ref work, workOffset, ldwork);
 					if (n > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160564), m, k, n - k, 1.0, c, cOffset, ldc, v, vOffset, ldv, 1.0, ref work, workOffset, ldwork);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), trans, StringResources.GetString(923160579), m, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), trans, StringResources.GetString(923160579), m, k, 1.0, t, tOffset, ldt, ref work, workOffset, ldwork);
 					if (n > k)
 					{
 						this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160699), m, n - k, k, -1.0, work, workOffset, ldwork, v, vOffset, ldv, 1.0, ref c, cOffset, ldc);
 					}
-					this.gradient.mvq(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), m, k, 1.0, v, 1 + (n - k + 1) * ldv + vShift, ldv, ref work, workOffset, ldwork);
+					this.gradient.Multiply(StringResources.GetString(923160509), StringResources.GetString(923160643), StringResources.GetString(923160699), StringResources.GetString(923160631), m, k, 1.0, v, 1 + (n - k + 1) * ldv + vShift, ldv, ref work, workOffset, ldwork);
 					for (j = 1; j <= k; j++)
 					{
 						cColumnC = (n - k + j) * ldc + cShift;
