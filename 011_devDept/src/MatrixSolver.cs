@@ -4,11 +4,11 @@ internal sealed class MatrixSolver
 {
 	private StringMatcher matcher;
 	private BufferPool2 buffers;
-	private BlockReducer reducer;
+	private BandedKernelRunner reducer;
 	private Finalizer finalizer;
 	private ErrorLog errorLog;
 
-	public MatrixSolver(StringMatcher matcher, BufferPool2 buffers, BlockReducer reducer, Finalizer finalizer, ErrorLog errorLog)
+	public MatrixSolver(StringMatcher matcher, BufferPool2 buffers, BandedKernelRunner reducer, Finalizer finalizer, ErrorLog errorLog)
 	{
 		this.matcher = matcher;
 		this.buffers = buffers;
@@ -39,7 +39,7 @@ internal sealed class MatrixSolver
 		BandMatrixMultiplier band = new BandMatrixMultiplier(log);
 		updater = new MatrixUpdater(multiplier, band, stringMatcher);
 		DenseSolver dense = new DenseSolver(stringMatcher, updater, log);
-		BlockReducer blockReducer = new BlockReducer(stringMatcher, bufferPool, assembler, columnSolver, dense, log);
+		BandedKernelRunner blockReducer = new BandedKernelRunner(stringMatcher, bufferPool, assembler, columnSolver, dense, log);
 		Balancer balancer = new Balancer(stringMatcher, updater, log);
 		Finalizer last = new Finalizer(stringMatcher, bufferPool, assembler, columnSolver, balancer, log);
 		matcher = stringMatcher;
@@ -79,8 +79,8 @@ internal sealed class MatrixSolver
 		mode = mode.Substring(0, 1);
 		trans = trans.Substring(0, 1);
 		info = 0;
-		left = matcher.Matches(side, StringResources.GetString(923160904));
-		useFirst = matcher.Matches(mode, StringResources.GetString(923160912));
+		left = matcher.IsSameInitial(side, StringResources.GetString(923160904));
+		useFirst = matcher.IsSameInitial(mode, StringResources.GetString(923160912));
 		query = lwork == -1;
 		if (left)
 		{
@@ -93,15 +93,15 @@ internal sealed class MatrixSolver
 			otherDim = rows;
 		}
 		// Errors report the negated position of the first bad argument, e.g. -7 for lda.
-		if (!left && !matcher.Matches(side, StringResources.GetString(923160765)))
+		if (!left && !matcher.IsSameInitial(side, StringResources.GetString(923160765)))
 		{
 			info = -1;
 		}
-		else if (!useFirst && !matcher.Matches(mode, StringResources.GetString(923160904)))
+		else if (!useFirst && !matcher.IsSameInitial(mode, StringResources.GetString(923160904)))
 		{
 			info = -2;
 		}
-		else if (!matcher.Matches(trans, StringResources.GetString(923160896)) && !matcher.Matches(trans, StringResources.GetString(923160620)))
+		else if (!matcher.IsSameInitial(trans, StringResources.GetString(923160896)) && !matcher.IsSameInitial(trans, StringResources.GetString(923160620)))
 		{
 			info = -3;
 		}
@@ -131,20 +131,20 @@ internal sealed class MatrixSolver
 			{
 				if (left)
 				{
-					blockSize = buffers.GetBlockSize(1, StringResources.GetString(923159045), side + trans, rows - 1, cols, rows - 1, -1);
+					blockSize = buffers.ResolveParameter(1, StringResources.GetString(923159045), side + trans, rows - 1, cols, rows - 1, -1);
 				}
 				else
 				{
-					blockSize = buffers.GetBlockSize(1, StringResources.GetString(923159045), side + trans, rows, cols - 1, cols - 1, -1);
+					blockSize = buffers.ResolveParameter(1, StringResources.GetString(923159045), side + trans, rows, cols - 1, cols - 1, -1);
 				}
 			}
 			else if (left)
 			{
-				blockSize = buffers.GetBlockSize(1, StringResources.GetString(923160348), side + trans, rows - 1, cols, rows - 1, -1);
+				blockSize = buffers.ResolveParameter(1, StringResources.GetString(923160348), side + trans, rows - 1, cols, rows - 1, -1);
 			}
 			else
 			{
-				blockSize = buffers.GetBlockSize(1, StringResources.GetString(923160348), side + trans, rows, cols - 1, cols - 1, -1);
+				blockSize = buffers.ResolveParameter(1, StringResources.GetString(923160348), side + trans, rows, cols - 1, cols - 1, -1);
 			}
 			// Optimal work is the other dimension times the block size, e.g. 40 columns and block
 			// 32 gives 1280.
@@ -180,7 +180,7 @@ internal sealed class MatrixSolver
 		// depending on side.
 		if (useFirst)
 		{
-			reducer.Apply(side, trans, innerRows, innerCols, order - 1, ref a, 1 + 2 * lda + aBase, lda, tau, tauOffset, ref c, cOffset, ldc, ref work, workOffset, lwork, ref innerInfo);
+			reducer.RunBlockedKernel(side, trans, innerRows, innerCols, order - 1, ref a, 1 + 2 * lda + aBase, lda, tau, tauOffset, ref c, cOffset, ldc, ref work, workOffset, lwork, ref innerInfo);
 		}
 		else
 		{
@@ -194,7 +194,7 @@ internal sealed class MatrixSolver
 				rowShift = 1;
 				colShift = 2;
 			}
-			finalizer.Apply(side, trans, innerRows, innerCols, order - 1, ref a, 2 + lda + aBase, lda, tau, tauOffset, ref c, rowShift + colShift * ldc + cBase, ldc, ref work, workOffset, lwork, ref innerInfo);
+			finalizer.ApplyFilter(side, trans, innerRows, innerCols, order - 1, ref a, 2 + lda + aBase, lda, tau, tauOffset, ref c, rowShift + colShift * ldc + cBase, ldc, ref work, workOffset, lwork, ref innerInfo);
 		}
 		work[1 + workBase] = optimal;
 	}

@@ -8,11 +8,11 @@ internal sealed class SolverPipeline
 {
     private Assembler2 assembler;
     private ColumnSolver columnSolver;
-    private PanelGenerator panelGenerator;
+    private TriangularInverter2 panelGenerator;
     private ErrorLog errorLog;
     private BufferPool2 bufferPool;
 
-    public SolverPipeline(Assembler2 assembler, ColumnSolver columnSolver, PanelGenerator panelGenerator, ErrorLog errorLog, BufferPool2 bufferPool)
+    public SolverPipeline(Assembler2 assembler, ColumnSolver columnSolver, TriangularInverter2 panelGenerator, ErrorLog errorLog, BufferPool2 bufferPool)
     {
         this.assembler = assembler;
         this.columnSolver = columnSolver;
@@ -36,7 +36,7 @@ internal sealed class SolverPipeline
         TriangularSolver2 triangular = new TriangularSolver2(matcher, log);
         ColumnSolver solver = new ColumnSolver(multiplier, triangular, matcher);
         BandMatrixMultiplier band = new BandMatrixMultiplier(log);
-        PanelGenerator generator = new PanelGenerator(new MatrixUpdater(multiplier, band, matcher), scaler, log);
+        TriangularInverter2 generator = new TriangularInverter2(new MatrixUpdater(multiplier, band, matcher), scaler, log);
         BufferPool2 buffers = new BufferPool2(pool, timer);
         this.assembler = assembler;
         columnSolver = solver;
@@ -59,7 +59,7 @@ internal sealed class SolverPipeline
         int ldWork = 0;
         info = 0;
 
-        int blockSize = bufferPool.QueryBlockSize(1, StringResources.GetString(923160037), StringResources.GetString(923160859), rows, columns, reflectorCount, -1);
+        int blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923160037), StringResources.GetString(923160859), rows, columns, reflectorCount, -1);
         // For example, with rows = 100 and a block size of 32, the optimal work size is 3200.
         int optimalWork = Math.Max(1, rows) * blockSize;
         work[1 + workBase] = optimalWork;
@@ -96,7 +96,7 @@ internal sealed class SolverPipeline
         // size shrinks to what fits, and the unblocked path is taken if it falls below minBlock.
         if (blockSize > 1 && blockSize < reflectorCount)
         {
-            crossover = Math.Max(0, bufferPool.QueryBlockSize(3, StringResources.GetString(923160037), StringResources.GetString(923160859), rows, columns, reflectorCount, -1));
+            crossover = Math.Max(0, bufferPool.ResolveParameter(3, StringResources.GetString(923160037), StringResources.GetString(923160859), rows, columns, reflectorCount, -1));
             if (crossover < reflectorCount)
             {
                 ldWork = rows;
@@ -104,7 +104,7 @@ internal sealed class SolverPipeline
                 if (workLength < requiredWork)
                 {
                     blockSize = workLength / ldWork;
-                    minBlock = Math.Max(2, bufferPool.QueryBlockSize(2, StringResources.GetString(923160037), StringResources.GetString(923160859), rows, columns, reflectorCount, -1));
+                    minBlock = Math.Max(2, bufferPool.ResolveParameter(2, StringResources.GetString(923160037), StringResources.GetString(923160859), rows, columns, reflectorCount, -1));
                 }
             }
         }
@@ -134,7 +134,7 @@ internal sealed class SolverPipeline
         // The trailing submatrix is handled first, because each earlier block is applied on top of
         // the columns that follow it.
         if (done < rows)
-            panelGenerator.GenerateUnblocked(rows - done, columns - done, reflectorCount - done, ref a, done + 1 + (done + 1) * lda + aBase, lda, tau, done + 1 + tauBase, ref work, workOffset, ref innerInfo);
+            panelGenerator.InvertTriangular(rows - done, columns - done, reflectorCount - done, ref a, done + 1 + (done + 1) * lda + aBase, lda, tau, done + 1 + tauBase, ref work, workOffset, ref innerInfo);
 
         if (done > 0)
         {
@@ -147,10 +147,10 @@ internal sealed class SolverPipeline
                 // below the block.
                 if (start + width <= rows)
                 {
-                    columnSolver.FormTriangularFactor(StringResources.GetString(923160432), StringResources.GetString(923160375), columns - start + 1, width, ref a, start + start * lda + aBase, lda, tau, start + tauBase, ref work, workOffset, ldWork);
-                    assembler.ApplyBlockReflector(StringResources.GetString(923160509), StringResources.GetString(923160564), StringResources.GetString(923160432), StringResources.GetString(923160375), rows - start - width + 1, columns - start + 1, width, a, start + start * lda + aBase, lda, work, workOffset, ldWork, ref a, start + width + start * lda + aBase, lda, ref work, width + 1 + workBase, ldWork);
+                    columnSolver.SolveTriangular(StringResources.GetString(923160432), StringResources.GetString(923160375), columns - start + 1, width, ref a, start + start * lda + aBase, lda, tau, start + tauBase, ref work, workOffset, ldWork);
+                    assembler.ApplyPanelUpdate(StringResources.GetString(923160509), StringResources.GetString(923160564), StringResources.GetString(923160432), StringResources.GetString(923160375), rows - start - width + 1, columns - start + 1, width, a, start + start * lda + aBase, lda, work, workOffset, ldWork, ref a, start + width + start * lda + aBase, lda, ref work, width + 1 + workBase, ldWork);
                 }
-                panelGenerator.GenerateUnblocked(width, columns - start + 1, width, ref a, start + start * lda + aBase, lda, tau, start + tauBase, ref work, workOffset, ref innerInfo);
+                panelGenerator.InvertTriangular(width, columns - start + 1, width, ref a, start + start * lda + aBase, lda, tau, start + tauBase, ref work, workOffset, ref innerInfo);
                 // Clears the block's rows in the columns to its left, which belong to earlier
                 // blocks.
                 for (int col = 1; col <= start - 1; col++)
