@@ -42,7 +42,7 @@ internal sealed class BandSolverDriver
 		ColumnSolver columnSolver = new ColumnSolver(multiplier, triangularSolver, stringMatcher);
 		BandMatrixMultiplier bandMultiplier = new BandMatrixMultiplier(log);
 		MatrixUpdater updater = new MatrixUpdater(multiplier, bandMultiplier, stringMatcher);
-		MatrixUpdateStage updateStage = new MatrixUpdateStage(updater, scaler, log);
+		TriangularInverter2 updateStage = new TriangularInverter2(updater, scaler, log);
 		SolverPipeline solverPipeline = new SolverPipeline(assembler, columnSolver, updateStage, log, pool);
 		QrDecomposer qrDecomposer = new QrDecomposer(updater, scaler, log);
 		OrderingOptions orderingOptions = new OrderingOptions(assembler, columnSolver, qrDecomposer, log, pool);
@@ -71,11 +71,11 @@ internal sealed class BandSolverDriver
 		// Only the first character of vect is examined.
 		vect = vect.Substring(0, 1);
 		info = 0;
-		bool wantQ = matcher.Matches(vect, StringResources.GetString(923160234));
+		bool wantQ = matcher.IsSameInitial(vect, StringResources.GetString(923160234));
 		int minDimension = Math.Min(m, n);
 		bool workQuery = lwork == -1;
 
-		if (!wantQ && !matcher.Matches(vect, StringResources.GetString(923160888)))
+		if (!wantQ && !matcher.IsSameInitial(vect, StringResources.GetString(923160888)))
 		{
 			info = -1;
 		}
@@ -105,11 +105,11 @@ internal sealed class BandSolverDriver
 			int blockSize;
 			if (wantQ)
 			{
-				blockSize = bufferPool.GetBlockSize(1, StringResources.GetString(923160070), StringResources.GetString(923160859), m, n, k, -1);
+				blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923160070), StringResources.GetString(923160859), m, n, k, -1);
 			}
 			else
 			{
-				blockSize = bufferPool.GetBlockSize(1, StringResources.GetString(923160037), StringResources.GetString(923160859), m, n, k, -1);
+				blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923160037), StringResources.GetString(923160859), m, n, k, -1);
 			}
 			// Optimal size is one block per column of the smaller dimension. Example: min 40,
 			// block 32 gives 1280.
@@ -140,7 +140,7 @@ internal sealed class BandSolverDriver
 		{
 			if (m >= k)
 			{
-				ordering.Generate(m, n, k, ref a, aOffset, lda, tau, tauOffset, ref work, workOffset, lwork, ref innerInfo);
+				ordering.ApplyBlockedUpdate(m, n, k, ref a, aOffset, lda, tau, tauOffset, ref work, workOffset, lwork, ref innerInfo);
 			}
 			else
 			{
@@ -170,7 +170,7 @@ internal sealed class BandSolverDriver
 				{
 					// Offset 2 + 2*lda + aShift points at element (2,2), the start of the trailing
 					// block.
-					ordering.Generate(m - 1, m - 1, m - 1, ref a, 2 + 2 * lda + aShift, lda, tau, tauOffset, ref work, workOffset, lwork, ref innerInfo);
+					ordering.ApplyBlockedUpdate(m - 1, m - 1, m - 1, ref a, 2 + 2 * lda + aShift, lda, tau, tauOffset, ref work, workOffset, lwork, ref innerInfo);
 				}
 			}
 		}

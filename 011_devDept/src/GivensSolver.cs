@@ -166,7 +166,7 @@ internal sealed class GivensSolver {
                 permutation[j + permutationBase] = order[index[j + indexBase] + orderBase];
                 workspaceBuffer.CopyVector (rows, vectors, 1 + permutation[j + permutationBase] * vectorsStride + vectorsBase, 1, ref vectors2, 1 + j * vectors2Stride + vectors2Base, 1);
             }
-            layoutConverter.ixb (StringResources.Resolve (923160851), rows, size, vectors2, 1 + vectors2Stride + vectors2Base, vectors2Stride, ref vectors, 1 + vectorsStride + vectorsBase, vectorsStride);
+            layoutConverter.Copy (StringResources.Resolve (923160851), rows, size, vectors2, 1 + vectors2Stride + vectors2Base, vectors2Stride, ref vectors, 1 + vectorsStride + vectorsBase, vectorsStride);
             return;
         }
         count = 0;
@@ -273,7 +273,7 @@ internal sealed class GivensSolver {
                 return;
             }
             workspaceBuffer.CopyVector (size - count, lambda, count + 1 + lambdaBase, 1, ref values, count + 1 + valuesBase, 1);
-            layoutConverter.ixb (StringResources.Resolve (923160851), rows, size - count, vectors2, 1 + (count + 1) * vectors2Stride + vectors2Base, vectors2Stride, ref vectors, 1 + (count + 1) * vectorsStride + vectorsBase, vectorsStride);
+            layoutConverter.Copy (StringResources.Resolve (923160851), rows, size - count, vectors2, 1 + (count + 1) * vectors2Stride + vectors2Base, vectors2Stride, ref vectors, 1 + (count + 1) * vectorsStride + vectorsBase, vectorsStride);
         }
     }
 }

@@ -105,19 +105,19 @@ internal sealed class SolverStagePipeline
 		jobU = jobU.Substring(0, 1);
 		jobV = jobV.Substring(0, 1);
 		jobQ = jobQ.Substring(0, 1);
-		wantU = matcher.Matches(jobU, StringResources.GetString(923160912));
-		wantV = matcher.Matches(jobV, StringResources.GetString(923160813));
-		wantQ = matcher.Matches(jobQ, StringResources.GetString(923160234));
+		wantU = matcher.IsSameInitial(jobU, StringResources.GetString(923160912));
+		wantV = matcher.IsSameInitial(jobV, StringResources.GetString(923160813));
+		wantQ = matcher.IsSameInitial(jobQ, StringResources.GetString(923160234));
 		info = 0;
-		if (!wantU && !matcher.Matches(jobU, StringResources.GetString(923160896)))
+		if (!wantU && !matcher.IsSameInitial(jobU, StringResources.GetString(923160896)))
 		{
 			info = -1;
 		}
-		else if (!wantV && !matcher.Matches(jobV, StringResources.GetString(923160896)))
+		else if (!wantV && !matcher.IsSameInitial(jobV, StringResources.GetString(923160896)))
 		{
 			info = -2;
 		}
-		else if (!wantQ && !matcher.Matches(jobQ, StringResources.GetString(923160896)))
+		else if (!wantQ && !matcher.IsSameInitial(jobQ, StringResources.GetString(923160896)))
 		{
 			info = -3;
 		}

@@ -179,15 +179,15 @@ internal sealed class SignalAnalyzer
         // A length of -1 for either workspace turns the call into a size query. The minimum sizes
         // are written to work[1] and intWork[1], and the method returns without computing.
         query = workLength == -1 || intWorkLength == -1;
-        if (matcher.Matches(job, StringResources.GetString(923160896)))
+        if (matcher.IsSameInitial(job, StringResources.GetString(923160896)))
         {
             mode = 0;
         }
-        else if (matcher.Matches(job, StringResources.GetString(923160813)))
+        else if (matcher.IsSameInitial(job, StringResources.GetString(923160813)))
         {
             mode = 1;
         }
-        else if (matcher.Matches(job, StringResources.GetString(923160880)))
+        else if (matcher.IsSameInitial(job, StringResources.GetString(923160880)))
         {
             mode = 2;
         }

@@ -47,8 +47,8 @@ internal sealed class TriangularSolverDriver
         side = side.Substring(0, 1);
         trans = trans.Substring(0, 1);
         info = 0;
-        left = this.matcher.Matches(side, StringResources.GetString(923160904));
-        noTranspose = this.matcher.Matches(trans, StringResources.GetString(923160896));
+        left = this.matcher.IsSameInitial(side, StringResources.GetString(923160904));
+        noTranspose = this.matcher.IsSameInitial(trans, StringResources.GetString(923160896));
         if (left)
         {
             order = m;
@@ -57,11 +57,11 @@ internal sealed class TriangularSolverDriver
         {
             order = n;
         }
-        if (!left && !this.matcher.Matches(side, StringResources.GetString(923160765)))
+        if (!left && !this.matcher.IsSameInitial(side, StringResources.GetString(923160765)))
         {
             info = -1;
         }
-        else if (!noTranspose && !this.matcher.Matches(trans, StringResources.GetString(923160620)))
+        else if (!noTranspose && !this.matcher.IsSameInitial(trans, StringResources.GetString(923160620)))
         {
             info = -2;
         }
