@@ -6,7 +6,7 @@ internal sealed class ReaderOptions
 }
 internal sealed class SylvesterSolver
 {
-    private UnblockedSolver unblockedSolver;
+    private BidiagonalReduction unblockedSolver;
 
     private Builder builder;
 
@@ -16,7 +16,7 @@ internal sealed class SylvesterSolver
 
     private BufferPool2 bufferPool;
 
-    public SylvesterSolver(UnblockedSolver unblockedSolver, Builder builder, PanelSolver panelSolver, ErrorLog errorLog, BufferPool2 bufferPool)
+    public SylvesterSolver(BidiagonalReduction unblockedSolver, Builder builder, PanelSolver panelSolver, ErrorLog errorLog, BufferPool2 bufferPool)
     {
         this.unblockedSolver = unblockedSolver;
         this.builder = builder;
@@ -48,7 +48,7 @@ internal sealed class SylvesterSolver
         LevelEstimator levelEstimator = new LevelEstimator(context);
         Pipeline pipeline = new Pipeline(context, machineParameters, arrayReader, levelEstimator);
         dispatcher = new Dispatcher2(new AdapterFactory(matcher, pipeline), magnitude, vectorMath, scaler);
-        UnblockedSolver unblocked = new UnblockedSolver(updater, dispatcher, errorLog);
+        BidiagonalReduction unblocked = new BidiagonalReduction(updater, dispatcher, errorLog);
         Builder builder = new Builder(matcher, errorLog);
         PanelSolver panel = new PanelSolver(multiplier, dispatcher, scaler);
         BufferPool2 bufferPool = new BufferPool2(arrayPool, timer);
@@ -190,7 +190,7 @@ internal sealed class SylvesterSolver
             i += blockSize;
         }
         // The remaining trailing block is reduced unblocked, and its innerInfo is not passed on.
-        this.unblockedSolver.Solve(rows - i + 1, cols - i + 1, ref matrix, i + i * leadingDim + matrixBase, leadingDim, ref diagonal, i + diagonalBase, ref offDiagonal, i + offDiagonalBase, ref tauQ, i + tauQBase, ref tauP, i + tauPBase, ref work, workOffset, ref innerInfo);
+        this.unblockedSolver.Reduce(rows - i + 1, cols - i + 1, ref matrix, i + i * leadingDim + matrixBase, leadingDim, ref diagonal, i + diagonalBase, ref offDiagonal, i + offDiagonalBase, ref tauQ, i + tauQBase, ref tauP, i + tauPBase, ref work, workOffset, ref innerInfo);
         // The reported size is the value before any shrink of blockSize, or max(rows, cols) when
         // the blocked path is not used.
         work[1 + workBase] = workspace;
