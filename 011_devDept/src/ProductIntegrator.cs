@@ -13,8 +13,8 @@ internal sealed class ProductIntegrator
 	public bool EvaluateMaxProduct(Geometry2 model, IDoubleVector weights, IDoubleVector values, double tolerance, double[] result, ref double minimum)
 	{
 		uint length = values.GetLength();
-		uint valueIndex = values.GetOffset();
-		uint weightIndex = weights.GetOffset();
+		uint valueIndex = values.GetStartIndex();
+		uint weightIndex = weights.GetStartIndex();
 		VectorMath.Fill(0d, result);
 		minimum = double.MaxValue;
 		for (uint h = 0u; h < length; h++, valueIndex++, weightIndex++)
@@ -70,8 +70,8 @@ internal sealed class ProductIntegrator
 			uint length = Work.GetLength();
 			double[] trial = ArrayOps.CopyFrom(0u, Parameters);
 			double result = 1d;
-			uint workIndex = Work.GetOffset();
-			uint primaryIndex = Primary.GetOffset();
+			uint workIndex = Work.GetStartIndex();
+			uint primaryIndex = Primary.GetStartIndex();
 			// Smallest positive normal double, used to reject a zero or underflowed product before
 			// the log.
 			double minPositive = 2.2250738585072014e-308;

@@ -62,7 +62,7 @@ internal sealed class WeightNode {
     }
     public void AddChildren(IDoubleVector weights) {
         for (uint index = 0u; index < weights.GetLength(); index++) {
-            AddChild(weights.Get(index), 1u);
+            AddChild(weights.GetAt(index), 1u);
         }
     }
     public void RemoveChildren(uint count) {
