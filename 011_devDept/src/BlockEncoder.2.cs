@@ -174,7 +174,7 @@ internal sealed partial class BlockEncoder
                                 // Some names resolve from dje_z9253YRCD_ejd rather than Records;
                                 // those values belong to the ChannelData that InitializeSession
                                 // replaces.
-                                return document.Entries.Key.Slots.dje_zGCE6NY9M_ejd;
+                                return document.Entries.Key.Slots.Epsilon;
                             }
                             break;
                         case 'L':
@@ -238,7 +238,7 @@ internal sealed partial class BlockEncoder
                         case 'E':
                             if (name == StringResources.GetString(922891175))
                             {
-                                return document.Entries.Key.Slots.dje_zA2H5QQR9L4YCHZZ_ejd;
+                                return document.Entries.Key.Slots.Zeta;
                             }
                             break;
                         case 'L':
@@ -274,7 +274,7 @@ internal sealed partial class BlockEncoder
                         case 'E':
                             if (name == StringResources.GetString(923171466))
                             {
-                                return document.Entries.Key.Slots.dje_zAJQP8LNUFDAYRGZ_ejd;
+                                return document.Entries.Key.Slots.Holds;
                             }
                             break;
                         case 'X':
@@ -292,13 +292,13 @@ internal sealed partial class BlockEncoder
                         case 'L':
                             if (name == StringResources.GetString(923171562))
                             {
-                                return document.Entries.Key.Slots.dje_z3USXHQDQ_ejd;
+                                return document.Entries.Key.Slots.Upsilon;
                             }
                             break;
                         case 'T':
                             if (name == StringResources.GetString(922892495))
                             {
-                                return document.Entries.Key.Slots.dje_zJVN6AZW8_ejd;
+                                return document.Entries.Key.Slots.Beta;
                             }
                             break;
                     }
@@ -310,13 +310,13 @@ internal sealed partial class BlockEncoder
                         case 'A':
                             if (name == StringResources.GetString(922892484))
                             {
-                                return document.Entries.Key.Slots.dje_zZ3KQKUQK_ejd;
+                                return document.Entries.Key.Slots.Rho;
                             }
                             break;
                         case 'R':
                             if (name == StringResources.GetString(922893932))
                             {
-                                return document.Entries.Key.Slots.dje_zUMDM7UQB_ejd;
+                                return document.Entries.Key.Slots.Marks;
                             }
                             break;
                     }
@@ -580,8 +580,8 @@ internal sealed partial class BlockEncoder
     public static void WriteHeaderPair(WriteContext output, Vector33 vector, int groupCode)
     {
         PrimitiveReader.rog(output, vector.X);
-        PrimitiveReader.rog(output, vector.dje_zUAQ3FUNS_ejd);
-        Log2.LogWriter3.Write(StringResources.GetString(922968628), vector.X, vector.dje_zUAQ3FUNS_ejd, groupCode);
+        PrimitiveReader.rog(output, vector.Y);
+        Log2.LogWriter3.Write(StringResources.GetString(922968628), vector.X, vector.Y, groupCode);
     }
 
     public static void WriteEnvelope(WriteContext output, Vector33 vector, int groupCode)
