@@ -1,3 +1,5 @@
+using System;
+
 internal sealed class Reducer
 {
     private StringMatcher stringMatcher;
@@ -286,7 +288,7 @@ internal sealed class Reducer
                                 // offset by order - 1. When vectors are wanted, work needs 2 *
                                 // (order - 1) entries from workOffset; mode 0 never touches work.
                                 work[order - 1 + low + workBase] = sine;
-                                helper.tqn(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160805), order, 2, work, low + workBase, work, order - 1 + low + workBase, ref vectors, 1 + low * leadingDimension + zBase, leadingDimension);
+                                helper.ApplyPlaneRotations(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160805), order, 2, work, low + workBase, work, order - 1 + low + workBase, ref vectors, 1 + low * leadingDimension + zBase, leadingDimension);
                             }
                             else
                             {
@@ -350,7 +352,7 @@ internal sealed class Reducer
                             if (mode > 0)
                             {
                                 count = split - low + 1;
-                                helper.tqn(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160805), order, count, work, low + workBase, work, order - 1 + low + workBase, ref vectors, 1 + low * leadingDimension + zBase, leadingDimension);
+                                helper.ApplyPlaneRotations(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160805), order, count, work, low + workBase, work, order - 1 + low + workBase, ref vectors, 1 + low * leadingDimension + zBase, leadingDimension);
                             }
                             diagonal[low + dBase] -= pivot;
                             offDiagonal[low + eBase] = g;
@@ -402,7 +404,7 @@ internal sealed class Reducer
                                 rotationSolver.ComputeGivensRotation(diagonal[low - 1 + dBase], offDiagonal[low - 1 + eBase], diagonal[low + dBase], ref root1, ref root2, ref cosine, ref sine);
                                 work[split + workBase] = cosine;
                                 work[order - 1 + split + workBase] = sine;
-                                helper.tqn(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160757), order, 2, work, split + workBase, work, order - 1 + split + workBase, ref vectors, 1 + (low - 1) * leadingDimension + zBase, leadingDimension);
+                                helper.ApplyPlaneRotations(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160757), order, 2, work, split + workBase, work, order - 1 + split + workBase, ref vectors, 1 + (low - 1) * leadingDimension + zBase, leadingDimension);
                             }
                             else
                             {
@@ -454,7 +456,7 @@ internal sealed class Reducer
                             if (mode > 0)
                             {
                                 count = low - split + 1;
-                                helper.tqn(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160757), order, count, work, split + workBase, work, order - 1 + split + workBase, ref vectors, 1 + split * leadingDimension + zBase, leadingDimension);
+                                helper.ApplyPlaneRotations(StringResources.GetString(923160765), StringResources.GetString(923160813), StringResources.GetString(923160757), order, count, work, split + workBase, work, order - 1 + split + workBase, ref vectors, 1 + split * leadingDimension + zBase, leadingDimension);
                             }
                             diagonal[low + dBase] -= pivot;
                             offDiagonal[lastIndex + eBase] = g;
