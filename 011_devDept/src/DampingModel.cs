@@ -46,7 +46,7 @@ internal sealed class DampingModel : SolverBase2
 		last = value;
 	}
 
-	public override void SetLast(PixelGrid grid)
+	public override void Prepare(PixelGrid grid)
 	{
 		if (factor != 1.0)
 		{

@@ -309,7 +309,8 @@ internal class PixelGrid : UIntVector
 
 	public void AssignRegion(PixelGrid other, bool share)
 	{
-		AttachTo(other, share);
+		// Shares the other's storage, or else takes its own copy of the values.
+		if (share) CopyStateFrom(other); else AssignAndResize(other);
 		SetShape(other);
 	}
 

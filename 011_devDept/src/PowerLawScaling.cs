@@ -40,7 +40,7 @@ internal sealed class PowerLawScaling : SolverBase2
 	/// Returns 1 if the accumulator is valid or if both exponents are zero. Otherwise the scale is
 	/// (newMin/min)^first · (newAvg/avg)^second, so min=2, newMin=4, first=1, second=0 gives 2.
 	/// </summary>
-	public override double ComputeScaleBetween(PixelGrid before, PixelGrid after)
+	public override double Evaluate(PixelGrid before, PixelGrid after)
 	{
 		if (accumulator.IsValid())
 			return 1d;
@@ -85,7 +85,7 @@ internal sealed class PowerLawScaling : SolverBase2
 		return ComputeScale(referenceMin, referenceAverage, 1d, 1d);
 	}
 
-	public override double ComputeScaleFrom(PixelGrid grid)
+	public override double Evaluate(PixelGrid grid)
 	{
 		if (accumulator.IsValid())
 			return 1d;

@@ -13,9 +13,9 @@ internal class ProductMeasure : SolverBase2
 		this.second = b;
 	}
 
-	public override double Measure(PixelGrid a, PixelGrid b)
+	public override double Evaluate(PixelGrid a, PixelGrid b)
 	{
-		return this.first.Measure(a, b) * this.second.Measure(a, b);
+		return this.first.Evaluate(a, b) * this.second.Evaluate(a, b);
 	}
 
 	public override void Prepare(PixelGrid a)
@@ -24,9 +24,9 @@ internal class ProductMeasure : SolverBase2
 		this.second.Prepare(a);
 	}
 
-	public override double Measure(PixelGrid a)
+	public override double Evaluate(PixelGrid a)
 	{
-		return this.first.Measure(a) * this.second.Measure(a);
+		return this.first.Evaluate(a) * this.second.Evaluate(a);
 	}
 
 	public override void Apply(PixelGrid a, PixelGrid b)

@@ -56,7 +56,7 @@ sealed class RatioTable : SolverBase2
         return Powers[8 + j - i];
     }
 
-    public override double GetRatio(PixelGrid first, PixelGrid second)
+    public override double Evaluate(PixelGrid first, PixelGrid second)
     {
         return GetRatio(first.GetHeight(), second.GetHeight());
     }
@@ -66,7 +66,7 @@ sealed class RatioTable : SolverBase2
         Position = j;
     }
 
-    public override void SetPosition(PixelGrid j)
+    public override void Prepare(PixelGrid j)
     {
         SetPosition(j.GetHeight());
     }
@@ -76,7 +76,7 @@ sealed class RatioTable : SolverBase2
         return GetRatio(Position, j);
     }
 
-    public override double GetRatio(PixelGrid j)
+    public override double Evaluate(PixelGrid j)
     {
         return GetRatio(j.GetHeight());
     }
