@@ -20,7 +20,7 @@ sealed class RatioTable : SolverBase2
 
         Tolerance = order;
         Position = 0;
-        ArrayOps.Fill(Powers, 1.0);
+        ArrayOps.FillArray(Powers, 1.0);
         if (order is 0)
         {
             return;
