@@ -16,8 +16,6 @@ internal sealed partial class BlockEncoder
 
 	public static int NoValueMarker = -1;
 
-	public static uint ReadCount = 0u;
-
 	public static uint WriteCount = 0u;
 	public static uint ErrorTally = 0u;
 	public static int SingleFlag = 1;

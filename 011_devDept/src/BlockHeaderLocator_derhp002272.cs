@@ -11,7 +11,7 @@ internal sealed partial class BlockHeaderLocator
 	private static int defaultLevel = DefaultValues.Level;
 
 	// Methods
-	public static FontRecord ResolveEntry(ChannelData entry, ref int status)
+	public static RecordEntry ResolveEntry(ChannelData entry, ref int status)
 	{
 		if (entry != null)
 		{
@@ -30,7 +30,7 @@ internal sealed partial class BlockHeaderLocator
 			{
 				// The identifier is cast to int to index Records, so it must lie within the
 				// Records collection.
-				FontRecord record = header.Records[(int)entry.Identifier];
+				RecordEntry record = header.Records[(int)entry.Identifier];
 				status = 0;
 				// The first resolved version is kept only while cachedState casts to 0; after that
 				// it is never overwritten by any overload, so later files with other versions
@@ -49,7 +49,7 @@ internal sealed partial class BlockHeaderLocator
 		}
 	}
 
-	public static FontRecord ResolveEntry(ChunkData entry, ref int status)
+	public static RecordEntry ResolveEntry(ChunkData entry, ref int status)
 	{
 		if (entry != null)
 		{
@@ -62,7 +62,7 @@ internal sealed partial class BlockHeaderLocator
 			}
 			else
 			{
-				FontRecord record = header.Records[(int)entry.Length];
+				RecordEntry record = header.Records[(int)entry.Length];
 				status = 0;
 				if (header != null && (int)cachedState == 0)
 				{
@@ -78,7 +78,7 @@ internal sealed partial class BlockHeaderLocator
 		}
 	}
 
-	public static FontRecord ResolveEntry(ICurveKeyAccessor entry, ref int status)
+	public static RecordEntry ResolveEntry(ICurveKeyAccessor entry, ref int status)
 	{
 		// Both the accessor and its key must be non-null before the header is read.
 		if (entry != null && entry.GetKey() != null)
@@ -91,7 +91,7 @@ internal sealed partial class BlockHeaderLocator
 			}
 			else
 			{
-				FontRecord record = header.Records[(int)entry.GetKey().Identifier];
+				RecordEntry record = header.Records[(int)entry.GetKey().Identifier];
 				status = 0;
 				if (header != null && (int)cachedState == 0)
 				{
@@ -107,7 +107,7 @@ internal sealed partial class BlockHeaderLocator
 		}
 	}
 
-	public static FontRecord ResolveEntry(ISurfaceKeyAccessor entry, ref int status)
+	public static RecordEntry ResolveEntry(ISurfaceKeyAccessor entry, ref int status)
 	{
 		if (entry != null && entry.GetHandle() != null)
 		{
@@ -119,7 +119,7 @@ internal sealed partial class BlockHeaderLocator
 			}
 			else
 			{
-				FontRecord record = header.Records[(int)entry.GetHandle().Identifier];
+				RecordEntry record = header.Records[(int)entry.GetHandle().Identifier];
 				status = 0;
 				if (header != null && (int)cachedState == 0)
 				{
@@ -135,7 +135,7 @@ internal sealed partial class BlockHeaderLocator
 		}
 	}
 
-	public static FontRecord ResolveEntry(IResourceProvider entry, ref int status)
+	public static RecordEntry ResolveEntry(IResourceProvider entry, ref int status)
 	{
 		// Only the key is null-checked here, and GetResource() is called again for each step.
 		if (entry != null && entry.GetResource().GetKey() != null)
@@ -148,7 +148,7 @@ internal sealed partial class BlockHeaderLocator
 			}
 			else
 			{
-				FontRecord record = header.Records[(int)entry.GetResource().GetKey().Identifier];
+				RecordEntry record = header.Records[(int)entry.GetResource().GetKey().Identifier];
 				status = 0;
 				if (header != null && (int)cachedState == 0)
 				{
@@ -164,7 +164,7 @@ internal sealed partial class BlockHeaderLocator
 		}
 	}
 
-	public static FontRecord ResolveEntry(Wrapper entry, ref int status)
+	public static RecordEntry ResolveEntry(Wrapper entry, ref int status)
 	{
 		if (entry != null && entry.GetHandle() != null)
 		{
@@ -176,7 +176,7 @@ internal sealed partial class BlockHeaderLocator
 			}
 			else
 			{
-				FontRecord record = header.Records[(int)entry.GetHandle().Identifier];
+				RecordEntry record = header.Records[(int)entry.GetHandle().Identifier];
 				status = 0;
 				if (header != null && (int)cachedState == 0)
 				{
@@ -192,7 +192,7 @@ internal sealed partial class BlockHeaderLocator
 		}
 	}
 
-	public static FontRecord ResolveEntry(LayoutBlock entry, ref int status)
+	public static RecordEntry ResolveEntry(LayoutBlock entry, ref int status)
 	{
 		if (entry != null && entry.GetKey() != null)
 		{
@@ -204,7 +204,7 @@ internal sealed partial class BlockHeaderLocator
 			}
 			else
 			{
-				FontRecord record = header.Records[(int)entry.GetKey().Identifier];
+				RecordEntry record = header.Records[(int)entry.GetKey().Identifier];
 				status = 0;
 				if (header != null && (int)cachedState == 0)
 				{
@@ -220,7 +220,7 @@ internal sealed partial class BlockHeaderLocator
 		}
 	}
 
-	public static FontRecord ResolveEntry(RecordBase entry, ref int status)
+	public static RecordEntry ResolveEntry(RecordBase entry, ref int status)
 	{
 		// The record index comes from the owner's key rather than from the entry itself.
 		if (entry != null && entry.Owner.GetKey() != null)
@@ -233,7 +233,7 @@ internal sealed partial class BlockHeaderLocator
 			}
 			else
 			{
-				FontRecord record = header.Records[(int)entry.Owner.GetKey().Identifier];
+				RecordEntry record = header.Records[(int)entry.Owner.GetKey().Identifier];
 				status = 0;
 				if (header != null && (int)cachedState == 0)
 				{

@@ -263,7 +263,7 @@ internal sealed partial class ChannelTableBuilder
             Log2.LogWriter5.Write(StringResources.GetString(922949871), h, f.Level, a.BytePosition - n.Timestamp, (int)(a.BitPosition));
             switch (CodeTables.ClassifyCode(f.Level))
             {
-            case CodeTables.CodeCategory.F_BINARY:
+            case CodeTables.CodeCategory.String:
                 // Before 2007 a string is written as a length, a codepage byte and then raw bytes.
                 // From 2007 on it is a length followed by one 16-bit unit per character, so each
                 // character costs 2 bytes in the budget.
@@ -350,7 +350,7 @@ internal sealed partial class ChannelTableBuilder
                 }
 
                 break;
-            case CodeTables.CodeCategory.F_GUID:
+            case CodeTables.CodeCategory.Double:
                 if (a.BytePosition + 8 <= m)
                 {
                     PrimitiveReader.WriteBitDouble(a, f.Details.DoubleValue);
@@ -359,13 +359,13 @@ internal sealed partial class ChannelTableBuilder
                 }
 
                 break;
-            case CodeTables.CodeCategory.F_ENUM:
-            case CodeTables.CodeCategory.F_BOOL:
+            case CodeTables.CodeCategory.Byte:
+            case CodeTables.CodeCategory.Bool:
                 PrimitiveReader.WriteRawChar(a, f.Details.ByteValue);
                 Log2.LogWriter3.Write(StringResources.GetString(922949761), h,
                     (int)f.Details.ByteValue, f.Level);
                 break;
-            case CodeTables.CodeCategory.F_INT16:
+            case CodeTables.CodeCategory.Int16:
                 if (a.BytePosition + 2 <= m)
                 {
                     PrimitiveReader.WriteBitShort(a, (ushort)f.Details.ShortValue);
@@ -374,7 +374,7 @@ internal sealed partial class ChannelTableBuilder
                 }
 
                 break;
-            case CodeTables.CodeCategory.F_INT32:
+            case CodeTables.CodeCategory.Int32:
                 if (a.BytePosition + 4 <= m)
                 {
                     PrimitiveReader.WriteBitLong(a, System.Convert.ToUInt32(f.Details.IntValue));
@@ -383,7 +383,7 @@ internal sealed partial class ChannelTableBuilder
                 }
 
                 break;
-            case CodeTables.CodeCategory.F_INT64:
+            case CodeTables.CodeCategory.Int64:
                 if (a.BytePosition + 8 <= m)
                 {
                     PrimitiveReader.WriteBitLongLong(a, f.Details.LongValue);
@@ -392,7 +392,7 @@ internal sealed partial class ChannelTableBuilder
                 }
 
                 break;
-            case CodeTables.CodeCategory.F_3X3:
+            case CodeTables.CodeCategory.Point3D:
                 if (a.BytePosition + 3 * 8 <= m)
                 {
                     PrimitiveReader.WriteBitDouble(a, f.Details.Point[0]);
@@ -404,7 +404,7 @@ internal sealed partial class ChannelTableBuilder
                 }
 
                 break;
-            case CodeTables.CodeCategory.F_INVALID:
+            case CodeTables.CodeCategory.Chunk:
                 if (a.BytePosition + f.Details.Text.Size <= m)
                 {
                     // The length goes out as one byte. A missing buffer with a size over 128 gets
@@ -430,8 +430,8 @@ internal sealed partial class ChannelTableBuilder
                 }
 
                 break;
-            case CodeTables.CodeCategory.F_2INT:
-            case CodeTables.CodeCategory.F_X1:
+            case CodeTables.CodeCategory.Handle:
+            case CodeTables.CodeCategory.ObjectId:
                 // Exactly 8 raw bytes are written, and they are logged as a handle value.
                 if (a.BytePosition + 2 * 4 <= m)
                 {

@@ -456,7 +456,7 @@ static partial class CodeTables
     {
         DwgReader.LastVersion = _;
 
-        if (dum.Version >= _)
+        if (dum.LeftTree >= _)
         {
             return true;
         }
@@ -473,7 +473,7 @@ static partial class CodeTables
     {
         DwgReader.LastVersion = _;
 
-        if (dum.Version == _)
+        if (dum.LeftTree == _)
         {
             return true;
         }
@@ -485,7 +485,7 @@ static partial class CodeTables
     {
         DwgReader.LastVersion = _;
 
-        if (dum.Version <= _)
+        if (dum.LeftTree <= _)
         {
             return true;
         }
@@ -555,7 +555,7 @@ static partial class CodeTables
     {
         DwgReader.LastVersion = _;
 
-        if (dum.Version < _)
+        if (dum.LeftTree < _)
         {
             return true;
         }
@@ -570,7 +570,7 @@ static partial class CodeTables
     {
         DwgReader.LastVersion = _;
 
-        if ((dum.Version >= _) && (dum.Version <= _1))
+        if ((dum.LeftTree >= _) && (dum.LeftTree <= _1))
         {
             return true;
         }

@@ -4,8 +4,6 @@ internal sealed partial class DwgReader
 {
 	public static int LastMinorCode = 0;
 
-	public static FormatVersion LastVersion = FormatVersion.R_INVALID;
-
 	public static int DefaultBufferSize = 16384;
 
 	private static uint RunningCrcLow = 0u;

@@ -13,7 +13,7 @@ internal sealed class ParameterSerializer {
     /// <param name="file"></param>
     /// <param name="table"></param>
     /// <param name="info"></param>
-    internal static int ReadParameters(WriteContext context, FontFile file, FontTable table, FontFile.FontInfo info) {
+    internal static int ReadParameters(WriteContext context, FontFile file, ObjectRecord table, FontFile.FontInfo info) {
         // Fields are read in the same order that WriteParameters writes them; changing one order
         // breaks reading existing data.
         ServiceResolver.ReadUInt32Direct(context, ref info.Id1, StringResources.GetString(922893419), 0);
@@ -36,7 +36,7 @@ internal sealed class ParameterSerializer {
     /// <param name="file"></param>
     /// <param name="table"></param>
     /// <param name="info"></param>
-    internal static int WriteParameters(WriteContext context, FontFile file, FontTable table, FontFile.FontInfo info) {
+    internal static int WriteParameters(WriteContext context, FontFile file, ObjectRecord table, FontFile.FontInfo info) {
         FeatureFlags.WriteUInt32(StringResources.GetString(922893419), info.Id1, context, 0);
         FeatureFlags.WriteUInt32(StringResources.GetString(922893755), info.Id2, context, 0);
         FeatureFlags.WriteUInt32(StringResources.GetString(922893722), info.Id3, context, 0);

@@ -17,7 +17,7 @@ internal sealed class BlockPaddingStream : BlockTransformBase {    private reado
     /// Reset runs before the cipher is configured, so bytes left from an earlier run are never
     /// mixed into the new one. Flush is then called on the padding as well.
     /// </summary>
-    public override void Configure(bool a, DataBuffer b) {        ForEncryption = a;        Reset();        padding.Flush();        Cipher.Configure(a, b);    }
+    public override void Configure(bool a, CipherOptions b) {        ForEncryption = a;        Reset();        padding.Flush();        Cipher.Configure(a, b);    }
     /// <summary>
     /// Output size including the bytes already buffered. With a 16-byte block, 5 buffered bytes and
     /// 20 new ones, the total is 25, which rounds up to 32. When encrypting an exact multiple such

@@ -33,21 +33,21 @@ internal sealed class TextLinesEntity : GridEntity {
         for (int i = 0; i < im; i++) {
             var f = Lines[i];
             // The first field is the length of the text, written before the text itself.
-            AppendNumber(f.ulu.Length, ',');
-            AppendFloat(f.ulm, ',');
-            AppendFloat(f.uln, ',');
-            AppendNumber(f.ulo, ',');
-            AppendFloat(f.ulp, ',');
-            AppendFloat(f.ulq, ',');
-            AppendNumber(f.ulr, ',');
-            AppendNumber(f.uls, ',');
-            AppendFloat(f.ult.X, ',');
-            AppendFloat(f.ult.Y, ',');
-            AppendFloat(f.ult.Z, ',');
+            AppendNumber(f.Text.Length, ',');
+            AppendFloat(f.Width, ',');
+            AppendFloat(f.Height, ',');
+            AppendNumber(f.Layer, ',');
+            AppendFloat(f.Rotation, ',');
+            AppendFloat(f.Tilt, ',');
+            AppendNumber(f.Flags, ',');
+            AppendNumber(f.Anchor, ',');
+            AppendFloat(f.Position.X, ',');
+            AppendFloat(f.Position.Y, ',');
+            AppendFloat(f.Position.Z, ',');
             if (i == im - 1) {
-                AppendText(f.ulu, ';');
+                AppendText(f.Text, ';');
             } else {
-                AppendText(f.ulu, ',');
+                AppendText(f.Text, ',');
             }
         }
     }
@@ -76,17 +76,17 @@ internal sealed class TextLinesEntity : GridEntity {
                 string j10 = c[12 + i * 12];
                 string j11 = c[13 + i * 12];
                 PolylinePoint h = new PolylinePoint();
-                h.ull = StringCodec.ParseLengthPrefix(j0);
-                h.ulm = Utility.DoubleParse(j1);
-                h.uln = Utility.DoubleParse(j2);
+                h.TextLength = StringCodec.ParseLengthPrefix(j0);
+                h.Width = Utility.DoubleParse(j1);
+                h.Height = Utility.DoubleParse(j2);
                 // Empty optional fields read as zero.
-                h.ulo = string.IsNullOrEmpty(j3) ? 0 : StringCodec.ParseLengthPrefix(j3);
-                h.ulp = string.IsNullOrEmpty(j4) ? 0d : Utility.DoubleParse(j4);
-                h.ulq = string.IsNullOrEmpty(j5) ? 0d : Utility.DoubleParse(j5);
-                h.ulr = string.IsNullOrEmpty(j6) ? 0 : StringCodec.ParseLengthPrefix(j6);
-                h.uls = string.IsNullOrEmpty(j7) ? 0 : StringCodec.ParseLengthPrefix(j7);
-                h.ult = new devDept.Geometry.Point3D(Utility.DoubleParse(j8), Utility.DoubleParse(j9), Utility.DoubleParse(j10));
-                h.ulu = j11;
+                h.Layer = string.IsNullOrEmpty(j3) ? 0 : StringCodec.ParseLengthPrefix(j3);
+                h.Rotation = string.IsNullOrEmpty(j4) ? 0d : Utility.DoubleParse(j4);
+                h.Tilt = string.IsNullOrEmpty(j5) ? 0d : Utility.DoubleParse(j5);
+                h.Flags = string.IsNullOrEmpty(j6) ? 0 : StringCodec.ParseLengthPrefix(j6);
+                h.Anchor = string.IsNullOrEmpty(j7) ? 0 : StringCodec.ParseLengthPrefix(j7);
+                h.Position = new devDept.Geometry.Point3D(Utility.DoubleParse(j8), Utility.DoubleParse(j9), Utility.DoubleParse(j10));
+                h.Text = j11;
                 this.Lines.Add(h);
             }
 
@@ -98,7 +98,7 @@ internal sealed class TextLinesEntity : GridEntity {
     /// </summary>
     public override void WriteSection(System.IO.TextWriter a, ref int b) {
         int c = 0;
-        if (xdz != null) {
+        if (Values != null) {
             if (hasCopies) {
                 c = children[1].GetNumber();
             } else {

@@ -941,7 +941,7 @@ internal sealed class TextUtilities
         DwgReader.LastVersion = a;
 
         bool c;
-        c = (int)b.Version < (int)a; if (c)
+        c = (int)b.LeftTree < (int)a; if (c)
         {
             bool d;
             d = true; return d;
@@ -952,7 +952,7 @@ internal sealed class TextUtilities
 
     public static void StoreLimit(WriteContext a)
     {
-        BlockEncoder.ReadCount = (uint)a.Version;
+        BlockEncoder.ReadCount = (uint)a.LeftTree;
     }
 
     public static void CopyBytes(byte[] a, int b, byte[] c, int d, int e)

@@ -369,7 +369,7 @@ internal sealed class CellSerializer {
     public CellSerializer() {
     }
 
-    public static int SerializeCell(WriteContext context, FontFile font, CodePage codePage, FontFile.FontDescriptor descriptor) {
+    public static int SerializeCell(WriteContext context, FontFile font, ObjectRecord codePage, FontFile.FontDescriptor descriptor) {
         // Older char maps below version 26, with a channel below 3, use the short layout without
         // fixed 16-character buffers. All other records read the channel first and then the
         // buffered fields.

@@ -163,7 +163,7 @@ internal sealed class ZeroedStateInitializer {
     /// Reads Version, Flags and Count, then Count more 32-bit values, all in stream order. Always
     /// returns 0.
     /// </summary>
-    public static int InitializeIndexTable(WriteContext context, FontFile font, FontTables tables, FontFile.GlyphIndexTable table) {
+    public static int InitializeIndexTable(WriteContext context, FontFile font, ObjectRecord tables, FontFile.GlyphIndexTable table) {
         ServiceResolver.ReadUInt32Checked(context, ref table.Version, StringResources.GetString(922893828), 0);
         ServiceResolver.ReadUInt32Checked(context, ref table.Flags, StringResources.GetString(922893828), 0);
         ServiceResolver.ReadUInt32Checked(context, ref table.Count, StringResources.GetString(922893828), 0);

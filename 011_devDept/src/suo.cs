@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 internal interface ICipherTransform
 {
     string Describe();
-    void Configure(bool forEncryption, DataBuffer parameters);
+    void Configure(bool forEncryption, CipherOptions parameters);
     int GetBlockSize();
     bool CanReuseTransform();
     int TransformBlock(byte[] input, int inputOffset, byte[] output, int outputOffset);
@@ -72,7 +72,7 @@ internal interface IBinaryStream : IDisposable
 internal interface IHashTransform
 {
     string Describe();
-    void Configure(bool forSigning, DataBuffer parameters);
+    void Configure(bool forSigning, CipherOptions parameters);
     int GetHashSize();
     int GetOutputSize(int inputLength);
     int GetInputSize(int outputLength);
