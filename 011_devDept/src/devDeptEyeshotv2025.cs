@@ -144,40 +144,16 @@ internal sealed class EdgeSegment : AxisIntersector {
         Range = range;
     }
     public double GetLowerBound() {
-        return Range.Min;
+        return Range.Low;
     }
     public double GetUpperBound() {
-        return Range.Max;
+        return Range.High;
     }
     /// <summary>
     /// Accepts a value from TryIntersect up to tolerance beyond either end of the segment.
     /// </summary>
     public override bool TryIntersect(double x0, double y0, double x1, double y1, double tolerance, out double value) {
         return base.TryIntersect(x0, y0, x1, y1, tolerance, out value) && (value >= GetLowerBound() - tolerance && value <= GetUpperBound() + tolerance);
-    }
-}
-internal sealed class ZeroedStateInitializer {
-    public ZeroedStateInitializer() {
-    }
-    /// <summary>
-    /// Reads Version, Flags and Count, then Count more 32-bit values, all in stream order. Always
-    /// returns 0.
-    /// </summary>
-    public static int InitializeIndexTable(WriteContext context, FontFile font, ObjectRecord tables, FontFile.GlyphIndexTable table) {
-        ServiceResolver.ReadUInt32Checked(context, ref table.Version, StringResources.GetString(922893828), 0);
-        ServiceResolver.ReadUInt32Checked(context, ref table.Flags, StringResources.GetString(922893828), 0);
-        ServiceResolver.ReadUInt32Checked(context, ref table.Count, StringResources.GetString(922893828), 0);
-        // With Count 0, no further values are read and Indices keeps whatever it held before.
-        if (table.Count > 0u) {
-            List<uint> indices = new List<uint>();
-            for (uint i = 0u; i < table.Count; i++) {
-                uint value = 0u;
-                ServiceResolver.ReadUInt32Checked(context, ref value, StringResources.GetString(922893828), 0);
-                indices.Add(value);
-            }
-            table.Indices = indices.ToArray();
-        }
-        return 0;
     }
 }
 internal sealed class ColumnSolver {
@@ -483,46 +459,6 @@ internal sealed class MatrixBalancer {
                 scaler.ScaleColumns(hi, f, ref a, 1 + i * strideA + baseA, 1);
             }
         } while (changed);
-    }
-}
-internal sealed class ConnectivityBuilder {
-    public ConnectivityBuilder() {
-    }
-    /// <summary>
-    /// Labels the connected components of the vertices in buffer. labels is cleared first, and with
-    /// no vertices nothing else is done.
-    /// </summary>
-    public void ComputeComponents(IndexedBuffer buffer, UIntVector labels, bool renumber) {
-        uint count = buffer.GetLastIndex();
-        UIntVector degrees = new UIntVector();
-        uint remaining = count;
-        System.Tuple<uint, uint> seed = new System.Tuple<uint, uint>(0u, 0u);
-        uint traceState = 0u;
-        labels.Clear();
-        labels.Reserve(count, 1u);
-        if (remaining == 0u) {
-            return;
-        }
-        buffer.CopyInto(degrees);
-        uint position = degrees.GetBaseOffset();
-        // Vertices of degree 0 are marked with uint.MaxValue and taken off the remaining count.
-        for (uint i = 0u; i < count; i++, position++) {
-            if (degrees.GetValueAt(position) == 0u) {
-                degrees.SetAt(position, uint.MaxValue);
-                remaining--;
-            }
-        }
-        TraversalVisitor visitor = new TraversalVisitor(buffer, degrees, labels);
-        while (remaining != 0u) {
-            seed = new System.Tuple<uint, uint>(VectorMath.ArgMax(degrees), seed.Item2);
-            ComponentTraversal.TraceComponent(buffer, degrees, ref seed, ref traceState);
-            // Each pass subtracts the vertices FloodFill reports. The loop ends once every vertex
-            // with edges has been counted.
-            remaining -= ComponentTraversal.FloodFill(buffer, seed.Item1, visitor);
-        }
-        if (renumber) {
-            ArrayFiller.Renumber(labels.GetBaseOffset(), labels.GetEndOffset(), labels);
-        }
     }
 }
 internal sealed class CountPair {
