@@ -26,7 +26,7 @@ internal sealed class ExceptionInformation {
 	///<param name="formatArgs">Substitution arguments for the message.</param>
 	public ExceptionInformation(string message, object data, Exception ex, ErrorSeverity severity, params object[] formatArgs) : this(message, data, ex, severity, false, formatArgs) { }
 
-	private ErrorList children = new ErrorList();
+	private DiagnosticList children = new DiagnosticList();
 
 	/// <summary>
 	/// Private constructor. noChildren stops recursion, so each detail child added here is a leaf
@@ -49,7 +49,7 @@ internal sealed class ExceptionInformation {
 		// If formatting throws, for example because the arguments do not match the placeholders,
 		// the raw message is kept, so localizedMessage is never left unset.
 		try {
-			this.localizedMessage = ResourceFormatter.Format(message, formatArgs);
+			this.localizedMessage = Formatter.FormatMessage(message, formatArgs);
 		}
 		catch {
 			this.localizedMessage = message;
@@ -65,29 +65,29 @@ internal sealed class ExceptionInformation {
 				// formatter returns the key unchanged, no such resource exists and the exception
 				// text is used instead.
 				if (!this.message.EndsWith(":\n")) {
-					string localizedDetail = ResourceFormatter.Format(this.message + ":\n", new object[0]);
+					string localizedDetail = Formatter.FormatMessage(this.message + ":\n", new object[0]);
 
 					if (localizedDetail != (this.message + ":\n"))
-						GetChildren().Add(new ExceptionInformation(this.message + ":\n", data, ex, ErrorSeverity.NotSet, true, formatArgs));
+						GetInnerMessages().AddMessage(new ExceptionInformation(this.message + ":\n", data, ex, ErrorSeverity.NotSet, true, formatArgs));
 					else if (ex != null) {
 						localizedDetail = ExceptionInformation.GetExceptionMessage(ex);
 
 						// This skips a child that would only repeat the parent's message.
 						if (localizedDetail != message)
-							GetChildren().Add(new ExceptionInformation(localizedDetail, data, ex, ErrorSeverity.High, true, formatArgs));
+							GetInnerMessages().AddMessage(new ExceptionInformation(localizedDetail, data, ex, ErrorSeverity.High, true, formatArgs));
 					}
 				}
 				else if (ex != null) {
 					string localizedDetail = ExceptionInformation.GetExceptionMessage(ex);
 
 					if (localizedDetail != message)
-						GetChildren().Add(new ExceptionInformation(localizedDetail, data, ex, ErrorSeverity.High, true, formatArgs));
+						GetInnerMessages().AddMessage(new ExceptionInformation(localizedDetail, data, ex, ErrorSeverity.High, true, formatArgs));
 				}
 
 				// This attaches to the last child added. If no child was added, the index is -1
 				// and the outer catch drops the details.
 				if (wex != null && wex.GetDetails() != null)
-					GetChildren()[GetChildren().Count - 1].GetChildren().Add(new ExceptionInformation(wex.GetDetails(), data, ex, ErrorSeverity.Low, true, formatArgs));
+					GetInnerMessages()[GetInnerMessages().Count - 1].GetInnerMessages().AddMessage(new ExceptionInformation(wex.GetDetails(), data, ex, ErrorSeverity.Low, true, formatArgs));
 			}
 		}
 		catch {
@@ -96,13 +96,13 @@ internal sealed class ExceptionInformation {
 
 	///<summary>Returns the message describing the exception, as the client object
 	/// supplied it.  Not formatted.</summary>
-	public string GetMessage() {
+	public string GetCode() {
 		return this.message;
 	}
 
 	///<summary>Returns the message describing the exception with the substitution
 	/// arguments applied.  If formatting fails, the unformatted message is returned.</summary>
-	public string GetFormattedMessage() {
+	public string GetText() {
 		return this.localizedMessage;
 	}
 
@@ -162,7 +162,7 @@ internal sealed class ExceptionInformation {
 	}
 
 	///<summary>Returns the list of child information for this exception.</summary>
-	public ErrorList GetChildren() {
+	public DiagnosticList GetInnerMessages() {
 		return this.children;
 	}
 
@@ -178,7 +178,7 @@ internal sealed class ExceptionInformation {
 	/// <param name="ex">The exception to describe.</param>
 	/// <param name="validator">The validator whose options decide how much detail is returned.</param>
 	/// <returns>The message to display.</returns>
-	public static string GetExceptionMessage(Exception ex, LicenseValidator validator) {
+	public static string GetExceptionMessage(Exception ex, LicenseSession validator) {
 		// A null exception yields an empty string rather than throwing.
 		if (ex == null)
 			return string.Empty;
@@ -187,7 +187,7 @@ internal sealed class ExceptionInformation {
 			// Without a validator, the current session decides whether developer mode shows full
 			// stack traces.
 			if (validator == null)
-				validator = CachingLicenseProvider.GetCurrentSession();
+				validator = LicenseCache.GetCurrentLicenseContext();
 
 			// SOAP faults are checked before developer mode, so they are always reduced to the
 			// server's message text, never the full ToString.
@@ -257,9 +257,9 @@ internal sealed class ExceptionInformation {
 	/// </summary>
 	/// <param name="validator">The validator whose options decide how much detail is shown.  This can be <c>null</c>.</param>
 	/// <returns>Formatted string detailing the exception.</returns>
-	public string FormatTree(LicenseValidator validator) {
+	public string FormatTree(LicenseSession validator) {
 		if (validator == null)
-			validator = CachingLicenseProvider.GetCurrentSession();
+			validator = LicenseCache.GetCurrentLicenseContext();
 
 		// The root message is written without indentation. Children start at tab level 1 and each
 		// nesting level adds one tab.
@@ -275,7 +275,7 @@ internal sealed class ExceptionInformation {
 		return sb.ToString();
 	}
 
-	internal void AppendTo(StringBuilder sb, LicenseValidator validator, int tabLevel) {
+	internal void AppendTo(StringBuilder sb, LicenseSession validator, int tabLevel) {
 		// A newline is added only when text already precedes this entry, so a lone entry does not
 		// start with a blank line.
 		if (sb.Length > 0)
@@ -298,7 +298,7 @@ internal sealed class ExceptionInformation {
 				sb.Append(']');
 				sb.Append(Environment.NewLine);
 
-				SecureDocument document = data as SecureDocument;
+				LicenseDocument document = data as LicenseDocument;
 
 				// When the data is a ProductLicense, its license file supplies the source
 				// location.

@@ -28,6 +28,9 @@ internal sealed class EventLogger
 		throw new NotSupportedException("The hidden step '" + key + "' is not in this code base.");
 	}
 
+	/// <summary>Runs the hidden step named by <paramref name="id"/> and <paramref name="key"/> together; it is not in this code base.</summary>
+	internal object Invoke(int id, string key, object[] args) => Invoke(GetTarget(), key, args);
+
 	internal object Fire(Stream source, string key, object[] args) => Invoke(source, key, args);
 
 	internal object aifq(Stream source, string key, object[] args) => Invoke(source, key, args);

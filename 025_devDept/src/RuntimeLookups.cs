@@ -6,21 +6,21 @@ internal static class RuntimeLookups
 {
     public static int LookupFirstCount()
     {
-        return (int)Bootstrap.wxy().dtu(-735270092, "aZr3[779XQ", null);
+        return (int)EventLogger.GetInstance().Invoke(-735270092, "aZr3[779XQ", null);
     }
 
     public static int LookupSecondCount()
     {
-        return (int)Bootstrap.wxy().dtu(-735270093, "N^,ru779XQ", null);
+        return (int)EventLogger.GetInstance().Invoke(-735270093, "N^,ru779XQ", null);
     }
 
     public static int LookupThirdCount()
     {
-        return (int)Bootstrap.wxy().dtu(-735270099, ":I%96779XN", null);
+        return (int)EventLogger.GetInstance().Invoke(-735270099, ":I%96779XN", null);
     }
 
     public static KeySchedule LookupHandle()
     {
-        return (KeySchedule)Bootstrap.wxy().dtu(-735270100, "RQs5,779XO", null);
+        return (KeySchedule)EventLogger.GetInstance().Invoke(-735270100, "RQs5,779XO", null);
     }
 }

@@ -72,10 +72,10 @@ internal static class Scrambler
                 result[target++] = source[baseIndex + order[15]];
                 // The bytes are permuted first, then each 4-byte word is transformed with its own
                 // key part. Unscrambling must undo these steps in reverse order.
-                ScrambleOps.eqr(result, position, key.dek);
-                ScrambleOps.eqr(result, position + 4, key.del);
-                ScrambleOps.eqr(result, position + 8, key.dem);
-                ScrambleOps.eqr(result, position + 12, key.den);
+                XorMask.XorInt32(result, position, key.Left);
+                XorMask.XorInt32(result, position + 4, key.Top);
+                XorMask.XorInt32(result, position + 8, key.Right);
+                XorMask.XorInt32(result, position + 12, key.Bottom);
                 position += 16;
             }
         }
@@ -105,7 +105,7 @@ internal static class Scrambler
                     result[target++] = source[baseIndex + order[17]];
                     result[target++] = source[baseIndex + order[18]];
                     result[target++] = source[baseIndex + order[19]];
-                    ScrambleOps.eqr(result, position, key.dek);
+                    XorMask.XorInt32(result, position, key.Left);
                     position += 4;
                 }
             }
@@ -115,7 +115,7 @@ internal static class Scrambler
         {
             // The tail is never permuted. It gets only the eqs transform.
             System.Buffer.BlockCopy(data, position, result, position, remaining);
-            ScrambleOps.eqs(result, position, key.dek);
+            XorMask.XorInt32Bounded(result, position, key.Left);
         }
         // Temporary buffers are wiped so no key-derived order or plaintext stays in memory.
         if (order != null)
@@ -172,10 +172,10 @@ internal static class Scrambler
                 // The offset applies only to reads from the source. Positions inside the result
                 // start at 0.
                 System.Array.Copy(source, position + offset, block, 0, 16);
-                ScrambleOps.eqr(block, 0, key.dek);
-                ScrambleOps.eqr(block, 4, key.del);
-                ScrambleOps.eqr(block, 8, key.dem);
-                ScrambleOps.eqr(block, 12, key.den);
+                XorMask.XorInt32(block, 0, key.Left);
+                XorMask.XorInt32(block, 4, key.Top);
+                XorMask.XorInt32(block, 8, key.Right);
+                XorMask.XorInt32(block, 12, key.Bottom);
                 int readIndex = 0;
                 int baseIndex = 0;
                 if (target == (object)result)
@@ -215,7 +215,7 @@ internal static class Scrambler
             for (int j = 0; j < blocks; j++)
             {
                 System.Array.Copy(source, position + offset, block, 0, 4);
-                ScrambleOps.eqr(block, 0, key.dek);
+                XorMask.XorInt32(block, 0, key.Left);
                 int readIndex = 0;
                 int baseIndex = 0;
                 if (target == (object)result)
@@ -237,7 +237,7 @@ internal static class Scrambler
         if (remaining > 0)
         {
             System.Array.Copy(source, position + offset, block, 0, remaining);
-            ScrambleOps.eqs(block, 0, key.dek);
+            XorMask.XorInt32Bounded(block, 0, key.Left);
             System.Buffer.BlockCopy(block, 0, result, position, remaining);
         }
         if (order != null)

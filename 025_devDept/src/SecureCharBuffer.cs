@@ -62,7 +62,7 @@ internal sealed class SecureCharBuffer : BufferBase, IDisposable
         {
             // This runs even when the read throws, so the local char copy and the unmanaged copy
             // are both cleared on every path.
-            MemoryScrubber.ffl(ref character);
+            SharedScratch.WipeChar(ref character);
             if (pointer != IntPtr.Zero)
             {
                 Marshal.ZeroFreeGlobalAllocUnicode(pointer);
