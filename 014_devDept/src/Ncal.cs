@@ -934,21 +934,6 @@ internal sealed class Pkcs1Decryptor : IBlockProcessor, IDisposable
 	private readonly int outputSize;
 }
 
-internal sealed class AsyncState
-{
-	public AsyncState()
-	{
-	}
-
-	public readonly object SyncRoot = new object();
-
-	public byte[] Data;
-
-	public bool IsReady;
-
-	public bool IsClosed;
-}
-
 internal static class DynamicLookup
 {
 	public static int ResolveIntOne()

@@ -11,7 +11,7 @@ internal sealed class CacheEntryHolder
 
     public WeakReference WeakTarget;
 
-    public ByteHolder Payload;
+    public AsyncState Payload;
     #endregion
 
     #region Constructors and Destructors

@@ -11,7 +11,7 @@ internal static class ProtectedStringCodec
     /// </summary>
     public static CacheEntryHolder CreateRequest(string address)
     {
-        byte[] p = Base64Decoder.dgh(address);
+        byte[] p = Base64Decoder.Decode(address);
         if (p == null)
         {
             return null;
@@ -19,7 +19,7 @@ internal static class ProtectedStringCodec
 
         return new CacheEntryHolder
         {
-            Payload = new ByteHolder { eal = p, eam = true, ean = true }
+            Payload = new AsyncState { Data = p, IsReady = true, IsClosed = true }
         };
     }
 

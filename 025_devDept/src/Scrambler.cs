@@ -145,7 +145,7 @@ internal static class Scrambler
             return new T[0];
         }
         int length = source.Length - offset;
-        int elementSize = TypeSizeCache<T>.enc;
+        int elementSize = TypeSizeCache<T>.Size;
         T[] result = new T[length / elementSize];
         int position = 0;
         byte[] block = new byte[Math.Min(length, 16)];
@@ -260,7 +260,7 @@ internal static class Scrambler
 
     private static void SwapByteOrder<T>(T[] data)
     {
-        int size = TypeSizeCache<T>.enc;
+        int size = TypeSizeCache<T>.Size;
         if (size == 1)
         {
             return;
@@ -272,13 +272,13 @@ internal static class Scrambler
             System.Buffer.BlockCopy(data, i * size, element, 0, size);
             // Floats and doubles go through the converter when FloatSupport or DoubleSupport
             // reports false. Other types have their bytes reversed in place.
-            if ((object)typeof(T) == typeof(float) && !FloatSupport.fdh)
+            if ((object)typeof(T) == typeof(float) && !FloatSupport.RawSwapKeepsValue)
             {
-                data[i] = (T)(object)ByteConverter.fbd(element, 0);
+                data[i] = (T)(object)ByteConverter.ToSingleSwapped(element, 0);
             }
-            else if ((object)typeof(T) == typeof(double) && !DoubleSupport.fgu)
+            else if ((object)typeof(T) == typeof(double) && !DoubleSupport.RawSwapKeepsValue)
             {
-                data[i] = (T)(object)ByteConverter.fbe(element, 0);
+                data[i] = (T)(object)ByteConverter.ToDoubleSwapped(element, 0);
             }
             else
             {
