@@ -145,7 +145,7 @@ internal static class Scrambler
             return new T[0];
         }
         int length = source.Length - offset;
-        int elementSize = TypeSizeCache<T>.Size;
+        int elementSize = ElementSizeCache<T>.Size;
         T[] result = new T[length / elementSize];
         int position = 0;
         byte[] block = new byte[Math.Min(length, 16)];
@@ -260,7 +260,7 @@ internal static class Scrambler
 
     private static void SwapByteOrder<T>(T[] data)
     {
-        int size = TypeSizeCache<T>.Size;
+        int size = ElementSizeCache<T>.Size;
         if (size == 1)
         {
             return;
@@ -272,11 +272,11 @@ internal static class Scrambler
             System.Buffer.BlockCopy(data, i * size, element, 0, size);
             // Floats and doubles go through the converter when FloatSupport or DoubleSupport
             // reports false. Other types have their bytes reversed in place.
-            if ((object)typeof(T) == typeof(float) && !FloatSupport.RawSwapKeepsValue)
+            if ((object)typeof(T) == typeof(float) && !BitLayoutProbe.IsExpectedLayout)
             {
                 data[i] = (T)(object)ByteConverter.ToSingleSwapped(element, 0);
             }
-            else if ((object)typeof(T) == typeof(double) && !DoubleSupport.RawSwapKeepsValue)
+            else if ((object)typeof(T) == typeof(double) && !DoubleBits.BitPatternMatches)
             {
                 data[i] = (T)(object)ByteConverter.ToDoubleSwapped(element, 0);
             }
