@@ -351,7 +351,7 @@ sealed class LoopbackService {
             listener.Start();
             return ((IPEndPoint)listener.LocalEndpoint).Port;
         } catch (SocketException ex) {
-            devDept.LicenseManager.amod(StringResources.GetString(922879436), TraceLevel.Error, ex, false);
+            devDept.LicenseManager.SignalLicenseException(StringResources.GetString(922879436), TraceLevel.Error, ex, false);
             throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(922904148));
         } finally {
             listener.Stop();

@@ -117,7 +117,7 @@ abstract class LicenseGuard : IDisposable {
         CheckRemoteDebuggerPresent(Process.GetCurrentProcess().Handle, ref b);
         if (!Debugger.IsAttached && b) {
             var c = StringLookup.GetString(1159913113);
-            LicenseManager.aous(c, TraceLevel.Error, null, false);
+            LicenseManager.SignalLicenseException(c, TraceLevel.Error, null, false);
             throw new InvalidProgramException(c);
         }
 
