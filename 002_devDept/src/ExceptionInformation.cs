@@ -86,8 +86,8 @@ internal sealed class ExceptionInformation {
 
 				// This attaches to the last child added. If no child was added, the index is -1
 				// and the outer catch drops the details.
-				if (wex != null && wex.GetDetails() != null)
-					GetInnerMessages()[GetInnerMessages().Count - 1].GetInnerMessages().AddMessage(new ExceptionInformation(wex.GetDetails(), data, ex, ErrorSeverity.Low, true, formatArgs));
+				if (wex != null && wex.GetHelpLink() != null)
+					GetInnerMessages()[GetInnerMessages().Count - 1].GetInnerMessages().AddMessage(new ExceptionInformation(wex.GetHelpLink(), data, ex, ErrorSeverity.Low, true, formatArgs));
 			}
 		}
 		catch {
@@ -206,7 +206,7 @@ internal sealed class ExceptionInformation {
 
 				return msg.Trim();
 			}
-			else if (validator.GetOptions().IsDeveloperMode())
+			else if (validator.GetLicenseSettings().IsDiagnosticsEnabled())
 				return ex.ToString();
 			else if (ex.InnerException != null) {
 				// Inner messages are chained with "\n---> ". For example, an outer "A" with inner
@@ -286,7 +286,7 @@ internal sealed class ExceptionInformation {
 
 		// Data, source location and exception details are written only in developer mode.
 		// Otherwise only the indented messages appear.
-		if (validator != null && validator.GetOptions().IsDeveloperMode()) {
+		if (validator != null && validator.GetLicenseSettings().IsDiagnosticsEnabled()) {
 			sb.Append(Environment.NewLine);
 
 			if (this.data != null) {
@@ -302,8 +302,8 @@ internal sealed class ExceptionInformation {
 
 				// When the data is a ProductLicense, its license file supplies the source
 				// location.
-				if (document == null && data is ProductLicense)
-					document = ((ProductLicense) data).GetLicenseFile();
+				if (document == null && data is ActivationLicense)
+					document = ((ActivationLicense) data).GetDocument();
 
 				if (document != null) {
 					sb.Append('\t', tabLevel);
@@ -337,7 +337,7 @@ internal sealed class ExceptionInformation {
 
 		// Reset is called after every child has been frozen, so the list is changed only once the
 		// recursion over it has finished.
-		this.children.Reset();
+		this.children.Clear2();
 	}
 
 	/// <summary>

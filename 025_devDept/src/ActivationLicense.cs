@@ -942,7 +942,7 @@ internal sealed class ActivationLicense : License
 
                   if( serial == null || serial.Length == 0 )
                      {
-                     if( session.GetLastValidationError() == null || session.GetLastValidationError().GetMessageId() != StringLookup.GetString( 1159776594 ) )
+                     if( session.GetLastValidationError() == null || session.GetLastValidationError().GetCode() != StringLookup.GetString( 1159776594 ) )
                         return session.ReportError( session.GetLicenseSettings().ForceSerialSearch() ? StringLookup.GetString( 1159775076 ) : StringLookup.GetString( 1159775040 ), this, null, ErrorSeverity.Low );
 
                      return ValidationResult.Invalid;

@@ -473,12 +473,12 @@ internal abstract class LicenseFeatureBase : AttributedElement, CountHolder, INa
 		FeatureResult validationData;
 		// A single report collects the problems from every association id. It is reported only if
 		// no id gives a result.
-		ErrorReport logError = new ErrorReport(StringLookup.GetString(1159785486), this, null, ErrorSeverity.Normal, new object[0]);
+		ExceptionInformation logError = new ExceptionInformation(StringLookup.GetString(1159785486), this, null, ErrorSeverity.Normal, new object[0]);
 		try
 		{
 			if (GetMode().Count == 0)
 			{
-				logError.GetDetails().Add(StringLookup.GetString(1159765789), this, null, ErrorSeverity.Low, new object[0]);
+				logError.GetInnerMessages().AddMessage(StringLookup.GetString(1159765789), this, null, ErrorSeverity.Low, new object[0]);
 			}
 			else
 			{
@@ -552,16 +552,16 @@ internal abstract class LicenseFeatureBase : AttributedElement, CountHolder, INa
 					{
 						LicensingException ex = validationData.GetException() as LicensingException;
 						if (ex == null)
-							logError.GetDetails().Add(StringLookup.GetString(1159765843), this, validationData.GetException(), ErrorSeverity.High, new object[] { associationId });
+							logError.GetInnerMessages().AddMessage(StringLookup.GetString(1159765843), this, validationData.GetException(), ErrorSeverity.High, new object[] { associationId });
 						else
-							logError.GetDetails().Add(ex.GetRawMessage(), this, validationData.GetException(), ErrorSeverity.High, new object[] { associationId });
+							logError.GetInnerMessages().AddMessage(ex.GetRawMessage(), this, validationData.GetException(), ErrorSeverity.High, new object[] { associationId });
 					}
 				}
 			}
 		}
 		catch (ThreadAbortException x)
 		{
-			logError.GetDetails().Add(StringLookup.GetString(1159765901), this, x, ErrorSeverity.Low, new object[0]);
+			logError.GetInnerMessages().AddMessage(StringLookup.GetString(1159765901), this, x, ErrorSeverity.Low, new object[0]);
 		}
 
 		if (reportErrors)

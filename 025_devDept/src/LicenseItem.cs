@@ -61,7 +61,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	private string _customMessage;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private LicenseRecord _matchedRecord;
+	private KeyInfo _matchedRecord;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private string _warningText;
@@ -91,8 +91,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	{
 		// The change handler is added before the first record so that record gets numbered and
 		// owned.
-		this._records.AddChangeHandler(new ChangeEventHandler(this.OnRecordsChanged));
-		this._records.Add(new LicenseRecord());
+		this._records.AddChangedHandler(new ChangeEventHandler(this.OnRecordsChanged));
+		this._records.AddItem(new KeyInfo());
 		this._serverUrls.AddChangeHandler(new ChangeEventHandler(this.OnServerUrlsChanged));
 	}
 
@@ -164,28 +164,28 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	{
 		if (e.GetChangeAction() == System.ComponentModel.CollectionChangeAction.Add)
 		{
-			LicenseRecord record = e.GetElement() as LicenseRecord;
+			KeyInfo record = e.GetElement() as KeyInfo;
 			// A record added with Number 0 is renumbered to one more than the highest Number in
 			// the collection. The record being added is already enumerated, so its own 0 counts.
 			// Example: existing Numbers 0, 2 and the new 0 give 3.
-			if (record.Number == 0)
+			if (record.productId == 0)
 			{
 				int num = 0;
-				IEnumerator enumerator = this._records.GetEnumerator();
+				IEnumerator enumerator = ((IEnumerable)this._records).GetEnumerator();
 				{
 					while (enumerator.MoveNext())
 					{
-						if (((LicenseRecord)enumerator.Current).Number >= num)
+						if (((KeyInfo)enumerator.Current).productId >= num)
 						{
-							num = ((LicenseRecord)enumerator.Current).Number + 1;
+							num = ((KeyInfo)enumerator.Current).productId + 1;
 						}
 					}
 				}
-				record.Number = num;
+				record.productId = num;
 			}
 			// Every record added through this collection gets this item as Owner, whether or not
 			// it was renumbered.
-			record.Owner = this;
+			record.source = this;
 		}
 		this.NotifyItemChanged(sender, StringLookup.GetString(1159760868), e);
 		// Changes are forwarded to the owning licence only once the item is attached to one; a
@@ -305,8 +305,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	{
 		foreach (object obj in ((IEnumerable)this.GetRecords()))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
-			if (record.GetActivationCode() != null || record.GetActivationKey() != null)
+			KeyInfo record = (KeyInfo)obj;
+			if (record.GetFingerprint() != null || record.GetRehostFingerprint() != null)
 			{
 				return true;
 			}
@@ -464,7 +464,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 	}
 
-	public LicenseRecord GetMatchedRecord()
+	public KeyInfo GetMatchedRecord()
 	{
 		return this._matchedRecord;
 	}
@@ -474,7 +474,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		DateTime dateTime = DateTime.MinValue;
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
+			KeyInfo record = (KeyInfo)obj;
 			if (record.GetActivationDate() > dateTime)
 			{
 				dateTime = record.GetActivationDate();
@@ -703,8 +703,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		session.LogMessage(StringLookup.GetString(1159757890), new object[0]);
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
-			if (record.Validate(session))
+			KeyInfo record = (KeyInfo)obj;
+			if (record.IsLicensed(session))
 			{
 				this._isMatched = true;
 				this._matchedRecord = record;
@@ -718,13 +718,13 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		{
 			foreach (object obj2 in ((IEnumerable)this._records))
 			{
-				LicenseRecord storedRecord = (LicenseRecord)obj2;
+				KeyInfo storedRecord = (KeyInfo)obj2;
 				// Storage keys combine a fixed prefix, the record id and the document storage
 				// index. A stored code is only applied when both the code and the key are present
 				// for the same record.
-				string storedCode = this.GetValue(StringLookup.GetString(1159757941) + storedRecord.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
-				string storedKey = this.GetValue(StringLookup.GetString(1159757958) + storedRecord.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
-				if (storedCode != null && storedKey != null && storedRecord.TryApplyCode(session, storedCode, storedKey) && storedRecord.Validate(session))
+				string storedCode = this.GetValue(StringLookup.GetString(1159757941) + storedRecord.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
+				string storedKey = this.GetValue(StringLookup.GetString(1159757958) + storedRecord.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
+				if (storedCode != null && storedKey != null && storedRecord.Rehost(session, storedCode, storedKey) && storedRecord.IsLicensed(session))
 				{
 					this._isMatched = true;
 					this._matchedRecord = storedRecord;
@@ -746,7 +746,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			bool flag = false;
 			foreach (object obj in ((IEnumerable)this.GetRecords()))
 			{
-				if (((LicenseRecord)obj).IsActivatable())
+				if (((KeyInfo)obj).IsActivatable())
 				{
 					flag = true;
 					break;
@@ -763,12 +763,12 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			{
 				foreach (object obj2 in ((IEnumerable)this._records))
 				{
-					LicenseRecord record = (LicenseRecord)obj2;
-					if (record.GetActivationCode() != null || record.GetActivationKey() != null)
+					KeyInfo record = (KeyInfo)obj2;
+					if (record.GetFingerprint() != null || record.GetRehostFingerprint() != null)
 					{
 						// Records that already hold a code or key are validated again with the
 						// extra flag before contacting a server.
-						record.Validate(session, true);
+						record.IsLicensed(session, true);
 					}
 				}
 				// This session marker stays set for the whole attempt and is always cleared in the
@@ -819,7 +819,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		return result;
 	}
 
-	public ValidationResult ActivateWithRecord(LicenseSession session, bool reportErrors, LicenseRecord record)
+	public ValidationResult ActivateWithRecord(LicenseSession session, bool reportErrors, KeyInfo record)
 	{
 		return this.ActivateWithRecordCore(session, reportErrors, new object[]
 		{
@@ -838,10 +838,10 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			}
 			else
 			{
-				LicenseRecord record = args[0] as LicenseRecord;
+				KeyInfo record = args[0] as KeyInfo;
 				if (record == null)
 				{
-					record = (session.GetCustomData()[StringLookup.GetString(1159765798)] as LicenseRecord);
+					record = (session.GetCustomData()[StringLookup.GetString(1159765798)] as KeyInfo);
 				}
 				if (record == null)
 				{
@@ -855,7 +855,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 					}
 				}
 				ObservableStringDictionary parameters = new ObservableStringDictionary();
-				parameters[StringLookup.GetString(1159765798)] = ((record == null) ? null : record.GetId().ToString());
+				parameters[StringLookup.GetString(1159765798)] = ((record == null) ? null : record.GetProductId().ToString());
 				parameters[StringLookup.GetString(1159765810)] = (session.GetCustomData()[StringLookup.GetString(1159765810)] as string);
 				// Servers are tried in list order. The first successful response ends the loop,
 				// and failures only add to the report.
@@ -872,10 +872,10 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 						LicenseItem returnedItem = response.GetLicense().GetLicenses().FindByName(this.GetIdentifier()) as LicenseItem;
 						if (returnedItem != null)
 						{
-							LicenseRecord latestRecord = null;
+							KeyInfo latestRecord = null;
 							foreach (object obj2 in ((IEnumerable)returnedItem.GetRecords()))
 							{
-								LicenseRecord candidate = (LicenseRecord)obj2;
+								KeyInfo candidate = (KeyInfo)obj2;
 								// The returned record with the latest activation date wins. If two
 								// share a date, the earlier one is kept.
 								if (latestRecord == null || latestRecord.GetActivationDate() < candidate.GetActivationDate())
@@ -883,13 +883,13 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 									latestRecord = candidate;
 								}
 							}
-							LicenseRecord localRecord = null;
+							KeyInfo localRecord = null;
 							foreach (object obj3 in ((IEnumerable)this._records))
 							{
-								LicenseRecord existing = (LicenseRecord)obj3;
+								KeyInfo existing = (KeyInfo)obj3;
 								// The local record is matched on Number, not id. If several local
 								// records share a Number, the last one wins.
-								if (existing.Number == latestRecord.Number)
+								if (existing.productId == latestRecord.productId)
 								{
 									localRecord = existing;
 								}
@@ -962,16 +962,16 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		return ValidationResult.Invalid;
 	}
 
-	public bool MatchesRecord(LicenseSession session, string code, LicenseRecord record)
+	public bool MatchesRecord(LicenseSession session, string code, KeyInfo record)
 	{
 		// If the code does not fit the given record, every other record is tried. The first one
 		// that accepts it triggers a full rematch, and that rematch decides the result.
-		if (!record.TryApplyCode(session, code))
+		if (!record.Rehost(session, code))
 		{
 			foreach (object obj in ((IEnumerable)this._records))
 			{
-				LicenseRecord other = (LicenseRecord)obj;
-				if (other != record && other.TryApplyCode(session, code))
+				KeyInfo other = (KeyInfo)obj;
+				if (other != record && other.Rehost(session, code))
 				{
 					return this.TryMatchRecord(session);
 				}
@@ -1171,14 +1171,14 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		ArrayList arrayList = new ArrayList();
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
+			KeyInfo record = (KeyInfo)obj;
 			if (record.GetUnlockCode() != null)
 			{
 				arrayList.Add(StringLookup.GetString(1159765656) + record.GetUnlockCode());
 			}
-			if (record.GetSerialNumber() != null)
+			if (record.GetRehostCode() != null)
 			{
-				arrayList.Add(StringLookup.GetString(1159765650) + record.GetSerialNumber());
+				arrayList.Add(StringLookup.GetString(1159765650) + record.GetRehostCode());
 			}
 		}
 		return arrayList.ToArray(typeof(string)) as string[];
@@ -1199,18 +1199,18 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// entries, so an existing list is never emptied here.
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
-			this.SetValue(StringLookup.GetString(1159757941) + record.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
-			this.SetValue(StringLookup.GetString(1159757958) + record.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
-			if (record.GetSerialNumber() != null)
+			KeyInfo record = (KeyInfo)obj;
+			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
+			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
+			if (record.GetRehostCode() != null)
 			{
-				entries.Add(StringLookup.GetString(1159765650) + record.GetSerialNumber());
+				entries.Add(StringLookup.GetString(1159765650) + record.GetRehostCode());
 			}
 			if (record.GetUnlockCode() != null)
 			{
 				entries.Add(StringLookup.GetString(1159765656) + record.GetUnlockCode());
 			}
-			record.Reset();
+			record.ClearActivation();
 		}
 		if (entries.Count > 0)
 		{
@@ -1220,7 +1220,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 	}
 
-	internal void SaveRecordState(LicenseSession session, LicenseRecord record)
+	internal void SaveRecordState(LicenseSession session, KeyInfo record)
 	{
 		if (!CallerGuard.IsCallingAssemblyAllowed())
 		{
@@ -1230,8 +1230,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// are the same conditions under which TryMatchRecord reads it back.
 		if (!session.GetLicenseSettings().IsSecureMode() && session.GetLicenseSettings().AllowsKeyStorage())
 		{
-			this.SetValue(StringLookup.GetString(1159757941) + record.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), record.GetSerialNumber());
-			this.SetValue(StringLookup.GetString(1159757958) + record.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), record.GetActivationKey());
+			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), record.GetRehostCode());
+			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), record.GetRehostFingerprint());
 		}
 	}
 
@@ -1245,17 +1245,17 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// order. Otherwise saving throws.
 		if (this._records.Count > 1)
 		{
-			LicenseRecord first = this._records[0];
+			KeyInfo first = this._records[0];
 			for (int i = 1; i < this._records.Count; i++)
 			{
-				LicenseRecord other = this._records[i];
-				if (other.GetComponents().Count != first.GetComponents().Count)
+				KeyInfo other = this._records[i];
+				if (other.GetRules().Count != first.GetRules().Count)
 				{
 					throw new LicensingException(StringLookup.GetString(1159765668));
 				}
-				for (int j = 0; j < first.GetComponents().Count; j++)
+				for (int j = 0; j < first.GetRules().Count; j++)
 				{
-					if (first.GetComponents()[j].GetKind() != other.GetComponents()[j].GetKind())
+					if (first.GetRules()[j].GetKind() != other.GetRules()[j].GetKind())
 					{
 						throw new LicensingException(StringLookup.GetString(1159765668));
 					}
@@ -1264,13 +1264,13 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 		if (this.GetLicense() != null && this.GetLicense().GetFormatVersion() <= ActivationLicense.PreviousFormat)
 		{
-			IEnumerator enumerator = this._records.GetEnumerator();
+			IEnumerator enumerator = ((IEnumerable)this._records).GetEnumerator();
 			{
 				while (enumerator.MoveNext())
 				{
 					// Code types above 2 need a newer format than the licence's current one, so
 					// the required version is raised.
-					if ((int)((LicenseRecord)enumerator.Current).GetCodeType() > 2)
+					if ((int)((KeyInfo)enumerator.Current).GetMachineKind() > 2)
 					{
 						this.RequireVersion(ActivationLicense.PreviousFormat, StringLookup.GetString(1159765701));
 					}
@@ -1341,8 +1341,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
-			record.WriteTo(writer, options);
+			KeyInfo record = (KeyInfo)obj;
+			record.WriteXml(writer, options);
 		}
 		foreach (object obj2 in ((IEnumerable)this._serverUrls))
 		{
@@ -1494,12 +1494,12 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				string name = reader.Name;
 				if (name == StringLookup.GetString(1159765073))
 				{
-					LicenseRecord record = new LicenseRecord();
-					if (!record.ReadFrom(reader))
+					KeyInfo record = new KeyInfo();
+					if (!record.ReadXml(reader))
 					{
 						return false;
 					}
-					this._records.Add(record);
+					this._records.AddItem(record);
 				}
 				else if (name == StringLookup.GetString(1159765000))
 				{
@@ -1552,7 +1552,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// exists.
 		if (this._records.Count == 0)
 		{
-			this._records.Add(new LicenseRecord());
+			this._records.AddItem(new KeyInfo());
 		}
 		return true;
 	}
@@ -1609,7 +1609,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	public RecordCollection CollectActiveRecords()
 	{
 		RecordCollection activeRecords = new RecordCollection();
-		LicenseRecord bestRecord = null;
+		KeyInfo bestRecord = null;
 		// Permanent records never replace the first activatable record. Among the others, the
 		// lowest code rank wins, and ties keep the earlier record. The winner is moved to index 0.
 		int num = int.MaxValue;
@@ -1618,21 +1618,21 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			while (enumerator.MoveNext())
 			{
 				object obj = enumerator.Current;
-				LicenseRecord record = (LicenseRecord)obj;
+				KeyInfo record = (KeyInfo)obj;
 				if (record.IsActivatable())
 				{
-					activeRecords.Add(record);
+					activeRecords.AddItem(record);
 					if (bestRecord == null)
 					{
 						bestRecord = record;
 						if (!bestRecord.IsPermanent())
 						{
-							num = ApplicationInfo.GetCodeRank(record.GetActivationCode(), record.GetRequestCode(), false);
+							num = ApplicationInfo.GetCodeRank(record.GetFingerprint(), record.GetCurrentFingerprint(), false);
 						}
 					}
 					else if (!record.IsPermanent())
 					{
-						int num2 = ApplicationInfo.GetCodeRank(record.GetActivationCode(), record.GetRequestCode(), false);
+						int num2 = ApplicationInfo.GetCodeRank(record.GetFingerprint(), record.GetCurrentFingerprint(), false);
 						if (num2 < num)
 						{
 							num = num2;
@@ -1644,8 +1644,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 		if (bestRecord != null)
 		{
-			activeRecords.Remove(bestRecord);
-			activeRecords.Insert(0, bestRecord);
+			activeRecords.RemoveItem(bestRecord);
+			activeRecords.InsertItem(0, bestRecord);
 		}
 		return activeRecords;
 	}

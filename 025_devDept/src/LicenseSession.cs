@@ -1074,11 +1074,11 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         WriteLog(string.Format(StringLookup.GetString(1159737149), error.ToString()), Array.Empty<object>());
         if (summaryError == null)
         {
-            errorLog.Add(error);
+            errorLog.AddMessage(error);
         }
         else
         {
-            summaryError.GetDetails().Add(error);
+            summaryError.GetInnerMessages().AddMessage(error);
         }
         lastValidationError = error;
         return ValidationResult.Invalid;
@@ -1088,10 +1088,10 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
     {
         if (summaryError == null)
         {
-            ActivationLicense license = currentComponent == null ? error.GetSource() as ActivationLicense : currentComponent;
-            if (license == null && error.GetSource() is LicenseComponent2)
+            ActivationLicense license = currentComponent == null ? error.GetTag() as ActivationLicense : currentComponent;
+            if (license == null && error.GetTag() is LicenseComponent2)
             {
-                license = ((LicenseComponent2)error.GetSource()).GetLicense();
+                license = ((LicenseComponent2)error.GetTag()).GetLicense();
             }
             if (license != null)
             {
@@ -1108,7 +1108,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 {
                     summaryError = new ExceptionInformation(StringLookup.GetString(1159737185), license, null, ErrorSeverity.Derived, new object[] { license, location });
                 }
-                errorLog.Add(summaryError);
+                errorLog.AddMessage(summaryError);
             }
         }
     }

@@ -10,7 +10,7 @@ using System.Security.Cryptography;
 internal sealed class RecordCollection : ContainerBase
 {
 	/// <summary>
-	/// List of Record items. The string indexer parses its text with SecurityConfig.ParseInt and
+	/// List of KeyInfo items. The string indexer parses its text with SecurityConfig.ParseInt and
 	/// returns the first record with that id, or null.
 	/// </summary>
 	public RecordCollection() { }
@@ -21,10 +21,10 @@ internal sealed class RecordCollection : ContainerBase
 	/// <param name="a"> The zero-based index within the collection. </param>
 	[System.Runtime.CompilerServices.IndexerName("RecordAt")]
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Record this[int a] 
+	public KeyInfo this[int a] 
 	{ 
-		// Returns null when the stored element is not a Record.
-		get { return this.AsList()[a] as Record; } 
+		// Returns null when the stored element is not a KeyInfo.
+		get { return this.AsList()[a] as KeyInfo; } 
 		set { this.AsList()[a] = value; }
 	}
 
@@ -34,7 +34,7 @@ internal sealed class RecordCollection : ContainerBase
 	/// <param name="a"> The identifier text of the record to return. Returns null if none matches. </param>
 	[System.Runtime.CompilerServices.IndexerName("RecordAt")]
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	public Record this[string a] { get { int id = SecurityConfig.ParseInt(a); foreach (Record record in this) { if (record.GetId() == id) return record; } return null; } }
+	public KeyInfo this[string a] { get { int id = SecurityConfig.ParseInt(a); foreach (KeyInfo record in this) { if (record.GetProductId() == id) return record; } return null; } }
 
 
 	/// <summary>
@@ -42,20 +42,20 @@ internal sealed class RecordCollection : ContainerBase
 	/// </summary>
 	/// <param name="a"> The record to add. </param>
 	/// <returns> The zero-based index of the added item. </returns>
-	public int AddItem(Record a) { return this.AsList().Add(a); } 
+	public int AddItem(KeyInfo a) { return this.AsList().Add(a); } 
 
 	/// <summary>
 	/// Add records to the collection.
 	/// </summary>
 	/// <param name="a"> The records to add. </param>
-	public void AddItems(Record[] a) { if (a == null) return; foreach (Record s in a) this.AddItem(s); }
+	public void AddItems(KeyInfo[] a) { if (a == null) return; foreach (KeyInfo s in a) this.AddItem(s); }
 
 
 	/// <summary>
 	/// Combine the records of two collections.
 	/// </summary>
 	/// <param name="a"> The collection from which to take the records. </param>
-	public void AddCollection(RecordCollection a) { if (a == null) return; foreach (Record s in a) this.AddItem(s); }
+	public void AddCollection(RecordCollection a) { if (a == null) return; foreach (KeyInfo s in a) this.AddItem(s); }
 
 
 	/// <summary>
@@ -63,13 +63,13 @@ internal sealed class RecordCollection : ContainerBase
 	/// </summary>
 	/// <param name="a"> The zero-based index at which the record should be inserted. </param>
 	/// <param name="b"> The record to insert. </param>
-	public void InsertItem(int a, Record b) { this.AsList().Insert(a, b); } 
+	public void InsertItem(int a, KeyInfo b) { this.AsList().Insert(a, b); } 
 
 	/// <summary>
 	/// Remove the first occurrence of a specific record from the collection.
 	/// </summary>
 	/// <param name="a"> The record to remove. </param>
-	public void RemoveItem(Record a) { this.AsList().Remove(a); }
+	public void RemoveItem(KeyInfo a) { this.AsList().Remove(a); }
 
 
 	/// <summary>
@@ -77,19 +77,19 @@ internal sealed class RecordCollection : ContainerBase
 	/// </summary>
 	/// <param name="a"> The array to copy to. </param>
 	/// <param name="b"> The zero-based index in the target array at which copying begins. </param>
-	public void CopyItemsTo(Record[] a, int b) { this.AsList().CopyTo((Array) a, b); }
+	public void CopyItemsTo(KeyInfo[] a, int b) { this.AsList().CopyTo((Array) a, b); }
 
 	/// <summary>
 	/// Determine the index of a specific record in the collection.
 	/// </summary>
 	/// <param name="a"> The record to locate in the collection. </param>
 	/// <returns> The zero-based index of item if found; otherwise -1. </returns>
-	public int IndexOfItem(Record a) { return this.AsList().IndexOf(a); }
+	public int IndexOfItem(KeyInfo a) { return this.AsList().IndexOf(a); }
 
 	/// <summary>
 	/// Determine whether the collection contains a specific record.
 	/// </summary>
 	/// <param name="a"> The record to locate in the collection. </param>
 	/// <returns> True if a is found in the collection; otherwise false. </returns>
-	public bool ContainsItem(Record a) { return this.AsList().Contains(a); }
+	public bool ContainsItem(KeyInfo a) { return this.AsList().Contains(a); }
 }
