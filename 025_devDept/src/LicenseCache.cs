@@ -332,7 +332,7 @@ internal sealed class LicenseCache : LicenseProvider
         ActivationLicense result = null;
         ArrayList badLicenses = new ArrayList();
 
-        if (!context.GetLicenseSettings().IsCacheDisabled())
+        if (!context.GetLicenseSettings().IsCachedMode())
             result = GetCachedLicense(context);
         if (result != null || context.IsLocked())
             return result;
@@ -350,7 +350,7 @@ internal sealed class LicenseCache : LicenseProvider
         if (result != null || context.IsLocked())
             return result;
 
-        if (context.GetLicenseSettings().IsSearchDisabled())
+        if (context.GetLicenseSettings().RequiresValidation())
         {
             context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
                 new object[] { Formatter.Format(StringLookup.GetString(1159784041), new object[0]) });
@@ -583,7 +583,7 @@ internal sealed class LicenseCache : LicenseProvider
                             state != null && state.AllowOffline)
                             throw new ComponentHost(session);
                     }
-                    if (session.GetLicenseSettings().ShowsWarning() && !session.GetLicenseSettings().IsWarningSuppressed())
+                    if (session.GetLicenseSettings().IsActivated() && !session.GetLicenseSettings().IsDesignMode())
                     {
                         if (SecurityConfig.HasConsoleCursor())
                         {
@@ -654,12 +654,12 @@ internal sealed class LicenseCache : LicenseProvider
         session.SetCurrentComponent(license);
         // License properties seed the settings only when no values exist yet. Existing keys are
         // never overwritten.
-        if (session.GetLicenseSettings().GetValues().Count == 0)
+        if (session.GetLicenseSettings().GetProperties().Count == 0)
         {
             foreach (DictionaryEntry entry in license.GetProperties())
             {
-                if (!session.GetLicenseSettings().GetValues().ContainsKey(entry.Key as string))
-                    session.GetLicenseSettings().GetValues()[entry.Key as string] = entry.Value as string;
+                if (!session.GetLicenseSettings().GetProperties().ContainsKey(entry.Key as string))
+                    session.GetLicenseSettings().GetProperties()[entry.Key as string] = entry.Value as string;
             }
         }
         return null;
@@ -779,7 +779,7 @@ internal sealed class LicenseCache : LicenseProvider
         else
             keyName = className + context.GetTargetType().FullName;
 
-        if (!context.GetLicenseSettings().IsCacheDisabled())
+        if (!context.GetLicenseSettings().IsCachedMode())
         {
             result.IsCached = true;
             ActivationLicense currentLicense = cacheTable[keyName] as ActivationLicense;
@@ -853,9 +853,9 @@ internal sealed class LicenseCache : LicenseProvider
         EntryCollection2 locations = new EntryCollection2();
         ITypeResolutionService typeres;
 
-        if (context.GetLicenseSettings().GetSearchPaths() != null && context.GetLicenseSettings().GetSearchPaths().Length != 0)
+        if (context.GetLicenseSettings().GetEntries() != null && context.GetLicenseSettings().GetEntries().Length != 0)
         {
-            foreach (string includeDir in context.GetLicenseSettings().GetSearchPaths())
+            foreach (string includeDir in context.GetLicenseSettings().GetEntries())
             {
                 AddLocation(locations, includeDir);
             }
@@ -1225,7 +1225,7 @@ internal sealed class LicenseCache : LicenseProvider
 
             if (license.HasLicenseCheck())
             {
-                if (SettingsCache.IsFlagEnabled() || context.GetLicenseSettings().IsTrialDisabled())
+                if (SettingsCache.IsFlagEnabled() || context.GetLicenseSettings().IsTrialMode())
                 {
                     context.ReportError(StringLookup.GetString(1159734502), license, null, ErrorSeverity.Low,
                         new object[] { license, license.GetDocument().GetDisplayName() });
@@ -1311,13 +1311,13 @@ internal sealed class LicenseCache : LicenseProvider
                 }
             }
 
-            if (context.GetLicenseSettings().GetLicenseFilter() != null &&
-                !context.GetLicenseSettings().GetLicenseFilter()(license, context))
+            if (context.GetLicenseSettings().GetFilter() != null &&
+                !context.GetLicenseSettings().GetFilter()(license, context))
                 return null;
 
             listedHashValue = true;
 
-            context.GetLicenseSettings().GetValues().PushScope();
+            context.GetLicenseSettings().GetProperties().PushScope();
             ValidationResult valid = license.ValidateLicense(context);
             // A license is accepted only when it validates and the native-hook check, taken before
             // validation, also passed.
@@ -1342,7 +1342,7 @@ internal sealed class LicenseCache : LicenseProvider
         {
             context.SetCurrentComponent(null);
             if (listedHashValue)
-                context.GetLicenseSettings().GetValues().PopScope();
+                context.GetLicenseSettings().GetProperties().PopScope();
             // When the session is not yet acknowledged, or a saveable license failed, a flagged
             // component marks the session as acknowledged. It also locks the session if the
             // license allows saving, and a locked session makes further searches return null.
@@ -1393,15 +1393,15 @@ internal sealed class LicenseCache : LicenseProvider
                 // For an already activated license, commits are disabled only for the
                 // re-verification. The finally block restores the previous setting even if
                 // verification throws.
-                bool oldCommitEnabled = context.GetLicenseSettings().IsCommitEnabled();
+                bool oldCommitEnabled = context.GetLicenseSettings().IsDiagnosticsEnabled();
                 try
                 {
-                    context.GetLicenseSettings().SetCommitEnabled(false);
+                    context.GetLicenseSettings().SetDiagnosticMode(false);
                     return VerifyLicenseFile(selectedLicense, context, false);
                 }
                 finally
                 {
-                    context.GetLicenseSettings().SetCommitEnabled(oldCommitEnabled);
+                    context.GetLicenseSettings().SetDiagnosticMode(oldCommitEnabled);
                 }
             }
             else

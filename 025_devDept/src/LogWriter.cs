@@ -104,13 +104,13 @@ internal sealed class LogWriter
 	{
 		string folderPath = GetLogDirectory();
 		FileInfo mostRecent = null;
-		if (data.GetLicenseSettings().GetOwnerInfo().GetCompany() != null)
+		if (data.GetLicenseSettings().GetHost().GetCompany() != null)
 		{
-			folderPath = Path.Combine(folderPath, SanitizeName(data.GetLicenseSettings().GetOwnerInfo().GetCompany()));
+			folderPath = Path.Combine(folderPath, SanitizeName(data.GetLicenseSettings().GetHost().GetCompany()));
 		}
-		if (data.GetLicenseSettings().GetOwnerInfo().GetProduct() != null)
+		if (data.GetLicenseSettings().GetHost().GetProduct() != null)
 		{
-			folderPath = Path.Combine(folderPath, SanitizeName(data.GetLicenseSettings().GetOwnerInfo().GetProduct()));
+			folderPath = Path.Combine(folderPath, SanitizeName(data.GetLicenseSettings().GetHost().GetProduct()));
 		}
 		// When neither company nor product is set, the entry assembly name serves as the folder.
 		if (folderPath == GetLogDirectory())

@@ -1019,7 +1019,7 @@ internal static class SecurityConfig
 
         if (webuploadpolicy != null)
         {
-            if (webuploadpolicy.GetLicenseSettings().GetIssueDate() != DateTime.MinValue)
+            if (webuploadpolicy.GetLicenseSettings().GetExpiry() != DateTime.MinValue)
             {
                 sb.Append('\t');
                 sb.Append(webuploadpolicy.GetIssueTime().ToString());
