@@ -529,7 +529,7 @@ internal sealed class ActivationLicense : License
       EnsureEditable();
       if( instanceId != value )
          {
-         if( value == null ) throw new ArgumentNullException( StringLookup.GetString( 1159761429 ), Formatter.Format( StringLookup.GetString( 1159789908 ), StringLookup.GetString( 1159761429 ) ) );
+         if( value == null ) throw new ArgumentNullException( StringLookup.GetString( 1159761429 ), Formatter.FormatMessage( StringLookup.GetString( 1159789908 ), StringLookup.GetString( 1159761429 ) ) );
          instanceId = value;
          OnChanged( StringLookup.GetString( 1159761429 ) );
          }

@@ -261,7 +261,7 @@ sealed class AssemblyInfo : IFormattable, System.IComparable {
 		if (value >= 0) {
 			string text = StringLookup.GetString(1159777672);
 			text += value.ToString();
-			BufferWriter.pny(builder, text, text.Length - 8);
+			builder.Append(text, text.Length - 8, 8);
 		} else {
 			builder.Append(StringLookup.GetString(1159777695));
 		}

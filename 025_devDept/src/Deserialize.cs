@@ -21,7 +21,7 @@ internal sealed class ProtectedType : LicenseComponent2
 
 	public override string GetProductCode()
 	{
-		return Formatter.Format(StringLookup.GetString(1159776706), Array.Empty<object>());
+		return Formatter.FormatMessage(StringLookup.GetString(1159776706), Array.Empty<object>());
 	}
 
 	public EntryCollection2 GetNames()

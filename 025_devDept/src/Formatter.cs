@@ -21,7 +21,7 @@ internal sealed class Formatter
         return localizer;
     }
 
-    public static string FormatMessage(string message, object[] args)
+    public static string FormatMessage(string message, params object[] args)
     {
         return localizer.Localize(message, true, args);
     }

@@ -147,7 +147,7 @@ sealed class ProductFilter : LicenseComponent2
 
 	public override string GetProductCode()
 	{
-		return Formatter.Format(StringLookup.GetString(1159787167));
+		return Formatter.FormatMessage(StringLookup.GetString(1159787167));
 	}
 
 	public override string GetDefaultName()

@@ -49,7 +49,7 @@ internal sealed class IpRangeLicense : LicenseComponent2
 
 	#region overrides
 
-	public override string GetProductCode() { return Formatter.Format(StringLookup.GetString(1159784572), Array.Empty<object>()); }
+	public override string GetProductCode() { return Formatter.FormatMessage(StringLookup.GetString(1159784572), Array.Empty<object>()); }
 
 	public override string GetDefaultName() { return StringLookup.GetString(1159784583); }
 

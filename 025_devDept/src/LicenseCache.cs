@@ -353,7 +353,7 @@ internal sealed class LicenseCache : LicenseProvider
         if (context.GetLicenseSettings().RequiresValidation())
         {
             context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
-                new object[] { Formatter.Format(StringLookup.GetString(1159784041), new object[0]) });
+                new object[] { Formatter.FormatMessage(StringLookup.GetString(1159784041), new object[0]) });
         }
         else
         {
@@ -452,12 +452,12 @@ internal sealed class LicenseCache : LicenseProvider
                             SelectLicense(context, typeDocument.GetLicenseList(), false, badLicenses));
                     else
                         context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
-                            new object[] { Formatter.Format(StringLookup.GetString(1159784041), new object[0]) });
+                            new object[] { Formatter.FormatMessage(StringLookup.GetString(1159784041), new object[0]) });
                 }
                 catch (Exception exc)
                 {
                     context.ReportError(StringLookup.GetString(1159735339), null, exc, ErrorSeverity.High,
-                        new object[] { Formatter.Format(StringLookup.GetString(1159784041), new object[0]) });
+                        new object[] { Formatter.FormatMessage(StringLookup.GetString(1159784041), new object[0]) });
                 }
             }
 
@@ -591,12 +591,12 @@ internal sealed class LicenseCache : LicenseProvider
                             // console output keeps its colour.
                             ConsoleColor oldColor = Console.ForegroundColor;
                             Console.ForegroundColor = ConsoleColor.Yellow;
-                            Console.WriteLine(Formatter.Format(StringLookup.GetString(1159735503), new object[0]));
+                            Console.WriteLine(Formatter.FormatMessage(StringLookup.GetString(1159735503), new object[0]));
                             Console.ForegroundColor = oldColor;
                         }
                         else if (!SecurityConfig.IsNonInteractive() && !Debugger.IsAttached)
                         {
-                            Console.WriteLine(Formatter.Format(StringLookup.GetString(1159735503), new object[0]), null);
+                            Console.WriteLine(Formatter.FormatMessage(StringLookup.GetString(1159735503), new object[0]), null);
                         }
                     }
                     try
@@ -1617,7 +1617,7 @@ internal sealed class LicenseCache : LicenseProvider
     public static string GetLicenseInfo()
     {
         StringBuilder s = new StringBuilder();
-        s.Append(Formatter.Format(StringLookup.GetString(1159734185), new object[0]));
+        s.Append(Formatter.FormatMessage(StringLookup.GetString(1159734185), new object[0]));
         s.Append(Environment.NewLine);
         s.Append(StringLookup.GetString(1159734196));
         s.Append(Environment.NewLine);
@@ -1625,7 +1625,7 @@ internal sealed class LicenseCache : LicenseProvider
         s.Append(SecurityConfig.BuildEnvironmentReport());
         s.Append(Environment.NewLine);
         s.Append(Environment.NewLine);
-        s.Append(Formatter.Format(StringLookup.GetString(1159734269), new object[0]));
+        s.Append(Formatter.FormatMessage(StringLookup.GetString(1159734269), new object[0]));
         s.Append(Environment.NewLine);
         s.Append(StringLookup.GetString(1159734196));
         s.Append(Environment.NewLine);
@@ -1870,7 +1870,7 @@ internal sealed class LicenseCache : LicenseProvider
         if (!registeredLicenses.TryGetValue(typeId, out licenses))
         {
             context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
-                new object[] { Formatter.Format(StringLookup.GetString(1159733812), new object[0]) });
+                new object[] { Formatter.FormatMessage(StringLookup.GetString(1159733812), new object[0]) });
             return null;
         }
 
@@ -1879,7 +1879,7 @@ internal sealed class LicenseCache : LicenseProvider
         ActivationLicense license = SelectLicense(context, licenses, true, badLicenses);
         if (license == null)
             context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
-                new object[] { Formatter.Format(StringLookup.GetString(1159733812), new object[0]) });
+                new object[] { Formatter.FormatMessage(StringLookup.GetString(1159733812), new object[0]) });
         return license;
     }
 

@@ -188,7 +188,7 @@ internal abstract class LicenseComponent2 : IDisposable, IEventSource, IComparab
 
         if (_id != id)
         {
-            if (id == null) { throw new ArgumentNullException(Formatter.Format(StringLookup.GetString(1159789908), new object[] { StringLookup.GetString(1159761415) })); }
+            if (id == null) { throw new ArgumentNullException(Formatter.FormatMessage(StringLookup.GetString(1159789908), new object[] { StringLookup.GetString(1159761415) })); }
 
             _id = id;
             NotifyPropertyChanged(StringLookup.GetString(1159761415));

@@ -3,5 +3,5 @@ internal interface LicenseHandlerBase
   /// <summary>
   /// Resolves a named permission for one component within a licence session.
   /// </summary>
-  PermissionResult ResolvePermission(LicenseSession session, LicenseComponent2 component, string name);
+  ResultCode ResolvePermission(LicenseSession session, LicenseComponent2 component, string name);
 }

@@ -98,7 +98,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 
 	static LicenseItem()
 	{
-		LicenseItem.DefaultCustomMessage = Formatter.Format(StringLookup.GetString(1159761841), new object[0]);
+		LicenseItem.DefaultCustomMessage = Formatter.FormatMessage(StringLookup.GetString(1159761841), new object[0]);
 		LicenseItem.ReservedKeys = new string[]
 		{
 			StringLookup.GetString(1159761880),
@@ -199,7 +199,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	[SpecialName]
 	public override string GetProductCode()
 	{
-		return Formatter.Format(StringLookup.GetString(1159760891), new object[0]);
+		return Formatter.FormatMessage(StringLookup.GetString(1159760891), new object[0]);
 	}
 
 	[SpecialName]
@@ -1569,7 +1569,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		StringBuilder sb = new StringBuilder();
 		if (!item.HasRequiredComponent(session))
 		{
-			sb.Append(Formatter.Format(StringLookup.GetString(1159765115), new object[]
+			sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159765115), new object[]
 			{
 				session.GetLicenseProfile().GetName()
 			}));
@@ -1580,11 +1580,11 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			string text;
 			if (components.FindFirst(typeof(ItemNode), true) == null)
 			{
-				text = Formatter.Format(StringLookup.GetString(1159765163), new object[0]);
+				text = Formatter.FormatMessage(StringLookup.GetString(1159765163), new object[0]);
 			}
 			else
 			{
-				text = Formatter.Format(StringLookup.GetString(1159765143), new object[0]);
+				text = Formatter.FormatMessage(StringLookup.GetString(1159765143), new object[0]);
 			}
 			foreach (object obj in components.GetTypedItems())
 			{
@@ -1597,9 +1597,9 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				}
 				sb.Append(holder.GetProductKey(session));
 			}
-			sb.Append(Formatter.Format(StringLookup.GetString(1159765182), new object[0]));
+			sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159765182), new object[0]));
 		}
-		return Formatter.Format(StringLookup.GetString(1159765209), new object[]
+		return Formatter.FormatMessage(StringLookup.GetString(1159765209), new object[]
 		{
 			sb,
 			session.GetLicenseProfile().GetName()

@@ -45,7 +45,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 								continue;
 							} catch (FormatException enabledException)
 							{
-								throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790511),
+								throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790511),
 										xmlAttribute.Value,
 										StringLookup.GetString(1159790448),
 										StringLookup.GetString(1159790537)),
@@ -61,7 +61,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 							continue;
 						} catch (FormatException timeoutException)
 						{
-							throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790511),
+							throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790511),
 									xmlAttribute.Value,
 									StringLookup.GetString(1159790445),
 									StringLookup.GetString(1159790537)),
@@ -71,7 +71,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 					}
 				}
 
-				throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790555),
+				throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790555),
 						xmlAttribute.LocalName,
 						StringLookup.GetString(1159762513)),
 					section);
@@ -143,7 +143,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 							}
 						}
 
-						throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790555),
+						throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790555),
 								proxyAttribute.LocalName,
 								StringLookup.GetString(1159790577)),
 							section);
@@ -160,7 +160,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 				{
 					if (xmlNode.LocalName != StringLookup.GetString(1159785955))
 					{
-						throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790273),
+						throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790273),
 								xmlNode.Name),
 							xmlNode);
 					}
@@ -183,7 +183,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 									{
 										if (headerValue != null)
 										{
-											throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790169),
+											throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790169),
 													headerAttribute.LocalName,
 													StringLookup.GetString(1159767779),
 													StringLookup.GetString(1159785955)),
@@ -197,7 +197,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 								{
 									if (registryPath != null)
 									{
-										throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790169),
+										throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790169),
 												headerAttribute.LocalName,
 												StringLookup.GetString(1159790154),
 												StringLookup.GetString(1159785955)),
@@ -214,7 +214,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 							}
 						}
 
-						throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790555),
+						throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790555),
 								headerAttribute.LocalName,
 								StringLookup.GetString(1159761880)),
 							section);
@@ -223,7 +223,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 					// Needs a name or a registry path, and a name alone also needs a value.
 					if (headerName == null && registryPath == null)
 					{
-						throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790203),
+						throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790203),
 								StringLookup.GetString(1159790136),
 								StringLookup.GetString(1159785955)),
 							xmlNode);
@@ -231,7 +231,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 
 					if (headerName != null && headerValue == null && registryPath == null)
 					{
-						throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790203),
+						throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790203),
 								StringLookup.GetString(1159767779),
 								StringLookup.GetString(1159785955)),
 							xmlNode);
@@ -320,7 +320,7 @@ internal sealed class LicenseSectionHandler : IConfigurationSectionHandler
 						throw;
 					} catch (Exception headerException)
 					{
-						throw new ConfigurationErrorsException(Formatter.yli(StringLookup.GetString(1159790241)),
+						throw new ConfigurationErrorsException(Formatter.FormatMessage(StringLookup.GetString(1159790241)),
 							headerException,
 							section);
 					}

@@ -1058,7 +1058,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         }
     }
 
-    public ValidationResult ReportError(string code, object source, Exception exception, ErrorSeverity severity, object[] args)
+    public ValidationResult ReportError(string code, object source, Exception exception, ErrorSeverity severity, params object[] args)
     {
         return ReportError(new ExceptionInformation(code, source, exception, severity, args));
     }
@@ -1182,7 +1182,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
     {
         try
         {
-            string report = SecurityConfig.BuildErrorReport(Formatter.Format(StringLookup.GetString(1159737239), Array.Empty<object>()), errorLog, this);
+            string report = SecurityConfig.BuildErrorReport(Formatter.FormatMessage(StringLookup.GetString(1159737239), Array.Empty<object>()), errorLog, this);
 
             ObservableStringDictionary metadata = new ObservableStringDictionary();
             metadata[StringLookup.GetString(1159737277)] = report;

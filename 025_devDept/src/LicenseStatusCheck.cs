@@ -26,7 +26,7 @@ internal sealed class LicenseStatusCheck : LicenseComponent2
 
     public override string GetProductCode()
     {
-        return Formatter.Format(StringLookup.GetString(1159728380), Array.Empty<object>());
+        return Formatter.FormatMessage(StringLookup.GetString(1159728380), Array.Empty<object>());
     }
 
     public override string GetDefaultName()

@@ -58,7 +58,7 @@ internal sealed class LicenseTriBoolConverter :
         {
             LicenseTriBool
                 tristate = (LicenseTriBool) value;
-            return tristate.apus();
+            return tristate.GetValue();
         }
         if (destinationType == typeof(InstanceDescriptor))
         {
@@ -67,7 +67,7 @@ internal sealed class LicenseTriBoolConverter :
             // The designer rebuilds the value by calling the constructor that takes a
             // TriBoolValue.
             return new InstanceDescriptor(typeof(LicenseTriBool).GetConstructor(new[] {typeof(TriBoolValue)}),
-                new object[] {tristate.apus()});
+                new object[] {tristate.GetValue()});
         }
         return base.ConvertTo(context, culture, value, destinationType);
     }

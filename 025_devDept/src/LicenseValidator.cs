@@ -154,7 +154,7 @@ internal sealed class LicenseValidator : AttributedElement
 
     public override string GetProductCode()
     {
-        return Formatter.Format("Conversation", Array.Empty<object>());
+        return Formatter.FormatMessage("Conversation", Array.Empty<object>());
     }
 
     public override string GetDefaultName()

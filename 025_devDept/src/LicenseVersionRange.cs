@@ -57,7 +57,7 @@ internal sealed class LicenseVersionRange : LicenseComponent2
 		}
 	}
 
-	public override string GetProductCode() => Formatter.yli(StringLookup.GetString(1159728177));
+	public override string GetProductCode() => Formatter.FormatMessage(StringLookup.GetString(1159728177));
 
 	public override string GetDefaultName() => StringLookup.GetString(1159789739);
 

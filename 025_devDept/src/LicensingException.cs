@@ -225,7 +225,7 @@ internal sealed class LicensingException : Exception, ISerializable
     {
         string partialMatch = name + StringLookup.GetString(1159735665);
 
-        foreach (string resource in ResourceFinder.GetManifestResourceNames(assembly))
+        foreach (string resource in ResourceNames.GetResourceNames(assembly))
         {
             // A resource matches when its name ends with the assembly name or with the name plus a
             // fixed suffix; the first match wins.

@@ -1066,7 +1066,7 @@ internal sealed class LicenseFeature2 : LicenseComponent2
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetProductCode()
     {
-        return Formatter.yli(StringLookup.GetString(1159784262), System.Array.Empty<object>());
+        return Formatter.FormatMessage(StringLookup.GetString(1159784262), System.Array.Empty<object>());
     }
     public string GetFeatureName()
     {
@@ -1117,7 +1117,7 @@ internal sealed class LicenseFeature2 : LicenseComponent2
         }
         return session.ReportError(StringLookup.GetString(1159784325), this, new object[]
         {
-            this.featureName ?? Formatter.yli(StringLookup.GetString(1159784362), System.Array.Empty<object>())
+            this.featureName ?? Formatter.FormatMessage(StringLookup.GetString(1159784362), System.Array.Empty<object>())
         });
     }
 
@@ -1129,7 +1129,7 @@ internal sealed class LicenseFeature2 : LicenseComponent2
         }
         return session.ReportError(StringLookup.GetString(1159784325), this, new object[]
         {
-            this.featureName ?? Formatter.yli(StringLookup.GetString(1159784362), System.Array.Empty<object>())
+            this.featureName ?? Formatter.FormatMessage(StringLookup.GetString(1159784362), System.Array.Empty<object>())
         });
     }
 

@@ -275,7 +275,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
 
     public override string GetProductCode()
     {
-        return Formatter.Format(StringLookup.GetString(1159777139), Array.Empty<object>());
+        return Formatter.FormatMessage(StringLookup.GetString(1159777139), Array.Empty<object>());
     }
 
     public override string GetDefaultName()

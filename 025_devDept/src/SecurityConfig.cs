@@ -559,7 +559,7 @@ internal static class SecurityConfig
             int shortLength = name.StartsWith(StringLookup.GetString(1159790225)) ? 9 : 0;
 
             if (shortLength == 0 && name.Length < 5 || shortLength != 0 && name.Length < 14)
-                throw new ArgumentException(Formatter.Format(StringLookup.GetString(1159738802), name), StringLookup.GetString(1159737001));
+                throw new ArgumentException(Formatter.FormatMessage(StringLookup.GetString(1159738802), name), StringLookup.GetString(1159737001));
 
             RegistryKey hive = null;
             bool tryOtherHiveIfNotFound = false;
@@ -580,7 +580,7 @@ internal static class SecurityConfig
                 tryOtherHiveIfNotFound = true;
             }
             if (hive == null)
-                throw new ArgumentException(Formatter.Format(StringLookup.GetString(1159738802), name), StringLookup.GetString(1159737001));
+                throw new ArgumentException(Formatter.FormatMessage(StringLookup.GetString(1159738802), name), StringLookup.GetString(1159737001));
 
             string keyName = name.Substring(shortLength + 5);
 
@@ -752,7 +752,7 @@ internal static class SecurityConfig
             if (value == 1)
                 timeUnit = timeUnit.Substring(0, timeUnit.Length - 1);
 
-            return string.Format(StringLookup.GetString(1159768702), value, Formatter.Format(timeUnit));
+            return string.Format(StringLookup.GetString(1159768702), value, Formatter.FormatMessage(timeUnit));
         }
         else
             return value.ToString();
@@ -870,7 +870,7 @@ internal static class SecurityConfig
         StringBuilder sb = new StringBuilder(256);
         try
         {
-            sb.Append(Formatter.Format(StringLookup.GetString(1159738298)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159738298)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(FormatDateTime(DateTime.UtcNow));
             sb.Append(StringLookup.GetString(1159761738));
@@ -879,7 +879,7 @@ internal static class SecurityConfig
 
             Assembly entryAssembly = Assembly.GetEntryAssembly();
 
-            sb.Append(Formatter.Format(StringLookup.GetString(1159738333)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159738333)));
             sb.Append(StringLookup.GetString(1159738308));
             try
             {
@@ -891,45 +891,45 @@ internal static class SecurityConfig
             }
 
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159738365)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159738365)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(AppDomain.CurrentDomain.BaseDirectory);
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159737867)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737867)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(WindowsVersion.Current().ToString());
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159737876)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737876)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(Environment.OSVersion.Version);
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159737894)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737894)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(Environment.Version);
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159737905)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737905)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(MemoryProtection.IsActive ? StringLookup.GetString(1159737965) : StringLookup.GetString(1159737944));
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159737954)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737954)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append((NetworkKind)RuntimeInfo.GetNetworkKind());
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159737993)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737993)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(CultureInfo.CurrentCulture);
             sb.Append(StringLookup.GetString(1159761738));
             sb.Append(CultureInfo.CurrentUICulture);
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159738009)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159738009)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(Encoding.Default.EncodingName);
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159738026)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159738026)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(IsUnsupported());
             sb.Append(Environment.NewLine);
-            sb.Append(Formatter.Format(StringLookup.GetString(1159738039)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159738039)));
             sb.Append(StringLookup.GetString(1159738308));
             sb.Append(ApplicationInfo.GetCurrent().GetDescription());
         }
@@ -990,7 +990,7 @@ internal static class SecurityConfig
                         sb.Append(assembly.CodeBase);
                 }
                 else
-                    sb.Append(Formatter.Format(StringLookup.GetString(1159737602)));
+                    sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737602)));
             }
             catch (Exception ex)
             {
@@ -1010,7 +1010,7 @@ internal static class SecurityConfig
     public static string BuildErrorReport(string message, DiagnosticList pm, LicenseSession webuploadpolicy)
     {
         StringBuilder sb = new StringBuilder();
-        sb.Append(Formatter.Format(StringLookup.GetString(1159737642)));
+        sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737642)));
         sb.Append(Environment.NewLine);
         sb.Append(StringLookup.GetString(1159734196));
         sb.Append(Environment.NewLine);
@@ -1037,7 +1037,7 @@ internal static class SecurityConfig
 
         if (pm != null && pm.Count > 0)
         {
-            sb.Append(Formatter.Format(StringLookup.GetString(1159737672)));
+            sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159737672)));
             sb.Append(Environment.NewLine); sb.Append(Environment.NewLine);
             sb.Append(pm.ToString());
         }
@@ -1048,7 +1048,7 @@ internal static class SecurityConfig
         {
             if (webuploadpolicy.GetLicenseProfile().IncludesEnvironment())
             {
-                sb.Append(Formatter.Format(StringLookup.GetString(1159734185)));
+                sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159734185)));
                 sb.Append(Environment.NewLine);
                 sb.Append(StringLookup.GetString(1159734196));
                 sb.Append(Environment.NewLine); sb.Append(Environment.NewLine);
@@ -1057,7 +1057,7 @@ internal static class SecurityConfig
             }
             if (webuploadpolicy.GetLicenseProfile().IncludesAssemblies())
             {
-                sb.Append(Formatter.Format(StringLookup.GetString(1159734269)));
+                sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159734269)));
                 sb.Append(Environment.NewLine);
                 sb.Append(StringLookup.GetString(1159734196));
                 sb.Append(Environment.NewLine); sb.Append(Environment.NewLine);
@@ -1070,7 +1070,7 @@ internal static class SecurityConfig
                 sb.AppendLine();
                 sb.AppendLine();
                 sb.AppendLine();
-                sb.AppendLine(Formatter.Format(StringLookup.GetString(1159737686)));
+                sb.AppendLine(Formatter.FormatMessage(StringLookup.GetString(1159737686)));
                 sb.AppendLine(StringLookup.GetString(1159734196));
                 sb.AppendLine(webuploadpolicy.GetCreationTrace().ToString());
                 sb.AppendLine();

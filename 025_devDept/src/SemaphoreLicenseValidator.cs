@@ -67,7 +67,7 @@ internal sealed class SemaphoreLicenseValidator : LicenseComponent2
 
 	public override string GetProductCode()
 	{
-		return Formatter.yli(StringLookup.GetString(1159763686));
+		return Formatter.FormatMessage(StringLookup.GetString(1159763686));
 	}
 
 	public override string GetDefaultName()

@@ -227,7 +227,7 @@ internal sealed class StackResourceLocalizer
 	private ResourceManager FindResourceManager(string name, Assembly assembly)
 	{
 		ResourceManager manager = null;
-		foreach (string resourceName in ResourceFinder.yaz(assembly))
+		foreach (string resourceName in ResourceNames.GetResourceNames(assembly))
 		{
 			// The last 10 characters of a manifest name are treated as a fixed suffix. The match
 			// is case-insensitive on the part just before that suffix. FindResourceManager also

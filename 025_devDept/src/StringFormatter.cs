@@ -19,7 +19,7 @@ internal sealed class StringFormatter
 		// Templates containing an underscore are localized before placeholders are filled.
 		if (template.IndexOf('_') > -1)
 		{
-			template = Formatter.Localize(template, Array.Empty<object>());
+			template = Formatter.FormatMessage(template, Array.Empty<object>());
 		}
 
 		StringBuilder builder = new StringBuilder(template);
@@ -75,7 +75,7 @@ internal sealed class StringFormatter
 							{
 								if (names[i].StartsWith(StringLookup.GetString(1159740339)))
 								{
-									replacement = Formatter.Localize(names[i], Array.Empty<object>());
+									replacement = Formatter.FormatMessage(names[i], Array.Empty<object>());
 								}
 							}
 							if (replacement == null)

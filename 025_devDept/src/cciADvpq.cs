@@ -1143,7 +1143,7 @@ internal sealed class LicenseOptions : AttributedElement
 	[SpecialName]
 	public override string GetProductCode()
 	{
-		return Formatter.yli(StringLookup.GetString(1159740832), Array.Empty<object>());
+		return Formatter.FormatMessage(StringLookup.GetString(1159740832), Array.Empty<object>());
 	}
 
 	[SpecialName]

@@ -688,7 +688,7 @@ internal sealed class LicenseCollection : LicenseComponent2 {
 
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetProductCode() {
-        return Formatter.Format(StringLookup.GetString(1159733279), new object[0]);
+        return Formatter.FormatMessage(StringLookup.GetString(1159733279), new object[0]);
     }
 
     [System.Runtime.CompilerServices.SpecialName]

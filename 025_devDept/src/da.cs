@@ -517,7 +517,7 @@ internal sealed class LicenseRule : AttributedElement {
     }
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetProductCode() {
-        return Formatter.yli(StringLookup.GetString(1159762901));
+        return Formatter.FormatMessage(StringLookup.GetString(1159762901));
     }
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetDefaultName() {

@@ -229,7 +229,7 @@ sealed internal class AssemblyMetadataOverrideAttribute : Attribute
                 }
                 else
                 {
-                    temp.SetCompany(Formatter.Format(StringLookup.GetString(1159783356), new object[] { }));
+                    temp.SetCompany(Formatter.FormatMessage(StringLookup.GetString(1159783356), new object[] { }));
                 }
             }
         }
@@ -239,7 +239,7 @@ sealed internal class AssemblyMetadataOverrideAttribute : Attribute
             // Any reflection failure discards whatever was read so far and resets to defaults plus
             // the fixed company string; product and version are still filled in below.
             temp.SetDefaults();
-            temp.SetCompany(Formatter.Format(StringLookup.GetString(1159783356), new object[] { }));
+            temp.SetCompany(Formatter.FormatMessage(StringLookup.GetString(1159783356), new object[] { }));
         }
 
         // AssemblyProduct

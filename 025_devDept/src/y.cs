@@ -30,7 +30,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetProductCode()
     {
-        return Formatter.yli(StringLookup.GetString(1159728725), Array.Empty<object>());
+        return Formatter.FormatMessage(StringLookup.GetString(1159728725), Array.Empty<object>());
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -62,7 +62,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
     public void SetCount(int value)
     {
         EnsureWritable();
-        if (value < 0) throw new ArgumentOutOfRangeException(StringLookup.GetString(1159728772), value, Formatter.yli(StringLookup.GetString(1159740006), new object[] { StringLookup.GetString(1159728772), 0 }));
+        if (value < 0) throw new ArgumentOutOfRangeException(StringLookup.GetString(1159728772), value, Formatter.FormatMessage(StringLookup.GetString(1159740006), new object[] { StringLookup.GetString(1159728772), 0 }));
         if (((CountHolder)this).BuildNumber != value)
         {
             ((CountHolder)this).BuildNumber = value;
@@ -404,7 +404,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
         // The first value is all minus the tracker position, clamped at 0. The second is all minus
         // used, with no clamp. For example, all 10, position 3 and used 4 give 7 and 6, while
         // position 12 gives 0.
-        return Formatter.yli(StringLookup.GetString(1159728482), new object[] { Math.Max(0, all - GetUsageTracker().GetPosition()), all - used });
+        return Formatter.FormatMessage(StringLookup.GetString(1159728482), new object[] { Math.Max(0, all - GetUsageTracker().GetPosition()), all - used });
     }
 
     public override void ResetTo(LicenseSession ctx, int licenseDuration)
@@ -500,7 +500,7 @@ internal class FeatureSet : LicenseFeatureBase
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetProductCode()
     {
-        return Formatter.yli(StringLookup.GetString(1159784823), Array.Empty<object>());
+        return Formatter.FormatMessage(StringLookup.GetString(1159784823), Array.Empty<object>());
     }
 
     [System.Runtime.CompilerServices.SpecialName]

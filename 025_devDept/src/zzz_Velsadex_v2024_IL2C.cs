@@ -763,7 +763,7 @@ internal sealed class TypeFilterSettings : FeatureSet
 	[System.Runtime.CompilerServices.SpecialName]
 	public override string GetProductCode()
 	{
-		return Formatter.yli(StringLookup.GetString(1159728935));
+		return Formatter.FormatMessage(StringLookup.GetString(1159728935));
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
