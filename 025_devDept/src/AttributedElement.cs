@@ -61,18 +61,18 @@ internal abstract class AttributedElement : LicenseComponent2, AttributeMap, ILi
 	{
 		get
 		{
-			if (__ndf16adff007036d6955e7272() == null)
+			if (Owner == null)
 			{
 				return false;
 			}
-			object flag = __ndf16adff007036d6955e7272().GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159740287)];
+			object flag = Owner.GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159740287)];
 			return flag != null && (bool)flag;
 		}
 		set
 		{
-			if (__ndf16adff007036d6955e7272() != null)
+			if (Owner != null)
 			{
-				__ndf16adff007036d6955e7272().GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159740287)] = value;
+				Owner.GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159740287)] = value;
 			}
 		}
 	}
@@ -89,7 +89,7 @@ internal abstract class AttributedElement : LicenseComponent2, AttributeMap, ILi
 
 	protected override bool WriteSpecificContent(XmlWriter writer, SaveOptions options)
 	{
-		ActivationLicense license = __ndf16adff007036d6955e7272();
+		ActivationLicense license = Owner;
 		// Older formats store the name as its own attribute; the current format version takes both
 		// paths.
 		if (license != null && license.GetFormatVersion() <= ActivationLicense.apps && Name != null)

@@ -60,11 +60,11 @@ internal sealed class DataUriStreamReader : IWebLink
         // The host is matched ignoring case; any other host gives null.
         if (string.Compare(uri.Host, StringLookup.GetString(1159784447), true) == 0)
         {
-            data = license.GetComponents().apjh(path);
+            data = license.GetComponents().GetData(path);
         }
         else if (license.GetDocument() != null && string.Compare(uri.Host, StringLookup.GetString(1159783949), true) == 0)
         {
-            data = license.GetDocument().apzp().apjh(path);
+            data = license.GetDocument().apzp().GetData(path);
         }
         else
         {

@@ -45,7 +45,7 @@ internal sealed class EntryCollection : ContainerBase
          return null;
 
       DataEntry data = (DataEntry)AsList()[index];
-      return data.aphd();
+      return data.GetData();
    }
 
    /// <summary>
@@ -63,7 +63,7 @@ internal sealed class EntryCollection : ContainerBase
       }
 
       DataEntry data = (DataEntry)AsList()[index];
-      data.aphe(p);
+      data.SetData(p);
    }
 
    /// <summary>
@@ -85,7 +85,7 @@ internal sealed class EntryCollection : ContainerBase
       if (group == null)
          return;
 
-      int idx = IndexOfName(group.aphb());
+      int idx = IndexOfName(group.GetName());
       if (idx == -1)
       {
          Add3(group);
@@ -177,7 +177,7 @@ internal sealed class EntryCollection : ContainerBase
       {
          // Names match case-insensitively, so "Mesh" and "MESH" find the same entry; the first
          // match in list order wins.
-         if (string.Compare(name, this[i].aphb(), true) == 0)
+         if (string.Compare(name, this[i].GetName(), true) == 0)
             return i;
       }
 
@@ -226,7 +226,7 @@ internal sealed class EntryCollection : ContainerBase
             {
                DataEntry data = new DataEntry();
 
-               data.aphp(reader);
+               data.ReadXml(reader);
 
                Add3(data);
             }
@@ -262,7 +262,7 @@ internal sealed class EntryCollection : ContainerBase
 
       foreach (DataEntry datum in this)
       {
-         datum.apho(writer, context);
+         datum.WriteXml(writer, context);
       }
 
       writer.WriteEndElement();

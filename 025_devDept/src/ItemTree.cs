@@ -70,7 +70,7 @@ internal sealed class ItemTree : ContainerBase
 		// unchanged.
 		if (ownerItem is LicenseComponent2)
 		{
-			if (!object.ReferenceEquals(parent, ((LicenseComponent2)ownerItem).GetLicense()))
+			if (!object.ReferenceEquals(parent, ((LicenseComponent2)ownerItem).Owner))
 			{
 				throw new LicensingException(StringLookup.GetString(1159788883));
 			}
@@ -100,11 +100,11 @@ internal sealed class ItemTree : ContainerBase
 		{
 			// A stored element that is not a LicenseComponent2 comes back as null instead of
 			// throwing.
-			return GetList()[index] as LicenseComponent2;
+			return AsList()[index] as LicenseComponent2;
 		}
 		set
 		{
-			GetList()[index] = value;
+			AsList()[index] = value;
 		}
 	}
 
@@ -144,7 +144,7 @@ internal sealed class ItemTree : ContainerBase
 	/// </summary>
 	public void Add5(LicenseComponent2 value)
 	{
-		GetList().Add(value);
+		AsList().Add(value);
 	}
 
 	/// <summary>
@@ -152,7 +152,7 @@ internal sealed class ItemTree : ContainerBase
 	/// </summary>
 	public void Insert4(int index, LicenseComponent2 value)
 	{
-		GetList().Insert(index, value);
+		AsList().Insert(index, value);
 	}
 	
 	/// <summary>
@@ -160,7 +160,7 @@ internal sealed class ItemTree : ContainerBase
 	/// </summary>
 	public void Remove4(LicenseComponent2 value)
 	{
-		GetList().Remove(value);
+		AsList().Remove(value);
 	}
 	
 	/// <summary>
@@ -168,7 +168,7 @@ internal sealed class ItemTree : ContainerBase
 	/// </summary>
 	public void CopyTo4(LicenseComponent2[] value, int index)
 	{
-		GetList().CopyTo(value, index);
+		AsList().CopyTo(value, index);
 	}
 	
 	/// <summary>
@@ -176,7 +176,7 @@ internal sealed class ItemTree : ContainerBase
 	/// </summary>
 	public int IndexOf4(LicenseComponent2 value)
 	{
-		return GetList().IndexOf(value);
+		return AsList().IndexOf(value);
 	}
 	
 	/// <summary>
@@ -184,7 +184,7 @@ internal sealed class ItemTree : ContainerBase
 	/// </summary>
 	public bool Contains4(LicenseComponent2 value)
 	{
-		return GetList().Contains(value);
+		return AsList().Contains(value);
 	}
 
 	/// <summary>
@@ -202,7 +202,7 @@ internal sealed class ItemTree : ContainerBase
 
 			// With no owner set, added items keep their current licence. With an owner, any item
 			// bound to a different licence is moved onto this one.
-			if (owner != null && !object.ReferenceEquals(item.GetLicense(), owner))
+			if (owner != null && !object.ReferenceEquals(item.Owner, owner))
 				item.SetOwner(owner);
 		}
 		else if (args.GetChangeAction() == CollectionChangeAction.Remove && object.ReferenceEquals(item.detachedChildren, this))

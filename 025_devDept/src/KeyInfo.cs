@@ -151,7 +151,7 @@ internal sealed class KeyInfo : IEventSource {
 				value = null;
 			// When the licence assigns ids, each new fingerprint gets a fresh id, and clearing the
 			// fingerprint clears the id.
-			if (source != null && source.GetLicense() != null && source.GetLicense().AssignsLicenseIds())
+			if (source != null && source.Owner != null && source.Owner.AssignsLicenseIds())
 				licenseId = value == null ? null : Guid.NewGuid().ToString(StringLookup.GetString(1159766508));
 			fingerprint = value;
 			OnChanged(new ChangedEventArgs(StringLookup.GetString(1159764889), this));
@@ -296,7 +296,7 @@ internal sealed class KeyInfo : IEventSource {
 		}
 		// A product that is not the current build is checked in old-build mode. A key that has
 		// been moved to new hardware in this process is always checked as current.
-		bool oldBuild = !(source.GetLicense().GetProduct().GetStatus() == ProductStatus.Current);
+		bool oldBuild = !(source.Owner.GetProduct().GetStatus() == ProductStatus.Current);
 		if (oldBuild && isRehosted)
 			oldBuild = false;
 		session.LogMessage(StringLookup.GetString(1159764634), oldBuild, this.isRehosted, this.isSimulated);

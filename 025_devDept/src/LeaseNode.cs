@@ -105,7 +105,7 @@ internal sealed class LeaseNode : LicenseComponent2
 			{
 				// The storage name is the element-name string followed by the product id.
 				// ValidateKeyCore saves under this same name.
-				string storedId = this.GetValue(StringLookup.GetString(1159761880) + GetLicense().GetDocument().GetProductId().ToString(), AccessMode.SharedOrUser) as string;
+				string storedId = this.GetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetProductId().ToString(), AccessMode.SharedOrUser) as string;
 				if (this.ValidateCandidate(a, storedId) == ZaltaVex.Licensing.v5.ValidationResult.Valid)
 					id = storedId;
 			}
@@ -127,7 +127,7 @@ internal sealed class LeaseNode : LicenseComponent2
 			// File-based settings never fall back to the stored value.
 			if (activation.GetAlias() == null && !a.GetLicenseSettings().IsFile())
 			{
-				string storedId = this.GetValue(StringLookup.GetString(1159761880) + GetLicense().GetDocument().GetProductId().ToString(), AccessMode.SharedOrUser) as string;
+				string storedId = this.GetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetProductId().ToString(), AccessMode.SharedOrUser) as string;
 				if (this.ValidateCandidate(a, storedId) == ZaltaVex.Licensing.v5.ValidationResult.Valid)
 					activation.SetAlias(storedId);
 			}
@@ -160,7 +160,7 @@ internal sealed class LeaseNode : LicenseComponent2
 		// candidates tried during the search.
 		if (!a.GetLicenseSettings().IsFile())
 		{
-			this.SetValue(StringLookup.GetString(1159761880) + GetLicense().GetDocument().GetProductId().ToString(), b, AccessMode.SharedOrUser);
+			this.SetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetProductId().ToString(), b, AccessMode.SharedOrUser);
 		}
 
 		return ZaltaVex.Licensing.v5.ValidationResult.Valid;

@@ -190,9 +190,9 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		this.NotifyItemChanged(sender, StringLookup.GetString(1159760868), e);
 		// Changes are forwarded to the owning licence only once the item is attached to one; a
 		// detached item just raises its own notification.
-		if (this.GetLicense() != null)
+		if (this.Owner != null)
 		{
-			this.GetLicense().TrackComponent(e);
+			this.Owner.TrackComponent(e);
 		}
 	}
 
@@ -714,7 +714,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// The stored-key fallback runs at most once per cache table. The marker set below records
 		// a failed attempt, so later calls skip reading storage until the cache is reset. It is
 		// skipped entirely in secure mode or when key storage is not allowed.
-		if (!session.GetLicenseSettings().IsCacheCheckDisabled() && this.GetLicense().GetCacheTable()[this.GetIdentifier() + StringLookup.GetString(1159757935)] == null && !session.GetLicenseSettings().IsSecureMode() && session.GetLicenseSettings().AllowsKeyStorage())
+		if (!session.GetLicenseSettings().IsCacheCheckDisabled() && this.Owner.GetCacheTable()[this.GetIdentifier() + StringLookup.GetString(1159757935)] == null && !session.GetLicenseSettings().IsSecureMode() && session.GetLicenseSettings().AllowsKeyStorage())
 		{
 			foreach (object obj2 in ((IEnumerable)this._records))
 			{
@@ -722,8 +722,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				// Storage keys combine a fixed prefix, the record id and the document storage
 				// index. A stored code is only applied when both the code and the key are present
 				// for the same record.
-				string storedCode = this.GetValue(StringLookup.GetString(1159757941) + storedRecord.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
-				string storedKey = this.GetValue(StringLookup.GetString(1159757958) + storedRecord.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
+				string storedCode = this.GetValue(StringLookup.GetString(1159757941) + storedRecord.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
+				string storedKey = this.GetValue(StringLookup.GetString(1159757958) + storedRecord.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
 				if (storedCode != null && storedKey != null && storedRecord.Rehost(session, storedCode, storedKey) && storedRecord.IsLicensed(session))
 				{
 					this._isMatched = true;
@@ -733,7 +733,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			}
 			// The marker is only written after every record failed to match from storage. A
 			// successful match returns before it, so success never blocks a later lookup.
-			this.GetLicense().GetCacheTable()[this.GetIdentifier() + StringLookup.GetString(1159757935)] = new object();
+			this.Owner.GetCacheTable()[this.GetIdentifier() + StringLookup.GetString(1159757935)] = new object();
 		}
 		return false;
 	}
@@ -777,7 +777,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				// Online activation is attempted when it is required, or when the licence property
 				// carries the marker value and at least one server is configured. Valid and Retry
 				// end the method. Any other result falls through to the offline decision below.
-				if (this._requiresOnline || (this.GetLicense().GetProperties()[StringLookup.GetString(1159758032)] == StringLookup.GetString(1159758045) && this._serverUrls.Count > 0))
+				if (this._requiresOnline || (this.Owner.GetProperties()[StringLookup.GetString(1159758032)] == StringLookup.GetString(1159758045) && this._serverUrls.Count > 0))
 				{
 					ValidationResult validationResult = this.ActivateWithRecord(session, !this.InvokeHandler(session), null);
 					if (validationResult == ValidationResult.Valid)
@@ -901,7 +901,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 								lock (LicenseCache.ContextLock)
 								{
 									localRecord.CopyFrom(latestRecord);
-									this.GetLicense().SetUserKey(response.GetLicense().GetUserKey());
+									this.Owner.SetUserKey(response.GetLicense().GetUserKey());
 								}
 								session.GetCustomData()[StringLookup.GetString(1159758028)] = StringLookup.GetString(1159758045);
 								// Matching is re-run against the updated records. Failure is
@@ -915,7 +915,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 									}
 									return ValidationResult.Invalid;
 								}
-								if (session.ValidateObject(this.GetLicense()) != LicenseCheckState.Valid)
+								if (session.ValidateObject(this.Owner) != LicenseCheckState.Valid)
 								{
 									// If the licence as a whole fails validation, the whole server
 									// document is applied instead.
@@ -1041,7 +1041,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			}
 			if (stage == PermissionStage.Commit)
 			{
-				this.GetLicense().SaveIfNeeded();
+				this.Owner.SaveIfNeeded();
 			}
 		}
 		catch (Exception ex)
@@ -1200,8 +1200,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		foreach (object obj in ((IEnumerable)this._records))
 		{
 			KeyInfo record = (KeyInfo)obj;
-			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
-			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
+			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
+			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
 			if (record.GetRehostCode() != null)
 			{
 				entries.Add(StringLookup.GetString(1159765650) + record.GetRehostCode());
@@ -1230,8 +1230,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// are the same conditions under which TryMatchRecord reads it back.
 		if (!session.GetLicenseSettings().IsSecureMode() && session.GetLicenseSettings().AllowsKeyStorage())
 		{
-			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), record.GetRehostCode());
-			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), record.GetRehostFingerprint());
+			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), record.GetRehostCode());
+			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), record.GetRehostFingerprint());
 		}
 	}
 
@@ -1262,7 +1262,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				}
 			}
 		}
-		if (this.GetLicense() != null && this.GetLicense().GetFormatVersion() <= ActivationLicense.PreviousFormat)
+		if (this.Owner != null && this.Owner.GetFormatVersion() <= ActivationLicense.PreviousFormat)
 		{
 			IEnumerator enumerator = ((IEnumerable)this._records).GetEnumerator();
 			{
@@ -1380,7 +1380,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// In the original format, components stay ungrouped. In later formats, loose children are
 		// wrapped in one group for the default stage, unless a group already exists or fallback is
 		// off.
-		if (this.GetLicense() != null && this.GetLicense().GetFormatVersion() == ActivationLicense.OriginalFormat)
+		if (this.Owner != null && this.Owner.GetFormatVersion() == ActivationLicense.OriginalFormat)
 		{
 			return;
 		}
@@ -1421,7 +1421,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		this._allowsUpgrade = (reader.GetAttribute(StringLookup.GetString(1159765314)) == StringLookup.GetString(1159758045));
 		this._autoRenew = (reader.GetAttribute(StringLookup.GetString(1159765353)) == StringLookup.GetString(1159758045));
 		// Only the original format stores the fallback flag. Later formats always read it as true.
-		if (this.GetLicense() != null && this.GetLicense().GetFormatVersion() == ActivationLicense.OriginalFormat)
+		if (this.Owner != null && this.Owner.GetFormatVersion() == ActivationLicense.OriginalFormat)
 		{
 			this._allowsComponentFallback = (reader.GetAttribute(StringLookup.GetString(1159765360)) != StringLookup.GetString(1159765748));
 		}
@@ -1667,7 +1667,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// In the original format, the matched stage uses children only when fallback is off. Every
 		// other stage uses children whenever any exist. Later formats need a group listing the
 		// stage.
-		if (this.GetLicense().GetFormatVersion() == ActivationLicense.OriginalFormat)
+		if (this.Owner.GetFormatVersion() == ActivationLicense.OriginalFormat)
 		{
 			if (stage == StringLookup.GetString(1159760786))
 			{
@@ -1711,7 +1711,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			});
 		}
 		ItemTree tree = new ItemTree();
-		if (this.GetLicense().GetFormatVersion() == ActivationLicense.OriginalFormat)
+		if (this.Owner.GetFormatVersion() == ActivationLicense.OriginalFormat)
 		{
 			if (stage == StringLookup.GetString(1159760786))
 			{

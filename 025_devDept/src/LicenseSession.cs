@@ -1049,7 +1049,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             AttributedElement element = licensed as AttributedElement;
             if (element != null)
             {
-                ProductLicense product = element.GetLicense().GetLicenses().FindFirst(typeof(ProductLicense), true) as ProductLicense;
+                ProductLicense product = element.Owner.GetLicenses().FindFirst(typeof(ProductLicense), true) as ProductLicense;
                 if (product != null)
                 {
                     product.ValidateWithOptions(this, true, GetLicenseSettings().GetMetadata());
@@ -1091,7 +1091,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             ActivationLicense license = currentComponent == null ? error.GetTag() as ActivationLicense : currentComponent;
             if (license == null && error.GetTag() is LicenseComponent2)
             {
-                license = ((LicenseComponent2)error.GetTag()).GetLicense();
+                license = ((LicenseComponent2)error.GetTag()).Owner;
             }
             if (license != null)
             {
@@ -1226,15 +1226,15 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             worker.thread.IsBackground = true;
             worker.thread.SetApartmentState(ApartmentState.STA);
             workers.Add(component.GetIdentifier(), worker);
-            if (component.GetLicense().sessions == null)
+            if (component.Owner.sessions == null)
             {
-                component.GetLicense().sessions = new ArrayList();
+                component.Owner.sessions = new ArrayList();
             }
             lock (LicenseCache.SyncRoot)
             {
-                if (!component.GetLicense().sessions.Contains(this))
+                if (!component.Owner.sessions.Contains(this))
                 {
-                    component.GetLicense().sessions.Add(this);
+                    component.Owner.sessions.Add(this);
                 }
             }
         }
@@ -1879,7 +1879,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         CallerGuard.ThrowIfNull(holder, StringLookup.GetString(1159788970));
 
         LicenseComponent2 component = holder as LicenseComponent2;
-        byte[] buffer = DecodeCode(code, component.GetLicense().GetStoredKey(), component.GetLicense().GetKeyStore(), new CodeAlgorithm[] { holder.GetAlgorithm() });
+        byte[] buffer = DecodeCode(code, component.Owner.GetStoredKey(), component.Owner.GetKeyStore(), new CodeAlgorithm[] { holder.GetAlgorithm() });
 
         if (buffer == null)
             return RecordFailure();
@@ -1943,12 +1943,12 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         CallerGuard.ThrowIfNull(item, StringLookup.GetString(1159788970));
         CallerGuard.ThrowIfNull(record, StringLookup.GetString(1159788630));
 
-        byte[] buffer = DecodeCode(code, item.GetLicense().GetStoredKey(), item.GetLicense().GetKeyStore(), new CodeAlgorithm[] { item.GetCodeAlgorithm() });
+        byte[] buffer = DecodeCode(code, item.Owner.GetStoredKey(), item.Owner.GetKeyStore(), new CodeAlgorithm[] { item.GetCodeAlgorithm() });
 
         // Retry without the stored key
         if (buffer == null)
         {
-            buffer = DecodeCode(code, null, item.GetLicense().GetKeyStore(), new CodeAlgorithm[] { item.GetCodeAlgorithm() });
+            buffer = DecodeCode(code, null, item.Owner.GetKeyStore(), new CodeAlgorithm[] { item.GetCodeAlgorithm() });
         }
 
         if (buffer == null || buffer.Length < 6)
@@ -1989,7 +1989,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
     {
         CallerGuard.ThrowIfNull(item, StringLookup.GetString(1159788970));
 
-        int keyHash = ArgumentGuard.ShortHash(item.GetLicense().GetStoredKey());
+        int keyHash = ArgumentGuard.ShortHash(item.Owner.GetStoredKey());
         long ticks = issueTicks;
         if (ticks == 0L)
         {
@@ -2039,18 +2039,18 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         buffer[0] = 0x3F;
         Array.Copy(message, 0, buffer, 1, message.Length);
         Array.Copy(message, 0, buffer, 17, 1);
-        StringBuilder builder = new StringBuilder(ArgumentGuard.Encode(buffer, item.GetLicense().GetKeyStore().GetAlphabet(), -1, 0, buffer.Length, true));
+        StringBuilder builder = new StringBuilder(ArgumentGuard.Encode(buffer, item.Owner.GetKeyStore().GetAlphabet(), -1, 0, buffer.Length, true));
 
         for (int i = 5; i < builder.Length; i += 6)
         {
             builder.Insert(i, '-');
         }
 
-        if (item.GetLicense().GetKeyStore().GetPrefix() != null && item.GetLicense().GetKeyStore().GetPrefix().IndexOf('-') == -1)
+        if (item.Owner.GetKeyStore().GetPrefix() != null && item.Owner.GetKeyStore().GetPrefix().IndexOf('-') == -1)
         {
             builder.Insert(0, '-');
         }
-        builder.Insert(0, item.GetLicense().GetKeyStore().GetPrefix());
+        builder.Insert(0, item.Owner.GetKeyStore().GetPrefix());
 
         IssuedKeys[(LicenseComponent2)item] = builder.ToString();
         return builder.ToString();
@@ -2160,7 +2160,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         LicenseDocument document = null;
         ActivationLicense received = null;
 
-        ActivationLicense source = license ?? (component == null ? currentComponent : component.GetLicense());
+        ActivationLicense source = license ?? (component == null ? currentComponent : component.Owner);
 
         if (license != null && component != null && (object)license.GetLicenses().Find(component.GetIdentifier()) != component)
         {
@@ -2797,7 +2797,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             finally
             {
                 bool finished = false;
-                ActivationLicense license = component.GetLicense();
+                ActivationLicense license = component.Owner;
                 lock (owner)
                 {
                     owner.workers.Remove(component.GetIdentifier());
@@ -2805,12 +2805,12 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     {
                         if (!owner.paused)
                         {
-                            component.GetLicense().PersistRecord(owner, false);
+                            component.Owner.PersistRecord(owner, false);
                             LicenseCache.RaiseLicenseChange(owner, new ResultEventArgs(owner));
                         }
                         else
                         {
-                            LicenseCache.RaiseLicenseUsage(owner, new ResultEventArgs(component.GetLicense(), owner, owner.summaryError));
+                            LicenseCache.RaiseLicenseUsage(owner, new ResultEventArgs(component.Owner, owner, owner.summaryError));
                             owner.WaitForValidations(10000, owner.lastValidationError, component);
                         }
                         finished = true;

@@ -30,11 +30,11 @@ internal sealed class NamedItemList : ContainerBase
 		get
 		{
 			// An element that is not a NamedItem comes back as null.
-			return GetList()[index] as NamedItem;
+			return AsList()[index] as NamedItem;
 		}
 		set
 		{
-			GetList()[index] = value;
+			AsList()[index] = value;
 		}
 	}
 
@@ -67,7 +67,7 @@ internal sealed class NamedItemList : ContainerBase
 	/// </summary>
 	public void Add6(NamedItem value)
 	{
-		GetList().Add(value);
+		AsList().Add(value);
 	}
 
 	/// <summary>
@@ -75,7 +75,7 @@ internal sealed class NamedItemList : ContainerBase
 	/// </summary>
 	public void Insert5(int index, NamedItem value)
 	{
-		GetList().Insert(index, value);
+		AsList().Insert(index, value);
 	}
 	
 	/// <summary>
@@ -83,7 +83,7 @@ internal sealed class NamedItemList : ContainerBase
 	/// </summary>
 	public void Remove5(NamedItem value)
 	{
-		GetList().Remove(value);
+		AsList().Remove(value);
 	}
 	
 	/// <summary>
@@ -91,7 +91,7 @@ internal sealed class NamedItemList : ContainerBase
 	/// </summary>
 	public void CopyTo5(NamedItem[] value, int index)
 	{
-		GetList().CopyTo(value, index);
+		AsList().CopyTo(value, index);
 	}
 	
 	/// <summary>
@@ -99,7 +99,7 @@ internal sealed class NamedItemList : ContainerBase
 	/// </summary>
 	public int IndexOf5(NamedItem value)
 	{
-		return GetList().IndexOf(value);
+		return AsList().IndexOf(value);
 	}
 	
 	/// <summary>
@@ -107,7 +107,7 @@ internal sealed class NamedItemList : ContainerBase
 	/// </summary>
 	public bool Contains5(NamedItem value)
 	{
-		return GetList().Contains(value);
+		return AsList().Contains(value);
 	}
 
 	#endregion

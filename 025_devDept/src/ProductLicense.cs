@@ -558,16 +558,16 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         try
         {
             bool delegated = false;
-            ActivationLicense license = GetOwnerLicense();
+            ActivationLicense license = Owner;
             LicenseComponent2 requester = this;
             ObservableStringDictionary values = args[0] as ObservableStringDictionary;
             ValidationError errors = new ValidationError(StringLookup.GetString(1159776981), this, null, ErrorSeverity.Normal, Array.Empty<object>());
             // If any other licence in the document is activated, validation is delegated: the key
             // is validated by that licence, and the request is sent without this element as
             // requester.
-            foreach (ActivationLicense other in GetOwnerLicense().GetDocument().GetAllLicenses())
+            foreach (ActivationLicense other in Owner.GetDocument().GetAllLicenses())
             {
-                if (!ReferenceEquals(other, GetOwnerLicense()) && other.IsActivated())
+                if (!ReferenceEquals(other, Owner) && other.IsActivated())
                 {
                     delegated = true;
                     break;
@@ -597,7 +597,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                     if (item != null && item.GetMode().Count > 0)
                         item.ActivateWithRecord(session, true, null);
                 }
-                if (!ReferenceEquals(license, GetOwnerLicense()))
+                if (!ReferenceEquals(license, Owner))
                 {
                     LeaseNode lease = FindLicenseFor(session, license, values[StringLookup.GetString(1159776542)]);
                     if (lease != null && !lease.TryApply(session, values[StringLookup.GetString(1159776542)]))
@@ -610,7 +610,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                 NotifyPropertyChanged(StringLookup.GetString(1159777074));
                 if (serialNumber != null)
                     ArgumentGuard.CheckUrl(SecurityConfig.ResolveUri(serialNumber, LicenseSession.Create(license, session)).ToString(), true);
-                return ReferenceEquals(license, GetOwnerLicense()) ? ValidationResult.Valid : session.ApplyDocument(license.GetDocument(), license.GetInstanceId());
+                return ReferenceEquals(license, Owner) ? ValidationResult.Valid : session.ApplyDocument(license.GetDocument(), license.GetInstanceId());
             }
 
             FeatureResult result = null;
@@ -629,7 +629,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                         if (item != null && item.GetMode().Count > 0)
                             item.ActivateWithRecord(session, true, null);
                     }
-                    if (!ReferenceEquals(license, GetOwnerLicense()))
+                    if (!ReferenceEquals(license, Owner))
                     {
                         LeaseNode lease = FindLicenseFor(session, license, values[StringLookup.GetString(1159776542)]);
                         if (lease != null && !lease.TryApply(session, values[StringLookup.GetString(1159776542)]))
@@ -640,7 +640,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                     NotifyPropertyChanged(StringLookup.GetString(1159777074));
                     if (serialNumber != null)
                         ArgumentGuard.CheckUrl(SecurityConfig.ResolveUri(serialNumber, LicenseSession.Create(license, session)).ToString(), true);
-                    return ReferenceEquals(license, GetOwnerLicense()) ? ValidationResult.Valid : session.ApplyDocument(license.GetDocument(), license.GetInstanceId());
+                    return ReferenceEquals(license, Owner) ? ValidationResult.Valid : session.ApplyDocument(license.GetDocument(), license.GetInstanceId());
                 }
                 // A communication failure counts as low severity only when the licence is
                 // enforced; every other failure is high.
@@ -654,7 +654,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
             {
                 if (serialNumber != null)
                     ArgumentGuard.CheckUrl(SecurityConfig.ResolveUri(serialNumber, session).ToString(), true);
-                return ReferenceEquals(license, GetOwnerLicense()) ? ValidationResult.Valid : session.ApplyDocument(license.GetDocument(), license.GetInstanceId());
+                return ReferenceEquals(license, Owner) ? ValidationResult.Valid : session.ApplyDocument(license.GetDocument(), license.GetInstanceId());
             }
             return ValidationResult.Invalid;
         }
@@ -684,9 +684,9 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         if (!session.GetCurrentComponent().HasLicenseCheck())
             CallerGuard.ThrowIfNull(key, StringLookup.GetString(1159785955));
         bool exists = false;
-        foreach (ActivationLicense candidate in GetOwnerLicense().GetDocument().GetAllLicenses())
+        foreach (ActivationLicense candidate in Owner.GetDocument().GetAllLicenses())
         {
-            if (candidate.IsActivated() && !ReferenceEquals(candidate, GetOwnerLicense()) && candidate.IsAssemblyTrusted(session.GetTargetType().FullName))
+            if (candidate.IsActivated() && !ReferenceEquals(candidate, Owner) && candidate.IsAssemblyTrusted(session.GetTargetType().FullName))
             {
                 exists = true;
                 if (candidate.TryReadKeyData(session, key))
@@ -698,7 +698,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
             session.ReportError(StringLookup.GetString(1159776594), this, new object[] { ActivationLicense.MaskKey(key) });
             return null;
         }
-        return GetOwnerLicense();
+        return Owner;
     }
 
     /// <summary>

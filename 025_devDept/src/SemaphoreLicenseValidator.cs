@@ -108,7 +108,7 @@ internal sealed class SemaphoreLicenseValidator : LicenseComponent2
 	protected bool TryAcquire(LicenseSession a, bool b)
 	{
 		if (semaphoreName == null)
-			semaphoreName = string.Format(StringLookup.GetString(1159763259), __ndf16adff007036d6955e7272().GetInstanceId(), GetIdentifier(), __ndf16adff007036d6955e7272().GetStoredKey());
+			semaphoreName = string.Format(StringLookup.GetString(1159763259), Owner.GetInstanceId(), GetIdentifier(), Owner.GetStoredKey());
 
 		string semName = semaphoreName;
 

@@ -86,7 +86,7 @@ internal sealed class ItemNode : LicenseComponent2 {
         foreach (LicenseComponent2 key in (System.Collections.IEnumerable)this.GetChildren()) {
             // A child without an owner takes this group's owner before its outcome is queried,
             // because validating a child and recording a match both go through the owner.
-            if (key.GetOwner() == null) {
+            if (key.Owner == null) {
                 key.SetOwner(this.GetOwner());
             }
 

@@ -130,12 +130,12 @@ internal sealed class UsageLimit : LicenseFeatureBase
                 // The tracker lives in the shared cache table under this rule's identifier plus a
                 // fixed suffix, so instances with the same identifier share one tracker. A tracker
                 // found there is re-bound to this instance instead of being created again.
-                m_manager = __ndf16adff007036d6955e7272().GetCacheTable()[GetIdentifier() + StringLookup.GetString(1159740143)] as ProgressTracker;
+                m_manager = Owner.GetCacheTable()[GetIdentifier() + StringLookup.GetString(1159740143)] as ProgressTracker;
 
                 if (m_manager == null)
                 {
                     m_manager = new ProgressTracker(this);
-                    __ndf16adff007036d6955e7272().GetCacheTable()[GetIdentifier() + StringLookup.GetString(1159740143)] = m_manager;
+                    Owner.GetCacheTable()[GetIdentifier() + StringLookup.GetString(1159740143)] = m_manager;
 
                     // A fresh tracker has its outcome computed straight away when a session is
                     // active. With no active session this step is skipped.
@@ -297,7 +297,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
             // When process-wide uniqueness is on, a marker keyed by the qualified id plus a suffix
             // limits this block to the first rule with that id. The marker is set only after
             // ValidateOnce falls through, never after an early return.
-            if ((!m_uniqueAcrossProcess || __ndf16adff007036d6955e7272().GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159728476)] == null))
+            if ((!m_uniqueAcrossProcess || Owner.GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159728476)] == null))
             {
                 // Extra validation runs only when the tracker cannot advance.
                 if (!m_manager.MoveNext())
@@ -312,7 +312,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
                             return r;
                     }
 
-                    __ndf16adff007036d6955e7272().GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159728476)] = this;
+                    Owner.GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159728476)] = this;
                 }
             }
         }
