@@ -93,7 +93,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// owned.
 		this._records.AddChangedHandler(new ChangeEventHandler(this.OnRecordsChanged));
 		this._records.AddItem(new KeyInfo());
-		this._serverUrls.AddChangeHandler(new ChangeEventHandler(this.OnServerUrlsChanged));
+		this._serverUrls.AddChangedHandler(new ChangeEventHandler(this.OnServerUrlsChanged));
 	}
 
 	static LicenseItem()
@@ -1481,7 +1481,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		{
 			// Server URL change events are paused while reading and enabled again only on the
 			// normal exit path. A false return leaves them paused.
-			this._serverUrls.SetEventsEnabled(false);
+			this._serverUrls.SetValidateEntries(false);
 			reader.Read();
 			while (!reader.EOF)
 			{
@@ -1509,7 +1509,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 					{
 						return false;
 					}
-					this._serverUrls.Add(attribute);
+					this._serverUrls.AddName(attribute);
 					reader.Read();
 				}
 				else if (name == StringLookup.GetString(1159765095))
@@ -1542,7 +1542,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 					reader.Skip();
 				}
 			}
-			this._serverUrls.SetEventsEnabled(true);
+			this._serverUrls.SetValidateEntries(true);
 		}
 		else
 		{

@@ -56,7 +56,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         }));
         subLicenses = new EntryCollection2();
         subLicenses.AddChangedHandler(new ChangeEventHandler(OnSubLicensesChanged));
-        modes.AddChangeHandler(new ChangeEventHandler(OnModesChanged));
+        modes.AddChangedHandler(new ChangeEventHandler(OnModesChanged));
     }
 
     private void OnSubLicensesChanged(object sender, CollectionChangeArgs args)
@@ -457,7 +457,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         }
         // Mode change notifications are switched off during bulk loading. The early returns with
         // false below leave them switched off.
-        modes.SetNotifying(false);
+        modes.SetValidateEntries(false);
         reader.Read();
         while (!reader.EOF)
         {
@@ -471,7 +471,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                     value = reader.GetAttribute(StringLookup.GetString(1159765021));
                     if (value == null)
                         return false;
-                    modes.Add(value);
+                    modes.AddName(value);
                     reader.Read();
                 }
                 else if (elementName == StringLookup.GetString(1159776951))
@@ -509,7 +509,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                 break;
             }
         }
-        modes.SetNotifying(true);
+        modes.SetValidateEntries(true);
         return true;
     }
 

@@ -401,7 +401,7 @@ internal static class SecurityConfig
             if (webdownloadpolicy != null && webdownloadpolicy.GetLicenseSettings().IsOffline())
                 return null;
             CultureInfo culture;
-            foreach (string location in ChangeNotifier.Split(resourceLocation))
+            foreach (string location in ChangeNotifier.Parse(resourceLocation))
             {
                 absoluteUri = null;
                 // A failure on one location is swallowed so that the next location in the list

@@ -177,7 +177,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
 
         // Key loading is bracketed by aqdm(false) and aqdm(true). An empty element returns above,
         // so it never opens the bracket.
-        GetMode().aqdm(false);
+        GetMode().SetValidateEntries(false);
         reader.Read();
 
         while (!reader.EOF)
@@ -192,7 +192,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
                     // A key element without its attribute aborts the read with false. The bracket
                     // stays open in that case.
                     if (key == null) return false;
-                    GetMode().aqdn(key);
+                    GetMode().AddName(key);
                     reader.Read();
                     continue;
                 }
@@ -215,7 +215,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
             }
         }
 
-        GetMode().aqdm(true);
+        GetMode().SetValidateEntries(true);
 
         return true;
     }
@@ -593,7 +593,7 @@ internal class FeatureSet : LicenseFeatureBase
             return true;
         }
 
-        GetMode().aqdm(false);
+        GetMode().SetValidateEntries(false);
         reader.Read();
 
         while (!reader.EOF)
@@ -606,7 +606,7 @@ internal class FeatureSet : LicenseFeatureBase
                 {
                     string key = reader.GetAttribute(StringLookup.GetString(1159765021));
                     if (key == null) return false;
-                    GetMode().aqdn(key);
+                    GetMode().AddName(key);
                     reader.Read();
                     continue;
                 }
@@ -633,7 +633,7 @@ internal class FeatureSet : LicenseFeatureBase
             }
         }
 
-        GetMode().aqdm(true);
+        GetMode().SetValidateEntries(true);
 
         return true;
     }
