@@ -1817,7 +1817,7 @@ internal sealed class LicenseCache : LicenseProvider
             ActivationLicense newLicense = AcceptLicense(context, license);
             if (newLicense == null)
             {
-                license.IsCached = false;
+                license.isCached = false;
                 license.Dispose();
                 cacheTable.Remove(keyName);
             }
@@ -1827,7 +1827,7 @@ internal sealed class LicenseCache : LicenseProvider
         {
             lock (SyncRoot)
             {
-                license.IsCached = false;
+                license.isCached = false;
                 license.Dispose();
                 cacheTable.Remove(keyName);
             }
