@@ -107,7 +107,7 @@ internal sealed class ComponentGroup : LicenseComponent2
   {
     // Without a root component this reports an error. When the selected features don't match, the
     // rule does not apply, so Valid is returned and base validation is skipped.
-    LicenseComponent2 parent = GetDetachedChildren().FindRoot() as LicenseComponent2;
+    LicenseComponent2 parent = GetDetachedChildren().GetOwnerItem() as LicenseComponent2;
     if (parent == null)
     {
       return a.ReportError(StringLookup.GetString(1159740522), this, Array.Empty<object>());
@@ -168,7 +168,7 @@ internal sealed class ComponentGroup : LicenseComponent2
   /// </summary>
   public override global::ZaltaVex.Licensing.v5.ValidationResult ValidateInOrder(LicenseSession a)
   {
-    LicenseComponent2 parent = GetDetachedChildren().FindRoot() as LicenseComponent2;
+    LicenseComponent2 parent = GetDetachedChildren().GetOwnerItem() as LicenseComponent2;
     if (parent == null)
     {
       return a.ReportError(StringLookup.GetString(1159740522), this, Array.Empty<object>());
@@ -190,7 +190,7 @@ internal sealed class ComponentGroup : LicenseComponent2
     if (pkgType == SaveOptions.Signing)
     {
       RequireVersion(ActivationLicense.MinimumVersion);
-      LicenseComponent2 parent = GetDetachedChildren().FindRoot() as LicenseComponent2;
+      LicenseComponent2 parent = GetDetachedChildren().GetOwnerItem() as LicenseComponent2;
       if (parent == null)
       {
         throw new LicensingException(StringLookup.GetString(1159740522));

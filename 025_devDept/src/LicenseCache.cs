@@ -697,7 +697,7 @@ internal sealed class LicenseCache : LicenseProvider
         LicenseSession.WriteLog(true, StringLookup.GetString(1159735109),
             new object[] { ActivationLicense.MaskKey(license), license.GetDocument().GetLocation() });
         List<string> keys = args[1] as List<string>;
-        LicenseComponent2[] items = license.GetLicenses().FindComponents(typeof(LicenseItem), true);
+        LicenseComponent2[] items = license.GetLicenses().GetAllOfType(typeof(LicenseItem), true);
         if (items == null || items.Length == 0)
             return null;
 
@@ -791,14 +791,14 @@ internal sealed class LicenseCache : LicenseProvider
             if (currentLicense != result)
             {
                 cacheTable[keyName] = result;
-                result.GetLicenses().ResetState();
+                result.GetLicenses().ResetValidation();
             }
         }
         // In design-time use, the accepted license is serialized into the saved key, so the
         // runtime context can find it later.
         if (context.UsageMode == LicenseUsageMode.Designtime)
             context.SetSavedLicenseKey(context.GetTargetType(), result.SerializeToString());
-        result.GetLicenses().ResetState();
+        result.GetLicenses().ResetValidation();
         context.TryUnlockComponent(result.GetDocument());
         return result;
     }
@@ -821,7 +821,7 @@ internal sealed class LicenseCache : LicenseProvider
             if (license.IsActivated() && !license.TryReadKeyData(context, license.GetStoredKey()))
                 return ValidationResult.Invalid;
 
-            ValidationResult result = license.GetLicenses().Validate(context);
+            ValidationResult result = license.GetLicenses().ValidateAll(context);
             if (result != ValidationResult.Valid)
             {
                 context.ReportError(failure);
@@ -1348,7 +1348,7 @@ internal sealed class LicenseCache : LicenseProvider
             // license allows saving, and a locked session makes further searches return null.
             if (!context.IsAcknowledged() || license.GetAllowSave() && validLicense == null)
             {
-                LicenseComponent2[] attrList = license.GetLicenses().FindComponents(typeof(ILicensed), true);
+                LicenseComponent2[] attrList = license.GetLicenses().GetAllOfType(typeof(ILicensed), true);
                 if (attrList != null)
                 {
                     foreach (LicenseComponent2 component in attrList)

@@ -261,7 +261,7 @@ internal abstract class LicenseComponent2 : IDisposable, IEventSource, IComparab
         {
             _children = new ItemTree(_owner, this);
 
-            _children.AddChangeHandler(new ChangeEventHandler((object sender, CollectionChangeArgs e) =>
+            _children.AddChangedHandler(new ChangeEventHandler((object sender, CollectionChangeArgs e) =>
             {
                 NotifyItemChanged(sender, StringLookup.GetString(1159789945), e);
 

@@ -1387,7 +1387,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		if (this.HasChildren() && this._allowsComponentFallback)
 		{
 			bool flag = false;
-			IEnumerator enumerator = this.GetChildren().GetEnumerator();
+			IEnumerator enumerator = ((IEnumerable)this.GetChildren()).GetEnumerator();
 			{
 				while (enumerator.MoveNext())
 				{

@@ -2162,7 +2162,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
         ActivationLicense source = license ?? (component == null ? currentComponent : component.Owner);
 
-        if (license != null && component != null && (object)license.GetLicenses().Find(component.GetIdentifier()) != component)
+        if (license != null && component != null && (object)license.GetLicenses().FindByName(component.GetIdentifier()) != component)
         {
             throw new LicensingException(StringLookup.GetString(1159736202));
         }
@@ -2403,7 +2403,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             registeredComponents.RemoveItem(license);
             if (SelectedComponent == null && !license.IsEncrypted())
             {
-                foreach (LicenseComponent2 item in license.GetLicenses().FindAll(typeof(ILicensed), true, false))
+                foreach (LicenseComponent2 item in license.GetLicenses().GetAllOfType(typeof(ILicensed), true, false))
                 {
                     ((ILicensed)item).SetEnabled(false);
                 }
@@ -2436,7 +2436,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         {
             return result;
         }
-        return license.GetLicenses().Validate(this);
+        return license.GetLicenses().ValidateAll(this);
     }
 
     public string FindValidKey()

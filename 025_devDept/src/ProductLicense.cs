@@ -711,7 +711,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         CallerGuard.ThrowIfNull(license, StringLookup.GetString(1159784447));
         if (code == null)
             return null;
-        LicenseComponent2[] candidates = license.GetLicenses().FindAll(typeof(LeaseNode), true);
+        LicenseComponent2[] candidates = license.GetLicenses().GetAllOfType(typeof(LeaseNode), true);
         foreach (LeaseNode node in candidates)
         {
             int value;
