@@ -644,7 +644,7 @@ internal sealed class LicenseCache : LicenseProvider
     private static ActivationLicense ActivateComponentLicense(LicenseSession session, object[] args)
     {
         ILicensed component = args[0] as ILicensed;
-        ActivationLicense license = ((LicenseComponent2)component).GetActivationLicense();
+        ActivationLicense license = ((LicenseComponent2)component).Owner;
         foreach (ActivationLicense item in license.GetDocument().GetLicenseList())
         {
             session.TryUnlockComponent(item);
