@@ -416,19 +416,6 @@ internal sealed class TextOptionEntry : EntryBase
 	private int endIndex = -1;
 }
 
-internal sealed class ElementSizeCache<T0>
-{
-	public ElementSizeCache()
-	{
-	}
-
-	/// <summary>
-	/// Buffer.ByteLength accepts only arrays of primitive types. Any other T0 makes the type
-	/// initializer throw on first use.
-	/// </summary>
-	public static readonly int Size = Buffer.ByteLength(new T0[1]);
-}
-
 internal sealed class PointerValue : VariantBase
 {
 	public PointerValue() : base(3)
@@ -932,21 +919,6 @@ internal sealed class Pkcs1Decryptor : IBlockProcessor, IDisposable
 	private readonly int inputSize;
 
 	private readonly int outputSize;
-}
-
-internal sealed class AsyncState
-{
-	public AsyncState()
-	{
-	}
-
-	public readonly object SyncRoot = new object();
-
-	public byte[] Data;
-
-	public bool IsReady;
-
-	public bool IsClosed;
 }
 
 internal static class DynamicLookup

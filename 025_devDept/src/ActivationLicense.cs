@@ -529,7 +529,7 @@ internal sealed class ActivationLicense : License
       EnsureEditable();
       if( instanceId != value )
          {
-         if( value == null ) throw new ArgumentNullException( StringLookup.GetString( 1159761429 ), Formatter.Format( StringLookup.GetString( 1159789908 ), StringLookup.GetString( 1159761429 ) ) );
+         if( value == null ) throw new ArgumentNullException( StringLookup.GetString( 1159761429 ), Formatter.FormatMessage( StringLookup.GetString( 1159789908 ), StringLookup.GetString( 1159761429 ) ) );
          instanceId = value;
          OnChanged( StringLookup.GetString( 1159761429 ) );
          }
@@ -942,7 +942,7 @@ internal sealed class ActivationLicense : License
 
                   if( serial == null || serial.Length == 0 )
                      {
-                     if( session.GetLastValidationError() == null || session.GetLastValidationError().GetMessageId() != StringLookup.GetString( 1159776594 ) )
+                     if( session.GetLastValidationError() == null || session.GetLastValidationError().GetCode() != StringLookup.GetString( 1159776594 ) )
                         return session.ReportError( session.GetLicenseSettings().ForceSerialSearch() ? StringLookup.GetString( 1159775076 ) : StringLookup.GetString( 1159775040 ), this, null, ErrorSeverity.Low );
 
                      return ValidationResult.Invalid;

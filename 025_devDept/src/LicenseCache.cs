@@ -332,7 +332,7 @@ internal sealed class LicenseCache : LicenseProvider
         ActivationLicense result = null;
         ArrayList badLicenses = new ArrayList();
 
-        if (!context.GetLicenseSettings().IsCacheDisabled())
+        if (!context.GetLicenseSettings().IsCachedMode())
             result = GetCachedLicense(context);
         if (result != null || context.IsLocked())
             return result;
@@ -350,10 +350,10 @@ internal sealed class LicenseCache : LicenseProvider
         if (result != null || context.IsLocked())
             return result;
 
-        if (context.GetLicenseSettings().IsSearchDisabled())
+        if (context.GetLicenseSettings().RequiresValidation())
         {
             context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
-                new object[] { Formatter.Format(StringLookup.GetString(1159784041), new object[0]) });
+                new object[] { Formatter.FormatMessage(StringLookup.GetString(1159784041), new object[0]) });
         }
         else
         {
@@ -452,12 +452,12 @@ internal sealed class LicenseCache : LicenseProvider
                             SelectLicense(context, typeDocument.GetLicenseList(), false, badLicenses));
                     else
                         context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
-                            new object[] { Formatter.Format(StringLookup.GetString(1159784041), new object[0]) });
+                            new object[] { Formatter.FormatMessage(StringLookup.GetString(1159784041), new object[0]) });
                 }
                 catch (Exception exc)
                 {
                     context.ReportError(StringLookup.GetString(1159735339), null, exc, ErrorSeverity.High,
-                        new object[] { Formatter.Format(StringLookup.GetString(1159784041), new object[0]) });
+                        new object[] { Formatter.FormatMessage(StringLookup.GetString(1159784041), new object[0]) });
                 }
             }
 
@@ -583,7 +583,7 @@ internal sealed class LicenseCache : LicenseProvider
                             state != null && state.AllowOffline)
                             throw new ComponentHost(session);
                     }
-                    if (session.GetLicenseSettings().ShowsWarning() && !session.GetLicenseSettings().IsWarningSuppressed())
+                    if (session.GetLicenseSettings().IsActivated() && !session.GetLicenseSettings().IsDesignMode())
                     {
                         if (SecurityConfig.HasConsoleCursor())
                         {
@@ -591,12 +591,12 @@ internal sealed class LicenseCache : LicenseProvider
                             // console output keeps its colour.
                             ConsoleColor oldColor = Console.ForegroundColor;
                             Console.ForegroundColor = ConsoleColor.Yellow;
-                            Console.WriteLine(Formatter.Format(StringLookup.GetString(1159735503), new object[0]));
+                            Console.WriteLine(Formatter.FormatMessage(StringLookup.GetString(1159735503), new object[0]));
                             Console.ForegroundColor = oldColor;
                         }
                         else if (!SecurityConfig.IsNonInteractive() && !Debugger.IsAttached)
                         {
-                            Console.WriteLine(Formatter.Format(StringLookup.GetString(1159735503), new object[0]), null);
+                            Console.WriteLine(Formatter.FormatMessage(StringLookup.GetString(1159735503), new object[0]), null);
                         }
                     }
                     try
@@ -644,7 +644,7 @@ internal sealed class LicenseCache : LicenseProvider
     private static ActivationLicense ActivateComponentLicense(LicenseSession session, object[] args)
     {
         ILicensed component = args[0] as ILicensed;
-        ActivationLicense license = ((LicenseComponent2)component).GetActivationLicense();
+        ActivationLicense license = ((LicenseComponent2)component).Owner;
         foreach (ActivationLicense item in license.GetDocument().GetLicenseList())
         {
             session.TryUnlockComponent(item);
@@ -654,12 +654,12 @@ internal sealed class LicenseCache : LicenseProvider
         session.SetCurrentComponent(license);
         // License properties seed the settings only when no values exist yet. Existing keys are
         // never overwritten.
-        if (session.GetLicenseSettings().GetValues().Count == 0)
+        if (session.GetLicenseSettings().GetProperties().Count == 0)
         {
             foreach (DictionaryEntry entry in license.GetProperties())
             {
-                if (!session.GetLicenseSettings().GetValues().ContainsKey(entry.Key as string))
-                    session.GetLicenseSettings().GetValues()[entry.Key as string] = entry.Value as string;
+                if (!session.GetLicenseSettings().GetProperties().ContainsKey(entry.Key as string))
+                    session.GetLicenseSettings().GetProperties()[entry.Key as string] = entry.Value as string;
             }
         }
         return null;
@@ -697,7 +697,7 @@ internal sealed class LicenseCache : LicenseProvider
         LicenseSession.WriteLog(true, StringLookup.GetString(1159735109),
             new object[] { ActivationLicense.MaskKey(license), license.GetDocument().GetLocation() });
         List<string> keys = args[1] as List<string>;
-        LicenseComponent2[] items = license.GetLicenses().FindComponents(typeof(LicenseItem), true);
+        LicenseComponent2[] items = license.GetLicenses().GetAllOfType(typeof(LicenseItem), true);
         if (items == null || items.Length == 0)
             return null;
 
@@ -779,7 +779,7 @@ internal sealed class LicenseCache : LicenseProvider
         else
             keyName = className + context.GetTargetType().FullName;
 
-        if (!context.GetLicenseSettings().IsCacheDisabled())
+        if (!context.GetLicenseSettings().IsCachedMode())
         {
             result.IsCached = true;
             ActivationLicense currentLicense = cacheTable[keyName] as ActivationLicense;
@@ -791,14 +791,14 @@ internal sealed class LicenseCache : LicenseProvider
             if (currentLicense != result)
             {
                 cacheTable[keyName] = result;
-                result.GetLicenses().ResetState();
+                result.GetLicenses().ResetValidation();
             }
         }
         // In design-time use, the accepted license is serialized into the saved key, so the
         // runtime context can find it later.
         if (context.UsageMode == LicenseUsageMode.Designtime)
             context.SetSavedLicenseKey(context.GetTargetType(), result.SerializeToString());
-        result.GetLicenses().ResetState();
+        result.GetLicenses().ResetValidation();
         context.TryUnlockComponent(result.GetDocument());
         return result;
     }
@@ -821,7 +821,7 @@ internal sealed class LicenseCache : LicenseProvider
             if (license.IsActivated() && !license.TryReadKeyData(context, license.GetStoredKey()))
                 return ValidationResult.Invalid;
 
-            ValidationResult result = license.GetLicenses().Validate(context);
+            ValidationResult result = license.GetLicenses().ValidateAll(context);
             if (result != ValidationResult.Valid)
             {
                 context.ReportError(failure);
@@ -853,9 +853,9 @@ internal sealed class LicenseCache : LicenseProvider
         EntryCollection2 locations = new EntryCollection2();
         ITypeResolutionService typeres;
 
-        if (context.GetLicenseSettings().GetSearchPaths() != null && context.GetLicenseSettings().GetSearchPaths().Length != 0)
+        if (context.GetLicenseSettings().GetEntries() != null && context.GetLicenseSettings().GetEntries().Length != 0)
         {
-            foreach (string includeDir in context.GetLicenseSettings().GetSearchPaths())
+            foreach (string includeDir in context.GetLicenseSettings().GetEntries())
             {
                 AddLocation(locations, includeDir);
             }
@@ -1225,7 +1225,7 @@ internal sealed class LicenseCache : LicenseProvider
 
             if (license.HasLicenseCheck())
             {
-                if (SettingsCache.IsFlagEnabled() || context.GetLicenseSettings().IsTrialDisabled())
+                if (SettingsCache.IsFlagEnabled() || context.GetLicenseSettings().IsTrialMode())
                 {
                     context.ReportError(StringLookup.GetString(1159734502), license, null, ErrorSeverity.Low,
                         new object[] { license, license.GetDocument().GetDisplayName() });
@@ -1311,13 +1311,13 @@ internal sealed class LicenseCache : LicenseProvider
                 }
             }
 
-            if (context.GetLicenseSettings().GetLicenseFilter() != null &&
-                !context.GetLicenseSettings().GetLicenseFilter()(license, context))
+            if (context.GetLicenseSettings().GetFilter() != null &&
+                !context.GetLicenseSettings().GetFilter()(license, context))
                 return null;
 
             listedHashValue = true;
 
-            context.GetLicenseSettings().GetValues().PushScope();
+            context.GetLicenseSettings().GetProperties().PushScope();
             ValidationResult valid = license.ValidateLicense(context);
             // A license is accepted only when it validates and the native-hook check, taken before
             // validation, also passed.
@@ -1342,13 +1342,13 @@ internal sealed class LicenseCache : LicenseProvider
         {
             context.SetCurrentComponent(null);
             if (listedHashValue)
-                context.GetLicenseSettings().GetValues().PopScope();
+                context.GetLicenseSettings().GetProperties().PopScope();
             // When the session is not yet acknowledged, or a saveable license failed, a flagged
             // component marks the session as acknowledged. It also locks the session if the
             // license allows saving, and a locked session makes further searches return null.
             if (!context.IsAcknowledged() || license.GetAllowSave() && validLicense == null)
             {
-                LicenseComponent2[] attrList = license.GetLicenses().FindComponents(typeof(ILicensed), true);
+                LicenseComponent2[] attrList = license.GetLicenses().GetAllOfType(typeof(ILicensed), true);
                 if (attrList != null)
                 {
                     foreach (LicenseComponent2 component in attrList)
@@ -1393,15 +1393,15 @@ internal sealed class LicenseCache : LicenseProvider
                 // For an already activated license, commits are disabled only for the
                 // re-verification. The finally block restores the previous setting even if
                 // verification throws.
-                bool oldCommitEnabled = context.GetLicenseSettings().IsCommitEnabled();
+                bool oldCommitEnabled = context.GetLicenseSettings().IsDiagnosticsEnabled();
                 try
                 {
-                    context.GetLicenseSettings().SetCommitEnabled(false);
+                    context.GetLicenseSettings().SetDiagnosticMode(false);
                     return VerifyLicenseFile(selectedLicense, context, false);
                 }
                 finally
                 {
-                    context.GetLicenseSettings().SetCommitEnabled(oldCommitEnabled);
+                    context.GetLicenseSettings().SetDiagnosticMode(oldCommitEnabled);
                 }
             }
             else
@@ -1617,7 +1617,7 @@ internal sealed class LicenseCache : LicenseProvider
     public static string GetLicenseInfo()
     {
         StringBuilder s = new StringBuilder();
-        s.Append(Formatter.Format(StringLookup.GetString(1159734185), new object[0]));
+        s.Append(Formatter.FormatMessage(StringLookup.GetString(1159734185), new object[0]));
         s.Append(Environment.NewLine);
         s.Append(StringLookup.GetString(1159734196));
         s.Append(Environment.NewLine);
@@ -1625,7 +1625,7 @@ internal sealed class LicenseCache : LicenseProvider
         s.Append(SecurityConfig.BuildEnvironmentReport());
         s.Append(Environment.NewLine);
         s.Append(Environment.NewLine);
-        s.Append(Formatter.Format(StringLookup.GetString(1159734269), new object[0]));
+        s.Append(Formatter.FormatMessage(StringLookup.GetString(1159734269), new object[0]));
         s.Append(Environment.NewLine);
         s.Append(StringLookup.GetString(1159734196));
         s.Append(Environment.NewLine);
@@ -1817,7 +1817,7 @@ internal sealed class LicenseCache : LicenseProvider
             ActivationLicense newLicense = AcceptLicense(context, license);
             if (newLicense == null)
             {
-                license.IsCached = false;
+                license.isCached = false;
                 license.Dispose();
                 cacheTable.Remove(keyName);
             }
@@ -1827,7 +1827,7 @@ internal sealed class LicenseCache : LicenseProvider
         {
             lock (SyncRoot)
             {
-                license.IsCached = false;
+                license.isCached = false;
                 license.Dispose();
                 cacheTable.Remove(keyName);
             }
@@ -1870,7 +1870,7 @@ internal sealed class LicenseCache : LicenseProvider
         if (!registeredLicenses.TryGetValue(typeId, out licenses))
         {
             context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
-                new object[] { Formatter.Format(StringLookup.GetString(1159733812), new object[0]) });
+                new object[] { Formatter.FormatMessage(StringLookup.GetString(1159733812), new object[0]) });
             return null;
         }
 
@@ -1879,7 +1879,7 @@ internal sealed class LicenseCache : LicenseProvider
         ActivationLicense license = SelectLicense(context, licenses, true, badLicenses);
         if (license == null)
             context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
-                new object[] { Formatter.Format(StringLookup.GetString(1159733812), new object[0]) });
+                new object[] { Formatter.FormatMessage(StringLookup.GetString(1159733812), new object[0]) });
         return license;
     }
 

@@ -188,7 +188,7 @@ internal abstract class LicenseComponent2 : IDisposable, IEventSource, IComparab
 
         if (_id != id)
         {
-            if (id == null) { throw new ArgumentNullException(Formatter.Format(StringLookup.GetString(1159789908), new object[] { StringLookup.GetString(1159761415) })); }
+            if (id == null) { throw new ArgumentNullException(Formatter.FormatMessage(StringLookup.GetString(1159789908), new object[] { StringLookup.GetString(1159761415) })); }
 
             _id = id;
             NotifyPropertyChanged(StringLookup.GetString(1159761415));
@@ -261,7 +261,7 @@ internal abstract class LicenseComponent2 : IDisposable, IEventSource, IComparab
         {
             _children = new ItemTree(_owner, this);
 
-            _children.AddChangeHandler(new ChangeEventHandler((object sender, CollectionChangeArgs e) =>
+            _children.AddChangedHandler(new ChangeEventHandler((object sender, CollectionChangeArgs e) =>
             {
                 NotifyItemChanged(sender, StringLookup.GetString(1159789945), e);
 

@@ -61,7 +61,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	private string _customMessage;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private LicenseRecord _matchedRecord;
+	private KeyInfo _matchedRecord;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private string _warningText;
@@ -91,14 +91,14 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	{
 		// The change handler is added before the first record so that record gets numbered and
 		// owned.
-		this._records.AddChangeHandler(new ChangeEventHandler(this.OnRecordsChanged));
-		this._records.Add(new LicenseRecord());
-		this._serverUrls.AddChangeHandler(new ChangeEventHandler(this.OnServerUrlsChanged));
+		this._records.AddChangedHandler(new ChangeEventHandler(this.OnRecordsChanged));
+		this._records.AddItem(new KeyInfo());
+		this._serverUrls.AddChangedHandler(new ChangeEventHandler(this.OnServerUrlsChanged));
 	}
 
 	static LicenseItem()
 	{
-		LicenseItem.DefaultCustomMessage = Formatter.Format(StringLookup.GetString(1159761841), new object[0]);
+		LicenseItem.DefaultCustomMessage = Formatter.FormatMessage(StringLookup.GetString(1159761841), new object[0]);
 		LicenseItem.ReservedKeys = new string[]
 		{
 			StringLookup.GetString(1159761880),
@@ -164,42 +164,42 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	{
 		if (e.GetChangeAction() == System.ComponentModel.CollectionChangeAction.Add)
 		{
-			LicenseRecord record = e.GetElement() as LicenseRecord;
+			KeyInfo record = e.GetElement() as KeyInfo;
 			// A record added with Number 0 is renumbered to one more than the highest Number in
 			// the collection. The record being added is already enumerated, so its own 0 counts.
 			// Example: existing Numbers 0, 2 and the new 0 give 3.
-			if (record.Number == 0)
+			if (record.productId == 0)
 			{
 				int num = 0;
-				IEnumerator enumerator = this._records.GetEnumerator();
+				IEnumerator enumerator = ((IEnumerable)this._records).GetEnumerator();
 				{
 					while (enumerator.MoveNext())
 					{
-						if (((LicenseRecord)enumerator.Current).Number >= num)
+						if (((KeyInfo)enumerator.Current).productId >= num)
 						{
-							num = ((LicenseRecord)enumerator.Current).Number + 1;
+							num = ((KeyInfo)enumerator.Current).productId + 1;
 						}
 					}
 				}
-				record.Number = num;
+				record.productId = num;
 			}
 			// Every record added through this collection gets this item as Owner, whether or not
 			// it was renumbered.
-			record.Owner = this;
+			record.source = this;
 		}
 		this.NotifyItemChanged(sender, StringLookup.GetString(1159760868), e);
 		// Changes are forwarded to the owning licence only once the item is attached to one; a
 		// detached item just raises its own notification.
-		if (this.GetLicense() != null)
+		if (this.Owner != null)
 		{
-			this.GetLicense().TrackComponent(e);
+			this.Owner.TrackComponent(e);
 		}
 	}
 
 	[SpecialName]
 	public override string GetProductCode()
 	{
-		return Formatter.Format(StringLookup.GetString(1159760891), new object[0]);
+		return Formatter.FormatMessage(StringLookup.GetString(1159760891), new object[0]);
 	}
 
 	[SpecialName]
@@ -305,8 +305,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	{
 		foreach (object obj in ((IEnumerable)this.GetRecords()))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
-			if (record.GetActivationCode() != null || record.GetActivationKey() != null)
+			KeyInfo record = (KeyInfo)obj;
+			if (record.GetFingerprint() != null || record.GetRehostFingerprint() != null)
 			{
 				return true;
 			}
@@ -464,7 +464,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 	}
 
-	public LicenseRecord GetMatchedRecord()
+	public KeyInfo GetMatchedRecord()
 	{
 		return this._matchedRecord;
 	}
@@ -474,7 +474,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		DateTime dateTime = DateTime.MinValue;
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
+			KeyInfo record = (KeyInfo)obj;
 			if (record.GetActivationDate() > dateTime)
 			{
 				dateTime = record.GetActivationDate();
@@ -703,8 +703,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		session.LogMessage(StringLookup.GetString(1159757890), new object[0]);
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
-			if (record.Validate(session))
+			KeyInfo record = (KeyInfo)obj;
+			if (record.IsLicensed(session))
 			{
 				this._isMatched = true;
 				this._matchedRecord = record;
@@ -714,17 +714,17 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// The stored-key fallback runs at most once per cache table. The marker set below records
 		// a failed attempt, so later calls skip reading storage until the cache is reset. It is
 		// skipped entirely in secure mode or when key storage is not allowed.
-		if (!session.GetLicenseSettings().IsCacheCheckDisabled() && this.GetLicense().GetCacheTable()[this.GetIdentifier() + StringLookup.GetString(1159757935)] == null && !session.GetLicenseSettings().IsSecureMode() && session.GetLicenseSettings().AllowsKeyStorage())
+		if (!session.GetLicenseSettings().IsCacheCheckDisabled() && this.Owner.GetCacheTable()[this.GetIdentifier() + StringLookup.GetString(1159757935)] == null && !session.GetLicenseSettings().IsSecureMode() && session.GetLicenseSettings().AllowsKeyStorage())
 		{
 			foreach (object obj2 in ((IEnumerable)this._records))
 			{
-				LicenseRecord storedRecord = (LicenseRecord)obj2;
+				KeyInfo storedRecord = (KeyInfo)obj2;
 				// Storage keys combine a fixed prefix, the record id and the document storage
 				// index. A stored code is only applied when both the code and the key are present
 				// for the same record.
-				string storedCode = this.GetValue(StringLookup.GetString(1159757941) + storedRecord.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
-				string storedKey = this.GetValue(StringLookup.GetString(1159757958) + storedRecord.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
-				if (storedCode != null && storedKey != null && storedRecord.TryApplyCode(session, storedCode, storedKey) && storedRecord.Validate(session))
+				string storedCode = this.GetValue(StringLookup.GetString(1159757941) + storedRecord.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
+				string storedKey = this.GetValue(StringLookup.GetString(1159757958) + storedRecord.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
+				if (storedCode != null && storedKey != null && storedRecord.Rehost(session, storedCode, storedKey) && storedRecord.IsLicensed(session))
 				{
 					this._isMatched = true;
 					this._matchedRecord = storedRecord;
@@ -733,7 +733,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			}
 			// The marker is only written after every record failed to match from storage. A
 			// successful match returns before it, so success never blocks a later lookup.
-			this.GetLicense().GetCacheTable()[this.GetIdentifier() + StringLookup.GetString(1159757935)] = new object();
+			this.Owner.GetCacheTable()[this.GetIdentifier() + StringLookup.GetString(1159757935)] = new object();
 		}
 		return false;
 	}
@@ -746,7 +746,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			bool flag = false;
 			foreach (object obj in ((IEnumerable)this.GetRecords()))
 			{
-				if (((LicenseRecord)obj).IsActivatable())
+				if (((KeyInfo)obj).IsActivatable())
 				{
 					flag = true;
 					break;
@@ -763,12 +763,12 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			{
 				foreach (object obj2 in ((IEnumerable)this._records))
 				{
-					LicenseRecord record = (LicenseRecord)obj2;
-					if (record.GetActivationCode() != null || record.GetActivationKey() != null)
+					KeyInfo record = (KeyInfo)obj2;
+					if (record.GetFingerprint() != null || record.GetRehostFingerprint() != null)
 					{
 						// Records that already hold a code or key are validated again with the
 						// extra flag before contacting a server.
-						record.Validate(session, true);
+						record.IsLicensed(session, true);
 					}
 				}
 				// This session marker stays set for the whole attempt and is always cleared in the
@@ -777,7 +777,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				// Online activation is attempted when it is required, or when the licence property
 				// carries the marker value and at least one server is configured. Valid and Retry
 				// end the method. Any other result falls through to the offline decision below.
-				if (this._requiresOnline || (this.GetLicense().GetProperties()[StringLookup.GetString(1159758032)] == StringLookup.GetString(1159758045) && this._serverUrls.Count > 0))
+				if (this._requiresOnline || (this.Owner.GetProperties()[StringLookup.GetString(1159758032)] == StringLookup.GetString(1159758045) && this._serverUrls.Count > 0))
 				{
 					ValidationResult validationResult = this.ActivateWithRecord(session, !this.InvokeHandler(session), null);
 					if (validationResult == ValidationResult.Valid)
@@ -819,7 +819,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		return result;
 	}
 
-	public ValidationResult ActivateWithRecord(LicenseSession session, bool reportErrors, LicenseRecord record)
+	public ValidationResult ActivateWithRecord(LicenseSession session, bool reportErrors, KeyInfo record)
 	{
 		return this.ActivateWithRecordCore(session, reportErrors, new object[]
 		{
@@ -838,10 +838,10 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			}
 			else
 			{
-				LicenseRecord record = args[0] as LicenseRecord;
+				KeyInfo record = args[0] as KeyInfo;
 				if (record == null)
 				{
-					record = (session.GetCustomData()[StringLookup.GetString(1159765798)] as LicenseRecord);
+					record = (session.GetCustomData()[StringLookup.GetString(1159765798)] as KeyInfo);
 				}
 				if (record == null)
 				{
@@ -855,7 +855,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 					}
 				}
 				ObservableStringDictionary parameters = new ObservableStringDictionary();
-				parameters[StringLookup.GetString(1159765798)] = ((record == null) ? null : record.GetId().ToString());
+				parameters[StringLookup.GetString(1159765798)] = ((record == null) ? null : record.GetProductId().ToString());
 				parameters[StringLookup.GetString(1159765810)] = (session.GetCustomData()[StringLookup.GetString(1159765810)] as string);
 				// Servers are tried in list order. The first successful response ends the loop,
 				// and failures only add to the report.
@@ -872,10 +872,10 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 						LicenseItem returnedItem = response.GetLicense().GetLicenses().FindByName(this.GetIdentifier()) as LicenseItem;
 						if (returnedItem != null)
 						{
-							LicenseRecord latestRecord = null;
+							KeyInfo latestRecord = null;
 							foreach (object obj2 in ((IEnumerable)returnedItem.GetRecords()))
 							{
-								LicenseRecord candidate = (LicenseRecord)obj2;
+								KeyInfo candidate = (KeyInfo)obj2;
 								// The returned record with the latest activation date wins. If two
 								// share a date, the earlier one is kept.
 								if (latestRecord == null || latestRecord.GetActivationDate() < candidate.GetActivationDate())
@@ -883,13 +883,13 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 									latestRecord = candidate;
 								}
 							}
-							LicenseRecord localRecord = null;
+							KeyInfo localRecord = null;
 							foreach (object obj3 in ((IEnumerable)this._records))
 							{
-								LicenseRecord existing = (LicenseRecord)obj3;
+								KeyInfo existing = (KeyInfo)obj3;
 								// The local record is matched on Number, not id. If several local
 								// records share a Number, the last one wins.
-								if (existing.Number == latestRecord.Number)
+								if (existing.productId == latestRecord.productId)
 								{
 									localRecord = existing;
 								}
@@ -901,7 +901,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 								lock (LicenseCache.ContextLock)
 								{
 									localRecord.CopyFrom(latestRecord);
-									this.GetLicense().SetUserKey(response.GetLicense().GetUserKey());
+									this.Owner.SetUserKey(response.GetLicense().GetUserKey());
 								}
 								session.GetCustomData()[StringLookup.GetString(1159758028)] = StringLookup.GetString(1159758045);
 								// Matching is re-run against the updated records. Failure is
@@ -915,7 +915,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 									}
 									return ValidationResult.Invalid;
 								}
-								if (session.ValidateObject(this.GetLicense()) != LicenseCheckState.Valid)
+								if (session.ValidateObject(this.Owner) != LicenseCheckState.Valid)
 								{
 									// If the licence as a whole fails validation, the whole server
 									// document is applied instead.
@@ -962,16 +962,16 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		return ValidationResult.Invalid;
 	}
 
-	public bool MatchesRecord(LicenseSession session, string code, LicenseRecord record)
+	public bool MatchesRecord(LicenseSession session, string code, KeyInfo record)
 	{
 		// If the code does not fit the given record, every other record is tried. The first one
 		// that accepts it triggers a full rematch, and that rematch decides the result.
-		if (!record.TryApplyCode(session, code))
+		if (!record.Rehost(session, code))
 		{
 			foreach (object obj in ((IEnumerable)this._records))
 			{
-				LicenseRecord other = (LicenseRecord)obj;
-				if (other != record && other.TryApplyCode(session, code))
+				KeyInfo other = (KeyInfo)obj;
+				if (other != record && other.Rehost(session, code))
 				{
 					return this.TryMatchRecord(session);
 				}
@@ -1041,7 +1041,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			}
 			if (stage == PermissionStage.Commit)
 			{
-				this.GetLicense().SaveIfNeeded();
+				this.Owner.SaveIfNeeded();
 			}
 		}
 		catch (Exception ex)
@@ -1171,14 +1171,14 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		ArrayList arrayList = new ArrayList();
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
+			KeyInfo record = (KeyInfo)obj;
 			if (record.GetUnlockCode() != null)
 			{
 				arrayList.Add(StringLookup.GetString(1159765656) + record.GetUnlockCode());
 			}
-			if (record.GetSerialNumber() != null)
+			if (record.GetRehostCode() != null)
 			{
-				arrayList.Add(StringLookup.GetString(1159765650) + record.GetSerialNumber());
+				arrayList.Add(StringLookup.GetString(1159765650) + record.GetRehostCode());
 			}
 		}
 		return arrayList.ToArray(typeof(string)) as string[];
@@ -1199,18 +1199,18 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// entries, so an existing list is never emptied here.
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
-			this.SetValue(StringLookup.GetString(1159757941) + record.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
-			this.SetValue(StringLookup.GetString(1159757958) + record.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
-			if (record.GetSerialNumber() != null)
+			KeyInfo record = (KeyInfo)obj;
+			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
+			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
+			if (record.GetRehostCode() != null)
 			{
-				entries.Add(StringLookup.GetString(1159765650) + record.GetSerialNumber());
+				entries.Add(StringLookup.GetString(1159765650) + record.GetRehostCode());
 			}
 			if (record.GetUnlockCode() != null)
 			{
 				entries.Add(StringLookup.GetString(1159765656) + record.GetUnlockCode());
 			}
-			record.Reset();
+			record.ClearActivation();
 		}
 		if (entries.Count > 0)
 		{
@@ -1220,7 +1220,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 	}
 
-	internal void SaveRecordState(LicenseSession session, LicenseRecord record)
+	internal void SaveRecordState(LicenseSession session, KeyInfo record)
 	{
 		if (!CallerGuard.IsCallingAssemblyAllowed())
 		{
@@ -1230,8 +1230,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// are the same conditions under which TryMatchRecord reads it back.
 		if (!session.GetLicenseSettings().IsSecureMode() && session.GetLicenseSettings().AllowsKeyStorage())
 		{
-			this.SetValue(StringLookup.GetString(1159757941) + record.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), record.GetSerialNumber());
-			this.SetValue(StringLookup.GetString(1159757958) + record.GetId().ToString() + this.GetLicense().GetDocument().GetStorageIndex().ToString(), record.GetActivationKey());
+			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), record.GetRehostCode());
+			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), record.GetRehostFingerprint());
 		}
 	}
 
@@ -1245,32 +1245,32 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// order. Otherwise saving throws.
 		if (this._records.Count > 1)
 		{
-			LicenseRecord first = this._records[0];
+			KeyInfo first = this._records[0];
 			for (int i = 1; i < this._records.Count; i++)
 			{
-				LicenseRecord other = this._records[i];
-				if (other.GetComponents().Count != first.GetComponents().Count)
+				KeyInfo other = this._records[i];
+				if (other.GetRules().Count != first.GetRules().Count)
 				{
 					throw new LicensingException(StringLookup.GetString(1159765668));
 				}
-				for (int j = 0; j < first.GetComponents().Count; j++)
+				for (int j = 0; j < first.GetRules().Count; j++)
 				{
-					if (first.GetComponents()[j].GetKind() != other.GetComponents()[j].GetKind())
+					if (first.GetRules()[j].GetKind() != other.GetRules()[j].GetKind())
 					{
 						throw new LicensingException(StringLookup.GetString(1159765668));
 					}
 				}
 			}
 		}
-		if (this.GetLicense() != null && this.GetLicense().GetFormatVersion() <= ActivationLicense.PreviousFormat)
+		if (this.Owner != null && this.Owner.GetFormatVersion() <= ActivationLicense.PreviousFormat)
 		{
-			IEnumerator enumerator = this._records.GetEnumerator();
+			IEnumerator enumerator = ((IEnumerable)this._records).GetEnumerator();
 			{
 				while (enumerator.MoveNext())
 				{
 					// Code types above 2 need a newer format than the licence's current one, so
 					// the required version is raised.
-					if ((int)((LicenseRecord)enumerator.Current).GetCodeType() > 2)
+					if ((int)((KeyInfo)enumerator.Current).GetMachineKind() > 2)
 					{
 						this.RequireVersion(ActivationLicense.PreviousFormat, StringLookup.GetString(1159765701));
 					}
@@ -1341,8 +1341,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 		foreach (object obj in ((IEnumerable)this._records))
 		{
-			LicenseRecord record = (LicenseRecord)obj;
-			record.WriteTo(writer, options);
+			KeyInfo record = (KeyInfo)obj;
+			record.WriteXml(writer, options);
 		}
 		foreach (object obj2 in ((IEnumerable)this._serverUrls))
 		{
@@ -1380,14 +1380,14 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// In the original format, components stay ungrouped. In later formats, loose children are
 		// wrapped in one group for the default stage, unless a group already exists or fallback is
 		// off.
-		if (this.GetLicense() != null && this.GetLicense().GetFormatVersion() == ActivationLicense.OriginalFormat)
+		if (this.Owner != null && this.Owner.GetFormatVersion() == ActivationLicense.OriginalFormat)
 		{
 			return;
 		}
 		if (this.HasChildren() && this._allowsComponentFallback)
 		{
 			bool flag = false;
-			IEnumerator enumerator = this.GetChildren().GetEnumerator();
+			IEnumerator enumerator = ((IEnumerable)this.GetChildren()).GetEnumerator();
 			{
 				while (enumerator.MoveNext())
 				{
@@ -1421,7 +1421,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		this._allowsUpgrade = (reader.GetAttribute(StringLookup.GetString(1159765314)) == StringLookup.GetString(1159758045));
 		this._autoRenew = (reader.GetAttribute(StringLookup.GetString(1159765353)) == StringLookup.GetString(1159758045));
 		// Only the original format stores the fallback flag. Later formats always read it as true.
-		if (this.GetLicense() != null && this.GetLicense().GetFormatVersion() == ActivationLicense.OriginalFormat)
+		if (this.Owner != null && this.Owner.GetFormatVersion() == ActivationLicense.OriginalFormat)
 		{
 			this._allowsComponentFallback = (reader.GetAttribute(StringLookup.GetString(1159765360)) != StringLookup.GetString(1159765748));
 		}
@@ -1481,7 +1481,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		{
 			// Server URL change events are paused while reading and enabled again only on the
 			// normal exit path. A false return leaves them paused.
-			this._serverUrls.SetEventsEnabled(false);
+			this._serverUrls.SetValidateEntries(false);
 			reader.Read();
 			while (!reader.EOF)
 			{
@@ -1494,12 +1494,12 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				string name = reader.Name;
 				if (name == StringLookup.GetString(1159765073))
 				{
-					LicenseRecord record = new LicenseRecord();
-					if (!record.ReadFrom(reader))
+					KeyInfo record = new KeyInfo();
+					if (!record.ReadXml(reader))
 					{
 						return false;
 					}
-					this._records.Add(record);
+					this._records.AddItem(record);
 				}
 				else if (name == StringLookup.GetString(1159765000))
 				{
@@ -1509,7 +1509,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 					{
 						return false;
 					}
-					this._serverUrls.Add(attribute);
+					this._serverUrls.AddName(attribute);
 					reader.Read();
 				}
 				else if (name == StringLookup.GetString(1159765095))
@@ -1542,7 +1542,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 					reader.Skip();
 				}
 			}
-			this._serverUrls.SetEventsEnabled(true);
+			this._serverUrls.SetValidateEntries(true);
 		}
 		else
 		{
@@ -1552,7 +1552,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// exists.
 		if (this._records.Count == 0)
 		{
-			this._records.Add(new LicenseRecord());
+			this._records.AddItem(new KeyInfo());
 		}
 		return true;
 	}
@@ -1569,7 +1569,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		StringBuilder sb = new StringBuilder();
 		if (!item.HasRequiredComponent(session))
 		{
-			sb.Append(Formatter.Format(StringLookup.GetString(1159765115), new object[]
+			sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159765115), new object[]
 			{
 				session.GetLicenseProfile().GetName()
 			}));
@@ -1580,11 +1580,11 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			string text;
 			if (components.FindFirst(typeof(ItemNode), true) == null)
 			{
-				text = Formatter.Format(StringLookup.GetString(1159765163), new object[0]);
+				text = Formatter.FormatMessage(StringLookup.GetString(1159765163), new object[0]);
 			}
 			else
 			{
-				text = Formatter.Format(StringLookup.GetString(1159765143), new object[0]);
+				text = Formatter.FormatMessage(StringLookup.GetString(1159765143), new object[0]);
 			}
 			foreach (object obj in components.GetTypedItems())
 			{
@@ -1597,9 +1597,9 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				}
 				sb.Append(holder.GetProductKey(session));
 			}
-			sb.Append(Formatter.Format(StringLookup.GetString(1159765182), new object[0]));
+			sb.Append(Formatter.FormatMessage(StringLookup.GetString(1159765182), new object[0]));
 		}
-		return Formatter.Format(StringLookup.GetString(1159765209), new object[]
+		return Formatter.FormatMessage(StringLookup.GetString(1159765209), new object[]
 		{
 			sb,
 			session.GetLicenseProfile().GetName()
@@ -1609,7 +1609,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 	public RecordCollection CollectActiveRecords()
 	{
 		RecordCollection activeRecords = new RecordCollection();
-		LicenseRecord bestRecord = null;
+		KeyInfo bestRecord = null;
 		// Permanent records never replace the first activatable record. Among the others, the
 		// lowest code rank wins, and ties keep the earlier record. The winner is moved to index 0.
 		int num = int.MaxValue;
@@ -1618,21 +1618,21 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			while (enumerator.MoveNext())
 			{
 				object obj = enumerator.Current;
-				LicenseRecord record = (LicenseRecord)obj;
+				KeyInfo record = (KeyInfo)obj;
 				if (record.IsActivatable())
 				{
-					activeRecords.Add(record);
+					activeRecords.AddItem(record);
 					if (bestRecord == null)
 					{
 						bestRecord = record;
 						if (!bestRecord.IsPermanent())
 						{
-							num = ApplicationInfo.GetCodeRank(record.GetActivationCode(), record.GetRequestCode(), false);
+							num = ApplicationInfo.GetCodeRank(record.GetFingerprint(), record.GetCurrentFingerprint(), false);
 						}
 					}
 					else if (!record.IsPermanent())
 					{
-						int num2 = ApplicationInfo.GetCodeRank(record.GetActivationCode(), record.GetRequestCode(), false);
+						int num2 = ApplicationInfo.GetCodeRank(record.GetFingerprint(), record.GetCurrentFingerprint(), false);
 						if (num2 < num)
 						{
 							num = num2;
@@ -1644,8 +1644,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		}
 		if (bestRecord != null)
 		{
-			activeRecords.Remove(bestRecord);
-			activeRecords.Insert(0, bestRecord);
+			activeRecords.RemoveItem(bestRecord);
+			activeRecords.InsertItem(0, bestRecord);
 		}
 		return activeRecords;
 	}
@@ -1667,7 +1667,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// In the original format, the matched stage uses children only when fallback is off. Every
 		// other stage uses children whenever any exist. Later formats need a group listing the
 		// stage.
-		if (this.GetLicense().GetFormatVersion() == ActivationLicense.OriginalFormat)
+		if (this.Owner.GetFormatVersion() == ActivationLicense.OriginalFormat)
 		{
 			if (stage == StringLookup.GetString(1159760786))
 			{
@@ -1711,7 +1711,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			});
 		}
 		ItemTree tree = new ItemTree();
-		if (this.GetLicense().GetFormatVersion() == ActivationLicense.OriginalFormat)
+		if (this.Owner.GetFormatVersion() == ActivationLicense.OriginalFormat)
 		{
 			if (stage == StringLookup.GetString(1159760786))
 			{

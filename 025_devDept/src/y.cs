@@ -30,7 +30,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetProductCode()
     {
-        return Formatter.yli(StringLookup.GetString(1159728725), Array.Empty<object>());
+        return Formatter.FormatMessage(StringLookup.GetString(1159728725), Array.Empty<object>());
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -62,7 +62,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
     public void SetCount(int value)
     {
         EnsureWritable();
-        if (value < 0) throw new ArgumentOutOfRangeException(StringLookup.GetString(1159728772), value, Formatter.yli(StringLookup.GetString(1159740006), new object[] { StringLookup.GetString(1159728772), 0 }));
+        if (value < 0) throw new ArgumentOutOfRangeException(StringLookup.GetString(1159728772), value, Formatter.FormatMessage(StringLookup.GetString(1159740006), new object[] { StringLookup.GetString(1159728772), 0 }));
         if (((CountHolder)this).BuildNumber != value)
         {
             ((CountHolder)this).BuildNumber = value;
@@ -130,12 +130,12 @@ internal sealed class UsageLimit : LicenseFeatureBase
                 // The tracker lives in the shared cache table under this rule's identifier plus a
                 // fixed suffix, so instances with the same identifier share one tracker. A tracker
                 // found there is re-bound to this instance instead of being created again.
-                m_manager = __ndf16adff007036d6955e7272().GetCacheTable()[GetIdentifier() + StringLookup.GetString(1159740143)] as ProgressTracker;
+                m_manager = Owner.GetCacheTable()[GetIdentifier() + StringLookup.GetString(1159740143)] as ProgressTracker;
 
                 if (m_manager == null)
                 {
                     m_manager = new ProgressTracker(this);
-                    __ndf16adff007036d6955e7272().GetCacheTable()[GetIdentifier() + StringLookup.GetString(1159740143)] = m_manager;
+                    Owner.GetCacheTable()[GetIdentifier() + StringLookup.GetString(1159740143)] = m_manager;
 
                     // A fresh tracker has its outcome computed straight away when a session is
                     // active. With no active session this step is skipped.
@@ -177,7 +177,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
 
         // Key loading is bracketed by aqdm(false) and aqdm(true). An empty element returns above,
         // so it never opens the bracket.
-        GetMode().aqdm(false);
+        GetMode().SetValidateEntries(false);
         reader.Read();
 
         while (!reader.EOF)
@@ -192,7 +192,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
                     // A key element without its attribute aborts the read with false. The bracket
                     // stays open in that case.
                     if (key == null) return false;
-                    GetMode().aqdn(key);
+                    GetMode().AddName(key);
                     reader.Read();
                     continue;
                 }
@@ -215,7 +215,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
             }
         }
 
-        GetMode().aqdm(true);
+        GetMode().SetValidateEntries(true);
 
         return true;
     }
@@ -297,7 +297,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
             // When process-wide uniqueness is on, a marker keyed by the qualified id plus a suffix
             // limits this block to the first rule with that id. The marker is set only after
             // ValidateOnce falls through, never after an early return.
-            if ((!m_uniqueAcrossProcess || __ndf16adff007036d6955e7272().GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159728476)] == null))
+            if ((!m_uniqueAcrossProcess || Owner.GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159728476)] == null))
             {
                 // Extra validation runs only when the tracker cannot advance.
                 if (!m_manager.MoveNext())
@@ -312,7 +312,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
                             return r;
                     }
 
-                    __ndf16adff007036d6955e7272().GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159728476)] = this;
+                    Owner.GetCacheTable()[GetQualifiedId() + StringLookup.GetString(1159728476)] = this;
                 }
             }
         }
@@ -404,7 +404,7 @@ internal sealed class UsageLimit : LicenseFeatureBase
         // The first value is all minus the tracker position, clamped at 0. The second is all minus
         // used, with no clamp. For example, all 10, position 3 and used 4 give 7 and 6, while
         // position 12 gives 0.
-        return Formatter.yli(StringLookup.GetString(1159728482), new object[] { Math.Max(0, all - GetUsageTracker().GetPosition()), all - used });
+        return Formatter.FormatMessage(StringLookup.GetString(1159728482), new object[] { Math.Max(0, all - GetUsageTracker().GetPosition()), all - used });
     }
 
     public override void ResetTo(LicenseSession ctx, int licenseDuration)
@@ -500,7 +500,7 @@ internal class FeatureSet : LicenseFeatureBase
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetProductCode()
     {
-        return Formatter.yli(StringLookup.GetString(1159784823), Array.Empty<object>());
+        return Formatter.FormatMessage(StringLookup.GetString(1159784823), Array.Empty<object>());
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -593,7 +593,7 @@ internal class FeatureSet : LicenseFeatureBase
             return true;
         }
 
-        GetMode().aqdm(false);
+        GetMode().SetValidateEntries(false);
         reader.Read();
 
         while (!reader.EOF)
@@ -606,7 +606,7 @@ internal class FeatureSet : LicenseFeatureBase
                 {
                     string key = reader.GetAttribute(StringLookup.GetString(1159765021));
                     if (key == null) return false;
-                    GetMode().aqdn(key);
+                    GetMode().AddName(key);
                     reader.Read();
                     continue;
                 }
@@ -633,7 +633,7 @@ internal class FeatureSet : LicenseFeatureBase
             }
         }
 
-        GetMode().aqdm(true);
+        GetMode().SetValidateEntries(true);
 
         return true;
     }
