@@ -216,7 +216,7 @@ internal sealed class ModelTextLoader
         else if (name == StringResources.GetString(923170280))
             element = new EntityReferenceStep(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923170229))
-            element = new ReferenceRecord(id, name, arguments, entities, ref count, alternate);
+            element = new LinkedReferenceElement(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923170188))
             element = new IndexedReference(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923170167))
@@ -245,9 +245,9 @@ internal sealed class ModelTextLoader
         else if (arguments.Contains(patchKey))
             element = new PatchData(id, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923169928))
-            element = new BoundaryRecord(id, arguments, entities, ref count, alternate);
+            element = new LazyReference(id, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923169908))
-            element = new NamedItem(id, name, arguments, entities, ref count, alternate);
+            element = new ConnectedEntry(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923169883))
             element = new ReportingLink(id, name, arguments, entities, ref count, alternate);
         else if (name == StringResources.GetString(923169870))
@@ -412,7 +412,7 @@ internal sealed class ModelTextLoader
         else if (name == StringResources.GetString(923169273))
             element = new NamedEntry(node, entities, ref count, alternate);
         else if (name == StringResources.GetString(923169429))
-            element = new LazyBinder(node, entities, ref count, alternate);
+            element = new DimensionTarget(node, entities, ref count, alternate);
         else if (name == StringResources.GetString(923169255))
             element = new NamedRecordEntry(node, entities, ref count, alternate);
         else if (name == StringResources.GetString(923169241))

@@ -20,7 +20,7 @@ namespace devDept.Eyeshot.Translators
 	/// Class to read files saved using the STEP file format.
 	/// The STEP file format is described by ISO 10303 - https://www.iso.org/standard/66654.html.
 	/// </summary>
-	public class ReadSTEP : ReadFileAsyncWithBlocksAndLayers
+	public partial class ReadSTEP : ReadFileAsyncWithBlocksAndLayers
 	{
 		private StepModelLoader stepLoader;
 		private BackgroundWorker postWorker;
