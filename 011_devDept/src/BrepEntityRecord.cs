@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using devDept.Eyeshot.v2025;
 
 /// <summary>
 /// Writes a point cloud, a composite entity and, per face group, its faces plus an element block as
