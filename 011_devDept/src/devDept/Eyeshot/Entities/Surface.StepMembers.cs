@@ -126,7 +126,10 @@ namespace devDept.Eyeshot.Entities
 			Vector3D normal = Vector3D.Cross(ders[1, 0], ders[0, 1]);
 			Point3D point = new Point3D(ders[0, 0].X, ders[0, 0].Y, ders[0, 0].Z);
 
-			for (int k = 1; k <= 4 && normal.Length <= 1e-10 * ders[1, 0].Length * ders[0, 1].Length; k++)
+			// The cross product is compared with the size of the derivatives, so a derivative that vanishes up to
+			// round-off counts as vanishing.
+			double size = ders[1, 0].Length + ders[0, 1].Length;
+			for (int k = 1; k <= 4 && normal.Length <= 1e-9 * size * size; k++)
 			{
 				double f = Math.Pow(10, -8 + k);
 				double un = u + (domU.Mid - u) * f;
