@@ -170,7 +170,7 @@ internal sealed class BitStore : PixelGrid
 		}
 		ArrayFiller.Sort(this.freeIndices.GetBaseOffset(), this.freeIndices.GetEndOffset(), this.freeIndices);
 		// Sentinel: read is always below it, so freePosition never runs past the end.
-		this.freeIndices.__n607235384b93e35e0e296f46(uint.MaxValue);
+		this.freeIndices.Append(uint.MaxValue);
 		freePosition = this.freeIndices.GetBaseOffset();
 		mapPosition = map.GetBaseOffset();
 		read = (write = 0U);
@@ -209,7 +209,7 @@ internal sealed class BitStore : PixelGrid
 
 	private void MarkReleased(uint index)
 	{
-		this.freeIndices.__n607235384b93e35e0e296f46(index);
+		this.freeIndices.Append(index);
 		if ((long)index >= (long)this.freeFlags.Count)
 		{
 			// Pads with false so that index becomes addressable.
@@ -248,7 +248,7 @@ internal sealed class BitStore : PixelGrid
 	private void CopyFreeState(BitStore other)
 	{
 		this.freeIndices.Clear();
-		this.freeIndices.__n607235384b93e35e0e296f46(other.freeIndices, true);
+		this.freeIndices.Append(other.freeIndices, true);
 		this.freeFlags = new List<bool>(other.freeFlags);
 	}
 

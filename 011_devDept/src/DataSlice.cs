@@ -54,7 +54,7 @@ internal sealed class DataSlice
 	}
 	public void SetItem(uint index, Cell value)
 	{
-		_ = storage.SetAt(index + offset, value);
+		storage.SetAt(index + offset, value);
 	}
 	public uint Offset()
 	{
@@ -184,7 +184,7 @@ internal sealed class DataSlice
 	}
 	public bool AppendPair(Cell first, Cell second)
 	{
-		bool appended = storage.TryAppendPair(offset + count, first, second);
+		bool appended = storage.TryAppend(offset + count, first, second);
 		if (appended)
 		{
 			count += 2u;
@@ -193,7 +193,7 @@ internal sealed class DataSlice
 	}
 	public bool AppendTriple(Cell first, Cell second, Cell third)
 	{
-		bool appended = storage.TryAppendTriple(offset + count, first, second, third);
+		bool appended = storage.TryAppend(offset + count, first, second, third);
 		if (appended)
 		{
 			count += 3u;
@@ -202,7 +202,7 @@ internal sealed class DataSlice
 	}
 	public bool AppendQuad(Cell first, Cell second, Cell third, Cell fourth)
 	{
-		bool appended = storage.TryAppendQuad(offset + count, first, second, third, fourth);
+		bool appended = storage.TryAppend(offset + count, first, second, third, fourth);
 		if (appended)
 		{
 			count += 4u;

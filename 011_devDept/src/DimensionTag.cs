@@ -68,7 +68,7 @@ internal sealed class DimensionTag : InterpolationMath
 		double total = 0.0;
 		IDoubleVector cumulative = new IDoubleVector();
 		outPoints.Clear();
-		outWeights.__n3375b946e7ca7a186fa9e75c();
+		outWeights.Clear();
 		outParameters.Clear();
 		cumulative.Reserve(count, 1u);
 		cumulative.Add(0.0);
@@ -108,7 +108,7 @@ internal sealed class DimensionTag : InterpolationMath
 		// segments gives points at 2.5, 5 and 7.5.
 		double step = total / segments;
 		segments--;
-		if (!outPoints.TryReshapeFast(SampleCount, segments, 1u) || !outWeights.jik(segments, 1u) || !outParameters.Reserve(segments, 1u))
+		if (!outPoints.TryReshapeFast(SampleCount, segments, 1u) || !outWeights.Reserve(segments, 1u) || !outParameters.Reserve(segments, 1u))
 		{
 			return 0.0;
 		}
@@ -153,7 +153,7 @@ internal sealed class DimensionTag : InterpolationMath
 		uint multiple = Convert.ToUInt32(even ? 2 : 1);
 		double[] blended = new double[DefaultSampleCount];
 		outPoints.Clear();
-		outWeights.__n3375b946e7ca7a186fa9e75c();
+		outWeights.Clear();
 		// Same count rules as Integrate, but without the single-segment exit; one segment emits no
 		// points.
 		uint segments = InterpolationMath.RoundUpToMultiple(length, multiple);
@@ -165,7 +165,7 @@ internal sealed class DimensionTag : InterpolationMath
 			segments++;
 		}
 		segments--;
-		if (!outPoints.TryReshapeFast(DefaultSampleCount, segments, 1u) || !outWeights.jik(segments, 1u))
+		if (!outPoints.TryReshapeFast(DefaultSampleCount, segments, 1u) || !outWeights.Reserve(segments, 1u))
 		{
 			return;
 		}

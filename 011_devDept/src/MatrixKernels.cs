@@ -9,24 +9,24 @@ internal static class MatrixKernels
     {
         uint sourceRows = source.GetColumns();
         uint targetRows = target.GetColumns();
-        uint sourcePitch = source.rik();
-        uint columns = Math.Max(source.rii(), target.rii());
-        uint sourceOffset = source.jhy();
+        uint sourcePitch = source.GetStride();
+        uint columns = Math.Max(source.GetRows(), target.GetRows());
+        uint sourceOffset = source.GetStartIndex();
         bool ok = true;
 
         // When the combined height exceeds the logical capacity, the target is first asked to grow
         // to room for twice the larger block. Its result is then combined with the resize result.
-        if (targetRows + sourceRows > target.ril())
+        if (targetRows + sourceRows > target.GetUsedElements())
         {
-            ok = target.rio(columns, targetRows + Math.Max(sourceRows, targetRows), 1u);
+            ok = target.TryReshapeFast(columns, targetRows + Math.Max(sourceRows, targetRows), 1u);
         }
-        ok &= target.rip(columns, targetRows + sourceRows);
+        ok &= target.Reshape(columns, targetRows + sourceRows);
 
         if (ok)
         {
-            uint targetPitch = target.rik();
+            uint targetPitch = target.GetStride();
             // Source rows are appended after the rows the target already has.
-            uint targetOffset = target.jhy() + targetPitch * targetRows;
+            uint targetOffset = target.GetStartIndex() + targetPitch * targetRows;
             // When both pitches equal the column count, rows are contiguous and everything is
             // copied in one run.
             if (sourcePitch == columns && targetPitch == columns)
@@ -54,7 +54,7 @@ internal static class MatrixKernels
         uint targetRows = target.GetHeight();
         uint sourcePitch = source.GetPitch();
         uint columns = Math.Max(source.GetWidth(), target.GetWidth());
-        uint sourceOffset = source.jdv();
+        uint sourceOffset = source.GetOffset();
         bool ok = true;
 
         if (targetRows + sourceRows > target.GetLogicalCount())
@@ -66,7 +66,7 @@ internal static class MatrixKernels
         if (ok)
         {
             uint targetPitch = target.GetPitch();
-            uint targetOffset = target.jdv() + targetPitch * targetRows;
+            uint targetOffset = target.GetOffset() + targetPitch * targetRows;
             if (sourcePitch == columns && targetPitch == columns)
             {
                 VectorKernels.CopyStrided(sourceOffset, source, targetOffset, target, columns * sourceRows);
@@ -88,26 +88,26 @@ internal static class MatrixKernels
     {
         uint count = indices.GetLength();
         uint targetRows = target.GetColumns();
-        uint columns = Math.Max(source.rii(), target.rii());
+        uint columns = Math.Max(source.GetRows(), target.GetRows());
 
         // The result of the growth request is ignored here; only the resize result decides
         // success.
-        if (targetRows + count > target.ril())
+        if (targetRows + count > target.GetUsedElements())
         {
-            target.rio(columns, targetRows + Math.Max(count, targetRows), 1u);
+            target.TryReshapeFast(columns, targetRows + Math.Max(count, targetRows), 1u);
         }
-        bool ok = target.rip(columns, targetRows + count);
+        bool ok = target.Reshape(columns, targetRows + count);
 
         if (ok)
         {
-            uint targetPitch = target.rik();
-            uint targetOffset = target.jhy() + targetPitch * targetRows;
+            uint targetPitch = target.GetStride();
+            uint targetOffset = target.GetStartIndex() + targetPitch * targetRows;
             for (uint i = 0; i < count; i++)
             {
                 // Each index picks one source row, in the given order. Duplicate indices copy the
                 // same row more than once.
                 uint row = indices[i];
-                VectorKernels.CopyStrided(source.rif(row), source, targetOffset, target, columns);
+                VectorKernels.CopyStrided(source.ToOffset(row), source, targetOffset, target, columns);
                 targetOffset += targetPitch;
             }
         }
@@ -129,7 +129,7 @@ internal static class MatrixKernels
         if (ok)
         {
             uint targetPitch = target.GetPitch();
-            uint targetOffset = target.jdv() + targetPitch * targetRows;
+            uint targetOffset = target.GetOffset() + targetPitch * targetRows;
             for (uint i = 0; i < count; i++)
             {
                 uint row = indices[i];
@@ -144,20 +144,20 @@ internal static class MatrixKernels
     {
         // The flat element copy is used only when both sides report contiguous storage. Otherwise
         // cursors walk the blocks one vector at a time.
-        if (source.ris() && target.ris())
+        if (source.IsContiguous() && target.IsContiguous())
         {
-            VectorKernels.CopyElements((IDoubleVector)source, (IDoubleVector)target, source.__n32573296061253dcbed8647b());
+            VectorKernels.CopyElements((IDoubleVector)source, (IDoubleVector)target, source.GetLength());
             return;
         }
 
-        Geometry2.BlockCursor end = source.rid();
-        Geometry2.BlockCursor from = source.ric();
-        Geometry2.BlockCursor to = target.ric();
-        while (from.rjm(end))
+        Geometry2.BlockCursor end = source.GetEndCursor();
+        Geometry2.BlockCursor from = source.GetCursor();
+        Geometry2.BlockCursor to = target.GetCursor();
+        while (from.IsBefore(end))
         {
             VectorKernels.CopyVectorAll(from, to);
-            from.rjk();
-            to.rjk();
+            from.MoveNext();
+            to.MoveNext();
         }
     }
 
@@ -165,7 +165,7 @@ internal static class MatrixKernels
     {
         if (source.HasContiguousRows() && target.HasContiguousRows())
         {
-            VectorKernels.CopyElements(source, target, source.__n32573296061253dcbed8647b());
+            VectorKernels.CopyElements(source, target, source.GetLength());
             return;
         }
 
@@ -205,7 +205,7 @@ internal static class MatrixKernels
 
     public static void CopyIfNotEmpty(Geometry2 source, Geometry2 target)
     {
-        if (source.__nd0a38ebc66b7d0dd74ab6c83())
+        if (source.IsEmpty())
             return;
         CopyBlocksOffset(source, 0u, target);
     }
@@ -220,12 +220,12 @@ internal static class MatrixKernels
     public static void AccumulateScaled(double alpha, Matrix2 left, Matrix2 right, Matrix2 result, uint options, int mode)
     {
         // A zero alpha or an empty right operand leaves the result unchanged.
-        if (alpha == 0.0 || right.uyf())
+        if (alpha == 0.0 || right.IsEmpty())
             return;
 
         // Products with at most 32 multiply steps take the full update. Larger ones update only
         // the entries where row is at or below col.
-        if (left.uxw() * left.uxx() * right.uxx() <= 32u)
+        if (left.RowCount() * left.ColumnCount() * right.ColumnCount() <= 32u)
         {
             AccumulateFull(alpha, left, right, result);
             return;
@@ -240,9 +240,9 @@ internal static class MatrixKernels
 
     public static void AccumulateFull(double alpha, Matrix2 left, Matrix2 right, Matrix2 result)
     {
-        uint inner = left.uxx();
-        uint rows = left.uxw();
-        uint columns = right.uxx();
+        uint inner = left.ColumnCount();
+        uint rows = left.RowCount();
+        uint columns = right.ColumnCount();
         for (uint col = 0; col < columns; col++)
         {
             for (uint row = 0; row < rows; row++)
@@ -250,21 +250,21 @@ internal static class MatrixKernels
                 double sum = 0.0;
                 for (uint k = 0; k < inner; k++)
                 {
-                    double l = left.uya(row, k);
-                    double r = right.uya(k, col);
+                    double l = left.Get(row, k);
+                    double r = right.Get(k, col);
                     sum += l * r;
                 }
                 // The result is accumulated onto, not overwritten, so it must be set up before the
                 // call.
-                result.uyb(row, col, result.uya(row, col) + alpha * sum);
+                result.Set(row, col, result.Get(row, col) + alpha * sum);
             }
         }
     }
 
     public static void AccumulateLower(double alpha, Matrix2 left, Matrix2 right, Matrix2 result)
     {
-        uint inner = left.uxx();
-        uint columns = right.uxx();
+        uint inner = left.ColumnCount();
+        uint columns = right.ColumnCount();
         for (uint col = 0; col < columns; col++)
         {
             // Only entries with row at or below col are updated, so entries below the diagonal
@@ -274,11 +274,11 @@ internal static class MatrixKernels
                 double sum = 0.0;
                 for (uint k = 0; k < inner; k++)
                 {
-                    double l = left.uya(row, k);
-                    double r = right.uya(k, col);
+                    double l = left.Get(row, k);
+                    double r = right.Get(k, col);
                     sum += l * r;
                 }
-                result.uyb(row, col, result.uya(row, col) + alpha * sum);
+                result.Set(row, col, result.Get(row, col) + alpha * sum);
             }
         }
     }

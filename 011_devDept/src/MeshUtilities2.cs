@@ -254,7 +254,7 @@ internal static class MeshUtilities2
 		{
 			if (!marks.Contains(values.GetValueAt(read)))
 			{
-				marks.Insert(values.GetValueAt(read));
+				marks.Add(values.GetValueAt(read));
 				if (write < read)
 				{
 					values.SetAt(write, values.GetValueAt(read));
@@ -350,9 +350,9 @@ internal static class MeshUtilities2
 	{
 		while (start < end)
 		{
-			if (filter.Contains(source.GetValueAt(start)))
+			if (filter.Accepts(source.GetValueAt(start)))
 			{
-				target.Add(source.GetValueAt(start));
+				target.Append(source.GetValueAt(start));
 				count++;
 			}
 			start++;
@@ -404,8 +404,8 @@ internal static class MeshUtilities2
 		{
 			if (!marks.Contains(index))
 			{
-				marks.Insert(index);
-				indices.Add(index);
+				marks.Add(index);
+				indices.Append(index);
 			}
 		}
 		public static MeshUtilities2.IndexCollector Create(UIntVector indices, IndexPredicate marks)

@@ -213,9 +213,9 @@ internal sealed class Segment2 : ElementBase
 	/// </summary>
 	public static uint WriteNodes(uint nodeCount, uint source, PixelGrid grid, uint position, uint[] target)
 	{
-		target[(int)position] = grid.jec(source);
+		target[(int)position] = grid.GetValueAt(source);
 		position += 1u;
-		target[(int)position] = grid.jec(source + 1u);
+		target[(int)position] = grid.GetValueAt(source + 1u);
 		position += 1u;
 		return position;
 	}
@@ -226,14 +226,14 @@ internal sealed class Segment2 : ElementBase
 	/// </summary>
 	public static double Measure(Geometry2 geometry, uint first, uint second)
 	{
-		uint firstIndex = geometry.rif(first);
-		uint secondIndex = geometry.rif(second);
+		uint firstIndex = geometry.ToOffset(first);
+		uint secondIndex = geometry.ToOffset(second);
 		double result = 0.0;
-		if (geometry.rii() == 2u)
+		if (geometry.GetRows() == 2u)
 		{
 			result = VectorKernels.DistSquaredPair(secondIndex, geometry, firstIndex, geometry);
 		}
-		else if (geometry.rii() == 3u)
+		else if (geometry.GetRows() == 3u)
 		{
 			result = VectorKernels.DistSquaredTriple(secondIndex, geometry, firstIndex, geometry);
 		}
@@ -247,21 +247,21 @@ internal sealed class Segment2 : ElementBase
 
 	public static void Project(Geometry2 geometry, uint first, uint second, double[] result)
 	{
-		uint firstIndex = geometry.rif(first);
-		VectorKernels.DiffTriple(geometry.rif(second), geometry, firstIndex, geometry, 0u, result);
+		uint firstIndex = geometry.ToOffset(first);
+		VectorKernels.DiffTriple(geometry.ToOffset(second), geometry, firstIndex, geometry, 0u, result);
 	}
 
 	public static void ProjectLinear(Geometry2 geometry, uint offset, uint[] nodes, double[] result)
 	{
-		uint firstIndex = geometry.rif(nodes[(int)offset]);
-		uint secondIndex = geometry.rif(nodes[(int)offset + 1]);
+		uint firstIndex = geometry.ToOffset(nodes[(int)offset]);
+		uint secondIndex = geometry.ToOffset(nodes[(int)offset + 1]);
 		VectorKernels.ScaledAddPair(0.5, firstIndex, geometry, secondIndex, geometry, 0u, result);
 	}
 
 	public static void ProjectSmooth(Geometry2 geometry, uint offset, uint[] nodes, double[] result)
 	{
-		uint firstIndex = geometry.rif(nodes[(int)offset]);
-		uint secondIndex = geometry.rif(nodes[(int)offset + 1]);
+		uint firstIndex = geometry.ToOffset(nodes[(int)offset]);
+		uint secondIndex = geometry.ToOffset(nodes[(int)offset + 1]);
 		VectorKernels.ScaledAddTriple(0.5, firstIndex, geometry, secondIndex, geometry, 0u, result);
 	}
 
@@ -307,8 +307,8 @@ internal sealed class Segment2 : ElementBase
 
 	public static double Cost(Geometry2 geometry, uint offset, uint[] nodes, double[] point)
 	{
-		double[] start = ArrayOps.zzd(geometry.rif(nodes[(int)offset]), geometry, 3u);
-		double[] end = ArrayOps.zzd(geometry.rif(nodes[(int)offset + 1]), geometry, 3u);
+		double[] start = ArrayOps.ExtractSeries(geometry.ToOffset(nodes[(int)offset]), geometry, 3u);
+		double[] end = ArrayOps.ExtractSeries(geometry.ToOffset(nodes[(int)offset + 1]), geometry, 3u);
 		return Segment2.Cost(start, end, point);
 	}
 
@@ -465,10 +465,10 @@ internal sealed class Segment2 : ElementBase
 
 	public static double Overlap(Geometry2 geometry, uint offset1, uint[] nodes1, uint offset2, uint[] nodes2, ref double parameter1, ref double parameter2, double[] point)
 	{
-		double[] start1 = ArrayOps.zzd(geometry.rif(nodes1[(int)offset1]), geometry, 3u);
-		double[] end1 = ArrayOps.zzd(geometry.rif(nodes1[(int)offset1 + 1]), geometry, 3u);
-		double[] start2 = ArrayOps.zzd(geometry.rif(nodes2[(int)offset2]), geometry, 3u);
-		double[] end2 = ArrayOps.zzd(geometry.rif(nodes2[(int)offset2 + 1]), geometry, 3u);
+		double[] start1 = ArrayOps.ExtractSeries(geometry.ToOffset(nodes1[(int)offset1]), geometry, 3u);
+		double[] end1 = ArrayOps.ExtractSeries(geometry.ToOffset(nodes1[(int)offset1 + 1]), geometry, 3u);
+		double[] start2 = ArrayOps.ExtractSeries(geometry.ToOffset(nodes2[(int)offset2]), geometry, 3u);
+		double[] end2 = ArrayOps.ExtractSeries(geometry.ToOffset(nodes2[(int)offset2 + 1]), geometry, 3u);
 		return Segment2.Overlap(start1, end1, start2, end2, ref parameter1, ref parameter2, point);
 	}
 
@@ -551,10 +551,10 @@ internal sealed class Segment2 : ElementBase
 
 	public static void Intersects(Geometry2 geometry, uint offset, uint[] nodes, Segment2 other, ref double parameter1, ref double parameter2, ref double[] point, double tolerance, bool relative, ref double distance, ref bool onFirst, ref bool onSecond, ref bool overlapping)
 	{
-		double[] start1 = ArrayOps.zzd(geometry.rif(nodes[(int)offset]), geometry, 3u);
-		double[] end1 = ArrayOps.zzd(geometry.rif(nodes[(int)offset + 1]), geometry, 3u);
-		double[] start2 = ArrayOps.zzd(geometry.rif(other.NodeAt(0u)), geometry, 3u);
-		double[] end2 = ArrayOps.zzd(geometry.rif(other.NodeAt(1u)), geometry, 3u);
+		double[] start1 = ArrayOps.ExtractSeries(geometry.ToOffset(nodes[(int)offset]), geometry, 3u);
+		double[] end1 = ArrayOps.ExtractSeries(geometry.ToOffset(nodes[(int)offset + 1]), geometry, 3u);
+		double[] start2 = ArrayOps.ExtractSeries(geometry.ToOffset(other.NodeAt(0u)), geometry, 3u);
+		double[] end2 = ArrayOps.ExtractSeries(geometry.ToOffset(other.NodeAt(1u)), geometry, 3u);
 		// Segments sharing both nodes are treated as identical and reported as not intersecting.
 		// The point then refers to start1 instead of the caller's array.
 		if (other.IndexOf(nodes[(int)offset]) != uint.MaxValue && other.IndexOf(nodes[(int)offset + 1]) != uint.MaxValue)
@@ -581,7 +581,7 @@ internal sealed class Segment2 : ElementBase
 		double distance = 0.0;
 		onFirst = (onSecond = false);
 		bool overlapping = false;
-		if (geometry.rii() == 2u)
+		if (geometry.GetRows() == 2u)
 		{
 			double[] point2d = new double[2];
 			Segment2.Intersects(geometry, offset, nodes, other, ref parameter1, ref parameter2, ref point2d, tolerance, relative, ref distance, ref onFirst, ref onSecond, ref overlapping);
@@ -646,8 +646,8 @@ internal sealed class Segment2 : ElementBase
 
 	public static double ClosestPoint(Geometry2 geometry, uint offset, uint[] nodes, double[] point, ref double parameter)
 	{
-		double[] start = ArrayOps.zzd(geometry.rif(nodes[(int)offset]), geometry, 3u);
-		double[] end = ArrayOps.zzd(geometry.rif(nodes[(int)offset + 1]), geometry, 3u);
+		double[] start = ArrayOps.ExtractSeries(geometry.ToOffset(nodes[(int)offset]), geometry, 3u);
+		double[] end = ArrayOps.ExtractSeries(geometry.ToOffset(nodes[(int)offset + 1]), geometry, 3u);
 		return Segment2.ClosestPointOnSegment(start, end, point, ref parameter);
 	}
 
@@ -799,8 +799,8 @@ internal sealed class Segment2 : ElementBase
 		/// </summary>
 		public static int MatchSegments(ElementBase first, ElementBase second)
 		{
-			uint[] firstNodes = first.ipc();
-			uint[] secondNodes = second.ipc();
+			uint[] firstNodes = first.GetIndices();
+			uint[] secondNodes = second.GetIndices();
 			if (firstNodes[0] == secondNodes[0] && firstNodes[1] == secondNodes[1])
 			{
 				return 1;

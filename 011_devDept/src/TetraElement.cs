@@ -44,8 +44,8 @@ internal sealed class TetraElement : ConfigHost
 	public TetraElement(Segment2 c0, Segment2 c1)
 	{
 		this.Nodes = new uint[4];
-		VectorKernels.CopyPair(0u, c0.Indices(), 0u, this.Nodes);
-		VectorKernels.CopyPair(0u, c1.Indices(), 2u, this.Nodes);
+		VectorKernels.CopyPair(0u, c0.GetIndices(), 0u, this.Nodes);
+		VectorKernels.CopyPair(0u, c1.GetIndices(), 2u, this.Nodes);
 	}
 
 	/// <summary>
@@ -54,7 +54,7 @@ internal sealed class TetraElement : ConfigHost
 	public TetraElement(Triangle4 c0, uint c1)
 	{
 		// Nodes is not allocated here before the copy, unlike in the other constructors.
-		VectorKernels.CopyThree(0u, c0.Indices(), 0u, this.Nodes);
+		VectorKernels.CopyThree(0u, c0.GetIndices(), 0u, this.Nodes);
 		this.Nodes[3] = c1;
 	}
 
@@ -153,7 +153,7 @@ internal sealed class TetraElement : ConfigHost
 	/// </summary>
 	public void NodesTangentialIndex(uint i, Segment2 segment)
 	{
-		NodesTangentialIndex(i, 0, Nodes, 0, segment.Indices());
+		NodesTangentialIndex(i, 0, Nodes, 0, segment.GetIndices());
 	}
 
 	/// <summary>
@@ -185,7 +185,7 @@ internal sealed class TetraElement : ConfigHost
 	/// </summary>
 	public void NodeIndicesFromNodeIndices(uint i, Triangle4 triangle)
 	{
-		NodeIndicesFromNodeIndices(i, 0, Nodes, 0, triangle.Indices());
+		NodeIndicesFromNodeIndices(i, 0, Nodes, 0, triangle.GetIndices());
 	}
 
 	/// <summary>
@@ -193,7 +193,7 @@ internal sealed class TetraElement : ConfigHost
 	/// </summary>
 	public void ExclusiveNodes(uint i, Triangle4 triangle)
 	{
-		NodeIndicesFromNodeIndices(i, 0, Nodes, 0, triangle.Indices());
+		NodeIndicesFromNodeIndices(i, 0, Nodes, 0, triangle.GetIndices());
 	}
 
 	public double Measure(Matrix2 c0)
@@ -400,7 +400,7 @@ internal sealed class TetraElement : ConfigHost
 		uint nbrBoundariesStart = Convert.ToUInt32(TetraTopology.NBR_BOUNDARIES);
 		for (uint k = 0; k < nbrBoundariesStart; k++, indexBase++)
 		{
-			double index = nbrBoundaries.ValueAt(indexBase);
+			double index = nbrBoundaries.GetAt(indexBase);
 			// The else means that when index0 and index1 are equal, only e0 is set, and the result
 			// is uint.MaxValue.
 			if (index0 == index)
@@ -543,8 +543,8 @@ internal sealed class TetraElement : ConfigHost
 		uint count = Convert.ToUInt32(TetraTopology.NBR_BOUNDARIES);
 		Tuple<uint, uint> faceRange;
 		uint total = VectorMath.SumRange(indexBase, np, Convert.ToUInt32(TetraTopology.NBR_BOUNDARIES));
-		uint triangleTotal = VectorMath.Sum(triangle.Indices());
-		VectorMath.MinMaxWith(triangle.Indices(), ref triangleRange);
+		uint triangleTotal = VectorMath.Sum(triangle.GetIndices());
+		VectorMath.MinMaxWith(triangle.GetIndices(), ref triangleRange);
 		for (face = 0; face < count; face++)
 		{
 			// Subtracting one corner from the total leaves the sum of the face opposite it. Only
@@ -832,9 +832,9 @@ internal sealed class TetraElement : ConfigHost
 		if (i < Convert.ToUInt32(TetraTopology.NBR_BOUNDARIES))
 		{
 			LocalNodesFromLocalFaceNumber(i, ref first, ref second, ref third);
-			indices.Add(np.GetValueAt(indexBase + first));
-			indices.Add(np.GetValueAt(indexBase + second));
-			indices.Add(np.GetValueAt(indexBase + third));
+			indices.Append(np.GetValueAt(indexBase + first));
+			indices.Append(np.GetValueAt(indexBase + second));
+			indices.Append(np.GetValueAt(indexBase + third));
 		}
 		return indices;
 	}
@@ -866,10 +866,10 @@ internal sealed class TetraElement : ConfigHost
 	/// <param name="c">indices</param>
 	public static void Coordinates(Geometry2 np, uint indexBase, PixelGrid c, Matrix2 coordinates)
 	{
-		uint n = np.PointOffset(c.GetValueAt(indexBase + 0));
-		uint o = np.PointOffset(c.GetValueAt(indexBase + 1));
-		uint p = np.PointOffset(c.GetValueAt(indexBase + 2));
-		uint m = np.PointOffset(c.GetValueAt(indexBase + 3));
+		uint n = np.ToOffset(c.GetValueAt(indexBase + 0));
+		uint o = np.ToOffset(c.GetValueAt(indexBase + 1));
+		uint p = np.ToOffset(c.GetValueAt(indexBase + 2));
+		uint m = np.ToOffset(c.GetValueAt(indexBase + 3));
 		VectorKernels.DiffTriple(n, np, m, np, 0, coordinates);
 		VectorKernels.DiffTriple(o, np, m, np, 3, coordinates);
 		VectorKernels.DiffTriple(p, np, m, np, 6, coordinates);
@@ -883,10 +883,10 @@ internal sealed class TetraElement : ConfigHost
 	/// <param name="c">node indices</param>
 	public static void Coordinates(Geometry2 np, uint indexBase, uint[] c, Matrix2 coordinates)
 	{
-		uint n = np.PointOffset(c[indexBase + 0]);
-		uint o = np.PointOffset(c[indexBase + 1]);
-		uint p = np.PointOffset(c[indexBase + 2]);
-		uint m = np.PointOffset(c[indexBase + 3]);
+		uint n = np.ToOffset(c[indexBase + 0]);
+		uint o = np.ToOffset(c[indexBase + 1]);
+		uint p = np.ToOffset(c[indexBase + 2]);
+		uint m = np.ToOffset(c[indexBase + 3]);
 		VectorKernels.DiffTriple(n, np, m, np, 0, coordinates);
 		VectorKernels.DiffTriple(o, np, m, np, 3, coordinates);
 		VectorKernels.DiffTriple(p, np, m, np, 6, coordinates);
@@ -900,10 +900,10 @@ internal sealed class TetraElement : ConfigHost
 	/// <param name="c">indices</param>
 	private static void Coordinates(Matrix2 np, uint indexBase, uint[] c, Matrix2 coordinates)
 	{
-		uint n = np.PointOffset(c[indexBase + 0]);
-		uint o = np.PointOffset(c[indexBase + 1]);
-		uint p = np.PointOffset(c[indexBase + 2]);
-		uint m = np.PointOffset(c[indexBase + 3]);
+		uint n = np.ColumnOffset(c[indexBase + 0]);
+		uint o = np.ColumnOffset(c[indexBase + 1]);
+		uint p = np.ColumnOffset(c[indexBase + 2]);
+		uint m = np.ColumnOffset(c[indexBase + 3]);
 		VectorKernels.DiffTriple(n, np, m, np, 0, coordinates);
 		VectorKernels.DiffTriple(o, np, m, np, 3, coordinates);
 		VectorKernels.DiffTriple(p, np, m, np, 6, coordinates);
@@ -917,7 +917,7 @@ internal sealed class TetraElement : ConfigHost
 	/// <param name="d">permutation</param>
 	public static void Coordinates(Geometry2 np, uint indexBase, uint[] c, uint d, Matrix2 coordinates)
 	{
-		uint pd = np.PointOffset(c[indexBase + 3]);
+		uint pd = np.ToOffset(c[indexBase + 3]);
 
 		Coordinates(np, indexBase, c, pd, np, d, coordinates);
 	}
@@ -930,7 +930,7 @@ internal sealed class TetraElement : ConfigHost
 	/// <param name="d">permutation</param>
 	public static void Coordinates(Matrix2 np, uint indexBase, uint[] c, uint d, Matrix2 coordinates)
 	{
-		uint m = np.PointOffset(c[indexBase + 3]);
+		uint m = np.ColumnOffset(c[indexBase + 3]);
 
 		Coordinates(np, indexBase, c, m, np, d, coordinates);
 	}
@@ -951,8 +951,8 @@ internal sealed class TetraElement : ConfigHost
 		// on them. They are cast back to uint before use.
 		double[] l = new double[]
 		{
-			np.PointOffset(c[indexBase]),  np.PointOffset(c[indexBase + 1]),
-			np.PointOffset(c[indexBase + 2]),  indexPoint
+			np.ToOffset(c[indexBase]),  np.ToOffset(c[indexBase + 1]),
+			np.ToOffset(c[indexBase + 2]),  indexPoint
 		};
 
 		if (pn2 != 0)
@@ -989,8 +989,8 @@ internal sealed class TetraElement : ConfigHost
 	{
 		double[] l = new double[]
 		{
-			np.PointOffset(c[indexBase]),  np.PointOffset(c[indexBase + 1]),
-			np.PointOffset(c[indexBase + 2]),  indexPoint
+			np.ToOffset(c[indexBase]),  np.ToOffset(c[indexBase + 1]),
+			np.ToOffset(c[indexBase + 2]),  indexPoint
 		};
 
 		if (pn2 != 0)
@@ -1021,8 +1021,8 @@ internal sealed class TetraElement : ConfigHost
 	{
 		double[] l = new double[]
 		{
-			np.PointOffset(c[indexBase]),  np.PointOffset(c[indexBase + 1]),
-			np.PointOffset(c[indexBase + 2]),  indexPoint
+			np.ColumnOffset(c[indexBase]),  np.ColumnOffset(c[indexBase + 1]),
+			np.ColumnOffset(c[indexBase + 2]),  indexPoint
 		};
 
 		if (pn2 != 0)
@@ -1053,8 +1053,8 @@ internal sealed class TetraElement : ConfigHost
 	{
 		double[] l = new double[]
 		{
-			np.PointOffset(c[indexBase]),  np.PointOffset(c[indexBase + 1]),
-			np.PointOffset(c[indexBase + 2]),  indexPoint
+			np.ColumnOffset(c[indexBase]),  np.ColumnOffset(c[indexBase + 1]),
+			np.ColumnOffset(c[indexBase + 2]),  indexPoint
 		};
 
 		if (pn2 != 0)
@@ -1126,7 +1126,7 @@ internal sealed class TetraElement : ConfigHost
 		LocalNodesFromLocalFaceNumber(i, ref i0, ref i1, ref i2);
 
 		// The sign shows which side of face i its opposite node i lies on.
-		return ConfigHost.SignedVolume(np.PointOffset(pi), np.PointOffset(c.GetValueAt(indexBase + i0)), np.PointOffset(c.GetValueAt(indexBase + i1)), np.PointOffset(c.GetValueAt(indexBase + i2)), np);
+		return ConfigHost.ComputeSolidAngle(np.ToOffset(pi), np.ToOffset(c.GetValueAt(indexBase + i0)), np.ToOffset(c.GetValueAt(indexBase + i1)), np.ToOffset(c.GetValueAt(indexBase + i2)), np);
 	}
 
 	/// <summary>
@@ -1151,13 +1151,13 @@ internal sealed class TetraElement : ConfigHost
 	/// <param name="gradients">centre</param>
 	public static void MeasureAndGradients(Geometry2 np, uint indexBase, PixelGrid c, ref double product, double[] gradients)
 	{
-		uint pp = np.PointOffset(c.GetValueAt(indexBase));
+		uint pp = np.ToOffset(c.GetValueAt(indexBase));
 		Triangle4 indices = new Triangle4();
 		double[] n4 = new double[3];
 		double[] m = new double[3];
 		double area = 0;
 
-		NodeIndicesFromNodeIndices(0, indexBase, (UIntVector)c, 0, indices.Indices());
+		NodeIndicesFromNodeIndices(0, indexBase, (UIntVector)c, 0, indices.GetIndices());
 
 		indices.ComputeGradient(np, ref n4);
 		indices.ComputeCircumradius(np, ref area, gradients);
@@ -1436,10 +1436,10 @@ internal sealed class TetraElement : ConfigHost
 		uint l = c.GetValueAt(indexBase + 3);
 		Matrix2 mat = new Matrix2(3, 3);
 		Coordinates(np, indexBase, c, mat);
-		VectorKernels.DiffAll(m, np.PointAt(l), n);
+		VectorKernels.DiffAll(m, np.GetCursorAt(l), n);
 		// The system is solved for the local coordinates of the point with respect to the edge
 		// vectors from node 3.
-		return LinearSolver.Solve(mat, n, 2);
+		return LinearSolver.SolveFromBuffer(mat, n, 2);
 	}
 
 	/// <summary>
@@ -1509,8 +1509,8 @@ internal sealed class TetraElement : ConfigHost
 				index3 = tetra.RowOffset(current);
 
 				ThreeNodesTangentialIndices(index0, index1, index3, (PixelGrid)tetra, ref local1, ref local2, ref c, ref d);
-				oldTetrahedronEdge.Add(current);
-				n.Add(tetra.GetValueAt(index3 + d));
+				oldTetrahedronEdge.Append(current);
+				n.Append(tetra.GetValueAt(index3 + d));
 
 				// On the return pass, the roles of the two opposite nodes swap, so the walk keeps
 				// moving away from the start.
@@ -1533,7 +1533,7 @@ internal sealed class TetraElement : ConfigHost
 
 			// At an open boundary, the last tetrahedron's other opposite node ends this side of
 			// the fan.
-			n.Add(tetra.GetValueAt(index3 + c));
+			n.Append(tetra.GetValueAt(index3 + c));
 
 			if (i == 0)
 			{

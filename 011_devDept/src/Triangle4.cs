@@ -37,7 +37,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     {
         Nodes = new uint[3];
         // The edge nodes become local nodes 0 and 1, and the third node becomes local node 2.
-        VectorKernels.CopyPair(0u, a.ipc(), 0, Nodes);
+        VectorKernels.CopyPair(0u, a.GetIndices(), 0, Nodes);
         Nodes[2] = b;
     }
 
@@ -124,7 +124,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
             uint j = 0;
             for (; j < Nodes.Length; ++j)
             {
-                if (a.ipc()[i] == Nodes[j])
+                if (a.GetIndices()[i] == Nodes[j])
                     break;
             }
 
@@ -169,7 +169,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     public Segment2 GetEdge(uint a)
     {
         Segment2 b = new Segment2();
-        CopyEdgeNodes(a, 0u, Nodes, 0u, b.ipc());
+        CopyEdgeNodes(a, 0u, Nodes, 0u, b.GetIndices());
         return b;
     }
 
@@ -188,7 +188,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     /// <param name="b">Edge to fill.</param>
     public void SetEdge(uint a, Segment2 b)
     {
-        CopyEdgeNodes(a, 0u, Nodes, 0u, b.ipc());
+        CopyEdgeNodes(a, 0u, Nodes, 0u, b.GetIndices());
     }
 
     /// <summary>Swaps the first and the last node.</summary>
@@ -344,8 +344,8 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     /// <returns>False if the edge is parallel to the triangle.</returns>
     public bool ClosestPointDistance(Geometry2 a, Segment2 b, double[] c, ref double d)
     {
-        double[] temp = caa.zzd(a.rif(b.NodeAt(0u)), (IDoubleVector)a, 3u);
-        double[] temp2 = caa.zzd(a.rif(b.NodeAt(1u)), (IDoubleVector)a, 3u);
+        double[] temp = ArrayOps.ExtractSeries(a.ToOffset(b.NodeAt(0u)), (IDoubleVector)a, 3u);
+        double[] temp2 = ArrayOps.ExtractSeries(a.ToOffset(b.NodeAt(1u)), (IDoubleVector)a, 3u);
         return Triangle4.ClosestPointDistance(a, 0u, Nodes, temp, temp2, ref c, ref d);
     }
 
@@ -403,9 +403,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     /// degenerate.</returns>
     public static bool HasDistinctNodes(uint a, PixelGrid b)
     {
-        return b.jec(a) != b.jec(a + 1) &&
-               b.jec(a) != b.jec(a + 2) &&
-               b.jec(a + 1) != b.jec(a + 2);
+        return b.GetValueAt(a) != b.GetValueAt(a + 1) &&
+               b.GetValueAt(a) != b.GetValueAt(a + 2) &&
+               b.GetValueAt(a + 1) != b.GetValueAt(a + 2);
     }
 
     /// <summary>Gets local node index from global.</summary>
@@ -537,9 +537,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     public static void ComputeGradient(Matrix2 a, uint b, uint[] c, ref double[] d)
     {
         uint i, j, k;
-        i = a.uxz(c[ b ]);
-        j = a.uxz(c[ b + 1 ]);
-        k = a.uxz(c[ b + 2 ]);
+        i = a.ColumnOffset(c[ b ]);
+        j = a.ColumnOffset(c[ b + 1 ]);
+        k = a.ColumnOffset(c[ b + 2 ]);
         double[] vectA = new double[3];
         double[] vectB = new double[3];
         VectorKernels.DiffTriple(i, a, k, a, 0u, vectA);
@@ -571,9 +571,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     public static void ComputeGradient(Geometry2 a, uint b, uint[] c, ref double[] d)
     {
         uint i, j, k;
-        i = a.rif(c[ b ]);
-        j = a.rif(c[ b + 1 ]);
-        k = a.rif(c[ b + 2 ]);
+        i = a.ToOffset(c[ b ]);
+        j = a.ToOffset(c[ b + 1 ]);
+        k = a.ToOffset(c[ b + 2 ]);
         double[] vectA = new double[3];
         double[] vectB = new double[3];
         VectorKernels.DiffTriple(i, a, k, a, 0u, vectA);
@@ -630,14 +630,14 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     public static void ComputeCotangents(Geometry2 a, uint b, uint[] c, ref double d, ref double e, ref double f)
     {
         uint i, j, k;
-        i = a.rif(c[ b ]);
-        j = a.rif(c[ b + 1 ]);
-        k = a.rif(c[ b + 2 ]);
+        i = a.ToOffset(c[ b ]);
+        j = a.ToOffset(c[ b + 1 ]);
+        k = a.ToOffset(c[ b + 2 ]);
         // Squared length d is for edge (j,k), opposite local node 0. The same layout applies to e
         // and f.
-        d = VectorKernels.DistSquaredBlock(j, a, k, a, a.rii());
-        e = VectorKernels.DistSquaredBlock(k, a, i, a, a.rii());
-        f = VectorKernels.DistSquaredBlock(i, a, j, a, a.rii());
+        d = VectorKernels.DistSquaredBlock(j, a, k, a, a.GetRows());
+        e = VectorKernels.DistSquaredBlock(k, a, i, a, a.GetRows());
+        f = VectorKernels.DistSquaredBlock(i, a, j, a, a.GetRows());
     }
 
     /// <summary>Gets the squared length of the
@@ -701,11 +701,11 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     public static void FillEdgeMatrix(Geometry2 a, uint b, PixelGrid c, Matrix2 d)
     {
         uint i, j, k;
-        i = a.rif(c.jec(b));
-        j = a.rif(c.jec(b + 1));
-        k = a.rif(c.jec(b + 2));
-        VectorKernels.DiffBlock(i, a, k, a, d.uxz(0u), d, d.uxw());
-        VectorKernels.DiffBlock(j, a, k, a, d.uxz(1u), d, d.uxw());
+        i = a.ToOffset(c.GetValueAt(b));
+        j = a.ToOffset(c.GetValueAt(b + 1));
+        k = a.ToOffset(c.GetValueAt(b + 2));
+        VectorKernels.DiffBlock(i, a, k, a, d.ColumnOffset(0u), d, d.RowCount());
+        VectorKernels.DiffBlock(j, a, k, a, d.ColumnOffset(1u), d, d.RowCount());
     }
 
     /// <summary>Sets a given matrix to edge vectors for a given index triangle.</summary>
@@ -718,11 +718,11 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     public static void FillEdgeMatrix(Geometry2 a, uint b, uint[] c, Matrix2 d)
     {
         uint i, j, k;
-        i = a.rif(c[ b ]);
-        j = a.rif(c[ b + 1 ]);
-        k = a.rif(c[ b + 2 ]);
-        VectorKernels.DiffBlock(i, a, k, a, d.uxz(0u), d, d.uxw());
-        VectorKernels.DiffBlock(j, a, k, a, d.uxz(1u), d, d.uxw());
+        i = a.ToOffset(c[ b ]);
+        j = a.ToOffset(c[ b + 1 ]);
+        k = a.ToOffset(c[ b + 2 ]);
+        VectorKernels.DiffBlock(i, a, k, a, d.ColumnOffset(0u), d, d.RowCount());
+        VectorKernels.DiffBlock(j, a, k, a, d.ColumnOffset(1u), d, d.RowCount());
     }
 
     /// <summary>Returns two times the signed area for
@@ -734,8 +734,8 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         uint i, j;
         double val;
         double az, bz;
-        i = a.uxz(0u);
-        j = a.uxz(1u);
+        i = a.ColumnOffset(0u);
+        j = a.ColumnOffset(1u);
         az = VectorMath.SquaredNormPair(i, a);
         bz = VectorMath.SquaredNormPair(j, a);
         // Both expressions expand to the same 2x2 determinant, x_i*y_j - y_i*x_j. The second one
@@ -757,8 +757,8 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     {
         uint i, j;
         double val;
-        i = a.uxz(0u);
-        j = a.uxz(1u);
+        i = a.ColumnOffset(0u);
+        j = a.ColumnOffset(1u);
         double[] vectA = new double[3];
         VectorKernels.DiffTriple(j, a, i, a, 0u, vectA);
         double az = VectorMath.SquaredNormTriple(i, a);
@@ -786,14 +786,14 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     {
         uint i, j;
         double val;
-        i = a.uxz(0u);
-        j = a.uxz(1u);
+        i = a.ColumnOffset(0u);
+        j = a.ColumnOffset(1u);
         double[] vectA = new double[3];
         // The third edge is column 1 minus column 0. Its length goes to d and the two stored edges
         // go to b and c before the sort.
-        VectorKernels.DiffTriple(a.uxz(1u), a, a.uxz(0u), a, 0u, vectA);
-        b = VectorMath.SquaredNormTriple(a.uxz(0u), a);
-        c = VectorMath.SquaredNormTriple(a.uxz(1u), a);
+        VectorKernels.DiffTriple(a.ColumnOffset(1u), a, a.ColumnOffset(0u), a, 0u, vectA);
+        b = VectorMath.SquaredNormTriple(a.ColumnOffset(0u), a);
+        c = VectorMath.SquaredNormTriple(a.ColumnOffset(1u), a);
         d = VectorMath.SquaredNormTriple(0u, vectA);
         b = Math.Sqrt(b);
         c = Math.Sqrt(c);
@@ -827,7 +827,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         // node order; in 3D it is never negative.
         double val = 0.0;
         // 2D Case
-        if (a.rii() == 2u)
+        if (a.GetRows() == 2u)
         {
             Matrix2 temp = new Matrix2(2, 2);
             Triangle4.FillEdgeMatrix(a, b, c, temp);
@@ -912,13 +912,13 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         // the opposite edge.
         uint[] arr = { 1, 2, 0, 1 };
         uint i, j, k;
-        i = a.rif(c[ b + d ]);
-        j = a.rif(c[ b + arr[d] ]);
-        k = a.rif(c[ b + arr[d + 1] ]);
+        i = a.ToOffset(c[ b + d ]);
+        j = a.ToOffset(c[ b + arr[d] ]);
+        k = a.ToOffset(c[ b + arr[d + 1] ]);
 
         val = 0.0;
         // 2D Case
-        if (a.rii() == 2u)
+        if (a.GetRows() == 2u)
             val = Triangle4.SquaredHeight2D(i, j, k, a);
         // 3D Case
         else
@@ -965,9 +965,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         double[] vectA, vectB;
         double distA, distB, distC;
         uint size = Convert.ToUInt32(e.Length);
-        x = a.rif(c[ b ]);
-        y = a.rif(c[ b + 1 ]);
-        z = a.rif(c[ b + 2 ]);
+        x = a.ToOffset(c[ b ]);
+        y = a.ToOffset(c[ b + 1 ]);
+        z = a.ToOffset(c[ b + 2 ]);
         vectA = new double[e.Length];
         vectB = new double[e.Length];
         VectorKernels.DiffBlock(x, a, z, a, 0u, vectA, size);
@@ -979,7 +979,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         // Use the two longest edges.
         if (distC < distA && distC < distB)
         {
-            vectB = caa.zzd(0u, e);
+            vectB = ArrayOps.CopyFrom(0u, e);
             VectorMath.Negate(vectA);
             distB = distC;
             z = x;
@@ -999,7 +999,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         double valA = 0.0;
         double valB = 0.0;
         // This solves the 2x2 Gram system for the center coefficients.
-        NewtonSolver.kqi(distA, dot, distB, invA, distA, distB, ref valA, ref valB, 2u);
+        NewtonSolver.Refine(distA, dot, distB, invA, distA, distB, ref valA, ref valB, 2u);
         // The center relative to the base vertex is 0.5*(valA*A + valB*B). Its squared length is
         // taken before the base vertex is added back, so d is the squared radius.
         VectorKernels.ScaleAll(0.5 * valA, vectA, e);
@@ -1051,7 +1051,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     {
         double val = 0.0;
         // 2D Case
-        if (a.rii() == 2u)
+        if (a.GetRows() == 2u)
         {
             Matrix2 temp = new Matrix2(2, 2);
             Triangle4.FillEdgeMatrix(a, b, c, temp);
@@ -1078,7 +1078,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
     {
         double val = 0.0;
         // 2D Case
-        if (a.rii() == 2u)
+        if (a.GetRows() == 2u)
         {
             Matrix2 temp = new Matrix2(2, 2);
             Triangle4.FillEdgeMatrix(a, b, c, temp);
@@ -1113,12 +1113,12 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         x = c[ b ];
         y = c[ b + 1 ];
         z = c[ b + 2 ];
-        m = a.rie(x);
-        n = a.rie(y);
-        o = a.rie(z);
+        m = a.GetCursorAt(x);
+        n = a.GetCursorAt(y);
+        o = a.GetCursorAt(z);
         for (i = 0; i < size; ++i)
-            d[i] = OneThird * (m.rjg(Convert.ToUInt32(i)) +
-                n.rjg(Convert.ToUInt32(i)) + o.rjg(Convert.ToUInt32(i)));
+            d[i] = OneThird * (m.GetValueAt(Convert.ToUInt32(i)) +
+                n.GetValueAt(Convert.ToUInt32(i)) + o.GetValueAt(Convert.ToUInt32(i)));
     }
 
     /// <summary>Gets the centroid.</summary>
@@ -1138,12 +1138,12 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         x = c[ b ];
         y = c[ b + 1 ];
         z = c[ b + 2 ];
-        m = a.uxy(x);
-        n = a.uxy(y);
-        o = a.uxy(z);
+        m = a.GetColumn(x);
+        n = a.GetColumn(y);
+        o = a.GetColumn(z);
         for (i = 0; i < size; ++i)
-            d[i] = OneThird * (m.uyn(i) + n.uyn(i) +
-                o.uyn(i));
+            d[i] = OneThird * (m.At(i) + n.At(i) +
+                o.At(i));
     }
 
     /// <summary>Gets the barycentric coordinates of a point
@@ -1170,9 +1170,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         v = c[b+1];
         w = c[b+2];
 
-        x = a.rif(u);
-        y = a.rif(v);
-        z = a.rif(w);
+        x = a.ToOffset(u);
+        y = a.ToOffset(v);
+        z = a.ToOffset(w);
 
         arrC = new double[2];
         arrB = new double[2];
@@ -1188,14 +1188,14 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         // in that basis are corrected below by e[0] -= e[1].
         if (dist < distA && dist < valC)
         {
-            arrB = caa.zzd(0u, arrA);
+            arrB = ArrayOps.CopyFrom(0u, arrA);
             valC = dist;
             setMax = true;
         }
         // This is the signed 2D cross product of the two basis edges, which is twice the signed
         // area, and it is the value returned.
         val = arrC[0] * arrB[1] - arrC[1] * arrB[0];
-        caa.zzb(e, 0.0);
+        ArrayOps.FillArray(e, 0.0);
         // A point equal to vertex x or y gets the exact coordinate 1 without solving. The returned
         // area is computed before this check.
         if ( VectorKernels.EqualPair(0u, d, x, a) )
@@ -1220,7 +1220,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         double arrBb1 = e[1];
         // This solves the 2x2 system for the coordinates of x and y. The coordinate of z is 1
         // minus their sum.
-        LinearSolver.jhr(arrC[0], arrC[1], arrB[0], arrB[1], invA,
+        LinearSolver.SolveNewton(arrC[0], arrC[1], arrB[0], arrB[1], invA,
                arrA[0], arrA[1], ref arrAb0, ref arrBb1, 2u);
         e[0] = arrAb0;
         e[1] = arrBb1;
@@ -1257,9 +1257,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         u = c[b];
         v = c[b+1];
         w = c[b+2];
-        j = a.rif(u);
-        k = a.rif(v);
-        l = a.rif(w);
+        j = a.ToOffset(u);
+        k = a.ToOffset(v);
+        l = a.ToOffset(w);
 
         z = new double[3];
         y = new double[3];
@@ -1274,7 +1274,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         val = VectorMath.SquaredNorm(x);
         if (val < distZ && val < valA)
         {
-            y = caa.zzd(0u, x);
+            y = ArrayOps.CopyFrom(0u, x);
             valA = val;
             setMax = true;
         }
@@ -1284,7 +1284,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         // Its square root is twice the area.
         valB = distZ * valA - val * val;
         distD = 0.0;
-        caa.zzb(e, distD);
+        ArrayOps.FillArray(e, distD);
         if ( VectorKernels.EqualTriple(0u, d, j, a) )
         {
             distD = 1.0;
@@ -1311,7 +1311,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         double arrBb1 = Convert.ToDouble(dist);
         // The right-hand side holds the dot products of the point offset with both edges, which
         // gives the normal equations of the projection onto the plane.
-        NewtonSolver.kqi(distZ, val, valA, invA, arrCb0,
+        NewtonSolver.Refine(distZ, val, valA, invA, arrCb0,
                arrCb1, ref arrAb0, ref arrBb1, 2u);
         valE = arrAb0;
         dist = arrBb1;
@@ -1435,9 +1435,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
             one = c[ b ];
             two = c[ b + 1 ];
             three = c[ b + 2 ];
-            i = a.rif(one);
-            j = a.rif(two);
-            k = a.rif(three);
+            i = a.ToOffset(one);
+            j = a.ToOffset(two);
+            k = a.ToOffset(three);
             double distA, distB, distC;
             // The dimension passed is the node vector length, not the coordinate count.
             distA = VectorKernels.DistanceBlock(j, a, k, a, Convert.ToUInt32(c.Length));
@@ -1508,9 +1508,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         uint x = 0, y = 0;
         double val;
 
-        u = a.rif(c[b]);
-        v = a.rif(c[b+1]);
-        w = a.rif(c[b+2]);
+        u = a.ToOffset(c[b]);
+        v = a.ToOffset(c[b+1]);
+        w = a.ToOffset(c[b+2]);
         
         arrA = new double[3];
 
@@ -1548,9 +1548,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         uint valA, valB;
         double arrB0, arrB1;
 
-        x = a.rif(c[b]);
-        y = a.rif(c[b+1]);
-        z = a.rif(c[b+2]);
+        x = a.ToOffset(c[b]);
+        y = a.ToOffset(c[b+1]);
+        z = a.ToOffset(c[b+2]);
         
         arrA = new double[3];
         valA = 0;
@@ -1597,9 +1597,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         double[] vectA;
         uint x, y;
         double arrB0, arrB1, arrB2, denom;
-        u = a.rif(c[b]);
-        v = a.rif(c[b+1]);
-        w = a.rif(c[b+2]);
+        u = a.ToOffset(c[b]);
+        v = a.ToOffset(c[b+1]);
+        w = a.ToOffset(c[b+2]);
         vectA = new double[3];
         x = 0;
         y = 0;
@@ -1712,10 +1712,10 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         arg = 0; // Hit count.
         hitCheck = localHit = setD = edgeHit = searchEdges = false;
 
-        caa.zzb(f, 0.0);
+        ArrayOps.FillArray(f, 0.0);
         k = 0.0;
         // The nearest point starts as a copy of the start of the segment.
-        h = caa.zzd(0u, d);
+        h = ArrayOps.CopyFrom(0u, d);
 
         m = l = n = hitCheck;
 
@@ -1758,12 +1758,12 @@ internal sealed class Triangle4 : UnimplementedValueProvider
             if (k < dA)
             {
                 g = 0.0;
-                h = caa.zzd(Convert.ToUInt32(d.Length), d);
+                h = ArrayOps.CopyFrom(Convert.ToUInt32(d.Length), d);
             }
             else
             {
                 g = 1.0;
-                h = caa.zzd(Convert.ToUInt32(e.Length), e);
+                h = ArrayOps.CopyFrom(Convert.ToUInt32(e.Length), e);
                 k = dA;
             }
         }
@@ -1804,9 +1804,9 @@ internal sealed class Triangle4 : UnimplementedValueProvider
                 // parallel segment tests all three.
                 if (!(arrB[index] >= 0.0) || hitCheck)
                 {
-                    Triangle4.CopyEdgeNodesFrom(index, b, c, 0u, bf.ipc());
-                    arrC = caa.zzd( a.rif( bf.NodeAt( 0u )), (IDoubleVector)a, 3u);
-                    arrD = caa.zzd( a.rif( bf.NodeAt( 1u )), (IDoubleVector)a, 3u);
+                    Triangle4.CopyEdgeNodesFrom(index, b, c, 0u, bf.GetIndices());
+                    arrC = ArrayOps.ExtractSeries( a.ToOffset( bf.NodeAt( 0u )), (IDoubleVector)a, 3u);
+                    arrD = ArrayOps.ExtractSeries( a.ToOffset( bf.NodeAt( 1u )), (IDoubleVector)a, 3u);
 
                     Segment2.ComputeIntersection(d, e, arrC, arrD, ref valueE, ref valueC,
                             normal, i, j, ref dA, ref setD, ref localHit, ref edgeHit);
@@ -1887,15 +1887,15 @@ internal sealed class Triangle4 : UnimplementedValueProvider
 		ref bool l, ref bool m)
     {
         double[] arrA, arrB;
-		arrA = caa.zzd(a.rif(d.NodeAt(0u)), (IDoubleVector)a, 3u);
-		arrB = caa.zzd(a.rif(d.NodeAt(1u)), (IDoubleVector)a, 3u);
+		arrA = ArrayOps.ExtractSeries(a.ToOffset(d.NodeAt(0u)), (IDoubleVector)a, 3u);
+		arrB = ArrayOps.ExtractSeries(a.ToOffset(d.NodeAt(1u)), (IDoubleVector)a, 3u);
         // An edge that shares two nodes with the triangle is one of its edges and is never
         // reported as cutting it.
         if (OppositeNode(d, b, c) != uint.MaxValue)
         {
             k = l = false;
             f = 0.0;
-            caa.zzb( e, f );
+            ArrayOps.FillArray( e, f );
 			g = arrA;
             return;
         }
@@ -1969,7 +1969,7 @@ internal sealed class Triangle4 : UnimplementedValueProvider
         {
             // Both cyclic orders, 1 and -1, count as equal. Matching triangles with the same nodes
             // in reversed orientation is intended here.
-            if (TriangleOrientation.CompareOrientation(a.ipc(), b.ipc()) != 0)
+            if (TriangleOrientation.CompareOrientation(a.GetIndices(), b.GetIndices()) != 0)
             {
                 // Each call records a triangle in LastTriangle as a side effect, a on a match and
                 // b otherwise.

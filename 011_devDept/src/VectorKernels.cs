@@ -38,7 +38,7 @@ static class VectorKernels
 
 		for (uint i = 0; i < n; i++)
 		{
-			v = src.GetAt(i);
+			v = src.At(i);
 			// The cast truncates toward zero, so 2.9 becomes 2. In the default unchecked context,
 			// negative, NaN or too-large values give an unspecified result rather than an
 			// exception.
@@ -50,7 +50,7 @@ static class VectorKernels
 	{
 		for (uint i = 0; i < n; i++)
 		{
-			double v = src.GetAt(i);
+			double v = src.GetValueAt(i);
 
 			dest[i] = v;
 		}
@@ -60,7 +60,7 @@ static class VectorKernels
 	{
 		for (uint i = 0; i < n; i++)
 		{
-			double v = src.GetAt(i);
+			double v = src.At(i);
 			dest[i] = v;
 		}
 	}
@@ -71,7 +71,7 @@ static class VectorKernels
 
 		for (uint i = 0; i < n; i++)
 		{
-			v = src.GetAt(i);
+			v = src.GetValueAt(i);
 			// Same truncating conversion as above. Fractional parts are dropped.
 			dest[i] = (uint)v;
 		}
@@ -94,7 +94,7 @@ static class VectorKernels
 
 		for (uint i = 0; i < n; i++)
 		{
-			v = src.GetAt(i);
+			v = src.GetValueAt(i);
 			dest.SetAt(i, (uint)v);
 		}
 
@@ -134,7 +134,7 @@ static class VectorKernels
 	{
 		for (uint i = 0; i < n; i++)
 		{
-			dest.SetValueAt(odest, src[osrc]);
+			dest.SetAt(odest, src[osrc]);
 			osrc++;
 			odest++;
 		}
@@ -158,7 +158,7 @@ static class VectorKernels
 		for(uint i=0; i < n; i++)
 		{
 			v = src[osrc];
-			dest.SetValueAt(odest, v);
+			dest.SetAt(odest, v);
 			osrc++;
 			odest++;
 		}
@@ -193,7 +193,7 @@ static class VectorKernels
 	{
 		for (uint i = 0; i < n; i++)
 		{
-			dest.SetValueAt(odest, src[osrc]);
+			dest.SetAt(odest, src[osrc]);
 			osrc++;
 			odest++;
 		}
@@ -234,8 +234,8 @@ static class VectorKernels
 		double v;
 		for (uint i = 0; i < n; i++)
 		{
-			v = src.GetValueAt(osrc);
-			dest.SetValueAt(odest, v);
+			v = src.GetAt(osrc);
+			dest.SetAt(odest, v);
 			osrc++;
 			odest++;
 		}
@@ -247,7 +247,7 @@ static class VectorKernels
 		for (uint i = 0; i < n; i++)
 		{
 			v = src[osrc];
-			dest.SetValueAt(odest, v);
+			dest.SetAt(odest, v);
 			osrc++;
 			odest++;
 		}
@@ -258,7 +258,7 @@ static class VectorKernels
 		double v;
 		for (uint i = 0; i < n; i++)
 		{
-			v = src.GetValueAt(osrc);
+			v = src.GetAt(osrc);
 			dest[odest] = v;
 			osrc++;
 			odest++;
@@ -270,7 +270,7 @@ static class VectorKernels
 		double v;
 		for (uint i = 0; i < n; i++)
 		{
-			v = src.GetValueAt(osrc);
+			v = src.GetAt(osrc);
 			// Truncating cast from double to uint. Only non-negative whole values within uint
 			// range convert meaningfully.
 			dest[odest] = (uint)v;
@@ -328,8 +328,8 @@ static class VectorKernels
 		double v;
 		for (uint i = 0; i < n; i++)
 		{
-			v = src.ReadAt(osrc);
-			dest.WriteAt(odest, v);
+			v = src.GetValueAt(osrc);
+			dest.SetValueAt(odest, v);
 			osrc++;
 			odest++;
 		}
@@ -342,7 +342,7 @@ static class VectorKernels
 
 	public static void CopyWhole(Geometry2.BlockCursor a, double[] b)
 	{
-		VectorKernels.AccumulateBlock((uint)0, a, (uint)0, b, a.GetCount());
+		VectorKernels.AccumulateBlock((uint)0, a, (uint)0, b, a.GetRowCount());
 	}
 
 	/// <summary>
@@ -363,14 +363,14 @@ static class VectorKernels
 
 	public static void AxpyPair(double m, uint i, IDoubleVector b, uint j, Geometry2.BlockCursor c)
 	{
-		c.WriteAt(j, c.ReadAt(j) + m * b.GetValueAt(i));
-		c.WriteAt(j + 1, c.ReadAt(j + 1) + m * b.GetValueAt(i + 1));
+		c.SetValueAt(j, c.GetValueAt(j) + m * b.GetAt(i));
+		c.SetValueAt(j + 1, c.GetValueAt(j + 1) + m * b.GetAt(i + 1));
 	}
 
 	public static void AxpyPair(double m, uint i, double[] b, uint j, IDoubleVector c)
 	{
-		c.SetValueAt(j, c.GetValueAt(j) + m * b[i]);
-		c.SetValueAt(j + 1, c.GetValueAt(j + 1) + m * b[i + 1]);
+		c.SetAt(j, c.GetAt(j) + m * b[i]);
+		c.SetAt(j + 1, c.GetAt(j + 1) + m * b[i + 1]);
 	}
 
 	public static void AxpyPair(double m, uint i, Geometry2 b, uint j, double[] c)
@@ -381,8 +381,8 @@ static class VectorKernels
 
 	public static void AxpyPair(double m, uint i, Geometry2 b, uint j, Geometry2 c)
 	{
-		c.SetValueAt(j, c[j] + m * b[i]);
-		c.SetValueAt(j + 1, c[j + 1] + m * b[i + 1]);
+		c.SetAt(j, c[j] + m * b[i]);
+		c.SetAt(j + 1, c[j + 1] + m * b[i + 1]);
 	}
 
 	/// <summary>
@@ -405,30 +405,30 @@ static class VectorKernels
 
 	public static void AxpyTriple(double m, uint i, IDoubleVector b, uint j, Geometry2.BlockCursor c)
 	{
-		c.WriteAt(j, c.ReadAt(j) + m * b.GetValueAt(i));
-		c.WriteAt(j + 1, c.ReadAt(j + 1) + m * b.GetValueAt(i + 1));
-		c.WriteAt(j + 2, c.ReadAt(j + 2) + m * b.GetValueAt(i + 2));
+		c.SetValueAt(j, c.GetValueAt(j) + m * b.GetAt(i));
+		c.SetValueAt(j + 1, c.GetValueAt(j + 1) + m * b.GetAt(i + 1));
+		c.SetValueAt(j + 2, c.GetValueAt(j + 2) + m * b.GetAt(i + 2));
 	}
 
 	public static void AxpyTriple(double m, uint i, double[] b, uint j, IDoubleVector c)
 	{
-		c.SetValueAt(j, c[j] + m * b[i]);
-		c.SetValueAt(j + 1, c[j + 1] + m * b[i + 1]);
-		c.SetValueAt(j + 2, c[j + 2] + m * b[i + 2]);
+		c.SetAt(j, c[j] + m * b[i]);
+		c.SetAt(j + 1, c[j + 1] + m * b[i + 1]);
+		c.SetAt(j + 2, c[j + 2] + m * b[i + 2]);
 	}
 
 	public static void AxpyTriple(double m, uint i, Geometry2 b, uint j, double[] c)
 	{
-		c[j] += m * b.GetValueAt(i);
-		c[j + 1] += m * b.GetValueAt(i + 1);
-		c[j + 2] += m * b.GetValueAt(i + 2);
+		c[j] += m * b.GetAt(i);
+		c[j + 1] += m * b.GetAt(i + 1);
+		c[j + 2] += m * b.GetAt(i + 2);
 	}
 
 	public static void AxpyTriple(double m, uint i, Geometry2 b, uint j, Geometry2 c)
 	{
-		c.SetValueAt(j, c[j] + m * b.GetValueAt(i));
-		c.SetValueAt(j + 1, c[j + 1] + m * b.GetValueAt(i + 1));
-		c.SetValueAt(j + 2, c[j + 2] + m * b.GetValueAt(i + 2));
+		c.SetAt(j, c[j] + m * b.GetAt(i));
+		c.SetAt(j + 1, c[j + 1] + m * b.GetAt(i + 1));
+		c.SetAt(j + 2, c[j + 2] + m * b.GetAt(i + 2));
 	}
 
 	// fused operations
@@ -494,10 +494,10 @@ static class VectorKernels
 			for (uint z = 0; z < k; z++)
 			{
 				double mcap = m;
-				c.WriteAt(j, c.GetAt(j) + mcap * b[i]);
-				c.WriteAt(j + 1, c.GetAt(j + 1) + mcap * b[i + 1]);
-				c.WriteAt(j + 2, c.GetAt(j + 2) + mcap * b[i + 2]);
-				c.WriteAt(j + 3, c.GetAt(j + 3) + mcap * b[i + 3]);
+				c.SetValueAt(j, c.GetValueAt(j) + mcap * b[i]);
+				c.SetValueAt(j + 1, c.GetValueAt(j + 1) + mcap * b[i + 1]);
+				c.SetValueAt(j + 2, c.GetValueAt(j + 2) + mcap * b[i + 2]);
+				c.SetValueAt(j + 3, c.GetValueAt(j + 3) + mcap * b[i + 3]);
 
 				i += 4;
 				j += 4;
@@ -507,7 +507,7 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double mcap = m;
-			c.WriteAt(j, c.GetAt(j) + mcap * b[i]);
+			c.SetValueAt(j, c.GetValueAt(j) + mcap * b[i]);
 			return;
 		}
 
@@ -537,10 +537,10 @@ static class VectorKernels
 			for (uint z = 0; z < k; z++)
 			{
 				double mcap = m;
-				c.SetValueAt(j, c[j] + mcap * b[i]);
-				c.SetValueAt(j + 1, c[j + 1] + mcap * b[i + 1]);
-				c.SetValueAt(j + 2, c[j + 2] + mcap * b[i + 2]);
-				c.SetValueAt(j + 3, c[j + 3] + mcap * b[i + 3]);
+				c.SetAt(j, c[j] + mcap * b[i]);
+				c.SetAt(j + 1, c[j + 1] + mcap * b[i + 1]);
+				c.SetAt(j + 2, c[j + 2] + mcap * b[i + 2]);
+				c.SetAt(j + 3, c[j + 3] + mcap * b[i + 3]);
 
 				i += 4;
 				j += 4;
@@ -550,7 +550,7 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double mcap = m;
-			c.SetValueAt(j, c[j] + mcap * b[i]);
+			c.SetAt(j, c[j] + mcap * b[i]);
 			return;
 		}
 
@@ -579,10 +579,10 @@ static class VectorKernels
 			for (uint z = 0; z < k; z++)
 			{
 				double mcap = m;
-				c.SetValueAt(j, c[j] + mcap * b[i]);
-				c.SetValueAt(j + 1, c[j + 1] + mcap * b[i + 1]);
-				c.SetValueAt(j + 2, c[j + 2] + mcap * b[i + 2]);
-				c.SetValueAt(j + 3, c[j + 3] + mcap * b[i + 3]);
+				c.SetAt(j, c[j] + mcap * b[i]);
+				c.SetAt(j + 1, c[j + 1] + mcap * b[i + 1]);
+				c.SetAt(j + 2, c[j + 2] + mcap * b[i + 2]);
+				c.SetAt(j + 3, c[j + 3] + mcap * b[i + 3]);
 
 				i += 4;
 				j += 4;
@@ -592,7 +592,7 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double mcap = m;
-			c.SetValueAt(j, c[j] + mcap * b[i]);
+			c.SetAt(j, c[j] + mcap * b[i]);
 			return;
 		}
 
@@ -658,12 +658,12 @@ static class VectorKernels
 	public static void LerpPair(double x, uint i, Geometry2 a, uint j, Geometry2 b, uint k, double[] c)
 	{
 		double aval, bval;
-		aval = a.GetValueAt(i);
-		bval = a.GetValueAt(i + 1);
+		aval = a.GetAt(i);
+		bval = a.GetAt(i + 1);
 
 		// For a=2, b=6, x=0.25: 2 + 0.25·(6−2) = 3. The a + x·(b−a) form returns a exactly at x=0.
-		c[k] = aval + x * (b.GetValueAt(j) - aval);
-		c[k + 1] = bval + x * (b.GetValueAt(j + 1) - bval);
+		c[k] = aval + x * (b.GetAt(j) - aval);
+		c[k + 1] = bval + x * (b.GetAt(j + 1) - bval);
 	}
 
 	public static void LerpPair(double x, uint i, double[] a, uint j, double[] b, uint k, double[] c)
@@ -679,13 +679,13 @@ static class VectorKernels
 	public static void LerpTriple(double x, uint i, Geometry2 a, uint j, Geometry2 b, uint k, double[] c)
 	{
 		double aval, bval, cval;
-		aval = a.GetValueAt(i);
-		bval = a.GetValueAt(i + 1);
-		cval = a.GetValueAt(i + 2);
+		aval = a.GetAt(i);
+		bval = a.GetAt(i + 1);
+		cval = a.GetAt(i + 2);
 
-		c[k] = aval + x * (b.GetValueAt(j) - aval);
-		c[k + 1] = bval + x * (b.GetValueAt(j + 1) - bval);
-		c[k + 2] = cval + x * (b.GetValueAt(j + 2) - cval);
+		c[k] = aval + x * (b.GetAt(j) - aval);
+		c[k + 1] = bval + x * (b.GetAt(j + 1) - bval);
+		c[k + 2] = cval + x * (b.GetAt(j + 2) - cval);
 	}
 
 	public static void LerpTriple(double x, uint i, double[] a, uint j, double[] b, uint k, double[] c)
@@ -763,15 +763,15 @@ static class VectorKernels
 
 			for (z = 0; z < reps; z++)
 			{
-				aval0 = a.GetValueAt(i);
-				aval1 = a.GetValueAt(i + 1);
-				aval2 = a.GetValueAt(i + 2);
-				aval3 = a.GetValueAt(i + 3);
+				aval0 = a.GetAt(i);
+				aval1 = a.GetAt(i + 1);
+				aval2 = a.GetAt(i + 2);
+				aval3 = a.GetAt(i + 3);
 
-				c[k] = aval0 + x * (b.GetValueAt(j) - aval0);
-				c[k + 1] = aval1 + x * (b.GetValueAt(j + 1) - aval1);
-				c[k + 2] = aval2 + x * (b.GetValueAt(j + 2) - aval2);
-				c[k + 3] = aval3 + x * (b.GetValueAt(j + 3) - aval3);
+				c[k] = aval0 + x * (b.GetAt(j) - aval0);
+				c[k + 1] = aval1 + x * (b.GetAt(j + 1) - aval1);
+				c[k + 2] = aval2 + x * (b.GetAt(j + 2) - aval2);
+				c[k + 3] = aval3 + x * (b.GetAt(j + 3) - aval3);
 
 				i += 4;
 				j += 4;
@@ -781,8 +781,8 @@ static class VectorKernels
 
 		if (n == 1)
 		{
-			aval4 = a.GetValueAt(i);
-			c[k] = aval4 + x * (b.GetValueAt(j) - aval4);
+			aval4 = a.GetAt(i);
+			c[k] = aval4 + x * (b.GetAt(j) - aval4);
 			return;
 		}
 
@@ -807,8 +807,8 @@ static class VectorKernels
 	{
 		for (uint z = 0; z < n; z++)
 		{
-			double aval0 = a.GetValueAt(i);
-			c.SetValueAt(k, aval0 + x * (b.GetValueAt(j) - aval0));
+			double aval0 = a.GetAt(i);
+			c.SetAt(k, aval0 + x * (b.GetAt(j) - aval0));
 			i++;
 			j++;
 			k++;
@@ -833,7 +833,7 @@ static class VectorKernels
 
 		// The comparison runs in the increment clause, before i++. res is then tested by the
 		// condition, so the element that failed is the last one read.
-		for(uint i=0; i < n && res; res = (a.GetValueAt(i) == b.GetValueAt(i)), i++)
+		for(uint i=0; i < n && res; res = (a.GetAt(i) == b.GetAt(i)), i++)
 			;
 
 		return res;
@@ -852,23 +852,23 @@ static class VectorKernels
 
 	public static void CopyThree(uint i, double[] src, uint j, Geometry2 dest)
 	{
-		dest.SetValueAt(j, src[i]);
-		dest.SetValueAt(j + 1, src[i + 1]);
-		dest.SetValueAt(j + 2, src[i + 2]);
+		dest.SetAt(j, src[i]);
+		dest.SetAt(j + 1, src[i + 1]);
+		dest.SetAt(j + 2, src[i + 2]);
 	}
 
 	public static void CopyThree(uint i, Geometry2 src, uint j, double[] dest)
 	{
-		dest[j] = src.GetValueAt(i);
-		dest[j + 1] = src.GetValueAt(i + 1);
-		dest[j + 2] = src.GetValueAt(i + 2);
+		dest[j] = src.GetAt(i);
+		dest[j + 1] = src.GetAt(i + 1);
+		dest[j + 2] = src.GetAt(i + 2);
 	}
 
 	public static void CopyThree(uint i, Geometry2 src, uint j, Matrix2 dest)
 	{
-		dest[j] = src.GetValueAt(i);
-		dest[j + 1] = src.GetValueAt(i + 1);
-		dest[j + 2] = src.GetValueAt(i + 2);
+		dest[j] = src.GetAt(i);
+		dest[j + 1] = src.GetAt(i + 1);
+		dest[j + 2] = src.GetAt(i + 2);
 	}
 
 	public static void CopyThree(uint i, double[] src, uint j, Matrix2 dest)
@@ -908,7 +908,7 @@ static class VectorKernels
 
 	public static void ScaleAll(double m, Matrix2 a, Matrix2 b)
 	{
-		ScaleBlock(m, a, b, a.GetLength());
+		ScaleBlock(m, a, b, a.Length());
 	}
 
 	public static void ScaleAll(double m, double[] a, double[] b)
@@ -918,7 +918,7 @@ static class VectorKernels
 
 	public static void CopyVectorAll(Matrix2.DoubleView a, double[] b)
 	{
-		CopyElements(a, b, a.GetCount());
+		CopyElements(a, b, a.Rows());
 	}
 
 	public static void CopyVectorAll(PixelGrid.PixelCursor a, UIntVector b)
@@ -933,7 +933,7 @@ static class VectorKernels
 
 	public static void CopyVectorAll(Geometry2.BlockCursor a, double[] b)
 	{
-		CopyElements(a, b, a.GetCount());
+		CopyElements(a, b, a.GetRowCount());
 	}
 
 	/// <summary>
@@ -941,7 +941,7 @@ static class VectorKernels
 	/// </summary>
 	public static void CopyVectorAll(Geometry2.BlockCursor a, Geometry2.BlockCursor b)
 	{
-		CopyStrided(a.GetStartIndex(), a, b.GetStartIndex(), b, a.GetCount());
+		CopyStrided(a.GetOffset(), a, b.GetOffset(), b, a.GetRowCount());
 	}
 
 	/// <summary>
@@ -970,14 +970,14 @@ static class VectorKernels
 
 	public static void CopyVectorAll(Matrix2 a, Matrix2 b)
 	{
-		CopyElements(a, b, a.GetLength());
+		CopyElements(a, b, a.Length());
 	}
 
 	public static void CopyElements(IDoubleVector src, IDoubleVector dest, uint n)
 	{
 		for (uint i = 0; i < n; i++)
 		{
-			dest.SetValueAt(i, src.GetValueAt(i));
+			dest.SetAt(i, src.GetAt(i));
 		}
 	}
 
@@ -993,7 +993,7 @@ static class VectorKernels
 	{
 		for (uint i = 0; i < n; i++)
 		{
-			dest.SetValueAt(odest, src[osrc]);
+			dest.SetAt(odest, src[osrc]);
 			osrc++;
 			odest++;
 		}
@@ -1052,8 +1052,8 @@ static class VectorKernels
 	// '2d' operators
 	public static void CopyPair(uint i, double[] src, uint j, Geometry2 dest)
 	{
-		dest.SetValueAt(j, src[i]);
-		dest.SetValueAt(j + 1, src[i + 1]);
+		dest.SetAt(j, src[i]);
+		dest.SetAt(j + 1, src[i + 1]);
 	}
 
 	public static void CopyPair(uint i, PixelGrid src, uint j, uint[] dest)
@@ -1070,34 +1070,34 @@ static class VectorKernels
 
 	public static void DiffTriple(double m, uint i, Geometry2 b, uint j, Geometry2 c, uint k, double[] d)
 	{
-		d[k] = m * b.GetValueAt(i) - c.GetValueAt(j);
-		d[k + 1] = m * b.GetValueAt(i + 1) - c.GetValueAt(j + 1);
-		d[k + 2] = m * b.GetValueAt(i + 2) - c.GetValueAt(j + 2);
+		d[k] = m * b.GetAt(i) - c.GetAt(j);
+		d[k + 1] = m * b.GetAt(i + 1) - c.GetAt(j + 1);
+		d[k + 2] = m * b.GetAt(i + 2) - c.GetAt(j + 2);
 
 		return;
 	}
 
 	public static void DiffTriple(uint i, double[] a, uint j, Geometry2 b, uint k, double[] c)
 	{
-		c[k] = a[i] - b.GetValueAt(j);
-		c[k + 1] = a[i + 1] - b.GetValueAt(j + 1);
-		c[k + 2] = a[i + 2] - b.GetValueAt(j + 2);
+		c[k] = a[i] - b.GetAt(j);
+		c[k + 1] = a[i + 1] - b.GetAt(j + 1);
+		c[k + 2] = a[i + 2] - b.GetAt(j + 2);
 		return;
 	}
 
 	public static void DiffTriple(uint i, Geometry2.BlockCursor a, uint j, double[] b, uint k, double[] c)
 	{
-		c[k] = a.ReadAt(i) - b[j];
-		c[k + 1] = a.ReadAt(i + 1) - b[j + 1];
-		c[k + 2] = a.ReadAt(i + 2) - b[j + 2];
+		c[k] = a.GetValueAt(i) - b[j];
+		c[k + 1] = a.GetValueAt(i + 1) - b[j + 1];
+		c[k + 2] = a.GetValueAt(i + 2) - b[j + 2];
 		return;
 	}
 
 	public static void DiffTriple(uint i, Matrix2.DoubleView a, uint j, double[] b, uint k, double[] c)
 	{
-		c[k] = a.GetAt(i) - b[j];
-		c[k + 1] = a.GetAt(i + 1) - b[j + 1];
-		c[k + 2] = a.GetAt(i + 2) - b[j + 2];
+		c[k] = a.At(i) - b[j];
+		c[k + 1] = a.At(i + 1) - b[j + 1];
+		c[k + 2] = a.At(i + 2) - b[j + 2];
 		return;
 	}
 
@@ -1111,25 +1111,25 @@ static class VectorKernels
 
 	public static void DiffTriple(uint i, double[] a, uint j, Geometry2.BlockCursor b, uint k, double[] c)
 	{
-		c[k] = a[i] - b.ReadAt(j);
-		c[k + 1] = a[i + 1] - b.ReadAt(j + 1);
-		c[k + 2] = a[i + 2] - b.ReadAt(j + 2);
+		c[k] = a[i] - b.GetValueAt(j);
+		c[k + 1] = a[i + 1] - b.GetValueAt(j + 1);
+		c[k + 2] = a[i + 2] - b.GetValueAt(j + 2);
 		return;
 	}
 
 	public static void DiffTriple(uint i, Geometry2 a, uint j, double[] b, uint k, double[] c)
 	{
-		c[k] = a.GetValueAt(i) - b[j];
-		c[k + 1] = a.GetValueAt(i + 1) - b[j + 1];
-		c[k + 2] = a.GetValueAt(i + 2) - b[j + 2];
+		c[k] = a.GetAt(i) - b[j];
+		c[k + 1] = a.GetAt(i + 1) - b[j + 1];
+		c[k + 2] = a.GetAt(i + 2) - b[j + 2];
         return;
     }
 
 	public static void DiffTriple(uint i, Geometry2 a, uint j, double[] b, uint k, Matrix2  c)
 	{
-		c[k]  = a.GetValueAt(i)    - b[j];
-		c[k + 1] = a.GetValueAt(i + 1) - b[j + 1];
-		c[k + 2]= a.GetValueAt(i + 2) - b[j + 2];
+		c[k]  = a.GetAt(i)    - b[j];
+		c[k + 1] = a.GetAt(i + 1) - b[j + 1];
+		c[k + 2]= a.GetAt(i + 2) - b[j + 2];
 		return;
 	}
 
@@ -1151,26 +1151,26 @@ static class VectorKernels
 
 	public static void DiffTriple(uint i, Geometry2.BlockCursor a, uint j, Geometry2.BlockCursor b, uint k, double[] c)
 	{
-		c[k] = a.ReadAt(i) - b.ReadAt(j);
-		c[k + 1] = a.ReadAt(i + 1) - b.ReadAt(j + 1);
-		c[k + 2] = a.ReadAt(i + 2) - b.ReadAt(j + 2);
+		c[k] = a.GetValueAt(i) - b.GetValueAt(j);
+		c[k + 1] = a.GetValueAt(i + 1) - b.GetValueAt(j + 1);
+		c[k + 2] = a.GetValueAt(i + 2) - b.GetValueAt(j + 2);
 		return;
 	}
 
 	public static void DiffTriple(uint i, Geometry2.BlockCursor a, uint j, Geometry2.BlockCursor b, uint k, IDoubleVector c)
 	{
-		c.SetValueAt(k, a.ReadAt(i) - b.ReadAt(j));
-		c.SetValueAt(k + 1, a.ReadAt(i + 1) - b.ReadAt(j + 1));
-		c.SetValueAt(k + 2, a.ReadAt(i + 2) - b.ReadAt(j + 2));
+		c.SetAt(k, a.GetValueAt(i) - b.GetValueAt(j));
+		c.SetAt(k + 1, a.GetValueAt(i + 1) - b.GetValueAt(j + 1));
+		c.SetAt(k + 2, a.GetValueAt(i + 2) - b.GetValueAt(j + 2));
 
 		return;
 	}
 
 	public static void DiffTriple(uint i, Geometry2 a, uint j, Geometry2 b, uint k, double[] c)
 	{
-		c[k] = a.GetValueAt(i) - b.GetValueAt(j);
-		c[k + 1] = a.GetValueAt(i + 1) - b.GetValueAt(j + 1);
-		c[k + 2] = a.GetValueAt(i + 2) - b.GetValueAt(j + 2);
+		c[k] = a.GetAt(i) - b.GetAt(j);
+		c[k + 1] = a.GetAt(i + 1) - b.GetAt(j + 1);
+		c[k + 2] = a.GetAt(i + 2) - b.GetAt(j + 2);
 		return;
 	}
 
@@ -1184,9 +1184,9 @@ static class VectorKernels
 
 	public static void DiffTriple(uint i, Geometry2 a, uint j, Geometry2 b, uint k, Matrix2 c)
 	{
-		c[k] = a.GetValueAt(i) - b.GetValueAt(j);
-		c[k + 1] = a.GetValueAt(i + 1) - b.GetValueAt(j + 1);
-		c[k + 2] = a.GetValueAt(i + 2) - b.GetValueAt(j + 2);
+		c[k] = a.GetAt(i) - b.GetAt(j);
+		c[k + 1] = a.GetAt(i + 1) - b.GetAt(j + 1);
+		c[k + 2] = a.GetAt(i + 2) - b.GetAt(j + 2);
 		return;
 	}
 
@@ -1205,22 +1205,22 @@ static class VectorKernels
 	public static void DiffPair(uint i, Geometry2.BlockCursor a, uint j, Geometry2.BlockCursor b, uint k, double[] c)
 	{
 		double bival, biplus1val;
-		bival = b.ReadAt(j);
-		biplus1val = b.ReadAt(j + 1);
+		bival = b.GetValueAt(j);
+		biplus1val = b.GetValueAt(j + 1);
 
-		c[k] = a.ReadAt(i) - bival;
-		c[k + 1] = a.ReadAt(i + 1) - biplus1val;
+		c[k] = a.GetValueAt(i) - bival;
+		c[k + 1] = a.GetValueAt(i + 1) - biplus1val;
 		return;
     }
 
 	public static void DiffPair(uint i, Geometry2.BlockCursor a, uint j, Geometry2.BlockCursor b, uint k, IDoubleVector c)
 	{
 		double bival, biplus1val;
-		bival = b.ReadAt(j);
-		biplus1val = b.ReadAt(j + 1);
+		bival = b.GetValueAt(j);
+		biplus1val = b.GetValueAt(j + 1);
 
-		c.SetValueAt(k, a.ReadAt(i) - bival);
-		c.SetValueAt(k + 1, a.ReadAt(i + 1) - biplus1val);
+		c.SetAt(k, a.GetValueAt(i) - bival);
+		c.SetAt(k + 1, a.GetValueAt(i + 1) - biplus1val);
 		return;
 	}
 
@@ -1230,8 +1230,8 @@ static class VectorKernels
 		bival = b[j];
 		biplus1val = b[j + 1];
 
-		c[k] = a.ReadAt(i) - bival;
-		c[k + 1] = a.ReadAt(i + 1) - biplus1val;
+		c[k] = a.GetValueAt(i) - bival;
+		c[k + 1] = a.GetValueAt(i + 1) - biplus1val;
 		return;
     }
 
@@ -1249,8 +1249,8 @@ static class VectorKernels
 	public static void DiffPair(uint i, double[] a, uint j, Geometry2.BlockCursor b, uint k, double[] c)
 	{
 		double bval, biplus1val;
-		bval = b.GetAt(j);
-		biplus1val = b.GetAt(j + 1);
+		bval = b.GetValueAt(j);
+		biplus1val = b.GetValueAt(j + 1);
 
 		c[k] = a[i] - bval;
 		c[k + 1] = a[i + 1] - biplus1val;
@@ -1260,22 +1260,22 @@ static class VectorKernels
 	public static void DiffPair(uint i, Geometry2 a, uint j, Geometry2 b, uint k, double[] c)
 	{
 		double bval, biplus1val;
-		bval = b.GetValueAt(j);
-		biplus1val = b.GetValueAt(j + 1);
+		bval = b.GetAt(j);
+		biplus1val = b.GetAt(j + 1);
 
-		c[k] = a.GetValueAt(i) - bval;
-		c[k + 1] = a.GetValueAt(i + 1) - biplus1val;
+		c[k] = a.GetAt(i) - bval;
+		c[k + 1] = a.GetAt(i + 1) - biplus1val;
 		return;
 	}
 
 	public static void DiffPair(uint i, Geometry2 a, uint j, Geometry2 b, uint k, Matrix2 c)
 	{
 		double bval, biplus1val;
-		bval = b.GetValueAt(j);
-		biplus1val = b.GetValueAt(j + 1);
+		bval = b.GetAt(j);
+		biplus1val = b.GetAt(j + 1);
 
-		c[k] = a.GetValueAt(i) - bval;
-		c[k + 1] = a.GetValueAt(i + 1) - biplus1val;
+		c[k] = a.GetAt(i) - bval;
+		c[k + 1] = a.GetAt(i + 1) - biplus1val;
 		return;
     }
 
@@ -1285,8 +1285,8 @@ static class VectorKernels
 		bval = b[j];
 		biplus1val = b[j + 1];
 
-		c[k] = a.GetAt(i) - bval;
-		c[k + 1] = a.GetAt(i + 1) - biplus1val;
+		c[k] = a.At(i) - bval;
+		c[k + 1] = a.At(i + 1) - biplus1val;
 		return;
     }
 
@@ -1353,15 +1353,15 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double bival, biplus1val, biplus2val, biplus3val;
-				bival = b.ReadAt(j);
-				biplus1val = b.ReadAt(j + 1);
-				biplus2val = b.ReadAt(j + 2);
-				biplus3val = b.ReadAt(j + 3);
+				bival = b.GetValueAt(j);
+				biplus1val = b.GetValueAt(j + 1);
+				biplus2val = b.GetValueAt(j + 2);
+				biplus3val = b.GetValueAt(j + 3);
 
-				c[k] = a.ReadAt(i) - bival;
-				c[k + 1] = a.ReadAt(i + 1) - biplus1val;
-				c[k + 2] = a.ReadAt(i + 2) - biplus2val;
-				c[k + 3] = a.ReadAt(i + 3) - biplus3val;
+				c[k] = a.GetValueAt(i) - bival;
+				c[k + 1] = a.GetValueAt(i + 1) - biplus1val;
+				c[k + 2] = a.GetValueAt(i + 2) - biplus2val;
+				c[k + 3] = a.GetValueAt(i + 3) - biplus3val;
 
 				i += 4;
 				j += 4;
@@ -1372,8 +1372,8 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double bival;
-			bival = b.ReadAt(j);
-			c[k] = a.ReadAt(i) - bival;
+			bival = b.GetValueAt(j);
+			c[k] = a.GetValueAt(i) - bival;
 			return;
 		}
 
@@ -1401,15 +1401,15 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double bival, biplus1val, biplus2val, biplus3val;
-				bival = b.ReadAt(j);
-				biplus1val = b.ReadAt(j + 1);
-				biplus2val = b.ReadAt(j + 2);
-				biplus3val = b.ReadAt(j + 3);
+				bival = b.GetValueAt(j);
+				biplus1val = b.GetValueAt(j + 1);
+				biplus2val = b.GetValueAt(j + 2);
+				biplus3val = b.GetValueAt(j + 3);
 
-				c.SetValueAt(k, a.ReadAt(i) - bival);
-				c.SetValueAt(k + 1, a.ReadAt(i + 1) - biplus1val);
-				c.SetValueAt(k + 2, a.ReadAt(i + 2) - biplus2val);
-				c.SetValueAt(k + 3, a.ReadAt(i + 3) - biplus3val);
+				c.SetAt(k, a.GetValueAt(i) - bival);
+				c.SetAt(k + 1, a.GetValueAt(i + 1) - biplus1val);
+				c.SetAt(k + 2, a.GetValueAt(i + 2) - biplus2val);
+				c.SetAt(k + 3, a.GetValueAt(i + 3) - biplus3val);
 
 				i += 4;
 				j += 4;
@@ -1420,8 +1420,8 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double bival;
-			bival = b.ReadAt(j);
-			c.SetValueAt(k, a.ReadAt(i) - bival);
+			bival = b.GetValueAt(j);
+			c.SetAt(k, a.GetValueAt(i) - bival);
 			return;
 		}
 
@@ -1454,10 +1454,10 @@ static class VectorKernels
 				biplus2val = b[j + 2];
 				biplus3val = b[j + 3];
 
-				c[k] = a.GetAt(i) - bival;
-				c[k + 1] = a.GetAt(i + 1) - biplus1val;
-				c[k + 2] = a.GetAt(i + 2) - biplus2val;
-				c[k + 3] = a.GetAt(i + 3) - biplus3val;
+				c[k] = a.At(i) - bival;
+				c[k + 1] = a.At(i + 1) - biplus1val;
+				c[k + 2] = a.At(i + 2) - biplus2val;
+				c[k + 3] = a.At(i + 3) - biplus3val;
 
 				i += 4;
 				j += 4;
@@ -1469,7 +1469,7 @@ static class VectorKernels
 		{
 			double bival;
 			bival = b[j];
-			c[k] = a.GetAt(i) - bival;
+			c[k] = a.At(i) - bival;
 			return;
 		}
 
@@ -1502,10 +1502,10 @@ static class VectorKernels
 				biplus2val = b[j + 2];
 				biplus3val = b[j + 3];
 
-				c[k] = a.ReadAt(i) - bival;
-				c[k + 1] = a.ReadAt(i + 1) - biplus1val;
-				c[k + 2] = a.ReadAt(i + 2) - biplus2val;
-				c[k + 3] = a.ReadAt(i + 3) - biplus3val;
+				c[k] = a.GetValueAt(i) - bival;
+				c[k + 1] = a.GetValueAt(i + 1) - biplus1val;
+				c[k + 2] = a.GetValueAt(i + 2) - biplus2val;
+				c[k + 3] = a.GetValueAt(i + 3) - biplus3val;
 
 				i += 4;
 				j += 4;
@@ -1517,7 +1517,7 @@ static class VectorKernels
 		{
 			double bival;
 			bival = b[j];
-			c[k] = a.ReadAt(i) - bival;
+			c[k] = a.GetValueAt(i) - bival;
 			return;
 		}
 
@@ -1544,10 +1544,10 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double bval, biplus1val, biplus2val, biplus3val;
-				bval = b.GetAt(j);
-				biplus1val = b.GetAt(j + 1);
-				biplus2val = b.GetAt(j + 2);
-				biplus3val = b.GetAt(j + 3);
+				bval = b.GetValueAt(j);
+				biplus1val = b.GetValueAt(j + 1);
+				biplus2val = b.GetValueAt(j + 2);
+				biplus3val = b.GetValueAt(j + 3);
 
 				c[k] = a[i] - bval;
 				c[k + 1] = a[i + 1] - biplus1val;
@@ -1563,7 +1563,7 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double bval;
-			bval = b.GetAt(j);
+			bval = b.GetValueAt(j);
 			c[k] = a[i] - bval;
 			return;
 		}
@@ -1592,15 +1592,15 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double bval, biplus1val, biplus2val, biplus3val;
-				bval = b.GetValueAt(j);
-				biplus1val = b.GetValueAt(j + 1);
-				biplus2val = b.GetValueAt(j + 2);
-				biplus3val = b.GetValueAt(j + 3);
+				bval = b.GetAt(j);
+				biplus1val = b.GetAt(j + 1);
+				biplus2val = b.GetAt(j + 2);
+				biplus3val = b.GetAt(j + 3);
 
-				c[k] = a.GetValueAt(i) - bval;
-				c[k + 1] = a.GetValueAt(i + 1) - biplus1val;
-				c[k + 2] = a.GetValueAt(i + 2) - biplus2val;
-				c[k + 3] = a.GetValueAt(i + 3) - biplus3val;
+				c[k] = a.GetAt(i) - bval;
+				c[k + 1] = a.GetAt(i + 1) - biplus1val;
+				c[k + 2] = a.GetAt(i + 2) - biplus2val;
+				c[k + 3] = a.GetAt(i + 3) - biplus3val;
 
 				i += 4;
 				j += 4;
@@ -1611,8 +1611,8 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double bval;
-			bval = b.GetValueAt(j);
-			c[k] = a.GetValueAt(i) - bval;
+			bval = b.GetAt(j);
+			c[k] = a.GetAt(i) - bval;
 			return;
 		}
 
@@ -1640,15 +1640,15 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double bval, biplus1val, biplus2val, biplus3val;
-				bval = b.GetValueAt(j);
-				biplus1val = b.GetValueAt(j + 1);
-				biplus2val = b.GetValueAt(j + 2);
-				biplus3val = b.GetValueAt(j + 3);
+				bval = b.GetAt(j);
+				biplus1val = b.GetAt(j + 1);
+				biplus2val = b.GetAt(j + 2);
+				biplus3val = b.GetAt(j + 3);
 
-				c[k] = a.GetValueAt(i) - bval;
-				c[k + 1] = a.GetValueAt(i + 1) - biplus1val;
-				c[k + 2] = a.GetValueAt(i + 2) - biplus2val;
-				c[k + 3] = a.GetValueAt(i + 3) - biplus3val;
+				c[k] = a.GetAt(i) - bval;
+				c[k + 1] = a.GetAt(i + 1) - biplus1val;
+				c[k + 2] = a.GetAt(i + 2) - biplus2val;
+				c[k + 3] = a.GetAt(i + 3) - biplus3val;
 
 				i += 4;
 				j += 4;
@@ -1659,8 +1659,8 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double bval;
-			bval = b.GetValueAt(j);
-			c[k] = a.GetValueAt(i) - bval;
+			bval = b.GetAt(j);
+			c[k] = a.GetAt(i) - bval;
 			return;
 		}
 
@@ -1731,23 +1731,23 @@ static class VectorKernels
 	/// </summary>
 	public static void DiffAll(double[] a, Geometry2.BlockCursor b, double[] c)
 	{
-		VectorKernels.DiffBlock(0, a, b.GetStartIndex(), b, 0, c, (uint)a.Length);
+		VectorKernels.DiffBlock(0, a, b.GetOffset(), b, 0, c, (uint)a.Length);
 	}
 
 	public static void DiffAll(Geometry2.BlockCursor a, Geometry2.BlockCursor b, double[] c)
 	{
-		VectorKernels.DiffBlock(a.GetStartIndex(), a, b.GetStartIndex(), b, 0, c, a.GetCount());
+		VectorKernels.DiffBlock(a.GetOffset(), a, b.GetOffset(), b, 0, c, a.GetRowCount());
 	}
 
 	public static void DiffAll(Geometry2.BlockCursor a, Geometry2.BlockCursor b, IDoubleVector c)
 	{
 		// The destination is written from its own base offset. The count comes from a.
-		VectorKernels.DiffBlock(a.GetStartIndex(), a, b.GetStartIndex(), b, c.GetBaseOffset(), c, a.GetCount());
+		VectorKernels.DiffBlock(a.GetOffset(), a, b.GetOffset(), b, c.GetStartIndex(), c, a.GetRowCount());
 	}
 
 	public static void DiffAll(Matrix2.DoubleView a, double[] b, double[] c)
 	{
-		VectorKernels.DiffBlock(0, a, 0, b, 0, c, a.GetCount());
+		VectorKernels.DiffBlock(0, a, 0, b, 0, c, a.Rows());
 	}
 
 	/// <summary>
@@ -1756,11 +1756,11 @@ static class VectorKernels
 	public static void ScaledDiffPair(double m, uint i, Geometry2 a, uint j, Geometry2 b, uint k, double[] c)
 	{
 		double bval, bvalplusone;
-		bval = b.GetValueAt(j);
-		bvalplusone = b.GetValueAt(j + 1);
+		bval = b.GetAt(j);
+		bvalplusone = b.GetAt(j + 1);
 
-		c[k] = m * (a.GetValueAt(i) - bval);
-		c[k + 1] = m * (a.GetValueAt(i + 1) - bvalplusone);
+		c[k] = m * (a.GetAt(i) - bval);
+		c[k + 1] = m * (a.GetAt(i + 1) - bvalplusone);
 	}
 
 	public static void ScaledDiffBlock(double m, uint i, Geometry2 a, uint j, Geometry2 b, uint k, double[] c, uint n)
@@ -1773,15 +1773,15 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double bval, biplus1val, biplus2val, biplus3val;
-				bval = b.GetValueAt(j);
-				biplus1val = b.GetValueAt(j + 1);
-				biplus2val = b.GetValueAt(j + 2);
-				biplus3val = b.GetValueAt(j + 3);
+				bval = b.GetAt(j);
+				biplus1val = b.GetAt(j + 1);
+				biplus2val = b.GetAt(j + 2);
+				biplus3val = b.GetAt(j + 3);
 
-				c[k] = m * (a.GetValueAt(i) - bval);
-				c[k + 1] = m * (a.GetValueAt(i + 1) - biplus1val);
-				c[k + 2] = m * (a.GetValueAt(i + 2) - biplus2val);
-				c[k + 3] = m * (a.GetValueAt(i + 3) - biplus3val);
+				c[k] = m * (a.GetAt(i) - bval);
+				c[k + 1] = m * (a.GetAt(i + 1) - biplus1val);
+				c[k + 2] = m * (a.GetAt(i + 2) - biplus2val);
+				c[k + 3] = m * (a.GetAt(i + 3) - biplus3val);
 
 				i += 4;
 				j += 4;
@@ -1792,8 +1792,8 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double bval;
-			bval = b.GetValueAt(j);
-			c[k] = m * (a.GetValueAt(i) - bval);
+			bval = b.GetAt(j);
+			c[k] = m * (a.GetAt(i) - bval);
 			return;
 		}
 
@@ -1934,13 +1934,13 @@ static class VectorKernels
 	{
 		double aval0, aval1, aval2;
 
-		aval0 = a.GetValueAt(i);
-		aval1 = a.GetValueAt(i + 1);
-		aval2 = a.GetValueAt(i + 2);
+		aval0 = a.GetAt(i);
+		aval1 = a.GetAt(i + 1);
+		aval2 = a.GetAt(i + 2);
 
-		c[k] = m * (aval0 + b.GetValueAt(j));
-		c[k + 1] = m * (aval1 + b.GetValueAt(j + 1));
-		c[k + 2] = m * (aval2 + b.GetValueAt(j + 2));
+		c[k] = m * (aval0 + b.GetAt(j));
+		c[k + 1] = m * (aval1 + b.GetAt(j + 1));
+		c[k + 2] = m * (aval2 + b.GetAt(j + 2));
 
 		return k + 3;
 	}
@@ -2005,15 +2005,15 @@ static class VectorKernels
 
 	public static void AccumulatePair(uint a, Geometry2 b, uint c, double[] d)
 	{
-		d[c] = d[c] + b.GetValueAt(a);
-		d[c + 1] = d[c + 1] + b.GetValueAt(a + 1);
+		d[c] = d[c] + b.GetAt(a);
+		d[c + 1] = d[c + 1] + b.GetAt(a + 1);
 		return;
     }
 
 	public static void AccumulatePair(uint a, Geometry2.BlockCursor b, uint c, double[] d)
 	{
-		d[c] = d[c] + b.ReadAt(a);
-		d[c + 1] = d[c + 1] + b.ReadAt(a + 1);
+		d[c] = d[c] + b.GetValueAt(a);
+		d[c + 1] = d[c + 1] + b.GetValueAt(a + 1);
 		return;
     }
 
@@ -2026,25 +2026,25 @@ static class VectorKernels
 
 	public static void AccumulateTriple(uint a, Geometry2.BlockCursor b, uint c, double[] d)
 	{
-		d[c] = d[c] + b.GetAt(a);
-		d[c + 1] = d[c + 1] + b.GetAt(a + 1);
-		d[c + 2] = d[c + 2] + b.GetAt(a + 2);
+		d[c] = d[c] + b.GetValueAt(a);
+		d[c + 1] = d[c + 1] + b.GetValueAt(a + 1);
+		d[c + 2] = d[c + 2] + b.GetValueAt(a + 2);
 	}
 
 	public static void AccumulateTriple(uint a, double[] b, uint c, Geometry2 d)
 	{
 		// Adding 0.0 leaves any finite or infinite value unchanged. It can only turn −0.0 into
 		// +0.0.
-		d.SetValueAt(c, d.GetValueAt(c) + (b[a] + 0.0d));
-		d.SetValueAt(c + 1, d.GetValueAt(c + 1) + b[a + 1]);
-		d.SetValueAt(c + 2, d.GetValueAt(c + 2) + b[a + 2]);
+		d.SetAt(c, d.GetAt(c) + (b[a] + 0.0d));
+		d.SetAt(c + 1, d.GetAt(c + 1) + b[a + 1]);
+		d.SetAt(c + 2, d.GetAt(c + 2) + b[a + 2]);
 	}
 
 	public static void AccumulateTriple(uint a, Geometry2 b, uint c, double[] d)
 	{
-		d[c] = d[c] + b.GetValueAt(a);
-		d[c + 1] = d[c + 1] + b.GetValueAt(a + 1);
-		d[c + 2] = d[c + 2] + b.GetValueAt(a + 2);
+		d[c] = d[c] + b.GetAt(a);
+		d[c + 1] = d[c + 1] + b.GetAt(a + 1);
+		d[c + 2] = d[c + 2] + b.GetAt(a + 2);
 	}
 
 	public static void AccumulateBlock(uint a, Geometry2 b, uint c, double[] d, uint n)
@@ -2056,10 +2056,10 @@ static class VectorKernels
 
 			for (uint z = 0; z < reps; z++)
 			{
-				d[c] = d[c] + b.GetValueAt(a);
-				d[c + 1] = d[c + 1] + b.GetValueAt(a + 1);
-				d[c + 2] = d[c + 2] + b.GetValueAt(a + 2);
-				d[c + 3] = d[c + 3] + b.GetValueAt(a + 3);
+				d[c] = d[c] + b.GetAt(a);
+				d[c + 1] = d[c + 1] + b.GetAt(a + 1);
+				d[c + 2] = d[c + 2] + b.GetAt(a + 2);
+				d[c + 3] = d[c + 3] + b.GetAt(a + 3);
 
 				a += 4;
 				c += 4;
@@ -2068,7 +2068,7 @@ static class VectorKernels
 
 		if (n == 1)
 		{
-			d[c] = d[c] + b.GetValueAt(a);
+			d[c] = d[c] + b.GetAt(a);
 			return;
 		}
 
@@ -2132,10 +2132,10 @@ static class VectorKernels
 
 			for (uint z = 0; z < reps; z++)
 			{
-				d[c] = d[c] + b.GetAt(a);
-				d[c + 1] = d[c + 1] + b.GetAt(a + 1);
-				d[c + 2] = d[c + 2] + b.GetAt(a + 2);
-				d[c + 3] = d[c + 3] + b.GetAt(a + 3);
+				d[c] = d[c] + b.GetValueAt(a);
+				d[c + 1] = d[c + 1] + b.GetValueAt(a + 1);
+				d[c + 2] = d[c + 2] + b.GetValueAt(a + 2);
+				d[c + 3] = d[c + 3] + b.GetValueAt(a + 3);
 
 				a += 4;
 				c += 4;
@@ -2144,7 +2144,7 @@ static class VectorKernels
 
 		if (n == 1)
 		{
-			d[c] = d[c] + b.GetAt(a);
+			d[c] = d[c] + b.GetValueAt(a);
 			return;
 		}
 
@@ -2172,7 +2172,7 @@ static class VectorKernels
 
 	public static void ScaleAddAll(double m, uint i, Matrix2 a, uint j, Matrix2 b)
 	{
-		VectorKernels.AxpyBlock(m, i, a, j, b, a.GetLength());
+		VectorKernels.AxpyBlock(m, i, a, j, b, a.Length());
 	}
 
 	public static void ScaleAddAll(double m, uint i, IDoubleVector a, uint j, Geometry2.BlockCursor b)
@@ -2304,7 +2304,7 @@ static class VectorKernels
 
 	public static double DotPair(uint i, Geometry2.BlockCursor a, uint j, double[] b)
 	{
-		return a.ReadAt(i) * b[j] + a.ReadAt(i + 1) * b[j + 1];
+		return a.GetValueAt(i) * b[j] + a.GetValueAt(i + 1) * b[j + 1];
     }
 
 	public static double DotTriple(uint i, double[] a, uint j, double[] b)
@@ -2319,7 +2319,7 @@ static class VectorKernels
 
 	public static double DotTriple(uint i, Geometry2.BlockCursor a, uint j, double[] b)
 	{
-		return (a.ReadAt(i) * b[j] + a.ReadAt(i + 1) * b[j + 1] + a.ReadAt(i + 2) * b[j + 2]);
+		return (a.GetValueAt(i) * b[j] + a.GetValueAt(i + 1) * b[j + 1] + a.GetValueAt(i + 2) * b[j + 2]);
 	}
 
 	/// <summary>
@@ -2377,8 +2377,8 @@ static class VectorKernels
 
 			for (uint z = 0; z < reps; z++)
 			{
-				dotres += (a.ReadAt(i) * b[j] + a.ReadAt(i + 1) * b[j + 1]
-					   + (a.ReadAt(i + 2) * b[j + 2] + a.ReadAt(i + 3) * b[j + 3]));
+				dotres += (a.GetValueAt(i) * b[j] + a.GetValueAt(i + 1) * b[j + 1]
+					   + (a.GetValueAt(i + 2) * b[j + 2] + a.GetValueAt(i + 3) * b[j + 3]));
 				i += 4;
 				j += 4;
 			}
@@ -2386,7 +2386,7 @@ static class VectorKernels
 
 		if (n == 1)
 		{
-			dotres += (a.ReadAt(i) * b[j]);
+			dotres += (a.GetValueAt(i) * b[j]);
 		}
 		else if (n == 2)
 		{
@@ -2529,9 +2529,9 @@ static class VectorKernels
 
 		double aval, avalplusone;
 		aval = a[i];
-		tmp[0] = aval - b.GetAt(j);
+		tmp[0] = aval - b.GetValueAt(j);
 		avalplusone = a[i + 1];
-		tmp[1] = avalplusone - b.GetAt(j + 1);
+		tmp[1] = avalplusone - b.GetValueAt(j + 1);
 
 		double v0, v1;
 
@@ -2546,9 +2546,9 @@ static class VectorKernels
 		double[] tmp = ArrayFactory.NewDoubleArray(2);
 
 		double aval, avalplusone;
-		aval = a.GetAt(i);
+		aval = a.GetValueAt(i);
 		tmp[0] = aval - b[j];
-		avalplusone = a.GetAt(i + 1);
+		avalplusone = a.GetValueAt(i + 1);
 		tmp[1] = avalplusone - b[j + 1];
 
 		double v0, v1;
@@ -2600,10 +2600,10 @@ static class VectorKernels
 		double[] tmp = ArrayFactory.NewDoubleArray(2);
 
 		double aval, avalplusone;
-		aval = a.GetAt(i);
-		tmp[0] = aval - b.GetAt(j);
-		avalplusone = a.GetAt(i + 1);
-		tmp[1] = avalplusone - b.GetAt(j + 1);
+		aval = a.GetValueAt(i);
+		tmp[0] = aval - b.GetValueAt(j);
+		avalplusone = a.GetValueAt(i + 1);
+		tmp[1] = avalplusone - b.GetValueAt(j + 1);
 
 		double v0, v1;
 
@@ -2617,8 +2617,8 @@ static class VectorKernels
 	{
 		double avalminusbval, avalplusonebvalpousone;
 
-		avalminusbval = a.GetValueAt(i) - b.GetValueAt(j);
-		avalplusonebvalpousone = a.GetValueAt(i + 1) - b.GetValueAt(j + 1);
+		avalminusbval = a.GetAt(i) - b.GetAt(j);
+		avalplusonebvalpousone = a.GetAt(i + 1) - b.GetAt(j + 1);
 
 		return avalminusbval * avalminusbval + avalplusonebvalpousone * avalplusonebvalpousone;
 	}
@@ -2627,9 +2627,9 @@ static class VectorKernels
 	{
 		double tmp0, tmp1, tmp2;
 
-		tmp0 = a[i] - b.GetAt(j);
-		tmp1 = a[i + 1] - b.GetAt(j + 1);
-		tmp2 = a[i + 2] - b.GetAt(j + 2);
+		tmp0 = a[i] - b.GetValueAt(j);
+		tmp1 = a[i + 1] - b.GetValueAt(j + 1);
+		tmp2 = a[i + 2] - b.GetValueAt(j + 2);
 
 		return tmp0 * tmp0 + tmp1 * tmp1 + tmp2 * tmp2;
 	}
@@ -2638,9 +2638,9 @@ static class VectorKernels
 	{
 		double tmp0, tmp1, tmp2;
 
-		tmp0 = b.GetAt(i) - a[j];
-		tmp1 = b.GetAt(i + 1) - a[j + 1];
-		tmp2 = b.GetAt(i + 2) - a[j + 2];
+		tmp0 = b.GetValueAt(i) - a[j];
+		tmp1 = b.GetValueAt(i + 1) - a[j + 1];
+		tmp2 = b.GetValueAt(i + 2) - a[j + 2];
 
 		return tmp0 * tmp0 + tmp1 * tmp1 + tmp2 * tmp2;
 	}
@@ -2660,9 +2660,9 @@ static class VectorKernels
 	{
 		double tmp0, tmp1, tmp2;
 
-		tmp0 = a.GetValueAt(i) - b.GetValueAt(j);
-		tmp1 = a.GetValueAt(i + 1) - b.GetValueAt(j + 1);
-		tmp2 = a.GetValueAt(i + 2) - b.GetValueAt(j + 2);
+		tmp0 = a.GetAt(i) - b.GetAt(j);
+		tmp1 = a.GetAt(i + 1) - b.GetAt(j + 1);
+		tmp2 = a.GetAt(i + 2) - b.GetAt(j + 2);
 
 		return tmp0 * tmp0 + tmp1 * tmp1 + tmp2 * tmp2;
 	}
@@ -2682,9 +2682,9 @@ static class VectorKernels
 	{
 		double tmp0, tmp1, tmp2;
 
-		tmp0 = a.GetAt(i) - b.GetAt(j);
-		tmp1 = a.GetAt(i + 1) - b.GetAt(j + 1);
-		tmp2 = a.GetAt(i + 2) - b.GetAt(j + 2);
+		tmp0 = a.GetValueAt(i) - b.GetValueAt(j);
+		tmp1 = a.GetValueAt(i + 1) - b.GetValueAt(j + 1);
+		tmp2 = a.GetValueAt(i + 2) - b.GetValueAt(j + 2);
 
 		return tmp0 * tmp0 + tmp1 * tmp1 + tmp2 * tmp2;
 	}
@@ -2716,13 +2716,13 @@ static class VectorKernels
 			{
 				double aval, avalplustwo, avalplusthree, avalplusfour;
 				aval = a[i];
-				tmp[0] = aval - b.GetAt(i);
+				tmp[0] = aval - b.GetValueAt(i);
 				avalplustwo = a[i + 1];
-				tmp[1] = avalplustwo - b.GetAt(i + 1);
+				tmp[1] = avalplustwo - b.GetValueAt(i + 1);
 				avalplusthree = a[i + 2];
-				tmp[2] = avalplusthree - b.GetAt(i + 2);
+				tmp[2] = avalplusthree - b.GetValueAt(i + 2);
 				avalplusfour = a[i + 3];
-				tmp[3] = avalplusfour - b.GetAt(i + 3);
+				tmp[3] = avalplusfour - b.GetValueAt(i + 3);
 
 				tmp0 = tmp[0];
 				tmp1 = tmp[1];
@@ -2741,7 +2741,7 @@ static class VectorKernels
 		{
 			double aval;
 			aval = a[i];
-			tmp0 = aval - b.GetAt(i);
+			tmp0 = aval - b.GetValueAt(i);
 			termsq += tmp0 * tmp0;
 		}
 		else if (n == 2)
@@ -2783,13 +2783,13 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double aval, avalplustwo, avalplusthree, avalplusfour;
-				aval = a.GetAt(i);
+				aval = a.GetValueAt(i);
 				tmp[0] = aval - b[i];
-				avalplustwo = a.GetAt(i + 1);
+				avalplustwo = a.GetValueAt(i + 1);
 				tmp[1] = avalplustwo - b[i + 1];
-				avalplusthree = a.GetAt(i + 2);
+				avalplusthree = a.GetValueAt(i + 2);
 				tmp[2] = avalplusthree - b[i + 2];
-				avalplusfour = a.GetAt(i + 3);
+				avalplusfour = a.GetValueAt(i + 3);
 				tmp[3] = avalplusfour - b[i + 3];
 
 				tmp0 = tmp[0];
@@ -2806,7 +2806,7 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double aval;
-			aval = a.GetAt(i);
+			aval = a.GetValueAt(i);
 			tmp0 = aval - b[i];
 			termsq += tmp0 * tmp0;
 		}
@@ -2850,14 +2850,14 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double aval, avalplustwo, avalplusthree, avalplusfour;
-				aval = a.GetValueAt(i);
-				tmp[0] = aval - b.GetValueAt(j);
-				avalplustwo = a.GetValueAt(i + 1);
-				tmp[1] = avalplustwo - b.GetValueAt(j + 1);
-				avalplusthree = a.GetValueAt(i + 2);
-				tmp[2] = avalplusthree - b.GetValueAt(j + 2);
-				avalplusfour = a.GetValueAt(i + 3);
-				tmp[3] = avalplusfour - b.GetValueAt(j + 3);
+				aval = a.GetAt(i);
+				tmp[0] = aval - b.GetAt(j);
+				avalplustwo = a.GetAt(i + 1);
+				tmp[1] = avalplustwo - b.GetAt(j + 1);
+				avalplusthree = a.GetAt(i + 2);
+				tmp[2] = avalplusthree - b.GetAt(j + 2);
+				avalplusfour = a.GetAt(i + 3);
+				tmp[3] = avalplusfour - b.GetAt(j + 3);
 
 				tmp0 = tmp[0];
 				tmp1 = tmp[1];
@@ -2874,8 +2874,8 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double aval;
-			aval = a.GetValueAt(i);
-			tmp0 = aval - b.GetValueAt(j);
+			aval = a.GetAt(i);
+			tmp0 = aval - b.GetAt(j);
 			termsq += tmp0 * tmp0;
 		}
 		else if (n == 2)
@@ -2981,14 +2981,14 @@ static class VectorKernels
 			for (uint z = 0; z < reps; z++)
 			{
 				double aval, avalplustwo, avalplusthree, avalplusfour;
-				aval = a.GetAt(i);
-				tmp[0] = aval - b.GetAt(i);
-				avalplustwo = a.GetAt(i + 1);
-				tmp[1] = avalplustwo - b.GetAt(i + 1);
-				avalplusthree = a.GetAt(i + 2);
-				tmp[2] = avalplusthree - b.GetAt(i + 2);
-				avalplusfour = a.GetAt(i + 3);
-				tmp[3] = avalplusfour - b.GetAt(i + 3);
+				aval = a.GetValueAt(i);
+				tmp[0] = aval - b.GetValueAt(i);
+				avalplustwo = a.GetValueAt(i + 1);
+				tmp[1] = avalplustwo - b.GetValueAt(i + 1);
+				avalplusthree = a.GetValueAt(i + 2);
+				tmp[2] = avalplusthree - b.GetValueAt(i + 2);
+				avalplusfour = a.GetValueAt(i + 3);
+				tmp[3] = avalplusfour - b.GetValueAt(i + 3);
 
 				tmp0 = tmp[0];
 				tmp1 = tmp[1];
@@ -3004,8 +3004,8 @@ static class VectorKernels
 		if (n == 1)
 		{
 			double aval;
-			aval = a.GetAt(i);
-			tmp0 = aval - b.GetAt(i);
+			aval = a.GetValueAt(i);
+			tmp0 = aval - b.GetValueAt(i);
 			termsq += tmp0 * tmp0;
 		}
 		else if (n == 2)
@@ -3065,7 +3065,7 @@ static class VectorKernels
 		aval = a[k];
 		avalplusone = a[k + 1];
 		avalplustwo = a[k + 2];
-		return aval == b.GetValueAt(i) && avalplusone == b.GetValueAt(i + 1) && avalplustwo == b.GetValueAt(i + 2);
+		return aval == b.GetAt(i) && avalplusone == b.GetAt(i + 1) && avalplustwo == b.GetAt(i + 2);
 	}
 
 	/// <summary>
@@ -3082,7 +3082,7 @@ static class VectorKernels
 		bn = b.GetLength();
 
 		// a's elements are copied starting at its base offset, which may be non-zero.
-		idx = a.GetBaseOffset();
+		idx = a.GetStartIndex();
 		res = true;
 
 		if (an == 0)
@@ -3091,7 +3091,7 @@ static class VectorKernels
 		// Grows capacity only when the combined length does not fit. The request is bn + max(an,
 		// bn), so it at least doubles b when a is not larger. For an=3, bn=5, capacity 6, this
 		// asks for 5+5=10.
-		if (an + bn > b.GetCapacity())
+		if (an + bn > b.Allocated())
 			res &= b.Reserve(bn + System.Math.Max(an, bn), 1);
 
 		// Resize must succeed before the copy, because the copy writes past b's old length.
@@ -3102,7 +3102,7 @@ static class VectorKernels
 			uint offset;
 			// Destination starts bn elements after b's base offset, so existing elements keep
 			// their positions. The source starts at a's own base offset, not 0.
-			offset = b.GetBaseOffset() + bn;
+			offset = b.GetStartIndex() + bn;
 			VectorKernels.CopyStrided(idx, a, offset, b, an);
 		}
 		return res;
@@ -3123,7 +3123,7 @@ static class VectorKernels
 			return true;
 
         if (an + bn > b.GetCapacity())
-            res &= b.Reserve(bn + Math.Max(an, bn), 1);
+            res &= b.EnsureCapacity(bn + Math.Max(an, bn), 1);
 
         res &= b.Resize(an + bn);
 
@@ -3291,7 +3291,7 @@ static class VectorKernels
 		cn = c.GetLength();
 
 		// Reserves only when the gathered count will not fit in c's current capacity.
-		if (cn + bn > c.GetCapacity())
+		if (cn + bn > c.Allocated())
 			c.Reserve(cn + Math.Max(bn, cn), 1);
 
 		uint caloff, aofs;
@@ -3303,8 +3303,8 @@ static class VectorKernels
 
 		if(res)
 		{
-            uint calidx = a.GetBaseOffset();
-            caloff = c.GetBaseOffset() + cn;
+            uint calidx = a.GetStartIndex();
+            caloff = c.GetStartIndex() + cn;
 			aofs = b.GetBaseOffset();
 
 			for (i = 0; i < bn; i++)
@@ -3317,7 +3317,7 @@ static class VectorKernels
 				ofs = b.GetValueAt(aofs);
 				// a is addressed at base offset plus the gathered index. For base 4 and ofs 2,
 				// element 6 of a's storage is read.
-				c.SetValueAt(caloff, a.GetValueAt(calidx + ofs));
+				c.SetAt(caloff, a.GetAt(calidx + ofs));
 				aofs++;
 				caloff++;
 			}
@@ -3444,7 +3444,7 @@ static class VectorKernels
 	public static double DistSquaredAll(Geometry2.BlockCursor a, double[] b)
 	{
 		// The element count comes from the cursor a, and b is read from 0.
-		return DistSquaredBlock(a, b, a.GetCount());
+		return DistSquaredBlock(a, b, a.GetRowCount());
 	}
 
 	public static double DistSquaredAll(double[] a, double[] b)
@@ -3454,7 +3454,7 @@ static class VectorKernels
 
 	public static double DistSquaredAll(Geometry2.BlockCursor a, Geometry2.BlockCursor b)
 	{
-		return VectorKernels.DistSquaredBlock(a, b, a.GetCount());
+		return VectorKernels.DistSquaredBlock(a, b, a.GetRowCount());
 	}
 
 	public static double DistanceAll(Geometry2.BlockCursor a, Geometry2.BlockCursor b)

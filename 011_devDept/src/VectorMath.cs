@@ -102,11 +102,11 @@ internal static class VectorMath {
     }
 
     public static void DivideByScalarPair(double value, uint index, IDoubleVector ColsAtIndex) {
-        double index1 = ColsAtIndex.jif(index);
-        ColsAtIndex.jhw(index, index1 / value);
+        double index1 = ColsAtIndex.GetAt(index);
+        ColsAtIndex.SetAt(index, index1 / value);
 
-        double index2 = ColsAtIndex.jif(index + 1);
-        ColsAtIndex.jhw(index + 1, index2 / value);
+        double index2 = ColsAtIndex.GetAt(index + 1);
+        ColsAtIndex.SetAt(index + 1, index2 / value);
     }
 
     public static void DivideByScalarPair(uint value, uint index, UIntVector ColsAtIndex) {
@@ -118,14 +118,14 @@ internal static class VectorMath {
     }
 
     public static void DivideByScalarTriple(double value, uint index, IDoubleVector Operand) {
-        double index1 = Operand.jif(index);
-        Operand.jhw(index, index1 / value);
+        double index1 = Operand.GetAt(index);
+        Operand.SetAt(index, index1 / value);
 
-        double index2 = Operand.jif(index + 1);
-        Operand.jhw(index + 1, index2 / value);
+        double index2 = Operand.GetAt(index + 1);
+        Operand.SetAt(index + 1, index2 / value);
 
-        double index3 = Operand.jif(index + 2);
-        Operand.jhw(index + 2, index3 / value);
+        double index3 = Operand.GetAt(index + 2);
+        Operand.SetAt(index + 2, index3 / value);
     }
 
     public static void DivideByScalarTriple(uint value, uint index, UIntVector Operand) {
@@ -148,25 +148,25 @@ internal static class VectorMath {
             uint count = length / 4;
             length &= 4 - 1;
             for (uint i = 0; i < count; ++i) {
-                double index1 = Operand.jif(index);
-                Operand.jhw(index, index1 / value);
+                double index1 = Operand.GetAt(index);
+                Operand.SetAt(index, index1 / value);
 
-                double index2 = Operand.jif(index + 1);
-                Operand.jhw(index + 1, index2 / value);
+                double index2 = Operand.GetAt(index + 1);
+                Operand.SetAt(index + 1, index2 / value);
 
-                double index3 = Operand.jif(index + 2);
-                Operand.jhw(index + 2, index3 / value);
+                double index3 = Operand.GetAt(index + 2);
+                Operand.SetAt(index + 2, index3 / value);
 
-                double index4 = Operand.jif(index + 3);
-                Operand.jhw(index + 3, index4 / value);
+                double index4 = Operand.GetAt(index + 3);
+                Operand.SetAt(index + 3, index4 / value);
 
                 index += 4;
             }
         }
 
         if (length == 1) {
-            double index1 = Operand.jif(index);
-            Operand.jhw(index, index1 / value);
+            double index1 = Operand.GetAt(index);
+            Operand.SetAt(index, index1 / value);
         } else if (length == 2) {
             DivideByScalarPair(value, index, Operand);
         } else if (length == 3) {
@@ -229,7 +229,7 @@ internal static class VectorMath {
     public static void FillRange(double value, uint index, IDoubleVector Operand, uint length) {
         for (uint i = 0; i < length; ++i) {
             double x = value;
-            Operand.jhw(index, x);
+            Operand.SetAt(index, x);
             index++;
         }
     }
@@ -237,7 +237,7 @@ internal static class VectorMath {
     public static void FillRange(int value, uint index, IIntVector Operand, uint length) {
         for (uint i = 0; i < length; ++i) {
             int x = value;
-            Operand.xhg(index, x);
+            Operand.SetAt(index, x);
             index++;
         }
     }
@@ -302,7 +302,7 @@ internal static class VectorMath {
     /// The range starts at rjd() and covers rjf() elements of the cursor.
     /// </summary>
     public static void Scale(double value, Geometry2.BlockCursor Operand) {
-        ScaleRange(value, Operand.rjd(), Operand, Operand.rjf());
+        ScaleRange(value, Operand.GetOffset(), Operand, Operand.GetRowCount());
     }
 
     public static void Scale(double value, double[] Operand) {
@@ -314,13 +314,13 @@ internal static class VectorMath {
     }
 
     public static void ScalePair(double value, uint index, Geometry2.BlockCursor Operand) {
-        Operand.rjh(index, Operand.rjg(index) * value);
-        Operand.rjh(index + 1, Operand.rjg(index + 1) * value);
+        Operand.SetValueAt(index, Operand.GetValueAt(index) * value);
+        Operand.SetValueAt(index + 1, Operand.GetValueAt(index + 1) * value);
     }
 
     public static void ScalePair(double value, uint index, IDoubleVector Operand) {
-        Operand.jhw(index, Operand.jif(index) * value);
-        Operand.jhw(index + 1, Operand.jif(index + 1) * value);
+        Operand.SetAt(index, Operand.GetAt(index) * value);
+        Operand.SetAt(index + 1, Operand.GetAt(index + 1) * value);
     }
 
     public static void ScalePair(uint value, uint index, UIntVector Operand) {
@@ -338,21 +338,21 @@ internal static class VectorMath {
     /// and rjh pair used by the other cursor helpers.
     /// </summary>
     public static void ScaleTriple(double value, uint index, Geometry2.BlockCursor Operand) {
-        double row1 = Operand.rjj(index);
-        double row2 = Operand.rjj(index + 1);
-        double row3 = Operand.rjj(index + 2);
+        double row1 = Operand.GetElement(index);
+        double row2 = Operand.GetElement(index + 1);
+        double row3 = Operand.GetElement(index + 2);
         row1 = row1 * value;
         row2 = row2 * value;
         row3 = row3 * value;
-        Operand.rji(index, row1);
-        Operand.rji(index + 1, row2);
-        Operand.rji(index + 2, row3);
+        Operand.SetOffsetValue(index, row1);
+        Operand.SetOffsetValue(index + 1, row2);
+        Operand.SetOffsetValue(index + 2, row3);
     }
 
     public static void ScaleTriple(double value, uint index, IDoubleVector Operand) {
-        Operand.jhw(index, Operand.jif(index) * value);
-        Operand.jhw(index + 1, Operand.jif(index + 1) * value);
-        Operand.jhw(index + 2, Operand.jif(index + 2) * value);
+        Operand.SetAt(index, Operand.GetAt(index) * value);
+        Operand.SetAt(index + 1, Operand.GetAt(index + 1) * value);
+        Operand.SetAt(index + 2, Operand.GetAt(index + 2) * value);
     }
 
     public static void ScaleTriple(uint value, uint index, UIntVector Operand) {
@@ -373,17 +373,17 @@ internal static class VectorMath {
             length &= 4 - 1;
             for (uint i = 0; i < count; ++i) {
                 double x = value;
-                Operand.rjh(index, Operand.rjg(index) * x);
-                Operand.rjh(index + 1, Operand.rjg(index + 1) * x);
-                Operand.rjh(index + 2, Operand.rjg(index + 2) * x);
-                Operand.rjh(index + 3, Operand.rjg(index + 3) * x);
+                Operand.SetValueAt(index, Operand.GetValueAt(index) * x);
+                Operand.SetValueAt(index + 1, Operand.GetValueAt(index + 1) * x);
+                Operand.SetValueAt(index + 2, Operand.GetValueAt(index + 2) * x);
+                Operand.SetValueAt(index + 3, Operand.GetValueAt(index + 3) * x);
                 index += 4;
             }
         }
 
         if (length == 1) {
             double x = value;
-            Operand.rjh(index, Operand.rjg(index) * x);
+            Operand.SetValueAt(index, Operand.GetValueAt(index) * x);
         } else if (length == 2) {
             ScalePair(value, index, Operand);
         } else if (length == 3) {
@@ -397,17 +397,17 @@ internal static class VectorMath {
             length &= 4 - 1;
             for (uint i = 0; i < count; ++i) {
                 double x = value;
-                Operand.jhw(index, Operand.jif(index) * x);
-                Operand.jhw(index + 1, Operand.jif(index + 1) * x);
-                Operand.jhw(index + 2, Operand.jif(index + 2) * x);
-                Operand.jhw(index + 3, Operand.jif(index + 3) * x);
+                Operand.SetAt(index, Operand.GetAt(index) * x);
+                Operand.SetAt(index + 1, Operand.GetAt(index + 1) * x);
+                Operand.SetAt(index + 2, Operand.GetAt(index + 2) * x);
+                Operand.SetAt(index + 3, Operand.GetAt(index + 3) * x);
                 index += 4;
             }
         }
 
         if (length == 1) {
             double x = value;
-            Operand.jhw(index, Operand.jif(index) * x);
+            Operand.SetAt(index, Operand.GetAt(index) * x);
         } else if (length == 2) {
             ScalePair(value, index, Operand);
         } else if (length == 3) {
@@ -527,9 +527,9 @@ internal static class VectorMath {
             uint count = length / 4;
             length &= 4 - 1;
             for (uint i = 0; i < count; ++i) {
-                double rowSum = Vector.jif(index + 1);
-                double rowSum_ = Vector.jif(index + 3);
-                Sum += Vector.jif(index) + rowSum + (Vector.jif(index + 2) + rowSum_);
+                double rowSum = Vector.GetAt(index + 1);
+                double rowSum_ = Vector.GetAt(index + 3);
+                Sum += Vector.GetAt(index) + rowSum + (Vector.GetAt(index + 2) + rowSum_);
                 index += 4;
             }
         }
@@ -636,7 +636,7 @@ internal static class VectorMath {
 
     public static double Sum(IDoubleVector Vector) {
         // jhy() gives the starting index, so the sum covers only this vector's own elements.
-        return SumRange(Vector.jhy(), Vector, Vector.GetLength());
+        return SumRange(Vector.GetStartIndex(), Vector, Vector.GetLength());
     }
 
     public static uint Sum(UIntVector Vector) {
@@ -656,7 +656,7 @@ internal static class VectorMath {
     }
 
     public static double SquaredNorm(Geometry2.BlockCursor Operand) {
-        return SquaredNormRange(Operand, Operand.rjf());
+        return SquaredNormRange(Operand, Operand.GetRowCount());
     }
 
     public static double SquaredNormPair(uint index, double[] Vector) {
@@ -672,8 +672,8 @@ internal static class VectorMath {
     }
 
     public static double SquaredNormPair(uint index, Geometry2.BlockCursor Vector) {
-        double row1 = Vector.rjg(index);
-        double row2 = Vector.rjg(index + 1);
+        double row1 = Vector.GetValueAt(index);
+        double row2 = Vector.GetValueAt(index + 1);
         return row1 * row1 + row2 * row2;
     }
 
@@ -692,9 +692,9 @@ internal static class VectorMath {
     }
 
     public static double SquaredNormTriple(uint index, Geometry2.BlockCursor Vector) {
-        double row1 = Vector.rjg(index);
-        double row2 = Vector.rjg(index + 1);
-        double row3 = Vector.rjg(index + 2);
+        double row1 = Vector.GetValueAt(index);
+        double row2 = Vector.GetValueAt(index + 1);
+        double row3 = Vector.GetValueAt(index + 2);
         return row1 * row1 + row2 * row2 + row3 * row3;
     }
 
@@ -745,8 +745,8 @@ internal static class VectorMath {
             length &= 4 - 1;
 
             for (uint i = 0; i < count; ++i) {
-                double row1 = Vector.rjg(index), row2 = Vector.rjg(index + 1);
-                double row3 = Vector.rjg(index + 2), row4 = Vector.rjg(index + 3);
+                double row1 = Vector.GetValueAt(index), row2 = Vector.GetValueAt(index + 1);
+                double row3 = Vector.GetValueAt(index + 2), row4 = Vector.GetValueAt(index + 3);
                 accum += row1 * row1 + row2 * row2;
                 accum += row3 * row3 + row4 * row4;
                 index += 4;
@@ -754,7 +754,7 @@ internal static class VectorMath {
         }
 
         if (length == 1) {
-            double row = Vector.rjg(index);
+            double row = Vector.GetValueAt(index);
             accum += row * row;
         } else if (length == 2) {
             accum += SquaredNormPair(index, Vector);
@@ -807,24 +807,24 @@ internal static class VectorMath {
             for (uint i = 0; i < count; ++i) {
                 // Folds four absolute values into max in one expression, one element after
                 // another.
-                max = System.Math.Max(System.Math.Max(System.Math.Max(System.Math.Max(max, System.Math.Abs(Vector.rjj(index))), System.Math.Abs(Vector.rjj(index + 1))), System.Math.Abs(Vector.rjj(index + 2))), System.Math.Abs(Vector.rjj(index + 3)));
+                max = System.Math.Max(System.Math.Max(System.Math.Max(System.Math.Max(max, System.Math.Abs(Vector.GetElement(index))), System.Math.Abs(Vector.GetElement(index + 1))), System.Math.Abs(Vector.GetElement(index + 2))), System.Math.Abs(Vector.GetElement(index + 3)));
                 index += 4;
             }
         }
 
         if (length == 1) {
-            max = System.Math.Max(max, System.Math.Abs(Vector.rjj(index)));
+            max = System.Math.Max(max, System.Math.Abs(Vector.GetElement(index)));
         } else if (length == 2) {
-            max = System.Math.Max(System.Math.Max(max, System.Math.Abs(Vector.rjj(index))), System.Math.Abs(Vector.rjj(index + 1)));
+            max = System.Math.Max(System.Math.Max(max, System.Math.Abs(Vector.GetElement(index))), System.Math.Abs(Vector.GetElement(index + 1)));
         } else if (length == 3) {
-            max = System.Math.Max(System.Math.Max(System.Math.Max(max, System.Math.Abs(Vector.rjj(index))), System.Math.Abs(Vector.rjj(index + 1))), System.Math.Abs(Vector.rjj(index + 2)));
+            max = System.Math.Max(System.Math.Max(System.Math.Max(max, System.Math.Abs(Vector.GetElement(index))), System.Math.Abs(Vector.GetElement(index + 1))), System.Math.Abs(Vector.GetElement(index + 2)));
         }
 
         return max;
     }
 
     public static double MaxAbs(Geometry2.BlockCursor Vector) {
-        return MaxAbsRange(Vector.rjd(), Vector, Vector.rjf());
+        return MaxAbsRange(Vector.GetOffset(), Vector, Vector.GetRowCount());
     }
 
     /// <summary>
@@ -835,7 +835,7 @@ internal static class VectorMath {
     /// </summary>
     public static void MinMaxRange(uint index, IDoubleVector Vector, uint length, ref System.Tuple<double, double> minMax) {
         for (uint i = 0; i < length; ++i) {
-            double element = Vector.jif(index);
+            double element = Vector.GetAt(index);
 
             if (element < minMax.Item1) {
                 minMax = System.Tuple.Create(element, minMax.Item2);
@@ -891,9 +891,9 @@ internal static class VectorMath {
     /// The vector must hold at least one element.
     /// </summary>
     public static System.Tuple<double, double> MinMax(IDoubleVector Vector) {
-        uint startIndex = Vector.jhy();
+        uint startIndex = Vector.GetStartIndex();
         uint length = Vector.GetLength();
-        var minMax = new System.Tuple<double, double>(Vector.jif(startIndex), Vector.jif(startIndex));
+        var minMax = new System.Tuple<double, double>(Vector.GetAt(startIndex), Vector.GetAt(startIndex));
         MinMaxRange(++startIndex, Vector, length - 1, ref minMax);
         return minMax;
     }
@@ -946,13 +946,13 @@ internal static class VectorMath {
     public static double Min(IDoubleVector Vector) {
         // minIndex is an absolute position between jhy() and jia(), so it is read back with jif
         // directly, without subtracting an offset.
-        uint minIndex = ArrayFiller.iwg(Vector.jhy(), Vector.jia(), Vector);
-        return Vector.jif(minIndex);
+        uint minIndex = ArrayFiller.iwg(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
+        return Vector.GetAt(minIndex);
     }
 
     public static int Min(IIntVector Vector) {
-        uint minIndex = ArrayFiller.iwg(Vector.xhi(), Vector.xhk(), Vector);
-        return Vector.xhp(minIndex);
+        uint minIndex = ArrayFiller.iwg(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
+        return Vector.GetAt(minIndex);
     }
 
     public static uint Min(UIntVector Vector) {
@@ -971,8 +971,8 @@ internal static class VectorMath {
     }
 
     public static double Max(IDoubleVector Vector) {
-        uint maxIndex = ArrayFiller.iwh(Vector.jhy(), Vector.jia(), Vector);
-        return Vector.jif(maxIndex);
+        uint maxIndex = ArrayFiller.iwh(Vector.GetStartIndex(), Vector.GetEnd(), Vector);
+        return Vector.GetAt(maxIndex);
     }
 
     public static double Max(double[] Vector) {
@@ -1105,15 +1105,15 @@ internal static class VectorMath {
     ///     Computes Vector[i] = Vector[i] + (factorMin + (factorMax - factorMin) X secondVector[i])
     /// </summary>
     public static void AddScaled(Geometry2.BlockCursor Vector, double factorMin, double factorMax, double[] secondVector) {
-        uint index1 = Vector.rjd();
-        uint length = Vector.rjf();
+        uint index1 = Vector.GetOffset();
+        uint length = Vector.GetRowCount();
         double factorMin1 = factorMin;
         // The span is computed once, outside the loop.
         double x = factorMax - factorMin1;
         for (uint index2 = 0; index2 < length; ++index2) {
             double num = x * secondVector[index2];
-            double val = factorMin + num + Vector.rjj(index1);
-            Vector.rji(index1, val);
+            double val = factorMin + num + Vector.GetElement(index1);
+            Vector.SetOffsetValue(index1, val);
             ++index1;
         }
     }
