@@ -19,8 +19,8 @@ internal sealed class ProductIntegrator
 		minimum = double.MaxValue;
 		for (uint h = 0u; h < length; h++, valueIndex++, weightIndex++)
 		{
-			double value = values.GetValue(valueIndex);
-			double weight = weights.GetValue(weightIndex);
+			double value = values[valueIndex];
+			double weight = weights[weightIndex];
 			double product = value * value * weight;
 			if (value < 0d)
 				product = -product;
@@ -29,9 +29,9 @@ internal sealed class ProductIntegrator
 			// While every product is positive, rows are accumulated scaled by 1/value; a
 			// non-positive value that sets the minimum overwrites result with its row.
 			if (value > 0d && minimum > 0d)
-				VectorKernels.AxpyTriple(1d / value, model.GetRowOffset(h), model, 0u, result);
+				VectorKernels.AxpyTriple(1d / value, model.ToOffset(h), model, 0u, result);
 			else if (value <= 0d && product == minimum)
-				VectorKernels.CopyThree(model.GetRowOffset(h), model, 0u, result);
+				VectorKernels.CopyThree(model.ToOffset(h), model, 0u, result);
 		}
 		return minimum > 0d && minimum < double.MaxValue;
 	}
@@ -83,9 +83,9 @@ internal sealed class ProductIntegrator
 			{
 				for (uint g = 0u; g < length; g++, workIndex++, primaryIndex++)
 				{
-					double workValue = Work.GetValue(workIndex);
-					double primaryValue = Primary.GetValue(primaryIndex);
-					result *= workValue * Work.GetValue(workIndex) * (primaryValue * Scale);
+					double workValue = Work[workIndex];
+					double primaryValue = Primary[primaryIndex];
+					result *= workValue * Work[workIndex] * (primaryValue * Scale);
 				}
 			}
 			if (maximum > minPositive && result > minPositive)

@@ -58,7 +58,7 @@ internal static partial class SparseGraphAlgorithms
                 lookupPosition =  lookupBase + value;
                 if (lookup.GetValueAt(lookupPosition) == uint.MaxValue)
                 {
-                    uniqueValues.__n607235384b93e35e0e296f46(value);
+                    uniqueValues.Append(value);
                     lookup.SetAt(lookupPosition, nextId);
                     ++nextId;
                 }

@@ -19,7 +19,7 @@ internal sealed class WeightedAreaCalculator
 		double[] edge = new double[3];
 		double weightedSum = 0.0;
 		double arcSum = 0.0;
-		VectorKernels.CopyVectorAll(geometry.rie(node), result);
+		VectorKernels.CopyVectorAll(geometry.GetCursorAt(node), result);
 		if (!skip)
 		{
 			TetraElement.ntx(offset, element, connectivity, 0u, triangle.ipc());
@@ -30,7 +30,7 @@ internal sealed class WeightedAreaCalculator
 				uint to = triangle.NodeAt((corner + 1) % 3);
 				samples.wyz(from, first);
 				samples.wyz(to, second);
-				VectorKernels.DiffAll(geometry.rie(from), geometry.rie(to), edge);
+				VectorKernels.DiffAll(geometry.GetCursorAt(from), geometry.GetCursorAt(to), edge);
 				double length = VectorMath.Normalize(edge);
 				// Each edge's length is weighted by the sum of the centre sample and both end
 				// samples. The total is averaged over the three edges at line 1141.
