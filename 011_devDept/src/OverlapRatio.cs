@@ -18,7 +18,7 @@ sealed class OverlapRatio
     /// </summary>
     public double Magnitude(Sample sample)
     {
-        double scale = TetraElement.UnitMeasure(1);
+        double scale = TetraElement.Product(1);
         double value = (double)(sample);
         if (referenceDimension == 2)
         {

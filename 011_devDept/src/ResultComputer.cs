@@ -9,6 +9,6 @@ internal sealed class ResultComputer
     }
     public double ComputeValue(Geometry2 geometry, uint index, PixelGrid grid, uint offset, BoundedWork work)
     {
-        return TetraElement.nux(geometry, index, grid, ArrayOps.ExtractSeries(geometry.ToOffset(offset), (IDoubleVector)geometry, 3u));
+        return TetraElement.MaximumAngleSine(geometry, index, grid, ArrayOps.ExtractSeries(geometry.ToOffset(offset), (IDoubleVector)geometry, 3u));
     }
 }

@@ -6,24 +6,24 @@ internal sealed class ScratchHelper
 	/// </summary>
 	public void SplitTriangle(TetraElement element, Segment2 segment, uint id, PixelGrid grid)
 	{
-		uint num = element.ntt(segment.NodeAt(0u));
-		uint num2 = element.ntt(segment.NodeAt(1u));
+		uint num = element.WhichN(segment.NodeAt(0u));
+		uint num2 = element.WhichN(segment.NodeAt(1u));
 		uint first = 0u;
 		uint second = 0u;
-		TetraElement.nup(num, num2, ref first, ref second);
-		uint num3 = element.ntr(second);
-		uint num4 = element.ntr(first);
+		TetraElement.SortN(num, num2, ref first, ref second);
+		uint num3 = element.GetIndex(second);
+		uint num4 = element.GetIndex(first);
 		grid.MatchesMask(new uint[4]
 		{
 			id,
-			element.ntr(num),
+			element.GetIndex(num),
 			num3,
 			num4
 		}, 1u);
 		grid.MatchesMask(new uint[4]
 		{
 			id,
-			element.ntr(num2),
+			element.GetIndex(num2),
 			num4,
 			num3
 		}, 1u);
