@@ -49,7 +49,7 @@ internal static class MeshOperations {
         // Two-dimensional points are widened to three components filled with zero, so the
         // three-component kernels below can be used on every vertex.
         if (inputMesh.GetRows() < 3)
-            inputMesh.Resize(3, inputMesh.GetCount(), 0.0);
+            inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
         uint vertDim = inputMesh.GetPitch();
         uint chan = inputMesh.GetBaseOffset();
@@ -98,7 +98,7 @@ internal static class MeshOperations {
             return 0;
 
         if (inputMesh.GetRows() < 3)
-            inputMesh.Resize(3, inputMesh.GetCount(), 0.0);
+            inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
         uint vertDim = inputMesh.GetPitch();
         uint chan = inputMesh.GetBaseOffset();
@@ -154,7 +154,7 @@ internal static class MeshOperations {
             return 0;
 
         if (inputMesh.GetRows() < 3)
-            inputMesh.Resize(3, inputMesh.GetCount(), 0.0);
+            inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
         vertDim = inputMesh.GetPitch();
         chan = inputMesh.GetBaseOffset();

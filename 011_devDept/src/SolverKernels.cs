@@ -58,7 +58,7 @@ internal static class SolverKernels
             steps = Math.Max(steps, 1U);
         }
 
-        if (!geometry.Resize(geometry.GetRows(), count + steps, 1U))
+        if (!geometry.TryReshapeFast(geometry.GetRows(), count + steps, 1U))
         {
             return -199;
         }
@@ -155,7 +155,7 @@ internal static class SolverKernels
             steps = Math.Max(steps, 1U);
         }
 
-        if (!geometry.Resize(geometry.GetRows(), count + steps, 1U) || !indices.Reserve(indices.GetLength() + steps + 1U, 1U))
+        if (!geometry.TryReshapeFast(geometry.GetRows(), count + steps, 1U) || !indices.Reserve(indices.GetLength() + steps + 1U, 1U))
         {
             return -199;
         }
