@@ -83,7 +83,7 @@ internal sealed class BandedSolver
 		}
 		if (info == 0)
 		{
-			int blockSize = this.bufferPool.jcg(1, StringResources.GetString(923160070), StringResources.GetString(923160859), count, count, count, -1);
+			int blockSize = this.bufferPool.ResolveParameter(1, StringResources.GetString(923160070), StringResources.GetString(923160859), count, count, count, -1);
 			optimalWork = Math.Max(1, count) * blockSize;
 			// Optimal work is max(1,count) times the block size, so count 0 with block size 32
 			// gives 32.
@@ -147,7 +147,7 @@ internal sealed class BandedSolver
 		if (count > 0)
 		{
 			subInfo = 0;
-			this.ordering.nto(count, count, count, ref matrix, low + 1 + (low + 1) * leadingDim + (-1 - leadingDim + matrixOffset), leadingDim, tau, low + (tauOffset - 1), ref work, workOffset, workLength, ref subInfo);
+			this.ordering.ApplyBlockedUpdate(count, count, count, ref matrix, low + 1 + (low + 1) * leadingDim + (-1 - leadingDim + matrixOffset), leadingDim, tau, low + (tauOffset - 1), ref work, workOffset, workLength, ref subInfo);
 		}
 		// Stores the optimal size again because the subroutine may have used work[workOffset] as
 		// scratch.

@@ -95,7 +95,7 @@ internal sealed class BlockedSolver
 		if (info == 0)
 		{
 			minDimension = Math.Min(rows, columns);
-			optimalWork = ((minDimension == 0) ? 1 : (rows * (blockSize = bufferPool.jcg(1, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1))));
+			optimalWork = ((minDimension == 0) ? 1 : (rows * (blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1))));
 			// The optimal size is stored even when a later check fails, so queries always receive
 			// it.
 			work[1 + workShift] = optimalWork;
@@ -126,7 +126,7 @@ internal sealed class BlockedSolver
 			// to what fits in workLength / rows.
 			if (blockSize > 1 && blockSize < minDimension)
 			{
-				crossover = Math.Max(0, bufferPool.jcg(3, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1));
+				crossover = Math.Max(0, bufferPool.ResolveParameter(3, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1));
 				if (crossover < minDimension)
 				{
 					workRows = rows;
@@ -134,7 +134,7 @@ internal sealed class BlockedSolver
 					if (workLength < workspaceSize)
 					{
 						blockSize = workLength / workRows;
-						minBlockSize = Math.Max(2, bufferPool.jcg(2, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1));
+						minBlockSize = Math.Max(2, bufferPool.ResolveParameter(2, StringResources.GetString(923160226), StringResources.GetString(923160859), rows, columns, -1, -1));
 					}
 				}
 			}
@@ -155,8 +155,8 @@ internal sealed class BlockedSolver
 					// The trailing update applies only when rows remain above the current block.
 					if (rows - minDimension + blockStart > 1)
 					{
-						columnSolver.vra(StringResources.GetString(923160085), StringResources.GetString(923160375), columns - minDimension + blockStart + blockWidth - 1, blockWidth, ref matrix, rows - minDimension + blockStart + leadingDimension + matrixShift, leadingDimension, tau, blockStart + tauShift, ref work, workOffset, workRows);
-						assembler.wnu(StringResources.GetString(923160509), StringResources.GetString(923160699), StringResources.GetString(923160085), StringResources.GetString(923160375), rows - minDimension + blockStart - 1, columns - minDimension + blockStart + blockWidth - 1, blockWidth, matrix, rows - minDimension + blockStart + leadingDimension + matrixShift, leadingDimension, work, workOffset, workRows, ref matrix, matrixOffset, leadingDimension, ref work, blockWidth + 1 + workShift, workRows);
+						columnSolver.SolveTriangular(StringResources.GetString(923160085), StringResources.GetString(923160375), columns - minDimension + blockStart + blockWidth - 1, blockWidth, ref matrix, rows - minDimension + blockStart + leadingDimension + matrixShift, leadingDimension, tau, blockStart + tauShift, ref work, workOffset, workRows);
+						assembler.ApplyPanelUpdate(StringResources.GetString(923160509), StringResources.GetString(923160699), StringResources.GetString(923160085), StringResources.GetString(923160375), rows - minDimension + blockStart - 1, columns - minDimension + blockStart + blockWidth - 1, blockWidth, matrix, rows - minDimension + blockStart + leadingDimension + matrixShift, leadingDimension, work, workOffset, workRows, ref matrix, matrixOffset, leadingDimension, ref work, blockWidth + 1 + workShift, workRows);
 					}
 					blockStart += -blockSize;
 				}

@@ -85,21 +85,21 @@ internal sealed class ConstraintSolver2
         mode = mode.Substring(0, 1);
         diag = diag.Substring(0, 1);
         info = 0;
-        isLower = this.stringMatcher.ulv(mode, "L");
+        isLower = this.stringMatcher.IsSameInitial(mode, "L");
         // "T" is accepted along with the "I" the matcher compares against for the infinity norm.
-        isInfinityNorm = (normType == "T") || this.stringMatcher.ulv(normType, "I");
-        isNonUnit = this.stringMatcher.ulv(diag, "N");
+        isInfinityNorm = (normType == "T") || this.stringMatcher.IsSameInitial(normType, "I");
+        isNonUnit = this.stringMatcher.IsSameInitial(diag, "N");
         // Errors take the first failing argument in order; info is its negated position, which is
         // passed back positive to the error log.
-        if (!isInfinityNorm && !this.stringMatcher.ulv(normType, "A"))
+        if (!isInfinityNorm && !this.stringMatcher.IsSameInitial(normType, "A"))
         {
             info = -1;
         }
-        else if (!isLower && !this.stringMatcher.ulv(mode, "C"))
+        else if (!isLower && !this.stringMatcher.IsSameInitial(mode, "C"))
         {
             info = -2;
         }
-        else if (!isNonUnit && !this.stringMatcher.ulv(diag, "L"))
+        else if (!isNonUnit && !this.stringMatcher.IsSameInitial(diag, "L"))
         {
             info = -3;
         }
@@ -131,7 +131,7 @@ internal sealed class ConstraintSolver2
             if (matrixNorm > 0.0)
             {
                 inverseNorm = 0.0;
-                MathUtil.fom(ref normIn, "N");
+                MathUtil.SetMid(ref normIn, "N");
                 if (isInfinityNorm)
                 {
                     // Which kase value selects the "Q" solve depends on the norm type; the other
@@ -147,7 +147,7 @@ internal sealed class ConstraintSolver2
                 {
                     // The estimator is driven by kase: it returns a vector to solve with, and kase
                     // 0 means inverseNorm is final.
-                    this.stepIterator.imt(size, ref work, size + 1 + workIndex, ref work, workOffset, ref integerWork, integerWorkOffset, ref inverseNorm, ref kase);
+                    this.stepIterator.Step(size, ref work, size + 1 + workIndex, ref work, workOffset, ref integerWork, integerWorkOffset, ref inverseNorm, ref kase);
                     if (kase == 0)
                     {
                         break;
@@ -162,7 +162,7 @@ internal sealed class ConstraintSolver2
                     }
                     // After the first solve the normIn flag changes so later solves can reuse
                     // earlier state.
-                    MathUtil.fom(ref normIn, "e");
+                    MathUtil.SetMid(ref normIn, "e");
                     if (scale != 1.0)
                     {
                         pivotIndex = this.pivotFinder.FindPivotIndex(size, work, workOffset, 1);
@@ -171,7 +171,7 @@ internal sealed class ConstraintSolver2
                         {
                             return;
                         }
-                        this.updater.inh(size, scale, ref work, workOffset, 1);
+                        this.updater.Solve(size, scale, ref work, workOffset, 1);
                     }
                 }
                 if (inverseNorm != 0.0)

@@ -129,7 +129,7 @@ internal sealed class EigenSolver
 		}
 		else if (count == 2)
 		{
-			blas.rfr(diagonal[1 + diagonalShift], offDiagonal[1 + offDiagonalShift], diagonal[2 + diagonalShift],
+			blas.ComputeSingularValues(diagonal[1 + diagonalShift], offDiagonal[1 + offDiagonalShift], diagonal[2 + diagonalShift],
 				ref minValue, ref maxValue);
 			// With two entries, the larger result goes first, then the smaller.
 			diagonal[1 + diagonalShift] = maxValue;
@@ -150,7 +150,7 @@ internal sealed class EigenSolver
 		// With all off-diagonals zero, the absolute diagonal only needs sorting.
 		if (maxValue == 0)
 		{
-			normalizer.zvc(StringResources.GetString(923159460), count,
+			normalizer.SortInPlace(StringResources.GetString(923159460), count,
 				ref diagonal, diagonalOffset, ref status);
 			return;
 		}
@@ -166,8 +166,8 @@ internal sealed class EigenSolver
 		// and overflow.
 		scale = Math.Sqrt(epsilon / safeMin);
 		// Interleaves the diagonal into odd slots and the off-diagonal into even slots of work.
-		workspace.uwq(count, diagonal, diagonalOffset, 1, ref work, 1 + workShift, 2);
-		workspace.uwq(count - 1, offDiagonal, offDiagonalOffset, 1, ref work, 2 + workShift, 2);
+		workspace.CopyVector(count, diagonal, diagonalOffset, 1, ref work, 1 + workShift, 2);
+		workspace.CopyVector(count - 1, offDiagonal, offDiagonalOffset, 1, ref work, 2 + workShift, 2);
 
 		initializer.Scale(StringResources.GetString(923160835), 0, 0, maxValue, scale, 2 * count - 1, 1, ref work, workOffset,
 			2 * count - 1, ref status);
@@ -181,7 +181,7 @@ internal sealed class EigenSolver
 		}
 
 		work[2 * count + workShift] = 0;
-		processor.aaab(count, ref work, workOffset, ref info);
+		processor.FitCoefficients(count, ref work, workOffset, ref info);
 		if (info == 0)
 		{
 			i = 1;

@@ -96,7 +96,7 @@ internal sealed class MeshSolver2
         info = 0;
         // Block sizes are looked up for the three stages and the largest is used, so one work
         // array suffices for all of them.
-        firstBlock = this.bufferPool.jcg(
+        firstBlock = this.bufferPool.ResolveParameter(
             1,
             StringResources.GetString(923160361),
             StringResources.GetString(923160859),
@@ -104,7 +104,7 @@ internal sealed class MeshSolver2
             cols,
             -1,
             -1);
-        secondBlock = this.bufferPool.jcg(
+        secondBlock = this.bufferPool.ResolveParameter(
             1,
             StringResources.GetString(923160226),
             StringResources.GetString(923160859),
@@ -113,7 +113,7 @@ internal sealed class MeshSolver2
             -1,
             -1);
         thirdBlock =
-            this.bufferPool.jcg(
+            this.bufferPool.ResolveParameter(
                 1,
                 StringResources.GetString(923160348),
                 StringResources.GetString(923160859),
@@ -182,7 +182,7 @@ internal sealed class MeshSolver2
             return;
         }
 
-        this.bandCalc.wsz(
+        this.bandCalc.FactorBlocks(
             rows,
             cols,
             ref matrix,
@@ -197,7 +197,7 @@ internal sealed class MeshSolver2
         // Each stage overwrites work[workOffset] with its own optimum, so it is read after each
         // stage and the largest value is kept.
         optimalWork = (int)work[1 + workIndex];
-        this.finalizer.khl(
+        this.finalizer.ApplyFilter(
             StringResources.GetString(923160654),
             StringResources.GetString(923160564),
             rows,

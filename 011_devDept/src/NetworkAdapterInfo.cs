@@ -6,7 +6,7 @@ internal sealed class NetworkAdapterInfo
 {
 	public static string ReadConfigValue()
 	{
-		return (string)ResourceHelper.dje_zCA775533HXNMQ3KT5Y8548LERCGH7RD8HK7BR8W2BDB3FCT2GEF38XYKN28A_ejd().anju(ResourceHelper.GetResourceStream(), "S&3\"Wa2Z(u", null);
+		return (string)ResourceHelper.CreateCacheSlots().anju(ResourceHelper.GetResourceStream(), "S&3\"Wa2Z(u", null);
 	}
 
 	/// <summary>
