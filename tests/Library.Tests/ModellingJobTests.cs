@@ -155,7 +155,7 @@ namespace Library.Tests
 			nodes[5].SetForce(500, 0, 0);
 
 			// Stress 1000, strain 1000 / 200000 over a length of 2; the height shrinks by 0.3 of the strain.
-			foreach (SolverBase solver in new SolverBase[] { new DirectSolver(plate), new Solver(plate) })
+			foreach (SolverBase solver in new SolverBase[] { new DirectSolver(plate), new devDept.Eyeshot.Fem.Solver(plate) })
 			{
 				solver.DoWork();
 				Node corner = (Node)plate.Vertices[5];

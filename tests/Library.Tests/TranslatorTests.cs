@@ -170,6 +170,13 @@ namespace Library.Tests
 		}
 
 		[Fact]
+		public void ReadStepStopsAtItsBaseTypeInitializer()
+		{
+			string path = WriteText("point.stp", "ISO-10303-21;\nHEADER;\nFILE_SCHEMA(('CONFIG_CONTROL_DESIGN'));\nENDSEC;\nDATA;\n#1=CARTESIAN_POINT('',(0.,0.,0.));\nENDSEC;\nEND-ISO-10303-21;\n");
+			AssertStopsAtBlocksAndLayersInitializer(() => new ReadSTEP(path));
+		}
+
+		[Fact]
 		public void ReadLasStopsAtItsHiddenStep()
 		{
 			string path = Path.Combine(folder, "empty.las");
