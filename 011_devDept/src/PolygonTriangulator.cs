@@ -41,7 +41,7 @@ internal sealed class PolygonTriangulator
             throw new ArgumentException(StringResources.GetString(922898528), StringResources.GetString(922898485));
 
         if (inParallel)
-            Utility.CheckDir(outerBoundary, innerBoundaries);
+            UtilityEx.CheckDir(outerBoundary, innerBoundaries);
 
         GridVertex[] vertices;
         GridVertex[][] innerVertices;
@@ -451,7 +451,7 @@ internal sealed class PolygonTriangulator
                         // A reflex vertex with no crossing point means no edge was hit to the
                         // right of the hole, so no bridge can be built.
                         if (crossingPoint == null)
-                            throw new EyeshotException(StringResources.GetString(922898474));
+                            throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(922898474));
 
                         //angle from mid to current
 
@@ -494,7 +494,7 @@ internal sealed class PolygonTriangulator
                     pathBestSplit = reflexSorted.Values[0];
 
                 if (pathBestSplit == null)
-                    throw new EyeshotException(StringResources.GetString(922898474));
+                    throw new devDept.Eyeshot.EyeshotException(StringResources.GetString(922898474));
 
                 // look for innerVert points.
                 avlCurrent = pathBestSplit;

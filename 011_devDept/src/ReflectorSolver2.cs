@@ -84,13 +84,13 @@ internal sealed class ReflectorSolver2
             if (i > 1)
             {
                 this.multiplier.Multiply(StringResources.GetString(923159566), n - k, i - 1, -1.0, y, k + 1 + ldy + yShift, ldy, a, k + i - 1 + lda + aShift, lda, 1.0, ref a, k + 1 + i * lda + aShift, 1);
-                this.workspace.Copy(i - 1, a, k + 1 + i * lda + aShift, 1, ref t, 1 + (nb * ldt) + tShift, 1);
+                this.workspace.CopyVector(i - 1, a, k + 1 + i * lda + aShift, 1, ref t, 1 + (nb * ldt) + tShift, 1);
                 this.triangularSolver.SolveTriangular(StringResources.GetString(923160643), StringResources.GetString(923160564), StringResources.GetString(923159547), i - 1, a, k + 1 + lda + aShift, lda, ref t, 1 + (nb * ldt) + tShift, 1);
                 this.multiplier.Multiply(StringResources.GetString(923160564), n - k - i + 1, i - 1, 1.0, a, k + i + lda + aShift, lda, a, k + i + (i * lda) + aShift, 1, 1.0, ref t, 1 + (nb * ldt) + tShift, 1);
                 this.triangularSolver.SolveTriangular(StringResources.GetString(923160591), StringResources.GetString(923160564), StringResources.GetString(923159536), i - 1, t, tOffset, ldt, ref t, 1 + (nb * ldt) + tShift, 1);
                 this.multiplier.Multiply(StringResources.GetString(923159566), n - k - i + 1, i - 1, -1.0, a, k + i + lda + aShift, lda, t, 1 + (nb * ldt) + tShift, 1, 1.0, ref a, k + i + (i * lda) + aShift, 1);
                 this.triangularSolver.SolveTriangular(StringResources.GetString(923160643), StringResources.GetString(923159566), StringResources.GetString(923159547), i - 1, a, k + 1 + lda + aShift, lda, ref t, 1 + (nb * ldt) + tShift, 1);
-                this.buffer.AddScaled(i - 1, -1.0, t, 1 + (nb * ldt) + tShift, 1, ref a, k + 1 + i * lda + aShift, 1);
+                this.buffer.Apply(i - 1, -1.0, t, 1 + (nb * ldt) + tShift, 1, ref a, k + 1 + i * lda + aShift, 1);
                 // Restores the subdiagonal entry that was overwritten with 1.0 for the previous
                 // reflector, now that its vector is no longer used in products.
                 a[k + i - 1 + (i - 1) * lda + aShift] = saved;
@@ -115,14 +115,14 @@ internal sealed class ReflectorSolver2
         // The last reflector's saved entry is restored only after the loop, since no later
         // iteration does it.
         a[k + nb + nb * lda + aShift] = saved;
-        this.layoutConverter.CopyTriangle(StringResources.GetString(923159521), k, nb, a, 1 + 2 * lda + aShift, lda, ref y, yOffset, ldy);
-        this.gradientCalc.MultiplyTriangular(StringResources.GetString(923159511), StringResources.GetString(923160643), StringResources.GetString(923159566), StringResources.GetString(923159547), k, nb, 1.0, a, k + 1 + lda + aShift, lda, ref y, yOffset, ldy);
+        this.layoutConverter.Copy(StringResources.GetString(923159521), k, nb, a, 1 + 2 * lda + aShift, lda, ref y, yOffset, ldy);
+        this.gradientCalc.Multiply(StringResources.GetString(923159511), StringResources.GetString(923160643), StringResources.GetString(923159566), StringResources.GetString(923159547), k, nb, 1.0, a, k + 1 + lda + aShift, lda, ref y, yOffset, ldy);
         // The general product is skipped when the block reaches the last column and no trailing
         // columns remain.
         if (n > k + nb)
         {
-            this.builder.MultiplyGeneral(StringResources.GetString(923159566), StringResources.GetString(923159566), k, nb, n - k - nb, 1.0, a, 1 + (2 + nb) * lda + aShift, lda, a, k + 1 + nb + lda + aShift, lda, 1.0, ref y, yOffset, ldy);
+            this.builder.MultiplyMatrices(StringResources.GetString(923159566), StringResources.GetString(923159566), k, nb, n - k - nb, 1.0, a, 1 + (2 + nb) * lda + aShift, lda, a, k + 1 + nb + lda + aShift, lda, 1.0, ref y, yOffset, ldy);
         }
-        this.gradientCalc.MultiplyTriangular(StringResources.GetString(923159511), StringResources.GetString(923160591), StringResources.GetString(923159566), StringResources.GetString(923159536), k, nb, 1.0, t, tOffset, ldt, ref y, yOffset, ldy);
+        this.gradientCalc.Multiply(StringResources.GetString(923159511), StringResources.GetString(923160591), StringResources.GetString(923159566), StringResources.GetString(923159536), k, nb, 1.0, t, tOffset, ldt, ref y, yOffset, ldy);
     }
 }

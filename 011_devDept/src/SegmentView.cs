@@ -204,7 +204,7 @@ internal sealed class SegmentView
 
 	public bool Append(SpectralSearch.CandidateEntry a, SpectralSearch.CandidateEntry b)
 	{
-		bool flag = this.buffer.TryAppendPair(offset + count, a, b);
+		bool flag = this.buffer.TryAppend(offset + count, a, b);
 		if (flag)
 		{
 			this.count += 2u;
@@ -214,7 +214,7 @@ internal sealed class SegmentView
 
 	public bool Append(SpectralSearch.CandidateEntry a, SpectralSearch.CandidateEntry b, SpectralSearch.CandidateEntry c)
 	{
-		bool flag = this.buffer.TryAppendTriple(offset + count, a, b, c);
+		bool flag = this.buffer.TryAppend(offset + count, a, b, c);
 		if (flag)
 		{
 			this.count += 3u;
@@ -224,7 +224,7 @@ internal sealed class SegmentView
 
 	public bool Append(SpectralSearch.CandidateEntry a, SpectralSearch.CandidateEntry b, SpectralSearch.CandidateEntry c, SpectralSearch.CandidateEntry d)
 	{
-		bool flag = this.buffer.TryAppendQuad(offset + count, a, b, c, d);
+		bool flag = this.buffer.TryAppend(offset + count, a, b, c, d);
 		if (flag)
 		{
 			this.count += 4u;

@@ -172,7 +172,7 @@ internal sealed class SolverKernel
         // by column.
         if (e < System.Math.Min(b, a - c))
         {
-            this.builder.vqk(StringResources.GetString(923160699), StringResources.GetString(923160564), a - index13, b - e, e, -1.0, f, index13 + 1 + h + num1, h, s, e + 1 + u + num7, u, 1.0, ref f, index13 + 1 + (e + 1) * h + num1, h);
+            this.builder.MultiplyMatrices(StringResources.GetString(923160699), StringResources.GetString(923160564), a - index13, b - e, e, -1.0, f, index13 + 1 + h + num1, h, s, e + 1 + u + num7, u, 1.0, ref f, index13 + 1 + (e + 1) * h + num1, h);
         }
         // Recomputes the flagged norms from the remaining rows and resets both m and o to the
         // fresh value.

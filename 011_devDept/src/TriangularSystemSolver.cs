@@ -55,7 +55,7 @@ internal sealed class TriangularSystemSolver {
         int workBase = -1 + workOffset;
         int innerInfo = 0;
         info = 0;
-        int blockSize = bufferPool.QueryParameter(1, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1);
+        int blockSize = bufferPool.ResolveParameter(1, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1);
         // The optimal size is written before validation so that a workspace query gets it even
         // though it returns early. For example, rows 100 and blockSize 32 give 3200.
         work[1 + workBase] = rows * blockSize;
@@ -91,7 +91,7 @@ internal sealed class TriangularSystemSolver {
         // Blocking is only worth it when the block is smaller than the smaller dimension. The
         // crossover is the size below which the trailing part is reduced unblocked.
         if (blockSize > 1 && blockSize < minDim) {
-            crossover = System.Math.Max(0, bufferPool.QueryParameter(3, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1));
+            crossover = System.Math.Max(0, bufferPool.ResolveParameter(3, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1));
             if (crossover < minDim) {
                 workRows = rows;
                 optimalWork = workRows * blockSize;
@@ -100,7 +100,7 @@ internal sealed class TriangularSystemSolver {
                 // below minBlock, the blocked loop is skipped entirely.
                 if (workLength < optimalWork) {
                     blockSize = workLength / workRows;
-                    minBlock = System.Math.Max(2, bufferPool.QueryParameter(2, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1));
+                    minBlock = System.Math.Max(2, bufferPool.ResolveParameter(2, StringResources.GetString(923160388), StringResources.GetString(923160859), rows, cols, -1, -1));
                 }
             }
         }
@@ -117,8 +117,8 @@ internal sealed class TriangularSystemSolver {
                 // The block reflector is only formed and applied when rows remain below the
                 // current panel.
                 if (step + currentBlock <= rows) {
-                    columnSolver.FormTriangularFactor(StringResources.GetString(923160432), StringResources.GetString(923160375), cols - step + 1, currentBlock, ref matrix, diagonal, leadingDim, tau, step + tauBase, ref work, workOffset, workRows);
-                    assembler.ApplyBlockReflector(StringResources.GetString(923160509), StringResources.GetString(923160699), StringResources.GetString(923160432), StringResources.GetString(923160375), rows - step - currentBlock + 1, cols - step + 1, currentBlock, matrix, diagonal, leadingDim, work, workOffset, workRows, ref matrix, step + currentBlock + step * leadingDim + matrixBase, leadingDim, ref work, currentBlock + 1 + workBase, workRows);
+                    columnSolver.SolveTriangular(StringResources.GetString(923160432), StringResources.GetString(923160375), cols - step + 1, currentBlock, ref matrix, diagonal, leadingDim, tau, step + tauBase, ref work, workOffset, workRows);
+                    assembler.ApplyPanelUpdate(StringResources.GetString(923160509), StringResources.GetString(923160699), StringResources.GetString(923160432), StringResources.GetString(923160375), rows - step - currentBlock + 1, cols - step + 1, currentBlock, matrix, diagonal, leadingDim, work, workOffset, workRows, ref matrix, step + currentBlock + step * leadingDim + matrixBase, leadingDim, ref work, currentBlock + 1 + workBase, workRows);
                 }
             }
         }

@@ -363,7 +363,7 @@ internal sealed class BandSolver
       oInfo = 0;
       // The block size is capped at 64 so that the blocked reflector kernel fits the fixed
       // 4160-element workspace, which is 65×64, with a leading dimension of 65.
-      nb = System.Math.Min(64, this.bufferPool.GetBlockSize(1, StringResources.GetString(923160484),
+      nb = System.Math.Min(64, this.bufferPool.ResolveParameter(1, StringResources.GetString(923160484),
             StringResources.GetString(923160859), iN, iIlo, iIhi, -1));
       lwkOpt = iN * nb;
       // The optimal workspace size iN·nb goes into iWork[1] before validation, so a query call
@@ -409,7 +409,7 @@ internal sealed class BandSolver
          return;
       }
 
-      nb = System.Math.Min(64, this.bufferPool.GetBlockSize(1, StringResources.GetString(923160484),
+      nb = System.Math.Min(64, this.bufferPool.ResolveParameter(1, StringResources.GetString(923160484),
             StringResources.GetString(923160859), iN, iIlo, iIhi, -1));
       nbMin = 2;
       iws = 1;
@@ -420,7 +420,7 @@ internal sealed class BandSolver
       // the unblocked path.
       if (nb > 1 && nb < nh)
       {
-         nx = System.Math.Max(nb, this.bufferPool.GetBlockSize(3, StringResources.GetString(923160484),
+         nx = System.Math.Max(nb, this.bufferPool.ResolveParameter(3, StringResources.GetString(923160484),
                StringResources.GetString(923160859), iN, iIlo, iIhi, -1));
          if (nx < nh)
          {
@@ -428,7 +428,7 @@ internal sealed class BandSolver
 
             if (iLwork < iws)
             {
-               nbMin = System.Math.Max(2, this.bufferPool.GetBlockSize(2, StringResources.GetString(923160484),
+               nbMin = System.Math.Max(2, this.bufferPool.ResolveParameter(2, StringResources.GetString(923160484),
                      StringResources.GetString(923160859), iN, iIlo, iIhi, -1));
                if (iLwork >= iN * nbMin)
                   nb = (iLwork / iN);
@@ -458,22 +458,22 @@ internal sealed class BandSolver
             // act as a unit lower trapezoid in the update. It must be restored afterwards.
             ei = iA[i + ib + (i + ib - 1) * iLda + aOff];
             iA[i + ib + (i + ib - 1) * iLda + aOff] = 1.0;
-            this.builder.MultiplyUpdate(StringResources.GetString(923160699),
+            this.builder.MultiplyMatrices(StringResources.GetString(923160699),
                   StringResources.GetString(923160564), iIhi, iIhi - i - ib + 1, ib, -1.0,
                   iWork, iOffWork, ldWork, iA, i + ib + i * iLda + aOff, iLda, 1.0,
                   ref iA, 1 + (i + ib) * iLda + aOff, iLda);
             iA[i + ib + (i + ib - 1) * iLda + aOff] = ei;
 
-            this.gradientCalc.TriangularSolve(StringResources.GetString(923160509),
+            this.gradientCalc.Multiply(StringResources.GetString(923160509),
                   StringResources.GetString(923160643), StringResources.GetString(923160564),
                   StringResources.GetString(923160631), i, ib - 1, 1.0, iA,
                   i + 1 + i * iLda + aOff, iLda, ref iWork, iOffWork, ldWork);
 
             for (j = 0; j <= ib - 2; j++)
-               this.buffer.ScaleAdd(i, -1.0, iWork, ldWork * j + 1 + workOff, 1, ref iA,
+               this.buffer.Apply(i, -1.0, iWork, ldWork * j + 1 + workOff, 1, ref iA,
                      1 + (i + j + 1) * iLda + aOff, 1);
 
-            this.assembler.ApplyBlock(StringResources.GetString(923160654),
+            this.assembler.ApplyPanelUpdate(StringResources.GetString(923160654),
                   StringResources.GetString(923160564), StringResources.GetString(923160432),
                   StringResources.GetString(923160418), iIhi - i, iN - i - ib + 1, ib, iA,
                   i + 1 + i * iLda + aOff, iLda, this.workspace, tOff, 65, ref iA,
