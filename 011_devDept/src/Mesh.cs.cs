@@ -2,16 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using devDept;
-internal sealed class ScriptToken
-{
-	public ParseState source;
-	public short code;
-	public char symbol;
-	public TextStyle2 cache = new TextStyle2();
-	public ScriptToken()
-	{
-	}
-}
 internal sealed class PathHelper
 {
 	private static readonly char[] separators = new char[2] { '/', '\\' };
