@@ -19,7 +19,7 @@ using ZaltaVex.Licensing.v5;
 /// Persistent license document with its product licenses, activations and credential.
 /// </summary>
 [ComVisible(true), Serializable]
-internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
+internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 {
 	/// <summary>
 	/// Set once the document must no longer be changed.
@@ -28,16 +28,16 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	private bool isLocked;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private ItemChangedHandler changed;
+	private StatusChangedHandler changed;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private ItemChangedHandler itemChangedHandler;
+	private StatusChangedHandler itemChangedHandler;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private bool disposing;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private PropertyBag attributes;
+	private ObservableStringDictionary attributes;
 
 	/// <summary>
 	/// File name.
@@ -64,55 +64,55 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	private string alternatePath;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private DocumentOptions options;
+	private SaveLocations options;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private ProductLicenseCollection items;
+	private ActivationLicenseCollection items;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private LoadState loadState;
+	private LocationState loadState;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private int revision;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private ActivationList relations;
+	private EntryCollection relations;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private DocumentCapabilities capabilities;
+	private LocationDispositions capabilities;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private CredentialInfo credential;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private ProductLicense payload;
+	private ActivationLicense payload;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private string identifier = Guid.NewGuid ().ToString (StringTable.Get (-908950506));
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private PropertyBag notes = new PropertyBag ();
+	private ObservableStringDictionary notes = new ObservableStringDictionary ();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private bool enabled = true;
 
-	public SecureDocument ()
+	public LicenseDocument ()
 	{
-		items = new ProductLicenseCollection (this);
-		items.AddChangedHandler (new ResultEventHandler (OnItemsChanged));
+		items = new ActivationLicenseCollection (this);
+		items.AddChangedHandler (new ChangeEventHandler (OnItemsChanged));
 
-		attributes = new PropertyBag ();
-		attributes.AddChangedHandler (new ResultEventHandler (OnAttributesChanged));
+		attributes = new ObservableStringDictionary ();
+		attributes.AddItemChangedHandler (new ChangeEventHandler (OnAttributesChanged));
 
-		relations = new ActivationList ();
-		relations.AddChangedHandler (new ResultEventHandler (OnRelationsChanged));
+		relations = new EntryCollection ();
+		relations.AddChangedHandler (new ChangeEventHandler (OnRelationsChanged));
 	}
 
 	/// <summary>
 	/// Creates a new document and
 	/// initializes it with the specified file.
 	/// </summary>
-	public SecureDocument (string fileName)
+	public LicenseDocument (string fileName)
 		: this ()
 	{
 		LoadFile (fileName);
@@ -122,18 +122,18 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	/// Creates a new document and
 	/// initializes it with the specified file.
 	/// </summary>
-	public SecureDocument (string fileName, bool preferStorage)
+	public LicenseDocument (string fileName, bool preferStorage)
 		: this ()
 	{
 		LoadWithFallback (fileName, preferStorage);
 	}
 
-	void IChangeNotifier.Subscribe(ItemChangedHandler handler)
+	void IEventSource.AddHandler(StatusChangedHandler handler)
 	{
 		lock (this) { changed += handler; }
 	}
 
-	void IChangeNotifier.Unsubscribe(ItemChangedHandler handler)
+	void IEventSource.RemoveHandler(StatusChangedHandler handler)
 	{
 		lock (this) { changed -= handler; }
 	}
@@ -164,29 +164,29 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		}
 	}
 
-	private void OnRelationsChanged(object sender, CollectionChangedArgs e)
+	private void OnRelationsChanged(object sender, CollectionChangeArgs e)
 	{
-		OnChanged (sender, StringTable.Get (-908920540), e.GetValue (), e.GetAction ());
+		OnChanged (sender, StringTable.Get (-908920540), e.GetElement (), e.GetChangeAction ());
 		TrackItem (e);
 	}
 
-	private void OnItemsChanged(object sender, CollectionChangedArgs e)
+	private void OnItemsChanged(object sender, CollectionChangeArgs e)
 	{
-		OnChanged (sender, StringTable.Get (-908920556), e.GetValue (), e.GetAction ());
+		OnChanged (sender, StringTable.Get (-908920556), e.GetElement (), e.GetChangeAction ());
 		TrackItem (e);
 	}
 
-	private void TrackItem(CollectionChangedArgs e)
+	private void TrackItem(CollectionChangeArgs e)
 	{
-		var notifier = e.GetValue () as IChangeNotifier;
-		if (e.GetAction () == CollectionChangeAction.Add)
+		var notifier = e.GetElement () as IEventSource;
+		if (e.GetChangeAction () == CollectionChangeAction.Add)
 		{
 			if (itemChangedHandler == null)
-				itemChangedHandler = new ItemChangedHandler (OnItemChanged);
-			notifier.Subscribe (itemChangedHandler);
+				itemChangedHandler = new StatusChangedHandler (OnItemChanged);
+			notifier.AddHandler (itemChangedHandler);
 		}
-		else if (e.GetAction () == CollectionChangeAction.Remove)
-			notifier.Unsubscribe (itemChangedHandler);
+		else if (e.GetChangeAction () == CollectionChangeAction.Remove)
+			notifier.RemoveHandler (itemChangedHandler);
 	}
 
 	private void OnItemChanged(object sender, ChangedEventArgs e)
@@ -195,9 +195,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		OnChanged (e);
 	}
 
-	private void OnAttributesChanged(object sender, CollectionChangedArgs e)
+	private void OnAttributesChanged(object sender, CollectionChangeArgs e)
 	{
-		OnChanged (sender, StringTable.Get (-908920565), e.GetValue (), e.GetAction ());
+		OnChanged (sender, StringTable.Get (-908920565), e.GetElement (), e.GetChangeAction ());
 	}
 
 	/// <summary>
@@ -209,7 +209,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 			return;
 
 		disposing = true;
-		foreach (ProductLicense license in items)
+		foreach (ActivationLicense license in items)
 			license.Dispose ();
 		items.Clear ();
 		GC.SuppressFinalize (this);
@@ -228,11 +228,11 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		}
 	}
 
-	public bool IsReadOnly() { return (capabilities & DocumentCapabilities.ReadOnly) != 0; }
+	public bool IsReadOnly() { return (capabilities & LocationDispositions.Embedded) != 0; }
 
-	public PropertyBag GetAttributeMap() { return attributes; }
+	public ObservableStringDictionary GetAttributeMap() { return attributes; }
 
-	public PropertyBag GetNotes() { return notes; }
+	public ObservableStringDictionary GetNotes() { return notes; }
 
 	public string GetLocation() { return location; }
 
@@ -251,7 +251,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	{
 		if (location == null)
 			return ResourceFormatter.Format (StringTable.Get (-908924939), Array.Empty<object> ());
-		if (capabilities == DocumentCapabilities.ReadOnly)
+		if (capabilities == LocationDispositions.Embedded)
 			return ResourceFormatter.Format (StringTable.Get (-908920477), Array.Empty<object> ());
 		return location;
 	}
@@ -278,9 +278,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		}
 	}
 
-	public DocumentOptions GetOptions() { return options; }
+	public SaveLocations GetOptions() { return options; }
 
-	public void SetOptions(DocumentOptions value)
+	public void SetOptions(SaveLocations value)
 	{
 		EnsureWritable ();
 		if (options != value)
@@ -290,11 +290,11 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		}
 	}
 
-	public ProductLicenseCollection GetItems() { return items; }
+	public ActivationLicenseCollection GetItems() { return items; }
 
-	public ProductLicenseCollection GetItemsView() { return GetItems (); }
+	public ActivationLicenseCollection GetItemsView() { return GetItems (); }
 
-	public LoadState GetLoadState() { return loadState; }
+	public LocationState GetLoadState() { return loadState; }
 
 	public int GetRevision() { return revision; }
 
@@ -320,9 +320,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		}
 	}
 
-	public ActivationList GetRelations() { return relations; }
+	public EntryCollection GetRelations() { return relations; }
 
-	public DocumentCapabilities GetCapabilities() { return capabilities; }
+	public LocationDispositions GetCapabilities() { return capabilities; }
 
 	/// <summary>
 	/// Gets the associated credential, creating a default one when missing.
@@ -353,10 +353,10 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 			value = new CredentialInfo (CredentialInfo.DefaultName);
 
 		if (credential != null)
-			credential.Unsubscribe (new ItemChangedHandler (OnCredentialChanged));
+			credential.Unsubscribe (new StatusChangedHandler (OnCredentialChanged));
 
 		credential = value;
-		credential.Subscribe (new ItemChangedHandler (OnCredentialChanged));
+		credential.Subscribe (new StatusChangedHandler (OnCredentialChanged));
 	}
 
 	private void OnCredentialChanged(object sender, ChangedEventArgs e)
@@ -369,15 +369,15 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		OnChanged (e);
 	}
 
-	public ProductLicense GetPayload() { return payload; }
+	public ActivationLicense GetPayload() { return payload; }
 
-	public void SetPayload(ProductLicense value)
+	public void SetPayload(ActivationLicense value)
 	{
 		EnsureWritable ();
 		if (!ReferenceEquals (payload, value))
 		{
 			if (payload != null)
-				((IChangeNotifier)payload).Unsubscribe (new ItemChangedHandler (OnPayloadChanged));
+				((IEventSource)payload).RemoveHandler (new StatusChangedHandler (OnPayloadChanged));
 
 			payload = value;
 			if (value != null)
@@ -385,8 +385,8 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 
 			if (payload != null)
 			{
-				payload.licenseFile = this;
-				((IChangeNotifier)payload).Subscribe (new ItemChangedHandler (OnPayloadChanged));
+				payload.document = this;
+				((IEventSource)payload).AddHandler (new StatusChangedHandler (OnPayloadChanged));
 			}
 			OnChanged (StringTable.Get (-908920769));
 		}
@@ -398,12 +398,12 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		OnChanged (e);
 	}
 
-	public void Reset() { isLocked = true; }
+	public void Clear2() { isLocked = true; }
 
 	internal void ApplyCapabilityFlag()
 	{
 		if (ArgumentGuard.IsRestrictedRuntime ())
-			capabilities |= DocumentCapabilities.ReadOnly;
+			capabilities |= LocationDispositions.Embedded;
 	}
 
 	private void EnsureWritable()
@@ -419,7 +419,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	public ICollection FindItems(string assemblyName)
 	{
 		var collection = new ArrayList ();
-		foreach (ProductLicense license in items)
+		foreach (ActivationLicense license in items)
 		{
 			if (license.IsAssemblyAllowed (assemblyName))
 				collection.Add (license);
@@ -592,9 +592,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 
 		ulong fingerprint = GetFileFingerprint (source);
 		if (fileFingerprint != 0)
-			loadState = fileFingerprint == fingerprint ? LoadState.UpToDate : LoadState.Outdated;
+			loadState = fileFingerprint == fingerprint ? LocationState.Unaltered : LocationState.Altered;
 		else
-			loadState = LoadState.Unknown;
+			loadState = LocationState.Unknown;
 	}
 
 	/// <summary>
@@ -631,7 +631,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		{
 			throw new LicensingException (StringTable.Get (-908920702));
 		}
-		LicenseValidator.Trace (true, StringTable.Get (-908920614), new object[]
+		LicenseSession.Trace (true, StringTable.Get (-908920614), new object[]
 		{
 			fileName
 		});
@@ -681,7 +681,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 					}
 					catch (Exception error)
 					{
-						var validator = LicenseValidator.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
+						var validator = LicenseSession.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
 					}
 				}
 				finally
@@ -733,7 +733,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 						}
 						catch (Exception error)
 						{
-							var validator = LicenseValidator.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
+							var validator = LicenseSession.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
 						}
 					}
 				}
@@ -745,7 +745,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 			}
 			catch (Exception error)
 			{
-				var validator = LicenseValidator.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
+				var validator = LicenseSession.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
 
 				if (useFallback)
 				{
@@ -764,7 +764,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 					}
 					catch (Exception cacheError)
 					{
-						var cacheValidator = LicenseValidator.GetCurrent ();
+						var cacheValidator = LicenseSession.GetCurrent ();
 						if (cacheValidator != null && cacheValidator.GetOptions ().IsTraceEnabled ())
 							cacheValidator.ReportError (StringTable.Get (-908918981), this, cacheError, ErrorSeverity.Normal, Array.Empty<object> ());
 					}
@@ -780,7 +780,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 				}
 			}
 		}
-		LicenseValidator.Trace (false, StringTable.Get (-908918939), Array.Empty<object> ());
+		LicenseSession.Trace (false, StringTable.Get (-908918939), Array.Empty<object> ());
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Advanced)]
@@ -997,7 +997,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 
 		if (deactivate)
 		{
-			foreach (ProductLicense license in items)
+			foreach (ActivationLicense license in items)
 				license.Deactivate (false);
 		}
 
@@ -1005,7 +1005,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		{
 			try
 			{
-				SecureDocument fallback = new SecureDocument (fallbackPath, true);
+				LicenseDocument fallback = new LicenseDocument (fallbackPath, true);
 				fallback.DeleteFiles (true, deactivate);
 			}
 			catch (LicensingException ex)
@@ -1058,7 +1058,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 			if (alternatePath != null)
 				writer.WriteAttributeString (StringTable.Get (-908918838), alternatePath);
 			// Write each license.
-			foreach (ProductLicense license in items)
+			foreach (ActivationLicense license in items)
 			{
 				if (!license.WriteXml (writer, 0, null))
 					throw new LicensingException (StringTable.Get (-908919250), null, ErrorSeverity.Normal, new object [] { license });
@@ -1103,7 +1103,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		relations.Clear ();
 		if (credential != null)
 		{
-			credential.Unsubscribe (new ItemChangedHandler (OnItemChanged));
+			credential.Unsubscribe (new StatusChangedHandler (OnItemChanged));
 			credential = null;
 		}
 
@@ -1124,7 +1124,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 			string value = reader.GetAttribute (StringTable.Get (-908918871));
 			if (value != null)
 			{
-				options = (DocumentOptions) SupportUtilities.ParseDigits (value);
+				options = (SaveLocations) SupportUtilities.ParseDigits (value);
 			}
 			else
 			{
@@ -1165,10 +1165,10 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 				string name = reader.Name;
 				if (name == StringTable.Get (-908919192))
 				{
-					ProductLicense license = new ProductLicense ();
-					license.licenseFile = this;
+					ActivationLicense license = new ActivationLicense ();
+					license.document = this;
 					license.ReadXml (reader, null);
-					items.Add (license);
+					items.AddItem (license);
 					continue;
 				}
 				if (name == StringTable.Get (-908920565))
@@ -1193,7 +1193,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 					if (!newCredential.HasContent ())
 						continue;
 					credential = newCredential;
-					credential.Subscribe (new ItemChangedHandler (OnItemChanged));
+					credential.Subscribe (new StatusChangedHandler (OnItemChanged));
 					continue;
 				}
 				if (name == StringTable.Get (-908919175))
@@ -1201,11 +1201,11 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 					reader.Read ();
 					if (!reader.IsStartElement (StringTable.Get (-908919192)))
 						continue;
-					ProductLicense newPayload = new ProductLicense ();
-					newPayload.licenseFile = this;
+					ActivationLicense newPayload = new ActivationLicense ();
+					newPayload.document = this;
 					newPayload.ReadXml (reader, new byte[32]);
 					payload = newPayload;
-					payload.licenseFile = this;
+					payload.document = this;
 					continue;
 				}
 				reader.Skip ();
@@ -1213,9 +1213,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		}
 		else if (reader.Name == StringTable.Get (-908919192))
 		{	// single license found
-			ProductLicense license = new ProductLicense ();
+			ActivationLicense license = new ActivationLicense ();
 			license.ReadXml (reader, null);
-			items.Add (license);
+			items.AddItem (license);
 		}
 
 		if (title == null && GetItems ().Count > 0)
@@ -1225,18 +1225,18 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	/// <summary>
 	/// Writes the document back to its location, or to the data directory when it can't stay where it is.
 	/// </summary>
-	internal void Commit(LicenseValidator validator, bool hideFile)
+	internal void Commit(LicenseSession validator, bool hideFile)
 	{
-		LicenseValidator.Trace (true, StringTable.Get (-908919214), Array.Empty<object> ());
+		LicenseSession.Trace (true, StringTable.Get (-908919214), Array.Empty<object> ());
 		lock (CachingLicenseProvider.guard)
 		{
 			if (validator != null)
 			{
-				foreach (ProductLicense license in items)
+				foreach (ActivationLicense license in items)
 					validator.DecryptItem (license);
 			}
 
-			bool useDataDirectory = (this.options & DocumentOptions.Cached) != 0;
+			bool useDataDirectory = (this.options & SaveLocations.SharedFolder) != 0;
 			if (!useDataDirectory && this.options == 0 && this.location != null && IsReadOnly () && !this.location.StartsWith (DirectoryLocator.GetDataDirectory (), StringComparison.InvariantCultureIgnoreCase))
 			{
 				useDataDirectory = true;
@@ -1264,7 +1264,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 			{
 				SaveToPath (this.location, true, 0, !SupportUtilities.IsDisabledHost () && hideFile, true);
 			}
-			this.loadState = LoadState.UpToDate;
+			this.loadState = LocationState.Unaltered;
 		}
 	}
 
@@ -1374,11 +1374,11 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 	/// </summary>
 	public object Clone()
 	{
-		SecureDocument copy = new SecureDocument ();
+		LicenseDocument copy = new LicenseDocument ();
 
 		copy.capabilities = this.capabilities;
 		copy.location = this.location;
-		copy.attributes = new PropertyBag ();
+		copy.attributes = new ObservableStringDictionary ();
 
 		copy.options = this.options;
 
@@ -1389,7 +1389,7 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 
 		if (this.relations != null)
 		{
-			copy.relations = new ActivationList ();
+			copy.relations = new EntryCollection ();
 			foreach (Activation activation in relations)
 				copy.relations.Add (activation);
 		}
@@ -1397,9 +1397,9 @@ internal sealed class SecureDocument : IDisposable, ICloneable, IChangeNotifier
 		foreach (DictionaryEntry de in this.attributes)
 			copy.attributes.Add (de.Key as string, de.Value as string);
 
-		foreach (ProductLicense license in this.items)
+		foreach (ActivationLicense license in this.items)
 		{
-			ProductLicense newLicense = new ProductLicense ();
+			ActivationLicense newLicense = new ActivationLicense ();
 			newLicense.LoadFromString (license.SaveToString ());
 			copy.GetItems ().Add (newLicense);
 		}

@@ -386,7 +386,7 @@ internal sealed class ActivationLicense : License
       string key;
       if( GetDocument() != null )
          {
-         key = GetDocument().GetOriginalKey();
+         key = GetDocument().GetTitle();
          if( key == null ) return licenseKey;
          }
       else key = licenseKey;
@@ -540,7 +540,7 @@ internal sealed class ActivationLicense : License
       get
          {
          if( document == null ) return SerializeToString();
-         return document.GetLicenseKeyText();
+         return document.ToXml();
          }
       }
 
@@ -791,7 +791,7 @@ internal sealed class ActivationLicense : License
 
    public bool HasValidDocument()
       {
-      return document != null && document.IsValid();
+      return document != null && document.IsReadOnly();
       }
 
    public bool IsDisposed()
@@ -934,7 +934,7 @@ internal sealed class ActivationLicense : License
                   if( serial == null && !session.GetLicenseSettings().ForceSerialSearch() && !session.GetLicenseSettings().IsMultiUserMode() && session.GetLicenseSettings().UseStoredSerials() )
                      {
                      string keyName = StringLookup.GetString( 1159761880 );
-                     index = GetDocument().GetStoreIndex();
+                     index = GetDocument().GetRevision();
                      stored = ReadStoredValue( null, keyName + index.ToString(), AccessMode.SharedOrUser ) as string;
                      if( stored != null && stored != StringLookup.GetString( 1159775025 ) && stored != keyStore.GetKey() && ValidateSerial( session, stored ) == ValidationResult.Valid )
                         serial = stored;
@@ -983,9 +983,9 @@ internal sealed class ActivationLicense : License
             if( keyChanged && result == ValidationResult.Valid )
                {
                string keyName = StringLookup.GetString( 1159761880 );
-               index = GetDocument().GetStoreIndex();
+               index = GetDocument().GetRevision();
                string storeName = keyName + index.ToString();
-               foreach( ActivationLicense other in GetDocument().GetLicenseCollection() )
+               foreach( ActivationLicense other in GetDocument().GetItems() )
                   if( session.TryUnlockComponent( other ) && other != this ) other.Deactivate( false );
 
                isModified = true;
@@ -1153,7 +1153,7 @@ internal sealed class ActivationLicense : License
       if( this.IsActivated() )
           {
           string vl = StringLookup.GetString(1159761880);
-          int rmn = this.GetDocument().GetStoreIndex();
+          int rmn = this.GetDocument().GetRevision();
           this.WriteStoredValue(null, vl + rmn.ToString(), null, AccessMode.SharedOrUser );
           this.SetStoredKey(null);
           }
@@ -1163,14 +1163,14 @@ internal sealed class ActivationLicense : License
          foreach( LicenseComponent2 item in items )
                ( (LicenseItem)item ).SaveStoredKeys();
 
-      if( this.GetDocument().GetFilePath() != null && System.IO.File.Exists( this.GetDocument().GetFilePath() ) )
+      if( this.GetDocument().GetFallbackPath() != null && System.IO.File.Exists( this.GetDocument().GetFallbackPath() ) )
          {
-         LicenseDocument smm = new LicenseDocument( this.GetDocument().GetFilePath(), false );
-         ActivationLicense rml = smm.GetLicenseCollection()[this.instanceId];
+         LicenseDocument smm = new LicenseDocument( this.GetDocument().GetFallbackPath(), false );
+         ActivationLicense rml = smm.GetItems()[this.instanceId];
          if( rml != null ) rml.Deactivate( b );
          }
 
-      if( b == true ) this.GetDocument().Save( this.GetDocument().GetSavePath(), true, SaveOptions.Full, true, true );
+      if( b == true ) this.GetDocument().SaveToPath( this.GetDocument().GetLocation(), true, IXmlContext.Normal, true, true );
       }
 
    internal void LoadFromXml( XmlReader a, byte[] privateKeyCypher )
@@ -1733,7 +1733,7 @@ internal sealed class ActivationLicense : License
       LicenseSession.WriteLog( true, StringLookup.GetString( 1159774259 ), saveKeyFile, isModified, keyDirty );
       if( this.isModified || saveKeyFile || this.keyDirty )
          using( LicenseCache.AcquireContextMutex( this.publicKey ) )
-            document.Persist( c, true );
+            document.Commit( c, true );
       this.keyDirty = false;
       }
 

@@ -340,7 +340,7 @@ internal sealed class LicenseCache : LicenseProvider
         if (context.GetLicenseSettings().GetLicense() != null)
         {
             result = AcceptLicense(context, SelectLicense(context,
-                context.GetLicenseSettings().GetLicense().GetLicenseList(), false, badLicenses));
+                context.GetLicenseSettings().GetLicense().GetItems(), false, badLicenses));
 
             // Licenses set aside by the first pass get a second chance here with trials deferred,
             // before any wider search.
@@ -390,7 +390,7 @@ internal sealed class LicenseCache : LicenseProvider
                         {
                             selectedDocument = new LicenseDocument(licenseFileName);
                             result = AcceptLicense(context, SelectLicense(context,
-                                selectedDocument.GetLicenseList(), false, badLicenses));
+                                selectedDocument.GetItems(), false, badLicenses));
                             if (result != null)
                                 break;
                         }
@@ -449,7 +449,7 @@ internal sealed class LicenseCache : LicenseProvider
                     LicenseDocument typeDocument = LoadTypeLicense(context.GetTargetType());
                     if (typeDocument != null)
                         result = AcceptLicense(context,
-                            SelectLicense(context, typeDocument.GetLicenseList(), false, badLicenses));
+                            SelectLicense(context, typeDocument.GetItems(), false, badLicenses));
                     else
                         context.ReportError(StringLookup.GetString(1159735339), null, null, ErrorSeverity.Low,
                             new object[] { Formatter.FormatMessage(StringLookup.GetString(1159784041), new object[0]) });
@@ -645,7 +645,7 @@ internal sealed class LicenseCache : LicenseProvider
     {
         ILicensed component = args[0] as ILicensed;
         ActivationLicense license = ((LicenseComponent2)component).Owner;
-        foreach (ActivationLicense item in license.GetDocument().GetLicenseList())
+        foreach (ActivationLicense item in license.GetDocument().GetItems())
         {
             session.TryUnlockComponent(item);
         }
@@ -743,7 +743,7 @@ internal sealed class LicenseCache : LicenseProvider
         // After a successful commit, the license is deactivated and saved, and any cached copies
         // are released, so later requests reload the updated document.
         license.Deactivate(false);
-        license.GetDocument().Save(true, true);
+        license.GetDocument().DeleteFiles(true, true);
         ReleaseLicense(license);
         keys.AddRange(session.IssuedKeys.Values);
         session.LogMessage(StringLookup.GetString(1159734790), new object[0]);
@@ -1062,7 +1062,7 @@ internal sealed class LicenseCache : LicenseProvider
         {
             // When a placeholder exists beside a license file, the placeholder path takes the
             // file's place in the list.
-            string placeHolderFile = LicenseDocument.GetPlaceholderPath(files[i]);
+            string placeHolderFile = LicenseDocument.GetTempFilePath(files[i]);
             if (File.Exists(placeHolderFile))
             {
                 files[i] = placeHolderFile;
@@ -1073,12 +1073,12 @@ internal sealed class LicenseCache : LicenseProvider
         {
             if (!SecurityConfig.IsRijndaelUnavailable())
             {
-                IsolatedStorageFile file = LicenseDocument.GetIsolatedStorage();
+                IsolatedStorageFile file = LicenseDocument.GetStorage();
                 try
                 {
-                    string filepattern = Path.Combine(LicenseDocument.StripPath(Path.GetDirectoryName(folder)),
+                    string filepattern = Path.Combine(LicenseDocument.GetStorageDirectory(Path.GetDirectoryName(folder)),
                         StringLookup.GetString(1159734314));
-                    if (LicenseDocument.IsStorageAvailable(Path.GetDirectoryName(folder)))
+                    if (LicenseDocument.StorageDirectoryExists(Path.GetDirectoryName(folder)))
                     {
                         foreach (string iFileName in file.GetFileNames(filepattern))
                         {
@@ -1138,12 +1138,12 @@ internal sealed class LicenseCache : LicenseProvider
 
         if (licenseList != null)
         {
-            context.LogMessage(StringLookup.GetString(1159734357), new object[] { licenseList.Owner.Location });
+            context.LogMessage(StringLookup.GetString(1159734357), new object[] { licenseList.Owner.location });
             // Each document location is processed at most once per session. This stops loops when
             // an update path points back to a document that is already loaded.
-            if (loadedDocuments.Contains(licenseList.Owner.Location))
+            if (loadedDocuments.Contains(licenseList.Owner.location))
                 return null;
-            loadedDocuments.Add(licenseList.Owner.Location);
+            loadedDocuments.Add(licenseList.Owner.location);
             context.Track(licenseList.GetOwner());
 
             String licenseFile = licenseList.GetOwner().GetUpdatePath();
@@ -1167,17 +1167,17 @@ internal sealed class LicenseCache : LicenseProvider
 
                     // The update document replaces the current list when its signature differs or
                     // its version is higher. The equal-and-matching case is simply disposed.
-                    if (primaryDocument == null || primaryDocument.GetSignature() != licenseList.GetOwner().GetSignature() ||
-                        primaryDocument.GetVersion() > licenseList.GetOwner().GetVersion())
+                    if (primaryDocument == null || primaryDocument.GetIdentifier() != licenseList.GetOwner().GetIdentifier() ||
+                        primaryDocument.GetRevision() > licenseList.GetOwner().GetRevision())
                     {
                         context.ReportError(StringLookup.GetString(1159734444), primaryDocument, null, ErrorSeverity.Low,
                             new object[] { licenseFile });
                         if (primaryDocument != null)
                         {
-                            licenseList = primaryDocument.GetLicenseList();
-                            if (loadedDocuments.Contains(licenseList.Owner.Location))
+                            licenseList = primaryDocument.GetItems();
+                            if (loadedDocuments.Contains(licenseList.Owner.location))
                                 return null;
-                            loadedDocuments.Add(licenseList.Owner.Location);
+                            loadedDocuments.Add(licenseList.Owner.location);
                         }
                     }
                     else
@@ -1411,11 +1411,11 @@ internal sealed class LicenseCache : LicenseProvider
         {
             ArrayList badLicenses = new ArrayList();
             LicenseDocument document = context.ActiveDocument;
-            ActivationLicense result = SelectLicense(context, document.GetLicenseList(), false, badLicenses);
+            ActivationLicense result = SelectLicense(context, document.GetItems(), false, badLicenses);
             if (result == null)
                 result = SelectLicense(context, badLicenses, true, null);
             if (result != null)
-                result.GetDocument().Refresh(context, true);
+                result.GetDocument().Commit(context, true);
             return result;
         }
     }
@@ -1438,8 +1438,8 @@ internal sealed class LicenseCache : LicenseProvider
             if (stream != null)
             {
                 LicenseDocument embeddedDocument = new LicenseDocument();
-                embeddedDocument.Load(stream);
-                embeddedDocument.Initialize();
+                embeddedDocument.LoadStream(stream);
+                embeddedDocument.ApplyCapabilityFlag();
                 string path = null;
                 if (LicenseManager.CurrentContext != null)
                 {
@@ -1453,13 +1453,13 @@ internal sealed class LicenseCache : LicenseProvider
                 }
                 if (path == null)
                     path = GetAssemblyLocation(type.Assembly) + StringLookup.GetString(1159734424);
-                embeddedDocument.Location = path;
-                string placeHolderFile = LicenseDocument.GetPlaceholderPath(path);
-                if (File.Exists(path) || LicenseDocument.ExistsRemote(path) || File.Exists(placeHolderFile))
+                embeddedDocument.location = path;
+                string placeHolderFile = LicenseDocument.GetTempFilePath(path);
+                if (File.Exists(path) || LicenseDocument.StorageFileExists(path) || File.Exists(placeHolderFile))
                 {
                     LicenseDocument fileDocument = new LicenseDocument(path, true);
-                    fileDocument.Initialize();
-                    if (embeddedDocument.GetVersion() <= fileDocument.GetVersion())
+                    fileDocument.ApplyCapabilityFlag();
+                    if (embeddedDocument.GetRevision() <= fileDocument.GetRevision())
                         return fileDocument;
                 }
                 return embeddedDocument;
@@ -1550,17 +1550,17 @@ internal sealed class LicenseCache : LicenseProvider
             if (pluginText == null)
                 return null;
             LicenseDocument document = new LicenseDocument();
-            document.ParseText(pluginText);
+            document.FromXml(pluginText);
             // The location is derived from the assembly path plus a stable hash of the type name.
             // An external document stored at that path overrides the embedded text.
-            document.Location = GetAssemblyLocation(assembly) + StringLookup.GetString(1159734133) +
+            document.location = GetAssemblyLocation(assembly) + StringLookup.GetString(1159734133) +
                 ArgumentGuard.GetStableHash(context.GetTargetType().AssemblyQualifiedName).ToString(StringLookup.GetString(1159783295),
                     CultureInfo.InvariantCulture);
-            if (File.Exists(document.GetLocation()) || LicenseDocument.ExistsRemote(document.GetLocation()))
-                document.Load(document.GetLocation(), true);
+            if (File.Exists(document.GetLocation()) || LicenseDocument.StorageFileExists(document.GetLocation()))
+                document.LoadWithFallback(document.GetLocation(), true);
             else
-                document.Initialize();
-            license = SelectLicense(context, document.GetLicenseList(), false, badLicenses);
+                document.ApplyCapabilityFlag();
+            license = SelectLicense(context, document.GetItems(), false, badLicenses);
         }
         finally
         {
