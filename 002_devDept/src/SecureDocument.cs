@@ -493,7 +493,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			{
 				#region From IsolatedStorage
 
-				if (SupportUtilities.IsRijndaelBlocked ())
+				if (SecurityConfig.IsRijndaelUnavailable ())
 					throw new LicensingException (StringTable.Get (-908920723));
 
 				IsolatedStorageFileStream iss = null;
@@ -568,7 +568,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			source.Read (lengthBytes, 0, lengthBytes.Length);
 			byte[] data = new byte[BitConverter.ToInt32 (lengthBytes, 0)];
 			source.Read (data, 0, data.Length);
-			using (SymmetricAlgorithm algorithm = SupportUtilities.CreateSymmetricAlgorithm (false))
+			using (SymmetricAlgorithm algorithm = SecurityConfig.CreateSymmetricAlgorithm (false))
 			{
 				algorithm.IV = new byte[16];
 				algorithm.Key = new byte[32];
@@ -631,7 +631,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		{
 			throw new LicensingException (StringTable.Get (-908920702));
 		}
-		LicenseSession.Trace (true, StringTable.Get (-908920614), new object[]
+		LicenseSession.WriteLog (true, StringTable.Get (-908920614), new object[]
 		{
 			fileName
 		});
@@ -639,7 +639,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		{
 			#region Save to IsolatedStorage
 
-			if (SupportUtilities.IsRijndaelBlocked ())
+			if (SecurityConfig.IsRijndaelUnavailable ())
 				throw new LicensingException (StringTable.Get (-908920723));
 			IsolatedStorageFileStream iss = null;
 			try
@@ -681,7 +681,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 					}
 					catch (Exception error)
 					{
-						var validator = LicenseSession.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
+						var validator = LicenseSession.GetCurrentSession (); if (validator != null && validator.GetLicenseSettings ().IsDiagnosticsEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
 					}
 				}
 				finally
@@ -716,7 +716,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				if (!Directory.Exists (directory))
 				{
 					Directory.CreateDirectory (directory);
-					SupportUtilities.ShellDeletePath (directory);
+					SecurityConfig.ExecuteFileOperation (directory);
 				}
 
 				FileStream fs = new FileStream (fileName, FileMode.OpenOrCreate, FileAccess.Write);
@@ -728,12 +728,12 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 					{
 						try
 						{
-							SupportUtilities.ShellDeletePath (fileName);
+							SecurityConfig.ExecuteFileOperation (fileName);
 							File.SetAttributes (fileName, FileAttributes.ReadOnly | FileAttributes.Hidden | FileAttributes.System);
 						}
 						catch (Exception error)
 						{
-							var validator = LicenseSession.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
+							var validator = LicenseSession.GetCurrentSession (); if (validator != null && validator.GetLicenseSettings ().IsDiagnosticsEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
 						}
 					}
 				}
@@ -745,7 +745,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			}
 			catch (Exception error)
 			{
-				var validator = LicenseSession.GetCurrent (); if (validator != null && validator.GetOptions ().IsTraceEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
+				var validator = LicenseSession.GetCurrentSession (); if (validator != null && validator.GetLicenseSettings ().IsDiagnosticsEnabled ()) validator.ReportError (StringTable.Get (-908918981), this, error, ErrorSeverity.Low, Array.Empty<object> ());
 
 				if (useFallback)
 				{
@@ -764,8 +764,8 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 					}
 					catch (Exception cacheError)
 					{
-						var cacheValidator = LicenseSession.GetCurrent ();
-						if (cacheValidator != null && cacheValidator.GetOptions ().IsTraceEnabled ())
+						var cacheValidator = LicenseSession.GetCurrentSession ();
+						if (cacheValidator != null && cacheValidator.GetLicenseSettings ().IsDiagnosticsEnabled ())
 							cacheValidator.ReportError (StringTable.Get (-908918981), this, cacheError, ErrorSeverity.Normal, Array.Empty<object> ());
 					}
 					if (fileName != null && fileName.Length > 0 && !fileName.StartsWith (StringTable.Get (-908920822)) && File.Exists (fileName))
@@ -780,7 +780,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				}
 			}
 		}
-		LicenseSession.Trace (false, StringTable.Get (-908918939), Array.Empty<object> ());
+		LicenseSession.WriteLog (false, StringTable.Get (-908918939), Array.Empty<object> ());
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Advanced)]
@@ -829,7 +829,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			byte[] rawBytes = Encoding.UTF8.GetBytes (xmlText);
 
 			byte[] encryptedRawBytes;
-			using (SymmetricAlgorithm algorithm = SupportUtilities.CreateSymmetricAlgorithm (false))
+			using (SymmetricAlgorithm algorithm = SecurityConfig.CreateSymmetricAlgorithm (false))
 			{
 				algorithm.IV = new byte[16];
 				algorithm.Key = new byte[32];
@@ -960,13 +960,13 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		{
 			if (path.StartsWith (StringTable.Get (-908920822)))
 			{
-				if (!SupportUtilities.IsRijndaelBlocked ())
+				if (!SecurityConfig.IsRijndaelUnavailable ())
 				{
 					using (new DisposableGuard ())
 					{
 						if (storagePhysicalPath != null && File.Exists (storagePhysicalPath))
 						{
-							SupportUtilities.ShellDeletePath (storagePhysicalPath);
+							SecurityConfig.ExecuteFileOperation (storagePhysicalPath);
 							File.SetAttributes (storagePhysicalPath, FileAttributes.Normal);
 							File.Delete (storagePhysicalPath);
 						}
@@ -987,7 +987,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				{
 					if (File.Exists (path))
 					{
-						SupportUtilities.ShellDeletePath (path);
+						SecurityConfig.ExecuteFileOperation (path);
 						File.SetAttributes (path, FileAttributes.Normal);
 					}
 					File.Delete (path);
@@ -1124,7 +1124,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			string value = reader.GetAttribute (StringTable.Get (-908918871));
 			if (value != null)
 			{
-				options = (SaveLocations) SupportUtilities.ParseDigits (value);
+				options = (SaveLocations) SecurityConfig.ParseInt (value);
 			}
 			else
 			{
@@ -1142,7 +1142,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			value = reader.GetAttribute (StringTable.Get (-908918882));
 			if (value != null)
 			{
-				revision = SupportUtilities.ParseDigits (value);
+				revision = SecurityConfig.ParseInt (value);
 			}
 			else
 			{
@@ -1227,17 +1227,17 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	/// </summary>
 	internal void Commit(LicenseSession validator, bool hideFile)
 	{
-		LicenseSession.Trace (true, StringTable.Get (-908919214), Array.Empty<object> ());
-		lock (CachingLicenseProvider.guard)
+		LicenseSession.WriteLog (true, StringTable.Get (-908919214), Array.Empty<object> ());
+		lock (LicenseCache.ContextLock)
 		{
 			if (validator != null)
 			{
 				foreach (ActivationLicense license in items)
-					validator.DecryptItem (license);
+					validator.Track (license);
 			}
 
 			bool useDataDirectory = (this.options & SaveLocations.SharedFolder) != 0;
-			if (!useDataDirectory && this.options == 0 && this.location != null && IsReadOnly () && !this.location.StartsWith (DirectoryLocator.GetDataDirectory (), StringComparison.InvariantCultureIgnoreCase))
+			if (!useDataDirectory && this.options == 0 && this.location != null && IsReadOnly () && !this.location.StartsWith (SettingsCache.GetStoragePath (), StringComparison.InvariantCultureIgnoreCase))
 			{
 				useDataDirectory = true;
 			}
@@ -1247,7 +1247,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				string fileName = this.alternatePath;
 				if (fileName == null)
 				{
-					fileName = Path.Combine (DirectoryLocator.GetDataDirectory (), (this.location != null) ? Path.GetFileNameWithoutExtension (this.location) : Guid.NewGuid ().ToString (StringTable.Get (-908950506)));
+					fileName = Path.Combine (SettingsCache.GetStoragePath (), (this.location != null) ? Path.GetFileNameWithoutExtension (this.location) : Guid.NewGuid ().ToString (StringTable.Get (-908950506)));
 				}
 
 				if (Path.GetExtension (fileName) != StringTable.Get (-908920689))
@@ -1258,11 +1258,11 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				{
 					this.fallbackPath = this.location;
 				}
-				SaveToPath (fileName, true, 0, !SupportUtilities.IsDisabledHost () && hideFile, true);
+				SaveToPath (fileName, true, 0, !SecurityConfig.IsReservedFlag () && hideFile, true);
 			}
 			else if (this.location != null)
 			{
-				SaveToPath (this.location, true, 0, !SupportUtilities.IsDisabledHost () && hideFile, true);
+				SaveToPath (this.location, true, 0, !SecurityConfig.IsReservedFlag () && hideFile, true);
 			}
 			this.loadState = LocationState.Unaltered;
 		}
@@ -1283,7 +1283,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 
 	internal static bool StorageFileExists(string fileName)
 	{
-		if (SupportUtilities.IsRijndaelBlocked ())
+		if (SecurityConfig.IsRijndaelUnavailable ())
 			return false;
 
 		try
@@ -1302,7 +1302,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 
 	internal static bool StorageDirectoryExists(string path)
 	{
-		if (SupportUtilities.IsRijndaelBlocked ())
+		if (SecurityConfig.IsRijndaelUnavailable ())
 			return false;
 
 		try
@@ -1334,13 +1334,13 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	internal static string GetTempFilePath(string file)
 	{
 		string nameNoExt = Path.GetFileNameWithoutExtension (file);
-		return Path.Combine (DirectoryLocator.GetDataDirectory (),
+		return Path.Combine (SettingsCache.GetStoragePath (),
 			string.Format (StringTable.Get (-908919137), nameNoExt, file.ToLower ().GetHashCode ()));
 	}
 
 	private static bool IsLocalCachePath(string file)
 	{
-		string cacheDirectory = Path.Combine (DirectoryLocator.GetDataDirectory (), StringTable.Get (-908919166));
+		string cacheDirectory = Path.Combine (SettingsCache.GetStoragePath (), StringTable.Get (-908919166));
 		return string.Compare (file, 0, cacheDirectory, 0, cacheDirectory.Length, true) == 0;
 	}
 
@@ -1364,7 +1364,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 
 	private static void EnsureLocalCacheDirectory()
 	{
-		string cacheDirectory = Path.Combine (DirectoryLocator.GetDataDirectory (), StringTable.Get (-908919166));
+		string cacheDirectory = Path.Combine (SettingsCache.GetStoragePath (), StringTable.Get (-908919166));
 		if (!Directory.Exists (cacheDirectory))
 			Directory.CreateDirectory (cacheDirectory);
 	}
