@@ -381,7 +381,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 
 			payload = value;
 			if (value != null)
-				value.SetIsTrial (true);
+				value.SetReadOnly (true);
 
 			if (payload != null)
 			{
@@ -421,7 +421,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		var collection = new ArrayList ();
 		foreach (ActivationLicense license in items)
 		{
-			if (license.IsAssemblyAllowed (assemblyName))
+			if (license.IsAssemblyTrusted (assemblyName))
 				collection.Add (license);
 		}
 
@@ -600,7 +600,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	/// <summary>
 	/// Saves the document to a file, falling back to the local cache or isolated storage.
 	/// </summary>
-	internal void SaveToPath(string fileName, bool useFallback, IXmlContext context, bool hideFile, bool updateFingerprint)
+	internal void SaveToPath(string fileName, bool useFallback, SaveOptions context, bool hideFile, bool updateFingerprint)
 	{
 		bool matched = false;
 		if (fileName == null)
@@ -784,7 +784,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Advanced)]
-	public void Save(string fileName, bool useFallback, IXmlContext context)
+	public void Save(string fileName, bool useFallback, SaveOptions context)
 	{
 		SaveToPath (fileName, useFallback, context, false, false);
 	}
@@ -794,10 +794,10 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	/// </summary>
 	public void SaveStream(Stream target, bool plainText)
 	{
-		WriteToStream (target, plainText, false, 0);
+		WriteToStream (target, plainText, false, SaveOptions.Full);
 	}
 
-	private void WriteToStream(Stream target, bool plainText, bool updateFingerprint, IXmlContext context)
+	private void WriteToStream(Stream target, bool plainText, bool updateFingerprint, SaveOptions context)
 	{
 		if (updateFingerprint)
 			fileFingerprint = GetFileFingerprint (target);
@@ -941,11 +941,11 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		return 0;
 	}
 
-	public void Save(string fileName) { Save (fileName, false, 0); }
+	public void Save(string fileName) { Save (fileName, false, SaveOptions.Full); }
 
 	public void Save() { Save ((string) null); }
 
-	public void Save(bool useFallback) { Save (null, useFallback, 0); }
+	public void Save(bool useFallback) { Save (null, useFallback, SaveOptions.Full); }
 
 	/// <summary>
 	/// Deletes the stored file and, when asked, the fallback file and the licenses' activations.
@@ -1021,11 +1021,11 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	/// </summary>
 	public string ToXml()
 	{
-		return ToXml (IXmlContext.Latest);
+		return ToXml (SaveOptions.Full);
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
-	public string ToXml(IXmlContext context)
+	public string ToXml(SaveOptions context)
 	{
 		using (var ms = new MemoryStream (1024))
 		{
@@ -1060,7 +1060,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			// Write each license.
 			foreach (ActivationLicense license in items)
 			{
-				if (!license.WriteXml (writer, 0, null))
+				if (!license.WriteXml (writer, SaveOptions.Full, null))
 					throw new LicensingException (StringTable.Get (-908919250), null, ErrorSeverity.Normal, new object [] { license });
 			}
 			attributes.WriteXml (writer, StringTable.Get (-908920565));
@@ -1076,7 +1076,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			if (payload != null)
 			{
 				writer.WriteStartElement (StringTable.Get (-908919175));
-				payload.WriteXml (writer, 0, null);
+				payload.WriteXml (writer, SaveOptions.Full, null);
 				writer.WriteEndElement ();
 			}
 			writer.Close ();
@@ -1167,7 +1167,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				{
 					ActivationLicense license = new ActivationLicense ();
 					license.document = this;
-					license.ReadXml (reader, null);
+					license.LoadFromXml (reader, null);
 					items.AddItem (license);
 					continue;
 				}
@@ -1203,7 +1203,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 						continue;
 					ActivationLicense newPayload = new ActivationLicense ();
 					newPayload.document = this;
-					newPayload.ReadXml (reader, new byte[32]);
+					newPayload.LoadFromXml (reader, new byte[32]);
 					payload = newPayload;
 					payload.document = this;
 					continue;
@@ -1214,7 +1214,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		else if (reader.Name == StringTable.Get (-908919192))
 		{	// single license found
 			ActivationLicense license = new ActivationLicense ();
-			license.ReadXml (reader, null);
+			license.LoadFromXml (reader, null);
 			items.AddItem (license);
 		}
 
@@ -1258,11 +1258,11 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				{
 					this.fallbackPath = this.location;
 				}
-				SaveToPath (fileName, true, 0, !SecurityConfig.IsReservedFlag () && hideFile, true);
+				SaveToPath (fileName, true, SaveOptions.Full, !SecurityConfig.IsReservedFlag () && hideFile, true);
 			}
 			else if (this.location != null)
 			{
-				SaveToPath (this.location, true, 0, !SecurityConfig.IsReservedFlag () && hideFile, true);
+				SaveToPath (this.location, true, SaveOptions.Full, !SecurityConfig.IsReservedFlag () && hideFile, true);
 			}
 			this.loadState = LocationState.Unaltered;
 		}
@@ -1400,7 +1400,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		foreach (ActivationLicense license in this.items)
 		{
 			ActivationLicense newLicense = new ActivationLicense ();
-			newLicense.LoadFromString (license.SaveToString ());
+			newLicense.LoadFromString (license.SerializeToString ());
 			copy.GetItems ().Add (newLicense);
 		}
 

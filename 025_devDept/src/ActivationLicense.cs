@@ -1170,7 +1170,7 @@ internal sealed class ActivationLicense : License
          if( rml != null ) rml.Deactivate( b );
          }
 
-      if( b == true ) this.GetDocument().SaveToPath( this.GetDocument().GetLocation(), true, IXmlContext.Normal, true, true );
+      if( b == true ) this.GetDocument().SaveToPath( this.GetDocument().GetLocation(), true, SaveOptions.Full, true, true );
       }
 
    internal void LoadFromXml( XmlReader a, byte[] privateKeyCypher )
