@@ -250,9 +250,9 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	public string GetDisplayName()
 	{
 		if (location == null)
-			return ResourceFormatter.Format (StringTable.Get (-908924939), Array.Empty<object> ());
+			return Formatter.FormatMessage (StringTable.Get (-908924939), Array.Empty<object> ());
 		if (capabilities == LocationDispositions.Embedded)
-			return ResourceFormatter.Format (StringTable.Get (-908920477), Array.Empty<object> ());
+			return Formatter.FormatMessage (StringTable.Get (-908920477), Array.Empty<object> ());
 		return location;
 	}
 
@@ -962,7 +962,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			{
 				if (!SecurityConfig.IsRijndaelUnavailable ())
 				{
-					using (new DisposableGuard ())
+					using (new ScopeGuard ())
 					{
 						if (storagePhysicalPath != null && File.Exists (storagePhysicalPath))
 						{
@@ -983,7 +983,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			}
 			else
 			{
-				using (new DisposableGuard ())
+				using (new ScopeGuard ())
 				{
 					if (File.Exists (path))
 					{
