@@ -10,10 +10,10 @@ using System.Threading;
 
 abstract class LicenseGuard : IDisposable {
     internal BuildMode femMode;
-    internal SessionState SessionState;
+    internal HostInfo SessionState;
     internal EditionCode phase;
-    internal RuntimeContext context;
-    internal ReportSink ReportSink;
+    internal TelemetrySink context;
+    internal UserLevel ReportSink;
     static readonly object watchLock = new object();
     Timer watchTimer;
     int watchTicks = 1;

@@ -12,7 +12,7 @@ internal sealed class NamedItem : IEventSource
 
 	private string _label;
 
-	private Category _category;
+	private ZaltaVex.Licensing.v5.CustomFieldType _category;
 
 	private string _description;
 
@@ -20,7 +20,7 @@ internal sealed class NamedItem : IEventSource
 	{
 	}
 
-	public NamedItem(string name, string label, Category category, string description)
+	public NamedItem(string name, string label, ZaltaVex.Licensing.v5.CustomFieldType category, string description)
 	{
 		_name = name;
 		_label = label;
@@ -97,12 +97,12 @@ internal sealed class NamedItem : IEventSource
 		}
 	}
 
-	public Category GetCategory()
+	public ZaltaVex.Licensing.v5.CustomFieldType GetCategory()
 	{
 		return _category;
 	}
 
-	public void SetCategory(Category value)
+	public void SetCategory(ZaltaVex.Licensing.v5.CustomFieldType value)
 	{
 		EnsureNotFrozen();
 		if (_category != value)

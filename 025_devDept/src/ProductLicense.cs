@@ -392,16 +392,16 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
             writer.WriteStartElement(StringLookup.GetString(1159776951));
             // A requirement with no key stops the write with false after its start element was
             // already opened, leaving the output incomplete.
-            if (item.GetKey() == null)
+            if (item.GetName() == null)
                 return false;
-            writer.WriteAttributeString(StringLookup.GetString(1159776931), item.GetKey());
-            if (item.GetDescription() != null)
-                writer.WriteAttributeString(StringLookup.GetString(1159788203), item.GetDescription());
-            writer.WriteAttributeString(StringLookup.GetString(1159790056), ((int)item.GetKind()).ToString());
+            writer.WriteAttributeString(StringLookup.GetString(1159776931), item.GetName());
+            if (item.GetLabel() != null)
+                writer.WriteAttributeString(StringLookup.GetString(1159788203), item.GetLabel());
+            writer.WriteAttributeString(StringLookup.GetString(1159790056), ((int)item.GetCategory()).ToString());
             // The value attribute is written only for Custom requirements; other kinds lose any
             // value they carry.
-            if (item.GetValue() != null && item.GetKind() == NamedItemKind.Custom)
-                writer.WriteAttributeString(StringLookup.GetString(1159776964), item.GetValue());
+            if (item.GetDescription() != null && item.GetCategory() == ZaltaVex.Licensing.v5.CustomFieldType.Custom)
+                writer.WriteAttributeString(StringLookup.GetString(1159776964), item.GetDescription());
             writer.WriteEndElement();
         }
         foreach (string mode in modes)
@@ -486,7 +486,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                     string itemValue = reader.GetAttribute(StringLookup.GetString(1159776964));
                     // The kind is stored as an integer and cast without a range check, so any
                     // parsed number becomes a NamedItemKind.
-                    requirements.Add6(new NamedItem(key, description, (NamedItemKind)SecurityConfig.ParseInt(value), itemValue));
+                    requirements.Add6(new NamedItem(key, description, (ZaltaVex.Licensing.v5.CustomFieldType)SecurityConfig.ParseInt(value), itemValue));
                     reader.Read();
                 }
                 else if (elementName == StringLookup.GetString(1159776940))
