@@ -11,7 +11,7 @@ using System.Xml;
 /// OnCollectionChanged lets the edit through.
 /// </summary>
 [Serializable()]
-internal sealed class BitFlagStringList:StringList
+internal sealed class FlagNameTable:ContainerBase
 {
 #region Fields
 [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -22,10 +22,10 @@ private int segmentCount;
 private bool isUpdating;
 #endregion
 #region Constructor
-public BitFlagStringList():this(-1, null)
+public FlagNameTable():this(-1, null)
 {
 }
-public BitFlagStringList(int size, string baseKey)
+public FlagNameTable(int size, string baseKey)
 {
 // -1 means "use the maximum"; 31 keeps every flag inside the positive range of an int.
 if(size==-1)
@@ -40,13 +40,22 @@ for(int i=0;
 i<size;
 i++)
 defaultValues[i]=baseKey+i;
-AddRange(defaultValues);
+isUpdating=true;
+try
+{
+foreach(string name in defaultValues)
+AsList().Add(name);
+}
+finally
+{
+isUpdating=false;
+}
 }
 #endregion
 #region Flag indexer
 [IndexerName("Item")]
 [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-public string this[FlagValue key]
+public string this[FlagBits key]
 {
 get
 {
@@ -67,7 +76,7 @@ isUpdating=false;
 }
 }
 }
-private int BitToIndex(FlagValue bit)
+private int BitToIndex(FlagBits bit)
 {
 // Index of the highest set bit: 1 gives 0, 8 gives 3, and 0 gives -1. With several bits set, only
 // the highest one counts.
@@ -89,14 +98,14 @@ public string this[int key]
 {
 get
 {
-return base[key];
+return AsList()[key] as string;
 }
 set
 {
 isUpdating=true;
 try
 {
-base[key]=value;
+AsList()[key]=value;
 }
 finally
 {
@@ -105,13 +114,13 @@ isUpdating=false;
 }
 }
 #endregion
-protected override void OnCollectionChanged(CollectionChangedArgs e)
+protected override void OnChanging(CollectionChangeArgs e)
 {
 // Any add, remove or replace outside an isUpdating section throws, so the list size stays fixed.
 // Refresh actions always pass through.
-if(!isUpdating&&e.GetAction()!=CollectionChangeAction.Refresh)
-throw new LicensingException(StringTable.GetString(-908925948), new object[]{e.GetValue()});
-base.OnCollectionChanged(e);
+if(!isUpdating&&e.GetChangeAction()!=CollectionChangeAction.Refresh)
+throw new LicensingException(StringTable.GetString(-908925948), new object[]{e.GetElement()});
+base.OnChanging(e);
 }
 public int GetLastDifferentSegment()
 {
@@ -140,7 +149,7 @@ isUpdating=false;
 }
 #region Serialization functions
 #region Write
-public override void WriteXml(XmlWriter xmlWriter, string name, string segmentName, string indexName, int start, int end)
+public void WriteXml(XmlWriter xmlWriter, string name, string segmentName, string indexName, int start, int end)
 {
 if(xmlWriter==null)
 throw new ArgumentNullException(StringTable.GetString(-908925848));
@@ -172,7 +181,7 @@ xmlWriter.WriteEndElement();
 }
 #endregion
 #region Read
-public override bool ReadXml(XmlReader xmlReader, string name, string segmentName, string indexName, bool checkValues)
+public bool ReadXml(XmlReader xmlReader, string name, string segmentName, string indexName, bool checkValues)
 {
 if(xmlReader==null)
 throw new ArgumentNullException(StringTable.GetString(-908925765));
@@ -232,15 +241,15 @@ return true;
 #endregion
 #endregion
 #region Conversion functions
-public string ToString(FlagValue bits)
+public string ToString(FlagBits bits)
 {
 return ToString(bits, (string)null);
 }
-public string ToString(FlagValue bits, string separator)
+public string ToString(FlagBits bits, string separator)
 {
 return ToString(bits, separator, null);
 }
-public string ToString(FlagValue bits, string separator, string format)
+public string ToString(FlagBits bits, string separator, string format)
 {
 #pragma warning disable 612, 618
 if(separator==null)
@@ -265,13 +274,25 @@ value=value>>1;
 }
 return result.ToString();
 }
-public FlagValue ParseFlags(string text)
+private int IndexOfString(string value)
+{
+int i=AsList().IndexOf(value);
+if(i>=0)
+return i;
+for(i=0;
+i<Count;
+i++)
+if(string.Compare(AsList()[i] as string, value, true)==0)
+return i;
+return -1;
+}
+public FlagBits ParseFlags(string text)
 {
 return ParseFlags(text, (string)null);
 }
-public FlagValue ParseFlags(string text, string separator)
+public FlagBits ParseFlags(string text, string separator)
 {
-FlagValue result=default(FlagValue);
+FlagBits result=default(FlagBits);
 if(text==null||text.Length==0)
 return result;
 if(separator==null)
@@ -280,7 +301,7 @@ foreach(string part in text.Split(new string[]{separator}, StringSplitOptions.Re
 {
 int index=IndexOfString(part.Trim());
 if(index!=-1)
-result=(FlagValue)((int)result|1<<index);
+result=(FlagBits)((int)result|1<<index);
 }
 return result;
 }

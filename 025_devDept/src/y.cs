@@ -477,7 +477,7 @@ internal class FeatureSet : LicenseFeatureBase
     {
 
         m_flagTable = CreateFlagTable();
-        m_flagTable.aqbj(new ChangeEventHandler(OnFlagTableChanged));
+        m_flagTable.AddChangedHandler(new ChangeEventHandler(OnFlagTableChanged));
         ((IEventSource)this).AddHandler(new StatusChangedHandler(OnStatusChanged));
 
     }
@@ -541,7 +541,7 @@ internal class FeatureSet : LicenseFeatureBase
     public override string GetDescription()
     {
         if (m_enabledNames == null)
-            m_enabledNames = m_flagTable.apoi(GetFlagBits(), StringLookup.GetString(1159784884), StringLookup.GetString(1159784869));
+            m_enabledNames = m_flagTable.ToString(GetFlagBits(), StringLookup.GetString(1159784884), StringLookup.GetString(1159784869));
 
         return m_enabledNames;
     }
@@ -549,7 +549,7 @@ internal class FeatureSet : LicenseFeatureBase
     [System.Runtime.CompilerServices.SpecialName]
     public override string GetSubtitle()
     {
-        int high = m_flagTable.apog();
+        int high = m_flagTable.GetLastDifferentSegment();
         if (high == -1)
             return null;
 
@@ -563,7 +563,7 @@ internal class FeatureSet : LicenseFeatureBase
             shift <<= 1;
         }
 
-        return m_flagTable.apoi(mask, StringLookup.GetString(1159768716), (string)null);
+        return m_flagTable.ToString(mask, StringLookup.GetString(1159768716), (string)null);
 
     }
 
@@ -585,7 +585,7 @@ internal class FeatureSet : LicenseFeatureBase
             return false;
 
         // The flag table is reset before reading, so names from an earlier load do not carry over.
-        m_flagTable.apoh();
+        m_flagTable.Reset();
 
         if (reader.IsEmptyElement)
         {
@@ -613,7 +613,7 @@ internal class FeatureSet : LicenseFeatureBase
                 else if (name == StringLookup.GetString(1159784909))
                 {
                     // Here the table reader advances the reader itself, so no Read follows it.
-                    m_flagTable.__n35ec6fc677be0db16242f3bf(reader, StringLookup.GetString(1159784909), StringLookup.GetString(1159784855), StringLookup.GetString(1159763770), false);
+                    m_flagTable.ReadXml(reader, StringLookup.GetString(1159784909), StringLookup.GetString(1159784855), StringLookup.GetString(1159763770), false);
                     continue;
                 }
                 else if (name == StringLookup.GetString(1159765095))
@@ -654,7 +654,7 @@ internal class FeatureSet : LicenseFeatureBase
             writer.WriteEndElement();
         }
 
-        m_flagTable.apxi(writer, StringLookup.GetString(1159784909), StringLookup.GetString(1159784855), StringLookup.GetString(1159763770), 0, -1);
+        m_flagTable.WriteXml(writer, StringLookup.GetString(1159784909), StringLookup.GetString(1159784855), StringLookup.GetString(1159763770), 0, -1);
         return true;
     }
 
@@ -729,7 +729,7 @@ internal class FeatureSet : LicenseFeatureBase
 
     public bool TestFlags(string featureNames, bool all)
     {
-        return TestFlags(m_flagTable.apoj(featureNames), all);
+        return TestFlags(m_flagTable.ParseFlags(featureNames), all);
     }
 
     public void SetFlags(FlagBits featureBits, bool set)
@@ -747,7 +747,7 @@ internal class FeatureSet : LicenseFeatureBase
 
     public void SetFlags(string featureNames, bool set)
     {
-        SetFlags(m_flagTable.apoj(featureNames), set);
+        SetFlags(m_flagTable.ParseFlags(featureNames), set);
     }
 
     public void SetFlags(string featureNames)
@@ -765,6 +765,6 @@ internal class FeatureSet : LicenseFeatureBase
     {
         // A null delimiter falls back to the same delimiter the subtitle uses.
         if (listDelimiter == null) listDelimiter = StringLookup.GetString(1159768716);
-        return GetFlagTable().apoi(GetFlagBits(), listDelimiter);
+        return GetFlagTable().ToString(GetFlagBits(), listDelimiter);
     }
 }
