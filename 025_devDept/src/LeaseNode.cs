@@ -15,14 +15,14 @@ internal sealed class LeaseNode : LicenseComponent2
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	private string key;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	private ActivationCode activation;
+	private LicenseInformation activation;
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
 	private bool isEnabled;
 	public LeaseNode() 
 	{ 
 		// Activation change events are raised again as this node's own, so listeners on the node
 		// also see alias and enabled changes.
-		activation = new ActivationCode(null);
+		activation = new LicenseInformation(null);
 		((IEventSource)activation).AddHandler(new StatusChangedHandler(delegate(object sender, ChangedEventArgs e)
 		{
 			this.NotifyPropertyChanged(e);
@@ -64,7 +64,7 @@ internal sealed class LeaseNode : LicenseComponent2
 		activation.SetAlias(a); 
 	}
 
-	public ActivationCode GetActivation() { return activation; } 
+	public LicenseInformation GetActivation() { return activation; } 
 
 	public bool GetIsEnabled() 
 	{

@@ -1586,7 +1586,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         }
     }
 
-    byte[] DecodeCode(string code, string key, ValidationCode validationCode, CodeAlgorithm[] algorithms)
+    byte[] DecodeCode(string code, string key, LicenseInformation validationCode, CodeAlgorithm[] algorithms)
     {
         CallerGuard.ThrowIfNull(code, StringLookup.GetString(1159737001));
         CallerGuard.ThrowIfNull(validationCode, StringLookup.GetString(1159737020));
@@ -1805,7 +1805,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         return true;
     }
 
-    public bool TryParseCode(string code, ValidationCode validationCode, out int value, out byte[] info)
+    public bool TryParseCode(string code, LicenseInformation validationCode, out int value, out byte[] info)
     {
         info = null;
         value = -1;
@@ -1936,7 +1936,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         return value < low || value > high;
     }
 
-    public bool TryValidateCode(string code, LicenseItem item, ProductRecord record, string productId, out DateTime registrationDate)
+    public bool TryValidateCode(string code, LicenseItem item, KeyInfo record, string productId, out DateTime registrationDate)
     {
         registrationDate = DateTime.MinValue;
         CallerGuard.ThrowIfNull(code, StringLookup.GetString(1159737001));
@@ -1956,7 +1956,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             return RecordFailure();
         }
 
-        int shift = record.GetShift();
+        int shift = record.GetProductId();
 
         if (buffer[2] != (byte)(buffer[0] ^ (255 - shift)))
         {
@@ -1973,7 +1973,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             return RecordFailure();
         }
 
-        if (BitConverter.ToUInt16(buffer, 0) != (ushort)ArgumentGuard.Checksum(Encoding.UTF8.GetBytes(productId == null ? record.GetProductId() : productId)))
+        if (BitConverter.ToUInt16(buffer, 0) != (ushort)ArgumentGuard.Checksum(Encoding.UTF8.GetBytes(productId == null ? record.GetName() : productId)))
         {
             return RecordFailure();
         }
@@ -2463,7 +2463,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         }
     }
 
-    public string FindKeyForProduct(ProductRecord record, string productId)
+    public string FindKeyForProduct(KeyInfo record, string productId)
     {
         if (record == null)
         {
@@ -2478,7 +2478,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             foreach (string candidate in GetCandidateKeys())
             {
                 DateTime registrationDate;
-                if (TryValidateCode(candidate, record.GetLicenseItem(), record, productId, out registrationDate))
+                if (TryValidateCode(candidate, record.GetSource(), record, productId, out registrationDate))
                 {
                     return candidate;
                 }
