@@ -640,7 +640,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         return ActiveSession;
     }
 
-    public void LogMessage(string format, object[] args)
+    public void LogMessage(string format, params object[] args)
     {
         WriteLog(format, args);
     }
@@ -662,12 +662,12 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         }
     }
 
-    public static void WriteLog(string format, object[] args)
+    public static void WriteLog(string format, params object[] args)
     {
         WriteLog(true, false, format, args);
     }
 
-    public static void WriteLog(bool includeStackTrace, string format, object[] args)
+    public static void WriteLog(bool includeStackTrace, string format, params object[] args)
     {
         WriteLog(true, includeStackTrace, format, args);
     }
@@ -1063,7 +1063,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         return ReportError(new ExceptionInformation(code, source, exception, severity, args));
     }
 
-    public ValidationResult ReportError(string code, object source, object[] args)
+    public ValidationResult ReportError(string code, object source, params object[] args)
     {
         return ReportError(code, source, null, ErrorSeverity.Normal, args);
     }
