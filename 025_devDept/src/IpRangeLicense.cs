@@ -33,8 +33,8 @@ internal sealed class IpRangeLicense : LicenseComponent2
 	private void OnAddressesCollectionChanged(System.Object sender, CollectionChangeArgs e)
 	{
 		this.NotifyItemChanged(sender, StringLookup.GetString(1159784559), e);
-		if (this.GetOwner() != null)
-			this.GetOwner().OnChanged(e);
+		if (this.Owner != null)
+			this.Owner.OnChanged(e);
 	}
 
 	/// <summary>

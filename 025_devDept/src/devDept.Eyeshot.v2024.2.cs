@@ -57,7 +57,7 @@ internal sealed class ItemNode : LicenseComponent2 {
         // The recent-match entry is keyed by this group's qualified id plus a fixed suffix, so
         // each group keeps its own last match in the owner's shared table.
         string matchKey = this.GetQualifiedId() + StringLookup.GetString(1159777913);
-        lastMatch = this.GetOwner().GetRecentMatches()[matchKey];
+        lastMatch = this.Owner.GetRecentMatches()[matchKey];
         LicenseComponent2 lastComponent;
         ZaltaVex.Licensing.v5.ValidationResult lastResult;
         
@@ -87,7 +87,7 @@ internal sealed class ItemNode : LicenseComponent2 {
             // A child without an owner takes this group's owner before its outcome is queried,
             // because validating a child and recording a match both go through the owner.
             if (key.Owner == null) {
-                key.SetOwner(this.GetOwner());
+                key.SetOwner(this.Owner);
             }
 
             // Members that report Unknown or InternalError are deferred to the last pass, and
@@ -120,7 +120,7 @@ internal sealed class ItemNode : LicenseComponent2 {
 
                         // Remember this key as the last match.
                         if ((key.GetIdentifier() != lastMatch)) {
-                            this.GetOwner().GetRecentMatches()[matchKey] = key.GetIdentifier();
+                            this.Owner.GetRecentMatches()[matchKey] = key.GetIdentifier();
                         }
 
                         return returnVal;
@@ -142,7 +142,7 @@ internal sealed class ItemNode : LicenseComponent2 {
 
                 // Remember this key as the last match.
                 if ((key.GetIdentifier() != lastMatch)) {
-                    this.GetOwner().GetRecentMatches()[matchKey] = key.GetIdentifier();
+                    this.Owner.GetRecentMatches()[matchKey] = key.GetIdentifier();
                 }
 
                 return returnVal;
@@ -162,7 +162,7 @@ internal sealed class ItemNode : LicenseComponent2 {
 
                 // Remember this key as the last match.
                 if ((key.GetIdentifier() != lastMatch)) {
-                    this.GetOwner().GetRecentMatches()[matchKey] = key.GetIdentifier();
+                    this.Owner.GetRecentMatches()[matchKey] = key.GetIdentifier();
                 }
 
                 return returnVal;
