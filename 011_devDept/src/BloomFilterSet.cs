@@ -945,7 +945,7 @@ internal sealed class BloomFilterSet : SelectionIndex
             begin++;
             if (intersect_bounds_to_point(curveData.ToOffset(candidate), curveData, lower, upper) && filter.Accepts(candidate))
             {
-                output.Add(candidate);
+                output.Append(candidate);
                 count++;
             }
         }

@@ -161,7 +161,7 @@ internal sealed class Context2 : Geometry2
         // sentinel keeps freePosition from running past the end, since every source index compares
         // below it.
         ArrayFiller.Sort(freeList.GetBaseOffset(), freeList.GetEndOffset(), freeList);
-        freeList.Add(global::System.UInt32.MaxValue);
+        freeList.Append(global::System.UInt32.MaxValue);
         freePosition = freeList.GetBaseOffset();
         mapPosition = mapping.GetBaseOffset();
         source = target = 0u;
@@ -205,7 +205,7 @@ internal sealed class Context2 : Geometry2
 
     private void MarkFreed(uint index)
     {
-        freeList.Add(index);
+        freeList.Append(index);
         if ((long)(ulong)index >= freeFlags.Count)
         {
             // Extends freeFlags with false up to index so the flag for index can be set.

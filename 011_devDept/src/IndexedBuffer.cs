@@ -24,7 +24,7 @@ internal sealed class IndexedBuffer
         Primary.Clear();
         Secondary.Clear();
 
-        Primary.Add( 0 );
+        Primary.Append( 0 );
     }
 
     public uint GetLastIndex()

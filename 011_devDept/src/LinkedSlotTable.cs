@@ -125,7 +125,7 @@ internal sealed class LinkedSlotTable
 		}
 		else
 		{
-			inserted = storage.__n607235384b93e35e0e296f46(value, EmptySlot());
+			inserted = storage.Append(value, EmptySlot());
 			if (inserted)
 			{
 				// The new pair sits in the last two entries, so the tail of this bucket's chain is

@@ -181,7 +181,7 @@ internal static class MatrixAlgorithms
 			derivs.Add((IDoubleVector)pErrors2, true);
 		}
 		// Results are appended, not replaced, so repeated calls collect into result and derivs.
-		result.Add(result2, true);
+		result.Append(result2, true);
 		errors.Add(errors2, true);
 		return status;
 	}
@@ -191,8 +191,8 @@ internal static class MatrixAlgorithms
 		uint dim = geometry.GetRows();
 		uint count = targetIndices.GetLength();
 		uint targetOffset = targetIndices.GetBaseOffset();
-		uint sourceOffset = sourceParameters.GetBaseOffset();
-		uint parameterOffset = targetParameters.GetBaseOffset();
+		uint sourceOffset = sourceParameters.GetStartIndex();
+		uint parameterOffset = targetParameters.GetStartIndex();
 		if (sourceParameters.GetLength() != sourceIndices.GetLength())
 		{
 			return -2;
@@ -215,20 +215,20 @@ internal static class MatrixAlgorithms
 		{
 			uint target = targetIndices.GetValueAt(targetOffset);
 			targetOffset++;
-			double t = targetParameters.GetValueAt(parameterOffset);
+			double t = targetParameters.GetAt(parameterOffset);
 			parameterOffset++;
-			sourceOffset = ArrayFiller.Locate(sourceOffset, sourceParameters.GetEndOffset(), sourceParameters, t);
-			uint position = sourceOffset - sourceParameters.GetBaseOffset();
+			sourceOffset = ArrayFiller.Locate(sourceOffset, sourceParameters.GetEnd(), sourceParameters, t);
+			uint position = sourceOffset - sourceParameters.GetStartIndex();
 			uint next = sourceIndices.GetValueAt(position);
 			uint previous = next;
-			double nextT = sourceParameters.GetValueAt(sourceOffset);
+			double nextT = sourceParameters.GetAt(sourceOffset);
 			double previousT = nextT;
 			// For a target at or before the first source parameter, previous equals next. The
 			// ratio then stays 0 and the point is copied unchanged.
 			if (position > 0u)
 			{
 				previous = sourceIndices.GetValueAt(position - 1u);
-				previousT = sourceParameters.GetValueAt(sourceOffset - 1u);
+				previousT = sourceParameters.GetAt(sourceOffset - 1u);
 			}
 			double ratio = 0.0;
 			// Equal neighbouring parameters would divide by zero, so ratio stays 0 and the
@@ -334,7 +334,7 @@ internal static class MatrixAlgorithms
 			segment++;
 		}
 		while (segment < count - 1 && status > 0);
-		qrange.Add(pars.Last());
+		qrange.Append(pars.Last());
 		// On any nonzero status, both the curve and qrange are rolled back to their sizes on
 		// entry.
 		if (status != 0)

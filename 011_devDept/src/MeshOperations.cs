@@ -52,7 +52,7 @@ internal static class MeshOperations {
             inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
         uint vertDim = inputMesh.GetPitch();
-        uint chan = inputMesh.GetBaseOffset();
+        uint chan = inputMesh.GetStartIndex();
 
         // The mask may name vertices past the end of the mesh; those are skipped and not counted,
         // so the return value can be smaller than the mask length.
@@ -101,7 +101,7 @@ internal static class MeshOperations {
             inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
         uint vertDim = inputMesh.GetPitch();
-        uint chan = inputMesh.GetBaseOffset();
+        uint chan = inputMesh.GetStartIndex();
 
         for (m = maskUnmask.GetBaseOffset(); m != maskUnmask.GetEndOffset(); m++) {
             if (maskUnmask.GetValueAt(m) < nVert) {
@@ -157,7 +157,7 @@ internal static class MeshOperations {
             inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
         vertDim = inputMesh.GetPitch();
-        chan = inputMesh.GetBaseOffset();
+        chan = inputMesh.GetStartIndex();
 
         for (m = maskUnmask.GetBaseOffset(); m != maskUnmask.GetEndOffset(); m++) {
             // Unlike the offset and drag methods, indices are not checked against the vertex count
@@ -444,7 +444,7 @@ internal static class MeshOperations {
             uint fetchVal = InputVertices.GetValueAt(m);
 
             if (hashMap.Add(fetchVal))
-                dest.Add(fetchVal);
+                dest.Append(fetchVal);
         }
 
         return 0;
@@ -466,7 +466,7 @@ internal static class MeshOperations {
         for (curPair = src.CreateCursor(); curPair.IsBefore(src.CreateEndCursor()); curPair.MoveNext()) {
             for (n = 0; n < floatCurTotal; n++) {
                 if (hashMap.Add(curPair.ReadRelative(n)))
-                    dest.Add(curPair.ReadRelative(n));
+                    dest.Append(curPair.ReadRelative(n));
             }
         }
         return 0;
@@ -640,7 +640,7 @@ internal static class MeshOperations {
             }
 
             if (inside)
-                selected.Add(j);
+                selected.Append(j);
         }
 
         if (!MatrixKernels.MultiplyIndexed(rows, selected, result))

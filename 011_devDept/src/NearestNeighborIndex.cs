@@ -161,7 +161,7 @@ internal sealed class NearestNeighborIndex
 		}
 		if (belowMax & aboveMin & inside && exclude != pointIndex)
 		{
-			result.Add(pointIndex);
+			result.Append(pointIndex);
 		}
 		// The lower subtree is searched only when this node is at or above the minimum, the upper
 		// only when at or below the maximum.

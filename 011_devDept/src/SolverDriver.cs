@@ -56,9 +56,9 @@ internal sealed class SolverDriver
         workBase = -1 + workOffset;
         info = 0;
         // Three block-size estimates are taken, and the largest one sizes the workspace.
-        int blockSizeM = this.bufferPool.jcg(1, StringResources.GetString(923160226), StringResources.GetString(923160859), m, k, -1, -1);
-        blockSizeN = this.bufferPool.jcg(1, StringResources.GetString(923160361), StringResources.GetString(923160859), n, k, -1, -1);
-        blockSizeMN = this.bufferPool.jcg(1, StringResources.GetString(923160213), StringResources.GetString(923160859), m, k, n, -1);
+        int blockSizeM = this.bufferPool.ResolveParameter(1, StringResources.GetString(923160226), StringResources.GetString(923160859), m, k, -1, -1);
+        blockSizeN = this.bufferPool.ResolveParameter(1, StringResources.GetString(923160361), StringResources.GetString(923160859), n, k, -1, -1);
+        blockSizeMN = this.bufferPool.ResolveParameter(1, StringResources.GetString(923160213), StringResources.GetString(923160859), m, k, n, -1);
         blockSize = System.Math.Max(blockSizeM, System.Math.Max(blockSizeN, blockSizeMN));
         // Example: with m=100, n=40, k=20 and blockSize=32, optimalSize is 100*32 = 3200.
         optimalSize = System.Math.Max(k, System.Math.Max(m, n)) * blockSize;
@@ -125,9 +125,9 @@ internal sealed class SolverDriver
         maxWork = (int)work[1 + workBase];
         // Passes the lower-right part of A, starting at row max(1, m-k+1), column 1, together with
         // min(m,k) reflectors.
-        this.finishStep.gud(StringResources.GetString(923160509), StringResources.GetString(923160564), n, k, System.Math.Min(m, k), ref a, System.Math.Max(1, m - k + 1) + lda + aBase, lda, tau, tauOffset, ref c, cOffset, ldc, ref work, workOffset, lwork, ref info);
+        this.finishStep.MultiplyBlocked(StringResources.GetString(923160509), StringResources.GetString(923160564), n, k, System.Math.Min(m, k), ref a, System.Math.Max(1, m - k + 1) + lda + aBase, lda, tau, tauOffset, ref c, cOffset, ldc, ref work, workOffset, lwork, ref info);
         maxWork = System.Math.Max(maxWork, System.Convert.ToInt32(System.Math.Truncate(work[1 + workBase])));
-        this.bandCalc.wsz(n, k, ref c, cOffset, ldc, ref t, tOffset, ref work, workOffset, lwork, ref info);
+        this.bandCalc.FactorBlocks(n, k, ref c, cOffset, ldc, ref t, tOffset, ref work, workOffset, lwork, ref info);
         // Leaves the largest workspace requirement of all three steps in work[1] for the caller.
         work[1 + workBase] = System.Math.Max(maxWork, System.Convert.ToInt32(System.Math.Truncate(work[1 + workBase])));
     }

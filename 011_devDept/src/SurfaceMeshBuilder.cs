@@ -97,7 +97,7 @@ using System.Collections.Generic;
 			// any resize.
 			if (vertexMap.Count == 0 || levels == 0U)
 				return 0;
-			if (!outMesh.rip((uint)D.Length, num3, 0.0))
+			if (!outMesh.ReshapeFill((uint)D.Length, num3, 0.0))
 				return -199;
 			double num4 = 1.0 / (double)levels;
 			for (uint num5 = 0U; num5 < levels; num5 += 1U)
@@ -110,11 +110,11 @@ using System.Collections.Generic;
                 {
 					uint key = item.Key;
 					uint val = item.Value + num5 * num2;
-					uint num8 = outMesh.rif(key);
-					uint pos = outMesh.rif(val);
+					uint num8 = outMesh.ToOffset(key);
+					uint pos = outMesh.ToOffset(val);
 					VectorKernels.CopyStrided(num8, outMesh, pos, outMesh, (uint)D.Length);
 					double p = num7;
-					pos = outMesh.rif(val);
+					pos = outMesh.ToOffset(val);
 					VectorKernels.AxpyBlock(p, 0U, D, pos, outMesh, (uint)D.Length);
 				}
 			}
@@ -142,7 +142,7 @@ using System.Collections.Generic;
 
 			if (vertexMap.Count == 0 || levels == 0U)
 				return 0;
-			if (!outMesh.rip(3U, num3, 0.0))
+			if (!outMesh.ReshapeFill(3U, num3, 0.0))
 				return -199;
 			double num4 = 1.0 / (double)levels;
 			for (uint i = 0U; i < levels; i += 1U)
@@ -152,15 +152,15 @@ using System.Collections.Generic;
 				if (n1 > 0.0 && n2 > 0.0)
 					val = InterpolationMath.GrowthFactor(num5, n1, n2);
 				VectorKernels.ScaleAll(val, d, array2);
-				a.tcm(array2);
+				a.SetFromAngleVector(array2);
 				foreach (KeyValuePair<uint, uint> item in vertexMap)
                 {
 					V2 = item.Key;
 					V3 = item.Value + i * count;
-					VectorKernels.DiffTriple(outMesh.rif(V2), outMesh, 0U, T1, 0U, array);
+					VectorKernels.DiffTriple(outMesh.ToOffset(V2), outMesh, 0U, T1, 0U, array);
 					VectorKernels.CopyVectorAll(T1, array3);
-					ArrayMath.AccumulateUnitProduct(a.tcg, array, array3, 1);
-					uint pos = outMesh.rif(Convert.ToUInt32(V3));
+					ArrayMath.AccumulateUnitProduct(a.RotationPlusIdentity, array, array3, 1);
+					uint pos = outMesh.ToOffset(Convert.ToUInt32(V3));
 					VectorKernels.CopyThree(0U, array3, pos, outMesh);
 				}
 			}
@@ -208,15 +208,15 @@ using System.Collections.Generic;
 			uint pos8 = GetNodeIndex(0U, j, m, p, baseIdx, Ov);
 			uint pos9 = GetNodeIndex(i, j, m, p, baseIdx, Ov);
 			array = new double[3];
-			VectorKernels.AxpyTriple(1.0 - num2, tcp.rif(pos5), tcp, 0U, array);
-			VectorKernels.AxpyTriple(num, tcp.rif(pos6), tcp, 0U, array);
-			VectorKernels.AxpyTriple(num2, tcp.rif(pos7), tcp, 0U, array);
-			VectorKernels.AxpyTriple(1.0 - num, tcp.rif(pos8), tcp, 0U, array);
-			VectorKernels.AxpyTriple(-(1.0 - num) * (1.0 - num2), tcp.rif(pos), tcp, 0U, array);
-			VectorKernels.AxpyTriple(-num * (1.0 - num2), tcp.rif(pos2), tcp, 0U, array);
-			VectorKernels.AxpyTriple(-num * num2, tcp.rif(pos3), tcp, 0U, array);
-			VectorKernels.AxpyTriple(-(1.0 - num) * num2, tcp.rif(pos4), tcp, 0U, array);
-			VectorKernels.CopyThree(0U, array, tcp.rif(pos9), tcp);
+			VectorKernels.AxpyTriple(1.0 - num2, tcp.ToOffset(pos5), tcp, 0U, array);
+			VectorKernels.AxpyTriple(num, tcp.ToOffset(pos6), tcp, 0U, array);
+			VectorKernels.AxpyTriple(num2, tcp.ToOffset(pos7), tcp, 0U, array);
+			VectorKernels.AxpyTriple(1.0 - num, tcp.ToOffset(pos8), tcp, 0U, array);
+			VectorKernels.AxpyTriple(-(1.0 - num) * (1.0 - num2), tcp.ToOffset(pos), tcp, 0U, array);
+			VectorKernels.AxpyTriple(-num * (1.0 - num2), tcp.ToOffset(pos2), tcp, 0U, array);
+			VectorKernels.AxpyTriple(-num * num2, tcp.ToOffset(pos3), tcp, 0U, array);
+			VectorKernels.AxpyTriple(-(1.0 - num) * num2, tcp.ToOffset(pos4), tcp, 0U, array);
+			VectorKernels.CopyThree(0U, array, tcp.ToOffset(pos9), tcp);
 		}
 
 		public static void AssembleQuad8Vector2(uint i, uint j, uint m, uint p, uint baseIdx, UIntVector Ov, Geometry2 surface)
@@ -234,15 +234,15 @@ using System.Collections.Generic;
 			uint pos8 = GetNodeIndex(0U, j, m, p, baseIdx, Ov);
 			uint pos9 = GetNodeIndex(i, j, m, p, baseIdx, Ov);
 			array = new double[2];
-			VectorKernels.AxpyPair(1.0 - num2, surface.rif(pos5), surface, 0U, array);
-			VectorKernels.AxpyPair(num, surface.rif(pos6), surface, 0U, array);
-			VectorKernels.AxpyPair(num2, surface.rif(pos7), surface, 0U, array);
-			VectorKernels.AxpyPair(1.0 - num, surface.rif(pos8), surface, 0U, array);
-			VectorKernels.AxpyPair(-(1.0 - num) * (1.0 - num2), surface.rif(pos), surface, 0U, array);
-			VectorKernels.AxpyPair(-num * (1.0 - num2), surface.rif(pos2), surface, 0U, array);
-			VectorKernels.AxpyPair(-num * num2, surface.rif(pos3), surface, 0U, array);
-			VectorKernels.AxpyPair(-(1.0 - num) * num2, surface.rif(pos4), surface, 0U, array);
-            VectorKernels.CopyPair(0U, array, surface.rif(pos9), surface);
+			VectorKernels.AxpyPair(1.0 - num2, surface.ToOffset(pos5), surface, 0U, array);
+			VectorKernels.AxpyPair(num, surface.ToOffset(pos6), surface, 0U, array);
+			VectorKernels.AxpyPair(num2, surface.ToOffset(pos7), surface, 0U, array);
+			VectorKernels.AxpyPair(1.0 - num, surface.ToOffset(pos8), surface, 0U, array);
+			VectorKernels.AxpyPair(-(1.0 - num) * (1.0 - num2), surface.ToOffset(pos), surface, 0U, array);
+			VectorKernels.AxpyPair(-num * (1.0 - num2), surface.ToOffset(pos2), surface, 0U, array);
+			VectorKernels.AxpyPair(-num * num2, surface.ToOffset(pos3), surface, 0U, array);
+			VectorKernels.AxpyPair(-(1.0 - num) * num2, surface.ToOffset(pos4), surface, 0U, array);
+            VectorKernels.CopyPair(0U, array, surface.ToOffset(pos9), surface);
 		}
 
 		/// <summary>
