@@ -13,7 +13,7 @@ internal sealed class Triangulator
 			return 0;
 		}
 
-		if (geometry.rii() != 3)
+		if (geometry.GetRows() != 3)
 		{
 			return -1;
 		}
@@ -82,7 +82,7 @@ internal sealed class Triangulator
 			}
 
 			uint cell = none;
-			VectorKernels.CopyThree(geometry.rif(target), geometry, 0u, point);
+			VectorKernels.CopyThree(geometry.ToOffset(target), geometry, 0u, point);
 			// When no cell contains the point within the 1E-06 tolerance, the value of the nearest
 			// point is copied instead of interpolated.
 			bool found = index.TryPickDefault(point, ref cell, weights, 1E-06, true, criteria);

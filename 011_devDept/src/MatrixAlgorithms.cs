@@ -61,7 +61,7 @@ internal static class MatrixAlgorithms
 		{
 			return -1;
 		}
-		if (!curve.CanExpandInPlace(3u, count + numq + 1u, 1u))
+		if (!curve.TryReshapeFast(3u, count + numq + 1u, 1u))
 		{
 			return -199;
 		}
@@ -97,7 +97,7 @@ internal static class MatrixAlgorithms
 		{
 			return -1;
 		}
-		if (!curve.CanExpandInPlace(3u, count + numq + 1u, 1u))
+		if (!curve.TryReshapeFast(3u, count + numq + 1u, 1u))
 		{
 			return -199;
 		}
@@ -237,7 +237,7 @@ internal static class MatrixAlgorithms
 			{
 				ratio = (t - previousT) / (nextT - previousT);
 			}
-			VectorKernels.LerpBlock(ratio, geometry.RowOffset(previous), geometry, geometry.RowOffset(next), geometry, geometry.RowOffset(target), geometry, dim);
+			VectorKernels.LerpBlock(ratio, geometry.ToOffset(previous), geometry, geometry.ToOffset(next), geometry, geometry.ToOffset(target), geometry, dim);
 		}
 		return 0;
 	}
@@ -381,7 +381,7 @@ internal static class MatrixAlgorithms
 		}
 		uint index = init.GetValueAt(offset);
 		uint next = init.GetValueAt(offset + 1u);
-		VectorKernels.DiffBlock(c.RowOffset(next), c, c.RowOffset(index), c, 0u, array2, dim);
+		VectorKernels.DiffBlock(c.ToOffset(next), c, c.ToOffset(index), c, 0u, array2, dim);
 		double length = VectorMath.Normalize(array2);
 		for (uint i = 1u; i < num - 1; i++)
 		{
@@ -389,7 +389,7 @@ internal static class MatrixAlgorithms
 			next = init.GetValueAt(offset + 2u);
 			ArrayOps.Copy(array, array2);
 			double previousLength = length;
-			VectorKernels.DiffBlock(c.RowOffset(next), c, c.RowOffset(index), c, 0u, array2, dim);
+			VectorKernels.DiffBlock(c.ToOffset(next), c, c.ToOffset(index), c, 0u, array2, dim);
 			length = VectorMath.Normalize(array2);
 			// A zero-length edge leaves that weight at 0, avoiding a division by a normalised zero
 			// vector.

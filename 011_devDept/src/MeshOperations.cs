@@ -51,7 +51,7 @@ internal static class MeshOperations {
         if (inputMesh.GetRows() < 3)
             inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
-        uint vertDim = inputMesh.GetPitch();
+        uint vertDim = inputMesh.GetStride();
         uint chan = inputMesh.GetStartIndex();
 
         // The mask may name vertices past the end of the mesh; those are skipped and not counted,
@@ -100,7 +100,7 @@ internal static class MeshOperations {
         if (inputMesh.GetRows() < 3)
             inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
-        uint vertDim = inputMesh.GetPitch();
+        uint vertDim = inputMesh.GetStride();
         uint chan = inputMesh.GetStartIndex();
 
         for (m = maskUnmask.GetBaseOffset(); m != maskUnmask.GetEndOffset(); m++) {
@@ -113,7 +113,7 @@ internal static class MeshOperations {
                 // The projection accumulates into this buffer, so it must be cleared for each
                 // vertex.
                 VectorMath.Fill(0.0, projected);
-                ArrayMath.AccumulateUnitProduct(dragPlane.Axes, vect, projected, 1);
+                ArrayMath.AccumulateUnitProduct(dragPlane.RotationPlusIdentity, vect, projected, 1);
                 VectorKernels.CopyWhole(@base, projected);
                 VectorKernels.CopyThree(0, projected, v, inputMesh);
                 translateVertices++;
@@ -156,7 +156,7 @@ internal static class MeshOperations {
         if (inputMesh.GetRows() < 3)
             inputMesh.ReshapeFill(3, inputMesh.GetCount(), 0.0);
 
-        vertDim = inputMesh.GetPitch();
+        vertDim = inputMesh.GetStride();
         chan = inputMesh.GetStartIndex();
 
         for (m = maskUnmask.GetBaseOffset(); m != maskUnmask.GetEndOffset(); m++) {
@@ -478,7 +478,7 @@ internal static class MeshOperations {
         uint sourceOffset, targetOffset;
         uint count = geometry.GetCount();
         uint dim = geometry.GetRows();
-        uint pitch = geometry.GetPitch();
+        uint pitch = geometry.GetStride();
         List<bool> used = new List<bool>();
 
         map.Clear();

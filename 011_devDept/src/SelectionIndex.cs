@@ -56,7 +56,7 @@ class SelectionIndex
             List<bool> flags;
             // The flag list has one slot per node index up to the grid's maximum, so every visited
             // index can be flagged.
-            var capacity = (uint)(TetraElement.GetNodeCount() * primaryGrid.GetHeight());
+            var capacity = (uint)(TetraElement.VertexCount() * primaryGrid.GetHeight());
             uint flagCount = MeshUtilities2.GetMaxIndex(primaryGrid) + 1;
             flags = new List<bool>();
             for (index = 0; index < flagCount; index++)
@@ -87,7 +87,7 @@ class SelectionIndex
         {
             List<bool> flags;
             int index;
-            var capacity = Convert.ToUInt32(TetraElement.GetNodeCount()) * primaryGrid.GetHeight();
+            var capacity = Convert.ToUInt32(TetraElement.VertexCount()) * primaryGrid.GetHeight();
             flags = new List<bool>(Convert.ToInt32(MeshUtilities2.GetMaxIndex(primaryGrid) + 1));
             for (index = 0; index < flags.Capacity; index++)
             {

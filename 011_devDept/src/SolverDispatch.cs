@@ -50,7 +50,7 @@ internal static class SolverDispatch
     /// </summary>
     public static int ExecuteChecked(Geometry2 geometry, PixelGrid grid, Cm2ElementType elementType, UIntVector seeds, bool inverted, int limit, double tolerance, IDoubleVector values)
     {
-        uint dimension = geometry.rii();
+        uint dimension = geometry.GetRows();
         uint nodeCount = geometry.GetColumns();
         int result = 0;
         if (grid.IsEmpty())
@@ -104,7 +104,7 @@ internal static class SolverDispatch
     /// </summary>
     public static int ExecuteSplit(Geometry2 geometry, PixelGrid grid, Cm2ElementType elementType, UIntVector seeds, bool inverted, int limit, double tolerance, IDoubleVector values)
     {
-        uint dimension = geometry.rii();
+        uint dimension = geometry.GetRows();
         DimensionTag tag2;
         DimensionTag tag3;
         uint nodeCount = geometry.GetColumns();

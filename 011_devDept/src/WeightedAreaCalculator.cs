@@ -22,7 +22,7 @@ internal sealed class WeightedAreaCalculator
 		VectorKernels.CopyVectorAll(geometry.GetCursorAt(node), result);
 		if (!skip)
 		{
-			TetraElement.ntx(offset, element, connectivity, 0u, triangle.ipc());
+			TetraElement.ntx(offset, element, connectivity, 0u, triangle.GetIndices());
 			triangle.ComputeUnitGradient(geometry, ref gradient);
 			for (uint corner = 0u; corner < 3; corner++)
 			{
