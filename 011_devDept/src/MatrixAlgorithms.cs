@@ -71,7 +71,7 @@ internal static class MatrixAlgorithms
 		{
 			// On failure, the curve is shrunk back to its original count, which discards the
 			// points appended before the failing call.
-			curve.Resize(curve.GetRows(), count);
+			curve.Reshape(curve.GetRows(), count);
 		}
 		return result;
 	}
@@ -105,7 +105,7 @@ internal static class MatrixAlgorithms
 		int result = SolverKernels.ExtendVectorRow(curve, count, qs, weights, 0.0, 0.0, numq, false, coordsDestination);
 		if (result < 0)
 		{
-			curve.Resize(3u, count);
+			curve.Reshape(3u, count);
 		}
 		return result;
 	}
@@ -339,7 +339,7 @@ internal static class MatrixAlgorithms
 		// entry.
 		if (status != 0)
 		{
-			curve.Resize(dim, pointCount);
+			curve.Reshape(dim, pointCount);
 			qrange.Resize(previousLength);
 		}
 		return status;
