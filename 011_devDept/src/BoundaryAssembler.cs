@@ -48,7 +48,7 @@ internal sealed class BoundaryAssembler : SolverBase3
 
 	public bool Compute(Context2 context, Configuration.ErrorCatalog catalog, IDoubleVector values)
 	{
-		return Compute((Geometry2)context, catalog.gwu, catalog.gwv, values);
+		return Compute((Geometry2)context, catalog.gwu, catalog.FaceData, values);
 	}
 
 	public static bool ComputeChecked(Geometry2 mesh, TriangleEdgeOptimizer optimizer, IDoubleVector values)

@@ -136,8 +136,8 @@ class DomainGraph
     }
     public void EnqueueCandidate(Configuration.ErrorCatalog catalog, bool flag)
     {
-        this.ForwardIndex.Build(catalog, flag);
-        this.ForwardIndex.Apply(catalog);
+        this.ForwardIndex.Mark(catalog, flag);
+        this.ForwardIndex.FillCounts(catalog);
     }
     public uint GetPointCount()
     {
@@ -1151,29 +1151,29 @@ class DomainGraph
     public bool SaveState(Configuration.ErrorCatalog catalog, uint firstPoint)
     {
         uint pointCount = this.Points.GetCount();
-        catalog.Points.Initialize(Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), firstPoint);
-        bool saved = catalog.Points.AssignFrom(this.Points.Slice(0u, firstPoint, Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), pointCount - firstPoint));
-        catalog.Values = this.Values;
-        catalog.Adjacency = this.Adjacency;
+        catalog.NodeData.Initialize(Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), firstPoint);
+        bool saved = catalog.NodeData.AssignFrom(this.Points.Slice(0u, firstPoint, Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), pointCount - firstPoint));
+        catalog.gwz = this.Values;
+        catalog.gxa = this.Adjacency;
         catalog.AdjacencyOrder = this.AdjacencyOrder;
         catalog.Scores = this.Scores;
         catalog.Labels = this.Labels;
-        catalog.Tags = this.Tags;
+        catalog.gxf = this.Tags;
         return saved;
     }
     public bool CheckpointState(Configuration.ErrorCatalog catalog, uint firstPoint)
     {
         bool saved = this.SaveState(catalog, firstPoint);
-        this.ForwardIndex.Export(catalog);
+        this.ForwardIndex.FillTotals(catalog);
         // The number of labelled points equals the total minus the entries still equal to
         // UInt32.MaxValue, written here as 4294967295.0.
-        catalog.LabeledPointCount = catalog.Points.GetCount() - ArrayFiller.CountEqual(catalog.Labels.GetBaseOffset(), catalog.Labels.GetEndOffset(), catalog.Labels, 4294967295.0);
-        catalog.PointCount = catalog.Points.GetCount();
-        catalog.NodeCount = catalog.Adjacency.GetHeight();
-        if (!catalog.Tags.IsEmpty())
-            catalog.TagCount = VectorMath.Min(catalog.Tags) + 1;
-        catalog.ScoreSink.Reset();
-        catalog.ScoreSink.Append(catalog.Scores);
+        catalog.LabeledPointCount = catalog.NodeData.GetCount() - ArrayFiller.CountEqual(catalog.Labels.GetBaseOffset(), catalog.Labels.GetEndOffset(), catalog.Labels, 4294967295.0);
+        catalog.PointCount = catalog.NodeData.GetCount();
+        catalog.NodeCount = catalog.gxa.GetHeight();
+        if (!catalog.gxf.IsEmpty())
+            catalog.TagCount = VectorMath.Min(catalog.gxf) + 1;
+        catalog.ScoreSink.ClearBins();
+        catalog.ScoreSink.AddRange(catalog.Scores);
         return saved;
     }
     /// <summary>
@@ -1998,11 +1998,11 @@ class DomainGraph
         TriangleEdgeOptimizer walker = new TriangleEdgeOptimizer(this.Adjacency, this.AdjacencyOrder, true, new TagView(this.Tags));
         Segment2 edge = new Segment2(System.UInt32.MaxValue, System.UInt32.MaxValue);
         int state = 0;
-        sink.Reset();
+        sink.ClearBins();
         while (walker.TryGetNext(ref edge, ref state))
         {
             double cost = this.GetEdgeCost(edge, false);
-            sink.Append(cost);
+            sink.Add(cost);
         }
     }
     public void ComputeBounds(PixelGrid nodes, bool flag, ref double minimum, ref double maximum, ref double average)

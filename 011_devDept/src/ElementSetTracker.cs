@@ -33,8 +33,8 @@ internal class ElementSetTracker : ComponentBase {
 	#region Methods
 
 	#region Methods (public override)
-	public override void Apply(Configuration.ErrorCatalog catalog, bool orient = true) {
-		this.ApplyRange(catalog.gww, catalog.gwv, catalog.gwu, orient);
+	public override void Mark(Configuration.ErrorCatalog catalog, bool orient = true) {
+		this.ApplyRange(catalog.NodeFlags, catalog.FaceData, catalog.gwu, orient);
 	}
 
 	public void ApplyRange(UIntVector vector, PixelGrid first, PixelGrid second, bool orient) {
@@ -46,7 +46,7 @@ internal class ElementSetTracker : ComponentBase {
 		this.primaryComparer.Reset((int)second.GetHeight());
 		this.primarySet = new HashSet<Triangle4>(this.primaryComparer);
 		this.secondarySet = new HashSet<Triangle4>(this.secondaryComparer);
-		this.Apply(vector, first, orient);
+		this.Mark(vector, first, orient);
 		this.AddRange(second, orient);
 	}
 
@@ -229,14 +229,14 @@ internal class ElementSetTracker : ComponentBase {
 		return result;
 	}
 
-	public override void ExportCounts(Configuration.ErrorCatalog catalog) {
-		base.ExportCounts(catalog);
-		catalog.gxq = (uint)this.primarySet.Count;
+	public override void FillCounts(Configuration.ErrorCatalog catalog) {
+		base.FillCounts(catalog);
+		catalog.TetrasBefore = (uint)this.primarySet.Count;
 	}
 
-	public override void ExportTotals(Configuration.ErrorCatalog catalog) {
-		base.ExportTotals(catalog);
-		catalog.gxt = (uint)this.primarySet.Count;
+	public override void FillTotals(Configuration.ErrorCatalog catalog) {
+		base.FillTotals(catalog);
+		catalog.TetrasAfter = (uint)this.primarySet.Count;
 	}
 
 	public HashSet<Triangle4> GetPrimarySet() {

@@ -56,11 +56,11 @@ internal sealed class TopologyResolver {
             catalog = new Configuration.ErrorCatalog ();
             catalog.NodeData = context;
             catalog.NodeFlags = merged;
-            mesher.Options.Mode = Configuration.MeshOptions.MeshMode.Refine;
-            mesher.Options.MaxIterations = 6u;
+            mesher.Options.gvq = Configuration.MeshOptions.ow.cax;
+            mesher.Options.gwd = 6u;
             mesher.RunLight (catalog, source);
             if (!catalog.HasError ()) {
-                MeshUtilities3.MeshContext.aalx (catalog.NodeData, catalog.SubTetraData, catalog.PatchData, catalog.PatchFlags, work, indices);
+                MeshCore.MeshContext.aalx (catalog.NodeData, catalog.gxa, catalog.PatchData, catalog.PatchFlags, work, indices);
             }
             end = builder.yty (indices.GetBaseOffset (), indices.GetEndOffset (), indices, false);
             indices.Resize (end - indices.GetBaseOffset ());

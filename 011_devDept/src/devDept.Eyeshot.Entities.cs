@@ -32,7 +32,7 @@ internal class PathSolver : DomainGraph
 		BoundedWork topologyComponent,
 		MeshReconstructor seg,
 		SolverAdapter triang,
-		ccb.MeshContext callingLayer
+		MeshCore.MeshContext callingLayer
 	)
 		: base(meshParameters, shape, data, topologyComponent, seg, triang, callingLayer)
 	{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using static devDept.Geometry.ccb;
+using static MeshCore;
 
 namespace devDept.Geometry
 {
@@ -67,19 +67,19 @@ namespace devDept.Geometry
         // Is requested to stop
         private bool IsAborted()
         {
-            return Session.rhk();
+            return Session.HasError();
         }
 
         // Is requested to stop
         private bool IsBreakRequested()
         {
-            return Session.rhr();
+            return Session.CheckInterrupted();
         }
 
         // Set Message
         private void SetStepMessage(uint a, string b)
         {
-            Session.rhh(a, b);
+            Session.Log(a, b);
         }
 
         /// <summary>
@@ -118,8 +118,8 @@ namespace devDept.Geometry
             ConfigureStageWeights(g);
 
             // set control/statistics defaults
-            Session = new AdvanceResult(Options, g, a.gyi, a.gyj, a.gyk,            // mirror in/out args
-                a.gyl, c);
+            Session = new AdvanceResult(Options, g, a.Error, a.Warning, a.ErrorMessage,            // mirror in/out args
+                a.WarningMessage, c);
 
             // main surface meshing
             switch (Options.gvq)
@@ -136,16 +136,16 @@ namespace devDept.Geometry
             }
 
             // update user args
-            a.gyi = Session.rhi();
-            a.gyj = Session.rhj();
-            a.gyk = Session.rgx;
-            a.gyl = Session.rgy;
+            a.Error = Session.GetErrorCode();
+            a.Warning = Session.GetInterruptCode();
+            a.ErrorMessage = Session.ErrorMessage;
+            a.WarningMessage = Session.ErrorDetail;
 
             // restore options
             Options = f;
             // The final progress signal has to come before the session is released, because
             // Session is null afterwards.
-            Session.rhd(true);                         // signal we are done
+            Session.Tick(true);                         // signal we are done
             Session = null;
         }
 
@@ -172,7 +172,7 @@ namespace devDept.Geometry
 	        ConfigureStageWeights(d);
 
 	        // set control/statistics defaults
-	        Session = new AdvanceResult(Options, d, a.gyi, a.gyj, a.gyk, a.gyl, b);
+	        Session = new AdvanceResult(Options, d, a.Error, a.Warning, a.ErrorMessage, a.WarningMessage, b);
 
 	        // main surface meshing
 	        switch (Options.gvq)
@@ -188,7 +188,7 @@ namespace devDept.Geometry
 	        // restore options
 	        Options = c;
 
-	        Session.rhd(true);							// signal we are done
+	        Session.Tick(true);							// signal we are done
 	        Session = null;
         }
 
@@ -205,7 +205,7 @@ namespace devDept.Geometry
             UIntVector indTris, actEdges, addEdges;
             // Node count taken before meshing; it is used later as the boundary between original
             // and new nodes and as the refinement budget offset.
-            uint n1 = a.gwt.GetColumns();							// original nbr of nodes
+            uint n1 = a.NodeData.GetColumns();							// original nbr of nodes
             // Renumbering only happens when state reuse is enabled and refinement (gvt) is
             // requested.
             bool enf_para = reuseState && (Options.gvt == true);
@@ -226,7 +226,7 @@ namespace devDept.Geometry
             if (e != null) e.AppendLine("Face Mesher IN");
             // d is indexed from 0 to 4 in this method, so a non-null d must have at least five
             // entries.
-            if (d != null) Session.rht(d[0]);
+            if (d != null) Session.SetLabel(d[0]);
 
             w.Reset(); w.Start();
 
@@ -241,13 +241,13 @@ namespace devDept.Geometry
                 // Order matters here: the mapping is built first, then nodes are validated against
                 // it, then the mesh arrays are remapped and the buffer is checked.
                 ExtendTopology(a, n1, indTris, addEdges);
-                ValidateNodesAgainst(a.gwt, indTris);
+                ValidateNodesAgainst(a.NodeData, indTris);
                 CopyMeshArrays(a, addEdges);
                 ValidateBuffer(a.gwz, indTris);
             }
             else
             {
-                ValidateNodes(a.gwt);
+                ValidateNodes(a.NodeData);
             }
 
             CheckNodeLimit(a, true);
@@ -260,7 +260,7 @@ namespace devDept.Geometry
                 have_bnd = TryFixFaces(a.gwy);
             }
 
-            Session.rhd(0, true);
+            Session.Tick(0, true);
 
             // advancing front
 
@@ -269,13 +269,13 @@ namespace devDept.Geometry
                 SetStepMessage(0u, "FRONT");
 
                 if (e != null) e.AppendLine("...do Advancing Front");
-                if (d != null) Session.rht(d[1]);
+                if (d != null) Session.SetLabel(d[1]);
 
                 Evaluator2.SetFlag(false);
 
                 // Front stage with fixed parameters 3.0 and 0.01; RunFrontal uses 10.0 and 0.0
                 // instead.
-                Solve(a.gxz, a.gya, 3.0, 0.01, Session.rhb((int)MeshStage.FRONT));
+                Solve(a.gxz, a.gya, 3.0, 0.01, Session.CreateIndexedSubContext((int)MeshStage.FRONT));
                 if (Context.aalu())
                 {
                     // The flag is set and the tags cleared only around PolishMesh, then tags go
@@ -289,13 +289,13 @@ namespace devDept.Geometry
 
             // enforced points
 
-            Session.rhd((int)MeshStage.FRONT, true);
+            Session.Tick((int)MeshStage.FRONT, true);
 
             // Runs even after a break request; InsertPointsInto checks the request itself and
             // leaves actEdges empty in that case.
             InsertPointsInto(a, actEdges);
 
-            Session.rhd((int)MeshStage.ENFORC, true);
+            Session.Tick((int)MeshStage.ENFORC, true);
 
             // post processing after AF
 
@@ -393,15 +393,15 @@ namespace devDept.Geometry
                 SetStepMessage(0u, "REFINE");
 
                 if (e != null) e.AppendLine("...do Refine");
-                if (d != null) Session.rht(d[2]);
+                if (d != null) Session.SetLabel(d[2]);
 
                 // Argument is the number of original nodes left after deleted ones are subtracted;
                 // this relies on ForwardIndex.ejw() being no more than n1, since the subtraction
                 // is unsigned.
                 ComputeBudget(n1 - ForwardIndex.ejw());       // account for deleted nodes
 
-                // Phase is 1 when gwv has no rows and 2 otherwise.
-                Phase = System.Convert.ToUInt32((a.gwv.IsEmpty()) ? 1 : 2);
+                // Phase is 1 when FaceData has no rows and 2 otherwise.
+                Phase = System.Convert.ToUInt32((a.FaceData.IsEmpty()) ? 1 : 2);
 
                 FinalizeOutput(b, actEdges);
             }
@@ -409,7 +409,7 @@ namespace devDept.Geometry
             w.Stop();
             a.gye = w.Elapsed.TotalSeconds;
 
-            Session.rhd((int)MeshStage.REFINE, true);
+            Session.Tick((int)MeshStage.REFINE, true);
 
             // regularize mesh
             w.Reset(); w.Start();
@@ -419,7 +419,7 @@ namespace devDept.Geometry
                 SetStepMessage(0u, "REGUL");
 
                 if (e != null) e.AppendLine("...do Regularize");
-                if (d != null) Session.rht(d[3]);
+                if (d != null) Session.SetLabel(d[3]);
 
                 // The boundary is smoothed more strictly when the active path is no longer in its
                 // initial state.
@@ -430,7 +430,7 @@ namespace devDept.Geometry
             w.Stop();
             a.gyf = w.Elapsed.TotalSeconds;
 
-            Session.rhd((int)MeshStage.REGUL, true);
+            Session.Tick((int)MeshStage.REGUL, true);
 
             // saftey checks
 
@@ -439,7 +439,7 @@ namespace devDept.Geometry
                 SetStepMessage(0u, "FINAL");
 
                 if (e != null) e.AppendLine("...finalize");
-                if (d != null) Session.rht(d[4]);
+                if (d != null) Session.SetLabel(d[4]);
             }
 
             if (a.gxv > 0.0)
@@ -455,7 +455,7 @@ namespace devDept.Geometry
 					var num_line2 = st2.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "=> In File: " + st2.GetFrame(0).GetFileName() + ": " + num_line2.ToString();
 					msg += ": A degenerate Triangle is in the mesh";
-					Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_DEGENERATED_ELEMENT, "Possible Degenerate Element(s) found (A<10^(-12)).",
+					Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_DEGENERATED_ELEMENT, "Possible Degenerate Element(s) found (A<10^(-12)).",
 						msg);
                 }
 
@@ -465,7 +465,7 @@ namespace devDept.Geometry
 					var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "=> In File: " + st3.GetFrame(0).GetFileName() + ": " + num_line3.ToString();
 					msg += ": This surface will be a challenge for downstream meshers";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_SHAPE_QUALITY_WARNING, "Poor tessellation shape qualtiy identified.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_SHAPE_QUALITY_WARNING, "Poor tessellation shape qualtiy identified.",
 						msg);
 				}
 			}
@@ -494,7 +494,7 @@ namespace devDept.Geometry
 				var num_line9 = st9.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st9.GetFrame(0).GetFileName() + ": " + num_line9.ToString();
                 msg += ": This mesh has invalid topology.";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
 					msg);
 			}
 
@@ -524,12 +524,12 @@ namespace devDept.Geometry
 
 			SetStepMessage(0u, "FRONT");
 
-			uint n1 = a.gwt.GetColumns();
+			uint n1 = a.NodeData.GetColumns();
 
 			w = new Stopwatch();
 
 			// preprocessing
-			ValidateNodes(a.gwt);
+			ValidateNodes(a.NodeData);
 			ValidateElements(a.gxa);
 
 			// compute normals (uses build in normals to improve quality corners)
@@ -551,7 +551,7 @@ namespace devDept.Geometry
 				var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 				msg += ": Data Error as Normals could not be computed";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR, "Invalid normals.", msg);
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR, "Invalid normals.", msg);
 			}
 
 			// The return value is ignored here.
@@ -608,7 +608,7 @@ namespace devDept.Geometry
 
 			a.gxy = ComputeQuality(Points, a.gwu);
 
-			Session.rhd((int)MeshStage.INIT, true);
+			Session.Tick((int)MeshStage.INIT, true);
 
 			// regularize/improve mesh
 			w.Start();
@@ -619,7 +619,7 @@ namespace devDept.Geometry
 				OptimizeVolume(!IsActivePathInitial(), a.gxy);
 			}
 
-			Session.rhd((int)MeshStage.REGUL, true);
+			Session.Tick((int)MeshStage.REGUL, true);
 
 			// The stopwatch is never stopped here, so gyf is the time elapsed since w.Start.
 			a.gyf = w.Elapsed.TotalSeconds;
@@ -637,7 +637,7 @@ namespace devDept.Geometry
 				var num_line2 = st2.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "=> In File: " + st2.GetFrame(0).GetFileName() + ": " + num_line2.ToString();
 				msg += ": A degenerate Triangle is in the mesh";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_DEGENERATED_ELEMENT, "Possible Degenerate Element(s) found (A<10^(-12)).",
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_DEGENERATED_ELEMENT, "Possible Degenerate Element(s) found (A<10^(-12)).",
 					msg);
             }
 
@@ -647,7 +647,7 @@ namespace devDept.Geometry
 				var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "=> In File: " + st3.GetFrame(0).GetFileName() + ": " + num_line3.ToString();
 				msg += ": This surface will be a challenge for downstream meshers";
-				Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_SHAPE_QUALITY_WARNING, "Poor tessellation shape qualtiy identified.",
+				Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_SHAPE_QUALITY_WARNING, "Poor tessellation shape qualtiy identified.",
 					msg);
             }
 
@@ -668,7 +668,7 @@ namespace devDept.Geometry
 				var num_line9 = st9.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st9.GetFrame(0).GetFileName() + ": " + num_line9.ToString();
 				msg += ": This mesh has invalid topology.";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
 					msg);
 			}
 		}
@@ -682,18 +682,18 @@ namespace devDept.Geometry
 			// set local variables
 			Stopwatch w = new Stopwatch();
 
-			uint n1 = a.gwt.GetColumns();			// original nbr of nodes
+			uint n1 = a.NodeData.GetColumns();			// original nbr of nodes
 			// The stopwatch is never reset, so gyf includes the time already counted in gyd.
 			w.Start();
 
 			// preprocessing
 
-			ValidateNodes(a.gwt);
+			ValidateNodes(a.NodeData);
 			CheckNodeLimit(a, false);
 
-			Session.rhd((int)MeshStage.INIT, true);
+			Session.Tick((int)MeshStage.INIT, true);
 
-			Solve(a.gxz, a.gya, 10.0, 0.0, Session.rhb((int)MeshStage.FRONT));
+			Solve(a.gxz, a.gya, 10.0, 0.0, Session.CreateIndexedSubContext((int)MeshStage.FRONT));
 
 			// mesh me appropriately
 
@@ -711,15 +711,15 @@ namespace devDept.Geometry
 			ReportWarnings(a);
 
 			// check if error with base mesh
-			if (Session.rhi() == Configuration.ErrorCatalog.ErrorCodes.CM2_NODE_ERROR ||
-				Session.rhi() == Configuration.ErrorCatalog.ErrorCodes.CM2_EDGE_ERROR)
+			if (Session.GetErrorCode() == Configuration.ErrorCatalog.ErrorCodes.CM2_NODE_ERROR ||
+				Session.GetErrorCode() == Configuration.ErrorCatalog.ErrorCodes.CM2_EDGE_ERROR)
 			{
-				Session.rhp();
+				Session.ClearError();
 			}
 
 			a.gyd = w.Elapsed.TotalSeconds;
 
-			Session.rhd((int)MeshStage.FRONT, true);
+			Session.Tick((int)MeshStage.FRONT, true);
 
 			// modify the structure (refine and regularize)
 
@@ -732,7 +732,7 @@ namespace devDept.Geometry
 				PolishMesh(Options.gwd);
 			}
 
-			Session.rhd((int)MeshStage.REGUL, true);
+			Session.Tick((int)MeshStage.REGUL, true);
 
 			a.gyf = w.Elapsed.TotalSeconds;
 
@@ -758,7 +758,7 @@ namespace devDept.Geometry
 				var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 				msg += ": This mesh has invalid topology.";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
 					msg);
 			}
 		}
@@ -775,7 +775,7 @@ namespace devDept.Geometry
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
                 var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Could Not Allocate Memory for Frontal Mesh";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
                     msg);
             }
         }
@@ -788,7 +788,7 @@ namespace devDept.Geometry
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
                 var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Could Not Allocate Memory for Frontal Mesh";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
                     msg);
             }
 		}
@@ -801,13 +801,13 @@ namespace devDept.Geometry
 		        var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Could Not Allocate Memory for Frontal Mesh";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
 			        msg);
 	        }
         }
 
         /// <summary>
-        /// Does nothing after a break request; otherwise the node count in gxo is compared with the
+        /// Does nothing after a break request; otherwise the node count in NodesBefore is compared with the
         /// limit in gwc.
         /// </summary>
         public void CheckNodeLimit(Configuration.ErrorCatalog a, bool b)
@@ -816,13 +816,13 @@ namespace devDept.Geometry
 
             EnqueueCandidate(a, b);
 
-            if (a.gxo > Options.gwc)
+            if (a.NodesBefore > Options.gwc)
             {
                 StackTrace st = new StackTrace(true);
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
                 var msg = "=> In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": The number of grid points allowed has been set too low";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_NODES_LIMIT_ERROR, "Hit Allowed Limit of Grid Points, Need larger number",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_NODES_LIMIT_ERROR, "Hit Allowed Limit of Grid Points, Need larger number",
                     msg);
             }
         }
@@ -851,7 +851,7 @@ namespace devDept.Geometry
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
                 var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Could Not Allocate Memory for the Distance Function";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
                     msg);
                 return;
             }
@@ -877,12 +877,12 @@ namespace devDept.Geometry
 		    if (IsBreakRequested()) return;
 
 		    b.gwu.Reset();
-            b.gwv.Reset();
+            b.FaceData.Reset();
 
             // This first resize is only an allocation probe using the smaller of the two heights;
             // the real sizes are set below.
             var ok = n2n.Resize(Math.Min(a.gwu.GetHeight(),
-                a.gwv.GetHeight()));
+                a.FaceData.GetHeight()));
 
 		    if (!ok)
 		    {
@@ -891,7 +891,7 @@ namespace devDept.Geometry
 			    var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 			    var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 			    msg += ": Could Not Allocate Memory for the Distance Function";
-			    Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
+			    Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
 				    msg);
 		    }
 
@@ -907,13 +907,13 @@ namespace devDept.Geometry
 
 		    MatrixKernels.MultiplyIndexed(a.gwu, n2n, b.gwu);				// pick out corresponding nodes from other side
 
-		    n2n.Resize(a.gwv.GetHeight());
+		    n2n.Resize(a.FaceData.GetHeight());
 
             ArrayFiller.FillSequential(n2n, 0u, n2n.GetLength());
             n2n.Resize(MeshUtilities2.MergeUnique(n2n.GetBaseOffset(), n2n.GetEndOffset(), n2n, activeBndedges.GetBaseOffset(), activeBndedges.GetEndOffset(),
                 activeBndedges) - n2n.GetBaseOffset());
 
-		    MatrixKernels.MultiplyIndexed(a.gwv, n2n, b.gwv);
+		    MatrixKernels.MultiplyIndexed(a.FaceData, n2n, b.FaceData);
 
 		    SmoothMesh(b);
 
@@ -944,7 +944,7 @@ namespace devDept.Geometry
 			    var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 			    var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 			    msg += ": Could Not Allocate Memory for the Distance Function";
-			    Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
+			    Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
 				    msg);
                 return;
             }
@@ -968,7 +968,7 @@ namespace devDept.Geometry
 		    a.SetTargetCount(GetRemainingCapacity(Options.gwc));
 		    a.CollectDirtyNodes(b);
 
-		    RunSamples(a, Session.rhb((int)MeshStage.REFINE));		// MAIN REFINEMENT DRIVER
+		    RunSamples(a, Session.CreateIndexedSubContext((int)MeshStage.REFINE));		// MAIN REFINEMENT DRIVER
 
 		    if (a.GetTargetCount() == 0)
 		    {
@@ -976,7 +976,7 @@ namespace devDept.Geometry
 			    var num_line2 = st2.GetFrame(0).GetFileLineNumber() + 2;
 			    var msg = "=> In File: " + st2.GetFrame(0).GetFileName() + ": " + num_line2.ToString();
 			    msg += ": The number of nodes needed for refinement exceeds the limit";
-			    Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_NODES_LIMIT_WARNING, "Number of grid points exceeds Limit",
+			    Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_NODES_LIMIT_WARNING, "Number of grid points exceeds Limit",
 				    msg);
 		    }
 	    }
@@ -1075,7 +1075,7 @@ namespace devDept.Geometry
 		        var num_line4 = st4.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st4.GetFrame(0).GetFileName() + ": " + num_line4.ToString();
                 msg += ": Could Not Allocate Memory";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Mesh Refinement", 
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Mesh Refinement", 
                     msg);
             }
         }
@@ -1154,13 +1154,13 @@ namespace devDept.Geometry
 	    {
 		    // set local variables
 		    MeshOptimizer biv = new MeshOptimizer(this, 0u,						// 0 maximum => calculate reliable value
-                Session.rhb((int)MeshStage.ENFORC));
+                Session.CreateIndexedSubContext((int)MeshStage.ENFORC));
 
             UIntVector actEdges = new UIntVector();
 
 		    // Skipped when the catalog already has a license, data or mode error.
-		    if ((a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR) || (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR) ||
-			    (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR))
+		    if ((a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR) || (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR) ||
+			    (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR))
 		    {
 			    return;
 		    }
@@ -1169,7 +1169,7 @@ namespace devDept.Geometry
 		    if (IsBreakRequested()) return;
 
 		    // enforce acuteness
-		    biv.Remesh(a.gwu, a.gwv, a.gww, actEdges);
+		    biv.Remesh(a.gwu, a.FaceData, a.NodeFlags, actEdges);
 	    }
 
 	    /// <summary>
@@ -1186,12 +1186,12 @@ namespace devDept.Geometry
 		    uint nbrElemLimit = Options.gwc - Math.Min(Options.gwc, nel2);
 
 		    MeshOptimizer biv = new MeshOptimizer(this, nbrElemLimit,
-			    Session.rhb((int)MeshStage.ENFORC));
+			    Session.CreateIndexedSubContext((int)MeshStage.ENFORC));
 
 		    b.Clear();
 
-		    if ((a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR) || (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR) ||
-			    (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR))
+		    if ((a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR) || (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR) ||
+			    (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR))
 		    {
 			    return;
 		    }
@@ -1200,7 +1200,7 @@ namespace devDept.Geometry
 		    if (IsBreakRequested()) return;
 
 		    // enforce acuteness
-		    biv.Remesh(a.gwu, a.gwv, a.gww, b);
+		    biv.Remesh(a.gwu, a.FaceData, a.NodeFlags, b);
 	    }
 
 	    /// <summary>
@@ -1216,13 +1216,13 @@ namespace devDept.Geometry
 		    UIntVector activeVert2Fix = new UIntVector();
 
 		    GraphRefiner fro = new GraphRefiner(this,						// input
-			    Session.rha(0.0, 0u),				// statistics/abort
+			    Session.CreateWeightedSubContext(0.0, 0u),				// statistics/abort
 			    false,					// flexible
 			    false,							// backgroundMesh
 			    false);
 
 		    MeshCleaner splineIt = new MeshCleaner(this,						// input
-                Session.rhb((int)MeshStage.ENFORC));       // abort
+                Session.CreateIndexedSubContext((int)MeshStage.ENFORC));       // abort
 
 		    UIntVector activeBedges2Fix = new UIntVector();       // exterior boundary edges to fix?
 		    uint face_recover_iterations = 0;
@@ -1323,16 +1323,16 @@ namespace devDept.Geometry
 		    Segment2 be;
 
 		    nelem_init = a.gwu.GetHeight();
-		    nbnd_init = a.gwv.GetHeight();
+		    nbnd_init = a.FaceData.GetHeight();
 
 		    deg_elements = 0u;
 		    nonProjected = new UIntVector();
 
 		    // dont't do this if we failed
-		    if (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR ||
-			    a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR ||
-			    a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR ||
-			    a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR)
+		    if (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR ||
+			    a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR ||
+			    a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR ||
+			    a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR)
 		    {
 			    return;
 		    }
@@ -1378,7 +1378,7 @@ namespace devDept.Geometry
 			for (e = 0; e < nbnd_init; e++)
 		    {
 				// get element
-				be = new Segment2(a.gwv.RowOffset(e), a.gwv);
+				be = new Segment2(a.FaceData.RowOffset(e), a.FaceData);
 
 				// count element
 				if (be.HasDistinctNodes() && HasEdgeCandidates(be, nonProjected) == false)	// all nodes on surface
@@ -1410,7 +1410,7 @@ namespace devDept.Geometry
 					var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 					msg += ": Some surface node(s) of the mesh are not on the geometry";
-					Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_NODE_ERROR, "Discarded node error in mesh.",
+					Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_NODE_ERROR, "Discarded node error in mesh.",
 						msg);
 				}
 
@@ -1420,7 +1420,7 @@ namespace devDept.Geometry
 					var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st3.GetFrame(0).GetFileName() + ": " + num_line3.ToString();
 					msg += ": Some surface edge(s) of the mesh are not on the geometry";
-					Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_EDGE_ERROR, "Discared edge error in mesh.",
+					Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_EDGE_ERROR, "Discared edge error in mesh.",
 						msg);
 				}
 
@@ -1430,7 +1430,7 @@ namespace devDept.Geometry
 					var num_line4 = st4.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st4.GetFrame(0).GetFileName() + ": " + num_line4.ToString();
 					msg += ": Some face(s) of the mesh are not on the geometry";
-					Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_FACE_ERROR, "Discarded face error in mesh.",
+					Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_FACE_ERROR, "Discarded face error in mesh.",
 						msg);
 				}
 			}
@@ -1442,7 +1442,7 @@ namespace devDept.Geometry
 				var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Some surface node(s) of the mesh are not on the geometry";
-                Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",
+                Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",
                     msg);
 			}
 
@@ -1452,13 +1452,13 @@ namespace devDept.Geometry
 				var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st3.GetFrame(0).GetFileName() + ": " + num_line3.ToString();
 				msg += ": Some surface edge(s) of the mesh are not on the geometry";
-				Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
+				Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
 					msg);
 			}
 
 			if (BackwardIndex.qfm().Count != 0)
 			{
-				Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
+				Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
 					"Some face(s) of the mesh are not on the geometry");
 			}
 
@@ -1472,7 +1472,7 @@ namespace devDept.Geometry
 					var num_line4 = st4.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "=> In File: " + st4.GetFrame(0).GetFileName() + ": " + num_line4.ToString();
 					msg += ": Boundary tesselatation was discarded since it does not match the tri quality metrics";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_BOUNDARY_WARNING, "Boundary tesselatation was discarded.",msg);
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_BOUNDARY_WARNING, "Boundary tesselatation was discarded.",msg);
 				}
 
 				if (a.gxb.IsEmpty() == false)
@@ -1481,7 +1481,7 @@ namespace devDept.Geometry
 					var num_line5 = st5.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st5.GetFrame(0).GetFileName() + ": " + num_line5.ToString();
 					msg += ": Face mesh pieces were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
 						msg);
 				}
 
@@ -1491,7 +1491,7 @@ namespace devDept.Geometry
 					var num_line6 = st6.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st6.GetFrame(0).GetFileName() + ": " + num_line6.ToString();
 					msg += ": Boundary edges were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
 						msg);
 				}
 
@@ -1501,7 +1501,7 @@ namespace devDept.Geometry
 					var num_line7 = st7.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st7.GetFrame(0).GetFileName() + ": " + num_line7.ToString();
 					msg += ": Surface Nodes were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",msg);
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",msg);
 				}
 			}
 			else
@@ -1513,7 +1513,7 @@ namespace devDept.Geometry
 					var num_line7 = st7.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st7.GetFrame(0).GetFileName() + ": " + num_line7.ToString();
 					msg += ": Face mesh pieces were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
 						msg);
 				}
 
@@ -1523,7 +1523,7 @@ namespace devDept.Geometry
 					var num_line8 = st8.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st8.GetFrame(0).GetFileName() + ": " + num_line8.ToString();
 					msg += ": Boundary edges were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
 						msg);
 				}
 
@@ -1533,7 +1533,7 @@ namespace devDept.Geometry
 					var num_line9 = st9.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st9.GetFrame(0).GetFileName() + ": " + num_line9.ToString();
 					msg += ": Surface Nodes were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",
 						msg);
 				}
 			}
@@ -1547,7 +1547,7 @@ namespace devDept.Geometry
 				    var num_line10 = st10.GetFrame(0).GetFileLineNumber() + 2;
 				    var msg = "=> In File: " + st10.GetFrame(0).GetFileName() + ": " + num_line10.ToString();
 				    msg += ": This mesh has no boundary - make sure you are intending to mesh a *surface* and not a volume";
-				    Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_BOUNDARY_WARNING, "Mesh has no Boundary",
+				    Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_BOUNDARY_WARNING, "Mesh has no Boundary",
 					    msg);
                 }
 		    }
@@ -1708,7 +1708,7 @@ namespace devDept.Geometry
         public void OptimizeVolume(bool a, double b)
         {
 		    GraphRefiner rgl = new GraphRefiner(this,						// input
-			    Session.rhb((int)MeshStage.REGUL),			// statistics/abort
+			    Session.CreateIndexedSubContext((int)MeshStage.REGUL),			// statistics/abort
 			    true,							// flexible
 			    a,						// smooth bndy somewhat more strictly if refine hard
 			    true);							// use background mesh (if exists)
@@ -1754,7 +1754,7 @@ namespace devDept.Geometry
 	        if (IsBreakRequested()) return;
 
 		    GraphRefiner reg = new GraphRefiner(this,						// input
-			                Session.rha(0.0, 0u),				// statistics/abort
+			                Session.CreateWeightedSubContext(0.0, 0u),				// statistics/abort
 			                false,							// flexible
 			                false,							// backgroundMesh
 			                false);
@@ -1820,7 +1820,7 @@ namespace devDept.Geometry
 	        uint Total_NumBouEdges = (uint)Triangle4.TriangleSizes.NBR_BOUNDARIES;
 
 	        // init statistics
-	        a.gxt = a.gxs = a.gxr = 0u;
+	        a.TetrasAfter = a.FacesAfter = a.NodesAfter = 0u;
 
 	        // get topology - if quad/hex - can ignore (and no boundaries)
 	        if (a.gxa.IsEmpty())
@@ -1829,7 +1829,7 @@ namespace devDept.Geometry
 	        // chain edges onto faces
 	        if (a.gxc.IsEmpty() == false)
 	        {
-		        MeshHelpers.RemapEntityIndices(a.gwv, a.gxc, n2e.jdv(),		// h=0
+		        MeshHelpers.RemapEntityIndices(a.FaceData, a.gxc, n2e.jdv(),		// h=0
 				        n2e, new Segment2());
 
 		        BuildReverseIndex(n2e, 0u, uniqueNodes, uniqueBnodes);
@@ -1838,7 +1838,7 @@ namespace devDept.Geometry
 		        e = 0u;
 		        while (e < a.gxc.GetLength())			// num active edges
 		        {
-			        edge = new Segment2(a.gwv.RowOffset(a.gxc.GetValueAt(ne1)), a.gwv);
+			        edge = new Segment2(a.FaceData.RowOffset(a.gxc.GetValueAt(ne1)), a.FaceData);
 
 			        if (IsEdgeOverlapping(edge, n2e, uniqueNodes, uniqueBnodes) == false)
 			        {
@@ -1896,9 +1896,9 @@ namespace devDept.Geometry
 	        }
 
 	        // count rejected elements
-	        a.gxr = ForwardIndex.ejw() - a.gxd.GetLength();
-	        a.gxs = ForwardIndex.ekc();
-	        a.gxt = ForwardIndex.qfn();
+	        a.NodesAfter = ForwardIndex.ejw() - a.gxd.GetLength();
+	        a.FacesAfter = ForwardIndex.ekc();
+	        a.TetrasAfter = ForwardIndex.qfn();
         }
 
         /// <summary>
@@ -2058,7 +2058,7 @@ namespace devDept.Geometry
 
         /// <summary>
         /// Builds a node mapping in both directions: c lists old ids in new order, and d maps old
-        /// ids to new ones. Surface nodes come first, then boundary edge nodes, then gww nodes, and
+        /// ids to new ones. Surface nodes come first, then boundary edge nodes, then NodeFlags nodes, and
         /// all remaining nodes after them.
         /// </summary>
         public void ExtendTopology(Configuration.ErrorCatalog a, uint b, UIntVector c, UIntVector d)
@@ -2089,7 +2089,7 @@ namespace devDept.Geometry
 		        var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 		        msg += ": No Memory";
-		        Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Out of memory", msg);
+		        Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Out of memory", msg);
 		        return;
 	        }
 
@@ -2102,7 +2102,7 @@ namespace devDept.Geometry
 		        var num_line2 = st2.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st2.GetFrame(0).GetFileName() + ": " + num_line2.ToString();
 		        msg += ": No Memory";
-		        Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Out of memory", msg);
+		        Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Out of memory", msg);
 		        return;
 	        }
 
@@ -2131,11 +2131,11 @@ namespace devDept.Geometry
 
 		    n2 = c.GetBaseOffset();
 
-            if (n1e < b && !a.gwv.IsEmpty())
+            if (n1e < b && !a.FaceData.IsEmpty())
             {
-                for (e = 0u; e < a.gwv.GetHeight(); e++)
+                for (e = 0u; e < a.FaceData.GetHeight(); e++)
                 {
-                    m = a.gwv.ElementIndex(0u, e);
+                    m = a.FaceData.ElementIndex(0u, e);
                     i = m;
 
                     if (d.GetValueAt(n + i) == uint.MaxValue)
@@ -2148,7 +2148,7 @@ namespace devDept.Geometry
                         n1e++;
                     }
 
-                    m = a.gwv.ElementIndex(1u, e);
+                    m = a.FaceData.ElementIndex(1u, e);
                     i = m;
 
                     if (d.GetValueAt(n + i) == uint.MaxValue)
@@ -2163,13 +2163,13 @@ namespace devDept.Geometry
                 }
             }
 
-            if (n1e < b && !a.gww.IsEmpty())
+            if (n1e < b && !a.NodeFlags.IsEmpty())
             {
-                m2 = a.gww.GetBaseOffset();
+                m2 = a.NodeFlags.GetBaseOffset();
                 e = 0u;
-                while (e < a.gww.GetLength())
+                while (e < a.NodeFlags.GetLength())
                 {
-                    m = a.gww.GetValueAt(m2);
+                    m = a.NodeFlags.GetValueAt(m2);
                     i = m;
 
                     if (d.GetValueAt(n + i) == uint.MaxValue)
@@ -2223,7 +2223,7 @@ namespace devDept.Geometry
 		        var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 		        msg += ": Could Not Allocate Memory";
-		        Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Newly Added Mesh Nodes", msg);
+		        Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Newly Added Mesh Nodes", msg);
 	        }
         }
 
@@ -2235,8 +2235,8 @@ namespace devDept.Geometry
         {
             MeshElementUtils.utn(a.gxa, b);
             MeshElementUtils.utn(a.gwu, b);
-            MeshElementUtils.utn(a.gwv, b);
-            MeshElementUtils.utn(a.gww, b);
+            MeshElementUtils.utn(a.FaceData, b);
+            MeshElementUtils.utn(a.NodeFlags, b);
             MeshElementUtils.utn(a.gwy, b);		// mesh requests
             MeshElementUtils.utn(a.gxd, b);
 
