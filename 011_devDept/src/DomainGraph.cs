@@ -7,7 +7,7 @@ using System.Linq;
 /// (corners), AdjacencyOrder (neighbour per face slot), Tags, Scores and Marks are indexed by node.
 /// IsConsistent checks that these stay the same length.
 /// </summary>
-class DomainGraph
+partial class DomainGraph
 {
     public Context2 Points;
     public BloomFilterSet Regions;
@@ -48,21 +48,6 @@ class DomainGraph
         this.ScratchA.Reserve(128u, 1u);
         this.ScratchB.Reserve(128u, 1u);
         this.ScratchC.Reserve(128u, 1u);
-    }
-    /// <summary>
-    /// Tag of a removed node. Every active-node test treats tags greater than this, and not equal
-    /// to PendingTag, as live.
-    /// </summary>
-    public static int ExcludedTag()
-    {
-        return -(2);
-    }
-    /// <summary>
-    /// Tag for a node waiting for removal; RemoveDeadNodes drops every node that carries it.
-    /// </summary>
-    public static int PendingTag()
-    {
-        return -(1);
     }
     public ElementSetTracker GetForwardIndex()
     {
@@ -2250,26 +2235,6 @@ class DomainGraph
     /// <summary>
     /// Accepts the nodes that are in range and active.
     /// </summary>
-    internal sealed class TagView : ElementFilter
-    {
-        private readonly IIntVector tags;
-        public TagView(IIntVector tags)
-        {
-            this.tags = tags;
-        }
-        public bool IsValidTag(uint node)
-        {
-            return (node < this.tags.GetLength()) && (this.tags.GetValueAt(node) > DomainGraph.ExcludedTag() && !(this.tags.GetValueAt(node) == -1));
-        }
-        public bool HasTag(uint node, uint tag)
-        {
-            return this.tags.GetValueAt(node) == Convert.ToInt32(tag);
-        }
-        public override bool Accepts(uint node)
-        {
-            return this.IsValidTag(node);
-        }
-    }
     internal sealed class CounterList : UIntVector
     {
         private uint current;

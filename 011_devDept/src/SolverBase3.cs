@@ -38,8 +38,8 @@ internal class SolverBase3
 			if (first != second)
 			{
 				double length = Segment2.Norm(geometry, first, second);
-				sums.SetAt(first, sums.GetValueAt(first) + length);
-				sums.SetAt(second, sums.GetValueAt(second) + length);
+				sums.SetAt(first, sums.GetAt(first) + length);
+				sums.SetAt(second, sums.GetAt(second) + length);
 				counts.SetAt(first, counts.GetValueAt(first) + 1u);
 				counts.SetAt(second, counts.GetValueAt(second) + 1u);
 			}
@@ -60,8 +60,8 @@ internal class SolverBase3
 			if (first != second)
 			{
 				double length = Segment2.Norm(geometry, first, second);
-				sums.SetAt(first, sums.GetValueAt(first) + length);
-				sums.SetAt(second, sums.GetValueAt(second) + length);
+				sums.SetAt(first, sums.GetAt(first) + length);
+				sums.SetAt(second, sums.GetAt(second) + length);
 				counts.SetAt(first, counts.GetValueAt(first) + 1u);
 				counts.SetAt(second, counts.GetValueAt(second) + 1u);
 			}
@@ -75,14 +75,14 @@ internal class SolverBase3
 	protected static void NormalizeByCounts(IDoubleVector values, UIntVector counts)
 	{
 		uint length = values.GetLength();
-		uint valueIndex = values.GetBaseOffset();
+		uint valueIndex = values.GetStartIndex();
 		uint countIndex = counts.GetBaseOffset();
 		for (uint n = 0u; n < length; n++, valueIndex++, countIndex++)
 		{
 			uint count = counts.GetValueAt(countIndex);
 			if (count != 0u)
 			{
-				values.SetAt(valueIndex, values.GetValueAt(valueIndex) / count);
+				values.SetAt(valueIndex, values.GetAt(valueIndex) / count);
 			}
 		}
 	}

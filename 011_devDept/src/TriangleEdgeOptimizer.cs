@@ -106,7 +106,7 @@ internal sealed class TriangleEdgeOptimizer
 	{
 		uint cellOffset = cells.RowOffset(cell);
 		uint neighborOffset = neighbors.RowOffset(cell);
-		uint faceCount = new TetraElement().GetBoundaryCount(cellOffset);
+		uint faceCount = TetraElement.NbrBoundariesFromHere(cellOffset);
 		pending.Clear();
 		faces.Clear();
 		// In visited-only mode a face counts only when the cell across it was already visited;
@@ -117,7 +117,7 @@ internal sealed class TriangleEdgeOptimizer
 			{
 				if (neighbors.GetValueAt(neighborOffset) != uint.MaxValue && visited[(int)neighbors.GetValueAt(neighborOffset)])
 				{
-					faces.Add(face);
+					faces.Append(face);
 				}
 				neighborOffset++;
 			}
@@ -128,7 +128,7 @@ internal sealed class TriangleEdgeOptimizer
 			{
 				if (neighbors.GetValueAt(neighborOffset) == uint.MaxValue || visited[(int)neighbors.GetValueAt(neighborOffset)] || excluded[(int)neighbors.GetValueAt(neighborOffset)])
 				{
-					faces.Add(face);
+					faces.Append(face);
 				}
 				neighborOffset++;
 			}
@@ -200,7 +200,7 @@ internal sealed class TriangleEdgeOptimizer
 		uint current = cell;
 		uint faceA = 0u;
 		uint faceB = 0u;
-		TetraElement.GetEdgeFaces(first, second, ref faceA, ref faceB);
+		TetraElement.SortN(first, second, ref faceA, ref faceB);
 		bool result = WalkAroundEdge(ref current, first, second, faceA, faceB, forward: true);
 		// When the forward walk ends at a missing neighbor in visited-only mode, the edge also has
 		// to be walked the other way before it is accepted.
@@ -224,7 +224,7 @@ internal sealed class TriangleEdgeOptimizer
 		while (cell != start && cell != uint.MaxValue && !visited[(int)cell])
 		{
 			offset = cells.RowOffset(cell);
-			TetraElement.GetEdgeFaces(vertexHash, vertexHash2, offset, cells, ref first, ref second, ref faceA, ref faceB);
+			TetraElement.ThreeNodesTangentialIndices(vertexHash, vertexHash2, offset, cells, ref first, ref second, ref faceA, ref faceB);
 			cell = (forward ? neighbors.ElementIndex(faceA, cell) : neighbors.ElementIndex(faceB, cell));
 		}
 		// Reaching a visited cell makes the result false.
