@@ -17,9 +17,9 @@ internal sealed class BoundaryAssembler : SolverBase3
 		UIntVector counts = new UIntVector(nodeCount, 0u);
 		int status = 0;
 
-		values.jil(nodeCount, 0d);
+		values.ResizeFill(nodeCount, 0d);
 
-		bool okay = (values.__nc6c88428930b8eb226f1ebf7() == nodeCount) && (counts.GetLength() == nodeCount);
+		bool okay = (values.GetLength() == nodeCount) && (counts.GetLength() == nodeCount);
 
 		if (okay)
 		{
@@ -56,9 +56,9 @@ internal sealed class BoundaryAssembler : SolverBase3
 		uint nodeCount = mesh.GetColumns();
 		UIntVector counts = new UIntVector(nodeCount, 0u);
 
-		values.jil(nodeCount, 0d);
+		values.ResizeFill(nodeCount, 0d);
 
-		bool okay = (values.__nc6c88428930b8eb226f1ebf7() == nodeCount) && (counts.GetLength() == nodeCount);
+		bool okay = (values.GetLength() == nodeCount) && (counts.GetLength() == nodeCount);
 
 		if (okay)
 		{
@@ -90,16 +90,16 @@ internal sealed class BoundaryAssembler : SolverBase3
 			{
 				for (uint side = 0u; side < 3u; side++)
 				{
-					uint start = faces.jec(offset + side);
-					uint end = faces.jec(offset + (side + 1u) % 3u);
+					uint start = faces.GetValueAt(offset + side);
+					uint end = faces.GetValueAt(offset + (side + 1u) % 3u);
 
 					if (start == end)
 						continue;
 
-					double length = VectorKernels.Distance(mesh.rif(start), mesh, mesh.rif(end), mesh);
+					double length = VectorKernels.Distance(mesh.ToOffset(start), mesh, mesh.ToOffset(end), mesh);
 
-					values.jhw(start, values.jif(start) + length);
-					values.jhw(end, values.jif(end) + length);
+					values.SetAt(start, values.GetAt(start) + length);
+					values.SetAt(end, values.GetAt(end) + length);
 
 					counts.SetAt(start, counts.GetValueAt(start) + 1u);
 					counts.SetAt(end, counts.GetValueAt(end) + 1u);
@@ -123,10 +123,10 @@ internal sealed class BoundaryAssembler : SolverBase3
 
 				for (uint corner = 0u; corner < 3u; corner++)
 				{
-					uint node = faces.jec(offset + corner);
-					double distance = VectorKernels.Distance(0u, center, mesh.rif(node), mesh);
+					uint node = faces.GetValueAt(offset + corner);
+					double distance = VectorKernels.Distance(0u, center, mesh.ToOffset(node), mesh);
 
-					values.jhw(node, values.jif(node) + weight * distance);
+					values.SetAt(node, values.GetAt(node) + weight * distance);
 					counts.SetAt(node, counts.GetValueAt(node) + weight);
 				}
 			}
