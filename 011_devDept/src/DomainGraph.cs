@@ -1547,8 +1547,8 @@ partial class DomainGraph
     public int SaveBoundaries(PixelGrid nodes)
     {
         nodes.Clear();
-        MeshHelpers.AppendNodeIds(this.GetForwardIndex().GetFirstNodeSet(), nodes);
-        MeshHelpers.AppendNodeIds(this.GetForwardIndex().GetSecondNodeSet(), nodes);
+        MeshHelpers.AppendNodeIds(this.GetForwardIndex().GetPrimaryElements(), nodes);
+        MeshHelpers.AppendNodeIds(this.GetForwardIndex().GetPrimaryPairs(), nodes);
         return 1;
     }
     public BloomFilterSet GetRegions()

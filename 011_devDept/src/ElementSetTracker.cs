@@ -105,7 +105,7 @@ internal class ElementSetTracker : ComponentBase {
 	public bool ContainsElement(Triangle4 triangle) {
 		if (this.ejt) {
 			for (uint sides = triangle.CountSides(), index = 0; index < sides; index++) {
-				if (!this.__n035883e4d08aa97e179455c0(triangle.NodeAt(index))) return false;
+				if (!this.IsSet(triangle.NodeAt(index))) return false;
 			}
 		}
 
@@ -118,7 +118,7 @@ internal class ElementSetTracker : ComponentBase {
 		if (this.ejt) {
 			uint sides = Triangle4.ShortSideCount();
 			for (uint index = 0; index < sides; index++) {
-				this.__n5db3c5d0032e872195a64c2a(triangle.GetEdge(index), false);
+				this.AddPair(triangle.GetEdge(index), false);
 			}
 		}
 
@@ -191,7 +191,7 @@ internal class ElementSetTracker : ComponentBase {
 		int index = 0;
 
 		while (index != segments.Count) {
-			if (this.__n5db3c5d0032e872195a64c2a(segments[index], orient))
+			if (this.AddPair(segments[index], orient))
 				count++;
 			index++;
 		}

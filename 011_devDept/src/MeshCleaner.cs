@@ -136,7 +136,7 @@ internal sealed class MeshCleaner
         Log(2u, StringResources.GetString(923156730) + boundaryEdges.Count + StringResources.GetString(923156690));
         Log(2u, StringResources.GetString(923156682) + BoundaryVertices.Count + StringResources.GetString(923156690));
         Log(2u, StringResources.GetString(923156642) + FixedVertices.Count + StringResources.GetString(923156690));
-        Log(2u, StringResources.GetString(923156602) + (a.GetHeight() - Model.GetForwardIndex().qfm().Count) + StringResources.GetString(923156690));
+        Log(2u, StringResources.GetString(923156602) + (a.GetHeight() - Model.GetForwardIndex().GetPrimaryElements().Count) + StringResources.GetString(923156690));
         GatherNeighbors(val4);
         // Seeds the walk with the cell label of each frontier entry. Duplicate labels are allowed,
         // because the visited check drops the extra copies.
@@ -216,7 +216,7 @@ internal sealed class MeshCleaner
                         TetraElement.ntx(num15, num6, this.Topology, 0u, val.ipc());
                         if (!this.Model.IsNodeFlagged(val))
                         {
-                            this.Output.qfp(val, false);
+                            this.Output.TryAddElement(val, false);
                         }
                     }
                 }
@@ -256,11 +256,11 @@ internal sealed class MeshCleaner
             {
                 // Faces that share no common node with the model are registered in the forward
                 // index. The faceCounts loop below counts faces from that index.
-                Model.GetForwardIndex().qfr(val4);
+                Model.GetForwardIndex().RemoveElement(val4);
             }
             num1++;
         }
-        val7 = Model.GetForwardIndex().qfm();
+        val7 = Model.GetForwardIndex().GetPrimaryElements();
         HashSet<Triangle4>.Enumerator enumerator = val7.GetEnumerator();
         while (enumerator.MoveNext())
         {
@@ -310,12 +310,12 @@ internal sealed class MeshCleaner
         // Reuses the node grid to collect the fixed vertices from the backward index. This covers
         // solids, then entities, then the index's own direct adder.
         val.Clear();
-        MeshHelpers.AppendNodeIds(Model.GetBackwardIndex().qfm(), val);
+        MeshHelpers.AppendNodeIds(Model.GetBackwardIndex().GetPrimaryElements(), val);
         MeshHelpers.VisitSolidNodeIndices(val, MeshUtilities2.HashSetAdder.Wrap(FixedVertices), new Triangle4());
         val.Clear();
-        MeshHelpers.AppendNodeIds(Model.GetBackwardIndex().ekb(), val);
+        MeshHelpers.AppendNodeIds(Model.GetBackwardIndex().GetPrimaryPairs(), val);
         MeshHelpers.VisitEntityNodeIndices(val, MeshUtilities2.HashSetAdder.Wrap(FixedVertices), new Segment2());
-        Model.GetBackwardIndex().eka(MeshUtilities2.HashSetAdder.Wrap(FixedVertices));
+        Model.GetBackwardIndex().ForEachSet(MeshUtilities2.HashSetAdder.Wrap(FixedVertices));
     }
 
     public void Reset()
@@ -721,7 +721,7 @@ internal sealed class MeshCleaner
 
     public void FlushResults()
     {
-        Model.GetForwardIndex().qfl(Output);
+        Model.GetForwardIndex().MergeFrom(Output);
         Output.__n3375b946e7ca7a186fa9e75c();
     }
 

@@ -313,7 +313,7 @@ namespace devDept.Geometry
             {
                 // The repair runs when SplitInto returned 0 or faces were discarded, and the split
                 // is then redone on the repaired mesh.
-                if ((a.gyb == 0) || (BackwardIndex.qfm().Count != 0))
+                if ((a.gyb == 0) || (BackwardIndex.GetPrimaryElements().Count != 0))
                 {
                     fix_tri = true;
                     OptimizeSurface(a);										// fix tri-fan
@@ -396,9 +396,9 @@ namespace devDept.Geometry
                 if (d != null) Session.SetLabel(d[2]);
 
                 // Argument is the number of original nodes left after deleted ones are subtracted;
-                // this relies on ForwardIndex.ejw() being no more than n1, since the subtraction
+                // this relies on ForwardIndex.GetCount() being no more than n1, since the subtraction
                 // is unsigned.
-                ComputeBudget(n1 - ForwardIndex.ejw());       // account for deleted nodes
+                ComputeBudget(n1 - ForwardIndex.GetCount());       // account for deleted nodes
 
                 // Phase is 1 when FaceData has no rows and 2 otherwise.
                 Phase = System.Convert.ToUInt32((a.FaceData.IsEmpty()) ? 1 : 2);
@@ -583,7 +583,7 @@ namespace devDept.Geometry
 				// xr.
 				if (CountFlagged(xr, false) > 0u) SaveBoundaries(a.gwu);	// cleanup orientation
 
-				ForwardIndex.__n485eb1e583f173ebda065074(a);
+				ForwardIndex.Mark(a);
 			}
 
 			// establish element-node mapping
@@ -1022,7 +1022,7 @@ namespace devDept.Geometry
 	        Sample condReal;
 
 	        // local
-	        uint n1 = ForwardIndex.ejw();
+	        uint n1 = ForwardIndex.GetCount();
 	        // Number of nodes not counted as active.
 	        uint n2 = GetNodeCount() - CountActiveNodes();
 
@@ -1360,7 +1360,7 @@ namespace devDept.Geometry
 				{
 					a.gxb.__n607235384b93e35e0e296f46(i);
 					if ((nonProjected.IsEmpty() == true) &&
-						(BackwardIndex.qfo(elem) == false))		// not for design geom
+						(BackwardIndex.ContainsElement(elem) == false))		// not for design geom
 					{
 						// Counted only when every node is projected and the face is not on design
 						// geometry; this count decides which warning set is used below.
@@ -1368,7 +1368,7 @@ namespace devDept.Geometry
 					}
 				}
 
-				if (BackwardIndex.qfo(elem))								// design geom edges
+				if (BackwardIndex.ContainsElement(elem))								// design geom edges
 				{
 					a.gxe.__n607235384b93e35e0e296f46(i);
 				}
@@ -1388,12 +1388,12 @@ namespace devDept.Geometry
 			}
 
 			// search all nodes
-			uint n1 = GetForwardIndex().ejz();
+			uint n1 = GetForwardIndex().GetLength();
 
             for (var h = 0u; h < n1; h++)
 			{
 				// Unused slots in the forward index are skipped.
-				if (!GetForwardIndex().__n035883e4d08aa97e179455c0(h)) continue;
+				if (!GetForwardIndex().IsSet(h)) continue;
 
 				if (IsActiveNode(Labels.GetValueAt(h)) == false)					// all nodes on surface
 				{
@@ -1404,7 +1404,7 @@ namespace devDept.Geometry
 			// error messages
 			if (Options.gvr == true)
 			{
-				if (BackwardIndex.ejw() > 0)
+				if (BackwardIndex.GetCount() > 0)
 				{
 					StackTrace st = new StackTrace(true);
 					var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
@@ -1414,7 +1414,7 @@ namespace devDept.Geometry
 						msg);
 				}
 
-				if (BackwardIndex.ekb().Count != 0)
+				if (BackwardIndex.GetPrimaryPairs().Count != 0)
 				{
 					StackTrace st3 = new StackTrace(true);
 					var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
@@ -1424,7 +1424,7 @@ namespace devDept.Geometry
 						msg);
 				}
 
-				if (BackwardIndex.qfm().Count != 0)
+				if (BackwardIndex.GetPrimaryElements().Count != 0)
 				{
 					StackTrace st4 = new StackTrace(true);
 					var num_line4 = st4.GetFrame(0).GetFileLineNumber() + 2;
@@ -1436,7 +1436,7 @@ namespace devDept.Geometry
 			}
 
 			// warning messages
-			if (BackwardIndex.ejw() > 0)
+			if (BackwardIndex.GetCount() > 0)
 			{
 				StackTrace st = new StackTrace(true);
 				var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
@@ -1446,7 +1446,7 @@ namespace devDept.Geometry
                     msg);
 			}
 
-			if (BackwardIndex.ekb().Count != 0)
+			if (BackwardIndex.GetPrimaryPairs().Count != 0)
 			{
 				StackTrace st3 = new StackTrace(true);
 				var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
@@ -1456,7 +1456,7 @@ namespace devDept.Geometry
 					msg);
 			}
 
-			if (BackwardIndex.qfm().Count != 0)
+			if (BackwardIndex.GetPrimaryElements().Count != 0)
 			{
 				Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
 					"Some face(s) of the mesh are not on the geometry");
@@ -1843,7 +1843,7 @@ namespace devDept.Geometry
 			        if (IsEdgeOverlapping(edge, n2e, uniqueNodes, uniqueBnodes) == false)
 			        {
 				        // if not part of face, remove from existence
-				        ForwardIndex.__nfc88a2fb7aaab1c0b0f8c91e(edge);
+				        ForwardIndex.Remove(edge);
 				        // Compaction in place: ne2 only moves forward for kept entries, and the
 				        // list is then truncated to ne2.
 				        a.gxc.SetAt(ne2, a.gxc.GetValueAt(ne1));
@@ -1872,7 +1872,7 @@ namespace devDept.Geometry
 
 			        if (IsCellOverlapping(elem, n2e, uniqueNodes, uniqueBnodes) == false)
 			        {
-				        ForwardIndex.qfr(elem);
+				        ForwardIndex.RemoveElement(elem);
 
 				        // remove all faces if not joint with valid element
 
@@ -1881,7 +1881,7 @@ namespace devDept.Geometry
 					        bedge = elem.GetEdge(i);
 					        if (IsEdgeOverlapping(bedge, n2e, uniqueNodes, uniqueBnodes) == false)
 					        {
-						        ForwardIndex.__nfc88a2fb7aaab1c0b0f8c91e(bedge);
+						        ForwardIndex.Remove(bedge);
 					        }
 				        }
 
@@ -1896,9 +1896,9 @@ namespace devDept.Geometry
 	        }
 
 	        // count rejected elements
-	        a.NodesAfter = ForwardIndex.ejw() - a.gxd.GetLength();
-	        a.FacesAfter = ForwardIndex.ekc();
-	        a.TetrasAfter = ForwardIndex.qfn();
+	        a.NodesAfter = ForwardIndex.GetCount() - a.gxd.GetLength();
+	        a.FacesAfter = ForwardIndex.GetPairCount();
+	        a.TetrasAfter = ForwardIndex.GetTotalCount();
         }
 
         /// <summary>
