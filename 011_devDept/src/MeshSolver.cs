@@ -38,7 +38,7 @@ internal sealed class MeshSolver
 		if (wing.IsEmpty()) {
 			return;
 		}
-		pool.__n194012e62472de45b560ea8c();
+		pool.Clear();
 		// Drops front elements already in the pool, so each element is enqueued only once.
 		RemoveQueued(wing, pool);
 
@@ -598,7 +598,7 @@ internal sealed class MeshSolver
 			return unchecked ((uint)(-2));
 		}
 
-		c.__n194012e62472de45b560ea8c();
+		c.Clear();
 		wing3 = MarkFaceNodes(cd1, b, c);
 
 		// The marked node count has to equal half the face count plus two.
@@ -634,10 +634,10 @@ internal sealed class MeshSolver
 			}
 		}
 
-		c.__n194012e62472de45b560ea8c();
+		c.Clear();
 		// The pool is cleared and reloaded from the primary front, because MarkFaceNodes filled it
 		// with nodes.
-		c.xqf(wing2.GetBaseOffset(), wing, 0x0, wing2);
+		c.MarkSetAdding(wing2.GetBaseOffset(), wing, 0x0, wing2);
 
 		return laat;
 	}

@@ -566,7 +566,7 @@ namespace devDept.Geometry
 
 				// When gxf selects elements, only those are meshed; otherwise the whole grid is
 				// used.
-				if (a.gxf.xhu() == false)
+				if (a.gxf.IsEmpty() == false)
 				{
 					VectorKernels.CopyVectorAll(a.gxf, Tags);			// set element list to all elements
 
@@ -1229,7 +1229,7 @@ namespace devDept.Geometry
 
 		    if (IsBreakRequested()) return;
 
-		    Counter.__n194012e62472de45b560ea8c();
+		    Counter.Clear();
 
 		    for (uint i = 0; i < a.gwu.GetHeight(); i++)
 		    {
@@ -1277,7 +1277,7 @@ namespace devDept.Geometry
 				    ArrayFiller.CopyRange(n2nTri.GetBaseOffset(), n2nTri.GetEndOffset(), n2nTri, actTri.GetBaseOffset(), actTri);
 			    }
 
-                Counter.__n194012e62472de45b560ea8c();
+                Counter.Clear();
 			    // Duplicate triangles are removed using the counter marks that were cleared just
 			    // before.
 			    actTri.Resize(MeshUtilities2.CompactUnmarked(actTri.GetBaseOffset(), actTri.GetEndOffset(), actTri, Counter) - actTri.GetBaseOffset());
@@ -1358,7 +1358,7 @@ namespace devDept.Geometry
                 // count element
 				if (HasCandidates(elem, nonProjected) == false)		// all nodes on surface
 				{
-					a.gxb.__n607235384b93e35e0e296f46(i);
+					a.gxb.Append(i);
 					if ((nonProjected.IsEmpty() == true) &&
 						(BackwardIndex.ContainsElement(elem) == false))		// not for design geom
 					{
@@ -1370,7 +1370,7 @@ namespace devDept.Geometry
 
 				if (BackwardIndex.ContainsElement(elem))								// design geom edges
 				{
-					a.gxe.__n607235384b93e35e0e296f46(i);
+					a.gxe.Append(i);
 				}
 			}
 
@@ -1383,7 +1383,7 @@ namespace devDept.Geometry
 				// count element
 				if (be.HasDistinctNodes() && HasEdgeCandidates(be, nonProjected) == false)	// all nodes on surface
 				{
-					a.gxc.__n607235384b93e35e0e296f46(e);
+					a.gxc.Append(e);
 				}
 			}
 
@@ -1397,7 +1397,7 @@ namespace devDept.Geometry
 
 				if (IsActiveNode(Labels.GetValueAt(h)) == false)					// all nodes on surface
 				{
-					a.gxd.__n607235384b93e35e0e296f46(h);
+					a.gxd.Append(h);
 				}
 			}
 
@@ -1611,8 +1611,8 @@ namespace devDept.Geometry
 
 			        ComputeNeighborhood2(node, n2nTri, ref halting, uint.MaxValue);
 
-			        Counter.__n194012e62472de45b560ea8c();
-			        Counter.xqf(Frontier.GetBaseOffset(), Frontier.GetEndOffset(), Frontier);
+			        Counter.Clear();
+			        Counter.MarkSet(Frontier.GetBaseOffset(), Frontier.GetEndOffset(), Frontier);
 
                     actTri.Clear();
 			        CopyNeighbors(n2nTri, actTri.GetBaseOffset(), MeshUtilities2.IndexCollector.Create(actTri, Counter));
@@ -1922,7 +1922,7 @@ namespace devDept.Geometry
 		        }
 	        }
 
-	        i = b.gmv(a.NodeAt(0u));
+	        i = b.Lookup(a.NodeAt(0u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -1934,7 +1934,7 @@ namespace devDept.Geometry
 	        k = c.GetValueAt(i + 1u);
 	        var n2 = d.GetBaseOffset() + k;
 
-	        i = b.gmv(a.NodeAt(1u));
+	        i = b.Lookup(a.NodeAt(1u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -1992,7 +1992,7 @@ namespace devDept.Geometry
 		        }
 	        }
 
-	        i = b.gmv(a.NodeAt(0u));
+	        i = b.Lookup(a.NodeAt(0u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -2004,7 +2004,7 @@ namespace devDept.Geometry
 	        k = c.GetValueAt(i + 1u);
 	        n2 = d.GetBaseOffset() + k;
 
-	        i = b.gmv(a.NodeAt(1u));
+	        i = b.Lookup(a.NodeAt(1u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -2016,7 +2016,7 @@ namespace devDept.Geometry
 	        k = c.GetValueAt(i + 1u);
 	        m2 = d.GetBaseOffset() + k;
 
-	        i = b.gmv(a.NodeAt(2u));
+	        i = b.Lookup(a.NodeAt(2u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -2253,21 +2253,21 @@ namespace devDept.Geometry
 
 		    if (Options.gvq == 0)
 		    {
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.INIT), 0.01);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.FRONT), 0.09);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.ENFORC), 0.1);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.REFINE), 0.55);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.REGUL), 0.25);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.INIT), 0.01);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.FRONT), 0.09);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.ENFORC), 0.1);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.REFINE), 0.55);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.REGUL), 0.25);
 		    }
 		    else if (Options.gvq == Configuration.MeshOptions.ow.bax)
 		    {
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.INIT), 0.1);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.REGUL), 0.9);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.INIT), 0.1);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.REGUL), 0.9);
 		    }
 		    else if (Options.gvq == Configuration.MeshOptions.ow.cax)
 		    {
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.INIT), 0.1);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.FRONT), 0.9);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.INIT), 0.1);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.FRONT), 0.9);
 		    }
 
 		    a.AddChildren(stepStats);
