@@ -142,7 +142,7 @@ internal class ElementSetTracker : ComponentBase {
 
 		// Only a triangle already in the primary set, with orientation comparing as -1 against the
 		// comparer's last triangle, goes into the secondary set.
-		if (orient && !added.Item2 && Triangle4.TriangleOrientation.CompareOrientation(this.primaryComparer.LastTriangle.ipc(), triangle.ipc()) == -1 && this.secondarySet.Add(triangle)) {
+		if (orient && !added.Item2 && Triangle4.TriangleOrientation.CompareOrientation(this.primaryComparer.LastTriangle.GetIndices(), triangle.GetIndices()) == -1 && this.secondarySet.Add(triangle)) {
 			this.secondaryComparer.EntryCount++;
 
 			if (this.secondaryComparer.Grow()) {
@@ -225,7 +225,7 @@ internal class ElementSetTracker : ComponentBase {
 		result = new System.Tuple<bool, int>(found != null, result.Item2);
 
 		if (result.Item1 && triangle.FindSharedTriangle(this.secondarySet) == null)
-			result = new System.Tuple<bool, int>(result.Item1, Triangle4.TriangleOrientation.CompareOrientation(triangle.ipc(), found.ipc()));
+			result = new System.Tuple<bool, int>(result.Item1, Triangle4.TriangleOrientation.CompareOrientation(triangle.GetIndices(), found.GetIndices()));
 		return result;
 	}
 

@@ -93,7 +93,7 @@ internal sealed class Evaluator
 			uint candidateCount = 0u;
 			for (; edge < edgeCount; edge++)
 			{
-				TetraElement.ntu(edge, cell, (PixelGrid)mesh.ysi, 0u, segment.ipc());
+				TetraElement.NodesTangentialIndex(edge, cell, (PixelGrid)mesh.ysi, 0u, segment.GetIndices());
 				if (!visited.Contains(segment) && !snapshot.__n035883e4d08aa97e179455c0(segment))
 				{
 					if (weight != 0)
@@ -131,7 +131,7 @@ internal sealed class Evaluator
 			for (edge = 0u; edge < edgeCount; edge++)
 			{
 				uint localEdge = candidates[Convert.ToInt32(edge)].Item2;
-				TetraElement.ntu(localEdge, cell, (PixelGrid)mesh.ysi, 0u, segment.ipc());
+				TetraElement.NodesTangentialIndex(localEdge, cell, (PixelGrid)mesh.ysi, 0u, segment.GetIndices());
 				result.__n607235384b93e35e0e296f46(baseIndex + localEdge);
 				Segment2 key = new Segment2(segment.NodeAt(0u), segment.NodeAt(1u));
 				// Only kept edges are marked visited, so an edge cut by maxPerElement can still be

@@ -162,15 +162,15 @@ internal sealed class MeshCleaner
                 for (uint num13 = 0u; num13 < num12; num13++)
                 {
                     val = new Triangle4();
-                    TetraElement.ntx(num13, num6, this.Topology, 0u, val.ipc());
+                    TetraElement.ExclusiveNodes(num13, num6, this.Topology, 0u, val.GetIndices());
                     // The walk never crosses a flagged face or a face whose three nodes are all
                     // boundary or all fixed. Those faces act as walls that stop the removal from
                     // spreading.
                     if (this.Model.IsNodeFlagged(val))
                         continue;
-                    if (CountBoundaryVertices(val.ipc()) == 3u)
+                    if (CountBoundaryVertices(val.GetIndices()) == 3u)
                         continue;
-                    if (CountFixedVertices(val.ipc()) == 3u)
+                    if (CountFixedVertices(val.GetIndices()) == 3u)
                         continue;
                     uint num14 = this.neighbors.ElementIndex(num13, num5);
                     // uint.MaxValue marks a face with no neighbouring cell, so the walk ends
@@ -213,7 +213,7 @@ internal sealed class MeshCleaner
                     if (num16 != uint.MaxValue && val5[(int)num16])
                     {
                         val = new Triangle4();
-                        TetraElement.ntx(num15, num6, this.Topology, 0u, val.ipc());
+                        TetraElement.ExclusiveNodes(num15, num6, this.Topology, 0u, val.GetIndices());
                         if (!this.Model.IsNodeFlagged(val))
                         {
                             this.Output.TryAddElement(val, false);
@@ -298,7 +298,7 @@ internal sealed class MeshCleaner
                 if (val8.ElementIndex(num7, num3) == uint.MaxValue)
                 {
                     val3 = new Segment2();
-                    Triangle4.CopyEdgeNodes(num7, vv, val, 0u, val3.ipc());
+                    Triangle4.CopyEdgeNodes(num7, vv, val, 0u, val3.GetIndices());
                     boundaryEdges.Add(val3);
                     BoundaryVertices.Add(val3.NodeAt(0u));
                     BoundaryVertices.Add(val3.NodeAt(1u));
@@ -377,7 +377,7 @@ internal sealed class MeshCleaner
             Segment2 current = enumerator.Current;
             val3 = new Segment2();
             val3 = current;
-            if ((CountFixedVertices(val3.ipc()) <= 0u) && CountBoundaryVertices(val3.ipc()) != 2u)
+            if ((CountFixedVertices(val3.GetIndices()) <= 0u) && CountBoundaryVertices(val3.GetIndices()) != 2u)
             {
                 ExtractLocalPatch(val3, a, val, val2);
                 if (IsRemovable(val))
@@ -491,7 +491,7 @@ internal sealed class MeshCleaner
             for (num = 0u; flag && num < num4; num++)
             {
                 val = new Triangle4();
-                TetraElement.ntx(num, num3, Topology, 0u, val.ipc());
+                TetraElement.ExclusiveNodes(num, num3, Topology, 0u, val.GetIndices());
                 if (faceCounts.ContainsKey(val))
                 {
                     if (ArrayFiller.iwd(a.GetBaseOffset(), a.GetEndOffset(), a, neighbors.ElementIndex(num, num5)))
@@ -526,7 +526,7 @@ internal sealed class MeshCleaner
             if (neighbors.ElementIndex(num, a) != uint.MaxValue)
             {
                 val = new Triangle4();
-                TetraElement.ntx(num, num2, Topology, 0u, val.ipc());
+                TetraElement.ExclusiveNodes(num, num2, Topology, 0u, val.GetIndices());
                 if (faceCounts.ContainsKey(val))
                 {
                     uint count = 0u;
@@ -570,7 +570,7 @@ internal sealed class MeshCleaner
                 if (!ArrayFiller.iwd(a.GetBaseOffset(), a.GetEndOffset(), a, neighbors.ElementIndex(num, num10)))
                 {
                     val2 = new Triangle4();
-                    TetraElement.ntx(num, num5, Topology, 0u, val2.ipc());
+                    TetraElement.ExclusiveNodes(num, num5, Topology, 0u, val2.GetIndices());
                     for (num2 = 0u; num2 < num9; num2++)
                     {
                         val = new Segment2();
@@ -646,7 +646,7 @@ internal sealed class MeshCleaner
                     && ArrayFiller.iwd(val2.GetBaseOffset(), val2.GetEndOffset(), val2, neighbors.ElementIndex(num6, num7)))
                 {
                     val3 = new Triangle4();
-                    TetraElement.ntx(num6, num5, Topology, 0u, val3.ipc());
+                    TetraElement.ExclusiveNodes(num6, num5, Topology, 0u, val3.GetIndices());
                     list.Add(val3);
                     if (!Model.IsNodeFlagged(val3))
                     {
@@ -692,7 +692,7 @@ internal sealed class MeshCleaner
         for (num3 = 0u; num3 < num2; num3++)
         {
             Triangle4 val = new Triangle4();
-            TetraElement.ntx(num3, num, Topology, 0u, val.ipc());
+            TetraElement.ExclusiveNodes(num3, num, Topology, 0u, val.GetIndices());
             if (faceCounts.ContainsKey(val))
             {
                 uint att = 0u;
@@ -778,7 +778,7 @@ internal sealed class MeshCleaner
                     if (num6 != uint.MaxValue && a[(int)num6])
                     {
                         val = new Triangle4();
-                        TetraElement.ntx(num5, num2, Topology, 0u, val.ipc());
+                        TetraElement.ExclusiveNodes(num5, num2, Topology, 0u, val.GetIndices());
                         if (!Model.IsNodeFlagged(val))
                         {
                             b.Add(val);

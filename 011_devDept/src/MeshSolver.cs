@@ -46,7 +46,7 @@ internal sealed class MeshSolver
 		EvaluateFront(degenerateMapper, elements, hasher, vectorSet, tag);
 
 		// Boundary pairing needs a non-empty snapshot; with quadMeshTarget 0 it is skipped.
-		if (quadMeshTarget > 0 && avoid.qfu().Count != 0) {
+		if (quadMeshTarget > 0 && avoid.GetPrimarySet().Count != 0) {
 			LinkCollinearBoundaries(degenerateMapper, elements, hasher, nodeElementList, vectorSet,
 				tag, avoid, pool);
 		}
@@ -80,7 +80,7 @@ internal sealed class MeshSolver
 
 			if (stuck || emptyOK) {
 				if (last != unchecked ((uint)(-1))) {
-					pool.xqg(last);
+					pool.ClearIndex(last);
 					ShiftFront(degenerateMapper, elements, hasher, nodeElementList,
 						vectorSet, tag, pool);
 				} else { degenerateMapper.Reset(); }
@@ -110,15 +110,15 @@ internal sealed class MeshSolver
 
 			pt = it.GetEndOffset();
 			j = it.GetBaseOffset();
-			po = values.jhy();
+			po = values.GetStartIndex();
 
 			while (j < pt) {
 				// The negated comparison also treats a NaN quality as low.
-				if (!(values.jif(po) > h)) {
+				if (!(values.GetAt(po) > h)) {
 					// Secondary entries encode element*NBR_NODES+face, so dividing gives the
 					// element. For example, entry 13 is element 3.
 					m2 = Convert.ToUInt32((long)it.GetValueAt(j) / nbrNodes);
-					g.xqg(m2);
+					g.ClearIndex(m2);
 					rt = true;
 				}
 				++j;
@@ -147,8 +147,8 @@ internal sealed class MeshSolver
 		bj = j;
 
 		for (; j < k; ++j) {
-			if (!work.__n7b47851641a6861c10268108(wing.GetValueAt(j))) {
-				work.__n0e5c758ebd0018d269757ac6(wing.GetValueAt(j));
+			if (!work.Contains(wing.GetValueAt(j))) {
+				work.Add(wing.GetValueAt(j));
 				wing.SetAt(bj, wing.GetValueAt(j));
 				++bj;
 			}
@@ -185,31 +185,31 @@ internal sealed class MeshSolver
 
 		iter = wing2.GetBaseOffset();
 		iter2 = wing.GetBaseOffset();
-		cdi = z.jhy();
+		cdi = z.GetStartIndex();
 		ll4 = Convert.ToUInt32(MeshConstants.NBR_NODES);
 
 		bj = iter2;
 		bk = cdi;
 		while (iter2 < ll3) {
 			i2 = wing.GetValueAt(iter2) / ll4;
-			if (g.__n7b47851641a6861c10268108(i2)) {
+			if (g.Contains(i2)) {
 				wing.SetAt(bj, wing.GetValueAt(iter2));
 				++bj;
 				// Values are compacted in the same order as the faces, so face i keeps quality i.
-				z.jhw(bk, z.jif(cdi));
+				z.SetAt(bk, z.GetAt(cdi));
 				++bk;
 			}
 			++iter2;++cdi;
 		}
 		wing.Resize(bj - wing.GetBaseOffset());
-		z.jil(bk - z.jhy());
+		z.Resize(bk - z.GetStartIndex());
 
 		iter2 = cd1.GetBaseOffset();
 		ll3 = cd1.GetEndOffset();
 		bj = iter2;
 		while (iter2 < ll3) {
 			i2 = cd1.GetValueAt(iter2) / ll4;
-			if (g.__n7b47851641a6861c10268108(i2)) {
+			if (g.Contains(i2)) {
 				cd1.SetAt(bj, cd1.GetValueAt(iter2));
 				++bj;
 			}
@@ -220,7 +220,7 @@ internal sealed class MeshSolver
 		bj = iter;
 		for (; iter < ll2; ++iter) {
 			i2 = wing2.GetValueAt(iter);
-			if (g.__n7b47851641a6861c10268108(i2)) {
+			if (g.Contains(i2)) {
 				wing2.SetAt(bj, wing2.GetValueAt(iter));
 				++bj;
 			}
@@ -228,10 +228,10 @@ internal sealed class MeshSolver
 				ll = d.RowOffset(i2);
 				iter3 = 0;
 				while (iter3 < ll4) {
-					uint nbr = d.jec(ll);
+					uint nbr = d.GetValueAt(ll);
 					if (nbr != unchecked
 							((uint)(-1))
-							&& g.__n7b47851641a6861c10268108(nbr)) {
+							&& g.Contains(nbr)) {
 						awing = d.RowOffset(nbr);
 						// len is the local index of the shared face within the neighbour's row.
 						// Together with nbr it gives the encoded face nbr*4+len.
@@ -250,8 +250,8 @@ internal sealed class MeshSolver
 							double elem = EvaluateFace(b, c, e, f, awing2,
 								a.Generation);
 							cdi = awing2;
-							wing.__n607235384b93e35e0e296f46(cdi);
-							z.__n607235384b93e35e0e296f46(elem);
+							wing.Append(cdi);
+							z.Add(elem);
 						}
 					}
 					++iter3;++ll;
@@ -292,10 +292,10 @@ internal sealed class MeshSolver
 
 			c2 = k*ll3;
 			for (nn = 0; nn < ll3; ++nn) {
-				ll = c.jec(gg);
+				ll = c.GetValueAt(gg);
 				if (ll == unchecked ((uint)(-1)) ||
-						!d.__n7b47851641a6861c10268108(ll)) {
-					wing2.__n607235384b93e35e0e296f46(c2 + nn);
+						!d.Contains(ll)) {
+					wing2.Append(c2 + nn);
 				}
 				++gg;
 			}
@@ -310,15 +310,15 @@ internal sealed class MeshSolver
 		var CM3 = a.GetValues();
 
 		// Values are cleared and resized to match the secondary front one to one.
-		CM3.__n3375b946e7ca7a186fa9e75c();
-		CM3.jil(wing.GetLength());
+		CM3.Clear();
+		CM3.Resize(wing.GetLength());
 
 		uint	wing2 = wing.GetBaseOffset();
-		uint	CM31 = CM3.jhy();
+		uint	CM31 = CM3.GetStartIndex();
 
 		while (wing2 < wing.GetEndOffset()) {
 			double elem = EvaluateFace(b, c, d, e, wing.GetValueAt(wing2), a.Generation);
-			CM3.jhw(CM31, elem);
+			CM3.SetAt(CM31, elem);
 			++wing2;
 			++CM31;
 		}
@@ -335,7 +335,7 @@ internal sealed class MeshSolver
 		uint i2 = i%CM2;
 		var bq = b.RowOffset(i1);
 		sm[0] = polarity;
-		TetraElement.ntx(i2, bq, b, 1, sm);
+		TetraElement.ExclusiveNodes(i2, bq, b, 1, sm);
 
 		return EvaluateElement(a, c, d, sm);
 	}
@@ -385,7 +385,7 @@ internal sealed class MeshSolver
 			ArrayHelpers.FillUintArray(vecs, 0);
 
 			for (jj = 0; jj < NBR_NODES; ++jj) {
-				if (g.__n035883e4d08aa97e179455c0(c.jec(mm + jj))) {
+				if (g.IsSet(c.GetValueAt(mm + jj))) {
 					vecs[jj] = 1;
 				}
 			}
@@ -398,18 +398,18 @@ internal sealed class MeshSolver
 				u = d.RowOffset(i);
 
 				for (hh = 0; hh < NBR_FACES; ++hh) {
-					uint j = d.jec(u);
+					uint j = d.GetValueAt(u);
 					++u;
 
 					// j <= i makes each pair be handled once. The face opposite node hh must have
 					// all three of its nodes on the snapshot.
 					if (j <= i && vm - vecs[hh] == NBR_NODES - 1 &&
-						h.__n7b47851641a6861c10268108(j)) {
+						h.Contains(j)) {
 
 						tri = new Triangle4();
-						TetraElement.ntx(hh, mm, c, 0, tri.ipc());
+						TetraElement.ExclusiveNodes(hh, mm, c, 0, tri.GetIndices());
 
-						if (g.qfo(tri)) {
+						if (g.ContainsElement(tri)) {
 							uint	x;
 							uint	len;
 							double	oo;
@@ -420,9 +420,9 @@ internal sealed class MeshSolver
 								Convert.ToInt32(x),
 								Convert.ToInt32(x + NBR_FACES), i) - x);
 
-							cd1.__n607235384b93e35e0e296f46(i * NBR_FACES + hh, j * NBR_FACES + len);
-							cd3.__n607235384b93e35e0e296f46(i * NBR_FACES + hh, j * NBR_FACES + len);
-							VectorKernels.CopyStrided(0, tri.ipc(), 1, qm, NBR_NODES - 1);
+							cd1.Append(i * NBR_FACES + hh, j * NBR_FACES + len);
+							cd3.Append(i * NBR_FACES + hh, j * NBR_FACES + len);
+							VectorKernels.CopyStrided(0, tri.GetIndices(), 1, qm, NBR_NODES - 1);
 
 							oo = EvaluateElement(b, e, f, qm);
 							// A zero quality on the first side gives qq as -0. If either side is
@@ -430,7 +430,7 @@ internal sealed class MeshSolver
 							qq = -oo;
 
 							if (oo != 0) {
-								TetraElement.ntx(len, c.RowOffset(j), c, 1, qm);
+								TetraElement.ExclusiveNodes(len, c.RowOffset(j), c, 1, qm);
 								qq = EvaluateElement(b, e, f, qm);
 
 								if (qq == 0) {
@@ -440,7 +440,7 @@ internal sealed class MeshSolver
 
 							// Two entries are appended per pair, so the value list keeps in step
 							// with the two appended face entries.
-							cd2.__n607235384b93e35e0e296f46(oo, qq);
+							cd2.Append(oo, qq);
 						}
 					}
 				}
@@ -493,7 +493,7 @@ internal sealed class MeshSolver
 			ArrayHelpers.FillUintArray(vecs, 0);
 			uint ii = 0;
 			while (ii < NBR_NODES) {
-				if (d.__n035883e4d08aa97e179455c0(b.jec(mm + ii))) {
+				if (d.IsSet(b.GetValueAt(mm + ii))) {
 					{ vecs[ii] = 1; ++nbr; }
 				}
 				++ii;
@@ -507,20 +507,20 @@ internal sealed class MeshSolver
 
 				qx = 0;
 				while (qx < NBR_FACES) {
-					uint v = c.jec(v2);
+					uint v = c.GetValueAt(v2);
 					++v2;
 
 					if (nbr - vecs[qx] >= 2 &&
-						e.__n7b47851641a6861c10268108(v)) {
+						e.Contains(v)) {
 						uint	jj;
 
 						pvecs[qx] = 1;
 						for (jj = 0; jj < qx; ++jj) {
 							if (pvecs[jj] != 0) {
-								TetraElement.nup(qx, jj, ref ii, ref other);
+								TetraElement.SortN(qx, jj, ref ii, ref other);
 								if (vecs[ii]+vecs[other] >= 2) {
-									f = new Segment2(b.jec(mm + ii), b.jec(mm + other));
-									if (d.__n035883e4d08aa97e179455c0(f)) {
+									f = new Segment2(b.GetValueAt(mm + ii), b.GetValueAt(mm + other));
+									if (d.IsSet(f)) {
 										this.candidateEdges.Add(f);
 									}
 								}
@@ -543,7 +543,7 @@ internal sealed class MeshSolver
 			var mm = b.RowOffset(i);
 
 			edges = new Triangle4();
-			TetraElement.ntx(qx, mm, b, 0, edges.ipc());
+			TetraElement.ExclusiveNodes(qx, mm, b, 0, edges.GetIndices());
 
 			for (nbrBounds = 0; nbrBounds < 3; ++nbrBounds) {
 				this.candidateEdges.Remove(edges.GetEdge(nbrBounds));
@@ -609,8 +609,8 @@ internal sealed class MeshSolver
 				uint i4;
 
 				while (i1 < NBR_NODES) {
-					i4 = b.jec(nn);
-					if (!c.__n7b47851641a6861c10268108(i4)) {
+					i4 = b.GetValueAt(nn);
+					if (!c.Contains(i4)) {
 						laat = i4;
 					}
 					++i1;++nn;
@@ -765,10 +765,10 @@ internal sealed class MeshSolver
 
 			ff = 0;
 			while (ff < ret) {
-				node = c.jec(k);
+				node = c.GetValueAt(k);
 
-				if (ff != nn && !d.__n7b47851641a6861c10268108(node)) {
-					d.__n0e5c758ebd0018d269757ac6(node);
+				if (ff != nn && !d.Contains(node)) {
+					d.Add(node);
 					++j;
 				}
 				++ff;++k;
@@ -809,7 +809,7 @@ internal sealed class MeshSolver
 			var mm = b.RowOffset(i2);
 
 			qm = new Triangle4();
-			TetraElement.ntx(ii, mm, b, 0, qm.ipc());
+			TetraElement.ExclusiveNodes(ii, mm, b, 0, qm.GetIndices());
 
 			for (uint jj = 0; jj < 3; ++jj) {
 				this.candidateEdges.Add(qm.GetEdge(jj));

@@ -1242,8 +1242,8 @@ namespace devDept.Geometry
 			    if (!found)
 			    {
 				    MeshUtilities.kyy(0u,
-					    (uint)(elem.ipc().Length),
-					    elem.ipc(),
+					    (uint)(elem.GetIndices().Length),
+					    elem.GetIndices(),
 					    new MeshUtilities2.IndexCollector(actVert, Counter));
 			    }
 		    }
@@ -1961,7 +1961,7 @@ namespace devDept.Geometry
 		        else
 		        {
 			        // element found that contains the edge
-			        TetraElement.nuk(a, GetAdjacencyStart(j), Adjacency, d);
+			        TetraElement.WhichF(a, GetAdjacencyStart(j), Adjacency, d);
 
 			        ok = true;
 		        }
@@ -2045,7 +2045,7 @@ namespace devDept.Geometry
 		        else
 		        {
 			        // element found that contains all three nodes
-                    TetraElement.nul(a,
+                    TetraElement.FindFace(a,
 				        GetAdjacencyStart(d.GetValueAt(n)),
 				        d);
 
