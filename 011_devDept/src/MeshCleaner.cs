@@ -324,7 +324,7 @@ internal sealed class MeshCleaner
         boundaryEdges.Clear();
         BoundaryVertices.Clear();
         FixedVertices.Clear();
-        Output.__n3375b946e7ca7a186fa9e75c();
+        Output.Reset();
     }
 
     /// <summary>
@@ -722,7 +722,7 @@ internal sealed class MeshCleaner
     public void FlushResults()
     {
         Model.GetForwardIndex().MergeFrom(Output);
-        Output.__n3375b946e7ca7a186fa9e75c();
+        Output.Reset();
     }
 
     /// <summary>

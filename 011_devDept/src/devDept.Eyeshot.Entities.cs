@@ -176,10 +176,10 @@ internal class PathSolver : DomainGraph
 		base.ClearLabel(iv1);
 	}
 
-	public override void __nc9e4ee7d1278283badc1fe88(uint iv1)
+	public override void RemovePoint(uint iv1)
 	{
 		Tree.MarkItem(iv1);
-		base.__nc9e4ee7d1278283badc1fe88(iv1);
+		base.RemovePoint(iv1);
 	}
 
 	public override void RemovePoints(uint nS, uint nE, UIntVector mask)

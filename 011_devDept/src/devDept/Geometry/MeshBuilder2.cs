@@ -6,8 +6,6 @@ using System.Linq;
 using System.Text;
 using static MeshCore;
 
-namespace devDept.Geometry
-{
 	/// <summary>
 	/// Stage driver over the path solver: runs the front, enforce, refine and regularize stages on
 	/// an error catalog that carries both the input arrays and the output statistics, and reports
@@ -843,9 +841,9 @@ namespace devDept.Geometry
             // check for user break
             if (IsBreakRequested()) return;
 
-            Values.__n3375b946e7ca7a186fa9e75c();
+            Values.Clear();
 
-            if (!Values.wyx(Points.GetColumns()))
+            if (!Values.ClearAt(Points.GetColumns()))
             {
                 StackTrace st = new StackTrace(true);
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
@@ -857,8 +855,8 @@ namespace devDept.Geometry
             }
 
             dfunc.Compute(Points, a, n2e);
-            Values.wze(n2e, Values);
-            Values.wze(a.gwz, Values);
+            Values.CopyFrom(n2e, Values);
+            Values.CopyFrom(a.gwz, Values);
         }
 
         /// <summary>
@@ -935,9 +933,9 @@ namespace devDept.Geometry
 		    // check for user break
 		    if (IsBreakRequested()) return;
 
-		    Values.__n3375b946e7ca7a186fa9e75c();
+		    Values.Clear();
 
-		    if (!Values.wyx(Points.GetColumns()))
+		    if (!Values.ClearAt(Points.GetColumns()))
 		    {
 			    // something is wrong, out of memory
 			    StackTrace st = new StackTrace(true);
@@ -951,8 +949,8 @@ namespace devDept.Geometry
             else
             {
 	            BoundaryAssembler.ComputeChecked(Points, sing, n2e);					// compute nearest distances
-				Values.wze(n2e, Values);  					// invert node-elem distance function
-				Values.wze(a.gwz, Values);              // invert elem-bedge distance function
+				Values.CopyFrom(n2e, Values);  					// invert node-elem distance function
+				Values.CopyFrom(a.gwz, Values);              // invert elem-bedge distance function
             }
 	    }
 
@@ -1049,7 +1047,7 @@ namespace devDept.Geometry
 	        var success = CanLink(nbrElemLimit + a, n2 + nbrElem);
 
 	        // if not succesfull, choose moderate gradation factor
-	        if (!success && (Options.gwf < double.MaxValue) && condReal.wju())
+	        if (!success && (Options.gwf < double.MaxValue) && condReal.IsFinite())
 	        {
 		        EstimateCount(double.MaxValue, condReal, ref nbrElem);
 
@@ -1134,9 +1132,9 @@ namespace devDept.Geometry
 
 		    if (mapM2G.IsEmpty()) return 0u;
 
-		    if (condReal.wju())
+		    if (condReal.IsFinite())
 		    {
-			    GetValues().wzb(mapM2G, (double)condReal);
+			    GetValues().FillSelection(mapM2G, (double)condReal);
 
 			    // do subdivision
                 SolverDispatch.ExecuteSplit(GetPoints(), GetAdjacency(), Cm2ElementType.CM2_TETRA4, mapM2G, false,
@@ -1829,7 +1827,7 @@ namespace devDept.Geometry
 	        // chain edges onto faces
 	        if (a.gxc.IsEmpty() == false)
 	        {
-		        MeshHelpers.RemapEntityIndices(a.FaceData, a.gxc, n2e.jdv(),		// h=0
+		        MeshHelpers.RemapEntityIndices(a.FaceData, a.gxc, n2e.GetBaseOffset(),		// h=0
 				        n2e, new Segment2());
 
 		        BuildReverseIndex(n2e, 0u, uniqueNodes, uniqueBnodes);
@@ -1859,7 +1857,7 @@ namespace devDept.Geometry
 
 	        if (a.gxb.IsEmpty() == false)
 	        {
-		        MeshHelpers.RemapSolidIndices(a.gwu, a.gxb, n2e.jdv(),		// h=0
+		        MeshHelpers.RemapSolidIndices(a.gwu, a.gxb, n2e.GetBaseOffset(),		// h=0
 				        n2e, new Triangle4());
 
 		        BuildReverseIndex(n2e, 0u, uniqueNodes, uniqueBnodes);
@@ -2273,4 +2271,3 @@ namespace devDept.Geometry
 		    a.AddChildren(stepStats);
 	    }
 	}
-}
