@@ -83,8 +83,8 @@ partial class DomainGraph
     /// </summary>
     public virtual void ResetAll()
     {
-        this.ForwardIndex.Clear();
-        this.BackwardIndex.Clear();
+        this.ForwardIndex.Reset();
+        this.BackwardIndex.Reset();
         this.ClearCaches();
         this.Regions.ClearMarks();
         this.ScratchA.Reset();
@@ -117,7 +117,7 @@ partial class DomainGraph
     /// </summary>
     public virtual bool CanLink(uint pointCount, uint nodeCount)
     {
-        return this.Points.ReservePoints(pointCount) && this.Values.Reserve(pointCount, 1u) && this.Labels.Reserve(pointCount, 1u) && this.Adjacency.ReserveRows(nodeCount) && this.AdjacencyOrder.ReserveRows(nodeCount) && this.Tags.Reserve(nodeCount, 1u) && this.Scores.Reserve(nodeCount, 1u) && this.Marks.Reserve(nodeCount, 1u) && this.Counter.Reserve(Math.Max(pointCount, nodeCount));
+        return this.Points.Reserve(pointCount) && this.Values.Reserve(pointCount, 1u) && this.Labels.Reserve(pointCount, 1u) && this.Adjacency.Reserve(nodeCount) && this.AdjacencyOrder.Reserve(nodeCount) && this.Tags.EnsureCapacity(nodeCount, 1u) && this.Scores.Reserve(nodeCount, 1u) && this.Marks.Reserve(nodeCount, 1u) && this.Counter.Reserve(Math.Max(pointCount, nodeCount));
     }
     public void EnqueueCandidate(Configuration.ErrorCatalog catalog, bool flag)
     {
@@ -140,7 +140,7 @@ partial class DomainGraph
     public uint LocatePoint(double[] coordinates, Sample sample)
     {
         uint labelCount = this.Labels.GetLength();
-        uint index = this.Points.AddPoint(coordinates);
+        uint index = this.Points.Add(coordinates);
         uint none = System.UInt32.MaxValue;
         if (index != System.UInt32.MaxValue)
         {
@@ -153,11 +153,11 @@ partial class DomainGraph
             {
                 // If either append fails, Labels, Values and the point are rolled back to the old
                 // length, so the parallel arrays never drift apart.
-                if (!this.Labels.PushBack(none) || !this.Values.PushBack((double)sample))
+                if (!this.Labels.Append(none) || !this.Values.Add((double)sample))
                 {
                     this.Labels.Resize(labelCount);
                     this.Values.Truncate(labelCount);
-                    this.Points.RemovePoint(index);
+                    this.Points.Remove(index);
                     index = none;
                 }
                 else
@@ -180,20 +180,20 @@ partial class DomainGraph
         BoundedWork samples = new BoundedWork();
         uint count = source.GetCount();
         total = count + this.Points.GetCount();
-        bool reserved = this.Points.ReservePoints(total) && this.Labels.Reserve(total, 1u) && this.Values.Reserve(total, 1u);
+        bool reserved = this.Points.Reserve(total) && this.Labels.Reserve(total, 1u) && this.Values.Reserve(total, 1u);
         sample = new Sample();
         if (reserved)
         {
             for (index = 0u; index < samples.GetLength(); index++)
             {
                 samples.LoadSample(index, sample);
-                double[] coordinates = ArrayOps.CopyPoint(source.PointOffset(index), source, 3u);
+                double[] coordinates = ArrayOps.CopyPoint(source.ToOffset(index), source, 3u);
                 LocatePoint(coordinates, sample);
             }
             sample = sample.WithValue(0d);
             for (; index < count; index++)
             {
-                double[] remaining = ArrayOps.CopyPoint(source.PointOffset(index), source, 3u);
+                double[] remaining = ArrayOps.CopyPoint(source.ToOffset(index), source, 3u);
                 LocatePoint(remaining, sample);
             }
         }
@@ -214,7 +214,7 @@ partial class DomainGraph
         double[] coordinates;
         uint count = source.GetCount();
         total = count + this.Points.GetCount();
-        bool reserved = this.Points.ReservePoints(total) && this.Labels.Reserve(total, 1u) && this.Values.Reserve(total, 1u);    
+        bool reserved = this.Points.Reserve(total) && this.Labels.Reserve(total, 1u) && this.Values.Reserve(total, 1u);    
         sample = new Sample();
         uint dimension = Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM);
         if (reserved)
@@ -232,7 +232,7 @@ partial class DomainGraph
                     sample = new Sample(0d);
                 index = order.GetValueAt(position);
                 coordinates = new double[(int)dimension];
-                VectorKernels.CopyStrided(source.PointOffset(index), source, 0u, coordinates, Convert.ToUInt32(coordinates.Length));
+                VectorKernels.CopyStrided(source.ToOffset(index), source, 0u, coordinates, Convert.ToUInt32(coordinates.Length));
                 LocatePoint(coordinates, sample);
                 position++;
             }
@@ -262,7 +262,7 @@ partial class DomainGraph
     public virtual void RemovePoint(uint point)
     {
         this.ClearLabel(point);
-        this.Points.RemovePoint(point);
+        this.Points.Remove(point);
         this.Values.StoreValue(point, (double)new Sample(0d));
     }
     public virtual void RemovePoints(uint first, uint last, UIntVector points)
@@ -278,22 +278,22 @@ partial class DomainGraph
     /// </summary>
     public uint ReinsertPoint(uint point)
     {
-        double[] coordinates = ArrayOps.CopyPoint(this.Points.PointOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
+        double[] coordinates = ArrayOps.CopyPoint(this.Points.ToOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
         Sample sample = new Sample();
         this.Values.LoadSample(point, sample);
         return this.LocatePoint(coordinates, sample);
     }
     public double[] GetPointVector(uint point)
     {
-        return ArrayOps.CopyPoint(this.Points.PointOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
+        return ArrayOps.CopyPoint(this.Points.ToOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
     }
     public void CopyPointTo(uint point, double[] target)
     {
-        ArrayFiller.CopyRange(this.Points.PointOffset(point), this.Points.PointOffset(point) + Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), this.Points, 0u, target);
+        ArrayFiller.CopyRange(this.Points.ToOffset(point), this.Points.ToOffset(point) + Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), this.Points, 0u, target);
     }
     public void CopyPointFrom(uint point, double[] source)
     {
-        ArrayFiller.CopyRange(0u, Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), source, this.Points.PointOffset(point), this.Points);
+        ArrayFiller.CopyRange(0u, Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), source, this.Points.ToOffset(point), this.Points);
     }
     public void GetValue(uint point, Sample sample)
     {
@@ -321,7 +321,7 @@ partial class DomainGraph
         for (uint point = 0u; point < count; point++)
         {
             if (this.IsLabeled(point))
-                result.PushBack(point);
+                result.Append(point);
         }
     }
     /// <summary>
@@ -334,7 +334,7 @@ partial class DomainGraph
         {
             if (this.HasValueFlag(point, flag))
             {
-                result.PushBack(point);
+                result.Append(point);
             }
         }
     }
@@ -398,7 +398,7 @@ partial class DomainGraph
         uint stride = Convert.ToUInt32(DomainGraph.GeometrySizes.NBR_NODES);
         for (node = 0u; node < nodeCount; node++)
         {
-            if (tags.GetValueAt(tagPosition) > DomainGraph.ExcludedTag() && tags.GetValueAt(tagPosition) != -1)
+            if (tags.GetAt(tagPosition) > DomainGraph.ExcludedTag() && tags.GetAt(tagPosition) != -1)
             {
                 uint cornerCount = TetraElement.CountNodes(offset);
                 for (corner = 0u; corner < cornerCount; corner++)
@@ -434,7 +434,7 @@ partial class DomainGraph
         this.Labels.ResizeFill(pointCount, System.UInt32.MaxValue);
         for (node = 0u; node < nodeCount; node++)
         {
-            if (this.Tags.GetValueAt(tagPosition) != DomainGraph.ExcludedTag())
+            if (this.Tags.GetAt(tagPosition) != DomainGraph.ExcludedTag())
             {
                 uint cornerCount = TetraElement.CountNodes(offset);
                 for (corner = 0u; corner < cornerCount; corner++)
@@ -490,15 +490,15 @@ partial class DomainGraph
     public uint AddNode(uint offset, uint[] rows, int tag, double score)
     {
         uint[] corners = ArrayHelpers.CopyUintArrayFrom(offset, rows);
-        uint node = this.Adjacency.AddRow(corners);
+        uint node = this.Adjacency.Allocate(corners);
         if (node != System.UInt32.MaxValue)
         {
             // A new cell starts with no neighbours; links are filled in afterwards by the caller.
             uint[] neighbors = new uint[] { System.UInt32.MaxValue, System.UInt32.MaxValue, System.UInt32.MaxValue, System.UInt32.MaxValue };
             ArrayHelpers.FillUintArray(neighbors, System.UInt32.MaxValue);
-            if (this.AdjacencyOrder.AddRow(neighbors) == System.UInt32.MaxValue)
+            if (this.AdjacencyOrder.Allocate(neighbors) == System.UInt32.MaxValue)
             {
-                this.Adjacency.RemoveRow(node);
+                this.Adjacency.Occupy(node);
                 node = System.UInt32.MaxValue;
             }
         }
@@ -514,12 +514,12 @@ partial class DomainGraph
             {
                 // If the tag or score append fails, both vectors go back to tagCount and both row
                 // stores drop the row, keeping node-indexed arrays aligned.
-                if (!this.Tags.PushBack(tag) || !this.Scores.PushBack(score))
+                if (!this.Tags.TryAppend(tag) || !this.Scores.Add(score))
                 {
                     this.Tags.Resize(tagCount);
                     this.Scores.Resize(tagCount);
-                    this.Adjacency.RemoveRow(node);
-                    this.AdjacencyOrder.RemoveRow(node);
+                    this.Adjacency.Occupy(node);
+                    this.AdjacencyOrder.Occupy(node);
                     node = System.UInt32.MaxValue;
                 }
                 else
@@ -537,14 +537,14 @@ partial class DomainGraph
     public uint AddNode(uint offset, PixelGrid rows, int tag, double score)
     {
         uint[] corners = ArrayHelpers.ReadUintArray(offset, rows, 4u);
-        uint node = this.Adjacency.AddRow(corners);
+        uint node = this.Adjacency.Allocate(corners);
         if (node != System.UInt32.MaxValue)
         {
             uint[] neighbors = new uint[] { System.UInt32.MaxValue, System.UInt32.MaxValue, System.UInt32.MaxValue, System.UInt32.MaxValue };
             ArrayHelpers.FillUintArray(neighbors, System.UInt32.MaxValue);
-            if (this.AdjacencyOrder.AddRow(neighbors) == System.UInt32.MaxValue)
+            if (this.AdjacencyOrder.Allocate(neighbors) == System.UInt32.MaxValue)
             {
-                this.Adjacency.RemoveRow(node);
+                this.Adjacency.Occupy(node);
                 node = System.UInt32.MaxValue;
             }
         }
@@ -558,12 +558,12 @@ partial class DomainGraph
             }
             else
             {
-                if (!this.Tags.PushBack(tag) || !this.Scores.PushBack(score))
+                if (!this.Tags.TryAppend(tag) || !this.Scores.Add(score))
                 {
                     this.Tags.Resize(tagCount);
                     this.Scores.Resize(tagCount);
-                    this.Adjacency.RemoveRow(node);
-                    this.AdjacencyOrder.RemoveRow(node);
+                    this.Adjacency.Occupy(node);
+                    this.AdjacencyOrder.Occupy(node);
                     node = System.UInt32.MaxValue;
                 }
                 else
@@ -593,7 +593,7 @@ partial class DomainGraph
         if (required > this.Adjacency.GetLogicalCount())
         {
             capacity = Math.Max(required, 2u * this.Adjacency.GetLogicalCount());
-            reserved = this.Adjacency.ReserveRows(capacity) && this.AdjacencyOrder.ReserveRows(capacity) && this.Tags.Reserve(capacity, 1u) && this.Scores.Reserve(capacity, 1u) && this.Counter.Reserve(capacity) && this.Marks.Reserve(capacity, 1u);
+            reserved = this.Adjacency.Reserve(capacity) && this.AdjacencyOrder.Reserve(capacity) && this.Tags.EnsureCapacity(capacity, 1u) && this.Scores.Reserve(capacity, 1u) && this.Counter.Reserve(capacity) && this.Marks.Reserve(capacity, 1u);
         }
         if (reserved)
         {
@@ -612,8 +612,8 @@ partial class DomainGraph
     /// </summary>
     public void RemoveNode(uint node)
     {
-        this.Adjacency.RemoveRow(node);
-        this.AdjacencyOrder.RemoveRow(node);
+        this.Adjacency.Occupy(node);
+        this.AdjacencyOrder.Occupy(node);
         this.Tags.SetAt(node, DomainGraph.ExcludedTag());
         this.Marks.SetAt(node, System.UInt32.MaxValue);
     }
@@ -734,7 +734,7 @@ partial class DomainGraph
     public TetraElement GetNeighborSet(uint node)
     {
         TetraElement element = new TetraElement();
-        this.CopyNeighbors(node, 0u, element.GetNodes());
+        this.CopyNeighbors(node, 0u, element.GetIndices());
         return element;
     }
     public bool CheckCompatible(UIntVector nodes, PixelGrid target)
@@ -754,7 +754,7 @@ partial class DomainGraph
     }
     public uint CountActiveNodes()
     {
-        return ArrayFiller.CountNotEqual(this.Tags.GetBaseOffset(), this.Tags.GetEndOffset(), this.Tags, DomainGraph.ExcludedTag());
+        return ArrayFiller.CountNotEqual(this.Tags.GetBaseOffset(), this.Tags.GetEnd(), this.Tags, DomainGraph.ExcludedTag());
     }
     /// <summary>
     /// Active means tag above ExcludedTag and not PendingTag; -1 is written literally here and
@@ -762,7 +762,7 @@ partial class DomainGraph
     /// </summary>
     public bool IsActiveNode(uint node)
     {
-        if (node < this.Tags.GetLength() && this.Tags.GetValueAt(node) > DomainGraph.ExcludedTag() && this.Tags.GetValueAt(node) != -1)
+        if (node < this.Tags.GetLength() && this.Tags.GetAt(node) > DomainGraph.ExcludedTag() && this.Tags.GetAt(node) != -1)
             return true;
         return false;
     }
@@ -780,7 +780,7 @@ partial class DomainGraph
         uint tagPosition = this.Tags.GetBaseOffset();
         for (uint node = 0u; node < nodeCount; node++)
         {
-            if (this.Tags.GetValueAt(tagPosition) != DomainGraph.ExcludedTag())
+            if (this.Tags.GetAt(tagPosition) != DomainGraph.ExcludedTag())
                 this.Tags.SetAt(tagPosition, tag);
             tagPosition++;
         }
@@ -794,7 +794,7 @@ partial class DomainGraph
         uint tagPosition = tags.GetBaseOffset();
         for (uint index = 0u; index < count; index++)
         {
-            this.Tags.SetAt(nodes.GetValueAt(nodePosition), tags.GetValueAt(tagPosition));
+            this.Tags.SetAt(nodes.GetValueAt(nodePosition), tags.GetAt(tagPosition));
             nodePosition++;
             tagPosition++;
         }
@@ -827,13 +827,13 @@ partial class DomainGraph
         bool equal = true;
         for (; equal && first != last; first++)
         {
-            equal = this.Tags.GetValueAt(nodes.GetValueAt(first)) == tag;
+            equal = this.Tags.GetAt(nodes.GetValueAt(first)) == tag;
         }
         return equal;
     }    
     public bool HaveSameTag(uint first, uint second)
     {
-        return this.Tags.GetValueAt(first) == this.Tags.GetValueAt(second);
+        return this.Tags.GetAt(first) == this.Tags.GetAt(second);
     }
     /// <summary>
     /// Compares every node's tag with the tag of the first node. An empty range counts as equal.
@@ -843,7 +843,7 @@ partial class DomainGraph
         bool equal = true;
         if (last != first)
         {
-            int tag = this.Tags.GetValueAt(nodes.GetValueAt(first));
+            int tag = this.Tags.GetAt(nodes.GetValueAt(first));
             first++;
             equal = this.AllTagsEqual(first, nodes, last, tag);
         }
@@ -851,15 +851,15 @@ partial class DomainGraph
     }
     public bool IsNodeFlagged(uint node)
     {
-        return this.ForwardIndex.Contains(node);
+        return this.ForwardIndex.IsSet(node);
     }
     public bool IsNodeFlagged(Triangle4 face)
     {
-        return this.ForwardIndex.ContainsFace(face);
+        return this.ForwardIndex.ContainsElement(face);
     }
     public bool IsNodeFlagged(Segment2 edge)
     {
-        return this.ForwardIndex.Contains(edge);
+        return this.ForwardIndex.ContainsEdge(edge);
     }
     public uint CountFlagged(PixelGrid nodes, bool flag)
     {
@@ -915,7 +915,7 @@ partial class DomainGraph
     }
     public double GetScore(uint node)
     {
-        return this.Scores.GetValueAt(node);
+        return this.Scores.GetAt(node);
     }
     public double ComputeNodeScore(uint node)
     {
@@ -927,13 +927,13 @@ partial class DomainGraph
     /// </summary>
     public double MinScore(uint first, uint last, UIntVector nodes)
     {
-        uint basePosition = this.Scores.GetBaseOffset();
+        uint basePosition = this.Scores.GetStartIndex();
         double minimum = 1d;
         while (first != last)
         {
             uint node = nodes.GetValueAt(first);
             first++;
-            minimum = Math.Min(minimum, this.Scores.GetValueAt(basePosition + node));
+            minimum = Math.Min(minimum, this.Scores.GetAt(basePosition + node));
         }
         return minimum;
     }
@@ -983,7 +983,7 @@ partial class DomainGraph
         for (row = 0u; row < rowCount; row++)
         {
             quality = this.Evaluator.Evaluate(this.Points, this.Values, new TetraElement(offset, rows));
-            scores.PushBack(quality);
+            scores.Add(quality);
             if (quality <= threshold)
                 break;
             offset += pitch;
@@ -1001,7 +1001,7 @@ partial class DomainGraph
         {
             offset = this.GetAdjacencyStart(nodes.GetValueAt(position));
             double quality = this.Evaluator.Evaluate(this.Points, this.Values, new TetraElement(offset, this.Adjacency));
-            scores.PushBack(quality);
+            scores.Add(quality);
             if (quality <= threshold)
                 break;
             position++;
@@ -1012,10 +1012,10 @@ partial class DomainGraph
     {
         uint count = nodes.GetLength();
         uint nodePosition = nodes.GetBaseOffset();
-        uint scorePosition = scores.GetBaseOffset();
+        uint scorePosition = scores.GetStartIndex();
         for (uint index = 0u; index < count; index++)
         {
-            this.Scores.SetAt(nodes.GetValueAt(nodePosition), scores.GetValueAt(scorePosition));
+            this.Scores.SetAt(nodes.GetValueAt(nodePosition), scores.GetAt(scorePosition));
             nodePosition++;
             scorePosition++;
         }
@@ -1038,7 +1038,7 @@ partial class DomainGraph
         this.Scores.Clear();
         if (!this.Scores.Resize(nodeCount, 0d))
             return 0d;
-        position = this.Scores.GetOffset();
+        position = this.Scores.GetStart();
         for (node = 0u; node < nodeCount; node++)
         {
             this.Scores.SetAt(position, 0d);
@@ -1095,12 +1095,12 @@ partial class DomainGraph
         uint node, position;
         bool found;
         uint nodeCount = this.Adjacency.GetHeight();
-        position = this.Scores.GetBaseOffset();
+        position = this.Scores.GetStartIndex();
         range = new System.Tuple<double, double>(System.Double.MaxValue, System.Double.MinValue);
         found = false;
         for (node = 0u; node < nodeCount; node++)
         {
-            score = this.Scores.GetValueAt(position);
+            score = this.Scores.GetAt(position);
             if (filter.Accepts(node) && score != System.Double.MinValue)
             {
                 if (score < range.Item1)
@@ -1136,8 +1136,8 @@ partial class DomainGraph
     public bool SaveState(Configuration.ErrorCatalog catalog, uint firstPoint)
     {
         uint pointCount = this.Points.GetCount();
-        catalog.NodeData.Initialize(Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), firstPoint);
-        bool saved = catalog.NodeData.AssignFrom(this.Points.Slice(0u, firstPoint, Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), pointCount - firstPoint));
+        catalog.NodeData.Reshape(Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), firstPoint);
+        bool saved = catalog.NodeData.ReshapeFrom(new Geometry2(this.Points, 0u, firstPoint, Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions), pointCount - firstPoint));
         catalog.gwz = this.Values;
         catalog.gxa = this.Adjacency;
         catalog.AdjacencyOrder = this.AdjacencyOrder;
@@ -1171,7 +1171,7 @@ partial class DomainGraph
     public void RegisterNewNodes(UIntVector mapping)
     {
         uint pointCount = this.Points.GetCount();
-        if (this.Points.CompactPoints(mapping) < pointCount)
+        if (this.Points.Defragment(mapping) < pointCount)
         {
             MeshUtilities2.Remap(this.Adjacency, mapping);
             for (uint point = 0u; point < mapping.GetLength(); point++)
@@ -1193,9 +1193,9 @@ partial class DomainGraph
     public void RemapNodes(UIntVector mapping)
     {
         uint nodeCount = this.Adjacency.GetHeight();
-        if (this.Adjacency.CompactRows(mapping) < nodeCount)
+        if (this.Adjacency.CompactInto(mapping) < nodeCount)
         {
-            this.AdjacencyOrder.CompactRows(mapping);
+            this.AdjacencyOrder.CompactInto(mapping);
             MeshUtilities2.Remap(this.AdjacencyOrder, mapping);
             MeshUtilities2.Remap(this.Labels, mapping);
             uint node = 0u;
@@ -1204,7 +1204,7 @@ partial class DomainGraph
             {
                 target = mapping.GetValueAt(node);
                 if (target != System.UInt32.MaxValue)
-                    this.Tags.SetAt(target, this.Tags.GetValueAt(node));
+                    this.Tags.SetAt(target, this.Tags.GetAt(node));
                 node++;
             }
             node = 0u;
@@ -1220,7 +1220,7 @@ partial class DomainGraph
             {
                 target = mapping.GetValueAt(node);
                 if (target != System.UInt32.MaxValue)
-                    this.Scores.SetAt(target, this.Scores.GetValueAt(node));
+                    this.Scores.SetAt(target, this.Scores.GetAt(node));
                 node++;
             }
             this.Tags.Resize(this.Adjacency.GetHeight());
@@ -1250,7 +1250,7 @@ partial class DomainGraph
     /// </summary>
     public void ComputeEdgeVector(Segment2 edge, double[] result)
     {
-        VectorKernels.ScaledDiffBlock(0.5, this.Points.PointOffset(edge.NodeAt(1u)), this.Points, this.Points.PointOffset(edge.NodeAt(0u)), this.Points, 0u, result, Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions));
+        VectorKernels.ScaledDiffBlock(0.5, this.Points.ToOffset(edge.NodeAt(1u)), this.Points, this.Points.ToOffset(edge.NodeAt(0u)), this.Points, 0u, result, Convert.ToUInt32(DomainGraph.GeometrySizes.Dimensions));
     }
     public bool ValidateMatching()
     {
@@ -1258,7 +1258,7 @@ partial class DomainGraph
         PixelGrid order = this.AdjacencyOrder;        
         int status = PathSearch.PrepareAndRun(adjacency, order, 2, 5u);
         if (status >= 0)
-            this.AdjacencyOrder.CopyRowsFrom(order, this.AdjacencyOrder.GetRowWidth());
+            this.AdjacencyOrder.AttachTo(order, this.AdjacencyOrder.GetElementSize());
         return status >= 0;
     }
     /// <summary>
@@ -1346,8 +1346,8 @@ partial class DomainGraph
             if (neighbor != lastNeighbor)
             {
                 lastNeighbor = neighbor;
-                result.PushBack(neighbor);
-                rows.MatchesMask(this.GetNeighborSet(neighbor).GetNodes(), 1u);
+                result.Append(neighbor);
+                rows.MatchesMask(this.GetNeighborSet(neighbor).GetIndices(), 1u);
             }
             pairs.SetAt(position, pairs.GetValueAt(position) + ((rows.GetHeight() - 1u - neighbor) * faceCount));
             position++;
@@ -1374,19 +1374,19 @@ partial class DomainGraph
         for (index = 0u, rowOffset = rows.GetBaseOffset(); index < reusedCount; index++)
         {
             node = oldNodes.GetValueAt(index);
-            result.PushBack(node);
+            result.Append(node);
             cornerOffset = this.Adjacency.RowOffset(node);
             // The corners of the replaced cell are unlabelled before its row is overwritten;
             // UnlinkPoints relabels them from the new cells at the end.
             this.ClearLabels(cornerOffset, cornerOffset + cornerCount, this.Adjacency);            
-            this.SetAdjacencyRow(rowOffset, rows, node, scores.GetValueAt(index));
+            this.SetAdjacencyRow(rowOffset, rows, node, scores.GetAt(index));
             rowOffset += cornerCount;
         }
         index = reusedCount;
         while (index < newCount)
         {
-            node = this.AddNode(rowOffset, rows, tag, scores.GetValueAt(index));
-            result.PushBack(node);
+            node = this.AddNode(rowOffset, rows, tag, scores.GetAt(index));
+            result.Append(node);
             rowOffset += cornerCount;
             index++;
         }
@@ -1498,8 +1498,8 @@ partial class DomainGraph
         for (index = 0u; index < reusedCount; index++)
         {
             node = oldNodes.GetValueAt(oldPosition);
-            result.PushBack(node);
-            this.SetAdjacencyRow(rowOffset, rows, node, scores.GetValueAt(index));            
+            result.Append(node);
+            this.SetAdjacencyRow(rowOffset, rows, node, scores.GetAt(index));            
             oldPosition++;
             rowOffset += rowWidth;
         }
@@ -1507,7 +1507,7 @@ partial class DomainGraph
         while (index < newCount)
         {            
             node = this.AddNode(rowOffset, rows, tag, scores[index]);
-            result.PushBack(node);
+            result.Append(node);
             index++;
             rowOffset += rowWidth;
         }
@@ -1699,8 +1699,8 @@ partial class DomainGraph
         uint offset = this.Adjacency.RowOffset(first);
         for(corner = 0u; corner < cornerCount; corner++)
         {
-            TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, side.GetNodes());
-            orientation = Triangle4.TriangleOrientation.CompareOrientation(face.GetNodes(), side.GetNodes());
+            TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, side.GetIndices());
+            orientation = Triangle4.TriangleOrientation.CompareOrientation(face.GetIndices(), side.GetIndices());
             if (orientation == 1)
             {
                 front = first;
@@ -1729,12 +1729,12 @@ partial class DomainGraph
         uint cornerCount = Convert.ToUInt32(DomainGraph.GeometrySizes.NBR_NODES);
         for (node = 0u; node < nodeCount; node++)
         {
-            if (this.Tags.GetValueAt(tagBase + node) == DomainGraph.PendingTag())
+            if (this.Tags.GetAt(tagBase + node) == DomainGraph.PendingTag())
             {
                 for (corner = 0u; corner < cornerCount; corner++)
                 {
                     neighbor = this.FindNeighborSlot(node, corner);
-                    if (neighbor != System.UInt32.MaxValue && this.Tags.GetValueAt(tagBase + neighbor) > DomainGraph.ExcludedTag() && this.Tags.GetValueAt(tagBase + neighbor) != -1)
+                    if (neighbor != System.UInt32.MaxValue && this.Tags.GetAt(tagBase + neighbor) > DomainGraph.ExcludedTag() && this.Tags.GetAt(tagBase + neighbor) != -1)
                     {
                         uint backSlot = this.FindSlot(neighbor, node);
                         this.AdjacencyOrder.SetElement(backSlot, neighbor, System.UInt32.MaxValue);
@@ -1762,7 +1762,7 @@ partial class DomainGraph
         {
             slot++;
             position++;
-            if (position >= this.AdjacencyOrder.GetStorageLength())
+            if (position >= this.AdjacencyOrder.GetLength())
                 current = System.UInt32.MaxValue;
             else
                 current = this.AdjacencyOrder.GetValueAt(position);
@@ -2030,12 +2030,12 @@ partial class DomainGraph
                             return false;
                         if (faceSize > 3u)
                         {
-                            ArrayHelpers.FillUintArray(ownFace.GetNodes(), System.UInt32.MaxValue);
-                            ArrayHelpers.FillUintArray(otherFace.GetNodes(), System.UInt32.MaxValue);
+                            ArrayHelpers.FillUintArray(ownFace.GetIndices(), System.UInt32.MaxValue);
+                            ArrayHelpers.FillUintArray(otherFace.GetIndices(), System.UInt32.MaxValue);
                         }
-                        TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, ownFace.GetNodes());
-                        TetraElement.ExtractFace(backSlot, neighborOffset, this.Adjacency, 0u, otherFace.GetNodes());
-                        if (Triangle4.TriangleOrientation.CompareOrientation(ownFace.GetNodes(), otherFace.GetNodes()) != -1)
+                        TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, ownFace.GetIndices());
+                        TetraElement.ExtractFace(backSlot, neighborOffset, this.Adjacency, 0u, otherFace.GetIndices());
+                        if (Triangle4.TriangleOrientation.CompareOrientation(ownFace.GetIndices(), otherFace.GetIndices()) != -1)
                             return false;
                     }
                     neighborPosition++;
@@ -2091,7 +2091,7 @@ partial class DomainGraph
             {
                 if (view.Accepts(node))
                 {
-                    stored = this.Scores.GetValueAt(node);
+                    stored = this.Scores.GetAt(node);
                     double quality = this.Evaluator.Evaluate(this.Points, this.Values, new TetraElement(offset, this.Adjacency));
                     match = (stored > 1e-12) && (Math.Abs(quality - stored) < 1e-12 * stored);
                     if (!match)
@@ -2125,8 +2125,8 @@ partial class DomainGraph
                     {
                         if(this.AdjacencyOrder.GetValueAt(neighborOffset + corner) == uint.MaxValue)
                         {
-                            ArrayHelpers.FillUintArray(face.GetNodes(), uint.MaxValue);
-                            TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, face.GetNodes());
+                            ArrayHelpers.FillUintArray(face.GetIndices(), uint.MaxValue);
+                            TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, face.GetIndices());
                             reachable = this.IsNodeFlagged(face);
                             if (!reachable)
                                 break;
@@ -2250,7 +2250,7 @@ partial class DomainGraph
         {
             if (index == this.GetLength())
             {
-                this.PushBack(value);
+                this.Append(value);
                 return;
             }
             this.SetAt(index, value);

@@ -952,7 +952,7 @@ internal sealed class GraphRefiner
 				this.Mesh.GetNodeRange(element, ref start, ref order);
 				for (uint faceIndex = 0u; faceIndex < faceCount; faceIndex += 1u)
 				{
-					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetNodes());
+					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 					areas[faceIndex] = face.ComputeArea((Geometry2)this.Mesh.GetPoints());
 				}
 				double total = VectorMath.Sum(areas);
@@ -970,7 +970,7 @@ internal sealed class GraphRefiner
 						{
 							break;
 						}
-						TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetNodes());
+						TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 						if (this.Mesh.IsNodeFlagged(face))
 						{
 							break;
@@ -1056,7 +1056,7 @@ internal sealed class GraphRefiner
 		candidate.SetNode(2u, triangle.NodeAt(0u));
 		candidate.SetNode(3u, triangle.NodeAt(1u));
 		double quality = this.Mesh.Evaluate(candidate);
-		region.MatchesMask(candidate.GetNodes(), 1u);
+		region.MatchesMask(candidate.GetIndices(), 1u);
 		scores.Append(quality);
 		valid = quality > limit;
 		if (valid)
@@ -1066,7 +1066,7 @@ internal sealed class GraphRefiner
 			candidate.SetNode(2u, triangle.NodeAt(1u));
 			candidate.SetNode(3u, triangle.NodeAt(2u));
 			quality = this.Mesh.Evaluate(candidate);
-			region.MatchesMask(candidate.GetNodes(), 1u);
+			region.MatchesMask(candidate.GetIndices(), 1u);
 			scores.Append(quality);
 			valid = quality > limit;
 		}
@@ -1077,7 +1077,7 @@ internal sealed class GraphRefiner
 			candidate.SetNode(2u, triangle.NodeAt(2u));
 			candidate.SetNode(3u, triangle.NodeAt(0u));
 			quality = this.Mesh.Evaluate(candidate);
-			region.MatchesMask(candidate.GetNodes(), 1u);
+			region.MatchesMask(candidate.GetIndices(), 1u);
 			scores.Append(quality);
 			valid = quality > limit;
 		}
@@ -1281,7 +1281,7 @@ internal sealed class GraphRefiner
 				uint neighbour = this.Mesh.AdjacencyOrder.GetValueAt(order);
 				if (neighbour != uint.MaxValue && (neighbour >= Convert.ToUInt32(this.nodeMask.Count) || !this.nodeMask[Convert.ToInt32(neighbour)]) && !(this.Mesh.GetScore(neighbour) < threshold))
 				{
-					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetNodes());
+					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 					if (!this.Mesh.IsNodeFlagged(face))
 					{
 						targets.Add(new Tuple<uint, uint>(neighbour, uint.MaxValue));

@@ -96,7 +96,7 @@ internal static class MeshHelpers
 	        for (index = offset; index < offset + count; index++)
 	        {
 	            uint value = grid[index];
-	            target.PushBack(value);
+	            target.Append(value);
 	        }
 	        offset += pitch;
 	    }
@@ -231,7 +231,7 @@ internal static class MeshHelpers
 	    uint index = 0;
 	    while (index < count)
 	    {
-	        VectorKernels.AccumulateBlock(geometry.OffsetOf(nodes[(int)start]), geometry, target, result, dimension);
+	        VectorKernels.AccumulateBlock(geometry.ToOffset(nodes[(int)start]), geometry, target, result, dimension);
 	        index++;
 	        start++;
 	    }
@@ -240,7 +240,7 @@ internal static class MeshHelpers
 	
 	public static void ComputeAverageFieldForEntity(Geometry2 geometry, TetraElement element, double[] result)
 	{
-	    ComputeAverageField(geometry, 0, element.GetNodes(), result);
+	    ComputeAverageField(geometry, 0, element.GetIndices(), result);
 	}
 	
 	/// <summary>
@@ -288,7 +288,7 @@ internal static class MeshHelpers
 	    uint dimension = geometry.GetRows();
 	    for (; first != last; first++)
 	    {
-	        UpdateMinMax(geometry.OffsetOf(nodes.GetValueAt(first)), geometry, minimum, maximum, dimension);
+	        UpdateMinMax(geometry.ToOffset(nodes.GetValueAt(first)), geometry, minimum, maximum, dimension);
 	    }
 	}
 	
@@ -328,7 +328,7 @@ internal static class MeshHelpers
 	    HashSet<Triangle4>.Enumerator enumerator = triangles.GetEnumerator();
 	    while (enumerator.MoveNext())
 	    {
-	        grid.MatchesMask(enumerator.Current.GetNodes(), 1);
+	        grid.MatchesMask(enumerator.Current.GetIndices(), 1);
 	    }
 	    return (int)count;
 	}
@@ -367,7 +367,7 @@ internal static class MeshHelpers
 	    for (row = 0; row < height; row++)
 	    {
 	        triangle = new Triangle4();
-	        VectorKernels.CopyStrided(offset, grid, 0, triangle.GetNodes(), (uint)Triangle4.TriangleSizes.NBR_BOUNDARIES);
+	        VectorKernels.CopyStrided(offset, grid, 0, triangle.GetIndices(), (uint)Triangle4.TriangleSizes.NBR_BOUNDARIES);
 	        target.Add(triangle);
 	        count++;
 	        offset += pitch;
