@@ -74,7 +74,7 @@ internal sealed class AssignmentSolver
 
             // Active nodes never drop below 1; inactive ones stay 0 and Adjust skips them.
             tool_thickness = System.Math.Max(tool_thickness, 1f);
-            thickness.SetValue(voxel_num, tool_thickness);
+            thickness.SetAt(voxel_num, tool_thickness);
         }
 
         // Ratio 1.5: a node may be at most 1.5 times a neighbour after weighting by Numerator.
@@ -108,7 +108,7 @@ internal sealed class AssignmentSolver
 
         for (thisVoxel = 0u; thisVoxel < num_voxels; thisVoxel++)
         {
-            tt = thickness.GetValue(thisVoxel);
+            tt = thickness.GetAt(thisVoxel);
             if (tt == 0f)
             {
                 continue;
@@ -127,7 +127,7 @@ internal sealed class AssignmentSolver
                     continue;
                 }
 
-                vt = thickness.GetValue(otherVoxel);
+                vt = thickness.GetAt(otherVoxel);
                 if (vt == 0f)
                 {
                     continue;
@@ -171,8 +171,8 @@ internal sealed class AssignmentSolver
             var z = vk.Numerator(vx.Points, srcCoord, vx.Adjacency);
             var o = vk.Numerator(vx.Points, dstCoord, vx.Adjacency);
 
-            tt = thickness.GetValue(thisVoxel);
-            vt = thickness.GetValue(otherVoxel);
+            tt = thickness.GetAt(thisVoxel);
+            vt = thickness.GetAt(otherVoxel);
 
             var mt = max_dif_ratio * vt * (z / o);
             // A small tolerance stops values that are already at the limit from being requeued
@@ -181,7 +181,7 @@ internal sealed class AssignmentSolver
             {
                 continue;
             }
-            thickness.SetValue(thisVoxel, mt);
+            thickness.SetAt(thisVoxel, mt);
             tt = mt;
 
             for (uint numNeighbor = 0u; numNeighbor < numNeighbors; numNeighbor++)
@@ -194,7 +194,7 @@ internal sealed class AssignmentSolver
                     continue;
                 }
 
-                vt = thickness.GetValue(srcNeighbor);
+                vt = thickness.GetAt(srcNeighbor);
                 if (vt == 0f)
                 {
                     continue;

@@ -68,7 +68,7 @@ internal sealed class BoundedSearcher : SearchBase
     public double Measure(double[] first, double[] second)
     {
         if (TryPointsDistance(first, second, double.MaxValue))
-            return distances.GetLast();
+            return distances.Last();
         else
             return 0;
     }
@@ -97,7 +97,7 @@ internal sealed class BoundedSearcher : SearchBase
                 blnValid = SurfaceSurfaceDistance(p, q, pCell, pSample, qSample, double.MaxValue);
 
             if (blnValid)
-                distance =  distances.GetLast();
+                distance =  distances.Last();
         }
 
         return blnValid;
@@ -124,7 +124,7 @@ internal sealed class BoundedSearcher : SearchBase
                 blnValid = SurfaceSurfaceDistance(p, q, pCell, pSample, qSample, threshold);
 
             if (blnValid)
-                dDistance =  distances.GetLast();
+                dDistance =  distances.Last();
         }
 
         // A failed evaluation leaves dDistance at double.MaxValue, so it counts as exceeding any
@@ -171,7 +171,7 @@ internal sealed class BoundedSearcher : SearchBase
 
         // q is appended only when the walk ended within the gamma budget. Otherwise the path ends
         // at the last crossing.
-        if (blnValid && distances.GetLast() <= gamma)
+        if (blnValid && distances.Last() <= gamma)
         {
             AppendSample(q, qSample);
         }
@@ -200,7 +200,7 @@ internal sealed class BoundedSearcher : SearchBase
         AppendSample(dataP, bp);
         AppendSample(dataQ, bq);
 
-        double dSqrDistance = distances.GetLast();
+        double dSqrDistance = distances.Last();
         // The number of sweep steps is twice the straight p-to-q distance, whole units only and at
         // least 1. A distance of 3.7 gives 6 steps of 1/6 each.
         uint swpdistmax = 2 * Math.Max(1, (uint)dSqrDistance);
@@ -231,7 +231,7 @@ internal sealed class BoundedSearcher : SearchBase
             if (blnValid)
             {
                 AppendSample(point, sample);
-                dSqrDistance = distances.GetLast();
+                dSqrDistance = distances.Last();
             }
         }
 
@@ -278,13 +278,13 @@ internal sealed class BoundedSearcher : SearchBase
         ArrayMath.TrySetVector(point, samples);
 
         weights.Add((double)bp);
-        indices.Add(nSize);
+        indices.Append(nSize);
 
         if (nSize > 0)
         {
             dDistance = weights.Distance( samples, nSize-1, nSize, false );
 
-            dDistance += distances.GetLast();
+            dDistance += distances.Last();
         }
 
         distances.Add(dDistance);
@@ -394,7 +394,7 @@ internal sealed class BoundedSearcher : SearchBase
                 ArrayMath.TrySetVector(current, samples);
 
                 weights.Add((double)sample);
-                indices.Add(sampleCount);
+                indices.Append(sampleCount);
                 sampleCount++;
 
                 // sampleCount has just been incremented, so sampleCount - 2 and sampleCount - 1

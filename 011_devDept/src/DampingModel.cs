@@ -79,7 +79,7 @@ internal sealed class DampingModel : SolverBase2
 	{
 		uint height = grid.GetHeight();
 		uint pitch = grid.GetPitch();
-		uint position = grid.jdu();
+		uint position = grid.GetOffset();
 		double maxRatio = 0.0;
 		uint row = 0u;
 		while (row < height)

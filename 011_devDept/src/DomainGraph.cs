@@ -187,13 +187,13 @@ partial class DomainGraph
             for (index = 0u; index < samples.GetLength(); index++)
             {
                 samples.LoadSample(index, sample);
-                double[] coordinates = ArrayOps.CopyPoint(source.ToOffset(index), source, 3u);
+                double[] coordinates = ArrayOps.ExtractSeries(source.ToOffset(index), source, 3u);
                 LocatePoint(coordinates, sample);
             }
             sample = sample.WithValue(0d);
             for (; index < count; index++)
             {
-                double[] remaining = ArrayOps.CopyPoint(source.ToOffset(index), source, 3u);
+                double[] remaining = ArrayOps.ExtractSeries(source.ToOffset(index), source, 3u);
                 LocatePoint(remaining, sample);
             }
         }
@@ -278,14 +278,14 @@ partial class DomainGraph
     /// </summary>
     public uint ReinsertPoint(uint point)
     {
-        double[] coordinates = ArrayOps.CopyPoint(this.Points.ToOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
+        double[] coordinates = ArrayOps.ExtractSeries(this.Points.ToOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
         Sample sample = new Sample();
         this.Values.LoadSample(point, sample);
         return this.LocatePoint(coordinates, sample);
     }
     public double[] GetPointVector(uint point)
     {
-        return ArrayOps.CopyPoint(this.Points.ToOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
+        return ArrayOps.ExtractSeries(this.Points.ToOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
     }
     public void CopyPointTo(uint point, double[] target)
     {

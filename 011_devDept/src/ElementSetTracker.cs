@@ -103,7 +103,7 @@ internal class ElementSetTracker : ComponentBase {
 	/// counts.
 	/// </summary>
 	public bool ContainsElement(Triangle4 triangle) {
-		if (this.ejt) {
+		if (this.includeEndpoints) {
 			for (uint sides = triangle.CountSides(), index = 0; index < sides; index++) {
 				if (!this.IsSet(triangle.NodeAt(index))) return false;
 			}
@@ -115,7 +115,7 @@ internal class ElementSetTracker : ComponentBase {
 	public bool TryAddElement(Triangle4 triangle, bool orient) {
 		uint before = this.GetTotalCount();
 
-		if (this.ejt) {
+		if (this.includeEndpoints) {
 			uint sides = Triangle4.ShortSideCount();
 			for (uint index = 0; index < sides; index++) {
 				this.AddPair(triangle.GetEdge(index), false);

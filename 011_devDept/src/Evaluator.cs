@@ -1,4 +1,5 @@
 using System;
+using devDept.Eyeshot.v2025;
 using System.Collections.Generic;
 
 internal sealed class Evaluator
@@ -49,7 +50,7 @@ internal sealed class Evaluator
 			{
 				if (mesh.yvg(element) <= threshold)
 				{
-					result.__n607235384b93e35e0e296f46(element);
+					result.Append(element);
 				}
 				position++;
 			}
@@ -94,7 +95,7 @@ internal sealed class Evaluator
 			for (; edge < edgeCount; edge++)
 			{
 				TetraElement.NodesTangentialIndex(edge, cell, (PixelGrid)mesh.ysi, 0u, segment.GetIndices());
-				if (!visited.Contains(segment) && !snapshot.__n035883e4d08aa97e179455c0(segment))
+				if (!visited.Contains(segment) && !snapshot.IsSet(segment))
 				{
 					if (weight != 0)
 					{
@@ -132,7 +133,7 @@ internal sealed class Evaluator
 			{
 				uint localEdge = candidates[Convert.ToInt32(edge)].Item2;
 				TetraElement.NodesTangentialIndex(localEdge, cell, (PixelGrid)mesh.ysi, 0u, segment.GetIndices());
-				result.__n607235384b93e35e0e296f46(baseIndex + localEdge);
+				result.Append(baseIndex + localEdge);
 				Segment2 key = new Segment2(segment.NodeAt(0u), segment.NodeAt(1u));
 				// Only kept edges are marked visited, so an edge cut by maxPerElement can still be
 				// picked from a neighbouring element.
@@ -183,7 +184,7 @@ internal sealed class Evaluator
 				if (!marked[Convert.ToInt32(node)])
 				{
 					marked[Convert.ToInt32(node)] = true;
-					result.__n607235384b93e35e0e296f46(node);
+					result.Append(node);
 				}
 				cell++;
 			}

@@ -485,7 +485,7 @@ internal sealed class GraphRefiner
 		double ratio = 1.0;
 		bool valid = false;
 		bool merged = false;
-		tetra.GetEdge(edge, 0u, segment.GetNodes());
+		tetra.NodesTangentialIndex(edge, 0u, segment.GetIndices());
 		uint first = segment.NodeAt(0u);
 		uint second = segment.NodeAt(1u);
 		result = growth;
@@ -531,7 +531,7 @@ internal sealed class GraphRefiner
 		}
 		// When relaxBoundary is set and both endpoints are flagged, all bounds drop to zero. Any
 		// valid split is then accepted.
-		if (relaxBoundary && this.Mesh.AllFlagged(0u, (uint)segment.GetNodes().Length, segment.GetNodes()))
+		if (relaxBoundary && this.Mesh.AllFlagged(0u, (uint)segment.GetIndices().Length, segment.GetIndices()))
 		{
 			upper = (lower = 0.0);
 			best = (threshold = 1E-12);
@@ -759,7 +759,7 @@ internal sealed class GraphRefiner
 		merged.Clear();
 		region.Clear();
 		node = uint.MaxValue;
-		tetra.GetEdge(edge, 0u, segment.GetNodes());
+		tetra.NodesTangentialIndex(edge, 0u, segment.GetIndices());
 		uint first = segment.NodeAt(0u);
 		uint second = segment.NodeAt(1u);
 		bool freeFirst = !this.IsBoundaryNode(first);
@@ -1115,7 +1115,7 @@ internal sealed class GraphRefiner
 			for (uint edge = 0u; edge < edgeCount; edge += 1u)
 			{
 				segment = new Segment2();
-				TetraElement.GetEdge(edge, start, (PixelGrid)this.Mesh.Adjacency, 0u, segment.GetNodes());
+				TetraElement.NodesTangentialIndex(edge, start, (PixelGrid)this.Mesh.Adjacency, 0u, segment.GetIndices());
 				if (this.MetricMode.IsAnisotropic())
 				{
 					lengths[edge] = this.Mesh.GetEdgeCost(segment, false);
@@ -1146,7 +1146,7 @@ internal sealed class GraphRefiner
 			for (uint edge = 0u; edge < edgeCount; edge += 1u)
 			{
 				segment = new Segment2();
-				TetraElement.GetEdge(edge, start, (PixelGrid)this.Mesh.Adjacency, 0u, segment.GetNodes());
+				TetraElement.NodesTangentialIndex(edge, start, (PixelGrid)this.Mesh.Adjacency, 0u, segment.GetIndices());
 				if (lengths[edge] > limit && !this.Mesh.IsNodeFlagged(segment))
 				{
 					limit = lengths[edge];

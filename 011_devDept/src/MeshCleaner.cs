@@ -84,22 +84,22 @@ internal sealed class MeshCleaner
 
     private bool QueryStatus()
     {
-        return this.progress.rhk();
+        return this.progress.HasError();
     }
 
     private bool QueryOption()
     {
-        return this.progress.rhr();
+        return this.progress.CheckInterrupted();
     }
 
     public void Log(uint a, string b)
     {
-        this.progress.rhh(a, b);
+        this.progress.Log(a, b);
     }
 
     private void Log<Arg1, Arg2>(uint a, string b, Arg1 c, Arg2 d)
     {
-        this.progress.rhh<Arg1, Arg2>(a, b, c, d);
+        this.progress.Log<Arg1, Arg2>(a, b, c, d);
     }
 
     public void Repair(PixelGrid a)
@@ -748,7 +748,7 @@ internal sealed class MeshCleaner
             }
             else
             {
-                d.__n607235384b93e35e0e296f46(num3);
+                d.Append(num3);
             }
             num++;
         }

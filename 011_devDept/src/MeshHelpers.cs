@@ -13,7 +13,7 @@ internal static class MeshHelpers
 	{
 	    for (; first != last; first++)
 	    {
-	        MeshUtilities.CollectRange(0u, (uint)segments[first].GetNodes().Length, segments[first].GetNodes(), collector);
+	        MeshUtilities.CollectRange(0u, (uint)segments[first].GetIndices().Length, segments[first].GetIndices(), collector);
 	    }
 	}
 	/// <summary>
@@ -28,7 +28,7 @@ internal static class MeshHelpers
 	    offset = grid.GetOffset();
 	    for (row = 0; row < height; row++)
 	    {
-	        uint count = TetraElement.GetNodeCount(offset);
+	        uint count = new TetraElement().NFromHere(offset);
 	        for (index = offset; index < offset + count; index++)
 	        {
 	            uint value = grid.GetValueAt(index);
@@ -92,7 +92,7 @@ internal static class MeshHelpers
 	    offset = grid.GetOffset();
 	    for (row = 0; row < height; row++)
 	    {
-	        uint count = TetraElement.GetNodeCount(offset);
+	        uint count = new TetraElement().NFromHere(offset);
 	        for (index = offset; index < offset + count; index++)
 	        {
 	            uint value = grid[index];
@@ -131,7 +131,7 @@ internal static class MeshHelpers
 	        if (rows.GetValueAt(index) != uint.MaxValue)
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
-	            uint count = TetraElement.GetNodeCount(start);
+	            uint count = new TetraElement().NFromHere(start);
 	            position = ArrayFiller.CopyRange(start, start + count, (UIntVector)grid, position, target);
 	        }
 	    }
@@ -173,7 +173,7 @@ internal static class MeshHelpers
 	        if (rows.GetValueAt(index) != uint.MaxValue)
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
-	            for (uint count = TetraElement.GetNodeCount(start), node = start; node < start + count; node++)
+	            for (uint count = new TetraElement().NFromHere(start), node = start; node < start + count; node++)
 	            {
 	                collector.Collect(grid.GetValueAt(node));
 	                position++;
@@ -225,7 +225,7 @@ internal static class MeshHelpers
 	public static void ComputeAverageField(Geometry2 geometry, uint start, uint[] nodes, double[] result)
 	{
 	    uint dimension = geometry.GetRows();
-	    uint count = TetraElement.GetNodeCount(start);
+	    uint count = new TetraElement().NFromHere(start);
 	    uint target = 0;
 	    VectorMath.Fill(0, result);
 	    uint index = 0;
@@ -248,8 +248,8 @@ internal static class MeshHelpers
 	/// </summary>
 	public static void ApplyRangeLimits(NearestNeighborIndex index, double[] center, double range, uint count, UIntVector result)
 	{
-	    double[] lower = ArrayOps.Copy(0, center);
-	    double[] upper = ArrayOps.Copy(0, center);
+	    double[] lower = ArrayOps.CopyFrom(0, center);
+	    double[] upper = ArrayOps.CopyFrom(0, center);
 	    VectorMath.AddScalar(-range, lower);
 	    VectorMath.AddScalar(range, upper);
 	    index.Reindex(lower, upper, count, result);
@@ -278,8 +278,8 @@ internal static class MeshHelpers
 	{
 	    // Bounds start inverted, so the first node sets both. With an empty range minimum stays
 	    // MaxValue and maximum stays -MaxValue.
-	    ArrayOps.Fill(minimum, System.Double.MaxValue);
-	    ArrayOps.Fill(maximum, -System.Double.MaxValue);
+	    ArrayOps.FillArray(minimum, System.Double.MaxValue);
+	    ArrayOps.FillArray(maximum, -System.Double.MaxValue);
 	    UpdateBoundsRange(geometry, first, last, nodes, minimum, maximum);
 	}
 	
@@ -300,14 +300,14 @@ internal static class MeshHelpers
 	        double bound = minimum[(int)axis];
 	        // The value is read at offset, which advances by one per axis, so the nodes'
 	        // coordinates are stored contiguously.
-	        if (geometry.GetValue(offset) < bound)
+	        if (geometry.GetAt(offset) < bound)
 	        {
-	            minimum[(int)axis] = geometry.GetValue(offset);
+	            minimum[(int)axis] = geometry.GetAt(offset);
 	        }
 	        bound = maximum[(int)axis];
-	        if (geometry.GetValue(offset) > bound)
+	        if (geometry.GetAt(offset) > bound)
 	        {
-	            maximum[(int)axis] = geometry.GetValue(offset);
+	            maximum[(int)axis] = geometry.GetAt(offset);
 	        }
 	        axis++;
 	        offset++;
@@ -344,7 +344,7 @@ internal static class MeshHelpers
 	    HashSet<Segment2>.Enumerator enumerator = segments.GetEnumerator();
 	    while (enumerator.MoveNext())
 	    {
-	        grid.MatchesMask(enumerator.Current.GetNodes(), 1);
+	        grid.MatchesMask(enumerator.Current.GetIndices(), 1);
 	    }
 	    return (int)count;
 	}

@@ -147,7 +147,7 @@ internal sealed class Optimizer {
         if (found)
             samples[(System.Int32)newNode] = newSample;
         for (System.UInt32 iteration = 0u; iteration < 10u & found; iteration++) {
-            ArrayOps.Fill (displacement, 0d);
+            ArrayOps.FillArray (displacement, 0d);
             System.Double maxChange = 0;
             for (System.UInt32 node = 0u; node < dimension & found; node++) {
                 VectorKernels.CopyVectorAll (points.Column (node), basePoint);

@@ -80,9 +80,9 @@ class SelectionIndex
         // Without mesh nodes the query box is the unit cube. Otherwise it is replaced by the
         // bounds of the visited nodes.
         double[] min = new double[3];
-        ArrayOps.Fill(min, 0);
+        ArrayOps.FillArray(min, 0);
         double[] max = new double[3];
-        ArrayOps.Fill(max, 1);
+        ArrayOps.FillArray(max, 1);
         if (!primaryGrid.IsEmpty())
         {
             List<bool> flags;

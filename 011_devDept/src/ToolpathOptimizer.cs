@@ -1,4 +1,5 @@
 using System;
+using devDept.Eyeshot.v2025;
 using System.Collections.Generic;
 
 /// <summary>
@@ -117,7 +118,7 @@ internal sealed class ToolpathOptimizer
 	public void ClampDistance(uint node, uint first, uint second, UIntVector neighbors, PixelGrid grid, ref double distance)
 	{
 		bufferB.Clear();
-		bufferB.Assign(neighbors, true);
+		bufferB.AssignFrom(neighbors, true);
 		// When first equals second, boundary nodes of the grid are appended. Only that appended
 		// tail is sorted, then merged with the neighbour head, which the merge takes as already
 		// sorted. Duplicates are removed and the buffer is cut to the merged end.

@@ -1,4 +1,5 @@
 using System;
+using devDept.Eyeshot.v2025;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
