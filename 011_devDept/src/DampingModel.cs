@@ -85,7 +85,7 @@ internal sealed class DampingModel : SolverBase2
 		while (row < height)
 		{
 			uint width = TetraElement.nui(position);
-			uint count = meshBuilder.yvd(position, grid, position + width);
+			uint count = meshBuilder.CountFlaggedRange(position, grid, position + width);
 			maxRatio = Math.Max(maxRatio, (double)count / (double)width);
 			row++;
 			position += pitch;

@@ -11,7 +11,7 @@ internal sealed class Evaluator
 	public Evaluator(MeshBuilder2 meshBuilder)
 	{
 		mesh = meshBuilder;
-		snapshot = meshBuilder.ytb();
+		snapshot = meshBuilder.GetForwardIndex();
 	}
 
 	public Evaluator(MeshBuilder2 meshBuilder, ElementSetTracker elementSnapshot)
@@ -26,7 +26,7 @@ internal sealed class Evaluator
 	/// </summary>
 	public void SelectByThreshold(double threshold, List<bool> excluded, uint maxCount, UIntVector result)
 	{
-		uint elementCount = mesh.yuc();
+		uint elementCount = mesh.GetAdjacencyCount();
 		uint excludedCount = Convert.ToUInt32(excluded.Count);
 		uint position = 0u;
 		result.Clear();
@@ -42,13 +42,13 @@ internal sealed class Evaluator
 			{
 				position++;
 			}
-			else if (!mesh.yul(element))
+			else if (!mesh.IsActiveNode(element))
 			{
 				position++;
 			}
 			else
 			{
-				if (mesh.yvg(element) <= threshold)
+				if (mesh.GetScore(element) <= threshold)
 				{
 					result.Append(element);
 				}
@@ -59,7 +59,7 @@ internal sealed class Evaluator
 		{
 			return;
 		}
-		IndexComparer comparer = new IndexComparer(mesh.yvf());
+		IndexComparer comparer = new IndexComparer(mesh.GetScores());
 		maxCount = Math.Min(maxCount, result.GetLength());
 		if (4 * maxCount < result.GetLength() && result.GetLength() > 64)
 		{
@@ -87,25 +87,25 @@ internal sealed class Evaluator
 		for (uint position = elements.GetBaseOffset(); position != elements.GetEndOffset(); position++)
 		{
 			uint element = elements.GetValueAt(position);
-			uint cell = mesh.yum(element);
+			uint cell = mesh.GetAdjacencyStart(element);
 			uint edgeCount = TetraElement.ntq(cell);
 			Segment2 segment = new Segment2();
 			uint edge = 0u;
 			uint candidateCount = 0u;
 			for (; edge < edgeCount; edge++)
 			{
-				TetraElement.NodesTangentialIndex(edge, cell, (PixelGrid)mesh.ysi, 0u, segment.GetIndices());
+				TetraElement.NodesTangentialIndex(edge, cell, (PixelGrid)mesh.Adjacency, 0u, segment.GetIndices());
 				if (!visited.Contains(segment) && !snapshot.IsSet(segment))
 				{
 					if (weight != 0)
 					{
 						if (useAngle)
 						{
-							cost = mesh.ywy(segment, signed);
+							cost = mesh.GetEdgeCost(segment, signed);
 						}
 						else
 						{
-							cost = mesh.yww(segment);
+							cost = mesh.GetEdgeLength(segment);
 						}
 						cost *= weight;
 					}
@@ -132,7 +132,7 @@ internal sealed class Evaluator
 			for (edge = 0u; edge < edgeCount; edge++)
 			{
 				uint localEdge = candidates[Convert.ToInt32(edge)].Item2;
-				TetraElement.NodesTangentialIndex(localEdge, cell, (PixelGrid)mesh.ysi, 0u, segment.GetIndices());
+				TetraElement.NodesTangentialIndex(localEdge, cell, (PixelGrid)mesh.Adjacency, 0u, segment.GetIndices());
 				result.Append(baseIndex + localEdge);
 				Segment2 key = new Segment2(segment.NodeAt(0u), segment.NodeAt(1u));
 				// Only kept edges are marked visited, so an edge cut by maxPerElement can still be
@@ -162,7 +162,7 @@ internal sealed class Evaluator
 	/// </summary>
 	public void MarkReachable(UIntVector elements, List<bool> marked, UIntVector result)
 	{
-		uint nodeCount = mesh.ytk();
+		uint nodeCount = mesh.GetPointCount();
 		result.Clear();
 		for (int i = marked.Count - 1; (long)i >= (long)nodeCount; i--)
 		{
@@ -175,12 +175,12 @@ internal sealed class Evaluator
 		uint position = elements.GetBaseOffset();
 		while (position != elements.GetEndOffset())
 		{
-			uint cell = mesh.yum(elements.GetValueAt(position));
+			uint cell = mesh.GetAdjacencyStart(elements.GetValueAt(position));
 			uint cornerCount = TetraElement.nui(cell);
 			for (uint corner = 0u; corner < cornerCount; corner++)
 			{
 				// Corner nodes are read from ysi at consecutive positions starting at cell.
-				uint node = mesh.ysi.GetValueAt(cell);
+				uint node = mesh.Adjacency.GetValueAt(cell);
 				if (!marked[Convert.ToInt32(node)])
 				{
 					marked[Convert.ToInt32(node)] = true;
@@ -194,7 +194,7 @@ internal sealed class Evaluator
 
 	public void ExpandAll(UIntVector values)
 	{
-		IndexComparer comparer = new IndexComparer(mesh.yvf());
+		IndexComparer comparer = new IndexComparer(mesh.GetScores());
 		ArrayFiller.Sort(values.GetBaseOffset(), values.GetEndOffset(), values, comparer.Keys);
 	}
 }

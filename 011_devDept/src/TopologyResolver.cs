@@ -20,8 +20,8 @@ internal sealed class TopologyResolver {
         uint count;
         uint item;
         BoundedWork work;
-        Context2 context = builder.ytd ();
-        work = builder.ytf ();
+        Context2 context = builder.GetPoints ();
+        work = builder.GetValues ();
         merged = new UIntVector ();
         UIntVector patch = new UIntVector ();
         RouteSolver solver;
@@ -29,7 +29,7 @@ internal sealed class TopologyResolver {
         BoundedRandom random;
         uint route;
         bool closed = false;
-        end = builder.yty (indices.GetBaseOffset (), indices.GetEndOffset (), indices, false);
+        end = builder.FilterByValue (indices.GetBaseOffset (), indices.GetEndOffset (), indices, false);
         indices.Resize (end - indices.GetBaseOffset ());
         if (indices.IsEmpty ())
             return;
@@ -40,13 +40,13 @@ internal sealed class TopologyResolver {
             item = indices.GetValueAt (index);
             // Each item's patch is appended to merged. Only the newly appended tail is trimmed and
             // compacted, so earlier entries stay as they are.
-            builder.ywh (item, patch, ref closed, uint.MaxValue);
+            builder.ComputeNeighborhood (item, patch, ref closed, uint.MaxValue);
             previousLength = merged.GetLength ();
-            builder.yuo (patch, merged.GetBaseOffset (), merged);
+            builder.CopyNeighbors (patch, merged.GetBaseOffset (), merged);
             end = merged.GetBaseOffset () + previousLength;
             ArrayFiller.Sort(end, merged.GetEndOffset (), merged);
             merged.Resize (ArrayFiller.Unique(end, merged.GetEndOffset (), merged) - end);
-            end = builder.yty (end, merged.GetEndOffset (), merged, true);
+            end = builder.FilterByValue (end, merged.GetEndOffset (), merged, true);
             merged.Resize (end - merged.GetBaseOffset ());
         }
         // Large merged sets first get a refine pass capped at 6 iterations. Its results are
@@ -62,7 +62,7 @@ internal sealed class TopologyResolver {
             if (!catalog.HasError ()) {
                 MeshCore.MeshContext.aalx (catalog.NodeData, catalog.gxa, catalog.PatchData, catalog.PatchFlags, work, indices);
             }
-            end = builder.yty (indices.GetBaseOffset (), indices.GetEndOffset (), indices, false);
+            end = builder.FilterByValue (indices.GetBaseOffset (), indices.GetEndOffset (), indices, false);
             indices.Resize (end - indices.GetBaseOffset ());
             count = indices.GetLength ();
             // Refinement may remove every index, and then there is nothing to route.
