@@ -33,7 +33,7 @@ internal sealed class AssignmentSolver
 
         if (0 == num_active) return 0;
 
-        if (!thickness.TryAllocate(nbr_voxels, 0d)) return -199;
+        if (!thickness.ResizeFill(nbr_voxels, 0d)) return -199;
 
         if (bound)
         {

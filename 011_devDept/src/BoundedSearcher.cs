@@ -208,8 +208,8 @@ internal sealed class BoundedSearcher : SearchBase
         samples.Reshape(nSteps, 1);
 
         indices.Resize(1);
-        distances.Reserve(1);
-        weights.Reserve(1);
+        distances.Reserve(1, 1u);
+        weights.Reserve(1, 1u);
 
         // The buffers are kept from the direct p-q sample only to size the sweep, and are reset
         // before the loop runs.

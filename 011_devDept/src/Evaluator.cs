@@ -95,7 +95,7 @@ internal sealed class Evaluator
 			for (; edge < edgeCount; edge++)
 			{
 				TetraElement.NodesTangentialIndex(edge, cell, (PixelGrid)mesh.Adjacency, 0u, segment.GetIndices());
-				if (!visited.Contains(segment) && !snapshot.IsSet(segment))
+				if (!visited.Contains(segment) && !snapshot.ContainsEdge(segment))
 				{
 					if (weight != 0)
 					{

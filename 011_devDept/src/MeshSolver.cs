@@ -440,7 +440,7 @@ internal sealed class MeshSolver
 
 							// Two entries are appended per pair, so the value list keeps in step
 							// with the two appended face entries.
-							cd2.Append(oo, qq);
+							cd2.Add(oo, qq);
 						}
 					}
 				}
@@ -520,7 +520,7 @@ internal sealed class MeshSolver
 								TetraElement.SortN(qx, jj, ref ii, ref other);
 								if (vecs[ii]+vecs[other] >= 2) {
 									f = new Segment2(b.GetValueAt(mm + ii), b.GetValueAt(mm + other));
-									if (d.IsSet(f)) {
+									if (d.ContainsEdge(f)) {
 										this.candidateEdges.Add(f);
 									}
 								}

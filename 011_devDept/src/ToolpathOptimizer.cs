@@ -118,7 +118,7 @@ internal sealed class ToolpathOptimizer
 	public void ClampDistance(uint node, uint first, uint second, UIntVector neighbors, PixelGrid grid, ref double distance)
 	{
 		bufferB.Clear();
-		bufferB.AssignFrom(neighbors, true);
+		bufferB.TryCopyFrom(neighbors);
 		// When first equals second, boundary nodes of the grid are appended. Only that appended
 		// tail is sorted, then merged with the neighbour head, which the merge takes as already
 		// sorted. Duplicates are removed and the buffer is cut to the merged end.
@@ -291,7 +291,7 @@ internal sealed class ToolpathOptimizer
 			{
 				bestScore = score;
 				best.IsContainedIn(scratchC);
-				bestScores.Assign(markersB, true);
+				bestScores.AppendFrom(markersB);
 				break;
 			}
 		}
