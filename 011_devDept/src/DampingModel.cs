@@ -84,7 +84,7 @@ internal sealed class DampingModel : SolverBase2
 		uint row = 0u;
 		while (row < height)
 		{
-			uint width = TetraElement.nui(position);
+			uint width = TetraElement.NbrBoundariesFromHere(position);
 			uint count = meshBuilder.CountFlaggedRange(position, grid, position + width);
 			maxRatio = Math.Max(maxRatio, (double)count / (double)width);
 			row++;

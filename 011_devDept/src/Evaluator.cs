@@ -88,7 +88,7 @@ internal sealed class Evaluator
 		{
 			uint element = elements.GetValueAt(position);
 			uint cell = mesh.GetAdjacencyStart(element);
-			uint edgeCount = TetraElement.ntq(cell);
+			uint edgeCount = TetraElement.NbrEdgesFromHere(cell);
 			Segment2 segment = new Segment2();
 			uint edge = 0u;
 			uint candidateCount = 0u;
@@ -176,7 +176,7 @@ internal sealed class Evaluator
 		while (position != elements.GetEndOffset())
 		{
 			uint cell = mesh.GetAdjacencyStart(elements.GetValueAt(position));
-			uint cornerCount = TetraElement.nui(cell);
+			uint cornerCount = TetraElement.NbrBoundariesFromHere(cell);
 			for (uint corner = 0u; corner < cornerCount; corner++)
 			{
 				// Corner nodes are read from ysi at consecutive positions starting at cell.

@@ -45,7 +45,7 @@ internal sealed class FieldAccumulator
                     if (cellIndex != uint.MaxValue)
                     {
                         this.cells[cellIndex].Scale += (float)TetraElement.nuv(geometry, offset, grid, boundary);
-                        this.cells[cellIndex].Target += (float)TetraElement.nuh<uint>(offset, boundary);
+                        this.cells[cellIndex].Target += (float)TetraElement.MinimumRadius<uint>(offset, boundary);
                     }
                 }
             }
@@ -170,7 +170,7 @@ internal sealed class FieldAccumulator
             {
                 uint cellIndex = grid.GetValueAt(offset + boundary);
                 if (cellIndex != uint.MaxValue)
-                    this.cells[cellIndex].Target += (float)(sign * TetraElement.nuh<uint>(offset, boundary));
+                    this.cells[cellIndex].Target += (float)(sign * TetraElement.MinimumRadius<uint>(offset, boundary));
             }
             offset += pitch;
         }
@@ -190,7 +190,7 @@ internal sealed class FieldAccumulator
                 // lookup.
                 uint cellIndex = grid.GetBase() == 0U ? grid.GetValueAt(offset + boundary) : grid[offset + boundary];
                 if (cellIndex != uint.MaxValue)
-                    this.cells[cellIndex].Current += (float)(sign * TetraElement.nuh<uint>(offset, boundary));
+                    this.cells[cellIndex].Current += (float)(sign * TetraElement.MinimumRadius<uint>(offset, boundary));
             }
             offset += pitch;
         }
