@@ -356,7 +356,7 @@ internal sealed class BoundedSearcher : SearchBase
 
                 if (face != skipFace)
                 {
-                    TetraElement.GetFace(face, row, grid, 0, triangle.GetIndices());
+                    TetraElement.NodeIndicesFromNodeIndices(face, row, grid, 0, triangle.GetIndices());
                     Triangle4.ClipToSegment(geometry, 0, triangle.GetIndices(), current, qInit, ref parameters, ref dSqrDistance, ref closest, tolerance, true,
                         ref maxDeviation, ref pValid, ref qValid, ref onEdge);
 

@@ -170,7 +170,7 @@ internal sealed class GraphRefiner
 		}
 		// The step is sized for the planned passes times the rounds in each. The extra round
 		// allowed on the last pass can push it one step past that total.
-		AdvanceResult step = this.ProgressHost.CreateStep(1.0, (lastPass + 1u - firstPass) * rounds);
+		AdvanceResult step = this.ProgressHost.CreateWeightedSubContext(1.0, (lastPass + 1u - firstPass) * rounds);
 		// The node and boundary masks must be rebuilt before any candidate is picked. Every
 		// selection and edit reads them.
 		this.RebuildBoundaryMask();
@@ -286,7 +286,7 @@ internal sealed class GraphRefiner
 				created = swapped;
 				double minScore = this.Mesh.GetMinScore();
 				score = Math.Max(changeScore, smoothScore);
-				step.Advance(1u);
+				step.SetPosition(1u);
 				// Another round is forced while some element is nearly degenerate (below 0.01) and
 				// the last round still improved something.
 				again |= (minScore < 0.01 && score > 1.0);
@@ -327,7 +327,7 @@ internal sealed class GraphRefiner
 			this.Scorer.MaxOverRange(inserted.GetBaseOffset(), inserted.GetEndOffset(), inserted, reference);
 		}
 		this.Profiler.Reset();
-		this.ProgressHost.Complete(1u);
+		this.ProgressHost.SetCompletedSteps(1u);
 	}
 
 	/// <summary>
@@ -952,7 +952,7 @@ internal sealed class GraphRefiner
 				this.Mesh.GetNodeRange(element, ref start, ref order);
 				for (uint faceIndex = 0u; faceIndex < faceCount; faceIndex += 1u)
 				{
-					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
+					TetraElement.NodeIndicesFromNodeIndices(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 					areas[faceIndex] = face.ComputeArea((Geometry2)this.Mesh.GetPoints());
 				}
 				double total = VectorMath.Sum(areas);
@@ -970,7 +970,7 @@ internal sealed class GraphRefiner
 						{
 							break;
 						}
-						TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
+						TetraElement.NodeIndicesFromNodeIndices(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 						if (this.Mesh.IsNodeFlagged(face))
 						{
 							break;
@@ -1031,8 +1031,8 @@ internal sealed class GraphRefiner
 		uint length = scores.GetLength();
 		TetraElement tetra = this.Mesh.GetNeighborSet(element);
 		TetraElement other = this.Mesh.GetNeighborSet(neighbour);
-		uint apex = tetra.NodeAt(face);
-		uint otherApex = other.NodeAt(slot);
+		uint apex = tetra.GetIndex(face);
+		uint otherApex = other.GetIndex(slot);
 		TetraElement candidate = new TetraElement();
 		Triangle4 triangle = new Triangle4();
 		bool valid = true;
@@ -1050,35 +1050,35 @@ internal sealed class GraphRefiner
 		{
 			return false;
 		}
-		tetra.GetFaceTriangle(face, triangle);
-		candidate.SetNode(0u, apex);
-		candidate.SetNode(1u, otherApex);
-		candidate.SetNode(2u, triangle.NodeAt(0u));
-		candidate.SetNode(3u, triangle.NodeAt(1u));
+		tetra.NodeIndicesFromNodeIndices(face, triangle);
+		candidate.SetIndex(0u, apex);
+		candidate.SetIndex(1u, otherApex);
+		candidate.SetIndex(2u, triangle.NodeAt(0u));
+		candidate.SetIndex(3u, triangle.NodeAt(1u));
 		double quality = this.Mesh.Evaluate(candidate);
 		region.MatchesMask(candidate.GetIndices(), 1u);
-		scores.Append(quality);
+		scores.Add(quality);
 		valid = quality > limit;
 		if (valid)
 		{
-			candidate.SetNode(0u, apex);
-			candidate.SetNode(1u, otherApex);
-			candidate.SetNode(2u, triangle.NodeAt(1u));
-			candidate.SetNode(3u, triangle.NodeAt(2u));
+			candidate.SetIndex(0u, apex);
+			candidate.SetIndex(1u, otherApex);
+			candidate.SetIndex(2u, triangle.NodeAt(1u));
+			candidate.SetIndex(3u, triangle.NodeAt(2u));
 			quality = this.Mesh.Evaluate(candidate);
 			region.MatchesMask(candidate.GetIndices(), 1u);
-			scores.Append(quality);
+			scores.Add(quality);
 			valid = quality > limit;
 		}
 		if (valid)
 		{
-			candidate.SetNode(0u, apex);
-			candidate.SetNode(1u, otherApex);
-			candidate.SetNode(2u, triangle.NodeAt(2u));
-			candidate.SetNode(3u, triangle.NodeAt(0u));
+			candidate.SetIndex(0u, apex);
+			candidate.SetIndex(1u, otherApex);
+			candidate.SetIndex(2u, triangle.NodeAt(2u));
+			candidate.SetIndex(3u, triangle.NodeAt(0u));
 			quality = this.Mesh.Evaluate(candidate);
 			region.MatchesMask(candidate.GetIndices(), 1u);
-			scores.Append(quality);
+			scores.Add(quality);
 			valid = quality > limit;
 		}
 		if (!valid)
@@ -1200,7 +1200,7 @@ internal sealed class GraphRefiner
 				bool valid = true;
 				if (edge != uint.MaxValue)
 				{
-					tetra.GetEdgeSegment(edge, segment);
+					tetra.NodesTangentialIndex(edge, segment);
 					if (this.MetricMode.IsAnisotropic())
 					{
 						valid = this.Mesh.TryEvaluateEdge(segment, point, sample);
@@ -1217,7 +1217,7 @@ internal sealed class GraphRefiner
 					MeshHelpers.ComputeAverageFieldForEntity((Geometry2)this.Mesh.GetPoints(), tetra, point);
 					if (this.MetricMode.IsAnisotropic())
 					{
-						valid = this.Mesh.GetValues().TryBlend(weights, tetra.NodeAt(0u), tetra.NodeAt(1u), tetra.NodeAt(2u), tetra.NodeAt(3u), sample);
+						valid = this.Mesh.GetValues().TryBlend(weights, tetra.GetIndex(0u), tetra.GetIndex(1u), tetra.GetIndex(2u), tetra.GetIndex(3u), sample);
 					}
 					this.workEdgesA.Clear();
 					this.workEdgesA.Append(element);
@@ -1281,7 +1281,7 @@ internal sealed class GraphRefiner
 				uint neighbour = this.Mesh.AdjacencyOrder.GetValueAt(order);
 				if (neighbour != uint.MaxValue && (neighbour >= Convert.ToUInt32(this.nodeMask.Count) || !this.nodeMask[Convert.ToInt32(neighbour)]) && !(this.Mesh.GetScore(neighbour) < threshold))
 				{
-					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
+					TetraElement.NodeIndicesFromNodeIndices(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 					if (!this.Mesh.IsNodeFlagged(face))
 					{
 						targets.Add(new Tuple<uint, uint>(neighbour, uint.MaxValue));
@@ -1299,12 +1299,12 @@ internal sealed class GraphRefiner
 		{
 			this.WeightTable.Initialize(0.9, 4u);
 			this.BoundsTracker.SetExponents(reference, 2.5 * reference);
-			this.DampingModel.SetFactor(0.4);
+			this.DampingModel.Reset(0.4);
 			return;
 		}
 		this.WeightTable.Initialize(1.0, 0u);
 		this.BoundsTracker.SetExponents(0.0, 0.0);
-		this.DampingModel.SetFactor(1.0);
+		this.DampingModel.Reset(1.0);
 	}
 
 	public double ComputeWeight(uint count)
@@ -1456,7 +1456,7 @@ internal sealed class GraphRefiner
 
 	public bool IsCancelled()
 	{
-		return this.ProgressHost.IsCancelled();
+		return this.ProgressHost.CheckInterrupted();
 	}
 
 	public enum NodeLimits
