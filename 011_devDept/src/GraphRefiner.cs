@@ -261,7 +261,7 @@ internal sealed class GraphRefiner
 				}
 				if (insert && round == 0u)
 				{
-					this.Evaluator.CollectWorst(neighbourhood, this.nodeMask, selection, selected);
+					this.Evaluator.SelectByThreshold(neighbourhood, this.nodeMask, selection, selected);
 					this.RemoveFixedNodes(selected);
 					this.ProjectNodes(selected, nodeBudget, created, false);
 				}
@@ -350,7 +350,7 @@ internal sealed class GraphRefiner
 		{
 			return 1.0;
 		}
-		this.Evaluator.CollectWorst(fraction, this.nodeMask, count, selected);
+		this.Evaluator.SelectByThreshold(fraction, this.nodeMask, count, selected);
 		return this.EvaluateCandidates(selected, lower, upper, splitLevel, relaxBoundary, allowInsert, shrink, growth, expanded, ref budget, ref changed, created);
 	}
 
@@ -392,7 +392,7 @@ internal sealed class GraphRefiner
 			restrict = false;
 			direction = 1;
 		}
-		this.Evaluator.ExpandSelection(selected, this.MetricMode.IsAnisotropic(), restrict, direction, limit, expanded);
+		this.Evaluator.SelectTopEdges(selected, this.MetricMode.IsAnisotropic(), restrict, direction, limit, expanded);
 		double result = this.EvaluateCandidates(expanded, lower, upper, splitLevel, relaxBoundary, allowInsert, shrink, growth, ref budget, ref changed, created);
 		this.RemoveFrozen(selected);
 		return result;
@@ -464,9 +464,9 @@ internal sealed class GraphRefiner
 		{
 			return 1.0;
 		}
-		this.Evaluator.CollectWorst(1.0, this.nodeMask, count, selected);
+		this.Evaluator.SelectByThreshold(1.0, this.nodeMask, count, selected);
 		this.edgeMask = new List<bool>(this.boundaryMask);
-		this.Evaluator.CollectBoundary(selected, this.edgeMask, boundary);
+		this.Evaluator.MarkReachable(selected, this.edgeMask, boundary);
 		return this.Scorer.MaxOverRange(boundary.GetBaseOffset(), boundary.GetEndOffset(), boundary, reference);
 	}
 
@@ -714,7 +714,7 @@ internal sealed class GraphRefiner
 			return false;
 		}
 		this.TransformCache.OnFinished(node);
-		quality *= this.TransformCache.GetFactor(this.candidateBufferD);
+		quality *= this.TransformCache.Evaluate(this.candidateBufferD);
 		if (quality > best)
 		{
 			best = quality;
@@ -1000,7 +1000,7 @@ internal sealed class GraphRefiner
 						double quality = this.MetricMode.Combine(cost, worst);
 						this.candidateBufferA.Clear();
 						this.Mesh.CheckCompatible(this.workEdgesA, this.candidateBufferA);
-						quality *= this.TransformCache.GetFactor(this.candidateBufferA, this.candidateBufferB);
+						quality *= this.TransformCache.Evaluate(this.candidateBufferA, this.candidateBufferB);
 						// The flip is committed only if its quality is not below threshold *
 						// factor and the mesh accepts the reassignment.
 						if (!(quality < threshold * factor) && this.Mesh.TryReassign(this.workEdgesA, this.candidateBufferB, this.resultListA, this.workEdgesB))
@@ -1415,7 +1415,7 @@ internal sealed class GraphRefiner
 				}
 			}
 		}
-		this.Mesh.GetForwardIndex().UpdateMask(this.boundaryMask);
+		this.Mesh.GetForwardIndex().MarkIn(this.boundaryMask);
 	}
 
 	/// <summary>
