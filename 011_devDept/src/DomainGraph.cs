@@ -147,7 +147,7 @@ partial class DomainGraph
             if (index < labelCount)
             {
                 this.Labels.SetAt(index, none);
-                this.Values.StoreValue(index, (double)sample);
+                this.Values.SetValue(index, (double)sample);
             }
             else
             {
@@ -156,7 +156,7 @@ partial class DomainGraph
                 if (!this.Labels.Append(none) || !this.Values.Add((double)sample))
                 {
                     this.Labels.Resize(labelCount);
-                    this.Values.Truncate(labelCount);
+                    this.Values.Resize(labelCount);
                     this.Points.Remove(index);
                     index = none;
                 }
@@ -186,7 +186,7 @@ partial class DomainGraph
         {
             for (index = 0u; index < samples.GetLength(); index++)
             {
-                samples.LoadSample(index, sample);
+                samples.CopyValueTo(index, sample);
                 double[] coordinates = ArrayOps.ExtractSeries(source.ToOffset(index), source, 3u);
                 LocatePoint(coordinates, sample);
             }
@@ -226,7 +226,7 @@ partial class DomainGraph
                 if (index < samples.GetLength())
                 {
                     index = order.GetValueAt(position);
-                    samples.LoadSample(index, sample);
+                    samples.CopyValueTo(index, sample);
                 }
                 else
                     sample = new Sample(0d);
@@ -263,7 +263,7 @@ partial class DomainGraph
     {
         this.ClearLabel(point);
         this.Points.Remove(point);
-        this.Values.StoreValue(point, (double)new Sample(0d));
+        this.Values.SetValue(point, (double)new Sample(0d));
     }
     public virtual void RemovePoints(uint first, uint last, UIntVector points)
     {
@@ -280,7 +280,7 @@ partial class DomainGraph
     {
         double[] coordinates = ArrayOps.ExtractSeries(this.Points.ToOffset(point), this.Points, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM));
         Sample sample = new Sample();
-        this.Values.LoadSample(point, sample);
+        this.Values.CopyValueTo(point, sample);
         return this.LocatePoint(coordinates, sample);
     }
     public double[] GetPointVector(uint point)
@@ -297,11 +297,11 @@ partial class DomainGraph
     }
     public void GetValue(uint point, Sample sample)
     {
-        this.Values.LoadSample(point, sample);
+        this.Values.CopyValueTo(point, sample);
     }
     public void SetValue(uint point, Sample sample)
     {
-        this.Values.StoreValue(point, (double)sample);
+        this.Values.SetValue(point, (double)sample);
     }
     /// <summary>
     /// A point counts as labelled when some node is recorded as containing it. Indices past the

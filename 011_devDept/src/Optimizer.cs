@@ -52,7 +52,7 @@ internal sealed class Optimizer {
             System.UInt32 id = triangle.NodeAt (node);
             VectorKernels.CopyVectorAll (context.PointAt (id), point);
             VectorKernels.CopyThree (0u, point, points.ColumnOffset (node), points);
-            work.LoadSample (id, nodeSamples[(System.Int32)node]);
+            work.CopyValueTo (id, nodeSamples[(System.Int32)node]);
             index = searcher.CachedIndex (id);
             // On a cache miss, the search starts from indices[0]. On the first node this is still
             // the unset marker.
