@@ -1928,7 +1928,7 @@ partial class DomainGraph
             {
                 for (countCorner = 0u; countCorner < cornerCount; countCorner++)
                 {
-                    slotIndex = set.IndexOf(this.Adjacency.GetValueAt(offset));
+                    slotIndex = set.Lookup(this.Adjacency.GetValueAt(offset));
                     if (slotIndex != uint.MaxValue)
                     {
                         count = counts.GetValueAt(slotIndex);
@@ -1948,7 +1948,7 @@ partial class DomainGraph
             {
                 for (fillCorner = 0u; fillCorner < cornerCount; fillCorner++)
                 {
-                    slotIndex = set.IndexOf(this.Adjacency.GetValueAt(offset));
+                    slotIndex = set.Lookup(this.Adjacency.GetValueAt(offset));
                     if (slotIndex != uint.MaxValue)
                     {
                         position = counts.GetValueAt(slotIndex);
