@@ -94,10 +94,10 @@ internal class SearchBase
         Sample second = new Sample();
         Sample third = new Sample();
         Sample fourth = new Sample();
-        samples.GetSample(grid.GetValueAt(offset), first);
-        samples.GetSample(grid.GetValueAt(offset + 1U), second);
-        samples.GetSample(grid.GetValueAt(offset + 2U), third);
-        samples.GetSample(grid.GetValueAt(offset + 3U), fourth);
+        samples.CopyValueTo(grid.GetValueAt(offset), first);
+        samples.CopyValueTo(grid.GetValueAt(offset + 1U), second);
+        samples.CopyValueTo(grid.GetValueAt(offset + 2U), third);
+        samples.CopyValueTo(grid.GetValueAt(offset + 3U), fourth);
         // Three weights select triangle interpolation. Any other length uses the tetrahedron form.
         if (weights.Length == 3)
         {

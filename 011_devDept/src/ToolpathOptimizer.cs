@@ -107,7 +107,7 @@ internal sealed class ToolpathOptimizer
 				ClampDistance(node, first, second, neighbors, source, ref distance);
 			}
 			score = model.Combine(distance, maxScore);
-			score *= scorer.GetQuality(target);
+			score *= scorer.Evaluate(target);
 		}
 	}
 
