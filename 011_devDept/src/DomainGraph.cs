@@ -117,7 +117,7 @@ partial class DomainGraph
     /// </summary>
     public virtual bool CanLink(uint pointCount, uint nodeCount)
     {
-        return this.Points.Reserve(pointCount) && this.Values.Reserve(pointCount, 1u) && this.Labels.Reserve(pointCount, 1u) && this.Adjacency.Reserve(nodeCount) && this.AdjacencyOrder.Reserve(nodeCount) && this.Tags.EnsureCapacity(nodeCount, 1u) && this.Scores.Reserve(nodeCount, 1u) && this.Marks.Reserve(nodeCount, 1u) && this.Counter.Reserve(Math.Max(pointCount, nodeCount));
+        return this.Points.Reserve(pointCount) && this.Values.Reserve(pointCount, 1u) && this.Labels.Reserve(pointCount, 1u) && this.Adjacency.Reserve(nodeCount) && this.AdjacencyOrder.Reserve(nodeCount) && this.Tags.EnsureCapacity(nodeCount, 1u) && this.Scores.Reserve(nodeCount, 1u) && this.Marks.Reserve(nodeCount, 1u) && this.Counter.IsMarked(Math.Max(pointCount, nodeCount));
     }
     public void EnqueueCandidate(Configuration.ErrorCatalog catalog, bool flag)
     {
@@ -161,8 +161,8 @@ partial class DomainGraph
                     index = none;
                 }
                 else
-                    if (this.Counter.GetCount() <= index)
-                        this.Counter.Extend(index + 1u - this.Counter.GetCount());
+                    if (this.Counter.CountMarked() <= index)
+                        this.Counter.HasMarkedBefore(index + 1u - this.Counter.CountMarked());
             }
         }
         return index;
@@ -313,7 +313,7 @@ partial class DomainGraph
     }
     public bool HasValueFlag(uint point, bool flag)
     {
-        return this.IsLabeled(point) && this.Values.IsFlagged(point) == flag;
+        return this.IsLabeled(point) && this.Values.IsPositiveAt(point) == flag;
     }
     public void CollectLabeled(UIntVector result)
     {
@@ -523,8 +523,8 @@ partial class DomainGraph
                     node = System.UInt32.MaxValue;
                 }
                 else
-                    if (this.Counter.GetCount() <= node)
-                        this.Counter.Extend(node + 1u - this.Counter.GetCount());
+                    if (this.Counter.CountMarked() <= node)
+                        this.Counter.HasMarkedBefore(node + 1u - this.Counter.CountMarked());
             }
         }
         if (node != System.UInt32.MaxValue)
@@ -567,8 +567,8 @@ partial class DomainGraph
                     node = System.UInt32.MaxValue;
                 }
                 else
-                    if (this.Counter.GetCount() <= node)
-                        this.Counter.Extend(node + 1u - this.Counter.GetCount());
+                    if (this.Counter.CountMarked() <= node)
+                        this.Counter.HasMarkedBefore(node + 1u - this.Counter.CountMarked());
             }
         }
         if (node != System.UInt32.MaxValue)
@@ -593,7 +593,7 @@ partial class DomainGraph
         if (required > this.Adjacency.GetLogicalCount())
         {
             capacity = Math.Max(required, 2u * this.Adjacency.GetLogicalCount());
-            reserved = this.Adjacency.Reserve(capacity) && this.AdjacencyOrder.Reserve(capacity) && this.Tags.EnsureCapacity(capacity, 1u) && this.Scores.Reserve(capacity, 1u) && this.Counter.Reserve(capacity) && this.Marks.Reserve(capacity, 1u);
+            reserved = this.Adjacency.Reserve(capacity) && this.AdjacencyOrder.Reserve(capacity) && this.Tags.EnsureCapacity(capacity, 1u) && this.Scores.Reserve(capacity, 1u) && this.Counter.IsMarked(capacity) && this.Marks.Reserve(capacity, 1u);
         }
         if (reserved)
         {
@@ -1036,7 +1036,7 @@ partial class DomainGraph
         uint offset = 0u;
         minimum = 1d;
         this.Scores.Clear();
-        if (!this.Scores.Resize(nodeCount, 0d))
+        if (!this.Scores.ResizeFill(nodeCount, 0d))
             return 0d;
         position = this.Scores.GetStart();
         for (node = 0u; node < nodeCount; node++)
@@ -1182,7 +1182,7 @@ partial class DomainGraph
             }
             this.Labels.Resize(this.Points.GetCount());
             if (!this.Values.IsEmpty())
-                this.Values.Remap(mapping, this.Points.GetCount());
+                this.Values.AssignFromSelection(mapping, this.Points.GetCount());
         }
     }
     /// <summary>
@@ -1242,7 +1242,7 @@ partial class DomainGraph
     /// </summary>
     public bool TryEvaluateEdge(Segment2 edge, double[] midpoint, Sample sample)
     {
-        return this.Values.Interpolate(this.Points, edge.NodeAt(0u), edge.NodeAt(1u), 0.5, midpoint, sample);
+        return this.Values.ApplyTransform(this.Points, edge.NodeAt(0u), edge.NodeAt(1u), 0.5, midpoint, sample);
     }
     /// <summary>
     /// Writes half the vector from the first node to the second, which is the offset from the first
@@ -1572,7 +1572,7 @@ partial class DomainGraph
         for(uint position = sorted.GetBaseOffset(); position != sorted.GetEndOffset(); position++)
         {
             uint point = sorted.GetValueAt(position);
-            if (this.Labels.GetValueAt(point) == uint.MaxValue && this.Values.IsFlagged(point))
+            if (this.Labels.GetValueAt(point) == uint.MaxValue && this.Values.IsPositiveAt(point))
                 this.Regions.TryAdd(point);
         }
         return this.Regions.GetCount2() - before;
@@ -1972,11 +1972,11 @@ partial class DomainGraph
     }
     public double GetEdgeCost(Segment2 edge, bool flag)
     {
-        return this.Values.EdgeCost(this.Points, edge.NodeAt(0u), edge.NodeAt(1u), flag);
+        return this.Values.ComputeCorrelation(this.Points, edge.NodeAt(0u), edge.NodeAt(1u), flag);
     }
     public double GetEdgeCost(uint first, uint second, bool flag)
     {
-        return this.Values.EdgeCost(this.Points, first, second, flag);
+        return this.Values.ComputeCorrelation(this.Points, first, second, flag);
     }
     public void FillDistances(ResultSink sink)
     {
@@ -1992,7 +1992,7 @@ partial class DomainGraph
     }
     public void ComputeBounds(PixelGrid nodes, bool flag, ref double minimum, ref double maximum, ref double average)
     {
-        this.Values.ComputeBounds(this.Points, nodes, ref minimum, ref maximum, ref average, flag);
+        this.Values.ComputeStatistics(this.Points, nodes, ref minimum, ref average, ref maximum, flag);
     }
     /// <summary>
     /// Checks that every link is mutual and that the shared face is seen with opposite orientation
