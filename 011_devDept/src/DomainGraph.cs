@@ -400,7 +400,7 @@ partial class DomainGraph
         {
             if (tags.GetAt(tagPosition) > DomainGraph.ExcludedTag() && tags.GetAt(tagPosition) != -1)
             {
-                uint cornerCount = TetraElement.CountNodes(offset);
+                uint cornerCount = TetraElement.NbrBoundariesFromHere(offset);
                 for (corner = 0u; corner < cornerCount; corner++)
                 {
                     labels.SetAt(adjacency.GetValueAt(offset + corner), node);
@@ -436,7 +436,7 @@ partial class DomainGraph
         {
             if (this.Tags.GetAt(tagPosition) != DomainGraph.ExcludedTag())
             {
-                uint cornerCount = TetraElement.CountNodes(offset);
+                uint cornerCount = TetraElement.NbrBoundariesFromHere(offset);
                 for (corner = 0u; corner < cornerCount; corner++)
                 {
                     this.Labels.SetAt(this.Adjacency.GetValueAt(offset + corner), node);
@@ -453,7 +453,7 @@ partial class DomainGraph
     public void UnlinkPoint(uint node)
     {
         uint offset = this.GetAdjacencyStart(node);
-        uint cornerCount = TetraElement.CountNodes(offset);
+        uint cornerCount = TetraElement.NbrBoundariesFromHere(offset);
         for (uint corner = 0u; corner < cornerCount; corner++)
         {
             this.Labels.SetAt(this.Adjacency.GetValueAt(offset), node);
@@ -1473,7 +1473,7 @@ partial class DomainGraph
             uint cornerOffset = this.GetAdjacencyStart(node);            
             rows.SetAt(rowOffset, apex);
             rowOffset++;
-            rowOffset = TetraElement.ExtractFace(face, cornerOffset, this.Adjacency, rowOffset, rows);
+            rowOffset = TetraElement.NodeIndicesFromNodeIndices(face, cornerOffset, this.Adjacency, rowOffset, rows);
             neighbor = this.FindNeighborSlot(node, face);
             if (neighbor != uint.MaxValue)
             {
@@ -1660,7 +1660,7 @@ partial class DomainGraph
         for (position = kept = nodes.GetBaseOffset(); position != nodes.GetEndOffset(); position++)
         {
             offset = this.Adjacency.RowOffset(nodes.GetValueAt(position));
-            if (TetraElement.IndexOfFace(face, offset, this.Adjacency) < limit)
+            if (TetraElement.FindFace(face, offset, this.Adjacency) < limit)
             {
                 if (kept < position)
                     nodes.SetAt(kept, nodes.GetValueAt(position));
@@ -1699,7 +1699,7 @@ partial class DomainGraph
         uint offset = this.Adjacency.RowOffset(first);
         for(corner = 0u; corner < cornerCount; corner++)
         {
-            TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, side.GetIndices());
+            TetraElement.NodeIndicesFromNodeIndices(corner, offset, this.Adjacency, 0u, side.GetIndices());
             orientation = Triangle4.TriangleOrientation.CompareOrientation(face.GetIndices(), side.GetIndices());
             if (orientation == 1)
             {
@@ -1884,7 +1884,7 @@ partial class DomainGraph
                     offset = this.GetAdjacencyStart(candidate);
                     for (corner = 2u; corner < cornerCount; corner++)
                     {
-                        if (TetraElement.IndexOfNode(face.NodeAt(corner), offset, this.Adjacency) >= limit)
+                        if (TetraElement.WhichN(face.NodeAt(corner), offset, this.Adjacency) >= limit)
                             break;
                     }
                     if (corner == cornerCount)
@@ -2033,8 +2033,8 @@ partial class DomainGraph
                             ArrayHelpers.FillUintArray(ownFace.GetIndices(), System.UInt32.MaxValue);
                             ArrayHelpers.FillUintArray(otherFace.GetIndices(), System.UInt32.MaxValue);
                         }
-                        TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, ownFace.GetIndices());
-                        TetraElement.ExtractFace(backSlot, neighborOffset, this.Adjacency, 0u, otherFace.GetIndices());
+                        TetraElement.NodeIndicesFromNodeIndices(corner, offset, this.Adjacency, 0u, ownFace.GetIndices());
+                        TetraElement.NodeIndicesFromNodeIndices(backSlot, neighborOffset, this.Adjacency, 0u, otherFace.GetIndices());
                         if (Triangle4.TriangleOrientation.CompareOrientation(ownFace.GetIndices(), otherFace.GetIndices()) != -1)
                             return false;
                     }
@@ -2064,7 +2064,7 @@ partial class DomainGraph
         {
             if (this.TryGetNode(node, ref offset))
             {
-                volume = TetraElement.ComputeVolume(this.Points, offset, this.Adjacency);
+                volume = TetraElement.Measure(this.Points, offset, this.Adjacency);
             }
             positive = (volume > 0);
             if (!positive)
@@ -2120,13 +2120,13 @@ partial class DomainGraph
             {
                 if (this.IsActiveNode(node))
                 {                    
-                    uint cornerCount = new TetraElement().NodeCountAt(offset);
+                    uint cornerCount = new TetraElement().NFromHere(offset);
                     for (corner = 0u; corner < cornerCount; corner++)
                     {
                         if(this.AdjacencyOrder.GetValueAt(neighborOffset + corner) == uint.MaxValue)
                         {
                             ArrayHelpers.FillUintArray(face.GetIndices(), uint.MaxValue);
-                            TetraElement.ExtractFace(corner, offset, this.Adjacency, 0u, face.GetIndices());
+                            TetraElement.NodeIndicesFromNodeIndices(corner, offset, this.Adjacency, 0u, face.GetIndices());
                             reachable = this.IsNodeFlagged(face);
                             if (!reachable)
                                 break;
@@ -2158,7 +2158,7 @@ partial class DomainGraph
             node = this.Labels.GetValueAt(point);
             if (node != uint.MaxValue)
             {
-                valid = this.TryGetNode(node, ref offset) && TetraElement.IndexOfNode(point, offset, this.Adjacency) < cornerCount;
+                valid = this.TryGetNode(node, ref offset) && TetraElement.WhichN(point, offset, this.Adjacency) < cornerCount;
             }
             if (!valid)
                 break;
