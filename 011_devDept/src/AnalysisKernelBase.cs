@@ -6,6 +6,9 @@
 /// </summary>
 internal abstract class AnalysisKernelBase {
 
+	protected DimensionTag dimensionTag;
+	protected uint dimension;
+
 	#region Methods
 	public abstract double Evaluate(Geometry2 geometry, BoundedWork work, uint row, uint column);
 	public abstract void UpdateCell(Geometry2 geometry, BoundedWork work, uint row, uint column, double value, ref int count, ref double total);

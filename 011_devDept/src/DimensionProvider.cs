@@ -6,8 +6,10 @@ using Math = System.Math;
 /// Scores two mesh nodes by the relative difference of their sampled values, and turns that into a
 /// per-cell refinement score.
 /// </summary>
-internal sealed class DimensionProvider : AnalysisKernelBase
+internal sealed partial class DimensionProvider : AnalysisKernelBase
 {
+    private static uint dimensionCount;
+
     public DimensionProvider(DimensionTag e) : base()
     {
         dimensionTag = e;
@@ -15,7 +17,7 @@ internal sealed class DimensionProvider : AnalysisKernelBase
 
     static DimensionProvider()
     {
-        dimensionCount = DimensionTag.DefaultDimension;
+        dimensionCount = DimensionTag.DefaultSampleCount;
     }
 
     public double ComputeRelativeDifference(Sample a, Sample b, double[] c, double d)
@@ -26,7 +28,7 @@ internal sealed class DimensionProvider : AnalysisKernelBase
 
         // The incoming d is overwritten here, so the value a caller passes has no effect; x and y
         // receive the two sampled values used below.
-        d = DimensionTag.ComputeDistance(c, a, b, false, out x, out y);
+        d = DimensionTag.EvaluateWithBoundsOut(c, (double)a, (double)b, false, ref x, ref y);
 
         // A zero distance scores 0 when both samples are the same object and double.MaxValue
         // otherwise, so coincident distinct nodes always count as worst.
@@ -54,17 +56,17 @@ internal sealed class DimensionProvider : AnalysisKernelBase
         Sample k = new Sample();
         // The difference vector is sized from the instance dimension, while UpdateCell uses the
         // static dimensionCount.
-        double[] values = new double[base.dimensionTag.Dimension];
+        double[] values = new double[base.dimensionTag.SampleCount];
 
         // values receives the coordinates of node d minus those of node c, the edge vector from c
         // to d.
-        VectorKernels.DiffBlock(a.GetOffset(d), a, a.GetOffset(c), a, 0, values, base.dimensionTag.Dimension);
+        VectorKernels.DiffBlock(a.ToOffset(d), a, a.ToOffset(c), a, 0, values, base.dimensionTag.SampleCount);
 
         // first map point
-        b.FillSample(c, j);
+        b.CopyValueTo(c, j);
 
         // second map point
-        b.FillSample(d, k);
+        b.CopyValueTo(d, k);
 
         return ComputeRelativeDifference(j, k, values);
     }
@@ -75,15 +77,15 @@ internal sealed class DimensionProvider : AnalysisKernelBase
         Sample k = new Sample();
         double[] values = new double[DimensionProvider.dimensionCount];
 
-        VectorKernels.DiffBlock(nodeIds.GetOffset(b), nodeIds, nodeIds.GetOffset(a), nodeIds, 0, values, DimensionProvider.dimensionCount);
+        VectorKernels.DiffBlock(nodeIds.ToOffset(b), nodeIds, nodeIds.ToOffset(a), nodeIds, 0, values, DimensionProvider.dimensionCount);
 
-        nodesMap.FillSample(a, j);
-        nodesMap.FillSample(b, k);
+        nodesMap.CopyValueTo(a, j);
+        nodesMap.CopyValueTo(b, k);
 
         double x, y;
         double z = VectorMath.Normalize(values);
-        x = j.GetValue();
-        y = k.GetValue();
+        x = (double)j;
+        y = (double)k;
 
         // The direction is +1 only when the second node's value is strictly larger, so equal
         // values give -1.

@@ -82,7 +82,7 @@ sealed class GreedySelector
                     column = neighbors.GetValueAt(position);
                     position++;
                     otherNode = nodes.GetValueAt(column);
-                    value = kernel.ComputeMeasure(geometry, boundedWork, node, otherNode);
+                    value = kernel.Evaluate(geometry, boundedWork, node, otherNode);
                     if (value > threshold)
                     {
                         // Clamped to float.MaxValue so the float key never becomes infinity.
@@ -167,7 +167,7 @@ sealed class GreedySelector
                             neighbor = neighbors.GetValueAt(position);
                             position++;
                             uint neighborNode = nodes.GetValueAt(neighbor);
-                            value = kernel.ComputeMeasure(geometry, boundedWork, node, neighborNode);
+                            value = kernel.Evaluate(geometry, boundedWork, node, neighborNode);
                             if (value > threshold)
                             {
                                 value = Math.Min(value, 3.4028234663852886E+38);
@@ -271,8 +271,8 @@ sealed class GreedySelector
 
         if (accepted)
         {
-            boundedWork.CopyPosition(node, start);
-            boundedWork.CopyPosition(target, end);
+            boundedWork.CopyValueTo(node, start);
+            boundedWork.CopyValueTo(target, end);
             accepted = Sample.Interpolate(step, start, end, moved);
             if (accepted)
             {
@@ -295,7 +295,7 @@ sealed class GreedySelector
 
                 if (accepted)
                 {
-                    boundedWork.SetPosition(node, (double)moved);
+                    boundedWork.SetValue(node, (double)moved);
                 }
             }
         }
@@ -364,8 +364,8 @@ sealed class GreedySelector
             Threshold = threshold;
             Candidates = candidates;
             Sign = sign;
-            basis.CopyPosition(index, Start);
-            basis.CopyPosition(target, End);
+            basis.CopyValueTo(index, Start);
+            basis.CopyValueTo(target, End);
         }
 
         override public double Evaluate(double t)
@@ -396,7 +396,7 @@ sealed class GreedySelector
             for (candidateIndex = 0; candidateIndex < count; candidateIndex++)
             {
                 uint candidate = Candidates[candidateIndex];
-                excess = Evaluator.ComputeMeasure(Domain, Basis, Index, candidate, point) - Threshold;
+                excess = Evaluator.Evaluate(Domain, Basis, Index, candidate, point) - Threshold;
                 if (excess > 0)
                 {
                     // Squaring beyond sqrt(MaxValue) would overflow, so the total saturates at

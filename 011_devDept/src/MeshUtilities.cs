@@ -1153,10 +1153,12 @@ internal static class MeshUtilities
 
 	internal sealed class VertexSetFilter : ElementFilter
 	{
-		private Resolver resolver;
+		private IIntVector resolver;
 		private uint reference;
 
-		public VertexSetFilter(Resolver resolver, uint reference)
+		// resolver holds a tag per vertex, as DomainGraph.TagView does; a vertex passes when its
+		// tag is the reference.
+		public VertexSetFilter(IIntVector resolver, uint reference)
 		{
 			this.resolver = resolver;
 			this.reference = reference;
@@ -1164,7 +1166,7 @@ internal static class MeshUtilities
 
 		public override bool Accepts(uint index)
 		{
-			return resolver.lvo(index, reference);
+			return resolver.GetValueAt(index) == System.Convert.ToInt32(reference);
 		}
 	} // VertexSetFilter
 

@@ -2,7 +2,7 @@
 /// A scalar value sampled from a field (a size, thickness or offset at a point). Methods that
 /// produce a sample write into one passed in, so it is a reference type.
 /// </summary>
-internal sealed class Sample
+internal sealed partial class Sample
 {
     private double value;
 

@@ -388,7 +388,7 @@ internal sealed class SpatialTree<T0> : IMutableSequence<T0>, IItemsProvider<T0>
 
         // Sorts by MinX and cuts into slices of subCount entries. Each slice is sorted by MinY and
         // cut into groups of s, and each group is built one level lower.
-        entries.Sort(left, len, (IContextProvider x, IContextProvider y) => x.GetContext().MinX.CompareTo(y.GetContext().MinX));
+        entries.Sort(left, len, xComparer);
 
         // This is ceil(len / capacity). For len 100 and capacity 2, s is 50.
         int s = (int)((len + (capacity - 1)) / capacity);
@@ -403,7 +403,7 @@ internal sealed class SpatialTree<T0> : IMutableSequence<T0>, IItemsProvider<T0>
         {
             int right2 = Math.Min(i + subCount - 1, right);
 
-            entries.Sort(i, right2 - i + 1, (IContextProvider x, IContextProvider y) => x.GetContext().MinY.CompareTo(y.GetContext().MinY));
+            entries.Sort(i, right2 - i + 1, yComparer);
 
             for (j = i; j <= right2; j += s)
             {

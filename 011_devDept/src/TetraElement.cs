@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Four-node tetrahedral element.
 /// </summary>
-internal sealed class TetraElement : ConfigHost
+internal sealed partial class TetraElement : ConfigHost
 {
 	#region Constructors
 

@@ -22,22 +22,23 @@ internal sealed class WeightedAreaCalculator
 		VectorKernels.CopyVectorAll(geometry.GetCursorAt(node), result);
 		if (!skip)
 		{
-			TetraElement.ntx(offset, element, connectivity, 0u, triangle.GetIndices());
+			uint[] face = triangle.GetIndices();
+			TetraElement.NodeIndicesFromLocalFaceNumber(offset, element, connectivity, 0u, ref face);
 			triangle.ComputeUnitGradient(geometry, ref gradient);
 			for (uint corner = 0u; corner < 3; corner++)
 			{
 				uint from = triangle.NodeAt(corner);
 				uint to = triangle.NodeAt((corner + 1) % 3);
-				samples.wyz(from, first);
-				samples.wyz(to, second);
+				samples.CopyValueTo(from, first);
+				samples.CopyValueTo(to, second);
 				VectorKernels.DiffAll(geometry.GetCursorAt(from), geometry.GetCursorAt(to), edge);
 				double length = VectorMath.Normalize(edge);
 				// Each edge's length is weighted by the sum of the centre sample and both end
 				// samples. The total is averaged over the three edges at line 1141.
-				weightedSum += length * (center.wka() + first.wka() + second.wka());
+				weightedSum += length * ((double)center + (double)first + (double)second);
 				if (weight < 1.0)
 				{
-					arcSum += InterpolationMath.ArcLengthFactor(first.wjx(), center.wjx());
+					arcSum += InterpolationMath.ArcLengthFactor((double)first, (double)center);
 				}
 			}
 			weightedSum *= 1.0 / 3.0;
@@ -49,7 +50,7 @@ internal sealed class WeightedAreaCalculator
 			{
 				factor = arcSum + weight * (weightedSum - arcSum);
 			}
-			factor *= 1.0 / 3.0 * TetraElement.nue();
+			factor *= 1.0 / 3.0 * TetraElement.TairuShapeMax();
 			// AverageValues runs before the scaled gradient is added, so the gradient term lands
 			// on top of whatever it writes into result.
 			triangle.AverageValues(geometry, result);
