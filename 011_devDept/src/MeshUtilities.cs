@@ -35,7 +35,7 @@ internal static class MeshUtilities
 
 		for (i = 0; i < count; i++)
 		{
-			uint node = element.ntr(i);
+			uint node = element.GetIndex(i);
 			if (node == uint.MaxValue)
 			{
 				break;
@@ -50,7 +50,7 @@ internal static class MeshUtilities
 			sum /= i;
 		}
 
-		average.wjt(sum);
+		average.Assign(sum);
 
 		return (sum > 0.0);
 	} //AverageExceedsZero
@@ -99,7 +99,7 @@ internal static class MeshUtilities
 
 	public static Boolean EvaluateElementNodes(Double[] scale, TetraElement element, Sample result, BoundedWork work)
 	{
-		return EvaluateTetraNodes(scale, element.ntr(0), element.ntr(1), element.ntr(2), element.ntr(3), result, work);
+		return EvaluateTetraNodes(scale, element.GetIndex(0), element.GetIndex(1), element.GetIndex(2), element.GetIndex(3), result, work);
 	} //EvaluateElementNodes
 
 	public static Boolean EvaluateElementNodes(Double[] scale, Triangle4 element, Sample result, BoundedWork work)
@@ -113,11 +113,11 @@ internal static class MeshUtilities
 		Sample secondSample = new Sample();
 		Sample thirdSample = new Sample();
 
-		work.wyz(first, firstSample);
-		work.wyz(second, secondSample);
-		work.wyz(third, thirdSample);
+		work.CopyValueTo(first, firstSample);
+		work.CopyValueTo(second, secondSample);
+		work.CopyValueTo(third, thirdSample);
 
-		return Sample.wkg(scale, firstSample, secondSample, thirdSample, result);
+		return Sample.Merge(scale, firstSample, secondSample, thirdSample, result);
 	} //EvaluateFacetNodes
 
 	public static Boolean EvaluateTetraNodes(Double[] scale, uint first, uint second, uint third, uint fourth, Sample result, BoundedWork work)
@@ -127,12 +127,12 @@ internal static class MeshUtilities
 		Sample thirdSample = new Sample();
 		Sample fourthSample = new Sample();
 
-		work.wyz(first, firstSample);
-		work.wyz(second, secondSample);
-		work.wyz(third, thirdSample);
-		work.wyz(fourth, fourthSample);
+		work.CopyValueTo(first, firstSample);
+		work.CopyValueTo(second, secondSample);
+		work.CopyValueTo(third, thirdSample);
+		work.CopyValueTo(fourth, fourthSample);
 
-		return Sample.wkh(scale, firstSample, secondSample, thirdSample, fourthSample, result);
+		return Sample.Merge(scale, firstSample, secondSample, thirdSample, fourthSample, result);
 	} //EvaluateTetraNodes
 
 	/// <summary>
@@ -329,7 +329,7 @@ internal static class MeshUtilities
 			for (++first; first != last; ++first)
 			{
 				// The first rejected entry is skipped by starting at first + 1.
-				if (predicate.__n7b47851641a6861c10268108(values.GetValueAt(first)))
+				if (predicate.Contains(values.GetValueAt(first)))
 				{
 					values.SetAt(dest, values.GetValueAt(first));
 					++dest;
@@ -343,7 +343,7 @@ internal static class MeshUtilities
 	{
 		for (; first != last; ++first)
 		{
-			if (!predicate.__n7b47851641a6861c10268108(values.GetValueAt(first)))
+			if (!predicate.Contains(values.GetValueAt(first)))
 			{
 				break;
 			}
@@ -497,7 +497,7 @@ internal static class MeshUtilities
 
 		// The return codes are -1 for a bad connectivity width, -2 for bad neighbours, -4 for a
 		// bad extra width and -3 for an unsupported type.
-		if (connectivity.GetWidth() != ElementShapeTable.uvo(System.Convert.ToUInt32(type)))
+		if (connectivity.GetWidth() != ElementShapeTable.GetMaxNodes(System.Convert.ToUInt32(type)))
 		{
 			return -1;
 		}
@@ -507,7 +507,7 @@ internal static class MeshUtilities
 			return -2;
 		}
 
-		if (neighbors.GetWidth() != ElementShapeTable.uvp(System.Convert.ToUInt32(type)))
+		if (neighbors.GetWidth() != ElementShapeTable.GetMinDegree(System.Convert.ToUInt32(type)))
 		{
 			return -2;
 		}
@@ -517,7 +517,7 @@ internal static class MeshUtilities
 			return -2;
 		}
 
-		if (!extra.IsEmpty() && extra.GetWidth() != ElementShapeTable.uvq(System.Convert.ToUInt32(type)))
+		if (!extra.IsEmpty() && extra.GetWidth() != ElementShapeTable.GetMaxDegree(System.Convert.ToUInt32(type)))
 		{
 			return -4;
 		}
@@ -753,7 +753,7 @@ internal static class MeshUtilities
 
 			// The triangle indices advance by 3 per facet because each facet appends its own three
 			// points. Shared points are merged later by FinalizeMesh.
-			VectorMath.AddScalar(3u, triangle.ipc());
+			VectorMath.AddScalar(3u, triangle.GetIndices());
 		} // while
 
 		if (result == 0)
@@ -871,7 +871,7 @@ internal static class MeshUtilities
 				minLength = len;
 			}
 
-			VectorMath.AddScalar(3u, triangle.ipc());
+			VectorMath.AddScalar(3u, triangle.GetIndices());
 		}
 		if (result == 0)
 		{
@@ -1042,7 +1042,7 @@ internal static class MeshUtilities
 		int r = ComputeQualities(points, connectivity, type, qualities);
 		if (r == 0)
 		{
-			sink.nth(qualities);
+			sink.AddRange(qualities);
 		}
 
 		return r;
@@ -1072,7 +1072,7 @@ internal static class MeshUtilities
 			return -2;
 		}
 
-		if (!qualities.jil(elementCount, 0))
+		if (!qualities.ResizeFill(elementCount, 0))
 		{
 			return -199;
 		}
@@ -1145,7 +1145,7 @@ internal static class MeshUtilities
 			else if (prototypeType == typeof(TetraElement))
 				element = new TetraElement(offset, connectivity);
 
-			qualities.jhw(i, element.ComputeQuality(points));
+			qualities.SetAt(i, element.ComputeQuality(points));
 
 			offset += pitch;
 		}
@@ -1166,7 +1166,7 @@ internal static class MeshUtilities
 
 		public override bool Accepts(uint index)
 		{
-			return resolver.GetValueAt(index) == System.Convert.ToInt32(reference);
+			return resolver.GetAt(index) == System.Convert.ToInt32(reference);
 		}
 	} // VertexSetFilter
 

@@ -47,6 +47,18 @@ internal sealed partial class Sample
     }
 
     /// <summary>
+    /// Blend of three samples by the weights (barycentric coordinates of a triangle); a third weight
+    /// missing from a two-long array is taken as 1 minus the others.
+    /// </summary>
+    public static bool Merge(double[] weights, Sample first, Sample second, Sample third, Sample result)
+    {
+        double w0 = weights[0], w1 = weights[1];
+        double w2 = weights.Length > 2 ? weights[2] : 1.0 - w0 - w1;
+        result.value = w0 * first.value + w1 * second.value + w2 * third.value;
+        return result.IsFinite();
+    }
+
+    /// <summary>
     /// Blend of four samples by the weights (barycentric coordinates of a tetrahedron); a fourth
     /// weight missing from a three-long array is taken as 1 minus the others.
     /// </summary>
