@@ -52,7 +52,7 @@ internal static class MatrixAlgorithms
 
 	public static int EvaluateBuffered(Geometry2 curve, double[] qs, double[] coords, uint numq, UIntVector coordsDestination)
 	{
-		uint count = curve.GetCount();
+		uint count = curve.GetColumns();
 		if (numq == 0u)
 		{
 			return 0;
@@ -88,7 +88,7 @@ internal static class MatrixAlgorithms
 
 	public static int ApplyBuffered(Geometry2 curve, double[] points, double[] qs, double[] weights, uint numq, UIntVector coordsDestination)
 	{
-		uint count = curve.GetCount();
+		uint count = curve.GetColumns();
 		if (numq == 0u)
 		{
 			return 0;
@@ -134,7 +134,7 @@ internal static class MatrixAlgorithms
 		{
 			return -3;
 		}
-		if (!MeshElementUtils.IsIncreasing(tol))
+		if (!MeshElementUtils.IsSorted(tol))
 		{
 			return -3;
 		}
@@ -142,7 +142,7 @@ internal static class MatrixAlgorithms
 		{
 			return -4;
 		}
-		if (!RangeChecker.AllPositive(prev.Slice(0u, num)))
+		if (!RangeChecker.AllValid(prev.Slice(0u, num)))
 		{
 			return -4;
 		}
@@ -168,7 +168,7 @@ internal static class MatrixAlgorithms
 			BoundedWork initPrev = new BoundedWork(prevSlice, p);
 			BoundedWork pErrors = new BoundedWork(a);
 			status = SolverKernels.IterateAndFinalize(c, init, tol, initPrev, closed, maxIterations, historySize, minTBoundary, maxTBoundary, result2, errors2, pErrors);
-			derivs.Add((IDoubleVector)pErrors, true);
+			derivs.Append((IDoubleVector)pErrors, true);
 		}
 		else if (dim == 3)
 		{
@@ -178,11 +178,11 @@ internal static class MatrixAlgorithms
 			BoundedWork initPrev2 = new BoundedWork(prevSlice2, p2);
 			BoundedWork pErrors2 = new BoundedWork(a2);
 			status = SolverKernels.IterateAndFinalize(c, init, tol, initPrev2, closed, maxIterations, historySize, minTBoundary, maxTBoundary, result2, errors2, pErrors2);
-			derivs.Add((IDoubleVector)pErrors2, true);
+			derivs.Append((IDoubleVector)pErrors2, true);
 		}
 		// Results are appended, not replaced, so repeated calls collect into result and derivs.
 		result.Append(result2, true);
-		errors.Add(errors2, true);
+		errors.Append(errors2, true);
 		return status;
 	}
 
@@ -197,7 +197,7 @@ internal static class MatrixAlgorithms
 		{
 			return -2;
 		}
-		if (!MeshElementUtils.IsIncreasing(sourceParameters))
+		if (!MeshElementUtils.IsSorted(sourceParameters))
 		{
 			return -3;
 		}
@@ -205,7 +205,7 @@ internal static class MatrixAlgorithms
 		{
 			return -4;
 		}
-		if (!MeshElementUtils.IsIncreasing(targetParameters))
+		if (!MeshElementUtils.IsSorted(targetParameters))
 		{
 			return -5;
 		}
@@ -244,7 +244,7 @@ internal static class MatrixAlgorithms
 
 	public static int LinkWithSteps(Geometry2 curve, uint startIndex, uint endIndex, uint steps, UIntVector qrange)
 	{
-		uint count = curve.GetCount();
+		uint count = curve.GetColumns();
 		if (steps == 0)
 		{
 			return 0;
@@ -259,13 +259,13 @@ internal static class MatrixAlgorithms
 		}
 		// The step length is the straight distance divided by steps. For example, a distance of 10
 		// with 4 steps gives 2.5, used as both tolerances.
-		double nb = VectorKernels.DistanceAll(curve.GetPoint(startIndex), curve.GetPoint(endIndex)) / steps;
+		double nb = VectorKernels.DistanceAll(curve.GetCursorAt(startIndex), curve.GetCursorAt(endIndex)) / steps;
 		return LinkWithWeights(curve, startIndex, endIndex, nb, nb, false, qrange);
 	}
 
 	public static int LinkWithWeights(Geometry2 curve, uint idxBeg, uint idxEnd, double minDist, double minAng, bool angular, UIntVector qrange)
 	{
-		uint count = curve.GetCount();
+		uint count = curve.GetColumns();
 		UIntVector pars = new UIntVector(2u);
 		IDoubleVector tolerance = new IDoubleVector(2u);
 		if (idxBeg >= count)
@@ -293,7 +293,7 @@ internal static class MatrixAlgorithms
 
 	public static int LinkPaths(Geometry2 curve, UIntVector pars, IDoubleVector tolerance, bool angular, UIntVector qrange)
 	{
-		uint pointCount = curve.GetCount();
+		uint pointCount = curve.GetColumns();
 		uint dim = curve.GetRows();
 		uint count = pars.GetLength();
 		uint previousLength = qrange.GetLength();
@@ -308,7 +308,7 @@ internal static class MatrixAlgorithms
 		{
 			return -2;
 		}
-		if (!MeshElementUtils.IndicesInRange(pars, pointCount))
+		if (!MeshElementUtils.CheckIndices(pars, pointCount))
 		{
 			return -2;
 		}
@@ -316,7 +316,7 @@ internal static class MatrixAlgorithms
 		{
 			return -3;
 		}
-		if (!RangeChecker.AllPositive(tolerance.Slice(0u, count)))
+		if (!RangeChecker.AllValid(tolerance.Slice(0u, count)))
 		{
 			return -3;
 		}
@@ -351,7 +351,7 @@ internal static class MatrixAlgorithms
 	/// </summary>
 	public static int ComputeCurvatureWeights(Geometry2 c, UIntVector init, IDoubleVector prev)
 	{
-		uint pointCount = c.GetCount();
+		uint pointCount = c.GetColumns();
 		uint dim = c.GetRows();
 		uint num = init.GetLength();
 		uint offset = init.GetBaseOffset();
@@ -366,7 +366,7 @@ internal static class MatrixAlgorithms
 		{
 			return -1;
 		}
-		if (!MeshElementUtils.IndicesInRange(init, pointCount))
+		if (!MeshElementUtils.CheckIndices(init, pointCount))
 		{
 			return -2;
 		}
@@ -387,7 +387,7 @@ internal static class MatrixAlgorithms
 		{
 			index = next;
 			next = init.GetValueAt(offset + 2u);
-			ArrayOps.Copy(array, array2);
+			ArrayOps.CopyInto(array, array2);
 			double previousLength = length;
 			VectorKernels.DiffBlock(c.ToOffset(next), c, c.ToOffset(index), c, 0u, array2, dim);
 			length = VectorMath.Normalize(array2);
@@ -401,8 +401,8 @@ internal static class MatrixAlgorithms
 		}
 		// The end weights copy their nearest interior neighbours, because an end point has only
 		// one edge.
-		prev.SetAt((uint)prev.FirstIndex(), prev[1u]);
-		prev.SetAt((uint)prev.LastIndex(), prev[num - 2]);
+		prev.SetAt(0u, prev.GetAt(1u));
+		prev.SetAt(num - 1, prev.GetAt(num - 2));
 		return 0;
 	}
 }

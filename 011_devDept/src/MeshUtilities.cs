@@ -512,7 +512,7 @@ internal static class MeshUtilities
 			return -2;
 		}
 
-		if (!MeshElementUtils.utm(neighbors, elementCount))
+		if (!MeshElementUtils.CheckIndices(neighbors, elementCount))
 		{
 			return -2;
 		}
@@ -1067,7 +1067,7 @@ internal static class MeshUtilities
 			return 0;
 		}
 
-		if (!MeshElementUtils.utm(connectivity, type, pointCount))
+		if (!MeshElementUtils.CheckIndices(connectivity, type, pointCount))
 		{
 			return -2;
 		}

@@ -39,6 +39,14 @@ internal sealed partial class Sample
     }
 
     /// <summary>
+    /// Clamps the value into [low, high].
+    /// </summary>
+    public void SetRange(double low, double high)
+    {
+        value = Math.Min(Math.Max(value, low), high);
+    }
+
+    /// <summary>
     /// The larger of a / b and b / a, so never below 1 for two positive values.
     /// </summary>
     public static double Ratio(double a, double b)

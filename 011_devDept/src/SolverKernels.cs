@@ -15,7 +15,7 @@ internal static class SolverKernels
     {
         double length;
         uint step;
-        uint count = geometry.GetCount();
+        uint count = geometry.GetColumns();
         uint next;
         double[] origin, point;
         double t;
@@ -68,9 +68,9 @@ internal static class SolverKernels
             return -199;
         }
 
-        origin = new double[Convert.ToInt32(geometry.GetPoint(start).GetLength())];
+        origin = new double[Convert.ToInt32(geometry.GetCursorAt(start).GetRowCount())];
         point = new double[origin.Length];
-        VectorKernels.CopyVectorAll(geometry.GetPoint(start), origin);
+        VectorKernels.CopyVectorAll(geometry.GetCursorAt(start), origin);
         indices.Append(start);
         // steps is at least 1 here, so the division is finite. The parameter t runs from 1/steps
         // to 1 and reaches the end point exactly.
@@ -106,7 +106,7 @@ internal static class SolverKernels
         double[] point;
         double angle;
         uint step;
-        uint count = geometry.GetCount();
+        uint count = geometry.GetColumns();
         double[] radius;
         uint next;
         double t;
@@ -129,7 +129,7 @@ internal static class SolverKernels
             return -2;
         }
 
-        VectorKernels.DiffTriple(geometry.GetOffset(start), geometry, 0U, center, 0U, radius);
+        VectorKernels.DiffTriple(geometry.ToOffset(start), geometry, 0U, center, 0U, radius);
         // If the radius is parallel to the axis, the swept arc is zero, so the step count cannot
         // be derived.
         angle = VectorKernels.AbsCross(0U, radius, 0U, axis);
@@ -160,7 +160,7 @@ internal static class SolverKernels
             return -199;
         }
 
-        VectorKernels.CopyVectorAll(geometry.GetPoint(start), origin);
+        VectorKernels.CopyVectorAll(geometry.GetCursorAt(start), origin);
         indices.Append(start);
         double inverse = 1.0d / steps;
         step = 1U;
@@ -174,9 +174,9 @@ internal static class SolverKernels
             }
 
             VectorKernels.ScaleAll(t, axis, rotation);
-            frame.FromRotationVector(rotation);
+            frame.SetFromAngleVector(rotation);
             VectorKernels.CopyVectorAll(center, point);
-            ArrayMath.AccumulateUnitProduct(frame.Matrix, radius, point, 1);
+            ArrayMath.AccumulateUnitProduct(frame.RotationPlusIdentity, radius, point, 1);
             ArrayMath.TrySetVector(point, geometry);
             uint index = next;
             indices.Append(index);
@@ -205,7 +205,7 @@ internal static class SolverKernels
         for (position = 0U; position < count; position++)
         {
             index = indices[position];
-            curvature = curvatures.GetValueAt(position);
+            curvature = curvatures.GetAt(position);
             // Zero or negative curvature leaves the limit effectively unbounded. minimum then sets
             // a floor on every limit.
             limit = double.MaxValue;
@@ -215,9 +215,9 @@ internal static class SolverKernels
             }
 
             limit = Math.Max(limit, minimum);
-            weights.GetSample(index, sample);
+            weights.CopyValueTo(index, sample);
             sample.SetRange(0.0d, limit);
-            weights.SetSample(index, (double)sample);
+            weights.SetValue(index, (double)sample);
         }
 
         return status;
@@ -237,13 +237,13 @@ internal static class SolverKernels
         uint count;
         Geometry2 result;
         UIntVector identity;
-        uint dimension = weights.Dimension;
+        uint dimension = weights.Mode;
         uint iteration;
         BoundedWork solvedWeights;
         double zero;
         IDoubleVector solvedValues;
         uint previousCount;
-        uint originalCount = geometry.GetCount();
+        uint originalCount = geometry.GetColumns();
         count = indices.GetLength();
         working = new Geometry2();
         result = new Geometry2();
@@ -277,24 +277,24 @@ internal static class SolverKernels
         workWeights.Fill(zero);
         while (true)
         {
-            resultWeights.Solver.Solve(working, mapping, workValues, workWeights, 0.0d, closed, maxCount, iterations, result, solvedWeights, solvedValues);
-            working.Allocate(dimension, count);
+            resultWeights.Solver.Integrate(working, mapping, workValues, workWeights, 0.0d, closed, maxCount, iterations, result, solvedWeights, solvedValues);
+            working.Reshape(dimension, count);
             working.CopyFrom(result);
             mapping.Clear();
             // The mapping covers the solved interior points plus the two original endpoints, which
             // are pinned at positions 0 and count - 1.
-            mapping.Resize(result.GetCount() + 2U);
+            mapping.Resize(result.GetColumns() + 2U);
             ArrayFiller.FillSequential(mapping, count - 1U, mapping.GetEndOffset());
             mapping.SetAt(0U, 0U);
             mapping.SetAt(mapping.GetEndOffset() - 1U, count - 1U);
             // The values and weights keep their first entry, take the solved interior values, and
             // then get the last original value appended back.
-            workValues.Trim(1U);
+            workValues.Resize(1U);
             workValues.Append(solvedValues, true);
-            workValues.Append(values.Last());
-            workWeights.Trim(1U);
-            workWeights.Append(solvedWeights);
-            workWeights.Append(zero);
+            workValues.Add(values.Last());
+            workWeights.Resize(1U);
+            workWeights.Append(solvedWeights, true);
+            workWeights.Add(zero);
             if (count == 2U)
             {
                 break;
@@ -307,12 +307,12 @@ internal static class SolverKernels
 
             // Stops when the point count did not drop compared with the previous pass, or when the
             // result reached maxCount points.
-            if (working.GetCount() >= previousCount || result.GetCount() + 1U == maxCount)
+            if (working.GetColumns() >= previousCount || result.GetColumns() + 1U == maxCount)
             {
                 break;
             }
 
-            previousCount = working.GetCount();
+            previousCount = working.GetColumns();
             iteration++;
         }
 
@@ -325,7 +325,7 @@ internal static class SolverKernels
 
         resultIndices.Append(mapping, true);
         resultValues.Append(workValues, true);
-        resultWeights.Append(workWeights);
+        resultWeights.Append(workWeights, true);
 
 
         return status;
