@@ -6,7 +6,7 @@ using devDept.Geometry;
 /// Stores rows of elementSize values. freeIndices is a stack of released rows and freeFlags marks
 /// them by index, and both are cleared together.
 /// </summary>
-internal sealed class BitStore : PixelGrid
+internal sealed partial class BitStore : PixelGrid
 {
 	public BitStore(uint elementSize)
 	{

@@ -9,7 +9,7 @@ internal sealed class RangeChecker2
 	/// </summary>
 	public static bool IsInRange(uint index, Geometry2 values, double[] bounds)
 	{
-		if (values.GetAt(index) >= bounds[1] && values.GetAt(index + 1u) >= bounds[1] && values.GetAt(index) <= bounds[2])
+		if (values.GetAt(index) >= bounds[0] && values.GetAt(index + 1u) >= bounds[1] && values.GetAt(index) <= bounds[2])
 		{
 			return values.GetAt(index + 1u) <= bounds[3];
 		}
