@@ -18,11 +18,12 @@ internal sealed partial class Sample
     }
 
     /// <summary>
-    /// Value at (u, v) on a triangle: first at (0, 0), second at (1, 0), third at (0, 1).
+    /// Value at barycentric (u, v) on a triangle: u weighs first, v weighs second and third takes
+    /// the rest, 1 - u - v.
     /// </summary>
     public static bool Interpolate(double u, double v, Sample first, Sample second, Sample third, Sample result)
     {
-        result.value = (1.0 - u - v) * first.value + u * second.value + v * third.value;
+        result.value = u * first.value + v * second.value + (1.0 - u - v) * third.value;
         return result.IsFinite();
     }
 

@@ -30,7 +30,7 @@ internal sealed class TriangleLocator
 	public void Select(uint vertex, PixelGrid elements)
 	{
 		currentVertex = vertex;
-		samples.GetSample(vertex, origin);
+		samples.CopyValueTo(vertex, origin);
 		scale = 0d;
 		hasResult = false;
 		BuildFan(vertex, elements, cells);
@@ -60,7 +60,7 @@ internal sealed class TriangleLocator
 		}
 
 		uint offset = cells.RowOffset(cell);
-		TetraElement.ComputeBarycentric(context, offset, cells, point, coordinates);
+		TetraElement.CosNodalNormal(context, offset, cells, point, coordinates);
 		scale = 1d - coordinates[0];
 		// At the apex, scale is 0 and u, v stay 0 to avoid dividing by zero.
 		if (scale > 0d)
@@ -88,9 +88,9 @@ internal sealed class TriangleLocator
 			v = 1d;
 		}
 
-		samples.GetSample(cells.GetValueAt(offset + 1u), first);
-		samples.GetSample(cells.GetValueAt(offset + 2u), second);
-		samples.GetSample(cells.GetValueAt(offset + 3u), third);
+		samples.CopyValueTo(cells.GetValueAt(offset + 1u), first);
+		samples.CopyValueTo(cells.GetValueAt(offset + 2u), second);
+		samples.CopyValueTo(cells.GetValueAt(offset + 3u), third);
 		hasResult = Sample.Interpolate(u, v, first, second, third, target);
 		if (hasResult)
 		{
@@ -127,10 +127,10 @@ internal sealed class TriangleLocator
 
 		for (uint index = 0u; index < count; index++, offset += pitch)
 		{
-			uint localVertex = TetraElement.FindLocalVertex(vertex, offset, source);
+			uint localVertex = TetraElement.WhichN(vertex, offset, source);
 			// Reset per element so a triangle is not taken for a quad by a stale fourth vertex.
 			face[3] = uint.MaxValue;
-			TetraElement.GetFaceVertices(localVertex, offset, source, 0u, ref face);
+			TetraElement.NodeIndicesFromLocalFaceNumber(localVertex, offset, source, 0u, ref face);
 			if (face[3] == uint.MaxValue)
 			{
 				target.MatchesMask(new uint[] { vertex, face[0], face[2], face[1] }, 1u);
