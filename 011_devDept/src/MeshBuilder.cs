@@ -28,7 +28,7 @@ internal sealed class MeshBuilder : IBodyFactory
 			points[kept++] = item;
 		}
 
-		gn.ejh(points, 57113);
+		VertexSorter.Sort(points, 57113);
 		kept = 0;
 		// Points are sorted first, so equal coordinates sit next to each other; each point is
 		// compared only with the last kept one and duplicates are compacted out in place.
@@ -58,7 +58,7 @@ internal sealed class MeshBuilder : IBodyFactory
 		// untouched.
 		if (randomize)
 		{
-			gn.eji(points, kept, 57113);
+			VertexSorter.Alternate(points, kept, 57113);
 		}
 
 		Triangulate(0, kept - 1, 0, ref leftEdge, ref rightEdge);
