@@ -3,14 +3,14 @@ using MIConvexHull;
 using devDept.Geometry;
 
 
-internal static class MeshElementUtils
+internal static partial class MeshElementUtils
 {
 	/// <summary>
 	/// In-place Fisher–Yates shuffle over the range from base offset to end offset. Step l draws a
 	/// slot from 0 to l-i and swaps, so every element in the range can end up anywhere. Ranges of 0
 	/// or 1 elements are left unchanged.
 	/// </summary>
-	public static void Shuffle(xi apt, xl mp)
+	public static void Shuffle(UIntVector apt, BoundedRandom mp)
 	{
 		uint i = apt.GetBaseOffset();
 		uint s = apt.GetEndOffset();
@@ -33,7 +33,7 @@ internal static class MeshElementUtils
 	/// Checks that c is non-decreasing over [a, b). An empty range returns true, and b must not be
 	/// below a or the loop runs past it.
 	/// </summary>
-	public static bool IsSorted(uint a, uint b, xi c)
+	public static bool IsSorted(uint a, uint b, UIntVector c)
 	{
 		if (a == b)
 			return true;
@@ -55,7 +55,7 @@ internal static class MeshElementUtils
 	/// starting at e[d].
 	/// </summary>
 	/// *****************************************************
-	public static void PartialSums(uint a, uint b, xi c, uint d, xi e)
+	public static void PartialSums(uint a, uint b, UIntVector c, uint d, UIntVector e)
 	{
 		if (a < b)
 		{
@@ -74,20 +74,20 @@ internal static class MeshElementUtils
 
 
 
-	public static bool IsSorted(yd apt)
+	public static bool IsSorted(IDoubleVector apt)
 	{
 		uint n = 0;
 		uint m = (uint)apt.GetLength();
 
 		// Tests n+1 < m rather than n < m-1, so a length of 0 does not underflow.
 		for (; n + 1 < m; n++)
-			if (!(apt.GetValueAt(n) <= apt.GetValueAt(n + 1)))
+			if (!(apt.GetAt(n) <= apt.GetAt(n + 1)))
 				return false;
 
 		return true;
 	}
 
-	public static bool IsSorted(xi apt)
+	public static bool IsSorted(UIntVector apt)
 	{
 		uint n = 0;
 		uint m = (uint)apt.GetLength();
@@ -99,12 +99,12 @@ internal static class MeshElementUtils
 		return true;
 	}
 
-	public static uint GetMaxIndex(bea map)
+	public static uint GetMaxIndex(PixelGrid map)
 	{
 		return (uint)MeshUtilities2.GetMaxIndex(map);
 	}
 
-	public static bool CheckIndices(xi apt, uint maximum)
+	public static bool CheckIndices(UIntVector apt, uint maximum)
 	{
 		uint mySize = (uint)apt.GetLength();
 		uint s = apt.GetBaseOffset();
@@ -124,7 +124,7 @@ internal static class MeshElementUtils
 	/// Checks that every entry in the row-major map is below maximum, stepping between rows by the
 	/// pitch rather than the width. uint.MaxValue entries count as unset and pass.
 	/// </summary>
-	public static bool CheckIndices(bea map, uint maximum)
+	public static bool CheckIndices(PixelGrid map, uint maximum)
 	{
 		uint j;
 		bool flag;
@@ -155,12 +155,12 @@ internal static class MeshElementUtils
 	}
 
 
-	public static void Remap(xi index, xi apt)
+	public static void Remap(UIntVector index, UIntVector apt)
 	{
 		MeshUtilities2.Remap(index, apt);
 	}
 
-	public static void Remap(bea map, xi index)
+	public static void Remap(PixelGrid map, UIntVector index)
 	{
 		MeshUtilities2.Remap(map, index);
 	}
@@ -169,7 +169,7 @@ internal static class MeshElementUtils
 	/// Builds index[value] = row for every map entry. When several entries share a value, the last
 	/// row wins. Values at or beyond the index length, or equal to uint.MaxValue, are skipped.
 	/// </summary>
-	public static int InvertMap(bea mapIn, xi index)
+	public static int InvertMap(PixelGrid mapIn, UIntVector index)
 	{
 		uint jj, k, nRows, nCols, nRowMapIndex;
 
@@ -209,7 +209,7 @@ internal static class MeshElementUtils
 		return 0;
 	}
 
-	public static bool CheckIndices(bea map, cbk menumode, uint dim)
+	public static bool CheckIndices(PixelGrid map, Cm2ElementType menumode, uint dim)
 	{
 
 		if (map.IsEmpty())
@@ -217,26 +217,26 @@ internal static class MeshElementUtils
 
 		// A mixed mode is narrowed to the fixed shape its column count implies before checking.
 		// AssignPaths applies the same narrowing.
-		if ((map.GetWidth() == 3) && (menumode == cbk.CM2_FACE_MIX))
-			menumode = cbk.CM2_FACET3;
+		if ((map.GetWidth() == 3) && (menumode == Cm2ElementType.CM2_FACE_MIX))
+			menumode = Cm2ElementType.CM2_FACET3;
 
-		if ((map.GetWidth() == 4) && (menumode == cbk.CM2_SOLID_MIX))
-			menumode = cbk.CM2_TETRA4;
+		if ((map.GetWidth() == 4) && (menumode == Cm2ElementType.CM2_SOLID_MIX))
+			menumode = Cm2ElementType.CM2_TETRA4;
 
-		if ((map.GetWidth() == 5) && (menumode == cbk.CM2_SOLID_MIX))
-			menumode = cbk.CM2_PYRAMID5;
+		if ((map.GetWidth() == 5) && (menumode == Cm2ElementType.CM2_SOLID_MIX))
+			menumode = Cm2ElementType.CM2_PYRAMID5;
 
-		if ((map.GetWidth() == 6) && (menumode == cbk.CM2_SOLID_MIX))
-			menumode = cbk.CM2_WEDGE6;
+		if ((map.GetWidth() == 6) && (menumode == Cm2ElementType.CM2_SOLID_MIX))
+			menumode = Cm2ElementType.CM2_WEDGE6;
 
 
 		bool fRet;
 		switch (menumode)
 		{
-			case cbk.CM2_FACE_MIX:
+			case Cm2ElementType.CM2_FACE_MIX:
 				fRet = GeometryChecks.IsTriangleOrQuadRegion(map, dim);
 				break;
-			case cbk.CM2_SOLID_MIX:
+			case Cm2ElementType.CM2_SOLID_MIX:
 				fRet = GeometryChecks.IsPolygonRegion(map, dim);
 				break;
 			default:
@@ -244,81 +244,6 @@ internal static class MeshElementUtils
 				break;
 		}
 		return fRet;
-	}
-
-
-	/// <summary>
-	/// Validates the shapes and index ranges and reports the first mismatch as -1 to -4. Only
-	/// TETRA4 reaches the search, and every other mode returns -5. position is cleared and nInDim
-	/// reset to 0 before any check.
-	/// </summary>
-	public static int AssignPaths(
-					  bea mapReject,
-					  bea mapAll,
-					  bea mapElem,
-					  xi pos,
-					  cbk menumode,
-					  xi position,
-					  ref uint nInDim)
-	{
-
-		uint dim = mapAll.GetHeight();
-		ach cool = new ach();
-
-		position.Clear();
-		nInDim = 0;
-
-		if (mapReject.IsEmpty())
-			return (int)0;
-
-		if ((mapAll.GetWidth() == 3) && (menumode == cbk.CM2_FACE_MIX))
-			menumode = cbk.CM2_FACET3;
-
-		if ((mapAll.GetWidth() == 4) && (menumode == cbk.CM2_SOLID_MIX))
-			menumode = cbk.CM2_TETRA4;
-
-		if ((mapAll.GetWidth() == 5) && (menumode == cbk.CM2_SOLID_MIX))
-			menumode = cbk.CM2_PYRAMID5;
-
-		if ((mapAll.GetWidth() == 6) && (menumode == cbk.CM2_SOLID_MIX))
-			menumode = cbk.CM2_WEDGE6;
-
-		if (mapReject.GetWidth() != ElementShapeTable.GetRejectColumns((uint)menumode))
-			return -1;
-
-		if (mapAll.GetWidth() != ElementShapeTable.GetNodeCount((uint)menumode))
-			return -2;
-
-		if (mapElem.GetHeight() != dim)
-			return -3;
-
-		if (mapElem.GetWidth() != ElementShapeTable.GetElementColumns((uint)menumode))
-			return -3;
-
-		if (!CheckIndices(mapElem, dim))
-			return -3;
-
-		if (!CheckIndices(pos, dim))
-			return -4;
-
-		// give back also the dimension
-		nInDim = ElementShapeTable.GetElementColumns((uint)menumode);
-
-		int rese;
-
-		if (menumode == cbk.CM2_TETRA4)
-		{
-			rese = PathSearch.AssignPaths(mapReject,
-				mapAll,
-				mapElem,
-				pos, position, cool, new akk());
-		}
-		else
-		{
-			rese = -5;
-		}
-
-		return rese;
 	}
 
 

@@ -22,7 +22,7 @@ internal sealed class PathSearch
 		while (status == 0 && current != uint.MaxValue && remaining-- > 0u)
 		{
 			uint offset = elements.RowOffset(current);
-			uint sideCount = new TetraElement().nuj(offset);
+			uint sideCount = new TetraElement().NFromHere(offset);
 			uint start = criteria.GetStart();
 			// Criteria may hand out a start larger than the side count; folding it keeps the side
 			// scan inside this element.
@@ -83,7 +83,7 @@ internal sealed class PathSearch
 
 		for (; index < count; index++)
 		{
-			if (filter.__n1ff7a3550af4f56261823263(index))
+			if (filter.Accepts(index))
 			{
 				uint offset = elements.RowOffset(index);
 				result = FindNextCandidate(context, point, offset, elements, tolerance, element, 0u);
@@ -109,8 +109,8 @@ internal sealed class PathSearch
 	{
 		uint[] face = new uint[3];
 		uint faceOffset = 0u;
-		uint sideCount = new TetraElement().nuj(offset);
-		double volume = TetraElement.nub(geometry, offset, elements);
+		uint sideCount = new TetraElement().NFromHere(offset);
+		double volume = TetraElement.Measure(geometry, offset, elements);
 
 		if (volume <= 0d || double.IsInfinity(volume) && !double.IsNaN(volume))
 			return -2;
@@ -127,8 +127,8 @@ internal sealed class PathSearch
 			// The increment comes first, so start itself is tested last. This keeps the scan from
 			// picking the side it just entered through ahead of the others.
 			side = (side + 1u) % sideCount;
-			TetraElement.ntx(side, offset, (UIntVector)elements, faceOffset, face);
-			value = TetraElement.nub(geometry, faceOffset, face, point);
+			TetraElement.NodeIndicesFromNodeIndices(side, offset, (UIntVector)elements, faceOffset, face);
+			value = TetraElement.Measure(geometry, faceOffset, face, point);
 		} while (value >= tolerance && side != start);
 
 		int result = (int)side;
@@ -146,7 +146,7 @@ internal sealed class PathSearch
 		found = false;
 		ExpandFrontier(first, second, ref current, nodes, neighbours, stack, visited, element, state);
 		if (current != uint.MaxValue)
-			TetraElement.nvc(first, second, current, nodes, neighbours, resultA, resultB, ref found);
+			TetraElement.Reciprocity2(first, second, current, nodes, neighbours, resultA, resultB, ref found);
 	}
 
 	public static void SelectNodes(uint first, uint second, ref uint current, BitStore nodes, BitStore neighbours, UIntVector stack, IndexPredicate visited, TetraElement element)
@@ -170,7 +170,7 @@ internal sealed class PathSearch
 
 		stack.Clear();
 		visited.Clear();
-		stack.__n607235384b93e35e0e296f46(current);
+		stack.Append(current);
 		visited.Add(current);
 		// current is reset so that it stays uint.MaxValue when the stack runs dry without a match.
 		current = uint.MaxValue;
@@ -183,9 +183,9 @@ internal sealed class PathSearch
 			uint neighbourOffset = neighbours.RowOffset(node);
 			// ntt gives the local position of the node, and that index is the neighbour slot to
 			// skip. Any value of boundaryCount or more means the node is absent.
-			uint skipped = TetraElement.ntt(first, nodeOffset, (PixelGrid)nodes);
+			uint skipped = TetraElement.WhichN(first, nodeOffset, (PixelGrid)nodes);
 
-			if (TetraElement.ntt(second, nodeOffset, (PixelGrid)nodes) < boundaryCount)
+			if (TetraElement.WhichN(second, nodeOffset, (PixelGrid)nodes) < boundaryCount)
 			{
 				current = node;
 				stack.Clear();
@@ -199,7 +199,7 @@ internal sealed class PathSearch
 				if (neighbour != uint.MaxValue && k != skipped && !visited.Contains(neighbour))
 				{
 					visited.Add(neighbour);
-					stack.__n607235384b93e35e0e296f46(neighbour);
+					stack.Append(neighbour);
 				}
 			}
 		} while (!stack.IsEmpty());
@@ -214,39 +214,39 @@ internal sealed class PathSearch
 	public static bool ReduceConnections(TopologySource topology, IndexVisitorBase reduced, IndexVisitorBase unmatched, int mode)
 	{
 		bool ok = true;
-		uint groupCount = topology.jue();
+		uint groupCount = topology.GroupCount();
 
 		for (uint group = 0u; group < groupCount && ok; group++)
 		{
-			Tuple<ua.uc, ua.uc> range = topology.juk(group);
-			ua.uc current = range.Item1;
-			ua.uc end = range.Item2;
+			Tuple<LinkedSlotTable.SlotCursor, LinkedSlotTable.SlotCursor> range = topology.GetGroup(group);
+			LinkedSlotTable.SlotCursor current = range.Item1;
+			LinkedSlotTable.SlotCursor end = range.Item2;
 
-			while (current.ilg() != end.ilg() && ok)
+			while (current.Position() != end.Position() && ok)
 			{
-				if (TopologySource.jul(topology.jua.iku.GetValueAt(current.ilg())))
+				if (TopologySource.IsSet(topology.Table.storage.GetValueAt(current.Position())))
 				{
-					topology.jui(topology.jua.iku.GetValueAt(current.ilg()));
+					topology.SetReference(topology.Table.storage.GetValueAt(current.Position()));
 					uint matches = 0u;
-					ua.uc last = current;
-					ua.uc probe = current.ilf(1u);
+					LinkedSlotTable.SlotCursor last = current;
+					LinkedSlotTable.SlotCursor probe = current.Skip(1u);
 
-					while (probe.ilg() != end.ilg() && ok)
+					while (probe.Position() != end.Position() && ok)
 					{
-						if (TopologySource.jul(topology.jua.iku.GetValueAt(probe.ilg())))
+						if (TopologySource.IsSet(topology.Table.storage.GetValueAt(probe.Position())))
 						{
-							int link = topology.juj(topology.jua.iku.GetValueAt(probe.ilg()));
+							int link = topology.CompareToReference(topology.Table.storage.GetValueAt(probe.Position()));
 							if (link != 0)
 							{
 								if (mode == 0)
 								{
-									reduced.Visit(topology.jua.iku.GetValueAt(current.ilg()), topology.jua.iku.GetValueAt(probe.ilg()));
-									topology.jua.iku.SetAt(probe.ilg(), uint.MaxValue);
+									reduced.Visit(topology.Table.storage.GetValueAt(current.Position()), topology.Table.storage.GetValueAt(probe.Position()));
+									topology.Table.storage.SetAt(probe.Position(), uint.MaxValue);
 								}
 								else if (mode == 1 && matches > 0u)
 								{
-									reduced.Visit(topology.jua.iku.GetValueAt(last.ilg()));
-									topology.jua.iku.SetAt(last.ilg(), uint.MaxValue);
+									reduced.Visit(topology.Table.storage.GetValueAt(last.Position()));
+									topology.Table.storage.SetAt(last.Position(), uint.MaxValue);
 								}
 								else if (mode == 2)
 								{
@@ -256,11 +256,11 @@ internal sealed class PathSearch
 										ok = false;
 								}
 
-								last = new ua.uc(probe);
+								last = new LinkedSlotTable.SlotCursor(probe);
 								matches++;
 							}
 						}
-						probe.ile();
+						probe.Advance();
 					}
 
 					if (!ok)
@@ -272,23 +272,23 @@ internal sealed class PathSearch
 						{
 							if (matches == 1u)
 							{
-								reduced.Visit(topology.jua.iku.GetValueAt(current.ilg()), topology.jua.iku.GetValueAt(last.ilg()));
+								reduced.Visit(topology.Table.storage.GetValueAt(current.Position()), topology.Table.storage.GetValueAt(last.Position()));
 							}
 							else
 							{
-								reduced.Visit(topology.jua.iku.GetValueAt(current.ilg()));
-								reduced.Visit(topology.jua.iku.GetValueAt(last.ilg()));
+								reduced.Visit(topology.Table.storage.GetValueAt(current.Position()));
+								reduced.Visit(topology.Table.storage.GetValueAt(last.Position()));
 							}
 						}
-						topology.jua.iku.SetAt(current.ilg(), uint.MaxValue);
-						topology.jua.iku.SetAt(last.ilg(), uint.MaxValue);
+						topology.Table.storage.SetAt(current.Position(), uint.MaxValue);
+						topology.Table.storage.SetAt(last.Position(), uint.MaxValue);
 					}
 					else
 					{
-						unmatched.Visit(topology.jua.iku.GetValueAt(current.ilg()));
+						unmatched.Visit(topology.Table.storage.GetValueAt(current.Position()));
 					}
 				}
-				current.ile();
+				current.Advance();
 			}
 		}
 
@@ -340,10 +340,10 @@ internal sealed class PathSearch
 		if (!result.ResizeAndFill(width, rows, uint.MaxValue))
 			return -199;
 
-		if (!topology.juc(elements, total))
+		if (!topology.Load(elements, total))
 			return -199;
 
-		topology.jug(rows, 0u);
+		topology.Prepare(rows, 0u);
 
 		if (!ReduceConnections(topology, writer, unmatched, mode))
 			return -1;
@@ -378,7 +378,7 @@ internal sealed class PathSearch
 					if (elementType.GetType() == typeof(Triangle4))
 						Triangle4.CopyEdgeNodes(side, elementOffset, elements, 0u, nodes);
 					else if (elementType.GetType() == typeof(TetraElement))
-						TetraElement.ntx(side, elementOffset, (UIntVector)elements, 0u, nodes);
+						TetraElement.NodeIndicesFromNodeIndices(side, elementOffset, (UIntVector)elements, 0u, nodes);
 
 					ok = boundary.MatchesMask(nodes, 1u);
 				}
@@ -407,12 +407,12 @@ internal sealed class PathSearch
 		for (uint row = 0u; row < rows && ok; row++)
 		{
 			uint sides = elementType.GetSideTotal();
-			int label = labels.xhp(row);
+			int label = labels.GetAt(row);
 
 			for (uint side = 0u; side < sides; side++)
 			{
 				uint neighbour = neighbours.GetValueAt(neighbourOffset + side);
-				if (neighbour == uint.MaxValue || labels.xhp(neighbour) != label)
+				if (neighbour == uint.MaxValue || labels.GetAt(neighbour) != label)
 				{
 					// Unless includeAll is set, a shared interface is checked only from its
 					// lower-numbered row, so it is not counted twice. A boundary side
@@ -423,7 +423,7 @@ internal sealed class PathSearch
 						if (elementType.GetType() == typeof(Triangle4))
 							Triangle4.CopyEdgeNodes(side, elementOffset, elements, 0u, nodes);
 						else if (elementType.GetType() == typeof(TetraElement))
-							TetraElement.ntx(side, elementOffset, (UIntVector)elements, 0u, nodes);
+							TetraElement.NodeIndicesFromNodeIndices(side, elementOffset, (UIntVector)elements, 0u, nodes);
 
 						ok = boundary.MatchesMask(nodes, 1u);
 					}
@@ -469,7 +469,7 @@ internal sealed class PathSearch
 		// index when the input is sorted.
 		parents.Resize(targets.GetLength());
 		ArrayFiller.FillSequential(parents, 0u, parents.GetLength());
-		MeshElementUtils.uti(parents, random);
+		MeshElementUtils.Shuffle(parents, random);
 
 		for (i = parents.GetBaseOffset(); i != parents.GetEndOffset(); i++)
 		{
@@ -494,7 +494,7 @@ internal sealed class PathSearch
 		for (i = sources.GetBaseOffset(); i != end; i++)
 		{
 			uint source = sources.GetValueAt(i);
-			VectorKernels.CopyVectorAll(geometry.rie(source), point);
+			VectorKernels.CopyVectorAll(geometry.GetCursorAt(source), point);
 			found.Clear();
 			MeshHelpers.ApplyRangeLimits(index, point, radius, source, found);
 			rank = ranks[source];
@@ -503,7 +503,7 @@ internal sealed class PathSearch
 			for (uint n = 0u; n < found.GetLength(); n++)
 			{
 				uint candidate = found[n];
-				double distance = VectorKernels.DistSquaredAll(point, geometry.rie(candidate));
+				double distance = VectorKernels.DistSquaredAll(point, geometry.GetCursorAt(candidate));
 				// Only targets with a lower rank can become parents, so the links cannot form a
 				// cycle and the root search below always ends.
 				if (distance <= best.Item1 && ranks[found[n]] < rank)
@@ -569,7 +569,7 @@ internal sealed class PathSearch
 		complete = true;
 		visited.Clear();
 		visited.Add(start);
-		stack.__n607235384b93e35e0e296f46(start);
+		stack.Append(start);
 
 		do
 		{
@@ -577,8 +577,8 @@ internal sealed class PathSearch
 			stack.RemoveLast();
 			uint elementOffset = elements.RowOffset(current);
 			uint neighbourOffset = neighbours.RowOffset(current);
-			uint count = TetraElement.nun(node, elementOffset, elements, sides);
-			result.__n607235384b93e35e0e296f46(current);
+			uint count = TetraElement.ExclusiveNodes(node, elementOffset, elements, sides);
+			result.Append(current);
 
 			while (count-- > 0u)
 			{
@@ -588,7 +588,7 @@ internal sealed class PathSearch
 					if (!visited.Contains(neighbour))
 					{
 						visited.Add(neighbour);
-						stack.__n607235384b93e35e0e296f46(neighbour);
+						stack.Append(neighbour);
 					}
 				}
 				else
@@ -624,8 +624,8 @@ internal sealed class PathSearch
 
 		for (uint row = 0u; row < rows; row++)
 		{
-			VectorKernels.CopyStrided(offset, faces, 0u, face.ipc(), 3u);
-			uint orientation = ArrayFiller.iwh(face.ipc());
+			VectorKernels.CopyStrided(offset, faces, 0u, face.GetIndices(), 3u);
+			uint orientation = ArrayFiller.iwh(face.GetIndices());
 			uint firstNode = face.NodeAt(0u);
 			uint match = uint.MaxValue;
 			uint reversed = uint.MaxValue;
@@ -646,8 +646,8 @@ internal sealed class PathSearch
 					uint elementOffset = elements.RowOffset(current);
 					for (uint side = 0u; side < 4u && match == uint.MaxValue; side++)
 					{
-						TetraElement.ntx(side, elementOffset, (UIntVector)elements, 0u, candidate.ipc());
-						int comparison = Triangle4.TriangleOrientation.CompareOrientation(orientation, face.ipc(), candidate.ipc());
+						TetraElement.NodeIndicesFromNodeIndices(side, elementOffset, (UIntVector)elements, 0u, candidate.GetIndices());
+						int comparison = Triangle4.TriangleOrientation.CompareOrientation(orientation, face.GetIndices(), candidate.GetIndices());
 						if (comparison == 1)
 							match = current * (uint)TetraElement.TetraTopology.NBR_BOUNDARIES + side;
 						else if (comparison == -1)
