@@ -21,7 +21,7 @@ internal sealed class NearestNeighborIndex
 
 	public bool IsVisited(uint index)
 	{
-		return tree.Contains(3u, index);
+		return tree.Reserve(3u, index);
 	}
 
 	public uint GetCount()
@@ -55,7 +55,7 @@ internal sealed class NearestNeighborIndex
 		uint start = space.GetStart();
 		uint record, existing;
 		uint position = start + index * stride;
-		count = tree.Append(new uint[] { index, uint.MaxValue, uint.MaxValue });
+		count = tree.Allocate(new uint[] { index, uint.MaxValue, uint.MaxValue });
 		uint offset = tree.GetOffset();
 		axis = 0u;
 		node = 0u;
@@ -71,7 +71,7 @@ internal sealed class NearestNeighborIndex
 			uint other = start + existing * stride;
 			// Smaller coordinate on the current axis goes to slot 1, otherwise slot 2; the axis
 			// cycles each level.
-			if (space.ValueAt(position + axis) < space.ValueAt(other + axis))
+			if (space[position + axis] < space[other + axis])
 			{
 				side = 1u;
 			}
@@ -84,11 +84,11 @@ internal sealed class NearestNeighborIndex
 		}
 		if (isNew && parent != uint.MaxValue)
 		{
-			tree.SetValue(side, parent, count);
+			tree.SetElement(side, parent, count);
 		}
 		if (!isNew)
 		{
-			tree.Remove(count);
+			tree.Occupy(count);
 		}
 		return isNew;
 	}
@@ -118,7 +118,7 @@ internal sealed class NearestNeighborIndex
 		int result = -1;
 		if (space != null && index < space.GetCount())
 		{
-			VectorKernels.CopyVectorAll(space.GetRow(index), coordinates);
+			VectorKernels.CopyVectorAll(space.GetCursorAt(index), coordinates);
 		}
 		return (uint)result;
 	}
@@ -142,15 +142,15 @@ internal sealed class NearestNeighborIndex
 
 	private void Search(double[] box, uint boxOffset, uint node, uint axis, uint exclude, UIntVector result)
 	{
-		uint record = tree.GetRecordOffset(node);
+		uint record = tree.RowOffset(node);
 		uint rowOffset;
 		uint pointIndex = tree.GetValueAt(record);
-		rowOffset = space.GetRowOffset(pointIndex);
+		rowOffset = space.ToOffset(pointIndex);
 		bool aboveMin, inside;
 		double low = box[boxOffset + axis];
 		double high = box[boxOffset + axis + dimension];
-		aboveMin = space.ValueAt(rowOffset + axis) >= low;
-		bool belowMax = space.ValueAt(rowOffset + axis) <= high;
+		aboveMin = space[rowOffset + axis] >= low;
+		bool belowMax = space[rowOffset + axis] <= high;
 		if (dimension == 2u)
 		{
 			inside = PlanarBoundsTest.IsWithinBounds(rowOffset, space, box);

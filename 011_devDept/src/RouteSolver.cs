@@ -35,7 +35,7 @@ internal sealed class RouteSolver
             return -1;
         }
 
-        if (!MeshElementUtils.ValidateIndices(indices, count))
+        if (!MeshElementUtils.CheckIndices(indices, count))
         {
             return -2;
         }

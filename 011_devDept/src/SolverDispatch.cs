@@ -65,11 +65,11 @@ internal static class SolverDispatch
         {
             return -1;
         }
-        if (!MeshElementUtils.utm(grid, elementType, nodeCount))
+        if (!MeshElementUtils.CheckIndices(grid, elementType, nodeCount))
         {
             return -2;
         }
-        if (!MeshElementUtils.utm(seeds, nodeCount))
+        if (!MeshElementUtils.CheckIndices(seeds, nodeCount))
         {
             return -4;
         }
@@ -78,7 +78,7 @@ internal static class SolverDispatch
             return -7;
         }
         // The values vector must be longer than the value utl yields for the grid, otherwise -8.
-        if (MeshElementUtils.utl(grid) >= values.GetLength())
+        if (MeshElementUtils.GetMaxIndex(grid) >= values.GetLength())
         {
             return -8;
         }
@@ -121,11 +121,11 @@ internal static class SolverDispatch
         {
             return -1;
         }
-        if (!MeshElementUtils.utm(grid, elementType, nodeCount))
+        if (!MeshElementUtils.CheckIndices(grid, elementType, nodeCount))
         {
             return -2;
         }
-        if (!MeshElementUtils.utm(seeds, nodeCount))
+        if (!MeshElementUtils.CheckIndices(seeds, nodeCount))
         {
             return -4;
         }
@@ -133,7 +133,7 @@ internal static class SolverDispatch
         {
             return -7;
         }
-        if (MeshElementUtils.utl(grid) >= values.GetLength())
+        if (MeshElementUtils.GetMaxIndex(grid) >= values.GetLength())
         {
             return -8;
         }

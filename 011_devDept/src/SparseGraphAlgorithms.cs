@@ -95,7 +95,7 @@ internal static partial class SparseGraphAlgorithms
             return VectorMath.Contains(offsets, 0u);
         }
 
-        if (!MeshElementUtils.utj(offsets))
+        if (!MeshElementUtils.IsSorted(offsets))
         {
             return false;
         }
@@ -148,7 +148,7 @@ internal static partial class SparseGraphAlgorithms
             row = 0u;
             while (row < height)
             {
-                ArrayFiller.ivv(source, source + width, (UIntVector)grid, ref target, values);
+                target = ArrayFiller.CopyRange(source, source + width, (UIntVector)grid, target, values);
                 ++row;
                 source = source + pitch;
             }
@@ -292,7 +292,7 @@ internal static partial class SparseGraphAlgorithms
             row = 0u;
             while (row < height)
             {
-                ArrayFiller.ivv(source, source + width, (UIntVector)grid, ref target, values);
+                target = ArrayFiller.CopyRange(source, source + width, (UIntVector)grid, target, values);
                 ++row;
                 source = source + pitch;
             }

@@ -28,60 +28,7 @@ internal sealed class BoundsTest {
 	public static bool IsWithinBounds(uint a, Geometry2 b, double[] c) {
 		// c holds minimum x, y, z then maximum x, y, z; a is the index of the x coordinate, with y
 		// and z directly after it. Both limits are inclusive.
-		return (b.jif(a) >= c[0]) && (b.jif(a + 1) >= c[1]) && (b.jif(a + 2) >= c[2]) && (b.jif(a) <= c[3]) && (b.jif(a + 1) <= c[4]) && (b.jif(a + 2) <= c[5]);
-	}
-
-}
-
-internal sealed class GlyphRecord {
-
-	public HatchData Style;
-
-	public char StartChar;
-
-	public char EndChar;
-
-	public Point2D3 Origin;
-
-	public Point2D3 Advance;
-
-	public Point2D3 Extent;
-
-	public double Ascent;
-
-	public double Descent;
-
-	public double Width;
-
-	public char Kind;
-
-	public Point2D3 Outline;
-
-	public double Scale;
-
-	public uint Flags;
-
-	public char Left;
-
-	public char Right;
-
-	public uint PointCount;
-
-	public uint DataOffset;
-
-	public double[] Coordinates;
-
-	public RunEntry[] Segments;
-
-	public uint Tag;
-
-	public Point2D3[] Points;
-
-	public Point2D3 Minimum;
-
-	public Point2D3 Maximum;
-
-	public GlyphRecord() {
+		return (b[a] >= c[0]) && (b[a + 1] >= c[1]) && (b[a + 2] >= c[2]) && (b[a] <= c[3]) && (b[a + 1] <= c[4]) && (b[a + 2] <= c[5]);
 	}
 
 }
