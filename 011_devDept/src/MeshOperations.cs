@@ -313,7 +313,7 @@ internal static class MeshOperations {
         if (mode == 0) {
             total = (uint)RunMatching(geometry, unique, unique, labels, tolerance, point);
             if (total > 0)
-                MeshElementUtils.ApplyMap(rows, labels);
+                MeshElementUtils.Remap(rows, labels);
         } else {
             // Squared distances are compared, so the tolerance is squared once here to avoid a
             // square root per pair.
@@ -410,7 +410,7 @@ internal static class MeshOperations {
                 }
 
                 for (m = rows.GetBaseOffset(); m != otherRows.GetEndOffset(); m++)
-                    MeshElementUtils.ApplyMap(rows, labels);
+                    MeshElementUtils.Remap(rows, labels);
 
                 total += merged;
             } while (mode > 1 && merged > 0);
@@ -539,7 +539,7 @@ internal static class MeshOperations {
         // Rows are rewritten only when something was removed, since otherwise the map is the
         // identity.
         if (kept < count)
-            MeshElementUtils.ApplyMap(rows, map);
+            MeshElementUtils.Remap(rows, map);
 
         // Returns the number of vertices removed.
         return (int)(count - kept);
