@@ -20,7 +20,7 @@ internal sealed class ComponentTraversal
         Queue<uint> queue = new Queue<uint>();
 
         queue.Enqueue(current);
-        visitor.xzf(current);
+        visitor.Visit(current);
         visitedCount++;
         visited[Convert.ToInt32(current)] = true;
 
@@ -41,14 +41,14 @@ internal sealed class ComponentTraversal
                 {
                     found |= !visited[Convert.ToInt32(neighbours.GetValueAt(f))];
 
-                    if (!visited[Convert.ToInt32(neighbours.GetValueAt(f))] && !visitor.xzg(neighbours.GetValueAt(f)))
+                    if (!visited[Convert.ToInt32(neighbours.GetValueAt(f))] && !visitor.Offer(neighbours.GetValueAt(f)))
                         break;
                 }
 
                 if (found)
                 {
-                    uint next = visitor.xzh();
-                    visitor.xzf(next);
+                    uint next = visitor.Next();
+                    visitor.Visit(next);
                     visitedCount++;
                     visited[Convert.ToInt32(next)] = true;
                     queue.Enqueue(next);
@@ -74,7 +74,7 @@ internal sealed class ComponentTraversal
         Queue<uint> queue = new Queue<uint>();
 
         queue.Enqueue(current);
-        labeler.ufu(current);
+        labeler.Visit(current);
         visitedCount++;
         level++;
         visited[Convert.ToInt32(current)] = true;
@@ -94,14 +94,14 @@ internal sealed class ComponentTraversal
                 {
                     found |= !visited[Convert.ToInt32(neighbours.GetValueAt(f))];
 
-                    if (!visited[Convert.ToInt32(neighbours.GetValueAt(f))] && !labeler.ufv(neighbours.GetValueAt(f), level))
+                    if (!visited[Convert.ToInt32(neighbours.GetValueAt(f))] && !labeler.Offer(neighbours.GetValueAt(f), level))
                         break;
                 }
 
                 if (found)
                 {
-                    uint next = labeler.ufw();
-                    labeler.ufu(next);
+                    uint next = labeler.Next();
+                    labeler.Visit(next);
                     visitedCount++;
                     visited[Convert.ToInt32(next)] = true;
                     queue.Enqueue(next);
@@ -132,13 +132,13 @@ internal sealed class ComponentTraversal
         {
             FloodFillLabeled(buffer, range.Item1, labeler);
 
-            if (labeler.uft == range.Item1)
+            if (labeler.Candidate == range.Item1)
                 break;
 
-            range = new Tuple<uint, uint>(range.Item1, labeler.uft);
+            range = new Tuple<uint, uint>(range.Item1, labeler.Candidate);
             range = new Tuple<uint, uint>(range.Item2, range.Item1);
         }
 
-        result = labeler.ufq;
+        result = labeler.Depth;
     }
 }
