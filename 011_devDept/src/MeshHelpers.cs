@@ -13,7 +13,7 @@ internal static class MeshHelpers
 	{
 	    for (; first != last; first++)
 	    {
-	        MeshUtilities.CollectRange(0u, (uint)segments[first].GetNodes().Length, segments[first].GetNodes(), collector);
+	        MeshUtilities.ForEach(0u, (uint)segments[first].GetIndices().Length, segments[first].GetIndices(), collector);
 	    }
 	}
 	/// <summary>
@@ -28,7 +28,7 @@ internal static class MeshHelpers
 	    offset = grid.GetOffset();
 	    for (row = 0; row < height; row++)
 	    {
-	        uint count = TetraElement.GetNodeCount(offset);
+	        uint count = TetraElement.NbrBoundariesFromHere(offset);
 	        for (index = offset; index < offset + count; index++)
 	        {
 	            uint value = grid.GetValueAt(index);
@@ -47,7 +47,7 @@ internal static class MeshHelpers
 	    if (!grid.IsEmpty())
 	    {
 	        uint width = grid.GetWidth();
-	        triangle.Prepare();
+	        triangle.GetVertexCount();
 	    }
 	    for (row = 0; row < height; row++)
 	    {
@@ -70,7 +70,7 @@ internal static class MeshHelpers
 	    if (!grid.IsEmpty())
 	    {
 	        uint width = grid.GetWidth();
-	        segment.Prepare();
+	        segment.GetVertexCount();
 	    }
 	    for (row = 0; row < height; row++)
 	    {
@@ -92,11 +92,11 @@ internal static class MeshHelpers
 	    offset = grid.GetOffset();
 	    for (row = 0; row < height; row++)
 	    {
-	        uint count = TetraElement.GetNodeCount(offset);
+	        uint count = TetraElement.NbrBoundariesFromHere(offset);
 	        for (index = offset; index < offset + count; index++)
 	        {
 	            uint value = grid[index];
-	            target.PushBack(value);
+	            target.Append(value);
 	        }
 	        offset += pitch;
 	    }
@@ -131,7 +131,7 @@ internal static class MeshHelpers
 	        if (rows.GetValueAt(index) != uint.MaxValue)
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
-	            uint count = TetraElement.GetNodeCount(start);
+	            uint count = TetraElement.NbrBoundariesFromHere(start);
 	            position = ArrayFiller.CopyRange(start, start + count, (UIntVector)grid, position, target);
 	        }
 	    }
@@ -173,7 +173,7 @@ internal static class MeshHelpers
 	        if (rows.GetValueAt(index) != uint.MaxValue)
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
-	            for (uint count = TetraElement.GetNodeCount(start), node = start; node < start + count; node++)
+	            for (uint count = TetraElement.NbrBoundariesFromHere(start), node = start; node < start + count; node++)
 	            {
 	                collector.Collect(grid.GetValueAt(node));
 	                position++;
@@ -192,10 +192,10 @@ internal static class MeshHelpers
 	    uint sides = (uint)TetraElement.TetraTopology.NBR_BOUNDARIES;
 	    for (row = 0; row < height; row++)
 	    {
-	        side = TetraElement.FindBoundary(marker, offset, grid);
+	        side = TetraElement.WhichN(marker, offset, grid);
 	        if (side < sides)
 	        {
-	            boundary = TetraElement.AppendBoundaryNodes(side, offset, (UIntVector)grid, boundary);
+	            boundary = TetraElement.NodeIndicesFromLocalFaceNumber(side, offset, (UIntVector)grid, boundary);
 	        }
 	        offset += pitch;
 	    }
@@ -209,10 +209,10 @@ internal static class MeshHelpers
 	        if (rows.GetValueAt(index) != uint.MaxValue)
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
-	            uint side = TetraElement.FindBoundary(marker, start, grid);
+	            uint side = TetraElement.WhichN(marker, start, grid);
 	            if (side < sides)
 	            {
-	                boundary = TetraElement.AppendBoundaryNodes(side, start, (UIntVector)grid, boundary);
+	                boundary = TetraElement.NodeIndicesFromLocalFaceNumber(side, start, (UIntVector)grid, boundary);
 	            }
 	        }
 	    }
@@ -225,13 +225,13 @@ internal static class MeshHelpers
 	public static void ComputeAverageField(Geometry2 geometry, uint start, uint[] nodes, double[] result)
 	{
 	    uint dimension = geometry.GetRows();
-	    uint count = TetraElement.GetNodeCount(start);
+	    uint count = TetraElement.NbrBoundariesFromHere(start);
 	    uint target = 0;
 	    VectorMath.Fill(0, result);
 	    uint index = 0;
 	    while (index < count)
 	    {
-	        VectorKernels.AccumulateBlock(geometry.OffsetOf(nodes[(int)start]), geometry, target, result, dimension);
+	        VectorKernels.AccumulateBlock(geometry.ToOffset(nodes[(int)start]), geometry, target, result, dimension);
 	        index++;
 	        start++;
 	    }
@@ -240,7 +240,7 @@ internal static class MeshHelpers
 	
 	public static void ComputeAverageFieldForEntity(Geometry2 geometry, TetraElement element, double[] result)
 	{
-	    ComputeAverageField(geometry, 0, element.GetNodes(), result);
+	    ComputeAverageField(geometry, 0, element.GetIndices(), result);
 	}
 	
 	/// <summary>
@@ -248,8 +248,8 @@ internal static class MeshHelpers
 	/// </summary>
 	public static void ApplyRangeLimits(NearestNeighborIndex index, double[] center, double range, uint count, UIntVector result)
 	{
-	    double[] lower = ArrayOps.Copy(0, center);
-	    double[] upper = ArrayOps.Copy(0, center);
+	    double[] lower = ArrayOps.CopyFrom(0, center);
+	    double[] upper = ArrayOps.CopyFrom(0, center);
 	    VectorMath.AddScalar(-range, lower);
 	    VectorMath.AddScalar(range, upper);
 	    index.Reindex(lower, upper, count, result);
@@ -267,7 +267,7 @@ internal static class MeshHelpers
 	    {
 	        if (tags.IsValidTag(row))
 	        {
-	            sum = sum + TetraElement.ComputeMeasure(geometry, offset, grid);
+	            sum = sum + TetraElement.Measure(geometry, offset, grid);
 	        }
 	        offset += pitch;
 	    }
@@ -278,8 +278,8 @@ internal static class MeshHelpers
 	{
 	    // Bounds start inverted, so the first node sets both. With an empty range minimum stays
 	    // MaxValue and maximum stays -MaxValue.
-	    ArrayOps.Fill(minimum, System.Double.MaxValue);
-	    ArrayOps.Fill(maximum, -System.Double.MaxValue);
+	    ArrayOps.FillArray(minimum, System.Double.MaxValue);
+	    ArrayOps.FillArray(maximum, -System.Double.MaxValue);
 	    UpdateBoundsRange(geometry, first, last, nodes, minimum, maximum);
 	}
 	
@@ -288,7 +288,7 @@ internal static class MeshHelpers
 	    uint dimension = geometry.GetRows();
 	    for (; first != last; first++)
 	    {
-	        UpdateMinMax(geometry.OffsetOf(nodes.GetValueAt(first)), geometry, minimum, maximum, dimension);
+	        UpdateMinMax(geometry.ToOffset(nodes.GetValueAt(first)), geometry, minimum, maximum, dimension);
 	    }
 	}
 	
@@ -300,14 +300,14 @@ internal static class MeshHelpers
 	        double bound = minimum[(int)axis];
 	        // The value is read at offset, which advances by one per axis, so the nodes'
 	        // coordinates are stored contiguously.
-	        if (geometry.GetValue(offset) < bound)
+	        if (geometry[offset] < bound)
 	        {
-	            minimum[(int)axis] = geometry.GetValue(offset);
+	            minimum[(int)axis] = geometry[offset];
 	        }
 	        bound = maximum[(int)axis];
-	        if (geometry.GetValue(offset) > bound)
+	        if (geometry[offset] > bound)
 	        {
-	            maximum[(int)axis] = geometry.GetValue(offset);
+	            maximum[(int)axis] = geometry[offset];
 	        }
 	        axis++;
 	        offset++;
@@ -328,7 +328,7 @@ internal static class MeshHelpers
 	    HashSet<Triangle4>.Enumerator enumerator = triangles.GetEnumerator();
 	    while (enumerator.MoveNext())
 	    {
-	        grid.MatchesMask(enumerator.Current.GetNodes(), 1);
+	        grid.MatchesMask(enumerator.Current.GetIndices(), 1);
 	    }
 	    return (int)count;
 	}
@@ -336,7 +336,7 @@ internal static class MeshHelpers
 	public static int AppendNodeIds(HashSet<Segment2> segments, PixelGrid grid)
 	{
 	    uint count = (uint)segments.Count;
-	    uint width = (uint)MeshCleaner.TetrahedrdorviRia.NBR_NODES;
+	    uint width = (uint)TetraElement.TetraTopology.NBR_NODES;
 	    if (!grid.CanExpandInPlace(width, grid.GetHeight() + count, 1))
 	    {
 	        return -1;
@@ -344,7 +344,7 @@ internal static class MeshHelpers
 	    HashSet<Segment2>.Enumerator enumerator = segments.GetEnumerator();
 	    while (enumerator.MoveNext())
 	    {
-	        grid.MatchesMask(enumerator.Current.GetNodes(), 1);
+	        grid.MatchesMask(enumerator.Current.GetIndices(), 1);
 	    }
 	    return (int)count;
 	}
@@ -367,7 +367,7 @@ internal static class MeshHelpers
 	    for (row = 0; row < height; row++)
 	    {
 	        triangle = new Triangle4();
-	        VectorKernels.CopyStrided(offset, grid, 0, triangle.GetNodes(), (uint)Triangle4.TriangleSizes.NBR_BOUNDARIES);
+	        VectorKernels.CopyStrided(offset, grid, 0, triangle.GetIndices(), (uint)Triangle4.TriangleSizes.NBR_BOUNDARIES);
 	        target.Add(triangle);
 	        count++;
 	        offset += pitch;
