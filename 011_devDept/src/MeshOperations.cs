@@ -351,13 +351,13 @@ internal static class MeshOperations {
                         for (w = 0; w < rows.GetWidth(); w++) {
                             first = rows.ElementIndex(w, t);
                             if (first != uint.MaxValue) {
-                                VectorKernels.CopyStrided(geometry.VertexOffset(first), (IDoubleVector)geometry, 0, position, dim);
+                                VectorKernels.CopyStrided(geometry.ToOffset(first), (IDoubleVector)geometry, 0, position, dim);
                                 neighbours.Clear();
                                 MeshHelpers.ApplyRangeLimits(index, position, tolerance, first, neighbours);
                                 for (x = 0; x < neighbours.GetLength(); x++) {
                                     second = neighbours.GetValueAt(x);
                                     if (ArrayFiller.Find(rows, (int)rowStart, (int)rowEnd, second) != rowEnd) {
-                                        distance = VectorKernels.DistSquaredAll(position, geometry.GetVertex(second));
+                                        distance = VectorKernels.DistSquaredAll(position, geometry.GetCursorAt(second));
                                         if (distance <= squaredTolerance)
                                             pairs.Add(new Tuple<double, uint, uint>(distance, first, second));
                                     }
@@ -516,7 +516,7 @@ internal static class MeshOperations {
         ArrayFiller.FillSequential(map, 0, map.GetEndOffset());
 
         kept = position = start;
-        sourceOffset = targetOffset = geometry.VertexOffset(start);
+        sourceOffset = targetOffset = geometry.ToOffset(start);
         while (position < count) {
             if (used[(int)position]) {
                 // A copy is needed only after at least one removed vertex has opened a gap; until
@@ -534,7 +534,7 @@ internal static class MeshOperations {
             sourceOffset += pitch;
         }
 
-        geometry.Resize(dim, kept);
+        geometry.Reshape(dim, kept);
 
         // Rows are rewritten only when something was removed, since otherwise the map is the
         // identity.
@@ -631,7 +631,7 @@ internal static class MeshOperations {
                 // The side of each vertex is computed once and cached: 1 for strictly positive, -1
                 // otherwise, and 0 for not yet computed.
                 if (sides[f] == 0) {
-                    VectorKernels.DiffBlock(geometry.GetVertex(f).GetOffset(), geometry.GetVertex(f), 0, origin, 0, diff, dim);
+                    VectorKernels.DiffBlock(geometry.GetCursorAt(f).GetOffset(), geometry.GetCursorAt(f), 0, origin, 0, diff, dim);
                     double side = VectorKernels.DotAll(diff, normal);
                     // A point exactly on the plane counts as outside.
                     sides.SetAt(f, side > 0 ? 1 : -1);
