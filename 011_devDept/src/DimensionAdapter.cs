@@ -6,7 +6,7 @@ internal sealed class DimensionAdapter : AnalysisKernelBase
 {
     public DimensionAdapter(DimensionTag a) : base()
     {
-        dimension = a.Dimension;
+        dimension = a.SampleCount;
     }
 
     public double ComputeLogRatio(Sample a, Sample b, double[] u, ref double p)
@@ -14,7 +14,7 @@ internal sealed class DimensionAdapter : AnalysisKernelBase
         double d = 0;
         double e = 0;
 
-        p = DimensionTag.ComputeDistance(u, a, b, false, out d, out e);
+        p = DimensionTag.EvaluateWithBoundsOut(u, (double)a, (double)b, false, ref d, ref e);
         double result = 0;
 
         // Distances under 1e-12 count as coincident nodes: the score is 0 for the same sample
@@ -65,13 +65,13 @@ internal sealed class DimensionAdapter : AnalysisKernelBase
         Sample k = new Sample();
         double[] values = new double[dimension];
 
-        VectorKernels.DiffBlock(nodeIds.GetOffset(b), nodeIds, nodeIds.GetOffset(a), nodeIds, 0, values, dimension);
+        VectorKernels.DiffBlock(nodeIds.ToOffset(b), nodeIds, nodeIds.ToOffset(a), nodeIds, 0, values, dimension);
 
         // first map point
-        nodesMap.FillSample(a, j);
+        nodesMap.CopyValueTo(a, j);
 
         // second map point
-        nodesMap.FillSample(b, k);
+        nodesMap.CopyValueTo(b, k);
 
         return ComputeLogRatio(j, k, values);
     }
@@ -85,10 +85,10 @@ internal sealed class DimensionAdapter : AnalysisKernelBase
         Sample k = new Sample();
         double[] values = new double[dimension];
 
-        VectorKernels.DiffBlock(nodeIds.GetOffset(b), nodeIds, nodeIds.GetOffset(a), nodeIds, 0, values, dimension);
+        VectorKernels.DiffBlock(nodeIds.ToOffset(b), nodeIds, nodeIds.ToOffset(a), nodeIds, 0, values, dimension);
 
         // second map point
-        nodesMap.FillSample(b, k);
+        nodesMap.CopyValueTo(b, k);
 
         return ComputeLogRatio(c, k, values);
     }
@@ -99,15 +99,15 @@ internal sealed class DimensionAdapter : AnalysisKernelBase
         Sample k = new Sample();
         double[] values = new double[dimension];
 
-        nodesMap.FillSample(a, j);
-        nodesMap.FillSample(b, k);
+        nodesMap.CopyValueTo(a, j);
+        nodesMap.CopyValueTo(b, k);
 
-        VectorKernels.DiffBlock(nodeIds.GetOffset(b), nodeIds, nodeIds.GetOffset(a), nodeIds, 0, values, dimension);
+        VectorKernels.DiffBlock(nodeIds.ToOffset(b), nodeIds, nodeIds.ToOffset(a), nodeIds, 0, values, dimension);
 
         double x, y;
         double z = VectorMath.Normalize(values);
-        x = j.GetValue();
-        y = k.GetValue();
+        x = (double)j;
+        y = (double)k;
 
         // The direction is +1 only when the second node's value is strictly larger, so equal
         // values give -1.
