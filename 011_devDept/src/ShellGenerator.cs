@@ -4,19 +4,8 @@ using System.Collections;
 /// Builds candidate shells of tetrahedra around the edge between two apex nodes and keeps the
 /// best-scoring one.
 /// </summary>
-internal sealed class ShellGenerator
+internal sealed partial class ShellGenerator
 {
-	internal class EdgeFilter
-	{
-		public EdgeFilter()
-		{
-		}
-
-		public virtual bool ContainsEdge(Segment2 segment)
-		{
-			return false;
-		}
-	}
 	public enum ShellLimits
 	{
 		SOLID_NODES = 4,
