@@ -219,7 +219,7 @@ internal sealed class ActivationLicense : License
       components = new EntryCollection();
       components.AddChangedHandler( new ChangeEventHandler(OnComponentsChanged) );
 
-      keyStore = new LicenseKeyStore( this );
+      keyStore = new LicenseInformation( this );
       ( (IEventSource)keyStore ).AddHandler(
          new StatusChangedHandler( OnKeyStoreChanged ) );
       }
@@ -330,7 +330,7 @@ internal sealed class ActivationLicense : License
    [System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
    private bool isAdministrator;
    [System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
-   private LicenseKeyStore keyStore;
+   private LicenseInformation keyStore;
 
    [System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
    private ProtectionLevel protectionLevel = ProtectionLevel.Automatic;
@@ -687,7 +687,7 @@ internal sealed class ActivationLicense : License
          }
       }
 
-   public LicenseKeyStore GetKeyStore()
+   public LicenseInformation GetKeyStore()
       {
       EnsureUnlocked();
       return keyStore;
@@ -696,12 +696,12 @@ internal sealed class ActivationLicense : License
    public string GetStoredKey()
       {
       EnsureUnlocked();
-      return keyStore.GetKey();
+      return keyStore.GetAlias();
       }
 
    public void SetStoredKey( string value )
       {
-      keyStore.SetKey( value );
+      keyStore.SetAlias( value );
       }
 
    public bool IsActivated()
@@ -827,7 +827,7 @@ internal sealed class ActivationLicense : License
    public bool IsKeyMismatched()
       {
       EnsureUnlocked();
-      return IsActivated() && GetStoredKey() != null && GetStoredKey() != GetKeyStore().GetDefaultKey();
+      return IsActivated() && GetStoredKey() != null && GetStoredKey() != GetKeyStore().GetName();
       }
 
    public bool ShouldPersistKey()
@@ -873,7 +873,7 @@ internal sealed class ActivationLicense : License
       string stored;
       bool transient = false;
       ImpersonationScope state;
-      bool originalTransient = GetKeyStore().IsTransient();
+      bool originalTransient = GetKeyStore().GetEnabled();
       publicKey = session.GetEncodedPublicKey();
       HookUnload();
       try
@@ -890,11 +890,11 @@ internal sealed class ActivationLicense : License
                }
 
             if( licenses.GetOwner() == null ) licenses.SetOwner( this );
-            originalKey = keyStore.GetKey();
+            originalKey = keyStore.GetAlias();
 
             if( isActivated )
                {
-               if( session.GetLicenseSettings().ForceSerialSearch() || keyStore.GetKey() == null || keyStore.IsTransient() )
+               if( session.GetLicenseSettings().ForceSerialSearch() || keyStore.GetAlias() == null || keyStore.GetEnabled() )
                   {
                   serial = null;
                   serials = session.GetLicenseSettings().GetEntries();
@@ -902,7 +902,7 @@ internal sealed class ActivationLicense : License
                      {
                      foreach( string candidate in serials )
                         {
-                        if( candidate != null && ( keyStore.IsTransient() || candidate != keyStore.GetKey() ) && ValidateSerial( session, candidate ) == ValidationResult.Valid )
+                        if( candidate != null && ( keyStore.GetEnabled() || candidate != keyStore.GetAlias() ) && ValidateSerial( session, candidate ) == ValidationResult.Valid )
                            {
                            serial = candidate;
                            transient = !session.GetLicenseSettings().PersistSerials();
@@ -921,7 +921,7 @@ internal sealed class ActivationLicense : License
                         {
                         foreach( string candidate in serials )
                            {
-                           if( candidate != null && ( keyStore.IsTransient() || candidate != keyStore.GetKey() ) && ValidateSerial( session, candidate ) == ValidationResult.Valid )
+                           if( candidate != null && ( keyStore.GetEnabled() || candidate != keyStore.GetAlias() ) && ValidateSerial( session, candidate ) == ValidationResult.Valid )
                               {
                               serial = candidate;
                               transient = !session.GetLicenseSettings().PersistSerials();
@@ -936,7 +936,7 @@ internal sealed class ActivationLicense : License
                      string keyName = StringLookup.GetString( 1159761880 );
                      index = GetDocument().GetRevision();
                      stored = ReadStoredValue( null, keyName + index.ToString(), AccessMode.SharedOrUser ) as string;
-                     if( stored != null && stored != StringLookup.GetString( 1159775025 ) && stored != keyStore.GetKey() && ValidateSerial( session, stored ) == ValidationResult.Valid )
+                     if( stored != null && stored != StringLookup.GetString( 1159775025 ) && stored != keyStore.GetAlias() && ValidateSerial( session, stored ) == ValidationResult.Valid )
                         serial = stored;
                      }
 
@@ -948,19 +948,19 @@ internal sealed class ActivationLicense : License
                      return ValidationResult.Invalid;
                      }
 
-                  if( keyStore.GetKey() != serial )
+                  if( keyStore.GetAlias() != serial )
                      {
-                     keyStore.SetKey( serial );
-                     keyStore.SetTransient( transient );
+                     keyStore.SetAlias( serial );
+                     keyStore.SetEnabled( transient );
                      keyChanged = true;
                      }
                   }
                else
                   {
-                  if( keyStore.GetKey() == null )
+                  if( keyStore.GetAlias() == null )
                      return session.ReportError( StringLookup.GetString( 1159775040 ), this, null, ErrorSeverity.Low );
 
-                  result = ValidateSerial( session, keyStore.GetKey() );
+                  result = ValidateSerial( session, keyStore.GetAlias() );
                   if( result != ValidationResult.Valid ) return result;
                   }
                }
@@ -972,10 +972,10 @@ internal sealed class ActivationLicense : License
             if( userKey == null || clearedTicks == 0L )
                {
                keyDirty = false;
-               if( keyStore.GetKey() != originalKey )
+               if( keyStore.GetAlias() != originalKey )
                   {
-                  keyStore.SetKey( originalKey );
-                  keyStore.SetTransient( originalTransient );
+                  keyStore.SetAlias( originalKey );
+                  keyStore.SetEnabled( originalTransient );
                   }
                return ValidationResult.Invalid;
                }
@@ -990,12 +990,12 @@ internal sealed class ActivationLicense : License
 
                isModified = true;
                if( !session.GetLicenseSettings().IsMultiUserMode() && session.GetLicenseSettings().UseStoredSerials() )
-                  WriteStoredValue( null, storeName, keyStore.IsTransient() ? null : keyStore.GetKey(), AccessMode.SharedOrUser );
+                  WriteStoredValue( null, storeName, keyStore.GetEnabled() ? null : keyStore.GetAlias(), AccessMode.SharedOrUser );
                }
             else if( result == ValidationResult.Invalid || result == ValidationResult.Canceled )
                {
                keyDirty = false;
-               if( keyStore.GetKey() != originalKey ) keyStore.SetKey( originalKey );
+               if( keyStore.GetAlias() != originalKey ) keyStore.SetAlias( originalKey );
                }
 
             storageReadOnly |= session.GetLicenseSettings().IsStorageReadOnly();
@@ -1014,26 +1014,26 @@ internal sealed class ActivationLicense : License
       byte[] data;
       if( !session.TryParseCode( serial, keyStore, out code, out data ) )
          {
-         session.ReportError( StringLookup.GetString( 1159775147 ), this, codeData, keyStore.Code );
+         session.ReportError( StringLookup.GetString( 1159775147 ), this, codeData, keyStore.version );
          return false;
          }
 
-      keyStore.Code = code;
+      keyStore.version = code;
       codeData = data;
       return true;
       }
 
    private ValidationResult ValidateSerial( LicenseSession session, string serial )
       {
-      if( !session.TryParseCode( serial, keyStore, out keyStore.Code, out codeData ) )
+      if( !session.TryParseCode( serial, keyStore, out keyStore.version, out codeData ) )
          {
-         session.ReportError( StringLookup.GetString( 1159775147 ), this, codeData, keyStore.Code );
+         session.ReportError( StringLookup.GetString( 1159775147 ), this, codeData, keyStore.version );
          return session.ReportError( StringLookup.GetString( 1159776594 ), this, MaskKey( serial ) );
          }
 
-      if( keyStore.Code < keyStore.GetMinimumCode() || keyStore.Code > keyStore.GetMaximumCode() || ( keyStore.Code - keyStore.GetMinimumCode() ) % keyStore.GetCodeStep() != 0 )
+      if( keyStore.version < keyStore.GetOrdinal() || keyStore.version > keyStore.GetLimit() || ( keyStore.version - keyStore.GetOrdinal() ) % keyStore.GetStep() != 0 )
          {
-         session.LogMessage( StringLookup.GetString( 1159775202 ), this, keyStore.Code, keyStore.GetMinimumCode(), keyStore.GetMaximumCode() );
+         session.LogMessage( StringLookup.GetString( 1159775202 ), this, keyStore.version, keyStore.GetOrdinal(), keyStore.GetLimit() );
          return session.ReportError( StringLookup.GetString( 1159776594 ), this, MaskKey( serial ) );
          }
 
@@ -1044,7 +1044,7 @@ internal sealed class ActivationLicense : License
             {
             if( string.Compare( entry, serial, true ) == 0 )
                {
-               if( serial != keyStore.GetKey() ) keyChanged = true;
+               if( serial != keyStore.GetAlias() ) keyChanged = true;
                return ValidationResult.Valid;
                }
             }
@@ -1074,7 +1074,7 @@ internal sealed class ActivationLicense : License
          WriteStoredValue( null, StringLookup.GetString( 1159774760 ), updated, AccessMode.SharedOrUser );
          }
 
-      if( serial != keyStore.GetKey() ) keyChanged = true;
+      if( serial != keyStore.GetAlias() ) keyChanged = true;
       return ValidationResult.Valid;
       }
 
@@ -1129,7 +1129,7 @@ internal sealed class ActivationLicense : License
       EnsureUnlocked();
       if( !isActivated ) return false;
       if( b == null || b.Trim().Length == 0 ) return false;
-      if( b == keyStore.GetKey() )
+      if( b == keyStore.GetAlias() )
          {
          int num;
          byte[] data;
@@ -1138,7 +1138,7 @@ internal sealed class ActivationLicense : License
 
       if( ValidateSerial(a, b) == ValidationResult.Valid )
       {
-      keyStore.SetKey( b );
+      keyStore.SetAlias( b );
       return true;
       }
 
@@ -1674,7 +1674,7 @@ internal sealed class ActivationLicense : License
 
       if( isEncrypted ) return String.Format( StringLookup.GetString(1159774217), id );
 
-      string targetUrl = ( this.GetStoredKey() == null ) ? this.GetKeyStore().GetDefaultKey() : this.GetStoredKey();
+      string targetUrl = ( this.GetStoredKey() == null ) ? this.GetKeyStore().GetName() : this.GetStoredKey();
       if( targetUrl == null ) return id;
 
       return String.Format( StringLookup.GetString(1159763542), id, targetUrl );
@@ -2579,7 +2579,7 @@ internal sealed class ActivationLicense : License
       {
       EnsureUnlocked();
 
-      if( this.keyStore.GetKey() == null || codeData == null )
+      if( this.keyStore.GetAlias() == null || codeData == null )
          return false;
 
       return ( codeData[0] & (int)layers ) == (int)layers;
@@ -2589,7 +2589,7 @@ internal sealed class ActivationLicense : License
       {
       EnsureUnlocked();
 
-      int i = this.keyStore.GetFlagNames().IndexOf( name );
+      int i = ((System.Collections.IList)this.keyStore.GetValues()).IndexOf( name );
       if( i == -1 ) return false;
       return this.HasFlag( (LicenseFlags)( 1 << i ) );
       }

@@ -1613,7 +1613,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
         StringBuilder builder = new StringBuilder(code);
 
-        string prefix = validationCode.GetPrefix();
+        string prefix = validationCode.GetName();
         if (prefix == null || prefix.IndexOf('-') == -1)
         {
             builder.Replace(StringLookup.GetString(1159788250), string.Empty);
@@ -1665,7 +1665,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 case CodeAlgorithm.ActivationCode:
                 case CodeAlgorithm.Basic:
                 case CodeAlgorithm.Advanced:
-                    alphabet = validationCode.GetAlphabet();
+                    alphabet = validationCode.GetCode();
                     break;
                 default:
                     continue;
@@ -1924,7 +1924,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         bytes[1] ^= mask;
         bytes[2] ^= mask;
         bytes[3] ^= mask;
-        return ArgumentGuard.Encode(bytes, holder.Owner.GetKeyStore().GetAlphabet());
+        return ArgumentGuard.Encode(bytes, holder.Owner.GetKeyStore().GetCode());
     }
 
     public bool IsOutOfRange(CountHolder holder)
@@ -2039,18 +2039,18 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         buffer[0] = 0x3F;
         Array.Copy(message, 0, buffer, 1, message.Length);
         Array.Copy(message, 0, buffer, 17, 1);
-        StringBuilder builder = new StringBuilder(ArgumentGuard.Encode(buffer, item.Owner.GetKeyStore().GetAlphabet(), -1, 0, buffer.Length, true));
+        StringBuilder builder = new StringBuilder(ArgumentGuard.Encode(buffer, item.Owner.GetKeyStore().GetCode(), -1, 0, buffer.Length, true));
 
         for (int i = 5; i < builder.Length; i += 6)
         {
             builder.Insert(i, '-');
         }
 
-        if (item.Owner.GetKeyStore().GetPrefix() != null && item.Owner.GetKeyStore().GetPrefix().IndexOf('-') == -1)
+        if (item.Owner.GetKeyStore().GetName() != null && item.Owner.GetKeyStore().GetName().IndexOf('-') == -1)
         {
             builder.Insert(0, '-');
         }
-        builder.Insert(0, item.Owner.GetKeyStore().GetPrefix());
+        builder.Insert(0, item.Owner.GetKeyStore().GetName());
 
         IssuedKeys[(LicenseComponent2)item] = builder.ToString();
         return builder.ToString();
@@ -2527,9 +2527,9 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             List<string> prefixes = new List<string>();
             foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetLicenses())
             {
-                if (!license.IsEncrypted() && license.GetKeyStore().GetPrefix() != null)
+                if (!license.IsEncrypted() && license.GetKeyStore().GetName() != null)
                 {
-                    prefixes.Add(license.GetKeyStore().GetPrefix());
+                    prefixes.Add(license.GetKeyStore().GetName());
                 }
             }
             if (prefixes.Count == 0)

@@ -387,6 +387,10 @@ internal abstract class ContainerBase : System.Collections.ICollection, System.C
         return (this.suspendCount > 0);
     }
     
+    /// <summary>Releases what a subclass holds; the array itself holds nothing to release.</summary>
+    protected virtual void Dispose(bool disposing) {
+    }
+    
     /// <summary>Makes this array read only.</summary>
     public void Clear2() {
         this.MakeReadOnly(true);

@@ -4,30 +4,27 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace devDept.Graphics
-{
 	[Serializable]
 	internal sealed class ElementCollection : ContainerBase
 	{
 		public ElementCollection() { }
 		[System.Runtime.CompilerServices.IndexerName("Item")]
 		[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-		public Element this[int index] { get { return GetInnerList()[index] as Element; } set { GetInnerList()[index] = value; } }
-		public int Add4(Element item) { return GetInnerList().Add(item); }
+		public ProductBindingRule this[int index] { get { return AsList()[index] as ProductBindingRule; } set { AsList()[index] = value; } }
+		public int Add4(ProductBindingRule item) { return AsList().Add(item); }
 		/// <summary>
 		/// A null array is ignored rather than rejected, leaving the collection unchanged.
 		/// </summary>
-		public void AddRange(Element[] items) { if (items == null) { return; } foreach (Element element in items) { Add4(element); } }
+		public void AddRange(ProductBindingRule[] items) { if (items == null) { return; } foreach (ProductBindingRule element in items) { Add4(element); } }
 		/// <summary>
 		/// Iterates the source as a plain IEnumerable and re-adds each item through Add4, so
 		/// passing this same collection would modify it while enumerating it.
 		/// </summary>
-		public void AddRange(ElementCollection items) { if (items == null) { return; } foreach (Element element in (IEnumerable)items) { Add4(element); } }
-		public void Insert3(int index, Element item) { GetInnerList().Insert(index, item); }
-		public void Remove3(Element item) { GetInnerList().Remove(item); }
-		public void CopyTo3(Element[] array, int index) { GetInnerList().CopyTo(array, index); }
-		public int IndexOf3(Element item) { return GetInnerList().IndexOf(item); }
-		public bool Contains3(Element item) { return GetInnerList().Contains(item); }
+		public void AddRange(ElementCollection items) { if (items == null) { return; } foreach (ProductBindingRule element in (IEnumerable)items) { Add4(element); } }
+		public void Insert3(int index, ProductBindingRule item) { AsList().Insert(index, item); }
+		public void Remove3(ProductBindingRule item) { AsList().Remove(item); }
+		public void CopyTo3(ProductBindingRule[] array, int index) { AsList().CopyTo(array, index); }
+		public int IndexOf3(ProductBindingRule item) { return AsList().IndexOf(item); }
+		public bool Contains3(ProductBindingRule item) { return AsList().Contains(item); }
 		protected override void Dispose(bool disposing) { base.Dispose(disposing); }
 	}
-}
