@@ -894,7 +894,7 @@ internal sealed class ActivationLicense : License
 
             if( isActivated )
                {
-               if( session.GetLicenseSettings().ForceSerialSearch() || keyStore.GetAlias() == null || keyStore.GetEnabled() )
+               if( session.GetLicenseSettings().IsDiagnosticsEnabled() || keyStore.GetAlias() == null || keyStore.GetEnabled() )
                   {
                   serial = null;
                   serials = session.GetLicenseSettings().GetEntries();
@@ -905,7 +905,7 @@ internal sealed class ActivationLicense : License
                         if( candidate != null && ( keyStore.GetEnabled() || candidate != keyStore.GetAlias() ) && ValidateSerial( session, candidate ) == ValidationResult.Valid )
                            {
                            serial = candidate;
-                           transient = !session.GetLicenseSettings().PersistSerials();
+                           transient = !session.GetLicenseSettings().IsHostedMode();
                            break;
                            }
                         }
@@ -924,14 +924,14 @@ internal sealed class ActivationLicense : License
                            if( candidate != null && ( keyStore.GetEnabled() || candidate != keyStore.GetAlias() ) && ValidateSerial( session, candidate ) == ValidationResult.Valid )
                               {
                               serial = candidate;
-                              transient = !session.GetLicenseSettings().PersistSerials();
+                              transient = !session.GetLicenseSettings().IsHostedMode();
                               break;
                               }
                            }
                         }
                      }
 
-                  if( serial == null && !session.GetLicenseSettings().ForceSerialSearch() && !session.GetLicenseSettings().IsMultiUserMode() && session.GetLicenseSettings().UseStoredSerials() )
+                  if( serial == null && !session.GetLicenseSettings().IsDiagnosticsEnabled() && !session.GetLicenseSettings().IsActivated() && session.GetLicenseSettings().IsServerMode() )
                      {
                      string keyName = StringLookup.GetString( 1159761880 );
                      index = GetDocument().GetRevision();
@@ -943,7 +943,7 @@ internal sealed class ActivationLicense : License
                   if( serial == null || serial.Length == 0 )
                      {
                      if( session.GetLastValidationError() == null || session.GetLastValidationError().GetCode() != StringLookup.GetString( 1159776594 ) )
-                        return session.ReportError( session.GetLicenseSettings().ForceSerialSearch() ? StringLookup.GetString( 1159775076 ) : StringLookup.GetString( 1159775040 ), this, null, ErrorSeverity.Low );
+                        return session.ReportError( session.GetLicenseSettings().IsDiagnosticsEnabled() ? StringLookup.GetString( 1159775076 ) : StringLookup.GetString( 1159775040 ), this, null, ErrorSeverity.Low );
 
                      return ValidationResult.Invalid;
                      }
@@ -989,7 +989,7 @@ internal sealed class ActivationLicense : License
                   if( session.TryUnlockComponent( other ) && other != this ) other.Deactivate( false );
 
                isModified = true;
-               if( !session.GetLicenseSettings().IsMultiUserMode() && session.GetLicenseSettings().UseStoredSerials() )
+               if( !session.GetLicenseSettings().IsActivated() && session.GetLicenseSettings().IsServerMode() )
                   WriteStoredValue( null, storeName, keyStore.GetEnabled() ? null : keyStore.GetAlias(), AccessMode.SharedOrUser );
                }
             else if( result == ValidationResult.Invalid || result == ValidationResult.Canceled )
@@ -998,7 +998,7 @@ internal sealed class ActivationLicense : License
                if( keyStore.GetAlias() != originalKey ) keyStore.SetAlias( originalKey );
                }
 
-            storageReadOnly |= session.GetLicenseSettings().IsStorageReadOnly();
+            storageReadOnly |= session.GetLicenseSettings().IsUpdateAllowed();
             return result;
             }
          }
@@ -2227,7 +2227,7 @@ internal sealed class ActivationLicense : License
                                           if( cg != null )
                                           {
                                              cg.ReportError( StringLookup.GetString(1159781349), this );
-                                             if( cg.GetLicenseSettings().IsMultiUserMode() )
+                                             if( cg.GetLicenseSettings().IsActivated() )
                                                 {
                                                 cg.ReportError( new ExceptionInformation( StringLookup.GetString(1159780875), this, null, ErrorSeverity.Low ) );
                                                 }
@@ -2462,7 +2462,7 @@ internal sealed class ActivationLicense : License
 
          if (!this.storageReadOnly)
          {
-         if (iksi == null || (!iksi.GetLicenseSettings().IsMultiUserMode() || !iksi.GetLicenseSettings().IsStorageReadOnly()))
+         if (iksi == null || (!iksi.GetLicenseSettings().IsActivated() || !iksi.GetLicenseSettings().IsUpdateAllowed()))
             {
             tablesDirty = true;
             SaveIfNeeded();

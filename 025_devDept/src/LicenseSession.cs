@@ -1852,13 +1852,13 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             return RecordFailure();
         }
 
-        if (value < validationCode.GetLowerBound() || value > validationCode.GetUpperBound())
+        if (value < validationCode.GetOrdinal() || value > validationCode.GetLimit())
         {
             LogMessage(StringLookup.GetString(1159736790), Array.Empty<object>());
             return RecordFailure();
         }
 
-        if ((value - validationCode.GetLowerBound()) % validationCode.GetIncrement() != 0)
+        if ((value - validationCode.GetOrdinal()) % validationCode.GetStep() != 0)
         {
             LogMessage(StringLookup.GetString(1159736332), Array.Empty<object>());
             return RecordFailure();
@@ -1879,7 +1879,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         CallerGuard.ThrowIfNull(holder, StringLookup.GetString(1159788970));
 
         LicenseComponent2 component = holder as LicenseComponent2;
-        byte[] buffer = DecodeCode(code, component.Owner.GetStoredKey(), component.Owner.GetKeyStore(), new CodeAlgorithm[] { holder.GetAlgorithm() });
+        byte[] buffer = DecodeCode(code, component.Owner.GetStoredKey(), component.Owner.GetKeyStore(), new CodeAlgorithm[] { holder.CodeAlgorithm });
 
         if (buffer == null)
             return RecordFailure();
