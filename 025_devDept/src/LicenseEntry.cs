@@ -26,7 +26,7 @@ internal sealed class LicenseEntry : BindableBase
 	public uint Flags;
 	public BlockInfo[] Items;
 
-	public ByteBuffer Cache = new ByteBuffer();
+	public ByteBuffer Cache = ByteBuffer.Create(0);
 
 	public LicenseEntry()
 	{

@@ -26,10 +26,10 @@ abstract class LicenseGuard : IDisposable {
     internal DisplayText primaryText;
     internal DisplayText secondaryText;
     internal DisplayText footerText;
-    internal FeatureSet2 Features = null;
+    internal FeatureSet Features = null;
     internal DisplayText extraText;
 
-    FeatureSet2 descriptor;
+    FeatureSet descriptor;
     
     string title;
     string subtitle;
@@ -156,7 +156,7 @@ abstract class LicenseGuard : IDisposable {
         }
     }
 
-    public string DescriptorText() => descriptor.feh();
+    public string DescriptorText() => descriptor.GetDescription();
 
     public string GetTitle() => title;
     private void SetTitle(string a) => title = a;
