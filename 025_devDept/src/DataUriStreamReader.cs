@@ -64,7 +64,7 @@ internal sealed class DataUriStreamReader : IWebLink
         }
         else if (license.GetDocument() != null && string.Compare(uri.Host, StringLookup.GetString(1159783949), true) == 0)
         {
-            data = license.GetDocument().apzp().GetData(path);
+            data = license.GetDocument().GetRelations().GetData(path);
         }
         else
         {

@@ -365,7 +365,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     {
                         if (rootComponent == null || (object)rootComponent.GetDocument() != document)
                         {
-                            foreach (object child in document.GetLicenses())
+                            foreach (object child in document.GetItems())
                             {
                                 ((ActivationLicense)child).ClearCachedEntries();
                             }
@@ -1095,7 +1095,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             }
             if (license != null)
             {
-                string location = license.GetDocument().GetPath();
+                string location = license.GetDocument().GetLocation();
                 if (license.HasValidDocument())
                 {
                     location = targetType.Assembly.GetName().Name;
@@ -1510,7 +1510,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         if (document != null)
         {
             bool unlocked = true;
-            foreach (object item in document.GetLicenses())
+            foreach (object item in document.GetItems())
             {
                 unlocked &= TryUnlockComponent(item);
             }
@@ -2175,14 +2175,14 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
                 if (source != null)
                 {
-                    foreach (ActivationLicense item in source.GetDocument().GetLicenses())
+                    foreach (ActivationLicense item in source.GetDocument().GetItems())
                     {
                         UnlockComponent(item);
                     }
                     MemoryStream stream = new MemoryStream();
                     try
                     {
-                        source.GetDocument().Save(stream);
+                        source.GetDocument().SaveStream(stream);
                         payload = stream.ToArray();
                     }
                     finally
@@ -2234,7 +2234,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     try
                     {
                         document = new LicenseDocument();
-                        document.Load(stream);
+                        document.LoadStream(stream);
                         Track(document);
                     }
                     finally
@@ -2243,41 +2243,41 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     }
 
                     if (document.GetKind() == DocumentKind.Replacement)
-                        document.filePath = source.GetDocument().GetPath();
+                        document.location = source.GetDocument().GetLocation();
 
-                    if (document.filePath == null)
+                    if (document.location == null)
                     {
-                        if (source.GetDocument().GetPath() != null)
+                        if (source.GetDocument().GetLocation() != null)
                         {
-                            string path = source.GetDocument().GetPath();
+                            string path = source.GetDocument().GetLocation();
                             if (path.StartsWith(StringLookup.GetString(1159783723)))
                             {
                                 path = path.Substring(9);
                             }
-                            document.filePath = Path.Combine(Path.GetDirectoryName(path), source.GetInstanceId() + StringLookup.GetString(1159783848));
+                            document.location = Path.Combine(Path.GetDirectoryName(path), source.GetInstanceId() + StringLookup.GetString(1159783848));
                         }
                         else
                         {
-                            document.filePath = SecurityConfig.GetConfigRelativePath(source.GetInstanceId() + StringLookup.GetString(1159783848));
+                            document.location = SecurityConfig.GetConfigRelativePath(source.GetInstanceId() + StringLookup.GetString(1159783848));
                         }
                     }
 
-                    succeeded = document.GetLicenses().Count > 0;
+                    succeeded = document.GetItems().Count > 0;
 
                     if (succeeded)
                     {
-                        if (document.GetProperties()[StringLookup.GetString(1159735828)] == StringLookup.GetString(1159758045))
+                        if (document.GetAttributeMap()[StringLookup.GetString(1159735828)] == StringLookup.GetString(1159758045))
                         {
                             needsReactivation = true;
-                            document.GetProperties().Remove(StringLookup.GetString(1159735828));
+                            document.GetAttributeMap().Remove(StringLookup.GetString(1159735828));
                         }
-                        else if (document.GetIdentity() != source.GetDocument().GetIdentity() || document.GetLicenses()[source.GetInstanceId()] == null)
+                        else if (document.GetIdentifier() != source.GetDocument().GetIdentifier() || document.GetItems()[source.GetInstanceId()] == null)
                         {
                             needsReactivation = true;
                         }
                         else
                         {
-                            received = document.GetLicenses()[source.GetInstanceId()];
+                            received = document.GetItems()[source.GetInstanceId()];
                             bool hasBinding = false;
                             bool matchesBinding = false;
                             string expected = component == null ? string.Empty : StringLookup.GetString(1159735847) + component.GetIdentifier();
@@ -2348,7 +2348,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         if (needsReactivation)
         {
             if (document != null)
-                document.SetDirty(this, true);
+                document.Commit(this, true);
             ApplyDocument(document, received == null ? null : received.GetInstanceId());
         }
 
@@ -2369,7 +2369,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
         if (!needsReactivation && document != null)
         {
-            foreach (ActivationLicense item in document.GetLicenses())
+            foreach (ActivationLicense item in document.GetItems())
                 TryUnlockComponent(item);
         }
 
@@ -2392,13 +2392,13 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         ActiveDocument = document;
         if (instanceId != null)
         {
-            SelectedComponent = document.GetLicenses()[instanceId];
+            SelectedComponent = document.GetItems()[instanceId];
         }
         else
         {
             SelectedComponent = null;
         }
-        foreach (ActivationLicense license in document.GetLicenses())
+        foreach (ActivationLicense license in document.GetItems())
         {
             registeredComponents.RemoveItem(license);
             if (SelectedComponent == null && !license.IsEncrypted())
@@ -2409,7 +2409,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 }
             }
         }
-        ActiveDocument.SetDirty(this, false);
+        ActiveDocument.Commit(this, false);
         return ValidationResult.Retry;
     }
 
@@ -2423,7 +2423,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         if (license.GetDocument() == null)
         {
             LicenseDocument document = new LicenseDocument();
-            document.GetLicenses().AddItem(license);
+            document.GetItems().AddItem(license);
         }
         if (license.GetUserKey() == null)
         {
@@ -2445,7 +2445,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         {
             foreach (string candidate in GetCandidateKeys())
             {
-                foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetLicenses())
+                foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetItems())
                 {
                     int value;
                     byte[] info;
@@ -2525,7 +2525,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 return keys;
             }
             List<string> prefixes = new List<string>();
-            foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetLicenses())
+            foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetItems())
             {
                 if (!license.IsEncrypted() && license.GetKeyStore().GetName() != null)
                 {
