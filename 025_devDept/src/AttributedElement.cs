@@ -92,11 +92,11 @@ internal abstract class AttributedElement : LicenseComponent2, AttributeMap, ILi
 		ActivationLicense license = Owner;
 		// Older formats store the name as its own attribute; the current format version takes both
 		// paths.
-		if (license != null && license.GetFormatVersion() <= ActivationLicense.apps && Name != null)
+		if (license != null && license.GetFormatVersion() <= ActivationLicense.LatestVersion && Name != null)
 		{
 			writer.WriteAttributeString(StringLookup.GetString(1159740296), Name);
 		}
-		if (license == null || license.GetFormatVersion() >= ActivationLicense.apps)
+		if (license == null || license.GetFormatVersion() >= ActivationLicense.LatestVersion)
 		{
 			// && binds before ||, so this holds whenever the dictionary is not empty.
 			if (Name != null && Attributes.Count > 1 || Attributes.Count > 0)

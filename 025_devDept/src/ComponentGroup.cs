@@ -189,7 +189,7 @@ internal sealed class ComponentGroup : LicenseComponent2
   {
     if (pkgType == SaveOptions.Signing)
     {
-      RequireVersion(ActivationLicense.MinimumVersion);
+      RequireVersion(ActivationLicense.FormatVersion4);
       LicenseComponent2 parent = GetDetachedChildren().GetOwnerItem() as LicenseComponent2;
       if (parent == null)
       {

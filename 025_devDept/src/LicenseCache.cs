@@ -781,7 +781,7 @@ internal sealed class LicenseCache : LicenseProvider
 
         if (!context.GetLicenseSettings().IsCachedMode())
         {
-            result.IsCached = true;
+            result.isCached = true;
             ActivationLicense currentLicense = cacheTable[keyName] as ActivationLicense;
             // The old entry is disposed only when it is a different license from a different
             // document. Replacing a license with a sibling from the same document keeps the shared
@@ -1719,15 +1719,15 @@ internal sealed class LicenseCache : LicenseProvider
                 license = entry.Value as ActivationLicense;
                 license.SaveToStore(false);
                 license.ClearCachedEntries();
-                if (license.WaitingSessions != null)
+                if (license.pendingChanges != null)
                 {
                     ArrayList disposals = new ArrayList();
                     // SyncRoot is already held here. Monitor locks are re-entrant, so this nested
                     // lock succeeds on the same thread.
                     lock (SyncRoot)
                     {
-                        disposals.AddRange(license.WaitingSessions);
-                        license.WaitingSessions.Clear();
+                        disposals.AddRange(license.pendingChanges);
+                        license.pendingChanges.Clear();
                     }
                     foreach (LicenseSession session in disposals)
                     {

@@ -1100,7 +1100,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 {
                     location = targetType.Assembly.GetName().Name;
                 }
-                if (license.isMonitored && !HasWorkers())
+                if (license.isFlagged && !HasWorkers())
                 {
                     summaryError = new ExceptionInformation(StringLookup.GetString(1159737154), license, null, ErrorSeverity.Low, new object[] { license, location });
                 }
@@ -1226,15 +1226,15 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             worker.thread.IsBackground = true;
             worker.thread.SetApartmentState(ApartmentState.STA);
             workers.Add(component.GetIdentifier(), worker);
-            if (component.Owner.sessions == null)
+            if (component.Owner.pendingChanges == null)
             {
-                component.Owner.sessions = new ArrayList();
+                component.Owner.pendingChanges = new ArrayList();
             }
             lock (LicenseCache.SyncRoot)
             {
-                if (!component.Owner.sessions.Contains(this))
+                if (!component.Owner.pendingChanges.Contains(this))
                 {
-                    component.Owner.sessions.Add(this);
+                    component.Owner.pendingChanges.Add(this);
                 }
             }
         }
@@ -2822,7 +2822,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     {
                         lock (owner)
                         {
-                            license.sessions.Remove(owner);
+                            license.pendingChanges.Remove(owner);
                             owner.Dispose();
                         }
                     }

@@ -57,7 +57,7 @@ internal sealed class ItemNode : LicenseComponent2 {
         // The recent-match entry is keyed by this group's qualified id plus a fixed suffix, so
         // each group keeps its own last match in the owner's shared table.
         string matchKey = this.GetQualifiedId() + StringLookup.GetString(1159777913);
-        lastMatch = this.Owner.GetRecentMatches()[matchKey];
+        lastMatch = this.Owner.GetLifetimeItems()[matchKey];
         LicenseComponent2 lastComponent;
         ZaltaVex.Licensing.v5.ValidationResult lastResult;
         
@@ -120,7 +120,7 @@ internal sealed class ItemNode : LicenseComponent2 {
 
                         // Remember this key as the last match.
                         if ((key.GetIdentifier() != lastMatch)) {
-                            this.Owner.GetRecentMatches()[matchKey] = key.GetIdentifier();
+                            this.Owner.GetLifetimeItems()[matchKey] = key.GetIdentifier();
                         }
 
                         return returnVal;
@@ -142,7 +142,7 @@ internal sealed class ItemNode : LicenseComponent2 {
 
                 // Remember this key as the last match.
                 if ((key.GetIdentifier() != lastMatch)) {
-                    this.Owner.GetRecentMatches()[matchKey] = key.GetIdentifier();
+                    this.Owner.GetLifetimeItems()[matchKey] = key.GetIdentifier();
                 }
 
                 return returnVal;
@@ -162,7 +162,7 @@ internal sealed class ItemNode : LicenseComponent2 {
 
                 // Remember this key as the last match.
                 if ((key.GetIdentifier() != lastMatch)) {
-                    this.Owner.GetRecentMatches()[matchKey] = key.GetIdentifier();
+                    this.Owner.GetLifetimeItems()[matchKey] = key.GetIdentifier();
                 }
 
                 return returnVal;
