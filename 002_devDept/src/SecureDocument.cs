@@ -82,7 +82,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	private LocationDispositions capabilities;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private CredentialInfo credential;
+	private VisualStyle credential;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private ActivationLicense payload;
@@ -327,7 +327,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	/// <summary>
 	/// Gets the associated credential, creating a default one when missing.
 	/// </summary>
-	public CredentialInfo GetCredential()
+	public VisualStyle GetCredential()
 	{
 		if (credential == null)
 			AttachCredential (null);
@@ -337,7 +337,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	/// <summary>
 	/// Sets the associated credential.
 	/// </summary>
-	public void SetCredential(CredentialInfo value)
+	public void SetCredential(VisualStyle value)
 	{
 		EnsureWritable ();
 		if (ReferenceEquals (credential, value) is false)
@@ -347,16 +347,16 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		}
 	}
 
-	private void AttachCredential(CredentialInfo value)
+	private void AttachCredential(VisualStyle value)
 	{
 		if (value == null)
-			value = new CredentialInfo (CredentialInfo.DefaultName);
+			value = new VisualStyle (VisualStyle.DefaultColor);
 
 		if (credential != null)
-			credential.Unsubscribe (new StatusChangedHandler (OnCredentialChanged));
+			credential.Unsubscribe (new ItemChangedHandler (OnCredentialChanged));
 
 		credential = value;
-		credential.Subscribe (new StatusChangedHandler (OnCredentialChanged));
+		credential.Subscribe (new ItemChangedHandler (OnCredentialChanged));
 	}
 
 	private void OnCredentialChanged(object sender, ChangedEventArgs e)
@@ -1103,7 +1103,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		relations.Clear ();
 		if (credential != null)
 		{
-			credential.Unsubscribe (new StatusChangedHandler (OnItemChanged));
+			credential.Unsubscribe (new ItemChangedHandler (OnItemChanged));
 			credential = null;
 		}
 
@@ -1188,12 +1188,12 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				}
 				if (name == StringTable.Get (-908919202))
 				{
-					CredentialInfo newCredential = new CredentialInfo ();
+					VisualStyle newCredential = new VisualStyle ();
 					newCredential.ReadXml (reader);
 					if (!newCredential.HasContent ())
 						continue;
 					credential = newCredential;
-					credential.Subscribe (new StatusChangedHandler (OnItemChanged));
+					credential.Subscribe (new ItemChangedHandler (OnItemChanged));
 					continue;
 				}
 				if (name == StringTable.Get (-908919175))
@@ -1385,7 +1385,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		copy.identifier = this.identifier;
 		copy.title = this.title;
 		if (credential != null)
-			copy.credential = new CredentialInfo (this.credential, this.credential.GetColorMap () [StringTable.Get (-908951145)]);
+			copy.credential = new VisualStyle (this.credential, this.credential.GetColorMap () [StringTable.Get (-908951145)]);
 
 		if (this.relations != null)
 		{
