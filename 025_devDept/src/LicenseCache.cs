@@ -768,13 +768,13 @@ internal sealed class LicenseCache : LicenseProvider
         // license for a base type. When the types match, the prefix is null, and concatenating
         // null adds nothing.
         className = context.GetTargetInstance() != null && context.GetTargetInstance().GetType() != context.GetTargetType() ?
-            TypeResolver.GetAssemblyId(context.GetTargetInstance().GetType().Assembly) : null;
+            TypeResolver.ShortName(context.GetTargetInstance().GetType().Assembly) : null;
         // A license with no trusted-assembly entries, or with the listed marker entry, is cached
         // for the whole target assembly. Otherwise it is cached only for the exact target type.
         if (result.GetTrustedAssemblies().Contains(StringLookup.GetString(1159767720)) ||
             result.GetTrustedAssemblies().Count == 0)
         {
-            keyName = className + TypeResolver.GetAssemblyId(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
+            keyName = className + TypeResolver.ShortName(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
         }
         else
             keyName = className + context.GetTargetType().FullName;
@@ -1677,7 +1677,7 @@ internal sealed class LicenseCache : LicenseProvider
     {
         if (t == null)
             return;
-        string assemblyID = TypeResolver.GetAssemblyId(t.Assembly);
+        string assemblyID = TypeResolver.ShortName(t.Assembly);
         ArrayList refreshList;
 
         String className = assemblyID + t.FullName;
@@ -1790,7 +1790,7 @@ internal sealed class LicenseCache : LicenseProvider
         string keyName = null;
 
         className = context.GetTargetInstance() != null && context.GetTargetInstance().GetType() != context.GetTargetType() ?
-            TypeResolver.GetAssemblyId(context.GetTargetInstance().GetType().Assembly) : null;
+            TypeResolver.ShortName(context.GetTargetInstance().GetType().Assembly) : null;
         keyName = className + context.GetTargetType().FullName;
         lock (SyncRoot)
         {
@@ -1800,7 +1800,7 @@ internal sealed class LicenseCache : LicenseProvider
             license = cacheTable[keyName] as ActivationLicense;
             if (license == null)
             {
-                keyName = className + TypeResolver.GetAssemblyId(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
+                keyName = className + TypeResolver.ShortName(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
                 license = cacheTable[keyName] as ActivationLicense;
             }
         }
