@@ -2439,7 +2439,7 @@ internal sealed class ActivationLicense : License
       Hashtable hashTable;
       string ns;
 
-      if( nLocation == AccessMode.Automatic ) nLocation = AccessMode.SharedOrUser;
+      if( nLocation == AccessMode.NotSet ) nLocation = AccessMode.SharedOrUser;
 
       try
          {

@@ -1,7 +1,7 @@
 /// <summary>
 /// provides access to the shared localizer.
 /// </summary>
-internal sealed class Formatter
+internal sealed partial class Formatter
 {
     /// <summary>
     /// Only static members are used, so no instance is ever created.

@@ -1125,7 +1125,7 @@ internal sealed class LicenseCache : LicenseProvider
     {
         if (context.IsLocked())
             return null;
-        LicenseList licenseList = licenses as LicenseList;
+        ActivationLicenseCollection licenseList = licenses as ActivationLicenseCollection;
         ArrayList masterPluginLicensesToVerify = new ArrayList();
 
         context.SetCurrentComponent(null);
@@ -1317,7 +1317,7 @@ internal sealed class LicenseCache : LicenseProvider
 
             listedHashValue = true;
 
-            context.GetLicenseSettings().GetProperties().PushScope();
+            context.GetLicenseSettings().GetProperties().PushSnapshot();
             ValidationResult valid = license.ValidateLicense(context);
             // A license is accepted only when it validates and the native-hook check, taken before
             // validation, also passed.
@@ -1342,7 +1342,7 @@ internal sealed class LicenseCache : LicenseProvider
         {
             context.SetCurrentComponent(null);
             if (listedHashValue)
-                context.GetLicenseSettings().GetProperties().PopScope();
+                context.GetLicenseSettings().GetProperties().PopSnapshot();
             // When the session is not yet acknowledged, or a saveable license failed, a flagged
             // component marks the session as acknowledged. It also locks the session if the
             // license allows saving, and a locked session makes further searches return null.
