@@ -1045,16 +1045,16 @@ internal abstract class LicenseComponent2 : IDisposable, IEventSource, IComparab
                     // runtimes only the plain rewritten name is used.
                     if (Environment.Version.Major == 4 && Environment.Version.Minor == 0)
                     {
-                        t = TypeResolver.FindType(st.Replace(StringLookup.GetString(1159789059), StringLookup.GetString(1159789117)), false) ?? TypeResolver.FindType(st, true);
+                        t = TypeResolver.ResolveType(st.Replace(StringLookup.GetString(1159789059), StringLookup.GetString(1159789117)), false) ?? TypeResolver.ResolveType(st, true);
                     }
                     else
                     {
-                        t = TypeResolver.FindType(st, true);
+                        t = TypeResolver.ResolveType(st, true);
                     }
                 }
                 else
                 {
-                    t = TypeResolver.FindType(st, true);
+                    t = TypeResolver.ResolveType(st, true);
                 }
 
                 // Only types found through this fallback path record the requested name in

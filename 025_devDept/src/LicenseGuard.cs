@@ -195,39 +195,39 @@ abstract class LicenseGuard : IDisposable {
     }
 
     private protected static void AddLicenseEntries(IDictionary a, string b, string c, string d) {
-        if (!string.IsNullOrEmpty(LicenseInfo.xfz())) {
-            a.Add(StringLookup.GetString(1159912748), LicenseInfo.xfz());
+        if (!string.IsNullOrEmpty(SystemInfo.UserName())) {
+            a.Add(StringLookup.GetString(1159912748), SystemInfo.UserName());
             a.Add(StringLookup.GetString(1159912739), bool.FalseString);
         } else {
-            a.Add(StringLookup.GetString(1159912748), LicenseInfo.xga());
+            a.Add(StringLookup.GetString(1159912748), SystemInfo.CurrentUserIdentity());
             a.Add(StringLookup.GetString(1159912739), bool.TrueString);
         }
 
-        a.Add(StringLookup.GetString(1159912755), LicenseInfo.xfk());
-        a.Add(StringLookup.GetString(1159912797), LicenseInfo.xgb().ToString());
+        a.Add(StringLookup.GetString(1159912755), SystemInfo.MachineName());
+        a.Add(StringLookup.GetString(1159912797), SystemInfo.IsVirtualMachine().ToString());
 
-        a.Add(StringLookup.GetString(1159912804), LicenseInfo.xfa() + StringLookup.GetString(1159766025) + LicenseInfo.xfc());
+        a.Add(StringLookup.GetString(1159912804), SystemInfo.OsName() + StringLookup.GetString(1159766025) + SystemInfo.OsArchitecture());
 
-        a.Add(StringLookup.GetString(1159912818), LicenseInfo.xfh());
-        a.Add(StringLookup.GetString(1159912861), LicenseInfo.xfi());
-        a.Add(StringLookup.GetString(1159912849), LicenseInfo.xfl());
-        a.Add(StringLookup.GetString(1159912893), LicenseInfo.xfp());
-        a.Add(StringLookup.GetString(1159912906), LicenseInfo.xfm());
-        a.Add(StringLookup.GetString(1159912916), LicenseInfo.xfj());
-        a.Add(StringLookup.GetString(1159912931), LicenseInfo.xgd());
+        a.Add(StringLookup.GetString(1159912818), SystemInfo.BiosManufacturer());
+        a.Add(StringLookup.GetString(1159912861), SystemInfo.BoardManufacturer());
+        a.Add(StringLookup.GetString(1159912849), SystemInfo.CpuName());
+        a.Add(StringLookup.GetString(1159912893), SystemInfo.TotalMemory());
+        a.Add(StringLookup.GetString(1159912906), SystemInfo.CpuProcessorId());
+        a.Add(StringLookup.GetString(1159912916), SystemInfo.BiosSerialNumber());
+        a.Add(StringLookup.GetString(1159912931), SystemInfo.DiskSerialNumber());
 
-        var f = LicenseInfo.xfq();
+        var f = SystemInfo.VideoNames();
         if (f != null) {
             a.Add(StringLookup.GetString(1159912459), f.Count.ToString());
             for (int i = 0; i < f.Count; i++) {
-                a.Add(string.Format(StringLookup.GetString(1159912471), i), LicenseInfo.xfs()[i]);
-                a.Add(string.Format(StringLookup.GetString(1159912500), i), LicenseInfo.xft()[i]);
-                a.Add(string.Format(StringLookup.GetString(1159912541), i), LicenseInfo.xfx()[i]);
-                a.Add(string.Format(StringLookup.GetString(1159912548), i), LicenseInfo.xfr()[i]);
+                a.Add(string.Format(StringLookup.GetString(1159912471), i), SystemInfo.VideoManufacturers()[i]);
+                a.Add(string.Format(StringLookup.GetString(1159912500), i), SystemInfo.VideoProcessors()[i]);
+                a.Add(string.Format(StringLookup.GetString(1159912541), i), SystemInfo.VideoMemory()[i]);
+                a.Add(string.Format(StringLookup.GetString(1159912548), i), SystemInfo.VideoDescriptions()[i]);
             }
         }
 
-        var h = LicenseInfo.xgc();
+        var h = SystemInfo.NetworkInterfaces();
         a.Add(StringLookup.GetString(1159912584), h.Count.ToString());
         for (int i = 0; i < h.Count; i++) {
             a.Add(string.Format(StringLookup.GetString(1159912621), i), h[i][0]);

@@ -88,7 +88,7 @@ internal sealed class LicenseVersionRange : LicenseComponent2
 		// declared version is checked.
 		if (useCallerVersion)
 		{
-			callerVersion = TypeResolver.rvo(session.GetTargetType().Assembly).acdi();
+			callerVersion = TypeResolver.GetAssemblyVersion(session.GetTargetType().Assembly).ToSystemVersion();
 		} else
 		{
 			callerVersion = session.GetTargetType().Assembly.GetName().Version;
