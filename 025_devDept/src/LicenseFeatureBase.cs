@@ -40,7 +40,7 @@ internal abstract class LicenseFeatureBase : AttributedElement, CountHolder, INa
 	protected LicenseFeatureBase()
 	{
 		this._notifier = new ChangeNotifier();
-		this._notifier.Changed += new ChangeEventHandler(this.OnNotifierChanged);
+		this._notifier.AddChangedHandler(new ChangeEventHandler(this.OnNotifierChanged));
 	}
 
 	public static readonly string[] DefaultKeys = new string[] { StringLookup.GetString(1159761880), StringLookup.GetString(1159786409) };

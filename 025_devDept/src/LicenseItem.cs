@@ -620,7 +620,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		{
 			// Runs even when validation throws. The persisted flag is what the FirstTimeOnly
 			// policy in ShouldHandle reads.
-			if (this.IsFlagged())
+			if (this.IsFlagged)
 			{
 				this.SetValue(StringLookup.GetString(1159757830), true, AccessMode.SharedOrUser);
 			}

@@ -50,7 +50,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         // The requirements list and the sub-licence collection are created here and forward their
         // own change events, so edits inside them surface as item changes on this element.
         requirements = new NamedItemList();
-        requirements.AddChangeHandler(new ChangeEventHandler((sender, args) =>
+        requirements.AddChangedHandler(new ChangeEventHandler((sender, args) =>
         {
             NotifyItemChanged(sender, StringLookup.GetString(1159777440), args);
         }));
@@ -336,7 +336,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         // session issue time, is not handled, and the permitted flag decides the rest.
         if (locked)
             return true;
-        if (IsFlagged() || expiration > session.GetIssueTime())
+        if (IsFlagged || expiration > session.GetIssueTime())
             return false;
         return permitted;
     }
@@ -600,7 +600,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                 if (!ReferenceEquals(license, Owner))
                 {
                     LeaseNode lease = FindLicenseFor(session, license, values[StringLookup.GetString(1159776542)]);
-                    if (lease != null && !lease.TryApply(session, values[StringLookup.GetString(1159776542)]))
+                    if (lease != null && !lease.TryAcceptKey(session, values[StringLookup.GetString(1159776542)]))
                         return ValidationResult.Canceled;
                 }
                 // In delegation this element's own flag stays false, but the change notification
@@ -619,7 +619,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
             foreach (string mode in modes)
             {
                 result = session.SendLicenseRequest(StringLookup.GetString(1159776544), mode, requester, license, null, false);
-                if (result.IsRetry())
+                if (result.ShouldRetry())
                     return ValidationResult.Retry;
                 if (result.IsSuccess())
                 {
@@ -632,7 +632,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                     if (!ReferenceEquals(license, Owner))
                     {
                         LeaseNode lease = FindLicenseFor(session, license, values[StringLookup.GetString(1159776542)]);
-                        if (lease != null && !lease.TryApply(session, values[StringLookup.GetString(1159776542)]))
+                        if (lease != null && !lease.TryAcceptKey(session, values[StringLookup.GetString(1159776542)]))
                             return ValidationResult.Canceled;
                     }
                     if (!delegated)
@@ -644,13 +644,13 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                 }
                 // A communication failure counts as low severity only when the licence is
                 // enforced; every other failure is high.
-                errors.GetDetails().Add(StringLookup.GetString(1159776567), this, result.GetError(), enforced && result.IsCommunicationFailure() ? ErrorSeverity.Low : ErrorSeverity.High, Array.Empty<object>());
+                errors.GetDetails().Add(StringLookup.GetString(1159776567), this, result.GetException(), enforced && result.IsOffline() ? ErrorSeverity.Low : ErrorSeverity.High, Array.Empty<object>());
             }
             if (reportErrors)
                 session.ReportError(errors);
             // result holds the last mode's outcome. An enforced licence whose last attempt failed
             // to communicate is still accepted.
-            if (result.IsCommunicationFailure() && enforced)
+            if (result.IsOffline() && enforced)
             {
                 if (serialNumber != null)
                     ArgumentGuard.CheckUrl(SecurityConfig.ResolveUri(serialNumber, session).ToString(), true);
@@ -716,7 +716,7 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
         {
             int value;
             byte[] data;
-            if (session.TryParseCode(code, node.GetCodeFormat(), out value, out data))
+            if (session.TryParseCode(code, node.GetActivation(), out value, out data))
                 return node;
         }
         if (license.IsActivated() && candidates.Length != 0)
