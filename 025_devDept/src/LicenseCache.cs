@@ -815,7 +815,7 @@ internal sealed class LicenseCache : LicenseProvider
             if (!license.IsDisposed())
                 ((IEventSource)license).Clear2();
             context.SetRootComponent(license);
-            license.GetLicenses().Prepare();
+            license.GetLicenses().ResetValidation();
             // An activated license whose stored key data cannot be read is rejected before full
             // validation.
             if (license.IsActivated() && !license.TryReadKeyData(context, license.GetStoredKey()))
@@ -1146,7 +1146,7 @@ internal sealed class LicenseCache : LicenseProvider
             loadedDocuments.Add(licenseList.Owner.location);
             context.Track(licenseList.GetOwner());
 
-            String licenseFile = licenseList.GetOwner().GetUpdatePath();
+            String licenseFile = licenseList.GetOwner().GetAlternatePath();
             if (licenseFile != null)
             {
                 context.LogMessage(StringLookup.GetString(1159734395), new object[] { licenseFile });
@@ -1189,7 +1189,7 @@ internal sealed class LicenseCache : LicenseProvider
                     return null;
                 }
             }
-            licenses = licenseList.GetOwner().FindLicenses(context.GetTargetType().FullName);
+            licenses = licenseList.GetOwner().FindItems(context.GetTargetType().FullName);
             if (licenses.Count == 0)
             {
                 context.ReportError(StringLookup.GetString(1159775110), licenseList, null, ErrorSeverity.Low,
