@@ -1010,7 +1010,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			}
 			catch (LicensingException ex)
 			{
-				if (ex.GetMessageTemplate () != StringTable.Get (-908920767))
+				if (ex.GetRawMessage () != StringTable.Get (-908920767))
 					throw;
 			}
 		}
@@ -1050,7 +1050,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				writer.WriteAttributeString (StringTable.Get (-908918900), StringTable.Get (-908948479));
 
 			if (fileFingerprint != 0)
-				writer.WriteAttributeString (StringTable.Get (-908918802), ClipboardHelper.Encode (BitConverter.GetBytes (fileFingerprint), null, 9, 0, 8, true));
+				writer.WriteAttributeString (StringTable.Get (-908918802), ArgumentGuard.Encode (BitConverter.GetBytes (fileFingerprint), null, 9, 0, 8, true));
 
 			if (fallbackPath != null)
 				writer.WriteAttributeString (StringTable.Get (-908918813), fallbackPath);
@@ -1133,7 +1133,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			value = reader.GetAttribute (StringTable.Get (-908918802));
 			if (value != null)
 			{
-				fileFingerprint = BitConverter.ToUInt64 (ClipboardHelper.Decode (value, null, 9), 0);
+				fileFingerprint = BitConverter.ToUInt64 (ArgumentGuard.Decode (value, null, 9), 0);
 			}
 			else
 			{
@@ -1270,15 +1270,15 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 
 	internal static string GetStorageDirectory(string path)
 	{
-		return ClipboardHelper.ComputeHash (Path.GetFullPath (path)).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
+		return ArgumentGuard.GetStableHash (Path.GetFullPath (path)).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
 	}
 
 	internal static string GetStorageFileName(string fileName)
 	{
 		if (fileName == null || fileName.Length == 0)
-			return ClipboardHelper.ComputeHash (string.Empty).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
+			return ArgumentGuard.GetStableHash (string.Empty).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
 		else
-			return ClipboardHelper.ComputeHash (Path.GetFullPath (fileName.ToLower (CultureInfo.InvariantCulture))).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
+			return ArgumentGuard.GetStableHash (Path.GetFullPath (fileName.ToLower (CultureInfo.InvariantCulture))).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
 	}
 
 	internal static bool StorageFileExists(string fileName)
@@ -1390,8 +1390,8 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		if (this.relations != null)
 		{
 			copy.relations = new EntryCollection ();
-			foreach (Activation activation in relations)
-				copy.relations.Add (activation);
+			foreach (DataEntry activation in relations)
+				copy.relations.Add3 (activation);
 		}
 
 		foreach (DictionaryEntry de in this.attributes)
@@ -1401,7 +1401,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		{
 			ActivationLicense newLicense = new ActivationLicense ();
 			newLicense.LoadFromString (license.SerializeToString ());
-			copy.GetItems ().Add (newLicense);
+			copy.GetItems ().AddItem (newLicense);
 		}
 
 		return copy;

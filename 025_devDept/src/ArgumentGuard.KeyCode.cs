@@ -14,6 +14,8 @@ internal static partial class ArgumentGuard
 
     public static byte[] Decode(string Text, string Alphabet) => throw Refuse();
 
+    public static byte[] Decode(string Text, string Alphabet, int GroupSize) => throw Refuse();
+
     public static int Checksum(byte[] Data) => throw Refuse();
 
     public static int Checksum(byte[] Data, int Offset, int Count) => throw Refuse();

@@ -473,7 +473,7 @@ internal static class SecurityConfig
                 return null;
 
             var r = new DataUriStreamReader();
-            return r.Open(uri, webdownloadpolicy);
+            return r.OpenStream(uri, webdownloadpolicy);
         }
         else
         {
@@ -1157,13 +1157,13 @@ internal static class SecurityConfig
         {
             using (XmlTextWriter writer = new XmlTextWriter(ms, new UTF8Encoding(false)))
             {
-                if (!top.WriteTo(writer, nco))
+                if (!top.WriteXml(writer, nco))
                     return false;
                 writer.Flush();
                 ms.Seek(0, SeekOrigin.Begin);
                 using (XmlTextReader reader = new XmlTextReader(ms))
                 {
-                    return source.ReadFrom(reader);
+                    return source.ReadXml(reader);
                 }
             }
         }
