@@ -768,20 +768,20 @@ internal sealed class LicenseCache : LicenseProvider
         // license for a base type. When the types match, the prefix is null, and concatenating
         // null adds nothing.
         className = context.GetTargetInstance() != null && context.GetTargetInstance().GetType() != context.GetTargetType() ?
-            TypeResolver.GetAssemblyId(context.GetTargetInstance().GetType().Assembly) : null;
+            TypeResolver.ShortName(context.GetTargetInstance().GetType().Assembly) : null;
         // A license with no trusted-assembly entries, or with the listed marker entry, is cached
         // for the whole target assembly. Otherwise it is cached only for the exact target type.
         if (result.GetTrustedAssemblies().Contains(StringLookup.GetString(1159767720)) ||
             result.GetTrustedAssemblies().Count == 0)
         {
-            keyName = className + TypeResolver.GetAssemblyId(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
+            keyName = className + TypeResolver.ShortName(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
         }
         else
             keyName = className + context.GetTargetType().FullName;
 
         if (!context.GetLicenseSettings().IsCachedMode())
         {
-            result.IsCached = true;
+            result.isCached = true;
             ActivationLicense currentLicense = cacheTable[keyName] as ActivationLicense;
             // The old entry is disposed only when it is a different license from a different
             // document. Replacing a license with a sibling from the same document keeps the shared
@@ -815,7 +815,7 @@ internal sealed class LicenseCache : LicenseProvider
             if (!license.IsDisposed())
                 ((IEventSource)license).Clear2();
             context.SetRootComponent(license);
-            license.GetLicenses().Prepare();
+            license.GetLicenses().ResetValidation();
             // An activated license whose stored key data cannot be read is rejected before full
             // validation.
             if (license.IsActivated() && !license.TryReadKeyData(context, license.GetStoredKey()))
@@ -1125,7 +1125,7 @@ internal sealed class LicenseCache : LicenseProvider
     {
         if (context.IsLocked())
             return null;
-        LicenseList licenseList = licenses as LicenseList;
+        ActivationLicenseCollection licenseList = licenses as ActivationLicenseCollection;
         ArrayList masterPluginLicensesToVerify = new ArrayList();
 
         context.SetCurrentComponent(null);
@@ -1146,7 +1146,7 @@ internal sealed class LicenseCache : LicenseProvider
             loadedDocuments.Add(licenseList.Owner.location);
             context.Track(licenseList.GetOwner());
 
-            String licenseFile = licenseList.GetOwner().GetUpdatePath();
+            String licenseFile = licenseList.GetOwner().GetAlternatePath();
             if (licenseFile != null)
             {
                 context.LogMessage(StringLookup.GetString(1159734395), new object[] { licenseFile });
@@ -1189,7 +1189,7 @@ internal sealed class LicenseCache : LicenseProvider
                     return null;
                 }
             }
-            licenses = licenseList.GetOwner().FindLicenses(context.GetTargetType().FullName);
+            licenses = licenseList.GetOwner().FindItems(context.GetTargetType().FullName);
             if (licenses.Count == 0)
             {
                 context.ReportError(StringLookup.GetString(1159775110), licenseList, null, ErrorSeverity.Low,
@@ -1317,7 +1317,7 @@ internal sealed class LicenseCache : LicenseProvider
 
             listedHashValue = true;
 
-            context.GetLicenseSettings().GetProperties().PushScope();
+            context.GetLicenseSettings().GetProperties().PushSnapshot();
             ValidationResult valid = license.ValidateLicense(context);
             // A license is accepted only when it validates and the native-hook check, taken before
             // validation, also passed.
@@ -1342,7 +1342,7 @@ internal sealed class LicenseCache : LicenseProvider
         {
             context.SetCurrentComponent(null);
             if (listedHashValue)
-                context.GetLicenseSettings().GetProperties().PopScope();
+                context.GetLicenseSettings().GetProperties().PopSnapshot();
             // When the session is not yet acknowledged, or a saveable license failed, a flagged
             // component marks the session as acknowledged. It also locks the session if the
             // license allows saving, and a locked session makes further searches return null.
@@ -1677,7 +1677,7 @@ internal sealed class LicenseCache : LicenseProvider
     {
         if (t == null)
             return;
-        string assemblyID = TypeResolver.GetAssemblyId(t.Assembly);
+        string assemblyID = TypeResolver.ShortName(t.Assembly);
         ArrayList refreshList;
 
         String className = assemblyID + t.FullName;
@@ -1719,15 +1719,15 @@ internal sealed class LicenseCache : LicenseProvider
                 license = entry.Value as ActivationLicense;
                 license.SaveToStore(false);
                 license.ClearCachedEntries();
-                if (license.WaitingSessions != null)
+                if (license.pendingChanges != null)
                 {
                     ArrayList disposals = new ArrayList();
                     // SyncRoot is already held here. Monitor locks are re-entrant, so this nested
                     // lock succeeds on the same thread.
                     lock (SyncRoot)
                     {
-                        disposals.AddRange(license.WaitingSessions);
-                        license.WaitingSessions.Clear();
+                        disposals.AddRange(license.pendingChanges);
+                        license.pendingChanges.Clear();
                     }
                     foreach (LicenseSession session in disposals)
                     {
@@ -1790,7 +1790,7 @@ internal sealed class LicenseCache : LicenseProvider
         string keyName = null;
 
         className = context.GetTargetInstance() != null && context.GetTargetInstance().GetType() != context.GetTargetType() ?
-            TypeResolver.GetAssemblyId(context.GetTargetInstance().GetType().Assembly) : null;
+            TypeResolver.ShortName(context.GetTargetInstance().GetType().Assembly) : null;
         keyName = className + context.GetTargetType().FullName;
         lock (SyncRoot)
         {
@@ -1800,7 +1800,7 @@ internal sealed class LicenseCache : LicenseProvider
             license = cacheTable[keyName] as ActivationLicense;
             if (license == null)
             {
-                keyName = className + TypeResolver.GetAssemblyId(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
+                keyName = className + TypeResolver.ShortName(context.GetTargetType().Assembly) + StringLookup.GetString(1159734849);
                 license = cacheTable[keyName] as ActivationLicense;
             }
         }
