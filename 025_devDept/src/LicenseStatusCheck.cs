@@ -51,7 +51,7 @@ internal sealed class LicenseStatusCheck : LicenseComponent2
         // Only a network kind above 2 counts as true; None and Error give null, meaning "unknown"
         // rather than "false".
         NetworkKind kind = (NetworkKind)RuntimeInfo.GetNetworkKind();
-        if (kind == NetworkKind.None || kind == NetworkKind.Error)
+        if (kind == NetworkKind.Unknown || kind == NetworkKind.Error)
         {
             return null;
         }

@@ -239,7 +239,7 @@ internal sealed class LicenseValidator : AttributedElement
                 Cp.GenerateInMemory = _cCache == false || encryptingSession == false;
                 Cp.IncludeDebugInformation = false;
                 // Perform the compilation
-                System.CodeDom.Compiler.CompilerResults Compiled = CompilerRunner.Compile(Cc, Cp, Ccu);
+                System.CodeDom.Compiler.CompilerResults Compiled = Cc.CompileAssemblyFromDom(Cp, Ccu);
                 if (Compiled.Errors.HasErrors)
                 {
                     // Construct the error message
