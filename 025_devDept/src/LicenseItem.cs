@@ -1172,9 +1172,9 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		foreach (object obj in ((IEnumerable)this._records))
 		{
 			KeyInfo record = (KeyInfo)obj;
-			if (record.GetUnlockCode() != null)
+			if (record.GetLicenseId() != null)
 			{
-				arrayList.Add(StringLookup.GetString(1159765656) + record.GetUnlockCode());
+				arrayList.Add(StringLookup.GetString(1159765656) + record.GetLicenseId());
 			}
 			if (record.GetRehostCode() != null)
 			{
@@ -1206,9 +1206,9 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			{
 				entries.Add(StringLookup.GetString(1159765650) + record.GetRehostCode());
 			}
-			if (record.GetUnlockCode() != null)
+			if (record.GetLicenseId() != null)
 			{
-				entries.Add(StringLookup.GetString(1159765656) + record.GetUnlockCode());
+				entries.Add(StringLookup.GetString(1159765656) + record.GetLicenseId());
 			}
 			record.ClearActivation();
 		}

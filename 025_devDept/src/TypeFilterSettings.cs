@@ -95,7 +95,7 @@ internal sealed class TypeFilterSettings : FeatureSet
 		return string.Format(StringLookup.GetString(1159728979), bit + 1);
 	}
 
-	protected override FlagNameTable __nd41524bd2fefbe2d3f49c637()
+	protected override FlagNameTable CreateFlagTable()
 	{
 		return new FlagNameTable(31, StringLookup.GetString(1159789679));
 	}
