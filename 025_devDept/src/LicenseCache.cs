@@ -815,7 +815,7 @@ internal sealed class LicenseCache : LicenseProvider
             if (!license.IsDisposed())
                 ((IEventSource)license).Clear2();
             context.SetRootComponent(license);
-            license.GetLicenses().Prepare();
+            license.GetLicenses().ResetValidation();
             // An activated license whose stored key data cannot be read is rejected before full
             // validation.
             if (license.IsActivated() && !license.TryReadKeyData(context, license.GetStoredKey()))
@@ -1125,7 +1125,7 @@ internal sealed class LicenseCache : LicenseProvider
     {
         if (context.IsLocked())
             return null;
-        LicenseList licenseList = licenses as LicenseList;
+        ActivationLicenseCollection licenseList = licenses as ActivationLicenseCollection;
         ArrayList masterPluginLicensesToVerify = new ArrayList();
 
         context.SetCurrentComponent(null);
@@ -1146,7 +1146,7 @@ internal sealed class LicenseCache : LicenseProvider
             loadedDocuments.Add(licenseList.Owner.location);
             context.Track(licenseList.GetOwner());
 
-            String licenseFile = licenseList.GetOwner().GetUpdatePath();
+            String licenseFile = licenseList.GetOwner().GetAlternatePath();
             if (licenseFile != null)
             {
                 context.LogMessage(StringLookup.GetString(1159734395), new object[] { licenseFile });
@@ -1189,7 +1189,7 @@ internal sealed class LicenseCache : LicenseProvider
                     return null;
                 }
             }
-            licenses = licenseList.GetOwner().FindLicenses(context.GetTargetType().FullName);
+            licenses = licenseList.GetOwner().FindItems(context.GetTargetType().FullName);
             if (licenses.Count == 0)
             {
                 context.ReportError(StringLookup.GetString(1159775110), licenseList, null, ErrorSeverity.Low,
@@ -1317,7 +1317,7 @@ internal sealed class LicenseCache : LicenseProvider
 
             listedHashValue = true;
 
-            context.GetLicenseSettings().GetProperties().PushScope();
+            context.GetLicenseSettings().GetProperties().PushSnapshot();
             ValidationResult valid = license.ValidateLicense(context);
             // A license is accepted only when it validates and the native-hook check, taken before
             // validation, also passed.
@@ -1342,7 +1342,7 @@ internal sealed class LicenseCache : LicenseProvider
         {
             context.SetCurrentComponent(null);
             if (listedHashValue)
-                context.GetLicenseSettings().GetProperties().PopScope();
+                context.GetLicenseSettings().GetProperties().PopSnapshot();
             // When the session is not yet acknowledged, or a saveable license failed, a flagged
             // component marks the session as acknowledged. It also locks the session if the
             // license allows saving, and a locked session makes further searches return null.
