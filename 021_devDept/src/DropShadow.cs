@@ -190,13 +190,13 @@ internal sealed class DropShadow: IXmlPersistable {
 		}
 		string attribute=reader.GetAttribute(StringResolver.Lookup(966151253));
 		if(attribute!=null){
-			offsetX=CompatibilityHelper.ParseDigits(attribute);
+			offsetX=SecurityConfig.ParseInt(attribute);
 		}else {
 			offsetX=1;
 		}
 		attribute=reader.GetAttribute(StringResolver.Lookup(966151214));
 		if(attribute!=null){
-			offsetY=CompatibilityHelper.ParseDigits(attribute);
+			offsetY=SecurityConfig.ParseInt(attribute);
 		}else {
 			offsetY=1;
 		}
@@ -208,13 +208,13 @@ internal sealed class DropShadow: IXmlPersistable {
 		}
 		attribute=reader.GetAttribute(StringResolver.Lookup(966151231));
 		if(attribute!=null){
-			opacity=CompatibilityHelper.ParseDigits(attribute);
+			opacity=SecurityConfig.ParseInt(attribute);
 		}else {
 			opacity=64;
 		}
 		attribute=reader.GetAttribute(StringResolver.Lookup(966151223));
 		if(attribute!=null){
-			blurSize=CompatibilityHelper.ParseDigits(attribute);
+			blurSize=SecurityConfig.ParseInt(attribute);
 		}else {
 			blurSize=3;
 		}

@@ -244,32 +244,32 @@ internal class HyperlinkLabel : System.Windows.Forms.Label {
 
     protected override void OnPaint(System.Windows.Forms.PaintEventArgs e) {
         this.OnPaintBackground(e);
-        LabelRenderer renderer = this.CreateRenderer();
-        renderer.Render(e.Graphics);
+        TextImageLayout renderer = this.CreateRenderer();
+        renderer.Paint(e.Graphics);
         // The renderer holds a separate underlined font only when a Url is set; that font is
         // created per paint and must be disposed here, while the control's own Font must not be.
-        if (((object) renderer.GetTextInfo().GetFont() != (object) this.Font))
-            renderer.GetTextInfo().GetFont().Dispose();
+        if (((object) renderer.GetTextOptions().GetFont() != (object) this.Font))
+            renderer.GetTextOptions().GetFont().Dispose();
     }
 
-    internal virtual LabelRenderer CreateRenderer() {
+    internal virtual TextImageLayout CreateRenderer() {
         System.Drawing.Font font = ((this.Url == null))
                                        ? (this.Font)
                                        : (new System.Drawing.Font(this.Font,
                                                                   this.Font.Style |
                                                                   System.Drawing.FontStyle.Underline));
-        LabelRenderer renderer = new LabelRenderer();
+        TextImageLayout renderer = new TextImageLayout();
         renderer.SetBounds(this.ClientRectangle);
-        renderer.SetTextImageRelation(this.TextImageRelation);
-        renderer.GetTextInfo().SetText(this.Text);
-        renderer.GetTextInfo().SetForeColor(this.ForeColor);
-        renderer.GetTextInfo().SetFont(font);
-        renderer.GetTextInfo().SetAlignment(this.TextAlign);
-        renderer.GetTextInfo().SetFormatFlags(this.GetTextFormatFlags());
-        renderer.GetTextInfo().SetOffset(this.TextOffset);
-        renderer.GetImageInfo().SetImage(this.Image);
-        renderer.GetImageInfo().SetSpacing(this.ImageSpacing);
-        renderer.GetImageInfo().SetOffset(this.ImageOffset);
+        renderer.SetRelation(this.TextImageRelation);
+        renderer.GetTextOptions().SetText(this.Text);
+        renderer.GetTextOptions().SetColor(this.ForeColor);
+        renderer.GetTextOptions().SetFont(font);
+        renderer.GetTextOptions().SetAlignment(this.TextAlign);
+        renderer.GetTextOptions().SetFlags(this.GetTextFormatFlags());
+        renderer.GetTextOptions().SetOffset(this.TextOffset);
+        renderer.GetImageOptions().SetImage(this.Image);
+        renderer.GetImageOptions().SetSpacing(this.ImageSpacing);
+        renderer.GetImageOptions().SetOffset(this.ImageOffset);
         return renderer;
     }
 

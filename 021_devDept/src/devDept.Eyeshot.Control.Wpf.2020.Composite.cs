@@ -40,7 +40,7 @@ internal sealed class ConfirmDialog : ImagePanel {
 		this.messageLabel.Name = StringResolver.Lookup( 966140099 );
 		this.messageLabel.Size = new System.Drawing.Size( 482, 117 );
 		this.messageLabel.TabIndex = 0;
-		this.messageLabel.wyr = LabelTextMode.Multiline;
+		this.messageLabel.TextMode = LabelTextMode.Multiline;
 		this.footerLabel.Location = new System.Drawing.Point( 16, 357 );
 		this.footerLabel.Name = StringResolver.Lookup( 966144227 );
 		this.footerLabel.Size = new System.Drawing.Size( 482, 48 );
@@ -57,7 +57,7 @@ internal sealed class ConfirmDialog : ImagePanel {
 		this.warningIcon.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
 		this.warningIcon.Location = new System.Drawing.Point( 16, 168 );
 		this.warningIcon.Name = StringResolver.Lookup( 966144158 );
-		this.warningIcon.wym = false;
+		this.warningIcon.ShowShadow = false;
 		this.warningIcon.Size = new System.Drawing.Size( 16, 16 );
 		this.warningIcon.TabIndex = 15;
 		this.warningIcon.TabStop = false;

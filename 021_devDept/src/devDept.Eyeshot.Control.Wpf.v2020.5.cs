@@ -76,7 +76,7 @@ internal sealed class WizardForm : global::ImagePanel
         this.logoBox.Dock = global::System.Windows.Forms.DockStyle.Fill;
         this.logoBox.Location = new global::System.Drawing.Point(0, 0);
         this.logoBox.Name = global::StringResolver.Lookup(966179101);
-        this.logoBox.wym = false;
+        this.logoBox.ShowShadow = false;
         this.logoBox.Size = new global::System.Drawing.Size(514, 421);
         this.logoBox.SizeMode = global::System.Windows.Forms.PictureBoxSizeMode.Zoom;
         this.logoBox.TabIndex = 0;
