@@ -26,7 +26,7 @@ internal sealed class IconMap : StateBag {
         }
     }
 
-    internal override bool WriteXml(System.Xml.XmlWriter writer, SerializationContext context) {
+    internal override bool WriteXml(System.Xml.XmlWriter writer, IXmlContext context) {
         CallerGuard.ThrowIfNull(writer, StringResolver.Lookup(966147586));
         if (!this.HasItems())
             return true;
