@@ -48,7 +48,7 @@ internal class ImagePanel : ThemedUserControl
 
 	private string iconName = StringResolver.Lookup(966176656);
 
-	protected ImagePanel(LicenseItem form) : base(form)
+	protected ImagePanel(LicenseComponent2 form) : base(form)
 	{
 		base.DockPadding.All = 0;
 		this.InitializeComponent();

@@ -31,13 +31,13 @@ internal class ThemedUserControl : UserControl
 	/// </summary>
 	internal bool FooterShown = true;
 
-	private readonly LicenseItem model;
+	private readonly LicenseComponent2 model;
 
 	private bool headerShown = true;
 
 	private bool locked;
 
-	protected ThemedUserControl(LicenseItem model)
+	protected ThemedUserControl(LicenseComponent2 model)
 	{
 		this.model = model;
 		SetStyle(ControlStyles.ContainerControl | ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
@@ -52,7 +52,7 @@ internal class ThemedUserControl : UserControl
 		return Session;
 	}
 
-	public LicenseItem GetModel()
+	public LicenseComponent2 GetModel()
 	{
 		return model;
 	}
@@ -83,7 +83,7 @@ internal class ThemedUserControl : UserControl
 		return locked;
 	}
 
-	protected internal virtual void OnLoadRequested(LicenseValidator2 validator)
+	protected internal virtual void OnLoadRequested(LicenseSession validator)
 	{
 	}
 

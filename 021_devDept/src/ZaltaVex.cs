@@ -34,9 +34,9 @@ internal sealed class DeactivationForm : ThemedUserControl
 	private ZaltaVex.Licensing.v5.DeactivationPhase deactivationPhase;
 
 	[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-	private BackgroundTask deactivationTask;
+	private ValidationWorker deactivationTask;
 
-	public DeactivationForm(ProductLicense2 a) : base((LicenseItem) a)
+	public DeactivationForm(LicenseItem a) : base((LicenseComponent2) a)
 	{
 		if (a == null)
 		{
@@ -127,7 +127,7 @@ internal sealed class DeactivationForm : ThemedUserControl
 		this.PerformLayout();
 	}
 
-	protected internal override void OnLoadRequested(LicenseValidator2 a)
+	protected internal override void OnLoadRequested(LicenseSession a)
 	{
 		base.OnLoadRequested(a);
 		this.errorIcon.Image = ImageResources.LoadImage04();
@@ -152,9 +152,9 @@ internal sealed class DeactivationForm : ThemedUserControl
 		{
 			return;
 		}
-		// The model is expected to be a ProductLicense2. If it is not, the cast yields null and
+		// The model is expected to be a LicenseItem. If it is not, the cast yields null and
 		// the next line throws.
-		ProductLicense2 license = GetModel() as ProductLicense2;
+		LicenseItem license = GetModel() as LicenseItem;
 		if (!license.HasAnyLimit() || !license.GetIsActivated())
 		{
 			SetAction(ResultCode.Failure);
@@ -169,14 +169,14 @@ internal sealed class DeactivationForm : ThemedUserControl
 		}
 	}
 
-	private void AddActivationCode(ProductLicense2 a)
+	private void AddActivationCode(LicenseItem a)
 	{
 		System.Windows.Forms.Label label = null;
 		foreach (object control in this.errorPanel.Controls)
 		{
 			// A label tagged with this license means the code is already shown, which keeps the
 			// code from being added twice.
-			if ((object) ((control as System.Windows.Forms.Control).Tag as LicenseItem) == (object) a)
+			if ((object) ((control as System.Windows.Forms.Control).Tag as LicenseComponent2) == (object) a)
 			{
 				return;
 			}
@@ -199,7 +199,7 @@ internal sealed class DeactivationForm : ThemedUserControl
 
 	private void OnDeactivationCompleted(object sender, System.EventArgs e)
 	{
-		BackgroundTask task = sender as BackgroundTask;
+		ValidationWorker task = sender as ValidationWorker;
 		// This callback runs on a background thread, so UI updates are marshalled through Invoke.
 		if (task.WaitForResult() != ZaltaVex.Licensing.v5.ValidationResult.Valid)
 		{
@@ -211,7 +211,7 @@ internal sealed class DeactivationForm : ThemedUserControl
 		if (deactivationPhase == ZaltaVex.Licensing.v5.DeactivationPhase.CheckPermission)
 		{
 			deactivationPhase = ZaltaVex.Licensing.v5.DeactivationPhase.Commit;
-			deactivationTask = ((ProductLicense2) GetModel()).BeginDeactivate(Session.GetValidator(), true, deactivationPhase, new System.EventHandler(OnDeactivationCompleted));
+			deactivationTask = ((LicenseItem) GetModel()).BeginDeactivate(Session.GetValidator(), true, deactivationPhase, new System.EventHandler(OnDeactivationCompleted));
 			return;
 		}
 		this.Invoke(new System.Windows.Forms.MethodInvoker(this.ShowSuccess));
@@ -250,7 +250,7 @@ internal sealed class DeactivationForm : ThemedUserControl
 		// stay unscaled.
 		this.errorPanel.Height = (int) (this.errorPanel.Height * ScaleHelper.ScalingLevel.Height);
 		this.errorPanel.Top = (this.Parent.Height - this.errorPanel.Height) / 2;
-		this.AddActivationCode(GetModel() as ProductLicense2);
+		this.AddActivationCode(GetModel() as LicenseItem);
 		this.AddItems(ControlState.Default, new System.Windows.Forms.Control[] {this.errorPanel, this.progressBar, this.processingLabel});
 		this.ResetPage();
 		System.Windows.Forms.Button okButton = this.CreateButton("okButton");
@@ -265,7 +265,7 @@ internal sealed class DeactivationForm : ThemedUserControl
 		try
 		{
 			System.Text.StringBuilder builder = new System.Text.StringBuilder();
-			builder.AppendLine(Session.GetValidator().GenerateActivationCode(GetModel() as ProductLicense2));
+			builder.AppendLine(Session.GetValidator().GenerateActivationCode(GetModel() as LicenseItem));
 			ClipboardHelper.SetData(System.Windows.Forms.DataFormats.Text, builder.ToString());
 			this.ShowMessage("licenseInfoCopiedToClipboard", "copy", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
 		}
@@ -287,7 +287,7 @@ internal sealed class DeactivationForm : ThemedUserControl
 		// The error report dialog opens only when no registered handler claimed the result.
 		if (!args.IsHandled())
 		{
-			SwitchTo(new ErrorReportDialog(null, null, this.errorLabel.Text, new ActivationRequest(new ValidationRecord[] {Session.GetValidator().GetLastValidation()}), true), new ResultCallback(this.OnReportClosed));
+			SwitchTo(new ErrorReportDialog(null, null, this.errorLabel.Text, new DiagnosticList(new ValidationRecord[] {Session.GetValidator().GetLastValidation()}), true), new ResultCallback(this.OnReportClosed));
 			return;
 		}
 	}

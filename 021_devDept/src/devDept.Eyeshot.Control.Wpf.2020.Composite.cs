@@ -9,7 +9,7 @@ internal sealed class ConfirmDialog : ImagePanel {
 	private IconBox warningIcon;
 	[System.Diagnostics.DebuggerBrowsable( System.Diagnostics.DebuggerBrowsableState.Never )]
 	private DropShadowLabel warningLabel;
-	public ConfirmDialog(ProductLicense2 model) : base((LicenseItem)model) {
+	public ConfirmDialog(LicenseItem model) : base((LicenseComponent2)model) {
 		this.InitializeComponent();
 	}
 	private void InitializeComponent() {
@@ -68,11 +68,11 @@ internal sealed class ConfirmDialog : ImagePanel {
 		((System.ComponentModel.ISupportInitialize)(this.warningIcon)).EndInit();
 		this.ResumeLayout( false );
 	}
-	protected internal override void OnLoadRequested(LicenseValidator2 caller) {
+	protected internal override void OnLoadRequested(LicenseSession caller) {
 		base.OnLoadRequested( caller );
-		ProductLicense2 license = this.GetModel() as ProductLicense2;
+		LicenseItem license = this.GetModel() as LicenseItem;
 		if( license.GetServerAddress() != null ) {
-			LargeIcon = CompatibilityHelper.LoadImage( license.GetServerAddress(), caller );
+			LargeIcon = SecurityConfig.LoadImage( license.GetServerAddress(), caller );
 		}
 		// The warning icon and label stay hidden unless the license reports at least one feature.
 		if( license.GetFeatures().Count > 0 ) {
@@ -97,7 +97,7 @@ internal sealed class ConfirmDialog : ImagePanel {
 		button.Click += new System.EventHandler( delegate(object sender, System.EventArgs e)
 		{
 			if( this.ShowMessage( Translator.Translate( StringResolver.Lookup( 966144029 ), new object[]{ this.GetSession().lih().GetProductInfo().fmq() } ), StringResolver.Lookup( 966139769 ), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation ) == System.Windows.Forms.DialogResult.Yes ) {
-				this.SwitchTo( new DeactivationForm( this.GetModel() as ProductLicense2 ), new ResultCallback( this.OnSwitchResult ), true );
+				this.SwitchTo( new DeactivationForm( this.GetModel() as LicenseItem ), new ResultCallback( this.OnSwitchResult ), true );
 			}
 		} );
 		this.Session.AcceptButton = button;

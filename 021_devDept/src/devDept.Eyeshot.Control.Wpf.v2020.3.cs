@@ -7,15 +7,15 @@ using System.Windows.Forms;
 
 internal sealed class RenameDialog : ImagePanel
 {
-    private ActivationHost _host;
+    private ProductLicense _host;
     private Button _okButton;
     private DropShadowLabel _titleLabel;
     private SkinnedPanel _keyPanel;
     private KeyTextBox _keyBox;
     private HyperlinkLabel _keyLink;
     private DropShadowLabel _noteLabel;
-    private DocumentItem _item;
-    public RenameDialog(DocumentItem item, ActivationHost host) : base((LicenseItem)null)
+    private ActivationLicense _item;
+    public RenameDialog(ActivationLicense item, ProductLicense host) : base((LicenseComponent2)null)
     {
         // Both arguments are required. Null values throw before any controls are built.
         CallerGuard.ThrowIfNull(item, StringResolver.Lookup(966155280));
@@ -89,26 +89,26 @@ internal sealed class RenameDialog : ImagePanel
         _keyPanel.PerformLayout();
         ResumeLayout(false);
     }
-    public DocumentItem GetItem()
+    public ActivationLicense GetItem()
     {
         return _item;
     }
-    protected internal override void OnLoadRequested(LicenseValidator2 validator)
+    protected internal override void OnLoadRequested(LicenseSession validator)
     {
         base.OnLoadRequested(validator);
         if (_host.GetIconPath() != null)
         {
-            LargeIcon = CompatibilityHelper.LoadImage(_host.GetIconPath(), validator);
+            LargeIcon = SecurityConfig.LoadImage(_host.GetIconPath(), validator);
         }
         string key = null;
         string storeId = null;
-        ActivationKeyLicense license;
+        LeaseNode license;
         // The key and store are prefilled only when every activation-key license in the set shares
         // the same store id and the same key. The first mismatch clears both and stops the scan.
         // With no licenses, both stay null.
-        foreach (LicenseItem entry in _item.GetLicenseSet().FindAll(typeof(ActivationKeyLicense), true))
+        foreach (LicenseComponent2 entry in _item.GetLicenseSet().FindAll(typeof(LeaseNode), true))
         {
-            license = (ActivationKeyLicense)entry;
+            license = (LeaseNode)entry;
             if (storeId == null)
             {
                 storeId = license.GetKeyStore().GetId();
@@ -171,7 +171,7 @@ internal sealed class RenameDialog : ImagePanel
             _keyBox.Select();
             return;
         }
-        ActivationKeyLicense license = _host.FindLicense(Session.GetValidator(), _item, _keyBox.Text);
+        LeaseNode license = _host.FindLicense(Session.GetValidator(), _item, _keyBox.Text);
         // The key is saved to the validator options only when a license is found and accepts it.
         // Otherwise the page stays open and shows an error.
         if (license != null && license.IsValidKey(Session.GetValidator(), _keyBox.Text))

@@ -23,13 +23,13 @@ internal sealed class WizardForm : global::ImagePanel
     private int secondsRemaining;
     [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
     private global::System.Windows.Forms.Button continueButton;
-    public WizardForm(global::LicenseEntry entry) : base((global::LicenseItem)entry)
+    public WizardForm(global::LicenseEntry entry) : base((global::LicenseComponent2)entry)
     {
         this.InitializeComponent();
     }
 
     [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-    public WizardForm() : base((global::LicenseItem)null)
+    public WizardForm() : base((global::LicenseComponent2)null)
     {
     }
 
@@ -134,17 +134,17 @@ internal sealed class WizardForm : global::ImagePanel
     /// When a logo image loads, it replaces the product, company, version and notice text.
     /// Otherwise the text labels are filled from the product info and the logo is hidden.
     /// </summary>
-    protected internal override void OnLoadRequested(global::LicenseValidator2 validator)
+    protected internal override void OnLoadRequested(global::LicenseSession validator)
     {
         base.OnLoadRequested(validator);
         global::LicenseEntry entry = this.GetModel() as global::LicenseEntry;
         if (entry.GetWebsite() != null)
         {
-            this.LargeIcon = global::CompatibilityHelper.LoadImage(entry.GetWebsite(), validator);
+            this.LargeIcon = global::SecurityConfig.LoadImage(entry.GetWebsite(), validator);
         }
         if (entry.GetEdition() != null)
         {
-            this.logoBox.Image = this.GetSession().ljt(global::CompatibilityHelper.LoadImage(entry.GetEdition(), validator), this.logoBox.Image);
+            this.logoBox.Image = this.GetSession().ljt(global::SecurityConfig.LoadImage(entry.GetEdition(), validator), this.logoBox.Image);
         }
         if (this.logoBox.Image == null)
         {
@@ -198,14 +198,14 @@ internal sealed class WizardForm : global::ImagePanel
         this.Session.AcceptButton = (global::System.Windows.Forms.IButtonControl)this.continueButton;
         entry = this.GetModel() as global::LicenseEntry;
         // The activate button appears only for a shared entry whose host chain has an
-        // ActivationHost.
-        if (entry.GetShared() && entry.__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ActivationHost), true) != null)
+        // ProductLicense.
+        if (entry.GetShared() && entry.__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ProductLicense), true) != null)
         {
             button = this.CreateButton(global::StringResolver.Lookup(966162436));
             button.Click += new global::System.EventHandler(this.activateButton_Click);
         }
         int top;
-        global::LicenseItem[] items;
+        global::LicenseComponent2[] items;
         object storedSeconds;
         if (!entry.IsValidFor(this.Session.lih()))
         {
@@ -251,7 +251,7 @@ internal sealed class WizardForm : global::ImagePanel
         if (items != null)
         {
             global::FlagHolder holder;
-            foreach (global::LicenseItem item in items)
+            foreach (global::LicenseComponent2 item in items)
             {
                 holder = (global::FlagHolder)(object)item;
                 int high;
@@ -319,7 +319,7 @@ internal sealed class WizardForm : global::ImagePanel
     protected void ShowExtension()
     {
         // Requests items with the flag set and does nothing when none are returned.
-        global::LicenseItem[] items = this.GetModel().vrl().wmk(true);
+        global::LicenseComponent2[] items = this.GetModel().vrl().wmk(true);
         if (items == null || items.Length == 0)
         {
             return;
@@ -348,10 +348,10 @@ internal sealed class WizardForm : global::ImagePanel
         }
         if (entry.GetLicenseKey() == null)
         {
-            this.SwitchTo((global::ThemedUserControl)new global::MessageForm(global::CompatibilityHelper.BuildResourceUri(entry.GetCompanyName(), this.Session.lih()).ToString(), null), (global::ResultCallback)null);
+            this.SwitchTo((global::ThemedUserControl)new global::MessageForm(global::SecurityConfig.BuildResourceUri(entry.GetCompanyName(), this.Session.lih()).ToString(), null), (global::ResultCallback)null);
             return;
         }
-        this.SwitchTo((global::ThemedUserControl)new global::MessageForm(entry.GetLicenseKey(), global::CompatibilityHelper.BuildResourceUri(entry.GetCompanyName(), this.Session.lih())), (global::ResultCallback)null);
+        this.SwitchTo((global::ThemedUserControl)new global::MessageForm(entry.GetLicenseKey(), global::SecurityConfig.BuildResourceUri(entry.GetCompanyName(), this.Session.lih())), (global::ResultCallback)null);
     }
 
     protected void ContinueTrial()
@@ -365,7 +365,7 @@ internal sealed class WizardForm : global::ImagePanel
 
     protected void StartActivation()
     {
-        global::ActivationHost host = this.GetModel().__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ActivationHost), true) as global::ActivationHost;
+        global::ProductLicense host = this.GetModel().__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ProductLicense), true) as global::ProductLicense;
         if (host != null)
         {
             // The activation host replaces this page, so returning from it does not come back

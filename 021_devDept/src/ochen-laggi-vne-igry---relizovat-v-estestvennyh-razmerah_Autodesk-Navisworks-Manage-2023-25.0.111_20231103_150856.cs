@@ -19,7 +19,7 @@ using System.Xml;
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private System.ComponentModel.IContainer components;
 
-        public CountdownPanel(LicenseSettings settings) :
+        public CountdownPanel(LicenseOptions settings) :
                 base(settings)
         {
 
@@ -53,11 +53,11 @@ using System.Xml;
         /// Shows the edition image if one can be loaded. Otherwise it shows a centred translated
         /// message that includes the edition.
         /// </summary>
-        protected internal override void OnLoadRequested(LicenseValidator2 validator)
+        protected internal override void OnLoadRequested(LicenseSession validator)
         {
             base.OnLoadRequested(validator);
-            LicenseSettings settings = (LicenseSettings)this.GetModel();
-            System.Drawing.Image image = CompatibilityHelper.LoadImage(settings.GetEdition(), validator);
+            LicenseOptions settings = (LicenseOptions)this.GetModel();
+            System.Drawing.Image image = SecurityConfig.LoadImage(settings.GetEdition(), validator);
             if (image != null)
             {
                 IconBox iconBox = new IconBox();
@@ -98,7 +98,7 @@ using System.Xml;
             // countdown while the button is disabled.
             this.Session.AcceptButton = this.closeButton;
             this.Session.CancelButton = this.closeButton;
-            LicenseSettings settings = (LicenseSettings)this.GetModel();
+            LicenseOptions settings = (LicenseOptions)this.GetModel();
             if (settings.GetQuantity() > 0)
             {
                 // The timer is created once and reused. Creating it again on a repeat call would
