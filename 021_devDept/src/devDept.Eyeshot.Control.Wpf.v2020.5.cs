@@ -447,7 +447,7 @@ internal sealed class WizardForm : global::ImagePanel
         this.noticeLabel.ForeColor = global::System.Drawing.Color.FromArgb(128, this.noticeLabel.ForeColor);
     }
 
-    protected internal override void __nc18276fbaeed6b7702fe501f(object sender, global::System.Windows.Forms.KeyEventArgs e)
+    protected internal override void HandleKeyDown(object sender, global::System.Windows.Forms.KeyEventArgs e)
     {
         // F6 acts as a shortcut for the extension button, even while that button is hidden.
         if (e.KeyCode == global::System.Windows.Forms.Keys.F6)
@@ -455,7 +455,7 @@ internal sealed class WizardForm : global::ImagePanel
             e.Handled = true;
             this.extensionButton_Click((object)this.extensionButton, global::System.EventArgs.Empty);
         }
-        base.__nc18276fbaeed6b7702fe501f(sender, e);
+        base.HandleKeyDown(sender, e);
     }
 }
 #pragma warning restore 1591
