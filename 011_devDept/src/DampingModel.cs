@@ -79,13 +79,13 @@ internal sealed class DampingModel : SolverBase2
 	{
 		uint height = grid.GetHeight();
 		uint pitch = grid.GetPitch();
-		uint position = grid.jdu();
+		uint position = grid.GetOffset();
 		double maxRatio = 0.0;
 		uint row = 0u;
 		while (row < height)
 		{
 			uint width = TetraElement.nui(position);
-			uint count = meshBuilder.yvd(position, grid, position + width);
+			uint count = meshBuilder.CountFlaggedRange(position, grid, position + width);
 			maxRatio = Math.Max(maxRatio, (double)count / (double)width);
 			row++;
 			position += pitch;

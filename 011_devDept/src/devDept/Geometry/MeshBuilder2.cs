@@ -1,13 +1,12 @@
 using System;
+using devDept.Eyeshot.v2025;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using static devDept.Geometry.ccb;
+using static MeshCore;
 
-namespace devDept.Geometry
-{
 	/// <summary>
 	/// Stage driver over the path solver: runs the front, enforce, refine and regularize stages on
 	/// an error catalog that carries both the input arrays and the output statistics, and reports
@@ -67,19 +66,19 @@ namespace devDept.Geometry
         // Is requested to stop
         private bool IsAborted()
         {
-            return Session.rhk();
+            return Session.HasError();
         }
 
         // Is requested to stop
         private bool IsBreakRequested()
         {
-            return Session.rhr();
+            return Session.CheckInterrupted();
         }
 
         // Set Message
         private void SetStepMessage(uint a, string b)
         {
-            Session.rhh(a, b);
+            Session.Log(a, b);
         }
 
         /// <summary>
@@ -118,8 +117,8 @@ namespace devDept.Geometry
             ConfigureStageWeights(g);
 
             // set control/statistics defaults
-            Session = new AdvanceResult(Options, g, a.gyi, a.gyj, a.gyk,            // mirror in/out args
-                a.gyl, c);
+            Session = new AdvanceResult(Options, g, a.Error, a.Warning, a.ErrorMessage,            // mirror in/out args
+                a.WarningMessage, c);
 
             // main surface meshing
             switch (Options.gvq)
@@ -136,16 +135,16 @@ namespace devDept.Geometry
             }
 
             // update user args
-            a.gyi = Session.rhi();
-            a.gyj = Session.rhj();
-            a.gyk = Session.rgx;
-            a.gyl = Session.rgy;
+            a.Error = Session.GetErrorCode();
+            a.Warning = Session.GetInterruptCode();
+            a.ErrorMessage = Session.ErrorMessage;
+            a.WarningMessage = Session.ErrorDetail;
 
             // restore options
             Options = f;
             // The final progress signal has to come before the session is released, because
             // Session is null afterwards.
-            Session.rhd(true);                         // signal we are done
+            Session.Tick(true);                         // signal we are done
             Session = null;
         }
 
@@ -172,7 +171,7 @@ namespace devDept.Geometry
 	        ConfigureStageWeights(d);
 
 	        // set control/statistics defaults
-	        Session = new AdvanceResult(Options, d, a.gyi, a.gyj, a.gyk, a.gyl, b);
+	        Session = new AdvanceResult(Options, d, a.Error, a.Warning, a.ErrorMessage, a.WarningMessage, b);
 
 	        // main surface meshing
 	        switch (Options.gvq)
@@ -188,7 +187,7 @@ namespace devDept.Geometry
 	        // restore options
 	        Options = c;
 
-	        Session.rhd(true);							// signal we are done
+	        Session.Tick(true);							// signal we are done
 	        Session = null;
         }
 
@@ -205,7 +204,7 @@ namespace devDept.Geometry
             UIntVector indTris, actEdges, addEdges;
             // Node count taken before meshing; it is used later as the boundary between original
             // and new nodes and as the refinement budget offset.
-            uint n1 = a.gwt.GetColumns();							// original nbr of nodes
+            uint n1 = a.NodeData.GetColumns();							// original nbr of nodes
             // Renumbering only happens when state reuse is enabled and refinement (gvt) is
             // requested.
             bool enf_para = reuseState && (Options.gvt == true);
@@ -226,7 +225,7 @@ namespace devDept.Geometry
             if (e != null) e.AppendLine("Face Mesher IN");
             // d is indexed from 0 to 4 in this method, so a non-null d must have at least five
             // entries.
-            if (d != null) Session.rht(d[0]);
+            if (d != null) Session.SetLabel(d[0]);
 
             w.Reset(); w.Start();
 
@@ -241,13 +240,13 @@ namespace devDept.Geometry
                 // Order matters here: the mapping is built first, then nodes are validated against
                 // it, then the mesh arrays are remapped and the buffer is checked.
                 ExtendTopology(a, n1, indTris, addEdges);
-                ValidateNodesAgainst(a.gwt, indTris);
+                ValidateNodesAgainst(a.NodeData, indTris);
                 CopyMeshArrays(a, addEdges);
                 ValidateBuffer(a.gwz, indTris);
             }
             else
             {
-                ValidateNodes(a.gwt);
+                ValidateNodes(a.NodeData);
             }
 
             CheckNodeLimit(a, true);
@@ -260,7 +259,7 @@ namespace devDept.Geometry
                 have_bnd = TryFixFaces(a.gwy);
             }
 
-            Session.rhd(0, true);
+            Session.Tick(0, true);
 
             // advancing front
 
@@ -269,13 +268,13 @@ namespace devDept.Geometry
                 SetStepMessage(0u, "FRONT");
 
                 if (e != null) e.AppendLine("...do Advancing Front");
-                if (d != null) Session.rht(d[1]);
+                if (d != null) Session.SetLabel(d[1]);
 
                 Evaluator2.SetFlag(false);
 
                 // Front stage with fixed parameters 3.0 and 0.01; RunFrontal uses 10.0 and 0.0
                 // instead.
-                Solve(a.gxz, a.gya, 3.0, 0.01, Session.rhb((int)MeshStage.FRONT));
+                Solve(a.gxz, a.gya, 3.0, 0.01, Session.CreateIndexedSubContext((int)MeshStage.FRONT));
                 if (Context.aalu())
                 {
                     // The flag is set and the tags cleared only around PolishMesh, then tags go
@@ -289,13 +288,13 @@ namespace devDept.Geometry
 
             // enforced points
 
-            Session.rhd((int)MeshStage.FRONT, true);
+            Session.Tick((int)MeshStage.FRONT, true);
 
             // Runs even after a break request; InsertPointsInto checks the request itself and
             // leaves actEdges empty in that case.
             InsertPointsInto(a, actEdges);
 
-            Session.rhd((int)MeshStage.ENFORC, true);
+            Session.Tick((int)MeshStage.ENFORC, true);
 
             // post processing after AF
 
@@ -313,7 +312,7 @@ namespace devDept.Geometry
             {
                 // The repair runs when SplitInto returned 0 or faces were discarded, and the split
                 // is then redone on the repaired mesh.
-                if ((a.gyb == 0) || (BackwardIndex.qfm().Count != 0))
+                if ((a.gyb == 0) || (BackwardIndex.GetPrimaryElements().Count != 0))
                 {
                     fix_tri = true;
                     OptimizeSurface(a);										// fix tri-fan
@@ -393,15 +392,15 @@ namespace devDept.Geometry
                 SetStepMessage(0u, "REFINE");
 
                 if (e != null) e.AppendLine("...do Refine");
-                if (d != null) Session.rht(d[2]);
+                if (d != null) Session.SetLabel(d[2]);
 
                 // Argument is the number of original nodes left after deleted ones are subtracted;
-                // this relies on ForwardIndex.ejw() being no more than n1, since the subtraction
+                // this relies on ForwardIndex.GetCount() being no more than n1, since the subtraction
                 // is unsigned.
-                ComputeBudget(n1 - ForwardIndex.ejw());       // account for deleted nodes
+                ComputeBudget(n1 - ForwardIndex.GetCount());       // account for deleted nodes
 
-                // Phase is 1 when gwv has no rows and 2 otherwise.
-                Phase = System.Convert.ToUInt32((a.gwv.IsEmpty()) ? 1 : 2);
+                // Phase is 1 when FaceData has no rows and 2 otherwise.
+                Phase = System.Convert.ToUInt32((a.FaceData.IsEmpty()) ? 1 : 2);
 
                 FinalizeOutput(b, actEdges);
             }
@@ -409,7 +408,7 @@ namespace devDept.Geometry
             w.Stop();
             a.gye = w.Elapsed.TotalSeconds;
 
-            Session.rhd((int)MeshStage.REFINE, true);
+            Session.Tick((int)MeshStage.REFINE, true);
 
             // regularize mesh
             w.Reset(); w.Start();
@@ -419,7 +418,7 @@ namespace devDept.Geometry
                 SetStepMessage(0u, "REGUL");
 
                 if (e != null) e.AppendLine("...do Regularize");
-                if (d != null) Session.rht(d[3]);
+                if (d != null) Session.SetLabel(d[3]);
 
                 // The boundary is smoothed more strictly when the active path is no longer in its
                 // initial state.
@@ -430,7 +429,7 @@ namespace devDept.Geometry
             w.Stop();
             a.gyf = w.Elapsed.TotalSeconds;
 
-            Session.rhd((int)MeshStage.REGUL, true);
+            Session.Tick((int)MeshStage.REGUL, true);
 
             // saftey checks
 
@@ -439,7 +438,7 @@ namespace devDept.Geometry
                 SetStepMessage(0u, "FINAL");
 
                 if (e != null) e.AppendLine("...finalize");
-                if (d != null) Session.rht(d[4]);
+                if (d != null) Session.SetLabel(d[4]);
             }
 
             if (a.gxv > 0.0)
@@ -455,7 +454,7 @@ namespace devDept.Geometry
 					var num_line2 = st2.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "=> In File: " + st2.GetFrame(0).GetFileName() + ": " + num_line2.ToString();
 					msg += ": A degenerate Triangle is in the mesh";
-					Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_DEGENERATED_ELEMENT, "Possible Degenerate Element(s) found (A<10^(-12)).",
+					Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_DEGENERATED_ELEMENT, "Possible Degenerate Element(s) found (A<10^(-12)).",
 						msg);
                 }
 
@@ -465,7 +464,7 @@ namespace devDept.Geometry
 					var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "=> In File: " + st3.GetFrame(0).GetFileName() + ": " + num_line3.ToString();
 					msg += ": This surface will be a challenge for downstream meshers";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_SHAPE_QUALITY_WARNING, "Poor tessellation shape qualtiy identified.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_SHAPE_QUALITY_WARNING, "Poor tessellation shape qualtiy identified.",
 						msg);
 				}
 			}
@@ -494,7 +493,7 @@ namespace devDept.Geometry
 				var num_line9 = st9.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st9.GetFrame(0).GetFileName() + ": " + num_line9.ToString();
                 msg += ": This mesh has invalid topology.";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
 					msg);
 			}
 
@@ -524,12 +523,12 @@ namespace devDept.Geometry
 
 			SetStepMessage(0u, "FRONT");
 
-			uint n1 = a.gwt.GetColumns();
+			uint n1 = a.NodeData.GetColumns();
 
 			w = new Stopwatch();
 
 			// preprocessing
-			ValidateNodes(a.gwt);
+			ValidateNodes(a.NodeData);
 			ValidateElements(a.gxa);
 
 			// compute normals (uses build in normals to improve quality corners)
@@ -551,7 +550,7 @@ namespace devDept.Geometry
 				var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 				msg += ": Data Error as Normals could not be computed";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR, "Invalid normals.", msg);
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR, "Invalid normals.", msg);
 			}
 
 			// The return value is ignored here.
@@ -566,7 +565,7 @@ namespace devDept.Geometry
 
 				// When gxf selects elements, only those are meshed; otherwise the whole grid is
 				// used.
-				if (a.gxf.xhu() == false)
+				if (a.gxf.IsEmpty() == false)
 				{
 					VectorKernels.CopyVectorAll(a.gxf, Tags);			// set element list to all elements
 
@@ -583,7 +582,7 @@ namespace devDept.Geometry
 				// xr.
 				if (CountFlagged(xr, false) > 0u) SaveBoundaries(a.gwu);	// cleanup orientation
 
-				ForwardIndex.__n485eb1e583f173ebda065074(a);
+				ForwardIndex.Mark(a);
 			}
 
 			// establish element-node mapping
@@ -608,7 +607,7 @@ namespace devDept.Geometry
 
 			a.gxy = ComputeQuality(Points, a.gwu);
 
-			Session.rhd((int)MeshStage.INIT, true);
+			Session.Tick((int)MeshStage.INIT, true);
 
 			// regularize/improve mesh
 			w.Start();
@@ -619,7 +618,7 @@ namespace devDept.Geometry
 				OptimizeVolume(!IsActivePathInitial(), a.gxy);
 			}
 
-			Session.rhd((int)MeshStage.REGUL, true);
+			Session.Tick((int)MeshStage.REGUL, true);
 
 			// The stopwatch is never stopped here, so gyf is the time elapsed since w.Start.
 			a.gyf = w.Elapsed.TotalSeconds;
@@ -637,7 +636,7 @@ namespace devDept.Geometry
 				var num_line2 = st2.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "=> In File: " + st2.GetFrame(0).GetFileName() + ": " + num_line2.ToString();
 				msg += ": A degenerate Triangle is in the mesh";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_DEGENERATED_ELEMENT, "Possible Degenerate Element(s) found (A<10^(-12)).",
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_DEGENERATED_ELEMENT, "Possible Degenerate Element(s) found (A<10^(-12)).",
 					msg);
             }
 
@@ -647,7 +646,7 @@ namespace devDept.Geometry
 				var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "=> In File: " + st3.GetFrame(0).GetFileName() + ": " + num_line3.ToString();
 				msg += ": This surface will be a challenge for downstream meshers";
-				Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_SHAPE_QUALITY_WARNING, "Poor tessellation shape qualtiy identified.",
+				Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_SHAPE_QUALITY_WARNING, "Poor tessellation shape qualtiy identified.",
 					msg);
             }
 
@@ -668,7 +667,7 @@ namespace devDept.Geometry
 				var num_line9 = st9.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st9.GetFrame(0).GetFileName() + ": " + num_line9.ToString();
 				msg += ": This mesh has invalid topology.";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
 					msg);
 			}
 		}
@@ -682,18 +681,18 @@ namespace devDept.Geometry
 			// set local variables
 			Stopwatch w = new Stopwatch();
 
-			uint n1 = a.gwt.GetColumns();			// original nbr of nodes
+			uint n1 = a.NodeData.GetColumns();			// original nbr of nodes
 			// The stopwatch is never reset, so gyf includes the time already counted in gyd.
 			w.Start();
 
 			// preprocessing
 
-			ValidateNodes(a.gwt);
+			ValidateNodes(a.NodeData);
 			CheckNodeLimit(a, false);
 
-			Session.rhd((int)MeshStage.INIT, true);
+			Session.Tick((int)MeshStage.INIT, true);
 
-			Solve(a.gxz, a.gya, 10.0, 0.0, Session.rhb((int)MeshStage.FRONT));
+			Solve(a.gxz, a.gya, 10.0, 0.0, Session.CreateIndexedSubContext((int)MeshStage.FRONT));
 
 			// mesh me appropriately
 
@@ -711,15 +710,15 @@ namespace devDept.Geometry
 			ReportWarnings(a);
 
 			// check if error with base mesh
-			if (Session.rhi() == Configuration.ErrorCatalog.ErrorCodes.CM2_NODE_ERROR ||
-				Session.rhi() == Configuration.ErrorCatalog.ErrorCodes.CM2_EDGE_ERROR)
+			if (Session.GetErrorCode() == Configuration.ErrorCatalog.ErrorCodes.CM2_NODE_ERROR ||
+				Session.GetErrorCode() == Configuration.ErrorCatalog.ErrorCodes.CM2_EDGE_ERROR)
 			{
-				Session.rhp();
+				Session.ClearError();
 			}
 
 			a.gyd = w.Elapsed.TotalSeconds;
 
-			Session.rhd((int)MeshStage.FRONT, true);
+			Session.Tick((int)MeshStage.FRONT, true);
 
 			// modify the structure (refine and regularize)
 
@@ -732,7 +731,7 @@ namespace devDept.Geometry
 				PolishMesh(Options.gwd);
 			}
 
-			Session.rhd((int)MeshStage.REGUL, true);
+			Session.Tick((int)MeshStage.REGUL, true);
 
 			a.gyf = w.Elapsed.TotalSeconds;
 
@@ -758,7 +757,7 @@ namespace devDept.Geometry
 				var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 				msg += ": This mesh has invalid topology.";
-				Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
+				Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "INVALID Database",
 					msg);
 			}
 		}
@@ -775,7 +774,7 @@ namespace devDept.Geometry
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
                 var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Could Not Allocate Memory for Frontal Mesh";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
                     msg);
             }
         }
@@ -788,7 +787,7 @@ namespace devDept.Geometry
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
                 var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Could Not Allocate Memory for Frontal Mesh";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
                     msg);
             }
 		}
@@ -801,13 +800,13 @@ namespace devDept.Geometry
 		        var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Could Not Allocate Memory for Frontal Mesh";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Frontal Mesh Triangles",
 			        msg);
 	        }
         }
 
         /// <summary>
-        /// Does nothing after a break request; otherwise the node count in gxo is compared with the
+        /// Does nothing after a break request; otherwise the node count in NodesBefore is compared with the
         /// limit in gwc.
         /// </summary>
         public void CheckNodeLimit(Configuration.ErrorCatalog a, bool b)
@@ -816,13 +815,13 @@ namespace devDept.Geometry
 
             EnqueueCandidate(a, b);
 
-            if (a.gxo > Options.gwc)
+            if (a.NodesBefore > Options.gwc)
             {
                 StackTrace st = new StackTrace(true);
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
                 var msg = "=> In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": The number of grid points allowed has been set too low";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_NODES_LIMIT_ERROR, "Hit Allowed Limit of Grid Points, Need larger number",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_NODES_LIMIT_ERROR, "Hit Allowed Limit of Grid Points, Need larger number",
                     msg);
             }
         }
@@ -843,22 +842,22 @@ namespace devDept.Geometry
             // check for user break
             if (IsBreakRequested()) return;
 
-            Values.__n3375b946e7ca7a186fa9e75c();
+            Values.Clear();
 
-            if (!Values.wyx(Points.GetColumns()))
+            if (!Values.ClearAt(Points.GetColumns()))
             {
                 StackTrace st = new StackTrace(true);
                 var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
                 var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Could Not Allocate Memory for the Distance Function";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
                     msg);
                 return;
             }
 
             dfunc.Compute(Points, a, n2e);
-            Values.wze(n2e, Values);
-            Values.wze(a.gwz, Values);
+            Values.CopyFrom(n2e, Values);
+            Values.CopyFrom(a.gwz, Values);
         }
 
         /// <summary>
@@ -877,12 +876,12 @@ namespace devDept.Geometry
 		    if (IsBreakRequested()) return;
 
 		    b.gwu.Reset();
-            b.gwv.Reset();
+            b.FaceData.Reset();
 
             // This first resize is only an allocation probe using the smaller of the two heights;
             // the real sizes are set below.
             var ok = n2n.Resize(Math.Min(a.gwu.GetHeight(),
-                a.gwv.GetHeight()));
+                a.FaceData.GetHeight()));
 
 		    if (!ok)
 		    {
@@ -891,7 +890,7 @@ namespace devDept.Geometry
 			    var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 			    var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 			    msg += ": Could Not Allocate Memory for the Distance Function";
-			    Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
+			    Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
 				    msg);
 		    }
 
@@ -907,13 +906,13 @@ namespace devDept.Geometry
 
 		    MatrixKernels.MultiplyIndexed(a.gwu, n2n, b.gwu);				// pick out corresponding nodes from other side
 
-		    n2n.Resize(a.gwv.GetHeight());
+		    n2n.Resize(a.FaceData.GetHeight());
 
             ArrayFiller.FillSequential(n2n, 0u, n2n.GetLength());
             n2n.Resize(MeshUtilities2.MergeUnique(n2n.GetBaseOffset(), n2n.GetEndOffset(), n2n, activeBndedges.GetBaseOffset(), activeBndedges.GetEndOffset(),
                 activeBndedges) - n2n.GetBaseOffset());
 
-		    MatrixKernels.MultiplyIndexed(a.gwv, n2n, b.gwv);
+		    MatrixKernels.MultiplyIndexed(a.FaceData, n2n, b.FaceData);
 
 		    SmoothMesh(b);
 
@@ -935,24 +934,24 @@ namespace devDept.Geometry
 		    // check for user break
 		    if (IsBreakRequested()) return;
 
-		    Values.__n3375b946e7ca7a186fa9e75c();
+		    Values.Clear();
 
-		    if (!Values.wyx(Points.GetColumns()))
+		    if (!Values.ClearAt(Points.GetColumns()))
 		    {
 			    // something is wrong, out of memory
 			    StackTrace st = new StackTrace(true);
 			    var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 			    var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 			    msg += ": Could Not Allocate Memory for the Distance Function";
-			    Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
+			    Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Distance Function",
 				    msg);
                 return;
             }
             else
             {
 	            BoundaryAssembler.ComputeChecked(Points, sing, n2e);					// compute nearest distances
-				Values.wze(n2e, Values);  					// invert node-elem distance function
-				Values.wze(a.gwz, Values);              // invert elem-bedge distance function
+				Values.CopyFrom(n2e, Values);  					// invert node-elem distance function
+				Values.CopyFrom(a.gwz, Values);              // invert elem-bedge distance function
             }
 	    }
 
@@ -968,7 +967,7 @@ namespace devDept.Geometry
 		    a.SetTargetCount(GetRemainingCapacity(Options.gwc));
 		    a.CollectDirtyNodes(b);
 
-		    RunSamples(a, Session.rhb((int)MeshStage.REFINE));		// MAIN REFINEMENT DRIVER
+		    RunSamples(a, Session.CreateIndexedSubContext((int)MeshStage.REFINE));		// MAIN REFINEMENT DRIVER
 
 		    if (a.GetTargetCount() == 0)
 		    {
@@ -976,7 +975,7 @@ namespace devDept.Geometry
 			    var num_line2 = st2.GetFrame(0).GetFileLineNumber() + 2;
 			    var msg = "=> In File: " + st2.GetFrame(0).GetFileName() + ": " + num_line2.ToString();
 			    msg += ": The number of nodes needed for refinement exceeds the limit";
-			    Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_NODES_LIMIT_WARNING, "Number of grid points exceeds Limit",
+			    Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_NODES_LIMIT_WARNING, "Number of grid points exceeds Limit",
 				    msg);
 		    }
 	    }
@@ -1022,7 +1021,7 @@ namespace devDept.Geometry
 	        Sample condReal;
 
 	        // local
-	        uint n1 = ForwardIndex.ejw();
+	        uint n1 = ForwardIndex.GetCount();
 	        // Number of nodes not counted as active.
 	        uint n2 = GetNodeCount() - CountActiveNodes();
 
@@ -1049,7 +1048,7 @@ namespace devDept.Geometry
 	        var success = CanLink(nbrElemLimit + a, n2 + nbrElem);
 
 	        // if not succesfull, choose moderate gradation factor
-	        if (!success && (Options.gwf < double.MaxValue) && condReal.wju())
+	        if (!success && (Options.gwf < double.MaxValue) && condReal.IsFinite())
 	        {
 		        EstimateCount(double.MaxValue, condReal, ref nbrElem);
 
@@ -1075,7 +1074,7 @@ namespace devDept.Geometry
 		        var num_line4 = st4.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st4.GetFrame(0).GetFileName() + ": " + num_line4.ToString();
                 msg += ": Could Not Allocate Memory";
-                Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Mesh Refinement", 
+                Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Mesh Refinement", 
                     msg);
             }
         }
@@ -1134,9 +1133,9 @@ namespace devDept.Geometry
 
 		    if (mapM2G.IsEmpty()) return 0u;
 
-		    if (condReal.wju())
+		    if (condReal.IsFinite())
 		    {
-			    GetValues().wzb(mapM2G, (double)condReal);
+			    GetValues().FillSelection(mapM2G, (double)condReal);
 
 			    // do subdivision
                 SolverDispatch.ExecuteSplit(GetPoints(), GetAdjacency(), Cm2ElementType.CM2_TETRA4, mapM2G, false,
@@ -1154,13 +1153,13 @@ namespace devDept.Geometry
 	    {
 		    // set local variables
 		    MeshOptimizer biv = new MeshOptimizer(this, 0u,						// 0 maximum => calculate reliable value
-                Session.rhb((int)MeshStage.ENFORC));
+                Session.CreateIndexedSubContext((int)MeshStage.ENFORC));
 
             UIntVector actEdges = new UIntVector();
 
 		    // Skipped when the catalog already has a license, data or mode error.
-		    if ((a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR) || (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR) ||
-			    (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR))
+		    if ((a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR) || (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR) ||
+			    (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR))
 		    {
 			    return;
 		    }
@@ -1169,7 +1168,7 @@ namespace devDept.Geometry
 		    if (IsBreakRequested()) return;
 
 		    // enforce acuteness
-		    biv.Remesh(a.gwu, a.gwv, a.gww, actEdges);
+		    biv.Remesh(a.gwu, a.FaceData, a.NodeFlags, actEdges);
 	    }
 
 	    /// <summary>
@@ -1186,12 +1185,12 @@ namespace devDept.Geometry
 		    uint nbrElemLimit = Options.gwc - Math.Min(Options.gwc, nel2);
 
 		    MeshOptimizer biv = new MeshOptimizer(this, nbrElemLimit,
-			    Session.rhb((int)MeshStage.ENFORC));
+			    Session.CreateIndexedSubContext((int)MeshStage.ENFORC));
 
 		    b.Clear();
 
-		    if ((a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR) || (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR) ||
-			    (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR))
+		    if ((a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR) || (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR) ||
+			    (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR))
 		    {
 			    return;
 		    }
@@ -1200,7 +1199,7 @@ namespace devDept.Geometry
 		    if (IsBreakRequested()) return;
 
 		    // enforce acuteness
-		    biv.Remesh(a.gwu, a.gwv, a.gww, b);
+		    biv.Remesh(a.gwu, a.FaceData, a.NodeFlags, b);
 	    }
 
 	    /// <summary>
@@ -1216,20 +1215,20 @@ namespace devDept.Geometry
 		    UIntVector activeVert2Fix = new UIntVector();
 
 		    GraphRefiner fro = new GraphRefiner(this,						// input
-			    Session.rha(0.0, 0u),				// statistics/abort
+			    Session.CreateWeightedSubContext(0.0, 0u),				// statistics/abort
 			    false,					// flexible
 			    false,							// backgroundMesh
 			    false);
 
 		    MeshCleaner splineIt = new MeshCleaner(this,						// input
-                Session.rhb((int)MeshStage.ENFORC));       // abort
+                Session.CreateIndexedSubContext((int)MeshStage.ENFORC));       // abort
 
 		    UIntVector activeBedges2Fix = new UIntVector();       // exterior boundary edges to fix?
 		    uint face_recover_iterations = 0;
 
 		    if (IsBreakRequested()) return;
 
-		    Counter.__n194012e62472de45b560ea8c();
+		    Counter.Clear();
 
 		    for (uint i = 0; i < a.gwu.GetHeight(); i++)
 		    {
@@ -1242,8 +1241,8 @@ namespace devDept.Geometry
 			    if (!found)
 			    {
 				    MeshUtilities.kyy(0u,
-					    (uint)(elem.ipc().Length),
-					    elem.ipc(),
+					    (uint)(elem.GetIndices().Length),
+					    elem.GetIndices(),
 					    new MeshUtilities2.IndexCollector(actVert, Counter));
 			    }
 		    }
@@ -1277,7 +1276,7 @@ namespace devDept.Geometry
 				    ArrayFiller.CopyRange(n2nTri.GetBaseOffset(), n2nTri.GetEndOffset(), n2nTri, actTri.GetBaseOffset(), actTri);
 			    }
 
-                Counter.__n194012e62472de45b560ea8c();
+                Counter.Clear();
 			    // Duplicate triangles are removed using the counter marks that were cleared just
 			    // before.
 			    actTri.Resize(MeshUtilities2.CompactUnmarked(actTri.GetBaseOffset(), actTri.GetEndOffset(), actTri, Counter) - actTri.GetBaseOffset());
@@ -1323,16 +1322,16 @@ namespace devDept.Geometry
 		    Segment2 be;
 
 		    nelem_init = a.gwu.GetHeight();
-		    nbnd_init = a.gwv.GetHeight();
+		    nbnd_init = a.FaceData.GetHeight();
 
 		    deg_elements = 0u;
 		    nonProjected = new UIntVector();
 
 		    // dont't do this if we failed
-		    if (a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR ||
-			    a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR ||
-			    a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR ||
-			    a.gyi == Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR)
+		    if (a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_LICENSE_ERROR ||
+			    a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_DATA_ERROR ||
+			    a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_MODE_ERROR ||
+			    a.Error == Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR)
 		    {
 			    return;
 		    }
@@ -1358,9 +1357,9 @@ namespace devDept.Geometry
                 // count element
 				if (HasCandidates(elem, nonProjected) == false)		// all nodes on surface
 				{
-					a.gxb.__n607235384b93e35e0e296f46(i);
+					a.gxb.Append(i);
 					if ((nonProjected.IsEmpty() == true) &&
-						(BackwardIndex.qfo(elem) == false))		// not for design geom
+						(BackwardIndex.ContainsElement(elem) == false))		// not for design geom
 					{
 						// Counted only when every node is projected and the face is not on design
 						// geometry; this count decides which warning set is used below.
@@ -1368,9 +1367,9 @@ namespace devDept.Geometry
 					}
 				}
 
-				if (BackwardIndex.qfo(elem))								// design geom edges
+				if (BackwardIndex.ContainsElement(elem))								// design geom edges
 				{
-					a.gxe.__n607235384b93e35e0e296f46(i);
+					a.gxe.Append(i);
 				}
 			}
 
@@ -1378,87 +1377,87 @@ namespace devDept.Geometry
 			for (e = 0; e < nbnd_init; e++)
 		    {
 				// get element
-				be = new Segment2(a.gwv.RowOffset(e), a.gwv);
+				be = new Segment2(a.FaceData.RowOffset(e), a.FaceData);
 
 				// count element
 				if (be.HasDistinctNodes() && HasEdgeCandidates(be, nonProjected) == false)	// all nodes on surface
 				{
-					a.gxc.__n607235384b93e35e0e296f46(e);
+					a.gxc.Append(e);
 				}
 			}
 
 			// search all nodes
-			uint n1 = GetForwardIndex().ejz();
+			uint n1 = GetForwardIndex().GetLength();
 
             for (var h = 0u; h < n1; h++)
 			{
 				// Unused slots in the forward index are skipped.
-				if (!GetForwardIndex().__n035883e4d08aa97e179455c0(h)) continue;
+				if (!GetForwardIndex().IsSet(h)) continue;
 
 				if (IsActiveNode(Labels.GetValueAt(h)) == false)					// all nodes on surface
 				{
-					a.gxd.__n607235384b93e35e0e296f46(h);
+					a.gxd.Append(h);
 				}
 			}
 
 			// error messages
 			if (Options.gvr == true)
 			{
-				if (BackwardIndex.ejw() > 0)
+				if (BackwardIndex.GetCount() > 0)
 				{
 					StackTrace st = new StackTrace(true);
 					var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 					msg += ": Some surface node(s) of the mesh are not on the geometry";
-					Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_NODE_ERROR, "Discarded node error in mesh.",
+					Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_NODE_ERROR, "Discarded node error in mesh.",
 						msg);
 				}
 
-				if (BackwardIndex.ekb().Count != 0)
+				if (BackwardIndex.GetPrimaryPairs().Count != 0)
 				{
 					StackTrace st3 = new StackTrace(true);
 					var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st3.GetFrame(0).GetFileName() + ": " + num_line3.ToString();
 					msg += ": Some surface edge(s) of the mesh are not on the geometry";
-					Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_EDGE_ERROR, "Discared edge error in mesh.",
+					Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_EDGE_ERROR, "Discared edge error in mesh.",
 						msg);
 				}
 
-				if (BackwardIndex.qfm().Count != 0)
+				if (BackwardIndex.GetPrimaryElements().Count != 0)
 				{
 					StackTrace st4 = new StackTrace(true);
 					var num_line4 = st4.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st4.GetFrame(0).GetFileName() + ": " + num_line4.ToString();
 					msg += ": Some face(s) of the mesh are not on the geometry";
-					Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_FACE_ERROR, "Discarded face error in mesh.",
+					Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_FACE_ERROR, "Discarded face error in mesh.",
 						msg);
 				}
 			}
 
 			// warning messages
-			if (BackwardIndex.ejw() > 0)
+			if (BackwardIndex.GetCount() > 0)
 			{
 				StackTrace st = new StackTrace(true);
 				var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
                 msg += ": Some surface node(s) of the mesh are not on the geometry";
-                Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",
+                Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",
                     msg);
 			}
 
-			if (BackwardIndex.ekb().Count != 0)
+			if (BackwardIndex.GetPrimaryPairs().Count != 0)
 			{
 				StackTrace st3 = new StackTrace(true);
 				var num_line3 = st3.GetFrame(0).GetFileLineNumber() + 2;
 				var msg = "In File: " + st3.GetFrame(0).GetFileName() + ": " + num_line3.ToString();
 				msg += ": Some surface edge(s) of the mesh are not on the geometry";
-				Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
+				Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
 					msg);
 			}
 
-			if (BackwardIndex.qfm().Count != 0)
+			if (BackwardIndex.GetPrimaryElements().Count != 0)
 			{
-				Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
+				Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
 					"Some face(s) of the mesh are not on the geometry");
 			}
 
@@ -1472,7 +1471,7 @@ namespace devDept.Geometry
 					var num_line4 = st4.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "=> In File: " + st4.GetFrame(0).GetFileName() + ": " + num_line4.ToString();
 					msg += ": Boundary tesselatation was discarded since it does not match the tri quality metrics";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_BOUNDARY_WARNING, "Boundary tesselatation was discarded.",msg);
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_BOUNDARY_WARNING, "Boundary tesselatation was discarded.",msg);
 				}
 
 				if (a.gxb.IsEmpty() == false)
@@ -1481,7 +1480,7 @@ namespace devDept.Geometry
 					var num_line5 = st5.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st5.GetFrame(0).GetFileName() + ": " + num_line5.ToString();
 					msg += ": Face mesh pieces were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
 						msg);
 				}
 
@@ -1491,7 +1490,7 @@ namespace devDept.Geometry
 					var num_line6 = st6.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st6.GetFrame(0).GetFileName() + ": " + num_line6.ToString();
 					msg += ": Boundary edges were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
 						msg);
 				}
 
@@ -1501,7 +1500,7 @@ namespace devDept.Geometry
 					var num_line7 = st7.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st7.GetFrame(0).GetFileName() + ": " + num_line7.ToString();
 					msg += ": Surface Nodes were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",msg);
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",msg);
 				}
 			}
 			else
@@ -1513,7 +1512,7 @@ namespace devDept.Geometry
 					var num_line7 = st7.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st7.GetFrame(0).GetFileName() + ": " + num_line7.ToString();
 					msg += ": Face mesh pieces were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_FACE_DISCARDED, "Discarded face(s) in mesh.",
 						msg);
 				}
 
@@ -1523,7 +1522,7 @@ namespace devDept.Geometry
 					var num_line8 = st8.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st8.GetFrame(0).GetFileName() + ": " + num_line8.ToString();
 					msg += ": Boundary edges were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_EDGE_DISCARDED, "Discarded edge(s) in mesh.",
 						msg);
 				}
 
@@ -1533,7 +1532,7 @@ namespace devDept.Geometry
 					var num_line9 = st9.GetFrame(0).GetFileLineNumber() + 2;
 					var msg = "In File: " + st9.GetFrame(0).GetFileName() + ": " + num_line9.ToString();
 					msg += ": Surface Nodes were so bad they were discarded";
-					Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",
+					Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_NODE_DISCARDED, "Discarded node(s) in mesh.",
 						msg);
 				}
 			}
@@ -1547,7 +1546,7 @@ namespace devDept.Geometry
 				    var num_line10 = st10.GetFrame(0).GetFileLineNumber() + 2;
 				    var msg = "=> In File: " + st10.GetFrame(0).GetFileName() + ": " + num_line10.ToString();
 				    msg += ": This mesh has no boundary - make sure you are intending to mesh a *surface* and not a volume";
-				    Session.rhm(Configuration.ErrorCatalog.MeshWarning.CM2_BOUNDARY_WARNING, "Mesh has no Boundary",
+				    Session.SetInterruptCode(Configuration.ErrorCatalog.MeshWarning.CM2_BOUNDARY_WARNING, "Mesh has no Boundary",
 					    msg);
                 }
 		    }
@@ -1611,8 +1610,8 @@ namespace devDept.Geometry
 
 			        ComputeNeighborhood2(node, n2nTri, ref halting, uint.MaxValue);
 
-			        Counter.__n194012e62472de45b560ea8c();
-			        Counter.xqf(Frontier.GetBaseOffset(), Frontier.GetEndOffset(), Frontier);
+			        Counter.Clear();
+			        Counter.MarkSet(Frontier.GetBaseOffset(), Frontier.GetEndOffset(), Frontier);
 
                     actTri.Clear();
 			        CopyNeighbors(n2nTri, actTri.GetBaseOffset(), MeshUtilities2.IndexCollector.Create(actTri, Counter));
@@ -1708,7 +1707,7 @@ namespace devDept.Geometry
         public void OptimizeVolume(bool a, double b)
         {
 		    GraphRefiner rgl = new GraphRefiner(this,						// input
-			    Session.rhb((int)MeshStage.REGUL),			// statistics/abort
+			    Session.CreateIndexedSubContext((int)MeshStage.REGUL),			// statistics/abort
 			    true,							// flexible
 			    a,						// smooth bndy somewhat more strictly if refine hard
 			    true);							// use background mesh (if exists)
@@ -1754,7 +1753,7 @@ namespace devDept.Geometry
 	        if (IsBreakRequested()) return;
 
 		    GraphRefiner reg = new GraphRefiner(this,						// input
-			                Session.rha(0.0, 0u),				// statistics/abort
+			                Session.CreateWeightedSubContext(0.0, 0u),				// statistics/abort
 			                false,							// flexible
 			                false,							// backgroundMesh
 			                false);
@@ -1820,7 +1819,7 @@ namespace devDept.Geometry
 	        uint Total_NumBouEdges = (uint)Triangle4.TriangleSizes.NBR_BOUNDARIES;
 
 	        // init statistics
-	        a.gxt = a.gxs = a.gxr = 0u;
+	        a.TetrasAfter = a.FacesAfter = a.NodesAfter = 0u;
 
 	        // get topology - if quad/hex - can ignore (and no boundaries)
 	        if (a.gxa.IsEmpty())
@@ -1829,7 +1828,7 @@ namespace devDept.Geometry
 	        // chain edges onto faces
 	        if (a.gxc.IsEmpty() == false)
 	        {
-		        MeshHelpers.RemapEntityIndices(a.gwv, a.gxc, n2e.jdv(),		// h=0
+		        MeshHelpers.RemapEntityIndices(a.FaceData, a.gxc, n2e.GetBaseOffset(),		// h=0
 				        n2e, new Segment2());
 
 		        BuildReverseIndex(n2e, 0u, uniqueNodes, uniqueBnodes);
@@ -1838,12 +1837,12 @@ namespace devDept.Geometry
 		        e = 0u;
 		        while (e < a.gxc.GetLength())			// num active edges
 		        {
-			        edge = new Segment2(a.gwv.RowOffset(a.gxc.GetValueAt(ne1)), a.gwv);
+			        edge = new Segment2(a.FaceData.RowOffset(a.gxc.GetValueAt(ne1)), a.FaceData);
 
 			        if (IsEdgeOverlapping(edge, n2e, uniqueNodes, uniqueBnodes) == false)
 			        {
 				        // if not part of face, remove from existence
-				        ForwardIndex.__nfc88a2fb7aaab1c0b0f8c91e(edge);
+				        ForwardIndex.Remove(edge);
 				        // Compaction in place: ne2 only moves forward for kept entries, and the
 				        // list is then truncated to ne2.
 				        a.gxc.SetAt(ne2, a.gxc.GetValueAt(ne1));
@@ -1859,7 +1858,7 @@ namespace devDept.Geometry
 
 	        if (a.gxb.IsEmpty() == false)
 	        {
-		        MeshHelpers.RemapSolidIndices(a.gwu, a.gxb, n2e.jdv(),		// h=0
+		        MeshHelpers.RemapSolidIndices(a.gwu, a.gxb, n2e.GetBaseOffset(),		// h=0
 				        n2e, new Triangle4());
 
 		        BuildReverseIndex(n2e, 0u, uniqueNodes, uniqueBnodes);
@@ -1872,7 +1871,7 @@ namespace devDept.Geometry
 
 			        if (IsCellOverlapping(elem, n2e, uniqueNodes, uniqueBnodes) == false)
 			        {
-				        ForwardIndex.qfr(elem);
+				        ForwardIndex.RemoveElement(elem);
 
 				        // remove all faces if not joint with valid element
 
@@ -1881,7 +1880,7 @@ namespace devDept.Geometry
 					        bedge = elem.GetEdge(i);
 					        if (IsEdgeOverlapping(bedge, n2e, uniqueNodes, uniqueBnodes) == false)
 					        {
-						        ForwardIndex.__nfc88a2fb7aaab1c0b0f8c91e(bedge);
+						        ForwardIndex.Remove(bedge);
 					        }
 				        }
 
@@ -1896,9 +1895,9 @@ namespace devDept.Geometry
 	        }
 
 	        // count rejected elements
-	        a.gxr = ForwardIndex.ejw() - a.gxd.GetLength();
-	        a.gxs = ForwardIndex.ekc();
-	        a.gxt = ForwardIndex.qfn();
+	        a.NodesAfter = ForwardIndex.GetCount() - a.gxd.GetLength();
+	        a.FacesAfter = ForwardIndex.GetPairCount();
+	        a.TetrasAfter = ForwardIndex.GetTotalCount();
         }
 
         /// <summary>
@@ -1922,7 +1921,7 @@ namespace devDept.Geometry
 		        }
 	        }
 
-	        i = b.gmv(a.NodeAt(0u));
+	        i = b.Lookup(a.NodeAt(0u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -1934,7 +1933,7 @@ namespace devDept.Geometry
 	        k = c.GetValueAt(i + 1u);
 	        var n2 = d.GetBaseOffset() + k;
 
-	        i = b.gmv(a.NodeAt(1u));
+	        i = b.Lookup(a.NodeAt(1u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -1961,7 +1960,7 @@ namespace devDept.Geometry
 		        else
 		        {
 			        // element found that contains the edge
-			        TetraElement.nuk(a, GetAdjacencyStart(j), Adjacency, d);
+			        TetraElement.WhichF(a, GetAdjacencyStart(j), Adjacency, d);
 
 			        ok = true;
 		        }
@@ -1992,7 +1991,7 @@ namespace devDept.Geometry
 		        }
 	        }
 
-	        i = b.gmv(a.NodeAt(0u));
+	        i = b.Lookup(a.NodeAt(0u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -2004,7 +2003,7 @@ namespace devDept.Geometry
 	        k = c.GetValueAt(i + 1u);
 	        n2 = d.GetBaseOffset() + k;
 
-	        i = b.gmv(a.NodeAt(1u));
+	        i = b.Lookup(a.NodeAt(1u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -2016,7 +2015,7 @@ namespace devDept.Geometry
 	        k = c.GetValueAt(i + 1u);
 	        m2 = d.GetBaseOffset() + k;
 
-	        i = b.gmv(a.NodeAt(2u));
+	        i = b.Lookup(a.NodeAt(2u));
 	        if (i == uint.MaxValue)
 	        {
 		        return false;
@@ -2045,7 +2044,7 @@ namespace devDept.Geometry
 		        else
 		        {
 			        // element found that contains all three nodes
-                    TetraElement.nul(a,
+                    TetraElement.FindFace(a,
 				        GetAdjacencyStart(d.GetValueAt(n)),
 				        d);
 
@@ -2058,7 +2057,7 @@ namespace devDept.Geometry
 
         /// <summary>
         /// Builds a node mapping in both directions: c lists old ids in new order, and d maps old
-        /// ids to new ones. Surface nodes come first, then boundary edge nodes, then gww nodes, and
+        /// ids to new ones. Surface nodes come first, then boundary edge nodes, then NodeFlags nodes, and
         /// all remaining nodes after them.
         /// </summary>
         public void ExtendTopology(Configuration.ErrorCatalog a, uint b, UIntVector c, UIntVector d)
@@ -2089,7 +2088,7 @@ namespace devDept.Geometry
 		        var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 		        msg += ": No Memory";
-		        Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Out of memory", msg);
+		        Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Out of memory", msg);
 		        return;
 	        }
 
@@ -2102,7 +2101,7 @@ namespace devDept.Geometry
 		        var num_line2 = st2.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st2.GetFrame(0).GetFileName() + ": " + num_line2.ToString();
 		        msg += ": No Memory";
-		        Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Out of memory", msg);
+		        Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Out of memory", msg);
 		        return;
 	        }
 
@@ -2131,11 +2130,11 @@ namespace devDept.Geometry
 
 		    n2 = c.GetBaseOffset();
 
-            if (n1e < b && !a.gwv.IsEmpty())
+            if (n1e < b && !a.FaceData.IsEmpty())
             {
-                for (e = 0u; e < a.gwv.GetHeight(); e++)
+                for (e = 0u; e < a.FaceData.GetHeight(); e++)
                 {
-                    m = a.gwv.ElementIndex(0u, e);
+                    m = a.FaceData.ElementIndex(0u, e);
                     i = m;
 
                     if (d.GetValueAt(n + i) == uint.MaxValue)
@@ -2148,7 +2147,7 @@ namespace devDept.Geometry
                         n1e++;
                     }
 
-                    m = a.gwv.ElementIndex(1u, e);
+                    m = a.FaceData.ElementIndex(1u, e);
                     i = m;
 
                     if (d.GetValueAt(n + i) == uint.MaxValue)
@@ -2163,13 +2162,13 @@ namespace devDept.Geometry
                 }
             }
 
-            if (n1e < b && !a.gww.IsEmpty())
+            if (n1e < b && !a.NodeFlags.IsEmpty())
             {
-                m2 = a.gww.GetBaseOffset();
+                m2 = a.NodeFlags.GetBaseOffset();
                 e = 0u;
-                while (e < a.gww.GetLength())
+                while (e < a.NodeFlags.GetLength())
                 {
-                    m = a.gww.GetValueAt(m2);
+                    m = a.NodeFlags.GetValueAt(m2);
                     i = m;
 
                     if (d.GetValueAt(n + i) == uint.MaxValue)
@@ -2223,7 +2222,7 @@ namespace devDept.Geometry
 		        var num_line = st.GetFrame(0).GetFileLineNumber() + 2;
 		        var msg = "In File: " + st.GetFrame(0).GetFileName() + ": " + num_line.ToString();
 		        msg += ": Could Not Allocate Memory";
-		        Session.rhl(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Newly Added Mesh Nodes", msg);
+		        Session.SetErrorCode(Configuration.ErrorCatalog.ErrorCodes.CM2_SYSTEM_MEMORY_ERROR, "Cannot reserve space for Newly Added Mesh Nodes", msg);
 	        }
         }
 
@@ -2235,8 +2234,8 @@ namespace devDept.Geometry
         {
             MeshElementUtils.utn(a.gxa, b);
             MeshElementUtils.utn(a.gwu, b);
-            MeshElementUtils.utn(a.gwv, b);
-            MeshElementUtils.utn(a.gww, b);
+            MeshElementUtils.utn(a.FaceData, b);
+            MeshElementUtils.utn(a.NodeFlags, b);
             MeshElementUtils.utn(a.gwy, b);		// mesh requests
             MeshElementUtils.utn(a.gxd, b);
 
@@ -2253,24 +2252,23 @@ namespace devDept.Geometry
 
 		    if (Options.gvq == 0)
 		    {
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.INIT), 0.01);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.FRONT), 0.09);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.ENFORC), 0.1);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.REFINE), 0.55);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.REGUL), 0.25);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.INIT), 0.01);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.FRONT), 0.09);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.ENFORC), 0.1);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.REFINE), 0.55);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.REGUL), 0.25);
 		    }
 		    else if (Options.gvq == Configuration.MeshOptions.ow.bax)
 		    {
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.INIT), 0.1);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.REGUL), 0.9);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.INIT), 0.1);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.REGUL), 0.9);
 		    }
 		    else if (Options.gvq == Configuration.MeshOptions.ow.cax)
 		    {
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.INIT), 0.1);
-			    stepStats.jhw(Convert.ToUInt32(MeshStage.FRONT), 0.9);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.INIT), 0.1);
+			    stepStats.SetAt(Convert.ToUInt32(MeshStage.FRONT), 0.9);
 		    }
 
 		    a.AddChildren(stepStats);
 	    }
 	}
-}
