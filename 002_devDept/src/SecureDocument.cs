@@ -82,7 +82,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	private LocationDispositions capabilities;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private CredentialInfo credential;
+	private VisualStyle credential;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private ActivationLicense payload;
@@ -327,7 +327,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	/// <summary>
 	/// Gets the associated credential, creating a default one when missing.
 	/// </summary>
-	public CredentialInfo GetCredential()
+	public VisualStyle GetCredential()
 	{
 		if (credential == null)
 			AttachCredential (null);
@@ -337,7 +337,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 	/// <summary>
 	/// Sets the associated credential.
 	/// </summary>
-	public void SetCredential(CredentialInfo value)
+	public void SetCredential(VisualStyle value)
 	{
 		EnsureWritable ();
 		if (ReferenceEquals (credential, value) is false)
@@ -347,16 +347,16 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		}
 	}
 
-	private void AttachCredential(CredentialInfo value)
+	private void AttachCredential(VisualStyle value)
 	{
 		if (value == null)
-			value = new CredentialInfo (CredentialInfo.DefaultName);
+			value = new VisualStyle (VisualStyle.DefaultColor);
 
 		if (credential != null)
-			credential.Unsubscribe (new StatusChangedHandler (OnCredentialChanged));
+			credential.Unsubscribe (new ItemChangedHandler (OnCredentialChanged));
 
 		credential = value;
-		credential.Subscribe (new StatusChangedHandler (OnCredentialChanged));
+		credential.Subscribe (new ItemChangedHandler (OnCredentialChanged));
 	}
 
 	private void OnCredentialChanged(object sender, ChangedEventArgs e)
@@ -1010,7 +1010,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			}
 			catch (LicensingException ex)
 			{
-				if (ex.GetMessageTemplate () != StringTable.Get (-908920767))
+				if (ex.GetRawMessage () != StringTable.Get (-908920767))
 					throw;
 			}
 		}
@@ -1050,7 +1050,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				writer.WriteAttributeString (StringTable.Get (-908918900), StringTable.Get (-908948479));
 
 			if (fileFingerprint != 0)
-				writer.WriteAttributeString (StringTable.Get (-908918802), ClipboardHelper.Encode (BitConverter.GetBytes (fileFingerprint), null, 9, 0, 8, true));
+				writer.WriteAttributeString (StringTable.Get (-908918802), ArgumentGuard.Encode (BitConverter.GetBytes (fileFingerprint), null, 9, 0, 8, true));
 
 			if (fallbackPath != null)
 				writer.WriteAttributeString (StringTable.Get (-908918813), fallbackPath);
@@ -1103,7 +1103,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		relations.Clear ();
 		if (credential != null)
 		{
-			credential.Unsubscribe (new StatusChangedHandler (OnItemChanged));
+			credential.Unsubscribe (new ItemChangedHandler (OnItemChanged));
 			credential = null;
 		}
 
@@ -1133,7 +1133,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 			value = reader.GetAttribute (StringTable.Get (-908918802));
 			if (value != null)
 			{
-				fileFingerprint = BitConverter.ToUInt64 (ClipboardHelper.Decode (value, null, 9), 0);
+				fileFingerprint = BitConverter.ToUInt64 (ArgumentGuard.Decode (value, null, 9), 0);
 			}
 			else
 			{
@@ -1188,12 +1188,12 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 				}
 				if (name == StringTable.Get (-908919202))
 				{
-					CredentialInfo newCredential = new CredentialInfo ();
+					VisualStyle newCredential = new VisualStyle ();
 					newCredential.ReadXml (reader);
 					if (!newCredential.HasContent ())
 						continue;
 					credential = newCredential;
-					credential.Subscribe (new StatusChangedHandler (OnItemChanged));
+					credential.Subscribe (new ItemChangedHandler (OnItemChanged));
 					continue;
 				}
 				if (name == StringTable.Get (-908919175))
@@ -1270,15 +1270,15 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 
 	internal static string GetStorageDirectory(string path)
 	{
-		return ClipboardHelper.ComputeHash (Path.GetFullPath (path)).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
+		return ArgumentGuard.GetStableHash (Path.GetFullPath (path)).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
 	}
 
 	internal static string GetStorageFileName(string fileName)
 	{
 		if (fileName == null || fileName.Length == 0)
-			return ClipboardHelper.ComputeHash (string.Empty).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
+			return ArgumentGuard.GetStableHash (string.Empty).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
 		else
-			return ClipboardHelper.ComputeHash (Path.GetFullPath (fileName.ToLower (CultureInfo.InvariantCulture))).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
+			return ArgumentGuard.GetStableHash (Path.GetFullPath (fileName.ToLower (CultureInfo.InvariantCulture))).ToString (StringTable.Get (-908919118), CultureInfo.InvariantCulture);
 	}
 
 	internal static bool StorageFileExists(string fileName)
@@ -1385,13 +1385,13 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		copy.identifier = this.identifier;
 		copy.title = this.title;
 		if (credential != null)
-			copy.credential = new CredentialInfo (this.credential, this.credential.GetColorMap () [StringTable.Get (-908951145)]);
+			copy.credential = new VisualStyle (this.credential, this.credential.GetColorMap () [StringTable.Get (-908951145)]);
 
 		if (this.relations != null)
 		{
 			copy.relations = new EntryCollection ();
-			foreach (Activation activation in relations)
-				copy.relations.Add (activation);
+			foreach (DataEntry activation in relations)
+				copy.relations.Add3 (activation);
 		}
 
 		foreach (DictionaryEntry de in this.attributes)
@@ -1401,7 +1401,7 @@ internal sealed class LicenseDocument : IDisposable, ICloneable, IEventSource
 		{
 			ActivationLicense newLicense = new ActivationLicense ();
 			newLicense.LoadFromString (license.SerializeToString ());
-			copy.GetItems ().Add (newLicense);
+			copy.GetItems ().AddItem (newLicense);
 		}
 
 		return copy;

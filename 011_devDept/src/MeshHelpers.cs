@@ -47,7 +47,7 @@ internal static class MeshHelpers
 	    if (!grid.IsEmpty())
 	    {
 	        uint width = grid.GetWidth();
-	        triangle.Prepare();
+	        triangle.GetVertexCount();
 	    }
 	    for (row = 0; row < height; row++)
 	    {
@@ -70,7 +70,7 @@ internal static class MeshHelpers
 	    if (!grid.IsEmpty())
 	    {
 	        uint width = grid.GetWidth();
-	        segment.Prepare();
+	        segment.GetVertexCount();
 	    }
 	    for (row = 0; row < height; row++)
 	    {
@@ -192,10 +192,10 @@ internal static class MeshHelpers
 	    uint sides = (uint)TetraElement.TetraTopology.NBR_BOUNDARIES;
 	    for (row = 0; row < height; row++)
 	    {
-	        side = TetraElement.FindBoundary(marker, offset, grid);
+	        side = TetraElement.WhichN(marker, offset, grid);
 	        if (side < sides)
 	        {
-	            boundary = TetraElement.AppendBoundaryNodes(side, offset, (UIntVector)grid, boundary);
+	            boundary = TetraElement.NodeIndicesFromLocalFaceNumber(side, offset, (UIntVector)grid, boundary);
 	        }
 	        offset += pitch;
 	    }
@@ -209,10 +209,10 @@ internal static class MeshHelpers
 	        if (rows.GetValueAt(index) != uint.MaxValue)
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
-	            uint side = TetraElement.FindBoundary(marker, start, grid);
+	            uint side = TetraElement.WhichN(marker, start, grid);
 	            if (side < sides)
 	            {
-	                boundary = TetraElement.AppendBoundaryNodes(side, start, (UIntVector)grid, boundary);
+	                boundary = TetraElement.NodeIndicesFromLocalFaceNumber(side, start, (UIntVector)grid, boundary);
 	            }
 	        }
 	    }
@@ -267,7 +267,7 @@ internal static class MeshHelpers
 	    {
 	        if (tags.IsValidTag(row))
 	        {
-	            sum = sum + TetraElement.ComputeMeasure(geometry, offset, grid);
+	            sum = sum + TetraElement.Measure(geometry, offset, grid);
 	        }
 	        offset += pitch;
 	    }
@@ -336,7 +336,7 @@ internal static class MeshHelpers
 	public static int AppendNodeIds(HashSet<Segment2> segments, PixelGrid grid)
 	{
 	    uint count = (uint)segments.Count;
-	    uint width = (uint)MeshCleaner.TetrahedrdorviRia.NBR_NODES;
+	    uint width = (uint)TetraElement.TetraTopology.NBR_NODES;
 	    if (!grid.CanExpandInPlace(width, grid.GetHeight() + count, 1))
 	    {
 	        return -1;

@@ -620,7 +620,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		{
 			// Runs even when validation throws. The persisted flag is what the FirstTimeOnly
 			// policy in ShouldHandle reads.
-			if (this.IsFlagged())
+			if (this.IsFlagged)
 			{
 				this.SetValue(StringLookup.GetString(1159757830), true, AccessMode.SharedOrUser);
 			}
@@ -1172,9 +1172,9 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		foreach (object obj in ((IEnumerable)this._records))
 		{
 			KeyInfo record = (KeyInfo)obj;
-			if (record.GetUnlockCode() != null)
+			if (record.GetLicenseId() != null)
 			{
-				arrayList.Add(StringLookup.GetString(1159765656) + record.GetUnlockCode());
+				arrayList.Add(StringLookup.GetString(1159765656) + record.GetLicenseId());
 			}
 			if (record.GetRehostCode() != null)
 			{
@@ -1206,9 +1206,9 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 			{
 				entries.Add(StringLookup.GetString(1159765650) + record.GetRehostCode());
 			}
-			if (record.GetUnlockCode() != null)
+			if (record.GetLicenseId() != null)
 			{
-				entries.Add(StringLookup.GetString(1159765656) + record.GetUnlockCode());
+				entries.Add(StringLookup.GetString(1159765656) + record.GetLicenseId());
 			}
 			record.ClearActivation();
 		}
