@@ -24,7 +24,7 @@ internal sealed class BoundedSearcher : SearchBase
         grid = index.GetPrimaryStore();
         this.isLinear = isLinear;
         this.fallback = fallback;
-        dimensionTag = new DimensionTag(work.Dimension);
+        dimensionTag = new DimensionTag(work.Mode);
     }
 
     /// <summary>
@@ -84,7 +84,7 @@ internal sealed class BoundedSearcher : SearchBase
 
         if (isLinear)
         {
-            distance = work.Distance(p, q, (double)pSample, (double)qSample, false);
+            distance = DimensionTag.Evaluate(p, q, (double)pSample, (double)qSample, false);
         }
         else
         {
@@ -111,7 +111,7 @@ internal sealed class BoundedSearcher : SearchBase
 
         if (isLinear)
         {
-            dDistance = DimensionTag.Distance(p, q, (double)pSample, (double)qSample, false);
+            dDistance = DimensionTag.Evaluate(p, q, (double)pSample, (double)qSample, false);
         }
         else
         {
@@ -282,7 +282,7 @@ internal sealed class BoundedSearcher : SearchBase
 
         if (nSize > 0)
         {
-            dDistance = weights.Distance( samples, nSize-1, nSize, false );
+            dDistance = weights.ComputeCorrelation( samples, nSize-1, nSize, false );
 
             dDistance += distances.Last();
         }
@@ -399,7 +399,7 @@ internal sealed class BoundedSearcher : SearchBase
 
                 // sampleCount has just been incremented, so sampleCount - 2 and sampleCount - 1
                 // are the previous sample and the one just added.
-                totalLength += weights.Distance(samples, sampleCount - 2, sampleCount - 1, false);
+                totalLength += weights.ComputeCorrelation(samples, sampleCount - 2, sampleCount - 1, false);
                 distances.Add(totalLength);
 
                 if (totalLength >= gamma)

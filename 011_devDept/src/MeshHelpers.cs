@@ -13,7 +13,7 @@ internal static class MeshHelpers
 	{
 	    for (; first != last; first++)
 	    {
-	        MeshUtilities.CollectRange(0u, (uint)segments[first].GetIndices().Length, segments[first].GetIndices(), collector);
+	        MeshUtilities.ForEach(0u, (uint)segments[first].GetIndices().Length, segments[first].GetIndices(), collector);
 	    }
 	}
 	/// <summary>
