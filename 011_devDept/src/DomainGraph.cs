@@ -1939,7 +1939,7 @@ partial class DomainGraph
                 }
             }
         }        
-        MeshElementUtils.PartialSum(counts.GetBaseOffset(), counts.GetEndOffset(), counts, counts.GetBaseOffset(), counts);
+        MeshElementUtils.PartialSums(counts.GetBaseOffset(), counts.GetEndOffset(), counts, counts.GetBaseOffset(), counts);
         nodes.Resize(counts.Last());
         counts = offsets.Slice(1u, offsets.GetLength() - 1u);
         for (node = firstNode; node < nodeCount; node++)

@@ -75,7 +75,7 @@ internal sealed class TopologyResolver {
         random = new BoundedRandom (1u);
         ArrayFiller.Sort(merged.GetBaseOffset (), merged.GetEndOffset (), merged);
         merged.Resize (ArrayFiller.Unique(merged.GetBaseOffset (), merged.GetEndOffset (), merged) - merged.GetBaseOffset ());
-        MeshElementUtils.uti (merged, random);
+        MeshElementUtils.Shuffle (merged, random);
         solver.Initialize (context, merged);
         index = 0;
         for (; index < count; index++) {

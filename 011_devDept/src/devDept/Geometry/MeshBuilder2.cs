@@ -2232,12 +2232,12 @@ using static MeshCore;
         /// </summary>
         public void CopyMeshArrays(Configuration.ErrorCatalog a, UIntVector b)
         {
-            MeshElementUtils.utn(a.gxa, b);
-            MeshElementUtils.utn(a.gwu, b);
-            MeshElementUtils.utn(a.FaceData, b);
-            MeshElementUtils.utn(a.NodeFlags, b);
-            MeshElementUtils.utn(a.gwy, b);		// mesh requests
-            MeshElementUtils.utn(a.gxd, b);
+            MeshElementUtils.Remap(a.gxa, b);
+            MeshElementUtils.Remap(a.gwu, b);
+            MeshElementUtils.Remap(a.FaceData, b);
+            MeshElementUtils.Remap(a.NodeFlags, b);
+            MeshElementUtils.Remap(a.gwy, b);		// mesh requests
+            MeshElementUtils.Remap(a.gxd, b);
 
             GeometryChecks.CompareElements(a.gxh, b);		// local size get remapped
         }
