@@ -816,7 +816,7 @@ internal sealed class ActivationLicense : License
 
    public bool HasLicenseCheck()
       {
-      return GetLicenses().FindFirst( typeof( LicenseFeature ), true ) != null;
+      return GetLicenses().FindFirst( typeof( LicenseItem ), true ) != null;
       }
 
    public bool HasLicenseMarker()

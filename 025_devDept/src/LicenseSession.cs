@@ -527,7 +527,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             else
             {
                 LicenseProfile overrides = AssemblyMetadataOverrideAttribute.GetSettings(targetType);
-                profile.Merge(overrides);
+                profile.FillMissingFrom(overrides);
             }
         }
         return profile;
