@@ -1052,7 +1052,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 ProductLicense product = element.Owner.GetLicenses().FindFirst(typeof(ProductLicense), true) as ProductLicense;
                 if (product != null)
                 {
-                    product.ValidateWithOptions(this, true, GetLicenseSettings().GetMetadata());
+                    product.ValidateWithOptions(this, true, GetLicenseSettings().GetSettings());
                 }
             }
         }
@@ -2132,7 +2132,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         }
         metadata[StringLookup.GetString(1159736130)] = IsCompromisedB().ToString();
         metadata[StringLookup.GetString(1159736169)] = IsCompromisedA().ToString();
-        foreach (DictionaryEntry entry in GetLicenseSettings().GetMetadata())
+        foreach (DictionaryEntry entry in GetLicenseSettings().GetSettings())
         {
             metadata[StringLookup.GetString(1159736180) + entry.Key?.ToString()] = entry.Value as string;
         }
