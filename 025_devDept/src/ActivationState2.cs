@@ -4,7 +4,7 @@ using System.ComponentModel;
 /// <summary>
 /// Licence activation state; once Lock is called, several setters throw instead of changing values.
 /// </summary>
-internal sealed class ActivationState2
+internal sealed partial class ActivationState2
 {
     public bool ShowWarning;
     public bool AllowOffline;
