@@ -128,7 +128,7 @@ internal sealed class LicenseCollection : LicenseComponent2 {
         if ((int)serviceMode != 0) {
             writer.WriteAttributeString(StringLookup.GetString(1159733403), ((int)serviceMode).ToString());
         }
-        entries.WriteXml(writer, null, StringLookup.GetString(1159789703), StringLookup.GetString(1159763770));
+        entries.WriteEntries(writer, null, StringLookup.GetString(1159789703), StringLookup.GetString(1159763770));
         return true;
     }
 
@@ -152,7 +152,7 @@ internal sealed class LicenseCollection : LicenseComponent2 {
             if (reader.IsStartElement()) {
                 string name = reader.Name;
                 if (name == StringLookup.GetString(1159789703)) {
-                    if (!entries.ReadXml(reader, null, StringLookup.GetString(1159789703), StringLookup.GetString(1159763770), false)) {
+                    if (!entries.ReadEntries(reader, null, StringLookup.GetString(1159789703), StringLookup.GetString(1159763770), false)) {
                         return false;
                     }
                 } else if (name == StringLookup.GetString(1159765095)) {

@@ -1192,7 +1192,7 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		EntryCollection2 entries = new EntryCollection2();
 		if (array != null && array.Length != 0)
 		{
-			entries.AddRange(array);
+			entries.AddEntries(array);
 		}
 		// Each record's stored code and key are wiped and its serial and unlock code are added to
 		// the persisted list. Then the record is reset. The list is written back only when it has

@@ -69,7 +69,7 @@ internal sealed class LicenseOptions : AttributedElement
 		base.EnsureWritable();
 		if (this.location != value)
 		{
-			ArgumentGuard.hej(value, true);
+			ArgumentGuard.ValidateString(value, true);
 			this.location = value;
 			base.NotifyPropertyChanged(StringLookup.GetString(1159740827));
 		}
@@ -122,7 +122,7 @@ internal sealed class LicenseOptions : AttributedElement
 
 	protected override bool ShouldHandle(LicenseSession session)
 	{
-		if (this.IsFlagged() && (this.enabled || this.locked))
+		if (this.IsFlagged && (this.enabled || this.locked))
 		{
 			return false;
 		}

@@ -24,7 +24,7 @@ internal sealed class LicenseRule : AttributedElement {
     public void SetProductKey(string value) {
         EnsureWritable();
         if (productKey != value) {
-            ArgumentGuard.hej(value, true);
+            ArgumentGuard.ValidateString(value, true);
             productKey = value;
             NotifyPropertyChanged(StringLookup.GetString(1159762852));
         }

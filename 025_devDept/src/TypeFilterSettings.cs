@@ -61,7 +61,7 @@ internal sealed class TypeFilterSettings : FeatureSet
 	[System.Runtime.CompilerServices.SpecialName]
 	public override string GetSubtitle()
 	{
-		int bit = GetFlagTable().apog();
+		int bit = GetFlagTable().GetLastDifferentSegment();
 		if (bit == -1)
 		{
 			return null;
@@ -208,7 +208,7 @@ internal sealed class TypeFilterSettings : FeatureSet
 
 		if (qualified == true)
 		{
-			if (type.AssemblyQualifiedName == name || TypeResolver.rvm(type) == name)
+			if (type.AssemblyQualifiedName == name || TypeResolver.QualifiedName(type) == name)
 			{
 				return true;
 			}
