@@ -94,7 +94,7 @@ internal sealed class LeaseNode : LicenseComponent2
 
 		// A new search happens when settings are portable, no alias exists yet, or activation is
 		// enabled. Otherwise the existing alias is checked again.
-		if (a.GetLicenseSettings().IsPortable() || activation.GetAlias() == null || activation.GetEnabled()) 
+		if (a.GetLicenseSettings().IsDiagnosticsEnabled() || activation.GetAlias() == null || activation.GetEnabled()) 
 		{
 			id = this.FindValidKey(a);
 			// Set before the stored-value fallback, so a key recovered only from storage leaves
@@ -105,14 +105,14 @@ internal sealed class LeaseNode : LicenseComponent2
 			{
 				// The storage name is the element-name string followed by the product id.
 				// ValidateKeyCore saves under this same name.
-				string storedId = this.GetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetProductId().ToString(), AccessMode.SharedOrUser) as string;
+				string storedId = this.GetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetRevision().ToString(), AccessMode.SharedOrUser) as string;
 				if (this.ValidateCandidate(a, storedId) == ZaltaVex.Licensing.v5.ValidationResult.Valid)
 					id = storedId;
 			}
 
 			// An empty id fails the same way as a null one. Portable and non-portable settings
 			// report different messages.
-			if (id == null || id.Length == 0) return a.ReportError(a.GetLicenseSettings().IsPortable() ? StringLookup.GetString(1159775076) : StringLookup.GetString(1159729121), this, null, ZaltaVex.Licensing.v5.ErrorSeverity.Low, Array.Empty<object>());
+			if (id == null || id.Length == 0) return a.ReportError(a.GetLicenseSettings().IsDiagnosticsEnabled() ? StringLookup.GetString(1159775076) : StringLookup.GetString(1159729121), this, null, ZaltaVex.Licensing.v5.ErrorSeverity.Low, Array.Empty<object>());
 
 			// The enabled flag changes only together with a new alias. An unchanged alias keeps
 			// its current flag.
@@ -127,7 +127,7 @@ internal sealed class LeaseNode : LicenseComponent2
 			// File-based settings never fall back to the stored value.
 			if (activation.GetAlias() == null && !a.GetLicenseSettings().IsFile())
 			{
-				string storedId = this.GetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetProductId().ToString(), AccessMode.SharedOrUser) as string;
+				string storedId = this.GetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetRevision().ToString(), AccessMode.SharedOrUser) as string;
 				if (this.ValidateCandidate(a, storedId) == ZaltaVex.Licensing.v5.ValidationResult.Valid)
 					activation.SetAlias(storedId);
 			}
@@ -160,7 +160,7 @@ internal sealed class LeaseNode : LicenseComponent2
 		// candidates tried during the search.
 		if (!a.GetLicenseSettings().IsFile())
 		{
-			this.SetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetProductId().ToString(), b, AccessMode.SharedOrUser);
+			this.SetValue(StringLookup.GetString(1159761880) + Owner.GetDocument().GetRevision().ToString(), b, AccessMode.SharedOrUser);
 		}
 
 		return ZaltaVex.Licensing.v5.ValidationResult.Valid;
@@ -177,7 +177,7 @@ internal sealed class LeaseNode : LicenseComponent2
 		string validatedId = null;
 		string[] ids;
 
-		ids = a.GetLicenseSettings().GetConfiguredKeys();
+		ids = a.GetLicenseSettings().GetEntries();
 		if (ids != null)
 		{
 			foreach (string id in ids)

@@ -722,8 +722,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 				// Storage keys combine a fixed prefix, the record id and the document storage
 				// index. A stored code is only applied when both the code and the key are present
 				// for the same record.
-				string storedCode = this.GetValue(StringLookup.GetString(1159757941) + storedRecord.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
-				string storedKey = this.GetValue(StringLookup.GetString(1159757958) + storedRecord.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser) as string;
+				string storedCode = this.GetValue(StringLookup.GetString(1159757941) + storedRecord.GetProductId().ToString() + this.Owner.GetDocument().GetRevision().ToString(), null, AccessMode.SharedOrUser) as string;
+				string storedKey = this.GetValue(StringLookup.GetString(1159757958) + storedRecord.GetProductId().ToString() + this.Owner.GetDocument().GetRevision().ToString(), null, AccessMode.SharedOrUser) as string;
 				if (storedCode != null && storedKey != null && storedRecord.Rehost(session, storedCode, storedKey) && storedRecord.IsLicensed(session))
 				{
 					this._isMatched = true;
@@ -1200,8 +1200,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		foreach (object obj in ((IEnumerable)this._records))
 		{
 			KeyInfo record = (KeyInfo)obj;
-			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
-			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), null, AccessMode.SharedOrUser);
+			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.Owner.GetDocument().GetRevision().ToString(), null, AccessMode.SharedOrUser);
+			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.Owner.GetDocument().GetRevision().ToString(), null, AccessMode.SharedOrUser);
 			if (record.GetRehostCode() != null)
 			{
 				entries.Add(StringLookup.GetString(1159765650) + record.GetRehostCode());
@@ -1230,8 +1230,8 @@ internal sealed class LicenseItem : AttributedElement, IIndexedValue
 		// are the same conditions under which TryMatchRecord reads it back.
 		if (!session.GetLicenseSettings().IsSecureMode() && session.GetLicenseSettings().AllowsKeyStorage())
 		{
-			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), record.GetRehostCode());
-			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.Owner.GetDocument().GetStorageIndex().ToString(), record.GetRehostFingerprint());
+			this.SetValue(StringLookup.GetString(1159757941) + record.GetProductId().ToString() + this.Owner.GetDocument().GetRevision().ToString(), record.GetRehostCode());
+			this.SetValue(StringLookup.GetString(1159757958) + record.GetProductId().ToString() + this.Owner.GetDocument().GetRevision().ToString(), record.GetRehostFingerprint());
 		}
 	}
 
