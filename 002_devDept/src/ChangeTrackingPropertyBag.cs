@@ -108,7 +108,7 @@ internal abstract class ChangeTrackingPropertyBag : IChangeNotifier, IXmlPersist
     protected void ThrowIfReadOnly() 
     {
         if (isReadOnly) {
-            throw new InvalidOperationException(ResourceFormatter.vmg(StringTable.plg(-908950357), new object[] { name + StringTable.plg(-908947189) }));
+            throw new InvalidOperationException(Formatter.FormatMessage(StringTable.plg(-908950357), new object[] { name + StringTable.plg(-908947189) }));
         }
     }
 
@@ -145,7 +145,7 @@ internal abstract class ChangeTrackingPropertyBag : IChangeNotifier, IXmlPersist
         int a = Interlocked.Decrement(ref updateCount);
         // More EndUpdate than BeginUpdate calls throws; the count stays negative afterwards.
         if (a < 0)
-            throw new InvalidOperationException(ResourceFormatter.vmg(StringTable.plg(-908947074), Array.Empty<object>()));
+            throw new InvalidOperationException(Formatter.FormatMessage(StringTable.plg(-908947074), Array.Empty<object>()));
         if (a == 0)
             OnChanged(new ChangedEventArgs(null, this, StringTable.plg(-908947097), CollectionChangeAction.Refresh));
     }

@@ -156,7 +156,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
         if (_IconURL != null)
         {
             var x0 = _IconURL;
-            using (Stream x1 = SupportUtilities.OpenResourceStream(ref x0, (LicenseValidator) null))
+            using (Stream x1 = SecurityConfig.OpenLocalizedStream(ref x0, (LicenseSession) null))
             {
                 if (x1 != null) return new Icon(x1);
             }
@@ -178,7 +178,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
     public void SetSubStyle(ImageStyle value)
     {
         if (_IsReadOnly)
-            throw new InvalidOperationException(ResourceFormatter.Format(StringTable.GetString(-908950357),
+            throw new InvalidOperationException(Formatter.FormatMessage(StringTable.GetString(-908950357),
                 new object[] { StringTable.GetString(-908919202) }));
         // Detaches from the previous sub-style first so it no longer forwards change events into
         // this style.
@@ -211,7 +211,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
         // An EndUpdate without a matching BeginUpdate brings the count below zero and throws.
         var i = Interlocked.Decrement(ref _LockChangeEvent);
         if (i < 0)
-            throw new InvalidOperationException(ResourceFormatter.Format(StringTable.GetString(-908947074),
+            throw new InvalidOperationException(Formatter.FormatMessage(StringTable.GetString(-908947074),
                 Array.Empty<object>()));
         if (i == 0) Raise_Changed(new ChangedEventArgs(StringTable.GetString(-908919202), this,
             StringTable.GetString(-908947097), CollectionChangeAction.Refresh));
@@ -261,7 +261,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
     public bool ReadXml(XmlReader reader)
     {
         if (_IsReadOnly)
-            throw new InvalidOperationException(ResourceFormatter.Format(StringTable.GetString(-908950357),
+            throw new InvalidOperationException(Formatter.FormatMessage(StringTable.GetString(-908950357),
                 new object[] { StringTable.GetString(-908919202) }));
         // Clears all existing state before reading, so values missing from the XML do not survive
         // from before.

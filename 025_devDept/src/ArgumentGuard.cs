@@ -9,6 +9,12 @@ using System.Xml;
 /// </summary>
 internal static partial class ArgumentGuard
 {
+    public static void NotNull(object Value, string ParameterName)
+    {
+        if (Value == null)
+            throw new ArgumentNullException(ParameterName);
+    }
+
     public static void ValidateString(string Value, bool AllowNull)
     {
         if (!CheckNull(Value, AllowNull))
