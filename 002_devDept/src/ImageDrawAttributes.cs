@@ -214,7 +214,7 @@ internal sealed class ImageDrawAttributes : IXmlPersistable
 	/// </remarks>
 	public bool WriteXml(XmlWriter w, IXmlContext mode)
 	{
-		ArgumentGuard.vlq(w, StringTable.plg(-908945194));
+		ArgumentGuard.NotNull(w, StringTable.plg(-908945194));
 		// When everything is at its default, no element is written at all and the method still
 		// returns true.
 		if (!HasNonDefaultValues())
@@ -255,7 +255,7 @@ internal sealed class ImageDrawAttributes : IXmlPersistable
 	/// <returns>True if successful, otherwise false if current element in reader has unknown name.</returns>
 	public bool ReadXml(XmlReader r)
 	{
-		ArgumentGuard.vlq(r, StringTable.plg(-908944902));
+		ArgumentGuard.NotNull(r, StringTable.plg(-908944902));
 
 		// Process only if we are on the right element.
 		if (r.Name != StringTable.plg(-908924276)) return false;
@@ -263,13 +263,13 @@ internal sealed class ImageDrawAttributes : IXmlPersistable
 		// Fields are assigned directly, so no setter runs and no Changed event is raised.
 		string s = r.GetAttribute(StringTable.plg(-908924287));
 		if (s != null)
-			offsetX = SupportUtilities.ParseDigits(s);
+			offsetX = SecurityConfig.ParseInt(s);
 		else
 			offsetX = 1;
 
 		s = r.GetAttribute(StringTable.plg(-908924166));
 		if (s != null)
-			offsetY = SupportUtilities.ParseDigits(s);
+			offsetY = SecurityConfig.ParseInt(s);
 		else
 			offsetY = 1;
 
@@ -281,13 +281,13 @@ internal sealed class ImageDrawAttributes : IXmlPersistable
 
 		s = r.GetAttribute(StringTable.plg(-908924181));
 		if (s != null)
-			opacity = SupportUtilities.ParseDigits(s);
+			opacity = SecurityConfig.ParseInt(s);
 		else
 			opacity = 64;
 
 		s = r.GetAttribute(StringTable.plg(-908924189));
 		if (s != null)
-			blurSize = SupportUtilities.ParseDigits(s);
+			blurSize = SecurityConfig.ParseInt(s);
 		else
 			blurSize = 3;
 

@@ -460,31 +460,31 @@ internal sealed class ImageStyle : IXmlPersistable
 		string value = reader.GetAttribute(StringTable.Get(-908970821));
 		_color = value != null ? ColorConverter.Parse(value) : Color.Black;
 		value = reader.GetAttribute(StringTable.Get(-908970836));
-		_gridColumns = value != null ? SupportUtilities.ParseDigits(value) : 1;
+		_gridColumns = value != null ? SecurityConfig.ParseInt(value) : 1;
 		value = reader.GetAttribute(StringTable.Get(-908970842));
-		_gridRows = value != null ? SupportUtilities.ParseDigits(value) : 1;
+		_gridRows = value != null ? SecurityConfig.ParseInt(value) : 1;
 		value = reader.GetAttribute(StringTable.Get(-908970856));
-		_tileWidth = value != null ? SupportUtilities.ParseDigits(value) : 1;
+		_tileWidth = value != null ? SecurityConfig.ParseInt(value) : 1;
 		value = reader.GetAttribute(StringTable.Get(-908970862));
-		_tileHeight = value != null ? SupportUtilities.ParseDigits(value) : 1;
+		_tileHeight = value != null ? SecurityConfig.ParseInt(value) : 1;
 		value = reader.GetAttribute(StringTable.Get(-908970876));
-		_marginLeft = value != null ? (ImageMargin)SupportUtilities.ParseDigits(value) : ImageMargin.None;
+		_marginLeft = value != null ? (ImageMargin)SecurityConfig.ParseInt(value) : ImageMargin.None;
 		value = reader.GetAttribute(StringTable.Get(-908970754));
-		_marginBottom = value != null ? (ImageMargin)SupportUtilities.ParseDigits(value) : ImageMargin.None;
+		_marginBottom = value != null ? (ImageMargin)SecurityConfig.ParseInt(value) : ImageMargin.None;
 		value = reader.GetAttribute(StringTable.Get(-908970768));
-		_marginTop = value != null ? (ImageMargin)SupportUtilities.ParseDigits(value) : ImageMargin.None;
+		_marginTop = value != null ? (ImageMargin)SecurityConfig.ParseInt(value) : ImageMargin.None;
 		value = reader.GetAttribute(StringTable.Get(-908970774));
-		_marginRight = value != null ? (ImageMargin)SupportUtilities.ParseDigits(value) : ImageMargin.None;
+		_marginRight = value != null ? (ImageMargin)SecurityConfig.ParseInt(value) : ImageMargin.None;
 		value = reader.GetAttribute(StringTable.Get(-908970788));
-		_marginEnd = value != null ? (ImageMargin)SupportUtilities.ParseDigits(value) : ImageMargin.None;
+		_marginEnd = value != null ? (ImageMargin)SecurityConfig.ParseInt(value) : ImageMargin.None;
 		value = reader.GetAttribute(StringTable.Get(-908924287));
-		_offset = value != null ? SupportUtilities.ParseDigits(value) : 0;
+		_offset = value != null ? SecurityConfig.ParseInt(value) : 0;
 		value = reader.GetAttribute(StringTable.Get(-908924166));
-		_spacing = value != null ? SupportUtilities.ParseDigits(value) : 0;
+		_spacing = value != null ? SecurityConfig.ParseInt(value) : 0;
 		value = reader.GetAttribute(StringTable.Get(-908970794));
-		_stretchY = value != null ? SupportUtilities.ParseDigits(value) : 1;
+		_stretchY = value != null ? SecurityConfig.ParseInt(value) : 1;
 		value = reader.GetAttribute(StringTable.Get(-908970808));
-		_stretchX = value != null ? SupportUtilities.ParseDigits(value) : 1;
+		_stretchX = value != null ? SecurityConfig.ParseInt(value) : 1;
 
 		// Image state is cleared before the children are read, so an element without an image
 		// child leaves no image.
