@@ -40,7 +40,7 @@ internal sealed class ImageStyle : IXmlPersistable
 
 	public ImageStyle()
 	{
-		_drawAttributes.AddChangedHandler(new EventHandler(DrawAttributes_Changed));
+		_drawAttributes.AddChanged(new EventHandler(DrawAttributes_Changed));
 	}
 
 	/// <summary>
@@ -65,9 +65,9 @@ internal sealed class ImageStyle : IXmlPersistable
 		_color = other._color;
 		// The handler is moved from the default instance made by the field initializer onto the
 		// copied draw attributes.
-		_drawAttributes.RemoveChangedHandler(new EventHandler(DrawAttributes_Changed));
+		_drawAttributes.RemoveChanged(new EventHandler(DrawAttributes_Changed));
 		_drawAttributes = new ImageDrawAttributes(other.DrawAttributes);
-		_drawAttributes.AddChangedHandler(new EventHandler(DrawAttributes_Changed));
+		_drawAttributes.AddChanged(new EventHandler(DrawAttributes_Changed));
 	}
 
 	private void OnChanged(EventArgs e)
@@ -298,14 +298,14 @@ internal sealed class ImageStyle : IXmlPersistable
 		{
 			if (_drawAttributes != null)
 			{
-				_drawAttributes.RemoveChangedHandler(new EventHandler(DrawAttributes_Changed));
+				_drawAttributes.RemoveChanged(new EventHandler(DrawAttributes_Changed));
 			}
 			if (value == null)
 			{
 				value = new ImageDrawAttributes();
 			}
 			_drawAttributes = value;
-			_drawAttributes.AddChangedHandler(new EventHandler(DrawAttributes_Changed));
+			_drawAttributes.AddChanged(new EventHandler(DrawAttributes_Changed));
 		}
 	}
 
@@ -495,7 +495,7 @@ internal sealed class ImageStyle : IXmlPersistable
 		// do not survive the read.
 		if (reader.IsEmptyElement)
 		{
-			_drawAttributes.Reset();
+			_drawAttributes.ResetDefaults();
 			reader.Read();
 			return true;
 		}

@@ -182,9 +182,9 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
                 new object[] { StringTable.GetString(-908919202) }));
         // Detaches from the previous sub-style first so it no longer forwards change events into
         // this style.
-        if (_SubStyle != null) _SubStyle.RemoveChangedHandler(new EventHandler(DelegatorSubStyle));
+        if (_SubStyle != null) _SubStyle.Changed -= new EventHandler(DelegatorSubStyle);
         _SubStyle = value;
-        if (value != null) _SubStyle.AddChangedHandler(new EventHandler(DelegatorSubStyle));
+        if (value != null) _SubStyle.Changed += new EventHandler(DelegatorSubStyle);
     }
 
     private void DelegatorSubStyle(object x, EventArgs y)
@@ -231,7 +231,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
         _Labels.Reset();
         _Colors.Reset();
         _Icons.Reset();
-        if (_SubStyle != null) _SubStyle.Reset();
+        if (_SubStyle != null) _SubStyle.SetReadOnly();
         _IsReadOnly = true;
     }
 
@@ -253,7 +253,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
     public bool HasContent()
     {
         if (_Colors.HasEntries() || _Labels.HasEntries() || _Icons.HasEntries() ||
-            _SubStyle != null && _SubStyle.HasValues(true) ||
+            _SubStyle != null && _SubStyle.HasNonDefaultValues(true) ||
             _IconURL != null) return true;
         return false;
     }
@@ -265,7 +265,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
                 new object[] { StringTable.GetString(-908919202) }));
         // Clears all existing state before reading, so values missing from the XML do not survive
         // from before.
-        if (_SubStyle != null) _SubStyle.RemoveChangedHandler(new EventHandler(DelegatorSubStyle));
+        if (_SubStyle != null) _SubStyle.Changed -= new EventHandler(DelegatorSubStyle);
         _SubStyle = null;
         _Colors.GetEntries().Clear();
         _Labels.GetEntries().Clear();
@@ -308,7 +308,7 @@ internal sealed class VisualStyle : IChangeNotifier, IXmlPersistable
                     {
                         _SubStyle = new ImageStyle();
                         if (!_SubStyle.ReadXml(reader)) return false;
-                        _SubStyle.AddChangedHandler(new EventHandler(DelegatorSubStyle));
+                        _SubStyle.Changed += new EventHandler(DelegatorSubStyle);
                         continue;
                     }
 
