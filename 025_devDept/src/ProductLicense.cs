@@ -644,13 +644,13 @@ internal sealed class ProductLicense : AttributedElement, INamed, IIndexedValue
                 }
                 // A communication failure counts as low severity only when the licence is
                 // enforced; every other failure is high.
-                errors.GetDetails().Add(StringLookup.GetString(1159776567), this, result.GetException(), enforced && result.IsOffline() ? ErrorSeverity.Low : ErrorSeverity.High, Array.Empty<object>());
+                errors.GetDetails().Add(StringLookup.GetString(1159776567), this, result.GetException(), enforced && result.IsCommunicationFailure() ? ErrorSeverity.Low : ErrorSeverity.High, Array.Empty<object>());
             }
             if (reportErrors)
                 session.ReportError(errors);
             // result holds the last mode's outcome. An enforced licence whose last attempt failed
             // to communicate is still accepted.
-            if (result.IsOffline() && enforced)
+            if (result.IsCommunicationFailure() && enforced)
             {
                 if (serialNumber != null)
                     ArgumentGuard.CheckUrl(SecurityConfig.ResolveUri(serialNumber, session).ToString(), true);
