@@ -33,8 +33,8 @@ internal class ElementSetTracker : ComponentBase {
 	#region Methods
 
 	#region Methods (public override)
-	public override void Apply(Configuration.ErrorCatalog catalog, bool orient = true) {
-		this.ApplyRange(catalog.gww, catalog.gwv, catalog.gwu, orient);
+	public override void Mark(Configuration.ErrorCatalog catalog, bool orient = true) {
+		this.ApplyRange(catalog.NodeFlags, catalog.FaceData, catalog.gwu, orient);
 	}
 
 	public void ApplyRange(UIntVector vector, PixelGrid first, PixelGrid second, bool orient) {
@@ -46,7 +46,7 @@ internal class ElementSetTracker : ComponentBase {
 		this.primaryComparer.Reset((int)second.GetHeight());
 		this.primarySet = new HashSet<Triangle4>(this.primaryComparer);
 		this.secondarySet = new HashSet<Triangle4>(this.secondaryComparer);
-		this.Apply(vector, first, orient);
+		this.Mark(vector, first, orient);
 		this.AddRange(second, orient);
 	}
 
@@ -103,9 +103,9 @@ internal class ElementSetTracker : ComponentBase {
 	/// counts.
 	/// </summary>
 	public bool ContainsElement(Triangle4 triangle) {
-		if (this.ejt) {
+		if (this.includeEndpoints) {
 			for (uint sides = triangle.CountSides(), index = 0; index < sides; index++) {
-				if (!this.__n035883e4d08aa97e179455c0(triangle.NodeAt(index))) return false;
+				if (!this.IsSet(triangle.NodeAt(index))) return false;
 			}
 		}
 
@@ -115,10 +115,10 @@ internal class ElementSetTracker : ComponentBase {
 	public bool TryAddElement(Triangle4 triangle, bool orient) {
 		uint before = this.GetTotalCount();
 
-		if (this.ejt) {
+		if (this.includeEndpoints) {
 			uint sides = Triangle4.ShortSideCount();
 			for (uint index = 0; index < sides; index++) {
-				this.__n5db3c5d0032e872195a64c2a(triangle.GetEdge(index), false);
+				this.AddPair(triangle.GetEdge(index), false);
 			}
 		}
 
@@ -142,7 +142,7 @@ internal class ElementSetTracker : ComponentBase {
 
 		// Only a triangle already in the primary set, with orientation comparing as -1 against the
 		// comparer's last triangle, goes into the secondary set.
-		if (orient && !added.Item2 && Triangle4.TriangleOrientation.CompareOrientation(this.primaryComparer.LastTriangle.ipc(), triangle.ipc()) == -1 && this.secondarySet.Add(triangle)) {
+		if (orient && !added.Item2 && Triangle4.TriangleOrientation.CompareOrientation(this.primaryComparer.LastTriangle.GetIndices(), triangle.GetIndices()) == -1 && this.secondarySet.Add(triangle)) {
 			this.secondaryComparer.EntryCount++;
 
 			if (this.secondaryComparer.Grow()) {
@@ -191,7 +191,7 @@ internal class ElementSetTracker : ComponentBase {
 		int index = 0;
 
 		while (index != segments.Count) {
-			if (this.__n5db3c5d0032e872195a64c2a(segments[index], orient))
+			if (this.AddPair(segments[index], orient))
 				count++;
 			index++;
 		}
@@ -225,18 +225,18 @@ internal class ElementSetTracker : ComponentBase {
 		result = new System.Tuple<bool, int>(found != null, result.Item2);
 
 		if (result.Item1 && triangle.FindSharedTriangle(this.secondarySet) == null)
-			result = new System.Tuple<bool, int>(result.Item1, Triangle4.TriangleOrientation.CompareOrientation(triangle.ipc(), found.ipc()));
+			result = new System.Tuple<bool, int>(result.Item1, Triangle4.TriangleOrientation.CompareOrientation(triangle.GetIndices(), found.GetIndices()));
 		return result;
 	}
 
-	public override void ExportCounts(Configuration.ErrorCatalog catalog) {
-		base.ExportCounts(catalog);
-		catalog.gxq = (uint)this.primarySet.Count;
+	public override void FillCounts(Configuration.ErrorCatalog catalog) {
+		base.FillCounts(catalog);
+		catalog.TetrasBefore = (uint)this.primarySet.Count;
 	}
 
-	public override void ExportTotals(Configuration.ErrorCatalog catalog) {
-		base.ExportTotals(catalog);
-		catalog.gxt = (uint)this.primarySet.Count;
+	public override void FillTotals(Configuration.ErrorCatalog catalog) {
+		base.FillTotals(catalog);
+		catalog.TetrasAfter = (uint)this.primarySet.Count;
 	}
 
 	public HashSet<Triangle4> GetPrimarySet() {

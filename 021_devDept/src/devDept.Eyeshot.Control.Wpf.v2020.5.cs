@@ -1,366 +1,6 @@
 #pragma warning disable 618
 #pragma warning disable 168
 #pragma warning disable 1591
-/// <summary>
-/// Serializable so it can cross app domains; the message, key, details and severity go into the
-/// stream, but the arguments and request do not.
-/// </summary>
-[global::System.Serializable]
-internal sealed class LocalizedException : global::System.Exception, global::System.Runtime.Serialization.ISerializable
-{
-    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    private string details;
-    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    private string message;
-    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    private readonly object[] arguments;
-    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    private readonly string messageKey;
-    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    private readonly global::ZaltaVex.Licensing.v5.ErrorSeverity severity = global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal;
-    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    private readonly global::System.Collections.Specialized.NameValueCollection argumentValues = new global::System.Collections.Specialized.NameValueCollection();
-    [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-    private readonly global::ActivationRequest request = new global::ActivationRequest();
-    public LocalizedException()
-    {
-    }
-    private static readonly global::Localizer defaultLocalizer = new global::Localizer(global::StringResolver.Lookup(966161918));
-    /// <summary>
-    /// The message starts out equal to the key. LocalizeMessage swaps it for localized text and
-    /// relies on that equality to tell whether localization has happened yet.
-    /// </summary>
-    public LocalizedException(string messageKey, global::System.Exception innerException, global::ZaltaVex.Licensing.v5.ErrorSeverity severity, params object[] arguments) : base((string)null, innerException)
-    {
-        this.message = messageKey;
-        this.messageKey = messageKey;
-        this.arguments = arguments;
-        this.severity = severity;
-        this.LocalizeMessage();
-    }
-
-    public LocalizedException(string messageKey, global::System.Exception innerException, params object[] arguments) : this(messageKey, innerException, global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal, arguments)
-    {
-    }
-
-    public LocalizedException(string messageKey, global::System.Exception innerException) : this(messageKey, innerException, global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal, new object[0])
-    {
-    }
-
-    public LocalizedException(string messageKey, params object[] arguments) : this(messageKey, (global::System.Exception)null, global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal, arguments)
-    {
-    }
-
-    public LocalizedException(string messageKey) : this(messageKey, (global::System.Exception)null, global::ZaltaVex.Licensing.v5.ErrorSeverity.Normal, new object[0])
-    {
-    }
-
-    /// <summary>
-    /// Restores the already localized message, so a deserialized instance does not need its
-    /// arguments to show text.
-    /// </summary>
-    protected LocalizedException(global::System.Runtime.Serialization.SerializationInfo info, global::System.Runtime.Serialization.StreamingContext context) : base(info, context)
-    {
-        if (info != null)
-        {
-            this.message = info.GetString(global::StringResolver.Lookup(966145766));
-            this.messageKey = info.GetString(global::StringResolver.Lookup(966172332));
-            this.details = info.GetString(global::StringResolver.Lookup(966172346));
-            this.severity = (global::ZaltaVex.Licensing.v5.ErrorSeverity)info.GetValue(global::StringResolver.Lookup(966172288), typeof(global::ZaltaVex.Licensing.v5.ErrorSeverity));
-        }
-    }
-
-    [global::System.Security.SecurityCritical]
-    [global::System.Security.Permissions.SecurityPermissionAttribute(global::System.Security.Permissions.SecurityAction.LinkDemand, Flags = global::System.Security.Permissions.SecurityPermissionFlag.SerializationFormatter)]
-    public override void GetObjectData(global::System.Runtime.Serialization.SerializationInfo info, global::System.Runtime.Serialization.StreamingContext context)
-    {
-        if (info == null)
-        {
-            return;
-        }
-        // Localizes before writing, so the stream holds the resolved message and details rather
-        // than the raw key.
-        this.LocalizeMessage();
-        base.GetObjectData(info, context);
-        info.AddValue(global::StringResolver.Lookup(966145766), (object)this.message);
-        info.AddValue(global::StringResolver.Lookup(966172332), (object)this.messageKey);
-        info.AddValue(global::StringResolver.Lookup(966172346), (object)this.details);
-        info.AddValue(global::StringResolver.Lookup(966172288), (object)this.severity);
-    }
-
-    public override string Message
-    {
-        get
-        {
-            return this.message;
-        }
-    }
-
-    public string GetMessageKey()
-    {
-        return this.messageKey;
-    }
-
-    public global::ZaltaVex.Licensing.v5.ErrorSeverity GetSeverity()
-    {
-        return this.severity;
-    }
-
-    public string GetDetails()
-    {
-        return this.details;
-    }
-
-    public void SetDetails(string value)
-    {
-        this.details = value;
-    }
-
-    public global::ActivationRequest GetRequest()
-    {
-        return this.request;
-    }
-
-    /// <summary>
-    /// Details are looked up only while they are still null, under the message key plus a suffix. A
-    /// result that is empty or just echoes the key counts as "no details" and leaves them null.
-    /// </summary>
-    private void LocalizeMessage()
-    {
-        string text = null;
-        global::Localizer localizer = this.GetLocalizer();
-        if (this.details == null)
-        {
-            string detailsKey = this.messageKey + global::StringResolver.Lookup(966172319);
-            text = localizer.Localize(detailsKey, true, this.arguments);
-            if (text == null || text.Length == 0 || text == detailsKey)
-            {
-                this.details = null;
-            }
-            else
-            {
-                this.details = text;
-            }
-        }
-        // Runs only while the message is still the raw key, so later calls keep an already
-        // localized message. If the assembly's own localizer only echoes the key, the shared
-        // default localizer is tried next.
-        if (this.message == this.messageKey)
-        {
-            text = localizer.Localize(this.messageKey, true, this.arguments);
-            if (text != null && text.Length >= 0 && text != this.messageKey)
-            {
-                this.message = text;
-            }
-            else
-            {
-                text = global::LocalizedException.defaultLocalizer.Localize(this.messageKey, true, this.arguments);
-                if (text != null && text.Length >= 0)
-                {
-                    this.message = text;
-                }
-            }
-        }
-        // Records each argument under a name ending in its index (0, 1, 2, ...). A null argument
-        // is stored as a null value.
-        if (this.arguments != null)
-        {
-            for (int index = 0; index < this.arguments.Length; index++)
-            {
-                this.argumentValues.Add(global::StringResolver.Lookup(966172270) + index.ToString(), this.arguments[index] == null ? null : this.arguments[index].ToString());
-            }
-        }
-    }
-
-    /// <summary>
-    /// Exceptions from the library's own assembly always use the default localizer. Other
-    /// assemblies look for a resource named after the full assembly name, then after the name with
-    /// its last dotted part removed, and fall back to the default.
-    /// </summary>
-    private global::Localizer GetLocalizer()
-    {
-        if (this.GetType().Assembly == typeof(global::DocumentItem).Assembly)
-        {
-            return global::LocalizedException.defaultLocalizer;
-        }
-        global::System.Reflection.Assembly assembly = this.GetType().Assembly;
-        string assemblyName = assembly.GetName().Name;
-        global::Localizer localizer = this.FindLocalizer(assembly, assemblyName);
-        if (localizer != null)
-        {
-            return localizer;
-        }
-        localizer = this.FindLocalizer(assembly, assemblyName.Substring(0, assemblyName.LastIndexOf('.')));
-        return localizer ?? global::LocalizedException.defaultLocalizer;
-    }
-
-    private global::Localizer FindLocalizer(global::System.Reflection.Assembly assembly, string baseName)
-    {
-        // A resource matches when its manifest name ends with either the bare base name or the
-        // base name plus the suffix.
-        string resourceName = baseName + global::StringResolver.Lookup(966172280);
-        foreach (string name in global::ManifestResourceLister.cos(assembly))
-        {
-            if (name.EndsWith(baseName) || name.EndsWith(resourceName))
-            {
-                return new global::Localizer(baseName);
-            }
-        }
-        return null;
-    }
-
-    /// <summary>
-    /// Localizes first so that an exception serialized before localization still prints translated
-    /// text. The activation request is appended only when it holds entries.
-    /// </summary>
-    public override string ToString()
-    {
-        this.LocalizeMessage();
-        string text = global::LocalizedException.FormatException((global::System.Exception)this);
-        if (this.request.Count > 0)
-        {
-            return string.Format(global::StringResolver.Lookup(966172233), (object)text, (object)this.request);
-        }
-        return text;
-    }
-
-    public static string FormatException(global::System.Exception exception)
-    {
-        return global::LocalizedException.FormatException(exception, false);
-    }
-
-    /// <summary>
-    /// Returns empty for null. An inner exception is formatted recursively without file info and
-    /// framed by separator strings. The stack trace is added only when the runtime has one, which
-    /// is not the case for an exception that was never thrown.
-    /// </summary>
-    public static string FormatException(global::System.Exception exception, bool withFileInfo)
-    {
-        if (exception == null)
-        {
-            return string.Empty;
-        }
-        global::System.Text.StringBuilder builder = new global::System.Text.StringBuilder();
-        string typeName = exception.GetType().Name;
-        if (exception.Message == null || exception.Message.Length <= 0)
-        {
-            builder.Append(typeName);
-        }
-        else
-        {
-            builder.AppendFormat((global::System.IFormatProvider)global::System.Globalization.CultureInfo.InvariantCulture, global::StringResolver.Lookup(966172254), new object[]{ typeName, exception.Message });
-        }
-        global::LocalizedException localized = exception as global::LocalizedException;
-        if (localized != null && localized.GetDetails() != null)
-        {
-            builder.Append(global::System.Environment.NewLine);
-            builder.Append('\t');
-            builder.Append(localized.GetDetails());
-        }
-        if (exception.InnerException != null)
-        {
-            builder.Append(global::StringResolver.Lookup(966172205));
-            builder.Append(global::LocalizedException.FormatException(exception.InnerException));
-            builder.Append(global::System.Environment.NewLine);
-            builder.Append(global::StringResolver.Lookup(966172218));
-            builder.Append(global::System.Environment.NewLine);
-        }
-        if (exception.StackTrace != null)
-        {
-            builder.Append(global::System.Environment.NewLine);
-            builder.Append(global::LocalizedException.FormatStackTrace(exception, withFileInfo));
-        }
-        return builder.ToString();
-    }
-
-    public static string FormatStackTrace(global::System.Exception exception)
-    {
-        return global::LocalizedException.FormatStackTrace(exception, false);
-    }
-
-    public static string FormatStackTrace(global::System.Exception exception, bool withFileInfo)
-    {
-        if (exception == null)
-        {
-            return string.Empty;
-        }
-        // Without file info the runtime's own trace text is returned unchanged, and it is null for
-        // an exception that was never thrown.
-        if (!withFileInfo)
-        {
-            return exception.StackTrace;
-        }
-        return global::LocalizedException.FormatStackTrace(new global::System.Diagnostics.StackTrace(exception, true), exception.Message);
-    }
-
-    internal static string FormatStackTrace(global::System.Diagnostics.StackTrace trace, string message)
-    {
-        string fileFormat = global::StringResolver.Lookup(966172175);
-        string newLine = global::System.Environment.NewLine;
-        global::System.Text.StringBuilder builder = new global::System.Text.StringBuilder(255);
-        // Frames are joined with newlines and no newline follows the last one.
-        for (int frameIndex = 0; frameIndex < trace.FrameCount; frameIndex++)
-        {
-            global::System.Diagnostics.StackFrame frame = trace.GetFrame(frameIndex);
-            builder.Append(global::StringResolver.Lookup(966171112));
-            // An IL offset of -1 means the frame has no position, so no file, line or column can
-            // be read for it.
-            if (frame.GetILOffset() != -1)
-            {
-                string fileName = null;
-                // Reading file names can throw SecurityException under partial trust. When it
-                // does, the file part is left out and the frame is still printed.
-                try
-                {
-                    fileName = frame.GetFileName();
-                }
-                catch (global::System.Security.SecurityException)
-                {
-                }
-                if (fileName != null)
-                {
-                    // The column is shifted by one, so a runtime column of 1 prints as 0.
-                    builder.AppendFormat((global::System.IFormatProvider)global::System.Globalization.CultureInfo.InvariantCulture, fileFormat, new object[]{ fileName, frame.GetFileLineNumber(), frame.GetFileColumnNumber() - 1, message });
-                }
-            }
-            global::System.Reflection.MethodBase method = frame.GetMethod();
-            global::System.Type declaringType = method.DeclaringType;
-            if (declaringType != (global::System.Type)null)
-            {
-                string namespaceName = declaringType.Namespace;
-                if (namespaceName != null)
-                {
-                    builder.Append(namespaceName);
-                    if (builder != null)
-                    {
-                        builder.Append('.');
-                    }
-                }
-                builder.Append(declaringType.Name);
-                builder.Append('.');
-            }
-            builder.Append(method.Name);
-            builder.Append('(');
-            global::System.Reflection.ParameterInfo[] parameters = method.GetParameters();
-            for (int paramIndex = 0; paramIndex < parameters.Length; paramIndex++)
-            {
-                // A placeholder type name is kept when the parameter type cannot be resolved.
-                string parameterTypeName = global::StringResolver.Lookup(966171107);
-                if (parameters[paramIndex].ParameterType != (global::System.Type)null)
-                {
-                    parameterTypeName = parameters[paramIndex].ParameterType.Name;
-                }
-                builder.Append((paramIndex != 0 ? global::StringResolver.Lookup(966134271) : string.Empty) + parameterTypeName + global::StringResolver.Lookup(966152686) + parameters[paramIndex].Name);
-            }
-            builder.Append(')');
-            if (frameIndex != trace.FrameCount - 1)
-            {
-                builder.Append(newLine);
-            }
-        }
-        return builder.ToString();
-    }
-}
 internal sealed class WizardForm : global::ImagePanel
 {
     [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -383,13 +23,13 @@ internal sealed class WizardForm : global::ImagePanel
     private int secondsRemaining;
     [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
     private global::System.Windows.Forms.Button continueButton;
-    public WizardForm(global::LicenseEntry entry) : base((global::LicenseItem)entry)
+    public WizardForm(global::LicenseEntry entry) : base((global::LicenseComponent2)entry)
     {
         this.InitializeComponent();
     }
 
     [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-    public WizardForm() : base((global::LicenseItem)null)
+    public WizardForm() : base((global::LicenseComponent2)null)
     {
     }
 
@@ -436,7 +76,7 @@ internal sealed class WizardForm : global::ImagePanel
         this.logoBox.Dock = global::System.Windows.Forms.DockStyle.Fill;
         this.logoBox.Location = new global::System.Drawing.Point(0, 0);
         this.logoBox.Name = global::StringResolver.Lookup(966179101);
-        this.logoBox.wym = false;
+        this.logoBox.ShowShadow = false;
         this.logoBox.Size = new global::System.Drawing.Size(514, 421);
         this.logoBox.SizeMode = global::System.Windows.Forms.PictureBoxSizeMode.Zoom;
         this.logoBox.TabIndex = 0;
@@ -494,17 +134,17 @@ internal sealed class WizardForm : global::ImagePanel
     /// When a logo image loads, it replaces the product, company, version and notice text.
     /// Otherwise the text labels are filled from the product info and the logo is hidden.
     /// </summary>
-    protected internal override void OnLoadRequested(global::LicenseValidator2 validator)
+    protected internal override void OnLoadRequested(global::LicenseSession validator)
     {
         base.OnLoadRequested(validator);
         global::LicenseEntry entry = this.GetModel() as global::LicenseEntry;
         if (entry.GetWebsite() != null)
         {
-            this.LargeIcon = global::CompatibilityHelper.LoadImage(entry.GetWebsite(), validator);
+            this.LargeIcon = global::SecurityConfig.LoadImage(entry.GetWebsite(), validator);
         }
         if (entry.GetEdition() != null)
         {
-            this.logoBox.Image = this.GetSession().ljt(global::CompatibilityHelper.LoadImage(entry.GetEdition(), validator), this.logoBox.Image);
+            this.logoBox.Image = this.GetSession().ljt(global::SecurityConfig.LoadImage(entry.GetEdition(), validator), this.logoBox.Image);
         }
         if (this.logoBox.Image == null)
         {
@@ -558,14 +198,14 @@ internal sealed class WizardForm : global::ImagePanel
         this.Session.AcceptButton = (global::System.Windows.Forms.IButtonControl)this.continueButton;
         entry = this.GetModel() as global::LicenseEntry;
         // The activate button appears only for a shared entry whose host chain has an
-        // ActivationHost.
-        if (entry.GetShared() && entry.__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ActivationHost), true) != null)
+        // ProductLicense.
+        if (entry.GetShared() && entry.__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ProductLicense), true) != null)
         {
             button = this.CreateButton(global::StringResolver.Lookup(966162436));
             button.Click += new global::System.EventHandler(this.activateButton_Click);
         }
         int top;
-        global::LicenseItem[] items;
+        global::LicenseComponent2[] items;
         object storedSeconds;
         if (!entry.IsValidFor(this.Session.lih()))
         {
@@ -611,7 +251,7 @@ internal sealed class WizardForm : global::ImagePanel
         if (items != null)
         {
             global::FlagHolder holder;
-            foreach (global::LicenseItem item in items)
+            foreach (global::LicenseComponent2 item in items)
             {
                 holder = (global::FlagHolder)(object)item;
                 int high;
@@ -679,7 +319,7 @@ internal sealed class WizardForm : global::ImagePanel
     protected void ShowExtension()
     {
         // Requests items with the flag set and does nothing when none are returned.
-        global::LicenseItem[] items = this.GetModel().vrl().wmk(true);
+        global::LicenseComponent2[] items = this.GetModel().vrl().wmk(true);
         if (items == null || items.Length == 0)
         {
             return;
@@ -708,10 +348,10 @@ internal sealed class WizardForm : global::ImagePanel
         }
         if (entry.GetLicenseKey() == null)
         {
-            this.SwitchTo((global::ThemedUserControl)new global::MessageForm(global::CompatibilityHelper.BuildResourceUri(entry.GetCompanyName(), this.Session.lih()).ToString(), null), (global::ResultCallback)null);
+            this.SwitchTo((global::ThemedUserControl)new global::MessageForm(global::SecurityConfig.BuildResourceUri(entry.GetCompanyName(), this.Session.lih()).ToString(), null), (global::ResultCallback)null);
             return;
         }
-        this.SwitchTo((global::ThemedUserControl)new global::MessageForm(entry.GetLicenseKey(), global::CompatibilityHelper.BuildResourceUri(entry.GetCompanyName(), this.Session.lih())), (global::ResultCallback)null);
+        this.SwitchTo((global::ThemedUserControl)new global::MessageForm(entry.GetLicenseKey(), global::SecurityConfig.BuildResourceUri(entry.GetCompanyName(), this.Session.lih())), (global::ResultCallback)null);
     }
 
     protected void ContinueTrial()
@@ -725,7 +365,7 @@ internal sealed class WizardForm : global::ImagePanel
 
     protected void StartActivation()
     {
-        global::ActivationHost host = this.GetModel().__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ActivationHost), true) as global::ActivationHost;
+        global::ProductLicense host = this.GetModel().__n0d70da8223797edb6b81640b().whi().wmc(typeof(global::ProductLicense), true) as global::ProductLicense;
         if (host != null)
         {
             // The activation host replaces this page, so returning from it does not come back
@@ -807,7 +447,7 @@ internal sealed class WizardForm : global::ImagePanel
         this.noticeLabel.ForeColor = global::System.Drawing.Color.FromArgb(128, this.noticeLabel.ForeColor);
     }
 
-    protected internal override void __nc18276fbaeed6b7702fe501f(object sender, global::System.Windows.Forms.KeyEventArgs e)
+    protected internal override void HandleKeyDown(object sender, global::System.Windows.Forms.KeyEventArgs e)
     {
         // F6 acts as a shortcut for the extension button, even while that button is hidden.
         if (e.KeyCode == global::System.Windows.Forms.Keys.F6)
@@ -815,7 +455,7 @@ internal sealed class WizardForm : global::ImagePanel
             e.Handled = true;
             this.extensionButton_Click((object)this.extensionButton, global::System.EventArgs.Empty);
         }
-        base.__nc18276fbaeed6b7702fe501f(sender, e);
+        base.HandleKeyDown(sender, e);
     }
 }
 #pragma warning restore 1591

@@ -365,7 +365,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     {
                         if (rootComponent == null || (object)rootComponent.GetDocument() != document)
                         {
-                            foreach (object child in document.GetLicenses())
+                            foreach (object child in document.GetItems())
                             {
                                 ((ActivationLicense)child).ClearCachedEntries();
                             }
@@ -1095,12 +1095,12 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             }
             if (license != null)
             {
-                string location = license.GetDocument().GetPath();
+                string location = license.GetDocument().GetLocation();
                 if (license.HasValidDocument())
                 {
                     location = targetType.Assembly.GetName().Name;
                 }
-                if (license.isMonitored && !HasWorkers())
+                if (license.isFlagged && !HasWorkers())
                 {
                     summaryError = new ExceptionInformation(StringLookup.GetString(1159737154), license, null, ErrorSeverity.Low, new object[] { license, location });
                 }
@@ -1226,15 +1226,15 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             worker.thread.IsBackground = true;
             worker.thread.SetApartmentState(ApartmentState.STA);
             workers.Add(component.GetIdentifier(), worker);
-            if (component.Owner.sessions == null)
+            if (component.Owner.pendingChanges == null)
             {
-                component.Owner.sessions = new ArrayList();
+                component.Owner.pendingChanges = new ArrayList();
             }
             lock (LicenseCache.SyncRoot)
             {
-                if (!component.Owner.sessions.Contains(this))
+                if (!component.Owner.pendingChanges.Contains(this))
                 {
-                    component.Owner.sessions.Add(this);
+                    component.Owner.pendingChanges.Add(this);
                 }
             }
         }
@@ -1510,7 +1510,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         if (document != null)
         {
             bool unlocked = true;
-            foreach (object item in document.GetLicenses())
+            foreach (object item in document.GetItems())
             {
                 unlocked &= TryUnlockComponent(item);
             }
@@ -1613,7 +1613,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
         StringBuilder builder = new StringBuilder(code);
 
-        string prefix = validationCode.GetPrefix();
+        string prefix = validationCode.GetName();
         if (prefix == null || prefix.IndexOf('-') == -1)
         {
             builder.Replace(StringLookup.GetString(1159788250), string.Empty);
@@ -1665,7 +1665,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 case CodeAlgorithm.ActivationCode:
                 case CodeAlgorithm.Basic:
                 case CodeAlgorithm.Advanced:
-                    alphabet = validationCode.GetAlphabet();
+                    alphabet = validationCode.GetCode();
                     break;
                 default:
                     continue;
@@ -1852,13 +1852,13 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
             return RecordFailure();
         }
 
-        if (value < validationCode.GetLowerBound() || value > validationCode.GetUpperBound())
+        if (value < validationCode.GetOrdinal() || value > validationCode.GetLimit())
         {
             LogMessage(StringLookup.GetString(1159736790), Array.Empty<object>());
             return RecordFailure();
         }
 
-        if ((value - validationCode.GetLowerBound()) % validationCode.GetIncrement() != 0)
+        if ((value - validationCode.GetOrdinal()) % validationCode.GetStep() != 0)
         {
             LogMessage(StringLookup.GetString(1159736332), Array.Empty<object>());
             return RecordFailure();
@@ -1879,7 +1879,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         CallerGuard.ThrowIfNull(holder, StringLookup.GetString(1159788970));
 
         LicenseComponent2 component = holder as LicenseComponent2;
-        byte[] buffer = DecodeCode(code, component.Owner.GetStoredKey(), component.Owner.GetKeyStore(), new CodeAlgorithm[] { holder.GetAlgorithm() });
+        byte[] buffer = DecodeCode(code, component.Owner.GetStoredKey(), component.Owner.GetKeyStore(), new CodeAlgorithm[] { holder.CodeAlgorithm });
 
         if (buffer == null)
             return RecordFailure();
@@ -1924,7 +1924,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         bytes[1] ^= mask;
         bytes[2] ^= mask;
         bytes[3] ^= mask;
-        return ArgumentGuard.Encode(bytes, holder.Owner.GetKeyStore().GetAlphabet());
+        return ArgumentGuard.Encode(bytes, holder.Owner.GetKeyStore().GetCode());
     }
 
     public bool IsOutOfRange(CountHolder holder)
@@ -2039,18 +2039,18 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         buffer[0] = 0x3F;
         Array.Copy(message, 0, buffer, 1, message.Length);
         Array.Copy(message, 0, buffer, 17, 1);
-        StringBuilder builder = new StringBuilder(ArgumentGuard.Encode(buffer, item.Owner.GetKeyStore().GetAlphabet(), -1, 0, buffer.Length, true));
+        StringBuilder builder = new StringBuilder(ArgumentGuard.Encode(buffer, item.Owner.GetKeyStore().GetCode(), -1, 0, buffer.Length, true));
 
         for (int i = 5; i < builder.Length; i += 6)
         {
             builder.Insert(i, '-');
         }
 
-        if (item.Owner.GetKeyStore().GetPrefix() != null && item.Owner.GetKeyStore().GetPrefix().IndexOf('-') == -1)
+        if (item.Owner.GetKeyStore().GetName() != null && item.Owner.GetKeyStore().GetName().IndexOf('-') == -1)
         {
             builder.Insert(0, '-');
         }
-        builder.Insert(0, item.Owner.GetKeyStore().GetPrefix());
+        builder.Insert(0, item.Owner.GetKeyStore().GetName());
 
         IssuedKeys[(LicenseComponent2)item] = builder.ToString();
         return builder.ToString();
@@ -2175,14 +2175,14 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
                 if (source != null)
                 {
-                    foreach (ActivationLicense item in source.GetDocument().GetLicenses())
+                    foreach (ActivationLicense item in source.GetDocument().GetItems())
                     {
                         UnlockComponent(item);
                     }
                     MemoryStream stream = new MemoryStream();
                     try
                     {
-                        source.GetDocument().Save(stream);
+                        source.GetDocument().SaveStream(stream);
                         payload = stream.ToArray();
                     }
                     finally
@@ -2234,7 +2234,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     try
                     {
                         document = new LicenseDocument();
-                        document.Load(stream);
+                        document.LoadStream(stream);
                         Track(document);
                     }
                     finally
@@ -2243,41 +2243,41 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     }
 
                     if (document.GetKind() == DocumentKind.Replacement)
-                        document.filePath = source.GetDocument().GetPath();
+                        document.location = source.GetDocument().GetLocation();
 
-                    if (document.filePath == null)
+                    if (document.location == null)
                     {
-                        if (source.GetDocument().GetPath() != null)
+                        if (source.GetDocument().GetLocation() != null)
                         {
-                            string path = source.GetDocument().GetPath();
+                            string path = source.GetDocument().GetLocation();
                             if (path.StartsWith(StringLookup.GetString(1159783723)))
                             {
                                 path = path.Substring(9);
                             }
-                            document.filePath = Path.Combine(Path.GetDirectoryName(path), source.GetInstanceId() + StringLookup.GetString(1159783848));
+                            document.location = Path.Combine(Path.GetDirectoryName(path), source.GetInstanceId() + StringLookup.GetString(1159783848));
                         }
                         else
                         {
-                            document.filePath = SecurityConfig.GetConfigRelativePath(source.GetInstanceId() + StringLookup.GetString(1159783848));
+                            document.location = SecurityConfig.GetConfigRelativePath(source.GetInstanceId() + StringLookup.GetString(1159783848));
                         }
                     }
 
-                    succeeded = document.GetLicenses().Count > 0;
+                    succeeded = document.GetItems().Count > 0;
 
                     if (succeeded)
                     {
-                        if (document.GetProperties()[StringLookup.GetString(1159735828)] == StringLookup.GetString(1159758045))
+                        if (document.GetAttributeMap()[StringLookup.GetString(1159735828)] == StringLookup.GetString(1159758045))
                         {
                             needsReactivation = true;
-                            document.GetProperties().Remove(StringLookup.GetString(1159735828));
+                            document.GetAttributeMap().Remove(StringLookup.GetString(1159735828));
                         }
-                        else if (document.GetIdentity() != source.GetDocument().GetIdentity() || document.GetLicenses()[source.GetInstanceId()] == null)
+                        else if (document.GetIdentifier() != source.GetDocument().GetIdentifier() || document.GetItems()[source.GetInstanceId()] == null)
                         {
                             needsReactivation = true;
                         }
                         else
                         {
-                            received = document.GetLicenses()[source.GetInstanceId()];
+                            received = document.GetItems()[source.GetInstanceId()];
                             bool hasBinding = false;
                             bool matchesBinding = false;
                             string expected = component == null ? string.Empty : StringLookup.GetString(1159735847) + component.GetIdentifier();
@@ -2348,7 +2348,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         if (needsReactivation)
         {
             if (document != null)
-                document.SetDirty(this, true);
+                document.Commit(this, true);
             ApplyDocument(document, received == null ? null : received.GetInstanceId());
         }
 
@@ -2369,7 +2369,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
 
         if (!needsReactivation && document != null)
         {
-            foreach (ActivationLicense item in document.GetLicenses())
+            foreach (ActivationLicense item in document.GetItems())
                 TryUnlockComponent(item);
         }
 
@@ -2392,13 +2392,13 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         ActiveDocument = document;
         if (instanceId != null)
         {
-            SelectedComponent = document.GetLicenses()[instanceId];
+            SelectedComponent = document.GetItems()[instanceId];
         }
         else
         {
             SelectedComponent = null;
         }
-        foreach (ActivationLicense license in document.GetLicenses())
+        foreach (ActivationLicense license in document.GetItems())
         {
             registeredComponents.RemoveItem(license);
             if (SelectedComponent == null && !license.IsEncrypted())
@@ -2409,7 +2409,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 }
             }
         }
-        ActiveDocument.SetDirty(this, false);
+        ActiveDocument.Commit(this, false);
         return ValidationResult.Retry;
     }
 
@@ -2423,7 +2423,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         if (license.GetDocument() == null)
         {
             LicenseDocument document = new LicenseDocument();
-            document.GetLicenses().AddItem(license);
+            document.GetItems().AddItem(license);
         }
         if (license.GetUserKey() == null)
         {
@@ -2445,7 +2445,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
         {
             foreach (string candidate in GetCandidateKeys())
             {
-                foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetLicenses())
+                foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetItems())
                 {
                     int value;
                     byte[] info;
@@ -2525,11 +2525,11 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                 return keys;
             }
             List<string> prefixes = new List<string>();
-            foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetLicenses())
+            foreach (ActivationLicense license in GetCurrentComponent().GetDocument().GetItems())
             {
-                if (!license.IsEncrypted() && license.GetKeyStore().GetPrefix() != null)
+                if (!license.IsEncrypted() && license.GetKeyStore().GetName() != null)
                 {
-                    prefixes.Add(license.GetKeyStore().GetPrefix());
+                    prefixes.Add(license.GetKeyStore().GetName());
                 }
             }
             if (prefixes.Count == 0)
@@ -2822,7 +2822,7 @@ internal sealed class LicenseSession : System.ComponentModel.LicenseContext, IDi
                     {
                         lock (owner)
                         {
-                            license.sessions.Remove(owner);
+                            license.pendingChanges.Remove(owner);
                             owner.Dispose();
                         }
                     }
