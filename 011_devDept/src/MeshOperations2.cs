@@ -32,14 +32,14 @@ internal static class MeshOperations2
             }
             else
             {
-                bool wrongDimension = vertices.rii() != 3U;
+                bool wrongDimension = vertices.GetRows() != 3U;
                 if (wrongDimension)
                 {
                     result = -1;
                 }
                 else
                 {
-                    bool invalidElements = !MeshElementUtils.utm(elements, elementType, vertexCount);
+                    bool invalidElements = !MeshElementUtils.CheckIndices(elements, elementType, vertexCount);
                     if (invalidElements)
                     {
                         result = -2;
@@ -53,14 +53,14 @@ internal static class MeshOperations2
                         }
                         else
                         {
-                            bool invalidNeighbors = !MeshElementUtils.utm(neighbors, elementCount);
+                            bool invalidNeighbors = !MeshElementUtils.CheckIndices(neighbors, elementCount);
                             if (invalidNeighbors)
                             {
                                 result = -3;
                             }
                             else
                             {
-                                bool invalidNodeElements = !MeshElementUtils.utm(elements, nodeElements.GetLength());
+                                bool invalidNodeElements = !MeshElementUtils.CheckIndices(elements, nodeElements.GetLength());
                                 if (invalidNodeElements)
                                 {
                                     result = -4;
@@ -68,7 +68,7 @@ internal static class MeshOperations2
                                 else
                                 {
                                     HashSet<Triangle4> facetSet = new HashSet<Triangle4>(new Triangle4.TriangleComparer(8));
-                                    bool invalidFacets = !MeshElementUtils.utm(facets, Cm2ElementType.CM2_FACET3, vertexCount);
+                                    bool invalidFacets = !MeshElementUtils.CheckIndices(facets, Cm2ElementType.CM2_FACET3, vertexCount);
                                     if (invalidFacets)
                                     {
                                         result = -5;
@@ -120,7 +120,7 @@ internal static class MeshOperations2
         {
             newVertexCount += Convert.ToUInt32(nodes.Count);
         }
-        bool resizeFailed = !vertices.rio(3U, newVertexCount, 1U);
+        bool resizeFailed = !vertices.TryReshapeFast(3U, newVertexCount, 1U);
         int result;
         if (resizeFailed)
         {
@@ -161,7 +161,7 @@ internal static class MeshOperations2
                 bool rollBack = status < 0;
                 if (rollBack)
                 {
-                    vertices.rip(3U, vertexCount);
+                    vertices.Reshape(3U, vertexCount);
                 }
                 else
                 {
@@ -220,7 +220,7 @@ internal static class MeshOperations2
                         uint offset = elements.RowOffset(element);
                         // The value 9999 from ntt means the node was not found in the element, so
                         // a stale node-to-element link aborts the side.
-                        bool hasNode = TetraElement.ntt(node, offset, elements) != 9999U;
+                        bool hasNode = TetraElement.WhichN(node, offset, elements) != 9999U;
                         if (hasNode)
                         {
                             sideElements.Clear();
@@ -258,7 +258,7 @@ internal static class MeshOperations2
             }
             uint element = sideElements.GetValueAt(position);
             offset = elements.RowOffset(element);
-            TetraElement.ntw(node, offset, elements);
+            TetraElement.Contains(node, offset, elements);
             for (uint i = 0U; i < faceCount; i += 1U)
             {
                 bool startFoundInner = start != none;
@@ -266,9 +266,9 @@ internal static class MeshOperations2
                 {
                     break;
                 }
-                ArrayHelpers.FillUintArray(face.ipc(), none);
-                TetraElement.ntx(i, offset, elements, 0U, face.ipc());
-                bool sameFace = Triangle4.TriangleOrientation.CompareOrientation(face.ipc(), facet.ipc()) == 1;
+                ArrayHelpers.FillUintArray(face.GetIndices(), none);
+                TetraElement.NodeIndicesFromNodeIndices(i, offset, elements, 0U, face.GetIndices());
+                bool sameFace = Triangle4.TriangleOrientation.CompareOrientation(face.GetIndices(), facet.GetIndices()) == 1;
                 if (sameFace)
                 {
                     start = element;
@@ -283,7 +283,7 @@ internal static class MeshOperations2
         if (!noStart)
         {
             stack.Clear();
-            stack.__n607235384b93e35e0e296f46(start);
+            stack.Append(start);
             seen.Clear();
             // Seeding seen with the none marker keeps boundary faces, whose neighbor is
             // uint.MaxValue, from ever being pushed.
@@ -294,8 +294,8 @@ internal static class MeshOperations2
                 uint element = stack.Last();
                 stack.RemoveLast();
                 offset = elements.RowOffset(element);
-                TetraElement.ntw(node, offset, elements);
-                sideElements.__n607235384b93e35e0e296f46(element);
+                TetraElement.Contains(node, offset, elements);
+                sideElements.Append(element);
                 for (uint i = 0U; i < faceCount; i += 1U)
                 {
                     uint neighbor = neighbors.ElementIndex(i, element);
@@ -303,17 +303,17 @@ internal static class MeshOperations2
                     if (added)
                     {
                         uint neighborOffset = elements.RowOffset(neighbor);
-                        bool containsNode = TetraElement.ntw(node, neighborOffset, elements);
+                        bool containsNode = TetraElement.Contains(node, neighborOffset, elements);
                         if (containsNode)
                         {
-                            ArrayHelpers.FillUintArray(face.ipc(), none);
-                            TetraElement.ntx(i, offset, elements, 0U, face.ipc());
+                            ArrayHelpers.FillUintArray(face.GetIndices(), none);
+                            TetraElement.NodeIndicesFromNodeIndices(i, offset, elements, 0U, face.GetIndices());
                             // The flood fill stops at faces in the facet set, so only elements on
                             // one side of the cut are collected.
                             bool onFacet = facetSet.Contains(face);
                             if (!onFacet)
                             {
-                                stack.__n607235384b93e35e0e296f46(neighbor);
+                                stack.Append(neighbor);
                             }
                         }
                     }
@@ -326,14 +326,14 @@ internal static class MeshOperations2
     {
         // The new vertex takes the next index and copies the original node's coordinates.
         uint newVertex = vertices.GetColumns();
-        double[] coordinates = ArrayOps.zzd(vertices.rif(node), vertices, 3U);
+        double[] coordinates = ArrayOps.ExtractSeries(vertices.ToOffset(node), vertices, 3U);
         ArrayMath.TrySetVector(coordinates, vertices);
         uint position = sideElements.GetBaseOffset();
         while (position != sideElements.GetEndOffset())
         {
             uint offset = newElements.RowOffset(sideElements.GetValueAt(position));
-            uint local = TetraElement.ntt(node, offset, newElements);
-            TetraElement.nui(offset);
+            uint local = TetraElement.WhichN(node, offset, newElements);
+            TetraElement.NbrBoundariesFromHere(offset);
             // Every collected element now points at the duplicate instead of the shared node,
             // which opens the cut on this side.
             newElements.SetAt(offset + local, newVertex);
@@ -351,7 +351,7 @@ internal static class MeshOperations2
     {
         uint elementCount = elements.GetHeight();
         uint vertexCount = vertices.GetColumns();
-        uint dimension = vertices.rii();
+        uint dimension = vertices.GetRows();
         bool isEmpty = elementCount == 0U;
         int result;
         if (isEmpty)
@@ -367,14 +367,14 @@ internal static class MeshOperations2
             }
             else
             {
-                bool wrongDimension = vertices.rii() != 3U;
+                bool wrongDimension = vertices.GetRows() != 3U;
                 if (wrongDimension)
                 {
                     result = -1;
                 }
                 else
                 {
-                    bool invalidElements = !MeshElementUtils.utm(elements, Cm2ElementType.CM2_TETRA4, vertexCount);
+                    bool invalidElements = !MeshElementUtils.CheckIndices(elements, Cm2ElementType.CM2_TETRA4, vertexCount);
                     if (invalidElements)
                     {
                         result = -5;
@@ -435,7 +435,7 @@ internal static class MeshOperations2
                                                     result = -7;
                                                     return result;
                                                 }
-                                                bool invalidQuads = !MeshElementUtils.utm(quads, vertexCount);
+                                                bool invalidQuads = !MeshElementUtils.CheckIndices(quads, vertexCount);
                                                 if (invalidQuads)
                                                 {
                                                     result = -7;
@@ -451,7 +451,7 @@ internal static class MeshOperations2
                                                     result = -8;
                                                     return result;
                                                 }
-                                                bool invalidTriangles = !MeshElementUtils.utm(triangles, vertexCount);
+                                                bool invalidTriangles = !MeshElementUtils.CheckIndices(triangles, vertexCount);
                                                 if (invalidTriangles)
                                                 {
                                                     result = -8;
@@ -467,7 +467,7 @@ internal static class MeshOperations2
                                                     result = -9;
                                                     return result;
                                                 }
-                                                bool invalidEdges = !MeshElementUtils.utm(edges, vertexCount);
+                                                bool invalidEdges = !MeshElementUtils.CheckIndices(edges, vertexCount);
                                                 if (invalidEdges)
                                                 {
                                                     result = -9;
@@ -478,15 +478,15 @@ internal static class MeshOperations2
                                             uint edgeNodeCount = Convert.ToUInt32(Segment2.SegmentCounts.NBR_NODES);
                                             uint triangleEdgeCount = Convert.ToUInt32(Triangle4.TriangleSizes.NBR_BOUNDARIES);
                                             uint triangleNodeCount = Convert.ToUInt32(Triangle4.TriangleSizes.NBR_BOUNDARIES);
-                                            bci.EdgeMap edgeMap = new bci.EdgeMap((int)(edgeCount * edgeNodeCount + triangleEdgeCount * triangleNodeCount));
-                                            bool edgesFailed = !bci.LoadEdgeValuesWithProgress(edges, nodesPerEdge, edgeMap, new Segment2(), edgeCount, edgeNodeCount, reportProgress, bw, e, s, 0, 20);
+                                            EdgeNodeTable.EdgeMap edgeMap = new EdgeNodeTable.EdgeMap((int)(edgeCount * edgeNodeCount + triangleEdgeCount * triangleNodeCount));
+                                            bool edgesFailed = !EdgeNodeTable.LoadEdgeValuesWithProgress(edges, nodesPerEdge, edgeMap, new Segment2(), edgeCount, edgeNodeCount, reportProgress, bw, e, s, 0, 20);
                                             if (edgesFailed)
                                             {
                                                 result = -10;
                                             }
                                             else
                                             {
-                                                bool trianglesFailed = !bci.LoadEdgeValuesWithProgress(triangles, nodesPerEdge, edgeMap, new Triangle4(), triangleEdgeCount, triangleNodeCount, reportProgress, bw, e, s, 20, 40);
+                                                bool trianglesFailed = !EdgeNodeTable.LoadEdgeValuesWithProgress(triangles, nodesPerEdge, edgeMap, new Triangle4(), triangleEdgeCount, triangleNodeCount, reportProgress, bw, e, s, 20, 40);
                                                 if (trianglesFailed)
                                                 {
                                                     result = -10;
@@ -507,7 +507,7 @@ internal static class MeshOperations2
                                                         bool registerEdges = nodesPerEdge > 0U;
                                                         if (registerEdges)
                                                         {
-                                                            bool registerFailed = !bci.RegisterEdgeIndicesWithProgress(elements, nodesPerEdge, ref nextVertex, ref edgeMap, new TetraElement(), reportProgress, bw, e, s, 50, 100);
+                                                            bool registerFailed = !EdgeNodeTable.RegisterEdgeIndicesWithProgress(elements, nodesPerEdge, ref nextVertex, ref edgeMap, new TetraElement(), reportProgress, bw, e, s, 50, 100);
                                                             if (registerFailed)
                                                             {
                                                                 result = -10;
@@ -518,14 +518,14 @@ internal static class MeshOperations2
                                                         // Element width becomes 4 corners, 6 edges times
                                                         // nodesPerEdge, 4 faces times nodesPerTriangle, and
                                                         // interior nodes. With 1 per edge only, that is 10.
-                                                        bool resizeFailed = !elements.Resize(4U + 6U * nodesPerEdge + 4U * nodesPerTriangle + nodesInTetra, elementCount) || !vertices.rip(dimension, nextVertex + nodesInTetra * elementCount, 0.0);
+                                                        bool resizeFailed = !elements.Resize(4U + 6U * nodesPerEdge + 4U * nodesPerTriangle + nodesInTetra, elementCount) || !vertices.ReshapeFill(dimension, nextVertex + nodesInTetra * elementCount, 0.0);
                                                         if (resizeFailed)
                                                         {
                                                             // When resizing fails, elements go back to a width
                                                             // of 8 and vertices back to the original count
                                                             // before -199 is returned.
                                                             elements.Resize(8U, elementCount);
-                                                            vertices.rip(dimension, vertexCount);
+                                                            vertices.Reshape(dimension, vertexCount);
                                                             result = -199;
                                                         }
                                                         else
@@ -549,7 +549,7 @@ internal static class MeshOperations2
         return result;
     }
 
-    private static void WriteEdgeNodes(bci.EdgeMap edgeMap, uint nodesPerEdge, PixelGrid elements)
+    private static void WriteEdgeNodes(EdgeNodeTable.EdgeMap edgeMap, uint nodesPerEdge, PixelGrid elements)
     {
         uint edgeCount = Convert.ToUInt32(TetraElement.TetraTopology.NBR_EDGES);
         uint cornerCount = Convert.ToUInt32(TetraElement.TetraTopology.NBR_BOUNDARIES);
@@ -562,7 +562,7 @@ internal static class MeshOperations2
             uint edgeIndex = 0U;
             while (edgeIndex < edgeCount)
             {
-                TetraElement.ntu(edgeIndex, offset, elements, 0U, edge.ipc());
+                TetraElement.NodesTangentialIndex(edgeIndex, offset, elements, 0U, edge.GetIndices());
                 // Edge nodes are stored after the 4 corners, in edge order and nodesPerEdge wide.
                 MeshOperations2.WriteEdgeNode(edge, edgeMap, nodesPerEdge, offset + cornerCount + edgeIndex * nodesPerEdge, elements);
                 edgeIndex += 1U;
@@ -571,7 +571,7 @@ internal static class MeshOperations2
         }
     }
 
-    private static void WriteEdgeNode(Segment2 edge, bci.EdgeMap edgeMap, uint nodesPerEdge, uint position, PixelGrid elements)
+    private static void WriteEdgeNode(Segment2 edge, EdgeNodeTable.EdgeMap edgeMap, uint nodesPerEdge, uint position, PixelGrid elements)
     {
         uint? value = edgeMap.TryGetEdgeValue(edge);
         // Value is read without a check, so every tetra edge must already be in the map or this
@@ -584,12 +584,12 @@ internal static class MeshOperations2
         }
     }
 
-    private static void InterpolateEdgeNodes(Geometry2 vertices, uint nodesPerEdge, uint firstNewVertex, bci.EdgeMap edgeMap)
+    private static void InterpolateEdgeNodes(Geometry2 vertices, uint nodesPerEdge, uint firstNewVertex, EdgeNodeTable.EdgeMap edgeMap)
     {
         bool noEdgeNodes = nodesPerEdge == 0U;
         if (!noEdgeNodes)
         {
-            uint dimension = vertices.rii();
+            uint dimension = vertices.GetRows();
             double step = 1.0 / (double)(nodesPerEdge + 1U);
             Segment2 edge = new Segment2();
             IDoubleVector direction = new IDoubleVector(dimension);
@@ -606,16 +606,16 @@ internal static class MeshOperations2
                 {
                     uint first = edge.NodeAt(0U);
                     uint second = edge.NodeAt(1U);
-                    VectorKernels.DiffAll(vertices.rie(second), vertices.rie(first), direction);
-                    cursor = vertices.rie(vertex);
+                    VectorKernels.DiffAll(vertices.GetCursorAt(second), vertices.GetCursorAt(first), direction);
+                    cursor = vertices.GetCursorAt(vertex);
                     for (uint j = 0U; j < nodesPerEdge; j += 1U)
                     {
-                        VectorKernels.CopyVectorAll(vertices.rie(first), cursor);
+                        VectorKernels.CopyVectorAll(vertices.GetCursorAt(first), cursor);
                         // Node j sits at fraction (j+1)/(n+1) along the edge. Example: with 3
                         // nodes per edge they fall at 0.25, 0.5 and 0.75.
-                        VectorKernels.ScaleAddAll((double)(j + 1U) * step, direction.jhy(), direction, cursor.rjd(), cursor);
+                        VectorKernels.ScaleAddAll((double)(j + 1U) * step, direction.GetStart(), direction, cursor.GetOffset(), cursor);
                         vertex += 1U;
-                        cursor.rjk();
+                        cursor.MoveNext();
                     }
                 }
             }
@@ -632,7 +632,7 @@ internal static class MeshOperations2
         {
             uint offset = triangles.RowOffset(i);
             facet = new Triangle4();
-            VectorKernels.CopyStrided(offset, triangles, 0U, facet.ipc(), cornerCount);
+            VectorKernels.CopyStrided(offset, triangles, 0U, facet.GetIndices(), cornerCount);
             uint stored;
             // Rows too short to hold the extra entry get a fixed marker value instead of a read
             // past the end.
