@@ -485,7 +485,7 @@ internal sealed class GraphRefiner
 		double ratio = 1.0;
 		bool valid = false;
 		bool merged = false;
-		tetra.GetEdge(edge, 0u, segment.GetNodes());
+		tetra.NodesTangentialIndex(edge, 0u, segment.GetIndices());
 		uint first = segment.NodeAt(0u);
 		uint second = segment.NodeAt(1u);
 		result = growth;
@@ -531,7 +531,7 @@ internal sealed class GraphRefiner
 		}
 		// When relaxBoundary is set and both endpoints are flagged, all bounds drop to zero. Any
 		// valid split is then accepted.
-		if (relaxBoundary && this.Mesh.AllFlagged(0u, (uint)segment.GetNodes().Length, segment.GetNodes()))
+		if (relaxBoundary && this.Mesh.AllFlagged(0u, (uint)segment.GetIndices().Length, segment.GetIndices()))
 		{
 			upper = (lower = 0.0);
 			best = (threshold = 1E-12);
@@ -759,7 +759,7 @@ internal sealed class GraphRefiner
 		merged.Clear();
 		region.Clear();
 		node = uint.MaxValue;
-		tetra.GetEdge(edge, 0u, segment.GetNodes());
+		tetra.NodesTangentialIndex(edge, 0u, segment.GetIndices());
 		uint first = segment.NodeAt(0u);
 		uint second = segment.NodeAt(1u);
 		bool freeFirst = !this.IsBoundaryNode(first);
@@ -952,7 +952,7 @@ internal sealed class GraphRefiner
 				this.Mesh.GetNodeRange(element, ref start, ref order);
 				for (uint faceIndex = 0u; faceIndex < faceCount; faceIndex += 1u)
 				{
-					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetNodes());
+					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 					areas[faceIndex] = face.ComputeArea((Geometry2)this.Mesh.GetPoints());
 				}
 				double total = VectorMath.Sum(areas);
@@ -970,7 +970,7 @@ internal sealed class GraphRefiner
 						{
 							break;
 						}
-						TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetNodes());
+						TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 						if (this.Mesh.IsNodeFlagged(face))
 						{
 							break;
@@ -1056,7 +1056,7 @@ internal sealed class GraphRefiner
 		candidate.SetNode(2u, triangle.NodeAt(0u));
 		candidate.SetNode(3u, triangle.NodeAt(1u));
 		double quality = this.Mesh.Evaluate(candidate);
-		region.MatchesMask(candidate.GetNodes(), 1u);
+		region.MatchesMask(candidate.GetIndices(), 1u);
 		scores.Append(quality);
 		valid = quality > limit;
 		if (valid)
@@ -1066,7 +1066,7 @@ internal sealed class GraphRefiner
 			candidate.SetNode(2u, triangle.NodeAt(1u));
 			candidate.SetNode(3u, triangle.NodeAt(2u));
 			quality = this.Mesh.Evaluate(candidate);
-			region.MatchesMask(candidate.GetNodes(), 1u);
+			region.MatchesMask(candidate.GetIndices(), 1u);
 			scores.Append(quality);
 			valid = quality > limit;
 		}
@@ -1077,7 +1077,7 @@ internal sealed class GraphRefiner
 			candidate.SetNode(2u, triangle.NodeAt(2u));
 			candidate.SetNode(3u, triangle.NodeAt(0u));
 			quality = this.Mesh.Evaluate(candidate);
-			region.MatchesMask(candidate.GetNodes(), 1u);
+			region.MatchesMask(candidate.GetIndices(), 1u);
 			scores.Append(quality);
 			valid = quality > limit;
 		}
@@ -1115,7 +1115,7 @@ internal sealed class GraphRefiner
 			for (uint edge = 0u; edge < edgeCount; edge += 1u)
 			{
 				segment = new Segment2();
-				TetraElement.GetEdge(edge, start, (PixelGrid)this.Mesh.Adjacency, 0u, segment.GetNodes());
+				TetraElement.NodesTangentialIndex(edge, start, (PixelGrid)this.Mesh.Adjacency, 0u, segment.GetIndices());
 				if (this.MetricMode.IsAnisotropic())
 				{
 					lengths[edge] = this.Mesh.GetEdgeCost(segment, false);
@@ -1146,7 +1146,7 @@ internal sealed class GraphRefiner
 			for (uint edge = 0u; edge < edgeCount; edge += 1u)
 			{
 				segment = new Segment2();
-				TetraElement.GetEdge(edge, start, (PixelGrid)this.Mesh.Adjacency, 0u, segment.GetNodes());
+				TetraElement.NodesTangentialIndex(edge, start, (PixelGrid)this.Mesh.Adjacency, 0u, segment.GetIndices());
 				if (lengths[edge] > limit && !this.Mesh.IsNodeFlagged(segment))
 				{
 					limit = lengths[edge];
@@ -1281,7 +1281,7 @@ internal sealed class GraphRefiner
 				uint neighbour = this.Mesh.AdjacencyOrder.GetValueAt(order);
 				if (neighbour != uint.MaxValue && (neighbour >= Convert.ToUInt32(this.nodeMask.Count) || !this.nodeMask[Convert.ToInt32(neighbour)]) && !(this.Mesh.GetScore(neighbour) < threshold))
 				{
-					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetNodes());
+					TetraElement.GetFace(faceIndex, start, this.Mesh.Adjacency, 0u, face.GetIndices());
 					if (!this.Mesh.IsNodeFlagged(face))
 					{
 						targets.Add(new Tuple<uint, uint>(neighbour, uint.MaxValue));

@@ -28,7 +28,7 @@ internal static class MeshHelpers
 	    offset = grid.GetOffset();
 	    for (row = 0; row < height; row++)
 	    {
-	        uint count = TetraElement.NbrBoundariesFromHere(offset);
+	        uint count = new TetraElement().NFromHere(offset);
 	        for (index = offset; index < offset + count; index++)
 	        {
 	            uint value = grid.GetValueAt(index);
@@ -92,7 +92,7 @@ internal static class MeshHelpers
 	    offset = grid.GetOffset();
 	    for (row = 0; row < height; row++)
 	    {
-	        uint count = TetraElement.NbrBoundariesFromHere(offset);
+	        uint count = new TetraElement().NFromHere(offset);
 	        for (index = offset; index < offset + count; index++)
 	        {
 	            uint value = grid[index];
@@ -131,7 +131,7 @@ internal static class MeshHelpers
 	        if (rows.GetValueAt(index) != uint.MaxValue)
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
-	            uint count = TetraElement.NbrBoundariesFromHere(start);
+	            uint count = new TetraElement().NFromHere(start);
 	            position = ArrayFiller.CopyRange(start, start + count, (UIntVector)grid, position, target);
 	        }
 	    }
@@ -173,7 +173,7 @@ internal static class MeshHelpers
 	        if (rows.GetValueAt(index) != uint.MaxValue)
 	        {
 	            uint start = grid.RowOffset(rows.GetValueAt(index));
-	            for (uint count = TetraElement.NbrBoundariesFromHere(start), node = start; node < start + count; node++)
+	            for (uint count = new TetraElement().NFromHere(start), node = start; node < start + count; node++)
 	            {
 	                collector.Collect(grid.GetValueAt(node));
 	                position++;
@@ -225,7 +225,7 @@ internal static class MeshHelpers
 	public static void ComputeAverageField(Geometry2 geometry, uint start, uint[] nodes, double[] result)
 	{
 	    uint dimension = geometry.GetRows();
-	    uint count = TetraElement.NbrBoundariesFromHere(start);
+	    uint count = new TetraElement().NFromHere(start);
 	    uint target = 0;
 	    VectorMath.Fill(0, result);
 	    uint index = 0;
@@ -300,14 +300,14 @@ internal static class MeshHelpers
 	        double bound = minimum[(int)axis];
 	        // The value is read at offset, which advances by one per axis, so the nodes'
 	        // coordinates are stored contiguously.
-	        if (geometry[offset] < bound)
+	        if (geometry.GetAt(offset) < bound)
 	        {
-	            minimum[(int)axis] = geometry[offset];
+	            minimum[(int)axis] = geometry.GetAt(offset);
 	        }
 	        bound = maximum[(int)axis];
-	        if (geometry[offset] > bound)
+	        if (geometry.GetAt(offset) > bound)
 	        {
-	            maximum[(int)axis] = geometry[offset];
+	            maximum[(int)axis] = geometry.GetAt(offset);
 	        }
 	        axis++;
 	        offset++;
@@ -336,7 +336,7 @@ internal static class MeshHelpers
 	public static int AppendNodeIds(HashSet<Segment2> segments, PixelGrid grid)
 	{
 	    uint count = (uint)segments.Count;
-	    uint width = (uint)TetraElement.TetraTopology.NBR_NODES;
+	    uint width = (uint)MeshCleaner.TetrahedrdorviRia.NBR_NODES;
 	    if (!grid.CanExpandInPlace(width, grid.GetHeight() + count, 1))
 	    {
 	        return -1;

@@ -21,7 +21,7 @@ internal sealed class NearestNeighborIndex
 
 	public bool IsVisited(uint index)
 	{
-		return tree.Reserve(3u, index);
+		return tree.Contains(3u, index);
 	}
 
 	public uint GetCount()
@@ -45,7 +45,7 @@ internal sealed class NearestNeighborIndex
 	/// </summary>
 	public bool InsertPoint(uint index)
 	{
-		if (space == null || index >= space.GetCount())
+		if (space == null || index >= space.GetColumns())
 		{
 			return false;
 		}
@@ -116,7 +116,7 @@ internal sealed class NearestNeighborIndex
 	{
 		double[] coordinates = new double[dimension];
 		int result = -1;
-		if (space != null && index < space.GetCount())
+		if (space != null && index < space.GetColumns())
 		{
 			VectorKernels.CopyVectorAll(space.GetCursorAt(index), coordinates);
 		}
@@ -153,7 +153,7 @@ internal sealed class NearestNeighborIndex
 		bool belowMax = space[rowOffset + axis] <= high;
 		if (dimension == 2u)
 		{
-			inside = PlanarBoundsTest.IsWithinBounds(rowOffset, space, box);
+			inside = RangeChecker2.IsInRange(rowOffset, space, box);
 		}
 		else
 		{
