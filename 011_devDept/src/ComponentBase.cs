@@ -64,8 +64,8 @@ internal class ComponentBase : ShellGenerator.EdgeFilter
     public void MergeInto(ElementSetTracker other)
     {
         this.UnionWith(other);
-        MeshUtilities.CopyTo(other.primaryPairs, new MeshUtilities.FaceCollector((ICollection<Segment2>) this.primaryPairs));
-        MeshUtilities.CopyTo(other.secondaryPairs, new MeshUtilities.FaceCollector((ICollection<Segment2>) this.secondaryPairs));
+        MeshUtilities.CopyTo(other.primaryPairs, new MeshUtilities.FaceCollector(this.primaryPairs));
+        MeshUtilities.CopyTo(other.secondaryPairs, new MeshUtilities.FaceCollector(this.secondaryPairs));
     }
 
     public void ClearFlags()
@@ -182,7 +182,7 @@ internal class ComponentBase : ShellGenerator.EdgeFilter
         for (uint node = 0; (long) node < (long) count; ++node)
         {
             if (this.flags[flagIndex])
-                target.Add(node);
+                target.Append(node);
             ++flagIndex;
         }
     }

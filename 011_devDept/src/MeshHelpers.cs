@@ -336,7 +336,7 @@ internal static class MeshHelpers
 	public static int AppendNodeIds(HashSet<Segment2> segments, PixelGrid grid)
 	{
 	    uint count = (uint)segments.Count;
-	    uint width = (uint)MeshCleaner.TetrahedrdorviRia.NBR_NODES;
+	    uint width = (uint)TetraElement.TetraTopology.NBR_NODES;
 	    if (!grid.CanExpandInPlace(width, grid.GetHeight() + count, 1))
 	    {
 	        return -1;

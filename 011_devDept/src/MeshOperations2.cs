@@ -109,7 +109,7 @@ internal static class MeshOperations2
         MeshHelpers.CollectNodeIndices(facets, nodes, new Triangle4());
         // Fixed nodes are passed with the facet node set to kyo; whatever it changes there decides
         // which facet nodes will be split.
-        MeshUtilities.kyo(fixedNodes, nodes);
+        MeshUtilities.RemoveFromSet(fixedNodes, nodes);
         if (cutPositive)
         {
             // One new vertex is reserved per facet node for each requested side. Example: 10 nodes
