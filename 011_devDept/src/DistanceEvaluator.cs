@@ -21,14 +21,14 @@ internal sealed class DistanceEvaluator
 
         if (this.intervalsSplit)
         {
-            d = builder.GetActivePath().yqu(ArrayOps.zzd(struLnk.rif(p1), struLnk, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM)),
-                             ArrayOps.zzd(struLnk.rif(p2), struLnk, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM)));
+            d = builder.GetActivePath().Measure(ArrayOps.ExtractSeries(struLnk.ToOffset(p1), struLnk, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM)),
+                             ArrayOps.ExtractSeries(struLnk.ToOffset(p2), struLnk, Convert.ToUInt32(ConfigHost.DimensionSettings.REFERENCE_DIM)));
 
         }
 
         if (d == 0.0)
         {
-            d = pUrdb.wzf(struLnk, p1, p2, false);
+            d = pUrdb.ComputeCorrelation(struLnk, p1, p2, false);
         }
 
         if (d > 1.0 & inv)
