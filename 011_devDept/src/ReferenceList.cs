@@ -4,10 +4,10 @@ using System.Collections.Generic;
 	/// Items2 and Children are kept side by side; the head comes from Children while the count
 	/// comes from Items2.
 	/// </summary>
-	internal sealed class ReferenceList : TreeNode2
+	internal sealed class PolyTreeRoot : TreeNode2
     {
         internal List<TreeNode2> Items2 = new List<TreeNode2>();
-        public ReferenceList()
+        public PolyTreeRoot()
         {
         }
         public List<TreeNode2> GetItems2()
@@ -17,7 +17,7 @@ using System.Collections.Generic;
         /// <summary>
         /// The finalizer only drops list references; it releases no unmanaged resources.
         /// </summary>
-        ~ReferenceList()
+        ~PolyTreeRoot()
         {
             ClearItems();
         }
