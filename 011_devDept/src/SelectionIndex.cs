@@ -218,7 +218,7 @@ class SelectionIndex
         if (picked)
         {
             // The projection is written only on a successful pick and is left untouched otherwise.
-            TetraElement.ProjectPoint(geometry, primaryGrid.RowOffset(node), primaryGrid, point, projection);
+            TetraElement.CosNodalNormal(geometry, primaryGrid.RowOffset(node), primaryGrid, point, projection);
         }
         return picked;
     }
