@@ -18,6 +18,8 @@ internal sealed class TopologySource
 
 	private readonly uint[] nodes;
 
+	private readonly uint[] sorted;
+
 	public TopologySource(PixelGrid elements, ElementBase element, ElementBase side, uint capacity)
 	{
 		this.elements = elements;
@@ -26,6 +28,7 @@ internal sealed class TopologySource
 		// The side element only gives the number of nodes on a side (2 for an edge, 3 for a face).
 		reference = new uint[side.GetVertexCount()];
 		nodes = new uint[side.GetVertexCount()];
+		sorted = new uint[side.GetVertexCount()];
 	}
 
 	/// <summary>
@@ -135,9 +138,9 @@ internal sealed class TopologySource
 	/// <summary>
 	/// The same key for the same nodes in any order: the nodes are sorted before they are mixed.
 	/// </summary>
-	private static ulong HashKey(uint[] side)
+	private ulong HashKey(uint[] side)
 	{
-		uint[] sorted = (uint[])side.Clone();
+		Array.Copy(side, sorted, side.Length);
 		Array.Sort(sorted);
 		ulong key = 0ul;
 		for (int i = 0; i < sorted.Length; i++)
