@@ -37,21 +37,6 @@ internal sealed class DropShadowLabel : HyperlinkLabel {
         }
     }
 
-    /// <summary>
-    /// Soft resets the DropShadow to its defaults and shows it; None hides it.
-    /// </summary>
-    [System.ComponentModel.Browsable(false)]
-    [System.ComponentModel.DesignerSerializationVisibility(System.ComponentModel.DesignerSerializationVisibility.Hidden)]
-    public TextShadowStyle ShadowStyle {
-        get { return this.dropShadow.Visible ? TextShadowStyle.Soft : TextShadowStyle.None; }
-        set {
-            if (value == TextShadowStyle.Soft)
-                this.dropShadow.Reset();
-            this.dropShadow.Visible = value == TextShadowStyle.Soft;
-            this.Invalidate();
-        }
-    }
-
     protected override System.Windows.Forms.CreateParams CreateParams {
         [System.Security.Permissions.SecurityPermission(
              System.Security.Permissions.SecurityAction.LinkDemand,

@@ -76,32 +76,6 @@ internal sealed class ImageEffects
     }
 
     /// <summary>
-    /// A grey copy of the image (luminance weights) whose alpha is scaled by opacity/255, as in
-    /// ApplyOpacity; TextImageLayout paints it for a disabled caption and disposes it.
-    /// </summary>
-    public static Bitmap CreateDisabledImage(Image image, int opacity)
-    {
-        Bitmap result = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
-        ColorMatrix matrix = new ColorMatrix(new float[][]
-        {
-            new float[] { 0.299f, 0.299f, 0.299f, 0f, 0f },
-            new float[] { 0.587f, 0.587f, 0.587f, 0f, 0f },
-            new float[] { 0.114f, 0.114f, 0.114f, 0f, 0f },
-            new float[] { 0f, 0f, 0f, opacity / 255f, 0f },
-            new float[] { 0f, 0f, 0f, 0f, 1f }
-        });
-        using (ImageAttributes attributes = new ImageAttributes())
-        {
-            attributes.SetColorMatrix(matrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-            using (Graphics graphics = Graphics.FromImage(result))
-            {
-                graphics.DrawImage(image, new Rectangle(0, 0, result.Width, result.Height), 0, 0, result.Width, result.Height, GraphicsUnit.Pixel, attributes);
-            }
-        }
-        return result;
-    }
-
-    /// <summary>
     /// Replaces each pixel's RGB with the tint color. When copy is false the source is changed in
     /// place and the return value is null.
     /// </summary>
