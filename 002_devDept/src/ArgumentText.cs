@@ -317,11 +317,13 @@ internal static class ArgumentText
 	}
 
 	/// <summary>
-	/// The plain Dictionary has no lock, so calls made at once from several threads can corrupt it.
+	/// Access to the shared Dictionary is locked, so calls made at once from several threads are safe.
 	/// </summary>
 	internal static void SetThreadFlag(bool value)
 	{
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
+		lock (threadFlags)
+		{
 		if (threadFlags.ContainsKey(managedThreadId))
 		{
 			threadFlags[managedThreadId] = value;
@@ -329,6 +331,7 @@ internal static class ArgumentText
 		else
 		{
 			threadFlags.Add(managedThreadId, value);
+		}
 		}
 	}
 
@@ -338,9 +341,12 @@ internal static class ArgumentText
 	internal static bool GetThreadFlag()
 	{
 		bool value;
+		lock (threadFlags)
+		{
 		if (threadFlags.TryGetValue(Thread.CurrentThread.ManagedThreadId, out value))
 		{
 			return value;
+		}
 		}
 		return false;
 	}
@@ -348,9 +354,12 @@ internal static class ArgumentText
 	internal static void ClearThreadFlag()
 	{
 		int managedThreadId = Thread.CurrentThread.ManagedThreadId;
+		lock (threadFlags)
+		{
 		if (threadFlags.ContainsKey(managedThreadId))
 		{
 			threadFlags.Remove(managedThreadId);
+		}
 		}
 	}
 
