@@ -133,9 +133,11 @@ sealed class AssemblyReference
         // An empty culture is treated as unset, so the assembly name keeps its default culture.
         if (this.GetCulture() != null && this.GetCulture() != "")
         {
-            an.CultureInfo = new CultureInfo(this.GetCulture());
+            an.CultureInfo = string.Equals(this.GetCulture(), "neutral", StringComparison.OrdinalIgnoreCase)
+                ? CultureInfo.InvariantCulture
+                : new CultureInfo(this.GetCulture());
         }
-        if (this.GetPublicKeyToken() != null)
+        if (this.GetPublicKeyToken() != null && !string.Equals(this.GetPublicKeyToken(), "null", StringComparison.OrdinalIgnoreCase))
         {
             // The token is read as hex pairs into a fixed 8-byte array, e.g. a 16-digit token
             // fills all 8 bytes.

@@ -101,7 +101,7 @@ internal sealed class AssemblyNameParser
 		{
 			assemblyName.CultureInfo = new System.Globalization.CultureInfo(GetCulture());
 		}
-		if (GetPublicKey() != null)
+		if (GetPublicKey() != null && GetPublicKey() != "null")
 		{
 			// The token buffer is fixed at 8 bytes, which means 16 hex characters. A longer string
 			// overruns the buffer, and an odd length fails in Substring.
