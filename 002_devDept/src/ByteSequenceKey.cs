@@ -42,4 +42,15 @@ internal sealed class ByteSequenceKey : IEquatableLookup<IReadOnlyList<byte>>, E
 
         return true;
     }
+
+    public override int GetHashCode()
+    {
+        int hash = 17;
+        for (int i = 0; i < GetItem().Count; i++)
+        {
+            hash = unchecked(hash * 31 + GetItem()[i]);
+        }
+
+        return hash;
+    }
 }
