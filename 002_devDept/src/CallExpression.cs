@@ -141,7 +141,7 @@ internal sealed class CallExpression : CachedNode
 	}
 
 	/// <summary>
-	/// Children are looked up again from ChildIndices rather than taken from Children. Nodes of an
+	/// When ChildIndices is set, children are looked up again from it rather than taken from Children. Nodes of an
 	/// unlisted type or null add nothing, so fewer values than indices can be appended.
 	/// </summary>
 	void AppendChildValues(ref string rtn)
@@ -149,11 +149,11 @@ internal sealed class CallExpression : CachedNode
 		List<int> steps = new List<int>();
 		int stp = -1;
 
-		int cnt = Children.Count;
-		for (int i = 0; i < ChildIndices.Count; i++)
+		int cnt = ChildIndices != null ? ChildIndices.Count : Children.Count;
+		for (int i = 0; i < cnt; i++)
 		{
-			stp = ChildIndices[i];
-			CachedNode prop = FindById(stp, Registry);
+			stp = ChildIndices != null ? ChildIndices[i] : -1;
+			CachedNode prop = ChildIndices != null ? FindById(stp, Registry) : Children[i];
 
 			if (prop is IntegerNode)
 			{
