@@ -505,7 +505,7 @@ internal sealed class CharStringDecoder {
         {
             14,
             new OperatorEntry(StringTable.GetString(-908918298), (CharStringContext ctx) => {
-                ctx.GetStack().Push(-1.0 * Math.Abs(ctx.GetStack().Pop()));
+                ctx.GetStack().Push(-1.0 * ctx.GetStack().Pop());
             })
         },
         {
@@ -526,7 +526,8 @@ internal sealed class CharStringDecoder {
         {
             20,
             new OperatorEntry(StringTable.GetString(-908918332), (CharStringContext ctx) => {
-                ctx.StoreTransient(ctx.GetStack().Pop(), (int)ctx.GetStack().Pop());
+                double index = ctx.GetStack().Pop();
+                ctx.StoreTransient(ctx.GetStack().Pop(), (int)index);
             })
         },
         {
@@ -634,7 +635,7 @@ internal sealed class CharStringDecoder {
                 double sumY = dy1 + dy2 + dy3 + dy4 + dy5;
                 bool horizontal = Math.Abs(sumX) > Math.Abs(sumY);
                 ctx.CurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
-                ctx.CurveTo(dx4, dy4, dx5, dy5, horizontal ? d6 : 0.0, horizontal ? 0.0 : d6);
+                ctx.CurveTo(dx4, dy4, dx5, dy5, horizontal ? d6 : -sumX, horizontal ? -sumY : d6);
                 ctx.GetStack().Clear();
             })
         }
@@ -721,9 +722,9 @@ internal sealed class CharStringDecoder {
             byte second = code[++index];
             return (float)(-(float)((int)(first - 251) * 256) - (int)second - 108);
         }
-        int integerPart = (int)code[++index] << 8 | (int)code[++index];
+        int integerPart = (short)((int)code[++index] << 8 | (int)code[++index]);
         int fractionPart = (int)code[++index] << 8 | (int)code[++index];
-        return (float)integerPart + (float)fractionPart / 65535f;
+        return (float)integerPart + (float)fractionPart / 65536f;
     }
 
     private static System.Nullable<CharStringFont.Glyph.GlyphCommand> ProcessOperator(
