@@ -191,6 +191,7 @@ internal sealed class CharacterEncodingTable : IStringTable {
         }
 
         entries = indexed;
+        available = true;
     }
 
     public static CharacterEncodingTable GetInstance() {
