@@ -19,10 +19,13 @@ internal sealed class ChildReference : CachedNode
         CachedNode node = FindById(childId, Registry);
         if (node != null)
         {
-            // If the found node is not a ResolvableNode, Child becomes null and the next line
-            // throws.
+            // If the found node is not a ResolvableNode, Child becomes null and nothing is
+            // resolved.
             Child = node as ResolvableNode;
-            Child.Resolve();
+            if (Child != null)
+            {
+                Child.Resolve();
+            }
         }
     }
 }
