@@ -98,15 +98,15 @@ internal sealed class ChunkedMemoryStream : IDisposable
 	{
 		_memory = new System.Collections.Generic.List<byte[]>(1);
 		// The caller's array becomes the only block without being copied, so writes change it. The
-		// block size equals the array length, and the whole array counts as data.
-		_blockSize = buffer.Length;
-		_current = buffer;
+		// block size equals the array length (the default size for an empty array), and the whole array counts as data.
+		_blockSize = buffer.Length > 0 ? buffer.Length : DefaultBufferSize;
+		_current = buffer.Length > 0 ? buffer : new byte[_blockSize];
 		_memory.Add(_current);
 
 		// zero premliminary props
 		_position = 0;
 		_heapPointer = 0;
-		_length = _blockSize;
+		_length = buffer.Length;
 		_currentBlockIndex = 0;
 		_currentBlockSelectedMaximum = 0;
 	}
@@ -157,7 +157,7 @@ internal sealed class ChunkedMemoryStream : IDisposable
 
 		if (_current != null)
 		{
-			copyTo._current = copyTo._memory[copyTo._memory.Count - 1];
+			copyTo._current = copyTo._memory[_currentBlockIndex];
 		}
 		else
 		{
@@ -228,7 +228,7 @@ internal sealed class ChunkedMemoryStream : IDisposable
 		{
 			_currentBlockIndex = _currentBlockSelectedMaximum;
 			_current = _memory[_currentBlockIndex];
-			_heapPointer = (int)(_length % _blockSize);
+			_heapPointer = (int)(_length - (long)_currentBlockIndex * _blockSize);
 		}
 	}
 
@@ -392,6 +392,7 @@ internal sealed class ChunkedMemoryStream : IDisposable
 	public void WriteByte(int writeValue)
 	{
 		ThrowIfDisposed();
+		FillGap();
 		if (_heapPointer >= _blockSize)
 		{
 			// The total is kept under int.MaxValue; adding a whole block makes the check trip up
@@ -453,6 +454,7 @@ internal sealed class ChunkedMemoryStream : IDisposable
 	public void Write(byte[] bytes, int index, int length)
 	{
 		ThrowIfDisposed();
+		FillGap();
 		long endLength = _position + length;
 
 		// block copy data where necessary
@@ -557,6 +559,24 @@ internal sealed class ChunkedMemoryStream : IDisposable
 	}
 
 	/// <summary>
+	/// Fills the space between the end of the data and the position with zero bytes.
+	/// </summary>
+	private void FillGap()
+	{
+		long gap = _position - _length;
+		if (gap <= 0)
+		{
+			return;
+		}
+
+		_position = _length;
+		for (long i = 0; i < gap; i++)
+		{
+			WriteByte(0);
+		}
+	}
+
+	/// <summary>
 	/// Throws an ObjectDisposedException exception if the buffer is disposed
 	/// </summary>
 	private void ThrowIfDisposed()
@@ -656,7 +676,13 @@ internal sealed class ChunkedMemoryStream : IDisposable
 		int worked = Read(remainder);
 		while (worked < length)
 		{
-			worked += Read(remainder, worked, length - worked);
+			int read = Read(remainder, worked, length - worked);
+			if (read <= 0)
+			{
+				throw new System.IO.EndOfStreamException();
+			}
+
+			worked += read;
 		}
 
 		return remainder;
