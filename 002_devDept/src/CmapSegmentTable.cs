@@ -120,7 +120,8 @@ internal sealed class CmapSegmentTable : IScaleHost
 				// the offsets array, so halving it and subtracting the slots still left in that
 				// array yields an index into glyphIdArray.
 				int offset = segment.GetRangeOffset() / 2 + (code - segment.GetStart());
-				return GetGlyphIdArray()[offset - GetSegments().Count + i];
+				int glyph = GetGlyphIdArray()[offset - GetSegments().Count + i];
+				return glyph == 0 ? 0 : glyph + segment.GetIdDelta() & 0xFFFF;
 			}
 		}
 		return 0;
