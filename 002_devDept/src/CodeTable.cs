@@ -39,6 +39,7 @@ internal abstract class CodeTable : IStringTable
             temp[item.elementTypeNum] = (item.maxNumberOfNodes, item.name);
         }
         this.entries = temp;
+        this.IsNotEmpty = elementTypes.Count > 0;
     }
 
     #endregion constructors
@@ -47,7 +48,7 @@ internal abstract class CodeTable : IStringTable
 
     public bool IsAvailable()
     {
-        // This field is never assigned in the shown code, so it keeps its default of false.
+        // This field is set in the constructor from whether any element types were given.
         return IsNotEmpty;
     }
 
