@@ -34,7 +34,10 @@ internal static class DimensionTextReader
             // The version number is taken from the fifth character on, parsed with the invariant
             // culture so the decimal point does not depend on the machine locale.
             if (!decimal.TryParse(token.GetItem().Substring(4), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal d))
+            {
+                store.SetPosition(0L);
                 return CreateDefaultHeader(token, allowUnknown, logger);
+            }
             // One terminator character is assumed when the line ends the stream, otherwise two.
             int num2 = (store.GetPosition() == store.GetLength()) ? 1 : 2;
             long num3 = store.GetPosition() - token.GetItem().Length - num2;
@@ -44,6 +47,7 @@ internal static class DimensionTextReader
             return new FileHeader(d, token.GetItem(), num3);
         }
 
+        store.SetPosition(0L);
         return CreateDefaultHeader(token, allowUnknown, logger);
     }
 
