@@ -68,7 +68,7 @@ internal sealed class ConstraintGroup : CachedNode
 			this.memberIds = new List<int>();
 			// Takes the text between the two markers; if either marker is missing, Substring can
 			// throw.
-			string idList = body.Substring(start + 1, end - start - 1);
+			string idList = body.Substring(start + 3, end - start - 3);
 			string token = string.Empty;
 			int parsed = -1;
 			while (idList.Length > 0)
@@ -116,6 +116,10 @@ internal sealed class ConstraintGroup : CachedNode
 			{
 				int index = this.memberIds[i];
 				Member item = this.FindById(index, this.Registry) as Member;
+				if (item == null)
+				{
+					return;
+				}
 				this.Members.Add(item);
 			}
 			// An empty id list leaves the group inactive and in BLOCK_1.
