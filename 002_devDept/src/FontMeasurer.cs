@@ -111,7 +111,7 @@ internal sealed class FontMeasurer : IDocumentReader
         }
 
         string name = names.NameOf(code);
-        if (!definition.GetMetrics().TryGetValue(name, out metrics))
+        if (definition == null || !definition.GetMetrics().TryGetValue(name, out metrics))
         {
             return new BuildResult(default(PdfRectangle), 0);
         }
