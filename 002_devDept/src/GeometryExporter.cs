@@ -26,19 +26,22 @@ internal sealed class GeometryExporter : ExporterBase
 		private List<string> usedLabels;
 		private List<string> configuredKeys;
 		private string sExportFault = StringTable.Get(-908858259);
+		private StreamWriter swOwnStreamWriter;
+		[ThreadStatic]
 		private static StreamWriter mo_vis_export_stream_writer = null;
 
         //Multithread, ThreadId is stored for each thread to allow multiple threads exporting in parallel 
         private static Dictionary<int, int> miNumbObjctName = new Dictionary<int, int>();
+        private static readonly object miNumbObjctNameLock = new object();
 		internal static Dictionary<int, int> firstIndexMap = new Dictionary<int, int>();
 		internal static Dictionary<int, int> secondIndexMap = new Dictionary<int, int>();
 
 		public GeometryExporter(string sFullPathFilename, StreamWriter swCurStreamWriter)
 		{
 			this.sBaseFilename = sFullPathFilename;
-			// The writer is kept in a static field, so every exporter in the process writes
-			// through the writer passed to the most recently built instance, whichever thread
-			// built it.
+			// The writer is kept per thread, and each export sets it again from this instance
+			// before writing.
+			swOwnStreamWriter = swCurStreamWriter;
 			mo_vis_export_stream_writer = swCurStreamWriter;
 			// Keys are the item keys from GetKey and are matched without regard to case. The other
 			// tables compare keys exactly.
@@ -60,18 +63,21 @@ internal sealed class GeometryExporter : ExporterBase
 
         /// <summary>
         /// Stores the next id this thread will hand out. A thread seen for the first time gets a
-        /// new entry, and later calls overwrite it. The dictionary is static and has no lock around
-        /// it.
+        /// new entry, and later calls overwrite it. The dictionary is static and is accessed under
+        /// a lock.
         /// </summary>
         internal static void SetThreadLevel(int objNumbNameval)
         {
             int threadId = Thread.CurrentThread.ManagedThreadId;
-            if (miNumbObjctName.ContainsKey(threadId))
+            lock (miNumbObjctNameLock)
             {
-                miNumbObjctName[threadId] = objNumbNameval;
-                return;
+                if (miNumbObjctName.ContainsKey(threadId))
+                {
+                    miNumbObjctName[threadId] = objNumbNameval;
+                    return;
+                }
+                miNumbObjctName.Add(threadId, objNumbNameval);
             }
-            miNumbObjctName.Add(threadId, objNumbNameval);
         }
 
         /// <summary>
@@ -81,9 +87,12 @@ internal sealed class GeometryExporter : ExporterBase
         internal static int GetThreadLevel()
         {
             int nObj;
-            if(miNumbObjctName.TryGetValue(Thread.CurrentThread.ManagedThreadId, out nObj))
+            lock (miNumbObjctNameLock)
             {
-                return nObj;
+                if(miNumbObjctName.TryGetValue(Thread.CurrentThread.ManagedThreadId, out nObj))
+                {
+                    return nObj;
+                }
             }
             return 1;
         }
@@ -95,9 +104,12 @@ internal sealed class GeometryExporter : ExporterBase
         internal static void ClearThreadLevel()
         {
             int threadId = Thread.CurrentThread.ManagedThreadId;
-            if (miNumbObjctName.ContainsKey(threadId))
+            lock (miNumbObjctNameLock)
             {
-                miNumbObjctName.Remove(threadId);
+                if (miNumbObjctName.ContainsKey(threadId))
+                {
+                    miNumbObjctName.Remove(threadId);
+                }
             }
         }
 
@@ -132,6 +144,7 @@ internal sealed class GeometryExporter : ExporterBase
 		/// </summary>
 		private bool mo_vis_export_entire_db_xml(string sPath, string sUuid, string sExportName, string sName, linearUnitsType eLinUnits, angularUnitsType eAngUnits)
 		{
+			mo_vis_export_stream_writer = swOwnStreamWriter;
 			if (!mfs_check_preconditions())
 			{ return false; }
 			try
@@ -323,8 +336,8 @@ internal sealed class GeometryExporter : ExporterBase
 								cFace.Write(cRoot.GetKey(), scratchIndices, ref index, eLinUnits, eAngUnits);
 								currentIndices.Add(index);
 								resultIndices.Add(index);
-								unitsIndex = UnitsReportWriter2.WriteUnitsAndRegister(currentIndices, hsMILBHash, false, cRoot.LinearUnits, cRoot.AngularUnits);
 							}
+							unitsIndex = UnitsReportWriter2.WriteUnitsAndRegister(currentIndices, hsMILBHash, false, cRoot.LinearUnits, cRoot.AngularUnits);
 						}
 						// A first coordinate of -1 means the node has no position, so no
 						// coordinate link is written. The same test is used wherever a coordinate
