@@ -156,8 +156,8 @@ internal static class GlyphWriter
             {
                 IReadOnlyList<GlyphRange> components = ReadComponents(reader);
                 uint end = locaTable.GetOffsets()[i + 1];
-                // We subtract one because we want all bytes until the last byte of the glyph description
-                reader.Seek(glyfRecord.GetSecondValue() + end - 1u);
+                // We want all bytes up to and including the last byte of the glyph description
+                reader.Seek(glyfRecord.GetSecondValue() + end);
                 glyphPreviews[i] = new GlyphEntry(offset, kind, (int)(reader.GetPosition() - offset), components);
             }
         }
