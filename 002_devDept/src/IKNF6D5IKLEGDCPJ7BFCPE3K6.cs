@@ -777,7 +777,7 @@ internal sealed class TextFormatter {
 		if (end == -1) {
 			return parameter.Substring (0, start);
 		}
-		return parameter.Substring (0, start) + parameter.Substring (end + c.Length + 1);
+		return parameter.Substring (0, start) + parameter.Substring (Math.Min (end + c.Length + 1, parameter.Length));
 	}
 	
 	public static string NextSequenceNumber (LicenseValidator context) {

@@ -116,7 +116,7 @@ internal sealed class TextFormatter
         {
             return text.Substring(0, num);
         }
-        return text.Substring(0, num) + text.Substring(num2 + oldValue.Length + 1);
+        return text.Substring(0, num) + text.Substring(Math.Min(num2 + oldValue.Length + 1, text.Length));
     }
 
     public static string NextSequence(LicenseValidator2 a)
