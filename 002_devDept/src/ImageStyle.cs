@@ -53,6 +53,8 @@ internal sealed class ImageStyle : IXmlPersistable
 		_stretchY = other._stretchY;
 		_stretchX = other._stretchX;
 		_tileHeight = other._tileHeight;
+		_offset = other._offset;
+		_spacing = other._spacing;
 		_gridColumns = other._gridColumns;
 		_gridRows = other._gridRows;
 		_marginRight = other._marginRight;
@@ -535,11 +537,9 @@ internal sealed class ImageStyle : IXmlPersistable
 				reader.Read();
 				// A malformed base64 payload makes Convert.FromBase64String throw a
 				// FormatException rather than return false.
-				using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(_imageData)))
-				{
-					_image = System.Drawing.Image.FromStream(stream) as Bitmap;
-				}
-				reader.Read();
+				// The stream stays open for the bitmap's lifetime, as GDI+ may read from it later.
+				MemoryStream stream = new MemoryStream(Convert.FromBase64String(_imageData));
+				_image = System.Drawing.Image.FromStream(stream) as Bitmap;
 			}
 			else if (name == StringTable.Get(-908924276))
 			{
