@@ -144,11 +144,11 @@ sealed class LicensingException : Exception {
         // table.
         if (message == messageTemplate) {
             text = resources.Format(messageTemplate, true, arguments);
-            if (text != null && text.Length >= 0 && text != messageTemplate) {
+            if (text != null && text.Length > 0 && text != messageTemplate) {
                 message = text;
             } else {
                 text = defaultResources.Format(messageTemplate, true, arguments);
-                if (text != null && text.Length >= 0) {
+                if (text != null && text.Length > 0) {
                     message = text;
                 }
             }

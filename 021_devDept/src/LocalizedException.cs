@@ -149,14 +149,14 @@ internal sealed class LocalizedException : global::System.Exception, global::Sys
         if (this.message == this.messageKey)
         {
             text = localizer.Localize(this.messageKey, true, this.arguments);
-            if (text != null && text.Length >= 0 && text != this.messageKey)
+            if (text != null && text.Length > 0 && text != this.messageKey)
             {
                 this.message = text;
             }
             else
             {
                 text = global::LocalizedException.defaultLocalizer.Localize(this.messageKey, true, this.arguments);
-                if (text != null && text.Length >= 0)
+                if (text != null && text.Length > 0)
                 {
                     this.message = text;
                 }

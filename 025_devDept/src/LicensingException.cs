@@ -176,17 +176,16 @@ internal sealed class LicensingException : Exception, ISerializable
         if (_message == _resourceId)
         {
             resolvedMessage = rm.Localize(_resourceId, true, _args);
-            // Length >= 0 always holds, so any non-null result other than the key itself is
-            // accepted here.
-            if (resolvedMessage != null && resolvedMessage.Length >= 0 && resolvedMessage != _resourceId)
+            // Any non-empty result other than the key itself is accepted here.
+            if (resolvedMessage != null && resolvedMessage.Length > 0 && resolvedMessage != _resourceId)
                 _message = resolvedMessage;
             else
             {
                 // Falls back to the shared localizer when the owning assembly's localizer has no
-                // entry; its result is taken even if it equals the key.
+                // entry; a non-empty result is taken even if it equals the key.
                 resolvedMessage = _resourceManager.Localize(_resourceId, true, _args);
 
-                if (resolvedMessage != null && resolvedMessage.Length >= 0)
+                if (resolvedMessage != null && resolvedMessage.Length > 0)
                     _message = resolvedMessage;
             }
         }
