@@ -62,8 +62,10 @@ sealed class ModelImporter : ExporterBase
         bytesSinceUpdate[currentFileName] = 0;
         bytesRead[currentFileName] = 0;
         
-        var fileStream = File.Open(a, FileMode.Open);
-        return ReadStream(fileStream);
+        using (var fileStream = File.Open(a, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        {
+            return ReadStream(fileStream);
+        }
     }
 
     public bool LoadStream(Stream a, string b)
@@ -360,7 +362,7 @@ sealed class ModelImporter : ExporterBase
         int[] nodes = r.GetSizes();
         for (int i = 0; i < nodes.Length; i++)
 		{
-            ElementNode grandChild = (ElementNode)b[nodes[i]];
+            ElementNode grandChild = b.ContainsKey(nodes[i]) ? (ElementNode)b[nodes[i]] : null;
             if (grandChild == null)
             {
                 AddMessage(StringTable.Get(-908855613), StringTable.Get(-908856015) + r.GetId().ToString() + StringTable.Get(-908856025) + r.GetType().FullName + StringTable.Get(-908856040) + nodes[i].ToString());
@@ -371,7 +373,7 @@ sealed class ModelImporter : ExporterBase
                 {
                     ElementNode replica = grandChild.CloneUnder(r);
                     r.AddChild(replica);
-                    return;
+                    continue;
                 }
                 r.AddChild(grandChild);
                 grandChild.SetParent(r);
@@ -577,7 +579,7 @@ sealed class ModelImporter : ExporterBase
 
                             foreach (var r in newjt.GetBlocks())
                             {
-                                if (r.Key != newjt.GetRootInstance().GetName())
+                                if (r.Key != newjt.GetRootInstance().GetName() && !blocks.ContainsKey(r.Key))
                                 {
                                     blocks.Add(r.Key, r.Value);
                                 }

@@ -66,8 +66,10 @@ internal sealed class ImportSession : LoaderBase
         bytesSinceProgress[currentFilePath] = 0;
         bytesRead[currentFilePath] = 0;
 
-        Stream c = File.Open(path, FileMode.Open);
-        return ReadStream(c);
+        using (Stream c = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        {
+            return ReadStream(c);
+        }
     }
 
     /// <summary>
@@ -385,7 +387,7 @@ internal sealed class ImportSession : LoaderBase
                 {
                     GraphNode p2 = p.CloneWith(p1);
                     p1.AddChild(p2);
-                    return;
+                    continue;
                 }
 
                 p1.AddChild(p);
@@ -597,7 +599,7 @@ internal sealed class ImportSession : LoaderBase
 
                             foreach (KeyValuePair<string, NamedTransformGroup> keyValuePair in dn.GetGroups())
                             {
-                                if (keyValuePair.Key != dn.GetRootDefinition().GetName())
+                                if (keyValuePair.Key != dn.GetRootDefinition().GetName() && !GetGroups().ContainsKey(keyValuePair.Key))
                                 {
                                     GetGroups().Add(keyValuePair.Key, keyValuePair.Value);
                                 }
