@@ -58,6 +58,7 @@ internal partial class NurbsCurve : CurveBase, devDept.Eyeshot.Entities.ICurve, 
 				}
 				// The second-to-last averaged value is pulled to the midpoint of its neighbours
 				// before the knots are averaged from this list.
+				averaged[averaged.Length - 1] = parameters[parameters.Length - 1];
 				averaged[averaged.Length - 2] = (averaged[averaged.Length - 1] + averaged[averaged.Length - 3]) / 2d;
 				CurveBase.qqd(averaged, qpn, ref qpo);
 				break;
@@ -618,7 +619,7 @@ internal partial class NurbsCurve : CurveBase, devDept.Eyeshot.Entities.ICurve, 
 			{
 				result = new devDept.Geometry.InterPoint(firstPoint.X, firstPoint.Y, firstPoint.Z, firstParam, 0d, secondParam, 0d);
 				// A match with nearly parallel tangents is flagged as tangent.
-				if (devDept.Geometry.Utility.AreEqual(System.Math.Abs(firstTangent * secondTangent), 1d, 1e+06))
+				if (devDept.Geometry.Utility.AreEqual(System.Math.Abs(firstTangent * secondTangent), 1d, 1e-06))
 				{
 					result.IsTangent = true;
 				}

@@ -922,6 +922,7 @@ namespace devDept.Eyeshot.Entities
 						uk2[(2 * i) + 1] = (uk[i] + uk[i + 1]) / 2.0;
 					}
 
+					uk2[uk2.Length - 1] = uk[uk.Length - 1];
 					uk2[uk2.Length - 2] = (uk2[uk2.Length - 1] + uk2[uk2.Length - 3]) / 2.0;
 
 					NurbsBase.adko(uk2, adkc, ref adkd);

@@ -588,6 +588,7 @@ namespace devDept.Eyeshot.Entities
                             temp[2 * k] = dist[k];
                             temp[2 * k + 1] = (dist[k] + dist[k + 1]) / 2;
                         }
+                        temp[temp.Length - 1] = dist[dist.Length - 1];
                         temp[temp.Length - 2] = (temp[temp.Length - 1] + temp[temp.Length - 3]) / 2;
                         ojb(temp, oij, ref oik);
                         break;

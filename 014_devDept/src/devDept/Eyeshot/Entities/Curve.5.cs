@@ -314,7 +314,7 @@ namespace devDept.Eyeshot.Entities
 
                     // v and v1 are unit vectors here, so |v · v1| near 1 means parallel or
                     // opposite tangents.
-                    if (devDept.Geometry.Utility.AreEqual(Math.Abs(v * v1), 1, 1.0E+06))
+                    if (devDept.Geometry.Utility.AreEqual(Math.Abs(v * v1), 1, 1.0E-06))
                         cPt.IsTangent = true;
 
                     return true;
