@@ -320,7 +320,7 @@ internal sealed class NurbsCurve2 : CachedNode
 				body.Substring(0, position);
 				body = body.Remove(0, position + token.Length);
 				position = body.IndexOf(endToken);
-				string weightPart = body.Substring(0, position);
+				string weightPart = ((position != -1) ? body.Substring(0, position) : body);
 				header = ArgumentText.ExtractParenthesized(header);
 				weightPart = ArgumentText.ExtractParenthesized(weightPart);
 				string number = string.Empty;

@@ -276,7 +276,7 @@ internal sealed partial class CurveRecord : Element2
                         text.Substring(0, index);
                         text = text.Remove(0, index + marker.Length);
                         index = text.IndexOf(this.endMarker);
-                        string weightPart = text.Substring(0, index);
+                        string weightPart = ((index == -1) ? text : text.Substring(0, index));
                         controlPart = StepValueHelper.StripOuterParentheses(controlPart);
                         weightPart = StepValueHelper.StripOuterParentheses(weightPart);
                         string token = string.Empty;

@@ -292,7 +292,7 @@ internal sealed partial class ImportedCurve : Element2
                             text.Substring(0, position);
                             text = text.Remove(0, position + weightsMarker.Length);
                             position = text.IndexOf(endMarker);
-                            string weightPart = text.Substring(0, position);
+                            string weightPart = position == -1 ? text : text.Substring(0, position);
 
                             header = ValueTextHelper.ExtractParenthesized(header);
                             weightPart = ValueTextHelper.ExtractParenthesized(weightPart);
