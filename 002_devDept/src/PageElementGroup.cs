@@ -94,11 +94,10 @@ internal sealed class PageElementGroup
             a = GeometryExporter.WriteLabel("BodyIndexLayer", ref summary);
 
             String f = "\tBody=0x" + Convert.ToString(a);
-            // {0} is filled with the whole "\tBody=0x..." string, so both the count and length
-            // lines repeat that text.
-            String g = String.Format("\n\telementIndex_count=0x{0}\n\tlength=0x{0}\n\tserialized-data=0x0c;{1}", f, e);
+            // {0} is the element count and {1} the length of the serialized data.
+            String g = String.Format("\n\telementIndex_count=0x{0}\n\tlength=0x{1}\n\tserialized-data=0x0c;{2}", Convert.ToString(this.elements.Count), Convert.ToString(e.Length), e);
 
-            summary += g;
+            summary += f + g;
             GeometryExporter.GetWriter().WriteLine(summary);
         }
 
